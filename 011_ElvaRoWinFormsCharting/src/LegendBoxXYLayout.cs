@@ -7,6 +7,7 @@ using ElvaRo.WinForms.Charting.SeriesXY;
 using ElvaRo.WinForms.Charting.Titles;
 using ElvaRo.WinForms.Charting.Views;
 using ElvaRo.WinForms.Charting.Views.ViewXY;
+using PointInt = ElvaRo.WinForms.Charting.PointInt;
 using System;
 using System.Collections.Generic;
 

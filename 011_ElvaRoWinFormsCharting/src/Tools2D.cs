@@ -3,6 +3,8 @@ using System.ComponentModel;
 using ElvaRo.WinForms.Charting;
 using SharpDX;
 using ElvaRo.RenderingDefinitions;
+using PointFloat = ElvaRo.WinForms.Charting.PointFloat;
+using SizeFloat = ElvaRo.WinForms.Charting.SizeFloat;
 
 /// <summary>
 /// Static tools for 2D handling.

@@ -71,7 +71,7 @@ internal class tawbz : System.IDisposable
                 }
                 if (0 <= sizes[i].rbekd)
                 {
-                    engine.rbhtj(sizes[i].rbekd);
+                    engine.DisposeTexture(sizes[i].rbekd);
                     sizes[i].rbekd = -1;
                 }
                 if (sizes[i].rbiib != null)
@@ -123,7 +123,7 @@ internal class tawbz : System.IDisposable
         if (sizes[sizeIndex].rbekd < 0)
         {
             tavws bitmap = new tawbh(sizes[sizeIndex].rbgte, false);
-            sizes[sizeIndex].rbekd = engine.rbesd(bitmap, 255);
+            sizes[sizeIndex].rbekd = engine.CreateTexture(bitmap, 255);
         }
         if (sizes[sizeIndex].rbiib == null)
         {

@@ -25,6 +25,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 	using System.Runtime.CompilerServices;
 	using System.Linq;
     using System.Windows.Interop;
+    using ViewBase = ElvaRo.WPF.ChartingMVVM.Views.ViewBase;
     using static ElvaRo.WPF.ChartingMVVM.ToolBarNavigation;
 
     using RenderingMode = ElvaRo.RenderingDefinitions.RenderingMode;

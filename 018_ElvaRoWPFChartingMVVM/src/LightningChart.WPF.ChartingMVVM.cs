@@ -12,6 +12,7 @@ using ElvaRo.WPF.ChartingMVVM.Titles;
 using ElvaRo.WPF.ChartingMVVM.Views;
 using ElvaRo.WPF.ChartingMVVM.Views.ViewPolar;
 using ElvaRo.WPF.ChartingMVVM.Views.ViewXY;
+using ViewBase = ElvaRo.WPF.ChartingMVVM.Views.ViewBase;
 
 namespace ElvaRo.WPF.ChartingMVVM;
 

@@ -26,6 +26,7 @@ namespace ElvaRo.WPF.ChartingMVVM
     using System.Net;
     using System.IO;
     using System.Linq;
+    using ViewBase = ElvaRo.WPF.ChartingMVVM.Views.ViewBase;
 
 
     /// <summary>

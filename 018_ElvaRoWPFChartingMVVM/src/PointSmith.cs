@@ -61,7 +61,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             m_bDefaultState = false;
             m_Y = ImgValue;
             m_X = RealValue;
-            SyncDependencyProperties();
+            updatePropertyValues();
         }
         public override string ToString()
         {
@@ -158,7 +158,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// SetCurrentValue updates the dependency property without replacing an existing binding,
         /// as SetValue would.
         /// </summary>
-        internal override void SyncDependencyProperties()
+        internal override void updatePropertyValues()
         {
             SetCurrentValue(RealValueProperty, m_X);
             SetCurrentValue(ImgValueProperty, m_Y);

@@ -31,7 +31,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         {
             m_Y = Y;
             m_X = X;
-            SyncDependencyProperties();
+            updatePropertyValues();
             NotifyChange(this, this, 0u, null);
         }
         /// <summary>
@@ -41,7 +41,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         {
             m_Y = src.m_Y;
             m_X = src.m_X;
-            SyncDependencyProperties();
+            updatePropertyValues();
             NotifyChange(this, this, 0u, null);
         }
 
@@ -52,7 +52,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         {
             m_Y = src.m_Y;
             m_X = src.m_X;
-            SyncDependencyProperties();
+            updatePropertyValues();
         }
         public override string ToString()
         {
@@ -103,7 +103,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             pt.UpdateRender(0u, null);
         }
 
-        internal override void SyncDependencyProperties()
+        internal override void updatePropertyValues()
         {
             SetCurrentValue(XProperty, m_X);
             SetCurrentValue(YProperty, m_Y);

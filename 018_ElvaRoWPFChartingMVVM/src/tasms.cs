@@ -9,6 +9,7 @@ using System.Runtime.InteropServices;
 using ElvaRo;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.WPF.ChartingMVVM;
+using PointFloat = ElvaRo.RenderingDefinitions.PointFloat;
 
 internal class ClipboardMetafileHelper
 {

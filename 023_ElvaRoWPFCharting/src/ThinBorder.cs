@@ -25,7 +25,7 @@ namespace ElvaRo.WPF.Charting
             m_Visible = Visible;
             // Keeps the WPF color and the rendering color in step. The Color setter uses the same
             // call.
-            ChartTools.SetColor(ref m_ColorUI, DefaultColors.BorderColor, ref m_Color);
+            ChartTools.SetColorAndUpdateColorRD(ref m_ColorUI, DefaultColors.BorderColor, ref m_Color);
         }
         internal virtual bool Custom()
         {
@@ -63,7 +63,7 @@ namespace ElvaRo.WPF.Charting
             get { return m_ColorUI; }
             set
             {
-                ChartTools.SetColor(ref m_ColorUI, value, ref m_Color);
+                ChartTools.SetColorAndUpdateColorRD(ref m_ColorUI, value, ref m_Color);
                 this.Changed(this, this, 0, "");
             }
         }

@@ -2160,7 +2160,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 
 		#region Interface implementations
 
-		internal override RenderingDefinitions.PointFloat CalculateDraggedTitlePositionRound(BorderedFilledTitle title)
+		internal override RenderingDefinitions.PointFloat GetTitlePosition(BorderedFilledTitle title)
 		{
 			// m_X holds a radian angle, since it is converted with RadToDeg. A sector's begin
 			// angle is added to it in the same unit.

@@ -17,6 +17,7 @@ using ElvaRo.WPF.ChartingMVVM.SeriesXY;
 using ElvaRo.WPF.ChartingMVVM.Views;
 using ElvaRo.WPF.ChartingMVVM.Views.View3D;
 using ElvaRo.Common.InternalEnums;
+using SurfaceWireframeType = ElvaRo.WPF.ChartingMVVM.SurfaceWireframeType;
 
 using Vector2 = SharpDX.Vector2;
 using Vector3 = SharpDX.Vector3;

@@ -981,12 +981,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
         //}}Non user end resources
 
         //{{IChartNodeInt
-        void IChartNodeInt.ChildChanged(object aOwner, object value, uint flags, CoreString aProperty)
+        void IChartNodeInt.OnChartObjectPropertyChanged(object aOwner, object value, uint flags, CoreString aProperty)
         {
             if (m_tileOwner != null)
                 m_tileOwner.ChildChanged(aOwner, value, flags, aProperty);
         }
-        bool IChartNodeInt.SetOwner(IChartNodeInt owner)
+        bool IChartNodeInt.IsCallFromChild(IChartNodeInt owner)
         {
             // Only a TileLayer is accepted as owner. Setting the same owner again is a no-op that
             // returns false.

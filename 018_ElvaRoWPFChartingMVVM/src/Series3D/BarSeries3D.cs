@@ -1235,7 +1235,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
         /// Indexes above the count, or no values, give a point of double.MinValue coordinates; a
         /// negative index is not checked and a null entry throws.
         /// </summary>
-        internal override PointDouble3D amzqp(int valueIndex)
+        internal override PointDouble3D GetPoint(int valueIndex)
         {
             if (m_aValues != null && valueIndex < m_iActualPointCount)
             {

@@ -77,7 +77,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesRound
 			return s.m_legendBoxObject;
 		}
 
-		LegendBoxObject ILegendBoxObjectContainer.GetLegendBoxObject()
+		LegendBoxObject ILegendBoxObjectContainer.getLegendBoxObject()
 		{
 			return this.m_legendBoxObject;
 		}

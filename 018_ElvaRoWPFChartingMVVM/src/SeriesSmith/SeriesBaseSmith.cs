@@ -227,7 +227,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesSmith
 
         }
 
-        PointDouble3D IDataCursor<PointDouble3D>.PrivGetNearestDataPoint(PointFloat mouseCoord, DataCursor.DataCursor dataCursor, out PointFloat nearestCoord, out float distance)
+        PointDouble3D IDataCursor<PointDouble3D>.findNearestSourcePoint(PointFloat mouseCoord, DataCursor.DataCursor dataCursor, out PointFloat nearestCoord, out float distance)
         {
             nearestCoord = new PointFloat(float.NaN, float.NaN);
             distance = 0;

@@ -731,7 +731,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
         #region --- IDataCursor Members ---
 
-        PointDouble2D IDataCursor<PointDouble2D>.angmr(PointFloat ptCursor, DataCursor.DataCursor dataCursor, out PointFloat ptScreen, out float distScreen)
+        PointDouble2D IDataCursor<PointDouble2D>.findNearestSourcePoint(PointFloat ptCursor, DataCursor.DataCursor dataCursor, out PointFloat ptScreen, out float distScreen)
         {
             distScreen = float.MaxValue;
             PointFloat  ptScreenMark = new PointFloat(float.NaN, float.NaN);

@@ -162,7 +162,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         /// projected onto the grid's outer edge when the cursor is outside the mesh. Every early
         /// exit returns NaN coordinates and float.MaxValue distance.
         /// </summary>
-        PointDouble2D IDataCursor<PointDouble2D>.GetNearestDataPoint(
+        PointDouble2D IDataCursor<PointDouble2D>.findNearestSourcePoint(
             RenderingDefinitions.PointFloat refPos, DataCursor.DataCursor cursor, out RenderingDefinitions.PointFloat screenCoordinates, out float closestDistance)
         {
             closestDistance = float.MaxValue;

@@ -1362,7 +1362,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			return newIndex;
 		}
 
-		int IDataReader.GetCount() { return m_iPointCount; }
+		int IDataReader.getPointCount() { return m_iPointCount; }
 
 		/// <summary>
 		/// Cached visible Y limits are passed on only while the statistics are valid. With no
@@ -1825,7 +1825,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			}
 		}
 		#endregion
-		PointDouble2D IDataCursor<PointDouble2D>.rbrkj(PointFloat curPoint, DataCursor.DataCursor cursor, out PointFloat coord, out float bestY)
+		PointDouble2D IDataCursor<PointDouble2D>.findNearestSourcePoint(PointFloat curPoint, DataCursor.DataCursor cursor, out PointFloat coord, out float bestY)
 		{
 			bestY = float.MaxValue;
 			coord = new PointFloat(float.NaN, float.NaN);

@@ -412,12 +412,12 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         /// Same formula as GetSeriesXFromIndex, kept separate for the interface. Both must change
         /// together.
         /// </summary>
-        double IDataReader.GetXAtIndex(int index)
+        double IDataReader.getX(int index)
         {
             return m_dFirstSampleTimeStamp + ((double)index) / m_dSamplingFrequency;
         }
 
-        double IDataReader.GetYAtIndex(int index)
+        double IDataReader.getY(int index)
         {
             // The success flag is ignored here, so a missing index reads as whatever
             // GetValueAtIndex outputs.
@@ -425,7 +425,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             return value;
         }
 
-        int IDataReader.ActualPointCount()
+        int IDataReader.getPointCount()
         {
             return m_iActualPointCount;
         }

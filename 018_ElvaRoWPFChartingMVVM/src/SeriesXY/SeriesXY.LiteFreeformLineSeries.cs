@@ -836,7 +836,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			DropOldData(double.NaN, m_iTotalPointCount - m_iPointCountLimit, true);
 		}
 
-		PointDouble2D IDataCursor<PointDouble2D>.FindNearestPoint(PointFloat mousePosition, DataCursor cursor, out PointFloat nearestCoord, out float distance)
+		PointDouble2D IDataCursor<PointDouble2D>.findNearestSourcePoint(PointFloat mousePosition, DataCursor cursor, out PointFloat nearestCoord, out float distance)
 		{
 			distance = float.MaxValue;
 			if (m_bEnableCursorTracking && m_bVisible && m_iTotalPointCount >= 1)

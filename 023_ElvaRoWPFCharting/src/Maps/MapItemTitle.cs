@@ -62,7 +62,7 @@ namespace ElvaRo.WPF.Charting.Maps
         {
             m_shadow.m_style = TextShadowStyle.HighContrast;
 
-            ChartTools.SetColor( ref m_color, sealed_namespace.Library.ToColorRD( DefaultColors.MapItemTitle ), ref m_colorUI );
+            ChartTools.SetColorAndUpdateColorRD( ref m_color, sealed_namespace.Library.ToColorRD( DefaultColors.MapItemTitle ), ref m_colorUI );
         }
 
         #endregion

@@ -196,7 +196,7 @@ namespace ElvaRo.WPF.Charting.Maps
 
             m_cityTitle = new MapItemTitle( this, sealed_namespace.NodeFlags.MA );
 
-            ChartTools.SetColor( ref m_cityTitle.m_color, ColorRD.Black, ref m_cityTitle.m_colorUI );
+            ChartTools.SetColorAndUpdateColorRD( ref m_cityTitle.m_color, ColorRD.Black, ref m_cityTitle.m_colorUI );
         }
 
         /// <summary>

@@ -6,6 +6,7 @@ using ElvaRo.WinForms.Charting.Axes;
 using ElvaRo.RenderingDefinitions;
 using RPointFloat = ElvaRo.RenderingDefinitions.PointFloat;
 using RRectangleRD = ElvaRo.RenderingDefinitions.RectangleRD;
+using PointFloat = ElvaRo.WinForms.Charting.PointFloat;
 
 namespace ElvaRo.PrivateExtensions
 {

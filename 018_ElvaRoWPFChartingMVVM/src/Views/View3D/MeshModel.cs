@@ -1510,7 +1510,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 m_zAxis = view3d.m_ZAxisSecondary3D;
         }
 
-        PointDouble3D IDataCursor<PointDouble3D>.GetNearestDataPoint(PointFloat refPos, global::ElvaRo.WPF.ChartingMVVM.DataCursor.DataCursor cursor, out PointFloat screenCoordinates, out float closestDistance)
+        PointDouble3D IDataCursor<PointDouble3D>.findNearestSourcePoint(PointFloat refPos, global::ElvaRo.WPF.ChartingMVVM.DataCursor.DataCursor cursor, out PointFloat screenCoordinates, out float closestDistance)
         {
             screenCoordinates = PointFloat.NaN;
             closestDistance = float.MaxValue;

@@ -641,7 +641,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         /// <summary>
         /// Frees buffers of all 3D series.
         /// </summary>
-        internal override void FreeDrawDataOfAllSeries3D(bool markDirty = false)
+        internal override void FreeAllSeriesDrawData(bool markDirty = false)
         {
             // Series.
             foreach (SeriesBase3D series in GetAll3DSeries())

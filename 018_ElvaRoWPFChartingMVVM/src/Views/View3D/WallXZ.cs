@@ -8,6 +8,7 @@ using SharpDX;
 using ElvaRo.WPF.ChartingMVVM.Axes;
 using ElvaRo.WPF.ChartingMVVM.TypeConverters;
 using ElvaRo.RenderingDefinitions;
+using Color = System.Windows.Media.Color;
 
 namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 {

@@ -327,7 +327,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
         /// <summary>
         /// Free draw data for auto refresh
         /// </summary>
-        internal override void AutoRefreshFreeDrawData(bool bDirectXModeForShaderEffect = false)
+        internal override void FreeAllSeriesDrawData(bool bDirectXModeForShaderEffect = false)
         {
             // The shader-effect path keeps its resources and only frees the rest of the draw data.
             FreeDrawData(bDirectXModeForShaderEffect ? FreeDrawDataType.ShaderEffectsNoRecreate : FreeDrawDataType.AnnotationsNoRecreate);

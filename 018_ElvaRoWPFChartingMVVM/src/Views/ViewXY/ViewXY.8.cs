@@ -197,7 +197,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             // Reset the data fit status.
             m_chart.ResetFitStatusForAxes();
 
-            FreeAxesAndSeriesDrawData(false);
+            FreeAllSeriesDrawData(false);
 
             // An active map takes priority. The view is fitted to the map's own bounds and series
             // data is not used. Animation is suppressed for this fit.
@@ -474,7 +474,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             FreeBarSeriesDrawData();
             // Chart event marker resources, and persistent layers, are freed only while the zoom
             // rectangle size changes during a mouse drag.
-            FreeAxesAndSeriesDrawData(this.m_modifiedGDIZoomRectStatus == ModifiedGDIZoomRectangleStatus.ModifiedSizeWhileMouseDrag);
+            FreeAllSeriesDrawData(this.m_modifiedGDIZoomRectStatus == ModifiedGDIZoomRectangleStatus.ModifiedSizeWhileMouseDrag);
             FreeAnnotationDrawData(this.m_modifiedGDIZoomRectStatus);
             if (m_listLegendBoxes != null)
             {
@@ -539,7 +539,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 m_autoLabelLocator.m_bRecalculate = true;
             }
         }
-        internal override void FreeAxesAndSeriesDrawData(bool includeChartEventMarkers = false)
+        internal override void FreeAllSeriesDrawData(bool includeChartEventMarkers = false)
         {
             // Free series data.
             foreach (SeriesBaseXY series in this.GetAll2DSeries())

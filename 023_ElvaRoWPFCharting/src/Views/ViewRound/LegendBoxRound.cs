@@ -75,7 +75,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 		{
 			// SetColor keeps the UI colour and its rendering copy in step. Assigning only one of
 			// them would leave the renderer out of date.
-			ChartTools.SetColor(ref this.m_colorCategoryUI, DefaultColors.CategoryColor, ref this.m_colorCategory);
+			ChartTools.SetColorAndUpdateColorRD(ref this.m_colorCategoryUI, DefaultColors.CategoryColor, ref this.m_colorCategory);
 		}
 		
 		#endregion

@@ -184,9 +184,9 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 			this.m_title.m_bVisible = false;
 			this.m_title.m_strTitleText = StringTable.Get(416);
 			this.m_title.m_dAngle = 0.0;
-			ChartTools.SetColor(ref this.m_title.m_colorUI, System.Windows.Media.Colors.Red, ref this.m_title.m_color);
+			ChartTools.SetColorAndUpdateColorRD(ref this.m_title.m_colorUI, System.Windows.Media.Colors.Red, ref this.m_title.m_color);
 			// Title shadow: black at alpha 200, offset 1 pixel right and 1 pixel down.
-			ChartTools.SetColorRD(ref this.m_title.m_shadow.m_color, ColorRD.FromArgb(200, ColorRD.Black), ref this.m_title.m_shadow.m_colorUI);
+			ChartTools.SetColorAndUpdateColorWPF(ref this.m_title.m_shadow.m_color, ColorRD.FromArgb(200, ColorRD.Black), ref this.m_title.m_shadow.m_colorUI);
 			this.m_title.m_shadow.m_style = TextShadowStyle.DropShadow;
 			this.m_title.m_shadow.m_offset.m_iX = 1;
 			this.m_title.m_shadow.m_offset.m_iY = 1;

@@ -1182,7 +1182,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             {
                 // Updates both the UI color and its render copy together, so the two stay
                 // consistent.
-                ChartTools.SetColor(ref m_colorXUI, value, ref m_colorX);
+                ChartTools.SetColorAndUpdateColorRD(ref m_colorXUI, value, ref m_colorX);
                 OnPropertyChanged(this, this, 0u, "");
             }
             get
@@ -1200,7 +1200,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
         {
             set
             {
-                ChartTools.SetColor(ref m_colorYUI, value, ref m_colorY);
+                ChartTools.SetColorAndUpdateColorRD(ref m_colorYUI, value, ref m_colorY);
                 OnPropertyChanged(this, this, 0u, "");
             }
             get

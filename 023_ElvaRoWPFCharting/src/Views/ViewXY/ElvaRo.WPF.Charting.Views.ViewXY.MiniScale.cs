@@ -183,7 +183,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             this.m_labelX = new MiniScaleTitle(this);
             // Sets both the render and the UI colour of the label in one call so they cannot drift
             // apart.
-            ChartTools.SetColor(ref this.m_labelX.m_color, ColorRD.DarkCyan, ref this.m_labelX.m_colorUI);
+            ChartTools.SetColorAndUpdateColorRD(ref this.m_labelX.m_color, ColorRD.DarkCyan, ref this.m_labelX.m_colorUI);
 
            
                 // The X label is placed at the far end with a 5 pixel gap; the Y label below is
@@ -199,7 +199,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 this.m_labelY.Dispose();
             }
             this.m_labelY = new MiniScaleTitle(this);
-            ChartTools.SetColor(ref this.m_labelY.m_color, ColorRD.DarkCyan, ref this.m_labelY.m_colorUI);
+            ChartTools.SetColorAndUpdateColorRD(ref this.m_labelY.m_color, ColorRD.DarkCyan, ref this.m_labelY.m_colorUI);
 
           
                 this.m_labelY.m_enumAlign = Alignment.Center;
@@ -273,7 +273,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             set
             {
                 // Updates m_colorUI and keeps m_color matching it.
-                ChartTools.SetColor(ref this.m_colorUI, value, ref this.m_color);
+                ChartTools.SetColorAndUpdateColorRD(ref this.m_colorUI, value, ref this.m_color);
                 this.NotifyChange(this, this, 0u, "");
             }
         }

@@ -237,7 +237,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 			{ 
 				// The UI color and the render color are updated together so that they stay in
 				// sync.
-				ChartTools.SetColor(ref m_colorCategoryUI, value, ref m_colorCategory);
+				ChartTools.SetColorAndUpdateColorRD(ref m_colorCategoryUI, value, ref m_colorCategory);
 				rjxjx(this, this, 0);
 			}
 		}

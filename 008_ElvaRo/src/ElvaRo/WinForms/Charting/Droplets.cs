@@ -5,6 +5,9 @@ using System.Windows.Forms;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.WinForms.Charting;
 using ElvaRo.WPF.BindableCharting;
+using Alignment = ElvaRo.RenderingDefinitions.Alignment;
+using PointFloat = ElvaRo.RenderingDefinitions.PointFloat;
+using PointInt = ElvaRo.RenderingDefinitions.PointInt;
 
 // ReSharper disable CheckNamespace
 

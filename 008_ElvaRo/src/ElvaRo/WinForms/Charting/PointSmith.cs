@@ -189,9 +189,5 @@ namespace ElvaRo.WinForms.Charting
                 SetValue(RealValueProperty, value);
             }
         }
-        protected override Freezable CreateInstanceCore()
-        {
-            return new PointSmith();
-        }
     }
 }

@@ -167,9 +167,5 @@ namespace ElvaRo.WinForms.Charting
         public static readonly DependencyProperty MinProperty = DependencyProperty.Register("Min", typeof(T), typeof(Range<T>), new PropertyMetadata(default(T), OnMinPropertyChanged));
         public static readonly DependencyProperty MaxProperty = DependencyProperty.Register("Max", typeof(T), typeof(Range<T>), new PropertyMetadata(default(T), OnMaxPropertyChanged));
 
-        protected override Freezable CreateInstanceCore()
-        {
-            return new Range<T>();
-        }
     }
 }

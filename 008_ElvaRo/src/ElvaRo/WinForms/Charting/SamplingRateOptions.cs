@@ -227,9 +227,5 @@ namespace ElvaRo.WinForms.Charting
         public static readonly DependencyProperty TargetFPSProperty = DependencyProperty.Register("TargetFPS", typeof(int), typeof(SamplingRateOptions), new PropertyMetadata(25, OnTargetFPSChanged));
         public static readonly DependencyProperty SamplingRateRangeProperty = DependencyProperty.Register("SamplingRateRange", typeof(RangeInt), typeof(SamplingRateOptions), new PropertyMetadata(new RangeInt(128,512), OnSamplingRateRangeChanged));
         public static readonly DependencyProperty InerthnessProperty = DependencyProperty.Register("Inerthness", typeof(int), typeof(SamplingRateOptions), new PropertyMetadata(100, OnInerthnessChanged));
-        protected override Freezable CreateInstanceCore()
-        {
-            return new SamplingRateOptions();
-        }
     }
 }

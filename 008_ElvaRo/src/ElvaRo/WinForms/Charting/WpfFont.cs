@@ -248,12 +248,6 @@ namespace ElvaRo.WinForms.Charting
         }
 
         // Necessary to implement Freezable pattern
-        protected override System.Windows.Freezable CreateInstanceCore()
-        {
-            // Freezable cloning creates the copy through this method and then copies the
-            // dependency property values onto it.
-            return new WpfFont();
-        }
 
         #endregion Construction and disposal
 

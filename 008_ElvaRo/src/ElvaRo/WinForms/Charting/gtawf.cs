@@ -10,6 +10,7 @@ using System.Runtime.InteropServices;
 using System.Threading.Tasks;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.RenderingEngine;
+using ElvaRo.RenderingEngines.Gdi;
 using ElvaRo.WinForms.Charting.Views;
 using ElvaRo.WPF.BindableCharting;
 using PointFloatRD = ElvaRo.RenderingDefinitions.PointFloat;
@@ -460,7 +461,7 @@ namespace ElvaRo.WinForms.Charting
 			int count = geometry.m_points.Count;
 			switch (geometry.m_ddType)
 			{
-			case DrawDataGdi.DDType.gmqvp:
+			case DrawDataGdi.DDType.Polygon:
 				// GDI+ needs at least three points for a polygon; fewer are ignored rather than
 				// added to the clip.
 				if (3 <= count)
@@ -578,7 +579,7 @@ namespace ElvaRo.WinForms.Charting
 
 					switch (geometry.m_ddType)
 					{
-					case DrawDataGdi.DDType.gmqvr:
+					case DrawDataGdi.DDType.Texture:
 						for (int i = 0; i < count; i++)
 						{
 							if (useGraphics)
@@ -612,7 +613,7 @@ namespace ElvaRo.WinForms.Charting
 							}
 						}
 						break;
-					case DrawDataGdi.DDType.gmqvi:
+					case DrawDataGdi.DDType.Points:
 					{
 						// Per-point colors apply only when there is exactly one color per point;
 						// otherwise the geometry's own brush fills every ellipse.
@@ -644,7 +645,7 @@ namespace ElvaRo.WinForms.Charting
 						}
 						break;
 					}
-					case DrawDataGdi.DDType.gmqvk:
+					case DrawDataGdi.DDType.PointsColored:
 						using (SolidBrush solidBrush = new SolidBrush(gtawl.cwndr(geometry.apfol[0])))
 						{
 							for (int i = 0; i < count; i++)
@@ -661,7 +662,7 @@ namespace ElvaRo.WinForms.Charting
 							}
 						}
 						break;
-					case DrawDataGdi.DDType.gmqvj:
+					case DrawDataGdi.DDType.CustomColoredPoints:
 					{
 						// Integer division spreads the color list over the point list: with 200
 						// colors and 100 points each segment takes every second color; if there
@@ -725,7 +726,7 @@ namespace ElvaRo.WinForms.Charting
 						}
 						break;
 					}
-					case DrawDataGdi.DDType.gmqvm:
+					case DrawDataGdi.DDType.LineStrip:
 					{
 						// Capacity 8000 matches the chunk length below, so the list never grows
 						// while a chunk is collected.
@@ -891,7 +892,7 @@ namespace ElvaRo.WinForms.Charting
 						}
 						break;
 					}
-					case DrawDataGdi.DDType.gmqvp:
+					case DrawDataGdi.DDType.Polygon:
 						if (useGraphics)
 						{
 							this.hjsyz.FillPolygon(geometry.m_brush, gtawl.cwnbl<PointF>(geometry.m_points));
@@ -901,7 +902,7 @@ namespace ElvaRo.WinForms.Charting
 							this.hjsza.tquli(geometry.m_brush, gtawl.cwnbl<PointF>(geometry.m_points));
 						}
 						break;
-					case DrawDataGdi.DDType.gmqvq:
+					case DrawDataGdi.DDType.PolygonListFixed:
 					{
 						// Every polygon has the same vertex count, so the vertex list is cut into
 						// equal runs; a trailing remainder shorter than one polygon is not drawn.
@@ -951,7 +952,7 @@ namespace ElvaRo.WinForms.Charting
 						}
 						break;
 					}
-					case DrawDataGdi.DDType.gmqvs:
+					case DrawDataGdi.DDType.Hexagon:
 					{
 						PointF[] triangle = new PointF[3];
 						int i = 0;
@@ -1298,7 +1299,7 @@ namespace ElvaRo.WinForms.Charting
 			{
 				return null;
 			}
-			DrawDataGdi geometry = new DrawDataGdi(asLineList ? DrawDataGdi.DDType.LineList : DrawDataGdi.DDType.gmqvm)
+			DrawDataGdi geometry = new DrawDataGdi(asLineList ? DrawDataGdi.DDType.LineList : DrawDataGdi.DDType.LineStrip)
 			{
 				m_pen = new Pen(gtawl.cwndr(lineStyle.natja))
 				{
@@ -1364,7 +1365,7 @@ namespace ElvaRo.WinForms.Charting
 			{
 				return null;
 			}
-			DrawDataGdi geometry = new DrawDataGdi(asLineList ? DrawDataGdi.DDType.LineList : DrawDataGdi.DDType.gmqvm)
+			DrawDataGdi geometry = new DrawDataGdi(asLineList ? DrawDataGdi.DDType.LineList : DrawDataGdi.DDType.LineStrip)
 			{
 				m_pen = new Pen(Color.FromArgb(argbColor))
 				{
@@ -1430,7 +1431,7 @@ namespace ElvaRo.WinForms.Charting
 			{
 				return;
 			}
-			geometry = new DrawDataGdi(asLineList ? DrawDataGdi.DDType.LineList : DrawDataGdi.DDType.gmqvm)
+			geometry = new DrawDataGdi(asLineList ? DrawDataGdi.DDType.LineList : DrawDataGdi.DDType.LineStrip)
 			{
 				m_pen = 
 				{
@@ -1489,7 +1490,7 @@ namespace ElvaRo.WinForms.Charting
 			if (argbColors != null)
 			{
 				int colorCount = argbColors.Length;
-				geometry.m_ddType = DrawDataGdi.DDType.gmqvj;
+				geometry.m_ddType = DrawDataGdi.DDType.CustomColoredPoints;
 				geometry.m_customcolors = new List<ColorRD>(colorCount);
 				for (int i = 0; i < colorCount; i++)
 				{
@@ -1506,7 +1507,7 @@ namespace ElvaRo.WinForms.Charting
 			{
 				return null;
 			}
-			DrawDataGdi geometry = new DrawDataGdi(asLineList ? DrawDataGdi.DDType.LineList : DrawDataGdi.DDType.gmqvm)
+			DrawDataGdi geometry = new DrawDataGdi(asLineList ? DrawDataGdi.DDType.LineList : DrawDataGdi.DDType.LineStrip)
 			{
 				m_pen = 
 				{
@@ -1567,7 +1568,7 @@ namespace ElvaRo.WinForms.Charting
 			if (argbColors != null && argbColors.Length != 0)
 			{
 				int colorCount = argbColors.Length;
-				geometry.m_ddType = DrawDataGdi.DDType.gmqvj;
+				geometry.m_ddType = DrawDataGdi.DDType.CustomColoredPoints;
 				geometry.m_customcolors = new List<ColorRD>(colorCount);
 				for (int i = 0; i < colorCount; i++)
 				{
@@ -1610,7 +1611,7 @@ namespace ElvaRo.WinForms.Charting
 			{
 				return null;
 			}
-			DrawDataGdi geometry = new DrawDataGdi(DrawDataGdi.DDType.gmqvp);
+			DrawDataGdi geometry = new DrawDataGdi(DrawDataGdi.DDType.Polygon);
 			geometry.m_pen = null;
 			// The angle is reduced to one turn; exact multiples of 360 become an axis-aligned
 			// rectangle stored as two corners, any other angle a rotated four-corner polygon.
@@ -2178,7 +2179,7 @@ namespace ElvaRo.WinForms.Charting
 		/// </summary>
 		internal DrawDataGdi dycld(PointFloatRD[] points, MarkerSymbolData shape, PointColoringTarget coloringTarget = PointColoringTarget.Off, int[] argbColors = null)
 		{
-			DrawDataGdi geometry = new DrawDataGdi(DrawDataGdi.DDType.gmqvi);
+			DrawDataGdi geometry = new DrawDataGdi(DrawDataGdi.DDType.Points);
 			geometry.m_brush = new SolidBrush(gtawl.cwndr(shape.ifikk));
 			gtaqu<ColorRD> fillColors = (gtaqu<ColorRD>)shape.ifikk;
 			gtaqu<ColorRD> borderColors = (gtaqu<ColorRD>)shape.m_colorBorder;
@@ -2335,7 +2336,7 @@ namespace ElvaRo.WinForms.Charting
 				}
 				else
 				{
-					geometry.m_ddType = DrawDataGdi.DDType.gmqvq;
+					geometry.m_ddType = DrawDataGdi.DDType.PolygonListFixed;
 					int pointCount = points.Length;
 					float halfWidth = (float)(shape.m_dWidth / 2.0);
 					float halfHeight = (float)(shape.m_dHeight / 2.0);
@@ -2652,7 +2653,7 @@ namespace ElvaRo.WinForms.Charting
 						// geometry with no points, so nothing is drawn.
 						return geometry;
 					}
-					geometry.m_ddType = DrawDataGdi.DDType.gmqvr;
+					geometry.m_ddType = DrawDataGdi.DDType.Texture;
 					geometry.m_bitmap = ChartTools.ConvertImageToFormat32bppArgb(gtawl.cwndi(shape.m_bitmapImage));
 					geometry.m_fBitmapAngle = (float)shape.m_dAngle;
 					geometry.m_fPointWidth = (float)shape.m_dWidth;
@@ -2663,7 +2664,7 @@ namespace ElvaRo.WinForms.Charting
 					this.CreateHexagons(points, color1, color2, borderColor, shape, geometry, hasPointColors);
 					break;
 				default:
-					geometry.m_ddType = DrawDataGdi.DDType.gmqvi;
+					geometry.m_ddType = DrawDataGdi.DDType.Points;
 					geometry.m_fPointWidth = (float)shape.m_dWidth;
 					geometry.m_fPointHeight = (float)shape.m_dHeight;
 					if (fillColors.qpgwu)
@@ -2707,7 +2708,7 @@ namespace ElvaRo.WinForms.Charting
 
 		private void CreateHexagons(PointFloatRD[] points, ArgbColorArray color1, ArgbColorArray color2, ArgbColorArray borderColors, MarkerSymbolData shape, DrawDataGdi geometry, bool hasPointColors)
 		{
-			geometry.m_ddType = DrawDataGdi.DDType.gmqvs;
+			geometry.m_ddType = DrawDataGdi.DDType.Hexagon;
 			uint[] fillIndices = null;
 			PointFloatColored[] fillVertices;
 			PointFloatColored[] borderVertices;
@@ -4065,7 +4066,7 @@ namespace ElvaRo.WinForms.Charting
 
 		internal DrawDataGdi dyclw(PointFloatRD[] points, ColorRD[] colors)
 		{
-			DrawDataGdi geometry = new DrawDataGdi(DrawDataGdi.DDType.gmqvk);
+			DrawDataGdi geometry = new DrawDataGdi(DrawDataGdi.DDType.PointsColored);
 			if (points != null)
 			{
 				geometry.AddPoints(points, colors);
@@ -4079,7 +4080,7 @@ namespace ElvaRo.WinForms.Charting
 			{
 				return null;
 			}
-			DrawDataGdi geometry = new DrawDataGdi(DrawDataGdi.DDType.gmqvm);
+			DrawDataGdi geometry = new DrawDataGdi(DrawDataGdi.DDType.LineStrip);
 			geometry.m_pen = new Pen(gtawl.cwndr(lineStyle.natja));
 			geometry.m_pen.Width = 2f;
 			geometry.m_pen.DashStyle = DashStyle.Custom;
@@ -4385,7 +4386,7 @@ namespace ElvaRo.WinForms.Charting
 				}
 				for (int j = 0; j < seriesCount; j++)
 				{
-					DrawDataGdi line = new DrawDataGdi(DrawDataGdi.DDType.gmqvm);
+					DrawDataGdi line = new DrawDataGdi(DrawDataGdi.DDType.LineStrip);
 					if (sampleData[j] != null)
 					{
 						PointFloat[] samplePoints = new PointFloat[layout.PointCount[j]];

@@ -22,7 +22,7 @@ namespace ElvaRo.WPF.Charting
 			}
 			// rbhnn is set false for the whole legend and set back to true at the end, so the
 			// legend draws with the other setting from the rest of the chart.
-			m_rd.rbhnn(newVal: false);
+			m_rd.EnableAntiAlias(newVal: false);
 			global::ElvaRo.WPF.Charting.Views.LegendBoxBase legendBox = m_viewPie3D.m_legendBox3DPie;
 			if (legendBox != null)
 			{
@@ -95,10 +95,10 @@ namespace ElvaRo.WPF.Charting
 					{
 						// The previous clip is saved and put back so the legend clip does not leak
 						// into later drawing.
-						global::ElvaRo.RenderingDefinitions.RectangleRD previousClip = m_rd.rbhmu();
-						m_rd.rbhmv(clipRect);
+						global::ElvaRo.RenderingDefinitions.RectangleRD previousClip = m_rd.GetClipRect();
+						m_rd.SetClipRect(clipRect);
 						m_rd.rbhmr(texts, bGlowingText: false);
-						m_rd.rbhmv(previousClip);
+						m_rd.SetClipRect(previousClip);
 					}
 				}
 				else if (legendBox.m_layout == LegendBoxLayout.Vertical || legendBox.m_layout == LegendBoxLayout.VerticalColumnSpan)
@@ -130,17 +130,17 @@ namespace ElvaRo.WPF.Charting
 					global::ElvaRo.RenderingDefinitions.RectangleRD clipRect = rbjze(legendBox, avwyv: false);
 					if (clipRect.Height > 0f && clipRect.Width > 0f)
 					{
-						global::ElvaRo.RenderingDefinitions.RectangleRD previousClip = m_rd.rbhmu();
-						m_rd.rbhmv(clipRect);
+						global::ElvaRo.RenderingDefinitions.RectangleRD previousClip = m_rd.GetClipRect();
+						m_rd.SetClipRect(clipRect);
 						m_rd.rbhmr(texts, bGlowingText: false);
-						m_rd.rbhmv(previousClip);
+						m_rd.SetClipRect(previousClip);
 					}
 				}
 			}
 			// Clearing the clip here means later drawing is not cut to a clip set during the
 			// legend.
-			m_rd.rbhmv(global::ElvaRo.RenderingDefinitions.RectangleRD.Empty);
-			m_rd.rbhnn(newVal: true);
+			m_rd.SetClipRect(global::ElvaRo.RenderingDefinitions.RectangleRD.Empty);
+			m_rd.EnableAntiAlias(newVal: true);
 		}
 
 		/// <summary>
@@ -158,11 +158,11 @@ namespace ElvaRo.WPF.Charting
 				if (rbjzd(m_viewPie3D.m_legendBox3DPie, ref checkBoxRect, false))
 				{
 					slice.rbmdn.rblmk = checkBoxRect;
-					global::ElvaRo.RenderingDefinitions.RectangleRD previousClip = m_rd.rbhmu();
-					m_rd.rbhmv(checkBoxRect);
+					global::ElvaRo.RenderingDefinitions.RectangleRD previousClip = m_rd.GetClipRect();
+					m_rd.SetClipRect(checkBoxRect);
 					// The checked state shown is the slice's m_bExplode flag.
 					m_rd.rbhnc(checkBoxX, checkBoxY, checkBoxSize, m_viewPie3D.m_legendBox3DPie.rbliy, slice.m_bExplode, m_viewPie3D.m_legendBox3DPie.rblis, m_viewPie3D.m_legendBox3DPie.rblit, m_viewPie3D.m_legendBox3DPie.m_checkMarkStyle);
-					m_rd.rbhmv(previousClip);
+					m_rd.SetClipRect(previousClip);
 				}
 				else
 				{
@@ -218,7 +218,7 @@ namespace ElvaRo.WPF.Charting
 		private void RenderViewPolar()
 		{
 			// rbrcc runs even when there is no polar view.
-			m_rd.rbrcc();
+			m_rd.InitializeXYDraw();
 			if (m_viewPolar == null)
 			{
 				return;
@@ -230,7 +230,7 @@ namespace ElvaRo.WPF.Charting
 				m_viewPolar.rbrjr();
 			}
 			// Anti-aliasing is on only for levels above 1; levels 0 and 1 both turn it off.
-			m_rd.rbhnn(1u < m_renderOptions.m_uiAntiAliasLevel);
+			m_rd.EnableAntiAlias(1u < m_renderOptions.m_uiAntiAliasLevel);
 			if (m_viewPolar.rbmuv())
 			{
 				m_viewPolar.rbrjq();
@@ -250,7 +250,7 @@ namespace ElvaRo.WPF.Charting
 				RenderPolarAxisGrids(bAbovePlotArea: true);
 				// The axis grids switch rbhnn per axis, so the view-wide setting is applied again
 				// before the series.
-				m_rd.rbhnn(1u < m_renderOptions.m_uiAntiAliasLevel);
+				m_rd.EnableAntiAlias(1u < m_renderOptions.m_uiAntiAliasLevel);
 				rbjso(true);
 				rbjsm();
 				rbjst(m_viewPolar);
@@ -279,7 +279,7 @@ namespace ElvaRo.WPF.Charting
 			}
 			// This runs whether or not drawing failed, so anti-aliasing never stays on for the
 			// next drawing pass.
-			m_rd.rbhnn(newVal: false);
+			m_rd.EnableAntiAlias(newVal: false);
 			m_viewPolar.rbloq();
 			rbjne(m_viewPolar);
 		}
@@ -313,7 +313,7 @@ namespace ElvaRo.WPF.Charting
 			}
 			if (rbjdx != null)
 			{
-				m_rd.rbhmh(rbjad, 0);
+				m_rd.ClearStencil(rbjad, 0);
 				m_rd.rbhmg(rbjdx);
 			}
 		}
@@ -340,7 +340,7 @@ namespace ElvaRo.WPF.Charting
 				}
 				axisPolar.rbqft(false);
 				// Each axis applies its own anti-aliasing flag for its grid shapes.
-				m_rd.rbhnn(axisPolar.m_bAntialiasing);
+				m_rd.EnableAntiAlias(axisPolar.m_bAntialiasing);
 				if (axisPolar.m_gridOptionsAngular != null && axisPolar.m_gridOptionsAngular.m_bVisible && axisPolar.rbqfa != null)
 				{
 					m_rd.rbhme(axisPolar.rbqfa);
@@ -456,7 +456,7 @@ namespace ElvaRo.WPF.Charting
 				}
 				if (axis.m_bDiamAxisLineVisible)
 				{
-					m_rd.rbhnn(axis.m_bAntialiasing);
+					m_rd.EnableAntiAlias(axis.m_bAntialiasing);
 					if (axis.rbqed != null)
 					{
 						m_rd.rbhme(axis.rbqed);

@@ -60,12 +60,12 @@ class LightningChart : ContentControl, IWeakEventListener, IChartNode, IChartNod
 						RectangleRD rcIcon = new RectangleRD(iIconX, iIconY - iIconWidth / 2, iIconWidth, iIconHeight);
 						if (RectangleIsVisible(legendBox, ref rcIcon, false))
 						{
-							RectangleRD rcView = m_rd.rbhmu();
+							RectangleRD rcView = m_rd.GetClipRect();
 							// Viewport is narrowed to the icon rectangle while drawing and
 							// restored afterwards so later drawing is not clipped.
-							m_rd.rbhmv(rcIcon);
+							m_rd.SetClipRect(rcIcon);
 							m_rd.rbhme(targetSeries.m_clvNSeriesLegendIconHandle);
-							m_rd.rbhmv(rcView);
+							m_rd.SetClipRect(rcView);
 						}
 					}
 					else if (target is ElvaRo.WPF.Charting.Series3D.PointLineSeries3D)
@@ -86,10 +86,10 @@ class LightningChart : ContentControl, IWeakEventListener, IChartNode, IChartNod
 							RectangleRD rcIcon = new RectangleRD(iIconX, iIconY - iIconWidth / 2, iIconWidth, iIconHeight);
 							if (RectangleIsVisible(legendBox, ref rcIcon, false))
 							{
-								RectangleRD rcView = m_rd.rbhmu();
-								m_rd.rbhmv(rcIcon);
+								RectangleRD rcView = m_rd.GetClipRect();
+								m_rd.SetClipRect(rcIcon);
 								m_rd.rbhme(targetCast.m_nseriesPointIcon);
-								m_rd.rbhmv(rcView);
+								m_rd.SetClipRect(rcView);
 							}
 						}
 						#endregion
@@ -111,10 +111,10 @@ class LightningChart : ContentControl, IWeakEventListener, IChartNode, IChartNod
 							RectangleRD rcIcon = new RectangleRD(iIconX, iIconY - iIconWidth / 2, iIconWidth, iIconHeight);
 							if (RectangleIsVisible(legendBox, ref rcIcon, false))
 							{
-								RectangleRD rcView = m_rd.rbhmu();
-								m_rd.rbhmv(rcIcon);
+								RectangleRD rcView = m_rd.GetClipRect();
+								m_rd.SetClipRect(rcIcon);
 								m_rd.rbhme(targetCast.m_nseriesLineIcon);
-								m_rd.rbhmv(rcView);
+								m_rd.SetClipRect(rcView);
 							}
 						}
 						#endregion
@@ -182,10 +182,10 @@ class LightningChart : ContentControl, IWeakEventListener, IChartNode, IChartNod
 						target2.rbmdn.rblmk = new RectangleRD((int)rectangleRD2.X, (int)rectangleRD2.Y, (int)rectangleRD2.Width, (int)rectangleRD2.Height);
 					}
 
-					RectangleRD rdRectangle = m_rd.rbhmu();
-					m_rd.rbhmv(rectangleRD2);
+					RectangleRD rdRectangle = m_rd.GetClipRect();
+					m_rd.SetClipRect(rectangleRD2);
 					m_rd.rbhnc(iCheckBoxIconX, iCheckBoxIconY, iCheckBoxIconSize, legendBox.m_bCheckBoxIcons, bIsVisible, m_view3D.m_legendBox3D.m_colSeriesCheckedMarkColor, m_view3D.m_legendBox3D.m_colSeriesUncheckedMarkColor, m_view3D.m_legendBox3D.m_checkMarkStyle);
-					m_rd.rbhmv(rdRectangle);
+					m_rd.SetClipRect(rdRectangle);
 				}
 				else if ((object)target2 != null)
 				{
@@ -490,15 +490,15 @@ class LightningChart : ContentControl, IWeakEventListener, IChartNode, IChartNod
 			}
 			for (int ii = plt.rblhf.Count, i = 0; i < ii; i++)
 			{
-				m_rd.rbqye("ColorSteps" + i.ToString() + ".m_upToValue", (float)plt.rblhf[i].m_dMaxValue);
-				m_rd.rbqye<SharpDX.Mathematics.Interop.RawColor4>("ColorSteps" + i.ToString() + ".m_color", tavxs.rbhdc(plt.rblhf[i].m_color));
+				m_rd.CurrentEffectSetValue("ColorSteps" + i.ToString() + ".m_upToValue", (float)plt.rblhf[i].m_dMaxValue);
+				m_rd.CurrentEffectSetValue<SharpDX.Mathematics.Interop.RawColor4>("ColorSteps" + i.ToString() + ".m_color", tavxs.rbhdc(plt.rblhf[i].m_color));
 				paletteStepCount++;
 			}
 
 			// Shader reads only the first StepsUsed entries, so stale entries from a longer
 			// earlier palette are ignored.
-			m_rd.rbqye("StepsUsed", paletteStepCount);
-			m_rd.rbqyf();
+			m_rd.CurrentEffectSetValue("StepsUsed", paletteStepCount);
+			m_rd.CurrentEffectCommitChanges();
 		}
 
 		/// <summary>
@@ -540,13 +540,13 @@ class LightningChart : ContentControl, IWeakEventListener, IChartNode, IChartNod
 			{
 				for (int ii = surf.m_palette.rblhf.Count, i = 0; i < ii; i++)
 				{
-					m_rd.rbqye("ColorSteps" + i.ToString() + ".m_upToValue", (float)surf.m_palette.rblhf[i].m_dMaxValue);
-					m_rd.rbqye<SharpDX.Mathematics.Interop.RawColor4>("ColorSteps" + i.ToString() + ".m_color", tavxs.rbhdc(surf.m_palette.rblhf[i].m_color));
+					m_rd.CurrentEffectSetValue("ColorSteps" + i.ToString() + ".m_upToValue", (float)surf.m_palette.rblhf[i].m_dMaxValue);
+					m_rd.CurrentEffectSetValue<SharpDX.Mathematics.Interop.RawColor4>("ColorSteps" + i.ToString() + ".m_color", tavxs.rbhdc(surf.m_palette.rblhf[i].m_color));
 					paletteStepCount++;
 				}
 				// A separate counter variable is used here, and no commit call follows, unlike the
 				// other overload.
-				m_rd.rbqye("StepsUsed2", paletteStepCount);
+				m_rd.CurrentEffectSetValue("StepsUsed2", paletteStepCount);
 			}
 		}
 
@@ -594,18 +594,18 @@ class LightningChart : ContentControl, IWeakEventListener, IChartNode, IChartNod
 					//If shader isn't loaded lets try load it
 					if (!m_rd.rbrdr())
 					{
-                        m_rd.rbqxw(m_rd.rbqxy(ElvaRo.RenderingDefinitions.EffectFlags.BasicEffect, new int[] { iDynamicBgOffsetX, iDynamicBgOffsetY, iDrawBufferHeight, 0 }));
+                        m_rd.CurrentEffectSet(m_rd.LoadEffect(ElvaRo.RenderingDefinitions.EffectFlags.BasicEffect, new int[] { iDynamicBgOffsetX, iDynamicBgOffsetY, iDrawBufferHeight, 0 }));
 						if (m_rd.rbrdr())
 						{
-							m_rd.rbqyd(tawgm.rbqwg(53052));
-							m_rd.rbqye(tawgm.rbqwg(53024), m_view3D.m_camera.rbmls);
-							m_rd.rbqye(tawgm.rbqwg(52956), m_view3D.m_camera.rbmlk);
-							m_rd.rbqye(tawgm.rbqwg(52928), 0);
-							m_rd.rbqye(tawgm.rbqwg(52980), (float)(-m_view3D.m_dimensions.m_dWidth / 2));
-							m_rd.rbqye(tawgm.rbqwg(52977), (float)(-m_view3D.m_dimensions.m_dHeight / 2));
-							m_rd.rbqye(tawgm.rbqwg(52986), (float)(-m_view3D.m_dimensions.m_dDepth / 2));
-							m_rd.rbqye(tawgm.rbqwg(52866), rbjdq ? 1 : 0);
-							m_rd.rbqyf();
+							m_rd.CurrentEffectSetTechnique(tawgm.rbqwg(53052));
+							m_rd.CurrentEffectSetValue(tawgm.rbqwg(53024), m_view3D.m_camera.rbmls);
+							m_rd.CurrentEffectSetValue(tawgm.rbqwg(52956), m_view3D.m_camera.rbmlk);
+							m_rd.CurrentEffectSetValue(tawgm.rbqwg(52928), 0);
+							m_rd.CurrentEffectSetValue(tawgm.rbqwg(52980), (float)(-m_view3D.m_dimensions.m_dWidth / 2));
+							m_rd.CurrentEffectSetValue(tawgm.rbqwg(52977), (float)(-m_view3D.m_dimensions.m_dHeight / 2));
+							m_rd.CurrentEffectSetValue(tawgm.rbqwg(52986), (float)(-m_view3D.m_dimensions.m_dDepth / 2));
+							m_rd.CurrentEffectSetValue(tawgm.rbqwg(52866), rbjdq ? 1 : 0);
+							m_rd.CurrentEffectCommitChanges();
 							rbjqh(m_view3D);
 						}
 					}
@@ -664,7 +664,7 @@ class LightningChart : ContentControl, IWeakEventListener, IChartNode, IChartNod
 		/// </summary>
 		private void ResetRenderStates()
 		{
-			m_rd.rbred(new RectangleRD(0, 0, rbixd, rbixc), false);
+			m_rd.PrepareRenderWithBlendOIT(new RectangleRD(0, 0, rbixd, rbixc), false);
 			m_rd.rbhnr(tavuz.rbgoz, false);
 			m_rd.rbhnr(tavuz.rbglu, true);
 			m_rd.rbhnr(tavuz.rbgnu, tavvh.rbgql);
@@ -682,7 +682,7 @@ class LightningChart : ContentControl, IWeakEventListener, IChartNode, IChartNod
 	    {
 		    RectangleRD rect = new RectangleRD(0, 0, rbixd, rbixc);
 		    bool m_bApproximation = rTr.m_transparencyRenderMode == TransparencyRenderMode.ShaderApproximation;
-		    m_rd.rbred(rect, m_bApproximation);
+		    m_rd.PrepareRenderWithBlendOIT(rect, m_bApproximation);
 		    // The approximation flag only accumulates within a frame; it is never cleared here.
 		    rbixb |= m_bApproximation;
 	    }

@@ -88,19 +88,19 @@ namespace ElvaRo.WPF.Charting
 				m_rd.rbmko(m_view3D.rbmxs);
 				if (shadersEnabled)
 				{
-					m_rd.rbqye(tawgm.rbqwg(52812), tavxs.rbhdc(material.rbgzr));
-					m_rd.rbqye(tawgm.rbqwg(52849), tavxs.rbhdc(material.rbihq));
-					m_rd.rbqye(tawgm.rbqwg(52839), tavxs.rbhdc(material.rbgzs));
-					m_rd.rbqye(tawgm.rbqwg(52757), material.rbihr);
+					m_rd.CurrentEffectSetValue(tawgm.rbqwg(52812), tavxs.rbhdc(material.rbgzr));
+					m_rd.CurrentEffectSetValue(tawgm.rbqwg(52849), tavxs.rbhdc(material.rbihq));
+					m_rd.CurrentEffectSetValue(tawgm.rbqwg(52839), tavxs.rbhdc(material.rbgzs));
+					m_rd.CurrentEffectSetValue(tawgm.rbqwg(52757), material.rbihr);
 					// Negative half extents of the scene box. Example: width 200 gives -100.
-					m_rd.rbqye(tawgm.rbqwg(52763), (float)((0.0 - m_view3D.m_dimensions.m_dWidth) / 2.0));
-					m_rd.rbqye(tawgm.rbqwg(52736), (float)((0.0 - m_view3D.m_dimensions.m_dHeight) / 2.0));
-					m_rd.rbqye(tawgm.rbqwg(51671), (float)((0.0 - m_view3D.m_dimensions.m_dDepth) / 2.0));
-					m_rd.rbqye(tawgm.rbqwg(51676), rbjdq ? 1 : 0);
+					m_rd.CurrentEffectSetValue(tawgm.rbqwg(52763), (float)((0.0 - m_view3D.m_dimensions.m_dWidth) / 2.0));
+					m_rd.CurrentEffectSetValue(tawgm.rbqwg(52736), (float)((0.0 - m_view3D.m_dimensions.m_dHeight) / 2.0));
+					m_rd.CurrentEffectSetValue(tawgm.rbqwg(51671), (float)((0.0 - m_view3D.m_dimensions.m_dDepth) / 2.0));
+					m_rd.CurrentEffectSetValue(tawgm.rbqwg(51676), rbjdq ? 1 : 0);
 					// The branches below set this value from 0 to 5 as needed. It is set back to 0
 					// at the end so the next series starts from 0.
-					m_rd.rbqye(tawgm.rbqwg(51655), 0);
-					m_rd.rbqyf();
+					m_rd.CurrentEffectSetValue(tawgm.rbqwg(51655), 0);
+					m_rd.CurrentEffectCommitChanges();
 				}
 				bool drawContours = series.rbrml();
 				bool paletteContours = series.rbrmm();
@@ -133,55 +133,55 @@ namespace ElvaRo.WPF.Charting
 						// image or without shaders, no fill is drawn.
 						if ((series.m_bitmapFill != null) && (series.m_bitmapFill.m_image != null) && shadersEnabled)
 						{
-							m_rd.rbqyd(tawgm.rbqwg(51701));
+							m_rd.CurrentEffectSetTechnique(tawgm.rbqwg(51701));
 							rbjrg(series.m_palette);
-							m_rd.rbqye(tawgm.rbqwg(51606), tavxs.rbhdc(series.rbogc));
-							m_rd.rbqye(tawgm.rbqwg(51591), (float)(vValueRange / 2.0));
+							m_rd.CurrentEffectSetValue(tawgm.rbqwg(51606), tavxs.rbhdc(series.rbogc));
+							m_rd.CurrentEffectSetValue(tawgm.rbqwg(51591), (float)(vValueRange / 2.0));
 							if (!drawContours)
 							{
-								m_rd.rbqye(tawgm.rbqwg(51641), 16);
+								m_rd.CurrentEffectSetValue(tawgm.rbqwg(51641), 16);
 							}
 							else if (drawContours && !vApproximate)
 							{
-								m_rd.rbqye(tawgm.rbqwg(51641), 17);
+								m_rd.CurrentEffectSetValue(tawgm.rbqwg(51641), 17);
 							}
 							else
 							{
-								m_rd.rbqye(tawgm.rbqwg(51641), FeatureNumberNoDebugOrDesignerLimitation);
+								m_rd.CurrentEffectSetValue(tawgm.rbqwg(51641), FeatureNumberNoDebugOrDesignerLimitation);
 							}
-							m_rd.rbqye(tawgm.rbqwg(51655), 1);
-							m_rd.rbqye(tawgm.rbqwg(51629), (float)(series.m_dColorSaturation / 100.0));
+							m_rd.CurrentEffectSetValue(tawgm.rbqwg(51655), 1);
+							m_rd.CurrentEffectSetValue(tawgm.rbqwg(51629), (float)(series.m_dColorSaturation / 100.0));
 							BitmapFill3D bitmapFill = series.m_bitmapFill;
 							// A negative handle means no texture yet. The new handle is stored on
 							// the fill so later frames reuse it.
 							if ((bitmapFill.rbfbk < 0) || m_rd.rbfzx(bitmapFill.rbfbk))
 							{
-								bitmapFill.rbfbk = m_rd.rbesd(bitmapFill.rbikd, bitmapFill.m_iImageAlpha);
+								bitmapFill.rbfbk = m_rd.CreateTexture(bitmapFill.rbikd, bitmapFill.m_iImageAlpha);
 							}
 							// Bound only for this draw and unbound with -1 afterwards, so other
 							// fill styles never sample this image.
-							m_rd.rbeqw(tawgm.rbqwg(51551), bitmapFill.rbfbk);
-							m_rd.rbqyf();
+							m_rd.CurrentEffectSetTexture(tawgm.rbqwg(51551), bitmapFill.rbfbk);
+							m_rd.CurrentEffectCommitChanges();
 							// The series material replaces the view material for the textured
 							// draw; the view material is restored after it.
 							m_rd.rbmko(material);
-							m_rd.rbqxo(0, ElvaRo.RenderingDefinitions.SamplerState.AddressU, tavvd.rbgpm);
-							m_rd.rbqxo(0, ElvaRo.RenderingDefinitions.SamplerState.AddressV, tavvd.rbgpm);
-							m_rd.rbqxo(0, ElvaRo.RenderingDefinitions.SamplerState.AddressW, tavvd.rbgpm);
+							m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.AddressU, tavvd.rbgpm);
+							m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.AddressV, tavvd.rbgpm);
+							m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.AddressW, tavvd.rbgpm);
 							if (bitmapFill.m_bAntialias)
 							{
-								m_rd.rbqxo(0, ElvaRo.RenderingDefinitions.SamplerState.MinFilter, ElvaRo.RenderingDefinitions.TextureFilter.Linear);
-								m_rd.rbqxo(0, ElvaRo.RenderingDefinitions.SamplerState.MagFilter, ElvaRo.RenderingDefinitions.TextureFilter.Linear);
+								m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.MinFilter, ElvaRo.RenderingDefinitions.TextureFilter.Linear);
+								m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.MagFilter, ElvaRo.RenderingDefinitions.TextureFilter.Linear);
 							}
 							else
 							{
-								m_rd.rbqxo(0, ElvaRo.RenderingDefinitions.SamplerState.MinFilter, ElvaRo.RenderingDefinitions.TextureFilter.None);
-								m_rd.rbqxo(0, ElvaRo.RenderingDefinitions.SamplerState.MagFilter, ElvaRo.RenderingDefinitions.TextureFilter.None);
+								m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.MinFilter, ElvaRo.RenderingDefinitions.TextureFilter.None);
+								m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.MagFilter, ElvaRo.RenderingDefinitions.TextureFilter.None);
 							}
 							// rbqxz and rbqyb(0) open the draw, and rbqyc and rbqya close it in
 							// reverse order; each shader branch keeps this pairing.
-							m_rd.rbqxz();
-							m_rd.rbqyb(0);
+							m_rd.CurrentEffectBegin();
+							m_rd.CurrentEffectBeginPass(0);
 							rbjrk(series);
 							// rbrap is the fallback, used only when rbrbi returns false for the
 							// buffer.
@@ -189,10 +189,10 @@ namespace ElvaRo.WPF.Charting
 							{
 								m_rd.rbrap(series.rbofg);
 							}
-							m_rd.rbqyc();
-							m_rd.rbqya();
-							m_rd.rbeqw(tawgm.rbqwg(51551), -1);
-							m_rd.rbqyl(0, -1);
+							m_rd.CurrentEffectEndPass();
+							m_rd.CurrentEffectEnd();
+							m_rd.CurrentEffectSetTexture(tawgm.rbqwg(51551), -1);
+							m_rd.SetTexture(0, -1);
 							m_rd.rbmko(m_view3D.rbmxs);
 						}
 					}
@@ -200,39 +200,39 @@ namespace ElvaRo.WPF.Charting
 					{
 						if (shadersEnabled)
 						{
-							m_rd.rbqyd(tawgm.rbqwg(51701));
-							m_rd.rbqye(tawgm.rbqwg(50980), tavxs.rbhdc(series.rbnnx));
-							m_rd.rbqye(tawgm.rbqwg(51606), tavxs.rbhdc(series.rbogc));
-							m_rd.rbqye(tawgm.rbqwg(51591), (float)(vValueRange / 2.0));
+							m_rd.CurrentEffectSetTechnique(tawgm.rbqwg(51701));
+							m_rd.CurrentEffectSetValue(tawgm.rbqwg(50980), tavxs.rbhdc(series.rbnnx));
+							m_rd.CurrentEffectSetValue(tawgm.rbqwg(51606), tavxs.rbhdc(series.rbogc));
+							m_rd.CurrentEffectSetValue(tawgm.rbqwg(51591), (float)(vValueRange / 2.0));
 							rbjrg(series.m_palette);
-							m_rd.rbqye(tawgm.rbqwg(51629), (float)(series.m_dColorSaturation / 100.0));
+							m_rd.CurrentEffectSetValue(tawgm.rbqwg(51629), (float)(series.m_dColorSaturation / 100.0));
 							// Toned fill draws contour lines only when the palette has steps. With
 							// an empty palette, mode 7 is used even when contours are requested.
 							if (drawContours && 0 < series.m_palette.rblhf.Count)
 							{
 								if (!vApproximate)
 								{
-									m_rd.rbqye(tawgm.rbqwg(51641), 8);
+									m_rd.CurrentEffectSetValue(tawgm.rbqwg(51641), 8);
 								}
 								else
 								{
-									m_rd.rbqye(tawgm.rbqwg(51641), 9);
+									m_rd.CurrentEffectSetValue(tawgm.rbqwg(51641), 9);
 								}
 							}
 							else
 							{
-								m_rd.rbqye(tawgm.rbqwg(51641), 7);
+								m_rd.CurrentEffectSetValue(tawgm.rbqwg(51641), 7);
 							}
-							m_rd.rbqyf();
-							m_rd.rbqxz();
-							m_rd.rbqyb(0);
+							m_rd.CurrentEffectCommitChanges();
+							m_rd.CurrentEffectBegin();
+							m_rd.CurrentEffectBeginPass(0);
 							rbjrk(series);
 							if (!m_rd.rbrbi(series.rbofg))
 							{
 								m_rd.rbrap(series.rbofg);
 							}
-							m_rd.rbqyc();
-							m_rd.rbqya();
+							m_rd.CurrentEffectEndPass();
+							m_rd.CurrentEffectEnd();
 						}
 						else if (!m_rd.rbrbi(series.rbofg))
 						{
@@ -243,36 +243,36 @@ namespace ElvaRo.WPF.Charting
 					{
 						if (shadersEnabled)
 						{
-							m_rd.rbqyd(tawgm.rbqwg(51701));
+							m_rd.CurrentEffectSetTechnique(tawgm.rbqwg(51701));
 							rbjrg(series.m_palette);
-							m_rd.rbqye(tawgm.rbqwg(51606), tavxs.rbhdc(series.rbogc));
-							m_rd.rbqye(tawgm.rbqwg(51591), (float)(vValueRange / 2.0));
+							m_rd.CurrentEffectSetValue(tawgm.rbqwg(51606), tavxs.rbhdc(series.rbogc));
+							m_rd.CurrentEffectSetValue(tawgm.rbqwg(51591), (float)(vValueRange / 2.0));
 							if (drawContours)
 							{
 								if (!vApproximate)
 								{
-									m_rd.rbqye(tawgm.rbqwg(51641), 5);
+									m_rd.CurrentEffectSetValue(tawgm.rbqwg(51641), 5);
 								}
 								else
 								{
-									m_rd.rbqye(tawgm.rbqwg(51641), 6);
+									m_rd.CurrentEffectSetValue(tawgm.rbqwg(51641), 6);
 								}
 							}
 							else
 							{
-								m_rd.rbqye(tawgm.rbqwg(51641), 4);
+								m_rd.CurrentEffectSetValue(tawgm.rbqwg(51641), 4);
 							}
-							m_rd.rbqye(tawgm.rbqwg(51629), (float)(series.m_dColorSaturation / 100.0));
-							m_rd.rbqyf();
-							m_rd.rbqxz();
-							m_rd.rbqyb(0);
+							m_rd.CurrentEffectSetValue(tawgm.rbqwg(51629), (float)(series.m_dColorSaturation / 100.0));
+							m_rd.CurrentEffectCommitChanges();
+							m_rd.CurrentEffectBegin();
+							m_rd.CurrentEffectBeginPass(0);
 							rbjrk(series);
 							if (!m_rd.rbrbi(series.rbofg))
 							{
 								m_rd.rbrap(series.rbofg);
 							}
-							m_rd.rbqyc();
-							m_rd.rbqya();
+							m_rd.CurrentEffectEndPass();
+							m_rd.CurrentEffectEnd();
 						}
 						else if (!m_rd.rbrbi(series.rbofg))
 						{
@@ -283,54 +283,54 @@ namespace ElvaRo.WPF.Charting
 					{
 						if (shadersEnabled)
 						{
-							m_rd.rbqyd(tawgm.rbqwg(51701));
+							m_rd.CurrentEffectSetTechnique(tawgm.rbqwg(51701));
 							rbjrg(series.m_palette);
-							m_rd.rbqye(tawgm.rbqwg(51606), tavxs.rbhdc(series.rbogc));
-							m_rd.rbqye(tawgm.rbqwg(51591), (float)(vValueRange / 2.0));
+							m_rd.CurrentEffectSetValue(tawgm.rbqwg(51606), tavxs.rbhdc(series.rbogc));
+							m_rd.CurrentEffectSetValue(tawgm.rbqwg(51591), (float)(vValueRange / 2.0));
 							// An empty palette falls back to mode 1, the same mode as no fill
 							// without contours.
 							if (0 >= series.m_palette.rblhf.Count)
 							{
-								m_rd.rbqye(tawgm.rbqwg(51641), 1);
+								m_rd.CurrentEffectSetValue(tawgm.rbqwg(51641), 1);
 							}
 							else if (series.m_palette.m_type == SurfaceColorPaletteType.Color)
 							{
 								if (!drawContours)
 								{
-									m_rd.rbqye(tawgm.rbqwg(51641), 10);
+									m_rd.CurrentEffectSetValue(tawgm.rbqwg(51641), 10);
 								}
 								else if (drawContours && !vApproximate)
 								{
-									m_rd.rbqye(tawgm.rbqwg(51641), FeatureNumberViewPie3D);
+									m_rd.CurrentEffectSetValue(tawgm.rbqwg(51641), FeatureNumberViewPie3D);
 								}
 								else
 								{
-									m_rd.rbqye(tawgm.rbqwg(51641), FeatureNumberViewSmith);
+									m_rd.CurrentEffectSetValue(tawgm.rbqwg(51641), FeatureNumberViewSmith);
 								}
 							}
 							else if (!drawContours)
 							{
-								m_rd.rbqye(tawgm.rbqwg(51641), 13);
+								m_rd.CurrentEffectSetValue(tawgm.rbqwg(51641), 13);
 							}
 							else if (drawContours && !vApproximate)
 							{
-								m_rd.rbqye(tawgm.rbqwg(51641), WM_GETTEXT);
+								m_rd.CurrentEffectSetValue(tawgm.rbqwg(51641), WM_GETTEXT);
 							}
 							else
 							{
-								m_rd.rbqye(tawgm.rbqwg(51641), WM_PAINT);
+								m_rd.CurrentEffectSetValue(tawgm.rbqwg(51641), WM_PAINT);
 							}
-							m_rd.rbqye(tawgm.rbqwg(51629), (float)(series.m_dColorSaturation / 100.0));
-							m_rd.rbqyf();
-							m_rd.rbqxz();
-							m_rd.rbqyb(0);
+							m_rd.CurrentEffectSetValue(tawgm.rbqwg(51629), (float)(series.m_dColorSaturation / 100.0));
+							m_rd.CurrentEffectCommitChanges();
+							m_rd.CurrentEffectBegin();
+							m_rd.CurrentEffectBeginPass(0);
 							rbjrk(series);
 							if (!m_rd.rbrbi(series.rbofg))
 							{
 								m_rd.rbrap(series.rbofg);
 							}
-							m_rd.rbqyc();
-							m_rd.rbqya();
+							m_rd.CurrentEffectEndPass();
+							m_rd.CurrentEffectEnd();
 						}
 						else if (!m_rd.rbrbi(series.rbofg))
 						{
@@ -341,54 +341,54 @@ namespace ElvaRo.WPF.Charting
 					{
 						if (shadersEnabled)
 						{
-							m_rd.rbqyd(tawgm.rbqwg(51701));
+							m_rd.CurrentEffectSetTechnique(tawgm.rbqwg(51701));
 							rbjrg(series.m_palette);
-							m_rd.rbqye(tawgm.rbqwg(51606), tavxs.rbhdc(series.rbogc));
-							m_rd.rbqye(tawgm.rbqwg(51591), (float)(vValueRange / 2.0));
+							m_rd.CurrentEffectSetValue(tawgm.rbqwg(51606), tavxs.rbhdc(series.rbogc));
+							m_rd.CurrentEffectSetValue(tawgm.rbqwg(51591), (float)(vValueRange / 2.0));
 							// PalettedByValue differs from PalettedByY only in this value of 3.
-							m_rd.rbqye(tawgm.rbqwg(51655), 3);
+							m_rd.CurrentEffectSetValue(tawgm.rbqwg(51655), 3);
 							if (0 >= series.m_palette.rblhf.Count)
 							{
-								m_rd.rbqye(tawgm.rbqwg(51641), 1);
+								m_rd.CurrentEffectSetValue(tawgm.rbqwg(51641), 1);
 							}
 							else if (series.m_palette.m_type == SurfaceColorPaletteType.Color)
 							{
 								if (!drawContours)
 								{
-									m_rd.rbqye(tawgm.rbqwg(51641), 10);
+									m_rd.CurrentEffectSetValue(tawgm.rbqwg(51641), 10);
 								}
 								else if (drawContours && !vApproximate)
 								{
-									m_rd.rbqye(tawgm.rbqwg(51641), FeatureNumberViewPie3D);
+									m_rd.CurrentEffectSetValue(tawgm.rbqwg(51641), FeatureNumberViewPie3D);
 								}
 								else
 								{
-									m_rd.rbqye(tawgm.rbqwg(51641), FeatureNumberViewSmith);
+									m_rd.CurrentEffectSetValue(tawgm.rbqwg(51641), FeatureNumberViewSmith);
 								}
 							}
 							else if (!drawContours)
 							{
-								m_rd.rbqye(tawgm.rbqwg(51641), 13);
+								m_rd.CurrentEffectSetValue(tawgm.rbqwg(51641), 13);
 							}
 							else if (drawContours && !vApproximate)
 							{
-								m_rd.rbqye(tawgm.rbqwg(51641), WM_GETTEXT);
+								m_rd.CurrentEffectSetValue(tawgm.rbqwg(51641), WM_GETTEXT);
 							}
 							else
 							{
-								m_rd.rbqye(tawgm.rbqwg(51641), WM_PAINT);
+								m_rd.CurrentEffectSetValue(tawgm.rbqwg(51641), WM_PAINT);
 							}
-							m_rd.rbqye(tawgm.rbqwg(51629), (float)(series.m_dColorSaturation / 100.0));
-							m_rd.rbqyf();
-							m_rd.rbqxz();
-							m_rd.rbqyb(0);
+							m_rd.CurrentEffectSetValue(tawgm.rbqwg(51629), (float)(series.m_dColorSaturation / 100.0));
+							m_rd.CurrentEffectCommitChanges();
+							m_rd.CurrentEffectBegin();
+							m_rd.CurrentEffectBeginPass(0);
 							rbjrk(series);
 							if (!m_rd.rbrbi(series.rbofg))
 							{
 								m_rd.rbrap(series.rbofg);
 							}
-							m_rd.rbqyc();
-							m_rd.rbqya();
+							m_rd.CurrentEffectEndPass();
+							m_rd.CurrentEffectEnd();
 						}
 						else if (!m_rd.rbrbi(series.rbofg))
 						{
@@ -399,33 +399,33 @@ namespace ElvaRo.WPF.Charting
 					{
 						if (shadersEnabled)
 						{
-							m_rd.rbqyd(tawgm.rbqwg(51701));
+							m_rd.CurrentEffectSetTechnique(tawgm.rbqwg(51701));
 							rbjrg(series.m_palette);
-							m_rd.rbqye(tawgm.rbqwg(51606), tavxs.rbhdc(series.rbogc));
-							m_rd.rbqye(tawgm.rbqwg(51591), (float)(vValueRange / 2.0));
+							m_rd.CurrentEffectSetValue(tawgm.rbqwg(51606), tavxs.rbhdc(series.rbogc));
+							m_rd.CurrentEffectSetValue(tawgm.rbqwg(51591), (float)(vValueRange / 2.0));
 							if (!drawContours)
 							{
-								m_rd.rbqye(tawgm.rbqwg(51641), 1);
+								m_rd.CurrentEffectSetValue(tawgm.rbqwg(51641), 1);
 							}
 							else if (drawContours && !vApproximate)
 							{
-								m_rd.rbqye(tawgm.rbqwg(51641), 2);
+								m_rd.CurrentEffectSetValue(tawgm.rbqwg(51641), 2);
 							}
 							else
 							{
-								m_rd.rbqye(tawgm.rbqwg(51641), 3);
+								m_rd.CurrentEffectSetValue(tawgm.rbqwg(51641), 3);
 							}
-							m_rd.rbqye(tawgm.rbqwg(51629), (float)(series.m_dColorSaturation / 100.0));
-							m_rd.rbqyf();
-							m_rd.rbqxz();
-							m_rd.rbqyb(0);
+							m_rd.CurrentEffectSetValue(tawgm.rbqwg(51629), (float)(series.m_dColorSaturation / 100.0));
+							m_rd.CurrentEffectCommitChanges();
+							m_rd.CurrentEffectBegin();
+							m_rd.CurrentEffectBeginPass(0);
 							rbjrk(series);
 							if (!m_rd.rbrbi(series.rbofg))
 							{
 								m_rd.rbrap(series.rbofg);
 							}
-							m_rd.rbqyc();
-							m_rd.rbqya();
+							m_rd.CurrentEffectEndPass();
+							m_rd.CurrentEffectEnd();
 						}
 						else if (!m_rd.rbrbi(series.rbofg))
 						{
@@ -445,14 +445,14 @@ namespace ElvaRo.WPF.Charting
 					{
 						if (shadersEnabled)
 						{
-							m_rd.rbqyd(tawgm.rbqwg(51701));
-							m_rd.rbqye(tawgm.rbqwg(51641), 19);
-							m_rd.rbqye(tawgm.rbqwg(51655), 2);
-							m_rd.rbqye(tawgm.rbqwg(49915), (float)series.m_lineStyleWireframe.m_dWidth);
-							m_rd.rbqye(tawgm.rbqwg(49750), tavxs.rbhdc(series.m_lineStyleWireframe.m_color));
+							m_rd.CurrentEffectSetTechnique(tawgm.rbqwg(51701));
+							m_rd.CurrentEffectSetValue(tawgm.rbqwg(51641), 19);
+							m_rd.CurrentEffectSetValue(tawgm.rbqwg(51655), 2);
+							m_rd.CurrentEffectSetValue(tawgm.rbqwg(49915), (float)series.m_lineStyleWireframe.m_dWidth);
+							m_rd.CurrentEffectSetValue(tawgm.rbqwg(49750), tavxs.rbhdc(series.m_lineStyleWireframe.m_color));
 							m_rd.rbqyg(tavve.rbgpq, m_view3D.m_camera.rbmli);
 							m_rd.rbqyg(tavve.rbgpr, m_view3D.m_camera.rbmll);
-							m_rd.rbqyf();
+							m_rd.CurrentEffectCommitChanges();
 							// rbofu switches this state to rbgqw only for the wireframe draw and
 							// back to rbgqx right after it.
 							if (series.rbofu)
@@ -460,8 +460,8 @@ namespace ElvaRo.WPF.Charting
 								m_rd.rbhnr(tavuz.rbglh, tavvj.rbgqw);
 							}
 							rbjsc(series.m_lineStyleWireframe.m_enumLineOptimization == LineOptimization.NormalWithShading);
-							m_rd.rbqxz();
-							m_rd.rbqyb(0);
+							m_rd.CurrentEffectBegin();
+							m_rd.CurrentEffectBeginPass(0);
 							rbjrk(series);
 							// When rbofs exists, rbrbj draws rbofh with rboft; otherwise the whole
 							// rbofh buffer goes through rbrap.
@@ -473,8 +473,8 @@ namespace ElvaRo.WPF.Charting
 							{
 								m_rd.rbrap(series.rbofh);
 							}
-							m_rd.rbqyc();
-							m_rd.rbqya();
+							m_rd.CurrentEffectEndPass();
+							m_rd.CurrentEffectEnd();
 							if (series.rbofu)
 							{
 								m_rd.rbhnr(tavuz.rbglh, tavvj.rbgqx);
@@ -511,20 +511,20 @@ namespace ElvaRo.WPF.Charting
 					{
 						if (shadersEnabled)
 						{
-							m_rd.rbqyd(tawgm.rbqwg(51701));
-							m_rd.rbqye(tawgm.rbqwg(51641), 20);
-							m_rd.rbqye(tawgm.rbqwg(51655), 2);
-							m_rd.rbqye(tawgm.rbqwg(49915), (float)series.m_lineStyleWireframe.m_dWidth);
+							m_rd.CurrentEffectSetTechnique(tawgm.rbqwg(51701));
+							m_rd.CurrentEffectSetValue(tawgm.rbqwg(51641), 20);
+							m_rd.CurrentEffectSetValue(tawgm.rbqwg(51655), 2);
+							m_rd.CurrentEffectSetValue(tawgm.rbqwg(49915), (float)series.m_lineStyleWireframe.m_dWidth);
 							m_rd.rbqyg(tavve.rbgpq, m_view3D.m_camera.rbmli);
 							m_rd.rbqyg(tavve.rbgpr, m_view3D.m_camera.rbmll);
-							m_rd.rbqyf();
+							m_rd.CurrentEffectCommitChanges();
 							if (series.rbofu)
 							{
 								m_rd.rbhnr(tavuz.rbglh, tavvj.rbgqw);
 							}
 							rbjsc(series.m_lineStyleWireframe.m_enumLineOptimization == LineOptimization.NormalWithShading);
-							m_rd.rbqxz();
-							m_rd.rbqyb(0);
+							m_rd.CurrentEffectBegin();
+							m_rd.CurrentEffectBeginPass(0);
 							rbjrk(series);
 							if (series.rbofs != null)
 							{
@@ -534,8 +534,8 @@ namespace ElvaRo.WPF.Charting
 							{
 								m_rd.rbrap(series.rbofh);
 							}
-							m_rd.rbqyc();
-							m_rd.rbqya();
+							m_rd.CurrentEffectEndPass();
+							m_rd.CurrentEffectEnd();
 							if (series.rbofu)
 							{
 								m_rd.rbhnr(tavuz.rbglh, tavvj.rbgqx);
@@ -574,32 +574,32 @@ namespace ElvaRo.WPF.Charting
 				{
 					if (shadersEnabled)
 					{
-						m_rd.rbqyd(tawgm.rbqwg(51701));
+						m_rd.CurrentEffectSetTechnique(tawgm.rbqwg(51701));
 						if (series.m_lineStyleWireframe.m_dWidth > 1.0 && series.rbrmk())
 						{
 							if (series.m_palette.m_type == SurfaceColorPaletteType.Color)
 							{
-								m_rd.rbqye(tawgm.rbqwg(51641), FeatureNumberTraderPro);
+								m_rd.CurrentEffectSetValue(tawgm.rbqwg(51641), FeatureNumberTraderPro);
 							}
 							else
 							{
-								m_rd.rbqye(tawgm.rbqwg(51641), 22);
+								m_rd.CurrentEffectSetValue(tawgm.rbqwg(51641), 22);
 							}
-							m_rd.rbqye(tawgm.rbqwg(51655), 2);
-							m_rd.rbqye(tawgm.rbqwg(49915), (float)series.m_lineStyleWireframe.m_dWidth);
-							m_rd.rbqye(tawgm.rbqwg(49750), tavxs.rbhdc(series.m_lineStyleWireframe.m_color));
+							m_rd.CurrentEffectSetValue(tawgm.rbqwg(51655), 2);
+							m_rd.CurrentEffectSetValue(tawgm.rbqwg(49915), (float)series.m_lineStyleWireframe.m_dWidth);
+							m_rd.CurrentEffectSetValue(tawgm.rbqwg(49750), tavxs.rbhdc(series.m_lineStyleWireframe.m_color));
 						}
 						else
 						{
-							m_rd.rbqye(tawgm.rbqwg(51629), (float)(series.m_dColorSaturation / 100.0));
-							m_rd.rbqye(tawgm.rbqwg(51655), 0);
+							m_rd.CurrentEffectSetValue(tawgm.rbqwg(51629), (float)(series.m_dColorSaturation / 100.0));
+							m_rd.CurrentEffectSetValue(tawgm.rbqwg(51655), 0);
 							if (series.m_palette.m_type == SurfaceColorPaletteType.Color)
 							{
-								m_rd.rbqye(tawgm.rbqwg(51641), 10);
+								m_rd.CurrentEffectSetValue(tawgm.rbqwg(51641), 10);
 							}
 							else
 							{
-								m_rd.rbqye(tawgm.rbqwg(51641), 13);
+								m_rd.CurrentEffectSetValue(tawgm.rbqwg(51641), 13);
 							}
 						}
 						rbjrh(series);
@@ -610,9 +610,9 @@ namespace ElvaRo.WPF.Charting
 							m_rd.rbhnr(tavuz.rbglh, tavvj.rbgqw);
 						}
 						rbjsc(series.m_lineStyleWireframe.m_enumLineOptimization == LineOptimization.NormalWithShading);
-						m_rd.rbqyf();
-						m_rd.rbqxz();
-						m_rd.rbqyb(0);
+						m_rd.CurrentEffectCommitChanges();
+						m_rd.CurrentEffectBegin();
+						m_rd.CurrentEffectBeginPass(0);
 						rbjrk(series);
 						if (series.rbofs != null)
 						{
@@ -622,8 +622,8 @@ namespace ElvaRo.WPF.Charting
 						{
 							m_rd.rbrap(series.rbofh);
 						}
-						m_rd.rbqyc();
-						m_rd.rbqya();
+						m_rd.CurrentEffectEndPass();
+						m_rd.CurrentEffectEnd();
 						if (series.rbofu)
 						{
 							m_rd.rbhnr(tavuz.rbglh, tavvj.rbgqx);
@@ -646,39 +646,39 @@ namespace ElvaRo.WPF.Charting
 				{
 					if (shadersEnabled)
 					{
-						m_rd.rbqyd(tawgm.rbqwg(51701));
+						m_rd.CurrentEffectSetTechnique(tawgm.rbqwg(51701));
 						if (series.m_lineStyleWireframe.m_dWidth > 1.0 && series.rbrmk())
 						{
 							if (series.m_palette.m_type == SurfaceColorPaletteType.Color)
 							{
-								m_rd.rbqye(tawgm.rbqwg(51641), FeatureNumberTraderPro);
+								m_rd.CurrentEffectSetValue(tawgm.rbqwg(51641), FeatureNumberTraderPro);
 							}
 							else
 							{
-								m_rd.rbqye(tawgm.rbqwg(51641), 22);
+								m_rd.CurrentEffectSetValue(tawgm.rbqwg(51641), 22);
 							}
-							m_rd.rbqye(tawgm.rbqwg(51655), 4);
-							m_rd.rbqye(tawgm.rbqwg(49915), (float)series.m_lineStyleWireframe.m_dWidth);
-							m_rd.rbqye(tawgm.rbqwg(49750), tavxs.rbhdc(series.m_lineStyleWireframe.m_color));
+							m_rd.CurrentEffectSetValue(tawgm.rbqwg(51655), 4);
+							m_rd.CurrentEffectSetValue(tawgm.rbqwg(49915), (float)series.m_lineStyleWireframe.m_dWidth);
+							m_rd.CurrentEffectSetValue(tawgm.rbqwg(49750), tavxs.rbhdc(series.m_lineStyleWireframe.m_color));
 						}
 						else
 						{
-							m_rd.rbqye(tawgm.rbqwg(51629), (float)(series.m_dColorSaturation / 100.0));
+							m_rd.CurrentEffectSetValue(tawgm.rbqwg(51629), (float)(series.m_dColorSaturation / 100.0));
 							if (series.m_lineStyleWireframe.m_enumLineOptimization == LineOptimization.Off)
 							{
-								m_rd.rbqye(tawgm.rbqwg(51655), 5);
+								m_rd.CurrentEffectSetValue(tawgm.rbqwg(51655), 5);
 							}
 							else
 							{
-								m_rd.rbqye(tawgm.rbqwg(51655), 3);
+								m_rd.CurrentEffectSetValue(tawgm.rbqwg(51655), 3);
 							}
 							if (series.m_palette.m_type == SurfaceColorPaletteType.Color)
 							{
-								m_rd.rbqye(tawgm.rbqwg(51641), 10);
+								m_rd.CurrentEffectSetValue(tawgm.rbqwg(51641), 10);
 							}
 							else
 							{
-								m_rd.rbqye(tawgm.rbqwg(51641), 13);
+								m_rd.CurrentEffectSetValue(tawgm.rbqwg(51641), 13);
 							}
 						}
 						rbjrh(series);
@@ -689,9 +689,9 @@ namespace ElvaRo.WPF.Charting
 							m_rd.rbhnr(tavuz.rbglh, tavvj.rbgqw);
 						}
 						rbjsc(series.m_lineStyleWireframe.m_enumLineOptimization == LineOptimization.NormalWithShading);
-						m_rd.rbqyf();
-						m_rd.rbqxz();
-						m_rd.rbqyb(0);
+						m_rd.CurrentEffectCommitChanges();
+						m_rd.CurrentEffectBegin();
+						m_rd.CurrentEffectBeginPass(0);
 						rbjrk(series);
 						if (series.rbofs != null)
 						{
@@ -701,8 +701,8 @@ namespace ElvaRo.WPF.Charting
 						{
 							m_rd.rbrap(series.rbofh);
 						}
-						m_rd.rbqyc();
-						m_rd.rbqya();
+						m_rd.CurrentEffectEndPass();
+						m_rd.CurrentEffectEnd();
 						if (series.rbofu)
 						{
 							m_rd.rbhnr(tavuz.rbglh, tavvj.rbgqx);
@@ -771,7 +771,7 @@ namespace ElvaRo.WPF.Charting
 						{
 							// Each matrix places the one contour mesh for a single draw.
 							m_rd.rbqyg(tavve.rbgqa, matrices[k]);
-							m_rd.rbhqe(contourMesh);
+							m_rd.DrawMesh(contourMesh);
 						}
 						// Reset to identity after each group so later draws are not moved by the
 						// last contour transform.
@@ -816,8 +816,8 @@ namespace ElvaRo.WPF.Charting
 			// Runs for hidden series too, so this value is always 0 when the method returns.
 			if ((m_rd != null) && shadersEnabled)
 			{
-				m_rd.rbqye(tawgm.rbqwg(51655), 0);
-				m_rd.rbqyf();
+				m_rd.CurrentEffectSetValue(tawgm.rbqwg(51655), 0);
+				m_rd.CurrentEffectCommitChanges();
 			}
 			// Both states are left true on return, whatever the branches above set.
 			m_rd.rbhnr(tavuz.rbglh, true);

@@ -42,11 +42,11 @@ namespace ElvaRo.WPF.Charting {
                 // draw points of the series
                 if (series.m_bPointsVisible && series.m_pointStyle != null) {
                     // if the used effect is PointSprites the shader constants needs to set first.
-                    bool isPointSprite = m_rd.rbqxh() == (int)global::tavum.PointSprites;
+                    bool isPointSprite = m_rd.GetDirectX() == (int)global::tavum.PointSprites;
                     // The effect is built with the same shaderVariant and light counts that rbjrn
                     // uses, so these arguments must stay in step.
                     if (isPointSprite && !m_rd.rbrdr()) {
-                        m_rd.rbqxw(m_rd.rbqxy(ElvaRo.RenderingDefinitions.EffectFlags.BasicEffect, new int[] { shaderVariant, directionalLightCount, pointLightCount, 0 }));
+                        m_rd.CurrentEffectSet(m_rd.LoadEffect(ElvaRo.RenderingDefinitions.EffectFlags.BasicEffect, new int[] { shaderVariant, directionalLightCount, pointLightCount, 0 }));
                         rbjqi(false);
                     }
                     bool sprite2DEnabled = series.m_pointStyle.m_shapeType == ShapeType.Shape2D && series.m_pointStyle.m_shape2D != null;
@@ -111,21 +111,21 @@ namespace ElvaRo.WPF.Charting {
                         }
                         if (series.m_pointStyle.m_shape2D.m_enumShape == Shape.Bitmap) {
                             if (series.m_pointStyle.m_shape2D.m_bAntialiasing) {
-                                m_rd.rbqxo(
+                                m_rd.SetSamplerState(
                                     0,
                                     ElvaRo.RenderingDefinitions.SamplerState.MinFilter,
                                     ElvaRo.RenderingDefinitions.TextureFilter.Linear);
-                                m_rd.rbqxo(
+                                m_rd.SetSamplerState(
                                     0,
                                     ElvaRo.RenderingDefinitions.SamplerState.MagFilter,
                                     ElvaRo.RenderingDefinitions.TextureFilter.Linear);
                             }
                             else {
-                                m_rd.rbqxo(
+                                m_rd.SetSamplerState(
                                     0,
                                     ElvaRo.RenderingDefinitions.SamplerState.MinFilter,
                                     ElvaRo.RenderingDefinitions.TextureFilter.None);
-                                m_rd.rbqxo(
+                                m_rd.SetSamplerState(
                                     0,
                                     ElvaRo.RenderingDefinitions.SamplerState.MagFilter,
                                     ElvaRo.RenderingDefinitions.TextureFilter.None);
@@ -147,8 +147,8 @@ namespace ElvaRo.WPF.Charting {
                     if (isPointSprite) {
                         // update shader constants
                         rbjrn(series, shaderVariant, directionalLightCount, pointLightCount, material);
-                        m_rd.rbqxz();
-                        m_rd.rbqyb(0);
+                        m_rd.CurrentEffectBegin();
+                        m_rd.CurrentEffectBeginPass(0);
                     }
                     bool hastranspcolor = false;
                     // rbjpx and rbjpy must bracket the draw and receive the same hastranspcolor
@@ -157,9 +157,9 @@ namespace ElvaRo.WPF.Charting {
                     m_rd.rbrap(series.rbodf);
                     if (isPointSprite) {
                         // After the sprite pass, a color constant is left at transparent black.
-                        m_rd.rbqyc();
-                        m_rd.rbqya();
-                        m_rd.rbqye(
+                        m_rd.CurrentEffectEndPass();
+                        m_rd.CurrentEffectEnd();
+                        m_rd.CurrentEffectSetValue(
                             global::tawgm.rbqwg(55763),
                             new SharpDX.Mathematics.Interop.RawColor4(0, 0, 0, 0));
                     }
@@ -175,7 +175,7 @@ namespace ElvaRo.WPF.Charting {
 
                     // The effect is cleared so that the line and joints below are drawn without
                     // it.
-                    m_rd.rbqxw(null);
+                    m_rd.CurrentEffectSet(null);
 
                     rbjpy(hastranspcolor);
                 }
@@ -205,7 +205,7 @@ namespace ElvaRo.WPF.Charting {
                         m_rd.rbesi(series.rbnfn, highlightColor);
                     }
 
-                    m_rd.rbhnn((series.m_lineStyle.m_enumAntiAliasing == LineAntialias.Normal));
+                    m_rd.EnableAntiAlias((series.m_lineStyle.m_enumAntiAliasing == LineAntialias.Normal));
                     // This copy of the series material only has its color rbgzr changed, which is
                     // what the per-joint loop below uses.
                     ElvaRo.RenderingEngine.RenderingEngineBase.jjbmh selectionMaterial = new ElvaRo.RenderingEngine.RenderingEngineBase.jjbmh();
@@ -258,7 +258,7 @@ namespace ElvaRo.WPF.Charting {
 
                                 m_rd.rbmko(m_view3D.rbmxs);
                                 m_rd.rbesi(series.rbodc, selectionMaterial.rbgzr);
-                                m_rd.rbhqe(series.rbodc);
+                                m_rd.DrawMesh(series.rbodc);
                             }
                         }
                         else {
@@ -269,7 +269,7 @@ namespace ElvaRo.WPF.Charting {
                             }
                             for (int n = 0; n < series.rbode.Length; n++) {
                                 m_rd.rbqyg(global::tavve.rbgqa, series.rbode[n]);
-                                m_rd.rbhqe(series.rbodc);
+                                m_rd.DrawMesh(series.rbodc);
                             }
                             if (effectenabled) {
                                 m_rd.rbesi(series.rbodc, previousColor);
@@ -278,7 +278,7 @@ namespace ElvaRo.WPF.Charting {
                     }
                     // After a line drawn with antialiasing Off, antialiasing is switched back on.
                     if (series.m_lineStyle.m_enumAntiAliasing == LineAntialias.Off) {
-                        m_rd.rbhnn(true);
+                        m_rd.EnableAntiAlias(true);
                     }
 
                     this.rbjpy(hastranspcolor);
@@ -338,55 +338,55 @@ namespace ElvaRo.WPF.Charting {
         internal void rbjrn(ElvaRo.WPF.Charting.Series3D.PointLineSeries3D series, int shaderVariant, int directionalLightCount, int pointLightCount, ElvaRo.RenderingEngine.RenderingEngineBase.jjbmh material) {
             // The effect is built on demand. If it is still unavailable, no constants are set.
             if (!m_rd.rbrdr()) {
-                m_rd.rbqxw(m_rd.rbqxy(ElvaRo.RenderingDefinitions.EffectFlags.BasicEffect, new int[] { shaderVariant, directionalLightCount, pointLightCount, 0 }));
+                m_rd.CurrentEffectSet(m_rd.LoadEffect(ElvaRo.RenderingDefinitions.EffectFlags.BasicEffect, new int[] { shaderVariant, directionalLightCount, pointLightCount, 0 }));
             }
             if (m_rd.rbrdr()) {
                 // Unlike the caller, this does not test m_shape2D for null, so a Shape2D point
                 // style must carry one here.
                 bool sprite2DEnabled = series.m_pointStyle.m_shapeType == ShapeType.Shape2D;
-                m_rd.rbqyd(global::tawgm.rbqwg(54085));
-                m_rd.rbqye(global::tawgm.rbqwg(54129), m_view3D.m_camera.rbmls);
-                m_rd.rbqye(global::tawgm.rbqwg(54125), m_view3D.m_camera.rbmlk);
+                m_rd.CurrentEffectSetTechnique(global::tawgm.rbqwg(54085));
+                m_rd.CurrentEffectSetValue(global::tawgm.rbqwg(54129), m_view3D.m_camera.rbmls);
+                m_rd.CurrentEffectSetValue(global::tawgm.rbqwg(54125), m_view3D.m_camera.rbmlk);
                 if (sprite2DEnabled) {
                     if (series.m_pointStyle.m_shape2D.m_enumShape == Shape.Bitmap) {
-                        m_rd.rbqye(global::tawgm.rbqwg(54033), 16);
-                        m_rd.rbqye(global::tawgm.rbqwg(54021), 7);
-                        m_rd.rbeqw(global::tawgm.rbqwg(54069), series.m_pointStyle.m_shape2D.rbfbk);
+                        m_rd.CurrentEffectSetValue(global::tawgm.rbqwg(54033), 16);
+                        m_rd.CurrentEffectSetValue(global::tawgm.rbqwg(54021), 7);
+                        m_rd.CurrentEffectSetTexture(global::tawgm.rbqwg(54069), series.m_pointStyle.m_shape2D.rbfbk);
                     }
                     else {
-                        m_rd.rbqye(global::tawgm.rbqwg(54033), 0);
-                        m_rd.rbqye(global::tawgm.rbqwg(54021), 6);
+                        m_rd.CurrentEffectSetValue(global::tawgm.rbqwg(54033), 0);
+                        m_rd.CurrentEffectSetValue(global::tawgm.rbqwg(54021), 6);
                     }
                 }
                 else {
-                    m_rd.rbqye(global::tawgm.rbqwg(54033), 0);
-                    m_rd.rbqye(global::tawgm.rbqwg(54021), 0);
-                    m_rd.rbqye(global::tawgm.rbqwg(54058),
+                    m_rd.CurrentEffectSetValue(global::tawgm.rbqwg(54033), 0);
+                    m_rd.CurrentEffectSetValue(global::tawgm.rbqwg(54021), 0);
+                    m_rd.CurrentEffectSetValue(global::tawgm.rbqwg(54058),
                         new SharpDX.Mathematics.Interop.RawColor4(1, 1, 1, 1));
-                    m_rd.rbqye(global::tawgm.rbqwg(53979),
+                    m_rd.CurrentEffectSetValue(global::tawgm.rbqwg(53979),
                         material.rbgzs.rbhdc());
                 }
                 // The offsets are negative half extents of the view. For example, a width of 100
                 // gives -50.
-                m_rd.rbqye(global::tawgm.rbqwg(53857), (float)-m_view3D.m_dimensions.m_dWidth / 2);
-                m_rd.rbqye(global::tawgm.rbqwg(53784), (float)-m_view3D.m_dimensions.m_dHeight / 2);
-                m_rd.rbqye(global::tawgm.rbqwg(53816), (float)-m_view3D.m_dimensions.m_dDepth / 2);
-                m_rd.rbqye(global::tawgm.rbqwg(53797), this.rbjdq ? 1 : 0);
+                m_rd.CurrentEffectSetValue(global::tawgm.rbqwg(53857), (float)-m_view3D.m_dimensions.m_dWidth / 2);
+                m_rd.CurrentEffectSetValue(global::tawgm.rbqwg(53784), (float)-m_view3D.m_dimensions.m_dHeight / 2);
+                m_rd.CurrentEffectSetValue(global::tawgm.rbqwg(53816), (float)-m_view3D.m_dimensions.m_dDepth / 2);
+                m_rd.CurrentEffectSetValue(global::tawgm.rbqwg(53797), this.rbjdq ? 1 : 0);
                 // These are reciprocals of the render-area size, the same rbixd and rbixc used for
                 // the full viewport. For example, 800 by 600 gives 0.00125 and about 0.00167. A
                 // zero size gives infinity.
-                m_rd.rbqye(global::tawgm.rbqwg(53711), new SharpDX.Vector2(1 / (float)rbixd, 1 / (float)rbixc));
+                m_rd.CurrentEffectSetValue(global::tawgm.rbqwg(53711), new SharpDX.Vector2(1 / (float)rbixd, 1 / (float)rbixc));
                 if (series.IsHighlighted()) {
-                    m_rd.rbqye(global::tawgm.rbqwg(53748),
+                    m_rd.CurrentEffectSetValue(global::tawgm.rbqwg(53748),
                         material.rbihq.rbhdc());
                 }
                 else {
-                    m_rd.rbqye(global::tawgm.rbqwg(53748),
+                    m_rd.CurrentEffectSetValue(global::tawgm.rbqwg(53748),
                         new SharpDX.Mathematics.Interop.RawColor4(0, 0, 0, 0));
                 }
 
                 // The constants are committed with rbqyf before rbjqh runs.
-                m_rd.rbqyf();
+                m_rd.CurrentEffectCommitChanges();
                 rbjqh(m_view3D);
             }
         }
@@ -427,16 +427,16 @@ namespace ElvaRo.WPF.Charting {
             m_rd.rbhnr(global::tavuz.rbglw, true);
             m_view3D.rblpu();
             ElvaRo.RenderingDefinitions.RectangleRD viewport = m_view3D.rblof;
-            m_rd.rbhmv(viewport);
+            m_rd.SetClipRect(viewport);
             foreach (global::taweu bar in bars) {
                 ElvaRo.WPF.Charting.Series3D.BarSeries3D series = bar.rbkzw;
                 // set for each bargeometry
-                m_rd.rbrdv(viewport);
+                m_rd.SetViewPort(viewport);
                 m_rd.rbqyg(global::tavve.rbgqa, bar.rbmkx);
 
                 // render bar
                 if (bar.rbmjj != null) {
-                    m_rd.rbrfj(m_view3D.m_camera.rbmls);
+                    m_rd.SetViewAndProjectionMatrix(m_view3D.m_camera.rbmls);
                     ElvaRo.RenderingEngine.RenderingEngineBase.jjbmh material = series.m_material.rbmjf;
                     // update material in case of highlighting
                     if (bar.rbkzw.IsHighlighted()) {
@@ -483,15 +483,15 @@ namespace ElvaRo.WPF.Charting {
                         m_rd.rbhnr(global::tavuz.rbglj, global::tawak.rbhtu(ShadeMode.Gouraud));
                     }
 
-                    m_rd.rbrdv(new ElvaRo.RenderingDefinitions.RectangleRD(0f, 0f, (float)rbixd, (float)rbixc));
+                    m_rd.SetViewPort(new ElvaRo.RenderingDefinitions.RectangleRD(0f, 0f, (float)rbixd, (float)rbixc));
                     m_view3D.rblpu();
-                    m_rd.rbrfj(m_view3D.m_camera.rbmls);
+                    m_rd.SetViewAndProjectionMatrix(m_view3D.m_camera.rbmls);
                     rbjrs(new PointFloat(vector.X, vector.Y), series.m_valueLabelStyle);
                     if (m_view3D.m_bUseFlatShading) {
                         m_rd.rbhnr(global::tavuz.rbglj, global::tawak.rbhtu(ShadeMode.Flat));
                     }
                     m_view3D.rblpu();
-                    m_rd.rbrfj(m_view3D.m_camera.rbmls);
+                    m_rd.SetViewAndProjectionMatrix(m_view3D.m_camera.rbmls);
                 }
                 if (bar.rbmkw != null && bar.rbmkw.m_bVisible) {
                     m_view3D.rblpu();
@@ -499,15 +499,15 @@ namespace ElvaRo.WPF.Charting {
                     if (m_view3D.m_bUseFlatShading) {
                         m_rd.rbhnr(global::tavuz.rbglj, global::tawak.rbhtu(ShadeMode.Gouraud));
                     }
-                    m_rd.rbrdv(new ElvaRo.RenderingDefinitions.RectangleRD(0f, 0f, (float)rbixd, (float)rbixc));
+                    m_rd.SetViewPort(new ElvaRo.RenderingDefinitions.RectangleRD(0f, 0f, (float)rbixd, (float)rbixc));
                     m_view3D.rblpu();
-                    m_rd.rbrfj(m_view3D.m_camera.rbmls);
+                    m_rd.SetViewAndProjectionMatrix(m_view3D.m_camera.rbmls);
                     rbjrs(new PointFloat(vector2.X, vector2.Y), bar.rbmkw);
                     if (m_view3D.m_bUseFlatShading) {
                         m_rd.rbhnr(global::tavuz.rbglj, global::tawak.rbhtu(ShadeMode.Flat));
                     }
                     m_view3D.rblpu();
-                    m_rd.rbrfj(m_view3D.m_camera.rbmls);
+                    m_rd.SetViewAndProjectionMatrix(m_view3D.m_camera.rbmls);
                 }
             }
             if (m_view3D.m_bUseFlatShading) {
@@ -558,17 +558,17 @@ namespace ElvaRo.WPF.Charting {
             if (count > 0) {
                 RDLight3DList lights = this.rbjqd(m_view3D);
                 // enable render effect
-                bool isplotareaeffectenabled = m_rd.rbqxh() == (int)global::tavum.PointSprites;
+                bool isplotareaeffectenabled = m_rd.GetDirectX() == (int)global::tavum.PointSprites;
                 if (isplotareaeffectenabled) {
-                    m_rd.rbqxw(m_rd.rbqxy(ElvaRo.RenderingDefinitions.EffectFlags.BasicEffect, new int[] { 0, m_iEnabledDirectionalLightCount, m_iEnabledPointLightCount, 0 }));
+                    m_rd.CurrentEffectSet(m_rd.LoadEffect(ElvaRo.RenderingDefinitions.EffectFlags.BasicEffect, new int[] { 0, m_iEnabledDirectionalLightCount, m_iEnabledPointLightCount, 0 }));
                     if (m_rd.rbrdr()) {
-                        m_rd.rbqyd(global::tawgm.rbqwg(53404));
+                        m_rd.CurrentEffectSetTechnique(global::tawgm.rbqwg(53404));
                         // Textured models later set this constant to 0x18 and add more.
-                        m_rd.rbqye(global::tawgm.rbqwg(53389), 0x17);
+                        m_rd.CurrentEffectSetValue(global::tawgm.rbqwg(53389), 0x17);
                     }
                 }
                 else {
-                    m_rd.rbqxw(null);
+                    m_rd.CurrentEffectSet(null);
                 }
 
                 m_rd.rbrbr(lights, m_view3D.m_camera.rbmlk);
@@ -578,10 +578,10 @@ namespace ElvaRo.WPF.Charting {
                 m_rd.rbhnr(global::tavuz.rbglh, global::tavvj.rbgqx);
 
                 // border color for clamp mode
-                m_rd.rbqxo(0, ElvaRo.RenderingDefinitions.SamplerState.BorderColor, 0);
-                m_rd.rbqxo(0, ElvaRo.RenderingDefinitions.SamplerState.MagFilter, ElvaRo.RenderingDefinitions.TextureFilter.Anisotropic);
-                m_rd.rbqxo(0, ElvaRo.RenderingDefinitions.SamplerState.MinFilter, ElvaRo.RenderingDefinitions.TextureFilter.Anisotropic);
-                m_rd.rbqxo(0, ElvaRo.RenderingDefinitions.SamplerState.MipFilter, ElvaRo.RenderingDefinitions.TextureFilter.None);
+                m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.BorderColor, 0);
+                m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.MagFilter, ElvaRo.RenderingDefinitions.TextureFilter.Anisotropic);
+                m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.MinFilter, ElvaRo.RenderingDefinitions.TextureFilter.Anisotropic);
+                m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.MipFilter, ElvaRo.RenderingDefinitions.TextureFilter.None);
 
                 foreach (MeshModel model in models) {
                     if (!model.m_bVisible || model.m_meshModelRenderingOrder != renderingOrder || model.rbmox == null) {
@@ -597,9 +597,9 @@ namespace ElvaRo.WPF.Charting {
 
                     RenderingDefinitions.ColorRD highlightColor;
 
-                    m_rd.rbqxo(0, ElvaRo.RenderingDefinitions.SamplerState.AddressU, (global::tavvd)model.rbmor);
-                    m_rd.rbqxo(0, ElvaRo.RenderingDefinitions.SamplerState.AddressV, (global::tavvd)model.rbmor);
-                    m_rd.rbqxo(0, ElvaRo.RenderingDefinitions.SamplerState.AddressW, (global::tavvd)model.rbmor);
+                    m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.AddressU, (global::tavvd)model.rbmor);
+                    m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.AddressV, (global::tavvd)model.rbmor);
+                    m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.AddressW, (global::tavvd)model.rbmor);
 
                     // restore culling
                     m_rd.rbhnr<Cull>(global::tavuz.rbglp, model.m_cull);
@@ -632,30 +632,30 @@ namespace ElvaRo.WPF.Charting {
                     if (isplotareaeffectenabled) {
                         if (model.rbikd != null) {
                             if (!m_rd.rbrdr()) {
-                                m_rd.rbqxw(m_rd.rbqxy(ElvaRo.RenderingDefinitions.EffectFlags.BasicEffect, new int[] { 0, m_iEnabledDirectionalLightCount, m_iEnabledPointLightCount, 0 }));
+                                m_rd.CurrentEffectSet(m_rd.LoadEffect(ElvaRo.RenderingDefinitions.EffectFlags.BasicEffect, new int[] { 0, m_iEnabledDirectionalLightCount, m_iEnabledPointLightCount, 0 }));
                             }
                             if (m_rd.rbrdr()) {
-                                m_rd.rbqyd(global::tawgm.rbqwg(53404));
-                                m_rd.rbqye(global::tawgm.rbqwg(53389), 0x18);
-                                m_rd.rbqye(global::tawgm.rbqwg(53369), 9);
-                                m_rd.rbqye(global::tawgm.rbqwg(77788), 1f);
-                                m_rd.rbqye(global::tawgm.rbqwg(77786),
+                                m_rd.CurrentEffectSetTechnique(global::tawgm.rbqwg(53404));
+                                m_rd.CurrentEffectSetValue(global::tawgm.rbqwg(53389), 0x18);
+                                m_rd.CurrentEffectSetValue(global::tawgm.rbqwg(53369), 9);
+                                m_rd.CurrentEffectSetValue(global::tawgm.rbqwg(77788), 1f);
+                                m_rd.CurrentEffectSetValue(global::tawgm.rbqwg(77786),
                                 origcolor.rbhdc());
-                                m_rd.rbqye(global::tawgm.rbqwg(77775),
+                                m_rd.CurrentEffectSetValue(global::tawgm.rbqwg(77775),
                                     origambcolor.rbhdc());
-                                m_rd.rbqye(global::tawgm.rbqwg(77821), m_view3D.m_camera.rbmls);
-                                m_rd.rbqye(global::tawgm.rbqwg(77801), m_view3D.m_camera.rbmlk);
+                                m_rd.CurrentEffectSetValue(global::tawgm.rbqwg(77821), m_view3D.m_camera.rbmls);
+                                m_rd.CurrentEffectSetValue(global::tawgm.rbqwg(77801), m_view3D.m_camera.rbmlk);
                                 // These are negative half extents, as in rbjrn.
-                                m_rd.rbqye(global::tawgm.rbqwg(77720), (float)-m_view3D.m_dimensions.m_dWidth / 2);
-                                m_rd.rbqye(global::tawgm.rbqwg(77701), (float)-m_view3D.m_dimensions.m_dHeight / 2);
-                                m_rd.rbqye(global::tawgm.rbqwg(77698), (float)-m_view3D.m_dimensions.m_dDepth / 2);
-                                m_rd.rbqye(global::tawgm.rbqwg(77711), this.rbjdq ? 1 : 0);
-                                m_rd.rbqyf();
+                                m_rd.CurrentEffectSetValue(global::tawgm.rbqwg(77720), (float)-m_view3D.m_dimensions.m_dWidth / 2);
+                                m_rd.CurrentEffectSetValue(global::tawgm.rbqwg(77701), (float)-m_view3D.m_dimensions.m_dHeight / 2);
+                                m_rd.CurrentEffectSetValue(global::tawgm.rbqwg(77698), (float)-m_view3D.m_dimensions.m_dDepth / 2);
+                                m_rd.CurrentEffectSetValue(global::tawgm.rbqwg(77711), this.rbjdq ? 1 : 0);
+                                m_rd.CurrentEffectCommitChanges();
                                 rbjqh(m_view3D);
                             }
                         }
                         else {
-                            m_rd.rbqxw(null);
+                            m_rd.CurrentEffectSet(null);
                         }
                     }
 
@@ -692,7 +692,7 @@ namespace ElvaRo.WPF.Charting {
                 m_rd.rbhnr(global::tavuz.rbglp, global::tavvb.rbfla);
                 m_rd.rbhnr(global::tavuz.rbglj, global::tawak.rbhtu(ShadeMode.Gouraud));
                 m_rd.rbmko(m_view3D.rbmxs);
-                m_rd.rbqxw(null);
+                m_rd.CurrentEffectSet(null);
             }
         }
     }

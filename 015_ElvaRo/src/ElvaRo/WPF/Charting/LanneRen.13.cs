@@ -20,7 +20,7 @@ namespace ElvaRo.WPF.Charting
             {
                 return;
             }
-            this.m_rd.rbhnn(false);
+            this.m_rd.EnableAntiAlias(false);
             // The cast result is used on the next line before the null check below, so a legend
             // box that is not a LegendBoxPolar fails here rather than being skipped; the later
             // check only guards the rbrjb call.
@@ -237,10 +237,10 @@ namespace ElvaRo.WPF.Charting
                     {
                         // The previous clip is restored so later chart drawing is not cut to the
                         // legend.
-                        RectangleRD previousClip = this.m_rd.rbhmu();
-                        this.m_rd.rbhmv(legendArea);
+                        RectangleRD previousClip = this.m_rd.GetClipRect();
+                        this.m_rd.SetClipRect(legendArea);
                         this.m_rd.rbhmr(texts, false);
-                        this.m_rd.rbhmv(previousClip);
+                        this.m_rd.SetClipRect(previousClip);
                     }
                 }
                 else if (polar.m_layout == LegendBoxLayout.Vertical || polar.m_layout == LegendBoxLayout.VerticalColumnSpan)
@@ -324,15 +324,15 @@ namespace ElvaRo.WPF.Charting
                     RectangleRD legendArea = this.rbjze(polar, false);
                     if ((legendArea.Height > 0f) && (legendArea.Width > 0f))
                     {
-                        RectangleRD previousClip = this.m_rd.rbhmu();
-                        this.m_rd.rbhmv(legendArea);
+                        RectangleRD previousClip = this.m_rd.GetClipRect();
+                        this.m_rd.SetClipRect(legendArea);
                         this.m_rd.rbhmr(texts, false);
-                        this.m_rd.rbhmv(previousClip);
+                        this.m_rd.SetClipRect(previousClip);
                     }
                 }
             }
             // Clears any clip left by the steps above before the rest of the chart is drawn.
-            this.m_rd.rbhmv(RectangleRD.Empty);
+            this.m_rd.SetClipRect(RectangleRD.Empty);
         }
         /// <summary>
         /// Draws the zoom rectangle, and the zoom-out rectangle unless right-to-left dragging is
@@ -387,7 +387,7 @@ namespace ElvaRo.WPF.Charting
                 {
                     // Pops the circular clip pushed above; it must pair with rbjsj or later
                     // drawing stays clipped.
-                    this.m_rd.rbhmk();
+                    this.m_rd.DisableStencil();
                 }
             }
         }

@@ -70,10 +70,10 @@ namespace ElvaRo.WPF.Charting
                         {
                             // The current viewport is saved and restored around each icon so later
                             // drawing is not confined to the icon box.
-                            ElvaRo.RenderingDefinitions.RectangleRD renderingViewport = m_rd.rbhmu();
-                            m_rd.rbhmv(areaRect);
+                            ElvaRo.RenderingDefinitions.RectangleRD renderingViewport = m_rd.GetClipRect();
+                            m_rd.SetClipRect(areaRect);
                             m_rd.rbhme(roundSeries.rboau);
-                            m_rd.rbhmv(renderingViewport);
+                            m_rd.SetClipRect(renderingViewport);
         		        }
         		    }
         		    if (roundSeries.m_bLineVisible)
@@ -88,10 +88,10 @@ namespace ElvaRo.WPF.Charting
         		        ElvaRo.RenderingDefinitions.RectangleRD lineRect = new ElvaRo.RenderingDefinitions.RectangleRD(iconX, iconY - iconHeight / 2, iconWidth, iconHeight);
         		        if (rbjzd(legendBox, ref lineRect, false))
                         {
-        		            ElvaRo.RenderingDefinitions.RectangleRD renderingViewport = m_rd.rbhmu();
-        		            m_rd.rbhmv(lineRect);
+        		            ElvaRo.RenderingDefinitions.RectangleRD renderingViewport = m_rd.GetClipRect();
+        		            m_rd.SetClipRect(lineRect);
         		            m_rd.rbhme(roundSeries.rbnek);
-        		            m_rd.rbhmv(renderingViewport);
+        		            m_rd.SetClipRect(renderingViewport);
         		        }
         		    }
         		    if (roundSeries.m_bPointsVisible)
@@ -100,7 +100,7 @@ namespace ElvaRo.WPF.Charting
                         {
                             if (roundSeries.m_pointStyle.rbfbk < 0 || m_rd.rbfzx(roundSeries.m_pointStyle.rbfbk))
                             {
-                                roundSeries.m_pointStyle.rbfbk = m_rd.rbesd(roundSeries.m_pointStyle.rbikd, roundSeries.m_pointStyle.m_iBitmapAlphaLevel);
+                                roundSeries.m_pointStyle.rbfbk = m_rd.CreateTexture(roundSeries.m_pointStyle.rbikd, roundSeries.m_pointStyle.m_iBitmapAlphaLevel);
                             }
                         }
                         ElvaRo.RenderingDefinitions.RectangleRD pointRect;
@@ -121,15 +121,15 @@ namespace ElvaRo.WPF.Charting
         		        pointRect = new ElvaRo.RenderingDefinitions.RectangleRD(iconX, iconY - iconHeight / 2, iconWidth, iconHeight);
         		        if (rbjzd(legendBox, ref pointRect, false))
                         {
-        		            ElvaRo.RenderingDefinitions.RectangleRD renderingViewport = m_rd.rbhmu();
-        		            m_rd.rbhmv(pointRect);
+        		            ElvaRo.RenderingDefinitions.RectangleRD renderingViewport = m_rd.GetClipRect();
+        		            m_rd.SetClipRect(pointRect);
         		            // Antialiasing is switched on just for the marker and off again
         		            // afterwards, so the point icon is smoothed regardless of the
         		            // surrounding state.
-        		            m_rd.rbhnn(true);
+        		            m_rd.EnableAntiAlias(true);
         		            m_rd.rbhme(roundSeries.rbnum);
-        		            m_rd.rbhnn(false);
-        		            m_rd.rbhmv(renderingViewport);
+        		            m_rd.EnableAntiAlias(false);
+        		            m_rd.SetClipRect(renderingViewport);
         		        }
         		    }
                 }
@@ -225,10 +225,10 @@ namespace ElvaRo.WPF.Charting
         		ElvaRo.RenderingDefinitions.RectangleRD position = new ElvaRo.RenderingDefinitions.RectangleRD(checkBoxX, checkBoxY, checkBoxSize, checkBoxSize);
         		if (rbjzd(legendBox, ref position, false))
                 {
-        		    ElvaRo.RenderingDefinitions.RectangleRD renderingViewport = m_rd.rbhmu();
-        		    m_rd.rbhmv(position);
+        		    ElvaRo.RenderingDefinitions.RectangleRD renderingViewport = m_rd.GetClipRect();
+        		    m_rd.SetClipRect(position);
         		    m_rd.rbhnc(checkBoxX, checkBoxY, checkBoxSize, legendBox.rbliy, visible, viewRound.m_legendBox.rblis, viewRound.m_legendBox.rblit, viewRound.m_legendBox.m_checkMarkStyle);
-        		    m_rd.rbhmv(renderingViewport);
+        		    m_rd.SetClipRect(renderingViewport);
         		}
         	}
         }
@@ -292,13 +292,13 @@ namespace ElvaRo.WPF.Charting
         	}
         	// An empty viewport is set so a clip rectangle left by earlier drawing does not cut
         	// the annotation.
-        	m_rd.rbhmv(ElvaRo.RenderingDefinitions.RectangleRD.Empty);
+        	m_rd.SetClipRect(ElvaRo.RenderingDefinitions.RectangleRD.Empty);
         	rbjlc(annotation, allElements);
         }
 
         private void RenderViewSmith()
         {
-            m_rd.rbrcc();
+            m_rd.InitializeXYDraw();
             if (m_viewSmith == null)
             {
                 return;
@@ -311,7 +311,7 @@ namespace ElvaRo.WPF.Charting
             }
             // Antialiasing is on only when the level is above 1, and it is switched off after the
             // try block even if drawing failed.
-            m_rd.rbhnn(1u < m_renderOptions.m_uiAntiAliasLevel);
+            m_rd.EnableAntiAlias(1u < m_renderOptions.m_uiAntiAliasLevel);
             if (m_viewSmith.rbmuv())
             {
                 m_viewSmith.rbrjq();
@@ -325,7 +325,7 @@ namespace ElvaRo.WPF.Charting
                 if (rbjap)
                 {
                     ElvaRo.RenderingDefinitions.RectangleRD sizeRemained = new ElvaRo.RenderingDefinitions.RectangleRD(0f, 0f, m_viewSmith.rblpc.X, m_viewSmith.rblpc.Y);
-                    m_rd.rbhmv(sizeRemained);
+                    m_rd.SetClipRect(sizeRemained);
                 }
                 rbjlb();
                 // The returned view matrix is kept and handed back near the end of the try block.
@@ -362,7 +362,7 @@ namespace ElvaRo.WPF.Charting
             {
                 rbikp(MessageSeverity.Warning, MessageType.DrawingOfImageFailed, this, e.ToString(), e.StackTrace, false, e);
             }
-            m_rd.rbhnn(false);
+            m_rd.EnableAntiAlias(false);
 
             m_viewSmith.rbloq();
             rbjne(m_viewSmith);
@@ -417,7 +417,7 @@ namespace ElvaRo.WPF.Charting
             {
         	    return;
         	}
-        	m_rd.rbhnn(axisSmith.m_bAntialiasing);
+        	m_rd.EnableAntiAlias(axisSmith.m_bAntialiasing);
         	if (axisSmith.rbqhg != null)
             {
         	    foreach (global::ElvaRo.RenderingEngine.DrawData gridElement in axisSmith.rbqhg)
@@ -529,7 +529,7 @@ namespace ElvaRo.WPF.Charting
             {
                 axis.rbrng();
             }
-            m_rd.rbhnn(axis.m_bAntialiasing);
+            m_rd.EnableAntiAlias(axis.m_bAntialiasing);
             if (axis.m_bDiamAxisLineVisible)
             {
                 if (axis.rbqfd != null)

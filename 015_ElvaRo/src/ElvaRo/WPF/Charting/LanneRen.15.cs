@@ -287,9 +287,9 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
         layer.rbmkd(this.m_rd);
         // The layer is clipped to the graph area while it draws. The clip is cleared afterwards,
         // so later drawing is not cut.
-        this.m_rd.rbhmv(this.m_viewXY.rblup);
+        this.m_rd.SetClipRect(this.m_viewXY.rblup);
         layer.rbngi(this.m_rd);
-        this.m_rd.rbhmv(RectangleRD.Empty);
+        this.m_rd.SetClipRect(RectangleRD.Empty);
     }
 
     private void RenderXAxisArea(bool renderOption1, bool renderOption2, int renderStage, AxisX xAxis, bool sweeping, bool annotationsOnly = false)
@@ -314,11 +314,11 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
                 if (gridSegmentIndex >= 0 && gridSegmentIndex < this.m_viewXY.rblum.SegmentCount)
                 {
                     RectangleRD segmentRect = new RectangleRD(xAxis.rbqim.Left, this.m_viewXY.rblum.SegmentTops[gridSegmentIndex], xAxis.rbqim.Width, this.m_viewXY.rblum.SegmentBottoms[gridSegmentIndex] - this.m_viewXY.rblum.SegmentTops[gridSegmentIndex]);
-                    this.m_rd.rbhmv(segmentRect);
+                    this.m_rd.SetClipRect(segmentRect);
                 }
                 else
                 {
-                    this.m_rd.rbhmv(xAxis.rbqim);
+                    this.m_rd.SetClipRect(xAxis.rbqim);
                 }
                 if (annotationsOnly)
                 {
@@ -388,11 +388,11 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
                 if (gridSegmentIndex2 >= 0 && gridSegmentIndex2 < this.m_viewXY.rblum.SegmentCount)
                 {
                     RectangleRD segmentRect2 = new RectangleRD(xAxis.rbqim.Left, this.m_viewXY.rblum.SegmentTops[gridSegmentIndex2], xAxis.rbqim.Width, this.m_viewXY.rblum.SegmentBottoms[gridSegmentIndex2] - this.m_viewXY.rblum.SegmentTops[gridSegmentIndex2]);
-                    this.m_rd.rbhmv(segmentRect2);
+                    this.m_rd.SetClipRect(segmentRect2);
                 }
                 else
                 {
-                    this.m_rd.rbhmv(xAxis.rbqim);
+                    this.m_rd.SetClipRect(xAxis.rbqim);
                 }
                 xAxis.rbqio = 0;
                 // If page 0 has no width, its series are skipped and only its annotations are
@@ -411,16 +411,16 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
                 // graph-area clip height.
                 xAxis.rbqim.Y = 0f;
                 xAxis.rbqim.Height = this.rbixc;
-                this.m_rd.rbhmv(RectangleRD.Empty);
+                this.m_rd.SetClipRect(RectangleRD.Empty);
                 int gridSegmentIndex3 = xAxis.m_iGridSegmentIndex;
                 if (gridSegmentIndex3 >= 0 && gridSegmentIndex3 < this.m_viewXY.rblum.SegmentCount)
                 {
                     RectangleRD segmentRect3 = new RectangleRD(xAxis.rbqin.Left, this.m_viewXY.rblum.SegmentTops[gridSegmentIndex3], xAxis.rbqin.Width, this.m_viewXY.rblum.SegmentBottoms[gridSegmentIndex3] - this.m_viewXY.rblum.SegmentTops[gridSegmentIndex3]);
-                    this.m_rd.rbhmv(segmentRect3);
+                    this.m_rd.SetClipRect(segmentRect3);
                 }
                 else if (0f < xAxis.rbqin.Width)
                 {
-                    this.m_rd.rbhmv(xAxis.rbqin);
+                    this.m_rd.SetClipRect(xAxis.rbqin);
                 }
                 if (annotationsOnly || xAxis.rbqin.Width <= 0f)
                 {
@@ -431,7 +431,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
                     this.RenderSeriesForSegments(1, 2, renderOption1, renderOption2, renderStage, xAxis, xAxis.rbqir.rbkzf);
                 }
                 xAxis.rbqin.Height = this.rbixc;
-                this.m_rd.rbhmv(RectangleRD.Empty);
+                this.m_rd.SetClipRect(RectangleRD.Empty);
             }
         }
         else
@@ -441,11 +441,11 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
             if (gridSegmentIndex4 >= 0 && gridSegmentIndex4 < this.m_viewXY.rblum.SegmentCount)
             {
                 RectangleRD segmentRect4 = new RectangleRD(xAxis.rbqim.Left, this.m_viewXY.rblum.SegmentTops[gridSegmentIndex4], xAxis.rbqim.Width, this.m_viewXY.rblum.SegmentBottoms[gridSegmentIndex4] - this.m_viewXY.rblum.SegmentTops[gridSegmentIndex4]);
-                this.m_rd.rbhmv(segmentRect4);
+                this.m_rd.SetClipRect(segmentRect4);
             }
             else
             {
-                this.m_rd.rbhmv(xAxis.rbqim);
+                this.m_rd.SetClipRect(xAxis.rbqim);
             }
             // Without sweeping, nothing is drawn when the axis has no screen segments. The margins
             // are restored afterwards, because the segment loops overwrite them.
@@ -469,7 +469,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
                 this.m_viewXY.m_iMarginRight = iMarginRight;
             }
         }
-        this.m_rd.rbhmv(RectangleRD.Empty);
+        this.m_rd.SetClipRect(RectangleRD.Empty);
     }
 
     private void RenderAnnotationsForSegments(AxisX xAxis, int pageIndex, int pageCount, List<ScreenwiseAxisSegment> segments, bool behind, bool behindAxes)
@@ -482,7 +482,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
         int savedRight = this.rbjez;
         int iMarginLeft = this.m_viewXY.m_iMarginLeft;
         int iMarginRight = this.m_viewXY.m_iMarginRight;
-        RectangleRD savedClip = this.m_rd.rbhmu();
+        RectangleRD savedClip = this.m_rd.GetClipRect();
         bool segmented = xAxis.rbqjp(pageIndex);
         for (int i = 0; i < segments.Count; i++)
         {
@@ -543,7 +543,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
         this.rbjez = savedRight;
         this.m_viewXY.m_iMarginLeft = iMarginLeft;
         this.m_viewXY.m_iMarginRight = iMarginRight;
-        this.m_rd.rbhmv(savedClip);
+        this.m_rd.SetClipRect(savedClip);
     }
 
     private void RefreshYAxes()

@@ -32,7 +32,7 @@ namespace ElvaRo.WPF.Charting
         // for the same range does not draw it twice.
         this.rbjwm(xAxis, dir, phase, yMinView, yMaxView, xAxisIndex, rangeInfo);
         // Drawing after this point is clipped to the render rectangle.
-        this.m_rd.rbhmv(renderRect);
+        this.m_rd.SetClipRect(renderRect);
       }
       // The first annotation pass draws annotations marked to render behind the axes and behind
       // series; the second pass draws those behind series but not behind the axes.
@@ -55,9 +55,9 @@ namespace ElvaRo.WPF.Charting
       {
         this.rbjxf(xAxis, yMinView, yMaxView, dir, viewValue, phase, axisFlag);
         this.rbjxi(xAxis, yMinView, yMaxView, dir, viewValue, phase);
-        this.m_rd.rbhmv(renderRect);
+        this.m_rd.SetClipRect(renderRect);
         this.rbjzl(xAxis, yMinView, yMaxView, true, dir);
-        this.m_rd.rbhmv(renderRect);
+        this.m_rd.SetClipRect(renderRect);
         this.rbjuz(xAxis, tawaq.rbhvm, yMinView, yMaxView, dir, renderRect, axisFlag);
         this.rbjyg(true, xAxis, tawaq.rbhvm, yMinView, yMaxView, dir, renderRect, rangeIndex);
         this.rbjyf(xAxis, tawaq.rbhvm, dir, renderRect);
@@ -69,7 +69,7 @@ namespace ElvaRo.WPF.Charting
           this.rbjys(xAxis, renderRect, axisFlag, rangeInfo);
         }
       }
-      this.m_rd.rbhmv(renderRect);
+      this.m_rd.SetClipRect(renderRect);
       if (renderExtras)
       {
         if (this._featureNumbers[8] > 0)
@@ -82,7 +82,7 @@ namespace ElvaRo.WPF.Charting
         }
         if (dir != 1 && phase != 2)
         {
-          this.m_rd.rbhmv(renderRect);
+          this.m_rd.SetClipRect(renderRect);
         }
       }
       // The message stays empty unless stock stick series exist while feature slot 22 is off, so
@@ -149,7 +149,7 @@ namespace ElvaRo.WPF.Charting
         // render rectangle's width; the next two steps are clipped to it and not to the series
         // area.
         RectangleRD topRect = new RectangleRD(renderRect.X, 0f, renderRect.Width, (float)this.rbixc);
-        this.m_rd.rbhmv(renderRect);
+        this.m_rd.SetClipRect(renderRect);
         this.rbjyg(true, xAxis, tawaq.rbhvn, yMinView, yMaxView, dir, renderRect, rangeIndex);
         this.rbjuz(xAxis, tawaq.rbhvn, yMinView, yMaxView, dir, renderRect, axisFlag);
         // Each layer in the view's layer list is drawn in list order, clipped to the render
@@ -158,9 +158,9 @@ namespace ElvaRo.WPF.Charting
         {
           this.rbjva(renderRect, layer);
         }
-        this.m_rd.rbhmv(topRect);
+        this.m_rd.SetClipRect(topRect);
         this.rbjyv(xAxis, yMinView, yMaxView, dir, rangeInfo);
-        this.m_rd.rbhmv(topRect);
+        this.m_rd.SetClipRect(topRect);
         this.rbjzl(xAxis, yMinView, yMaxView, false, dir);
         // The last annotation pass draws annotations marked to render behind the axes but not
         // behind series, so they sit above the series.
@@ -173,7 +173,7 @@ namespace ElvaRo.WPF.Charting
         this.rbjkn(builder.ToString());
       }
       // An empty rectangle clears the clip before the margins are restored.
-      this.m_rd.rbhmv(RectangleRD.Empty);
+      this.m_rd.SetClipRect(RectangleRD.Empty);
       this.rbixd = savedOffset;
       this.rbjex = savedMarginLeft;
       this.rbjez = savedMarginRight;
@@ -264,7 +264,7 @@ namespace ElvaRo.WPF.Charting
 
       float f_int = this.rbjtp();
       bool b_Reversed = aa_EventData.m_bReversed;
-      aa_This.m_rd.rbhnn(true);
+      aa_This.m_rd.EnableAntiAlias(true);
       // The shared batch buffer is reused across calls and is rebuilt only when its first
       // dimension differs from the list length.
       if (aa_This.rbjft == null || aa_This.rbjft.rbgyf.GetLength(0) != bb_Count)
@@ -318,7 +318,7 @@ namespace ElvaRo.WPF.Charting
             bb_fpsSegments[bc_i] = new float[4];
         }
       }
-      m_rd.rbrdx(a_Colors, bb_fpsSegments);
+      m_rd.UpdateColorOffsetAndFactorConstantBuffers(a_Colors, bb_fpsSegments);
       m_rd.rbrdy(ref geometry, bb_lfpsYCoords, bb_fpsSegmentsGroupToGPU,
         bb_lfpsXYWithMinMaxLines, rbjft);
       for (int bc_i = 0; bc_i < bb_Count; bc_i++)
@@ -369,7 +369,7 @@ namespace ElvaRo.WPF.Charting
                         #region CalculateStencilMask
                         if (render)
                         {
-                          m_rd.rbhmv(xRenderingRect);
+                          m_rd.SetClipRect(xRenderingRect);
                         }
                         #endregion CalculateStencilMask
 
@@ -382,7 +382,7 @@ namespace ElvaRo.WPF.Charting
                           pg_Geo = rbjue(a_Series, aa_dYMinView, aa_dYMaxView, rangeTop, rangeHeight);
                           if (render)
                           {
-                            m_rd.rbhmh(rbjad, 0);
+                            m_rd.ClearStencil(rbjad, 0);
                             m_rd.rbhmg(rbjem);
                             m_rd.rbhnq(pg_Geo);
                             global::ElvaRo.RenderingEngine.DrawData.rbiae(ref pg_Geo);
@@ -419,7 +419,7 @@ namespace ElvaRo.WPF.Charting
                         // only when clip areas were set.
                         if (render && a_Series.m_aClipAreas != null)
                         {
-                          m_rd.rbhmk();
+                          m_rd.DisableStencil();
                         }
                         #endregion RenderingOfSeries
                       }
@@ -440,8 +440,8 @@ namespace ElvaRo.WPF.Charting
       {
         m_rd.rbrdz(geometry, rbjft, -1);
       }
-      m_rd.rbhmv(RectangleRD.Empty);
-      m_rd.rbhnn(false);
+      m_rd.SetClipRect(RectangleRD.Empty);
+      m_rd.EnableAntiAlias(false);
       // The cull mode is put back to counter-clockwise after drawing.
       m_rd.rbhnr<Cull>(tavuz.rbglp, Cull.CounterClockwise);
     }
@@ -535,7 +535,7 @@ namespace ElvaRo.WPF.Charting
       }
       else
       {
-        m_rd.rbhnn(true);
+        m_rd.EnableAntiAlias(true);
       }
 
       // The preparation loop covers the whole list, and each series is filtered by the same
@@ -582,7 +582,7 @@ namespace ElvaRo.WPF.Charting
       }
       if (!aa_IsSelection)
       {
-        m_rd.rbrfl();
+        m_rd.PrepareRenderRectangles();
       }
       #endregion CalculateDataOfSeries
 
@@ -641,7 +641,7 @@ namespace ElvaRo.WPF.Charting
                       if (render)
                       {
                         if (!aa_IsSelection)
-                          m_rd.rbhmv(xRenderingRect);
+                          m_rd.SetClipRect(xRenderingRect);
                         else
                           rbjfx.rbhmv(xRenderingRect);
                       }
@@ -667,7 +667,7 @@ namespace ElvaRo.WPF.Charting
                         {
                           if (!aa_IsSelection)
                           {
-                            m_rd.rbhmh(rbjad, 0);
+                            m_rd.ClearStencil(rbjad, 0);
                             m_rd.rbhmg(rbjem);
                             m_rd.rbhnq(pg_Geo);
                           }
@@ -761,10 +761,10 @@ namespace ElvaRo.WPF.Charting
                             ref m_viewXY.rblub,
                             si
                             );
-                          m_rd.rbhmv(yAxisRenderingInfo);
-                          m_rd.rbhnn(false);
+                          m_rd.SetClipRect(yAxisRenderingInfo);
+                          m_rd.EnableAntiAlias(false);
                           if (aa_Series.m_aClipAreas != null)
-                            m_rd.rbhmk();
+                            m_rd.DisableStencil();
                         }
 
                         #region AxisHighlighting
@@ -811,8 +811,8 @@ namespace ElvaRo.WPF.Charting
       }
       else
       {
-        m_rd.rbhmv(RectangleRD.Empty);
-        m_rd.rbhnn(false);
+        m_rd.SetClipRect(RectangleRD.Empty);
+        m_rd.EnableAntiAlias(false);
         m_rd.rbhnr<Cull>(tavuz.rbglp, Cull.CounterClockwise);
       }
     }
@@ -832,7 +832,7 @@ namespace ElvaRo.WPF.Charting
         {
           xAxis.rbqim = this.rbjud(xAxis);
           RectangleRD segmentRect = new RectangleRD(xAxis.rbqim.Left, this.m_viewXY.rblum.SegmentTops[segmentIndex], xAxis.rbqim.Width, this.m_viewXY.rblum.SegmentBottoms[segmentIndex] - this.m_viewXY.rblum.SegmentTops[segmentIndex]);
-          this.m_rd.rbhmv(segmentRect);
+          this.m_rd.SetClipRect(segmentRect);
           clipSet = true;
         }
         // A non-null list always passes the count check, so an empty list draws nothing, while a
@@ -852,7 +852,7 @@ namespace ElvaRo.WPF.Charting
         }
         if (clipSet)
         {
-          this.m_rd.rbhmv(RectangleRD.Empty);
+          this.m_rd.SetClipRect(RectangleRD.Empty);
         }
       }
     }

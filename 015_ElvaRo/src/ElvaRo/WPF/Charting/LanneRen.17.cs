@@ -605,7 +605,7 @@ namespace ElvaRo.WPF.Charting
                                     // titles are drawn elsewhere.
                                     if (!isAreaTitle && placement != tawat.rbhvz)
                                     {
-                                        m_rd.rbhmu();
+                                        m_rd.GetClipRect();
                                         // The clip for segment-limited series is the plot's full
                                         // width but only this axis's segment height.
                                         RectangleRD segmentClip = new RectangleRD(this.m_viewXY.rblup.X, segmentTop, this.m_viewXY.rblup.Width, segmentHeight);
@@ -828,7 +828,7 @@ namespace ElvaRo.WPF.Charting
             {
                 // The value saved here is passed back to rbhmv at line 720. This way the
                 // per-segment clips set in the loop do not leak into the drawing that follows.
-                RectangleRD previousClip = m_rd.rbhmu();
+                RectangleRD previousClip = m_rd.GetClipRect();
                 foreach (global::ElvaRo.RenderingDefinitions.BatchTextDrawItem renderObject in stackSegmentTitles)
                 {
                     // The series is recovered from the title object's owner. If it is not a
@@ -845,21 +845,21 @@ namespace ElvaRo.WPF.Charting
                         {
                             titleSeries.rbkqf.GetGraphSegmentTopAndHeight(out top, out height);
                         }
-                        m_rd.rbhmv(new RectangleRD(this.m_viewXY.rblup.X, top, this.m_viewXY.rblup.Width, height));
+                        m_rd.SetClipRect(new RectangleRD(this.m_viewXY.rblup.X, top, this.m_viewXY.rblup.Width, height));
                         m_rd.rbhmt(renderObject);
                     }
                 }
-                m_rd.rbhmv(previousClip);
+                m_rd.SetClipRect(previousClip);
                 stackSegmentTitles.DisposeAllAndClear();
             }
             if (insideMarginTitles.Count > 0)
             {
                 // Margin-limited titles are drawn with one shared plot-area clip, and the saved
                 // clip is passed back to rbhmv afterwards.
-                RectangleRD savedClip = m_rd.rbhmu();
-                m_rd.rbhmv(this.m_viewXY.rblup);
+                RectangleRD savedClip = m_rd.GetClipRect();
+                m_rd.SetClipRect(this.m_viewXY.rblup);
                 m_rd.rbhmr(insideMarginTitles, false);
-                m_rd.rbhmv(savedClip);
+                m_rd.SetClipRect(savedClip);
                 insideMarginTitles.DisposeAllAndClear();
             }
         }

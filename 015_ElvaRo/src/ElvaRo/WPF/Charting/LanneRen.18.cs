@@ -36,8 +36,8 @@ namespace ElvaRo.WPF.Charting
                 }
                 // Saves the current drawing area so it can be restored once the title commands
                 // have been rendered.
-                RectangleRD rdDrawingArea = m_rd.rbhmu();
-                m_rd.rbhmv(ElvaRo.RenderingDefinitions.RectangleRD.Empty);
+                RectangleRD rdDrawingArea = m_rd.GetClipRect();
+                m_rd.SetClipRect(ElvaRo.RenderingDefinitions.RectangleRD.Empty);
                 if (m_title != null)
                 {
                     // Clears the stored title rectangle before recalculating, so a stale rectangle
@@ -143,7 +143,7 @@ namespace ElvaRo.WPF.Charting
                 listPaintCommands.Add(titleCommand);
                 // The drawing area is cleared again because the shadow and highlight helpers above
                 // may have changed it.
-                m_rd.rbhmv(RectangleRD.Empty);
+                m_rd.SetClipRect(RectangleRD.Empty);
                 m_rd.rbhmr(listPaintCommands, false);
 
                 // Each paint command is disposed after rendering, because a new list is built on
@@ -154,7 +154,7 @@ namespace ElvaRo.WPF.Charting
                 }
 
                 //restore the drawing area
-                m_rd.rbhmv(rdDrawingArea);
+                m_rd.SetClipRect(rdDrawingArea);
             }
         }
 
@@ -211,12 +211,12 @@ namespace ElvaRo.WPF.Charting
                 this.rbiwq = objCachePad;
 
                 // Draws the calculated series titles
-                RenderingDefinitions.RectangleRD rectangleRD = m_rd.rbhmu();
+                RenderingDefinitions.RectangleRD rectangleRD = m_rd.GetClipRect();
                 // Series titles are drawn clipped to the area given by rblup. The previous drawing
                 // area is restored afterwards.
-                m_rd.rbhmv(m_viewXY.rblup);
+                m_rd.SetClipRect(m_viewXY.rblup);
                 m_viewXY.m_autoLabelLocator.rblrd();
-                m_rd.rbhmv(rectangleRD);
+                m_rd.SetClipRect(rectangleRD);
             }
         }
 
@@ -262,8 +262,8 @@ namespace ElvaRo.WPF.Charting
                       }
                       if (label.m_bLimitInsideGraphMargins)
                       {
-                          rdDrawingArea = m_rd.rbhmu();
-                          m_rd.rbhmv(rdClippingArea);
+                          rdDrawingArea = m_rd.GetClipRect();
+                          m_rd.SetClipRect(rdClippingArea);
                       }
 
                       PointFloat anchor = new PointFloat((float)label.m_pnAnchor.m_dX, (float)label.m_pnAnchor.m_dY);
@@ -328,11 +328,11 @@ namespace ElvaRo.WPF.Charting
                               // the label box alone is used.
                               if (label.m_bLimitInsideGraphMargins)
                               {
-                                  m_rd.rbhmv(RectangleRD.rbgwu(m_rd.rbhmu(), rdClientRect));
+                                  m_rd.SetClipRect(RectangleRD.rbgwu(m_rd.GetClipRect(), rdClientRect));
                               }
                               else
                               {
-                                  m_rd.rbhmv(rdClientRect);
+                                  m_rd.SetClipRect(rdClientRect);
                               }
                           }
 
@@ -380,7 +380,7 @@ namespace ElvaRo.WPF.Charting
                       // drawing area is reset to Empty rather than to a previously saved area.
                       if (label.m_bLimitInsideGraphMargins|cutingRectRequired)
                       {
-                          m_rd.rbhmv(rdDrawingArea);
+                          m_rd.SetClipRect(rdDrawingArea);
                       }
                   
               }

@@ -219,7 +219,7 @@ namespace ElvaRo.WPF.Charting
                 }
                 // The white fill is built into fill.rbivf before the main brush goes into
                 // fill.rbivd.
-                m_rd.rbhmh(rbjad, 0);
+                m_rd.ClearStencil(rbjad, 0);
                 m_rd.rbhmg(fill.rbivf);
             }
             float a, b;
@@ -354,7 +354,7 @@ namespace ElvaRo.WPF.Charting
             // This runs only when the white-fill steps at the start ran, so the two stay paired.
             if (displayWholeDirectXSurface)
             {
-                m_rd.rbhmk();
+                m_rd.DisableStencil();
             }
         }
 
@@ -406,7 +406,7 @@ namespace ElvaRo.WPF.Charting
                         m_rd.rbrak(cWhiteFill, 0, Math.PI * 2, 0, 0, m / 2, fill.m_color, fill.rbive, m / 2 + 1, ref helper30, ref helper31, ref fill.rbivf);
                     }
                 }
-                m_rd.rbhmh(rbjad, 0);
+                m_rd.ClearStencil(rbjad, 0);
                 m_rd.rbhmg(fill.rbivf);
             }
 
@@ -522,7 +522,7 @@ namespace ElvaRo.WPF.Charting
             }
             if (displayWholeDirectXSurface)
             {
-                m_rd.rbhmk();
+                m_rd.DisableStencil();
             }
         }
 

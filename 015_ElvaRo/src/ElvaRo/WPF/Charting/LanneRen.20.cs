@@ -206,9 +206,9 @@ namespace ElvaRo.WPF.Charting {
                 if (layout == YAxesLayout.Stacked || layout == YAxesLayout.Segmented) {
                     ElvaRo.RenderingDefinitions.RectangleRD segmentArea = new ElvaRo.RenderingDefinitions.RectangleRD(graphArea.Left, segmentTop, graphArea.Width, segmentHeight);
                     graphArea.rbgwu(segmentArea);
-                    m_rd.rbhmv(segmentArea);
-                } else m_rd.rbhmv(graphArea);
-            } else m_rd.rbhmv(graphArea);
+                    m_rd.SetClipRect(segmentArea);
+                } else m_rd.SetClipRect(graphArea);
+            } else m_rd.SetClipRect(graphArea);
             setIndex = series.rbnps();
             if (viewportIndex == 0) {
                 // The up and down geometries are drawn first, so the candle bodies drawn after
@@ -344,7 +344,7 @@ namespace ElvaRo.WPF.Charting {
                                 // state or highlight mode differs from before, so it is rebuilt
                                 // with the right colour and width.
                                 if (line.rbkpi != Highlight.None && line.m_mouseHighlight != Highlight.None || line.rbkpi != line.rbkpj || line.IsHighlighted()) global::ElvaRo.RenderingEngine.DrawData.rbiae(ref line.rbnfn);
-                                m_rd.rbhnn(line.m_lineStyle.m_enumAntiAliasing == LineAntialias.Normal);
+                                m_rd.EnableAntiAlias(line.m_lineStyle.m_enumAntiAliasing == LineAntialias.Normal);
                                 float gap = -1;
                                 bool reversed = xAxis.m_bReversed;
                                 if (0 <= xAxis.rbqiv.rbkzs) gap = (float)xAxis.rbqjd[xAxis.rbqiv.rbkzs].m_dGap;
@@ -419,20 +419,20 @@ namespace ElvaRo.WPF.Charting {
                                     if (layout == YAxesLayout.Stacked || layout == YAxesLayout.Segmented) {
                                         ElvaRo.RenderingDefinitions.RectangleRD segmentRect = new ElvaRo.RenderingDefinitions.RectangleRD(clipRect.Left, segmentTop, clipRect.Width, segmentHeight);
                                         segmentRect.rbgwu(graphArea);
-                                        m_rd.rbhmv(segmentRect);
-                                    } else m_rd.rbhmv(clipRect);
-                                } else m_rd.rbhmv(clipRect);
+                                        m_rd.SetClipRect(segmentRect);
+                                    } else m_rd.SetClipRect(clipRect);
+                                } else m_rd.SetClipRect(clipRect);
                                 // Clip areas are applied through a temporary geometry clip. It is
                                 // released right after being set and is popped after the draw.
                                 if (line.m_aClipAreas != null) {
-                                    m_rd.rbhmh(rbjad, 0);
+                                    m_rd.ClearStencil(rbjad, 0);
                                     m_rd.rbhmg(rbjem);
                                     global::ElvaRo.RenderingEngine.DrawData clipGeometry = rbjue(line, xAxis.m_dMinimum, xAxis.m_dMaximum, segmentTop, segmentHeight);
                                     m_rd.rbhnq(clipGeometry);
                                     global::ElvaRo.RenderingEngine.DrawData.rbgkz(clipGeometry);
                                 } else line.rbnxj = null;
                                 m_rd.rbhme(line.rbnfn);
-                                if (line.m_aClipAreas != null) m_rd.rbhmk();
+                                if (line.m_aClipAreas != null) m_rd.DisableStencil();
                                 // The geometry is dropped after drawing while scrolling, because
                                 // the next frame needs different horizontal limits.
                                 if (scrolling) global::ElvaRo.RenderingEngine.DrawData.rbiae(ref line.rbnfn);
@@ -441,7 +441,7 @@ namespace ElvaRo.WPF.Charting {
                     }
                 }
             }
-            m_rd.rbhnn(previousAntialiasing);
+            m_rd.EnableAntiAlias(previousAntialiasing);
         }
         /**
          * 	<summary>

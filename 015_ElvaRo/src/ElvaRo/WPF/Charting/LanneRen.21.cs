@@ -252,7 +252,7 @@ namespace ElvaRo.WPF.Charting {
         /// </summary>
         private void RenderFillRectangles(System.Collections.Generic.List<ElvaRo.RenderingDefinitions.RectangleRD> rects, System.Collections.Generic.List<Fill> fills, double angle, float borderWidth, ElvaRo.RenderingDefinitions.ColorRD borderColor, bool layered) {
             int count = rects.Count;
-            ElvaRo.RenderingDefinitions.RectangleRD clip = m_rd.rbhmu();
+            ElvaRo.RenderingDefinitions.RectangleRD clip = m_rd.GetClipRect();
             float clipLeft = clip.Left;
             float clipTop = clip.Top;
             float clipRight = clip.Right;
@@ -488,24 +488,24 @@ namespace ElvaRo.WPF.Charting {
                     rbjvw(titleRect, new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f), title.m_fill, title.m_bLimitInsideGraphMargins, m_viewXY.rblup, title.m_dAngle, title.m_border.m_style, (float)title.m_border.m_dWidth, title.m_border.m_color1, title.m_border.m_color2, false);
                     // The current clip is saved so it can be restored once the title has been
                     // drawn.
-                    ElvaRo.RenderingDefinitions.RectangleRD previousClip = m_rd.rbhmu();
+                    ElvaRo.RenderingDefinitions.RectangleRD previousClip = m_rd.GetClipRect();
                     if (title.m_bLimitInsideGraphMargins) {
                         ElvaRo.RenderingDefinitions.RectangleRD graphArea = m_viewXY.rbluo;
                         if (band.m_enumBinding == AxisBinding.YAxis) {
-                            m_rd.rbhmv(graphArea);
+                            m_rd.SetClipRect(graphArea);
                         } else {
-                            m_rd.rbhmv(new ElvaRo.RenderingDefinitions.RectangleRD(graphRect.X, graphArea.Y, graphRect.Width, graphArea.Height));
+                            m_rd.SetClipRect(new ElvaRo.RenderingDefinitions.RectangleRD(graphRect.X, graphArea.Y, graphRect.Width, graphArea.Height));
                         }
                     } else if (band.m_enumBinding == AxisBinding.XAxis) {
-                        m_rd.rbhmv(new ElvaRo.RenderingDefinitions.RectangleRD(graphRect.X, 0f, graphRect.Width, (float)rbixc));
+                        m_rd.SetClipRect(new ElvaRo.RenderingDefinitions.RectangleRD(graphRect.X, 0f, graphRect.Width, (float)rbixc));
                     } else {
                         // An empty rectangle is passed as the clip for a Y-bound title that is not
                         // limited to the graph margins.
-                        m_rd.rbhmv(ElvaRo.RenderingDefinitions.RectangleRD.Empty);
+                        m_rd.SetClipRect(ElvaRo.RenderingDefinitions.RectangleRD.Empty);
                     }
                     m_rd.rbhmr(items, false);
                     m_viewXY.rblui.AddRange(items);
-                    m_rd.rbhmv(previousClip);
+                    m_rd.SetClipRect(previousClip);
                 } else {
                     rbkbs(titleRect, new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f), title.m_fill, title.m_bLimitInsideGraphMargins, m_viewXY.rblup, title.m_dAngle, title.m_border.m_style, (float)title.m_border.m_dWidth, title.m_border.m_color1, title.m_border.m_color2);
                     ElvaRo.RenderingDefinitions.RectangleRD previousClip = rbjfx.rbhmu();

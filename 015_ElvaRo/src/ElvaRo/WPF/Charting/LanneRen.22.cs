@@ -37,7 +37,7 @@ namespace ElvaRo.WPF.Charting
 			}
 			// Read once before any axis is drawn and written back after each series, so every
 			// series starts from the same clip.
-			RectangleRD prevClip = m_rd.rbhmu();
+			RectangleRD prevClip = m_rd.GetClipRect();
 			// Render bar series separately on every vertical axis (YAxis).
 			var viewYCount = m_viewXY.m_listYAxes != null ? m_viewXY.m_listYAxes.Count : 0;
 
@@ -142,7 +142,7 @@ namespace ElvaRo.WPF.Charting
 					if (bClippingEnabled)
 					{
 						barSeriesRg = rbjue(barSeries, dSegmentMinimum, dSegmentMaximum, fStackingGraphPartTop, fStackingGraphPartHeight);
-						m_rd.rbhmh(rbjad, 0);
+						m_rd.ClearStencil(rbjad, 0);
 						m_rd.rbhmg(rbjem);
 					}
 					else
@@ -152,7 +152,7 @@ namespace ElvaRo.WPF.Charting
 					if (barSeries.m_shadow.m_bVisible)
 					{
 						// Inner bar location (by default) - used to draw shadows.
-						m_rd.rbhmv(rectGraphBounds);
+						m_rd.SetClipRect(rectGraphBounds);
 
 						// This return leaves the whole method, not just this series, so later
 						// series, the fill and label passes and any remaining vertical axes are
@@ -205,7 +205,7 @@ namespace ElvaRo.WPF.Charting
 								// height and then combined with the graph bounds through rbgwu.
 								RectangleRD rSeriesClipping = new RectangleRD(rectGraphBounds.Left, fStackingGraphPartTop, rectGraphBounds.Width, fStackingGraphPartHeight);
 								rSeriesClipping.rbgwu(rectGraphBounds);
-								m_rd.rbhmv(rSeriesClipping);
+								m_rd.SetClipRect(rSeriesClipping);
 
 								if (bClippingEnabled)
 								{
@@ -217,7 +217,7 @@ namespace ElvaRo.WPF.Charting
 							}
 							else
 							{
-								m_rd.rbhmv(rectGraphBounds);
+								m_rd.SetClipRect(rectGraphBounds);
 								if(bClippingEnabled)
 								{
 									global::ElvaRo.RenderingEngine.DrawData rgStackSegM = m_rd.rbrac(new RectangleRD[] { rectGraphBounds }, ColorRD.White, ColorRD.White, global::tavvs.rbfla, 0, ColorRD.White);
@@ -229,7 +229,7 @@ namespace ElvaRo.WPF.Charting
 						} // barSeries.m_bLimitYToStackSegment
 						else
 						{
-							m_rd.rbhmv(rectGraphBounds);
+							m_rd.SetClipRect(rectGraphBounds);
 							if(bClippingEnabled)
 							{
 								global::ElvaRo.RenderingEngine.DrawData rgStackSegM = m_rd.rbrac(new RectangleRD[] { rectGraphBounds }, ColorRD.White, ColorRD.White, global::tavvs.rbfla, 0, ColorRD.White);
@@ -240,7 +240,7 @@ namespace ElvaRo.WPF.Charting
 						}
 
 						m_rd.rbhme(barSeries.rbncc);
-						m_rd.rbhmv(prevClip);
+						m_rd.SetClipRect(prevClip);
 					}
 					else
 					{
@@ -251,7 +251,7 @@ namespace ElvaRo.WPF.Charting
 					// Called only in the clipping case, matching the rbhmh call made earlier in
 					// that case.
 					if(bClippingEnabled)
-						m_rd.rbhmk();
+						m_rd.DisableStencil();
 					global::ElvaRo.RenderingEngine.DrawData.rbgkz(barSeriesRg);
 				}
 
@@ -288,7 +288,7 @@ namespace ElvaRo.WPF.Charting
 							&& barSeries.m_fill.m_bitmapFill.rbijy != null
 							&& !(barSeries.m_fill.m_bitmapFill.rbfbk >= 0 && !m_rd.rbfzx(barSeries.m_fill.m_bitmapFill.rbfbk)))
 						{
-							barSeries.m_fill.m_bitmapFill.rbfbk = m_rd.rbesd(barSeries.m_fill.m_bitmapFill.rbikd, barSeries.m_fill.m_bitmapFill.m_iImageAlpha);
+							barSeries.m_fill.m_bitmapFill.rbfbk = m_rd.CreateTexture(barSeries.m_fill.m_bitmapFill.rbikd, barSeries.m_fill.m_bitmapFill.m_iImageAlpha);
 						}
 
 						// Extend fill color array to bar count - single color is used for all bars.
@@ -383,10 +383,10 @@ namespace ElvaRo.WPF.Charting
 							{
 								RectangleRD crop = new RectangleRD(rectGraphBounds.Left, fStackingGraphPartTop, rectGraphBounds.Width, fStackingGraphPartHeight);
 								crop.rbgwu(rectGraphBounds);
-								m_rd.rbhmv(crop);
+								m_rd.SetClipRect(crop);
 								if (bClippingEnabled)
 								{
-									m_rd.rbhmh(rbjad, 0);
+									m_rd.ClearStencil(rbjad, 0);
 									global::ElvaRo.RenderingEngine.DrawData rg = m_rd.rbrac(
 									barSeries.rbncd.m_rectangles.ToArray(),
 									ColorRD.White, // Not used when fill is disabled
@@ -401,10 +401,10 @@ namespace ElvaRo.WPF.Charting
 							}
 							else
 							{
-								m_rd.rbhmv(rectGraphBounds);
+								m_rd.SetClipRect(rectGraphBounds);
 								if (bClippingEnabled)
 								{
-									m_rd.rbhmh(rbjad, 0);
+									m_rd.ClearStencil(rbjad, 0);
 									global::ElvaRo.RenderingEngine.DrawData rg = m_rd.rbrac(
 									barSeries.rbncd.m_rectangles.ToArray(),
 									ColorRD.White, // Not used when fill is disabled
@@ -420,10 +420,10 @@ namespace ElvaRo.WPF.Charting
 						}// barSeries.m_bLimitYToStackSegment
 						else
 						{
-							m_rd.rbhmv(rectGraphBounds);
+							m_rd.SetClipRect(rectGraphBounds);
 							if(bClippingEnabled)
 							{
-								m_rd.rbhmh(rbjad, 0);
+								m_rd.ClearStencil(rbjad, 0);
 								global::ElvaRo.RenderingEngine.DrawData rg = m_rd.rbrac(
 								barSeries.rbncd.m_rectangles.ToArray(),
 								ColorRD.White,
@@ -441,7 +441,7 @@ namespace ElvaRo.WPF.Charting
 							(float)barSeries.m_dBorderWidth, barSeries.rbkqy, bClippingEnabled);
 
 						if (bClippingEnabled)
-							m_rd.rbhmk();
+							m_rd.DisableStencil();
 
 						if (temp_grads != null)
 						{
@@ -471,7 +471,7 @@ namespace ElvaRo.WPF.Charting
 					global::ElvaRo.RenderingEngine.DrawData.rbgkz(barSeriesRg);
 
 
-					m_rd.rbhmv(RectangleRD.Empty);
+					m_rd.SetClipRect(RectangleRD.Empty);
 					// Render bar series' labels.
 					for (Int32 iLabelIndex = 0; iLabelIndex < barDataCount; iLabelIndex++)
 					{
@@ -689,11 +689,11 @@ namespace ElvaRo.WPF.Charting
 							RectangleRD prevClip0 = RectangleRD.Empty;
 							if (bStacking0)
 							{
-								prevClip0 = m_rd.rbhmu();
-								m_rd.rbhmv(RectangleRD.Empty);
+								prevClip0 = m_rd.GetClipRect();
+								m_rd.SetClipRect(RectangleRD.Empty);
 							}
 							else
-								m_rd.rbhmv(rectGraphBounds);
+								m_rd.SetClipRect(rectGraphBounds);
 
 							// Render label.
 							List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> listRenderDataMap1 = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
@@ -747,7 +747,7 @@ namespace ElvaRo.WPF.Charting
 										if (yAxesLayout == YAxesLayout.Stacked || yAxesLayout == YAxesLayout.Segmented)
 										{
 											RectangleRD rSeriesClipping = new RectangleRD(rectGraphBounds.Left, fStackingGraphPartTop, rectGraphBounds.Width, fStackingGraphPartHeight);
-											m_rd.rbhmv(rSeriesClipping);
+											m_rd.SetClipRect(rSeriesClipping);
 										}
 									}
 
@@ -784,29 +784,29 @@ namespace ElvaRo.WPF.Charting
 										{
 											RectangleRD rSeriesClipping = new RectangleRD(rectGraphBounds.Left, fStackingGraphPartTop, rectGraphBounds.Width, fStackingGraphPartHeight);
 											rSeriesClipping.rbgwu(rectGraphBounds);
-											m_rd.rbhmv(rSeriesClipping);
+											m_rd.SetClipRect(rSeriesClipping);
 										}
 										else
 										{
-											if (barSeries.m_labelStyle.m_bOutside) m_rd.rbhmv(RectangleRD.Empty);
+											if (barSeries.m_labelStyle.m_bOutside) m_rd.SetClipRect(RectangleRD.Empty);
 										}
 									}
 									else
 									{
-										if (barSeries.m_labelStyle.m_bOutside) m_rd.rbhmv(RectangleRD.Empty);
+										if (barSeries.m_labelStyle.m_bOutside) m_rd.SetClipRect(RectangleRD.Empty);
 									}
 									m_rd.rbhmr(listRenderDataMap1, false);
 								}
 							}
 							if (bStacking0)
 							{
-								m_rd.rbhmv(prevClip0);
+								m_rd.SetClipRect(prevClip0);
 							}
 						}
 					}
 
 					// Restore clipping -> render whole area.
-					m_rd.rbhmv(prevClip);
+					m_rd.SetClipRect(prevClip);
 				}
 
 				// Render the deferred bar series' labels.
@@ -830,7 +830,7 @@ namespace ElvaRo.WPF.Charting
 						if (bClippingEnabled)
 						{
 							rg = rbjue(barSeriesForLabels, dSegmentMinimum, dSegmentMaximum, fStackingGraphPartTop, fStackingGraphPartHeight);
-							m_rd.rbhmh(rbjad, 0);
+							m_rd.ClearStencil(rbjad, 0);
 							m_rd.rbhmg(rbjem);
 							m_rd.rbhnq(rg);
 						}
@@ -843,16 +843,16 @@ namespace ElvaRo.WPF.Charting
 							if (yAxesLayout == YAxesLayout.Stacked || yAxesLayout == YAxesLayout.Segmented)
 							{
 								RectangleRD rInternal = new RectangleRD(rectGraphBounds.Left, fStackingGraphPartTop, rectGraphBounds.Width, fStackingGraphPartHeight);
-								m_rd.rbhmv(rInternal);
+								m_rd.SetClipRect(rInternal);
 							}
 							else
 							{
-								m_rd.rbhmv(rectInternal);
+								m_rd.SetClipRect(rectInternal);
 							}
 						}
 						else
 						{
-							m_rd.rbhmv(rectInternal);
+							m_rd.SetClipRect(rectInternal);
 						}
 						// rg is released after being passed to rbhnq, before the label is drawn.
 						global::ElvaRo.RenderingEngine.DrawData.rbgkz(rg);
@@ -878,16 +878,16 @@ namespace ElvaRo.WPF.Charting
 							{
 								RectangleRD rSeriesClipping = new RectangleRD(rectGraphBounds.Left, fStackingGraphPartTop, rectGraphBounds.Width, fStackingGraphPartHeight);
 								rSeriesClipping.rbgwu(rectGraphBounds);
-								m_rd.rbhmv(rSeriesClipping);
+								m_rd.SetClipRect(rSeriesClipping);
 							}
 							else
 							{
-								m_rd.rbhmv(rectGraphBounds);
+								m_rd.SetClipRect(rectGraphBounds);
 							}
 						}
 						else
 						{
-							m_rd.rbhmv(rectGraphBounds);
+							m_rd.SetClipRect(rectGraphBounds);
 						}
 
 
@@ -898,11 +898,11 @@ namespace ElvaRo.WPF.Charting
 						// was placed.
 						if (l0)
 						{
-							m_rd.rbhmv(rectInternal);
+							m_rd.SetClipRect(rectInternal);
 						}
 
 						if (bClippingEnabled)
-							m_rd.rbhmk();
+							m_rd.DisableStencil();
 					}
 				}
 			}

@@ -52,10 +52,10 @@ namespace ElvaRo.WPF.Charting
                             // Each cached icon is drawn inside the legend clip, and the caller's
                             // clip is restored afterwards so drawing that follows is not affected.
                             // Nothing is drawn when the clip is empty.
-                            RectangleRD previousClip = m_rd.rbhmu();
-                            m_rd.rbhmv(lineClip);
+                            RectangleRD previousClip = m_rd.GetClipRect();
+                            m_rd.SetClipRect(lineClip);
                             m_rd.rbhme(pointLineSeries.rbnek);
-                            m_rd.rbhmv(previousClip);
+                            m_rd.SetClipRect(previousClip);
                         }
                     }
                     if (pointLineSeries.m_bPointsVisible)
@@ -67,7 +67,7 @@ namespace ElvaRo.WPF.Charting
                             // bitmap has been disposed
                             if (pointLineSeries.m_pointStyle.rbkrd < 0 || m_rd.rbfzx(pointLineSeries.m_pointStyle.rbkrd))
                             {
-                                pointLineSeries.m_pointStyle.rbkrd = m_rd.rbesd(pointLineSeries.m_pointStyle.rbikd, pointLineSeries.m_pointStyle.m_iBitmapAlphaLevel);
+                                pointLineSeries.m_pointStyle.rbkrd = m_rd.CreateTexture(pointLineSeries.m_pointStyle.rbikd, pointLineSeries.m_pointStyle.m_iBitmapAlphaLevel);
                             }
                         }
                         if (pointLineSeries.rbnum == null || legendBox.rbkqd || recreate)
@@ -123,7 +123,7 @@ namespace ElvaRo.WPF.Charting
                             // just before the geometry is built.
                             if (pointLineSeries.m_pointStyle.m_enumShape == Shape.Bitmap && pointLineSeries.m_pointStyle.rbkrd < 0)
                             {
-                                pointLineSeries.m_pointStyle.rbkrd = m_rd.rbesd(pointLineSeries.m_pointStyle.rbikd, pointLineSeries.m_pointStyle.m_iBitmapAlphaLevel);
+                                pointLineSeries.m_pointStyle.rbkrd = m_rd.CreateTexture(pointLineSeries.m_pointStyle.rbikd, pointLineSeries.m_pointStyle.m_iBitmapAlphaLevel);
                             }
                             // The marker is placed at the horizontal centre of the icon on the
                             // icon's middle row.
@@ -136,15 +136,15 @@ namespace ElvaRo.WPF.Charting
                         RectangleRD pointClip = rbjze(legendBox, false);
                         if (pointClip.Width > 0 && pointClip.Height > 0)
                         {
-                            RectangleRD previousClip = m_rd.rbhmu();
+                            RectangleRD previousClip = m_rd.GetClipRect();
                             // Points are always drawn anti-aliased in the icon, and the renderer's
                             // previous setting is put back afterwards.
                             bool previousAntiAliasing = m_rd.rbhnm();
-                            m_rd.rbhnn(true);
-                            m_rd.rbhmv(pointClip);
+                            m_rd.EnableAntiAlias(true);
+                            m_rd.SetClipRect(pointClip);
                             m_rd.rbhme(pointLineSeries.rbnum);
-                            m_rd.rbhmv(previousClip);
-                            m_rd.rbhnn(previousAntiAliasing);
+                            m_rd.SetClipRect(previousClip);
+                            m_rd.EnableAntiAlias(previousAntiAliasing);
                         }                        
                     }
                 }
@@ -164,10 +164,10 @@ namespace ElvaRo.WPF.Charting
                         RectangleRD blockClip = rbjze(legendBox, false);
                         if (blockClip.Width > 0 && blockClip.Height > 0)
                         {
-                            RectangleRD previousClip = m_rd.rbhmu();
-                            m_rd.rbhmv(blockClip);
+                            RectangleRD previousClip = m_rd.GetClipRect();
+                            m_rd.SetClipRect(blockClip);
                             m_rd.rbhme(blockSeries.rbnek);
-                            m_rd.rbhmv(previousClip);
+                            m_rd.SetClipRect(previousClip);
                         }
                     }
                 }
@@ -192,10 +192,10 @@ namespace ElvaRo.WPF.Charting
                     RectangleRD collectionClip = rbjze(legendBox, false);
                     if (collectionClip.Width > 0 && collectionClip.Height > 0)
                     {
-                        RectangleRD previousClip = m_rd.rbhmu();
-                        m_rd.rbhmv(collectionClip);
+                        RectangleRD previousClip = m_rd.GetClipRect();
+                        m_rd.SetClipRect(collectionClip);
                         m_rd.rbhme(lineCollection.rbnga);
-                        m_rd.rbhmv(previousClip);
+                        m_rd.SetClipRect(previousClip);
                     }
                 }
                 else if (series is ConstantLine)
@@ -222,10 +222,10 @@ namespace ElvaRo.WPF.Charting
                     RectangleRD constantLineClip = rbjze(legendBox, false);
                     if (constantLineClip.Width > 0 && constantLineClip.Height > 0)
                     {
-                        RectangleRD previousClip = m_rd.rbhmu();
-                        m_rd.rbhmv(constantLineClip);
+                        RectangleRD previousClip = m_rd.GetClipRect();
+                        m_rd.SetClipRect(constantLineClip);
                         m_rd.rbhme(constantLine.rbnek);
-                        m_rd.rbhmv(previousClip);
+                        m_rd.SetClipRect(previousClip);
                     }
                 }
                 else if (series is BarSeries)
@@ -268,19 +268,19 @@ namespace ElvaRo.WPF.Charting
                         // along the left edge for horizontal bars.
                         if (m_viewXY.BarViewOptions.Orientation == BarsOrientation.Vertical)
                         {
-                            RectangleRD previousClip = m_rd.rbhmu();
+                            RectangleRD previousClip = m_rd.GetClipRect();
                             RectangleRD legendClip = rbjze(legendBox, false);
-                            m_rd.rbhmv(legendClip);
-                            m_rd.rbhmw(new RectangleRD(iconX, checkBoxY + checkBoxSize - 2, iconWidth, 2), ColorRD.Black);
-                            m_rd.rbhmv(previousClip);
+                            m_rd.SetClipRect(legendClip);
+                            m_rd.DrawRect(new RectangleRD(iconX, checkBoxY + checkBoxSize - 2, iconWidth, 2), ColorRD.Black);
+                            m_rd.SetClipRect(previousClip);
                         }
                         else
                         {
-                            RectangleRD previousClip = m_rd.rbhmu();
+                            RectangleRD previousClip = m_rd.GetClipRect();
                             RectangleRD legendClip = rbjze(legendBox, false);
-                            m_rd.rbhmv(legendClip);
-                            m_rd.rbhmw(new RectangleRD(iconX + 1, checkBoxY - (iconWidth - checkBoxSize) / 2, 2, iconWidth), ColorRD.Black);
-                            m_rd.rbhmv(previousClip);
+                            m_rd.SetClipRect(legendClip);
+                            m_rd.DrawRect(new RectangleRD(iconX + 1, checkBoxY - (iconWidth - checkBoxSize) / 2, 2, iconWidth), ColorRD.Black);
+                            m_rd.SetClipRect(previousClip);
                         }
                     }
                 }
@@ -335,14 +335,14 @@ namespace ElvaRo.WPF.Charting
                             RectangleRD stickRect = new RectangleRD(iconX + iconWidth / 4 - stockSeries.m_iStickWidth / 2 - 1, checkBoxY - 2, stockSeries.m_iStickWidth, iconHeight - 1);
                             if (rbjzd(legendBox, ref stickRect, false))
                             {
-                                m_rd.rbhmw(stickRect, stockSeries.rbnyq);
+                                m_rd.DrawRect(stickRect, stockSeries.rbnyq);
                             }
                             rbjvv(new RectangleRD(iconX, iconY - iconHeight / 3 - 1, bodyWidth, 3 * iconHeight / 4), stockSeries.rbnyu, true, iconRect);
 
                             stickRect = new RectangleRD(iconX + iconWidth - iconWidth / 4 - stockSeries.m_iStickWidth / 2 - 1, checkBoxY - 2, stockSeries.m_iStickWidth, iconHeight - 1);
                             if (rbjzd(legendBox, ref stickRect, false))
                             {
-                                m_rd.rbhmw(stickRect, stockSeries.rbnyr);
+                                m_rd.DrawRect(stickRect, stockSeries.rbnyr);
                             }
                             rbjvv(new RectangleRD(iconX + iconWidth / 2, iconY - iconHeight / 3 - 1, bodyWidth, 3 * iconHeight / 4), stockSeries.rbnyv, true, iconRect);
                         }
@@ -355,31 +355,31 @@ namespace ElvaRo.WPF.Charting
                             RectangleRD stickRect = new RectangleRD(stickX, checkBoxY - 2, 2, iconHeight - 1);
                             if (rbjzd(legendBox, ref stickRect, false))
                             {
-                                m_rd.rbhmw(stickRect, stockSeries.rbnyq);
+                                m_rd.DrawRect(stickRect, stockSeries.rbnyq);
                             }
                             global::ElvaRo.RenderingEngine.DrawData ticks = m_rd.rbqyq(new PointFloat[] { new PointFloat(stickX - 3, checkBoxY + iconHeight - 6), new PointFloat(stickX, checkBoxY + iconHeight - 6),
                                 new PointFloat(stickX+1, checkBoxY +  9), new PointFloat(stickX + 5, checkBoxY + 9)}, true, 2, global::tavvz.rbgsl, 1, global::tavwa.rbfla,
                                 stockSeries.rbnyq.rbhbh(), global::tavwd.rbgtt, false, false, true);
-                            RectangleRD previousClip = m_rd.rbhmu();
-                            m_rd.rbhmv(iconRect);
+                            RectangleRD previousClip = m_rd.GetClipRect();
+                            m_rd.SetClipRect(iconRect);
                             m_rd.rbhme(ticks);
                             global::ElvaRo.RenderingEngine.DrawData.rbgkz(ticks);
-                            m_rd.rbhmv(previousClip);
+                            m_rd.SetClipRect(previousClip);
 
                             stickX = iconX + iconWidth - iconWidth / 4 - 2;
                             stickRect = new RectangleRD(stickX, checkBoxY - 2, 2, iconHeight - 1);
                             if (rbjzd(legendBox, ref stickRect, false))
                             {
-                                m_rd.rbhmw(stickRect, stockSeries.rbnyr);
+                                m_rd.DrawRect(stickRect, stockSeries.rbnyr);
                             }
                             ticks = m_rd.rbqyq(new PointFloat[] { new PointFloat(stickX - 3, checkBoxY + 3), new PointFloat(stickX, checkBoxY + 3),
                                 new PointFloat(stickX+1, checkBoxY +  iconHeight - 6), new PointFloat(stickX + 5, checkBoxY + iconHeight - 6)}, true, 2, global::tavvz.rbgsl, 1, 
                                 global::tavwa.rbfla, stockSeries.rbnyr.rbhbh(), global::tavwd.rbgtt, false, false, true);
-                            previousClip = m_rd.rbhmu();
-                            m_rd.rbhmv(iconRect);
+                            previousClip = m_rd.GetClipRect();
+                            m_rd.SetClipRect(iconRect);
                             m_rd.rbhme(ticks);
                             global::ElvaRo.RenderingEngine.DrawData.rbgkz(ticks);
-                            m_rd.rbhmv(previousClip);
+                            m_rd.SetClipRect(previousClip);
                         }
                     }
                 }
@@ -401,8 +401,8 @@ namespace ElvaRo.WPF.Charting
 
                     if (rbjzd(legendBox, ref iconRect, false))
                     {
-                        RectangleRD previousClip = m_rd.rbhmu();
-                        m_rd.rbhmv(iconRect);
+                        RectangleRD previousClip = m_rd.GetClipRect();
+                        m_rd.SetClipRect(iconRect);
 
                         // This is a triangle list of four triangles whose top outline differs
                         // between HighLowSeries and other high-low types.
@@ -430,7 +430,7 @@ namespace ElvaRo.WPF.Charting
                             areaColors[i] = highLowSeries.m_fill.m_color.rbhbi(highLowSeries.m_fill.rbive, percent);
                         }
                         bool previousAntiAliasing = m_rd.rbhnm();
-                        m_rd.rbhnn(true);
+                        m_rd.EnableAntiAlias(true);
 
                         global::ElvaRo.RenderingEngine.DrawData area = null;
 
@@ -490,7 +490,7 @@ namespace ElvaRo.WPF.Charting
                                 // bitmap has been disposed
                                 if (highLowSeries.m_pointStyleLow.rbfbk < 0 || m_rd.rbfzx(highLowSeries.m_pointStyleLow.rbfbk))
                                 {
-                                    highLowSeries.m_pointStyleLow.rbfbk = m_rd.rbesd(highLowSeries.m_pointStyleLow.rbikd, highLowSeries.m_pointStyleLow.m_iBitmapAlphaLevel);
+                                    highLowSeries.m_pointStyleLow.rbfbk = m_rd.CreateTexture(highLowSeries.m_pointStyleLow.rbikd, highLowSeries.m_pointStyleLow.m_iBitmapAlphaLevel);
                                 }
                             }
                             if (highLowSeries.rbnkj == null || legendBox.rbkqd || recreate)
@@ -532,7 +532,7 @@ namespace ElvaRo.WPF.Charting
 
                                 if (highLowSeries.m_pointStyleLow.m_enumShape == Shape.Bitmap && highLowSeries.m_pointStyleLow.rbfbk < 0)
                                 {
-                                    highLowSeries.m_pointStyleLow.rbfbk = m_rd.rbesd(highLowSeries.m_pointStyleLow.rbikd, highLowSeries.m_pointStyleLow.m_iBitmapAlphaLevel);
+                                    highLowSeries.m_pointStyleLow.rbfbk = m_rd.CreateTexture(highLowSeries.m_pointStyleLow.rbikd, highLowSeries.m_pointStyleLow.m_iBitmapAlphaLevel);
                                 }
                                 // The low marker sits half the icon height below the middle, and
                                 // the high marker sits half the icon height above it.
@@ -552,7 +552,7 @@ namespace ElvaRo.WPF.Charting
                                 // bitmap has been disposed
                                 if (highLowSeries.m_pointStyleHigh.rbfbk < 0 || m_rd.rbfzx(highLowSeries.m_pointStyleHigh.rbfbk))
                                 {
-                                    highLowSeries.m_pointStyleHigh.rbfbk = m_rd.rbesd(highLowSeries.m_pointStyleHigh.rbikd, highLowSeries.m_pointStyleHigh.m_iBitmapAlphaLevel);
+                                    highLowSeries.m_pointStyleHigh.rbfbk = m_rd.CreateTexture(highLowSeries.m_pointStyleHigh.rbikd, highLowSeries.m_pointStyleHigh.m_iBitmapAlphaLevel);
                                 }
                             }
                             if (highLowSeries.rbnum == null || legendBox.rbkqd || recreate)
@@ -593,7 +593,7 @@ namespace ElvaRo.WPF.Charting
 
                                 if (highLowSeries.m_pointStyleHigh.m_enumShape == Shape.Bitmap && highLowSeries.m_pointStyleHigh.rbfbk < 0)
                                 {
-                                    highLowSeries.m_pointStyleHigh.rbfbk = m_rd.rbesd(highLowSeries.m_pointStyleHigh.rbikd, highLowSeries.m_pointStyleHigh.m_iBitmapAlphaLevel);
+                                    highLowSeries.m_pointStyleHigh.rbfbk = m_rd.CreateTexture(highLowSeries.m_pointStyleHigh.rbikd, highLowSeries.m_pointStyleHigh.m_iBitmapAlphaLevel);
                                 }
                                 m_rd.rbhmy(ref highLowSeries.rbnum, new PointFloat[] { new PointFloat(pointX + iconWidth / 2, pointY - iconHeight / 2) }, 
                                     global::tawak.rbhub(highLowSeries.m_pointStyleHigh),
@@ -604,8 +604,8 @@ namespace ElvaRo.WPF.Charting
                             }
                             m_rd.rbhme(highLowSeries.rbnum);
                         }
-                        m_rd.rbhnn(previousAntiAliasing);
-                        m_rd.rbhmv(previousClip);
+                        m_rd.EnableAntiAlias(previousAntiAliasing);
+                        m_rd.SetClipRect(previousClip);
                     }
                 }
                 else if (series is PolygonSeries)
@@ -624,8 +624,8 @@ namespace ElvaRo.WPF.Charting
 
                     if (rbjzd(legendBox, ref iconRect, false))
                     {
-                        RectangleRD previousClip = m_rd.rbhmu();
-                        m_rd.rbhmv(iconRect);
+                        RectangleRD previousClip = m_rd.GetClipRect();
+                        m_rd.SetClipRect(iconRect);
 
                         PointFloat[] areaPoints = new PointFloat[] { new PointFloat(left, upperQuarter), new PointFloat(left, bottom), new PointFloat(centerX, bottom), new PointFloat(left, upperQuarter), new PointFloat(centerX, bottom), new PointFloat(centerX, top),
                             new PointFloat(centerX, bottom), new PointFloat(right, centerY), new PointFloat(centerX, top), new PointFloat(centerX, bottom), new PointFloat(right, lowerQuarter), new PointFloat(right, centerY) };
@@ -638,7 +638,7 @@ namespace ElvaRo.WPF.Charting
                             areaColors[i] = polygonSeries.m_fill.m_color.rbhbi(polygonSeries.m_fill.rbive, percent);
                         }
                         bool previousAntiAliasing = m_rd.rbhnm();
-                        m_rd.rbhnn(true);
+                        m_rd.EnableAntiAlias(true);
 
                         global::ElvaRo.RenderingEngine.DrawData area = null;
 
@@ -677,12 +677,12 @@ namespace ElvaRo.WPF.Charting
                             }
                             else
                             {
-                                m_rd.rbhnn(true);
+                                m_rd.EnableAntiAlias(true);
                                 m_rd.rbhme(polygonSeries.rbnqw);
                             }
                         }
-                        m_rd.rbhnn(previousAntiAliasing);
-                        m_rd.rbhmv(previousClip);
+                        m_rd.EnableAntiAlias(previousAntiAliasing);
+                        m_rd.SetClipRect(previousClip);
                     }
                 }
                 else if (series is ImageLayer)
@@ -699,15 +699,15 @@ namespace ElvaRo.WPF.Charting
                     RectangleRD iconRect = new RectangleRD((float)iconX, (float)(iconY - iconHeight / 2), (float)(iconWidth + 2), (float)(iconHeight + 2));
                     if (rbjzd(legendBox, ref iconRect, false))
                     {
-                        RectangleRD previousClip = m_rd.rbhmu();
-                        m_rd.rbhmv(iconRect);                        
+                        RectangleRD previousClip = m_rd.GetClipRect();
+                        m_rd.SetClipRect(iconRect);                        
 
                         bool previousAntiAliasing = m_rd.rbhnm();
-                        m_rd.rbhnn(true);
+                        m_rd.EnableAntiAlias(true);
                         m_rd.rbhme(imageLayer.rbnga);
-                        m_rd.rbhnn(previousAntiAliasing);
+                        m_rd.EnableAntiAlias(previousAntiAliasing);
 
-                        m_rd.rbhmv(previousClip);
+                        m_rd.SetClipRect(previousClip);
                     }
                 }
             }
@@ -751,10 +751,10 @@ namespace ElvaRo.WPF.Charting
                 RectangleRD checkBoxRect = new RectangleRD(checkBoxX, checkBoxY, checkBoxSize, checkBoxSize);
                 if (rbjzd(legendBox, ref checkBoxRect, false))
                 {
-                    RectangleRD previousClip = m_rd.rbhmu();
-                    m_rd.rbhmv(checkBoxRect);                    
+                    RectangleRD previousClip = m_rd.GetClipRect();
+                    m_rd.SetClipRect(checkBoxRect);                    
                     m_rd.rbhnc(checkBoxX, checkBoxY, checkBoxSize, legendBox.rbliy, series.m_bVisible, legendBox.rblis, legendBox.rblit, legendBox.m_checkMarkStyle);
-                    m_rd.rbhmv(previousClip);
+                    m_rd.SetClipRect(previousClip);
 
                     series.rbmdn.rblmk = new RectangleRD((int)checkBoxRect.X, (int)checkBoxRect.Y, (int)checkBoxRect.Width, (int)checkBoxRect.Height);
                 }

@@ -159,11 +159,11 @@ namespace ElvaRo.WPF.Charting
                 rbjjo(fillStyle, rectangleRd1, fill, rect);
                 // Saves the current clip, narrows it to the band for the contour overlay, then
                 // restores it, so later drawing is not clipped to this band.
-                var rectangleRd2 = m_rd.rbhmu();
-                m_rd.rbhmv(rect);
+                var rectangleRd2 = m_rd.GetClipRect();
+                m_rd.SetClipRect(rect);
                 rbjjs(series, num6, offsetY + num4 + num11, width, height, scaleSizeDim2, num11 - 1f, steps, 0,
                     reversed);
-                m_rd.rbhmv(rectangleRd2);
+                m_rd.SetClipRect(rectangleRd2);
             }
 
             // The separator after the first band takes its colour from step 0. In reversed layout
@@ -256,10 +256,10 @@ namespace ElvaRo.WPF.Charting
                 if (rbjzd(legendBox, ref rectangleRd2, false))
                 {
                     rbjjo(fillStyle, rectangleRd1, fill, rectangleRd2);
-                    var rectangleRd3 = m_rd.rbhmu();
-                    m_rd.rbhmv(rectangleRd2);
+                    var rectangleRd3 = m_rd.GetClipRect();
+                    m_rd.SetClipRect(rectangleRd2);
                     rbjjs(series, num6, num15 + num17, width, height, scaleSizeDim2, (float)num17, steps, index, reversed);
-                    m_rd.rbhmv(rectangleRd3);
+                    m_rd.SetClipRect(rectangleRd3);
                 }
 
                 if (!reversed)
@@ -384,8 +384,8 @@ namespace ElvaRo.WPF.Charting
             var rect1 = rectangleRd1;
             if (!rbjzd(legendBox, ref rect1, false))
                 return;
-            var rectangleRd5 = m_rd.rbhmu();
-            m_rd.rbhmv(rect1);
+            var rectangleRd5 = m_rd.GetClipRect();
+            m_rd.SetClipRect(rect1);
             // Corner points are pushed out by half the border width along the horizontal edges so
             // the thick strokes close the corners without gaps.
             var figParam = m_rd.rbqyq(new PointFloat[]
@@ -402,7 +402,7 @@ namespace ElvaRo.WPF.Charting
                 tavwa.rbfla, scale.rblms.rbhbh(), tavwd.rbgtu, true, false, true);
             m_rd.rbhme(figParam);
             global::ElvaRo.RenderingEngine.DrawData.rbgkz(figParam);
-            m_rd.rbhmv(rectangleRd5);
+            m_rd.SetClipRect(rectangleRd5);
         }
 
         /// <summary>

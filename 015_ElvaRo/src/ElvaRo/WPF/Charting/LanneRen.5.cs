@@ -285,29 +285,29 @@ namespace ElvaRo.WPF.Charting
 				{
 					// rbimz gets the field and its matching UI field by ref, so both can be
 					// updated in one call.
-					ChartTools.rbimz(ref viewXY1.m_fillGraph.m_color, titleColor, ref viewXY1.m_fillGraph.m_colorUI);
-					ChartTools.rbimz(ref viewXY1.m_fillGraph.rbive, borderColor, ref viewXY1.m_fillGraph.m_colorGradientUI);
+					ChartTools.SetColorAndUpdateColorWPF(ref viewXY1.m_fillGraph.m_color, titleColor, ref viewXY1.m_fillGraph.m_colorUI);
+					ChartTools.SetColorAndUpdateColorWPF(ref viewXY1.m_fillGraph.rbive, borderColor, ref viewXY1.m_fillGraph.m_colorGradientUI);
 				}
 				// The margin border always exists here; it is not null-checked like the fill and
 				// zoom options.
-				ChartTools.rbimz(ref viewXY1.m_tbMarginBorder.m_Color, axisTextColor, ref viewXY1.m_tbMarginBorder.m_ColorUI);
+				ChartTools.SetColorAndUpdateColorWPF(ref viewXY1.m_tbMarginBorder.m_Color, axisTextColor, ref viewXY1.m_tbMarginBorder.m_ColorUI);
 				if (viewXY1.m_zoomPanOptions != null)
 				{
 					if (viewXY1.m_zoomPanOptions.m_zoomRectLine != null)
 					{
-						ChartTools.rbimz(ref viewXY1.m_zoomPanOptions.m_zoomRectLine.m_color, buttonBackgroundColor, ref viewXY1.m_zoomPanOptions.m_zoomRectLine.m_colorUI);
+						ChartTools.SetColorAndUpdateColorWPF(ref viewXY1.m_zoomPanOptions.m_zoomRectLine.m_color, buttonBackgroundColor, ref viewXY1.m_zoomPanOptions.m_zoomRectLine.m_colorUI);
 					}
 					if (viewXY1.m_zoomPanOptions.m_zoomOutRectLine != null)
 					{
-						ChartTools.rbimz(ref viewXY1.m_zoomPanOptions.m_zoomOutRectLine.m_color, buttonBackgroundColor2, ref viewXY1.m_zoomPanOptions.m_zoomOutRectLine.m_colorUI);
+						ChartTools.SetColorAndUpdateColorWPF(ref viewXY1.m_zoomPanOptions.m_zoomOutRectLine.m_color, buttonBackgroundColor2, ref viewXY1.m_zoomPanOptions.m_zoomOutRectLine.m_colorUI);
 					}
 					if (viewXY1.m_zoomPanOptions.m_zoomRectFill != null)
 					{
-						ChartTools.rbimz(ref viewXY1.m_zoomPanOptions.m_zoomRectFill.m_color, thumbBackground, ref viewXY1.m_zoomPanOptions.m_zoomRectFill.m_colorUI);
+						ChartTools.SetColorAndUpdateColorWPF(ref viewXY1.m_zoomPanOptions.m_zoomRectFill.m_color, thumbBackground, ref viewXY1.m_zoomPanOptions.m_zoomRectFill.m_colorUI);
 					}
 					if (viewXY1.m_zoomPanOptions.m_zoomOutRectFill != null)
 					{
-						ChartTools.rbimz(ref viewXY1.m_zoomPanOptions.m_zoomOutRectFill.m_color, thumbBackground2, ref viewXY1.m_zoomPanOptions.m_zoomOutRectFill.m_colorUI);
+						ChartTools.SetColorAndUpdateColorWPF(ref viewXY1.m_zoomPanOptions.m_zoomOutRectFill.m_color, thumbBackground2, ref viewXY1.m_zoomPanOptions.m_zoomOutRectFill.m_colorUI);
 					}
 				}
 				if (viewXY1.m_listXAxes != null)
@@ -317,41 +317,41 @@ namespace ElvaRo.WPF.Charting
 					// scale nib gets polarMajorGridColor. X and Y axes must stay in step.
 					foreach (ElvaRo.WPF.Charting.Axes.AxisX item in viewXY1.m_listXAxes)
 					{
-						ChartTools.rbimz(ref item.m_title.m_color, borderColor2, ref item.m_title.m_colorUI);
-						ChartTools.rbimz(ref item.m_majorTickStyle.m_color, polarAxisColor, ref item.m_majorTickStyle.m_colorUI);
-						ChartTools.rbimz(ref item.m_minorTickStyle.m_color, cartesianMajorTickColor, ref item.m_minorTickStyle.m_colorUI);
-						ChartTools.rbimz(ref item.m_majorGrid.m_color, cartesianMajorGridColor, ref item.m_majorGrid.m_colorUI);
-						ChartTools.rbimz(ref item.m_minorGrid.m_color, cartesianMinorGridColor, ref item.m_minorGrid.m_colorUI);
-						ChartTools.rbimz(ref item.rbqbq, annotationArrowColor, ref item.m_labelsFontColorUI);
-						ChartTools.rbimz(ref item.rbqbp, majorGridColor, ref item.m_axisColorUI);
-						ChartTools.rbimz(ref item.m_scaleNib.m_color, polarMajorGridColor, ref item.m_scaleNib.m_colorUI);
+						ChartTools.SetColorAndUpdateColorWPF(ref item.m_title.m_color, borderColor2, ref item.m_title.m_colorUI);
+						ChartTools.SetColorAndUpdateColorWPF(ref item.m_majorTickStyle.m_color, polarAxisColor, ref item.m_majorTickStyle.m_colorUI);
+						ChartTools.SetColorAndUpdateColorWPF(ref item.m_minorTickStyle.m_color, cartesianMajorTickColor, ref item.m_minorTickStyle.m_colorUI);
+						ChartTools.SetColorAndUpdateColorWPF(ref item.m_majorGrid.m_color, cartesianMajorGridColor, ref item.m_majorGrid.m_colorUI);
+						ChartTools.SetColorAndUpdateColorWPF(ref item.m_minorGrid.m_color, cartesianMinorGridColor, ref item.m_minorGrid.m_colorUI);
+						ChartTools.SetColorAndUpdateColorWPF(ref item.rbqbq, annotationArrowColor, ref item.m_labelsFontColorUI);
+						ChartTools.SetColorAndUpdateColorWPF(ref item.rbqbp, majorGridColor, ref item.m_axisColorUI);
+						ChartTools.SetColorAndUpdateColorWPF(ref item.m_scaleNib.m_color, polarMajorGridColor, ref item.m_scaleNib.m_colorUI);
 					}
 				}
 				if (viewXY1.m_listYAxes != null)
 				{
 					foreach (ElvaRo.WPF.Charting.Axes.AxisY item in viewXY1.m_listYAxes)
 					{
-						ChartTools.rbimz(ref item.m_title.m_color, borderColor2, ref item.m_title.m_colorUI);
-						ChartTools.rbimz(ref item.m_majorTickStyle.m_color, polarAxisColor, ref item.m_majorTickStyle.m_colorUI);
-						ChartTools.rbimz(ref item.m_minorTickStyle.m_color, cartesianMajorTickColor, ref item.m_minorTickStyle.m_colorUI);
-						ChartTools.rbimz(ref item.m_majorGrid.m_color, cartesianMajorGridColor, ref item.m_majorGrid.m_colorUI);
-						ChartTools.rbimz(ref item.m_minorGrid.m_color, cartesianMinorGridColor, ref item.m_minorGrid.m_colorUI);
-						ChartTools.rbimz(ref item.rbqbq, annotationArrowColor, ref item.m_labelsFontColorUI);
-						ChartTools.rbimz(ref item.rbqbp, majorGridColor, ref item.m_axisColorUI);
-						ChartTools.rbimz(ref item.m_scaleNib.m_color, polarMajorGridColor, ref item.m_scaleNib.m_colorUI);
+						ChartTools.SetColorAndUpdateColorWPF(ref item.m_title.m_color, borderColor2, ref item.m_title.m_colorUI);
+						ChartTools.SetColorAndUpdateColorWPF(ref item.m_majorTickStyle.m_color, polarAxisColor, ref item.m_majorTickStyle.m_colorUI);
+						ChartTools.SetColorAndUpdateColorWPF(ref item.m_minorTickStyle.m_color, cartesianMajorTickColor, ref item.m_minorTickStyle.m_colorUI);
+						ChartTools.SetColorAndUpdateColorWPF(ref item.m_majorGrid.m_color, cartesianMajorGridColor, ref item.m_majorGrid.m_colorUI);
+						ChartTools.SetColorAndUpdateColorWPF(ref item.m_minorGrid.m_color, cartesianMinorGridColor, ref item.m_minorGrid.m_colorUI);
+						ChartTools.SetColorAndUpdateColorWPF(ref item.rbqbq, annotationArrowColor, ref item.m_labelsFontColorUI);
+						ChartTools.SetColorAndUpdateColorWPF(ref item.rbqbp, majorGridColor, ref item.m_axisColorUI);
+						ChartTools.SetColorAndUpdateColorWPF(ref item.m_scaleNib.m_color, polarMajorGridColor, ref item.m_scaleNib.m_colorUI);
 					}
 				}
 				if (viewXY1.m_listAnnotations != null)
 				{
 					foreach (ElvaRo.WPF.Charting.Annotations.AnnotationXY item in viewXY1.m_listAnnotations)
 					{
-						ChartTools.rbimz(ref item.m_lineStyleBorder.m_color, annotationColorBack1, ref item.m_lineStyleBorder.m_colorUI);
-						ChartTools.rbimz(ref item.m_lineStyleArrow.m_color, annotationColorBack2, ref item.m_lineStyleArrow.m_colorUI);
-						ChartTools.rbimz(ref item.m_fill.m_color, annotationColorBack, ref item.m_fill.m_colorUI);
-						ChartTools.rbimz(ref item.m_fill.rbive, annotationTextColor, ref item.m_fill.m_colorGradientUI);
+						ChartTools.SetColorAndUpdateColorWPF(ref item.m_lineStyleBorder.m_color, annotationColorBack1, ref item.m_lineStyleBorder.m_colorUI);
+						ChartTools.SetColorAndUpdateColorWPF(ref item.m_lineStyleArrow.m_color, annotationColorBack2, ref item.m_lineStyleArrow.m_colorUI);
+						ChartTools.SetColorAndUpdateColorWPF(ref item.m_fill.m_color, annotationColorBack, ref item.m_fill.m_colorUI);
+						ChartTools.SetColorAndUpdateColorWPF(ref item.m_fill.rbive, annotationTextColor, ref item.m_fill.m_colorGradientUI);
 						// Annotation text takes legendBoxBackgroundColor. In LightGray that is
 						// Black, in SkyBlue it is White.
-						ChartTools.rbimz(ref item.m_textStyle.m_color, legendBoxBackgroundColor, ref item.m_textStyle.m_colorUI);
+						ChartTools.SetColorAndUpdateColorWPF(ref item.m_textStyle.m_color, legendBoxBackgroundColor, ref item.m_textStyle.m_colorUI);
 					}
 				}
 				// The palette index restarts at 0 for each series kind, so the first series of
@@ -414,8 +414,8 @@ namespace ElvaRo.WPF.Charting
 					{
 						item.m_lineStyle.SetColor((Color)custom[i % custom.Length]);
 					}
-					ChartTools.rbimz(ref item.m_fill.m_color, item.m_lineStyle.m_color.rbhbi(ElvaRo.RenderingDefinitions.ColorRD.Black, 20), ref item.m_fill.m_colorUI);
-					ChartTools.rbimz(ref item.m_fill.rbive, item.m_lineStyle.m_color.rbhbi(ElvaRo.RenderingDefinitions.ColorRD.White, 40), ref item.m_fill.m_colorGradientUI);
+					ChartTools.SetColorAndUpdateColorWPF(ref item.m_fill.m_color, item.m_lineStyle.m_color.rbhbi(ElvaRo.RenderingDefinitions.ColorRD.Black, 20), ref item.m_fill.m_colorUI);
+					ChartTools.SetColorAndUpdateColorWPF(ref item.m_fill.rbive, item.m_lineStyle.m_color.rbhbi(ElvaRo.RenderingDefinitions.ColorRD.White, 40), ref item.m_fill.m_colorGradientUI);
 					i++;
 				}
 				i = 0;
@@ -428,13 +428,13 @@ namespace ElvaRo.WPF.Charting
 							// Bars get no line color. The palette color, blended 50 first when
 							// useLowOpacityLines is set, is blended 20 with Black for the fill and
 							// 40 with White for the gradient.
-							ChartTools.rbimz(ref item.m_fill.m_color, custom[i % custom.Length].rbhbi(buttonSymbolColor, 50).rbhbi(ElvaRo.RenderingDefinitions.ColorRD.Black, 20), ref item.m_fill.m_colorUI);
-							ChartTools.rbimz(ref item.m_fill.rbive, custom[i % custom.Length].rbhbi(buttonSymbolColor, 50).rbhbi(ElvaRo.RenderingDefinitions.ColorRD.White, 40), ref item.m_fill.m_colorGradientUI);
+							ChartTools.SetColorAndUpdateColorWPF(ref item.m_fill.m_color, custom[i % custom.Length].rbhbi(buttonSymbolColor, 50).rbhbi(ElvaRo.RenderingDefinitions.ColorRD.Black, 20), ref item.m_fill.m_colorUI);
+							ChartTools.SetColorAndUpdateColorWPF(ref item.m_fill.rbive, custom[i % custom.Length].rbhbi(buttonSymbolColor, 50).rbhbi(ElvaRo.RenderingDefinitions.ColorRD.White, 40), ref item.m_fill.m_colorGradientUI);
 						}
 						else
 						{
-							ChartTools.rbimz(ref item.m_fill.m_color, custom[i % custom.Length].rbhbi(ElvaRo.RenderingDefinitions.ColorRD.Black, 20), ref item.m_fill.m_colorUI);
-							ChartTools.rbimz(ref item.m_fill.rbive, custom[i % custom.Length].rbhbi(ElvaRo.RenderingDefinitions.ColorRD.White, 40), ref item.m_fill.m_colorGradientUI);
+							ChartTools.SetColorAndUpdateColorWPF(ref item.m_fill.m_color, custom[i % custom.Length].rbhbi(ElvaRo.RenderingDefinitions.ColorRD.Black, 20), ref item.m_fill.m_colorUI);
+							ChartTools.SetColorAndUpdateColorWPF(ref item.m_fill.rbive, custom[i % custom.Length].rbhbi(ElvaRo.RenderingDefinitions.ColorRD.White, 40), ref item.m_fill.m_colorGradientUI);
 						}
 						i++;
 					}
@@ -444,11 +444,11 @@ namespace ElvaRo.WPF.Charting
 				{
 					if (useLowOpacityLines)
 					{
-						ChartTools.rbimz(ref item.m_lineStyle.m_color, custom[i % custom.Length].rbhbi(buttonSymbolColor, 50).rbhbi(ElvaRo.RenderingDefinitions.ColorRD.Black, 20), ref item.m_lineStyle.m_colorUI);
+						ChartTools.SetColorAndUpdateColorWPF(ref item.m_lineStyle.m_color, custom[i % custom.Length].rbhbi(buttonSymbolColor, 50).rbhbi(ElvaRo.RenderingDefinitions.ColorRD.Black, 20), ref item.m_lineStyle.m_colorUI);
 					}
 					else
 					{
-						ChartTools.rbimz(ref item.m_lineStyle.m_color, custom[i % custom.Length].rbhbi(ElvaRo.RenderingDefinitions.ColorRD.Black, 20), ref item.m_lineStyle.m_colorUI);
+						ChartTools.SetColorAndUpdateColorWPF(ref item.m_lineStyle.m_color, custom[i % custom.Length].rbhbi(ElvaRo.RenderingDefinitions.ColorRD.Black, 20), ref item.m_lineStyle.m_colorUI);
 					}
 					i++;
 				}
@@ -457,7 +457,7 @@ namespace ElvaRo.WPF.Charting
 					foreach (ElvaRo.WPF.Charting.Views.ViewXY.LineSeriesCursor item in viewXY1.m_listCursors)
 					{
 						// Cursor lines take scrollBarBorder. In SkyBlue that is Navy at alpha 120.
-						ChartTools.rbimz(ref item.m_lineStyle.m_color, scrollBarBorder, ref item.m_lineStyle.m_colorUI);
+						ChartTools.SetColorAndUpdateColorWPF(ref item.m_lineStyle.m_color, scrollBarBorder, ref item.m_lineStyle.m_colorUI);
 					}
 				}
 				if (viewXY1.m_listLegendBoxes != null)
@@ -472,16 +472,16 @@ namespace ElvaRo.WPF.Charting
 							// reverse of rbimz. Most targets get a rbhuy-converted color, but the
 							// check-mark, shadow, series value and unit text use a plain (Color)
 							// cast instead.
-							ChartTools.SetColor(ref item.m_fill.m_colorUI, legendBoxBackgroundColor2.rbhuy(), ref item.m_fill.m_color);
-							ChartTools.SetColor(ref item.m_fill.m_colorGradientUI, legendBoxTitleColor.rbhuy(), ref item.m_fill.rbive);
-							ChartTools.SetColor(ref item.m_colorBorderUI, legendBoxBorderColor.rbhuy(), ref item.rbkqy);
-							ChartTools.SetColor(ref item.m_colorCategoryUI, legendBoxCategoryColor.rbhuy(), ref item.rblrq);
-							ChartTools.SetColor(ref item.m_colorSeriesTitleUI, legendBoxShadowColor.rbhuy(), ref item.rbliu);
-							ChartTools.SetColor(ref item.m_colorCheckBoxUI, legendBoxItemColor.rbhuy(), ref item.rblis);
-							ChartTools.SetColor(ref item.m_colorCheckMarkUI, (Color)legendBoxValueText, ref item.rblit);
-							ChartTools.SetColor(ref item.m_shadow.m_colorUI, (Color)legendBoxUnitText, ref item.m_shadow.m_color);
-							ChartTools.SetColor(ref item.m_colorSeriesValueUI, (Color)scrollBarBG1, ref item.rbliv);
-							ChartTools.SetColor(ref item.m_colorUnitsUI, (Color)scrollBarBG2, ref item.rbliw);
+							ChartTools.SetColorAndUpdateColorRD(ref item.m_fill.m_colorUI, legendBoxBackgroundColor2.rbhuy(), ref item.m_fill.m_color);
+							ChartTools.SetColorAndUpdateColorRD(ref item.m_fill.m_colorGradientUI, legendBoxTitleColor.rbhuy(), ref item.m_fill.rbive);
+							ChartTools.SetColorAndUpdateColorRD(ref item.m_colorBorderUI, legendBoxBorderColor.rbhuy(), ref item.rbkqy);
+							ChartTools.SetColorAndUpdateColorRD(ref item.m_colorCategoryUI, legendBoxCategoryColor.rbhuy(), ref item.rblrq);
+							ChartTools.SetColorAndUpdateColorRD(ref item.m_colorSeriesTitleUI, legendBoxShadowColor.rbhuy(), ref item.rbliu);
+							ChartTools.SetColorAndUpdateColorRD(ref item.m_colorCheckBoxUI, legendBoxItemColor.rbhuy(), ref item.rblis);
+							ChartTools.SetColorAndUpdateColorRD(ref item.m_colorCheckMarkUI, (Color)legendBoxValueText, ref item.rblit);
+							ChartTools.SetColorAndUpdateColorRD(ref item.m_shadow.m_colorUI, (Color)legendBoxUnitText, ref item.m_shadow.m_color);
+							ChartTools.SetColorAndUpdateColorRD(ref item.m_colorSeriesValueUI, (Color)scrollBarBG1, ref item.rbliv);
+							ChartTools.SetColorAndUpdateColorRD(ref item.m_colorUnitsUI, (Color)scrollBarBG2, ref item.rbliw);
 						}
 					}
 				}
@@ -505,35 +505,35 @@ namespace ElvaRo.WPF.Charting
 					// 3D axes use SetColor with the UI field first. Ticks and grids take the
 					// annotation-line-based colors, not the polar-axis-based colors used for the
 					// XY axes.
-					ChartTools.SetColor(ref item.m_axisColorUI, polarTickColor.rbhuy(), ref item.rbqbp);
-					ChartTools.SetColor(ref item.m_title.m_colorUI, borderColor2.rbhuy(), ref item.m_title.m_color);
-					ChartTools.SetColor(ref item.m_majorTickStyle.m_colorUI, annotationLineColor.rbhuy(), ref item.m_majorTickStyle.m_color);
-					ChartTools.SetColor(ref item.m_minorTickStyle.m_colorUI, polarAnnularTickColor.rbhuy(), ref item.m_minorTickStyle.m_color);
-					ChartTools.SetColor(ref item.m_majorGrid.m_colorUI, polarAnnularMajorGridColor.rbhuy(), ref item.m_majorGrid.m_color);
-					ChartTools.SetColor(ref item.m_minorGrid.m_colorUI, polarAnnularMinorGridColor.rbhuy(), ref item.m_minorGrid.m_color);
-					ChartTools.SetColor(ref item.m_labelsFontColorUI, annotationArrowColor.rbhuy(), ref item.rbqbq);
-					ChartTools.SetColor(ref item.m_axisDragNib.m_colorUI, polarMinorGridColor.rbhuy(), ref item.m_axisDragNib.m_color);
+					ChartTools.SetColorAndUpdateColorRD(ref item.m_axisColorUI, polarTickColor.rbhuy(), ref item.rbqbp);
+					ChartTools.SetColorAndUpdateColorRD(ref item.m_title.m_colorUI, borderColor2.rbhuy(), ref item.m_title.m_color);
+					ChartTools.SetColorAndUpdateColorRD(ref item.m_majorTickStyle.m_colorUI, annotationLineColor.rbhuy(), ref item.m_majorTickStyle.m_color);
+					ChartTools.SetColorAndUpdateColorRD(ref item.m_minorTickStyle.m_colorUI, polarAnnularTickColor.rbhuy(), ref item.m_minorTickStyle.m_color);
+					ChartTools.SetColorAndUpdateColorRD(ref item.m_majorGrid.m_colorUI, polarAnnularMajorGridColor.rbhuy(), ref item.m_majorGrid.m_color);
+					ChartTools.SetColorAndUpdateColorRD(ref item.m_minorGrid.m_colorUI, polarAnnularMinorGridColor.rbhuy(), ref item.m_minorGrid.m_color);
+					ChartTools.SetColorAndUpdateColorRD(ref item.m_labelsFontColorUI, annotationArrowColor.rbhuy(), ref item.rbqbq);
+					ChartTools.SetColorAndUpdateColorRD(ref item.m_axisDragNib.m_colorUI, polarMinorGridColor.rbhuy(), ref item.m_axisDragNib.m_color);
 				}
 				// The 3D annotation list and the legend box are used without a null check, so both
 				// must exist whenever the 3D view exists.
 				foreach (ElvaRo.WPF.Charting.Annotations.Annotation3D item in view3D1.m_listAnnotations)
 				{
-					ChartTools.rbimz(ref item.m_lineStyleBorder.m_color, annotationColorBack1, ref item.m_lineStyleBorder.m_colorUI);
-					ChartTools.rbimz(ref item.m_lineStyleArrow.m_color, annotationColorBack2, ref item.m_lineStyleArrow.m_colorUI);
-					ChartTools.rbimz(ref item.m_fill.m_color, annotationColorBack, ref item.m_fill.m_colorUI);
-					ChartTools.rbimz(ref item.m_fill.rbive, annotationTextColor, ref item.m_fill.m_colorGradientUI);
-					ChartTools.rbimz(ref item.m_textStyle.m_color, legendBoxBackgroundColor, ref item.m_textStyle.m_colorUI);
+					ChartTools.SetColorAndUpdateColorWPF(ref item.m_lineStyleBorder.m_color, annotationColorBack1, ref item.m_lineStyleBorder.m_colorUI);
+					ChartTools.SetColorAndUpdateColorWPF(ref item.m_lineStyleArrow.m_color, annotationColorBack2, ref item.m_lineStyleArrow.m_colorUI);
+					ChartTools.SetColorAndUpdateColorWPF(ref item.m_fill.m_color, annotationColorBack, ref item.m_fill.m_colorUI);
+					ChartTools.SetColorAndUpdateColorWPF(ref item.m_fill.rbive, annotationTextColor, ref item.m_fill.m_colorGradientUI);
+					ChartTools.SetColorAndUpdateColorWPF(ref item.m_textStyle.m_color, legendBoxBackgroundColor, ref item.m_textStyle.m_colorUI);
 				}
-				ChartTools.rbimz(ref view3D1.m_legendBox3D.m_fill.m_color, legendBoxBackgroundColor2, ref view3D1.m_legendBox3D.m_fill.m_colorUI);
-				ChartTools.rbimz(ref view3D1.m_legendBox3D.m_fill.rbive, legendBoxTitleColor, ref view3D1.m_legendBox3D.m_fill.m_colorGradientUI);
-				ChartTools.rbimz(ref view3D1.m_legendBox3D.rbkqy, legendBoxBorderColor, ref view3D1.m_legendBox3D.m_colorBorderUI);
-				ChartTools.rbimz(ref view3D1.m_legendBox3D.rblrq, legendBoxCategoryColor, ref view3D1.m_legendBox3D.m_colorCategoryUI);
-				ChartTools.rbimz(ref view3D1.m_legendBox3D.rbliu, legendBoxShadowColor, ref view3D1.m_legendBox3D.m_colorSeriesTitleUI);
-				ChartTools.rbimz(ref view3D1.m_legendBox3D.rblis, legendBoxItemColor, ref view3D1.m_legendBox3D.m_colorCheckBoxUI);
-				ChartTools.rbimz(ref view3D1.m_legendBox3D.rblit, legendBoxValueText, ref view3D1.m_legendBox3D.m_colorCheckMarkUI);
-				ChartTools.rbimz(ref view3D1.m_legendBox3D.m_shadow.m_color, legendBoxUnitText, ref view3D1.m_legendBox3D.m_shadow.m_colorUI);
-				ChartTools.rbimz(ref view3D1.m_legendBox3D.rbliv, scrollBarBG1, ref view3D1.m_legendBox3D.m_colorSeriesValueUI);
-				ChartTools.rbimz(ref view3D1.m_legendBox3D.rbliw, scrollBarBG2, ref view3D1.m_legendBox3D.m_colorUnitsUI);
+				ChartTools.SetColorAndUpdateColorWPF(ref view3D1.m_legendBox3D.m_fill.m_color, legendBoxBackgroundColor2, ref view3D1.m_legendBox3D.m_fill.m_colorUI);
+				ChartTools.SetColorAndUpdateColorWPF(ref view3D1.m_legendBox3D.m_fill.rbive, legendBoxTitleColor, ref view3D1.m_legendBox3D.m_fill.m_colorGradientUI);
+				ChartTools.SetColorAndUpdateColorWPF(ref view3D1.m_legendBox3D.rbkqy, legendBoxBorderColor, ref view3D1.m_legendBox3D.m_colorBorderUI);
+				ChartTools.SetColorAndUpdateColorWPF(ref view3D1.m_legendBox3D.rblrq, legendBoxCategoryColor, ref view3D1.m_legendBox3D.m_colorCategoryUI);
+				ChartTools.SetColorAndUpdateColorWPF(ref view3D1.m_legendBox3D.rbliu, legendBoxShadowColor, ref view3D1.m_legendBox3D.m_colorSeriesTitleUI);
+				ChartTools.SetColorAndUpdateColorWPF(ref view3D1.m_legendBox3D.rblis, legendBoxItemColor, ref view3D1.m_legendBox3D.m_colorCheckBoxUI);
+				ChartTools.SetColorAndUpdateColorWPF(ref view3D1.m_legendBox3D.rblit, legendBoxValueText, ref view3D1.m_legendBox3D.m_colorCheckMarkUI);
+				ChartTools.SetColorAndUpdateColorWPF(ref view3D1.m_legendBox3D.m_shadow.m_color, legendBoxUnitText, ref view3D1.m_legendBox3D.m_shadow.m_colorUI);
+				ChartTools.SetColorAndUpdateColorWPF(ref view3D1.m_legendBox3D.rbliv, scrollBarBG1, ref view3D1.m_legendBox3D.m_colorSeriesValueUI);
+				ChartTools.SetColorAndUpdateColorWPF(ref view3D1.m_legendBox3D.rbliw, scrollBarBG2, ref view3D1.m_legendBox3D.m_colorUnitsUI);
 			}
 
 
@@ -555,8 +555,8 @@ namespace ElvaRo.WPF.Charting
 
 				if (viewPolar1.m_fillGraph != null)
 				{
-					ChartTools.rbimz(ref viewPolar1.m_fillGraph.m_color, titleColor, ref viewPolar1.m_fillGraph.m_colorUI);
-					ChartTools.rbimz(ref viewPolar1.m_fillGraph.rbive, borderColor, ref viewPolar1.m_fillGraph.m_colorGradientUI);
+					ChartTools.SetColorAndUpdateColorWPF(ref viewPolar1.m_fillGraph.m_color, titleColor, ref viewPolar1.m_fillGraph.m_colorUI);
+					ChartTools.SetColorAndUpdateColorWPF(ref viewPolar1.m_fillGraph.rbive, borderColor, ref viewPolar1.m_fillGraph.m_colorGradientUI);
 				}
 				// The polar and Smith views get their zoom options through rbrkg, and those may be
 				// null. The zoom-out entries are themed as well as the zoom ones.
@@ -565,47 +565,47 @@ namespace ElvaRo.WPF.Charting
 				{
 					if (zoomPanOptions.m_zoomRectLine != null)
 					{
-						ChartTools.rbimz(ref zoomPanOptions.m_zoomRectLine.m_color, buttonBackgroundColor, ref zoomPanOptions.m_zoomRectLine.m_colorUI);
+						ChartTools.SetColorAndUpdateColorWPF(ref zoomPanOptions.m_zoomRectLine.m_color, buttonBackgroundColor, ref zoomPanOptions.m_zoomRectLine.m_colorUI);
 					}
 					if (zoomPanOptions.m_zoomRectFill != null)
 					{
-						ChartTools.rbimz(ref zoomPanOptions.m_zoomRectFill.m_color, thumbBackground, ref zoomPanOptions.m_zoomRectFill.m_colorUI);
+						ChartTools.SetColorAndUpdateColorWPF(ref zoomPanOptions.m_zoomRectFill.m_color, thumbBackground, ref zoomPanOptions.m_zoomRectFill.m_colorUI);
 					}
 					if (zoomPanOptions.m_zoomOutRectLine != null)
 					{
-						ChartTools.rbimz(ref zoomPanOptions.m_zoomOutRectLine.m_color, buttonBackgroundColor2, ref zoomPanOptions.m_zoomOutRectLine.m_colorUI);
+						ChartTools.SetColorAndUpdateColorWPF(ref zoomPanOptions.m_zoomOutRectLine.m_color, buttonBackgroundColor2, ref zoomPanOptions.m_zoomOutRectLine.m_colorUI);
 					}
 					if (zoomPanOptions.m_zoomOutRectFill != null)
 					{
-						ChartTools.rbimz(ref zoomPanOptions.m_zoomOutRectFill.m_color, thumbBackground2, ref zoomPanOptions.m_zoomOutRectFill.m_colorUI);
+						ChartTools.SetColorAndUpdateColorWPF(ref zoomPanOptions.m_zoomOutRectFill.m_color, thumbBackground2, ref zoomPanOptions.m_zoomOutRectFill.m_colorUI);
 					}
 				}
 				foreach (ElvaRo.WPF.Charting.Annotations.AnnotationPolar item in viewPolar1.m_listAnnotations)
 				{
-					ChartTools.rbimz(ref item.m_lineStyleBorder.m_color, annotationColorBack1, ref item.m_lineStyleBorder.m_colorUI);
-					ChartTools.rbimz(ref item.m_lineStyleArrow.m_color, annotationColorBack2, ref item.m_lineStyleArrow.m_colorUI);
-					ChartTools.rbimz(ref item.m_fill.m_color, annotationColorBack, ref item.m_fill.m_colorUI);
-					ChartTools.rbimz(ref item.m_fill.rbive, annotationTextColor, ref item.m_fill.m_colorGradientUI);
-					ChartTools.rbimz(ref item.m_textStyle.m_color, legendBoxBackgroundColor, ref item.m_textStyle.m_colorUI);
+					ChartTools.SetColorAndUpdateColorWPF(ref item.m_lineStyleBorder.m_color, annotationColorBack1, ref item.m_lineStyleBorder.m_colorUI);
+					ChartTools.SetColorAndUpdateColorWPF(ref item.m_lineStyleArrow.m_color, annotationColorBack2, ref item.m_lineStyleArrow.m_colorUI);
+					ChartTools.SetColorAndUpdateColorWPF(ref item.m_fill.m_color, annotationColorBack, ref item.m_fill.m_colorUI);
+					ChartTools.SetColorAndUpdateColorWPF(ref item.m_fill.rbive, annotationTextColor, ref item.m_fill.m_colorGradientUI);
+					ChartTools.SetColorAndUpdateColorWPF(ref item.m_textStyle.m_color, legendBoxBackgroundColor, ref item.m_textStyle.m_colorUI);
 				}
 				foreach (ElvaRo.WPF.Charting.Axes.AxisPolar item in viewPolar1.Axes)
 				{
-					ChartTools.rbimz(ref item.rbqbp, polarAxisTextColor, ref item.m_axisColorUI);
-					ChartTools.rbimz(ref item.m_units.m_color, polarAxisTextColor, ref item.m_units.m_colorUI);
+					ChartTools.SetColorAndUpdateColorWPF(ref item.rbqbp, polarAxisTextColor, ref item.m_axisColorUI);
+					ChartTools.SetColorAndUpdateColorWPF(ref item.m_units.m_color, polarAxisTextColor, ref item.m_units.m_colorUI);
 					// Angular grid lines are polarAxisTextColor passed through rbiox with num3.
 					// Angular labels use annotationArrowColor.
-					ChartTools.rbimz(ref item.m_gridOptionsAngular.m_color, (ElvaRo.RenderingDefinitions.ColorRD)rbiox((Color)annotationArrowColorUI2, num3), ref item.m_gridOptionsAngular.m_colorUI);
-					ChartTools.rbimz(ref item.m_gridOptionsAngular.rbivk, annotationArrowColor, ref item.m_gridOptionsAngular.m_colLabelColorUI);
-					ChartTools.rbimz(ref item.m_title.m_color, borderColor2, ref item.m_title.m_colorUI);
-					ChartTools.rbimz(ref item.m_scaleNib.m_color, polarAxisTextColor.rbhbi(ElvaRo.RenderingDefinitions.ColorRD.White, 30), ref item.m_scaleNib.m_colorUI);
-					ChartTools.rbimz(ref item.m_majorGrid.rbivk, annotationArrowColor, ref item.m_majorGrid.m_colLabelColorUI);
-					ChartTools.rbimz(ref item.m_minorGrid.rbivk, annotationArrowColor, ref item.m_minorGrid.m_colLabelColorUI);
+					ChartTools.SetColorAndUpdateColorWPF(ref item.m_gridOptionsAngular.m_color, (ElvaRo.RenderingDefinitions.ColorRD)rbiox((Color)annotationArrowColorUI2, num3), ref item.m_gridOptionsAngular.m_colorUI);
+					ChartTools.SetColorAndUpdateColorWPF(ref item.m_gridOptionsAngular.rbivk, annotationArrowColor, ref item.m_gridOptionsAngular.m_colLabelColorUI);
+					ChartTools.SetColorAndUpdateColorWPF(ref item.m_title.m_color, borderColor2, ref item.m_title.m_colorUI);
+					ChartTools.SetColorAndUpdateColorWPF(ref item.m_scaleNib.m_color, polarAxisTextColor.rbhbi(ElvaRo.RenderingDefinitions.ColorRD.White, 30), ref item.m_scaleNib.m_colorUI);
+					ChartTools.SetColorAndUpdateColorWPF(ref item.m_majorGrid.rbivk, annotationArrowColor, ref item.m_majorGrid.m_colLabelColorUI);
+					ChartTools.SetColorAndUpdateColorWPF(ref item.m_minorGrid.rbivk, annotationArrowColor, ref item.m_minorGrid.m_colLabelColorUI);
 					// Ticks and grids run colors that are already alpha-scaled through rbiox once
 					// more, with the halved num values.
-					ChartTools.rbimz(ref item.m_majorTickStyle.m_color, (ElvaRo.RenderingDefinitions.ColorRD)rbiox((Color)polarAxisColor, num), ref item.m_majorTickStyle.m_colorUI);
-					ChartTools.rbimz(ref item.m_minorTickStyle.m_color, (ElvaRo.RenderingDefinitions.ColorRD)rbiox((Color)cartesianMajorTickColor, num2), ref item.m_minorTickStyle.m_colorUI);
-					ChartTools.rbimz(ref item.m_majorGrid.m_color, (ElvaRo.RenderingDefinitions.ColorRD)rbiox((Color)cartesianMajorGridColor, num3), ref item.m_majorGrid.m_colorUI);
-					ChartTools.rbimz(ref item.m_minorGrid.m_color, (ElvaRo.RenderingDefinitions.ColorRD)rbiox((Color)cartesianMinorGridColor, num4), ref item.m_minorGrid.m_colorUI);
+					ChartTools.SetColorAndUpdateColorWPF(ref item.m_majorTickStyle.m_color, (ElvaRo.RenderingDefinitions.ColorRD)rbiox((Color)polarAxisColor, num), ref item.m_majorTickStyle.m_colorUI);
+					ChartTools.SetColorAndUpdateColorWPF(ref item.m_minorTickStyle.m_color, (ElvaRo.RenderingDefinitions.ColorRD)rbiox((Color)cartesianMajorTickColor, num2), ref item.m_minorTickStyle.m_colorUI);
+					ChartTools.SetColorAndUpdateColorWPF(ref item.m_majorGrid.m_color, (ElvaRo.RenderingDefinitions.ColorRD)rbiox((Color)cartesianMajorGridColor, num3), ref item.m_majorGrid.m_colorUI);
+					ChartTools.SetColorAndUpdateColorWPF(ref item.m_minorGrid.m_color, (ElvaRo.RenderingDefinitions.ColorRD)rbiox((Color)cartesianMinorGridColor, num4), ref item.m_minorGrid.m_colorUI);
 				}
 				// This i is scoped to the polar block and is separate from the XY counter. Polar
 				// line series again start from palette color 0.
@@ -629,21 +629,21 @@ namespace ElvaRo.WPF.Charting
 				// series.
 				for (int j = 0; j < listAreaSeriesPolar.Count; j++)
 				{
-					ChartTools.rbimz(ref listAreaSeriesPolar[j].rbobc, (ElvaRo.RenderingDefinitions.ColorRD)rbiox((Color)custom[j % custom.Length], pieBrightnessModifier), ref listAreaSeriesPolar[j].m_fillColorUI);
-					ChartTools.rbimz(ref listAreaSeriesPolar[j].m_lineStyle.m_color, custom[j % custom.Length].rbhbi(ElvaRo.RenderingDefinitions.ColorRD.White, 30), ref listAreaSeriesPolar[j].m_lineStyle.m_colorUI);
+					ChartTools.SetColorAndUpdateColorWPF(ref listAreaSeriesPolar[j].rbobc, (ElvaRo.RenderingDefinitions.ColorRD)rbiox((Color)custom[j % custom.Length], pieBrightnessModifier), ref listAreaSeriesPolar[j].m_fillColorUI);
+					ChartTools.SetColorAndUpdateColorWPF(ref listAreaSeriesPolar[j].m_lineStyle.m_color, custom[j % custom.Length].rbhbi(ElvaRo.RenderingDefinitions.ColorRD.White, 30), ref listAreaSeriesPolar[j].m_lineStyle.m_colorUI);
 				}
 				// Unlike the XY and pie legend boxes, the polar and Smith legend boxes do not get
 				// series value or unit text colors.
 				if (viewPolar1.m_legendBox != null)
 				{
-					ChartTools.rbimz(ref viewPolar1.m_legendBox.m_fill.m_color, legendBoxBackgroundColor2, ref viewPolar1.m_legendBox.m_fill.m_colorUI);
-					ChartTools.rbimz(ref viewPolar1.m_legendBox.m_fill.rbive, legendBoxTitleColor, ref viewPolar1.m_legendBox.m_fill.m_colorGradientUI);
-					ChartTools.rbimz(ref viewPolar1.m_legendBox.rbkqy, legendBoxBorderColor, ref viewPolar1.m_legendBox.m_colorBorderUI);
-					ChartTools.rbimz(ref viewPolar1.m_legendBox.rblrq, legendBoxCategoryColor, ref viewPolar1.m_legendBox.m_colorCategoryUI);
-					ChartTools.rbimz(ref viewPolar1.m_legendBox.rbliu, legendBoxShadowColor, ref viewPolar1.m_legendBox.m_colorSeriesTitleUI);
-					ChartTools.rbimz(ref viewPolar1.m_legendBox.rblis, legendBoxItemColor, ref viewPolar1.m_legendBox.m_colorCheckBoxUI);
-					ChartTools.rbimz(ref viewPolar1.m_legendBox.rblit, legendBoxValueText, ref viewPolar1.m_legendBox.m_colorCheckMarkUI);
-					ChartTools.rbimz(ref viewPolar1.m_legendBox.m_shadow.m_color, legendBoxUnitText, ref viewPolar1.m_legendBox.m_shadow.m_colorUI);
+					ChartTools.SetColorAndUpdateColorWPF(ref viewPolar1.m_legendBox.m_fill.m_color, legendBoxBackgroundColor2, ref viewPolar1.m_legendBox.m_fill.m_colorUI);
+					ChartTools.SetColorAndUpdateColorWPF(ref viewPolar1.m_legendBox.m_fill.rbive, legendBoxTitleColor, ref viewPolar1.m_legendBox.m_fill.m_colorGradientUI);
+					ChartTools.SetColorAndUpdateColorWPF(ref viewPolar1.m_legendBox.rbkqy, legendBoxBorderColor, ref viewPolar1.m_legendBox.m_colorBorderUI);
+					ChartTools.SetColorAndUpdateColorWPF(ref viewPolar1.m_legendBox.rblrq, legendBoxCategoryColor, ref viewPolar1.m_legendBox.m_colorCategoryUI);
+					ChartTools.SetColorAndUpdateColorWPF(ref viewPolar1.m_legendBox.rbliu, legendBoxShadowColor, ref viewPolar1.m_legendBox.m_colorSeriesTitleUI);
+					ChartTools.SetColorAndUpdateColorWPF(ref viewPolar1.m_legendBox.rblis, legendBoxItemColor, ref viewPolar1.m_legendBox.m_colorCheckBoxUI);
+					ChartTools.SetColorAndUpdateColorWPF(ref viewPolar1.m_legendBox.rblit, legendBoxValueText, ref viewPolar1.m_legendBox.m_colorCheckMarkUI);
+					ChartTools.SetColorAndUpdateColorWPF(ref viewPolar1.m_legendBox.m_shadow.m_color, legendBoxUnitText, ref viewPolar1.m_legendBox.m_shadow.m_colorUI);
 				}
 			}
 			if (m_viewSmith != null)
@@ -651,61 +651,61 @@ namespace ElvaRo.WPF.Charting
 				ElvaRo.WPF.Charting.Views.ViewSmith.ViewSmith viewSmith1 = m_viewSmith;
 				if (viewSmith1.m_fillGraph != null)
 				{
-					ChartTools.rbimz(ref viewSmith1.m_fillGraph.m_color, titleColor, ref viewSmith1.m_fillGraph.m_colorUI);
-					ChartTools.rbimz(ref viewSmith1.m_fillGraph.rbive, borderColor, ref viewSmith1.m_fillGraph.m_colorGradientUI);
+					ChartTools.SetColorAndUpdateColorWPF(ref viewSmith1.m_fillGraph.m_color, titleColor, ref viewSmith1.m_fillGraph.m_colorUI);
+					ChartTools.SetColorAndUpdateColorWPF(ref viewSmith1.m_fillGraph.rbive, borderColor, ref viewSmith1.m_fillGraph.m_colorGradientUI);
 				}
 				ElvaRo.WPF.Charting.Views.ViewRound.ZoomPanOptionsRound zoomPanOptions = viewSmith1.rbrkg();
 				if (zoomPanOptions != null)
 				{
 					if (zoomPanOptions.m_zoomRectLine != null)
 					{
-						ChartTools.rbimz(ref zoomPanOptions.m_zoomRectLine.m_color, buttonBackgroundColor, ref zoomPanOptions.m_zoomRectLine.m_colorUI);
+						ChartTools.SetColorAndUpdateColorWPF(ref zoomPanOptions.m_zoomRectLine.m_color, buttonBackgroundColor, ref zoomPanOptions.m_zoomRectLine.m_colorUI);
 					}
 					if (zoomPanOptions.m_zoomRectFill != null)
 					{
-						ChartTools.rbimz(ref zoomPanOptions.m_zoomRectFill.m_color, thumbBackground, ref zoomPanOptions.m_zoomRectFill.m_colorUI);
+						ChartTools.SetColorAndUpdateColorWPF(ref zoomPanOptions.m_zoomRectFill.m_color, thumbBackground, ref zoomPanOptions.m_zoomRectFill.m_colorUI);
 					}
 					if (zoomPanOptions.m_zoomOutRectLine != null)
 					{
-						ChartTools.rbimz(ref zoomPanOptions.m_zoomOutRectLine.m_color, buttonBackgroundColor2, ref zoomPanOptions.m_zoomOutRectLine.m_colorUI);
+						ChartTools.SetColorAndUpdateColorWPF(ref zoomPanOptions.m_zoomOutRectLine.m_color, buttonBackgroundColor2, ref zoomPanOptions.m_zoomOutRectLine.m_colorUI);
 					}
 					if (zoomPanOptions.m_zoomOutRectFill != null)
 					{
-						ChartTools.rbimz(ref zoomPanOptions.m_zoomOutRectFill.m_color, thumbBackground2, ref zoomPanOptions.m_zoomOutRectFill.m_colorUI);
+						ChartTools.SetColorAndUpdateColorWPF(ref zoomPanOptions.m_zoomOutRectFill.m_color, thumbBackground2, ref zoomPanOptions.m_zoomOutRectFill.m_colorUI);
 					}
 				}
 				// All Smith grids and the angular ticks are derived from polarAxisTextColor
 				// through rbiox. The grids use num3 and the ticks use the full num.
-				ChartTools.rbimz(ref viewSmith1.m_Axis.m_GridOptionsReal.m_color, (ElvaRo.RenderingDefinitions.ColorRD)rbiox((Color)annotationArrowColorUI2, num3), ref viewSmith1.m_Axis.m_GridOptionsReal.m_colorUI);
-				ChartTools.rbimz(ref viewSmith1.m_Axis.m_gridOptionsAngular.m_color, (ElvaRo.RenderingDefinitions.ColorRD)rbiox((Color)annotationArrowColorUI2, num3), ref viewSmith1.m_Axis.m_gridOptionsAngular.m_colorUI);
-				ChartTools.rbimz(ref viewSmith1.m_Axis.m_gridOptionsAngular.rbivk, axisTextColorUI, ref viewSmith1.m_Axis.m_gridOptionsAngular.m_colLabelColorUI);
-				ChartTools.rbimz(ref viewSmith1.m_Axis.m_AngularTickStyle.m_color, (ElvaRo.RenderingDefinitions.ColorRD)rbiox((Color)annotationArrowColorUI2, num), ref viewSmith1.m_Axis.m_AngularTickStyle.m_colorUI);
-				ChartTools.rbimz(ref viewSmith1.m_Axis.m_GridOptionsReal.rbivk, axisTextColorUI, ref viewSmith1.m_Axis.m_GridOptionsReal.m_colLabelColorUI);
-				ChartTools.rbimz(ref viewSmith1.m_Axis.m_GridOptionsImg.rbivk, axisTextColorUI, ref viewSmith1.m_Axis.m_GridOptionsImg.m_colLabelColorUI);
-				ChartTools.rbimz(ref viewSmith1.m_Axis.m_GridOptionsImg.m_color, (ElvaRo.RenderingDefinitions.ColorRD)rbiox((Color)annotationArrowColorUI2, num3), ref viewSmith1.m_Axis.m_GridOptionsImg.m_colorUI);
-				ChartTools.rbimz(ref viewSmith1.m_Axis.rbqbp, annotationArrowColorUI, ref viewSmith1.m_Axis.m_axisColorUI);
-				ChartTools.rbimz(ref viewSmith1.m_Axis.m_units.m_color, annotationArrowColorUI, ref viewSmith1.m_Axis.m_units.m_colorUI);
+				ChartTools.SetColorAndUpdateColorWPF(ref viewSmith1.m_Axis.m_GridOptionsReal.m_color, (ElvaRo.RenderingDefinitions.ColorRD)rbiox((Color)annotationArrowColorUI2, num3), ref viewSmith1.m_Axis.m_GridOptionsReal.m_colorUI);
+				ChartTools.SetColorAndUpdateColorWPF(ref viewSmith1.m_Axis.m_gridOptionsAngular.m_color, (ElvaRo.RenderingDefinitions.ColorRD)rbiox((Color)annotationArrowColorUI2, num3), ref viewSmith1.m_Axis.m_gridOptionsAngular.m_colorUI);
+				ChartTools.SetColorAndUpdateColorWPF(ref viewSmith1.m_Axis.m_gridOptionsAngular.rbivk, axisTextColorUI, ref viewSmith1.m_Axis.m_gridOptionsAngular.m_colLabelColorUI);
+				ChartTools.SetColorAndUpdateColorWPF(ref viewSmith1.m_Axis.m_AngularTickStyle.m_color, (ElvaRo.RenderingDefinitions.ColorRD)rbiox((Color)annotationArrowColorUI2, num), ref viewSmith1.m_Axis.m_AngularTickStyle.m_colorUI);
+				ChartTools.SetColorAndUpdateColorWPF(ref viewSmith1.m_Axis.m_GridOptionsReal.rbivk, axisTextColorUI, ref viewSmith1.m_Axis.m_GridOptionsReal.m_colLabelColorUI);
+				ChartTools.SetColorAndUpdateColorWPF(ref viewSmith1.m_Axis.m_GridOptionsImg.rbivk, axisTextColorUI, ref viewSmith1.m_Axis.m_GridOptionsImg.m_colLabelColorUI);
+				ChartTools.SetColorAndUpdateColorWPF(ref viewSmith1.m_Axis.m_GridOptionsImg.m_color, (ElvaRo.RenderingDefinitions.ColorRD)rbiox((Color)annotationArrowColorUI2, num3), ref viewSmith1.m_Axis.m_GridOptionsImg.m_colorUI);
+				ChartTools.SetColorAndUpdateColorWPF(ref viewSmith1.m_Axis.rbqbp, annotationArrowColorUI, ref viewSmith1.m_Axis.m_axisColorUI);
+				ChartTools.SetColorAndUpdateColorWPF(ref viewSmith1.m_Axis.m_units.m_color, annotationArrowColorUI, ref viewSmith1.m_Axis.m_units.m_colorUI);
 
 				// This loop reads m_viewSmith directly; inside this block it is the same object as
 				// viewSmith1.
 				foreach (ElvaRo.WPF.Charting.Annotations.AnnotationSmith item in m_viewSmith.m_listAnnotations)
 				{
-					ChartTools.rbimz(ref item.m_lineStyleBorder.m_color, annotationColorBack1, ref item.m_lineStyleBorder.m_colorUI);
-					ChartTools.rbimz(ref item.m_lineStyleArrow.m_color, annotationColorBack2, ref item.m_lineStyleArrow.m_colorUI);
-					ChartTools.rbimz(ref item.m_fill.m_color, annotationColorBack, ref item.m_fill.m_colorUI);
-					ChartTools.rbimz(ref item.m_fill.rbive, annotationTextColor, ref item.m_fill.m_colorGradientUI);
-					ChartTools.rbimz(ref item.m_textStyle.m_color, legendBoxBackgroundColor, ref item.m_textStyle.m_colorUI);
+					ChartTools.SetColorAndUpdateColorWPF(ref item.m_lineStyleBorder.m_color, annotationColorBack1, ref item.m_lineStyleBorder.m_colorUI);
+					ChartTools.SetColorAndUpdateColorWPF(ref item.m_lineStyleArrow.m_color, annotationColorBack2, ref item.m_lineStyleArrow.m_colorUI);
+					ChartTools.SetColorAndUpdateColorWPF(ref item.m_fill.m_color, annotationColorBack, ref item.m_fill.m_colorUI);
+					ChartTools.SetColorAndUpdateColorWPF(ref item.m_fill.rbive, annotationTextColor, ref item.m_fill.m_colorGradientUI);
+					ChartTools.SetColorAndUpdateColorWPF(ref item.m_textStyle.m_color, legendBoxBackgroundColor, ref item.m_textStyle.m_colorUI);
 				}
 				if (viewSmith1.m_legendBox != null)
 				{
-					ChartTools.rbimz(ref viewSmith1.m_legendBox.m_fill.m_color, legendBoxBackgroundColor2, ref viewSmith1.m_legendBox.m_fill.m_colorUI);
-					ChartTools.rbimz(ref viewSmith1.m_legendBox.m_fill.rbive, legendBoxTitleColor, ref viewSmith1.m_legendBox.m_fill.m_colorGradientUI);
-					ChartTools.rbimz(ref viewSmith1.m_legendBox.rbkqy, legendBoxBorderColor, ref viewSmith1.m_legendBox.m_colorBorderUI);
-					ChartTools.rbimz(ref viewSmith1.m_legendBox.rblrq, legendBoxCategoryColor, ref viewSmith1.m_legendBox.m_colorCategoryUI);
-					ChartTools.rbimz(ref viewSmith1.m_legendBox.rbliu, legendBoxShadowColor, ref viewSmith1.m_legendBox.m_colorSeriesTitleUI);
-					ChartTools.rbimz(ref viewSmith1.m_legendBox.rblis, legendBoxItemColor, ref viewSmith1.m_legendBox.m_colorCheckBoxUI);
-					ChartTools.rbimz(ref viewSmith1.m_legendBox.rblit, legendBoxValueText, ref viewSmith1.m_legendBox.m_colorCheckMarkUI);
-					ChartTools.rbimz(ref viewSmith1.m_legendBox.m_shadow.m_color, legendBoxUnitText, ref viewSmith1.m_legendBox.m_shadow.m_colorUI);
+					ChartTools.SetColorAndUpdateColorWPF(ref viewSmith1.m_legendBox.m_fill.m_color, legendBoxBackgroundColor2, ref viewSmith1.m_legendBox.m_fill.m_colorUI);
+					ChartTools.SetColorAndUpdateColorWPF(ref viewSmith1.m_legendBox.m_fill.rbive, legendBoxTitleColor, ref viewSmith1.m_legendBox.m_fill.m_colorGradientUI);
+					ChartTools.SetColorAndUpdateColorWPF(ref viewSmith1.m_legendBox.rbkqy, legendBoxBorderColor, ref viewSmith1.m_legendBox.m_colorBorderUI);
+					ChartTools.SetColorAndUpdateColorWPF(ref viewSmith1.m_legendBox.rblrq, legendBoxCategoryColor, ref viewSmith1.m_legendBox.m_colorCategoryUI);
+					ChartTools.SetColorAndUpdateColorWPF(ref viewSmith1.m_legendBox.rbliu, legendBoxShadowColor, ref viewSmith1.m_legendBox.m_colorSeriesTitleUI);
+					ChartTools.SetColorAndUpdateColorWPF(ref viewSmith1.m_legendBox.rblis, legendBoxItemColor, ref viewSmith1.m_legendBox.m_colorCheckBoxUI);
+					ChartTools.SetColorAndUpdateColorWPF(ref viewSmith1.m_legendBox.rblit, legendBoxValueText, ref viewSmith1.m_legendBox.m_colorCheckMarkUI);
+					ChartTools.SetColorAndUpdateColorWPF(ref viewSmith1.m_legendBox.m_shadow.m_color, legendBoxUnitText, ref viewSmith1.m_legendBox.m_shadow.m_colorUI);
 				}
 			}
 			if (m_viewPie3D != null)
@@ -715,11 +715,11 @@ namespace ElvaRo.WPF.Charting
 				{
 					foreach (ElvaRo.WPF.Charting.Annotations.Annotation3DPie item in viewPie3D1.m_listAnnotations)
 					{
-						ChartTools.rbimz(ref item.m_lineStyleBorder.m_color, annotationColorBack1, ref item.m_lineStyleBorder.m_colorUI);
-						ChartTools.rbimz(ref item.m_lineStyleArrow.m_color, annotationColorBack2, ref item.m_lineStyleArrow.m_colorUI);
-						ChartTools.rbimz(ref item.m_fill.m_color, annotationColorBack, ref item.m_fill.m_colorUI);
-						ChartTools.rbimz(ref item.m_fill.rbive, annotationTextColor, ref item.m_fill.m_colorGradientUI);
-						ChartTools.rbimz(ref item.m_textStyle.m_color, legendBoxBackgroundColor, ref item.m_textStyle.m_colorUI);
+						ChartTools.SetColorAndUpdateColorWPF(ref item.m_lineStyleBorder.m_color, annotationColorBack1, ref item.m_lineStyleBorder.m_colorUI);
+						ChartTools.SetColorAndUpdateColorWPF(ref item.m_lineStyleArrow.m_color, annotationColorBack2, ref item.m_lineStyleArrow.m_colorUI);
+						ChartTools.SetColorAndUpdateColorWPF(ref item.m_fill.m_color, annotationColorBack, ref item.m_fill.m_colorUI);
+						ChartTools.SetColorAndUpdateColorWPF(ref item.m_fill.rbive, annotationTextColor, ref item.m_fill.m_colorGradientUI);
+						ChartTools.SetColorAndUpdateColorWPF(ref item.m_textStyle.m_color, legendBoxBackgroundColor, ref item.m_textStyle.m_colorUI);
 					}
 				}
 				int i = 0;
@@ -732,27 +732,27 @@ namespace ElvaRo.WPF.Charting
 					{
 						if (useLowOpacityLines)
 						{
-							ChartTools.rbimz(ref item.rbmjq, custom[i % custom.Length].rbhbi(buttonSymbolColor, 50), ref item.m_colorPieUI);
+							ChartTools.SetColorAndUpdateColorWPF(ref item.rbmjq, custom[i % custom.Length].rbhbi(buttonSymbolColor, 50), ref item.m_colorPieUI);
 						}
 						else
 						{
-							ChartTools.rbimz(ref item.rbmjq, custom[i % custom.Length], ref item.m_colorPieUI);
+							ChartTools.SetColorAndUpdateColorWPF(ref item.rbmjq, custom[i % custom.Length], ref item.m_colorPieUI);
 						}
 						i++;
 					}
 				}
 				if (viewPie3D1.m_legendBox3DPie != null)
 				{
-					ChartTools.rbimz(ref viewPie3D1.m_legendBox3DPie.m_fill.m_color, legendBoxBackgroundColor2, ref viewPie3D1.m_legendBox3DPie.m_fill.m_colorUI);
-					ChartTools.rbimz(ref viewPie3D1.m_legendBox3DPie.m_fill.rbive, legendBoxTitleColor, ref viewPie3D1.m_legendBox3DPie.m_fill.m_colorGradientUI);
+					ChartTools.SetColorAndUpdateColorWPF(ref viewPie3D1.m_legendBox3DPie.m_fill.m_color, legendBoxBackgroundColor2, ref viewPie3D1.m_legendBox3DPie.m_fill.m_colorUI);
+					ChartTools.SetColorAndUpdateColorWPF(ref viewPie3D1.m_legendBox3DPie.m_fill.rbive, legendBoxTitleColor, ref viewPie3D1.m_legendBox3DPie.m_fill.m_colorGradientUI);
 					// The category color is not set on the pie legend box.
-					ChartTools.rbimz(ref viewPie3D1.m_legendBox3DPie.rbkqy, legendBoxBorderColor, ref viewPie3D1.m_legendBox3DPie.m_colorBorderUI);
-					ChartTools.rbimz(ref viewPie3D1.m_legendBox3DPie.rbliu, legendBoxShadowColor, ref viewPie3D1.m_legendBox3DPie.m_colorSeriesTitleUI);
-					ChartTools.rbimz(ref viewPie3D1.m_legendBox3DPie.rblis, legendBoxItemColor, ref viewPie3D1.m_legendBox3DPie.m_colorCheckBoxUI);
-					ChartTools.rbimz(ref viewPie3D1.m_legendBox3DPie.rblit, legendBoxValueText, ref viewPie3D1.m_legendBox3DPie.m_colorCheckMarkUI);
-					ChartTools.rbimz(ref viewPie3D1.m_legendBox3DPie.m_shadow.m_color, legendBoxUnitText, ref viewPie3D1.m_legendBox3DPie.m_shadow.m_colorUI);
-					ChartTools.rbimz(ref viewPie3D1.m_legendBox3DPie.rbliv, scrollBarBG1, ref viewPie3D1.m_legendBox3DPie.m_colorSeriesValueUI);
-					ChartTools.rbimz(ref viewPie3D1.m_legendBox3DPie.rbliw, scrollBarBG2, ref viewPie3D1.m_legendBox3DPie.m_colorUnitsUI);
+					ChartTools.SetColorAndUpdateColorWPF(ref viewPie3D1.m_legendBox3DPie.rbkqy, legendBoxBorderColor, ref viewPie3D1.m_legendBox3DPie.m_colorBorderUI);
+					ChartTools.SetColorAndUpdateColorWPF(ref viewPie3D1.m_legendBox3DPie.rbliu, legendBoxShadowColor, ref viewPie3D1.m_legendBox3DPie.m_colorSeriesTitleUI);
+					ChartTools.SetColorAndUpdateColorWPF(ref viewPie3D1.m_legendBox3DPie.rblis, legendBoxItemColor, ref viewPie3D1.m_legendBox3DPie.m_colorCheckBoxUI);
+					ChartTools.SetColorAndUpdateColorWPF(ref viewPie3D1.m_legendBox3DPie.rblit, legendBoxValueText, ref viewPie3D1.m_legendBox3DPie.m_colorCheckMarkUI);
+					ChartTools.SetColorAndUpdateColorWPF(ref viewPie3D1.m_legendBox3DPie.m_shadow.m_color, legendBoxUnitText, ref viewPie3D1.m_legendBox3DPie.m_shadow.m_colorUI);
+					ChartTools.SetColorAndUpdateColorWPF(ref viewPie3D1.m_legendBox3DPie.rbliv, scrollBarBG1, ref viewPie3D1.m_legendBox3DPie.m_colorSeriesValueUI);
+					ChartTools.SetColorAndUpdateColorWPF(ref viewPie3D1.m_legendBox3DPie.rbliw, scrollBarBG2, ref viewPie3D1.m_legendBox3DPie.m_colorUnitsUI);
 				}
 			}
 			// Scroll bars belong to the chart, not to a view, so they are themed whatever views
@@ -761,36 +761,36 @@ namespace ElvaRo.WPF.Charting
 			// with its "2" twin.
 			foreach (HorizontalScrollBar item in m_listHorizontalScrollBars)
 			{
-				ChartTools.rbimz(ref item.m_backgroundFill.m_color, scrollButtonSymbol, ref item.m_backgroundFill.m_colorUI);
-				ChartTools.rbimz(ref item.m_backgroundFill.rbive, scrollBarButtonBorder, ref item.m_backgroundFill.m_colorGradientUI);
-				ChartTools.rbimz(ref item.m_border.m_color1, scrollBarButtonBackground, ref item.m_border.m_color1UI);
-				ChartTools.rbimz(ref item.m_border.m_color2, scrollBarButtonBackground2, ref item.m_border.m_color2UI);
-				ChartTools.rbimz(ref item.m_buttonOptions.m_buttonShape.rbkqy, scrollBarThumbBorder, ref item.m_buttonOptions.m_buttonShape.m_colorBorderUI);
-				ChartTools.rbimz(ref item.m_buttonOptions.m_buttonShape.m_color1, scrollBarThumbBackground, ref item.m_buttonOptions.m_buttonShape.m_color1UI);
-				ChartTools.rbimz(ref item.m_buttonOptions.m_buttonShape.m_color2, scrollBarThumbBackground2, ref item.m_buttonOptions.m_buttonShape.m_color2UI);
-				ChartTools.rbimz(ref item.m_buttonOptions.m_symbol.m_color1, scrollBarButtonSymbol2, ref item.m_buttonOptions.m_symbol.m_color1UI);
-				ChartTools.rbimz(ref item.m_buttonOptions.m_symbol.m_color2, scrollButtonSymbolBorder, ref item.m_buttonOptions.m_symbol.m_color2UI);
-				ChartTools.rbimz(ref item.m_buttonOptions.m_symbol.rbkqy, scrollBarButtonSymbol1, ref item.m_buttonOptions.m_symbol.m_colorBorderUI);
-				ChartTools.rbimz(ref item.m_scrollThumbOptions.m_buttonShape.rbkqy, scrollBarThumbButtonBorder, ref item.m_scrollThumbOptions.m_buttonShape.m_colorBorderUI);
-				ChartTools.rbimz(ref item.m_scrollThumbOptions.m_buttonShape.m_color1, scrollBarThumbButtonBackground, ref item.m_scrollThumbOptions.m_buttonShape.m_color1UI);
-				ChartTools.rbimz(ref item.m_scrollThumbOptions.m_buttonShape.m_color2, scrollBarThumbButtonBackground2, ref item.m_scrollThumbOptions.m_buttonShape.m_color2UI);
+				ChartTools.SetColorAndUpdateColorWPF(ref item.m_backgroundFill.m_color, scrollButtonSymbol, ref item.m_backgroundFill.m_colorUI);
+				ChartTools.SetColorAndUpdateColorWPF(ref item.m_backgroundFill.rbive, scrollBarButtonBorder, ref item.m_backgroundFill.m_colorGradientUI);
+				ChartTools.SetColorAndUpdateColorWPF(ref item.m_border.m_color1, scrollBarButtonBackground, ref item.m_border.m_color1UI);
+				ChartTools.SetColorAndUpdateColorWPF(ref item.m_border.m_color2, scrollBarButtonBackground2, ref item.m_border.m_color2UI);
+				ChartTools.SetColorAndUpdateColorWPF(ref item.m_buttonOptions.m_buttonShape.rbkqy, scrollBarThumbBorder, ref item.m_buttonOptions.m_buttonShape.m_colorBorderUI);
+				ChartTools.SetColorAndUpdateColorWPF(ref item.m_buttonOptions.m_buttonShape.m_color1, scrollBarThumbBackground, ref item.m_buttonOptions.m_buttonShape.m_color1UI);
+				ChartTools.SetColorAndUpdateColorWPF(ref item.m_buttonOptions.m_buttonShape.m_color2, scrollBarThumbBackground2, ref item.m_buttonOptions.m_buttonShape.m_color2UI);
+				ChartTools.SetColorAndUpdateColorWPF(ref item.m_buttonOptions.m_symbol.m_color1, scrollBarButtonSymbol2, ref item.m_buttonOptions.m_symbol.m_color1UI);
+				ChartTools.SetColorAndUpdateColorWPF(ref item.m_buttonOptions.m_symbol.m_color2, scrollButtonSymbolBorder, ref item.m_buttonOptions.m_symbol.m_color2UI);
+				ChartTools.SetColorAndUpdateColorWPF(ref item.m_buttonOptions.m_symbol.rbkqy, scrollBarButtonSymbol1, ref item.m_buttonOptions.m_symbol.m_colorBorderUI);
+				ChartTools.SetColorAndUpdateColorWPF(ref item.m_scrollThumbOptions.m_buttonShape.rbkqy, scrollBarThumbButtonBorder, ref item.m_scrollThumbOptions.m_buttonShape.m_colorBorderUI);
+				ChartTools.SetColorAndUpdateColorWPF(ref item.m_scrollThumbOptions.m_buttonShape.m_color1, scrollBarThumbButtonBackground, ref item.m_scrollThumbOptions.m_buttonShape.m_color1UI);
+				ChartTools.SetColorAndUpdateColorWPF(ref item.m_scrollThumbOptions.m_buttonShape.m_color2, scrollBarThumbButtonBackground2, ref item.m_scrollThumbOptions.m_buttonShape.m_color2UI);
 			}
 			// Vertical scroll bars must mirror the horizontal mapping exactly.
 			foreach (VerticalScrollBar item in m_listVerticalScrollBars)
 			{
-				ChartTools.rbimz(ref item.m_backgroundFill.m_color, scrollButtonSymbol, ref item.m_backgroundFill.m_colorUI);
-				ChartTools.rbimz(ref item.m_backgroundFill.rbive, scrollBarButtonBorder, ref item.m_backgroundFill.m_colorGradientUI);
-				ChartTools.rbimz(ref item.m_border.m_color1, scrollBarButtonBackground, ref item.m_border.m_color1UI);
-				ChartTools.rbimz(ref item.m_border.m_color2, scrollBarButtonBackground2, ref item.m_border.m_color2UI);
-				ChartTools.rbimz(ref item.m_buttonOptions.m_buttonShape.rbkqy, scrollBarThumbBorder, ref item.m_buttonOptions.m_buttonShape.m_colorBorderUI);
-				ChartTools.rbimz(ref item.m_buttonOptions.m_buttonShape.m_color1, scrollBarThumbBackground, ref item.m_buttonOptions.m_buttonShape.m_color1UI);
-				ChartTools.rbimz(ref item.m_buttonOptions.m_buttonShape.m_color2, scrollBarThumbBackground2, ref item.m_buttonOptions.m_buttonShape.m_color2UI);
-				ChartTools.rbimz(ref item.m_buttonOptions.m_symbol.m_color1, scrollBarButtonSymbol2, ref item.m_buttonOptions.m_symbol.m_color1UI);
-				ChartTools.rbimz(ref item.m_buttonOptions.m_symbol.m_color2, scrollButtonSymbolBorder, ref item.m_buttonOptions.m_symbol.m_color2UI);
-				ChartTools.rbimz(ref item.m_buttonOptions.m_symbol.rbkqy, scrollBarButtonSymbol1, ref item.m_buttonOptions.m_symbol.m_colorBorderUI);
-				ChartTools.rbimz(ref item.m_scrollThumbOptions.m_buttonShape.rbkqy, scrollBarThumbButtonBorder, ref item.m_scrollThumbOptions.m_buttonShape.m_colorBorderUI);
-				ChartTools.rbimz(ref item.m_scrollThumbOptions.m_buttonShape.m_color1, scrollBarThumbButtonBackground, ref item.m_scrollThumbOptions.m_buttonShape.m_color1UI);
-				ChartTools.rbimz(ref item.m_scrollThumbOptions.m_buttonShape.m_color2, scrollBarThumbButtonBackground2, ref item.m_scrollThumbOptions.m_buttonShape.m_color2UI);
+				ChartTools.SetColorAndUpdateColorWPF(ref item.m_backgroundFill.m_color, scrollButtonSymbol, ref item.m_backgroundFill.m_colorUI);
+				ChartTools.SetColorAndUpdateColorWPF(ref item.m_backgroundFill.rbive, scrollBarButtonBorder, ref item.m_backgroundFill.m_colorGradientUI);
+				ChartTools.SetColorAndUpdateColorWPF(ref item.m_border.m_color1, scrollBarButtonBackground, ref item.m_border.m_color1UI);
+				ChartTools.SetColorAndUpdateColorWPF(ref item.m_border.m_color2, scrollBarButtonBackground2, ref item.m_border.m_color2UI);
+				ChartTools.SetColorAndUpdateColorWPF(ref item.m_buttonOptions.m_buttonShape.rbkqy, scrollBarThumbBorder, ref item.m_buttonOptions.m_buttonShape.m_colorBorderUI);
+				ChartTools.SetColorAndUpdateColorWPF(ref item.m_buttonOptions.m_buttonShape.m_color1, scrollBarThumbBackground, ref item.m_buttonOptions.m_buttonShape.m_color1UI);
+				ChartTools.SetColorAndUpdateColorWPF(ref item.m_buttonOptions.m_buttonShape.m_color2, scrollBarThumbBackground2, ref item.m_buttonOptions.m_buttonShape.m_color2UI);
+				ChartTools.SetColorAndUpdateColorWPF(ref item.m_buttonOptions.m_symbol.m_color1, scrollBarButtonSymbol2, ref item.m_buttonOptions.m_symbol.m_color1UI);
+				ChartTools.SetColorAndUpdateColorWPF(ref item.m_buttonOptions.m_symbol.m_color2, scrollButtonSymbolBorder, ref item.m_buttonOptions.m_symbol.m_color2UI);
+				ChartTools.SetColorAndUpdateColorWPF(ref item.m_buttonOptions.m_symbol.rbkqy, scrollBarButtonSymbol1, ref item.m_buttonOptions.m_symbol.m_colorBorderUI);
+				ChartTools.SetColorAndUpdateColorWPF(ref item.m_scrollThumbOptions.m_buttonShape.rbkqy, scrollBarThumbButtonBorder, ref item.m_scrollThumbOptions.m_buttonShape.m_colorBorderUI);
+				ChartTools.SetColorAndUpdateColorWPF(ref item.m_scrollThumbOptions.m_buttonShape.m_color1, scrollBarThumbButtonBackground, ref item.m_scrollThumbOptions.m_buttonShape.m_color1UI);
+				ChartTools.SetColorAndUpdateColorWPF(ref item.m_scrollThumbOptions.m_buttonShape.m_color2, scrollBarThumbButtonBackground2, ref item.m_scrollThumbOptions.m_buttonShape.m_color2UI);
 			}
 			// Written only at the end of the palette path, after all views and scroll bars have
 			// been updated. The preset themes returned earlier without setting it.

@@ -93,7 +93,7 @@ namespace ElvaRo.WPF.Charting
             // keeps whatever the new PaletteStep starts with.
             PaletteStep paletteStep = new PaletteStep();
             paletteStep.m_dMaxValue = source.m_dMaxValue;
-            ChartTools.rbimz(ref paletteStep.m_color, source.m_color, ref paletteStep.m_colorUI);
+            ChartTools.SetColorAndUpdateColorWPF(ref paletteStep.m_color, source.m_color, ref paletteStep.m_colorUI);
             return paletteStep;
         }
     }

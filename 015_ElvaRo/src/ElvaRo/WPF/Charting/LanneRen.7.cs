@@ -139,22 +139,22 @@ namespace ElvaRo.WPF.Charting {
                 if (viewXY.m_fillGraph != null) {
                     // AssignColor takes the render field first and its UI mirror last, so both
                     // copies are written together.
-                    ChartTools.AssignColor(ref viewXY.m_fillGraph.m_color, colorViewBackgroundColor, ref viewXY.m_fillGraph.m_colorUI);
-                    ChartTools.AssignColor(ref viewXY.m_fillGraph.m_fillColorGradient, colorViewBackgroundGradientColor, ref viewXY.m_fillGraph.m_colorGradientUI);
+                    ChartTools.SetColorAndUpdateColorWPF(ref viewXY.m_fillGraph.m_color, colorViewBackgroundColor, ref viewXY.m_fillGraph.m_colorUI);
+                    ChartTools.SetColorAndUpdateColorWPF(ref viewXY.m_fillGraph.m_fillColorGradient, colorViewBackgroundGradientColor, ref viewXY.m_fillGraph.m_colorGradientUI);
                 }
-                ChartTools.AssignColor(ref viewXY.m_tbMarginBorder.m_Color, colorViewBorderColor, ref viewXY.m_tbMarginBorder.m_ColorUI);
+                ChartTools.SetColorAndUpdateColorWPF(ref viewXY.m_tbMarginBorder.m_Color, colorViewBorderColor, ref viewXY.m_tbMarginBorder.m_ColorUI);
                 if (viewXY.m_zoomPanOptions != null) {
                     if (viewXY.m_zoomPanOptions.m_zoomRectLine != null) {
-                        ChartTools.AssignColor(ref viewXY.m_zoomPanOptions.m_zoomRectLine.m_color, colorZoomRectLineColor, ref viewXY.m_zoomPanOptions.m_zoomRectLine.m_colorUI);
+                        ChartTools.SetColorAndUpdateColorWPF(ref viewXY.m_zoomPanOptions.m_zoomRectLine.m_color, colorZoomRectLineColor, ref viewXY.m_zoomPanOptions.m_zoomRectLine.m_colorUI);
                     }
                     if (viewXY.m_zoomPanOptions.m_zoomRectFill != null) {
-                        ChartTools.AssignColor(ref viewXY.m_zoomPanOptions.m_zoomRectFill.m_color, colorZoomRectFillColor, ref viewXY.m_zoomPanOptions.m_zoomRectFill.m_colorUI);
+                        ChartTools.SetColorAndUpdateColorWPF(ref viewXY.m_zoomPanOptions.m_zoomRectFill.m_color, colorZoomRectFillColor, ref viewXY.m_zoomPanOptions.m_zoomRectFill.m_colorUI);
                     }
                     if (viewXY.m_zoomPanOptions.m_zoomOutRectLine != null) {
-                        ChartTools.AssignColor(ref viewXY.m_zoomPanOptions.m_zoomOutRectLine.m_color, colorZoomOutRectLineColor, ref viewXY.m_zoomPanOptions.m_zoomOutRectLine.m_colorUI);
+                        ChartTools.SetColorAndUpdateColorWPF(ref viewXY.m_zoomPanOptions.m_zoomOutRectLine.m_color, colorZoomOutRectLineColor, ref viewXY.m_zoomPanOptions.m_zoomOutRectLine.m_colorUI);
                     }
                     if (viewXY.m_zoomPanOptions.m_zoomOutRectFill != null) {
-                        ChartTools.AssignColor(ref viewXY.m_zoomPanOptions.m_zoomOutRectFill.m_color, colorZoomOutRectFillColor, ref viewXY.m_zoomPanOptions.m_zoomOutRectFill.m_colorUI);
+                        ChartTools.SetColorAndUpdateColorWPF(ref viewXY.m_zoomPanOptions.m_zoomOutRectFill.m_color, colorZoomOutRectFillColor, ref viewXY.m_zoomPanOptions.m_zoomOutRectFill.m_colorUI);
                     }
                 }
                 IList<IntensitySeriesBase> allIntensitySeries = viewXY.GetAllIntensitySeries();
@@ -201,20 +201,20 @@ namespace ElvaRo.WPF.Charting {
                     // toward the theme gradient colour by GradientStrength, so markers stand apart
                     // from their line.
                     allLineSeries[i].m_lineStyle.SetColor((Color) alphad[i]);
-                    ChartTools.AssignColor(ref allLineSeries[i].m_pointStyle.m_color1, alphad[i].BlendWith(col2Gradient, grStrength), ref allLineSeries[i].m_pointStyle.m_color1UI);
+                    ChartTools.SetColorAndUpdateColorWPF(ref allLineSeries[i].m_pointStyle.m_color1, alphad[i].BlendWith(col2Gradient, grStrength), ref allLineSeries[i].m_pointStyle.m_color1UI);
                     // Only freeform point-line series carry error bars and per-series event
                     // markers. Other point-line series receive just the line, palette and point
                     // colours.
                     if (allLineSeries[i] is FreeformPointLineSeries) {
-                        ChartTools.AssignColor(ref (allLineSeries[i] as FreeformPointLineSeries).m_errorBarSettings.m_colorX, alphad[i].BlendWith(ColorRD.White, grStrength), ref (allLineSeries[i] as FreeformPointLineSeries).m_errorBarSettings.m_colorXUI);
-                        ChartTools.AssignColor(ref (allLineSeries[i] as FreeformPointLineSeries).m_errorBarSettings.m_colorY, alphad[i].BlendWith(ColorRD.White, grStrength), ref (allLineSeries[i] as FreeformPointLineSeries).m_errorBarSettings.m_colorYUI);
-                        ChartTools.AssignColor(ref allLineSeries[i].m_pointStyle.m_color1, alphad[i].BlendWith(col2Gradient, grStrength), ref allLineSeries[i].m_pointStyle.m_color1UI);
+                        ChartTools.SetColorAndUpdateColorWPF(ref (allLineSeries[i] as FreeformPointLineSeries).m_errorBarSettings.m_colorX, alphad[i].BlendWith(ColorRD.White, grStrength), ref (allLineSeries[i] as FreeformPointLineSeries).m_errorBarSettings.m_colorXUI);
+                        ChartTools.SetColorAndUpdateColorWPF(ref (allLineSeries[i] as FreeformPointLineSeries).m_errorBarSettings.m_colorY, alphad[i].BlendWith(ColorRD.White, grStrength), ref (allLineSeries[i] as FreeformPointLineSeries).m_errorBarSettings.m_colorYUI);
+                        ChartTools.SetColorAndUpdateColorWPF(ref allLineSeries[i].m_pointStyle.m_color1, alphad[i].BlendWith(col2Gradient, grStrength), ref allLineSeries[i].m_pointStyle.m_color1UI);
                         for (int j = 0; j < allLineSeries[i].m_listSeriesEventMarkers.Count; j++) {
                             // Event marker symbols are filled at alpha 180 over the marker colour,
                             // while their borders stay at full colour, so the border outlines the
                             // fill.
-                            ChartTools.AssignColor(ref allLineSeries[i].m_listSeriesEventMarkers[j].m_symbol.m_color1, (ColorRD)SetAlpha((Color)alphad[i].BlendWith(col2Gradient, grStrength), 180), ref allLineSeries[i].m_listSeriesEventMarkers[j].m_symbol.m_color1UI);
-                            ChartTools.AssignColor(ref allLineSeries[i].m_listSeriesEventMarkers[j].m_symbol.m_colorBorder, alphad[i].BlendWith(col2Gradient, grStrength), ref allLineSeries[i].m_listSeriesEventMarkers[j].m_symbol.m_colorBorderUI);
+                            ChartTools.SetColorAndUpdateColorWPF(ref allLineSeries[i].m_listSeriesEventMarkers[j].m_symbol.m_color1, (ColorRD)SetAlpha((Color)alphad[i].BlendWith(col2Gradient, grStrength), 180), ref allLineSeries[i].m_listSeriesEventMarkers[j].m_symbol.m_color1UI);
+                            ChartTools.SetColorAndUpdateColorWPF(ref allLineSeries[i].m_listSeriesEventMarkers[j].m_symbol.m_colorBorder, alphad[i].BlendWith(col2Gradient, grStrength), ref allLineSeries[i].m_listSeriesEventMarkers[j].m_symbol.m_colorBorderUI);
                         }
                     }
                 }
@@ -242,8 +242,8 @@ namespace ElvaRo.WPF.Charting {
                     // Polygon fills use the theme AlphaLevel on both the base and the gradient
                     // colours. The gradient end is the base colour blended toward the theme
                     // gradient colour.
-                    ChartTools.AssignColor(ref listPolygonSeries[i].m_fill.m_fillColorGradient, (ColorRD)SetAlpha((Color)alphad[i].BlendWith(col2Gradient, grStrength), alpha), ref listPolygonSeries[i].m_fill.m_colorGradientUI);
-                    ChartTools.AssignColor(ref listPolygonSeries[i].m_fill.m_color, (ColorRD)SetAlpha((Color)alphad[i], alpha), ref listPolygonSeries[i].m_fill.m_colorUI);
+                    ChartTools.SetColorAndUpdateColorWPF(ref listPolygonSeries[i].m_fill.m_fillColorGradient, (ColorRD)SetAlpha((Color)alphad[i].BlendWith(col2Gradient, grStrength), alpha), ref listPolygonSeries[i].m_fill.m_colorGradientUI);
+                    ChartTools.SetColorAndUpdateColorWPF(ref listPolygonSeries[i].m_fill.m_color, (ColorRD)SetAlpha((Color)alphad[i], alpha), ref listPolygonSeries[i].m_fill.m_colorUI);
                 }
                 if (theme.UseMultiColorPalette) {
                     alphad = ColorConversions.ToArray<ColorRD>(CreateMultiColors(theme, viewXY.m_listSampleDataBlockSeries.Count));
@@ -272,7 +272,7 @@ namespace ElvaRo.WPF.Charting {
                     alphad = ColorConversions.ToArray<ColorRD>(CreateHueColors(theme, listDigitalLineSeries.Count, rect));
                 }
                 for (int i = 0; i < listDigitalLineSeries.Count; i++) {
-                    ChartTools.AssignColor(ref listDigitalLineSeries[i].m_color, (ColorRD)ColorConversions.ToMediaColor(alphad[i]), ref listDigitalLineSeries[i].m_colorRef);
+                    ChartTools.SetColorAndUpdateColorWPF(ref listDigitalLineSeries[i].m_color, (ColorRD)ColorConversions.ToMediaColor(alphad[i]), ref listDigitalLineSeries[i].m_colorRef);
                 }
                 IList<LiteFreeformLineSeries> listLiteFreeformLineSeries = viewXY.m_listLiteFreeformLineSeries;
                 if (theme.UseMultiColorPalette) {
@@ -281,7 +281,7 @@ namespace ElvaRo.WPF.Charting {
                     alphad = ColorConversions.ToArray<ColorRD>(CreateHueColors(theme, listLiteFreeformLineSeries.Count, rect));
                 }
                 for (int i = 0; i < listLiteFreeformLineSeries.Count; i++) {
-                    ChartTools.AssignColor(ref listLiteFreeformLineSeries[i].m_color, (ColorRD)ColorConversions.ToMediaColor(alphad[i]), ref listLiteFreeformLineSeries[i].m_colorRef);
+                    ChartTools.SetColorAndUpdateColorWPF(ref listLiteFreeformLineSeries[i].m_color, (ColorRD)ColorConversions.ToMediaColor(alphad[i]), ref listLiteFreeformLineSeries[i].m_colorRef);
                 }
                 IList<LiteLineSeries> listLiteLineSeries = viewXY.m_listLiteLineSeries;
                 if (theme.UseMultiColorPalette) {
@@ -290,7 +290,7 @@ namespace ElvaRo.WPF.Charting {
                     alphad = ColorConversions.ToArray<ColorRD>(CreateHueColors(theme, listLiteLineSeries.Count, rect));
                 }
                 for (int i = 0; i < listLiteLineSeries.Count; i++) {
-                    ChartTools.AssignColor(ref listLiteLineSeries[i].m_color, (ColorRD)ColorConversions.ToMediaColor(alphad[i]), ref listLiteLineSeries[i].m_colorRef);
+                    ChartTools.SetColorAndUpdateColorWPF(ref listLiteLineSeries[i].m_color, (ColorRD)ColorConversions.ToMediaColor(alphad[i]), ref listLiteLineSeries[i].m_colorRef);
                 }
                 List<Band> bands = viewXY.Bands;
                 if (theme.UseMultiColorPalette) {
@@ -301,7 +301,7 @@ namespace ElvaRo.WPF.Charting {
                 for (int i = 0; i < bands.Count; i++) {
                     // Bands take a blended colour at whatever alpha the generated colour has, not
                     // the theme AlphaLevel that polygons and area fills use.
-                    ChartTools.AssignColor(ref bands[i].m_fill.m_color, alphad[i].BlendWith(col2Gradient, grStrength), ref bands[i].m_fill.m_colorUI);
+                    ChartTools.SetColorAndUpdateColorWPF(ref bands[i].m_fill.m_color, alphad[i].BlendWith(col2Gradient, grStrength), ref bands[i].m_fill.m_colorUI);
                 }
                 
                 IList<HighLowSeriesBase> allHighLowSeries = viewXY.GetAllHighLowSeries();
@@ -322,19 +322,19 @@ namespace ElvaRo.WPF.Charting {
                     // Only area series have a separate high-point style; it is tinted toward
                     // white.
                     if (allHighLowSeries[i] is AreaSeries) {
-                        ChartTools.AssignColor(ref (allHighLowSeries[i] as AreaSeries).m_pointStyleHigh.m_color1, alphad[i].BlendWith(ColorRD.White, grStrength), ref (allHighLowSeries[i] as AreaSeries).m_pointStyleHigh.m_color1UI);
+                        ChartTools.SetColorAndUpdateColorWPF(ref (allHighLowSeries[i] as AreaSeries).m_pointStyleHigh.m_color1, alphad[i].BlendWith(ColorRD.White, grStrength), ref (allHighLowSeries[i] as AreaSeries).m_pointStyleHigh.m_color1UI);
                     }
                     // High-low fills run from a black-blended base to a white-blended gradient
                     // end, both at AlphaLevel, so GradientStrength sets how strongly the fill
                     // shades.
-                    ChartTools.AssignColor(ref allHighLowSeries[i].m_fill.m_color, (ColorRD)SetAlpha((Color)alphad[i].BlendWith(ColorRD.Black, grStrength), alpha), ref allHighLowSeries[i].m_fill.m_colorUI);
-                    ChartTools.AssignColor(ref allHighLowSeries[i].m_fill.m_fillColorGradient, (ColorRD)SetAlpha((Color)alphad[i].BlendWith(ColorRD.White, grStrength), alpha), ref allHighLowSeries[i].m_fill.m_colorGradientUI);
+                    ChartTools.SetColorAndUpdateColorWPF(ref allHighLowSeries[i].m_fill.m_color, (ColorRD)SetAlpha((Color)alphad[i].BlendWith(ColorRD.Black, grStrength), alpha), ref allHighLowSeries[i].m_fill.m_colorUI);
+                    ChartTools.SetColorAndUpdateColorWPF(ref allHighLowSeries[i].m_fill.m_fillColorGradient, (ColorRD)SetAlpha((Color)alphad[i].BlendWith(ColorRD.White, grStrength), alpha), ref allHighLowSeries[i].m_fill.m_colorGradientUI);
                     // HighLowSeries also has a reverse fill and a low line. These use the inverted
                     // colours of the forward ones, so the two sides of the band stay
                     // distinguishable with one generated colour per series.
                     if (allHighLowSeries[i] is HighLowSeries) {
-                        ChartTools.AssignColor(ref allHighLowSeries[i].m_fillReverse.m_color, (ColorRD) SetAlpha(Invert((Color) alphad[i].BlendWith(ColorRD.Black, grStrength)), alpha), ref allHighLowSeries[i].m_fillReverse.m_colorUI);
-                        ChartTools.AssignColor(ref allHighLowSeries[i].m_fillReverse.m_fillColorGradient, (ColorRD) SetAlpha(Invert((Color) alphad[i].BlendWith(ColorRD.White, grStrength)), alpha), ref allHighLowSeries[i].m_fillReverse.m_colorGradientUI);
+                        ChartTools.SetColorAndUpdateColorWPF(ref allHighLowSeries[i].m_fillReverse.m_color, (ColorRD) SetAlpha(Invert((Color) alphad[i].BlendWith(ColorRD.Black, grStrength)), alpha), ref allHighLowSeries[i].m_fillReverse.m_colorUI);
+                        ChartTools.SetColorAndUpdateColorWPF(ref allHighLowSeries[i].m_fillReverse.m_fillColorGradient, (ColorRD) SetAlpha(Invert((Color) alphad[i].BlendWith(ColorRD.White, grStrength)), alpha), ref allHighLowSeries[i].m_fillReverse.m_colorGradientUI);
                         allHighLowSeries[i].m_lineStyleLow.SetColor(Invert((Color) alphad[i]));
                     }
                 }
@@ -347,8 +347,8 @@ namespace ElvaRo.WPF.Charting {
                     for (int i = 0; i < viewXY.m_listBarSeries.Count; i++) {
                         // Bar fills use the same black-to-white blend pair as high-low fills, but
                         // at full opacity.
-                        ChartTools.AssignColor(ref viewXY.m_listBarSeries[i].m_fill.m_color, alphad[i].BlendWith(ColorRD.Black, grStrength), ref viewXY.m_listBarSeries[i].m_fill.m_colorUI);
-                        ChartTools.AssignColor(ref viewXY.m_listBarSeries[i].m_fill.m_fillColorGradient, alphad[i].BlendWith(ColorRD.White, grStrength), ref viewXY.m_listBarSeries[i].m_fill.m_colorGradientUI);
+                        ChartTools.SetColorAndUpdateColorWPF(ref viewXY.m_listBarSeries[i].m_fill.m_color, alphad[i].BlendWith(ColorRD.Black, grStrength), ref viewXY.m_listBarSeries[i].m_fill.m_colorUI);
+                        ChartTools.SetColorAndUpdateColorWPF(ref viewXY.m_listBarSeries[i].m_fill.m_fillColorGradient, alphad[i].BlendWith(ColorRD.White, grStrength), ref viewXY.m_listBarSeries[i].m_fill.m_colorGradientUI);
                     }
                 }
                 if (viewXY.m_listConstantLineSeries != null) {
@@ -358,7 +358,7 @@ namespace ElvaRo.WPF.Charting {
                         alphad = ColorConversions.ToArray<ColorRD>(CreateHueColors(theme, viewXY.m_listConstantLineSeries.Count, rect));
                     }
                     for (int i = 0; i < viewXY.m_listConstantLineSeries.Count; i++) {
-                        ChartTools.AssignColor(ref viewXY.m_listConstantLineSeries[i].m_lineStyle.m_color, alphad[i].BlendWith(ColorRD.Black, grStrength), ref viewXY.m_listConstantLineSeries[i].m_lineStyle.m_colorUI);
+                        ChartTools.SetColorAndUpdateColorWPF(ref viewXY.m_listConstantLineSeries[i].m_lineStyle.m_color, alphad[i].BlendWith(ColorRD.Black, grStrength), ref viewXY.m_listConstantLineSeries[i].m_lineStyle.m_colorUI);
                     }
                 }
                 if (viewXY.m_listCursors != null) {
@@ -366,7 +366,7 @@ namespace ElvaRo.WPF.Charting {
                     // says.
                     alphad = ColorConversions.ToArray<ColorRD>(CreateCursorColors(theme, viewXY.m_listCursors.Count));
                     for (int i = 0; i < viewXY.m_listCursors.Count; i++) {
-                        ChartTools.AssignColor(ref viewXY.m_listCursors[i].m_lineStyle.m_color, alphad[i], ref viewXY.m_listCursors[i].m_lineStyle.m_colorUI);
+                        ChartTools.SetColorAndUpdateColorWPF(ref viewXY.m_listCursors[i].m_lineStyle.m_color, alphad[i], ref viewXY.m_listCursors[i].m_lineStyle.m_colorUI);
                     }
                 }
                 if (viewXY.m_listChartEventMarkers != null) {
@@ -379,14 +379,14 @@ namespace ElvaRo.WPF.Charting {
                             // SetColor takes the UI field first and the render field last, the
                             // reverse of AssignColor's argument order. Keep each pair matched to
                             // the helper being called.
-                            ChartTools.SetColor(ref viewXY.m_listChartEventMarkers[i].m_symbol.m_color1UI, (Color) alphad[i], ref viewXY.m_listChartEventMarkers[i].m_symbol.m_color1);
-                            ChartTools.SetColor(ref viewXY.m_listChartEventMarkers[i].m_label.m_colorUI, (Color) alphad[i], ref viewXY.m_listChartEventMarkers[i].m_label.m_color);
+                            ChartTools.SetColorAndUpdateColorRD(ref viewXY.m_listChartEventMarkers[i].m_symbol.m_color1UI, (Color) alphad[i], ref viewXY.m_listChartEventMarkers[i].m_symbol.m_color1);
+                            ChartTools.SetColorAndUpdateColorRD(ref viewXY.m_listChartEventMarkers[i].m_label.m_colorUI, (Color) alphad[i], ref viewXY.m_listChartEventMarkers[i].m_label.m_color);
                         }
                     }
                     else {
                         for (int i = 0; i < viewXY.m_listChartEventMarkers.Count; i++) {
-                            ChartTools.SetColor(ref viewXY.m_listChartEventMarkers[i].m_symbol.m_color1UI, (Color) pointColor, ref viewXY.m_listChartEventMarkers[i].m_symbol.m_color1);
-                            ChartTools.SetColor(ref viewXY.m_listChartEventMarkers[i].m_label.m_colorUI, (Color) axisLabelsColor, ref viewXY.m_listChartEventMarkers[i].m_label.m_color);
+                            ChartTools.SetColorAndUpdateColorRD(ref viewXY.m_listChartEventMarkers[i].m_symbol.m_color1UI, (Color) pointColor, ref viewXY.m_listChartEventMarkers[i].m_symbol.m_color1);
+                            ChartTools.SetColorAndUpdateColorRD(ref viewXY.m_listChartEventMarkers[i].m_label.m_colorUI, (Color) axisLabelsColor, ref viewXY.m_listChartEventMarkers[i].m_label.m_color);
                         }
                     }
                 }
@@ -398,16 +398,16 @@ namespace ElvaRo.WPF.Charting {
                             // colour. Blends toward white at 40, 60 and 80 and toward black at 100
                             // give the border, category, shadow, value, units and check box
                             // shades. The check mark is always pure white.
-                            ChartTools.SetColor(ref viewXY.m_listLegendBoxes[i].m_fill.m_colorUI, ColorConversions.ToMediaColor(colorDataCursorResultTableFirstColumnFill), ref viewXY.m_listLegendBoxes[i].m_fill.m_color);
-                            ChartTools.SetColor(ref viewXY.m_listLegendBoxes[i].m_fill.m_colorGradientUI, ColorConversions.ToMediaColor(colorDataCursorResultTableFirstColumnFillGrad), ref viewXY.m_listLegendBoxes[i].m_fill.m_fillColorGradient);
-                            ChartTools.SetColor(ref viewXY.m_listLegendBoxes[i].m_colorBorderUI, ColorConversions.ToMediaColor(colorDataCursorResultTableSecondColumnFill), ref viewXY.m_listLegendBoxes[i].m_colorBorder);
-                            ChartTools.SetColor(ref viewXY.m_listLegendBoxes[i].m_colorCategoryUI, ColorConversions.ToMediaColor(colorDataCursorResultTableSecondColumnFillGrad), ref viewXY.m_listLegendBoxes[i].m_colorCategory);
-                            ChartTools.SetColor(ref viewXY.m_listLegendBoxes[i].m_colorSeriesTitleUI, ColorConversions.ToMediaColor(legendTextColor), ref viewXY.m_listLegendBoxes[i].m_colorSeriesTitle);
-                            ChartTools.SetColor(ref viewXY.m_listLegendBoxes[i].m_colorCheckBoxUI, ColorConversions.ToMediaColor(colorDataCursorResultTableSecondColumnCheckBoxFill), ref viewXY.m_listLegendBoxes[i].m_colorCheckBox);
-                            ChartTools.SetColor(ref viewXY.m_listLegendBoxes[i].m_colorCheckMarkUI, ColorConversions.ToMediaColor(colorDataCursorResultTableSecondColumnCheckBoxCHeckMarkFill), ref viewXY.m_listLegendBoxes[i].m_colorCheckMark);
-                            ChartTools.SetColor(ref viewXY.m_listLegendBoxes[i].m_shadow.m_colorUI, ColorConversions.ToMediaColor(colorDataCursorResultTableThirdColumnFill), ref viewXY.m_listLegendBoxes[i].m_shadow.m_color);
-                            ChartTools.SetColor(ref viewXY.m_listLegendBoxes[i].m_colorSeriesValueUI, ColorConversions.ToMediaColor(colorDataCursorResultTableThirdColumnFillGrad), ref viewXY.m_listLegendBoxes[i].m_colorSeriesValue);
-                            ChartTools.SetColor(ref viewXY.m_listLegendBoxes[i].m_colorUnitsUI, ColorConversions.ToMediaColor(colorDataCursorResultTableFourthColumnFill), ref viewXY.m_listLegendBoxes[i].m_colorUnits);
+                            ChartTools.SetColorAndUpdateColorRD(ref viewXY.m_listLegendBoxes[i].m_fill.m_colorUI, ColorConversions.ToMediaColor(colorDataCursorResultTableFirstColumnFill), ref viewXY.m_listLegendBoxes[i].m_fill.m_color);
+                            ChartTools.SetColorAndUpdateColorRD(ref viewXY.m_listLegendBoxes[i].m_fill.m_colorGradientUI, ColorConversions.ToMediaColor(colorDataCursorResultTableFirstColumnFillGrad), ref viewXY.m_listLegendBoxes[i].m_fill.m_fillColorGradient);
+                            ChartTools.SetColorAndUpdateColorRD(ref viewXY.m_listLegendBoxes[i].m_colorBorderUI, ColorConversions.ToMediaColor(colorDataCursorResultTableSecondColumnFill), ref viewXY.m_listLegendBoxes[i].m_colorBorder);
+                            ChartTools.SetColorAndUpdateColorRD(ref viewXY.m_listLegendBoxes[i].m_colorCategoryUI, ColorConversions.ToMediaColor(colorDataCursorResultTableSecondColumnFillGrad), ref viewXY.m_listLegendBoxes[i].m_colorCategory);
+                            ChartTools.SetColorAndUpdateColorRD(ref viewXY.m_listLegendBoxes[i].m_colorSeriesTitleUI, ColorConversions.ToMediaColor(legendTextColor), ref viewXY.m_listLegendBoxes[i].m_colorSeriesTitle);
+                            ChartTools.SetColorAndUpdateColorRD(ref viewXY.m_listLegendBoxes[i].m_colorCheckBoxUI, ColorConversions.ToMediaColor(colorDataCursorResultTableSecondColumnCheckBoxFill), ref viewXY.m_listLegendBoxes[i].m_colorCheckBox);
+                            ChartTools.SetColorAndUpdateColorRD(ref viewXY.m_listLegendBoxes[i].m_colorCheckMarkUI, ColorConversions.ToMediaColor(colorDataCursorResultTableSecondColumnCheckBoxCHeckMarkFill), ref viewXY.m_listLegendBoxes[i].m_colorCheckMark);
+                            ChartTools.SetColorAndUpdateColorRD(ref viewXY.m_listLegendBoxes[i].m_shadow.m_colorUI, ColorConversions.ToMediaColor(colorDataCursorResultTableThirdColumnFill), ref viewXY.m_listLegendBoxes[i].m_shadow.m_color);
+                            ChartTools.SetColorAndUpdateColorRD(ref viewXY.m_listLegendBoxes[i].m_colorSeriesValueUI, ColorConversions.ToMediaColor(colorDataCursorResultTableThirdColumnFillGrad), ref viewXY.m_listLegendBoxes[i].m_colorSeriesValue);
+                            ChartTools.SetColorAndUpdateColorRD(ref viewXY.m_listLegendBoxes[i].m_colorUnitsUI, ColorConversions.ToMediaColor(colorDataCursorResultTableFourthColumnFill), ref viewXY.m_listLegendBoxes[i].m_colorUnits);
                         }
                     }
                 }
@@ -422,15 +422,15 @@ namespace ElvaRo.WPF.Charting {
                     // annotation border colour as is, the arrow takes it at alpha 150, the fill is
                     // 30 steps more transparent, and the fill gradient is at alpha 150.
                     foreach (AnnotationXY annotation in viewXY.m_listAnnotations) {
-                        ChartTools.AssignColor(ref annotation.m_lineStyleBorder.m_color, colorViewMajorGrid,
+                        ChartTools.SetColorAndUpdateColorWPF(ref annotation.m_lineStyleBorder.m_color, colorViewMajorGrid,
                             ref annotation.m_lineStyleBorder.m_colorUI);
-                        ChartTools.AssignColor(ref annotation.m_lineStyleArrow.m_color, colorViewMinorGrid,
+                        ChartTools.SetColorAndUpdateColorWPF(ref annotation.m_lineStyleArrow.m_color, colorViewMinorGrid,
                             ref annotation.m_lineStyleArrow.m_colorUI);
-                        ChartTools.AssignColor(ref annotation.m_fill.m_color, colorAnnotationBorderColor,
+                        ChartTools.SetColorAndUpdateColorWPF(ref annotation.m_fill.m_color, colorAnnotationBorderColor,
                             ref annotation.m_fill.m_colorUI);
-                        ChartTools.AssignColor(ref annotation.m_fill.m_fillColorGradient, colorAnnotationBackgroundColor,
+                        ChartTools.SetColorAndUpdateColorWPF(ref annotation.m_fill.m_fillColorGradient, colorAnnotationBackgroundColor,
                             ref annotation.m_fill.m_colorGradientUI);
-                        ChartTools.AssignColor(ref annotation.m_textStyle.m_color, colorAnnotationTextColor,
+                        ChartTools.SetColorAndUpdateColorWPF(ref annotation.m_textStyle.m_color, colorAnnotationTextColor,
                             ref annotation.m_textStyle.m_colorUI);
                     }
                 }
@@ -464,14 +464,14 @@ namespace ElvaRo.WPF.Charting {
                         // The labels font gets the title colour and the title gets the label
                         // colour. The 3D, polar and Smith axes below use the same pairing, so
                         // change all of them together if this mapping changes.
-                        ChartTools.AssignColor(ref viewXY.m_listXAxes[i].m_labelsFontColor, axisTitleColor2, ref viewXY.m_listXAxes[i].m_labelsFontColorUI);
-                        ChartTools.AssignColor(ref viewXY.m_listXAxes[i].m_title.m_color, axisLabelsColor2, ref viewXY.m_listXAxes[i].m_title.m_colorUI);
-                        ChartTools.AssignColor(ref viewXY.m_listXAxes[i].m_axisColor, axisLabelsColor2, ref viewXY.m_listXAxes[i].m_axisColorUI);
-                        ChartTools.AssignColor(ref viewXY.m_listXAxes[i].m_scaleNib.m_color, axisLabelsColor2.BlendWith(ColorRD.White, 30), ref viewXY.m_listXAxes[i].m_scaleNib.m_colorUI);
-                        ChartTools.AssignColor(ref viewXY.m_listXAxes[i].m_majorTickStyle.m_color, ((ColorRD)SetAlpha((Color)axisColor, alphaMajorTicks)), ref viewXY.m_listXAxes[i].m_majorTickStyle.m_colorUI);
-                        ChartTools.AssignColor(ref viewXY.m_listXAxes[i].m_minorTickStyle.m_color, ((ColorRD)SetAlpha((Color)axisColor, alphaMinorTicks)), ref viewXY.m_listXAxes[i].m_minorTickStyle.m_colorUI);
-                        ChartTools.AssignColor(ref viewXY.m_listXAxes[i].m_majorGrid.m_color, ((ColorRD)SetAlpha((Color)axisColor, alphaMajorGrid)), ref viewXY.m_listXAxes[i].m_majorGrid.m_colorUI);
-                        ChartTools.AssignColor(ref viewXY.m_listXAxes[i].m_minorGrid.m_color, ((ColorRD)SetAlpha((Color)axisColor, alphaMinorGrid)), ref viewXY.m_listXAxes[i].m_minorGrid.m_colorUI);
+                        ChartTools.SetColorAndUpdateColorWPF(ref viewXY.m_listXAxes[i].m_labelsFontColor, axisTitleColor2, ref viewXY.m_listXAxes[i].m_labelsFontColorUI);
+                        ChartTools.SetColorAndUpdateColorWPF(ref viewXY.m_listXAxes[i].m_title.m_color, axisLabelsColor2, ref viewXY.m_listXAxes[i].m_title.m_colorUI);
+                        ChartTools.SetColorAndUpdateColorWPF(ref viewXY.m_listXAxes[i].m_axisColor, axisLabelsColor2, ref viewXY.m_listXAxes[i].m_axisColorUI);
+                        ChartTools.SetColorAndUpdateColorWPF(ref viewXY.m_listXAxes[i].m_scaleNib.m_color, axisLabelsColor2.BlendWith(ColorRD.White, 30), ref viewXY.m_listXAxes[i].m_scaleNib.m_colorUI);
+                        ChartTools.SetColorAndUpdateColorWPF(ref viewXY.m_listXAxes[i].m_majorTickStyle.m_color, ((ColorRD)SetAlpha((Color)axisColor, alphaMajorTicks)), ref viewXY.m_listXAxes[i].m_majorTickStyle.m_colorUI);
+                        ChartTools.SetColorAndUpdateColorWPF(ref viewXY.m_listXAxes[i].m_minorTickStyle.m_color, ((ColorRD)SetAlpha((Color)axisColor, alphaMinorTicks)), ref viewXY.m_listXAxes[i].m_minorTickStyle.m_colorUI);
+                        ChartTools.SetColorAndUpdateColorWPF(ref viewXY.m_listXAxes[i].m_majorGrid.m_color, ((ColorRD)SetAlpha((Color)axisColor, alphaMajorGrid)), ref viewXY.m_listXAxes[i].m_majorGrid.m_colorUI);
+                        ChartTools.SetColorAndUpdateColorWPF(ref viewXY.m_listXAxes[i].m_minorGrid.m_color, ((ColorRD)SetAlpha((Color)axisColor, alphaMinorGrid)), ref viewXY.m_listXAxes[i].m_minorGrid.m_colorUI);
                     }
                 }
                 if (viewXY.m_listYAxes != null) {
@@ -491,14 +491,14 @@ namespace ElvaRo.WPF.Charting {
                             }
                             axisColor = axisTitleColor2.BlendWith(axisLabelsColor2, 50);
                         }
-                        ChartTools.AssignColor(ref viewXY.m_listYAxes[i].m_labelsFontColor, axisTitleColor2, ref viewXY.m_listYAxes[i].m_labelsFontColorUI);
-                        ChartTools.AssignColor(ref viewXY.m_listYAxes[i].m_title.m_color, axisLabelsColor2, ref viewXY.m_listYAxes[i].m_title.m_colorUI);
-                        ChartTools.AssignColor(ref viewXY.m_listYAxes[i].m_axisColor, axisLabelsColor2, ref viewXY.m_listYAxes[i].m_axisColorUI);
-                        ChartTools.AssignColor(ref viewXY.m_listYAxes[i].m_scaleNib.m_color, axisLabelsColor2.BlendWith(ColorRD.White, 30), ref viewXY.m_listYAxes[i].m_scaleNib.m_colorUI);
-                        ChartTools.AssignColor(ref viewXY.m_listYAxes[i].m_majorTickStyle.m_color, ((ColorRD)SetAlpha((Color)axisColor, alphaMajorTicks)), ref viewXY.m_listYAxes[i].m_majorTickStyle.m_colorUI);
-                        ChartTools.AssignColor(ref viewXY.m_listYAxes[i].m_minorTickStyle.m_color, ((ColorRD)SetAlpha((Color)axisColor, alphaMinorTicks)), ref viewXY.m_listYAxes[i].m_minorTickStyle.m_colorUI);
-                        ChartTools.AssignColor(ref viewXY.m_listYAxes[i].m_majorGrid.m_color, ((ColorRD)SetAlpha((Color)axisColor, alphaMajorGrid)), ref viewXY.m_listYAxes[i].m_majorGrid.m_colorUI);
-                        ChartTools.AssignColor(ref viewXY.m_listYAxes[i].m_minorGrid.m_color, ((ColorRD)SetAlpha((Color)axisColor, alphaMinorGrid)), ref viewXY.m_listYAxes[i].m_minorGrid.m_colorUI);
+                        ChartTools.SetColorAndUpdateColorWPF(ref viewXY.m_listYAxes[i].m_labelsFontColor, axisTitleColor2, ref viewXY.m_listYAxes[i].m_labelsFontColorUI);
+                        ChartTools.SetColorAndUpdateColorWPF(ref viewXY.m_listYAxes[i].m_title.m_color, axisLabelsColor2, ref viewXY.m_listYAxes[i].m_title.m_colorUI);
+                        ChartTools.SetColorAndUpdateColorWPF(ref viewXY.m_listYAxes[i].m_axisColor, axisLabelsColor2, ref viewXY.m_listYAxes[i].m_axisColorUI);
+                        ChartTools.SetColorAndUpdateColorWPF(ref viewXY.m_listYAxes[i].m_scaleNib.m_color, axisLabelsColor2.BlendWith(ColorRD.White, 30), ref viewXY.m_listYAxes[i].m_scaleNib.m_colorUI);
+                        ChartTools.SetColorAndUpdateColorWPF(ref viewXY.m_listYAxes[i].m_majorTickStyle.m_color, ((ColorRD)SetAlpha((Color)axisColor, alphaMajorTicks)), ref viewXY.m_listYAxes[i].m_majorTickStyle.m_colorUI);
+                        ChartTools.SetColorAndUpdateColorWPF(ref viewXY.m_listYAxes[i].m_minorTickStyle.m_color, ((ColorRD)SetAlpha((Color)axisColor, alphaMinorTicks)), ref viewXY.m_listYAxes[i].m_minorTickStyle.m_colorUI);
+                        ChartTools.SetColorAndUpdateColorWPF(ref viewXY.m_listYAxes[i].m_majorGrid.m_color, ((ColorRD)SetAlpha((Color)axisColor, alphaMajorGrid)), ref viewXY.m_listYAxes[i].m_majorGrid.m_colorUI);
+                        ChartTools.SetColorAndUpdateColorWPF(ref viewXY.m_listYAxes[i].m_minorGrid.m_color, ((ColorRD)SetAlpha((Color)axisColor, alphaMinorGrid)), ref viewXY.m_listYAxes[i].m_minorGrid.m_colorUI);
                     }
                 }
             }
@@ -525,21 +525,21 @@ namespace ElvaRo.WPF.Charting {
                     }
                     // 3D axes apply the same label, title, tick and grid rules as the XY axes.
                     // Tick and grid colours are passed as media colours with the shared alphas.
-                    ChartTools.SetColor(ref axes[i].m_axisColorUI, ColorConversions.ToMediaColor(axisLabelsColor2),
+                    ChartTools.SetColorAndUpdateColorRD(ref axes[i].m_axisColorUI, ColorConversions.ToMediaColor(axisLabelsColor2),
                         ref axes[i].m_axisColor);
-                    ChartTools.SetColor(ref axes[i].m_title.m_colorUI, ColorConversions.ToMediaColor(axisLabelsColor2),
+                    ChartTools.SetColorAndUpdateColorRD(ref axes[i].m_title.m_colorUI, ColorConversions.ToMediaColor(axisLabelsColor2),
                         ref axes[i].m_title.m_color);
-                    ChartTools.SetColor(ref axes[i].m_majorTickStyle.m_colorUI,
+                    ChartTools.SetColorAndUpdateColorRD(ref axes[i].m_majorTickStyle.m_colorUI,
                         SetAlpha((Color)axisColor, alphaMajorTicks), ref axes[i].m_majorTickStyle.m_color);
-                    ChartTools.SetColor(ref axes[i].m_minorTickStyle.m_colorUI,
+                    ChartTools.SetColorAndUpdateColorRD(ref axes[i].m_minorTickStyle.m_colorUI,
                         SetAlpha((Color)axisColor, alphaMinorTicks), ref axes[i].m_minorTickStyle.m_color);
-                    ChartTools.SetColor(ref axes[i].m_labelsFontColorUI, ColorConversions.ToMediaColor(axisTitleColor2),
+                    ChartTools.SetColorAndUpdateColorRD(ref axes[i].m_labelsFontColorUI, ColorConversions.ToMediaColor(axisTitleColor2),
                         ref axes[i].m_labelsFontColor);
-                    ChartTools.SetColor(ref axes[i].m_axisDragNib.m_colorUI,
+                    ChartTools.SetColorAndUpdateColorRD(ref axes[i].m_axisDragNib.m_colorUI,
                         ColorConversions.ToMediaColor(axisLabelsColor2.BlendWith(ColorRD.White, 30)), ref axes[i].m_axisDragNib.m_color);
-                    ChartTools.SetColor(ref axes[i].m_majorGrid.m_colorUI,
+                    ChartTools.SetColorAndUpdateColorRD(ref axes[i].m_majorGrid.m_colorUI,
                         SetAlpha((Color)axisColor, alphaMajorGrid), ref axes[i].m_majorGrid.m_color);
-                    ChartTools.SetColor(ref axes[i].m_minorGrid.m_colorUI,
+                    ChartTools.SetColorAndUpdateColorRD(ref axes[i].m_minorGrid.m_colorUI,
                         SetAlpha((Color)axisColor, alphaMinorGrid), ref axes[i].m_minorGrid.m_color);
                 }
                 // The 3D walls take the theme's material colours. The current back wall base
@@ -565,15 +565,15 @@ namespace ElvaRo.WPF.Charting {
                 // entry; palette-driven series take a copy of the theme palette instead.
                 for (int i = 0; i < all3DSeries.Count; i++) {
                     if (all3DSeries[i] is BarSeries3D) {
-                        ChartTools.SetColor(ref (all3DSeries[i] as BarSeries3D).m_material.m_diffuseColorUI,
+                        ChartTools.SetColorAndUpdateColorRD(ref (all3DSeries[i] as BarSeries3D).m_material.m_diffuseColorUI,
                             (Color)alphad[columnSeriesColorIndex],
                             ref (all3DSeries[i] as BarSeries3D).m_material.m_materialColors.Diffuse);
                         columnSeriesColorIndex++;
                     } else if (all3DSeries[i] is PointLineSeries3D) {
-                        ChartTools.AssignColor(ref (all3DSeries[i] as PointLineSeries3D).m_lineStyle.m_color,
+                        ChartTools.SetColorAndUpdateColorWPF(ref (all3DSeries[i] as PointLineSeries3D).m_lineStyle.m_color,
                             alphad[lineSeriesColorIndex],
                             ref (all3DSeries[i] as PointLineSeries3D).m_lineStyle.m_colorUI);
-                        ChartTools.SetColor(
+                        ChartTools.SetColorAndUpdateColorRD(
                             ref (all3DSeries[i] as PointLineSeries3D).m_material.m_diffuseColorUI,
                             (Color)alphad[lineSeriesColorIndex],
                             ref (all3DSeries[i] as PointLineSeries3D).m_material.m_materialColors.Diffuse);
@@ -615,7 +615,7 @@ namespace ElvaRo.WPF.Charting {
                 for (int i = 0; i < polygons.Count; i++) {
                     // 3D polygons and rectangles set only the material diffuse colour, at
                     // AlphaLevel.
-                    ChartTools.AssignColor(ref polygons[i].m_material.m_materialColors.Diffuse,
+                    ChartTools.SetColorAndUpdateColorWPF(ref polygons[i].m_material.m_materialColors.Diffuse,
                         (ColorRD)SetAlpha((Color)alphad[i], alpha),
                         ref polygons[i].m_material.m_diffuseColorUI);
                 }
@@ -626,7 +626,7 @@ namespace ElvaRo.WPF.Charting {
                     alphad = ColorConversions.ToArray<ColorRD>(CreateHueColors(theme, rectangles.Count, rect));
                 }
                 for (int i = 0; i < rectangles.Count; i++) {
-                    ChartTools.AssignColor(ref rectangles[i].m_rectangleFill.m_material.m_materialColors.Diffuse,
+                    ChartTools.SetColorAndUpdateColorWPF(ref rectangles[i].m_rectangleFill.m_material.m_materialColors.Diffuse,
                         (ColorRD)SetAlpha((Color)alphad[i], alpha),
                         ref rectangles[i].m_rectangleFill.m_material.m_diffuseColorUI);
                 }
@@ -636,40 +636,40 @@ namespace ElvaRo.WPF.Charting {
 
 
                 for (int i = 0; i < annotations3D.Count; i++) {
-                    ChartTools.AssignColor(ref annotations3D[i].m_lineStyleBorder.m_color, colorViewMajorGrid,
+                    ChartTools.SetColorAndUpdateColorWPF(ref annotations3D[i].m_lineStyleBorder.m_color, colorViewMajorGrid,
                         ref annotations3D[i].m_lineStyleBorder.m_colorUI);
-                    ChartTools.AssignColor(ref annotations3D[i].m_lineStyleArrow.m_color, colorViewMinorGrid,
+                    ChartTools.SetColorAndUpdateColorWPF(ref annotations3D[i].m_lineStyleArrow.m_color, colorViewMinorGrid,
                         ref annotations3D[i].m_lineStyleArrow.m_colorUI);
-                    ChartTools.AssignColor(ref annotations3D[i].m_fill.m_color, colorAnnotationBorderColor,
+                    ChartTools.SetColorAndUpdateColorWPF(ref annotations3D[i].m_fill.m_color, colorAnnotationBorderColor,
                         ref annotations3D[i].m_fill.m_colorUI);
-                    ChartTools.AssignColor(ref annotations3D[i].m_fill.m_fillColorGradient, colorAnnotationBackgroundColor,
+                    ChartTools.SetColorAndUpdateColorWPF(ref annotations3D[i].m_fill.m_fillColorGradient, colorAnnotationBackgroundColor,
                         ref annotations3D[i].m_fill.m_colorGradientUI);
-                    ChartTools.AssignColor(ref annotations3D[i].m_textStyle.m_color, colorAnnotationTextColor,
+                    ChartTools.SetColorAndUpdateColorWPF(ref annotations3D[i].m_textStyle.m_color, colorAnnotationTextColor,
                         ref annotations3D[i].m_textStyle.m_colorUI);
                 }
                
                 // The 3D legend box is themed unconditionally, unlike the polar, Smith and pie
                 // legend boxes, which are checked for null first.
-                ChartTools.AssignColor(ref view3D.m_legendBox3D.m_fill.m_color, colorDataCursorResultTableFirstColumnFill,
+                ChartTools.SetColorAndUpdateColorWPF(ref view3D.m_legendBox3D.m_fill.m_color, colorDataCursorResultTableFirstColumnFill,
                     ref view3D.m_legendBox3D.m_fill.m_colorUI);
-                ChartTools.AssignColor(ref view3D.m_legendBox3D.m_fill.m_fillColorGradient,
+                ChartTools.SetColorAndUpdateColorWPF(ref view3D.m_legendBox3D.m_fill.m_fillColorGradient,
                     colorDataCursorResultTableFirstColumnFillGrad, ref view3D.m_legendBox3D.m_fill.m_colorGradientUI);
-                ChartTools.AssignColor(ref view3D.m_legendBox3D.m_colorBorder, colorDataCursorResultTableSecondColumnFill,
+                ChartTools.SetColorAndUpdateColorWPF(ref view3D.m_legendBox3D.m_colorBorder, colorDataCursorResultTableSecondColumnFill,
                     ref view3D.m_legendBox3D.m_colorBorderUI);
-                ChartTools.AssignColor(ref view3D.m_legendBox3D.m_colorCategory,
+                ChartTools.SetColorAndUpdateColorWPF(ref view3D.m_legendBox3D.m_colorCategory,
                     colorDataCursorResultTableSecondColumnFillGrad, ref view3D.m_legendBox3D.m_colorCategoryUI);
-                ChartTools.AssignColor(ref view3D.m_legendBox3D.m_colorSeriesTitle, legendTextColor,
+                ChartTools.SetColorAndUpdateColorWPF(ref view3D.m_legendBox3D.m_colorSeriesTitle, legendTextColor,
                     ref view3D.m_legendBox3D.m_colorSeriesTitleUI);
-                ChartTools.AssignColor(ref view3D.m_legendBox3D.m_colorCheckBox,
+                ChartTools.SetColorAndUpdateColorWPF(ref view3D.m_legendBox3D.m_colorCheckBox,
                     colorDataCursorResultTableSecondColumnCheckBoxFill, ref view3D.m_legendBox3D.m_colorCheckBoxUI);
-                ChartTools.AssignColor(ref view3D.m_legendBox3D.m_colorCheckMark,
+                ChartTools.SetColorAndUpdateColorWPF(ref view3D.m_legendBox3D.m_colorCheckMark,
                     colorDataCursorResultTableSecondColumnCheckBoxCHeckMarkFill,
                     ref view3D.m_legendBox3D.m_colorCheckMarkUI);
-                ChartTools.AssignColor(ref view3D.m_legendBox3D.m_shadow.m_color,
+                ChartTools.SetColorAndUpdateColorWPF(ref view3D.m_legendBox3D.m_shadow.m_color,
                     colorDataCursorResultTableThirdColumnFill, ref view3D.m_legendBox3D.m_shadow.m_colorUI);
-                ChartTools.AssignColor(ref view3D.m_legendBox3D.m_colorSeriesValue,
+                ChartTools.SetColorAndUpdateColorWPF(ref view3D.m_legendBox3D.m_colorSeriesValue,
                     colorDataCursorResultTableThirdColumnFillGrad, ref view3D.m_legendBox3D.m_colorSeriesValueUI);
-                ChartTools.AssignColor(ref view3D.m_legendBox3D.m_colorUnits, colorDataCursorResultTableFourthColumnFill,
+                ChartTools.SetColorAndUpdateColorWPF(ref view3D.m_legendBox3D.m_colorUnits, colorDataCursorResultTableFourthColumnFill,
                     ref view3D.m_legendBox3D.m_colorUnitsUI);
             }
             if (m_viewPolar != null) {
@@ -677,9 +677,9 @@ namespace ElvaRo.WPF.Charting {
                     viewPolar =
                         m_viewPolar;
                 if (viewPolar.m_fillGraph != null) {
-                    ChartTools.AssignColor(ref viewPolar.m_fillGraph.m_color, colorViewBackgroundColor,
+                    ChartTools.SetColorAndUpdateColorWPF(ref viewPolar.m_fillGraph.m_color, colorViewBackgroundColor,
                         ref viewPolar.m_fillGraph.m_colorUI);
-                    ChartTools.AssignColor(ref viewPolar.m_fillGraph.m_fillColorGradient, colorViewBackgroundGradientColor,
+                    ChartTools.SetColorAndUpdateColorWPF(ref viewPolar.m_fillGraph.m_fillColorGradient, colorViewBackgroundGradientColor,
                         ref viewPolar.m_fillGraph.m_colorGradientUI);
                 }
                 // Polar and Smith zoom options come from a getter and may be null. Each rectangle
@@ -687,19 +687,19 @@ namespace ElvaRo.WPF.Charting {
                 ZoomPanOptionsRound zoomPanOptionsRound = viewPolar.GetZoomPanOptions();
                 if (zoomPanOptionsRound != null) {
                     if (zoomPanOptionsRound.m_zoomRectLine != null) {
-                        ChartTools.AssignColor(ref zoomPanOptionsRound.m_zoomRectLine.m_color, colorZoomRectLineColor,
+                        ChartTools.SetColorAndUpdateColorWPF(ref zoomPanOptionsRound.m_zoomRectLine.m_color, colorZoomRectLineColor,
                             ref zoomPanOptionsRound.m_zoomRectLine.m_colorUI);
                     }
                     if (zoomPanOptionsRound.m_zoomRectFill != null) {
-                        ChartTools.AssignColor(ref zoomPanOptionsRound.m_zoomRectFill.m_color, colorZoomRectFillColor,
+                        ChartTools.SetColorAndUpdateColorWPF(ref zoomPanOptionsRound.m_zoomRectFill.m_color, colorZoomRectFillColor,
                             ref zoomPanOptionsRound.m_zoomRectFill.m_colorUI);
                     }
                     if (zoomPanOptionsRound.m_zoomOutRectLine != null) {
-                        ChartTools.AssignColor(ref zoomPanOptionsRound.m_zoomOutRectLine.m_color,
+                        ChartTools.SetColorAndUpdateColorWPF(ref zoomPanOptionsRound.m_zoomOutRectLine.m_color,
                             colorZoomOutRectLineColor, ref zoomPanOptionsRound.m_zoomOutRectLine.m_colorUI);
                     }
                     if (zoomPanOptionsRound.m_zoomOutRectFill != null) {
-                        ChartTools.AssignColor(ref zoomPanOptionsRound.m_zoomOutRectFill.m_color,
+                        ChartTools.SetColorAndUpdateColorWPF(ref zoomPanOptionsRound.m_zoomOutRectFill.m_color,
                             colorZoomOutRectFillColor, ref zoomPanOptionsRound.m_zoomOutRectFill.m_colorUI);
                     }
                 }
@@ -720,10 +720,10 @@ namespace ElvaRo.WPF.Charting {
                         valueRangePalette9.m_listSteps.Add(CopyPaletteStep(theme.CustomPalette.m_listSteps[j]));
                     }
                     listAreaSeriesPolar[i].m_palette = valueRangePalette9;
-                    ChartTools.AssignColor(ref listAreaSeriesPolar[i].m_fillColor,
+                    ChartTools.SetColorAndUpdateColorWPF(ref listAreaSeriesPolar[i].m_fillColor,
                         (ColorRD)SetAlpha((Color)alphad[i], alpha),
                         ref listAreaSeriesPolar[i].m_fillColorUI);
-                    ChartTools.AssignColor(ref listAreaSeriesPolar[i].m_lineStyle.m_color,
+                    ChartTools.SetColorAndUpdateColorWPF(ref listAreaSeriesPolar[i].m_lineStyle.m_color,
                         alphad[i].BlendWith(ColorRD.White, grStrength),
                         ref listAreaSeriesPolar[i].m_lineStyle.m_colorUI);
                 }
@@ -733,9 +733,9 @@ namespace ElvaRo.WPF.Charting {
                     alphad = ColorConversions.ToArray<ColorRD>(CreateHueColors(theme, listPolarLineSeries.Count, rect));
                 }
                 for (int i = 0; i < listPolarLineSeries.Count; i++) {
-                    ChartTools.AssignColor(ref listPolarLineSeries[i].m_lineStyle.m_color, alphad[i],
+                    ChartTools.SetColorAndUpdateColorWPF(ref listPolarLineSeries[i].m_lineStyle.m_color, alphad[i],
                         ref listPolarLineSeries[i].m_lineStyle.m_colorUI);
-                    ChartTools.AssignColor(ref listPolarLineSeries[i].m_pointStyle.m_color1,
+                    ChartTools.SetColorAndUpdateColorWPF(ref listPolarLineSeries[i].m_pointStyle.m_color1,
                         alphad[i].BlendWith(ColorRD.White, grStrength),
                         ref listPolarLineSeries[i].m_pointStyle.m_color1UI);
                     ValueRangePalette valueRangePalette10 = new ValueRangePalette();
@@ -756,10 +756,10 @@ namespace ElvaRo.WPF.Charting {
                     // When MultiColorSeries is off, every polar event marker uses the theme marker
                     // colour. The colour array is built anyway but is not read in that case.
                     if (theme.MultiColorSeries) {
-                        ChartTools.AssignColor(ref listEventMarkers[i].m_symbol.m_color1, alphad[i],
+                        ChartTools.SetColorAndUpdateColorWPF(ref listEventMarkers[i].m_symbol.m_color1, alphad[i],
                             ref listEventMarkers[i].m_symbol.m_color1UI);
                     } else {
-                        ChartTools.AssignColor(ref listEventMarkers[i].m_symbol.m_color1, pointColor,
+                        ChartTools.SetColorAndUpdateColorWPF(ref listEventMarkers[i].m_symbol.m_color1, pointColor,
                             ref listEventMarkers[i].m_symbol.m_color1UI);
                     }
                 }
@@ -773,26 +773,26 @@ namespace ElvaRo.WPF.Charting {
                     // When MultiColorSeries is off, sectors share the theme's single sector
                     // colour. Alpha is always AlphaLevel.
                     if (theme.MultiColorSeries) {
-                        ChartTools.AssignColor(ref listSectors[i].m_fill.m_color,
+                        ChartTools.SetColorAndUpdateColorWPF(ref listSectors[i].m_fill.m_color,
                             (ColorRD)SetAlpha((Color)alphad[i], alpha),
                             ref listSectors[i].m_fill.m_colorUI);
                     } else {
-                        ChartTools.AssignColor(ref listSectors[i].m_fill.m_color,
+                        ChartTools.SetColorAndUpdateColorWPF(ref listSectors[i].m_fill.m_color,
                             (ColorRD)SetAlpha((Color)colorPolarSectorColor, alpha),
                             ref listSectors[i].m_fill.m_colorUI);
                     }
                 }
                 for (int i = 0; i < viewPolar.m_listAnnotations.Count; i++) {
-                    ChartTools.AssignColor(ref viewPolar.m_listAnnotations[i].m_lineStyleBorder.m_color,
+                    ChartTools.SetColorAndUpdateColorWPF(ref viewPolar.m_listAnnotations[i].m_lineStyleBorder.m_color,
                         colorViewMajorGrid, ref viewPolar.m_listAnnotations[i].m_lineStyleBorder.m_colorUI);
-                    ChartTools.AssignColor(ref viewPolar.m_listAnnotations[i].m_lineStyleArrow.m_color,
+                    ChartTools.SetColorAndUpdateColorWPF(ref viewPolar.m_listAnnotations[i].m_lineStyleArrow.m_color,
                         colorViewMinorGrid, ref viewPolar.m_listAnnotations[i].m_lineStyleArrow.m_colorUI);
-                    ChartTools.AssignColor(ref viewPolar.m_listAnnotations[i].m_fill.m_color,
+                    ChartTools.SetColorAndUpdateColorWPF(ref viewPolar.m_listAnnotations[i].m_fill.m_color,
                         colorAnnotationBorderColor, ref viewPolar.m_listAnnotations[i].m_fill.m_colorUI);
-                    ChartTools.AssignColor(ref viewPolar.m_listAnnotations[i].m_fill.m_fillColorGradient,
+                    ChartTools.SetColorAndUpdateColorWPF(ref viewPolar.m_listAnnotations[i].m_fill.m_fillColorGradient,
                         colorAnnotationBackgroundColor,
                         ref viewPolar.m_listAnnotations[i].m_fill.m_colorGradientUI);
-                    ChartTools.AssignColor(ref viewPolar.m_listAnnotations[i].m_textStyle.m_color,
+                    ChartTools.SetColorAndUpdateColorWPF(ref viewPolar.m_listAnnotations[i].m_textStyle.m_color,
                         colorAnnotationTextColor, ref viewPolar.m_listAnnotations[i].m_textStyle.m_colorUI);
                 }
                 if (theme.UseMultiColorPalette) {
@@ -814,66 +814,66 @@ namespace ElvaRo.WPF.Charting {
                         axisColor = axisTitleColor2.BlendWith(axisLabelsColor2, 50);
                     }
 
-                    ChartTools.AssignColor(ref viewPolar.Axes[i].m_axisColor, axisLabelsColor2,
+                    ChartTools.SetColorAndUpdateColorWPF(ref viewPolar.Axes[i].m_axisColor, axisLabelsColor2,
                         ref viewPolar.Axes[i].m_axisColorUI);
-                    ChartTools.AssignColor(ref viewPolar.Axes[i].m_units.m_color, axisLabelsColor2,
+                    ChartTools.SetColorAndUpdateColorWPF(ref viewPolar.Axes[i].m_units.m_color, axisLabelsColor2,
                         ref viewPolar.Axes[i].m_units.m_colorUI);
                     // The angular grid uses the major grid alpha of 80, and its labels use the
                     // title colour.
-                    ChartTools.AssignColor(ref viewPolar.Axes[i].m_gridOptionsAngular.m_color,
+                    ChartTools.SetColorAndUpdateColorWPF(ref viewPolar.Axes[i].m_gridOptionsAngular.m_color,
                         ((ColorRD)SetAlpha((Color)axisColor, alphaMajorGrid)),
                         ref viewPolar.Axes[i].m_gridOptionsAngular.m_colorUI);
-                    ChartTools.AssignColor(ref viewPolar.Axes[i].m_gridOptionsAngular.m_labelsColor, axisTitleColor2,
+                    ChartTools.SetColorAndUpdateColorWPF(ref viewPolar.Axes[i].m_gridOptionsAngular.m_labelsColor, axisTitleColor2,
                         ref viewPolar.Axes[i].m_gridOptionsAngular.m_colLabelColorUI);
                     
-                    ChartTools.AssignColor(ref viewPolar.Axes[i].m_title.m_color, axisLabelsColor2,
+                    ChartTools.SetColorAndUpdateColorWPF(ref viewPolar.Axes[i].m_title.m_color, axisLabelsColor2,
                         ref viewPolar.Axes[i].m_title.m_colorUI);
-                    ChartTools.AssignColor(ref viewPolar.Axes[i].m_scaleNib.m_color,
+                    ChartTools.SetColorAndUpdateColorWPF(ref viewPolar.Axes[i].m_scaleNib.m_color,
                         axisLabelsColor2.BlendWith(ColorRD.White, 30),
                         ref viewPolar.Axes[i].m_scaleNib.m_colorUI);
                     
-                    ChartTools.AssignColor(ref viewPolar.Axes[i].m_majorGrid.m_labelsColor, axisTitleColor2,
+                    ChartTools.SetColorAndUpdateColorWPF(ref viewPolar.Axes[i].m_majorGrid.m_labelsColor, axisTitleColor2,
                         ref viewPolar.Axes[i].m_majorGrid.m_colLabelColorUI);
-                    ChartTools.AssignColor(ref viewPolar.Axes[i].m_minorGrid.m_labelsColor, axisTitleColor2,
+                    ChartTools.SetColorAndUpdateColorWPF(ref viewPolar.Axes[i].m_minorGrid.m_labelsColor, axisTitleColor2,
                         ref viewPolar.Axes[i].m_minorGrid.m_colLabelColorUI);
-                    ChartTools.AssignColor(ref viewPolar.Axes[i].m_majorTickStyle.m_color,
+                    ChartTools.SetColorAndUpdateColorWPF(ref viewPolar.Axes[i].m_majorTickStyle.m_color,
                         ((ColorRD)SetAlpha((Color)axisColor, alphaMajorTicks)),
                         ref viewPolar.Axes[i].m_majorTickStyle.m_colorUI);
-                    ChartTools.AssignColor(ref viewPolar.Axes[i].m_minorTickStyle.m_color,
+                    ChartTools.SetColorAndUpdateColorWPF(ref viewPolar.Axes[i].m_minorTickStyle.m_color,
                         ((ColorRD)SetAlpha((Color)axisColor, alphaMinorTicks)),
                         ref viewPolar.Axes[i].m_minorTickStyle.m_colorUI);
-                    ChartTools.AssignColor(ref viewPolar.Axes[i].m_majorGrid.m_color,
+                    ChartTools.SetColorAndUpdateColorWPF(ref viewPolar.Axes[i].m_majorGrid.m_color,
                         ((ColorRD)SetAlpha((Color)axisColor, alphaMajorGrid)),
                         ref viewPolar.Axes[i].m_majorGrid.m_colorUI);
-                    ChartTools.AssignColor(ref viewPolar.Axes[i].m_minorGrid.m_color,
+                    ChartTools.SetColorAndUpdateColorWPF(ref viewPolar.Axes[i].m_minorGrid.m_color,
                         ((ColorRD)SetAlpha((Color)axisColor, alphaMinorGrid)),
                         ref viewPolar.Axes[i].m_minorGrid.m_colorUI);
                 }
                 if (viewPolar.m_legendBox != null) {
-                    ChartTools.AssignColor(ref viewPolar.m_legendBox.m_fill.m_color, colorDataCursorResultTableFirstColumnFill,
+                    ChartTools.SetColorAndUpdateColorWPF(ref viewPolar.m_legendBox.m_fill.m_color, colorDataCursorResultTableFirstColumnFill,
                         ref viewPolar.m_legendBox.m_fill.m_colorUI);
-                    ChartTools.AssignColor(ref viewPolar.m_legendBox.m_fill.m_fillColorGradient,
+                    ChartTools.SetColorAndUpdateColorWPF(ref viewPolar.m_legendBox.m_fill.m_fillColorGradient,
                         colorDataCursorResultTableFirstColumnFillGrad,
                         ref viewPolar.m_legendBox.m_fill.m_colorGradientUI);
-                    ChartTools.AssignColor(ref viewPolar.m_legendBox.m_colorBorder,
+                    ChartTools.SetColorAndUpdateColorWPF(ref viewPolar.m_legendBox.m_colorBorder,
                         colorDataCursorResultTableSecondColumnFill, ref viewPolar.m_legendBox.m_colorBorderUI);
-                    ChartTools.AssignColor(ref viewPolar.m_legendBox.m_colorCategory,
+                    ChartTools.SetColorAndUpdateColorWPF(ref viewPolar.m_legendBox.m_colorCategory,
                         colorDataCursorResultTableSecondColumnFillGrad,
                         ref viewPolar.m_legendBox.m_colorCategoryUI);
-                    ChartTools.AssignColor(ref viewPolar.m_legendBox.m_colorSeriesTitle, legendTextColor,
+                    ChartTools.SetColorAndUpdateColorWPF(ref viewPolar.m_legendBox.m_colorSeriesTitle, legendTextColor,
                         ref viewPolar.m_legendBox.m_colorSeriesTitleUI);
-                    ChartTools.AssignColor(ref viewPolar.m_legendBox.m_colorCheckBox,
+                    ChartTools.SetColorAndUpdateColorWPF(ref viewPolar.m_legendBox.m_colorCheckBox,
                         colorDataCursorResultTableSecondColumnCheckBoxFill,
                         ref viewPolar.m_legendBox.m_colorCheckBoxUI);
-                    ChartTools.AssignColor(ref viewPolar.m_legendBox.m_colorCheckMark,
+                    ChartTools.SetColorAndUpdateColorWPF(ref viewPolar.m_legendBox.m_colorCheckMark,
                         colorDataCursorResultTableSecondColumnCheckBoxCHeckMarkFill,
                         ref viewPolar.m_legendBox.m_colorCheckMarkUI);
-                    ChartTools.AssignColor(ref viewPolar.m_legendBox.m_shadow.m_color,
+                    ChartTools.SetColorAndUpdateColorWPF(ref viewPolar.m_legendBox.m_shadow.m_color,
                         colorDataCursorResultTableThirdColumnFill, ref viewPolar.m_legendBox.m_shadow.m_colorUI);
-                    ChartTools.AssignColor(ref viewPolar.m_legendBox.m_colorSeriesValue,
+                    ChartTools.SetColorAndUpdateColorWPF(ref viewPolar.m_legendBox.m_colorSeriesValue,
                         colorDataCursorResultTableThirdColumnFillGrad,
                         ref viewPolar.m_legendBox.m_colorSeriesValueUI);
-                    ChartTools.AssignColor(ref viewPolar.m_legendBox.m_colorUnits, colorDataCursorResultTableFourthColumnFill,
+                    ChartTools.SetColorAndUpdateColorWPF(ref viewPolar.m_legendBox.m_colorUnits, colorDataCursorResultTableFourthColumnFill,
                         ref viewPolar.m_legendBox.m_colorUnitsUI);
                 }
             }
@@ -882,41 +882,41 @@ namespace ElvaRo.WPF.Charting {
                     viewSmith =
                         m_viewSmith;
                 if (viewSmith.m_fillGraph != null) {
-                    ChartTools.AssignColor(ref viewSmith.m_fillGraph.m_color, colorViewBackgroundColor,
+                    ChartTools.SetColorAndUpdateColorWPF(ref viewSmith.m_fillGraph.m_color, colorViewBackgroundColor,
                         ref viewSmith.m_fillGraph.m_colorUI);
-                    ChartTools.AssignColor(ref viewSmith.m_fillGraph.m_fillColorGradient, colorViewBackgroundGradientColor,
+                    ChartTools.SetColorAndUpdateColorWPF(ref viewSmith.m_fillGraph.m_fillColorGradient, colorViewBackgroundGradientColor,
                         ref viewSmith.m_fillGraph.m_colorGradientUI);
                 }
                 ZoomPanOptionsRound zoomPanOptionsRound = viewSmith.GetZoomPanOptions();
                 if (zoomPanOptionsRound != null) {
                     if (zoomPanOptionsRound.m_zoomRectLine != null) {
-                        ChartTools.AssignColor(ref zoomPanOptionsRound.m_zoomRectLine.m_color, colorZoomRectLineColor,
+                        ChartTools.SetColorAndUpdateColorWPF(ref zoomPanOptionsRound.m_zoomRectLine.m_color, colorZoomRectLineColor,
                             ref zoomPanOptionsRound.m_zoomRectLine.m_colorUI);
                     }
                     if (zoomPanOptionsRound.m_zoomRectFill != null) {
-                        ChartTools.AssignColor(ref zoomPanOptionsRound.m_zoomRectFill.m_color, colorZoomRectFillColor,
+                        ChartTools.SetColorAndUpdateColorWPF(ref zoomPanOptionsRound.m_zoomRectFill.m_color, colorZoomRectFillColor,
                             ref zoomPanOptionsRound.m_zoomRectFill.m_colorUI);
                     }
                     if (zoomPanOptionsRound.m_zoomOutRectLine != null) {
-                        ChartTools.AssignColor(ref zoomPanOptionsRound.m_zoomOutRectLine.m_color,
+                        ChartTools.SetColorAndUpdateColorWPF(ref zoomPanOptionsRound.m_zoomOutRectLine.m_color,
                             colorZoomOutRectLineColor, ref zoomPanOptionsRound.m_zoomOutRectLine.m_colorUI);
                     }
                     if (zoomPanOptionsRound.m_zoomOutRectFill != null) {
-                        ChartTools.AssignColor(ref zoomPanOptionsRound.m_zoomOutRectFill.m_color,
+                        ChartTools.SetColorAndUpdateColorWPF(ref zoomPanOptionsRound.m_zoomOutRectFill.m_color,
                             colorZoomOutRectFillColor, ref zoomPanOptionsRound.m_zoomOutRectFill.m_colorUI);
                     }
                 }
                 for (int i = 0; i < viewSmith.m_listAnnotations.Count; i++) {
-                    ChartTools.AssignColor(ref viewSmith.m_listAnnotations[i].m_lineStyleBorder.m_color,
+                    ChartTools.SetColorAndUpdateColorWPF(ref viewSmith.m_listAnnotations[i].m_lineStyleBorder.m_color,
                         colorViewMajorGrid, ref viewSmith.m_listAnnotations[i].m_lineStyleBorder.m_colorUI);
-                    ChartTools.AssignColor(ref viewSmith.m_listAnnotations[i].m_lineStyleArrow.m_color,
+                    ChartTools.SetColorAndUpdateColorWPF(ref viewSmith.m_listAnnotations[i].m_lineStyleArrow.m_color,
                         colorViewMinorGrid, ref viewSmith.m_listAnnotations[i].m_lineStyleArrow.m_colorUI);
-                    ChartTools.AssignColor(ref viewSmith.m_listAnnotations[i].m_fill.m_color,
+                    ChartTools.SetColorAndUpdateColorWPF(ref viewSmith.m_listAnnotations[i].m_fill.m_color,
                         colorAnnotationBorderColor, ref viewSmith.m_listAnnotations[i].m_fill.m_colorUI);
-                    ChartTools.AssignColor(ref viewSmith.m_listAnnotations[i].m_fill.m_fillColorGradient,
+                    ChartTools.SetColorAndUpdateColorWPF(ref viewSmith.m_listAnnotations[i].m_fill.m_fillColorGradient,
                         colorAnnotationBackgroundColor,
                         ref viewSmith.m_listAnnotations[i].m_fill.m_colorGradientUI);
-                    ChartTools.AssignColor(ref viewSmith.m_listAnnotations[i].m_textStyle.m_color,
+                    ChartTools.SetColorAndUpdateColorWPF(ref viewSmith.m_listAnnotations[i].m_textStyle.m_color,
                         colorAnnotationTextColor, ref viewSmith.m_listAnnotations[i].m_textStyle.m_colorUI);
                 }
                 // Smith items that are not SeriesBaseRound keep their old colours but still take a
@@ -930,11 +930,11 @@ namespace ElvaRo.WPF.Charting {
                 for (int i = 0; i < seriesList.Count; i++) {
                     SeriesBaseRound seriesBaseRound = seriesList[i] as SeriesBaseRound;
                     if (seriesBaseRound != null) {
-                        ChartTools.AssignColor(ref seriesBaseRound.m_lineStyle.m_color, alphad[i],
+                        ChartTools.SetColorAndUpdateColorWPF(ref seriesBaseRound.m_lineStyle.m_color, alphad[i],
                             ref seriesBaseRound.m_lineStyle.m_colorUI);
                         // Smith point markers use a fixed 20 blend toward white instead of
                         // GradientStrength.
-                        ChartTools.AssignColor(ref seriesBaseRound.m_pointStyle.m_color1,
+                        ChartTools.SetColorAndUpdateColorWPF(ref seriesBaseRound.m_pointStyle.m_color1,
                             alphad[i].BlendWith(ColorRD.White, 20),
                             ref seriesBaseRound.m_pointStyle.m_color1UI);
                     }
@@ -946,7 +946,7 @@ namespace ElvaRo.WPF.Charting {
                     alphad = ColorConversions.ToArray<ColorRD>(CreateHueColors(theme, listEventMarkers.Count, rect));
                 }
                 for (int i = 0; i < listEventMarkers.Count; i++) {
-                    ChartTools.AssignColor(ref listEventMarkers[i].m_symbol.m_color1, alphad[i],
+                    ChartTools.SetColorAndUpdateColorWPF(ref listEventMarkers[i].m_symbol.m_color1, alphad[i],
                         ref listEventMarkers[i].m_symbol.m_color1UI);
                 }
                 // The Smith chart has a single axis, so one colour is generated and index 0 is
@@ -968,51 +968,51 @@ namespace ElvaRo.WPF.Charting {
                 }
                 // The Smith real, imaginary and angular grids all take the major grid alpha. The
                 // angular ticks take the major tick alpha.
-                ChartTools.AssignColor(ref viewSmith.m_Axis.m_GridOptionsReal.m_color,
+                ChartTools.SetColorAndUpdateColorWPF(ref viewSmith.m_Axis.m_GridOptionsReal.m_color,
                     (ColorRD)SetAlpha((Color)axisColor, alphaMajorGrid),
                     ref viewSmith.m_Axis.m_GridOptionsReal.m_colorUI);
-                ChartTools.AssignColor(ref viewSmith.m_Axis.m_gridOptionsAngular.m_color,
+                ChartTools.SetColorAndUpdateColorWPF(ref viewSmith.m_Axis.m_gridOptionsAngular.m_color,
                     (ColorRD)SetAlpha((Color)axisColor, alphaMajorGrid),
                     ref viewSmith.m_Axis.m_gridOptionsAngular.m_colorUI);
-                ChartTools.AssignColor(ref viewSmith.m_Axis.m_gridOptionsAngular.m_labelsColor, axisTitleColor2,
+                ChartTools.SetColorAndUpdateColorWPF(ref viewSmith.m_Axis.m_gridOptionsAngular.m_labelsColor, axisTitleColor2,
                     ref viewSmith.m_Axis.m_gridOptionsAngular.m_colLabelColorUI);
-                ChartTools.AssignColor(ref viewSmith.m_Axis.m_AngularTickStyle.m_color,
+                ChartTools.SetColorAndUpdateColorWPF(ref viewSmith.m_Axis.m_AngularTickStyle.m_color,
                     (ColorRD)SetAlpha((Color)axisColor, alphaMajorTicks),
                     ref viewSmith.m_Axis.m_AngularTickStyle.m_colorUI);
-                ChartTools.AssignColor(ref viewSmith.m_Axis.m_GridOptionsReal.m_labelsColor, axisTitleColor2,
+                ChartTools.SetColorAndUpdateColorWPF(ref viewSmith.m_Axis.m_GridOptionsReal.m_labelsColor, axisTitleColor2,
                     ref viewSmith.m_Axis.m_GridOptionsReal.m_colLabelColorUI);
-                ChartTools.AssignColor(ref viewSmith.m_Axis.m_GridOptionsImg.m_labelsColor, axisTitleColor2,
+                ChartTools.SetColorAndUpdateColorWPF(ref viewSmith.m_Axis.m_GridOptionsImg.m_labelsColor, axisTitleColor2,
                     ref viewSmith.m_Axis.m_GridOptionsImg.m_colLabelColorUI);
-                ChartTools.AssignColor(ref viewSmith.m_Axis.m_GridOptionsImg.m_color,
+                ChartTools.SetColorAndUpdateColorWPF(ref viewSmith.m_Axis.m_GridOptionsImg.m_color,
                     (ColorRD)SetAlpha((Color)axisColor, alphaMajorGrid),
                     ref viewSmith.m_Axis.m_GridOptionsImg.m_colorUI);
-                ChartTools.AssignColor(ref viewSmith.m_Axis.m_axisColor, axisLabelsColor2, ref viewSmith.m_Axis.m_axisColorUI);
-                ChartTools.AssignColor(ref viewSmith.m_Axis.m_units.m_color, axisLabelsColor2, ref viewSmith.m_Axis.m_units.m_colorUI);
+                ChartTools.SetColorAndUpdateColorWPF(ref viewSmith.m_Axis.m_axisColor, axisLabelsColor2, ref viewSmith.m_Axis.m_axisColorUI);
+                ChartTools.SetColorAndUpdateColorWPF(ref viewSmith.m_Axis.m_units.m_color, axisLabelsColor2, ref viewSmith.m_Axis.m_units.m_colorUI);
                 if (viewSmith.m_legendBox != null) {
-                    ChartTools.AssignColor(ref viewSmith.m_legendBox.m_fill.m_color, colorDataCursorResultTableFirstColumnFill,
+                    ChartTools.SetColorAndUpdateColorWPF(ref viewSmith.m_legendBox.m_fill.m_color, colorDataCursorResultTableFirstColumnFill,
                         ref viewSmith.m_legendBox.m_fill.m_colorUI);
-                    ChartTools.AssignColor(ref viewSmith.m_legendBox.m_fill.m_fillColorGradient,
+                    ChartTools.SetColorAndUpdateColorWPF(ref viewSmith.m_legendBox.m_fill.m_fillColorGradient,
                         colorDataCursorResultTableFirstColumnFillGrad,
                         ref viewSmith.m_legendBox.m_fill.m_colorGradientUI);
-                    ChartTools.AssignColor(ref viewSmith.m_legendBox.m_colorBorder,
+                    ChartTools.SetColorAndUpdateColorWPF(ref viewSmith.m_legendBox.m_colorBorder,
                         colorDataCursorResultTableSecondColumnFill, ref viewSmith.m_legendBox.m_colorBorderUI);
-                    ChartTools.AssignColor(ref viewSmith.m_legendBox.m_colorCategory,
+                    ChartTools.SetColorAndUpdateColorWPF(ref viewSmith.m_legendBox.m_colorCategory,
                         colorDataCursorResultTableSecondColumnFillGrad,
                         ref viewSmith.m_legendBox.m_colorCategoryUI);
-                    ChartTools.AssignColor(ref viewSmith.m_legendBox.m_colorSeriesTitle, legendTextColor,
+                    ChartTools.SetColorAndUpdateColorWPF(ref viewSmith.m_legendBox.m_colorSeriesTitle, legendTextColor,
                         ref viewSmith.m_legendBox.m_colorSeriesTitleUI);
-                    ChartTools.AssignColor(ref viewSmith.m_legendBox.m_colorCheckBox,
+                    ChartTools.SetColorAndUpdateColorWPF(ref viewSmith.m_legendBox.m_colorCheckBox,
                         colorDataCursorResultTableSecondColumnCheckBoxFill,
                         ref viewSmith.m_legendBox.m_colorCheckBoxUI);
-                    ChartTools.AssignColor(ref viewSmith.m_legendBox.m_colorCheckMark,
+                    ChartTools.SetColorAndUpdateColorWPF(ref viewSmith.m_legendBox.m_colorCheckMark,
                         colorDataCursorResultTableSecondColumnCheckBoxCHeckMarkFill,
                         ref viewSmith.m_legendBox.m_colorCheckMarkUI);
-                    ChartTools.AssignColor(ref viewSmith.m_legendBox.m_shadow.m_color,
+                    ChartTools.SetColorAndUpdateColorWPF(ref viewSmith.m_legendBox.m_shadow.m_color,
                         colorDataCursorResultTableThirdColumnFill, ref viewSmith.m_legendBox.m_shadow.m_colorUI);
-                    ChartTools.AssignColor(ref viewSmith.m_legendBox.m_colorSeriesValue,
+                    ChartTools.SetColorAndUpdateColorWPF(ref viewSmith.m_legendBox.m_colorSeriesValue,
                         colorDataCursorResultTableThirdColumnFillGrad,
                         ref viewSmith.m_legendBox.m_colorSeriesValueUI);
-                    ChartTools.AssignColor(ref viewSmith.m_legendBox.m_colorUnits, colorDataCursorResultTableFourthColumnFill,
+                    ChartTools.SetColorAndUpdateColorWPF(ref viewSmith.m_legendBox.m_colorUnits, colorDataCursorResultTableFourthColumnFill,
                         ref viewSmith.m_legendBox.m_colorUnitsUI);
                 }
             }
@@ -1022,15 +1022,15 @@ namespace ElvaRo.WPF.Charting {
                         m_viewPie3D;
                 if (viewPie.m_listAnnotations != null) {
                     foreach (Annotation3DPie annotation in viewPie.m_listAnnotations) {
-                        ChartTools.AssignColor(ref annotation.m_lineStyleBorder.m_color, colorViewMajorGrid,
+                        ChartTools.SetColorAndUpdateColorWPF(ref annotation.m_lineStyleBorder.m_color, colorViewMajorGrid,
                             ref annotation.m_lineStyleBorder.m_colorUI);
-                        ChartTools.AssignColor(ref annotation.m_lineStyleArrow.m_color, colorViewMinorGrid,
+                        ChartTools.SetColorAndUpdateColorWPF(ref annotation.m_lineStyleArrow.m_color, colorViewMinorGrid,
                             ref annotation.m_lineStyleArrow.m_colorUI);
-                        ChartTools.AssignColor(ref annotation.m_fill.m_color, colorAnnotationBorderColor,
+                        ChartTools.SetColorAndUpdateColorWPF(ref annotation.m_fill.m_color, colorAnnotationBorderColor,
                             ref annotation.m_fill.m_colorUI);
-                        ChartTools.AssignColor(ref annotation.m_fill.m_fillColorGradient, colorAnnotationBackgroundColor,
+                        ChartTools.SetColorAndUpdateColorWPF(ref annotation.m_fill.m_fillColorGradient, colorAnnotationBackgroundColor,
                             ref annotation.m_fill.m_colorGradientUI);
-                        ChartTools.AssignColor(ref annotation.m_textStyle.m_color, colorAnnotationTextColor,
+                        ChartTools.SetColorAndUpdateColorWPF(ref annotation.m_textStyle.m_color, colorAnnotationTextColor,
                             ref annotation.m_textStyle.m_colorUI);
                     }
                 }
@@ -1042,35 +1042,35 @@ namespace ElvaRo.WPF.Charting {
                     }
                     for (int i = 0; i < viewPie.m_listPieItems.Count; i++) {
                         // Pie slices take AlphaLevel over their generated colour.
-                        ChartTools.AssignColor(ref viewPie.m_listPieItems[i].m_colorPie,
+                        ChartTools.SetColorAndUpdateColorWPF(ref viewPie.m_listPieItems[i].m_colorPie,
                             (ColorRD)SetAlpha((Color)alphad[i], alpha),
                             ref viewPie.m_listPieItems[i].m_colorPieUI);
                     }
                 }
                 if (viewPie.m_legendBox3DPie != null) {
-                    ChartTools.AssignColor(ref viewPie.m_legendBox3DPie.m_fill.m_color,
+                    ChartTools.SetColorAndUpdateColorWPF(ref viewPie.m_legendBox3DPie.m_fill.m_color,
                         colorDataCursorResultTableFirstColumnFill,
                         ref viewPie.m_legendBox3DPie.m_fill.m_colorUI);
-                    ChartTools.AssignColor(ref viewPie.m_legendBox3DPie.m_fill.m_fillColorGradient,
+                    ChartTools.SetColorAndUpdateColorWPF(ref viewPie.m_legendBox3DPie.m_fill.m_fillColorGradient,
                         colorDataCursorResultTableFirstColumnFillGrad,
                         ref viewPie.m_legendBox3DPie.m_fill.m_colorGradientUI);
-                    ChartTools.AssignColor(ref viewPie.m_legendBox3DPie.m_colorBorder,
+                    ChartTools.SetColorAndUpdateColorWPF(ref viewPie.m_legendBox3DPie.m_colorBorder,
                         colorDataCursorResultTableSecondColumnFill, ref viewPie.m_legendBox3DPie.m_colorBorderUI);
-                    ChartTools.AssignColor(ref viewPie.m_legendBox3DPie.m_colorSeriesTitle, legendTextColor,
+                    ChartTools.SetColorAndUpdateColorWPF(ref viewPie.m_legendBox3DPie.m_colorSeriesTitle, legendTextColor,
                         ref viewPie.m_legendBox3DPie.m_colorSeriesTitleUI);
-                    ChartTools.AssignColor(ref viewPie.m_legendBox3DPie.m_colorCheckBox,
+                    ChartTools.SetColorAndUpdateColorWPF(ref viewPie.m_legendBox3DPie.m_colorCheckBox,
                         colorDataCursorResultTableSecondColumnCheckBoxFill,
                         ref viewPie.m_legendBox3DPie.m_colorCheckBoxUI);
-                    ChartTools.AssignColor(ref viewPie.m_legendBox3DPie.m_colorCheckMark,
+                    ChartTools.SetColorAndUpdateColorWPF(ref viewPie.m_legendBox3DPie.m_colorCheckMark,
                         colorDataCursorResultTableSecondColumnCheckBoxCHeckMarkFill,
                         ref viewPie.m_legendBox3DPie.m_colorCheckMarkUI);
-                    ChartTools.AssignColor(ref viewPie.m_legendBox3DPie.m_shadow.m_color,
+                    ChartTools.SetColorAndUpdateColorWPF(ref viewPie.m_legendBox3DPie.m_shadow.m_color,
                         colorDataCursorResultTableThirdColumnFill,
                         ref viewPie.m_legendBox3DPie.m_shadow.m_colorUI);
-                    ChartTools.AssignColor(ref viewPie.m_legendBox3DPie.m_colorSeriesValue,
+                    ChartTools.SetColorAndUpdateColorWPF(ref viewPie.m_legendBox3DPie.m_colorSeriesValue,
                         colorDataCursorResultTableThirdColumnFillGrad,
                         ref viewPie.m_legendBox3DPie.m_colorSeriesValueUI);
-                    ChartTools.AssignColor(ref viewPie.m_legendBox3DPie.m_colorUnits,
+                    ChartTools.SetColorAndUpdateColorWPF(ref viewPie.m_legendBox3DPie.m_colorUnits,
                         colorDataCursorResultTableFourthColumnFill,
                         ref viewPie.m_legendBox3DPie.m_colorUnitsUI);
                 }
@@ -1078,70 +1078,70 @@ namespace ElvaRo.WPF.Charting {
             // Horizontal and vertical scroll bars get identical colour assignments, and these
             // apply whichever views exist.
             foreach (HorizontalScrollBar horizontalScrollBar in m_listHorizontalScrollBars) {
-                ChartTools.AssignColor(ref horizontalScrollBar.m_backgroundFill.m_color, allAxisBorderColor,
+                ChartTools.SetColorAndUpdateColorWPF(ref horizontalScrollBar.m_backgroundFill.m_color, allAxisBorderColor,
                     ref horizontalScrollBar.m_backgroundFill.m_colorUI);
-                ChartTools.AssignColor(ref horizontalScrollBar.m_backgroundFill.m_fillColorGradient,
+                ChartTools.SetColorAndUpdateColorWPF(ref horizontalScrollBar.m_backgroundFill.m_fillColorGradient,
                     tickFillColors0, ref horizontalScrollBar.m_backgroundFill.m_colorGradientUI);
-                ChartTools.AssignColor(ref horizontalScrollBar.m_border.m_color1, tickLineColors0,
+                ChartTools.SetColorAndUpdateColorWPF(ref horizontalScrollBar.m_border.m_color1, tickLineColors0,
                     ref horizontalScrollBar.m_border.m_color1UI);
-                ChartTools.AssignColor(ref horizontalScrollBar.m_border.m_color2, nibFillColors0,
+                ChartTools.SetColorAndUpdateColorWPF(ref horizontalScrollBar.m_border.m_color2, nibFillColors0,
                     ref horizontalScrollBar.m_border.m_color2UI);
-                ChartTools.AssignColor(ref horizontalScrollBar.m_buttonOptions.m_buttonShape.m_colorBorder,
+                ChartTools.SetColorAndUpdateColorWPF(ref horizontalScrollBar.m_buttonOptions.m_buttonShape.m_colorBorder,
                     negativeTickFillColors0,
                     ref horizontalScrollBar.m_buttonOptions.m_buttonShape.m_colorBorderUI);
-                ChartTools.AssignColor(ref horizontalScrollBar.m_buttonOptions.m_buttonShape.m_color1,
+                ChartTools.SetColorAndUpdateColorWPF(ref horizontalScrollBar.m_buttonOptions.m_buttonShape.m_color1,
                     negativeTickLineColors0,
                     ref horizontalScrollBar.m_buttonOptions.m_buttonShape.m_color1UI);
-                ChartTools.AssignColor(ref horizontalScrollBar.m_buttonOptions.m_buttonShape.m_color2,
+                ChartTools.SetColorAndUpdateColorWPF(ref horizontalScrollBar.m_buttonOptions.m_buttonShape.m_color2,
                     negativeTickShadowColors0,
                     ref horizontalScrollBar.m_buttonOptions.m_buttonShape.m_color2UI);
-                ChartTools.AssignColor(ref horizontalScrollBar.m_buttonOptions.m_symbol.m_color1,
+                ChartTools.SetColorAndUpdateColorWPF(ref horizontalScrollBar.m_buttonOptions.m_symbol.m_color1,
                     nibBorderColor, ref horizontalScrollBar.m_buttonOptions.m_symbol.m_color1UI);
-                ChartTools.AssignColor(ref horizontalScrollBar.m_buttonOptions.m_symbol.m_color2, nibFillColor,
+                ChartTools.SetColorAndUpdateColorWPF(ref horizontalScrollBar.m_buttonOptions.m_symbol.m_color2, nibFillColor,
                     ref horizontalScrollBar.m_buttonOptions.m_symbol.m_color2UI);
-                ChartTools.AssignColor(ref horizontalScrollBar.m_buttonOptions.m_symbol.m_colorBorder,
+                ChartTools.SetColorAndUpdateColorWPF(ref horizontalScrollBar.m_buttonOptions.m_symbol.m_colorBorder,
                     nibGripMarkerColors0, ref horizontalScrollBar.m_buttonOptions.m_symbol.m_colorBorderUI);
-                ChartTools.AssignColor(ref horizontalScrollBar.m_scrollThumbOptions.m_buttonShape.m_colorBorder,
+                ChartTools.SetColorAndUpdateColorWPF(ref horizontalScrollBar.m_scrollThumbOptions.m_buttonShape.m_colorBorder,
                     scrollBarNibGripMarkerDarkColor,
                     ref horizontalScrollBar.m_scrollThumbOptions.m_buttonShape.m_colorBorderUI);
-                ChartTools.AssignColor(ref horizontalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color1,
+                ChartTools.SetColorAndUpdateColorWPF(ref horizontalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color1,
                     scrollBarNibGripMarkerColor,
                     ref horizontalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color1UI);
-                ChartTools.AssignColor(ref horizontalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color2,
+                ChartTools.SetColorAndUpdateColorWPF(ref horizontalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color2,
                     scrollBarNibGripMarkerLightColor,
                     ref horizontalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color2UI);
             }
             foreach (VerticalScrollBar verticalScrollBar in m_listVerticalScrollBars) {
-                ChartTools.AssignColor(ref verticalScrollBar.m_backgroundFill.m_color, allAxisBorderColor,
+                ChartTools.SetColorAndUpdateColorWPF(ref verticalScrollBar.m_backgroundFill.m_color, allAxisBorderColor,
                     ref verticalScrollBar.m_backgroundFill.m_colorUI);
-                ChartTools.AssignColor(ref verticalScrollBar.m_backgroundFill.m_fillColorGradient,
+                ChartTools.SetColorAndUpdateColorWPF(ref verticalScrollBar.m_backgroundFill.m_fillColorGradient,
                     tickFillColors0, ref verticalScrollBar.m_backgroundFill.m_colorGradientUI);
-                ChartTools.AssignColor(ref verticalScrollBar.m_border.m_color1, tickLineColors0,
+                ChartTools.SetColorAndUpdateColorWPF(ref verticalScrollBar.m_border.m_color1, tickLineColors0,
                     ref verticalScrollBar.m_border.m_color1UI);
-                ChartTools.AssignColor(ref verticalScrollBar.m_border.m_color2, nibFillColors0,
+                ChartTools.SetColorAndUpdateColorWPF(ref verticalScrollBar.m_border.m_color2, nibFillColors0,
                     ref verticalScrollBar.m_border.m_color2UI);
-                ChartTools.AssignColor(ref verticalScrollBar.m_buttonOptions.m_buttonShape.m_colorBorder,
+                ChartTools.SetColorAndUpdateColorWPF(ref verticalScrollBar.m_buttonOptions.m_buttonShape.m_colorBorder,
                     negativeTickFillColors0,
                     ref verticalScrollBar.m_buttonOptions.m_buttonShape.m_colorBorderUI);
-                ChartTools.AssignColor(ref verticalScrollBar.m_buttonOptions.m_buttonShape.m_color1,
+                ChartTools.SetColorAndUpdateColorWPF(ref verticalScrollBar.m_buttonOptions.m_buttonShape.m_color1,
                     negativeTickLineColors0,
                     ref verticalScrollBar.m_buttonOptions.m_buttonShape.m_color1UI);
-                ChartTools.AssignColor(ref verticalScrollBar.m_buttonOptions.m_buttonShape.m_color2,
+                ChartTools.SetColorAndUpdateColorWPF(ref verticalScrollBar.m_buttonOptions.m_buttonShape.m_color2,
                     negativeTickShadowColors0,
                     ref verticalScrollBar.m_buttonOptions.m_buttonShape.m_color2UI);
-                ChartTools.AssignColor(ref verticalScrollBar.m_buttonOptions.m_symbol.m_color1,
+                ChartTools.SetColorAndUpdateColorWPF(ref verticalScrollBar.m_buttonOptions.m_symbol.m_color1,
                     nibBorderColor, ref verticalScrollBar.m_buttonOptions.m_symbol.m_color1UI);
-                ChartTools.AssignColor(ref verticalScrollBar.m_buttonOptions.m_symbol.m_color2, nibFillColor,
+                ChartTools.SetColorAndUpdateColorWPF(ref verticalScrollBar.m_buttonOptions.m_symbol.m_color2, nibFillColor,
                     ref verticalScrollBar.m_buttonOptions.m_symbol.m_color2UI);
-                ChartTools.AssignColor(ref verticalScrollBar.m_buttonOptions.m_symbol.m_colorBorder, nibGripMarkerColors0,
+                ChartTools.SetColorAndUpdateColorWPF(ref verticalScrollBar.m_buttonOptions.m_symbol.m_colorBorder, nibGripMarkerColors0,
                     ref verticalScrollBar.m_buttonOptions.m_symbol.m_colorBorderUI);
-                ChartTools.AssignColor(ref verticalScrollBar.m_scrollThumbOptions.m_buttonShape.m_colorBorder,
+                ChartTools.SetColorAndUpdateColorWPF(ref verticalScrollBar.m_scrollThumbOptions.m_buttonShape.m_colorBorder,
                     scrollBarNibGripMarkerDarkColor,
                     ref verticalScrollBar.m_scrollThumbOptions.m_buttonShape.m_colorBorderUI);
-                ChartTools.AssignColor(ref verticalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color1,
+                ChartTools.SetColorAndUpdateColorWPF(ref verticalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color1,
                     scrollBarNibGripMarkerColor,
                     ref verticalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color1UI);
-                ChartTools.AssignColor(ref verticalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color2,
+                ChartTools.SetColorAndUpdateColorWPF(ref verticalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color2,
                     scrollBarNibGripMarkerLightColor,
                     ref verticalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color2UI);
             }

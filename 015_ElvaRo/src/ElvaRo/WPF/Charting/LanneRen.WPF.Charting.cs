@@ -64,12 +64,12 @@ namespace ElvaRo.WPF.Charting
             m_rd.rbqyg(ElvaRo.RenderingDefinitions.EffectMatrix.Projection, m_view3D.m_camera.rbmll);
             m_rd.rbhnr(ElvaRo.RenderingDefinitions.EffectParameter.IS3D, true);
             m_rd.rbhnr(ElvaRo.RenderingDefinitions.EffectParameter.ImageType, ElvaRo.RenderingDefinitions.ImageType.Material);
-            m_rd.rbqxo(0, ElvaRo.RenderingDefinitions.SamplerState.AddressU, ElvaRo.RenderingDefinitions.TextureAddressType.Clamp);
-            m_rd.rbqxo(0, ElvaRo.RenderingDefinitions.SamplerState.AddressV, ElvaRo.RenderingDefinitions.TextureAddressType.Clamp);
-            m_rd.rbqxo(0, ElvaRo.RenderingDefinitions.SamplerState.AddressW, ElvaRo.RenderingDefinitions.TextureAddressType.Clamp);
-            m_rd.rbqxo(0, ElvaRo.RenderingDefinitions.SamplerState.MinFilter, ElvaRo.RenderingDefinitions.TextureFilter.Linear);
-            m_rd.rbqxo(0, ElvaRo.RenderingDefinitions.SamplerState.MagFilter, ElvaRo.RenderingDefinitions.TextureFilter.Linear);
-            m_rd.rbhnn(true);
+            m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.AddressU, ElvaRo.RenderingDefinitions.TextureAddressType.Clamp);
+            m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.AddressV, ElvaRo.RenderingDefinitions.TextureAddressType.Clamp);
+            m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.AddressW, ElvaRo.RenderingDefinitions.TextureAddressType.Clamp);
+            m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.MinFilter, ElvaRo.RenderingDefinitions.TextureFilter.Linear);
+            m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.MagFilter, ElvaRo.RenderingDefinitions.TextureFilter.Linear);
+            m_rd.EnableAntiAlias(true);
 
             var compar = new System.Comparison<ElvaRo.WPF.Charting.Views.View3D.Rectangle3D>(CompareRectanglesByCameraDistance);
             // The comparison returns 1 when the first rectangle is nearer, so the sort puts the
@@ -101,8 +101,8 @@ namespace ElvaRo.WPF.Charting
                     m_rd.rbhnr(ElvaRo.RenderingDefinitions.EffectParameter.DiffuseMaterialSource, ElvaRo.RenderingDefinitions.MaterialSource.Texture);
                     m_rd.rbhnr(ElvaRo.RenderingDefinitions.EffectParameter.SpecularMaterialSource, ElvaRo.RenderingDefinitions.SpecularSource.ConstantColor0);
 
-                    m_rd.rbqxo(0, ElvaRo.RenderingDefinitions.SamplerState.MinFilter, ElvaRo.RenderingDefinitions.TextureFilter.Linear);
-                    m_rd.rbqxo(0, ElvaRo.RenderingDefinitions.SamplerState.MagFilter, ElvaRo.RenderingDefinitions.TextureFilter.Linear);
+                    m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.MinFilter, ElvaRo.RenderingDefinitions.TextureFilter.Linear);
+                    m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.MagFilter, ElvaRo.RenderingDefinitions.TextureFilter.Linear);
 
                     if (rectangleFill.m_image != null)
                     {
@@ -111,19 +111,19 @@ namespace ElvaRo.WPF.Charting
                         // image alpha is passed along with it.
                         if (rectangleFill.rbfbk < 0 || m_rd.rbfzx(rectangleFill.rbfbk))
                         {
-                            rectangleFill.rbfbk = m_rd.rbesd(rectangleFill.rbikd, rectangleFill.m_iImageAlpha);
+                            rectangleFill.rbfbk = m_rd.CreateTexture(rectangleFill.rbikd, rectangleFill.m_iImageAlpha);
                         }
                     }
                     // This binds whatever handle the fill holds, which is still negative when the
                     // fill uses an image but has none assigned.
-                    m_rd.rbqyl(0, rectangleFill.rbfbk);
+                    m_rd.SetTexture(0, rectangleFill.rbfbk);
                     imageAlpha = rectangleFill.m_iImageAlpha;
                 }
                 else
                 {
                     // A handle of -1 unbinds texture slot 0 so an untextured rectangle does not
                     // pick up the previous item's image.
-                    m_rd.rbqyl(0, -1);
+                    m_rd.SetTexture(0, -1);
                 }
 
                 if (item.IsHighlighted())
@@ -181,8 +181,8 @@ namespace ElvaRo.WPF.Charting
                 {
                     // After a textured item, filtering is set to None, so the linear filtering set
                     // above applies only while a textured rectangle is drawn.
-                    m_rd.rbqxo(0, ElvaRo.RenderingDefinitions.SamplerState.MinFilter, ElvaRo.RenderingDefinitions.TextureFilter.None);
-                    m_rd.rbqxo(0, ElvaRo.RenderingDefinitions.SamplerState.MagFilter, ElvaRo.RenderingDefinitions.TextureFilter.None);
+                    m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.MinFilter, ElvaRo.RenderingDefinitions.TextureFilter.None);
+                    m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.MagFilter, ElvaRo.RenderingDefinitions.TextureFilter.None);
                 }
 
                 rbjpy(stateChanged);
@@ -190,7 +190,7 @@ namespace ElvaRo.WPF.Charting
 
             // Texture, world matrix and 3D flag are reset here so the 2D drawing that follows
             // starts from identity and no texture.
-            m_rd.rbqyl(0, -1);
+            m_rd.SetTexture(0, -1);
             m_rd.rbqyg(ElvaRo.RenderingDefinitions.EffectMatrix.World, m_mtxIdentity);
             m_rd.rbhnr(ElvaRo.RenderingDefinitions.EffectParameter.IS3D, false);
 
@@ -282,13 +282,13 @@ namespace ElvaRo.WPF.Charting
             m_rd.rbqyg(ElvaRo.RenderingDefinitions.EffectMatrix.Projection, m_view3D.m_camera.rbmll);
             m_rd.rbhnr(ElvaRo.RenderingDefinitions.EffectParameter.IS3D, true);
 
-            m_rd.rbqxo(0, ElvaRo.RenderingDefinitions.SamplerState.AddressU, ElvaRo.RenderingDefinitions.TextureAddressType.Clamp);
-            m_rd.rbqxo(0, ElvaRo.RenderingDefinitions.SamplerState.AddressV, ElvaRo.RenderingDefinitions.TextureAddressType.Clamp);
-            m_rd.rbqxo(0, ElvaRo.RenderingDefinitions.SamplerState.AddressW, ElvaRo.RenderingDefinitions.TextureAddressType.Clamp);
+            m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.AddressU, ElvaRo.RenderingDefinitions.TextureAddressType.Clamp);
+            m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.AddressV, ElvaRo.RenderingDefinitions.TextureAddressType.Clamp);
+            m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.AddressW, ElvaRo.RenderingDefinitions.TextureAddressType.Clamp);
 
-            m_rd.rbhnn(true);
+            m_rd.EnableAntiAlias(true);
 
-            m_rd.rbqyl(0, -1);
+            m_rd.SetTexture(0, -1);
 
             // Pass 0 draws the opaque list and pass 1 the transparent one, so blending happens
             // over solid geometry that is already drawn.
@@ -468,9 +468,9 @@ namespace ElvaRo.WPF.Charting
                             // direction.
                             SharpDX.Vector3 direction = new SharpDX.Vector3((float)(item.m_target.X - location.X), (float)(item.m_target.Y - location.Y), (float)(item.m_target.Z - location.Z));
                             direction.Normalize();
-                            m_rd.rbqye(ElvaRo.RenderingDefinitions.EffectVectorR3.DirectionalLightsDirection + directionalIndex.ToString() + ElvaRo.RenderingDefinitions.EffectVectorR3.DirectionalLightsDirection_End, direction);
-                            m_rd.rbqye<SharpDX.Mathematics.Interop.RawColor4>(ElvaRo.RenderingDefinitions.EffectRawColor4.DirectionalLightsDiffuse + directionalIndex.ToString() + ElvaRo.RenderingDefinitions.EffectRawColor4.DirectionalLightsDiffuse_End, item.rbgzr.rbhdc());
-                            m_rd.rbqye<SharpDX.Mathematics.Interop.RawColor4>(ElvaRo.RenderingDefinitions.EffectRawColor4.DirectionalLightsSpecular + directionalIndex.ToString() + ElvaRo.RenderingDefinitions.EffectRawColor4.DirectionalLightsSpecular_End, item.rbgzs.rbhdc());
+                            m_rd.CurrentEffectSetValue(ElvaRo.RenderingDefinitions.EffectVectorR3.DirectionalLightsDirection + directionalIndex.ToString() + ElvaRo.RenderingDefinitions.EffectVectorR3.DirectionalLightsDirection_End, direction);
+                            m_rd.CurrentEffectSetValue<SharpDX.Mathematics.Interop.RawColor4>(ElvaRo.RenderingDefinitions.EffectRawColor4.DirectionalLightsDiffuse + directionalIndex.ToString() + ElvaRo.RenderingDefinitions.EffectRawColor4.DirectionalLightsDiffuse_End, item.rbgzr.rbhdc());
+                            m_rd.CurrentEffectSetValue<SharpDX.Mathematics.Interop.RawColor4>(ElvaRo.RenderingDefinitions.EffectRawColor4.DirectionalLightsSpecular + directionalIndex.ToString() + ElvaRo.RenderingDefinitions.EffectRawColor4.DirectionalLightsSpecular_End, item.rbgzs.rbhdc());
                             directionalIndex++;
                         }
                         if (item.m_type == LightType.PointOfLight)
@@ -481,10 +481,10 @@ namespace ElvaRo.WPF.Charting
                                 pointLocation = view.m_camera.rbmlk;
                             }
 
-                            m_rd.rbqye(ElvaRo.RenderingDefinitions.EffectVectorR3.PointLightsLocation + pointIndex.ToString() + ElvaRo.RenderingDefinitions.EffectVectorR3.PointLightsLocation_End, pointLocation);
-                            m_rd.rbqye<SharpDX.Mathematics.Interop.RawColor4>(ElvaRo.RenderingDefinitions.EffectRawColor4.PointLightsDiffuse + pointIndex.ToString() + ElvaRo.RenderingDefinitions.EffectRawColor4.PointLightsDiffuse_End, item.rbgzr.rbhdc());
-                            m_rd.rbqye<SharpDX.Mathematics.Interop.RawColor4>(ElvaRo.RenderingDefinitions.EffectRawColor4.PointLightsSpecular + pointIndex.ToString() + ElvaRo.RenderingDefinitions.EffectRawColor4.PointLightsSpecular_End, item.rbgzs.rbhdc());
-                            m_rd.rbqye(ElvaRo.RenderingDefinitions.EffectVectorR3.PointLightsAttenuation + pointIndex.ToString() + ElvaRo.RenderingDefinitions.EffectVectorR3.PointLightsAttenuation_End, new SharpDX.Vector3((float)(item.m_dAttn0), (float)(item.m_dAttn1), (float)(item.m_dAttn2)));
+                            m_rd.CurrentEffectSetValue(ElvaRo.RenderingDefinitions.EffectVectorR3.PointLightsLocation + pointIndex.ToString() + ElvaRo.RenderingDefinitions.EffectVectorR3.PointLightsLocation_End, pointLocation);
+                            m_rd.CurrentEffectSetValue<SharpDX.Mathematics.Interop.RawColor4>(ElvaRo.RenderingDefinitions.EffectRawColor4.PointLightsDiffuse + pointIndex.ToString() + ElvaRo.RenderingDefinitions.EffectRawColor4.PointLightsDiffuse_End, item.rbgzr.rbhdc());
+                            m_rd.CurrentEffectSetValue<SharpDX.Mathematics.Interop.RawColor4>(ElvaRo.RenderingDefinitions.EffectRawColor4.PointLightsSpecular + pointIndex.ToString() + ElvaRo.RenderingDefinitions.EffectRawColor4.PointLightsSpecular_End, item.rbgzs.rbhdc());
+                            m_rd.CurrentEffectSetValue(ElvaRo.RenderingDefinitions.EffectVectorR3.PointLightsAttenuation + pointIndex.ToString() + ElvaRo.RenderingDefinitions.EffectVectorR3.PointLightsAttenuation_End, new SharpDX.Vector3((float)(item.m_dAttn0), (float)(item.m_dAttn1), (float)(item.m_dAttn2)));
                             pointIndex++;
                         }
                     }
@@ -492,10 +492,10 @@ namespace ElvaRo.WPF.Charting
             }
             // The counts are written after the loop so the shader reads exactly as many slots as
             // were filled in this call.
-            m_rd.rbqye(ElvaRo.RenderingDefinitions.EffectInt.DirectionalLightsCount, directionalIndex);
-            m_rd.rbqye(ElvaRo.RenderingDefinitions.EffectInt.PointLightsCount, pointIndex);
+            m_rd.CurrentEffectSetValue(ElvaRo.RenderingDefinitions.EffectInt.DirectionalLightsCount, directionalIndex);
+            m_rd.CurrentEffectSetValue(ElvaRo.RenderingDefinitions.EffectInt.PointLightsCount, pointIndex);
             // The parameters are committed once after all slots and counts are written.
-            m_rd.rbqyf();
+            m_rd.CurrentEffectCommitChanges();
 
             m_iEnabledDirectionalLightCount = directionalIndex;
             m_iEnabledPointLightCount = pointIndex;
@@ -509,7 +509,7 @@ namespace ElvaRo.WPF.Charting
                 return;
             }
 
-            m_rd.rbqye(ElvaRo.RenderingDefinitions.EffectBool.IsUsePointLights, !useDirectLightOnly);
+            m_rd.CurrentEffectSetValue(ElvaRo.RenderingDefinitions.EffectBool.IsUsePointLights, !useDirectLightOnly);
         }
 
         /// <summary>
@@ -693,7 +693,7 @@ namespace ElvaRo.WPF.Charting
                     item.rbmkd();
                 }
 
-                m_rd.rbhmv(ElvaRo.RenderingDefinitions.RectangleRD.Empty);
+                m_rd.SetClipRect(ElvaRo.RenderingDefinitions.RectangleRD.Empty);
 
                 if (item.m_eTargetCrosshair != TargetCrossHair.Off && item.m_targetCoordSystem == AnnotationTargetCoordinates.AxisValues)
                 {
@@ -714,24 +714,24 @@ namespace ElvaRo.WPF.Charting
                         ElvaRo.RenderingDefinitions.RectangleRD savedViewport = view.rblof;
 
                         view.rblpu();
-                        m_rd.rbqyh(false);
+                        m_rd.PrepareFor3D(false);
 
-                        m_rd.rbrfj(view.m_camera.rbmls);
+                        m_rd.SetViewAndProjectionMatrix(view.m_camera.rbmls);
 
                         m_rd.rbqyg(ElvaRo.RenderingDefinitions.EffectMatrix.World, SharpDX.Matrix.Identity);
 
                         m_rd.rbhnr(ElvaRo.RenderingDefinitions.EffectParameter.UseFlatColor, true);
 
-                        m_rd.rbrdv(savedViewport);
+                        m_rd.SetViewPort(savedViewport);
 
                         m_rd.rbhme(item.rbqpj);
 
-                        m_rd.rbrdv(viewport);
+                        m_rd.SetViewPort(viewport);
                         view.rblpu();
 
-                        m_rd.rbrfj(view.m_camera.rbmls);
+                        m_rd.SetViewAndProjectionMatrix(view.m_camera.rbmls);
 
-                        m_rd.rbrcc();
+                        m_rd.InitializeXYDraw();
                     }
                 }
 

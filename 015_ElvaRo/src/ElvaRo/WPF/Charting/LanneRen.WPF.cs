@@ -22,7 +22,7 @@ namespace ElvaRo.WPF.Charting
             {
                 return;
             }
-            this.m_rd.rbhnn(false);
+            this.m_rd.EnableAntiAlias(false);
             // Iterates from the last cursor to the first. A `continue` further down skips only the
             // current cursor and leaves the rest of the list to be drawn.
             for (int cursorIndex = cursorCount - 1; cursorIndex >= 0; cursorIndex--)
@@ -97,12 +97,12 @@ namespace ElvaRo.WPF.Charting
                         if (lineSeriesCursor.m_enumStyle == CursorStyle.HairCrossTracking || lineSeriesCursor.m_enumStyle == CursorStyle.PointTracking || lineSeriesCursor.m_bSnapToPoints)
                         {
                             global::System.Collections.Generic.IList<ElvaRo.WPF.Charting.SeriesXY.PointLineSeriesBase> allLineSeries = this.m_viewXY.GetAllLineSeries();
-                            ElvaRo.RenderingDefinitions.RectangleRD oldClip = this.m_rd.rbhmu();
+                            ElvaRo.RenderingDefinitions.RectangleRD oldClip = this.m_rd.GetClipRect();
                             // The clip is narrowed to the plot area while markers are collected.
                             // The matching restore is skipped by the `continue` further down, so
                             // in that case the narrowed clip stays in force for the cursors that
                             // follow.
-                            this.m_rd.rbhmv(this.m_viewXY.rbluo);
+                            this.m_rd.SetClipRect(this.m_viewXY.rbluo);
                             bool snapped = false;
                             double snappedX = 0.0;
                             double originalX = lineSeriesCursor.m_dXValue;
@@ -302,7 +302,7 @@ namespace ElvaRo.WPF.Charting
                                                     // total width rbixd minus the left and right
                                                     // margins.
                                                     ElvaRo.RenderingDefinitions.RectangleRD areaCrossRect = new ElvaRo.RenderingDefinitions.RectangleRD((float)this.m_viewXY.m_iMarginLeft, lineY, (float)(this.rbixd - this.m_viewXY.m_iMarginLeft - this.m_viewXY.m_iMarginRight), lineWidth);
-                                                    this.m_rd.rbhmw(areaCrossRect, crossColor);
+                                                    this.m_rd.DrawRect(areaCrossRect, crossColor);
                                                 }
                                                 else
                                                 {
@@ -326,7 +326,7 @@ namespace ElvaRo.WPF.Charting
                                                         lineY = solveResult.CoordTop - lineWidth / 2f;
                                                     }
                                                     ElvaRo.RenderingDefinitions.RectangleRD crossRect = new ElvaRo.RenderingDefinitions.RectangleRD((float)this.m_viewXY.m_iMarginLeft, lineY, (float)(this.rbixd - this.m_viewXY.m_iMarginLeft - this.m_viewXY.m_iMarginRight), lineWidth);
-                                                    this.m_rd.rbhmw(crossRect, crossColor);
+                                                    this.m_rd.DrawRect(crossRect, crossColor);
                                                     if (singlePoint)
                                                     {
                                                         if (lineSeriesCursor.m_bThinHairCross)
@@ -347,7 +347,7 @@ namespace ElvaRo.WPF.Charting
                                                         lineY = solveResult.CoordBottom - lineWidth / 2f;
                                                     }
                                                     crossRect.Y = lineY;
-                                                    this.m_rd.rbhmw(crossRect, crossColor);
+                                                    this.m_rd.DrawRect(crossRect, crossColor);
                                                 }
                                             }
                                             else if (lineSeriesCursor.m_enumStyle == CursorStyle.PointTracking)
@@ -386,7 +386,7 @@ namespace ElvaRo.WPF.Charting
                                     continue;
                                 }
                             }
-                            this.m_rd.rbhmv(oldClip);
+                            this.m_rd.SetClipRect(oldClip);
                         }
                         int top = 0;
                         // A full-height cursor spans the whole control height rbixc. Otherwise it
@@ -407,7 +407,7 @@ namespace ElvaRo.WPF.Charting
                         // reloading.
                         if (lineSeriesCursor.m_pointStyle.m_enumShape == Shape.Bitmap && (lineSeriesCursor.m_pointStyle.rbfbk < 0 || this.m_rd.rbfzx(lineSeriesCursor.m_pointStyle.rbfbk)))
                         {
-                            lineSeriesCursor.m_pointStyle.rbfbk = this.m_rd.rbesd(lineSeriesCursor.m_pointStyle.rbikd, lineSeriesCursor.m_pointStyle.m_iBitmapAlphaLevel);
+                            lineSeriesCursor.m_pointStyle.rbfbk = this.m_rd.CreateTexture(lineSeriesCursor.m_pointStyle.rbikd, lineSeriesCursor.m_pointStyle.m_iBitmapAlphaLevel);
                         }
                         if (lineSeriesCursor.IsHighlighted())
                         {
@@ -432,8 +432,8 @@ namespace ElvaRo.WPF.Charting
                             this.m_rd.rbhme(lineSeriesCursor.rbfid);
                             if (lineSeriesCursor.m_enumStyle == CursorStyle.PointTracking)
                             {
-                                ElvaRo.RenderingDefinitions.RectangleRD previousClip = this.m_rd.rbhmu();
-                                this.m_rd.rbhmv(this.m_viewXY.rbluo);
+                                ElvaRo.RenderingDefinitions.RectangleRD previousClip = this.m_rd.GetClipRect();
+                                this.m_rd.SetClipRect(this.m_viewXY.rbluo);
                                 // The point colours are lightened for highlighting and then
                                 // restored after drawing. The style object is shared, so leaving
                                 // them changed would persist into later frames.
@@ -455,7 +455,7 @@ namespace ElvaRo.WPF.Charting
                                 bool antialiasing = this.m_rd.rbhnm();
                                 if (antialiasing != lineSeriesCursor.m_pointStyle.m_bAntialiasing)
                                 {
-                                    this.m_rd.rbhnn(lineSeriesCursor.m_pointStyle.m_bAntialiasing);
+                                    this.m_rd.EnableAntiAlias(lineSeriesCursor.m_pointStyle.m_bAntialiasing);
                                 }
                                 global::ElvaRo.RenderingEngine.DrawData pointMesh = null;
                                 global::tavxn pointSettings = global::tawak.rbhub(lineSeriesCursor.m_pointStyle);
@@ -474,14 +474,14 @@ namespace ElvaRo.WPF.Charting
                                 global::ElvaRo.RenderingEngine.DrawData.rbgkz(pointMesh);
                                 if (antialiasing != lineSeriesCursor.m_pointStyle.m_bAntialiasing)
                                 {
-                                    this.m_rd.rbhnn(antialiasing);
+                                    this.m_rd.EnableAntiAlias(antialiasing);
                                 }
                                 lineSeriesCursor.m_pointStyle.m_color1 = savedColor1;
                                 lineSeriesCursor.m_pointStyle.m_color2 = savedColor2;
                                 lineSeriesCursor.m_pointStyle.m_color3 = savedColor3;
                                 lineSeriesCursor.m_pointStyle.rbkqy = savedColorA;
                                 lineSeriesCursor.m_pointStyle.rbkqz = savedColorB;
-                                this.m_rd.rbhmv(previousClip);
+                                this.m_rd.SetClipRect(previousClip);
                             }
                         }
                         else
@@ -495,12 +495,12 @@ namespace ElvaRo.WPF.Charting
                             this.m_rd.rbhme(lineSeriesCursor.rbfid);
                             if (lineSeriesCursor.m_enumStyle == CursorStyle.PointTracking)
                             {
-                                ElvaRo.RenderingDefinitions.RectangleRD previousClip = this.m_rd.rbhmu();
-                                this.m_rd.rbhmv(this.m_viewXY.rbluo);
+                                ElvaRo.RenderingDefinitions.RectangleRD previousClip = this.m_rd.GetClipRect();
+                                this.m_rd.SetClipRect(this.m_viewXY.rbluo);
                                 bool antialiasing = this.m_rd.rbhnm();
                                 if (antialiasing != lineSeriesCursor.m_pointStyle.m_bAntialiasing)
                                 {
-                                    this.m_rd.rbhnn(lineSeriesCursor.m_pointStyle.m_bAntialiasing);
+                                    this.m_rd.EnableAntiAlias(lineSeriesCursor.m_pointStyle.m_bAntialiasing);
                                 }
                                 global::ElvaRo.RenderingEngine.DrawData pointMesh = null;
                                 global::tavxn pointSettings = global::tawak.rbhub(lineSeriesCursor.m_pointStyle);
@@ -515,9 +515,9 @@ namespace ElvaRo.WPF.Charting
                                 global::ElvaRo.RenderingEngine.DrawData.rbgkz(pointMesh);
                                 if (antialiasing != lineSeriesCursor.m_pointStyle.m_bAntialiasing)
                                 {
-                                    this.m_rd.rbhnn(antialiasing);
+                                    this.m_rd.EnableAntiAlias(antialiasing);
                                 }
-                                this.m_rd.rbhmv(previousClip);
+                                this.m_rd.SetClipRect(previousClip);
                             }
                         }
                     }

@@ -372,7 +372,7 @@ namespace ElvaRo.WPF.Charting
                     // wrapper rbjfx.
                     if (drawToChart)
                     {
-                        m_rd.rbhmw(lineRect, lineColor);
+                        m_rd.DrawRect(lineRect, lineColor);
                         return;
                     }
                     rbjfx.rbhmw(lineRect, lineColor);
@@ -429,7 +429,7 @@ namespace ElvaRo.WPF.Charting
                     }
                     if (drawToChart)
                     {
-                        m_rd.rbhmw(lineRect, lineColor);
+                        m_rd.DrawRect(lineRect, lineColor);
                         return;
                     }
                     rbjfx.rbhmw(lineRect, lineColor);
@@ -572,13 +572,13 @@ namespace ElvaRo.WPF.Charting
                     // When the Y axis is reversed, the low coordinate is at the top edge, so the
                     // two outer areas swap sides. The +1 and +0.5 extend the fills to cover the
                     // edge pixel.
-                    m_rd.rbhmw(new RectangleRD((float)left, low, right - left, bottom - low + 1f), series.rbnju);
-                    m_rd.rbhmw(new RectangleRD(left, top, right - left, high - top + 0.5f), series.rbnjv);
+                    m_rd.DrawRect(new RectangleRD((float)left, low, right - left, bottom - low + 1f), series.rbnju);
+                    m_rd.DrawRect(new RectangleRD(left, top, right - left, high - top + 0.5f), series.rbnjv);
                 }
                 else
                 {
-                    m_rd.rbhmw(new RectangleRD(left, top, right - left, low - top), series.rbnju);
-                    m_rd.rbhmw(new RectangleRD(left, high, right - left, bottom - high + 1f), series.rbnjv);
+                    m_rd.DrawRect(new RectangleRD(left, top, right - left, low - top), series.rbnju);
+                    m_rd.DrawRect(new RectangleRD(left, high, right - left, bottom - high + 1f), series.rbnjv);
                 }
             }
             else

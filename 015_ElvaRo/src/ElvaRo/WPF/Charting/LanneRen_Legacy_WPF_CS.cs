@@ -92,7 +92,7 @@ namespace ElvaRo.WPF.Charting
 				this.rbjvv(new ElvaRo.RenderingDefinitions.RectangleRD((float)(x + shadow.m_offset.m_iX), (float)(y + shadow.m_offset.m_iY), (float)width, (float)height), shadowFill, true, rectangle);
 				shadowFill.Dispose();
 			}
-			this.m_rd.rbhmv(rectangle);
+			this.m_rd.SetClipRect(rectangle);
 			// This offset of half a pixel is passed with the box rectangle to rbjvw.
 			ElvaRo.RenderingDefinitions.PointFloat point = new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f);
 			ElvaRo.RenderingDefinitions.RectangleRD rectangleRD = new ElvaRo.RenderingDefinitions.RectangleRD((float)x, (float)y, (float)width, (float)height);
@@ -102,7 +102,7 @@ namespace ElvaRo.WPF.Charting
 			// boxRect always receives the clamped size. A caller that passed a smaller width or
 			// height gets back the minimum.
 			boxRect = new ElvaRo.RenderingDefinitions.RectangleRD((float)x, (float)y, (float)width, (float)height);
-			this.m_rd.rbhmv(boxRect);
+			this.m_rd.SetClipRect(boxRect);
 		}
 
 		/// <summary>
@@ -871,9 +871,9 @@ namespace ElvaRo.WPF.Charting
 					bool flag4 = !flag;
 					if (flag4)
 					{
-						this.m_rd.rbhnn(true);
+						this.m_rd.EnableAntiAlias(true);
 					}
-					this.m_rd.rbhmh(this.rbjad, 0);
+					this.m_rd.ClearStencil(this.rbjad, 0);
 					this.m_rd.rbhmg(texture2);
 					// The shadow rectangle is the annotation rectangle, centred on point and moved
 					// by the shadow offset.
@@ -882,8 +882,8 @@ namespace ElvaRo.WPF.Charting
 					fill.m_color = annotation.m_shadow.m_color;
 					fill.m_enumGradientFillType = GradientFill.Solid;
 					this.rbjvw(rectangleRD, annotation.rbqru, fill, false, ElvaRo.RenderingDefinitions.RectangleRD.Empty, annotation.m_dAngle, BorderType.None, 0f, ElvaRo.RenderingDefinitions.ColorRD.Transparent, ElvaRo.RenderingDefinitions.ColorRD.Transparent, true);
-					this.m_rd.rbhmk();
-					this.m_rd.rbhnn(false);
+					this.m_rd.DisableStencil();
+					this.m_rd.EnableAntiAlias(false);
 					fill.Dispose();
 				}
 			}
@@ -894,14 +894,14 @@ namespace ElvaRo.WPF.Charting
 				bool m_enumAntiAliasing = annotation.m_lineStyleArrow.m_enumAntiAliasing != LineAntialias.None;
 				if (m_enumAntiAliasing)
 				{
-					this.m_rd.rbhnn(true);
+					this.m_rd.EnableAntiAlias(true);
 				}
 				// When a body rectangle exists, the line images are drawn inside the
 				// rbhmh/rbhmg/rbhnq block, and that block is closed with rbhmk after drawing.
 				bool flag6 = flag2;
 				if (flag6)
 				{
-					this.m_rd.rbhmh(this.rbjad, 0);
+					this.m_rd.ClearStencil(this.rbjad, 0);
 					this.m_rd.rbhmg(this.rbjem);
 					this.m_rd.rbhnq(rect);
 				}
@@ -919,12 +919,12 @@ namespace ElvaRo.WPF.Charting
 				bool flag9 = flag2;
 				if (flag9)
 				{
-					this.m_rd.rbhmk();
+					this.m_rd.DisableStencil();
 				}
 				bool flag10 = m_enumAntiAliasing;
 				if (flag10)
 				{
-					this.m_rd.rbhnn(false);
+					this.m_rd.EnableAntiAlias(false);
 				}
 			}
 			bool flag11 = flag2;
@@ -935,9 +935,9 @@ namespace ElvaRo.WPF.Charting
 				bool flag12 = !annotation.m_bBorderVisible || annotation.m_lineStyleBorder.m_enumAntiAliasing != LineAntialias.Normal || annotation.m_fill.m_bitmapSmoothingFilter != BitmapSmoothingFilter.NearestNeighbor;
 				if (flag12)
 				{
-					this.m_rd.rbhnn(true);
+					this.m_rd.EnableAntiAlias(true);
 				}
-				this.m_rd.rbhmh(this.rbjad, 0);
+				this.m_rd.ClearStencil(this.rbjad, 0);
 				this.m_rd.rbhmg(rect);
 				bool flag13 = outerLinesImage != null;
 				if (flag13)
@@ -951,7 +951,7 @@ namespace ElvaRo.WPF.Charting
 				bool flag15 = !flag || annotation.m_fill.m_bitmapSmoothingFilter == BitmapSmoothingFilter.NearestNeighbor;
 				if (flag15)
 				{
-					this.m_rd.rbhnn(false);
+					this.m_rd.EnableAntiAlias(false);
 				}
 				ElvaRo.RenderingDefinitions.RectangleRD rectangleRD2 = new ElvaRo.RenderingDefinitions.RectangleRD(point.X - size.Width / 2f, point.Y - size.Height / 2f, size.Width, size.Height);
 				this.rbjvw(rectangleRD2, annotation.rbqru, annotation.m_fill, false, ElvaRo.RenderingDefinitions.RectangleRD.Empty, annotation.m_dAngle, BorderType.None, 0f, ElvaRo.RenderingDefinitions.ColorRD.Transparent, ElvaRo.RenderingDefinitions.ColorRD.Transparent, true);
@@ -988,7 +988,7 @@ namespace ElvaRo.WPF.Charting
 						fill2 = null;
 					}
 				}
-				this.m_rd.rbhmk();
+				this.m_rd.DisableStencil();
 			}
 			bool flag20 = flag;
 			if (flag20)
@@ -996,7 +996,7 @@ namespace ElvaRo.WPF.Charting
 				bool m_enumAntiAliasing2 = annotation.m_lineStyleBorder.m_enumAntiAliasing != LineAntialias.None;
 				if (m_enumAntiAliasing2)
 				{
-					this.m_rd.rbhnn(true);
+					this.m_rd.EnableAntiAlias(true);
 				}
 				this.DrawAnnotationBorder(0, annotation, texture, null);
 				// The local reference is cleared only. The border image itself stays owned by the
@@ -1004,7 +1004,7 @@ namespace ElvaRo.WPF.Charting
 				texture = null;
 				if (m_enumAntiAliasing2)
 				{
-					this.m_rd.rbhnn(false);
+					this.m_rd.EnableAntiAlias(false);
 				}
 			}
 			bool m_bVisible2 = annotation.m_textStyle.m_bVisible;
@@ -1025,7 +1025,7 @@ namespace ElvaRo.WPF.Charting
 			bool flag21 = annotation.rbkpl || annotation.rbqqu != AnnotationBase.rgdbe.rbqus;
 			if (flag21)
 			{
-				this.m_rd.rbhnn(true);
+				this.m_rd.EnableAntiAlias(true);
 				bool flag22 = handleStart != null;
 				if (flag22)
 				{
@@ -1037,7 +1037,7 @@ namespace ElvaRo.WPF.Charting
 				{
 					this.rbjlg(annotation, ref handleRotation, 50.0);
 				}
-				this.m_rd.rbhnn(false);
+				this.m_rd.EnableAntiAlias(false);
 			}
 		}
 
@@ -1055,7 +1055,7 @@ namespace ElvaRo.WPF.Charting
 				bool flag2 = clip != null;
 				if (flag2)
 				{
-					this.m_rd.rbhmh(this.rbjad, 0);
+					this.m_rd.ClearStencil(this.rbjad, 0);
 					this.m_rd.rbhmg(image);
 					this.m_rd.rbhnq(clip);
 				}
@@ -1063,12 +1063,12 @@ namespace ElvaRo.WPF.Charting
 				bool flag3 = clip != null;
 				if (flag3)
 				{
-					this.m_rd.rbhmk();
+					this.m_rd.DisableStencil();
 				}
 			}
 			else
 			{
-				this.m_rd.rbhmh(this.rbjad, 0);
+				this.m_rd.ClearStencil(this.rbjad, 0);
 				this.m_rd.rbhmg(image);
 				bool flag4 = clip != null;
 				if (flag4)
@@ -1086,7 +1086,7 @@ namespace ElvaRo.WPF.Charting
 				}
 				annotation.m_fillBorder.m_color = annotation.m_lineStyleBorder.m_color;
 				this.rbjvw(rectangle, new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f), annotation.m_fillBorder, false, ElvaRo.RenderingDefinitions.RectangleRD.Empty, 0.0, BorderType.None, 0f, ElvaRo.RenderingDefinitions.ColorRD.Transparent, ElvaRo.RenderingDefinitions.ColorRD.Transparent, true);
-				this.m_rd.rbhmk();
+				this.m_rd.DisableStencil();
 			}
 		}
 

@@ -81,18 +81,18 @@ namespace ElvaRo.WPF.Charting
                     if (smithLineSeries.ClipInsideGraph)
                     {
                         global::ElvaRo.RenderingEngine.DrawData clipArea = this.ViewSmith.rbmev(axis, true, false);
-                        this.m_rd.rbhmh(this.rbjad, 0);
+                        this.m_rd.ClearStencil(this.rbjad, 0);
                         this.m_rd.rbhmg(clipArea);
                     }
                     // Antialiasing follows each series' own line setting while its shapes are
                     // drawn. It is switched off again right after, so titles and later items draw
                     // without it.
-                    this.m_rd.rbhnn(smithLineSeries.m_lineStyle.m_enumAntiAliasing == LineAntialias.Normal);
+                    this.m_rd.EnableAntiAlias(smithLineSeries.m_lineStyle.m_enumAntiAliasing == LineAntialias.Normal);
                     if (smithLineSeries.rboas != null)
                         this.m_rd.rbhme(smithLineSeries.rboas);
                     if (smithLineSeries.rboat != null)
                         this.m_rd.rbhme(smithLineSeries.rboat);
-                    this.m_rd.rbhnn(false);
+                    this.m_rd.EnableAntiAlias(false);
                     if (smithLineSeries.m_title.m_bVisible)
                     {
                         if (smithLineSeries.m_title != null)
@@ -104,7 +104,7 @@ namespace ElvaRo.WPF.Charting
                     if (isHighlighted)
                         smithLineSeries.m_lineStyle.m_color = originalColor;
                     if (smithLineSeries.ClipInsideGraph)
-                        this.m_rd.rbhmk();
+                        this.m_rd.DisableStencil();
                     // The dirty flag is set to this frame's highlight state. A series that was
                     // highlighted last frame therefore rebuilds once more on the frame its
                     // highlight ends, which redraws it in its plain colour.
@@ -190,7 +190,7 @@ namespace ElvaRo.WPF.Charting
             if (this.m_rd == null || this.m_viewSmith.m_legendBox == null || !this.m_viewSmith.m_legendBox.m_bVisible)
                 return;
             // Legend items are drawn without antialiasing.
-            this.m_rd.rbhnn(false);
+            this.m_rd.EnableAntiAlias(false);
             LegendBoxRound legendBox = this.m_viewSmith.m_legendBox;
             if (legendBox != null)
                 legendBox.SetNewParent(this.m_viewSmith);
@@ -269,10 +269,10 @@ namespace ElvaRo.WPF.Charting
                     // afterwards.
                     if ((double) rect.Height > 0.0 && (double) rect.Width > 0.0)
                     {
-                        RectangleRD rectangleRd = this.m_rd.rbhmu();
-                        this.m_rd.rbhmv(rect);
+                        RectangleRD rectangleRd = this.m_rd.GetClipRect();
+                        this.m_rd.SetClipRect(rect);
                         this.m_rd.rbhmr(shapes, false);
-                        this.m_rd.rbhmv(rectangleRd);
+                        this.m_rd.SetClipRect(rectangleRd);
                     }
                 }
                 else if (legendBox.m_layout == LegendBoxLayout.Vertical || legendBox.m_layout == LegendBoxLayout.VerticalColumnSpan)
@@ -329,22 +329,22 @@ namespace ElvaRo.WPF.Charting
                     RectangleRD rect = this.rbjze(legendBox, false);
                     if ((double) rect.Height > 0.0 && (double) rect.Width > 0.0)
                     {
-                        RectangleRD rectangleRd = this.m_rd.rbhmu();
-                        this.m_rd.rbhmv(rect);
+                        RectangleRD rectangleRd = this.m_rd.GetClipRect();
+                        this.m_rd.SetClipRect(rect);
                         this.m_rd.rbhmr(shapes, false);
-                        this.m_rd.rbhmv(rectangleRd);
+                        this.m_rd.SetClipRect(rectangleRd);
                     }
                 }
             }
             // Clears any clip so that later passes start unclipped.
-            this.m_rd.rbhmv(RectangleRD.Empty);
+            this.m_rd.SetClipRect(RectangleRD.Empty);
         }
 
         private void rbjtl()
         {
             // Renderer state is reset, and the step after it runs, before the early returns below,
             // so they take effect even when the XY view is missing or has no axes.
-            this.m_rd.rbrcc();
+            this.m_rd.InitializeXYDraw();
             this.rbjlb();
             if (this.m_viewXY == null)
                 return;
@@ -463,7 +463,7 @@ namespace ElvaRo.WPF.Charting
                         if (0 < this.rbjfn.Count && !this.rbjfn.TrueForAll((Predicate<AxisY>) (v => v.m_bVisible)))
                             this.rbjtm(this.rbjfn, axisLayout);
                         this.m_viewXY.m_autoLabelLocator.rblqb();
-                        this.m_rd.rbhmv(this.m_viewXY.rblup);
+                        this.m_rd.SetClipRect(this.m_viewXY.rblup);
                         if (this.m_viewXY.m_listXAxes != null)
                         {
                             foreach (AxisX listXAxis in this.m_viewXY.m_listXAxes)
@@ -575,7 +575,7 @@ namespace ElvaRo.WPF.Charting
                         }
                         this.rbjwp(true);
                         this.rbjwf(true, false, true);
-                        this.m_rd.rbhmv(RectangleRD.Empty);
+                        this.m_rd.SetClipRect(RectangleRD.Empty);
                         this.rbjtu();
                         if (this.m_viewXY.m_listXAxes != null)
                         {
@@ -584,8 +584,8 @@ namespace ElvaRo.WPF.Charting
                         }
                         // Reads back the current clip and sets it again, so the renderer holds it
                         // explicitly before the overlay passes.
-                        RectangleRD rectangleRd1 = this.m_rd.rbhmu();
-                        this.m_rd.rbhmv(rectangleRd1);
+                        RectangleRD rectangleRd1 = this.m_rd.GetClipRect();
+                        this.m_rd.SetClipRect(rectangleRd1);
                         if (this._featureNumbers[8] > (byte) 0)
                         {
                             this.rbjvy();

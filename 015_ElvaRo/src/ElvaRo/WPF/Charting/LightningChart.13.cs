@@ -15,7 +15,7 @@ namespace ElvaRo.WPF.Charting
 			{
 				return;
 			}
-			this.m_rd.rbhmv(graphArea);
+			this.m_rd.SetClipRect(graphArea);
 			bool antialias = this.m_rd.rbhnm();
 			global::ElvaRo.RenderingDefinitions.RectangleRD fullArea = new global::ElvaRo.RenderingDefinitions.RectangleRD(graphArea.X, graphArea.Y, graphArea.Width, graphArea.Height);
 			global::ElvaRo.WPF.Charting.YAxesLayout yAxesLayout = global::ElvaRo.WPF.Charting.YAxesLayout.Layered;
@@ -77,8 +77,8 @@ namespace ElvaRo.WPF.Charting
 										graphArea = new global::ElvaRo.RenderingDefinitions.RectangleRD(fullArea.Left, offset, fullArea.Width, size);
 										graphArea.rbgwu(fullArea);
 									}
-									this.m_rd.rbhmv(graphArea);
-									this.m_rd.rbhnn(series.m_bAntialias);
+									this.m_rd.SetClipRect(graphArea);
+									this.m_rd.EnableAntiAlias(series.m_bAntialias);
 									bool blinking = false;
 									if (series.IsHighlighted() && this.rbiwy != null)
 									{
@@ -126,7 +126,7 @@ namespace ElvaRo.WPF.Charting
 										// and the highlight overlay. The title code further down
 										// still reads rbnwo[index] whenever the title is visible.
 										int index = series.rbnlp();
-										this.m_rd.rbhmh(this.rbjad, 0f);
+										this.m_rd.ClearStencil(this.rbjad, 0f);
 										bool highlighted = series.IsHighlighted();
 										global::ElvaRo.RenderingEngine.DrawData clipGeometry;
 										if (series.m_aClipAreas != null)
@@ -199,10 +199,10 @@ namespace ElvaRo.WPF.Charting
 											// The outline follows the line style's antialiasing
 											// setting, not the series' m_bAntialias used for the
 											// fill.
-											this.m_rd.rbhnn((uint)series.m_lineStyle.m_enumAntiAliasing != 0u);
+											this.m_rd.EnableAntiAlias((uint)series.m_lineStyle.m_enumAntiAliasing != 0u);
 											this.m_rd.rbhme(lineGeometry);
 										}
-										this.m_rd.rbhmk();
+										this.m_rd.DisableStencil();
 										if (series.rbnwq && series.m_title.m_bVisible)
 										{
 											bool autoPlacement = series.m_title.m_bAutoPlacement && this.m_viewXY.m_autoLabelLocator.m_bEnableSeriesTitleAutoPlacement;
@@ -367,7 +367,7 @@ namespace ElvaRo.WPF.Charting
 				}
 			}
 			// Restores the antialias state read at entry, because each series overrides it.
-			this.m_rd.rbhnn(antialias);
+			this.m_rd.EnableAntiAlias(antialias);
 		}
 		/// <summary>
 		/// Draws one polygon title: the background and border, then any shadow copies, then the
@@ -386,7 +386,7 @@ namespace ElvaRo.WPF.Charting
 			global::ElvaRo.RenderingDefinitions.RectangleRD titleRect = title.rbnbe;
 			float x = position.X;
 			float y = position.Y;
-			global::ElvaRo.RenderingDefinitions.RectangleRD previousClip = this.m_rd.rbhmu();
+			global::ElvaRo.RenderingDefinitions.RectangleRD previousClip = this.m_rd.GetClipRect();
 			global::ElvaRo.RenderingDefinitions.SharedFont font = title.rbgjr;
 			if (series.m_bLimitYToStackSegment)
 			{
@@ -404,11 +404,11 @@ namespace ElvaRo.WPF.Charting
 				segmentRect.Y = top;
 				segmentRect.Width = graphArea.Width;
 				segmentRect.Height = bottom;
-				this.m_rd.rbhmv(segmentRect);
+				this.m_rd.SetClipRect(segmentRect);
 			}
 			else
 			{
-				this.m_rd.rbhmv(graphArea);
+				this.m_rd.SetClipRect(graphArea);
 			}
 			this.rbjvw(titleRect, new global::ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f), title.m_fill, false, graphArea, title.m_dAngle, title.m_border.m_style, (float)title.m_border.m_dWidth, title.m_border.m_color1, title.m_border.m_color2, false);
 			if (title.m_shadow.m_style == global::ElvaRo.WPF.Charting.TextShadowStyle.DropShadow)
@@ -463,7 +463,7 @@ namespace ElvaRo.WPF.Charting
 			// to graphArea stays in place.
 			if (series.m_bLimitYToStackSegment)
 			{
-				this.m_rd.rbhmv(previousClip);
+				this.m_rd.SetClipRect(previousClip);
 			}
 			this.m_viewXY.m_autoLabelLocator.rblqc(list);
 		}
@@ -524,7 +524,7 @@ namespace ElvaRo.WPF.Charting
 									graphArea = new global::ElvaRo.RenderingDefinitions.RectangleRD(fullArea.Left, offset, fullArea.Width, size);
 									graphArea.rbgwu(fullArea);
 								}
-								this.m_rd.rbhmv(graphArea);
+								this.m_rd.SetClipRect(graphArea);
 								if (collection.IsHighlighted())
 								{
 									if (collection.m_mouseHighlight == global::ElvaRo.WPF.Charting.Highlight.Blink)
@@ -585,10 +585,10 @@ namespace ElvaRo.WPF.Charting
 									}
 									if (lines != null)
 									{
-										this.m_rd.rbhnn((uint)collection.m_lineStyle.m_enumAntiAliasing != 0u);
+										this.m_rd.EnableAntiAlias((uint)collection.m_lineStyle.m_enumAntiAliasing != 0u);
 										if (collection.m_aClipAreas != null)
 										{
-											this.m_rd.rbhmh(this.rbjad, 0f);
+											this.m_rd.ClearStencil(this.rbjad, 0f);
 											this.m_rd.rbhmg(this.rbjem);
 											global::ElvaRo.RenderingEngine.DrawData clipGeometry = this.rbjue(collection, minX, maxX, offset, size);
 											this.m_rd.rbhnq(clipGeometry);
@@ -606,7 +606,7 @@ namespace ElvaRo.WPF.Charting
 										// keeps it paired with the rbhmh call made before drawing.
 										if (collection.m_aClipAreas != null)
 										{
-											this.m_rd.rbhmk();
+											this.m_rd.DisableStencil();
 										}
 									}
 								}

@@ -669,12 +669,12 @@ namespace ElvaRo.WPF.Charting
             // layer is drawn directly, clipped to the graph area.
             if (map.m_drawOptimization == global::ElvaRo.WPF.Charting.Maps.Map.RenderingOptimization.CombinedLayers)
             {
-                m_rd.rbhmv(m_viewXY.rbluo);
+                m_rd.SetClipRect(m_viewXY.rbluo);
                 rbjvn(map, 0, map.rborv.Length - 1);
             }
             else
             {
-                m_rd.rbhmv(m_viewXY.rblup);
+                m_rd.SetClipRect(m_viewXY.rblup);
                 rbjvm(map);
             }
             // The renderer setting is restored to its default after drawing.
@@ -743,7 +743,7 @@ namespace ElvaRo.WPF.Charting
             var flag = map.m_mapType != global::ElvaRo.WPF.Charting.Maps.Map.MapType.None && map.rborv != null;
             if (flag)
             {
-                m_rd.rbhmv(m_viewXY.rblup);
+                m_rd.SetClipRect(m_viewXY.rblup);
                 if (map.rbmov.m_bReversed ^ map.rbmou.m_bReversed)
                 {
                     m_rd.rbhnr(global::tavuz.rbglp, global::tavvb.rbfla);
@@ -763,9 +763,9 @@ namespace ElvaRo.WPF.Charting
                     if (axisX.m_enumScrollMode != XAxisScrollMode.Sweeping)
                     {
                         axisX.rbqim = m_viewXY.rblup;
-                        m_rd.rbhmv(axisX.rbqim);
+                        m_rd.SetClipRect(axisX.rbqim);
                         rbjxa(axisX, axisX.m_dMinimum, axisX.m_dMaximum, 0, axisX.m_dMinimum, 1, bRender, false);
-                        m_rd.rbhmv(global::ElvaRo.RenderingDefinitions.RectangleRD.Empty);
+                        m_rd.SetClipRect(global::ElvaRo.RenderingDefinitions.RectangleRD.Empty);
                         continue;
                     }
                     // A sweeping axis is drawn in one clipped pass until the scroll position
@@ -782,9 +782,9 @@ namespace ElvaRo.WPF.Charting
                     if (sweepPass == 1)
                     {
                         axisX.rbqim = m_viewXY.rblup;
-                        m_rd.rbhmv(axisX.rbqim);
+                        m_rd.SetClipRect(axisX.rbqim);
                         rbjxa(axisX, axisX.m_dMinimum, axisX.m_dMaximum, 0, axisX.m_dMinimum, sweepPass, bRender, false);
-                        m_rd.rbhmv(global::ElvaRo.RenderingDefinitions.RectangleRD.Empty);
+                        m_rd.SetClipRect(global::ElvaRo.RenderingDefinitions.RectangleRD.Empty);
                         continue;
                     }
                     // The first part covers the range from sweepStart to the right margin. For
@@ -796,14 +796,14 @@ namespace ElvaRo.WPF.Charting
                     axisX.rbqim.Width = rbixd - m_viewXY.m_iMarginRight - axisX.rbqim.X;
                     if (axisX.rbqim.Width > 0.0f)
                     {
-                        m_rd.rbhmv(axisX.rbqim);
+                        m_rd.SetClipRect(axisX.rbqim);
                         rbjxa(axisX, axisX.m_dMinimum, axisX.m_dMaximum, 0, sweepStart, sweepPass, bRender, false);
                         // After drawing, the clip rectangle is stretched to the full control
                         // height and to the right edge.
                         axisX.rbqim.Y = 0.0f;
                         axisX.rbqim.Height = rbixc;
                         axisX.rbqim.Width = rbixd - axisX.rbqim.X;
-                        m_rd.rbhmv(global::ElvaRo.RenderingDefinitions.RectangleRD.Empty);
+                        m_rd.SetClipRect(global::ElvaRo.RenderingDefinitions.RectangleRD.Empty);
                     }
                     var graphArea = m_viewXY.rblup;
                     axisX.rbqin.X = (float)graphArea.Left;
@@ -822,16 +822,16 @@ namespace ElvaRo.WPF.Charting
                     axisX.rbqin.Width = scrollX - axisX.rbqin.X;
                     if (axisX.rbqin.Width > 0f)
                     {
-                        m_rd.rbhmv(axisX.rbqin);
+                        m_rd.SetClipRect(axisX.rbqin);
                         rbjxa(axisX, axisX.m_dMinimum + range, axisX.m_dMaximum + range, 1, axisX.m_dMinimum + range, sweepPass, bRender, false);
                         axisX.rbqin.Height = rbixc;
-                        m_rd.rbhmv(global::ElvaRo.RenderingDefinitions.RectangleRD.Empty);
+                        m_rd.SetClipRect(global::ElvaRo.RenderingDefinitions.RectangleRD.Empty);
                     }
                 }
             }
             if (flag)
             {
-                m_rd.rbhmv(m_viewXY.rblup);
+                m_rd.SetClipRect(m_viewXY.rblup);
                 if (map.rbmov.m_bReversed ^ map.rbmou.m_bReversed)
                 {
                     m_rd.rbhnr(global::tavuz.rbglp, global::tavvb.rbfla);
@@ -898,7 +898,7 @@ namespace ElvaRo.WPF.Charting
             // released through the reference, and a new one is built on a later call.
             if (0 <= map.rboru)
             {
-                if (m_rd.rbqzz(map.rboru, 0, 0, rbixd, rbixc, ref graphArea))
+                if (m_rd.DrawMapTexture(map.rboru, 0, 0, rbixd, rbixc, ref graphArea))
                 {
                     rbjvo(map);
                     return;
@@ -909,9 +909,9 @@ namespace ElvaRo.WPF.Charting
             // A new transparent target is created with the control's size, and the previous target
             // is kept so it can be restored.
             map.rboru = m_rd.rbrax(rbixd, rbixc);
-            var previousTarget = m_rd.rbrbv();
+            var previousTarget = m_rd.GetRenderTarget();
             m_rd.rbgaf(0, ref map.rboru, false);
-            m_rd.rbhak(global::ElvaRo.RenderingDefinitions.ColorRD.Transparent, 0.0f, 0);
+            m_rd.Clear(global::ElvaRo.RenderingDefinitions.ColorRD.Transparent, 0.0f, 0);
             var savedArea = new global::ElvaRo.RenderingDefinitions.RectangleRD(
                     m_viewXY.rbluo.Location,
                     m_viewXY.rbluo.Size);
@@ -925,7 +925,7 @@ namespace ElvaRo.WPF.Charting
             rbjvu();
             m_viewXY.rbluo = savedArea;
             rbjvq(map);
-            m_rd.rbhmv(m_viewXY.rbluo);
+            m_rd.SetClipRect(m_viewXY.rbluo);
             rbjvp(map, overrideStartLayerIndex, overrideEndLayerIndex);
             // Combined layers with a split index of -1 also include the content drawn by rbjvt
             // inside the bitmap.
@@ -933,10 +933,10 @@ namespace ElvaRo.WPF.Charting
             {
                 rbjvt(map);
             }
-            m_rd.rbhnn(false);
+            m_rd.EnableAntiAlias(false);
             // The previous target has to be restored before the bitmap is drawn onto it.
             m_rd.rbgaf(0, ref previousTarget, true);
-            if (m_rd.rbqzz(map.rboru, 0, 0, rbixd, rbixc, ref graphArea))
+            if (m_rd.DrawMapTexture(map.rboru, 0, 0, rbixd, rbixc, ref graphArea))
             {
                 rbjvo(map);
                 return;
@@ -952,7 +952,7 @@ namespace ElvaRo.WPF.Charting
         {
             if (map.rbosm != null)
             {
-                m_rd.rbhmv(m_viewXY.rblup);
+                m_rd.SetClipRect(m_viewXY.rblup);
                 if (map.rbosm is global::ElvaRo.WPF.Charting.Maps.Region)
                 {
                     if (map.m_mouseOverHighLight == Highlight.Blink)

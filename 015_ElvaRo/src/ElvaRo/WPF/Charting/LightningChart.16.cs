@@ -27,8 +27,8 @@ namespace ElvaRo.WPF.Charting {
             if (clipToGraph) {
                 // The current clip is saved so it can be restored after drawing; the draw is
                 // clipped to the graph area only when clipToGraph is set.
-                previousClip = m_rd.rbhmu();
-                m_rd.rbhmv(m_viewXY.rbluo);
+                previousClip = m_rd.GetClipRect();
+                m_rd.SetClipRect(m_viewXY.rbluo);
             }
             ColorRD fillColor = fill.m_color;
             ColorRD colorEnd = fill.rbive;
@@ -48,18 +48,18 @@ namespace ElvaRo.WPF.Charting {
                 m_rd.rbrbd(pivotPoint, (PointFloat)location, (SizeFloat)markerSize, fillColor, colorEnd, (global::tavvs)enumDirection, angle, (global::tavwe)borderType, borderWidth, borderColor, borderColor2);
             }
             if (clipToGraph) {
-                m_rd.rbhmv(previousClip);
+                m_rd.SetClipRect(previousClip);
             }
             if (fill.m_enumStyle == RectFillStyle.Bitmap || fill.m_enumStyle == RectFillStyle.ColorOverBitmap) {
                 RectangleRD previousBitmapClip = RectangleRD.Empty;
                 if (clipToGraph) {
-                    previousBitmapClip = m_rd.rbhmu();
-                    m_rd.rbhmv(m_viewXY.rbluo);
+                    previousBitmapClip = m_rd.GetClipRect();
+                    m_rd.SetClipRect(m_viewXY.rbluo);
                 }
                 // The bitmap is uploaded again when it has no handle yet (negative) or when the
                 // check on the stored handle passes, and the new handle is kept on the fill.
                 if (fill.m_bitmapFill.rbfbk < 0 || m_rd.rbfzx(fill.m_bitmapFill.rbfbk)) {
-                    fill.m_bitmapFill.rbfbk = m_rd.rbesd(fill.m_bitmapFill.rbikd, fill.m_bitmapFill.m_iImageAlpha);
+                    fill.m_bitmapFill.rbfbk = m_rd.CreateTexture(fill.m_bitmapFill.rbikd, fill.m_bitmapFill.m_iImageAlpha);
                 }
                 float borderInset = 0f;
                 // An inner border lies inside the marker, so the bitmap is inset by the border
@@ -69,7 +69,7 @@ namespace ElvaRo.WPF.Charting {
                 }
                 rbizs = m_rd.rbhnh(pivotPoint, new PointFloat(location.X, location.Y), new SizeFloat(markerSize.Width, markerSize.Height), fill.m_bitmapFill.rbfbk, (global::tavwc)fill.m_bitmapFill.m_enumLayout, fill.m_bitmapFill.rbika, fill.m_bitmapFill.rbikb, fill.m_bitmapFill.rbijz, angle, borderInset);
                 if (clipToGraph) {
-                    m_rd.rbhmv(previousBitmapClip);
+                    m_rd.SetClipRect(previousBitmapClip);
                 }
             }
             if (fill.m_enumStyle == RectFillStyle.ColorOverBitmap) {

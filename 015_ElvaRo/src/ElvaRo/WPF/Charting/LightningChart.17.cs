@@ -38,8 +38,8 @@ namespace ElvaRo.WPF.Charting
             RectangleRD savedClip = RectangleRD.Empty;
             if (useRenderingEngine)
             {
-                m_rd.rbhnn(true);
-                m_rd.rbhnn(false);
+                m_rd.EnableAntiAlias(true);
+                m_rd.EnableAntiAlias(false);
             }
             else
             {
@@ -90,7 +90,7 @@ namespace ElvaRo.WPF.Charting
                         var drawItems = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
                         if (useRenderingEngine)
                         {
-                            m_rd.rbhmv(RectangleRD.Empty);
+                            m_rd.SetClipRect(RectangleRD.Empty);
                         }
                         else
                         {
@@ -151,7 +151,7 @@ namespace ElvaRo.WPF.Charting
                             var firstPassItems = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
                             if (useRenderingEngine)
                             {
-                                m_rd.rbhmv(axisX.rbqim);
+                                m_rd.SetClipRect(axisX.rbqim);
                             }
                             else
                             {
@@ -178,7 +178,7 @@ namespace ElvaRo.WPF.Charting
                                 }
                                 if (useRenderingEngine)
                                 {
-                                    m_rd.rbhmv(axisX.rbqim);
+                                    m_rd.SetClipRect(axisX.rbqim);
                                     m_rd.rbhmr(firstPassItems, false);
                                 }
                                 else
@@ -198,7 +198,7 @@ namespace ElvaRo.WPF.Charting
                                 {
                                     m_viewXY.rbluh.AddRange(primaryLabels);
                                 }
-                                m_rd.rbhmv(RectangleRD.Empty);
+                                m_rd.SetClipRect(RectangleRD.Empty);
                             }
                             else
                             {
@@ -252,7 +252,7 @@ namespace ElvaRo.WPF.Charting
                             axisX.rbqip = 0;
                             if (useRenderingEngine)
                             {
-                                m_rd.rbhmv(axisX.rbqin);
+                                m_rd.SetClipRect(axisX.rbqin);
                             }
                             else
                             {
@@ -283,7 +283,7 @@ namespace ElvaRo.WPF.Charting
                                 }
                                 if (useRenderingEngine)
                                 {
-                                    m_rd.rbhmv(axisX.rbqin);
+                                    m_rd.SetClipRect(axisX.rbqin);
                                     m_rd.rbhmr(secondPassItems, false);
                                 }
                                 else
@@ -300,7 +300,7 @@ namespace ElvaRo.WPF.Charting
                                 {
                                     m_viewXY.rbluh.AddRange(secondaryLabels);
                                 }
-                                m_rd.rbhmv(RectangleRD.Empty);
+                                m_rd.SetClipRect(RectangleRD.Empty);
                             }
                             else
                             {
@@ -317,7 +317,7 @@ namespace ElvaRo.WPF.Charting
                     var items = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
                     if (useRenderingEngine)
                     {
-                        m_rd.rbhmv(RectangleRD.Empty);
+                        m_rd.SetClipRect(RectangleRD.Empty);
                     }
                     else
                     {
@@ -418,13 +418,13 @@ namespace ElvaRo.WPF.Charting
             // saved at the start.
             if (useRenderingEngine)
             {
-                savedClip = m_rd.rbhmu();
-                m_rd.rbhmv(RectangleRD.Empty);
+                savedClip = m_rd.GetClipRect();
+                m_rd.SetClipRect(RectangleRD.Empty);
                 if (commonLabels.Count > 0)
                 {
                     m_rd.rbhmr(commonLabels, false);
                 }
-                m_rd.rbhmv(savedClip);
+                m_rd.SetClipRect(savedClip);
             }
             else
             {

@@ -108,9 +108,9 @@ namespace ElvaRo.WPF.Charting
 
             // The effect is null when no visible paletted series asked for it. Per-series code
             // below only binds it when that series' rbnqa returns true.
-            object effect = useEffect ? m_rd.rbqxy(EffectFlags.IntensityEffect2D, new int[] { maxPaletteSteps }) : null;
+            object effect = useEffect ? m_rd.LoadEffect(EffectFlags.IntensityEffect2D, new int[] { maxPaletteSteps }) : null;
             bool skipSeries = false;
-            RectangleRD graphArea = m_rd.rbhmu();
+            RectangleRD graphArea = m_rd.GetClipRect();
 
             YAxesLayout yAxesLayout = YAxesLayout.Layered;
 
@@ -162,7 +162,7 @@ namespace ElvaRo.WPF.Charting
                 if (series.rbnqa())
                 {
                     useEffect = true;
-                    m_rd.rbqxw(effect);
+                    m_rd.CurrentEffectSet(effect);
 
                     // Even when the series wants the effect, it is skipped entirely if rbrdr
                     // reports false after binding it.
@@ -174,7 +174,7 @@ namespace ElvaRo.WPF.Charting
                 else
                 {
                     useEffect = false;
-                    m_rd.rbqxw(null);
+                    m_rd.CurrentEffectSet(null);
                 }
 
                 // The axis references are resolved lazily from the assigned indexes and cached on
@@ -226,8 +226,8 @@ namespace ElvaRo.WPF.Charting
                     }
                 }
 
-                m_rd.rbhmv(clipRect);
-                m_rd.rbhmh(rbjad, 0.0f);
+                m_rd.SetClipRect(clipRect);
+                m_rd.ClearStencil(rbjad, 0.0f);
 
                 m_rd.rbhnr(T105.rbglp, T703.rbfla);
 
@@ -311,10 +311,10 @@ namespace ElvaRo.WPF.Charting
                 // the render mode is set per pass below. For example, a zone range of 4 uploads 2.
                 if (useEffect)
                 {
-                    m_rd.rbqyd(TopShaderTask.rbqwg(80992));
-                    m_rd.rbqye(TopShaderTask.rbqwg(80912), ColorConversion.rbhdc(series.rbnnx));
-                    m_rd.rbqye(TopShaderTask.rbqwg(80903), ColorConversion.rbhdc(series.m_contourLineStyle.m_color));
-                    m_rd.rbqye(TopShaderTask.rbqwg(80944), (float)(series.m_dFastContourZoneRange / 2));
+                    m_rd.CurrentEffectSetTechnique(TopShaderTask.rbqwg(80992));
+                    m_rd.CurrentEffectSetValue(TopShaderTask.rbqwg(80912), ColorConversion.rbhdc(series.rbnnx));
+                    m_rd.CurrentEffectSetValue(TopShaderTask.rbqwg(80903), ColorConversion.rbhdc(series.m_contourLineStyle.m_color));
+                    m_rd.CurrentEffectSetValue(TopShaderTask.rbqwg(80944), (float)(series.m_dFastContourZoneRange / 2));
                 }
 
                 // Cross triangulating adds a second pass (pass 1). Pixel rendering on a grid
@@ -390,8 +390,8 @@ namespace ElvaRo.WPF.Charting
                         {
                             if (setTextures)
                             {
-                                m_rd.rbqye(TopShaderTask.rbqwg(80942), gridSeries.rbnly);
-                                m_rd.rbqye(TopShaderTask.rbqwg(80863), gridSeries.rbnlz);
+                                m_rd.CurrentEffectSetValue(TopShaderTask.rbqwg(80942), gridSeries.rbnly);
+                                m_rd.CurrentEffectSetValue(TopShaderTask.rbqwg(80863), gridSeries.rbnlz);
                             }
                         }
                     }
@@ -490,8 +490,8 @@ namespace ElvaRo.WPF.Charting
                     // shader pass begins.
                     if (useEffect)
                     {
-                        m_rd.rbqye(TopShaderTask.rbqwg(80840), (int)renderMode);
-                        m_rd.rbqyf();
+                        m_rd.CurrentEffectSetValue(TopShaderTask.rbqwg(80840), (int)renderMode);
+                        m_rd.CurrentEffectCommitChanges();
                     }
 
                     if (!skipDraw)
@@ -503,7 +503,7 @@ namespace ElvaRo.WPF.Charting
                         // again after the pass.
                         if (series is IntensityMeshSeries)
                         {
-                            m_rd.rbhnn(true);
+                            m_rd.EnableAntiAlias(true);
                         }
 
                         // A highlighted pixel-rendered series skips the default pass, so only the
@@ -515,13 +515,13 @@ namespace ElvaRo.WPF.Charting
 
                         if (useEffect)
                         {
-                            m_rd.rbqxz();
+                            m_rd.CurrentEffectBegin();
 
                             // The begin at 446 and end at 517 enclose both the default pass and
                             // the highlight pass. Each rbqyb pass is closed with rbqyc.
                             if (!skipDefaultPass)
                             {
-                                m_rd.rbqyb(0);
+                                m_rd.CurrentEffectBeginPass(0);
                             }
                         }
 
@@ -529,7 +529,7 @@ namespace ElvaRo.WPF.Charting
 
                         if (useEffect && !skipDefaultPass)
                         {
-                            m_rd.rbqyc();
+                            m_rd.CurrentEffectEndPass();
                         }
 
                         if (highlighted)
@@ -559,48 +559,48 @@ namespace ElvaRo.WPF.Charting
 
                                 if (useEffect)
                                 {
-                                    m_rd.rbqye(TopShaderTask.rbqwg(80892), ColorConversion.rbhdc(rbiwi));
+                                    m_rd.CurrentEffectSetValue(TopShaderTask.rbqwg(80892), ColorConversion.rbhdc(rbiwi));
                                     // The highlight color is blended at half strength, 0.5, over
                                     // the fill drawn just before.
-                                    m_rd.rbqye(TopShaderTask.rbqwg(80865), 0.5f);
-                                    m_rd.rbqyf();
-                                    m_rd.rbqyb(highlightPass);
+                                    m_rd.CurrentEffectSetValue(TopShaderTask.rbqwg(80865), 0.5f);
+                                    m_rd.CurrentEffectCommitChanges();
+                                    m_rd.CurrentEffectBeginPass(highlightPass);
                                 }
 
                                 rbjxd(series, targetIndex, pass, pixelRendering);
 
                                 if (useEffect)
                                 {
-                                    m_rd.rbqyc();
+                                    m_rd.CurrentEffectEndPass();
                                 }
                             }
                             else if (series.m_mouseHighlight == Highlight.Simple)
                             {
                                 if (useEffect)
                                 {
-                                    m_rd.rbqye(TopShaderTask.rbqwg(80892), ColorConversion.rbhdc(DefaultColors.rbipu.ToColorRD()));
-                                    m_rd.rbqye(TopShaderTask.rbqwg(80865), 0.5f);
-                                    m_rd.rbqyf();
-                                    m_rd.rbqyb(highlightPass);
+                                    m_rd.CurrentEffectSetValue(TopShaderTask.rbqwg(80892), ColorConversion.rbhdc(DefaultColors.rbipu.ToColorRD()));
+                                    m_rd.CurrentEffectSetValue(TopShaderTask.rbqwg(80865), 0.5f);
+                                    m_rd.CurrentEffectCommitChanges();
+                                    m_rd.CurrentEffectBeginPass(highlightPass);
                                 }
 
                                 rbjxd(series, targetIndex, pass, pixelRendering);
 
                                 if (useEffect)
                                 {
-                                    m_rd.rbqyc();
+                                    m_rd.CurrentEffectEndPass();
                                 }
                             }
                         }
 
                         if (useEffect)
                         {
-                            m_rd.rbqya();
+                            m_rd.CurrentEffectEnd();
                         }
 
                         // Antialiasing is switched off after every drawn pass, so nothing set for
                         // a mesh or a highlight carries into later drawing.
-                        m_rd.rbhnn(false);
+                        m_rd.EnableAntiAlias(false);
                     }
                 }
 
@@ -645,20 +645,20 @@ namespace ElvaRo.WPF.Charting
                     // otherwise. Without rbrdr they are drawn with no shader set.
                     if (m_rd.rbrdr())
                     {
-                        m_rd.rbqyd(TopShaderTask.rbqwg(80992));
+                        m_rd.CurrentEffectSetTechnique(TopShaderTask.rbqwg(80992));
 
                         if (series.m_palette.m_type == PaletteType.ColorsByIndex)
                         {
-                            m_rd.rbqye(TopShaderTask.rbqwg(80840), 13);
+                            m_rd.CurrentEffectSetValue(TopShaderTask.rbqwg(80840), 13);
                         }
                         else
                         {
-                            m_rd.rbqye(TopShaderTask.rbqwg(80840), 16);
+                            m_rd.CurrentEffectSetValue(TopShaderTask.rbqwg(80840), 16);
                         }
 
                         rbjwz(series);
-                        m_rd.rbqxz();
-                        m_rd.rbqyb(0);
+                        m_rd.CurrentEffectBegin();
+                        m_rd.CurrentEffectBeginPass(0);
 
                         if ((targetIndex == 0) && (series.rbnoc.Count > 0) && (series.rbnoc != null) && (0 < series.rbnoc.Count) && (0 < series.rbnoc[drawDataIndex].rblaf.Count))
                         {
@@ -670,8 +670,8 @@ namespace ElvaRo.WPF.Charting
                             m_rd.rbhme(series.rbnod);
                         }
 
-                        m_rd.rbqyc();
-                        m_rd.rbqya();
+                        m_rd.CurrentEffectEndPass();
+                        m_rd.CurrentEffectEnd();
                     }
                     else
                     {
@@ -695,7 +695,7 @@ namespace ElvaRo.WPF.Charting
                     if (0 < series.rbnoe.Count)
                     {
                         // Draw countour lines.
-                        m_rd.rbhnn(series.m_contourLineStyle.m_enumAntiAliasing == LineAntialias.Normal);
+                        m_rd.EnableAntiAlias(series.m_contourLineStyle.m_enumAntiAliasing == LineAntialias.Normal);
 
                         RenderTarget labelMask = null;
 
@@ -735,7 +735,7 @@ namespace ElvaRo.WPF.Charting
 
                         // rbhmk follows the contour lines and comes before the stencils are
                         // rebuilt for the labels.
-                        m_rd.rbhmk();
+                        m_rd.DisableStencil();
 
                         if (series.m_contourLabelsOptions.m_bVisible && (series.rbnox != null))
                         {
@@ -765,7 +765,7 @@ namespace ElvaRo.WPF.Charting
                             }
                         }
 
-                        m_rd.rbhnn(false);
+                        m_rd.EnableAntiAlias(false);
                     }
                 }
                 else
@@ -773,7 +773,7 @@ namespace ElvaRo.WPF.Charting
                     if (series.rbnof != null)
                     {
                         // Draw countour lines.
-                        m_rd.rbhnn(series.m_contourLineStyle.m_enumAntiAliasing == LineAntialias.Normal);
+                        m_rd.EnableAntiAlias(series.m_contourLineStyle.m_enumAntiAliasing == LineAntialias.Normal);
 
                         RenderTarget labelMask = null;
 
@@ -816,7 +816,7 @@ namespace ElvaRo.WPF.Charting
                             m_rd.rbhme(renderTarget);
                         }
 
-                        m_rd.rbhmk();
+                        m_rd.DisableStencil();
 
                         if (series.m_contourLabelsOptions.m_bVisible && (series.rbnoy != null))
                         {
@@ -844,7 +844,7 @@ namespace ElvaRo.WPF.Charting
                             }
                         }
 
-                        m_rd.rbhnn(false);
+                        m_rd.EnableAntiAlias(false);
                     }
                 }
 
@@ -854,23 +854,23 @@ namespace ElvaRo.WPF.Charting
                 {
                     if (0 < series.rbnog[drawDataIndex].rblaf.Count)
                     {
-                        m_rd.rbhnn(true);
+                        m_rd.EnableAntiAlias(true);
                         m_rd.rbhme(series.rbnog[drawDataIndex].rblaf[0]);
-                        m_rd.rbhnn(false);
+                        m_rd.EnableAntiAlias(false);
                     }
                 }
                 else
                 {
                     if (series.rbnoh != null)
                     {
-                        m_rd.rbhnn(true);
+                        m_rd.EnableAntiAlias(true);
                         m_rd.rbhme(series.rbnoh);
-                        m_rd.rbhnn(false);
+                        m_rd.EnableAntiAlias(false);
                     }
                 }
 
                 // rbhmk runs once per drawn series, after its grid lines.
-                m_rd.rbhmk();
+                m_rd.DisableStencil();
             }
 
             // After all series, the image data setting that was switched to rbfla at the start of
@@ -1041,7 +1041,7 @@ namespace ElvaRo.WPF.Charting
                             // otherwise it falls back to rbgpl and a zero border color. Either way
                             // it is restored after the texture draw, so later draws keep their
                             // addressing.
-                            if (m_rd.rbqxj())
+                            if (m_rd.IsValidDevice())
                             {
                                 addressU = (T705)m_rd.rbqxm(0, SamplerState.AddressU);
                                 addressV = (T705)m_rd.rbqxm(0, SamplerState.AddressV);
@@ -1050,15 +1050,15 @@ namespace ElvaRo.WPF.Charting
 
                             // The grid texture is drawn with rbgpo addressing and a zero border
                             // color, then the saved state is put back.
-                            m_rd.rbqxo(0, SamplerState.AddressU, T705.rbgpo);
-                            m_rd.rbqxo(0, SamplerState.AddressV, T705.rbgpo);
-                            m_rd.rbqxo(0, SamplerState.BorderColor, 0);
+                            m_rd.SetSamplerState(0, SamplerState.AddressU, T705.rbgpo);
+                            m_rd.SetSamplerState(0, SamplerState.AddressV, T705.rbgpo);
+                            m_rd.SetSamplerState(0, SamplerState.BorderColor, 0);
 
                             m_rd.rbhme(gridSeries.rbnlu);
 
-                            m_rd.rbqxo(0, SamplerState.AddressU, addressU);
-                            m_rd.rbqxo(0, SamplerState.AddressV, addressV);
-                            m_rd.rbqxo(0, SamplerState.BorderColor, borderColor);
+                            m_rd.SetSamplerState(0, SamplerState.AddressU, addressU);
+                            m_rd.SetSamplerState(0, SamplerState.AddressV, addressV);
+                            m_rd.SetSamplerState(0, SamplerState.BorderColor, borderColor);
                         }
                     }
                     else
@@ -1067,7 +1067,7 @@ namespace ElvaRo.WPF.Charting
                         // target of the current slot is drawn, if that slot holds one.
                         if (series.rbnoi != null)
                         {
-                            m_rd.rbrbh(series.rbnoi, series.rbnok, series.m_staticSurfaceDrawDataType, series.rbnop);
+                            m_rd.DrawWithVertexAndIndexBufferData(series.rbnoi, series.rbnok, series.m_staticSurfaceDrawDataType, series.rbnop);
                         }
                         else
                         {
@@ -1086,7 +1086,7 @@ namespace ElvaRo.WPF.Charting
                     // not checked for null here.
                     if (series.rbnom != null)
                     {
-                        m_rd.rbrbh(series.rbnoi, series.rbnom, series.m_staticSurfaceDrawDataType, series.rbnop);
+                        m_rd.DrawWithVertexAndIndexBufferData(series.rbnoi, series.rbnom, series.m_staticSurfaceDrawDataType, series.rbnop);
                     }
                     else
                     {
@@ -1113,29 +1113,29 @@ namespace ElvaRo.WPF.Charting
                             T705 addressV = T705.rbgpl;
                             int borderColor = 0;
 
-                            if (m_rd.rbqxj())
+                            if (m_rd.IsValidDevice())
                             {
                                 addressU = (T705)m_rd.rbqxm(0, SamplerState.AddressU);
                                 addressV = (T705)m_rd.rbqxm(0, SamplerState.AddressV);
                                 borderColor = m_rd.rbqxm(0, SamplerState.BorderColor);
                             }
 
-                            m_rd.rbqxo(0, SamplerState.AddressU, T705.rbgpo);
-                            m_rd.rbqxo(0, SamplerState.AddressV, T705.rbgpo);
-                            m_rd.rbqxo(0, SamplerState.BorderColor, 0);
+                            m_rd.SetSamplerState(0, SamplerState.AddressU, T705.rbgpo);
+                            m_rd.SetSamplerState(0, SamplerState.AddressV, T705.rbgpo);
+                            m_rd.SetSamplerState(0, SamplerState.BorderColor, 0);
 
                             m_rd.rbhme(gridSeries.rbnlv);
 
-                            m_rd.rbqxo(0, SamplerState.AddressU, addressU);
-                            m_rd.rbqxo(0, SamplerState.AddressV, addressV);
-                            m_rd.rbqxo(0, SamplerState.BorderColor, borderColor);
+                            m_rd.SetSamplerState(0, SamplerState.AddressU, addressU);
+                            m_rd.SetSamplerState(0, SamplerState.AddressV, addressV);
+                            m_rd.SetSamplerState(0, SamplerState.BorderColor, borderColor);
                         }
                     }
                     else
                     {
                         if (series.rbnoj != null)
                         {
-                            m_rd.rbrbh(series.rbnoj, series.rbnol, series.m_staticSurfaceDrawDataType, series.rbnop);
+                            m_rd.DrawWithVertexAndIndexBufferData(series.rbnoj, series.rbnol, series.m_staticSurfaceDrawDataType, series.rbnop);
                         }
                         else
                         {
@@ -1147,7 +1147,7 @@ namespace ElvaRo.WPF.Charting
                 {
                     if (series.rbnon != null)
                     {
-                        m_rd.rbrbh(series.rbnoj, series.rbnon, series.m_staticSurfaceDrawDataType, series.rbnop);
+                        m_rd.DrawWithVertexAndIndexBufferData(series.rbnoj, series.rbnon, series.m_staticSurfaceDrawDataType, series.rbnop);
                     }
                     else
                     {

@@ -373,14 +373,14 @@ namespace ElvaRo.WPF.Charting
                                     // or again when rbfzx reports the existing handle.
                                     if (series.m_pointStyleHigh.rbfbk < 0 || this.m_rd.rbfzx(series.m_pointStyleHigh.rbfbk))
                                     {
-                                        series.m_pointStyleHigh.rbfbk = this.m_rd.rbesd(series.m_pointStyleHigh.rbikd, series.m_pointStyleHigh.m_iBitmapAlphaLevel);
+                                        series.m_pointStyleHigh.rbfbk = this.m_rd.CreateTexture(series.m_pointStyleHigh.rbikd, series.m_pointStyleHigh.m_iBitmapAlphaLevel);
                                     }
                                 }
                                 if (series.m_bPointsVisibleLow && series.m_pointStyleLow != null && series.m_pointStyleLow.m_enumShape == Shape.Bitmap)
                                 {
                                     if (series.m_pointStyleLow.rbfbk < 0 || this.m_rd.rbfzx(series.m_pointStyleLow.rbfbk))
                                     {
-                                        series.m_pointStyleLow.rbfbk = this.m_rd.rbesd(series.m_pointStyleLow.rbikd, series.m_pointStyleLow.m_iBitmapAlphaLevel);
+                                        series.m_pointStyleLow.rbfbk = this.m_rd.CreateTexture(series.m_pointStyleLow.rbikd, series.m_pointStyleLow.m_iBitmapAlphaLevel);
                                     }
                                 }
                                 PointColoringTarget pointColoringTarget = PointColoringTarget.Off;
@@ -604,14 +604,14 @@ namespace ElvaRo.WPF.Charting
             if (this.m_rd != null && this.rbjac == LightningChart.dkalw.rbkes)
             {
                 // For the 3D pie feature, rbrar(true) is called before the layer is set up.
-                if (this.m_rd.rbqxh() == FeatureNumberViewPie3D)
+                if (this.m_rd.GetDirectX() == FeatureNumberViewPie3D)
                 {
-                    this.m_rd.rbrar(true);
+                    this.m_rd.StartDrawingFrame(true);
                 }
                 // The current value from rbhmu is kept in rbjfv before rbhmv is given an empty
                 // rectangle.
-                this.rbjfv = this.m_rd.rbhmu();
-                this.m_rd.rbhmv(RectangleRD.Empty);
+                this.rbjfv = this.m_rd.GetClipRect();
+                this.m_rd.SetClipRect(RectangleRD.Empty);
                 PersistentSeriesRenderingLayer persistentSeriesRenderingLayer = layer as PersistentSeriesRenderingLayer;
                 if (persistentSeriesRenderingLayer != null)
                 {
@@ -642,21 +642,21 @@ namespace ElvaRo.WPF.Charting
             {
                 if (layer.rbeqa < 0 || this.m_rd.rbfzx(layer.rbeqa))
                 {
-                    layer.rbeqa = this.m_rd.rbrbv();
+                    layer.rbeqa = this.m_rd.GetRenderTarget();
                 }
                 this.m_rd.rbgaf(0, ref layer.rbfbk, false);
                 // When rbjaz is 9, rbrar(false) is called after binding the layer target. rbjaz 9
                 // also changes the copy extent below.
                 if (this.rbjaz == 9)
                 {
-                    this.m_rd.rbrar(false);
+                    this.m_rd.StartDrawingFrame(false);
                 }
                 bool flag = false;
                 if (layer.m_bClearPending)
                 {
                     // flag records that this clear already happened, so the fade and copy paths
                     // below do not clear a second time.
-                    this.m_rd.rbhak(layer.rbltf, 0f, 0);
+                    this.m_rd.Clear(layer.rbltf, 0f, 0);
                     layer.m_bClearPending = false;
                     flag = true;
                 }
@@ -664,7 +664,7 @@ namespace ElvaRo.WPF.Charting
                 {
                     if (!flag)
                     {
-                        this.m_rd.rbhak(layer.rbltf, 0f, 0);
+                        this.m_rd.Clear(layer.rbltf, 0f, 0);
                     }
                     // The fade copies the old texture back through an effect whose parameter is
                     // m_fAlphaFactor. For example, with a factor of 0.5 each frame keeps about
@@ -674,7 +674,7 @@ namespace ElvaRo.WPF.Charting
                     bool m_bAlphaMultiplyPending = layer.m_bAlphaMultiplyPending;
                     if (m_bAlphaMultiplyPending)
                     {
-                        this.m_rd.rbqxw(this.m_rd.rbqxy(EffectFlags.BlurEffect, null));
+                        this.m_rd.CurrentEffectSet(this.m_rd.LoadEffect(EffectFlags.BlurEffect, null));
                         // If this call fails, the method returns with m_bAlphaMultiplyPending
                         // still set. The fade is then attempted again on the next preparation
                         // rather than lost.
@@ -682,11 +682,11 @@ namespace ElvaRo.WPF.Charting
                         {
                             return;
                         }
-                        this.m_rd.rbqyd(tawgm.rbqwg(79941));
-                        this.m_rd.rbqxz();
-                        this.m_rd.rbqye(tawgm.rbqwg(79947), layer.m_fAlphaFactor);
-                        this.m_rd.rbqyf();
-                        this.m_rd.rbqyb(0);
+                        this.m_rd.CurrentEffectSetTechnique(tawgm.rbqwg(79941));
+                        this.m_rd.CurrentEffectBegin();
+                        this.m_rd.CurrentEffectSetValue(tawgm.rbqwg(79947), layer.m_fAlphaFactor);
+                        this.m_rd.CurrentEffectCommitChanges();
+                        this.m_rd.CurrentEffectBeginPass(0);
                     }
                     // rbhnr(rbglu) is turned off only for the copy and restored right after.
                     this.m_rd.rbhnr(tavuz.rbglu, false);
@@ -694,17 +694,17 @@ namespace ElvaRo.WPF.Charting
                     {
                         // When rbjaz is 9, the copy covers one pixel less in width and height than
                         // the layer size.
-                        this.m_rd.rberp(layer.m_oldTexture, 0, 0, m_iWidth - 1, m_iHeight - 1);
+                        this.m_rd.DrawTexture(layer.m_oldTexture, 0, 0, m_iWidth - 1, m_iHeight - 1);
                     }
                     else
                     {
-                        this.m_rd.rberp(layer.m_oldTexture, 0, 0, m_iWidth, m_iHeight);
+                        this.m_rd.DrawTexture(layer.m_oldTexture, 0, 0, m_iWidth, m_iHeight);
                     }
                     this.m_rd.rbhnr(tavuz.rbglu, true);
                     if (m_bAlphaMultiplyPending)
                     {
-                        this.m_rd.rbqyc();
-                        this.m_rd.rbqya();
+                        this.m_rd.CurrentEffectEndPass();
+                        this.m_rd.CurrentEffectEnd();
                     }
                     // The pending flag is cleared only after the fade completes.
                     layer.m_bAlphaMultiplyPending = false;
@@ -714,18 +714,18 @@ namespace ElvaRo.WPF.Charting
                 {
                     if (!flag)
                     {
-                        this.m_rd.rbhak(layer.rbltf, 0f, 0);
+                        this.m_rd.Clear(layer.rbltf, 0f, 0);
                     }
                     this.m_rd.rbhnr(tavuz.rbglu, false);
                     int m_iWidth = layer.m_iWidth;
                     int m_iHeight = layer.m_iHeight;
                     if (this.rbjaz == 9)
                     {
-                        this.m_rd.rberp(layer.m_oldTexture, 0, 0, m_iWidth - 1, m_iHeight - 1);
+                        this.m_rd.DrawTexture(layer.m_oldTexture, 0, 0, m_iWidth - 1, m_iHeight - 1);
                     }
                     else
                     {
-                        this.m_rd.rberp(layer.m_oldTexture, 0, 0, m_iWidth, m_iHeight);
+                        this.m_rd.DrawTexture(layer.m_oldTexture, 0, 0, m_iWidth, m_iHeight);
                     }
                     this.m_rd.rbhnr(tavuz.rbglu, true);
                     // The copy from the old texture runs once; the flag is cleared so later frames
@@ -736,7 +736,7 @@ namespace ElvaRo.WPF.Charting
                 // Clearing to transparent is skipped when the pending clear already ran this call.
                 if (!flag)
                 {
-                    this.m_rd.rbhmh(ColorRD.Transparent, 0);
+                    this.m_rd.ClearStencil(ColorRD.Transparent, 0);
                 }
             }
         }
@@ -763,11 +763,11 @@ namespace ElvaRo.WPF.Charting
             }
             if (layer.rblsy == -1 || this.m_rd.rbfzx(layer.rblsy))
             {
-                layer.rblsy = this.m_rd.rbray(this.rbixd, this.rbixc);
+                layer.rblsy = this.m_rd.CreateRenderTargetTexture(this.rbixd, this.rbixc);
             }
             if (layer.rbeqa == -1 || this.m_rd.rbfzx(layer.rbeqa))
             {
-                layer.rbeqa = this.m_rd.rbrbv();
+                layer.rbeqa = this.m_rd.GetRenderTarget();
             }
             this.m_rd.rbgaf(0, ref layer.rblsy, false);
             // The rbjaz 9 case is recorded on the layer so the matching rbrar(false) pairing is
@@ -775,9 +775,9 @@ namespace ElvaRo.WPF.Charting
             layer.m_bUseBeginSceneEndScene = (this.rbjaz == 9);
             if (layer.m_bUseBeginSceneEndScene)
             {
-                this.m_rd.rbrar(false);
+                this.m_rd.StartDrawingFrame(false);
             }
-            this.m_rd.rbhak(layer.rbltf, 0f, 0);
+            this.m_rd.Clear(layer.rbltf, 0f, 0);
         }
     }
 }

@@ -148,8 +148,8 @@ namespace ElvaRo.WPF.Charting
                     {
                         // The value read here is handed back to rbhmv once the shadow is drawn, so
                         // the scissor set for shadows does not carry into the next series.
-                        RectangleRD scissorBox = m_rd.rbhmu();
-                        m_rd.rbhmv(graphRect);
+                        RectangleRD scissorBox = m_rd.GetClipRect();
+                        m_rd.SetClipRect(graphRect);
                         RectangleRD[] shadowRects = new RectangleRD[rectCount];
                         for (int index = 0; index < rectCount; index++)
                         {
@@ -182,7 +182,7 @@ namespace ElvaRo.WPF.Charting
                         {
                             RectangleRD rectangle = new RectangleRD(graphRect.Left, segmentTop, graphRect.Width, height);
                             rectangle.rbgwu(graphRect);
-                            m_rd.rbhmv(rectangle);
+                            m_rd.SetClipRect(rectangle);
                             if (useClipRectangles)
                             {
                                 // With clip areas, a white rectangle over the allowed area goes to
@@ -196,7 +196,7 @@ namespace ElvaRo.WPF.Charting
                         }
                         else
                         {
-                            m_rd.rbhmv(graphRect);
+                            m_rd.SetClipRect(graphRect);
                             if (useClipRectangles)
                             {
                                 global::ElvaRo.RenderingEngine.DrawData camera2 = m_rd.rbrac(new RectangleRD[1] { graphRect }, ColorRD.White, ColorRD.White, tavvs.rbfla, 0f, ColorRD.White);
@@ -206,7 +206,7 @@ namespace ElvaRo.WPF.Charting
                             }
                         }
                         m_rd.rbhme(series2.rbncc);
-                        m_rd.rbhmv(scissorBox);
+                        m_rd.SetClipRect(scissorBox);
                     }
                     else
                     {
@@ -217,7 +217,7 @@ namespace ElvaRo.WPF.Charting
                     // null.
                     if (useClipRectangles)
                     {
-                        m_rd.rbhmk();
+                        m_rd.DisableStencil();
                     }
                     global::ElvaRo.RenderingEngine.DrawData.rbgkz(clipMask);
                 }
@@ -240,7 +240,7 @@ namespace ElvaRo.WPF.Charting
                     {
                         series3.rbnxj = null;
                     }
-                    RectangleRD scissorBox = m_rd.rbhmu();
+                    RectangleRD scissorBox = m_rd.GetClipRect();
 
                     var barHighlighted = series3.IsHighlighted();
 
@@ -262,7 +262,7 @@ namespace ElvaRo.WPF.Charting
                             bitmapColor = series3.m_fill.m_bitmapFill.rbijz;
                             if (series3.m_fill.m_bitmapFill.rbijy != null && (series3.m_fill.m_bitmapFill.rbfbk < 0 || m_rd.rbfzx(series3.m_fill.m_bitmapFill.rbfbk)))
                             {
-                                series3.m_fill.m_bitmapFill.rbfbk = m_rd.rbesd(series3.m_fill.m_bitmapFill.rbikd, series3.m_fill.m_bitmapFill.m_iImageAlpha);
+                                series3.m_fill.m_bitmapFill.rbfbk = m_rd.CreateTexture(series3.m_fill.m_bitmapFill.rbikd, series3.m_fill.m_bitmapFill.m_iImageAlpha);
                             }
                         }
                         // The fill list is grown to one entry per rectangle, each built by
@@ -318,15 +318,15 @@ namespace ElvaRo.WPF.Charting
                                 }
                             }
                         }
-                        m_rd.rbhmv(graphRect);
+                        m_rd.SetClipRect(graphRect);
                         if (series3.m_bLimitYToStackSegment && (stackingLayout == YAxesLayout.Stacked || stackingLayout == YAxesLayout.Segmented))
                         {
                             RectangleRD segmentRect = new RectangleRD(graphRect.Left, segmentTop, graphRect.Width, height);
                             segmentRect.rbgwu(graphRect);
-                            m_rd.rbhmv(segmentRect);
+                            m_rd.SetClipRect(segmentRect);
                             if (useClipRectangles)
                             {
-                                m_rd.rbhmh(rbjad, 0);
+                                m_rd.ClearStencil(rbjad, 0);
                                 // Here the mask outline is built from the bar rectangles
                                 // themselves, with the series border width, rather than from the
                                 // whole drawing area.
@@ -338,10 +338,10 @@ namespace ElvaRo.WPF.Charting
                         }
                         else
                         {
-                            m_rd.rbhmv(graphRect);
+                            m_rd.SetClipRect(graphRect);
                             if (useClipRectangles)
                             {
-                                m_rd.rbhmh(rbjad, 0);
+                                m_rd.ClearStencil(rbjad, 0);
                                 global::ElvaRo.RenderingEngine.DrawData camera4 = m_rd.rbrac(series3.rbncd.m_rectangles.ToArray(), ColorRD.White, ColorRD.White, tavvs.rbfla, (float)series3.m_dBorderWidth, ColorRD.White);
                                 m_rd.rbhmg(camera4);
                                 m_rd.rbhnq(clipMask2);
@@ -351,7 +351,7 @@ namespace ElvaRo.WPF.Charting
                         rbjyo(series3.rbncd.m_rectangles, series3.rbncd.rbkzy, 0, (float)series3.m_dBorderWidth, series3.rbkqy, useClipRectangles);
                         if (useClipRectangles)
                         {
-                            m_rd.rbhmk();
+                            m_rd.DisableStencil();
                         }
                         // The base colors are written back to the series fill and to every fill
                         // entry after drawing. Without this, the tinted colors would stay in rbkzy
@@ -583,12 +583,12 @@ namespace ElvaRo.WPF.Charting
                         // label is drawn, at the end of this iteration or in the deferred pass.
                         if (stackSegmentLabel)
                         {
-                            leftOutRect = m_rd.rbhmu();
-                            m_rd.rbhmv(RectangleRD.Empty);
+                            leftOutRect = m_rd.GetClipRect();
+                            m_rd.SetClipRect(RectangleRD.Empty);
                         }
                         else
                         {
-                            m_rd.rbhmv(graphRect);
+                            m_rd.SetClipRect(graphRect);
                         }
                         List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> labelTexts = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
                         global::ElvaRo.RenderingDefinitions.SharedFont labelFont = series3.m_labelStyle.rbgjr;
@@ -639,11 +639,11 @@ namespace ElvaRo.WPF.Charting
                                 {
                                     RectangleRD segmentRect = new RectangleRD(graphRect.Left, segmentTop, graphRect.Width, height);
                                     segmentRect.rbgwu(labelRect);
-                                    m_rd.rbhmv(segmentRect);
+                                    m_rd.SetClipRect(segmentRect);
                                 }
                                 else
                                 {
-                                    m_rd.rbhmv(graphRect);
+                                    m_rd.SetClipRect(graphRect);
                                 }
                                 // The background goes before the text. The fill flag is the
                                 // inverse of m_bOutside.
@@ -666,21 +666,21 @@ namespace ElvaRo.WPF.Charting
                                 {
                                     RectangleRD segmentRect = new RectangleRD(graphRect.Left, segmentTop, graphRect.Width, height);
                                     segmentRect.rbgwu(graphRect);
-                                    m_rd.rbhmv(segmentRect);
+                                    m_rd.SetClipRect(segmentRect);
                                 }
                                 else
                                 {
-                                    m_rd.rbhmv(graphRect);
+                                    m_rd.SetClipRect(graphRect);
                                 }
                                 m_rd.rbhmr(labelTexts, false);
                             }
                         }
                         if (stackSegmentLabel)
                         {
-                            m_rd.rbhmv(leftOutRect);
+                            m_rd.SetClipRect(leftOutRect);
                         }
                     }
-                    m_rd.rbhmv(scissorBox);
+                    m_rd.SetClipRect(scissorBox);
                 }
                 if (0 < deferredSeries.Count)
                 {
@@ -699,29 +699,29 @@ namespace ElvaRo.WPF.Charting
                         {
                             RectangleRD segmentRect = new RectangleRD(graphRect.Left, segmentTop, graphRect.Width, height);
                             segmentRect.rbgwu(deferredRect);
-                            m_rd.rbhmv(segmentRect);
+                            m_rd.SetClipRect(segmentRect);
                         }
                         else
                         {
-                            m_rd.rbhmv(deferredRect);
+                            m_rd.SetClipRect(deferredRect);
                         }
                         rbjvw(deferredRect, new PointFloat(0.5f, 0.5f), barSeries.m_labelStyle.m_fill, !barSeries.m_labelStyle.m_bOutside, m_viewXY.rblup, barSeries.m_labelStyle.m_dAngle, barSeries.m_labelStyle.m_border.m_style, (float)barSeries.m_labelStyle.m_border.m_dWidth, barSeries.m_labelStyle.m_border.m_color1, barSeries.m_labelStyle.m_border.m_color2);
                         if (barSeries.m_bLimitYToStackSegment && (stackingLayout == YAxesLayout.Stacked || stackingLayout == YAxesLayout.Segmented))
                         {
                             RectangleRD segmentRect = new RectangleRD(graphRect.Left, segmentTop, graphRect.Width, height);
                             segmentRect.rbgwu(graphRect);
-                            m_rd.rbhmv(segmentRect);
+                            m_rd.SetClipRect(segmentRect);
                         }
                         else
                         {
-                            m_rd.rbhmv(graphRect);
+                            m_rd.SetClipRect(graphRect);
                         }
                         m_rd.rbhmr(labels, false);
                         // The scissor saved for a stack-segment label is handed back only after
                         // that label's text is drawn.
                         if (restoreClip)
                         {
-                            m_rd.rbhmv(leftOutRect2);
+                            m_rd.SetClipRect(leftOutRect2);
                         }
                     }
                 }

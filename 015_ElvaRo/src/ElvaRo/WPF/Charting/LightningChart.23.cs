@@ -18,7 +18,7 @@ namespace ElvaRo.WPF.Charting
 			List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> unclippedTexts = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
 			List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> graphClippedTexts = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
 			List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> rangeClippedTexts = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>(9);
-			ElvaRo.RenderingDefinitions.RectangleRD originalClip = m_rd.rbhmu();
+			ElvaRo.RenderingDefinitions.RectangleRD originalClip = m_rd.GetClipRect();
 			ElvaRo.RenderingDefinitions.RectangleRD graphClip = ElvaRo.RenderingDefinitions.RectangleRD.rbgwu(m_viewXY.rblup, originalClip);
 			if (m_viewXY.m_listChartEventMarkers != null) {
 				foreach (ElvaRo.WPF.Charting.EventMarkers.ChartEventMarker item in m_viewXY.m_listChartEventMarkers) {
@@ -98,21 +98,21 @@ namespace ElvaRo.WPF.Charting
 								// Outside this window the marker is skipped entirely in sweeping
 								// mode, so it disappears once the sweep has passed it.
 								if (scrollPosition >= sweepStart && scrollPosition <= sweepEnd) {
-									m_rd.rbhmv(graphClip);
+									m_rd.SetClipRect(graphClip);
 									RenderEventMarker<PointShapeStyle>(markerX, markerY, item, renderPass, ref graphClippedTexts, item.m_bClipInsideXRange || item.m_bClipInsideGraph, false, clipArea);
-									m_rd.rbhmv(originalClip);
+									m_rd.SetClipRect(originalClip);
 								}
 							} else {
-								m_rd.rbhmv(graphClip);
+								m_rd.SetClipRect(graphClip);
 								RenderEventMarker<PointShapeStyle>(markerX, markerY, item, renderPass, ref graphClippedTexts, item.m_bClipInsideXRange || item.m_bClipInsideGraph, false, clipArea);
-								m_rd.rbhmv(originalClip);
+								m_rd.SetClipRect(originalClip);
 							}
 						} else if (!item.m_bClipInsideXRange) {
-							m_rd.rbhmv(ElvaRo.RenderingDefinitions.RectangleRD.Empty);
+							m_rd.SetClipRect(ElvaRo.RenderingDefinitions.RectangleRD.Empty);
 							RenderEventMarker<PointShapeStyle>(markerX, markerY, item, renderPass, ref unclippedTexts, item.m_bClipInsideXRange || item.m_bClipInsideGraph, false, clipArea);
-							m_rd.rbhmv(originalClip);
+							m_rd.SetClipRect(originalClip);
 						} else {
-							m_rd.rbhmv(originalClip);
+							m_rd.SetClipRect(originalClip);
 							RenderEventMarker<PointShapeStyle>(markerX, markerY, item, renderPass, ref rangeClippedTexts, item.m_bClipInsideXRange || item.m_bClipInsideGraph, false, clipArea);
 						}
 						// The hit-test position is copied from the bounds of the pass just drawn:
@@ -131,9 +131,9 @@ namespace ElvaRo.WPF.Charting
 			// Unclipped labels are drawn only after all markers, so text stays on top of every
 			// marker shape; the clip is cleared for the batch and then restored.
 			if (0 < unclippedTexts.Count) {
-				m_rd.rbhmv(ElvaRo.RenderingDefinitions.RectangleRD.Empty);
+				m_rd.SetClipRect(ElvaRo.RenderingDefinitions.RectangleRD.Empty);
 				m_rd.rbhmr(unclippedTexts, false);
-				m_rd.rbhmv(originalClip);
+				m_rd.SetClipRect(originalClip);
 				// Label texts are disposed right after drawing because the lists are rebuilt on
 				// every call.
 				foreach (global::ElvaRo.RenderingDefinitions.BatchTextDrawItem item in unclippedTexts) {
@@ -143,16 +143,16 @@ namespace ElvaRo.WPF.Charting
 			// Each label batch goes out under the same clip its markers were drawn with, so a
 			// label is cut off exactly where its marker is.
 			if (0 < rangeClippedTexts.Count) {
-				m_rd.rbhmv(originalClip);
+				m_rd.SetClipRect(originalClip);
 				m_rd.rbhmr(rangeClippedTexts, false);
 				foreach (global::ElvaRo.RenderingDefinitions.BatchTextDrawItem item in rangeClippedTexts) {
 					item.Dispose();
 				}
 			}
 			if (0 < graphClippedTexts.Count) {
-				m_rd.rbhmv(graphClip);
+				m_rd.SetClipRect(graphClip);
 				m_rd.rbhmr(graphClippedTexts, false);
-				m_rd.rbhmv(originalClip);
+				m_rd.SetClipRect(originalClip);
 				foreach (global::ElvaRo.RenderingDefinitions.BatchTextDrawItem item in graphClippedTexts) {
 					item.Dispose();
 				}
@@ -209,7 +209,7 @@ namespace ElvaRo.WPF.Charting
 				resolver = new dkame((stockSeries as ElvaRo.WPF.Charting.SeriesXY.StockSeries).rbnev);
 			}
 			if (markers.Count > 0) {
-				ElvaRo.RenderingDefinitions.RectangleRD originalClip = m_rd.rbhmu();
+				ElvaRo.RenderingDefinitions.RectangleRD originalClip = m_rd.GetClipRect();
 				int graphWidth = rbjtp();
 				float graphLeft = rbjex;
 				float graphRight = rbixd - rbjez;
@@ -235,13 +235,13 @@ namespace ElvaRo.WPF.Charting
 						// column.
 						if (item.rbpiq(resolver, m_viewXY, series, xAxis, minimum, maximum, renderPass, seriesIndex, graphWidth, graphLeft, graphRight, segmentTop, segmentHeight, xScale, xRangeMin, xRangeMax, seriesFlag, ref invalidResolverData, ref notTrackable, out hasSecondPosition, out markerX, out markerY, out secondMarkerY)) {
 							if (!item.m_bClipInsideGraph) {
-								m_rd.rbhmv(ElvaRo.RenderingDefinitions.RectangleRD.Empty);
+								m_rd.SetClipRect(ElvaRo.RenderingDefinitions.RectangleRD.Empty);
 								RenderEventMarker<SeriesMarkerPointShapeStyle>(markerX, markerY, item, renderPass, ref unclippedTexts, item.m_bClipInsideGraph, false);
 								if (hasSecondPosition) {
 									RenderEventMarker<SeriesMarkerPointShapeStyle>(markerX, secondMarkerY, item, renderPass, ref unclippedTexts, item.m_bClipInsideGraph, false);
 								}
 							} else {
-								m_rd.rbhmv(originalClip);
+								m_rd.SetClipRect(originalClip);
 								RenderEventMarker<SeriesMarkerPointShapeStyle>(markerX, markerY, item, renderPass, ref clippedTexts, item.m_bClipInsideGraph, false);
 								if (hasSecondPosition) {
 									RenderEventMarker<SeriesMarkerPointShapeStyle>(markerX, secondMarkerY, item, renderPass, ref clippedTexts, item.m_bClipInsideGraph, false);
@@ -258,20 +258,20 @@ namespace ElvaRo.WPF.Charting
 					}
 				}
 				if (0 < unclippedTexts.Count) {
-					m_rd.rbhmv(ElvaRo.RenderingDefinitions.RectangleRD.Empty);
+					m_rd.SetClipRect(ElvaRo.RenderingDefinitions.RectangleRD.Empty);
 					m_rd.rbhmr(unclippedTexts, false);
 					foreach (global::ElvaRo.RenderingDefinitions.BatchTextDrawItem item in unclippedTexts) {
 						item.Dispose();
 					}
 				}
 				if (0 < clippedTexts.Count) {
-					m_rd.rbhmv(originalClip);
+					m_rd.SetClipRect(originalClip);
 					m_rd.rbhmr(clippedTexts, false);
 					foreach (global::ElvaRo.RenderingDefinitions.BatchTextDrawItem item in clippedTexts) {
 						item.Dispose();
 					}
 				}
-				m_rd.rbhmv(originalClip);
+				m_rd.SetClipRect(originalClip);
 				// Problems found while placing markers are reported once per call, not once per
 				// marker.
 				if (invalidResolverData) { rbikp(MessageSeverity.Information, MessageType.InvalidSeriesResolverDataWithSeriesEventMarker, this, tawgm.rbqwg(79027), "", false, null); }
@@ -288,7 +288,7 @@ namespace ElvaRo.WPF.Charting
 			if (ChartTools.rbimf(x) || ChartTools.rbimf(y)) { return; }
 			tawdz style = marker.rbrpa;
 			float lineWidth = (float) style.rblau;
-			m_rd.rbhnn(style.rblat);
+			m_rd.EnableAntiAlias(style.rblat);
 			Shape shape = style.rblap;
 			// The horizontal cull uses half the marker width, so a marker that sticks partly into
 			// the graph area is still drawn.
@@ -298,7 +298,7 @@ namespace ElvaRo.WPF.Charting
 					// when the renderer reports the stored id through rbfzx.
 					if (marker.rbrpb < 0 || m_rd.rbfzx(marker.rbrpb)) {
 						if (style.rbkre != null) {
-							marker.rbrpb = m_rd.rbesd(style.rbkre, style.rblaq);
+							marker.rbrpb = m_rd.CreateTexture(style.rbkre, style.rblaq);
 						}
 					}
 				}
@@ -333,9 +333,9 @@ namespace ElvaRo.WPF.Charting
 					if (marker is ElvaRo.WPF.Charting.EventMarkers.SeriesEventMarker) { RenderSeriesMarkerVerticalLine(marker as ElvaRo.WPF.Charting.EventMarkers.SeriesEventMarker, style, marker.rbkqf, pixelX); }
 					if (marker.rbfid != null) {
 						if (shape == Shape.Bitmap) {
-							m_rd.rbqxo(0, ElvaRo.RenderingDefinitions.SamplerState.MinFilter, ElvaRo.RenderingDefinitions.TextureFilter.Linear);
-							m_rd.rbqxo(0, ElvaRo.RenderingDefinitions.SamplerState.MagFilter, ElvaRo.RenderingDefinitions.TextureFilter.Linear);
-							m_rd.rbqxo(0, ElvaRo.RenderingDefinitions.SamplerState.MipFilter, ElvaRo.RenderingDefinitions.TextureFilter.None);
+							m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.MinFilter, ElvaRo.RenderingDefinitions.TextureFilter.Linear);
+							m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.MagFilter, ElvaRo.RenderingDefinitions.TextureFilter.Linear);
+							m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.MipFilter, ElvaRo.RenderingDefinitions.TextureFilter.None);
 						}
 						m_rd.rbhme(marker.rbfid);
 					}
@@ -377,12 +377,12 @@ namespace ElvaRo.WPF.Charting
 					if (marker is ElvaRo.WPF.Charting.EventMarkers.SeriesEventMarker) { RenderSeriesMarkerVerticalLine(marker as ElvaRo.WPF.Charting.EventMarkers.SeriesEventMarker, style, marker.rbkqf, pixelX); }
 					if (marker.rbfid != null) {
 						if (shape == Shape.Bitmap) {
-							m_rd.rbqxo(0, ElvaRo.RenderingDefinitions.SamplerState.MinFilter, ElvaRo.RenderingDefinitions.TextureFilter.Linear);
-							m_rd.rbqxo(0, ElvaRo.RenderingDefinitions.SamplerState.MagFilter, ElvaRo.RenderingDefinitions.TextureFilter.Linear);
-							m_rd.rbqxo(0, ElvaRo.RenderingDefinitions.SamplerState.MipFilter, ElvaRo.RenderingDefinitions.TextureFilter.None);
+							m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.MinFilter, ElvaRo.RenderingDefinitions.TextureFilter.Linear);
+							m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.MagFilter, ElvaRo.RenderingDefinitions.TextureFilter.Linear);
+							m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.MipFilter, ElvaRo.RenderingDefinitions.TextureFilter.None);
 						}
 						m_rd.rbhme(marker.rbfid);
-						if (shape == Shape.Bitmap) { m_rd.rbqyl(0, -1); }
+						if (shape == Shape.Bitmap) { m_rd.SetTexture(0, -1); }
 					}
 				}
 			}
@@ -485,7 +485,7 @@ namespace ElvaRo.WPF.Charting
 				} else {
 					m_rd.rbqyq(tavwn.rbgun, ref marker.rbpih, points, true, 1f, tavvz.rbgsl, 1, tavwa.rbfla, 0, tavwd.rbgtu, false, false, segmentLengths, true);
 				}
-				ElvaRo.RenderingDefinitions.RectangleRD originalClip = m_rd.rbhmu();
+				ElvaRo.RenderingDefinitions.RectangleRD originalClip = m_rd.GetClipRect();
 				// By default the line is clipped to the graph width, starting one pixel right of
 				// the left edge and spanning the Y-axis segment. When the marker's X axis has an
 				// rbqiv area, that area's horizontal extent is used instead.
@@ -494,9 +494,9 @@ namespace ElvaRo.WPF.Charting
 					lineClip.X = marker.rbkqe.rbqiv.rbkzt.Left;
 					lineClip.Width = marker.rbkqe.rbqiv.rbkzt.Width;
 				}
-				m_rd.rbhmv(lineClip);
+				m_rd.SetClipRect(lineClip);
 				m_rd.rbhme(marker.rbpih);
-				m_rd.rbhmv(originalClip);
+				m_rd.SetClipRect(originalClip);
 			}
 		}
 
@@ -516,7 +516,7 @@ namespace ElvaRo.WPF.Charting
 			}
 			if (!anyVisible) { return; }
 			graphArea = m_viewXY.rblup;
-			m_rd.rbhnn(false);
+			m_rd.EnableAntiAlias(false);
 			rbjje();
 			for (int index = 0; index < m_viewXY.m_listLegendBoxes.Count; index++) {
 				rbjza(index);
@@ -526,7 +526,7 @@ namespace ElvaRo.WPF.Charting
 				m_rd.rbhmq(m_viewXY.rblup, 0.0, ElvaRo.RenderingDefinitions.ColorRD.White, ElvaRo.RenderingDefinitions.ColorRD.White, ref rbjem);
 			}
 			// The clip is left cleared after the legends are drawn.
-			m_rd.rbhmv(ElvaRo.RenderingDefinitions.RectangleRD.Empty);
+			m_rd.SetClipRect(ElvaRo.RenderingDefinitions.RectangleRD.Empty);
 		}
 	}
 }

@@ -238,12 +238,12 @@ namespace ElvaRo.WPF.Charting
                     ElvaRo.RenderingDefinitions.RectangleRD clipRect = this.rbjze(legendBoxXY, false);
                     if (clipRect.Height > 0f && clipRect.Width > 0f)
                     {
-                        ElvaRo.RenderingDefinitions.RectangleRD savedClip = this.m_rd.rbhmu();
-                        this.m_rd.rbhmv(clipRect);
+                        ElvaRo.RenderingDefinitions.RectangleRD savedClip = this.m_rd.GetClipRect();
+                        this.m_rd.SetClipRect(clipRect);
                         this.m_rd.rbhmr(drawItems, false);
                         // The earlier clip is restored so later drawing is not confined to the
                         // legend box.
-                        this.m_rd.rbhmv(savedClip);
+                        this.m_rd.SetClipRect(savedClip);
                     }
                     // Draw items are disposed whether or not they were drawn.
                     foreach (global::ElvaRo.RenderingDefinitions.BatchTextDrawItem drawItem in drawItems)
@@ -310,10 +310,10 @@ namespace ElvaRo.WPF.Charting
                 ElvaRo.RenderingDefinitions.RectangleRD verticalClipRect = this.rbjze(legendBoxXY, false);
                 if (verticalClipRect.Height > 0f && verticalClipRect.Width > 0f)
                 {
-                    ElvaRo.RenderingDefinitions.RectangleRD verticalSavedClip = this.m_rd.rbhmu();
-                    this.m_rd.rbhmv(verticalClipRect);
+                    ElvaRo.RenderingDefinitions.RectangleRD verticalSavedClip = this.m_rd.GetClipRect();
+                    this.m_rd.SetClipRect(verticalClipRect);
                     this.m_rd.rbhmr(verticalDrawItems, false);
-                    this.m_rd.rbhmv(verticalSavedClip);
+                    this.m_rd.SetClipRect(verticalSavedClip);
                 }
                 foreach (global::ElvaRo.RenderingDefinitions.BatchTextDrawItem drawItem in verticalDrawItems)
                 {

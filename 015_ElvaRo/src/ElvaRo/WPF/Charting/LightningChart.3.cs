@@ -1169,7 +1169,7 @@ namespace ElvaRo.WPF.Charting
 			}
 			else
 			{
-				m_rd.rbhmv(new RenderingDefinitions.RectangleRD(i_x, i_y, i_w, i_h));
+				m_rd.SetClipRect(new RenderingDefinitions.RectangleRD(i_x, i_y, i_w, i_h));
 			}
 
 			// Scroll bars are drawn only for boxes with a fixed size, and never in deferred mode,

@@ -115,7 +115,7 @@ namespace ElvaRo.WPF.Charting
                             // the inner geometry is then removed from it; with ClipInsideGraph the
                             // geometry itself becomes the clip.
                             global::ElvaRo.RenderingEngine.DrawData clipGeometry = ViewPolar.rbmev(axis, item.ClipInsideGraph, item.m_centerClipping == CenterClipping.InnerCircle);
-                            this.m_rd.rbhmh(this.rbjad, 0);
+                            this.m_rd.ClearStencil(this.rbjad, 0);
                             if (item.ClipInsideGraph)
                                 this.m_rd.rbhmg(clipGeometry);
                             else
@@ -125,7 +125,7 @@ namespace ElvaRo.WPF.Charting
                             }
                         }
 
-                        this.m_rd.rbhnn(true);
+                        this.m_rd.EnableAntiAlias(true);
                         // Multicolour drawing needs a palette with at least one step, and for
                         // series also a non-zero ColorStyle.
                         bool useMultiColor = item.m_palette != null && item.m_palette.Steps.Count > 0;
@@ -146,42 +146,42 @@ namespace ElvaRo.WPF.Charting
                         {
                             this.m_rd.rbrcy(true);
                             item.m_palette.rblhk();
-                            this.m_rd.rbqxw(this.m_rd.rbqxy(ElvaRo.RenderingDefinitions.EffectFlags.MultiColorLineEffect, new int[] { item.m_palette.rblhf.Count }));
+                            this.m_rd.CurrentEffectSet(this.m_rd.LoadEffect(ElvaRo.RenderingDefinitions.EffectFlags.MultiColorLineEffect, new int[] { item.m_palette.rblhf.Count }));
                             // Only when rbqxh reports 9 is the intensity-grid shader path used;
                             // otherwise the generic multicolour path is taken even for intensity
                             // grids.
-                            bool shaderSupported = this.m_rd.rbqxh() == 9;
+                            bool shaderSupported = this.m_rd.GetDirectX() == 9;
                             if (shaderSupported && intensityGrid != null)
                             {
-                                this.m_rd.rbqyd("rbiwh");
+                                this.m_rd.CurrentEffectSetTechnique("rbiwh");
                                 // Gradient palettes pass colour style 0 on this path and 6 on the
                                 // other; stepped palettes pass 1 and 7.
-                                this.m_rd.rbqye("colorStyle", item.m_palette.m_type == PaletteType.Gradient ? 0 : 1);
+                                this.m_rd.CurrentEffectSetValue("colorStyle", item.m_palette.m_type == PaletteType.Gradient ? 0 : 1);
 
                                 // The orthographic projection spans 0 to rbixd horizontally and
                                 // rbixc to 0 vertically, so the y axis points down as in screen
                                 // space.
-                                this.m_rd.rbqye("rbiwj", global::SharpDX.Matrix.OrthoOffCenterLH(0, this.rbixd, this.rbixc, 0, 0, 1));
+                                this.m_rd.CurrentEffectSetValue("rbiwj", global::SharpDX.Matrix.OrthoOffCenterLH(0, this.rbixd, this.rbixc, 0, 0, 1));
 
-                                this.m_rd.rbqye("rbjsl", new global::SharpDX.Vector2(intensityGrid.rbobi.X, intensityGrid.rbobi.Y));
-                                this.m_rd.rbqye("rbixm", intensityGrid.rbobm);
-                                this.m_rd.rbqye("rbixn", intensityGrid.rbobn);
-                                this.m_rd.rbqye("rbixo", (float)intensityGrid.rbobk);
-                                this.m_rd.rbqye("rbixp", intensityGrid.m_fAmplitudeInc);
+                                this.m_rd.CurrentEffectSetValue("rbjsl", new global::SharpDX.Vector2(intensityGrid.rbobi.X, intensityGrid.rbobi.Y));
+                                this.m_rd.CurrentEffectSetValue("rbixm", intensityGrid.rbobm);
+                                this.m_rd.CurrentEffectSetValue("rbixn", intensityGrid.rbobn);
+                                this.m_rd.CurrentEffectSetValue("rbixo", (float)intensityGrid.rbobk);
+                                this.m_rd.CurrentEffectSetValue("rbixp", intensityGrid.m_fAmplitudeInc);
                             }
                             else
                             {
-                                this.m_rd.rbqyd("rbixq");
-                                this.m_rd.rbqye("colorStyle", item.m_palette.m_type == PaletteType.Gradient ? 6 : 7);
+                                this.m_rd.CurrentEffectSetTechnique("rbixq");
+                                this.m_rd.CurrentEffectSetValue("colorStyle", item.m_palette.m_type == PaletteType.Gradient ? 6 : 7);
                             }
 
                             float[] stepValues = rbjsn(item.m_palette);
-                            this.m_rd.rbqye("rbixs", item.m_palette.rblhf.Count);
+                            this.m_rd.CurrentEffectSetValue("rbixs", item.m_palette.rblhf.Count);
                             // One value and one colour are set per palette step; stepValues has
                             // the same length as rblhf because both come from the same list.
                             for (int step = 0; step < item.m_palette.rblhf.Count; step++)
                             {
-                                this.m_rd.rbqye("rbixt" + step.ToString() + "]", stepValues[step]);
+                                this.m_rd.CurrentEffectSetValue("rbixt" + step.ToString() + "]", stepValues[step]);
                                 ColorRD col = item.m_palette.rblhf[step].m_color;
                                 // When highlighted, each palette colour is blended 50 percent
                                 // toward the highlight colour, matching the single-colour case.
@@ -189,17 +189,17 @@ namespace ElvaRo.WPF.Charting
                                 {
                                     col = col.rbhbi(highlightColor, 50.0d);
                                 }
-                                this.m_rd.rbqye("rbixu" + step.ToString() + "]", col.rbhdc());
+                                this.m_rd.CurrentEffectSetValue("rbixu" + step.ToString() + "]", col.rbhdc());
                             }
-                            this.m_rd.rbqyf();
-                            this.m_rd.rbqxz();
+                            this.m_rd.CurrentEffectCommitChanges();
+                            this.m_rd.CurrentEffectBegin();
 
 
-                            this.m_rd.rbqyb(0);
+                            this.m_rd.CurrentEffectBeginPass(0);
                         }
 
                         if (series != null)
-                            this.m_rd.rbhnn(series.m_lineStyle.m_enumAntiAliasing == LineAntialias.Normal);
+                            this.m_rd.EnableAntiAlias(series.m_lineStyle.m_enumAntiAliasing == LineAntialias.Normal);
                         double dMaxAngleRad, dMinAngleRad;
                         item.GetMinMaxFromAngleRange(out dMinAngleRad, out dMaxAngleRad, double.MinValue, double.MaxValue);
                         double dAngleStart, dAngleEnd;
@@ -230,14 +230,14 @@ namespace ElvaRo.WPF.Charting
                         if (useMultiColor)
                         {
                             this.m_rd.rbrcy(false);
-                            this.m_rd.rbqyc();
-                            this.m_rd.rbqya();
+                            this.m_rd.CurrentEffectEndPass();
+                            this.m_rd.CurrentEffectEnd();
                         }
 
                         if (series != null && series.rboat != null && inRange)
                             this.m_rd.rbhme(series.rboat);
 
-                        this.m_rd.rbhnn(false);
+                        this.m_rd.EnableAntiAlias(false);
                         if (item.m_title.m_bVisible && inRange)
                         {
 
@@ -258,7 +258,7 @@ namespace ElvaRo.WPF.Charting
                         // Pops the clip pushed above under the same condition, so pushes and pops
                         // stay paired for every item.
                         if (item.ClipInsideGraph || item.m_centerClipping == CenterClipping.InnerCircle)
-                            this.m_rd.rbhmk();
+                            this.m_rd.DisableStencil();
 
                         // Remembers this frame's highlight state so the next frame rebuilds
                         // geometry once more after the highlight ends.
@@ -348,7 +348,7 @@ namespace ElvaRo.WPF.Charting
                                 bool solidFill = sector.m_fill.m_enumStyle != RectFillStyle.Bitmap &&
                                     sector.m_fill.m_enumGradientFillType == GradientFill.Solid;
 
-                                this.m_rd.rbhnn(true);
+                                this.m_rd.EnableAntiAlias(true);
 
                                 // Fast render.
                                 if (solidFill)
@@ -361,7 +361,7 @@ namespace ElvaRo.WPF.Charting
                                 }
                                 else
                                 {
-                                    this.m_rd.rbhmh(rbjad, 0);
+                                    this.m_rd.ClearStencil(rbjad, 0);
                                     this.m_rd.rbhmg(sector.rbobt);
                                     RectangleRD rect = new RectangleRD((float)(int)sector.rbobq.X, (float)(int)sector.rbobq.Y, (float)(int)sector.rbobq.Width, (float)(int)sector.rbobq.Height);
 
@@ -371,25 +371,25 @@ namespace ElvaRo.WPF.Charting
                                     if (sector.IsHighlighted())
                                         rbjvv(sector.rbobq, rbiwx, false, rect);
 
-                                    this.m_rd.rbhmk();
+                                    this.m_rd.DisableStencil();
                                 }
                             }
 
                             if (sector.rbobu != null)
                             {
-                                this.m_rd.rbhnn(sector.m_lineStyleBorder.m_enumAntiAliasing == LineAntialias.Normal);
+                                this.m_rd.EnableAntiAlias(sector.m_lineStyleBorder.m_enumAntiAliasing == LineAntialias.Normal);
                                 bool clip = sector.ClipInsideGraph;
                                 if (clip)
                                 {
                                     this.m_viewPolar.rbmet();
                                     global::ElvaRo.RenderingEngine.DrawData clipGeometry = ViewPolar.rbmev(axis, true, false);
-                                    this.m_rd.rbhmh(rbjad, 0);
+                                    this.m_rd.ClearStencil(rbjad, 0);
                                     this.m_rd.rbhmg(clipGeometry);
                                 }
                                 this.m_rd.rbhme(sector.rbobu);
                                 if (clip)
-                                    this.m_rd.rbhmk();
-                                this.m_rd.rbhnn(false);
+                                    this.m_rd.DisableStencil();
+                                this.m_rd.EnableAntiAlias(false);
                             }
 
                             #region Title

@@ -699,7 +699,7 @@ namespace ElvaRo.WPF.Charting
                                 useCache = false;
                                 if (series.rbnut != null)
                                 {
-                                    m_rd.rbesq(ref series.rbnut);
+                                    m_rd.DisposeIndexBuffer(ref series.rbnut);
                                     series.rbnut = null;
                                 }
                             }
@@ -806,7 +806,7 @@ namespace ElvaRo.WPF.Charting
                                 (series.m_pointStyle.rbfbk < 0 ||
                                 m_rd.rbfzx(series.m_pointStyle.rbfbk)))
                             {
-                                series.m_pointStyle.rbfbk = m_rd.rbesd(series.m_pointStyle.rbikd, series.m_pointStyle.m_iBitmapAlphaLevel);
+                                series.m_pointStyle.rbfbk = m_rd.CreateTexture(series.m_pointStyle.rbikd, series.m_pointStyle.m_iBitmapAlphaLevel);
                             }
 
                             global::ElvaRo.RenderingEngine.DrawData.rbiae(ref series.rbnuj);
@@ -889,7 +889,7 @@ namespace ElvaRo.WPF.Charting
                                     series.rbnux = m_rd.rbrhv(pointData, segment, bounds);
 
                                     global::tawak.rbhtj(this, ref series.rbnur);
-                                    series.rbnur = m_rd.rbesd(series.rbnux, series.m_pointStyle.m_color1, bounds);
+                                    series.rbnur = m_rd.CreateTexture(series.rbnux, series.m_pointStyle.m_color1, bounds);
                                     series.rbnuy = (int)bounds.Width;
                                 }
                                 else

@@ -97,8 +97,8 @@ namespace ElvaRo.WPF.Charting
 			title.rbnbe.Width = (int)rect.Size.Width;
 			title.rbnbe.Height = (int)rect.Size.Height;
 
-			if (m_rd.rbqxh() == FeatureNumberViewPie3D)
-			{ m_rd.rbrcc(); }
+			if (m_rd.GetDirectX() == FeatureNumberViewPie3D)
+			{ m_rd.InitializeXYDraw(); }
 
 
 			m_rd.rbhnr(RDE.TransformType, TransformType.Normal2D);
@@ -112,7 +112,7 @@ namespace ElvaRo.WPF.Charting
 			// The depth buffer is turned back on because 3D rendering continues after the title.
 			m_rd.rbhnr(RDE.ZBufferEnabled, true);
 
-			m_rd.rbqyh(m_view3D.m_bUseFlatShading);
+			m_rd.PrepareFor3D(m_view3D.m_bUseFlatShading);
 		}
 
 		/// <summary>
@@ -143,23 +143,23 @@ namespace ElvaRo.WPF.Charting
 				if (fadeAway)
 				{
 					// front wall
-					m_rd.rbqye(((int)1), (float)(-m_view3D.m_dimensions.m_dDepth / 2));
-					m_rd.rbqye(((int)2), 1);
+					m_rd.CurrentEffectSetValue(((int)1), (float)(-m_view3D.m_dimensions.m_dDepth / 2));
+					m_rd.CurrentEffectSetValue(((int)2), 1);
 
 					// back wall
-					m_rd.rbqye(((int)0), (float)(m_view3D.m_dimensions.m_dDepth / 2));
-					m_rd.rbqye(((int)3), fFade);
-					m_rd.rbqyf();
+					m_rd.CurrentEffectSetValue(((int)0), (float)(m_view3D.m_dimensions.m_dDepth / 2));
+					m_rd.CurrentEffectSetValue(((int)3), fFade);
+					m_rd.CurrentEffectCommitChanges();
 				}
 				else
 				{
-					m_rd.rbqye(((int)1), (float)(-m_view3D.m_dimensions.m_dDepth / 2));
-					m_rd.rbqye(((int)2), 1);
+					m_rd.CurrentEffectSetValue(((int)1), (float)(-m_view3D.m_dimensions.m_dDepth / 2));
+					m_rd.CurrentEffectSetValue(((int)2), 1);
 
-					m_rd.rbqye(((int)0), (float)(m_view3D.m_dimensions.m_dDepth / 2));
-					m_rd.rbqye(((int)3), 1);
+					m_rd.CurrentEffectSetValue(((int)0), (float)(m_view3D.m_dimensions.m_dDepth / 2));
+					m_rd.CurrentEffectSetValue(((int)3), 1);
 
-					m_rd.rbqyf();
+					m_rd.CurrentEffectCommitChanges();
 				}
 			}
 		}
@@ -686,7 +686,7 @@ namespace ElvaRo.WPF.Charting
 
 
 			// The depth buffer is cleared first so earlier views do not hide the pie.
-			m_rd.rbrcc();
+			m_rd.InitializeXYDraw();
 
 
 			if (m_viewPie3D.rbloj.HasFlag(renderviewuserinput.rbhwj))
@@ -697,7 +697,7 @@ namespace ElvaRo.WPF.Charting
 			// Reset scissor
 			RectangleRD rectCurrent = RectangleRD.Empty;
 
-			m_rd.rbhmv(rectCurrent);
+			m_rd.SetClipRect(rectCurrent);
 
 
 			m_rd.rbhnr(RDE.TransformType, TransformType.Normal2D);
@@ -724,36 +724,36 @@ namespace ElvaRo.WPF.Charting
 
 
 			// Set Scissor
-			rectCurrent = m_rd.rbrdv(rectChartView);
+			rectCurrent = m_rd.SetViewPort(rectChartView);
 
 			// Apply (Extern) ViewPort
-			m_rd.rbhmv(rectChartView);
+			m_rd.SetClipRect(rectChartView);
 
 
 			// Set camera & light
 			m_viewPie3D.rblpu();
 
 
-			m_rd.rbqyh(false);
-			m_rd.rbrfj(m_viewPie3D.m_camera.rbmls);
+			m_rd.PrepareFor3D(false);
+			m_rd.SetViewAndProjectionMatrix(m_viewPie3D.m_camera.rbmls);
 
 
 			// Enable test
-			m_rd.rbhnn(true);
+			m_rd.EnableAntiAlias(true);
 
 
 			this.RenderPieSlices();
 
 
 			// Clear z-buffer
-			m_rd.rbrcc();
+			m_rd.InitializeXYDraw();
 
 			m_viewPie3D.rblot(m_rd, false);
 
 
 			// Render chart at current ViewPort (on its rectangle)
 			rbjqo(rectCurrent);
-			m_rd.rbrcc();
+			m_rd.InitializeXYDraw();
 
 
 			rbjsg(pointLcOffset);
@@ -772,7 +772,7 @@ namespace ElvaRo.WPF.Charting
 
 			// The wireframe flag is read before drawing; when set, depth is cleared again after
 			// the edges.
-			bool wireFrame = (m_rd.rbqxh() == FeatureNumberViewPie3D) ? true : false;
+			bool wireFrame = (m_rd.GetDirectX() == FeatureNumberViewPie3D) ? true : false;
 
 			if (m_viewPie3D.rbmkt())
 			{
@@ -916,15 +916,15 @@ namespace ElvaRo.WPF.Charting
 
 
 			if (wireFrame)
-			{ m_rd.rbrcc(); }
+			{ m_rd.InitializeXYDraw(); }
 
 
-			m_rd.rbrdv(new RectangleRD(0f, 0f, this.rbixd, this.rbixc));
+			m_rd.SetViewPort(new RectangleRD(0f, 0f, this.rbixd, this.rbixc));
 
 
 			// Reset camera-specifics
 			m_viewPie3D.rblpu();
-			m_rd.rbrfj(m_viewPie3D.m_camera.rbmls);
+			m_rd.SetViewAndProjectionMatrix(m_viewPie3D.m_camera.rbmls);
 
 
 			// Titles
@@ -996,7 +996,7 @@ namespace ElvaRo.WPF.Charting
 
 
 			m_viewPie3D.rblpu();
-			m_rd.rbrfj(m_viewPie3D.m_camera.rbmls);
+			m_rd.SetViewAndProjectionMatrix(m_viewPie3D.m_camera.rbmls);
 		}
 
 		/// <summary>

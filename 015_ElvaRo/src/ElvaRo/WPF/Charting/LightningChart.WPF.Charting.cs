@@ -40,7 +40,7 @@ namespace ElvaRo.WPF.Charting
 			#endregion
 
 			#region Init
-			this.m_rd.rbrcc();
+			this.m_rd.InitializeXYDraw();
 			this.rbjrj();
 			if (this.m_rd == null || this.m_view3D == null || this.m_view3D.m_camera == null)
 				return;
@@ -57,7 +57,7 @@ namespace ElvaRo.WPF.Charting
 			this.m_rd.rbhnr(global::tavuz.rbglh, global::tavvj.rbgqw);
 			this.m_rd.rbhnr(global::tavuz.rbglj, global::tawak.rbhtu(ShadeMode.Gouraud));
 			RectangleRD rctBakViewport = RectangleRD.Empty;
-			this.m_rd.rbhmv(rctBakViewport);
+			this.m_rd.SetClipRect(rctBakViewport);
 			this.rbjlb();
 			#endregion
 
@@ -71,16 +71,16 @@ namespace ElvaRo.WPF.Charting
 			// Apply scene color
 			this.m_rd.rbhnr(global::tavuz.rbglh, global::tavvj.rbgqx);
 			RectangleRD rctScene = m_view3D.rblof;
-			rctBakViewport = this.m_rd.rbrdv(rctScene);
-			this.m_rd.rbhmv(rctScene);
+			rctBakViewport = this.m_rd.SetViewPort(rctScene);
+			this.m_rd.SetClipRect(rctScene);
 
 			// Apply lighting
 			m_view3D.rblpu();
 
 			// Apply additional settings
-			this.m_rd.rbqyh(m_view3D.m_bUseFlatShading);
-			this.m_rd.rbrfj(m_view3D.m_camera.rbmls);
-			this.m_rd.rbhnn(true);
+			this.m_rd.PrepareFor3D(m_view3D.m_bUseFlatShading);
+			this.m_rd.SetViewAndProjectionMatrix(m_view3D.m_camera.rbmls);
+			this.m_rd.EnableAntiAlias(true);
 
 			// Render scene
 			int iSurfaceGridSeriesCount = m_view3D.m_listSurfaceGridSeries3D != null ? (int)m_view3D.m_listSurfaceGridSeries3D.Count : 0;
@@ -166,29 +166,29 @@ namespace ElvaRo.WPF.Charting
 				// The effect variant depends on these four counts. The palette count is the
 				// largest step count plus one over all surface series, and the laser light count
 				// is always zero here.
-				this.m_rd.rbqxw(this.m_rd.rbqxy(global::ElvaRo.RenderingDefinitions.EffectFlags.BasicEffect, new int[] {iPalettedRenderablesCount, iDirectionalLightCount, iPointLightCount, iLaserLightCount}));
+				this.m_rd.CurrentEffectSet(this.m_rd.LoadEffect(global::ElvaRo.RenderingDefinitions.EffectFlags.BasicEffect, new int[] {iPalettedRenderablesCount, iDirectionalLightCount, iPointLightCount, iLaserLightCount}));
 				// Effect parameters are pushed only when the renderer reports a parameter change,
 				// so skipping this block on an unchanged frame leaves the previous values bound.
 				if (this.m_rd.rbrdr()) // Do it only if there has been change in parameters.
 				{
-					this.m_rd.rbqyd(global::tawgm.rbqwg(59692));
-					this.m_rd.rbqye(global::tawgm.rbqwg(59597), m_view3D.m_camera.rbmls);
-					this.m_rd.rbqye(global::tawgm.rbqwg(59641), m_view3D.m_camera.rbmlk);
-					this.m_rd.rbqye(global::tawgm.rbqwg(59629), 0);
+					this.m_rd.CurrentEffectSetTechnique(global::tawgm.rbqwg(59692));
+					this.m_rd.CurrentEffectSetValue(global::tawgm.rbqwg(59597), m_view3D.m_camera.rbmls);
+					this.m_rd.CurrentEffectSetValue(global::tawgm.rbqwg(59641), m_view3D.m_camera.rbmlk);
+					this.m_rd.CurrentEffectSetValue(global::tawgm.rbqwg(59629), 0);
 					// These offsets are minus half of each box dimension, so the shader receives
 					// the box corner at (-W/2, -H/2, -D/2). Example: a width of 200 gives -100.
-					this.m_rd.rbqye(global::tawgm.rbqwg(59537), (float)-(m_view3D.m_dimensions.m_dWidth / 2.0));
-					this.m_rd.rbqye(global::tawgm.rbqwg(59550), (float)-(m_view3D.m_dimensions.m_dHeight / 2.0));
-					this.m_rd.rbqye(global::tawgm.rbqwg(59547), (float)-(m_view3D.m_dimensions.m_dDepth / 2.0));
-					this.m_rd.rbqye(global::tawgm.rbqwg(59520), rbjdq ? 1 : 0);
-					this.m_rd.rbqyf();
+					this.m_rd.CurrentEffectSetValue(global::tawgm.rbqwg(59537), (float)-(m_view3D.m_dimensions.m_dWidth / 2.0));
+					this.m_rd.CurrentEffectSetValue(global::tawgm.rbqwg(59550), (float)-(m_view3D.m_dimensions.m_dHeight / 2.0));
+					this.m_rd.CurrentEffectSetValue(global::tawgm.rbqwg(59547), (float)-(m_view3D.m_dimensions.m_dDepth / 2.0));
+					this.m_rd.CurrentEffectSetValue(global::tawgm.rbqwg(59520), rbjdq ? 1 : 0);
+					this.m_rd.CurrentEffectCommitChanges();
 					// Feed lights' parameters
 					this.rbjqh(m_view3D);
 				}
 			}
 			else
 			{
-				this.m_rd.rbqxw(null);
+				this.m_rd.CurrentEffectSet(null);
 			}
 
 			this.m_rd.rbhnr(global::tavuz.rbgnu, global::tavvh.rbgql);
@@ -347,16 +347,16 @@ namespace ElvaRo.WPF.Charting
 			// the passes that follow.
 			if (this.m_rd.rbrdr())
 			{
-				this.m_rd.rbqye(global::tawgm.rbqwg(59531), new global::SharpDX.Mathematics.Interop.RawColor4(1f, 1f, 1f, 1f));
-				this.m_rd.rbqye(global::tawgm.rbqwg(59576), new global::SharpDX.Mathematics.Interop.RawColor4(0f, 0f, 0f, 1f));
-				this.m_rd.rbqye(global::tawgm.rbqwg(59502), new global::SharpDX.Mathematics.Interop.RawColor4(1f, 1f, 1f, 1f));
-				this.m_rd.rbqyf();
+				this.m_rd.CurrentEffectSetValue(global::tawgm.rbqwg(59531), new global::SharpDX.Mathematics.Interop.RawColor4(1f, 1f, 1f, 1f));
+				this.m_rd.CurrentEffectSetValue(global::tawgm.rbqwg(59576), new global::SharpDX.Mathematics.Interop.RawColor4(0f, 0f, 0f, 1f));
+				this.m_rd.CurrentEffectSetValue(global::tawgm.rbqwg(59502), new global::SharpDX.Mathematics.Interop.RawColor4(1f, 1f, 1f, 1f));
+				this.m_rd.CurrentEffectCommitChanges();
 			}
 
-			this.m_rd.rbrdv(rctScene);
-			this.m_rd.rbhmv(rctScene);
+			this.m_rd.SetViewPort(rctScene);
+			this.m_rd.SetClipRect(rctScene);
 			m_view3D.rblpu();
-			this.m_rd.rbrfj(m_view3D.m_camera.rbmls);
+			this.m_rd.SetViewAndProjectionMatrix(m_view3D.m_camera.rbmls);
 			if (_featureNumbers[10] > 0)
 			{
 				this.m_rd.rbhnr(global::tavuz.rbgmu, true);
@@ -378,10 +378,10 @@ namespace ElvaRo.WPF.Charting
 			this.m_rd.rbhnr(global::tavuz.rbglh, global::tavvj.rbgqw);
 
 			// Reset viewports
-			this.m_rd.rbrdv(rctBakViewport);
+			this.m_rd.SetViewPort(rctBakViewport);
 			// The orientation arrows are drawn with the viewport reset, then the scene viewport is
 			// restored for the legends.
-			this.m_rd.rbhmv(ElvaRo.RenderingDefinitions.RectangleRD.Empty);
+			this.m_rd.SetClipRect(ElvaRo.RenderingDefinitions.RectangleRD.Empty);
 
 			if (m_view3D.m_orientationArrowsOptions.m_bArrowVisible)
 			{
@@ -389,8 +389,8 @@ namespace ElvaRo.WPF.Charting
 
 			}
 
-			this.m_rd.rbrdv(rctScene);
-			this.m_rd.rbhmv(rctScene);
+			this.m_rd.SetViewPort(rctScene);
+			this.m_rd.SetClipRect(rctScene);
 			#endregion
 
 			#region Draw Point-Line series 3D Marker and Line Legends
@@ -402,7 +402,7 @@ namespace ElvaRo.WPF.Charting
 			{
 				rbjrd();
 			}
-			this.m_rd.rbrdv(rctBakViewport);
+			this.m_rd.SetViewPort(rctBakViewport);
 			rbjdr = rctScene;
 			rbjds = rctBakViewport;
 
@@ -417,7 +417,7 @@ namespace ElvaRo.WPF.Charting
 
 			this.m_rd.rbhnr(global::tavuz.rbglh, false);
 
-			this.m_rd.rbrcc();
+			this.m_rd.InitializeXYDraw();
 
 			// Update Legends's Y-positions.
 			if (!rbixb)

@@ -49,7 +49,7 @@ namespace ElvaRo.WPF.Charting
    // are drawn directly.
    if (!((this.m_renderOptions.m_renderOptionsViewXY.m_enhancedAA == EnhancedAntiAliasing.None)
     || (this.m_renderOptions.m_renderOptionsViewXY.m_enhancedAA == EnhancedAntiAliasing.IfNotSupportedByHardware 
-    && !m_rd.rbqxk())))
+    && !m_rd.IsValidDevice())))
    {
     this.DrawPointLineSeries(plsTobeDrawn, mode, axisX, y0, y1, false, pass, -1);
    }
@@ -57,7 +57,7 @@ namespace ElvaRo.WPF.Charting
    {
     int texW = this.rbixd;
     int texH = this.rbixc;
-    int renderTarget = this.m_rd.rbrbv();
+    int renderTarget = this.m_rd.GetRenderTarget();
     // If the offscreen target exists but can no longer take texW by texH, it is released through
     // rbhtj so that the check on the next line creates a new one at the current size.
     if (0 <= this.rbiyb && !this.m_rd.rbril(
@@ -65,7 +65,7 @@ namespace ElvaRo.WPF.Charting
      global::tawak.rbhtj(
       this, ref this.rbiyb);
     if (this.rbiyb < 0)
-     this.rbiyb = this.m_rd.rbray(texW, texH);
+     this.rbiyb = this.m_rd.CreateRenderTargetTexture(texW, texH);
     this.m_rd.rbgaf(0, ref this.rbiyb, /*clearColor*/false);
     //Graph background
     ElvaRo.RenderingDefinitions.RectangleRD viewXYBackground;
@@ -74,23 +74,23 @@ namespace ElvaRo.WPF.Charting
      // The graph fill colour is used with alpha 0, so the offscreen target is cleared to a fully
      // transparent copy of the background colour before the lines are blurred over it.
      ElvaRo.RenderingDefinitions.ColorRD color = ElvaRo.RenderingDefinitions.ColorRD.FromArgb(0, this.m_viewXY.m_fillGraph.m_color);
-     this.m_rd.rbhak(color, 0.0f, 0);
+     this.m_rd.Clear(color, 0.0f, 0);
     }
     else
     {
-     this.m_rd.rbhak(ElvaRo.RenderingDefinitions.ColorRD.White, 0.0f, 0);
+     this.m_rd.Clear(ElvaRo.RenderingDefinitions.ColorRD.White, 0.0f, 0);
     }
     this.DrawPointLineSeries(plsTobeDrawn, mode, axisX, y0, y1, false, pass, -1);
     //Set original position and background
-    viewXYBackground = this.m_rd.rbhmu();
+    viewXYBackground = this.m_rd.GetClipRect();
     // Mode 1 clips to rbqin and every other mode clips to rbqim. Only modes 0 and 1 can reach this
     // point.
     if (mode == 1)
-     this.m_rd.rbhmv(axisX.rbqin);
+     this.m_rd.SetClipRect(axisX.rbqin);
     else
-     this.m_rd.rbhmv(axisX.rbqim);
+     this.m_rd.SetClipRect(axisX.rbqim);
     //Render blur effect
-    this.m_rd.rbqxw(this.m_rd.rbqxy(ElvaRo.RenderingDefinitions.EffectFlags.BlurEffect, null));
+    this.m_rd.CurrentEffectSet(this.m_rd.LoadEffect(ElvaRo.RenderingDefinitions.EffectFlags.BlurEffect, null));
     // If the blur effect could not be set up, the method returns while the offscreen target is
     // still bound, and it skips the rbhnn(false) reset at the end.
     if (!this.m_rd.rbrdr())
@@ -100,35 +100,35 @@ namespace ElvaRo.WPF.Charting
     // Once renderTarget has been handed back to the renderer it is set to -1 so the index is not
     // reused or treated as still owned here.
     renderTarget = -1;//mark as not used
-    this.m_rd.rbqyd(global_tawgm.rbqwg(80791));
-    this.m_rd.rbqxz();
+    this.m_rd.CurrentEffectSetTechnique(global_tawgm.rbqwg(80791));
+    this.m_rd.CurrentEffectBegin();
     // The blur samples by one texel step, so 1/(texW-1) is used. For example, with texW = 1025 the
     // step is 1/1024. A width of 1 would divide by zero, giving an infinite float rather than an
     // exception.
-    this.m_rd.rbqye(global_tawgm.rbqwg(80794), 1.0f / (texW - 1));
-    this.m_rd.rbqye(global_tawgm.rbqwg(80781), 1.0f / (texH - 1));
-    this.m_rd.rbqyf();
-    this.m_rd.rbqyb(0);
+    this.m_rd.CurrentEffectSetValue(global_tawgm.rbqwg(80794), 1.0f / (texW - 1));
+    this.m_rd.CurrentEffectSetValue(global_tawgm.rbqwg(80781), 1.0f / (texH - 1));
+    this.m_rd.CurrentEffectCommitChanges();
+    this.m_rd.CurrentEffectBeginPass(0);
     // When rbjaz is 9 the blurred texture is drawn one pixel narrower and shorter than texW and
     // texH; every other value uses the full size. The point bitmap further down follows the same
     // split.
     if (this.rbjaz == 9)
     {
-     this.m_rd.rberp(this.rbiyb, 
+     this.m_rd.DrawTexture(this.rbiyb, 
       0, 0, texW - 1, texH - 1
       );
     }
     else
     {
-     this.m_rd.rberp(this.rbiyb,
+     this.m_rd.DrawTexture(this.rbiyb,
       0, 0, texW, texH
       );
     }
-    this.m_rd.rbqyc();
-    this.m_rd.rbqya();
-    this.m_rd.rbhmv(viewXYBackground);//Set view XY background back to what it was
+    this.m_rd.CurrentEffectEndPass();
+    this.m_rd.CurrentEffectEnd();
+    this.m_rd.SetClipRect(viewXYBackground);//Set view XY background back to what it was
    }
-   this.m_rd.rbhnn(false);
+   this.m_rd.EnableAntiAlias(false);
   }
   /// <summary>
   /// Sets the palette step values and colors as effect parameters.
@@ -147,15 +147,15 @@ namespace ElvaRo.WPF.Charting
     // Each step i gets its own maximum-value parameter and its own colour parameter, and both
     // names are built from the step index. The step count is written last.
     string paramName = global_tawgm.rbqwg(80816) + i2 + global_tawgm.rbqwg(80724);
-    this.m_rd.rbqye(paramName, maxValF);
+    this.m_rd.CurrentEffectSetValue(paramName, maxValF);
     ElvaRo.RenderingDefinitions.ColorRD color = palette.rblhf[i].m_color;
     if (halfTransparent)
      color = ElvaRo.RenderingDefinitions.ColorRD.FromArgb((int)(color.A / 2), (int)(color.R), (int)(color.G), (int)(color.B));
-    this.m_rd.rbqye<SharpDX.Mathematics.Interop.RawColor4>(
+    this.m_rd.CurrentEffectSetValue<SharpDX.Mathematics.Interop.RawColor4>(
      global_tawgm.rbqwg(80726) + i2 + global_tawgm.rbqwg(80724),
      global::tavxs.rbhdc(color));
    }
-   this.m_rd.rbqye(global_tawgm.rbqwg(80705), n);
+   this.m_rd.CurrentEffectSetValue(global_tawgm.rbqwg(80705), n);
   }
   /// <summary>
   /// Renders point line series, in parallel when there is more than one series.
@@ -256,17 +256,17 @@ namespace ElvaRo.WPF.Charting
    }
    if (bUseAnyPalette)
    {
-    this.m_rd.rbqxw(this.m_rd.rbqxy(ElvaRo.RenderingDefinitions.EffectFlags.MultiColorLineEffect, new int[] { maxEntryCount }));
+    this.m_rd.CurrentEffectSet(this.m_rd.LoadEffect(ElvaRo.RenderingDefinitions.EffectFlags.MultiColorLineEffect, new int[] { maxEntryCount }));
     // If the multi-colour effect cannot be prepared, no series is drawn at all.
     if (!this.m_rd.rbrdr())  return;
-    this.m_rd.rbqyd(global_tawgm.rbqwg(80737));
+    this.m_rd.CurrentEffectSetTechnique(global_tawgm.rbqwg(80737));
    }
    YAxesLayout yAxesLayout = YAxesLayout.Layered;
    if (this.m_viewXY.m_axisLayout != null)
     yAxesLayout = this.m_viewXY.m_axisLayout.m_YAxesLayout;
    // This toggles the anti-aliasing state from its current value. Each series then sets it again
    // from its own line style.
-   this.m_rd.rbhnn(!this.m_rd.rbhnm());
+   this.m_rd.EnableAntiAlias(!this.m_rd.rbhnm());
    for (int i = 0; i < seriesList.Count; i++)//each series
    {
     PointLineSeriesBase pls = seriesList[i];
@@ -299,9 +299,9 @@ namespace ElvaRo.WPF.Charting
      if (bUseAnyPalette)
      {
       this.SetPaletteEffectParameters(axisY, pls.m_palette);
-      this.m_rd.rbqxz();
+      this.m_rd.CurrentEffectBegin();
      }
-     this.m_rd.rbhnn(pls.m_lineStyle.m_enumAntiAliasing == LineAntialias.Normal);
+     this.m_rd.EnableAntiAlias(pls.m_lineStyle.m_enumAntiAliasing == LineAntialias.Normal);
      //On default, render in axis rectangle
      ElvaRo.RenderingDefinitions.RectangleRD yRect = axisXRect;
      float yGraphSegment_Top;
@@ -349,16 +349,16 @@ namespace ElvaRo.WPF.Charting
      if (yRect.Width <= 0)
      {
       if (bUseAnyPalette)
-       this.m_rd.rbqya();
+       this.m_rd.CurrentEffectEnd();
       continue;///continue to next PointLineSeries
      }
      //Clip rectangle for all render operations below.
-     this.m_rd.rbhmv(yRect);
+     this.m_rd.SetClipRect(yRect);
      // A clip geometry built from the series' clip areas is applied on top of the clip rectangle,
      // and it is released as soon as it has been set.
      if (null != pls.m_aClipAreas && 0 < pls.m_aClipAreas.Count)
      {
-      this.m_rd.rbhmh(this.rbjad, 0);
+      this.m_rd.ClearStencil(this.rbjad, 0);
       this.m_rd.rbhmg(this.rbjem);
       global::ElvaRo.RenderingEngine.DrawData clipGeometry = rbjue(pls, y0, y1, yGraphSegment_Top, yGraphSegment_Height);
       this.m_rd.rbhnq(clipGeometry);
@@ -370,7 +370,7 @@ namespace ElvaRo.WPF.Charting
      if (pls is ElvaRo.WPF.Charting.SeriesXY.PointLineSeries asPLS) showErrorBars = asPLS.m_errorBarSettings.m_bShowXError || asPLS.m_errorBarSettings.m_bShowYError;
      else if (pls is ElvaRo.WPF.Charting.SeriesXY.FreeformPointLineSeries fplsr) showErrorBars = fplsr.m_errorBarSettings.m_bShowXError || fplsr.m_errorBarSettings.m_bShowYError;
      if (bUseAnyPalette)
-      this.m_rd.rbqyb(0);
+      this.m_rd.CurrentEffectBeginPass(0);
      if (showErrorBars)
       this.rbjyb(pls, mode, 0f, false);
      //draw series line
@@ -411,8 +411,8 @@ namespace ElvaRo.WPF.Charting
      }
      if (bUseAnyPalette)
      {
-      this.m_rd.rbqyc();
-      this.m_rd.rbqya();
+      this.m_rd.CurrentEffectEndPass();
+      this.m_rd.CurrentEffectEnd();
      }
      ///POINT STYLE LINE & SYMBOL
      if (pls.m_bVisible | bypassInvisibility && pls.m_bPointsVisible)
@@ -430,14 +430,14 @@ namespace ElvaRo.WPF.Charting
        rbizs = !this.m_rd.rbfzx(pls.rbnur);
        if (rbjaz == 9)
        {
-        this.m_rd.rberp(pls.rbnur, (int)fRect.Left, (int)fRect.Top, (int)fRect.Width, (int)fRect.Height);
+        this.m_rd.DrawTexture(pls.rbnur, (int)fRect.Left, (int)fRect.Top, (int)fRect.Width, (int)fRect.Height);
        }
        else
-        this.m_rd.rberp(pls.rbnur, (int)fRect.Left, (int)fRect.Top, (int)fRect.Width + 1, (int)fRect.Height + 1);
+        this.m_rd.DrawTexture(pls.rbnur, (int)fRect.Left, (int)fRect.Top, (int)fRect.Width + 1, (int)fRect.Height + 1);
       }
       else
       {
-       this.m_rd.rbhnn(pls.m_pointStyle.m_bAntialiasing);
+       this.m_rd.EnableAntiAlias(pls.m_pointStyle.m_bAntialiasing);
        if (mode == 0)
        {
         if (pls.rbnuk[si].rblaf.Count > 0) m_rd.rbhme(pls.rbnuk[si].rblaf[0]);
@@ -451,7 +451,7 @@ namespace ElvaRo.WPF.Charting
      // geometry was pushed.
      if (null != pls.m_aClipAreas)
      {
-      this.m_rd.rbhmk();
+      this.m_rd.DisableStencil();
      }
     }
    }
@@ -480,12 +480,12 @@ namespace ElvaRo.WPF.Charting
    // above is then unused.
    if (pPalette.rblhf.Count < 1) return;// There must be atleast one entry. Either gradient palette's default entry, single entry, or gradient steps min and max entry.
    SetPaletteStepParameters(axisY, pPalette, false);
-   this.m_rd.rbqye(global_tawgm.rbqwg(80540), (int)orient);
-   this.m_rd.rbqye(global_tawgm.rbqwg(80512), axisY.rblxx(pPalette.m_dMinValue));
+   this.m_rd.CurrentEffectSetValue(global_tawgm.rbqwg(80540), (int)orient);
+   this.m_rd.CurrentEffectSetValue(global_tawgm.rbqwg(80512), axisY.rblxx(pPalette.m_dMinValue));
    // The top of the range is the last entry's maximum, so entries must be in ascending order for
    // the range to come out right.
-   this.m_rd.rbqye(global_tawgm.rbqwg(80574), axisY.rblxx(pPalette.rblhf[pPalette.rblhf.Count - 1].m_dMaxValue));
-   this.m_rd.rbqyf();
+   this.m_rd.CurrentEffectSetValue(global_tawgm.rbqwg(80574), axisY.rblxx(pPalette.rblhf[pPalette.rblhf.Count - 1].m_dMaxValue));
+   this.m_rd.CurrentEffectCommitChanges();
   }
  }
 }

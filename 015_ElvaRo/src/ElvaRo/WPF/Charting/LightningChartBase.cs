@@ -207,7 +207,7 @@ namespace ElvaRo.WPF.Charting
                     // This opens the state that the rbhmh/rbhmk pair after the title closes. Both
                     // are guarded by hasClipAreas and drawToChart, so those checks must stay
                     // matched.
-                    m_rd.rbhmh(rbjad, 0);
+                    m_rd.ClearStencil(rbjad, 0);
 
                     var titleClip = m_rd.rbrac(tmpRects, ElvaRo.RenderingDefinitions.ColorRD.White, ElvaRo.RenderingDefinitions.ColorRD.White,
                                                 tavvs.rbfla, 0f, ElvaRo.RenderingDefinitions.ColorRD.White);
@@ -263,8 +263,8 @@ namespace ElvaRo.WPF.Charting
             {
                 if (drawToChart)
                 {
-                    m_rd.rbhmh(rbjad, 0);
-                    m_rd.rbhmk();
+                    m_rd.ClearStencil(rbjad, 0);
+                    m_rd.DisableStencil();
                 }
                 else
                 {
@@ -276,7 +276,7 @@ namespace ElvaRo.WPF.Charting
             // with the band's clip.
             if (drawToChart)
             {
-                m_rd.rbhmv(graphClip);
+                m_rd.SetClipRect(graphClip);
             }
             else
             {
@@ -424,7 +424,7 @@ namespace ElvaRo.WPF.Charting
                         }
                     }
 
-                    m_rd.rbhmh(rbjad, 0);
+                    m_rd.ClearStencil(rbjad, 0);
 
                     var titleClip = m_rd.rbrac(tmpRects, ElvaRo.RenderingDefinitions.ColorRD.White, ElvaRo.RenderingDefinitions.ColorRD.White,
                                                 tavvs.rbfla, 0f, ElvaRo.RenderingDefinitions.ColorRD.White);
@@ -494,8 +494,8 @@ namespace ElvaRo.WPF.Charting
             {
                 if (drawToChart)
                 {
-                    m_rd.rbhmh(rbjad, 0);
-                    m_rd.rbhmk();
+                    m_rd.ClearStencil(rbjad, 0);
+                    m_rd.DisableStencil();
                 }
                 else
                 {
@@ -514,7 +514,7 @@ namespace ElvaRo.WPF.Charting
         {
             if (clip != null)
             {
-                m_rd.rbhmh(rbjad, 0);
+                m_rd.ClearStencil(rbjad, 0);
                 if (annotation.m_bLimitInsideGraphMargins)
                 {
                     m_rd.rbhmg(rbjem);
@@ -535,7 +535,7 @@ namespace ElvaRo.WPF.Charting
         {
             if (area != null || clip != null)
             {
-                m_rd.rbhmk();
+                m_rd.DisableStencil();
             }
         }
         /// <summary>
@@ -721,10 +721,10 @@ namespace ElvaRo.WPF.Charting
             {
                 ElvaRo.RenderingDefinitions.RectangleRD shadowRect = new ElvaRo.RenderingDefinitions.RectangleRD(center.X - size.Width / 2 + annotation.m_shadow.m_offset.m_iX, center.Y - size.Height / 2 + annotation.m_shadow.m_offset.m_iY, size.Width, size.Height);
 
-                m_rd.rbhmv(drawArea);
+                m_rd.SetClipRect(drawArea);
 
-                m_rd.rbhnn(true);
-                m_rd.rbhmh(rbjad, 0);
+                m_rd.EnableAntiAlias(true);
+                m_rd.ClearStencil(rbjad, 0);
                 m_rd.rbhmg(shadowArea);
                 m_rd.rbhnq(fillClip);
 
@@ -735,8 +735,8 @@ namespace ElvaRo.WPF.Charting
 
                 rbjvw(shadowRect, annotation.rbqru, fill, false, ElvaRo.RenderingDefinitions.RectangleRD.Empty, annotation.m_dAngle, ElvaRo.WPF.Charting.BorderType.None, 0, ElvaRo.RenderingDefinitions.ColorRD.Transparent, ElvaRo.RenderingDefinitions.ColorRD.Transparent, true);
 
-                m_rd.rbhmk();
-                m_rd.rbhnn(false);
+                m_rd.DisableStencil();
+                m_rd.EnableAntiAlias(false);
 
                 // The temporary shadow fill is disposed right after use.
                 fill.Dispose();
@@ -744,17 +744,17 @@ namespace ElvaRo.WPF.Charting
 
             if (arrowLine != null)
             {
-                m_rd.rbhmv(arrowArea);
+                m_rd.SetClipRect(arrowArea);
 
                 var arrowAntialiased = (int)annotation.m_lineStyleArrow.m_enumAntiAliasing != (int)LineAntialias.None;
                 if (arrowAntialiased)
-                    m_rd.rbhnn(true);
+                    m_rd.EnableAntiAlias(true);
 
                 // The arrow is clipped to the fill area when rbqtu is true, and also to fillClip
                 // when there is one.
                 if ((annotation.rbqtu()) && fillArea != null)
                 {
-                    m_rd.rbhmh(rbjad, 0);
+                    m_rd.ClearStencil(rbjad, 0);
                     if (annotation.m_bLimitInsideGraphMargins)
                     {
                         m_rd.rbhmg(rbjem);
@@ -790,10 +790,10 @@ namespace ElvaRo.WPF.Charting
                 rbjyk(fillArea, fillClip);
 
                 if (arrowAntialiased)
-                    m_rd.rbhnn(false);
+                    m_rd.EnableAntiAlias(false);
             }
 
-            m_rd.rbhmv(drawArea);
+            m_rd.SetClipRect(drawArea);
             if (!clipOnBreak || annotation.rbquy)
             {
                 if (fillArea != null)
@@ -806,9 +806,9 @@ namespace ElvaRo.WPF.Charting
                     }
                     if (!borderVisible)
                     {
-                        m_rd.rbhnn(true);
+                        m_rd.EnableAntiAlias(true);
                     }
-                    m_rd.rbhmh(rbjad, 0);
+                    m_rd.ClearStencil(rbjad, 0);
                     m_rd.rbhmg(fillArea);
                     if (borderVisible)
                     {
@@ -822,7 +822,7 @@ namespace ElvaRo.WPF.Charting
                     }
                     if (!borderVisible)
                     {
-                        m_rd.rbhnn(!borderVisible);
+                        m_rd.EnableAntiAlias(!borderVisible);
                     }
 
                     var annotationFill = annotation.m_fill;
@@ -831,8 +831,8 @@ namespace ElvaRo.WPF.Charting
                     {
                         if (fillStyle == RectFillStyle.Bitmap)
                         {
-                            m_rd.rbqxo(0, ElvaRo.RenderingDefinitions.SamplerState.MinFilter, ElvaRo.RenderingDefinitions.TextureFilter.Linear);
-                            m_rd.rbqxo(0, ElvaRo.RenderingDefinitions.SamplerState.MagFilter, ElvaRo.RenderingDefinitions.TextureFilter.Linear);
+                            m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.MinFilter, ElvaRo.RenderingDefinitions.TextureFilter.Linear);
+                            m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.MagFilter, ElvaRo.RenderingDefinitions.TextureFilter.Linear);
                         }
 
                         ElvaRo.RenderingDefinitions.RectangleRD fillRect = new ElvaRo.RenderingDefinitions.RectangleRD(center.X - size.Width / 2, center.Y - size.Height / 2, size.Width, size.Height);
@@ -868,7 +868,7 @@ namespace ElvaRo.WPF.Charting
                             // reused.
                             if (annotationFill.m_bitmapFill.rbfbk < 0)
                             {
-                                annotationFill.m_bitmapFill.rbfbk = m_rd.rbesd(annotationFill.m_bitmapFill.rbikd, annotationFill.m_bitmapFill.m_iImageAlpha);
+                                annotationFill.m_bitmapFill.rbfbk = m_rd.CreateTexture(annotationFill.m_bitmapFill.rbikd, annotationFill.m_bitmapFill.m_iImageAlpha);
                             }
                             rbizs = m_rd.rbhnh(bitmapRect, bitmapArea, annotationFill.m_bitmapFill.rbfbk, (tavwc)annotationFill.m_bitmapFill.m_enumLayout, annotationFill.m_bitmapFill.rbika, annotationFill.m_bitmapFill.rbikb, annotationFill.m_bitmapFill.rbijz, annotation.m_dAngle, 0f);
                         }
@@ -908,7 +908,7 @@ namespace ElvaRo.WPF.Charting
                     {
                         annotationFill.m_enumStyle = fillStyle;
                     }
-                    m_rd.rbhmk();
+                    m_rd.DisableStencil();
                 }
 
                 // The border is drawn after the fill, with its own antialias setting.
@@ -917,12 +917,12 @@ namespace ElvaRo.WPF.Charting
                     if (borderLine != null)
                     {
                         var borderAntialiased = (int)annotation.m_lineStyleBorder.m_enumAntiAliasing != (int)LineAntialias.None;
-                        m_rd.rbhnn(borderAntialiased);
+                        m_rd.EnableAntiAlias(borderAntialiased);
 
                         rbjld(partIndex, annotation, borderLine, fillClip);
 
                         if (borderAntialiased)
-                            m_rd.rbhnn(false);
+                            m_rd.EnableAntiAlias(false);
                     }
                 }
 
@@ -936,7 +936,7 @@ namespace ElvaRo.WPF.Charting
 
                         if (textClipped)
                         {
-                            m_rd.rbhmk();
+                            m_rd.DisableStencil();
                         }
                     }
                 }
@@ -944,14 +944,14 @@ namespace ElvaRo.WPF.Charting
                 // The draw area is set again before each handle kind.
                 if (annotation.rbkpl || annotation.rbqqu != RectangleClipState.Inside)
                 {
-                    m_rd.rbhnn(true);
+                    m_rd.EnableAntiAlias(true);
                     var handlesClipped = rbjyj(annotation, fillClip);
-                    m_rd.rbhmv(drawArea);
+                    m_rd.SetClipRect(drawArea);
                     if (firstHandle != null)
                     {
                         rbjlf(annotation, ref firstHandle, 50);
                     }
-                    m_rd.rbhmv(drawArea);
+                    m_rd.SetClipRect(drawArea);
                     rbjle(annotation, ref edgeHandle, edgeHandles, 50);
                     if (lastHandle != null)
                     {
@@ -960,17 +960,17 @@ namespace ElvaRo.WPF.Charting
 
                     if (handlesClipped)
                     {
-                        m_rd.rbhmk();
+                        m_rd.DisableStencil();
                     }
 
-                    m_rd.rbhnn(false);
+                    m_rd.EnableAntiAlias(false);
                 }
             }
 
             // An annotation limited inside the margins leaves the clip set to Empty.
             if (annotation.m_bLimitInsideGraphMargins)
             {
-                m_rd.rbhmv(ElvaRo.RenderingDefinitions.RectangleRD.Empty);
+                m_rd.SetClipRect(ElvaRo.RenderingDefinitions.RectangleRD.Empty);
             }
 
             // The clip built by rbjym belongs to this call and is disposed here.

@@ -590,18 +590,18 @@ namespace ElvaRo.WPF.Charting
                                 // The current clip is saved, replaced by the segment or plot
                                 // rectangle for the stripes, and restored before the geometry is
                                 // released.
-                                RectangleRD previousClip = m_rd.rbhmu();
+                                RectangleRD previousClip = m_rd.GetClipRect();
                                 if (segment != null)
                                 {
-                                    m_rd.rbhmv(segment.rbkzt);
+                                    m_rd.SetClipRect(segment.rbkzt);
                                 }
                                 else
                                 {
-                                    m_rd.rbhmv(new RectangleRD((float)rbjex, (float)rbjey, (float)state.rbklf, (float)(rbixc - rbjey - rbjfa)));
+                                    m_rd.SetClipRect(new RectangleRD((float)rbjex, (float)rbjey, (float)state.rbklf, (float)(rbixc - rbjey - rbjfa)));
                                 }
                                 global::ElvaRo.RenderingEngine.DrawData strips = m_rd.rbrac(rbjeo.ToArray(), axis.rbqlw, axis.rbqlw, global::tavvs.rbfla, 0f, axis.rbqlw);
                                 m_rd.rbhme(strips);
-                                m_rd.rbhmv(previousClip);
+                                m_rd.SetClipRect(previousClip);
                                 global::ElvaRo.RenderingEngine.DrawData.rbgkz(strips);
                             }
                             else
@@ -689,7 +689,7 @@ namespace ElvaRo.WPF.Charting
                         {
                             if (hardware)
                             {
-                                m_rd.rbhmk();
+                                m_rd.DisableStencil();
                             }
                             else
                             {
@@ -737,7 +737,7 @@ namespace ElvaRo.WPF.Charting
                                 m_rd.rbhme(axis.rbqih);
                                 if (segment != null)
                                 {
-                                    m_rd.rbhmk();
+                                    m_rd.DisableStencil();
                                 }
                             }
                             else
@@ -793,7 +793,7 @@ namespace ElvaRo.WPF.Charting
                                 m_rd.rbhme(axis.rbqij);
                                 if (segment != null)
                                 {
-                                    m_rd.rbhmk();
+                                    m_rd.DisableStencil();
                                 }
                             }
                         }
@@ -858,7 +858,7 @@ namespace ElvaRo.WPF.Charting
                 axis.rbqfg = axisRect;
                 if (hardware)
                 {
-                    m_rd.rbhmw(axisRect, axis.rbqbp);
+                    m_rd.DrawRect(axisRect, axis.rbqbp);
                 }
                 else
                 {
@@ -873,7 +873,7 @@ namespace ElvaRo.WPF.Charting
                     {
                         if (hardware)
                         {
-                            m_rd.rbhmw(new RectangleRD(axisRect.X + 1f, axisRect.Y + 1f, axisRect.Width - 2f, axisRect.Height - 2f), axis.rbqbp.rbhbi(ColorRD.White, 50d));
+                            m_rd.DrawRect(new RectangleRD(axisRect.X + 1f, axisRect.Y + 1f, axisRect.Width - 2f, axisRect.Height - 2f), axis.rbqbp.rbhbi(ColorRD.White, 50d));
                         }
                     }
                     else if (axis.m_mouseHighlight == Highlight.Blink)
@@ -881,7 +881,7 @@ namespace ElvaRo.WPF.Charting
                         if (hardware)
                         {
                             rbixa++;
-                            m_rd.rbhmw(new RectangleRD(axisRect.X + 1f, axisRect.Y + 1f, axisRect.Width - 2f, axisRect.Height - 2f), axis.rbqbp.rbhbi(rbiwi, 50d));
+                            m_rd.DrawRect(new RectangleRD(axisRect.X + 1f, axisRect.Y + 1f, axisRect.Width - 2f, axisRect.Height - 2f), axis.rbqbp.rbhbi(rbiwi, 50d));
                         }
                     }
                 }
@@ -983,7 +983,7 @@ namespace ElvaRo.WPF.Charting
                 {
                     if (hardware)
                     {
-                        m_rd.rbhmk();
+                        m_rd.DisableStencil();
                     }
                     else
                     {
@@ -1029,7 +1029,7 @@ namespace ElvaRo.WPF.Charting
                     {
                         if (hardware)
                         {
-                            m_rd.rbhmw(axis.rbqfi, axis.m_scaleNib.m_color);
+                            m_rd.DrawRect(axis.rbqfi, axis.m_scaleNib.m_color);
                         }
                         else
                         {
@@ -1049,7 +1049,7 @@ namespace ElvaRo.WPF.Charting
                         }
                         if (hardware)
                         {
-                            m_rd.rbhmw(new RectangleRD(axis.rbqfi.X + 1f, axis.rbqfi.Y + 1f, axis.rbqfi.Width - 2f, axis.rbqfi.Height - 2f), nibInnerColor);
+                            m_rd.DrawRect(new RectangleRD(axis.rbqfi.X + 1f, axis.rbqfi.Y + 1f, axis.rbqfi.Width - 2f, axis.rbqfi.Height - 2f), nibInnerColor);
                         }
                         else
                         {
@@ -1060,7 +1060,7 @@ namespace ElvaRo.WPF.Charting
                     {
                         if (hardware)
                         {
-                            m_rd.rbhmw(axis.rbqfh, axis.m_scaleNib.m_color);
+                            m_rd.DrawRect(axis.rbqfh, axis.m_scaleNib.m_color);
                         }
                         else
                         {
@@ -1080,7 +1080,7 @@ namespace ElvaRo.WPF.Charting
                         }
                         if (hardware)
                         {
-                            m_rd.rbhmw(new RectangleRD(axis.rbqfh.X + 1f, axis.rbqfh.Y + 1f, axis.rbqfh.Width - 2f, axis.rbqfh.Height - 2f), nibInnerColor);
+                            m_rd.DrawRect(new RectangleRD(axis.rbqfh.X + 1f, axis.rbqfh.Y + 1f, axis.rbqfh.Width - 2f, axis.rbqfh.Height - 2f), nibInnerColor);
                         }
                         else
                         {

@@ -186,7 +186,7 @@ namespace ElvaRo.WPF.Charting
 			// change call. The values are already clamped in the source.
 			LineStyle line = new LineStyle();
 
-			ChartTools.rbimz(ref line.m_color, m_color, ref line.m_colorUI);
+			ChartTools.SetColorAndUpdateColorWPF(ref line.m_color, m_color, ref line.m_colorUI);
 			line.m_iColorCached = m_iColorCached;
 			line.m_enumAntiAliasing = m_enumAntiAliasing;
 			line.m_dashStyle = m_dashStyle;

@@ -179,7 +179,7 @@ namespace ElvaRo.WPF.Charting
 		{
 			LineStyle line = new LineStyle();
 
-			ChartTools.rbimz(ref line.m_color, s.m_color, ref line.m_colorUI);
+			ChartTools.SetColorAndUpdateColorWPF(ref line.m_color, s.m_color, ref line.m_colorUI);
 			// The int cache is computed again from the copied colour rather than taken from the
 			// source.
 			line.m_iColorCached = line.m_color.Color;

@@ -33,9 +33,9 @@ namespace ElvaRo.WPF.Charting
             // The icon belongs to this node. It is disposed in Dispose and whenever Icon is
             // replaced. Its width is copied from m_dWidth only here.
             m_symbol = new PointShapeStyle(this);
-            ChartTools.rbimz(ref m_symbol.m_color1, ElvaRo.RenderingDefinitions.ColorRD.Orange, ref m_symbol.m_color1UI);
-            ChartTools.rbimz(ref m_symbol.m_color2, ElvaRo.RenderingDefinitions.ColorRD.Black, ref m_symbol.m_color2UI);
-            ChartTools.rbimz(ref m_symbol.m_color3, ElvaRo.RenderingDefinitions.ColorRD.White, ref m_symbol.m_color3UI);
+            ChartTools.SetColorAndUpdateColorWPF(ref m_symbol.m_color1, ElvaRo.RenderingDefinitions.ColorRD.Orange, ref m_symbol.m_color1UI);
+            ChartTools.SetColorAndUpdateColorWPF(ref m_symbol.m_color2, ElvaRo.RenderingDefinitions.ColorRD.Black, ref m_symbol.m_color2UI);
+            ChartTools.SetColorAndUpdateColorWPF(ref m_symbol.m_color3, ElvaRo.RenderingDefinitions.ColorRD.White, ref m_symbol.m_color3UI);
             m_symbol.m_enumLinearGradientDirection = Direction.Right;
             m_symbol.m_enumGradientFill = GradientFillPoint.Edge;
             m_symbol.m_enumShape = Shape.Triangle;

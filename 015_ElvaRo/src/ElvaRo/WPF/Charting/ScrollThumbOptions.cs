@@ -39,9 +39,9 @@ namespace ElvaRo.WPF.Charting
             m_buttonShape = new PointShapeStyle(this);
             // Default is a 10 x 10 rectangle with a 1 px border and a light-to-dark grey gradient
             // running down.
-            ChartTools.rbimz(ref m_buttonShape.m_color1, ElvaRo.RenderingDefinitions.ColorRD.FromArgb(240, 240, 240), ref m_buttonShape.m_color1UI);
-            ChartTools.rbimz(ref m_buttonShape.m_color2, ElvaRo.RenderingDefinitions.ColorRD.FromArgb(100, 100, 100), ref m_buttonShape.m_color2UI);
-            ChartTools.rbimz(ref m_buttonShape.m_color3, ElvaRo.RenderingDefinitions.ColorRD.White, ref m_buttonShape.m_color3UI);
+            ChartTools.SetColorAndUpdateColorWPF(ref m_buttonShape.m_color1, ElvaRo.RenderingDefinitions.ColorRD.FromArgb(240, 240, 240), ref m_buttonShape.m_color1UI);
+            ChartTools.SetColorAndUpdateColorWPF(ref m_buttonShape.m_color2, ElvaRo.RenderingDefinitions.ColorRD.FromArgb(100, 100, 100), ref m_buttonShape.m_color2UI);
+            ChartTools.SetColorAndUpdateColorWPF(ref m_buttonShape.m_color3, ElvaRo.RenderingDefinitions.ColorRD.White, ref m_buttonShape.m_color3UI);
             m_buttonShape.m_enumLinearGradientDirection = Direction.Down;
             m_buttonShape.m_enumGradientFill = GradientFillPoint.Linear;
             m_buttonShape.m_enumShape = Shape.Rectangle;

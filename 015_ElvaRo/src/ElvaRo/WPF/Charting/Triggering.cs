@@ -128,7 +128,7 @@ namespace ElvaRo.WPF.Charting {
 			m_staticXGridMajorOptions.m_enumPattern = LinePattern.Dot;
 			m_staticXGridMajorOptions.m_iPatternScale = 2;
 			m_staticXGridMajorOptions.m_bVisible = false;
-			ChartTools.rbimz(ref m_staticXGridMajorOptions.m_color, ElvaRo.RenderingDefinitions.ColorRD.FromArgb(160,ElvaRo.RenderingDefinitions.ColorRD.Orange), ref m_staticXGridMajorOptions.m_colorUI);
+			ChartTools.SetColorAndUpdateColorWPF(ref m_staticXGridMajorOptions.m_color, ElvaRo.RenderingDefinitions.ColorRD.FromArgb(160,ElvaRo.RenderingDefinitions.ColorRD.Orange), ref m_staticXGridMajorOptions.m_colorUI);
 		}
 		private void CreateMinorGridOptions() {
 			m_staticXGridMinorOptions = new StaticXGrid(this);
@@ -137,7 +137,7 @@ namespace ElvaRo.WPF.Charting {
 			m_staticXGridMinorOptions.m_enumPattern = LinePattern.Dot;
 			m_staticXGridMinorOptions.m_iPatternScale = 1;
 			m_staticXGridMinorOptions.m_bVisible = false;
-			ChartTools.rbimz(ref m_staticXGridMinorOptions.m_color, ElvaRo.RenderingDefinitions.ColorRD.FromArgb(50, ElvaRo.RenderingDefinitions.ColorRD.Orange), ref m_staticXGridMinorOptions.m_colorUI);
+			ChartTools.SetColorAndUpdateColorWPF(ref m_staticXGridMinorOptions.m_color, ElvaRo.RenderingDefinitions.ColorRD.FromArgb(50, ElvaRo.RenderingDefinitions.ColorRD.Orange), ref m_staticXGridMinorOptions.m_colorUI);
 		}
 		#endregion
 

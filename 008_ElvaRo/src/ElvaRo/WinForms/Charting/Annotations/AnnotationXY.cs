@@ -1743,9 +1743,5 @@ namespace ElvaRo.WinForms.Charting.Annotations
         }
         #endregion
 
-        protected override System.Windows.Freezable CreateInstanceCore()
-        {
-            return new AnnotationXY();
-        }
     }
 }

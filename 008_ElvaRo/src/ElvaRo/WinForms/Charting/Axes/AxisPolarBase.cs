@@ -1668,13 +1668,6 @@ namespace ElvaRo.WinForms.Charting.Axes
 			m_textList = new List<BatchTextDrawItem>();
 		}
 
-		/// <summary>
-		/// Freezable cloning needs a new instance of this type from the parameterless constructor.
-		/// </summary>
-		protected override Freezable CreateInstanceCore()
-		{
-			return new AxisPolarBase();
-		}
 
 		internal override bool ChangeParentChartNode(IChartNodeInt ownerNode)
 		{

@@ -1017,10 +1017,6 @@ namespace ElvaRo.WinForms.Charting.Axes
             if ((aneyd) && (m_rangeChanged != null)) { m_rangeChanged(this, new RangeChangedSmithEventArgs(this, m_dRefValue)); }
         }
 
-        protected override System.Windows.Freezable CreateInstanceCore()
-        {
-            return null;
-        }
 
         protected override void SetGridDivCount(int iNew)
         {

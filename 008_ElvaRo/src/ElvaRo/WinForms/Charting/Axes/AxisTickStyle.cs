@@ -156,27 +156,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 
 		#region Protected Voids
 
-		/// <summary>
-		/// CreateInstanceCore method is required by WPF with inherited DependencyObject classes.
-		/// </summary>
-		/// <returns>New instance of this class.</returns>
-		protected override Freezable CreateInstanceCore()
-		{
-			return new AxisTickStyle();
-		}
 
-		/// <summary>
-		/// When inherited from Freezable, clones the values that are not DependencyProperties, when Clone is called.
-		/// </summary>
-		/// <param name="sourceFreezable">Source in Clone.</param>
-		protected override void ClonePrivates(Freezable sourceFreezable)
-		{
-			base.ClonePrivates(sourceFreezable);
-			// Copies the axis reference, which is not a dependency property, so the clone shares
-			// the source's owning axis. The source must be an AxisTickStyle; any other type makes
-			// the cast yield null and this line throws.
-			m_owningAxis = (sourceFreezable as AxisTickStyle).m_owningAxis;
-		}
 		#endregion
 
 		#region Constructors and Dispose

@@ -53,14 +53,6 @@ namespace ElvaRo.WinForms.Charting.Axes
 
 		#region Protected Voids
 
-		/// <summary>
-		/// CreateInstanceCore method is required by WPF with inherited DependencyObject classes.
-		/// </summary>
-		/// <returns>New instance of this class.</returns>
-		protected override Freezable CreateInstanceCore()
-		{
-			return new AxisTickStyleRound();
-		}
 		#endregion
 
 		#region Constructors and Dispose

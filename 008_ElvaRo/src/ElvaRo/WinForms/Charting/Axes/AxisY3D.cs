@@ -133,16 +133,6 @@ namespace ElvaRo.WinForms.Charting.Axes
 		#endregion
 
 		#region Freezable
-		/// <summary>
-		/// Method from Freezable.
-		/// </summary>
-		/// <returns></returns>
-		protected override Freezable CreateInstanceCore()
-		{
-			// Freezable cloning starts from the parameterless constructor, so the new instance has
-			// no owner and is primary until the copied values arrive.
-			return new AxisY3D();
-		}
 		#endregion
 
 	}

@@ -133,16 +133,6 @@ namespace ElvaRo.WinForms.Charting.Axes
 		#endregion
 
 		#region Freezable
-		/// <summary>
-		/// Method from Freezable.
-		/// </summary>
-		/// <returns></returns>
-		protected override Freezable CreateInstanceCore()
-		{
-			// Freezable cloning uses the parameterless constructor, so the clone has no owner and
-			// is primary until the copied values are applied.
-			return new AxisZ3D();
-		}
 		#endregion
 	}
 }

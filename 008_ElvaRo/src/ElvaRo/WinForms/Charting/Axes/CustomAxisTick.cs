@@ -396,14 +396,6 @@ namespace ElvaRo.WinForms.Charting.Axes
 
 		#endregion
         #region Freezable
-        /// <summary>
-        /// Freezable cloning uses the parameterless constructor, so the new tick has no owner,
-        /// value 0 and label "- - -".
-        /// </summary>
-        protected override Freezable CreateInstanceCore()
-        {
-            return new CustomAxisTick();
-        }
 
         [System.ComponentModel.Description("Gets or sets the color. This is a dependency property.")]
         [System.ComponentModel.DefaultValue(CustomTickStyle.TickAndGrid)]

@@ -481,12 +481,5 @@ namespace ElvaRo.WinForms.Charting.Axes
             return ((double)value > 1.0d) ? (double)value : 1.0d;
         }
 
-        /// <summary>
-        /// Freezable needs this to create instances when cloning.
-        /// </summary>
-        protected override Freezable CreateInstanceCore()
-        {
-            return new ScaleBreak();
-        }
     }
 }

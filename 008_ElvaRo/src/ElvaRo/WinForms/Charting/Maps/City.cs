@@ -187,14 +187,6 @@ namespace ElvaRo.WinForms.Charting.Maps
 
 		}
 
-		/// <summary>
-		/// Creates a new instance of the Freezable derived class. (Overrides Freezable.CreateInstanceCore.)
-		/// </summary>
-		/// <returns>The new instance.</returns>
-		protected override Freezable CreateInstanceCore()
-		{
-			return new City();
-		}
 		#endregion
 
 	}

@@ -304,13 +304,5 @@ namespace ElvaRo.WinForms.Charting.Maps
 		};
 	#endregion
 
-		/// <summary>
-		/// Creates a new instance of the Freezable derived class. (Overrides Freezable.CreateInstanceCore.)
-		/// </summary>
-		/// <returns>The new instance.</returns>
-		protected override Freezable CreateInstanceCore()
-		{
-			return new CityOptions();
-		}
 	}
 }

@@ -101,27 +101,7 @@ namespace ElvaRo.WinForms.Charting.Maps
 
         #region FreezableImplementation
 
-        /// <summary>
-        /// A clone starts from the parameterless constructor, so its m_resourceHandleMask starts at
-        /// -1 and it owns no native resource of its own.
-        /// </summary>
-        protected override Freezable CreateInstanceCore()
-        {
-            return new MapBackground();
-        }
 
-        protected override void ClonePrivates(System.Windows.Freezable sourceFreezable)
-        {
-            base.ClonePrivates(sourceFreezable);
-
-            MapBackground sourceChartNode = sourceFreezable as MapBackground;
-
-            // The owner, background handle and layer index are shared with the source. The
-            // resource mask and image data are not copied.
-            m_owner = sourceChartNode.m_owner;
-            m_mapBackgroundHandle = sourceChartNode.m_mapBackgroundHandle;
-            m_layerIndex = sourceChartNode.m_layerIndex;
-        }
 
         #endregion FreezableImplementation
 

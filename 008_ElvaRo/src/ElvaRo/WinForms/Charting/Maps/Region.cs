@@ -469,12 +469,5 @@ namespace ElvaRo.WinForms.Charting.Maps
             }
         }
 
-        /// <summary>
-        /// Freezable clones start from this parameterless instance.
-        /// </summary>
-        protected override Freezable CreateInstanceCore()
-        {
-            return new Region();
-        }
     }
 }

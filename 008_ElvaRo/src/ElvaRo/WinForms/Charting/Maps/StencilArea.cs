@@ -432,19 +432,6 @@ namespace ElvaRo.WinForms.Charting.Maps
             return result;
         }
 
-        /// <summary>
-        /// Copies made through Freezable cloning start from the parameterless constructor, so they
-        /// get fresh empty lists; only the owner series reference is copied across.
-        /// </summary>
-        protected override System.Windows.Freezable CreateInstanceCore()
-        {
-            return new StencilArea();
-        }
 
-        protected override void ClonePrivates(System.Windows.Freezable sourceFreezable)
-        {
-            base.ClonePrivates(sourceFreezable);
-            m_intensityStencil = (sourceFreezable as StencilArea).m_intensityStencil;
-        }
     }
 }

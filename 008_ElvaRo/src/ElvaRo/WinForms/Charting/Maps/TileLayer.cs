@@ -2289,56 +2289,7 @@ namespace ElvaRo.WinForms.Charting.Maps
 
         #region Freezable
 
-        /// <summary>
-        /// Creates a new instance of the freezable.
-        /// </summary>
-        protected override Freezable CreateInstanceCore()
-        {
-            return new TileLayer();
-        }
 
-        /// <summary>
-        /// Copies private state from the source freezable.
-        /// </summary>
-        protected override void ClonePrivates(Freezable sourceFreezable)
-        {
-            base.ClonePrivates(sourceFreezable);
-            TileLayer source = sourceFreezable as TileLayer;
-            m_lonWidth = source.m_lonWidth;
-            m_lonWest = source.m_lonWest;
-            m_latNorth = source.m_latNorth;
-            m_latHeight = source.m_latHeight;
-            m_yPixels = source.m_yPixels;
-            m_xPixels = source.m_xPixels;
-            m_pendingLonWidth = source.m_pendingLonWidth;
-            m_pendingLonWest = source.m_pendingLonWest;
-            m_pendingLatNorth = source.m_pendingLatNorth;
-            m_pendingLatHeight = source.m_pendingLatHeight;
-            m_pendingYPixels = source.m_pendingYPixels;
-            m_pendingXPixels = source.m_pendingXPixels;
-            m_fetchState = source.m_fetchState;
-            // The clone gets shallow copies of the tile tables, so source and clone share the Tile
-            // objects, the map and the stopwatch.
-            m_tileCache = (Hashtable)source.m_tileCache.Clone();
-            m_drawnTiles = (Hashtable)source.m_drawnTiles.Clone();
-            m_iLayerId = source.m_iLayerId;
-            m_iTilesPending = source.m_iTilesPending;
-            m_iVisibleTileCount = 0;
-            m_iFirstTileX = source.m_iFirstTileX;
-            m_iFirstTileY = source.m_iFirstTileY;
-            m_iLastZoomLevel = source.m_iLastZoomLevel;
-            m_iLayerVersion = source.m_iLayerVersion;
-            m_iRequestDelayMs = source.m_iRequestDelayMs;
-            m_drawnEndX = source.m_drawnEndX;
-            m_drawnEndY = source.m_drawnEndY;
-            m_iZoomLevel = source.m_iZoomLevel;
-            m_drawnZoomLevel = source.m_drawnZoomLevel;
-            m_drawnFirstX = source.m_drawnFirstX;
-            m_drawnFirstY = source.m_drawnFirstY;
-            m_map = source.m_map;
-            m_fetchStopwatch = source.m_fetchStopwatch;
-            m_lastRequestTime = source.m_lastRequestTime;
-        }
 
         #endregion
 

@@ -395,10 +395,6 @@ namespace ElvaRo.WinForms.Charting.Series3D
             }
         }
 
-        protected override Freezable CreateInstanceCore()
-        {
-            return new BarSeries3D();
-        }
 
         public static readonly DependencyProperty ValuesProperty = DependencyProperty.Register("Values", typeof(BarSeriesValue3D[]), typeof(BarSeries3D), new PropertyMetadata(null, OnValuesChanged));
 

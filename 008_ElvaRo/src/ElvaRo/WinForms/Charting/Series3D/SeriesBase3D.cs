@@ -9,6 +9,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
 	using System.Runtime.Serialization;
 	using System.Runtime.Serialization.Formatters.Binary;
 	using RenderingDefinitions;
+	using PointDouble3D = ElvaRo.WinForms.Charting.PointDouble3D;
 	using RenderingEngine;
 	using ElvaRo.WinForms.Charting.Axes;
 	using ElvaRo.WinForms.Charting.Views.View3D;

@@ -9,6 +9,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
     using System.Windows.Forms;
     using ElvaRo.WinForms.Charting.Titles;
     using RenderingDefinitions;
+    using BorderType = ElvaRo.WinForms.Charting.BorderType;
     using RenderingEngine;
     
     [Serializable]

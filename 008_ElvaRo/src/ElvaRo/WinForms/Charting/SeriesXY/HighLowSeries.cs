@@ -956,14 +956,6 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         #endregion
 
         #region LibraryFactory_Freezable
-        /// <summary>
-        /// Freezable cloning calls this to get a blank instance, which is then filled by copying
-        /// property values.
-        /// </summary>
-        protected override Freezable CreateInstanceCore()
-        {
-            return new HighLowSeries();
-        }
         #endregion
     }
 }

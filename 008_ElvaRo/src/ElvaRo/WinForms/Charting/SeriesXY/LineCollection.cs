@@ -393,14 +393,6 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             SetCurrentValue(LineStyleProperty, m_lineStyle);
         }
 
-        /// <summary>
-        /// Creates a new instance of the LineCollection class.
-        /// </summary>
-        /// <returns>New instance.</returns>
-        protected override Freezable CreateInstanceCore()
-        {
-            return new LineCollection();
-        }
 
         #endregion
 

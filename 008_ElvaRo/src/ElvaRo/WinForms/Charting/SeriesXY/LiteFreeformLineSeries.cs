@@ -218,14 +218,6 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 			}
 		}
 
-		/// <summary>
-		/// Creates a new instance of the series.
-		/// </summary>
-		/// <returns></returns>
-		protected override Freezable CreateInstanceCore()
-		{
-			return new LiteFreeformLineSeries();
-		}
 
 		internal static void OnPointsChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
 		{

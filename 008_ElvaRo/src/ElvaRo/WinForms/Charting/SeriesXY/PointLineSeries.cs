@@ -513,10 +513,6 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             set { SetValue(CursorTrackEnabledProperty, value); }
         }
 
-        protected override Freezable CreateInstanceCore()
-        {
-            return new PointLineSeries();
-        }
 
         #endregion // Properties
 

@@ -236,13 +236,6 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             SetCurrentValue(BlockSeriesBase<float[]>.SeriesEventMarkersProperty, m_listSeriesEventMarkers);
         }
 
-        /// <summary>
-        /// Freezable cloning calls this; every subclass must return its own type here.
-        /// </summary>
-        protected override Freezable CreateInstanceCore()
-        {
-            return new SampleDataBlockSeries();
-        }
         #endregion
         
         #endregion Constructors

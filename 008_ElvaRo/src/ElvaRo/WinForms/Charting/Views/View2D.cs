@@ -54,10 +54,6 @@ namespace ElvaRo.WinForms.Charting.Views
 		#endregion
 
 
-		protected override void ClonePrivates( Freezable sourceFreezable )
-		{
-			base.ClonePrivates( sourceFreezable );
-		}
 
 
 		public enum ObjectType

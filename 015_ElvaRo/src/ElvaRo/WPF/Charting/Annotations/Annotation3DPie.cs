@@ -38,7 +38,7 @@ namespace ElvaRo.WPF.Charting.Annotations
         {
             // The pie crosshair defaults to semi-transparent yellow, alpha 150 of 255; the base
             // Initialize already created the line style, so it is non-null here.
-            ChartTools.SetColor(ref m_lineStyleTargetCrosshair.m_color,
+            ChartTools.SetColorAndUpdateColorRD(ref m_lineStyleTargetCrosshair.m_color,
                 ColorRD.FromArgb(150, ColorRD.Yellow), ref m_lineStyleTargetCrosshair.m_colorUI);
         }
 

@@ -129,7 +129,7 @@ namespace ElvaRo.WPF.Charting.Axes
         {
             base.Construct();
 
-            ChartTools.SetColor(ref m_axisColorUI, DefaultColors.rbipx, ref rbqbp);
+            ChartTools.SetColorAndUpdateColorRD(ref m_axisColorUI, DefaultColors.rbipx, ref rbqbp);
             m_dAxisThickness = 0.5;
             m_alignment = AxisAlignment3D.Outside;
             m_dMinimum = 0;
@@ -158,9 +158,9 @@ namespace ElvaRo.WPF.Charting.Axes
             m_title = new AxisTitle3D(this, tawcm.rbism);
             m_title.m_strTitleText = tawgm.rbqwg(54888);
             m_title.m_dAngle = 0.0f;
-            ChartTools.SetColor(ref m_title.m_colorUI, DefaultColors.rbiqc, ref m_title.m_color);
+            ChartTools.SetColorAndUpdateColorRD(ref m_title.m_colorUI, DefaultColors.rbiqc, ref m_title.m_color);
             ColorRD shadowColor = m_title.m_color.rbhbi(new ColorRD(200, 0, 0, 0), 50.0f);
-            ChartTools.SetColor(ref m_title.m_shadow.m_colorUI, tawak.rbhuy(shadowColor), ref m_title.m_shadow.m_color);
+            ChartTools.SetColorAndUpdateColorRD(ref m_title.m_shadow.m_colorUI, tawak.rbhuy(shadowColor), ref m_title.m_shadow.m_color);
             m_title.m_shadow.m_style = TextShadowStyle.Off;
             m_title.m_shadow.m_offset.m_iX = 1;
             m_title.m_shadow.m_offset.m_iY = 1;
@@ -181,7 +181,7 @@ namespace ElvaRo.WPF.Charting.Axes
             m_units.m_dDistanceToAxis = 8.0f;
             m_units.m_strTitleText = tawgm.rbqwg(54055);
             m_units.m_alignment = AxisTitleAlignment3D.OutsideEnd;
-            ChartTools.SetColor(ref m_units.m_colorUI, DefaultColors.rbiqa, ref m_units.m_color);
+            ChartTools.SetColorAndUpdateColorRD(ref m_units.m_colorUI, DefaultColors.rbiqa, ref m_units.m_color);
             m_units.m_shadow.m_style = TextShadowStyle.Off;
         }
 
@@ -192,7 +192,7 @@ namespace ElvaRo.WPF.Charting.Axes
         {
             base.CreateMajorTickStyle();
 
-            ChartTools.SetColor(ref m_majorTickStyle.m_colorUI, Colors.Black, ref m_majorTickStyle.m_color);
+            ChartTools.SetColorAndUpdateColorRD(ref m_majorTickStyle.m_colorUI, Colors.Black, ref m_majorTickStyle.m_color);
             this.m_majorTickStyle.m_iLineLength = 2;
             this.m_majorTickStyle.m_enumAlignment = Alignment.Far;
         }
@@ -204,7 +204,7 @@ namespace ElvaRo.WPF.Charting.Axes
         {
             base.CreateMinorTickStyle();
 
-            ChartTools.SetColor(ref m_minorTickStyle.m_colorUI, Colors.DarkGray, ref m_minorTickStyle.m_color);
+            ChartTools.SetColorAndUpdateColorRD(ref m_minorTickStyle.m_colorUI, Colors.DarkGray, ref m_minorTickStyle.m_color);
             this.m_minorTickStyle.m_iLineLength = 1;
             this.m_minorTickStyle.m_enumAlignment = Alignment.Far;
         }
@@ -219,7 +219,7 @@ namespace ElvaRo.WPF.Charting.Axes
             m_majorGrid.m_bVisible = true;
             this.m_majorGrid.m_enumPattern = LinePattern.Solid;
             var gridColor = tawak.rbhuy(ColorRD.FromArgb(DefaultColors.rbiqb.A / 4, DefaultColors.rbiqb.R, DefaultColors.rbiqb.G, DefaultColors.rbiqb.B));
-            ChartTools.SetColor(ref m_majorGrid.m_colorUI, gridColor, ref m_majorGrid.m_color);
+            ChartTools.SetColorAndUpdateColorRD(ref m_majorGrid.m_colorUI, gridColor, ref m_majorGrid.m_color);
         }
 
         /// <summary>
@@ -232,7 +232,7 @@ namespace ElvaRo.WPF.Charting.Axes
             m_minorGrid.m_bVisible = true;
             this.m_minorGrid.m_enumPattern = LinePattern.Solid;
             System.Windows.Media.Color GridColor = (System.Windows.Media.Color)ColorRD.FromArgb(DefaultColors.rbiqb.A / 8, DefaultColors.rbiqb.R, DefaultColors.rbiqb.G, DefaultColors.rbiqb.B);
-            ChartTools.SetColor(ref m_minorGrid.m_colorUI, GridColor, ref m_minorGrid.m_color);
+            ChartTools.SetColorAndUpdateColorRD(ref m_minorGrid.m_colorUI, GridColor, ref m_minorGrid.m_color);
         }
 
         /// <summary>

@@ -206,7 +206,7 @@ namespace ElvaRo.WPF.Charting.Axes
     {
       m_majorTickStyle = new AxisTickStyleRound(this);
       m_majorTickStyle.m_iLineLength = 8;
-      ChartTools.SetColor(ref m_majorTickStyle.m_colorUI, DefaultColors.TickColor, ref m_majorTickStyle.m_color);
+      ChartTools.SetColorAndUpdateColorRD(ref m_majorTickStyle.m_colorUI, DefaultColors.TickColor, ref m_majorTickStyle.m_color);
       m_majorTickStyle.m_enumAlignment = Alignment.Near;
     }
 
@@ -223,7 +223,7 @@ namespace ElvaRo.WPF.Charting.Axes
         GeneralToolkits.ToColor(ColorRD.FromArgb(m_majorTickStyle.m_color.A / 2,
         m_majorTickStyle.m_color.R, m_majorTickStyle.m_color.G, m_majorTickStyle.m_color.B));
 
-      ChartTools.SetColor(ref m_minorTickStyle.m_colorUI, tickColor, ref m_minorTickStyle.m_color);
+      ChartTools.SetColorAndUpdateColorRD(ref m_minorTickStyle.m_colorUI, tickColor, ref m_minorTickStyle.m_color);
       m_minorTickStyle.m_enumAlignment = Alignment.Near;
     }
 
@@ -238,7 +238,7 @@ namespace ElvaRo.WPF.Charting.Axes
         m_majorTickStyle.m_color.G,
         m_majorTickStyle.m_color.B));
 
-      ChartTools.SetColor(ref m_majorGrid.m_colorUI, gridColor, ref m_majorGrid.m_color);
+      ChartTools.SetColorAndUpdateColorRD(ref m_majorGrid.m_colorUI, gridColor, ref m_majorGrid.m_color);
       m_majorGrid.m_enumPattern = LinePattern.Dot;
       m_majorGrid.m_iPatternScale = 2;
       m_majorGrid.m_bVisible = true;
@@ -254,7 +254,7 @@ namespace ElvaRo.WPF.Charting.Axes
         m_minorTickStyle.m_color.G,
         m_minorTickStyle.m_color.B));
 
-      ChartTools.SetColor(ref m_minorGrid.m_colorUI, gridColor, ref m_minorGrid.m_color);
+      ChartTools.SetColorAndUpdateColorRD(ref m_minorGrid.m_colorUI, gridColor, ref m_minorGrid.m_color);
       m_minorGrid.m_enumPattern = LinePattern.Dot;
       m_minorGrid.m_iPatternScale = 1;
       m_minorGrid.m_bVisible = true;

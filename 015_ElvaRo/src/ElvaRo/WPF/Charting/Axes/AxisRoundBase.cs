@@ -261,11 +261,11 @@ namespace ElvaRo.WPF.Charting.Axes
             m_title = new RoundAxisTitle(this, tawcm.rbisj);
             m_title.m_strTitleText = tawgm.rbqwg(54149);
             m_title.m_dAngle = 0;
-            ChartTools.SetColor(ref m_title.m_colorUI, DefaultColors.rbiqc, ref m_title.m_color);
+            ChartTools.SetColorAndUpdateColorRD(ref m_title.m_colorUI, DefaultColors.rbiqc, ref m_title.m_color);
             // The title colour is replaced by the default blended with a semi-transparent black at
             // a factor of 50.
             var sd = global::tawak.rbhuy(m_title.m_color.rbhbi(ElvaRo.RenderingDefinitions.ColorRD.FromArgb(200, 0, 0, 0), 50.0));
-            ChartTools.SetColor(ref m_title.m_colorUI, sd, ref m_title.m_color);
+            ChartTools.SetColorAndUpdateColorRD(ref m_title.m_colorUI, sd, ref m_title.m_color);
             m_title.m_shadow.m_style = TextShadowStyle.Off;
             m_title.m_shadow.m_offset.m_iX = 1;
             m_title.m_shadow.m_offset.m_iY = 1;
@@ -284,7 +284,7 @@ namespace ElvaRo.WPF.Charting.Axes
             m_units = new RoundAxisTitle(this, tawcm.rbisq);
             m_units.m_strTitleText = tawgm.rbqwg(54089);
             m_units.m_dAngle = 90;
-            ChartTools.rbimz(ref m_units.m_color, global::tawak.ToColorRD(DefaultColors.rbiqe), ref m_units.m_colorUI);
+            ChartTools.SetColorAndUpdateColorWPF(ref m_units.m_color, global::tawak.ToColorRD(DefaultColors.rbiqe), ref m_units.m_colorUI);
             m_units.m_shadow.m_style = TextShadowStyle.Off;
             m_units.m_iRadialOffsetPercentage = 100;
             m_units.m_iRadialOffsetPixels = 25;
@@ -313,7 +313,7 @@ namespace ElvaRo.WPF.Charting.Axes
 
             // The angular grid uses the default colour at one third of its alpha.
             Color tempColor = global::tawak.rbhuy(ElvaRo.RenderingDefinitions.ColorRD.FromArgb(DefaultColors.rbiqx.A / 3, DefaultColors.rbiqx.R, DefaultColors.rbiqx.G, DefaultColors.rbiqx.B));
-            ChartTools.SetColor(ref m_gridOptionsAngular.m_colorUI, tempColor, ref m_gridOptionsAngular.m_color);
+            ChartTools.SetColorAndUpdateColorRD(ref m_gridOptionsAngular.m_colorUI, tempColor, ref m_gridOptionsAngular.m_color);
             m_gridOptionsAngular.m_enumPattern = LinePattern.Solid;
         }
 

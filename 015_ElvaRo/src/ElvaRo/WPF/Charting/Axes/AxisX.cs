@@ -275,7 +275,7 @@ namespace ElvaRo.WPF.Charting.Axes
             m_units.m_strTitleText = "Units";
             m_units.m_dAngle = 0.0;
             m_units.m_bVisible = false;
-            ChartTools.SetColor(ref m_units.m_colorUI, DefaultColors.rbiqa, ref m_units.m_color);
+            ChartTools.SetColorAndUpdateColorRD(ref m_units.m_colorUI, DefaultColors.rbiqa, ref m_units.m_color);
             m_units.m_shadow.m_style = TextShadowStyle.Off;
             m_units.m_enumVertAlign = XAxisTitleAlignmentVertical.Bottom;
             m_units.m_enumHorizAlign = XAxisTitleAlignmentHorizontal.Right;
@@ -4730,7 +4730,7 @@ namespace ElvaRo.WPF.Charting.Axes
         {
             base.Construct();
 
-            ChartTools.SetColor(ref m_axisColorUI, DefaultColors.rbipw, ref rbqbp);
+            ChartTools.SetColorAndUpdateColorRD(ref m_axisColorUI, DefaultColors.rbipw, ref rbqbp);
 
             m_valueType = AxisValueType.Number;
             m_cursorNibScaleDrag = MouseCursors.SizeWE;

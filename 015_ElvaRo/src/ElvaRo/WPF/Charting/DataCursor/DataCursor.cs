@@ -229,7 +229,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
 				{
 					tawak.rbhtc(m_trackingPointDrawData);
 					m_trackingPointDrawData = null;
-					m_trackingPointStyle.rbfbk = engine.rbesd(m_trackingPointStyle.rbikd, m_trackingPointStyle.m_iBitmapAlphaLevel);
+					m_trackingPointStyle.rbfbk = engine.CreateTexture(m_trackingPointStyle.rbikd, m_trackingPointStyle.m_iBitmapAlphaLevel);
                 }
             }
 			else

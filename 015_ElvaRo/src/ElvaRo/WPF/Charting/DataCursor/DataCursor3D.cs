@@ -390,16 +390,16 @@ namespace ElvaRo.WPF.Charting.DataCursor
 
 			// Set viewport - default to window's client area basically.
 			RectangleRD viewport = this.m_view.rblof;
-			engine.rbrdv(viewport);
-			engine.rbhmv(viewport);
+			engine.SetViewPort(viewport);
+			engine.SetClipRect(viewport);
 
 			this.m_view.rblpu();
 
-			engine.rbqyh(this.m_view.m_bUseFlatShading);
+			engine.PrepareFor3D(this.m_view.m_bUseFlatShading);
 
 			// Set view transform
-			engine.rbrfj(this.m_view.m_camera.rbmls);
-			engine.rbhnn(true);
+			engine.SetViewAndProjectionMatrix(this.m_view.m_camera.rbmls);
+			engine.EnableAntiAlias(true);
 
 			// Set normals mode to default state.
 			engine.rbhnr(tavuz.rbglp, Cull.None);
@@ -418,7 +418,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
 
 		internal void rbpjv(IRenderingEngine engine)
 		{
-			engine.rbrcc();
+			engine.InitializeXYDraw();
 		}
 
 		/// <summary>
@@ -500,26 +500,26 @@ namespace ElvaRo.WPF.Charting.DataCursor
 		{
 			if (!engine.rbrdr())
 			{
-				engine.rbqxw(engine.rbqxy(EffectFlags.BasicEffect, new int[] { this.m_effectParameter1, this.m_effectParameter2, this.m_effectParameter3, 0 }));
+				engine.CurrentEffectSet(engine.LoadEffect(EffectFlags.BasicEffect, new int[] { this.m_effectParameter1, this.m_effectParameter2, this.m_effectParameter3, 0 }));
 			}
 
 			if (engine.rbrdr())
 			{
-				engine.rbqyd("ObjectColor");
-				engine.rbqye("View", this.m_view.m_camera.rbmls);
-				engine.rbqye("World", this.m_view.m_camera.rbmlk);
-				engine.rbqye("UseFlatShading", 0);
-				engine.rbqye("LightingOn", 0);
-				engine.rbqye("AmbientObjectColor", tavxs.rbhdc(color));
-				engine.rbqye("VolumeMinX", (float)(-m_view.m_dimensions.m_dWidth / 2));
-				engine.rbqye("VolumeMinZ", (float)(-m_view.m_dimensions.m_dHeight / 2));
-				engine.rbqye("VolumeMinY", (float)(-m_view.m_dimensions.m_dDepth / 2));
-				engine.rbqye("useFaceColors", rbemg.rbjdq ? 0x01 : 0x00);
-				engine.rbqye("viewportDim", new SharpDX.Vector2((1f / rbemg.rbixd), (1f / rbemg.rbixc)));
+				engine.CurrentEffectSetTechnique("ObjectColor");
+				engine.CurrentEffectSetValue("View", this.m_view.m_camera.rbmls);
+				engine.CurrentEffectSetValue("World", this.m_view.m_camera.rbmlk);
+				engine.CurrentEffectSetValue("UseFlatShading", 0);
+				engine.CurrentEffectSetValue("LightingOn", 0);
+				engine.CurrentEffectSetValue("AmbientObjectColor", tavxs.rbhdc(color));
+				engine.CurrentEffectSetValue("VolumeMinX", (float)(-m_view.m_dimensions.m_dWidth / 2));
+				engine.CurrentEffectSetValue("VolumeMinZ", (float)(-m_view.m_dimensions.m_dHeight / 2));
+				engine.CurrentEffectSetValue("VolumeMinY", (float)(-m_view.m_dimensions.m_dDepth / 2));
+				engine.CurrentEffectSetValue("useFaceColors", rbemg.rbjdq ? 0x01 : 0x00);
+				engine.CurrentEffectSetValue("viewportDim", new SharpDX.Vector2((1f / rbemg.rbixd), (1f / rbemg.rbixc)));
 
-				engine.rbqye("epsilon", new SharpDX.Mathematics.Interop.RawColor4(0f, 0f, 0f, 0f));
+				engine.CurrentEffectSetValue("epsilon", new SharpDX.Mathematics.Interop.RawColor4(0f, 0f, 0f, 0f));
 
-				engine.rbqyf();
+				engine.CurrentEffectCommitChanges();
 				this.rbemg.rbjqh(this.m_view);
 			}
 		}
@@ -535,12 +535,12 @@ namespace ElvaRo.WPF.Charting.DataCursor
 
 			RenderingEngineBase.jjbmh material = this.m_trackingPointStyle.m_material.rbmjf;
 
-			bool isShader = engine.rbqxh() == 9;
+			bool isShader = engine.GetDirectX() == 9;
 			if (isShader)
 			{
 				this.SetEffectParameters(engine, material.rbgzs);
-				engine.rbqxz();
-				engine.rbqyb(0);
+				engine.CurrentEffectBegin();
+				engine.CurrentEffectBeginPass(0);
 			}
 
 			engine.rbmko(material);
@@ -548,8 +548,8 @@ namespace ElvaRo.WPF.Charting.DataCursor
 
 			if (isShader)
 			{
-				engine.rbqyc();
-				engine.rbqya();
+				engine.CurrentEffectEndPass();
+				engine.CurrentEffectEnd();
 			}
 
 			// Revert params to normal.

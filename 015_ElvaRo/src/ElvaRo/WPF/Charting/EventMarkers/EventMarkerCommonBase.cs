@@ -157,7 +157,7 @@ namespace ElvaRo.WPF.Charting.EventMarkers
 
             m_label = new EventMarkerTitle(this, tawcm.rbisi);
             // Sets the UI colour and its rendering copy together, so the two stay in step.
-            ChartTools.SetColor(ref m_label.m_colorUI, System.Windows.Media.Colors.White, ref m_label.m_color);
+            ChartTools.SetColorAndUpdateColorRD(ref m_label.m_colorUI, System.Windows.Media.Colors.White, ref m_label.m_color);
             m_label.m_enumHorizAlign = AlignmentHorizontal.Right;
             m_label.m_enumVertAlign = AlignmentVertical.Bottom;
             m_label.m_shadow.m_style = TextShadowStyle.Off;

@@ -48,8 +48,8 @@ namespace ElvaRo.WPF.Charting.EventMarkers
 
             // Fills in the UI colour fields from the default rendering colours, so serialization
             // does not store empty colours.
-            ChartTools.rbimz(ref m_color, m_color, ref m_colorUI);
-            ChartTools.rbimz(ref m_colorGradient, m_colorGradient, ref m_colorGradientUI);
+            ChartTools.SetColorAndUpdateColorWPF(ref m_color, m_color, ref m_colorUI);
+            ChartTools.SetColorAndUpdateColorWPF(ref m_colorGradient, m_colorGradient, ref m_colorGradientUI);
         }
 
         protected override void Dispose(bool disposing)
@@ -90,10 +90,10 @@ namespace ElvaRo.WPF.Charting.EventMarkers
                 copy.m_bitmapFill = BitmapFill.rbikj(source.m_bitmapFill, flag);
             }
 
-            ChartTools.rbimz(ref copy.m_color, source.m_color, ref copy.m_colorUI);
+            ChartTools.SetColorAndUpdateColorWPF(ref copy.m_color, source.m_color, ref copy.m_colorUI);
             // The gradient is taken from the UI colour, while the main colour is taken from the
             // rendering value. The results match as long as the two copies are in sync.
-            ChartTools.rbimz(ref copy.m_colorGradient, tawak.ToColorRD(source.m_colorGradientUI), ref copy.m_colorGradientUI);
+            ChartTools.SetColorAndUpdateColorWPF(ref copy.m_colorGradient, tawak.ToColorRD(source.m_colorGradientUI), ref copy.m_colorGradientUI);
             copy.m_enumGradientFillType = source.m_enumGradientFillType;
             copy.m_enumGradientDirection = source.m_enumGradientDirection;
             copy.m_enumStyle = source.m_enumStyle;

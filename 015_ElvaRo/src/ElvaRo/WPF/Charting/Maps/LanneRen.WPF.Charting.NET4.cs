@@ -491,7 +491,7 @@ internal class TitleTextItem : tawfg
         rbokn.m_size = new SizeDoubleXY(size.X, size.Y);
         rbokn.m_strText = s;
 
-        ChartTools.rbimz(ref rbokn.m_textStyle.m_color, ColorRD.Red, ref rbokn.m_textStyle.m_colorUI);
+        ChartTools.SetColorAndUpdateColorWPF(ref rbokn.m_textStyle.m_color, ColorRD.Red, ref rbokn.m_textStyle.m_colorUI);
         rbokn.m_textStyle.rbgjr = fontSettings;
     }
 
@@ -534,13 +534,13 @@ internal class IndicatorTextItem : tawfg
         rbokn.m_strText = strIndicator;
         if (isAlert)
         {
-            ChartTools.rbimz(ref rbokn.m_textStyle.m_color, ColorRD.Red, ref rbokn.m_textStyle.m_colorUI);
+            ChartTools.SetColorAndUpdateColorWPF(ref rbokn.m_textStyle.m_color, ColorRD.Red, ref rbokn.m_textStyle.m_colorUI);
         }
         else
         {
             // Non-alert indicators are drawn in a partly transparent amber; alerts are drawn in
             // opaque red.
-            ChartTools.rbimz(ref rbokn.m_textStyle.m_color, ColorRD.FromArgb((byte)(200), (byte)(247), (byte)(194), (byte)(0)), ref rbokn.m_textStyle.m_colorUI);
+            ChartTools.SetColorAndUpdateColorWPF(ref rbokn.m_textStyle.m_color, ColorRD.FromArgb((byte)(200), (byte)(247), (byte)(194), (byte)(0)), ref rbokn.m_textStyle.m_colorUI);
         }
 
         rbokn.m_textStyle.rbgjr = fontSettings;

@@ -152,7 +152,7 @@ namespace ElvaRo.WPF.Charting.Nags
             _label.m_strText = str;
             // SetColorRD takes both colour fields by reference so the rendering colour and the UI
             // colour are kept in step.
-            ChartTools.SetColorRD(ref _label.m_textStyle.m_color, ColorRD.Red, ref _label.m_textStyle.m_colorUI);
+            ChartTools.SetColorAndUpdateColorWPF(ref _label.m_textStyle.m_color, ColorRD.Red, ref _label.m_textStyle.m_colorUI);
             _label.m_textStyle.m_font = font;
         }
 
@@ -193,11 +193,11 @@ namespace ElvaRo.WPF.Charting.Nags
             // lessdays selects red; otherwise a partly transparent amber (alpha 200) is used.
             if (lessdays)
             {
-                ChartTools.SetColorRD(ref _label.m_textStyle.m_color, ColorRD.Red, ref _label.m_textStyle.m_colorUI);
+                ChartTools.SetColorAndUpdateColorWPF(ref _label.m_textStyle.m_color, ColorRD.Red, ref _label.m_textStyle.m_colorUI);
             }
             else
             {
-                ChartTools.SetColorRD(ref _label.m_textStyle.m_color, ColorRD.FromArgb(200, 247, 194, 0), ref _label.m_textStyle.m_colorUI);
+                ChartTools.SetColorAndUpdateColorWPF(ref _label.m_textStyle.m_color, ColorRD.FromArgb(200, 247, 194, 0), ref _label.m_textStyle.m_colorUI);
             }
             _label.m_textStyle.m_font = font;
             // The platform font reference is filled before measuring, since the measure delegate

@@ -21,7 +21,7 @@ namespace ElvaRo.WPF.Charting.Nags
         {
             this._label = new OverlayLabel();
             this._label.m_dAngle = 0;
-            ChartTools.SetColorRD(ref this._label.m_fill.m_color, ColorRD.Transparent, ref this._label.m_fill.m_colorUI);
+            ChartTools.SetColorAndUpdateColorWPF(ref this._label.m_fill.m_color, ColorRD.Transparent, ref this._label.m_fill.m_colorUI);
             this._label.m_fill.m_enumGradientFillType = GradientFill.Solid;
             // An anchor of 0.5, 0.5 with centre alignment places the notice in the middle.
             this._label.m_pnAnchor.m_dX = 0.5;
@@ -32,8 +32,8 @@ namespace ElvaRo.WPF.Charting.Nags
             this._label.m_textStyle.m_enumVertAlign = AlignmentVertical.Center;
             // Alpha 120 of 255 makes the white text about 47% opaque. The black drop shadow uses
             // the same alpha.
-            ChartTools.SetColorRD(ref this._label.m_textStyle.m_color, ColorRD.FromArgb(120, 255, 255, 255), ref this._label.m_textStyle.m_colorUI);
-            ChartTools.SetColorRD(ref this._label.m_textStyle.m_shadow.m_color, ColorRD.FromArgb(120, ColorRD.Black), ref this._label.m_textStyle.m_shadow.m_colorUI);
+            ChartTools.SetColorAndUpdateColorWPF(ref this._label.m_textStyle.m_color, ColorRD.FromArgb(120, 255, 255, 255), ref this._label.m_textStyle.m_colorUI);
+            ChartTools.SetColorAndUpdateColorWPF(ref this._label.m_textStyle.m_shadow.m_color, ColorRD.FromArgb(120, ColorRD.Black), ref this._label.m_textStyle.m_shadow.m_colorUI);
             this._label.m_textStyle.m_shadow.m_style = TextShadowStyle.DropShadow;
 
             if (this._label.m_size != null)

@@ -43,7 +43,7 @@ namespace ElvaRo.WPF.Charting.OverlayElements
 				m_shadow.Dispose();
 			}
 			m_shadow = new Shadow(this);
-			ChartTools.rbimz(ref m_shadow.m_color, ElvaRo.RenderingDefinitions.ColorRD.FromArgb(100, ElvaRo.RenderingDefinitions.ColorRD.Black), ref m_shadow.m_colorUI);
+			ChartTools.SetColorAndUpdateColorWPF(ref m_shadow.m_color, ElvaRo.RenderingDefinitions.ColorRD.FromArgb(100, ElvaRo.RenderingDefinitions.ColorRD.Black), ref m_shadow.m_colorUI);
 			m_shadow.m_offset.m_iX = 2;
 			m_shadow.m_offset.m_iY = 2;
 			m_shadow.m_bVisible = true;
@@ -54,16 +54,16 @@ namespace ElvaRo.WPF.Charting.OverlayElements
 			}
 			m_fill = new Fill(this);
 			m_fill.m_enumStyle = RectFillStyle.ColorOnly;
-			ChartTools.rbimz(ref m_fill.m_color, ElvaRo.RenderingDefinitions.ColorRD.FromArgb(150, ElvaRo.RenderingDefinitions.ColorRD.White), ref m_fill.m_colorUI);
-			ChartTools.rbimz(ref m_fill.rbive, ElvaRo.RenderingDefinitions.ColorRD.FromArgb(150, ElvaRo.RenderingDefinitions.ColorRD.Orange), ref m_fill.m_colorGradientUI);
+			ChartTools.SetColorAndUpdateColorWPF(ref m_fill.m_color, ElvaRo.RenderingDefinitions.ColorRD.FromArgb(150, ElvaRo.RenderingDefinitions.ColorRD.White), ref m_fill.m_colorUI);
+			ChartTools.SetColorAndUpdateColorWPF(ref m_fill.rbive, ElvaRo.RenderingDefinitions.ColorRD.FromArgb(150, ElvaRo.RenderingDefinitions.ColorRD.Orange), ref m_fill.m_colorGradientUI);
 			m_fill.m_dGradientDirection = 270.0;
 			if (m_border != null)
 			{
 				m_border.Dispose();
 			}
 			m_border = new Border(this);
-			ChartTools.rbimz(ref m_border.m_color1, ElvaRo.RenderingDefinitions.ColorRD.FromArgb(150, ElvaRo.RenderingDefinitions.ColorRD.Gray), ref m_border.m_color1UI);
-			ChartTools.rbimz(ref m_border.m_color2, ElvaRo.RenderingDefinitions.ColorRD.FromArgb(150, ElvaRo.RenderingDefinitions.ColorRD.Black), ref m_border.m_color2UI);
+			ChartTools.SetColorAndUpdateColorWPF(ref m_border.m_color1, ElvaRo.RenderingDefinitions.ColorRD.FromArgb(150, ElvaRo.RenderingDefinitions.ColorRD.Gray), ref m_border.m_color1UI);
+			ChartTools.SetColorAndUpdateColorWPF(ref m_border.m_color2, ElvaRo.RenderingDefinitions.ColorRD.FromArgb(150, ElvaRo.RenderingDefinitions.ColorRD.Black), ref m_border.m_color2UI);
 			m_border.m_dWidth = 2.0;
 			// The border is created with its colours and width set but starts hidden.
 			m_border.m_style = BorderType.None;

@@ -145,14 +145,14 @@ namespace ElvaRo.WPF.Charting.Series3D
 			m_valueLabelStyle.m_bVisible = false;
 			m_valueLabelStyle.m_strTitleText = Strings.BarSeries3D_Value;
 			m_valueLabelStyle.m_dAngle = 0;
-			ChartTools.SetColor(ref m_valueLabelStyle.m_color, ColorRD.Black, ref m_valueLabelStyle.m_colorUI);
+			ChartTools.SetColorAndUpdateColorRD(ref m_valueLabelStyle.m_color, ColorRD.Black, ref m_valueLabelStyle.m_colorUI);
 
 			m_valueLabelStyle.m_border.m_style = BorderType.Outer;
 			m_valueLabelStyle.m_border.m_dWidth = 2;
 			m_valueLabelStyle.m_fill.m_enumStyle = RectFillStyle.ColorOnly;
 			m_valueLabelStyle.m_fill.m_enumGradientFillType = GradientFill.Radial;
-			ChartTools.SetColor(ref m_valueLabelStyle.m_fill.m_color, ColorRD.LightGray, ref m_valueLabelStyle.m_fill.m_colorUI);
-			ChartTools.SetColor(ref m_valueLabelStyle.m_fill.m_colorGradient, ColorRD.DarkGray, ref m_valueLabelStyle.m_fill.m_colorGradientUI);
+			ChartTools.SetColorAndUpdateColorRD(ref m_valueLabelStyle.m_fill.m_color, ColorRD.LightGray, ref m_valueLabelStyle.m_fill.m_colorUI);
+			ChartTools.SetColorAndUpdateColorRD(ref m_valueLabelStyle.m_fill.m_colorGradient, ColorRD.DarkGray, ref m_valueLabelStyle.m_fill.m_colorGradientUI);
 			m_valueLabelStyle.m_shadow.m_style = TextShadowStyle.Off;
 		}
 
@@ -162,8 +162,8 @@ namespace ElvaRo.WPF.Charting.Series3D
 
 			m_title.m_bVisible = false;
             m_title.m_dAngle = 0;
-			ChartTools.SetColor(ref m_title.m_color, ColorRD.Red, ref m_title.m_colorUI);
-			ChartTools.SetColor(ref m_title.m_shadow.m_color, ColorRD.FromArgb(200, ColorRD.Black), ref m_title.m_shadow.m_colorUI);
+			ChartTools.SetColorAndUpdateColorRD(ref m_title.m_color, ColorRD.Red, ref m_title.m_colorUI);
+			ChartTools.SetColorAndUpdateColorRD(ref m_title.m_shadow.m_color, ColorRD.FromArgb(200, ColorRD.Black), ref m_title.m_shadow.m_colorUI);
 			m_title.m_shadow.m_offset.m_iX = 1;
 			m_title.m_shadow.m_offset.m_iY = 1;
 			m_title.m_shadow.m_style = TextShadowStyle.Off;

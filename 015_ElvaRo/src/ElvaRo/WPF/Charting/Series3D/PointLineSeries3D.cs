@@ -455,7 +455,7 @@ namespace ElvaRo.WPF.Charting.Series3D
                 m_lineStyle.Dispose();
             }
             m_lineStyle = new LineStyle3D(this);
-            ChartTools.SetColor(ref m_lineStyle.m_color, ColorRD.Yellow, ref m_lineStyle.m_colorUI);
+            ChartTools.SetColorAndUpdateColorRD(ref m_lineStyle.m_color, ColorRD.Yellow, ref m_lineStyle.m_colorUI);
 		}
 
 		private void initSeriesTitle()
@@ -463,8 +463,8 @@ namespace ElvaRo.WPF.Charting.Series3D
 			m_title = new SeriesTitle3D(this, TitlePosition.SCREEN_LEFT_TOP);
 			m_title.m_bVisible = false;
 			m_title.m_dAngle = 0;
-            ChartTools.SetColor(ref m_title.m_color, ColorRD.Red, ref m_title.m_colorUI);
-            ChartTools.SetColor(ref m_title.m_shadow.m_color, ColorRD.Yellow, ref m_title.m_shadow.m_colorUI);
+            ChartTools.SetColorAndUpdateColorRD(ref m_title.m_color, ColorRD.Red, ref m_title.m_colorUI);
+            ChartTools.SetColorAndUpdateColorRD(ref m_title.m_shadow.m_color, ColorRD.Yellow, ref m_title.m_shadow.m_colorUI);
 			m_title.m_shadow.m_style = TextShadowStyle.DropShadow;
 			m_title.m_shadow.m_offset.m_iX = 1;
 			m_title.m_shadow.m_offset.m_iY = 1;

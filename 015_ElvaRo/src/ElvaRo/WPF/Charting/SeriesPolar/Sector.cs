@@ -313,8 +313,8 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
 			m_title.m_strTitleText = SR.SR__SeriesSector;
 			m_title.m_dAngle = 0;
 
-			ChartTools.SetColorRD(ref m_title.m_color, ColorRD.Black, ref m_title.m_colorUI);
-			ChartTools.SetColorRD(ref m_title.m_shadow.m_color, ColorRD.FromArgb(200, ColorRD.Black), ref m_title.m_shadow.m_colorUI);
+			ChartTools.SetColorAndUpdateColorWPF(ref m_title.m_color, ColorRD.Black, ref m_title.m_colorUI);
+			ChartTools.SetColorAndUpdateColorWPF(ref m_title.m_shadow.m_color, ColorRD.FromArgb(200, ColorRD.Black), ref m_title.m_shadow.m_colorUI);
 
 			m_title.m_shadow.m_style = TextShadowStyle.Off;
 			m_title.m_shadow.m_offset.m_iX = 1;
@@ -333,8 +333,8 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
 
 			m_fill = new Fill(this);
 
-            ChartTools.SetColor(ref m_fill.m_colorUI, RenderingConverter.ToColor(ColorRD.FromArgb(200, 253, 178, 76)), ref m_fill.m_color);
-            ChartTools.SetColor(ref m_fill.m_colorGradientUI, RenderingConverter.ToColor(ColorRD.FromArgb(150, ColorRD.Gray)), ref m_fill.m_colorGradient);
+            ChartTools.SetColorAndUpdateColorRD(ref m_fill.m_colorUI, RenderingConverter.ToColor(ColorRD.FromArgb(200, 253, 178, 76)), ref m_fill.m_color);
+            ChartTools.SetColorAndUpdateColorRD(ref m_fill.m_colorGradientUI, RenderingConverter.ToColor(ColorRD.FromArgb(150, ColorRD.Gray)), ref m_fill.m_colorGradient);
 
 			m_fill.m_enumGradientFillType = GradientFill.Solid;
 		}

@@ -173,8 +173,8 @@ namespace ElvaRo.WPF.Charting.SeriesRound
         private void CreateDefaultPointStyle()
         {
             m_pointStyle = new PointShapeStyle(this);
-            ChartTools.rbimz(ref m_pointStyle.m_color1, ElvaRo.RenderingDefinitions.ColorRD.Red, ref m_pointStyle.m_color1UI);
-            ChartTools.rbimz(ref m_pointStyle.m_color2, ElvaRo.RenderingDefinitions.ColorRD.Black, ref m_pointStyle.m_color2UI);
+            ChartTools.SetColorAndUpdateColorWPF(ref m_pointStyle.m_color1, ElvaRo.RenderingDefinitions.ColorRD.Red, ref m_pointStyle.m_color1UI);
+            ChartTools.SetColorAndUpdateColorWPF(ref m_pointStyle.m_color2, ElvaRo.RenderingDefinitions.ColorRD.Black, ref m_pointStyle.m_color2UI);
             m_pointStyle.m_enumLinearGradientDirection = Direction.None;
             m_pointStyle.m_enumShape = Shape.Circle;
             m_pointStyle.m_dHeight = 10;
@@ -192,8 +192,8 @@ namespace ElvaRo.WPF.Charting.SeriesRound
             m_title.m_bVisible = false;
             m_title.m_strTitleText = tawgm.rbqwg(65411);
             m_title.m_dAngle = 0;
-            ChartTools.SetColor(ref m_title.m_colorUI, System.Windows.Media.Colors.Red, ref m_title.m_color);
-            ChartTools.rbimz(ref m_title.m_shadow.m_color, ElvaRo.RenderingDefinitions.ColorRD.FromArgb(200, ElvaRo.RenderingDefinitions.ColorRD.Black), ref m_title.m_shadow.m_colorUI);
+            ChartTools.SetColorAndUpdateColorRD(ref m_title.m_colorUI, System.Windows.Media.Colors.Red, ref m_title.m_color);
+            ChartTools.SetColorAndUpdateColorWPF(ref m_title.m_shadow.m_color, ElvaRo.RenderingDefinitions.ColorRD.FromArgb(200, ElvaRo.RenderingDefinitions.ColorRD.Black), ref m_title.m_shadow.m_colorUI);
             m_title.m_shadow.m_style = TextShadowStyle.DropShadow;
             m_title.m_shadow.m_offset.m_iX = 1;
             m_title.m_shadow.m_offset.m_iY = 1;

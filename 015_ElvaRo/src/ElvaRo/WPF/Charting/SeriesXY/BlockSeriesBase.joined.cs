@@ -801,7 +801,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             m_title.m_shadow.m_style = TextShadowStyle.Off;
             m_title.m_enumHorizAlign = AlignmentHorizontal.Right;
             m_title.m_enumVertAlign = AlignmentVertical.Top;
-            ChartTools.AssignColor(ref m_title.m_colorRD, RD.ColorRD.Black, ref m_title.m_colorUI);
+            ChartTools.SetColorAndUpdateColorWPF(ref m_title.m_colorRD, RD.ColorRD.Black, ref m_title.m_colorUI);
             m_title.m_shadow.SetCurrentValue(TextShadow.StyleProperty, m_title.m_shadow.m_style);
             m_title.SetCurrentValue(SeriesTitle.HorizontalAlignProperty, m_title.m_enumHorizAlign);
             m_title.SetCurrentValue(SeriesTitle.VerticalAlignProperty, m_title.m_enumVertAlign);

@@ -475,7 +475,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 				m_fill.Dispose();
 			}
 			m_fill = new Fill(this);
-			ChartTools.rbimz(ref m_fill.m_color, ColorRD.Yellow, ref m_fill.m_colorUI);
+			ChartTools.SetColorAndUpdateColorWPF(ref m_fill.m_color, ColorRD.Yellow, ref m_fill.m_colorUI);
 		}
 
 		protected virtual void CreateReversedFill()
@@ -485,7 +485,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 				m_fillReverse.Dispose();
 			}
 			m_fillReverse = new Fill(this);
-			ChartTools.rbimz(ref m_fillReverse.m_color, ColorRD.Purple, ref m_fillReverse.m_colorUI);
+			ChartTools.SetColorAndUpdateColorWPF(ref m_fillReverse.m_color, ColorRD.Purple, ref m_fillReverse.m_colorUI);
 		}
 
 		protected override void CreateLineStyle()
@@ -493,7 +493,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			base.CreateLineStyle();
 			m_lineStyle.m_dWidth = 2.0;
 			m_lineStyle.m_enumAntiAliasing = LineAntialias.Normal;
-			ChartTools.rbimz(ref m_lineStyle.m_color, ColorRD.Lime, ref m_lineStyle.m_colorUI);
+			ChartTools.SetColorAndUpdateColorWPF(ref m_lineStyle.m_color, ColorRD.Lime, ref m_lineStyle.m_colorUI);
 		}
 
 		protected override void CreateTitle()
@@ -509,7 +509,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			}
 			m_title.rbgjr = tawcn.rbibu(tawcm.rbitd);
 			m_title.m_fontRef = tawak.rbfbc(m_title.rbgjr, m_title);
-			ChartTools.rbimz(ref m_title.m_color, ColorRD.Black, ref m_title.m_colorUI);
+			ChartTools.SetColorAndUpdateColorWPF(ref m_title.m_color, ColorRD.Black, ref m_title.m_colorUI);
 		}
 
 		internal override bool rbrjy(out string title)

@@ -451,8 +451,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 				m_pointStyle.Dispose();
 
 			m_pointStyle = new PointShapeStyle(this);
-			ChartTools.SetColor(ref m_pointStyle.m_color1, ColorRD.Red, ref m_pointStyle.m_color1UI);
-			ChartTools.SetColor(ref m_pointStyle.m_color2, ColorRD.Black, ref m_pointStyle.m_color2UI);
+			ChartTools.SetColorAndUpdateColorRD(ref m_pointStyle.m_color1, ColorRD.Red, ref m_pointStyle.m_color1UI);
+			ChartTools.SetColorAndUpdateColorRD(ref m_pointStyle.m_color2, ColorRD.Black, ref m_pointStyle.m_color2UI);
 			m_pointStyle.m_enumLinearGradientDirection = Direction.None;
 			m_pointStyle.m_enumShape = Shape.Circle;
 			m_pointStyle.m_dHeight = 10;

@@ -328,7 +328,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		if (m_lineStyle != null) m_lineStyle.Dispose();
 
 		m_lineStyle = new LineStyle(this);
-		ChartTools.rbimz(ref m_lineStyle.m_color, ElvaRo.RenderingDefinitions.ColorRD.Black, ref m_lineStyle.m_colorUI);
+		ChartTools.SetColorAndUpdateColorWPF(ref m_lineStyle.m_color, ElvaRo.RenderingDefinitions.ColorRD.Black, ref m_lineStyle.m_colorUI);
 		m_lineStyle.m_dWidth = 2;
 		m_lineStyle.m_enumAntiAliasing = LineAntialias.Normal;
 	}

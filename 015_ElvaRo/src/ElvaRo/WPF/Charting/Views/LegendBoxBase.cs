@@ -442,7 +442,7 @@ public class LegendBoxBase : DraggableObject
     get { return m_colorCheckBoxUI; }
     set
       {
-      ChartTools.SetColor(ref m_colorCheckBoxUI, value, ref m_colorCheckBox);
+      ChartTools.SetColorAndUpdateColorRD(ref m_colorCheckBoxUI, value, ref m_colorCheckBox);
       OnPropertyChanged(this, this, 16u, "");
       }
     }
@@ -459,7 +459,7 @@ public class LegendBoxBase : DraggableObject
     get { return m_colorCheckMarkUI; }
     set 
       {
-      ChartTools.SetColor(ref m_colorCheckMarkUI, value, ref m_colorCheckMark);
+      ChartTools.SetColorAndUpdateColorRD(ref m_colorCheckMarkUI, value, ref m_colorCheckMark);
       OnPropertyChanged(this, this, 16u, "");
       }
   }
@@ -502,7 +502,7 @@ public class LegendBoxBase : DraggableObject
     get { return m_colorSeriesTitleUI; }
     set
       {
-      ChartTools.SetColor(ref m_colorSeriesTitleUI, value, ref m_colorSeriesTitle);
+      ChartTools.SetColorAndUpdateColorRD(ref m_colorSeriesTitleUI, value, ref m_colorSeriesTitle);
       OnPropertyChanged(this, this, 16u, "");
       }
   }
@@ -545,7 +545,7 @@ public class LegendBoxBase : DraggableObject
     get { return m_colorSeriesValueUI; }
     set
       {
-      ChartTools.SetColor(ref m_colorSeriesValueUI, value, ref m_colorSeriesValue);
+      ChartTools.SetColorAndUpdateColorRD(ref m_colorSeriesValueUI, value, ref m_colorSeriesValue);
       OnPropertyChanged(this, this, 16u, "");
       }
   }
@@ -588,7 +588,7 @@ public class LegendBoxBase : DraggableObject
     get { return m_colorUnitsUI; }
     set
       {
-      ChartTools.SetColor(ref m_colorUnitsUI, value, ref m_colorUnits);
+      ChartTools.SetColorAndUpdateColorRD(ref m_colorUnitsUI, value, ref m_colorUnits);
       OnPropertyChanged(this, this, 16u, "");
       }
   }
@@ -633,8 +633,8 @@ public class LegendBoxBase : DraggableObject
       m_fill.Dispose();
 
     m_fill= new Fill(this);
-    ChartTools.SetColor(ref m_fill.m_colorUI, DefaultColors.rbiqg, ref m_fill.m_color);
-    ChartTools.SetColor(ref m_fill.m_colorGradientUI, DefaultColors.rbiqh, ref m_fill.rbive);
+    ChartTools.SetColorAndUpdateColorRD(ref m_fill.m_colorUI, DefaultColors.rbiqg, ref m_fill.m_color);
+    ChartTools.SetColorAndUpdateColorRD(ref m_fill.m_colorGradientUI, DefaultColors.rbiqh, ref m_fill.rbive);
     }
   #endregion
 
@@ -660,7 +660,7 @@ public class LegendBoxBase : DraggableObject
       m_shadow.Dispose();
 
     m_shadow= new Shadow(this);
-    ChartTools.SetColor(ref m_shadow.m_colorUI, DefaultColors.rbiqi, ref m_shadow.m_color);
+    ChartTools.SetColorAndUpdateColorRD(ref m_shadow.m_colorUI, DefaultColors.rbiqi, ref m_shadow.m_color);
 
     m_shadow.m_offset.m_iX= 2;
     m_shadow.m_offset.m_iY= 2;
@@ -699,7 +699,7 @@ public class LegendBoxBase : DraggableObject
     get { return m_colorBorderUI; }
     set
       {
-      ChartTools.SetColor(ref m_colorBorderUI, value, ref m_colorBorder);
+      ChartTools.SetColorAndUpdateColorRD(ref m_colorBorderUI, value, ref m_colorBorder);
       OnPropertyChanged(this, this, 16u, "");
       }
     }
@@ -763,7 +763,7 @@ public class LegendBoxBase : DraggableObject
     get { return m_colorHighlightSeriesTitleUI; }
     set
       {
-      ChartTools.SetColor(ref m_colorHighlightSeriesTitleUI, value, ref m_colorHighlightSeriesTitle);
+      ChartTools.SetColorAndUpdateColorRD(ref m_colorHighlightSeriesTitleUI, value, ref m_colorHighlightSeriesTitle);
       OnPropertyChanged(this, this, 0u, "");
     }
   }
@@ -911,23 +911,23 @@ public class LegendBoxBase : DraggableObject
     m_horizontalScrollBar= new HorizontalScrollBar();
     m_horizontalScrollBar.m_size.Height= 8;
     m_horizontalScrollBar.m_border.m_style= BorderType.Outer;
-    ChartTools.rbimz(ref m_horizontalScrollBar.m_border.m_color1, m_colorBorder, ref m_horizontalScrollBar.m_border.m_color1UI);
-    ChartTools.rbimz(ref m_horizontalScrollBar.m_border.m_color2, m_colorBorder, ref m_horizontalScrollBar.m_border.m_color2UI);
+    ChartTools.SetColorAndUpdateColorWPF(ref m_horizontalScrollBar.m_border.m_color1, m_colorBorder, ref m_horizontalScrollBar.m_border.m_color1UI);
+    ChartTools.SetColorAndUpdateColorWPF(ref m_horizontalScrollBar.m_border.m_color2, m_colorBorder, ref m_horizontalScrollBar.m_border.m_color2UI);
     m_horizontalScrollBar.m_border.m_dWidth= 1;
     m_horizontalScrollBar.m_buttonOptions.m_buttonShape.m_dBorderWidth= 0;
     m_horizontalScrollBar.m_buttonOptions.m_buttonShape.m_enumGradientFill= GradientFillPoint.Solid;
-    ChartTools.rbimz(ref m_horizontalScrollBar.m_buttonOptions.m_buttonShape.m_color1, m_colorBorder, ref m_horizontalScrollBar.m_buttonOptions.m_buttonShape.m_color1UI);
+    ChartTools.SetColorAndUpdateColorWPF(ref m_horizontalScrollBar.m_buttonOptions.m_buttonShape.m_color1, m_colorBorder, ref m_horizontalScrollBar.m_buttonOptions.m_buttonShape.m_color1UI);
     m_horizontalScrollBar.m_buttonOptions.m_symbol.m_dWidth= 6;
     m_horizontalScrollBar.m_buttonOptions.m_symbol.m_dHeight= 6;
     m_horizontalScrollBar.m_buttonOptions.m_symbol.m_enumGradientFill= GradientFillPoint.Solid;
-    ChartTools.rbimz(ref m_horizontalScrollBar.m_buttonOptions.m_symbol.m_color1, m_fill.rbive, ref m_horizontalScrollBar.m_buttonOptions.m_symbol.m_color1UI);
+    ChartTools.SetColorAndUpdateColorWPF(ref m_horizontalScrollBar.m_buttonOptions.m_symbol.m_color1, m_fill.rbive, ref m_horizontalScrollBar.m_buttonOptions.m_symbol.m_color1UI);
     m_horizontalScrollBar.m_scrollThumbOptions.m_bAutoSize= false;
     m_horizontalScrollBar.m_scrollThumbOptions.m_buttonShape.m_dBorderWidth= 0;
     m_horizontalScrollBar.m_scrollThumbOptions.m_buttonShape.m_enumGradientFill= GradientFillPoint.Solid;
-    ChartTools.rbimz(ref m_horizontalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color1, m_colorBorder, ref m_horizontalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color1UI);
+    ChartTools.SetColorAndUpdateColorWPF(ref m_horizontalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color1, m_colorBorder, ref m_horizontalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color1UI);
     m_horizontalScrollBar.m_scrollThumbOptions.m_dHeight= 6;
     m_horizontalScrollBar.m_backgroundFill.m_enumGradientFillType= GradientFill.Solid;
-    ChartTools.rbimz(ref m_horizontalScrollBar.m_backgroundFill.m_color, ColorRD.Transparent, ref m_horizontalScrollBar.m_backgroundFill.m_colorUI);
+    ChartTools.SetColorAndUpdateColorWPF(ref m_horizontalScrollBar.m_backgroundFill.m_color, ColorRD.Transparent, ref m_horizontalScrollBar.m_backgroundFill.m_colorUI);
     // Large change is set above the range, so the thumb is hidden until content sizes update the
     // range.
     m_horizontalScrollBar.m_dLargeChange= m_horizontalScrollBar.m_dMaximum + 1;
@@ -936,23 +936,23 @@ public class LegendBoxBase : DraggableObject
     m_verticalScrollBar= new VerticalScrollBar();
     m_verticalScrollBar.m_size.Width= 8;
     m_verticalScrollBar.m_border.m_style= BorderType.Outer;
-    ChartTools.rbimz(ref m_verticalScrollBar.m_border.m_color1, m_colorBorder, ref m_verticalScrollBar.m_border.m_color1UI);
-    ChartTools.rbimz(ref m_verticalScrollBar.m_border.m_color2, m_colorBorder, ref m_verticalScrollBar.m_border.m_color2UI);
+    ChartTools.SetColorAndUpdateColorWPF(ref m_verticalScrollBar.m_border.m_color1, m_colorBorder, ref m_verticalScrollBar.m_border.m_color1UI);
+    ChartTools.SetColorAndUpdateColorWPF(ref m_verticalScrollBar.m_border.m_color2, m_colorBorder, ref m_verticalScrollBar.m_border.m_color2UI);
     m_verticalScrollBar.m_border.m_dWidth= 1;
     m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_dBorderWidth= 0;
     m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_enumGradientFill= GradientFillPoint.Solid;
-    ChartTools.rbimz(ref m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_color1, m_colorBorder, ref m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_color1UI);
+    ChartTools.SetColorAndUpdateColorWPF(ref m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_color1, m_colorBorder, ref m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_color1UI);
     m_verticalScrollBar.m_buttonOptions.m_symbol.m_dWidth= 6;
     m_verticalScrollBar.m_buttonOptions.m_symbol.m_dHeight= 6;
     m_verticalScrollBar.m_buttonOptions.m_symbol.m_enumGradientFill= GradientFillPoint.Solid;
-    ChartTools.rbimz(ref m_verticalScrollBar.m_buttonOptions.m_symbol.m_color1, m_fill.rbive, ref m_verticalScrollBar.m_buttonOptions.m_symbol.m_color1UI);
+    ChartTools.SetColorAndUpdateColorWPF(ref m_verticalScrollBar.m_buttonOptions.m_symbol.m_color1, m_fill.rbive, ref m_verticalScrollBar.m_buttonOptions.m_symbol.m_color1UI);
     m_verticalScrollBar.m_scrollThumbOptions.m_bAutoSize= false;
     m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.m_dBorderWidth= 0;
     m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.m_enumGradientFill= GradientFillPoint.Solid;
-    ChartTools.rbimz(ref m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color1, m_colorBorder, ref m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color1UI);
+    ChartTools.SetColorAndUpdateColorWPF(ref m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color1, m_colorBorder, ref m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color1UI);
     m_verticalScrollBar.m_scrollThumbOptions.m_dHeight= 6;
     m_verticalScrollBar.m_backgroundFill.m_enumGradientFillType= GradientFill.Solid;
-    ChartTools.rbimz(ref m_verticalScrollBar.m_backgroundFill.m_color, ColorRD.Transparent, ref m_verticalScrollBar.m_backgroundFill.m_colorUI);
+    ChartTools.SetColorAndUpdateColorWPF(ref m_verticalScrollBar.m_backgroundFill.m_color, ColorRD.Transparent, ref m_verticalScrollBar.m_backgroundFill.m_colorUI);
     m_verticalScrollBar.m_dLargeChange= m_verticalScrollBar.m_dMaximum + 1;
     m_verticalScrollBar.SetNewParent(this);
     }
@@ -962,19 +962,19 @@ public class LegendBoxBase : DraggableObject
     {
     if (m_horizontalScrollBar != null)
       {
-      ChartTools.rbimz(ref m_horizontalScrollBar.m_border.m_color1, m_colorBorder, ref m_horizontalScrollBar.m_border.m_color1UI);
-      ChartTools.rbimz(ref m_horizontalScrollBar.m_border.m_color2, m_colorBorder, ref m_horizontalScrollBar.m_border.m_color2UI);
-      ChartTools.rbimz(ref m_horizontalScrollBar.m_buttonOptions.m_buttonShape.m_color1, m_colorBorder, ref m_horizontalScrollBar.m_buttonOptions.m_buttonShape.m_color1UI);
-      ChartTools.rbimz(ref m_horizontalScrollBar.m_buttonOptions.m_symbol.m_color1, m_fill.rbive, ref m_horizontalScrollBar.m_buttonOptions.m_symbol.m_color1UI);
-      ChartTools.rbimz(ref m_horizontalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color1, m_colorBorder, ref m_horizontalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color1UI);
+      ChartTools.SetColorAndUpdateColorWPF(ref m_horizontalScrollBar.m_border.m_color1, m_colorBorder, ref m_horizontalScrollBar.m_border.m_color1UI);
+      ChartTools.SetColorAndUpdateColorWPF(ref m_horizontalScrollBar.m_border.m_color2, m_colorBorder, ref m_horizontalScrollBar.m_border.m_color2UI);
+      ChartTools.SetColorAndUpdateColorWPF(ref m_horizontalScrollBar.m_buttonOptions.m_buttonShape.m_color1, m_colorBorder, ref m_horizontalScrollBar.m_buttonOptions.m_buttonShape.m_color1UI);
+      ChartTools.SetColorAndUpdateColorWPF(ref m_horizontalScrollBar.m_buttonOptions.m_symbol.m_color1, m_fill.rbive, ref m_horizontalScrollBar.m_buttonOptions.m_symbol.m_color1UI);
+      ChartTools.SetColorAndUpdateColorWPF(ref m_horizontalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color1, m_colorBorder, ref m_horizontalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color1UI);
       }
     if (m_verticalScrollBar != null)
       {
-      ChartTools.rbimz(ref m_verticalScrollBar.m_border.m_color1, m_colorBorder, ref m_verticalScrollBar.m_border.m_color1UI);
-      ChartTools.rbimz(ref m_verticalScrollBar.m_border.m_color2, m_colorBorder, ref m_verticalScrollBar.m_border.m_color2UI);
-      ChartTools.rbimz(ref m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_color1, m_colorBorder, ref m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_color1UI);
-      ChartTools.rbimz(ref m_verticalScrollBar.m_buttonOptions.m_symbol.m_color1, m_fill.rbive, ref m_verticalScrollBar.m_buttonOptions.m_symbol.m_color1UI);
-      ChartTools.rbimz(ref m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color1, m_colorBorder, ref m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color1UI);
+      ChartTools.SetColorAndUpdateColorWPF(ref m_verticalScrollBar.m_border.m_color1, m_colorBorder, ref m_verticalScrollBar.m_border.m_color1UI);
+      ChartTools.SetColorAndUpdateColorWPF(ref m_verticalScrollBar.m_border.m_color2, m_colorBorder, ref m_verticalScrollBar.m_border.m_color2UI);
+      ChartTools.SetColorAndUpdateColorWPF(ref m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_color1, m_colorBorder, ref m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_color1UI);
+      ChartTools.SetColorAndUpdateColorWPF(ref m_verticalScrollBar.m_buttonOptions.m_symbol.m_color1, m_fill.rbive, ref m_verticalScrollBar.m_buttonOptions.m_symbol.m_color1UI);
+      ChartTools.SetColorAndUpdateColorWPF(ref m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color1, m_colorBorder, ref m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color1UI);
       }
     }
   #endregion
@@ -1969,7 +1969,7 @@ internal bool IsOverHorizontalScrollBar(int x, int y) {
       if (hsb.m_buttonOptions.m_symbol.m_enumShape == Shape.Bitmap)
         {
         if (hsb.m_buttonOptions.m_symbol.rbfbk < 0 || renderEngine.rbfzx(hsb.m_buttonOptions.m_symbol.rbfbk))
-            hsb.m_buttonOptions.m_symbol.rbfbk = renderEngine.rbesd(hsb.m_buttonOptions.m_symbol.rbikd, hsb.m_buttonOptions.m_symbol.m_iBitmapAlphaLevel);
+            hsb.m_buttonOptions.m_symbol.rbfbk = renderEngine.CreateTexture(hsb.m_buttonOptions.m_symbol.rbikd, hsb.m_buttonOptions.m_symbol.m_iBitmapAlphaLevel);
         }
 
       renderEngine.rbhmy(ref hsb.rbksf,
@@ -2043,27 +2043,27 @@ internal bool IsOverHorizontalScrollBar(int x, int y) {
 
     // disable marker sorting
     if (ovalButtons)
-      renderEngine.rbhnn(true);
+      renderEngine.EnableAntiAlias(true);
     renderEngine.rbhme(hsb.rbksd);
     renderEngine.rbhme(hsb.rbkse);
     if (!ovalButtons)
-      renderEngine.rbhnn(true);
+      renderEngine.EnableAntiAlias(true);
     renderEngine.rbhme(hsb.rbksf);
     renderEngine.rbhme(hsb.rbksg);
-    renderEngine.rbhnn(false);
+    renderEngine.EnableAntiAlias(false);
 
     if (drawThumb)
       {
       if (hsb.m_scrollThumbOptions.m_style == ScrollButtonStyle.Oval)
         {
-        renderEngine.rbhnn(true);
+        renderEngine.EnableAntiAlias(true);
         }
 
       renderEngine.rbhme(hsb.rbksh);
 
       if (hsb.m_scrollThumbOptions.m_style == ScrollButtonStyle.Oval)
         {
-        renderEngine.rbhnn(false);
+        renderEngine.EnableAntiAlias(false);
         }
       }
 
@@ -2244,7 +2244,7 @@ internal bool IsOverHorizontalScrollBar(int x, int y) {
       if (m_verticalScrollBar.m_buttonOptions.m_symbol.m_enumShape == Shape.Bitmap)
         {
         if (m_verticalScrollBar.m_buttonOptions.m_symbol.rbfbk < 0 || renderEngine.rbfzx(m_verticalScrollBar.m_buttonOptions.m_symbol.rbfbk))
-            m_verticalScrollBar.m_buttonOptions.m_symbol.rbfbk = renderEngine.rbesd(m_verticalScrollBar.m_buttonOptions.m_symbol.rbikd, m_verticalScrollBar.m_buttonOptions.m_symbol.m_iBitmapAlphaLevel);
+            m_verticalScrollBar.m_buttonOptions.m_symbol.rbfbk = renderEngine.CreateTexture(m_verticalScrollBar.m_buttonOptions.m_symbol.rbikd, m_verticalScrollBar.m_buttonOptions.m_symbol.m_iBitmapAlphaLevel);
         }
 
       renderEngine.rbhmy(ref m_verticalScrollBar.rbksf, 
@@ -2323,27 +2323,27 @@ internal bool IsOverHorizontalScrollBar(int x, int y) {
 
     // disable marker sorting
     if (ovalButtons)
-      renderEngine.rbhnn(true);
+      renderEngine.EnableAntiAlias(true);
     renderEngine.rbhme(m_verticalScrollBar.rbksd);
     renderEngine.rbhme(m_verticalScrollBar.rbkse);
     if (!ovalButtons)
-      renderEngine.rbhnn(true);
+      renderEngine.EnableAntiAlias(true);
     renderEngine.rbhme(m_verticalScrollBar.rbksf);
     renderEngine.rbhme(m_verticalScrollBar.rbksg);
-    renderEngine.rbhnn(false);
+    renderEngine.EnableAntiAlias(false);
 
     if (drawThumb)
       {
       if (m_verticalScrollBar.m_scrollThumbOptions.m_style == ScrollButtonStyle.Oval)
         {
-        renderEngine.rbhnn(true);
+        renderEngine.EnableAntiAlias(true);
         }
 
       renderEngine.rbhme(m_verticalScrollBar.rbksh);
 
       if (m_verticalScrollBar.m_scrollThumbOptions.m_style == ScrollButtonStyle.Oval)
         {
-        renderEngine.rbhnn(false);
+        renderEngine.EnableAntiAlias(false);
         }
       }
 

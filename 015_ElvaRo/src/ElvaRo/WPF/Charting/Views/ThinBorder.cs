@@ -24,7 +24,7 @@ namespace ElvaRo.WPF.Charting.Views
 			m_Visible = Visible;
 			// The WPF color and the render color are kept paired. SetColor writes both from the
 			// default border color.
-			ChartTools.SetColor(ref m_ColorUI, DefaultColors.BorderThin, ref m_Color);
+			ChartTools.SetColorAndUpdateColorRD(ref m_ColorUI, DefaultColors.BorderThin, ref m_Color);
 		}
 		#endregion
 
@@ -93,7 +93,7 @@ namespace ElvaRo.WPF.Charting.Views
 			}
 			set
 			{
-				ChartTools.SetColor(ref m_ColorUI, value, ref m_Color);
+				ChartTools.SetColorAndUpdateColorRD(ref m_ColorUI, value, ref m_Color);
 				OnPropertyChanged(this);
 			}
 		}

@@ -697,7 +697,7 @@ namespace ElvaRo.WPF.Charting.Views
             // A pending redraw is suppressed while BeginUpdate is active and animation requests
             // are still outstanding. It goes ahead when either counter allows it.
             if ( bMouseOnChanged && DrawingEngine.IsValid(h_oOwnerChart, false) ) {
-                bMouseOnChanged = h_oOwnerChart.m_iBeginUpdateCounter == 0 ||
+                bMouseOnChanged = h_oOwnerChart.m_iUpdateCount == 0 ||
                                 h_oOwnerChart.m_iAnimationRequestCounter <= 0;
             }
 

@@ -604,11 +604,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 
 		#region IChartNodeInt Members
 
-		void IChartNodeInt.Expired(object sender, object message, uint ui32Tag, string sComments)
+		void IChartNodeInt.OnChartObjectPropertyChanged(object sender, object message, uint ui32Tag, string sComments)
 		{
 		}
 
-		bool IChartNodeInt.RemoveNode(IChartNodeInt node)
+		bool IChartNodeInt.IsCallFromChild(IChartNodeInt node)
 		{
 			return false;
 		}

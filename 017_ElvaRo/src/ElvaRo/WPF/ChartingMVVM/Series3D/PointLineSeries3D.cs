@@ -1795,7 +1795,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
             return nPointCount;
         }
 
-        internal override PointDouble3D GetPointInternal(int indexToBreaking)
+        internal override PointDouble3D GetPoint(int indexToBreaking)
         {
             PointDouble3D p = new PointDouble3D(double.NaN, double.NaN, double.NaN);
 

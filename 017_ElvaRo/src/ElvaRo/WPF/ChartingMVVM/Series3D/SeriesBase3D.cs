@@ -277,7 +277,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
             return s.m_legendBoxObject;
         } //End public static implicit operator LegendBoxObject(SeriesBase3D s)
 
-        LegendBoxObject ILegendBoxObjectContainer.muegz()
+        LegendBoxObject ILegendBoxObjectContainer.getLegendBoxObject()
         {
             return m_legendBoxObject;
         }
@@ -878,7 +878,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
 
         #region PointDouble3D IDataCursor<PointDouble3D>.muehy(PointFloat position, DataCursor cursor, out PointFloat nearestPosition, out float distance)
 
-        PointDouble3D IDataCursor<PointDouble3D>.muehy(PointFloat position, DataCursor.DataCursor cursor,
+        PointDouble3D IDataCursor<PointDouble3D>.findNearestSourcePoint(PointFloat position, DataCursor.DataCursor cursor,
             out PointFloat nearestPosition, out float distance)
         {
             // The base series reports no nearest point: the position is NaN and the distance is

@@ -278,7 +278,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
 		[global::System.NonSerialized]
 		internal int m_iCursorAmplitudeIndex;
 
-		PointDouble3D ElvaRo.WPF.ChartingMVVM.DataCursor.IDataCursor<PointDouble3D>.muehy(ElvaRo.RenderingDefinitions.PointFloat coord, ElvaRo.WPF.ChartingMVVM.DataCursor.DataCursor cursor, out ElvaRo.RenderingDefinitions.PointFloat nearestCoord, out float distance)
+		PointDouble3D ElvaRo.WPF.ChartingMVVM.DataCursor.IDataCursor<PointDouble3D>.findNearestSourcePoint(ElvaRo.RenderingDefinitions.PointFloat coord, ElvaRo.WPF.ChartingMVVM.DataCursor.DataCursor cursor, out ElvaRo.RenderingDefinitions.PointFloat nearestCoord, out float distance)
 		{
 			// Outputs and cursor indices start as a miss (NaN point, maximum distance, index -1),
 			// so every early return reports no hit.

@@ -953,7 +953,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
             return s.mtyio;
         }
 
-        LegendBoxObject ILegendBoxObjectContainer.muegz()
+        LegendBoxObject ILegendBoxObjectContainer.getLegendBoxObject()
         {
             return this.mtyio;
         }

@@ -739,7 +739,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
         /// <summary>
         /// Used by the data cursor class.
         /// </summary>
-        PointDouble3D IDataCursor<PointDouble3D>.GetNearestLeftDataPointLocation(RenderingDefinitions.PointFloat ptScreenLocationParam, DataCursor.DataCursor cursor, out RenderingDefinitions.PointFloat ptNearestPixelLocation, out float fMouseCursorToNearestPointDistanceInPixels)
+        PointDouble3D IDataCursor<PointDouble3D>.findNearestSourcePoint(RenderingDefinitions.PointFloat ptScreenLocationParam, DataCursor.DataCursor cursor, out RenderingDefinitions.PointFloat ptNearestPixelLocation, out float fMouseCursorToNearestPointDistanceInPixels)
         {
             // The pixel location starts as NaN, and the returned data point stays NaN unless a
             // candidate is found.

@@ -1027,7 +1027,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
         #region IDataCursor
 
-        PointDouble2D IDataCursor<PointDouble2D>.muehy(PointFloat position,
+        PointDouble2D IDataCursor<PointDouble2D>.findNearestSourcePoint(PointFloat position,
                                                     DataCursor.DataCursor cursor,
                                                     out PointFloat nearestPoint,
                                                     out float distance)

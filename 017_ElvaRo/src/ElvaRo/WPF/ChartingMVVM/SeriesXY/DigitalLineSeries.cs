@@ -581,7 +581,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             return -1;
         }
 
-        double IDataReader.muejs(int sampleIndex)
+        double IDataReader.getX(int sampleIndex)
         {
             PointDouble2D point;
             if (muahq(sampleIndex, out point))
@@ -589,7 +589,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             return (double.NaN);
         }
 
-        double IDataReader.muejt(int index)
+        double IDataReader.getY(int index)
         {
             double dValue;
             if (mtzsd(index, out dValue))
@@ -597,7 +597,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             return (double.NaN);
         }
 
-        int IDataReader.muejv()
+        int IDataReader.getPointCount()
         {
             return mtrbu;
         }
@@ -1807,7 +1807,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
         #region DataCursor
 
-        PointDouble2D ElvaRo.WPF.ChartingMVVM.DataCursor.IDataCursor<PointDouble2D>.muehy(PointFloat pointPixels, ElvaRo.WPF.ChartingMVVM.DataCursor.DataCursor cursor, out PointFloat outPointPixels, out float distance)
+        PointDouble2D ElvaRo.WPF.ChartingMVVM.DataCursor.IDataCursor<PointDouble2D>.findNearestSourcePoint(PointFloat pointPixels, ElvaRo.WPF.ChartingMVVM.DataCursor.DataCursor cursor, out PointFloat outPointPixels, out float distance)
         {
             distance = float.MaxValue;
             if (m_bEnableCursorTracking == false || m_bVisible == false || muagt < 1)

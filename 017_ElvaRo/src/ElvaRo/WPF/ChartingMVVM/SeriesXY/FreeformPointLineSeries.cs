@@ -13,6 +13,9 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 	using ElvaRo.WPF.ChartingMVVM.Views.ViewXY;
 	using ElvaRo.WPF.ChartingMVVM.DataCursor;
 	using ElvaRo.RenderingDefinitions;
+	using PointDouble2D = ElvaRo.WPF.ChartingMVVM.PointDouble2D;
+	using PointFloat = ElvaRo.WPF.ChartingMVVM.PointFloat;
+	using PointInt = ElvaRo.WPF.ChartingMVVM.PointInt;
 
 	/// <summary>
 	/// Chart series of freely placed points joined by lines. It keeps either plain points or points

@@ -752,7 +752,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         /// <summary>
         /// Finds the data point nearest to the given position.
         /// </summary>
-        PointDouble2D IDataCursor<PointDouble2D>.muehy(PointFloat position, DataCursor.DataCursor cursor, out PointFloat nearestCoord, out float distance)
+        PointDouble2D IDataCursor<PointDouble2D>.findNearestSourcePoint(PointFloat position, DataCursor.DataCursor cursor, out PointFloat nearestCoord, out float distance)
         {
             // Snaps either to the nearest end point in pixels or, through muaoj, to the nearest
             // point along a segment. Both results stay NaN when no segment qualifies.

@@ -12,6 +12,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
   using ElvaRo.WPF.ChartingMVVM;
   using ElvaRo.WPF.ChartingMVVM.Axes;
   using ElvaRo.WPF.ChartingMVVM.Views.ViewXY;
+  using PointDouble2D = ElvaRo.WPF.ChartingMVVM.PointDouble2D;
 
   [Serializable]
   [Description("Lite line series. Uses arrays of points as input data: double[N,2]. Can be only used with Linear axis and DirectX11 engine.")]
@@ -564,7 +565,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
       return this.muaho(x, out _, out _);
     }
 
-    double IDataReader.muejs(Int32 index)
+    double IDataReader.getX(Int32 index)
     {
       PointDouble2D result;
       if (this.muahq(index, out result))
@@ -575,7 +576,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
       return double.NaN;
     }
 
-    double IDataReader.muejt(Int32 index)
+    double IDataReader.getY(Int32 index)
     {
       if (this.mtzsd(index, out var value))
       {
@@ -585,7 +586,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
       return double.NaN;
     }
 
-    Int32 IDataReader.muejv()
+    Int32 IDataReader.getPointCount()
     {
       return this.mtrbu;
     }

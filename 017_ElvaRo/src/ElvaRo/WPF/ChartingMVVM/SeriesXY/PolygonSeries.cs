@@ -1718,7 +1718,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         /// <param name="screenPoint">Returns the screen coordinates of the found point.</param>
         /// <param name="distance">Returns the distance to the found point.</param>
         /// <returns>Found point in axis values, NaN if not found.</returns>
-        PointDouble2D IDataCursor<PointDouble2D>.SolveNearestDataPoint(PointFloat position, DataCursor.DataCursor cursor, out PointFloat screenPoint, out float distance)
+        PointDouble2D IDataCursor<PointDouble2D>.findNearestSourcePoint(PointFloat position, DataCursor.DataCursor cursor, out PointFloat screenPoint, out float distance)
         {
             distance = float.MaxValue;
             PointFloat nearestScreenPoint = new PointFloat(float.NaN, float.NaN);

@@ -2586,7 +2586,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			return s.mtyio;
 		}
 
-		LegendBoxObject ILegendBoxObjectContainer.muegz()
+		LegendBoxObject ILegendBoxObjectContainer.getLegendBoxObject()
 		{
 			return mtyio;
 		}

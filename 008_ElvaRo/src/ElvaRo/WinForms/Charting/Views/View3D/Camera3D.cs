@@ -1803,22 +1803,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
         #endregion
 
-        protected override Freezable CreateInstanceCore()
-        {
-            return new Camera3D();
-        }
 
-        protected override void ClonePrivates(Freezable sourceFreezable)
-        {
-            base.ClonePrivates(sourceFreezable);
-            Camera3D source = sourceFreezable as Camera3D;
-            // The computed matrices are not dependency properties, so they are copied explicitly
-            // for the clone.
-            matView = source.matView;
-            relativeViewPos = source.relativeViewPos;
-            matProjection = source.matProjection;
-            matViewProjection = source.matViewProjection;
-        }
 
 
         #region Fields & Properties

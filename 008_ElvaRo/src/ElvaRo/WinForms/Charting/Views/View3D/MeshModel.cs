@@ -1765,14 +1765,6 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             return r;
         }
 
-        /// <summary>
-        /// Freezable needs this factory for cloning and freezing, and it returns a model without an
-        /// owner.
-        /// </summary>
-        protected override System.Windows.Freezable CreateInstanceCore()
-        {
-            return new MeshModel();
-        }
 
         #endregion IChartNodeInt implementation
     }

@@ -363,33 +363,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
         #region clone
 
-        /// <summary>
-        /// Make a clone of this Changeable.
-        /// </summary>
-        protected override Freezable CreateInstanceCore()
-        {
-            // Starts from a null owner and default colors. The source's values are applied to the
-            // clone after this.
-            return new OrientationArrowsOptions3D();
-        }
 
-        /// <summary>
-        /// Assigns all serializable non-DP properties of OrientationArrowsOptions3D class to clone.
-        /// </summary>
-        /// <param name="sourceFreezable"></param>
-        protected override void ClonePrivates(System.Windows.Freezable sourceFreezable)
-        {
-            // Copies the render colors and numeric field mirrors from the source into the clone.
-            base.ClonePrivates(sourceFreezable);
-            OrientationArrowsOptions3D val = sourceFreezable as OrientationArrowsOptions3D;
-            m_colorArrowX = val.m_colorArrowX;
-            m_colorArrowY = val.m_colorArrowY;
-            m_colorArrowZ = val.m_colorArrowZ;
-            m_dArrowLength = val.m_dArrowLength;
-            m_dArrowWidth = val.m_dArrowWidth;
-            m_bArrowVisible = val.m_bArrowVisible;
-            base.ClonePrivates(sourceFreezable);
-        }
 
         #endregion clone
     }

@@ -509,13 +509,6 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
         #region --- Make clone of this ---
 
-        /// <summary>
-        /// Make a clone of this Changeable.
-        /// </summary>
-        protected override Freezable CreateInstanceCore()
-        {
-            return new PointStyle3D();
-        }
 
         #endregion
     }

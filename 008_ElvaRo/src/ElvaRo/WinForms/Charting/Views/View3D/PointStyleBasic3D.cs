@@ -257,14 +257,6 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             return "";
         }
 
-        /// <summary>
-        /// Freezable cloning goes through the parameterless constructor, so the copy first gets its
-        /// own default size, rotation and material.
-        /// </summary>
-        protected override Freezable CreateInstanceCore()
-        {
-            return new PointStyleBasic3D();
-        }
 
         #endregion
 

@@ -1089,14 +1089,6 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 return (bool)GetValue(CursorTrackEnabledProperty);
             }
         }
-        /// <summary>
-        /// Polygon creator for Dependency property.
-        /// </summary>
-        /// <returns>New polygon instance.</returns>
-        protected override Freezable CreateInstanceCore()
-        {
-            return new Polygon3D();
-        }
         internal static void OnRotationChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             Polygon3D polygon = (Polygon3D)d;

@@ -321,29 +321,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
         #region clone
 
-        /// <summary>
-        /// Make a clone of this Changeable.
-        /// </summary>
-        protected override Freezable CreateInstanceCore()
-        {
-            return new UserInteractionRotateSnappingOptions();
-        }
 
-        /// <summary>
-        /// Assigns all non-DP properties.
-        /// </summary>
-        /// <param name="sourceFreezable"></param>
-        protected override void ClonePrivates(System.Windows.Freezable sourceFreezable)
-        {
-            base.ClonePrivates(sourceFreezable);
-            // The clone refers to the same owner view as the source.
-            this.m_ownerView = ((UserInteractionRotateSnappingOptions)sourceFreezable).m_ownerView;
-
-            UserInteractionRotateSnappingOptions val = sourceFreezable as UserInteractionRotateSnappingOptions;
-            m_bSnapEnabled = val.m_bSnapEnabled;
-            m_dSnapTolerance = val.m_dSnapTolerance;
-            m_eEnabledVertAngles = SnapAngles.a0;
-        }
 
         #endregion clone
     }

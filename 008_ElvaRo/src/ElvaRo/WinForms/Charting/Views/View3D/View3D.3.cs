@@ -22,6 +22,8 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
     using Annotations;
     using Axes;
   using ElvaRo.RenderingDefinitions;
+  using PointInt = ElvaRo.WinForms.Charting.PointInt;
+  using PointDouble3D = ElvaRo.WinForms.Charting.PointDouble3D;
     using Series3D;
     using SharpDX;
     using Titles;

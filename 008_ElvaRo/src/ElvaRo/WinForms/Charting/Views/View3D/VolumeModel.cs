@@ -1137,10 +1137,6 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         /// unless Freezable copies them.
         /// </summary>
         protected override
-            Freezable CreateInstanceCore()
-        {
-            return new VolumeModel(m_chart);
-        }
 
         /// <summary>
         /// Releases the resources. Internal use only.

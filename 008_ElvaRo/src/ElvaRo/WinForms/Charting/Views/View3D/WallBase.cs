@@ -2480,13 +2480,5 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             DependencyProperty.Register("Material", typeof(Material3D), typeof(WallBase),
             new PropertyMetadata(null, OnMaterialChanged));
 
-        /// <summary>
-        /// Creates a new instance of the Freezable derived class. 
-        /// </summary>
-        /// <returns>The new Freezable.</returns>
-        protected override System.Windows.Freezable CreateInstanceCore()
-        {
-            return new WallBase();
-        }
     }
 }

@@ -5,6 +5,7 @@ using ElvaRo.WinForms.Charting.TypeConverters;
 using SharpDX;
 using System.ComponentModel;
 using System.Windows.Media;
+using Color = System.Drawing.Color;
 using System.Windows;
 using System;
 

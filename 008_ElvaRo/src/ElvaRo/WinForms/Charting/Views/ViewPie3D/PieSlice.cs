@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using SharpDX;
 using System.Drawing;
+using Color = System.Drawing.Color;
 using System.Runtime.Serialization;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.RenderingEngine;

@@ -444,9 +444,9 @@ namespace ElvaRo.WPF.Charting.Views.View3D
         {
             // Runs after the serialized fields are restored. Without it, the NonSerialized ColorRD
             // fields would not reflect the saved colours.
-            m_ARGBamb = ChartTools.SetColorRD(m_ambientColorUI);
-            m_ARGBdiff = ChartTools.SetColorRD(m_diffuseColorUI);
-            m_ARGBspec = ChartTools.SetColorRD(m_specularColorUI);
+            m_ARGBamb = ChartTools.SetColorAndUpdateColorWPF(m_ambientColorUI);
+            m_ARGBdiff = ChartTools.SetColorAndUpdateColorWPF(m_diffuseColorUI);
+            m_ARGBspec = ChartTools.SetColorAndUpdateColorWPF(m_specularColorUI);
         }
 
 

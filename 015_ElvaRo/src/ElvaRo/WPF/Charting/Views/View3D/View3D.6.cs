@@ -136,7 +136,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             renderingEngine.rbhnr(tavuz.rbglp, tavvb.rbfla);
             renderingEngine.rbmko(rbmxs);
 
-            renderingEngine.rbhnn(true);
+            renderingEngine.EnableAntiAlias(true);
 
             renderingEngine.rbhnr(tavuz.rbgpc, tavvh.rbgql);
             renderingEngine.rbhnr(tavuz.rbgnu, tavvh.rbgql);

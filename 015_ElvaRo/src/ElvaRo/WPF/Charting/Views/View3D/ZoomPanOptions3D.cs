@@ -72,9 +72,9 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 			// The zoom-in and zoom-out line styles are owned by this object and both start with
 			// the zoom box frame default color.
 			m_lineStyleEdgeZoomIn = new LineStyle3DZoomBox(this);
-			ChartTools.SetColorRD(ref m_lineStyleEdgeZoomIn.m_color, DefaultColors.ColorZoomBoxFrame.ToColorRD(), ref m_lineStyleEdgeZoomIn.m_colorUI);
+			ChartTools.SetColorAndUpdateColorWPF(ref m_lineStyleEdgeZoomIn.m_color, DefaultColors.ColorZoomBoxFrame.ToColorRD(), ref m_lineStyleEdgeZoomIn.m_colorUI);
 			m_lineStyleEdgeZoomOut = new LineStyle3DZoomBox(this);
-			ChartTools.SetColorRD(ref m_lineStyleEdgeZoomOut.m_color, DefaultColors.ColorZoomBoxFrame.ToColorRD(), ref m_lineStyleEdgeZoomOut.m_colorUI);
+			ChartTools.SetColorAndUpdateColorWPF(ref m_lineStyleEdgeZoomOut.m_color, DefaultColors.ColorZoomBoxFrame.ToColorRD(), ref m_lineStyleEdgeZoomOut.m_colorUI);
 			InitRectangleZoomingThreshold();
 
 			// The WPF color is derived from the render color so the serialized UI value matches
@@ -408,7 +408,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 				if(m_colorZoomBoxUI != value)
 				{
 					// Keeps the WPF color and the render color in step.
-					ChartTools.SetColor(ref m_colorZoomBoxUI, value, ref m_colorZoomBox);
+					ChartTools.SetColorAndUpdateColorRD(ref m_colorZoomBoxUI, value, ref m_colorZoomBox);
 					mfIntPropertyChange(this, this, 0, "");
 				}
 			}

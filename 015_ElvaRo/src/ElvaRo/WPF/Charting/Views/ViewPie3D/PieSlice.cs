@@ -154,7 +154,7 @@ public class PieSlice : HighlightingItemBase, ILegendBoxObjectContainer
         }
 
         // SetColor keeps the UI colour and the renderer colour in step.
-        ChartTools.SetColor(ref m_colorPieUI, color, ref m_color);
+        ChartTools.SetColorAndUpdateColorRD(ref m_colorPieUI, color, ref m_color);
     }
 
     /// <exclude/>
@@ -537,7 +537,7 @@ public class PieSlice : HighlightingItemBase, ILegendBoxObjectContainer
         }
         set
         {
-            ChartTools.SetColor(ref m_colorPieUI, value, ref m_color);
+            ChartTools.SetColorAndUpdateColorRD(ref m_colorPieUI, value, ref m_color);
             PropertyChanged(this, this, (uint)GlobalFlags.DataReset, "");
         }
     }

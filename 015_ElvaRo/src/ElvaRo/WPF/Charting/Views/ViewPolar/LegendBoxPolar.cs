@@ -162,7 +162,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
             }
             set
             {
-                ChartTools.SetColor(ref m_colorCategoryUI, value, ref rblrq); 
+                ChartTools.SetColorAndUpdateColorRD(ref m_colorCategoryUI, value, ref rblrq); 
                 OnPropertyChanged(this, this, (uint)0, tawgm.rbqwg(44205)); 
             }
         }

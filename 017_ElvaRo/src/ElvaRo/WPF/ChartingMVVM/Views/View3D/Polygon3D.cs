@@ -7,6 +7,7 @@ using ElvaRo.RenderingEngine;
 using ElvaRo.WPF.ChartingMVVM.Axes;
 using ElvaRo.WPF.ChartingMVVM.Maps;
 using SharpDX;
+using Matrix = SharpDX.Matrix;
 
 namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 {
@@ -841,7 +842,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 
             return false;
         }
-        PointDouble3D ElvaRo.WPF.ChartingMVVM.DataCursor.IDataCursor<PointDouble3D>.muehy(ElvaRo.RenderingDefinitions.PointFloat position, ElvaRo.WPF.ChartingMVVM.DataCursor.DataCursor cursor, out ElvaRo.RenderingDefinitions.PointFloat nearestPosition, out float distanceSquared)
+        PointDouble3D ElvaRo.WPF.ChartingMVVM.DataCursor.IDataCursor<PointDouble3D>.findNearestSourcePoint(ElvaRo.RenderingDefinitions.PointFloat position, ElvaRo.WPF.ChartingMVVM.DataCursor.DataCursor cursor, out ElvaRo.RenderingDefinitions.PointFloat nearestPosition, out float distanceSquared)
         {
             nearestPosition = ElvaRo.RenderingDefinitions.PointFloat.NaN;
             distanceSquared = float.MaxValue;

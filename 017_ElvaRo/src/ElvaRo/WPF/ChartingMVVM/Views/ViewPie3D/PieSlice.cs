@@ -273,7 +273,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
             return s.m_objLegendBoxObject;
         }
 
-        LegendBoxObject ILegendBoxObjectContainer.muegz()
+        LegendBoxObject ILegendBoxObjectContainer.getLegendBoxObject()
         {
             return m_objLegendBoxObject;
         }

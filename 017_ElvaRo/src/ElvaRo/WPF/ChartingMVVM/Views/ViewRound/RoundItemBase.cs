@@ -373,7 +373,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 			// throws or yields null.
 			return s.p_lbobj;
         }
-        LegendBoxObject ILegendBoxObjectContainer.GetLegendBoxObject()
+        LegendBoxObject ILegendBoxObjectContainer.getLegendBoxObject()
 		{
 			return p_lbobj;
 		}

@@ -1,0 +1,30 @@
+// GradientFillPoint: joined from 018_ElvaRoWPFChartingMVVM/src/GradientFillPoint.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); the WinForms chart's public members take this type, the core's one is internal.
+using System.ComponentModel;
+
+namespace ElvaRo.WinForms.Charting
+{
+    /// <summary>
+    /// Gradient fill type.
+    /// </summary>
+    [Description("Gradient fill type.")]
+    public enum GradientFillPoint
+    {
+        /// <summary>
+        /// Solid fill, no gradient.
+        /// </summary>
+        [Description("Solid fill, no gradient.")]
+        Solid,
+
+        /// <summary>
+        /// Linear gradient.
+        /// </summary>
+        [Description("Linear gradient.")]
+        Linear,
+
+        /// <summary>
+        /// Gradient is shaded towards area edges like ellipse.
+        /// </summary>
+        [Description("Gradient is shaded towards area edges like ellipse.")]
+        Edge
+    }
+}
