@@ -200,7 +200,7 @@ internal class SmithGridLine
 		PointFloat endPoint = EndPoint;
 		if (Kind == tawep.rbmft)
 		{
-			AxisPoint = tawak.rbhsc(Owner.Axis.rbqhy(new PointDouble(0.0, Value)));
+			AxisPoint = tawak.rbhsc(Owner.Axis.anfgw(new PointDouble(0.0, Value)));
 			if (endPoint.IsNaN)
 			{
 				endPoint = new PointFloat(1f, 0f);

@@ -1376,10 +1376,10 @@ internal class tawae : IDisposable
             // The angle is negated because screen Y points down, so a positive angle turns
             // counter-clockwise on screen.
             angle = -ElvaRo.WPF.Charting.MathRoutines.DegreesAsRadians(angle);
-            corners[0] = ElvaRo.WPF.Charting.MathRoutines.rbgwc(new ElvaRo.RenderingDefinitions.PointFloat(left, top), angle);
-            corners[1] = ElvaRo.WPF.Charting.MathRoutines.rbgwc(new ElvaRo.RenderingDefinitions.PointFloat(right, top), angle);
-            corners[2] = ElvaRo.WPF.Charting.MathRoutines.rbgwc(new ElvaRo.RenderingDefinitions.PointFloat(right, bottom), angle);
-            corners[3] = ElvaRo.WPF.Charting.MathRoutines.rbgwc(new ElvaRo.RenderingDefinitions.PointFloat(left, bottom), angle);
+            corners[0] = ElvaRo.WPF.Charting.MathRoutines.Rotate(new ElvaRo.RenderingDefinitions.PointFloat(left, top), angle);
+            corners[1] = ElvaRo.WPF.Charting.MathRoutines.Rotate(new ElvaRo.RenderingDefinitions.PointFloat(right, top), angle);
+            corners[2] = ElvaRo.WPF.Charting.MathRoutines.Rotate(new ElvaRo.RenderingDefinitions.PointFloat(right, bottom), angle);
+            corners[3] = ElvaRo.WPF.Charting.MathRoutines.Rotate(new ElvaRo.RenderingDefinitions.PointFloat(left, bottom), angle);
             float centerX = rect.Left + rect.Width / 2f;
             float centerY = rect.Top + rect.Height / 2f;
             for (int i = 0; i < 4; i++)
@@ -3117,7 +3117,7 @@ internal class tawae : IDisposable
             ElvaRo.RenderingDefinitions.PointFloat tip = new ElvaRo.RenderingDefinitions.PointFloat(points[0].X, points[0].Y);
             ElvaRo.RenderingDefinitions.PointFloat next = new ElvaRo.RenderingDefinitions.PointFloat(points[1].X, points[1].Y);
             ElvaRo.RenderingDefinitions.PointFloat shortened;
-            if (ElvaRo.WPF.Charting.ChartTools.rbiej(tip, next, arrowLength, out shortened))
+            if (ElvaRo.WPF.Charting.ChartTools.SolvePointBetweenPoints(tip, next, arrowLength, out shortened))
             {
                 lineStart = shortened;
                 ElvaRo.RenderingDefinitions.PointFloat[] arrowShape = new ElvaRo.RenderingDefinitions.PointFloat[3];
@@ -3236,7 +3236,7 @@ internal class tawae : IDisposable
             ElvaRo.RenderingDefinitions.PointFloat tip = new ElvaRo.RenderingDefinitions.PointFloat(points[count - 1].X, points[count - 1].Y);
             ElvaRo.RenderingDefinitions.PointFloat previous = new ElvaRo.RenderingDefinitions.PointFloat(points[count - 2].X, points[count - 2].Y);
             ElvaRo.RenderingDefinitions.PointFloat shortened;
-            if (ElvaRo.WPF.Charting.ChartTools.rbiej(tip, previous, arrowLength, out shortened))
+            if (ElvaRo.WPF.Charting.ChartTools.SolvePointBetweenPoints(tip, previous, arrowLength, out shortened))
             {
                 lineEnd = new ElvaRo.RenderingDefinitions.PointFloat(shortened.X, shortened.Y);
                 ElvaRo.WPF.Charting.PointFloat[] arrowShape = new ElvaRo.WPF.Charting.PointFloat[3];
@@ -3631,7 +3631,7 @@ internal class tawae : IDisposable
         corners[3].Y = -halfHeight;
         for (int i = 0; i < cornerCount; i++)
         {
-            corners[i] = ElvaRo.WPF.Charting.MathRoutines.rbgwc(corners[i], -shapeStyle.m_dAngle);
+            corners[i] = ElvaRo.WPF.Charting.MathRoutines.Rotate(corners[i], -shapeStyle.m_dAngle);
         }
         if (shapeStyle.m_enumGradientFill == ElvaRo.WPF.Charting.GradientFillPoint.Linear
             || shapeStyle.m_enumGradientFill == default(ElvaRo.WPF.Charting.GradientFillPoint)
@@ -4032,8 +4032,8 @@ internal class tawae : IDisposable
                     ElvaRo.WPF.Charting.PointDouble2D[] seriesPoints = new ElvaRo.WPF.Charting.PointDouble2D[pointCount];
                     for (int k = 0; k < pointCount; k++)
                     {
-                        seriesPoints[k].m_X = pointData[series][k, 0];
-                        seriesPoints[k].m_Y = pointData[series][k, 1];
+                        seriesPoints[k].X = pointData[series][k, 0];
+                        seriesPoints[k].Y = pointData[series][k, 1];
                     }
                     rbhnv(seriesInfo, segmentInfo, container, seriesCount, series, linePrimitive, seriesPoints);
                 }
@@ -4052,8 +4052,8 @@ internal class tawae : IDisposable
                         }
                         for (int k = 0; k < pointBlocks[series][block].GetLength(0); k++)
                         {
-                            seriesPoints[pointIndex].m_X = pointBlocks[series][block][k, 0];
-                            seriesPoints[pointIndex].m_Y = pointBlocks[series][block][k, 1];
+                            seriesPoints[pointIndex].X = pointBlocks[series][block][k, 0];
+                            seriesPoints[pointIndex].Y = pointBlocks[series][block][k, 1];
                             pointIndex++;
                         }
                         block++;

@@ -459,7 +459,7 @@ internal class taweo
         // to its docked spot.
         if (legendBoxXY.rbkpi == ElvaRo.WPF.Charting.UserInteractiveObject.InteractionState.Drag)
         {
-            legendBoxXY.rbmpf(ElvaRo.WPF.Charting.LegendBoxPosition.Manual);
+            legendBoxXY.SetPositionValue(ElvaRo.WPF.Charting.LegendBoxPosition.Manual);
         }
         else if (legendBoxXY.m_bAllowMouseResize && legendBoxXY.rbkpi == ElvaRo.WPF.Charting.UserInteractiveObject.InteractionState.Resize && legendBoxXY.m_bAutoSize)
         {
@@ -725,7 +725,7 @@ internal class taweo
         {
             axisY = ((view.m_listYAxes != null) ? view.m_listYAxes[0] : null);
         }
-        axisX.rbqjt(x, out double xValue, false);
+        axisX.CoordToValuePx(x, out double xValue, false);
         axisY.rbqjt((float)y, out double yValue);
         // The top-left corner is also stored in axis values.
         legendBoxXY.rbkqc = new ElvaRo.WPF.Charting.PointDouble2D(xValue, yValue);
@@ -2211,7 +2211,7 @@ internal class taweo
             {
                 ElvaRo.WPF.Charting.Series3D.SurfaceSeries3DBase surfaceSeries3DBase = scaleItem as ElvaRo.WPF.Charting.Series3D.SurfaceSeries3DBase;
                 ElvaRo.WPF.Charting.Axes.AxisBase axis = surfaceSeries3DBase.rbmov;
-                text = axis.rbqdp(value, axis.m_strLabelsTimeFormat, axis.m_strLabelsNumberFormat, out bool _);
+                text = axis.FormatAxisValue(value, axis.m_strLabelsTimeFormat, axis.m_strLabelsNumberFormat, out bool _);
             }
             else
             {
@@ -2284,7 +2284,7 @@ internal class taweo
     {
         if (legendBox.rbkpi == ElvaRo.WPF.Charting.UserInteractiveObject.InteractionState.Drag)
         {
-            legendBox.rbmpf(ElvaRo.WPF.Charting.LegendBoxPosition.Manual);
+            legendBox.SetPositionValue(ElvaRo.WPF.Charting.LegendBoxPosition.Manual);
         }
         else if (legendBox.m_bAllowMouseResize && legendBox.rbkpi == ElvaRo.WPF.Charting.UserInteractiveObject.InteractionState.Resize && legendBox.m_bAutoSize)
         {
@@ -2394,7 +2394,7 @@ internal class taweo
                     int marginHeight = height + 8;
                     // The view's margin is widened by the box size plus 8 px before the dock
                     // position is computed, so the position uses the new margin.
-                    viewBase.rblpb(marginWidth, marginHeight, legendBox);
+                    viewBase.AssignNewTopMargin(marginWidth, marginHeight, legendBox);
                 }
                 ElvaRo.WPF.Charting.PointInt position = rbllw(legendBox.m_position, legendBox.rbiko as ElvaRo.WPF.Charting.Views.ViewBase, legendBox.m_offset.m_iX, legendBox.m_offset.m_iY, 0, legendBox.m_shadow, width, height, chart.rbixd, chart.rbixc);
                 x = position.X;
@@ -2430,7 +2430,7 @@ internal class taweo
             {
                 int marginWidth = width + 8;
                 int marginHeight = height + 8;
-                viewBase.rblpb(marginWidth, marginHeight, legendBox);
+                viewBase.AssignNewTopMargin(marginWidth, marginHeight, legendBox);
             }
             ElvaRo.WPF.Charting.PointInt position = rbllw(legendBox.m_position, legendBox.rbiko as ElvaRo.WPF.Charting.Views.ViewBase, legendBox.m_offset.m_iX, legendBox.m_offset.m_iY, 0, legendBox.m_shadow, width, height, chart.rbixd, chart.rbixc);
             x = position.X;

@@ -12,6 +12,7 @@ using System.Threading.Tasks;
 using System.Windows.Media.Imaging;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.RenderingEngine;
+using BitmapAntialiasOptions = ElvaRo.WPF.BindableCharting.BitmapAntialiasOptions;
 using PixelFormat = System.Drawing.Imaging.PixelFormat;
 using Color = System.Windows.Media.Color;
 

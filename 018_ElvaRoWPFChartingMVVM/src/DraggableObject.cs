@@ -1,4 +1,5 @@
 // DraggableObject: joined from 016_ElvaRo/src/WPF/BindableCharting/DraggableObject.cs (the 016_ElvaRo flavour's copy); 017 and 018 hold none.
+// Adapted to this flavour: namespace ElvaRo.WPF.ChartingMVVM, and the base-class members under the names that 017/018 use (angla, anglq).
 using System;
 using System.Runtime.Serialization;
 using System.Windows;
@@ -163,9 +164,9 @@ namespace ElvaRo.WPF.ChartingMVVM
 		    m_pointMouseMoveValuePosition = new SeriesXY.PointDouble2D(double.NaN, double.NaN);
 		}
 
-        internal override bool InteractiveDeviceStateChanged(UserInteractiveDeviceEventArgs eventArgs, UserInteractiveDeviceEventType eventType, PositionOverStatus overStatus, bool dontAllowCursorChange, bool isOutsideGraphArea, bool isCursorInsideResizingMargin)
+        internal override bool anglq(UserInteractiveDeviceEventArgs eventArgs, UserInteractiveDeviceEventType eventType, PositionOverStatus overStatus, bool dontAllowCursorChange, bool isOutsideGraphArea, bool isCursorInsideResizingMargin)
         {
-		    bool bNeedsRedraw = base.InteractiveDeviceStateChanged(eventArgs, eventType, overStatus, dontAllowCursorChange, isOutsideGraphArea, isCursorInsideResizingMargin);
+		    bool bNeedsRedraw = base.anglq(eventArgs, eventType, overStatus, dontAllowCursorChange, isOutsideGraphArea, isCursorInsideResizingMargin);
 
             // Begin dragging?
             if (m_interactionState == InteractionState.Selecting && eventType == UserInteractiveDeviceEventType.Moved)

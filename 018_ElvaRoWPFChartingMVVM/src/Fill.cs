@@ -1,4 +1,5 @@
 // Fill: joined from 015_ElvaRo/src/ElvaRo/WPF/Charting/Fill.cs (the 015_ElvaRo flavour's copy); 017 and 018 hold none.
+// Adapted to this flavour: namespace ElvaRo.WPF.ChartingMVVM, and the base-class members under the names that 017/018 use (anglb).
 // Fill: joined from 016_ElvaRo/src/WPF/BindableCharting/Fill.cs (the 016_ElvaRo flavour's copy); 015 and 023 hold none.
 // Joined from 015_ElvaRo/src/ElvaRo/WPF/Charting/Fill.cs (this flavour holds no copy), adapted to ElvaRo.WPF.ChartingMVVM.
 // Fill: joined from 008_ElvaRo/src/ElvaRo/WinForms/Charting/Fill.cs (the 008_ElvaRo flavour's copy); 015 and 023 hold none.

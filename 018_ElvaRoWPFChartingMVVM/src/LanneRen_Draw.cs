@@ -6,6 +6,7 @@ using ElvaRo.RenderingDefinitions;
 using ElvaRo.WPF.ChartingMVVM.Axes;
 using ElvaRo.WPF.ChartingMVVM.Maps;
 using ElvaRo.WPF.ChartingMVVM.Views;
+using BitmapAntialiasOptions = ElvaRo.WPF.BindableCharting.BitmapAntialiasOptions;
 using KeyEventArgs = System.Windows.Input.KeyEventArgs;
 
 namespace ElvaRo.WPF.ChartingMVVM

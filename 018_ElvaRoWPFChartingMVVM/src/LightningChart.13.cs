@@ -9,7 +9,6 @@ namespace ElvaRo.WPF.ChartingMVVM {
     using ElvaRo.WPF.ChartingMVVM.Maps;
     using ElvaRo.WPF.ChartingMVVM.SeriesXY;
     using ElvaRo.WPF.ChartingMVVM.Views;
-    using ElvaRo.WPF.ChartingMVVM.Views.View2D;
     using ElvaRo.WPF.ChartingMVVM.Views.ViewXY;
 
     public sealed partial class LightningChart : ContentControl, IWeakEventListener, IChartNode, IChartNodeInt, IDisposable, System.Windows.Markup.IComponentConnector {

@@ -7,6 +7,7 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using ElvaRo.WPF.ChartingMVVM.Views.ViewRound;
+using BitmapAntialiasOptions = ElvaRo.WPF.BindableCharting.BitmapAntialiasOptions;
 
 namespace ElvaRo.WPF.ChartingMVVM
 {

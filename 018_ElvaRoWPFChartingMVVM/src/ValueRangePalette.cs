@@ -1,4 +1,5 @@
 // ValueRangePalette: joined from 016_ElvaRo/src/WPF/BindableCharting/ValueRangePalette.cs (the 016_ElvaRo flavour's copy); 017 and 018 hold none.
+// Adapted to this flavour: namespace ElvaRo.WPF.ChartingMVVM, and the base-class members under the names that 017/018 use (angla, anglb).
 // Joined from 015_ElvaRo/src/ElvaRo/WPF/Charting/ValueRangePalette.cs (this flavour holds no copy), adapted to ElvaRo.WPF.ChartingMVVM.
 using System;
 using System.ComponentModel;

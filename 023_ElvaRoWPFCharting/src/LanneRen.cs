@@ -612,7 +612,7 @@ namespace ElvaRo.WPF.Charting
             // the resize timer.
             if (this.m_renderOptions != null && this.m_renderOptions.m_bUpdateOnResize)
             {
-                DpiHelper.rjqzm();
+                global::ElvaRo.WPF.BindableCharting.DpiHelper.rjqzm();
                 this.FreeDrawData(false);
                 this.ApplySize(width, height, true);
                 // The repaint and invalidate happen only when rjper is rjqit or rjqiu. In any
@@ -722,8 +722,8 @@ namespace ElvaRo.WPF.Charting
             // axis.
             if (convertToPixels)
             {
-                double num = DpiHelper.DipToPx(width, false);
-                height = DpiHelper.DipToPx(height, true);
+                double num = global::ElvaRo.WPF.BindableCharting.DpiHelper.DipToPx(width, false);
+                height = global::ElvaRo.WPF.BindableCharting.DpiHelper.DipToPx(height, true);
                 width = num;
             }
             // The cast truncates. For example, 100.7 px is stored as 100.
@@ -754,8 +754,8 @@ namespace ElvaRo.WPF.Charting
             this.rjpcm = height;
             if (convertToPixels)
             {
-                double num = DpiHelper.DipToPx(width, false);
-                height = DpiHelper.DipToPx(height, true);
+                double num = global::ElvaRo.WPF.BindableCharting.DpiHelper.DipToPx(width, false);
+                height = global::ElvaRo.WPF.BindableCharting.DpiHelper.DipToPx(height, true);
                 width = num;
             }
             this.rjpcf = (int)width;
@@ -979,7 +979,7 @@ namespace ElvaRo.WPF.Charting
             double actualHeight = base.ActualHeight;
             // The current actual size is applied before the views are reset. The full free then
             // drops every cached resource, including those kept by resize frees.
-            this.rjpnn(actualWidth, actualHeight);
+            this.HandleSizeChange(actualWidth, actualHeight);
             if (this.m_viewXY != null)
             {
                 this.m_viewXY.rjsis();

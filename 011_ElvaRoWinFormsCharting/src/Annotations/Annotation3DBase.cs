@@ -298,12 +298,12 @@ namespace ElvaRo.WinForms.Charting.Annotations
 
         #region override
 
-        internal override PointFloat getLocationRenderCoordinatesGeneric(double vWidthDest, double vHeightDest, int zOrderType = 0)
+        internal override PointFloat ywnjw(double vWidthDest, double vHeightDest, int zOrderType = 0)
         {
             PointFloat ptRst = new PointFloat();
             return ptRst;
         }
-        internal override PointFloat getTargetRenderCoordinatesGeneric(double vWidthDest, double vHeightDest, int zOrderType = 0)
+        internal override PointFloat ywnjv(double vWidthDest, double vHeightDest, int zOrderType = 0)
         {
             PointFloat ptRst = new PointFloat();
             return ptRst;
@@ -389,7 +389,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
             return szFloatTot;
         }
 
-        internal override void HandleTargetChangeBefore(ref bool vCancelRendering)
+        internal override void ywnjx(ref bool vCancelRendering)
         {
             if (targetChangedByUserEvent != null)
             {
@@ -404,7 +404,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
             }
         }
 
-        internal override void HandleTargetChangeAfter(ref bool vCancelRendering)
+        internal override void ywnjy(ref bool vCancelRendering)
         {
         }
 

@@ -179,7 +179,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
 			return Changed | m_pnTargetAxisValues.ChangeParentChartNode(this);
 		}
 
-		internal override PointFloat GetTargetAbsoluteLocationOnScreenByValues(double dTargetX, double dTargetY, int iFirstPointSearchIndex=0)
+		internal override PointFloat ywnjv(double dTargetX, double dTargetY, int iFirstPointSearchIndex=0)
 		{
 			PointFloat absLoc = new PointFloat();
 
@@ -206,7 +206,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
 			return absLoc;
 		}
 
-		internal override PointFloat GetLocationAbsoluteLocationOnScreenByValues(double dTargetX, double dTargetY, int iFirstPointSearchIndex=0)
+		internal override PointFloat ywnjw(double dTargetX, double dTargetY, int iFirstPointSearchIndex=0)
 		{
 			PointFloat absLoc = new PointFloat();
 
@@ -379,7 +379,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
 		/// <summary>
 		/// Raises the TargetChangedByUser event.
 		/// </summary>
-		internal override void InvokeTargetChangedByUser(ref bool vTestCancel)
+		internal override void ywnjx(ref bool vTestCancel)
 		{
 			if (this.TargetChangedByUser != null) 
 			{
@@ -398,7 +398,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
 		/// <summary>
 		/// Raises the LocationAxisValuesChangedByUser event.
 		/// </summary>
-		internal override void InvokeLocationAxisValuesChangedByUser(ref bool vTestCancel)
+		internal override void ywnjy(ref bool vTestCancel)
 		{
 			if(this.LocationAxisValuesChangedByUser != null) 
 			{

@@ -1613,11 +1613,11 @@ namespace ElvaRo.WinForms.Charting.Axes
                                     int temp = 0;
                                     if (barOptions.m_enumStacking == BarsStacking.SideBySide)
                                     {
-                                        temp = axis.nvktv.ghbgp + (axis.nvktv.ghbgl.Count - 1) * barOptions.m_iBarSpacing;
+                                        temp = axis.nvktv.LastIndex + (axis.nvktv.Values.Count - 1) * barOptions.m_iBarSpacing;
                                     }
                                     else
                                     {
-                                        temp = axis.nvktv.ghbgp;
+                                        temp = axis.nvktv.LastIndex;
                                     }
                                     if (temp > leftExtent)
                                     {
@@ -1629,11 +1629,11 @@ namespace ElvaRo.WinForms.Charting.Axes
                                     int temp = 0;
                                     if (barOptions.m_enumStacking == BarsStacking.SideBySide)
                                     {
-                                        temp = axis.nvktw.ghbgp + (axis.nvktw.ghbgl.Count - 1) * barOptions.m_iBarSpacing;
+                                        temp = axis.nvktw.LastIndex + (axis.nvktw.Values.Count - 1) * barOptions.m_iBarSpacing;
                                     }
                                     else
                                     {
-                                        temp = axis.nvktw.ghbgp;
+                                        temp = axis.nvktw.LastIndex;
                                     }
                                     if (temp > rightExtent)
                                     {

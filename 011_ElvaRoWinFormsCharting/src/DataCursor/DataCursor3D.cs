@@ -136,7 +136,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
         /// Falls back to white for any other node type, and for a mesh model with no vertexing that
         /// is not drawn as wireframe.
         /// </summary>
-        internal override ElvaRo.RenderingDefinitions.ColorRD GetColorFromNode(ChartNode n)
+        internal override ElvaRo.RenderingDefinitions.ColorRD IndicatorDefinition(ChartNode n)
         {
             ElvaRo.RenderingDefinitions.ColorRD retVal = ElvaRo.RenderingDefinitions.ColorRD.White;
 
@@ -172,7 +172,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
             return retVal;
         }
 
-        internal override ElvaRo.RenderingDefinitions.ColorRD GetNodeCursorRingColor(ChartNode n)
+        internal override ElvaRo.RenderingDefinitions.ColorRD ForeColorDefinition(ChartNode n)
         {
             ElvaRo.RenderingDefinitions.ColorRD retVal = ElvaRo.RenderingDefinitions.ColorRD.Black;
 

@@ -606,14 +606,14 @@ namespace ElvaRo.WinForms.Charting.DataCursor
             return pointsVector2;
         }
 
-        internal override ColorRD QLineColor(ChartNode chartNode)
+        internal override ColorRD IndicatorDefinition(ChartNode chartNode)
         {
             // This assumes the node is a PointLineSeriesSmith; any other node makes the cast
             // return null, and the member access then throws.
             return (chartNode as PointLineSeriesSmith).m_lineStyle.m_color;
         }
 
-        internal override ColorRD QTitleColor(ChartNode chartNode)
+        internal override ColorRD ForeColorDefinition(ChartNode chartNode)
         {
             return (chartNode as PointLineSeriesSmith).m_title.m_color;
         }

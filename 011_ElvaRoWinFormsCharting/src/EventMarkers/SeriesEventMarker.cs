@@ -278,7 +278,7 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
         /// <summary>
         /// Without a symbol the size is 0 by 0.
         /// </summary>
-        internal override float ycjur()
+        internal override float GetShapeWidth()
         {
 			if(m_symbol != null)
 			{
@@ -287,7 +287,7 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
 			return 0;
         }
 
-        internal override float ycjus()
+        internal override float GetShapeHeight()
         {
             if (m_symbol != null)
             {

@@ -1,4 +1,5 @@
 // AxisPolarBase: joined from 016_ElvaRo/src/WPF/BindableCharting/Axes/AxisPolarBase.cs (the 016_ElvaRo flavour's copy); 017 and 018 hold none.
+// Adapted to this flavour: namespace ElvaRo.WPF.ChartingMVVM, and the base-class members under the names that 017/018 use (angla, anglb, anglq).
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -1730,7 +1731,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 		/// <summary>
 		/// Mouse device has moved
 		/// </summary>
-		internal override bool InteractiveDeviceStateChanged(UserInteractiveDeviceEventArgs eventArgs,
+		internal override bool anglq(UserInteractiveDeviceEventArgs eventArgs,
 			UserInteractiveDeviceEventType eventType, PositionOverStatus overStatus, bool dontAllowCursorChange,
 			bool bIsOutsideGraphArea, bool isCursorInsideResizingMargin)
 		{
@@ -1740,7 +1741,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			}
 
 			// Primary attempt
-			base.InteractiveDeviceStateChanged(eventArgs, eventType, overStatus, true, bIsOutsideGraphArea, isCursorInsideResizingMargin);
+			base.anglq(eventArgs, eventType, overStatus, true, bIsOutsideGraphArea, isCursorInsideResizingMargin);
 
 			// Secondary attempt
 			m_prevMouseOverState = m_mouseOverState;

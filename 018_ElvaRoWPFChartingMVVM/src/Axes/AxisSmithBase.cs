@@ -567,7 +567,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
         /// <summary>
         /// MOUSE INTERACTION HANDLER
         /// </summary>
-        internal override bool anglq(UserInteractiveDeviceEventArgs e, UserInteractiveDeviceEventType enumEventType, tasnj mp, bool bLeftMouseButtonPressed, bool bOutside, bool bAxis)
+        internal override bool anglq(UserInteractiveDeviceEventArgs e, UserInteractiveDeviceEventType enumEventType, global::ElvaRo.Common.InternalEnums.PositionOverStatus mp, bool bLeftMouseButtonPressed, bool bOutside, bool bAxis)
         {
             // A hidden axis ignores all mouse input and reports no change.
             if (m_bVisible == false)

@@ -12,12 +12,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
             // Removed axes keep their resources for up to 1024 frames.
             m_framesToRetainAfterRemove = 1024;
         }
-        internal override void CloseThisAxis(object sender, NotifyCollectionChangedEventArgs e)
+        internal override void OnCollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
             // Read the owning view before the base call, so the layout can still be refreshed once
             // the axis is closed.
             var viewXY = m_owner.Target as ViewXY;
-            base.CloseThisAxis(sender, e);
+            base.OnCollectionChanged(sender, e);
             viewXY.UpdateViewLayout();
         }
     }

@@ -495,7 +495,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
             amyql = 1024u;
         }
 
-        internal override void angll(object sender, System.Collections.Specialized.NotifyCollectionChangedEventArgs e)
+        internal override void OnCollectionChanged(object sender, System.Collections.Specialized.NotifyCollectionChangedEventArgs e)
         {
             AxisX dXAxis = amyqj.Target as AxisX;
             // Only additions are checked; removals and resets pass through.
@@ -510,7 +510,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
                     throw new Exception(global::tastd.anfys(95230));
             }
 
-            base.angll(sender, e);
+            base.OnCollectionChanged(sender, e);
         }
     }
 }

@@ -448,7 +448,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
             // floor-drawing passes call this with false.
             if (fullSetup)
             {
-                List<global::taskd> pointsForFloor = LanneRen.amxrn(m_view);
+                List<global::taskd> pointsForFloor = LightningChart.amxrn(m_view);
                 engine.angee(pointsForFloor, m_view.m_camera.anbdn);
             }
 
@@ -623,7 +623,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
         /// <param name="engine"></param>
         /// <param name="mousePoint"></param>
         /// <param name="update"></param>
-        internal override PointFloat angno(RenderingEngine.IRenderingEngine engine, PointFloat mousePoint, bool update)
+        internal override PointFloat TrackPosition(RenderingEngine.IRenderingEngine engine, PointFloat mousePoint, bool update)
         {
             if (m_cursorData == null)
             {

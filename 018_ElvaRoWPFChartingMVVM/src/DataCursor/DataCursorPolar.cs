@@ -334,7 +334,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
         }
 
 
-        internal override PointFloat OnMouseMove(IRenderingEngine renderingEngine, PointFloat mousePoint, bool sendPulse)
+        internal override PointFloat TrackPosition(IRenderingEngine renderingEngine, PointFloat mousePoint, bool sendPulse)
         {
             // m_polarResult can be null after ReleaseData.
             if (m_polarResult == null)

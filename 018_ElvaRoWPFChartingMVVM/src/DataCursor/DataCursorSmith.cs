@@ -394,7 +394,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
 			sA.CreateLines(polGetDistAxis.m_dValue, AxisSmith.SegmentState.Normal, m_Configure.m_ImgLineStyle, new HookedLines("S11", 12), (ColorRD)System.Windows.Media.Color.FromArgb((byte)255, (byte)255, (byte)255, (byte)255), panelRect, radius, out m_drawDataImgLine, out labelDataXXX, ref subTickKXXX, out labelLocKXXX);
 		}
 
-		internal override PointFloat ProcessNewMousePosition(IRenderingEngine renderingEngine, PointFloat mouseLocation, bool bForceUIUpdate)
+		internal override PointFloat TrackPosition(IRenderingEngine renderingEngine, PointFloat mouseLocation, bool bForceUIUpdate)
 		{
 			if(m_mouseEventState==null)
 			{
@@ -408,7 +408,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
 
 			// The result table is notified before the search so it can refresh for this mouse
 			// move.
-			m_results.ProcessNewMousePosition();
+			m_results.TrackPosition();
 
 			foreach (PointLineSeriesSmith series in m_Seriesittp)
 			{

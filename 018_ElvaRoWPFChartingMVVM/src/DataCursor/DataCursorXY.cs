@@ -225,7 +225,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
     /// Finds the closest tracking point over all series that allow cursor tracking, fills the
     /// result tables and draws the cursor. Returns NaN coordinates when nothing matched.
     /// </summary>
-    internal override PointFloat TrackPoint(IRenderingEngine engine, PointFloat cursorPoint, bool mouseMove)
+    internal override PointFloat TrackPosition(IRenderingEngine engine, PointFloat cursorPoint, bool mouseMove)
     {
         // pdb may have been released by FreeFrameMemory, so it is recreated on demand.
         if (pdb == null) {

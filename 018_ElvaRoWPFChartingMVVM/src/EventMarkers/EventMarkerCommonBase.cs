@@ -440,7 +440,7 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
 			return (anekp.X <= x && x <= anekp.Right && anekp.Y <= y && y <= anekp.Bottom) || (anekq.X <= x && x <= anekq.Right && anekq.Y <= y && y <= anekq.Bottom);
 		}
 
-		internal override bool anglq(UserInteractiveDeviceEventArgs args, UserInteractiveDeviceEventType eventType, tasnj objectType, bool firstFlag, bool secondFlag, bool thirdFlag)
+		internal override bool anglq(UserInteractiveDeviceEventArgs args, UserInteractiveDeviceEventType eventType, global::ElvaRo.Common.InternalEnums.PositionOverStatus objectType, bool firstFlag, bool secondFlag, bool thirdFlag)
 		{
 			// Hidden or non-interactive markers ignore every device event.
 			if (!m_bVisible || !m_bUserInteraction)
@@ -448,7 +448,7 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
 				return false;
 			}
 			// The object type passed in is replaced, so the base always sees the marker type.
-			return base.anglq(args, eventType, tasnj.amwkd, firstFlag, secondFlag, thirdFlag);
+			return base.anglq(args, eventType, global::ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, firstFlag, secondFlag, thirdFlag);
 		}
 
 		protected override void SetItemDragStartPosition()

@@ -429,7 +429,7 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
     /// <summary>
     ///Indicates if this event marker is over the given position.
     /// </summary>
-    internal override bool anglq(UserInteractiveDeviceEventArgs eventArgs, UserInteractiveDeviceEventType eventType, tasnj interaction, bool flagA, bool flagB, bool flagC)
+    internal override bool anglq(UserInteractiveDeviceEventArgs eventArgs, UserInteractiveDeviceEventType eventType, global::ElvaRo.Common.InternalEnums.PositionOverStatus interaction, bool flagA, bool flagB, bool flagC)
     {
       // These are the position values before the drag step. They are compared against later to
       // decide whether PositionChanged must be raised.

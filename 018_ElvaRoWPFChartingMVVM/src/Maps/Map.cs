@@ -1,4 +1,5 @@
 // Map: joined from 023_ElvaRoWPFCharting/src/Maps/Map.cs (the 023_ElvaRoWPFCharting flavour's copy); 017 and 018 hold none.
+// Adapted to this flavour: namespace ElvaRo.WPF.ChartingMVVM, and the base-class members under the names that 017/018 use (angla, anglb).
 namespace ElvaRo.WPF.ChartingMVVM.Maps
 {
 	using ElvaRo.WPF.ChartingMVVM.Axes;

@@ -1,4 +1,5 @@
 // MapItemTitle: joined from 023_ElvaRoWPFCharting/src/Maps/MapItemTitle.cs (the 023_ElvaRoWPFCharting flavour's copy); 017 and 018 hold none.
+// Adapted to this flavour: namespace ElvaRo.WPF.ChartingMVVM.
 using System;
 using System.ComponentModel;
 using ElvaRo.WPF.ChartingMVVM.TypeConverters;

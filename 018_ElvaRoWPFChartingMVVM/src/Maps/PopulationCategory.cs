@@ -1,4 +1,5 @@
 // PopulationCategory: joined from 023_ElvaRoWPFCharting/src/Maps/PopulationCategory.cs (the 023_ElvaRoWPFCharting flavour's copy); 017 and 018 hold none.
+// Adapted to this flavour: namespace ElvaRo.WPF.ChartingMVVM, and the base-class members under the names that 017/018 use (anglb).
 using System.ComponentModel;
 using System.Runtime.Serialization;
 using ElvaRo.WPF.ChartingMVVM.TypeConverters;

@@ -216,7 +216,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
             ClearStencil();
 
             //
-            LanneRen lanneRen = null;
+            LightningChart lanneRen = null;
             Map map = null;
 
             if (m_intensityStencil != null && m_intensityStencil.m_parentSeries != null && ChartHelper.IsChartValid(m_intensityStencil.m_parentSeries.m_lanneRen, false))

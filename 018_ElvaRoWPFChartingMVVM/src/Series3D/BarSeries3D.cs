@@ -704,7 +704,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
             return "";
         }
 
-        internal override bool anbjh(UserInteractiveDeviceEventArgs args, UserInteractiveDeviceEventType eventType, SharpDX.Ray ray, global::tasnj state)
+        internal override bool anbjh(UserInteractiveDeviceEventArgs args, UserInteractiveDeviceEventType eventType, SharpDX.Ray ray, global::ElvaRo.Common.InternalEnums.PositionOverStatus state)
         {
             return base.anbjh(args, eventType, ray, state);
         }

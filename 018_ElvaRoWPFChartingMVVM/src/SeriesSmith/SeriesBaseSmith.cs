@@ -61,7 +61,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesSmith
             return bEvents;
         }
 
-        internal override void PrivGetMinMax(double value2DUNDAngle = 0)
+        internal override void updateValue(double value2DUNDAngle = 0)
         {
             #region Requirement verification
             // Without an axis or styles nothing can be projected or drawn, so the earlier render

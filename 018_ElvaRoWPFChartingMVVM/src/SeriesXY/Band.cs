@@ -1,4 +1,5 @@
 // Band: joined from 016_ElvaRo/src/WPF/BindableCharting/SeriesXY/Band.cs (the 016_ElvaRo flavour's copy); 017 and 018 hold none.
+// Adapted to this flavour: namespace ElvaRo.WPF.ChartingMVVM, and the base-class members under the names that 017/018 use (anglb, anglq).
 using System;
 using System.ComponentModel;
 using System.Runtime.Serialization;
@@ -657,7 +658,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             return OverBorderStatus.None;
         }
 
-        internal override bool InteractiveDeviceStateChanged(UserInteractiveDeviceEventArgs eventArgs,
+        internal override bool anglq(UserInteractiveDeviceEventArgs eventArgs,
             UserInteractiveDeviceEventType eventType, PositionOverStatus positionOverStatus,
             bool dontAllowCursorChange, bool isOutsideGraphArea, bool isCursorInsideResizingMargin)
         {
@@ -673,7 +674,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 return false;
             }
 
-            bool bStateChanged = base.InteractiveDeviceStateChanged(eventArgs, eventType, positionOverStatus,
+            bool bStateChanged = base.anglq(eventArgs, eventType, positionOverStatus,
                 dontAllowCursorChange, isOutsideGraphArea, isCursorInsideResizingMargin);
 
             // The band keeps the event when the state falls back to Idle, so no other object

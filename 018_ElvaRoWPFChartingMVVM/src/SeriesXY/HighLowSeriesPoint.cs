@@ -1,4 +1,5 @@
 // HighLowSeriesPoint: joined from 016_ElvaRo/src/WPF/BindableCharting/SeriesXY/HighLowSeriesPoint.cs (the 016_ElvaRo flavour's copy); 017 and 018 hold none.
+// Adapted to this flavour: namespace ElvaRo.WPF.ChartingMVVM.
 using System.Windows;
 using System.Windows.Media;
 
@@ -136,10 +137,10 @@ DependencyProperty.Register("PointColor", typeof(Color), typeof(HighLowSeriesPoi
                 32u;
         }
 
-        internal override void Collection_CollectionChanged(object sender, System.Collections.Specialized.NotifyCollectionChangedEventArgs e)
+        internal override void OnCollectionChanged(object sender, System.Collections.Specialized.NotifyCollectionChangedEventArgs e)
         {
             (m_ownerWeakReference.Target as HighLowSeries).m_iActualPointCount = Count;
-            base.Collection_CollectionChanged(sender, e);
+            base.OnCollectionChanged(sender, e);
         }
 
         public void RemoveAllBefore(double xValue)

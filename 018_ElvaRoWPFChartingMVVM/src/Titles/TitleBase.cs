@@ -1,4 +1,5 @@
 // TitleBase: joined from 015_ElvaRo/src/ElvaRo/WPF/Charting/Titles/TitleBase.cs (the 015_ElvaRo flavour's copy); 017 and 018 hold none.
+// Adapted to this flavour: namespace ElvaRo.WPF.ChartingMVVM, and the base-class members under the names that 017/018 use (anglb).
 // TitleBase: joined from 016_ElvaRo/src/WPF/BindableCharting/Titles/TitleBase.cs (the 016_ElvaRo flavour's copy); 015 and 023 hold none.
 // Joined from 015_ElvaRo/src/ElvaRo/WPF/Charting/Titles/TitleBase.cs (this flavour holds no copy), adapted to ElvaRo.WPF.ChartingMVVM.
 // TitleBase: joined from 011_ElvaRoWinFormsCharting/src/Titles/TitleBase.cs (the 011_ElvaRoWinFormsCharting flavour's copy); 015 and 023 hold none.

@@ -1,4 +1,5 @@
 // ViewBase: joined from 016_ElvaRo/src/WPF/BindableCharting/Views/ViewBase.cs (the 016_ElvaRo flavour's copy); 017 and 018 hold none.
+// Adapted to this flavour: namespace ElvaRo.WPF.ChartingMVVM, and the base-class members under the names that 017/018 use (angla, anglq).
 using System;
 using System.Collections.Generic;
 using ElvaRo.WPF.ChartingMVVM.Views;
@@ -391,7 +392,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
             return (dataCursor != null && dataCursor.m_bVisible && !dataCursor.m_bRealtimeTracking && dataCursor.m_bCursorPointFound);
           
         }
-        internal virtual bool InteractiveDeviceStateChanged(
+        internal virtual bool anglq(
             UserInteractiveDeviceEventArgs eventArguments,
             UserInteractiveDeviceEventType eventType, LightningChart chart)
         {
@@ -1276,7 +1277,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                 {
                     if (list[i].m_bUserInteraction)
                     {
-                        list[i].InteractiveDeviceStateChanged(
+                        list[i].anglq(
                             eventArguments, eventType, PositionOverStatus.Unknown,
                             true, bIsOutsideGraphArea, false);
 
@@ -1307,7 +1308,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
 
             if (legendBox.m_horizontalScrollBar != null && legendBox.m_horizontalScrollBar.m_bUserInteraction)
             {
-                legendBox.m_horizontalScrollBar.InteractiveDeviceStateChanged(
+                legendBox.m_horizontalScrollBar.anglq(
                         eventArguments, eventType, PositionOverStatus.Unknown,
                         true, bIsOutsideGraphArea, false);
 
@@ -1334,7 +1335,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
             {
                 if (legendBox.m_verticalScrollBar.m_bUserInteraction)
                 {
-                    legendBox.m_verticalScrollBar.InteractiveDeviceStateChanged(
+                    legendBox.m_verticalScrollBar.anglq(
                             eventArguments, eventType, PositionOverStatus.Unknown,
                             true, bIsOutsideGraphArea, false);
 
@@ -1376,7 +1377,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                 {
                     if (list[i].m_bUserInteraction)
                     {
-                        list[i].InteractiveDeviceStateChanged(
+                        list[i].anglq(
                             eventArguments, eventType, PositionOverStatus.Unknown,
                             true, bIsOutsideGraphArea, false);
 
@@ -1436,7 +1437,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                 bIsOutsideGraphArea = false;
             }
 
-            item.InteractiveDeviceStateChanged(
+            item.anglq(
                 eventArguments, UserInteractiveDeviceEventType.Moved,
                 PositionOverStatus.Unknown, true, bIsOutsideGraphArea, false);
 
@@ -1507,7 +1508,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                 bIsOutsideGraphArea = false;
             }
 
-            item.InteractiveDeviceStateChanged(eventArguments,
+            item.anglq(eventArguments,
                 UserInteractiveDeviceEventType.ButtonDown, PositionOverStatus.Unknown,
                 true, bIsOutsideGraphArea, false);
 
@@ -1635,7 +1636,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
             // bExit is set when the hovered item receives the release.
             bExit |= this.m_mousedObject.Item == item;
 
-            if (item.InteractiveDeviceStateChanged(eventArguments, eventType, PositionOverStatus.Unknown, false, bIsOutsideGraphArea, false))
+            if (item.anglq(eventArguments, eventType, PositionOverStatus.Unknown, false, bIsOutsideGraphArea, false))
             {
                 // Only the first item that accepts the release keeps its state. Later ones are set
                 // idle.

@@ -1,4 +1,5 @@
 // ZoomPanOptionsBase: joined from 015_ElvaRo/src/ElvaRo/WPF/Charting/Views/ZoomPanOptionsBase.cs (the 015_ElvaRo flavour's copy); 017 and 018 hold none.
+// Adapted to this flavour: namespace ElvaRo.WPF.ChartingMVVM, and the base-class members under the names that 017/018 use (anglb).
 using System;
 using System.Windows;
 

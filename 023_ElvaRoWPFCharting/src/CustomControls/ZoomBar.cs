@@ -2119,8 +2119,8 @@ namespace ElvaRo.WPF.Charting.CustomControls
 				for (int j = 0; j < m_chart.ViewXY.LiteLineSeries[i].PointCount; j++)
 				{
 					var point = m_chart.ViewXY.LiteLineSeries[i].GetPointAtIndex(j);
-					data[j, 1] = point.m_Y;
-					data[j, 0] = point.m_X;
+					data[j, 1] = point.Y;
+					data[j, 0] = point.X;
 				}
 				series.AddPoints(data, false);
 				m_zoomChart.ViewXY.LiteLineSeries.Add(series);
@@ -2153,8 +2153,8 @@ namespace ElvaRo.WPF.Charting.CustomControls
 				for (int j = 0; j < m_chart.ViewXY.LiteFreeformLineSeries[i].PointCount; j++)
 				{
 					var point = m_chart.ViewXY.LiteFreeformLineSeries[i].GetPointAtIndex(j);
-					data[j, 1] = point.m_Y;
-					data[j, 0] = point.m_X;
+					data[j, 1] = point.Y;
+					data[j, 0] = point.X;
 				}
 				series.AddPoints(data, false);
 				m_zoomChart.ViewXY.LiteFreeformLineSeries.Add(series);

@@ -363,21 +363,21 @@ namespace ElvaRo.WPF.Charting.FileIO
                         for (int i = 0; i < PointItems[layer].Length; i++)
                         {
                             PointItem point = PointItems[layer][i];
-                            if (point.Position.m_X < m_longitudeMin)
+                            if (point.Position.X < m_longitudeMin)
                             {
-                                m_longitudeMin = (float)point.Position.m_X;
+                                m_longitudeMin = (float)point.Position.X;
                             }
-                            if (point.Position.m_Y < m_latitudeMin)
+                            if (point.Position.Y < m_latitudeMin)
                             {
-                                m_latitudeMin = (float)point.Position.m_Y;
+                                m_latitudeMin = (float)point.Position.Y;
                             }
-                            if (m_longitudeMax < point.Position.m_X)
+                            if (m_longitudeMax < point.Position.X)
                             {
-                                m_longitudeMax = (float)point.Position.m_X;
+                                m_longitudeMax = (float)point.Position.X;
                             }
-                            if (m_latitudeMax < point.Position.m_Y)
+                            if (m_latitudeMax < point.Position.Y)
                             {
-                                m_latitudeMax = (float)point.Position.m_Y;
+                                m_latitudeMax = (float)point.Position.Y;
                             }
                         }
                     }
@@ -903,12 +903,12 @@ namespace ElvaRo.WPF.Charting.FileIO
                     int last;
                     if (LayerOffsets != null)
                     {
-                        if (LayerOffsets[layerIndex].m_X != 0d || LayerOffsets[layerIndex].m_Y != 0d)
+                        if (LayerOffsets[layerIndex].X != 0d || LayerOffsets[layerIndex].Y != 0d)
                         {
                             // The longitude offset depends on the latitude y, so it is computed
                             // from the unshifted y before y itself is shifted.
-                            double offsetX = ChartTools.ConvertLongitudeOffset(LayerOffsets[layerIndex].m_X, y);
-                            double offsetY = ChartTools.ConvertLatitudeOffset(LayerOffsets[layerIndex].m_Y);
+                            double offsetX = ChartTools.ConvertLongitudeOffset(LayerOffsets[layerIndex].X, y);
+                            double offsetY = ChartTools.ConvertLatitudeOffset(LayerOffsets[layerIndex].Y);
                             x += offsetX;
                             y += offsetY;
                         }
@@ -922,17 +922,17 @@ namespace ElvaRo.WPF.Charting.FileIO
                         y = ReadDouble();
                         if (LayerOffsets != null)
                         {
-                            if (LayerOffsets[layerIndex].m_X != 0d || LayerOffsets[layerIndex].m_Y != 0d)
+                            if (LayerOffsets[layerIndex].X != 0d || LayerOffsets[layerIndex].Y != 0d)
                             {
-                                double offsetX = ChartTools.ConvertLongitudeOffset(LayerOffsets[layerIndex].m_X, y);
-                                double offsetY = ChartTools.ConvertLatitudeOffset(LayerOffsets[layerIndex].m_Y);
+                                double offsetX = ChartTools.ConvertLongitudeOffset(LayerOffsets[layerIndex].X, y);
+                                double offsetY = ChartTools.ConvertLatitudeOffset(LayerOffsets[layerIndex].Y);
                                 x += offsetX;
                                 y += offsetY;
                             }
                         }
                         // Consecutive duplicate points are dropped, so last counts only distinct
                         // points and the array is trimmed afterwards.
-                        if (x != points[last].m_X || y != points[last].m_Y)
+                        if (x != points[last].X || y != points[last].Y)
                         {
                             points[++last] = new PointDouble2D(x, y);
                         }
@@ -982,10 +982,10 @@ namespace ElvaRo.WPF.Charting.FileIO
                 float y = (float)ReadDouble();
                 if (LayerOffsets != null)
                 {
-                    if (LayerOffsets[layerIndex].m_X != 0d || LayerOffsets[layerIndex].m_Y != 0d)
+                    if (LayerOffsets[layerIndex].X != 0d || LayerOffsets[layerIndex].Y != 0d)
                     {
-                        x += (float)ChartTools.ConvertLongitudeOffset(LayerOffsets[layerIndex].m_X, y);
-                        y += (float)ChartTools.ConvertLatitudeOffset(LayerOffsets[layerIndex].m_Y);
+                        x += (float)ChartTools.ConvertLongitudeOffset(LayerOffsets[layerIndex].X, y);
+                        y += (float)ChartTools.ConvertLatitudeOffset(LayerOffsets[layerIndex].Y);
                     }
                 }
                 points.Add(new PointItem(x, y));
@@ -1072,17 +1072,17 @@ namespace ElvaRo.WPF.Charting.FileIO
                 if (partLength > 0)
                 {
                     PointDouble2D point = new PointDouble2D();
-                    point.m_X = ReadDouble();
-                    point.m_Y = ReadDouble();
+                    point.X = ReadDouble();
+                    point.Y = ReadDouble();
                     PointDouble2D[] points;
                     int last;
                     if (LayerOffsets != null)
                     {
-                        if (LayerOffsets[layerIndex].m_X != 0d || LayerOffsets[layerIndex].m_Y != 0d)
+                        if (LayerOffsets[layerIndex].X != 0d || LayerOffsets[layerIndex].Y != 0d)
                         {
-                            double offsetX = ChartTools.ConvertLongitudeOffset(LayerOffsets[layerIndex].m_X, point.m_Y);
-                            double offsetY = ChartTools.ConvertLatitudeOffset(LayerOffsets[layerIndex].m_Y);
-                            point = new PointDouble2D(point.m_X + offsetX, point.m_Y + offsetY);
+                            double offsetX = ChartTools.ConvertLongitudeOffset(LayerOffsets[layerIndex].X, point.Y);
+                            double offsetY = ChartTools.ConvertLatitudeOffset(LayerOffsets[layerIndex].Y);
+                            point = new PointDouble2D(point.X + offsetX, point.Y + offsetY);
                         }
                     }
                     points = new PointDouble2D[partLength];
@@ -1094,18 +1094,18 @@ namespace ElvaRo.WPF.Charting.FileIO
                     for (int i = 1; i < partLength; i++)
                     {
                         point = new PointDouble2D();
-                        point.m_X = ReadDouble();
-                        point.m_Y = ReadDouble();
+                        point.X = ReadDouble();
+                        point.Y = ReadDouble();
                         if (LayerOffsets != null)
                         {
-                            if (LayerOffsets[layerIndex].m_X != 0d || LayerOffsets[layerIndex].m_Y != 0d)
+                            if (LayerOffsets[layerIndex].X != 0d || LayerOffsets[layerIndex].Y != 0d)
                             {
-                                double offsetX = ChartTools.ConvertLongitudeOffset(LayerOffsets[layerIndex].m_X, point.m_Y);
-                                double offsetY = ChartTools.ConvertLatitudeOffset(LayerOffsets[layerIndex].m_Y);
-                                point = new PointDouble2D(point.m_X + offsetX, point.m_Y + offsetY);
+                                double offsetX = ChartTools.ConvertLongitudeOffset(LayerOffsets[layerIndex].X, point.Y);
+                                double offsetY = ChartTools.ConvertLatitudeOffset(LayerOffsets[layerIndex].Y);
+                                point = new PointDouble2D(point.X + offsetX, point.Y + offsetY);
                             }
                         }
-                        if (point.m_X != points[last].m_X || point.m_Y != points[last].m_Y)
+                        if (point.X != points[last].X || point.Y != points[last].Y)
                         {
                             points[++last] = point;
                         }
@@ -1370,12 +1370,12 @@ namespace ElvaRo.WPF.Charting.FileIO
         {
             // An empty polygon array would index polygon[-1] through previous and throw.
             int count = polygon.Length;
-            double y = point.m_Y;
-            double x = point.m_X;
+            double y = point.Y;
+            double x = point.X;
             bool inside = false;
             int previous = count - 1;
             double minDistance = double.MaxValue;
-            PointFloat pointF = new PointFloat((float)point.m_X, (float)point.m_Y);
+            PointFloat pointF = new PointFloat((float)point.X, (float)point.Y);
             int nearestIndex = 0;
             PointFloat nearest;
             int current = 0;
@@ -1383,13 +1383,13 @@ namespace ElvaRo.WPF.Charting.FileIO
             {
                 // Even-odd ray casting: each edge that straddles the point's y and lies to its
                 // right of x flips the inside flag.
-                if (polygon[current].m_Y > y != polygon[previous].m_Y > y && x < (polygon[previous].m_X - polygon[current].m_X) * (y - polygon[current].m_Y) / (polygon[previous].m_Y - polygon[current].m_Y) + polygon[current].m_X)
+                if (polygon[current].Y > y != polygon[previous].Y > y && x < (polygon[previous].X - polygon[current].X) * (y - polygon[current].Y) / (polygon[previous].Y - polygon[current].Y) + polygon[current].X)
                 {
                     inside = !inside;
                 }
                 // The nearest vertex is tracked along the way for the proximity rule below.
-                double dx = pointF.X - polygon[current].m_X;
-                double dy = pointF.Y - polygon[current].m_Y;
+                double dx = pointF.X - polygon[current].X;
+                double dy = pointF.Y - polygon[current].Y;
                 double distance = dx * dx + dy * dy;
                 if (distance < minDistance)
                 {
@@ -1398,7 +1398,7 @@ namespace ElvaRo.WPF.Charting.FileIO
                 }
                 previous = current++;
             }
-            nearest = new PointFloat((float)polygon[nearestIndex].m_X, (float)polygon[nearestIndex].m_Y);
+            nearest = new PointFloat((float)polygon[nearestIndex].X, (float)polygon[nearestIndex].Y);
             minDistance = ChartTools.CalculateMapDistance(pointF, nearest);
             // A point less than 2 map-distance units from any vertex counts as inside even when
             // the ray test says outside, so points on or near a border are kept.
@@ -1415,7 +1415,7 @@ namespace ElvaRo.WPF.Charting.FileIO
         /// </summary>
         private static bool IsPointInBounds(double[] bounds, PointDouble2D point)
         {
-            return bounds[0] <= point.m_X && point.m_X <= bounds[2] && bounds[1] <= point.m_Y && point.m_Y <= bounds[3];
+            return bounds[0] <= point.X && point.X <= bounds[2] && bounds[1] <= point.Y && point.Y <= bounds[3];
         }
 
         public override string ToString()
@@ -1461,8 +1461,8 @@ namespace ElvaRo.WPF.Charting.FileIO
 
             public PointItem(float x, float y)
             {
-                Position.m_X = x;
-                Position.m_Y = y;
+                Position.X = x;
+                Position.Y = y;
             }
         }
 

@@ -1093,7 +1093,7 @@ namespace ElvaRo.WPF.Charting.Maps
 			// The shapefile is converted once here only to validate it and learn the configuration
 			// file. The real conversion runs again when the import is applied.
 			MapConverter converter = new MapConverter(true);
-			MapConverter.ConversionResult result = converter.rjvbq(shpFilename, targetLayerIndex);
+			MapConverter.ConversionResult result = converter.ConvertWithUserInterface(shpFilename, targetLayerIndex);
 			if(result != MapConverter.ConversionResult.OK) 
 				return result;
 
@@ -1218,7 +1218,7 @@ namespace ElvaRo.WPF.Charting.Maps
             }
 
 			MapConverter converter = new MapConverter(true);
-			MapConverter.ConversionResult result = converter.rjvbq(shpFilename, targetLayerIndex);
+			MapConverter.ConversionResult result = converter.ConvertWithUserInterface(shpFilename, targetLayerIndex);
 			if(result != MapConverter.ConversionResult.OK) 
 			{
 				return result;
@@ -1284,7 +1284,7 @@ namespace ElvaRo.WPF.Charting.Maps
 			MapConverter.ConversionResult result = MapConverter.ConversionResult.OK;
 			// With no configuration file, the converter derives one from the shapefile. Otherwise
 			// the given attribute configuration drives the conversion.
-			if(configFile == null) result = converter.rjvbq(fileName, layerIndex);
+			if(configFile == null) result = converter.ConvertWithUserInterface(fileName, layerIndex);
 			else
 			{
 				converter.ConvertFromFile(fileName, configFile);
@@ -1304,7 +1304,7 @@ namespace ElvaRo.WPF.Charting.Maps
 				reader.Dispose();
 				return MapConverter.ConversionResult.FileVersionNotSupported;
 			}
-			m_header.rjusy(reader);
+			m_header.readHeader(reader);
 			using(MemoryStream data = new MemoryStream(ReadCompressedData(reader, true)))
 			{
 				// Each import keeps its own minimum-width table. Imported line widths are not
@@ -1381,7 +1381,7 @@ namespace ElvaRo.WPF.Charting.Maps
 			MapConverter converter = new MapConverter(true);
 			
 			MapConverter.ConversionResult result = MapConverter.ConversionResult.OK;
-			if(configFile == null) result = converter.rjvbq(fileName, layerIndex);
+			if(configFile == null) result = converter.ConvertWithUserInterface(fileName, layerIndex);
 			else
 			{
 				converter.ConvertFromFile(fileName, configFile);
@@ -1399,7 +1399,7 @@ namespace ElvaRo.WPF.Charting.Maps
 				reader.Dispose();
 				return MapConverter.ConversionResult.FileVersionNotSupported;
 			}
-			m_header.rjusy(reader);
+			m_header.readHeader(reader);
 			using(MemoryStream data = new MemoryStream(ReadCompressedData(reader, true)))
 			{
 				Dictionary<MapLayer.LayerType, float> minLineWidths = new Dictionary<MapLayer.LayerType, float>();
@@ -1457,7 +1457,7 @@ namespace ElvaRo.WPF.Charting.Maps
 				reader.Dispose();
 				return;
 			}
-			m_header.rjusy(reader);
+			m_header.readHeader(reader);
 			// With loadLayers false only the header is read, for example to fill in the
 			// description. The layer data is left undecoded.
 			if(!loadLayers) 
@@ -1531,7 +1531,7 @@ namespace ElvaRo.WPF.Charting.Maps
 							if(reader != null)
 							{
 								reader.ReadInt32();
-								header.rjusy(reader);
+								header.readHeader(reader);
 								reader.Dispose();
 							}
 						}
@@ -1645,7 +1645,7 @@ namespace ElvaRo.WPF.Charting.Maps
 				for(int index = 0; index < count; index++)
 				{
 					City city = new City(pointLayer, m_iMapItemId++);
-					city.rjusy(reader);
+					city.Read(reader);
 					cities[index] = city;
 				}
 				pointLayer.m_aMapItems = cities;
@@ -1659,7 +1659,7 @@ namespace ElvaRo.WPF.Charting.Maps
 				for(int index = 0; index < count; index++)
 				{
 					Line line = new Line(lineLayer, layerType, m_iMapItemId++);
-					line.rjusy(reader);
+					line.rbolm(reader);
 					lines[index] = line;
 					
 					// The running minimum is taken only over line layers.
@@ -1676,7 +1676,7 @@ namespace ElvaRo.WPF.Charting.Maps
 				for(int index = 0; index < count; index++)
 				{
 					Region region = new Region(regionLayer, layerType, m_iMapItemId++);
-					region.rjusy(reader);
+					region.rbolm(reader);
 					regions[index] = region;
 				}
 				regionLayer.m_aMapItems = regions;

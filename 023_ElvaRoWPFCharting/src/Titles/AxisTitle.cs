@@ -75,7 +75,7 @@ namespace ElvaRo.WPF.Charting.Titles
             // The rendering color is rebuilt from the serialized UI color, because only the UI
             // value is guaranteed to come back from the stream.
             m_actualDistance = 10;
-            m_color = ColorConversions.ToColorRD(m_colorUI);
+            m_color = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(m_colorUI);
         }
 
         /// <summary>

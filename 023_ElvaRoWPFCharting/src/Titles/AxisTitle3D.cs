@@ -119,7 +119,7 @@ namespace ElvaRo.WPF.Charting.Titles
                 // (50, 10).
                 float tempCenterPointX = (m_rectangle.Left + m_rectangle.Right) / 2.0f;
                 float tempCenterPointY = (m_rectangle.Top + m_rectangle.Bottom) / 2.0f;
-                PointFloat relativeRotatedCoords = MathRoutines.RotatePoint(
+                PointFloat relativeRotatedCoords = MathRoutines.Rotate(
                             new PointFloat(x - tempCenterPointX, y - tempCenterPointY),
                                 MathRoutines.DegreesAsRadians(m_rotationAngle));
                 // Casting to int truncates the rotated point, which can move it by up to one pixel

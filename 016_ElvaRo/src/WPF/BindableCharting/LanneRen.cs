@@ -277,7 +277,7 @@ namespace ElvaRo.WPF.BindableCharting
                         // are linked to the view before they continue scaling.
                         axisX.SetSubNodeOwners(m_viewXY);
                     }
-                    if (axisX.m_bVisible && axisX.m_scalingContinuation != ElvaRo.WPF.BindableCharting.Views.ViewXY.Internal.Scaling.ScalingContinuation.None)
+                    if (axisX.m_bVisible && axisX.m_scalingContinuation != ElvaRo.WPF.BindableCharting.Axes.AxisXYBase.ScalingContinuationEnum.None)
                     {
                         axisX.ScaleContinuation();
                     }
@@ -294,7 +294,7 @@ namespace ElvaRo.WPF.BindableCharting
                     {
                         axisY.SetSubNodeOwners(m_viewXY);
                     }
-                    if (axisY.m_bVisible && axisY.m_scalingContinuation != ElvaRo.WPF.BindableCharting.Views.ViewXY.Internal.Scaling.ScalingContinuation.None)
+                    if (axisY.m_bVisible && axisY.m_scalingContinuation != ElvaRo.WPF.BindableCharting.Axes.AxisXYBase.ScalingContinuationEnum.None)
                     {
                         axisY.ScaleContinuation();
                     }

@@ -1,4 +1,5 @@
 // MeshModel: joined from 016_ElvaRo/src/WPF/BindableCharting/Views/View3D/MeshModel.cs (the 016_ElvaRo flavour's copy); 017 and 018 hold none.
+// Adapted to this flavour: namespace ElvaRo.WPF.ChartingMVVM, and the base-class members under the names that 017/018 use (angla, anglb, anglq).
 namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 {
     using System;
@@ -1563,7 +1564,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             // The ray is stored, so the parameterless IsPositionOver overload can test the same
             // ray later.
             this.m_pickRay = pickRay;
-            bool result = InteractiveDeviceStateChanged(eventArgs, eventType, mouseOverStatus, true, false, false);
+            bool result = anglq(eventArgs, eventType, mouseOverStatus, true, false, false);
             // TriangleTraced fires only on pointer moves while the pointer is over the model and
             // the model is idle-over or selected. The hit data comes from the last IsPositionOver
             // call.

@@ -18,11 +18,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 
 		/// <summary>Delegate for DimensionsChanged event</summary>
 		[Description("Delegate for DimensionsChanged event")]
-		public delegate void DimensionsChangedHandler(double newWidth, double newHeight, double newDepth, View3D view, LanneRen chart);
+		public delegate void DimensionsChangedHandler(double newWidth, double newHeight, double newDepth, View3D view, LightningChart chart);
 
 		/// <summary>Delegate for CameraViewChanged event.</summary>
 		[Description("Delegate for CameraViewChanged event.")]
-		public delegate void CameraViewChangedHandler(Camera3D newCameraViewPoint, View3D view, LanneRen chart);
+		public delegate void CameraViewChangedHandler(Camera3D newCameraViewPoint, View3D view, LightningChart chart);
 
 		#endregion
 	}

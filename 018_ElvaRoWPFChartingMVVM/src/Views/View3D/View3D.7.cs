@@ -26,7 +26,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         /// volume models, axis titles, walls, and rectangles.
         /// </summary>
         protected override bool UserInteractiveDeviceMoved(UserInteractiveDeviceEventArgs eventArguments,
-            UserInteractiveDeviceEventType eventType, LanneRen chart)
+            UserInteractiveDeviceEventType eventType, LightningChart chart)
         {
             if (chart == null || m_surface == null)
             {
@@ -493,7 +493,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         /// configured), then to the base class when no object is current, and then to the current
         /// object.
         /// </summary>
-        public override bool WheelScrolled(UserInteractiveDeviceEventArgs eventArguments, LanneRen chart)
+        public override bool WheelScrolled(UserInteractiveDeviceEventArgs eventArguments, LightningChart chart)
         {
             if (chart == null)
             {
@@ -1054,9 +1054,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 
         #region Mouse Rotate, Pan
 
-        internal override void PrepareUIDeviceActionForRotatePan(int x, int y, UserInteractiveDeviceButtonAction3D cameraAction)
+        internal override void StartPanZoom(int x, int y, UserInteractiveDeviceButtonAction3D cameraAction)
         {
-            base.PrepareUIDeviceActionForRotatePan(x, y, cameraAction);
+            base.StartPanZoom(x, y, cameraAction);
             // The switch reads m_CameraActionOnScreen after the base call has run. It records the
             // starting range of the two primary axes that span the pan plane, as A and B.
             switch (m_CameraActionOnScreen)

@@ -19,7 +19,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         /// <summary>
         /// Sets UI element location on 3D axes
         /// </summary>
-        internal override void UI3DMouseMove(SharpDX.Vector3 diffVector, int currentX, int currentY)
+        internal override void PanCamera(SharpDX.Vector3 diffVector, int currentX, int currentY)
         {
             anbmg = LineType.None;
 

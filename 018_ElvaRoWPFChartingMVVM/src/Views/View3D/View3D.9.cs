@@ -22,10 +22,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 		/// created first so that callers always get a usable object. If the chart is not a
 		/// LanneRen, the data is returned with only its initial values and no series are measured.
 		/// </summary>
-		internal LegendBoxSizeData m_dLegendBox3DMarginSize5(float fDpiScale, LanneRen.RenderContext currencyCtrl)
+		internal LegendBoxSizeData m_dLegendBox3DMarginSize5(float fDpiScale, LightningChart.RenderContext currencyCtrl)
 		{
 			LegendBoxSizeData legendBoxSizeData = new LegendBoxSizeData(this.m_legendBox3D, currencyCtrl, fDpiScale);
-			LanneRen chart = this.m_chart5 as LanneRen;
+			LightningChart chart = this.m_chart5 as LightningChart;
 			if (chart == null)
 				return legendBoxSizeData;
 			List<SeriesBase3D> listSeries3D = this.GetAll3DSeries();
@@ -231,7 +231,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 								// The scale width is reset before each series, so fTempScaleWidth2
 								// ends up holding the value from the last visible series only.
 								fTempScaleWidth2 = (int)legendBoxSizeData.iUnitValueColumnSpan;
-								LanneRen.CalcSeriesMarginSize(legendBoxMarginSizeMethodAbstract, currencyCtrl, legendBoxSizeData.bDrawLineAndBarColor, ref fTempScaleWidth2, ref iMaxTitleWidth, ref iMaxTitleHeight, ref iMaxTitleWidthRows, ref iLargestLineWidth, ref iLargestLineHeight, ref legendBoxIdealRowCount, ref iMarkingHeight, series3D, ref bounds);
+								LightningChart.CalcSeriesMarginSize(legendBoxMarginSizeMethodAbstract, currencyCtrl, legendBoxSizeData.bDrawLineAndBarColor, ref fTempScaleWidth2, ref iMaxTitleWidth, ref iMaxTitleHeight, ref iMaxTitleWidthRows, ref iLargestLineWidth, ref iLargestLineHeight, ref legendBoxIdealRowCount, ref iMarkingHeight, series3D, ref bounds);
 							}
 						}
 						// The row height used later is the larger of that scale width and the
@@ -283,7 +283,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 								fTempScaleWidth2 = (int)legendBoxSizeData.iUnitValueColumnSpan;
 								// The same variable is passed twice here, so both ref outputs
 								// write into legendBoxIdealRowCount.
-								LanneRen.CalcSeriesMarginSize(legendBoxMarginSizeMethodAbstract, currencyCtrl, legendBoxSizeData.bDrawLineAndBarColor, ref fTempScaleWidth2, ref iMaxTitleWidth, ref iMaxTitleHeight, ref iMaxTitleWidthRows, ref iLargestLineWidth, ref iLargestLineHeight, ref legendBoxIdealRowCount, ref legendBoxIdealRowCount, series3D, ref bounds);
+								LightningChart.CalcSeriesMarginSize(legendBoxMarginSizeMethodAbstract, currencyCtrl, legendBoxSizeData.bDrawLineAndBarColor, ref fTempScaleWidth2, ref iMaxTitleWidth, ref iMaxTitleHeight, ref iMaxTitleWidthRows, ref iLargestLineWidth, ref iLargestLineHeight, ref legendBoxIdealRowCount, ref legendBoxIdealRowCount, series3D, ref bounds);
 
 								// Each entry takes the wider of its title width and the column
 								// width.
@@ -338,7 +338,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 
 			// The final margins come from the row, column and span values settled above. This runs
 			// even when there are no series.
-			LegendBoxMarginCalculator.CalcLegendBoxMarginSize2(this.m_chart5 as LanneRen, legendBoxMarginSizeMethodAbstract, legendBoxSizeData.iBoundingColumnCount, legendBoxSizeData.iMaxRowHeight, legendBoxSizeData.iColumnSpan, legendBoxSizeData.iMaxColumnWidth, out legendBoxSizeData.iLegendBoxLeftMargin, out legendBoxSizeData.iLegendBoxTopMargin, out legendBoxSizeData.iLegendBoxRightMargin, out legendBoxSizeData.iLegendBoxBottomMargin, legendBoxSizeData.iTextRightMargin);
+			LegendBoxMarginCalculator.CalcLegendBoxMarginSize2(this.m_chart5 as LightningChart, legendBoxMarginSizeMethodAbstract, legendBoxSizeData.iBoundingColumnCount, legendBoxSizeData.iMaxRowHeight, legendBoxSizeData.iColumnSpan, legendBoxSizeData.iMaxColumnWidth, out legendBoxSizeData.iLegendBoxLeftMargin, out legendBoxSizeData.iLegendBoxTopMargin, out legendBoxSizeData.iLegendBoxRightMargin, out legendBoxSizeData.iLegendBoxBottomMargin, legendBoxSizeData.iTextRightMargin);
 
 			return legendBoxSizeData;
 		}

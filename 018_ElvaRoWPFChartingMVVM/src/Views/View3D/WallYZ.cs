@@ -163,7 +163,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         /// <param name="lines3">Lines (axis grid) (1)</param>
         /// <param name="lines4">Lines (custom grid) (1)</param>
         [Description("Calculate wall grids.")]
-        internal override void CalculateGrids(out int[] longitudinalIndices, out int[] latitudinalIndices, out Vector3[] lines1, out Vector3[] lines2, out Vector3[] lines3, out Vector3[] lines4)
+        internal override void GetGridCatDimIndex(out int[] longitudinalIndices, out int[] latitudinalIndices, out Vector3[] lines1, out Vector3[] lines2, out Vector3[] lines3, out Vector3[] lines4)
         {
             // Both index arrays stay null unless the matching axis exists and has major ticks, so
             // callers must handle null as well as empty arrays.

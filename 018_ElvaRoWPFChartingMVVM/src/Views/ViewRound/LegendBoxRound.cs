@@ -1,4 +1,5 @@
 // LegendBoxRound: joined from 016_ElvaRo/src/WPF/BindableCharting/Views/ViewRound/LegendBoxRound.cs (the 016_ElvaRo flavour's copy); 017 and 018 hold none.
+// Adapted to this flavour: namespace ElvaRo.WPF.ChartingMVVM, and the base-class members under the names that 017/018 use (mtyxj).
 using System;
 using System.ComponentModel;
 using System.Windows;
@@ -153,9 +154,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 		{
 			return "";
 		}
-		internal override void SetPosition(LegendBoxPosition legendBoxPosition)
+		internal override void mtyxj(LegendBoxPosition legendBoxPosition)
 		{
-			base.SetPosition(legendBoxPosition);
+			base.mtyxj(legendBoxPosition);
 			// Set the skip flag so writing the same position back into the dependency property
 			// does not run PositionChanged again and re-apply what base.SetPosition already did.
 			m_bSkipDependencyPropertyChangedCallback = true;

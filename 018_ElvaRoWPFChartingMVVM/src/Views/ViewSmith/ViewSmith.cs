@@ -74,7 +74,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewSmith
 		/// Creates a new instance of the Smith View.
 		/// </summary>
 		/// <param name="owner"></param>
-		public ViewSmith(LanneRen owner) : base(owner)
+		public ViewSmith(LightningChart owner) : base(owner)
 		{
 		}
 
@@ -134,7 +134,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewSmith
 
 		internal override bool anglb(IChartNodeInt parent)
 		{
-			LanneRen oldParentChart = ParentChart;
+			LightningChart oldParentChart = ParentChart;
 			bool bRetVal = base.anglb(parent);
 			// True only when this call changed the parent chart; the view geometry is then
 			// recomputed once the axis and zoom center have their defaults.
@@ -446,11 +446,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewSmith
 			base.HandleMarginsChanged();
 		}
 
-		internal LegendBoxValues CalcLegendBoxValues(float scale, LanneRen.RenderContext context)
+		internal LegendBoxValues CalcLegendBoxValues(float scale, LightningChart.RenderContext context)
 		{
 			LegendBoxValues retVal = new LegendBoxValues(m_legendBox, context, scale);
 
-			LanneRen inst = RootOwner as LanneRen;
+			LightningChart inst = RootOwner as LightningChart;
 			if (inst == null)
 			{
 				return null;

@@ -1,4 +1,5 @@
 // LayoutManager: joined from 011_ElvaRoWinFormsCharting/src/Views/ViewXY/LayoutManager.cs (the 011_ElvaRoWinFormsCharting flavour's copy); 017 and 018 hold none.
+// Adapted to this flavour: namespace ElvaRo.WPF.ChartingMVVM.
 using System;
 using System.Collections.Generic;
 using ElvaRo.WPF.ChartingMVVM.Views.ViewXY;

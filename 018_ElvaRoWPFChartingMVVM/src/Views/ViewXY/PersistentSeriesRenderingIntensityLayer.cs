@@ -124,7 +124,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 				return;
 			}
             view.SetValueRangePalette(newValue);
-			view.OnPropertyChanged((uint)ChangeEventFlagV.GeometryRenderInfo, null);
+			view.angla((uint)ChangeEventFlagV.GeometryRenderInfo, null);
 		}
 		/// <summary>
 		/// The old palette is disposed only if its step list differs from the new one and is not
@@ -211,7 +211,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 			view.m_strLegendBoxValuesFormat = newValue;
 			// The change flags are 0 here, but the override of OnPropertyChanged below always adds
 			// GeometryRenderInfo and ViewXYLayout.
-			view.OnPropertyChanged(0, null);
+			view.angla(0, null);
 		}
 		#endregion
 
@@ -240,7 +240,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 				return;
 			}
 			view.m_strUnitsText = newValue;
-			view.OnPropertyChanged(0, null);
+			view.angla(0, null);
 		}
 		#endregion
 
@@ -270,7 +270,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 				return;
 			}
 			view.m_valueType = newValue;
-			view.OnPropertyChanged(0, null);
+			view.angla(0, null);
 		}
 		#endregion
 
@@ -299,7 +299,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 				return;
 			}
 			view.SetTitleItem(newValue);
-			view.OnPropertyChanged((uint)ChangeEventFlagV.Title, null);
+			view.angla((uint)ChangeEventFlagV.Title, null);
 		}
 		/// <summary>
 		/// The previous title is disposed only when a different instance replaces it. Null is
@@ -348,7 +348,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 				return;
 			}
 			view.m_bShowTextInLegendBox = newValue;
-			view.OnPropertyChanged(0, null);
+			view.angla(0, null);
 		}
 		#endregion
 
@@ -579,7 +579,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 		/// GeometryRenderInfo and ViewXYLayout added, so the owner view updates layout and
 		/// geometry. Without an owner view nothing is forwarded.
 		/// </summary>
-		internal override void OnPropertyChanged(object source, object e, uint flags, string position)
+		internal override void angla(object source, object e, uint flags, string position)
 		{
             if(0 != (flags&(uint)ChangeEventFlagV.Style))
             {
@@ -591,7 +591,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 
             if(null != m_ownerViewXY)
             {
-                m_ownerViewXY.OnPropertyChanged(this, e, flags, position);
+                m_ownerViewXY.angla(this, e, flags, position);
             }
 		}
 	}

@@ -229,7 +229,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             {
                 if (anaby.amuyx is UserInteractiveObject)
                 {
-                    (anaby.amuyx as UserInteractiveObject).anglq(eventArguments, eventType, tasnj.amwkd, false, mouseCursorOverGraph, false);
+                    (anaby.amuyx as UserInteractiveObject).anglq(eventArguments, eventType, global::ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, false, mouseCursorOverGraph, false);
                     if ((anaby.amuyx as UserInteractiveObject).amzbq != UserInteractiveObject.InteractionState.Idle)
                     {
                         return true;
@@ -240,7 +240,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             // Tested only when the title is visible and has user interaction on.
             if (amtbt.m_title != null && amtbt.m_title.m_bVisible && amtbt.m_title.m_bUserInteraction)
             {
-                amtbt.m_title.anglq(eventArguments, eventType, tasnj.amwkd, true, mouseCursorOverGraph, false);
+                amtbt.m_title.anglq(eventArguments, eventType, global::ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, true, mouseCursorOverGraph, false);
                 if (amtbt.m_title.amzbq != UserInteractiveObject.InteractionState.Idle)
                 {
                     anaby.amuyx = amtbt.m_title;
@@ -313,7 +313,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 
                     // Let the legend box handle input if the previous checks did not set anything & the cursor is
                     // hovering over the legend box.
-                    legendBox.anglq(eventArguments, eventType, tasnj.amwkd, true, mouseCursorOverGraph, false);
+                    legendBox.anglq(eventArguments, eventType, global::ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, true, mouseCursorOverGraph, false);
                     // The box's scrollbars and the box itself receive the event even when the
                     // pointer is outside the box rectangle; the box takes the click only if it
                     // leaves Idle.
@@ -336,7 +336,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                     AnnotationXY annotation = amtbt.amxfu[i];
                     if (annotation.m_bVisible && !annotation.m_bBehind && !annotation.m_bRenderBehindAxes)
                     {
-                        annotation.anglq(eventArguments, eventType, tasnj.amwkd, false, false, false);
+                        annotation.anglq(eventArguments, eventType, global::ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, false, false, false);
                     }
                 }
             }
@@ -349,7 +349,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 // amzbt and anfrk, so the drag target never keeps interaction enabled afterwards.
                 // amxvq runs only when the target left Idle, and processing continues either way.
                 annotationDragTarget.m_bUserInteraction = true;
-                annotationDragTarget.anglq(eventArguments, eventType, tasnj.amwkd, true, mouseCursorOverGraph, false);
+                annotationDragTarget.anglq(eventArguments, eventType, global::ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, true, mouseCursorOverGraph, false);
                 if (annotationDragTarget.amzbq != UserInteractiveObject.InteractionState.Idle)
                 {
                     amtbt.amxvq(annotationDragTarget, eventArguments);
@@ -370,7 +370,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                     if (anacc[i].amvmc != null)
                     {
                         var current = anacc[i].amvmc as TitleBase;
-                        current.anglq(eventArguments, eventType, tasnj.amwkd, false, mouseCursorOverGraph, false);
+                        current.anglq(eventArguments, eventType, global::ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, false, mouseCursorOverGraph, false);
                         if (current.amzbq != UserInteractiveObject.InteractionState.Idle)
                         {
                             anaby.amuyx = current;
@@ -392,7 +392,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                     if (analo[i].amvmc != null)
                     {
                         var current = analo[i].amvmc as TitleBase;
-                        current.anglq(eventArguments, eventType, tasnj.amwkd, false, mouseCursorOverGraph, false);
+                        current.anglq(eventArguments, eventType, global::ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, false, mouseCursorOverGraph, false);
                         if (current.amzbq != UserInteractiveObject.InteractionState.Idle)
                         {
                             anaby.amuyx = current;
@@ -411,7 +411,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                     if (analr[i].amvmc != null)
                     {
                         var current = analr[i].amvmc as TitleBase;
-                        current.anglq(eventArguments, eventType, tasnj.amwkd, false, mouseCursorOverGraph, false);
+                        current.anglq(eventArguments, eventType, global::ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, false, mouseCursorOverGraph, false);
                         if (current.amzbq != UserInteractiveObject.InteractionState.Idle)
                         {
                             anaby.amuyx = current;
@@ -433,7 +433,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 
                     if (current.m_bVisible && current.m_bUserInteraction)
                     {
-                        current.anglq(eventArguments, eventType, tasnj.amwkd, false, mouseCursorOverGraph, false);
+                        current.anglq(eventArguments, eventType, global::ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, false, mouseCursorOverGraph, false);
                         if (current.amzbq != UserInteractiveObject.InteractionState.Idle)
                         {
                             anaby.amuyx = current;
@@ -450,7 +450,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                     unitsTitle = m_listYAxes[i].m_units;
                     if (unitsTitle.m_bVisible && unitsTitle.m_bUserInteraction)
                     {
-                        unitsTitle.anglq(eventArguments, eventType, tasnj.amwkd, false, mouseCursorOverGraph, false);
+                        unitsTitle.anglq(eventArguments, eventType, global::ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, false, mouseCursorOverGraph, false);
                         if (unitsTitle.amzbq != UserInteractiveObject.InteractionState.Idle)
                         {
                             anaby.amuyx = unitsTitle;
@@ -472,7 +472,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 
                         if (current.m_bVisible && current.m_bUserInteraction)
                         {
-                            current.anglq(eventArguments, eventType, tasnj.amwkd, false, mouseCursorOverGraph, false);
+                            current.anglq(eventArguments, eventType, global::ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, false, mouseCursorOverGraph, false);
                             if (current.amzbq != UserInteractiveObject.InteractionState.Idle)
                             {
                                 anaby.amuyx = current;
@@ -490,7 +490,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                         axisTitle = m_listXAxes[i].m_units;
                         if (axisTitle.m_bVisible && axisTitle.m_bUserInteraction)
                         {
-                            axisTitle.anglq(eventArguments, eventType, tasnj.amwkd, false, mouseCursorOverGraph, false);
+                            axisTitle.anglq(eventArguments, eventType, global::ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, false, mouseCursorOverGraph, false);
                             if (axisTitle.amzbq != UserInteractiveObject.InteractionState.Idle)
                             {
                                 anaby.amuyx = axisTitle;
@@ -509,7 +509,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 // only after axes and behind cursors.
                 if (annotation.m_bVisible && annotation.m_bBehind ^ annotation.m_bRenderBehindAxes)
                 {
-                    annotation.anglq(eventArguments, eventType, tasnj.amwkd, false, mouseCursorOverGraph, false);
+                    annotation.anglq(eventArguments, eventType, global::ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, false, mouseCursorOverGraph, false);
                     if (annotation.amzbq != UserInteractiveObject.InteractionState.Idle)
                     {
                         anaby.amuyx = annotation;
@@ -558,7 +558,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                     // own call. If no cursor was, it is the first cursor that left Idle.
                     if (cursor.amzbq == UserInteractiveObject.InteractionState.Drag)
                         dragTrgtCursor = cursor;
-                    cursor.anglq(eventArguments, eventType, tasnj.amwkd, false, mouseCursorOverGraph, false);
+                    cursor.anglq(eventArguments, eventType, global::ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, false, mouseCursorOverGraph, false);
                     if (cursor.amzbq != UserInteractiveObject.InteractionState.Idle)
                     {
                         anaby.amuyx = cursor;
@@ -584,7 +584,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             {
                 ChartEventMarker current = m_listChartEventMarkers[i];
 
-                anyScrollbarInvolved |= current.anglq(eventArguments, eventType, tasnj.amwkd, false, mouseCursorOverGraph, false);
+                anyScrollbarInvolved |= current.anglq(eventArguments, eventType, global::ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, false, mouseCursorOverGraph, false);
 
                 if (current.amzbq != UserInteractiveObject.InteractionState.Idle)
                 {
@@ -616,7 +616,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                     // ends nothing here; it only sets the flag checked further down.
                     if (current.m_label != null && current.m_label.m_bVisible)
                     {
-                        current.m_label.anglq(eventArguments, eventType, tasnj.amwkd, false, mouseCursorOverGraph, false);
+                        current.m_label.anglq(eventArguments, eventType, global::ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, false, mouseCursorOverGraph, false);
                         {
                             if (current.m_label.amzbq != UserInteractiveObject.InteractionState.Idle)
                             {
@@ -659,7 +659,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                         if (current.m_bVisible)
                         {
 
-                            current.anglq(eventArguments, eventType, tasnj.amwkd, false, mouseCursorOverGraph, false);
+                            current.anglq(eventArguments, eventType, global::ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, false, mouseCursorOverGraph, false);
                             if (current.amzbq != UserInteractiveObject.InteractionState.Idle)
                             {
                                 if (!current.amzcg)
@@ -684,7 +684,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                             {
                                 if (current.m_label != null && current.m_label.m_bVisible)
                                 {
-                                    current.m_label.anglq(eventArguments, eventType, tasnj.amwkd, false, mouseCursorOverGraph, false);
+                                    current.m_label.anglq(eventArguments, eventType, global::ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, false, mouseCursorOverGraph, false);
                                     {
                                         if (current.m_label.amzbq != UserInteractiveObject.InteractionState.Idle)
                                         {
@@ -724,7 +724,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 AxisXYBase current = axisList[i];
                 if (current != null && current.m_bVisible)
                 {
-                    current.anglq(eventArguments, eventType, tasnj.amwkd, true, mouseCursorOverGraph, false);
+                    current.anglq(eventArguments, eventType, global::ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, true, mouseCursorOverGraph, false);
                     if (current.anfle != AxisXYBase.iidxf.amwme)
                     {
                         anyScrollbarInvolved = true;
@@ -750,7 +750,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 {
                     if (cursor.amzbq == UserInteractiveObject.InteractionState.Drag)
                         dragTrgtCursor = cursor;
-                    cursor.anglq(eventArguments, eventType, tasnj.amwkd, false, mouseCursorOverGraph, false);
+                    cursor.anglq(eventArguments, eventType, global::ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, false, mouseCursorOverGraph, false);
                     if (cursor.amzbq != UserInteractiveObject.InteractionState.Idle)
                     {
                         anaby.amuyx = cursor;
@@ -778,7 +778,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 // Both flags set: these annotations lose to every other element above.
                 if (annotation.m_bVisible && annotation.m_bBehind && annotation.m_bRenderBehindAxes)
                 {
-                    annotation.anglq(eventArguments, eventType, tasnj.amwkd, false, mouseCursorOverGraph, false);
+                    annotation.anglq(eventArguments, eventType, global::ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, false, mouseCursorOverGraph, false);
                     if (annotation.amzbq != UserInteractiveObject.InteractionState.Idle)
                     {
                         anaby.amuyx = annotation;

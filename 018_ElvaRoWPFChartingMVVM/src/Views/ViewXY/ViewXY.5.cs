@@ -29,7 +29,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             {
                 if (anabz != axisX || axisX.amzbq != UserInteractiveObject.InteractionState.None)
                 {
-                    axisX.anglq(eventArguments, eventType, global::tasnj.amwkd, true, interactionEnabled, false);
+                    axisX.anglq(eventArguments, eventType, global::ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, true, interactionEnabled, false);
                     // Dragging series around.
                     if (anaby.amuyx is SeriesBaseXY)
                     {

@@ -515,9 +515,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 }
             }
         }
-        internal override void internal_OnSizeChanged(int _iWidth, int _iHeight)
+        internal override void SizeChanged(int _iWidth, int _iHeight)
         {
-            base.internal_OnSizeChanged(_iWidth, _iHeight);
+            base.SizeChanged(_iWidth, _iHeight);
             // Only a width change marks these series dirty. A height-only change just updates the
             // stored size.
             if (m_viewSize.Width != _iWidth)

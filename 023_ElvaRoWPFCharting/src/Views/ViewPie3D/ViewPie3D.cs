@@ -132,7 +132,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPie3D
 			CreatePieZoomPanOptions();
 
 			// Any existing lights are disposed before the default light set replaces them.
-			ExtensionsClass.DisposeAllAndClear<Light3D>(m_listLights);
+			global::ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeAllAndClear<Light3D>(m_listLights);
 			m_listLights = new Light3DList();
 			m_listLights.AddRange(View3DBase.CreateDefaultLights());
 		}
@@ -787,7 +787,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPie3D
 			#endregion
 
 			#region Hit test area
-			rjswj = rjtft(new Vector2(iMouseX, iMouseY));
+			rjswj = CreatePickRay(new Vector2(iMouseX, iMouseY));
 			var hitObject = HitTestPieSlices(iMouseX, iMouseY, eventArguments.ButtonsState, rjswj);
 			if (hitObject is PieSlice)
 			{
@@ -816,7 +816,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPie3D
 		{
 			if (slice != null)
 			{
-				m_legendBox3DPie.rjscm(highlighted, slice);
+				m_legendBox3DPie.ActOnUserInteractiveDeviceMovement(highlighted, slice);
 			}
 		}
 
@@ -937,7 +937,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPie3D
 			#endregion
 
 			#region Hit test area
-			rjswj = rjtft(new Vector2(iMouseX, iMouseY));
+			rjswj = CreatePickRay(new Vector2(iMouseX, iMouseY));
 			// Rotate or pan starts only when no slice was hit, or when the hit slice did not take
 			// the button-down. The method then returns false so later handlers still see the
 			// event.
@@ -953,7 +953,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPie3D
 				// relative to this start state.
 				if (bMouse1Down && m_zoomPanOptions.m_mouseButtonActionLeft == UserInteractiveDeviceButtonAction3DPie.Rotate || (bMouse2Down && m_zoomPanOptions.m_mouseButtonActionRight == UserInteractiveDeviceButtonAction3DPie.Rotate) || (bMouse3Down && m_zoomPanOptions.m_mouseButtonActionMiddle == UserInteractiveDeviceButtonAction3DPie.Rotate))
 				{
-					rjsuk(new Double2(iMouseX, iMouseY), eventArguments.PointerId);
+					RotateCamera(new Double2(iMouseX, iMouseY), eventArguments.PointerId);
 
 					rjtfc = new PointInt(iMouseX, iMouseY);
 
@@ -1118,7 +1118,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPie3D
 			#endregion
 
 			#region Hit test area
-			rjswj = rjtft(new Vector2(iMouseX, iMouseY));
+			rjswj = CreatePickRay(new Vector2(iMouseX, iMouseY));
 			UserInteractiveObject hitObject = HitTestPieSlices(iMouseX, iMouseY, eventArguments.ButtonsState, rjswj) as UserInteractiveObject;
 			if (hitObject != null)
 			{
@@ -1240,7 +1240,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPie3D
 			#endregion
 
 			#region Hit test area
-			rjswj = rjtft(new Vector2(iMouseX, iMouseY));
+			rjswj = CreatePickRay(new Vector2(iMouseX, iMouseY));
 			if (HitTestPieSlices(iMouseX, iMouseY, eventArguments.ButtonsState, rjswj) is UserInteractiveObject hitObject)
 			{
 				bool bEventConsumed = false;

@@ -189,9 +189,9 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
         /// </summary>
         public void Clear()
         {
-            if (this.m_ownerView != null && m_ownerView.m_chart.IsOnline(false) && m_ownerView.m_chart.m_rd != null)
+            if (this.m_ownerView != null && m_ownerView.m_Chart.IsOnline(false) && m_ownerView.m_Chart.m_rd != null)
             {
-                LightningChart view = this.m_ownerView.m_chart;
+                LightningChart view = this.m_ownerView.m_Chart;
                 IRenderingEngine rd = view.m_rd;
                 bool engine3D = rd.Flip3DYAxis();
                 // Only the 3D engine path clears in place, by activating the clip texture, filling
@@ -212,7 +212,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 }
                 else
                 {
-                    m_chart.RemoveTextureReference(ref m_oldDataClipRect);
+                    m_Chart.RemoveTextureReference(ref m_oldDataClipRect);
                 }
             }
             // A redraw is requested only while texture recreation is flagged, which is true from
@@ -277,11 +277,11 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             // Releases the intensity-specific textures in addition to those the base class frees.
             if (0 <= m_oldTexture)
             {
-                m_chart.RemoveTextureReference(ref m_oldTexture);
+                m_Chart.RemoveTextureReference(ref m_oldTexture);
             }
             if (0 <= m_oldIntensityDataClipRect)
             {
-                m_chart.RemoveTextureReference(ref m_oldIntensityDataClipRect);
+                m_Chart.RemoveTextureReference(ref m_oldIntensityDataClipRect);
                 }
         }
 

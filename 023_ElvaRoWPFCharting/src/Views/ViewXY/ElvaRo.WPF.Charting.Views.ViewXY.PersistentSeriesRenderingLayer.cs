@@ -63,7 +63,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             base.Removed();
             if (0 <= m_oldTexture)
             {
-                m_chart.RemoveTextureReference(ref m_oldTexture);
+                m_Chart.RemoveTextureReference(ref m_oldTexture);
             }
         }
 
@@ -94,11 +94,11 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             this.m_fAlphaFactor = (float)factor;
             // Texture work only happens when the chart uses GDIPlus; otherwise only the factor is
             // stored.
-            if (this.m_chart != null && this.m_chart.m_useGDI != LightningChart.WelveLio.GDIPlus) return;
+            if (this.m_Chart != null && this.m_Chart.m_useGDI != LightningChart.WelveLio.GDIPlus) return;
             if (0 <= this.m_oldDataClipRect 
                 && this.m_ownerView != null
-                && m_ownerView.m_chart.IsOnline(false)
-                && m_ownerView.m_chart.m_rd != null)
+                && m_ownerView.m_Chart.IsOnline(false)
+                && m_ownerView.m_Chart.m_rd != null)
             {
                 // Backup old rendering texture.
                 this.m_oldTexture = this.m_oldDataClipRect;
@@ -112,7 +112,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 CreateRenderingDataClip();
 
                 // Remove texture reference count by 1.
-                m_chart.RemoveTextureReference(ref this.m_oldTexture);
+                m_Chart.RemoveTextureReference(ref this.m_oldTexture);
 
                 // Texture value has been already multiplied, so rest of the existing texture value multiplications are skipped (set to 1)
                 m_fAlphaFactor = 1f;

@@ -78,7 +78,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             {
                 m_ownerView = ownerView;
                 // The layer registers itself with the view; Dispose removes it again.
-                m_ownerView.m_PersistentRenderingLayers.Add(this);
+                m_ownerView.m_listPersistentRenderingLayers.Add(this);
                 m_boundXAxis = xAxis;
             }
         }
@@ -92,9 +92,9 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 
                 // Texture handles are released through Removed before the layer leaves the view's
                 // list.
-                if (this.m_ownerView != null && this.m_ownerView.m_PersistentRenderingLayers != null)
+                if (this.m_ownerView != null && this.m_ownerView.m_listPersistentRenderingLayers != null)
                 {
-                    this.m_ownerView.m_PersistentRenderingLayers.Remove(this);
+                    this.m_ownerView.m_listPersistentRenderingLayers.Remove(this);
                 }
             }
 
@@ -128,12 +128,12 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             // The old handle is dropped first so resizing never leaks a texture reference.
             if (this.m_oldDataClipRect >= 0)
             {
-                m_chart.RemoveTextureReference(ref m_oldDataClipRect);
+                m_Chart.RemoveTextureReference(ref m_oldDataClipRect);
             }
-            if (m_chart.IsOnline(false))
+            if (m_Chart.IsOnline(false))
             {
-                m_iWidth = m_chart.m_iDataRectWidth;
-                m_iHeight = m_chart.m_iDataRectHeight;
+                m_iWidth = m_Chart.m_iDataRectWidth;
+                m_iHeight = m_Chart.m_iDataRectHeight;
                 var rd = GetRenderingEngine();
                 if (rd != null)
                 {
@@ -149,9 +149,9 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 
         internal void CalcOldSizeAndPosition()
         {
-            if (0 <= m_oldDataClipRect && m_chart.IsOnline(false) && m_chart.m_rd != null)
+            if (0 <= m_oldDataClipRect && m_Chart.IsOnline(false) && m_Chart.m_rd != null)
             {
-                m_oldAABB = m_chart.m_rd.GetRectangleAABB(m_oldDataClipRect);
+                m_oldAABB = m_Chart.m_rd.GetRectangleAABB(m_oldDataClipRect);
             }
         }
 
@@ -166,7 +166,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
         internal PersistentRenderingResult RenderSeriesList(List<PointLineSeriesBase> seriesList)
         {
             // Rendering is skipped and reported as Ok when GDIPlus is not in use.
-            if (this.m_chart != null && this.m_chart.m_useGDI != LightningChart.WelveLio.GDIPlus) {
+            if (this.m_Chart != null && this.m_Chart.m_useGDI != LightningChart.WelveLio.GDIPlus) {
                 return PersistentRenderingResult.Ok;
             }
             PersistentRenderingResult result = PersistentRenderingResult.Ok;
@@ -179,23 +179,23 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                         && m_bTexturePresentedOnBackbufferAtLeastOnce == true
                         && m_bTextureRecreatingCloneFromOldTexture == false
                         && m_bClearPending == false
-                        && m_ownerView.m_chart.m_rd != null
+                        && m_ownerView.m_Chart.m_rd != null
                         && 0 <= this.m_oldDataClipRect
                             ) {
                             // Without advanced functionality but with texture dumping, the current
                             // texture is cloned into a fresh one before drawing on it.
-                            if (!m_ownerView.m_chart.m_rd.UseAdvancedFunctionality() && m_ownerView.m_chart.m_rd.SupportsTextureDumping() && m_ownerView.m_chart.m_rd.GetResourceManager() != 0u)
+                            if (!m_ownerView.m_Chart.m_rd.UseAdvancedFunctionality() && m_ownerView.m_Chart.m_rd.SupportsTextureDumping() && m_ownerView.m_Chart.m_rd.GetResourceManager() != 0u)
                             {
                                 layer.m_oldTexture = this.m_oldDataClipRect;
                                 this.m_oldDataClipRect = -1;
                                 this.m_bTextureRecreatingCloneFromOldTexture = true;
                                 this.CreateRenderingDataClip();
                                 // Remove texture reference count by 1.
-                                m_chart.RemoveTextureReference(ref layer.m_oldTexture);
+                                m_Chart.RemoveTextureReference(ref layer.m_oldTexture);
                             }
                         }
                     }
-                    m_ownerView.m_chart.OnRenderTargetsMayChange(this);
+                    m_ownerView.m_Chart.OnRenderTargetsMayChange(this);
                     var myList = new List<PointLineSeriesBase>();
                     foreach (var item in seriesList) {
                         // Series bound to another X axis are left out and reported as
@@ -213,8 +213,8 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                             item.m_lineStyle.m_color = ColorRD.White;
                         }
                     }
-                    this.m_ownerView.m_chart.RenderToPersistentLayer(myList, m_boundXAxis);
-                    this.m_ownerView.m_chart.OnRenderTargetsMayHaveChanged(this);
+                    this.m_ownerView.m_Chart.RenderToPersistentLayer(myList, m_boundXAxis);
+                    this.m_ownerView.m_Chart.OnRenderTargetsMayHaveChanged(this);
                     this.NotifyActiveViewDataChange();
                     return PersistentRenderingResult.Ok;
                 }
@@ -231,8 +231,8 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 
         internal void NotifyActiveViewDataChange()
         {
-            if (m_chart.IsOnline(false)) {
-                m_chart.PerformRender();
+            if (m_Chart.IsOnline(false)) {
+                m_Chart.PerformRender();
             }
         }
 
@@ -240,11 +240,11 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
         {
             if (0 <= m_oldDataClipRect)
             {
-                m_chart.RemoveTextureReference(ref m_oldDataClipRect);
+                m_Chart.RemoveTextureReference(ref m_oldDataClipRect);
             }
             if (0 <= m_oldLinearGradientEffect)
             {
-                m_chart.RemoveTextureReference(ref m_oldLinearGradientEffect);
+                m_Chart.RemoveTextureReference(ref m_oldLinearGradientEffect);
             }
             m_oldAABB = null;
         }
@@ -281,9 +281,9 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             set
             {
                 this.m_bAntiAliasing = value;
-                if (this.m_ownerView != null && m_ownerView.m_chart.IsOnline(false))
+                if (this.m_ownerView != null && m_ownerView.m_Chart.IsOnline(false))
                 {
-                    this.m_ownerView.m_chart.PerformRender();
+                    this.m_ownerView.m_Chart.PerformRender();
                 }
             }
         }

@@ -525,7 +525,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 // positioning is done.
                 if (yAxesLayout == YAxesLayout.Segmented)
                 {
-                    return this.m_axisLayout.rjscd(this);
+                    return this.m_axisLayout.CalculateSegmentHeights(this);
                 }
             }
 
@@ -722,7 +722,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 {
                     axisY = this.m_listYAxes[i1]; if (axisY.m_bVisible == false) { continue; }
                     double logUseMax;
-                    axisY.rjwhi = axisY.rjwii(this.m_axisLayout, device, out logUseMax);
+                    axisY.rjwhi = axisY.CalculateRequiredWidth(this.m_axisLayout, device, out logUseMax);
                 }
             }
         }

@@ -766,7 +766,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             }
 
             // 8. Map
-            rjshg(eventArguments);
+            MouseOverForMap(eventArguments);
             // The map is notified only on a primary button press over a map item.
             if (m_map != null && m_map.rjuyr != null) // If map is set and it is visible
             {

@@ -352,7 +352,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY {
 							rjrza.rjnca = rjseb;
 						}
 						else
-							rjsgi(eventArguments, eventType, bWasOutOfRange, ref canSelect, pointLineSeries);
+							HandleSeriesDeviceButtonClicked(eventArguments, eventType, bWasOutOfRange, ref canSelect, pointLineSeries);
 						HandleAnnotationsDeviceButtonUp(eventArguments, eventType, bWasOutOfRange, ref canSelect, ref ret, countAnnotation, true, true);
 						return true;
 					}
@@ -363,7 +363,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY {
 				#region SERIES TITLES
 
 				// |= keeps any earlier handled result rather than overwriting it.
-				ret |= rjsgi(eventArguments, eventType, bWasOutOfRange, ref canSelect, pointLineSeries);
+				ret |= HandleSeriesDeviceButtonClicked(eventArguments, eventType, bWasOutOfRange, ref canSelect, pointLineSeries);
 				if (rjryk != qgwat.rjrym && 0 < countCursors) {
 					for (int i = 0; i < countCursors; i++) {
 						if (m_listCursors[i].m_bBehind) {
@@ -393,7 +393,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY {
 						// since the rectangle zoom may not be able to complete the whole width or height
 						// (the rectangle can be smaller than the whole graph area), we modify the point
 						// to handle a situation in which we want to extend the zoom "out" of the graph area...
-						rjsgy(ref mouseX, ref mouseY, out limitedX1, out limitedX2, out limitedY1, out limitedY2);
+						ClampToGraphArea(ref mouseX, ref mouseY, out limitedX1, out limitedX2, out limitedY1, out limitedY2);
 					}
 					// The zoom rectangle runs from the press coordinates to the release point,
 					// which rjsgy may already have clamped.

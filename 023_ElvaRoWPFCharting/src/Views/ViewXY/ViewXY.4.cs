@@ -271,7 +271,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                         // chosen Y axis segment, or through the full graph height when no Y axis
                         // is returned. The corners are taken from the converted points, truncated
                         // to int.
-                        rjsic(minX, minY, maxX, maxY, out dataX1, out dataX2, out dataY1, out dataY2, false, out xAxis, out yAxis);
+                        handleRectangleZoom(minX, minY, maxX, maxY, out dataX1, out dataX2, out dataY1, out dataY2, false, out xAxis, out yAxis);
                         float segmentTop = m_iMarginTop + 1;
                         float segmentHeight = rjleg.rjpcd - m_iMarginBottom - m_iMarginTop - 2;
                         if (yAxis != null)
@@ -357,7 +357,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
         {
             AxisY axis = rjsep.rjsjr;
             double value;
-            axis.rjwee((float)y, out value);
+            axis.CoordToValueInternal((float)y, out value);
             double halfSpan = value - axis.m_dZoomOrigin;
             if (halfSpan < 0)
             {
@@ -842,7 +842,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             // the indexer throws.
             if (series != null && m_listLegendBoxes != null && 0 < m_listLegendBoxes.Count)
             {
-                m_listLegendBoxes[series.m_iLegendBoxIndex].rjscm(state, series);
+                m_listLegendBoxes[series.m_iLegendBoxIndex].RaiseSeriesTitleMouseMoveOver(state, series);
             }
         }
         /// <summary>

@@ -580,11 +580,11 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                                         for (int n = 0; n < nn; n++)
                                         {
                                             if (m_rectangleArea.m_rd.IsPointOverRenderDataXY(l.m_lineData[n], x, y)
-                                                && map.m_layers[i] != null)
+                                                && map.m_aLayers[i] != null)
                                             {
                                                 map.m_mouseOverMapItem = l;
                                                 map.m_iMouseOverMapItemLayer = i;
-                                                map.m_mouseOverLayer = map.m_layers[i];
+                                                map.m_mouseOverLayer = map.m_aLayers[i];
 
                                                 bool fill = false;
                                                 bool outline = false;
@@ -647,11 +647,11 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                                             if (r.Left <= x && x <= r.Right && r.Top <= y && y <= r.Bottom)
                                             {
                                                 if (m_rectangleArea.m_rd.IsPointOverRenderDataXY(region.m_renderShape, x, y)
-                                                    && map.m_layers[i] != null)
+                                                    && map.m_aLayers[i] != null)
                                                 {
                                                     map.m_mouseOverMapItem = region;
                                                     map.m_iMouseOverMapItemLayer = i;
-                                                    map.m_mouseOverLayer = map.m_layers[i];
+                                                    map.m_mouseOverLayer = map.m_aLayers[i];
 
                                                     bool fill = false;
                                                     bool outline = false;

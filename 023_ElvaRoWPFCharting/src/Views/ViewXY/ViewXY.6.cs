@@ -45,7 +45,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 							if (bIsFollowerPan)
 							{
 								int iX1 = (int)this.m_pGraphics.rjpgg;
-								axisX.rjxoh(this, iX, ref iX1, (int)this.m_pGraphics.rjpgi, (int)this.m_pGraphics.rjpgi, ref newMin, ref newMax, newRange);
+								axisX.rbrnk(this, iX, ref iX1, (int)this.m_pGraphics.rjpgi, (int)this.m_pGraphics.rjpgi, ref newMin, ref newMax, newRange);
 								this.m_pGraphics.rjpgg = iX1;
 							}
 							else
@@ -55,7 +55,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 								ElvaRo.RenderingDefinitions.Double2 segment1 = this.m_pGraphics.rjped;
 								int iY1 = (int)segment1.X;
 								int iY2 = (int)segment1.Y;
-								axisX.rjxoh(this, iX, ref iX1, iY1, iY2, ref newMin, ref newMax, newRange);
+								axisX.rbrnk(this, iX, ref iX1, iY1, iY2, ref newMin, ref newMax, newRange);
 								// Only the X component of rjpec is updated; the Y component is
 								// carried over unchanged.
 								this.m_pGraphics.rjpec = new ElvaRo.RenderingDefinitions.Double2(iX1, segment.Y);
@@ -724,16 +724,16 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 									if (axisY.m_bReversed)
 									{
 										if (!bMinY)
-											axisY.rjwee((float)(System.Math.Min(gsr, gslr)), out minNew);
+											axisY.CoordToValueInternal((float)(System.Math.Min(gsr, gslr)), out minNew);
 										if (!bMaxY)
-											axisY.rjwee((float)(System.Math.Max(gsr, gslr)), out maxNew);
+											axisY.CoordToValueInternal((float)(System.Math.Max(gsr, gslr)), out maxNew);
 									}
 									else
 									{
 										if (!bMinY)
-											axisY.rjwee((float)(System.Math.Max(gsr, gslr)), out minNew);
+											axisY.CoordToValueInternal((float)(System.Math.Max(gsr, gslr)), out minNew);
 										if (!bMaxY)
-											axisY.rjwee((float)(System.Math.Min(gsr, gslr)), out maxNew);
+											axisY.CoordToValueInternal((float)(System.Math.Min(gsr, gslr)), out maxNew);
 									}
 								}
 								ChartTools.SortMinMaxValues<double>(minNew, maxNew, out axisY.rjvwp, out axisY.rjvwq);
@@ -827,8 +827,8 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 
 					if (axisY.m_bZoomingEnabled)
 					{
-						axisY.rjwee((float)gsr, out minYNew);
-						axisY.rjwee((float)gslr, out maxYNew);
+						axisY.CoordToValueInternal((float)gsr, out minYNew);
+						axisY.CoordToValueInternal((float)gslr, out maxYNew);
 
 						if (minYNew < maxYNew)
 						{

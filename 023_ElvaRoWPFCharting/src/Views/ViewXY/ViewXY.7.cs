@@ -77,19 +77,19 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
         /// </summary>
         private void handleFreeZoomLock()
         {
-            if (Utils.Convert.IsWeakReferenceAlive(m_chart, false))
+            if (Utils.Convert.IsWeakReferenceAlive(m_Chart, false))
             {
                 if (rjsev)
                 {
-                    m_chart.Unlock(true);
+                    m_Chart.Unlock(true);
                 }
                 else
                 {
-                    m_chart.m_iLockCount--;
+                    m_Chart.m_iLockCount--;
 
-                    if (m_chart.m_lockWaitState == LightningChart.LockWaitState.Waiting)
+                    if (m_Chart.m_lockWaitState == LightningChart.LockWaitState.Waiting)
                     {
-                        m_chart.m_lockWaitState = LightningChart.LockWaitState.None;
+                        m_Chart.m_lockWaitState = LightningChart.LockWaitState.None;
                     }
                 }
             }                
@@ -144,8 +144,8 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             // If multi axis not detected, fail
             if (rjseh == null && rjseg == null)
             {
-                if (!IsPositionOverGraphArea((int)(startPoint1.X / m_chart.m_fScaleFactorX), (int)(startPoint1.Y / m_chart.m_fScaleFactorY)) ||
-                    !IsPositionOverGraphArea((int)(endPoint1.X / m_chart.m_fScaleFactorX), (int)(endPoint1.Y / m_chart.m_fScaleFactorY)))
+                if (!IsPositionOverGraphArea((int)(startPoint1.X / m_Chart.m_fScaleFactorX), (int)(startPoint1.Y / m_Chart.m_fScaleFactorY)) ||
+                    !IsPositionOverGraphArea((int)(endPoint1.X / m_Chart.m_fScaleFactorX), (int)(endPoint1.Y / m_Chart.m_fScaleFactorY)))
                     return;
             }
 
@@ -159,9 +159,9 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 
             // The lock count is raised under the update lock while ranges change. It is lowered at
             // the end, and handleFreeZoomLock also lowers it once rjsev is false.
-            lock (m_chart.m_updateLock)
+            lock (m_Chart.m_updateLock)
             {
-                m_chart.m_iLockCount++;
+                m_Chart.m_iLockCount++;
             }
 
             // Cancel flag cleared and rendering enabled before each step; the before-zoom handler
@@ -405,9 +405,9 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 handleKeepInsideGraphForChannels(zoomXAxes, zoomYAxes);
                 CheckAndHandleValueChanged();
             }
-            lock (m_chart.m_updateLock)
+            lock (m_Chart.m_updateLock)
             {
-                m_chart.m_iLockCount--;
+                m_Chart.m_iLockCount--;
             }
         }
 
@@ -676,8 +676,8 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 
             // The graph area is the control size less the margins and two more pixels. A zero
             // height here gives an infinite ratio.
-            double actualGraphWidth = m_chart.m_iActualWidth - m_iMarginLeft - m_iMarginRight - 2;
-            double actualGraphHeight = m_chart.m_iActualHeight - m_iMarginTop - m_iMarginBottom - 2;
+            double actualGraphWidth = m_Chart.m_iActualWidth - m_iMarginLeft - m_iMarginRight - 2;
+            double actualGraphHeight = m_Chart.m_iActualHeight - m_iMarginTop - m_iMarginBottom - 2;
             double xyGraphAspectRatio = actualGraphWidth / actualGraphHeight;
 
             double rectWidth = rectRight - rectLeft;
@@ -844,15 +844,15 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                     rectBottom = rectTop + (int)rectHeight;
                 }
 
-                if ((m_chart.m_iActualWidth - m_iMarginRight - 1) < rectRight)
+                if ((m_Chart.m_iActualWidth - m_iMarginRight - 1) < rectRight)
                 {
-                    rectRight = m_chart.m_iActualWidth - m_iMarginRight - 1;
+                    rectRight = m_Chart.m_iActualWidth - m_iMarginRight - 1;
                     rectLeft = rectRight - (int)rectWidth;
                 }
 
-                if ((m_chart.m_iActualHeight - m_iMarginBottom - 1) < rectBottom)
+                if ((m_Chart.m_iActualHeight - m_iMarginBottom - 1) < rectBottom)
                 {
-                    rectBottom = m_chart.m_iActualHeight - m_iMarginBottom - 1;
+                    rectBottom = m_Chart.m_iActualHeight - m_iMarginBottom - 1;
                     rectTop = rectBottom - (int)rectHeight;
                 }
             }
@@ -885,14 +885,14 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
         [Description("Zooms in by factor.")]
         public void ZoomByFactor(PointInt zoomCenterCoord, double zoomFactor, bool zoomX, bool zoomY, bool UseDIP = true)
         {
-            if (Utils.Convert.IsWeakReferenceAlive(m_chart, false))
+            if (Utils.Convert.IsWeakReferenceAlive(m_Chart, false))
             {
-                m_chart.Lock();
+                m_Chart.Lock();
             }
             if (UseDIP)
             {
-                zoomCenterCoord.X = (int)(zoomCenterCoord.X * m_chart.m_fScaleFactorX);
-                zoomCenterCoord.Y = (int)(zoomCenterCoord.Y * m_chart.m_fScaleFactorY);
+                zoomCenterCoord.X = (int)(zoomCenterCoord.X * m_Chart.m_fScaleFactorX);
+                zoomCenterCoord.Y = (int)(zoomCenterCoord.Y * m_Chart.m_fScaleFactorY);
             }
             ZoomPanGraph(zoomCenterCoord, zoomFactor, zoomX, zoomY, false, false);
 

@@ -257,7 +257,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 }
                 else if (mar == ViewAspectRatio.AutoLatitude)
                 {
-                    aspectRatio = Map.rjvab(aspectRatio, latForRatio);
+                    aspectRatio = Map.NormalizeByLatitude(aspectRatio, latForRatio);
                 }
 
                 // Get original and destination field dimensions.

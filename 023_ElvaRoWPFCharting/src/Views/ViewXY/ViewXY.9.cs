@@ -152,7 +152,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 					SeriesTitle ti = oProp as SeriesTitle;
 					if (!ti.m_bAutoPlacement)
 					{
-						m_autoLabelLocator.rjsbv(ti);
+						m_autoLabelLocator.TitleTextChanged(ti);
 					}
 				}
 
@@ -352,7 +352,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 					SeriesTitle ti = oProp as SeriesTitle;
 					if (ti != null)
 					{
-						m_autoLabelLocator.rjsbw(ti);
+						m_autoLabelLocator.TitleTextChanged(ti);
 					}
 				}
 

@@ -484,12 +484,12 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
         [DescriptionAttribute("Finds out if the given position is over graph area (input in DIPs)")]
         public bool IsPositionOverGraphArea(int x, int y)
         {
-            if (this.m_chart != null)
+            if (this.m_Chart != null)
             {
                 // DIP values are scaled to device pixels and truncated toward zero. For example,
                 // with a factor of 1.5, x = 101 becomes 151 (151.5 truncated).
-                x = (int)(x * this.m_chart.m_fXFactorDIPToPixel);
-                y = (int)(y * this.m_chart.m_fYFactorDIPToPixel);
+                x = (int)(x * this.m_Chart.m_fXFactorDIPToPixel);
+                y = (int)(y * this.m_Chart.m_fYFactorDIPToPixel);
             }
             // Without a chart, no factor is available, so the coordinates are tested unscaled.
             return this.PositionOverGraph(new CoordXY(x, y));
@@ -675,7 +675,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             {
                 // Old legend boxes are disposed and cleared before the list is replaced, so the
                 // view ends with exactly one default legend box.
-                ExtensionsClass.DisposeAllAndClear(this.m_listLegendBoxes);
+                global::ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeAllAndClear(this.m_listLegendBoxes);
             }
             this.m_listLegendBoxes = new LegendBoxXYList();
             this.m_listLegendBoxes.Add(legendXY);

@@ -61,7 +61,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                             ax.rjvwq = ax.m_dMaximum;
 
 
-                            GraphSegment seg = ax.rjweu(zoomOutCoord.X, zoomOutCoord.Y);
+                            GraphSegment seg = ax.ConvertIntPairToPx(zoomOutCoord.X, zoomOutCoord.Y);
                             if (seg != null)
                             {
                                 {
@@ -710,8 +710,8 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 for (int n = 0; n < count; n++)
                 {
                     // This path rounds to whole pixels. rjsii keeps fractions.
-                    outPoints[n].X = MathRoutines.RoundToInt(xStart + ((float)((point[n].m_X - xMin) * xDiff)));
-                    outPoints[n].Y = MathRoutines.RoundToInt(yStart - ((float)((point[n].m_Y - yMin) * yDiff)));
+                    outPoints[n].X = MathRoutines.RoundToInt(xStart + ((float)((point[n].X - xMin) * xDiff)));
+                    outPoints[n].Y = MathRoutines.RoundToInt(yStart - ((float)((point[n].Y - yMin) * yDiff)));
                 }
             }
             else
@@ -759,8 +759,8 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             {
                 for (int i = 0; i < count; i++)
                 {
-                    pointFloat[i].X = left + (float)((point[i].m_X - xMin) * xDiff);
-                    pointFloat[i].Y = right - (float)((point[i].m_Y - yMin) * yDiff);
+                    pointFloat[i].X = left + (float)((point[i].X - xMin) * xDiff);
+                    pointFloat[i].Y = right - (float)((point[i].Y - yMin) * yDiff);
                 }
             }
             else
@@ -811,20 +811,20 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             {
                 if (isLinearX)
                 {
-                    output[i].X = xLeft + (float)((point[i].m_X - xMin) * xDiff);
+                    output[i].X = xLeft + (float)((point[i].X - xMin) * xDiff);
                 }
                 else
                 {
-                    output[i].X = xLeft + (float)((xAxis.rjvxv(point[i].m_X) - xLogMin) * segWidth / xLogDiff);
+                    output[i].X = xLeft + (float)((xAxis.rjvxv(point[i].X) - xLogMin) * segWidth / xLogDiff);
                 }
 
                 if (isLinearY)
                 {
-                    output[i].Y = yTop - (float)((point[i].m_Y - yMin) * yDiff);
+                    output[i].Y = yTop - (float)((point[i].Y - yMin) * yDiff);
                 }
                 else
                 {
-                    output[i].Y = yTop - (float)((yAxis.rjvxv(point[i].m_Y) - yLogMin) * yHeight / yLogDiff);
+                    output[i].Y = yTop - (float)((yAxis.rjvxv(point[i].Y) - yLogMin) * yHeight / yLogDiff);
                 }
 
                 if (round)

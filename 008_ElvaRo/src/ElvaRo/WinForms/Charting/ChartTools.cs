@@ -392,10 +392,6 @@ namespace ElvaRo.WinForms.Charting
             return angle;
         }
 
-        internal static IBaseProvider LoadMap(string filePath)
-        {
-            return new AlignedProviderWPF(BitmapFrame.Create(new Uri(filePath)));
-        }
 
         /// <summary>
         /// Narrows [sortedPoint1, sortedPoint2] to its overlap with [point1, point2].
@@ -782,28 +778,6 @@ namespace ElvaRo.WinForms.Charting
 
         internal static readonly string nCycle_bug_text_warning;
 
-        /// <summary>
-        /// Copies the three option values into a new object before passing it on, so the engine
-        /// never receives the caller's instance. With null options the provider comes back without
-        /// antialiasing.
-        /// </summary>
-        internal static IBaseProvider AntiAliasBitmapToProvider(Bitmap bitmapIn, BitmapAntialiasOptions options)
-        {
-            IBaseProvider provider = BitmapToBaseProvider(bitmapIn);
-            BitmapAntialiasOptions rdOptions = null;
-            if (options != null)
-            {
-                rdOptions = new BitmapAntialiasOptions
-                {
-                    ActualPixelWeight = options.ActualPixelWeight,
-                    BlurRadius = options.BlurRadius,
-                    ResolutionDivider = options.ResolutionDivider
-                };
-            }
-            if (rdOptions != null)
-                provider = RenderingEngineBase.PerformCPUAntialias(provider, rdOptions);
-            return provider;
-        }
 
         /// <summary>Converts arbitrary image to 32bitPARGB image</summary>
         /// <param name="sourceImage"></param>
@@ -907,28 +881,6 @@ namespace ElvaRo.WinForms.Charting
             return ret;
         }
 
-        /// <summary>
-        /// If any bitmap fails to convert, the whole call returns null and the partly filled array
-        /// is discarded.
-        /// </summary>
-        internal static IBaseProvider[] GetBaseProviders(Bitmap[] bitmaps)
-        {
-            int index = 0;
-            try
-            {
-                IBaseProvider[] providers = new IBaseProvider[bitmaps.Length];
-                foreach (var bitmap in bitmaps)
-                {
-                    // convert representation to AlignedProvider (COM in-process server)
-                    providers[index++] = new AlignedProviderForCS(bitmap);
-                }
-                return providers;
-            }
-            catch (Exception)
-            {
-            }
-            return null;
-        }
 
         /// <summary>
         /// Writes string entry to log file (c:\log.txt)
@@ -1011,191 +963,7 @@ namespace ElvaRo.WinForms.Charting
             return linearArray;
         }
 
-        /// <summary>
-        /// Adapter that maps the internal option fields onto the public BitmapAntialiasOptions and
-        /// then calls the public overload.
-        /// </summary>
-        internal static Bitmap AntiAliasBitmap(Bitmap bmp, AntialiasOptions options)
-        {
-            BitmapAntialiasOptions bitmapOptions = new BitmapAntialiasOptions();
-            bitmapOptions.ActualPixelWeight = options.m_nActualPixelWeight;
-            bitmapOptions.BlurRadius = options.m_nBlurRadius;
-            bitmapOptions.ResolutionDivider = options.m_nResolutionDivider;
-            return AntiAliasBitmap(bmp, bitmapOptions);
-        }
 
-        /// <summary>
-        /// Apply antialias to Bitmap
-        /// </summary>
-        /// <param name="bitmapIn">Bitmap (may be from readily to use image file)</param>
-        /// <param name="options">antialiasing options. May not be default.</param>
-        /// <returns></returns>
-        public static Bitmap AntiAliasBitmap(System.Drawing.Bitmap bitmapIn, BitmapAntialiasOptions options)
-        {
-            if (bitmapIn == null)
-                return null;
-
-            Bitmap bmp = bitmapIn;
-            // The pointer arithmetic below assumes 4 bytes per pixel in BGRA order, so any other
-            // format is converted first.
-            if (bitmapIn.PixelFormat != PixelFormat.Format32bppArgb)
-                bmp = (Bitmap)ConvertImageToFormat32bppArgb(bitmapIn);
-            int actualPixelWeight = options.ActualPixelWeight;
-            int resolutionDivider = options.ResolutionDivider;
-            int blurRadius = options.BlurRadius;
-
-            int blue = 0;
-            int green = 0;
-            int red = 0;
-            int alpha = 0;
-
-            // A divider of 0 would divide by zero in the size calculation, and a non-positive
-            // centre weight would make the weighting meaningless, so both return null.
-            if (resolutionDivider <= 0)
-                return null;
-            int width = bmp.Width;
-            int height = bmp.Height;
-            if (width == 0 || height == 0)
-                return null;
-            if (actualPixelWeight <= 0)
-                return null;
-
-            int pixelWeight = 0;
-
-            int x = 0;
-            int xx = 0;
-            int y = 0;
-            int yGrab = 0;
-            int xGrab = 0;
-            // The names are crossed: iNewWidth comes from the source height and iNewHeight from
-            // the width. The bitmap is created as (iNewHeight, iNewWidth), so the result is
-            // width/divider by height/divider. Example: 100x60 with divider 2 gives 50x30.
-            int iNewWidth = height / resolutionDivider;
-            int iNewHeight = width / resolutionDivider;
-
-            BitmapData srcData = bmp.LockBits(new System.Drawing.Rectangle(0, 0, width, height), ImageLockMode.ReadOnly, PixelFormat.Format32bppArgb);
-            Bitmap resultImage = new System.Drawing.Bitmap(iNewHeight, iNewWidth, PixelFormat.Format32bppArgb);
-            BitmapData dstData = resultImage.LockBits(new System.Drawing.Rectangle(0, 0, iNewHeight, iNewWidth), ImageLockMode.WriteOnly, PixelFormat.Format32bppArgb);
-
-            double dbBlurActualPixelWeighted = 0;
-
-            int yd = 0;
-            try
-            {
-                unsafe
-                {
-                    // Get the address of the first line.
-                    byte* ptrSrc = (byte*)srcData.Scan0;
-                    byte* ptrDest = (byte*)dstData.Scan0;
-                    int nSrcLineStride = srcData.Stride;
-                    // The destination stride is computed as width * 4 with no padding, which is
-                    // valid for 32bpp rows.
-                    int nDestLineStride = iNewHeight * 4;
-                    int nDestSizeAll = nDestLineStride * iNewWidth;
-                    int nSrcSizeAll = width * height * 4;
-
-                    // y walks source rows and yd walks source columns. Only pixels where both are
-                    // multiples of the divider produce an output pixel. xGrab counts output rows
-                    // and yGrab counts output columns.
-                    for (y = 0; y < height; y++)
-                    {
-                        yGrab = 0;
-                        for (yd = 0; yd < width; yd++)
-                        {
-                            blue = 0;
-                            green = 0;
-                            red = 0;
-                            alpha = 0;
-                            pixelWeight = 0;
-                            // do blur kernel 
-                            if (yd % resolutionDivider == 0 && y % resolutionDivider == 0)
-                            {
-                                // The kernel is a (2 * blurRadius + 1) square centred on the
-                                // sampled pixel. Neighbours outside the image are skipped, so edge
-                                // pixels average fewer samples.
-                                for (int yy = y - blurRadius; yy <= y + blurRadius; yy++)
-                                {
-                                    for (int xx2 = yd - blurRadius; xx2 <= yd + blurRadius; xx2++)
-                                    {
-                                        if (xx2 >= 0 && xx2 <= width - 1 && yy >= 0 && yy <= height - 1)
-                                        {
-                                            // Every neighbour counts once, and only the centre
-                                            // pixel counts actualPixelWeight times. Example:
-                                            // radius 1 and weight 4 give a total weight of 12
-                                            // inside the image.
-                                            dbBlurActualPixelWeighted = 1;
-                                            if (xx2 == yd && yy == y)
-                                            {
-                                                // actual pixel - make it "weighted", that is, increase the value of the current pixel in comparison with surrounding ones...
-                                                dbBlurActualPixelWeighted = actualPixelWeight;
-                                            }
-                                            blue += (int)(dbBlurActualPixelWeighted * ptrSrc[yy * nSrcLineStride + xx2 * 4]);
-                                            green += (int)(dbBlurActualPixelWeighted * ptrSrc[yy * nSrcLineStride + xx2 * 4 + 1]);
-                                            red += (int)(dbBlurActualPixelWeighted * ptrSrc[yy * nSrcLineStride + xx2 * 4 + 2]);
-                                            alpha += (int)(dbBlurActualPixelWeighted * ptrSrc[yy * nSrcLineStride + xx2 * 4 + 3]);
-                                            pixelWeight += (int)dbBlurActualPixelWeighted;
-                                        }
-                                    }
-                                }
-
-                                // avoid divide by zero exception
-                                if (pixelWeight == 0)
-                                {
-                                    x = xGrab * nDestLineStride + yGrab * 4;
-                                    xx = y * nSrcLineStride + yd * 4;
-                                    // if not going beyond image borders, copy values
-                                    if (x < nDestSizeAll - 4 && xx < nSrcSizeAll)
-                                        (*(int*)&(ptrDest[x])) = (int)(*(uint*)&(ptrSrc[xx]));
-                                }
-                                else
-                                {
-                                    // else divide by weight
-                                    x = xGrab * nDestLineStride + yGrab * 4;
-                                    // Each channel is the weighted sum divided by the total
-                                    // weight. The bounds check keeps writes inside the destination
-                                    // buffer when the division rounds the output size down.
-                                    try
-                                    {
-                                        if (x < nDestSizeAll - 3 && xGrab < iNewWidth && yGrab < iNewHeight)
-                                        {
-                                            ptrDest[x + 3] = (byte)(alpha / pixelWeight);
-                                            ptrDest[x] = (byte)(blue / pixelWeight);
-                                            ptrDest[x + 1] = (byte)(green / pixelWeight);
-                                            ptrDest[x + 2] = (byte)(red / pixelWeight);
-                                        }
-                                    }
-                                    catch (Exception)
-                                    {
-                                    }
-                                }
-
-                                if (yd % resolutionDivider == 0)
-                                    yGrab++;
-                            }
-                        }
-                        // xGrab advances only after a sampled row, keeping output rows in step
-                        // with every divider-th source row.
-                        if (y % resolutionDivider == 0)
-                            xGrab++;
-                    }
-                }
-            }
-            catch (Exception exc)
-            {
-                // Any failure during the pixel pass yields null, and the finally block still
-                // unlocks both bitmaps.
-                string sDumbExcText = exc.Message;
-                return null;
-            }
-            finally
-            {
-                // Unlocking happens in finally so both bitmaps are released on every path,
-                // including the early return of null.
-                bmp.UnlockBits(srcData);
-                resultImage.UnlockBits(dstData);
-            }
-            return resultImage;
-        }
 
         /// <summary>
         /// Gets Colors from Pixels from a Bitmap.
@@ -1291,27 +1059,6 @@ namespace ElvaRo.WinForms.Charting
             return retBitmap;
         }
 
-        /// <summary>
-        /// WPF counterpart of the Bitmap overload. It returns null if any frame fails to convert.
-        /// </summary>
-        internal static IBaseProvider[] GetBaseProviders(BitmapFrame[] bitmaps)
-        {
-            int index = 0;
-            try
-            {
-                IBaseProvider[] providers = new IBaseProvider[bitmaps.Length];
-                foreach (var bitmap in bitmaps)
-                {
-                    // convert representation to AlignedProvider (COM in-process server)
-                    providers[index++] = new AlignedProviderWPF(bitmap);
-                }
-                return providers;
-            }
-            catch (Exception)
-            {
-            }
-            return null;
-        }
 
         /// <summary>Creates map (m_MapImageComplete) of given folder</summary>
         /// <returns><see cref="BitmapFrame"/> for Point Sprite Series (m_MapImageComplete)</returns>
@@ -1320,26 +1067,6 @@ namespace ElvaRo.WinForms.Charting
             return CreateMap(LoadImages(filePath));
         }
 
-        /// <summary>
-        /// Only files passing IsImageFile are loaded, with no particular order, since
-        /// Directory.GetFiles gives none.
-        /// </summary>
-        internal static IBaseProvider[] GetBaseProvidersFromFolder(string folderPath)
-        {
-            List<IBaseProvider> bitmaps = new List<IBaseProvider>();
-            // Get the file names from Directory.
-            string[] files = Directory.GetFiles(folderPath, "*.*");
-            foreach (string file in files)
-            {
-                if (IsImageFile(file))
-                {
-                    var imgPath = (Bitmap)System.Drawing.Image.FromFile(file);
-                    var img = (IBaseProvider)new AlignedProviderForCS(imgPath);
-                    bitmaps.Add(img);
-                }
-            }
-            return bitmaps.ToArray();
-        }
 
         /// <summary>Loads image - returns BitmapFrame array</summary>
         /// <param name="folderName"></param>
@@ -1765,40 +1492,6 @@ namespace ElvaRo.WinForms.Charting
             return foundControls;
         }
 
-        /// <summary>
-        /// Tiles the images into one BGRA buffer with a 1-pixel border around each tile, in the
-        /// same layout as CreateMap. With dispose set, the caller's array entries are set to null
-        /// as they are consumed.
-        /// </summary>
-        internal static IBaseProvider CreateMapForBaseProvider(IBaseProvider[] imageList, bool dispose = true)
-        {
-            if (imageList != null && imageList.Length > 0)
-            {
-                // pixel format bgra, 4 bytes per pixel
-                SizeFloat size = imageList[0].GetSize();
-                int widthOriginal = (int)size.Width;
-                int heightOriginal = (int)size.Height;
-                int colorImagesInRow = (int)Math.Ceiling(Math.Sqrt(imageList.Length));
-                int widthWithMask = (widthOriginal + 2) * colorImagesInRow;
-                int heightWithMask = (heightOriginal + 2) * colorImagesInRow;
-
-                byte[] source = new byte[heightWithMask * widthWithMask * 4];
-
-                // Each iteration copies into its own tile region of source, so the iterations do
-                // not write the same bytes.
-                Parallel.For(0, imageList.Length, imageNum =>
-                {
-                    byte[] imageData = imageList[imageNum].GetData(false);
-                    AddImageToComplexImage(imageNum, colorImagesInRow, widthOriginal, heightOriginal, imageData, source);
-                    if (dispose)
-                        imageList[imageNum] = null;
-                });
-
-                // Stride is the full map width times 4 bytes.
-                return new SimpleProvider(source, new SizeFloat(widthWithMask, heightWithMask), widthWithMask * 4);
-            }
-            return null;
-        }
 
         /// <summary>
         ///  Rotate 3D-coordinate about origin of global coordinate system.
@@ -2768,23 +2461,6 @@ namespace ElvaRo.WinForms.Charting
             return true;
         }
 
-        /// <summary>
-        /// Message Boxes are use full at development phase, especially
-        /// on first try - but slow performance makes situation more complex. Avoid when at all possible
-        /// - C#3 version.
-        /// </summary>
-        /// <param name="chart">Not used (Obsolete)</param>
-        /// <param name="text">Text</param>
-        /// <param name="caption">Caption</param>
-        /// <param name="buttons"><see cref="MessageBoxButtonsMy"/></param>
-        /// <param name="icon"><see cref="MessageBoxIconMy"/></param>
-        /// <returns><see cref="MessageBoxResultMy"/></returns>
-        internal static MessageBoxResultMy MessageBox(System.Windows.Controls.ContentControl chart, string text, string caption = null,
-            MessageBoxButtonsMy buttons = MessageBoxButtonsMy.OK,
-            MessageBoxIconMy icon = MessageBoxIconMy.None)
-        {
-            return System.Windows.Forms.MessageBox.Show(text, caption, buttons.MessageBox_GetButtonsValue(), icon.MessageBox_GetIconValue()).MessageBox_GetResultValue();
-        }
 
         /// <summary>
         /// Shows assemblies how they are loaded into App Domain.
@@ -2849,38 +2525,6 @@ namespace ElvaRo.WinForms.Charting
             return 180d * arctan / Math.PI;
         }
 
-        internal static MultisampleModes GetAntialiasModes(LineStyle lineStyle)
-        {
-            MultisampleModes antialias;
-
-            antialias = new MultisampleModes();
-            // no multisampling antialias for default output
-            if (lineStyle.m_dWidth == 1.0 && lineStyle.m_enumPattern == LinePattern.Solid)
-            {
-                antialias.nReduction = 1;
-                antialias.nDisplay = 0;
-            }
-            else if (lineStyle.m_enumPattern == LinePattern.Solid)
-            {
-                antialias.nReduction = 6;
-                if (lineStyle.AntiAliasType == AntialiasType.TextureImage)
-                {
-                    // Example: width 2 gives sqrt(4) = 2, so ii = 8 and the display value is 24.
-                    int ii = 4 + 2 * (int)Math.Sqrt(lineStyle.m_dWidth + lineStyle.m_dWidth);
-                    antialias.nDisplay = (ii * 3);
-                }
-                else if (lineStyle.AntiAliasType == AntialiasType.MultisamplingTexture)
-                {
-                    antialias.nDisplay = 3;
-                }
-            }
-            else
-            {
-                antialias.nReduction = 1;
-                antialias.nDisplay = 0;
-            }
-            return antialias;
-        }
 
         /// <summary>
         /// Converts System.Drawing color to ARGB integer.
@@ -2993,31 +2637,7 @@ namespace ElvaRo.WinForms.Charting
             return new Tuple<bool, string>(success, header);
         }
 
-        internal static IBaseProvider BitmapToBaseProvider(System.Drawing.Image image)
-        {
-            if (image is null)
-                return null;
-            IBaseProvider provider;
-            // Non-32bpp images are converted first, and the temporary converted image is disposed
-            // once the provider is built.
-            if (image.PixelFormat != PixelFormat.Format32bppArgb)
-            {
-                using (System.Drawing.Image convertedImage = ConvertImageToFormat32bppArgb(image))
-                {
-                    provider = new AlignedProviderForCS(convertedImage);
-                }
-            }
-            else
-            {
-                return new AlignedProviderForCS(image);
-            }
-            return provider;
-        }
 
-        internal static IBaseProvider BitmapToBaseProvider(BitmapFrame bitmapFrame)
-        {
-            return new AlignedProviderWPF(bitmapFrame);
-        }
 
         internal delegate bool CsvLineReader(string line);
     }

@@ -138,7 +138,7 @@ namespace ElvaRo.WinForms.Charting
 				}
 
 				// Append points to stacked values (if necessary)
-				List<gtayh> StackValues = new List<gtayh>();
+				List<BarGroup> StackValues = new List<BarGroup>();
 				// When Count3 is zero, nothing is laid out and the axis keeps null first and last
 				// stack entries.
 				int Count3 = ibimm(Bars, Count2, ref StackValues, dSegmentMinimumVal, dSegmentMaximumVal);

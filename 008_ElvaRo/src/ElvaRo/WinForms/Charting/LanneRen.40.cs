@@ -98,7 +98,7 @@ namespace ElvaRo.WinForms.Charting
                     }
                 }
 
-                List<gtayh> barGroups = new List<gtayh>();
+                List<BarGroup> barGroups = new List<BarGroup>();
                 // When ibiml yields no groups, no layout runs and no rectangles are produced for
                 // this axis.
                 int groupCount = ibiml(seriesList, maxValueCount, ref barGroups);

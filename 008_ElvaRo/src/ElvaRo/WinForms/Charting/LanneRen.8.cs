@@ -219,7 +219,7 @@ namespace ElvaRo.WinForms.Charting
         /// computes a shared barWidth; the others leave it at 0, and ibimg uses each series
         /// m_iBarThickness.
         /// </summary>
-        private void ibimd(Axes.AxisX axisX, float rangeStart, float rangeEnd, AxisY axisY, int groupWidth, int groupCount, float baseY, List<gtayh> groups)
+        private void ibimd(Axes.AxisX axisX, float rangeStart, float rangeEnd, AxisY axisY, int groupWidth, int groupCount, float baseY, List<BarGroup> groups)
         {
             int barWidth = 0;
 
@@ -228,11 +228,11 @@ namespace ElvaRo.WinForms.Charting
             {
                 // The bar count comes from the first group and is applied to every group. That
                 // group must exist and hold at least one bar, or the division throws. Example:
-                // groupWidth 100, 3 bars and spacing 5 give (100 - 10) / 3 = 30 and ghbgp 90.
+                // groupWidth 100, 3 bars and spacing 5 give (100 - 10) / 3 = 30 and LastIndex 90.
                 var firstGroup = groups[0];
-                int barCount = firstGroup.ghbgn.Count;
+                int barCount = firstGroup.Series.Count;
                 barWidth = (groupWidth - (barCount - 1) * this.m_viewXY.m_barViewOptions.m_iBarSpacing) / barCount;
-                firstGroup.ghbgp = barWidth * barCount;
+                firstGroup.LastIndex = barWidth * barCount;
             }
 
             var stacking = this.m_viewXY.m_barViewOptions.m_enumStacking;
@@ -257,11 +257,11 @@ namespace ElvaRo.WinForms.Charting
         }
 
         /// <summary>
-        /// Stacks absolute values and rescales each running total by m_dStackSum / ghbgq. Example:
-        /// values 2, 3 and 5 with ghbgq 10 and stack sum 100 put the bar ends at 20, 50 and 100 on
+        /// Stacks absolute values and rescales each running total by m_dStackSum / Width. Example:
+        /// values 2, 3 and 5 with Width 10 and stack sum 100 put the bar ends at 20, 50 and 100 on
         /// the Y axis.
         /// </summary>
-        private void ibime(Axes.AxisX axisX, float rangeStart, float rangeEnd, AxisY axisY, int groupWidth, float baseY, gtayh group)
+        private void ibime(Axes.AxisX axisX, float rangeStart, float rangeEnd, AxisY axisY, int groupWidth, float baseY, BarGroup group)
         {
             // On a normal axis the stack starts one pixel below baseY; a reversed axis takes that
             // pixel back.
@@ -272,14 +272,14 @@ namespace ElvaRo.WinForms.Charting
             }
             double scaledSum = 0.0;
             double cumulativeSum = 0.0;
-            for (int i = 0; i < group.ghbgn.Count; i++)
+            for (int i = 0; i < group.Series.Count; i++)
             {
                 float x, width;
                 if (this.m_viewXY.m_barViewOptions.m_enumGrouping == BarsGrouping.ByIndexFitWidth)
                 {
-                    // A fit-width bar covers the whole group centred on ghbgo. A reversed X axis
+                    // A fit-width bar covers the whole group centred on FirstIndex. A reversed X axis
                     // moves it one pixel left.
-                    x = group.ghbgo - (int)(groupWidth / 2.0f);
+                    x = group.FirstIndex - (int)(groupWidth / 2.0f);
                     if (axisX.m_bReversed)
                     {
                         x -= 1;
@@ -292,29 +292,29 @@ namespace ElvaRo.WinForms.Charting
                     {
                         // On a reversed X axis the -1 moves the bar one pixel right. Example:
                         // thickness 10 and centre 200 give x 195, or 196 when reversed.
-                        x = group.ghbgo - (int)((group.ghbgn[i].m_iBarThickness) / 2.0f - 1);
+                        x = group.FirstIndex - (int)((group.Series[i].m_iBarThickness) / 2.0f - 1);
                     }
                     else
                     {
-                        x = group.ghbgo - (int)((group.ghbgn[i].m_iBarThickness) / 2.0f);
+                        x = group.FirstIndex - (int)((group.Series[i].m_iBarThickness) / 2.0f);
                     }
-                    width = group.ghbgn[i].m_iBarThickness;
+                    width = group.Series[i].m_iBarThickness;
                 }
-                double value = group.ghbgl[i].Value - group.ghbgn[i].m_dBaseLevel;
+                double value = group.Values[i].Value - group.Series[i].m_dBaseLevel;
                 // Negative values are flipped, so every bar stacks the same way. The flipped value
                 // is the one recorded.
                 if (value < 0)
                     value = -value;
                 cumulativeSum += value;
-                // When ghbgq is at or below double.Epsilon, every bar maps to 0 rather than
+                // When Width is at or below double.Epsilon, every bar maps to 0 rather than
                 // dividing by it.
-                if (group.ghbgq <= double.Epsilon)
+                if (group.Width <= double.Epsilon)
                 {
                     scaledSum = 0;
                 }
                 else
                 {
-                    scaledSum = cumulativeSum * this.m_viewXY.m_barViewOptions.m_dStackSum / group.ghbgq;
+                    scaledSum = cumulativeSum * this.m_viewXY.m_barViewOptions.m_dStackSum / group.Width;
                 }
                 float top, height;
                 if (!axisY.m_bReversed)
@@ -376,10 +376,10 @@ namespace ElvaRo.WinForms.Charting
                 this.ibimc(ref bar);
                 // fbhix, fbhiy and fbhja are appended together, so index i in each refers to the
                 // same bar.
-                group.ghbgn[i].nauan.fbhix.Add(bar);
+                group.Series[i].nauan.fbhix.Add(bar);
 
-                group.ghbgn[i].nauan.fbhiy.Add(value);
-                group.ghbgn[i].nauan.fbhja.Add(group.ghbgm[i]);
+                group.Series[i].nauan.fbhiy.Add(value);
+                group.Series[i].nauan.fbhja.Add(group.SeriesIndices[i]);
             }
         }
 
@@ -388,18 +388,18 @@ namespace ElvaRo.WinForms.Charting
         /// round(baseY), so a mixed series stacks away from the base line in both directions. Zero
         /// counts as positive. Values are measured from the series m_dBaseLevel.
         /// </summary>
-        private void ibimf(Axes.AxisX axisX, float rangeStart, float rangeEnd, AxisY axisY, int groupWidth, float baseY, gtayh group)
+        private void ibimf(Axes.AxisX axisX, float rangeStart, float rangeEnd, AxisY axisY, int groupWidth, float baseY, BarGroup group)
         {
             float positiveEdge = (float)MathRoutines.npnxn(baseY);
             float negativeEdge = (float)MathRoutines.npnxn(baseY);
             double positiveSum = 0;
             double negativeSum = 0;
-            for (int i = 0; i < group.ghbgn.Count; i++)
+            for (int i = 0; i < group.Series.Count; i++)
             {
                 float width, x;
                 if (this.m_viewXY.m_barViewOptions.m_enumGrouping == BarsGrouping.ByIndexFitWidth)
                 {
-                    x = group.ghbgo - groupWidth / 2.0f;
+                    x = group.FirstIndex - groupWidth / 2.0f;
                     if (axisX.m_bReversed)
                     {
                         x--;
@@ -410,15 +410,15 @@ namespace ElvaRo.WinForms.Charting
                 {
                     if (axisX.m_bReversed)
                     {
-                        x = group.ghbgo - (int)((group.ghbgn[i].m_iBarThickness) / 2.0f - 1);
+                        x = group.FirstIndex - (int)((group.Series[i].m_iBarThickness) / 2.0f - 1);
                     }
                     else
                     {
-                        x = group.ghbgo - (int)((group.ghbgn[i].m_iBarThickness) / 2.0f);
+                        x = group.FirstIndex - (int)((group.Series[i].m_iBarThickness) / 2.0f);
                     }
-                    width = group.ghbgn[i].m_iBarThickness;
+                    width = group.Series[i].m_iBarThickness;
                 }
-                double value = group.ghbgl[i].Value - group.ghbgn[i].m_dBaseLevel;
+                double value = group.Values[i].Value - group.Series[i].m_dBaseLevel;
                 RenderingDefinitions.RectangleRD bar;
                 if (value < 0)
                 {
@@ -552,10 +552,10 @@ namespace ElvaRo.WinForms.Charting
                 }
                 this.ibimc(ref bar);
 
-                group.ghbgn[i].nauan.fbhix.Add(bar);
+                group.Series[i].nauan.fbhix.Add(bar);
 
-                group.ghbgn[i].nauan.fbhiy.Add(value);
-                group.ghbgn[i].nauan.fbhja.Add(group.ghbgm[i]);
+                group.Series[i].nauan.fbhiy.Add(value);
+                group.Series[i].nauan.fbhja.Add(group.SeriesIndices[i]);
             }
         }
 
@@ -564,10 +564,10 @@ namespace ElvaRo.WinForms.Charting
         /// Bars rise from each series' base level, or from the axis minimum when
         /// m_bBaseLevelKeepAxisAtMinimum is set.
         /// </summary>
-        private float ibimg(Axes.AxisX axisX, float rangeStart, float rangeEnd, AxisY axisY, int barWidth, float baseY, gtayh group, BarsGrouping grouping)
+        private float ibimg(Axes.AxisX axisX, float rangeStart, float rangeEnd, AxisY axisY, int barWidth, float baseY, BarGroup group, BarsGrouping grouping)
         {
             float x, width;
-            int barCount = group.ghbgn.Count;
+            int barCount = group.Series.Count;
             if (grouping == BarsGrouping.ByIndexFitWidth)
             {
                 if (axisX.m_bReversed)
@@ -576,24 +576,24 @@ namespace ElvaRo.WinForms.Charting
                     // Example: centre 200, 3 bars of 30 and spacing 5 give a total of 100, so x
                     // runs 220, 185, 150; unreversed it runs 150, 185, 220. The halving is integer
                     // division, so an odd total drops half a pixel.
-                    x = (group.ghbgo + (barCount * barWidth + (barCount - 1) * this.m_viewXY.m_barViewOptions.m_iBarSpacing) / 2 - barWidth);
+                    x = (group.FirstIndex + (barCount * barWidth + (barCount - 1) * this.m_viewXY.m_barViewOptions.m_iBarSpacing) / 2 - barWidth);
                 }
                 else
                 {
-                    x = (group.ghbgo - (barCount * barWidth + (barCount - 1) * this.m_viewXY.m_barViewOptions.m_iBarSpacing) / 2);
+                    x = (group.FirstIndex - (barCount * barWidth + (barCount - 1) * this.m_viewXY.m_barViewOptions.m_iBarSpacing) / 2);
                 }
             }
             else
             {
                 if (axisX.m_bReversed)
                 {
-                    // The other groupings start from ghbgp. On a reversed axis x begins at the
+                    // The other groupings start from LastIndex. On a reversed axis x begins at the
                     // right edge, and each bar subtracts its own width below before it is placed.
-                    x = (group.ghbgo + (group.ghbgp + (barCount - 1) * this.m_viewXY.m_barViewOptions.m_iBarSpacing) / 2);
+                    x = (group.FirstIndex + (group.LastIndex + (barCount - 1) * this.m_viewXY.m_barViewOptions.m_iBarSpacing) / 2);
                 }
                 else
                 {
-                    x = (group.ghbgo - (group.ghbgp + (barCount - 1) * this.m_viewXY.m_barViewOptions.m_iBarSpacing) / 2);
+                    x = (group.FirstIndex - (group.LastIndex + (barCount - 1) * this.m_viewXY.m_barViewOptions.m_iBarSpacing) / 2);
                 }
             }
 
@@ -611,14 +611,14 @@ namespace ElvaRo.WinForms.Charting
                 }
                 else
                 {
-                    baseY = axisY.faoza(group.ghbgn[i].m_dBaseLevel, rangeStart, rangeEnd);
+                    baseY = axisY.faoza(group.Series[i].m_dBaseLevel, rangeStart, rangeEnd);
                 }
                 // Both Y positions go through npnzx with -50 and lmtcs + 50, which is 50 pixels
                 // past the vertical limit on each side.
                 baseY = MathRoutines.npnzx(baseY, -50, this.lmtcs + 50);
                 // Here the bar end is Value plus the series base level, while the stacking methods
                 // subtract it. This sum is also the value that gets recorded.
-                double value = group.ghbgl[i].Value + group.ghbgn[i].m_dBaseLevel;
+                double value = group.Values[i].Value + group.Series[i].m_dBaseLevel;
                 float valueY = axisY.faoza(value, rangeStart, rangeEnd);
                 valueY = MathRoutines.npnzx(valueY, -50, this.lmtcs + 50);
                 if (this.m_viewXY.m_barViewOptions.m_enumGrouping == BarsGrouping.ByIndexFitWidth)
@@ -627,7 +627,7 @@ namespace ElvaRo.WinForms.Charting
                 }
                 else
                 {
-                    width = group.ghbgn[i].m_iBarThickness;
+                    width = group.Series[i].m_iBarThickness;
                     if (axisX.m_bReversed)
                     {
                         x -= width;
@@ -649,7 +649,7 @@ namespace ElvaRo.WinForms.Charting
                 }
                 // A zero value gets no height unless bars are anchored to the axis minimum. The
                 // rectangle is still recorded.
-                if (group.ghbgl[i].Value == 0 && !this.m_viewXY.m_barViewOptions.m_bBaseLevelKeepAxisAtMinimum)
+                if (group.Values[i].Value == 0 && !this.m_viewXY.m_barViewOptions.m_bBaseLevelKeepAxisAtMinimum)
                 {
                     height = 0;
                 }
@@ -668,7 +668,7 @@ namespace ElvaRo.WinForms.Charting
                 else { x += this.m_viewXY.m_barViewOptions.m_iBarSpacing + width; }
 
                 // A null nauan ends the rest of the group, not just this bar.
-                if (group.ghbgn[i].nauan == null)
+                if (group.Series[i].nauan == null)
                 {
                     break;
                 }
@@ -679,21 +679,21 @@ namespace ElvaRo.WinForms.Charting
 
                 this.ibimc(ref bar);
 
-                group.ghbgn[i].nauan.fbhix.Add(bar);
+                group.Series[i].nauan.fbhix.Add(bar);
 
-                group.ghbgn[i].nauan.fbhiy.Add(value);
-                group.ghbgn[i].nauan.fbhja.Add(group.ghbgm[i]);
+                group.Series[i].nauan.fbhiy.Add(value);
+                group.Series[i].nauan.fbhja.Add(group.SeriesIndices[i]);
             }
 
             return x;
         }
 
         /// <summary>
-        /// Sets each group's centre ghbgo and returns the group width. It returns -1 for ByLocation
+        /// Sets each group's centre FirstIndex and returns the group width. It returns -1 for ByLocation
         /// or when groupCount is 0. A given area's right edge replaces lmtct minus the right
         /// margin.
         /// </summary>
-        private int ibimh(Axes.AxisX axisX, int groupCount, List<gtayh> groups, gtayw area = null)
+        private int ibimh(Axes.AxisX axisX, int groupCount, List<BarGroup> groups, gtayw area = null)
         {
             int groupWidth = -1;
             int right = this.lmtct - this.m_viewXY.m_iMarginRight;
@@ -703,7 +703,7 @@ namespace ElvaRo.WinForms.Charting
             }
             if (this.m_viewXY.m_barViewOptions.m_enumGrouping == BarsGrouping.ByLocation)
             {
-                Comparison<gtayh> comparison = ibiym;
+                Comparison<BarGroup> comparison = ibiym;
                 // The sort works in place, so callers see the groups in ibiym order afterwards.
                 groups.Sort(comparison);
                 if (area != null)
@@ -711,14 +711,14 @@ namespace ElvaRo.WinForms.Charting
                     double axisValue = axisX.navbq.yxkhp.vuomg;
                     for (int i = 0; i < groupCount; i++)
                     {
-                        groups[i].ghbgo = MathRoutines.RoundToInt(axisX.xqrnf(area.oqoio, axisX.nnmeo(area.oqoio), axisX.nnmeo(area.oqoip), groups[i].ghbgk, axisValue, area.oqoit.Width, area.oqoit.Left, area.oqoit.Right));
+                        groups[i].FirstIndex = MathRoutines.RoundToInt(axisX.xqrnf(area.oqoio, axisX.nnmeo(area.oqoio), axisX.nnmeo(area.oqoip), groups[i].Position, axisValue, area.oqoit.Width, area.oqoit.Left, area.oqoit.Right));
                     }
                 }
                 else
                 {
                     for (int i = 0; i < groupCount; i++)
                     {
-                        groups[i].ghbgo = MathRoutines.RoundToInt(axisX.xqrne(groups[i].ghbgk, false, null));
+                        groups[i].FirstIndex = MathRoutines.RoundToInt(axisX.xqrne(groups[i].Position, false, null));
                     }
                 }
             }
@@ -734,11 +734,11 @@ namespace ElvaRo.WinForms.Charting
                     {
                         if (axisX.m_bReversed)
                         {
-                            groups[i].ghbgo = right - (i * groupWidth) - groupWidth / 2;
+                            groups[i].FirstIndex = right - (i * groupWidth) - groupWidth / 2;
                         }
                         else
                         {
-                            groups[i].ghbgo = this.m_viewXY.m_iMarginLeft + (i * groupWidth) + groupWidth / 2;
+                            groups[i].FirstIndex = this.m_viewXY.m_iMarginLeft + (i * groupWidth) + groupWidth / 2;
                         }
                     }
                 }
@@ -761,12 +761,12 @@ namespace ElvaRo.WinForms.Charting
                     {
                         if (axisX.m_bReversed)
                         {
-                            groups[i].ghbgo = position - groupWidth / 2;
+                            groups[i].FirstIndex = position - groupWidth / 2;
                             position -= groupWidth + this.m_viewXY.m_barViewOptions.m_iIndexGroupingFitGroupDistance + 1;
                         }
                         else
                         {
-                            groups[i].ghbgo = position + groupWidth / 2;
+                            groups[i].FirstIndex = position + groupWidth / 2;
                             position += groupWidth + this.m_viewXY.m_barViewOptions.m_iIndexGroupingFitGroupDistance + 1;
                         }
                     }

@@ -18,7 +18,7 @@ namespace ElvaRo.WinForms.Charting
     {
         #region Bar_Series
 
-		private void ibimj(Axes.AxisX axisX, Axes.AxisY axisY, int groupCount, float zeroPixel, List<gtayh> barGroups, int groupWidth, gtayw axisSegment = null)
+		private void ibimj(Axes.AxisX axisX, Axes.AxisY axisY, int groupCount, float zeroPixel, List<BarGroup> barGroups, int groupWidth, gtayw axisSegment = null)
         {
             int bar_group_index = 0;
             int bars_bardrawingwidth = 0;
@@ -28,15 +28,15 @@ namespace ElvaRo.WinForms.Charting
             groupCount = barGroups.Count;
             for (int object_index = 0; object_index < groupCount; object_index++)
             {
-                gtayh bar_group = barGroups[object_index];
-                int bar_count = bar_group.ghbgn.Count;
+                BarGroup bar_group = barGroups[object_index];
+                int bar_count = bar_group.Series.Count;
                 if (m_viewXY.m_barViewOptions.m_enumGrouping == BarsGrouping.ByIndexFitWidth && bar_group_index == 0)
                 {
                     // Bar width is computed only while handling the first group and then reused
                     // for every later group. Example: groupWidth 100, 3 bars, spacing 5 gives (100
-                    // - 2*5) / 3 = 30 per bar, so ghbgp = 90.
+                    // - 2*5) / 3 = 30 per bar, so LastIndex = 90.
                     bars_bardrawingwidth = (groupWidth - (bar_count - 1) * m_viewXY.m_barViewOptions.m_iBarSpacing) / bar_count;
-                    bar_group.ghbgp = bars_bardrawingwidth * bar_count;
+                    bar_group.LastIndex = bars_bardrawingwidth * bar_count;
                 }
 
                 double amin_value = axisX.m_dMinimum;
@@ -55,22 +55,22 @@ namespace ElvaRo.WinForms.Charting
                             // group span minus one bar width, and later bars step downward.
                             // Otherwise the first bar starts at the centre minus half the span and
                             // later bars step upward.
-                            bar_middle_y = bar_group.ghbgo + (bar_count * bars_bardrawingwidth + (bar_count - 1) * m_viewXY.m_barViewOptions.m_iBarSpacing) / 2 - bars_bardrawingwidth;
+                            bar_middle_y = bar_group.FirstIndex + (bar_count * bars_bardrawingwidth + (bar_count - 1) * m_viewXY.m_barViewOptions.m_iBarSpacing) / 2 - bars_bardrawingwidth;
                         }
                         else
                         {
-                            bar_middle_y = bar_group.ghbgo - (bar_count * bars_bardrawingwidth + (bar_count - 1) * m_viewXY.m_barViewOptions.m_iBarSpacing) / 2;
+                            bar_middle_y = bar_group.FirstIndex - (bar_count * bars_bardrawingwidth + (bar_count - 1) * m_viewXY.m_barViewOptions.m_iBarSpacing) / 2;
                         }
                     }
                     else
                     {
                         if (axisY.m_bReversed)
                         {
-                            bar_middle_y = bar_group.ghbgo + (bar_group.ghbgp + (bar_count - 1) * m_viewXY.m_barViewOptions.m_iBarSpacing) / 2 - bar_group.ghbgp / bar_group.ghbgn.Count;
+                            bar_middle_y = bar_group.FirstIndex + (bar_group.LastIndex + (bar_count - 1) * m_viewXY.m_barViewOptions.m_iBarSpacing) / 2 - bar_group.LastIndex / bar_group.Series.Count;
                         }
                         else
                         {
-                            bar_middle_y = bar_group.ghbgo - (bar_group.ghbgp + (bar_count - 1) * m_viewXY.m_barViewOptions.m_iBarSpacing) / 2;
+                            bar_middle_y = bar_group.FirstIndex - (bar_group.LastIndex + (bar_count - 1) * m_viewXY.m_barViewOptions.m_iBarSpacing) / 2;
                         }
                     }
 
@@ -93,7 +93,7 @@ namespace ElvaRo.WinForms.Charting
                         }
                         else
                         {
-                            zeroPixel = axisX.xqrne(bar_group.ghbgn[bar_i].m_dBaseLevel);
+                            zeroPixel = axisX.xqrne(bar_group.Series[bar_i].m_dBaseLevel);
                         }
 
                         // Both ends are clamped to 50 pixels beyond the range bounded by lmtct, so
@@ -106,12 +106,12 @@ namespace ElvaRo.WinForms.Charting
                         }
                         else
                         {
-                            combined_bar_y = bar_group.ghbgn[bar_i].m_iBarThickness;
+                            combined_bar_y = bar_group.Series[bar_i].m_iBarThickness;
                         }
 
                         // In overlap mode the bar runs from the base-level pixel to the pixel of
                         // value plus base level.
-                        double bar_y_value = bar_group.ghbgl[bar_i].Value + bar_group.ghbgn[bar_i].m_dBaseLevel;
+                        double bar_y_value = bar_group.Values[bar_i].Value + bar_group.Series[bar_i].m_dBaseLevel;
                         float bar_y = 0;
 
                         if (axisSegment is not null)
@@ -141,14 +141,14 @@ namespace ElvaRo.WinForms.Charting
 
                         // A zero value gets zero width unless the base is pinned at the axis
                         // minimum, where the one-pixel stub is kept.
-                        if (bar_group.ghbgl[bar_i].Value == 0 && !m_viewXY.m_barViewOptions.m_bBaseLevelKeepAxisAtMinimum)
+                        if (bar_group.Values[bar_i].Value == 0 && !m_viewXY.m_barViewOptions.m_bBaseLevelKeepAxisAtMinimum)
                         {
                             bar_width = 0;
                         }
 
                         RectangleRD barsArea = new RectangleRD(area_x, bar_middle_y, bar_width, combined_bar_y);
                         ibimi(ref barsArea);
-                        bar_group.ghbgn[bar_i].nauan.fbhix.Add(barsArea);
+                        bar_group.Series[bar_i].nauan.fbhix.Add(barsArea);
 
                         if (axisY.m_bReversed)
                         {
@@ -165,8 +165,8 @@ namespace ElvaRo.WinForms.Charting
                         {
                             bar_middle_y += combined_bar_y + m_viewXY.m_barViewOptions.m_iBarSpacing;
                         }
-                        bar_group.ghbgn[bar_i].nauan.fbhiy.Add(bar_y_value);
-                        bar_group.ghbgn[bar_i].nauan.fbhja.Add(bar_group.ghbgm[bar_i]);
+                        bar_group.Series[bar_i].nauan.fbhiy.Add(bar_y_value);
+                        bar_group.Series[bar_i].nauan.fbhja.Add(bar_group.SeriesIndices[bar_i]);
                     }
                 }
                 else if (m_viewXY.m_barViewOptions.m_enumStacking == BarsStacking.Stack)
@@ -197,11 +197,11 @@ namespace ElvaRo.WinForms.Charting
                     }
 
                     // With fit-width grouping every stacked bar spans the whole group width
-                    // centred on ghbgo. Otherwise each bar uses its own series thickness centred
-                    // on ghbgo.
+                    // centred on FirstIndex. Otherwise each bar uses its own series thickness centred
+                    // on FirstIndex.
                     if (m_viewXY.m_barViewOptions.m_enumGrouping == BarsGrouping.ByIndexFitWidth)
                     {
-                        bar_middle_y = bar_group.ghbgo - groupWidth / 2f;
+                        bar_middle_y = bar_group.FirstIndex - groupWidth / 2f;
                         combined_bar_y = groupWidth;
                     }
 
@@ -209,14 +209,14 @@ namespace ElvaRo.WinForms.Charting
                     {
                         if (m_viewXY.m_barViewOptions.m_enumGrouping != BarsGrouping.ByIndexFitWidth)
                         {
-                            bar_middle_y = bar_group.ghbgo - bar_group.ghbgn[i_bar].m_iBarThickness / 2f;
-                            combined_bar_y = bar_group.ghbgn[i_bar].m_iBarThickness;
+                            bar_middle_y = bar_group.FirstIndex - bar_group.Series[i_bar].m_iBarThickness / 2f;
+                            combined_bar_y = bar_group.Series[i_bar].m_iBarThickness;
                         }
 
                         // Stack mode measures values from the series base level. Positive and
                         // negative parts have separate running totals, so positives grow away from
                         // zero on one side and negatives on the other.
-                        double bar_y_value = bar_group.ghbgl[i_bar].Value - bar_group.ghbgn[i_bar].m_dBaseLevel;
+                        double bar_y_value = bar_group.Values[i_bar].Value - bar_group.Series[i_bar].m_dBaseLevel;
                         if (bar_y_value >= 0)
                         {
                             bar_y_plus_value += bar_y_value;
@@ -244,7 +244,7 @@ namespace ElvaRo.WinForms.Charting
                                 bar_y_plus_pixel = (int)bar_y_plus_pixel;
                                 RectangleRD barsArea = new RectangleRD(init_zero_plus, bar_middle_y, bar_y_plus_pixel, combined_bar_y);
                                 ibimi(ref barsArea);
-                                bar_group.ghbgn[i_bar].nauan.fbhix.Add(barsArea);
+                                bar_group.Series[i_bar].nauan.fbhix.Add(barsArea);
                                 init_zero_plus += bar_y_plus_pixel;
                             }
                             else
@@ -274,7 +274,7 @@ namespace ElvaRo.WinForms.Charting
 
                                 RectangleRD barsArea = new RectangleRD(init_zero_plus, bar_middle_y, bar_y_plus_pixel, combined_bar_y);
                                 ibimi(ref barsArea);
-                                bar_group.ghbgn[i_bar].nauan.fbhix.Add(barsArea);
+                                bar_group.Series[i_bar].nauan.fbhix.Add(barsArea);
                             }
                         }
                         else
@@ -305,14 +305,14 @@ namespace ElvaRo.WinForms.Charting
                                 bar_y_minus_pixel = (int)bar_y_minus_pixel;
                                 init_zero_minus -= bar_y_minus_pixel;
 
-                                if (bar_group.ghbgn[i_bar].nauan is null)
+                                if (bar_group.Series[i_bar].nauan is null)
                                 {
                                     return;
                                 }
 
                                 RectangleRD barsArea = new RectangleRD(init_zero_minus, bar_middle_y, bar_y_minus_pixel, combined_bar_y);
                                 ibimi(ref barsArea);
-                                bar_group.ghbgn[i_bar].nauan.fbhix.Add(barsArea);
+                                bar_group.Series[i_bar].nauan.fbhix.Add(barsArea);
                             }
                             else
                             {
@@ -340,13 +340,13 @@ namespace ElvaRo.WinForms.Charting
                                 init_zero_minus = (int)init_zero_minus;
                                 RectangleRD barsArea = new RectangleRD(init_zero_minus, bar_middle_y, bar_y_minus_pixel, combined_bar_y);
                                 ibimi(ref barsArea);
-                                bar_group.ghbgn[i_bar].nauan.fbhix.Add(barsArea);
+                                bar_group.Series[i_bar].nauan.fbhix.Add(barsArea);
                                 init_zero_minus += bar_y_minus_pixel;
                             }
                         }
 
-                        bar_group.ghbgn[i_bar].nauan.fbhja.Add(bar_group.ghbgm[i_bar]);
-                        bar_group.ghbgn[i_bar].nauan.fbhiy.Add(bar_y_value);
+                        bar_group.Series[i_bar].nauan.fbhja.Add(bar_group.SeriesIndices[i_bar]);
+                        bar_group.Series[i_bar].nauan.fbhiy.Add(bar_y_value);
                     }
                 }
                 else if (m_viewXY.m_barViewOptions.m_enumStacking == BarsStacking.StackStretchToSum)
@@ -363,34 +363,34 @@ namespace ElvaRo.WinForms.Charting
                     double bar_y_value_accumulated = 0;
                     if (m_viewXY.m_barViewOptions.m_enumGrouping == BarsGrouping.ByIndexFitWidth)
                     {
-                        bar_middle_y = bar_group.ghbgo - groupWidth / 2f;
+                        bar_middle_y = bar_group.FirstIndex - groupWidth / 2f;
                         combined_bar_y = groupWidth;
                     }
                     for (int i_bar = 0; i_bar < bar_count; i_bar++)
                     {
                         if (m_viewXY.m_barViewOptions.m_enumGrouping != BarsGrouping.ByIndexFitWidth)
                         {
-                            bar_middle_y = bar_group.ghbgo - bar_group.ghbgn[i_bar].m_iBarThickness / 2f;
-                            combined_bar_y = bar_group.ghbgn[i_bar].m_iBarThickness;
+                            bar_middle_y = bar_group.FirstIndex - bar_group.Series[i_bar].m_iBarThickness / 2f;
+                            combined_bar_y = bar_group.Series[i_bar].m_iBarThickness;
                         }
 
-                        double orig_bar_y_value = bar_group.ghbgl[i_bar].Value - bar_group.ghbgn[i_bar].m_dBaseLevel;
-                        // Magnitudes are used because ghbgq is built from absolute deviations, so
+                        double orig_bar_y_value = bar_group.Values[i_bar].Value - bar_group.Series[i_bar].m_dBaseLevel;
+                        // Magnitudes are used because Width is built from absolute deviations, so
                         // negative values also take their share of the stretched length.
                         orig_bar_y_value = Math.Abs(orig_bar_y_value);
                         bar_y_value_accumulated += orig_bar_y_value;
                         // A group whose magnitudes sum to zero keeps every edge at zero, which
                         // also avoids dividing by zero.
-                        if (bar_group.ghbgq <= double.Epsilon)
+                        if (bar_group.Width <= double.Epsilon)
                         {
                             bar_y_value = 0;
                         }
                         else
                         {
                             // Each bar ends at its cumulative share of the group total, scaled to
-                            // m_dStackSum. Example: magnitudes 2, 3, 5 (ghbgq 10) with m_dStackSum
+                            // m_dStackSum. Example: magnitudes 2, 3, 5 (Width 10) with m_dStackSum
                             // 100 end at 20, 50 and 100.
-                            bar_y_value = bar_y_value_accumulated * m_viewXY.m_barViewOptions.m_dStackSum / bar_group.ghbgq;
+                            bar_y_value = bar_y_value_accumulated * m_viewXY.m_barViewOptions.m_dStackSum / bar_group.Width;
                         }
 
                         float bar_y_pixels;
@@ -414,7 +414,7 @@ namespace ElvaRo.WinForms.Charting
                             }
                             RectangleRD barsArea = new RectangleRD(zero_value, bar_middle_y, bar_y_pixels, combined_bar_y);
                             ibimi(ref barsArea);
-                            bar_group.ghbgn[i_bar].nauan.fbhix.Add(barsArea);
+                            bar_group.Series[i_bar].nauan.fbhix.Add(barsArea);
 
                             zero_value += bar_y_pixels;
 
@@ -440,13 +440,13 @@ namespace ElvaRo.WinForms.Charting
 
                             RectangleRD barsArea = new RectangleRD(zero_value, bar_middle_y, bar_y_pixels, combined_bar_y);
                             ibimi(ref barsArea);
-                            bar_group.ghbgn[i_bar].nauan.fbhix.Add(barsArea);
+                            bar_group.Series[i_bar].nauan.fbhix.Add(barsArea);
                         }
 
                         // The stored value is the magnitude before stretching, not the scaled end
                         // position.
-                        bar_group.ghbgn[i_bar].nauan.fbhiy.Add(orig_bar_y_value);
-                        bar_group.ghbgn[i_bar].nauan.fbhja.Add(bar_group.ghbgm[i_bar]);
+                        bar_group.Series[i_bar].nauan.fbhiy.Add(orig_bar_y_value);
+                        bar_group.Series[i_bar].nauan.fbhja.Add(bar_group.SeriesIndices[i_bar]);
                     }
                 }
 
@@ -455,21 +455,21 @@ namespace ElvaRo.WinForms.Charting
         }
 
         /// <summary>
-        /// Sets each group's centre pixel (ghbgo) and returns the per-group drawing width. The
+        /// Sets each group's centre pixel (FirstIndex) and returns the per-group drawing width. The
         /// width is -1 for location grouping, or when there are no groups to divide by.
         /// </summary>
-        private int ibimk(Axes.AxisY axisY, int groupCount, List<gtayh> barGroups, int bottomPixel)
+        private int ibimk(Axes.AxisY axisY, int groupCount, List<BarGroup> barGroups, int bottomPixel)
         {
             int drawing_combined_bar_width = -1;
             if (m_viewXY.m_barViewOptions.m_enumGrouping == BarsGrouping.ByLocation)
             {
-                Comparison<gtayh> comparison = new Comparison<gtayh>(ibiym);
+                Comparison<BarGroup> comparison = new Comparison<BarGroup>(ibiym);
                 // Location groups are sorted before their centres are taken from the Y axis, so
                 // group order follows the comparer ibiym.
                 barGroups.Sort(comparison);
                 for (int groupIndex = 0; groupIndex < groupCount; groupIndex++)
                 {
-                    barGroups[groupIndex].ghbgo = MathRoutines.RoundToInt(axisY.faozf(barGroups[groupIndex].ghbgk));
+                    barGroups[groupIndex].FirstIndex = MathRoutines.RoundToInt(axisY.faozf(barGroups[groupIndex].Position));
                 }
             }
             else if (m_viewXY.m_barViewOptions.m_enumGrouping == BarsGrouping.ByIndexBarsEquidistant)
@@ -482,7 +482,7 @@ namespace ElvaRo.WinForms.Charting
                     drawing_combined_bar_width = (lmtcs - m_viewXY.m_iMarginTop - m_viewXY.m_iMarginBottom) / groupCount;
                     for (int groupIndex = 0; groupIndex < groupCount; groupIndex++)
                     {
-                        barGroups[groupIndex].ghbgo = m_viewXY.m_iMarginTop + groupIndex * drawing_combined_bar_width + drawing_combined_bar_width / 2;
+                        barGroups[groupIndex].FirstIndex = m_viewXY.m_iMarginTop + groupIndex * drawing_combined_bar_width + drawing_combined_bar_width / 2;
                     }
                 }
             }
@@ -506,14 +506,14 @@ namespace ElvaRo.WinForms.Charting
                     {
                         if (axisY.m_bReversed)
                         {
-                            barGroups[i].ghbgo = bar_y - drawing_combined_bar_width / 2;
+                            barGroups[i].FirstIndex = bar_y - drawing_combined_bar_width / 2;
                             // Each step adds the group distance plus the 1 pixel subtracted above,
                             // so groups tile the span without drift.
                             bar_y -= drawing_combined_bar_width + m_viewXY.m_barViewOptions.m_iIndexGroupingFitGroupDistance + 1;
                         }
                         else
                         {
-                            barGroups[i].ghbgo = bar_y + drawing_combined_bar_width / 2;
+                            barGroups[i].FirstIndex = bar_y + drawing_combined_bar_width / 2;
                             bar_y += drawing_combined_bar_width + m_viewXY.m_barViewOptions.m_iIndexGroupingFitGroupDistance + 1;
                         }
                     }
@@ -527,7 +527,7 @@ namespace ElvaRo.WinForms.Charting
         /// Builds one group per distinct location, or per value index, and appends to barGroups
         /// without clearing it. The returned count includes any groups the list already held.
         /// </summary>
-        private int ibiml(List<BarSeries> barSeriesList, int maxValueCount, ref List<gtayh> barGroups)
+        private int ibiml(List<BarSeries> barSeriesList, int maxValueCount, ref List<BarGroup> barGroups)
         {
             if (m_viewXY.m_barViewOptions.m_enumGrouping == BarsGrouping.ByLocation)
             {
@@ -555,8 +555,8 @@ namespace ElvaRo.WinForms.Charting
                 int locationCount = locations.Count;
                 for (int locationIndex = 0; locationIndex < locationCount; locationIndex++)
                 {
-                    gtayh group = new gtayh();
-                    group.ghbgk = locations[locationIndex];
+                    BarGroup group = new BarGroup();
+                    group.Position = locations[locationIndex];
                     seriesArray = barSeriesList.ToArray();
                     foreach (BarSeries series in seriesArray)
                     {
@@ -565,25 +565,25 @@ namespace ElvaRo.WinForms.Charting
                             int valueCount = series.m_aValues.Length;
                             for (int valueIndex = 0; valueIndex < valueCount; valueIndex++)
                             {
-                                if (series.m_aValues[valueIndex].Location == group.ghbgk)
+                                if (series.m_aValues[valueIndex].Location == group.Position)
                                 {
                                     double bar_y_value = series.m_aValues[valueIndex].Value - series.m_dBaseLevel;
-                                    group.ghbgl.Add(series.m_aValues[valueIndex]);
-                                    group.ghbgm.Add(valueIndex);
-                                    group.ghbgn.Add(series);
+                                    group.Values.Add(series.m_aValues[valueIndex]);
+                                    group.SeriesIndices.Add(valueIndex);
+                                    group.Series.Add(series);
                                     // Location groups take the thickest series as their thickness.
                                     // Index groups, and location groups in ibimm, sum thicknesses
                                     // instead.
-                                    group.ghbgp = Math.Max(group.ghbgp, series.m_iBarThickness);
+                                    group.LastIndex = Math.Max(group.LastIndex, series.m_iBarThickness);
                                     if (bar_y_value < 0)
                                     {
-                                        // ghbgq accumulates absolute deviations from each series
+                                        // Width accumulates absolute deviations from each series
                                         // base level. The stretch-to-sum layout divides by it.
-                                        group.ghbgq += -bar_y_value;
+                                        group.Width += -bar_y_value;
                                     }
                                     else
                                     {
-                                        group.ghbgq += bar_y_value;
+                                        group.Width += bar_y_value;
                                         // Both branches leave the value loop, so only the first
                                         // value a series has at a given location joins the group.
                                         break;
@@ -619,21 +619,21 @@ namespace ElvaRo.WinForms.Charting
                             double bar_y_value = bar_series.m_aValues[i].Value - bar_series.m_dBaseLevel;
                             for (int k = 0; k < count2; k++)
                             {
-                                gtayh bar_group = barGroups[k];
-                                if (bar_group.ghbgk == xplacement)
+                                BarGroup bar_group = barGroups[k];
+                                if (bar_group.Position == xplacement)
                                 {
                                     xvalue_collection_found = true;
-                                    bar_group.ghbgl.Add(bar_series.m_aValues[i]);
-                                    bar_group.ghbgm.Add(i);
-                                    bar_group.ghbgn.Add(bar_series);
-                                    bar_group.ghbgp += bar_series.m_iBarThickness;
+                                    bar_group.Values.Add(bar_series.m_aValues[i]);
+                                    bar_group.SeriesIndices.Add(i);
+                                    bar_group.Series.Add(bar_series);
+                                    bar_group.LastIndex += bar_series.m_iBarThickness;
                                     if (bar_y_value < 0)
                                     {
-                                        bar_group.ghbgq += -bar_y_value;
+                                        bar_group.Width += -bar_y_value;
                                     }
                                     else
                                     {
-                                        bar_group.ghbgq += bar_y_value;
+                                        bar_group.Width += bar_y_value;
                                         break;
                                     }
                                     break;
@@ -642,19 +642,19 @@ namespace ElvaRo.WinForms.Charting
 
                             if (!xvalue_collection_found)
                             {
-                                gtayh new_group = new gtayh();
-                                new_group.ghbgk = xplacement;
-                                new_group.ghbgl.Add(bar_series.m_aValues[i]);
-                                new_group.ghbgm.Add(i);
-                                new_group.ghbgn.Add(bar_series);
-                                new_group.ghbgp += bar_series.m_iBarThickness;
+                                BarGroup new_group = new BarGroup();
+                                new_group.Position = xplacement;
+                                new_group.Values.Add(bar_series.m_aValues[i]);
+                                new_group.SeriesIndices.Add(i);
+                                new_group.Series.Add(bar_series);
+                                new_group.LastIndex += bar_series.m_iBarThickness;
                                 if (bar_y_value < 0)
                                 {
-                                    new_group.ghbgq += -bar_y_value;
+                                    new_group.Width += -bar_y_value;
                                 }
                                 else
                                 {
-                                    new_group.ghbgq += bar_y_value;
+                                    new_group.Width += bar_y_value;
                                 }
                                 barGroups.Add(new_group);
                             }
@@ -684,7 +684,7 @@ namespace ElvaRo.WinForms.Charting
         /// Same grouping as ibiml, except that locations outside [minLocation, maxLocation] are
         /// dropped. Both bounds are inclusive.
         /// </summary>
-        private int ibimm(List<BarSeries> barSeriesList, int maxValueCount, ref List<gtayh> barGroups, double minLocation, double maxLocation)
+        private int ibimm(List<BarSeries> barSeriesList, int maxValueCount, ref List<BarGroup> barGroups, double minLocation, double maxLocation)
         {
             if (m_viewXY.m_barViewOptions.m_enumGrouping == BarsGrouping.ByLocation)
             {
@@ -710,8 +710,8 @@ namespace ElvaRo.WinForms.Charting
                 int locationCount = locations.Count;
                 for (int locationIndex = 0; locationIndex < locationCount; locationIndex++)
                 {
-                    gtayh group = new gtayh();
-                    group.ghbgk = locations[locationIndex];
+                    BarGroup group = new BarGroup();
+                    group.Position = locations[locationIndex];
                     seriesArray = barSeriesList.ToArray();
                     foreach (BarSeries series in seriesArray)
                     {
@@ -720,20 +720,20 @@ namespace ElvaRo.WinForms.Charting
                             int valueCount = series.m_aValues.Length;
                             for (int valueIndex = 0; valueIndex < valueCount; valueIndex++)
                             {
-                                if (series.m_aValues[valueIndex].Location == group.ghbgk)
+                                if (series.m_aValues[valueIndex].Location == group.Position)
                                 {
-                                    group.ghbgl.Add(series.m_aValues[valueIndex]);
-                                    group.ghbgm.Add(valueIndex);
-                                    group.ghbgn.Add(series);
-                                    group.ghbgp += series.m_iBarThickness;
+                                    group.Values.Add(series.m_aValues[valueIndex]);
+                                    group.SeriesIndices.Add(valueIndex);
+                                    group.Series.Add(series);
+                                    group.LastIndex += series.m_iBarThickness;
                                     double bar_y_value = series.m_aValues[valueIndex].Value - series.m_dBaseLevel;
                                     if (bar_y_value < 0)
                                     {
-                                        group.ghbgq += -bar_y_value;
+                                        group.Width += -bar_y_value;
                                     }
                                     else
                                     {
-                                        group.ghbgq += bar_y_value;
+                                        group.Width += bar_y_value;
                                         break;
                                     }
 
@@ -767,21 +767,21 @@ namespace ElvaRo.WinForms.Charting
                             double bar_y_value = bar_series.m_aValues[valueIndex].Value - bar_series.m_dBaseLevel;
                             for (int j = 0; j < count2; j++)
                             {
-                                gtayh bar_group = barGroups[j];
-                                if (bar_group.ghbgk == placement)
+                                BarGroup bar_group = barGroups[j];
+                                if (bar_group.Position == placement)
                                 {
                                     groupFound = true;
-                                    bar_group.ghbgl.Add(bar_series.m_aValues[valueIndex]);
-                                    bar_group.ghbgm.Add(valueIndex);
-                                    bar_group.ghbgn.Add(bar_series);
-                                    bar_group.ghbgp += bar_series.m_iBarThickness;
+                                    bar_group.Values.Add(bar_series.m_aValues[valueIndex]);
+                                    bar_group.SeriesIndices.Add(valueIndex);
+                                    bar_group.Series.Add(bar_series);
+                                    bar_group.LastIndex += bar_series.m_iBarThickness;
                                     if (bar_y_value < 0)
                                     {
-                                        bar_group.ghbgq += -bar_y_value;
+                                        bar_group.Width += -bar_y_value;
                                     }
                                     else
                                     {
-                                        bar_group.ghbgq += bar_y_value;
+                                        bar_group.Width += bar_y_value;
                                         break;
                                     }
 
@@ -791,19 +791,19 @@ namespace ElvaRo.WinForms.Charting
 
                             if (!groupFound)
                             {
-                                gtayh new_group = new gtayh();
-                                new_group.ghbgk = placement;
-                                new_group.ghbgl.Add(bar_series.m_aValues[valueIndex]);
-                                new_group.ghbgm.Add(valueIndex);
-                                new_group.ghbgn.Add(bar_series);
-                                new_group.ghbgp += bar_series.m_iBarThickness;
+                                BarGroup new_group = new BarGroup();
+                                new_group.Position = placement;
+                                new_group.Values.Add(bar_series.m_aValues[valueIndex]);
+                                new_group.SeriesIndices.Add(valueIndex);
+                                new_group.Series.Add(bar_series);
+                                new_group.LastIndex += bar_series.m_iBarThickness;
                                 if (bar_y_value < 0)
                                 {
-                                    new_group.ghbgq += -bar_y_value;
+                                    new_group.Width += -bar_y_value;
                                 }
                                 else
                                 {
-                                    new_group.ghbgq += bar_y_value;
+                                    new_group.Width += bar_y_value;
                                 }
 
                                 barGroups.Add(new_group);

@@ -554,22 +554,22 @@ namespace ElvaRo.WinForms.Charting {
             }
         }
         /// <summary>
-        /// Sorts ascending by ghbgk; ibiyn is the same with the order reversed.
+        /// Sorts ascending by Position; ibiyn is the same with the order reversed.
         /// </summary>
-        private static int ibiym(gtayh first, gtayh second) {
-            if (first.ghbgk < second.ghbgk) {
+        private static int ibiym(BarGroup first, BarGroup second) {
+            if (first.Position < second.Position) {
                 return -1;
             }
-            if (first.ghbgk == second.ghbgk) {
+            if (first.Position == second.Position) {
                 return 0;
             }
             return 1;
         }
-        private static int ibiyn(gtayh first, gtayh second) {
-            if (first.ghbgk > second.ghbgk) {
+        private static int ibiyn(BarGroup first, BarGroup second) {
+            if (first.Position > second.Position) {
                 return -1;
             }
-            if (first.ghbgk == second.ghbgk) {
+            if (first.Position == second.Position) {
                 return 0;
             }
             return 1;

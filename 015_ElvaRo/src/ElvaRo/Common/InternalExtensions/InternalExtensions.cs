@@ -379,7 +379,7 @@ namespace ElvaRo.Common.InternalExtensions
 
         static internal RDPointDouble2D ToRD(this PointDouble2D pf)
         {
-            return new RDPointDouble2D(pf.m_X, pf.m_Y);
+            return new RDPointDouble2D(pf.X, pf.Y);
         }
 
         static internal PointDouble2D RDConv(this RDPointDouble2D pf)
@@ -854,7 +854,7 @@ namespace ElvaRo.Common.InternalExtensions
 
         static internal bool EqualPosition(this PointDouble2D a, PointDouble2D b)
         {
-            return a.m_X == b.m_X && a.m_Y == b.m_Y;
+            return a.X == b.X && a.Y == b.Y;
         }
 
         static internal double SqSum(this SeriesPoint a, SeriesPoint b)
@@ -865,7 +865,7 @@ namespace ElvaRo.Common.InternalExtensions
 
         static internal double SqSum(this PointDouble2D a, PointDouble2D b)
         {
-            return Math.Pow(a.m_X - b.m_X, 2.0) + Math.Pow(a.m_Y - b.m_Y, 2.0);
+            return Math.Pow(a.X - b.X, 2.0) + Math.Pow(a.Y - b.Y, 2.0);
         }
 
 
@@ -1558,8 +1558,8 @@ namespace ElvaRo.Common.InternalExtensions
             // When dipToPixels is set, the X and Y axes are scaled separately by the horizontal
             // and vertical DPI flags.
             if (dipToPixels)
-                return new CoordXY(DpiHelper.DipToPx(source.X, true), 
-                    DpiHelper.DipToPx(source.Y, false));
+                return new CoordXY(global::ElvaRo.WPF.BindableCharting.DpiHelper.DipToPx(source.X, true), 
+                    global::ElvaRo.WPF.BindableCharting.DpiHelper.DipToPx(source.Y, false));
             else
                 return new CoordXY(source.X, source.Y);
         }        

@@ -596,8 +596,8 @@ namespace ElvaRo.RenderingEngines.Gdi
                         PointDouble2D[] samples = new PointDouble2D[cnt];
                         for (int i = 0; i < cnt; i++)
                         {
-                            samples[i].m_X = aaData[iSeries][i, 0];
-                            samples[i].m_Y = aaData[iSeries][i, 1];
+                            samples[i].X = aaData[iSeries][i, 0];
+                            samples[i].Y = aaData[iSeries][i, 1];
                         }
 
                         UpdateRenderingDataArray(properties, gdiRelatedProperties, drawGdi, iSeriesCount, iSeries, ddGDI, samples);
@@ -614,8 +614,8 @@ namespace ElvaRo.RenderingEngines.Gdi
                             {
                                 for (int j = 0; j < aaaBlockDataDouble[iSeries][startIndex].GetLength(0); j++)
                                 {
-                                    samples[firstNaNIndex].m_X = aaaBlockDataDouble[iSeries][startIndex][j, 0];
-                                    samples[firstNaNIndex].m_Y = aaaBlockDataDouble[iSeries][startIndex][j, 1];
+                                    samples[firstNaNIndex].X = aaaBlockDataDouble[iSeries][startIndex][j, 0];
+                                    samples[firstNaNIndex].Y = aaaBlockDataDouble[iSeries][startIndex][j, 1];
                                     firstNaNIndex++;
                                 }
                             }

@@ -62,13 +62,13 @@ namespace ElvaRo.WPF.Charting {
 
 				// Only the TD3DDrawMgr renderer reacts to this setting; with other renderers only
 				// the flag changes.
-				if (rbemg != null && rbemg.m_rd != null && rbemg.m_rd is TD3DDrawMgr)
+				if (m_Chart != null && m_Chart.m_rd != null && m_Chart.m_rd is TD3DDrawMgr)
 				{
 					// rbkdj is called only when the fallback is turned off, and before the
 					// renderer flag is set to the opposite of the fallback.
 					if (!m_bFallbackWpfImagePresentation)
-						rbemg.rbkdj();
-					((TD3DDrawMgr)rbemg.m_rd).rbrog = (!m_bFallbackWpfImagePresentation);
+						m_Chart.rbkdj();
+					((TD3DDrawMgr)m_Chart.m_rd).rbrog = (!m_bFallbackWpfImagePresentation);
 				}
 			}
 		}
@@ -121,8 +121,8 @@ namespace ElvaRo.WPF.Charting {
 				// rbjkt on the owning manager runs before the repaint, and only when that manager
 				// is present.
 				m_ShowHints = value;
-				if (rbemg != null)
-					rbemg.rbjkt();
+				if (m_Chart != null)
+					m_Chart.rbjkt();
 				OnPropertyChanged(this, this, NotificationType.UiRepaint);
 			}
 		}
@@ -147,8 +147,8 @@ namespace ElvaRo.WPF.Charting {
 			// back on does not restore it.
 			set {
 				m_bAllowUserInteractionWithInteractionDevice = value;
-				if(!m_bAllowUserInteractionWithInteractionDevice && rbemg != null && rbemg.m_viewXY != null && rbemg.m_viewXY.m_map != null)
-					rbemg.m_viewXY.m_map.rbosm = null;
+				if(!m_bAllowUserInteractionWithInteractionDevice && m_Chart != null && m_Chart.m_viewXY != null && m_Chart.m_viewXY.m_map != null)
+					m_Chart.m_viewXY.m_map.rbosm = null;
 				OnPropertyChanged(this, this, NotificationType.UiRepaint);
 			}
 		}

@@ -60,7 +60,7 @@ namespace ElvaRo.WPF.Charting
             {
                 var owner = m_ownerWeakReference.Target as ChartNode;
                 LightningChart chart = null;
-                if (owner != null) { chart = owner.m_chart; }
+                if (owner != null) { chart = owner.m_Chart; }
                 // Falls back to treating the owner itself as the chart when it is not a ChartNode
                 // or the node has no chart yet; with neither, the warning is dropped.
                 if (chart == null) { chart = m_ownerWeakReference?.Target as LightningChart; }

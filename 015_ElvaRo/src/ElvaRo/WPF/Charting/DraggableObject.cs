@@ -248,12 +248,12 @@ namespace ElvaRo.WPF.Charting
 			double valueY = y;
 			m_bDraggedByUser = true;
 
-			if(m_chart.IsValidRef(false))
+			if(m_Chart.IsValidRef(false))
 			{
 				// X-Y chart
-				if (m_chart.m_chartType == ActiveView.ViewXY)
+				if (m_Chart.m_chartType == ActiveView.ViewXY)
 				{
-					Views.ViewXY.ViewXY viewXY = m_chart.m_viewXY;
+					Views.ViewXY.ViewXY viewXY = m_Chart.m_viewXY;
 
 					AxisX axisX = null;
                     AxisY axisY = null;
@@ -313,7 +313,7 @@ namespace ElvaRo.WPF.Charting
 				}
 
 				// Polar chart
-				else if (m_chart.m_chartType == ActiveView.ViewPolar)
+				else if (m_Chart.m_chartType == ActiveView.ViewPolar)
 				{
 					AxisPolar axis = m_axisPolar;
 					if (m_owner is AxisPolar)
@@ -346,11 +346,11 @@ namespace ElvaRo.WPF.Charting
 				}
 
 				// Smith chart
-				else if (m_chart.m_chartType == ActiveView.ViewSmith)
+				else if (m_Chart.m_chartType == ActiveView.ViewSmith)
 				{
 					// The Smith view, unlike the others, throws instead of keeping pixel values
 					// when it has no axis.
-					AxisSmith axisSmith = m_chart.m_viewSmith.Axis;
+					AxisSmith axisSmith = m_Chart.m_viewSmith.Axis;
 					if (axisSmith == null)
 						throw new ArgumentException("Drag position setting with invalid view.");
 
@@ -412,7 +412,7 @@ namespace ElvaRo.WPF.Charting
         protected virtual bool InvokeDraggedEvent()
         {
 	        // Returns false without raising the event when the chart reference is not valid.
-	        return m_chart.IsValidRef(false) && m_chart.RaiseEvent(DraggedByUser, this, m_userInteractiveDeviceEventArguments.OriginalMouseEventArgs);
+	        return m_Chart.IsValidRef(false) && m_Chart.RaiseEvent(DraggedByUser, this, m_userInteractiveDeviceEventArguments.OriginalMouseEventArgs);
         }
 
         protected virtual bool SetAllowDragging(bool Value)

@@ -240,7 +240,7 @@ namespace ElvaRo.WPF.Charting
 				m_viewPolar.rbmee.Clear();
 				rbjlb();
 				global::tawds layoutInfo = m_viewPolar.rbmip(rbjaj, rbjbe);
-				m_rd.rbrii(m_viewPolar.m_iMarginLeft, m_viewPolar.m_iMarginTop, m_viewPolar.m_iMarginRight, m_viewPolar.m_iMarginBottom);
+				m_rd.SetMargins(m_viewPolar.m_iMarginLeft, m_viewPolar.m_iMarginTop, m_viewPolar.m_iMarginRight, m_viewPolar.m_iMarginBottom);
 				UpdateRoundViewCache();
 				global::ElvaRo.RenderingDefinitions.RectangleRD savedRect = m_viewPolar.rbmew();
 				rbjsu(m_viewPolar);
@@ -260,7 +260,7 @@ namespace ElvaRo.WPF.Charting
 				rbjsp();
 				// This restores the rectangle saved before the series and axes were drawn.
 				m_viewPolar.rbmew(savedRect);
-				m_viewPolar.rblot(m_rd, false);
+				m_viewPolar.RenderMarginBorder(m_rd, false);
 				rbjsr();
 				rbjss(layoutInfo);
 				// The data cursor is drawn last, over everything else, and only when the renderer

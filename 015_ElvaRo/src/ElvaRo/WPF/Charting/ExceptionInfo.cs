@@ -496,7 +496,7 @@ FinalizationSurvivors: {this.FinalizationSurvivors}", this);
             disposedCount = LightningChart.GetDisposedChartCount();
             undisposedCount = CreatedCount - AliveCount - DisposedCount;
             debuggerAttached = Debugger.IsAttached;
-            isDPIAware = DpiHelper.IsWindowDPIAwarenessEnabled();
+            isDPIAware = global::ElvaRo.WPF.BindableCharting.DpiHelper.IsWindowDPIAwarenessEnabled();
             deploymentKeyChanged = LightningChart.DeploymentKeyChanged();
 
             if (chart != null)

@@ -338,7 +338,7 @@ class LightningChart : ContentControl, IWeakEventListener, IChartNode, IChartNod
 			{
 				// Walls for which this test is true are left out of the result, so the returned
 				// list can be shorter than the input.
-				if (!w.rbmzw(vCam))
+				if (!w.CalculateAutoHide(vCam))
 					m_loc1.Add(w);
 			}
 

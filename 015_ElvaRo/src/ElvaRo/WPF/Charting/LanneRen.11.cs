@@ -765,7 +765,7 @@ namespace ElvaRo.WPF.Charting
 							// Step j is paired with contour group j, so in this mode m_listSteps
 							// needs at least as many entries as rbofi.
 							PaletteStep paletteStep = series.m_palette.m_listSteps[j];
-							m_rd.rbesi(contourMesh, paletteStep.m_color);
+							m_rd.ChangeVerticeColors3D(contourMesh, paletteStep.m_color);
 						}
 						for (int k = 0; k < matrices.Length; k++)
 						{

@@ -144,7 +144,7 @@ namespace ElvaRo.WPF.Charting
                         {
                             sector.m_fillLegendIcon.Dispose();
                         }
-                        sector.m_fillLegendIcon = Fill.rbikj(sector.m_fill, true);
+                        sector.m_fillLegendIcon = Fill.HandleFill(sector.m_fill, true);
                         if (sector.m_fillLegendIcon.m_enumStyle == RectFillStyle.Bitmap)
                         {
                             // A bitmap fill is forced to stretch so the whole image fits the small
@@ -157,7 +157,7 @@ namespace ElvaRo.WPF.Charting
                     {
                         // The sector fill is inset by 3 pixels on each side, so a 30 wide icon
                         // draws a 24 wide fill, while the clip box stays the full icon rectangle.
-                        rbjvv(new ElvaRo.RenderingDefinitions.RectangleRD(iconX + 3, (int)sectorRect.Y, iconWidth - 6, iconHeight), sector.m_fillLegendIcon, true, sectorRect);
+                        FillShape(new ElvaRo.RenderingDefinitions.RectangleRD(iconX + 3, (int)sectorRect.Y, iconWidth - 6, iconHeight), sector.m_fillLegendIcon, true, sectorRect);
                     }
                 }
             }
@@ -330,7 +330,7 @@ namespace ElvaRo.WPF.Charting
                 rbjlb();
                 // The returned view matrix is kept and handed back near the end of the try block.
                 saveViewMatrix = m_viewSmith.rbmip(rbjaj, rbjbe);
-                m_rd.rbrii(m_viewSmith.m_iMarginLeft, m_viewSmith.m_iMarginTop, m_viewSmith.m_iMarginRight, m_viewSmith.m_iMarginBottom);
+                m_rd.SetMargins(m_viewSmith.m_iMarginLeft, m_viewSmith.m_iMarginTop, m_viewSmith.m_iMarginRight, m_viewSmith.m_iMarginBottom);
                 CacheViewSmithValue();
                 viewBounds = m_viewSmith.rbmew();
                 rbjsu(m_viewSmith);
@@ -346,7 +346,7 @@ namespace ElvaRo.WPF.Charting
                 // The view bounds read before the series steps are restored, so steps between them
                 // can change the bounds only temporarily.
                 m_viewSmith.rbmew(viewBounds);
-                m_viewSmith.rblot(m_rd, false);
+                m_viewSmith.RenderMarginBorder(m_rd, false);
                 rbjtj();
                 rbjtk(saveViewMatrix);
                 // The data cursor is drawn last so it lies over everything else.

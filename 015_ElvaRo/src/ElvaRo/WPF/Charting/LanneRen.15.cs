@@ -92,7 +92,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
                 }
             }
             Dictionary<int, List<int>>.KeyCollection layoutKeys = null;
-            this.rbjuq(yAxesLayout, axisLayout, ref layoutKeys);
+            this.GetListOfSegmentIndices(yAxesLayout, axisLayout, ref layoutKeys);
             if (this.rbjfp != previousYAxisCount)
             {
                 this.m_viewXY.rblud = true;

@@ -107,7 +107,7 @@ namespace ElvaRo.WPF.Charting
             message = tawgm.rbqwg(75775);
           }
         }
-        this.rbjxg(xAxis, yMinView, yMaxView, dir, phase);
+        this.RenderPointLineSeriesWithBlur(xAxis, yMinView, yMaxView, dir, phase);
         // When z-index ordering is on, each series list is sorted by z-index into a new list
         // before drawing; the stored list order is left unchanged.
         if (this.m_viewXY.m_bApplyZIndex)

@@ -64,7 +64,7 @@ namespace ElvaRo.WPF.Charting
                         if (series.m_bVisible)//check if series visible
                         {
                             //validate axisXIndex and axisYIndex
-                            if (!series.rbnxq(this.m_viewXY))//check if series needs to be attached 
+                            if (!series.AssignHighlightingToProperAxis(this.m_viewXY))//check if series needs to be attached 
                                 series.SetNewParent(this.m_viewXY);
 
                             // A negative index means the series could not be attached to an axis.
@@ -846,7 +846,7 @@ namespace ElvaRo.WPF.Charting
                             titleSeries.rbkqf.GetGraphSegmentTopAndHeight(out top, out height);
                         }
                         m_rd.SetClipRect(new RectangleRD(this.m_viewXY.rblup.X, top, this.m_viewXY.rblup.Width, height));
-                        m_rd.rbhmt(renderObject);
+                        m_rd.DrawRotatedString(renderObject);
                     }
                 }
                 m_rd.SetClipRect(previousClip);

@@ -134,7 +134,7 @@ namespace ElvaRo.WPF.Charting
                     {
                          // The screen point used here is the title origin shifted by half the
                          // stored title size, which is the centre of the title in pixels.
-                         axisX.rbqjt((int)(rbiyg.rbhvx.X + (m_title.rbnbe.Width / 2f)), out userX, false);
+                         axisX.CoordToValuePx((int)(rbiyg.rbhvx.X + (m_title.rbnbe.Width / 2f)), out userX, false);
                          axisY.rbqjt((rbiyg.rbhvx.Y + (m_title.rbnbe.Height / 2f)), out userY);
                         m_title.rbkqc = new PointDouble2D(userX, userY);
                     }
@@ -283,7 +283,7 @@ namespace ElvaRo.WPF.Charting
                           rdArea = new RenderingDefinitions.RectangleRD(
                               (float)((label.m_pnLocation.X - width / 2) + label.m_shadow.m_offset.m_iX),
                               (float)((label.m_pnLocation.Y - height / 2) + label.m_shadow.m_offset.m_iY), width, height);
-                          rbjjd(rdArea, anchor, label.m_dAngle, fill, true, true);
+                          ApplyGradientFill(rdArea, anchor, label.m_dAngle, fill, true, true);
                           fill.Dispose();
                       }
 

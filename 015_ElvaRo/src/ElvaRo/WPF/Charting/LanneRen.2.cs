@@ -101,10 +101,10 @@ namespace ElvaRo.WPF.Charting
 
         internal void RenewDpiStatus()
         {
-            DpiHelper.DpiAware = rbjah;
-            DpiHelper.rbiuv();
-            rbjaj = DpiHelper.DpiXFactor;
-            rbjak = DpiHelper.DpiYFactor;
+            global::ElvaRo.WPF.BindableCharting.DpiHelper.DpiAware = rbjah;
+            global::ElvaRo.WPF.BindableCharting.DpiHelper.rbiuv();
+            rbjaj = global::ElvaRo.WPF.BindableCharting.DpiHelper.DpiXFactor;
+            rbjak = global::ElvaRo.WPF.BindableCharting.DpiHelper.DpiYFactor;
 
             // Without a render device only the flag is set, and the factors are not passed on
             // here.
@@ -177,7 +177,7 @@ namespace ElvaRo.WPF.Charting
                 // pointing up. For center (0.75, 0.5) and w = 200 it is (-50, 0). It is rotated by
                 // angle, truncated to int and added to the middle point.
                 PointFloat pCenter = new PointFloat((0.5f - center.X) * w, (center.Y - 0.5f) * h);
-                PointFloat cWhiteFill2 = MathRoutines.rbgwc(new PointFloat(pCenter.X, pCenter.Y), MathRoutines.DegreesAsRadians(angle));
+                PointFloat cWhiteFill2 = MathRoutines.Rotate(new PointFloat(pCenter.X, pCenter.Y), MathRoutines.DegreesAsRadians(angle));
                 cWhiteFill.X += (int)cWhiteFill2.X;
                 cWhiteFill.Y -= (int)cWhiteFill2.Y;
                 PointFloat centerWhite = new PointFloat(0.5f, 0.5f);
@@ -244,7 +244,7 @@ namespace ElvaRo.WPF.Charting
                 case GradientFill.RadialStretched:
                     {
                         PointFloat cGrad = new PointFloat((0.5f - center.X) * w, (center.Y - 0.5f) * h);
-                        PointFloat cGrad2 = MathRoutines.rbgwc(new PointFloat(cGrad.X, cGrad.Y), MathRoutines.DegreesAsRadians(angle));
+                        PointFloat cGrad2 = MathRoutines.Rotate(new PointFloat(cGrad.X, cGrad.Y), MathRoutines.DegreesAsRadians(angle));
                         center2.X += (int)cGrad2.X;
                         center2.Y -= (int)cGrad2.Y;
                         // The offset now lives in center2, so the normalised center is reset to

@@ -327,7 +327,7 @@ namespace ElvaRo.WPF.Charting {
             // changed.
             foreach (ElvaRo.WPF.Charting.SeriesXY.ConstantLine line in (m_viewXY.m_bApplyZIndex ? m_viewXY.m_listConstantLineSeries.OrderBy(item => item.m_iZIndex).ToList() : m_viewXY.m_listConstantLineSeries)) {
                 if (line.m_iAssignXAxisIndex >= 0 && line.m_iAssignYAxisIndex >= 0 && line.m_bVisible) {
-                    if (!line.rbnxq(m_viewXY)) line.SetNewParent(m_viewXY);
+                    if (!line.AssignHighlightingToProperAxis(m_viewXY)) line.SetNewParent(m_viewXY);
                     // Axis indices are validated before the X axis match, so an invalid assignment
                     // throws even for lines that belong to another X axis.
                     if (!m_viewXY.rblyt(line)) throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, ElvaRo.Res.AtLeastOneAssignedAxisIndexOfConstantLineIsInvalid, false);
@@ -357,7 +357,7 @@ namespace ElvaRo.WPF.Charting {
                                 // change during scrolling.
                                 if (line.rbnfn == null | scrolling) {
                                     if (line.rbnfn != null) global::ElvaRo.RenderingEngine.DrawData.rbiae(ref line.rbnfn);
-                                    y = (float)MathRoutines.rblfn(yAxis.rbqes(line.m_dValue, segmentTop, segmentHeight));
+                                    y = (float)MathRoutines.rblfn(yAxis.ValueToCoordInternal(line.m_dValue, segmentTop, segmentHeight));
                                     if (xAxis.rbqiv != null) {
                                         if (scrolling) {
                                             if (reversed) {

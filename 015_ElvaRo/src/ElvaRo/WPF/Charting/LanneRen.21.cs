@@ -527,7 +527,7 @@ namespace ElvaRo.WPF.Charting {
                 }
                 // The text items are disposed after drawing, although the same items were also
                 // added to rblui.
-                ExtensionsClass.DisposeAllAndClear<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>(items);
+                global::ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeAllAndClear<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>(items);
             }
         }
         /// <summary>

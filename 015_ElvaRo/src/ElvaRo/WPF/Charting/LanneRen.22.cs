@@ -52,7 +52,7 @@ namespace ElvaRo.WPF.Charting
 				int iMaxSamples = 0;
 				// Position of value 0 within this axis's part of the stacked graph, used as the
 				// stack baseline.
-				float stackBaselinePos = axisYSecondary.rbqes(0d, fStackingGraphPartTop, fStackingGraphPartHeight);
+				float stackBaselinePos = axisYSecondary.ValueToCoordInternal(0d, fStackingGraphPartTop, fStackingGraphPartHeight);
 				Boolean bReversed = false;
 
 				var barSeriesCount = m_viewXY.m_listBarSeries != null ? m_viewXY.m_listBarSeries.Count : 0;
@@ -61,7 +61,7 @@ namespace ElvaRo.WPF.Charting
 				{
 					BarSeries barSeries = m_viewXY.m_listBarSeries[iBar];
 					if (!barSeries.m_bVisible) continue; // Skip invisible series.
-					if (!barSeries.rbnxq(m_viewXY))
+					if (!barSeries.AssignHighlightingToProperAxis(m_viewXY))
 						barSeries.SetNewParent(m_viewXY);
 					// Both checks throw rather than skip, so a series bound to an invalid axis
 					// stops the render.
@@ -86,7 +86,7 @@ namespace ElvaRo.WPF.Charting
 								if (bFillValuesXToRangeValues)
 								{
 									// Fill values of XsAsDoubles array with index of values.
-									barSeries.rbncl(rectGraphBounds);
+									barSeries.UpdateVisibleBars(rectGraphBounds);
 									// Clear previous render parameters.
 									barSeries.rbncd.m_rectangles.Clear();
 									barSeries.rbncd.rbkzz.Clear();
@@ -504,7 +504,7 @@ namespace ElvaRo.WPF.Charting
 							{
 								Single fLeft, fRight, fTop, fBottom;
 								Single dAngleInRads = SharpDX.MathUtil.DegreesToRadians((Single)barSeries.m_labelStyle.m_dAngle);
-								RenderingEngineBase.rbidr(rCValue.Width, rCValue.Height, dAngleInRads, out fLeft, out fRight, out fTop, out fBottom);
+								RenderingEngineBase.RotateRect(rCValue.Width, rCValue.Height, dAngleInRads, out fLeft, out fRight, out fTop, out fBottom);
 								rCValue.Width = fLeft - fRight;
 								rCValue.Height = fTop - fBottom;
 							}

@@ -242,7 +242,7 @@ namespace ElvaRo.WPF.Charting
 
                         barSeries.m_fillLegendIcon = new Fill(barSeries);
                         if (barSeries.m_fillLegendIcon.m_bitmapFill != null) barSeries.m_fillLegendIcon.m_bitmapFill.Dispose();
-                        barSeries.m_fillLegendIcon.m_bitmapFill = BitmapFill.rbikj(barSeries.m_fill.m_bitmapFill, true);
+                        barSeries.m_fillLegendIcon.m_bitmapFill = BitmapFill.rjqpo(barSeries.m_fill.m_bitmapFill, true);
 
                         barSeries.m_fillLegendIcon.m_bitmapSmoothingFilter = barSeries.m_fill.m_bitmapSmoothingFilter;
                         barSeries.m_fillLegendIcon.m_color = barSeries.m_fill.m_color;
@@ -262,7 +262,7 @@ namespace ElvaRo.WPF.Charting
                     RectangleRD iconRect = new RectangleRD(iconX, iconY - iconHeight / 2, iconWidth, iconHeight);
                     if (rbjzd(legendBox, ref iconRect, false))
                     {
-                        rbjvv(new RectangleRD(iconX + 3, checkBoxY, iconWidth - 6, checkBoxSize), barSeries.m_fillLegendIcon, true, iconRect);
+                        FillShape(new RectangleRD(iconX + 3, checkBoxY, iconWidth - 6, checkBoxSize), barSeries.m_fillLegendIcon, true, iconRect);
 
                         // A 2-pixel black baseline is drawn along the bottom for vertical bars, or
                         // along the left edge for horizontal bars.
@@ -291,7 +291,7 @@ namespace ElvaRo.WPF.Charting
                     // The band icon fill is copied once and never refreshed here.
                     if (band.m_fillLegendIcon == null)
                     {
-                        band.m_fillLegendIcon = Fill.rbikj(band.m_fill, true);
+                        band.m_fillLegendIcon = Fill.HandleFill(band.m_fill, true);
                         if (band.m_fillLegendIcon.m_enumStyle == RectFillStyle.Bitmap)
                         {
                             band.m_fillLegendIcon.m_bitmapFill.m_enumLayout = BitmapFillLayout.Stretch;
@@ -301,7 +301,7 @@ namespace ElvaRo.WPF.Charting
                     RectangleRD iconRect = new RectangleRD(iconX, iconY - iconHeight / 2, iconWidth, iconHeight);
                     if (rbjzd(legendBox, ref iconRect, false))
                     {
-                        rbjvv(new RectangleRD(iconX + 3, checkBoxY, iconWidth - 6, checkBoxSize), band.m_fillLegendIcon, true, iconRect);
+                        FillShape(new RectangleRD(iconX + 3, checkBoxY, iconWidth - 6, checkBoxSize), band.m_fillLegendIcon, true, iconRect);
                     }
                 }
                 else if (series is StockSeries)

@@ -371,7 +371,7 @@ namespace ElvaRo.WPF.Charting
 					// positive size.
 					if (0f < j4.Width && 0f < j4.Height)
 					{
-						this.rbkby(j4, fill, false);
+						this.RenderFill(j4, fill, false);
 						rbjfx.rbhmh();
 					}
 				}
@@ -469,7 +469,7 @@ namespace ElvaRo.WPF.Charting
 						{
 							RectangleRD placedRect = list[k];
 							double placedValue = list2[k];
-							if (MathRoutines.rbler(placedRect, placedValue, item2, item3))
+							if (MathRoutines.RectangleIntersect(placedRect, placedValue, item2, item3))
 							{
 								flag = true;
 								break;

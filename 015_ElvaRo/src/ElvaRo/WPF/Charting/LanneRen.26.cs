@@ -46,7 +46,7 @@ namespace ElvaRo.WPF.Charting
 						{
 							// Prepares the series against this view when the check reports it
 							// isn't ready, before any axis is used below.
-							if (!seriesBaseXY.rbnxq(this.m_viewXY))
+							if (!seriesBaseXY.AssignHighlightingToProperAxis(this.m_viewXY))
 							{
 								seriesBaseXY.SetNewParent(this.m_viewXY);
 							}

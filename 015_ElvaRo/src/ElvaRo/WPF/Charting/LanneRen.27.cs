@@ -431,7 +431,7 @@ namespace ElvaRo.WPF.Charting
                         {
                             // When rbnxq reports the series is not ready for this view, rbrjb is
                             // called first. Validation then follows.
-                            if (!pointLineSeriesBase.rbnxq(m_viewXY))
+                            if (!pointLineSeriesBase.AssignHighlightingToProperAxis(m_viewXY))
                             {
                                 pointLineSeriesBase.SetNewParent(m_viewXY);
                             }
@@ -523,7 +523,7 @@ namespace ElvaRo.WPF.Charting
                                         }
                                         if (flagShowErrorBars && pointLineSeriesBase.rbflq > 0)
                                         {
-                                            List<SceneRenderPointFiguresData> pointFiguresData = rbkar(pointLineSeriesBase, minimum, maximum, 0, minimum, 0);
+                                            List<SceneRenderPointFiguresData> pointFiguresData = CreateErrorBarPrimitives(pointLineSeriesBase, minimum, maximum, 0, minimum, 0);
                                             if (flagOptimalRendering)
                                             {
                                                 rbjfx.rbhmv(rdTemp);
@@ -687,7 +687,7 @@ namespace ElvaRo.WPF.Charting
                                                 ((FreeformPointLineSeries)pointLineSeriesBase).rbnhx = 0;
                                             }
                                             int[] pointFigures;
-                                            PointFloat[] points = pointLineSeriesBase.rbnlj(minimum, maximum,
+                                            PointFloat[] points = pointLineSeriesBase.GetPointCoordinates(minimum, maximum,
                                                  this.rbixd, m_viewXY.m_iMarginLeft, m_viewXY.m_iMarginRight, 
                                                  0, minimum, 
                                                  1, (double)pointLineSeriesBase.rbnuq, out pointFigures);

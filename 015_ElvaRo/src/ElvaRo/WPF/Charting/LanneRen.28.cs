@@ -61,7 +61,7 @@ namespace ElvaRo.WPF.Charting
                         pointLineSeries.rbnsy = 0;
                         pointLineSeries.rbnta = -1;
                         pointLineSeries.rbnsz = minX;
-                        errorPoints = pointLineSeries.rbrlw(minX, maxX, this.rbixd, this.m_viewXY.m_iMarginLeft, this.m_viewXY.m_iMarginRight, passIndex, resolution, stride);
+                        errorPoints = pointLineSeries.GetErrorDrawData(minX, maxX, this.rbixd, this.m_viewXY.m_iMarginLeft, this.m_viewXY.m_iMarginRight, passIndex, resolution, stride);
                         // Restoring must follow the query directly; drawing code that runs later
                         // relies on the values the series had before this method.
                         pointLineSeries.rbnsy = savedFirstIndex;
@@ -74,7 +74,7 @@ namespace ElvaRo.WPF.Charting
                         // one field to reset.
                         int savedIndex = freeformPointLineSeries.rbnhz;
                         freeformPointLineSeries.rbnhz = 0;
-                        errorPoints = freeformPointLineSeries.rbrlw(minX, maxX, this.rbixd, this.m_viewXY.m_iMarginLeft, this.m_viewXY.m_iMarginRight, passIndex, resolution, stride);
+                        errorPoints = freeformPointLineSeries.CalculateErrorPointCoords(minX, maxX, this.rbixd, this.m_viewXY.m_iMarginLeft, this.m_viewXY.m_iMarginRight, passIndex, resolution, stride);
                         freeformPointLineSeries.rbnhz = savedIndex;
                     }
                     // A null result counts as zero points, so neither X nor Y bars are built.
@@ -203,7 +203,7 @@ namespace ElvaRo.WPF.Charting
         {
             // The series is given the view again when it does not already belong to it, so that
             // the axis checks below run against this view.
-            if (!series.rbnxq(this.m_viewXY))
+            if (!series.AssignHighlightingToProperAxis(this.m_viewXY))
             {
                 series.SetNewParent(this.m_viewXY);
             }
@@ -285,7 +285,7 @@ namespace ElvaRo.WPF.Charting
             // value.
             if (series.rbkqe != axisX)
             {
-                this.rbjpp(series, minX, maxX, passIndex, ref clipTopOffset, ref left, ref right, out axisX, ref graphicsYShowAreaMinGraphically, ref graphicsYShowAreaMaxGraphically, out zGraphicsValue);
+                this.GetSeriesAxisRange(series, minX, maxX, passIndex, ref clipTopOffset, ref left, ref right, out axisX, ref graphicsYShowAreaMinGraphically, ref graphicsYShowAreaMaxGraphically, out zGraphicsValue);
             }
             List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> unclippedMarkers = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
             List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> clippedMarkers = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
@@ -395,7 +395,7 @@ namespace ElvaRo.WPF.Charting
                 {
                     if ((highLowSeriesBase.rbkqf != null) && (highLowSeriesBase.rbnuf == false))
                     {
-                        if (!highLowSeriesBase.rbnxq(this.m_viewXY))
+                        if (!highLowSeriesBase.AssignHighlightingToProperAxis(this.m_viewXY))
                         {
                             highLowSeriesBase.SetNewParent(this.m_viewXY);
                         }
@@ -714,11 +714,11 @@ namespace ElvaRo.WPF.Charting
                 RectangleRD limitRect = new RectangleRD((float)left, (float)((int)minY), (float)(right - left), (float)((int)limitHeight));
                 if (series.rbkqf.m_bReversed ^ reverseFill)
                 {
-                    this.rbkby(limitRect, series.m_fillReverse, false);
+                    this.RenderFill(limitRect, series.m_fillReverse, false);
                 }
                 else
                 {
-                    this.rbkby(limitRect, series.m_fill, false);
+                    this.RenderFill(limitRect, series.m_fill, false);
                 }
                 // While the series is highlighted, a solid highlight color is laid over the whole
                 // graph area on top of the band.
@@ -750,10 +750,10 @@ namespace ElvaRo.WPF.Charting
                 RectangleRD areaRect = new RectangleRD((float)left, (float)top, (float)(right - left), (float)(bottom - top));
                 if (series.rbkqf.m_bReversed ^ reverseFill)
                 {
-                    this.rbkby(areaRect, series.m_fillReverse, false);
+                    this.RenderFill(areaRect, series.m_fillReverse, false);
                     return;
                 }
-                this.rbkby(areaRect, series.m_fill, false);
+                this.RenderFill(areaRect, series.m_fill, false);
             }
         }
 

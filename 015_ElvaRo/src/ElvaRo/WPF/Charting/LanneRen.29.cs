@@ -54,7 +54,7 @@ namespace ElvaRo.WPF.Charting
                 int maxValueCount = 0;
                 // This is the pixel position of value 0 within this axis's segment. It is computed
                 // once per axis and passed on to lay out the bars.
-                float zeroLevel = axisY.rbqes(0d, segmentTop, segmentHeight);
+                float zeroLevel = axisY.ValueToCoordInternal(0d, segmentTop, segmentHeight);
                 {
                     bool noValues = false;
                     int barSeriesCount = ((m_viewXY.m_listBarSeries != null) ?
@@ -66,7 +66,7 @@ namespace ElvaRo.WPF.Charting
                         {
                             // When rbnxq reports false for this view, rbrjb is run first, before
                             // the series' axis bindings are checked.
-                            if (!barSeries.rbnxq(m_viewXY))
+                            if (!barSeries.AssignHighlightingToProperAxis(m_viewXY))
                             {
                                 barSeries.SetNewParent(m_viewXY);
                             }
@@ -305,7 +305,7 @@ namespace ElvaRo.WPF.Charting
                             // new entry is made from the series fill through Fill.rbikj.
                             while (seriesBar.rbncd.rbkzy.Count < rectCount)
                             {
-                                seriesBar.rbncd.rbkzy.Add(Fill.rbikj(seriesBar.m_fill, true));
+                                seriesBar.rbncd.rbkzy.Add(Fill.HandleFill(seriesBar.m_fill, true));
                             }
                         }
                         {
@@ -525,7 +525,7 @@ namespace ElvaRo.WPF.Charting
                             {
                                 float f1, f2, f3, f4;
                                 float radianAngle = SharpDX.MathUtil.DegreesToRadians((float)seriesBar.m_labelStyle.m_dAngle);
-                                ElvaRo.RenderingEngine.RenderingEngineBase.rbidr(
+                                ElvaRo.RenderingEngine.RenderingEngineBase.RotateRect(
                                   textSize.Width, textSize.Height, radianAngle,
                                     out f1, out f2, out f3, out f4);
                                 textSize.Width = f1 - f2;

@@ -33,7 +33,7 @@ namespace ElvaRo.WPF.Charting
             if (!legendBox.m_bVisible) return;
 
             // Calculate position and size of legend box
-            this.rbjjf(legendBox);
+            this.DoLegendBoxGraphLeftTopRightPositioning(legendBox);
 
             int boxX = legendBox.rblrr.rbklp;
             int boxY = legendBox.rblrr.rbkwo;
@@ -272,7 +272,7 @@ namespace ElvaRo.WPF.Charting
                         rbjfx.rbhmv(previousClip);
                     }
                     // Text items are disposed on every pass, so none can be reused across frames.
-                    ExtensionsClass.DisposeAllAndClear<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>(textItems);
+                    global::ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeAllAndClear<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>(textItems);
                 }
                 // Horizontal alignment
                 else
@@ -378,7 +378,7 @@ namespace ElvaRo.WPF.Charting
                             rbjfx.rbhmr(textItems);
                             rbjfx.rbhmv(previousClip);
                         }
-                        ExtensionsClass.DisposeAllAndClear<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>(textItems);
+                        global::ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeAllAndClear<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>(textItems);
                     }
                 }
             }
@@ -424,7 +424,7 @@ namespace ElvaRo.WPF.Charting
                 shadowFill.m_color = shadow.m_color;
                 shadowFill.m_enumStyle = RectFillStyle.ColorOnly;
                 shadowFill.m_enumGradientFillType = GradientFill.Solid;
-                this.rbkby(new RectangleRD((float)(x + shadow.m_offset.m_iX),
+                this.RenderFill(new RectangleRD((float)(x + shadow.m_offset.m_iX),
                     (float)(y + shadow.m_offset.m_iY),
                     (float)width,
                     (float)height), shadowFill, true);

@@ -438,7 +438,7 @@ namespace ElvaRo.WPF.Charting
             Fill segmentFill = null;
             float gridWidth = (float)gridSize.Width;
             float gridHeight = (float)gridSize.Height;
-            segmentFill = rbjqx(fillStyle, palette, steps, fillColor, 0, true, false);
+            segmentFill = GetSurfaceFill(fillStyle, palette, steps, fillColor, 0, true, false);
             RectangleRD clipRect = segmentRect;
             if (rbjzd(legendBox, ref clipRect, true))
             {
@@ -489,7 +489,7 @@ namespace ElvaRo.WPF.Charting
                 RectangleRD contourRect = new RectangleRD(segmentX - contourWidth, scaleY, contourWidth, scaleThickness);
                 contourRects.Add(contourRect);
                 Fill contourFill = new Fill(null);
-                contourFill.m_color = rbjkd(item, steps, 0);
+                contourFill.m_color = GetLegendMarkerColor(item, steps, 0);
                 contourFill.m_enumStyle = RectFillStyle.ColorOnly;
                 contourFill.m_enumGradientFillType = GradientFill.Solid;
                 contourFills.Add(contourFill);
@@ -542,7 +542,7 @@ namespace ElvaRo.WPF.Charting
                 {
                     segmentFill.Dispose();
                 }
-                segmentFill = rbjqx(fillStyle, palette, steps, fillColor, stepIndex, true, false);
+                segmentFill = GetSurfaceFill(fillStyle, palette, steps, fillColor, stepIndex, true, false);
                 clipRect = segmentRect;
                 if (rbjzd(legendBox, ref clipRect, true))
                 {
@@ -566,7 +566,7 @@ namespace ElvaRo.WPF.Charting
                         contourWidth, scaleY, contourWidth, scaleThickness);
                     contourRects.Add(contourRect);
                     Fill contourFill = new Fill(null);
-                    contourFill.m_color = rbjkd(item, steps, stepIndex);
+                    contourFill.m_color = GetLegendMarkerColor(item, steps, stepIndex);
                     contourFill.m_enumStyle = RectFillStyle.ColorOnly;
                     contourFill.m_enumGradientFillType = GradientFill.Solid;
                     contourFills.Add(contourFill);
@@ -643,7 +643,7 @@ namespace ElvaRo.WPF.Charting
                 contourCount = contourRects.Count;
                 for (int contourIndex = 0; contourIndex < contourCount; contourIndex++)
                 {
-                    rbkby(contourRects[contourIndex], contourFills[contourIndex], false);
+                    RenderFill(contourRects[contourIndex], contourFills[contourIndex], false);
                     contourFills[contourIndex].Dispose();
                 }
                 contourFills.Clear();

@@ -381,7 +381,7 @@ namespace ElvaRo.WPF.Charting
                 linePoints[0] = new PointFloat(x, lineY);
                 linePoints[1] = new PointFloat(x + width, lineY);
                 LineStyle lineStyle = new LineStyle(null);
-                lineStyle.m_color = colorFrom.Interpolate(colorTo, percent);
+                lineStyle.m_color = colorFrom.CalculateGradient(colorTo, percent);
                 lineStyle.m_enumAntiAliasing = wireframeStyle.m_enumAntiAliasing;
                 lineStyle.m_enumAntiAliasingLevel = wireframeStyle.m_enumAntiAliasingLevel;
                 lineStyle.m_enumPattern = wireframeStyle.m_enumPattern;
@@ -415,7 +415,7 @@ namespace ElvaRo.WPF.Charting
                     linePoints[0] = new PointFloat(lineX, segmentY);
                     linePoints[1] = new PointFloat(lineX, segmentY + stepY);
                     LineStyle lineStyle = new LineStyle(null);
-                    lineStyle.m_color = colorFrom.Interpolate(colorTo, percent);
+                    lineStyle.m_color = colorFrom.CalculateGradient(colorTo, percent);
                     lineStyle.m_enumAntiAliasing = wireframeStyle.m_enumAntiAliasing;
                     lineStyle.m_enumAntiAliasingLevel = wireframeStyle.m_enumAntiAliasingLevel;
                     lineStyle.m_enumPattern = wireframeStyle.m_enumPattern;
@@ -473,7 +473,7 @@ namespace ElvaRo.WPF.Charting
                         linePoints[0] = new PointFloat(segmentX, lineY);
                         linePoints[1] = new PointFloat(segmentX + stepX, lineY);
                         LineStyle lineStyle = new LineStyle(null);
-                        lineStyle.m_color = previousColor.Interpolate(stepColor, percent);
+                        lineStyle.m_color = previousColor.CalculateGradient(stepColor, percent);
                         lineStyle.m_enumAntiAliasing = wireframeStyle.m_enumAntiAliasing;
                         lineStyle.m_enumAntiAliasingLevel = wireframeStyle.m_enumAntiAliasingLevel;
                         lineStyle.m_enumPattern = wireframeStyle.m_enumPattern;
@@ -506,7 +506,7 @@ namespace ElvaRo.WPF.Charting
                     lineStyle.m_dWidth = wireframeStyle.m_dWidth;
                     lineStyle.m_iPatternScale = wireframeStyle.m_iPatternScale;
                     double percent = 100 * segmentIndex / segmentCount;
-                    lineStyle.m_color = previousColor.Interpolate(stepColor, percent);
+                    lineStyle.m_color = previousColor.CalculateGradient(stepColor, percent);
                     rectangles.Add(rbjfx.ToRectangle(linePoints, true, lineStyle, false));
                     lineStyle.Dispose();
                     segmentIndex++;
@@ -555,7 +555,7 @@ namespace ElvaRo.WPF.Charting
                         double percent = ((dotY - spectrumStart) / spectrumStep) * 100f;
                         colorFrom = ColorSpectrumArray[spectrumIndex];
                         colorTo = ColorSpectrumArray[spectrumIndex + 1];
-                        dotColors[dotIndex] = colorFrom.Interpolate(colorTo, percent);
+                        dotColors[dotIndex] = colorFrom.CalculateGradient(colorTo, percent);
                         dotPoints[dotIndex++] = new PointFloat(x + dotX + stepX / 2, y + dotY + stepY / 2);
                     }
                 }
@@ -577,7 +577,7 @@ namespace ElvaRo.WPF.Charting
                         double percent = ((dotX - spectrumStart) / spectrumStep) * 100f;
                         colorFrom = ColorSpectrumArray[spectrumIndex];
                         colorTo = ColorSpectrumArray[spectrumIndex + 1];
-                        dotColors[dotIndex] = colorFrom.Interpolate(colorTo, percent);
+                        dotColors[dotIndex] = colorFrom.CalculateGradient(colorTo, percent);
                         dotPoints[dotIndex++] = new PointFloat(x + dotX + stepX / 2, y + dotY - stepY / 2);
                     }
                 }
@@ -621,7 +621,7 @@ namespace ElvaRo.WPF.Charting
                     if (gradient)
                     {
                         double percent = 100 * lineIndex / columnCount;
-                        dotColor = previousColor.Interpolate(stepColor, percent);
+                        dotColor = previousColor.CalculateGradient(stepColor, percent);
                         lineIndex++;
                     }
                     for (float dotY = 0; dotY < height; dotY += stepY)
@@ -638,7 +638,7 @@ namespace ElvaRo.WPF.Charting
                     if (gradient)
                     {
                         double percent = 100 * lineIndex / rowCount;
-                        dotColor = previousColor.Interpolate(stepColor, percent);
+                        dotColor = previousColor.CalculateGradient(stepColor, percent);
                         lineIndex++;
                     }
                     for (float dotX = 0; dotX < width; dotX += stepX)
@@ -655,7 +655,7 @@ namespace ElvaRo.WPF.Charting
                     if (gradient)
                     {
                         double percent = 100 * lineIndex / rowCount;
-                        dotColor = previousColor.Interpolate(stepColor, percent);
+                        dotColor = previousColor.CalculateGradient(stepColor, percent);
                         lineIndex++;
                     }
                     for (float dotX = 0; dotX < width; dotX += stepX)

@@ -59,7 +59,7 @@ namespace ElvaRo.WPF.Charting
                         pls.m_lineStyle.rbkpg = tempLineStyle;
 
                         // And render icon if valid
-                        var legendValidationScaleRect = GetLegendValidationRect(lgnBox, true);
+                        var legendValidationScaleRect = GetLegendContentRectangle(lgnBox, true);
                         // A validation rect with zero or negative width or height skips the icon
                         // draw entirely.
                         if (legendValidationScaleRect.Width > 0 && legendValidationScaleRect.Height > 0)
@@ -133,7 +133,7 @@ namespace ElvaRo.WPF.Charting
                         pls.m_pointStyle.m_dBorderWidth = border;
 
                         // add padding for field
-                        var legendValidationScaleRect = GetLegendValidationRect(lgnBox, true);
+                        var legendValidationScaleRect = GetLegendContentRectangle(lgnBox, true);
                         if (legendValidationScaleRect.Width > 0 && legendValidationScaleRect.Height > 0)
                         {
                             var tempScale = rbjfx.rbhmu();
@@ -164,7 +164,7 @@ namespace ElvaRo.WPF.Charting
                             new PointFloat(iIconX + iIconWidth,  iIconY),
                         },
                             style);
-                        var legendValidationScaleRect = GetLegendValidationRect(lgnBox, false);
+                        var legendValidationScaleRect = GetLegendContentRectangle(lgnBox, false);
                         if (legendValidationScaleRect.Width > 0 && legendValidationScaleRect.Height > 0)
                         {
                             var tempScale = rbjfx.rbhmu();
@@ -192,7 +192,7 @@ namespace ElvaRo.WPF.Charting
                         iLines.m_lineStyle);
 
                     // And render icon if valid
-                    var legendValidationScaleRect = GetLegendValidationRect(lgnBox, true);
+                    var legendValidationScaleRect = GetLegendContentRectangle(lgnBox, true);
                     if (legendValidationScaleRect.Width > 0 && legendValidationScaleRect.Height > 0)
                     {
                         var tempScale = rbjfx.rbhmu();
@@ -225,7 +225,7 @@ namespace ElvaRo.WPF.Charting
                     iLines.m_lineStyle.rbkpg = tempLineStyle;
                     iLines.m_lineStyle.m_dWidth = tempLineWidth;
                     // And render icon if valid
-                    var legendValidationScaleRect = GetLegendValidationRect(lgnBox, true);
+                    var legendValidationScaleRect = GetLegendContentRectangle(lgnBox, true);
                     if (legendValidationScaleRect.Width > 0 && legendValidationScaleRect.Height > 0)
                     {
                         var tempScale = rbjfx.rbhmu();
@@ -242,7 +242,7 @@ namespace ElvaRo.WPF.Charting
                     // switched to Stretch so the whole image fits the small icon.
                     if (iBar.m_fillLegendIcon == null)
                     {
-                        iBar.m_fillLegendIcon = Fill.rbikj(iBar.m_fill, true);
+                        iBar.m_fillLegendIcon = Fill.HandleFill(iBar.m_fill, true);
                         if (iBar.m_fillLegendIcon.m_enumStyle == RectFillStyle.Bitmap)
                         {
                             iBar.m_fillLegendIcon.m_bitmapFill.m_enumLayout = BitmapFillLayout.Stretch;
@@ -259,7 +259,7 @@ namespace ElvaRo.WPF.Charting
                         m_viewXY.rblup = new RectangleRD((int)area.X, (int)area.Y, (int)area.Width, (int)area.Height);
 
                         // Fill
-                        rbkby(
+                        RenderFill(
                             new RectangleRD(iIconX + 3, iItemY, iIconWidth - 6, iItemHeight),
                             iBar.m_fillLegendIcon, true);
 
@@ -267,7 +267,7 @@ namespace ElvaRo.WPF.Charting
                         if (m_viewXY.BarViewOptions.Orientation == BarsOrientation.Vertical)
                         {
                             var tempPath = rbjfx.rbhmu();
-                            var legendValidationScaleRect = GetLegendValidationRect(lgnBox, true);
+                            var legendValidationScaleRect = GetLegendContentRectangle(lgnBox, true);
                             rbjfx.rbhmv(legendValidationScaleRect);
                             // With vertical bars, a 2 px black baseline sits along the bottom of
                             // the item.
@@ -279,7 +279,7 @@ namespace ElvaRo.WPF.Charting
                         else
                         {
                             var tempPath = rbjfx.rbhmu();
-                            var legendValidationScaleRect = GetLegendValidationRect(lgnBox, false);
+                            var legendValidationScaleRect = GetLegendContentRectangle(lgnBox, false);
                             rbjfx.rbhmv(legendValidationScaleRect);
                             // With horizontal bars, the baseline is a 2 px vertical strip,
                             // iIconWidth tall and centred on the item. For example, with
@@ -300,7 +300,7 @@ namespace ElvaRo.WPF.Charting
                     var iSetXY = series as ElvaRo.WPF.Charting.SeriesXY.Band;
                     if (iSetXY.m_fillLegendIcon == null)
                     {
-                        iSetXY.m_fillLegendIcon = Fill.rbikj(iSetXY.m_fill, true);
+                        iSetXY.m_fillLegendIcon = Fill.HandleFill(iSetXY.m_fill, true);
                         if (iSetXY.m_fillLegendIcon.m_enumStyle == RectFillStyle.Bitmap)
                         {
                             iSetXY.m_fillLegendIcon.m_bitmapFill.m_enumLayout = BitmapFillLayout.Stretch;
@@ -313,7 +313,7 @@ namespace ElvaRo.WPF.Charting
                         var tmparea = new RectangleRD(m_viewXY.rblup.Location.X, m_viewXY.rblup.Location.Y, m_viewXY.rblup.Width, m_viewXY.rblup.Height);
                         m_viewXY.rblup = new RectangleRD((int)area.X, (int)area.Y, (int)area.Width, (int)area.Height);
                         // Fill
-                        rbkby(
+                        RenderFill(
                             new RectangleRD(iIconX + 3, iItemY, iIconWidth - 6, iItemHeight),
                             iSetXY.m_fillLegendIcon, true);
                         m_viewXY.rblup = tmparea;

@@ -148,7 +148,7 @@ namespace ElvaRo.WPF.Charting
             var rectangleRd1 = new RectangleRd(num6, (float)(offsetY + num4), scaleSizeDim2, num11);
             m_viewXY.rblup = new RectangleRd((float)(int)rectangleRd1.X, (float)(int)rectangleRd1.Y,
                 (float)(int)rectangleRd1.Width, (float)(int)rectangleRd1.Height);
-            var fill = rbjqx(fillStyle, palette, steps, color, 0, false, reversed);
+            var fill = GetSurfaceFill(fillStyle, palette, steps, color, 0, false, reversed);
             var width = (float)sizeDoubleXy.Width;
             var height = (float)sizeDoubleXy.Height;
             var rect = rectangleRd1;
@@ -176,7 +176,7 @@ namespace ElvaRo.WPF.Charting
                     num4 += num11;
                 rectangleRd1 = new RectangleRd((float)(int)num6, (float)(int)(offsetY + num4), scaleSizeDim2,
                     num2);
-                fill.m_color = rbjkd(series, steps, 0);
+                fill.m_color = GetLegendMarkerColor(series, steps, 0);
                 fill.m_enumGradientFillType = GradientFill.Solid;
                 fill.m_enumStyle = RectFillStyle.ColorOnly;
                 var rectangleRd2 = new RectangleRd(rectangleRd1.X, rectangleRd1.Y, rectangleRd1.Width,
@@ -249,7 +249,7 @@ namespace ElvaRo.WPF.Charting
                 // Each band gets a fresh fill, and the previous one is disposed first so only one
                 // is alive at a time.
                 fill?.Dispose();
-                fill = rbjqx(fillStyle, palette, steps, color, index, false, reversed);
+                fill = GetSurfaceFill(fillStyle, palette, steps, color, index, false, reversed);
                 m_viewXY.rblup = new RectangleRd((float)(int)rectangleRd1.X, (float)(int)rectangleRd1.Y, (float)(int)rectangleRd1.Width,
                     (float)(int)rectangleRd1.Height);
                 var rectangleRd2 = rectangleRd1;
@@ -272,7 +272,7 @@ namespace ElvaRo.WPF.Charting
                 if (0.0 < num2 && index < count2 - 1)
                 {
                     rectangleRd1 = new RectangleRd((float)(int)num6, (float)(int)num15, scaleSizeDim2, num2);
-                    fill.m_color = rbjkd(series, steps, index);
+                    fill.m_color = GetLegendMarkerColor(series, steps, index);
                     fill.m_enumStyle = RectFillStyle.ColorOnly;
                     fill.m_enumGradientFillType = GradientFill.Solid;
                     var rectangleRd3 = new RectangleRd(rectangleRd1.X, rectangleRd1.Y, rectangleRd1.Width,
@@ -331,7 +331,7 @@ namespace ElvaRo.WPF.Charting
                 rectangleRd1 = !reversed
                     ? new RectangleRd((float)(int)num6, offsetY + num1, scaleSizeDim2, num2)
                     : new RectangleRd((float)(int)num6, offsetY + num1 + iScaleSizeDim, scaleSizeDim2, num2);
-                fill.m_color = rbjkd(series, steps, count2 - 1);
+                fill.m_color = GetLegendMarkerColor(series, steps, count2 - 1);
                 fill.m_enumStyle = RectFillStyle.ColorOnly;
                 fill.m_enumGradientFillType = GradientFill.Solid;
                 var rectangleRd3 = new RectangleRd(rectangleRd1.X, rectangleRd1.Y, rectangleRd1.Width,
@@ -435,13 +435,13 @@ namespace ElvaRo.WPF.Charting
                     var segmentRect = new RectangleRd(x, rect.Y, num1, rect.Height);
                     fill.m_color = ColorSpectrumArray[index];
                     fill.rbive = ColorSpectrumArray[index + 1];
-                    rbjvv(segmentRect, fill, true, clipRect);
+                    FillShape(segmentRect, fill, true, clipRect);
                     x += num1;
                 }
             }
             else
             {
-                rbjvv(rect, fill, true, clipRect);
+                FillShape(rect, fill, true, clipRect);
             }
         }
 
@@ -460,13 +460,13 @@ namespace ElvaRo.WPF.Charting
                     var segmentRect = new RectangleRd(rect.X, num2, rect.Width, num1);
                     fill.m_color = ColorSpectrumArray[index + 1];
                     fill.rbive = ColorSpectrumArray[index];
-                    rbjvv(segmentRect, fill, true, clipRect);
+                    FillShape(segmentRect, fill, true, clipRect);
                     num2 += num1;
                 }
             }
             else
             {
-                rbjvv(rect, fill, true, clipRect);
+                FillShape(rect, fill, true, clipRect);
             }
         }
     }

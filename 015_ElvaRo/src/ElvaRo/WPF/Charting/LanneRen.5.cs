@@ -497,7 +497,7 @@ namespace ElvaRo.WPF.Charting
 				ElvaRo.WPF.Charting.Views.View3D.View3D view3D1 = m_view3D;
 				// The walls get the untouched Wall3DColors defaults. SpecularPower is narrowed to
 				// float for rbjok.
-				rbjok(view3D1, wallColors.Ambient, wallColors.Diffuse, wallColors.Emissive, wallColors.Specular,
+				SetWallColors(view3D1, wallColors.Ambient, wallColors.Diffuse, wallColors.Emissive, wallColors.Specular,
 					(float)wallColors.SpecularPower, wallColors.GridStrip1,
 					wallColors.GridStrip2);
 				foreach (ElvaRo.WPF.Charting.Axes.Axis3DBase item in view3D1.GetAxes())
@@ -594,7 +594,7 @@ namespace ElvaRo.WPF.Charting
 					ChartTools.SetColorAndUpdateColorWPF(ref item.m_units.m_color, polarAxisTextColor, ref item.m_units.m_colorUI);
 					// Angular grid lines are polarAxisTextColor passed through rbiox with num3.
 					// Angular labels use annotationArrowColor.
-					ChartTools.SetColorAndUpdateColorWPF(ref item.m_gridOptionsAngular.m_color, (ElvaRo.RenderingDefinitions.ColorRD)rbiox((Color)annotationArrowColorUI2, num3), ref item.m_gridOptionsAngular.m_colorUI);
+					ChartTools.SetColorAndUpdateColorWPF(ref item.m_gridOptionsAngular.m_color, (ElvaRo.RenderingDefinitions.ColorRD)ColorWithAlpha((Color)annotationArrowColorUI2, num3), ref item.m_gridOptionsAngular.m_colorUI);
 					ChartTools.SetColorAndUpdateColorWPF(ref item.m_gridOptionsAngular.rbivk, annotationArrowColor, ref item.m_gridOptionsAngular.m_colLabelColorUI);
 					ChartTools.SetColorAndUpdateColorWPF(ref item.m_title.m_color, borderColor2, ref item.m_title.m_colorUI);
 					ChartTools.SetColorAndUpdateColorWPF(ref item.m_scaleNib.m_color, polarAxisTextColor.rbhbi(ElvaRo.RenderingDefinitions.ColorRD.White, 30), ref item.m_scaleNib.m_colorUI);
@@ -602,10 +602,10 @@ namespace ElvaRo.WPF.Charting
 					ChartTools.SetColorAndUpdateColorWPF(ref item.m_minorGrid.rbivk, annotationArrowColor, ref item.m_minorGrid.m_colLabelColorUI);
 					// Ticks and grids run colors that are already alpha-scaled through rbiox once
 					// more, with the halved num values.
-					ChartTools.SetColorAndUpdateColorWPF(ref item.m_majorTickStyle.m_color, (ElvaRo.RenderingDefinitions.ColorRD)rbiox((Color)polarAxisColor, num), ref item.m_majorTickStyle.m_colorUI);
-					ChartTools.SetColorAndUpdateColorWPF(ref item.m_minorTickStyle.m_color, (ElvaRo.RenderingDefinitions.ColorRD)rbiox((Color)cartesianMajorTickColor, num2), ref item.m_minorTickStyle.m_colorUI);
-					ChartTools.SetColorAndUpdateColorWPF(ref item.m_majorGrid.m_color, (ElvaRo.RenderingDefinitions.ColorRD)rbiox((Color)cartesianMajorGridColor, num3), ref item.m_majorGrid.m_colorUI);
-					ChartTools.SetColorAndUpdateColorWPF(ref item.m_minorGrid.m_color, (ElvaRo.RenderingDefinitions.ColorRD)rbiox((Color)cartesianMinorGridColor, num4), ref item.m_minorGrid.m_colorUI);
+					ChartTools.SetColorAndUpdateColorWPF(ref item.m_majorTickStyle.m_color, (ElvaRo.RenderingDefinitions.ColorRD)ColorWithAlpha((Color)polarAxisColor, num), ref item.m_majorTickStyle.m_colorUI);
+					ChartTools.SetColorAndUpdateColorWPF(ref item.m_minorTickStyle.m_color, (ElvaRo.RenderingDefinitions.ColorRD)ColorWithAlpha((Color)cartesianMajorTickColor, num2), ref item.m_minorTickStyle.m_colorUI);
+					ChartTools.SetColorAndUpdateColorWPF(ref item.m_majorGrid.m_color, (ElvaRo.RenderingDefinitions.ColorRD)ColorWithAlpha((Color)cartesianMajorGridColor, num3), ref item.m_majorGrid.m_colorUI);
+					ChartTools.SetColorAndUpdateColorWPF(ref item.m_minorGrid.m_color, (ElvaRo.RenderingDefinitions.ColorRD)ColorWithAlpha((Color)cartesianMinorGridColor, num4), ref item.m_minorGrid.m_colorUI);
 				}
 				// This i is scoped to the polar block and is separate from the XY counter. Polar
 				// line series again start from palette color 0.
@@ -629,7 +629,7 @@ namespace ElvaRo.WPF.Charting
 				// series.
 				for (int j = 0; j < listAreaSeriesPolar.Count; j++)
 				{
-					ChartTools.SetColorAndUpdateColorWPF(ref listAreaSeriesPolar[j].rbobc, (ElvaRo.RenderingDefinitions.ColorRD)rbiox((Color)custom[j % custom.Length], pieBrightnessModifier), ref listAreaSeriesPolar[j].m_fillColorUI);
+					ChartTools.SetColorAndUpdateColorWPF(ref listAreaSeriesPolar[j].rbobc, (ElvaRo.RenderingDefinitions.ColorRD)ColorWithAlpha((Color)custom[j % custom.Length], pieBrightnessModifier), ref listAreaSeriesPolar[j].m_fillColorUI);
 					ChartTools.SetColorAndUpdateColorWPF(ref listAreaSeriesPolar[j].m_lineStyle.m_color, custom[j % custom.Length].rbhbi(ElvaRo.RenderingDefinitions.ColorRD.White, 30), ref listAreaSeriesPolar[j].m_lineStyle.m_colorUI);
 				}
 				// Unlike the XY and pie legend boxes, the polar and Smith legend boxes do not get
@@ -676,13 +676,13 @@ namespace ElvaRo.WPF.Charting
 				}
 				// All Smith grids and the angular ticks are derived from polarAxisTextColor
 				// through rbiox. The grids use num3 and the ticks use the full num.
-				ChartTools.SetColorAndUpdateColorWPF(ref viewSmith1.m_Axis.m_GridOptionsReal.m_color, (ElvaRo.RenderingDefinitions.ColorRD)rbiox((Color)annotationArrowColorUI2, num3), ref viewSmith1.m_Axis.m_GridOptionsReal.m_colorUI);
-				ChartTools.SetColorAndUpdateColorWPF(ref viewSmith1.m_Axis.m_gridOptionsAngular.m_color, (ElvaRo.RenderingDefinitions.ColorRD)rbiox((Color)annotationArrowColorUI2, num3), ref viewSmith1.m_Axis.m_gridOptionsAngular.m_colorUI);
+				ChartTools.SetColorAndUpdateColorWPF(ref viewSmith1.m_Axis.m_GridOptionsReal.m_color, (ElvaRo.RenderingDefinitions.ColorRD)ColorWithAlpha((Color)annotationArrowColorUI2, num3), ref viewSmith1.m_Axis.m_GridOptionsReal.m_colorUI);
+				ChartTools.SetColorAndUpdateColorWPF(ref viewSmith1.m_Axis.m_gridOptionsAngular.m_color, (ElvaRo.RenderingDefinitions.ColorRD)ColorWithAlpha((Color)annotationArrowColorUI2, num3), ref viewSmith1.m_Axis.m_gridOptionsAngular.m_colorUI);
 				ChartTools.SetColorAndUpdateColorWPF(ref viewSmith1.m_Axis.m_gridOptionsAngular.rbivk, axisTextColorUI, ref viewSmith1.m_Axis.m_gridOptionsAngular.m_colLabelColorUI);
-				ChartTools.SetColorAndUpdateColorWPF(ref viewSmith1.m_Axis.m_AngularTickStyle.m_color, (ElvaRo.RenderingDefinitions.ColorRD)rbiox((Color)annotationArrowColorUI2, num), ref viewSmith1.m_Axis.m_AngularTickStyle.m_colorUI);
+				ChartTools.SetColorAndUpdateColorWPF(ref viewSmith1.m_Axis.m_AngularTickStyle.m_color, (ElvaRo.RenderingDefinitions.ColorRD)ColorWithAlpha((Color)annotationArrowColorUI2, num), ref viewSmith1.m_Axis.m_AngularTickStyle.m_colorUI);
 				ChartTools.SetColorAndUpdateColorWPF(ref viewSmith1.m_Axis.m_GridOptionsReal.rbivk, axisTextColorUI, ref viewSmith1.m_Axis.m_GridOptionsReal.m_colLabelColorUI);
 				ChartTools.SetColorAndUpdateColorWPF(ref viewSmith1.m_Axis.m_GridOptionsImg.rbivk, axisTextColorUI, ref viewSmith1.m_Axis.m_GridOptionsImg.m_colLabelColorUI);
-				ChartTools.SetColorAndUpdateColorWPF(ref viewSmith1.m_Axis.m_GridOptionsImg.m_color, (ElvaRo.RenderingDefinitions.ColorRD)rbiox((Color)annotationArrowColorUI2, num3), ref viewSmith1.m_Axis.m_GridOptionsImg.m_colorUI);
+				ChartTools.SetColorAndUpdateColorWPF(ref viewSmith1.m_Axis.m_GridOptionsImg.m_color, (ElvaRo.RenderingDefinitions.ColorRD)ColorWithAlpha((Color)annotationArrowColorUI2, num3), ref viewSmith1.m_Axis.m_GridOptionsImg.m_colorUI);
 				ChartTools.SetColorAndUpdateColorWPF(ref viewSmith1.m_Axis.rbqbp, annotationArrowColorUI, ref viewSmith1.m_Axis.m_axisColorUI);
 				ChartTools.SetColorAndUpdateColorWPF(ref viewSmith1.m_Axis.m_units.m_color, annotationArrowColorUI, ref viewSmith1.m_Axis.m_units.m_colorUI);
 

@@ -75,46 +75,46 @@ namespace ElvaRo.WPF.Charting {
             // AnnotationBorderColor, not from the axis colour. The axes build their grid colours
             // separately from axisColor.
             ColorRD colorViewMajorGrid = (ColorRD) theme.AnnotationBorderColor;
-            ColorRD colorViewMinorGrid = (ColorRD) SetAlpha((Color) theme.AnnotationBorderColor, 150);
+            ColorRD colorViewMinorGrid = (ColorRD) ColorWithAlpha((Color) theme.AnnotationBorderColor, 150);
             // The annotation fill is 30 alpha steps more transparent than the theme's annotation
             // border colour, clamped at 0. For example, A = 200 gives 170, and A = 20 gives 0
             // rather than a negative value that SetAlpha would have to deal with.
-            ColorRD colorAnnotationBorderColor = (ColorRD) SetAlpha((Color) theme.AnnotationBorderColor, theme.AnnotationBorderColor.A - 30 > 0 ? theme.AnnotationBorderColor.A - 30 : 0);
-            ColorRD colorAnnotationBackgroundColor = (ColorRD) SetAlpha((Color) theme.AnnotationBorderColor, 150);
+            ColorRD colorAnnotationBorderColor = (ColorRD) ColorWithAlpha((Color) theme.AnnotationBorderColor, theme.AnnotationBorderColor.A - 30 > 0 ? theme.AnnotationBorderColor.A - 30 : 0);
+            ColorRD colorAnnotationBackgroundColor = (ColorRD) ColorWithAlpha((Color) theme.AnnotationBorderColor, 150);
             ColorRD colorAnnotationTextColor = (ColorRD) theme.AnnotationTextColor;
             // Zoom and zoom-out rectangles share the same colours: lines at alpha 150 and fills at
             // alpha 50, all from the theme zoom rectangle colour.
-            ColorRD colorZoomRectLineColor = (ColorRD) SetAlpha((Color) theme.ZoomRectcolor, 150);
-            ColorRD colorZoomOutRectLineColor = (ColorRD) SetAlpha((Color) theme.ZoomRectcolor, 150);
-            ColorRD colorZoomRectFillColor = (ColorRD) SetAlpha((Color) theme.ZoomRectcolor, 50);
-            ColorRD colorZoomOutRectFillColor = (ColorRD) SetAlpha((Color) theme.ZoomRectcolor, 50);
+            ColorRD colorZoomRectLineColor = (ColorRD) ColorWithAlpha((Color) theme.ZoomRectcolor, 150);
+            ColorRD colorZoomOutRectLineColor = (ColorRD) ColorWithAlpha((Color) theme.ZoomRectcolor, 150);
+            ColorRD colorZoomRectFillColor = (ColorRD) ColorWithAlpha((Color) theme.ZoomRectcolor, 50);
+            ColorRD colorZoomOutRectFillColor = (ColorRD) ColorWithAlpha((Color) theme.ZoomRectcolor, 50);
             // Every scroll bar colour is an alpha variant of either the scroll bar background or
             // the scroll bar front fill colour. Only the alpha differs between the shades.
-            ColorRD allAxisBorderColor = (ColorRD) SetAlpha((Color) theme.ScrollBarBackgroundFillColor, 150);
-            ColorRD tickFillColors0 = (ColorRD) SetAlpha((Color) theme.ScrollBarBackgroundFillColor, 100);
-            ColorRD tickLineColors0 = (ColorRD) SetAlpha((Color) theme.ScrollBarBackgroundFillColor, 255);
-            ColorRD nibFillColors0 = (ColorRD) SetAlpha((Color) theme.ScrollBarBackgroundFillColor, 200);
-            ColorRD negativeTickFillColors0 = (ColorRD) SetAlpha((Color) theme.ScrollBarFrontFillColor, 240);
+            ColorRD allAxisBorderColor = (ColorRD) ColorWithAlpha((Color) theme.ScrollBarBackgroundFillColor, 150);
+            ColorRD tickFillColors0 = (ColorRD) ColorWithAlpha((Color) theme.ScrollBarBackgroundFillColor, 100);
+            ColorRD tickLineColors0 = (ColorRD) ColorWithAlpha((Color) theme.ScrollBarBackgroundFillColor, 255);
+            ColorRD nibFillColors0 = (ColorRD) ColorWithAlpha((Color) theme.ScrollBarBackgroundFillColor, 200);
+            ColorRD negativeTickFillColors0 = (ColorRD) ColorWithAlpha((Color) theme.ScrollBarFrontFillColor, 240);
             ColorRD negativeTickLineColors0 = (ColorRD) SetAlpha((Color) theme.ScrollBarFrontFillColor, WM_DISPLAYCHANGE);
-            ColorRD negativeTickShadowColors0 = (ColorRD) SetAlpha((Color) theme.ScrollBarFrontFillColor, 100);
-            ColorRD nibGripMarkerColors0 = (ColorRD) SetAlpha((Color) theme.ScrollBarBackgroundFillColor, 230);
-            ColorRD nibBorderColor = (ColorRD) SetAlpha((Color) theme.ScrollBarBackgroundFillColor, 180);
-            ColorRD nibFillColor = (ColorRD) SetAlpha((Color) theme.ScrollBarBackgroundFillColor, 175);
-            ColorRD scrollBarNibGripMarkerDarkColor = (ColorRD) SetAlpha((Color) theme.ScrollBarFrontFillColor, 255);
-            ColorRD scrollBarNibGripMarkerColor = (ColorRD) SetAlpha((Color) theme.ScrollBarFrontFillColor, 80);
-            ColorRD scrollBarNibGripMarkerLightColor = (ColorRD) SetAlpha((Color) theme.ScrollBarFrontFillColor, 150);
+            ColorRD negativeTickShadowColors0 = (ColorRD) ColorWithAlpha((Color) theme.ScrollBarFrontFillColor, 100);
+            ColorRD nibGripMarkerColors0 = (ColorRD) ColorWithAlpha((Color) theme.ScrollBarBackgroundFillColor, 230);
+            ColorRD nibBorderColor = (ColorRD) ColorWithAlpha((Color) theme.ScrollBarBackgroundFillColor, 180);
+            ColorRD nibFillColor = (ColorRD) ColorWithAlpha((Color) theme.ScrollBarBackgroundFillColor, 175);
+            ColorRD scrollBarNibGripMarkerDarkColor = (ColorRD) ColorWithAlpha((Color) theme.ScrollBarFrontFillColor, 255);
+            ColorRD scrollBarNibGripMarkerColor = (ColorRD) ColorWithAlpha((Color) theme.ScrollBarFrontFillColor, 80);
+            ColorRD scrollBarNibGripMarkerLightColor = (ColorRD) ColorWithAlpha((Color) theme.ScrollBarFrontFillColor, 150);
             ColorRD colorPolarSectorColor = (ColorRD) theme.SectorSingleColor;
-            ColorRD colorDataCursorResultTableFirstColumnFill = ColorConversions.ToColorRD(theme.LegendFillColor);
+            ColorRD colorDataCursorResultTableFirstColumnFill = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(theme.LegendFillColor);
             // Only the legend gradient end is darkened by GradientStrength. The other legend
             // shades use fixed blend amounts, so they do not follow that setting.
-            ColorRD colorDataCursorResultTableFirstColumnFillGrad = ColorConversions.ToColorRD(theme.LegendFillGradientColor).BlendWith(ColorRD.Black, theme.GradientStrength);
-            ColorRD colorDataCursorResultTableSecondColumnFill = ColorConversions.ToColorRD(theme.LegendFillColor).BlendWith(ColorRD.White, 80);
-            ColorRD colorDataCursorResultTableSecondColumnFillGrad = ColorConversions.ToColorRD(theme.LegendFillColor).BlendWith(ColorRD.White, 40);
-            ColorRD colorDataCursorResultTableSecondColumnCheckBoxFill = ColorConversions.ToColorRD(theme.LegendFillColor).BlendWith(ColorRD.Black, 100);
+            ColorRD colorDataCursorResultTableFirstColumnFillGrad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(theme.LegendFillGradientColor).BlendWith(ColorRD.Black, theme.GradientStrength);
+            ColorRD colorDataCursorResultTableSecondColumnFill = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(theme.LegendFillColor).BlendWith(ColorRD.White, 80);
+            ColorRD colorDataCursorResultTableSecondColumnFillGrad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(theme.LegendFillColor).BlendWith(ColorRD.White, 40);
+            ColorRD colorDataCursorResultTableSecondColumnCheckBoxFill = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(theme.LegendFillColor).BlendWith(ColorRD.Black, 100);
             ColorRD colorDataCursorResultTableSecondColumnCheckBoxCHeckMarkFill = ColorRD.White;
-            ColorRD colorDataCursorResultTableThirdColumnFill = ColorConversions.ToColorRD(theme.LegendFillColor).BlendWith(ColorRD.White, 40);
-            ColorRD colorDataCursorResultTableThirdColumnFillGrad = ColorConversions.ToColorRD(theme.LegendFillColor).BlendWith(ColorRD.White, 60);
-            ColorRD colorDataCursorResultTableFourthColumnFill = ColorConversions.ToColorRD(theme.LegendFillColor).BlendWith(ColorRD.White, 80);
+            ColorRD colorDataCursorResultTableThirdColumnFill = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(theme.LegendFillColor).BlendWith(ColorRD.White, 40);
+            ColorRD colorDataCursorResultTableThirdColumnFillGrad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(theme.LegendFillColor).BlendWith(ColorRD.White, 60);
+            ColorRD colorDataCursorResultTableFourthColumnFill = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(theme.LegendFillColor).BlendWith(ColorRD.White, 80);
 
             m_title.m_color = chartTitleColor;
             // A non-zero background image choice loads the image and sets its layout and fill
@@ -180,9 +180,9 @@ namespace ElvaRo.WPF.Charting {
                 // coloured independently, so the first line series and the first polygon series
                 // share colour 0.
                 if (theme.UseMultiColorPalette) {
-                    alphad = ColorConversions.ToArray<ColorRD>(CreateMultiColors(theme, allLineSeries.Count));
+                    alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreateMultiColors(theme, allLineSeries.Count));
                 } else {
-                    alphad = ColorConversions.ToArray<ColorRD>(CreateHueColors(theme, allLineSeries.Count, rect));
+                    alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreateHueColors(theme, allLineSeries.Count, rect));
                 }
                 for (int i = 0; i < allLineSeries.Count; i++) {
                     // Line series also get a private palette copy, for value-based colouring, in
@@ -213,7 +213,7 @@ namespace ElvaRo.WPF.Charting {
                             // Event marker symbols are filled at alpha 180 over the marker colour,
                             // while their borders stay at full colour, so the border outlines the
                             // fill.
-                            ChartTools.SetColorAndUpdateColorWPF(ref allLineSeries[i].m_listSeriesEventMarkers[j].m_symbol.m_color1, (ColorRD)SetAlpha((Color)alphad[i].BlendWith(col2Gradient, grStrength), 180), ref allLineSeries[i].m_listSeriesEventMarkers[j].m_symbol.m_color1UI);
+                            ChartTools.SetColorAndUpdateColorWPF(ref allLineSeries[i].m_listSeriesEventMarkers[j].m_symbol.m_color1, (ColorRD)ColorWithAlpha((Color)alphad[i].BlendWith(col2Gradient, grStrength), 180), ref allLineSeries[i].m_listSeriesEventMarkers[j].m_symbol.m_color1UI);
                             ChartTools.SetColorAndUpdateColorWPF(ref allLineSeries[i].m_listSeriesEventMarkers[j].m_symbol.m_colorBorder, alphad[i].BlendWith(col2Gradient, grStrength), ref allLineSeries[i].m_listSeriesEventMarkers[j].m_symbol.m_colorBorderUI);
                         }
                     }
@@ -234,69 +234,69 @@ namespace ElvaRo.WPF.Charting {
                 }
                 IList<PolygonSeries> listPolygonSeries = viewXY.m_listPolygonSeries;
                 if (theme.UseMultiColorPalette) {
-                    alphad = ColorConversions.ToArray<ColorRD>(CreateMultiColors(theme, listPolygonSeries.Count));
+                    alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreateMultiColors(theme, listPolygonSeries.Count));
                 } else {
-                    alphad = ColorConversions.ToArray<ColorRD>(CreateHueColors(theme, listPolygonSeries.Count, rect));
+                    alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreateHueColors(theme, listPolygonSeries.Count, rect));
                 }
                 for (int i = 0; i < listPolygonSeries.Count; i++) {
                     // Polygon fills use the theme AlphaLevel on both the base and the gradient
                     // colours. The gradient end is the base colour blended toward the theme
                     // gradient colour.
-                    ChartTools.SetColorAndUpdateColorWPF(ref listPolygonSeries[i].m_fill.m_fillColorGradient, (ColorRD)SetAlpha((Color)alphad[i].BlendWith(col2Gradient, grStrength), alpha), ref listPolygonSeries[i].m_fill.m_colorGradientUI);
-                    ChartTools.SetColorAndUpdateColorWPF(ref listPolygonSeries[i].m_fill.m_color, (ColorRD)SetAlpha((Color)alphad[i], alpha), ref listPolygonSeries[i].m_fill.m_colorUI);
+                    ChartTools.SetColorAndUpdateColorWPF(ref listPolygonSeries[i].m_fill.m_fillColorGradient, (ColorRD)ColorWithAlpha((Color)alphad[i].BlendWith(col2Gradient, grStrength), alpha), ref listPolygonSeries[i].m_fill.m_colorGradientUI);
+                    ChartTools.SetColorAndUpdateColorWPF(ref listPolygonSeries[i].m_fill.m_color, (ColorRD)ColorWithAlpha((Color)alphad[i], alpha), ref listPolygonSeries[i].m_fill.m_colorUI);
                 }
                 if (theme.UseMultiColorPalette) {
-                    alphad = ColorConversions.ToArray<ColorRD>(CreateMultiColors(theme, viewXY.m_listSampleDataBlockSeries.Count));
+                    alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreateMultiColors(theme, viewXY.m_listSampleDataBlockSeries.Count));
                 } else {
-                    alphad = ColorConversions.ToArray<ColorRD>(CreateHueColors(theme, viewXY.m_listSampleDataBlockSeries.Count, rect));
+                    alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreateHueColors(theme, viewXY.m_listSampleDataBlockSeries.Count, rect));
                 }
                 for (int i = 0; i < viewXY.m_listSampleDataBlockSeries.Count; i++) {
                     // The colour is converted to a media colour and back before it is stored on
                     // the block series. The digital and lite series below make the same round
                     // trip.
-                    viewXY.m_listSampleDataBlockSeries[i].m_color = (ColorRD)ColorConversions.ToMediaColor(alphad[i]);
+                    viewXY.m_listSampleDataBlockSeries[i].m_color = (ColorRD)global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToMediaColor(alphad[i]);
                 }
                 IList<LineCollection> allLineCollectionSeries = viewXY.GetAllLineCollectionSeries();
                 if (theme.UseMultiColorPalette) {
-                    alphad = ColorConversions.ToArray<ColorRD>(CreateMultiColors(theme, allLineCollectionSeries.Count));
+                    alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreateMultiColors(theme, allLineCollectionSeries.Count));
                 } else {
-                    alphad = ColorConversions.ToArray<ColorRD>(CreateHueColors(theme, allLineCollectionSeries.Count, rect));
+                    alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreateHueColors(theme, allLineCollectionSeries.Count, rect));
                 }
                 for (int i = 0; i < allLineCollectionSeries.Count; i++) {
                     allLineCollectionSeries[i].m_lineStyle.SetColor((Color) alphad[i]);
                 }
                 IList<DigitalLineSeries> listDigitalLineSeries = viewXY.m_listDigitalLineSeries;
                 if (theme.UseMultiColorPalette) {
-                    alphad = ColorConversions.ToArray<ColorRD>(CreateMultiColors(theme, listDigitalLineSeries.Count));
+                    alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreateMultiColors(theme, listDigitalLineSeries.Count));
                 } else {
-                    alphad = ColorConversions.ToArray<ColorRD>(CreateHueColors(theme, listDigitalLineSeries.Count, rect));
+                    alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreateHueColors(theme, listDigitalLineSeries.Count, rect));
                 }
                 for (int i = 0; i < listDigitalLineSeries.Count; i++) {
-                    ChartTools.SetColorAndUpdateColorWPF(ref listDigitalLineSeries[i].m_color, (ColorRD)ColorConversions.ToMediaColor(alphad[i]), ref listDigitalLineSeries[i].m_colorRef);
+                    ChartTools.SetColorAndUpdateColorWPF(ref listDigitalLineSeries[i].m_color, (ColorRD)global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToMediaColor(alphad[i]), ref listDigitalLineSeries[i].m_colorRef);
                 }
                 IList<LiteFreeformLineSeries> listLiteFreeformLineSeries = viewXY.m_listLiteFreeformLineSeries;
                 if (theme.UseMultiColorPalette) {
-                    alphad = ColorConversions.ToArray<ColorRD>(CreateMultiColors(theme, listLiteFreeformLineSeries.Count));
+                    alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreateMultiColors(theme, listLiteFreeformLineSeries.Count));
                 } else {
-                    alphad = ColorConversions.ToArray<ColorRD>(CreateHueColors(theme, listLiteFreeformLineSeries.Count, rect));
+                    alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreateHueColors(theme, listLiteFreeformLineSeries.Count, rect));
                 }
                 for (int i = 0; i < listLiteFreeformLineSeries.Count; i++) {
-                    ChartTools.SetColorAndUpdateColorWPF(ref listLiteFreeformLineSeries[i].m_color, (ColorRD)ColorConversions.ToMediaColor(alphad[i]), ref listLiteFreeformLineSeries[i].m_colorRef);
+                    ChartTools.SetColorAndUpdateColorWPF(ref listLiteFreeformLineSeries[i].m_color, (ColorRD)global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToMediaColor(alphad[i]), ref listLiteFreeformLineSeries[i].m_colorRef);
                 }
                 IList<LiteLineSeries> listLiteLineSeries = viewXY.m_listLiteLineSeries;
                 if (theme.UseMultiColorPalette) {
-                    alphad = ColorConversions.ToArray<ColorRD>(CreateMultiColors(theme, listLiteLineSeries.Count));
+                    alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreateMultiColors(theme, listLiteLineSeries.Count));
                 } else {
-                    alphad = ColorConversions.ToArray<ColorRD>(CreateHueColors(theme, listLiteLineSeries.Count, rect));
+                    alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreateHueColors(theme, listLiteLineSeries.Count, rect));
                 }
                 for (int i = 0; i < listLiteLineSeries.Count; i++) {
-                    ChartTools.SetColorAndUpdateColorWPF(ref listLiteLineSeries[i].m_color, (ColorRD)ColorConversions.ToMediaColor(alphad[i]), ref listLiteLineSeries[i].m_colorRef);
+                    ChartTools.SetColorAndUpdateColorWPF(ref listLiteLineSeries[i].m_color, (ColorRD)global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToMediaColor(alphad[i]), ref listLiteLineSeries[i].m_colorRef);
                 }
                 List<Band> bands = viewXY.Bands;
                 if (theme.UseMultiColorPalette) {
-                    alphad = ColorConversions.ToArray<ColorRD>(CreateMultiColors(theme, bands.Count));
+                    alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreateMultiColors(theme, bands.Count));
                 } else {
-                    alphad = ColorConversions.ToArray<ColorRD>(CreateHueColors(theme, bands.Count, rect));
+                    alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreateHueColors(theme, bands.Count, rect));
                 }
                 for (int i = 0; i < bands.Count; i++) {
                     // Bands take a blended colour at whatever alpha the generated colour has, not
@@ -306,9 +306,9 @@ namespace ElvaRo.WPF.Charting {
                 
                 IList<HighLowSeriesBase> allHighLowSeries = viewXY.GetAllHighLowSeries();
                 if (theme.UseMultiColorPalette) {
-                    alphad = ColorConversions.ToArray<ColorRD>(CreateMultiColors(theme, allHighLowSeries.Count));
+                    alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreateMultiColors(theme, allHighLowSeries.Count));
                 } else {
-                    alphad = ColorConversions.ToArray<ColorRD>(CreateHueColors(theme, allHighLowSeries.Count, rect));
+                    alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreateHueColors(theme, allHighLowSeries.Count, rect));
                 }
                 for (int i = 0; i < allHighLowSeries.Count; i++) {
                     ValueRangePalette valueRangePalette5 = new ValueRangePalette();
@@ -327,22 +327,22 @@ namespace ElvaRo.WPF.Charting {
                     // High-low fills run from a black-blended base to a white-blended gradient
                     // end, both at AlphaLevel, so GradientStrength sets how strongly the fill
                     // shades.
-                    ChartTools.SetColorAndUpdateColorWPF(ref allHighLowSeries[i].m_fill.m_color, (ColorRD)SetAlpha((Color)alphad[i].BlendWith(ColorRD.Black, grStrength), alpha), ref allHighLowSeries[i].m_fill.m_colorUI);
-                    ChartTools.SetColorAndUpdateColorWPF(ref allHighLowSeries[i].m_fill.m_fillColorGradient, (ColorRD)SetAlpha((Color)alphad[i].BlendWith(ColorRD.White, grStrength), alpha), ref allHighLowSeries[i].m_fill.m_colorGradientUI);
+                    ChartTools.SetColorAndUpdateColorWPF(ref allHighLowSeries[i].m_fill.m_color, (ColorRD)ColorWithAlpha((Color)alphad[i].BlendWith(ColorRD.Black, grStrength), alpha), ref allHighLowSeries[i].m_fill.m_colorUI);
+                    ChartTools.SetColorAndUpdateColorWPF(ref allHighLowSeries[i].m_fill.m_fillColorGradient, (ColorRD)ColorWithAlpha((Color)alphad[i].BlendWith(ColorRD.White, grStrength), alpha), ref allHighLowSeries[i].m_fill.m_colorGradientUI);
                     // HighLowSeries also has a reverse fill and a low line. These use the inverted
                     // colours of the forward ones, so the two sides of the band stay
                     // distinguishable with one generated colour per series.
                     if (allHighLowSeries[i] is HighLowSeries) {
-                        ChartTools.SetColorAndUpdateColorWPF(ref allHighLowSeries[i].m_fillReverse.m_color, (ColorRD) SetAlpha(Invert((Color) alphad[i].BlendWith(ColorRD.Black, grStrength)), alpha), ref allHighLowSeries[i].m_fillReverse.m_colorUI);
-                        ChartTools.SetColorAndUpdateColorWPF(ref allHighLowSeries[i].m_fillReverse.m_fillColorGradient, (ColorRD) SetAlpha(Invert((Color) alphad[i].BlendWith(ColorRD.White, grStrength)), alpha), ref allHighLowSeries[i].m_fillReverse.m_colorGradientUI);
+                        ChartTools.SetColorAndUpdateColorWPF(ref allHighLowSeries[i].m_fillReverse.m_color, (ColorRD) ColorWithAlpha(Invert((Color) alphad[i].BlendWith(ColorRD.Black, grStrength)), alpha), ref allHighLowSeries[i].m_fillReverse.m_colorUI);
+                        ChartTools.SetColorAndUpdateColorWPF(ref allHighLowSeries[i].m_fillReverse.m_fillColorGradient, (ColorRD) ColorWithAlpha(Invert((Color) alphad[i].BlendWith(ColorRD.White, grStrength)), alpha), ref allHighLowSeries[i].m_fillReverse.m_colorGradientUI);
                         allHighLowSeries[i].m_lineStyleLow.SetColor(Invert((Color) alphad[i]));
                     }
                 }
                 if (viewXY.m_listBarSeries != null) {
                     if (theme.UseMultiColorPalette) {
-                        alphad = ColorConversions.ToArray<ColorRD>(CreateMultiColors(theme, viewXY.m_listBarSeries.Count));
+                        alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreateMultiColors(theme, viewXY.m_listBarSeries.Count));
                     } else {
-                        alphad = ColorConversions.ToArray<ColorRD>(CreateHueColors(theme, viewXY.m_listBarSeries.Count, rect));
+                        alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreateHueColors(theme, viewXY.m_listBarSeries.Count, rect));
                     }
                     for (int i = 0; i < viewXY.m_listBarSeries.Count; i++) {
                         // Bar fills use the same black-to-white blend pair as high-low fills, but
@@ -353,9 +353,9 @@ namespace ElvaRo.WPF.Charting {
                 }
                 if (viewXY.m_listConstantLineSeries != null) {
                     if (theme.UseMultiColorPalette) {
-                        alphad = ColorConversions.ToArray<ColorRD>(CreateMultiColors(theme, viewXY.m_listConstantLineSeries.Count));
+                        alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreateMultiColors(theme, viewXY.m_listConstantLineSeries.Count));
                     } else {
-                        alphad = ColorConversions.ToArray<ColorRD>(CreateHueColors(theme, viewXY.m_listConstantLineSeries.Count, rect));
+                        alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreateHueColors(theme, viewXY.m_listConstantLineSeries.Count, rect));
                     }
                     for (int i = 0; i < viewXY.m_listConstantLineSeries.Count; i++) {
                         ChartTools.SetColorAndUpdateColorWPF(ref viewXY.m_listConstantLineSeries[i].m_lineStyle.m_color, alphad[i].BlendWith(ColorRD.Black, grStrength), ref viewXY.m_listConstantLineSeries[i].m_lineStyle.m_colorUI);
@@ -364,7 +364,7 @@ namespace ElvaRo.WPF.Charting {
                 if (viewXY.m_listCursors != null) {
                     // Cursors always use the cursor colour set, whatever UseMultiColorPalette
                     // says.
-                    alphad = ColorConversions.ToArray<ColorRD>(CreateCursorColors(theme, viewXY.m_listCursors.Count));
+                    alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreateCursorColors(theme, viewXY.m_listCursors.Count));
                     for (int i = 0; i < viewXY.m_listCursors.Count; i++) {
                         ChartTools.SetColorAndUpdateColorWPF(ref viewXY.m_listCursors[i].m_lineStyle.m_color, alphad[i], ref viewXY.m_listCursors[i].m_lineStyle.m_colorUI);
                     }
@@ -374,7 +374,7 @@ namespace ElvaRo.WPF.Charting {
                     // it is off, every marker shares the theme's single marker colour and labels
                     // use the axis label colour.
                     if (theme.MultiColorSeries) {
-                        alphad = ColorConversions.ToArray<ColorRD>(CreateCursorColors(theme, viewXY.m_listChartEventMarkers.Count));
+                        alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreateCursorColors(theme, viewXY.m_listChartEventMarkers.Count));
                         for (int i = 0; i < viewXY.m_listChartEventMarkers.Count; i++) {
                             // SetColor takes the UI field first and the render field last, the
                             // reverse of AssignColor's argument order. Keep each pair matched to
@@ -398,16 +398,16 @@ namespace ElvaRo.WPF.Charting {
                             // colour. Blends toward white at 40, 60 and 80 and toward black at 100
                             // give the border, category, shadow, value, units and check box
                             // shades. The check mark is always pure white.
-                            ChartTools.SetColorAndUpdateColorRD(ref viewXY.m_listLegendBoxes[i].m_fill.m_colorUI, ColorConversions.ToMediaColor(colorDataCursorResultTableFirstColumnFill), ref viewXY.m_listLegendBoxes[i].m_fill.m_color);
-                            ChartTools.SetColorAndUpdateColorRD(ref viewXY.m_listLegendBoxes[i].m_fill.m_colorGradientUI, ColorConversions.ToMediaColor(colorDataCursorResultTableFirstColumnFillGrad), ref viewXY.m_listLegendBoxes[i].m_fill.m_fillColorGradient);
-                            ChartTools.SetColorAndUpdateColorRD(ref viewXY.m_listLegendBoxes[i].m_colorBorderUI, ColorConversions.ToMediaColor(colorDataCursorResultTableSecondColumnFill), ref viewXY.m_listLegendBoxes[i].m_colorBorder);
-                            ChartTools.SetColorAndUpdateColorRD(ref viewXY.m_listLegendBoxes[i].m_colorCategoryUI, ColorConversions.ToMediaColor(colorDataCursorResultTableSecondColumnFillGrad), ref viewXY.m_listLegendBoxes[i].m_colorCategory);
-                            ChartTools.SetColorAndUpdateColorRD(ref viewXY.m_listLegendBoxes[i].m_colorSeriesTitleUI, ColorConversions.ToMediaColor(legendTextColor), ref viewXY.m_listLegendBoxes[i].m_colorSeriesTitle);
-                            ChartTools.SetColorAndUpdateColorRD(ref viewXY.m_listLegendBoxes[i].m_colorCheckBoxUI, ColorConversions.ToMediaColor(colorDataCursorResultTableSecondColumnCheckBoxFill), ref viewXY.m_listLegendBoxes[i].m_colorCheckBox);
-                            ChartTools.SetColorAndUpdateColorRD(ref viewXY.m_listLegendBoxes[i].m_colorCheckMarkUI, ColorConversions.ToMediaColor(colorDataCursorResultTableSecondColumnCheckBoxCHeckMarkFill), ref viewXY.m_listLegendBoxes[i].m_colorCheckMark);
-                            ChartTools.SetColorAndUpdateColorRD(ref viewXY.m_listLegendBoxes[i].m_shadow.m_colorUI, ColorConversions.ToMediaColor(colorDataCursorResultTableThirdColumnFill), ref viewXY.m_listLegendBoxes[i].m_shadow.m_color);
-                            ChartTools.SetColorAndUpdateColorRD(ref viewXY.m_listLegendBoxes[i].m_colorSeriesValueUI, ColorConversions.ToMediaColor(colorDataCursorResultTableThirdColumnFillGrad), ref viewXY.m_listLegendBoxes[i].m_colorSeriesValue);
-                            ChartTools.SetColorAndUpdateColorRD(ref viewXY.m_listLegendBoxes[i].m_colorUnitsUI, ColorConversions.ToMediaColor(colorDataCursorResultTableFourthColumnFill), ref viewXY.m_listLegendBoxes[i].m_colorUnits);
+                            ChartTools.SetColorAndUpdateColorRD(ref viewXY.m_listLegendBoxes[i].m_fill.m_colorUI, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToMediaColor(colorDataCursorResultTableFirstColumnFill), ref viewXY.m_listLegendBoxes[i].m_fill.m_color);
+                            ChartTools.SetColorAndUpdateColorRD(ref viewXY.m_listLegendBoxes[i].m_fill.m_colorGradientUI, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToMediaColor(colorDataCursorResultTableFirstColumnFillGrad), ref viewXY.m_listLegendBoxes[i].m_fill.m_fillColorGradient);
+                            ChartTools.SetColorAndUpdateColorRD(ref viewXY.m_listLegendBoxes[i].m_colorBorderUI, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToMediaColor(colorDataCursorResultTableSecondColumnFill), ref viewXY.m_listLegendBoxes[i].m_colorBorder);
+                            ChartTools.SetColorAndUpdateColorRD(ref viewXY.m_listLegendBoxes[i].m_colorCategoryUI, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToMediaColor(colorDataCursorResultTableSecondColumnFillGrad), ref viewXY.m_listLegendBoxes[i].m_colorCategory);
+                            ChartTools.SetColorAndUpdateColorRD(ref viewXY.m_listLegendBoxes[i].m_colorSeriesTitleUI, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToMediaColor(legendTextColor), ref viewXY.m_listLegendBoxes[i].m_colorSeriesTitle);
+                            ChartTools.SetColorAndUpdateColorRD(ref viewXY.m_listLegendBoxes[i].m_colorCheckBoxUI, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToMediaColor(colorDataCursorResultTableSecondColumnCheckBoxFill), ref viewXY.m_listLegendBoxes[i].m_colorCheckBox);
+                            ChartTools.SetColorAndUpdateColorRD(ref viewXY.m_listLegendBoxes[i].m_colorCheckMarkUI, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToMediaColor(colorDataCursorResultTableSecondColumnCheckBoxCHeckMarkFill), ref viewXY.m_listLegendBoxes[i].m_colorCheckMark);
+                            ChartTools.SetColorAndUpdateColorRD(ref viewXY.m_listLegendBoxes[i].m_shadow.m_colorUI, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToMediaColor(colorDataCursorResultTableThirdColumnFill), ref viewXY.m_listLegendBoxes[i].m_shadow.m_color);
+                            ChartTools.SetColorAndUpdateColorRD(ref viewXY.m_listLegendBoxes[i].m_colorSeriesValueUI, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToMediaColor(colorDataCursorResultTableThirdColumnFillGrad), ref viewXY.m_listLegendBoxes[i].m_colorSeriesValue);
+                            ChartTools.SetColorAndUpdateColorRD(ref viewXY.m_listLegendBoxes[i].m_colorUnitsUI, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToMediaColor(colorDataCursorResultTableFourthColumnFill), ref viewXY.m_listLegendBoxes[i].m_colorUnits);
                         }
                     }
                 }
@@ -437,9 +437,9 @@ namespace ElvaRo.WPF.Charting {
 
                 if (viewXY.m_listXAxes != null) {
                     if (theme.UseMultiColorPalette) {
-                        alphad = ColorConversions.ToArray<ColorRD>(CreateMultiColors(theme, viewXY.m_listXAxes.Count));
+                        alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreateMultiColors(theme, viewXY.m_listXAxes.Count));
                     } else {
-                        alphad = ColorConversions.ToArray<ColorRD>(CreateHueColors(theme, viewXY.m_listXAxes.Count, rect));
+                        alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreateHueColors(theme, viewXY.m_listXAxes.Count, rect));
                     }
                     for (int i = 0; i < viewXY.m_listXAxes.Count; i++) {
                         ColorRD axisLabelsColor2 = col1;
@@ -468,17 +468,17 @@ namespace ElvaRo.WPF.Charting {
                         ChartTools.SetColorAndUpdateColorWPF(ref viewXY.m_listXAxes[i].m_title.m_color, axisLabelsColor2, ref viewXY.m_listXAxes[i].m_title.m_colorUI);
                         ChartTools.SetColorAndUpdateColorWPF(ref viewXY.m_listXAxes[i].m_axisColor, axisLabelsColor2, ref viewXY.m_listXAxes[i].m_axisColorUI);
                         ChartTools.SetColorAndUpdateColorWPF(ref viewXY.m_listXAxes[i].m_scaleNib.m_color, axisLabelsColor2.BlendWith(ColorRD.White, 30), ref viewXY.m_listXAxes[i].m_scaleNib.m_colorUI);
-                        ChartTools.SetColorAndUpdateColorWPF(ref viewXY.m_listXAxes[i].m_majorTickStyle.m_color, ((ColorRD)SetAlpha((Color)axisColor, alphaMajorTicks)), ref viewXY.m_listXAxes[i].m_majorTickStyle.m_colorUI);
-                        ChartTools.SetColorAndUpdateColorWPF(ref viewXY.m_listXAxes[i].m_minorTickStyle.m_color, ((ColorRD)SetAlpha((Color)axisColor, alphaMinorTicks)), ref viewXY.m_listXAxes[i].m_minorTickStyle.m_colorUI);
-                        ChartTools.SetColorAndUpdateColorWPF(ref viewXY.m_listXAxes[i].m_majorGrid.m_color, ((ColorRD)SetAlpha((Color)axisColor, alphaMajorGrid)), ref viewXY.m_listXAxes[i].m_majorGrid.m_colorUI);
-                        ChartTools.SetColorAndUpdateColorWPF(ref viewXY.m_listXAxes[i].m_minorGrid.m_color, ((ColorRD)SetAlpha((Color)axisColor, alphaMinorGrid)), ref viewXY.m_listXAxes[i].m_minorGrid.m_colorUI);
+                        ChartTools.SetColorAndUpdateColorWPF(ref viewXY.m_listXAxes[i].m_majorTickStyle.m_color, ((ColorRD)ColorWithAlpha((Color)axisColor, alphaMajorTicks)), ref viewXY.m_listXAxes[i].m_majorTickStyle.m_colorUI);
+                        ChartTools.SetColorAndUpdateColorWPF(ref viewXY.m_listXAxes[i].m_minorTickStyle.m_color, ((ColorRD)ColorWithAlpha((Color)axisColor, alphaMinorTicks)), ref viewXY.m_listXAxes[i].m_minorTickStyle.m_colorUI);
+                        ChartTools.SetColorAndUpdateColorWPF(ref viewXY.m_listXAxes[i].m_majorGrid.m_color, ((ColorRD)ColorWithAlpha((Color)axisColor, alphaMajorGrid)), ref viewXY.m_listXAxes[i].m_majorGrid.m_colorUI);
+                        ChartTools.SetColorAndUpdateColorWPF(ref viewXY.m_listXAxes[i].m_minorGrid.m_color, ((ColorRD)ColorWithAlpha((Color)axisColor, alphaMinorGrid)), ref viewXY.m_listXAxes[i].m_minorGrid.m_colorUI);
                     }
                 }
                 if (viewXY.m_listYAxes != null) {
                     if (theme.UseMultiColorPalette) {
-                        alphad = ColorConversions.ToArray<ColorRD>(CreateMultiColors(theme, viewXY.m_listYAxes.Count));
+                        alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreateMultiColors(theme, viewXY.m_listYAxes.Count));
                     } else {
-                        alphad = ColorConversions.ToArray<ColorRD>(CreateHueColors(theme, viewXY.m_listYAxes.Count, rect));
+                        alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreateHueColors(theme, viewXY.m_listYAxes.Count, rect));
                     }
                     for (int i = 0; i < viewXY.m_listYAxes.Count; i++) {
                         ColorRD axisLabelsColor2 = col1;
@@ -495,10 +495,10 @@ namespace ElvaRo.WPF.Charting {
                         ChartTools.SetColorAndUpdateColorWPF(ref viewXY.m_listYAxes[i].m_title.m_color, axisLabelsColor2, ref viewXY.m_listYAxes[i].m_title.m_colorUI);
                         ChartTools.SetColorAndUpdateColorWPF(ref viewXY.m_listYAxes[i].m_axisColor, axisLabelsColor2, ref viewXY.m_listYAxes[i].m_axisColorUI);
                         ChartTools.SetColorAndUpdateColorWPF(ref viewXY.m_listYAxes[i].m_scaleNib.m_color, axisLabelsColor2.BlendWith(ColorRD.White, 30), ref viewXY.m_listYAxes[i].m_scaleNib.m_colorUI);
-                        ChartTools.SetColorAndUpdateColorWPF(ref viewXY.m_listYAxes[i].m_majorTickStyle.m_color, ((ColorRD)SetAlpha((Color)axisColor, alphaMajorTicks)), ref viewXY.m_listYAxes[i].m_majorTickStyle.m_colorUI);
-                        ChartTools.SetColorAndUpdateColorWPF(ref viewXY.m_listYAxes[i].m_minorTickStyle.m_color, ((ColorRD)SetAlpha((Color)axisColor, alphaMinorTicks)), ref viewXY.m_listYAxes[i].m_minorTickStyle.m_colorUI);
-                        ChartTools.SetColorAndUpdateColorWPF(ref viewXY.m_listYAxes[i].m_majorGrid.m_color, ((ColorRD)SetAlpha((Color)axisColor, alphaMajorGrid)), ref viewXY.m_listYAxes[i].m_majorGrid.m_colorUI);
-                        ChartTools.SetColorAndUpdateColorWPF(ref viewXY.m_listYAxes[i].m_minorGrid.m_color, ((ColorRD)SetAlpha((Color)axisColor, alphaMinorGrid)), ref viewXY.m_listYAxes[i].m_minorGrid.m_colorUI);
+                        ChartTools.SetColorAndUpdateColorWPF(ref viewXY.m_listYAxes[i].m_majorTickStyle.m_color, ((ColorRD)ColorWithAlpha((Color)axisColor, alphaMajorTicks)), ref viewXY.m_listYAxes[i].m_majorTickStyle.m_colorUI);
+                        ChartTools.SetColorAndUpdateColorWPF(ref viewXY.m_listYAxes[i].m_minorTickStyle.m_color, ((ColorRD)ColorWithAlpha((Color)axisColor, alphaMinorTicks)), ref viewXY.m_listYAxes[i].m_minorTickStyle.m_colorUI);
+                        ChartTools.SetColorAndUpdateColorWPF(ref viewXY.m_listYAxes[i].m_majorGrid.m_color, ((ColorRD)ColorWithAlpha((Color)axisColor, alphaMajorGrid)), ref viewXY.m_listYAxes[i].m_majorGrid.m_colorUI);
+                        ChartTools.SetColorAndUpdateColorWPF(ref viewXY.m_listYAxes[i].m_minorGrid.m_color, ((ColorRD)ColorWithAlpha((Color)axisColor, alphaMinorGrid)), ref viewXY.m_listYAxes[i].m_minorGrid.m_colorUI);
                     }
                 }
             }
@@ -508,9 +508,9 @@ namespace ElvaRo.WPF.Charting {
                         m_view3D;
                 List<Axis3DBase> axes = view3D.GetAxes();
                 if (theme.UseMultiColorPalette) {
-                    alphad = ColorConversions.ToArray<ColorRD>(CreateMultiColors(theme, axes.Count));
+                    alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreateMultiColors(theme, axes.Count));
                 } else {
-                    alphad = ColorConversions.ToArray<ColorRD>(CreateHueColors(theme, axes.Count, rect));
+                    alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreateHueColors(theme, axes.Count, rect));
                 }
                 for (int i = 0; i < axes.Count; i++) {
                     ColorRD axisLabelsColor2 = col1;
@@ -525,22 +525,22 @@ namespace ElvaRo.WPF.Charting {
                     }
                     // 3D axes apply the same label, title, tick and grid rules as the XY axes.
                     // Tick and grid colours are passed as media colours with the shared alphas.
-                    ChartTools.SetColorAndUpdateColorRD(ref axes[i].m_axisColorUI, ColorConversions.ToMediaColor(axisLabelsColor2),
+                    ChartTools.SetColorAndUpdateColorRD(ref axes[i].m_axisColorUI, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToMediaColor(axisLabelsColor2),
                         ref axes[i].m_axisColor);
-                    ChartTools.SetColorAndUpdateColorRD(ref axes[i].m_title.m_colorUI, ColorConversions.ToMediaColor(axisLabelsColor2),
+                    ChartTools.SetColorAndUpdateColorRD(ref axes[i].m_title.m_colorUI, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToMediaColor(axisLabelsColor2),
                         ref axes[i].m_title.m_color);
                     ChartTools.SetColorAndUpdateColorRD(ref axes[i].m_majorTickStyle.m_colorUI,
-                        SetAlpha((Color)axisColor, alphaMajorTicks), ref axes[i].m_majorTickStyle.m_color);
+                        ColorWithAlpha((Color)axisColor, alphaMajorTicks), ref axes[i].m_majorTickStyle.m_color);
                     ChartTools.SetColorAndUpdateColorRD(ref axes[i].m_minorTickStyle.m_colorUI,
-                        SetAlpha((Color)axisColor, alphaMinorTicks), ref axes[i].m_minorTickStyle.m_color);
-                    ChartTools.SetColorAndUpdateColorRD(ref axes[i].m_labelsFontColorUI, ColorConversions.ToMediaColor(axisTitleColor2),
+                        ColorWithAlpha((Color)axisColor, alphaMinorTicks), ref axes[i].m_minorTickStyle.m_color);
+                    ChartTools.SetColorAndUpdateColorRD(ref axes[i].m_labelsFontColorUI, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToMediaColor(axisTitleColor2),
                         ref axes[i].m_labelsFontColor);
                     ChartTools.SetColorAndUpdateColorRD(ref axes[i].m_axisDragNib.m_colorUI,
-                        ColorConversions.ToMediaColor(axisLabelsColor2.BlendWith(ColorRD.White, 30)), ref axes[i].m_axisDragNib.m_color);
+                        global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToMediaColor(axisLabelsColor2.BlendWith(ColorRD.White, 30)), ref axes[i].m_axisDragNib.m_color);
                     ChartTools.SetColorAndUpdateColorRD(ref axes[i].m_majorGrid.m_colorUI,
-                        SetAlpha((Color)axisColor, alphaMajorGrid), ref axes[i].m_majorGrid.m_color);
+                        ColorWithAlpha((Color)axisColor, alphaMajorGrid), ref axes[i].m_majorGrid.m_color);
                     ChartTools.SetColorAndUpdateColorRD(ref axes[i].m_minorGrid.m_colorUI,
-                        SetAlpha((Color)axisColor, alphaMinorGrid), ref axes[i].m_minorGrid.m_color);
+                        ColorWithAlpha((Color)axisColor, alphaMinorGrid), ref axes[i].m_minorGrid.m_color);
                 }
                 // The 3D walls take the theme's material colours. The current back wall base
                 // diffuse is passed back in as it is, so that value is kept rather than themed.
@@ -550,9 +550,9 @@ namespace ElvaRo.WPF.Charting {
                     theme.View3DWallsColoring.GridStrip2);
                 List<SeriesBase3D> all3DSeries = view3D.GetAll3DSeries();
                 if (theme.UseMultiColorPalette) {
-                    alphad = ColorConversions.ToArray<ColorRD>(CreateMultiColors(theme, all3DSeries.Count));
+                    alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreateMultiColors(theme, all3DSeries.Count));
                 } else {
-                    alphad = ColorConversions.ToArray<ColorRD>(CreateHueColors(theme, all3DSeries.Count, rect));
+                    alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreateHueColors(theme, all3DSeries.Count, rect));
                 }
                 // Bar and line series keep separate counters into the one colour array, so the
                 // first bar series and the first line series both take colour 0. Surface, mesh and
@@ -608,26 +608,26 @@ namespace ElvaRo.WPF.Charting {
                 }
                 List<Polygon3D> polygons = view3D.Polygons;
                 if (theme.UseMultiColorPalette) {
-                    alphad = ColorConversions.ToArray<ColorRD>(CreateMultiColors(theme, polygons.Count));
+                    alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreateMultiColors(theme, polygons.Count));
                 } else {
-                    alphad = ColorConversions.ToArray<ColorRD>(CreateHueColors(theme, polygons.Count, rect));
+                    alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreateHueColors(theme, polygons.Count, rect));
                 }
                 for (int i = 0; i < polygons.Count; i++) {
                     // 3D polygons and rectangles set only the material diffuse colour, at
                     // AlphaLevel.
                     ChartTools.SetColorAndUpdateColorWPF(ref polygons[i].m_material.m_materialColors.Diffuse,
-                        (ColorRD)SetAlpha((Color)alphad[i], alpha),
+                        (ColorRD)ColorWithAlpha((Color)alphad[i], alpha),
                         ref polygons[i].m_material.m_diffuseColorUI);
                 }
                 List<Rectangle3D> rectangles = view3D.Rectangles;
                 if (theme.UseMultiColorPalette) {
-                    alphad = ColorConversions.ToArray<ColorRD>(CreateMultiColors(theme, rectangles.Count));
+                    alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreateMultiColors(theme, rectangles.Count));
                 } else {
-                    alphad = ColorConversions.ToArray<ColorRD>(CreateHueColors(theme, rectangles.Count, rect));
+                    alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreateHueColors(theme, rectangles.Count, rect));
                 }
                 for (int i = 0; i < rectangles.Count; i++) {
                     ChartTools.SetColorAndUpdateColorWPF(ref rectangles[i].m_rectangleFill.m_material.m_materialColors.Diffuse,
-                        (ColorRD)SetAlpha((Color)alphad[i], alpha),
+                        (ColorRD)ColorWithAlpha((Color)alphad[i], alpha),
                         ref rectangles[i].m_rectangleFill.m_material.m_diffuseColorUI);
                 }
                 // The 3D annotation list is indexed without a null check, unlike the XY and pie
@@ -706,9 +706,9 @@ namespace ElvaRo.WPF.Charting {
                 List<AreaSeriesPolar> listAreaSeriesPolar = viewPolar.m_listAreaSeriesPolar;
                 List<PointLineSeriesPolar> listPolarLineSeries = viewPolar.m_listPolarLineSeries;
                 if (theme.UseMultiColorPalette) {
-                    alphad = ColorConversions.ToArray<ColorRD>(CreateMultiColors(theme, listAreaSeriesPolar.Count));
+                    alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreateMultiColors(theme, listAreaSeriesPolar.Count));
                 } else {
-                    alphad = ColorConversions.ToArray<ColorRD>(CreateHueColors(theme, listAreaSeriesPolar.Count, rect));
+                    alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreateHueColors(theme, listAreaSeriesPolar.Count, rect));
                 }
                 // Polar area series take a fill at AlphaLevel and an outline blended toward white,
                 // plus their own palette copy.
@@ -721,16 +721,16 @@ namespace ElvaRo.WPF.Charting {
                     }
                     listAreaSeriesPolar[i].m_palette = valueRangePalette9;
                     ChartTools.SetColorAndUpdateColorWPF(ref listAreaSeriesPolar[i].m_fillColor,
-                        (ColorRD)SetAlpha((Color)alphad[i], alpha),
+                        (ColorRD)ColorWithAlpha((Color)alphad[i], alpha),
                         ref listAreaSeriesPolar[i].m_fillColorUI);
                     ChartTools.SetColorAndUpdateColorWPF(ref listAreaSeriesPolar[i].m_lineStyle.m_color,
                         alphad[i].BlendWith(ColorRD.White, grStrength),
                         ref listAreaSeriesPolar[i].m_lineStyle.m_colorUI);
                 }
                 if (theme.UseMultiColorPalette) {
-                    alphad = ColorConversions.ToArray<ColorRD>(CreateMultiColors(theme, listPolarLineSeries.Count));
+                    alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreateMultiColors(theme, listPolarLineSeries.Count));
                 } else {
-                    alphad = ColorConversions.ToArray<ColorRD>(CreateHueColors(theme, listPolarLineSeries.Count, rect));
+                    alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreateHueColors(theme, listPolarLineSeries.Count, rect));
                 }
                 for (int i = 0; i < listPolarLineSeries.Count; i++) {
                     ChartTools.SetColorAndUpdateColorWPF(ref listPolarLineSeries[i].m_lineStyle.m_color, alphad[i],
@@ -748,9 +748,9 @@ namespace ElvaRo.WPF.Charting {
                 }
                 List<PolarEventMarker> listEventMarkers = viewPolar.m_listEventMarkers;
                 if (theme.UseMultiColorPalette) {
-                    alphad = ColorConversions.ToArray<ColorRD>(CreateMultiColors(theme, listEventMarkers.Count));
+                    alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreateMultiColors(theme, listEventMarkers.Count));
                 } else {
-                    alphad = ColorConversions.ToArray<ColorRD>(CreateHueColors(theme, listEventMarkers.Count, rect));
+                    alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreateHueColors(theme, listEventMarkers.Count, rect));
                 }
                 for (int i = 0; i < listEventMarkers.Count; i++) {
                     // When MultiColorSeries is off, every polar event marker uses the theme marker
@@ -765,20 +765,20 @@ namespace ElvaRo.WPF.Charting {
                 }
                 List<Sector> listSectors = viewPolar.m_listSectors;
                 if (theme.UseMultiColorPalette) {
-                    alphad = ColorConversions.ToArray<ColorRD>(CreateMultiColors(theme, listSectors.Count));
+                    alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreateMultiColors(theme, listSectors.Count));
                 } else {
-                    alphad = ColorConversions.ToArray<ColorRD>(CreateHueColors(theme, listSectors.Count, rect));
+                    alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreateHueColors(theme, listSectors.Count, rect));
                 }
                 for (int i = 0; i < listSectors.Count; i++) {
                     // When MultiColorSeries is off, sectors share the theme's single sector
                     // colour. Alpha is always AlphaLevel.
                     if (theme.MultiColorSeries) {
                         ChartTools.SetColorAndUpdateColorWPF(ref listSectors[i].m_fill.m_color,
-                            (ColorRD)SetAlpha((Color)alphad[i], alpha),
+                            (ColorRD)ColorWithAlpha((Color)alphad[i], alpha),
                             ref listSectors[i].m_fill.m_colorUI);
                     } else {
                         ChartTools.SetColorAndUpdateColorWPF(ref listSectors[i].m_fill.m_color,
-                            (ColorRD)SetAlpha((Color)colorPolarSectorColor, alpha),
+                            (ColorRD)ColorWithAlpha((Color)colorPolarSectorColor, alpha),
                             ref listSectors[i].m_fill.m_colorUI);
                     }
                 }
@@ -796,9 +796,9 @@ namespace ElvaRo.WPF.Charting {
                         colorAnnotationTextColor, ref viewPolar.m_listAnnotations[i].m_textStyle.m_colorUI);
                 }
                 if (theme.UseMultiColorPalette) {
-                    alphad = ColorConversions.ToArray<ColorRD>(CreateMultiColors(theme, viewPolar.Axes.Count));
+                    alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreateMultiColors(theme, viewPolar.Axes.Count));
                 } else {
-                    alphad = ColorConversions.ToArray<ColorRD>(CreateHueColors(theme, viewPolar.Axes.Count, rect));
+                    alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreateHueColors(theme, viewPolar.Axes.Count, rect));
                 }
                 // The bound is the colour array's length rather than the axis count. Both come
                 // from viewPolar.Axes.Count just above, so they agree.
@@ -821,7 +821,7 @@ namespace ElvaRo.WPF.Charting {
                     // The angular grid uses the major grid alpha of 80, and its labels use the
                     // title colour.
                     ChartTools.SetColorAndUpdateColorWPF(ref viewPolar.Axes[i].m_gridOptionsAngular.m_color,
-                        ((ColorRD)SetAlpha((Color)axisColor, alphaMajorGrid)),
+                        ((ColorRD)ColorWithAlpha((Color)axisColor, alphaMajorGrid)),
                         ref viewPolar.Axes[i].m_gridOptionsAngular.m_colorUI);
                     ChartTools.SetColorAndUpdateColorWPF(ref viewPolar.Axes[i].m_gridOptionsAngular.m_labelsColor, axisTitleColor2,
                         ref viewPolar.Axes[i].m_gridOptionsAngular.m_colLabelColorUI);
@@ -837,16 +837,16 @@ namespace ElvaRo.WPF.Charting {
                     ChartTools.SetColorAndUpdateColorWPF(ref viewPolar.Axes[i].m_minorGrid.m_labelsColor, axisTitleColor2,
                         ref viewPolar.Axes[i].m_minorGrid.m_colLabelColorUI);
                     ChartTools.SetColorAndUpdateColorWPF(ref viewPolar.Axes[i].m_majorTickStyle.m_color,
-                        ((ColorRD)SetAlpha((Color)axisColor, alphaMajorTicks)),
+                        ((ColorRD)ColorWithAlpha((Color)axisColor, alphaMajorTicks)),
                         ref viewPolar.Axes[i].m_majorTickStyle.m_colorUI);
                     ChartTools.SetColorAndUpdateColorWPF(ref viewPolar.Axes[i].m_minorTickStyle.m_color,
-                        ((ColorRD)SetAlpha((Color)axisColor, alphaMinorTicks)),
+                        ((ColorRD)ColorWithAlpha((Color)axisColor, alphaMinorTicks)),
                         ref viewPolar.Axes[i].m_minorTickStyle.m_colorUI);
                     ChartTools.SetColorAndUpdateColorWPF(ref viewPolar.Axes[i].m_majorGrid.m_color,
-                        ((ColorRD)SetAlpha((Color)axisColor, alphaMajorGrid)),
+                        ((ColorRD)ColorWithAlpha((Color)axisColor, alphaMajorGrid)),
                         ref viewPolar.Axes[i].m_majorGrid.m_colorUI);
                     ChartTools.SetColorAndUpdateColorWPF(ref viewPolar.Axes[i].m_minorGrid.m_color,
-                        ((ColorRD)SetAlpha((Color)axisColor, alphaMinorGrid)),
+                        ((ColorRD)ColorWithAlpha((Color)axisColor, alphaMinorGrid)),
                         ref viewPolar.Axes[i].m_minorGrid.m_colorUI);
                 }
                 if (viewPolar.m_legendBox != null) {
@@ -923,9 +923,9 @@ namespace ElvaRo.WPF.Charting {
                 // slot in the colour array, so indexes stay aligned with the item list.
                 List<RoundItemBase> seriesList = viewSmith.GetAllItems();
                 if (theme.UseMultiColorPalette) {
-                    alphad = ColorConversions.ToArray<ColorRD>(CreateMultiColors(theme, seriesList.Count));
+                    alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreateMultiColors(theme, seriesList.Count));
                 } else {
-                    alphad = ColorConversions.ToArray<ColorRD>(CreateHueColors(theme, seriesList.Count, rect));
+                    alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreateHueColors(theme, seriesList.Count, rect));
                 }
                 for (int i = 0; i < seriesList.Count; i++) {
                     SeriesBaseRound seriesBaseRound = seriesList[i] as SeriesBaseRound;
@@ -941,9 +941,9 @@ namespace ElvaRo.WPF.Charting {
                 }
                 List<SmithEventMarker> listEventMarkers = viewSmith.m_listEventMarkers;
                 if (theme.UseMultiColorPalette) {
-                    alphad = ColorConversions.ToArray<ColorRD>(CreateMultiColors(theme, listEventMarkers.Count));
+                    alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreateMultiColors(theme, listEventMarkers.Count));
                 } else {
-                    alphad = ColorConversions.ToArray<ColorRD>(CreateHueColors(theme, listEventMarkers.Count, rect));
+                    alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreateHueColors(theme, listEventMarkers.Count, rect));
                 }
                 for (int i = 0; i < listEventMarkers.Count; i++) {
                     ChartTools.SetColorAndUpdateColorWPF(ref listEventMarkers[i].m_symbol.m_color1, alphad[i],
@@ -952,9 +952,9 @@ namespace ElvaRo.WPF.Charting {
                 // The Smith chart has a single axis, so one colour is generated and index 0 is
                 // always present.
                 if (theme.UseMultiColorPalette) {
-                    alphad = ColorConversions.ToArray<ColorRD>(CreateMultiColors(theme, 1));
+                    alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreateMultiColors(theme, 1));
                 } else {
-                    alphad = ColorConversions.ToArray<ColorRD>(CreateHueColors(theme, 1, rect));
+                    alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreateHueColors(theme, 1, rect));
                 }
                 ColorRD axisLabelsColor2 = col1;
                 ColorRD axisTitleColor2 = axisTitleColor0;
@@ -969,22 +969,22 @@ namespace ElvaRo.WPF.Charting {
                 // The Smith real, imaginary and angular grids all take the major grid alpha. The
                 // angular ticks take the major tick alpha.
                 ChartTools.SetColorAndUpdateColorWPF(ref viewSmith.m_Axis.m_GridOptionsReal.m_color,
-                    (ColorRD)SetAlpha((Color)axisColor, alphaMajorGrid),
+                    (ColorRD)ColorWithAlpha((Color)axisColor, alphaMajorGrid),
                     ref viewSmith.m_Axis.m_GridOptionsReal.m_colorUI);
                 ChartTools.SetColorAndUpdateColorWPF(ref viewSmith.m_Axis.m_gridOptionsAngular.m_color,
-                    (ColorRD)SetAlpha((Color)axisColor, alphaMajorGrid),
+                    (ColorRD)ColorWithAlpha((Color)axisColor, alphaMajorGrid),
                     ref viewSmith.m_Axis.m_gridOptionsAngular.m_colorUI);
                 ChartTools.SetColorAndUpdateColorWPF(ref viewSmith.m_Axis.m_gridOptionsAngular.m_labelsColor, axisTitleColor2,
                     ref viewSmith.m_Axis.m_gridOptionsAngular.m_colLabelColorUI);
                 ChartTools.SetColorAndUpdateColorWPF(ref viewSmith.m_Axis.m_AngularTickStyle.m_color,
-                    (ColorRD)SetAlpha((Color)axisColor, alphaMajorTicks),
+                    (ColorRD)ColorWithAlpha((Color)axisColor, alphaMajorTicks),
                     ref viewSmith.m_Axis.m_AngularTickStyle.m_colorUI);
                 ChartTools.SetColorAndUpdateColorWPF(ref viewSmith.m_Axis.m_GridOptionsReal.m_labelsColor, axisTitleColor2,
                     ref viewSmith.m_Axis.m_GridOptionsReal.m_colLabelColorUI);
                 ChartTools.SetColorAndUpdateColorWPF(ref viewSmith.m_Axis.m_GridOptionsImg.m_labelsColor, axisTitleColor2,
                     ref viewSmith.m_Axis.m_GridOptionsImg.m_colLabelColorUI);
                 ChartTools.SetColorAndUpdateColorWPF(ref viewSmith.m_Axis.m_GridOptionsImg.m_color,
-                    (ColorRD)SetAlpha((Color)axisColor, alphaMajorGrid),
+                    (ColorRD)ColorWithAlpha((Color)axisColor, alphaMajorGrid),
                     ref viewSmith.m_Axis.m_GridOptionsImg.m_colorUI);
                 ChartTools.SetColorAndUpdateColorWPF(ref viewSmith.m_Axis.m_axisColor, axisLabelsColor2, ref viewSmith.m_Axis.m_axisColorUI);
                 ChartTools.SetColorAndUpdateColorWPF(ref viewSmith.m_Axis.m_units.m_color, axisLabelsColor2, ref viewSmith.m_Axis.m_units.m_colorUI);
@@ -1036,14 +1036,14 @@ namespace ElvaRo.WPF.Charting {
                 }
                 if (viewPie.m_listPieItems != null) {
                     if (theme.UseMultiColorPalette) {
-                        alphad = ColorConversions.ToArray<ColorRD>(CreateMultiColors(theme, viewPie.m_listPieItems.Count));
+                        alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreateMultiColors(theme, viewPie.m_listPieItems.Count));
                     } else {
-                        alphad = ColorConversions.ToArray<ColorRD>(CreateHueColors(theme, viewPie.m_listPieItems.Count, rect));
+                        alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreateHueColors(theme, viewPie.m_listPieItems.Count, rect));
                     }
                     for (int i = 0; i < viewPie.m_listPieItems.Count; i++) {
                         // Pie slices take AlphaLevel over their generated colour.
                         ChartTools.SetColorAndUpdateColorWPF(ref viewPie.m_listPieItems[i].m_colorPie,
-                            (ColorRD)SetAlpha((Color)alphad[i], alpha),
+                            (ColorRD)ColorWithAlpha((Color)alphad[i], alpha),
                             ref viewPie.m_listPieItems[i].m_colorPieUI);
                     }
                 }

@@ -83,7 +83,7 @@ namespace ElvaRo.WPF.Charting
 
             foreach (ElvaRo.WPF.Charting.Views.View3D.Rectangle3D item in rectangles)
             {
-                item.rbmqs(m_view3D);
+                item.RefreshData(m_view3D);
 
                 bool stateChanged = false;
 
@@ -214,8 +214,8 @@ namespace ElvaRo.WPF.Charting
 
             // The counters are zeroed first because this runs on every draw pass and would
             // otherwise keep growing.
-            view.rbemg.m_iEnabledDirectionalLightCount = 0;
-            view.rbemg.m_iEnabledPointLightCount = 0;
+            view.m_Chart.m_iEnabledDirectionalLightCount = 0;
+            view.m_Chart.m_iEnabledPointLightCount = 0;
 
             if (view.m_listLights != null)
             {
@@ -230,11 +230,11 @@ namespace ElvaRo.WPF.Charting
 
                         if (item.m_type == LightType.DirectionalLight)
                         {
-                            view.rbemg.m_iEnabledDirectionalLightCount++;
+                            view.m_Chart.m_iEnabledDirectionalLightCount++;
                         }
                         else
                         {
-                            view.rbemg.m_iEnabledPointLightCount++;
+                            view.m_Chart.m_iEnabledPointLightCount++;
                         }
                     }
                 }
@@ -318,7 +318,7 @@ namespace ElvaRo.WPF.Charting
 
                         rbjpx(item, ref stateChanged, new ElvaRo.RenderingDefinitions.GraphicsObjectRD[] { item.rbfid, item.rbmqh }, true);
 
-                        item.rbmqs(m_view3D);
+                        item.SeriesMatrix_Recalculate(m_view3D);
 
                         m_rd.rbqyg(ElvaRo.RenderingDefinitions.EffectMatrix.World, item.rbemh);
 
@@ -543,7 +543,7 @@ namespace ElvaRo.WPF.Charting
             {
                 // A 2 by 2 by 2 box is created at the camera target; it is disposed and cleared
                 // after drawing, so it is rebuilt on every call.
-                rbiwc.rbmxl = m_rd.rbqzc(2f, 2f, 2f, new Vector3((float)rbiwc.m_camera.m_target.m_dX, (float)rbiwc.m_camera.m_target.m_dY, (float)rbiwc.m_camera.m_target.m_dZ), ElvaRo.RenderingDefinitions.ColorRD.Red);
+                rbiwc.rbmxl = m_rd.MakeBoxDrawData3D(2f, 2f, 2f, new Vector3((float)rbiwc.m_camera.m_target.m_dX, (float)rbiwc.m_camera.m_target.m_dY, (float)rbiwc.m_camera.m_target.m_dZ), ElvaRo.RenderingDefinitions.ColorRD.Red);
             }
 
             RDLight3DList lights = CreateLightList(rbiwc);
@@ -742,7 +742,7 @@ namespace ElvaRo.WPF.Charting
             m_rd.rbhmr(annotationObjects, false);
 
 
-            ExtensionsClass.DisposeAllAndClear<ElvaRo.WPF.Charting.Annotations.Annotation3DRD>(annotationObjects);
+            global::ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeAllAndClear<ElvaRo.WPF.Charting.Annotations.Annotation3DRD>(annotationObjects);
 
             // Flat color may have been switched on for a crosshair and is switched off in every
             // case.

@@ -608,7 +608,7 @@ namespace ElvaRo.WPF.Charting
                                     // single Y value and the series offset is added before
                                     // conversion.
                                     digitalLineSeriesCoordinateSolveResult.CoordTop = (digitalLineSeriesCoordinateSolveResult.CoordBottom = digitalLineSeries.rbkqf.rblxx(digitalValueResult.YMin + digitalLineSeries.m_dOffset));
-                                    digitalLineSeriesCoordinateSolveResult.NearestX = axisX.rblxx(point.m_X, minimum, maximum);
+                                    digitalLineSeriesCoordinateSolveResult.NearestX = axisX.rblxx(point.X, minimum, maximum);
                                 }
                             }
                             else
@@ -616,8 +616,8 @@ namespace ElvaRo.WPF.Charting
                                 PointDouble2D previousPoint;
                                 if (digitalLineSeries.rbnsm(digitalLineSeriesCoordinateSolveResult.MinIndex, ref iLowProgressiveSide, ref progressiveIndex, out previousPoint, limitY, false))
                                 {
-                                    digitalLineSeriesCoordinateSolveResult.CoordTop = (digitalLineSeriesCoordinateSolveResult.CoordBottom = digitalLineSeries.rbkqf.rblxx(previousPoint.m_Y + digitalLineSeries.m_dOffset));
-                                    digitalLineSeriesCoordinateSolveResult.NearestX = axisX.rblxx(previousPoint.m_X, minimum, maximum);
+                                    digitalLineSeriesCoordinateSolveResult.CoordTop = (digitalLineSeriesCoordinateSolveResult.CoordBottom = digitalLineSeries.rbkqf.rblxx(previousPoint.Y + digitalLineSeries.m_dOffset));
+                                    digitalLineSeriesCoordinateSolveResult.NearestX = axisX.rblxx(previousPoint.X, minimum, maximum);
                                 }
                             }
                             digitalLineSeriesCoordinateSolveResult.SolveStatus = LineSeriesSolveStatus.OK;
@@ -646,16 +646,16 @@ namespace ElvaRo.WPF.Charting
                             if (lineSeriesCoordinateSolveResult.MinIndex == valueResult.NearestDataPointIndex)
                             {
                                 PointDouble2D point;
-                                series.rbnsm(lineSeriesCoordinateSolveResult.MinIndex, out point);
+                                series.uwnvk(lineSeriesCoordinateSolveResult.MinIndex, out point);
                                 lineSeriesCoordinateSolveResult.CoordTop = (lineSeriesCoordinateSolveResult.CoordBottom = series.rbkqf.rblxx(valueResult.YMin + series.m_dOffset));
-                                lineSeriesCoordinateSolveResult.NearestX = axisX.rblxx(point.m_X, minimum, maximum);
+                                lineSeriesCoordinateSolveResult.NearestX = axisX.rblxx(point.X, minimum, maximum);
                             }
                             else
                             {
                                 PointDouble2D previousPoint;
-                                series.rbnsm(lineSeriesCoordinateSolveResult.MinIndex, out previousPoint);
-                                lineSeriesCoordinateSolveResult.CoordTop = (lineSeriesCoordinateSolveResult.CoordBottom = series.rbkqf.rblxx(previousPoint.m_Y + series.m_dOffset));
-                                lineSeriesCoordinateSolveResult.NearestX = axisX.rblxx(previousPoint.m_X, minimum, maximum);
+                                series.uwnvk(lineSeriesCoordinateSolveResult.MinIndex, out previousPoint);
+                                lineSeriesCoordinateSolveResult.CoordTop = (lineSeriesCoordinateSolveResult.CoordBottom = series.rbkqf.rblxx(previousPoint.Y + series.m_dOffset));
+                                lineSeriesCoordinateSolveResult.NearestX = axisX.rblxx(previousPoint.X, minimum, maximum);
                             }
                             lineSeriesCoordinateSolveResult.SolveStatus = LineSeriesSolveStatus.OK;
                         }
@@ -671,7 +671,7 @@ namespace ElvaRo.WPF.Charting
                     }
                     else
                     {
-                        lineSeriesCoordinateSolveResult = series.rbnss(coord, -1, false);
+                        lineSeriesCoordinateSolveResult = series.inhwv(coord, -1, false);
                     }
                 }
                 this.rbjzn(axisX, minimum, maximum, cursor, trackPoints, ref snapped, ref snappedX, originalX, ref nearestDelta, series, series.m_color, ref trackCoord, ref lineSeriesCoordinateSolveResult, ref digitalLineSeriesCoordinateSolveResult, track);

@@ -90,7 +90,7 @@ namespace ElvaRo.WPF.Charting
             if (m_bRenderOptionsChanged)
             {
                 m_bRenderOptionsChanged = false;
-                DpiHelper.Reset();
+                global::ElvaRo.WPF.BindableCharting.DpiHelper.Reset();
                 AdaptChartToDPI();
                 m_bResized = true;
             }

@@ -180,7 +180,7 @@ namespace ElvaRo.WPF.Charting
                             digitalResult.MinIndex = digitalIndex + 1L;
                         }
                         double sampleX = digitalResult.MinIndex / digitalSeries.m_dSamplingFrequency + digitalSeries.m_dFirstSampleTimeStamp;
-                        double sampleY = digitalSeries.rbrkv(digitalResult.MinIndex).m_Y;
+                        double sampleY = digitalSeries.rbrkv(digitalResult.MinIndex).Y;
                         // Y is shifted by the series offset before it is converted to a
                         // coordinate, so the mark matches the drawn, offset trace.
                         digitalResult.CoordTop = digitalResult.CoordBottom = digitalSeries.rbkqf.ValueToCoord(sampleY + digitalSeries.m_dOffset, false);
@@ -216,7 +216,7 @@ namespace ElvaRo.WPF.Charting
                         }
                         double sampleX = lineResult.MinIndex / blockSeries.m_dSamplingFrequency + blockSeries.m_dFirstSampleTimeStamp;
                         double sampleY;
-                        blockSeries.rbnex(lineResult.MinIndex, out sampleY);
+                        blockSeries.inhwe(lineResult.MinIndex, out sampleY);
                         lineResult.CoordTop = lineResult.CoordBottom = blockSeries.rbkqf.ValueToCoord(sampleY + blockSeries.m_dOffset, false);
                         lineResult.PointCount = 1;
                         double distance = Math.Abs(cursorValue - sampleX);
@@ -246,7 +246,7 @@ namespace ElvaRo.WPF.Charting
                     else
                     {
                         int indexInSegment;
-                        pointIndex = liteSeries.rbnsk(cursor.m_dXValue, out segmentIndex, out indexInSegment);
+                        pointIndex = liteSeries.uwnvu(cursor.m_dXValue, out segmentIndex, out indexInSegment);
                         // rbnei is indexed by the segment number that rbnsk returned.
                         segmentStart = liteSeries.rbnei[segmentIndex];
                     }
@@ -256,11 +256,11 @@ namespace ElvaRo.WPF.Charting
                     {
                         if (lineResult.SolveStatus != LineSeriesSolveStatus.OK)
                         {
-                            liteSeries.rbnsm(pointIndex, ref segmentIndex, ref segmentStart, out point);
+                            liteSeries.uwnvk(pointIndex, ref segmentIndex, ref segmentStart, out point);
                         }
-                        lineResult.CoordTop = lineResult.CoordBottom = liteSeries.rbkqf.ValueToCoord(point.m_Y + liteSeries.m_dOffset, false);
+                        lineResult.CoordTop = lineResult.CoordBottom = liteSeries.rbkqf.ValueToCoord(point.Y + liteSeries.m_dOffset, false);
                         lineResult.PointCount = 1;
-                        double pointX = point.m_X;
+                        double pointX = point.X;
                         double distance = Math.Abs(cursorValue - pointX);
                         if (!nearestFound || distance < nearestDistance)
                         {
@@ -506,7 +506,7 @@ namespace ElvaRo.WPF.Charting
             IList<HighLowSeriesBase> seriesList = m_viewXY.GetHighLowSeriesOfAxisX(axisX);
             if (0 < seriesList.Count)
             {
-                rbjxo(seriesList, pass, axisX, axisMin, axisMax, false, index);
+                RenderHighLowSeries(seriesList, pass, axisX, axisMin, axisMax, false, index);
             }
         }
 
@@ -650,11 +650,11 @@ namespace ElvaRo.WPF.Charting
             // Only the rbhwf render kind is scaled down, and only when the X DPI factor is not 1.
             // Sizes are then worked in device-independent units; for example, 1920 pixels at 1.5
             // gives 1280.
-            bool scaleDpi = renderTarget.rbhkf == tawau.rbhwf && DpiHelper.DpiXFactor != 1f;
+            bool scaleDpi = renderTarget.rbhkf == tawau.rbhwf && global::ElvaRo.WPF.BindableCharting.DpiHelper.DpiXFactor != 1f;
             if (scaleDpi)
             {
-                rbixd = (int)(rbixd / DpiHelper.DpiXFactor);
-                rbixc = (int)(rbixc / DpiHelper.DpiYFactor);
+                rbixd = (int)(rbixd / global::ElvaRo.WPF.BindableCharting.DpiHelper.DpiXFactor);
+                rbixc = (int)(rbixc / global::ElvaRo.WPF.BindableCharting.DpiHelper.DpiYFactor);
                 rbixe = rbixd;
                 rbixf = rbixc;
             }
@@ -679,12 +679,12 @@ namespace ElvaRo.WPF.Charting
                 YAxesLayout yAxesLayout;
                 AxisLayout axisLayout;
                 bool layoutChanged, layoutFlag;
-                rbjtn(ref marginsChanged, ref firstPass, layoutCount, yAxisCount, out yAxesLayout, out axisLayout, out layoutChanged, out layoutFlag);
+                UpdateViewXYState(ref marginsChanged, ref firstPass, layoutCount, yAxisCount, out yAxesLayout, out axisLayout, out layoutChanged, out layoutFlag);
                 rbjct.rbllo(m_viewXY, rbjbe, rbixd, rbixc, 5, rbjaj);
                 // The clip height is cleared before layout and set again from the graph area once
                 // the layout has run.
                 m_viewXY.rblup.Height = 0f;
-                rbjto(layoutCount, yAxisCount, yAxesLayout, axisLayout, layoutChanged, false);
+                LayoutViewXYAxes(layoutCount, yAxisCount, yAxesLayout, axisLayout, layoutChanged, false);
                 rbiwh = true;
                 // For rbhwb the drawing is offset by rbixx. Other kinds clear the clip and the
                 // target and reset the transform.

@@ -39,7 +39,7 @@ namespace ElvaRo.WPF.Charting
                 }
                 // When rbnxq is false, the series gets its axes assigned by rbrjb again before
                 // they are checked.
-                if (!series.rbnxq(m_viewXY))
+                if (!series.AssignHighlightingToProperAxis(m_viewXY))
                 {
                     series.SetNewParent(m_viewXY);
                 }
@@ -371,7 +371,7 @@ namespace ElvaRo.WPF.Charting
                         x1 = xConv[j + 1];
                         x2 = xConv[j];
                     }
-                    rbjuf(ref x1, ref x2);
+                    ClampToClipLimits(ref x1, ref x2);
                     // An X strip spans the full height, from top to bottom.
                     pointList[i_pnt].X = x1;
                     pointList[i_pnt++].Y = top;
@@ -401,7 +401,7 @@ namespace ElvaRo.WPF.Charting
                         y1 = yConv[k + 1];
                         y2 = yConv[k];
                     }
-                    rbjuf(ref y1, ref y2);
+                    ClampToClipLimits(ref y1, ref y2);
                     // A Y strip spans the full width, from left to right.
                     pointList[i_pnt].X = left;
                     pointList[i_pnt++].Y = y1;
@@ -548,7 +548,7 @@ namespace ElvaRo.WPF.Charting
                 }
                 if (collection.IsHighlighted() && collection.m_mouseHighlight == Highlight.Blink)
                 {
-                    collection.rbivg(pass, false);
+                    collection.FreeDataLineStroke(pass, false);
                     // This counts the blinking highlighted collections drawn in this call.
                     this.rbixa++;
                 }

@@ -89,7 +89,7 @@ namespace ElvaRo.WPF.Charting
 				};
 				// The shadow keeps the box size and is only moved by the offset. The margin is not
 				// applied to it.
-				this.rbjvv(new ElvaRo.RenderingDefinitions.RectangleRD((float)(x + shadow.m_offset.m_iX), (float)(y + shadow.m_offset.m_iY), (float)width, (float)height), shadowFill, true, rectangle);
+				this.FillShape(new ElvaRo.RenderingDefinitions.RectangleRD((float)(x + shadow.m_offset.m_iX), (float)(y + shadow.m_offset.m_iY), (float)width, (float)height), shadowFill, true, rectangle);
 				shadowFill.Dispose();
 			}
 			this.m_rd.SetClipRect(rectangle);
@@ -459,8 +459,8 @@ namespace ElvaRo.WPF.Charting
 			// Places the notice near the bottom-right corner: inside the right and bottom margins,
 			// moved inward by half the notice size plus 10 px, then converted to DIPs and scaled
 			// by the DPI factor.
-			this.rbiyt.rbokn.m_pnLocation.m_dX = DpiHelper.DpiXFactor * DpiHelper.PxToDip(this.rbixd - this.rbiwd.m_iMarginRight - this.rbiyt.rbokn.m_size.m_dWidth / 2.0 - 10.0, true);
-			this.rbiyt.rbokn.m_pnLocation.m_dY = DpiHelper.DpiYFactor * DpiHelper.PxToDip(this.rbixc - this.rbiwd.m_iMarginBottom - this.rbiyt.rbokn.m_size.m_dHeight / 2.0 - 10.0, true);
+			this.rbiyt.rbokn.m_pnLocation.m_dX = global::ElvaRo.WPF.BindableCharting.DpiHelper.DpiXFactor * global::ElvaRo.WPF.BindableCharting.DpiHelper.PxToDip(this.rbixd - this.rbiwd.m_iMarginRight - this.rbiyt.rbokn.m_size.m_dWidth / 2.0 - 10.0, true);
+			this.rbiyt.rbokn.m_pnLocation.m_dY = global::ElvaRo.WPF.BindableCharting.DpiHelper.DpiYFactor * global::ElvaRo.WPF.BindableCharting.DpiHelper.PxToDip(this.rbixc - this.rbiwd.m_iMarginBottom - this.rbiyt.rbokn.m_size.m_dHeight / 2.0 - 10.0, true);
 			this.rbjwc(this.rbiyt.rbokn);
 		}
 
@@ -1013,7 +1013,7 @@ namespace ElvaRo.WPF.Charting
 				// rbqsb is cleared before rbjyn runs, so labels from an earlier draw do not pile
 				// up.
 				annotation.rbqsb.Clear();
-				this.rbjyn(annotation, point2, point3);
+				this.RenderAnnotationText(annotation, point2, point3);
 				bool m_bLayerGrouping = annotation.m_bLayerGrouping;
 				if (m_bLayerGrouping)
 				{
@@ -1107,7 +1107,7 @@ namespace ElvaRo.WPF.Charting
 					bool flag3 = annotation.m_mouseHighlight == Highlight.Simple;
 					if (flag3)
 					{
-						highlighted = this.m_rd.rbrde(endHandle, global::tawak.ToColorRD(DefaultColors.rbipu), highlightAmount);
+						highlighted = this.m_rd.MakeHighlightedTriangleDrawData(endHandle, global::tawak.ToColorRD(DefaultColors.rbipu), highlightAmount);
 					}
 					else
 					{
@@ -1146,7 +1146,7 @@ namespace ElvaRo.WPF.Charting
 						bool flag8 = annotation.m_mouseHighlight == Highlight.Simple;
 						if (flag8)
 						{
-							highlighted2 = this.m_rd.rbrde(handleImage, global::tawak.ToColorRD(DefaultColors.rbipu), highlightAmount);
+							highlighted2 = this.m_rd.MakeHighlightedTriangleDrawData(handleImage, global::tawak.ToColorRD(DefaultColors.rbipu), highlightAmount);
 						}
 						else
 						{

@@ -74,7 +74,7 @@ namespace ElvaRo.WPF.Charting
                     // series is hovered, or this one is highlighted). Any hover anywhere forces
                     // every visible series on this axis to rebuild.
                     if (smithLineSeries.rbmdm || hoveredSeries != null | isHighlighted)
-                        smithLineSeries.rbmkd(0.0);
+                        smithLineSeries.UpdateValue(0.0);
                     // A clip region is pushed only for series that clip to the graph. The matching
                     // release further down is guarded by the same property, so the push and
                     // release stay paired.
@@ -178,7 +178,7 @@ namespace ElvaRo.WPF.Charting
                     listAnnotation.SetNewParent(this.m_viewSmith);
                 // Annotations without an axis are skipped even when visible.
                 if (listAnnotation.m_bVisible && listAnnotation.rbkqh != null)
-                    this.rbjsy(listAnnotation, ref shapes);
+                    this.DrawAnnotation(listAnnotation, ref shapes);
             }
             this.m_rd.rbhmr(shapes, false);
         }
@@ -363,14 +363,14 @@ namespace ElvaRo.WPF.Charting
             AxisLayout axisLayout;
             bool autoAdjust;
             bool previousAutoAdjust;
-            this.rbjtn(ref marginsChanged, ref sizeChanged, cachedValueA, cachedValueB, out yAxesLayout, out axisLayout, out autoAdjust, out previousAutoAdjust);
+            this.UpdateViewXYState(ref marginsChanged, ref sizeChanged, cachedValueA, cachedValueB, out yAxesLayout, out axisLayout, out autoAdjust, out previousAutoAdjust);
             this.rbjct.rbllo(this.m_viewXY, this.rbjbe, this.rbixd, this.rbixc, 5, this.rbjaj);
             // A full layout pass runs when the size changed with auto-adjusted margins, when
             // auto-adjust was turned on or off, or when either view flag requests it. Otherwise
             // only the Y axes are re-measured.
             if (sizeChanged && autoAdjust || previousAutoAdjust != autoAdjust || this.m_viewXY.rbluc || this.m_viewXY.rblud)
             {
-                this.rbjto(cachedValueA, cachedValueB, yAxesLayout, axisLayout, autoAdjust, true);
+                this.LayoutViewXYAxes(cachedValueA, cachedValueB, yAxesLayout, axisLayout, autoAdjust, true);
             }
             else
             {
@@ -381,7 +381,7 @@ namespace ElvaRo.WPF.Charting
                 if (marginBefore != this.rbjex)
                     Debugger.Break();
             }
-            this.m_rd.rbrii(this.m_viewXY.m_iMarginLeft, this.m_viewXY.m_iMarginTop, this.m_viewXY.m_iMarginRight, this.m_viewXY.m_iMarginBottom);
+            this.m_rd.SetMargins(this.m_viewXY.m_iMarginLeft, this.m_viewXY.m_iMarginTop, this.m_viewXY.m_iMarginRight, this.m_viewXY.m_iMarginBottom);
             this.m_viewXY.rbluo = this.m_viewXY.rblnt();
             // A graph area with zero or negative width or height skips all axis and series drawing
             // and goes straight to the closing step.
@@ -407,7 +407,7 @@ namespace ElvaRo.WPF.Charting
                 // after the zoom rectangles have been drawn.
                 RectangleRD rectangleRd = this.m_viewXY.rbluo;
                 this.m_viewXY.rblof = rectangleRd;
-                this.m_viewXY.rblot(this.m_rd, true);
+                this.m_viewXY.RenderMarginBorder(this.m_rd, true);
                 if (this.rbjut())
                 {
                     this.rbjtu();
@@ -433,7 +433,7 @@ namespace ElvaRo.WPF.Charting
                     else
                     {
                         if (this.m_viewXY.m_listImageLayers != null && this._featureNumbers[8] > (byte) 0)
-                            this.rbjtq(ImageLayerRenderingOrder.BeforeAxisGrid);
+                            this.RenderImageLayers(ImageLayerRenderingOrder.BeforeAxisGrid);
                         bool renderSeriesNormally = true;
                         if (this.m_viewXY.m_map != null && this._featureNumbers[9] > (byte) 0)
                         {
@@ -444,7 +444,7 @@ namespace ElvaRo.WPF.Charting
                                 this.rbjvc();
                                 this.rbjvd();
                             }
-                            this.m_viewXY.m_map.rbout(this.rbixd, this.rbixc);
+                            this.m_viewXY.m_map.CreateTiles(this.rbixd, this.rbixc);
                             this.rbjuu(false);
                             // A negative layer index means intensity series are drawn through the
                             // normal path. Otherwise they are drawn with the map layers, and the
@@ -549,7 +549,7 @@ namespace ElvaRo.WPF.Charting
                         this.rbixo = this.rbjex;
                         this.rbixp = this.rbjez;
                         if (this.m_viewXY.m_listImageLayers != null && this._featureNumbers[8] > (byte) 0)
-                            this.rbjtq(ImageLayerRenderingOrder.AfterAxisGrid);
+                            this.RenderImageLayers(ImageLayerRenderingOrder.AfterAxisGrid);
                         for (int index = 0; index < xAxisCount; ++index)
                         {
                             AxisX listXAxis = this.m_viewXY.m_listXAxes[index];
@@ -567,7 +567,7 @@ namespace ElvaRo.WPF.Charting
                                     this.rbjwo(listXAxis);
                             }
                         }
-                        this.m_viewXY.rblot(this.m_rd, false);
+                        this.m_viewXY.RenderMarginBorder(this.m_rd, false);
                         if (this.m_viewXY.m_axisLayout.m_gridVisibilityOrder == GridVisibilityOrder.FrontOfSeries)
                         {
                             this.rbjuc(xAxisCount);

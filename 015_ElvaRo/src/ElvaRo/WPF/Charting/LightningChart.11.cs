@@ -475,7 +475,7 @@ namespace ElvaRo.WPF.Charting
 			bool bLayoutChanged = m_viewXY.rblyx();
 			rbjuo(bRelayout);
 
-			rbjun(axisLayout, bAutoAdjustMargins,
+			ArrangeAxesToTheirPlaces(axisLayout, bAutoAdjustMargins,
 			  ref iMarginLeftInt, ref iMarginRightInt, bAutoAdjustMarginsNow, false);
 
 			// Make sure there's some change in the IN directions, in which case
@@ -792,10 +792,10 @@ namespace ElvaRo.WPF.Charting
 						string strYLabelMax, strYLabelMin;
 
 						bool bDummy;
-						strYLabelMax = yAxis.rbqdp(yAxis.m_dMaximum,
+						strYLabelMax = yAxis.FormatAxisValue(yAxis.m_dMaximum,
 						  strLabelRangeTest,
 						  yAxis.m_strLabelsNumberFormat, out bDummy);
-						strYLabelMin = yAxis.rbqdp(yAxis.m_dMinimum,
+						strYLabelMin = yAxis.FormatAxisValue(yAxis.m_dMinimum,
 						  strLabelRangeTest,
 						  yAxis.m_strLabelsNumberFormat, out bDummy);
 

@@ -31,7 +31,7 @@ namespace ElvaRo.WPF.Charting
 			{
 				if (series.rbflq != 0 && series.m_iAssignXAxisIndex >= 0 && series.m_iAssignYAxisIndex >= 0)
 				{
-					if (!series.rbnxq(this.m_viewXY))
+					if (!series.AssignHighlightingToProperAxis(this.m_viewXY))
 					{
 						series.SetNewParent(this.m_viewXY);
 					}
@@ -157,7 +157,7 @@ namespace ElvaRo.WPF.Charting
 													// fill and the highlight overlay.
 													this.m_rd.rbhnq(clipGeometry);
 												}
-												this.rbjvv(series.rbnwo[index], series.m_fill, false, graphArea);
+												this.FillShape(series.rbnwo[index], series.m_fill, false, graphArea);
 												if (highlighted)
 												{
 													this.rbjvv(series.rbnwo[index], this.rbiwy, false, graphArea);
@@ -172,7 +172,7 @@ namespace ElvaRo.WPF.Charting
 											{
 												this.m_rd.rbhnq(clipGeometry);
 											}
-											this.rbjvv(series.rbnwp, series.m_fill, false, graphArea);
+											this.FillShape(series.rbnwp, series.m_fill, false, graphArea);
 											if (highlighted)
 											{
 												this.rbjvv(series.rbnwp, this.rbiwy, false, graphArea);
@@ -529,7 +529,7 @@ namespace ElvaRo.WPF.Charting
 								{
 									if (collection.m_mouseHighlight == global::ElvaRo.WPF.Charting.Highlight.Blink)
 									{
-										collection.rbivg(mode, false);
+										collection.FreeDataLineStroke(mode, false);
 										this.rbixa++;
 									}
 									collection.rbivr = true;

@@ -50,12 +50,12 @@ namespace ElvaRo.WPF.Charting
 
             // Label, shadow and shape lists are parallel: every label adds one entry to each, so
             // they are cleared together and must stay the same length.
-            ExtensionsClass.DisposeAllAndClear<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>(rbjee);
+            global::ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeAllAndClear<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>(rbjee);
             rbjef.Clear();
             rbjeg.Clear();
-            ExtensionsClass.DisposeAllAndClear<TextShadow>(rbjeh);
+            global::ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeAllAndClear<TextShadow>(rbjeh);
             rbjei.Clear();
-            ExtensionsClass.DisposeAllAndClear<global::ElvaRo.RenderingEngine.DrawData>(rbjej);
+            global::ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeAllAndClear<global::ElvaRo.RenderingEngine.DrawData>(rbjej);
             rbjek.Clear();
 
             int iXAxesCount = (m_viewXY.m_listXAxes != null) ? m_viewXY.m_listXAxes.Count : 0;

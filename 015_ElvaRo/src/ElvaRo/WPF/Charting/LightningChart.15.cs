@@ -167,7 +167,7 @@ namespace ElvaRo.WPF.Charting
                                     screenPoints = m_viewXY.rblxy(linePoints, renderDimensionX, renderDimensionY, dX1, dX2, map.rbmou, axisY);
                                     // The bounds are taken after the renderer adjusts the points,
                                     // so they match what is drawn.
-                                    screenPoints = m_rd.rbrdt(screenPoints);
+                                    screenPoints = m_rd.RemoveSubsequentDuplicatePoints(screenPoints);
                                     var pointCount = screenPoints.Length;
                                     for (var pointIndex = 0; pointIndex < pointCount; pointIndex++)
                                     {
@@ -362,7 +362,7 @@ namespace ElvaRo.WPF.Charting
                         // The old combined fill is released before it is replaced.
                         global::tawak.rbhtc(region.rboxr);
                     }
-                    region.rboxr = m_rd.rbers(fillRenderables, false, false);
+                    region.rboxr = m_rd.CombineDrawData(fillRenderables, false, false);
                     region.rboxt = bounds.ToArray();
                 }
                 if (bChanges)
@@ -377,7 +377,7 @@ namespace ElvaRo.WPF.Charting
                 // region is always reported as drawn.
                 rbjvg(region.rboxp, (global::System.Single)map.rbosu, (global::System.Single)map.rbosv);
                 global::System.Collections.Generic.List<global::ElvaRo.RenderingEngine.DrawData> fillList = new global::System.Collections.Generic.List<global::ElvaRo.RenderingEngine.DrawData>(region.rboxp);
-                region.rboxr = m_rd.rbers(fillList, false, false);
+                region.rboxr = m_rd.CombineDrawData(fillList, false, false);
                 fillList.Clear();
                 if (region.rboxt != null)
                 {

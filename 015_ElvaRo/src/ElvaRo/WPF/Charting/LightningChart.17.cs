@@ -113,7 +113,7 @@ namespace ElvaRo.WPF.Charting
                         {
                             m_viewXY.rbluh.AddRange(primaryLabels);
                         }
-                        ExtensionsClass.DisposeAllAndClear(drawItems);
+                        global::ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeAllAndClear(drawItems);
                     }
                     else
                     {
@@ -204,7 +204,7 @@ namespace ElvaRo.WPF.Charting
                             {
                                 rbjfx.rbhmv(RectangleRD.Empty);
                             }
-                            ExtensionsClass.DisposeAllAndClear(firstPassItems);
+                            global::ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeAllAndClear(firstPassItems);
                         }
 
                         bool clipped = false;
@@ -306,7 +306,7 @@ namespace ElvaRo.WPF.Charting
                             {
                                 rbjfx.rbhmv(RectangleRD.Empty);
                             }
-                            ExtensionsClass.DisposeAllAndClear(secondPassItems);
+                            global::ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeAllAndClear(secondPassItems);
                         }
                     }
                 }
@@ -339,7 +339,7 @@ namespace ElvaRo.WPF.Charting
                         float breakPos2 = 0f;
                         ScaleBreak firstBreak = null;
                         ScaleBreak secondBreak = null;
-                        axisX.rbqkf(ref firstBreak, ref secondBreak, ref breakPos1, ref breakPos2);
+                        axisX.GetVisibleBreakGaps(ref firstBreak, ref secondBreak, ref breakPos1, ref breakPos2);
                         // Only the first break found gets a break mark, and only if its style
                         // draws something. Rendering engine and device each have their own mark
                         // routine.
@@ -382,7 +382,7 @@ namespace ElvaRo.WPF.Charting
                     {
                         m_viewXY.rbluh.AddRange(secondaryLabels);
                     }
-                    ExtensionsClass.DisposeAllAndClear(items);
+                    global::ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeAllAndClear(items);
                 }
                 // When custom alignments are enabled, they are applied after the axis is drawn, so
                 // they take effect on the next draw.

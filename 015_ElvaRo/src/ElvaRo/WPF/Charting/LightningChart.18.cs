@@ -1043,8 +1043,8 @@ namespace ElvaRo.WPF.Charting
                             // addressing.
                             if (m_rd.IsValidDevice())
                             {
-                                addressU = (T705)m_rd.rbqxm(0, SamplerState.AddressU);
-                                addressV = (T705)m_rd.rbqxm(0, SamplerState.AddressV);
+                                addressU = (T705)m_rd.GetSamplerState(0, SamplerState.AddressU);
+                                addressV = (T705)m_rd.GetSamplerState(0, SamplerState.AddressV);
                                 borderColor = m_rd.rbqxm(0, SamplerState.BorderColor);
                             }
 
@@ -1115,8 +1115,8 @@ namespace ElvaRo.WPF.Charting
 
                             if (m_rd.IsValidDevice())
                             {
-                                addressU = (T705)m_rd.rbqxm(0, SamplerState.AddressU);
-                                addressV = (T705)m_rd.rbqxm(0, SamplerState.AddressV);
+                                addressU = (T705)m_rd.GetSamplerState(0, SamplerState.AddressU);
+                                addressV = (T705)m_rd.GetSamplerState(0, SamplerState.AddressV);
                                 borderColor = m_rd.rbqxm(0, SamplerState.BorderColor);
                             }
 

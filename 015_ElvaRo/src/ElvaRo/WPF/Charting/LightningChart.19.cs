@@ -72,7 +72,7 @@ namespace ElvaRo.WPF.Charting
             }
             if (usePaletteEffect)
             {
-                m_rd.SetEffect(m_rd.CreateEffect(ElvaRo.RenderingDefinitions.EffectFlags.MultiColorLineEffect, new int[] { maxColorCount }));
+                m_rd.SetEffect(m_rd.LoadEffect(ElvaRo.RenderingDefinitions.EffectFlags.MultiColorLineEffect, new int[] { maxColorCount }));
                 // If the multi-colour effect cannot be created, no series in this list is drawn at
                 // all. The method then returns before the antialiasing and the clip are restored.
                 if (!m_rd.IsEffectValid())
@@ -171,7 +171,7 @@ namespace ElvaRo.WPF.Charting
                                 // with width 200 and a gap of 10 becomes X 90 with width 210.
                                 if (highLow.m_bContinuousOverScaleBreak && 0 <= segment.m_iStartBreakIndex)
                                 {
-                                    float gap = (float)axisX.m_aScaleBreaks[segment.m_iStartBreakIndex].m_dGap;
+                                    float gap = (float)axisX.m_listScaleBreaks[segment.m_iStartBreakIndex].m_dGap;
                                     segmentBounds.Width += gap;
                                     if (axisX.m_bReversed)
                                     {

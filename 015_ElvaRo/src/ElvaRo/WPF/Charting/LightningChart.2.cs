@@ -179,7 +179,7 @@ namespace ElvaRo.WPF.Charting
             RectangleRD clipRect = rect;
             // The block is only drawn when some of it lies inside the legend area. clipRect
             // receives the visible part.
-            if (ClipToLegendArea(legend, ref clipRect, false))
+            if (ClipToLegendContent(legend, ref clipRect, false))
             {
                 if (useRenderer)
                 {
@@ -225,7 +225,7 @@ namespace ElvaRo.WPF.Charting
                 fill.m_enumStyle = RectFillStyle.ColorOnly;
 
                 RectangleRD spaceRect = new RectangleRD(rect.X, rect.Y, rect.Width, rect.Height);
-                if (ClipToLegendArea(legend, ref spaceRect, false))
+                if (ClipToLegendContent(legend, ref spaceRect, false))
                 {
                     if (useRenderer)
                     {
@@ -314,7 +314,7 @@ namespace ElvaRo.WPF.Charting
                 fill = CreatePaletteStepFill(fillStyle, palette, _steps, baseColor, i, true, false);
 
                 clipRect = rect;
-                if (ClipToLegendArea(legend, ref clipRect, false))
+                if (ClipToLegendContent(legend, ref clipRect, false))
                 {
                     if (useRenderer)
                     {
@@ -394,7 +394,7 @@ namespace ElvaRo.WPF.Charting
                     fill.m_enumGradientFillType = GradientFill.Solid;
 
                     RectangleRD spaceRect = new RectangleRD(rect.X, rect.Y, rect.Width, rect.Height);
-                    if (ClipToLegendArea(legend, ref spaceRect, false))
+                    if (ClipToLegendContent(legend, ref spaceRect, false))
                     {
                         if (useRenderer)
                         {
@@ -418,7 +418,7 @@ namespace ElvaRo.WPF.Charting
                 fill.m_enumGradientFillType = GradientFill.Solid;
 
                 RectangleRD spaceRect = new RectangleRD(rect.X, rect.Y, rect.Width, rect.Height);
-                if (ClipToLegendArea(legend, ref spaceRect, false))
+                if (ClipToLegendContent(legend, ref spaceRect, false))
                 {
                     if (useRenderer)
                     {
@@ -484,7 +484,7 @@ namespace ElvaRo.WPF.Charting
             // The frame covers the scale plus its border on every side, with the full scale width
             // sDim1 and not the summed block widths.
             rect = new ElvaRo.RenderingDefinitions.RectangleRD(pos_x - border, pos_y - border, sDim1 + border * 2, sDim2 + border * 2);
-            if (ClipToLegendArea(legend, ref rect, false))
+            if (ClipToLegendContent(legend, ref rect, false))
             {
                 if (useRenderer)
                 {
@@ -678,7 +678,7 @@ namespace ElvaRo.WPF.Charting
 
 
                 ElvaRo.RenderingDefinitions.RectangleRD checkRect = new ElvaRo.RenderingDefinitions.RectangleRD((float)checkX, (float)checkY, (float)legend.m_iCheckWH, (float)legend.m_iCheckWH);
-                if (ClipToLegendArea(legend, ref checkRect, false))
+                if (ClipToLegendContent(legend, ref checkRect, false))
                 {
                     if (item is ElvaRo.WPF.Charting.Series3D.SeriesBase3D)
                     {
@@ -754,7 +754,7 @@ namespace ElvaRo.WPF.Charting
 
             RectangleRD r = rbjbe(sText, font);
             RectangleRD newRect = new ElvaRo.RenderingDefinitions.RectangleRD((float)labelX, (float)labelY, r.Width, r.Height);
-            if (ClipToLegendArea(legend, ref newRect, false))
+            if (ClipToLegendContent(legend, ref newRect, false))
             {
                 // Text is shortened only when clipping made it narrower; clipping of height alone
                 // leaves the text as it is.

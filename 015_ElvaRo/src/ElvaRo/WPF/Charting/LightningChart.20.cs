@@ -22,7 +22,7 @@ namespace ElvaRo.WPF.Charting
         /// </summary>
         private void rbjxp(HighLowSeriesBase series, int segmentIndex, double xMin, double xMax, double resolution, int reserved)
         {
-            if (!series.rbnxq(m_viewXY))
+            if (!series.AssignHighlightingToProperAxis(m_viewXY))
             {
                 series.SetNewParent(m_viewXY);
             }

@@ -45,7 +45,7 @@ namespace ElvaRo.WPF.Charting
                         // The effect is built for the largest palette step count of all intensity
                         // layers, so one effect instance fits every layer's palette.
                         int nMaxEffectSteps = GetMaxEffectSteps();
-                        m_rd.SetEffect(m_rd.CreateEffect(EffectFlags.PersistentIntensityEffect, new int[] { nMaxEffectSteps }));
+                        m_rd.SetEffect(m_rd.LoadEffect(EffectFlags.PersistentIntensityEffect, new int[] { nMaxEffectSteps }));
 
                         // When the device is unavailable, nothing is drawn this frame; only the
                         // output target may be released and the clip rectangle restored so later
@@ -71,7 +71,7 @@ namespace ElvaRo.WPF.Charting
 
                         m_rd.SetEffectTexture(StringTable.Get(79999), pLayer.m_lastRenderTarget);
                         m_rd.SetEffectTexture(StringTable.Get(79980), pLayer.m_intensityDecodeOut);
-                        m_rd.SetEffectTechnique(StringTable.Get(79890));
+                        m_rd.CurrentEffectSetTechnique(StringTable.Get(79890));
 
                         m_rd.SetEffectParameter(StringTable.Get(79924), (float)pLayer.m_dHistoryIntensityFactor);
 
@@ -197,7 +197,7 @@ namespace ElvaRo.WPF.Charting
         private int GetMaxEffectSteps()
         {
             int nMaxEffectSteps = 0;
-            foreach (PersistentSeriesRenderingLayerBase layer in m_viewXY.m_layers)
+            foreach (PersistentSeriesRenderingLayerBase layer in m_viewXY.m_aLayers)
             {
                 if (layer is PersistentSeriesRenderingIntensityLayer)
                 {
@@ -217,11 +217,11 @@ namespace ElvaRo.WPF.Charting
         /// </summary>
         private void ResetIntensitySizeInGPU(AxisX pAxisX)
         {
-            if (m_viewXY.m_layers != null)
+            if (m_viewXY.m_aLayers != null)
             {
                 int nMaxEffectSteps = GetMaxEffectSteps();
 
-                foreach (PersistentSeriesRenderingLayerBase layer in m_viewXY.m_layers)
+                foreach (PersistentSeriesRenderingLayerBase layer in m_viewXY.m_aLayers)
                 {
                     if (layer.m_axisX == pAxisX)
                         ResetIntensitySizeInGPU(layer, nMaxEffectSteps);
@@ -278,9 +278,9 @@ namespace ElvaRo.WPF.Charting
                         m_rd.ClearRenderTarget(pLayer.m_defaultrendertarget, 0.0f, 0);
                     }
 
-                    m_rd.SetEffect(m_rd.CreateEffect(EffectFlags.PersistentIntensityEffect, new int[] { iNumOfPaletteSteps }));
+                    m_rd.SetEffect(m_rd.LoadEffect(EffectFlags.PersistentIntensityEffect, new int[] { iNumOfPaletteSteps }));
 
-                    m_rd.SetEffectTechnique(StringTable.Get(79863));
+                    m_rd.CurrentEffectSetTechnique(StringTable.Get(79863));
 
                     SetEffectsPaletteStepsToColorPalette(pLayer.m_palette, false);
 
@@ -324,7 +324,7 @@ namespace ElvaRo.WPF.Charting
                 if (bAntiAliasing)
                 {
                     m_rd.SetEffect(m_rd.CreateEffect(EffectFlags.BlurEffect, null));
-                    m_rd.SetEffectTechnique(StringTable.Get(79781));
+                    m_rd.CurrentEffectSetTechnique(StringTable.Get(79781));
                     // Blur offsets are one texel, e.g. a 500-pixel wide target gives 0.002.
                     m_rd.SetEffectParameter(StringTable.Get(79784), 1.0f / rbixd);
                     m_rd.SetEffectParameter(StringTable.Get(79699), 1.0f / rbixc);
@@ -365,9 +365,9 @@ namespace ElvaRo.WPF.Charting
 
         internal void ResetTextures()
         {
-            if ((m_viewXY != null) && (m_viewXY.m_layers != null))
+            if ((m_viewXY != null) && (m_viewXY.m_aLayers != null))
             {
-                foreach (PersistentSeriesRenderingLayerBase layer in m_viewXY.m_layers)
+                foreach (PersistentSeriesRenderingLayerBase layer in m_viewXY.m_aLayers)
                 {
                     layer.FreeMemory();
                 }

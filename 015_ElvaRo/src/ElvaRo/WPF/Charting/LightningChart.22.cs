@@ -80,7 +80,7 @@ namespace ElvaRo.WPF.Charting
                                 // each stays paired once the layout refills them.
                                 if (clearRectangles)
                                 {
-                                    value.rbncl(graphRect);
+                                    value.UpdateVisibleBars(graphRect);
                                     if (value.rbncd != null)
                                     {
                                         value.rbncd.m_rectangles.Clear();
@@ -124,7 +124,7 @@ namespace ElvaRo.WPF.Charting
                     // All shadows of this Y axis are drawn in this first pass, before any bar is
                     // filled in the second pass. So no shadow is painted over a bar of another
                     // series.
-                    series2.rbncl(graphRect);
+                    series2.UpdateVisibleBars(graphRect);
                     if (series2.rbncd == null)
                     {
                         return;
@@ -270,7 +270,7 @@ namespace ElvaRo.WPF.Charting
                         // dropped through rbncm, so fill n always belongs to rectangle n.
                         while (series3.rbncd.rbkzy.Count < rectCount)
                         {
-                            series3.rbncd.rbkzy.Add(Fill.rbikj(series3.m_fill, true));
+                            series3.rbncd.rbkzy.Add(Fill.HandleFill(series3.m_fill, true));
                         }
                         if (series3.rbncd.rbkzy.Count > series3.rbncd.m_rectangles.Count)
                         {

@@ -28,7 +28,7 @@ namespace ElvaRo.WPF.Charting
 							// A marker bound to another X axis is skipped, so each marker is drawn
 							// only in the call for its own axis. A marker that fails the range
 							// test on this axis is skipped as well.
-							if (item.rbkqe != xAxis || !ElvaRo.WPF.Charting.Axes.AxisX.rbqkn(xAxis, 0, item.m_dXValue, item.m_bClipInsideXRange)) { continue; }
+							if (item.rbkqe != xAxis || !ElvaRo.WPF.Charting.Axes.AxisX.IsValueInPrimarySegment(xAxis, 0, item.m_dXValue, item.m_bClipInsideXRange)) { continue; }
 							markerX = xAxis.rblxx(item.m_dXValue, minimum, maximum);
 						} else {
 							markerX = 0f;
@@ -77,7 +77,7 @@ namespace ElvaRo.WPF.Charting
 							// This assumes those lists hold at least one entry.
 							if (markerXAxis == null) { markerXAxis = (m_viewXY.m_listXAxes != null) ? m_viewXY.m_listXAxes[0] : null; }
 							if (markerYAxis == null) { markerYAxis = (m_viewXY.m_listYAxes != null) ? m_viewXY.m_listYAxes[0] : null; }
-							markerXAxis.rbqjt((int) markerX + item.rbnat, out xValue, item.m_bClipInsideGraph);
+							markerXAxis.CoordToValuePx((int) markerX + item.rbnat, out xValue, item.m_bClipInsideGraph);
 							markerYAxis.rbqjt(markerY, out yValue);
 							item.rbkqc = new PointDouble2D(xValue, yValue);
 						}
@@ -165,7 +165,7 @@ namespace ElvaRo.WPF.Charting
 		/// X or Y axis.
 		/// </summary>
 		private void RenderSeriesEventMarkers(double minimum, double maximum, ElvaRo.WPF.Charting.SeriesXY.SeriesBaseXY series, int renderPass, int seriesIndex) {
-			if (!series.rbnxq(m_viewXY)) { series.SetNewParent(m_viewXY); }
+			if (!series.AssignHighlightingToProperAxis(m_viewXY)) { series.SetNewParent(m_viewXY); }
 			if (!m_viewXY.rblyt(series)) { throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, tawgm.rbqwg(79111), false); }
 			if (!m_viewXY.rblyu(series)) { throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, tawgm.rbqwg(79049), false); }
 			if (series.rbkqf == null || series.rbkqe == null) { return; }
@@ -221,7 +221,7 @@ namespace ElvaRo.WPF.Charting
 				// axis. It fills in the graph width, edges, range and scale that the marker
 				// position calculation uses.
 				if (series.rbkqe != xAxis) {
-					rbjpp(series, minimum, maximum, renderPass, ref graphWidth, ref graphLeft, ref graphRight, out xAxis, ref xRangeMin, ref xRangeMax, out xScale);
+					GetSeriesAxisRange(series, minimum, maximum, renderPass, ref graphWidth, ref graphLeft, ref graphRight, out xAxis, ref xRangeMin, ref xRangeMax, out xScale);
 				}
 				foreach (ElvaRo.WPF.Charting.EventMarkers.SeriesEventMarker item in markers) {
 					if (item != null) {

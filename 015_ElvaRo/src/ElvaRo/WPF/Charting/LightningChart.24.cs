@@ -26,7 +26,7 @@ namespace ElvaRo.WPF.Charting
                 return;
             }
 
-            this.rbjjf(legendBoxXY);
+            this.DoLegendBoxGraphLeftTopRightPositioning(legendBoxXY);
             int x = legendBoxXY.rblrr.rbklp;
             int y = legendBoxXY.rblrr.rbkwo;
             // The offset applies only when rbkqd is false and an offset object exists. Otherwise

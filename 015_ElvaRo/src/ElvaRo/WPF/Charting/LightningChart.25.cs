@@ -254,7 +254,7 @@ namespace ElvaRo.WPF.Charting
 				{
 					for (System.Int32 n = 0; n < minorDivCount; n++)
 					{
-						y = axisY.rbqes(h, plotStart, plotEnd - plotStart);
+						y = axisY.ValueToCoordInternal(h, plotStart, plotEnd - plotStart);
 						if (plotStart <= y && y <= plotEnd)
 						{
 							// Add new tick to it...
@@ -297,7 +297,7 @@ namespace ElvaRo.WPF.Charting
 				}
 				else
 				{
-					y = axisY.rbqes(value, plotStart, plotEnd - plotStart);
+					y = axisY.ValueToCoordInternal(value, plotStart, plotEnd - plotStart);
 					if (plotStart <= y && y <= plotEnd)
 					{
 						points[j].X = lineStart;
@@ -337,7 +337,7 @@ namespace ElvaRo.WPF.Charting
 				}
 				else
 				{
-					y = axisY.rbqes(value, plotStart, plotEnd - plotStart);
+					y = axisY.ValueToCoordInternal(value, plotStart, plotEnd - plotStart);
 					if (plotStart <= y && y <= plotEnd)
 					{
 						points[j].X = lineStart;

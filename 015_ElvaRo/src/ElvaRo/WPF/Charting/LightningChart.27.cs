@@ -511,7 +511,7 @@ namespace ElvaRo.WPF.Charting
 							// An axis-bound marker is skipped if it belongs to another axis or
 							// fails the axis range test. Unbound markers start at X 0, so without
 							// an offset they sit at the left edge.
-							if (chartEventMarker.rbkqe != xAxis || !ElvaRo.WPF.Charting.Axes.AxisX.rbqkn(xAxis, 0, chartEventMarker.m_dXValue, chartEventMarker.m_bClipInsideXRange))
+							if (chartEventMarker.rbkqe != xAxis || !ElvaRo.WPF.Charting.Axes.AxisX.IsValueInPrimarySegment(xAxis, 0, chartEventMarker.m_dXValue, chartEventMarker.m_bClipInsideXRange))
 							{
 								continue;
 							}

@@ -120,7 +120,7 @@ namespace ElvaRo.WPF.Charting
             float scaleBottom = offsetY + currentY + stepHeight;
             float scaleTop = offsetY + top;
             RectangleRD stepRect = new RectangleRD((float)(int)scaleLeft, (float)(int)(offsetY + currentY), (float)(int)scaleWidth, (float)(int)stepHeight);
-            Fill fill = rbjqx(fillStyle, palette, steps, baseColor, 0, false, drawDownwards);
+            Fill fill = GetSurfaceFill(fillStyle, palette, steps, baseColor, 0, false, drawDownwards);
             float gridWidth = (float)gridSize.Width;
             float gridHeight = (float)gridSize.Height;
             RectangleRD clipRect = stepRect;
@@ -154,7 +154,7 @@ namespace ElvaRo.WPF.Charting
                 stepRect = new RectangleRD((float)(int)scaleLeft, (float)(int)(offsetY + currentY), (float)(int)scaleWidth, (float)(int)separatorHeight);
                 // The fill object is reused for the separator and switched to a solid colour. The
                 // next band then gets a new fill, and the old one is disposed first.
-                fill.m_color = rbjkd(series, steps, 0);
+                fill.m_color = GetLegendMarkerColor(series, steps, 0);
                 fill.m_enumGradientFillType = GradientFill.Solid;
                 fill.m_enumStyle = RectFillStyle.ColorOnly;
                 RectangleRD separatorClip = new RectangleRD(stepRect.X, stepRect.Y, stepRect.Width, stepRect.Height);
@@ -162,7 +162,7 @@ namespace ElvaRo.WPF.Charting
                 {
                     RectangleRD previousRect = m_viewXY.rblup;
                     m_viewXY.rblup = new RectangleRD((float)(int)separatorClip.X, (float)(int)separatorClip.Y, (float)(int)separatorClip.Width, (float)(int)separatorClip.Height);
-                    rbkby(stepRect, fill, true);
+                    RenderFill(stepRect, fill, true);
                     m_viewXY.rblup = previousRect;
                 }
                 if (drawDownwards)
@@ -234,7 +234,7 @@ namespace ElvaRo.WPF.Charting
                 {
                     fill.Dispose();
                 }
-                fill = rbjqx(fillStyle, palette, steps, baseColor, i, false, drawDownwards);
+                fill = GetSurfaceFill(fillStyle, palette, steps, baseColor, i, false, drawDownwards);
                 RectangleRD stepClip = stepRect;
                 if (rbjzd(legendBox, ref stepClip, true))
                 {
@@ -258,7 +258,7 @@ namespace ElvaRo.WPF.Charting
                 if (0f < separatorHeight && i < stepCount - 1)
                 {
                     stepRect = new RectangleRD((float)(int)scaleLeft, (float)(int)labelY, (float)(int)scaleWidth, (float)(int)separatorHeight);
-                    fill.m_color = rbjkd(series, steps, i);
+                    fill.m_color = GetLegendMarkerColor(series, steps, i);
                     fill.m_enumStyle = RectFillStyle.ColorOnly;
                     fill.m_enumGradientFillType = GradientFill.Solid;
                     stepClip = new RectangleRD(stepRect.X, stepRect.Y, stepRect.Width, stepRect.Height);
@@ -266,7 +266,7 @@ namespace ElvaRo.WPF.Charting
                     {
                         RectangleRD stepPreviousRect = m_viewXY.rblup;
                         m_viewXY.rblup = new RectangleRD((float)(int)stepClip.X, (float)(int)stepClip.Y, (float)(int)stepClip.Width, (float)(int)stepClip.Height);
-                        rbkby(stepRect, fill, true);
+                        RenderFill(stepRect, fill, true);
                         m_viewXY.rblup = stepPreviousRect;
                     }
                 }
@@ -739,13 +739,13 @@ namespace ElvaRo.WPF.Charting
                     RectangleRD segmentRect = new RectangleRD(segmentX, rect.Y, segmentWidth, rect.Height);
                     fill.m_color = ColorSpectrumArray[i];
                     fill.rbive = ColorSpectrumArray[i + 1];
-                    rbkby(segmentRect, fill, true);
+                    RenderFill(segmentRect, fill, true);
                     segmentX += segmentWidth;
                 }
             }
             else
             {
-                rbkby(rect, fill, true);
+                RenderFill(rect, fill, true);
             }
         }
     }

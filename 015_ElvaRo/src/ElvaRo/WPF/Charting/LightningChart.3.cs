@@ -600,7 +600,7 @@ namespace ElvaRo.WPF.Charting
 				}
 			}
 			// datapoints.Length == i_hLength / i_hScale * i_kLength / i_kScale
-			dotsEntity.Add(m_rd.rbqyn(points, colors));
+			dotsEntity.Add(m_rd.MakePointDrawData(points, colors));
 
 			return dotsEntity;
 
@@ -711,7 +711,7 @@ namespace ElvaRo.WPF.Charting
 				}
 			}
 			// datapoints.Length == i_hLength / i_hScale * i_kLength / i_kScale
-			dotsEntity.Add(m_rd.rbqyn(points, colors));
+			dotsEntity.Add(m_rd.MakePointDrawData(points, colors));
 			return dotsEntity;
 		}
 
@@ -1129,7 +1129,7 @@ namespace ElvaRo.WPF.Charting
 				{
 					// Both the fill colour and the gradient colour are changed, so a gradient fill
 					// highlights as a whole.
-					i_legendBox.m_fill.m_color = LegendBoxBase.rblkf(i_legendBox.m_fill.m_color);
+					i_legendBox.m_fill.m_color = LegendBoxBase.GetContrastColor(i_legendBox.m_fill.m_color);
 					i_legendBox.m_fill.rbive = LegendBoxBase.rblkf(i_legendBox.m_fill.rbive);
 				}
 			}
@@ -1156,7 +1156,7 @@ namespace ElvaRo.WPF.Charting
 
 
 			// Called while the highlight colours are still set, before they are restored.
-			i_legendBox.rblkd(i_x, i_y, i_w, i_h);
+			i_legendBox.SetRenderedRect(i_x, i_y, i_w, i_h);
 
 			// Puts back the colours saved before the highlight, so the change does not last beyond
 			// this draw.

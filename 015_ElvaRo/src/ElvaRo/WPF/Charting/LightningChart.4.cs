@@ -377,7 +377,7 @@ namespace ElvaRo.WPF.Charting
                 if (yAxis.m_bReversed == false)
                 {
                     float yc = y;
-                    y2 = (float)MathRoutines.rblfn(yAxis.rbqes(prevValue, areaLength, startPos) + 0.5f);
+                    y2 = (float)MathRoutines.rblfn(yAxis.ValueToCoordInternal(prevValue, areaLength, startPos) + 0.5f);
                     // The +1 covers both end pixels, so adjacent segments share one row.
                     height = (float)MathRoutines.rblfn(yc - y2 + 1);
 
@@ -405,7 +405,7 @@ namespace ElvaRo.WPF.Charting
                 else
                 {
                     y2 = y;
-                    float y3 = (float)MathRoutines.rblfn(yAxis.rbqes(prevValue, areaLength, startPos));
+                    float y3 = (float)MathRoutines.rblfn(yAxis.ValueToCoordInternal(prevValue, areaLength, startPos));
                     height = y3 - y2;
 
                     if (0 <= y2 && y3 <= rbixc)
@@ -523,7 +523,7 @@ namespace ElvaRo.WPF.Charting
 
                     float y;
                     float height;
-                    float y2 = yAxis.rbqes(prevValue, areaLength, startPos);
+                    float y2 = yAxis.ValueToCoordInternal(prevValue, areaLength, startPos);
                     if (yAxis.m_bReversed == false)
                     {
                         y = left;
@@ -587,7 +587,7 @@ namespace ElvaRo.WPF.Charting
 
                     float y;
                     float height;
-                    float y2b = yAxis.rbqes(sum, areaLength, startPos);
+                    float y2b = yAxis.ValueToCoordInternal(sum, areaLength, startPos);
                     if (!yAxis.m_bReversed)
                     {
                         y = y2b - 0.5f;
@@ -738,7 +738,7 @@ namespace ElvaRo.WPF.Charting
             float bottom = baseLevelPos;
             if (m_viewXY.m_barViewOptions.m_bBaseLevelKeepAxisAtMinimum == true)
             {
-                bottom = yAxis.rbqes(yAxis.m_dMinimum, areaLength, startPos);
+                bottom = yAxis.ValueToCoordInternal(yAxis.m_dMinimum, areaLength, startPos);
             }
 
             for (int i = 0; i < groupCount; i++)
@@ -764,7 +764,7 @@ namespace ElvaRo.WPF.Charting
                 //calculate height of this bar
                 double barValue = bars.rbkvg[i].Value + bars.rbkvi[i].m_dBaseLevel;
                 // barValue adds the base level to the value, and rbkzx records this sum.
-                float y = yAxis.rbqes(barValue, areaLength, startPos);
+                float y = yAxis.ValueToCoordInternal(barValue, areaLength, startPos);
 
                 // limit height of the bar within range
                 y = MathRoutines.rbgpn<float>(y, -50f, rbixc + 50);

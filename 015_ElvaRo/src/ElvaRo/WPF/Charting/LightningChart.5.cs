@@ -152,7 +152,7 @@ namespace ElvaRo.WPF.Charting
 			var engineOptions = GraphWindowOptionsFactory.rbhtt(m_renderOptions);
 			engineOptions.rbgvn = rbjah;
 			engineOptions.rbgvl = rbjay;
-			engineOptions.rbgvm = new SizeFloat(DpiHelper.DpiXFactor, DpiHelper.DpiYFactor);
+			engineOptions.rbgvm = new SizeFloat(global::ElvaRo.WPF.BindableCharting.DpiHelper.DpiXFactor, global::ElvaRo.WPF.BindableCharting.DpiHelper.DpiYFactor);
 			engineOptions.rbgvk = rbjoc();
 			return engineOptions;
 		}
@@ -281,7 +281,7 @@ namespace ElvaRo.WPF.Charting
 
 			if (axisY.m_bCustomTicksEnabled)
 			{
-				yTicks = axisY.rbqjx(ref isMajor, ref optionalValues, ref elementIds, false, true, ref customMin);
+				yTicks = axisY.GetCustomTickValues(ref isMajor, ref optionalValues, ref elementIds, false, true, ref customMin);
 			}
 			else
 			{
@@ -343,7 +343,7 @@ namespace ElvaRo.WPF.Charting
 				for (int i = 0; i < yTicks.Length; i++)
 				{
 					retVal[counter].X = x - ticksPts;
-					retVal[counter].Y = MathRoutines.RoundToInt(axisY.rbqes(yTicks[i], graphTop, graphHeight));
+					retVal[counter].Y = MathRoutines.RoundToInt(axisY.ValueToCoordInternal(yTicks[i], graphTop, graphHeight));
 					counter++;
 
 					retVal[counter].X = x + ticksPts;

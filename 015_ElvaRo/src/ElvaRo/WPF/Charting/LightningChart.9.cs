@@ -105,7 +105,7 @@ namespace ElvaRo.WPF.Charting
                         // series is out of date, the mouse is over some round item, or it is
                         // highlighted now; otherwise the cached geometry is reused.
                         if (item.rbmdm || !upToDate || mouseOverItem != null || isHighlighted)
-                            item.rbmkd(0.0d);
+                            item.UpdateValue(0.0d);
 
                         // Is clipping needed
                         if (item.ClipInsideGraph || item.m_centerClipping == CenterClipping.InnerCircle)
@@ -399,8 +399,8 @@ namespace ElvaRo.WPF.Charting
                             double dAngleStart, dAngleEnd;
                             axis.rbqer(out dAngleStart, out dAngleEnd);
                             float f1, f2, f3, f4;
-                            axis.rbqes(0.0d, sector.m_dMinAmplitude, dAngleStart, dAngleEnd, out f1, out f2, false);
-                            axis.rbqes(0.0d, sector.m_dMaxAmplitude, dAngleStart, dAngleEnd, out f3, out f4, false);
+                            axis.FromPolarCoord(0.0d, sector.m_dMinAmplitude, dAngleStart, dAngleEnd, out f1, out f2, false);
+                            axis.FromPolarCoord(0.0d, sector.m_dMaxAmplitude, dAngleStart, dAngleEnd, out f3, out f4, false);
 
 
                             // The title is drawn only when the sector's near edge maps inside the
@@ -504,7 +504,7 @@ namespace ElvaRo.WPF.Charting
                 double dAngleStart, dAngleEnd;
                 axis.rbqer(out dAngleStart, out dAngleEnd);
                 float f1, f2;
-                axis.rbqes(marker.m_dAngle.RadToDeg(), marker.m_dAmplitude, dAngleStart, dAngleEnd, out f1, out f2, false);
+                axis.FromPolarCoord(marker.m_dAngle.RadToDeg(), marker.m_dAmplitude, dAngleStart, dAngleEnd, out f1, out f2, false);
                 location.X = f1;
                 location.Y = f2;
                 // The marker's pixel offset is added after converting angle and amplitude to
@@ -543,7 +543,7 @@ namespace ElvaRo.WPF.Charting
                     annotation.SetNewParent(this.m_viewPolar);
                 // Annotations without an assigned axis are never drawn.
                 if (annotation.m_bVisible && annotation.rbkqg != null)
-                    this.rbjsy(annotation, ref texts);
+                    this.DrawAnnotation(annotation, ref texts);
             }
             this.m_rd.rbhmr(texts, false);
         }

@@ -52,7 +52,7 @@ namespace ElvaRo.WPF.Charting
             }
             // Axis references are refreshed when they no longer match this view, before the index
             // checks below rely on them.
-            if (!series.rbnxq(m_viewXY))
+            if (!series.AssignHighlightingToProperAxis(m_viewXY))
             {
                 series.SetNewParent(m_viewXY);
             }
@@ -246,11 +246,11 @@ namespace ElvaRo.WPF.Charting
                             // Existing error-bar pieces are merged into one geometry, moved by the
                             // shift, before new bars are added, so the cache stays a single entry
                             // plus the new data.
-                            global::ElvaRo.RenderingEngine.DrawData mergedErrorBars = m_rd.rbrao(new global::System.Collections.Generic.List<global::ElvaRo.RenderingEngine.DrawData>(pointLineSeries.rbnib), errorShift);
+                            global::ElvaRo.RenderingEngine.DrawData mergedErrorBars = m_rd.ShiftDataX(new global::System.Collections.Generic.List<global::ElvaRo.RenderingEngine.DrawData>(pointLineSeries.rbnib), errorShift);
                             pointLineSeries.rbnib.Clear();
                             pointLineSeries.rbnib.Add(mergedErrorBars);
 
-                            global::ElvaRo.RenderingEngine.DrawData mergedErrorCaps = m_rd.rbrao(new global::System.Collections.Generic.List<global::ElvaRo.RenderingEngine.DrawData>(pointLineSeries.rbnid), errorShift);
+                            global::ElvaRo.RenderingEngine.DrawData mergedErrorCaps = m_rd.ShiftDataX(new global::System.Collections.Generic.List<global::ElvaRo.RenderingEngine.DrawData>(pointLineSeries.rbnid), errorShift);
                             pointLineSeries.rbnid.Clear();
                             pointLineSeries.rbnid.Add(mergedErrorCaps);
                         }
@@ -258,17 +258,17 @@ namespace ElvaRo.WPF.Charting
                         {
                             // Freeform error bars are merged but not moved.
                             float noShift = 0;
-                            global::ElvaRo.RenderingEngine.DrawData mergedFreeformBars = m_rd.rbrao(new global::System.Collections.Generic.List<global::ElvaRo.RenderingEngine.DrawData>(freeformSeries.rbnib), noShift);
+                            global::ElvaRo.RenderingEngine.DrawData mergedFreeformBars = m_rd.ShiftDataX(new global::System.Collections.Generic.List<global::ElvaRo.RenderingEngine.DrawData>(freeformSeries.rbnib), noShift);
                             freeformSeries.rbnib.Clear();
                             freeformSeries.rbnib.Add(mergedFreeformBars);
 
-                            global::ElvaRo.RenderingEngine.DrawData mergedFreeformCaps = m_rd.rbrao(new global::System.Collections.Generic.List<global::ElvaRo.RenderingEngine.DrawData>(freeformSeries.rbnid), noShift);
+                            global::ElvaRo.RenderingEngine.DrawData mergedFreeformCaps = m_rd.ShiftDataX(new global::System.Collections.Generic.List<global::ElvaRo.RenderingEngine.DrawData>(freeformSeries.rbnid), noShift);
                             freeformSeries.rbnid.Clear();
                             freeformSeries.rbnid.Add(mergedFreeformCaps);
                         }
                     }
 
-                    rbjya(series, visibleXMin, visibleXMax, segment, auxValue, yAxisIndex, errorBarMode);
+                    DrawErrorBars(series, visibleXMin, visibleXMax, segment, auxValue, yAxisIndex, errorBarMode);
                 }
                 else
                 {
@@ -291,21 +291,21 @@ namespace ElvaRo.WPF.Charting
                     {
                         if (pointLineSeries != null)
                         {
-                            global::ElvaRo.RenderingEngine.DrawData shiftedErrorBars = m_rd.rbrao(new global::System.Collections.Generic.List<global::ElvaRo.RenderingEngine.DrawData>(pointLineSeries.rbnib), shiftDelta);
+                            global::ElvaRo.RenderingEngine.DrawData shiftedErrorBars = m_rd.ShiftDataX(new global::System.Collections.Generic.List<global::ElvaRo.RenderingEngine.DrawData>(pointLineSeries.rbnib), shiftDelta);
                             pointLineSeries.rbnib.Clear();
                             pointLineSeries.rbnib.Add(shiftedErrorBars);
 
-                            global::ElvaRo.RenderingEngine.DrawData shiftedErrorCaps = m_rd.rbrao(new global::System.Collections.Generic.List<global::ElvaRo.RenderingEngine.DrawData>(pointLineSeries.rbnid), shiftDelta);
+                            global::ElvaRo.RenderingEngine.DrawData shiftedErrorCaps = m_rd.ShiftDataX(new global::System.Collections.Generic.List<global::ElvaRo.RenderingEngine.DrawData>(pointLineSeries.rbnid), shiftDelta);
                             pointLineSeries.rbnid.Clear();
                             pointLineSeries.rbnid.Add(shiftedErrorCaps);
                         }
                         else if (freeformSeries != null)
                         {
-                            global::ElvaRo.RenderingEngine.DrawData shiftedFreeformBars = m_rd.rbrao(new global::System.Collections.Generic.List<global::ElvaRo.RenderingEngine.DrawData>(freeformSeries.rbnib), shiftDelta);
+                            global::ElvaRo.RenderingEngine.DrawData shiftedFreeformBars = m_rd.ShiftDataX(new global::System.Collections.Generic.List<global::ElvaRo.RenderingEngine.DrawData>(freeformSeries.rbnib), shiftDelta);
                             freeformSeries.rbnib.Clear();
                             freeformSeries.rbnib.Add(shiftedFreeformBars);
 
-                            global::ElvaRo.RenderingEngine.DrawData shiftedFreeformCaps = m_rd.rbrao(new global::System.Collections.Generic.List<global::ElvaRo.RenderingEngine.DrawData>(freeformSeries.rbnid), shiftDelta);
+                            global::ElvaRo.RenderingEngine.DrawData shiftedFreeformCaps = m_rd.ShiftDataX(new global::System.Collections.Generic.List<global::ElvaRo.RenderingEngine.DrawData>(freeformSeries.rbnid), shiftDelta);
                             freeformSeries.rbnid.Clear();
                             freeformSeries.rbnid.Add(shiftedFreeformCaps);
                         }
@@ -646,7 +646,7 @@ namespace ElvaRo.WPF.Charting
                                 // Shift-only merges the layer moved by the shift. A rebuild merges
                                 // old and new pieces with the shift applied.
                                 merged = m_rd.rbrao(series.rbnug[layerIndex].rblaf, shift);
-                                series.rbnvo(layerIndex, shift);
+                                series.PutRightByDelta(layerIndex, shift);
                             }
                             else
                             {
@@ -660,7 +660,7 @@ namespace ElvaRo.WPF.Charting
                                 {
                                     merged = m_rd.rbers(series.rbnug[layerIndex].rblaf, shift, true);
                                 }
-                                series.rbnvo(layerIndex, shift);
+                                series.PutRightByDelta(layerIndex, shift);
                             }
                             if (merged != null)
                             {
@@ -886,7 +886,7 @@ namespace ElvaRo.WPF.Charting
                                     // on the far edges still fit.
                                     bounds.Width += 1;
                                     bounds.Height += 1;
-                                    series.rbnux = m_rd.rbrhv(pointData, segment, bounds);
+                                    series.rbnux = m_rd.CoordsToOnOffPixels(pointData, segment, bounds);
 
                                     global::tawak.rbhtj(this, ref series.rbnur);
                                     series.rbnur = m_rd.CreateTexture(series.rbnux, series.m_pointStyle.m_color1, bounds);

@@ -656,7 +656,7 @@ namespace ElvaRo.WPF.Charting
 			// Finds the offset from the margin point toward the rectangle edge along the direction
 			// to the inner point, using half the width and height. The sign follows the Y
 			// direction.
-			RenderingDefinitions.PointFloat p2 = MathRoutines.rblew(rect.Width / 2, rect.Height / 2, -p.X / p.Y) * (p.Y < 0 ? -1 : 1);
+			RenderingDefinitions.PointFloat p2 = MathRoutines.CalcEllipseClosestPointToLine(rect.Width / 2, rect.Height / 2, -p.X / p.Y) * (p.Y < 0 ? -1 : 1);
 			if (b)
 			{ p2.rbgwc((float)-angleInRadians); }
 
@@ -711,7 +711,7 @@ namespace ElvaRo.WPF.Charting
 			var pointLcOffset = m_viewPie3D.rbmip(rbjaj, rbjbe);
 
 			// Set ViewPort
-			m_rd.rbrii(m_viewPie3D.m_iMarginLeft, m_viewPie3D.m_iMarginTop, m_viewPie3D.m_iMarginRight, m_viewPie3D.m_iMarginBottom);
+			m_rd.SetMargins(m_viewPie3D.m_iMarginLeft, m_viewPie3D.m_iMarginTop, m_viewPie3D.m_iMarginRight, m_viewPie3D.m_iMarginBottom);
 
 
 			// Prepare Render Data
@@ -748,7 +748,7 @@ namespace ElvaRo.WPF.Charting
 			// Clear z-buffer
 			m_rd.InitializeXYDraw();
 
-			m_viewPie3D.rblot(m_rd, false);
+			m_viewPie3D.RenderMarginBorder(m_rd, false);
 
 
 			// Render chart at current ViewPort (on its rectangle)
@@ -833,7 +833,7 @@ namespace ElvaRo.WPF.Charting
 				if (double.IsNaN(angleEnd)) { angleEnd = sumAngle; }
 
 				if (itemPie.rbmka)
-				{ itemPie.rbmkd(sumAngle, angleEnd, width, height, depth); }
+				{ itemPie.RecalculatePie(sumAngle, angleEnd, width, height, depth); }
 
 				itemPie.rbmjz.rbmjp(m_viewPie3D.m_camera.rbmlk);
 				listDistanceSorter.Add(itemPie.rbmjz);

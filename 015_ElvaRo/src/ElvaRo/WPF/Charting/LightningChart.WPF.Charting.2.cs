@@ -865,7 +865,7 @@ namespace ElvaRo.WPF.Charting
                         // The offset is rotated by the shape angle so it follows the rotated
                         // shape. It is truncated to whole pixels when added, and Y is subtracted
                         // because the offset's Y sign is flipped against screen Y.
-                        var rotatedBitmapShapeOffset = MathRoutines.RotatePoint(new PointFloat(bitmapShapeOffset.X, bitmapShapeOffset.Y), MathRoutines.DegreesAsRadians(angleDeg));
+                        var rotatedBitmapShapeOffset = MathRoutines.Rotate(new PointFloat(bitmapShapeOffset.X, bitmapShapeOffset.Y), MathRoutines.DegreesAsRadians(angleDeg));
                         center.X += (int)rotatedBitmapShapeOffset.X;
                         center.Y -= (int)rotatedBitmapShapeOffset.Y;
 

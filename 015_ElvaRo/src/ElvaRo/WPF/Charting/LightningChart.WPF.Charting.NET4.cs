@@ -39,7 +39,7 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
             // Lines with a negative X or Y axis index, or that are hidden, are skipped without any
             // error.
             if (constantLine.m_iAssignXAxisIndex >= 0 && constantLine.m_iAssignYAxisIndex >= 0 && constantLine.m_bVisible) {
-                if (!constantLine.rbnxq(this.m_viewXY)) {
+                if (!constantLine.AssignHighlightingToProperAxis(this.m_viewXY)) {
                     constantLine.SetNewParent(this.m_viewXY);
                 }
 
@@ -701,7 +701,7 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
             // A zero or negative width, for example when the break end maps left of the graph
             // edge, draws no fill.
             if (0 < fillRect.Width) {
-                this.rbkby(fillRect, scaleBreak.m_fill, true);
+                this.RenderFill(fillRect, scaleBreak.m_fill, true);
             }
             break;
         case AxisRangeGapStyle.DiagonalLineUp:

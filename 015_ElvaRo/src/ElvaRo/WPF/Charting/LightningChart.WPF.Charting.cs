@@ -66,7 +66,7 @@ namespace ElvaRo.WPF.Charting
 			global::tawdq projMatrix = m_view3D.rbmip(rbjaj, this.rbjbe);
 
 			// Apply dynamic margins
-			m_rd.rbrii(m_view3D.m_iMarginLeft, m_view3D.m_iMarginTop, m_view3D.m_iMarginRight, m_view3D.m_iMarginBottom);
+			m_rd.SetMargins(m_view3D.m_iMarginLeft, m_view3D.m_iMarginTop, m_view3D.m_iMarginRight, m_view3D.m_iMarginBottom);
 
 			// Apply scene color
 			this.m_rd.rbhnr(global::tavuz.rbglh, global::tavvj.rbgqx);
@@ -95,7 +95,7 @@ namespace ElvaRo.WPF.Charting
 				// Check and update rendering data.
 				foreach (ElvaRo.WPF.Charting.Series3D.PointLineSeries3D series3D in m_view3D.m_listPointLineSeries3D)
 				{
-					if (series3D.rbiko == null || series3D.rbemg == null)
+					if (series3D.rbiko == null || series3D.m_Chart == null)
 					series3D.SetNewParent(m_view3D);
 					if (series3D.m_pointsType == PointsType3D.CompactPointsColor)
 					{
@@ -294,7 +294,7 @@ namespace ElvaRo.WPF.Charting
 				}
 				// Only visible, non-null walls are candidates. Each wall is prepared before
 				// selection, so the chosen wall's shape is up to date.
-				m_view3D.rbmrb = this.rbjrb(listBoxCandidates, m_view3D.m_fSeriesBoundingBoxClosestDistanceSq);
+				m_view3D.rbmrb = this.SortWalls(listBoxCandidates, m_view3D.m_fSeriesBoundingBoxClosestDistanceSq);
 
 				m_view3D.rbmym = false;
 			}
@@ -309,12 +309,12 @@ namespace ElvaRo.WPF.Charting
 				// along one axis, and its distance term is half the box size on that axis.
 				// Example: with a width of 200, points with x between -100 and 100 pass the left
 				// and right planes.
-				this.m_rd.rbrbt(0, new global::SharpDX.Mathematics.Interop.RawVector4(-1f, 0f, 0f, (float)(m_view3D.m_dimensions.m_dWidth / 2.0))); // Move left
-				this.m_rd.rbrbt(1, new global::SharpDX.Mathematics.Interop.RawVector4(1f, 0f, 0f, (float)(m_view3D.m_dimensions.m_dWidth / 2.0))); // Move right
-				this.m_rd.rbrbt(2, new global::SharpDX.Mathematics.Interop.RawVector4(0f, 0f, -1f, (float)(m_view3D.m_dimensions.m_dDepth / 2.0))); // Move back
-				this.m_rd.rbrbt(3, new global::SharpDX.Mathematics.Interop.RawVector4(0f, 0f, 1f, (float)(m_view3D.m_dimensions.m_dDepth / 2.0))); // Move front
-				this.m_rd.rbrbt(4, new global::SharpDX.Mathematics.Interop.RawVector4(0f, -1f, 0f, (float)(m_view3D.m_dimensions.m_dHeight / 2.0))); // Move bottom
-				this.m_rd.rbrbt(5, new global::SharpDX.Mathematics.Interop.RawVector4(0f, 1f, 0f, (float)(m_view3D.m_dimensions.m_dHeight / 2.0))); // Move top
+				this.m_rd.SetClipPlane(0, new global::SharpDX.Mathematics.Interop.RawVector4(-1f, 0f, 0f, (float)(m_view3D.m_dimensions.m_dWidth / 2.0))); // Move left
+				this.m_rd.SetClipPlane(1, new global::SharpDX.Mathematics.Interop.RawVector4(1f, 0f, 0f, (float)(m_view3D.m_dimensions.m_dWidth / 2.0))); // Move right
+				this.m_rd.SetClipPlane(2, new global::SharpDX.Mathematics.Interop.RawVector4(0f, 0f, -1f, (float)(m_view3D.m_dimensions.m_dDepth / 2.0))); // Move back
+				this.m_rd.SetClipPlane(3, new global::SharpDX.Mathematics.Interop.RawVector4(0f, 0f, 1f, (float)(m_view3D.m_dimensions.m_dDepth / 2.0))); // Move front
+				this.m_rd.SetClipPlane(4, new global::SharpDX.Mathematics.Interop.RawVector4(0f, -1f, 0f, (float)(m_view3D.m_dimensions.m_dHeight / 2.0))); // Move bottom
+				this.m_rd.SetClipPlane(5, new global::SharpDX.Mathematics.Interop.RawVector4(0f, 1f, 0f, (float)(m_view3D.m_dimensions.m_dHeight / 2.0))); // Move top
 				// The bit mask 0b111111 (63) turns on exactly the six planes set above, indexes 0
 				// through 5. Adding a plane without widening this mask leaves it inactive.
 				int iEnabledClipPlaneFlags = (1 << 0) | (1 << 1) | (1 << 2) | (1 << 3) | (1 << 4) | (1 << 5);
@@ -337,7 +337,7 @@ namespace ElvaRo.WPF.Charting
 				this.rbjrq(MeshModelRenderingOrder.BeforeSeries);
 				// Needs separate list for labels in order to allow point-line series labels always to be rendered over graphics layer.
 				listTempPointLineLabels_MMOES = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
-				this.rbjri(out listTempPointLineLabels_MMOES, iPalettedRenderablesCount, iDirectionalLightCount, iPointLightCount);
+				this.RenderSeries(out listTempPointLineLabels_MMOES, iPalettedRenderablesCount, iDirectionalLightCount, iPointLightCount);
 
 				this.rbjrq(MeshModelRenderingOrder.AfterSeries);
 				this.m_rd.rbhnr(global::tavuz.rbglh, global::tavvj.rbgqx);
@@ -474,7 +474,7 @@ namespace ElvaRo.WPF.Charting
 
 			if (bProceedWithRender)
 			{
-				this.rbjrk(transRender);
+				this.BeginTransparencyRenderItem(transRender);
 			}
 		}
 

@@ -64,20 +64,20 @@ namespace ElvaRo.WPF.Charting
             m_rd.DrawShape(rbiwo);
             float ox = 110;
             float oy = 100;
-            m_rd.DrawRectangle(new RectangleRD(ox + 0, oy + 0, 5, 5), ColorRD.FromArgb(120, ColorRD.Orange));
-            m_rd.DrawRectangle(new RectangleRD(oy - 0.5f, oy + 0.5f + 9, 5, 5), ColorRD.FromArgb(120, ColorRD.Red));
-            m_rd.DrawRectangle(new RectangleRD(oy + 0, oy + 0 + 30, 5, 5), ColorRD.FromArgb(120, ColorRD.Red));
-            m_rd.DrawRectangle(new RectangleRD(oy - 0.4f, oy + 40, 5, 5), ColorRD.FromArgb(120, ColorRD.Red));
-            m_rd.DrawRectangle(new RectangleRD(oy - 0.5f, oy + 50, 5, 5), ColorRD.FromArgb(120, ColorRD.Red));
-            m_rd.DrawRectangle(new RectangleRD(oy - 0.6f, oy + 60, 5, 5), ColorRD.FromArgb(120, ColorRD.Red));
-            m_rd.DrawRectangle(new RectangleRD(oy - 0.9f, oy + 70, 5, 5), ColorRD.FromArgb(120, ColorRD.Red));
-            m_rd.DrawRectangle(new RectangleRD(ox - ox, oy + 80, 5, 5), ColorRD.FromArgb(120, ColorRD.Red));
-            m_rd.DrawRectangle(new RectangleRD(ox - ox + 0.1f, oy + 90, 5, 5), ColorRD.FromArgb(120, ColorRD.Red));
-            m_rd.DrawRectangle(new RectangleRD(ox - ox, oy + 100, 5, 5), ColorRD.FromArgb(120, ColorRD.Red));
-            m_rd.DrawRectangle(new RectangleRD(ox - ox, oy + 110, 5.2f, 5), ColorRD.FromArgb(120, ColorRD.Red));
-            m_rd.DrawRectangle(new RectangleRD(ox - ox, oy + 120, 5.6f, 5), ColorRD.FromArgb(120, ColorRD.Red));
-            m_rd.DrawRectangle(new RectangleRD(ox - ox - 0.3f, oy + 140, 5, 5), ColorRD.FromArgb(120, ColorRD.Red));
-            m_rd.DrawRectangle(new RectangleRD(ox - ox + 0.6f, oy + 150, 5, 5), ColorRD.FromArgb(120, ColorRD.Red));
+            m_rd.DrawRect(new RectangleRD(ox + 0, oy + 0, 5, 5), ColorRD.FromArgb(120, ColorRD.Orange));
+            m_rd.DrawRect(new RectangleRD(oy - 0.5f, oy + 0.5f + 9, 5, 5), ColorRD.FromArgb(120, ColorRD.Red));
+            m_rd.DrawRect(new RectangleRD(oy + 0, oy + 0 + 30, 5, 5), ColorRD.FromArgb(120, ColorRD.Red));
+            m_rd.DrawRect(new RectangleRD(oy - 0.4f, oy + 40, 5, 5), ColorRD.FromArgb(120, ColorRD.Red));
+            m_rd.DrawRect(new RectangleRD(oy - 0.5f, oy + 50, 5, 5), ColorRD.FromArgb(120, ColorRD.Red));
+            m_rd.DrawRect(new RectangleRD(oy - 0.6f, oy + 60, 5, 5), ColorRD.FromArgb(120, ColorRD.Red));
+            m_rd.DrawRect(new RectangleRD(oy - 0.9f, oy + 70, 5, 5), ColorRD.FromArgb(120, ColorRD.Red));
+            m_rd.DrawRect(new RectangleRD(ox - ox, oy + 80, 5, 5), ColorRD.FromArgb(120, ColorRD.Red));
+            m_rd.DrawRect(new RectangleRD(ox - ox + 0.1f, oy + 90, 5, 5), ColorRD.FromArgb(120, ColorRD.Red));
+            m_rd.DrawRect(new RectangleRD(ox - ox, oy + 100, 5, 5), ColorRD.FromArgb(120, ColorRD.Red));
+            m_rd.DrawRect(new RectangleRD(ox - ox, oy + 110, 5.2f, 5), ColorRD.FromArgb(120, ColorRD.Red));
+            m_rd.DrawRect(new RectangleRD(ox - ox, oy + 120, 5.6f, 5), ColorRD.FromArgb(120, ColorRD.Red));
+            m_rd.DrawRect(new RectangleRD(ox - ox - 0.3f, oy + 140, 5, 5), ColorRD.FromArgb(120, ColorRD.Red));
+            m_rd.DrawRect(new RectangleRD(ox - ox + 0.6f, oy + 150, 5, 5), ColorRD.FromArgb(120, ColorRD.Red));
         }
 
         #region UpdateType

@@ -273,7 +273,7 @@ namespace ElvaRo.WPF.Charting
     if (!(pls.m_bVisible || bypassInvisibility)) continue;
     if (pls.m_iAssignXAxisIndex < 0 || pls.m_iAssignYAxisIndex < 0)
      continue;
-    if (!pls.rbnxq(m_viewXY))
+    if (!pls.AssignHighlightingToProperAxis(m_viewXY))
      pls.SetNewParent(m_viewXY);
     // Axis indexes that cannot be resolved are treated as a configuration error and stop
     // rendering. Negative indexes were already skipped above.
@@ -372,7 +372,7 @@ namespace ElvaRo.WPF.Charting
      if (bUseAnyPalette)
       this.m_rd.CurrentEffectBeginPass(0);
      if (showErrorBars)
-      this.rbjyb(pls, mode, 0f, false);
+      this.DrawErrorBarsOneSeries(pls, mode, 0f, false);
      //draw series line
      this.m_rd.rbhnr(global::tavuz.rbglu, true);
      this.m_rd.rbhnr(global::tavuz.rbgnz, pls.m_lineStyle.m_enumAntiAliasing == LineAntialias.Normal);

@@ -416,10 +416,10 @@ namespace ElvaRo.WPF.Charting
                     if (yAxis.m_miniScale.m_enumDirection == VerticalDirection.Center)
                         drawingHeight -= tickThickness;
 
-                    m_rd.FillRectangle(new RectangleRD((float)offX, offY + tickThickness,
+                    m_rd.DrawRect(new RectangleRD((float)offX, offY + tickThickness,
                         (float)yAxis.m_miniScale.m_iThickness, (float)drawingHeight), yAxis.m_miniScale.m_color);
 
-                    m_rd.FillRectangle(new RectangleRD(
+                    m_rd.DrawRect(new RectangleRD(
                         (float)(offX - thicknessOffset / 2 + yAxis.m_miniScale.m_iThickness / 2),
                         offY, (float)thicknessOffset, (float)tickThickness), yAxis.m_miniScale.m_color);
 
@@ -430,7 +430,7 @@ namespace ElvaRo.WPF.Charting
                     if ((!yAxis.m_miniScale.m_bShowX) || yAxis.m_miniScale.m_enumDirection == VerticalDirection.Center)
                         endThickness = thicknessOffset;
 
-                    m_rd.FillRectangle(new RectangleRD(
+                    m_rd.DrawRect(new RectangleRD(
                         (float)(offX - thicknessOffset / 2 + yAxis.m_miniScale.m_iThickness / 2),
                         offY + drawLengthY - tickThickness, (float)endThickness, (float)tickThickness), yAxis.m_miniScale.m_color);
 
@@ -526,10 +526,10 @@ namespace ElvaRo.WPF.Charting
                         endLineHeight = thicknessOffset;
                     }
 
-				    m_rd.FillRectangle( new RectangleRD((float)xOffset, yOffset, (float)drawingLen, (float)yAxis.m_miniScale.m_iThickness), yAxis.m_miniScale.m_color);
+				    m_rd.DrawRect( new RectangleRD((float)xOffset, yOffset, (float)drawingLen, (float)yAxis.m_miniScale.m_iThickness), yAxis.m_miniScale.m_color);
 				    if (drawLeftEndLine)
-					    m_rd.FillRectangle( new RectangleRD((float)offX, smallTicksY, (float)tickThickness, (float)endLineHeight), yAxis.m_miniScale.m_color);
-                    m_rd.FillRectangle( new RectangleRD((float)(offX + drawLengthX - tickThickness), yOffset - thicknessOffset / 2 +
+					    m_rd.DrawRect( new RectangleRD((float)offX, smallTicksY, (float)tickThickness, (float)endLineHeight), yAxis.m_miniScale.m_color);
+                    m_rd.DrawRect( new RectangleRD((float)(offX + drawLengthX - tickThickness), yOffset - thicknessOffset / 2 +
                         yAxis.m_miniScale.m_iThickness / 2, (float)tickThickness, (float)thicknessOffset), yAxis.m_miniScale.m_color);
 
                     if (yAxis.m_miniScale.m_labelX.m_bVisible)

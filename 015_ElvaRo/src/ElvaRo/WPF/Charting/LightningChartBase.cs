@@ -29,13 +29,13 @@ namespace ElvaRo.WPF.Charting
             // on a reversed axis map begin to the top.
             if (yAxis.m_bReversed ^ band.m_dValueEnd < band.m_dValueBegin)
             {
-                top = yAxis.rbqes(band.m_dValueBegin, segTop, segHeight);
-                bottom = yAxis.rbqes(band.m_dValueEnd, segTop, segHeight);
+                top = yAxis.ValueToCoordInternal(band.m_dValueBegin, segTop, segHeight);
+                bottom = yAxis.ValueToCoordInternal(band.m_dValueEnd, segTop, segHeight);
             }
             else
             {
-                top = yAxis.rbqes(band.m_dValueEnd, segTop, segHeight);
-                bottom = yAxis.rbqes(band.m_dValueBegin, segTop, segHeight);
+                top = yAxis.ValueToCoordInternal(band.m_dValueEnd, segTop, segHeight);
+                bottom = yAxis.ValueToCoordInternal(band.m_dValueBegin, segTop, segHeight);
             }
             // The clamps keep the band near the rbixc range. A band wholly beyond rbixc is pinned
             // there with top = rbixc and bottom = rbixc + 1, so it stays at least one pixel tall.
@@ -252,7 +252,7 @@ namespace ElvaRo.WPF.Charting
             // fill. A hidden title is handed to rblrf instead.
             if (band.m_title.m_bVisible)
             {
-                rbjyp(band, partIndex, graphClip, titleRect, drawToChart);
+                RenderBandTitle(band, partIndex, graphClip, titleRect, drawToChart);
             }
             else
             {
@@ -483,7 +483,7 @@ namespace ElvaRo.WPF.Charting
 
             if (band.m_title.m_bVisible)
             {
-                rbjyp(band, partIndex, graphClip, tmp, drawToChart);
+                RenderBandTitle(band, partIndex, graphClip, tmp, drawToChart);
             }
             else
             {
@@ -932,7 +932,7 @@ namespace ElvaRo.WPF.Charting
                     {
                         var textClipped = rbjyj(annotation, fillClip);
 
-                        rbjyn(annotation, textPoint1, textPoint2);
+                        RenderAnnotationText(annotation, textPoint1, textPoint2);
 
                         if (textClipped)
                         {

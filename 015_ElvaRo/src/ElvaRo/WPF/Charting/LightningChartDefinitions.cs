@@ -754,11 +754,11 @@ namespace ElvaRo.WPF.Charting
                                 if (axis.m_bCustomTicksEnabled)
                                 {
                                     int[] gridColors = axis.rbqmn(majorTickPoints, customTickColors, customTickFlags, rbixc, rbixd, axis.m_majorGrid);
-                                    majorGrid = rbjfx.rbhmp(rbkbq(majorGridPoints, true), true, gridLineStyle, false, gridColors);
+                                    majorGrid = rbjfx.rbhmp(ExtendLinesToGraphArea(majorGridPoints, true), true, gridLineStyle, false, gridColors);
                                 }
                                 else
                                 {
-                                    majorGrid = rbjfx.rbhmo(rbkbq(majorGridPoints, true), true, gridLineStyle, false);
+                                    majorGrid = rbjfx.rbhmo(ExtendLinesToGraphArea(majorGridPoints, true), true, gridLineStyle, false);
                                 }
                                 if (segment != null)
                                 {
@@ -838,7 +838,7 @@ namespace ElvaRo.WPF.Charting
                     clipRect.Height = rbixc;
                     if (hardware)
                     {
-                        global::ElvaRo.RenderingEngine.DrawData clip = m_rd.rbrah(clipRect, 0d, ColorRD.White);
+                        global::ElvaRo.RenderingEngine.DrawData clip = m_rd.MakeRectangleRotatedDrawData(clipRect, 0d, ColorRD.White);
                         m_rd.rbhmg(clip);
                         global::ElvaRo.RenderingEngine.DrawData.rbiae(ref clip);
                     }
@@ -1166,7 +1166,7 @@ namespace ElvaRo.WPF.Charting
                     {
                         axis.m_title.rbgwz = rbjbe(axis.m_title.m_strTitleText, axis.m_title.rbgjr);
                     }
-                    global::ElvaRo.RenderingDefinitions.BatchTextDrawItem titleLabel = rbjwv(axis, axis.m_title, titleY, ref titleLabels, hardware, false);
+                    global::ElvaRo.RenderingDefinitions.BatchTextDrawItem titleLabel = CreateTitleAxisXIfNeeded(axis, axis.m_title, titleY, ref titleLabels, hardware, false);
                     if (hardware)
                     {
                         renderedTitles.Add(titleLabel);
@@ -1218,7 +1218,7 @@ namespace ElvaRo.WPF.Charting
                     {
                         axis.m_units.rbgwz = rbjbe(axis.m_units.m_strTitleText, axis.m_units.rbgjr);
                     }
-                    global::ElvaRo.RenderingDefinitions.BatchTextDrawItem unitsLabel = rbjwv(axis, axis.m_units, titleY, ref titleLabels, hardware, true);
+                    global::ElvaRo.RenderingDefinitions.BatchTextDrawItem unitsLabel = CreateTitleAxisXIfNeeded(axis, axis.m_units, titleY, ref titleLabels, hardware, true);
                     if (hardware)
                     {
                         renderedTitles.Add(unitsLabel);

@@ -779,7 +779,7 @@ namespace ElvaRo.WPF.Charting
             }
 
             // Updates the UI and rendering copies of the color together, so the two never diverge.
-            ChartTools.amypp(ref _this.m_color1UI, newColor, ref _this.m_color1RD);
+            ChartTools.SetColorAndUpdateColorRD(ref _this.m_color1UI, newColor, ref _this.m_color1RD);
             _this.amxoy();
         }
 
@@ -794,7 +794,7 @@ namespace ElvaRo.WPF.Charting
                 return;
             }
 
-            ChartTools.amypp(ref _this.m_color2UI, newColor, ref _this.m_color2RD);
+            ChartTools.SetColorAndUpdateColorRD(ref _this.m_color2UI, newColor, ref _this.m_color2RD);
             _this.amxoy();
         }
 
@@ -809,7 +809,7 @@ namespace ElvaRo.WPF.Charting
                 return;
             }
 
-            ChartTools.amypp(ref _this.m_color3UI, newColor, ref _this.m_color3RD);
+            ChartTools.SetColorAndUpdateColorRD(ref _this.m_color3UI, newColor, ref _this.m_color3RD);
             _this.amxoy();
         }
 
@@ -899,7 +899,7 @@ namespace ElvaRo.WPF.Charting
                 return;
             }
 
-            ChartTools.amypp(ref _this.m_colorBorderUI, newColor, ref _this.m_colorBorderRD);
+            ChartTools.SetColorAndUpdateColorRD(ref _this.m_colorBorderUI, newColor, ref _this.m_colorBorderRD);
             _this.amxoy();
         }
 
@@ -955,7 +955,7 @@ namespace ElvaRo.WPF.Charting
                 return;
             }
 
-            ChartTools.amypp(ref _this.m_colorBitmapImageTintUI, newColor, ref _this.m_colorBitmapImageTintRD);
+            ChartTools.SetColorAndUpdateColorRD(ref _this.m_colorBitmapImageTintUI, newColor, ref _this.m_colorBitmapImageTintRD);
             _this.amxoy();
         }
 

@@ -1738,7 +1738,7 @@ namespace ElvaRo.WPF.Charting
             }
 
             if (useDIP)
-                UserInteractiveObject.mtwmo(ref x, ref y);
+                UserInteractiveObject.ConvertIntPairToPx(ref x, ref y);
 
             // The buttons and the thumb are tested before the bounds rectangle because they lie
             // inside it. The rectangle test includes its edges.

@@ -229,8 +229,8 @@ namespace ElvaRo.WPF.Charting
         internal static void ConvertIntPairToPx(ref int x, ref int y)
         {
             // The cast drops any fraction of the converted value, so a result of 13.75 becomes 13.
-            x = (int)DpiHelper.DipToPx(x, true);
-            y = (int)DpiHelper.DipToPx(y, false);
+            x = (int)global::ElvaRo.WPF.BindableCharting.DpiHelper.DipToPx(x, true);
+            y = (int)global::ElvaRo.WPF.BindableCharting.DpiHelper.DipToPx(y, false);
         }
 
         /// <summary>

@@ -376,7 +376,7 @@ namespace ElvaRo.WPF.Charting {
 				// on, and the old value stays.
 				if (m_LegendLabelShowMode == LegendLabelShowMode.ValueDependedLogarithmical
 					&& value <= 0) {
-					rbemg.rbikp( MessageSeverity.Warning, MessageType.InvalidPropertySetting, tawgm.rbqwg(40991), tawgm.rbqwg(40999), "", false, null );
+					m_Chart.rbikp( MessageSeverity.Warning, MessageType.InvalidPropertySetting, tawgm.rbqwg(40991), tawgm.rbqwg(40999), "", false, null );
 				} else {
 					m_dMinValue = value;
 					UpdateSortedSteps();
@@ -407,7 +407,7 @@ namespace ElvaRo.WPF.Charting {
 			get { return m_LegendLabelShowMode; }
 			set {
 				if (value == LegendLabelShowMode.ValueDependedLogarithmical && m_dMinValue <= 0) {
-					rbemg.rbikp( MessageSeverity.Warning, MessageType.InvalidPropertySetting, tawgm.rbqwg(49051), tawgm.rbqwg(48994), "", false, null );
+					m_Chart.rbikp( MessageSeverity.Warning, MessageType.InvalidPropertySetting, tawgm.rbqwg(49051), tawgm.rbqwg(48994), "", false, null );
 				} else {
 					m_LegendLabelShowMode = value;
 					OnPropertyChanged(this, this, 0, "");

@@ -85,12 +85,12 @@ namespace ElvaRo.WPF.ChartingMVVM
         }
         #endregion
         #region internal override void DependencyChanged(object sender, object e, uint change_type, string additionalData)
-        internal override void DependencyChanged(object sender, object e, uint change_type, string additionalData)
+        internal override void angla(object sender, object e, uint change_type, string additionalData)
         {
             // Any change from this object or its children marks the grid lines for rebuilding
             // before it is forwarded.
             m_bIsGridlineSettingsDirty = true;
-            base.DependencyChanged(this, e, change_type, additionalData);
+            base.angla(this, e, change_type, additionalData);
         }
         #endregion
 

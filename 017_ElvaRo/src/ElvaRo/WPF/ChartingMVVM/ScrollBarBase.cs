@@ -1231,8 +1231,8 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// Handles one pointer event. Returns true while a button, thumb, track or wheel gesture is
         /// active, or on the event that released one.
         /// </summary>
-        internal override bool muegv(UserInteractiveDeviceEventArgs args,
-            UserInteractiveDeviceEventType eventType, global::jjkro mode, bool process, bool exclusive, bool forward)
+        internal override bool anglq(UserInteractiveDeviceEventArgs args,
+            UserInteractiveDeviceEventType eventType, global::ElvaRo.Common.InternalEnums.PositionOverStatus mode, bool process, bool exclusive, bool forward)
         {
             // Ignored while interaction is off or the bar is hidden.
             if (!m_bUserInteraction || !m_bVisible)
@@ -1249,7 +1249,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
             // Base call can't bail out immediately because this is where all controls 
             // determine state changes generically.
-            bool changed = base.muegv(args, eventType, global::jjkro.mttmw, true, false, forward);
+            bool changed = base.anglq(args, eventType, global::ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, true, false, forward);
             bool primaryPressed = args.IsButtonPressed(UserInteractiveDeviceButton.Primary);
             bool secondaryPressed = args.IsButtonPressed(UserInteractiveDeviceButton.Secondary);
             // Tertiary and the extra buttons count only when neither primary nor secondary is
@@ -1787,7 +1787,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             UserInteractiveDeviceEventArgs args = new UserInteractiveDeviceEventArgs(
                 UserInteractiveDeviceButton.Primary, UserInteractiveDeviceButtonState.Pressed,
                 new CoordXY((double)m_repeatPosition.X, (double)m_repeatPosition.Y), 0, UserInteractiveDeviceEventType.ButtonDown);
-            muegv(args, UserInteractiveDeviceEventType.ButtonDown, global::jjkro.mttmw, true, false, false);
+            anglq(args, UserInteractiveDeviceEventType.ButtonDown, global::ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, true, false, false);
             // A change notification is sent only while a gesture is still running.
             if (m_changedByUser != ChangedByUser.none)
                 angla(this, this, 512, "");

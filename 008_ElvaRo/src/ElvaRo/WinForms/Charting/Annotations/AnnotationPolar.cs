@@ -226,7 +226,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
         /// <summary>
         /// Width, height and page are ignored; the polar axis supplies its own render area.
         /// </summary>
-        internal override PointFloat GetTargetRenderCoord(double chartWidth, double chartHeight, int pageIndex = 0)
+        internal override PointFloat ywnjv(double chartWidth, double chartHeight, int pageIndex = 0)
         {
             PointFloat coord;
             if (m_targetCoordSystem == AnnotationTargetCoordinates.AxisValues)
@@ -258,7 +258,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
         /// Any case that falls through, such as axis values without an assigned axis, yields (0,
         /// 0).
         /// </summary>
-        internal override PointFloat GetLocationRenderCoord(double chartWidth, double chartHeight, int pageIndex = 0)
+        internal override PointFloat ywnjw(double chartWidth, double chartHeight, int pageIndex = 0)
         {
             PointFloat coord;
             coord.X = 0;
@@ -454,7 +454,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
             SetCurrentValue(TargetAxisValuesProperty, m_pnTargetAxisValues);
         }
 
-        internal override void RaiseTargetChangedByUser(ref bool cancelRendering)
+        internal override void ywnjx(ref bool cancelRendering)
         {
             if (TargetChangedByUser != null)
             {
@@ -470,7 +470,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
             }
         }
 
-        internal override void RaiseLocationAxisValuesChangedByUser(ref bool cancelRendering)
+        internal override void ywnjy(ref bool cancelRendering)
         {
             if (LocationAxisValuesChangedByUser != null)
             {

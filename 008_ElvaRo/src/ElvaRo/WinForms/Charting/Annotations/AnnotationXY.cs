@@ -1200,7 +1200,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
             return visiBle;
         }
 
-        internal override void angpu(ref bool cancelRendering)
+        internal override void ywnjx(ref bool cancelRendering)
         {
             if (m_locationAxisValuesChangedByUser != null)
             {
@@ -1214,7 +1214,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
                 cancelRendering = e.CancelRendering;
             }
         }
-        internal override void angpx(ref bool cancelRendering)
+        internal override void ywnjy(ref bool cancelRendering)
         {
             if (m_targetChangedByUser != null)
             {

@@ -26,19 +26,19 @@ namespace ElvaRo.WinForms.Charting.Axes
     {
         #region Fields
 		[NonSerialized]
-		internal jjksk m_drawObject1;
+		internal ElvaRo.RenderingEngine.DrawData m_drawObject1;
 
 		[NonSerialized]
-		internal jjksk m_drawObject2;
+		internal ElvaRo.RenderingEngine.DrawData m_drawObject2;
 
 		[NonSerialized]
-		internal jjksk m_drawObject3;
+		internal ElvaRo.RenderingEngine.DrawData m_drawObject3;
 
 		[NonSerialized]
-		internal jjksk m_drawObject4;
+		internal ElvaRo.RenderingEngine.DrawData m_drawObject4;
 
 		[NonSerialized]
-		internal jjksk m_drawObject5;
+		internal ElvaRo.RenderingEngine.DrawData m_drawObject5;
 
 		[NonSerialized]
 		internal List<jjkoa> m_drawItems;
@@ -529,8 +529,8 @@ namespace ElvaRo.WinForms.Charting.Axes
 			jjkrh.mttkg(m_drawObject3);
 			jjkrh.mttkg(m_drawObject1);
 			jjkrh.mttkg(m_drawObject2);
-			jjksk.mttrk(ref m_drawObject5);
-			jjksk.mttrk(ref m_drawObject4);
+			ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_drawObject5);
+			ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_drawObject4);
 			m_drawObject3 = null;
 			m_drawObject1 = null;
 			m_drawObject2 = null;

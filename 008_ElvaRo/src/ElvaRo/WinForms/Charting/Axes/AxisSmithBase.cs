@@ -179,13 +179,13 @@ namespace ElvaRo.WinForms.Charting.Axes
 
         // LOCALS:  
         [NonSerialized]
-        internal tasog anfgc = null;
+        internal ElvaRo.RenderingEngine.DrawData anfgc = null;
         [NonSerialized]
-        internal tasog anfgd = null;
+        internal ElvaRo.RenderingEngine.DrawData anfgd = null;
         [NonSerialized]
-        internal List<tasog> anfge = null;
+        internal List<ElvaRo.RenderingEngine.DrawData> anfge = null;
         [NonSerialized]
-        internal List<tasog> anfgf = null;
+        internal List<ElvaRo.RenderingEngine.DrawData> anfgf = null;
         [NonSerialized]
         internal List<tasjw> m_fill = null;
         [NonSerialized]
@@ -335,12 +335,12 @@ namespace ElvaRo.WinForms.Charting.Axes
             anfgc = null;    
             gtawl.DisposeImage(anfgd);
             anfgd = null;
-            tasog.amuzh(anfge);
-            tasog.amuzh(anfgf);
+            ElvaRo.RenderingEngine.DrawData.Dispose(anfge);
+            ElvaRo.RenderingEngine.DrawData.Dispose(anfgf);
             anfge = null;
             anfgf = null;
-            tasog.amwon(ref anfdm);
-            tasog.amwon(ref anfdp);
+            ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref anfdm);
+            ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref anfdp);
             base.FreeDrawData();
             return;
         }

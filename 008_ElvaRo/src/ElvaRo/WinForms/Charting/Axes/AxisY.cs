@@ -1182,11 +1182,11 @@ namespace ElvaRo.WinForms.Charting.Axes
                                     if (temp2.m_enumStacking == BarsStacking.None)
                                     {
                                         //Bars side by side, include the spacing between them
-                                        axisMin = axis.navbj.ghbgp + (axis.navbj.ghbgl.Count - 1) * temp2.m_iBarSpacing;
+                                        axisMin = axis.navbj.LastIndex + (axis.navbj.Values.Count - 1) * temp2.m_iBarSpacing;
                                     }
                                     else
                                     {
-                                        axisMin = axis.navbj.ghbgp;
+                                        axisMin = axis.navbj.LastIndex;
                                     }
 
                                     if (axisMin > minPixels)
@@ -1198,11 +1198,11 @@ namespace ElvaRo.WinForms.Charting.Axes
                                     int axisMax = 0;
                                     if (temp2.m_enumStacking == BarsStacking.None)
                                     {
-                                        axisMax = axis.navbk.ghbgp + (axis.navbk.ghbgl.Count - 1) * temp2.m_iBarSpacing;
+                                        axisMax = axis.navbk.LastIndex + (axis.navbk.Values.Count - 1) * temp2.m_iBarSpacing;
                                     }
                                     else
                                     {
-                                        axisMax = axis.navbk.ghbgp;
+                                        axisMax = axis.navbk.LastIndex;
                                     }
 
                                     if (axisMax > maxPixels)
@@ -1755,13 +1755,13 @@ namespace ElvaRo.WinForms.Charting.Axes
                     //For each bar cluster:
                     for (Int32 i = 0; i < count; ++i)
                     {
-                        global::gtayh cluster = barClusters[i];
-                        int numberOfSeries = cluster.ghbgl.Count;
+                        global::BarGroup cluster = barClusters[i];
+                        int numberOfSeries = cluster.Values.Count;
                         Double dmaxValue = 0;
                         Double dminValue = 0;
                         for (Int32 j = 0; j < numberOfSeries; j++)
                         {
-                            double tmpValue = cluster.ghbgl[j].Value;
+                            double tmpValue = cluster.Values[j].Value;
                             if (0 <= tmpValue)
                                 dmaxValue += tmpValue;
                             else
@@ -2710,11 +2710,11 @@ namespace ElvaRo.WinForms.Charting.Axes
         #endregion
 
         [NonSerialized()]
-        internal global::gtayh barLayoutLow;
+        internal global::BarGroup barLayoutLow;
         [NonSerialized()]
-        internal global::gtayh barLayoutHigh;
+        internal global::BarGroup barLayoutHigh;
         [NonSerialized()]
-        internal List<global::gtayh> barClusters;
+        internal List<global::BarGroup> barClusters;
         [NonSerialized()]
         internal global::gtbbn originalPlacement;
         [NonSerialized()]

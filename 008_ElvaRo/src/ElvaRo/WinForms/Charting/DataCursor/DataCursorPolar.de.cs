@@ -587,7 +587,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
             return vertices;
         }
 
-        internal override RD.ColorRD yweeb(ChartNode series)
+        internal override RD.ColorRD IndicatorDefinition(ChartNode series)
         {
             return this.GetSeriesColor(series);
         }
@@ -640,7 +640,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
             return this.m_Configure.m_AmplitudeLabelBorderColor;
         }
 
-        internal override RD.ColorRD yweec(ChartNode series)
+        internal override RD.ColorRD ForeColorDefinition(ChartNode series)
         {
             var seriesRoundItemsBase = series as ElvaRo.WinForms.Charting.Views.ViewRound.RoundItemBase;
             if (seriesRoundItemsBase != null)

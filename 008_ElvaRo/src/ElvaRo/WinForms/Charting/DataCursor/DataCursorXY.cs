@@ -162,7 +162,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
             base.FreeDrawData(drawData);
         }
 
-        internal override ColorRD GetTrackingPointColor(ChartNode activeSeries)
+        internal override ColorRD IndicatorDefinition(ChartNode activeSeries)
         {
             ColorRD color = ColorRD.White;
             SeriesBaseXY series = activeSeries as SeriesBaseXY;
@@ -175,7 +175,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
             return color;
         }
 
-        internal override ColorRD GetTextBackgroundColor(ChartNode activeSeries)
+        internal override ColorRD ForeColorDefinition(ChartNode activeSeries)
         {
             ColorRD color = ColorRD.White;
             SeriesBaseXY series = activeSeries as SeriesBaseXY;

@@ -2,6 +2,7 @@ using System;
 
 
 using System.IO;
+using System.Text.Json;
 using System.Reflection;
 using System.Drawing;
 using System.Drawing.Printing;

@@ -428,7 +428,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
             Initialize();
         }
 
-        internal override ColorRD angmx()
+        internal override ColorRD GetToneColor()
         {
             return m_title.natja;
         }
@@ -883,7 +883,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
             natwd = null;
             foreach (global::tasrn item2 in andcf)
             {
-                global::tasog.amuzh(item2.naupl);
+                ElvaRo.RenderingEngine.DrawData.Dispose(item2.naupl);
             }
             andcf.Clear();
             if (anbii == null || anbij == null || anbik == null)
@@ -1076,7 +1076,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
             natsc = false;
         }
 
-        private global::tasog CreateSimpleBar(double yValue, double baseLevel, float width, float depth)
+        private ElvaRo.RenderingEngine.DrawData CreateSimpleBar(double yValue, double baseLevel, float width, float depth)
         {
             View3D view3D = amynb as View3D;
             double num = anbij.cakwa(baseLevel, view3D.m_dimensions.m_dHeight);
@@ -1087,7 +1087,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
             return amtbt.m_rd.angbp(width, num3, depth, new SharpDX.Vector3(0f, 0f, 0f), m_material.natti.cwyhl);
         }
 
-        private global::tasog CreateBeveledBar(double yValue, double baseLevel, float width, float depth)
+        private ElvaRo.RenderingEngine.DrawData CreateBeveledBar(double yValue, double baseLevel, float width, float depth)
         {
             // Bevel size is CornerPercentage of the bar width: 25 percent of width 2 gives 0.5.
             float bevel = (float)m_dCornerPercentage * width / 100f;
@@ -1098,7 +1098,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
             return amtbt.m_rd.angbt(width, num3, depth, bevel, new SharpDX.Vector3(0f, 0f, 0f), m_material.natti.cwyhl);
         }
 
-        private global::tasog CreateCylinderBar(double yValue, double baseLevel, float width, float depth, int detailLevel)
+        private ElvaRo.RenderingEngine.DrawData CreateCylinderBar(double yValue, double baseLevel, float width, float depth, int detailLevel)
         {
             View3D view3D = amynb as View3D;
             double num = anbij.cakwa(baseLevel, view3D.m_dimensions.m_dHeight);
@@ -1108,7 +1108,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
             return amtbt.m_rd.angbr(width / 2f, num3, detailLevel, new SharpDX.Vector3(0f, 0f, 0f), m_material.natti.cwyhl);
         }
 
-        private global::tasog CreateConeBar(double yValue, double baseLevel, float width, float depth, int detailLevel, bool reversed = false)
+        private ElvaRo.RenderingEngine.DrawData CreateConeBar(double yValue, double baseLevel, float width, float depth, int detailLevel, bool reversed = false)
         {
             View3D view3D = amynb as View3D;
             double num = anbij.cakwa(baseLevel, view3D.m_dimensions.m_dHeight);
@@ -1117,7 +1117,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
             return amtbt.m_rd.angbs(width / 2f, num3, detailLevel, new SharpDX.Vector3(0f, 0f, 0f), m_material.natti.cwyhl, reversed);
         }
 
-        private global::tasog CreateRoundedCylinderBar(double yValue, double baseLevel, float width, float depth, int detailLevel, int cornerDetailLevel)
+        private ElvaRo.RenderingEngine.DrawData CreateRoundedCylinderBar(double yValue, double baseLevel, float width, float depth, int detailLevel, int cornerDetailLevel)
         {
             View3D view3D = amynb as View3D;
             float num = (float)m_dCornerPercentage * width / 100f;
@@ -1127,7 +1127,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
             return amtbt.m_rd.angbq(width / 2f, num4, num, detailLevel, cornerDetailLevel, new SharpDX.Vector3(0f, 0f, 0f), m_material.natti.cwyhl);
         }
 
-        private global::tasog CreatePyramidBar(double yValue, double baseLevel, float width, float depth, bool reversed = false)
+        private ElvaRo.RenderingEngine.DrawData CreatePyramidBar(double yValue, double baseLevel, float width, float depth, bool reversed = false)
         {
             View3D view3D = amynb as View3D;
             double num = anbij.cakwa(baseLevel, view3D.m_dimensions.m_dHeight);
@@ -1178,7 +1178,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
             m_bMinMaxCalculated = false;
             foreach (global::tasrn item in andcf)
             {
-                global::tasog.amwon(ref item.naupl);
+                ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref item.naupl);
             }
             if (m_title != null)
             {
@@ -1195,7 +1195,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
         internal override void andbq()
         {
             base.andbq();
-            global::tasog.amwon(ref anbba);
+            ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref anbba);
         }
 
         protected override void Dispose(bool disposing)
@@ -1204,7 +1204,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
             {
                 foreach (global::tasrn item in andcf)
                 {
-                    global::tasog.amwon(ref item.naupl);
+                    ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref item.naupl);
                 }
                 andcf.Clear();
                 global::gtawl.DisposeImage(natwd as IDisposable);
@@ -1254,7 +1254,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
         /// <summary>
         /// The cursor color is transparent until the cursor has found a bar.
         /// </summary>
-        internal override ColorRD angna()
+        internal override ColorRD GetLegendBoxColor()
         {
             if (0 > m_cursorValueIndex)
             {

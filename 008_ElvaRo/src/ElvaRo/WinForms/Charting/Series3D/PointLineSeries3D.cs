@@ -366,7 +366,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
     /// Title color.
     /// </summary>
     /// <returns></returns>
-    internal override RenderingDefinitions.ColorRD whdfd()
+    internal override RenderingDefinitions.ColorRD GetToneColor()
     {
       return m_title.natja;
     }
@@ -2318,7 +2318,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
     /// <returns>
     /// Color object.
     /// </returns>
-    internal override RenderingDefinitions.ColorRD ycqvl()
+    internal override RenderingDefinitions.ColorRD GetLegendBoxColor()
     {
       // Start value
       if (m_bMultiColorLine && 0 <= m_iCursorIndex)

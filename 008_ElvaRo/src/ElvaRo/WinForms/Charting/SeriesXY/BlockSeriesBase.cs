@@ -1781,7 +1781,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             }
         }
         #region --- Internal ---
-        internal override ColorRD whdfd()
+        internal override ColorRD GetToneColor()
         {
             if (m_title == null)
             {
@@ -1805,7 +1805,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             }
         }
 
-        internal override ColorRD ycqvl()
+        internal override ColorRD GetSeriesColor()
         {
             return natja;
         }

@@ -230,7 +230,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 			return m_bShowInLegendBox;
 		}
 
-        internal override ColorRD Legend_GetSeriesColor()
+        internal override ColorRD GetToneColor()
         {
             return m_title.m_colorRD;
         }
@@ -2182,7 +2182,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             return first;
         }
 
-        internal override ColorRD GetTrackingColor()
+        internal override ColorRD GetSeriesColor()
         {
             if (m_nearestSide != NearestSide.Low || this.m_lineStyleLow == null)
             {

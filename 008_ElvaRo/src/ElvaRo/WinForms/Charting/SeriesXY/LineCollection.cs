@@ -412,7 +412,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         /// Gets legend box series title color.
         /// </summary>
         /// <returns>Color used for drawing the series title.</returns>
-        internal override ColorRD mueie()
+        internal override ColorRD GetToneColor()
         {
             return m_title.mtsnw;
         }
@@ -439,7 +439,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         /// Gets the series line color.
         /// </summary>
         /// <returns>Line color.</returns>
-        internal override ColorRD mueih()
+        internal override ColorRD GetSeriesColor()
         {
             return m_lineStyle.mtsnw;
         }

@@ -550,7 +550,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 			return this.m_bShowInLegendBox;
 		}
 
-		internal override ColorRD GetTitleColor()
+		internal override ColorRD GetToneColor()
 		{
 			return m_title.m_color;
 		}
@@ -1542,7 +1542,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 		/// Cursor color precedence: the palette color at the cursor Y, then the custom color at the
 		/// cursor X, then the line color.
 		/// </summary>
-		internal override ColorRD GetCursorColor()
+		internal override ColorRD GetSeriesColor()
 		{
 			System.Drawing.Color color;
 

@@ -416,7 +416,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 			return m_bShowInLegendBox;
 		}
 
-		internal override ColorRD whdfd()
+		internal override ColorRD GetToneColor()
 		{
 			return m_title.natja;
 		}
@@ -1485,7 +1485,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 			return m_title.m_strTitleText;
 		}
 
-		internal override ColorRD ycqvl()
+		internal override ColorRD GetSeriesColor()
 		{
 			return m_fill.natja;
 		}

@@ -23,7 +23,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
     [TypeConverter(typeof(ExpandableObjectConverter))]
     [Description("Event marker X or Y value has been changed.")]
 
-    abstract public class SeriesBaseXY : HighlightingItemBase, ILegendBoxObjectContainer, IVisible, ILegendBoxItem
+    abstract public partial class SeriesBaseXY : HighlightingItemBase, ILegendBoxObjectContainer, IVisible, ILegendBoxItem
     {
         #region Fields
 

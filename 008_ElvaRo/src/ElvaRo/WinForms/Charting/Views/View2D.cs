@@ -113,10 +113,10 @@ namespace ElvaRo.WinForms.Charting.Views
 		internal ElvaRo.RenderingDefinitions.RectangleRD m_rctCanvasSelectRect;
 
 		[NonSerialized]
-		internal tasog anabd;
+		internal ElvaRo.RenderingEngine.DrawData anabd;
 
 		[NonSerialized]
-		internal tasog anabe;
+		internal ElvaRo.RenderingEngine.DrawData anabe;
 
 
 		public View2D()

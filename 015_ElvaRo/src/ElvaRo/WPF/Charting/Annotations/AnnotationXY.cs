@@ -87,9 +87,9 @@ namespace ElvaRo.WPF.Charting.Annotations
 		{
 			get
 			{
-				if (tawak.rbhtb(rbemg, checkDisposed: false) && rbkqf != null)
+				if (tawak.rbhtb(m_Chart, checkDisposed: false) && rbkqf != null)
 				{
-					return rbemg.m_viewXY.m_listYAxes.IndexOf(rbkqf);
+					return m_Chart.m_viewXY.m_listYAxes.IndexOf(rbkqf);
 				}
 				return m_iAssignYAxisIndex;
 			}
@@ -108,9 +108,9 @@ namespace ElvaRo.WPF.Charting.Annotations
 		{
 			get
 			{
-				if (tawak.rbhtb(rbemg, checkDisposed: false) && rbkqe != null)
+				if (tawak.rbhtb(m_Chart, checkDisposed: false) && rbkqe != null)
 				{
-					return rbemg.m_viewXY.m_listXAxes.IndexOf(rbkqe);
+					return m_Chart.m_viewXY.m_listXAxes.IndexOf(rbkqe);
 				}
 				return m_iAssignXAxisIndex;
 			}
@@ -181,9 +181,9 @@ namespace ElvaRo.WPF.Charting.Annotations
 				{
 					m_dAngle = 0.0;
 					m_bAllowRotateByMouse = false;
-					if (tawak.rbhtb(rbemg, checkDisposed: false))
+					if (tawak.rbhtb(m_Chart, checkDisposed: false))
 					{
-						rbemg.rbikp(MessageSeverity.Warning, MessageType.InvalidPropertySetting, this, tawgm.rbqwg(76033), "", useDispatcher: false);
+						m_Chart.rbikp(MessageSeverity.Warning, MessageType.InvalidPropertySetting, this, tawgm.rbqwg(76033), "", useDispatcher: false);
 					}
 				}
 				OnPropertyChanged(this, this, 0u, "");
@@ -446,13 +446,13 @@ namespace ElvaRo.WPF.Charting.Annotations
 		/// </summary>
 		internal bool rbnxr(int index)
 		{
-			if (tawak.rbhtb(rbemg, checkDisposed: false))
+			if (tawak.rbhtb(m_Chart, checkDisposed: false))
 			{
 				AxisY axisY = rbkqf;
-				int axisCount = ((rbemg.m_viewXY.m_listYAxes != null) ? rbemg.m_viewXY.m_listYAxes.Count : 0);
+				int axisCount = ((m_Chart.m_viewXY.m_listYAxes != null) ? m_Chart.m_viewXY.m_listYAxes.Count : 0);
 				if (index >= 0 && index < axisCount)
 				{
-					rbkqf = rbemg.m_viewXY.m_listYAxes[index];
+					rbkqf = m_Chart.m_viewXY.m_listYAxes[index];
 				}
 				else
 				{
@@ -480,16 +480,16 @@ namespace ElvaRo.WPF.Charting.Annotations
 
 		internal bool rbnxs(int index)
 		{
-			if (tawak.rbhtb(rbemg, checkDisposed: false))
+			if (tawak.rbhtb(m_Chart, checkDisposed: false))
 			{
 				AxisX axisX = rbkqe;
 				if (index == -1)
 				{
 					rbkqe = null;
 				}
-				else if (index >= 0 && index < ((rbemg.m_viewXY.m_listXAxes != null) ? rbemg.m_viewXY.m_listXAxes.Count : 0))
+				else if (index >= 0 && index < ((m_Chart.m_viewXY.m_listXAxes != null) ? m_Chart.m_viewXY.m_listXAxes.Count : 0))
 				{
-					rbkqe = rbemg.m_viewXY.m_listXAxes[index];
+					rbkqe = m_Chart.m_viewXY.m_listXAxes[index];
 				}
 				else
 				{
@@ -712,9 +712,9 @@ namespace ElvaRo.WPF.Charting.Annotations
 				if (rbkqe != null && rbkqf != null)
 				{
 					double scale = rbkqe.rbqiu.rbkzp;
-					double width = rbemg.rbixd;
-					double left = rbemg.rbjex;
-					double right = rbemg.rbixd - rbemg.rbjez;
+					double width = m_Chart.rbixd;
+					double left = m_Chart.rbjex;
+					double right = m_Chart.rbixd - m_Chart.rbjez;
 					double rangeStart = rbkqe.rbqav;
 					double rangeEnd = rbkqe.rbqav;
 					if (rbkqe.rbqiv != null)
@@ -779,7 +779,7 @@ namespace ElvaRo.WPF.Charting.Annotations
 				location.X += (float)m_pnLocationRelativeOffset.X;
 				rbquy = true;
 			}
-			if (m_bKeepVisible && tawak.rbhtb(rbemg, checkDisposed: false) && rbemg.m_viewXY != null)
+			if (m_bKeepVisible && tawak.rbhtb(m_Chart, checkDisposed: false) && m_Chart.m_viewXY != null)
 			{
 				SizeFloat size = rbrnq(minimum, maximum, sweepPageIndex);
 				float left = (0f - size.Width) / 2f;
@@ -845,21 +845,21 @@ namespace ElvaRo.WPF.Charting.Annotations
 				// anchor offset added back so that the anchor, not the centre, gets repositioned.
 				// If the box is larger than the area, the right and bottom checks run last and
 				// win.
-				if (minX < (float)rbemg.m_viewXY.m_iMarginLeft)
+				if (minX < (float)m_Chart.m_viewXY.m_iMarginLeft)
 				{
-					location.X = (float)rbemg.m_viewXY.m_iMarginLeft + width / 2f + 1f + anchorOffsetX;
+					location.X = (float)m_Chart.m_viewXY.m_iMarginLeft + width / 2f + 1f + anchorOffsetX;
 				}
-				if ((float)rbemg.rbixd - (float)rbemg.m_viewXY.m_iMarginRight < maxX)
+				if ((float)m_Chart.rbixd - (float)m_Chart.m_viewXY.m_iMarginRight < maxX)
 				{
-					location.X = (float)rbemg.rbixd - (float)rbemg.m_viewXY.m_iMarginRight - width / 2f - 1f + anchorOffsetX;
+					location.X = (float)m_Chart.rbixd - (float)m_Chart.m_viewXY.m_iMarginRight - width / 2f - 1f + anchorOffsetX;
 				}
-				if (minY < (float)rbemg.m_viewXY.m_iMarginTop)
+				if (minY < (float)m_Chart.m_viewXY.m_iMarginTop)
 				{
-					location.Y = (float)rbemg.m_viewXY.m_iMarginTop + height / 2f + 1f + anchorOffsetY;
+					location.Y = (float)m_Chart.m_viewXY.m_iMarginTop + height / 2f + 1f + anchorOffsetY;
 				}
-				if ((float)rbemg.rbixc - (float)rbemg.m_viewXY.m_iMarginBottom < maxY)
+				if ((float)m_Chart.rbixc - (float)m_Chart.m_viewXY.m_iMarginBottom < maxY)
 				{
-					location.Y = (float)rbemg.rbixc - (float)rbemg.m_viewXY.m_iMarginBottom - height / 2f - 1f + anchorOffsetY;
+					location.Y = (float)m_Chart.rbixc - (float)m_Chart.m_viewXY.m_iMarginBottom - height / 2f - 1f + anchorOffsetY;
 				}
 				// In relative mode the clamped position is stored back as a new offset from the
 				// target, so the shift persists instead of being recomputed from the old offset
@@ -977,7 +977,7 @@ namespace ElvaRo.WPF.Charting.Annotations
 				break;
 			case AnnotationXYSizing.Automatic:
 				// The text is measured lazily, only when needed and a renderer exists.
-				if (m_textStyle.m_bVisible && rbgwz.IsEmpty && rbemg.m_rd != null)
+				if (m_textStyle.m_bVisible && rbgwz.IsEmpty && m_Chart.m_rd != null)
 				{
 					rbqtp(onPrimaryFactory: false);
 				}
@@ -1039,7 +1039,7 @@ namespace ElvaRo.WPF.Charting.Annotations
 			}
 			else if (m_sizing == AnnotationXYSizing.Automatic)
 			{
-				if (rbgwz.IsEmpty && rbemg.rbjfx != null)
+				if (rbgwz.IsEmpty && m_Chart.rbjfx != null)
 				{
 					rbqtp(onPrimaryFactory: true);
 				}
@@ -1072,9 +1072,9 @@ namespace ElvaRo.WPF.Charting.Annotations
 			// from.
 			if (rbltd == null)
 			{
-				if (rbemg != null)
+				if (m_Chart != null)
 				{
-					SetNewParent(rbemg.m_viewXY);
+					SetNewParent(m_Chart.m_viewXY);
 				}
 				else
 				{
@@ -1082,12 +1082,12 @@ namespace ElvaRo.WPF.Charting.Annotations
 				}
 				if (rbltd == null)
 				{
-					rbltd = rbemg.m_viewXY;
+					rbltd = m_Chart.m_viewXY;
 				}
 			}
 			if (rbkqe == null)
 			{
-				SetNewParent(rbemg.ViewXY);
+				SetNewParent(m_Chart.ViewXY);
 			}
 			if (rbltd == null)
 			{
@@ -1095,8 +1095,8 @@ namespace ElvaRo.WPF.Charting.Annotations
 			}
 			float left = rbltd.m_iMarginLeft;
 			float top = rbltd.m_iMarginTop;
-			float right = (float)rbemg.rbixd - (float)rbltd.m_iMarginRight;
-			float bottom = (float)rbemg.rbixc - (float)rbltd.m_iMarginBottom;
+			float right = (float)m_Chart.rbixd - (float)rbltd.m_iMarginRight;
+			float bottom = (float)m_Chart.rbixc - (float)rbltd.m_iMarginBottom;
 			// Scroll mode 2 is the sweeping mode. Here the horizontal limits come from the current
 			// sweep page's area instead of the graph margins.
 			if (scrollMode == 2)
@@ -1131,10 +1131,10 @@ namespace ElvaRo.WPF.Charting.Annotations
 				if (!m_bClipWhenXAxisSweeping || scrollMode < 2)
 				{
 					left = 0f;
-					right = rbemg.rbixd;
+					right = m_Chart.rbixd;
 				}
 				top = 0f;
-				bottom = rbemg.rbixc;
+				bottom = m_Chart.rbixc;
 			}
 			double minimum = ((rbkqe != null) ? rbkqe.m_dMinimum : double.NegativeInfinity);
 			double maximum = ((rbkqe != null) ? rbkqe.m_dMaximum : double.NegativeInfinity);
@@ -1244,8 +1244,8 @@ namespace ElvaRo.WPF.Charting.Annotations
 			{
 				graphRect.X = 0f;
 				graphRect.Y = 0f;
-				graphRect.Width = rbemg.rbixd;
-				graphRect.Height = rbemg.rbixc;
+				graphRect.Width = m_Chart.rbixd;
+				graphRect.Height = m_Chart.rbixc;
 				if (graphRect.rbgwp(target))
 				{
 					return true;
@@ -1288,16 +1288,16 @@ namespace ElvaRo.WPF.Charting.Annotations
 			// The values at grab time are kept so the drag can be related to where it started.
 			if (m_locationCoordSystem == CoordinateSystem.AxisValues)
 			{
-				rbqpk.m_X = m_locationAxisValues.m_dX;
-				rbqpk.m_Y = m_locationAxisValues.m_dY;
+				rbqpk.X = m_locationAxisValues.m_dX;
+				rbqpk.Y = m_locationAxisValues.m_dY;
 			}
 		}
 
 		protected override void HandleUserOverTargetNib()
 		{
 			base.HandleUserOverTargetNib();
-			rbqpl.m_X = m_pnTargetAxisValues.m_dX;
-			rbqpl.m_Y = m_pnTargetAxisValues.m_dY;
+			rbqpl.X = m_pnTargetAxisValues.m_dX;
+			rbqpl.Y = m_pnTargetAxisValues.m_dY;
 		}
 
 		protected override void MoveValueLocationByUser(float x, float y, PointFloat pnRenderLocationCoordOnButtonDown)
@@ -1422,7 +1422,7 @@ namespace ElvaRo.WPF.Charting.Annotations
 			{
 				AssignYAxisIndex = m_iAssignYAxisIndex;
 			}
-			else if (tawak.rbhtb(rbemg, checkDisposed: false) && rbemg.m_viewXY != null && rbemg.m_viewXY.m_listYAxes != null && rbemg.m_viewXY.m_listYAxes.IndexOf(rbkqf) < 0)
+			else if (tawak.rbhtb(m_Chart, checkDisposed: false) && m_Chart.m_viewXY != null && m_Chart.m_viewXY.m_listYAxes != null && m_Chart.m_viewXY.m_listYAxes.IndexOf(rbkqf) < 0)
 			{
 				AssignYAxisIndex = -1;
 			}
@@ -1431,12 +1431,12 @@ namespace ElvaRo.WPF.Charting.Annotations
 				AssignXAxisIndex = m_iAssignXAxisIndex;
 				// The index setter only resolves when the chart is live. This fallback reads the
 				// list directly, and it requires the index to be within the list.
-				if (m_iAssignXAxisIndex >= 0 && rbkqe == null && tawak.rbhtb(rbemg, checkDisposed: false) && rbemg.m_viewXY != null && rbemg.m_viewXY.m_listXAxes != null)
+				if (m_iAssignXAxisIndex >= 0 && rbkqe == null && tawak.rbhtb(m_Chart, checkDisposed: false) && m_Chart.m_viewXY != null && m_Chart.m_viewXY.m_listXAxes != null)
 				{
-					rbkqe = rbemg.m_viewXY.m_listXAxes[m_iAssignXAxisIndex];
+					rbkqe = m_Chart.m_viewXY.m_listXAxes[m_iAssignXAxisIndex];
 				}
 			}
-			else if (tawak.rbhtb(rbemg, checkDisposed: false) && rbemg.m_viewXY != null && rbemg.m_viewXY.m_listXAxes != null && rbemg.m_viewXY.m_listXAxes.IndexOf(rbkqe) < 0)
+			else if (tawak.rbhtb(m_Chart, checkDisposed: false) && m_Chart.m_viewXY != null && m_Chart.m_viewXY.m_listXAxes != null && m_Chart.m_viewXY.m_listXAxes.IndexOf(rbkqe) < 0)
 			{
 				AssignXAxisIndex = -1;
 			}
@@ -1487,12 +1487,12 @@ namespace ElvaRo.WPF.Charting.Annotations
 		{
 			if (!onPrimaryFactory)
 			{
-				if (rbemg == null || rbemg.m_rd == null)
+				if (m_Chart == null || m_Chart.m_rd == null)
 				{
 					return;
 				}
 			}
-			else if (rbemg == null || rbemg.rbjfx == null)
+			else if (m_Chart == null || m_Chart.rbjfx == null)
 			{
 				return;
 			}

@@ -75,17 +75,17 @@ namespace ElvaRo.WPF.Charting.Axes
 
                 if (this.m_drawDataBackgroundMajors != null)
                 {
-                    ExtensionsClass.DisposeAllAndClear<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>(m_drawDataBackgroundMajors);
+                    global::ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeAllAndClear<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>(m_drawDataBackgroundMajors);
                 }
 
                 if (this.m_drawDataBackgroundMinors != null)
                 {
-                    ExtensionsClass.DisposeAllAndClear<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>(m_drawDataBackgroundMinors);
+                    global::ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeAllAndClear<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>(m_drawDataBackgroundMinors);
                 }
 
                 if (this.m_drawDataGridMinors != null)
                 {
-                    ExtensionsClass.DisposeAllAndClear<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>(m_drawDataGridMinors);
+                    global::ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeAllAndClear<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>(m_drawDataGridMinors);
                 }
                 if (this.m_material != null)
                 {
@@ -1163,7 +1163,7 @@ namespace ElvaRo.WPF.Charting.Axes
             // The label for the maximum is used to measure how wide labels will be.
             string maxLabelString = GetMaxLabelText();
 
-            RectangleRD labelSize = this.rbemg.rbjbe(maxLabelString, rbqch);
+            RectangleRD labelSize = this.m_Chart.rbjbe(maxLabelString, rbqch);
 
             double dInterval = CalculateDivisionInterval(start, end, out divCount, labelSize);
 
@@ -1174,7 +1174,7 @@ namespace ElvaRo.WPF.Charting.Axes
                 return null;
             }
 
-            return rbqdf(dInterval, this.m_dMinimum, this.m_dMaximum, out labelFormat);   
+            return CalculateTicksFromMinStep(dInterval, this.m_dMinimum, this.m_dMaximum, out labelFormat);   
         }
 
         /// <summary>
@@ -1189,14 +1189,14 @@ namespace ElvaRo.WPF.Charting.Axes
         {
             //Find the total available axis-length for labels.
             float fLength = (start - end).Length();
-            if (this.rbemg.rbixc < fLength)
+            if (this.m_Chart.rbixc < fLength)
             {
-                fLength = this.rbemg.rbixc;
+                fLength = this.m_Chart.rbixc;
             }
 
-            if (this.rbemg.rbixd < fLength)
+            if (this.m_Chart.rbixd < fLength)
             {
-                fLength = this.rbemg.rbixd;
+                fLength = this.m_Chart.rbixd;
             }
 
             // The projected label size is raised to at least the width and the height, so labels
@@ -1281,12 +1281,12 @@ namespace ElvaRo.WPF.Charting.Axes
 			base.rbrjg(args, eventType, tawar.rbhvq, true, false, false);
 			
 			// Check that chart infromation is availabel.
-			if (this.rbemg.rbiwc == null)
+			if (this.m_Chart.rbiwc == null)
 			{
 				return false;
 			}
 
-			View3DBase view = this.rbemg.rbiwc;
+			View3DBase view = this.m_Chart.rbiwc;
 
 			//  Resolve mouse button state
 			bool bPrimaryDown = args.IsButtonPressed(UserInteractiveDeviceButton.Primary);
@@ -1522,7 +1522,7 @@ namespace ElvaRo.WPF.Charting.Axes
 				}
 				else //Logarithmic.
 				{
-                    Ray downRay = view.rbmyd(new Vector2(this.m_iMouseDownX, this.m_iMouseDownY));
+                    Ray downRay = view.CreatePickRay(new Vector2(this.m_iMouseDownX, this.m_iMouseDownY));
 					
 					Vector3 downPos;
 					this.m_mouseDragPlane.Intersects(ref downRay, out downPos);
@@ -1650,7 +1650,7 @@ namespace ElvaRo.WPF.Charting.Axes
         private double GetDraggedAxisValue(View3DBase view, Ray ray, double referenceValue)
         {
             // Mouse down position.
-			Ray downRay = view.rbmyd(new Vector2(this.m_iMouseDownX, this.m_iMouseDownY));
+			Ray downRay = view.CreatePickRay(new Vector2(this.m_iMouseDownX, this.m_iMouseDownY));
 
             Vector3 downPos;
             this.m_mouseDragPlane.Intersects(ref downRay, out downPos);
@@ -1751,7 +1751,7 @@ namespace ElvaRo.WPF.Charting.Axes
             mouseDownValue = 0;
             mouseValue = 0;
 
-            Ray downRay = view.rbmyd(new Vector2(this.rbkpn, this.rbkpo));
+            Ray downRay = view.CreatePickRay(new Vector2(this.rbkpn, this.rbkpo));
 
             Vector3 downPos = new Vector3();
             Vector3 curPos = new Vector3();
@@ -1770,19 +1770,19 @@ namespace ElvaRo.WPF.Charting.Axes
             {
                 dMouseDownValue = downPos.X;
                 dMouseValue = curPos.X;
-                dSize = this.rbemg.m_view3D.m_dimensions.m_dWidth;
+                dSize = this.m_Chart.m_view3D.m_dimensions.m_dWidth;
             }
             else if (this is AxisY3D)
             {
                 dMouseDownValue = downPos.Y;
                 dMouseValue = curPos.Y;
-                dSize = this.rbemg.m_view3D.m_dimensions.m_dHeight;
+                dSize = this.m_Chart.m_view3D.m_dimensions.m_dHeight;
             }
             else if (this is AxisZ3D)
             {
                 dMouseDownValue = downPos.Z;
                 dMouseValue = curPos.Z;
-                dSize = this.rbemg.m_view3D.m_dimensions.m_dDepth;
+                dSize = this.m_Chart.m_view3D.m_dimensions.m_dDepth;
             }
             else
             {
@@ -1822,8 +1822,8 @@ namespace ElvaRo.WPF.Charting.Axes
             // The view's mouse-down position and the given range stand in for the drag origin
             // during this conversion. The stored down coordinates are restored afterwards; the
             // range and mouse fields are not.
-            this.rbkpn = this.rbemg.rbiwc.m_pnMouseDownCoord.X;
-            this.rbkpo = this.rbemg.rbiwc.m_pnMouseDownCoord.Y;
+            this.rbkpn = this.m_Chart.rbiwc.m_pnMouseDownCoord.X;
+            this.rbkpo = this.m_Chart.rbiwc.m_pnMouseDownCoord.Y;
 
             this.m_iMouseX = x;
             this.m_iMouseY = y;
@@ -1831,8 +1831,8 @@ namespace ElvaRo.WPF.Charting.Axes
             this.m_dMouseDownMin = min;
             this.m_dMouseDownMax = max;
 
-            Ray ray = this.rbemg.rbiwc.rbmyd(new Vector2(x, y));
-            this.GetMouseDragValues(ref ray, this.rbemg.rbiwc, out mouseDownValue, out mouseValue);
+            Ray ray = this.m_Chart.rbiwc.rbmyd(new Vector2(x, y));
+            this.GetMouseDragValues(ref ray, this.m_Chart.rbiwc, out mouseDownValue, out mouseValue);
 
             // Restore old values.
             this.rbkpn = oldDownX;
@@ -1904,7 +1904,7 @@ namespace ElvaRo.WPF.Charting.Axes
         /// <returns></returns>
         public override bool IsPositionOver(int x, int y, bool useDIP = false)
         {
-            if (rbemg == null || rbemg.m_rd == null)
+            if (m_Chart == null || m_Chart.m_rd == null)
             {
                 return false;
             }
@@ -1912,7 +1912,7 @@ namespace ElvaRo.WPF.Charting.Axes
 
             if (useDIP == true)
             {
-                rbkqa(ref x, ref y);
+                ConvertIntPairToPx(ref x, ref y);
             }
 
             // Uses the ray stored by the last interaction or hit test, not one built from x and y.
@@ -2052,15 +2052,15 @@ namespace ElvaRo.WPF.Charting.Axes
             {
                 if (this.m_dimension == AxisDimension3D.X)
                 {
-                    return CoordinateToValue(hitPoint.X, this.rbemg.rbiwc.m_dimensions.m_dWidth);
+                    return CoordinateToValue(hitPoint.X, this.m_Chart.rbiwc.m_dimensions.m_dWidth);
                 }
                 else if (this.m_dimension == AxisDimension3D.Y)
                 {
-                    return CoordinateToValue(hitPoint.Y, this.rbemg.rbiwc.m_dimensions.m_dHeight);
+                    return CoordinateToValue(hitPoint.Y, this.m_Chart.rbiwc.m_dimensions.m_dHeight);
                 }
                 else if (this.m_dimension == AxisDimension3D.Z)
                 {
-                    return CoordinateToValue(hitPoint.Z, this.rbemg.rbiwc.m_dimensions.m_dDepth);
+                    return CoordinateToValue(hitPoint.Z, this.m_Chart.rbiwc.m_dimensions.m_dDepth);
                 }
             }
             

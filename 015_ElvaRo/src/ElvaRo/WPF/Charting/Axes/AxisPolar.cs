@@ -45,7 +45,7 @@ namespace ElvaRo.WPF.Charting.Axes
 
         internal void rbqdx()
         {
-            if (CheckIfInvalidRefAndComplain(rbemg) || CheckIfInvalidRefAndComplain(rbemg.m_rd))
+            if (CheckIfInvalidRefAndComplain(m_Chart) || CheckIfInvalidRefAndComplain(m_Chart.m_rd))
                 return;
 
             // The old circle lists are freed and set to null before the visibility checks. A
@@ -80,7 +80,7 @@ namespace ElvaRo.WPF.Charting.Axes
                     RectangleRD bounds = new RectangleRD();
                     global::ElvaRo.RenderingEngine.DrawData circle = null;
 
-                    rbemg.m_rd.rbraj(rbqfj, 0, 2 * Math.PI, 0, 0, ((rbqfe - n * level) / 2),
+                    m_Chart.m_rd.rbraj(rbqfj, 0, 2 * Math.PI, 0, 0, ((rbqfe - n * level) / 2),
                         m_majorGrid.m_color, m_majorGrid.m_color, m_majorGrid.m_dLineWidth, false, tawak.rbhsc(m_majorGrid.Pattern), m_majorGrid.m_iPatternScale,
                         ref points, ref bounds, ref circle);
 
@@ -101,7 +101,7 @@ namespace ElvaRo.WPF.Charting.Axes
                                 RectangleRD minorBounds = new RectangleRD();
                                 global::ElvaRo.RenderingEngine.DrawData minorCircle = null;
 
-                                rbemg.m_rd.rbraj(rbqfj, 0, 2 * Math.PI, 0, 0, r / 2,
+                                m_Chart.m_rd.rbraj(rbqfj, 0, 2 * Math.PI, 0, 0, r / 2,
                                     m_minorGrid.m_color, m_minorGrid.m_color, m_minorGrid.m_dLineWidth, false, tawak.rbhsc(m_minorGrid.Pattern), m_minorGrid.m_iPatternScale,
                                     ref minorPoints, ref minorBounds, ref minorCircle);
 
@@ -134,12 +134,12 @@ namespace ElvaRo.WPF.Charting.Axes
             global::ElvaRo.RenderingEngine.DrawData.rbiae(ref rbqed);
             global::ElvaRo.RenderingEngine.DrawData.rbiae(ref rbqec);
 
-            if (CheckIfInvalidRefAndComplain(rbemg) || CheckIfInvalidRefAndComplain(m_View))
+            if (CheckIfInvalidRefAndComplain(m_Chart) || CheckIfInvalidRefAndComplain(m_View))
                 return;
 
             // Measures a sample string in the label font, so its height can size the axis area
             // before any labels exist.
-            rbgwz = rbemg.rbjbe(tawgm.rbqwg(75137), rbqch);
+            rbgwz = m_Chart.rbjbe(tawgm.rbqwg(75137), rbqch);
             rbqdy(rbgwz.Height);
 
             double diameter = rbqfe;
@@ -324,7 +324,7 @@ namespace ElvaRo.WPF.Charting.Axes
                         RectangleRD labelBounds;
 
                         global::ElvaRo.RenderingDefinitions.SharedFont labelFont = rbqch;
-                        labelBounds = rbemg.rbjbe(str, labelFont);
+                        labelBounds = m_Chart.rbjbe(str, labelFont);
 
                         // dir is -1 unless major ticks are Near-aligned. That puts the label on
                         // the side of the axis away from the ticks, separated from them by
@@ -335,7 +335,7 @@ namespace ElvaRo.WPF.Charting.Axes
                         labelBounds = tawak.rbhsb(labelBounds, labelPoint);
 
                         double angle = ElvaRo.WPF.Charting.Extensions.Extensions.RadToDeg(axisAngleRad) + m_dAmplitudeLabelsAngle;
-                        labelBounds = rbemg.m_rd.rbrhu(labelBounds.Size, angle, new PointFloat(0.5f, 0.5f), labelPoint);
+                        labelBounds = m_Chart.m_rd.rbrhu(labelBounds.Size, angle, new PointFloat(0.5f, 0.5f), labelPoint);
 
                         //keep the label inside the content area
                         if (!contentBounds.rbgwp(labelBounds))
@@ -370,18 +370,18 @@ namespace ElvaRo.WPF.Charting.Axes
             #region ======= distribute bounds ========
 
             tawak.rbhtc(rbqfd);
-            rbqfd = rbemg.m_rd.rbqyq(pointsAmplitude, true, (float)m_iAxisThickness, tavvz.rbgsl, 1, tavwa.rbfla, rbqbp.rbhbh(), tavwd.rbgtu, true, false, true);
+            rbqfd = m_Chart.m_rd.rbqyq(pointsAmplitude, true, (float)m_iAxisThickness, tavvz.rbgsl, 1, tavwa.rbfla, rbqbp.rbhbh(), tavwd.rbgtu, true, false, true);
 
             if (m_majorTickStyle != null && m_majorTickStyle.m_bVisible)
             {
                 tawak.rbhtc(rbqed);
-                rbqed = rbemg.m_rd.rbqyq(pointsGrid, true, (float)m_majorTickStyle.TickMarkWidth, tavvz.rbgsl, 1, tavwa.rbfla, m_majorTickStyle.m_color.rbhbh(), tavwd.rbgtu, true, false, true);
+                rbqed = m_Chart.m_rd.rbqyq(pointsGrid, true, (float)m_majorTickStyle.TickMarkWidth, tavvz.rbgsl, 1, tavwa.rbfla, m_majorTickStyle.m_color.rbhbh(), tavwd.rbgtu, true, false, true);
             }
 
             if (m_minorTickStyle != null && m_minorTickStyle.m_bVisible)
             {
                 tawak.rbhtc(rbqec);
-                rbqec = rbemg.m_rd.rbqyq(pointsMinor, true, (float)m_minorTickStyle.TickMarkWidth, tavvz.rbgsl, 1, tavwa.rbfla, m_minorTickStyle.m_color.rbhbh(), tavwd.rbgtu, true, false, true);
+                rbqec = m_Chart.m_rd.rbqyq(pointsMinor, true, (float)m_minorTickStyle.TickMarkWidth, tavvz.rbgsl, 1, tavwa.rbfla, m_minorTickStyle.m_color.rbhbh(), tavwd.rbgtu, true, false, true);
             }
             #endregion
 

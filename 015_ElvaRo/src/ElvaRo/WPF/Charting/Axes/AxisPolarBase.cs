@@ -155,7 +155,7 @@ namespace ElvaRo.WPF.Charting.Axes
         FreeDrawData();
         if (m_asApproxTransformsU != null)
         {
-          ExtensionsClass.DisposeAllAndClear<ApproximationTransform>(m_asApproxTransformsU);
+          global::ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeAllAndClear<ApproximationTransform>(m_asApproxTransformsU);
         }
 
         if (m_majorTickStyle != null)
@@ -272,7 +272,7 @@ namespace ElvaRo.WPF.Charting.Axes
       m_majorGriRingDa = null;
       m_minorGriRingDa = null;
       m_renderedWorkingAreaRect1 = new RectangleRD();
-      ExtensionsClass.DisposeAllAndClear<ApproximationTransform>(m_asApproxTransformsU);
+      global::ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeAllAndClear<ApproximationTransform>(m_asApproxTransformsU);
       // A fresh list replaces the cleared one so later drawing can add to it.
       m_asApproxTransformsU = new List<ApproximationTransform>();
 
@@ -429,7 +429,7 @@ namespace ElvaRo.WPF.Charting.Axes
         {
           m_majorGrid.Dispose();
         }
-        ExtensionsClass.DisposeAllAndClear<global::ElvaRo.RenderingEngine.DrawData>(m_majorGriRingDa);
+        global::ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeAllAndClear<global::ElvaRo.RenderingEngine.DrawData>(m_majorGriRingDa);
         m_majorGriRingDa = null;
 
       }
@@ -441,7 +441,7 @@ namespace ElvaRo.WPF.Charting.Axes
       }
       else
       {
-        ExtensionsClass.DisposeAllAndClear<global::ElvaRo.RenderingEngine.DrawData>(m_majorGriRingDa);
+        global::ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeAllAndClear<global::ElvaRo.RenderingEngine.DrawData>(m_majorGriRingDa);
         m_majorGriRingDa = null;
       }
     }
@@ -454,7 +454,7 @@ namespace ElvaRo.WPF.Charting.Axes
         {
           m_minorGrid.Dispose();
         }
-        ExtensionsClass.DisposeAllAndClear<global::ElvaRo.RenderingEngine.DrawData>(m_minorGriRingDa);
+        global::ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeAllAndClear<global::ElvaRo.RenderingEngine.DrawData>(m_minorGriRingDa);
         m_minorGriRingDa = null;
 
       }
@@ -466,7 +466,7 @@ namespace ElvaRo.WPF.Charting.Axes
       }
       else
       {
-        ExtensionsClass.DisposeAllAndClear<global::ElvaRo.RenderingEngine.DrawData>(m_minorGriRingDa);
+        global::ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeAllAndClear<global::ElvaRo.RenderingEngine.DrawData>(m_minorGriRingDa);
         m_minorGriRingDa = null;
       }
     }
@@ -947,7 +947,7 @@ namespace ElvaRo.WPF.Charting.Axes
       }
       // With useDip the device-pixel result is divided by the DPI factors to give
       // device-independent units; otherwise the factors are 1.
-      PointFloat pointNewDpi = useDip ? new PointFloat(DpiHelper.DpiXFactor, DpiHelper.DpiYFactor) : new PointFloat(1.0f, 1.0f);
+      PointFloat pointNewDpi = useDip ? new PointFloat(global::ElvaRo.WPF.BindableCharting.DpiHelper.DpiXFactor, global::ElvaRo.WPF.BindableCharting.DpiHelper.DpiYFactor) : new PointFloat(1.0f, 1.0f);
       x = ((float)(m_renderedCenter.X + radius * Math.Cos(calcRenderedCircularAngleRad))) / pointNewDpi.X;
       y = ((float)(m_renderedCenter.Y - radius * Math.Sin(calcRenderedCircularAngleRad))) / pointNewDpi.Y;
 

@@ -211,10 +211,10 @@ namespace ElvaRo.WPF.Charting.Axes
         {
             // The value of rbemg is captured before the base call so a change caused by
             // re-parenting can be detected afterwards.
-            var e = rbemg;
+            var e = m_Chart;
 
             bool needUpdate = base.SetNewParent(owner);
-            var ch = rbemg != e;
+            var ch = m_Chart != e;
 
             if (owner != null)
             {
@@ -845,8 +845,8 @@ namespace ElvaRo.WPF.Charting.Axes
                 // The label height is remeasured only when both rbiko and a measuring function are
                 // available.
                 if (this.rbiko != null &&
-                    this.rbemg.rbjbe != null)
-                    m_iLabelsHeight = (int)this.rbemg.rbjbe(tawgm.rbqwg(53376), m_labelsFont).Height;
+                    this.m_Chart.rbjbe != null)
+                    m_iLabelsHeight = (int)this.m_Chart.rbjbe(tawgm.rbqwg(53376), m_labelsFont).Height;
 
                 OnPropertyChanged(this, this, 0x400, "");
             }
@@ -1054,7 +1054,7 @@ namespace ElvaRo.WPF.Charting.Axes
                 var rectang = new RectangleRD();
                 var mot = (double)m_iAxisThickness;
 
-                this.rbemg.m_rd.rbrak(this.m_centerPoint, 0, 2 * Math.PI, 0, 0, amDiamAxisBorderRadius + mot, this.m_axisColor, this.m_axisColor, m_iAxisThickness, ref tempPoints, ref rectang, ref this.m_amplitudeAxisGraphics);
+                this.m_Chart.m_rd.rbrak(this.m_centerPoint, 0, 2 * Math.PI, 0, 0, amDiamAxisBorderRadius + mot, this.m_axisColor, this.m_axisColor, m_iAxisThickness, ref tempPoints, ref rectang, ref this.m_amplitudeAxisGraphics);
 
                 // The flag is cleared only when the circle is rebuilt. This draw path is skipped
                 // when the circle is hidden.
@@ -1066,7 +1066,7 @@ namespace ElvaRo.WPF.Charting.Axes
         public override bool IsPositionOver(int x, int y, bool useDIP = false)
         {
             if (useDIP)
-                UserInteractiveObject.rbkqa(ref x, ref y);
+                UserInteractiveObject.ConvertIntPairToPx(ref x, ref y);
 
             return IsOverDragArea(x, y) || IsOverAxisLabelTitle(x, y);
         }
@@ -1077,15 +1077,15 @@ namespace ElvaRo.WPF.Charting.Axes
             // 5 and a thickness of 4 gives 182.
             diameter -= (m_iMarginOuter + m_iAxisThickness) * 2f;
 
-            if (rbemg == null)
+            if (m_Chart == null)
                 return diameter;
 
             // The label test rectangle is measured once, lazily. A zero height means it has not
             // been measured yet, and it stays at zero when no font or renderer exists.
             if (m_labelsTestRect.Height == 0f)
             {
-                if (m_labelsFont != null && rbemg.m_rd != null && rbemg.rbjbe != null)
-                    m_labelsTestRect = rbemg.rbjbe(tawgm.rbqwg(54027), m_labelsFont);
+                if (m_labelsFont != null && m_Chart.m_rd != null && m_Chart.rbjbe != null)
+                    m_labelsTestRect = m_Chart.rbjbe(tawgm.rbqwg(54027), m_labelsFont);
                 else
                     m_labelsTestRect = new RectangleRD();
             }
@@ -1195,7 +1195,7 @@ namespace ElvaRo.WPF.Charting.Axes
 
         internal void UpdateLabelsHeight()
         {
-            this.m_iLabelsHeight = (int)this.rbemg.rbjbe(tawgm.rbqwg(54074), m_labelsFont).Height;
+            this.m_iLabelsHeight = (int)this.m_Chart.rbjbe(tawgm.rbqwg(54074), m_labelsFont).Height;
         }
 
         internal void OnAmplitudeAxisAngleChanged()
@@ -1315,7 +1315,7 @@ namespace ElvaRo.WPF.Charting.Axes
             var font = this.m_labelsFont;
 
 
-            m_labelsTestRect = this.rbemg.rbjbe(tawgm.rbqwg(53983), font);
+            m_labelsTestRect = this.m_Chart.rbjbe(tawgm.rbqwg(53983), font);
             if (this.m_tickMarkLocation == RoundGridTickmarkLocation.Inside)
             {
                 m_iDrawRadiusOuterDragArea = (int)amAxisBorderRadius;
@@ -1554,9 +1554,9 @@ namespace ElvaRo.WPF.Charting.Axes
                         }
 
 
-                        RectangleRD textsize = rbemg.rbjbe(strNewLabel, font);
+                        RectangleRD textsize = m_Chart.rbjbe(strNewLabel, font);
                         SizeFloat szMeasure = textsize.Size;
-                        RectangleRD axLabelTitleRect = rbemg.m_rd.rbrhu(szMeasure, angle, new PointFloatRD(.5f, .5f), curPoint);
+                        RectangleRD axLabelTitleRect = m_Chart.m_rd.rbrhu(szMeasure, angle, new PointFloatRD(.5f, .5f), curPoint);
                         drawLabel = true;
                         double offset = radiusInner;
                         if (customAngle)
@@ -1616,7 +1616,7 @@ namespace ElvaRo.WPF.Charting.Axes
             if (testStruct.TicksVisible)
             {
 
-                var tempbugsheetGrid = rbemg.m_rd.rbqyq(gridLinesPoints, true, testStruct.TickWidth, tavvz.rbgsl, 1, tavwa.rbfla, testStruct.TickColor, tavwd.rbgtu, true, false, true);
+                var tempbugsheetGrid = m_Chart.m_rd.rbqyq(gridLinesPoints, true, testStruct.TickWidth, tavvz.rbgsl, 1, tavwa.rbfla, testStruct.TickColor, tavwd.rbgtu, true, false, true);
                 var tempbugsheetTick = tempbugsheetGrid;
                 if ((tempbugsheetTick == null) && (tempbugsheetGrid != null))
                     throw new ArgumentException(tawgm.rbqwg(53961));
@@ -1627,7 +1627,7 @@ namespace ElvaRo.WPF.Charting.Axes
 
             if (m_gridOptionsAngular != null && m_gridOptionsAngular.m_bVisible)
             {
-                m_angularGridGraphics = rbemg.m_rd.rbqyq(outerTicks, true, (float)m_gridOptionsAngular.m_dLineWidth, global::tawak.rbhvb(m_gridOptionsAngular.m_enumPattern), m_gridOptionsAngular.m_iPatternScale, tavwa.rbfla, m_gridOptionsAngular.m_color.rbhbh(), tavwd.rbgtu, true, false, true);
+                m_angularGridGraphics = m_Chart.m_rd.rbqyq(outerTicks, true, (float)m_gridOptionsAngular.m_dLineWidth, global::tawak.rbhvb(m_gridOptionsAngular.m_enumPattern), m_gridOptionsAngular.m_iPatternScale, tavwa.rbfla, m_gridOptionsAngular.m_color.rbhbh(), tavwd.rbgtu, true, false, true);
             }
 
             // The flag is cleared last. An early return, for example on an invalid view, leaves

@@ -197,9 +197,9 @@ namespace ElvaRo.WPF.Charting.Axes
                 {
                     // The imaginary label list is cleared too, because in Auto mode all labels go
                     // into the real list.
-                    ExtensionsClass.DisposeAllAndClear(m_realGridLines);
-                    ExtensionsClass.DisposeAllAndClear(m_realGridLabels);
-                    ExtensionsClass.DisposeAllAndClear(m_imgGridLabels);
+                    global::ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeAllAndClear(m_realGridLines);
+                    global::ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeAllAndClear(m_realGridLabels);
+                    global::ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeAllAndClear(m_imgGridLabels);
                     var realStyle = new LineStyle(null)
                     {
                         m_color = m_GridOptionsReal.m_color,
@@ -306,8 +306,8 @@ namespace ElvaRo.WPF.Charting.Axes
                 // one only when its own settings or the shared grid flag are dirty.
                 if (m_gridDirty || m_GridOptionsReal.m_bIsGridlineSettingsDirty)
                 {
-                    ExtensionsClass.DisposeAllAndClear(m_realGridLines);
-                    if (m_realGridLabels != null) ExtensionsClass.DisposeAllAndClear(m_realGridLabels);
+                    global::ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeAllAndClear(m_realGridLines);
+                    if (m_realGridLabels != null) global::ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeAllAndClear(m_realGridLabels);
                     // When the grid is hidden the old objects are disposed and nothing replaces
                     // them. The dirty flag is still cleared.
                     if (m_GridOptionsReal.m_bVisible)
@@ -327,8 +327,8 @@ namespace ElvaRo.WPF.Charting.Axes
 
                 if (m_gridDirty || m_GridOptionsImg.m_bIsGridlineSettingsDirty)
                 {
-                    ExtensionsClass.DisposeAllAndClear(m_imgGridLines);
-                    ExtensionsClass.DisposeAllAndClear(m_imgGridLabels);
+                    global::ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeAllAndClear(m_imgGridLines);
+                    global::ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeAllAndClear(m_imgGridLabels);
                     if (m_GridOptionsImg.m_bVisible)
                     {
                         var imgStyle = new LineStyle(null);

@@ -470,7 +470,7 @@ namespace ElvaRo.WPF.Charting.Axes
                 maxDigits++;
             }
             int digits = Math.Max(rbqar, maxDigits);
-            rbqar = (int)AxisBase.rbqdv(new string('0', digits + 3), rbqch, m_dLabelsAngle, rbemg.rbjbe).Width + 8;
+            rbqar = (int)AxisBase.rbqdv(new string('0', digits + 3), rbqch, m_dLabelsAngle, m_Chart.rbjbe).Width + 8;
             // m_dAutoDivSpacePercent widens each label slot. For example, a 400 px graph with 40
             // px labels and 25 percent extra space gives 400 / 50 = 8 divisions.
             int divCount = (int)(graphWidth / (rbqar * (100.0 + m_dAutoDivSpacePercent) / 100.0));
@@ -495,7 +495,7 @@ namespace ElvaRo.WPF.Charting.Axes
                 {
                     spacingDigits++;
                 }
-                rbqar = (int)AxisBase.rbqdv(new string('0', spacingDigits + 3), rbqch, m_dLabelsAngle, rbemg.rbjbe).Width + 8;
+                rbqar = (int)AxisBase.rbqdv(new string('0', spacingDigits + 3), rbqch, m_dLabelsAngle, m_Chart.rbjbe).Width + 8;
                 divCount = (int)(graphWidth / (rbqar * (100.0 + m_dAutoDivSpacePercent) / 100.0));
                 if (divCount <= 1)
                 {
@@ -519,8 +519,8 @@ namespace ElvaRo.WPF.Charting.Axes
             double range = maximum - minimum;
             string format = rbqcw() ? AxisBase.rbqdk(range) : rbqcv();
             bool simpleFormat;
-            string minLabel = rbqdp(minimum, format, format, out simpleFormat);
-            string maxLabel = rbqdp(maximum, format, format, out simpleFormat);
+            string minLabel = FormatAxisValue(minimum, format, format, out simpleFormat);
+            string maxLabel = FormatAxisValue(maximum, format, format, out simpleFormat);
             int minLength = minLabel.Length;
             int maxLength = maxLabel.Length;
             // Labels longer than 20 characters are measured as 20 zeros. This keeps a long date or
@@ -530,7 +530,7 @@ namespace ElvaRo.WPF.Charting.Axes
                 minLength = (maxLength = 20);
                 minLabel = (maxLabel = new string('0', minLength));
             }
-            float labelWidth = AxisBase.rbqdv((minLength < maxLength) ? maxLabel : minLabel, rbqch, m_dLabelsAngle, rbemg.rbjbe).Width;
+            float labelWidth = AxisBase.rbqdv((minLength < maxLength) ? maxLabel : minLabel, rbqch, m_dLabelsAngle, m_Chart.rbjbe).Width;
             int divCount = (int)(graphWidth / (labelWidth * (100.0 + m_dAutoDivSpacePercent) / 100.0));
             double maxSpacing = 1e+12;
             double spacing;
@@ -559,9 +559,9 @@ namespace ElvaRo.WPF.Charting.Axes
                     {
                         format = rbqdt(format, range);
                     }
-                    string label1 = rbqdp(value1, format, format, out simpleFormat);
-                    string label2 = rbqdp(value2, format, format, out simpleFormat);
-                    string label3 = rbqdp(value3, format, format, out simpleFormat);
+                    string label1 = FormatAxisValue(value1, format, format, out simpleFormat);
+                    string label2 = FormatAxisValue(value2, format, format, out simpleFormat);
+                    string label3 = FormatAxisValue(value3, format, format, out simpleFormat);
                     // If neighbouring labels still print the same text, the format is refined and
                     // the test moves one step forward, at most 13 times. This prevents an endless
                     // loop when no format can tell the labels apart.
@@ -572,25 +572,25 @@ namespace ElvaRo.WPF.Charting.Axes
                         value1 = value2;
                         value2 = value1 + spacing;
                         value3 = value2 + spacing;
-                        label1 = rbqdp(value1, format, format, out simpleFormat);
-                        label2 = rbqdp(value2, format, format, out simpleFormat);
-                        label3 = rbqdp(value3, format, format, out simpleFormat);
+                        label1 = FormatAxisValue(value1, format, format, out simpleFormat);
+                        label2 = FormatAxisValue(value2, format, format, out simpleFormat);
+                        label3 = FormatAxisValue(value3, format, format, out simpleFormat);
                     }
                     // If the attempts ran out or the raw step is above 1e12, rbqdg rebuilds the
                     // format from the raw step instead.
                     if (attempts <= 0 || maxSpacing < rawSpacing)
                     {
                         double roundedSpacing = rawSpacing;
-                        rbqdg(rawSpacing, ref format, ref roundedSpacing, double.NaN);
+                        CalculateAutolabelsFormat(rawSpacing, ref format, ref roundedSpacing, double.NaN);
                     }
                 }
-                minLabel = rbqdp(minimum + offset, format, format, out simpleFormat);
-                maxLabel = rbqdp(maximum - offset, format, format, out simpleFormat);
+                minLabel = FormatAxisValue(minimum + offset, format, format, out simpleFormat);
+                maxLabel = FormatAxisValue(maximum - offset, format, format, out simpleFormat);
             }
             minLength = minLabel.Length;
             maxLength = maxLabel.Length;
-            labelWidth = (float)(AxisBase.rbqdv(minLabel, rbqch, m_dLabelsAngle, rbemg.rbjbe).Width * (100.0 + m_dAutoDivSpacePercent) / 100.0);
-            float maxLabelWidth = (float)(AxisBase.rbqdv(maxLabel, rbqch, m_dLabelsAngle, rbemg.rbjbe).Width * (100.0 + m_dAutoDivSpacePercent) / 100.0);
+            labelWidth = (float)(AxisBase.rbqdv(minLabel, rbqch, m_dLabelsAngle, m_Chart.rbjbe).Width * (100.0 + m_dAutoDivSpacePercent) / 100.0);
+            float maxLabelWidth = (float)(AxisBase.rbqdv(maxLabel, rbqch, m_dLabelsAngle, m_Chart.rbjbe).Width * (100.0 + m_dAutoDivSpacePercent) / 100.0);
             labelWidth = Math.Max(labelWidth, maxLabelWidth);
             float widthChange = Math.Abs(m_iLastGraphWidth - graphWidth);
             float labelWidthChange = Math.Abs(m_fLastLabelMaxWidth - labelWidth);
@@ -702,18 +702,18 @@ namespace ElvaRo.WPF.Charting.Axes
                 formatLabel = AxisBase.rbqdn(value, rbqby, AxisDimension.X, m_cdDIT, m_valueType);
             }
 
-            if (rbemg == null)
+            if (m_Chart == null)
             {
                 return (20, 20);
             }
-            if (rbemg.m_rd == null)
+            if (m_Chart.m_rd == null)
             {
                 return (20, 20);
             }
 
             if (!String.IsNullOrEmpty(formatLabel))
             {
-                RectangleRD rr = rbemg.rbjbe.Invoke(formatLabel, rbqch);
+                RectangleRD rr = m_Chart.rbjbe.Invoke(formatLabel, rbqch);
                 // The width and height come from the rotated bounds, projected onto the x and y
                 // unit vectors.
                 float w = global::tawei.rblgs(rr, m_dLabelsAngle, new SharpDX.Vector2(1f, 0f));
@@ -731,11 +731,11 @@ namespace ElvaRo.WPF.Charting.Axes
         /// </summary>
         internal int GetRangeIndexAt(int xCoord)
         {
-            if (rbemg == null || rbemg.m_viewXY == null)
+            if (m_Chart == null || m_Chart.m_viewXY == null)
             {
                 return -1;
             }
-            if (xCoord < rbemg.m_viewXY.m_iMarginLeft || xCoord > rbemg.rbixd - rbemg.m_viewXY.m_iMarginRight)
+            if (xCoord < m_Chart.m_viewXY.m_iMarginLeft || xCoord > m_Chart.rbixd - m_Chart.m_viewXY.m_iMarginRight)
             {
                 return -1;
             }
@@ -777,7 +777,7 @@ namespace ElvaRo.WPF.Charting.Axes
         public bool CoordToValue(int xCoord, out double xValue, bool rangeValidation, bool UseDIP = true)
         {
             xValue = 0;
-            if (rbemg == null || rbemg.m_viewXY == null)
+            if (m_Chart == null || m_Chart.m_viewXY == null)
             {
                 return false;
             }
@@ -785,10 +785,10 @@ namespace ElvaRo.WPF.Charting.Axes
             // the result is truncated toward zero.
             if (UseDIP)
             {
-                xCoord = (int)(xCoord * rbemg.rbjaj);
+                xCoord = (int)(xCoord * m_Chart.rbjaj);
             }
-            int left = rbemg.m_viewXY.m_iMarginLeft;
-            int right = rbemg.rbixd - rbemg.m_viewXY.m_iMarginRight;
+            int left = m_Chart.m_viewXY.m_iMarginLeft;
+            int right = m_Chart.rbixd - m_Chart.m_viewXY.m_iMarginRight;
             // With validation on, coordinates outside the plot return false, but xValue is still
             // set to the nearer axis end. Which end that is depends on m_bReversed.
             if (rangeValidation)
@@ -1049,15 +1049,15 @@ namespace ElvaRo.WPF.Charting.Axes
             // If the DIP scale is not 1, xCoords is scaled in place and rounded away from zero.
             // The caller's array is modified.
             xValues = null;
-            if (rbemg == null || rbemg.m_viewXY == null || xCoords == null)
+            if (m_Chart == null || m_Chart.m_viewXY == null || xCoords == null)
             {
                 return false;
             }
 
-            if (rbemg.rbjaj != 1f && UseDIP)
+            if (m_Chart.rbjaj != 1f && UseDIP)
             {
                 int coordCount = xCoords.Length;
-                float dipScale = rbemg.rbjaj;
+                float dipScale = m_Chart.rbjaj;
                 Parallel.For(0, coordCount, global::tavrp.rbegm, (i) =>
                 {
                     float scaled = dipScale * xCoords[i];
@@ -1078,11 +1078,11 @@ namespace ElvaRo.WPF.Charting.Axes
             double minimum = m_dMinimum;
             bool hasDefinedScaleBreaks_ = HasScaleBreaksInRange(0);
             int scaleIndex = 0;
-            int left = rbemg.m_viewXY.m_iMarginLeft;
+            int left = m_Chart.m_viewXY.m_iMarginLeft;
             if (m_scaleType == ScaleType.Linear)
             {
                 double valuePerPixel = 0.0;
-                double width = (double)(rbemg.rbixd - 1 - rbemg.m_viewXY.m_iMarginLeft - rbemg.m_viewXY.m_iMarginRight);
+                double width = (double)(m_Chart.rbixd - 1 - m_Chart.m_viewXY.m_iMarginLeft - m_Chart.m_viewXY.m_iMarginRight);
                 if (width != 0.0)
                 {
                     valuePerPixel = (maximum - minimum) / width;
@@ -1133,11 +1133,11 @@ namespace ElvaRo.WPF.Charting.Axes
                         }
                         else if (m_bReversed)
                         {
-                            xValues[i] = m_dMaximum - (double)(xCoords[i] - rbemg.m_viewXY.m_iMarginLeft) * fullValuePerPixel;
+                            xValues[i] = m_dMaximum - (double)(xCoords[i] - m_Chart.m_viewXY.m_iMarginLeft) * fullValuePerPixel;
                         }
                         else
                         {
-                            xValues[i] = m_dMinimum + (double)(xCoords[i] - rbemg.m_viewXY.m_iMarginLeft) * fullValuePerPixel;
+                            xValues[i] = m_dMinimum + (double)(xCoords[i] - m_Chart.m_viewXY.m_iMarginLeft) * fullValuePerPixel;
                         }
                     }
                 }
@@ -1167,7 +1167,7 @@ namespace ElvaRo.WPF.Charting.Axes
                         global::tawdw u2 = null;
                         // The width is reset on every iteration, so a point outside every segment
                         // uses the full plot width, not the last segment's width.
-                        double logWidth = (double)(rbemg.rbixd - 1 - rbemg.m_viewXY.m_iMarginLeft - rbemg.m_viewXY.m_iMarginRight);
+                        double logWidth = (double)(m_Chart.rbixd - 1 - m_Chart.m_viewXY.m_iMarginLeft - m_Chart.m_viewXY.m_iMarginRight);
                         if (FindSegmentAtCoord(xCoords[l], scaleIndex, out u2))
                         {
                             if (u2 != null)
@@ -1216,12 +1216,12 @@ namespace ElvaRo.WPF.Charting.Axes
                 }
                 else
                 {
-                    double logWidth2 = (double)(rbemg.rbixd - 1 - rbemg.m_viewXY.m_iMarginLeft - rbemg.m_viewXY.m_iMarginRight);
+                    double logWidth2 = (double)(m_Chart.rbixd - 1 - m_Chart.m_viewXY.m_iMarginLeft - m_Chart.m_viewXY.m_iMarginRight);
                     if (m_bReversed)
                     {
                         for (int m = 0; m < count; m++)
                         {
-                            double value5 = logMax - ((double)xCoords[m] - (double)rbemg.m_viewXY.m_iMarginLeft) * (logMax - logMin) / logWidth2;
+                            double value5 = logMax - ((double)xCoords[m] - (double)m_Chart.m_viewXY.m_iMarginLeft) * (logMax - logMin) / logWidth2;
                             xValues[m] = Math.Pow(m_dLogBase, value5);
                         }
                     }
@@ -1229,7 +1229,7 @@ namespace ElvaRo.WPF.Charting.Axes
                     {
                         for (int n = 0; n < count; n++)
                         {
-                            double value6 = logMin + ((double)xCoords[n] - (double)rbemg.m_viewXY.m_iMarginLeft) * (logMax - logMin) / logWidth2;
+                            double value6 = logMin + ((double)xCoords[n] - (double)m_Chart.m_viewXY.m_iMarginLeft) * (logMax - logMin) / logWidth2;
                             xValues[n] = Math.Pow(m_dLogBase, value6);
                         }
                     }
@@ -1269,12 +1269,12 @@ namespace ElvaRo.WPF.Charting.Axes
         /// </summary>
         internal float ValueToCoordPx(double value, bool getUnclampedCoord = false, global::tawdw fwdSearchInfo = null)
         {
-            if (rbemg == null || rbemg.m_viewXY == null)
+            if (m_Chart == null || m_Chart.m_viewXY == null)
             {
                 return 0;
             }
             double pixelsPerValue = 0;
-            double width = rbemg.rbixd - 1 - rbemg.m_viewXY.m_iMarginLeft - rbemg.m_viewXY.m_iMarginRight;
+            double width = m_Chart.rbixd - 1 - m_Chart.m_viewXY.m_iMarginLeft - m_Chart.m_viewXY.m_iMarginRight;
             bool is_break_scale = HasScaleBreaksInRange(0);
             if (is_break_scale)
             {
@@ -1375,7 +1375,7 @@ namespace ElvaRo.WPF.Charting.Axes
                     pixelsPerValue = width / range;
                 }
             }
-            return (float)ValueToCoordInSegment(m_dMinimum, rbqav, rbqau, value, pixelsPerValue, width, rbemg.m_viewXY.m_iMarginLeft, rbemg.rbixd - rbemg.m_viewXY.m_iMarginRight);
+            return (float)ValueToCoordInSegment(m_dMinimum, rbqav, rbqau, value, pixelsPerValue, width, m_Chart.m_viewXY.m_iMarginLeft, m_Chart.rbixd - m_Chart.m_viewXY.m_iMarginRight);
         }
 
         /// <summary>
@@ -1442,25 +1442,25 @@ namespace ElvaRo.WPF.Charting.Axes
                 double range = maximum - minimum;
                 if (range != 0.0)
                 {
-                    pixelsPerValue = (rbemg.rbixd - 1 - rbemg.m_viewXY.m_iMarginLeft - rbemg.m_viewXY.m_iMarginRight) / range;
+                    pixelsPerValue = (m_Chart.rbixd - 1 - m_Chart.m_viewXY.m_iMarginLeft - m_Chart.m_viewXY.m_iMarginRight) / range;
                 }
                 float offset = (float)((value - minimum) * pixelsPerValue);
                 if (m_bReversed)
                 {
-                    return rbemg.rbixd - rbemg.m_viewXY.m_iMarginRight - offset - 1f;
+                    return m_Chart.rbixd - m_Chart.m_viewXY.m_iMarginRight - offset - 1f;
                 }
-                return rbemg.m_viewXY.m_iMarginLeft + offset;
+                return m_Chart.m_viewXY.m_iMarginLeft + offset;
             }
             else
             {
                 double logMin = rbqde(minimum);
                 double logMax = rbqde(maximum);
-                float offset2 = (float)((rbqde(value) - logMin) * (float)(rbemg.rbixd - 1 - rbemg.m_viewXY.m_iMarginLeft - rbemg.m_viewXY.m_iMarginRight) / (logMax - logMin));
+                float offset2 = (float)((rbqde(value) - logMin) * (float)(m_Chart.rbixd - 1 - m_Chart.m_viewXY.m_iMarginLeft - m_Chart.m_viewXY.m_iMarginRight) / (logMax - logMin));
                 if (m_bReversed)
                 {
-                    return rbemg.rbixd - rbemg.m_viewXY.m_iMarginRight - offset2 - 1f;
+                    return m_Chart.rbixd - m_Chart.m_viewXY.m_iMarginRight - offset2 - 1f;
                 }
-                return rbemg.m_viewXY.m_iMarginLeft + offset2;
+                return m_Chart.m_viewXY.m_iMarginLeft + offset2;
             }
         }
 
@@ -1480,7 +1480,7 @@ namespace ElvaRo.WPF.Charting.Axes
         /// </summary>
         internal float[] ValuesToCoordsXY(double[] values, double minimum, double maximum, bool useDIP)
         {
-            if (rbemg == null || values == null)
+            if (m_Chart == null || values == null)
             {
                 return null;
             }
@@ -1505,7 +1505,7 @@ namespace ElvaRo.WPF.Charting.Axes
                                 {
                                     break;
                                 }
-                                array[i] /= rbemg.rbjaj;
+                                array[i] /= m_Chart.rbjaj;
                                 break;
                             }
                             array[i] = float.NaN;
@@ -1518,22 +1518,22 @@ namespace ElvaRo.WPF.Charting.Axes
                     double range = maximum - minimum;
                     if (range != 0.0)
                     {
-                        pixelsPerValue = (rbemg.rbixd - 1 - rbemg.m_viewXY.m_iMarginLeft - rbemg.m_viewXY.m_iMarginRight) / range;
+                        pixelsPerValue = (m_Chart.rbixd - 1 - m_Chart.m_viewXY.m_iMarginLeft - m_Chart.m_viewXY.m_iMarginRight) / range;
                     }
                     for (int j = 0; j < count; j++)
                     {
                         float offset = (float)((values[j] - minimum) * pixelsPerValue);
                         if (m_bReversed)
                         {
-                            array[j] = rbemg.rbixd - rbemg.m_viewXY.m_iMarginRight - offset - 1f;
+                            array[j] = m_Chart.rbixd - m_Chart.m_viewXY.m_iMarginRight - offset - 1f;
                         }
                         else
                         {
-                            array[j] = rbemg.m_viewXY.m_iMarginLeft + offset;
+                            array[j] = m_Chart.m_viewXY.m_iMarginLeft + offset;
                         }
                         if (useDIP)
                         {
-                            array[j] /= rbemg.rbjaj;
+                            array[j] /= m_Chart.rbjaj;
                         }
                     }
                 }
@@ -1554,7 +1554,7 @@ namespace ElvaRo.WPF.Charting.Axes
                             {
                                 break;
                             }
-                            array[k] /= rbemg.rbjaj;
+                            array[k] /= m_Chart.rbjaj;
                             break;
                         }
                         array[k] = float.NaN;
@@ -1567,18 +1567,18 @@ namespace ElvaRo.WPF.Charting.Axes
                 double logMax = rbqde(maximum);
                 for (int l = 0; l < count; l++)
                 {
-                    float offset2 = (float)((rbqde(values[l]) - logMin) * (float)(rbemg.rbixd - 1 - rbemg.m_viewXY.m_iMarginLeft - rbemg.m_viewXY.m_iMarginRight) / (logMax - logMin));
+                    float offset2 = (float)((rbqde(values[l]) - logMin) * (float)(m_Chart.rbixd - 1 - m_Chart.m_viewXY.m_iMarginLeft - m_Chart.m_viewXY.m_iMarginRight) / (logMax - logMin));
                     if (m_bReversed)
                     {
-                        array[l] = rbemg.rbixd - rbemg.m_viewXY.m_iMarginRight - offset2 - 1f;
+                        array[l] = m_Chart.rbixd - m_Chart.m_viewXY.m_iMarginRight - offset2 - 1f;
                     }
                     else
                     {
-                        array[l] = rbemg.m_viewXY.m_iMarginLeft + offset2;
+                        array[l] = m_Chart.m_viewXY.m_iMarginLeft + offset2;
                     }
                     if (useDIP)
                     {
-                        array[l] /= rbemg.rbjaj;
+                        array[l] /= m_Chart.rbjaj;
                     }
                 }
             }
@@ -1596,7 +1596,7 @@ namespace ElvaRo.WPF.Charting.Axes
             scaleChanged = false;
             double previousMaximum = m_dMaximum;
             double previousMinimum = m_dMinimum;
-            IList<SeriesBaseXY> seriesList = rbemg.m_viewXY.GetSeriesOfAxisX(this);
+            IList<SeriesBaseXY> seriesList = m_Chart.m_viewXY.GetSeriesOfAxisX(this);
             int seriesCount = seriesList.Count;
             SeriesRange[] ranges = new SeriesRange[seriesCount];
             double barMinimum = double.MaxValue;
@@ -1661,7 +1661,7 @@ namespace ElvaRo.WPF.Charting.Axes
                         int valueCount = barSeries.m_aValues.Length;
                         // Vertical bars are placed by Location, so their X extent is the base
                         // level plus the location. Horizontal bars extend along X by their value.
-                        if (rbemg.m_viewXY.m_barViewOptions.m_orientation == BarsOrientation.Vertical)
+                        if (m_Chart.m_viewXY.m_barViewOptions.m_orientation == BarsOrientation.Vertical)
                         {
                             for (int j = 0; j < valueCount; j++)
                             {
@@ -1808,20 +1808,20 @@ namespace ElvaRo.WPF.Charting.Axes
             });
             if (hasBars)
             {
-                ElvaRo.WPF.Charting.Views.ViewXY.BarViewOptions barViewOptions = rbemg.m_viewXY.m_barViewOptions;
+                ElvaRo.WPF.Charting.Views.ViewXY.BarViewOptions barViewOptions = m_Chart.m_viewXY.m_barViewOptions;
                 // When vertical bars are grouped by location, the range is widened by the pixel
                 // width of the widest left and right bar groups. This keeps edge bars from being
                 // clipped.
-                if (rbemg.m_viewXY.m_barViewOptions.m_enumGrouping == BarsGrouping.ByLocation && barViewOptions.m_orientation == BarsOrientation.Vertical)
+                if (m_Chart.m_viewXY.m_barViewOptions.m_enumGrouping == BarsGrouping.ByLocation && barViewOptions.m_orientation == BarsOrientation.Vertical)
                 {
                     int leftExtent = 0;
                     int rightExtent = 0;
-                    if (rbemg.m_viewXY.m_listYAxes != null)
+                    if (m_Chart.m_viewXY.m_listYAxes != null)
                     {
-                        foreach (AxisY axisY in rbemg.m_viewXY.m_listYAxes)
+                        foreach (AxisY axisY in m_Chart.m_viewXY.m_listYAxes)
                         {
                             bool hasVisibleBars = false;
-                            foreach (SeriesBaseXY seriesBaseXY2 in rbemg.m_viewXY.GetSeriesOfAxisY(axisY))
+                            foreach (SeriesBaseXY seriesBaseXY2 in m_Chart.m_viewXY.GetSeriesOfAxisY(axisY))
                             {
                                 if (seriesBaseXY2 is BarSeries && seriesBaseXY2.m_bVisible)
                                 {
@@ -1869,8 +1869,8 @@ namespace ElvaRo.WPF.Charting.Axes
                                 AxisX temporaryXAxis_ = new AxisX(null);
                                 temporaryXAxis_.m_dMinimum = barMinimum;
                                 temporaryXAxis_.m_dMaximum = barMaximum;
-                                barMinimum -= rbemg.m_viewXY.rblyd(temporaryXAxis_, leftExtent, 0, -1, -1.0);
-                                barMaximum += rbemg.m_viewXY.rblyd(temporaryXAxis_, rightExtent, 0, -1, -1.0);
+                                barMinimum -= m_Chart.m_viewXY.rblyd(temporaryXAxis_, leftExtent, 0, -1, -1.0);
+                                barMaximum += m_Chart.m_viewXY.rblyd(temporaryXAxis_, rightExtent, 0, -1, -1.0);
                                 temporaryXAxis_.Dispose();
                             }
                         }
@@ -2033,31 +2033,31 @@ namespace ElvaRo.WPF.Charting.Axes
         /// </summary>
         internal void Dropold()
         {
-            if (rbemg == null)
+            if (m_Chart == null)
             {
                 return;
             }
-            IList<SeriesBaseXY> seriesList = rbemg.m_viewXY.GetSeriesOfAxisX(this);
+            IList<SeriesBaseXY> seriesList = m_Chart.m_viewXY.GetSeriesOfAxisX(this);
             double minimum = m_dMinimum;
             DropOldSeriesData(seriesList, minimum);
-            if (rbemg.m_viewXY.m_bDropOldEventMarkers)
+            if (m_Chart.m_viewXY.m_bDropOldEventMarkers)
             {
                 // The loop walks backwards so that removing an item does not shift the indices
                 // still to be visited.
-                for (int i = ((rbemg.m_viewXY.m_listChartEventMarkers != null) ? rbemg.m_viewXY.m_listChartEventMarkers.Count : 0) - 1; i >= 0; i--)
+                for (int i = ((m_Chart.m_viewXY.m_listChartEventMarkers != null) ? m_Chart.m_viewXY.m_listChartEventMarkers.Count : 0) - 1; i >= 0; i--)
                 {
-                    ChartEventMarker chartEventMarker = rbemg.m_viewXY.m_listChartEventMarkers[i];
+                    ChartEventMarker chartEventMarker = m_Chart.m_viewXY.m_listChartEventMarkers[i];
                     if (ReferenceEquals(chartEventMarker.rbkqe, this) && chartEventMarker.m_dXValue < minimum)
                     {
-                        ExtensionsClass.RemoveAndDispose<ChartEventMarker>(rbemg.m_viewXY.m_listChartEventMarkers, i);
+                        global::ElvaRo.Common.InternalExtensions.InternalExtensions.RemoveAndDispose<ChartEventMarker>(m_Chart.m_viewXY.m_listChartEventMarkers, i);
                     }
                 }
             }
-            if (rbemg.m_viewXY.m_listBarSeries != null)
+            if (m_Chart.m_viewXY.m_listBarSeries != null)
             {
-                foreach (BarSeries barSeries in rbemg.m_viewXY.m_listBarSeries)
+                foreach (BarSeries barSeries in m_Chart.m_viewXY.m_listBarSeries)
                 {
-                    if (rbemg.m_viewXY.m_bDropOldSeriesData && rbemg.m_viewXY.m_barViewOptions.m_enumGrouping == BarsGrouping.ByLocation)
+                    if (m_Chart.m_viewXY.m_bDropOldSeriesData && m_Chart.m_viewXY.m_barViewOptions.m_enumGrouping == BarsGrouping.ByLocation)
                     {
                         bool drop = true;
                         if (m_enumScrollMode == XAxisScrollMode.Scrolling)
@@ -2076,7 +2076,7 @@ namespace ElvaRo.WPF.Charting.Axes
                                 firstLocation = barSeries.m_aValues[0].Location;
                             }
                             barSeries.DeleteValuesBeforeX(minimum);
-                            barSeries.rbncn(firstLocation, minimum);
+                            barSeries.DataPointCollectionChanged(firstLocation, minimum);
                         }
                     }
                 }
@@ -2096,10 +2096,10 @@ namespace ElvaRo.WPF.Charting.Axes
             }
             // Offscreen limit for series without stored data: half a plot width to the left, or
             // 1.5 widths to the right when reversed.
-            float limitCoord = -(float)rbemg.rbixd / 2f;
+            float limitCoord = -(float)m_Chart.rbixd / 2f;
             if (m_bReversed)
             {
-                limitCoord = 1.5f * rbemg.rbixd;
+                limitCoord = 1.5f * m_Chart.rbixd;
             }
             // Each series is trimmed independently, in parallel.
             Parallel.For(0, count,
@@ -2119,7 +2119,7 @@ namespace ElvaRo.WPF.Charting.Axes
             {
                 flag = false;
                 flag2 = false;
-                if (rbemg.m_viewXY.m_bDropOldSeriesData)
+                if (m_Chart.m_viewXY.m_bDropOldSeriesData)
                 {
                     if (series is PointLineSeries)
                     {
@@ -2154,7 +2154,7 @@ namespace ElvaRo.WPF.Charting.Axes
                     {
                         BlockSeriesBase blockSeriesBase = series as BlockSeriesBase;
                         PointDouble2D pointDouble2D;
-                        if (blockSeriesBase.rbnsm(0, out pointDouble2D) && rbemg.m_viewXY.m_bDropOldSeriesData && pointDouble2D.m_X < m_dMinimum - (m_dMaximum - m_dMinimum) * (blockSeriesBase.m_iScrollModePointsKeepLevel / 10.0))
+                        if (blockSeriesBase.uwnvk(0, out pointDouble2D) && m_Chart.m_viewXY.m_bDropOldSeriesData && pointDouble2D.X < m_dMinimum - (m_dMaximum - m_dMinimum) * (blockSeriesBase.m_iScrollModePointsKeepLevel / 10.0))
                         {
                             flag = true;
                             flag2 = true;
@@ -2181,13 +2181,13 @@ namespace ElvaRo.WPF.Charting.Axes
                 }
                 // When dropping is off, the series is still trimmed if its first coordinate has
                 // gone past the offscreen limit.
-                if (!flag2 && !rbemg.m_viewXY.m_bDropOldSeriesData)
+                if (!flag2 && !m_Chart.m_viewXY.m_bDropOldSeriesData)
                 {
                     float value = 0f;
                     bool flag3 = false;
                     if (series is PointLineSeries)
                     {
-                        flag3 = (series as PointLineSeries).rbnlk(this, out value);
+                        flag3 = (series as PointLineSeries).GetCursorSnapYPos(this, out value);
                     }
                     else if (series is SampleDataSeries)
                     {
@@ -2284,7 +2284,7 @@ namespace ElvaRo.WPF.Charting.Axes
             }
             if (flag)
             {
-                if (rbemg.m_viewXY.m_bDropOldSeriesData)
+                if (m_Chart.m_viewXY.m_bDropOldSeriesData)
                 {
                     if (series is PointLineSeries)
                     {
@@ -2346,7 +2346,7 @@ namespace ElvaRo.WPF.Charting.Axes
                         stockSeries2.rbncn(firstX4, xLimit);
                     }
                 }
-                if (rbemg.m_viewXY.m_bDropOldEventMarkers)
+                if (m_Chart.m_viewXY.m_bDropOldEventMarkers)
                 {
                     IList<SeriesEventMarker> list = null;
                     // These series types have no event markers of their own. They are listed
@@ -2445,7 +2445,7 @@ namespace ElvaRo.WPF.Charting.Axes
                         }
                         double roundedSpacing = divSpacing;
                         string format = global::tawgm.rbqwg(77127);
-                        rbqdg(divSpacing, ref format, ref roundedSpacing, double.NaN);
+                        CalculateAutolabelsFormat(divSpacing, ref format, ref roundedSpacing, double.NaN);
                         // Time and date axes store the format in the time slot, while other axes
                         // use the number slot.
                         if (m_valueType == AxisValueType.Time || m_valueType == AxisValueType.DateTime)
@@ -2682,7 +2682,7 @@ namespace ElvaRo.WPF.Charting.Axes
                     }
                     return rotatedBounds.Height;
                 }
-                SizeFloat labelSize = AxisBase.rbqdv(text, labelsFont, m_dLabelsAngle, measureText);
+                SizeFloat labelSize = AxisBase.CalculateSizeOfString(text, labelsFont, m_dLabelsAngle, measureText);
                 rbqbs = Math.Max(rbqbs, labelSize.Height);
                 return labelSize.Width;
             }
@@ -2795,13 +2795,13 @@ namespace ElvaRo.WPF.Charting.Axes
                 // Spreading the fingers shrinks the range. For example, a span of 100 at 200 px
                 // that grows to 400 px gives a range of 50.
                 double newRange = startRange * (startDistance / currentDistance);
-                double graphWidth = rbemg.rbixd - view.m_iMarginRight - view.m_iMarginLeft - 2.0;
+                double graphWidth = m_Chart.rbixd - view.m_iMarginRight - view.m_iMarginLeft - 2.0;
                 if (m_scaleType == ScaleType.Linear)
                 {
                     double pixelsPerValue = graphWidth / newRange;
                     if (m_bReversed)
                     {
-                        double rightEdge = rbemg.rbixd - view.m_iMarginRight - 1.0;
+                        double rightEdge = m_Chart.rbixd - view.m_iMarginRight - 1.0;
                         if (rbqma)
                         {
                             // Solves for the minimum that puts the pinned finger's start value
@@ -2832,7 +2832,7 @@ namespace ElvaRo.WPF.Charting.Axes
                     double logMinimum;
                     if (m_bReversed)
                     {
-                        double rightEdge2 = rbemg.rbixd - view.m_iMarginRight - 1.0;
+                        double rightEdge2 = m_Chart.rbixd - view.m_iMarginRight - 1.0;
                         if (rbqma)
                         {
                             logMinimum = newRange * ((currentPoint2.X - rightEdge2 + graphWidth * Math.Log(rbqmc, m_dLogBase) / newRange) / graphWidth);
@@ -3122,7 +3122,7 @@ namespace ElvaRo.WPF.Charting.Axes
             {
                 if (scaleBreaks != null)
                 {
-                    ExtensionsClass.DisposeAllAndClear<ScaleBreak>(scaleBreaks);
+                    global::ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeAllAndClear<ScaleBreak>(scaleBreaks);
                 }
                 return;
             }
@@ -3141,7 +3141,7 @@ namespace ElvaRo.WPF.Charting.Axes
                 }
                 if (scaleBreaks != null)
                 {
-                    ExtensionsClass.DisposeAllAndClear<ScaleBreak>(scaleBreaks);
+                    global::ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeAllAndClear<ScaleBreak>(scaleBreaks);
                 }
                 return;
             }
@@ -3186,7 +3186,7 @@ namespace ElvaRo.WPF.Charting.Axes
                     widestSegment.rbkzv = GetMajorDivValues(widestSegment.rbgqo, widestSegment.rbgqp, (int)widestSegment.rbkzt.Width, false);
                     m_fCachedAxisSize = -1f;
                     rbqbs = -1f;
-                    MeasureAxisSize(rbemg.m_viewXY.m_axisLayout, rbemg.m_viewXY.m_listXAxes.IndexOf(this), widestSegment.rbgqo, widestSegment.rbgqp, rbemg.rbjbe, (int)widestSegment.rbkzt.Width);
+                    MeasureAxisSize(m_Chart.m_viewXY.m_axisLayout, m_Chart.m_viewXY.m_listXAxes.IndexOf(this), widestSegment.rbgqo, widestSegment.rbgqp, m_Chart.rbjbe, (int)widestSegment.rbkzt.Width);
                 }
                 foreach (global::tawdw segment2 in m_segments.rbkze)
                 {
@@ -3195,7 +3195,7 @@ namespace ElvaRo.WPF.Charting.Axes
                     {
                         m_fCachedAxisSize = -1f;
                         rbqbs = -1f;
-                        MeasureAxisSize(rbemg.m_viewXY.m_axisLayout, rbemg.m_viewXY.m_listXAxes.IndexOf(this), segment2.rbgqo, segment2.rbgqp, rbemg.rbjbe, (int)segment2.rbkzt.Width);
+                        MeasureAxisSize(m_Chart.m_viewXY.m_axisLayout, m_Chart.m_viewXY.m_listXAxes.IndexOf(this), segment2.rbgqo, segment2.rbgqp, m_Chart.rbjbe, (int)segment2.rbkzt.Width);
                         if (!m_bCustomTicksEnabled)
                         {
                             rbqar = -1;
@@ -3232,14 +3232,14 @@ namespace ElvaRo.WPF.Charting.Axes
                 rbqbs = -1f;
                 string numberFormat = rbqby;
                 string timeFormat = rbqbz;
-                MeasureAxisSize(rbemg.m_viewXY.m_axisLayout, rbemg.m_viewXY.m_listXAxes.IndexOf(this), m_dMinimum, m_dMaximum, rbemg.rbjbe, (int)singleSegment.rbkzt.Width);
+                MeasureAxisSize(m_Chart.m_viewXY.m_axisLayout, m_Chart.m_viewXY.m_listXAxes.IndexOf(this), m_dMinimum, m_dMaximum, m_Chart.rbjbe, (int)singleSegment.rbkzt.Width);
                 rbqby = numberFormat;
                 rbqbz = timeFormat;
                 m_segments.rbkze.Add(singleSegment);
             }
             if (scaleBreaks != null)
             {
-                ExtensionsClass.DisposeAllAndClear<ScaleBreak>(scaleBreaks);
+                global::ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeAllAndClear<ScaleBreak>(scaleBreaks);
             }
         }
 
@@ -3378,7 +3378,7 @@ namespace ElvaRo.WPF.Charting.Axes
                         rightGap = maximumGap;
                     }
                 }
-                if (scaleBreaks[i].rbqoz(minimum, maximum) && !clippedAtMinimum && !clippedAtMaximum)
+                if (scaleBreaks[i].__Fit(minimum, maximum) && !clippedAtMinimum && !clippedAtMaximum)
                 {
                     gapsWidth += (float)scaleBreaks[i].m_dGap;
                 }
@@ -3703,9 +3703,9 @@ namespace ElvaRo.WPF.Charting.Axes
                 List<ScaleBreak> scaleBreaks;
                 double valueRange, totalGap;
                 CreateSegments(m_dMinimum, m_dMaximum, out scaleBreaks, out valueRange, out totalGap);
-                ExtensionsClass.DisposeAllAndClear<ScaleBreak>(scaleBreaks);
+                global::ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeAllAndClear<ScaleBreak>(scaleBreaks);
                 // rbqln is the value change for one pixel of plot width, with the gaps excluded.
-                rbqln = view.rblyd(this, 100, 100, (int)(rbemg.rbkeb - gapsWidth), valueRange) / 100.0;
+                rbqln = view.rblyd(this, 100, 100, (int)(m_Chart.rbkeb - gapsWidth), valueRange) / 100.0;
                 offset = rbqln * delta;
                 bool minimumHandled = false;
                 if (minimumBreak != null)
@@ -3840,7 +3840,7 @@ namespace ElvaRo.WPF.Charting.Axes
             }
             else
             {
-                rbqln = view.rblyd(this, 100, 100, rbemg.rbixd - 1 - rbemg.rbjex - rbemg.rbjez, -1.0) / 100.0;
+                rbqln = view.rblyd(this, 100, 100, m_Chart.rbixd - 1 - m_Chart.rbjex - m_Chart.rbjez, -1.0) / 100.0;
                 offset = rbqln * delta;
             }
             if (minimumBreak == null && maximumBreak == null)
@@ -3925,8 +3925,8 @@ namespace ElvaRo.WPF.Charting.Axes
 
         internal double CoordToValueAcrossBreaksForward(int coord)
         {
-            int graphLeft = rbemg.rbixo + 1;
-            int graphRight = rbemg.rbixd - rbemg.rbixp - 1;
+            int graphLeft = m_Chart.rbixo + 1;
+            int graphRight = m_Chart.rbixd - m_Chart.rbixp - 1;
             int breakIndex = -1;
             if (graphLeft <= coord && coord <= graphRight)
             {
@@ -4074,8 +4074,8 @@ namespace ElvaRo.WPF.Charting.Axes
         /// </summary>
         internal double CoordToValueAcrossBreaksReversed(int coord)
         {
-            int graphLeft = rbemg.rbixo + 1;
-            int graphRight = rbemg.rbixd - rbemg.rbixp - 1;
+            int graphLeft = m_Chart.rbixo + 1;
+            int graphRight = m_Chart.rbixd - m_Chart.rbixp - 1;
             double pixelsPerValue = m_segments.rbkzg.rbkzp;
             int breakIndex = -1;
             if (graphLeft <= coord && coord <= graphRight)
@@ -4259,7 +4259,7 @@ namespace ElvaRo.WPF.Charting.Axes
                         {
                             if (rbqba[j].AxisValue == values[i])
                             {
-                                m_listLabelWidths.Add(rbemg.rbjbe.Invoke(rbqba[j].m_strText, rbqch).Width);
+                                m_listLabelWidths.Add(m_Chart.rbjbe.Invoke(rbqba[j].m_strText, rbqch).Width);
                                 break;
                             }
                         }
@@ -4270,7 +4270,7 @@ namespace ElvaRo.WPF.Charting.Axes
                 {
                     bool simpleFormat;
                     string label = rbqdp(values[k], formatInfo.rbkzn, formatInfo.rbkzm, out simpleFormat);
-                    m_listLabelWidths.Add(rbemg.rbjbe.Invoke(label, rbqch).Width);
+                    m_listLabelWidths.Add(m_Chart.rbjbe.Invoke(label, rbqch).Width);
                 }
             }
         }

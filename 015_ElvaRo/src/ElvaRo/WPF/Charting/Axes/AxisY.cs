@@ -489,7 +489,7 @@ namespace ElvaRo.WPF.Charting.Axes
 			// Any change notification drops the cached tick formats before the base class handles
 			// it, so the next measure rebuilds the ticks.
 			ClearTickFormatCache();
-			base.angla(source, newValue, changeFlags, info);
+			base.OnPropertyChanged(source, newValue, changeFlags, info);
 		}
 
 		#endregion
@@ -574,7 +574,7 @@ namespace ElvaRo.WPF.Charting.Axes
 			// Get div value and div count
 			double divValue = GetDivisionValue(labelsBreadth, out DivCount, measureTextRect);
 			// Calculate div values
-			return aneze(divValue, m_dMinimum, m_dMaximum, out divFormat);
+			return CalculateTicksFromMinStep(divValue, m_dMinimum, m_dMaximum, out divFormat);
 		} // GetAutoDivisionValues
 
 		/// <summary>
@@ -753,7 +753,7 @@ namespace ElvaRo.WPF.Charting.Axes
 			{
 				string strLabelsNumber = "";
 				double valueLabelsNumber = 0;
-				anezf((m_dMaximum - m_dMinimum) / m_iGridDivCount,
+				CalculateAutolabelsFormat((m_dMaximum - m_dMinimum) / m_iGridDivCount,
 					ref strLabelsNumber, ref valueLabelsNumber, double.NaN);
 				global::ElvaRo.RenderingDefinitions.RectangleRD rectMax =
 					measureTextRect(m_dMaximum.ToString(m_strLabelsNumberFormat), m_labelsFont);
@@ -933,9 +933,9 @@ namespace ElvaRo.WPF.Charting.Axes
 
 			double k = 0;
 			// When DIP coordinates are requested, pixel results are divided by
-			// DpiHelper.DpiXFactor. The reverse conversion in CoordsToValuesInternal multiplies by
+			// global::ElvaRo.WPF.BindableCharting.DpiHelper.DpiXFactor. The reverse conversion in CoordsToValuesInternal multiplies by
 			// amtbt.amxbv instead.
-			float useDpi = useDIP ? DpiHelper.DpiXFactor : 1;
+			float useDpi = useDIP ? global::ElvaRo.WPF.BindableCharting.DpiHelper.DpiXFactor : 1;
 			if (m_scaleType == global::ElvaRo.WPF.Charting.ScaleType.Linear)
 			{
 				if ((m_dMaximum - m_dMinimum) != 0)
@@ -1588,7 +1588,7 @@ namespace ElvaRo.WPF.Charting.Axes
 
 						double fitScaleRate = (segmentHeight - 2 * marginPixels) / segmentHeight;
 
-						m_ownerView.anapb(fitPoint, fitScaleRate, false, true, true, false);
+						m_ownerView.rjsid(fitPoint, fitScaleRate, false, true, true, false);
 
 						m_ownerView.angme();
 					}
@@ -2442,7 +2442,7 @@ namespace ElvaRo.WPF.Charting.Axes
 
 					#region
 
-					SizeFloat labelSize = AxisBase.anezs(str, fontIncludingAppliedStyle, m_dLabelsAngle, measureTextRect);
+					SizeFloat labelSize = AxisBase.CalculateSizeOfString(str, fontIncludingAppliedStyle, m_dLabelsAngle, measureTextRect);
 
 					#endregion
 
@@ -2485,7 +2485,7 @@ namespace ElvaRo.WPF.Charting.Axes
 
 						ticksWidth = System.Math.Max(
 							ticksWidth,
-							AxisBase.anezs(strTmp, fontIncludingAppliedStyle, m_dLabelsAngle, measureTextRect).Width);
+							AxisBase.CalculateSizeOfString(strTmp, fontIncludingAppliedStyle, m_dLabelsAngle, measureTextRect).Width);
 					}
 
 					// Maximum endpoint label 
@@ -2515,7 +2515,7 @@ namespace ElvaRo.WPF.Charting.Axes
 
 						ticksWidth = System.Math.Max(
 							ticksWidth,
-							AxisBase.anezs(strTmp, fontIncludingAppliedStyle, m_dLabelsAngle, measureTextRect).Width);
+							AxisBase.CalculateSizeOfString(strTmp, fontIncludingAppliedStyle, m_dLabelsAngle, measureTextRect).Width);
 					}
 				}
 
@@ -2636,7 +2636,7 @@ namespace ElvaRo.WPF.Charting.Axes
 				}
 				else
 				{
-					result = aneza(m_dMinimum, m_dMaximum, labelsBreadth);
+					result = CalculateMajorTicks(m_dMinimum, m_dMaximum, labelsBreadth);
 					if (m_bAutoFormatLabels)
 					{
 						// With n ticks there are n - 1 steps, and at least two ticks are assumed.
@@ -2651,7 +2651,7 @@ namespace ElvaRo.WPF.Charting.Axes
 							divCount = 2;
 						}
 						double valueLabelsNumber = 0;
-						anezf(
+						CalculateAutolabelsFormat(
 							(m_dMaximum - m_dMinimum) / (divCount - 1),
 										 ref strCSharpFormat, ref valueLabelsNumber, double.NaN);
 						if (m_valueType == global::ElvaRo.WPF.Charting.AxisValueType.Time

@@ -329,8 +329,8 @@ namespace ElvaRo.WPF.Charting.ChartManager
                         ElvaRo.WPF.Charting.Axes.AxisY axis = vOther.m_listYAxes[i];
                         if (axis.m_bAllowSeriesDragDrop)
                         {
-                            if (axis.rbqme(mousePoint2.X, mousePoint2.Y) ||
-                                axis.rbrnl(mousePoint2.X, mousePoint2.Y))
+                            if (axis.ConvertIntPairToPx(mousePoint2.X, mousePoint2.Y) ||
+                                axis.ConvertIntPairToPx(mousePoint2.X, mousePoint2.Y))
                             {
                                 // SupportedSeriesType is evaluated only for a different chart, and
                                 // it is not a pure test. When it returns true it has already moved
@@ -387,8 +387,8 @@ namespace ElvaRo.WPF.Charting.ChartManager
                         ElvaRo.WPF.Charting.Axes.AxisX axis = vOther.m_listXAxes[i];
                         if (axis.m_bAllowSeriesDragDrop)
                         {
-                            if (axis.rbqme(mousePoint2.X, mousePoint2.Y) ||
-                                axis.rbrnl(mousePoint2.X, mousePoint2.Y))
+                            if (axis.ConvertIntPairToPx(mousePoint2.X, mousePoint2.Y) ||
+                                axis.ConvertIntPairToPx(mousePoint2.X, mousePoint2.Y))
                             {
                                 if (otherChart != _chart && SupportedSeriesType(_seriesUnderMouse, v, vOther, AxisBinding.XAxis))
                                 {
@@ -622,7 +622,7 @@ namespace ElvaRo.WPF.Charting.ChartManager
                     viewTarget.m_listIntensityMeshSeries.Add(shHiLoS);
                     viewSource.m_listIntensityMeshSeries.Remove(shHiLoS);
 
-                    shHiLoS.rbobv();
+                    shHiLoS.Construct();
 
                     return true;
                 }
@@ -638,7 +638,7 @@ namespace ElvaRo.WPF.Charting.ChartManager
         internal void OnSeriesDrop(LightningChart _chart, ElvaRo.WPF.Charting.Views.ViewBase _view, ElvaRo.WPF.Charting.SeriesXY.SeriesBaseXY _seriesUnderMouse)
         {
             if (m_seriesDragFinished != null)
-                m_seriesDragFinished(_seriesUnderMouse, _chart, _seriesUnderMouse.rbemg, _seriesUnderMouse.rbkqf);
+                m_seriesDragFinished(_seriesUnderMouse, _chart, _seriesUnderMouse.m_Chart, _seriesUnderMouse.rbkqf);
         }
         #endregion
 
@@ -684,8 +684,8 @@ namespace ElvaRo.WPF.Charting.ChartManager
                         {
                             if (axis.m_bAllowSeriesDragDrop)
                             {
-                                if (axis.rbqme(pointOther.X, pointOther.Y) ||
-                                    axis.rbrnl(pointOther.X, pointOther.Y))
+                                if (axis.ConvertIntPairToPx(pointOther.X, pointOther.Y) ||
+                                    axis.ConvertIntPairToPx(pointOther.X, pointOther.Y))
                                 {
                                     // Over a Y axis, an X-bound Band gets the No cursor; every
                                     // other series gets DragDrop.
@@ -717,8 +717,8 @@ namespace ElvaRo.WPF.Charting.ChartManager
                         {
                             if (axis.m_bAllowSeriesDragDrop)
                             {
-                                if (axis.rbqme(pointOther.X, pointOther.Y) ||
-                                    axis.rbrnl(pointOther.X, pointOther.Y))
+                                if (axis.ConvertIntPairToPx(pointOther.X, pointOther.Y) ||
+                                    axis.ConvertIntPairToPx(pointOther.X, pointOther.Y))
                                 {
                                     // Over an X axis, an X-bound Band gets Hand and a Y-bound Band
                                     // gets No.

@@ -91,8 +91,8 @@ namespace ElvaRo.WPF.Charting.CustomControls
                 // so the outline returns along the other side and closes. Example: categoryX 3,
                 // point X 3.4 gives 2.6. The Y values keep their order, so the profile must run
                 // along Y with X as the half width.
-                buffer2[index + buffer1.Length].m_X = 2 * categoryX - buffer1[buffer1.Length - index - 1].m_X;
-                buffer2[index + buffer1.Length].m_Y = buffer1[buffer1.Length - index - 1].m_Y;
+                buffer2[index + buffer1.Length].X = 2 * categoryX - buffer1[buffer1.Length - index - 1].X;
+                buffer2[index + buffer1.Length].Y = buffer1[buffer1.Length - index - 1].Y;
             }
             m_violinSeries.Points = buffer2;
 

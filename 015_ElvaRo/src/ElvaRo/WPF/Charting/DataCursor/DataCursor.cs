@@ -191,7 +191,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
 			List<string> values //zero to n result values
 			)
 		{
-			m_results.rbpmz(node, name, unit, values);
+			m_results.SetResult(node, name, unit, values);
 		}
 		#endregion
 
@@ -274,9 +274,9 @@ namespace ElvaRo.WPF.Charting.DataCursor
         /// </summary>
         internal virtual void UpdateTracking(ElvaRo.RenderingEngine.IRenderingEngine engine, ElvaRo.RenderingDefinitions.PointFloat point)
 		{
-			if (null == rbemg)
+			if (null == m_Chart)
 				return;
-			ElvaRo.RenderingDefinitions.RectangleRD ChartRect = new ElvaRo.RenderingDefinitions.RectangleRD((float)rbemg.rbjex, (float)rbemg.rbjey, rbemg.rbkeb, rbemg.rbkec);
+			ElvaRo.RenderingDefinitions.RectangleRD ChartRect = new ElvaRo.RenderingDefinitions.RectangleRD((float)m_Chart.rbjex, (float)m_Chart.rbjey, m_Chart.rbkeb, m_Chart.rbkec);
 			m_results.rbfkr();
 			if (!ChartRect.rbgwp(point))
 			{
@@ -302,8 +302,8 @@ namespace ElvaRo.WPF.Charting.DataCursor
 		{
 			// Inclusive right and bottom bounds of the chart area, used for every corner and pixel
 			// test below.
-			var iCornerOffsetX = rbemg.rbixd - rbemg.rbjez + 1;
-			var iCornerOffsetY = rbemg.rbixc - rbemg.rbjfa + 1;
+			var iCornerOffsetX = m_Chart.rbixd - m_Chart.rbjez + 1;
+			var iCornerOffsetY = m_Chart.rbixc - m_Chart.rbjfa + 1;
 			var dMargin = 4;
 
 			// make sure the frame isn't rotated too much, but search also for a non-rotated view.
@@ -351,8 +351,8 @@ namespace ElvaRo.WPF.Charting.DataCursor
 				var insideCount = 0;
 				for (var cornerIndex = 0; cornerIndex < corners.Length; cornerIndex++)
 				{
-					if ((rbemg.rbjex - 1 <= corners[cornerIndex].X) && (corners[cornerIndex].X <= iCornerOffsetX) &&
-					    (rbemg.rbjey - 1 <= corners[cornerIndex].Y) && (corners[cornerIndex].Y <= iCornerOffsetY))
+					if ((m_Chart.rbjex - 1 <= corners[cornerIndex].X) && (corners[cornerIndex].X <= iCornerOffsetX) &&
+					    (m_Chart.rbjey - 1 <= corners[cornerIndex].Y) && (corners[cornerIndex].Y <= iCornerOffsetY))
 					{
 						insideCount++;
 					}
@@ -410,7 +410,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
 					for (int y = top; y <= bottom; y++)
 					{
 						var realPoint = Axes.AxisRoundBase.rbqfm(p0, new ElvaRo.RenderingDefinitions.PointFloat(x, y), angle);
-						if (realPoint.X >= rbemg.rbjex && realPoint.X <= iCornerOffsetX && realPoint.Y >= rbemg.rbjey && realPoint.Y <= iCornerOffsetY)
+						if (realPoint.X >= m_Chart.rbjex && realPoint.X <= iCornerOffsetX && realPoint.Y >= m_Chart.rbjey && realPoint.Y <= iCornerOffsetY)
 							visibleCount++;
 					}
 				if (visibleCount > min)
@@ -506,8 +506,8 @@ namespace ElvaRo.WPF.Charting.DataCursor
 				backgroundUnadjustedPosition.X -= backgroundUnadjustedPosition.Width / 2;
 				backgroundUnadjustedPosition.Y += backgroundUnadjustedPosition.Height / 2;
 				backgroundUnadjustedPosition.Location += resultPos;
-				if (engine is tawag) rbemg.rbkbs(backgroundUnadjustedPosition, loc0, m_results.m_backGround, false, ElvaRo.RenderingDefinitions.RectangleRD.Empty, combinedAngle, m_results.m_border.m_style, brdThick, m_results.m_border.m_color1, m_results.m_border.m_color2);
-				else rbemg.rbjvw(backgroundUnadjustedPosition, loc0, m_results.m_backGround, false, ElvaRo.RenderingDefinitions.RectangleRD.Empty, combinedAngle, m_results.m_border.m_style, brdThick, m_results.m_border.m_color1, m_results.m_border.m_color2, false);
+				if (engine is tawag) m_Chart.rbkbs(backgroundUnadjustedPosition, loc0, m_results.m_backGround, false, ElvaRo.RenderingDefinitions.RectangleRD.Empty, combinedAngle, m_results.m_border.m_style, brdThick, m_results.m_border.m_color1, m_results.m_border.m_color2);
+				else m_Chart.rbjvw(backgroundUnadjustedPosition, loc0, m_results.m_backGround, false, ElvaRo.RenderingDefinitions.RectangleRD.Empty, combinedAngle, m_results.m_border.m_style, brdThick, m_results.m_border.m_color1, m_results.m_border.m_color2, false);
 
                 // Text starts at the anchored corner plus padding. For example, anchor (0,1) with
                 // height 60 and top padding 5 gives start = loc.Location + (0, 5).
@@ -577,7 +577,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
                                         combinedAngle,
 										ref rcBB))
                                     {
-                                        engine.rbhmt(dd);
+                                        engine.DrawRotatedString(dd);
                                     }
 								}
 								start.Y += singleHeight;
@@ -623,14 +623,14 @@ namespace ElvaRo.WPF.Charting.DataCursor
 					// afterwards so the next row starts below the title's measured height.
 					var textData = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(this, null, column.rbhgm, pos, m_results.rbpms, columnFontColor, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, combinedAngle, ref colLoc);
 					textData.rbgxg = ElvaRo.RenderingDefinitions.RectangleRD.Empty;
-					engine.rbhmt(textData);
+					engine.DrawRotatedString(textData);
 					colLoc.Height = titleHeight;
 					float titleBottom = colLoc.Bottom;
 					start.Y += colLoc.Height;
 					// Rows, the value separator line and the bottom separator are drawn only when
 					// the column is not excluded by rbpnc. Otherwise only the indicator height is
 					// skipped.
-					if (!m_results.rbpnc(columnIndex))
+					if (!m_results.IsSameAsNext(columnIndex))
 					{
 						float localOffset = columnX;
 						float maxVal = column.rbpnh;
@@ -644,7 +644,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
 							Axes.AxisRoundBase.rbqfm(offset, ref pos, combinedAngleRad);
 							pos += resultPos;
 							textData = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(this, null, record.rbope, pos, m_results.rbpmt, columnFontColor, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, combinedAngle, ref size);
-							engine.rbhmt(textData);
+							engine.DrawRotatedString(textData);
 							// Values start after the widest label in the column plus
 							// ResultTable.ValueOffset and 4 px, so values line up across rows.
 							start.X += maxVal;
@@ -656,7 +656,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
 								Axes.AxisRoundBase.rbqfm(offset, ref pos, combinedAngleRad);
 								pos += resultPos;
 								textData = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(this, null, record.Values[valueIndex], pos, m_results.rbpmt, columnFontColor, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, combinedAngle, ref size);
-								engine.rbhmt(textData);
+								engine.DrawRotatedString(textData);
 							}
 							start.Y += record.rbpnd;
 							start.X = localOffset;

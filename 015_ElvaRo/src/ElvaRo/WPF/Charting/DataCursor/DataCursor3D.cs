@@ -383,7 +383,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
 		internal void rbpju(IRenderingEngine engine, bool useObjectsColor)
 		{
 			// Set margins.
-			engine.rbrii(this.m_view.m_iMarginLeft, this.m_view.m_iMarginTop, this.m_view.m_iMarginRight, this.m_view.m_iMarginBottom);
+			engine.SetMargins(this.m_view.m_iMarginLeft, this.m_view.m_iMarginTop, this.m_view.m_iMarginRight, this.m_view.m_iMarginBottom);
 
 			engine.rbhnr(tavuz.rbglh, tavvj.rbgqx);
 			engine.rbhnr(tavuz.rbglk, true);
@@ -409,7 +409,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
 				RDLight3DList lights = LightningChart.rbjqd(this.m_view);
 				engine.rbrbr(lights, this.m_view.m_camera.rbmlk);
 			}
-			this.rbemg.rbjqi(!useObjectsColor);
+			this.m_Chart.rbjqi(!useObjectsColor);
 
 			engine.rbhnr(tavuz.rbglw, useObjectsColor);
 			engine.rbhnr(tavuz.rbehs, ColorRD.Black.Color);
@@ -474,15 +474,15 @@ namespace ElvaRo.WPF.Charting.DataCursor
 			// The list is reused for all three rows, so it is cleared before each new value.
 			List<string> values = new List<string>();
 			values.Add(this.rbpjl.rblcl);
-			this.rbpjh(dataCursorContainer, name, "XAxisValue", values);
+			this.AddResult(dataCursorContainer, name, "XAxisValue", values);
 
 			values.Clear();
 			values.Add(this.rbpjl.rblcm);
-			this.rbpjh(dataCursorContainer, name, "YAxisValue", values);
+			this.AddResult(dataCursorContainer, name, "YAxisValue", values);
 
 			values.Clear();
 			values.Add(this.rbpjl.rblda);
-			this.rbpjh(dataCursorContainer, name, "ZAxisValue", values);
+			this.AddResult(dataCursorContainer, name, "ZAxisValue", values);
 		}
 
 		internal void rbpjx(int value1, int value2, int value3)
@@ -514,13 +514,13 @@ namespace ElvaRo.WPF.Charting.DataCursor
 				engine.CurrentEffectSetValue("VolumeMinX", (float)(-m_view.m_dimensions.m_dWidth / 2));
 				engine.CurrentEffectSetValue("VolumeMinZ", (float)(-m_view.m_dimensions.m_dHeight / 2));
 				engine.CurrentEffectSetValue("VolumeMinY", (float)(-m_view.m_dimensions.m_dDepth / 2));
-				engine.CurrentEffectSetValue("useFaceColors", rbemg.rbjdq ? 0x01 : 0x00);
-				engine.CurrentEffectSetValue("viewportDim", new SharpDX.Vector2((1f / rbemg.rbixd), (1f / rbemg.rbixc)));
+				engine.CurrentEffectSetValue("useFaceColors", m_Chart.rbjdq ? 0x01 : 0x00);
+				engine.CurrentEffectSetValue("viewportDim", new SharpDX.Vector2((1f / m_Chart.rbixd), (1f / m_Chart.rbixc)));
 
 				engine.CurrentEffectSetValue("epsilon", new SharpDX.Mathematics.Interop.RawColor4(0f, 0f, 0f, 0f));
 
 				engine.CurrentEffectCommitChanges();
-				this.rbemg.rbjqh(this.m_view);
+				this.m_Chart.rbjqh(this.m_view);
 			}
 		}
 
@@ -572,9 +572,9 @@ namespace ElvaRo.WPF.Charting.DataCursor
 			}
 			if (null == m_view)
 			{
-				m_view = rbemg.View3D;
+				m_view = m_Chart.View3D;
 			}
-			SharpDX.Ray ray = m_view.rbmyd(new SharpDX.Vector2(point.X, point.Y));
+			SharpDX.Ray ray = m_view.CreatePickRay(new SharpDX.Vector2(point.X, point.Y));
 
 			var args = new UserInteractiveDeviceEventArgs(
 				 UserInteractiveDeviceButton.None, UserInteractiveDeviceButtonState.Pressed,
@@ -646,7 +646,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
 				AxisZ3D axisZ;
 
 				this.GetAxes(trackable as ChartNode, out axisX, out axisY, out axisZ);
-				SharpDX.Vector3 position = this.m_view.rbmtz(axisX, axisY, axisZ, v);
+				SharpDX.Vector3 position = this.m_view.Point3DToCoordW(axisX, axisY, axisZ, v);
 				// A new winner replaces the current one outright only when it is the first hit or
 				// more than 10 units closer than the current minimum. Example: with a current
 				// minimum of 25 and a new distance of 12, the gap is 13, so the new hit takes
@@ -885,54 +885,54 @@ namespace ElvaRo.WPF.Charting.DataCursor
 			{
 				case AxisXLocation3D.BottomFront:
 					{
-						SharpDX.Vector3 position = this.m_view.rbmtz(axisX, axisY, axisZ, cursorValue.X, min, min2);
-						this.rbpjl.rblcv[0] = tawak.rbhtv(this.m_view.rbido(position, this.m_projectionDepth));
+						SharpDX.Vector3 position = this.m_view.Point3DToCoordW(axisX, axisY, axisZ, cursorValue.X, min, min2);
+						this.rbpjl.rblcv[0] = tawak.rbhtv(this.m_view.MoveTowardsCamera(position, this.m_projectionDepth));
 
 						float indicatorMovement = (float)(m_bLabelIndicatorInside ? m_dAxisIndicatorLength : -m_dAxisIndicatorLength);
 						position.X += (float)(m_dAxisIndicatorWidth / 2.0);
 						position.Z += indicatorMovement;
-						this.rbpjl.rblcv[1] = tawak.rbhtv(this.m_view.rbido(position, this.m_projectionDepth));
+						this.rbpjl.rblcv[1] = tawak.rbhtv(this.m_view.MoveTowardsCamera(position, this.m_projectionDepth));
 						position.X -= (float)m_dAxisIndicatorWidth;
-						this.rbpjl.rblcv[2] = tawak.rbhtv(this.m_view.rbido(position, this.m_projectionDepth));
+						this.rbpjl.rblcv[2] = tawak.rbhtv(this.m_view.MoveTowardsCamera(position, this.m_projectionDepth));
 					}
 					break;
 				case AxisXLocation3D.TopFront:
 					{
-						SharpDX.Vector3 position = this.m_view.rbmtz(axisX, axisY, axisZ, cursorValue.X, max, min2);
-						this.rbpjl.rblcv[0] = tawak.rbhtv(this.m_view.rbido(position, this.m_projectionDepth));
+						SharpDX.Vector3 position = this.m_view.Point3DToCoordW(axisX, axisY, axisZ, cursorValue.X, max, min2);
+						this.rbpjl.rblcv[0] = tawak.rbhtv(this.m_view.MoveTowardsCamera(position, this.m_projectionDepth));
 
 						float indicatorMovement = (float)(m_bLabelIndicatorInside ? m_dAxisIndicatorLength : -m_dAxisIndicatorLength);
 						position.X += (float)(m_dAxisIndicatorWidth / 2.0);
 						position.Z += indicatorMovement;
-						this.rbpjl.rblcv[1] = tawak.rbhtv(this.m_view.rbido(position, this.m_projectionDepth));
+						this.rbpjl.rblcv[1] = tawak.rbhtv(this.m_view.MoveTowardsCamera(position, this.m_projectionDepth));
 						position.X -= (float)m_dAxisIndicatorWidth;
-						this.rbpjl.rblcv[2] = tawak.rbhtv(this.m_view.rbido(position, this.m_projectionDepth));
+						this.rbpjl.rblcv[2] = tawak.rbhtv(this.m_view.MoveTowardsCamera(position, this.m_projectionDepth));
 					}
 					break;
 				case AxisXLocation3D.BottomBack:
 					{
-						SharpDX.Vector3 position = this.m_view.rbmtz(axisX, axisY, axisZ, cursorValue.X, min, max2);
-						this.rbpjl.rblcv[0] = tawak.rbhtv(this.m_view.rbido(position, this.m_projectionDepth));
+						SharpDX.Vector3 position = this.m_view.Point3DToCoordW(axisX, axisY, axisZ, cursorValue.X, min, max2);
+						this.rbpjl.rblcv[0] = tawak.rbhtv(this.m_view.MoveTowardsCamera(position, this.m_projectionDepth));
 
 						float indicatorMovement = (float)(m_bLabelIndicatorInside ? -m_dAxisIndicatorLength : m_dAxisIndicatorLength);
 						position.X += (float)(m_dAxisIndicatorWidth / 2.0);
 						position.Z += indicatorMovement;
-						this.rbpjl.rblcv[1] = tawak.rbhtv(this.m_view.rbido(position, this.m_projectionDepth));
+						this.rbpjl.rblcv[1] = tawak.rbhtv(this.m_view.MoveTowardsCamera(position, this.m_projectionDepth));
 						position.X -= (float)m_dAxisIndicatorWidth;
-						this.rbpjl.rblcv[2] = tawak.rbhtv(this.m_view.rbido(position, this.m_projectionDepth));
+						this.rbpjl.rblcv[2] = tawak.rbhtv(this.m_view.MoveTowardsCamera(position, this.m_projectionDepth));
 					}
 					break;
 				case AxisXLocation3D.TopBack:
 					{
-						SharpDX.Vector3 position = this.m_view.rbmtz(axisX, axisY, axisZ, cursorValue.X, max, max2);
-						this.rbpjl.rblcv[0] = tawak.rbhtv(this.m_view.rbido(position, this.m_projectionDepth));
+						SharpDX.Vector3 position = this.m_view.Point3DToCoordW(axisX, axisY, axisZ, cursorValue.X, max, max2);
+						this.rbpjl.rblcv[0] = tawak.rbhtv(this.m_view.MoveTowardsCamera(position, this.m_projectionDepth));
 
 						float indicatorMovement = (float)(m_bLabelIndicatorInside ? -m_dAxisIndicatorLength : m_dAxisIndicatorLength);
 						position.X += (float)(m_dAxisIndicatorWidth / 2.0);
 						position.Z += indicatorMovement;
-						this.rbpjl.rblcv[1] = tawak.rbhtv(this.m_view.rbido(position, this.m_projectionDepth));
+						this.rbpjl.rblcv[1] = tawak.rbhtv(this.m_view.MoveTowardsCamera(position, this.m_projectionDepth));
 						position.X -= (float)m_dAxisIndicatorWidth;
-						this.rbpjl.rblcv[2] = tawak.rbhtv(this.m_view.rbido(position, this.m_projectionDepth));
+						this.rbpjl.rblcv[2] = tawak.rbhtv(this.m_view.MoveTowardsCamera(position, this.m_projectionDepth));
 					}
 					break;
 			}
@@ -965,13 +965,13 @@ namespace ElvaRo.WPF.Charting.DataCursor
 				default:
 				case AxisYLocation3D.FrontLeft:
 					{
-						SharpDX.Vector3 position = this.m_view.rbmtz(axisX, axisY, axisZ, min, cursorValue.Y, min2);
-						this.rbpjl.rblcw[0] = tawak.rbhtv(this.m_view.rbido(position, this.m_projectionDepth));
+						SharpDX.Vector3 position = this.m_view.Point3DToCoordW(axisX, axisY, axisZ, min, cursorValue.Y, min2);
+						this.rbpjl.rblcw[0] = tawak.rbhtv(this.m_view.MoveTowardsCamera(position, this.m_projectionDepth));
 
 						float indicatorMovement = (float)(m_bLabelIndicatorInside ? m_dAxisIndicatorLength : -m_dAxisIndicatorLength);
 						position.Y += (float)(m_dAxisIndicatorWidth / 2.0);
 						position.Z += indicatorMovement;
-						this.rbpjl.rblcw[1] = tawak.rbhtv(this.m_view.rbido(position, this.m_projectionDepth));
+						this.rbpjl.rblcw[1] = tawak.rbhtv(this.m_view.MoveTowardsCamera(position, this.m_projectionDepth));
 						this.rbpjl.rblcw[2].X = this.rbpjl.rblcw[0].X;
 						this.rbpjl.rblcw[2].Y = this.rbpjl.rblcw[0].Y - (float)(m_dAxisIndicatorWidth / 2.0);
 						this.rbpjl.rblcw[2].Z = this.rbpjl.rblcw[1].Z;
@@ -979,13 +979,13 @@ namespace ElvaRo.WPF.Charting.DataCursor
 					break;
 				case AxisYLocation3D.FrontRight:
 					{
-						SharpDX.Vector3 position = this.m_view.rbmtz(axisX, axisY, axisZ, max, cursorValue.Y, min2);
-						this.rbpjl.rblcw[0] = tawak.rbhtv(this.m_view.rbido(position, this.m_projectionDepth));
+						SharpDX.Vector3 position = this.m_view.Point3DToCoordW(axisX, axisY, axisZ, max, cursorValue.Y, min2);
+						this.rbpjl.rblcw[0] = tawak.rbhtv(this.m_view.MoveTowardsCamera(position, this.m_projectionDepth));
 
 						float indicatorMovement = (float)(m_bLabelIndicatorInside ? m_dAxisIndicatorLength : -m_dAxisIndicatorLength);
 						position.Y += (float)(m_dAxisIndicatorWidth / 2.0);
 						position.Z += indicatorMovement;
-						this.rbpjl.rblcw[1] = tawak.rbhtv(this.m_view.rbido(position, this.m_projectionDepth));
+						this.rbpjl.rblcw[1] = tawak.rbhtv(this.m_view.MoveTowardsCamera(position, this.m_projectionDepth));
 						this.rbpjl.rblcw[2].X = this.rbpjl.rblcw[0].X;
 						this.rbpjl.rblcw[2].Y = this.rbpjl.rblcw[0].Y - (float)(m_dAxisIndicatorWidth / 2.0);
 						this.rbpjl.rblcw[2].Z = this.rbpjl.rblcw[1].Z;
@@ -993,13 +993,13 @@ namespace ElvaRo.WPF.Charting.DataCursor
 					break;
 				case AxisYLocation3D.BackLeft:
 					{
-						SharpDX.Vector3 position = this.m_view.rbmtz(axisX, axisY, axisZ, min, cursorValue.Y, max2);
-						this.rbpjl.rblcw[0] = tawak.rbhtv(this.m_view.rbido(position, this.m_projectionDepth));
+						SharpDX.Vector3 position = this.m_view.Point3DToCoordW(axisX, axisY, axisZ, min, cursorValue.Y, max2);
+						this.rbpjl.rblcw[0] = tawak.rbhtv(this.m_view.MoveTowardsCamera(position, this.m_projectionDepth));
 
 						float indicatorMovement = (float)(m_bLabelIndicatorInside ? -m_dAxisIndicatorLength : m_dAxisIndicatorLength);
 						position.Y += (float)(m_dAxisIndicatorWidth / 2.0);
 						position.Z += indicatorMovement;
-						this.rbpjl.rblcw[1] = tawak.rbhtv(this.m_view.rbido(position, this.m_projectionDepth));
+						this.rbpjl.rblcw[1] = tawak.rbhtv(this.m_view.MoveTowardsCamera(position, this.m_projectionDepth));
 						this.rbpjl.rblcw[2].X = this.rbpjl.rblcw[0].X;
 						this.rbpjl.rblcw[2].Y = this.rbpjl.rblcw[0].Y - (float)(m_dAxisIndicatorWidth / 2.0);
 						this.rbpjl.rblcw[2].Z = this.rbpjl.rblcw[1].Z;
@@ -1007,13 +1007,13 @@ namespace ElvaRo.WPF.Charting.DataCursor
 					break;
 				case AxisYLocation3D.BackRight:
 					{
-						SharpDX.Vector3 position = this.m_view.rbmtz(axisX, axisY, axisZ, max, cursorValue.Y, max2);
-						this.rbpjl.rblcw[0] = tawak.rbhtv(this.m_view.rbido(position, this.m_projectionDepth));
+						SharpDX.Vector3 position = this.m_view.Point3DToCoordW(axisX, axisY, axisZ, max, cursorValue.Y, max2);
+						this.rbpjl.rblcw[0] = tawak.rbhtv(this.m_view.MoveTowardsCamera(position, this.m_projectionDepth));
 
 						float indicatorMovement = (float)(m_bLabelIndicatorInside ? -m_dAxisIndicatorLength : m_dAxisIndicatorLength);
 						position.Y += (float)(m_dAxisIndicatorWidth / 2.0);
 						position.Z += indicatorMovement;
-						this.rbpjl.rblcw[1] = tawak.rbhtv(this.m_view.rbido(position, this.m_projectionDepth));
+						this.rbpjl.rblcw[1] = tawak.rbhtv(this.m_view.MoveTowardsCamera(position, this.m_projectionDepth));
 						this.rbpjl.rblcw[2].X = this.rbpjl.rblcw[0].X;
 						this.rbpjl.rblcw[2].Y = this.rbpjl.rblcw[0].Y - (float)(m_dAxisIndicatorWidth / 2.0);
 						this.rbpjl.rblcw[2].Z = this.rbpjl.rblcw[1].Z;
@@ -1049,54 +1049,54 @@ namespace ElvaRo.WPF.Charting.DataCursor
 				default:
 				case AxisZLocation3D.BottomRight:
 					{
-						SharpDX.Vector3 position = this.m_view.rbmtz(axisX, axisY, axisZ, max, min2, cursorValue.Z);
-						this.rbpjl.rblde[0] = tawak.rbhtv(this.m_view.rbido(position, this.m_projectionDepth));
+						SharpDX.Vector3 position = this.m_view.Point3DToCoordW(axisX, axisY, axisZ, max, min2, cursorValue.Z);
+						this.rbpjl.rblde[0] = tawak.rbhtv(this.m_view.MoveTowardsCamera(position, this.m_projectionDepth));
 
 						float indicatorMovement = (float)(m_bLabelIndicatorInside ? -m_dAxisIndicatorLength : m_dAxisIndicatorLength);
 						position.X += indicatorMovement;
 						position.Z -= (float)m_dAxisIndicatorWidth / 2f;
-						this.rbpjl.rblde[1] = tawak.rbhtv(this.m_view.rbido(position, this.m_projectionDepth));
+						this.rbpjl.rblde[1] = tawak.rbhtv(this.m_view.MoveTowardsCamera(position, this.m_projectionDepth));
 						position.Z += (float)m_dAxisIndicatorWidth;
-						this.rbpjl.rblde[2] = tawak.rbhtv(this.m_view.rbido(position, this.m_projectionDepth));
+						this.rbpjl.rblde[2] = tawak.rbhtv(this.m_view.MoveTowardsCamera(position, this.m_projectionDepth));
 					}
 					break;
 				case AxisZLocation3D.BottomLeft:
 					{
-						SharpDX.Vector3 position = this.m_view.rbmtz(axisX, axisY, axisZ, min, min2, cursorValue.Z);
-						this.rbpjl.rblde[0] = tawak.rbhtv(this.m_view.rbido(position, this.m_projectionDepth));
+						SharpDX.Vector3 position = this.m_view.Point3DToCoordW(axisX, axisY, axisZ, min, min2, cursorValue.Z);
+						this.rbpjl.rblde[0] = tawak.rbhtv(this.m_view.MoveTowardsCamera(position, this.m_projectionDepth));
 
 						float indicatorMovement = (float)(m_bLabelIndicatorInside ? m_dAxisIndicatorLength : -m_dAxisIndicatorLength);
 						position.X += indicatorMovement;
 						position.Z -= (float)m_dAxisIndicatorWidth / 2f;
-						this.rbpjl.rblde[1] = tawak.rbhtv(this.m_view.rbido(position, this.m_projectionDepth));
+						this.rbpjl.rblde[1] = tawak.rbhtv(this.m_view.MoveTowardsCamera(position, this.m_projectionDepth));
 						position.Z += (float)m_dAxisIndicatorWidth;
-						this.rbpjl.rblde[2] = tawak.rbhtv(this.m_view.rbido(position, this.m_projectionDepth));
+						this.rbpjl.rblde[2] = tawak.rbhtv(this.m_view.MoveTowardsCamera(position, this.m_projectionDepth));
 					}
 					break;
 				case AxisZLocation3D.TopRight:
 					{
-						SharpDX.Vector3 position = this.m_view.rbmtz(axisX, axisY, axisZ, max, max2, cursorValue.Z);
-						this.rbpjl.rblde[0] = tawak.rbhtv(this.m_view.rbido(position, this.m_projectionDepth));
+						SharpDX.Vector3 position = this.m_view.Point3DToCoordW(axisX, axisY, axisZ, max, max2, cursorValue.Z);
+						this.rbpjl.rblde[0] = tawak.rbhtv(this.m_view.MoveTowardsCamera(position, this.m_projectionDepth));
 
 						float indicatorMovement = (float)(m_bLabelIndicatorInside ? -m_dAxisIndicatorLength : m_dAxisIndicatorLength);
 						position.X += indicatorMovement;
 						position.Z -= (float)m_dAxisIndicatorWidth / 2f;
-						this.rbpjl.rblde[1] = tawak.rbhtv(this.m_view.rbido(position, this.m_projectionDepth));
+						this.rbpjl.rblde[1] = tawak.rbhtv(this.m_view.MoveTowardsCamera(position, this.m_projectionDepth));
 						position.Z += (float)m_dAxisIndicatorWidth;
-						this.rbpjl.rblde[2] = tawak.rbhtv(this.m_view.rbido(position, this.m_projectionDepth));
+						this.rbpjl.rblde[2] = tawak.rbhtv(this.m_view.MoveTowardsCamera(position, this.m_projectionDepth));
 					}
 					break;
 				case AxisZLocation3D.TopLeft:
 					{
-						SharpDX.Vector3 position = this.m_view.rbmtz(axisX, axisY, axisZ, min, max2, cursorValue.Z);
-						this.rbpjl.rblde[0] = tawak.rbhtv(this.m_view.rbido(position, this.m_projectionDepth));
+						SharpDX.Vector3 position = this.m_view.Point3DToCoordW(axisX, axisY, axisZ, min, max2, cursorValue.Z);
+						this.rbpjl.rblde[0] = tawak.rbhtv(this.m_view.MoveTowardsCamera(position, this.m_projectionDepth));
 
 						float indicatorMovement = (float)(m_bLabelIndicatorInside ? m_dAxisIndicatorLength : -m_dAxisIndicatorLength);
 						position.X += indicatorMovement;
 						position.Z -= (float)m_dAxisIndicatorWidth / 2f;
-						this.rbpjl.rblde[1] = tawak.rbhtv(this.m_view.rbido(position, this.m_projectionDepth));
+						this.rbpjl.rblde[1] = tawak.rbhtv(this.m_view.MoveTowardsCamera(position, this.m_projectionDepth));
 						position.Z += (float)m_dAxisIndicatorWidth;
-						this.rbpjl.rblde[2] = tawak.rbhtv(this.m_view.rbido(position, this.m_projectionDepth));
+						this.rbpjl.rblde[2] = tawak.rbhtv(this.m_view.MoveTowardsCamera(position, this.m_projectionDepth));
 					}
 					break;
 			}
@@ -1163,7 +1163,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
 				{
 					// First, re-format label formats.
 					double magnitude = 0.0;
-					axis.rbqdg(step, ref labelFormat, ref magnitude, axis.m_dMinimum);
+					axis.CalculateAutolabelsFormat(step, ref labelFormat, ref magnitude, axis.m_dMinimum);
 				}
 			}
 			else
@@ -1538,9 +1538,9 @@ namespace ElvaRo.WPF.Charting.DataCursor
 				AxisY3D axisY;
 				AxisZ3D axisZ;
 				cursor.GetAxes(cursor.rbpjl.rblck, out axisX, out axisY, out axisZ);
-				SharpDX.Vector3 position = this.m_view.rbmtz(axisX, axisY, axisZ, x, y, z);
+				SharpDX.Vector3 position = this.m_view.Point3DToCoordW(axisX, axisY, axisZ, x, y, z);
 
-				position = this.m_view.rbido(position, cursor.m_projectionDepth);
+				position = this.m_view.MoveTowardsCamera(position, cursor.m_projectionDepth);
 				position.X = position.X + (float)offsetX;
 				position.Y = position.Y + (float)offsetY;
 				position.Z = position.Z + (float)offsetZ;

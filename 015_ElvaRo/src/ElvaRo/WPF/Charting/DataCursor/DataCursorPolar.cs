@@ -62,7 +62,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
 			get => m_trackingPointStyle;
 			set
 			{
-				rbpjc(value);
+				SetTrackingPointStyle(value);
 				OnPropertyChanged(this, this, 0u, "");
 			}
 		}
@@ -270,7 +270,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
             double amplitude = m_DrawData.rblcz.Y;
 
             string angleText = angle.ToString(tawgm.rbqwg(56041));
-            RectangleRD angleTextBounds = rbemg.rbjbe.Invoke(angleText, CreateLabelFont());
+            RectangleRD angleTextBounds = m_Chart.rbjbe.Invoke(angleText, CreateLabelFont());
             m_angleLabelSize = angleTextBounds.Size;
             // This finds the amplitude at which the angle label sits. A screen point is taken 40
             // px beyond the axis edge (half the axis size from its center) plus half the label
@@ -313,7 +313,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
             m_amplitudeLabelPosition = tawak.rbhrr(axis.ValueToCoord(amplitudePosition, false));
 
             string amplitudeText = amplitude.ToString(tawgm.rbqwg(56041));
-            RectangleRD amplitudeTextBounds = rbemg.rbjbe.Invoke(amplitudeText, CreateLabelFont());
+            RectangleRD amplitudeTextBounds = m_Chart.rbjbe.Invoke(amplitudeText, CreateLabelFont());
             m_amplitudeLabelSize = amplitudeTextBounds.Size;
             // A negative rendered angle is moved into 0..360 before the flip test. For example,
             // -45 becomes 315, which flips the amplitude text by 180.
@@ -359,7 +359,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
             }
 
 			IList<IDataCursor<PointDouble3D>> trackedItems = new List<IDataCursor<PointDouble3D>>();
-			List<RoundItemBase> items = rbemg.ViewPolar.rbmiz();
+			List<RoundItemBase> items = m_Chart.ViewPolar.rbmiz();
 			m_results.rbfkr();
 
 			foreach (RoundItemBase roundItem in items)
@@ -510,10 +510,10 @@ namespace ElvaRo.WPF.Charting.DataCursor
             {
                 if (m_bShowTrackingPoint)
                 {
-                    this.rbrnc(engine, closestPosition);
+                    this.UpdatePolarAxisIndicator(engine, closestPosition);
                 }
 
-                rbrnd(engine, closestPosition);
+                UpdatePolarAxisIndicator(engine, closestPosition);
             }
 
 		    // This runs even when nothing was hit. The rblck check inside it then releases the
@@ -676,7 +676,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
 
 					if (m_AngleText != null)
                     {
-                        engine.rbhmt(m_AngleText);
+                        engine.DrawRotatedString(m_AngleText);
                     }
                     engine.rbhme(m_angleLabelArrow);
 				}
@@ -685,7 +685,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
                 {
 					var alignment = new PointFloat(0.5f, 0.5f);
 					engine.rbrbd(alignment, m_amplitudeLabelPosition, m_amplitudeLabelSize, amplitudeLabelBackground, amplitudeLabelBackground, tavvs.rbgsj, m_amplitudeLabelRotation, tavwe.rbgtw, 2f, m_Configure.m_AmplitudeLabelBorderColor, m_Configure.m_AmplitudeLabelBorderColor);
-					engine.rbhmt(m_AmplitudeText);
+					engine.DrawRotatedString(m_AmplitudeText);
 				}
             }
         }

@@ -112,11 +112,11 @@ namespace ElvaRo.WPF.Charting.EventMarkers
                 // When rbhtb passes and an axis object is held, the index is recomputed from the
                 // current axis list, so axis reordering is reflected. Otherwise the stored index
                 // is returned.
-                if (tawak.rbhtb(this.rbemg, false))
+                if (tawak.rbhtb(this.m_Chart, false))
                 {
                     if (this.rbkqe != null)
                     {
-                        return this.rbemg.m_viewXY.m_listXAxes.IndexOf(this.rbkqe);
+                        return this.m_Chart.m_viewXY.m_listXAxes.IndexOf(this.rbkqe);
                     }
                 }
                 return this.m_iAssignXAxisIndex;
@@ -124,7 +124,7 @@ namespace ElvaRo.WPF.Charting.EventMarkers
 
             set
             {
-                if (tawak.rbhtb(this.rbemg, false))
+                if (tawak.rbhtb(this.m_Chart, false))
                 {
                     AxisX axisX = this.rbkqe;
                     // -1 clears the axis, and other values outside 0..Count-1 throw. OnPropertyChanged is only
@@ -133,9 +133,9 @@ namespace ElvaRo.WPF.Charting.EventMarkers
                     {
                         this.rbkqe = null;
                     }
-                    else if (value >= 0 && value < this.rbemg.m_viewXY.m_listXAxes.Count)
+                    else if (value >= 0 && value < this.m_Chart.m_viewXY.m_listXAxes.Count)
                     {
-                        this.rbkqe = this.rbemg.m_viewXY.m_listXAxes[value];
+                        this.rbkqe = this.m_Chart.m_viewXY.m_listXAxes[value];
                     }
                     else
                     {
@@ -188,7 +188,7 @@ namespace ElvaRo.WPF.Charting.EventMarkers
                 {
                     m_dXValue = value;
                     // PositionChanged fires before OnPropertyChanged, and only when rbhtb passes.
-                    if (tawak.rbhtb(rbemg, false) && PositionChanged != null)
+                    if (tawak.rbhtb(m_Chart, false) && PositionChanged != null)
                     {
                         PositionChangedChartEventMarkerEventArgs positionChangedChartEventMarkerEventArgs = new PositionChangedChartEventMarkerEventArgs();
                         positionChangedChartEventMarkerEventArgs.X = m_dXValue;
@@ -301,7 +301,7 @@ namespace ElvaRo.WPF.Charting.EventMarkers
             this.rbkpp = this.rbkpn;
             this.rbkpq = this.rbkpo;
             AxisX axisX = this.rbkqe;
-            ViewXY viewXY = this.rbemg.m_viewXY;
+            ViewXY viewXY = this.m_Chart.m_viewXY;
             if (axisX == null && viewXY.m_listXAxes != null)
             {
                 AxisX axisX2 = viewXY.m_listXAxes[0];
@@ -314,11 +314,11 @@ namespace ElvaRo.WPF.Charting.EventMarkers
 
         protected override void SetItemDragPosition(int x, int y, bool FinalPosition)
         {
-            if (tawak.rbhtb(this.rbemg, false) && this.rbemg.m_viewXY != null)
+            if (tawak.rbhtb(this.m_Chart, false) && this.m_Chart.m_viewXY != null)
             {
                 AxisX axisX = this.rbkqe;
                 AxisY axisY = this.rbkqf;
-                ViewXY viewXY = this.rbemg.m_viewXY;
+                ViewXY viewXY = this.m_Chart.m_viewXY;
                 // An unassigned axis, or a marker not bound to X, falls back to the first X-axis.
                 // The Y-axis falls back the same way. Nothing is stored when either axis is
                 // missing.
@@ -333,19 +333,19 @@ namespace ElvaRo.WPF.Charting.EventMarkers
                 if (axisX != null && axisY != null)
                 {
                     // X is clipped when either ClipInsideGraph or ClipInsideXRange is set.
-                    axisX.rbqjt(x + this.rbnat, out double x2, this.m_bClipInsideGraph || this.m_bClipInsideXRange);
+                    axisX.CoordToValuePx(x + this.rbnat, out double x2, this.m_bClipInsideGraph || this.m_bClipInsideXRange);
                     int num = y + this.rbnau - this.m_offset.m_iY;
                     // Clamps to the plot rows. Example: top margin 20, rbixc 400, bottom margin 30
                     // keeps num within 20..370.
                     if (this.m_bClipInsideGraph)
                     {
-                        if (num < this.rbemg.m_viewXY.m_iMarginTop)
+                        if (num < this.m_Chart.m_viewXY.m_iMarginTop)
                         {
-                            num = this.rbemg.m_viewXY.m_iMarginTop;
+                            num = this.m_Chart.m_viewXY.m_iMarginTop;
                         }
-                        else if (this.rbemg.rbixc - this.rbemg.m_viewXY.m_iMarginBottom < num)
+                        else if (this.m_Chart.rbixc - this.m_Chart.m_viewXY.m_iMarginBottom < num)
                         {
-                            num = this.rbemg.rbixc - this.rbemg.m_viewXY.m_iMarginBottom;
+                            num = this.m_Chart.rbixc - this.m_Chart.m_viewXY.m_iMarginBottom;
                         }
                     }
                     axisY.rbqjt(num, out double y2);
@@ -403,9 +403,9 @@ namespace ElvaRo.WPF.Charting.EventMarkers
             bool result = base.SetNewParent(avwyh);
             // After base handling, the stored index becomes an axis only when bound to X, no axis
             // is held, and the index is in range.
-            if (this.rbkqe == null && this.m_bBindToXAxis && tawak.rbhtb(this.rbemg, false) && this.rbemg.m_viewXY != null && this.rbemg.m_viewXY.m_listXAxes != null && this.m_iAssignXAxisIndex >= 0 && this.m_iAssignXAxisIndex < this.rbemg.m_viewXY.m_listXAxes.Count)
+            if (this.rbkqe == null && this.m_bBindToXAxis && tawak.rbhtb(this.m_Chart, false) && this.m_Chart.m_viewXY != null && this.m_Chart.m_viewXY.m_listXAxes != null && this.m_iAssignXAxisIndex >= 0 && this.m_iAssignXAxisIndex < this.m_Chart.m_viewXY.m_listXAxes.Count)
             {
-                this.rbkqe = this.rbemg.m_viewXY.m_listXAxes[this.m_iAssignXAxisIndex];
+                this.rbkqe = this.m_Chart.m_viewXY.m_listXAxes[this.m_iAssignXAxisIndex];
             }
             return result;
         }

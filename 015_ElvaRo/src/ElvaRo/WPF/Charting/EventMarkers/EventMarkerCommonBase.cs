@@ -135,7 +135,7 @@ namespace ElvaRo.WPF.Charting.EventMarkers
         /// </summary>
         internal virtual Shape rbrms()
         {
-            rbemg.rbikp(MessageSeverity.Information, MessageType.MissingImplementation, this, tawgm.rbqwg(55745), new System.Diagnostics.StackTrace().ToString(), false);
+            m_Chart.rbikp(MessageSeverity.Information, MessageType.MissingImplementation, this, tawgm.rbqwg(55745), new System.Diagnostics.StackTrace().ToString(), false);
             return Shape.Bitmap;
         }
 
@@ -227,7 +227,7 @@ namespace ElvaRo.WPF.Charting.EventMarkers
 			if (disposing && 0<= rbrpb)
 			{
 				int zIndex = rbrpb;
-				 tawak.rbhtj(rbemg, ref zIndex);
+				 tawak.rbhtj(m_Chart, ref zIndex);
 				rbrpb = zIndex;
 			}
 			if (m_label != null)
@@ -315,19 +315,19 @@ namespace ElvaRo.WPF.Charting.EventMarkers
         /// </summary>
         internal virtual bool rbrmt()
         {
-            rbemg.rbikp(MessageSeverity.Information, MessageType.MissingImplementation, this, tawgm.rbqwg(55706), new System.Diagnostics.StackTrace().ToString(), false);
+            m_Chart.rbikp(MessageSeverity.Information, MessageType.MissingImplementation, this, tawgm.rbqwg(55706), new System.Diagnostics.StackTrace().ToString(), false);
             return false;
         }
 
         internal virtual float rbrmu()
         {
-            rbemg.rbikp(MessageSeverity.Information, MessageType.MissingImplementation, this, tawgm.rbqwg(55347), new System.Diagnostics.StackTrace().ToString(), false);
+            m_Chart.rbikp(MessageSeverity.Information, MessageType.MissingImplementation, this, tawgm.rbqwg(55347), new System.Diagnostics.StackTrace().ToString(), false);
             return 0.0f;
         }
 
         internal virtual float rbrmv()
         {
-            rbemg.rbikp(MessageSeverity.Information, MessageType.MissingImplementation, this, tawgm.rbqwg(55246), new System.Diagnostics.StackTrace().ToString(), false);
+            m_Chart.rbikp(MessageSeverity.Information, MessageType.MissingImplementation, this, tawgm.rbqwg(55246), new System.Diagnostics.StackTrace().ToString(), false);
             return 0.0f;
         }
 
@@ -343,7 +343,7 @@ namespace ElvaRo.WPF.Charting.EventMarkers
             base.IsPositionOver(x, y ,useDIP);
             // Converts DIP coordinates to pixels so they match the cached pixel rectangles.
             if (useDIP)
-                UserInteractiveObject.rbkqa(ref x, ref y);
+                UserInteractiveObject.ConvertIntPairToPx(ref x, ref y);
             // The edges are inclusive, and a hit counts if the point is inside either the symbol
             // box or the full symbol-and-label box.
             return rbphv.X <= x && x <= rbphv.Right && rbphv.Y <= y && y <= rbphv.Bottom

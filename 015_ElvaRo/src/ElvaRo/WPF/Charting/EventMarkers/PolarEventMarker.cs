@@ -90,13 +90,13 @@ namespace ElvaRo.WPF.Charting.EventMarkers
         internal override bool SetNewParent(IChartNodeInt owner)
         {
             bool changed = base.SetNewParent(owner);
-            if (tawak.rbhtb(rbemg, false) && 0<rbemg.m_viewPolar.m_listAxesPolar.Count)
+            if (tawak.rbhtb(m_Chart, false) && 0<m_Chart.m_viewPolar.m_listAxesPolar.Count)
             {
                 // An index that is out of range falls back to the first axis. A negative stored
                 // index (such as -1) is not caught by this check.
-                if (rbemg.m_viewPolar.m_listAxesPolar.Count <= m_iAssignPolarAxisIndex)
+                if (m_Chart.m_viewPolar.m_listAxesPolar.Count <= m_iAssignPolarAxisIndex)
                     m_iAssignPolarAxisIndex = 0;
-                rbkqg = rbemg.m_viewPolar.m_listAxesPolar[m_iAssignPolarAxisIndex];
+                rbkqg = m_Chart.m_viewPolar.m_listAxesPolar[m_iAssignPolarAxisIndex];
             }
             return changed;
         }

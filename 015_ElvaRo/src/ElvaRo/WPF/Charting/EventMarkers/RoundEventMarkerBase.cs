@@ -181,7 +181,7 @@ namespace ElvaRo.WPF.Charting.EventMarkers
             // Flag 32 marks a position change. 32768 is added only when a handler asked to cancel
             // rendering, and only when rbemg is set and events are enabled.
             uint flags = 32;
-            if (rbemg != null && emitEvent && EmitPositionChanged())
+            if (m_Chart != null && emitEvent && EmitPositionChanged())
                 flags |= 32768u;
             OnPropertyChanged(this, this, flags, "");
         }

@@ -170,7 +170,7 @@ namespace ElvaRo.WPF.Charting.EventMarkers
 					m_shape = new Views.ViewXY.PointShape();
 				}
 				m_shape.m_bAntialiasing = m_symbol.m_bAntialiasing;
-				m_shape.m_BitmapImage = m_symbol.m_BitmapImage;
+				m_shape.m_BitmapImage = m_symbol.m_bitmapImage;
 				m_shape.m_iBitmapAlphaLevel = m_symbol.m_iBitmapAlphaLevel;
 				m_shape.m_bUseImageSize = m_symbol.m_bUseImageSize;
 				m_shape.m_color1 = m_symbol.m_color1;
@@ -388,15 +388,15 @@ namespace ElvaRo.WPF.Charting.EventMarkers
 				{
 					maximumHitTestDisplacement = m_axisY.m_majorTickStyle.m_iLineLength / 2;
 				}
-				if (maximumHitTestDisplacement < 2 * (float)DpiHelper.DpiXFactor)
+				if (maximumHitTestDisplacement < 2 * (float)global::ElvaRo.WPF.BindableCharting.DpiHelper.DpiXFactor)
 				{
-					maximumHitTestDisplacement = (int)(2 * (float)DpiHelper.DpiXFactor);
+					maximumHitTestDisplacement = (int)(2 * (float)global::ElvaRo.WPF.BindableCharting.DpiHelper.DpiXFactor);
 				}
 
 				// Only y is converted from DIP to pixels; x is compared unconverted.
 				if (useDIP)
 				{
-					y = (int)DpiHelper.DipToPx((float)y, false);
+					y = (int)global::ElvaRo.WPF.BindableCharting.DpiHelper.DipToPx((float)y, false);
 				}
 
 				if (-maximumHitTestDisplacement <= (m_iSolveRequests - x) && 
@@ -489,13 +489,13 @@ namespace ElvaRo.WPF.Charting.EventMarkers
 				// unchanged.
 				if (!m_axisX.FindChartSeriesInfoByCoord(markerX, horizontalScrollingMode, out markerOwnerSeriesInfo))
 				{
-					if (horizontalScrollingMode == 0 && 0 < m_axisX.m_parent.chartSerieses2XAxisScroll0.Count)
+					if (horizontalScrollingMode == 0 && 0 < m_axisX.m_Parent.chartSerieses2XAxisScroll0.Count)
 					{
-						markerOwnerSeriesInfo = m_axisX.m_parent.chartSerieses2XAxisScroll0[0];
+						markerOwnerSeriesInfo = m_axisX.m_Parent.chartSerieses2XAxisScroll0[0];
 					}
-					else if (horizontalScrollingMode == 1 && 0 < m_axisX.m_parent.chartSerieses2XAxisScroll1.Count)
+					else if (horizontalScrollingMode == 1 && 0 < m_axisX.m_Parent.chartSerieses2XAxisScroll1.Count)
 					{
-						markerOwnerSeriesInfo = m_axisX.m_parent.chartSerieses2XAxisScroll1[0];
+						markerOwnerSeriesInfo = m_axisX.m_Parent.chartSerieses2XAxisScroll1[0];
 					}
 				}
 				
@@ -622,11 +622,11 @@ namespace ElvaRo.WPF.Charting.EventMarkers
 					{
 						if (this.m_enumHorizPosition == SeriesEventMarkerHorizontalPosition.TrackSeries)
 						{
-							m_dXValue = owner[findResults.MinIndex].m_X;
+							m_dXValue = owner[findResults.MinIndex].X;
 						}
 						if (this.m_enumVertPosition == SeriesEventMarkerVerticalPosition.TrackSeries)
 						{
-							m_dYValue = owner[findResults.MinIndex].m_Y;
+							m_dYValue = owner[findResults.MinIndex].Y;
 						}
 					}
 				}
@@ -705,7 +705,7 @@ namespace ElvaRo.WPF.Charting.EventMarkers
 			}
 			else
 			{
-				x = (int)load.m_axisX.ValueToCoordInternal(m_dXValue, aAxisXMin, aAxisXMax);
+				x = (int)load.m_axisX.ValueToCoordPx(m_dXValue, aAxisXMin, aAxisXMax);
 				y = (int)load.m_axisY.ValueToCoord(m_dYValue, false);
 			}
 
@@ -713,7 +713,7 @@ namespace ElvaRo.WPF.Charting.EventMarkers
 			{
 				result.CoordBottom = result.CoordTop = load.m_axisY.ValueToCoord(struct1PointY, false);
 				result.MinIndex = findResult;
-				result.NearestX = load.m_axisX.ValueToCoordInternal(struct1PointX, aAxisXMin, aAxisXMax);
+				result.NearestX = load.m_axisX.ValueToCoordPx(struct1PointX, aAxisXMin, aAxisXMax);
 				result.PointCount = 1;
 				result.SolveStatus = LineSeriesSolveStatus.OK;
 			}
@@ -750,7 +750,7 @@ namespace ElvaRo.WPF.Charting.EventMarkers
 			}
 			else
 			{
-				x = (int)load.m_axisX.ValueToCoordInternal(m_dXValue, aAxisXMin, aAxisXMax);
+				x = (int)load.m_axisX.ValueToCoordPx(m_dXValue, aAxisXMin, aAxisXMax);
 				y = (int)load.m_axisY.ValueToCoord(m_dYValue, false);
 			}
 
@@ -758,7 +758,7 @@ namespace ElvaRo.WPF.Charting.EventMarkers
 			{
 				result.CoordBottom = result.CoordTop = load.m_axisY.ValueToCoord(struct1PointY, false);
 				result.MinIndex = findResult;
-				result.NearestX = load.m_axisX.ValueToCoordInternal(struct1PointX, aAxisXMin, aAxisXMax);
+				result.NearestX = load.m_axisX.ValueToCoordPx(struct1PointX, aAxisXMin, aAxisXMax);
 				result.PointCount = 1;
 				result.SolveStatus = LineSeriesSolveStatus.OK;
 			}
@@ -946,7 +946,7 @@ namespace ElvaRo.WPF.Charting.EventMarkers
 					if (0 <= series2Index)
 					{
 						findSolveResult.MinIndex = series2Index;
-						findSolveResult.NearestX = axisX.ValueToCoordInternal(series2Value, aAxisXMin, aAxisXMax);
+						findSolveResult.NearestX = axisX.ValueToCoordPx(series2Value, aAxisXMin, aAxisXMax);
 						findSolveResult.PointCount = 1;
 						findSolveResult.SolveStatus = LineSeriesSolveStatus.OK;
 					}

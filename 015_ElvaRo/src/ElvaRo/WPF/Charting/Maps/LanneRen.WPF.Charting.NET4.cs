@@ -275,7 +275,7 @@ namespace ElvaRo.WPF.Charting.Maps
             for (int i = 0; i < iCount; i++)
             {
                 PopulationCategory pc = new PopulationCategory(this, arPopulationValue[i]);
-                pc.m_cityTitle.rbiop(arFontSettings[i]);
+                pc.m_cityTitle.m_ioCreateFont(arFontSettings[i]);
                 if (pc.m_pointStyle != null)
                 {
                     // Each category is created with a style of its own, which is disposed before
@@ -356,7 +356,7 @@ namespace ElvaRo.WPF.Charting.Maps
             for (int i = 0; i < iCount; i++)
             {
                 PopulationCategory pc = new PopulationCategory(null, arPopulationValue[i]);
-                pc.m_cityTitle.rbiop(arFontSettings[i]);
+                pc.m_cityTitle.m_ioCreateFont(arFontSettings[i]);
                 if (pc.m_pointStyle != null)
                 {
                     pc.m_pointStyle.Dispose();

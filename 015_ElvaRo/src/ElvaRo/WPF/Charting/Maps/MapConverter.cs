@@ -1088,8 +1088,8 @@ namespace ElvaRo.WPF.Charting.Maps
 
                 for (int j = 0; j < pointCount; j++)
                 {
-                    binWriter.Write((float)parts[i][j].m_X);
-                    binWriter.Write((float)parts[i][j].m_Y);
+                    binWriter.Write((float)parts[i][j].X);
+                    binWriter.Write((float)parts[i][j].Y);
                 }
             }
 
@@ -1138,8 +1138,8 @@ namespace ElvaRo.WPF.Charting.Maps
 
                 for (int j = pointCount - 1; 0 <= j; j--)
                 {
-                    x = points[j].m_X;
-                    y = points[j].m_Y;
+                    x = points[j].X;
+                    y = points[j].Y;
 
                     if (x < xMin)
                         xMin = x;
@@ -1161,7 +1161,7 @@ namespace ElvaRo.WPF.Charting.Maps
                     // A centre of exactly (0,0) is taken as a failed calculation and replaced by
                     // the box centre. Example: x 2..6 and y 1..3 give (4,2). A true centroid at
                     // the origin is replaced as well.
-                    if (center.m_X == 0 && center.m_Y == 0)
+                    if (center.X == 0 && center.Y == 0)
                         center = new PointDouble2D((xMax + xMin) / 2, (yMax + yMin) / 2);
 
                     largestArea = System.Math.Abs((xMax - xMin) * (yMax - yMin));
@@ -1220,8 +1220,8 @@ namespace ElvaRo.WPF.Charting.Maps
             }
             else
             {
-                binWriter.Write((float)center.m_X);
-                binWriter.Write((float)center.m_Y);
+                binWriter.Write((float)center.X);
+                binWriter.Write((float)center.Y);
             }
 
 
@@ -1234,8 +1234,8 @@ namespace ElvaRo.WPF.Charting.Maps
                 binWriter.Write(pointCount);
                 for (int j = 0; j < pointCount; j++)
                 {
-                    binWriter.Write((float)parts[i][j].m_X);
-                    binWriter.Write((float)parts[i][j].m_Y);
+                    binWriter.Write((float)parts[i][j].X);
+                    binWriter.Write((float)parts[i][j].Y);
                 }
             }
 
@@ -1251,8 +1251,8 @@ namespace ElvaRo.WPF.Charting.Maps
                 {
                     for (int j = 0; j < vertexCount; j++)
                     {
-                        binWriter.Write((float)triangles[i][j].m_X);
-                        binWriter.Write((float)triangles[i][j].m_Y);
+                        binWriter.Write((float)triangles[i][j].X);
+                        binWriter.Write((float)triangles[i][j].Y);
                     }
                 }
             }
@@ -1289,7 +1289,7 @@ namespace ElvaRo.WPF.Charting.Maps
                 // Only consecutive duplicates are removed. A first point repeated at the end
                 // stays, because it is compared only with its predecessor. Example: A,A,B,B,A
                 // becomes A,B,A.
-                if (filtered[last].m_X != points[i].m_X || filtered[last].m_Y != points[i].m_Y)
+                if (filtered[last].X != points[i].X || filtered[last].Y != points[i].Y)
                 {
                     last++;
                     filtered[last] = points[i];
@@ -1315,7 +1315,7 @@ namespace ElvaRo.WPF.Charting.Maps
             int current = 0;
             while (current < pointCount)
             {
-                sum += polygon[previous].m_X * polygon[current].m_Y - polygon[current].m_X * polygon[previous].m_Y;
+                sum += polygon[previous].X * polygon[current].Y - polygon[current].X * polygon[previous].Y;
                 previous = current++;
             }
 
@@ -1352,12 +1352,12 @@ namespace ElvaRo.WPF.Charting.Maps
 
         private bool IsEar(PointDouble2D[] polygon, int u, int v, int w, int n, int[] indices)
         {
-            double ax = polygon[indices[u]].m_X;
-            double ay = polygon[indices[u]].m_Y;
-            double bx = polygon[indices[v]].m_X;
-            double by = polygon[indices[v]].m_Y;
-            double cx = polygon[indices[w]].m_X;
-            double cy = polygon[indices[w]].m_Y;
+            double ax = polygon[indices[u]].X;
+            double ay = polygon[indices[u]].Y;
+            double bx = polygon[indices[v]].X;
+            double by = polygon[indices[v]].Y;
+            double cx = polygon[indices[w]].X;
+            double cy = polygon[indices[w]].Y;
 
             double cross = (bx - ax) * (cy - ay) - (by - ay) * (cx - ax);
             // Below double.Epsilon means zero or negative, so collinear and reflex corners are
@@ -1367,8 +1367,8 @@ namespace ElvaRo.WPF.Charting.Maps
 
             for (int p = 0; p < n; p++)
             {
-                double px = polygon[indices[p]].m_X;
-                double py = polygon[indices[p]].m_Y;
+                double px = polygon[indices[p]].X;
+                double py = polygon[indices[p]].Y;
                 // Points equal to a corner by coordinates are skipped, so repeated corner points,
                 // such as a closing point, cannot block the ear.
                 if (px != ax || py != ay)
@@ -1389,12 +1389,12 @@ namespace ElvaRo.WPF.Charting.Maps
 
         private bool IsEar(PointDouble2D[] polygon, LinkedListNode<int> u, LinkedListNode<int> v, LinkedListNode<int> w, LinkedList<int> vertices)
         {
-            double ax = polygon[u.Value].m_X;
-            double ay = polygon[u.Value].m_Y;
-            double bx = polygon[v.Value].m_X;
-            double by = polygon[v.Value].m_Y;
-            double cx = polygon[w.Value].m_X;
-            double cy = polygon[w.Value].m_Y;
+            double ax = polygon[u.Value].X;
+            double ay = polygon[u.Value].Y;
+            double bx = polygon[v.Value].X;
+            double by = polygon[v.Value].Y;
+            double cx = polygon[w.Value].X;
+            double cy = polygon[w.Value].Y;
 
             double cross = (bx - ax) * (cy - ay) - (by - ay) * (cx - ax);
             if (double.Epsilon > cross)
@@ -1404,8 +1404,8 @@ namespace ElvaRo.WPF.Charting.Maps
 
             while (node != null)
             {
-                double px = polygon[node.Value].m_X;
-                double py = polygon[node.Value].m_Y;
+                double px = polygon[node.Value].X;
+                double py = polygon[node.Value].Y;
                 node = node.Next;
 
                 // The node is advanced before the tests, because an early return false would
@@ -1490,12 +1490,12 @@ namespace ElvaRo.WPF.Charting.Maps
                     // the triangles already clipped stay in the list.
                     if (vertices.Count == 3)
                     {
-                        if (polygon[u.Value].m_X == polygon[w.Value].m_X && polygon[u.Value].m_Y == polygon[w.Value].m_Y)
+                        if (polygon[u.Value].X == polygon[w.Value].X && polygon[u.Value].Y == polygon[w.Value].Y)
                             return true;
                     }
                     else if (vertices.Count == 4)
                     {
-                        if (polygon[u.Value].m_X == polygon[w.Next.Value].m_X && polygon[u.Value].m_Y == polygon[w.Next.Value].m_Y)
+                        if (polygon[u.Value].X == polygon[w.Next.Value].X && polygon[u.Value].Y == polygon[w.Next.Value].Y)
                         {
                             triangles.Add(polygon[u.Value]);
                             triangles.Add(polygon[v.Value]);

@@ -51,8 +51,8 @@ namespace ElvaRo.WPF.Charting.Maps
             public SHPPoint() { }
             public SHPPoint(float fX, float fY)
             {
-                Point.m_X = fX;
-                Point.m_Y = fY;
+                Point.X = fX;
+                Point.Y = fY;
             }
         }
 
@@ -368,10 +368,10 @@ namespace ElvaRo.WPF.Charting.Maps
                         for (int iAreaIndex = 0; iAreaIndex < m_aPoints[layer].Length; iAreaIndex++)
                         {
                             SHPPoint point = m_aPoints[layer][iAreaIndex];
-                            if (point.Point.m_X < m_fAreaMinX) m_fAreaMinX = (float)point.Point.m_X;
-                            if (point.Point.m_Y < m_fAreaMinY) m_fAreaMinY = (float)point.Point.m_Y;
-                            if (m_fAreaMaxX < point.Point.m_X) m_fAreaMaxX = (float)point.Point.m_X;
-                            if (m_fAreaMaxY < point.Point.m_Y) m_fAreaMaxY = (float)point.Point.m_Y;
+                            if (point.Point.X < m_fAreaMinX) m_fAreaMinX = (float)point.Point.X;
+                            if (point.Point.Y < m_fAreaMinY) m_fAreaMinY = (float)point.Point.Y;
+                            if (m_fAreaMaxX < point.Point.X) m_fAreaMaxX = (float)point.Point.X;
+                            if (m_fAreaMaxY < point.Point.Y) m_fAreaMaxY = (float)point.Point.Y;
                         }
                     }
                 }
@@ -804,10 +804,10 @@ namespace ElvaRo.WPF.Charting.Maps
                 if (RemainingBytes() < (long)numPoints * 16) return null;
                 double x = ReadDouble();
                 double y = ReadDouble();
-                if (m_aLayerOffsets != null && (m_aLayerOffsets[layer].m_X != 0 || m_aLayerOffsets[layer].m_Y != 0))
+                if (m_aLayerOffsets != null && (m_aLayerOffsets[layer].X != 0 || m_aLayerOffsets[layer].Y != 0))
                 {
-                    double dX = ChartTools.LonMetresToDegrees(m_aLayerOffsets[layer].m_X, y);
-                    double dY = ChartTools.LatMetresToDegrees(m_aLayerOffsets[layer].m_Y);
+                    double dX = ChartTools.LonMetresToDegrees(m_aLayerOffsets[layer].X, y);
+                    double dY = ChartTools.LatMetresToDegrees(m_aLayerOffsets[layer].Y);
                     x = x + dX;
                     y = y + dY;
                 }
@@ -821,14 +821,14 @@ namespace ElvaRo.WPF.Charting.Maps
                     y = ReadDouble();
 
                     if (m_aLayerOffsets != null)
-                        if (m_aLayerOffsets[layer].m_X != 0 || m_aLayerOffsets[layer].m_Y != 0)
+                        if (m_aLayerOffsets[layer].X != 0 || m_aLayerOffsets[layer].Y != 0)
                         {
-                            double dX = ChartTools.LonMetresToDegrees(m_aLayerOffsets[layer].m_X, y);
-                            double dY = ChartTools.LatMetresToDegrees(m_aLayerOffsets[layer].m_Y);
+                            double dX = ChartTools.LonMetresToDegrees(m_aLayerOffsets[layer].X, y);
+                            double dY = ChartTools.LatMetresToDegrees(m_aLayerOffsets[layer].Y);
                             x = x + dX;
                             y = y + dY;
                         }
-                    if (x != aPoints[iNumPointValues].m_X || y != aPoints[iNumPointValues].m_Y)
+                    if (x != aPoints[iNumPointValues].X || y != aPoints[iNumPointValues].Y)
                     {
                         aPoints[++iNumPointValues] = new PointDouble2D(x, y);
                     }
@@ -868,10 +868,10 @@ namespace ElvaRo.WPF.Charting.Maps
                 if (iShapeType == 0) Debug.WriteLine("ReadPoints: record type null");
                 float pX = (float)ReadDouble();
                 float pY = (float)ReadDouble();
-                if (m_aLayerOffsets != null && (m_aLayerOffsets[layer].m_X != 0 || m_aLayerOffsets[layer].m_Y != 0)) 
+                if (m_aLayerOffsets != null && (m_aLayerOffsets[layer].X != 0 || m_aLayerOffsets[layer].Y != 0)) 
                 {
-                    pX += (float)ChartTools.LonMetresToDegrees(m_aLayerOffsets[layer].m_X , pY);
-                    pY += (float)ChartTools.LatMetresToDegrees(m_aLayerOffsets[layer].m_Y);
+                    pX += (float)ChartTools.LonMetresToDegrees(m_aLayerOffsets[layer].X , pY);
+                    pY += (float)ChartTools.LatMetresToDegrees(m_aLayerOffsets[layer].Y);
                 }
                 listPoints.Add(new SHPPoint(pX, pY));
             }
@@ -934,14 +934,14 @@ namespace ElvaRo.WPF.Charting.Maps
                 if (RemainingBytes() < (long)iNumPoints * 16) return null;
 
                 PointDouble2D point = new PointDouble2D();
-                point.m_X = ReadDouble();
-                point.m_Y = ReadDouble();
+                point.X = ReadDouble();
+                point.Y = ReadDouble();
 
-                if (m_aLayerOffsets != null && (m_aLayerOffsets[layer].m_X != 0 || m_aLayerOffsets[layer].m_Y != 0))
+                if (m_aLayerOffsets != null && (m_aLayerOffsets[layer].X != 0 || m_aLayerOffsets[layer].Y != 0))
                 {
-                    double dX = ChartTools.LonMetresToDegrees(m_aLayerOffsets[layer].m_X, point.m_Y);
-                    double dY = ChartTools.LatMetresToDegrees(m_aLayerOffsets[layer].m_Y);
-                    point = new PointDouble2D(point.m_X + dX, point.m_Y + dY);
+                    double dX = ChartTools.LonMetresToDegrees(m_aLayerOffsets[layer].X, point.Y);
+                    double dY = ChartTools.LatMetresToDegrees(m_aLayerOffsets[layer].Y);
+                    point = new PointDouble2D(point.X + dX, point.Y + dY);
                 }
 
                 PointDouble2D[] aPart = new PointDouble2D[iNumPoints];
@@ -953,16 +953,16 @@ namespace ElvaRo.WPF.Charting.Maps
                 for (int i = 1; i < iNumPoints; i++)
                 {
                     point = new PointDouble2D();
-                    point.m_X = ReadDouble();
-                    point.m_Y = ReadDouble();
+                    point.X = ReadDouble();
+                    point.Y = ReadDouble();
 
-                    if (m_aLayerOffsets != null && (m_aLayerOffsets[layer].m_X != 0 || m_aLayerOffsets[layer].m_Y != 0))
+                    if (m_aLayerOffsets != null && (m_aLayerOffsets[layer].X != 0 || m_aLayerOffsets[layer].Y != 0))
                     {
-                        double dX = ChartTools.LonMetresToDegrees(m_aLayerOffsets[layer].m_X, point.m_Y);
-                        double dY = ChartTools.LatMetresToDegrees(m_aLayerOffsets[layer].m_Y);
-                        point = new PointDouble2D(point.m_X + dX, point.m_Y + dY);
+                        double dX = ChartTools.LonMetresToDegrees(m_aLayerOffsets[layer].X, point.Y);
+                        double dY = ChartTools.LatMetresToDegrees(m_aLayerOffsets[layer].Y);
+                        point = new PointDouble2D(point.X + dX, point.Y + dY);
                     }
-                    if (point.m_X != aPart[iTemp].m_X || point.m_Y != aPart[iTemp].m_Y)
+                    if (point.X != aPart[iTemp].X || point.Y != aPart[iTemp].Y)
                     {
                         aPart[++iTemp] = point;
                         iCountValues++;
@@ -1166,22 +1166,22 @@ namespace ElvaRo.WPF.Charting.Maps
         public static bool PointInsidePolygonWithDistanceCheck(PointDouble2D point, PointDouble2D[] polygon)
         {
             int polyCorners = polygon.Length;
-            double y = point.m_Y;
-            double x = point.m_X;
+            double y = point.Y;
+            double x = point.X;
             bool pointinside = false;
             int j = polyCorners - 1;
 
             double shortestdistance = double.MaxValue;
-            PointFloat pointF2 = new PointFloat((float)point.m_X, (float)point.m_Y);
+            PointFloat pointF2 = new PointFloat((float)point.X, (float)point.Y);
             int indexpoint = 0;
             for (int i = 0; i < polyCorners; j = i++)
             {
-                if ((polygon[i].m_Y > y) != (polygon[j].m_Y > y) &&
-            (x < (polygon[j].m_X - polygon[i].m_X) * (y - polygon[i].m_Y) / (polygon[j].m_Y - polygon[i].m_Y)
-            + polygon[i].m_X)) pointinside = !pointinside;
+                if ((polygon[i].Y > y) != (polygon[j].Y > y) &&
+            (x < (polygon[j].X - polygon[i].X) * (y - polygon[i].Y) / (polygon[j].Y - polygon[i].Y)
+            + polygon[i].X)) pointinside = !pointinside;
 
-                double dX0 = (pointF2.X - polygon[i].m_X);
-                double dY0 = (pointF2.Y - polygon[i].m_Y);
+                double dX0 = (pointF2.X - polygon[i].X);
+                double dY0 = (pointF2.Y - polygon[i].Y);
                 double dZ0 = (dX0 * dX0 + dY0 * dY0);
                 if (dZ0 < shortestdistance)
                 {
@@ -1193,7 +1193,7 @@ namespace ElvaRo.WPF.Charting.Maps
 
             }
 
-            PointFloat pFend = new PointFloat((float)polygon[indexpoint].m_X, (float)polygon[indexpoint].m_Y);
+            PointFloat pFend = new PointFloat((float)polygon[indexpoint].X, (float)polygon[indexpoint].Y);
             shortestdistance = ChartTools.CalculateMapDistance(pointF2, pFend);
 
             if (shortestdistance < 2.0)
@@ -1206,7 +1206,7 @@ namespace ElvaRo.WPF.Charting.Maps
 
         private static bool PointInsideBox(double[] box, PointDouble2D pointDouble2D)
         {
-            return box[0] <= pointDouble2D.m_X && pointDouble2D.m_X <= box[2] && box[1] <= pointDouble2D.m_Y && pointDouble2D.m_Y <= box[3];
+            return box[0] <= pointDouble2D.X && pointDouble2D.X <= box[2] && box[1] <= pointDouble2D.Y && pointDouble2D.Y <= box[3];
         }
 
         public override string ToString()

@@ -257,8 +257,8 @@ namespace ElvaRo.WPF.Charting.Maps
 		/// </summary>
 		private void UpdateProcTileValues(bool bInitialize)
 		{
-			PointInt ptUpper = Tile.GetTileCoordinate(this.m_dXLon, this.m_dYLatTo, this.m_iZoomLevelCurrent);
-			PointInt ptLower = Tile.GetTileCoordinate(this.m_dXLonTo, this.m_dYLat, this.m_iZoomLevelCurrent);
+			PointInt ptUpper = Tile.GetTileIndexs(this.m_dXLon, this.m_dYLatTo, this.m_iZoomLevelCurrent);
+			PointInt ptLower = Tile.GetTileIndexs(this.m_dXLonTo, this.m_dYLat, this.m_iZoomLevelCurrent);
 
 			// Tile indices run 0..count-1. The lower corner is clamped so that a longitude of 180
 			// does not produce an index one past the grid.
@@ -305,8 +305,8 @@ namespace ElvaRo.WPF.Charting.Maps
 					this.m_iZoomLevelCurrent++;
 					if(this.m_iZoomLevelCurrent <= this.m_iZoomLevelTo)
 					{
-						ptUpper = Tile.GetTileCoordinate(this.m_dXLon, this.m_dYLatTo, this.m_iZoomLevelCurrent);
-						ptLower = Tile.GetTileCoordinate(this.m_dXLonTo, this.m_dYLat, this.m_iZoomLevelCurrent);
+						ptUpper = Tile.GetTileIndexs(this.m_dXLon, this.m_dYLatTo, this.m_iZoomLevelCurrent);
+						ptLower = Tile.GetTileIndexs(this.m_dXLonTo, this.m_dYLat, this.m_iZoomLevelCurrent);
 						this.m_iProcTileX = ptUpper.X;
 						this.m_iProcTileY = ptUpper.Y;
 						iLimit = Tile.GetTileTotalCount(this.m_iZoomLevelCurrent) - 1;

@@ -804,7 +804,7 @@ namespace ElvaRo.WPF.Charting.Maps
         {
             // The window kept is the visible tile range plus a 3-tile margin on each side, clipped
             // to the grid. For example, visible X 10..14 keeps X 7..17.
-            PointInt firstTile = Tile.LatLonToTile(m_latNorth, m_lonWest, m_iZoomLevel);
+            PointInt firstTile = Tile.GetTileIndexs(m_latNorth, m_lonWest, m_iZoomLevel);
             int firstTileX = firstTile.X - 3;
             int firstTileY = firstTile.Y - 3;
             if (firstTileX < 0)
@@ -812,7 +812,7 @@ namespace ElvaRo.WPF.Charting.Maps
             if (firstTileY < 0)
                 firstTileY = 0;
 
-            PointInt lastTile = Tile.LatLonToTile(m_latNorth + m_latHeight, m_lonWest - m_lonWidth, m_iZoomLevel);
+            PointInt lastTile = Tile.GetTileIndexs(m_latNorth + m_latHeight, m_lonWest - m_lonWidth, m_iZoomLevel);
             int countX = lastTile.X + 3 - firstTileX + 1;
             int countY = lastTile.Y + 3 - firstTileY + 1;
             // The table is sized before the counts are clipped, so it may be larger than needed.
@@ -1103,7 +1103,7 @@ namespace ElvaRo.WPF.Charting.Maps
             // columns and 1024 rows, numbered 0..1023.
             int maxTileInt = 1 << m_iZoomLevel;
 
-            PointInt bl = Tile.LatLonToTile(latNorth, lonWest, m_iZoomLevel);
+            PointInt bl = Tile.GetTileIndexs(latNorth, lonWest, m_iZoomLevel);
             int firstTileX = bl.X;
             int firstTileY = bl.Y;
             if (firstTileX < 0)
@@ -1120,7 +1120,7 @@ namespace ElvaRo.WPF.Charting.Maps
             if (180.0 < ny) ny = 180.0;
             if (nx < -this.m_maxLatitude) nx = -(this.m_maxLatitude + 0.01);
 
-            PointInt l2 = Tile.LatLonToTile(ny, nx, m_iZoomLevel);
+            PointInt l2 = Tile.GetTileIndexs(ny, nx, m_iZoomLevel);
             // These are tile counts along each axis, not end indices. They include the last tile,
             // hence the +1. For example, first X 100 and corner X 104 give 5 columns.
             int lastX = l2.X + 1 - firstTileX;
@@ -1155,7 +1155,7 @@ namespace ElvaRo.WPF.Charting.Maps
                         // A tile is kept only if its corner lies inside longitude [-180, 180) and
                         // latitude (-maxLat, maxLat]. maxLat is atan(sinh(pi)) in degrees, about
                         // 85.05, which is the edge of the square Web Mercator world.
-                        if (!(pm.m_X < -180.0) && !(180.0 <= pm.m_X) && !(pm.m_Y <= -this.m_maxLatitude) && !(this.m_maxLatitude < pm.m_Y))
+                        if (!(pm.X < -180.0) && !(180.0 <= pm.X) && !(pm.Y <= -this.m_maxLatitude) && !(this.m_maxLatitude < pm.Y))
                         {
                             tilePositionsToAdd.Add(new PointInt(x, y));
                         }
@@ -1190,7 +1190,7 @@ namespace ElvaRo.WPF.Charting.Maps
                         for (int y = firstTileY; y < toY; y++)
                         {
                             PointDouble2D pm = Tile.TileToLatLon(x, y, this.m_iZoomLevel);
-                            if (!(pm.m_X < -180.0) && !(180.0 <= pm.m_X) && !(pm.m_Y <= -this.m_maxLatitude) && !(this.m_maxLatitude < pm.m_Y))
+                            if (!(pm.X < -180.0) && !(180.0 <= pm.X) && !(pm.Y <= -this.m_maxLatitude) && !(this.m_maxLatitude < pm.Y))
                             {
                                 long tileIndex = Tile.GetTileKey(x, y, this.m_iZoomLevel);
                                 if (!this.m_tileCache.ContainsKey(tileIndex))
@@ -1592,7 +1592,7 @@ namespace ElvaRo.WPF.Charting.Maps
                 int tileZoomLevel = m_iZoomLevel;
                 LayerType layerType = m_layerType;
 
-                PointInt pip = Tile.LatLonToTile(m_latNorth, m_lonWest, tileZoomLevel);
+                PointInt pip = Tile.GetTileIndexs(m_latNorth, m_lonWest, tileZoomLevel);
                 int firstTileX = pip.X;
                 int firstTileY = pip.Y;
                 if (firstTileX < 0)
@@ -1605,7 +1605,7 @@ namespace ElvaRo.WPF.Charting.Maps
                 if (180.0 < lastLat) lastLat = 180.0;
                 if (lastLon < -m_maxLatitude) lastLon = -(m_maxLatitude + 0.01);
 
-                PointInt pip_1 = Tile.LatLonToTile(lastLat, lastLon, tileZoomLevel);
+                PointInt pip_1 = Tile.GetTileIndexs(lastLat, lastLon, tileZoomLevel);
                 int tilesX = pip_1.X + 1 - firstTileX;
                 int tilesY = pip_1.Y + 1 - firstTileY;
                 // This count is what OnTileFetched compares against the cache size to decide when
@@ -1733,12 +1733,12 @@ namespace ElvaRo.WPF.Charting.Maps
                         // row y+1.
                         PointDouble2D tilePos1 = Tile.TileToLatLon(0, tileY, tileZoomLevel);
                         PointDouble2D tilePos2 = Tile.TileToLatLon(0, tileY + 1, tileZoomLevel);
-                        yPos = (int)axisY.ValueToCoord(tilePos1.m_Y);
-                        double tileVFOV = tilePos1.m_Y - tilePos2.m_Y;
+                        yPos = (int)axisY.ValueToCoord(tilePos1.Y);
+                        double tileVFOV = tilePos1.Y - tilePos2.Y;
                         if (invertedY)
-                            yExt = (int)(yPos - axisY.ValueToCoord(tilePos1.m_Y - tileVFOV) - 0.5F);
+                            yExt = (int)(yPos - axisY.ValueToCoord(tilePos1.Y - tileVFOV) - 0.5F);
                         else
-                            yExt = (int)(axisY.ValueToCoord(tilePos1.m_Y - tileVFOV) - yPos - 0.5F);
+                            yExt = (int)(axisY.ValueToCoord(tilePos1.Y - tileVFOV) - yPos - 0.5F);
                     }
                     picturesYsides[tileY_] = yExt;
 

@@ -39,7 +39,7 @@ namespace ElvaRo.WPF.Charting.Nags
             }
             // The bitmap fill keeps the owning chart reference; it is set after the image so both
             // are in place before the style switches to bitmap.
-            this._label.m_fill.m_bitmapFill.m_chart = chart;
+            this._label.m_fill.m_bitmapFill.m_Chart = chart;
             this._label.m_fill.Style = RectFillStyle.Bitmap;
         }
 
@@ -83,7 +83,7 @@ namespace ElvaRo.WPF.Charting.Nags
             {
                 this._label.m_fill.Bitmap.Image = BitmapFrame.Create(Str);
             }
-            this._label.m_fill.m_bitmapFill.m_chart = chart;
+            this._label.m_fill.m_bitmapFill.m_Chart = chart;
             this._label.m_fill.Style = RectFillStyle.Bitmap;
         }
 

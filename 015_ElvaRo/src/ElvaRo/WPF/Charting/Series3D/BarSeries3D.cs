@@ -283,9 +283,9 @@ namespace ElvaRo.WPF.Charting.Series3D
 							}
 							catch (OutOfMemoryException ex)
 							{
-                                if (RenderHelpers.CanReport(m_chart, false))
+                                if (RenderHelpers.CanReport(m_Chart, false))
 								{
-									m_chart.AddMessage(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, Strings.BarSeries3D_AddPointsFailed, ex.StackTrace, false, ex);
+									m_Chart.AddMessage(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, Strings.BarSeries3D_AddPointsFailed, ex.StackTrace, false, ex);
 								}
 								return this.m_iActualPointCount;
 							}
@@ -614,7 +614,7 @@ namespace ElvaRo.WPF.Charting.Series3D
         internal void Draw()
         {
             // no draw device context, do nothing
-			if (m_chart == null || m_chart.m_rd == null)
+			if (m_Chart == null || m_Chart.m_rd == null)
                 return;	
 
 			// Shapes from the previous pass are released before anything else, so a rebuild or an
@@ -645,7 +645,7 @@ namespace ElvaRo.WPF.Charting.Series3D
 			{
 				// The ellipsoid uses half the detail level for both sphere divisions; 60 gives 30
 				// by 30.
-				m_sphereShape = m_chart.m_rd.CreateSharedSphereOnlyTriangles(unitSize / 2, m_iDetailLevel / 2, m_iDetailLevel / 2);
+				m_sphereShape = m_Chart.m_rd.CreateSharedSphereOnlyTriangles(unitSize / 2, m_iDetailLevel / 2, m_iDetailLevel / 2);
 			}
 			
 			double xRange = m_xAxis.m_dMaximum - m_xAxis.m_dMinimum;
@@ -787,13 +787,13 @@ namespace ElvaRo.WPF.Charting.Series3D
 					Vector3 center = new Vector3(pX, pY, pZ);
 					buffer.BoundingBox.Minimum = view.GetWorldCoord(x, bottom, z, this) - new Vector3(barWidth / 2f, 0f, barDepth / 2f);
 					buffer.BoundingBox.Maximum = view.GetWorldCoord(x, height + bottom, z, this) + new Vector3(barWidth / 2f, 0f, barDepth / 2f);
-					buffer.rawShape = m_chart.m_rd.CreateSharedSphereOnlyTriangles(unitSize / 2, m_iDetailLevel / 2, m_iDetailLevel / 2);
-					m_chart.m_rd.EditSubsetMaterialDiffuseColor(buffer.rawShape, RenderHelpers.ToColorRD(m_material.DiffuseColor));
+					buffer.rawShape = m_Chart.m_rd.CreateSharedSphereOnlyTriangles(unitSize / 2, m_iDetailLevel / 2, m_iDetailLevel / 2);
+					m_Chart.m_rd.EditSubsetMaterialDiffuseColor(buffer.rawShape, RenderHelpers.ToColorRD(m_material.DiffuseColor));
 					float sizeY = (float)Math.Abs(p0 - p1);
 					// The scaling is stored into the shape itself, and the world matrix is then
 					// reset so the scaling is not applied a second time at render.
 					buffer.rawModeWorldMatrix = Matrix.Scaling(barWidth, sizeY, barDepth);
-					m_chart.m_rd.EditShapeModeWorldMatrix(buffer.rawShape, ref buffer.rawModeWorldMatrix);
+					m_Chart.m_rd.EditShapeModeWorldMatrix(buffer.rawShape, ref buffer.rawModeWorldMatrix);
 					buffer.rawModeLocalMatrix = Matrix.Translation(center);
 					buffer.rawModeWorldMatrix = Matrix.Identity;
 					break;
@@ -858,7 +858,7 @@ namespace ElvaRo.WPF.Charting.Series3D
 			float yHeight = (float)(Math.Abs(m_yAxis.ValueToWorldCoord(height + bottom, view.m_dimensions.m_dHeight) - p0));
 		    // All shapes take their height as the absolute world distance between bottom and top,
 		    // so negative bars build upwards from their top end.
-		    return m_chart.m_rd.CreateBoxOnlyTriangles(width, yHeight, depth, new Vector3(0f, 0f, 0f), m_material.DiffuseMaterial.m_physicalSize);
+		    return m_Chart.m_rd.CreateBoxOnlyTriangles(width, yHeight, depth, new Vector3(0f, 0f, 0f), m_material.DiffuseMaterial.m_physicalSize);
         }
 
         private ShapeBufferSlim DrawBeveledBarValue(double height, double bottom, float width, float depth)
@@ -869,7 +869,7 @@ namespace ElvaRo.WPF.Charting.Series3D
 			View3D view = m_owner as View3D;
 			double p0 = m_yAxis.ValueToWorldCoord(bottom, view.m_dimensions.m_dHeight);
 			float yHeight = (float)(Math.Abs(m_yAxis.ValueToWorldCoord(height + bottom, view.m_dimensions.m_dHeight) - p0));
-            return m_chart.m_rd.CreateBeveledBoxOnlyTriangles(width, yHeight, depth, curvature, new Vector3(0f, 0f, 0f), m_material.DiffuseMaterial.m_physicalSize);
+            return m_Chart.m_rd.CreateBeveledBoxOnlyTriangles(width, yHeight, depth, curvature, new Vector3(0f, 0f, 0f), m_material.DiffuseMaterial.m_physicalSize);
         }
 
 		private ShapeBufferSlim DrawCylinderBarValue(double height, double bottom, float width, float depth, int detailLevel)
@@ -878,7 +878,7 @@ namespace ElvaRo.WPF.Charting.Series3D
 			double p0 = m_yAxis.ValueToWorldCoord(bottom, view.m_dimensions.m_dHeight);
 			float yHeight = (float)(Math.Abs(m_yAxis.ValueToWorldCoord(height + bottom, view.m_dimensions.m_dHeight) - p0));
 			// The cylinder takes half the width as radius and ignores the depth argument.
-			return m_chart.m_rd.CreateEllipticalCylinderOnlyTriangles(width / 2f, yHeight, detailLevel, new Vector3(0f, 0f, 0f), m_material.DiffuseMaterial.m_physicalSize);
+			return m_Chart.m_rd.CreateEllipticalCylinderOnlyTriangles(width / 2f, yHeight, detailLevel, new Vector3(0f, 0f, 0f), m_material.DiffuseMaterial.m_physicalSize);
 		}
 
 		private ShapeBufferSlim DrawConeBarValue(double height, double bottom, float width, float depth, int detailLevel, bool reversed)
@@ -886,7 +886,7 @@ namespace ElvaRo.WPF.Charting.Series3D
 			View3D view = m_owner as View3D;
 			double p0 = m_yAxis.ValueToWorldCoord(bottom, view.m_dimensions.m_dHeight);
 			float yHeight = (float)(Math.Abs(m_yAxis.ValueToWorldCoord(height + bottom, view.m_dimensions.m_dHeight) - p0));
-			return m_chart.m_rd.CreateEllipticalConeOnlyTriangles(width / 2f, yHeight, detailLevel, new Vector3(0f, 0f, 0f), m_material.DiffuseMaterial.m_physicalSize, reversed);
+			return m_Chart.m_rd.CreateEllipticalConeOnlyTriangles(width / 2f, yHeight, detailLevel, new Vector3(0f, 0f, 0f), m_material.DiffuseMaterial.m_physicalSize, reversed);
 		}
 
 		private ShapeBufferSlim DrawRoundedCylinderBarValue(double height, double bottom, float width, float depth, int detailLevel, int segmentCount)
@@ -896,7 +896,7 @@ namespace ElvaRo.WPF.Charting.Series3D
 			float curvature = (float)m_dCornerPercentage * width / 100.0f;
 			double p0 = m_yAxis.ValueToWorldCoord(bottom, view.m_dimensions.m_dHeight);
 			float yHeight = (float)(Math.Abs(m_yAxis.ValueToWorldCoord(height + bottom, view.m_dimensions.m_dHeight) - p0));
-			return m_chart.m_rd.CreateRoundedCylinderOnlyTriangles(width / 2f, yHeight, curvature, detailLevel, segmentCount, new Vector3(0f, 0f, 0f), m_material.DiffuseMaterial.m_physicalSize);
+			return m_Chart.m_rd.CreateRoundedCylinderOnlyTriangles(width / 2f, yHeight, curvature, detailLevel, segmentCount, new Vector3(0f, 0f, 0f), m_material.DiffuseMaterial.m_physicalSize);
 		}
 
 		private ShapeBufferSlim DrawPyramidBarValue(double height, double bottom, float width, float depth, bool reversed)
@@ -904,7 +904,7 @@ namespace ElvaRo.WPF.Charting.Series3D
 			View3D view = m_owner as View3D;
 			double p0 = m_yAxis.ValueToWorldCoord(bottom, view.m_dimensions.m_dHeight);
 			float yHeight = (float)(Math.Abs(m_yAxis.ValueToWorldCoord(height + bottom, view.m_dimensions.m_dHeight) - p0));
-			return m_chart.m_rd.CreateAntiAliasedPyramidOnlyTriangles(width, yHeight, depth, new Vector3(0f, 0f, 0f), m_material.DiffuseMaterial.m_physicalSize, reversed);
+			return m_Chart.m_rd.CreateAntiAliasedPyramidOnlyTriangles(width, yHeight, depth, new Vector3(0f, 0f, 0f), m_material.DiffuseMaterial.m_physicalSize, reversed);
 		}
 
 		[System.Runtime.Serialization.OnDeserialized]
@@ -1080,7 +1080,7 @@ namespace ElvaRo.WPF.Charting.Series3D
 				return PointDouble3D.NaN;
 			}
 
-		    SharpDX.Ray userInteractiveDeviceRay = m_chart.m_userInteractiveDevice.GetUserInteractiveDeviceScreenPointRayCollision(new SharpDX.Vector2(screenPosition.X, screenPosition.Y));
+		    SharpDX.Ray userInteractiveDeviceRay = m_Chart.m_userInteractiveDevice.GetUserInteractiveDeviceScreenPointRayCollision(new SharpDX.Vector2(screenPosition.X, screenPosition.Y));
 
 			// Hit testing returns false while user interaction is off, so it is forced on for the
 			// cursor and restored on both paths.

@@ -318,7 +318,7 @@ namespace ElvaRo.WPF.Charting.Series3D
 					if (value == PointsType3D.CompactPoints && m_bIndividualPointColors)
 					{
 						// Warn user that the setting is not compatible
-						m_chart.ShowMessage(MessageSeverity.Information, MessageType.InvalidPropertySetting, this, Localization.GetString("seriesPointType"), "", false, null);
+						m_Chart.ShowMessage(MessageSeverity.Information, MessageType.InvalidPropertySetting, this, Localization.GetString("seriesPointType"), "", false, null);
 					}
 				}
 			}
@@ -352,7 +352,7 @@ namespace ElvaRo.WPF.Charting.Series3D
 				if (value && m_pointsType == PointsType3D.CompactPoints)
 				{
 					// Warn user that the setting is not compatible
-					m_chart.ShowMessage(MessageSeverity.Information, MessageType.InvalidPropertySetting, this, Localization.GetString("individualColorsNotCompatCompact"), "", false, null);
+					m_Chart.ShowMessage(MessageSeverity.Information, MessageType.InvalidPropertySetting, this, Localization.GetString("individualColorsNotCompatCompact"), "", false, null);
 				}
 			}
 		}
@@ -612,9 +612,9 @@ namespace ElvaRo.WPF.Charting.Series3D
             }
 		    if (m_pointsType != PointsType3D.Points)
 			{
-                if (ChartHelpers.ShouldShowError(m_chart, false))
+                if (ChartHelpers.ShouldShowError(m_Chart, false))
             	{
-                    m_chart.ShowMessage(MessageSeverity.Warning, MessageType.DataPointTypeMismatch, this, Localization.GetString("wrongSeriesPointType"), "", false, null);
+                    m_Chart.ShowMessage(MessageSeverity.Warning, MessageType.DataPointTypeMismatch, this, Localization.GetString("wrongSeriesPointType"), "", false, null);
                 }
 				return m_ptsArrayLength;
 			}
@@ -649,9 +649,9 @@ namespace ElvaRo.WPF.Charting.Series3D
                         }
                         catch(OutOfMemoryException ex)
                         {
-                            if (ChartHelpers.ShouldShowError(m_chart, false))
+                            if (ChartHelpers.ShouldShowError(m_Chart, false))
                             {
-                                m_chart.ShowMessage(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, Localization.GetString("allocationFailedError"), ex.StackTrace, false, ex);
+                                m_Chart.ShowMessage(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, Localization.GetString("allocationFailedError"), ex.StackTrace, false, ex);
                             }
                     	    return m_ptsArrayLength;
                         }
@@ -684,9 +684,9 @@ namespace ElvaRo.WPF.Charting.Series3D
 		{
 			if( m_pointsType != PointsType3D.CompactPoints )
 			{
-                if (ChartHelpers.ShouldShowError(m_chart, false))
+                if (ChartHelpers.ShouldShowError(m_Chart, false))
     			{
-                    m_chart.ShowMessage(MessageSeverity.Warning, MessageType.DataPointTypeMismatch, this, Localization.GetString("incorrectCompactPointType"), "", false, null);
+                    m_Chart.ShowMessage(MessageSeverity.Warning, MessageType.DataPointTypeMismatch, this, Localization.GetString("incorrectCompactPointType"), "", false, null);
     			}
 				return m_cmptArrayLength;
 			}
@@ -717,9 +717,9 @@ namespace ElvaRo.WPF.Charting.Series3D
                         }
                         catch(OutOfMemoryException ex)
                         {
-                            if (ChartHelpers.ShouldShowError(m_chart, false))
+                            if (ChartHelpers.ShouldShowError(m_Chart, false))
                             {
-                                m_chart.ShowMessage(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, Localization.GetString("compactAllocFail"), ex.StackTrace, false, ex);
+                                m_Chart.ShowMessage(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, Localization.GetString("compactAllocFail"), ex.StackTrace, false, ex);
                             }
                     	    return m_cmptArrayLength;
                         }
@@ -746,9 +746,9 @@ namespace ElvaRo.WPF.Charting.Series3D
 		{
 			if( m_pointsType != PointsType3D.CompactPointsColor )
 			{
-                if (ChartHelpers.ShouldShowError(m_chart, false))
+                if (ChartHelpers.ShouldShowError(m_Chart, false))
     			{
-                    m_chart.ShowMessage(MessageSeverity.Warning, MessageType.DataPointTypeMismatch, this, Localization.GetString("compactColoredPointsArray"), "", false, null);
+                    m_Chart.ShowMessage(MessageSeverity.Warning, MessageType.DataPointTypeMismatch, this, Localization.GetString("compactColoredPointsArray"), "", false, null);
     			}
 				return m_cmpCrlArrayLength;
 			}
@@ -779,9 +779,9 @@ namespace ElvaRo.WPF.Charting.Series3D
                         }
                         catch (OutOfMemoryException ex)
                         {
-                            if (ChartHelpers.ShouldShowError(m_chart, false))
+                            if (ChartHelpers.ShouldShowError(m_Chart, false))
                             {
-                                m_chart.ShowMessage(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, Localization.GetString("compactColAllocFail"), ex.StackTrace, false, ex);
+                                m_Chart.ShowMessage(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, Localization.GetString("compactColAllocFail"), ex.StackTrace, false, ex);
                             }
                             return m_cmpCrlArrayLength;
                         }
@@ -875,7 +875,7 @@ namespace ElvaRo.WPF.Charting.Series3D
 
         internal void PrepareShapesForDrawing()
         {
-            if(m_chart == null || m_chart.m_rd == null )
+            if(m_Chart == null || m_Chart.m_rd == null )
             {
                 return;
             }
@@ -883,7 +883,7 @@ namespace ElvaRo.WPF.Charting.Series3D
             {
                 PrepareAxisInternal();
             }
-			m_chart.m_rd.FreePointData(ref m_inputPointData);
+			m_Chart.m_rd.FreePointData(ref m_inputPointData);
 			global::DrawBuffer.Release(ref m_draw3DLineVerticesBuffer);
 			global::DrawBuffer.Release(ref m_draw3DPointInstancedPositionBuffer);
 			m_worldMatricesForPointGS = null;
@@ -897,7 +897,7 @@ namespace ElvaRo.WPF.Charting.Series3D
 				return;
 			}
 			m_bNeedsPreparing = false;
-			IRenderingEngine rd = m_chart.m_rd;
+			IRenderingEngine rd = m_Chart.m_rd;
             Views.View3D.View3D vw = m_owner as Views.View3D.View3D;
             bool isData = DataBreakingIsActive();
             
@@ -977,7 +977,7 @@ namespace ElvaRo.WPF.Charting.Series3D
                                     m_points != null &&
                                     m_closePointBufferForGetClosest[i].Index < m_points.Length)
                                 {
-                                    colorInstancedPointBuffer[i] = ExtensionsClass.ToInt(m_points[m_closePointBufferForGetClosest[i].Index].Color);
+                                    colorInstancedPointBuffer[i] = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToInt(m_points[m_closePointBufferForGetClosest[i].Index].Color);
                                 }
                                 else if (m_pointsType == PointsType3D.CompactPointsColor &&
                                     m_pointsCompactColored != null &&
@@ -1049,7 +1049,7 @@ namespace ElvaRo.WPF.Charting.Series3D
                     LineOptimization oldLineOptimization = m_lineStyle.m_enumLineOptimization;
                     bool patchForPipes = false;
                     // special case for feature level 9 workaround where width of the line is incorrectly calculated in viewspace.
-                    if (rd.getFeatureLevel() == 9 && m_chart.m_bPatchFor93 && m_lineStyle.m_enumLineOptimization == LineOptimization.None)
+                    if (rd.getFeatureLevel() == 9 && m_Chart.m_bPatchFor93 && m_lineStyle.m_enumLineOptimization == LineOptimization.None)
                     {
                         patchForPipes = true;
                         // A negative width is passed to the renderer as a marker for this case.
@@ -1263,7 +1263,7 @@ namespace ElvaRo.WPF.Charting.Series3D
             // the prepared bitmap texture is returned to the texture pool
             if (m_pointStyle != null && m_pointStyle.m_shape2D != null && m_pointStyle.m_shape2D.rd_internal_prepared >= 0)
             {
-                ChartHelpers.UnPreparePoint2DBitmapTransparency(m_chart, ref m_pointStyle.m_shape2D.rd_internal_prepared);
+                ChartHelpers.UnPreparePoint2DBitmapTransparency(m_Chart, ref m_pointStyle.m_shape2D.rd_internal_prepared);
 			}
 
             m_bNeedsPreparing = true;
@@ -1348,7 +1348,7 @@ namespace ElvaRo.WPF.Charting.Series3D
 			overLine = false;
 			overPoint = false;
 			index = -1;
-			if( m_chart == null || m_chart.m_input == null )
+			if( m_Chart == null || m_Chart.m_input == null )
 			{
 				return false;
 			}
@@ -1356,7 +1356,7 @@ namespace ElvaRo.WPF.Charting.Series3D
 			{
 			    UserInteractiveObject.ConvertFromDIP(ref x,ref y);
 			}
-			Ray r = m_chart.m_input.ScreenPointToWorldRay(new Vector2(x, y));
+			Ray r = m_Chart.m_input.ScreenPointToWorldRay(new Vector2(x, y));
 			float f;
 			// The screen-point overload must work even when user interaction is off, so the flag
 			// is forced on for this call and then restored.
@@ -1413,7 +1413,7 @@ namespace ElvaRo.WPF.Charting.Series3D
                 }
                 else
                 {
-                    closestPntBffrFrGtClsPnt = m_chart.m_view3D.PointLineSeries3dToClosestPointBuffer(this);
+                    closestPntBffrFrGtClsPnt = m_Chart.m_view3D.PointLineSeries3dToClosestPointBuffer(this);
                 }
                 if (closestPntBffrFrGtClsPnt != null)
                 {
@@ -1467,9 +1467,9 @@ namespace ElvaRo.WPF.Charting.Series3D
                         {
                             closestPntBffrFrGtClsPnt = m_closePointBufferForGetClosest;
                         }
-                        else if (m_chart != null && m_chart.m_view3D != null)
+                        else if (m_Chart != null && m_Chart.m_view3D != null)
                         {
-                            closestPntBffrFrGtClsPnt = m_chart.m_view3D.PointLineSeries3dToClosestPointBuffer(this);
+                            closestPntBffrFrGtClsPnt = m_Chart.m_view3D.PointLineSeries3dToClosestPointBuffer(this);
                         }
                         if (closestPntBffrFrGtClsPnt != null)
                         {
@@ -1534,7 +1534,7 @@ namespace ElvaRo.WPF.Charting.Series3D
 							y1 <= y && y <= y1 + pointSizeY)
 				        {
 							// determine hit point in world coords and the distance to ray origin
-							PointDouble3D pt = m_chart.m_view3D.ConvertSeriesValueTo3DWorldCoord(this, m_arrayScreenCoordinateValuesWithIndexes[i].xyz.X,
+							PointDouble3D pt = m_Chart.m_view3D.ConvertSeriesValueTo3DWorldCoord(this, m_arrayScreenCoordinateValuesWithIndexes[i].xyz.X,
 																								   m_arrayScreenCoordinateValuesWithIndexes[i].xyz.Y,
 																								   m_arrayScreenCoordinateValuesWithIndexes[i].xyz.Z);
 					        minDistanceToRay = Vector3.Distance(pRay.Position, new Vector3((float)pt.X, (float)pt.Y, (float)pt.Z));
@@ -1566,8 +1566,8 @@ namespace ElvaRo.WPF.Charting.Series3D
                 // Cleared before the rebuild so that concurrent callers do not start a second
                 // rebuild.
                 m_recalc = false;
-                ArrangePiPoints(m_chart.m_view3D);
-                PointInt[] screenCoords = m_chart.m_view3D.PointLineSeries3dToClosestPointBufferIntegers(this, m_arrayScreenCoordinateValuesWithIndexes);
+                ArrangePiPoints(m_Chart.m_view3D);
+                PointInt[] screenCoords = m_Chart.m_view3D.PointLineSeries3dToClosestPointBufferIntegers(this, m_arrayScreenCoordinateValuesWithIndexes);
                 if (screenCoords != null)
                 {
                     // Each index writes only its own list slot, so the parallel loop needs no
@@ -1582,11 +1582,11 @@ namespace ElvaRo.WPF.Charting.Series3D
                                 // A point outside the axis ranges keeps its sentinel screen
                                 // coordinate of Int32.MinValue + 1, which places it far off screen
                                 // so it is never hit or snapped to.
-                                if (m_chart.m_view3D.m_bClipDrawingOnAxesRange)
+                                if (m_Chart.m_view3D.m_bClipDrawingOnAxesRange)
                                 {
-                                    if (tXval < m_chart.m_view3D.m_XAxisPrimary3D.m_dMinimum || tXval > m_chart.m_view3D.m_XAxisPrimary3D.m_dMaximum ||
-                                    tYval < m_chart.m_view3D.m_YAxisPrimary3D.m_dMinimum || tYval > m_chart.m_view3D.m_YAxisPrimary3D.m_dMaximum ||
-                                    tZval < m_chart.m_view3D.m_ZAxisPrimary3D.m_dMinimum || tZval > m_chart.m_view3D.m_ZAxisPrimary3D.m_dMaximum)
+                                    if (tXval < m_Chart.m_view3D.m_XAxisPrimary3D.m_dMinimum || tXval > m_Chart.m_view3D.m_XAxisPrimary3D.m_dMaximum ||
+                                    tYval < m_Chart.m_view3D.m_YAxisPrimary3D.m_dMinimum || tYval > m_Chart.m_view3D.m_YAxisPrimary3D.m_dMaximum ||
+                                    tZval < m_Chart.m_view3D.m_ZAxisPrimary3D.m_dMinimum || tZval > m_Chart.m_view3D.m_ZAxisPrimary3D.m_dMaximum)
                                     {
                                         valid = false;
                                     }
@@ -1611,8 +1611,8 @@ namespace ElvaRo.WPF.Charting.Series3D
 			distance = float.NaN;
 			pointOnLine = new Vector3();
 
-			Vector2 drawRes1 = m_chart.m_view3D.ConvertWorldCoordToScreenCoord(p1, usePointScale);
-			Vector2 drawRes2 = m_chart.m_view3D.ConvertWorldCoordToScreenCoord(p2, usePointScale);
+			Vector2 drawRes1 = m_Chart.m_view3D.ConvertWorldCoordToScreenCoord(p1, usePointScale);
+			Vector2 drawRes2 = m_Chart.m_view3D.ConvertWorldCoordToScreenCoord(p2, usePointScale);
 			PointFloat linePnt1 = new PointFloat(drawRes1.X, drawRes1.Y);
 			PointFloat linePnt2 = new PointFloat(drawRes2.X, drawRes2.Y);
 			PointFloat queryline = new PointFloat(screenX, screenY);
@@ -1628,7 +1628,7 @@ namespace ElvaRo.WPF.Charting.Series3D
 			{
 				lineThickness = 1.0f;
 			}
-			else if (m_chart != null && m_chart.m_rd != null)
+			else if (m_Chart != null && m_Chart.m_rd != null)
 			{
 				lineThickness = lineThickness * 10f;
 			}

@@ -521,7 +521,7 @@ namespace ElvaRo.WPF.Charting.Series3D
                 return false;
             }
 
-            if (rbiko == null || rbemg == null || rbemg.m_rd == null)
+            if (rbiko == null || m_Chart == null || m_Chart.m_rd == null)
             {
                 return false;
             }
@@ -529,7 +529,7 @@ namespace ElvaRo.WPF.Charting.Series3D
             rbkpm = args;
             m_userInteractiveDeviceEventType = evntType;
 
-            var mousePos = rbemg.rbizo;
+            var mousePos = m_Chart.rbizo;
             int mouseX = (int)mousePos.X;
             int mouseY = (int)mousePos.Y;
             rbkpk = false;
@@ -605,7 +605,7 @@ namespace ElvaRo.WPF.Charting.Series3D
 
         public override bool IsPositionOver(int x, int y, bool useDIP = false)
         {
-            if (rbemg == null || rbemg.rbiwc == null || rbemg.m_rd == null)
+            if (m_Chart == null || m_Chart.rbiwc == null || m_Chart.m_rd == null)
             {
                 return false;
             }
@@ -616,10 +616,10 @@ namespace ElvaRo.WPF.Charting.Series3D
             // use the same pixel space.
             if (useDIP == true)
             {
-                rbkqa(ref x, ref y);
+                ConvertIntPairToPx(ref x, ref y);
             }
 
-            return IsPositionOver(x, y, rbemg.rbiwc.rbmyd(new Vector2(x, y)), out distance);
+            return IsPositionOver(x, y, m_Chart.rbiwc.rbmyd(new Vector2(x, y)), out distance);
         }
 
 

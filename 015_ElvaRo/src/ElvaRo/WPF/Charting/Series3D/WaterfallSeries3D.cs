@@ -146,7 +146,7 @@ namespace ElvaRo.WPF.Charting.Series3D
             // The base helpers are rebuilt from the owning view only when one of the three is
             // missing.
             if (rbmou == null || rbmov == null || rbmow == null)
-                this.SetNewParent(this.rbemg.m_view3D);
+                this.SetNewParent(this.m_Chart.m_view3D);
 
             //create the triangle buffer for the waterfall chart.
             if (this.m_data == null || this.m_data.GetLength(0) == 0 || this.m_data.GetLength(1) == 0)
@@ -212,7 +212,7 @@ namespace ElvaRo.WPF.Charting.Series3D
 
             // The point counts passed are plates and points per row, not the raw row count, so the
             // engine joins each row to the next one.
-            this.rbemg.m_rd.rbrch(ref this.rbofg, ref this.rbofn, ref this.rbofh,
+            this.m_Chart.m_rd.rbrch(ref this.rbofg, ref this.rbofn, ref this.rbofh,
                 (RenderingEngineBase.jjbmd)m_fillStyle, this.m_wireframeStyle,
                 this.requireVertexColorStreams(), this.requireVertexColorUsingWireframe(),
                  m_lineStyleWireframe.m_color.ToInt(),

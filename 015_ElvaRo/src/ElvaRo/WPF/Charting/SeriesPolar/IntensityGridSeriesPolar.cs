@@ -96,7 +96,7 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
 				}
 				// The draw data is patched with the incoming block only, using the stored grid's
 				// dimensions for the wrap.
-				rbemg.m_rd.rbrej(ref m_drawData, data, (uint)angleStart, (uint)amplitudeStart, num, num2);
+				m_Chart.m_rd.UpdateIntensityPolarPartialDrawData(ref m_drawData, data, (uint)angleStart, (uint)amplitudeStart, num, num2);
 				OnPropertyChanged(this, this);
 			}
 		}
@@ -152,7 +152,7 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
 		/// </summary>
 		internal override void UpdateValue(double value)
 		{
-			if (rbkqg == null || rbemg == null)
+			if (rbkqg == null || m_Chart == null)
 			{
 				return;
 			}
@@ -170,7 +170,7 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
 				m_drawData.Dispose();
 			}
 			m_drawData = null;
-			rbemg.m_rd.rbrek(ref m_drawData, m_data);
+			m_Chart.m_rd.UpdateIntensityPolarDrawData(ref m_drawData, m_data);
 		}
 		internal override void FreeDrawData(bool value = false)
 		{
@@ -207,7 +207,7 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
 			bool flag = base.SetNewParent(owner);
 			ViewPolar viewPolar = owner as ViewPolar;
 			// Binds to the polar axis by index only once, and only while no axis is assigned yet.
-			if (viewPolar != null && rbkqg == null && rbemg.rbhtb(false) && 0 <= m_iAssignPolarAxisIndex)
+			if (viewPolar != null && rbkqg == null && m_Chart.rbhtb(false) && 0 <= m_iAssignPolarAxisIndex)
 			{
 				rbkqg = viewPolar.m_listAxesPolar[m_iAssignPolarAxisIndex];
 				flag = true;
@@ -444,7 +444,7 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
 			{
 				if (value != m_title)
 				{
-					rbjht(value);
+					SetTitle(value);
 					OnPropertyChanged(this, this);
 				}
 			}

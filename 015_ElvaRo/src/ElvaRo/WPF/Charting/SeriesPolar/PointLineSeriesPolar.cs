@@ -80,13 +80,13 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
 				PointFloat[] array2 = new PointFloat[num];
 				float num2 = 1f;
 				float num3 = 1f;
-				if (rbemg != null)
+				if (m_Chart != null)
 				{
 					// Handlers see coordinates divided by the DPI factors, in device-independent
 					// units. They are multiplied back afterwards. For example, at a factor of 1.5,
 					// a device X of 300 is shown as 200.
-					num2 = DpiHelper.DpiXFactor;
-					num3 = DpiHelper.DpiYFactor;
+					num2 = global::ElvaRo.WPF.BindableCharting.DpiHelper.DpiXFactor;
+					num3 = global::ElvaRo.WPF.BindableCharting.DpiHelper.DpiYFactor;
 				}
 				for (int i = 0; i < num; i++)
 				{

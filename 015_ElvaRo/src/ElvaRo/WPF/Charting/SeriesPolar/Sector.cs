@@ -120,10 +120,10 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
 
 			if (m_iAssignPolarAxisIndex >= 0 && m_axisPolar == null)
 			{
-				if (m_chart == null) return false;
+				if (m_Chart == null) return false;
 
 				m_bAxisAngleXformChanged = true;
-				m_axisPolar = m_chart.m_viewPolar.m_listAxesPolar[m_iAssignPolarAxisIndex];
+				m_axisPolar = m_Chart.m_viewPolar.m_listAxesPolar[m_iAssignPolarAxisIndex];
 				bRet = true;
 			}
 
@@ -211,8 +211,8 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
 
 		internal void FreeDrawDataMembers()
 		{
-			global::ElvaRo.RenderingEngine.DrawData.Release(m_primitive);
-			global::ElvaRo.RenderingEngine.DrawData.Release(m_primitiveLegendIcon);
+			global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_primitive);
+			global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_primitiveLegendIcon);
 
 			if (m_fillLegendIcon != null) m_fillLegendIcon.Dispose();
 
@@ -392,7 +392,7 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
 		{
 			// With no chart or renderer, or when a clipped sector is over the designer window, the
 			// sector drops to Idle and takes no input.
-			if (m_chart == null || m_chart.m_rd == null || (ClipInsideGraph && bMouseInDesignerWindow))
+			if (m_Chart == null || m_Chart.m_rd == null || (ClipInsideGraph && bMouseInDesignerWindow))
 			{
 				m_intState = UserInteractiveObject.InteractionState.Idle;
 				return false;
@@ -544,7 +544,7 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
 		/// </summary>
 		internal void CalcRenderingData()
 		{
-			if (m_axisPolar == null || m_chart == null)
+			if (m_axisPolar == null || m_Chart == null)
 				return;
 
 			if (m_axisPolar.m_dAssignedGraphRectDiameter < 1.0)
@@ -683,8 +683,8 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
 				{
 					// Blink highlighting advances the chart's shared blink counter on each
 					// recalculation while the sector is not idle.
-					m_chart.m_iSelectionBlinkIterator++;
-					colSelectFill = m_chart.m_colorBlinkingColor;
+					m_Chart.m_iSelectionBlinkIterator++;
+					colSelectFill = m_Chart.m_colorBlinkingColor;
 				}
 			}
 
@@ -703,14 +703,14 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
 				if (this.m_bClipInsideGraph && dClippedRadiusMax != m_dOldRadiusMin)
 				{
 					RectangleRD boundingBoxOut = default(RectangleRD);
-					m_chart.m_rd.CreateRectangle(m_pointOldCenter, dStart, dEnd, dCorrection0, dCorrection1, m_dOldRadiusMin, colSelectFill, colSelectFill, m_dOldRadiusMin - m_dOldRadiusMax, ref rdSector, ref boundingBoxOut, ref m_primitiveFill);
+					m_Chart.m_rd.CreateRectangle(m_pointOldCenter, dStart, dEnd, dCorrection0, dCorrection1, m_dOldRadiusMin, colSelectFill, colSelectFill, m_dOldRadiusMin - m_dOldRadiusMax, ref rdSector, ref boundingBoxOut, ref m_primitiveFill);
 
 					PointFloat[] rdSectorOut = null;
-					m_chart.m_rd.CreateRectangle(m_pointOldCenter, dStart, dEnd, dCorrection0, dCorrection1, dClippedRadiusMax, colSelectFill, colSelectFill, dThickness, ref rdSectorOut, ref m_rectBoundingBox, ref m_primitiveFill);
+					m_Chart.m_rd.CreateRectangle(m_pointOldCenter, dStart, dEnd, dCorrection0, dCorrection1, dClippedRadiusMax, colSelectFill, colSelectFill, dThickness, ref rdSectorOut, ref m_rectBoundingBox, ref m_primitiveFill);
 				}
 				else
 				{
-					m_chart.m_rd.CreateRectangle(m_pointOldCenter, dStart, dEnd, dCorrection0, dCorrection1, dClippedRadiusMax, colSelectFill, colSelectFill, dThickness, ref rdSector, ref m_rectBoundingBox, ref m_primitiveFill);
+					m_Chart.m_rd.CreateRectangle(m_pointOldCenter, dStart, dEnd, dCorrection0, dCorrection1, dClippedRadiusMax, colSelectFill, colSelectFill, dThickness, ref rdSector, ref m_rectBoundingBox, ref m_primitiveFill);
 				}
 			}
 
@@ -719,7 +719,7 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
 				&& (m_axisPolar.m_bAmplitudeReversed || !(m_dMaxAmplitude < dChangedAmplitude0))
 				&& (!m_axisPolar.m_bAmplitudeReversed || !(m_dMinAmplitude > dChangedAmplitude0)))
 			{
-				m_primitiveBorder = m_chart.m_rd.Make(rdSector, false, (float)dLineWidth, RenderingConverter.ToLinePatternRD(m_lineStyleBorder.m_enumPattern), m_lineStyleBorder.m_iPatternScale, (Antialiasing)m_lineStyleBorder.m_enumAntiAliasing, m_lineStyleBorder.m_color.ToArgb(), m_lineStyleBorder.m_patternOffset, true, false, true);
+				m_primitiveBorder = m_Chart.m_rd.Make(rdSector, false, (float)dLineWidth, RenderingConverter.ToLinePatternRD(m_lineStyleBorder.m_enumPattern), m_lineStyleBorder.m_iPatternScale, (Antialiasing)m_lineStyleBorder.m_enumAntiAliasing, m_lineStyleBorder.m_color.ToArgb(), m_lineStyleBorder.m_patternOffset, true, false, true);
 			}
 			else
 			{
@@ -733,7 +733,7 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
 			dPositionAngle %= 2.0 * Math.PI;
 
 			// Calculate title offsets.
-			RectangleRD rectTitle = m_chart.MeasureStringDelegate(m_title.m_strTitleText, m_title.m_font);
+			RectangleRD rectTitle = m_Chart.MeasureStringDelegate(m_title.m_strTitleText, m_title.m_font);
 
 			float x = m_pointOldCenter.X + (int)(m_dOldRadiusMin * (double)m_title.m_iRadialOffsetPercentage / 100.0 * Math.Cos(dPositionAngle));
 			float y = m_pointOldCenter.Y - (int)(m_dOldRadiusMin * (double)m_title.m_iRadialOffsetPercentage / 100.0 * Math.Sin(dPositionAngle));
@@ -785,8 +785,8 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
 					AxisPolar oldAxis = m_axisPolar;
 					if (value == -1)
 						m_axisPolar = null;
-					else if (value >= 0 && value < m_chart.m_viewPolar.m_listAxesPolar.Count)
-						m_axisPolar = m_chart.m_viewPolar.m_listAxesPolar[value];
+					else if (value >= 0 && value < m_Chart.m_viewPolar.m_listAxesPolar.Count)
+						m_axisPolar = m_Chart.m_viewPolar.m_listAxesPolar[value];
 					else
 						throw new Exception(SR.SR__InvalidPolarAxisIndex);
 
@@ -946,8 +946,8 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
 				// The legend order is refreshed at once if a chart is attached, and the legend
 				// change flag 16 is raised.
 				m_iLegendBoxOrderIndex = value;
-				if (m_chart != null)
-					m_chart.m_viewPolar.m_legendBox.RefreshOrder();
+				if (m_Chart != null)
+					m_Chart.m_viewPolar.m_legendBox.RefreshOrder();
 				ChangeDetected(this, this, 16u, "");
 			}
 		}

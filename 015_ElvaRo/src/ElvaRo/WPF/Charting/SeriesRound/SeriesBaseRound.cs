@@ -283,7 +283,7 @@ namespace ElvaRo.WPF.Charting.SeriesRound
         {
             // With no interaction, no renderer, or a clipped series under a pointer outside the
             // graph, the state goes back to Idle.
-            if (!m_bUserInteraction || rbemg == null || rbemg.m_rd == null || this.ClipInsideGraph && isOutsideGraph == true)
+            if (!m_bUserInteraction || m_Chart == null || m_Chart.m_rd == null || this.ClipInsideGraph && isOutsideGraph == true)
             {
                 rbkpi = InteractionState.Idle;
                 return false;
@@ -356,9 +356,9 @@ namespace ElvaRo.WPF.Charting.SeriesRound
         /// <param name="useDIP">Specify if points are already translated in DIP.</param>
         public override bool IsPositionOver(int x, int y, bool useDIP = false)
         {
-            if (rbemg == null || rbemg.m_rd == null) return false;
+            if (m_Chart == null || m_Chart.m_rd == null) return false;
             // Converts device-independent coordinates to device pixels before hit testing.
-            if (useDIP) UserInteractiveObject.rbkqa(ref x, ref y);
+            if (useDIP) UserInteractiveObject.ConvertIntPairToPx(ref x, ref y);
 
             // For polar series clipped at the inner circle, positions inside the cut-out radius
             // never hit.
@@ -369,11 +369,11 @@ namespace ElvaRo.WPF.Charting.SeriesRound
                         return false;
 
             // Markers are tested first, then lines, then area fill.
-            if (m_bPointsVisible && rbemg.m_rd.rbrdl(rboat, x, y)) return true;
-            if (m_bLineVisible && rbemg.m_rd.rbrdl(rboas, x, y)) return true;
+            if (m_bPointsVisible && m_Chart.m_rd.rbrdl(rboat, x, y)) return true;
+            if (m_bLineVisible && m_Chart.m_rd.rbrdl(rboas, x, y)) return true;
 
             if (this is AreaSeriesPolar)
-                if (rbemg.m_rd.rbrdl(rboar, x, y)) return true;
+                if (m_Chart.m_rd.rbrdl(rboar, x, y)) return true;
 
             return false;
         }

@@ -68,7 +68,7 @@ namespace ElvaRo.WPF.Charting.SeriesSmith
             {
                 // Without rbemg the series is not attached to a chart, and false is returned even
                 // if the base reported a change.
-                if (rbemg == null)
+                if (m_Chart == null)
                 {
                     return false;
                 }
@@ -147,7 +147,7 @@ namespace ElvaRo.WPF.Charting.SeriesSmith
 
             // Create lines
             if (m_bLineVisible)
-                rboas = rbemg.m_rd.rbqyq(points, false, (float)m_lineStyle.m_dWidth + fGridWidth,
+                rboas = m_Chart.m_rd.rbqyq(points, false, (float)m_lineStyle.m_dWidth + fGridWidth,
                     m_lineStyle.m_enumPattern.rbhvb(), m_lineStyle.m_iPatternScale,
                     (tavwa)m_lineStyle.m_enumAntiAliasing, m_lineStyle.m_color.rbhbh(), m_lineStyle.rbkpg, true, false, false);
 
@@ -157,8 +157,8 @@ namespace ElvaRo.WPF.Charting.SeriesSmith
             {
                 // Bitmap markers get a new bitmap handle when none has been created yet or when
                 // rbfzx returns true for the current one.
-                if (m_pointStyle.m_enumShape == Shape.Bitmap && (m_pointStyle.rbfbk < 0 || rbemg.m_rd.rbfzx(m_pointStyle.rbfbk)))
-                    m_pointStyle.rbfbk = rbemg.m_rd.rbesd(m_pointStyle.rbikd, m_pointStyle.m_iBitmapAlphaLevel);
+                if (m_pointStyle.m_enumShape == Shape.Bitmap && (m_pointStyle.rbfbk < 0 || m_Chart.m_rd.rbfzx(m_pointStyle.rbfbk)))
+                    m_pointStyle.rbfbk = m_Chart.m_rd.rbesd(m_pointStyle.rbikd, m_pointStyle.m_iBitmapAlphaLevel);
 
                 if (IsHighlighted())
                 {
@@ -167,8 +167,8 @@ namespace ElvaRo.WPF.Charting.SeriesSmith
                     {
                         // In blink mode the counter is advanced on every highlighted draw and the
                         // chart's blink color is used.
-                        rbemg.rbixa++;
-                        highlightColor = rbemg.rbiwi;
+                        m_Chart.rbixa++;
+                        highlightColor = m_Chart.rbiwi;
                     }
                     else
                         highlightColor = DefaultColors.rbipu.ToColorRD();
@@ -183,10 +183,10 @@ namespace ElvaRo.WPF.Charting.SeriesSmith
                     pointStyle.rbhas = (tavvs)m_pointStyle.m_enumLinearGradientDirection;
                     pointStyle.rbhao = m_pointStyle.rbfbk;
                     pointStyle.rbhav = m_pointStyle.rbkqz.rbhbi(highlightColor, 50).rbhbh();
-                    rbemg.m_rd.rbhmy(ref rboat, points, pointStyle, !this.m_bUserInteraction, false, null, PointColoringTarget.Off);
+                    m_Chart.m_rd.rbhmy(ref rboat, points, pointStyle, !this.m_bUserInteraction, false, null, PointColoringTarget.Off);
                 }
                 else
-                    rbemg.m_rd.rbhmy(ref rboat, points, m_pointStyle.rbhub(), !this.m_bUserInteraction, false, null, PointColoringTarget.Off);
+                    m_Chart.m_rd.rbhmy(ref rboat, points, m_pointStyle.rbhub(), !this.m_bUserInteraction, false, null, PointColoringTarget.Off);
             }
             // Marks the drawing as up to date until points or styles change again.
             rbmdm = false;
@@ -266,8 +266,8 @@ namespace ElvaRo.WPF.Charting.SeriesSmith
                         catch (OutOfMemoryException e)
                         {
                             // Post an error message
-                            if (rbemg.rbhtb(false))
-                                rbemg.rbikp(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this,
+                            if (m_Chart.rbhtb(false))
+                                m_Chart.rbikp(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this,
                                     tawgm.rbqwg(65507), e.StackTrace, false, e);
 
                             // Nothing is added here; the caller sees the count unchanged.
@@ -382,7 +382,7 @@ namespace ElvaRo.WPF.Charting.SeriesSmith
             {
                 // In snap mode the view does the search, and the first hit is returned before the
                 // line pass.
-                if (rbemg.m_viewSmith.m_dataCursor.m_bSnapToNearestDataPoint)
+                if (m_Chart.m_viewSmith.m_dataCursor.m_bSnapToNearestDataPoint)
                 {
                     double snapTo_nearestRealComponent, snapTo_nearestImaginaryComponent;
 
@@ -437,7 +437,7 @@ namespace ElvaRo.WPF.Charting.SeriesSmith
             // marker result.
             if (m_bLineVisible)
             {
-                if (rbemg.m_viewSmith.m_dataCursor.m_bSnapToNearestDataPoint)
+                if (m_Chart.m_viewSmith.m_dataCursor.m_bSnapToNearestDataPoint)
                 {
                     // Takes the nearest vertex; ties with the earlier point go to the later
                     // segment because of the <= test.

@@ -216,7 +216,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             point = new AreaSeriesPoint();
             if (index >= 0 && index < nvjrc)
             {
-                point = AreaSeriesPoint.xvyfh(m_points[index]);
+                point = AreaSeriesPoint.FromHighLowPoint(m_points[index]);
                 return true;
             }
             return false;
@@ -256,7 +256,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             // Points are gathered in a local list and assigned only when the whole read succeeds,
             // so a failed read keeps the current points.
             List<AreaSeriesPoint> points = new List<AreaSeriesPoint>();
-            ChartTools.cyjdr(separator, out cFirst, out cRest);
+            ChartTools.SeparatorCSV_GetValuesForSeries(separator, out cFirst, out cRest);
             try
             {
                 bool success = ChartTools.cyjep(file, separator, (s) =>
@@ -304,14 +304,14 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                     HighLowSeriesPoint pt;
                     char cFirst;
                     char cRest;
-                    ChartTools.cyjdr(separator, out cFirst, out cRest);
+                    ChartTools.SeparatorCSV_GetValuesForSeries(separator, out cFirst, out cRest);
                     fs.WriteLine("X Value" + cFirst.ToString() + " Y Value");
                     string line;
                     // Only the first nvjrc entries are written, with YHigh as the Y column.
                     for (int i = 0; i < nvjrc; i++)
                     {
                         pt = m_points[i];
-                        line = string.Format("{0:F15}" + cFirst.ToString() + " {1:F15}", ChartTools.cyjds(pt.X, cRest), ChartTools.cyjds(pt.YHigh, cRest));
+                        line = string.Format("{0:F15}" + cFirst.ToString() + " {1:F15}", ChartTools.DoubleValueToLineCSV(pt.X, cRest), ChartTools.DoubleValueToLineCSV(pt.YHigh, cRest));
                         fs.WriteLine(line);
                     }
                 }

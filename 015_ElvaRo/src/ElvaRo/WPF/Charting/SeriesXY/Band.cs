@@ -689,7 +689,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 							// With scale breaks, a pixel offset does not map to a fixed value
 							// offset. So the value delta is the difference between the values at
 							// the two mouse positions.
-							if (m_axisX.m_scaleBreaks != null && 0 < m_axisX.m_scaleBreaks.Count)
+							if (m_axisX.m_listScaleBreaks != null && 0 < m_axisX.m_listScaleBreaks.Count)
 								delta_x = m_axisX.CoordToValueWithBreaks(m_iMouseX) - m_axisX.CoordToValueWithBreaks(m_iMouseStartX);
 							else
 								delta_x = Chart.m_viewXY.GetScaledValue(m_axisX, m_iMouseX - m_iMouseStartX, 0, -1, -1d);
@@ -926,7 +926,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 					{
 						if (m_axisX.m_scaleType == AxisScaleType.Linear)
 						{
-							if (m_axisX.m_scaleBreaks != null && 0 < m_axisX.m_scaleBreaks.Count)
+							if (m_axisX.m_listScaleBreaks != null && 0 < m_axisX.m_listScaleBreaks.Count)
 							{
 								double coord = m_axisX.CoordToValueWithBreaks(m_iMouseX);
 								if (!double.IsNaN(coord))

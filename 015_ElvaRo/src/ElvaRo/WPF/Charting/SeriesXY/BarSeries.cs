@@ -214,18 +214,18 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 				if (isHorizontal)
 				{
 					// Horizontal: X is the snapped bar value and Y follows the cursor position.
-					pointOut.m_X = bestValue;
+					pointOut.X = bestValue;
 					bestHighlightPoint.Y = point.Y;
 					m_axisY.GetValueByPixel(bestHighlightPoint.Y, out var val);
-					pointOut.m_Y = val;
+					pointOut.Y = val;
 				}
 				else
 				{
 					// Vertical: X follows the cursor and Y is the snapped bar value; the highlight
 					// point sits on the chosen edge directly above or below the cursor.
 					bestHighlightPoint.X = point.X;
-					pointOut.m_X = valueX;
-					pointOut.m_Y = bestValue;
+					pointOut.X = valueX;
+					pointOut.Y = bestValue;
 				}
 			}
 			// distSquared is never updated from bestDistSq, so it stays float.MaxValue even on a

@@ -33,7 +33,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 naucl?.Dispose();
                 if (m_listSeriesEventMarkers != null)
                 {
-                    ExtensionsClass.DisposeAllAndClear(m_listSeriesEventMarkers);
+                    global::ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeAllAndClear(m_listSeriesEventMarkers);
                 }
             }
             m_title = null;
@@ -52,7 +52,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         {
             natkq = axisY;
             natkp = axisX;
-            opjyn(owner);
+            AssignHighlightingToProperAxis(owner);
             Construct();
         }
         protected override void Construct()
@@ -230,7 +230,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             }
             if (useDIP)
             {
-                x = DpiHelper.DipToPx(x, true);
+                x = global::ElvaRo.WPF.BindableCharting.DpiHelper.DipToPx(x, true);
             }
             bool bReversedX = natkp.m_bReversed;
             lock (naukh)
@@ -264,7 +264,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 {
                     return new LineSeriesCoordinateSolveResult { SolveStatus = LineSeriesSolveStatus.NoPointsFound };
                 }
-                float testX = natkp.xqrne(ptMin.m_X, false, axisSegmentX);
+                float testX = natkp.xqrne(ptMin.X, false, axisSegmentX);
                 // A position left of the first sample (right of it on a reversed axis) has no
                 // sample before it.
                 if ((bReversedX && testX < x) || (!bReversedX && x < testX))
@@ -273,29 +273,29 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 }
                 else
                 {
-                    dMinVal = dMaxVal = ptMin.m_Y;
+                    dMinVal = dMaxVal = ptMin.Y;
                 }
                 if (uwnvk(nResult + 1, ref min, ref max, out ptMax))
                 {
-                    if (ptMax.m_Y < dMinVal)
+                    if (ptMax.Y < dMinVal)
                     {
-                        dMinVal = ptMax.m_Y;
+                        dMinVal = ptMax.Y;
                     }
-                    if (dMaxVal < ptMax.m_Y)
+                    if (dMaxVal < ptMax.Y)
                     {
-                        dMaxVal = ptMax.m_Y;
+                        dMaxVal = ptMax.Y;
                     }
                 }
                 else
                 {
                     return new LineSeriesCoordinateSolveResult { SolveStatus = LineSeriesSolveStatus.NoPointsFound };
                 }
-                dVal = ptMin.m_X;
-                double dVal2 = ptMax.m_X;
+                dVal = ptMin.X;
+                double dVal2 = ptMax.X;
                 float dX = natkp.xqrne(dVal, false, axisSegmentX);
                 float dX2 = natkp.xqrne(dVal2, false, axisSegmentX);
-                float dBottom = natkq.faozf(ptMin.m_Y + m_dOffset);
-                float dBottom2 = natkq.faozf(ptMax.m_Y + m_dOffset);
+                float dBottom = natkq.faozf(ptMin.Y + m_dOffset);
+                float dBottom2 = natkq.faozf(ptMax.Y + m_dOffset);
                 LineSeriesCoordinateSolveResult result = new LineSeriesCoordinateSolveResult();
                 result.SolveStatus = LineSeriesSolveStatus.OK;
                 result.PointCount = 1;
@@ -305,15 +305,15 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 float d2 = (float)Math.Abs(dX2 - x);
                 if (d1 < d2)
                 {
-                    result.NearestX = useDIP ? DpiHelper.PxToDip(dX, true) : dX;
+                    result.NearestX = useDIP ? global::ElvaRo.WPF.BindableCharting.DpiHelper.PxToDip(dX, true) : dX;
                     result.MinIndex = nResult;
-                    result.CoordBottom = result.CoordTop = useDIP ? DpiHelper.PxToDip(dBottom, false) : dBottom;
+                    result.CoordBottom = result.CoordTop = useDIP ? global::ElvaRo.WPF.BindableCharting.DpiHelper.PxToDip(dBottom, false) : dBottom;
                 }
                 else
                 {
-                    result.NearestX = useDIP ? DpiHelper.PxToDip(dX2, true) : dX2;
+                    result.NearestX = useDIP ? global::ElvaRo.WPF.BindableCharting.DpiHelper.PxToDip(dX2, true) : dX2;
                     result.MinIndex = nResult + 1;
-                    result.CoordBottom = result.CoordTop = useDIP ? DpiHelper.PxToDip(dBottom2, false) : dBottom2;
+                    result.CoordBottom = result.CoordTop = useDIP ? global::ElvaRo.WPF.BindableCharting.DpiHelper.PxToDip(dBottom2, false) : dBottom2;
                 }
                 return result;
             }
@@ -331,7 +331,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             }
             if (useDIP)
             {
-                y = (int)DpiHelper.DipToPx((float)y, false);
+                y = (int)global::ElvaRo.WPF.BindableCharting.DpiHelper.DipToPx((float)y, false);
             }
             double dVal;
             if (natiy != null && natkp != null && natkq != null && 0 < natwq)
@@ -365,7 +365,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                     float dDistance = (float)(m_dLineWidth / 2 + 2);
                     if (useDIP)
                     {
-                        x = (int)DpiHelper.DipToPx((float)x, true);
+                        x = (int)global::ElvaRo.WPF.BindableCharting.DpiHelper.DipToPx((float)x, true);
                     }
                     PointFloat ptTarget = new PointFloat(x, y);
                     // Raw mode walks from the found sample outward in both directions while
@@ -376,14 +376,14 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                         uwnvk(result, ref min, ref nextmin, out var pt);
                         float dPointDistance = float.MaxValue;
                         float dPrevDistance = float.MaxValue;
-                        PointFloat ptCoord = new PointFloat(natkp.ValueToCoord(pt.m_X, useDIP), natkq.ValueToCoord(pt.m_Y + m_dOffset, useDIP));
+                        PointFloat ptCoord = new PointFloat(natkp.ValueToCoord(pt.X, useDIP), natkq.ValueToCoord(pt.Y + m_dOffset, useDIP));
                         int nResult = result;
                         while (0 < result && dPointDistance <= dPrevDistance)
                         {
                             min = nauar;
                             nextmin = naucj[min];
                             uwnvk(result, ref min, ref nextmin, out var pt2);
-                            PointFloat ptCoord2 = new PointFloat(natkp.ValueToCoord(pt2.m_X, useDIP), natkq.ValueToCoord(pt2.m_Y + m_dOffset, useDIP));
+                            PointFloat ptCoord2 = new PointFloat(natkp.ValueToCoord(pt2.X, useDIP), natkq.ValueToCoord(pt2.Y + m_dOffset, useDIP));
                             dPointDistance = MathRoutines.PointDistanceFromLineSegment(ptCoord, ptCoord2, ptTarget);
                             if (dPointDistance <= dDistance)
                             {
@@ -403,8 +403,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                         while (result + 1 < natwq)
                         {
                             uwnvk(result, ref min, ref nextmin, out var pt2);
-                            PointFloat ptCoord2 = new PointFloat(natkp.ValueToCoord(pt2.m_X, useDIP), 
-                                natkq.ValueToCoord(pt2.m_Y + m_dOffset, useDIP));
+                            PointFloat ptCoord2 = new PointFloat(natkp.ValueToCoord(pt2.X, useDIP), 
+                                natkq.ValueToCoord(pt2.Y + m_dOffset, useDIP));
                             dPointDistance = MathRoutines.PointDistanceFromLineSegment(ptCoord, ptCoord2, ptTarget);
                             if (dPointDistance <= dDistance)
                             {
@@ -725,7 +725,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             if (index < natwq)
             {
                 PointDouble2D pt = uqrxl(index);
-                yValue = pt.m_Y;
+                yValue = pt.Y;
                 return true;
             }
             return false;
@@ -1877,11 +1877,11 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 list0.AddRange(list);
             }
             PointFloat[] array = new PointFloat[] { point1, point2 };
-            List<bool> list2 = opjzf(list0, array);
+            List<bool> list2 = MarkOriginalPoints(list0, array);
             PointFloat pointFloat = new PointFloat();
             int bestIntersectionIndex = 0;
             long bestCA = -1;
-            this.opjzd(list0, list2, point1.X, index1, 1,
+            this.SolveNearestPointOnSegments(list0, list2, point1.X, index1, 1,
                 point2.X, index2, 1, cursorPoint, ref pointFloat, ref bestCA, ref bestIntersectionIndex, ref distance);
             if (0 <= bestCA)
             {
@@ -2046,7 +2046,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                         new PointFloat(x + width, y)
                     }, false, (float)m_dLineWidth, gtarz.wsovu, gtasa.bvrat, natja.ivhfw(), gtasd.nkutr, true, false);
                 }
-                RectangleRD clientRD = LightningChart.ibiqr(legendBox, false);
+                RectangleRD clientRD = LightningChart.GetLegendContentRectangle(legendBox, false);
                 if (0 < clientRD.Width && 0 < clientRD.Height)
                 {
                     RectangleRD previousClip = engine.xwzea();
@@ -2073,7 +2073,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                     new PointFloat(x, y),
                     new PointFloat(x + width, y)
                 }, lineStyle);
-                RectangleRD clientRD = LightningChart.ibiqr(legendBox, true);
+                RectangleRD clientRD = LightningChart.GetLegendContentRectangle(legendBox, true);
                 if (0 < clientRD.Width && 0 < clientRD.Height)
                 {
                     RectangleRD previousClip = graphics.GetClipRect();
@@ -2136,8 +2136,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 int iBack = i - 1;
                 while (this.uwnvk(i, ref minIndex, ref nextminnext, out var pt))
                 {
-                    pt.m_Y += m_dOffset;
-                    var ptCoordDataPoint = viewXY.nihqp(pt.m_X, pt.m_Y, segmentTop, segmentHeight, this.natkp, this.natkq);
+                    pt.Y += m_dOffset;
+                    var ptCoordDataPoint = viewXY.nihqp(pt.X, pt.Y, segmentTop, segmentHeight, this.natkp, this.natkq);
                     if (!area.cqfcy(ptCoordDataPoint))
                     {
                         i += 1;
@@ -2245,15 +2245,15 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                         snappedPoint = new PointFloat(float.NaN, float.NaN);
                         return new PointDouble2D(double.NaN, double.NaN);
                     }
-                    x1Value = pair.m_X;
-                    y1Value = pair.m_Y + m_dOffset;
+                    x1Value = pair.X;
+                    y1Value = pair.Y + m_dOffset;
                 }
                 float x1 = this.natkp.xqrne(x1Value, false, valueRange);
                 float y1 = natkq.faozf(y1Value);
                 if (index == lastIndex)
                 {
-                    result.m_X = x1Value;
-                    result.m_Y = y1Value;
+                    result.X = x1Value;
+                    result.Y = y1Value;
                     ptClosestSnappedDataPoint = new PointFloat(x1, y1);
                     minDistance = (y1 - cursorPoint.Y) * (y1 - cursorPoint.Y);
                 }
@@ -2278,8 +2278,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                             {
                                 break;
                             }
-                            x2Value = pair.m_X;
-                            y2Value = pair.m_Y + m_dOffset;
+                            x2Value = pair.X;
+                            y2Value = pair.Y + m_dOffset;
                         }
                         if (valueRange.oqoip < x1Value)
                         {
@@ -2310,7 +2310,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                                 if (y1Value == y2Value)
                                 {
                                     minDistance = (y1 - cursorPoint.Y) * (y1 - cursorPoint.Y);
-                                    result.m_Y = y1Value;
+                                    result.Y = y1Value;
                                 }
                             }
                             if (!snappedPoint.IsNaN)

@@ -412,7 +412,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 
                 // A redraw request is flagged only when the chart's fit view setting is 0, and
                 // only when the caller did not ask for an axis range update.
-                if (ChartHelpers.IsValid(m_chart, false) && m_chart.m_enumFitView == 0)
+                if (ChartHelpers.IsValid(m_Chart, false) && m_Chart.m_enumFitView == 0)
                 {
                     m_bReql = !updateAxisRange;
                 }
@@ -876,17 +876,17 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 bChanged |= m_title.AttachToChart(this);
             }
 
-            if (ChartHelpers.IsValid(m_chart, false))
+            if (ChartHelpers.IsValid(m_Chart, false))
             { // Attach to a chart.
                 // Axes not set directly are looked up by their stored index once a valid chart is
                 // available. A missing axis list leaves the axis null.
                 if (m_axisX == null && m_iAssignXAxisIndex >= 0)
                 {
-                    m_axisX = (m_chart.m_viewXY.m_listXAxes != null) ? m_chart.m_viewXY.m_listXAxes[m_iAssignXAxisIndex] : null;
+                    m_axisX = (m_Chart.m_viewXY.m_listXAxes != null) ? m_Chart.m_viewXY.m_listXAxes[m_iAssignXAxisIndex] : null;
                 }
                 if (m_axisY == null && m_iAssignYAxisIndex >= 0)
                 {
-                    m_axisY = (m_chart.m_viewXY.m_listYAxes != null) ? m_chart.m_viewXY.m_listYAxes[m_iAssignYAxisIndex] : null;
+                    m_axisY = (m_Chart.m_viewXY.m_listYAxes != null) ? m_Chart.m_viewXY.m_listYAxes[m_iAssignYAxisIndex] : null;
                 }
             }
             return bChanged;
@@ -1148,9 +1148,9 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 newcursor = MouseCursors.Default;
             }
 
-            if (ChartHelpers.IsValid(m_chart, false) && m_chart.m_viewXY != null)
+            if (ChartHelpers.IsValid(m_Chart, false) && m_Chart.m_viewXY != null)
             {
-                m_chart.m_viewXY.SetChartCursor(newcursor);    // Sets cursor of chart window.                
+                m_Chart.m_viewXY.SetChartCursor(newcursor);    // Sets cursor of chart window.                
             }
         }
 

@@ -284,7 +284,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		/// <summary>Don't use</summary>
 		public void DeletePointsBeforeX(double xValue, bool compactMemory = true)
         {
-            rbnfm(xValue, compactMemory);
+            DeletePointsBeforeX(xValue, compactMemory);
         }
 
 		/// <summary>Don't use</summary>
@@ -301,8 +301,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             rbnsm(index1, out point1);
             PointDouble2D point2;
             rbnsm(index2, out point2);
-            float coord2 = m_axisX.rblxx(point2.m_X, false, (AxisSegment)null);
-            float coord1 = m_axisX.rblxx(point1.m_X, false, (AxisSegment)null);
+            float coord2 = m_axisX.rblxx(point2.X, false, (AxisSegment)null);
+            float coord1 = m_axisX.rblxx(point1.X, false, (AxisSegment)null);
             // Gives samples per horizontal pixel. The sign is dropped because reversed axes give
             // negative coordinate spans.
             double count = (index2 - index1) / (coord2 - coord1);
@@ -391,7 +391,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         /// <returns></returns>
         override internal double rbnsg(int index)
         {
-            return rbrkv((long)index).m_X;
+            return rbrkv((long)index).X;
         }
 
 		/// <summary>Don't use</summary>
@@ -424,7 +424,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		/// <summary>Don't use</summary>
 		override internal double rbrkx()
         {
-            return rbrkv(m_nMMCount - 1).m_X;
+            return rbrkv(m_nMMCount - 1).X;
         }
 
 		/// <summary>Don't use</summary>
@@ -441,7 +441,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             {
                 if (m_mouseHighlight == Highlight.Blink)
                 {
-                    _ = m_chart.rbiwi;
+                    _ = m_Chart.rbiwi;
                     return;
                 }
                 DefaultColors.rbipu.ToColorRD();
@@ -541,7 +541,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             PointDouble2D pt;
             if (rbnsm(index, out pt))
             {
-                return pt.m_X;
+                return pt.X;
             }
             else
             {
@@ -730,13 +730,13 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                         // Clamp into range:
                         if (clampToAxisY)
                         {
-                            if (point.m_Y < m_axisY.m_dMinimum)
+                            if (point.Y < m_axisY.m_dMinimum)
                             {
-                                point.m_Y = m_axisY.m_dMinimum;
+                                point.Y = m_axisY.m_dMinimum;
                             }
-                            else if (point.m_Y > m_axisY.m_dMaximum)
+                            else if (point.Y > m_axisY.m_dMaximum)
                             {
-                                point.m_Y = m_axisY.m_dMaximum;
+                                point.Y = m_axisY.m_dMaximum;
                             }
                         }
                         return true;
@@ -777,13 +777,13 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                             // Clamp into range:
                             if (clampToAxisY)
                             {
-                                if (point.m_Y < m_axisY.m_dMinimum)
+                                if (point.Y < m_axisY.m_dMinimum)
                                 {
-                                    point.m_Y = m_axisY.m_dMinimum;
+                                    point.Y = m_axisY.m_dMinimum;
                                 }
-                                else if (point.m_Y > m_axisY.m_dMaximum)
+                                else if (point.Y > m_axisY.m_dMaximum)
                                 {
-                                    point.m_Y = m_axisY.m_dMaximum;
+                                    point.Y = m_axisY.m_dMaximum;
                                 }
                             }
                             return true;
@@ -1356,7 +1356,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 bool oldState = rbndx;
                 rbndx = false;
                 var max = rbrkv(m_nMMCount - 1);
-                rbnej.XMax = max.m_X;
+                rbnej.XMax = max.X;
                 rbndx = oldState;
             }
         }
@@ -1377,10 +1377,10 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             }
 
             if (useDIP)
-                y = (int)DpiHelper.DipToPx((float)y, false);
+                y = (int)global::ElvaRo.WPF.BindableCharting.DpiHelper.DipToPx((float)y, false);
 
 
-            if (m_chart != null && m_axisX != null && m_axisY != null && 0 < rbflq &&
+            if (m_Chart != null && m_axisX != null && m_axisY != null && 0 < rbflq &&
                 m_axisX.CoordToValue(x, out double valueX, false, useDIP) &&
                 m_axisY.CoordToValue(y, out double valueY, false))
             {
@@ -1505,7 +1505,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             {
                 return point;
             }
-            return base.rbrkv(index);
+            return base.GetDataPoint(index);
         }
         #endregion
         #region Get Number of samples
@@ -1534,7 +1534,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 return new DigitalLineSeriesCoordinateSolveResult() { SolveStatus = LineSeriesSolveStatus.NoPointsFound };
             }
             if (useDIP) {
-                x = DpiHelper.DipToPx(x, true);
+                x = global::ElvaRo.WPF.BindableCharting.DpiHelper.DipToPx(x, true);
             }
             lock (rbnxl) {
                 // Search matching X from all stacks, because all might contain points near mouse
@@ -1579,7 +1579,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 double minAxisYCoord, maxAxisYCoord;
                 if (rbnsm(blockIndex, ref dataArrayIndex, ref sampleArrayStartIndex, out xy, yCoord, false))
                 {
-                    minAxisYCoord = maxAxisYCoord = xy.m_Y;
+                    minAxisYCoord = maxAxisYCoord = xy.Y;
                 }
                 else {
                     return new DigitalLineSeriesCoordinateSolveResult() { SolveStatus = LineSeriesSolveStatus.NoPointsFound };
@@ -1588,18 +1588,18 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 PointDouble2D xy2;
                 if (rbnsm(blockIndex + 1, ref dataArrayIndex, ref sampleArrayStartIndex, out xy2, yCoord, false))
                 {
-                    if (xy2.m_Y < minAxisYCoord)
+                    if (xy2.Y < minAxisYCoord)
                     {
-                        minAxisYCoord = xy2.m_Y;
+                        minAxisYCoord = xy2.Y;
                     }
-                    if (maxAxisYCoord < xy2.m_Y)
+                    if (maxAxisYCoord < xy2.Y)
                     {
-                        maxAxisYCoord = xy2.m_Y;
+                        maxAxisYCoord = xy2.Y;
                     }
                 }
                 else {
-                    float nearestX = m_axisX.rblxx(xy.m_X, false, (AxisSegment)null);
-                    float coordY = m_axisY.rblxx(xy.m_Y + m_dOffset);
+                    float nearestX = m_axisX.rblxx(xy.X, false, (AxisSegment)null);
+                    float coordY = m_axisY.rblxx(xy.Y + m_dOffset);
                     return new DigitalLineSeriesCoordinateSolveResult() {
                         SolveStatus = LineSeriesSolveStatus.OK,
                         CoordBottom = coordY,
@@ -1610,12 +1610,12 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                     };
                 }
                 // There are always two points visible
-                var val = xy.m_X;
-                var val1 = xy2.m_X;
+                var val = xy.X;
+                var val1 = xy2.X;
                 var tempAxisX = m_axisX.ValueToCoord(val, useDIP);
                 var tempAxisX1 = m_axisX.ValueToCoord(val1, useDIP);
-                var tempAxisY = m_axisY.ValueToCoord(xy.m_Y + m_dOffset, useDIP);
-                var tempAxisY1 = m_axisY.ValueToCoord(xy2.m_Y + m_dOffset, useDIP);
+                var tempAxisY = m_axisY.ValueToCoord(xy.Y + m_dOffset, useDIP);
+                var tempAxisY1 = m_axisY.ValueToCoord(xy2.Y + m_dOffset, useDIP);
                 var result = new DigitalLineSeriesCoordinateSolveResult();
                 result.SolveStatus = LineSeriesSolveStatus.OK;
                 result.PointCount = 1;
@@ -1733,48 +1733,48 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                     return result;
                 }
                 // An exact X match needs no neighbour comparison.
-                if (point.m_X == x)
+                if (point.X == x)
                 {
                     result.SolveStatus = LineSeriesSolveStatus.OK;
-                    result.NearestX = point.m_X;
+                    result.NearestX = point.X;
                     result.NearestDataPointIndex = blockLengthInBitsAdd;
-                    result.YMin = result.YMax = point.m_Y;
+                    result.YMin = result.YMax = point.Y;
                     return result;
                 }
                 double val2;
                 if (blockLengthInBitsAdd + 1 < m_nMMCount && rbnsm(blockLengthInBitsAdd + 1, ref dataArrayIndex, ref sampleArrayIndex, out var point2, yCoord, false))
                 {
-                    if (double.IsNaN(point2.m_X))
+                    if (double.IsNaN(point2.X))
                     {
                         result.SolveStatus = LineSeriesSolveStatus.OK;
                         result.NearestX = x;
                         result.NearestDataPointIndex = blockLengthInBitsAdd;
-                        result.YMin = result.YMax = point.m_Y;
+                        result.YMin = result.YMax = point.Y;
                         return result;
                     }
 
                     // Get the nearer X value:
-                    if (Math.Abs(point.m_X - x) < Math.Abs(point2.m_X - x))
+                    if (Math.Abs(point.X - x) < Math.Abs(point2.X - x))
                     {
-                        result.NearestX = point.m_X;
+                        result.NearestX = point.X;
                         result.NearestDataPointIndex = blockLengthInBitsAdd;
-                        val2 = point.m_Y;
+                        val2 = point.Y;
                         result.YMax = val2;
                         result.YMin = val2;
                     }
                     else {
-                        result.NearestX = point2.m_X;
+                        result.NearestX = point2.X;
                         result.NearestDataPointIndex = blockLengthInBitsAdd + 1;
-                        result.YMin = result.YMax = point2.m_Y;
+                        result.YMin = result.YMax = point2.Y;
                     }
                     result.SolveStatus = LineSeriesSolveStatus.OK;
                 }
                 else
                 {
                     result.SolveStatus = LineSeriesSolveStatus.OK;
-                    result.NearestX = point.m_X;
+                    result.NearestX = point.X;
                     result.NearestDataPointIndex = blockLengthInBitsAdd;
-                    val2 = point.m_Y;
+                    val2 = point.Y;
                     result.YMax = val2;
                     result.YMin = val2;
                 }
@@ -1831,7 +1831,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 // screen distance to the mouse.
                 while (rbnsm(sampleIndex, ref waverArrayIndex, ref waverArrayStartIndex, out var point, yCoord, false))
                 {
-                    var dataPoint = chart.rblxx(point.m_X, point.m_Y, axisYGraphTop, axisYGraphHeight, m_axisX, m_axisY);
+                    var dataPoint = chart.rjsie(point.X, point.Y, axisYGraphTop, axisYGraphHeight, m_axisX, m_axisY);
                     var dataPointDist = MathRoutines.rbleg(dataPoint, mouse);
                     if (dataPointDist < closest)
                     {
@@ -1849,7 +1849,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 if (reversedHorizontal){
                     // The search starts one pixel before the mouse, on the side that depends on
                     // axis direction, so the sample left of the mouse is found.
-                    m_axisX.rbqjt((int)(mx + 1f), out x1, false);
+                    m_axisX.CoordToValuePx((int)(mx + 1f), out x1, false);
                 }
                 else {
                     m_axisX.rbqjt((int)mx - 1, out x1, false);
@@ -1865,12 +1865,12 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 _ = stack.rbgqp;
                 if (rbnsm(startSampleIndex, ref startDataArrayIndex, ref startDataArrayIdx, out var point1, yCoord, false))
                 {
-                    var timeStampLeft = point1.m_X;
-                    var dataPointLeft = point1.m_Y;
+                    var timeStampLeft = point1.X;
+                    var dataPointLeft = point1.Y;
 
                     if (lastSampleIndex <= startSampleIndex) {
                         // Current sample is last point
-                        var pixelPointLeft = chart.rblxx(timeStampLeft, dataPointLeft, axisYGraphTop, axisYGraphHeight, m_axisX, m_axisY);
+                        var pixelPointLeft = chart.rjsie(timeStampLeft, dataPointLeft, axisYGraphTop, axisYGraphHeight, m_axisX, m_axisY);
                         // For the last sample, the mouse must be within 2 pixels horizontally.
                         // Closeness is then measured by the squared vertical distance.
                         if (Math.Abs(mx - pixelPointLeft.X) < 2f) {
@@ -1879,14 +1879,14 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                             if (diffY < closest) {
                                 closest = diffY;
                                 coord = pixelPointLeft;
-                                closestV.m_X = timeStampLeft;
-                                closestV.m_Y = dataPointLeft;
+                                closestV.X = timeStampLeft;
+                                closestV.Y = dataPointLeft;
                             }
                         }
                     }
                     else {
                         double xm2;
-                        m_axisX.rbqjt((int)mx, out xm2, false);
+                        m_axisX.CoordToValuePx((int)mx, out xm2, false);
                         float leftCoord = m_axisX.rblxx(timeStampLeft, false, stack);
                         for (long sampleIndex = startSampleIndex + 1; sampleIndex <= lastSampleIndex; sampleIndex++)
                         {
@@ -1894,8 +1894,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                             {
                                 break;
                             }
-                            var timeStampRight = pointRight.m_X;
-                            var dataPointRight = pointRight.m_Y;
+                            var timeStampRight = pointRight.X;
+                            var dataPointRight = pointRight.Y;
                             float rightCoord = m_axisX.rblxx(timeStampRight, false, stack);
                             // The mouse lies between the left and right samples' coordinates, with
                             // the order swapped for a reversed axis.
@@ -1905,25 +1905,25 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                                 var pixelPointRight = new PointFloat(rightCoord, pixelPointLeft.Y);
                                 coord = rbnfe(pixelPointLeft, pixelPointRight, stack, axisRect, axisSegmentNdx, sampleIndex - 1, sampleIndex,
                                     mouse, ref closest, out closestV);
-                                if (double.IsNaN(closestV.m_X)) {
+                                if (double.IsNaN(closestV.X)) {
                                     return closestV;
                                 }
                                 if (leftCoord - 0.5f < mx && mx < leftCoord + 0.5f) {
-                                    closestV.m_X = timeStampLeft;
-                                    closestV.m_Y = dataPointLeft;
+                                    closestV.X = timeStampLeft;
+                                    closestV.Y = dataPointLeft;
                                     closestC.X = leftCoord;
                                 }
                                 if (rightCoord - 0.5f < mx && mx < rightCoord + 0.5f) {
-                                    closestV.m_X = timeStampRight;
-                                    closestV.m_Y = dataPointRight;
+                                    closestV.X = timeStampRight;
+                                    closestV.Y = dataPointRight;
                                     closestC.X = rightCoord;
                                 }
                                 // Define mouse location to be the cursor location
                                 closestC.X = mx;
                                 double mouseX;
-                                m_axisX.rbqjt((int)mx, out mouseX, false);
-                                closestV.m_X = mouseX;
-                                closestV.m_Y = dataPointLeft;
+                                m_axisX.CoordToValuePx((int)mx, out mouseX, false);
+                                closestV.X = mouseX;
+                                closestV.Y = dataPointLeft;
                                 return closestV;
                             }
                             timeStampLeft = timeStampRight;
@@ -1946,19 +1946,19 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 }
             }
 
-            if (!double.IsNaN(closestV.m_Y)) {
+            if (!double.IsNaN(closestV.Y)) {
                 // When Y is limited to a segment, the reported value is clamped to the Y axis
                 // range.
                 if (yCoord) {
-                    if (closestV.m_Y < m_axisY.m_dMinimum){
-                        closestV.m_Y = m_axisY.m_dMinimum;
+                    if (closestV.Y < m_axisY.m_dMinimum){
+                        closestV.Y = m_axisY.m_dMinimum;
                     }
-                    else if (m_axisY.m_dMaximum < closestV.m_Y) {
-                        closestV.m_Y = m_axisY.m_dMaximum;
+                    else if (m_axisY.m_dMaximum < closestV.Y) {
+                        closestV.Y = m_axisY.m_dMaximum;
                     }
                 }
                 // Solve Y coordinate from found y value:
-                closestC.Y = m_axisY.rblxx(closestV.m_Y);
+                closestC.Y = m_axisY.rblxx(closestV.Y);
             }
             coord = closestC;
             return closestV;       
@@ -2053,7 +2053,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             set
             {
                 if (rbfhb) throw new ObjectDisposedException("Series is disposed.", c_szSeriesDisposedErrorMessage);
-                rbnfg(value, false);
+                SetBlockArray(value, false);
                 OnPropertyChanged(this, this, 32u, "");
             }
         }

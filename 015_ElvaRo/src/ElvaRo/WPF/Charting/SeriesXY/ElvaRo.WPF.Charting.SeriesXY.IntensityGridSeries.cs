@@ -699,17 +699,17 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 {
                     double value;
                     rbkqe.rbqjt((int)cursorPoint.X, out value, false);
-                    pointDouble2D.m_X = value;
+                    pointDouble2D.X = value;
                     rbkqf.rbqjt(cursorPoint.Y, out value);
-                    pointDouble2D.m_Y = value;
+                    pointDouble2D.Y = value;
                 }
                 else
                 {
                     double value;
                     rbkqe.rbqjt((int)cursorPoint.X, out value, false);
-                    pointDouble2D.m_X = value;
+                    pointDouble2D.X = value;
                     rbkqf.rbqjt(cursorPoint.Y, out value);
-                    pointDouble2D.m_Y = value;
+                    pointDouble2D.Y = value;
                 }
             }
             else
@@ -756,9 +756,9 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 {
                     double value;
                     rbkqe.rbqjt((int)cursorPoint.X, out value, false);
-                    pointDouble2D.m_X = value;
+                    pointDouble2D.X = value;
                     rbkqf.rbqjt(cursorPoint.Y, out value);
-                    pointDouble2D.m_Y = value;
+                    pointDouble2D.Y = value;
                 }
                 else
                 {
@@ -789,9 +789,9 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                     cursorPoint.Y = clampedY;
                     double value;
                     rbkqe.rbqjt((int)cursorPoint.X, out value, false);
-                    pointDouble2D.m_X = value;
+                    pointDouble2D.X = value;
                     rbkqf.rbqjt(cursorPoint.Y, out value);
-                    pointDouble2D.m_Y = value;
+                    pointDouble2D.Y = value;
                 }
             }
             UpdateCursorValue();

@@ -204,7 +204,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		{
 			mtwmw = axisY;
 			mtwmv = axisX;
-			muans(owner);
+			AssignHighlightingToProperAxis(owner);
 			Construct();
 		}
 		#endregion
@@ -1252,9 +1252,9 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			muajl = 0;
 			m_iLineStartIndexMain = m_iLineStartIndexOther = m_iPointStartIndexMain = m_iPointStartIndexOther = m_iErrorStartIndexMain = m_iErrorStartIndexOther = 0;
 			FreeDrawData(false);
-			ExtensionsClass.DisposeAllAndClear<global::jjkuv>(muajx);
+			global::ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeAllAndClear<global::jjkuv>(muajx);
 			muajy.Clear();
-			ExtensionsClass.DisposeAllAndClear<global::jjkuv>(muakb);
+			global::ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeAllAndClear<global::jjkuv>(muakb);
 			muakc.Clear();
 			if (m_errorDrawDataMain != null) m_errorDrawDataMain.Clear();
 			if (m_errorDrawDataOther != null) m_errorDrawDataOther.Clear();
@@ -1539,7 +1539,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			LineSeriesCoordinateSolveResult result = new LineSeriesCoordinateSolveResult();
 			result.SolveStatus = LineSeriesSolveStatus.NoPointsFound;
 			if (useDIP)
-				x = DpiHelper.DipToPx(x, true);
+				x = global::ElvaRo.WPF.BindableCharting.DpiHelper.DipToPx(x, true);
 			// Returns an empty list when the coordinate is outside the area this series can solve.
 			if (!muaol((int)x, mtrbu, m_dataBreaking, false))
 				return NormalsPointIndexes;
@@ -2524,7 +2524,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 					chunkStartIndex = m_iIndexOfFirstPointInArray;
 
 					if (passIndex == 0)
-						ExtensionsClass.DisposeAllAndClear<global::jjkuv>(muakb);
+						global::ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeAllAndClear<global::jjkuv>(muakb);
 					else
 						global::ElvaRo.RenderingEngine.DrawData.mtsbk(muakc);
 					if (m_bLineVisible == false)
@@ -2807,13 +2807,13 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 
 				if (passIndex == 0)
 				{
-					ExtensionsClass.DisposeAllAndClear<global::ElvaRo.RenderingEngine.DrawData>(m_errorDrawDataMain);
-					ExtensionsClass.DisposeAllAndClear<global::ElvaRo.RenderingEngine.DrawData>(m_errorLineDataMain);
+					global::ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeAllAndClear<global::ElvaRo.RenderingEngine.DrawData>(m_errorDrawDataMain);
+					global::ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeAllAndClear<global::ElvaRo.RenderingEngine.DrawData>(m_errorLineDataMain);
 				}
 				else
 				{
-					ExtensionsClass.DisposeAllAndClear<global::ElvaRo.RenderingEngine.DrawData>(m_errorDrawDataOther);
-					ExtensionsClass.DisposeAllAndClear<global::ElvaRo.RenderingEngine.DrawData>(m_errorLineDataOther);
+					global::ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeAllAndClear<global::ElvaRo.RenderingEngine.DrawData>(m_errorDrawDataOther);
+					global::ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeAllAndClear<global::ElvaRo.RenderingEngine.DrawData>(m_errorLineDataOther);
 				}
 				if (m_bLineVisible == false)
 				{
@@ -3073,7 +3073,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 					{
 						xCoord = iResult.NearestX;
 						PointDouble2D sep = muein(iResult.MinIndex + iResult.PointCount - 1);
-						yCoordinate = (int)mtwmw.mtyav(sep.m_Y);
+						yCoordinate = (int)mtwmw.mtyav(sep.Y);
 					}
 				}
 			}
@@ -3084,7 +3084,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			return yCoordinate;
 		}
 
-		internal void UpdateLinePen() => m_linePen = ChartTools.mttva(m_lineStyle);
+		internal void UpdateLinePen() => m_linePen = ChartTools.GetAntialiasModes(m_lineStyle);
 		
 		/// <summary>
 		/// Resets every incremental start index to 0, so the next draw converts all points again,
@@ -3111,7 +3111,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			try
 			{
 				char delimiter;
-				ChartTools.mtueh(separator, out csvCharSeparator, out delimiter);
+				ChartTools.SeparatorCSV_GetValuesForSeries(separator, out csvCharSeparator, out delimiter);
 
 				if (m_pointsType == PointsType.Points)
 				{
@@ -3179,7 +3179,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 					SeriesPoint sep;
 
 					char charSeparator, charDelimiter;
-					ChartTools.mtueh(separator, out charSeparator, out charDelimiter);
+					ChartTools.SeparatorCSV_GetValuesForSeries(separator, out charSeparator, out charDelimiter);
 
 					// The first line written is a header naming the columns.
 					file_writer.WriteLine("X" + charSeparator + " Y");
@@ -3188,7 +3188,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 					for (int i = 0; i < mtrbu; i++)
 					{
 						sep = m_aPoints[(m_iIndexOfFirstPointInArray + i) % sep_count];
-						line = string.Format("{0}{1}{2}", ChartTools.mtuei(sep.X, charDelimiter), charSeparator, ChartTools.mtuei(sep.Y, charDelimiter));
+						line = string.Format("{0}{1}{2}", ChartTools.DoubleValueToLineCSV(sep.X, charDelimiter), charSeparator, ChartTools.DoubleValueToLineCSV(sep.Y, charDelimiter));
 						file_writer.WriteLine(line);
 					}
 				}
@@ -3198,7 +3198,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 					int errorPointCount = m_aPointsWithErrors.Length;
 
 					char charSeparator, charDelimiter;
-					ChartTools.mtueh(separator, out charSeparator, out charDelimiter);
+					ChartTools.SeparatorCSV_GetValuesForSeries(separator, out charSeparator, out charDelimiter);
 
 					file_writer.WriteLine("X" + charSeparator + " Y" + charSeparator + "XErrorMinus" + charSeparator + "XErrorPlus" + charSeparator + "YErrorMinus" + charSeparator + "YErrorPlus");
 
@@ -3206,12 +3206,12 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 					for (int i = 0; i < mtrbu; i++)
 					{
 						sep = m_aPointsWithErrors[(m_iIndexOfFirstPointInArray + i) % errorPointCount];
-						line = string.Format("{0}{1}{2}{3}{4}{5}{6}{7}{8}{9}{10}", ChartTools.mtuei(sep.X, charDelimiter), charSeparator,
-																 ChartTools.mtuei(sep.Y, charDelimiter), charSeparator,
-																 ChartTools.mtuei(sep.ErrorXMinus, charDelimiter), charSeparator,
-																 ChartTools.mtuei(sep.ErrorXPlus, charDelimiter), charSeparator,
-																 ChartTools.mtuei(sep.ErrorYMinus, charDelimiter), charSeparator,
-																 ChartTools.mtuei(sep.ErrorYPlus, charDelimiter));
+						line = string.Format("{0}{1}{2}{3}{4}{5}{6}{7}{8}{9}{10}", ChartTools.DoubleValueToLineCSV(sep.X, charDelimiter), charSeparator,
+																 ChartTools.DoubleValueToLineCSV(sep.Y, charDelimiter), charSeparator,
+																 ChartTools.DoubleValueToLineCSV(sep.ErrorXMinus, charDelimiter), charSeparator,
+																 ChartTools.DoubleValueToLineCSV(sep.ErrorXPlus, charDelimiter), charSeparator,
+																 ChartTools.DoubleValueToLineCSV(sep.ErrorYMinus, charDelimiter), charSeparator,
+																 ChartTools.DoubleValueToLineCSV(sep.ErrorYPlus, charDelimiter));
 						file_writer.WriteLine(line);
 					}
 				}
@@ -3369,13 +3369,13 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 
 				// When Y is limited to the stack segment, points outside the Y axis range cannot
 				// be picked.
-				if (m_bLimitYToStackSegment && (sep.m_Y < minY || maxY < sep.m_Y))
+				if (m_bLimitYToStackSegment && (sep.Y < minY || maxY < sep.Y))
 					continue;
 
 				// Convert data point values to DIP's
-				currentPxSeparated.X = reversedX ? mtwmv.mtyav(sep.m_X, false, null) + 0.5f - 1 : mtwmv.mtyav(sep.m_X, false, null) + 0.5f;
+				currentPxSeparated.X = reversedX ? mtwmv.mtyav(sep.X, false, null) + 0.5f - 1 : mtwmv.mtyav(sep.X, false, null) + 0.5f;
 				if (float.IsNaN(currentPxSeparated.X)) continue;
-				currentPxSeparated.Y = (float)Math.Floor(mtwmw.mtyav(sep.m_Y) + 0.5f);
+				currentPxSeparated.Y = (float)Math.Floor(mtwmw.mtyav(sep.Y) + 0.5f);
 
 				float dist = MathRoutines.mtwka(currentPxSeparated, curPosInDip);
 				if (dist < minDist)
@@ -3414,8 +3414,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			}
 
 			PointDouble2D firstStackValue = muein(0);
-			double x1 = firstStackValue.m_X;
-			double y1 = firstStackValue.m_Y;
+			double x1 = firstStackValue.X;
+			double y1 = firstStackValue.Y;
 
 			#region Line evaluation --------------------------------------------------------------------------------------------------------
 
@@ -3437,8 +3437,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			{
 				// - Data samples
 				PointDouble2D sep = muein(pointIndex);
-				double x2 = sep.m_X;
-				double y2 = sep.m_Y;
+				double x2 = sep.X;
+				double y2 = sep.Y;
 				if (m_bLimitYToStackSegment == true)
 				{
 					// A segment with both ends above or both below the Y range is skipped when Y
@@ -3514,7 +3514,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 				// - Junction evaluation
 				if (minDist < oldMinDist)
 				{
-					if (minDistClosestPoint.m_X == x1 && minDistClosestPoint.m_Y == y1)
+					if (minDistClosestPoint.X == x1 && minDistClosestPoint.Y == y1)
 					{
 						muanp = pointIndex - 1;
 					}
@@ -3554,8 +3554,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			{
 				minDist = dist;
 				minDistResult = junction;
-				minDistClosestPoint.m_X = x1;
-				minDistClosestPoint.m_Y = y1;
+				minDistClosestPoint.X = x1;
+				minDistClosestPoint.Y = y1;
 			}
 		}
 		#endregion

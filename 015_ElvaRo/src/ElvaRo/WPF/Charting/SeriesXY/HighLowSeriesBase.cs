@@ -418,7 +418,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		{
 			rbkqf = axisY;
 			rbkqe = axisX;
-			rbnxp(owner);
+			AssignHighlightingToProperAxis(owner);
 		}
 
 		protected override void Construct()
@@ -717,22 +717,22 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 
 		internal override void FreeDrawData(bool keepResources = false)
 		{
-			ExtensionsClass.DisposeAllAndClear<tawdy>(rbnkc);
-			ExtensionsClass.DisposeAllAndClear<tawdy>(rbnke);
-			ExtensionsClass.DisposeAllAndClear<global::ElvaRo.RenderingEngine.DrawData>(rbnkd);
-			ExtensionsClass.DisposeAllAndClear<global::ElvaRo.RenderingEngine.DrawData>(rbnkf);
-			ExtensionsClass.DisposeAllAndClear<tawdy>(rbnug);
-			ExtensionsClass.DisposeAllAndClear<global::ElvaRo.RenderingEngine.DrawData>(rbnuh);
-			ExtensionsClass.DisposeAllAndClear<tawdy>(rbnka);
-			ExtensionsClass.DisposeAllAndClear<global::ElvaRo.RenderingEngine.DrawData>(rbnkb);
-			ExtensionsClass.DisposeAllAndClear<tawdy>(rbnjy);
-			ExtensionsClass.DisposeAllAndClear<global::ElvaRo.RenderingEngine.DrawData>(rbnjz);
-			ExtensionsClass.DisposeAllAndClear<tawdy>(rbnuk);
-			ExtensionsClass.DisposeAllAndClear<global::ElvaRo.RenderingEngine.DrawData>(rbnul);
-			ExtensionsClass.DisposeAllAndClear<tawdy>(rbnkm);
-			ExtensionsClass.DisposeAllAndClear<global::ElvaRo.RenderingEngine.DrawData>(rbnkn);
-			ExtensionsClass.DisposeAllAndClear<tawdy>(rbnkk);
-			ExtensionsClass.DisposeAllAndClear<global::ElvaRo.RenderingEngine.DrawData>(rbnkl);
+			global::ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeAllAndClear<tawdy>(rbnkc);
+			global::ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeAllAndClear<tawdy>(rbnke);
+			global::ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeAllAndClear<global::ElvaRo.RenderingEngine.DrawData>(rbnkd);
+			global::ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeAllAndClear<global::ElvaRo.RenderingEngine.DrawData>(rbnkf);
+			global::ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeAllAndClear<tawdy>(rbnug);
+			global::ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeAllAndClear<global::ElvaRo.RenderingEngine.DrawData>(rbnuh);
+			global::ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeAllAndClear<tawdy>(rbnka);
+			global::ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeAllAndClear<global::ElvaRo.RenderingEngine.DrawData>(rbnkb);
+			global::ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeAllAndClear<tawdy>(rbnjy);
+			global::ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeAllAndClear<global::ElvaRo.RenderingEngine.DrawData>(rbnjz);
+			global::ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeAllAndClear<tawdy>(rbnuk);
+			global::ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeAllAndClear<global::ElvaRo.RenderingEngine.DrawData>(rbnul);
+			global::ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeAllAndClear<tawdy>(rbnkm);
+			global::ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeAllAndClear<global::ElvaRo.RenderingEngine.DrawData>(rbnkn);
+			global::ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeAllAndClear<tawdy>(rbnkk);
+			global::ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeAllAndClear<global::ElvaRo.RenderingEngine.DrawData>(rbnkl);
 			if (rbnjw != null)
 			{
 				rbnjw.Clear();
@@ -769,7 +769,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			}
 			else if (HasUnreleasedResources())
 			{
-				LightningChart.rbjpj(1, true);
+				LightningChart.WaitForRelease(1, true);
 			}
 			rbnlg();
 			rbnkg = null;
@@ -1381,7 +1381,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			var blockIndex = -1;
 			if (useDIP)
 			{
-				x = DpiHelper.DipToPx(x, true);
+				x = global::ElvaRo.WPF.BindableCharting.DpiHelper.DipToPx(x, true);
 			}
 			lock (m_lockCursorResolverData)
 			{
@@ -2183,7 +2183,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		{
 			if (useDIP)
 			{
-				UserInteractiveObject.rbkqa(ref x, ref y);
+				UserInteractiveObject.ConvertIntPairToPx(ref x, ref y);
 			}
 			if (!rbnxx(x, y, rbkqe))
 			{
@@ -2697,8 +2697,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 				}
 				rbkqe.rbqjt((int)snappedPosition.X, out var xValue, false);
 				rbkqf.rbqjt(snappedPosition.Y, out var yValue);
-				result.m_X = xValue;
-				result.m_Y = yValue;
+				result.X = xValue;
+				result.Y = yValue;
 			}
 			return result;
 		}

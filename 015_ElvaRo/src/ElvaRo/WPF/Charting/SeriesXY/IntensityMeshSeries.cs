@@ -257,8 +257,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                     screenCoordinates.X = m_renderingPoints[m_iCursoredCol][m_iCursoredRow].X;
                     screenCoordinates.Y = m_renderingPoints[m_iCursoredCol][m_iCursoredRow].Y;
                     IntensityPoint point = m_data[m_iCursoredCol, m_iCursoredRow];
-                    closestValue.m_X = point.X;
-                    closestValue.m_Y = point.Y;
+                    closestValue.X = point.X;
+                    closestValue.Y = point.Y;
                     m_dCursoredValue = point.Value;
                     m_colorCursored = point.Color.ToColorRD();
                 }
@@ -333,12 +333,12 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                                     + m_data[iArr[posA + 2 + iPos1], iArr[posA + 2 + iPos2]].Color.ToColorRD() * w1
                                     + m_data[iArr[posA + 4 + iPos1], iArr[posA + 4 + iPos2]].Color.ToColorRD() * w2;
 
-                                    closestValue.m_X =
+                                    closestValue.X =
                                         m_data[iArr[posA + iPos1], iArr[posA + iPos2]].X * w0
                                     + m_data[iArr[posA + 2 + iPos1], iArr[posA + 2 + iPos2]].X * w1
                                     + m_data[iArr[posA + 4 + iPos1], iArr[posA + 4 + iPos2]].X * w2;
 
-                                    closestValue.m_Y =
+                                    closestValue.Y =
                                         m_data[iArr[posA + iPos1], iArr[posA + iPos2]].Y * w0
                                     + m_data[iArr[posA + 2 + iPos1], iArr[posA + 2 + iPos2]].Y * w1
                                     + m_data[iArr[posA + 4 + iPos1], iArr[posA + 4 + iPos2]].Y * w2;
@@ -493,10 +493,10 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                         // X is cast to int before conversion, so the reported X is snapped to a
                         // whole pixel while Y keeps its fraction.
                         m_axisX.CoordToValueNonDPI((int)closestScreenCoord.X, out x, false);
-                        closestValue.m_X = x;
+                        closestValue.X = x;
                         double y;
                         m_axisY.CoordToValueNonDPI(closestScreenCoord.Y, out y);
-                        closestValue.m_Y = y;
+                        closestValue.Y = y;
                         screenCoordinates = closestScreenCoord;
 
                         m_iCursoredCol = iClosestCol;

@@ -418,13 +418,13 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                     && (!(m_axisY.m_dMaximum < m_aLineSegments[j].AY) || !(m_axisY.m_dMaximum < m_aLineSegments[j].BY))
                     && (m_aLineSegments[j].AX != m_aLineSegments[j].BX || m_aLineSegments[j].AY != m_aLineSegments[j].BY))
                 {
-                    aPointsDouble[i].m_X = m_aLineSegments[j].AX;
-                    aPointsDouble[i].m_Y = m_aLineSegments[j].AY;
+                    aPointsDouble[i].X = m_aLineSegments[j].AX;
+                    aPointsDouble[i].Y = m_aLineSegments[j].AY;
                     // Tag keeps the source segment index, so PolyLineAngle can reach the data
                     // values after filtering has shifted positions.
                     aPointsDouble[i++].Tag = j;
-                    aPointsDouble[i].m_X = m_aLineSegments[j].BX;
-                    aPointsDouble[i].m_Y = m_aLineSegments[j].BY;
+                    aPointsDouble[i].X = m_aLineSegments[j].BX;
+                    aPointsDouble[i].Y = m_aLineSegments[j].BY;
                     aPointsDouble[i++].Tag = j;
                 }
             }
@@ -639,8 +639,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             // to match them.
             if (useDIP)
             {
-                detectPixel.X *= DpiHelper.DpiXFactor;
-                detectPixel.Y *= DpiHelper.DpiYFactor;
+                detectPixel.X *= global::ElvaRo.WPF.BindableCharting.DpiHelper.DpiXFactor;
+                detectPixel.Y *= global::ElvaRo.WPF.BindableCharting.DpiHelper.DpiYFactor;
             }
 
             // The hit tolerance is half the line width plus one pixel. For example, width 2 gives
@@ -827,10 +827,10 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             int i = 0;
             for (int j = 0; j < iSegments; j++)
             {
-                aPointDouble[i].m_X = m_aLineSegments[j].AX;
-                aPointDouble[i++].m_Y = m_aLineSegments[j].AY;
-                aPointDouble[i].m_X = m_aLineSegments[j].BX;
-                aPointDouble[i++].m_Y = m_aLineSegments[j].BY;
+                aPointDouble[i].X = m_aLineSegments[j].AX;
+                aPointDouble[i++].Y = m_aLineSegments[j].AY;
+                aPointDouble[i].X = m_aLineSegments[j].BX;
+                aPointDouble[i++].Y = m_aLineSegments[j].BY;
             }
 
             ViewXY viewxy = (ViewXY)m_viewXY;
@@ -1247,8 +1247,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                         if (fDistancePixels <= fTrackingSnappedDistanceMin)
                         {
                             fTrackingSnappedDistanceMin = fDistancePixels;
-                            pointTrackedReturned.m_X = dX;
-                            pointTrackedReturned.m_Y = dY;
+                            pointTrackedReturned.X = dX;
+                            pointTrackedReturned.Y = dY;
                             pointTrackedAndSnapped = posPixelsSnappedToNearestDataPoints_pixels;
                         }
                     }
@@ -1265,8 +1265,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                         if (fDistancePixels <= fTrackingSnappedDistanceMin)
                         {
                             fTrackingSnappedDistanceMin = fDistancePixels;
-                            pointTrackedReturned.m_X = dX2;
-                            pointTrackedReturned.m_Y = dY2;
+                            pointTrackedReturned.X = dX2;
+                            pointTrackedReturned.Y = dY2;
                             pointTrackedAndSnapped = posPixelsSnappedToNearestDataPoints_pixels;
                         }
                     }

@@ -44,7 +44,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
       if (this.m_bPointCountLimitEnabled && this.m_iPointCountLimit < this.m_iPointCount)
         this.TrimPoints();
       if (invalidateChart)
-        this.RepaintChart((object) this, (object) this, 0U, "");
+        this.OnPropertyChanged((object) this, (object) this, 0U, "");
       return this.m_iPointCount;
     }
 
@@ -321,7 +321,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         throw new ObjectDisposedException("LiteFreeformLineSeries", "SolveYCoordsAtXCoord method");
       IList<LineSeriesCoordinateSolveResult> solveResultList = (IList<LineSeriesCoordinateSolveResult>) new List<LineSeriesCoordinateSolveResult>();
       if (useDIP)
-        x = DpiHelper.DipToPx(x, true);
+        x = global::ElvaRo.WPF.BindableCharting.DpiHelper.DipToPx(x, true);
       // Returns an empty list when the coordinate is off the graph or X maps to NaN.
       if (!this.IsCoordinateWithinLimits((int) x, this.m_iPointCount, (double[]) null, false))
         return solveResultList;
@@ -471,12 +471,12 @@ namespace ElvaRo.WPF.Charting.SeriesXY
       if (this.m_bDisposed)
         throw new ObjectDisposedException("Base Series", "IsPositionOver method");
       if (useDIP)
-        y = (int) DpiHelper.DipToPx((float) y, false);
+        y = (int) global::ElvaRo.WPF.BindableCharting.DpiHelper.DipToPx((float) y, false);
       double xValue;
       if (this.m_preCalc == null || this.m_xAxis == null || this.m_yAxis == null || !this.m_xAxis.CoordToValue(x, out xValue, false, useDIP) || this.m_iPointCount <= 1)
         return false;
       if (useDIP)
-        x = (int) DpiHelper.DipToPx((float) x, true);
+        x = (int) global::ElvaRo.WPF.BindableCharting.DpiHelper.DipToPx((float) x, true);
       int pointBlockIndex = this.m_iRingBufferStart;
       int blockLengthAdd = 0;
       double yValue;
@@ -504,10 +504,10 @@ namespace ElvaRo.WPF.Charting.SeriesXY
       PointDouble2D coords1;
       if (!this.GetPointAt(0, ref pointBlockIndex, ref blockLengthAdd, out coords1))
         return false;
-      PointFloat lineStart = this.m_Chart.m_viewXY.ValuesToCoord(coords1.m_X, coords1.m_Y + this.m_dOffset, graphTop, graphHeight, this.m_xAxis, this.m_yAxis);
+      PointFloat lineStart = this.m_Chart.m_viewXY.ValuesToCoord(coords1.X, coords1.Y + this.m_dOffset, graphTop, graphHeight, this.m_xAxis, this.m_yAxis);
       bool lineStartValid = true;
-      double x1 = coords1.m_X;
-      double y1 = coords1.m_Y;
+      double x1 = coords1.X;
+      double y1 = coords1.Y;
       for (int index = 1; index < this.m_iPointCount; ++index)
       {
         PointDouble2D coords2;
@@ -515,10 +515,10 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         // lineStart is recomputed only when the previous segment skipped the box test, so coords1
         // is the point before coords2.
         if (!lineStartValid)
-          lineStart = this.m_Chart.m_viewXY.ValuesToCoord(coords1.m_X, coords1.m_Y + this.m_dOffset, graphTop, graphHeight, this.m_xAxis, this.m_yAxis);
+          lineStart = this.m_Chart.m_viewXY.ValuesToCoord(coords1.X, coords1.Y + this.m_dOffset, graphTop, graphHeight, this.m_xAxis, this.m_yAxis);
         lineStartValid = false;
-        double x2 = coords2.m_X;
-        double y2 = coords2.m_Y;
+        double x2 = coords2.X;
+        double y2 = coords2.Y;
         // The swaps change only the x1/y1/x2/y2 copies used for the box; the segment ends come
         // from coords1 and coords2.
         if (x2 < x1)
@@ -529,7 +529,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             GlobalMethods.Swap<double>(ref y1, ref y2);
           if (y1 - yTolerance + this.m_dOffset <= yValue && yValue <= y2 + yTolerance + this.m_dOffset)
           {
-            PointFloat lineEnd = this.m_Chart.m_viewXY.ValuesToCoord(coords2.m_X, coords2.m_Y + this.m_dOffset, graphTop, graphHeight, this.m_xAxis, this.m_yAxis);
+            PointFloat lineEnd = this.m_Chart.m_viewXY.ValuesToCoord(coords2.X, coords2.Y + this.m_dOffset, graphTop, graphHeight, this.m_xAxis, this.m_yAxis);
             // A hit needs the pixel distance to the segment to be under half the line width.
             if (MathRoutines.PointDistanceFromLineSegment(lineStart.ToPixelPoint(), lineEnd.ToPixelPoint(), position) < this.m_dLineWidth / 2.0)
               return true;
@@ -537,8 +537,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             lineStartValid = true;
           }
         }
-        x1 = coords2.m_X;
-        y1 = coords2.m_Y;
+        x1 = coords2.X;
+        y1 = coords2.Y;
         coords1 = coords2;
       }
       return false;
@@ -554,7 +554,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
     {
       int start = this.m_iRingBufferStart;
       int length = this.m_iPointCount;
-      int blocks = this.m_iBlocks;
+      int blocks = this.m_blocks;
       while (this.m_iPointCountLimit <= length)
       {
         int blockLength = this.m_ptrZoomedDataBlocks[start].GetLength(0);
@@ -579,7 +579,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
       this.m_iRingBufferStart = start;
       this.m_iPointCount = length;
       this.m_iBlockLength = length;
-      this.m_iBlocks = blocks;
+      this.m_blocks = blocks;
       // Start, count, length and block total are written together so the ring stays consistent,
       // and the refill flag is raised because the stored blocks changed.
       this.m_bolBlockRefill = true;
@@ -620,7 +620,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
           PointDouble2D coords;
           if (!this.GetPointAt(index, ref pointBlockIndex, ref blockLengthAdd, out coords))
             break;
-          PointFloat screenPoint = view.ValuesToCoord(coords.m_X, coords.m_Y, graphTop, graphHeight, this.m_xAxis, this.m_yAxis);
+          PointFloat screenPoint = view.ValuesToCoord(coords.X, coords.Y, graphTop, graphHeight, this.m_xAxis, this.m_yAxis);
           float distance = MathRoutines.Distance(screenPoint, cursorPoint);
           if (distance < nearest)
           {
@@ -645,14 +645,14 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         PointDouble2D coords;
         if (this.GetPointAt(0, ref pointBlockIndex, ref blockLengthAdd, out coords))
         {
-          double prevX = coords.m_X;
-          double prevY = coords.m_Y;
+          double prevX = coords.X;
+          double prevY = coords.Y;
           for (int index = 1; index <= lastIndex; ++index)
           {
             if (!this.GetPointAt(index, ref pointBlockIndex, ref blockLengthAdd, out coords))
               break;
-            double nextX = coords.m_X;
-            double nextY = coords.m_Y;
+            double nextX = coords.X;
+            double nextY = coords.Y;
             bool found;
             // Each segment is tested against the cursor and nearest is kept through ref across all
             // of them, so the closest point on any segment wins.
@@ -705,7 +705,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
           throw new ObjectDisposedException("LiteFreeformLineSeries", "Points property");
         // Setting this posts the blocks and repaints, but does not trim to the point limit.
         this.PostNewData(value, false);
-        this.RepaintChart((object) this, (object) this, 32U, "");
+        this.OnPropertyChanged((object) this, (object) this, 32U, "");
       }
     }
 
@@ -792,7 +792,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         if (value == this.m_eLimitYToSegment)
           return;
         this.m_eLimitYToSegment = value;
-        this.RepaintChart((object) this, (object) this, 0U, "");
+        this.OnPropertyChanged((object) this, (object) this, 0U, "");
       }
     }
   }

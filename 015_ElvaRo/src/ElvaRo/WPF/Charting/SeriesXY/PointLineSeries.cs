@@ -660,9 +660,9 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         {
             if (m_pointsType != PointsType.Points)
             {
-                if (ChartNode.CCheck(m_chart, false))
+                if (ChartNode.CCheck(m_Chart, false))
                 {
-                    m_chart.RaiseMessage(MessageSeverity.Warning, MessageType.DataPointTypeMismatch, this,
+                    m_Chart.RaiseMessage(MessageSeverity.Warning, MessageType.DataPointTypeMismatch, this,
                         "Try assigning the type PointsType.Points before adding data points.",
                         "", false, null);
                 }
@@ -701,9 +701,9 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                         }
                         catch (OutOfMemoryException ex)
                         {
-                            if (ChartNode.CCheck(m_chart, false))
+                            if (ChartNode.CCheck(m_Chart, false))
                             {
-                                m_chart.RaiseMessage(
+                                m_Chart.RaiseMessage(
                                     MessageSeverity.RecoverableError,
                                     MessageType.MemoryAllocationError, this, "",
                                     ex.StackTrace, false, ex);
@@ -728,7 +728,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 }
             }
             bool bVisibilityWorkaround = false;
-            if (ChartNode.CCheck(m_chart, false)
+            if (ChartNode.CCheck(m_Chart, false)
                 && m_axisX != null)
             {
                 bVisibilityWorkaround = m_axisX.m_enumScrollMode == XAxisScrollMode.Sweeping
@@ -741,7 +741,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             m_aHasPointsChangedSinceLastDrawdataUpdate[1] = true;
             m_bHasPointsChangedSinceLastRegress = true;
             m_bRegressionDataMustBeCalculated = true;
-            if (ChartNode.CCheck(m_chart, false) && m_chart.m_enumStatAutoCalcLevel == StatisticsAutoCalculationLevel.Off)
+            if (ChartNode.CCheck(m_Chart, false) && m_Chart.m_enumStatAutoCalcLevel == StatisticsAutoCalculationLevel.Off)
             {
                 // This applies only when statistics auto calculation is off. An append that does
                 // not invalidate the chart skips the next draw-data update, so many silent appends
@@ -765,9 +765,9 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         {
             if (m_pointsType != PointsType.ErrorPoints)
             {
-                if (ChartNode.CCheck(m_chart, false))
+                if (ChartNode.CCheck(m_Chart, false))
                 {
-                    m_chart.RaiseMessage(MessageSeverity.Warning, MessageType.DataPointTypeMismatch, this,
+                    m_Chart.RaiseMessage(MessageSeverity.Warning, MessageType.DataPointTypeMismatch, this,
                         "Try assigning the type PointsType.ErrorPoints before adding data points.",
                         "", false, null);
                 }
@@ -799,9 +799,9 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                         }
                         catch (OutOfMemoryException ex)
                         {
-                            if (ChartNode.CCheck(m_chart, false))
+                            if (ChartNode.CCheck(m_Chart, false))
                             {
-                                m_chart.RaiseMessage(
+                                m_Chart.RaiseMessage(
                                     MessageSeverity.RecoverableError,
                                     MessageType.MemoryAllocationError, this, "",
                                     ex.StackTrace, false, ex);
@@ -823,7 +823,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 }
             }
             bool bVisibilityWorkaround = false;
-            if (ChartNode.CCheck(m_chart, false)
+            if (ChartNode.CCheck(m_Chart, false)
                 && m_axisX != null)
             {
                 bVisibilityWorkaround = m_axisX.m_enumScrollMode == XAxisScrollMode.Sweeping
@@ -833,7 +833,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             m_aHasPointsChangedSinceLastDrawdataUpdate[1] = true;
             m_bHasPointsChangedSinceLastRegress = true;
             m_bRegressionDataMustBeCalculated = true;
-            if (ChartNode.CCheck(m_chart, false) && m_chart.m_enumStatAutoCalcLevel == StatisticsAutoCalculationLevel.Off)
+            if (ChartNode.CCheck(m_Chart, false) && m_Chart.m_enumStatAutoCalcLevel == StatisticsAutoCalculationLevel.Off)
             {
                 m_bDataRegisterSkipNextDrawdataUpdate = !invalidateChart;
             }
@@ -855,9 +855,9 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         {
             if (m_pointsType != PointsType.Points)
             {
-                if (ChartNode.CCheck(m_chart, false))
+                if (ChartNode.CCheck(m_Chart, false))
                 {
-                    m_chart.RaiseMessage(MessageSeverity.Warning, MessageType.DataPointTypeMismatch, this,
+                    m_Chart.RaiseMessage(MessageSeverity.Warning, MessageType.DataPointTypeMismatch, this,
                         "To use this method, try changing PointsType to PointsType.Points.",
                         "", false, null);
                 }
@@ -888,9 +888,9 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 }
                 catch (OutOfMemoryException ex)
                 {
-                    if (ChartNode.CCheck(m_chart, false))
+                    if (ChartNode.CCheck(m_Chart, false))
                     {
-                        m_chart.RaiseMessage(
+                        m_Chart.RaiseMessage(
                             MessageSeverity.RecoverableError,
                             MessageType.MemoryAllocationError, this, "",
                             ex.StackTrace, false, ex);
@@ -1050,9 +1050,9 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                         }
                         catch (OutOfMemoryException ex)
                         {
-                            if (ChartNode.CCheck(m_chart, false))
+                            if (ChartNode.CCheck(m_Chart, false))
                             {
-                                m_chart.RaiseMessage(
+                                m_Chart.RaiseMessage(
                                     MessageSeverity.RecoverableError,
                                     MessageType.MemoryAllocationError, this, "",
                                     ex.StackTrace, false, ex);
@@ -1092,9 +1092,9 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                         }
                         catch (OutOfMemoryException ex)
                         {
-                            if (ChartNode.CCheck(m_chart, false))
+                            if (ChartNode.CCheck(m_Chart, false))
                             {
-                                m_chart.RaiseMessage(
+                                m_Chart.RaiseMessage(
                                    MessageSeverity.RecoverableError,
                                    MessageType.MemoryAllocationError, this, "",
                                    ex.StackTrace, false, ex);
@@ -1205,11 +1205,11 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             {
                 if (bReversed)
                 {
-                    m_chart.m_rd.TrimGeometryReversed(geometries[i], fCoord);
+                    m_Chart.m_rd.TrimGeometryReversed(geometries[i], fCoord);
                 }
                 else
                 {
-                    m_chart.m_rd.TrimGeometry(geometries[i], fCoord);
+                    m_Chart.m_rd.TrimGeometry(geometries[i], fCoord);
                 }
             }
         }
@@ -1595,7 +1595,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             for (int i = 0; i < geometries.Count; i++)
             {
                 global::ElvaRo.RenderingEngine.DrawData geometry = geometries[i];
-                if (m_chart.m_rd.GetOldestAndNewestYPixel(geometry, out fY))
+                if (m_Chart.m_rd.GetOldestAndNewestYPixel(geometry, out fY))
                 {
                     if (bNotReversed && fY < fMin)
                     {
@@ -1629,7 +1629,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             {
                 return false;
             }
-            if (m_chart == null)
+            if (m_Chart == null)
             {
                 return false;
             }
@@ -2417,7 +2417,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             int marginRight, int callId, double drawFromX, int pointsBefore, double xOffset, out int[] pointColors)
         {
             pointColors = new int[0];
-            if (m_axisY == null || m_axisX == null || m_chart == null)
+            if (m_axisY == null || m_axisX == null || m_Chart == null)
             {
                 return null;
             }
@@ -2557,9 +2557,9 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 // 40 with 2 breaks gives 100 - 40 + 1 + 4 = 65 slots. The buffer is trimmed to the
                 // real count after the loop.
                 int iArrayLen = m_iPointsArrayUsedSize - iStartIndex + 1;
-                if (bScaleBreaksActive && m_bContinuousOverScaleBreak && m_axisX.m_aScaleBreaks != null && 0 < m_axisX.m_aScaleBreaks.Count)
+                if (bScaleBreaksActive && m_bContinuousOverScaleBreak && m_axisX.m_listScaleBreaks != null && 0 < m_axisX.m_listScaleBreaks.Count)
                 {
-                    iArrayLen += m_axisX.m_aScaleBreaks.Count * 2;
+                    iArrayLen += m_axisX.m_listScaleBreaks.Count * 2;
                 }
                 aPtFu = new PointFloat[iArrayLen];
                 pointColors = new int[iArrayLen];
@@ -2871,7 +2871,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         internal virtual SeriesErrorPoint[] GetErrorDrawData(double beginView, double endView, int totalWidth, int marginLeft,
             int marginRight, int callId, double drawFromX, int pointsBefore)
         {
-            if (m_axisY == null || m_axisX == null || m_chart == null)
+            if (m_axisY == null || m_axisX == null || m_Chart == null)
             {
                 return null;
             }

@@ -1163,8 +1163,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 				float fDpiXFactor = 1, fDpiYFactor = 1;
 				if (owner != null)
 				{
-					fDpiXFactor = DpiHelper.DpiXFactor;
-					fDpiYFactor = DpiHelper.DpiYFactor;
+					fDpiXFactor = global::ElvaRo.WPF.BindableCharting.DpiHelper.DpiXFactor;
+					fDpiYFactor = global::ElvaRo.WPF.BindableCharting.DpiHelper.DpiYFactor;
 				}
 				for (int i = 0; i < count; i++)
 				{
@@ -1977,8 +1977,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			{
 				PointDouble2D highlighterPoint = GetPoint(m_iHighlightedPointIndex);
 
-				float conv = m_axisX.ValueToCoordExact(highlighterPoint.m_X, false, null);
-				float tmpy = m_axisY.ValueToCoordExact(highlighterPoint.m_Y);
+				float conv = m_axisX.ValueToCoordExact(highlighterPoint.X, false, null);
+				float tmpy = m_axisY.ValueToCoordExact(highlighterPoint.Y);
 				if (MathRoutines.Distance(new PointFloat(conv, tmpy), HLinternals.BestPoint) < 5f
 				    || HLinternals.BestPoint.Y == tmpy)
 				{
@@ -1986,17 +1986,17 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 					HLinternals.BestPoint.Y = tmpy;
 					float distRefFromWaft = MathRoutines.Distance(HLinternals.BestPoint, clickedPoint);
 
-					best_x = highlighterPoint.m_X;
-					best_y = highlighterPoint.m_Y;
+					best_x = highlighterPoint.X;
+					best_y = highlighterPoint.Y;
 					// The other end of the matched run is reached through ValidPointCount. The
 					// closer of the two markers to the click wins.
 					highlighterPoint = GetPoint(m_iHighlightedPointIndex + HLinternals.ValidPointCount - 1);
-					PointFloat secondHighlightedPoint = new PointFloat(m_axisX.ValueToCoordExact(highlighterPoint.m_X, false, null), m_axisY.ValueToCoordExact(highlighterPoint.m_Y));
+					PointFloat secondHighlightedPoint = new PointFloat(m_axisX.ValueToCoordExact(highlighterPoint.X, false, null), m_axisY.ValueToCoordExact(highlighterPoint.Y));
 					if (MathRoutines.Distance(secondHighlightedPoint, clickedPoint) < distRefFromWaft)
 					{
 						HLinternals.BestPoint = secondHighlightedPoint;
-						best_x = highlighterPoint.m_X;
-						best_y = highlighterPoint.m_Y;
+						best_x = highlighterPoint.X;
+						best_y = highlighterPoint.Y;
 					}
 				}
 				else

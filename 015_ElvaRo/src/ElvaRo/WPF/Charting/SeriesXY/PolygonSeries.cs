@@ -172,7 +172,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
     {
       rbkqf = axisY;
       rbkqe = axisX;
-      rbnxp(owner);
+      AssignHighlightingToProperAxis(owner);
       Construct();
     }
 
@@ -222,14 +222,14 @@ namespace ElvaRo.WPF.Charting.SeriesXY
       yMax = Double.MinValue;
       for (int i = 0; i < count; i++)
       {
-        if (m_aPoints[i].m_X < xMin)
-          xMin = m_aPoints[i].m_X;
-        if (m_aPoints[i].m_X > xMax)
-          xMax = m_aPoints[i].m_X;
-        if (m_aPoints[i].m_Y < yMin)
-          yMin = m_aPoints[i].m_Y;
-        if (m_aPoints[i].m_Y > yMax)
-          yMax = m_aPoints[i].m_Y;
+        if (m_aPoints[i].X < xMin)
+          xMin = m_aPoints[i].X;
+        if (m_aPoints[i].X > xMax)
+          xMax = m_aPoints[i].X;
+        if (m_aPoints[i].Y < yMin)
+          yMin = m_aPoints[i].Y;
+        if (m_aPoints[i].Y > yMax)
+          yMax = m_aPoints[i].Y;
       }
       return true;
     }
@@ -448,7 +448,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		double xCoordSegmentStart, double xCoordSegmentEnd, int iGraphSegmentIndex, RectangleRD viewClientRect)
 	{
 		#region check if this series is visible on this circumstances
-		if (rbkqf == null || rbkqe == null || rbemg == null || rbemg.m_viewXY == null || rbflq < 1 || m_bVisible == false)
+		if (rbkqf == null || rbkqe == null || m_Chart == null || m_Chart.m_viewXY == null || rbflq < 1 || m_bVisible == false)
 			return;
 
 		double yAxisMin = rbkqf.m_dMinimum;
@@ -470,8 +470,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			// highlight hit rectangle.
 			for (int i = 0; i < iPointCount; i++)
 			{
-				pxvalX = m_aPoints[i].m_X;
-				pxvalY = m_aPoints[i].m_Y;
+				pxvalX = m_aPoints[i].X;
+				pxvalY = m_aPoints[i].Y;
 				if (pxvalY < pymin) pymin = pxvalY;
 				if (pxvalY > pymax) pymax = pxvalY;
 				if (pxvalX < pxmin) pxmin = pxvalX;
@@ -508,12 +508,12 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			// The outline used for the border is closed by appending the first point when it
 			// differs from the last. The screen points used for the fill keep the original open
 			// order.
-			if (m_aPoints[0].m_X != m_aPoints[iPointCount - 1].m_X || m_aPoints[0].m_Y != m_aPoints[iPointCount - 1].m_Y)
+			if (m_aPoints[0].X != m_aPoints[iPointCount - 1].X || m_aPoints[0].Y != m_aPoints[iPointCount - 1].Y)
 			{
 				alast = new PointDouble2D[iPointCount + 1];
 				System.Array.Copy(m_aPoints, alast, iPointCount);
-				alast[iPointCount].m_X = m_aPoints[0].m_X;
-				alast[iPointCount].m_Y = m_aPoints[0].m_Y;
+				alast[iPointCount].X = m_aPoints[0].X;
+				alast[iPointCount].Y = m_aPoints[0].Y;
 			}
 			else
 			{
@@ -521,7 +521,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			}
 			#endregion
 
-			rbemg.m_viewXY.rblya(iGraphSegmentIndex, alast,
+			m_Chart.m_viewXY.rblya(iGraphSegmentIndex, alast,
 				plotRectLeftDIP, plotRectTopDIP, xCoordSegmentStart, xCoordSegmentEnd, rbkqe, rbkqf, ref this.rbnwt);
 
 			// Shapes are kept per X axis state. The same index selects the fill, border, highlight
@@ -545,8 +545,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 					{
 						// Advanced highlight counts each highlighted series in the owner before
 						// blending with its highlight color.
-						rbemg.rbixa++;
-						iDrawColor = this.m_lineStyle.m_color.rbhbi(rbemg.rbiwi, 50).rbhbh();
+						m_Chart.rbixa++;
+						iDrawColor = this.m_lineStyle.m_color.rbhbi(m_Chart.rbiwi, 50).rbhbh();
 					}
 				}
 
@@ -555,7 +555,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 				if (iGraphSegmentIndex == 0)	// main graph
 				{
 					#region
-					global::ElvaRo.RenderingEngine.DrawData strip = rbemg.m_rd.rbqyq(this.rbnwt, false,
+					global::ElvaRo.RenderingEngine.DrawData strip = m_Chart.m_rd.rbqyq(this.rbnwt, false,
 						(float)this.m_lineStyle.m_dWidth,
 						tawak.rbhvb(this.m_lineStyle.m_enumPattern),
 						this.m_lineStyle.m_iPatternScale,
@@ -565,7 +565,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 					this.rbnwk[iWhichRect].rblad(strip);
 
 					// highlight strip: same shape as the border, 1 px wide
-					strip = rbemg.m_rd.rbqyq(this.rbnwt, false,
+					strip = m_Chart.m_rd.rbqyq(this.rbnwt, false,
 						1f,
 						tavvz.rbgsl,
 						this.m_lineStyle.m_iPatternScale,
@@ -578,14 +578,14 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 				else
 				{
 					#region
-					this.rbnwl = rbemg.m_rd.rbqyq(this.rbnwt, false,
+					this.rbnwl = m_Chart.m_rd.rbqyq(this.rbnwt, false,
 						(float)this.m_lineStyle.m_dWidth,
 						tawak.rbhvb(this.m_lineStyle.m_enumPattern),
 						this.m_lineStyle.m_iPatternScale,
 						(tavwa)this.m_lineStyle.m_enumAntiAliasing,
 						iDrawColor,
 						this.m_lineStyle.rbkpg, true, false, false);
-					this.rbnwn = rbemg.m_rd.rbqyq(this.rbnwt, false,
+					this.rbnwn = m_Chart.m_rd.rbqyq(this.rbnwt, false,
 						1f,
 						tavvz.rbgsl,
 						this.m_lineStyle.m_iPatternScale,
@@ -606,7 +606,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 																new PointDouble2D(pxmax, pymax)
 															};
 			PointFloat[] aDummy = null;
-			rbemg.m_viewXY.rblya(iGraphSegmentIndex, aShapeHighlight,
+			m_Chart.m_viewXY.rblya(iGraphSegmentIndex, aShapeHighlight,
 				plotRectLeftDIP, plotRectTopDIP,
 				xCoordSegmentStart, xCoordSegmentEnd, rbkqe, rbkqf, ref aDummy);
 			if (iGraphSegmentIndex == 0)	// main graph
@@ -634,7 +634,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			#endregion
 			#region calculate title position
 			// Calculate DIP-coordinates for polygon points. They are used when creating title position and fill shape.
-			rbemg.m_viewXY.rblya(iGraphSegmentIndex, this.m_aPoints,
+			m_Chart.m_viewXY.rblya(iGraphSegmentIndex, this.m_aPoints,
 				plotRectLeftDIP, plotRectTopDIP,
 				xCoordSegmentStart, xCoordSegmentEnd, rbkqe, rbkqf, ref this.rbnws);
 			// Consecutive duplicates must be removed before triangulating, because a zero-length
@@ -663,7 +663,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 				global::ElvaRo.RenderingEngine.DrawData fillShape = null;
 				// The fill winding depends on whether exactly one axis is reversed. XOR is used
 				// because reversing both axes keeps the original orientation.
-				rbemg.m_rd.rbhnb(ref fillShape, this.rbnws,
+				m_Chart.m_rd.rbhnb(ref fillShape, this.rbnws,
 					ElvaRo.RenderingDefinitions.ColorRD.White, rbkqf.m_bReversed ^ rbkqe.m_bReversed);
 
 				this.rbnwi[iWhichRect].rblad(fillShape);
@@ -673,7 +673,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 				#endregion
 			}
 
-			rbemg.m_rd.rbhnb(ref this.rbnwj, this.rbnws,
+			m_Chart.m_rd.rbhnb(ref this.rbnwj, this.rbnws,
 				ElvaRo.RenderingDefinitions.ColorRD.White, rbkqf.m_bReversed ^ rbkqe.m_bReversed);
 			#endregion
 			// Series has been drawn
@@ -702,14 +702,14 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 
 		for (int i = 0; i < pointCount; i++)
 		{
-			if (xValMin <= m_aPoints[i].m_X && m_aPoints[i].m_X <= xValMax)
+			if (xValMin <= m_aPoints[i].X && m_aPoints[i].X <= xValMax)
 			{
 				// When xScaleMissingYValues is set, a Y of exactly zero is treated as missing and
 				// skipped.
-				if (!xScaleMissingYValues || m_aPoints[i].m_Y != 0)
+				if (!xScaleMissingYValues || m_aPoints[i].Y != 0)
 				{
-					if (m_aPoints[i].m_Y < yMax) yMax = m_aPoints[i].m_Y;
-					if (yMin < m_aPoints[i].m_Y) yMin = m_aPoints[i].m_Y;
+					if (m_aPoints[i].Y < yMax) yMax = m_aPoints[i].Y;
+					if (yMin < m_aPoints[i].Y) yMin = m_aPoints[i].Y;
 				}
 			}
 		}
@@ -743,9 +743,9 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 	{
 		if (iIndexOfGraphSegment == 0)	// main graph
 		{
-			ExtensionsClass.DisposeAllAndClear(this.rbnwk);
-			ExtensionsClass.DisposeAllAndClear(this.rbnwm);
-			ExtensionsClass.DisposeAllAndClear(this.rbnwi);
+			global::ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeAllAndClear(this.rbnwk);
+			global::ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeAllAndClear(this.rbnwm);
+			global::ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeAllAndClear(this.rbnwi);
 			this.rbnwo.Clear();
 		}
 		else
@@ -777,7 +777,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		// A negative bitmap handle means there is no fill image to pass to the engine.
 		if (0 <= this.m_fill.m_bitmapFill.rbfbk)
 		{
-			tawak.rbhtj(rbemg, ref this.m_fill.m_bitmapFill.rbfbk);
+			tawak.rbhtj(m_Chart, ref this.m_fill.m_bitmapFill.rbfbk);
 		}
 	}
 
@@ -894,12 +894,12 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 	/// <returns>True if position is over the polygon</returns>
 	public override bool IsPositionOver(int x, int y, bool useDIP = false)
 	{
-		if (this.rbemg == null || this.rbemg.m_rd == null)
+		if (this.m_Chart == null || this.m_Chart.m_rd == null)
 			return false;
 
 		if (useDIP)
 		{
-			UserInteractiveObject.rbkqa(ref x, ref y);
+			UserInteractiveObject.ConvertIntPairToPx(ref x, ref y);
 		}
 
 		// Check if this polygon is limited to a single graph segment.
@@ -939,20 +939,20 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		// Fill shapes are tested before borders. Either one counts as being over the polygon.
 		foreach (tawdy polyFill in this.rbnwi)
 		{
-			if (polyFill.rbkun(x, y, this.rbemg.m_rd))
+			if (polyFill.rbkun(x, y, this.m_Chart.m_rd))
 				return true;
 		}
 
-		if (this.rbemg.m_rd.rbrdl(this.rbnwj, x, y))
+		if (this.m_Chart.m_rd.rbrdl(this.rbnwj, x, y))
 			return true;
 
 		foreach (tawdy polyStrip in this.rbnwk)
 		{
-			if (polyStrip.rbkun(x, y, this.rbemg.m_rd))
+			if (polyStrip.rbkun(x, y, this.m_Chart.m_rd))
 				return true;
 		}
 
-		if (this.rbemg.m_rd.rbrdl(this.rbnwl, x, y))
+		if (this.m_Chart.m_rd.rbrdl(this.rbnwl, x, y))
 			return true;
 
 		return false;
@@ -974,7 +974,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			return false;
 		}
 		char cola, cold;
-		ChartTools.rbilr(separator, out cola, out cold);
+		ChartTools.SeparatorCSV_GetValuesForSeries(separator, out cola, out cold);
 
 		worker.m_separator = cola;
 		worker.m_points = new List<PointDouble2D>();
@@ -1010,7 +1010,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			{
 				PointDouble2D pointdata;
 				char cola, cold;
-				ChartTools.rbilr(separator, out cola, out cold);
+				ChartTools.SeparatorCSV_GetValuesForSeries(separator, out cola, out cold);
 
 				// The header line starts with "//" and lists x and y. Each point is then written
 				// on its own line as x, separator, y, with the decimal character chosen by the
@@ -1023,8 +1023,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 				{
 					pointdata = m_aPoints[i];
 
-					string xf = ChartTools.rbils(pointdata.m_X, cold);
-					string yf = ChartTools.rbils(pointdata.m_Y, cold);
+					string xf = ChartTools.DoubleValueToLineCSV(pointdata.X, cold);
+					string yf = ChartTools.DoubleValueToLineCSV(pointdata.Y, cold);
 
 					string objWriteText = String.Format("{0}" + cola.ToString() + "{1}", xf, yf);
 
@@ -1559,7 +1559,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 				}
 			}
 		}
-		else if (MathRoutines.rblen(position, rbnws))
+		else if (MathRoutines.PointInsidePolygon(position, rbnws))
 		{
 			// Position is inside the polygon
 			double xValue;
@@ -1582,8 +1582,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			{
 				rbkqf.rbqjt(position.Y, out yValue);
 			}
-			value.m_X = xValue;
-			value.m_Y = yValue;
+			value.X = xValue;
+			value.Y = yValue;
 			nearest.X = position.X;
 			nearest.Y = yCoord;
 			minDistance = 0f;
@@ -1625,16 +1625,16 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 				{
 					iPointIndex = 0;
 				}
-				xValue = m_aPoints[iPointIndex].m_X;
-				yValue = m_aPoints[iPointIndex].m_Y;
+				xValue = m_aPoints[iPointIndex].X;
+				yValue = m_aPoints[iPointIndex].Y;
 			}
 			else
 			{
 				rbkqe.rbqjt((int)nearest.X, out xValue, false);
 				rbkqf.rbqjt(nearest.Y, out yValue);
 			}
-			value.m_X = xValue;
-			value.m_Y = yValue;
+			value.X = xValue;
+			value.Y = yValue;
 			nearestPosition = nearest;
 		}
 
@@ -1812,8 +1812,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			}
 
 			PointDouble2D point = default(PointDouble2D);
-			point.m_X = m_series.rbnxz(values[0]);
-			point.m_Y = m_series.rbnxz(values[1]);
+			point.X = m_series.rbnxz(values[0]);
+			point.Y = m_series.rbnxz(values[1]);
 			m_points.Add(point);
 			return true;
 		}

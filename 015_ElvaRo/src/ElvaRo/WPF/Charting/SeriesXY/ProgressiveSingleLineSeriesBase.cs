@@ -75,7 +75,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             // first. At 150 % scaling, 100 DIP becomes 150 px.
             if (useDIP)
             {
-                x = DpiHelper.DipToPx(x, true);
+                x = global::ElvaRo.WPF.BindableCharting.DpiHelper.DipToPx(x, true);
             }
 
             // This stays -1 for the secondary axis, which makes the internal solver search every
@@ -688,8 +688,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             // and truncated to whole units first.
             if (hittedCursor.m_bSnapToNearestDataPoint)
             {
-                int mouse_in_pixels_x_scaled = (int)DpiHelper.PxToDip(mouse_in_pixels.X, true);
-                int mouse_in_pixels_y_scaled = (int)DpiHelper.PxToDip(mouse_in_pixels.Y, false);
+                int mouse_in_pixels_x_scaled = (int)global::ElvaRo.WPF.BindableCharting.DpiHelper.PxToDip(mouse_in_pixels.X, true);
+                int mouse_in_pixels_y_scaled = (int)global::ElvaRo.WPF.BindableCharting.DpiHelper.PxToDip(mouse_in_pixels.Y, false);
 
                 return this.ResolveClosestPoint(mouse_in_pixels_x_scaled, mouse_in_pixels_y_scaled, out result_y_axis);
             }
@@ -737,7 +737,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                                     this.m_yAxis.CoordToValue((float)valueAt_atCursorLoc, out var result_y_axis_val);
                                     // Create result.
                                     PointDouble2D result_of_2dimensions = new PointDouble2D(result_x_axis, result_y_axis_val);
-                                    this.m_lfLastCursorY_InAxisDataCoordinates = result_of_2dimensions.m_Y;
+                                    this.m_lfLastCursorY_InAxisDataCoordinates = result_of_2dimensions.Y;
                                     return result_of_2dimensions;
                                 }//End if (Math.Abs(pixel_location_x - mouse_in_pixels.X) <= 2f && Int32.MinValue < valueAt_atCursorLoc && valueAt_atCursorLoc < Int32.MaxValue)
                             }//End if (this.m_bLineVisible)
@@ -756,7 +756,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                                 this.m_yAxis.CoordToValue(cursorHitPoint.Y, out var result_y_axis_val);
                                 // Create result.
                                 PointDouble2D result_of_2dimensions = new PointDouble2D(result_x_axis, result_y_axis_val);
-                                this.m_lfLastCursorY_InAxisDataCoordinates = result_of_2dimensions.m_Y;
+                                this.m_lfLastCursorY_InAxisDataCoordinates = result_of_2dimensions.Y;
                                 return result_of_2dimensions;
                             }//End if (this.m_bLineVisible) else
                         }//End if (xAxis != null)

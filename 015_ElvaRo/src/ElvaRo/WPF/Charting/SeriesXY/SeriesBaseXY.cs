@@ -597,7 +597,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 
 			Int64	pointCount = isLineSeries ? GetPureDataPointCount() : GetPointCount();
 			BlockSeriesBase sbs = this as BlockSeriesBase;
-			m_axisX.GetPixelToValue( (int) mouseX, out mouseValueX, false );
+			m_axisX.CoordToValuePx( (int) mouseX, out mouseValueX, false );
 
 			if ( isLineSeries ) 
 			{
@@ -621,7 +621,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                     if (isLineSeries)
                     {
                         PointDouble2D pntArrCoord = GetDataPoint(errDigital.MinIndex);
-                        dy = (int)m_axisY.GetPixelFromValue(pntArrCoord.m_Y + sbs.m_dOffset);
+                        dy = (int)m_axisY.GetPixelFromValue(pntArrCoord.Y + sbs.m_dOffset);
                     }
                     else
                     {
@@ -639,9 +639,9 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                         PointDouble2D pntArrCoord = isLineSeries ? GetDataPoint(errDigital.MinIndex) : GetDataPoint(err.MinIndex);
                         if (sbs != null)
                         {
-                            pntArrCoord.m_Y += sbs.m_dOffset;
+                            pntArrCoord.Y += sbs.m_dOffset;
                         }
-                        dy = (int)m_axisY.GetPixelFromValue(pntArrCoord.m_Y);
+                        dy = (int)m_axisY.GetPixelFromValue(pntArrCoord.Y);
                     }
                     else if (preNearestIndex < pointCount - 1)
                     {
@@ -652,17 +652,17 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                         {
                             // For digital series, the value of the point nearer in X is used
                             // rather than an interpolated one.
-                            if (Math.Abs(pnt1.m_X - mouseValueX) <= Math.Abs(pnt2.m_X - mouseValueX))
-                                dy = (int)m_axisY.GetPixelFromValue(pnt1.m_Y + sbs.m_dOffset);
+                            if (Math.Abs(pnt1.X - mouseValueX) <= Math.Abs(pnt2.X - mouseValueX))
+                                dy = (int)m_axisY.GetPixelFromValue(pnt1.Y + sbs.m_dOffset);
                             else
-                                dy = (int)m_axisY.GetPixelFromValue(pnt2.m_Y + sbs.m_dOffset);
+                                dy = (int)m_axisY.GetPixelFromValue(pnt2.Y + sbs.m_dOffset);
                         }
                         else
                         {
                             if (sbs != null)
                             {
-                                pnt1.m_Y += sbs.m_dOffset;
-                                pnt2.m_Y += sbs.m_dOffset;
+                                pnt1.Y += sbs.m_dOffset;
+                                pnt2.Y += sbs.m_dOffset;
                             }
                             float dX, dY, x1, x2, y1, y2;
                             CalcX1X2Y1Y2(pnt1, pnt2, m_bContinuousOverScaleBreak, out dX, out dY, out x1, out x2, out y1, out y2, coordinate);
@@ -688,9 +688,9 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                         PointDouble2D pntArrCoord = isLineSeries ? GetDataPoint(pointCount - 1) : GetDataPoint((int)pointCount - 1);
                         if (sbs != null)
                         {
-                            pntArrCoord.m_Y += sbs.m_dOffset;
+                            pntArrCoord.Y += sbs.m_dOffset;
                         }
-                        dy = (int)m_axisY.GetPixelFromValue(pntArrCoord.m_Y);
+                        dy = (int)m_axisY.GetPixelFromValue(pntArrCoord.Y);
                     }
                 }
                 else
@@ -707,17 +707,17 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                         if (isLineSeries)
                         {
                             // Digital steps hold the earlier value until the next X is reached.
-                            if (pnt1.m_X <= mouseValueX)
-                                dy = (int)m_axisY.GetPixelFromValue(pnt1.m_Y + sbs.m_dOffset);
+                            if (pnt1.X <= mouseValueX)
+                                dy = (int)m_axisY.GetPixelFromValue(pnt1.Y + sbs.m_dOffset);
                             else
-                                dy = (int)m_axisY.GetPixelFromValue(pnt2.m_Y + sbs.m_dOffset);
+                                dy = (int)m_axisY.GetPixelFromValue(pnt2.Y + sbs.m_dOffset);
                         }
                         else
                         {
                             if (sbs != null)
                             {
-                                pnt1.m_Y += sbs.m_dOffset;
-                                pnt2.m_Y += sbs.m_dOffset;
+                                pnt1.Y += sbs.m_dOffset;
+                                pnt2.Y += sbs.m_dOffset;
                             }
                             float dX, dY, x1, x2, y1, y2;
                             CalcX1X2Y1Y2(pnt1, pnt2, m_bContinuousOverScaleBreak, out dX, out dY, out x1, out x2, out y1, out y2, coordinate);
@@ -738,9 +738,9 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                         PointDouble2D pntArrCoord = isLineSeries ? GetDataPoint(pointCount - 1) : GetDataPoint((int)pointCount - 1);
                         if (sbs != null)
                         {
-                            pntArrCoord.m_Y += sbs.m_dOffset;
+                            pntArrCoord.Y += sbs.m_dOffset;
                         }
-                        dy = (int)m_axisY.GetPixelFromValue(pntArrCoord.m_Y);
+                        dy = (int)m_axisY.GetPixelFromValue(pntArrCoord.Y);
                     }
                 }
             }
@@ -758,10 +758,10 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		internal void CalcX1X2Y1Y2( PointDouble2D pnt1, PointDouble2D pnt2, bool continuousOverScaleBreak, out float dX, out float dY, 
 			out float x1, out float x2, out float y1, out float y2, References.XAxisReference coord = null )
 		{
-			x1 = m_axisX.GetPixelFromValue( pnt1.m_X, continuousOverScaleBreak, coord );
-			x2 = m_axisX.GetPixelFromValue( pnt2.m_X, continuousOverScaleBreak, coord );
-			y1 = m_axisY.GetPixelFromValue( pnt1.m_Y );
-			y2 = m_axisY.GetPixelFromValue( pnt2.m_Y );
+			x1 = m_axisX.GetPixelFromValue( pnt1.X, continuousOverScaleBreak, coord );
+			x2 = m_axisX.GetPixelFromValue( pnt2.X, continuousOverScaleBreak, coord );
+			y1 = m_axisY.GetPixelFromValue( pnt1.Y );
+			y2 = m_axisY.GetPixelFromValue( pnt2.Y );
 
 			if ( x2 < x1 )
 			{
@@ -1947,11 +1947,11 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 					if ( minDistance <= previousDistance )
 					{
 						double	valueX;
-						m_axisX.GetPixelToValue( (int) nearestPoint.X, out valueX, false );
+						m_axisX.CoordToValuePx( (int) nearestPoint.X, out valueX, false );
 						double	valueY;
 						m_axisY.GetPixelToValue( nearestPoint.Y, out valueY );
-						nearestValue.m_X = valueX;
-						nearestValue.m_Y = valueY;
+						nearestValue.X = valueX;
+						nearestValue.Y = valueY;
 					}
 				}
 				else
@@ -2021,14 +2021,14 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 
 							if ( x1 == x2 )
 							{
-								nearestValue.m_X = x1;
+								nearestValue.X = x1;
 							}
 
 							nearestPoint.X = mouseX;
 
 							if ( y1 == y2 )
 							{
-								nearestValue.m_Y = y1;
+								nearestValue.Y = y1;
 								nearestPoint.Y = pnt1.Y;
 							}
 							else
@@ -2055,11 +2055,11 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			if ( minDistance < startDistance )
 			{
 				double	valueX;
-				m_axisX.GetPixelToValue( (int) nearestPoint.X, out valueX, false );
-				nearestValue.m_X = valueX;
+				m_axisX.CoordToValuePx( (int) nearestPoint.X, out valueX, false );
+				nearestValue.X = valueX;
 				double	valueY;
 				m_axisY.GetPixelToValue( nearestPoint.Y, out valueY );
-				nearestValue.m_Y = valueY;
+				nearestValue.Y = valueY;
 			}
 
 			return	nearestX;
@@ -2170,7 +2170,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		internal virtual bool GetCoordFromClickedPoint( PointFloat	clickedPoint, out ClipArea areaCoordNotMapped )
 		{
 			double	axisX, axisY;
-			m_axisX.GetPixelToValue( (int) clickedPoint.X, out axisX, false );
+			m_axisX.CoordToValuePx( (int) clickedPoint.X, out axisX, false );
 			m_axisY.GetPixelToValue( clickedPoint.Y, out axisY );
 
 			if ( m_aClipAreas != null )

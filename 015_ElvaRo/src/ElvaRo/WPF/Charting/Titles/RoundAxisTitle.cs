@@ -105,13 +105,13 @@ namespace ElvaRo.WPF.Charting.Titles
             // With useDIP, the coordinates are converted by UserInteractiveObject.amzci before any
             // other step.
             if(useDIP)
-                UserInteractiveObject.amzci(ref x, ref y);
+                UserInteractiveObject.ConvertIntPairToPx(ref x, ref y);
 
             if (m_dDrawAngle != 0)
             {
                 // The centre is kept as a float. For example, Left 0 and Right 101 give 50.5.
                 float cx = (anbzg.Left + anbzg.Right) / 2f, cy = (anbzg.Top + anbzg.Bottom) / 2f;
-                PointFloat p = MathRoutines.amvkw(new PointFloat(x - cx, y - cy), MathRoutines.DegreesAsRadians(m_dDrawAngle));
+                PointFloat p = MathRoutines.Rotate(new PointFloat(x - cx, y - cy), MathRoutines.DegreesAsRadians(m_dDrawAngle));
                 // The casts truncate toward zero, so a rotated coordinate of 12.9 is tested as 12.
                 x = (int)(p.X + cx);
                 y = (int)(p.Y + cy);

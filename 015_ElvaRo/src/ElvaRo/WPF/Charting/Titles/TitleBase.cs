@@ -94,7 +94,7 @@ namespace ElvaRo.WPF.Charting.Titles
         internal TitleBase(IChartNode owner, ComponentFont fontUsage) : base(owner)
         {
             this.m_colorUI = m_color.hqdsy();
-            this.m_rectDrawUI = ChartTools.cyjfh(m_rectDraw);
+            this.m_rectDrawUI = ChartTools.FromRD(m_rectDraw);
             // Must be assigned before m_construct, because CreateFont reads it.
             m_fontUsage = fontUsage;
             m_construct();
@@ -108,7 +108,7 @@ namespace ElvaRo.WPF.Charting.Titles
             CreateFont();
             // Refresh the serializable copies so they match m_rectDraw and m_color as they stand
             // after construction.
-            this.m_rectDrawUI = ChartTools.cyjfh(m_rectDraw);
+            this.m_rectDrawUI = ChartTools.FromRD(m_rectDraw);
             this.m_colorUI = m_color.hqdsy();
         }
         /// <summary>
@@ -212,10 +212,10 @@ namespace ElvaRo.WPF.Charting.Titles
             // recalculation, the font is derived from m_fontRef and both rectangles from
             // m_rectDrawUI.
             m_fCachedSize = -1.0f;
-            m_rectPlacement = ChartTools.cyjfi(m_rectDrawUI);
+            m_rectPlacement = ChartTools.FromWpf(m_rectDrawUI);
             m_rectText = RectangleRD.Empty;
             m_font = m_fontRef.hqdsr();
-            m_rectDraw = ChartTools.cyjfi(m_rectDrawUI);
+            m_rectDraw = ChartTools.FromWpf(m_rectDrawUI);
             // Passing the stored color back restores m_color, which is not serialized.
             m_ioSetColor(m_colorUI);
         }
@@ -229,7 +229,7 @@ namespace ElvaRo.WPF.Charting.Titles
         public override bool IsPositionOver(int x, int y, bool useDIP = false)
         {
             // Update coordinates as DIP - device independent pixels (96dpi)?
-            if (useDIP) UserInteractiveObject.eimbi(ref x, ref y);
+            if (useDIP) UserInteractiveObject.ConvertIntPairToPx(ref x, ref y);
             // For a rotated title the point is rotated by the angle around the centre of
             // m_rectDraw, so the axis-aligned test below applies to the rotated text. An angle of
             // 0 skips this.
@@ -241,7 +241,7 @@ namespace ElvaRo.WPF.Charting.Titles
                 // Move origin to the center of the text.
                 PointFloat center = new PointFloat(x - cx, y - cy);
                 // Rotate the origin by -Angle
-                PointFloat rotated = MathRoutines.kjldk(center, MathRoutines.DegreesAsRadians(m_dAngle));
+                PointFloat rotated = MathRoutines.Rotate(center, MathRoutines.DegreesAsRadians(m_dAngle));
                 // Restore the rotated origin (point) back
                 x = (int)(rotated.X + cx);
                 y = (int)(rotated.Y + cy);
@@ -360,7 +360,7 @@ namespace ElvaRo.WPF.Charting.Titles
         /// Returns drawing rectangle of title object (read only).
         /// </summary>
         [Description("Title draw rectangle (read only).")]
-        public RectangleXY DrawRectangle { get { return ChartTools.cyjfh(m_rectDraw); } }
+        public RectangleXY DrawRectangle { get { return ChartTools.FromRD(m_rectDraw); } }
 
         /// <summary>
         /// Gets and sets the title color.

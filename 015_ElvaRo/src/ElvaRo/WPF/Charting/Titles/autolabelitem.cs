@@ -137,11 +137,11 @@ namespace ElvaRo.WPF.Charting.Titles
 
             // X is converted with the flag set to true while Y uses the non-DPI variant; both
             // rectangles are built the same way so they can be compared with each other.
-            thisCenterN.X = m_axisX.ValueToCoord(m_locationCenterAsValue.m_X, true);
-            thisCenterN.Y = m_axisY.ValueToCoordNonDPI(m_locationCenterAsValue.m_Y);
+            thisCenterN.X = m_axisX.ValueToCoord(m_locationCenterAsValue.X, true);
+            thisCenterN.Y = m_axisY.ValueToCoordNonDPI(m_locationCenterAsValue.Y);
 
-            autoLabelCenterN.X = autoLabelItem.m_axisX.ValueToCoord(autoLabelItem.m_locationCenterAsValue.m_X, true);
-            autoLabelCenterN.Y = autoLabelItem.m_axisY.ValueToCoordNonDPI(autoLabelItem.m_locationCenterAsValue.m_Y);
+            autoLabelCenterN.X = autoLabelItem.m_axisX.ValueToCoord(autoLabelItem.m_locationCenterAsValue.X, true);
+            autoLabelCenterN.Y = autoLabelItem.m_axisY.ValueToCoordNonDPI(autoLabelItem.m_locationCenterAsValue.Y);
 
             // Each rectangle is centred on the label point and truncated to whole pixels; a 41 x
             // 15 title centred at (100.7, 50.2) gives left (int)80.2 = 80 and top (int)42.7 = 42.
@@ -185,8 +185,8 @@ namespace ElvaRo.WPF.Charting.Titles
         /// <returns>Center in display coordinates.</returns>
         internal PointFloat GetCenterAsDisplayCoords()
         {
-            return new PointFloat(m_axisX.ValueToCoord(m_locationCenterAsValue.m_X, true),
-                    m_axisY.ValueToCoordNonDPI(m_locationCenterAsValue.m_Y));
+            return new PointFloat(m_axisX.ValueToCoord(m_locationCenterAsValue.X, true),
+                    m_axisY.ValueToCoordNonDPI(m_locationCenterAsValue.Y));
         }
 
         /// <summary>
@@ -200,8 +200,8 @@ namespace ElvaRo.WPF.Charting.Titles
             // check ranks it last; index is not range-checked when locations exist.
             if (m_aAvailableLocationsAsValues == null)
                 return new PointFloat(float.MaxValue, float.MaxValue);
-            return new PointFloat(m_axisX.ValueToCoord(m_aAvailableLocationsAsValues[index].m_X, true),
-            m_axisY.ValueToCoordNonDPI(m_aAvailableLocationsAsValues[index].m_Y));
+            return new PointFloat(m_axisX.ValueToCoord(m_aAvailableLocationsAsValues[index].X, true),
+            m_axisY.ValueToCoordNonDPI(m_aAvailableLocationsAsValues[index].Y));
         }
     } 
 }

@@ -53,10 +53,10 @@ public class LegendBoxBase : DraggableObject
   {
     // Before the box belongs to a chart there is nowhere to attach routed handlers, so they are
     // parked in the store and attached when the owner is set.
-    add    { if(rbemg!=null) rbemg.AddHandler(SeriesTitleMouseDownEvent   , value); else m_routedEventStore.rbgql(SeriesTitleMouseDownEvent    , value);}
+    add    { if(m_Chart!=null) m_Chart.AddHandler(SeriesTitleMouseDownEvent   , value); else m_routedEventStore.rbgql(SeriesTitleMouseDownEvent    , value);}
     // With no chart, removing a handler does nothing, so a handler parked before attachment is
     // still attached later.
-    remove { if(rbemg!=null) rbemg.RemoveHandler(SeriesTitleMouseDownEvent, value); }
+    remove { if(m_Chart!=null) m_Chart.RemoveHandler(SeriesTitleMouseDownEvent, value); }
   }
 
   /// <summary>
@@ -72,8 +72,8 @@ public class LegendBoxBase : DraggableObject
 
   public event System.Windows.RoutedEventHandler SeriesTitleMouseUp
    {
-    add { if(rbemg!=null) rbemg.AddHandler(SeriesTitleMouseUpEvent, value); else m_routedEventStore.rbgql(SeriesTitleMouseUpEvent, value);}
-    remove{if(rbemg!=null) rbemg.RemoveHandler(SeriesTitleMouseUpEvent, value); }
+    add { if(m_Chart!=null) m_Chart.AddHandler(SeriesTitleMouseUpEvent, value); else m_routedEventStore.rbgql(SeriesTitleMouseUpEvent, value);}
+    remove{if(m_Chart!=null) m_Chart.RemoveHandler(SeriesTitleMouseUpEvent, value); }
    }
 
   /// <summary>
@@ -89,10 +89,10 @@ public class LegendBoxBase : DraggableObject
 
   public event System.Windows.RoutedEventHandler SeriesTitleMouseClick
   {
-    add { if(rbemg!=null) rbemg.AddHandler(SeriesTitleMouseClickEvent, value); else m_routedEventStore.rbgql(SeriesTitleMouseClickEvent, value);}
+    add { if(m_Chart!=null) m_Chart.AddHandler(SeriesTitleMouseClickEvent, value); else m_routedEventStore.rbgql(SeriesTitleMouseClickEvent, value);}
     // Unlike the other events, the click handler can also be removed from the parked store before
     // the box is attached.
-    remove { if(rbemg!=null) rbemg.RemoveHandler(SeriesTitleMouseClickEvent, value); else m_routedEventStore.rbkrt(SeriesTitleMouseClickEvent, value);}
+    remove { if(m_Chart!=null) m_Chart.RemoveHandler(SeriesTitleMouseClickEvent, value); else m_routedEventStore.rbkrt(SeriesTitleMouseClickEvent, value);}
 
   }
 
@@ -110,8 +110,8 @@ public class LegendBoxBase : DraggableObject
 
   public event System.Windows.RoutedEventHandler SeriesTitleMouseDoubleClick
   {
-    add { if(rbemg!=null) rbemg.AddHandler(SeriesTitleMouseDoubleClickEvent, value); else m_routedEventStore.rbgql(SeriesTitleMouseDoubleClickEvent, value); }
-    remove { if(rbemg!=null) rbemg.RemoveHandler(SeriesTitleMouseDoubleClickEvent, value); }
+    add { if(m_Chart!=null) m_Chart.AddHandler(SeriesTitleMouseDoubleClickEvent, value); else m_routedEventStore.rbgql(SeriesTitleMouseDoubleClickEvent, value); }
+    remove { if(m_Chart!=null) m_Chart.RemoveHandler(SeriesTitleMouseDoubleClickEvent, value); }
 
   }
 
@@ -1132,9 +1132,9 @@ protected override void Dispose(bool disposing)
 	{
    		// Parked routed handlers are handed back to the chart before the store is disposed, but
    		// only when a chart is attached.
-   		if (global::tawak.rbhtb(rbemg, false))
+   		if (global::tawak.rbhtb(m_Chart, false))
    		{
-     		m_routedEventStore.rbkrv(rbemg);
+     		m_routedEventStore.rbkrv(m_Chart);
    		}
    		m_routedEventStore.Dispose();
 	}
@@ -1326,7 +1326,7 @@ internal bool RaiseCheckBoxStateChanged() {
 	s.Series= m_checkBoxObject as UserInteractiveObject;
 
 	// Returns what the chart's dispatch returns for the handler list; the chart owner must be set.
-	return rbemg.rbjkl(m_checkBoxStateChanged, this, s);
+	return m_Chart.rbjkl(m_checkBoxStateChanged, this, s);
 }
   #endregion
 
@@ -1350,7 +1350,7 @@ internal bool RaiseSeriesTitleEvent(UserInteractiveDeviceEventType eventType, Us
 		// event's Source.
 		downArgs.Source= e;
 
-		rbemg.RaiseEvent(downArgs);
+		m_Chart.RaiseEvent(downArgs);
 		// The event counts as handled when either the routed arguments or the inner device
 		// arguments were marked.
 		m_bMouseEventHandled= downArgs.Handled || e.UserEventArguments.Handled;
@@ -1362,7 +1362,7 @@ internal bool RaiseSeriesTitleEvent(UserInteractiveDeviceEventType eventType, Us
 		var   clickArgs= new System.Windows.RoutedEventArgs(SeriesTitleMouseClickEvent);
 		clickArgs.Source= e;
 
-		rbemg.RaiseEvent(clickArgs);
+		m_Chart.RaiseEvent(clickArgs);
 		m_bMouseEventHandled= clickArgs.Handled || e.UserEventArguments.Handled;
 		return true;
 	}
@@ -1372,7 +1372,7 @@ internal bool RaiseSeriesTitleEvent(UserInteractiveDeviceEventType eventType, Us
 		var   upArgs= new System.Windows.RoutedEventArgs(SeriesTitleMouseUpEvent);
 		upArgs.Source= e;
 
-		rbemg.RaiseEvent(upArgs);
+		m_Chart.RaiseEvent(upArgs);
 		m_bMouseEventHandled= upArgs.Handled || e.UserEventArguments.Handled;
 		return true;
 	}
@@ -1382,7 +1382,7 @@ internal bool RaiseSeriesTitleEvent(UserInteractiveDeviceEventType eventType, Us
 		var   doubleClickArgs= new System.Windows.RoutedEventArgs(SeriesTitleMouseDoubleClickEvent);
 		doubleClickArgs.Source= e;
 
-		rbemg.RaiseEvent(doubleClickArgs);
+		m_Chart.RaiseEvent(doubleClickArgs);
 		m_bMouseEventHandled= doubleClickArgs.Handled || e.UserEventArguments.Handled;
 		return true;
 	}
@@ -1398,7 +1398,7 @@ internal bool RaiseSeriesTitleEvent(UserInteractiveDeviceEventType eventType, Us
   public override bool IsPositionOver(int x, int y, bool useDIP = false)
     {
     if (useDIP)
-      UserInteractiveObject.rbkqa(ref x, ref y);
+      UserInteractiveObject.ConvertIntPairToPx(ref x, ref y);
     // The hit area extends past the box by the system resize-frame widths, so the border can be
     // grabbed from just outside. It must stay in step with the margins used in the resize hit
     // test.
@@ -1428,14 +1428,14 @@ internal bool RaiseSeriesTitleEvent(UserInteractiveDeviceEventType eventType, Us
     // Marks a drag in progress; OnPropertyChanged then copies the offset into the stored position.
     rbkqd= true;
 
-    if (global::tawak.rbhtb(rbemg, false))
+    if (global::tawak.rbhtb(m_Chart, false))
       {
       var   axX= rbkqe;
       var   axY= rbkqf;
 
-      if ((int) rbemg.m_chartType == (int) ActiveView.ViewXY)
+      if ((int) m_Chart.m_chartType == (int) ActiveView.ViewXY)
         {
-        var view= rbemg.m_viewXY;
+        var view= m_Chart.m_viewXY;
 
         // If no axes are bound, the first X and Y axes of the XY view are used; the view's axis
         // lists must not be empty.
@@ -1445,12 +1445,12 @@ internal bool RaiseSeriesTitleEvent(UserInteractiveDeviceEventType eventType, Us
         if (axY == null)
           axY= (view.m_listYAxes != null) ? view.m_listYAxes[0] : null;
         }
-      else if (rbemg.m_chartType == ActiveView.ViewPolar)
+      else if (m_Chart.m_chartType == ActiveView.ViewPolar)
         {
         var axPolar= rbkqg;
 
         if (axPolar == null)
-          axPolar= rbemg.m_viewPolar.m_listAxesPolar[0];
+          axPolar= m_Chart.m_viewPolar.m_listAxesPolar[0];
 
         axPolar.rbqet(x, y, axPolar.rbqfe / 2, out dX, out dY, false);
         }
@@ -1525,16 +1525,16 @@ private void OnLegendBoxDeserialized(System.Runtime.Serialization.StreamingConte
 
   internal override bool SetNewParent(IChartNodeInt owner)
     {
-    var prevChart= rbemg;
+    var prevChart= m_Chart;
       bool h= base.SetNewParent(owner);
 
     // Parked routed handlers are moved onto the chart only when the owning chart actually changes,
     // so reattaching to the same chart does not add them twice.
-    if (prevChart != rbemg)
+    if (prevChart != m_Chart)
     {
-		if (rbemg != null)
+		if (m_Chart != null)
 		{
-			m_routedEventStore.rbkru(rbemg);
+			m_routedEventStore.rbkru(m_Chart);
 		}
     }
 
@@ -1620,9 +1620,9 @@ internal bool IsOverHorizontalScrollBar(int x, int y) {
 
 			// Without a chart there is no pointer position; (0,0) is used so the hit test still
 			// runs.
-			if (rbemg != null)
+			if (m_Chart != null)
 			{
-			    var mousePosition = rbemg.rbizo;
+			    var mousePosition = m_Chart.rbizo;
 				mouseX= (int) mousePosition.X;
 				mouseY= (int) mousePosition.Y;
 			}
@@ -1692,7 +1692,7 @@ internal bool IsOverHorizontalScrollBar(int x, int y) {
     	int	mouseX;
     	int	mouseY;
 
-			    var mousePosition = rbemg.rbizo;
+			    var mousePosition = m_Chart.rbizo;
 				mouseX = (int) mousePosition.X ;
 				mouseY = (int) mousePosition.Y;
 			// Deltas are relative to the previous Resize step, not to the grab point, because the
@@ -2031,7 +2031,7 @@ internal bool IsOverHorizontalScrollBar(int x, int y) {
     var   rotationOrigin= new PointFloat(.5f, .5f);
     var   rect = new RectangleRD(x, y, width, height);
 
-    rbemg.rbjvw(rect, rotationOrigin, hsb.m_backgroundFill, false,
+    m_Chart.rbjvw(rect, rotationOrigin, hsb.m_backgroundFill, false,
         RectangleRD.Empty, 0, hsb.m_border.m_style, (float)hsb.m_border.m_dWidth, hsb.m_border.m_color1, hsb.m_border.m_color2, false);
 
     bool ovalButtons = false;
@@ -2309,7 +2309,7 @@ internal bool IsOverHorizontalScrollBar(int x, int y) {
     var rotationOrigin= new PointFloat(.5f, .5f);
     var rect = new RectangleRD(x, y, width, height);
 
-    rbemg.rbjvw(rect, rotationOrigin, m_verticalScrollBar.m_backgroundFill, false,
+    m_Chart.rbjvw(rect, rotationOrigin, m_verticalScrollBar.m_backgroundFill, false,
         RectangleRD.Empty, 0, m_verticalScrollBar.m_border.m_style,
         (float)m_verticalScrollBar.m_border.m_dWidth, m_verticalScrollBar.m_border.m_color1,
         m_verticalScrollBar.m_border.m_color2, false);

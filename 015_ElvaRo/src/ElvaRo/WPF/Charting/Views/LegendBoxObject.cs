@@ -90,7 +90,7 @@ namespace ElvaRo.WPF.Charting.Views
 					xMouse >= m_rectTitleBox.X && xMouse <= m_rectTitleBox.Right && yMouse >= m_rectTitleBox.Y && yMouse <= m_rectTitleBox.Bottom &&
 					m_view.m_pnMouseCoord.X >= m_rectTitleBox.X && m_view.m_pnMouseCoord.X <= m_rectTitleBox.Right && m_view.m_pnMouseCoord.Y >= m_rectTitleBox.Y && m_view.m_pnMouseCoord.Y <= m_rectTitleBox.Bottom)
 				{
-					m_view.m_chart.UserInteraction.MouseElement = parElement;
+					m_view.m_Chart.UserInteraction.MouseElement = parElement;
 					parElement.m_obj = m_obj;
 					// A redraw is needed only when the highlight state actually changes, so
 					// repeated moves over the same title do not redraw.
@@ -129,7 +129,7 @@ namespace ElvaRo.WPF.Charting.Views
 					xMouse >= m_rectTitleBox.X && xMouse <= m_rectTitleBox.Right && yMouse >= m_rectTitleBox.Y && yMouse <= m_rectTitleBox.Bottom &&
 					m_view.m_pnMouseCoord.X >= m_rectTitleBox.X && m_view.m_pnMouseCoord.X <= m_rectTitleBox.Right && m_view.m_pnMouseCoord.Y >= m_rectTitleBox.Y && m_view.m_pnMouseCoord.Y <= m_rectTitleBox.Bottom)
 				{
-					m_view.m_chart.UserInteraction.MouseElement = parElement;
+					m_view.m_Chart.UserInteraction.MouseElement = parElement;
 					parElement.m_obj = m_obj;
 					parElement.m_bNeedRedraw = !bWasHighlighted;
 					if(s != null)
@@ -162,7 +162,7 @@ namespace ElvaRo.WPF.Charting.Views
 					xMouse >= m_rectTitleBox.X && xMouse <= m_rectTitleBox.Right && yMouse >= m_rectTitleBox.Y && yMouse <= m_rectTitleBox.Bottom &&
 					m_view.m_pnMouseCoord.X >= m_rectTitleBox.X && m_view.m_pnMouseCoord.X <= m_rectTitleBox.Right && m_view.m_pnMouseCoord.Y >= m_rectTitleBox.Y && m_view.m_pnMouseCoord.Y <= m_rectTitleBox.Bottom)
 				{
-					m_view.m_chart.UserInteraction.MouseElement = parElement;
+					m_view.m_Chart.UserInteraction.MouseElement = parElement;
 					parElement.m_obj = m_obj;
 					parElement.m_bNeedRedraw = !bWasHighlighted;
 					if(s != null)
@@ -196,7 +196,7 @@ namespace ElvaRo.WPF.Charting.Views
 					xMouse >= m_rectTitleBox.X && xMouse <= m_rectTitleBox.Right && yMouse >= m_rectTitleBox.Y && yMouse <= m_rectTitleBox.Bottom &&
 					m_view.m_pnMouseCoord.X >= m_rectTitleBox.X && m_view.m_pnMouseCoord.X <= m_rectTitleBox.Right && m_view.m_pnMouseCoord.Y >= m_rectTitleBox.Y && m_view.m_pnMouseCoord.Y <= m_rectTitleBox.Bottom)
 				{
-					m_view.m_chart.UserInteraction.MouseElement = parElement;
+					m_view.m_Chart.UserInteraction.MouseElement = parElement;
 					parElement.m_obj = m_obj;
 					parElement.m_bNeedRedraw = !bWasHighlighted;
 					if(s != null)
@@ -229,7 +229,7 @@ namespace ElvaRo.WPF.Charting.Views
 					xMouse >= m_rectTitleBox.X && xMouse <= m_rectTitleBox.Right && yMouse >= m_rectTitleBox.Y && yMouse <= m_rectTitleBox.Bottom && 
 					m_view.m_pnMouseCoord.X >= m_rectTitleBox.X && m_view.m_pnMouseCoord.X <= m_rectTitleBox.Right && m_view.m_pnMouseCoord.Y >= m_rectTitleBox.Y && m_view.m_pnMouseCoord.Y <= m_rectTitleBox.Bottom)
 				{
-					m_view.m_chart.UserInteraction.MouseElement = parElement;
+					m_view.m_Chart.UserInteraction.MouseElement = parElement;
 					parElement.m_obj = m_obj;
 					parElement.m_bNeedRedraw = !bWasHighlighted;
 					if(s != null)
@@ -266,14 +266,14 @@ namespace ElvaRo.WPF.Charting.Views
 			if(xMouse >= m_rectObjectBox.X && xMouse <= m_rectObjectBox.Right && yMouse >= m_rectObjectBox.Y && yMouse <= m_rectObjectBox.Bottom && 
 				m_view.m_pnMouseDownCoord.X >= m_rectObjectBox.X && m_view.m_pnMouseDownCoord.X <= m_rectObjectBox.Right && m_view.m_pnMouseDownCoord.Y >= m_rectObjectBox.Y && m_view.m_pnMouseDownCoord.Y <= m_rectObjectBox.Bottom)
 			{
-				m_view.m_chart.UserInteraction.MouseElement = parElement;
+				m_view.m_Chart.UserInteraction.MouseElement = parElement;
 				return true;
 			}
 			else if(!parElement.m_bMoveFromSeriesTitle &&
 				xMouse >= m_rectTitleBox.X && xMouse <= m_rectTitleBox.Right && yMouse >= m_rectTitleBox.Y && yMouse <= m_rectTitleBox.Bottom && 
 				m_view.m_pnMouseDownCoord.X >= m_rectTitleBox.X && m_view.m_pnMouseDownCoord.X <= m_rectTitleBox.Right && m_view.m_pnMouseDownCoord.Y >= m_rectTitleBox.Y && m_view.m_pnMouseDownCoord.Y <= m_rectTitleBox.Bottom)
 			{
-				m_view.m_chart.UserInteraction.MouseElement = parElement;
+				m_view.m_Chart.UserInteraction.MouseElement = parElement;
 				parElement.m_obj = m_obj;
 				return true;
 			}
@@ -287,7 +287,7 @@ namespace ElvaRo.WPF.Charting.Views
 				xMouse >= m_rectTitleBox.X && xMouse <= m_rectTitleBox.Right && yMouse >= m_rectTitleBox.Y && yMouse <= m_rectTitleBox.Bottom && 
 				m_view.m_pnMouseDownCoord.X >= m_rectTitleBox.X && m_view.m_pnMouseDownCoord.X <= m_rectTitleBox.Right && m_view.m_pnMouseDownCoord.Y >= m_rectTitleBox.Y && m_view.m_pnMouseDownCoord.Y <= m_rectTitleBox.Bottom)
 			{
-				m_view.m_chart.UserInteraction.MouseElement = parElement;
+				m_view.m_Chart.UserInteraction.MouseElement = parElement;
 				parElement.m_obj = m_obj;
 				return true;
 			}
@@ -302,10 +302,10 @@ namespace ElvaRo.WPF.Charting.Views
 			{
 				// The element that held the mouse before is set back to idle before this legend
 				// takes over, so two elements never show hover state at once.
-				UserInteractiveObject previousElement = m_view.m_chart.UserInteraction.MouseElement as UserInteractiveObject;
+				UserInteractiveObject previousElement = m_view.m_Chart.UserInteraction.MouseElement as UserInteractiveObject;
 				if(previousElement != null)
 					previousElement.m_eState = UserInteractiveObject.InteractionState.Idle;
-				m_view.m_chart.UserInteraction.MouseElement = parElement;
+				m_view.m_Chart.UserInteraction.MouseElement = parElement;
 				// Remembers which entry was pressed, apart from the hover object in m_obj.
 				parElement.m_objMouseDown = m_obj;
 				parElement.m_eState = UserInteractiveObject.InteractionState.IdleOver;
@@ -316,7 +316,7 @@ namespace ElvaRo.WPF.Charting.Views
 				xMouse >= m_rectTitleBox.X && xMouse <= m_rectTitleBox.Right && yMouse >= m_rectTitleBox.Y && yMouse <= m_rectTitleBox.Bottom && 
 				m_view.m_pnMouseDownCoord.X >= m_rectTitleBox.X && m_view.m_pnMouseDownCoord.X <= m_rectTitleBox.Right && m_view.m_pnMouseDownCoord.Y >= m_rectTitleBox.Y && m_view.m_pnMouseDownCoord.Y <= m_rectTitleBox.Bottom)
 			{
-				m_view.m_chart.UserInteraction.MouseElement = parElement;
+				m_view.m_Chart.UserInteraction.MouseElement = parElement;
 				parElement.m_obj = m_obj;
 				return true;
 			}
@@ -329,7 +329,7 @@ namespace ElvaRo.WPF.Charting.Views
 			if(!parElement.m_bMoveFromSeriesTitle && xMouse >= m_rectTitleBox.X && xMouse <= m_rectTitleBox.Right && yMouse >= m_rectTitleBox.Y && yMouse <= m_rectTitleBox.Bottom && 
 				m_view.m_pnMouseDownCoord.X >= m_rectTitleBox.X && m_view.m_pnMouseDownCoord.X <= m_rectTitleBox.Right && m_view.m_pnMouseDownCoord.Y >= m_rectTitleBox.Y && m_view.m_pnMouseDownCoord.Y <= m_rectTitleBox.Bottom)
 			{
-				m_view.m_chart.UserInteraction.MouseElement = parElement;
+				m_view.m_Chart.UserInteraction.MouseElement = parElement;
 				parElement.m_obj = m_obj;
 				return true;
 			}

@@ -84,7 +84,7 @@ namespace ElvaRo.WPF.Charting.Views
 			// A device is created from scratch only when headless mode was set explicitly, a chart
 			// is attached and a device type other than None is requested. Service detection alone
 			// does not trigger it.
-			return m_bHeadlessMode == true && m_chart != null && m_deviceType != RendererDeviceType.None ? m_chart.InitializeRenderingDevice(false) : false;
+			return m_bHeadlessMode == true && m_Chart != null && m_deviceType != RendererDeviceType.None ? m_Chart.InitializeRenderingDevice(false) : false;
 		}
 		#endregion
 
@@ -104,7 +104,7 @@ namespace ElvaRo.WPF.Charting.Views
 
 			// Without a chart, view or device, the value is only stored, and the flag is cleared
 			// so SetOwners applies it to the device later.
-			if (m_chart == null || m_chart.m_viewXY == null || m_chart.m_rd == null)
+			if (m_Chart == null || m_Chart.m_viewXY == null || m_Chart.m_rd == null)
 			{
 				m_uiAntiAliasLevel = level;
 				m_bRenderOptionsAlreadySetToDevice = false;
@@ -112,15 +112,15 @@ namespace ElvaRo.WPF.Charting.Views
 			}
 
 			m_uiAntiAliasLevel = level;
-			if (oldLevel != m_uiAntiAliasLevel && ChartHelpers.IsChartAlive(m_chart, false) && m_chart.m_rd != null)
+			if (oldLevel != m_uiAntiAliasLevel && ChartHelpers.IsChartAlive(m_Chart, false) && m_Chart.m_rd != null)
 			{
 				// A changed anti-alias level needs the device rebuilt. The rebuild is flagged and
 				// the device marked released before the renderer gets the new level, which it may
 				// adjust through the ref argument.
-				m_chart.SetRebuildPending(true);
-				m_chart.SetDeviceState(RenderDeviceState.Released);
-				m_chart.m_rd.SetAntiAliasLevel(ref m_uiAntiAliasLevel);
-				m_chart.InvalidateVisual();
+				m_Chart.SetRebuildPending(true);
+				m_Chart.SetDeviceState(RenderDeviceState.Released);
+				m_Chart.m_rd.SetAntiAliasLevel(ref m_uiAntiAliasLevel);
+				m_Chart.InvalidateVisual();
 			}
 		}
 
@@ -129,17 +129,17 @@ namespace ElvaRo.WPF.Charting.Views
 			if (m_LineAAType2D != type || force)
 			{
 				m_LineAAType2D = type;
-				if (m_chart == null || m_chart.m_rd == null)
+				if (m_Chart == null || m_Chart.m_rd == null)
 				{
 					m_bRenderOptionsAlreadySetToDevice = false;
 					return;
 				}
 				// QLAA is switched only on DirectX 11 and only while a 2D view is active, so the
 				// 3D setting cannot overwrite it.
-				if (m_chart.ActiveView is View2D && m_chart.m_rd != null && m_chart.m_rd.GetDirectXVersion() == 11)
+				if (m_Chart.ActiveView is View2D && m_Chart.m_rd != null && m_Chart.m_rd.GetDirectXVersion() == 11)
 				{
-					(m_chart.m_rd as RendererDX11).QLAA = m_LineAAType2D == LineAntiAliasingType.QLAA;
-					m_chart.RequestUpdate();
+					(m_Chart.m_rd as RendererDX11).QLAA = m_LineAAType2D == LineAntiAliasingType.QLAA;
+					m_Chart.RequestUpdate();
 				}
 			}
 		}
@@ -149,17 +149,17 @@ namespace ElvaRo.WPF.Charting.Views
 			if (m_LineAAType3D != type || force)
 			{
 				m_LineAAType3D = type;
-				if (m_chart == null || m_chart.m_rd == null)
+				if (m_Chart == null || m_Chart.m_rd == null)
 				{
 					m_bRenderOptionsAlreadySetToDevice = false;
 					return;
 				}
 				// The mirror of the 2D case: the 3D line type drives QLAA only when the active
 				// view is not a View2D.
-				if (!(m_chart.ActiveView is View2D) && m_chart.m_rd != null && m_chart.m_rd.GetDirectXVersion() == 11)
+				if (!(m_Chart.ActiveView is View2D) && m_Chart.m_rd != null && m_Chart.m_rd.GetDirectXVersion() == 11)
 				{
-					(m_chart.m_rd as RendererDX11).QLAA = m_LineAAType3D == LineAntiAliasingType.QLAA;
-					m_chart.RequestUpdate();
+					(m_Chart.m_rd as RendererDX11).QLAA = m_LineAAType3D == LineAntiAliasingType.QLAA;
+					m_Chart.RequestUpdate();
 				}
 			}
 		}
@@ -169,17 +169,17 @@ namespace ElvaRo.WPF.Charting.Views
 			if (m_LineOffset != offset || force)
 			{
 				m_LineOffset = offset;
-				if (m_chart == null || m_chart.m_rd == null)
+				if (m_Chart == null || m_Chart.m_rd == null)
 				{
 					m_bRenderOptionsAlreadySetToDevice = false;
 					return;
 				}
 				// The offset reaches the device only on the DirectX 11 renderer. Other renderers
 				// keep the stored value without using it.
-				if (m_chart.m_rd is RendererDX11)
+				if (m_Chart.m_rd is RendererDX11)
 				{
-					(m_chart.m_rd as RendererDX11).LineOffset = ChartHelpers.ToDevicePoint(m_LineOffset);
-					m_chart.RequestUpdate();
+					(m_Chart.m_rd as RendererDX11).LineOffset = ChartHelpers.ToDevicePoint(m_LineOffset);
+					m_Chart.RequestUpdate();
 				}
 			}
 		}
@@ -188,7 +188,7 @@ namespace ElvaRo.WPF.Charting.Views
 		{
 			bool oldVSync = m_bVSync;
 			m_bVSync = vsync;
-			if (m_chart == null || m_chart.m_viewXY == null || m_chart.m_rd == null)
+			if (m_Chart == null || m_Chart.m_viewXY == null || m_Chart.m_rd == null)
 			{
 				m_bRenderOptionsAlreadySetToDevice = false;
 				return;
@@ -197,9 +197,9 @@ namespace ElvaRo.WPF.Charting.Views
 			{
 				// Resources are freed before VSync is switched so they are recreated for the new
 				// presentation mode.
-				m_chart.FreeResources();
-				m_chart.m_rd.SetVSync(m_bVSync);
-				m_chart.RequestUpdate();
+				m_Chart.FreeResources();
+				m_Chart.m_rd.SetVSync(m_bVSync);
+				m_Chart.RequestUpdate();
 			}
 		}
 
@@ -207,23 +207,23 @@ namespace ElvaRo.WPF.Charting.Views
 		{
 			FontsRenderingQuality oldQuality = m_fontsQuality;
 			m_fontsQuality = quality;
-			if (m_chart == null || m_chart.m_viewXY == null || m_chart.m_rd == null)
+			if (m_Chart == null || m_Chart.m_viewXY == null || m_Chart.m_rd == null)
 			{
 				m_bRenderOptionsAlreadySetToDevice = false;
 				return;
 			}
 			if (oldQuality != m_fontsQuality)
 			{
-				m_chart.HighqualityFontConflictCheck();
-				m_chart.m_rd.SetFontsQuality((DeviceFontsQuality)m_fontsQuality);
+				m_Chart.HighqualityFontConflictCheck();
+				m_Chart.m_rd.SetFontsQuality((DeviceFontsQuality)m_fontsQuality);
 				// The visited list is shared across the whole recursive walk so nodes reachable by
 				// several paths, or through cycles, are walked once.
 				List<object> visited = new List<object>(100000);
 				// Title rectangles are cleared because their measured sizes depend on the font
 				// quality.
-				ResetTitleRectangles(m_chart, visited);
+				ResetTitleRectangles(m_Chart, visited);
 				visited.Clear();
-				m_chart.FullRepaint();
+				m_Chart.FullRepaint();
 			}
 		}
 
@@ -244,7 +244,7 @@ namespace ElvaRo.WPF.Charting.Views
 		{
 			bool oldForce = m_bForceDeviceCreateOnResize;
 			m_bForceDeviceCreateOnResize = force;
-			if (m_chart == null || m_chart.m_viewXY == null || m_chart.m_rd == null)
+			if (m_Chart == null || m_Chart.m_viewXY == null || m_Chart.m_rd == null)
 			{
 				m_bRenderOptionsAlreadySetToDevice = false;
 				return;
@@ -253,13 +253,13 @@ namespace ElvaRo.WPF.Charting.Views
 			bool requireUpdate = false;
 			// A rebuild is also needed when the forced-create flag disagrees with the device's
 			// shared-device mode, even if the flag itself did not change.
-			if (m_bForceDeviceCreateOnResize != m_chart.m_rd.IsSharedDeviceEnabled() || oldForce != m_bForceDeviceCreateOnResize)
+			if (m_bForceDeviceCreateOnResize != m_Chart.m_rd.IsSharedDeviceEnabled() || oldForce != m_bForceDeviceCreateOnResize)
 			{
-				m_chart.DeviceRebuildRequired = true;
+				m_Chart.DeviceRebuildRequired = true;
 				requireUpdate = true;
 			}
 			if (requireUpdate)
-				m_chart.RequestUpdate();
+				m_Chart.RequestUpdate();
 
 			m_bRenderOptionsAlreadySetToDevice = true;
 		}
@@ -345,33 +345,33 @@ namespace ElvaRo.WPF.Charting.Views
 				// Settings stored while no device existed are applied here. Device type,
 				// anti-alias level, font quality or shared-device mismatch force a rebuild, and
 				// the lighter settings are pushed directly only when no rebuild is needed.
-				if (m_chart != null && m_chart.m_rd != null)
+				if (m_Chart != null && m_Chart.m_rd != null)
 				{
 					bool requireDeviceRebuild = false;
-					bool dx11SharedDeviceEnabled = m_chart.m_rd.IsSharedDeviceEnabled();
+					bool dx11SharedDeviceEnabled = m_Chart.m_rd.IsSharedDeviceEnabled();
 
 					// Check cases where device requires re-construct...
-					if (!ChartHelpers.IsDeviceTypeActive(m_deviceType, m_chart.ActiveDeviceType))
+					if (!ChartHelpers.IsDeviceTypeActive(m_deviceType, m_Chart.ActiveDeviceType))
 						requireDeviceRebuild = true;
-					else if (m_chart.m_rd.GetAntiAliasLevel() != m_uiAntiAliasLevel)
+					else if (m_Chart.m_rd.GetAntiAliasLevel() != m_uiAntiAliasLevel)
 						requireDeviceRebuild = true;
-					else if ((int)m_chart.m_rd.GetFontsQuality() != (int)m_fontsQuality)
+					else if ((int)m_Chart.m_rd.GetFontsQuality() != (int)m_fontsQuality)
 						requireDeviceRebuild = true;
 					else if (m_bForceDeviceCreateOnResize != dx11SharedDeviceEnabled)
 						requireDeviceRebuild = true;
 
 					if (requireDeviceRebuild)
 					{
-						m_chart.DeviceRebuildRequired = true;
+						m_Chart.DeviceRebuildRequired = true;
 						result = true;
 					}
 					else
 					{
 						#region Apply New Settings
 						// Check settings that does not require device re-construct...
-						if (m_chart.m_rd.GetVSync() != m_bVSync)
+						if (m_Chart.m_rd.GetVSync() != m_bVSync)
 						{
-							m_chart.m_rd.SetVSync(m_bVSync);
+							m_Chart.m_rd.SetVSync(m_bVSync);
 							if (!requireDeviceRebuild)
 								result = true;
 						}
@@ -384,7 +384,7 @@ namespace ElvaRo.WPF.Charting.Views
 					}
 					m_bRenderOptionsAlreadySetToDevice = true;
 				}
-				else if (m_chart != null)
+				else if (m_Chart != null)
 					TryInitializeDevice();	// Try to create device from scratch, if possible...
 			}
 			return result;
@@ -591,8 +591,8 @@ namespace ElvaRo.WPF.Charting.Views
 			set
 			{
 				this.m_bHeadlessMode = value;
-				if (this.m_chart != null)
-					this.m_chart.SetHeadlessMode(value);
+				if (this.m_Chart != null)
+					this.m_Chart.SetHeadlessMode(value);
 
 				TryInitializeDevice();
 
@@ -614,10 +614,10 @@ namespace ElvaRo.WPF.Charting.Views
 				if (m_deviceType != value)
 				{
 					m_deviceType = value;
-					if (ChartHelpers.IsChartAlive(m_chart, false) && this.m_chart.m_rd != null)
+					if (ChartHelpers.IsChartAlive(m_Chart, false) && this.m_Chart.m_rd != null)
 					{
-						this.m_chart.DeviceRebuildRequired = true;
-						this.m_chart.FullRepaint();
+						this.m_Chart.DeviceRebuildRequired = true;
+						this.m_Chart.FullRepaint();
 					}
 				}
 			}
@@ -646,10 +646,10 @@ namespace ElvaRo.WPF.Charting.Views
 				if (m_gpuPreference != value)
 				{
 					m_gpuPreference = value;
-					if (ChartHelpers.IsChartAlive(m_chart, false) && this.m_chart.m_rd != null)
+					if (ChartHelpers.IsChartAlive(m_Chart, false) && this.m_Chart.m_rd != null)
 					{
-						this.m_chart.DeviceRebuildRequired = true;
-						this.m_chart.FullRepaint();
+						this.m_Chart.DeviceRebuildRequired = true;
+						this.m_Chart.FullRepaint();
 					}
 				}
 			}

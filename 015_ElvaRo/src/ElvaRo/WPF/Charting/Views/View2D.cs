@@ -101,33 +101,33 @@ namespace ElvaRo.WPF.Charting.Views
 			marginsRect = new Rect();
 			if (useDIP)
 			{
-				if (ChartHelpers.IsChartAlive(m_chart, false))
+				if (ChartHelpers.IsChartAlive(m_Chart, false))
 				{
 					// Margins are stored in device pixels and divided by the DPI scale to get
 					// DIPs, truncated to whole units. For example, a left margin of 60 at scale
 					// 1.5 gives 40.
-					marginsRect.X = (int)(m_iMarginLeft / m_chart.DpiScaleX);
-					marginsRect.Y = (int)(m_iMarginTop / m_chart.DpiScaleY);
+					marginsRect.X = (int)(m_iMarginLeft / m_Chart.DpiScaleX);
+					marginsRect.Y = (int)(m_iMarginTop / m_Chart.DpiScaleY);
 					// The height and width are clamped to 0 when the margins exceed the control
 					// size.
-					marginsRect.Height = Math.Max((int)((m_chart.ControlHeight - m_iMarginTop - m_iMarginBottom) / m_chart.DpiScaleY), 0);
-					marginsRect.Width = Math.Max((int)((m_chart.ControlWidth - m_iMarginLeft - m_iMarginRight) / m_chart.DpiScaleX), 0);
+					marginsRect.Height = Math.Max((int)((m_Chart.ControlHeight - m_iMarginTop - m_iMarginBottom) / m_Chart.DpiScaleY), 0);
+					marginsRect.Width = Math.Max((int)((m_Chart.ControlWidth - m_iMarginLeft - m_iMarginRight) / m_Chart.DpiScaleX), 0);
 				}
 				else
 				{
 					// Without a live chart, only the margin origin is known, scaled by the system
 					// DPI factor, and the size stays 0.
-					marginsRect = new Rect((int)(m_iMarginLeft / DpiHelper.DpiXFactor), (int)(m_iMarginTop / DpiHelper.DpiYFactor), 0, 0);
+					marginsRect = new Rect((int)(m_iMarginLeft / global::ElvaRo.WPF.BindableCharting.DpiHelper.DpiXFactor), (int)(m_iMarginTop / global::ElvaRo.WPF.BindableCharting.DpiHelper.DpiYFactor), 0, 0);
 				}
 			}
 			else
 			{
 				marginsRect.X = m_iMarginLeft;
 				marginsRect.Y = m_iMarginTop;
-				if (ChartHelpers.IsChartAlive(m_chart, false))
+				if (ChartHelpers.IsChartAlive(m_Chart, false))
 				{
-					marginsRect.Height = Math.Max(m_chart.ControlHeight - m_iMarginTop - m_iMarginBottom, 0);
-					marginsRect.Width = Math.Max(m_chart.ControlWidth - m_iMarginLeft - m_iMarginRight, 0);
+					marginsRect.Height = Math.Max(m_Chart.ControlHeight - m_iMarginTop - m_iMarginBottom, 0);
+					marginsRect.Width = Math.Max(m_Chart.ControlWidth - m_iMarginLeft - m_iMarginRight, 0);
 				}
 			}
 			return marginsRect;
@@ -139,10 +139,10 @@ namespace ElvaRo.WPF.Charting.Views
 			rc = new RectangleRD();
 			rc.X = m_iMarginLeft;
 			rc.Y = m_iMarginTop;
-			if (ChartHelpers.IsChartAlive(m_chart, false))
+			if (ChartHelpers.IsChartAlive(m_Chart, false))
 			{
-				rc.Height = Math.Max(m_chart.ControlHeight - m_iMarginTop - m_iMarginBottom, 0);
-				rc.Width = Math.Max(m_chart.ControlWidth - m_iMarginLeft - m_iMarginRight, 0);
+				rc.Height = Math.Max(m_Chart.ControlHeight - m_iMarginTop - m_iMarginBottom, 0);
+				rc.Width = Math.Max(m_Chart.ControlWidth - m_iMarginLeft - m_iMarginRight, 0);
 			}
 			return rc;
 		}

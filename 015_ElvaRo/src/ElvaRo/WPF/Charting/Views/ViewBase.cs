@@ -1625,8 +1625,8 @@ namespace ElvaRo.WPF.Charting.Views
             get
             {
                 // Convert device pixels to DIPs.
-                float xR = DpiHelper.DpiXFactor;
-                float yR = DpiHelper.DpiYFactor;
+                float xR = global::ElvaRo.WPF.BindableCharting.DpiHelper.DpiXFactor;
+                float yR = global::ElvaRo.WPF.BindableCharting.DpiHelper.DpiYFactor;
                 return new Thickness((int)(m_iMarginLeft / xR), (int)(m_iMarginTop / yR), (int)(m_iMarginRight / xR), (int)(m_iMarginBottom / yR));
             }
             // Negative values are clamped to zero after conversion to device pixels. At factor
@@ -1634,8 +1634,8 @@ namespace ElvaRo.WPF.Charting.Views
             set
             {
                 // Convert DIPs to device pixels.
-                float xR = DpiHelper.DpiXFactor;
-                float yR = DpiHelper.DpiYFactor;
+                float xR = global::ElvaRo.WPF.BindableCharting.DpiHelper.DpiXFactor;
+                float yR = global::ElvaRo.WPF.BindableCharting.DpiHelper.DpiYFactor;
 
                 m_iMarginLeft = (int)(value.Left * xR);
                 m_iMarginRight = (int)(value.Right * xR);

@@ -239,7 +239,7 @@ namespace ElvaRo.WPF.Charting.Views
 			ViewXY.ViewXY viewXY = this.m_owner as ViewXY.ViewXY;
 			// The sweeping check runs only when the owner is a ViewXY, the chart is available and
 			// the X axis list exists. Otherwise the action is stored without any check.
-			if (viewXY != null && NodeTools.IsChartAvailable(this.m_chart, false) && viewXY.m_listXAxes != null)
+			if (viewXY != null && NodeTools.IsChartAvailable(this.m_Chart, false) && viewXY.m_listXAxes != null)
 			{
 				// Only Zoom is restricted. Every other action is always stored.
 				if (action == UserInteractiveDeviceButtonAction.Zoom)
@@ -258,7 +258,7 @@ namespace ElvaRo.WPF.Charting.Views
 					if (bSweeping)
 					{
 						action = storeAction;
-						this.m_chart.AddMessage(MessageSeverity.Warning, MessageType.InvalidPropertySetting, this, "Sweeping is used in zoom disallowing mode.", "", true, null);
+						this.m_Chart.AddMessage(MessageSeverity.Warning, MessageType.InvalidPropertySetting, this, "Sweeping is used in zoom disallowing mode.", "", true, null);
 						return;
 					}
 				}

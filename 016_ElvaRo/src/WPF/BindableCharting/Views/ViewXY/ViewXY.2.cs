@@ -847,7 +847,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewXY
                     // axis when both report an overlap.
                     axis.InteractiveDeviceStateChanged(eventArguments, eventType, PositionOverStatus.Unknown, true, bPrimaryButtonDown);
 
-                    if (axis.m_eOverlapState != UserInteractiveObject.InteractionState.Idle)
+                    if (axis.m_eOverlapState != AxisXYBase.OverlapState.NotOver)
                     {
                         bRedraw = true;
                         m_mousedObject.Item = (axis);

@@ -58,7 +58,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewXY
                         {
                             m_mousedObject.Item = axis;    
                             bInteractionChanged = true;
-                            if (axis.m_enumMouseActionState != AxisYMouseActionState.None || 
+                            if (axis.m_enumMouseActionState != AxisXYBase.AxisAction.None || 
                                 axis.m_interactionState == InteractionState.Drag)
                             {
                                 // Axis zooming or dragging changes the coordinate mapping, so the
@@ -155,7 +155,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewXY
                         {
                             m_mousedObject.Item = axis;
                             bInteractionChanged = true;
-                            if (axis.m_enumMouseActionState != AxisXMouseActionState.None ||
+                            if (axis.m_enumMouseActionState != AxisXYBase.AxisAction.None ||
                                 axis.m_interactionState == InteractionState.Drag)
                             {
                                 if (m_map != null)

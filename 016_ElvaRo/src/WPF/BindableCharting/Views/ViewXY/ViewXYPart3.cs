@@ -572,7 +572,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewXY
                                 // An axis busy with its own mouse action, such as scaling or
                                 // panning, consumes the release and leaves the drag state
                                 // untouched.
-                                if (pAxisXYBase.m_enumMouseActionState != AxisXYBase.MouseActionState.None)
+                                if (pAxisXYBase.m_enumMouseActionState != AxisXYBase.AxisAction.None)
                                 {
                                     HandleMouseUpForAnnotations(eventArguments, eventType, bIsOutsideGraphArea, ref bMousedObjectFirst, ref bExit, nAnnotationCount, true, true);
                                     return true;

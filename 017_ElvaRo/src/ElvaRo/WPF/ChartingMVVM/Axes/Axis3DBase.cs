@@ -1034,7 +1034,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
             return list;
         }
 
-        internal bool HandleUserInteraction(UserInteractiveDeviceEventArgs args, UserInteractiveDeviceEventType eventType, SharpDX.Ray ray, jjkro hitType)
+        internal bool HandleUserInteraction(UserInteractiveDeviceEventArgs args, UserInteractiveDeviceEventType eventType, SharpDX.Ray ray, global::ElvaRo.Common.InternalEnums.PositionOverStatus hitType)
         {
             m_lastRay = ray;
             HitPart previousHitPart = m_hitPart;
@@ -1042,7 +1042,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
             UserInteractiveObject.InteractionState previousState = mtwlw;
             // The base handler runs first and can update the hit part and pointer fields that the
             // branches below read.
-            base.muegv(args, eventType, jjkro.mttmw, true, false, false);
+            base.anglq(args, eventType, global::ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, true, false, false);
             if (mtqcj.mtuqb == null)
             {
                 return false;

@@ -518,11 +518,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
 
         //////////////////////////////
 
-        #region internal virtual bool ProcessUserInteraction(UserInteractiveDeviceEventArgs eventArgs, UserInteractiveDeviceEventType eventType, Ray ray, jjkro overState)
+        #region internal virtual bool ProcessUserInteraction(UserInteractiveDeviceEventArgs eventArgs, UserInteractiveDeviceEventType eventType, Ray ray, global::ElvaRo.Common.InternalEnums.PositionOverStatus overState)
 
         internal virtual bool ProcessUserInteraction(UserInteractiveDeviceEventArgs eventArgs,
             UserInteractiveDeviceEventType eventType, SharpDX.Ray ray,
-            jjkro overState)
+            global::ElvaRo.Common.InternalEnums.PositionOverStatus overState)
         {
             // With interaction switched off the state is forced to Idle, and false is returned
             // even if the state was something else before, so no state change is reported.
@@ -565,17 +565,17 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
             // The state before HandleOver or HandleNotOver runs is saved so the return value can
             // report whether handling changed it.
             mtwlx = mtwlw;
-            if (overState == jjkro.isOver)
+            if (overState == global::ElvaRo.Common.InternalEnums.PositionOverStatus.IsOver)
             {
                 mtwmm = true;
             }
-            if (overState == jjkro.isNotOver)
+            if (overState == global::ElvaRo.Common.InternalEnums.PositionOverStatus.NotOver)
             {
                 mtwmm = false;
             }
             // Only when the caller gives no over or not-over result does the series run its own
             // ray hit test; the distance it returns is not used here.
-            if (overState == jjkro.isIdle)
+            if (overState == global::ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown)
             {
                 float t = 0f;
                 mtwmm = this.IsPositionOver(m_iMouseX, m_iMouseY, ray, out t, false);
@@ -592,8 +592,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
             // when this call changed the interaction state.
             mtwly |= mtwlx != mtwlw;
             return mtwlx != mtwlw;
-        } //End internal virtual bool ProcessUserInteraction(UserInteractiveDeviceEventArgs eventArgs, UserInteractiveDeviceEventType eventType, Ray ray, jjkro overState)
-        #endregion //internal virtual bool ProcessUserInteraction(UserInteractiveDeviceEventArgs eventArgs, UserInteractiveDeviceEventType eventType, Ray ray, jjkro overState)
+        } //End internal virtual bool ProcessUserInteraction(UserInteractiveDeviceEventArgs eventArgs, UserInteractiveDeviceEventType eventType, Ray ray, global::ElvaRo.Common.InternalEnums.PositionOverStatus overState)
+        #endregion //internal virtual bool ProcessUserInteraction(UserInteractiveDeviceEventArgs eventArgs, UserInteractiveDeviceEventType eventType, Ray ray, global::ElvaRo.Common.InternalEnums.PositionOverStatus overState)
 
         //////////////////////////////
 

@@ -195,7 +195,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
 		[global::System.NonSerialized]
 		internal double m_dMaxAmplitudeRadius = -1.0;
 
-		internal override void mtyqa(double value)
+		internal override void SetPieSampledRadiusStart(double value)
 		{
 			// Rebuilds only when mtwmx and mtqcj exist, mucyh is at least 1, a matrix exists and
 			// mtyin is set.
@@ -229,7 +229,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
 			this.mtyin = true;
 		}
 
-		internal override bool muehn(out string text)
+		internal override bool SetPieSampledRadiusEnd(out string text)
 		{
 			// The title text is returned even when the legend entry is hidden; only the return
 			// value decides whether it is shown.

@@ -93,7 +93,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
 			}
 		}
 
-		internal override int[] muala(ref ElvaRo.RenderingDefinitions.PointFloat[] points, bool canModifyCoords, bool canModifyColors, ref int[] dataPointIndices)
+		internal override int[] MakeCustomLinePointColorAndShaping(ref ElvaRo.RenderingDefinitions.PointFloat[] points, bool canModifyCoords, bool canModifyColors, ref int[] dataPointIndices)
 		{
 			// Returns null and leaves points untouched when there are no points or no handler.
 			int[] colors = null;

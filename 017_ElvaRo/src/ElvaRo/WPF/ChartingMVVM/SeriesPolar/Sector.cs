@@ -974,7 +974,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
                 SetChartCursor(MouseCursors.Default);
         }
 
-        internal override bool muegv(UserInteractiveDeviceEventArgs args, UserInteractiveDeviceEventType eventType, jjkro state, bool cursorSet, bool outsideGraph, bool handled)
+        internal override bool anglq(UserInteractiveDeviceEventArgs args, UserInteractiveDeviceEventType eventType, global::ElvaRo.Common.InternalEnums.PositionOverStatus state, bool cursorSet, bool outsideGraph, bool handled)
         {
             // With no m_rd, or with clipping on and the pointer outside the graph, the sector
             // drops to Idle and reports no change. This means it cannot be dragged from outside
@@ -985,7 +985,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
                 return false;
             }
 
-            base.muegv(args, eventType, state, cursorSet, outsideGraph, handled);
+            base.anglq(args, eventType, state, cursorSet, outsideGraph, handled);
             // On press, the pointer angle and both sector angles are snapshotted. Every drag step
             // is measured from these, so the rotation does not pile up rounding from step to step.
             if (mtwlw == InteractionState.Selecting)

@@ -143,7 +143,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
         /// Converts the points to screen coordinates and rebuilds the area, line and point
         /// graphics. It also fills m_PreCalculatedPF, which the data cursor reads.
         /// </summary>
-        internal override void MakeChart(double zoomLevel)
+        internal override void updateValue(double zoomLevel)
         {
             // Without an axis or styles nothing can be drawn. In that case the previous graphics
             // and m_PreCalculatedPF are left untouched.

@@ -1013,7 +1013,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 		/// <returns>
 		/// True if consumed, else false.
 		/// </returns>
-		internal override bool muegv(UserInteractiveDeviceEventArgs args, UserInteractiveDeviceEventType eventType, jjkro device, bool cursorHandled, bool optionA, bool optionB)
+		internal override bool anglq(UserInteractiveDeviceEventArgs args, UserInteractiveDeviceEventType eventType, global::ElvaRo.Common.InternalEnums.PositionOverStatus device, bool cursorHandled, bool optionA, bool optionB)
 		{
 			// A hidden or non-interactive series never consumes input. Disabling interaction also
 			// resets the state to Idle.
@@ -1027,7 +1027,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 				return false;
 			}
 
-			bool bConsumed = base.muegv(args, eventType, device, cursorHandled, optionA, optionB);
+			bool bConsumed = base.anglq(args, eventType, device, cursorHandled, optionA, optionB);
 
 			//Drag handling
 			if (!m_bDisableDragging && mtwlw == UserInteractiveObject.InteractionState.Selecting && eventType == UserInteractiveDeviceEventType.Moved &&

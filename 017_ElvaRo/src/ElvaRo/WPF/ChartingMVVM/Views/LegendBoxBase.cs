@@ -1575,7 +1575,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
             return false;
         }
 
-        internal override bool muegv(UserInteractiveDeviceEventArgs e, UserInteractiveDeviceEventType eventType, global::jjkro objectState, bool isActive, bool isCaptured, bool isResizing)
+        internal override bool anglq(UserInteractiveDeviceEventArgs e, UserInteractiveDeviceEventType eventType, global::ElvaRo.Common.InternalEnums.PositionOverStatus objectState, bool isActive, bool isCaptured, bool isResizing)
         {
             bool invalidate = false;
 
@@ -1778,7 +1778,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
             }
             // The incoming isResizing is replaced by whether a handle is currently under the
             // pointer or held.
-            return base.muegv(e, eventType, objectState, isActive, isCaptured, mtxgk != woamt.mtrbe);
+            return base.anglq(e, eventType, objectState, isActive, isCaptured, mtxgk != woamt.mtrbe);
         }
 
         /// <summary>

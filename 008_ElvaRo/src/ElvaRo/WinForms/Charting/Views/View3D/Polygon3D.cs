@@ -50,9 +50,9 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         [NonSerialized]
         internal Axis3DBase mtyxa = null;
         [NonSerialized]
-        internal jjksk mtqyh = null;
+        internal ElvaRo.RenderingEngine.DrawData mtqyh = null;
         [NonSerialized]
-        internal jjksk mtyzm = null;
+        internal ElvaRo.RenderingEngine.DrawData mtyzm = null;
         [NonSerialized]
         internal Matrix natwi = Matrix.Identity;
         [NonSerialized]
@@ -347,8 +347,8 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         }
         internal void mtuov()
         {
-            jjksk.mttrk(ref mtqyh);
-            jjksk.mttrk(ref mtyzm);
+            ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref mtqyh);
+            ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref mtyzm);
             mtyin = true;
             shapePoints = null;
         }
@@ -367,7 +367,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 UpdateAxes();
             }
 
-            jjksk.mttrk(ref mtqyh);
+            ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref mtqyh);
             // Fewer than three points cannot form a cap. The check comes after the mtqyh call so
             // that call happens even when no new mesh is built; mtyin is not cleared in that case.
             if (m_aPoints == null || m_aPoints.Length < 3)

@@ -450,7 +450,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D {
         /// Series draw data is always freed. The bitmapOnly flag limits only the bitmap release
         /// that follows.
         /// </summary>
-        internal override void FreeObjectsInternalDrawData(bool bitmapOnly = false) {
+        internal override void InvalidateDrawData(bool bitmapOnly = false) {
 
             foreach ( SeriesBase3D series3D in GetAll3DSeries() )
                 series3D.FreeDrawData();

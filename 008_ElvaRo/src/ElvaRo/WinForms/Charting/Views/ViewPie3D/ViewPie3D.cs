@@ -758,7 +758,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
 			}
 		}
 
-		internal override void FreeDrawDataPartial(bool excludeAxisTicksAndLabels = false)
+		internal override void InvalidateDrawData(bool excludeAxisTicksAndLabels = false)
 		{
 			// Partial freeing maps to the full level unless axis ticks and labels are excluded.
 			FreeDrawData((excludeAxisTicksAndLabels) ? FreeDrawDataLevel.AxisTicksAndLabelsExcluded : FreeDrawDataLevel.All);

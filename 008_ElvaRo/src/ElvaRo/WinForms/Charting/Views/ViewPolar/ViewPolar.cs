@@ -691,7 +691,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPolar
 
 
 
-        internal override void UnscreenDataCursor(bool bFull)
+        internal override void InvalidateDrawData(bool bFull)
         {
             if (m_dataCursor != null)
             {
@@ -699,7 +699,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPolar
             }
         }
 
-        internal override void InvalidateScreenComponents(bool bFull = false)
+        internal override void FreeDeviceData(bool bFull = false)
         {
             base.InvalidateScreenComponents(bFull);
             if (m_listEventMarkers != null)

@@ -33,7 +33,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 
 			// Series geometry depends on the axis ranges, so it is dropped before refitting; natqo
 			// marks the Y axes for update.
-			ClearGeometryXYZ(false);
+			InvalidateDrawData(false);
 			natqo = true;
 
 			// Map fits differently than other views
@@ -324,7 +324,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 
 			// Forced geometry invalidation and segmentation clearing happen only when the last
 			// reason was NewData.
-			ClearGeometryXYZ(m_rrLast == TRenderingReason.NewData);
+			InvalidateDrawData(m_rrLast == TRenderingReason.NewData);
 			ClearDrawDataAnnotations(m_rrLast);
 
 			if (m_listLegendBoxes != null)
@@ -392,7 +392,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 
 		}
 
-		internal override void ClearGeometryXYZ(bool bForceInvalidate = false)
+		internal override void InvalidateDrawData(bool bForceInvalidate = false)
 		{
 			foreach (var series in GetAll2DSeries())
 			{

@@ -857,8 +857,8 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 
 			for (int i = 0; i < m_iDataPointCount; i++)
 			{
-				aPointsRawCoord[i].m_X = m_arcfcp_XBounds[i].m_X;
-				aPointsRawCoord[i].m_Y = m_arcfcp_XBounds[i].m_Z;
+				aPointsRawCoord[i].X = m_arcfcp_XBounds[i].m_X;
+				aPointsRawCoord[i].Y = m_arcfcp_XBounds[i].m_Z;
 
 			}
 			m_listScannedPoints.Clear();
@@ -870,8 +870,8 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 			m_aOptimizedTrianglePoints = new Polygon3DPoint[iTriPointCount];
 			for (int i = 0; i < iTriPointCount; i++)
 			{
-				m_aOptimizedTrianglePoints[i].m_X = m_listScannedPoints[i].m_X;
-				m_aOptimizedTrianglePoints[i].m_Z = m_listScannedPoints[i].m_Y;
+				m_aOptimizedTrianglePoints[i].m_X = m_listScannedPoints[i].X;
+				m_aOptimizedTrianglePoints[i].m_Z = m_listScannedPoints[i].Y;
 			}
 			m_listScannedPoints.Clear();
 

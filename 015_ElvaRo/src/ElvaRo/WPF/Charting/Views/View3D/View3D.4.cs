@@ -253,7 +253,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 				{
 					// Mesh models need m_bUserInteraction as well as visibility, but volume models
 					// below are tested on visibility alone.
-					if (meshModel.m_bVisible && meshModel.m_bUserInteraction && meshModel.rbmpt(x, y, ray, out distance))
+					if (meshModel.m_bVisible && meshModel.m_bUserInteraction && meshModel.IsPositionOver(x, y, ray, out distance))
 					{
 						global::tawdj item = CreateHitResult(eventArguments, distance, meshModel);
 						rbmki.Add(item);
@@ -264,7 +264,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 			{
 				foreach (VolumeModel volumeModel in m_listVolumeModels)
 				{
-					if (volumeModel.m_bVisible && volumeModel.rbmpt(x, y, ray, out distance))
+					if (volumeModel.m_bVisible && volumeModel.IsPositionOver(x, y, ray, out distance))
 					{
 						global::tawdj item2 = CreateHitResult(eventArguments, distance, volumeModel);
 						rbmki.Add(item2);
@@ -276,7 +276,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 			{
 				// A wall is skipped when rbmzw reports it against the current camera state, even
 				// if the ray hits it.
-				if (wallBase.m_bVisible && wallBase.rbmpt(x, y, ray, out distance) && !wallBase.rbmzw(base.m_camera.rbmlk))
+				if (wallBase.m_bVisible && wallBase.IntersectionCheckWall(x, y, ray, out distance) && !wallBase.rbmzw(base.m_camera.rbmlk))
 				{
 					global::tawdj item3 = CreateHitResult(eventArguments, distance, wallBase);
 					rbmki.Add(item3);
@@ -288,7 +288,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 				// An axis counts when either its own hit test or the rbqad ray test succeeds. The
 				// distance comes from whichever test succeeded last, because the ||
 				// short-circuits.
-				if (axis3DBase.m_bVisible && (axis3DBase.rbmpt(x, y, ray, out distance, out value) || axis3DBase.rbqad(ray, out distance)))
+				if (axis3DBase.m_bVisible && (axis3DBase.rbmpt(x, y, ray, out distance, out value) || axis3DBase.HitTestAxisLine(ray, out distance)))
 				{
 					global::tawdj item4 = CreateHitResult(eventArguments, distance, axis3DBase);
 					rbmki.Add(item4);
@@ -298,7 +298,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 			{
 				foreach (Rectangle3D rectangle3DRef in m_listRectangles)
 				{
-					if (rectangle3DRef.m_bVisible && rectangle3DRef.rbmpt(x, y, ray, out distance))
+					if (rectangle3DRef.m_bVisible && rectangle3DRef.IsPositionOver(x, y, ray, out distance))
 					{
 						global::tawdj item5 = CreateHitResult(eventArguments, distance, rectangle3DRef);
 						rbmki.Add(item5);
@@ -310,7 +310,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 				foreach (Polygon3D polygon3DRef in m_listPolygons)
 				{
 					SharpDX.Vector3 vector;
-					if (polygon3DRef.m_bVisible && polygon3DRef.rbmpt(x, y, ray, out distance, out vector))
+					if (polygon3DRef.m_bVisible && polygon3DRef.TestIntersection(x, y, ray, out distance, out vector))
 					{
 						global::tawdj item6 = CreateHitResult(eventArguments, distance, polygon3DRef);
 						rbmki.Add(item6);
@@ -393,7 +393,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 			int y = (int)rbizo.Y;
 			// The pick ray is rebuilt from the current pointer position before anything else runs.
 			// FindClosestObjectUnderPointer and the wheel handlers both read rbmot.
-			rbmot = rbmyd(new Vector2(x, y));
+			rbmot = CreatePickRay(new Vector2(x, y));
 
 			// handle higher in inheritance tree (ViewBase)
 			if (base.UserInteractiveDeviceMoved(eventArguments, eventType, chart))
@@ -743,7 +743,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 		{
 			if (series != null)
 			{
-				m_legendBox3D.rbmeq(visible, series);
+				m_legendBox3D.invokeSeriesTitle(visible, series);
 			}
 		}
 
@@ -766,7 +766,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 				Double2 pos = base.rbemg.rbizo;
 				int x = (int)pos.X;
 				int y = (int)pos.Y;
-				rbmot = rbmyd(new Vector2(x, y));
+				rbmot = CreatePickRay(new Vector2(x, y));
 				UserInteractiveObject axis = FindClosestObjectUnderPointer(eventArguments, rbmot) as UserInteractiveObject;
 				if (axis != null && axis is Axis3DBase)
 				{

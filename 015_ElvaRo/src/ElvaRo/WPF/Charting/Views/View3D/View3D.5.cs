@@ -112,20 +112,20 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             }
             // Apply values
 
-            lock(rbemg.rbizw)
+            lock(m_Chart.rbizw)
             {
                 // rbemg.rbjbh is raised only for the duration of SetRange. The increment and the
                 // decrement each take the lock on rbemg.rbizw, so updates made from other threads
                 // are not lost. Keep the decrement after SetRange so the count returns to its
                 // earlier value.
-                rbemg.rbjbh++;
+                m_Chart.rbjbh++;
             }
 
             axis.SetRange(dNMin, dNMax);
 
-            lock (rbemg.rbizw)
+            lock (m_Chart.rbizw)
             {
-                rbemg.rbjbh--;
+                m_Chart.rbjbh--;
             }
 
         }
@@ -904,7 +904,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             // DRAW THE RECTANGLE
             if ( rbmrn == tavwl.rbgul )
             {
-                rbemg.m_rd.rbqzr(ref rbmrl, ref rbmrm, rbmrn,
+                m_Chart.m_rd.rbqzr(ref rbmrl, ref rbmrm, rbmrn,
                                  m_zoomPanOptions.m_bDrawFrontCrossWhenZoomingOut,
                                  rbmro, rbmrp,
                                  (m_zoomPanOptions.rbnac.rbhbh()), (tavvz)m_zoomPanOptions.m_lineStyleEdgeZoomIn.m_enumPattern, m_zoomPanOptions.m_lineStyleEdgeZoomIn.m_iPatternScale,
@@ -913,7 +913,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             }
             else
             {
-                rbemg.m_rd.rbqzr( ref rbmrl, ref rbmrm, rbmrn,
+                m_Chart.m_rd.rbqzr( ref rbmrl, ref rbmrm, rbmrn,
                                  m_zoomPanOptions.m_bDrawFrontCrossWhenZoomingOut,
                                  rbmro, rbmrp,
                                  (m_zoomPanOptions.rbnac.rbhbh()), (tavvz)m_zoomPanOptions.m_lineStyleEdgeZoomOut.m_enumPattern, m_zoomPanOptions.m_lineStyleEdgeZoomOut.m_iPatternScale,

@@ -95,7 +95,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             }
 
             // The mesh models are touched only when tawak.rbhtb returns true for rbemg.
-            if (tawak.rbhtb(rbemg, false) && m_listMeshModels != null)
+            if (tawak.rbhtb(m_Chart, false) && m_listMeshModels != null)
             {
                 foreach (MeshModel mesh in m_listMeshModels)
                 {
@@ -114,7 +114,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
         /// </summary>
         internal void Render3DContext()
         {
-            if (rbemg == null)
+            if (m_Chart == null)
             {
                 return;
             }
@@ -123,7 +123,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                 throw new Exception(tawgm.rbqwg(47927));
             }
 
-            IRenderingEngine renderingEngine = rbemg.m_rd;
+            IRenderingEngine renderingEngine = m_Chart.m_rd;
             if (renderingEngine == null)
             {
                 return;
@@ -151,9 +151,9 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 
             // The rbjqi flag is set only for the duration of the rbmrz render call. If rbriu
             // throws, the flag stays true.
-            rbemg.rbjqi(true);
+            m_Chart.rbjqi(true);
             rbmrz.rbriu(renderingEngine);
-            rbemg.rbjqi(false);
+            m_Chart.rbjqi(false);
         }
 
         /// <summary>
@@ -231,7 +231,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                 vecs[3], vecs[7]
             };
 
-            return rbemg.m_rd.rbqyx(
+            return m_Chart.m_rd.rbqyx(
                 wallVertices,
                 true, 1f,
                 tavwb.rbfjx,
@@ -1294,7 +1294,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             // path does.
             set
             {
-                rblvt(value);
+                SetBarViewOptions(value);
                 rbjki(false);
                 OnPropertyChanged(this, this, 0u, "");
             }
@@ -1312,7 +1312,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             }
             set
             {
-                rbmtf(value);
+                SetOrientationArrowsOptions(value);
                 rbjki(false);
                 OnPropertyChanged(this, this, 0u, "");
             }
@@ -1331,7 +1331,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             }
             set
             {
-                rbmtg(value);
+                SetLegendBox(value);
                 OnPropertyChanged(this, this, 0u, "");
             }
         }
@@ -1348,7 +1348,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             }
             set
             {
-                rblvw(value);
+                SetZoomPanOptions(value);
                 OnPropertyChanged(this, this, 0u, "");
             }
         }
@@ -1417,7 +1417,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             }
             set
             {
-                rblzc(value);
+                SetDataCursor(value);
                 OnPropertyChanged(this, this, 0u, "");
             }
         }

@@ -896,8 +896,8 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 
             if (bToDip)
             {
-                vScreenPoint.X = DpiHelper.PxToDip(vScreenPoint.X, true);
-                vScreenPoint.Y = DpiHelper.PxToDip(vScreenPoint.Y, false);
+                vScreenPoint.X = global::ElvaRo.WPF.BindableCharting.DpiHelper.PxToDip(vScreenPoint.X, true);
+                vScreenPoint.Y = global::ElvaRo.WPF.BindableCharting.DpiHelper.PxToDip(vScreenPoint.Y, false);
             }
 
             return vScreenPoint;
@@ -919,8 +919,8 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 
             if (bToDip)
             {
-                tVector2f.X = DpiHelper.PxToDip(tVector2f.X, true);
-                tVector2f.Y = DpiHelper.PxToDip(tVector2f.Y, false);
+                tVector2f.X = global::ElvaRo.WPF.BindableCharting.DpiHelper.PxToDip(tVector2f.X, true);
+                tVector2f.Y = global::ElvaRo.WPF.BindableCharting.DpiHelper.PxToDip(tVector2f.Y, false);
             }
 
             return tVector2f;

@@ -24,12 +24,12 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             int y = gcCoord.Y;
 
             // Check viewport bounds.
-            if(!(m_iMarginLeft <= x && x <= m_chart.m_iWidthActual - m_iMarginRight && m_iMarginTop <= y && y <= m_chart.m_iHeightActual - m_iMarginBottom))
+            if(!(m_iMarginLeft <= x && x <= m_Chart.m_iWidthActual - m_iMarginRight && m_iMarginTop <= y && y <= m_Chart.m_iHeightActual - m_iMarginBottom))
             {
                 return false;
             }
 
-            Ray ray = GetRayFromScreenCoord(new Vector2(x, y));
+            Ray ray = CreatePickRay(new Vector2(x, y));
             Vector3 result;
 
             // View frame sides.
@@ -76,17 +76,17 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 
             // Tooltips are enabled only when the device is not over the graph area.
             bool bToolTipOn = !m_bUserInteractiveDeviceIsOverGraph;
-            Double2 point = m_chart.m_pntMouseCoord;
+            Double2 point = m_Chart.m_pntMouseCoord;
             int wx = (int)point.X;
             int wy = (int)point.Y;
 
             // Title
-            if ( m_chart.m_title.m_bVisible && m_chart.m_title.m_bUserInteraction )
+            if ( m_Chart.m_title.m_bVisible && m_Chart.m_title.m_bUserInteraction )
             {
-                m_chart.m_title.HandleDeviceButtonClicked(eventArguments, eventType, UserInteractionScope.Click, true, bToolTipOn, false);
-                if (m_chart.m_title.m_selected != UserInteractiveObjectState.NONE)
+                m_Chart.m_title.HandleDeviceButtonClicked(eventArguments, eventType, UserInteractionScope.Click, true, bToolTipOn, false);
+                if (m_Chart.m_title.m_selected != UserInteractiveObjectState.NONE)
                 {
-                    m_interactionState.m_pouiUserInteractiveObjectClicked = m_chart.m_title;
+                    m_interactionState.m_pouiUserInteractiveObjectClicked = m_Chart.m_title;
                     return true;
                 }
             }
@@ -196,7 +196,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             }
 
             // Series, etc.
-            Ray ray = GetRayFromScreenCoord(new Vector2(wx, wy));
+            Ray ray = CreatePickRay(new Vector2(wx, wy));
             m_rayPointer = ray;
 
             UserInteractiveObject uioNearest = HandleGetNearestUserInteractiveObject(eventArguments, ray) as UserInteractiveObject;
@@ -351,12 +351,12 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 
             #region Title.
             
-            Double2 pntPointer = m_chart.m_pntMouseCoord;
+            Double2 pntPointer = m_Chart.m_pntMouseCoord;
             int wx = (int)pntPointer.X;
             int wy = (int)pntPointer.Y;
-            if (m_chart.m_title.m_bVisible && m_chart.m_title.m_bUserInteraction)
+            if (m_Chart.m_title.m_bVisible && m_Chart.m_title.m_bUserInteraction)
             {
-                HandleDeviceButtonUpAction(eventArguments, eventType, bToolTipOn, ref bStatesIdle, ref bHandled, m_chart.m_title);
+                HandleDeviceButtonUpAction(eventArguments, eventType, bToolTipOn, ref bStatesIdle, ref bHandled, m_Chart.m_title);
             }
 
             #endregion
@@ -448,7 +448,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             #region Find out if we are somewhere else and look for series, etc.
 
             // Series, etc.
-            Ray ray = GetRayFromScreenCoord(new Vector2(wx, wy));
+            Ray ray = CreatePickRay(new Vector2(wx, wy));
             m_rayPointer = ray;
             UserInteractiveObject uioNearest = HandleGetNearestUserInteractiveObject(eventArguments, ray) as UserInteractiveObject;
             // Camera change tracking is reset on every release that reaches this point.
@@ -535,9 +535,9 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 
             // The stored previous action mode becomes the active zoom action, and then the
             // previous mode is cleared so it is used only once.
-            m_chart.m_view3D.m_deviceButtonActionZoomed = m_chart.m_view3D.m_prevDeviceButtonActionMode;
-            m_chart.m_view3D.m_prevDeviceButtonActionMode = UserInteractiveDeviceButtonAction3D.None;
-            m_chart.m_view3D.m_bNoLegendInteraction = false;
+            m_Chart.m_view3D.m_deviceButtonActionZoomed = m_Chart.m_view3D.m_prevDeviceButtonActionMode;
+            m_Chart.m_view3D.m_prevDeviceButtonActionMode = UserInteractiveDeviceButtonAction3D.None;
+            m_Chart.m_view3D.m_bNoLegendInteraction = false;
         }
         
         #region Zooming
@@ -604,7 +604,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             // view and its owner.
             if (rbmkj != null)
             {
-                m_chart.FireGraphicsEvent(rbmkj, new object[] { m_camera, this, m_owner });
+                m_Chart.FireGraphicsEvent(rbmkj, new object[] { m_camera, this, m_owner });
             }
         }
 
@@ -614,7 +614,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             {
                 // The frame's width, height and depth are passed as separate arguments, followed
                 // by the view and its owner.
-                m_chart.FireGraphicsEvent(rbmkk, new object[] { m_dimensions.m_dWidth, m_dimensions.m_dHeight, m_dimensions.m_dDepth, this, m_owner });
+                m_Chart.FireGraphicsEvent(rbmkk, new object[] { m_dimensions.m_dWidth, m_dimensions.m_dHeight, m_dimensions.m_dDepth, this, m_owner });
             }
         }
 
@@ -633,9 +633,9 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             base.DeviceButtonDown(eventArguments, eventType, chart);
 
             // The ray at the press position is kept for later drag handling.
-            rbmrq = GetRayFromScreenCoord(new Vector2(m_pnMouseDownCoord.X, m_pnMouseDownCoord.Y));
+            rbmrq = CreatePickRay(new Vector2(m_pnMouseDownCoord.X, m_pnMouseDownCoord.Y));
             bool bToolTipOn = !m_bUserInteractiveDeviceIsOverGraph;
-            Double2 pntPointer = m_chart.m_pntMouseCoord;
+            Double2 pntPointer = m_Chart.m_pntMouseCoord;
             int wx = (int)pntPointer.X;
             int wy = (int)pntPointer.Y;
             Double2 pntMouseDown = chart.m_pntMouseCoord;
@@ -643,9 +643,9 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             #region Scroll bars handling.
 
             // Chart title
-            if (m_chart.m_title.m_bVisible && m_chart.m_title.m_bUserInteraction)
+            if (m_Chart.m_title.m_bVisible && m_Chart.m_title.m_bUserInteraction)
             {
-                if (HandleDeviceButtonDownAction(eventArguments, bToolTipOn, m_chart.m_title))
+                if (HandleDeviceButtonDownAction(eventArguments, bToolTipOn, m_Chart.m_title))
                 {
                     return true;
                 }

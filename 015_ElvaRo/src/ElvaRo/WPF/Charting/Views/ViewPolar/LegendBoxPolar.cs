@@ -144,7 +144,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
             }
             set
             {
-                rbiop(value, ref m_fontCategoryRef, ref rblru);
+                SetFont(value, ref m_fontCategoryRef, ref rblru);
                 // When no font results from the assignment, the default category font is rebuilt
                 // so the property stays usable.
                 if (rblru == null) CreateDefaultCategoryFont();

@@ -66,7 +66,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
       if (disposing)
       {
         if (m_listAxesPolar != null)
-          ExtensionsClass.DisposeAllAndClear(m_listAxesPolar);
+          global::ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeAllAndClear(m_listAxesPolar);
 
         //Dispose data cursor
         if (m_dataCursor != null)
@@ -186,8 +186,8 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
 
       // Moused objects are revalidated after validation, because axes or series under the pointer
       // may have been removed or replaced.
-      if (m_chart!=null)
-        m_chart.ValidateMousedObjects();
+      if (m_Chart!=null)
+        m_Chart.ValidateMousedObjects();
 
       return bChanged;
     }
@@ -198,8 +198,8 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
     /// <returns>True if the axis count changed.</returns>
     private bool CheckAxisCountState()
     {
-      if (m_chart != null)
-        m_chart.ValidateMousedObjects();
+      if (m_Chart != null)
+        m_Chart.ValidateMousedObjects();
 
       // Axis and sector draw data is freed, and the legend box is invalidated, before the
       // placements are recalculated, so nothing is drawn with geometry from the old axis count.
@@ -652,7 +652,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
 
         // currentZoomedDiameter is set before this early return, so it stays current even when
         // there is no chart or renderer. Without a renderer, axis radii cannot be measured.
-        if (m_chart == null || m_chart.m_rd == null)
+        if (m_Chart == null || m_Chart.m_rd == null)
           return;
 
         double outerRadius = 0;
@@ -686,7 +686,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
           // A fixed sample text is measured to get a representative label height for this axis's
           // font. The height is used to place the label ring.
           var fontHeight =
-            m_chart.MeasureText("Qwkt_4356678", axis.m_fontLabels).Height;
+            m_Chart.MeasureText("Qwkt_4356678", axis.m_fontLabels).Height;
 
           axis.CalculateRadiusB(fontHeight);
           // The label radius becomes the amount the next axis's diameter shrinks by. Example: a
@@ -1335,8 +1335,8 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
           CreateAxes();
         }
 
-        if (m_chart != null)
-          m_chart.ValidateMousedObjects();
+        if (m_Chart != null)
+          m_Chart.ValidateMousedObjects();
 
         HandleViewDataChanged(this, this, 0, "");
       }

@@ -202,7 +202,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
 
             if (item is LegendBoxRound)
             {
-                Double2 pp = rbemg.rbizo;
+                Double2 pp = m_Chart.rbizo;
                 int X = (int)pp.X;
                 int Y = (int)pp.Y;
                 // The bounds test is inclusive on all four edges.
@@ -245,7 +245,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
         protected override void HandleDeviceButtonUpAction(UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, bool bIsOutsideGraphArea, ref bool bMousedObjectFirst, ref bool bExit, UserInteractiveObject item)
         {
             bool bKeepLooking = true;
-            Double2 pp = rbemg.rbizo;
+            Double2 pp = m_Chart.rbizo;
             int X = (int)pp.X;
             int Y = (int)pp.Y;
 
@@ -646,8 +646,8 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
             double temp;
             // The counter is raised under the shared lock before SetRange and lowered after it, so
             // code reading it sees the range change as in progress for its whole duration.
-            lock (rbemg.rbizw)
-            { rbemg.rbjbh++; }
+            lock (m_Chart.rbizw)
+            { m_Chart.rbjbh++; }
             // temp is the mouse's relative position between the outer edge (0) and the inner
             // circle (1), so the new range is split around amplitude y in the proportion temp.
             // Example: outer radius 100, inner radius 20, mouse at distance 60 gives temp = 40/80
@@ -656,8 +656,8 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
             // The interval is tmpSpan wide whatever temp is, with y placed at fraction (1 - temp)
             // from the lower end.
             axis.SetRange(y - tmpSpan * (1 - temp), y + tmpSpan * temp);
-            lock (rbemg.rbizw)
-            { rbemg.rbjbh--; }
+            lock (m_Chart.rbizw)
+            { m_Chart.rbjbh--; }
         }
 
 

@@ -749,7 +749,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 		/// </summary>
 		internal void mtyjo(RectangleXYF rect)
 		{
-			MathRoutines.mtwko(ref rect);
+			MathRoutines.MakeRectPositive(ref rect);
 			RD_DX::PointFloat graphSize=this.mtxoc;
 			RD_DX::PointFloat rectSize=jjkrh.mttjm(rect);
 			RD_DX::PointFloat center=jjkrh.mttiy(rect) + jjkrh.mttiy(this.mtxnc) / graphSize * rectSize + jjkrh.mttjm(this.mtxnc) / graphSize * rectSize / 2f;
@@ -1488,7 +1488,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 					{
 						while (enumerator.MoveNext())
 						{
-							if (!((ILegendBoxObjectContainer)enumerator.Current).muegz().mtxkl(x, y, this.m_legendBox, this))
+							if (!((ILegendBoxObjectContainer)enumerator.Current).getLegendBoxObject().mtxkl(x, y, this.m_legendBox, this))
 							{
 								continue;
 							}
@@ -1498,7 +1498,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 					else if (!this.m_legendBox.m_bMoveFromSeriesTitle)
 					{
 						while (enumerator.MoveNext()) {
-							if (!((ILegendBoxObjectContainer)enumerator.Current).muegz().mtxkm(x, y, this.m_legendBox, this))
+							if (!((ILegendBoxObjectContainer)enumerator.Current).getLegendBoxObject().mtxkm(x, y, this.m_legendBox, this))
 							{
 								continue;
 							}
@@ -1700,7 +1700,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 								ChartNode current=(ChartNode)enumerator.Current;
 								UserInteractiveObject interactiveItem=enumerator.Current as UserInteractiveObject;
 								IHighlightingItemInt highlightingItem=enumerator.Current as HighlightingItemBase;
-								LegendBoxObject legendBoxObject=(current is ILegendBoxObjectContainer ? (current as ILegendBoxObjectContainer).muegz() : null);
+								LegendBoxObject legendBoxObject=(current is ILegendBoxObjectContainer ? (current as ILegendBoxObjectContainer).getLegendBoxObject() : null);
 								bool highlightedAfter=false;
 								if (interactiveItem!=null && legendBoxObject!=null)
 								{
@@ -1907,7 +1907,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 		{
 			if (item!=null)
 			{
-				this.m_legendBox.mtxtk(highlighted, item);
+				this.m_legendBox.RaiseSeriesTitleMouseMove(highlighted, item);
 			}
 		}
 
@@ -1915,7 +1915,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 		{
 			if (item!=null)
 			{
-				this.m_legendBox.mtxtk(highlighted, item);
+				this.m_legendBox.RaiseSeriesTitleMouseMove(highlighted, item);
 			}
 		}
 
@@ -2399,7 +2399,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 		protected double CalcRadius(double zoomFactor, AxisRoundBase axis)
 		{
 			double mFDiameterNaturalPx=this.m_fDiameterNaturalPx * zoomFactor;
-			return axis.mucyy(mFDiameterNaturalPx) / 2;
+			return axis.CalculateAxisDiameter(mFDiameterNaturalPx) / 2;
 		}
 
 		[Category("Chart"), Description("Zooming is about to start.")]

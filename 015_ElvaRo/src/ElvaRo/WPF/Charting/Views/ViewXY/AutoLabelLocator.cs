@@ -264,13 +264,13 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 
         public void CalculateLocations()
         {
-            if (m_chart == null || m_chart.m_viewXY == null) return;
+            if (m_Chart == null || m_Chart.m_viewXY == null) return;
             lock (m_listItems)
             {
                 // When output switches away from GDIPlusDestination.BOTH, a recalculation is
                 // forced, because positions computed for the combined output may not fit the new
                 // destination.
-                m_bRecalculate |= m_prevGDIDestination == GDIPlusDestination.BOTH && m_chart.m_currentGDIDestination != GDIPlusDestination.BOTH;
+                m_bRecalculate |= m_prevGDIDestination == GDIPlusDestination.BOTH && m_Chart.m_currentGDIDestination != GDIPlusDestination.BOTH;
 
                 if (m_listItems != null)
                 {
@@ -289,7 +289,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 {
                     if (m_listItems != null && 0 < m_iCountListItems)
                     {
-                        bool recalculatelocations = m_bXAxisScrolling || m_prevGDIDestination == GDIPlusDestination.BOTH && m_chart.m_currentGDIDestination != GDIPlusDestination.BOTH;
+                        bool recalculatelocations = m_bXAxisScrolling || m_prevGDIDestination == GDIPlusDestination.BOTH && m_Chart.m_currentGDIDestination != GDIPlusDestination.BOTH;
 
                         // cond_changed_title_text returns false when an item has no usable cached
                         // position. A single such item is enough to rebuild the candidates for
@@ -341,7 +341,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 }
                 // This stores the destination for the next call's switch check. It runs whether or
                 // not a recalculation happened.
-                m_prevGDIDestination = m_chart.m_currentGDIDestination;
+                m_prevGDIDestination = m_Chart.m_currentGDIDestination;
             }
         }
 
@@ -399,8 +399,8 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
         {
             // With GDI output on both destinations and a stored location on the first item, the
             // distance ordering is skipped, so the positions from the form stay in place.
-            if (m_bUseSeriesTitleLocationsFromForm && m_chart.m_currentGDIDestination == GDIPlusDestination.BOTH)
-                if (m_chart.m_bTriggerGDIRender || m_chart.m_renderOptions.m_renderOptionsViewXY.m_bGDIRendering)
+            if (m_bUseSeriesTitleLocationsFromForm && m_Chart.m_currentGDIDestination == GDIPlusDestination.BOTH)
+                if (m_Chart.m_bTriggerGDIRender || m_Chart.m_renderOptions.m_renderOptionsViewXY.m_bGDIRendering)
                     if (!Double.IsNaN(m_listItems[0].m_ptLocation.m_X))
                         return;
 
@@ -852,8 +852,8 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                         PointFloat pt = pts[i];
                         double xValue;
                         axisX.CoordToValue((int)pt.X, out xValue, false, true);
-                        relatedLocations[i].m_X = xValue;
-                        relatedLocations[i].m_Y = axisY.ViewBottomToBottom(pt.Y, top, height);
+                        relatedLocations[i].X = xValue;
+                        relatedLocations[i].Y = axisY.ViewBottomToBottom(pt.Y, top, height);
                     }
                     item.m_arrRelatedLocation = relatedLocations;
                 }
@@ -877,13 +877,13 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 float hi2 = rng.Height / 2.0f;
 
                 double rad = MathRoutines.DegreesAsRadians(item.m_dAngle);
-                PointFloat tmp = MathRoutines.RotatePoint(new PointFloat(-wd2, -hi2), rad);
+                PointFloat tmp = MathRoutines.Rotate(new PointFloat(-wd2, -hi2), rad);
                 PointFloat ptopLeft = new PointFloat(tmp.X + cx, tmp.Y + cy);
-                tmp = MathRoutines.RotatePoint(new PointFloat(-wd2, hi2), rad);
+                tmp = MathRoutines.Rotate(new PointFloat(-wd2, hi2), rad);
                 PointFloat pbottomLeft = new PointFloat(tmp.X + cx, tmp.Y + cy);
-                tmp = MathRoutines.RotatePoint(new PointFloat(wd2, -hi2), rad);
+                tmp = MathRoutines.Rotate(new PointFloat(wd2, -hi2), rad);
                 PointFloat ptopRight = new PointFloat(tmp.X + cx, tmp.Y + cy);
-                tmp = MathRoutines.RotatePoint(new PointFloat(wd2, hi2), rad);
+                tmp = MathRoutines.Rotate(new PointFloat(wd2, hi2), rad);
                 PointFloat pbottomRight = new PointFloat(tmp.X + cx, tmp.Y + cy);
 
                 PointFloat ptopLeftT = new PointFloat(rect.Left, rect.Top);
@@ -937,17 +937,17 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                     RectangleRD pts = new RectangleRD(lli.m_arrSeriesDataLocation[i].X - labelWidth / 2.0f,
                                                   lli.m_arrSeriesDataLocation[i].Y - labelHeight / 2.0f,
                                                   labelWidth, labelHeight);
-                    if (m_chart.m_visualObjects != null)
+                    if (m_Chart.m_visualObjects != null)
                     {
-                        VisualObject visObj = m_chart.m_visualObjects.OutlinedShape(pts, 0, color, color, 0);
-                        m_chart.m_visualObjects.AddVisualObject(visObj, true);
+                        VisualObject visObj = m_Chart.m_visualObjects.OutlinedShape(pts, 0, color, color, 0);
+                        m_Chart.m_visualObjects.AddVisualObject(visObj, true);
                         RenderingObject.DisposeSafe(visObj);
                     }
                     else
                     {
                         RenderingObject renderingImage = null;
-                        m_chart.m_rd.OutlinedShape(pts, 0, color, color, ref renderingImage);
-                        m_chart.m_rd.AddRenderingItem(renderingImage);
+                        m_Chart.m_rd.OutlinedShape(pts, 0, color, color, ref renderingImage);
+                        m_Chart.m_rd.AddRenderingItem(renderingImage);
                         RenderingObject.DisposeSafe(renderingImage);
                     }
                 }
@@ -1134,9 +1134,9 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             int labelWidth = (int)lli.m_RenderItem.RenderingSize.Width;
             int labelHeight = (int)lli.m_RenderItem.RenderingSize.Height;
 
-            int max = m_chart.m_iChartWidth - m_chart.m_viewXY.m_iMarginRight - labelWidth / 2;
-            int minBottom = m_chart.m_viewXY.m_iMarginTop + labelHeight;
-            int maxBottom = m_chart.m_iChartHeight - m_chart.m_viewXY.m_iMarginBottom - labelHeight;
+            int max = m_Chart.m_iChartWidth - m_Chart.m_viewXY.m_iMarginRight - labelWidth / 2;
+            int minBottom = m_Chart.m_viewXY.m_iMarginTop + labelHeight;
+            int maxBottom = m_Chart.m_iChartHeight - m_Chart.m_viewXY.m_iMarginBottom - labelHeight;
 
             // Candidates go just above the line's top edge and just below its bottom edge, stepped
             // one label width apart across the plot. A side is used only when that edge lies
@@ -1148,14 +1148,14 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             int preparedTop = (int)valueRange.Bottom + labelHeight / 2;
             if (bTop)
             {
-                for (int iter = m_chart.m_viewXY.m_iMarginLeft + labelWidth / 2; iter < max; iter += labelWidth)
+                for (int iter = m_Chart.m_viewXY.m_iMarginLeft + labelWidth / 2; iter < max; iter += labelWidth)
                 {
                     list.Add(new PointFloat(iter, preparedBottom));
                 }
             }
             if (bBottom)
             {
-                for (int iter = m_chart.m_viewXY.m_iMarginLeft + labelWidth / 2; iter < max; iter += labelWidth)
+                for (int iter = m_Chart.m_viewXY.m_iMarginLeft + labelWidth / 2; iter < max; iter += labelWidth)
                 {
                     list.Add(new PointFloat(iter, preparedTop));
                 }
@@ -1170,10 +1170,10 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             float labelWidth = lli.m_RenderItem.RenderingSize.Width;
             float labelHeight = lli.m_RenderItem.RenderingSize.Height;
 
-            float left = m_chart.m_viewXY.m_iMarginLeft;
-            float right = m_chart.m_iChartWidth - m_chart.m_viewXY.m_iMarginRight - labelWidth;
-            float top = m_chart.m_viewXY.m_iMarginTop;
-            float bottom = m_chart.m_iChartHeight - m_chart.m_viewXY.m_iMarginBottom - labelHeight;
+            float left = m_Chart.m_viewXY.m_iMarginLeft;
+            float right = m_Chart.m_iChartWidth - m_Chart.m_viewXY.m_iMarginRight - labelWidth;
+            float top = m_Chart.m_viewXY.m_iMarginTop;
+            float bottom = m_Chart.m_iChartHeight - m_Chart.m_viewXY.m_iMarginBottom - labelHeight;
 
             PointFloat locationToTest = new PointFloat();
 
@@ -1240,16 +1240,16 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 RectangleRD rect = sb.m_rectCollection.m_rectangles[i];
                 float ptMiddle = (rect.Left + rect.Right) / 2.0f;
 
-                if (ptMiddle < m_chart.m_viewXY.m_iMarginLeft) continue;
-                if ((m_chart.m_iChartWidth - m_chart.m_viewXY.m_iMarginRight) < ptMiddle) continue;
+                if (ptMiddle < m_Chart.m_viewXY.m_iMarginLeft) continue;
+                if ((m_Chart.m_iChartWidth - m_Chart.m_viewXY.m_iMarginRight) < ptMiddle) continue;
 
                 // Candidates run down the bar's centre line from half a label below its bottom
                 // edge, one label height at a time, until they pass one label height above its
                 // top. Points outside the vertical margins are skipped.
                 for (float locationY = rect.Bottom + labelHeight / 2.0f; rect.Top - labelHeight < locationY; locationY -= labelHeight)
                 {
-                    if (locationY < (m_chart.m_viewXY.m_iMarginTop + labelHeight / 2.0f)) continue;
-                    if ((m_chart.m_iChartHeight - m_chart.m_viewXY.m_iMarginBottom - labelHeight / 2.0f) < locationY) continue;
+                    if (locationY < (m_Chart.m_viewXY.m_iMarginTop + labelHeight / 2.0f)) continue;
+                    if ((m_Chart.m_iChartHeight - m_Chart.m_viewXY.m_iMarginBottom - labelHeight / 2.0f) < locationY) continue;
 
                     list.Add(new PointFloat(ptMiddle, locationY));
                 }
@@ -1271,10 +1271,10 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             float labelHeight = lli.m_RenderItem.RenderingSize.Height;
             float labelWidth = lli.m_RenderItem.RenderingSize.Width;
 
-            float benchmarkX = m_chart.m_viewXY.m_iMarginLeft + labelWidth / 2.0f;
-            float boundsListWithLabels = m_chart.m_iChartWidth - m_chart.m_viewXY.m_iMarginRight - labelWidth / 2.0f;
-            float top = m_chart.m_viewXY.m_iMarginTop + labelHeight / 2.0f;
-            float bottom = m_chart.m_iChartHeight - m_chart.m_viewXY.m_iMarginBottom - labelHeight / 2.0f;
+            float benchmarkX = m_Chart.m_viewXY.m_iMarginLeft + labelWidth / 2.0f;
+            float boundsListWithLabels = m_Chart.m_iChartWidth - m_Chart.m_viewXY.m_iMarginRight - labelWidth / 2.0f;
+            float top = m_Chart.m_viewXY.m_iMarginTop + labelHeight / 2.0f;
+            float bottom = m_Chart.m_iChartHeight - m_Chart.m_viewXY.m_iMarginBottom - labelHeight / 2.0f;
 
             if (arrSeriesLocations != null && arrSeriesLocations.Length != 0)
             {
@@ -1311,8 +1311,8 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                         float tmpXLast = arrSeriesLocations[i].X;
                         float tmpYLast = arrSeriesLocations[i].Y;
 
-                        if ((m_chart.m_viewXY.m_iMarginLeft < tmpXLast) && (tmpXLast < m_chart.m_iChartWidth - m_chart.m_viewXY.m_iMarginRight - labelWidth) &&
-                            (m_chart.m_viewXY.m_iMarginTop + labelHeight < tmpYLast) && (tmpYLast < m_chart.m_iChartHeight - m_chart.m_viewXY.m_iMarginBottom - labelHeight))
+                        if ((m_Chart.m_viewXY.m_iMarginLeft < tmpXLast) && (tmpXLast < m_Chart.m_iChartWidth - m_Chart.m_viewXY.m_iMarginRight - labelWidth) &&
+                            (m_Chart.m_viewXY.m_iMarginTop + labelHeight < tmpYLast) && (tmpYLast < m_Chart.m_iChartHeight - m_Chart.m_viewXY.m_iMarginBottom - labelHeight))
                         {
                             list.Add(new PointFloat(tmpXLast, tmpYLast));
                             break;
@@ -1345,10 +1345,10 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             float labelHeight = lli.m_RenderItem.RenderingSize.Height;
             float labelWidth = lli.m_RenderItem.RenderingSize.Width;
 
-            float benchmarkX = m_chart.m_viewXY.m_iMarginLeft + labelWidth / 2.0f;
-            float boundsListWithLabels = m_chart.m_iChartWidth - m_chart.m_viewXY.m_iMarginRight - labelWidth / 2.0f;
-            float top = m_chart.m_viewXY.m_iMarginTop + labelHeight / 2.0f;
-            float bottom = m_chart.m_iChartHeight - m_chart.m_viewXY.m_iMarginBottom - labelHeight / 2.0f;
+            float benchmarkX = m_Chart.m_viewXY.m_iMarginLeft + labelWidth / 2.0f;
+            float boundsListWithLabels = m_Chart.m_iChartWidth - m_Chart.m_viewXY.m_iMarginRight - labelWidth / 2.0f;
+            float top = m_Chart.m_viewXY.m_iMarginTop + labelHeight / 2.0f;
+            float bottom = m_Chart.m_iChartHeight - m_Chart.m_viewXY.m_iMarginBottom - labelHeight / 2.0f;
 
             if (arrSeriesLocations != null && arrSeriesLocations.Length != 0)
             {
@@ -1383,9 +1383,9 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                             float tmpXLast = arrSeriesLocations[i].X;
                             float tmpYLast = arrSeriesLocations[i].Y;
 
-                            if ((m_chart.m_viewXY.m_iMarginLeft < tmpXLast) && (tmpXLast < m_chart.m_iChartWidth - m_chart.m_viewXY.m_iMarginRight - labelWidth))
+                            if ((m_Chart.m_viewXY.m_iMarginLeft < tmpXLast) && (tmpXLast < m_Chart.m_iChartWidth - m_Chart.m_viewXY.m_iMarginRight - labelWidth))
                             {
-                                if ((m_chart.m_viewXY.m_iMarginTop + labelHeight < tmpYLast) && (tmpYLast < m_chart.m_iChartHeight - m_chart.m_viewXY.m_iMarginBottom - labelHeight))
+                                if ((m_Chart.m_viewXY.m_iMarginTop + labelHeight < tmpYLast) && (tmpYLast < m_Chart.m_iChartHeight - m_Chart.m_viewXY.m_iMarginBottom - labelHeight))
                                 {
                                     list.Add(new PointFloat(tmpXLast, tmpYLast));
                                     break;
@@ -1477,7 +1477,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
         /// </summary>
         PointFloat[] GetLocations(SeriesBaseXY series)
         {
-            if ((m_chart == null) || (m_chart.m_viewXY == null) || (m_chart.m_viewXY.m_listYAxes == null) ||
+            if ((m_Chart == null) || (m_Chart.m_viewXY == null) || (m_Chart.m_viewXY.m_listYAxes == null) ||
             (series.m_axisX == null) || (series.m_axisY == null))
             { return null; }
 
@@ -1491,23 +1491,23 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 
                 for (int j = 0; j < count; j++)
                 {
-                    array[j * 2].m_X = segmentLines[j].AX;
-                    array[j * 2].m_Y = segmentLines[j].AY;
-                    array[j * 2 + 1].m_X = segmentLines[j].BX;
-                    array[j * 2 + 1].m_Y = segmentLines[j].BY;
+                    array[j * 2].X = segmentLines[j].AX;
+                    array[j * 2].Y = segmentLines[j].AY;
+                    array[j * 2 + 1].X = segmentLines[j].BX;
+                    array[j * 2 + 1].Y = segmentLines[j].BY;
                 }
 
                 float top;
                 float height;
                 lc.m_axisY.GetGraphSegmentTopAndHeight(out top, out height);
                 PointFloat[] polyline = null;
-                m_chart.m_viewXY.SeriesConvertToPolylinesEx(0, array, top, height, lc.m_axisX.m_dMinimum, lc.m_axisX.m_dMaximum, lc.m_axisX, lc.m_axisY, ref polyline);
+                m_Chart.m_viewXY.SeriesConvertToPolylinesEx(0, array, top, height, lc.m_axisX.m_dMinimum, lc.m_axisX.m_dMaximum, lc.m_axisX, lc.m_axisY, ref polyline);
 
                 return polyline;
             }
 
             // A series whose Y axis is not registered in the view has no screen positions.
-            if (m_chart.m_viewXY.m_listYAxes.IndexOf(series.m_axisY) < 0)
+            if (m_Chart.m_viewXY.m_listYAxes.IndexOf(series.m_axisY) < 0)
             { return null; }
 
             FreeformPointLineSeries fpls = null;
@@ -1557,8 +1557,8 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             {
                 PointFloat[] lowLocations = null;
                 int[] indexes = null;
-                retval = (plsb as HighLowSeriesBase).GetHighLowPolylines(plsb.m_axisX.m_dMinimum, plsb.m_axisX.m_dMaximum, m_chart.m_iChartWidth,
-                    m_chart.m_viewXY.m_iMarginLeft, m_chart.m_viewXY.m_iMarginRight, 0, plsb.m_axisX.m_dMinimum, 1, out lowLocations, 0.0, out indexes);
+                retval = (plsb as HighLowSeriesBase).GetHighLowPolylines(plsb.m_axisX.m_dMinimum, plsb.m_axisX.m_dMaximum, m_Chart.m_iChartWidth,
+                    m_Chart.m_viewXY.m_iMarginLeft, m_Chart.m_viewXY.m_iMarginRight, 0, plsb.m_axisX.m_dMinimum, 1, out lowLocations, 0.0, out indexes);
                 // The high polyline and the low polyline are concatenated into one array.
                 if (lowLocations != null)
                 {
@@ -1571,8 +1571,8 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             else
             {
                 List<int[]> indexes = null;
-                List<PointFloat[]> polylines = plsb.ConvertToPolylines(plsb.m_axisX.m_dMinimum, plsb.m_axisX.m_dMaximum, m_chart.m_iChartWidth,
-                    m_chart.m_viewXY.m_iMarginLeft, m_chart.m_viewXY.m_iMarginRight, 0, plsb.m_axisX.m_dMinimum, 1, plsb.m_fPixelDistance, false, out indexes, false);
+                List<PointFloat[]> polylines = plsb.ConvertToPolylines(plsb.m_axisX.m_dMinimum, plsb.m_axisX.m_dMaximum, m_Chart.m_iChartWidth,
+                    m_Chart.m_viewXY.m_iMarginLeft, m_Chart.m_viewXY.m_iMarginRight, 0, plsb.m_axisX.m_dMinimum, 1, plsb.m_fPixelDistance, false, out indexes, false);
                 List<PointFloat> points = new List<PointFloat>();
                 if (polylines != null)
                 {

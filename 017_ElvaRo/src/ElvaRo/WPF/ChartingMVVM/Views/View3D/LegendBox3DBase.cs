@@ -53,11 +53,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         /// <summary>
         /// Sets the position and updates the Position dependency property without using the cache.
         /// </summary>
-        internal override void setPositionUncached(LegendBoxPosition value)
+        internal override void mtyxj(LegendBoxPosition value)
         {
             // The flag is set only around SetCurrentValue, so the shared position callback can
             // tell this update apart from a user set.
-            base.setPositionUncached(value);
+            base.mtyxj(value);
 
             m_setPosIgnoreCache = true;
             this.SetCurrentValue(LegendBox3DBase.PositionProperty, value);

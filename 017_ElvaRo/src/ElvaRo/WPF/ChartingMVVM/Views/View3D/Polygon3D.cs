@@ -868,7 +868,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             }
             return new PointDouble3D(double.NaN, double.NaN, double.NaN);
         }
-        internal virtual bool mtyxw(UserInteractiveDeviceEventArgs args, UserInteractiveDeviceEventType eventType, Ray ray, jjkro overState)
+        internal virtual bool mtyxw(UserInteractiveDeviceEventArgs args, UserInteractiveDeviceEventType eventType, Ray ray, global::ElvaRo.Common.InternalEnums.PositionOverStatus overState)
         {
             if (!m_bUserInteraction)
             {
@@ -902,16 +902,16 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             m_iMouseX = mouseX;
             m_iMouseY = mouseY;
             mtwlx = mtwlw;
-            // Only jjkro.mttmw runs a hit test; the other two states set the over flag directly.
-            if (overState == jjkro.mttmu)
+            // Only global::ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown runs a hit test; the other two states set the over flag directly.
+            if (overState == global::ElvaRo.Common.InternalEnums.PositionOverStatus.IsOver)
             {
                 mtwmm = true;
             }
-            if (overState == jjkro.mttmv)
+            if (overState == global::ElvaRo.Common.InternalEnums.PositionOverStatus.NotOver)
             {
                 mtwmm = false;
             }
-            if (overState == jjkro.mttmw)
+            if (overState == global::ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown)
             {
                 float distance = 0f;
                 Vector3 hitPoint;

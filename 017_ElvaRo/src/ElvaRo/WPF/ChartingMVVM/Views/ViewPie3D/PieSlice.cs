@@ -455,10 +455,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
 
         #region Rendering.
 
-        internal virtual bool muegv(UserInteractiveDeviceEventArgs args, UserInteractiveDeviceEventType eventType, Ray ray, jjkro interactiveObject)
+        internal virtual bool anglq(UserInteractiveDeviceEventArgs args, UserInteractiveDeviceEventType eventType, Ray ray, global::ElvaRo.Common.InternalEnums.PositionOverStatus interactiveObject)
         {
             m_ray = ray;
-            return base.muegv(args, eventType, interactiveObject, true, false, false);
+            return base.anglq(args, eventType, interactiveObject, true, false, false);
         }
 
         public override bool IsPositionOver(int x, int y, bool useDIP = false)

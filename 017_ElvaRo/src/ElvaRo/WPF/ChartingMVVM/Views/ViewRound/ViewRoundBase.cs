@@ -173,11 +173,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 			this.CreateZoomPanOptions();
 			if (this.mtqcj!=null)
 			{
-				this.mtwrs(this.mtqcj.mturc, this.mtqcj.mturb);
+				this.SizeChanged(this.mtqcj.mturc, this.mtqcj.mturb);
 			}
 			else
 			{
-				this.mtwrs(100, 100);
+				this.SizeChanged(100, 100);
 			}
 			this.m_fDiameterNaturalPx=this.CalcNaturalDiameter();
 			// The zoom is reset silently, so no BeforeZooming or BeforePanning events fire during
@@ -409,7 +409,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 				this.mtqcj.RenderingEngineChanged+=new LightningChart.RenderingEngineChangedHandler(this.OnRenderingEngineChanged);
 				if (firstAttach)
 				{
-					this.mtwrs(this.mtqcj.mturc, this.mtqcj.mturb);
+					this.SizeChanged(this.mtqcj.mturc, this.mtqcj.mturb);
 					this.ResetZoom(true);
 				}
 			}
@@ -1021,11 +1021,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 		/// Item and view draw data are freed before the base resizes, so nothing is drawn with
 		/// buffers built for the old size.
 		/// </summary>
-		internal override void mtwrs(int width, int height)
+		internal override void SizeChanged(int width, int height)
 		{
 			this.mtvef();
 			this.mtveg(false);
-			base.mtwrs(width, height);
+			base.SizeChanged(width, height);
 		}
 
 		/// <summary>
@@ -1421,7 +1421,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 			{
 				bExit = bExit | this.mtxni.mtsbb==item;
 				AxisPolarBase axisPolarBase=item as AxisPolarBase;
-				if (axisPolarBase.muegv(eventArguments, eventType, jjkro.mttmw, false, bIsOutsideGraphArea, false) && axisPolarBase.m_mouseOverState!=UserInteractiveObject.mbsgg.mteuj)
+				if (axisPolarBase.anglq(eventArguments, eventType, global::ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, false, bIsOutsideGraphArea, false) && axisPolarBase.m_mouseOverState!=UserInteractiveObject.mbsgg.mteuj)
 				{
 					if (!bMousedObjectFirst)
 					{
@@ -1460,7 +1460,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 			int y=(int)position.Y;
 			if (this.mtqcj.m_title!=null && this.mtqcj.m_title.m_bVisible && this.mtqcj.m_title.m_bUserInteraction)
 			{
-				this.mtqcj.m_title.muegv(eventArguments, eventType, jjkro.mttmw, true, outsideGraph, false);
+				this.mtqcj.m_title.anglq(eventArguments, eventType, global::ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, true, outsideGraph, false);
 				if (this.mtqcj.m_title.mtwlw!=0)
 				{
 					this.mtxni.mtsbb=this.mtqcj.m_title;
@@ -1508,7 +1508,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 				{
 					return true;
 				}
-				this.m_legendBox.muegv(eventArguments, eventType, jjkro.mttmw, false, !this.m_bUserInteractiveDeviceIsOverGraph, false);
+				this.m_legendBox.anglq(eventArguments, eventType, global::ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, false, !this.m_bUserInteractiveDeviceIsOverGraph, false);
 				if (this.m_legendBox.mtwlw!=0)
 				{
 					this.mtxni.mtsbb=this.m_legendBox;
@@ -1517,7 +1517,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 			}
 			foreach (ElvaRo.WPF.ChartingMVVM.Annotations.AnnotationRound annotationRound in this.muehs(true))
 			{
-				annotationRound.muegv(eventArguments, eventType, jjkro.mttmw, false, outsideGraph, false);
+				annotationRound.anglq(eventArguments, eventType, global::ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, false, outsideGraph, false);
 				if (annotationRound.mtwlw!=0)
 				{
 					this.mtxni.mtsbb=annotationRound;
@@ -1554,7 +1554,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 						continue;
 					}
 					ElvaRo.WPF.ChartingMVVM.Titles.TitleBase titleBase=this.mtyjg[i].mtsob as ElvaRo.WPF.ChartingMVVM.Titles.TitleBase;
-					titleBase.muegv(eventArguments, eventType, jjkro.mttmw, false, outsideGraph, false);
+					titleBase.anglq(eventArguments, eventType, global::ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, false, outsideGraph, false);
 					if (titleBase.mtwlw==0)
 					{
 						continue;
@@ -1573,7 +1573,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 						continue;
 					}
 					ElvaRo.WPF.ChartingMVVM.Titles.TitleBase titleBase1=this.mtyjh[j].mtsoc as ElvaRo.WPF.ChartingMVVM.Titles.TitleBase;
-					titleBase1.muegv(eventArguments, eventType, jjkro.mttmw, false, outsideGraph, false);
+					titleBase1.anglq(eventArguments, eventType, global::ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, false, outsideGraph, false);
 					if (titleBase1.mtwlw==0)
 					{
 						continue;
@@ -1585,7 +1585,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 			IEnumerator<ElvaRo.WPF.ChartingMVVM.EventMarkers.RoundEventMarkerBase> markers=this.muehu(true);
 			while (markers.MoveNext())
 			{
-				markers.Current.muegv(eventArguments, eventType, jjkro.mttmw, false, outsideGraph, false);
+				markers.Current.anglq(eventArguments, eventType, global::ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, false, outsideGraph, false);
 				if (markers.Current.mtwlw==0)
 				{
 					continue;

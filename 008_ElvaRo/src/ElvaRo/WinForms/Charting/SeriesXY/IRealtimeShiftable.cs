@@ -1,0 +1,11 @@
+// IRealtimeShiftable: declared nowhere; written from its callers. The XY series whose data scroll with
+// the real-time X axis implement it; ViewXY leaves them out when it is told to (ViewXY.11.cs).
+namespace ElvaRo.WinForms.Charting.SeriesXY
+{
+	/// <summary>
+	/// Series whose data shift with the real-time X axis.
+	/// </summary>
+	public interface IRealtimeShiftable
+	{
+	}
+}

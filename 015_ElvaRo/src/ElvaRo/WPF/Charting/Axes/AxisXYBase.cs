@@ -1,0 +1,35 @@
+// AxisXYBase: the base that AxisX and AxisY name; declared nowhere in the repository. It sits on
+// AxisBase and holds the members that the views reach through it.
+namespace ElvaRo.WPF.Charting.Axes
+{
+    /// <summary>
+    /// Base class of the XY view's X and Y axes.
+    /// </summary>
+    public abstract class AxisXYBase : AxisBase
+    {
+        /// <summary>
+        /// Drag-and-drop state of a series being dragged onto the axis.
+        /// </summary>
+        internal enum DragDropState
+        {
+            Normal,
+            SeriesOver
+        }
+
+        /// <summary>
+        /// Part of the axis that the mouse is over.
+        /// </summary>
+        internal enum MouseOverArea
+        {
+            None
+        }
+
+        internal DragDropState m_eDragDropState = DragDropState.Normal;
+        internal MouseOverArea m_eMouseOverArea = MouseOverArea.None;
+        internal bool m_bMouseDragSnapToDiv;
+
+        protected AxisXYBase() { }
+
+        protected AxisXYBase(IChartNode owner) : base(owner) { }
+    }
+}

@@ -1,0 +1,237 @@
+using ElvaRo.RenderingDefinitions;
+using System;
+using System.Globalization;
+using System.Windows.Media;
+using System.Windows.Threading;
+
+namespace ElvaRo.WPF.BindableCharting
+{
+    /// <summary>
+    /// Helpers shared by the chart's classes: colours, numbers, timers and the CSV separators.
+    /// IsNaN, ColorHSVA, CalcGradient, RoundToNearestInterval, Sleep and IsTimerEnabled are joined
+    /// from 015_ElvaRo/src/ElvaRo/WPF/Charting/ChartTools*.cs; the others are written from their
+    /// callers in this flavour.
+    /// </summary>
+    internal static class ChartTools
+    {
+        #region Numbers
+
+        internal static bool IsNaN(double value)
+        {
+            return double.IsNaN(value);
+        }
+
+        internal static bool IsNaN(float value)
+        {
+            return float.IsNaN(value);
+        }
+
+        public static double RoundToNearestInterval(double value, double interval)
+        {
+            // value % interval keeps the sign of value. For positive input, 0.7 with interval 0.5
+            // gives candidates 0.5 and 1.0 and returns 0.5. A tie picks the upper candidate.
+            double vv = value - (value % interval);
+            double vv2 = vv + interval;
+            return value - vv < vv2 - value ? vv : vv2;
+        }
+
+        /// <summary>
+        /// Puts the two values in order: the smaller to min, the larger to max.
+        /// </summary>
+        internal static void GetMinAndMaxFromValues(double value1, double value2, out double min, out double max)
+        {
+            if (value1 <= value2)
+            {
+                min = value1;
+                max = value2;
+            }
+            else
+            {
+                min = value2;
+                max = value1;
+            }
+        }
+
+        internal static void GetMinAndMaxFromValues(int value1, int value2, out int min, out int max)
+        {
+            min = Math.Min(value1, value2);
+            max = Math.Max(value1, value2);
+        }
+
+        /// <summary>
+        /// Keeps min and max inside the limits.
+        /// </summary>
+        internal static void LimitMinAndMaxToValues(int lowLimit, int highLimit, ref int min, ref int max)
+        {
+            if (min < lowLimit)
+            {
+                min = lowLimit;
+            }
+            if (max > highLimit)
+            {
+                max = highLimit;
+            }
+        }
+
+        /// <summary>
+        /// The point at the given fraction of the way from point1 to point2; the fraction is
+        /// kept within 0 to 1.
+        /// </summary>
+        internal static PointFloat SolvePointBetweenPoints(PointFloat point1, PointFloat point2, float fPointPositionFromP1)
+        {
+            if (fPointPositionFromP1 < 0)
+            {
+                fPointPositionFromP1 = 0;
+            }
+            else if (fPointPositionFromP1 > 1)
+            {
+                fPointPositionFromP1 = 1;
+            }
+            return new PointFloat((1 - fPointPositionFromP1) * point1.X + fPointPositionFromP1 * point2.X,
+                (1 - fPointPositionFromP1) * point1.Y + fPointPositionFromP1 * point2.Y);
+        }
+
+        #endregion
+
+        #region Colors
+
+        /// <summary>
+        /// Sets the WPF colour and the rendering colour that mirrors it.
+        /// </summary>
+        internal static void SetColor(ref Color wpfColor, Color colorToSet, ref ColorRD colorRD)
+        {
+            wpfColor = colorToSet;
+            colorRD = colorToSet;
+        }
+
+        /// <summary>
+        /// Sets the rendering colour and the WPF colour that mirrors it.
+        /// </summary>
+        internal static void SetColorRD(ref ColorRD colorRD, ColorRD colorToSet, ref Color wpfColor)
+        {
+            colorRD = colorToSet;
+            wpfColor = colorToSet;
+        }
+
+        public static Color ColorHSVA(double hue, double saturation = 1d, double value = 1d, double alfa = 1d)
+        {
+            hue /= 360d;
+            double red, green, blue;
+            // Hue is split into six 60-degree sectors. Example: hue 120 is sector 2 with fraction
+            // 0, which with full saturation and value is pure green.
+            double sector = Math.Floor(hue * 6);
+            double fraction = hue * 6 - sector;
+            double p = value * (1 - saturation);
+            double q = value * (1 - fraction * saturation);
+            double t = value * (1 - (1 - fraction) * saturation);
+            double sectorIndex = sector % 6;
+            if (sectorIndex == 0)
+            {
+                red = value; green = t; blue = p;
+            }
+            else if (sectorIndex == 1)
+            {
+                red = q; green = value; blue = p;
+            }
+            else if (sectorIndex == 2)
+            {
+                red = p; green = value; blue = t;
+            }
+            else if (sectorIndex == 3)
+            {
+                red = p; green = q; blue = value;
+            }
+            else if (sectorIndex == 4)
+            {
+                red = t; green = p; blue = value;
+            }
+            else
+            {
+                red = value; green = p; blue = q;
+            }
+            // Channels are expected in 0 to 1. Larger values wrap when cast to byte.
+            return Color.FromArgb((byte)(alfa * 255), (byte)(red * 255), (byte)(green * 255), (byte)(blue * 255));
+        }
+
+        public static Color CalcGradient(Color colorFrom, Color colorTo, double positionPercents)
+        {
+            // Percentages are clamped: 0 or less returns the start colour, 100 or more returns the
+            // end colour.
+            if (positionPercents <= 0)
+                return colorFrom;
+            else if (positionPercents >= 100)
+                return colorTo;
+
+            // Each channel moves linearly and truncates toward zero. Example: R from 0 to 255 at
+            // 50 % gives 127.
+            Color ret = Color.FromArgb(
+                (byte)(colorFrom.A + (int)(positionPercents * (colorTo.A - colorFrom.A) / 100.0)),
+                (byte)(colorFrom.R + (int)(positionPercents * (colorTo.R - colorFrom.R) / 100.0)),
+                (byte)(colorFrom.G + (int)(positionPercents * (colorTo.G - colorFrom.G) / 100.0)),
+                (byte)(colorFrom.B + (int)(positionPercents * (colorTo.B - colorFrom.B) / 100.0))
+                );
+            return ret;
+        }
+
+        #endregion
+
+        #region CSV
+
+        /// <summary>
+        /// The value separator and the decimal separator of a CSV file.
+        /// </summary>
+        internal static void GetCSVSeparatorChars(SeparatorCSV separator, out char valueSeparator, out char decimalSeparator)
+        {
+            if (separator == SeparatorCSV.Semicolon)
+            {
+                valueSeparator = ';';
+                decimalSeparator = ',';
+            }
+            else
+            {
+                valueSeparator = ',';
+                decimalSeparator = '.';
+            }
+        }
+
+        /// <summary>
+        /// A value as a CSV file writes it: full precision, no thousands separators, and the
+        /// given decimal separator.
+        /// </summary>
+        internal static string FormatValueForCSV(double value, char decimalSeparator)
+        {
+            string text = value.ToString("R", CultureInfo.InvariantCulture);
+            return decimalSeparator == '.' ? text : text.Replace('.', decimalSeparator);
+        }
+
+        #endregion
+
+        #region Threads and timers
+
+        internal static void Sleep(int milliseconds)
+        {
+            System.Threading.Thread.Sleep(milliseconds);
+        }
+
+        internal static bool IsTimerEnabled(DispatcherTimer timer)
+        {
+            if (timer is null)
+                return false;
+            return timer.IsEnabled;
+        }
+
+        /// <summary>
+        /// Disposes the object, if any, and clears the reference.
+        /// </summary>
+        internal static void DisposeAndSetToNull<T>(ref T disposable) where T : class, IDisposable
+        {
+            if (disposable != null)
+            {
+                disposable.Dispose();
+                disposable = null;
+            }
+        }
+
+        #endregion
+    }
+}
