@@ -14,6 +14,7 @@ using ElvaRo.WPF.BindableCharting;
 using ChartButtonState = ElvaRo.WinForms.Charting.ButtonState;
 using ChartPointDouble2D = ElvaRo.WinForms.Charting.PointDouble2D;
 using ChartPointFloat = ElvaRo.WinForms.Charting.PointFloat;
+using ChartPointFloat3D = ElvaRo.WinForms.Charting.PointFloat3D;
 using ChartSizeFloat = ElvaRo.WinForms.Charting.SizeFloat;
 using InputKey = System.Windows.Input.Key;
 using InputModifierKeys = System.Windows.Input.ModifierKeys;
@@ -1460,19 +1461,19 @@ internal static class ConversionExtensions
 	/// Unknown results map to the same value as None.
 	/// </summary>
 	[DebuggerStepThrough]
-	internal static gtaxe ToDialogAnswer(this DialogResult result)
+	internal static ElvaRo.Common.InternalEnums.DialogResultCommon ToDialogAnswer(this DialogResult result)
 	{
 		return result switch
 		{
-			DialogResult.Abort => gtaxe.rfamz, 
-			DialogResult.Cancel => gtaxe.rfamy, 
-			DialogResult.Ignore => gtaxe.rfanb, 
-			DialogResult.No => gtaxe.rfand, 
-			DialogResult.None => gtaxe.rfamw, 
-			DialogResult.OK => gtaxe.rfamx, 
-			DialogResult.Retry => gtaxe.rfana, 
-			DialogResult.Yes => gtaxe.rfanc, 
-			_ => gtaxe.rfamw, 
+			DialogResult.Abort => ElvaRo.Common.InternalEnums.DialogResultCommon.Abort, 
+			DialogResult.Cancel => ElvaRo.Common.InternalEnums.DialogResultCommon.Cancel, 
+			DialogResult.Ignore => ElvaRo.Common.InternalEnums.DialogResultCommon.Ignore, 
+			DialogResult.No => ElvaRo.Common.InternalEnums.DialogResultCommon.No, 
+			DialogResult.None => ElvaRo.Common.InternalEnums.DialogResultCommon.None, 
+			DialogResult.OK => ElvaRo.Common.InternalEnums.DialogResultCommon.OK, 
+			DialogResult.Retry => ElvaRo.Common.InternalEnums.DialogResultCommon.Retry, 
+			DialogResult.Yes => ElvaRo.Common.InternalEnums.DialogResultCommon.Yes, 
+			_ => ElvaRo.Common.InternalEnums.DialogResultCommon.None, 
 		};
 	}
 
@@ -1481,24 +1482,24 @@ internal static class ConversionExtensions
 	/// result is the empty value.
 	/// </summary>
 	[DebuggerStepThrough]
-	internal static gtawt ToModifierFlags(this InputModifierKeys modifiers)
+	internal static ElvaRo.Common.InternalEnums.ModKeys ToModifierFlags(this InputModifierKeys modifiers)
 	{
-		gtawt flags = gtawt.rbjmn;
+		ElvaRo.Common.InternalEnums.ModKeys flags = ElvaRo.Common.InternalEnums.ModKeys.None;
 		if (modifiers.HasFlag(InputModifierKeys.Alt))
 		{
-			flags |= gtawt.rbjmo;
+			flags |= ElvaRo.Common.InternalEnums.ModKeys.Alt;
 		}
 		if (modifiers.HasFlag(InputModifierKeys.Control))
 		{
-			flags |= gtawt.rbjmp;
+			flags |= ElvaRo.Common.InternalEnums.ModKeys.Control;
 		}
 		if (modifiers.HasFlag(InputModifierKeys.Shift))
 		{
-			flags |= gtawt.rbjmq;
+			flags |= ElvaRo.Common.InternalEnums.ModKeys.Shift;
 		}
 		if (modifiers.HasFlag(InputModifierKeys.Windows))
 		{
-			flags |= gtawt.rbjmr;
+			flags |= ElvaRo.Common.InternalEnums.ModKeys.Windows;
 		}
 		return flags;
 	}
@@ -1707,28 +1708,28 @@ internal static class ConversionExtensions
 	/// Only the modifier bits are read, so the key code carried in the same value is ignored.
 	/// </summary>
 	[DebuggerStepThrough]
-	internal static gtawt KeysToModifierFlags(this Keys keys)
+	internal static ElvaRo.Common.InternalEnums.ModKeys KeysToModifierFlags(this Keys keys)
 	{
 		if (keys == Keys.None)
 		{
-			return gtawt.rbjmn;
+			return ElvaRo.Common.InternalEnums.ModKeys.None;
 		}
-		gtawt flags = gtawt.rbjmn;
+		ElvaRo.Common.InternalEnums.ModKeys flags = ElvaRo.Common.InternalEnums.ModKeys.None;
 		if (keys.HasFlag(Keys.Alt))
 		{
-			flags |= gtawt.rbjmo;
+			flags |= ElvaRo.Common.InternalEnums.ModKeys.Alt;
 		}
 		if (keys.HasFlag(Keys.Control))
 		{
-			flags |= gtawt.rbjmp;
+			flags |= ElvaRo.Common.InternalEnums.ModKeys.Control;
 		}
 		if (keys.HasFlag(Keys.Shift))
 		{
-			flags |= gtawt.rbjmq;
+			flags |= ElvaRo.Common.InternalEnums.ModKeys.Shift;
 		}
 		if (keys.HasFlag(Keys.LWin) || keys.HasFlag(Keys.RWin))
 		{
-			flags |= gtawt.rbjmr;
+			flags |= ElvaRo.Common.InternalEnums.ModKeys.Windows;
 		}
 		return flags;
 	}

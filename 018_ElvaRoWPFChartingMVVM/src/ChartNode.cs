@@ -104,22 +104,13 @@ namespace ElvaRo.WPF.ChartingMVVM
                 m_owner.OnChartObjectPropertyChanged(sender, e, eventNumber, ownerMessageInfo);
         }
 
+        /// <summary>
+        /// The interface's fourth member is the owner setter in every flavour (SetNewParent,
+        /// ChangeParentChartNode, SetSubNodeOwners); 018's Tile implements it so. It forwards to anglb.
+        /// </summary>
         bool IChartNodeInt.IsCallFromChild(IChartNodeInt chartObject)
         {
-            return IsCallFromChild(chartObject);
-        }
-
-        /// <summary>
-        /// True when the given node has this node among its owners.
-        /// </summary>
-        internal virtual bool IsCallFromChild(IChartNodeInt chartObject)
-        {
-            for (IChartNodeInt node = chartObject; node != null; node = node.Parent)
-            {
-                if (node == this)
-                    return true;
-            }
-            return false;
+            return anglb(chartObject);
         }
 
         /// <summary>

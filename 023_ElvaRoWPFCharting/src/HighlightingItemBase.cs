@@ -15,6 +15,9 @@ namespace ElvaRo.WPF.Charting
     [Description("Base class for all LC objects that can be highlighted.")]
     public abstract class HighlightingItemBase : UserInteractiveObject, IHighlightingItem, IHighlightingItemInt
     {
+        // Fields that this class reads and writes and that none of its files declared.
+        internal bool m_bIsHighlightedByMouse;
+
         /// <summary>
         /// Not serialized: highlight state is runtime only and starts false after deserialization.
         /// </summary>

@@ -38,6 +38,11 @@ namespace ElvaRo.WPF.Charting
     public sealed partial class LanneRen
         : ContentControl, IWeakEventListener, IChartNode
     {
+        // Fields that this class reads and writes and that none of its files declared.
+        internal bool rjpks;
+        internal bool rjpkt;
+        internal bool rjpkv;
+
         private void paintLegendBoxPolar(GraphicsPackage a_gp)
         {
             // Nothing is drawn without a renderer, a polar legend box, or when the box is hidden.

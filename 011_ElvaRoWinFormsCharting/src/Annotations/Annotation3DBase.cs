@@ -567,7 +567,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
         /// Get target coordinates as pixel.
         /// </summary>
         /// <returns>Target pixel location</returns>
-        internal override PointFloat getTargetRenderCoordinatesGeneric(double vWidthDest, double vHeightDest, int zOrderType = 0)
+        internal override PointFloat ywnjv(double vWidthDest, double vHeightDest, int zOrderType = 0)
         {
             if (m_targetCoordSystem == AnnotationTargetCoordinates.AxisValues)
             {
@@ -584,7 +584,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
                         (float)m_targetScreenCoord.m_dY);
         }
 
-        internal override PointFloat getLocationRenderCoordinatesGeneric(double vWidthDest, double vHeightDest, int zOrderType = 0)
+        internal override PointFloat ywnjw(double vWidthDest, double vHeightDest, int zOrderType = 0)
         {
             PointFloat ptBk = new PointFloat();
             ptBk.X = 0;

@@ -1560,7 +1560,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 			 			ColorRD col = m_gridOptionsAngular.nvjey;
 						if (bTmp)
 						{
-							tcwui surfText = new tcwui(this, null, strLabel, pt, tcwxo.hqdrg(labelsFont), col, gtart.dsjjm, gtart.dsjjm, dAngleTextDegrees, ref textRectSingle);
+							tcwui surfText = new tcwui(this, null, strLabel, pt, tcwxo.hqdrg(labelsFont), col, ElvaRo.RenderingDefinitions.Alignment.Center, ElvaRo.RenderingDefinitions.Alignment.Center, dAngleTextDegrees, ref textRectSingle);
 							m_angularLabels.Add(surfText);
 						}
 					}

@@ -8,6 +8,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
     using ElvaRo.WPF.ChartingMVVM.TypeConverters;
     using ElvaRo.WPF.ChartingMVVM.Views.ViewXY;
     using ElvaRo.RenderingDefinitions;
+    using PointFloat = ElvaRo.WPF.ChartingMVVM.PointFloat;
     /// <summary>
     /// Basic annotation for ViewXY with value data from ViewXY.
     /// </summary>

@@ -20,6 +20,9 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 	[TypeConverter(typeof(GeneralTypeConverter))]
 	public class HighLowSeries : HighLowSeriesBase
 	{
+		// Fields that this class reads and writes and that none of its files declared.
+		internal bool m_hasChangedSinceLastDrawdataUpdate;
+
 		#region Constructors
 
         /// <summary>

@@ -1,6 +1,7 @@
 using ElvaRo.RenderingDefinitions;
 using System;
 using System.Globalization;
+using System.IO;
 using System.Windows.Media;
 using System.Windows.Threading;
 
@@ -9,7 +10,8 @@ namespace ElvaRo.WPF.BindableCharting
     /// <summary>
     /// Helpers shared by the chart's classes: colours, numbers, timers and the CSV separators.
     /// IsNaN, ColorHSVA, CalcGradient, RoundToNearestInterval, Sleep and IsTimerEnabled are joined
-    /// from 015_ElvaRo/src/ElvaRo/WPF/Charting/ChartTools*.cs; the others are written from their
+    /// from 015_ElvaRo/src/ElvaRo/WPF/Charting/ChartTools*.cs, DeleteFile from
+    /// 017_ElvaRo/src/ElvaRo/WPF/ChartingMVVM/ChartTools.cs; the others are written from their
     /// callers in this flavour.
     /// </summary>
     internal static class ChartTools
@@ -202,6 +204,108 @@ namespace ElvaRo.WPF.BindableCharting
         {
             string text = value.ToString("R", CultureInfo.InvariantCulture);
             return decimalSeparator == '.' ? text : text.Replace('.', decimalSeparator);
+        }
+
+        /// <summary>
+        /// Handles one line of a CSV file; false means the line is not valid.
+        /// </summary>
+        internal delegate bool CSVLoadHelperMethod(string line);
+
+        /// <summary>
+        /// Reads the file line by line and hands each line that is not empty to the handler.
+        /// Item1 tells if every line was valid, Item2 how many lines were handled.
+        /// </summary>
+        internal static Tuple<bool, int> LoadFromCSVHelper(string file, SeparatorCSV separator, CSVLoadHelperMethod lineHandler)
+        {
+            int lineCount = 0;
+            if (lineHandler == null)
+            {
+                return new Tuple<bool, int>(false, lineCount);
+            }
+            try
+            {
+                using (StreamReader reader = new StreamReader(file))
+                {
+                    string line;
+                    while ((line = reader.ReadLine()) != null)
+                    {
+                        if (line.Trim().Length == 0)
+                        {
+                            continue;
+                        }
+                        if (!lineHandler(line))
+                        {
+                            return new Tuple<bool, int>(false, lineCount);
+                        }
+                        lineCount++;
+                    }
+                }
+            }
+            catch (IOException)
+            {
+                return new Tuple<bool, int>(false, lineCount);
+            }
+            catch (UnauthorizedAccessException)
+            {
+                return new Tuple<bool, int>(false, lineCount);
+            }
+            return new Tuple<bool, int>(true, lineCount);
+        }
+
+        #endregion
+
+        #region Files
+
+        /// <summary>
+        /// True when the file exists and can be opened for reading.
+        /// </summary>
+        internal static bool FileReadyForAccess(string file)
+        {
+            if (string.IsNullOrEmpty(file) || !File.Exists(file))
+            {
+                return false;
+            }
+            try
+            {
+                using (FileStream stream = File.Open(file, FileMode.Open, FileAccess.Read, FileShare.Read))
+                {
+                    return true;
+                }
+            }
+            catch (IOException)
+            {
+                return false;
+            }
+            catch (UnauthorizedAccessException)
+            {
+                return false;
+            }
+        }
+
+        /// <summary>
+        /// Creates the folder of the file if it does not exist yet.
+        /// </summary>
+        internal static void SaveFileCreateFolder(string file)
+        {
+            string folder = Path.GetDirectoryName(Path.GetFullPath(file));
+            if (!string.IsNullOrEmpty(folder) && !Directory.Exists(folder))
+            {
+                Directory.CreateDirectory(folder);
+            }
+        }
+
+        internal static void DeleteFile(string fileName)
+        {
+            if (File.Exists(fileName))
+            {
+                try
+                {
+                    File.Delete(fileName);
+                }
+                catch
+                {
+                }
+            }
         }
 
         #endregion

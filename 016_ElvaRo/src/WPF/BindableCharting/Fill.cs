@@ -1,4 +1,6 @@
-// Joined from 015_ElvaRo/src/ElvaRo/WPF/Charting/Fill.cs (this flavour holds no copy), adapted to ElvaRo.WPF.BindableCharting.
+// Joined from 018_ElvaRoWPFChartingMVVM/src/Fill.cs (this flavour holds no copy), adapted to ElvaRo.WPF.BindableCharting.
+// Fill: joined from 015_ElvaRo/src/ElvaRo/WPF/Charting/Fill.cs (the 015_ElvaRo flavour's copy); 017 and 018 hold none.
+// Adapted to this flavour: namespace ElvaRo.WPF.BindableCharting, and the base-class members under the names that 017/018 use (anglb).
 // Fill: joined from 016_ElvaRo/src/WPF/BindableCharting/Fill.cs (the 016_ElvaRo flavour's copy); 015 and 023 hold none.
 // Joined from 015_ElvaRo/src/ElvaRo/WPF/Charting/Fill.cs (this flavour holds no copy), adapted to ElvaRo.WPF.BindableCharting.
 // Fill: joined from 008_ElvaRo/src/ElvaRo/WinForms/Charting/Fill.cs (the 008_ElvaRo flavour's copy); 015 and 023 hold none.
@@ -181,9 +183,9 @@ namespace ElvaRo.WPF.BindableCharting
 		
 
 		#region InternalIndexed
-		internal override bool SetNewParent(IChartNodeInt owner)
+		internal override bool anglb(IChartNodeInt owner)
 		{
-			bool returnValue = base.SetNewParent(owner);
+			bool returnValue = base.anglb(owner);
 			// Restores a missing bitmap fill, so later code can rely on it not being null.
 			if (null == m_bitmapFill) 
 			{

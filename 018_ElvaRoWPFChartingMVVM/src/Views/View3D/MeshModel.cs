@@ -17,6 +17,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
     using ElvaRo.WPF.ChartingMVVM.TypeConverters;
     using ElvaRo.WPF.ChartingMVVM.Axes;
     using SharpDX;
+    using PointFloat = ElvaRo.WPF.ChartingMVVM.PointFloat;
+    using PointFloat3D = ElvaRo.WPF.ChartingMVVM.PointFloat3D;
 
     /// <summary>
     /// Mesh model.

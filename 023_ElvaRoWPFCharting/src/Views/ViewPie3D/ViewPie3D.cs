@@ -19,6 +19,12 @@ namespace ElvaRo.WPF.Charting.Views.ViewPie3D
 	[Description("3D pie view class.")]
 	public class ViewPie3D : View3DBase
 	{
+		// Fields that this class reads and writes and that none of its files declared.
+		internal global::ElvaRo.RenderingEngine.DrawData rjryz;
+		internal global::SharpDX.Ray rjswj;
+		internal global::ElvaRo.WPF.Charting.PointInt rjtfc;
+		internal global::ElvaRo.WPF.Charting.UserInteractiveDeviceButtonAction3D rjtfd;
+
 		#region Private properties
 
 		// Current pie dimensions are defined by the Dimensions - property.

@@ -20,6 +20,9 @@ namespace ElvaRo.WPF.Charting.Views.ViewPie3D
     [Description("Zoom, pan and rotation options for View3D")]
     public class ZoomPanOptionsPie3D : ZoomPanOptions3DBase
     {
+        // Fields that this class reads and writes and that none of its files declared.
+        internal global::ElvaRo.WPF.Charting.Views.ViewPie3D.ViewPie3D rjsdr;
+
 		#region Constructor.
 		/// <summary>
 		/// Constructor.

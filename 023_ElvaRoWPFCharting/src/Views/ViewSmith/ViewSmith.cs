@@ -29,6 +29,11 @@ namespace ElvaRo.WPF.Charting.Views.ViewSmith
     [Serializable, TypeConverter(typeof(GeneralTypeConverter))]
     public class ViewSmith : ViewSmithBase
     {
+        // Fields that this class reads and writes and that none of its files declared.
+        internal double m_fRadius;
+        internal float m_fRadiusF;
+        internal double m_pxOuterRad;
+
         #region Events & delegates
 
         /// <summary>

@@ -18,6 +18,9 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 	public class LegendBoxXY
 		: LegendBoxBase
 	{
+		// Fields that this class reads and writes and that none of its files declared.
+		internal bool rjrdv;
+
 		#region Internals
 
 		internal LegendBoxCategorization m_enumCategorization;

@@ -23,6 +23,37 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
     /// </summary>
     public partial class ViewXY : View2D
     {
+        // Fields that this class reads and writes and that none of its files declared.
+        internal int m_iPreviousAnnotationCount;
+        internal int m_iPreviousCursorCount;
+        internal int m_iPreviousEventMarkerCount;
+        internal int m_iPreviousSeriesCountForLegendBoxes;
+        internal global::ElvaRo.RenderingDefinitions.RectangleRD rjrye;
+        internal global::ElvaRo.RenderingDefinitions.RectangleRD rjryf;
+        internal global::ElvaRo.WPF.Charting.Views.ViewXY.ViewXY.ZoomedEventHandler rjryo;
+        internal global::ElvaRo.WPF.Charting.Views.ViewXY.ViewXY.PannedEventHandler rjryr;
+        internal global::ElvaRo.WPF.Charting.Views.ViewXY.LineSeriesCursor rjrzb;
+        internal global::ElvaRo.WPF.Charting.PointFloat rjsec;
+        internal global::ElvaRo.WPF.Charting.PointFloat rjsed;
+        internal global::ElvaRo.WPF.Charting.PointFloat rjsee;
+        internal global::ElvaRo.WPF.Charting.PointFloat rjsef;
+        internal bool rjsei;
+        internal bool rjsej;
+        internal int rjsek;
+        internal global::System.Collections.Generic.List<xtovi> rjseq;
+        internal global::System.Collections.Generic.List<xtovi> rjser;
+        internal global::System.Collections.Generic.List<xtovi> rjses;
+        internal global::System.Collections.Generic.List<xtovi> rjset;
+        internal bool rjseu;
+        internal bool rjsev;
+        internal bool rjsew;
+        internal global::ElvaRo.WPF.Charting.GraphSegmentInfo rjsex;
+        internal global::System.Collections.Generic.Stack<global::System.Collections.Generic.List<global::ElvaRo.WPF.Charting.RangeChangeInfo>> rjsey;
+        internal bool rjsfg;
+        internal global::ElvaRo.WPF.Charting.Views.ViewXY.ViewXY.BeforeZoomingEventHandler rjsfm;
+        internal global::ElvaRo.WPF.Charting.Views.ViewXY.ViewXY.BeforePanningEventHandler rjsfn;
+        internal global::ElvaRo.WPF.Charting.Views.ViewXY.ViewXY.YAxisGapChangedEventHandler rjsfo;
+
         #region Methods
 
         /// <summary>

@@ -1297,31 +1297,31 @@ namespace ElvaRo.WinForms.Charting
             return MessageBoxIcon.None;
             }
 
-        internal static gtaxe ToDialogAnswer(this DialogResult result)
+        internal static ElvaRo.Common.InternalEnums.DialogResultCommon ToDialogAnswer(this DialogResult result)
             {
             switch(result)
                 {
-                case DialogResult.Abort: return gtaxe.rldeh;
-                case DialogResult.Cancel: return gtaxe.rldeg;
-                case DialogResult.Ignore: return gtaxe.rldej;
-                case DialogResult.No: return gtaxe.rldel;
-                case DialogResult.None: return gtaxe.rldee;
-                case DialogResult.OK: return gtaxe.rldef;
-                case DialogResult.Retry: return gtaxe.rldei;
-                case DialogResult.Yes: return gtaxe.rldek;
+                case DialogResult.Abort: return ElvaRo.Common.InternalEnums.DialogResultCommon.Abort;
+                case DialogResult.Cancel: return ElvaRo.Common.InternalEnums.DialogResultCommon.Cancel;
+                case DialogResult.Ignore: return ElvaRo.Common.InternalEnums.DialogResultCommon.Ignore;
+                case DialogResult.No: return ElvaRo.Common.InternalEnums.DialogResultCommon.No;
+                case DialogResult.None: return ElvaRo.Common.InternalEnums.DialogResultCommon.None;
+                case DialogResult.OK: return ElvaRo.Common.InternalEnums.DialogResultCommon.OK;
+                case DialogResult.Retry: return ElvaRo.Common.InternalEnums.DialogResultCommon.Retry;
+                case DialogResult.Yes: return ElvaRo.Common.InternalEnums.DialogResultCommon.Yes;
                 }
             // Unlisted results map to rldee, the same as None.
-            return gtaxe.rldee;
+            return ElvaRo.Common.InternalEnums.DialogResultCommon.None;
             }
 
-        internal static gtawt ToModifiers(this ModifierKeys keys)
+        internal static ElvaRo.Common.InternalEnums.ModKeys ToModifiers(this ModifierKeys keys)
             {
-            gtawt modifiers = gtawt.wyrqu;
+            ElvaRo.Common.InternalEnums.ModKeys modifiers = ElvaRo.Common.InternalEnums.ModKeys.None;
             // HasFlag tests each bit separately, so several modifiers combine into one value.
-            if(keys.HasFlag(ModifierKeys.Alt)) { modifiers |= gtawt.wyrqv; }
-            if(keys.HasFlag(ModifierKeys.Control)) { modifiers |= gtawt.wyrqw; }
-            if(keys.HasFlag(ModifierKeys.Shift)) { modifiers |= gtawt.wyrqx; }
-            if(keys.HasFlag(ModifierKeys.Windows)) { modifiers |= gtawt.wyrqy; }
+            if(keys.HasFlag(ModifierKeys.Alt)) { modifiers |= ElvaRo.Common.InternalEnums.ModKeys.Alt; }
+            if(keys.HasFlag(ModifierKeys.Control)) { modifiers |= ElvaRo.Common.InternalEnums.ModKeys.Control; }
+            if(keys.HasFlag(ModifierKeys.Shift)) { modifiers |= ElvaRo.Common.InternalEnums.ModKeys.Shift; }
+            if(keys.HasFlag(ModifierKeys.Windows)) { modifiers |= ElvaRo.Common.InternalEnums.ModKeys.Windows; }
             return modifiers;
             }
 
@@ -1472,17 +1472,17 @@ namespace ElvaRo.WinForms.Charting
             return new System.Drawing.Font(font.Family, font.Size * scale, font.ToFontStyle(), System.Drawing.GraphicsUnit.Point);
             }
 
-        internal static gtawt KeysToModifiers(this System.Windows.Forms.Keys keys)
+        internal static ElvaRo.Common.InternalEnums.ModKeys KeysToModifiers(this System.Windows.Forms.Keys keys)
             {
             // No keys at all returns the empty modifier set at once.
-            if(System.Windows.Forms.Keys.None == keys) { return gtawt.wyrqu; };
+            if(System.Windows.Forms.Keys.None == keys) { return ElvaRo.Common.InternalEnums.ModKeys.None; };
 
-            gtawt modifiers = gtawt.wyrqu;
-            if(keys.HasFlag(System.Windows.Forms.Keys.Alt)) { modifiers |= gtawt.wyrqv; }
-            if(keys.HasFlag(System.Windows.Forms.Keys.Control)) { modifiers |= gtawt.wyrqw; }
-            if(keys.HasFlag(System.Windows.Forms.Keys.Shift)) { modifiers |= gtawt.wyrqx; }
+            ElvaRo.Common.InternalEnums.ModKeys modifiers = ElvaRo.Common.InternalEnums.ModKeys.None;
+            if(keys.HasFlag(System.Windows.Forms.Keys.Alt)) { modifiers |= ElvaRo.Common.InternalEnums.ModKeys.Alt; }
+            if(keys.HasFlag(System.Windows.Forms.Keys.Control)) { modifiers |= ElvaRo.Common.InternalEnums.ModKeys.Control; }
+            if(keys.HasFlag(System.Windows.Forms.Keys.Shift)) { modifiers |= ElvaRo.Common.InternalEnums.ModKeys.Shift; }
             // Either Windows key sets the same modifier.
-            if(keys.HasFlag(System.Windows.Forms.Keys.LWin) || keys.HasFlag(System.Windows.Forms.Keys.RWin)) { modifiers |= gtawt.wyrqy; }
+            if(keys.HasFlag(System.Windows.Forms.Keys.LWin) || keys.HasFlag(System.Windows.Forms.Keys.RWin)) { modifiers |= ElvaRo.Common.InternalEnums.ModKeys.Windows; }
             return modifiers;
             }
 

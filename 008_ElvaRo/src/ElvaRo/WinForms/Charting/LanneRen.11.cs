@@ -828,7 +828,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                     {
                         series.m_title.natzp = lmtgt(series.m_title.m_strTitleText, series.m_title.natjb);
                     }
-                    BatchTextDrawItem item = new BatchTextDrawItem(series.m_title, series.m_title, series.m_title.m_strTitleText, new PointFloat(pointInt.X, pointInt.Y), series.m_title.natjb, series.m_title.natja, gtart.dsjjm, gtart.dsjjm, series.m_title.m_dAngle, ref series.m_title.natzp, false);
+                    BatchTextDrawItem item = new BatchTextDrawItem(series.m_title, series.m_title, series.m_title.m_strTitleText, new PointFloat(pointInt.X, pointInt.Y), series.m_title.natjb, series.m_title.natja, ElvaRo.RenderingDefinitions.Alignment.Center, ElvaRo.RenderingDefinitions.Alignment.Center, series.m_title.m_dAngle, ref series.m_title.natzp, false);
                     // The shadow entries are added first and the title entry last, and that order
                     // is kept in the list.
                     titleTexts.AddRange(series.m_title.m_shadow.pchmz(item));

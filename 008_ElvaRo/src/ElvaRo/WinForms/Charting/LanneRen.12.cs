@@ -313,7 +313,7 @@ namespace ElvaRo.WinForms.Charting
 
 					var title_geom = new BatchTextDrawItem(series.m_title, series.m_title, series.m_title.m_strTitleText,
 						new ElvaRo.RenderingDefinitions.PointFloat(pi.X, pi.Y), series.m_title.natjb, series.m_title.natja,
-						gtart.dsjjm, gtart.dsjjm, series.m_title.m_dAngle, ref series.m_title.natzp, false);
+						ElvaRo.RenderingDefinitions.Alignment.Center, ElvaRo.RenderingDefinitions.Alignment.Center, series.m_title.m_dAngle, ref series.m_title.natzp, false);
 
 					// Shadow geometries are added before the title, so they come first in the
 					// list.

@@ -69,7 +69,7 @@ namespace ElvaRo.WinForms.Charting
             BatchTextDrawItem text = new BatchTextDrawItem(title, title,
                 title.m_strTitleText, textPosition,
                 title.natjb,
-                title.natja, gtart.dsjjm, gtart.dsjjm,
+                title.natja, ElvaRo.RenderingDefinitions.Alignment.Center, ElvaRo.RenderingDefinitions.Alignment.Center,
                 title.m_dAngle, ref title.natzp, false);
 
             if (title == lmtbs.natom.asmbq &&

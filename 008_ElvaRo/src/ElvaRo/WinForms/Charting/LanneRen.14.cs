@@ -209,7 +209,7 @@ namespace ElvaRo.WinForms.Charting
                 if (vrp.m_bShowMinValueLegendLabel)
                 {
                     textRects.Add(new gtayc(strLabel, rctTextLabel, false));
-                    textLabels.Add(new BatchTextDrawItem(csurf, null, strLabel, new PointFloat(fltX, fltY), flLegendTextLabelFont, clrLegendFrame, gtart.Far, gtart.Far, 0.0, ref textRects[textRects.Count - 1].vfljj, true));
+                    textLabels.Add(new BatchTextDrawItem(csurf, null, strLabel, new PointFloat(fltX, fltY), flLegendTextLabelFont, clrLegendFrame, ElvaRo.RenderingDefinitions.Alignment.Far, ElvaRo.RenderingDefinitions.Alignment.Far, 0.0, ref textRects[textRects.Count - 1].vfljj, true));
                 }
             }
 
@@ -312,7 +312,7 @@ namespace ElvaRo.WinForms.Charting
                     if (listSteps[a - 1].m_bShowLegendLabel)
                     {
                         textRects.Add(new gtayc(strLabel, rctTextLabel, false));
-                        textLabels.Add(new BatchTextDrawItem(csurf, null, strLabel, new PointFloat(fltX, fltY), flLegendTextLabelFont, clrLegendFrame, gtart.Far, gtart.Far, 0.0, ref textRects[textRects.Count - 1].vfljj, true));
+                        textLabels.Add(new BatchTextDrawItem(csurf, null, strLabel, new PointFloat(fltX, fltY), flLegendTextLabelFont, clrLegendFrame, ElvaRo.RenderingDefinitions.Alignment.Far, ElvaRo.RenderingDefinitions.Alignment.Far, 0.0, ref textRects[textRects.Count - 1].vfljj, true));
                     }
                 }
                 else if (a == iSteps - 1)
@@ -327,7 +327,7 @@ namespace ElvaRo.WinForms.Charting
                         if (!ibiri(new List<gtayc>() { new gtayc(strLabel, rctTextLabel, false) }, rctTextLabel1))
                         {
                             textRects.Add(new gtayc(strLabel, rctTextLabel, false));
-                            textLabels.Add(new BatchTextDrawItem(csurf, null, strLabel, new PointFloat(fltX, fltY), flLegendTextLabelFont, clrLegendFrame, gtart.Far, gtart.Far, 0.0, ref textRects[textRects.Count - 1].vfljj, true));
+                            textLabels.Add(new BatchTextDrawItem(csurf, null, strLabel, new PointFloat(fltX, fltY), flLegendTextLabelFont, clrLegendFrame, ElvaRo.RenderingDefinitions.Alignment.Far, ElvaRo.RenderingDefinitions.Alignment.Far, 0.0, ref textRects[textRects.Count - 1].vfljj, true));
                         }
                     }
                 }
@@ -393,7 +393,7 @@ namespace ElvaRo.WinForms.Charting
                 textRects.Add(new gtayc(strLabel, RectangleRD.Empty, false));
                 int ix = (int)(x + fltLocX - rctTextLabel.Width / 2f);
                 int iy = (int)(y + labelOffsetY + ptiInnerSurfaceOffset.Y + fltToneDepth + iBoxHeightIncrease);
-                textLabels.Add(new BatchTextDrawItem(csurf, null, strLabel, new PointFloat(ix, iy), flLegendTextLabelFont, clrLegendFrame, gtart.Far, gtart.Far, 0.0, ref textRects[textRects.Count - 1].vfljj, true));
+                textLabels.Add(new BatchTextDrawItem(csurf, null, strLabel, new PointFloat(ix, iy), flLegendTextLabelFont, clrLegendFrame, ElvaRo.RenderingDefinitions.Alignment.Far, ElvaRo.RenderingDefinitions.Alignment.Far, 0.0, ref textRects[textRects.Count - 1].vfljj, true));
 
                 RectangleRD rc2 = rctTextLabel;
                 rc2.X += ix;
@@ -445,22 +445,22 @@ namespace ElvaRo.WinForms.Charting
                     RectangleRD rectClipping = m_rd.xwzea();
                     // The horizontal edges extend half a border width past the vertical ones, so
                     // the corners are filled where the thick strokes meet.
-                    global::DrawData tri = m_rd.MakeLineDrawData(new[] { new PointFloat(xborder1 - fltToneWidth / 2.0f, yborder1), new PointFloat(xborder2 + fltToneWidth / 2.0f, yborder1), new PointFloat(xborder2, yborder1), new PointFloat(xborder2, yborder2), new PointFloat(xborder1 - fltToneWidth / 2.0f, yborder2), new PointFloat(xborder2 + fltToneWidth / 2.0f, yborder2), new PointFloat(xborder1, yborder2), new PointFloat(xborder1, yborder1) }, true, fltToneWidth, global::LinePattern.Solid, 1, global::LineAntialias.bvras, csurf.natnu.ToArgb(), global::gtasd.nkutr, true, false, true);
+                    global::ElvaRo.RenderingEngine.DrawData tri = m_rd.MakeLineDrawData(new[] { new PointFloat(xborder1 - fltToneWidth / 2.0f, yborder1), new PointFloat(xborder2 + fltToneWidth / 2.0f, yborder1), new PointFloat(xborder2, yborder1), new PointFloat(xborder2, yborder2), new PointFloat(xborder1 - fltToneWidth / 2.0f, yborder2), new PointFloat(xborder2 + fltToneWidth / 2.0f, yborder2), new PointFloat(xborder1, yborder2), new PointFloat(xborder1, yborder1) }, true, fltToneWidth, global::LinePattern.Solid, 1, global::LineAntialias.bvras, csurf.natnu.ToArgb(), global::gtasd.nkutr, true, false, true);
                     m_rd.SetClipRect(rc);
                     m_rd.DrawWithDrawData(tri);
                     // The border mesh is released right after drawing, and the saved clip is
                     // restored before returning.
-                    global::DrawData.Dispose(tri);
+                    global::ElvaRo.RenderingEngine.DrawData.Dispose(tri);
                     m_rd.SetClipRect(rectClipping);
                     return;
                 }
                 else
                 {
                     RectangleRD rectClipping = lmtlq.dyckz();
-                    global::DrawDataGdi tri = lmtlq.dycko(new[] { new PointFloat(xborder1 - fltToneWidth / 2.0f, yborder1), new PointFloat(xborder2 + fltToneWidth / 2.0f, yborder1), new PointFloat(xborder2, yborder1), new PointFloat(xborder2, yborder2), new PointFloat(xborder1 - fltToneWidth / 2.0f, yborder2), new PointFloat(xborder2 + fltToneWidth / 2.0f, yborder2), new PointFloat(xborder1, yborder2), new PointFloat(xborder1, yborder1) }, true, fltToneWidth, global::LinePattern.Solid, 1, global::LineAntialias.bvras, csurf.natnu.ToArgb(), global::gtasd.nkutr, true, false);
+                    global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi tri = lmtlq.dycko(new[] { new PointFloat(xborder1 - fltToneWidth / 2.0f, yborder1), new PointFloat(xborder2 + fltToneWidth / 2.0f, yborder1), new PointFloat(xborder2, yborder1), new PointFloat(xborder2, yborder2), new PointFloat(xborder1 - fltToneWidth / 2.0f, yborder2), new PointFloat(xborder2 + fltToneWidth / 2.0f, yborder2), new PointFloat(xborder1, yborder2), new PointFloat(xborder1, yborder1) }, true, fltToneWidth, global::LinePattern.Solid, 1, global::LineAntialias.bvras, csurf.natnu.ToArgb(), global::gtasd.nkutr, true, false);
                     lmtlq.dycla(rc);
                     lmtlq.dyckj(tri, true);
-                    global::DrawData.Dispose(tri);
+                    global::ElvaRo.RenderingEngine.DrawData.Dispose(tri);
                     lmtlq.dycla(rectClipping);
                     return;
                 }
@@ -654,7 +654,7 @@ namespace ElvaRo.WinForms.Charting
                 {
                     ibiyv(ref text, gflTextFont, lmtgu, ref rc, ix);
                 }
-                textLabels.Add(new BatchTextDrawItem(legendBox, null, text, new PointFloat(ix, iy), gflTextFont, clrText, gtart.Far, gtart.dsjjm, 0.0, ref rc, true));
+                textLabels.Add(new BatchTextDrawItem(legendBox, null, text, new PointFloat(ix, iy), gflTextFont, clrText, ElvaRo.RenderingDefinitions.Alignment.Far, ElvaRo.RenderingDefinitions.Alignment.Center, 0.0, ref rc, true));
             }
         }
 
@@ -777,7 +777,7 @@ namespace ElvaRo.WinForms.Charting
                 {
                     string strText = lines[lines.Length - e - 1];
                     textRects.Add(new gtayc(strText, RectangleRD.Empty, false));
-                    textLabels.Add(new BatchTextDrawItem(csurf, null, strText, new PointFloat(x + ix, y + iy), inkTextFont, legendBox.natml, gtart.Far, gtart.Far, 0.0, ref textRects[textRects.Count - 1].vfljj, true));
+                    textLabels.Add(new BatchTextDrawItem(csurf, null, strText, new PointFloat(x + ix, y + iy), inkTextFont, legendBox.natml, ElvaRo.RenderingDefinitions.Alignment.Far, ElvaRo.RenderingDefinitions.Alignment.Far, 0.0, ref textRects[textRects.Count - 1].vfljj, true));
                     iy -= textLineHeight + 2;
                 }
             }

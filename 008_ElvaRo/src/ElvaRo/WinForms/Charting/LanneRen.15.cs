@@ -73,7 +73,7 @@ namespace ElvaRo.WinForms.Charting
                         markerList.Add(new BatchTextDrawItem(
                             surfaceScales, null, text,
                             new ElvaRo.RenderingDefinitions.PointFloat(left, top),
-                            titleFont, fontColor, gtart.Far, gtart.Far, 0,
+                            titleFont, fontColor, ElvaRo.RenderingDefinitions.Alignment.Far, ElvaRo.RenderingDefinitions.Alignment.Far, 0,
                             ref nameTextItemList[i].vfljj, true));
 
                         // Each accepted line moves the next one down by its height plus a 2 pixel
@@ -105,7 +105,7 @@ namespace ElvaRo.WinForms.Charting
                     markerList.Add(new BatchTextDrawItem(
                         surfaceScales, null, text,
                         new ElvaRo.RenderingDefinitions.PointFloat(left + addToLeft, top),
-                        titleFont, fontColor, gtart.Far, gtart.dsjjl, 90,
+                        titleFont, fontColor, ElvaRo.RenderingDefinitions.Alignment.Far, ElvaRo.RenderingDefinitions.Alignment.Near, 90,
                         ref nameTextItemList[i].vfljj, true));
                     ElvaRo.RenderingDefinitions.RectangleRD titleStringSize = this.lmtgu.Invoke(text, titleFont);
 

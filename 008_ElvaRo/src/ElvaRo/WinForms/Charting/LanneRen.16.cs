@@ -1006,7 +1006,7 @@ namespace ElvaRo.WinForms.Charting {
 					//Radial Lines.
 					if(null != axisPolar.natma)
 					{
-						foreach(global::DrawData lineRD in axisPolar.natma)
+						foreach(global::ElvaRo.RenderingEngine.DrawData lineRD in axisPolar.natma)
 						{
 							this.m_rd.DrawWithDrawData(lineRD);
 						}
@@ -1015,7 +1015,7 @@ namespace ElvaRo.WinForms.Charting {
 					//Axis tick marks.
 					if(null != axisPolar.natlz)
 					{
-						foreach(global::DrawData lineRD in axisPolar.natlz)
+						foreach(global::ElvaRo.RenderingEngine.DrawData lineRD in axisPolar.natlz)
 						{
 							this.m_rd.DrawWithDrawData(lineRD);
 						}

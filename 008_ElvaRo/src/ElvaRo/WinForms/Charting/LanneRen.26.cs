@@ -58,7 +58,7 @@ namespace ElvaRo.WinForms.Charting
                 {
                     m_title.natzp = this.lmtgt.Invoke(this.m_title.m_strTitleText, font);
                 }
-                BatchTextDrawItem titleText = new BatchTextDrawItem(m_title, (IChartNodeInt)this.m_title, this.m_title.m_strTitleText, lmtdw.xqvox, font, m_title.natja, (gtart) lmtdw.xqvow, (gtart) lmtdw.xqvov, m_title.m_dAngle, ref m_title.natzp, false);
+                BatchTextDrawItem titleText = new BatchTextDrawItem(m_title, (IChartNodeInt)this.m_title, this.m_title.m_strTitleText, lmtdw.xqvox, font, m_title.natja, (ElvaRo.RenderingDefinitions.Alignment) lmtdw.xqvow, (ElvaRo.RenderingDefinitions.Alignment) lmtdw.xqvov, m_title.m_dAngle, ref m_title.natzp, false);
                 PointFloat pointFloat = ibimb( titleText, lmtgt );
                 // Centres the title box on the placed point. For example, a point of (200, 30) and
                 // a size of 80 x 20 give the box (160, 20, 80, 20).

@@ -461,7 +461,7 @@ namespace ElvaRo.WinForms.Charting
         /// tick points and values are both non-empty. The label is dropped if it overlaps any
         /// existing label.
         /// </summary>
-        void AddEndPointLabel(string format, ElvaRo.RenderingDefinitions.PointFloat location, SharedFont textPosition, ElvaRo.RenderingDefinitions.ColorRD color, ElvaRo.RenderingDefinitions.RectangleRD bounds, int stepCount, ElvaRo.RenderingDefinitions.PointFloat[] linePoints, ElvaRo.RenderingDefinitions.PointFloat[] tickPoints, double[] values, List<BatchTextDrawItem> labels, ElvaRo.WinForms.Charting.Axes.AxisBase axis, ElvaRo.WinForms.Charting.Titles.AxisTitle title, gtart backColor, gtart borderColor)
+        void AddEndPointLabel(string format, ElvaRo.RenderingDefinitions.PointFloat location, SharedFont textPosition, ElvaRo.RenderingDefinitions.ColorRD color, ElvaRo.RenderingDefinitions.RectangleRD bounds, int stepCount, ElvaRo.RenderingDefinitions.PointFloat[] linePoints, ElvaRo.RenderingDefinitions.PointFloat[] tickPoints, double[] values, List<BatchTextDrawItem> labels, ElvaRo.WinForms.Charting.Axes.AxisBase axis, ElvaRo.WinForms.Charting.Titles.AxisTitle title, ElvaRo.RenderingDefinitions.Alignment backColor, ElvaRo.RenderingDefinitions.Alignment borderColor)
         {
             if (labels != null &&
                 labels.Count < 3 &&

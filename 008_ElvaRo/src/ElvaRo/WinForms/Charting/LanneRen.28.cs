@@ -319,7 +319,7 @@ namespace ElvaRo.WinForms.Charting
 				axisY.faoyy(pointFloat.Y, out double dValue2);
 				title.natkn = new PointDouble2D(dValue, dValue2);
 			}
-			BatchTextDrawItem textItem = new BatchTextDrawItem(title, title, title.m_strTitleText, pointFloat, title.natjb, title.natja, (gtart)horizAlign, (gtart)align, title.m_dAngle, ref title.natzp, false);
+			BatchTextDrawItem textItem = new BatchTextDrawItem(title, title, title.m_strTitleText, pointFloat, title.natjb, title.natja, (ElvaRo.RenderingDefinitions.Alignment)horizAlign, (ElvaRo.RenderingDefinitions.Alignment)align, title.m_dAngle, ref title.natzp, false);
 			if ((object)title == this.m_viewXY.natom.asmbq && title.m_mouseHighlight != TitleMouseHighlightMode.None)
 			{
 				textItem.m_color = this.ibivs(title);
@@ -400,7 +400,7 @@ namespace ElvaRo.WinForms.Charting
 				axisY.faoyy(pointFloat.Y, out double dValue2);
 				title.natkn = new PointDouble2D(dValue, dValue2);
 			}
-			BatchTextDrawItem textItem = new BatchTextDrawItem(axis, title, title.m_strTitleText, pointFloat, title.natjb, title.natja, (gtart)alignment, (gtart)align, title.m_dAngle, ref title.natzp, false);
+			BatchTextDrawItem textItem = new BatchTextDrawItem(axis, title, title.m_strTitleText, pointFloat, title.natjb, title.natja, (ElvaRo.RenderingDefinitions.Alignment)alignment, (ElvaRo.RenderingDefinitions.Alignment)align, title.m_dAngle, ref title.natzp, false);
 			// Data-positioned titles are also collected in positionedItems. The others carry their
 			// measured size in osovb.
 			if (useDataPosition)

@@ -180,12 +180,12 @@ namespace ElvaRo.WinForms.Charting {
 								// Without clip areas, naukf is cleared. With clip areas, the mesh
 								// built for them is drawn and released in this same step.
 								if (intensityGridSeries.m_aClipAreas != null && intensityGridSeries.m_aClipAreas.Count > 0) {
-									global::DrawData oMesh = ibitv(intensityGridSeries, dMin, dMax, fTop, fBottom);
+									global::ElvaRo.RenderingEngine.DrawData oMesh = ibitv(intensityGridSeries, dMin, dMax, fTop, fBottom);
 									if (!bDrawedClipEnd) {
 										this.m_rd.xwzcs(lmtke);
 									}
 									this.m_rd.xwzat(oMesh);
-									global::DrawData.Dispose(oMesh);
+									global::ElvaRo.RenderingEngine.DrawData.Dispose(oMesh);
 								}
 								else {
 									intensityGridSeries.naukf = null;
@@ -509,7 +509,7 @@ namespace ElvaRo.WinForms.Charting {
 									iIndx = intensityGridSeries.paqbx();
 									if (0 < intensityGridSeries.naugf.Count) {
 										m_rd.EnableAntiAlias(intensityGridSeries.m_contourLineStyle.m_enumAntiAliasing == LineAntialias.Normal);
-										global::DrawData oClippingRegion = null;
+										global::ElvaRo.RenderingEngine.DrawData oClippingRegion = null;
 										int iCount = 0;
 										// With visible labels and no stencil masks, the full-area
 										// mesh is drawn first, so the label rectangles drawn after
@@ -530,9 +530,9 @@ namespace ElvaRo.WinForms.Charting {
 											ElvaRo.RenderingDefinitions.RectangleRD oRect = intensityGridSeries.naugz[i1].osovb;
 											oClippingRegion = m_rd.xwzgy(oRect, intensityGridSeries.naugz[i1].m_dAngle, ElvaRo.RenderingDefinitions.ColorRD.White);
 											m_rd.xwzat(oClippingRegion);
-											global::DrawData.cfdum(ref oClippingRegion);
+											global::ElvaRo.RenderingEngine.DrawData.cfdum(ref oClippingRegion);
 										}
-										foreach (global::DrawData cList in intensityGridSeries.naugf[iIndx].paodn) {
+										foreach (global::ElvaRo.RenderingEngine.DrawData cList in intensityGridSeries.naugf[iIndx].paodn) {
 											this.m_rd.DrawWithDrawData(cList);
 										}
 										m_rd.xwzck();
@@ -566,7 +566,7 @@ namespace ElvaRo.WinForms.Charting {
 								else
 									if (intensityGridSeries.naugg != null) {
 									m_rd.EnableAntiAlias(intensityGridSeries.m_contourLineStyle.m_enumAntiAliasing == LineAntialias.Normal);
-									global::DrawData oClippingRegion = null;
+									global::ElvaRo.RenderingEngine.DrawData oClippingRegion = null;
 									int iCount = 0;
 									if (intensityGridSeries.m_contourLabelsOptions.m_bVisible && intensityGridSeries.nauha != null) {
 										iCount = intensityGridSeries.nauha.Count;
@@ -589,10 +589,10 @@ namespace ElvaRo.WinForms.Charting {
 										oRect.Height = oRect.Height / 2f;
 										oClippingRegion = m_rd.xwzgy(oRect, intensityGridSeries.nauha[i2].m_dAngle, ElvaRo.RenderingDefinitions.ColorRD.White);
 										m_rd.xwzat(oClippingRegion);
-										global::DrawData.Dispose(oClippingRegion);
+										global::ElvaRo.RenderingEngine.DrawData.Dispose(oClippingRegion);
 									}
-									global::DrawData.cfdum(ref oClippingRegion);
-									foreach (global::DrawData cList in intensityGridSeries.naugg) {
+									global::ElvaRo.RenderingEngine.DrawData.cfdum(ref oClippingRegion);
+									foreach (global::ElvaRo.RenderingEngine.DrawData cList in intensityGridSeries.naugg) {
 										this.m_rd.DrawWithDrawData(cList);
 									}
 									m_rd.xwzck();
@@ -658,7 +658,7 @@ namespace ElvaRo.WinForms.Charting {
 					int iPolygonCount = listAdditiveStencilData[iArea].naurp.Count;
 					bool bIgnoreHoles = listAdditiveStencilData[iArea].m_bIgnoreHoles;
 					for (int iPolygon = 0; iPolygon < iPolygonCount; iPolygon++) {
-						global::DrawData[] oMesh = listAdditiveStencilData[iArea].naurp[iPolygon];
+						global::ElvaRo.RenderingEngine.DrawData[] oMesh = listAdditiveStencilData[iArea].naurp[iPolygon];
 						if (oMesh != null && oMesh.Length != 0) {
 							bHasClipped = true;
 							bool[] oAdd = listAdditiveStencilData[iArea].naurq[iPolygon];
@@ -697,7 +697,7 @@ namespace ElvaRo.WinForms.Charting {
 					int iPolygonCount = listSubtractiveStencilData[iArea].naurp.Count;
 					bool bIgnoreHoles = listSubtractiveStencilData[iArea].m_bIgnoreHoles;
 					for (int iPolygon = 0; iPolygon < iPolygonCount; iPolygon++) {
-						global::DrawData[] oMesh = listSubtractiveStencilData[iArea].naurp[iPolygon];
+						global::ElvaRo.RenderingEngine.DrawData[] oMesh = listSubtractiveStencilData[iArea].naurp[iPolygon];
 						if (oMesh != null && oMesh.Length != 0) {
 							bool[] oAdd = listSubtractiveStencilData[iArea].naurq[iPolygon];
 							int iLen = oMesh.Length;

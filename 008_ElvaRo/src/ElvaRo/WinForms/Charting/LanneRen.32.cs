@@ -792,7 +792,7 @@ namespace ElvaRo.WinForms.Charting
 								RectangleRD ModifiedMeasuredRectangle = serie.m_aValues[ivalues_iter].uuoqx;
 								BatchTextDrawItem TextPrimitive = new BatchTextDrawItem(serie, null,
 									serie.m_aValues[ivalues_iter].Text, new PointFloat(X_ToDraw, Y_ToDraw), MeasureFont, serie.m_labelStyle.natja,
-									(gtart)horizontal_alignment, (gtart)vertical_alignment,
+									(ElvaRo.RenderingDefinitions.Alignment)horizontal_alignment, (ElvaRo.RenderingDefinitions.Alignment)vertical_alignment,
 									serie.m_labelStyle.m_dAngle, ref ModifiedMeasuredRectangle, false);
 								// The label is centred on the flipped point. It is drawn only if
 								// it overlaps the plot horizontally and the range 0 to lmtcs
@@ -809,8 +809,8 @@ namespace ElvaRo.WinForms.Charting
 								{
 									TextPrimitive.m_pnLocation.X = DrawRect.X + DrawRect.Width / 2;
 									TextPrimitive.m_pnLocation.Y = DrawRect.Y + DrawRect.Height / 2;
-									TextPrimitive.m_enumHorizontalAlign = gtart.dsjjm;
-									TextPrimitive.m_enumVerticalAlign = gtart.dsjjm;
+									TextPrimitive.m_enumHorizontalAlign = ElvaRo.RenderingDefinitions.Alignment.Center;
+									TextPrimitive.m_enumVerticalAlign = ElvaRo.RenderingDefinitions.Alignment.Center;
 
 									// These four lists and GradientTextPrimitivesList are appended
 									// under the same condition. Index k in each must describe the

@@ -799,8 +799,8 @@ namespace ElvaRo.WinForms.Charting
 					new ElvaRo.RenderingDefinitions.PointFloat(labelX, labelY),
 					marker.m_label.natjb,
 					marker.m_label.natja,
-					(gtart)horizAlign,
-					(gtart)vertAlign,
+					(ElvaRo.RenderingDefinitions.Alignment)horizAlign,
+					(ElvaRo.RenderingDefinitions.Alignment)vertAlign,
 					marker.m_label.m_dAngle,
 					ref marker.m_label.natzp, false);
 				// osovb is measured with the label's own font. natzp is re-measured at 90% size

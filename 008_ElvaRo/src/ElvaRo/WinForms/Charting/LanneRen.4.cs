@@ -198,7 +198,7 @@ namespace ElvaRo.WinForms.Charting
 
                 var focus = new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f);
 
-                global::DrawDataGdi dshadow = null;
+                global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi dshadow = null;
 
                 var dir = bf.m_dGradientDirection % 360;
 
@@ -769,7 +769,7 @@ namespace ElvaRo.WinForms.Charting
                         {
                             if (reinitResources)
                             {
-                                global::DrawData.cfdum(ref evtMark.natpf);
+                                global::ElvaRo.RenderingEngine.DrawData.cfdum(ref evtMark.natpf);
                             }
                             else
                             {
@@ -808,24 +808,24 @@ namespace ElvaRo.WinForms.Charting
                 }
                 if (m_cachedBrush1 != null)
                 {
-                    global::DrawData.cfdum(ref m_cachedBrush1);
+                    global::ElvaRo.RenderingEngine.DrawData.cfdum(ref m_cachedBrush1);
                 }
                 if (m_cachedBrush2 != null)
                 {
-                    global::DrawData.cfdum(ref m_cachedBrush2);
+                    global::ElvaRo.RenderingEngine.DrawData.cfdum(ref m_cachedBrush2);
                 }
             }
 
             // Background fill and resource are freed even when no rendering engine exists.
             if (m_fillBackground != null)
             {
-                global::DrawData.cfdum(ref m_fillBackground.natjf);
-                global::DrawData.cfdum(ref m_fillBackground.natjh);
+                global::ElvaRo.RenderingEngine.DrawData.cfdum(ref m_fillBackground.natjf);
+                global::ElvaRo.RenderingEngine.DrawData.cfdum(ref m_fillBackground.natjh);
             }
 
             if (m_backgroundResource != null)
             {
-                global::DrawData.cfdum(ref m_backgroundResource);
+                global::ElvaRo.RenderingEngine.DrawData.cfdum(ref m_backgroundResource);
             }
 
         }

@@ -566,7 +566,7 @@ namespace ElvaRo.WinForms.Charting
                         // It is put back after the label is queued or drawn.
                         RectangleRD savedBoundingRect = series.m_labelStyle.natzp;
                         series.m_labelStyle.natzp = lmtgt(series.m_aValues[labelIndex].Text, labelFont);
-                        BatchTextDrawItem textItem = new BatchTextDrawItem(series, null, series.m_aValues[labelIndex].Text, new PointFloat(labelX, labelY), labelFont, series.m_labelStyle.natja, (gtart)horizontalAlign, (gtart)verticalAlign, series.m_labelStyle.m_dAngle, ref series.m_labelStyle.natzp, false);
+                        BatchTextDrawItem textItem = new BatchTextDrawItem(series, null, series.m_aValues[labelIndex].Text, new PointFloat(labelX, labelY), labelFont, series.m_labelStyle.natja, (ElvaRo.RenderingDefinitions.Alignment)horizontalAlign, (ElvaRo.RenderingDefinitions.Alignment)verticalAlign, series.m_labelStyle.m_dAngle, ref series.m_labelStyle.natzp, false);
                         textItem.osovb = lmtgt(series.m_aValues[labelIndex].Text, labelFont);
                         PointFloat labelCenter = ibimb(textItem, lmtgt);
                         // The bounds are natzp's size centred on the point that ibimb returns.

@@ -261,7 +261,7 @@ namespace ElvaRo.WinForms.Charting
                 _intSeries.natkq.navdt = false; //add! highlight of point won't be removed otherwise
             }
 
-            global::DrawData.cfdum(ref lmtke);
+            global::ElvaRo.RenderingEngine.DrawData.cfdum(ref lmtke);
 
             ibiwu(axisX, dX, dY, iIntensityPoint, dIntensity, iIValueIndex, bDrawIntensityMarker, true);
 

@@ -50,7 +50,7 @@ namespace ElvaRo.WinForms.Charting
 			}
 
 			m_rd.xwzdf(lmtey, textPosition, lmtez,
-				lmtfa, gtart.dsjjm, gtart.Far);
+				lmtfa, ElvaRo.RenderingDefinitions.Alignment.Center, ElvaRo.RenderingDefinitions.Alignment.Far);
 		}
 
 		/// <summary>
@@ -151,7 +151,7 @@ namespace ElvaRo.WinForms.Charting
 
 			var textColor = ColorRD.FromArgb(220, ColorRD.LightGreen);
 
-			m_rd.xwzdf(text, textPosition, lmtex, textColor, gtart.Far, gtart.Far);
+			m_rd.xwzdf(text, textPosition, lmtex, textColor, ElvaRo.RenderingDefinitions.Alignment.Far, ElvaRo.RenderingDefinitions.Alignment.Far);
 
 		}
 

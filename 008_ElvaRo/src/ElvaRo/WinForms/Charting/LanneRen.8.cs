@@ -96,19 +96,19 @@ namespace ElvaRo.WinForms.Charting
             {
                 position = new RenderingDefinitions.PointFloat(label.m_pnLocation.X, label.m_pnLocation.Y);
 
-                if (label.m_enumHorizontalAlign == gtart.dsjjl)
+                if (label.m_enumHorizontalAlign == ElvaRo.RenderingDefinitions.Alignment.Near)
                 {
                     position.X -= label.osovb.Width / 2;
                 }
-                else if (label.m_enumHorizontalAlign == gtart.Far)
+                else if (label.m_enumHorizontalAlign == ElvaRo.RenderingDefinitions.Alignment.Far)
                 {
                     position.X += label.osovb.Width / 2;
                 }
-                if (label.m_enumVerticalAlign == gtart.dsjjl)
+                if (label.m_enumVerticalAlign == ElvaRo.RenderingDefinitions.Alignment.Near)
                 {
                     position.Y -= label.osovb.Height / 2;
                 }
-                else if (label.m_enumVerticalAlign == gtart.Far)
+                else if (label.m_enumVerticalAlign == ElvaRo.RenderingDefinitions.Alignment.Far)
                 {
                     position.Y += label.osovb.Height / 2;
                 }
@@ -163,20 +163,20 @@ namespace ElvaRo.WinForms.Charting
 
             float offsetX, offsetY;
             offsetX = offsetY = 0;
-            if (label.m_enumHorizontalAlign == gtart.dsjjl)
+            if (label.m_enumHorizontalAlign == ElvaRo.RenderingDefinitions.Alignment.Near)
             {
                 offsetX = -maxX;
             }
-            else if (label.m_enumHorizontalAlign == gtart.Far)
+            else if (label.m_enumHorizontalAlign == ElvaRo.RenderingDefinitions.Alignment.Far)
             {
                 offsetX = -minX;
             }
 
-            if (label.m_enumVerticalAlign == gtart.dsjjl)
+            if (label.m_enumVerticalAlign == ElvaRo.RenderingDefinitions.Alignment.Near)
             {
                 offsetY = -maxY;
             }
-            else if (label.m_enumVerticalAlign == gtart.Far)
+            else if (label.m_enumVerticalAlign == ElvaRo.RenderingDefinitions.Alignment.Far)
             {
                 offsetY = -minY;
             }

@@ -166,7 +166,7 @@ namespace ElvaRo.WinForms.Charting
 
                                 if ( !isSeriesInVisibleRange )
                                 {
-                                    global::DrawData dataGraphic = null;
+                                    global::ElvaRo.RenderingEngine.DrawData dataGraphic = null;
 
                                     // Pass 0 uses the first base-data entry whose axis-type test
                                     // passes, or the first entry when matching is off.
@@ -197,7 +197,7 @@ namespace ElvaRo.WinForms.Charting
                                             m_rd.RenderStencilStamp( lmtke );
                                             var sClips = HandleClip(lineCollection, xMin, xMax, fTop, fHeight);
                                             m_rd.RenderStencilStrips( sClips );
-                                            global::DrawData.Dispose( sClips );
+                                            global::ElvaRo.RenderingEngine.DrawData.Dispose( sClips );
                                         }
                                         else
                                         {
@@ -509,7 +509,7 @@ namespace ElvaRo.WinForms.Charting
                     // lmtkb need not equal a category index.
                     if ( 0 < listOfCities[ i ].Count )
                     {
-                        global::DrawData cityStamp = null;
+                        global::ElvaRo.RenderingEngine.DrawData cityStamp = null;
 
                         m_rd.GenerateMarkerStamp
                             (
@@ -758,7 +758,7 @@ namespace ElvaRo.WinForms.Charting
                 // m_aRenderedStamps stays null, which forces a rebuild on the next call.
                 if (hasRenderedStampSourceDataUpdate && 0 < realDataStampsRacksStripMarkerPointsList.Count)
                 {
-                    line.m_aRenderedStamps = new global::DrawData[realDataStampsRacksStripMarkerPointsList.Count];
+                    line.m_aRenderedStamps = new global::ElvaRo.RenderingEngine.DrawData[realDataStampsRacksStripMarkerPointsList.Count];
 
                     LineStyle lineFormatting = null;
                     float lineOriginalWidth;

@@ -413,7 +413,7 @@ namespace ElvaRo.WinForms.Charting
 										}
 										if (drawLabel)
 										{
-											labels.Add(new BatchTextDrawItem(state.pwndr.m_majorTickStyle, state.pwndr.m_title, state.pwndy, labelState.txyvy, labelState.txyvz, labelState.txywa, gtart.dsjjm, (gtart)state.pwndr.m_enumLabelsPos, state.pwndr.m_dLabelsAngle, ref labelState.txywb, false));
+											labels.Add(new BatchTextDrawItem(state.pwndr.m_majorTickStyle, state.pwndr.m_title, state.pwndy, labelState.txyvy, labelState.txyvz, labelState.txywa, ElvaRo.RenderingDefinitions.Alignment.Center, (ElvaRo.RenderingDefinitions.Alignment)state.pwndr.m_enumLabelsPos, state.pwndr.m_dLabelsAngle, ref labelState.txywb, false));
 											lastLabelRect = labelRect;
 										}
 									}
@@ -469,7 +469,7 @@ namespace ElvaRo.WinForms.Charting
 				if (state.pwndx && logarithmic && minorTickPoints != null && minorTickPoints.Length != 0 && labels.Count <= state.pwndr.m_iEndPointMajorTickThreshold && state.pwndr.m_bEndPointLabelsVisible)
 				{
 					labelState.txyvy.Y = state.pwneb;
-					ibiwk(state.pwndz, labelState.txyvy, labelState.txyvz, labelState.txywa, labelState.txywb, 2, majorTickPoints, minorTickPoints, minorTickValues, labels, state.pwndr, state.pwndr.m_title, gtart.dsjjm, (gtart)state.pwndr.m_enumLabelsPos);
+					ibiwk(state.pwndz, labelState.txyvy, labelState.txyvz, labelState.txywa, labelState.txywb, 2, majorTickPoints, minorTickPoints, minorTickValues, labels, state.pwndr, state.pwndr.m_title, ElvaRo.RenderingDefinitions.Alignment.Center, (ElvaRo.RenderingDefinitions.Alignment)state.pwndr.m_enumLabelsPos);
 				}
 				var majorPointCount = majorTickPoints.Length;
 				if (axisLayout != null && axisIndex == axisLayout.m_iXGridAxisIndex && drawGrid)

@@ -628,8 +628,8 @@ namespace ElvaRo.WinForms.Charting
 					new ElvaRo.RenderingDefinitions.PointFloat(labelX, labelY),
 					marker.m_label.natjb,
 					marker.m_label.natja,
-					(global::gtart)horizAlignment,
-					(global::gtart)vertAlignment,
+					(ElvaRo.RenderingDefinitions.Alignment)horizAlignment,
+					(ElvaRo.RenderingDefinitions.Alignment)vertAlignment,
 					marker.m_label.m_dAngle,
 					ref marker.m_label.natzp, false
 					);

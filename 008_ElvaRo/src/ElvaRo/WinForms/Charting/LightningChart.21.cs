@@ -255,7 +255,7 @@ namespace ElvaRo.WinForms.Charting
                 // natzp temporarily holds the measured size of the title text. Its previous value
                 // is put back once the title is drawn.
                 m_title.natzp = lmtgt.Invoke(m_title.m_strTitleText, m_title.natjb);
-                BatchTextDrawItem titleText = new BatchTextDrawItem(m_title, m_title, m_title.m_strTitleText, lmtdw.xqvox, m_title.natjb, m_title.natja, (gtart)lmtdw.xqvow, (gtart)lmtdw.xqvov, m_title.m_dAngle, ref m_title.natzp, false);
+                BatchTextDrawItem titleText = new BatchTextDrawItem(m_title, m_title, m_title.m_strTitleText, lmtdw.xqvox, m_title.natjb, m_title.natja, (ElvaRo.RenderingDefinitions.Alignment)lmtdw.xqvow, (ElvaRo.RenderingDefinitions.Alignment)lmtdw.xqvov, m_title.m_dAngle, ref m_title.natzp, false);
                 titleText.osovb = m_title.natzp;
                 ElvaRo.RenderingDefinitions.PointFloat titleCenter = ibimb(titleText, lmtgt);
                 // The title rectangle is the measured size centred on the computed title centre.

@@ -339,7 +339,7 @@ namespace ElvaRo.WinForms.Charting
 							}
 						}
 						SharedFont font = axis.m_miniScale.m_labelY.natjb;
-						BatchTextDrawItem item = new BatchTextDrawItem(axis.m_miniScale.m_labelY, null, text, new ElvaRo.RenderingDefinitions.PointFloat((float)labelX, labelY), font, axis.m_miniScale.m_labelY.natja, (gtart)horizontalAlignment, (gtart)verticalAlignment, axis.m_miniScale.m_labelY.m_dAngle, ref axis.m_miniScale.m_labelY.natzp, false);
+						BatchTextDrawItem item = new BatchTextDrawItem(axis.m_miniScale.m_labelY, null, text, new ElvaRo.RenderingDefinitions.PointFloat((float)labelX, labelY), font, axis.m_miniScale.m_labelY.natja, (ElvaRo.RenderingDefinitions.Alignment)horizontalAlignment, (ElvaRo.RenderingDefinitions.Alignment)verticalAlignment, axis.m_miniScale.m_labelY.m_dAngle, ref axis.m_miniScale.m_labelY.natzp, false);
 						textItems.AddRange((IEnumerable<BatchTextDrawItem>)axis.m_miniScale.m_labelY.m_shadow.pchmz(item));
 						textItems.Add(item);
 						// The label size is measured again after the text item is built, and the
@@ -423,7 +423,7 @@ namespace ElvaRo.WinForms.Charting
 							}
 						}
 						SharedFont font = axis.m_miniScale.m_labelX.natjb;
-						BatchTextDrawItem item = new BatchTextDrawItem(axis.m_miniScale.m_labelX, null, text, new ElvaRo.RenderingDefinitions.PointFloat((float)labelX, labelY), font, axis.m_miniScale.m_labelX.natja, (gtart)horizontalAlignment, (gtart)verticalAlignment, axis.m_miniScale.m_labelX.m_dAngle, ref axis.m_miniScale.m_labelX.natzp, false);
+						BatchTextDrawItem item = new BatchTextDrawItem(axis.m_miniScale.m_labelX, null, text, new ElvaRo.RenderingDefinitions.PointFloat((float)labelX, labelY), font, axis.m_miniScale.m_labelX.natja, (ElvaRo.RenderingDefinitions.Alignment)horizontalAlignment, (ElvaRo.RenderingDefinitions.Alignment)verticalAlignment, axis.m_miniScale.m_labelX.m_dAngle, ref axis.m_miniScale.m_labelX.natzp, false);
 						textItems.AddRange((IEnumerable<BatchTextDrawItem>)axis.m_miniScale.m_labelX.m_shadow.pchmz(item));
 						textItems.Add(item);
 						axis.m_miniScale.m_labelX.natzp = this.lmtlq.dyclq(text, axis.m_miniScale.m_labelX.natjb);

@@ -337,17 +337,17 @@ namespace ElvaRo.WinForms.Charting
                     {
                         // Uses dsjjl unless the axis has a major tick style, in which case that
                         // style's alignment applies.
-                        gtart alignment = gtart.dsjjl;
+                        ElvaRo.RenderingDefinitions.Alignment alignment = ElvaRo.RenderingDefinitions.Alignment.Near;
                         if (this.fgvra.m_majorTickStyle != null)
                         {
-                            alignment = (gtart) this.fgvra.m_majorTickStyle.m_enumAlignment;
+                            alignment = (ElvaRo.RenderingDefinitions.Alignment) this.fgvra.m_majorTickStyle.m_enumAlignment;
                         }
                         SharedFont textFormat = this.fgvre;
                         // fgvrc is reused for every label, so both coordinates are set fresh each
                         // time.
                         this.fgvrc.X = (float) this.fgvrd;
                         this.fgvrc.Y = (float) position;
-                        BatchTextDrawItem label = new BatchTextDrawItem(this.fgvrc, null, labels.bjjuz, this.fgvrc, textFormat, labels.bjjva, alignment, gtart.dsjjm, this.fgvra.m_dLabelsAngle, ref this.fgvrf, false);
+                        BatchTextDrawItem label = new BatchTextDrawItem(this.fgvrc, null, labels.bjjuz, this.fgvrc, textFormat, labels.bjjva, alignment, ElvaRo.RenderingDefinitions.Alignment.Center, this.fgvra.m_dLabelsAngle, ref this.fgvrf, false);
                         // The first label is always kept.
                         if (previousLabel == null)
                         {
@@ -442,7 +442,7 @@ namespace ElvaRo.WinForms.Charting
                         {
                             this.txyvy.X = this.txyvv;
                             this.txyvy.Y = MathRoutines.RoundToInt(state.pwneb);
-                            BatchTextDrawItem label = new BatchTextDrawItem(state.pwndr.m_majorTickStyle, state.pwndr.m_title, state.pwndy, this.txyvy, this.txyvz, this.txywa, gtart.dsjjm, (gtart) state.pwndr.m_enumLabelsPos, state.pwndr.m_dLabelsAngle, ref this.txywb, false);
+                            BatchTextDrawItem label = new BatchTextDrawItem(state.pwndr.m_majorTickStyle, state.pwndr.m_title, state.pwndy, this.txyvy, this.txyvz, this.txywa, ElvaRo.RenderingDefinitions.Alignment.Center, (ElvaRo.RenderingDefinitions.Alignment) state.pwndr.m_enumLabelsPos, state.pwndr.m_dLabelsAngle, ref this.txywb, false);
                             if (previousLabel == null)
                             {
                                 labels.Add(label);

@@ -83,9 +83,9 @@ namespace ElvaRo.WinForms.Charting
                 axis.nauxf = null;
 
                 //Axisdrawing
-                global::DrawData lrftAxisDrawing = null;
-                global::DrawData lRDclrAxisDrawing = null;
-                global::DrawData lRDrtfRectangle = null;
+                global::ElvaRo.RenderingEngine.DrawData lrftAxisDrawing = null;
+                global::ElvaRo.RenderingEngine.DrawData lRDclrAxisDrawing = null;
+                global::ElvaRo.RenderingEngine.DrawData lRDrtfRectangle = null;
 
                 // Labels are collected afresh on every rebuild into the same list object that is
                 // cached on the axis and returned to the caller.
@@ -1732,8 +1732,8 @@ namespace ElvaRo.WinForms.Charting
                             PointFloat labelcenter = ibiqm(pnt2, pnt1, Sizeii, larratan);
 
                             axis.nauwz.Add(new global::BatchTextDrawItem(axis, null, lstrCurrLabel,
-                                labelcenter, lfntLabelsFont, axis.nauyu, global::gtart.dsjjm,
-                                global::gtart.dsjjm, axis.m_dLabelsAngle, ref Size, false));
+                                labelcenter, lfntLabelsFont, axis.nauyu, ElvaRo.RenderingDefinitions.Alignment.Center,
+                                ElvaRo.RenderingDefinitions.Alignment.Center, axis.m_dLabelsAngle, ref Size, false));
                         }
                     }
                 }
@@ -1762,7 +1762,7 @@ namespace ElvaRo.WinForms.Charting
                         tmppixcolors[zz * 2 + 1] = (ColorRD)lintDivPositionsColors[zz];
                     }
 
-                    global::DrawData tmppix = m_rd.xwzgk(ldrfDivPositionsLvl3, true,
+                    global::ElvaRo.RenderingEngine.DrawData tmppix = m_rd.xwzgk(ldrfDivPositionsLvl3, true,
                             1f, global::gtasb.gnode, global::LinePattern.Solid,
                             1, global::LineAntialias.bvrat,
                             tmppixcolors, global::gtasd.nkutr);
@@ -1888,8 +1888,8 @@ namespace ElvaRo.WinForms.Charting
                     SharpDX.Vector2 center = lmtbs.ysdat(lAxisTitleStartCorner, false);
                     PointFloat lcenter = new PointFloat(center.X, center.Y);
                     axis.nauxc = new global::BatchTextDrawItem(axis.m_title, axis.m_title, axis.m_title.m_strTitleText,
-                      lcenter, axis.m_title.natjb, axis.m_title.natja, global::gtart.dsjjm,
-                      global::gtart.dsjjm, angle, ref axis.m_title.natzp, false);
+                      lcenter, axis.m_title.natjb, axis.m_title.natja, ElvaRo.RenderingDefinitions.Alignment.Center,
+                      ElvaRo.RenderingDefinitions.Alignment.Center, angle, ref axis.m_title.natzp, false);
 
                     axis.m_title.natzl = angle;
 
@@ -1961,8 +1961,8 @@ namespace ElvaRo.WinForms.Charting
                     SharpDX.Vector2 center = lmtbs.ysdat(lAxisUnitsStartCorner, false);
                     PointFloat lcenter = new PointFloat(center.X, center.Y);
                     axis.nauxd = new global::BatchTextDrawItem(axis.m_units, axis.m_units, axis.m_units.m_strTitleText,
-                      lcenter, axis.m_units.natjb, axis.m_units.natja, global::gtart.dsjjm,
-                      global::gtart.dsjjm, angle, ref axis.m_units.natzp, false);
+                      lcenter, axis.m_units.natjb, axis.m_units.natja, ElvaRo.RenderingDefinitions.Alignment.Center,
+                      ElvaRo.RenderingDefinitions.Alignment.Center, angle, ref axis.m_units.natzp, false);
                     axis.nauxf = new List<global::BatchTextDrawItem>();
 
                     axis.nauxf.AddRange(axis.m_units.m_shadow.pchmz(axis.nauxd));
@@ -1973,11 +1973,11 @@ namespace ElvaRo.WinForms.Charting
 
                 // The previous buffers are released before their references are overwritten. From
                 // here on the axis owns the three new buffers.
-                global::DrawData.Dispose(axis.nauww);
+                global::ElvaRo.RenderingEngine.DrawData.Dispose(axis.nauww);
 
-                global::DrawData.Dispose(axis.nauwu);
+                global::ElvaRo.RenderingEngine.DrawData.Dispose(axis.nauwu);
 
-                global::DrawData.Dispose(axis.nauwv);
+                global::ElvaRo.RenderingEngine.DrawData.Dispose(axis.nauwv);
 
                 axis.nauww = lrftAxisDrawing;
 

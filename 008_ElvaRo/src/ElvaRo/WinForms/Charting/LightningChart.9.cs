@@ -149,7 +149,7 @@ namespace ElvaRo.WinForms.Charting
                 }
 
                 texts.Add(new BatchTextDrawItem(
-                    legendBox, null, text, new PointFloat((float)textX, (float)textY), font, color, global::gtart.Far, global::gtart.dsjjm, 0D, ref textBounds, true));
+                    legendBox, null, text, new PointFloat((float)textX, (float)textY), font, color, ElvaRo.RenderingDefinitions.Alignment.Far, ElvaRo.RenderingDefinitions.Alignment.Center, 0D, ref textBounds, true));
 
                 item.whdeu(textRect);
             }
@@ -420,7 +420,7 @@ namespace ElvaRo.WinForms.Charting
                 {
                     labels.Add(new gtayc(label, labelRect, false));
                     textItems.Add(new BatchTextDrawItem(
-                        surfaces, null, label, new PointFloat(labelX, labelY), labelFont, textColor, global::gtart.Far, global::gtart.dsjjm, 0, ref labels[labels.Count - 1].vfljj, true));
+                        surfaces, null, label, new PointFloat(labelX, labelY), labelFont, textColor, ElvaRo.RenderingDefinitions.Alignment.Far, ElvaRo.RenderingDefinitions.Alignment.Center, 0, ref labels[labels.Count - 1].vfljj, true));
                 }
             }
 
@@ -552,7 +552,7 @@ namespace ElvaRo.WinForms.Charting
                     {
                         labels.Add(new gtayc(label, labelRect, false));
                         textItems.Add(new BatchTextDrawItem(
-                            surfaces, null, label, new PointFloat(labelX, labelY), labelFont, textColor, global::gtart.Far, global::gtart.dsjjm, 0, ref labels[labels.Count - 1].vfljj, true));
+                            surfaces, null, label, new PointFloat(labelX, labelY), labelFont, textColor, ElvaRo.RenderingDefinitions.Alignment.Far, ElvaRo.RenderingDefinitions.Alignment.Center, 0, ref labels[labels.Count - 1].vfljj, true));
                     }
                 }
                 else if (index == count - 1)
@@ -582,7 +582,7 @@ namespace ElvaRo.WinForms.Charting
                         {
                             labels.Add(new gtayc(label, labelRect, false));
                             textItems.Add(new BatchTextDrawItem(
-                                surfaces, null, label, new PointFloat(labelX, labelY), labelFont, textColor, global::gtart.Far, global::gtart.dsjjm, 0, ref labels[labels.Count - 1].vfljj, true));
+                                surfaces, null, label, new PointFloat(labelX, labelY), labelFont, textColor, ElvaRo.RenderingDefinitions.Alignment.Far, ElvaRo.RenderingDefinitions.Alignment.Center, 0, ref labels[labels.Count - 1].vfljj, true));
                         }
                     }
                 }
@@ -651,7 +651,7 @@ namespace ElvaRo.WinForms.Charting
                 // against others.
                 labels.Add(new gtayc(label, RectangleRD.Empty, false));
                 textItems.Add(new BatchTextDrawItem(
-                    surfaces, null, label, new PointFloat(labelX, labelY), labelFont, textColor, global::gtart.Far, global::gtart.dsjjm, 0, ref labels[labels.Count - 1].vfljj, true));
+                    surfaces, null, label, new PointFloat(labelX, labelY), labelFont, textColor, ElvaRo.RenderingDefinitions.Alignment.Far, ElvaRo.RenderingDefinitions.Alignment.Center, 0, ref labels[labels.Count - 1].vfljj, true));
             }
 
             // A frame is drawn only when the border is at least one unit wide.
@@ -704,7 +704,7 @@ namespace ElvaRo.WinForms.Charting
                 RectangleRD previousClip = m_rd.xwzea();
                 m_rd.SetClipRect(rect);
 
-                global::DrawData frameGeometry = null;
+                global::ElvaRo.RenderingEngine.DrawData frameGeometry = null;
                 // The screen frame is built from pairs of inner and outer corner points, which
                 // form a strip around the bar. The geometry is released after drawing.
                 m_rd.xwzhm(
@@ -725,7 +725,7 @@ namespace ElvaRo.WinForms.Charting
                     surfaces.natnu.ToArgb());
 
                 m_rd.DrawWithDrawData(frameGeometry);
-                global::DrawData.Dispose(frameGeometry);
+                global::ElvaRo.RenderingEngine.DrawData.Dispose(frameGeometry);
 
                 m_rd.SetClipRect(previousClip);
             }

@@ -680,7 +680,7 @@ namespace ElvaRo.WinForms.Charting
                     // every frame. A camera move does not re-sort unless natwy is set again.
                     if (item.natwy)
                     {
-                        foreach (global::DrawData primitive in primitives)
+                        foreach (global::ElvaRo.RenderingEngine.DrawData primitive in primitives)
                         {
                             if (primitive != null)
                             {
@@ -780,9 +780,9 @@ namespace ElvaRo.WinForms.Charting
             SharpDX.Vector3[] yLine = new SharpDX.Vector3[] { origin, origin + new SharpDX.Vector3(0f, worldLength, 0f) };
             SharpDX.Vector3[] zLine = new SharpDX.Vector3[] { origin, origin + new SharpDX.Vector3(0f, 0f, worldLength) };
 
-            global::DrawData xShaft = m_rd.xwzgk(xLine, true, worldWidth, global::gtasb.gnodf, global::LinePattern.Solid, 1, global::LineAntialias.bvras, m_view3D.m_orientationArrowsOptions.natwl, global::gtasd.nkutr);
-            global::DrawData yShaft = m_rd.xwzgk(yLine, true, worldWidth, global::gtasb.gnodf, global::LinePattern.Solid, 1, global::LineAntialias.bvras, m_view3D.m_orientationArrowsOptions.natwm, global::gtasd.nkutr);
-            global::DrawData zShaft = m_rd.xwzgk(zLine, true, worldWidth, global::gtasb.gnodf, global::LinePattern.Solid, 1, global::LineAntialias.bvras, m_view3D.m_orientationArrowsOptions.natwn, global::gtasd.nkutr);
+            global::ElvaRo.RenderingEngine.DrawData xShaft = m_rd.xwzgk(xLine, true, worldWidth, global::gtasb.gnodf, global::LinePattern.Solid, 1, global::LineAntialias.bvras, m_view3D.m_orientationArrowsOptions.natwl, global::gtasd.nkutr);
+            global::ElvaRo.RenderingEngine.DrawData yShaft = m_rd.xwzgk(yLine, true, worldWidth, global::gtasb.gnodf, global::LinePattern.Solid, 1, global::LineAntialias.bvras, m_view3D.m_orientationArrowsOptions.natwm, global::gtasd.nkutr);
+            global::ElvaRo.RenderingEngine.DrawData zShaft = m_rd.xwzgk(zLine, true, worldWidth, global::gtasb.gnodf, global::LinePattern.Solid, 1, global::LineAntialias.bvras, m_view3D.m_orientationArrowsOptions.natwn, global::gtasd.nkutr);
 
             // Heads are three times the shaft width in radius and one fifth of the shaft length,
             // so they scale with the arrows.
@@ -792,14 +792,14 @@ namespace ElvaRo.WinForms.Charting
             // The Y head uses no rotation, so the cone's default axis is +Y. Rotating by -π/2
             // about Z turns it to +X, and then it is moved to the shaft tip.
             SharpDX.Matrix headTransform = SharpDX.Matrix.RotationZ(-1.5707964f) * SharpDX.Matrix.Translation(xLine[1]);
-            global::DrawData xHead = m_rd.xwzfr(headRadius, headLength, 20, headTransform, m_view3D.m_orientationArrowsOptions.natwl);
+            global::ElvaRo.RenderingEngine.DrawData xHead = m_rd.xwzfr(headRadius, headLength, 20, headTransform, m_view3D.m_orientationArrowsOptions.natwl);
 
             headTransform = SharpDX.Matrix.Translation(yLine[1]);
-            global::DrawData yHead = m_rd.xwzfr(headRadius, headLength, 20, headTransform, m_view3D.m_orientationArrowsOptions.natwm);
+            global::ElvaRo.RenderingEngine.DrawData yHead = m_rd.xwzfr(headRadius, headLength, 20, headTransform, m_view3D.m_orientationArrowsOptions.natwm);
 
             // Rotating by +π/2 about X turns the cone's +Y axis to +Z.
             headTransform = SharpDX.Matrix.RotationX(1.5707964f) * SharpDX.Matrix.Translation(zLine[1]);
-            global::DrawData zHead = m_rd.xwzfr(headRadius, headLength, 20, headTransform, m_view3D.m_orientationArrowsOptions.natwn);
+            global::ElvaRo.RenderingEngine.DrawData zHead = m_rd.xwzfr(headRadius, headLength, 20, headTransform, m_view3D.m_orientationArrowsOptions.natwn);
 
             m_rd.xwzdj(xShaft);
             m_rd.xwzdj(yShaft);
@@ -810,12 +810,12 @@ namespace ElvaRo.WinForms.Charting
 
             // Primitives are rebuilt every frame and released right after drawing, so none outlive
             // this call.
-            global::DrawData.cfdum(ref xShaft);
-            global::DrawData.cfdum(ref yShaft);
-            global::DrawData.cfdum(ref zShaft);
-            global::DrawData.cfdum(ref xHead);
-            global::DrawData.cfdum(ref yHead);
-            global::DrawData.cfdum(ref zHead);
+            global::ElvaRo.RenderingEngine.DrawData.cfdum(ref xShaft);
+            global::ElvaRo.RenderingEngine.DrawData.cfdum(ref yShaft);
+            global::ElvaRo.RenderingEngine.DrawData.cfdum(ref zShaft);
+            global::ElvaRo.RenderingEngine.DrawData.cfdum(ref xHead);
+            global::ElvaRo.RenderingEngine.DrawData.cfdum(ref yHead);
+            global::ElvaRo.RenderingEngine.DrawData.cfdum(ref zHead);
 
             m_rd.xwzcj();
             // Restores the chart view and view-projection saved above. Later passes depend on

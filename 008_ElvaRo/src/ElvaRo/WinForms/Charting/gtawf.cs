@@ -1733,7 +1733,7 @@ namespace ElvaRo.WinForms.Charting
 			}
 		}
 
-		internal void dyckw(string text, PointFloatRD position, PointFloatRD dxsxy, gtart horizontalAlignment, gtart verticalAlignment, SharedFont font, ColorRD color, double angle, ref RectangleRD bounds)
+		internal void dyckw(string text, PointFloatRD position, PointFloatRD dxsxy, ElvaRo.RenderingDefinitions.Alignment horizontalAlignment, ElvaRo.RenderingDefinitions.Alignment verticalAlignment, SharedFont font, ColorRD color, double angle, ref RectangleRD bounds)
 		{
 			Brush brush = new SolidBrush(gtawl.cwndr(color));
 			SharedFont fontCopy = gtawl.cwnbx(font);
@@ -1778,19 +1778,19 @@ namespace ElvaRo.WinForms.Charting
 			}
 			float alignOffsetX = 0f;
 			float alignOffsetY = 0f;
-			if (horizontalAlignment == gtart.dsjjl)
+			if (horizontalAlignment == ElvaRo.RenderingDefinitions.Alignment.Near)
 			{
 				alignOffsetX = -maxX;
 			}
-			else if (horizontalAlignment == gtart.Far)
+			else if (horizontalAlignment == ElvaRo.RenderingDefinitions.Alignment.Far)
 			{
 				alignOffsetX = -minX;
 			}
-			if (verticalAlignment == gtart.dsjjl)
+			if (verticalAlignment == ElvaRo.RenderingDefinitions.Alignment.Near)
 			{
 				alignOffsetY = -maxY;
 			}
-			else if (verticalAlignment == gtart.Far)
+			else if (verticalAlignment == ElvaRo.RenderingDefinitions.Alignment.Far)
 			{
 				alignOffsetY = -minY;
 			}

@@ -16,6 +16,9 @@ namespace ElvaRo.WPF.Charting
     [System.ComponentModel.Description("Vertical/Horizontal scroll bar. Values use unsigned 64-bit integer value range.")]
     public class ScrollBarBase : DraggableObject
     {
+        // Fields that this class reads and writes and that none of its files declared.
+        internal global::ElvaRo.WPF.Charting.UserInteractiveObject.InteractionState mtwlw;
+
         #region ScrollBarButtonState enum
         /// <summary>
         /// Part of the bar under the pointer. Only IsPositionOver sets it. scrollArea is the track

@@ -11,14 +11,14 @@ using RenderCache = ElvaRo.RenderingDefinitions.BatchTextDrawItem;
 using ConvertTools = gtawl;
 using GeometryTools = gtazh;
 using FreeReason = gtawy;
-using FontObject = SharedFont;
+using FontObject = ElvaRo.RenderingDefinitions.SharedFont;
 using FontTools = gtayr;
 using NibShape = ElvaRo.RenderingDefinitions.PointShapeData;
 using NibShapeStyle = ElvaRo.RenderingDefinitions.Shape;
 using RenderAntialias = ElvaRo.RenderingDefinitions.LineAntialias;
 using RenderArrowStyle = ElvaRo.RenderingDefinitions.ArrowStyle;
 using InteractionSource = gtaws;
-using InteractionModifiers = gtawt;
+using InteractionModifiers = ElvaRo.Common.InternalEnums.ModKeys;
 using FontDefaults = gtaxp;
 
 namespace ElvaRo.WinForms.Charting.Annotations
@@ -4266,7 +4266,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
 
             // This modifier snaps rotation to 15° steps and makes resizes keep proportions or stay
             // symmetric.
-            bool constrained = (natiy.ibilk() & InteractionModifiers.wyrqx) != 0;
+            bool constrained = (natiy.ibilk() & InteractionModifiers.Shift) != 0;
 
             bool primaryPressed = args.IsButtonPressed(UserInteractiveDeviceButton.Primary);
             bool buttonsPressed = args.weggq();

@@ -548,7 +548,7 @@ namespace ElvaRo.WinForms.Charting.Axes
         /// <param name="height">The height of the graph in pixels.</param>
         /// <param name="selectedFormat">The axis label format.</param>
         /// <returns>A double array containing the major axis steps/values.</returns>
-        internal double[] GetAxisFormatAndLabels(float height, out string selectedFormat, global::LightningChart.dgjsu measureString)
+        internal double[] GetAxisFormatAndLabels(float height, out string selectedFormat, global::ElvaRo.WinForms.Charting.LightningChart.dgjsu measureString)
         {
             //Step:
             Int32 steps = 1;
@@ -678,7 +678,7 @@ namespace ElvaRo.WinForms.Charting.Axes
         }
 
         /// <summary> This method calculates and returns the step for major ticks and gridlines. </summary>
-        internal double CalculateStep(float height, out Int32 steps, global::LightningChart.dgjsu measureString)
+        internal double CalculateStep(float height, out Int32 steps, global::ElvaRo.WinForms.Charting.LightningChart.dgjsu measureString)
         {
             string formatString = nnmeg() ? this.nauzd : this.nauzc;
             int stepCount;
@@ -2010,7 +2010,7 @@ namespace ElvaRo.WinForms.Charting.Axes
         /// </summary>
         /// <param name="positionInPercents">Relative position of the axis line inside the space.</param>
         /// <returns>The gap needed</returns>
-        internal Single GetGapForAdjusting(AxisLayout layout, global::LightningChart.dgjsu measureString, out double positionInPercents)
+        internal Single GetGapForAdjusting(AxisLayout layout, global::ElvaRo.WinForms.Charting.LightningChart.dgjsu measureString, out double positionInPercents)
         {
             // The gap is split into two sides: margin1 toward ticks or labels with layout priority
             // 1, and margin2 on the other side. The position is margin1's share. For example, 30
@@ -2215,7 +2215,7 @@ namespace ElvaRo.WinForms.Charting.Axes
         }
 
         /// <summary> This method calculates the major label values and the widest label. </summary>
-        private double[] CalculateMajorLabels(ref float maxLabelWidth, float height, global::LightningChart.dgjsu measureString)
+        private double[] CalculateMajorLabels(ref float maxLabelWidth, float height, global::ElvaRo.WinForms.Charting.LightningChart.dgjsu measureString)
         {
             SharedFont textInfo = nauzl;
             string numberFormat = m_strLabelsNumberFormat;
@@ -2278,7 +2278,7 @@ namespace ElvaRo.WinForms.Charting.Axes
         }
 
         /// <summary> This method calculates the major axis label values and their formats. </summary>
-        internal double[] CalculateMajorAxisLabels(float height, ref string numberFormat, ref string timeFormat, ref string autoFormat, global::LightningChart.dgjsu measureString)
+        internal double[] CalculateMajorAxisLabels(float height, ref string numberFormat, ref string timeFormat, ref string autoFormat, global::ElvaRo.WinForms.Charting.LightningChart.dgjsu measureString)
         {
             // Cached labels, format and a positive width are returned together, with the formats
             // they were built with, so the formats and values stay paired.

@@ -252,7 +252,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
             this.m_angleLabel = new BatchTextDrawItem(this, null,
                                  sAngle, this.m_angleLabelPosition, this.GetLabelTextStyle(),
                                  this.m_Configure.m_bAngleLabelUseSeriesColor ? this.m_seriesColor : this.m_Configure.m_AngleLabelForeground,
-                                 gtart.dsjjm, gtart.dsjjm,
+                                 ElvaRo.RenderingDefinitions.Alignment.Center, ElvaRo.RenderingDefinitions.Alignment.Center,
                                  (this.m_angleLabelRotation <= 270 && this.m_angleLabelRotation % 360.0d >= 90) ? this.m_angleLabelRotation - 180 : this.m_angleLabelRotation, ref labelSize, false
                              );
 
@@ -286,7 +286,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
             this.m_amplitudeLabel = new BatchTextDrawItem(this, null,
                                 strAmpl, this.m_amplitudeLabelPosition, this.GetLabelTextStyle(),
                                 this.m_Configure.m_bAmplitudeLabelUseSeriesColor ? this.m_seriesColor : this.m_Configure.m_AmplitudeLabelForeground,
-                                gtart.dsjjm, gtart.dsjjm,
+                                ElvaRo.RenderingDefinitions.Alignment.Center, ElvaRo.RenderingDefinitions.Alignment.Center,
                                 ((amplAngle <= 360.0d && amplAngle >= 180.0d)) ? this.m_amplitudeLabelRotation - 180.0d : this.m_amplitudeLabelRotation, ref amplLabelSize, false
                                 );
 

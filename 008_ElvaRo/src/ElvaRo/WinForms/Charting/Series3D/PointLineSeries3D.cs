@@ -1212,8 +1212,8 @@ namespace ElvaRo.WinForms.Charting.Series3D
       // leave the series with no graphics rather than stale ones.
       natiy.m_rd.xwzcm(ref m_lineGraphicsData);
 
-      global::DrawData.cfdum(ref m_lineGraphics);
-      global::DrawData.cfdum(ref m_pointGraphics);
+      global::ElvaRo.RenderingEngine.DrawData.cfdum(ref m_lineGraphics);
+      global::ElvaRo.RenderingEngine.DrawData.cfdum(ref m_pointGraphics);
 
       m_pointTransforms = null;
       m_lineTransforms = null;
@@ -1394,7 +1394,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
 
           if (this.m_lineStyle.m_enumLineOptimization != LineOptimization.Off && this.m_lineStyle.m_enumPattern == LinePattern.Solid)
           {
-            global::DrawData.cfdul(ref m_lineSegmentModel);
+            global::ElvaRo.RenderingEngine.DrawData.cfdul(ref m_lineSegmentModel);
 
             // The segment model detail scales with the line width, at 20 subdivisions per width
             // unit and never fewer than 3. Example: width 0.1 gives 2, which is raised to 3; width
@@ -1599,9 +1599,9 @@ namespace ElvaRo.WinForms.Charting.Series3D
     {
       base.whdfa();
 
-      global::DrawData.cfdum(ref this.nattm);
-      global::DrawData.cfdum(ref this.m_legendPointGraphics);
-      global::DrawData.cfdum(ref this.m_legendLineGraphics);
+      global::ElvaRo.RenderingEngine.DrawData.cfdum(ref this.nattm);
+      global::ElvaRo.RenderingEngine.DrawData.cfdum(ref this.m_legendPointGraphics);
+      global::ElvaRo.RenderingEngine.DrawData.cfdum(ref this.m_legendLineGraphics);
     }
 
     /// <summary>
@@ -1615,9 +1615,9 @@ namespace ElvaRo.WinForms.Charting.Series3D
       global::gtawl.cwnai(m_lineSegmentModel as IDisposable);
       m_lineSegmentModel = null;
 
-      global::DrawData.cfdum(ref m_lineGraphics);
-      global::DrawData.cfdum(ref m_pointGraphics);
-      global::DrawData.cfdum(ref m_auxiliaryGraphics);
+      global::ElvaRo.RenderingEngine.DrawData.cfdum(ref m_lineGraphics);
+      global::ElvaRo.RenderingEngine.DrawData.cfdum(ref m_pointGraphics);
+      global::ElvaRo.RenderingEngine.DrawData.cfdum(ref m_auxiliaryGraphics);
 
       // A non-negative natip marks a 2D bitmap handle held by the engine. It is released here so
       // it can be recreated on the next build.
@@ -3203,7 +3203,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
         {
           // The previous legend marker is released before the new one is built when the forced
           // recalculation path runs.
-          global::DrawData.Dispose(m_legendPointGraphics);
+          global::ElvaRo.RenderingEngine.DrawData.Dispose(m_legendPointGraphics);
 
           m_legendPointGraphics = renderingEngine.qodlu(new RenderingDefinitions.PointFloat(x + width / 2, y),
             width,
@@ -3229,7 +3229,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
       {
         if (m_legendLineGraphics == null || forceRecalculate == true)
         {
-          global::DrawData.cfdum(ref m_legendLineGraphics);
+          global::ElvaRo.RenderingEngine.DrawData.cfdum(ref m_legendLineGraphics);
 
           m_legendLineGraphics = renderingEngine.xwzgf(width, new PointFloat[] { new PointFloat(x, y), 
           new PointFloat(x + width, y) },

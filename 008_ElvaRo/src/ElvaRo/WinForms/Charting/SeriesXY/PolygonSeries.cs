@@ -604,7 +604,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 					}
 					if (nPanelIndex == 0)
 					{
-						global::DrawData borderLine = natiy.m_rd.MakeLineDrawData(naukc, false,
+						global::ElvaRo.RenderingEngine.DrawData borderLine = natiy.m_rd.MakeLineDrawData(naukc, false,
 							(float)m_lineStyle.m_dWidth,
 							global::gtawl.cwndv(m_lineStyle.m_enumPattern),
 							m_lineStyle.m_iPatternScale,
@@ -722,11 +722,11 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 					else
 					{
 						if (naujs != null)
-						{ global::DrawData.cfdum(ref naujs); }
+						{ global::ElvaRo.RenderingEngine.DrawData.cfdum(ref naujs); }
 						if (nauju != null)
-						{ global::DrawData.cfdum(ref nauju); }
+						{ global::ElvaRo.RenderingEngine.DrawData.cfdum(ref nauju); }
 						if (naujw != null)
-						{ global::DrawData.cfdum(ref naujw); }
+						{ global::ElvaRo.RenderingEngine.DrawData.cfdum(ref naujw); }
 					}
 				}
 
@@ -816,9 +816,9 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 			}
 			else
 			{
-				global::DrawData.cfdum(ref nauju);
-				global::DrawData.cfdum(ref naujw);
-				global::DrawData.cfdum(ref naujs);
+				global::ElvaRo.RenderingEngine.DrawData.cfdum(ref nauju);
+				global::ElvaRo.RenderingEngine.DrawData.cfdum(ref naujw);
+				global::ElvaRo.RenderingEngine.DrawData.cfdum(ref naujs);
 				naujy = RectangleRD.Empty;
 			}
 
@@ -841,7 +841,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 		}
 
 		internal override void whdfa()
-		{ base.whdfa(); global::DrawData.cfdum(ref naudc); global::DrawData.cfdum(ref nauhk); }
+		{ base.whdfa(); global::ElvaRo.RenderingEngine.DrawData.cfdum(ref naudc); global::ElvaRo.RenderingEngine.DrawData.cfdum(ref nauhk); }
 
 		/// <summary>
 		/// Generate new render item for bitmap style fill pattern.
@@ -1716,10 +1716,10 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 				// fill
 				bool zprv2 = rd.qodet();
 				rd.EnableAntiAlias(true);
-				global::DrawData bb = null;
+				global::ElvaRo.RenderingEngine.DrawData bb = null;
 				rd.xwzhj(ref bb, pts, c, false);
 				rd.DrawWithDrawData(bb);
-				global::DrawData.Dispose(bb);
+				global::ElvaRo.RenderingEngine.DrawData.Dispose(bb);
 
 				if (m_bBorderVisible)
 				{
@@ -1727,7 +1727,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 					// box asks for it.
 					if (nauhk == null || lbbParent.natko)
 					{
-						global::DrawData.Dispose(nauhk);
+						global::ElvaRo.RenderingEngine.DrawData.Dispose(nauhk);
 						gtasd zod3 = m_lineStyle.natjn;
 						m_lineStyle.natjn = gtasd.nkutr;
 						float lineS = (float)m_lineStyle.m_dWidth;
@@ -1762,7 +1762,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 			}
 		}
 
-		void ILegendBoxItem.whdey(int x, int y, int w, int h, global::gtawf ece, Views.LegendBoxBase parent)
+		void ILegendBoxItem.whdey(int x, int y, int w, int h, global::ElvaRo.WinForms.Charting.gtawf ece, Views.LegendBoxBase parent)
 		{
 			int topH = y - h / 2;
 
@@ -1781,7 +1781,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 					float lineS = (float)m_lineStyle.m_dWidth;
 					if (lineS > 2f)
 					{ m_lineStyle.m_dWidth = 2.0; }
-					global::DrawDataGdi borderP = ece.dyckn(GetLegendBorderPoints(x, y, w, h), false, m_lineStyle, false);
+					global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi borderP = ece.dyckn(GetLegendBorderPoints(x, y, w, h), false, m_lineStyle, false);
 					m_lineStyle.natjn = zod3;
 					m_lineStyle.m_dWidth = lineS;
 					ece.dyckj(borderP, true);

@@ -15,6 +15,10 @@ namespace ElvaRo.WPF.Charting.Annotations
 	[System.ComponentModel.Description("Annotation for ViewXY.")]
 	public class AnnotationXY : AnnotationBase
 	{
+		// Fields that this class reads and writes and that none of its files declared.
+		internal bool m_bAllowRotateByMouse;
+		internal global::ElvaRo.WPF.Charting.Views.ViewXY.ViewXY rbltd;
+
 		internal bool m_bLimitInsideGraphMargins = true;
 
 		internal bool m_bClipWhenXAxisSweeping = true;

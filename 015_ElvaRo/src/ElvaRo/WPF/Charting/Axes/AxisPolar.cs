@@ -17,6 +17,15 @@ namespace ElvaRo.WPF.Charting.Axes
     [Description("Polar axis class.")]
     public class AxisPolar : AxisPolarBase
     {
+        // Fields that this class reads and writes and that none of its files declared.
+        internal global::System.Collections.Generic.List<global::ElvaRo.RenderingEngine.DrawData> rblgv;
+        internal global::System.Collections.Generic.List<global::ElvaRo.RenderingEngine.DrawData> rblgw;
+        internal float rbqeb;
+        internal bool rbqex;
+        internal global::ElvaRo.RenderingDefinitions.RectangleRD rbqfg;
+        internal global::ElvaRo.RenderingDefinitions.RectangleRD rbqfh;
+        internal global::ElvaRo.RenderingDefinitions.RectangleRD rbqfi;
+
         /// <summary>
         /// Creates new Polar axis.
         /// </summary>

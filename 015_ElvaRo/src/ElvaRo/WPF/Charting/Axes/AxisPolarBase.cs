@@ -18,6 +18,16 @@ namespace ElvaRo.WPF.Charting.Axes
   [Description("Base class for polar axes.")]
   public class AxisPolarBase : AxisRoundBase
   {
+      // Fields that this class reads and writes and that none of its files declared.
+      internal bool m_fDrawDataGridChanged;
+      internal bool m_fIsInnerMarginChanged;
+      internal bool m_fMouseRelatedPntrStateChanged;
+      internal global::ElvaRo.WPF.Charting.Axes.AxisRoundBase.MouseOverState m_previousMouseOverState;
+      internal global::ElvaRo.RenderingDefinitions.RectangleRD m_renderedWorkingAreaRect1;
+      internal double mrenderedAmpltAxisAngleRad;
+      internal double mrenderedAngleOffsetRad;
+      internal bool mrenderedAngularAxisChanged;
+
     /// <summary>
     /// The delegate to use for handlers that receive the RangeChanged event.
     /// </summary>

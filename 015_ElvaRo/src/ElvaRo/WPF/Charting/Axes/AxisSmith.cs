@@ -17,6 +17,14 @@ namespace ElvaRo.WPF.Charting.Axes
     [Description("Smith axis class.")]
     public class AxisSmith : AxisSmithBase
     {
+        // Fields that this class reads and writes and that none of its files declared.
+        internal bool m_axisDirty;
+        internal global::ElvaRo.RenderingDefinitions.RectangleRD m_axisRect;
+        internal bool m_gridDirty;
+        internal global::System.Collections.Generic.List<global::TextLabel> m_realGridLabels;
+        internal global::System.Collections.Generic.List<global::ElvaRo.RenderingEngine.DrawData> m_realGridLines;
+        internal global::ElvaRo.RenderingDefinitions.RectangleRD m_scaleNibRect;
+
         [NonSerialized]
         private SmithGridCalculator m_gridCalculator;
 

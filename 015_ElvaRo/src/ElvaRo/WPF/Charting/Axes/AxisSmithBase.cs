@@ -15,6 +15,13 @@ namespace ElvaRo.WPF.Charting.Axes
     [Serializable()]
     public abstract class AxisSmithBase : AxisRoundBase
     {
+        // Fields that this class reads and writes and that none of its files declared.
+        internal global::ElvaRo.WPF.Charting.UserInteractiveObject.InteractionState amzbq;
+        internal bool amzbs;
+        internal global::ElvaRo.WPF.Charting.Axes.AxisRoundBase.MouseOverState anfdh;
+        internal bool anfdj;
+        internal bool anfdk;
+
         internal ViewSmithBase m_View = null;
         internal AxisTickStyleRound m_AngularTickStyle = null;
 

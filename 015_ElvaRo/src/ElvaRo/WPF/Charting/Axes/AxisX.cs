@@ -19,6 +19,24 @@ namespace ElvaRo.WPF.Charting.Axes
     [Description("X axis class.")]
     public class AxisX : AxisXYBase
     {
+        // Fields that this class reads and writes and that none of its files declared.
+        internal bool m_bAllowMouseScaling;
+        internal global::System.Windows.Input.Cursor m_cursorNibScaleDrag;
+        internal int rbqar;
+        internal string rbqay;
+        internal float rbqbs;
+        internal double rbqbt;
+        internal double rbqbu;
+        internal string rbqby;
+        internal string rbqbz;
+        internal double rbqlo;
+        internal double rbqlp;
+        internal string rbqls;
+        internal string rbqlt;
+        internal bool rbqma;
+        internal double rbqmb;
+        internal double rbqmc;
+
         /// <summary>
         /// The four draw-data slots and their lists are render resources only; they are never
         /// serialized and are released together in FreeDrawData.

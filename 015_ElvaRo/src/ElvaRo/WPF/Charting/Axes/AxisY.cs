@@ -14,6 +14,12 @@ namespace ElvaRo.WPF.Charting.Axes
 	public class AxisY
 		: AxisXYBase
 	{
+		// Fields that this class reads and writes and that none of its files declared.
+		internal int anexj;
+		internal double anexz;
+		internal double aneya;
+		internal bool anflu;
+
 		#region Dependency Property base references
 		/// <summary>  
 		/// The AllowAutoYFit dependency property register.<br></br>

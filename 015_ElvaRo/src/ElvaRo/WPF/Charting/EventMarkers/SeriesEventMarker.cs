@@ -16,6 +16,12 @@ namespace ElvaRo.WPF.Charting.EventMarkers
     [Description("Event marker that can be attached to a series.")]
     public class SeriesEventMarker : EventMarkerCommonBase<SeriesMarkerPointShapeStyle>
 	{
+        // Fields that this class reads and writes and that none of its files declared.
+        internal int m_PositionDragXOffset;
+        internal int m_PositionDragYOffset;
+        internal bool m_UIPendingChanges;
+        internal global::ElvaRo.WPF.Charting.PointDouble2D m_markerLastDragCoordinates;
+
 		#region delegates for events
 
 		/// <summary>

@@ -20,6 +20,9 @@ namespace ElvaRo.WPF.Charting.Series3D
     [Serializable,Description("3D Bar series.")]
     public class BarSeries3D : SeriesBase3D, IDataCursor<PointDouble3D>
     {
+        // Fields that this class reads and writes and that none of its files declared.
+        internal bool m_bChanged;
+
 		#region Constructors
 
 		/// <summary>

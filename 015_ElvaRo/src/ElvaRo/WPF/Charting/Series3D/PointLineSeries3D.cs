@@ -22,6 +22,9 @@ namespace ElvaRo.WPF.Charting.Series3D
 	[System.ComponentModel.Description("3D Point line series. Allows drawing a line with points, or just line, or just points.")]
 	public class PointLineSeries3D : SeriesBase3D, IDataCursor<PointDouble3D>
 	{
+		// Fields that this class reads and writes and that none of its files declared.
+		internal bool m_bNeedsPreparing;
+
 		#region protected constants
 		protected const int ciPointInitialSize = 0;
 		#endregion

@@ -22,6 +22,10 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
 	[Description("Sector class.")]
 	public class Sector : DraggableObject, IDDContainer, ILegendBoxObjectContainer
 	{
+		// Fields that this class reads and writes and that none of its files declared.
+		internal bool m_bMustRecalculateRects;
+		internal global::ElvaRo.WPF.Charting.UserInteractiveObject.InteractionState m_intState;
+
 
 		#region Definition
 

@@ -23,6 +23,13 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
     [Description("PolarSeries base class.")]
         public abstract class SeriesBasePolar : SeriesBaseRound, IDisposable, IDataCursor<PointDouble3D>
     {
+            // Fields that this class reads and writes and that none of its files declared.
+            internal global::ElvaRo.WPF.Charting.Axes.AxisPolar _axisPolar;
+            internal bool m_bChartNeedsRedraw;
+            internal bool m_bPreCalculatedPF;
+            internal int m_iNearestIndex;
+            internal global::ElvaRo.WPF.Charting.PointFloat m_tfScreenCenter;
+
         /// <summary>
         /// Backing storage for Points. It is replaced rather than resized in place, and access is
         /// guarded by m_lockDataPoints in AddPoints and OnPointsPropertyChanged.

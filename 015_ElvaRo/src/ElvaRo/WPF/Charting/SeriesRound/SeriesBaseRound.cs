@@ -23,6 +23,9 @@ namespace ElvaRo.WPF.Charting.SeriesRound
     [Description("PolarSeries base class.")]
     public abstract class SeriesBaseRound : RoundItemBase, IDisposable, IDDContainer, ILegendBoxObjectContainer
     {
+        // Fields that this class reads and writes and that none of its files declared.
+        internal global::ElvaRo.WPF.Charting.Views.LegendBoxObject rbmdn;
+
         /// <summary>
         /// Check given X-range if there is Y-values for it.
         /// </summary>

@@ -23,6 +23,9 @@ namespace ElvaRo.WPF.Charting.SeriesSmith
     [Description("PolarSeries base class.")]
     public abstract class SeriesBaseSmith : SeriesBaseRound, IDisposable, IDataCursor<PointDouble3D>
     {
+        // Fields that this class reads and writes and that none of its files declared.
+        internal global::ElvaRo.WPF.Charting.PointFloat rbmdo;
+
         #region NativeCode
         ///<summary>Contains the arrays of x-y -values.</summary>
         internal SmithSeriesPoint[] m_aPoints = new SmithSeriesPoint[0];

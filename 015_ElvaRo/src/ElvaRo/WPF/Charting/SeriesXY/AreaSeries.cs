@@ -21,6 +21,10 @@ namespace ElvaRo.WPF.Charting.SeriesXY
     [TypeConverter(typeof(GeneralTypeConverter))]
     public class AreaSeries : HighLowSeriesBase
     {
+        // Fields that this class reads and writes and that none of its files declared.
+        internal int nvjrc;
+        internal bool nvjwv;
+
         /// <summary>
         /// Base value.
         /// </summary>

@@ -18,6 +18,11 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 	[Serializable()]
 	public class Band : SeriesBaseXY
 	{
+		// Fields that this class reads and writes and that none of its files declared.
+		internal bool m_bMouseActivated;
+		internal bool m_bMouseWasOverDraggable;
+		internal global::ElvaRo.WPF.Charting.UserInteractiveObject.InteractionState m_enumUserInteractionState;
+
 		/// <summary>
 		///  User interactive device over border status.
 		/// </summary>

@@ -19,6 +19,10 @@ namespace ElvaRo.WPF.Charting.SeriesXY
     [System.ComponentModel.Description("Base class for block series.")]
     public abstract class BlockSeriesBase : SeriesBaseXY, ElvaRo.WPF.Charting.DataCursor.IDataCursor<PointDouble2D>, ILegendBoxItem
     {
+        // Fields that this class reads and writes and that none of its files declared.
+        internal global::ElvaRo.WPF.Charting.Axes.AxisX natkp;
+        internal global::ElvaRo.WPF.Charting.Axes.AxisY natkq;
+
         /// <summary>
         /// Owned title, legend and drawing resources are released only when disposing, but the
         /// references are cleared either way.

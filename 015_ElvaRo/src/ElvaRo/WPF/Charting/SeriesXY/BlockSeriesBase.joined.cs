@@ -613,6 +613,9 @@ namespace ElvaRo.WPF.Charting.SeriesXY
     [Serializable]
     public class ConstantLine : SeriesBaseXY
     {
+        // Fields that this class reads and writes and that none of its files declared.
+        internal global::ElvaRo.WPF.Charting.UserInteractiveObject.InteractionState m_enumInteractionState;
+
 
         #region Appearances.
 

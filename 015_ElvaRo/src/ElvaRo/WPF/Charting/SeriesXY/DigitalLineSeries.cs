@@ -19,6 +19,24 @@ namespace ElvaRo.WPF.Charting.SeriesXY
     [Description("Digital line series. Uses arrays of uints as input data: uint[], where each value corresponds to 32 bit of data. Can be only used with Linear axis and DirectX11 engine.")]
     public class DigitalLineSeries:BlockSeriesBase<UInt32[]>,ILevelTriggable,ISingleLineSeriesSolveResultReturningSeries,IDataReader,IRealtimeShiftable,ITrackable,IDataCursor<PointDouble2D>
     {
+        // Fields that this class reads and writes and that none of its files declared.
+        internal int rbndi;
+        internal bool rbndl;
+        internal int rbndm;
+        internal int rbndn;
+        internal int rbndq;
+        internal global::ElvaRo.WPF.Charting.XAxisScrollMode rbndr;
+        internal float rbndu;
+        internal int rbndv;
+        internal bool rbndx;
+        internal double rbneb;
+        internal double rbnec;
+        internal double rbnee;
+        internal bool rbnef;
+        internal bool rbneg;
+        internal bool rbnen;
+        internal uint[][] rbnff;
+
         #region --- [Internal] ---
         #region MMOptimizedIndexRectangle
         internal const int RECT_LEFT = 0;

@@ -18,6 +18,18 @@ namespace ElvaRo.WPF.Charting.SeriesXY
     [Description("Intensity grid series.")]
     public class IntensityGridSeries : IntensitySeriesBase, IDataCursor<PointDouble2D>
     {
+        // Fields that this class reads and writes and that none of its files declared.
+        internal double rbnno;
+        internal global::ElvaRo.RenderingDefinitions.ColorRD rbnnp;
+        internal int rbnnq;
+        internal int rbnnr;
+        internal float rbnns;
+        internal float rbnnt;
+        internal bool rbnnu;
+        internal bool rbnoz;
+        internal int rbnpa;
+        internal bool rbnpb;
+
         [NonSerialized]
         internal bool rbnlt;
         [NonSerialized]

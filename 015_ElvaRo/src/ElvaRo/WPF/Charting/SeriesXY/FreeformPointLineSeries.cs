@@ -26,6 +26,26 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 	[Description("Freeform point-line series.")]
 	public class FreeformPointLineSeries : PointLineSeriesBase, IPerPointColoredSeries, IDataCursor<PointDouble2D>
 	{
+		// Fields that this class reads and writes and that none of its files declared.
+		internal int mtrbu;
+		internal global::ElvaRo.WPF.Charting.Axes.AxisX mtwmv;
+		internal global::ElvaRo.WPF.Charting.Axes.AxisY mtwmw;
+		internal int mtzrn;
+		internal bool mtzrt;
+		internal float mtzrv;
+		internal int muaji;
+		internal int muajj;
+		internal int muajk;
+		internal int muajl;
+		internal float muajs;
+		internal float muajt;
+		internal float muaju;
+		internal float muajv;
+		internal double muakf;
+		internal int muakl;
+		internal int muakm;
+		internal int muanp;
+
         #region Properties
 
         #region Public properties

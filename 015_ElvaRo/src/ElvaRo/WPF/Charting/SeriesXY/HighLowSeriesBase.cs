@@ -17,6 +17,22 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 	[Serializable]
 	public class HighLowSeriesBase : PointLineSeriesBase, ITrackable, IRealtimeShiftable, IPerPointColoredSeries, IDataReader, ISingleLineSeriesSolveResultReturningSeries, IDataCursor<PointDouble2D>
 	{
+		// Fields that this class reads and writes and that none of its files declared.
+		internal int rbneh;
+		internal int rbntn;
+		internal int rbntt;
+		internal int rbntu;
+		internal double rbntv;
+		internal int rbnty;
+		internal global::System.Collections.Generic.List<tawdy> rbnug;
+		internal global::System.Collections.Generic.List<global::ElvaRo.RenderingEngine.DrawData> rbnuh;
+		internal global::System.Collections.Generic.List<tawdy> rbnuk;
+		internal global::System.Collections.Generic.List<global::ElvaRo.RenderingEngine.DrawData> rbnul;
+		internal float rbnup;
+		internal int rbnuu;
+		internal int rbnuv;
+		internal int rbnxm;
+
 		internal double m_dExceedLimit = 100.0;
 
 		internal double m_dDeceedLimit = 10.0;

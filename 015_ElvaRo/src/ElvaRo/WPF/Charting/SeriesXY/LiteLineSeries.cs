@@ -16,6 +16,15 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 	[Description("Lite line series. Uses arrays of points as input data: double[N,2]. Can be only used with Linear axis and DirectX11 engine.")]
 	public class LiteLineSeries : BlockSeriesBase<double[,]>, ILevelTriggable, ISingleLineSeriesSolveResultReturningSeries, IDataReader, IRealtimeShiftable, ITrackable
 	{
+		// Fields that this class reads and writes and that none of its files declared.
+		internal int m_nLastPoint;
+		internal int m_nRenderingSkip;
+		internal int m_nStartPoint;
+		internal double m_nextRenderingTriggerPointX;
+		internal double[][,] m_points;
+		internal int m_renderingPointsLimitSegmentIndex;
+		internal int m_renderingSegmentDistance;
+
 		[NonSerialized]
 		private double m_tempSegmentStart;
 		[NonSerialized]

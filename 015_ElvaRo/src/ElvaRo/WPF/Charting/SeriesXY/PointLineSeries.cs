@@ -20,6 +20,23 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 	   "Point line series.")]
 	public class PointLineSeries : ProgressiveSingleLineSeriesBase, ITrackable, ILevelTriggable, IRealtimeShiftable, IPerPointColoredSeries, IDataReader
 	{
+		// Fields that this class reads and writes and that none of its files declared.
+		internal bool m_bDataRegisterSkipNextDrawdataUpdate;
+		internal bool m_bHasPointsChangedSinceLastRegress;
+		internal double m_dLastProcessedX;
+		internal float m_fLastProcessedXCoord;
+		internal int m_iDrawDataStartIndex;
+		internal int m_iLastProcessedPointIndex;
+		internal int m_iLastRealIndexVisibleRangeStart;
+		internal int m_iLastRealIndexVisibleRangeStart_XMinIndex;
+		internal int m_iPendingFirstPointColor;
+		internal int m_iPendingStartIndex;
+		internal int m_iPointsArrayUsedSize;
+		internal int m_iRegressionOldestPoint;
+		internal int m_iVisibleRangeStartIndex;
+		internal int m_iVisibleRangeStartIndexSecond;
+		internal global::ElvaRo.WPF.Charting.PointFloat m_pendingFirstPoint;
+
         #region Variables
 
         /// <summary>

@@ -20,6 +20,9 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 	[Serializable, Description("Base class for point line series.")]
 	public partial class PointLineSeriesBase : SeriesBaseXY, IDataReader, IDataCursor<PointDouble2D>
 	{
+		// Fields that this class reads and writes and that none of its files declared.
+		internal int m_iHighlightedPointIndex;
+
 		///<summary>
 		/// Delegate for handlers for CustomLinePointColoringAndShaping-event.
 		///</summary>

@@ -18,6 +18,9 @@ namespace ElvaRo.WPF.Charting.SeriesXY
     [Description("Base class for single line series which are progressive by X-value.")]
     public abstract class ProgressiveSingleLineSeriesBase : PointLineSeriesBase, ISingleLineSeriesSolveResultReturningSeries, IDataCursor<PointDouble2D>
     {
+        // Fields that this class reads and writes and that none of its files declared.
+        internal int m_iRealtimeMouseHitIndex;
+
         #region Constructors
         /// <summary>
         /// Constructor for ProgressiveSingleLineSeriesBase.

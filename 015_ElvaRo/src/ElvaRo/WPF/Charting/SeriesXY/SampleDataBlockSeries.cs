@@ -26,6 +26,10 @@ namespace ElvaRo.WPF.Charting.SeriesXY
     public class SampleDataBlockSeries : ElvaRo.WPF.Charting.SeriesXY.BlockSeriesBase<float[]>,
         ElvaRo.WPF.Charting.SeriesXY.ILevelTriggable, ISingleLineSeriesSolveResultReturningSeries, IDataReader, IRealtimeShiftable, ITrackable
     {
+        // Fields that this class reads and writes and that none of its files declared.
+        internal float[][] m_aaSamples;
+        internal int m_iPointsPerPixel;
+
         /// <summary>
         /// The delegate to use for handlers that receive the OldDataDropped event.
         /// </summary>

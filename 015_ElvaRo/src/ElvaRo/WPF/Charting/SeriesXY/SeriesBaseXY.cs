@@ -22,6 +22,9 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 	[ System.ComponentModel.Description( @"Event marker X or Y value has been changed." ) ]
 	public abstract class SeriesBaseXY: HighlightingItemBase, ILegendBoxObjectContainer
 	{
+		// Fields that this class reads and writes and that none of its files declared.
+		internal bool m_bInteractionStateChanged;
+
 		#region Fields
 
 		[ NonSerialized ] internal AxisY			m_axisY = null;

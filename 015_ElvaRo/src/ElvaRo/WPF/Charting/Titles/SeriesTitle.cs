@@ -20,6 +20,9 @@ namespace ElvaRo.WPF.Charting.Titles
 " It's a base class for most of series titles.")]
     public class SeriesTitle : BorderedFilledTitle
     {
+        // Fields that this class reads and writes and that none of its files declared.
+        internal global::ElvaRo.WPF.Charting.PointDouble anbyp;
+
         #region Members
         internal PointIntXY m_offset;
         internal bool m_bLockAutoPosition;

@@ -25,6 +25,12 @@ namespace ElvaRo.WPF.Charting.Titles
     [TypeConverter(typeof(GeneralTypeConverter))]
     public abstract class TitleBase : DraggableObject
     {
+        // Fields that this class reads and writes and that none of its files declared.
+        internal int nvjfm;
+        internal int nvjfn;
+        internal int nvjfo;
+        internal int nvjfp;
+
         /// <summary>
         /// Title rectangle, recalculated for each graphics context.
         /// </summary>

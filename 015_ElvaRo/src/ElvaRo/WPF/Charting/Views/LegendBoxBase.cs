@@ -19,6 +19,9 @@ namespace ElvaRo.WPF.Charting.Views {
 [System.ComponentModel.Description("LegendBox shows the series names and line/point styles in a box.")]
 public class LegendBoxBase : DraggableObject
 {
+	// Fields that this class reads and writes and that none of its files declared.
+	internal global::ElvaRo.WPF.Charting.PointDouble2D rbkqc;
+
   #region constants
 
   /// <summary>Minimum width of the legend box in pixels. Sizing limit used with AutoResize.</summary>

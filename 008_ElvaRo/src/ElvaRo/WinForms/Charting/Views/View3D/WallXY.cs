@@ -536,19 +536,6 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
         #region --- Cloning ---
 
-        /// <summary>
-        /// When implemented in a derived class, creates a 
-        /// new instance of the <see cref="T:System.Windows.Freezable" /> derived class.
-        /// </summary>
-        /// <returns>
-        /// A new instance of the <see cref="T:System.Windows.Freezable" /> derived class.
-        /// </returns>
-        protected override Freezable CreateInstanceCore()
-        {
-            // Freezable cloning relies on this parameterless instance. The owner and wall type are
-            // not carried over here.
-            return new WallXY();
-        }
 
         #endregion
     }

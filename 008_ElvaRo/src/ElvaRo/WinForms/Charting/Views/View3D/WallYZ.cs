@@ -466,13 +466,5 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             wall.ExecPropertyChanged(0, null);
         }
 
-        /// <summary>
-        /// Freezable cloning relies on this to create a fresh WallYZ through the parameterless
-        /// constructor.
-        /// </summary>
-        protected override Freezable CreateInstanceCore()
-        {
-            return new WallYZ();
-        }
     }
 }

@@ -12,6 +12,9 @@ namespace ElvaRo.WPF.Charting.Views.View3D
     [Description("LegendBox shows the series names and draw styles in a box.")]
     public class LegendBox3DBase : LegendBoxBase
     {
+        // Fields that this class reads and writes and that none of its files declared.
+        internal bool m_setPosIgnoreCache;
+
         #region Construction & Destruction
 
         /// <summary>

@@ -25,6 +25,9 @@ namespace ElvaRo.WPF.Charting.Views.View3D
     [TypeConverter(typeof(GeneralTypeConverter))]
     public class MeshModel : TransparencyRenderItem, IDataCursor<PointDouble3D>
     {
+        // Fields that this class reads and writes and that none of its files declared.
+        internal bool m_bRequireOrderingOfTriangles;
+
         /// <summary>
         /// The delegate to use for handlers that receive the GeometryConstructed event.
         /// </summary>

@@ -14,6 +14,11 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 	[Description("Polygon in 3D.")]
 	public class Polygon3D : TransparencyRenderItem, IDataCursor<PointDouble3D>
 	{
+		// Fields that this class reads and writes and that none of its files declared.
+		internal bool m_bHasChangedState;
+		internal bool m_bTransparencyDefinition;
+		internal global::ElvaRo.WPF.Charting.UserInteractiveDeviceEventArgs m_eventArgs;
+
 		internal PointDoubleXYZ m_rotation;
 		internal Axis3DBinding m_xAxisBinding;
 		internal Axis3DBinding m_yAxisBinding;

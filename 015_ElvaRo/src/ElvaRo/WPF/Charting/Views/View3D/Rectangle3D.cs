@@ -21,6 +21,11 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 	[Description("Rectangle in 3D.")]
 	public class Rectangle3D : TransparencyRenderItem
 	{
+		// Fields that this class reads and writes and that none of its files declared.
+		internal global::ElvaRo.WPF.Charting.UserInteractiveDeviceEventArgs m_deviceEventArgs;
+		internal bool m_isOver;
+		internal bool m_stateChanged;
+
 		internal PointDoubleXYZ m_center;
 		internal PointDoubleXYZ m_rotation;
 		internal RectangleFill m_rectangleFill;

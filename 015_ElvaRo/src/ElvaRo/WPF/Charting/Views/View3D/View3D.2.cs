@@ -12,6 +12,35 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 
     public partial class View3D : View3DBase
     {
+        // Fields that this class reads and writes and that none of its files declared.
+        internal bool m_bDrawDataNeedUpdate;
+        internal global::ElvaRo.WPF.Charting.UserInteractiveDeviceButtonAction3D m_deviceButtonActionZoomed;
+        internal global::ElvaRo.WPF.Charting.UserInteractiveDeviceButtonAction3D m_prevDeviceButtonActionMode;
+        internal global::SharpDX.Ray m_rayPointer;
+        internal global::ElvaRo.WPF.Charting.UserInteractiveObject rblon;
+        internal int rbmkg;
+        internal global::System.Collections.Generic.List<tawdj> rbmki;
+        internal global::ElvaRo.WPF.Charting.Views.View3D.View3D.CameraViewChangedHandler rbmkj;
+        internal global::ElvaRo.WPF.Charting.Views.View3D.View3D.DimensionsChangedHandler rbmkk;
+        internal global::SharpDX.Ray rbmot;
+        internal global::System.Collections.Generic.List<global::ElvaRo.WPF.Charting.Views.View3D.WallBase> rbmrb;
+        internal global::System.Collections.Generic.List<global::ElvaRo.WPF.Charting.Views.View3D.WallBase> rbmrc;
+        internal int rbmrd;
+        internal int rbmre;
+        internal int rbmrf;
+        internal int rbmrg;
+        internal int rbmrh;
+        internal int rbmri;
+        internal int rbmrj;
+        internal int rbmrk;
+        internal global::SharpDX.Vector3 rbmro;
+        internal global::SharpDX.Vector3 rbmrp;
+        internal global::SharpDX.Ray rbmrq;
+        internal global::ElvaRo.WPF.Charting.UserInteractiveDeviceButtonAction3D rbmrs;
+        internal global::ElvaRo.RenderingDefinitions.PointDouble3D rbmrt;
+        internal int rbmxk;
+        internal bool rbmym;
+
         internal override List<Vector3> GetPoints()
         {
             // The list from the base class is extended in place and returned, so the base points

@@ -20,6 +20,9 @@ namespace ElvaRo.WPF.Charting.Views.View3D
     [Serializable, Description("3D view base class.")]
     public abstract class View3DBase : ViewBase
     {
+        // Fields that this class reads and writes and that none of its files declared.
+        internal global::ElvaRo.RenderingDefinitions.RectangleRD m_zoomAreaRectangle;
+
         /// <summary>
         /// Width of 3D view.
         /// </summary>

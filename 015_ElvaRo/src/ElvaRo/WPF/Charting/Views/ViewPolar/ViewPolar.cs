@@ -22,6 +22,10 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
   [Serializable]
   public class ViewPolar : ViewPolarBase
   {
+      // Fields that this class reads and writes and that none of its files declared.
+      internal double currentZoomedDiameter;
+      internal float m_fDiameterAxisRound;
+
     #region Attributes
 
     [NonSerialized]

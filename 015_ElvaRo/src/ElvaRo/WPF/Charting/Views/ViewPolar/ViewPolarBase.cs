@@ -22,6 +22,9 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
     [Description("Polar chart view's base class.")]
     public abstract class ViewPolarBase : ViewRoundBase
     {
+        // Fields that this class reads and writes and that none of its files declared.
+        internal global::ElvaRo.RenderingDefinitions.RectangleRD rblog;
+
         [NonSerialized]
         private int m_iPreviousPointLineSeriesCount;
         [NonSerialized]

@@ -18,6 +18,9 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
     [DescriptionAttribute("Line series cursor allows tracking and evaluating line series values.")]
     public class LineSeriesCursor : DraggableObject, IDisposable
     {
+        // Fields that this class reads and writes and that none of its files declared.
+        internal bool m_bPositionSetByDrag;
+
         #region fields
 
         /// <summary>
