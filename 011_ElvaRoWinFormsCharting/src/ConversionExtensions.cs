@@ -1137,9 +1137,9 @@ internal static class ConversionExtensions
 	}
 
 	[DebuggerStepThrough]
-	internal static tcwus ToRenderPointStyle(this PointShapeStyle shapeStyle)
+	internal static ElvaRo.RenderingDefinitions.PointShapeData ToRenderPointStyle(this PointShapeStyle shapeStyle)
 	{
-		tcwus style = new tcwus
+		ElvaRo.RenderingDefinitions.PointShapeData style = new ElvaRo.RenderingDefinitions.PointShapeData
 		{
 			wrnxe = (float)shapeStyle.m_dAngle,
 			wrnwu = shapeStyle.m_bAntialiasing,
@@ -1172,9 +1172,9 @@ internal static class ConversionExtensions
 	/// its default.
 	/// </summary>
 	[DebuggerStepThrough]
-	internal static tcwus PointStyle3DToRenderStyle(this PointStyle3D pointStyle)
+	internal static ElvaRo.RenderingDefinitions.PointShapeData PointStyle3DToRenderStyle(this PointStyle3D pointStyle)
 	{
-		tcwus style = default(tcwus);
+		ElvaRo.RenderingDefinitions.PointShapeData style = default(ElvaRo.RenderingDefinitions.PointShapeData);
 		if (pointStyle.m_shape2D != null)
 		{
 			style = pointStyle.m_shape2D.ToRenderPointStyle();
@@ -1196,9 +1196,9 @@ internal static class ConversionExtensions
 	/// The shape type is always ssmaj here. Only the 3D fields are filled.
 	/// </summary>
 	[DebuggerStepThrough]
-	internal static tcwus BasicStyle3DToRenderStyle(this PointStyleBasic3D pointStyle)
+	internal static ElvaRo.RenderingDefinitions.PointShapeData BasicStyle3DToRenderStyle(this PointStyleBasic3D pointStyle)
 	{
-		tcwus style = default(tcwus);
+		ElvaRo.RenderingDefinitions.PointShapeData style = default(ElvaRo.RenderingDefinitions.PointShapeData);
 		style.wrnxl = pointStyle.m_iDetailLevel;
 		style.wrnxj = (gtarq)pointStyle.m_shape;
 		style.wrnxi = gtarx.ssmaj;
@@ -1213,9 +1213,9 @@ internal static class ConversionExtensions
 	}
 
 	[DebuggerStepThrough]
-	internal static tcwus ShapeDataToRenderStyle(this tcxae shapeData, NibShapeStyle shape, int imageIndex)
+	internal static ElvaRo.RenderingDefinitions.PointShapeData ShapeDataToRenderStyle(this ElvaRo.WinForms.Charting.MarkerSymbolData shapeData, NibShapeStyle shape, int imageIndex)
 	{
-		return new tcwus
+		return new ElvaRo.RenderingDefinitions.PointShapeData
 		{
 			wrnxe = (float)shapeData.qmguu,
 			wrnwu = shapeData.qmgvg,
@@ -1329,9 +1329,9 @@ internal static class ConversionExtensions
 	}
 
 	[DebuggerStepThrough]
-	internal static tcxae ToShapeData(this PointShapeStyle shapeStyle)
+	internal static ElvaRo.WinForms.Charting.MarkerSymbolData ToShapeData(this PointShapeStyle shapeStyle)
 	{
-		tcxae shapeData = new tcxae();
+		ElvaRo.WinForms.Charting.MarkerSymbolData shapeData = new ElvaRo.WinForms.Charting.MarkerSymbolData();
 		shapeStyle.CopyToShapeData(ref shapeData);
 		return shapeData;
 	}
@@ -1340,11 +1340,11 @@ internal static class ConversionExtensions
 	/// A null target is replaced with a new instance, which is handed back through the ref.
 	/// </summary>
 	[DebuggerStepThrough]
-	internal static void CopyToShapeData(this PointShapeStyle shapeStyle, ref tcxae shapeData)
+	internal static void CopyToShapeData(this PointShapeStyle shapeStyle, ref ElvaRo.WinForms.Charting.MarkerSymbolData shapeData)
 	{
 		if (shapeData == null)
 		{
-			shapeData = new tcxae();
+			shapeData = new ElvaRo.WinForms.Charting.MarkerSymbolData();
 		}
 		shapeData.qmgvg = shapeStyle.m_bAntialiasing;
 		shapeData.m_bitmapImage = shapeStyle.nvjek;

@@ -80,7 +80,7 @@ internal class LegendBoxXYLayout
 		{
 			if (m_view.m_listLegendBoxes[i] != null)
 			{
-				m_view.m_listLegendBoxes[i].ysrit(m_view);
+				m_view.m_listLegendBoxes[i].ChangeParentChartNode(m_view);
 			}
 			// The scaled check box size is stored before measuring because row height and item
 			// widths read it. Example: a base of 13 at scale 1.5 gives 19 after truncation.

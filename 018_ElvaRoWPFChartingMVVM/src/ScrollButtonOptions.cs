@@ -143,12 +143,12 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// Also makes this object the owner of the icon. The result is true if either call reports
         /// a change.
         /// </summary>
-        internal override bool UpdateOwners(IChartNodeInt owner)
+        internal override bool anglb(IChartNodeInt owner)
         {
-            bool b = base.UpdateOwners(owner);
+            bool b = base.anglb(owner);
             if (m_symbol != null)
             {
-                b |= m_symbol.UpdateOwners(this);
+                b |= m_symbol.anglb(this);
             }
             return (b);
         }
@@ -280,7 +280,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             this.m_symbol = n;
             if (this.m_symbol != null)
             {
-                this.m_symbol.UpdateOwners(this);
+                this.m_symbol.anglb(this);
                 return;
             }
             this.InitializeProperties();

@@ -499,7 +499,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// Raises at most one mouse event for the state set by the last ProcessEvent and returns
         /// what the parent's handled-event call returns.
         /// </summary>
-        internal override bool InvokeEvent()
+        internal override bool RaiseUserInteractiveDeviceEvent()
         {
             bool returnValue = false;
             switch (m_currentState)

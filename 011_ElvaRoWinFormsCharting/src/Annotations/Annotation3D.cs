@@ -59,7 +59,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
         {
             if (disposing)
             {
-                global::tcwpc.fdmrr(ref navef);
+                ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref navef);
                 if (m_locationAxisValues != null)
                 {
                     m_locationAxisValues.Dispose();
@@ -92,7 +92,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
             if (m_locationAxisValues != null)
             {
                 // The new point is attached to this annotation so that its changes reach it.
-                m_locationAxisValues.ysrit(this);
+                m_locationAxisValues.ChangeParentChartNode(this);
             }
             else
             {
@@ -260,7 +260,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
             m_pnTargetAxisValues.m_dZ = natwc.udaug((targetZ + stepZ), view3D.m_dimensions.m_dDepth);
 
             // Raises a change notification after the target has moved.
-            ysris(this, this, 0, "");
+            ExecPropertyChanged(this, this, 0, "");
         }
 
         protected override void AdjustLocationAxisValueByUser(int sweepPageIndex)
@@ -307,7 +307,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
             // only one.
             if (navef != null)
             {
-                global::tcwpc.fdmrr(ref navef);
+                ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref navef);
             }
 
             navef = view3D.nvjeq.m_rd.xwzgk(crosshairPoints, true, (float)m_lineStyleTargetCrosshair.m_dWidth, gtasb.oxkbg, (LinePattern)m_lineStyleTargetCrosshair.m_enumPattern, m_lineStyleTargetCrosshair.m_iPatternScale, (tcwtf)m_lineStyleTargetCrosshair.m_enumAntiAliasing, m_lineStyleTargetCrosshair.natja, m_lineStyleTargetCrosshair.natjn);
@@ -410,7 +410,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
         {
             if (navef != null)
             {
-                global::tcwpc.fdmrr(ref navef);
+                ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref navef);
             }
             base.FreeDrawData(vooav);
         }
@@ -421,9 +421,9 @@ namespace ElvaRo.WinForms.Charting.Annotations
             // with the new style. The base always receives this annotation as the sender.
             if (vooav == m_lineStyleTargetCrosshair)
             {
-                global::tcwpc.fdmrr(ref navef);
+                ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref navef);
             }
-            base.ysris(this, vooaw, vooax, vooay);
+            base.ExecPropertyChanged(this, vooaw, vooax, vooay);
         }
 
         /// <summary>
@@ -432,7 +432,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
         /// </summary>
         internal override bool ChangeParentChartNode(IChartNodeInt vooav)
         {
-            bool result = base.ysrit(vooav);
+            bool result = base.ChangeParentChartNode(vooav);
             if (result)
             {
                 // An existing array gets its first flag set; a new array starts with both flags
@@ -470,7 +470,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
             {
                 // Setting null resets the location to (0, 0, 0) rather than clearing it.
                 SetLocationAxisValues(value);
-                ysris(this, this, 0, "");
+                ExecPropertyChanged(this, this, 0, "");
             }
         }
 
@@ -501,7 +501,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
                     }
                 }
 
-                ysris(this, this, 96, "");
+                ExecPropertyChanged(this, this, 96, "");
             }
         }
 
@@ -529,7 +529,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
                     }
                 }
 
-                ysris(this, this, 4192, "");
+                ExecPropertyChanged(this, this, 4192, "");
             }
         }
 
@@ -557,7 +557,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
                     }
                 }
 
-                ysris(this, this, 96, "");
+                ExecPropertyChanged(this, this, 96, "");
             }
         }
 

@@ -114,13 +114,13 @@ namespace ElvaRo.WinForms.Charting.Axes
 		internal bool m_bAngularCircleDirty = true;
 
 		[NonSerialized]
-		internal tcwpc m_gridLinesBuffer;
+		internal ElvaRo.RenderingEngine.DrawData m_gridLinesBuffer;
 		[NonSerialized]
-		internal tcwpc m_ticksBuffer;
+		internal ElvaRo.RenderingEngine.DrawData m_ticksBuffer;
 		[NonSerialized]
-		internal tcwpc m_circleBuffer;
+		internal ElvaRo.RenderingEngine.DrawData m_circleBuffer;
 		[NonSerialized]
-		internal tcwpc m_amplitudeAxisBuffer;
+		internal ElvaRo.RenderingEngine.DrawData m_amplitudeAxisBuffer;
 		internal int m_iGridDivCount = 5;
 		internal RoundGridTickmarkLocation m_tickMarkLocation;
 		[NonSerialized]
@@ -128,7 +128,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 		internal int m_iMarginOuter = 5;		
 		internal AngularUnits m_angularUnitDisplay;
 		[NonSerialized]
-		internal List<tcwui> m_angularLabels;
+		internal List<ElvaRo.RenderingDefinitions.BatchTextDrawItem> m_angularLabels;
 		internal GridOptionsAngular m_gridOptionsAngular;
 		internal bool m_bAntialiasing = true;
 
@@ -340,19 +340,19 @@ namespace ElvaRo.WinForms.Charting.Axes
 		/// </summary>
 		internal virtual void FreeDrawData()
 		{
-			tcwpc.fdmrr(ref m_amplitudeAxisBuffer);
-			tcwpc.fdmrr(ref m_gridLinesBuffer);
+			ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_amplitudeAxisBuffer);
+			ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_gridLinesBuffer);
 			tcwxo.cwnai(m_ticksBuffer);
-			tcwpc.fdmrr(ref m_circleBuffer);
+			ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_circleBuffer);
 			m_bAngularGridDirty = true;
 			m_bAngularCircleDirty = true;
 			m_bAmplitudeAxisDirty = true;
 			m_ticksBuffer = null;
 		}
-		internal override bool ysrit(IChartNodeInt owner)
+		internal override bool ChangeParentChartNode(IChartNodeInt owner)
 		{
 			LightningChart chartBefore = nvjeq;
-			bool bChanged = base.ysrit(owner);
+			bool bChanged = base.ChangeParentChartNode(owner);
 			// Buffers made for one chart's renderer are marked for rebuild when the axis moves to
 			// another chart.
 			bool bChartChanged = chartBefore != nvjeq;
@@ -530,7 +530,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 			m_gridOptionsAngular = newVal;
 			if (m_gridOptionsAngular != null)
 			{
-				m_gridOptionsAngular.ysrit(this);
+				m_gridOptionsAngular.ChangeParentChartNode(this);
 			}
 		}
 		private void DoSetTitle(RoundAxisTitle newVal)
@@ -542,7 +542,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 			m_title = newVal;
 			if (m_title != null)
 			{
-				m_title.ysrit(this);
+				m_title.ChangeParentChartNode(this);
 			}
 		}
 		private void DoSetUnits(RoundAxisTitle newVal)
@@ -554,7 +554,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 			m_units = newVal;
 			if (m_units != null)
 			{
-				m_units.ysrit(this);
+				m_units.ChangeParentChartNode(this);
 			}
 		}
 		private bool DoMarginOuter(int val)
@@ -583,7 +583,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 			m_scaleNib = newVal;
 			if (m_scaleNib != null)
 			{
-				m_scaleNib.ysrit(this);
+				m_scaleNib.ChangeParentChartNode(this);
 			}
 			else
 			{
@@ -745,7 +745,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 			return 0;
 		}
 
-		internal override void ysris(object sender, object changedObject, uint flags, string info)
+		internal override void ExecPropertyChanged(object sender, object changedObject, uint flags, string info)
 		{
 			if (changedObject is AxisTickStyle)
 			{
@@ -760,7 +760,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 				}
 				m_gridLinesBuffer = null;
 			}
-			base.ysris(this, changedObject, flags, info);
+			base.ExecPropertyChanged(this, changedObject, flags, info);
 		}
 
 		internal void UpdateLabelHeight()
@@ -904,7 +904,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 		    set
 			{
 				DoSetAxisColor(value);
-				ysris(this,this,0x00000400,"");
+				ExecPropertyChanged(this,this,0x00000400,"");
 			}
 		}
 		/// <summary>
@@ -919,7 +919,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 			{
 				if (DoMarginOuter(value))
 				{
-					ysris(this,this,0x00000400,null);				
+					ExecPropertyChanged(this,this,0x00000400,null);				
 				}
 			}
 		}
@@ -934,7 +934,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 			{
 				if (DoTickMarkLocation(value))
 				{
-					ysris(this,this,0, null);
+					ExecPropertyChanged(this,this,0, null);
 				}
 			}
 			get => m_tickMarkLocation;
@@ -964,7 +964,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 				{
 					m_units.m_strTitleText = "rad";
 				}
-				ysris(this, this, 0x00000400, "");
+				ExecPropertyChanged(this, this, 0x00000400, "");
 			}
 		}
 		/// <summary>
@@ -978,7 +978,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 			{
 				DoSetGridAngular(value);
 				m_bAngularGridDirty = true;
-				ysris(this,this,0, "");
+				ExecPropertyChanged(this,this,0, "");
 			}
 		}
 		
@@ -993,7 +993,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 		    set
 			{
 				m_bAntialiasing=value;
-				ysris(this,this,0, "");
+				ExecPropertyChanged(this,this,0, "");
 			}
 		}
 		
@@ -1008,7 +1008,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 		    set
 		    {
 		        m_bVisible = value;
-		        ysris(this, this, 0x00000400, "");
+		        ExecPropertyChanged(this, this, 0x00000400, "");
 		    }
         }
 		/// <summary>
@@ -1022,7 +1022,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 		    set
 			{
 				m_bAutoFormatLabels = value;				
-				ysris(this,this,0x00000400, "");
+				ExecPropertyChanged(this,this,0x00000400, "");
 			}
 		}
 		/// <summary>
@@ -1035,7 +1035,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 		    set
 			{
 				DoSetTitle(value);
-				ysris(this,this,0x00000400, "");
+				ExecPropertyChanged(this,this,0x00000400, "");
 			}
 		}
 		/// <summary>
@@ -1048,7 +1048,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 		    set
 			{
 				DoSetUnits(value);
-				ysris(this,this,0x00000400, "");
+				ExecPropertyChanged(this,this,0x00000400, "");
 			}
 		}
 		/// <summary>
@@ -1068,7 +1068,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 				}
 				if (DoAxisThickness(value))
 				{
-					ysris(this, this, 0, "");
+					ExecPropertyChanged(this, this, 0, "");
 				}
 			}
 		}
@@ -1091,7 +1091,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 				{
 					m_dLabelTickGap = 0;					
 				}
-				ysris(this, this, 0x00000400, "");
+				ExecPropertyChanged(this, this, 0x00000400, "");
 			}
 		}
 				
@@ -1106,7 +1106,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 		    set
 			{
 				m_bAngularLabelsVisible = value;				
-				ysris(this, this, 0x00000400, "");
+				ExecPropertyChanged(this, this, 0x00000400, "");
 			}
 		}
 		/// <summary>
@@ -1120,7 +1120,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 		    set
 			{
 				m_bAllowMouseScaling = value;				
-				ysris(this, this, 0, "");
+				ExecPropertyChanged(this, this, 0, "");
 			}
 		}
 		/// <summary>
@@ -1133,7 +1133,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 		    set
 			{
 				DoSetScaleNib(value);
-				ysris(this,this,0, "");
+				ExecPropertyChanged(this,this,0, "");
 			}
 		}
 		/// <summary>
@@ -1147,7 +1147,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 		    set
 			{
 				m_bAngularAxisCircleVisible = value;				
-				ysris(this, this, 0x00000400, "");
+				ExecPropertyChanged(this, this, 0x00000400, "");
 			}
 		}
 		/// <summary>
@@ -1161,7 +1161,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 		    set
 			{
 				m_bAngularAxisAutoDivSpacing = value;				
-				ysris(this, this, 0x00000400, null);
+				ExecPropertyChanged(this, this, 0x00000400, null);
 			}
 		}
 		/// <summary>
@@ -1183,7 +1183,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 				{
 					m_iAngularAxisMajorDivCount = value;
 				}
-				ysris(this, this, 0x00000400, null);
+				ExecPropertyChanged(this, this, 0x00000400, null);
 			}
 		}
 		/// <summary>
@@ -1226,7 +1226,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 				{
 					m_iLabelHeight = (int) nvjeq.oapfv(ElvaRo.WinForms.Charting.Axes.AxisRoundBase.csLabelsTestString, m_labelsFont).Height;
 				}
-				ysris(this, this, 0x00000400, "");
+				ExecPropertyChanged(this, this, 0x00000400, "");
 			}
 		}
 		/// <summary>
@@ -1239,7 +1239,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 		    set
 			{
 				m_gridVisibilityOrder = value;
-				ysris(this, this, 0, null);
+				ExecPropertyChanged(this, this, 0, null);
 			}
 		}
 		#endregion
@@ -1382,7 +1382,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 			{
 				ExtensionsClass.DisposeAllAndClear(m_angularLabels);
 			}
-			m_angularLabels = new List<tcwui>();
+			m_angularLabels = new List<ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
 			double dGapOffset = 0;
 			switch (render.TickAlignment)
 			{
@@ -1560,7 +1560,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 			 			ColorRD col = m_gridOptionsAngular.nvjey;
 						if (bTmp)
 						{
-							tcwui surfText = new tcwui(this, null, strLabel, pt, tcwxo.hqdrg(labelsFont), col, ElvaRo.RenderingDefinitions.Alignment.Center, ElvaRo.RenderingDefinitions.Alignment.Center, dAngleTextDegrees, ref textRectSingle);
+							ElvaRo.RenderingDefinitions.BatchTextDrawItem surfText = new ElvaRo.RenderingDefinitions.BatchTextDrawItem(this, null, strLabel, pt, tcwxo.hqdrg(labelsFont), col, ElvaRo.RenderingDefinitions.Alignment.Center, ElvaRo.RenderingDefinitions.Alignment.Center, dAngleTextDegrees, ref textRectSingle);
 							m_angularLabels.Add(surfText);
 						}
 					}
@@ -1569,8 +1569,8 @@ namespace ElvaRo.WinForms.Charting.Axes
 			}
 			if (render.TicksVisible)
 			{
-				tcwpc _1 = nvjeq.m_rd.mcrmc(ptfBuffForCircle, true, render.TickLineWidth, LinePattern.Solid, 1, tcwtf.bvras, render.TickColor, gtasd.nkutr, true, false);
-				tcwpc pHandleBackup = _1;
+				ElvaRo.RenderingEngine.DrawData _1 = nvjeq.m_rd.mcrmc(ptfBuffForCircle, true, render.TickLineWidth, LinePattern.Solid, 1, tcwtf.bvras, render.TickColor, gtasd.nkutr, true, false);
+				ElvaRo.RenderingEngine.DrawData pHandleBackup = _1;
 				if (pHandleBackup == null && _1 != null)
 				{
 					throw new ArgumentException("setTempHandleTo temporaty handle");

@@ -39,9 +39,9 @@ namespace ElvaRo.WinForms.Charting.Axes
         [NonSerialized]
         internal Shape_TextBufferProxy m_textBuffer4;
         [NonSerialized]
-        internal tcwzk m_barLayout1;
+        internal global::BarGroup m_barLayout1;
         [NonSerialized]
-        internal tcwzk m_barLayout2;
+        internal global::BarGroup m_barLayout2;
 
         #endregion
 
@@ -328,7 +328,7 @@ namespace ElvaRo.WinForms.Charting.Axes
             m_triggering = triggering;
             // A null triggering is never kept: it is replaced by a new default object, so other
             // code can use m_triggering without a null check.
-            if (m_triggering != null) m_triggering.ysrit(this);
+            if (m_triggering != null) m_triggering.ChangeParentChartNode(this);
             else CreateTriggering();
         }
 
@@ -340,7 +340,7 @@ namespace ElvaRo.WinForms.Charting.Axes
             }
             m_title = title;
             // Unlike triggering, a null title is allowed and stays null.
-            if (m_title != null) m_title.ysrit(this);
+            if (m_title != null) m_title.ChangeParentChartNode(this);
         }
 
         private void SetUnits(AxisXTitle units)
@@ -350,7 +350,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                 m_units.Dispose();
             }
             m_units = units;
-            if (m_units != null) m_units.ysrit(this);
+            if (m_units != null) m_units.ChangeParentChartNode(this);
         }
 
         /// <summary>
@@ -2701,20 +2701,20 @@ namespace ElvaRo.WinForms.Charting.Axes
         /// Passes the owner down to title, units, triggering and breaks; the result shows whether
         /// any of them changed.
         /// </summary>
-        internal override bool ysrit(IChartNodeInt owner)
+        internal override bool ChangeParentChartNode(IChartNodeInt owner)
         {
-            bool result = base.ysrit(owner);
+            bool result = base.ChangeParentChartNode(owner);
             if (m_title != null)
             {
-                result |= m_title.ysrit(this);
+                result |= m_title.ChangeParentChartNode(this);
             }
             if (m_units != null)
             {
-                result |= m_units.ysrit(this);
+                result |= m_units.ChangeParentChartNode(this);
             }
             if (m_triggering != null)
             {
-                result |= m_triggering.ysrit(this);
+                result |= m_triggering.ChangeParentChartNode(this);
             }
             if (m_listScaleBreaks != null)
             {
@@ -2723,7 +2723,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                 {
                     if (scaleBreak != null)
                     {
-                        result |= scaleBreak.ysrit(this);
+                        result |= scaleBreak.ChangeParentChartNode(this);
                     }
                 }
             }
@@ -2971,7 +2971,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                 {
                     if (scaleBreak != null)
                     {
-                        scaleBreak.ysrit(this);
+                        scaleBreak.ChangeParentChartNode(this);
                     }
                 }
             }
@@ -3368,7 +3368,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                     ScaleBreak scaleBreak = m_listScaleBreaksFromUser[index];
                     if (scaleBreak != null)
                     {
-                        scaleBreak.ysrit(this);
+                        scaleBreak.ChangeParentChartNode(this);
                     }
                     if (scaleBreak.m_bEnabled && scaleBreak.m_dBegin < scaleBreak.m_dEnd && 0.0 < scaleBreak.m_dGap && !(scaleBreak.m_dEnd <= axisMin) && !(axisMax <= scaleBreak.m_dBegin))
                     {
@@ -4080,7 +4080,7 @@ namespace ElvaRo.WinForms.Charting.Axes
             set
             {
                 SetTriggering(value);
-                ysris(this, this, 0u, "");
+                ExecPropertyChanged(this, this, 0u, "");
             }
         }
 
@@ -4122,7 +4122,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                 // once, so the range is corrected for the new mode without waiting for the next
                 // data update.
                 ScrollPosition = m_dScrollPos;
-                ysris(this, this, flags, "");
+                ExecPropertyChanged(this, this, flags, "");
             }
         }
 
@@ -4149,7 +4149,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                 else
                 {
                     m_bAllowMouseScaling = value;
-                    ysris(this, this, 0u, "");
+                    ExecPropertyChanged(this, this, 0u, "");
                 }
             }
         }
@@ -4209,7 +4209,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                                     flags |= 262144u;
                                 }
                                 m_bScrolled = true;
-                                ysris(this, this, flags, "");
+                                ExecPropertyChanged(this, this, flags, "");
                             }
                             else if (m_dScrollPos < m_dMinimum + scrollingGap)
                             {
@@ -4230,7 +4230,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                                     flags |= 262144u;
                                 }
                                 m_bScrolled = true;
-                                ysris(this, this, flags, "");
+                                ExecPropertyChanged(this, this, flags, "");
                             }
                             return;
                         }
@@ -4262,7 +4262,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                                     flags |= 32768u;
                                 }
                                 flags |= 128u;
-                                ysris(this, this, flags, "");
+                                ExecPropertyChanged(this, this, flags, "");
                             }
                             else if (m_dScrollPos < m_dMinimum)
                             {
@@ -4277,7 +4277,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                                     flags |= 32768u;
                                 }
                                 flags |= 128u;
-                                ysris(this, this, flags, "");
+                                ExecPropertyChanged(this, this, flags, "");
                             }
                             return;
                         }
@@ -4303,7 +4303,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                                     flags |= 32768u;
                                 }
                                 flags |= 128u;
-                                ysris(this, this, flags, "");
+                                ExecPropertyChanged(this, this, flags, "");
                             }
                             return;
                         }
@@ -4334,7 +4334,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                                 {
                                     flags |= 32768u;
                                 }
-                                ysris(this, this, flags, "");
+                                ExecPropertyChanged(this, this, flags, "");
                             }
                             break;
                         }
@@ -4381,7 +4381,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                         return;
                     }
                 }
-                ysris(this, this, 131200u, "");
+                ExecPropertyChanged(this, this, 131200u, "");
             }
         }
 
@@ -4396,7 +4396,7 @@ namespace ElvaRo.WinForms.Charting.Axes
             set
             {
                 m_dSteppingInterval = value;
-                ysris(this, this, 131200u, "");
+                ExecPropertyChanged(this, this, 131200u, "");
             }
         }
 
@@ -4437,7 +4437,7 @@ namespace ElvaRo.WinForms.Charting.Axes
             set
             {
                 m_dPositionInPercents = value;
-                ysris(this, this, 0u, "");
+                ExecPropertyChanged(this, this, 0u, "");
             }
         }
 
@@ -4452,7 +4452,7 @@ namespace ElvaRo.WinForms.Charting.Axes
             set
             {
                 m_enumAlignment = value;
-                ysris(this, this, 0u, "");
+                ExecPropertyChanged(this, this, 0u, "");
             }
         }
 
@@ -4467,7 +4467,7 @@ namespace ElvaRo.WinForms.Charting.Axes
             set
             {
                 m_enumLabelsPos = value;
-                ysris(this, this, 2u, "");
+                ExecPropertyChanged(this, this, 2u, "");
             }
         }
 
@@ -4481,7 +4481,7 @@ namespace ElvaRo.WinForms.Charting.Axes
             set
             {
                 SetTitle(value);
-                ysris(this, this, 0u, "");
+                ExecPropertyChanged(this, this, 0u, "");
             }
         }
 
@@ -4495,7 +4495,7 @@ namespace ElvaRo.WinForms.Charting.Axes
             set
             {
                 SetUnits(value);
-                ysris(this, this, 0u, "");
+                ExecPropertyChanged(this, this, 0u, "");
             }
         }
 
@@ -4547,7 +4547,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                 {
                     m_iGridSegmentIndex = value;
                 }
-                ysris(this, this, 0u, "");
+                ExecPropertyChanged(this, this, 0u, "");
             }
         }
 
@@ -4589,14 +4589,14 @@ namespace ElvaRo.WinForms.Charting.Axes
                     IList<ScaleBreak> list = m_listScaleBreaksFromUser;
                     foreach (ScaleBreak scaleBreak2 in list ?? Empty<ScaleBreak>.Instance)
                     {
-                        scaleBreak2?.ysrit(this);
+                        scaleBreak2?.ChangeParentChartNode(this);
                     }
                 }
                 // The working list is rebuilt from the user list over the whole double range with
                 // index assignment on, so each user break gets the index of the merged break that
                 // covers it.
                 m_listScaleBreaks = GetExtraScaleBreaks(double.MinValue, double.MaxValue, out coveredBegin, out coveredEnd, true);
-                ysris(this, this, 128u, "");
+                ExecPropertyChanged(this, this, 128u, "");
             }
         }
 
@@ -4615,7 +4615,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                 if (value != m_eExplicitAutoPlacementSide)
                 {
                     m_eExplicitAutoPlacementSide = value;
-                    ysris(this, this, 1024u, "");
+                    ExecPropertyChanged(this, this, 1024u, "");
                 }
             }
         }

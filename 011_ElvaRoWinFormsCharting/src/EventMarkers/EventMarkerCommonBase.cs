@@ -21,7 +21,7 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
         /// Per-instance render cache, rebuilt on demand, so it is excluded from serialization.
         /// </summary>
         [NonSerialized]
-        internal tcxae m_uniformData;
+        internal ElvaRo.WinForms.Charting.MarkerSymbolData m_uniformData;
 
         private int m_iIndex;
 
@@ -68,10 +68,10 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
         /// released only on dispose.
         /// </summary>
         [NonSerialized]
-        internal tcwpc m_drawPoints;
+        internal ElvaRo.RenderingEngine.DrawData m_drawPoints;
 
         [NonSerialized]
-        internal tcwus m_symbolDrawData;
+        internal ElvaRo.RenderingDefinitions.PointShapeData m_symbolDrawData;
 
         [NonSerialized]
         internal int m_iSymbolWidth;
@@ -121,7 +121,7 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
         /// <summary>
         /// The base class has no uniform data; overrides decide how it is built.
         /// </summary>
-        internal virtual tcxae UniformData { get { return null; } }
+        internal virtual ElvaRo.WinForms.Charting.MarkerSymbolData UniformData { get { return null; } }
         /// <summary>
         /// Fallback used when a derived class does not override: reports an informational error and
         /// returns a bitmap shape.
@@ -199,7 +199,7 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
             m_amplitudeRect = RectangleRD.Empty;
             if (onDispose)
             {
-                tcwpc.fdmrr(ref m_drawPoints);
+                ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_drawPoints);
             }
             else if (m_drawPoints != null) { m_drawPoints.MarkVertexDataDirty(); }
 

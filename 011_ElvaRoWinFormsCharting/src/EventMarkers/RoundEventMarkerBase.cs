@@ -32,12 +32,12 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
             return Shape.Rectangle;
         }
 
-        internal override tcxae UniformData
+        internal override ElvaRo.WinForms.Charting.MarkerSymbolData UniformData
         {
             get
             {
                 // Created lazily once, then refreshed from the symbol on every read.
-                if (m_uniformData == null) { m_uniformData = new tcxae(); }
+                if (m_uniformData == null) { m_uniformData = new ElvaRo.WinForms.Charting.MarkerSymbolData(); }
                 tcwxo.cwnct(m_symbol, ref m_uniformData);
                 return m_uniformData;
             }

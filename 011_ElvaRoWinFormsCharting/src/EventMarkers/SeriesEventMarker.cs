@@ -42,13 +42,13 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
         /// Tip icon drawing object to handle label hit test.
         /// </summary>
         [NonSerialized()]
-        internal tcwpc sqddz;
+        internal ElvaRo.RenderingEngine.DrawData sqddz;
 
         /// <summary>
         /// Graphics drawing object.
         /// </summary>
         [NonSerialized()]
-        internal tcwpc luqsg;
+        internal ElvaRo.RenderingEngine.DrawData luqsg;
 
         internal double m_dXValue = 0d;
 
@@ -93,8 +93,8 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
             // them to the base class.
             if(disposing)
             {
-                tcwpc.fdmrp(sqddz);
-                tcwpc.fdmrp(luqsg);
+                ElvaRo.RenderingEngine.DrawData.Dispose(sqddz);
+                ElvaRo.RenderingEngine.DrawData.Dispose(luqsg);
             }
             base.Dispose(disposing);
         }
@@ -139,7 +139,7 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
             if (m_label != null)
             {
                 // The new label and symbol are attached to this marker so their changes reach it.
-                m_label.ysrit(this);
+                m_label.ChangeParentChartNode(this);
             }
 
             if (m_symbol != null && (object)m_symbol != (object)symbol)
@@ -150,7 +150,7 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
             m_symbol = symbol;
             if (m_symbol != null)
             {
-                m_symbol.ysrit(this);
+                m_symbol.ChangeParentChartNode(this);
             }
 		}
 
@@ -180,13 +180,13 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
         /// The style object is reused and refreshed from the symbol on every read, so symbol
         /// changes take effect without rebuilding it.
         /// </summary>
-        internal override tcxae yinxx
+        internal override ElvaRo.WinForms.Charting.MarkerSymbolData yinxx
         {
             get
             {
                 if (nvkmv == null)
                 {
-                    nvkmv = new tcxae();
+                    nvkmv = new ElvaRo.WinForms.Charting.MarkerSymbolData();
                 }
                 nvkmv.qmgvg = m_symbol.m_bAntialiasing;
                 nvkmv.m_bitmapImage = m_symbol.nvjek;
@@ -350,8 +350,8 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
         {
             if (releaseObjects)
             {
-                tcwpc.fdmrr(ref luqsg);
-                tcwpc.fdmrr(ref sqddz);
+                ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref luqsg);
+                ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref sqddz);
             }
             base.FreeDrawData(releaseObjects);
 
@@ -1302,7 +1302,7 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
                     m_cursorDragging = MouseCursors.SizeWE;
                 }
                 // The change notification is sent even when the value is the same as before.
-                ysris(this, this, 0, "");//andle change
+                ExecPropertyChanged(this, this, 0, "");//andle change
 
             }
 		}
@@ -1333,7 +1333,7 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
 				{
 					m_cursorDragging = MouseCursors.SizeWE;
 				}
-				ysris(this, this, 0, "");//andle change
+				ExecPropertyChanged(this, this, 0, "");//andle change
 
 			}
 		}
@@ -1382,7 +1382,7 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
 					{
 						xAndYAxesMask = 32768u;
 					}
-					ysris(this, this, xAndYAxesMask, "");//andle change
+					ExecPropertyChanged(this, this, xAndYAxesMask, "");//andle change
 				}
 			}
 		}
@@ -1429,7 +1429,7 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
 					{
 						xAndYAxesMask = 32768u;
 					}
-					ysris(this, this, xAndYAxesMask, "");//andle change
+					ExecPropertyChanged(this, this, xAndYAxesMask, "");//andle change
 				}
 			}
 		}

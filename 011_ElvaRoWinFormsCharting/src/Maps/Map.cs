@@ -48,7 +48,7 @@ namespace ElvaRo.WinForms.Charting.Maps
 				this.natwb.m_bAllowMouseScaling = (this.natpu.m_zoomPanOptions.m_aspectRatio.m_aspectRatio == ViewAspectRatio.Off);
 			}
 			// Initialize runs after the axes are stored. The axes are set again later through
-			// ysrit.
+			// ChangeParentChartNode.
 			this.Initialize();
 		}
 		private void Initialize()
@@ -255,7 +255,7 @@ namespace ElvaRo.WinForms.Charting.Maps
 			}
 			this.naupz = true;
 			// 1024 is the map-change flag passed to the owner. Other setters use 16384.
-			this.ysris(this, this, 1024u, "");
+			this.ExecPropertyChanged(this, this, 1024u, "");
 
 			// MapChanged is raised whether or not the load succeeded, and it carries the new name
 			// even when the file failed.
@@ -426,7 +426,7 @@ namespace ElvaRo.WinForms.Charting.Maps
 			if (this.m_cityOptions != null)
 			{
 				// The new options are attached to this map as their owner.
-				_ = this.m_cityOptions.ysrit(this);
+				_ = this.m_cityOptions.ChangeParentChartNode(this);
 			}
 			else
             {
@@ -454,7 +454,7 @@ namespace ElvaRo.WinForms.Charting.Maps
 			this.m_landOptions = options;
 			if (this.m_landOptions != null)
 			{
-				_ = this.m_landOptions.ysrit(this);
+				_ = this.m_landOptions.ChangeParentChartNode(this);
 			}
 			else
             {
@@ -478,7 +478,7 @@ namespace ElvaRo.WinForms.Charting.Maps
 			this.m_lakeOptions = options;
 			if (this.m_lakeOptions != null)
 			{
-				_ = this.m_lakeOptions.ysrit(this);
+				_ = this.m_lakeOptions.ChangeParentChartNode(this);
 			}
 			else
             {
@@ -502,7 +502,7 @@ namespace ElvaRo.WinForms.Charting.Maps
 			this.m_riverOptions = options;
 			if (this.m_riverOptions != null)
 			{
-				_ = this.m_riverOptions.ysrit(this);
+				_ = this.m_riverOptions.ChangeParentChartNode(this);
 			}
 			else
 			{
@@ -526,7 +526,7 @@ namespace ElvaRo.WinForms.Charting.Maps
 			this.m_roadOptions = options;
 			if (this.m_roadOptions != null)
 			{
-				_ = this.m_roadOptions.ysrit(this);
+				_ = this.m_roadOptions.ChangeParentChartNode(this);
 			}
 			else
 			{
@@ -550,7 +550,7 @@ namespace ElvaRo.WinForms.Charting.Maps
 			this.m_otherOptions = options;
 			if (this.m_otherOptions != null)
 			{
-				_ = this.m_otherOptions.ysrit(this);
+				_ = this.m_otherOptions.ChangeParentChartNode(this);
 			}
 			else
             {
@@ -627,7 +627,7 @@ namespace ElvaRo.WinForms.Charting.Maps
 			set
 			{
 				this.m_drawOptimization = value;
-				this.ysris(this, this, 16384u, "");
+				this.ExecPropertyChanged(this, this, 16384u, "");
 			}
 		}
 		/// <summary>
@@ -682,7 +682,7 @@ namespace ElvaRo.WinForms.Charting.Maps
 					{
 						if (tl != null)
 						{
-							_ = tl.ysrit(this);
+							_ = tl.ChangeParentChartNode(this);
 						}
 					}
 				}
@@ -691,7 +691,7 @@ namespace ElvaRo.WinForms.Charting.Maps
 					this.m_listTileLayers = new List<TileLayer>();
 				}
 
-				this.ysris(this, this, 0, "");
+				this.ExecPropertyChanged(this, this, 0, "");
 			}
 		}
 		#endregion
@@ -709,7 +709,7 @@ namespace ElvaRo.WinForms.Charting.Maps
 			set
 			{
 				this.m_strTileDiskCacheFolder = value;
-				this.ysris(this, this, 0, "");
+				this.ExecPropertyChanged(this, this, 0, "");
 			}
 		}
 
@@ -728,7 +728,7 @@ namespace ElvaRo.WinForms.Charting.Maps
 			set
 			{
 				this.m_mouseOverHighLight = value;
-				this.ysris(this, this, 0, "");
+				this.ExecPropertyChanged(this, this, 0, "");
 			}
 		}
 
@@ -752,7 +752,7 @@ namespace ElvaRo.WinForms.Charting.Maps
 				{
 					this.nvkjn = null;
 				}
-				this.ysris(this, this, 0, "");
+				this.ExecPropertyChanged(this, this, 0, "");
 			}
 		}
 
@@ -770,7 +770,7 @@ namespace ElvaRo.WinForms.Charting.Maps
 			set
 			{
 				this.m_colorSimpleHighlight = global::tcwxo.cwndp(value);
-				this.ysris(this, this, 16384u, "");
+				this.ExecPropertyChanged(this, this, 16384u, "");
 			}
 		}
 
@@ -789,7 +789,7 @@ namespace ElvaRo.WinForms.Charting.Maps
 			set
 			{
 				this.m_bOverlapLabels = value;
-				this.ysris(this, this, 16384u, "");
+				this.ExecPropertyChanged(this, this, 16384u, "");
 			}
 		}
 
@@ -820,7 +820,7 @@ namespace ElvaRo.WinForms.Charting.Maps
 				this.m_iRenderIntensitySeriesBeforeLayerIndex = value;
 				this.naupz = true;
 
-				this.ysris(this, this, 16384u, "");
+				this.ExecPropertyChanged(this, this, 16384u, "");
 			}
 		}
 
@@ -911,7 +911,7 @@ namespace ElvaRo.WinForms.Charting.Maps
 					{
 						if (mg != null)
 						{
-							_ = mg.ysrit(this);
+							_ = mg.ChangeParentChartNode(this);
 						}
 					}
 				}
@@ -920,7 +920,7 @@ namespace ElvaRo.WinForms.Charting.Maps
 					this.m_listBackground = new List<MapBackground>();
 				}
 
-				this.ysris(this, this, 16384u, "");
+				this.ExecPropertyChanged(this, this, 16384u, "");
 			}
 		}
 
@@ -937,7 +937,7 @@ namespace ElvaRo.WinForms.Charting.Maps
 			set
 			{
 				this.SetCityOptions(value);
-				this.ysris(this, this, 16384u, "");
+				this.ExecPropertyChanged(this, this, 16384u, "");
 			}
 		}
 
@@ -954,7 +954,7 @@ namespace ElvaRo.WinForms.Charting.Maps
 			set
 			{
 				this.SetLandOptions(value);
-				this.ysris(this, this, 16384u, "");
+				this.ExecPropertyChanged(this, this, 16384u, "");
 			}
 		}
 
@@ -971,7 +971,7 @@ namespace ElvaRo.WinForms.Charting.Maps
 			set
 			{
 				this.SetLakeOptions(value);
-				this.ysris(this, this, 16384u, "");
+				this.ExecPropertyChanged(this, this, 16384u, "");
 			}
 		}
 
@@ -988,7 +988,7 @@ namespace ElvaRo.WinForms.Charting.Maps
 			set
 			{
 				this.SetRiverOptions(value);
-				this.ysris(this, this, 16384u, "");
+				this.ExecPropertyChanged(this, this, 16384u, "");
 			}
 		}
 
@@ -1005,7 +1005,7 @@ namespace ElvaRo.WinForms.Charting.Maps
 			set
 			{
 				this.SetRoadOptions(value);
-				this.ysris(this, this, 16384u, "");
+				this.ExecPropertyChanged(this, this, 16384u, "");
 			}
 		}
 
@@ -1053,7 +1053,7 @@ namespace ElvaRo.WinForms.Charting.Maps
 			set
 			{
 				this.SetOtherOptions(value);
-				this.ysris(this, this, 16384u, "");
+				this.ExecPropertyChanged(this, this, 16384u, "");
 			}
 		}
 
@@ -1095,7 +1095,7 @@ namespace ElvaRo.WinForms.Charting.Maps
 				// Changing the folder rereads the list of available map headers.
 				this.RefreshMapList();
 
-				this.ysris(this, this, 1024u, "");
+				this.ExecPropertyChanged(this, this, 1024u, "");
 			}
 		}
 
@@ -1116,7 +1116,7 @@ namespace ElvaRo.WinForms.Charting.Maps
 			{
 				string strMapname = this.m_strFileName;
 				this.SetFileName(value);
-				this.ysris(this, this, 1024u, "");
+				this.ExecPropertyChanged(this, this, 1024u, "");
 
 				// The old name is captured before the change, so MapChanged reports both names.
 				if (this.m_handlerMapChanged != null)
@@ -1286,7 +1286,7 @@ namespace ElvaRo.WinForms.Charting.Maps
             this.natwa.m_dMinimum -= deltaX;
             this.natwb.m_dMaximum -= deltaY;
             this.natwb.m_dMinimum -= deltaY;
-            this.ysris(this, this, 1024u, "");
+            this.ExecPropertyChanged(this, this, 1024u, "");
         }
 
         /// <summary>
@@ -1302,7 +1302,7 @@ namespace ElvaRo.WinForms.Charting.Maps
             this.natwa.m_dMinimum -= deltaX;
             this.natwb.m_dMaximum -= deltaY;
             this.natwb.m_dMinimum -= deltaY;
-            this.ysris(this, this, 1024u, "");
+            this.ExecPropertyChanged(this, this, 1024u, "");
         }
 
         /// <summary>
@@ -1709,9 +1709,9 @@ namespace ElvaRo.WinForms.Charting.Maps
                     region.m_fillArea.Dispose();
                     region.m_fillArea = null;
                 }
-                global::tcwpc.fdmrp(region.nvkkp);
-                global::tcwpc.fdmrp(region.nvkkr);
-                global::tcwpc.fdmrp(region.nvkko);
+                ElvaRo.RenderingEngine.DrawData.Dispose(region.nvkkp);
+                ElvaRo.RenderingEngine.DrawData.Dispose(region.nvkkr);
+                ElvaRo.RenderingEngine.DrawData.Dispose(region.nvkko);
                 region.nvkkp = null;
                 region.nvkkr = null;
                 region.nvkko = null;
@@ -1726,14 +1726,14 @@ namespace ElvaRo.WinForms.Charting.Maps
                 (mapItem as Line).naupj = null;
                 (mapItem as Line).naupk = null;
                 Line line = mapItem as Line;
-                global::tcwpc.fdmrp(line.naupl);
+                ElvaRo.RenderingEngine.DrawData.Dispose(line.naupl);
                 line.naupl = null;
             }
             else if (mapItem is City)
             {
                 (mapItem as City).m_dictValues.Clear();
             }
-            mapItem.ysrit(null);
+            mapItem.ChangeParentChartNode(null);
         }
         #endregion
 
@@ -1934,7 +1934,7 @@ namespace ElvaRo.WinForms.Charting.Maps
 			set
 			{
 				this.SetYAxisIndex(value);
-				this.ysris(this, this, 16384u, "");
+				this.ExecPropertyChanged(this, this, 16384u, "");
 			}
 		}
 
@@ -1954,7 +1954,7 @@ namespace ElvaRo.WinForms.Charting.Maps
 			set
 			{
 				this.SetXAxisIndex(value);
-				this.ysris(this, this, 16384u, "");
+				this.ExecPropertyChanged(this, this, 16384u, "");
 			}
 		}
 
@@ -3527,7 +3527,7 @@ namespace ElvaRo.WinForms.Charting.Maps
         /// Changes from layers, items, backgrounds or any draw options always add the 16384 flag,
         /// and the map is reported as the source.
         /// </summary>
-        internal override void ysris(object source, object sender, uint flags, string propertyName)
+        internal override void ExecPropertyChanged(object source, object sender, uint flags, string propertyName)
         {
             if (sender is MapLayer || source is MapItem)
             {
@@ -3540,16 +3540,16 @@ namespace ElvaRo.WinForms.Charting.Maps
             {
                 flags |= 16384u;
             }
-            base.ysris(this, sender, flags, propertyName);
+            base.ExecPropertyChanged(this, sender, flags, propertyName);
         }
 
         /// <summary>
         /// A new owner resets out-of-range axis indexes to 0 and rebinds the axes. Missing options
         /// are recreated plain, without the defaults used in Initialize.
         /// </summary>
-        internal override bool ysrit(IChartNodeInt owner)
+        internal override bool ChangeParentChartNode(IChartNodeInt owner)
         {
-            bool changed = base.ysrit(owner);
+            bool changed = base.ChangeParentChartNode(owner);
             if (changed)
             {
                 this.natpu = this.nvjep as ViewXY;
@@ -3597,18 +3597,18 @@ namespace ElvaRo.WinForms.Charting.Maps
                 this.m_otherOptions = new RegionOptions(this);
             }
 
-            changed |= this.m_cityOptions.ysrit(this);
-            changed |= this.m_landOptions.ysrit(this);
-            changed |= this.m_lakeOptions.ysrit(this);
-            changed |= this.m_riverOptions.ysrit(this);
-            changed |= this.m_roadOptions.ysrit(this);
-            changed |= this.m_otherOptions.ysrit(this);
+            changed |= this.m_cityOptions.ChangeParentChartNode(this);
+            changed |= this.m_landOptions.ChangeParentChartNode(this);
+            changed |= this.m_lakeOptions.ChangeParentChartNode(this);
+            changed |= this.m_riverOptions.ChangeParentChartNode(this);
+            changed |= this.m_roadOptions.ChangeParentChartNode(this);
+            changed |= this.m_otherOptions.ChangeParentChartNode(this);
 
             if (this.m_listBackground != null)
             {
                 foreach (MapBackground mb in this.m_listBackground)
                 {
-                    changed |= mb.ysrit(this);
+                    changed |= mb.ChangeParentChartNode(this);
                 }
             }
 
@@ -3631,7 +3631,7 @@ namespace ElvaRo.WinForms.Charting.Maps
                 for (int count = this.naupq.Length, i = 0; i < count; i++)
                 {
                     // A null layer slot, for example after ClearLayer, throws here.
-                    this.naupq[i].ysrit(this);
+                    this.naupq[i].ChangeParentChartNode(this);
                 }
             }
             #endregion
@@ -3640,7 +3640,7 @@ namespace ElvaRo.WinForms.Charting.Maps
             {
                 foreach (TileLayer grid in this.m_listTileLayers)
                 {
-                    changed |= grid.ysrit(this);
+                    changed |= grid.ChangeParentChartNode(this);
                 }
             }
 

@@ -96,7 +96,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             m_pointStyleHigh = newStyle;
             if (m_pointStyleHigh != null)
             {
-                m_pointStyleHigh.ysrit(this);
+                m_pointStyleHigh.ChangeParentChartNode(this);
             }
             else
             {
@@ -198,7 +198,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 nvjwv = true;
             }
             // Send event
-            ysris(this, this);
+            ExecPropertyChanged(this, this);
 
             return natwq;
         }
@@ -325,7 +325,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         public double BaseValue
         {
             get { return m_dBaseValue; }
-            set { m_dBaseValue = value; ysris(this, this, 32); }
+            set { m_dBaseValue = value; ExecPropertyChanged(this, this, 32); }
         }
         
         /// <summary>
@@ -336,7 +336,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         public override bool PointsVisible
         {
             get { return m_bPointsVisibleHigh; }
-            set { m_bPointsVisibleHigh = value; ysris(this, this, 32); }
+            set { m_bPointsVisibleHigh = value; ExecPropertyChanged(this, this, 32); }
         }
         
         /// <summary>
@@ -346,7 +346,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         public override PointShapeStyle PointStyle
         {
             get { return m_pointStyleHigh; }
-            set { m_ioSetPointStyle(value); ysris(this, this, 32); }
+            set { m_ioSetPointStyle(value); ExecPropertyChanged(this, this, 32); }
         }
         
         /// <summary>
@@ -384,7 +384,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 // appending.
                 natwq = 0;
                 m_ioAddPointsToArray(value, false);
-                ysris(this, this, 32);
+                ExecPropertyChanged(this, this, 32);
             }
         }
     }

@@ -226,21 +226,21 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
 
         #region Construct/Destruct
-        #region TryConstruct(s)
+        #region ChangeParentChartNode(s)
         /// <summary>
         /// Rebuilds missing title and style objects, and resolves axes stored by index when the
         /// owner is alive. Returns true if any part changed.
         /// </summary>
-        internal override bool TryConstruct(IChartNodeInt parent)
+        internal override bool ChangeParentChartNode(IChartNodeInt parent)
         {
-            bool bChanged = base.TryConstruct(parent);
+            bool bChanged = base.ChangeParentChartNode(parent);
             if (m_lineStyle == null)
             {
                 ConstructLineStyle();
             }
             else
             {
-                bChanged |= m_lineStyle.TryConstruct(this);
+                bChanged |= m_lineStyle.ChangeParentChartNode(this);
             }
             if (m_title == null)
             {
@@ -248,7 +248,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             }
             else
             {
-                bChanged |= m_title.TryConstruct(this);
+                bChanged |= m_title.ChangeParentChartNode(this);
             }
             if (global::ChartHelper.IsAlive(m_owner, false))
             {
@@ -299,7 +299,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             this.m_title = value;
             if (m_title != null)
             {
-                m_title.TryConstruct(this);
+                m_title.ChangeParentChartNode(this);
             }
             else
             {
@@ -320,7 +320,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             this.m_lineStyle = value;
             if (m_lineStyle != null)
             {
-                m_lineStyle.TryConstruct(this);
+                m_lineStyle.ChangeParentChartNode(this);
             }
             else
             {

@@ -102,7 +102,7 @@ namespace ElvaRo.WinForms.Charting.Titles
 
 		internal override bool ChangeParentChartNode(IChartNodeInt o)
 		{
-			bool bUpdate = base.ysrit(o);
+			bool bUpdate = base.ChangeParentChartNode(o);
 			// A null rendering font means Construct has not run for this instance, so everything
 			// is rebuilt and an update is reported.
 			if(nvjet == null)
@@ -148,7 +148,7 @@ namespace ElvaRo.WinForms.Charting.Titles
 				nvjtv = RectangleRD.Empty;//force a recalc
 				// 0x10000 differs from the plain 0 redraw flag used elsewhere; the text setter
 				// sends 0x10010.
-				ysris(this, this, 0x10000, "");
+				ExecPropertyChanged(this, this, 0x10000, "");
 			}
 		}
 		/// <summary>
@@ -163,7 +163,7 @@ namespace ElvaRo.WinForms.Charting.Titles
 			{
 				SetColor(value); 
 				nvjtw.natja = natja; //extra copies, yes but saves some time when drawing                
-				ysris(this, this, 0, "");
+				ExecPropertyChanged(this, this, 0, "");
 			}
 		}
 		/// <summary>
@@ -179,7 +179,7 @@ namespace ElvaRo.WinForms.Charting.Titles
 				m_strTitleText = value;	//extra copies, yes but saves some time when drawing
 				nvjtw.m_strTitleText = m_strTitleText;
 				nvjtv = RectangleRD.Empty;//force a recalc
-				ysris(this, this, 0x10010, "");
+				ExecPropertyChanged(this, this, 0x10010, "");
 			}
 		}
 	}

@@ -58,7 +58,7 @@ namespace ElvaRo.WinForms.Charting.Titles
 			set
 			{
 				m_enumAlign = value;
-                ysris(this, this, 0, "");
+                ExecPropertyChanged(this, this, 0, "");
 			}
 		}
 		/// <summary>
@@ -72,7 +72,7 @@ namespace ElvaRo.WinForms.Charting.Titles
 			set
 			{
 				m_iDistance = value;
-                ysris(this, this, 0, "");
+                ExecPropertyChanged(this, this, 0, "");
 			}
 		}
 	}

@@ -192,7 +192,7 @@ namespace ElvaRo.WinForms.Charting.Titles
             m_shadow = newShadow;
             if (m_shadow != null)
             {
-                m_shadow.ysrit(this);
+                m_shadow.ChangeParentChartNode(this);
             }
             else
             {
@@ -273,7 +273,7 @@ namespace ElvaRo.WinForms.Charting.Titles
         /// </summary>
         internal override bool ChangeParentChartNode(IChartNodeInt node)
         {
-            bool modified = base.ysrit(node);
+            bool modified = base.ChangeParentChartNode(node);
             // Without a shadow the object is rebuilt in full and reported as modified. When the
             // shadow's mtcbd flag is set, false is returned even if the base reported a change.
             if (m_shadow == null)
@@ -287,7 +287,7 @@ namespace ElvaRo.WinForms.Charting.Titles
             }
             else
             {
-                modified |= m_shadow.ysrit(this);
+                modified |= m_shadow.ChangeParentChartNode(this);
             }
             return modified;
         }
@@ -310,7 +310,7 @@ namespace ElvaRo.WinForms.Charting.Titles
         {
             get { return m_bVisible; }
             // Visible, Font and Angle pass 65536, Text passes 65552, and Color and Shadow pass 0.
-            set { m_bVisible = value; ysris(this, this, 65536); }
+            set { m_bVisible = value; ExecPropertyChanged(this, this, 65536); }
         }
 
         /// <summary>
@@ -349,7 +349,7 @@ namespace ElvaRo.WinForms.Charting.Titles
                 // Force re-layout of title and adjustments if needed
                 m_rectText = RectangleRD.Empty;
                 m_fCachedSize = -1.0f;
-                ysris(this, this, 65536);
+                ExecPropertyChanged(this, this, 65536);
             }
         }
 
@@ -373,7 +373,7 @@ namespace ElvaRo.WinForms.Charting.Titles
             set
             {
                 m_ioSetColor(value);
-                ysris(this, this, 0);
+                ExecPropertyChanged(this, this, 0);
             }
         }
 
@@ -384,7 +384,7 @@ namespace ElvaRo.WinForms.Charting.Titles
         public TextShadow Shadow
         {
             get { return m_shadow; }
-            set { m_ioSetShadow(value); ysris(this, this, 0); }
+            set { m_ioSetShadow(value); ExecPropertyChanged(this, this, 0); }
         }
 
         /// <summary>
@@ -400,7 +400,7 @@ namespace ElvaRo.WinForms.Charting.Titles
                 // The angle changes the laid-out size, so the cached size is invalidated.
                 m_dAngle = value;
                 m_fCachedSize = -1.0f;
-                ysris(this, this, 65536);
+                ExecPropertyChanged(this, this, 65536);
             }
         }
 
@@ -417,7 +417,7 @@ namespace ElvaRo.WinForms.Charting.Titles
                 m_strTitleText = value;
                 m_rectText = RectangleRD.Empty;
                 m_fCachedSize = -1.0f;
-                ysris(this, this, 65552);
+                ExecPropertyChanged(this, this, 65552);
             }
         }
     }

@@ -103,7 +103,7 @@ namespace ElvaRo.WinForms.Charting.Titles
             m_worldOffset = newOffset;
             if (m_worldOffset != null)
             {
-                m_worldOffset.ysrit(this);
+                m_worldOffset.ChangeParentChartNode(this);
             }
             else
             {
@@ -119,7 +119,7 @@ namespace ElvaRo.WinForms.Charting.Titles
         public PointDoubleXYZ WorldOffset
         {
             get { return m_worldOffset; }
-            set { m_ioSetWorldOffset(value); ysris(this, this); }
+            set { m_ioSetWorldOffset(value); ExecPropertyChanged(this, this); }
         }
     }
 }

@@ -381,7 +381,7 @@ namespace ElvaRo.WinForms.Charting.Views
             m_horizontalScrollBar.m_dLargeChange = m_horizontalScrollBar.m_dMaximum +
             1;
             // The new bar gets this box as owner so its changes are passed up to this box.
-            m_horizontalScrollBar.ysrit(this);
+            m_horizontalScrollBar.ChangeParentChartNode(this);
 
             m_verticalScrollBar = new VerticalScrollBar();
             m_verticalScrollBar.m_size.Width = 8;
@@ -421,7 +421,7 @@ namespace ElvaRo.WinForms.Charting.Views
                 ElvaRo.RenderingDefinitions.ColorRD.Transparent,
                 ref m_verticalScrollBar.m_backgroundFill.m_colorUI);
             m_verticalScrollBar.m_dLargeChange = m_verticalScrollBar.m_dMaximum + 1;
-            m_verticalScrollBar.ysrit(this);
+            m_verticalScrollBar.ChangeParentChartNode(this);
         }
 
         private void DisposeScrollBars()
@@ -629,7 +629,7 @@ namespace ElvaRo.WinForms.Charting.Views
             m_offset = offset;
             if (m_offset != null)
             {
-                m_offset.ysrit(this);
+                m_offset.ChangeParentChartNode(this);
             }
             else
             {
@@ -654,7 +654,7 @@ namespace ElvaRo.WinForms.Charting.Views
             m_fill = fill;
             if (m_fill != null)
             {
-                m_fill.ysrit(this);
+                m_fill.ChangeParentChartNode(this);
             }
             else
             {
@@ -671,7 +671,7 @@ namespace ElvaRo.WinForms.Charting.Views
             m_shadow = shadow;
             if (m_shadow != null)
             {
-                m_shadow.ysrit(this);
+                m_shadow.ChangeParentChartNode(this);
             }
             else
             {
@@ -736,7 +736,7 @@ namespace ElvaRo.WinForms.Charting.Views
             set
             {
                 m_bVisible = value;
-                ysris(this, this, 16, "");
+                ExecPropertyChanged(this, this, 16, "");
             }
         }
         [Description("Offset from location calculated by Position property.")]
@@ -749,7 +749,7 @@ namespace ElvaRo.WinForms.Charting.Views
             set
             {
                 SetOffset(value);
-                ysris(this, this, 16, "");
+                ExecPropertyChanged(this, this, 16, "");
             }
         }
         [Description("LegendBox Layout."), DefaultValue(LegendBoxLayout.Horizontal)]
@@ -780,7 +780,7 @@ namespace ElvaRo.WinForms.Charting.Views
                     }
                 }
                 m_layout = value;
-                ysris(this, this, 16, "");
+                ExecPropertyChanged(this, this, 16, "");
             }
         }
         [Description("Show checkboxes for selecting visibility of series."), DefaultValue(true)]
@@ -793,7 +793,7 @@ namespace ElvaRo.WinForms.Charting.Views
             set
             {
                 m_bShowCheckboxes = value;
-                ysris(this, this, 16, "");
+                ExecPropertyChanged(this, this, 16, "");
             }
         }
         [Description("Checkbox color.")]
@@ -806,7 +806,7 @@ namespace ElvaRo.WinForms.Charting.Views
             set
             {
                 ChartTools.cyjff(ref m_colorCheckBoxUI, value, ref nvjhn);
-                ysris(this, this, 16, "");
+                ExecPropertyChanged(this, this, 16, "");
             }
         }
         [Description("Checkbox mark color."), DefaultValue(typeof(System.Drawing.Color), "Khaki")]
@@ -819,7 +819,7 @@ namespace ElvaRo.WinForms.Charting.Views
             set
             {
                 ChartTools.cyjff(ref m_colorCheckMarkUI, value, ref nvjho);
-                ysris(this, this, 16, "");
+                ExecPropertyChanged(this, this, 16, "");
             }
         }
         [Description("Series title font.")]
@@ -832,7 +832,7 @@ namespace ElvaRo.WinForms.Charting.Views
             set
             {
                 xychk(value, ref m_fontSeriesTitleRef, ref nvjip);
-                ysris(this, this, 16, "");
+                ExecPropertyChanged(this, this, 16, "");
             }
         }
         private void CreateSeriesTitleFont()
@@ -850,7 +850,7 @@ namespace ElvaRo.WinForms.Charting.Views
             set
             {
                 ChartTools.cyjff(ref m_colorSeriesTitleUI, value, ref nvjhp);
-                ysris(this, this, 16, "");
+                ExecPropertyChanged(this, this, 16, "");
             }
         }
         [Description("Series value label font.")]
@@ -863,7 +863,7 @@ namespace ElvaRo.WinForms.Charting.Views
             set
             {
                 xychk(value, ref m_fontValueTextRef, ref nvjiq);
-                ysris(this, this, 16, "");
+                ExecPropertyChanged(this, this, 16, "");
             }
         }
         private void CreateUnitsFont()
@@ -881,7 +881,7 @@ namespace ElvaRo.WinForms.Charting.Views
             set
             {
                 ChartTools.cyjff(ref m_colorSeriesValueUI, value, ref nvjhq);
-                ysris(this, this, 16, "");
+                ExecPropertyChanged(this, this, 16, "");
             }
         }
         [Description("Units text font.")]
@@ -894,7 +894,7 @@ namespace ElvaRo.WinForms.Charting.Views
             set
             {
                 xychk(value, ref m_fontUnitsTextRef, ref nvjir);
-                ysris(this, this, 16, "");
+                ExecPropertyChanged(this, this, 16, "");
             }
         }
         private void CreateValueLabelFont()
@@ -912,7 +912,7 @@ namespace ElvaRo.WinForms.Charting.Views
             set
             {
                 ChartTools.cyjff(ref m_colorUnitsUI, value, ref nvjhr);
-                ysris(this, this, 16, "");
+                ExecPropertyChanged(this, this, 16, "");
             }
         }
         [Description("Use series title color."), DefaultValue(false)]
@@ -925,7 +925,7 @@ namespace ElvaRo.WinForms.Charting.Views
             set
             {
                 m_bUseSeriesTitlesColors = value;
-                ysris(this, this, 16, "");
+                ExecPropertyChanged(this, this, 16, "");
             }
         }
         [Description("Fill.")]
@@ -940,7 +940,7 @@ namespace ElvaRo.WinForms.Charting.Views
                 SetFill(value);
                 // Fill changes pass extra change flags to the owner, unlike the other setters
                 // which pass 16 or 0.
-                ysris(this, this, (uint)(64 + 16 + 16), "");
+                ExecPropertyChanged(this, this, (uint)(64 + 16 + 16), "");
             }
         }
         [Description("Shadow beneath the LegendBox.")]
@@ -953,7 +953,7 @@ namespace ElvaRo.WinForms.Charting.Views
             set
             {
                 SetShadow(value);
-                ysris(this, this, 16, "");
+                ExecPropertyChanged(this, this, 16, "");
             }
         }
         [Description("Border width."), DefaultValue(1)]
@@ -970,7 +970,7 @@ namespace ElvaRo.WinForms.Charting.Views
                     value = 0;
                 }
                 m_iBorderWidth = value;
-                ysris(this, this, 16, "");
+                ExecPropertyChanged(this, this, 16, "");
             }
         }
         [Description("Border color.")]
@@ -983,7 +983,7 @@ namespace ElvaRo.WinForms.Charting.Views
             set
             {
                 ChartTools.cyjff(ref m_colorBorderUI, value, ref natku);
-                ysris(this, this, 16, "");
+                ExecPropertyChanged(this, this, 16, "");
             }
         }
         [Description("Allow LegendBox moving from series title, which prevents sending messages from the series title clicks."), DefaultValue(true)]
@@ -1008,7 +1008,7 @@ namespace ElvaRo.WinForms.Charting.Views
             set
             {
                 m_bHighlightSeriesWhenMouseOverTitle = value;
-                ysris(this, this, 0, "");
+                ExecPropertyChanged(this, this, 0, "");
             }
         }
         [Description("Highlighted series title color on legend box."), DefaultValue(typeof(System.Drawing.Color), "Yellow")]
@@ -1022,7 +1022,7 @@ namespace ElvaRo.WinForms.Charting.Views
             {
                 ChartTools.cyjff(ref m_colorHighlightSeriesTitleUI, value,
                 ref nvjhm);
-                ysris(this, this, 0, "");
+                ExecPropertyChanged(this, this, 0, "");
             }
         }
         [Description("Show icons."), DefaultValue(true)]
@@ -1035,7 +1035,7 @@ namespace ElvaRo.WinForms.Charting.Views
             set
             {
                 m_bShowIcons = value;
-                ysris(this, this, 0, "");
+                ExecPropertyChanged(this, this, 0, "");
             }
         }
         [Description("Allow resize by user interactive device."), DefaultValue(true)]
@@ -1048,7 +1048,7 @@ namespace ElvaRo.WinForms.Charting.Views
             set
             {
                 m_bAllowMouseResize = value;
-                ysris(this, this, 0, "");
+                ExecPropertyChanged(this, this, 0, "");
             }
         }
         [Description("Automatic sizing based on contents."), DefaultValue(true)]
@@ -1079,7 +1079,7 @@ namespace ElvaRo.WinForms.Charting.Views
                 {
                     DisposeScrollBars();
                 }
-                ysris(this, this, 0, "");
+                ExecPropertyChanged(this, this, 0, "");
             }
         }
         [Description("Height. Applies when AutoSize is not used."), DefaultValue(0)]
@@ -1100,7 +1100,7 @@ namespace ElvaRo.WinForms.Charting.Views
                     m_bAutoSize = false;
                     xychf();
                 }
-                ysris(this, this, 0, "");
+                ExecPropertyChanged(this, this, 0, "");
             }
         }
         [Description("Width. Applies when AutoSize is not used."), DefaultValue(0)]
@@ -1119,7 +1119,7 @@ namespace ElvaRo.WinForms.Charting.Views
                     m_bAutoSize = false;
                     xychf();
                 }
-                ysris(this, this, 0, "");
+                ExecPropertyChanged(this, this, 0, "");
             }
         }
         [Description("Legend box scroll bar visibility setting."), DefaultValue(LegendBoxScrollBarVisibility.Both)]
@@ -1132,7 +1132,7 @@ namespace ElvaRo.WinForms.Charting.Views
             set
             {
                 m_scrollBarVisibility = value;
-                ysris(this, this, 0, "");
+                ExecPropertyChanged(this, this, 0, "");
             }
         }
         [Description("LegendBox checkbox size in DPI."), DefaultValue(15)]
@@ -1154,7 +1154,7 @@ namespace ElvaRo.WinForms.Charting.Views
                     nvjij = m_iLegendBoxCheckBoxSizeBase = value;
                 }
 
-                ysris(this, this, 0, "");
+                ExecPropertyChanged(this, this, 0, "");
             }
         }
 
@@ -1399,12 +1399,12 @@ namespace ElvaRo.WinForms.Charting.Views
                 }
             }
 
-            base.ysris(this, source, changeFlags, propertyName);
+            base.ExecPropertyChanged(this, source, changeFlags, propertyName);
         }
 
         internal override bool ChangeParentChartNode(IChartNodeInt owner)
         {
-            bool changed = base.ysrit(owner);
+            bool changed = base.ChangeParentChartNode(owner);
 
             // A missing fill means Init has not run for this instance, as after deserialization,
             // so everything is built again. Otherwise each child is given this box as its owner
@@ -1416,23 +1416,23 @@ namespace ElvaRo.WinForms.Charting.Views
             }
             else
             {
-                changed |= m_fill.ysrit(this);
+                changed |= m_fill.ChangeParentChartNode(this);
             }
             if (m_shadow != null)
             {
-                changed |= m_shadow.ysrit(this);
+                changed |= m_shadow.ChangeParentChartNode(this);
             }
             if (m_offset != null)
             {
-                changed |= m_offset.ysrit(this);
+                changed |= m_offset.ChangeParentChartNode(this);
             }
             if (m_horizontalScrollBar != null)
             {
-                changed |= m_horizontalScrollBar.ysrit(this);
+                changed |= m_horizontalScrollBar.ChangeParentChartNode(this);
             }
             if (m_verticalScrollBar != null)
             {
-                changed |= m_verticalScrollBar.ysrit(this);
+                changed |= m_verticalScrollBar.ChangeParentChartNode(this);
             }
             return changed;
         }
@@ -2001,7 +2001,7 @@ namespace ElvaRo.WinForms.Charting.Views
                         halfLine += (float)m_verticalScrollBar.m_border.m_dWidth;
                         borderOffset = (float)m_verticalScrollBar.m_border.m_dWidth;
                     }
-                    global::tcwpc.fdmrp(m_verticalScrollBar.natlk);
+                    ElvaRo.RenderingEngine.DrawData.Dispose(m_verticalScrollBar.natlk);
                     m_verticalScrollBar.natlk = engine.qodke(new ElvaRo.RenderingDefinitions.RectangleRD(left - halfLine, top - halfLine, (float)(width + 2.0 * borderOffset + m_verticalScrollBar.m_lineStyle.m_dWidth), (float)(height + 2.0 * borderOffset + m_verticalScrollBar.m_lineStyle.m_dWidth)), true, (float)m_verticalScrollBar.m_lineStyle.m_dWidth, (global::LinePattern)m_verticalScrollBar.m_lineStyle.m_enumPattern, m_verticalScrollBar.m_lineStyle.m_iPatternScale, (global::tcwtf)m_verticalScrollBar.m_lineStyle.m_enumAntiAliasing, m_verticalScrollBar.m_lineStyle.natja.ToArgb(), m_verticalScrollBar.m_lineStyle.natjn);
                 }
             }

@@ -183,7 +183,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
         /// Returns true early when the chart has no polar view, so the caller still counts the
         /// owner update as applied even though no axis can be resolved.
         /// </summary>
-        internal override bool UpdateOwner(IChartNodeInt owner)
+        internal override bool anglb(IChartNodeInt owner)
         {
             if (IsDisposed)
             {
@@ -191,7 +191,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             }
             // The base call must come first because OwnerChart, used below, depends on the owner
             // being set.
-            bool result = base.UpdateOwner(owner);
+            bool result = base.anglb(owner);
             bool bAxisAssigned = false;
             if (OwnerChart.m_viewPolar == null || OwnerChart.m_viewPolar.m_listAxesPolar == null)
             {
@@ -217,7 +217,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             {
                 // The target point is re-parented so its change notifications reach this
                 // annotation.
-                result |= m_pnTargetAxisValues.UpdateOwner(this);
+                result |= m_pnTargetAxisValues.anglb(this);
             }
             return result;
         }
@@ -303,7 +303,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             m_locationAxisValues = value;
             if (m_locationAxisValues != null)
             {
-                m_locationAxisValues.UpdateOwner(this);
+                m_locationAxisValues.anglb(this);
             }
             else
             {
@@ -323,7 +323,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             m_pnTargetAxisValues = value;
             if (m_pnTargetAxisValues != null)
             {
-                m_pnTargetAxisValues.UpdateOwner(this);
+                m_pnTargetAxisValues.anglb(this);
             }
             else
             {

@@ -2186,7 +2186,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 
 		#endregion
 
-		internal override AngularGridSettings GetAngularGridSettings()
+		internal override AngularGridSettings GetSettingsForAngularGrid()
 		{
 			return new AngularGridSettings()
 			{

@@ -154,7 +154,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
         /// Releases the result and configuration only when release is true; the cursor then needs a
         /// new PolarResult, which OnMouseMove creates on demand.
         /// </summary>
-        internal override void ReleaseData(bool release)
+        internal override void UpdateTrackingState(bool release)
         {
 
             if (release)

@@ -141,7 +141,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
 
 		#region dispose
 
-		internal override void DisposeChildren(bool disposing)
+		internal override void UpdateTrackingState(bool disposing)
 		{
 			if(disposing)
 			{

@@ -148,7 +148,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
         /// With everything false, the implementation is only dropped, not disposed. TrackPoint
         /// recreates it lazily.
         /// </summary>
-        internal override void FreeFrameMemory(bool everything)
+        internal override void UpdateTrackingState(bool everything)
         {
             if (everything && pdb != null) {
                 pdb.Dispose();

@@ -22,7 +22,7 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
     [Description("Polar event marker base class.")]
     public abstract class RoundEventMarkerBase : EventMarkerCommonBase<PointShapeStyle>
     {
-        internal override Shape BitmapShape()
+        internal override Shape angox()
         {
             if (m_symbol != null)
                 return m_symbol.m_enumShape;

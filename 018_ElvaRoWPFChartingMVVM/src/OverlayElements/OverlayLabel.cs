@@ -99,12 +99,12 @@ namespace ElvaRo.WPF.ChartingMVVM.OverlayElements
     /// Hash to update background and border
     /// </summary>
     /// <returns></returns>
-    internal override bool SetHash(IChartNodeInt chart)
+    internal override bool anglb(IChartNodeInt chart)
     {
       bool bRet = false;
-      bRet |= base.SetHash(chart);
+      bRet |= base.anglb(chart);
       if (m_textStyle != null)
-        bRet |= m_textStyle.SetHash(this);
+        bRet |= m_textStyle.anglb(this);
       return bRet;
     }
   }

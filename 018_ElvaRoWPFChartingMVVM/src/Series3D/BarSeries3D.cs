@@ -704,9 +704,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
             return "";
         }
 
-        internal override bool anbjh(UserInteractiveDeviceEventArgs args, UserInteractiveDeviceEventType eventType, SharpDX.Ray ray, global::ElvaRo.Common.InternalEnums.PositionOverStatus state)
+        internal override bool ProcessUserInteraction(UserInteractiveDeviceEventArgs args, UserInteractiveDeviceEventType eventType, SharpDX.Ray ray, global::ElvaRo.Common.InternalEnums.PositionOverStatus state)
         {
-            return base.anbjh(args, eventType, ray, state);
+            return base.ProcessUserInteraction(args, eventType, ray, state);
         }
 
         /// <summary>
@@ -1226,7 +1226,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
             base.Dispose(disposing);
         }
 
-        internal override int angnd()
+        internal override int GetPointCount()
         {
             return m_iActualPointCount;
         }
@@ -1245,7 +1245,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
             return new PointDouble3D(double.MinValue, double.MinValue, double.MinValue);
         }
 
-        internal override string angmz()
+        internal override string GetDescriptionText()
         {
             if (m_title == null)
             {

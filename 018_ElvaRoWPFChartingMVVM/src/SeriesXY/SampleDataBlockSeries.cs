@@ -274,7 +274,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 // there.
                 int iIndex = m_iStartBlockIndexForAllData;
                 int nIndexToBlockStart = m_aSampleIndex[iIndex];
-                if (GetPointAtIndex(index, ref iIndex, ref nIndexToBlockStart, out PointDouble2D value))
+                if (uwnvk(index, ref iIndex, ref nIndexToBlockStart, out PointDouble2D value))
                 {
                     return value;
                 }
@@ -296,7 +296,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         }
 
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
-        internal override int GetPointCountInBlock(int blockIndex)
+        internal override int uwnvl(int blockIndex)
         {
             // Precondition: the block slot must be filled; an empty slot throws a
             // NullReferenceException here.
@@ -304,17 +304,17 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         }
 
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
-        internal override double GetYValue(int blockIndex, int subindex)
+        internal override double uwnvm(int blockIndex, int subindex)
         {
             return m_aaSamples[blockIndex][subindex];
         }
 
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
-        internal override PointDouble2D GetSeriesDataPointFromBlock(int blockIndex, int subIndex)
+        internal override PointDouble2D uwnvp(int blockIndex, int subIndex)
         {
             // Block start index plus offset gives the global sample index, which the sampling rate
             // converts to x.
-            return new PointDouble2D(GetSeriesXFromIndex(m_aSampleIndex[blockIndex] + subIndex), GetYValue(blockIndex, subIndex));
+            return new PointDouble2D(GetSeriesXFromIndex(m_aSampleIndex[blockIndex] + subIndex), uwnvm(blockIndex, subIndex));
         }
 
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
@@ -342,7 +342,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             return m_dFirstSampleTimeStamp + ((double)index) / m_dSamplingFrequency;
         }
 
-        internal override void UpdateGDIDrawDataAtEngine(double axisMin, double axisMax, int renderBlockLastIndex)
+        internal override void uwnvq(double axisMin, double axisMax, int renderBlockLastIndex)
         {
             if (IsHighlighted())
             {
@@ -366,7 +366,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         /// sample at or below. x before the first sample returns 0, and x past the end is clamped
         /// to the last index.
         /// </summary>
-        internal override int GetIndexBelowOrAtX(double x, out int blockIndex, out int indexAtBlock)
+        internal override int uwnvu(double x, out int blockIndex, out int indexAtBlock)
         {
             blockIndex = m_iStartBlockIndexForAllData;
             indexAtBlock = 0;
@@ -393,11 +393,11 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             return -1;
         }
 
-        internal override bool GetPointAtIndex(int index, ref int startBlockIndex, ref int indexToBlockStart, out PointDouble2D value)
+        internal override bool uwnvk(int index, ref int startBlockIndex, ref int indexToBlockStart, out PointDouble2D value)
         {
             // When the index is out of range the point is NaN,NaN and false is returned, so
             // callers can tell a miss from a real zero.
-            if (GetYValueAtIndex(index, ref startBlockIndex, ref indexToBlockStart, out double yValue))
+            if (mjlpl(index, ref startBlockIndex, ref indexToBlockStart, out double yValue))
             {
                 value = new PointDouble2D(GetSeriesXFromIndex(index), yValue);
                 return true;
@@ -435,7 +435,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         /// Builds the normalised-device scale for unpacked drawing, mapping y values into the -1..1
         /// range of the client height.
         /// </summary>
-        internal override void CalculateYFactorAndOffset(out float yOffset, out float yFactor)
+        internal override void mjlqa(out float yOffset, out float yFactor)
         {
             if (!m_bRenderingDataPacked)
             {
@@ -468,18 +468,18 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             }
             else
             {
-                base.CalculateYFactorAndOffset(out yOffset, out yFactor);
+                base.mjlqa(out yOffset, out yFactor);
             }
         }
 
-        internal override float CalculateXFactorNonPacked(float relativeWidth, double axisRange, float clientWidth)
+        internal override float uwnvn(float relativeWidth, double axisRange, float clientWidth)
         {
             // Each sample step is 1/rate in axis units. Dividing by the rate turns a per-unit
             // factor into a per-sample factor.
             return 2 * (float)((relativeWidth / axisRange) / m_dSamplingFrequency);
         }
 
-        internal override float CalculateXOffsetNonPacked(float clientWidth, float relativeWidth, float xEdge, double axisValue, 
+        internal override float uwnvo(float clientWidth, float relativeWidth, float xEdge, double axisValue, 
             double axisMin, double axisRange, float xFactor)
         {
             // The axis distance to the first drawn value is turned into samples by multiplying by
@@ -488,7 +488,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             (float)((axisValue - axisMin) * m_dSamplingFrequency * xFactor);  
         }
 
-        internal override int GetBinIndex(double x)
+        internal override int mjlpw(double x)
         {
             // x before the first sample maps to the first live bin. No bins yet maps to 0 before
             // the base lookup runs.
@@ -498,14 +498,14 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             if(m_aBinPoints == null)
                 return 0;
             
-            return base.GetBinIndex(x);
+            return base.mjlpw(x);
         }
 
         /// <summary>
         /// Returns the real, fractional samples per pixel. The integer part drives binning.
         /// Example: range 10 s, 1000 Hz, 500 px gives 20.
         /// </summary>
-        internal override double UpdatePointsPerPixel(double xAxisMin, double xAxisMax, float fAvailWidth)
+        internal override double uwnvv(double xAxisMin, double xAxisMax, float fAvailWidth)
         {
             double dXRange = xAxisMax - xAxisMin;
             double dRealPointsPerPixel = dXRange * this.m_dSamplingFrequency / fAvailWidth;
@@ -676,7 +676,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
             for (long i = startIndex; i <= endIndex; i++)
             {
-                if (GetYValueAtIndex((int)i, ref iBlockIndex, ref nIndexToBlockStart, out yvalue))
+                if (mjlpl((int)i, ref iBlockIndex, ref nIndexToBlockStart, out yvalue))
                 {
                     if (ignoreZeros && yvalue == 0)
                     {
@@ -735,7 +735,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
             for (long i = startIndex; i <= endIndex; i++)
             {
-                if (GetYValueAtIndex((int)i, ref iBlockIndex, ref nIndexToBlockStart, out yvalue))
+                if (mjlpl((int)i, ref iBlockIndex, ref nIndexToBlockStart, out yvalue))
                 {
                     if (yvalue == dIgnoreValue)
                     {
@@ -837,7 +837,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         /// constant time.
         /// </summary>
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
-        internal override bool GetYValueAtIndex(int index, ref int startBlockIndex, ref int indexToBlockStart, out double value)
+        internal override bool mjlpl(int index, ref int startBlockIndex, ref int indexToBlockStart, out double value)
         {
             if (m_iActualPointCount <= index)
             {
@@ -877,7 +877,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         /// was consumed.
         /// </summary>
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
-        internal override bool ResampleToBins(double axisMax, ref int srcIndex, ref int dstBinPointIndex, ref bool allSamplesRead,
+        internal override bool uwnvr(double axisMax, ref int srcIndex, ref int dstBinPointIndex, ref bool allSamplesRead,
                                       int sourceIndexForUpdatedData,
                                       int maxBinPointIndex, ref double highY, ref double lowY, 
                                       ref int indexOfHigh, ref int indexOfLow)
@@ -897,7 +897,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 for (int i = 0; i < remainingPointCountInBin; i++)
                 {
                     //read Y
-                    if (GetYValueAtIndex(srcIndex, ref this.m_iStartBlockIndexForReader, ref this.m_iIndexToBlockStartForReader, out double yValue))
+                    if (mjlpl(srcIndex, ref this.m_iStartBlockIndexForReader, ref this.m_iIndexToBlockStartForReader, out double yValue))
                     {
                         // Because of else-if, a sample that raises the high is never tested as a
                         // new low. This is exact only while high and low start from one shared
@@ -943,7 +943,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                                                                 xFirstRaw, highY, xLastRaw, lowY, false);
                 if (this.m_iRemainingPointCountInBin == 0)
                 {
-                    if (GetYValueAtIndex(srcIndex, ref this.m_iStartBlockIndexForReader, ref this.m_iIndexToBlockStartForReader, out double y))
+                    if (mjlpl(srcIndex, ref this.m_iStartBlockIndexForReader, ref this.m_iIndexToBlockStartForReader, out double y))
                     {
                         lowY = highY = y;
                         xValue = GetSeriesXFromIndex(srcIndex);
@@ -1071,8 +1071,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                     {
                         int iBlockIndex = m_iStartBlockIndexForAllData;
                         int nIndexToBlockStart = m_aSampleIndex[iBlockIndex];
-                        GetYValueAtIndex(indexLocal, ref iBlockIndex, ref nIndexToBlockStart, out yVal1);
-                        GetYValueAtIndex(indexLocal2, ref iBlockIndex, ref nIndexToBlockStart, out double yVal2);
+                        mjlpl(indexLocal, ref iBlockIndex, ref nIndexToBlockStart, out yVal1);
+                        mjlpl(indexLocal2, ref iBlockIndex, ref nIndexToBlockStart, out double yVal2);
                         double deltaY = yVal2 - yVal1;
 
                         lsqr.NearestX = x;

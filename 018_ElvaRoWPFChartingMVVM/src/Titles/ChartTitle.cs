@@ -162,13 +162,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
         }
 
         //Query changes
-        internal override bool ProcessChanges(IChartNodeInt sender)
+        internal override bool anglb(IChartNodeInt sender)
         {
-            bool b = base.ProcessChanges(sender);
+            bool b = base.anglb(sender);
             // Offset changes count toward the result in addition to the fill and border changes
             // from the base.
             if (m_offset != null)
-                b |= m_offset.ProcessChanges(this);
+                b |= m_offset.anglb(this);
             return b;
         }
         #endregion

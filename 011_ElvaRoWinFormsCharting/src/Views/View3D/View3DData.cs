@@ -86,7 +86,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
                 // Every setter in this class notifies the owner tree with the same empty change,
                 // even when the value has not changed.
-                this.ysris(this, this, 0u, "");
+                this.ExecPropertyChanged(this, this, 0u, "");
 			}
 		}
 
@@ -107,7 +107,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
 				m_dStackSum = value;
 
-				this.ysris(this, this, 0u, "");
+				this.ExecPropertyChanged(this, this, 0u, "");
 			}
 		}
 
@@ -124,7 +124,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 			{
 				m_dBarSpacing = value;
 
-				this.ysris(this, this, 0u, "");
+				this.ExecPropertyChanged(this, this, 0u, "");
 			}
 		}
 
@@ -141,7 +141,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 			{
 				m_dIndexGroupingFitGroupDistance = value;
 
-				this.ysris(this, this, 0u, "");
+				this.ExecPropertyChanged(this, this, 0u, "");
 			}
 		}
 
@@ -161,7 +161,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 			{
 				m_dIndexGroupingFitGroupSideMargins = value;
 
-				this.ysris(this, this, 0u, "");
+				this.ExecPropertyChanged(this, this, 0u, "");
 			}
 		}
 		#endregion
@@ -179,7 +179,7 @@ internal class BarDrawItem3D
 
 	internal string m_strText;
 	internal ElvaRo.WinForms.Charting.Titles.SeriesTitle3DBar m_title;
-	internal tcwpc m_drawData;
+	internal ElvaRo.RenderingEngine.DrawData m_drawData;
 	internal BoundingBox m_boundingBox;
 	internal double m_dDistanceToCamera=double.MaxValue;
 	private Vector3[] m_corners = new Vector3[8];
@@ -351,7 +351,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 				m_iImageAlpha = alpha;
 				tcwxo.hqdqd(nvjeq, ref m_iOverwriteAlphaUpdateID);
 
-                this.ysris(this, this, 0u, "");
+                this.ExecPropertyChanged(this, this, 0u, "");
 			}
 		}
 
@@ -360,7 +360,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 			if(mirror!=m_bMirrorHorizontal)
 			{
 				m_bMirrorHorizontal=mirror;
-				this.ysris(this, this, 0u, "");
+				this.ExecPropertyChanged(this, this, 0u, "");
 			}
 		}
 
@@ -369,7 +369,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 			if(mirror!=m_bMirrorVertical)
 			{
 				m_bMirrorVertical=mirror;
-				this.ysris(this, this, 0u, "");
+				this.ExecPropertyChanged(this, this, 0u, "");
 			}
 		}
 		#endregion
@@ -415,7 +415,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 			changeFlags |= 32u;
 			changeFlags |= 64u;
 
-			base.ysris(this, node , changeFlags, info) ;
+			base.ExecPropertyChanged(this, node , changeFlags, info) ;
 		}
 		#endregion
 
@@ -444,7 +444,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 				SetImage(value);
 
                 // SetImage does not notify, so the setter sends the change notification itself.
-                this.ysris(this, this, 0u, "");
+                this.ExecPropertyChanged(this, this, 0u, "");
 			}
 		}
 
@@ -507,7 +507,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 			{
 				m_bAntialias = value;
 
-                this.ysris(this, this, 0u, "");
+                this.ExecPropertyChanged(this, this, 0u, "");
 			}
 		}
 

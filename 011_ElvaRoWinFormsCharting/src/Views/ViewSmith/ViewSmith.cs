@@ -142,24 +142,24 @@ namespace ElvaRo.WinForms.Charting.Views.ViewSmith
 
 		/// <summary>Attaches this view and its child objects to the owner.</summary>
 		/// <param name="owner">Chart instance.</param>
-		internal override bool Construct(IChartNodeInt owner)
+		internal override bool ChangeParentChartNode(IChartNodeInt owner)
 		{
 			// The owner is recorded first so the view geometry is recomputed only when the chart
 			// actually changes, not on every re-attach.
 			LightningChart previousChart = OwnerChart;
-			var construct = base.Construct(owner);
+			var construct = base.ChangeParentChartNode(owner);
 			bool chartChanged = !ReferenceEquals(previousChart, OwnerChart);
 
 			if (m_Axis != null)
 			{
 				// The results are combined with OR, so this returns true if the base or any child
 				// reports a change.
-				construct |= m_Axis.Construct(this);
+				construct |= m_Axis.ChangeParentChartNode(this);
 			}
 
 			if (m_ppZoomCenter != null)
 			{
-				construct |= m_ppZoomCenter.Construct(this);
+				construct |= m_ppZoomCenter.ChangeParentChartNode(this);
 			}
 
 			if (chartChanged)
@@ -581,7 +581,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewSmith
 
 				// The new point is attached to this view, so its later changes reach
 				// OnObjectChanged with args equal to the zoom centre.
-				vPp.Construct(this);
+				vPp.ChangeParentChartNode(this);
 				m_ppZoomCenter = vPp;
 			}
 		}
@@ -804,7 +804,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewSmith
 
 			if (m_dataCursor != null)
 			{
-				m_dataCursor.Construct(this);
+				m_dataCursor.ChangeParentChartNode(this);
 			}
 		}
 
@@ -833,7 +833,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewSmith
 				m_Axis = value;
 				if (m_Axis != null)
 				{
-					m_Axis.Construct(this);
+					m_Axis.ChangeParentChartNode(this);
 				}
 				else
 				{

@@ -2591,7 +2591,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 			set
 			{
 				m_bEnableSeriesTitleAutoPlacement = value;
-				OnNodeChanged(this, this, 0u, "");
+				ExecPropertyChanged(this, this, 0u, "");
 			}
 		}
 
@@ -2607,7 +2607,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 			set
 			{
 				m_bSearchCrossingPoint = value;
-				OnNodeChanged(this, this, 0u, "");
+				ExecPropertyChanged(this, this, 0u, "");
 			}
 		}
 
@@ -2623,7 +2623,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 			set
 			{
 				m_bCheckSeriesDataOverlapping = value;
-				OnNodeChanged(this, this, 0u, "");
+				ExecPropertyChanged(this, this, 0u, "");
 			}
 		}
 
@@ -2643,7 +2643,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 				{
 					m_uMaxLocationCandidates = value;
 				}
-				OnNodeChanged(this, this, 0u, "");
+				ExecPropertyChanged(this, this, 0u, "");
 			}
 		}
 
@@ -2660,7 +2660,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 			{
 				m_bCalculateMaxDistance = value;
 				m_bRecalculate = true;
-				OnNodeChanged(this, this, 0u, "");
+				ExecPropertyChanged(this, this, 0u, "");
 			}
 		}
 
@@ -2676,7 +2676,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 			set
 			{
 				m_bUseSeriesTitleLocationsFromForm = value;
-				OnNodeChanged(this, this, 0u, "");
+				ExecPropertyChanged(this, this, 0u, "");
 			}
 		}
 

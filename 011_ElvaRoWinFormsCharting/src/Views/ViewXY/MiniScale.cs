@@ -97,7 +97,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             m_preferredSize = sizeDoubleXY;
             if(m_preferredSize!=null)
             {
-                m_preferredSize.SetParent(this);
+                m_preferredSize.ChangeParentChartNode(this);
                 return;
             }
             // Null is never stored: a null value falls back to a fresh default size.
@@ -212,7 +212,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             m_offset = pointIntXY;
             if (m_offset != null)
             {
-                m_offset.SetParent(this);
+                m_offset.ChangeParentChartNode(this);
                 return;
             }
             ConstructOffsetMember();
@@ -229,7 +229,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             m_labelX = miniScaleTitle;
             if (m_labelX != null)
             {
-                m_labelX.SetParent(this);
+                m_labelX.ChangeParentChartNode(this);
             }
         }
 
@@ -242,7 +242,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             m_labelY = miniScaleTitle; 
             if (m_labelY != null)
             {
-                m_labelY.SetParent(this);
+                m_labelY.ChangeParentChartNode(this);
             }
         }
 
@@ -255,10 +255,10 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
         {
             // Every child is re-parented, and a missing one is rebuilt. The result reports whether
             // any parent link changed.
-            bool bChanged = base.SetParent(parent);
+            bool bChanged = base.ChangeParentChartNode(parent);
             if (m_labelX != null)
             {
-                bChanged |= m_labelX.SetParent(this);
+                bChanged |= m_labelX.ChangeParentChartNode(this);
             }
             else
             {           
@@ -266,7 +266,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             }
             if (m_labelY != null)
             {
-                bChanged |= m_labelY.SetParent(this);
+                bChanged |= m_labelY.ChangeParentChartNode(this);
             }
             else
             {
@@ -274,7 +274,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             }
             if (m_offset != null)
             {
-                bChanged |= m_offset.SetParent(this);
+                bChanged |= m_offset.ChangeParentChartNode(this);
             }
             else
             {

@@ -88,7 +88,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             m_palette = palette;
             if (m_palette != null)
             {
-                m_palette.SetParent(this);
+                m_palette.ChangeParentChartNode(this);
             }
             else
             {
@@ -137,7 +137,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             }
             else
             {
-                m_titleItem.SetParent(this);
+                m_titleItem.ChangeParentChartNode(this);
             }
         }
 
@@ -217,7 +217,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             m_palette.m_listSteps.Add(new PaletteStep(m_palette, Tools.FromRenderColor(ElvaRo.RenderingDefinitions.ColorRD.FromArgb(255 /*alpha*/, 0 /*R*/, 0 /*G*/, 255 /*B*/)), 30.0));
             m_palette.m_listSteps.Add(new PaletteStep(m_palette, Tools.FromRenderColor(ElvaRo.RenderingDefinitions.ColorRD.FromArgb(255 /*alpha*/, 255 /*R*/, 255 /*G*/, 0 /*B*/)), 60.0));
             m_palette.m_listSteps.Add(new PaletteStep(m_palette, Tools.FromRenderColor(ElvaRo.RenderingDefinitions.ColorRD.FromArgb(255 /*alpha*/, 255 /*R*/, 0 /*G*/, 0 /*B*/)), 100.0));
-            m_palette.SetParent(this);
+            m_palette.ChangeParentChartNode(this);
         }
 
         void ConstructTitleMember()

@@ -279,10 +279,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         /// Checks every 3d object for all points.
         /// </summary>
         /// <returns>An array of points.</returns>
-        internal override List<Vector3> PointsOriginalStyle()
+        internal override List<Vector3> GetZoomToFitPoints()
         {
             // Generic points.
-            List<Vector3> arrPoints = base.PointsOriginalStyle();
+            List<Vector3> arrPoints = base.GetZoomToFitPoints();
 
             // Axis points.
             foreach (Axis3DBase axis in GetAxes())
@@ -336,7 +336,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                             // instead of the shared GetPoints.
                             if (series is PointLineSeries3D)
                             {
-                                ((PointLineSeries3D)series).PointsOriginalStyle(ref arrPoints);
+                                ((PointLineSeries3D)series).GetZoomToFitPoints(ref arrPoints);
                             }
                             else
                             {
@@ -802,7 +802,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         /// Gets autoFittable series.
         /// </summary>
         /// <returns>A list of series which can be used to Fit the Axes.</returns>
-        internal override List<SeriesBase3D> GetAutoFittableSeries()
+        internal override List<SeriesBase3D> GetAllSeries()
         {
             // Create a list for autoFittable series.
             List<SeriesBase3D> tempSeriesArray = new List<SeriesBase3D>(10);

@@ -368,7 +368,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 				m_dataCursor.SetOwner(this);
 		}
 
-		internal override DataCursor.DataCursor m_dataCursorGet()
+		internal override DataCursor.DataCursor GetDataCursor()
 		{
 			return m_dataCursor;
 		}

@@ -1078,7 +1078,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
             }
         }
 
-        internal override IEnumerator GetIEnumerator()
+        internal override IEnumerator muehr()
         {
             // Line series, area series and sectors are enumerated in this order, one after
             // another.
@@ -1154,7 +1154,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
                 m_chart.drawingCallsSuspensionCount--;
         }
 
-        internal override ZoomPanOptionsRound GetZoomPanOptions()
+        internal override ZoomPanOptionsRound muehv()
         {
             return m_zoomPanOptions;
         }

@@ -778,7 +778,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
         /// Some instance variables are initialized only in InitializeAxes... but those variables
         /// should be considered null-valid and never trusted until API user has called InitializeAxes... method.
         /// </remarks>
-        internal override bool angmd()
+        internal override bool IsViewActive()
         {
             // Any anabi value other than amwmd counts as locked. Pan, PanByTouch and a zooming
             // wheel step all end by setting amwmd.

@@ -73,7 +73,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
         /// <summary>
         /// Returns the current data cursor, which may be null.
         /// </summary>
-        internal override DataCursor.DataCursor angmb()
+        internal override DataCursor.DataCursor GetDataCursor()
         {
             return m_dataCursor;
         }

@@ -425,7 +425,7 @@ namespace ElvaRo.WinForms.Charting
 					&& !item.IsNodeFrozen   // nothing changes
 					&& !owner.IsNodeFrozen) // nothing changes
 				{
-					item.SetOwner(owner);
+					item.ChangeParentChartNode(owner);
 				}
 			}
 		}
@@ -444,7 +444,7 @@ namespace ElvaRo.WinForms.Charting
 				if (item.Owner != owner     // Don't define anything again
 					&& !item.IsNodeFrozen)  // nothing changes
 				{
-					item.SetOwner(owner);
+					item.ChangeParentChartNode(owner);
 				}
 			}
 		}

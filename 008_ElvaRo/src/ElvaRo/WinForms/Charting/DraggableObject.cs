@@ -63,9 +63,9 @@ namespace ElvaRo.WinForms.Charting
 			get { return this.m_bAllowDragging; }
 			set
 			{
-				// yyekb is called only when the value actually changed.
+				// ExecPropertyChanged is called only when the value actually changed.
 				if (SetAllowDragging(value))
-					this.yyekb(this, this, 0, "");
+					this.ExecPropertyChanged(this, this, 0, "");
 			}
 		}
 		#endregion
@@ -365,9 +365,9 @@ namespace ElvaRo.WinForms.Charting
 		/// </summary>
 		public void ResetLocation()
 		{
-			// Only clears the dragged flag and calls yyekb; m_dragValue is kept.
+			// Only clears the dragged flag and calls ExecPropertyChanged; m_dragValue is kept.
 			this.m_bItemDragged = false;
-			this.yyekb(this, this, 0, "");
+			this.ExecPropertyChanged(this, this, 0, "");
 		}
 		#endregion
 		

@@ -96,7 +96,7 @@ namespace ElvaRo.WinForms.Charting
 						// before any draw call.
 						if (rectangle3D.natsc)
 						{
-							rectangle3D?.yyekc(this.m_view3D);
+							rectangle3D?.ChangeParentChartNode(this.m_view3D);
 							rectangle3D.srrpp();
 						}
 						count++;
@@ -625,7 +625,7 @@ namespace ElvaRo.WinForms.Charting
 				{
 					if (this.m_view3D.m_listAnnotations[i] != null)
 					{
-						this.m_view3D.m_listAnnotations[i].yyekc(this.m_view3D);
+						this.m_view3D.m_listAnnotations[i].ChangeParentChartNode(this.m_view3D);
 					}
 					if (this.m_view3D.m_listAnnotations[i].m_bVisible)
 					{
@@ -640,7 +640,7 @@ namespace ElvaRo.WinForms.Charting
 				{
 					if (this.m_viewPie3D.m_listAnnotations[j] != null)
 					{
-						this.m_viewPie3D.m_listAnnotations[j].yyekc(this.m_viewPie3D);
+						this.m_viewPie3D.m_listAnnotations[j].ChangeParentChartNode(this.m_viewPie3D);
 					}
 					if (this.m_viewPie3D.m_listAnnotations[j].m_bVisible)
 					{
@@ -668,7 +668,7 @@ namespace ElvaRo.WinForms.Charting
 			{
 				if (annotation3DBase != null)
 				{
-					annotation3DBase.yyekc(view);
+					annotation3DBase.ChangeParentChartNode(view);
 				}
 				// A selected annotation, or one with the crosshair forced on, has its cached
 				// crosshair cleared so it is rebuilt for this frame.

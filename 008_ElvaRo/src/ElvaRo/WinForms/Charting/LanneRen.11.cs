@@ -45,7 +45,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                 // NoFill with a missing fill object does not force a rebuild.
                 if (series.natsc || (series.nauoh == null && series.m_fillStyle != SurfaceFillStyle.NoFill))
                 {
-                    series.yyekc(m_view3D);
+                    series.ChangeParentChartNode(m_view3D);
                     series.ycqvi();
                     // Emptying the cached title size makes the title be measured again after a
                     // rebuild.

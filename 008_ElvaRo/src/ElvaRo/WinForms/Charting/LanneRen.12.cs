@@ -27,7 +27,7 @@ namespace ElvaRo.WinForms.Charting
 				if (series.natsc)
 				{
 					if (series != null)
-						series.yyekc(m_view3D);
+						series.ChangeParentChartNode(m_view3D);
 					series.illcs();
 					// Clearing the cached title rectangle makes it be measured again at 272 after
 					// the series is rebuilt.
@@ -415,7 +415,7 @@ namespace ElvaRo.WinForms.Charting
 					if (item.natsc)
 					{
 						if (item != null)
-							item.yyekc(m_view3D);
+							item.ChangeParentChartNode(m_view3D);
 						item.uvkbn();
 					}
 					allBars.AddRange(item.naumx);
@@ -579,7 +579,7 @@ namespace ElvaRo.WinForms.Charting
 					// Rebuilt when flagged, or when the mesh or its sclmz is missing.
 					if (item.natsc || item.natwd == null || item.natwd.DrawData == null)
 					{
-						item.yyekc(m_view3D);
+						item.ChangeParentChartNode(m_view3D);
 						item.rydhl();
 					}
 					renderedCount++;

@@ -201,7 +201,7 @@ namespace ElvaRo.WinForms.Charting
             {
                 if (series3DT.m_bVisible)
                 {
-                    series3DT?.yyekc(m_view3D);
+                    series3DT?.ChangeParentChartNode(m_view3D);
 
                     m_view3D.m_barViewOptions.m_iBarSeriesVisibleCount++;
                     // For one series, the width is bar width times point count plus spacing
@@ -729,7 +729,7 @@ namespace ElvaRo.WinForms.Charting
                 return;
             }
 
-            legendBox.yyekc(view);
+            legendBox.ChangeParentChartNode(view);
 
             // When bmtbz() is true, the divisor equals lmtfy, so the gap and checkbox size are
             // left unscaled and the other sizes are divided by lmtfy.
@@ -816,7 +816,7 @@ namespace ElvaRo.WinForms.Charting
                 rctStateScissor = m_rd.xwzea();
             }
 
-            legendBox.yyekc(view);
+            legendBox.ChangeParentChartNode(view);
 
             int left = legendBox.natnk.cyjld;
             int top = legendBox.natnk.cyjle;

@@ -466,7 +466,7 @@ namespace ElvaRo.WinForms.Charting {
 
 			if (m_viewPie3D != null)
 			{
-				m_viewPie3D.yyekc(this);
+				m_viewPie3D.ChangeParentChartNode(this);
 			}
 
 			RectangleRD rdlegend = this.m_viewPie3D.natog;
@@ -553,7 +553,7 @@ namespace ElvaRo.WinForms.Charting {
 				//Getting function of items created earlier than chart's creation
 				if(null != slice)
 				{
-					slice.yyekc(m_viewPie3D);
+					slice.ChangeParentChartNode(m_viewPie3D);
 				}
 
 				//If part value is invalid skip part
@@ -793,7 +793,7 @@ namespace ElvaRo.WinForms.Charting {
 				return;
 
 			//Getting function of items created earlier than chart's creation
-			this.m_viewPolar.yyekc(this);
+			this.m_viewPolar.ChangeParentChartNode(this);
 
 			//Update RDAngleInterval from AngleInterval().
 			this.m_viewPolar.ixkxl();
@@ -877,7 +877,7 @@ namespace ElvaRo.WinForms.Charting {
 				{
 					RenderingDefinitions.PointFloat actual =
 						new RenderingDefinitions.PointFloat((float)this.lmtfd.X, (float)this.lmtfd.Y);
-					this.m_viewPolar.m_dataCursor.yyekc(m_viewPolar);
+					this.m_viewPolar.m_dataCursor.ChangeParentChartNode(m_viewPolar);
 					this.ibind(this.m_viewPolar.m_dataCursor, actual, false);
 				}
 

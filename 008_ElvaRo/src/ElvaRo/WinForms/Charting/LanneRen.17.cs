@@ -42,7 +42,7 @@ namespace ElvaRo.WinForms.Charting
 				{
 					if (axPolar != null)
 					{
-						axPolar.yyekc(view);
+						axPolar.ChangeParentChartNode(view);
 					}
 					List<ElvaRo.RenderingEngine.ICoreText> listTexts = new List<ElvaRo.RenderingEngine.ICoreText>();
 					double dAmplitudeAngleRad = axPolar.m_dAmplitudeAxisRenderedAngleRad;
@@ -225,7 +225,7 @@ namespace ElvaRo.WinForms.Charting
 
 					if (item != null)
 					{
-						item.yyekc(this.m_viewPolar);
+						item.ChangeParentChartNode(this.m_viewPolar);
 					}
 					if (!item.m_bVisible || item.natkr != axPolar)
 					{
@@ -454,7 +454,7 @@ namespace ElvaRo.WinForms.Charting
 					{
 						if (item.m_title != null)
 						{
-							item.m_title.yyekc(item);
+							item.m_title.ChangeParentChartNode(item);
 						}
 						this.ibiso(axPolar, item);
 					}
@@ -519,7 +519,7 @@ namespace ElvaRo.WinForms.Charting
 				{
 					if (sector != null)
 					{
-						sector.yyekc(this.m_viewPolar);
+						sector.ChangeParentChartNode(this.m_viewPolar);
 					}
 					// A sector without an axis gets one from its index; an index out of range
 					// leaves it null and the sector is skipped.
@@ -708,7 +708,7 @@ namespace ElvaRo.WinForms.Charting
 				{
 					if (polarEvent != null)
 					{
-						polarEvent.yyekc(this.m_viewPolar);
+						polarEvent.ChangeParentChartNode(this.m_viewPolar);
 					}
 					if (polarEvent.natkr != axPolar || !polarEvent.m_bVisible)
 					{
@@ -770,7 +770,7 @@ namespace ElvaRo.WinForms.Charting
 			{
 				if (annotation != null)
 				{
-					annotation.yyekc(this.m_viewPolar);
+					annotation.ChangeParentChartNode(this.m_viewPolar);
 				}
 				// Annotations with no axis are skipped.
 				if (!annotation.m_bVisible || annotation.natkr == null)

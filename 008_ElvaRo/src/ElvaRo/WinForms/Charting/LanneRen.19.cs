@@ -36,7 +36,7 @@ namespace ElvaRo.WinForms.Charting
 			// below reads this control's sizes.
 			if (m_viewXY.OwnerChart != this)
 			{
-				m_viewXY.yyekc(this);
+				m_viewXY.ChangeParentChartNode(this);
 			}
 			// If there are not axises, no need to render empty graphics area.
 			if (m_viewXY.m_listXAxes == null || m_viewXY.m_listXAxes.Count < 1 ||
@@ -437,7 +437,7 @@ namespace ElvaRo.WinForms.Charting
 			if (m_rd != null && m_rd.xwzfi() && m_viewXY != null && m_viewXY.m_dataCursor != null && m_viewXY.m_dataCursor.m_bVisible && lmtjb)
 			{
 				PointFloat mousePosition = new PointFloat((float)lmtfd.X, (float)lmtfd.Y);
-				m_viewXY.m_dataCursor.yyekc(m_viewXY);
+				m_viewXY.m_dataCursor.ChangeParentChartNode(m_viewXY);
 				ibind(m_viewXY.m_dataCursor, mousePosition, true);
 			}
 			ibiko(m_viewXY);
@@ -514,7 +514,7 @@ namespace ElvaRo.WinForms.Charting
 				{
 					if (axisX != null)
 					{
-						axisX.yyekc(m_viewXY);
+						axisX.ChangeParentChartNode(m_viewXY);
 					}
 					// Only visible axes are counted and can enable the logarithmic check. Hidden
 					// axes still get their cached ranges rebuilt.
@@ -556,7 +556,7 @@ namespace ElvaRo.WinForms.Charting
 					{
 						continue;
 					}
-					axisY.yyekc(m_viewXY);
+					axisY.ChangeParentChartNode(m_viewXY);
 					if (!axisY.m_bVisible)
 					{
 						continue;
@@ -658,7 +658,7 @@ namespace ElvaRo.WinForms.Charting
 			wasAutoAdjusted = false;
 			if (axisLayout != null)
 			{
-				axisLayout.yyekc(m_viewXY);
+				axisLayout.ChangeParentChartNode(m_viewXY);
 				autoAdjustMargins = axisLayout.m_bAutoAdjustMargins;
 				wasAutoAdjusted = axisLayout.natoy;
 			}

@@ -97,7 +97,7 @@ namespace ElvaRo.WinForms.Charting
             ibile();
 
             lmtgw = new CustomMessageOptions();
-            lmtgw.yyekc(this);
+            lmtgw.ChangeParentChartNode(this);
             lmthw = ibihc;
             CustomWeakEventAggregator.Subscribe(lmthw);
 
@@ -257,7 +257,7 @@ namespace ElvaRo.WinForms.Charting
                 foreach (AxisX axis in m_viewXY.m_listXAxes)
                 {
                     if (axis.natiw != m_viewXY)
-                        axis.yyekc(m_viewXY);
+                        axis.ChangeParentChartNode(m_viewXY);
                     if (axis.m_bVisible && axis.m_scalingContinuation != ElvaRo.WinForms.Charting.Scaling.ScalingContinuation.None)
                         axis.hadfm();
                 }
@@ -268,7 +268,7 @@ namespace ElvaRo.WinForms.Charting
                 foreach (AxisY axis in m_viewXY.m_listYAxes)
                 {
                     if (axis.natiw != m_viewXY)
-                        axis.yyekc(m_viewXY);
+                        axis.ChangeParentChartNode(m_viewXY);
                     if (axis.m_bVisible && axis.m_scalingContinuation != ElvaRo.WinForms.Charting.Scaling.ScalingContinuation.None)
                         axis.hadfm();
                 }
@@ -632,7 +632,7 @@ namespace ElvaRo.WinForms.Charting
 				m_fillBackground.Dispose();
 			m_fillBackground = fill;
 			if (m_fillBackground != null)
-				m_fillBackground.yyekc(this);
+				m_fillBackground.ChangeParentChartNode(this);
 		}
 
 		void ibigh(ElvaRo.WinForms.Charting.Titles.ChartTitle title)
@@ -641,7 +641,7 @@ namespace ElvaRo.WinForms.Charting
 				m_title.Dispose();
 			m_title = title;
 			if (m_title != null)
-				m_title.yyekc(this);
+				m_title.ChangeParentChartNode(this);
 				
 			ibigv();
 		}
@@ -664,7 +664,7 @@ namespace ElvaRo.WinForms.Charting
 				try
 				{
 					m_viewXY.nihsk();
-					m_viewXY.yyekc(this);
+					m_viewXY.ChangeParentChartNode(this);
 					ibikl();
 				}
 				catch {}
@@ -683,7 +683,7 @@ namespace ElvaRo.WinForms.Charting
 				try
 				{
 					m_viewPolar.nihsk();
-					m_viewPolar.yyekc(this);
+					m_viewPolar.ChangeParentChartNode(this);
 					ibikl();
 				}
 				catch (Exception) {}
@@ -702,7 +702,7 @@ namespace ElvaRo.WinForms.Charting
 				try
 				{
 					m_viewSmith.nihsk();
-					m_viewSmith.yyekc(this);
+					m_viewSmith.ChangeParentChartNode(this);
 					ibikl();
 				}
 				catch (Exception) {}
@@ -721,7 +721,7 @@ namespace ElvaRo.WinForms.Charting
 				try
 				{
 					m_view3D.nihsk();
-					m_view3D.yyekc(this);
+					m_view3D.ChangeParentChartNode(this);
 					ibikl();
 				}
 				catch (Exception) {}
@@ -740,7 +740,7 @@ namespace ElvaRo.WinForms.Charting
 				try
 				{
 					m_viewPie3D.nihsk();
-					m_viewPie3D.yyekc(this);
+					m_viewPie3D.ChangeParentChartNode(this);
 					ibikl();
 				}
 				catch (Exception) {}
@@ -825,7 +825,7 @@ namespace ElvaRo.WinForms.Charting
 			if (m_chartOptions == null)
 				m_chartOptions = new ChartOptions((IChartNode)this);
 			else
-				m_chartOptions.yyekc(this);
+				m_chartOptions.ChangeParentChartNode(this);
 		}
 
 		void ibigp(ElvaRo.WinForms.Charting.Views.RenderOptionsCommon options)
@@ -846,7 +846,7 @@ namespace ElvaRo.WinForms.Charting
 
 				// Forces the new options to be pushed to the render device again.
 				m_renderOptions.m_bRenderOptionsAlreadySetToDevice = false;
-				m_renderOptions.yyekc(this);
+				m_renderOptions.ChangeParentChartNode(this);
 			}
 			else
 				ibify(null);

@@ -318,7 +318,7 @@ namespace ElvaRo.WinForms.Charting
 			lmtkm.Clear();
 			foreach (AnnotationXY annotationXY in m_viewXY.m_listAnnotations) {
 				if (annotationXY != null) {
-					annotationXY.yyekc(m_viewXY);
+					annotationXY.ChangeParentChartNode(m_viewXY);
 				}
 				// The null check above does not guard this line, so list entries are expected to
 				// be non-null.
@@ -675,7 +675,7 @@ namespace ElvaRo.WinForms.Charting
 			bool autoAdjustMargins = false;
 			float axisGap = 5f;
 			if (axisLayout != null) {
-				axisLayout.yyekc(m_viewXY);
+				axisLayout.ChangeParentChartNode(m_viewXY);
 				axisGap = (float) axisLayout.m_dAutoAdjustAxisGap;
 				autoAdjustMargins = axisLayout.m_bAutoAdjustMargins;
 				YAxesLayout yAxesLayout = axisLayout.m_YAxesLayout;

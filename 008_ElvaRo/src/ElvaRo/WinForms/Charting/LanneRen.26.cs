@@ -34,7 +34,7 @@ namespace ElvaRo.WinForms.Charting
             {
                 if (m_title != null)
                 {
-                    m_title.yyekc(this);
+                    m_title.ChangeParentChartNode(this);
                 }
                 RectangleRD rectangleRD = m_rd.xwzea();
                 m_rd.SetClipRect(RectangleRD.Empty);

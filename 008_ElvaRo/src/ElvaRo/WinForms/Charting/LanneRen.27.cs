@@ -52,7 +52,7 @@ namespace ElvaRo.WinForms.Charting
                 float axisXScreenMargin = lmtlc[i];
                 if (null != axisX)
                 {
-                    axisX.yyekc(m_viewXY);
+                    axisX.ChangeParentChartNode(m_viewXY);
                 }
                 bool bIsAXLVisible = axisX.hadfp(m_viewXY);
                 // Sweeping mode draws one background range, or two ranges while the scroll

@@ -61,7 +61,7 @@ namespace ElvaRo.WinForms.Charting {
 							}
 
 							if (intensityGridSeries != null) {
-								intensityGridSeries.yyekc(m_viewXY);
+								intensityGridSeries.ChangeParentChartNode(m_viewXY);
 							}
 							if (intensityGridSeries.paqcf()) {
 								bIsPalettedTextureNeeded = true;
@@ -868,9 +868,9 @@ namespace ElvaRo.WinForms.Charting {
 					listValidLineSeries.Add(sLineSeries);
 				}
 
-				// yyekc runs for every series of the axis, not only for the series passed on.
+				// ChangeParentChartNode runs for every series of the axis, not only for the series passed on.
 				if (sLineSeries != null) {
-					sLineSeries.yyekc(m_viewXY);
+					sLineSeries.ChangeParentChartNode(m_viewXY);
 				}
 			}
 			// ibixc is called only when at least one series qualifies.

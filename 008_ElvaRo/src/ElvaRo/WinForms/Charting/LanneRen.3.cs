@@ -297,7 +297,7 @@ namespace ElvaRo.WinForms.Charting
                         {
                             if (lmtbt.natiy == null)
                             {
-                                lmtbt.yyekc(this);
+                                lmtbt.ChangeParentChartNode(this);
                             }
 
                             ibikl(true);

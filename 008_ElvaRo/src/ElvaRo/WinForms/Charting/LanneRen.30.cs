@@ -38,13 +38,13 @@ namespace ElvaRo.WinForms.Charting
             List<PointLineSeriesBase> seriesToDraw = new List<PointLineSeriesBase>();
             foreach (PointLineSeriesBase series in seriesOfAxis)
             {
-                // This reads as (visible and mdmei()) or ibiwy(series). yyekc runs on every
+                // This reads as (visible and mdmei()) or ibiwy(series). ChangeParentChartNode runs on every
                 // series, including those not drawn.
                 if (series.m_bVisible && series.mdmei() || ibiwy(series))
                 {
                     seriesToDraw.Add(series);
                 }
-                series?.yyekc(m_viewXY);
+                series?.ChangeParentChartNode(m_viewXY);
             }
             if (seriesToDraw.Count < 1)
             {
@@ -279,7 +279,7 @@ namespace ElvaRo.WinForms.Charting
                 }
                 if (!series.opjyo(m_viewXY))
                 {
-                    series.yyekc(m_viewXY);
+                    series.ChangeParentChartNode(m_viewXY);
                 }
                 if (!m_viewXY.nihrq(series))
                 {

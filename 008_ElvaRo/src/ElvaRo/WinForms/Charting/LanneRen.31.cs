@@ -532,7 +532,7 @@ namespace ElvaRo.WinForms.Charting
 		{
 			if (series != null)
 			{
-				series.yyekc(this.m_viewXY);
+				series.ChangeParentChartNode(this.m_viewXY);
 			}
 			if (series.natkp == null || series.natkq == null)
 			{

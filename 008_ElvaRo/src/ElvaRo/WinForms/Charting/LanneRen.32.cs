@@ -86,7 +86,7 @@ namespace ElvaRo.WinForms.Charting
 					{
 						if (!s.opjyo(m_viewXY))
 						{
-							s.yyekc(m_viewXY);
+							s.ChangeParentChartNode(m_viewXY);
 						}
 
 						// Axis index checks throw before anything for this series is drawn. The

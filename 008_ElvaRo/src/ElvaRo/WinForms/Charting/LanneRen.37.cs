@@ -27,7 +27,7 @@ namespace ElvaRo.WinForms.Charting
 
 				if (cursor != null)
 				{
-					cursor.yyekc(this.m_viewXY);
+					cursor.ChangeParentChartNode(this.m_viewXY);
 				}
 
 				// An unresolved axis binding is filled from m_listXAxes when the index is in
@@ -507,7 +507,7 @@ namespace ElvaRo.WinForms.Charting
 				{
 					if (marker.natkp == null && marker.m_bBindToXAxis == true)
 					{
-						marker.yyekc(this.m_viewXY);
+						marker.ChangeParentChartNode(this.m_viewXY);
 					}
 
 					if (marker.m_bVisible)

@@ -374,7 +374,7 @@ namespace ElvaRo.WinForms.Charting
                     // Pre-initalize to avoid memory leaking on exceptions.
                     if ( series.opjyo( this.m_viewXY ) == false )
                     {
-                        series.yyekc( this.m_viewXY );
+                        series.ChangeParentChartNode( this.m_viewXY );
                     }
                     if ( m_viewXY.nihrq( series ) == false )
                         throw new ChartException( this, MessageType.InvalidAxisIndexForSeries, gtbbp.ljpln(88128), false );

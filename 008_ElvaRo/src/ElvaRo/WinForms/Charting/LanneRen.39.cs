@@ -187,7 +187,7 @@ namespace ElvaRo.WinForms.Charting
         {
             if (!series.opjyo(this.m_viewXY))
             {
-                series.yyekc(this.m_viewXY);
+                series.ChangeParentChartNode(this.m_viewXY);
             }
             if (!this.m_viewXY.nihrq(series))
             {
@@ -283,7 +283,7 @@ namespace ElvaRo.WinForms.Charting
                     bool drawSecondMarker = false;
                     if (seriesEventMarker != null)
                     {
-                        seriesEventMarker.yyekc(series);
+                        seriesEventMarker.ChangeParentChartNode(series);
                     }
                     float markerX;
                     float markerY;
@@ -375,7 +375,7 @@ namespace ElvaRo.WinForms.Charting
                     HighLowSeriesBase highLowSeriesBase = enumerator.Current;
                     if (highLowSeriesBase != null)
                     {
-                        highLowSeriesBase.yyekc(this.m_viewXY);
+                        highLowSeriesBase.ChangeParentChartNode(this.m_viewXY);
                     }
                     if (!highLowSeriesBase.m_bVisible && !drawHidden)
                     {
@@ -391,7 +391,7 @@ namespace ElvaRo.WinForms.Charting
                     }
                     if (!highLowSeriesBase.opjyo(this.m_viewXY))
                     {
-                        highLowSeriesBase.yyekc(this.m_viewXY);
+                        highLowSeriesBase.ChangeParentChartNode(this.m_viewXY);
                     }
                     if (!this.m_viewXY.nihrq(highLowSeriesBase))
                     {

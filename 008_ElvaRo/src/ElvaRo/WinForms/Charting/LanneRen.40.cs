@@ -61,7 +61,7 @@ namespace ElvaRo.WinForms.Charting
                     BarSeries barSeries = m_viewXY.m_listBarSeries[seriesIndex];
                     if (barSeries.m_bVisible)
                     {
-                        barSeries.yyekc(m_viewXY);
+                        barSeries.ChangeParentChartNode(m_viewXY);
                         // This Y-axis index check runs for every visible series, including series
                         // bound to other X axes, so one bad index throws even while a different X
                         // axis is being drawn.
@@ -664,11 +664,11 @@ namespace ElvaRo.WinForms.Charting
                 for (int deferredIndex = 0; deferredIndex < deferredCount; deferredIndex++)
                 {
                     BarSeries series = deferredSeries[deferredIndex];
-                    // If natkq is still null after yyekc, segmentTop keeps the value left by the
+                    // If natkq is still null after ChangeParentChartNode, segmentTop keeps the value left by the
                     // previous iteration.
                     if (series.natkq == null)
                     {
-                        series.yyekc(m_viewXY);
+                        series.ChangeParentChartNode(m_viewXY);
                     }
 
                     if (series.natkq != null)

@@ -80,7 +80,7 @@ namespace ElvaRo.WinForms.Charting
                     // Per-line setup runs before the axis checks, so the line has its view-bound
                     // state when it is validated.
                     if ( deya_constantLine.opjyo(m_viewXY) == false)
-                        deya_constantLine.yyekc(m_viewXY);
+                        deya_constantLine.ChangeParentChartNode(m_viewXY);
 
                     // An invalid axis assignment is a hard error, not a skipped line.
                     if (m_viewXY.nihrq(deya_constantLine) == false)
@@ -343,10 +343,10 @@ namespace ElvaRo.WinForms.Charting
             // Lazy binding: the view, text style and both axes are attached on first use, so a
             // newly added annotation can be drawn without prior setup.
             if (dely_annotation.pabli(m_viewXY) == false)
-                dely_annotation.yyekc(m_viewXY);
+                dely_annotation.ChangeParentChartNode(m_viewXY);
 
             if (dely_annotation.m_textStyle != null)
-                dely_annotation.m_textStyle.yyekc(dely_annotation);
+                dely_annotation.m_textStyle.ChangeParentChartNode(dely_annotation);
 
             if (dely_annotation.natkp == null)
                 dely_annotation.hmqun(dely_annotation.m_iAssignXAxisIndex);

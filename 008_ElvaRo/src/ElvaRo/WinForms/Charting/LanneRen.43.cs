@@ -61,7 +61,7 @@ namespace ElvaRo.WinForms.Charting
                     {
                         if (item != null)
                         {
-                            item.yyekc(this);
+                            item.ChangeParentChartNode(this);
                         }
                     }
                 }
@@ -109,7 +109,7 @@ namespace ElvaRo.WinForms.Charting
                     {
                         if (item != null)
                         {
-                            item.yyekc(this);
+                            item.ChangeParentChartNode(this);
                         }
                     }
                 }
@@ -235,7 +235,7 @@ namespace ElvaRo.WinForms.Charting
                 // branch instead.
                 if (m_title != null)
                 {
-                    m_title.yyekc(this);
+                    m_title.ChangeParentChartNode(this);
                 }
                 else
                 {                    

@@ -184,7 +184,7 @@ namespace ElvaRo.WinForms.Charting
 					}
 					if (volumeModel.natiw != m_view3D)
 					{
-						volumeModel.yyekc(m_view3D);
+						volumeModel.ChangeParentChartNode(m_view3D);
 					}
 					// A model is rebuilt when natsc is set or natyu is null, and any rebuild
 					// forces viewChanged below.
@@ -241,7 +241,7 @@ namespace ElvaRo.WinForms.Charting
 				// before anything is drawn.
 				if (wall.natiw == null)
 				{
-					wall.yyekc(m_view3D);
+					wall.ChangeParentChartNode(m_view3D);
 				}
 				if (wall.natsc)
 				{
@@ -260,7 +260,7 @@ namespace ElvaRo.WinForms.Charting
 			}
 			if (wall.natiw == null)
 			{
-				wall.yyekc(m_view3D);
+				wall.ChangeParentChartNode(m_view3D);
 			}
 			if (wall.natsc)
 			{
@@ -365,7 +365,7 @@ namespace ElvaRo.WinForms.Charting
             List<BarSeries3D> list2;
             foreach (SeriesBase3D series3DBase in list)
             {
-                series3DBase.yyekc(m_view3D);
+                series3DBase.ChangeParentChartNode(m_view3D);
                 m_rd.xwzig(lights, m_view3D.m_camera.natug);
                 m_rd.xwzim(gtaqz.kexwb, true);
                 if (series3DBase is PointLineSeries3D)

@@ -36,7 +36,7 @@ namespace ElvaRo.WinForms.Charting
             if (series.m_iAssignXAxisIndex < 0 || series.m_iAssignYAxisIndex < 0)
                 return;
             if (!series.opjyo(this.m_viewXY))
-                series.yyekc(this.m_viewXY);
+                series.ChangeParentChartNode(this.m_viewXY);
 
             // Assignment is checked only after the axis binding pass; an unresolvable X axis index
             // throws instead of silently drawing against the wrong axis.
@@ -885,7 +885,7 @@ namespace ElvaRo.WinForms.Charting
         private void UpdateStockSeriesDrawData(StockSeries series, int side, AxisX xAxis, double xMin, double xMax, double sweepX, int pageCount)
         {
             if (!series.opjyo(this.m_viewXY))
-                series.yyekc(this.m_viewXY);
+                series.ChangeParentChartNode(this.m_viewXY);
             // The X axis is resolved late when binding left it null and the index is within the
             // axis list.
             if (series.natkp == null && series.m_iAssignXAxisIndex >= 0)

@@ -69,7 +69,7 @@ namespace ElvaRo.WinForms.Charting
                 {
                     // This dereferences the series before the null check on the next line is
                     // repeated, so the list must not contain null entries.
-                    series.yyekc(m_viewXY);
+                    series.ChangeParentChartNode(m_viewXY);
                 }
                 if (series.m_bVisible || includeHidden)
                 {
@@ -77,7 +77,7 @@ namespace ElvaRo.WinForms.Charting
                     {
                         if (!series.opjyo(m_viewXY))
                         {
-                            series.yyekc(m_viewXY);
+                            series.ChangeParentChartNode(m_viewXY);
                         }
                         if (!m_viewXY.nihrq(series))
                         {

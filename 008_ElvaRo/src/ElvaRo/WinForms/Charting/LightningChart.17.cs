@@ -22,7 +22,7 @@ namespace ElvaRo.WinForms.Charting
         {
             if (!series.opjyo(m_viewXY))
             {
-                series.yyekc(m_viewXY);
+                series.ChangeParentChartNode(m_viewXY);
             }
             // The two checks use separate message keys, so the thrown error identifies which axis
             // check failed.

@@ -13,9 +13,9 @@ public sealed partial class LightningChart : UserControl
 	{
 		if (series.natkp == null || series.natkq == null)
 		{
-			// yyekc resolves the axes. If they are still missing afterwards, there is nothing to
+			// ChangeParentChartNode resolves the axes. If they are still missing afterwards, there is nothing to
 			// draw.
-			series.yyekc(m_viewXY);
+			series.ChangeParentChartNode(m_viewXY);
 		}
 		if (series.natkp == null || series.natkq == null)
 		{
@@ -405,7 +405,7 @@ public sealed partial class LightningChart : UserControl
 			}
 			if (!line.opjyo(m_viewXY))
 			{
-				line.yyekc(m_viewXY);
+				line.ChangeParentChartNode(m_viewXY);
 			}
 			if (!m_viewXY.nihrq(line))
 			{
@@ -616,7 +616,7 @@ public sealed partial class LightningChart : UserControl
 				}
 				if ((band.natkp == null && band.m_enumBinding == AxisBinding.XAxis) || (band.natkq == null && band.m_enumBinding == AxisBinding.YAxis))
 				{
-					band.yyekc(m_viewXY);
+					band.ChangeParentChartNode(m_viewXY);
 				}
 				if ((object)band.natkp != axisX)
 				{

@@ -51,7 +51,7 @@ namespace ElvaRo.WinForms.Charting
 				{
 					// A chart marker bound to the X axis gets its axis resolved here on first use.
 					if (item.natkp == null && item.m_bBindToXAxis)
-						item.yyekc(m_viewXY);
+						item.ChangeParentChartNode(m_viewXY);
 					if (item.m_bVisible == false)
 						continue;
 
@@ -214,7 +214,7 @@ namespace ElvaRo.WinForms.Charting
 
 			//just in case
 			if (!series.opjyo(m_viewXY))
-				series.yyekc(m_viewXY);
+				series.ChangeParentChartNode(m_viewXY);
 
 			// Invalid axis indices stop rendering with an exception rather than drawing against
 			// wrong axes.
@@ -316,7 +316,7 @@ namespace ElvaRo.WinForms.Charting
 						continue;
 
 					bool poorDrawingTwo = false;
-					markerRender.yyekc(series);
+					markerRender.ChangeParentChartNode(series);
 
 					float x, y, yTwo;
 					// kyphc decides whether the marker is shown and computes its position. When

@@ -15,7 +15,7 @@ namespace ElvaRo.WinForms.Charting
 			if(!scrollBar.m_bVisible)
 				return;
 			if(scrollBar != null)
-				scrollBar.yyekc(this);
+				scrollBar.ChangeParentChartNode(this);
 			int iX = scrollBar.m_offset.m_iX; 
 			int lockowidth = (int) scrollBar.m_size.m_dWidth;
 			int iY = scrollBar.m_offset.m_iY; 
@@ -229,7 +229,7 @@ namespace ElvaRo.WinForms.Charting
 			if(!scrollBar.m_bVisible)
 				return;
 			if(scrollBar != null)
-				scrollBar.yyekc(this);
+				scrollBar.ChangeParentChartNode(this);
 			int iX = scrollBar.m_offset.m_iX; 
 			int iY = scrollBar.m_offset.m_iY;
 			int lockowidth = (int) scrollBar.m_size.m_dWidth;
@@ -605,7 +605,7 @@ namespace ElvaRo.WinForms.Charting
 		}
 		private void NotifyNodeChanged(object sender, object source, uint code, string info)
 		{
-			((IChartNodeInt)this).yyekb(sender, source, code, info);
+			((IChartNodeInt)this).ExecPropertyChanged(sender, source, code, info);
 		}
 	}
 }

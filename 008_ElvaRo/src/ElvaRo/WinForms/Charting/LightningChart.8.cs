@@ -41,7 +41,7 @@ namespace ElvaRo.WinForms.Charting
                 return;
             }
 
-            axis?.yyekc(m_view3D);
+            axis?.ChangeParentChartNode(m_view3D);
 
             // With no lmtbs nothing is projected or drawn. The cached title, units and shadow
             // lists are handed back unchanged, but the label list is returned as null rather than

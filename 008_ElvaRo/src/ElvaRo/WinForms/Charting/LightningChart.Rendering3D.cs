@@ -336,7 +336,7 @@ namespace ElvaRo.WinForms.Charting
                 return;
             }
 
-            m_view3D.yyekc(this);
+            m_view3D.ChangeParentChartNode(this);
 
             if (m_view3D.natok.HasFlag(global::gtawx.ovbef))
             {
@@ -382,7 +382,7 @@ namespace ElvaRo.WinForms.Charting
                 {
                     if (series.natiw == null || series.natiy == null)
                     {
-                        series.yyekc(m_view3D);
+                        series.ChangeParentChartNode(m_view3D);
                     }
 
                     if (series.m_pointsType == PointsType3D.CompactPointsColor)
@@ -420,7 +420,7 @@ namespace ElvaRo.WinForms.Charting
 
                     if (light != null)
                     {
-                        light.yyekc(m_view3D);
+                        light.ChangeParentChartNode(m_view3D);
                     }
 
                     if (light.m_type == LightType.Directional)
@@ -652,7 +652,7 @@ namespace ElvaRo.WinForms.Charting
                 return;
             }
 
-            wall.yyekc(m_view3D);
+            wall.ChangeParentChartNode(m_view3D);
             walls.Add(wall);
             if (wall.natsc)
             {

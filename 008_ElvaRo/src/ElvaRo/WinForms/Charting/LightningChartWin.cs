@@ -518,11 +518,11 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
 	{
 		if (!annotation.pabli(m_viewXY))
 		{
-			annotation.yyekc(m_viewXY);
+			annotation.ChangeParentChartNode(m_viewXY);
 		}
 		if (annotation.m_textStyle != null)
 		{
-			annotation.m_textStyle.yyekc(annotation);
+			annotation.m_textStyle.ChangeParentChartNode(annotation);
 		}
 		if (annotation.natkp == null)
 		{

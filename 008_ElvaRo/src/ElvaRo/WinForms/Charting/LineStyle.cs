@@ -43,8 +43,8 @@ namespace ElvaRo.WinForms.Charting
                 {
                     this.m_dWidth = value;
                 }
-                // Every setter ends with this same yyekb call after storing the value.
-                this.yyekb(this, this, 48u, "");
+                // Every setter ends with this same ExecPropertyChanged call after storing the value.
+                this.ExecPropertyChanged(this, this, 48u, "");
             }
         }
 
@@ -58,7 +58,7 @@ namespace ElvaRo.WinForms.Charting
             set
             {
                 this.m_enumPattern = value;
-                this.yyekb(this, this, 48u, "");
+                this.ExecPropertyChanged(this, this, 48u, "");
             }
         }
 
@@ -77,7 +77,7 @@ namespace ElvaRo.WinForms.Charting
                 {
                     this.m_iPatternScale = 1;
                 }
-                this.yyekb(this, this, 48u, "");
+                this.ExecPropertyChanged(this, this, 48u, "");
             }
         }
 
@@ -91,7 +91,7 @@ namespace ElvaRo.WinForms.Charting
             set
             {
                 this.m_enumAntiAliasing = value;
-                this.yyekb(this, this, 48u, "");
+                this.ExecPropertyChanged(this, this, 48u, "");
             }
         }
 
@@ -106,7 +106,7 @@ namespace ElvaRo.WinForms.Charting
             {
                 // Goes through kwker so that the colour and its derived fields stay in step.
                 this.kwker(value);
-                this.yyekb(this, this, 48u, "");
+                this.ExecPropertyChanged(this, this, 48u, "");
             }
         }
 

@@ -72,7 +72,7 @@ namespace ElvaRo.WinForms.Charting
             m_offset = offset;
             if (m_offset != null)
             {
-                m_offset.yyekc(this);
+                m_offset.ChangeParentChartNode(this);
             }
             else if (dwjyh)
             {
@@ -140,8 +140,8 @@ namespace ElvaRo.WinForms.Charting
         /// </summary>
         internal override bool ChangeParentChartNode(IChartNodeInt parent)
         {
-            bool baseChanged = base.yyekc(parent);
-            if (m_offset != null) baseChanged |= m_offset.yyekc(this);
+            bool baseChanged = base.ChangeParentChartNode(parent);
+            if (m_offset != null) baseChanged |= m_offset.ChangeParentChartNode(this);
             return baseChanged;
         }
 
@@ -157,10 +157,10 @@ namespace ElvaRo.WinForms.Charting
 
             set
             {
-                // Each setter stores the new value before calling yyekb, so whatever that call
+                // Each setter stores the new value before calling ExecPropertyChanged, so whatever that call
                 // triggers reads the new value.
                 SetDropColor(value);
-                yyekb(this, this, 0, "");
+                ExecPropertyChanged(this, this, 0, "");
             }
         }
         [Description("High-contrast shadow color.")]
@@ -171,7 +171,7 @@ namespace ElvaRo.WinForms.Charting
             set
             {
                 SetContrastColor(value);
-                yyekb(this, this, 0, "");
+                ExecPropertyChanged(this, this, 0, "");
             }
         }
         [Description("Text shadow style")]
@@ -182,7 +182,7 @@ namespace ElvaRo.WinForms.Charting
             set
             {
                 m_style = value;
-                yyekb(this, this, 0, "");
+                ExecPropertyChanged(this, this, 0, "");
             }
         }
         [Description("Drop-shadow offset from the object.")]
@@ -193,7 +193,7 @@ namespace ElvaRo.WinForms.Charting
             set
             {
                 SetOffset(value);
-                yyekb(this, this, 0, "");
+                ExecPropertyChanged(this, this, 0, "");
             }
         }
     }

@@ -234,7 +234,7 @@ namespace ElvaRo.WinForms.Charting
 			{
 				this.m_bUserInteraction = value;
 				// Called on every assignment, even when the value does not change.
-				this.yyekb(this, this, 0, "");
+				this.ExecPropertyChanged(this, this, 0, "");
 			}
 		}
 

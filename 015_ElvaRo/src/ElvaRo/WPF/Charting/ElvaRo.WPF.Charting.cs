@@ -11,6 +11,10 @@ namespace ElvaRo.WPF.Charting
 	public sealed partial class LightningChart : ContentControl, global::System.Windows.IWeakEventListener, IChartNode, IChartNodeInt, global::System.IDisposable
 	{
 		// Fields that this class reads and writes and that none of its files declared.
+		internal int m_iIndendedNextTick;
+		internal int rbixp;
+
+		// Fields that this class reads and writes and that none of its files declared.
 		internal global::ElvaRo.WPF.Charting.ColorTheme _ThemeChanged;
 		internal byte[] _featureNumbers;
 		internal string m_FileNameToRenderEMFToOrNull;

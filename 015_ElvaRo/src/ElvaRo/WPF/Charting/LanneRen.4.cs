@@ -182,7 +182,7 @@ namespace ElvaRo.WPF.Charting
                 var rectangleRd2 = new RectangleRd(rectangleRd1.X, rectangleRd1.Y, rectangleRd1.Width,
                     rectangleRd1.Height);
                 if (rbjzd(legendBox, ref rectangleRd2, false))
-                    rbjvv(rectangleRd1, fill, true, rectangleRd2);
+                    FillShape(rectangleRd1, fill, true, rectangleRd2);
                 if (reversed)
                     num4 += num2;
             }
@@ -278,7 +278,7 @@ namespace ElvaRo.WPF.Charting
                     var rectangleRd3 = new RectangleRd(rectangleRd1.X, rectangleRd1.Y, rectangleRd1.Width,
                         rectangleRd1.Height);
                     if (rbjzd(legendBox, ref rectangleRd3, false))
-                        rbjvv(rectangleRd1, fill, true, rectangleRd3);
+                        FillShape(rectangleRd1, fill, true, rectangleRd3);
                 }
 
                 num15 = offsetY + num4;
@@ -337,7 +337,7 @@ namespace ElvaRo.WPF.Charting
                 var rectangleRd3 = new RectangleRd(rectangleRd1.X, rectangleRd1.Y, rectangleRd1.Width,
                     rectangleRd1.Height);
                 if (rbjzd(legendBox, ref rectangleRd3, false))
-                    rbjvv(rectangleRd1, fill, true, rectangleRd3);
+                    FillShape(rectangleRd1, fill, true, rectangleRd3);
             }
 
             // Disposes the last fill, which is still alive after the loop and the closing

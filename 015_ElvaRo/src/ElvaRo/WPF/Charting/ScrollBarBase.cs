@@ -17,6 +17,9 @@ namespace ElvaRo.WPF.Charting
     public class ScrollBarBase : DraggableObject
     {
         // Fields that this class reads and writes and that none of its files declared.
+        internal global::ElvaRo.WPF.Charting.UserInteractiveObject.InteractionState mtwlx;
+
+        // Fields that this class reads and writes and that none of its files declared.
         internal global::ElvaRo.WPF.Charting.UserInteractiveObject.InteractionState mtwlw;
 
         #region ScrollBarButtonState enum

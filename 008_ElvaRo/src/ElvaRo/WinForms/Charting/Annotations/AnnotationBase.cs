@@ -807,7 +807,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
             m_nibStyle = value;
             if (m_nibStyle != null)
             {
-                m_nibStyle.yyekc(this);
+                m_nibStyle.ChangeParentChartNode(this);
             }
             else
             if (this.dwjyh)
@@ -826,7 +826,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
             m_pnAnchor = value;
             if (m_pnAnchor != null)
             {
-                m_pnAnchor.yyekc(this);
+                m_pnAnchor.ChangeParentChartNode(this);
             }
             else
             if (this.dwjyh)
@@ -845,7 +845,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
             m_pnLocationScreenCoords = value;
             if (m_pnLocationScreenCoords != null)
             {
-                m_pnLocationScreenCoords.yyekc(this);
+                m_pnLocationScreenCoords.ChangeParentChartNode(this);
             }
             else
             if (this.dwjyh)
@@ -864,7 +864,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
             m_targetScreenCoord = value;
             if (m_targetScreenCoord != null)
             {
-                m_targetScreenCoord.yyekc(this);
+                m_targetScreenCoord.ChangeParentChartNode(this);
             }
             else
             if (this.dwjyh)
@@ -883,7 +883,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
             m_pnLocationRelativeOffset = value;
             if (m_pnLocationRelativeOffset != null)
             {
-                m_pnLocationRelativeOffset.yyekc(this);
+                m_pnLocationRelativeOffset.ChangeParentChartNode(this);
             }
             else
             if (this.dwjyh)
@@ -902,7 +902,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
             m_textStyle = value;
             if (m_textStyle != null)
             {
-                m_textStyle.yyekc(this);
+                m_textStyle.ChangeParentChartNode(this);
             }
             else
             if (this.dwjyh)
@@ -921,7 +921,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
             m_sizeScreenCoords = value;
             if (m_sizeScreenCoords != null)
             {
-                m_sizeScreenCoords.yyekc(this);
+                m_sizeScreenCoords.ChangeParentChartNode(this);
             }
             else
             if (this.dwjyh)
@@ -940,7 +940,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
             m_fill = value;
             if (m_fill != null)
             {
-                m_fill.yyekc(this);
+                m_fill.ChangeParentChartNode(this);
             }
             else
             if (this.dwjyh)
@@ -959,7 +959,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
             m_shadow = value;
             if (m_shadow != null)
             {
-                m_shadow.yyekc(this);
+                m_shadow.ChangeParentChartNode(this);
             }
             else
             if (this.dwjyh)
@@ -978,7 +978,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
             m_lineStyleBorder = value;
             if (m_lineStyleBorder != null)
             {
-                m_lineStyleBorder.yyekc(this);
+                m_lineStyleBorder.ChangeParentChartNode(this);
             }
             else
             if (this.dwjyh)
@@ -997,7 +997,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
             m_lineStyleArrow = value;
             if (m_lineStyleArrow != null)
             {
-                m_lineStyleArrow.yyekc(this);
+                m_lineStyleArrow.ChangeParentChartNode(this);
             }
             else
             if (this.dwjyh)
@@ -1025,7 +1025,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
         /// <param name="action">Target order.</param>
         public void ChangeOrder(OrderChangeAction action)
         {
-            yyekb(this, this, ChangeOrderFlag, action.ToString());
+            ExecPropertyChanged(this, this, ChangeOrderFlag, action.ToString());
             return;
         }
 
@@ -4231,7 +4231,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
         /// This is the mouse handler. On Selecting it snapshots the page geometry, then decides
         /// from the nib state whether a move is a rotate, resize, anchor move or target move. Plain
         /// body drags are applied in the Drag state. Every user change raises its event before the
-        /// change is reported through yyekb.
+        /// change is reported through ExecPropertyChanged.
         /// </summary>
         internal override bool yqngs(
             UserInteractiveDeviceEventArgs args,
@@ -4531,7 +4531,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
                             flags |= CancelRenderingFlag;
                         }
 
-                        yyekb(this, this, flags, "");
+                        ExecPropertyChanged(this, this, flags, "");
                     }
                     else
                     if (navfj == AnnotationBase.shtrq.hkqps
@@ -4726,7 +4726,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
                             flags |= CancelRenderingFlag;
                         }
 
-                        yyekb(this, this, flags, "");
+                        ExecPropertyChanged(this, this, flags, "");
                     }
                     else
                     if (navfj == AnnotationBase.shtrq.hkqpu
@@ -4747,7 +4747,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
                             flags |= CancelRenderingFlag;
                         }
 
-                        yyekb(this, this, flags, "");
+                        ExecPropertyChanged(this, this, flags, "");
                     }
                 }
 
@@ -4881,7 +4881,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
                                     flags |= CancelRenderingFlag;
                                 }
 
-                                yyekb(this, this, flags, "");
+                                ExecPropertyChanged(this, this, flags, "");
                             }
                         }
                     }
@@ -5234,50 +5234,50 @@ namespace ElvaRo.WinForms.Charting.Annotations
 
         internal override bool ChangeParentChartNode(IChartNodeInt owner)
         {
-            bool changed = base.yyekc(owner);
+            bool changed = base.ChangeParentChartNode(owner);
             if (m_sizeScreenCoords != null)
             {
-                changed |= m_sizeScreenCoords.yyekc(this);
+                changed |= m_sizeScreenCoords.ChangeParentChartNode(this);
             }
             if (m_pnLocationScreenCoords != null)
             {
-                changed |= m_pnLocationScreenCoords.yyekc(this);
+                changed |= m_pnLocationScreenCoords.ChangeParentChartNode(this);
             }
             if (m_pnAnchor != null)
             {
-                changed |= m_pnAnchor.yyekc(this);
+                changed |= m_pnAnchor.ChangeParentChartNode(this);
             }
             if (m_fill != null)
             {
-                changed |= m_fill.yyekc(this);
+                changed |= m_fill.ChangeParentChartNode(this);
             }
             if (m_lineStyleBorder != null)
             {
-                changed |= m_lineStyleBorder.yyekc(this);
+                changed |= m_lineStyleBorder.ChangeParentChartNode(this);
             }
             if (m_lineStyleArrow != null)
             {
-                changed |= m_lineStyleArrow.yyekc(this);
+                changed |= m_lineStyleArrow.ChangeParentChartNode(this);
             }
             if (m_shadow != null)
             {
-                changed |= m_shadow.yyekc(this);
+                changed |= m_shadow.ChangeParentChartNode(this);
             }
             if (m_textStyle != null)
             {
-                changed |= m_textStyle.yyekc(this);
+                changed |= m_textStyle.ChangeParentChartNode(this);
             }
             if (m_pnLocationRelativeOffset != null)
             {
-                changed |= m_pnLocationRelativeOffset.yyekc(this);
+                changed |= m_pnLocationRelativeOffset.ChangeParentChartNode(this);
             }
             if (m_nibStyle != null)
             {
-                changed |= m_nibStyle.yyekc(this);
+                changed |= m_nibStyle.ChangeParentChartNode(this);
             }
             if (m_targetScreenCoord != null)
             {
-                changed |= m_targetScreenCoord.yyekc(this);
+                changed |= m_targetScreenCoord.ChangeParentChartNode(this);
             }
             if (changed)
             {
@@ -5298,7 +5298,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
                 natzp = RD.RectangleRD.Empty;
                 FreeDrawData(FreeReason.jhwrk);
             }
-            base.yyekb(this, source, flags, info);
+            base.ExecPropertyChanged(this, source, flags, info);
             return;
         }
 
@@ -5382,7 +5382,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
             set
             {
                 this.m_bVisible = value;
-                yyekb(this, this, 0u, "");
+                ExecPropertyChanged(this, this, 0u, "");
                 return;
             }
         }
@@ -5400,7 +5400,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
             set
             {
                 m_style = value;
-                yyekb(this, this, 0u, "");
+                ExecPropertyChanged(this, this, 0u, "");
                 return;
             }
         }
@@ -5429,7 +5429,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
             set
             {
                 SetNibStyle(value);
-                yyekb(this, this, 0u, "");
+                ExecPropertyChanged(this, this, 0u, "");
                 return;
             }
         }
@@ -5447,7 +5447,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
             set
             {
                 SetAnchor(value);
-                yyekb(this, this, 0u, "");
+                ExecPropertyChanged(this, this, 0u, "");
                 return;
             }
         }
@@ -5467,7 +5467,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
             set
             {
                 natjs = value;
-                yyekb(this, this, 0u, "");
+                ExecPropertyChanged(this, this, 0u, "");
                 return;
             }
         }
@@ -5485,7 +5485,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
             set
             {
                 SetLocationScreenCoords(value);
-                yyekb(this, this, 0u, "");
+                ExecPropertyChanged(this, this, 0u, "");
                 return;
             }
         }
@@ -5503,7 +5503,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
             set
             {
                 m_locationCoordSystem = value;
-                yyekb(this, this, 0u, "");
+                ExecPropertyChanged(this, this, 0u, "");
                 return;
             }
         }
@@ -5521,7 +5521,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
             set
             {
                 m_targetCoordSystem = value;
-                yyekb(this, this, 0u, "");
+                ExecPropertyChanged(this, this, 0u, "");
                 return;
             }
         }
@@ -5539,7 +5539,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
             set
             {
                 SetTargetScreenCoords(value);
-                yyekb(this, this, 0u, "");
+                ExecPropertyChanged(this, this, 0u, "");
                 return;
             }
         }
@@ -5557,7 +5557,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
             set
             {
                 SetLocationRelativeOffset(value);
-                yyekb(this, this, 0u, "");
+                ExecPropertyChanged(this, this, 0u, "");
                 return;
             }
         }
@@ -5575,7 +5575,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
             set
             {
                 SetTextStyle(value);
-                yyekb(this, this, 0u, "");
+                ExecPropertyChanged(this, this, 0u, "");
                 return;
             }
         }
@@ -5593,7 +5593,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
             set
             {
                 SetSizeScreenCoords(value);
-                yyekb(this, this, 0u, "");
+                ExecPropertyChanged(this, this, 0u, "");
                 return;
             }
         }
@@ -5612,7 +5612,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
             {
                 FreeArrowData();
                 m_arrowStyleBegin = value;
-                yyekb(this, this, 0u, "");
+                ExecPropertyChanged(this, this, 0u, "");
                 return;
             }
         }
@@ -5631,7 +5631,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
             {
                 FreeArrowData();
                 m_arrowStyleEnd = value;
-                yyekb(this, this, 0u, "");
+                ExecPropertyChanged(this, this, 0u, "");
                 return;
             }
         }
@@ -5656,7 +5656,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
                     m_dArrowEndAspectRatio = 1.0E-06;
                 }
                 navhb = Math.Sqrt(m_dArrowEndAspectRatio);
-                yyekb(this, this, 0u, "");
+                ExecPropertyChanged(this, this, 0u, "");
                 return;
             }
         }
@@ -5700,7 +5700,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
                 if (!rejected)
                 {
                     m_bAllowRotateByMouse = value;
-                    yyekb(this, this, 0u, "");
+                    ExecPropertyChanged(this, this, 0u, "");
                     return;
                 }
             }
@@ -5775,7 +5775,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
                 if (!rejected)
                 {
                     m_bAllowAnchorAdjustByMouse = value;
-                    yyekb(this, this, 0u, "");
+                    ExecPropertyChanged(this, this, 0u, "");
                     return;
                 }
             }
@@ -5794,7 +5794,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
             set
             {
                 m_bAllowResizeByMouse = value;
-                yyekb(this, this, 0u, "");
+                ExecPropertyChanged(this, this, 0u, "");
                 return;
             }
         }
@@ -5840,7 +5840,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
                         this.m_bAllowSecondaryDragging = jhqye.boydx;
                     }
                 }
-                yyekb(this, this, 0u, "");
+                ExecPropertyChanged(this, this, 0u, "");
                 return;
             }
         }
@@ -5858,7 +5858,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
             set
             {
                 SetFill(value);
-                yyekb(this, this, 0u, "");
+                ExecPropertyChanged(this, this, 0u, "");
                 return;
             }
         }
@@ -5876,7 +5876,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
             set
             {
                 SetShadow(value);
-                yyekb(this, this, 0u, "");
+                ExecPropertyChanged(this, this, 0u, "");
                 return;
             }
         }
@@ -5894,7 +5894,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
             set
             {
                 SetBorderLineStyle(value);
-                yyekb(this, this, 0u, "");
+                ExecPropertyChanged(this, this, 0u, "");
                 return;
             }
         }
@@ -5912,7 +5912,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
             set
             {
                 m_bBorderVisible = value;
-                yyekb(this, this, 0u, "");
+                ExecPropertyChanged(this, this, 0u, "");
                 return;
             }
         }
@@ -5930,7 +5930,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
             set
             {
                 SetArrowLineStyle(value);
-                yyekb(this, this, 0u, "");
+                ExecPropertyChanged(this, this, 0u, "");
                 return;
             }
         }
@@ -5948,7 +5948,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
             set
             {
                 SetText(value);
-                yyekb(this, this, 0u, "");
+                ExecPropertyChanged(this, this, 0u, "");
                 return;
             }
         }
@@ -5970,7 +5970,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
                     value = 0;
                 }
                 m_iAutoSizePadding = value;
-                yyekb(this, this, 0u, "");
+                ExecPropertyChanged(this, this, 0u, "");
                 return;
             }
         }
@@ -6012,7 +6012,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
                 if (!rejected)
                 {
                     m_dAngle = value;
-                    yyekb(this, this, 0u, "");
+                    ExecPropertyChanged(this, this, 0u, "");
                     return;
                 }
             }
@@ -6039,7 +6039,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
                 if (m_fArrowEndWidthMultiplicator != value)
                 {
                     m_fArrowEndWidthMultiplicator = value;
-                    yyekb(this, this, 0u, "");
+                    ExecPropertyChanged(this, this, 0u, "");
                     return;
                 }
             }
@@ -6064,7 +6064,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
                 if (m_fArrowBeginWidthMultiplicator != value)
                 {
                     m_fArrowBeginWidthMultiplicator = value;
-                    yyekb(this, this, 0u, "");
+                    ExecPropertyChanged(this, this, 0u, "");
                     return;
                 }
             }
@@ -6089,7 +6089,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
                     value = 1;
                 }
                 m_iCornerRoundRadius = value;
-                yyekb(this, this, 0u, "");
+                ExecPropertyChanged(this, this, 0u, "");
                 return;
             }
         }
@@ -6108,7 +6108,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
             set
             {
                 m_bLayerGrouping = value;
-                yyekb(this, this, 0u, "");
+                ExecPropertyChanged(this, this, 0u, "");
                 return;
             }
         }

@@ -46,7 +46,7 @@ namespace ElvaRo.WinForms.Charting.Axes
             set
             {
                 PositionSet(value);
-                yyekb(this, this, 0, "");
+                ExecPropertyChanged(this, this, 0, "");
             }
         }
 
@@ -60,7 +60,7 @@ namespace ElvaRo.WinForms.Charting.Axes
             set
             {
                 m_iPositionOffset = value;
-                yyekb(this, this, 0, "");
+                ExecPropertyChanged(this, this, 0, "");
             }
         }
 
@@ -96,7 +96,7 @@ namespace ElvaRo.WinForms.Charting.Axes
             set
             {
                 MiniScaleSet(value);
-                yyekb(this, this, 0, "");
+                ExecPropertyChanged(this, this, 0, "");
             }
         }
 
@@ -113,7 +113,7 @@ namespace ElvaRo.WinForms.Charting.Axes
             set
             {
                 PaletteSeries_ = value;
-                yyekb(this, this, 0, "");
+                ExecPropertyChanged(this, this, 0, "");
             }
         }
 
@@ -127,7 +127,7 @@ namespace ElvaRo.WinForms.Charting.Axes
             set
             {
                 m_bUsePalette = value;
-                yyekb(this, this, 0, "");
+                ExecPropertyChanged(this, this, 0, "");
             }
         }
 
@@ -144,7 +144,7 @@ namespace ElvaRo.WinForms.Charting.Axes
             set
             {
                 TitleSet(value);
-                yyekb(this, this, 0, "");
+                ExecPropertyChanged(this, this, 0, "");
             }
         }
 
@@ -158,7 +158,7 @@ namespace ElvaRo.WinForms.Charting.Axes
             set
             {
                 UnitsSet(value);
-                yyekb(this, this, 0, "");
+                ExecPropertyChanged(this, this, 0, "");
             }
         }
 
@@ -175,7 +175,7 @@ namespace ElvaRo.WinForms.Charting.Axes
             set
             {
                 SegmentIndexSet(value);
-                yyekb(this, this, 0, "");
+                ExecPropertyChanged(this, this, 0, "");
             }
         }
 
@@ -192,7 +192,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                 {
                     m_eExplicitAutoPlacementSide = value;
                     // Notified only on a real change, with change flag 1024.
-                    yyekb(this, this, 1024u, "");
+                    ExecPropertyChanged(this, this, 1024u, "");
                 }
             }
         }
@@ -325,29 +325,29 @@ namespace ElvaRo.WinForms.Charting.Axes
         //  Internal methods.
         // -------------------------------------------
 
-        internal override Boolean yyekc(IChartNodeInt owner)
+        internal override Boolean ChangeParentChartNode(IChartNodeInt owner)
         {
-            Boolean result = base.yyekc(owner);
+            Boolean result = base.ChangeParentChartNode(owner);
             this._viewXY = owner as Views.ViewXY.ViewXY;
 
             if (this.m_title != null)
-                result |= this.m_title.yyekc(this);
+                result |= this.m_title.ChangeParentChartNode(this);
 
             if (this.m_units != null)
-                result |= this.m_units.yyekc(this);
+                result |= this.m_units.ChangeParentChartNode(this);
 
             if (this.m_miniScale != null)
-                result |= this.m_miniScale.yyekc(this);
+                result |= this.m_miniScale.ChangeParentChartNode(this);
 
             return result;
         }
 
-        internal override void yyekb(Object owner, Object changedNode, UInt32 propertyID, String info)
+        internal override void ExecPropertyChanged(Object owner, Object changedNode, UInt32 propertyID, String info)
         {
             // Any property change clears the selected label formats, so the next layout picks them
             // again.
             FreeAutoformatData();
-            base.yyekb(owner, changedNode, propertyID, info);
+            base.ExecPropertyChanged(owner, changedNode, propertyID, info);
         }
 
         private void MiniScaleSet(MiniScale value)
@@ -359,7 +359,7 @@ namespace ElvaRo.WinForms.Charting.Axes
             this.m_miniScale = value;
 
             if (this.m_miniScale != null)
-                this.m_miniScale.yyekc(this);
+                this.m_miniScale.ChangeParentChartNode(this);
         }
 
         private void TitleSet(AxisYTitle value)
@@ -369,7 +369,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 
             this.m_title = value;
             if (this.m_title != null)
-                this.m_title.yyekc(this);
+                this.m_title.ChangeParentChartNode(this);
         }
 
         private void UnitsSet(AxisYTitle value)
@@ -379,7 +379,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 
             this.m_units = value;
             if (this.m_units != null)
-                this.m_units.yyekc(this);
+                this.m_units.ChangeParentChartNode(this);
         }
 
         private void SegmentIndexSet(int value)
@@ -1211,7 +1211,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 
                                 //convert the pixel spread to values with a temporary axis
                                 AxisY otherYaxis = new AxisY(null);
-                                otherYaxis.yyekc(_viewXY);
+                                otherYaxis.ChangeParentChartNode(_viewXY);
                                 otherYaxis.m_dMinimum = barsMin;
                                 otherYaxis.m_dMaximum = barsMax;
                                 barsMin -= natiy.m_viewXY.nihqv(otherYaxis, 0, minPixels, -1, -1d);

@@ -103,15 +103,15 @@ namespace ElvaRo.WinForms.Charting.DataCursor
 
         internal override bool ChangeParentChartNode(IChartNodeInt mode)
         {
-            bool modified = base.yyekc(mode);
+            bool modified = base.ChangeParentChartNode(mode);
             if (this.m_results != null)
-                modified |= this.m_results.yyekc(this);
+                modified |= this.m_results.ChangeParentChartNode(this);
 
             if (this.m_Configure != null)
-                modified |= this.m_Configure.yyekc(this);
+                modified |= this.m_Configure.ChangeParentChartNode(this);
 
             if (this.m_trackingPointStyle != null)
-                modified |= this.m_trackingPointStyle.yyekc(this);
+                modified |= this.m_trackingPointStyle.ChangeParentChartNode(this);
 
             return modified;
 
@@ -836,7 +836,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
             set
             {
                 if (ChartNode.bmtcb<bool>(ref this.m_bShowPolarAxisIndicator, value))
-                    this.yyekb(this, this, 0U, "");
+                    this.ExecPropertyChanged(this, this, 0U, "");
             }
 
         }
@@ -853,7 +853,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
                 // The value is assigned without a null check. A null configuration hides the
                 // indicator because UpdatePolarAxisIndicator requires it.
                 this.m_Configure = value;
-                this.yyekb(this, this, 0U, "");
+                this.ExecPropertyChanged(this, this, 0U, "");
             }
         }
         /// <summary>
@@ -866,7 +866,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
             set
             {
                 this.jodlm(value);
-                this.yyekb(this, this, 0U, "");
+                this.ExecPropertyChanged(this, this, 0U, "");
             }
         }
 

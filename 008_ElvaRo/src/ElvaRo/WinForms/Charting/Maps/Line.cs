@@ -123,7 +123,7 @@ namespace ElvaRo.WinForms.Charting.Maps
             set
             {
                 SetLineStyle(value);
-                yyekb(this, this, 16384u, "");
+                ExecPropertyChanged(this, this, 16384u, "");
             }
         }
         internal LineStyle m_lineStyle;
@@ -132,7 +132,7 @@ namespace ElvaRo.WinForms.Charting.Maps
             m_lineStyle = lineStyle;
             if (m_lineStyle != null)
             {
-                m_lineStyle.yyekc(this);
+                m_lineStyle.ChangeParentChartNode(this);
                 return;
             }
             // Setting null gives a fresh default style only when dwjyh holds; otherwise the style
@@ -325,12 +325,12 @@ namespace ElvaRo.WinForms.Charting.Maps
                 // up.
                 dxsxy |= 1024u;
             }
-            base.yyekb(this, dxsxx, dxsxy, dxsxz);
+            base.ExecPropertyChanged(this, dxsxx, dxsxy, dxsxz);
         }
 
         internal override bool ChangeParentChartNode(IChartNodeInt dxsxw)
         {
-            bool flag = base.yyekc(dxsxw);
+            bool flag = base.ChangeParentChartNode(dxsxw);
 
             // A missing line style, for example after deserializing, is recreated so the line
             // always has one after this call.
@@ -339,7 +339,7 @@ namespace ElvaRo.WinForms.Charting.Maps
                 m_lineStyle = new LineStyle(this);
             }
 
-            return flag | m_lineStyle.yyekc(this);
+            return flag | m_lineStyle.ChangeParentChartNode(this);
         }
         #endregion
     }

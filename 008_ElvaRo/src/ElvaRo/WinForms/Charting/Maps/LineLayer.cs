@@ -63,7 +63,7 @@ namespace ElvaRo.WinForms.Charting.Maps
                 m_bAutoAdjustLineWidth = value;
                 // Each setter reports the change with flag 16384 so edits reach listeners and
                 // trigger a redraw.
-                yyekb(this, this, 16384u, "");
+                ExecPropertyChanged(this, this, 16384u, "");
             }
         }
         /// <summary>
@@ -84,7 +84,7 @@ namespace ElvaRo.WinForms.Charting.Maps
             set
             {
                 m_dLineWidthCoeff = value;
-                yyekb(this, this, 16384u, "");
+                ExecPropertyChanged(this, this, 16384u, "");
             }
         }
         /// <summary>
@@ -109,7 +109,7 @@ namespace ElvaRo.WinForms.Charting.Maps
             set
             {
                 m_lineDrawStyle = value;
-                yyekb(this, this, 16384u, "");
+                ExecPropertyChanged(this, this, 16384u, "");
             }
         }
         /// <summary>

@@ -84,7 +84,7 @@ namespace ElvaRo.WinForms.Charting.Maps
             set
             {
                 SetLineStyle(value);
-                yyekb(this, this, 16384u, "");
+                ExecPropertyChanged(this, this, 16384u, "");
             }
         }
 
@@ -94,7 +94,7 @@ namespace ElvaRo.WinForms.Charting.Maps
             m_lineStyle = lineStyle;
             if (m_lineStyle != null)
             {
-                m_lineStyle.yyekc(this);
+                m_lineStyle.ChangeParentChartNode(this);
                 return;
             }
             // Null clears the style, and it is only replaced with a new default when dwjyh holds.
@@ -124,7 +124,7 @@ namespace ElvaRo.WinForms.Charting.Maps
             set
             {
                 SetLabelStyle(value);
-                yyekb(this, this, 16384u, "");
+                ExecPropertyChanged(this, this, 16384u, "");
             }
         }
 
@@ -134,7 +134,7 @@ namespace ElvaRo.WinForms.Charting.Maps
             m_itemNameTextStyle = labelStyle;
             if (m_itemNameTextStyle != null)
             {
-                m_itemNameTextStyle.yyekc(this);
+                m_itemNameTextStyle.ChangeParentChartNode(this);
                 return;
             }
             // Same rule as the line style: a null label style is replaced with a new default only
@@ -169,7 +169,7 @@ namespace ElvaRo.WinForms.Charting.Maps
 
         internal override bool ChangeParentChartNode(IChartNodeInt dxsxw)
         {
-            bool flag = base.yyekc(dxsxw);
+            bool flag = base.ChangeParentChartNode(dxsxw);
             // Missing styles are recreated before they are attached, so both are never null after
             // this call. The result is true if any part reported true.
             if (m_lineStyle == null)
@@ -180,7 +180,7 @@ namespace ElvaRo.WinForms.Charting.Maps
             {
                 m_itemNameTextStyle = new MapItemTitle(this, TextOrientation.Horizontal);
             }
-            return flag | m_lineStyle.yyekc(this) | m_itemNameTextStyle.yyekc(this);
+            return flag | m_lineStyle.ChangeParentChartNode(this) | m_itemNameTextStyle.ChangeParentChartNode(this);
         }
         #endregion
     }

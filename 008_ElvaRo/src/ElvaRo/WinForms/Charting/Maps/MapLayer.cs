@@ -151,9 +151,9 @@ namespace ElvaRo.WinForms.Charting.Maps
         /// Re-parenting cascades to every item. The result is true if the base or any item reports
         /// a reallocation. m_map becomes null when the new owner is not a Map.
         /// </summary>
-        internal override Boolean SetOwner( IChartNodeInt owner )
+        internal override Boolean ChangeParentChartNode( IChartNodeInt owner )
         {
-            Boolean bReallocated = base.SetOwner( owner );
+            Boolean bReallocated = base.ChangeParentChartNode( owner );
 
             m_map = m_owner as Map;
 
@@ -162,7 +162,7 @@ namespace ElvaRo.WinForms.Charting.Maps
                 for( int i = 0; i < m_aMapItems.Length; i++ )
                 {
                     // Assumes that no entry of a non-null item array is null.
-                    bReallocated |= m_aMapItems[ i ].SetOwner( this );
+                    bReallocated |= m_aMapItems[ i ].ChangeParentChartNode( this );
                 }
             }
 

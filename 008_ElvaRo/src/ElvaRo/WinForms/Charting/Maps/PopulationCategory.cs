@@ -147,7 +147,7 @@ namespace ElvaRo.WinForms.Charting.Maps
 
             if( m_cityTitle != null )
             {
-                m_cityTitle.SetOwner( this );
+                m_cityTitle.ChangeParentChartNode( this );
                 return;
             }
 
@@ -167,7 +167,7 @@ namespace ElvaRo.WinForms.Charting.Maps
 
             if( m_pointStyle != null )
             {
-                m_pointStyle.SetOwner( this );
+                m_pointStyle.ChangeParentChartNode( this );
                 return;
             }
 
@@ -196,20 +196,20 @@ namespace ElvaRo.WinForms.Charting.Maps
         /// Propagates the new owner to both styles. m_cityOptions becomes null if the owner is not
         /// a CityOptions, while m_ownerCOTemp keeps the old value.
         /// </summary>
-        internal override Boolean SetOwner( IChartNodeInt owner )
+        internal override Boolean ChangeParentChartNode( IChartNodeInt owner )
         {
-            Boolean bReallocated = base.SetOwner( owner );
+            Boolean bReallocated = base.ChangeParentChartNode( owner );
 
             m_cityOptions = m_owner as CityOptions;
 
             if( m_pointStyle != null )
             {
-                bReallocated |= m_pointStyle.SetOwner( this );
+                bReallocated |= m_pointStyle.ChangeParentChartNode( this );
             }
 
             if( m_cityTitle != null )
             {
-                bReallocated |= m_cityTitle.SetOwner( this );
+                bReallocated |= m_cityTitle.ChangeParentChartNode( this );
             }
 
             return (bReallocated);

@@ -427,7 +427,7 @@ namespace ElvaRo.WinForms.Charting.Maps
 
         internal override bool ChangeParentChartNode(IChartNodeInt owner)
         {
-            bool result = base.SetOwner(owner);
+            bool result = base.ChangeParentChartNode(owner);
             m_intensityStencil = owner as IntensitySeriesStencil;
             return result;
         }

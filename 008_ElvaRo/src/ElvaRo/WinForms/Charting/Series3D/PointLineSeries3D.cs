@@ -392,7 +392,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
 
       if (m_pointStyle != null)
       {
-        m_pointStyle.yyekc(this);
+        m_pointStyle.ChangeParentChartNode(this);
       }
       else if (dwjyh)
       {
@@ -423,7 +423,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
 
       if (m_lineStyle != null)
       {
-        m_lineStyle.yyekc(this);
+        m_lineStyle.ChangeParentChartNode(this);
       }
       else if (dwjyh)
       {
@@ -448,7 +448,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
 
       if (m_title != null)
       {
-        m_title.yyekc(this);
+        m_title.ChangeParentChartNode(this);
       }
       else if (dwjyh)
       {
@@ -470,7 +470,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
       m_dataBreaking = newStyle;
       if (m_dataBreaking != null)
       {
-        m_dataBreaking.yyekc(this);
+        m_dataBreaking.ChangeParentChartNode(this);
       }
       else if (dwjyh)
       {
@@ -510,7 +510,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
         SetPointStyle(value);
 
         FreeDrawData();
-        yyekb(this, this, 0, "");
+        ExecPropertyChanged(this, this, 0, "");
       }
       get
       {
@@ -528,7 +528,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
       {
         m_bLineVisible = value;
         FreeDrawData();
-        yyekb(this, this, 0, "");
+        ExecPropertyChanged(this, this, 0, "");
       }
       get
       {
@@ -546,7 +546,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
       {
         m_bPointsVisible = value;
         FreeDrawData();
-        yyekb(this, this, 0, "");
+        ExecPropertyChanged(this, this, 0, "");
       }
       get
       {
@@ -566,7 +566,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
         SetLineStyle(value);
         FreeDrawData();
         whdfa();
-        yyekb(this, this, 0, "");
+        ExecPropertyChanged(this, this, 0, "");
       }
       get
       {
@@ -583,7 +583,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
       set
       {
         SetTitleStyle(value);
-        yyekb(this, this, 0, "");
+        ExecPropertyChanged(this, this, 0, "");
       }
       get
       {
@@ -600,7 +600,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
       set
       {
         m_pointOptimization = value;
-        yyekb(this, this, 0, "");
+        ExecPropertyChanged(this, this, 0, "");
       }
       get
       {
@@ -635,7 +635,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
 
         FreeDrawData();
         m_bPositionsChanged = true;
-        yyekb(this, this, 0, "");
+        ExecPropertyChanged(this, this, 0, "");
       }
       get
       {
@@ -665,7 +665,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
 
         FreeDrawData();
         m_bPositionsChanged = true;
-        yyekb(this, this, 0, "");
+        ExecPropertyChanged(this, this, 0, "");
       }
       get
       {
@@ -696,7 +696,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
 
         FreeDrawData();
         m_bPositionsChanged = true;
-        yyekb(this, this, 0, "");
+        ExecPropertyChanged(this, this, 0, "");
       }
       get
       {
@@ -716,7 +716,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
         {
           SetPointsType(value);
 
-          yyekb(this, this, 32, "");
+          ExecPropertyChanged(this, this, 32, "");
 
           if (value == PointsType3D.CompactPoints && m_bIndividualPointColors)
           {
@@ -756,7 +756,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
       {
         m_bIndividualPointColors = value;
         FreeDrawData();
-        yyekb(this, this, 0, "");
+        ExecPropertyChanged(this, this, 0, "");
 
         if (value && m_pointsType == PointsType3D.CompactPoints)
         {
@@ -780,7 +780,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
       {
         this.m_bIndividualPointSizes = value;
         FreeDrawData();
-        yyekb(this, this, 0, "");
+        ExecPropertyChanged(this, this, 0, "");
       }
       get
       {
@@ -798,7 +798,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
       {
         this.m_bMultiColorLine = value;
         FreeDrawData();
-        yyekb(this, this, 0, "");
+        ExecPropertyChanged(this, this, 0, "");
       }
       get
       {
@@ -819,7 +819,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
       set
       {
         SetDataBreakingStyle(value);
-        yyekb(this, this, 0, "");
+        ExecPropertyChanged(this, this, 0, "");
       }
     }
 
@@ -837,7 +837,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
       {
         m_bClosedLine = value;
         FreeDrawData();
-        yyekb(this, this, 0, "");
+        ExecPropertyChanged(this, this, 0, "");
       }
     }
 
@@ -936,7 +936,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
 
       if (invalidateChart)
       {
-        yyekb(this, this, 0, "");
+        ExecPropertyChanged(this, this, 0, "");
       }
 
       return this.m_iPointsCount;
@@ -1010,7 +1010,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
 
       if (invalidateChart)
       {
-        yyekb(this, this, 0, "");
+        ExecPropertyChanged(this, this, 0, "");
       }
 
       return this.m_iPointsCompactCount;
@@ -1086,7 +1086,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
 
       if (invalidateChart)
       {
-        yyekb(this, this, 0, "");
+        ExecPropertyChanged(this, this, 0, "");
       }
 
       return m_iPointsCompactColoredCount;
@@ -1140,7 +1140,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
         m_bPositionsChanged = true;
       }
 
-      yyekb((object)this, (object)this, 0, "");
+      ExecPropertyChanged((object)this, (object)this, 0, "");
     }
 
     #endregion
@@ -3073,7 +3073,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
     /// </summary>
     /// <param name="sender"></param>
     /// <param name="e"></param>
-    internal override void yyekb(object sender, object changed, uint flags, string propertyName)
+    internal override void ExecPropertyChanged(object sender, object changed, uint flags, string propertyName)
     {
       if (m_pointStyle != null)
       {
@@ -3099,38 +3099,38 @@ namespace ElvaRo.WinForms.Charting.Series3D
         FreeDrawData();
       }
 
-      base.yyekb(this, changed, flags, propertyName);
+      base.ExecPropertyChanged(this, changed, flags, propertyName);
     }
 
     /// <summary>
     /// Connects child objects to this series.
     /// </summary>
     /// <param name="owner"></param>
-    internal override bool yyekc(IChartNodeInt owner)
+    internal override bool ChangeParentChartNode(IChartNodeInt owner)
     {
 
-      bool b = base.yyekc(owner);
+      bool b = base.ChangeParentChartNode(owner);
 
       // Children missing after deserialization are recreated with their defaults. Existing ones
       // are re-attached to this series.
       if (m_pointStyle == null)
       { Init_pointStyle(); }
       else
-      { b |= m_pointStyle.yyekc(this); }
+      { b |= m_pointStyle.ChangeParentChartNode(this); }
 
       if (m_title == null)
       { Init_title(); }
       else
-      { b |= m_title.yyekc(this); }
+      { b |= m_title.ChangeParentChartNode(this); }
 
       if (m_lineStyle == null)
       { Init_lineStyle(); }
       else
-      { b |= m_lineStyle.yyekc(this); }
+      { b |= m_lineStyle.ChangeParentChartNode(this); }
 
       if (m_material != null)
       {
-        b |= m_material.yyekc(this);
+        b |= m_material.ChangeParentChartNode(this);
       }
 
       if (m_dataBreaking == null)
@@ -3139,7 +3139,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
       }
       else
       {
-        b |= m_dataBreaking.yyekc(this);
+        b |= m_dataBreaking.ChangeParentChartNode(this);
       }
 
       return b;

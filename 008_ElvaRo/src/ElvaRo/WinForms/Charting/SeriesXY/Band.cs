@@ -190,7 +190,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             m_fill = value;
             if (m_fill != null)
             {
-                m_fill.SetOwner(this);
+                m_fill.ChangeParentChartNode(this);
             }
             else if (AutoCreateDefaults)
             {
@@ -256,7 +256,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         /// <inheritdoc/>
         internal override bool ChangeParentChartNode(IChartNodeInt node)
         {
-            bool ret = base.SetOwner(node);
+            bool ret = base.ChangeParentChartNode(node);
 
             // Title and fill are created when missing, otherwise re-parented to this band. The
             // return value ORs together the results of all the owner changes.
@@ -266,7 +266,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             }
             else
             {
-                ret |= m_title.SetOwner(this);
+                ret |= m_title.ChangeParentChartNode(this);
             }
 
             if (m_fill == null)
@@ -275,7 +275,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             }
             else
             {
-                ret |= m_fill.SetOwner(this);
+                ret |= m_fill.ChangeParentChartNode(this);
             }
             return ret;
         }

@@ -82,7 +82,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             m_title = title;
             if (m_title != null)
             {
-                m_title.yyekc(this);
+                m_title.ChangeParentChartNode(this);
             }
             else
             {
@@ -114,7 +114,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                     throw new ObjectDisposedException(gtbbp.ljpln(12490), (gtbbp.ljpln(12346)));
                 }
                 m_dOffset = value;
-                yyekb(this, this, 0u, "");
+                ExecPropertyChanged(this, this, 0u, "");
             }
         }
         /// <summary>
@@ -150,7 +150,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                     {
                         if (eventMarker != null)
                         {
-                            eventMarker.yyekc(this);
+                            eventMarker.ChangeParentChartNode(this);
                         }
                     }
                 }
@@ -158,7 +158,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 {
                     m_listSeriesEventMarkers = new SeriesEventMarkerList();
                 }
-                yyekb(this, this, 0u, "");
+                ExecPropertyChanged(this, this, 0u, "");
             }
         }
         /// <summary>
@@ -199,7 +199,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             set
             {
                 m_bEnableCursorTracking = value;
-                yyekb(this, this, 0u, "");
+                ExecPropertyChanged(this, this, 0u, "");
             }
         }
         public override void InvalidateData()
@@ -620,7 +620,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 {
                     m_dLineWidth = value;
                 }
-                yyekb(this, this, 96u, "");
+                ExecPropertyChanged(this, this, 96u, "");
             }
         }
         /// <summary>
@@ -645,7 +645,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 }
                 m_colorRef = value;
                 natja = gtawl.cwndp(m_colorRef);
-                yyekb(this, this, 96u, "");
+                ExecPropertyChanged(this, this, 96u, "");
             }
         }
         /// <summary>
@@ -669,7 +669,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                     throw new ObjectDisposedException(gtbbp.ljpln(12137), gtbbp.ljpln(12479));
                 }
                 inhvy(value);
-                yyekb(this, this, 0u, "");
+                ExecPropertyChanged(this, this, 0u, "");
             }
         }
         internal double m_dOffset;
@@ -1637,7 +1637,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 throw new ObjectDisposedException(gtbbp.ljpln(11626), gtbbp.ljpln(11612));
             }
             inhxt();
-            yyekb(this, this, 0u, "");
+            ExecPropertyChanged(this, this, 0u, "");
         }
         /// <summary>
         /// Resets all sample, block and bin bookkeeping under the data lock while flagged busy, so

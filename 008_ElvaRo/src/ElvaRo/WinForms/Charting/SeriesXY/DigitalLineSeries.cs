@@ -882,7 +882,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 		}
 		[Description("Series bools. Each uint contains 32 bits corresponding to bool.")]
 		[DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
-		public uint[][] Digits { set {if (dwjyf) throw new ObjectDisposedException("DigitalLineSeries", "This object instance has already been disposed."); this.jswhr(value, false); yyekb(this, this, ElvaRo.WinForms.Charting.ChartUpdateFlags.STYLE, ""); } }
+		public uint[][] Digits { set {if (dwjyf) throw new ObjectDisposedException("DigitalLineSeries", "This object instance has already been disposed."); this.jswhr(value, false); ExecPropertyChanged(this, this, ElvaRo.WinForms.Charting.ChartUpdateFlags.STYLE, ""); } }
 		/// <summary>
 		/// Prepare draw data for the data points in the specified range.
 		/// </summary>
@@ -1987,7 +1987,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 				// XMax is recomputed from the point count and the new frequency so the X range
 				// follows the timing change.
 				this.nauck.XMax = this.m_dFirstSampleTimeStamp + ((this.natwq - 1) / this.m_dSamplingFrequency);
-				yyekb(this, this, ElvaRo.WinForms.Charting.ChartUpdateFlags.STYLE, "");
+				ExecPropertyChanged(this, this, ElvaRo.WinForms.Charting.ChartUpdateFlags.STYLE, "");
 			}
 		}
 		/// <summary>
@@ -2002,7 +2002,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 				if (dwjyf) throw new ObjectDisposedException("DigitalLineSeries", "This object instance has already been disposed.");
 				this.m_dFirstSampleTimeStamp = value;
 				this.nauck.XMax = this.m_dFirstSampleTimeStamp + ((this.natwq - 1) / this.m_dSamplingFrequency);
-				yyekb(this, this, ElvaRo.WinForms.Charting.ChartUpdateFlags.STYLE, "");
+				ExecPropertyChanged(this, this, ElvaRo.WinForms.Charting.ChartUpdateFlags.STYLE, "");
 			}
 		}
 		/// <summary>
@@ -2018,7 +2018,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 				if (value != this.m_dDigitalLow)
 				{
 					this.m_dDigitalLow = value;
-					yyekb(this, this, ElvaRo.WinForms.Charting.ChartUpdateFlags.STYLE, "");
+					ExecPropertyChanged(this, this, ElvaRo.WinForms.Charting.ChartUpdateFlags.STYLE, "");
 				}
 			}
 		}
@@ -2035,7 +2035,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 				if (value != this.m_dDigitalHigh)
 				{
 					this.m_dDigitalHigh = value;
-					yyekb(this, this, ElvaRo.WinForms.Charting.ChartUpdateFlags.STYLE, "");
+					ExecPropertyChanged(this, this, ElvaRo.WinForms.Charting.ChartUpdateFlags.STYLE, "");
 				}
 			}
 		}

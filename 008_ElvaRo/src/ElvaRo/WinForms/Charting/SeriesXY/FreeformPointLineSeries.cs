@@ -161,7 +161,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 		/// </summary>
 		public FreeformPointLineSeries(ElvaRo.WinForms.Charting.Views.ViewXY.ViewXY owner, ElvaRo.WinForms.Charting.Axes.AxisX axisX, ElvaRo.WinForms.Charting.Axes.AxisY axisY) : base(owner)
 		{
-			this.m_axisY = axisY; this.m_axisX = axisX; this.SetOwner(owner); this.Construct();
+			this.m_axisY = axisY; this.m_axisX = axisX; this.ChangeParentChartNode(owner); this.Construct();
 		}
 		#endregion
 
@@ -268,7 +268,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 			if (this.m_errorBarSettings != null && !object.ReferenceEquals(this.m_errorBarSettings, settings)) { this.m_errorBarSettings.Dispose(); }
 			this.m_errorBarSettings = settings;
 
-			if (this.m_errorBarSettings != null) { this.m_errorBarSettings.SetOwner(this); }
+			if (this.m_errorBarSettings != null) { this.m_errorBarSettings.ChangeParentChartNode(this); }
 			else if (m_bIsDestructing) { InstantiateErrorBarSettings(); }
 		}
 		private void SetPointCountLimitEnabled(bool bEnable)

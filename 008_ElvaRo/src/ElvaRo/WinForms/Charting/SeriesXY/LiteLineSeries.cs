@@ -85,7 +85,7 @@ public class LiteLineSeries : BlockSeriesBase<double[,]>, ILevelTriggable, ISing
 				throw new ObjectDisposedException(global::gtbbp.ljpln(14377), global::gtbbp.ljpln(14440));
 			}
 			jswhr(value, invalidateChart: false);
-			yyekb(this, this, 32, "");
+			ExecPropertyChanged(this, this, 32, "");
 		}
 	}
 
@@ -128,7 +128,7 @@ public class LiteLineSeries : BlockSeriesBase<double[,]>, ILevelTriggable, ISing
 			if (value != m_eLimitYToSegment)
 			{
 				m_eLimitYToSegment = value;
-				yyekb(this, this, 0, "");
+				ExecPropertyChanged(this, this, 0, "");
 			}
 		}
 	}

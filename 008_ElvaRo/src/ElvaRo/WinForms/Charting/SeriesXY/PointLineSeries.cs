@@ -527,7 +527,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         {
             m_axisY = axisY;
             m_axisX = axisX;
-            SetOwner(owner);
+            ChangeParentChartNode(owner);
             Construct();
         }
         internal override void ImplDispose(ChartNode prop)
@@ -614,7 +614,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             m_errorBarSettings = pErrorBars;
             if (m_errorBarSettings != null)
             {
-                m_errorBarSettings.SetOwner(this);
+                m_errorBarSettings.ChangeParentChartNode(this);
             }
             else
             {

@@ -123,7 +123,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 			set
 			{
 				m_bAntialias = value;
-				yyekb(this, this, 0x20, "");
+				ExecPropertyChanged(this, this, 0x20, "");
 			}
 		}
 
@@ -136,7 +136,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 			set
 			{
 				SetTitle(value);
-				yyekb(this, this, 0, "");
+				ExecPropertyChanged(this, this, 0, "");
 			}
 			get { return m_title; }
 		}
@@ -151,7 +151,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 			set
 			{
 				SetFill(value);
-				yyekb(this, this, 0x20, "");
+				ExecPropertyChanged(this, this, 0x20, "");
 			}
 		}
 
@@ -165,7 +165,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 			set
 			{
 				SetBorder(value);
-				yyekb(this, this, 0x20, "");
+				ExecPropertyChanged(this, this, 0x20, "");
 			}
 		}
 
@@ -179,7 +179,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 			set
 			{
 				m_bBorderVisible = value;
-				yyekb(this, this, 0x20, "");
+				ExecPropertyChanged(this, this, 0x20, "");
 			}
 		}
 
@@ -194,7 +194,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 			set
 			{
 				SetPoints(value);
-				yyekb(this, this, 0x20, "");
+				ExecPropertyChanged(this, this, 0x20, "");
 			}
 		}
 
@@ -211,7 +211,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 			set
 			{
 				SetSimpleHighlightColor(value);
-				yyekb(this, this, 0x20, "");
+				ExecPropertyChanged(this, this, 0x20, "");
 			}
 		}
 
@@ -228,7 +228,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 			set
 			{
 				m_bBehind = value;
-				yyekb(this, this, 0, "");
+				ExecPropertyChanged(this, this, 0, "");
 			}
 		}
 
@@ -248,7 +248,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 			set
 			{
 				m_intersectionsAllowed = value;
-				yyekb(this, this, 0x20, "");
+				ExecPropertyChanged(this, this, 0x20, "");
 			}
 		}
 		/// <summary>
@@ -264,7 +264,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 			set
 			{
 				m_bEnableCursorTracking = value;
-				yyekb(this, this, 0, "");
+				ExecPropertyChanged(this, this, 0, "");
 			}
 		}
 
@@ -375,7 +375,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 				m_title.Dispose();
 			}
 			m_title = new PolygonSeriesTitle(this);
-			m_title.m_shadow.yyekc(m_title);
+			m_title.m_shadow.ChangeParentChartNode(m_title);
 			m_title.m_bLimitInsideGraphMargins = true;
 		}
 
@@ -437,7 +437,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 			{ m_title.Dispose(); } m_title = title;
 			if (m_title != null)
 			{
-				m_title.yyekc(this);
+				m_title.ChangeParentChartNode(this);
 			}
 			else if (dwjyh)
 			{
@@ -457,7 +457,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 			{ m_fill.Dispose(); } m_fill = value;
 			if (m_fill != null)
 			{
-				m_fill.yyekc(this);
+				m_fill.ChangeParentChartNode(this);
 			}
 			else if (dwjyh)
 			{
@@ -477,7 +477,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 			{ m_lineStyle.Dispose(); } m_lineStyle = value;
 			if (m_lineStyle != null)
 			{
-				m_lineStyle.yyekc(this);
+				m_lineStyle.ChangeParentChartNode(this);
 			}
 			else if (dwjyh)
 			{
@@ -877,7 +877,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 			{
 				eInvalidateFlags |= 0x20 /*invalidateData*/;
 			}
-			base.yyekb(this, whatObject, eInvalidateFlags, sPropertyName);
+			base.ExecPropertyChanged(this, whatObject, eInvalidateFlags, sPropertyName);
 		}
 		#endregion
 		#region owner
@@ -888,12 +888,12 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 		[Description("Set subnode owners.")]
 		internal override bool ChangeParentChartNode(IChartNodeInt owner)
 		{
-			bool bSubnodeReplaced = base.yyekc(owner);
+			bool bSubnodeReplaced = base.ChangeParentChartNode(owner);
 
 			if (m_title == null) { Construct(); bSubnodeReplaced = true; }
-			else { bSubnodeReplaced |= m_title.yyekc(this); }
-			if (m_fill != null) { bSubnodeReplaced |= m_fill.yyekc(this); }
-			if (m_lineStyle != null) { bSubnodeReplaced |= m_lineStyle.yyekc(this); }
+			else { bSubnodeReplaced |= m_title.ChangeParentChartNode(this); }
+			if (m_fill != null) { bSubnodeReplaced |= m_fill.ChangeParentChartNode(this); }
+			if (m_lineStyle != null) { bSubnodeReplaced |= m_lineStyle.ChangeParentChartNode(this); }
 
 			return bSubnodeReplaced;
 		}
@@ -902,7 +902,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 		public override void InvalidateData()
 		{
 			m_bTriangulationPending = true;
-			yyekb(this, this, 0x20, "");
+			ExecPropertyChanged(this, this, 0x20, "");
 		}
 
 		#region mousehighlight events

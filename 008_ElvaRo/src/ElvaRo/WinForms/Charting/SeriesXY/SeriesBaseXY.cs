@@ -211,7 +211,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             set
             {
                 this.m_iLegendBoxOrderIndex = value;
-                SendEventRequest(this, this, (uint)NotifyPropertyFlags.LegendBox, "");
+                ExecPropertyChanged(this, this, (uint)NotifyPropertyFlags.LegendBox, "");
             }
         }
 
@@ -226,7 +226,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             set
             {
                 m_iZIndex = value;
-                SendEventRequest(this, this, (uint)NotifyPropertyFlags.None, "");
+                ExecPropertyChanged(this, this, (uint)NotifyPropertyFlags.None, "");
             }
         }
 
@@ -265,7 +265,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 // so it can be resolved later when the chart is valid.
                 if (AssignYAxisIndexTo(value))
                 {
-                    SendEventRequest(this, this, (uint)(NotifyPropertyFlags.DataChanged | NotifyPropertyFlags.InvalidateData | NotifyPropertyFlags.LegendBox), "");
+                    ExecPropertyChanged(this, this, (uint)(NotifyPropertyFlags.DataChanged | NotifyPropertyFlags.InvalidateData | NotifyPropertyFlags.LegendBox), "");
                 }
                 this.m_iAssignYAxisIndex = value;
             }
@@ -292,7 +292,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             {
                 if (AssignXAxisIndexTo(value))
                 {
-                    SendEventRequest(this, this, (uint)(NotifyPropertyFlags.DataChanged | NotifyPropertyFlags.InvalidateData | NotifyPropertyFlags.LegendBox), "");
+                    ExecPropertyChanged(this, this, (uint)(NotifyPropertyFlags.DataChanged | NotifyPropertyFlags.InvalidateData | NotifyPropertyFlags.LegendBox), "");
                 }
                 this.m_iAssignXAxisIndex = value;
             }
@@ -311,7 +311,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             set
             {
                 this.m_bDisableDragging = value;
-                SendEventRequest(this, this, (uint)NotifyPropertyFlags.None, "");
+                ExecPropertyChanged(this, this, (uint)NotifyPropertyFlags.None, "");
             }
         }
 
@@ -383,11 +383,11 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 this.m_bUserInteraction = value;
                 if (this.m_bUserInteraction != sendBreakRequest)
                 {
-                    this.SendEventRequest(this, this, (uint)NotifyPropertyFlags.InvalidateData, "");
+                    this.ExecPropertyChanged(this, this, (uint)NotifyPropertyFlags.InvalidateData, "");
                 }
                 else
                 {
-                    this.SendEventRequest(this, this, (uint)NotifyPropertyFlags.None, "");
+                    this.ExecPropertyChanged(this, this, (uint)NotifyPropertyFlags.None, "");
                 }
             }
         }
@@ -407,7 +407,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             {
                 ((IVisible)this).SetVisible(value);
 
-                SendEventRequest(this, this, (uint)NotifyPropertyFlags.InvalidateData, "");
+                ExecPropertyChanged(this, this, (uint)NotifyPropertyFlags.InvalidateData, "");
             }
         }
 
@@ -421,7 +421,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             set
             {
                 m_bShowInLegendBox = value;
-                SendEventRequest(this, this, (uint)NotifyPropertyFlags.LegendBox, "");
+                ExecPropertyChanged(this, this, (uint)NotifyPropertyFlags.LegendBox, "");
             }
         }
 
@@ -435,7 +435,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             set
             {
                 m_bIncludeInAutoFit = value;
-                SendEventRequest(this, this, (uint)NotifyPropertyFlags.None, "");
+                ExecPropertyChanged(this, this, (uint)NotifyPropertyFlags.None, "");
             }
         }
 
@@ -449,7 +449,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             set
             {
                 this.m_bLimitYToStackSegment = value;
-                this.SendEventRequest(this, this, (uint)NotifyPropertyFlags.InvalidateData, "");
+                this.ExecPropertyChanged(this, this, (uint)NotifyPropertyFlags.InvalidateData, "");
             }
         }
 
@@ -465,7 +465,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 if (this.m_iLegendBoxIndex != value)
                 {
                     this.m_iLegendBoxIndex = value;
-                    this.SendEventRequest(this, this, (uint)NotifyPropertyFlags.ExclusiveForCaller, "");
+                    this.ExecPropertyChanged(this, this, (uint)NotifyPropertyFlags.ExclusiveForCaller, "");
                 }
             }
         }
@@ -832,7 +832,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         /// </summary>
         public virtual void InvalidateData()
         {
-            SendEventRequest(this, this, (uint)(NotifyPropertyFlags.DataChanged | NotifyPropertyFlags.InvalidateData), "");
+            ExecPropertyChanged(this, this, (uint)(NotifyPropertyFlags.DataChanged | NotifyPropertyFlags.InvalidateData), "");
         }
 
         /// <summary>
@@ -1167,7 +1167,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         public void SetClipAreas(ClipAreaList clipAreas)
         {
             this.m_aClipAreas = clipAreas;
-            SendEventRequest(this, this, (uint)NotifyPropertyFlags.None, "");
+            ExecPropertyChanged(this, this, (uint)NotifyPropertyFlags.None, "");
         }
 
         /// <summary>
@@ -1615,7 +1615,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         /// <param name="origin">Notifier</param>
         /// <param name="changes">Property enumeration flags.</param>
         /// <param name="membername">Member that is changed.</param>
-        internal override void SendEventRequest(object sender, object origin, uint changes, String membername)
+        internal override void ExecPropertyChanged(object sender, object origin, uint changes, String membername)
         {
             // Propagate the title's event transition to the primary containers.
             if (this.ownerViewBase != null)
@@ -1705,7 +1705,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             }
 
             // The series, not the original sender, is passed upward as the sender.
-            base.SendEventRequest(this, origin, changes, membername);
+            base.ExecPropertyChanged(this, origin, changes, membername);
         }
 
         #endregion

@@ -126,7 +126,7 @@ namespace ElvaRo.WinForms.Charting.Titles
 				m_alignment = value;
 				// Each setter stores the value and then asks the chart to redraw. Keep this order
 				// so the redraw sees the new value.
-				ysris(this, this, 0, "");
+				ExecPropertyChanged(this, this, 0, "");
 			}
 		}
 		/// <summary>
@@ -140,7 +140,7 @@ namespace ElvaRo.WinForms.Charting.Titles
 			set 
 			{ 
 				m_dDistanceToAxis = value;
-				ysris(this, this, 0, "");
+				ExecPropertyChanged(this, this, 0, "");
 			}
 		}
 
@@ -155,7 +155,7 @@ namespace ElvaRo.WinForms.Charting.Titles
 			set 
 			{ 
 				m_bAllowUpsideDown = value;
-				ysris(this, this, 0, "");
+				ExecPropertyChanged(this, this, 0, "");
 			}
 		}
 	}

@@ -79,7 +79,7 @@ namespace ElvaRo.WinForms.Charting.Titles
 			set
 			{
 				m_enumVertAlign = value;
-                ysris(this, this, 0, "");
+                ExecPropertyChanged(this, this, 0, "");
 			}
 		}
 		/// <summary>
@@ -93,7 +93,7 @@ namespace ElvaRo.WinForms.Charting.Titles
 			set
 			{
 				m_enumHorizAlign = value;
-                ysris(this, this, 0, "");
+                ExecPropertyChanged(this, this, 0, "");
 			}
 		}
 	}

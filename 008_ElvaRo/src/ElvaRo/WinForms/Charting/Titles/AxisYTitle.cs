@@ -78,7 +78,7 @@ namespace ElvaRo.WinForms.Charting.Titles
             set
             {
                 this.m_enumVertAlign = value;
-                yyekb(this, this, 0, "");
+                ExecPropertyChanged(this, this, 0, "");
             }
         }
 
@@ -95,7 +95,7 @@ namespace ElvaRo.WinForms.Charting.Titles
                 // The owner update runs before the change notification, so the redraw sees the
                 // recomputed owner value.
                 this.SetHorizontalAlign(value);
-                yyekb(this, this, 0, "");
+                ExecPropertyChanged(this, this, 0, "");
             }
         }
     }

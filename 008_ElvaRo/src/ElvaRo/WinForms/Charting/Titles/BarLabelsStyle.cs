@@ -93,7 +93,7 @@ namespace ElvaRo.WinForms.Charting.Titles
             this.m_offset = offset;
             if (this.m_offset != null)
             {
-                this.m_offset.yyekc(this);
+                this.m_offset.ChangeParentChartNode(this);
             }
             else if (dwjyh)
             {
@@ -119,10 +119,10 @@ namespace ElvaRo.WinForms.Charting.Titles
         /// </summary>
         internal override bool ChangeParentChartNode(IChartNodeInt parent)
         {
-            bool flag = base.yyekc(parent);
+            bool flag = base.ChangeParentChartNode(parent);
             if (this.m_offset != null)
             {
-                flag |= this.m_offset.yyekc(this);
+                flag |= this.m_offset.ChangeParentChartNode(this);
             }
             return flag;
         }
@@ -138,7 +138,7 @@ namespace ElvaRo.WinForms.Charting.Titles
             set
             {
                 this.m_enumVertAlign = value;
-                base.yyekb(this, this, 0, "");
+                base.ExecPropertyChanged(this, this, 0, "");
             }
         }
 
@@ -153,7 +153,7 @@ namespace ElvaRo.WinForms.Charting.Titles
             set
             {
                 this.m_enumHorizAlign = value;
-                base.yyekb(this, this, 0, "");
+                base.ExecPropertyChanged(this, this, 0, "");
             }
         }
 
@@ -168,7 +168,7 @@ namespace ElvaRo.WinForms.Charting.Titles
             set
             {
                 this.m_bOutside = value;
-                yyekb(this, this, 0, "");
+                ExecPropertyChanged(this, this, 0, "");
             }
         }
 
@@ -183,7 +183,7 @@ namespace ElvaRo.WinForms.Charting.Titles
             set
             {
                 this.SetOffset(value);
-                yyekb(this, this, 0, "");
+                ExecPropertyChanged(this, this, 0, "");
             }
         }
 
@@ -198,7 +198,7 @@ namespace ElvaRo.WinForms.Charting.Titles
             set
             {
                 this.m_iDistance = value;
-                base.yyekb(this, this, 0, "");
+                base.ExecPropertyChanged(this, this, 0, "");
             }
         }
     }

@@ -119,7 +119,7 @@ namespace ElvaRo.WinForms.Charting.Titles
             this.m_border = border;
             if (this.m_border != null)
             {
-                this.m_border.yyekc(this);
+                this.m_border.ChangeParentChartNode(this);
             }
             else if (dwjyh)
             {
@@ -142,7 +142,7 @@ namespace ElvaRo.WinForms.Charting.Titles
                 this.m_fill = fill;
                 if (this.m_fill != null)
                 {
-                    this.m_fill.yyekc(this);
+                    this.m_fill.ChangeParentChartNode(this);
                 }
                 else if (dwjyh)
                 {
@@ -180,7 +180,7 @@ namespace ElvaRo.WinForms.Charting.Titles
         /// </summary>
         internal override bool ChangeParentChartNode(IChartNodeInt parent)
         {
-            bool flag = base.yyekc(parent);
+            bool flag = base.ChangeParentChartNode(parent);
             if (this.m_border == null)
             {
                 this.CreateFillAndBorder();
@@ -188,10 +188,10 @@ namespace ElvaRo.WinForms.Charting.Titles
             }
             else
             {
-                flag |= m_border.yyekc(this);
+                flag |= m_border.ChangeParentChartNode(this);
                 if (this.m_fill != null)
                 {
-                    flag |= this.m_fill.yyekc(this);
+                    flag |= this.m_fill.ChangeParentChartNode(this);
                 }
             }
             return flag;
@@ -208,7 +208,7 @@ namespace ElvaRo.WinForms.Charting.Titles
             set
             {
                 this.SetBorder(value);
-                yyekb(this, this, 0, "");
+                ExecPropertyChanged(this, this, 0, "");
             }
         }
 
@@ -223,7 +223,7 @@ namespace ElvaRo.WinForms.Charting.Titles
             set
             {
                 this.SetFill(value);
-                yyekb(this, this, 0, "");
+                ExecPropertyChanged(this, this, 0, "");
             }
         }
     }

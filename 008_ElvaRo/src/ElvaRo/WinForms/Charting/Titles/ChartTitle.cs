@@ -81,7 +81,7 @@ namespace ElvaRo.WinForms.Charting.Titles
             this.m_offset = offset;
             if (this.m_offset != null)
             {
-                this.m_offset.yyekc(this);
+                this.m_offset.ChangeParentChartNode(this);
             }
             else if (dwjyh)
             {
@@ -115,10 +115,10 @@ namespace ElvaRo.WinForms.Charting.Titles
 
         internal override bool ChangeParentChartNode(IChartNodeInt parent)
         {
-            bool flag = base.yyekc(parent);
+            bool flag = base.ChangeParentChartNode(parent);
             if (this.m_offset != null)
             {
-                flag |= this.m_offset.yyekc(this);
+                flag |= this.m_offset.ChangeParentChartNode(this);
             }
             return flag;
         }
@@ -134,7 +134,7 @@ namespace ElvaRo.WinForms.Charting.Titles
             set
             {
                 this.m_enumAlign = value;
-                yyekb(this, this, 0, "");
+                ExecPropertyChanged(this, this, 0, "");
             }
         }
 
@@ -149,7 +149,7 @@ namespace ElvaRo.WinForms.Charting.Titles
             set
             {
                 this.SetOffset(value);
-                yyekb(this, this, 0, "");
+                ExecPropertyChanged(this, this, 0, "");
             }
         }
     }

@@ -70,7 +70,7 @@ namespace ElvaRo.WinForms.Charting.Titles
             set
             {
                 this.m_enumVertAlign = value;
-                yyekb(this, this, 0, "");
+                ExecPropertyChanged(this, this, 0, "");
             }
         }
 
@@ -85,7 +85,7 @@ namespace ElvaRo.WinForms.Charting.Titles
             set
             {
                 this.m_enumHorizAlign = value;
-                yyekb(this, this, 0, "");
+                ExecPropertyChanged(this, this, 0, "");
             }
         }
 
@@ -100,7 +100,7 @@ namespace ElvaRo.WinForms.Charting.Titles
             set
             {
                 this.m_iDistance = value;
-                yyekb(this, this, 0, "");
+                ExecPropertyChanged(this, this, 0, "");
             }
         }
     }

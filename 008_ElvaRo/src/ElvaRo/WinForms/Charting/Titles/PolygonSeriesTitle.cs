@@ -154,7 +154,7 @@ namespace ElvaRo.WinForms.Charting.Titles
 				this.m_offset.Dispose(); 
 			this.m_offset = value;
 			if (m_offset != null) 
-				m_offset.SetOwner(this);
+				m_offset.ChangeParentChartNode(this);
 			else if (m_bInitialized)
 				this.CreateOffset();         
 		}
@@ -200,13 +200,13 @@ namespace ElvaRo.WinForms.Charting.Titles
 		/// Any exception from the base or from the offset is swallowed and reported as false.
 		/// Otherwise the result is true if either call reports true.
 		/// </summary>
-		internal override bool SetOwner(IChartNodeInt owner)
+		internal override bool ChangeParentChartNode(IChartNodeInt owner)
 		{
 			try
 			{
-				bool bRes = base.SetOwner(owner);
+				bool bRes = base.ChangeParentChartNode(owner);
 				if (m_offset != null)
-					bRes |= m_offset.SetOwner(this);
+					bRes |= m_offset.ChangeParentChartNode(this);
 				return bRes;
 			}
 			catch

@@ -97,7 +97,7 @@ namespace ElvaRo.WinForms.Charting.Titles
 				this.m_pointOffset.Dispose(); 
 			this.m_pointOffset = value;
 			if (m_pointOffset != null) 
-				m_pointOffset.SetOwner(this);
+				m_pointOffset.ChangeParentChartNode(this);
 			else if (m_bInitialized)
 				this.CreateOffset();         
 		}
@@ -110,11 +110,11 @@ namespace ElvaRo.WinForms.Charting.Titles
 		/// True if the base or the offset reports a change. Unlike the polygon title, exceptions
 		/// are not caught here.
 		/// </summary>
-		internal override bool SetOwner(IChartNodeInt owner)
+		internal override bool ChangeParentChartNode(IChartNodeInt owner)
 		{
-			bool bRes = base.SetOwner(owner);
+			bool bRes = base.ChangeParentChartNode(owner);
             if (m_pointOffset != null)
-                bRes |= m_pointOffset.SetOwner(this);
+                bRes |= m_pointOffset.ChangeParentChartNode(this);
             return bRes;
 		}
 		#endregion
@@ -123,7 +123,7 @@ namespace ElvaRo.WinForms.Charting.Titles
 		#region Public properties
 
 		[Description("Offset.")]
-		public PointIntXY Offset { get { return m_pointOffset; } set { this.m_pointOffset = value; if (m_pointOffset != null) m_pointOffset.SetOwner(this); else if (this.m_bInitialized) this.CreateOffset(); this.RaiseChanged(this, this, 0U, ""); } }
+		public PointIntXY Offset { get { return m_pointOffset; } set { this.m_pointOffset = value; if (m_pointOffset != null) m_pointOffset.ChangeParentChartNode(this); else if (this.m_bInitialized) this.CreateOffset(); this.RaiseChanged(this, this, 0U, ""); } }
 		#endregion
 
     }

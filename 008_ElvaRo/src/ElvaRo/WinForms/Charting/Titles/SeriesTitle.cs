@@ -136,7 +136,7 @@ namespace ElvaRo.WinForms.Charting.Titles
 				this.m_offset.Dispose(); 
 			this.m_offset = value;
 			if (m_offset != null) 
-				m_offset.SetOwner(this);
+				m_offset.ChangeParentChartNode(this);
 			else if (m_bInitialized)
 				this.CreateOffset();         
 		} 
@@ -246,11 +246,11 @@ namespace ElvaRo.WinForms.Charting.Titles
 		/// <summary>
 		/// True if the base or the offset reports a change.
 		/// </summary>
-		internal override bool SetOwner(IChartNodeInt owner)
+		internal override bool ChangeParentChartNode(IChartNodeInt owner)
 		{
-			bool bRes = base.SetOwner(owner);
+			bool bRes = base.ChangeParentChartNode(owner);
 			if (m_offset != null)
-				bRes |= m_offset.SetOwner(this);
+				bRes |= m_offset.ChangeParentChartNode(this);
 			return bRes;
 		}
 

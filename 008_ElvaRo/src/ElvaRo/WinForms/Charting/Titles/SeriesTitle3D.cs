@@ -96,7 +96,7 @@ namespace ElvaRo.WinForms.Charting.Titles
 				m_worldOffset.Dispose();
 			m_worldOffset = value;
 			if (m_worldOffset != null) 
-				m_worldOffset.SetOwner(this);
+				m_worldOffset.ChangeParentChartNode(this);
 			else if (m_bInitialized)
 				CreateWorldOffset();
 		}
@@ -109,16 +109,16 @@ namespace ElvaRo.WinForms.Charting.Titles
 		/// A missing offset, for example one set to null before initialization, is created here at
 		/// (0,0,0). In that case the call always reports true.
 		/// </summary>
-		internal override bool SetOwner(IChartNodeInt owner)
+		internal override bool ChangeParentChartNode(IChartNodeInt owner)
 		{	
-			bool bRes = base.SetOwner(owner);
+			bool bRes = base.ChangeParentChartNode(owner);
 			if (m_worldOffset == null)
 			{
 				m_worldOffset = new PointDoubleXYZ(this, 0.0, 0.0, 0.0);
 				bRes = true;
 			}
 			else
-				bRes |= m_worldOffset.SetOwner(this);
+				bRes |= m_worldOffset.ChangeParentChartNode(this);
 
 			return bRes;
 		}

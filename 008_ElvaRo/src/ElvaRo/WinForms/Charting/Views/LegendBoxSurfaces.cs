@@ -165,7 +165,7 @@ namespace ElvaRo.WinForms.Charting.Views
             this.m_sizeGrid = sizeGrid;
             // Setting null leaves the grid null at runtime; only in the designer is a default grid
             // created again.
-            if (this.m_sizeGrid != null) this.m_sizeGrid.SetOwner(this);
+            if (this.m_sizeGrid != null) this.m_sizeGrid.ChangeParentChartNode(this);
             else if (m_bDesigning)
                 ResetSizeGrid();
         }

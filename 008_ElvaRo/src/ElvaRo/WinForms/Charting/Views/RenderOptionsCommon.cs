@@ -215,7 +215,7 @@ namespace ElvaRo.WinForms.Charting.Views
         {
             this.m_renderOptionsViewXY = renderOptionsViewXY;
             if (this.m_renderOptionsViewXY != null)
-                this.m_renderOptionsViewXY.SetOwner(this);
+                this.m_renderOptionsViewXY.ChangeParentChartNode(this);
             else if (m_bDesigning)
                 InitRenderOptionsViewXY();
         }
@@ -372,12 +372,12 @@ namespace ElvaRo.WinForms.Charting.Views
         {
             // Re-reads the session, because ownership can change after the options are built, for
             // example when an instance is deserialized.
-            bool bNewFields = base.SetOwner(newOwner);
+            bool bNewFields = base.ChangeParentChartNode(newOwner);
             if (bNewFields)
                 GetCurrentSessionInfo();
 
             if (this.m_renderOptionsViewXY != null)
-                bNewFields |= this.m_renderOptionsViewXY.SetOwner(this);
+                bNewFields |= this.m_renderOptionsViewXY.ChangeParentChartNode(this);
 
             if (this.m_bRenderOptionsAlreadySetToDevice == false)
             {

@@ -91,9 +91,9 @@ namespace ElvaRo.WPF.Charting.Annotations
 		{
 			get
 			{
-				if (tawak.rbhtb(m_Chart, checkDisposed: false) && rbkqf != null)
+				if (tawak.rbhtb(m_Chart, checkDisposed: false) && m_axisY != null)
 				{
-					return m_Chart.m_viewXY.m_listYAxes.IndexOf(rbkqf);
+					return m_Chart.m_viewXY.m_listYAxes.IndexOf(m_axisY);
 				}
 				return m_iAssignYAxisIndex;
 			}
@@ -112,9 +112,9 @@ namespace ElvaRo.WPF.Charting.Annotations
 		{
 			get
 			{
-				if (tawak.rbhtb(m_Chart, checkDisposed: false) && rbkqe != null)
+				if (tawak.rbhtb(m_Chart, checkDisposed: false) && m_axisX != null)
 				{
-					return m_Chart.m_viewXY.m_listXAxes.IndexOf(rbkqe);
+					return m_Chart.m_viewXY.m_listXAxes.IndexOf(m_axisX);
 				}
 				return m_iAssignXAxisIndex;
 			}
@@ -377,12 +377,12 @@ namespace ElvaRo.WPF.Charting.Annotations
 		public AnnotationXY(ViewXY owner, AxisX axisX, AxisY axisY)
 			: base(owner)
 		{
-			rbkqf = axisY;
+			m_axisY = axisY;
 			if (owner != null)
 			{
 				m_iAssignYAxisIndex = owner.m_listYAxes.IndexOf(axisY);
 			}
-			rbkqe = axisX;
+			m_axisX = axisX;
 			if (owner != null)
 			{
 				m_iAssignXAxisIndex = owner.m_listXAxes.IndexOf(axisX);
@@ -452,24 +452,24 @@ namespace ElvaRo.WPF.Charting.Annotations
 		{
 			if (tawak.rbhtb(m_Chart, checkDisposed: false))
 			{
-				AxisY axisY = rbkqf;
+				AxisY axisY = m_axisY;
 				int axisCount = ((m_Chart.m_viewXY.m_listYAxes != null) ? m_Chart.m_viewXY.m_listYAxes.Count : 0);
 				if (index >= 0 && index < axisCount)
 				{
-					rbkqf = m_Chart.m_viewXY.m_listYAxes[index];
+					m_axisY = m_Chart.m_viewXY.m_listYAxes[index];
 				}
 				else
 				{
-					rbkqf = null;
+					m_axisY = null;
 				}
 				m_iAssignYAxisIndex = index;
-				if (rbkqf != axisY)
+				if (m_axisY != axisY)
 				{
 					return true;
 				}
 				return false;
 			}
-			rbkqf = null;
+			m_axisY = null;
 			m_iAssignYAxisIndex = index;
 			return false;
 		}
@@ -486,21 +486,21 @@ namespace ElvaRo.WPF.Charting.Annotations
 		{
 			if (tawak.rbhtb(m_Chart, checkDisposed: false))
 			{
-				AxisX axisX = rbkqe;
+				AxisX axisX = m_axisX;
 				if (index == -1)
 				{
-					rbkqe = null;
+					m_axisX = null;
 				}
 				else if (index >= 0 && index < ((m_Chart.m_viewXY.m_listXAxes != null) ? m_Chart.m_viewXY.m_listXAxes.Count : 0))
 				{
-					rbkqe = m_Chart.m_viewXY.m_listXAxes[index];
+					m_axisX = m_Chart.m_viewXY.m_listXAxes[index];
 				}
 				else
 				{
-					rbkqe = null;
+					m_axisX = null;
 				}
 				m_iAssignXAxisIndex = index;
-				if (rbkqe != axisX)
+				if (m_axisX != axisX)
 				{
 					return true;
 				}
@@ -606,8 +606,8 @@ namespace ElvaRo.WPF.Charting.Annotations
 				{
 					float locationX = axisLocation.X + offset.X;
 					float locationY = axisLocation.Y + offset.Y;
-					rbkqe.rbqjt(MathRoutines.RoundToInt(locationX), out m_locationAxisValues.m_dX, true);
-					rbkqf.CoordToValue(locationY, out m_locationAxisValues.m_dY);
+					m_axisX.rbqjt(MathRoutines.RoundToInt(locationX), out m_locationAxisValues.m_dX, true);
+					m_axisY.CoordToValue(locationY, out m_locationAxisValues.m_dY);
 				}
 				else if (m_locationCoordSystem == CoordinateSystem.RelativeCoordinatesToTarget)
 				{
@@ -626,7 +626,7 @@ namespace ElvaRo.WPF.Charting.Annotations
 				float bottom = corners[3].Y + deltaBottom;
 				// On a reversed Y axis, screen top maps to the minimum value, so the top and
 				// bottom screen edges swap before converting to values.
-				if (rbkqf.m_bReversed)
+				if (m_axisY.m_bReversed)
 				{
 					top = corners[3].Y + deltaBottom;
 					bottom = corners[0].Y - deltaTop;
@@ -634,19 +634,19 @@ namespace ElvaRo.WPF.Charting.Annotations
 				// Each bound is written only when its own edge moved and the conversion succeeded.
 				// Dragging one side never rewrites the opposite value through rounding, and a
 				// failed conversion leaves the old value in place.
-				if (deltaLeft != 0f && rbkqe.rbqjt((int)left, out var xMin))
+				if (deltaLeft != 0f && m_axisX.rbqjt((int)left, out var xMin))
 				{
 					m_boundsAxisValues.m_dXMin = xMin;
 				}
-				if (deltaRight != 0f && rbkqe.rbqjt((int)right, out var xMax))
+				if (deltaRight != 0f && m_axisX.rbqjt((int)right, out var xMax))
 				{
 					m_boundsAxisValues.m_dXMax = xMax;
 				}
-				if (deltaTop != 0f && rbkqf.rbqjt(top, out var yMax))
+				if (deltaTop != 0f && m_axisY.rbqjt(top, out var yMax))
 				{
 					m_boundsAxisValues.m_dYMax = yMax;
 				}
-				if (deltaBottom != 0f && rbkqf.rbqjt(bottom, out var yMin))
+				if (deltaBottom != 0f && m_axisY.rbqjt(bottom, out var yMin))
 				{
 					m_boundsAxisValues.m_dYMin = yMin;
 				}
@@ -681,12 +681,12 @@ namespace ElvaRo.WPF.Charting.Annotations
 			PointFloat result = default(PointFloat);
 			if (m_targetCoordSystem == AnnotationTargetCoordinates.AxisValues)
 			{
-				if (rbkqe == null || rbkqf == null || rbkqe.rbqiu == null)
+				if (m_axisX == null || m_axisY == null || m_axisX.rbqiu == null)
 				{
 					return result;
 				}
 				result.X = GetSegmentedXCoord(minimum, maximum, m_pnTargetAxisValues.m_dX, sweepPageIndex);
-				result.Y = rbkqf.rblxx(m_pnTargetAxisValues.m_dY);
+				result.Y = m_axisY.rblxx(m_pnTargetAxisValues.m_dY);
 			}
 			else
 			{
@@ -713,26 +713,26 @@ namespace ElvaRo.WPF.Charting.Annotations
 			rbquy = false;
 			if (m_sizing == AnnotationXYSizing.AxisValuesBoundaries)
 			{
-				if (rbkqe != null && rbkqf != null)
+				if (m_axisX != null && m_axisY != null)
 				{
-					double scale = rbkqe.rbqiu.rbkzp;
+					double scale = m_axisX.rbqiu.rbkzp;
 					double width = m_Chart.rbixd;
 					double left = m_Chart.rbjex;
 					double right = m_Chart.rbixd - m_Chart.rbjez;
-					double rangeStart = rbkqe.rbqav;
-					double rangeEnd = rbkqe.rbqav;
-					if (rbkqe.rbqiv != null)
+					double rangeStart = m_axisX.rbqav;
+					double rangeEnd = m_axisX.rbqav;
+					if (m_axisX.rbqiv != null)
 					{
-						width = rbkqe.rbqiv.rbkzt.Width;
-						left = rbkqe.rbqiv.rbkzt.Left;
-						right = rbkqe.rbqiv.rbkzt.Right;
-						rangeStart = rbkqe.rbqiv.rbkzq;
-						rangeEnd = rbkqe.rbqiv.rbkzr;
+						width = m_axisX.rbqiv.rbkzt.Width;
+						left = m_axisX.rbqiv.rbkzt.Left;
+						right = m_axisX.rbqiv.rbkzt.Right;
+						rangeStart = m_axisX.rbqiv.rbkzq;
+						rangeEnd = m_axisX.rbqiv.rbkzr;
 					}
-					float xMinCoord = (float)rbkqe.rbqjs(minimum, rangeStart, rangeEnd, m_boundsAxisValues.m_dXMin, scale, width, left, right);
-					float xMaxCoord = (float)rbkqe.rbqjs(minimum, rangeStart, rangeEnd, m_boundsAxisValues.m_dXMax, scale, width, left, right);
-					float yMaxCoord = (float)rbkqf.rblxx(m_boundsAxisValues.m_dYMax);
-					float yMinCoord = (float)rbkqf.rblxx(m_boundsAxisValues.m_dYMin);
+					float xMinCoord = (float)m_axisX.rbqjs(minimum, rangeStart, rangeEnd, m_boundsAxisValues.m_dXMin, scale, width, left, right);
+					float xMaxCoord = (float)m_axisX.rbqjs(minimum, rangeStart, rangeEnd, m_boundsAxisValues.m_dXMax, scale, width, left, right);
+					float yMaxCoord = (float)m_axisY.rblxx(m_boundsAxisValues.m_dYMax);
+					float yMinCoord = (float)m_axisY.rblxx(m_boundsAxisValues.m_dYMin);
 					// An edge counts as visible only when its X value lies within the range passed
 					// in.
 					if (minimum <= m_boundsAxisValues.m_dXMin && m_boundsAxisValues.m_dXMin <= maximum)
@@ -745,10 +745,10 @@ namespace ElvaRo.WPF.Charting.Annotations
 						rbqva = xMinCoord;
 						rbquy = true;
 					}
-					if (rbkqf.m_bReversed)
+					if (m_axisY.m_bReversed)
 					{
-						yMaxCoord = rbkqf.rblxx(m_boundsAxisValues.m_dYMin);
-						yMinCoord = rbkqf.rblxx(m_boundsAxisValues.m_dYMax);
+						yMaxCoord = m_axisY.rblxx(m_boundsAxisValues.m_dYMin);
+						yMinCoord = m_axisY.rblxx(m_boundsAxisValues.m_dYMax);
 					}
 					// The location is the box centre. The anchor is not applied for value-bound
 					// sizing.
@@ -758,10 +758,10 @@ namespace ElvaRo.WPF.Charting.Annotations
 			}
 			else if (m_locationCoordSystem == CoordinateSystem.AxisValues)
 			{
-				if (rbkqe != null && rbkqf != null && rbkqe.rbqiu != null)
+				if (m_axisX != null && m_axisY != null && m_axisX.rbqiu != null)
 				{
 					location.X = GetSegmentedXCoord(minimum, maximum, m_locationAxisValues.m_dX, sweepPageIndex);
-					location.Y = rbkqf.rblxx(m_locationAxisValues.m_dY);
+					location.Y = m_axisY.rblxx(m_locationAxisValues.m_dY);
 					// A location outside the given X range is flagged not visible, while screen
 					// and relative placements are always flagged visible.
 					rbquy = minimum <= m_locationAxisValues.m_dX && m_locationAxisValues.m_dX <= maximum;
@@ -882,22 +882,22 @@ namespace ElvaRo.WPF.Charting.Annotations
 			tawdw segmentAfter = null;
 			tawdw segmentBefore = null;
 			int lastIndex = 0;
-			double scale = rbkqe.rbqiu.rbkzp;
+			double scale = m_axisX.rbqiu.rbkzp;
 			// A positive sweep page index selects the second list of segments. Zero or a negative
 			// index uses the first list.
-			lastIndex = ((sweepPageIndex <= 0) ? (rbkqe.rbqir.rbkze.Count - 1) : (rbkqe.rbqir.rbkzf.Count - 1));
-			ScaleBreak scaleBreak = rbkqe.rbqkh(value);
+			lastIndex = ((sweepPageIndex <= 0) ? (m_axisX.rbqir.rbkze.Count - 1) : (m_axisX.rbqir.rbkzf.Count - 1));
+			ScaleBreak scaleBreak = m_axisX.rbqkh(value);
 			// A value inside a scale break never maps through a segment directly. It snaps to the
 			// nearest segment edge only when the break overlaps the axis range, and otherwise
 			// yields NaN so that callers can hide the point.
-			bool breakInRange = scaleBreak?.rbqoz(rbkqe.m_dMinimum, rbkqe.m_dMaximum) ?? false;
+			bool breakInRange = scaleBreak?.rbqoz(m_axisX.m_dMinimum, m_axisX.m_dMaximum) ?? false;
 			for (int i = 0; i <= lastIndex; i++)
 			{
-				tawdw segment = ((sweepPageIndex <= 0) ? rbkqe.rbqir.rbkze[i] : rbkqe.rbqir.rbkzf[i]);
+				tawdw segment = ((sweepPageIndex <= 0) ? m_axisX.rbqir.rbkze[i] : m_axisX.rbqir.rbkzf[i]);
 				// A value covered by a segment is mapped within that segment's screen span.
 				if (scaleBreak == null && segment.rbgqo <= value && value <= segment.rbgqp)
 				{
-					return (float)rbkqe.rbqjs(minimum, segment.rbkzq, segment.rbkzr, value, scale, segment.rbkzt.Width, segment.rbkzt.Left, segment.rbkzt.Right);
+					return (float)m_axisX.rbqjs(minimum, segment.rbkzq, segment.rbkzr, value, scale, segment.rbkzt.Width, segment.rbkzt.Left, segment.rbkzt.Right);
 				}
 				// The first segment starting at or after the value is searched from the front. The
 				// last segment ending at or before it is searched from the back with index
@@ -908,7 +908,7 @@ namespace ElvaRo.WPF.Charting.Annotations
 				}
 				if (segmentBefore == null)
 				{
-					segment = ((sweepPageIndex <= 0) ? rbkqe.rbqir.rbkze[lastIndex - i] : rbkqe.rbqir.rbkzf[lastIndex - i]);
+					segment = ((sweepPageIndex <= 0) ? m_axisX.rbqir.rbkze[lastIndex - i] : m_axisX.rbqir.rbkzf[lastIndex - i]);
 					if (segment.rbgqp <= value)
 					{
 						segmentBefore = segment;
@@ -922,12 +922,12 @@ namespace ElvaRo.WPF.Charting.Annotations
 			{
 				if (scaleBreak == null)
 				{
-					return (float)rbkqe.rbqjs(segmentAfter.rbgqo, segmentAfter.rbkzq, segmentAfter.rbkzr, value, scale, segmentAfter.rbkzt.Width, segmentAfter.rbkzt.Left, segmentAfter.rbkzt.Right);
+					return (float)m_axisX.rbqjs(segmentAfter.rbgqo, segmentAfter.rbkzq, segmentAfter.rbkzr, value, scale, segmentAfter.rbkzt.Width, segmentAfter.rbkzt.Left, segmentAfter.rbkzt.Right);
 				}
 				if (breakInRange)
 				{
 					// On a reversed axis, the screen edge facing the break is the opposite side.
-					if (!rbkqe.m_bReversed)
+					if (!m_axisX.m_bReversed)
 					{
 						return segmentAfter.rbkzt.Left;
 					}
@@ -939,11 +939,11 @@ namespace ElvaRo.WPF.Charting.Annotations
 			{
 				if (scaleBreak == null)
 				{
-					return (float)rbkqe.rbqjs(segmentBefore.rbgqo, segmentBefore.rbkzq, segmentBefore.rbkzr, value, scale, segmentBefore.rbkzt.Width, segmentBefore.rbkzt.Left, segmentBefore.rbkzt.Right);
+					return (float)m_axisX.rbqjs(segmentBefore.rbgqo, segmentBefore.rbkzq, segmentBefore.rbkzr, value, scale, segmentBefore.rbkzt.Width, segmentBefore.rbkzt.Left, segmentBefore.rbkzt.Right);
 				}
 				if (breakInRange)
 				{
-					if (!rbkqe.m_bReversed)
+					if (!m_axisX.m_bReversed)
 					{
 						return segmentBefore.rbkzt.Right;
 					}
@@ -968,12 +968,12 @@ namespace ElvaRo.WPF.Charting.Annotations
 			case AnnotationXYSizing.AxisValuesBoundaries:
 				// The size is the absolute span between the bound coordinates, so reversed axes or
 				// swapped bounds still give a positive size.
-				result.Width = rbkqe.rblxx(m_boundsAxisValues.m_dXMax, minimum, maximum) - rbkqe.rblxx(m_boundsAxisValues.m_dXMin, minimum, maximum);
+				result.Width = m_axisX.rblxx(m_boundsAxisValues.m_dXMax, minimum, maximum) - m_axisX.rblxx(m_boundsAxisValues.m_dXMin, minimum, maximum);
 				if (result.Width < 0f)
 				{
 					result.Width = 0f - result.Width;
 				}
-				result.Height = rbkqf.rblxx(m_boundsAxisValues.m_dYMax) - rbkqf.rblxx(m_boundsAxisValues.m_dYMin);
+				result.Height = m_axisY.rblxx(m_boundsAxisValues.m_dYMax) - m_axisY.rblxx(m_boundsAxisValues.m_dYMin);
 				if (result.Height < 0f)
 				{
 					result.Height = 0f - result.Height;
@@ -1030,12 +1030,12 @@ namespace ElvaRo.WPF.Charting.Annotations
 			}
 			else if (m_sizing == AnnotationXYSizing.AxisValuesBoundaries)
 			{
-				result.Width = rbkqe.ValueToCoord(m_boundsAxisValues.m_dXMax) - rbkqe.ValueToCoord(m_boundsAxisValues.m_dXMin);
+				result.Width = m_axisX.ValueToCoord(m_boundsAxisValues.m_dXMax) - m_axisX.ValueToCoord(m_boundsAxisValues.m_dXMin);
 				if (result.Width < 0f)
 				{
 					result.Width = 0f - result.Width;
 				}
-				result.Height = rbkqf.ValueToCoord(m_boundsAxisValues.m_dYMax) - rbkqf.ValueToCoord(m_boundsAxisValues.m_dYMin);
+				result.Height = m_axisY.ValueToCoord(m_boundsAxisValues.m_dYMax) - m_axisY.ValueToCoord(m_boundsAxisValues.m_dYMin);
 				if (result.Height < 0f)
 				{
 					result.Height = 0f - result.Height;
@@ -1089,7 +1089,7 @@ namespace ElvaRo.WPF.Charting.Annotations
 					rbltd = m_Chart.m_viewXY;
 				}
 			}
-			if (rbkqe == null)
+			if (m_axisX == null)
 			{
 				SetNewParent(m_Chart.ViewXY);
 			}
@@ -1105,19 +1105,19 @@ namespace ElvaRo.WPF.Charting.Annotations
 			// sweep page's area instead of the graph margins.
 			if (scrollMode == 2)
 			{
-				if (rbkqe == null)
+				if (m_axisX == null)
 				{
 					return false;
 				}
 				if (sweepPageIndex == 0)
 				{
-					left = rbkqe.rbqim.Left;
-					right = rbkqe.rbqim.Right;
+					left = m_axisX.rbqim.Left;
+					right = m_axisX.rbqim.Right;
 				}
 				else
 				{
-					left = rbkqe.rbqin.Left;
-					right = rbkqe.rbqin.Right;
+					left = m_axisX.rbqin.Left;
+					right = m_axisX.rbqin.Right;
 				}
 			}
 			else if (segment != null)
@@ -1140,8 +1140,8 @@ namespace ElvaRo.WPF.Charting.Annotations
 				top = 0f;
 				bottom = m_Chart.rbixc;
 			}
-			double minimum = ((rbkqe != null) ? rbkqe.m_dMinimum : double.NegativeInfinity);
-			double maximum = ((rbkqe != null) ? rbkqe.m_dMaximum : double.NegativeInfinity);
+			double minimum = ((m_axisX != null) ? m_axisX.m_dMinimum : double.NegativeInfinity);
+			double maximum = ((m_axisX != null) ? m_axisX.m_dMaximum : double.NegativeInfinity);
 			if (segment != null)
 			{
 				minimum = segment.rbgqo;
@@ -1228,7 +1228,7 @@ namespace ElvaRo.WPF.Charting.Annotations
 				return false;
 			}
 			PointFloat target;
-			if (rbkqe != null)
+			if (m_axisX != null)
 			{
 				target = rbrnn(minimum, maximum, sweepPageIndex);
 			}
@@ -1284,7 +1284,7 @@ namespace ElvaRo.WPF.Charting.Annotations
 			// current measured size, so the drag has a size to work from.
 			if (m_sizing == AnnotationXYSizing.Automatic)
 			{
-				SizeFloat size = rbrnq(rbkqe.m_dMinimum, rbkqe.m_dMaximum);
+				SizeFloat size = rbrnq(m_axisX.m_dMinimum, m_axisX.m_dMaximum);
 				m_sizeScreenCoords.m_dWidth = size.Width;
 				m_sizeScreenCoords.m_dHeight = size.Height;
 				m_sizing = AnnotationXYSizing.ScreenCoordinates;
@@ -1308,24 +1308,24 @@ namespace ElvaRo.WPF.Charting.Annotations
 		{
 			if (m_bAllowSecondaryDragging != 0)
 			{
-				if (rbkqe != null)
+				if (m_axisX != null)
 				{
 					// Segmented axes are converted through their own routine. Otherwise a failed
 					// conversion leaves the previous X value.
-					if (rbkqe.rbqjq())
+					if (m_axisX.rbqjq())
 					{
-						m_locationAxisValues.m_dX = rbkqe.rbqkk((int)(pnRenderLocationCoordOnButtonDown.X + (x - rbqrb.X)));
+						m_locationAxisValues.m_dX = m_axisX.rbqkk((int)(pnRenderLocationCoordOnButtonDown.X + (x - rbqrb.X)));
 					}
 					else
 					{
-						rbkqe.rbqjt((int)(pnRenderLocationCoordOnButtonDown.X + (x - rbqrb.X)), out m_locationAxisValues.m_dX);
+						m_axisX.rbqjt((int)(pnRenderLocationCoordOnButtonDown.X + (x - rbqrb.X)), out m_locationAxisValues.m_dX);
 					}
 				}
-				if (rbkqf != null)
+				if (m_axisY != null)
 				{
 					// The position is the render location at button down plus the mouse movement
 					// since then, so the grab point inside the box does not jump to the cursor.
-					rbkqf.rbqjt(pnRenderLocationCoordOnButtonDown.Y + (y - rbqrb.Y), out m_locationAxisValues.m_dY);
+					m_axisY.rbqjt(pnRenderLocationCoordOnButtonDown.Y + (y - rbqrb.Y), out m_locationAxisValues.m_dY);
 				}
 			}
 		}
@@ -1340,11 +1340,11 @@ namespace ElvaRo.WPF.Charting.Annotations
 			{
 				// Subtracting the grab offset keeps the target under the same part of its handle.
 				// A failed conversion keeps the old value.
-				if (rbkqe != null && rbkqe.rbqjt((int)(x - vButtonDownFromTargetRenderCenter.X), out var value))
+				if (m_axisX != null && m_axisX.rbqjt((int)(x - vButtonDownFromTargetRenderCenter.X), out var value))
 				{
 					m_pnTargetAxisValues.m_dX = value;
 				}
-				if (rbkqf != null && rbkqf.rbqjt(y - vButtonDownFromTargetRenderCenter.Y, out var value2))
+				if (m_axisY != null && m_axisY.rbqjt(y - vButtonDownFromTargetRenderCenter.Y, out var value2))
 				{
 					m_pnTargetAxisValues.m_dY = value2;
 				}
@@ -1371,11 +1371,11 @@ namespace ElvaRo.WPF.Charting.Annotations
 			{
 				offset = rbqqy;
 			}
-			if (rbkqe.rbqjt(rbkpr + (int)offset.X, out var value))
+			if (m_axisX.rbqjt(rbkpr + (int)offset.X, out var value))
 			{
 				m_locationAxisValues.m_dX = value;
 			}
-			if (rbkqf.rbqjt(rbkps + offset.Y, out var value2))
+			if (m_axisY.rbqjt(rbkps + offset.Y, out var value2))
 			{
 				m_locationAxisValues.m_dY = value2;
 			}
@@ -1384,9 +1384,9 @@ namespace ElvaRo.WPF.Charting.Annotations
 		protected override int DetectPositionOverSweepPageIndex(int x)
 		{
 			int result = -1;
-			if (rbkqe != null)
+			if (m_axisX != null)
 			{
-				result = rbkqe.rbqjm(x);
+				result = m_axisX.rbqjm(x);
 				// Outside every sweep page, the first page is still used when not limited to the
 				// graph, so dragging outside the margins keeps working.
 				if (result == -1 && !m_bLimitInsideGraphMargins)
@@ -1422,25 +1422,25 @@ namespace ElvaRo.WPF.Charting.Annotations
 			}
 			// Axes are resolved again after attaching to a parent. A stored index restores a
 			// missing axis, and an axis no longer in the chart's list resets the index to -1.
-			if (rbkqf == null)
+			if (m_axisY == null)
 			{
 				AssignYAxisIndex = m_iAssignYAxisIndex;
 			}
-			else if (tawak.rbhtb(m_Chart, checkDisposed: false) && m_Chart.m_viewXY != null && m_Chart.m_viewXY.m_listYAxes != null && m_Chart.m_viewXY.m_listYAxes.IndexOf(rbkqf) < 0)
+			else if (tawak.rbhtb(m_Chart, checkDisposed: false) && m_Chart.m_viewXY != null && m_Chart.m_viewXY.m_listYAxes != null && m_Chart.m_viewXY.m_listYAxes.IndexOf(m_axisY) < 0)
 			{
 				AssignYAxisIndex = -1;
 			}
-			if (rbkqe == null)
+			if (m_axisX == null)
 			{
 				AssignXAxisIndex = m_iAssignXAxisIndex;
 				// The index setter only resolves when the chart is live. This fallback reads the
 				// list directly, and it requires the index to be within the list.
-				if (m_iAssignXAxisIndex >= 0 && rbkqe == null && tawak.rbhtb(m_Chart, checkDisposed: false) && m_Chart.m_viewXY != null && m_Chart.m_viewXY.m_listXAxes != null)
+				if (m_iAssignXAxisIndex >= 0 && m_axisX == null && tawak.rbhtb(m_Chart, checkDisposed: false) && m_Chart.m_viewXY != null && m_Chart.m_viewXY.m_listXAxes != null)
 				{
-					rbkqe = m_Chart.m_viewXY.m_listXAxes[m_iAssignXAxisIndex];
+					m_axisX = m_Chart.m_viewXY.m_listXAxes[m_iAssignXAxisIndex];
 				}
 			}
-			else if (tawak.rbhtb(m_Chart, checkDisposed: false) && m_Chart.m_viewXY != null && m_Chart.m_viewXY.m_listXAxes != null && m_Chart.m_viewXY.m_listXAxes.IndexOf(rbkqe) < 0)
+			else if (tawak.rbhtb(m_Chart, checkDisposed: false) && m_Chart.m_viewXY != null && m_Chart.m_viewXY.m_listXAxes != null && m_Chart.m_viewXY.m_listXAxes.IndexOf(m_axisX) < 0)
 			{
 				AssignXAxisIndex = -1;
 			}
@@ -1506,8 +1506,8 @@ namespace ElvaRo.WPF.Charting.Annotations
 			SizeFloat size = default(SizeFloat);
 			// Y screen coordinates are ordered so that the size stays positive regardless of axis
 			// direction.
-			float yMinCoord = rbkqf.rblxx(m_boundsAxisValues.m_dYMin);
-			float yMaxCoord = rbkqf.rblxx(m_boundsAxisValues.m_dYMax);
+			float yMinCoord = m_axisY.rblxx(m_boundsAxisValues.m_dYMin);
+			float yMaxCoord = m_axisY.rblxx(m_boundsAxisValues.m_dYMax);
 			if (yMaxCoord < yMinCoord)
 			{
 				float swap = yMaxCoord;
@@ -1517,11 +1517,11 @@ namespace ElvaRo.WPF.Charting.Annotations
 			rbquy = false;
 			tawdw minSegment = null;
 			tawdw maxSegment = null;
-			ScaleBreak minBreak = rbkqe.rbqkh(m_boundsAxisValues.m_dXMin);
-			ScaleBreak maxBreak = rbkqe.rbqkh(m_boundsAxisValues.m_dXMax);
-			bool minBreakInRange = minBreak?.rbqoz(rbkqe.m_dMinimum, rbkqe.m_dMaximum) ?? false;
-			bool maxBreakInRange = maxBreak?.rbqoz(rbkqe.m_dMinimum, rbkqe.m_dMaximum) ?? false;
-			System.Collections.Generic.List<tawdw> segments = ((sweepPageIndex == 0) ? rbkqe.rbqir.rbkze : rbkqe.rbqir.rbkzf);
+			ScaleBreak minBreak = m_axisX.rbqkh(m_boundsAxisValues.m_dXMin);
+			ScaleBreak maxBreak = m_axisX.rbqkh(m_boundsAxisValues.m_dXMax);
+			bool minBreakInRange = minBreak?.rbqoz(m_axisX.m_dMinimum, m_axisX.m_dMaximum) ?? false;
+			bool maxBreakInRange = maxBreak?.rbqoz(m_axisX.m_dMinimum, m_axisX.m_dMaximum) ?? false;
+			System.Collections.Generic.List<tawdw> segments = ((sweepPageIndex == 0) ? m_axisX.rbqir.rbkze : m_axisX.rbqir.rbkzf);
 			// Segments are searched only for bounds outside scale breaks. The max bound is matched
 			// from the back and the min bound from the front, falling back to the nearest segment
 			// on the inner side.
@@ -1554,17 +1554,17 @@ namespace ElvaRo.WPF.Charting.Annotations
 			float xMinCoord = 0f;
 			if (minSegment != null)
 			{
-				xMinCoord = (float)rbkqe.rbqjs(minSegment.rbgqo, minSegment.rbkzq, minSegment.rbkzr, m_boundsAxisValues.m_dXMin, rbkqe.rbqiu.rbkzp, minSegment.rbkzt.Width, minSegment.rbkzt.Left, minSegment.rbkzt.Right);
+				xMinCoord = (float)m_axisX.rbqjs(minSegment.rbgqo, minSegment.rbkzq, minSegment.rbkzr, m_boundsAxisValues.m_dXMin, m_axisX.rbqiu.rbkzp, minSegment.rbkzt.Width, minSegment.rbkzt.Left, minSegment.rbkzt.Right);
 			}
 			else if (minBreak == null)
 			{
 				if (maxSegment != null)
 				{
-					xMinCoord = (float)rbkqe.rbqjs(maxSegment.rbgqo, maxSegment.rbkzq, maxSegment.rbkzr, m_boundsAxisValues.m_dXMin, rbkqe.rbqiu.rbkzp, maxSegment.rbkzt.Width, maxSegment.rbkzt.Left, maxSegment.rbkzt.Right);
+					xMinCoord = (float)m_axisX.rbqjs(maxSegment.rbgqo, maxSegment.rbkzq, maxSegment.rbkzr, m_boundsAxisValues.m_dXMin, m_axisX.rbqiu.rbkzp, maxSegment.rbkzt.Width, maxSegment.rbkzt.Left, maxSegment.rbkzt.Right);
 				}
 				else
 				{
-					xMinCoord = (float)rbkqe.rbqjs(segment.rbgqo, segment.rbkzq, segment.rbkzr, m_boundsAxisValues.m_dXMin, rbkqe.rbqiu.rbkzp, segment.rbkzt.Width, segment.rbkzt.Left, segment.rbkzt.Right);
+					xMinCoord = (float)m_axisX.rbqjs(segment.rbgqo, segment.rbkzq, segment.rbkzr, m_boundsAxisValues.m_dXMin, m_axisX.rbqiu.rbkzp, segment.rbkzt.Width, segment.rbkzt.Left, segment.rbkzt.Right);
 				}
 			}
 			else
@@ -1584,17 +1584,17 @@ namespace ElvaRo.WPF.Charting.Annotations
 			float xMaxCoord = 0f;
 			if (maxSegment != null)
 			{
-				xMaxCoord = (float)rbkqe.rbqjs(maxSegment.rbgqo, maxSegment.rbkzq, maxSegment.rbkzr, m_boundsAxisValues.m_dXMax, rbkqe.rbqiu.rbkzp, maxSegment.rbkzt.Width, maxSegment.rbkzt.Left, maxSegment.rbkzt.Right);
+				xMaxCoord = (float)m_axisX.rbqjs(maxSegment.rbgqo, maxSegment.rbkzq, maxSegment.rbkzr, m_boundsAxisValues.m_dXMax, m_axisX.rbqiu.rbkzp, maxSegment.rbkzt.Width, maxSegment.rbkzt.Left, maxSegment.rbkzt.Right);
 			}
 			else if (maxBreak == null)
 			{
 				if (minSegment != null)
 				{
-					xMaxCoord = (float)rbkqe.rbqjs(minSegment.rbgqo, minSegment.rbkzq, minSegment.rbkzr, m_boundsAxisValues.m_dXMax, rbkqe.rbqiu.rbkzp, minSegment.rbkzt.Width, minSegment.rbkzt.Left, minSegment.rbkzt.Right);
+					xMaxCoord = (float)m_axisX.rbqjs(minSegment.rbgqo, minSegment.rbkzq, minSegment.rbkzr, m_boundsAxisValues.m_dXMax, m_axisX.rbqiu.rbkzp, minSegment.rbkzt.Width, minSegment.rbkzt.Left, minSegment.rbkzt.Right);
 				}
 				else
 				{
-					xMaxCoord = (float)rbkqe.rbqjs(segment.rbgqo, segment.rbkzq, segment.rbkzr, m_boundsAxisValues.m_dXMax, rbkqe.rbqiu.rbkzp, segment.rbkzt.Width, segment.rbkzt.Left, segment.rbkzt.Right);
+					xMaxCoord = (float)m_axisX.rbqjs(segment.rbgqo, segment.rbkzq, segment.rbkzr, m_boundsAxisValues.m_dXMax, m_axisX.rbqiu.rbkzp, segment.rbkzt.Width, segment.rbkzt.Left, segment.rbkzt.Right);
 				}
 			}
 			else
@@ -1610,7 +1610,7 @@ namespace ElvaRo.WPF.Charting.Annotations
 			}
 			// A reversed X axis maps the max value to the left, so the coordinates swap to keep
 			// the width positive.
-			if (rbkqe.m_bReversed)
+			if (m_axisX.m_bReversed)
 			{
 				float swap2 = xMaxCoord;
 				xMaxCoord = xMinCoord;
@@ -1663,10 +1663,10 @@ namespace ElvaRo.WPF.Charting.Annotations
 		{
 			float result = 0f;
 			double closest = double.MaxValue;
-			for (int i = 0; i < rbkqe.rbqir.rbkze.Count; i++)
+			for (int i = 0; i < m_axisX.rbqir.rbkze.Count; i++)
 			{
 				double previousClosest = closest;
-				tawdw segment = rbkqe.rbqir.rbkze[i];
+				tawdw segment = m_axisX.rbqir.rbkze[i];
 				double distanceToStart = segment.rbgqo - value;
 				if (distanceToStart < 0.0)
 				{
@@ -1675,7 +1675,7 @@ namespace ElvaRo.WPF.Charting.Annotations
 				if (distanceToStart <= closest)
 				{
 					closest = distanceToStart;
-					if (rbkqe.m_bReversed)
+					if (m_axisX.m_bReversed)
 					{
 						result = segment.rbkzt.Right;
 					}
@@ -1692,7 +1692,7 @@ namespace ElvaRo.WPF.Charting.Annotations
 				if (distanceToEnd <= closest)
 				{
 					closest = distanceToEnd;
-					if (rbkqe.m_bReversed)
+					if (m_axisX.m_bReversed)
 					{
 						result = segment.rbkzt.Left;
 					}
@@ -1715,7 +1715,7 @@ namespace ElvaRo.WPF.Charting.Annotations
 			location = rbrno(minimum, maximum, sweepPageIndex);
 			size = rbrnq(minimum, maximum, sweepPageIndex);
 			drawSize = size;
-			if (rbkqe == null || rbkqf == null)
+			if (m_axisX == null || m_axisY == null)
 			{
 				return;
 			}
@@ -1726,36 +1726,36 @@ namespace ElvaRo.WPF.Charting.Annotations
 			{
 				if (m_locationCoordSystem == CoordinateSystem.ScreenCoordinates)
 				{
-					rbkqe.rbqjt((int)location.X, out var value);
-					rbkqf.rbqjt(location.Y, out var value2);
+					m_axisX.rbqjt((int)location.X, out var value);
+					m_axisY.rbqjt(location.Y, out var value2);
 					rbqsj.X = value;
 					rbqsj.Y = value2;
 				}
 				if (m_targetCoordSystem == AnnotationTargetCoordinates.ScreenCoordinates)
 				{
-					rbkqe.rbqjt((int)target.X, out var value3);
+					m_axisX.rbqjt((int)target.X, out var value3);
 					rbqsk.X = value3;
-					rbkqf.rbqjt(target.Y, out var value4);
+					m_axisY.rbqjt(target.Y, out var value4);
 					rbqsk.Y = value4;
 				}
 				return;
 			}
 			if (m_locationCoordSystem == CoordinateSystem.ScreenCoordinates)
 			{
-				location.X = rbkqe.rblxx(rbqsj.X);
-				location.Y = rbkqf.rblxx(rbqsj.Y);
+				location.X = m_axisX.rblxx(rbqsj.X);
+				location.Y = m_axisY.rblxx(rbqsj.Y);
 			}
 			else if (m_locationCoordSystem == CoordinateSystem.RelativeCoordinatesToTarget)
 			{
-				rbkqe.rbqjt((int)target.X, out var value5);
+				m_axisX.rbqjt((int)target.X, out var value5);
 				rbqsk.X = value5;
-				rbkqf.rbqjt(target.Y, out var value6);
+				m_axisY.rbqjt(target.Y, out var value6);
 				rbqsk.Y = value6;
 			}
 			if (m_targetCoordSystem == AnnotationTargetCoordinates.ScreenCoordinates)
 			{
-				target.X = rbkqe.rblxx(rbqsk.X);
-				target.Y = rbkqf.rblxx(rbqsk.Y);
+				target.X = m_axisX.rblxx(rbqsk.X);
+				target.Y = m_axisY.rblxx(rbqsk.Y);
 			}
 		}
 	}

@@ -713,11 +713,11 @@ namespace ElvaRo.WPF.Charting.Axes
             string formatLabel;
             if (m_valueType == AxisValueType.Time || m_valueType == AxisValueType.DateTime || m_valueType == AxisValueType.Number)
             {
-                formatLabel = rbqdp(value, rbqbz, rbqby, out bool simpleFormat);
+                formatLabel = FormatAxisValue(value, rbqbz, rbqby, out bool simpleFormat);
             }
             else
             {
-                formatLabel = AxisBase.rbqdn(value, rbqby, AxisDimension.X, m_cdDIT, m_valueType);
+                formatLabel = AxisBase.FormatValueToMapCoordinate(value, rbqby, AxisDimension.X, m_cdDIT, m_valueType);
             }
 
             if (m_Chart == null)
@@ -2883,7 +2883,7 @@ namespace ElvaRo.WPF.Charting.Axes
                 }
                 if (rbqbu == rbqbt)
                 {
-                    AxisBase.rbqcl(ref rbqbt, ref rbqbu, true);
+                    AxisBase.FixMinMaxValues(ref rbqbt, ref rbqbu, true);
                 }
             }
         }

@@ -27,6 +27,7 @@ namespace ElvaRo.WPF.Charting.Axes
         internal DragDropState m_eDragDropState = DragDropState.Normal;
         internal MouseOverArea m_eMouseOverArea = MouseOverArea.None;
         internal bool m_bMouseDragSnapToDiv;
+        internal bool m_bReversed;
 
         protected AxisXYBase() { }
 

@@ -2867,7 +2867,7 @@ namespace ElvaRo.WPF.Charting.Axes
 
 				if (aneya == anexz)
 				{
-					AxisBase.aneyl(ref anexz, ref aneya, true);
+					AxisBase.FixMinMaxValues(ref anexz, ref aneya, true);
 				}
 			}
 		} // UpdateZoom

@@ -2106,7 +2106,7 @@ namespace ElvaRo.WPF.Charting.Series3D
 					SeriesPoint3D[] segmentPoints = new SeriesPoint3D[] { new SeriesPoint3D(nearestPoint.X, nearestPoint.Y, nearestPoint.Z), new SeriesPoint3D(nextPoint.X, nextPoint.Y, nextPoint.Z) };
 					CoordXYZ[] worldCoords = view.ConvertSeriesPointsTo3DWorldCoords(this, segmentPoints);
 					PointFloat3D hitPoint;
-					MathRoutines.RaySegmentDistance(m_chart.m_input.ScreenPointToWorldRay(ChartHelpers.ToVector2(inputPoint)), ChartHelpers.ToPointFloat3D(worldCoords[0]), ChartHelpers.ToPointFloat3D(worldCoords[1]), out hitPoint);
+					MathRoutines.RaySegmentDistance(m_Chart.m_input.ScreenPointToWorldRay(ChartHelpers.ToVector2(inputPoint)), ChartHelpers.ToPointFloat3D(worldCoords[0]), ChartHelpers.ToPointFloat3D(worldCoords[1]), out hitPoint);
 					result = view.Convert3DWorldCoordToSeriesValue(this, hitPoint.X, hitPoint.Y, hitPoint.Z);
 				}
 			}
@@ -2213,7 +2213,7 @@ namespace ElvaRo.WPF.Charting.Series3D
             catch (System.Exception ex)
             {
                 bRes = false;
-                m_chart.ShowMessage(MessageSeverity.Information, MessageType.LoadingFromFileFailed,
+                m_Chart.ShowMessage(MessageSeverity.Information, MessageType.LoadingFromFileFailed,
                     this, Localization.GetString("csvLoadbeginning") + ex.ToString(), ex.StackTrace, false, ex);
             }
             // convert List<T> to T[], and fill the respective array with it

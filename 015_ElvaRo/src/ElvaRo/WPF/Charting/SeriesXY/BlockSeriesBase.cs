@@ -20,8 +20,6 @@ namespace ElvaRo.WPF.Charting.SeriesXY
     public abstract class BlockSeriesBase : SeriesBaseXY, ElvaRo.WPF.Charting.DataCursor.IDataCursor<PointDouble2D>, ILegendBoxItem
     {
         // Fields that this class reads and writes and that none of its files declared.
-        internal global::ElvaRo.WPF.Charting.Axes.AxisX natkp;
-        internal global::ElvaRo.WPF.Charting.Axes.AxisY natkq;
 
         /// <summary>
         /// Owned title, legend and drawing resources are released only when disposing, but the
@@ -54,8 +52,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         public BlockSeriesBase(ViewXY owner, AxisX axisX, AxisY axisY)
             : base(owner)
         {
-            natkq = axisY;
-            natkp = axisX;
+            m_axisY = axisY;
+            m_axisX = axisX;
             AssignHighlightingToProperAxis(owner);
             Construct();
         }
@@ -228,7 +226,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             {
                 throw new ObjectDisposedException(gtbbp.ljpln(10539), gtbbp.ljpln(10502));
             }
-            if (natkp == null || natkq == null || natwq < 1)
+            if (m_axisX == null || m_axisY == null || natwq < 1)
             {
                 return new LineSeriesCoordinateSolveResult { SolveStatus = LineSeriesSolveStatus.NoPointsFound };
             }
@@ -236,14 +234,14 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             {
                 x = global::ElvaRo.WPF.BindableCharting.DpiHelper.DipToPx(x, true);
             }
-            bool bReversedX = natkp.m_bReversed;
+            bool bReversedX = m_axisX.m_bReversed;
             lock (naukh)
             {
                 if (segmentIndex < 0)
                 {
-                    segmentIndex = natkp.xqrmz(x);
+                    segmentIndex = m_axisX.GetRangeIndexAt(x);
                 }
-                List<gtayw> listSegmentsX = (segmentIndex == 0) ? natkp.navbq.yxkhn : natkp.navbq.yxkho;
+                List<gtayw> listSegmentsX = (segmentIndex == 0) ? m_axisX.navbq.yxkhn : m_axisX.navbq.yxkho;
                 gtayw axisSegmentX = null;
                 for (int nn = 0; nn < listSegmentsX.Count; nn++)
                 {
@@ -258,7 +256,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                     return new LineSeriesCoordinateSolveResult { SolveStatus = LineSeriesSolveStatus.NoPointsFound };
                 }
                 double dVal, dMinVal, dMaxVal;
-                natkp.xqrnh(MathRoutines.RoundToInt(x), out dVal, false);
+                m_axisX.CoordToValuePx(MathRoutines.RoundToInt(x), out dVal, false);
                 int min = nauar;
                 int nMin = 0, max;
                 int nResult = uwnvu(dVal, out min, out nMin);
@@ -268,7 +266,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 {
                     return new LineSeriesCoordinateSolveResult { SolveStatus = LineSeriesSolveStatus.NoPointsFound };
                 }
-                float testX = natkp.xqrne(ptMin.X, false, axisSegmentX);
+                float testX = m_axisX.xqrne(ptMin.X, false, axisSegmentX);
                 // A position left of the first sample (right of it on a reversed axis) has no
                 // sample before it.
                 if ((bReversedX && testX < x) || (!bReversedX && x < testX))
@@ -296,10 +294,10 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 }
                 dVal = ptMin.X;
                 double dVal2 = ptMax.X;
-                float dX = natkp.xqrne(dVal, false, axisSegmentX);
-                float dX2 = natkp.xqrne(dVal2, false, axisSegmentX);
-                float dBottom = natkq.faozf(ptMin.Y + m_dOffset);
-                float dBottom2 = natkq.faozf(ptMax.Y + m_dOffset);
+                float dX = m_axisX.xqrne(dVal, false, axisSegmentX);
+                float dX2 = m_axisX.xqrne(dVal2, false, axisSegmentX);
+                float dBottom = m_axisY.faozf(ptMin.Y + m_dOffset);
+                float dBottom2 = m_axisY.faozf(ptMax.Y + m_dOffset);
                 LineSeriesCoordinateSolveResult result = new LineSeriesCoordinateSolveResult();
                 result.SolveStatus = LineSeriesSolveStatus.OK;
                 result.PointCount = 1;
@@ -338,16 +336,16 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 y = (int)global::ElvaRo.WPF.BindableCharting.DpiHelper.DipToPx((float)y, false);
             }
             double dVal;
-            if (natiy != null && natkp != null && natkq != null && 0 < natwq)
+            if (natiy != null && m_axisX != null && m_axisY != null && 0 < natwq)
             {
-                if (natkp.CoordToValue(x, out dVal, false, useDIP))
+                if (m_axisX.CoordToValue(x, out dVal, false, useDIP))
                 {
-                    natkp.CoordsToValues(new int[]{ (int)natkp.navbu.oqoit.Left,
-                        (int)natkp.navbu.oqoit.Right }, out double[] hitVals, false);
+                    m_axisX.CoordsToValues(new int[]{ (int)m_axisX.navbu.oqoit.Left,
+                        (int)m_axisX.navbu.oqoit.Right }, out double[] hitVals, false);
                     // Converts the pixel tolerance to axis units: units per pixel of the axis
                     // times half of (width + 2).
                     double dCompensate = (hitVals[1] - hitVals[0]) /
-                        natkp.navbu.oqoit.Width * (m_dLineWidth + 2) / 2;
+                        m_axisX.navbu.oqoit.Width * (m_dLineWidth + 2) / 2;
                     if (dVal < mjlpm() - dCompensate)
                     {
                         return false;
@@ -365,7 +363,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                     }
                     nextmin = naucj[min];
                     float dWidth = (float)natiy.ibitf();
-                    uwnvv(natkp.m_dMinimum, natkp.m_dMaximum, dWidth);
+                    uwnvv(m_axisX.m_dMinimum, m_axisX.m_dMaximum, dWidth);
                     float dDistance = (float)(m_dLineWidth / 2 + 2);
                     if (useDIP)
                     {
@@ -380,14 +378,14 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                         uwnvk(result, ref min, ref nextmin, out var pt);
                         float dPointDistance = float.MaxValue;
                         float dPrevDistance = float.MaxValue;
-                        PointFloat ptCoord = new PointFloat(natkp.ValueToCoord(pt.X, useDIP), natkq.ValueToCoord(pt.Y + m_dOffset, useDIP));
+                        PointFloat ptCoord = new PointFloat(m_axisX.ValueToCoord(pt.X, useDIP), m_axisY.ValueToCoord(pt.Y + m_dOffset, useDIP));
                         int nResult = result;
                         while (0 < result && dPointDistance <= dPrevDistance)
                         {
                             min = nauar;
                             nextmin = naucj[min];
                             uwnvk(result, ref min, ref nextmin, out var pt2);
-                            PointFloat ptCoord2 = new PointFloat(natkp.ValueToCoord(pt2.X, useDIP), natkq.ValueToCoord(pt2.Y + m_dOffset, useDIP));
+                            PointFloat ptCoord2 = new PointFloat(m_axisX.ValueToCoord(pt2.X, useDIP), m_axisY.ValueToCoord(pt2.Y + m_dOffset, useDIP));
                             dPointDistance = MathRoutines.PointDistanceFromLineSegment(ptCoord, ptCoord2, ptTarget);
                             if (dPointDistance <= dDistance)
                             {
@@ -407,8 +405,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                         while (result + 1 < natwq)
                         {
                             uwnvk(result, ref min, ref nextmin, out var pt2);
-                            PointFloat ptCoord2 = new PointFloat(natkp.ValueToCoord(pt2.X, useDIP), 
-                                natkq.ValueToCoord(pt2.Y + m_dOffset, useDIP));
+                            PointFloat ptCoord2 = new PointFloat(m_axisX.ValueToCoord(pt2.X, useDIP), 
+                                m_axisY.ValueToCoord(pt2.Y + m_dOffset, useDIP));
                             dPointDistance = MathRoutines.PointDistanceFromLineSegment(ptCoord, ptCoord2, ptTarget);
                             if (dPointDistance <= dDistance)
                             {
@@ -478,8 +476,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             if (inhvz(binIndex))
             {
                 bHasC0 = true;
-                ptC0 = new PointFloat(natkp.ValueToCoord(naubk[binIndex, BIN_X0], useDIP), natkq.ValueToCoord(naubk[binIndex, BIN_Y0] + m_dOffset, useDIP));
-                ptC1 = new PointFloat(natkp.ValueToCoord(naubk[binIndex, BIN_X1], useDIP), natkq.ValueToCoord(naubk[binIndex, BIN_Y1] + m_dOffset, useDIP));
+                ptC0 = new PointFloat(m_axisX.ValueToCoord(naubk[binIndex, BIN_X0], useDIP), m_axisY.ValueToCoord(naubk[binIndex, BIN_Y0] + m_dOffset, useDIP));
+                ptC1 = new PointFloat(m_axisX.ValueToCoord(naubk[binIndex, BIN_X1], useDIP), m_axisY.ValueToCoord(naubk[binIndex, BIN_Y1] + m_dOffset, useDIP));
                 dPointDistance = MathRoutines.PointDistanceFromLineSegment(ptC0, ptC1, target);
                 if (dPointDistance <= m_dLineWidth / 2 + 1)
                 {
@@ -493,7 +491,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             bool bHadC0 = bHasC0;
             while (inhvz(binIndex) && dPointDistance <= dPrevDistance)
             {
-                PointFloat ptC3 = new PointFloat(natkp.ValueToCoord(naubk[binIndex, BIN_X1], useDIP), natkq.ValueToCoord(naubk[binIndex, BIN_Y1] + m_dOffset, useDIP));
+                PointFloat ptC3 = new PointFloat(m_axisX.ValueToCoord(naubk[binIndex, BIN_X1], useDIP), m_axisY.ValueToCoord(naubk[binIndex, BIN_Y1] + m_dOffset, useDIP));
                 if (bHasC0)
                 {
                     dPointDistance = MathRoutines.PointDistanceFromLineSegment(ptC0, ptC3, target);
@@ -507,7 +505,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                     }
                     dMinDistance = dPointDistance;
                 }
-                PointFloat ptC1_ = new PointFloat(natkp.ValueToCoord(naubk[binIndex, BIN_X0], useDIP), natkq.ValueToCoord(naubk[binIndex, BIN_Y0] + m_dOffset, useDIP));
+                PointFloat ptC1_ = new PointFloat(m_axisX.ValueToCoord(naubk[binIndex, BIN_X0], useDIP), m_axisY.ValueToCoord(naubk[binIndex, BIN_Y0] + m_dOffset, useDIP));
                 dPointDistance = MathRoutines.PointDistanceFromLineSegment(ptC3, ptC1_, target);
                 if (dPointDistance <= m_dLineWidth / 2 + 1)
                 {
@@ -527,7 +525,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             dPointDistance = dPrevDistance = dMinDistance;
             while (inhvz(binIndex) && dPointDistance <= dPrevDistance)
             {
-                PointFloat ptC2_ = new PointFloat(natkp.ValueToCoord(naubk[binIndex, BIN_X0], useDIP), natkq.ValueToCoord(naubk[binIndex, BIN_Y0] + m_dOffset, useDIP));
+                PointFloat ptC2_ = new PointFloat(m_axisX.ValueToCoord(naubk[binIndex, BIN_X0], useDIP), m_axisY.ValueToCoord(naubk[binIndex, BIN_Y0] + m_dOffset, useDIP));
                 if (bHasC0)
                 {
                     dPointDistance = MathRoutines.PointDistanceFromLineSegment(ptC1, ptC2_, target);
@@ -541,7 +539,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                     }
                     dMinDistance = dPointDistance;
                 }
-                PointFloat ptC3_ = new PointFloat(natkp.ValueToCoord(naubk[binIndex, BIN_X1], useDIP), natkq.ValueToCoord(naubk[binIndex, BIN_Y1] + m_dOffset, useDIP));
+                PointFloat ptC3_ = new PointFloat(m_axisX.ValueToCoord(naubk[binIndex, BIN_X1], useDIP), m_axisY.ValueToCoord(naubk[binIndex, BIN_Y1] + m_dOffset, useDIP));
                 dPointDistance = MathRoutines.PointDistanceFromLineSegment(ptC2_, ptC3_, target);
                 if (dPointDistance <= m_dLineWidth / 2 + 1)
                 {
@@ -1024,7 +1022,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             {
                 // In the second render pass, when the view lies before the scroll position, the
                 // existing bins are kept.
-                if (renderPass == 2 && refreshLevel == 0 && maxX < natkp.m_dScrollPos && graphWidth == naubr &&
+                if (renderPass == 2 && refreshLevel == 0 && maxX < m_axisX.m_dScrollPos && graphWidth == naubr &&
                     naubk != null && 0 <= nauci)
                 {
                     inhwk(minX);
@@ -1049,7 +1047,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                         {
                             // Outside sweeping mode, a newest bin that ends before the last
                             // visible sample also forces a rebuild.
-                            if (!natkp.navbp && !nauco && natkp.m_enumScrollMode != XAxisScrollMode.Sweeping)
+                            if (!m_axisX.navbp && !nauco && m_axisX.m_enumScrollMode != XAxisScrollMode.Sweeping)
                             {
                                 int lastIndex = uwnvu(maxX, out blockIndex, out indexInBlock);
                                 double dLastX = uwnwb(lastIndex);
@@ -1075,7 +1073,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                         double deltaerror = Math.Max(d1error, d2error);
                         bCheckScrollPos = dMovementAbs <= deltaerror;
                     }
-                    if (bForceRefresh || !bCheckScrollPos || naubt != natkp.m_bReversed ||
+                    if (bForceRefresh || !bCheckScrollPos || naubt != m_axisX.m_bReversed ||
                         (minX < naucc && refreshLevel == 0))
                     {
                         nauci = -1;
@@ -1084,12 +1082,12 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                     // Full restart: remembers the width, scroll mode and axis direction used,
                     // empties the ring and seeds the running min and max from the first visible
                     // sample.
-                    if (bForceRefresh || (refreshLevel == 0 && (0 > nauci || graphWidth != naubr || natkp.m_enumScrollMode != naubs)))
+                    if (bForceRefresh || (refreshLevel == 0 && (0 > nauci || graphWidth != naubr || m_axisX.m_enumScrollMode != naubs)))
                     {
                         bBegin = true;
                         naubr = graphWidth;
-                        naubs = natkp.m_enumScrollMode;
-                        naubt = natkp.m_bReversed;
+                        naubs = m_axisX.m_enumScrollMode;
+                        naubt = m_axisX.m_bReversed;
                         naubp = 0;
                         naubj = 0;
                         naubn = naubj;
@@ -1110,7 +1108,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                         naubz = minX;
                         nauca = maxX;
                     }
-                    bool bReversedX = natkp.m_bReversed;
+                    bool bReversedX = m_axisX.m_bReversed;
                     if (refreshLevel == 0)
                     {
                         naubu = natiy.m_viewXY.m_iMarginLeft;
@@ -1270,10 +1268,10 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 if (refreshLevel == 0)
                 {
                     uwnvv(minX, maxX, graphWidth);
-                    nauce = natkp.navbt.vuomg;
+                    nauce = m_axisX.navbt.vuomg;
                 }
-                natkq.GetGraphSegmentTopAndHeight(out var yTop, out var yHeight);
-                naucf = yHeight / (natkq.m_dMaximum - natkq.m_dMinimum);
+                m_axisY.GetGraphSegmentTopAndHeight(out var yTop, out var yHeight);
+                naucf = yHeight / (m_axisY.m_dMaximum - m_axisY.m_dMinimum);
                 // Bin width is the integer number of X units per pixel. While it is at most the
                 // threshold the raw samples are drawn directly; above it the data is reduced into
                 // bins of min/max pairs.
@@ -1309,7 +1307,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             int graphWidth, bool reversedY, gtatg renderData, bool forceUpdate, int seriesIndex, bool grabVisible)
         {
             naubc = false;
-            if (natiy == null || natiy.m_viewXY == null || natkp == null || natkq == null)
+            if (natiy == null || natiy.m_viewXY == null || m_axisX == null || m_axisY == null)
             {
                 transforms[seriesIndex] = new float[4];
                 return;
@@ -1328,7 +1326,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 // If the requested maximum X lies at or before the oldest kept bin, the stored
                 // bins cannot cover the view and a rebuild is forced.
                 bool bForceRefresh = (naubk != null && maxX <= naubk[naubj, BIN_X0]);
-                if (nauco || naucg || refreshLevel == 1 || graphWidth != naubr || !(natkp.m_enumScrollMode == naubs) || bForceRefresh || natkp.m_bReversed != naubt)
+                if (nauco || naucg || refreshLevel == 1 || graphWidth != naubr || !(m_axisX.m_enumScrollMode == naubs) || bForceRefresh || m_axisX.m_bReversed != naubt)
                 {
                     ywedz(seriesIndex, forceUpdate, graphWidth, minX, maxX, refreshLevel, renderPass, grabVisible);
                 }
@@ -1401,7 +1399,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 nauco = false;
                 naubc = true;
             }
-            renderData.npyvx[seriesIndex, 1] = natkq.m_dMinimum;
+            renderData.npyvx[seriesIndex, 1] = m_axisY.m_dMinimum;
             renderData.npyvy[seriesIndex, 0] = nauce;
             renderData.npyvy[seriesIndex, 1] = naucf;
             // With clamping, the limits are the Y axis range; in raw sample mode they stay in axis
@@ -1410,12 +1408,12 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             {
                 if (renderData.npywh[seriesIndex])
                 {
-                    renderData.npyvw[seriesIndex, 0] = natkq.m_dMinimum;
-                    renderData.npyvw[seriesIndex, 1] = natkq.m_dMaximum;
+                    renderData.npyvw[seriesIndex, 0] = m_axisY.m_dMinimum;
+                    renderData.npyvw[seriesIndex, 1] = m_axisY.m_dMaximum;
                     return;
                 }
                 renderData.npyvw[seriesIndex, 0] = -m_dOffset * naucf;
-                renderData.npyvw[seriesIndex, 1] = (natkq.m_dMaximum - natkq.m_dMinimum) * naucf;
+                renderData.npyvw[seriesIndex, 1] = (m_axisY.m_dMaximum - m_axisY.m_dMinimum) * naucf;
                 return;
             }
             else
@@ -1522,7 +1520,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                             continue;
                         }
                         if ((eventMarker.m_enumVertPosition == SeriesEventMarkerVerticalPosition.AtYValue) &&
-                            ((eventMarker.m_dYValue < natkq.m_dMinimum) || (natkq.m_dMaximum < eventMarker.m_dYValue)))
+                            ((eventMarker.m_dYValue < m_axisY.m_dMinimum) || (m_axisY.m_dMaximum < eventMarker.m_dYValue)))
                         {
                             continue;
                         }
@@ -1619,15 +1617,15 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             nearestIndex = -1;
             nearestSampleXValue = 0;
             nearestSampleYValue = 0;
-            if (natkp == null || natkq == null)
+            if (m_axisX == null || m_axisY == null)
             {
                 return false;
             }
 
             double xValue;
             double yValue;
-            bool tr1 = natkp.CoordToValue(xCoordinate, out xValue, false, true);
-            bool tr2 = natkq.CoordToValue(yCoordinate, out yValue, true);
+            bool tr1 = m_axisX.CoordToValue(xCoordinate, out xValue, false, true);
+            bool tr2 = m_axisY.CoordToValue(yCoordinate, out yValue, true);
             if (!tr1 || !tr2)
             {
                 return false;
@@ -1695,9 +1693,9 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         /// </summary>
         internal virtual void mjlqa(out float offsetY, out float scaleY)
         {
-            natkq.GetGraphSegmentTopAndHeight(out var coordinateMin, out var heightCoord);
-            _ = natkq.Minimum;
-            _ = natkq.Maximum;
+            m_axisY.GetGraphSegmentTopAndHeight(out var coordinateMin, out var heightCoord);
+            _ = m_axisY.Minimum;
+            _ = m_axisY.Maximum;
             // A height below one pixel is treated as one.
             if (heightCoord < 1)
             {
@@ -1705,7 +1703,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             }
             scaleY = 2 / natiy.lmtcs;
             float dBottomStay = coordinateMin;
-            if (natkq.m_bReversed)
+            if (m_axisY.m_bReversed)
             {
                 scaleY = -scaleY;
             }
@@ -1889,8 +1887,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 point2.X, index2, 1, cursorPoint, ref pointFloat, ref bestCA, ref bestIntersectionIndex, ref distance);
             if (0 <= bestCA)
             {
-                natkp.xqrnh((int)pointFloat.X, out double nn, false);
-                natkq.faoyy(pointFloat.Y, out double nn2);
+                m_axisX.CoordToValuePx((int)pointFloat.X, out double nn, false);
+                m_axisY.CoordToValueInternal(pointFloat.Y, out double nn2);
                 value = new PointDouble2D(nn, nn2);
                 return pointFloat;
             }
@@ -2108,13 +2106,13 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 return new PointDouble2D(double.NaN, double.NaN);
             }
             float x = cursorPoint.X;
-            bool bReversed = natkp.m_bReversed;
+            bool bReversed = m_axisX.m_bReversed;
             double xValue;
             // Rounding up on a reversed axis makes truncation pick the pixel on the same side as
             // on a normal axis.
-            natkp.xqrnh(bReversed ? ((int)(x + 1.0)) : ((int)x), out xValue, false);
+            m_axisX.CoordToValuePx(bReversed ? ((int)(x + 1.0)) : ((int)x), out xValue, false);
             ViewXY viewXY = this.natiw as ViewXY;
-            int segmentIndex = this.natkp.xqrmz(x);
+            int segmentIndex = this.m_axisX.GetRangeIndexAt(x);
             if (segmentIndex < 0)
             {
                 snappedPoint = new PointFloat(float.NaN, float.NaN);
@@ -2122,8 +2120,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             }
             float segmentTop;
             float segmentHeight;
-            this.natkq.GetGraphSegmentTopAndHeight(out segmentTop, out segmentHeight);
-            RectangleRD area = this.natkp.xqrnz((int)x, (int)cursorPoint.Y, segmentIndex, true).oqoit;
+            this.m_axisY.GetGraphSegmentTopAndHeight(out segmentTop, out segmentHeight);
+            RectangleRD area = this.m_axisX.FindSegment((int)x, (int)cursorPoint.Y, segmentIndex, true).oqoit;
             bool bClampY = this.m_eLimitYToSegment != LimitYToSegment.NoClamping;
             if (bClampY)
             {
@@ -2141,7 +2139,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 while (this.uwnvk(i, ref minIndex, ref nextminnext, out var pt))
                 {
                     pt.Y += m_dOffset;
-                    var ptCoordDataPoint = viewXY.nihqp(pt.X, pt.Y, segmentTop, segmentHeight, this.natkp, this.natkq);
+                    var ptCoordDataPoint = viewXY.rjsie(pt.X, pt.Y, segmentTop, segmentHeight, this.m_axisX, this.m_axisY);
                     if (!area.cqfcy(ptCoordDataPoint))
                     {
                         i += 1;
@@ -2171,7 +2169,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 {
                     var pt = this.uqrxl(iBack);
                     pt.m_Y += m_dOffset;
-                    var ptCoordDataPoint = viewXY.nihqp(pt.m_X, pt.m_Y, segmentTop, segmentHeight, this.natkp, this.natkq);
+                    var ptCoordDataPoint = viewXY.nihqp(pt.m_X, pt.m_Y, segmentTop, segmentHeight, this.m_axisX, this.m_axisY);
                     if (!area.cqfcy(ptCoordDataPoint))
                     {
                         iBack -= 1;
@@ -2198,7 +2196,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             }
             else
             {
-                gtayw valueRange = this.natkp.xqrnz((int)x, (int)cursorPoint.Y, segmentIndex, true);
+                gtayw valueRange = this.m_axisX.FindSegment((int)x, (int)cursorPoint.Y, segmentIndex, true);
                 if (valueRange == null)
                 {
                     snappedPoint = new PointFloat(float.NaN, float.NaN);
@@ -2252,8 +2250,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                     x1Value = pair.X;
                     y1Value = pair.Y + m_dOffset;
                 }
-                float x1 = this.natkp.xqrne(x1Value, false, valueRange);
-                float y1 = natkq.faozf(y1Value);
+                float x1 = this.m_axisX.xqrne(x1Value, false, valueRange);
+                float y1 = m_axisY.faozf(y1Value);
                 if (index == lastIndex)
                 {
                     result.X = x1Value;
@@ -2289,8 +2287,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                         {
                             break;
                         }
-                        float x2 = this.natkp.xqrne(x2Value, false, valueRange);
-                        float y2 = this.natkq.faozf(y2Value);
+                        float x2 = this.m_axisX.xqrne(x2Value, false, valueRange);
+                        float y2 = this.m_axisY.faozf(y2Value);
                         if (bReversed ? (x2 <= x && x <= x1) : (x1 <= x && x <= x2))
                         {
                             if (x1Value == xValue) // on data point

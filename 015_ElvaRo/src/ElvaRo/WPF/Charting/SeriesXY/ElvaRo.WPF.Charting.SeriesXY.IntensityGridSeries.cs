@@ -19,6 +19,10 @@ namespace ElvaRo.WPF.Charting.SeriesXY
     public class IntensityGridSeries : IntensitySeriesBase, IDataCursor<PointDouble2D>
     {
         // Fields that this class reads and writes and that none of its files declared.
+        internal float rbnnv;
+        internal float rbnnw;
+
+        // Fields that this class reads and writes and that none of its files declared.
         internal double rbnno;
         internal global::ElvaRo.RenderingDefinitions.ColorRD rbnnp;
         internal int rbnnq;

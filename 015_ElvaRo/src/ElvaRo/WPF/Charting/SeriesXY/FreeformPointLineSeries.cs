@@ -28,8 +28,6 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 	{
 		// Fields that this class reads and writes and that none of its files declared.
 		internal int mtrbu;
-		internal global::ElvaRo.WPF.Charting.Axes.AxisX mtwmv;
-		internal global::ElvaRo.WPF.Charting.Axes.AxisY mtwmw;
 		internal int mtzrn;
 		internal bool mtzrt;
 		internal float mtzrv;
@@ -222,8 +220,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		public FreeformPointLineSeries(ElvaRo.WPF.Charting.Views.ViewXY.ViewXY owner, ElvaRo.WPF.Charting.Axes.AxisX axisX, ElvaRo.WPF.Charting.Axes.AxisY axisY)
 			: base(owner)
 		{
-			mtwmw = axisY;
-			mtwmv = axisX;
+			m_axisY = axisY;
+			m_axisX = axisX;
 			AssignHighlightingToProperAxis(owner);
 			Construct();
 		}
@@ -968,9 +966,9 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			// In sweeping scroll mode, once the scroll position is past the axis maximum, the main
 			// draw data is not marked as changed. The other draw data always is.
 			bool bHasScrolled = false;
-			if (global::jjkrh.mttkf(mtqcj, false) && mtwmv != null)
+			if (global::jjkrh.mttkf(mtqcj, false) && m_axisX != null)
 			{
-				bHasScrolled = mtwmv.m_enumScrollMode == XAxisScrollMode.Sweeping && mtwmv.m_dScrollPos > mtwmv.m_dMaximum;
+				bHasScrolled = m_axisX.m_enumScrollMode == XAxisScrollMode.Sweeping && m_axisX.m_dScrollPos > m_axisX.m_dMaximum;
 			}
 			m_aHasPointsChangedSinceLastDrawdataUpdate[0] = !bHasScrolled;
 			m_aHasPointsChangedSinceLastDrawdataUpdate[1] = true;
@@ -1097,9 +1095,9 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 				muaji = mtrbu;
 			}
 			bool bHasScrolled = false;
-			if (global::jjkrh.mttkf(mtqcj, false) && mtwmv != null)
+			if (global::jjkrh.mttkf(mtqcj, false) && m_axisX != null)
 			{
-				bHasScrolled = mtwmv.m_enumScrollMode == XAxisScrollMode.Sweeping && mtwmv.m_dScrollPos > mtwmv.m_dMaximum;
+				bHasScrolled = m_axisX.m_enumScrollMode == XAxisScrollMode.Sweeping && m_axisX.m_dScrollPos > m_axisX.m_dMaximum;
 			}
 			m_aHasPointsChangedSinceLastDrawdataUpdate[0] = !bHasScrolled;
 			m_aHasPointsChangedSinceLastDrawdataUpdate[1] = true;
@@ -1300,12 +1298,12 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			nearestIndex = -1;
 			nearestPointXValue = 0;
 			nearestPointYValue = 0;
-			if (mtwmv == null || mtwmw == null) return false;
+			if (m_axisX == null || m_axisY == null) return false;
 			if (mtqcj == null) return false;
 			double x = 0d;
-			var fResultX = mtwmv.CoordToValue(xCoordinate, out x, false, useValueLimits);
+			var fResultX = m_axisX.CoordToValue(xCoordinate, out x, false, useValueLimits);
 			double y = 0d;
-			var fResultY = mtwmw.CoordToValue(yCoordinate, out y, useValueLimits);
+			var fResultY = m_axisY.CoordToValue(yCoordinate, out y, useValueLimits);
 			if (!fResultX || !fResultY) return false;
 			if (bCursorTracking)
 				return SolveNearestDataPointByValue(x, y, out nearestPointXValue, out nearestPointYValue, out nearestIndex, m_pointsType, m_aPoints, m_aPointsWithErrors, !bCursorTracking, null);
@@ -1324,11 +1322,11 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			nearestPointXValue = 0;
 			nearestPointYValue = 0;
 			int iValuesCount = mtrbu;
-			if (mtwmv == null || mtwmw == null || mtqcj == null || mtqcj.m_viewXY == null)
+			if (m_axisX == null || m_axisY == null || mtqcj == null || mtqcj.m_viewXY == null)
 				return false;
 			// On linear axes the search works in values. On any log axis it works in screen
 			// coordinates, because value distances there do not match what the user sees.
-			if (mtwmv.m_scaleType == ScaleType.Linear && mtwmw.m_scaleType == ScaleType.Linear)
+			if (m_axisX.m_scaleType == ScaleType.Linear && m_axisY.m_scaleType == ScaleType.Linear)
 			{
 				double dist;
 				double minDist = double.MaxValue;
@@ -1404,7 +1402,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 							{
 								if (bCursorTracking == false)
 								{
-									pointBuffer.Add(new PointInt(mtwmv.mtyav(xValue, false, null), mtwmw.mtyav(y)));
+									pointBuffer.Add(new PointInt(m_axisX.mtyav(xValue, false, null), m_axisY.mtyav(y)));
 								}
 								else
 								{
@@ -1424,7 +1422,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 												pointBuffer.Clear();
 												minDistCursorTracking = nearestX1;
 											}
-											pointBuffer.Add(new PointInt(mtwmv.mtyav(x1, false, null), mtwmw.mtyav(y1)));
+											pointBuffer.Add(new PointInt(m_axisX.mtyav(x1, false, null), m_axisY.mtyav(y1)));
 										}
 									}
 									else if (nearestX2 < nearestX1)
@@ -1436,7 +1434,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 												minDistCursorTracking = nearestX2;
 												pointBuffer.Clear();
 											}
-											pointBuffer.Add(new PointInt(mtwmv.mtyav(x2, false, null), mtwmw.mtyav(y2)));
+											pointBuffer.Add(new PointInt(m_axisX.mtyav(x2, false, null), m_axisY.mtyav(y2)));
 										}
 									}
 									else
@@ -1452,12 +1450,12 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 											// rather than twice.
 											if (x1 == x2 && y1 == y2)
 											{
-												pointBuffer.Add(new PointInt(mtwmv.mtyav(x1, false, null), mtwmw.mtyav(y1)));
+												pointBuffer.Add(new PointInt(m_axisX.mtyav(x1, false, null), m_axisY.mtyav(y1)));
 											}
 											else
 											{
-												pointBuffer.Add(new PointInt(mtwmv.mtyav(x1, false, null), mtwmw.mtyav(y1)));
-												pointBuffer.Add(new PointInt(mtwmv.mtyav(x2, false, null), mtwmw.mtyav(y2)));
+												pointBuffer.Add(new PointInt(m_axisX.mtyav(x1, false, null), m_axisY.mtyav(y1)));
+												pointBuffer.Add(new PointInt(m_axisX.mtyav(x2, false, null), m_axisY.mtyav(y2)));
 											}
 										}
 									}
@@ -1474,11 +1472,11 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 					// Pixels per X unit across the plot width without margins. Scaling both axes
 					// to pixels makes the distance match the screen. Example: 800 wide with 50 and
 					// 50 margins over the range 0..70 gives 10 pixels per unit.
-					double dWidthMult = (double)(mtqcj.mturc - mtqcj.m_viewXY.m_margins.Left - mtqcj.m_viewXY.m_margins.Right) / (mtwmv.m_dMaximum - mtwmv.m_dMinimum);
+					double dWidthMult = (double)(mtqcj.mturc - mtqcj.m_viewXY.m_margins.Left - mtqcj.m_viewXY.m_margins.Right) / (m_axisX.m_dMaximum - m_axisX.m_dMinimum);
 
 					float top, height;
-					mtwmw.GetGraphSegmentTopAndHeight(out top, out height);
-					double dHeightMult = (double)(height) / (mtwmw.m_dMaximum - mtwmw.m_dMinimum);
+					m_axisY.GetGraphSegmentTopAndHeight(out top, out height);
+					double dHeightMult = (double)(height) / (m_axisY.m_dMaximum - m_axisY.m_dMinimum);
 
 					for (int i = 0; i < iValuesCount; i++)
 					{
@@ -1504,8 +1502,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			else
 			{
 				// Values are in Log scales, use Coords instead
-				float coordX = mtwmv.ValueToCoord(xValue, true);
-				float coordY = mtwmw.mtyav(yValue);
+				float coordX = m_axisX.ValueToCoord(xValue, true);
+				float coordY = m_axisY.mtyav(yValue);
 				float coordXpoint, coordYpoint;
 
 				float minDist = float.MaxValue;
@@ -1515,13 +1513,13 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 				{
 					if (pointsType == PointsType.Points)
 					{
-						x = mtwmv.ValueToCoord(SeriesPoints[i].X, true);
-						y = mtwmw.mtyav(SeriesPoints[i].Y);
+						x = m_axisX.ValueToCoord(SeriesPoints[i].X, true);
+						y = m_axisY.mtyav(SeriesPoints[i].Y);
 					}
 					else
 					{
-						x = mtwmv.ValueToCoord(ErrorPoints[i].X, true);
-						y = mtwmw.mtyav(ErrorPoints[i].Y);
+						x = m_axisX.ValueToCoord(ErrorPoints[i].X, true);
+						y = m_axisY.mtyav(ErrorPoints[i].Y);
 					}
 					coordXpoint = x - coordX;
 					coordYpoint = y - coordY;
@@ -1575,8 +1573,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 				float xvalue, yvalue;
 				foreach (SeriesPoint sp in m_aPoints)
 				{
-					xvalue = mtwmv.ValueToCoord(sp.X, false);
-					yvalue = mtwmw.ValueToCoord(sp.Y, false);
+					xvalue = m_axisX.ValueToCoord(sp.X, false);
+					yvalue = m_axisY.ValueToCoord(sp.Y, false);
 					PointFloat dtemp = new PointFloat(xvalue, yvalue);
 					PointFloats[i] = dtemp;
 					i++;
@@ -1589,8 +1587,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 				float xvalue, yvalue;
 				foreach (SeriesErrorPoint sp in m_aPointsWithErrors)
 				{
-					xvalue = mtwmv.ValueToCoord(sp.X, false);
-					yvalue = mtwmw.ValueToCoord(sp.Y, false);
+					xvalue = m_axisX.ValueToCoord(sp.X, false);
+					yvalue = m_axisY.ValueToCoord(sp.Y, false);
 					PointFloat dtemp = new PointFloat(xvalue, yvalue);
 					PointFloats[i] = dtemp;
 					i++;
@@ -1621,7 +1619,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 
 					if (m_pointsType == PointsType.Points)
 					{
-						mtwmv.CoordToValue((int)x, out currentx, true, false);
+						m_axisX.CoordToValue((int)x, out currentx, true, false);
 						if (iBreakingValue == currentx && currentx == m_aPoints[i - 1].X)
 						{
 							leftcontinuation = true;
@@ -1644,7 +1642,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 					}
 					else if (m_pointsType == PointsType.ErrorPoints)
 					{
-						mtwmv.CoordToValue((int)x, out currentx, true, false);
+						m_axisX.CoordToValue((int)x, out currentx, true, false);
 						if (iBreakingValue == currentx && currentx == m_aPointsWithErrors[i - 1].X)
 						{
 							leftcontinuation = true;
@@ -1670,7 +1668,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 				double ldp = 0, rdp = 0, recursionpoint = 0;
 				double currentorigy = 0;
 				recursionspointfound = false;
-				mtwmv.CoordToValue((int)x, out currentorigy, true, false);
+				m_axisX.CoordToValue((int)x, out currentorigy, true, false);
 				left_hand_point_is_breakingpoint = ChartTools.mtuev((double)previoususedpoint.X);
 				right_hand_point_is_breakingpoint = ChartTools.mtuev((double)PointFloats[i].X);
 
@@ -1683,9 +1681,9 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 						ldp = m_aPoints[i - 1].X;
 					else if (m_pointsType == PointsType.ErrorPoints)
 						ldp = m_aPointsWithErrors[i - 1].X;
-					mtwmv.CoordToValue((int)PointFloats[i].X, out recursionpoint, true, false);
-					bool b1 = ldp < currentorigy && currentorigy < recursionpoint && mtwmv.muddt() && !leftcontinuation;
-					bool b2 = ldp > currentorigy && currentorigy > recursionpoint && mtwmv.muddt() && !leftcontinuation;
+					m_axisX.CoordToValue((int)PointFloats[i].X, out recursionpoint, true, false);
+					bool b1 = ldp < currentorigy && currentorigy < recursionpoint && m_axisX.muddt() && !leftcontinuation;
+					bool b2 = ldp > currentorigy && currentorigy > recursionpoint && m_axisX.muddt() && !leftcontinuation;
 					if (b1 || b2)
 						recursionspointfound = true;
 				}
@@ -1695,9 +1693,9 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 						rdp = m_aPoints[i].X;
 					else if (m_pointsType == PointsType.ErrorPoints)
 						rdp = m_aPointsWithErrors[i].X;
-					mtwmv.CoordToValue((int)previoususedpoint.X, out recursionpoint, true, false);
-					bool b1 = rdp < currentorigy && currentorigy < recursionpoint && mtwmv.muddt() && !leftcontinuation;
-					bool b2 = rdp > currentorigy && currentorigy > recursionpoint && mtwmv.muddt() && !leftcontinuation;
+					m_axisX.CoordToValue((int)previoususedpoint.X, out recursionpoint, true, false);
+					bool b1 = rdp < currentorigy && currentorigy < recursionpoint && m_axisX.muddt() && !leftcontinuation;
+					bool b2 = rdp > currentorigy && currentorigy > recursionpoint && m_axisX.muddt() && !leftcontinuation;
 					if (b1 || b2)
 						recursionspointfound = true;
 				}
@@ -1706,8 +1704,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 				// direction.
 				bool sf = previoususedpoint.X < x && x < PointFloats[i].X && !leftcontinuation;
 				rightcontinuation = previoususedpoint.X > x && x > PointFloats[i].X && !leftcontinuation;
-				bool rightrecursion = ldp < currentorigy && currentorigy < rdp && mtwmv.muddt() && !leftcontinuation;
-				bool leftrecursion = ldp > currentorigy && currentorigy > rdp && mtwmv.muddt() && !leftcontinuation;
+				bool rightrecursion = ldp < currentorigy && currentorigy < rdp && m_axisX.muddt() && !leftcontinuation;
+				bool leftrecursion = ldp > currentorigy && currentorigy > rdp && m_axisX.muddt() && !leftcontinuation;
 				if ((sf || rightcontinuation || (left_hand_point_is_breakingpoint && right_hand_point_is_breakingpoint && rightrecursion) || (left_hand_point_is_breakingpoint && right_hand_point_is_breakingpoint && leftrecursion)) || recursionspointfound)
 				{
 					incorrectpoint = false;
@@ -1842,7 +1840,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 				mtqcj.mtucv(MessageSeverity.Warning, MessageType.NullReference, this, "Cannot solve values when series chart reference is null.", "", false, null);
 				return NormalsPointIndexes;
 			}
-			if (mtwmv == null || mtwmw == null)
+			if (m_axisX == null || m_axisY == null)
 			{
 				mtqcj.mtucv(MessageSeverity.Warning, MessageType.NullReference, this, "Cannot solve values when value axes references are null", "", false, null);
 				return NormalsPointIndexes;
@@ -1855,9 +1853,9 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 
 			// With X scale breaks, an X inside a break yields nothing unless
 			// m_bContinuousOverScaleBreak is set.
-			if (mtwmv.muddt())
+			if (m_axisX.muddt())
 			{
-				ScaleBreak iBreak = mtwmv.mudek(x);
+				ScaleBreak iBreak = m_axisX.mudek(x);
 
 				bool bToggle = true;
 				if (iBreak != null)
@@ -1870,7 +1868,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			}
 
 			double currentorigx;
-			currentorigx = mtwmv.ValueToCoord(x, false);
+			currentorigx = m_axisX.ValueToCoord(x, false);
 
 			Double2[] PointFloats = null;
 			int i;
@@ -1960,8 +1958,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 						result.YMin = origy2;
 						result.YMax = origy1;
 					}
-					float orig1 = mtwmv.ValueToCoord(previoususedpoint.X, false);
-					float orig2 = mtwmv.ValueToCoord(PointFloats[i].X, false);
+					float orig1 = m_axisX.ValueToCoord(previoususedpoint.X, false);
+					float orig2 = m_axisX.ValueToCoord(PointFloats[i].X, false);
 					double no1 = Math.Abs(currentorigx - orig1);
 					double no2 = Math.Abs(currentorigx - orig2);
 					if (no1 < no2)
@@ -2063,18 +2061,18 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		internal override List<PointFloat[]> GetLineCoordinates(double xRangeMin, double xRangeMax, int width, int graphXRegionMin, int graphXRegionMax, int passIndex, double minY, int height, double xOffset, out int[] triggerInfo, bool bHasToExportData, out List<int[]> dataPoints, bool bOptimizePointLinesBetweenValueLimits = true)
 		{
 			triggerInfo = new int[0]; dataPoints = null;
-			if (mtwmw == null || mtwmv == null || mtqcj == null || mtrbu < 2)
+			if (m_axisY == null || m_axisX == null || mtqcj == null || mtrbu < 2)
 				return null;
 			float top;
 			float baseHeight;
-			mtwmw.GetGraphSegmentTopAndHeight(out top, out baseHeight);
+			m_axisY.GetGraphSegmentTopAndHeight(out top, out baseHeight);
 
 			double xLengthMult = 1;
 			double yLengthMult = 1;
-			bool areaXReversed = mtwmv.m_bReversed;
-			bool areaYReversed = mtwmw.m_bReversed;
-			double yMinRange = mtwmw.m_dMinimum;
-			double yMaxRange = mtwmw.m_dMaximum;
+			bool areaXReversed = m_axisX.m_bReversed;
+			bool areaYReversed = m_axisY.m_bReversed;
+			double yMinRange = m_axisY.m_dMinimum;
+			double yMaxRange = m_axisY.m_dMaximum;
 			double horizontalMin = graphXRegionMin;
 			// horizontalSpan is the right edge used as the origin when the X axis is reversed. A
 			// reversed axis moves it one pixel left.
@@ -2093,24 +2091,24 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 				yLengthMult = verticalAreaHeight / (yMaxRange - yMinRange);
 
 			// Manual scroll modifiers: use the X axis viewport modifiers instead of regular scrolling
-			if (passIndex == 0 && mtwmv.mudds(passIndex) && mtwmv.mudcu != null && mtwmv.mudcy != null)
+			if (passIndex == 0 && m_axisX.mudds(passIndex) && m_axisX.mudcu != null && m_axisX.mudcy != null)
 			{
 				mustUseManualScrolling = true;
-				horizontalMin = mtwmv.mudcy.mtwyo.Left;
-				horizontalSpan = mtwmv.mudcy.mtwyo.Right;
-				xLengthMult = mtwmv.mudcu.mtwyb.mtwyk;
-				horizontalAreaWidth = mtwmv.mudcy.mtwyo.Width;
-				xRangeMin = mtwmv.mudcy.mtsha;
-				xRangeMax = mtwmv.mudcy.mtshb;
+				horizontalMin = m_axisX.mudcy.mtwyo.Left;
+				horizontalSpan = m_axisX.mudcy.mtwyo.Right;
+				xLengthMult = m_axisX.mudcu.mtwyb.mtwyk;
+				horizontalAreaWidth = m_axisX.mudcy.mtwyo.Width;
+				xRangeMin = m_axisX.mudcy.mtsha;
+				xRangeMax = m_axisX.mudcy.mtshb;
 			}
-			bool areaYLogarithmic = mtwmw.m_scaleType == ScaleType.Logarithmic;
-			bool areaXLogarithmic = mtwmv.m_scaleType == ScaleType.Logarithmic;
+			bool areaYLogarithmic = m_axisY.m_scaleType == ScaleType.Logarithmic;
+			bool areaXLogarithmic = m_axisX.m_scaleType == ScaleType.Logarithmic;
 			double logRangeMin = 0;
 			double logRangeMax = 1;
 			if (areaXLogarithmic == true)
 			{
-				logRangeMin = mtwmv.muctq(xRangeMin);
-				logRangeMax = mtwmv.muctq(xRangeMax);
+				logRangeMin = m_axisX.muctq(xRangeMin);
+				logRangeMax = m_axisX.muctq(xRangeMax);
 			}
 			int pointCount = 0;
 			int firstPointIndex = 0;
@@ -2324,9 +2322,9 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 					if (areaXLogarithmic == true)
 					{
 						if (areaXReversed == true)
-							xOut = (float)(horizontalSpan - (mtwmv.muctq(xValueActual) - logRangeMin) * (horizontalAreaWidth - 1) / (logRangeMax - logRangeMin));
+							xOut = (float)(horizontalSpan - (m_axisX.muctq(xValueActual) - logRangeMin) * (horizontalAreaWidth - 1) / (logRangeMax - logRangeMin));
 						else
-							xOut = (float)(horizontalMin + (mtwmv.muctq(xValueActual) - logRangeMin) * (horizontalAreaWidth - 1) / (logRangeMax - logRangeMin));
+							xOut = (float)(horizontalMin + (m_axisX.muctq(xValueActual) - logRangeMin) * (horizontalAreaWidth - 1) / (logRangeMax - logRangeMin));
 					}
 					else
 					{
@@ -2342,9 +2340,9 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 					if (areaYLogarithmic == true)
 					{
 						if (areaYReversed == true)
-							yOut = top + (float)((mtwmw.muctq(yValueActual) - mtwmw.mucrm) * verticalAreaHeight / (mtwmw.mucrl - mtwmw.mucrm));
+							yOut = top + (float)((m_axisY.muctq(yValueActual) - m_axisY.mucrm) * verticalAreaHeight / (m_axisY.mucrl - m_axisY.mucrm));
 						else
-							yOut = top + baseHeight - 1f - (float)((mtwmw.muctq(yValueActual) - mtwmw.mucrm) * verticalAreaHeight / (mtwmw.mucrl - mtwmw.mucrm));
+							yOut = top + baseHeight - 1f - (float)((m_axisY.muctq(yValueActual) - m_axisY.mucrm) * verticalAreaHeight / (m_axisY.mucrl - m_axisY.mucrm));
 					}
 					else
 					{
@@ -2417,11 +2415,11 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			{
 				if (areaXReversed == true)
 				{
-					mtzrv = (float)(horizontalSpan - (mtwmv.muctq(xRangeMax) - logRangeMin) * (horizontalAreaWidth - 1) / (logRangeMax - logRangeMin));
+					mtzrv = (float)(horizontalSpan - (m_axisX.muctq(xRangeMax) - logRangeMin) * (horizontalAreaWidth - 1) / (logRangeMax - logRangeMin));
 				}
 				else
 				{
-					mtzrv = (float)(horizontalMin + (mtwmv.muctq(xRangeMax) - logRangeMin) * (horizontalAreaWidth - 1) / (logRangeMax - logRangeMin));
+					mtzrv = (float)(horizontalMin + (m_axisX.muctq(xRangeMax) - logRangeMin) * (horizontalAreaWidth - 1) / (logRangeMax - logRangeMin));
 				}
 			}
 			else
@@ -2496,7 +2494,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		internal override PointFloat[] GetPointCoordinates(double xRangeMin, double xRangeMax, int width, int graphXRegionMin, int graphXRegionMax, int passIndex, double minY, int height, double xOffset, out int[] pointColors)
 		{
 			pointColors = new int[0];
-			if (mtwmw == null || mtwmv == null || mtqcj == null || mtrbu == 0)
+			if (m_axisY == null || m_axisX == null || mtqcj == null || mtrbu == 0)
 				return null;
 			int[] colors = pointColors;
 
@@ -2504,12 +2502,12 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			{
 				float top;
 				float baseHeight;
-				mtwmw.GetGraphSegmentTopAndHeight(out top, out baseHeight);
+				m_axisY.GetGraphSegmentTopAndHeight(out top, out baseHeight);
 
 				double xLengthMult = 1;
 				double yLengthMult = 1;
-				double yMinRange = mtwmw.m_dMinimum;
-				double yMaxRange = mtwmw.m_dMaximum;
+				double yMinRange = m_axisY.m_dMinimum;
+				double yMaxRange = m_axisY.m_dMaximum;
 				double horizontalMin = graphXRegionMin;
 				double horizontalSpan = width - graphXRegionMax;
 				double horizontalAreaWidth = (double)(width - graphXRegionMin) - graphXRegionMax;
@@ -2519,18 +2517,18 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 					yLengthMult = (baseHeight - 1f) / (yMaxRange - yMinRange);
 
 				// - Manual scroll modifiers -
-				bool bScrollModifiersActive = mtwmv.mudds(passIndex);
-				if (passIndex == 0 && mtwmv.muddg != null && 0 < mtwmv.muddg.Count && mtwmv.mudcy != null && mtwmv.mudcu != null)
+				bool bScrollModifiersActive = m_axisX.mudds(passIndex);
+				if (passIndex == 0 && m_axisX.muddg != null && 0 < m_axisX.muddg.Count && m_axisX.mudcy != null && m_axisX.mudcu != null)
 				{
-					horizontalMin = mtwmv.mudcy.mtwyo.Left;
-					horizontalSpan = mtwmv.mudcy.mtwyo.Right;
-					xLengthMult = mtwmv.mudcu.mtwyb.mtwyk;
-					horizontalAreaWidth = mtwmv.mudcy.mtwyo.Width;
-					xRangeMin = mtwmv.mudcy.mtsha;
-					xRangeMax = mtwmv.mudcy.mtshb;
+					horizontalMin = m_axisX.mudcy.mtwyo.Left;
+					horizontalSpan = m_axisX.mudcy.mtwyo.Right;
+					xLengthMult = m_axisX.mudcu.mtwyb.mtwyk;
+					horizontalAreaWidth = m_axisX.mudcy.mtwyo.Width;
+					xRangeMin = m_axisX.mudcy.mtsha;
+					xRangeMax = m_axisX.mudcy.mtshb;
 				}
-				bool areaXReversed = mtwmv.m_bReversed;
-				bool areaYReversed = mtwmw.m_bReversed;
+				bool areaXReversed = m_axisX.m_bReversed;
+				bool areaYReversed = m_axisY.m_bReversed;
 				bool bColorsEnabled = m_eColoringSource != PointColoringTarget.Off;
 
 				int pointCount = 0;
@@ -2595,10 +2593,10 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 					}
 				}
 
-				bool areaYLogarithmic = mtwmw.m_scaleType == ScaleType.Logarithmic;
-				bool areaXLogarithmic = mtwmv.m_scaleType == ScaleType.Logarithmic;
-				double logRangeMin = mtwmv.muctq(xRangeMin);
-				double logRangeMax = mtwmv.muctq(xRangeMax);
+				bool areaYLogarithmic = m_axisY.m_scaleType == ScaleType.Logarithmic;
+				bool areaXLogarithmic = m_axisX.m_scaleType == ScaleType.Logarithmic;
+				double logRangeMin = m_axisX.muctq(xRangeMin);
+				double logRangeMax = m_axisX.muctq(xRangeMax);
 				float horizontalMinF = (float)horizontalMin;
 				float horizontalSpanF = (float)horizontalSpan;
 				double verticalAreaHeight = baseHeight - 1d;
@@ -2632,9 +2630,9 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 						if (areaXLogarithmic)
 						{
 							if (areaXReversed)
-								xOut = (float)(horizontalSpanF - (mtwmv.muctq(xValue) - logRangeMin) * (horizontalAreaWidth - 1d) / (logRangeMax - logRangeMin));
+								xOut = (float)(horizontalSpanF - (m_axisX.muctq(xValue) - logRangeMin) * (horizontalAreaWidth - 1d) / (logRangeMax - logRangeMin));
 							else
-								xOut = (float)(horizontalMinF + (mtwmv.muctq(xValue) - logRangeMin) * (horizontalAreaWidth - 1d) / (logRangeMax - logRangeMin));
+								xOut = (float)(horizontalMinF + (m_axisX.muctq(xValue) - logRangeMin) * (horizontalAreaWidth - 1d) / (logRangeMax - logRangeMin));
 						}
 						else if (areaXReversed)
 							xOut = horizontalSpanF - (float)((xValue - xRangeMin) * xLengthMult);
@@ -2645,9 +2643,9 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 						if (areaYLogarithmic)
 						{
 							if (areaYReversed)
-								yOut = top + (float)((mtwmw.muctq(yValue) - mtwmw.mucrm) * verticalAreaHeight / (mtwmw.mucrl - mtwmw.mucrm));
+								yOut = top + (float)((m_axisY.muctq(yValue) - m_axisY.mucrm) * verticalAreaHeight / (m_axisY.mucrl - m_axisY.mucrm));
 							else
-								yOut = top + baseHeight - 1f - (float)((mtwmw.muctq(yValue) - mtwmw.mucrm) * verticalAreaHeight / (mtwmw.mucrl - mtwmw.mucrm));
+								yOut = top + baseHeight - 1f - (float)((m_axisY.muctq(yValue) - m_axisY.mucrm) * verticalAreaHeight / (m_axisY.mucrl - m_axisY.mucrm));
 						}
 						else if (areaYReversed)
 							yOut = top - (float)((yValue - yMinRange) * -yLengthMult);
@@ -2699,9 +2697,9 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 						if (areaXLogarithmic == true)
 						{
 							if (areaXReversed == true)
-								xOut = (float)(horizontalSpanF - (mtwmv.muctq(xValueActual) - logRangeMin) * (horizontalAreaWidth - 1d) / (logRangeMax - logRangeMin));
+								xOut = (float)(horizontalSpanF - (m_axisX.muctq(xValueActual) - logRangeMin) * (horizontalAreaWidth - 1d) / (logRangeMax - logRangeMin));
 							else
-								xOut = (float)(horizontalMinF + (mtwmv.muctq(xValueActual) - logRangeMin) * (horizontalAreaWidth - 1d) / (logRangeMax - logRangeMin));
+								xOut = (float)(horizontalMinF + (m_axisX.muctq(xValueActual) - logRangeMin) * (horizontalAreaWidth - 1d) / (logRangeMax - logRangeMin));
 						}
 						else
 						{
@@ -2716,9 +2714,9 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 						if (areaYLogarithmic == true)
 						{
 							if (areaYReversed == true)
-								yOut = top + (float)((mtwmw.muctq(yValueActual) - mtwmw.mucrm) * verticalAreaHeight / (mtwmw.mucrl - mtwmw.mucrm));
+								yOut = top + (float)((m_axisY.muctq(yValueActual) - m_axisY.mucrm) * verticalAreaHeight / (m_axisY.mucrl - m_axisY.mucrm));
 							else
-								yOut = top + baseHeight - 1f - (float)((mtwmw.muctq(yValueActual) - mtwmw.mucrm) * verticalAreaHeight / (mtwmw.mucrl - mtwmw.mucrm));
+								yOut = top + baseHeight - 1f - (float)((m_axisY.muctq(yValueActual) - m_axisY.mucrm) * verticalAreaHeight / (m_axisY.mucrl - m_axisY.mucrm));
 						}
 						else
 						{
@@ -2781,7 +2779,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		/// </summary>
 		internal virtual SeriesErrorPoint[] CalculateErrorPointCoords(double xRangeMin, double xRangeMax, int width, int graphXRegionMin, int graphXRegionMax, int passIndex, double minY, int height)
 		{
-			if (mtwmw == null || mtwmv == null || mtqcj == null)
+			if (m_axisY == null || m_axisX == null || mtqcj == null)
 				return null;
 			if (mtrbu == 0)
 				return null;
@@ -2789,12 +2787,12 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 
 			float top;
 			float baseHeight;
-			mtwmw.GetGraphSegmentTopAndHeight(out top, out baseHeight);
+			m_axisY.GetGraphSegmentTopAndHeight(out top, out baseHeight);
 
 			double xLengthMult = 1;
 			double yLengthMult = 1;
-			double yMinRange = mtwmw.m_dMinimum;
-			double yMaxRange = mtwmw.m_dMaximum;
+			double yMinRange = m_axisY.m_dMinimum;
+			double yMaxRange = m_axisY.m_dMaximum;
 			double horizontalSpan = width - graphXRegionMax;
 			double horizontalMin = graphXRegionMin;
 			double horizontalAreaWidth = width - horizontalMin - graphXRegionMax;
@@ -2804,19 +2802,19 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 				yLengthMult = (baseHeight - 1f) / (yMaxRange - yMinRange);
 
 			// - Manual scroll modifiers -
-			mtwmv.mudds(passIndex);
-			if (passIndex == 0 && mtwmv.muddg != null && 0 < mtwmv.muddg.Count && mtwmv.mudcy != null && mtwmv.mudcu != null)
+			m_axisX.mudds(passIndex);
+			if (passIndex == 0 && m_axisX.muddg != null && 0 < m_axisX.muddg.Count && m_axisX.mudcy != null && m_axisX.mudcu != null)
 			{
-				horizontalMin = mtwmv.mudcy.mtwyo.Left;
-				horizontalSpan = mtwmv.mudcy.mtwyo.Right;
-				xLengthMult = mtwmv.mudcu.mtwyb.mtwyk;
-				horizontalAreaWidth = mtwmv.mudcy.mtwyo.Width;
-				xRangeMin = mtwmv.mudcy.mtsha;
-				xRangeMax = mtwmv.mudcy.mtshb;
+				horizontalMin = m_axisX.mudcy.mtwyo.Left;
+				horizontalSpan = m_axisX.mudcy.mtwyo.Right;
+				xLengthMult = m_axisX.mudcu.mtwyb.mtwyk;
+				horizontalAreaWidth = m_axisX.mudcy.mtwyo.Width;
+				xRangeMin = m_axisX.mudcy.mtsha;
+				xRangeMax = m_axisX.mudcy.mtshb;
 			}
 
-			bool areaXReversed = mtwmv.m_bReversed;
-			bool areaYReversed = mtwmw.m_bReversed;
+			bool areaXReversed = m_axisX.m_bReversed;
+			bool areaYReversed = m_axisY.m_bReversed;
 
 			int pointCount = 0;
 			int chunkStartIndex = 0;
@@ -2884,12 +2882,12 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 
 			double x1 = 0, y1 = 0;
 			float left = 0, bottom = 0;
-			bool areaYLogarithmic = mtwmw.m_scaleType == ScaleType.Logarithmic;
-			bool areaXLogarithmic = mtwmv.m_scaleType == ScaleType.Logarithmic;
+			bool areaYLogarithmic = m_axisY.m_scaleType == ScaleType.Logarithmic;
+			bool areaXLogarithmic = m_axisX.m_scaleType == ScaleType.Logarithmic;
 
 			// Pre-linearized values for calculating conversions in log mode
-			double hMin = mtwmv.muctq(xRangeMin);
-			double hMax = mtwmv.muctq(xRangeMax);
+			double hMin = m_axisX.muctq(xRangeMin);
+			double hMax = m_axisX.muctq(xRangeMax);
 			double graphSegMin = baseHeight - 1d;
 
 			for (int i = 0; i < pointCount; i++)
@@ -2900,18 +2898,18 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 				{
 					if (areaXReversed == true)
 					{
-						left = (float)(horizontalSpan - (mtwmv.muctq(x1) - hMin) * (horizontalAreaWidth - 1) / (hMax - hMin));
+						left = (float)(horizontalSpan - (m_axisX.muctq(x1) - hMin) * (horizontalAreaWidth - 1) / (hMax - hMin));
 						// On a log X axis an error length is the pixel distance between the
 						// projected point and the projected end of its error range. The error
 						// cannot simply be scaled, because pixels per unit vary along the axis.
-						error[z].ErrorXMinus = left - (float)(horizontalSpan - (mtwmv.muctq(x1 - m_aPointsWithErrors[i].ErrorXMinus) - hMin) * (horizontalAreaWidth - 1) / (hMax - hMin));
-						error[z].ErrorXPlus = (float)(horizontalSpan - (mtwmv.muctq(x1 + m_aPointsWithErrors[i].ErrorXPlus) - hMin) * (horizontalAreaWidth - 1) / (hMax - hMin)) - left;
+						error[z].ErrorXMinus = left - (float)(horizontalSpan - (m_axisX.muctq(x1 - m_aPointsWithErrors[i].ErrorXMinus) - hMin) * (horizontalAreaWidth - 1) / (hMax - hMin));
+						error[z].ErrorXPlus = (float)(horizontalSpan - (m_axisX.muctq(x1 + m_aPointsWithErrors[i].ErrorXPlus) - hMin) * (horizontalAreaWidth - 1) / (hMax - hMin)) - left;
 					}
 					else
 					{
-						left = (float)(horizontalMin + (mtwmv.muctq(x1) - hMin) * (horizontalAreaWidth - 1) / (hMax - hMin));
-						error[z].ErrorXMinus = left - (float)(horizontalMin + (mtwmv.muctq(x1 - m_aPointsWithErrors[i].ErrorXMinus) - hMin) * (horizontalAreaWidth - 1) / (hMax - hMin));
-						error[z].ErrorXPlus = (float)(horizontalMin + (mtwmv.muctq(x1 + m_aPointsWithErrors[i].ErrorXPlus) - hMin) * (horizontalAreaWidth - 1) / (hMax - hMin)) - left;
+						left = (float)(horizontalMin + (m_axisX.muctq(x1) - hMin) * (horizontalAreaWidth - 1) / (hMax - hMin));
+						error[z].ErrorXMinus = left - (float)(horizontalMin + (m_axisX.muctq(x1 - m_aPointsWithErrors[i].ErrorXMinus) - hMin) * (horizontalAreaWidth - 1) / (hMax - hMin));
+						error[z].ErrorXPlus = (float)(horizontalMin + (m_axisX.muctq(x1 + m_aPointsWithErrors[i].ErrorXPlus) - hMin) * (horizontalAreaWidth - 1) / (hMax - hMin)) - left;
 					}
 				}
 				else if (areaXReversed == true)
@@ -2935,18 +2933,18 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 				{
 					if (areaYReversed == true)
 					{
-						bottom = top + (float)((mtwmw.muctq(y1) - mtwmw.mucrm) * (graphSegMin) / (mtwmw.mucrl - mtwmw.mucrm));
+						bottom = top + (float)((m_axisY.muctq(y1) - m_axisY.mucrm) * (graphSegMin) / (m_axisY.mucrl - m_axisY.mucrm));
 						// On a log Y axis each error length is the pixel distance between the
 						// projected point and the projected end of its error range.
-						error[z].ErrorYMinus = top + (float)((mtwmw.muctq(y1 - m_aPointsWithErrors[orbitingIndex].ErrorYMinus) - mtwmw.mucrm) * (graphSegMin) / (mtwmw.mucrl - mtwmw.mucrm)) - bottom;
-						error[z].ErrorYPlus = bottom - (top + (float)((mtwmw.muctq(y1 + m_aPointsWithErrors[orbitingIndex].ErrorYPlus) - mtwmw.mucrm) * (graphSegMin) / (mtwmw.mucrl - mtwmw.mucrm)));
+						error[z].ErrorYMinus = top + (float)((m_axisY.muctq(y1 - m_aPointsWithErrors[orbitingIndex].ErrorYMinus) - m_axisY.mucrm) * (graphSegMin) / (m_axisY.mucrl - m_axisY.mucrm)) - bottom;
+						error[z].ErrorYPlus = bottom - (top + (float)((m_axisY.muctq(y1 + m_aPointsWithErrors[orbitingIndex].ErrorYPlus) - m_axisY.mucrm) * (graphSegMin) / (m_axisY.mucrl - m_axisY.mucrm)));
 
 					}
 					else
 					{
-						bottom = top + baseHeight - 1f - (float)((mtwmw.muctq(y1) - mtwmw.mucrm) * (graphSegMin) / (mtwmw.mucrl - mtwmw.mucrm));
-						error[z].ErrorYMinus = top + baseHeight - 1f - (float)((mtwmw.muctq(y1 - m_aPointsWithErrors[orbitingIndex].ErrorYMinus) - mtwmw.mucrm) * (graphSegMin) / (mtwmw.mucrl - mtwmw.mucrm)) - bottom;
-						error[z].ErrorYPlus = bottom - (top + baseHeight - 1f - (float)((mtwmw.muctq(y1 + m_aPointsWithErrors[orbitingIndex].ErrorYPlus) - mtwmw.mucrm) * (graphSegMin) / (mtwmw.mucrl - mtwmw.mucrm)));
+						bottom = top + baseHeight - 1f - (float)((m_axisY.muctq(y1) - m_axisY.mucrm) * (graphSegMin) / (m_axisY.mucrl - m_axisY.mucrm));
+						error[z].ErrorYMinus = top + baseHeight - 1f - (float)((m_axisY.muctq(y1 - m_aPointsWithErrors[orbitingIndex].ErrorYMinus) - m_axisY.mucrm) * (graphSegMin) / (m_axisY.mucrl - m_axisY.mucrm)) - bottom;
+						error[z].ErrorYPlus = bottom - (top + baseHeight - 1f - (float)((m_axisY.muctq(y1 + m_aPointsWithErrors[orbitingIndex].ErrorYPlus) - m_axisY.mucrm) * (graphSegMin) / (m_axisY.mucrl - m_axisY.mucrm)));
 					}
 				}
 				else if (areaYReversed == true)
@@ -3041,7 +3039,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 					xCoord = iResult.NearestX;
 					yCoordinate = MathRoutines.RoundToInt((iResult.CoordTop + iResult.CoordBottom) / 2f);
 				}
-				else if ((iResult.NearestX < xCoord && mtwmv.m_bReversed == true) || (xCoord < iResult.NearestX && mtwmv.m_bReversed == false))
+				else if ((iResult.NearestX < xCoord && m_axisX.m_bReversed == true) || (xCoord < iResult.NearestX && m_axisX.m_bReversed == false))
 				{
 					if (iResult.MinIndex - 1 < 0)
 					{
@@ -3093,7 +3091,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 					{
 						xCoord = iResult.NearestX;
 						PointDouble2D sep = muein(iResult.MinIndex + iResult.PointCount - 1);
-						yCoordinate = (int)mtwmw.mtyav(sep.Y);
+						yCoordinate = (int)m_axisY.mtyav(sep.Y);
 					}
 				}
 			}
@@ -3379,9 +3377,9 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 
 			PointFloat currentPxSeparated = default(PointFloat);
 
-			double minY = mtwmw.m_dMinimum;
-			double maxY = mtwmw.m_dMaximum;
-			bool reversedX = mtwmv.m_bReversed;
+			double minY = m_axisY.m_dMinimum;
+			double maxY = m_axisY.m_dMaximum;
+			bool reversedX = m_axisX.m_bReversed;
 			for (int pointIndex = 0; pointIndex < mtrbu; pointIndex++)
 			{
 				// - Data samples
@@ -3393,9 +3391,9 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 					continue;
 
 				// Convert data point values to DIP's
-				currentPxSeparated.X = reversedX ? mtwmv.mtyav(sep.X, false, null) + 0.5f - 1 : mtwmv.mtyav(sep.X, false, null) + 0.5f;
+				currentPxSeparated.X = reversedX ? m_axisX.mtyav(sep.X, false, null) + 0.5f - 1 : m_axisX.mtyav(sep.X, false, null) + 0.5f;
 				if (float.IsNaN(currentPxSeparated.X)) continue;
-				currentPxSeparated.Y = (float)Math.Floor(mtwmw.mtyav(sep.Y) + 0.5f);
+				currentPxSeparated.Y = (float)Math.Floor(m_axisY.mtyav(sep.Y) + 0.5f);
 
 				float dist = MathRoutines.mtwka(currentPxSeparated, curPosInDip);
 				if (dist < minDist)
@@ -3425,8 +3423,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			if (owner.m_bSnapToNearestDataPoint || m_bLineVisible == false)
 				return muehy((int)coord.X, (int)coord.Y, out pxPositionNearestShape);
 
-			int horizontalSegment = mtwmv.muddq(coord.X);
-			global::jjkut verticalSegment = mtwmv.mudej((int)coord.X, (int)coord.Y, horizontalSegment, false);
+			int horizontalSegment = m_axisX.muddq(coord.X);
+			global::jjkut verticalSegment = m_axisX.FindSegment((int)coord.X, (int)coord.Y, horizontalSegment, false);
 			if (verticalSegment == null)
 			{
 				pxPositionNearestShape = new PointFloat(float.NaN, float.NaN);
@@ -3444,8 +3442,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			PointFloat minDistResult = new PointFloat(float.NaN, float.NaN);
 			PointDouble2D minDistClosestPoint = new PointDouble2D(double.NaN, double.NaN);
 
-			double minY = mtwmw.m_dMinimum;
-			double maxY = mtwmw.m_dMaximum;
+			double minY = m_axisY.m_dMinimum;
+			double maxY = m_axisY.m_dMaximum;
 
 			// - Series data breaking settings
 			bool hasVisibleDataBreaking = m_dataBreaking != null && m_dataBreaking.m_bEnabled;
@@ -3565,8 +3563,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		/// </summary>
 		private void EvaluateJunction(double x1, double y1, PointFloat coord, global::jjkut verticalSegment, ref float minDist, ref PointFloat minDistResult, ref PointDouble2D minDistClosestPoint)
 		{
-			float px = mtwmv.mtyav(x1, false, verticalSegment);
-			float py = mtwmw.mtyav(y1);
+			float px = m_axisX.mtyav(x1, false, verticalSegment);
+			float py = m_axisY.mtyav(y1);
 
 			PointFloat junction = new PointFloat(px, py);
 			float dist = MathRoutines.mtwka(coord, junction);

@@ -432,8 +432,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		public HighLowSeriesBase(ViewXY owner, AxisX axisX, AxisY axisY)
 			: base(owner)
 		{
-			rbkqf = axisY;
-			rbkqe = axisX;
+			m_axisY = axisY;
+			m_axisX = axisX;
 			AssignHighlightingToProperAxis(owner);
 		}
 
@@ -578,9 +578,9 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 				}
 				// "Previous" depends on axis direction. On a reversed X axis, earlier data lies to
 				// the right.
-				var usePrevious = (solveResult.NearestX < coordX && rbkqe.m_bReversed) || (coordX < solveResult.NearestX && !rbkqe.m_bReversed);
-				var segmentIndex = rbkqe.rbqjn(coordX);
-				var segment = rbkqe.rbqkg((int)coordX, 0, segmentIndex, true);
+				var usePrevious = (solveResult.NearestX < coordX && m_axisX.m_bReversed) || (coordX < solveResult.NearestX && !m_axisX.m_bReversed);
+				var segmentIndex = m_axisX.rbqjn(coordX);
+				var segment = m_axisX.rbqkg((int)coordX, 0, segmentIndex, true);
 				if (usePrevious)
 				{
 					var previousIndex = solveResult.MinIndex - 1;
@@ -596,13 +596,13 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 					if (previousIndex < pointCount - 1)
 					{
 						rbnld(previousIndex, out var xValue1, out var lowValue1, out var highValue1);
-						x1 = rbkqe.rblxx(xValue1, false, segment);
-						float low1 = rbkqf.rblxx(lowValue1);
-						float high1 = rbkqf.rblxx(highValue1);
+						x1 = m_axisX.rblxx(xValue1, false, segment);
+						float low1 = m_axisY.rblxx(lowValue1);
+						float high1 = m_axisY.rblxx(highValue1);
 						rbnld(previousIndex + 1, out var xValue2, out var lowValue2, out var highValue2);
-						x2 = rbkqe.rblxx(xValue2, false, segment);
-						float low2 = rbkqf.rblxx(lowValue2);
-						float high2 = rbkqf.rblxx(highValue2);
+						x2 = m_axisX.rblxx(xValue2, false, segment);
+						float low2 = m_axisY.rblxx(lowValue2);
+						float high2 = m_axisY.rblxx(highValue2);
 						float dx = x2 - x1;
 						float dy = low2 - low1;
 						coordLow = low1 + (coordX - x1) / dx * dy;
@@ -619,13 +619,13 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 				if (minIndex < pointCount - 1)
 				{
 					rbnld(minIndex, out var xValue3, out var lowValue3, out var highValue3);
-					x1 = rbkqe.rblxx(xValue3, false, segment);
-					float low3 = rbkqf.rblxx(lowValue3);
-					float high3 = rbkqf.rblxx(highValue3);
+					x1 = m_axisX.rblxx(xValue3, false, segment);
+					float low3 = m_axisY.rblxx(lowValue3);
+					float high3 = m_axisY.rblxx(highValue3);
 					rbnld(minIndex + 1, out var xValue4, out var lowValue4, out var highValue4);
-					x2 = rbkqe.rblxx(xValue4, false, segment);
-					float low4 = rbkqf.rblxx(lowValue4);
-					float high4 = rbkqf.rblxx(highValue4);
+					x2 = m_axisX.rblxx(xValue4, false, segment);
+					float low4 = m_axisY.rblxx(lowValue4);
+					float high4 = m_axisY.rblxx(highValue4);
 					float dx2 = x2 - x1;
 					float dy2 = low4 - low3;
 					coordLow = low3 + (coordX - x1) / dx2 * dy2;
@@ -778,10 +778,10 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			global::ElvaRo.RenderingEngine.DrawData.rbgkz(rbnko);
 			// Renderer-held objects are released only while the chart and renderer exist.
 			// Otherwise any resource still held is reported.
-			if (tawak.rbhtb(rbemg, false) && rbemg.m_rd != null)
+			if (tawak.rbhtb(m_Chart, false) && m_Chart.m_rd != null)
 			{
-				rbemg.m_rd.rbesq(ref rbnkg);
-				rbemg.m_rd.rbesq(ref rbnkh);
+				m_Chart.m_rd.rbesq(ref rbnkg);
+				m_Chart.m_rd.rbesq(ref rbnkh);
 			}
 			else if (HasUnreleasedResources())
 			{
@@ -858,15 +858,15 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		{
 			if (m_fill != null && m_fill.m_bitmapFill != null && 0 <= m_fill.m_bitmapFill.rbfbk)
 			{
-				tawak.rbhtj(rbemg, ref m_fill.m_bitmapFill.rbfbk);
+				tawak.rbhtj(m_Chart, ref m_fill.m_bitmapFill.rbfbk);
 			}
 			if (m_fillReverse != null && m_fillReverse.m_bitmapFill != null && 0 <= m_fillReverse.m_bitmapFill.rbfbk)
 			{
-				tawak.rbhtj(rbemg, ref m_fillReverse.m_bitmapFill.rbfbk);
+				tawak.rbhtj(m_Chart, ref m_fillReverse.m_bitmapFill.rbfbk);
 			}
 			if (m_fillLegendIcon != null && m_fillLegendIcon.m_bitmapFill != null && 0 <= m_fillLegendIcon.m_bitmapFill.rbfbk)
 			{
-				tawak.rbhtj(rbemg, ref m_fillLegendIcon.m_bitmapFill.rbfbk);
+				tawak.rbhtj(m_Chart, ref m_fillLegendIcon.m_bitmapFill.rbfbk);
 			}
 		}
 
@@ -949,13 +949,13 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		{
 			colors = new int[0];
 			lowPoints = null;
-			if (rbkqf == null || rbkqe == null || rbemg == null || rbflq < 1)
+			if (m_axisY == null || m_axisX == null || m_Chart == null || rbflq < 1)
 			{
 				return null;
 			}
-			rbkqf.GetGraphSegmentTopAndHeight(out var top, out var height);
-			var xReversed = rbkqe.m_bReversed;
-			var yReversed = rbkqf.m_bReversed;
+			m_axisY.GetGraphSegmentTopAndHeight(out var top, out var height);
+			var xReversed = m_axisX.m_bReversed;
+			var yReversed = m_axisY.m_bReversed;
 			double left = marginLeft;
 			double right = width - marginRight;
 			if (xReversed)
@@ -963,12 +963,12 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 				right -= 1.0;
 			}
 			double graphWidth = width - left - marginRight;
-			var minimum = rbkqf.m_dMinimum;
-			var maximum = rbkqf.m_dMaximum;
-			var yLogarithmic = rbkqf.m_scaleType == ScaleType.Logarithmic;
-			var xLogarithmic = rbkqe.m_scaleType == ScaleType.Logarithmic;
-			var logMinX = rbkqe.rbqde(minX);
-			var logMaxX = rbkqe.rbqde(maxX);
+			var minimum = m_axisY.m_dMinimum;
+			var maximum = m_axisY.m_dMaximum;
+			var yLogarithmic = m_axisY.m_scaleType == ScaleType.Logarithmic;
+			var xLogarithmic = m_axisX.m_scaleType == ScaleType.Logarithmic;
+			var logMinX = m_axisX.rbqde(minX);
+			var logMaxX = m_axisX.rbqde(maxX);
 			double xScale = 1.0;
 			var yScale = 1.0;
 			if (maxX - minX != 0.0)
@@ -981,14 +981,14 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			}
 			// When segment 0 has its own layout data, that layout's bounds, scale and X range
 			// replace the values computed from the margins above.
-			if (segmentIndex == 0 && rbkqe.rbqiv != null && rbkqe.rbqir != null)
+			if (segmentIndex == 0 && m_axisX.rbqiv != null && m_axisX.rbqir != null)
 			{
-				left = rbkqe.rbqiv.rbkzt.Left;
-				right = rbkqe.rbqiv.rbkzt.Right;
-				xScale = rbkqe.rbqir.rbkzg.rbkzp;
-				graphWidth = rbkqe.rbqiv.rbkzt.Width;
-				minX = rbkqe.rbqiv.rbgqo;
-				maxX = rbkqe.rbqiv.rbgqp;
+				left = m_axisX.rbqiv.rbkzt.Left;
+				right = m_axisX.rbqiv.rbkzt.Right;
+				xScale = m_axisX.rbqir.rbkzg.rbkzp;
+				graphWidth = m_axisX.rbqiv.rbkzt.Width;
+				minX = m_axisX.rbqiv.rbgqo;
+				maxX = m_axisX.rbqiv.rbgqp;
 			}
 			var startIndex = -1;
 			PointFloat[] highPoints = null;
@@ -1029,7 +1029,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 				{
 					startIndex -= pointsBack;
 				}
-				if (rbkqe.rbqjp(segmentIndex))
+				if (m_axisX.rbqjp(segmentIndex))
 				{
 					startIndex = SeekVisibleRangeStartPointIndex(minX, (0 < startIndex) ? startIndex - 1 : 0);
 				}
@@ -1113,11 +1113,11 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 					{
 						if (xReversed)
 						{
-							xCoord = right - (rbkqe.rbqde(m_points[i].X) - logMinX) * (graphWidth - 1.0) / (logMaxX - logMinX);
+							xCoord = right - (m_axisX.rbqde(m_points[i].X) - logMinX) * (graphWidth - 1.0) / (logMaxX - logMinX);
 						}
 						else
 						{
-							xCoord = left + (rbkqe.rbqde(m_points[i].X) - logMinX) * (graphWidth - 1.0) / (logMaxX - logMinX);
+							xCoord = left + (m_axisX.rbqde(m_points[i].X) - logMinX) * (graphWidth - 1.0) / (logMaxX - logMinX);
 						}
 					}
 					else if (xReversed)
@@ -1132,13 +1132,13 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 					{
 						if (yReversed)
 						{
-							yHighCoord = top + (float)((rbkqf.rbqde(yHigh) - rbkqf.rbqav) * yRange / (rbkqf.rbqau - rbkqf.rbqav));
-							yLowCoord = top + (float)((rbkqf.rbqde(yLow) - rbkqf.rbqav) * yRange / (rbkqf.rbqau - rbkqf.rbqav));
+							yHighCoord = top + (float)((m_axisY.rbqde(yHigh) - m_axisY.rbqav) * yRange / (m_axisY.rbqau - m_axisY.rbqav));
+							yLowCoord = top + (float)((m_axisY.rbqde(yLow) - m_axisY.rbqav) * yRange / (m_axisY.rbqau - m_axisY.rbqav));
 						}
 						else
 						{
-							yHighCoord = top + height - 1f - (float)((rbkqf.rbqde(yHigh) - rbkqf.rbqav) * yRange / (rbkqf.rbqau - rbkqf.rbqav));
-							yLowCoord = top + height - 1f - (float)((rbkqf.rbqde(yLow) - rbkqf.rbqav) * yRange / (rbkqf.rbqau - rbkqf.rbqav));
+							yHighCoord = top + height - 1f - (float)((m_axisY.rbqde(yHigh) - m_axisY.rbqav) * yRange / (m_axisY.rbqau - m_axisY.rbqav));
+							yLowCoord = top + height - 1f - (float)((m_axisY.rbqde(yLow) - m_axisY.rbqav) * yRange / (m_axisY.rbqau - m_axisY.rbqav));
 						}
 					}
 					else if (yReversed)
@@ -1307,7 +1307,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			}
 			foreach (var item in list)
 			{
-				if (rbemg.m_rd.rbrdp(item, out value))
+				if (m_Chart.m_rd.rbrdp(item, out value))
 				{
 					if (findMinimum && value < min)
 					{
@@ -1401,7 +1401,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			}
 			lock (m_lockCursorResolverData)
 			{
-				segmentIndex = rbkqe.rbqjn(x);
+				segmentIndex = m_axisX.rbqjn(x);
 				if (segmentIndex < 0)
 				{
 					return new LineSeriesCoordinateSolveResult
@@ -1449,11 +1449,11 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 						var item = rbnkc[i].rblaf[j];
 						if (axisX.m_bReversed)
 						{
-							rbemg.m_rd.rbrdc(item, coord);
+							m_Chart.m_rd.rbrdc(item, coord);
 						}
 						else
 						{
-							rbemg.m_rd.rbrdd(item, coord);
+							m_Chart.m_rd.rbrdd(item, coord);
 						}
 					}
 				}
@@ -1465,11 +1465,11 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 					var item = rbnkd[i];
 					if (axisX.m_bReversed)
 					{
-						rbemg.m_rd.rbrdc(item, coord);
+						m_Chart.m_rd.rbrdc(item, coord);
 					}
 					else
 					{
-						rbemg.m_rd.rbrdd(item, coord);
+						m_Chart.m_rd.rbrdd(item, coord);
 					}
 				}
 			}
@@ -1482,11 +1482,11 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 						var item = rbnke[i].rblaf[j];
 						if (axisX.m_bReversed)
 						{
-							rbemg.m_rd.rbrdc(item, coord);
+							m_Chart.m_rd.rbrdc(item, coord);
 						}
 						else
 						{
-							rbemg.m_rd.rbrdd(item, coord);
+							m_Chart.m_rd.rbrdd(item, coord);
 						}
 					}
 				}
@@ -1498,11 +1498,11 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 					var item = rbnkf[i];
 					if (axisX.m_bReversed)
 					{
-						rbemg.m_rd.rbrdc(item, coord);
+						m_Chart.m_rd.rbrdc(item, coord);
 					}
 					else
 					{
-						rbemg.m_rd.rbrdd(item, coord);
+						m_Chart.m_rd.rbrdd(item, coord);
 					}
 				}
 			}
@@ -1515,11 +1515,11 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 						var item = rbnjy[i].rblaf[j];
 						if (axisX.m_bReversed)
 						{
-							rbemg.m_rd.rbrdc(item, coord);
+							m_Chart.m_rd.rbrdc(item, coord);
 						}
 						else
 						{
-							rbemg.m_rd.rbrdd(item, coord);
+							m_Chart.m_rd.rbrdd(item, coord);
 						}
 					}
 				}
@@ -1531,11 +1531,11 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 					var item = rbnjz[i];
 					if (axisX.m_bReversed)
 					{
-						rbemg.m_rd.rbrdc(item, coord);
+						m_Chart.m_rd.rbrdc(item, coord);
 					}
 					else
 					{
-						rbemg.m_rd.rbrdd(item, coord);
+						m_Chart.m_rd.rbrdd(item, coord);
 					}
 				}
 			}
@@ -1548,11 +1548,11 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 						var item = rbnka[i].rblaf[j];
 						if (axisX.m_bReversed)
 						{
-							rbemg.m_rd.rbrdc(item, coord);
+							m_Chart.m_rd.rbrdc(item, coord);
 						}
 						else
 						{
-							rbemg.m_rd.rbrdd(item, coord);
+							m_Chart.m_rd.rbrdd(item, coord);
 						}
 					}
 				}
@@ -1564,11 +1564,11 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 					var item = rbnkb[i];
 					if (axisX.m_bReversed)
 					{
-						rbemg.m_rd.rbrdc(item, coord);
+						m_Chart.m_rd.rbrdc(item, coord);
 					}
 					else
 					{
-						rbemg.m_rd.rbrdd(item, coord);
+						m_Chart.m_rd.rbrdd(item, coord);
 					}
 				}
 			}
@@ -1581,11 +1581,11 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 						var item = rbnkm[i].rblaf[j];
 						if (axisX.m_bReversed)
 						{
-							rbemg.m_rd.rbrdc(item, coord);
+							m_Chart.m_rd.rbrdc(item, coord);
 						}
 						else
 						{
-							rbemg.m_rd.rbrdd(item, coord);
+							m_Chart.m_rd.rbrdd(item, coord);
 						}
 					}
 				}
@@ -1597,11 +1597,11 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 					var item = rbnkn[i];
 					if (axisX.m_bReversed)
 					{
-						rbemg.m_rd.rbrdc(item, coord);
+						m_Chart.m_rd.rbrdc(item, coord);
 					}
 					else
 					{
-						rbemg.m_rd.rbrdd(item, coord);
+						m_Chart.m_rd.rbrdd(item, coord);
 					}
 				}
 			}
@@ -1614,11 +1614,11 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 						var item = rbnkk[i].rblaf[j];
 						if (axisX.m_bReversed)
 						{
-							rbemg.m_rd.rbrdc(item, coord);
+							m_Chart.m_rd.rbrdc(item, coord);
 						}
 						else
 						{
-							rbemg.m_rd.rbrdd(item, coord);
+							m_Chart.m_rd.rbrdd(item, coord);
 						}
 					}
 				}
@@ -1630,11 +1630,11 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 					var item = rbnkl[i];
 					if (axisX.m_bReversed)
 					{
-						rbemg.m_rd.rbrdc(item, coord);
+						m_Chart.m_rd.rbrdc(item, coord);
 					}
 					else
 					{
-						rbemg.m_rd.rbrdd(item, coord);
+						m_Chart.m_rd.rbrdd(item, coord);
 					}
 				}
 			}
@@ -1647,11 +1647,11 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 						var item = rbnug[i].rblaf[j];
 						if (axisX.m_bReversed)
 						{
-							rbemg.m_rd.rbrdc(item, coord);
+							m_Chart.m_rd.rbrdc(item, coord);
 						}
 						else
 						{
-							rbemg.m_rd.rbrdd(item, coord);
+							m_Chart.m_rd.rbrdd(item, coord);
 						}
 					}
 				}
@@ -1663,11 +1663,11 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 					var item = rbnuh[i];
 					if (axisX.m_bReversed)
 					{
-						rbemg.m_rd.rbrdc(item, coord);
+						m_Chart.m_rd.rbrdc(item, coord);
 					}
 					else
 					{
-						rbemg.m_rd.rbrdd(item, coord);
+						m_Chart.m_rd.rbrdd(item, coord);
 					}
 				}
 			}
@@ -1680,11 +1680,11 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 						var item = rbnuk[i].rblaf[j];
 						if (axisX.m_bReversed)
 						{
-							rbemg.m_rd.rbrdc(item, coord);
+							m_Chart.m_rd.rbrdc(item, coord);
 						}
 						else
 						{
-							rbemg.m_rd.rbrdd(item, coord);
+							m_Chart.m_rd.rbrdd(item, coord);
 						}
 					}
 				}
@@ -1696,11 +1696,11 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 					var item = rbnul[i];
 					if (axisX.m_bReversed)
 					{
-						rbemg.m_rd.rbrdc(item, coord);
+						m_Chart.m_rd.rbrdc(item, coord);
 					}
 					else
 					{
-						rbemg.m_rd.rbrdd(item, coord);
+						m_Chart.m_rd.rbrdd(item, coord);
 					}
 				}
 			}
@@ -1821,7 +1821,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			{
 				var low = 0;
 				var high = points.Length - 1;
-				var reversed = rbkqe.m_bReversed;
+				var reversed = m_axisX.m_bReversed;
 				if (reversed)
 				{
 					if (points[low].rbgxl <= coordX)
@@ -1910,7 +1910,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			result.NearestX = point.rbgxl;
 			result.PointCount = point.rbgxm;
 			result.SolveStatus = LineSeriesSolveStatus.OK;
-			if (rbkqf.m_bReversed)
+			if (m_axisY.m_bReversed)
 			{
 				if (this is HighLowSeries)
 				{
@@ -2201,23 +2201,23 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			{
 				UserInteractiveObject.ConvertIntPairToPx(ref x, ref y);
 			}
-			if (!rbnxx(x, y, rbkqe))
+			if (!rbnxx(x, y, m_axisX))
 			{
 				return false;
 			}
-			if (m_bLimitYToStackSegment && rbkqf != null)
+			if (m_bLimitYToStackSegment && m_axisY != null)
 			{
-				rbkqf.GetGraphSegmentTopAndHeight(out var segmentTop, out var segmentHeight);
+				m_axisY.GetGraphSegmentTopAndHeight(out var segmentTop, out var segmentHeight);
 				if ((float)y < segmentTop || segmentTop + segmentHeight < (float)y)
 				{
 					return false;
 				}
 			}
-			if (rbemg == null || rbemg.m_rd == null)
+			if (m_Chart == null || m_Chart.m_rd == null)
 			{
 				return false;
 			}
-			if (rbiko is ViewXY view && tawak.rbhtb(rbemg, false) && (y < view.m_iMarginTop || rbemg.rbixc - view.m_iMarginBottom < y || x < view.m_iMarginLeft || rbemg.rbixd - view.m_iMarginRight < x))
+			if (rbiko is ViewXY view && tawak.rbhtb(m_Chart, false) && (y < view.m_iMarginTop || m_Chart.rbixc - view.m_iMarginBottom < y || x < view.m_iMarginLeft || m_Chart.rbixd - view.m_iMarginRight < x))
 			{
 				return false;
 			}
@@ -2226,7 +2226,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			{
 				for (var j = 0; j < rbnkc[i].rblaf.Count; j++)
 				{
-					if (rbnkc[i].rblae(x, y, rbemg.m_rd, 1f, out hitIndex))
+					if (rbnkc[i].rblae(x, y, m_Chart.m_rd, 1f, out hitIndex))
 					{
 						return true;
 					}
@@ -2236,7 +2236,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			{
 				for (var j = 0; j < rbnke[i].rblaf.Count; j++)
 				{
-					if (rbnke[i].rblae(x, y, rbemg.m_rd, 1f, out hitIndex))
+					if (rbnke[i].rblae(x, y, m_Chart.m_rd, 1f, out hitIndex))
 					{
 						return true;
 					}
@@ -2245,7 +2245,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			for (var i = 0; i < rbnkd.Count; i++)
 			{
 				var item = rbnkd[i];
-				if (rbemg.m_rd.rbrcz(item, x, y, 1f, out hitIndex))
+				if (m_Chart.m_rd.rbrcz(item, x, y, 1f, out hitIndex))
 				{
 					return true;
 				}
@@ -2253,14 +2253,14 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			for (var i = 0; i < rbnkf.Count; i++)
 			{
 				var item = rbnkf[i];
-				if (rbemg.m_rd.rbrcz(item, x, y, 1f, out hitIndex))
+				if (m_Chart.m_rd.rbrcz(item, x, y, 1f, out hitIndex))
 				{
 					return true;
 				}
 			}
 			for (var i = 0; i < rbnka.Count; i++)
 			{
-				if (rbnka[i].rbkun(x, y, rbemg.m_rd))
+				if (rbnka[i].rbkun(x, y, m_Chart.m_rd))
 				{
 					return true;
 				}
@@ -2268,14 +2268,14 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			for (var i = 0; i < rbnkb.Count; i++)
 			{
 				var item = rbnkb[i];
-				if (rbemg.m_rd.rbrdl(item, x, y))
+				if (m_Chart.m_rd.rbrdl(item, x, y))
 				{
 					return true;
 				}
 			}
 			for (var i = 0; i < rbnjy.Count; i++)
 			{
-				if (rbnjy[i].rbkun(x, y, rbemg.m_rd))
+				if (rbnjy[i].rbkun(x, y, m_Chart.m_rd))
 				{
 					return true;
 				}
@@ -2283,21 +2283,21 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			for (var i = 0; i < rbnjz.Count; i++)
 			{
 				var item = rbnjz[i];
-				if (rbemg.m_rd.rbrdl(item, x, y))
+				if (m_Chart.m_rd.rbrdl(item, x, y))
 				{
 					return true;
 				}
 			}
 			for (var i = 0; i < rbnkk.Count; i++)
 			{
-				if (rbnkk[i].rblae(x, y, rbemg.m_rd, 1f, out hitIndex))
+				if (rbnkk[i].rblae(x, y, m_Chart.m_rd, 1f, out hitIndex))
 				{
 					return true;
 				}
 			}
 			for (var i = 0; i < rbnkm.Count; i++)
 			{
-				if (rbnkm[i].rblae(x, y, rbemg.m_rd, 1f, out hitIndex))
+				if (rbnkm[i].rblae(x, y, m_Chart.m_rd, 1f, out hitIndex))
 				{
 					return true;
 				}
@@ -2305,7 +2305,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			for (var i = 0; i < rbnkl.Count; i++)
 			{
 				var item = rbnkl[i];
-				if (rbemg.m_rd.rbrcz(item, x, y, 1f, out hitIndex))
+				if (m_Chart.m_rd.rbrcz(item, x, y, 1f, out hitIndex))
 				{
 					return true;
 				}
@@ -2313,7 +2313,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			for (var i = 0; i < rbnkn.Count; i++)
 			{
 				var item = rbnkn[i];
-				if (rbemg.m_rd.rbrcz(item, x, y, 1f, out hitIndex))
+				if (m_Chart.m_rd.rbrcz(item, x, y, 1f, out hitIndex))
 				{
 					return true;
 				}
@@ -2386,9 +2386,9 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 					}
 					catch (OutOfMemoryException ex)
 					{
-						if (tawak.rbhtb(rbemg, false))
+						if (tawak.rbhtb(m_Chart, false))
 						{
-							rbemg.rbikp(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, tawgm.rbqwg(46986), ex.StackTrace, false, ex);
+							m_Chart.rbikp(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, tawgm.rbqwg(46986), ex.StackTrace, false, ex);
 						}
 						return;
 					}
@@ -2425,35 +2425,35 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		/// </summary>
 		internal int rbnlp()
 		{
-			if (rbkqe == null)
+			if (m_axisX == null)
 			{
 				return -1;
 			}
-			if (rbkqe.m_enumScrollMode != XAxisScrollMode.None)
+			if (m_axisX.m_enumScrollMode != XAxisScrollMode.None)
 			{
 				if (rbnkc.Count < 1)
 				{
-					rbnkc.Add(new tawdy(rbkqe.rbqiv));
+					rbnkc.Add(new tawdy(m_axisX.rbqiv));
 				}
 				if (rbnke.Count < 1)
 				{
-					rbnke.Add(new tawdy(rbkqe.rbqiv));
+					rbnke.Add(new tawdy(m_axisX.rbqiv));
 				}
 				if (m_bLineVisible && rbnka.Count < 1)
 				{
-					rbnka.Add(new tawdy(rbkqe.rbqiv));
+					rbnka.Add(new tawdy(m_axisX.rbqiv));
 				}
 				if (m_bLineVisibleLow && rbnjy.Count < 1)
 				{
-					rbnjy.Add(new tawdy(rbkqe.rbqiv));
+					rbnjy.Add(new tawdy(m_axisX.rbqiv));
 				}
 				if (m_bPointsVisibleHigh && rbnkm.Count < 1)
 				{
-					rbnkm.Add(new tawdy(rbkqe.rbqiv));
+					rbnkm.Add(new tawdy(m_axisX.rbqiv));
 				}
 				if (m_bPointsVisibleLow && rbnkk.Count < 1)
 				{
-					rbnkk.Add(new tawdy(rbkqe.rbqiv));
+					rbnkk.Add(new tawdy(m_axisX.rbqiv));
 				}
 				return 0;
 			}
@@ -2462,7 +2462,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			{
 				for (var i = 0; i < rbnkc.Count; i++)
 				{
-					if (rbnkc[i].rbgwp(rbkqe.rbqiv))
+					if (rbnkc[i].rbgwp(m_axisX.rbqiv))
 					{
 						index = i;
 						break;
@@ -2473,7 +2473,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			{
 				for (var i = 0; i < rbnke.Count; i++)
 				{
-					if (rbnke[i].rbgwp(rbkqe.rbqiv))
+					if (rbnke[i].rbgwp(m_axisX.rbqiv))
 					{
 						index = i;
 						break;
@@ -2484,7 +2484,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			{
 				for (var i = 0; i < rbnka.Count; i++)
 				{
-					if (rbnka[i].rbgwp(rbkqe.rbqiv))
+					if (rbnka[i].rbgwp(m_axisX.rbqiv))
 					{
 						index = i;
 						break;
@@ -2495,7 +2495,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			{
 				for (var i = 0; i < rbnjy.Count; i++)
 				{
-					if (rbnjy[i].rbgwp(rbkqe.rbqiv))
+					if (rbnjy[i].rbgwp(m_axisX.rbqiv))
 					{
 						index = i;
 						break;
@@ -2506,7 +2506,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			{
 				for (var i = 0; i < rbnkm.Count; i++)
 				{
-					if (rbnkm[i].rbgwp(rbkqe.rbqiv))
+					if (rbnkm[i].rbgwp(m_axisX.rbqiv))
 					{
 						index = i;
 						break;
@@ -2517,7 +2517,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			{
 				for (var i = 0; i < rbnkk.Count; i++)
 				{
-					if (rbnkk[i].rbgwp(rbkqe.rbqiv))
+					if (rbnkk[i].rbgwp(m_axisX.rbqiv))
 					{
 						index = i;
 						break;
@@ -2526,23 +2526,23 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			}
 			if (index < 0)
 			{
-				rbnkc.Add(new tawdy(rbkqe.rbqiv));
-				rbnke.Add(new tawdy(rbkqe.rbqiv));
+				rbnkc.Add(new tawdy(m_axisX.rbqiv));
+				rbnke.Add(new tawdy(m_axisX.rbqiv));
 				if (m_bLineVisible)
 				{
-					rbnka.Add(new tawdy(rbkqe.rbqiv));
+					rbnka.Add(new tawdy(m_axisX.rbqiv));
 				}
 				if (m_bLineVisibleLow)
 				{
-					rbnjy.Add(new tawdy(rbkqe.rbqiv));
+					rbnjy.Add(new tawdy(m_axisX.rbqiv));
 				}
 				if (m_bPointsVisibleHigh)
 				{
-					rbnkm.Add(new tawdy(rbkqe.rbqiv));
+					rbnkm.Add(new tawdy(m_axisX.rbqiv));
 				}
 				if (m_bPointsVisibleLow)
 				{
-					rbnkk.Add(new tawdy(rbkqe.rbqiv));
+					rbnkk.Add(new tawdy(m_axisX.rbqiv));
 				}
 			}
 			return rbnkc.Count - 1;
@@ -2575,7 +2575,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			}
 			var high = blocks.Count - 1;
 			var low = 0;
-			if (rbkqe.m_bReversed)
+			if (m_axisX.m_bReversed)
 			{
 				while (low != high)
 				{
@@ -2609,7 +2609,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			var points = blocks[low].rbkve;
 			var pointLow = 0;
 			var pointHigh = points.Length - 1;
-			if (rbkqe.m_bReversed)
+			if (m_axisX.m_bReversed)
 			{
 				while (pointLow != pointHigh)
 				{
@@ -2663,13 +2663,13 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			snappedPosition = new PointFloat(float.NaN, float.NaN);
 			PointDouble2D result = new PointDouble2D(double.NaN, double.NaN);
 			var solveResult = SolveYCoordAtXCoord(position.X);
-			var segmentIndex = rbkqe.rbqjn(position.X);
-			var segment = rbkqe.rbqkg((int)position.X, 0, segmentIndex, true);
+			var segmentIndex = m_axisX.rbqjn(position.X);
+			var segment = m_axisX.rbqkg((int)position.X, 0, segmentIndex, true);
 			if (solveResult.SolveStatus == LineSeriesSolveStatus.OK && segment != null)
 			{
 				float coordX = position.X;
 				rbnxm = solveResult.MinIndex;
-				if (rbkqe.m_bReversed)
+				if (m_axisX.m_bReversed)
 				{
 					if (coordX < solveResult.NearestX && solveResult.MinIndex + solveResult.PointCount - 1 == rbflq - 1)
 					{
@@ -2711,8 +2711,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 				{
 					return result;
 				}
-				rbkqe.rbqjt((int)snappedPosition.X, out var xValue, false);
-				rbkqf.rbqjt(snappedPosition.Y, out var yValue);
+				m_axisX.rbqjt((int)snappedPosition.X, out var xValue, false);
+				m_axisY.rbqjt(snappedPosition.Y, out var yValue);
 				result.X = xValue;
 				result.Y = yValue;
 			}

@@ -21,6 +21,10 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 	public class PointLineSeries : ProgressiveSingleLineSeriesBase, ITrackable, ILevelTriggable, IRealtimeShiftable, IPerPointColoredSeries, IDataReader
 	{
 		// Fields that this class reads and writes and that none of its files declared.
+		internal int m_iPointsArrayUsedSizeError;
+		internal int m_iPointsArrayUsedSizePoints;
+
+		// Fields that this class reads and writes and that none of its files declared.
 		internal bool m_bDataRegisterSkipNextDrawdataUpdate;
 		internal bool m_bHasPointsChangedSinceLastRegress;
 		internal double m_dLastProcessedX;

@@ -170,8 +170,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
     public PolygonSeries(ViewXY owner, AxisX axisX, AxisY axisY)
       : base(owner)
     {
-      rbkqf = axisY;
-      rbkqe = axisX;
+      m_axisY = axisY;
+      m_axisX = axisX;
       AssignHighlightingToProperAxis(owner);
       Construct();
     }
@@ -448,11 +448,11 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		double xCoordSegmentStart, double xCoordSegmentEnd, int iGraphSegmentIndex, RectangleRD viewClientRect)
 	{
 		#region check if this series is visible on this circumstances
-		if (rbkqf == null || rbkqe == null || m_Chart == null || m_Chart.m_viewXY == null || rbflq < 1 || m_bVisible == false)
+		if (m_axisY == null || m_axisX == null || m_Chart == null || m_Chart.m_viewXY == null || rbflq < 1 || m_bVisible == false)
 			return;
 
-		double yAxisMin = rbkqf.m_dMinimum;
-		double yAxisMax = rbkqf.m_dMaximum;
+		double yAxisMin = m_axisY.m_dMinimum;
+		double yAxisMax = m_axisY.m_dMaximum;
 		#endregion
 		lock (rbnxl)
 		{
@@ -522,7 +522,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			#endregion
 
 			m_Chart.m_viewXY.rblya(iGraphSegmentIndex, alast,
-				plotRectLeftDIP, plotRectTopDIP, xCoordSegmentStart, xCoordSegmentEnd, rbkqe, rbkqf, ref this.rbnwt);
+				plotRectLeftDIP, plotRectTopDIP, xCoordSegmentStart, xCoordSegmentEnd, m_axisX, m_axisY, ref this.rbnwt);
 
 			// Shapes are kept per X axis state. The same index selects the fill, border, highlight
 			// strip and hit rectangle entries, so these four lists must stay the same length.
@@ -608,7 +608,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			PointFloat[] aDummy = null;
 			m_Chart.m_viewXY.rblya(iGraphSegmentIndex, aShapeHighlight,
 				plotRectLeftDIP, plotRectTopDIP,
-				xCoordSegmentStart, xCoordSegmentEnd, rbkqe, rbkqf, ref aDummy);
+				xCoordSegmentStart, xCoordSegmentEnd, m_axisX, m_axisY, ref aDummy);
 			if (iGraphSegmentIndex == 0)	// main graph
 			{
 				#region
@@ -636,7 +636,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			// Calculate DIP-coordinates for polygon points. They are used when creating title position and fill shape.
 			m_Chart.m_viewXY.rblya(iGraphSegmentIndex, this.m_aPoints,
 				plotRectLeftDIP, plotRectTopDIP,
-				xCoordSegmentStart, xCoordSegmentEnd, rbkqe, rbkqf, ref this.rbnws);
+				xCoordSegmentStart, xCoordSegmentEnd, m_axisX, m_axisY, ref this.rbnws);
 			// Consecutive duplicates must be removed before triangulating, because a zero-length
 			// edge fails the ear area test and can stall clipping.
 			this.RemoveDuplicatePoints(ref this.rbnws);
@@ -664,7 +664,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 				// The fill winding depends on whether exactly one axis is reversed. XOR is used
 				// because reversing both axes keeps the original orientation.
 				m_Chart.m_rd.rbhnb(ref fillShape, this.rbnws,
-					ElvaRo.RenderingDefinitions.ColorRD.White, rbkqf.m_bReversed ^ rbkqe.m_bReversed);
+					ElvaRo.RenderingDefinitions.ColorRD.White, m_axisY.m_bReversed ^ m_axisX.m_bReversed);
 
 				this.rbnwi[iWhichRect].rblad(fillShape);
 				// The main graph returns here, so the segment fill below is only built for the
@@ -674,7 +674,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			}
 
 			m_Chart.m_rd.rbhnb(ref this.rbnwj, this.rbnws,
-				ElvaRo.RenderingDefinitions.ColorRD.White, rbkqf.m_bReversed ^ rbkqe.m_bReversed);
+				ElvaRo.RenderingDefinitions.ColorRD.White, m_axisY.m_bReversed ^ m_axisX.m_bReversed);
 			#endregion
 			// Series has been drawn
 		}
@@ -1518,8 +1518,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			return value;
 		}
 
-		int iSegmentIndex = rbkqe.rbqjn(position.X);
-		tawdw segment = rbkqe.rbqkg((int)position.X, 0, iSegmentIndex, true);
+		int iSegmentIndex = m_axisX.rbqjn(position.X);
+		tawdw segment = m_axisX.rbqkg((int)position.X, 0, iSegmentIndex, true);
 		if (segment == null)
 		{
 			return value;
@@ -1531,7 +1531,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		if (m_bLimitYToStackSegment)
 		{
 			float yTopCoordDIP, heightCoordDIP;
-			rbkqf.GetGraphSegmentTopAndHeight(out yTopCoordDIP, out heightCoordDIP);
+			m_axisY.GetGraphSegmentTopAndHeight(out yTopCoordDIP, out heightCoordDIP);
 			segmentRect.Y = yTopCoordDIP;
 			segmentRect.Height = heightCoordDIP;
 		}
@@ -1563,7 +1563,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		{
 			// Position is inside the polygon
 			double xValue;
-			rbkqe.rbqjt((int)position.X, out xValue, false);
+			m_axisX.rbqjt((int)position.X, out xValue, false);
 			double yValue;
 			float yCoord = position.Y;
 			if (m_bLimitYToStackSegment)
@@ -1576,11 +1576,11 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 				{
 					yCoord = segmentRect.Bottom;
 				}
-				rbkqf.rbqjt(yCoord, out yValue);
+				m_axisY.rbqjt(yCoord, out yValue);
 			}
 			else
 			{
-				rbkqf.rbqjt(position.Y, out yValue);
+				m_axisY.rbqjt(position.Y, out yValue);
 			}
 			value.X = xValue;
 			value.Y = yValue;
@@ -1630,8 +1630,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			}
 			else
 			{
-				rbkqe.rbqjt((int)nearest.X, out xValue, false);
-				rbkqf.rbqjt(nearest.Y, out yValue);
+				m_axisX.rbqjt((int)nearest.X, out xValue, false);
+				m_axisY.rbqjt(nearest.Y, out yValue);
 			}
 			value.X = xValue;
 			value.Y = yValue;

@@ -1433,8 +1433,8 @@ internal bool RaiseSeriesTitleEvent(UserInteractiveDeviceEventType eventType, Us
 
     if (global::tawak.rbhtb(m_Chart, false))
       {
-      var   axX= rbkqe;
-      var   axY= rbkqf;
+      var   axX= m_axisX;
+      var   axY= m_axisY;
 
       if ((int) m_Chart.m_chartType == (int) ActiveView.ViewXY)
         {

@@ -2548,7 +2548,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
             return m_title.m_colorRD;
         }
 
-        internal override string GetTitleText()
+        internal override string GetDescriptionText()
         {
             if (m_title == null)
             {

@@ -721,7 +721,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             }
             if (m_target != null)
             {
-                m_target.SetOwner(this);
+                m_target.ChangeParentChartNode(this);
             }
             else
             {
@@ -743,7 +743,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             m_SnapOptions = value;
             if (m_SnapOptions != null)
             {
-                m_SnapOptions.SetOwner(this);
+                m_SnapOptions.ChangeParentChartNode(this);
                 return;
             }
             m_SnapOptions = new UserInteractionRotateSnappingOptions();
@@ -1072,10 +1072,10 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         {
             // The target is reattached so its updates keep routing to this camera. The result is
             // true if either owner changed.
-            bool flag = base.SetOwner(newParent);
+            bool flag = base.ChangeParentChartNode(newParent);
             if (this.m_target != null)
             {
-                flag |= this.m_target.SetOwner(this);
+                flag |= this.m_target.ChangeParentChartNode(this);
             }
             return flag;
         }

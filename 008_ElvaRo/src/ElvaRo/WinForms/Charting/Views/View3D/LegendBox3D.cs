@@ -325,7 +325,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 			if (this.m_legendBoxSurfaceScale != null)
 			{
 				// The new scale is re-parented so its change notices reach this legend box.
-				this.m_legendBoxSurfaceScale.SetOwner(this);
+				this.m_legendBoxSurfaceScale.ChangeParentChartNode(this);
 			}
 			else if(this.m_isCreatedByContructor)
 			{

@@ -200,7 +200,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 			{
 				// On a null value, a default target is rebuilt only when m_isCreatedByContructor
 				// is set; otherwise Target stays null.
-				this.m_target.SetOwner(this);
+				this.m_target.ChangeParentChartNode(this);
 			}
 			else if(this.m_isCreatedByContructor)
 			{
@@ -217,7 +217,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 			this.m_location = objNewValue;
 			if (this.m_location != null)
 			{
-				this.m_location.SetOwner(this);
+				this.m_location.ChangeParentChartNode(this);
 			}
 			else if(this.m_isCreatedByContructor)
 			{
@@ -233,8 +233,8 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 		{
 			bool bRet = base.SetOwner (objThis);
 			// Returns true if the owner of the light or of either point changed.
-			if (this.m_target != null) bRet |= this.m_target.SetOwner(this);
-			if (this.m_location != null) bRet |= this.m_location.SetOwner(this);
+			if (this.m_target != null) bRet |= this.m_target.ChangeParentChartNode(this);
+			if (this.m_location != null) bRet |= this.m_location.ChangeParentChartNode(this);
 			return bRet;
 		}
 

@@ -826,7 +826,7 @@ using SCG = System.Collections.Generic;
 
       // The view passes itself as sender, not the original sender, so the base sees every change
       // as coming from the view.
-      base.yyekb(this, changedProperty, propertyFlags, callerPropertyName);
+      base.ExecPropertyChanged(this, changedProperty, propertyFlags, callerPropertyName);
     }
 
     /// <summary>
@@ -910,7 +910,7 @@ using SCG = System.Collections.Generic;
             // below could never match. Null entries are skipped.
             if (p.natwa == null || p.natwb == null || p.natwc == null)
             {
-              p.yyekc(this);
+              p.ChangeParentChartNode(this);
             }
 
             if (p.natwa == axis || p.natwb == axis || p.natwc == axis)
@@ -937,7 +937,7 @@ using SCG = System.Collections.Generic;
             // Items not yet bound to axes are bound first so the comparison can match.
             if (m.natwa == null || m.natwb == null || m.natwc == null)
             {
-              m.yyekc(this);
+              m.ChangeParentChartNode(this);
             }
 
             if (m.natwa == axis || m.natwb == axis || m.natwc == axis)
@@ -964,7 +964,7 @@ using SCG = System.Collections.Generic;
             // Items not yet bound to axes are bound first so the comparison can match.
             if (v.natwa == null || v.natwb == null || v.natwc == null)
             {
-              v.yyekc(this);
+              v.ChangeParentChartNode(this);
             }
 
             if (v.natwa == axis || v.natwb == axis || v.natwc == axis)

@@ -745,7 +745,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
             if (m_XAxisPrimary3D != null)
             {
-                m_XAxisPrimary3D.SetOwner(this);
+                m_XAxisPrimary3D.ChangeParentChartNode(this);
             }
             else
             {
@@ -784,7 +784,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
             if (m_XAxisSecondary3D != null)
             {
-                m_XAxisSecondary3D.SetOwner(this);
+                m_XAxisSecondary3D.ChangeParentChartNode(this);
             }
             else
             {
@@ -818,7 +818,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
             if (m_YAxisPrimary3D != null)
             {
-                m_YAxisPrimary3D.SetOwner(this);
+                m_YAxisPrimary3D.ChangeParentChartNode(this);
             }
             else
             {
@@ -852,7 +852,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
             if (m_YAxisSecondary3D != null)
             {
-                m_YAxisSecondary3D.SetOwner(this);
+                m_YAxisSecondary3D.ChangeParentChartNode(this);
             }
             else
             {
@@ -887,7 +887,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
             if (m_ZAxisPrimary3D != null)
             {
-                m_ZAxisPrimary3D.SetOwner(this);
+                m_ZAxisPrimary3D.ChangeParentChartNode(this);
             }
             else
             {
@@ -922,7 +922,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
             if (m_ZAxisSecondary3D != null)
             {
-                m_ZAxisSecondary3D.SetOwner(this);
+                m_ZAxisSecondary3D.ChangeParentChartNode(this);
             }
             else
             {
@@ -975,7 +975,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 m_wallLeft.m_v3Normal.X = -1.0f;
                 m_wallLeft.m_v3Normal.Y = 0.0f;
                 m_wallLeft.m_v3Normal.Z = 0.0f;
-                m_wallLeft.SetOwner(this);
+                m_wallLeft.ChangeParentChartNode(this);
             }
 
             // This is set even when the wall becomes null, so the next render runs a complete
@@ -1004,7 +1004,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 m_wallRight.m_v3Normal.X = 1.0f;
                 m_wallRight.m_v3Normal.Y = 0.0f;
                 m_wallRight.m_v3Normal.Z = 0.0f;
-                m_wallRight.SetOwner(this);
+                m_wallRight.ChangeParentChartNode(this);
             }
 
             m_bForcePreRenderComplete = true;
@@ -1030,7 +1030,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 m_wallBack.m_v3Normal.X = 0.0f;
                 m_wallBack.m_v3Normal.Y = 0.0f;
                 m_wallBack.m_v3Normal.Z = 1.0f;
-                m_wallBack.SetOwner(this);
+                m_wallBack.ChangeParentChartNode(this);
             }
 
             m_bForcePreRenderComplete = true;
@@ -1057,7 +1057,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 m_wallFront.m_v3Normal.X = 0.0f;
                 m_wallFront.m_v3Normal.Y = 0.0f;
                 m_wallFront.m_v3Normal.Z = -1.0f;
-                m_wallFront.SetOwner(this);
+                m_wallFront.ChangeParentChartNode(this);
             }
 
             m_bForcePreRenderComplete = true;
@@ -1083,7 +1083,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 m_wallTop.m_v3Normal.X = 0.0f;
                 m_wallTop.m_v3Normal.Y = 1.0f;
                 m_wallTop.m_v3Normal.Z = 0.0f;
-                m_wallTop.SetOwner(this);
+                m_wallTop.ChangeParentChartNode(this);
             }
 
             m_bForcePreRenderComplete = true;
@@ -1110,7 +1110,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 m_wallBottom.m_v3Normal.X = 0.0f;
                 m_wallBottom.m_v3Normal.Y = -1.0f;
                 m_wallBottom.m_v3Normal.Z = 0.0f;
-                m_wallBottom.SetOwner(this);
+                m_wallBottom.ChangeParentChartNode(this);
             }
 
             m_bForcePreRenderComplete = true;
@@ -1133,7 +1133,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
             if (m_barViewOptions != null)
             {
-                m_barViewOptions.SetOwner(this);
+                m_barViewOptions.ChangeParentChartNode(this);
             }
             else
             {
@@ -1161,7 +1161,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
             if (m_orientationArrowsOptions != null)
             {
-                m_orientationArrowsOptions.SetOwner(this);
+                m_orientationArrowsOptions.ChangeParentChartNode(this);
             }
             else
             {
@@ -1191,7 +1191,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             m_legendBox3D = legendBox;
             if (m_legendBox3D != null)
             {
-                m_legendBox3D.SetOwner(this);
+                m_legendBox3D.ChangeParentChartNode(this);
             }
         }
 
@@ -1212,7 +1212,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
             if (m_zoomPanOptions != null)
             {
-                m_zoomPanOptions.SetOwner(this);
+                m_zoomPanOptions.ChangeParentChartNode(this);
             }
             else
             {

@@ -331,7 +331,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             // and re-enters the callback.
             m_dimensions = value;
             if (m_dimensions != null)
-                m_dimensions.SetParent(this);
+                m_dimensions.ChangeParentChartNode(this);
             else
                 CreateDimensions();
             m_bSortingDirtyInternal = true;
@@ -346,7 +346,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             m_tbMarginBorder = value;
             //Set or create default if null
             if (m_tbMarginBorder != null)
-                m_tbMarginBorder.SetParent(this);
+                m_tbMarginBorder.ChangeParentChartNode(this);
             else
                 CreateDefaultMarginBorder();
         }
@@ -360,7 +360,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             // Assigning null creates a new default camera instead of leaving the view without one.
             m_camera = value;
             if (m_camera != null)
-                m_camera.SetParent(this);
+                m_camera.ChangeParentChartNode(this);
             else
                 CreateCamera();
         }
@@ -1669,16 +1669,16 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         {
             // All owned lights, dimensions and camera are reparented. The result is true if any of
             // them changed parent.
-            bool bChanged = base.SetParent(parent);
+            bool bChanged = base.ChangeParentChartNode(parent);
             if (m_listLights != null)
             {
                 foreach (Light3D light in m_listLights)
-                    bChanged |= light.SetParent(this);
+                    bChanged |= light.ChangeParentChartNode(this);
             }
             if (m_dimensions != null)
-                bChanged |= m_dimensions.SetParent(this);
+                bChanged |= m_dimensions.ChangeParentChartNode(this);
             if (m_camera != null)
-                bChanged |= m_camera.SetParent(this);
+                bChanged |= m_camera.ChangeParentChartNode(this);
             return bChanged;
         }
 

@@ -303,15 +303,15 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             m_darkness = new PointRGB(this, 0.0d, 0.0d, 0.0d );
             m_ClipColorRange = false;
             m_ColorRangeToClip = new RangeRGB(this, new PointRGB(0, 0, 0), new PointRGB(0, 0, 0));
-            // OnNodeChanged(this) makes the model the owner of each sub-node, so edits to it
+            // ChangeParentChartNode(this) makes the model the owner of each sub-node, so edits to it
             // propagate to this model.
-            m_ColorRangeToClip.OnNodeChanged(this);
+            m_ColorRangeToClip.ChangeParentChartNode(this);
             m_sliceRange = new RangeXYZ(this, new PointDoubleXYZ(0, 0, 0), new PointDoubleXYZ(1, 1, 1) ); 
-            m_sliceRange.OnNodeChanged(this);
+            m_sliceRange.ChangeParentChartNode(this);
             // These defaults replace the registered metadata defaults, so a new model starts with
             // a lower threshold of 0.1 per channel.
             m_threshold = new RangeRGB(this, new PointRGB(0.1f, 0.1f, 0.1f), new PointRGB(1.0d, 1.0d, 1.0d) ); 
-            m_threshold.OnNodeChanged(this);
+            m_threshold.ChangeParentChartNode(this);
             // Sampling rate starts enabled, adapting between 128 and 512 toward 20 FPS. 512 is
             // used when adaptation is off.
             m_samplingRateOptions = new SamplingRateOptions()
@@ -322,7 +322,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 TargetFPS = 20,
                 SamplingRateRange = new RangeInt(128, 512),
             };
-            m_samplingRateOptions.OnNodeChanged(this);
+            m_samplingRateOptions.ChangeParentChartNode(this);
 
             m_rayFunction = ElvaRo.WinForms.Charting.RayFunction.Isosurface;
             m_modelMatrixOutOfDate = true;
@@ -398,7 +398,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             this.m_size = value;
             if (this.m_size != null)
             {
-                this.m_size.OnNodeChanged(this);
+                this.m_size.ChangeParentChartNode(this);
             }
             else
             {
@@ -406,7 +406,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             }
             // The change is reported after the defaults are applied, so listeners never see a null
             // size.
-            OnNodeChanged(this, this, 0u, "");
+            ExecPropertyChanged(this, this, 0u, "");
         }
 
         private static void OnSizePropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -446,13 +446,13 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             this.m_rotation = value;
             if (this.m_rotation != null)
             {
-                this.m_rotation.OnNodeChanged(this);
+                this.m_rotation.ChangeParentChartNode(this);
             }
             else
             {
                 InitialDefaultsRotation();
             }
-            OnNodeChanged(this, this, 0u, "");
+            ExecPropertyChanged(this, this, 0u, "");
         }
 
         private static void OnRotationPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -492,13 +492,13 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             this.m_position = value;
             if (this.m_position != null)
             {
-                this.m_position.OnNodeChanged(this);
+                this.m_position.ChangeParentChartNode(this);
             }
             else
             {
                 InitialDefaultsPosition();
             }
-            OnNodeChanged(this, this, 0u, "");
+            ExecPropertyChanged(this, this, 0u, "");
         }
 
         private static void OnPositionPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -548,7 +548,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                     this.m_XAxisFinal = view.m_XAxisSecondary3D;
             }
 
-            OnNodeChanged(this, this, 96u, "");
+            ExecPropertyChanged(this, this, 96u, "");
         }
 
         private static void OnXAxisBindingPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -596,7 +596,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                     this.m_YAxisFinal = view.m_YAxisSecondary3D;
                 }
             }
-            OnNodeChanged(this, this, 4192u, "");
+            ExecPropertyChanged(this, this, 4192u, "");
         }
 
         private static void OnYAxisBindingPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -640,7 +640,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 else
                     this.m_ZAxisFinal = view.m_ZAxisSecondary3D;
             }
-            OnNodeChanged(this, this, 96u, "");
+            ExecPropertyChanged(this, this, 96u, "");
         }
 
         /// <summary>
@@ -766,7 +766,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         {
             this.m_samplingRateOptions = value;
             if (this.m_samplingRateOptions.owner != this)
-                this.m_samplingRateOptions.OnNodeChanged(this);
+                this.m_samplingRateOptions.ChangeParentChartNode(this);
 
             this.m_modelMatrixOutOfDate = true;
             this.OnNodeChanged(0u, null);
@@ -821,7 +821,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         /// Brightness option of the transfer function.
         /// </summary>
         [Description("Brightness option of the transfer function.")]
-        [DefaultValue(typeof(Views.View3D.PointRGB), "new PointRGB(1, 1, 1)")]
+        [DefaultValue(typeof(PointRGB), "new PointRGB(1, 1, 1)")]
         public PointRGB Brightness
         {
             get
@@ -850,7 +850,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             if (model.m_brightness == value) return;
             model.m_brightness = value;
             if (model.m_brightness.owner != model)
-                model.m_brightness.OnNodeChanged(model);
+                model.m_brightness.ChangeParentChartNode(model);
 
             model.m_modelMatrixOutOfDate = true;
             model.OnNodeChanged(0u, null);
@@ -860,7 +860,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         /// Darkness option of the transfer function.
         /// </summary>
         [Description("Darkness option of the transfer function.")]
-        [DefaultValue(typeof(Views.View3D.PointRGB), "new PointRGB(0, 0, 0)")]
+        [DefaultValue(typeof(PointRGB), "new PointRGB(0, 0, 0)")]
         public PointRGB Darkness
         {
             get
@@ -885,7 +885,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             if (model.m_darkness == value) return;
             model.m_darkness = value;
             if (model.m_darkness.owner != model)
-                model.m_darkness.OnNodeChanged(model);
+                model.m_darkness.ChangeParentChartNode(model);
 
             model.m_modelMatrixOutOfDate = true;
             model.OnNodeChanged(0u, null);
@@ -895,7 +895,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         /// Slice Range settings per every dimension.
         /// </summary>
         [Description("Slice Range settings per every dimension.")]
-        [DefaultValue(typeof(Views.View3D.RangeXYZ), "new PointDoubleXYZ(0, 0, 0), new PointDoubleXYZ(1, 1, 1)")]
+        [DefaultValue(typeof(PointDoubleXYZRange), "new PointDoubleXYZ(0, 0, 0), new PointDoubleXYZ(1, 1, 1)")]
         public RangeXYZ SliceRange
         {
             get
@@ -920,7 +920,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             if (model.m_sliceRange == value) return;
             model.m_sliceRange = value;
             if (model.m_sliceRange.owner != model)
-                model.m_sliceRange.OnNodeChanged(model);
+                model.m_sliceRange.ChangeParentChartNode(model);
 
             model.m_modelMatrixOutOfDate = true;
             model.OnNodeChanged(0u, null);
@@ -930,7 +930,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         /// Color clip settings, to cut away range of colors.
         /// </summary>
         [Description("Color clip settings, to cut away range of colors.")]
-        [DefaultValue(typeof(Views.View3D.RangeRGB), "new PointRGB(0.0, 0.0, 0.0), new PointRGB(0.0, 0.0, 0.0)")]
+        [DefaultValue(typeof(PointRGBRange), "new PointRGB(0.0, 0.0, 0.0), new PointRGB(0.0, 0.0, 0.0)")]
         public RangeRGB ColorRangeToClip
         {
             get
@@ -955,7 +955,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             if (model.m_ColorRangeToClip == value) return;
             model.m_ColorRangeToClip = value;
             if (model.m_ColorRangeToClip.owner != model)
-                model.ColorRangeToClip.OnNodeChanged(model);
+                model.ColorRangeToClip.ChangeParentChartNode(model);
 
             model.m_modelMatrixOutOfDate = true;
             model.OnNodeChanged(0u, null);
@@ -997,7 +997,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         /// Threshold settings, to cut away unaccepted part of the model.
         /// </summary>
         [Description("Threshold settings, to cut away unaccepted part of the model.")]
-        [DefaultValue(typeof(Views.View3D.RangeRGB), "new PointRGB(0, 0, 0), new PointRGB(1, 1, 1)")]
+        [DefaultValue(typeof(PointRGBRange), "new PointRGB(0, 0, 0), new PointRGB(1, 1, 1)")]
         public RangeRGB Threshold
         {
             get
@@ -1022,7 +1022,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             if (model.m_threshold == value) return;
             model.m_threshold = value;
             if (model.m_threshold.owner != model)
-                model.m_threshold.OnNodeChanged(model);
+                model.m_threshold.ChangeParentChartNode(model);
 
             model.m_modelMatrixOutOfDate = true;
             model.OnNodeChanged(0u, null);
@@ -1604,18 +1604,18 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         /// caller.
         /// </summary>
         internal override
-            void OnNodeChanged(Object whoCalled, Object source, uint callerIndex, string operationName)
+            void ExecPropertyChanged(Object whoCalled, Object source, uint callerIndex, string operationName)
         {
             this.m_modelMatrixOutOfDate = true;
-            base.OnNodeChanged(this, source, callerIndex, operationName);
+            base.ExecPropertyChanged(this, source, callerIndex, operationName);
         }
 
         /// <summary> Called from parent node, after the Owner object has been set. Sets this node and its children nodes / owner. </summary>
         /// <returns> "forceChartAreaPositionUpdate" -variable </returns>
         internal override
-            bool OnNodeChanged(IChartNodeInt whoCalled)
+            bool ChangeParentChartNode(IChartNodeInt whoCalled)
         {
-            Boolean ret = base.OnNodeChanged(whoCalled);
+            Boolean ret = base.ChangeParentChartNode(whoCalled);
             // A base result of true also forces a matrix rebuild.
             this.m_modelMatrixOutOfDate = this.m_modelMatrixOutOfDate || ret;
 
@@ -1623,44 +1623,44 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
             if (m_size != null)
             {
-                ret |= m_size.OnNodeChanged(this);
+                ret |= m_size.ChangeParentChartNode(this);
             }
             if (m_rotation != null)
             {
-                ret |= m_rotation.OnNodeChanged(this);
+                ret |= m_rotation.ChangeParentChartNode(this);
             }
             if (m_position != null)
             {
-                ret |= m_position.OnNodeChanged(this);
+                ret |= m_position.ChangeParentChartNode(this);
             }
             if (m_brightness != null)
             {
-                ret |= m_brightness.OnNodeChanged(this);
+                ret |= m_brightness.ChangeParentChartNode(this);
             }
             if (m_darkness != null)
             {
-                ret |= m_darkness.OnNodeChanged(this);
+                ret |= m_darkness.ChangeParentChartNode(this);
             }
             if (this.m_ColorRangeToClip != null)
             {
-                ret |= this.m_ColorRangeToClip.OnNodeChanged(this);
+                ret |= this.m_ColorRangeToClip.ChangeParentChartNode(this);
             }
             if (m_sliceRange != null)
             {
-                ret |= m_sliceRange.OnNodeChanged(this);
+                ret |= m_sliceRange.ChangeParentChartNode(this);
             }
             if (m_threshold != null)
             {
-                ret |= m_threshold.OnNodeChanged(this);
+                ret |= m_threshold.ChangeParentChartNode(this);
             }
             if (m_samplingRateOptions != null)
             {
-                ret |= m_samplingRateOptions.OnNodeChanged(this);
+                ret |= m_samplingRateOptions.ChangeParentChartNode(this);
             }
              
             if (m_position != null)
             {
-                ret |= m_position.OnNodeChanged(this);
+                ret |= m_position.ChangeParentChartNode(this);
             }
 
             return ret;

@@ -134,7 +134,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             m_material = m;
             if (m_material != null)
             {
-                m_material.SetParent(this);
+                m_material.ChangeParentChartNode(this);
             }
             else
             {
@@ -2152,7 +2152,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         /// <param name="aSource">Source of the notification.</param>
         /// <param name="aData">Notification data.</param>
         /// <param name="aProgress">Notification text.</param>
-        internal override void Notification(object sender, object aSource, uint aData, string aProgress)
+        internal override void ExecPropertyChanged(object sender, object aSource, uint aData, string aProgress)
         {
             // Only notifications from the wall's own material trigger a geometry rebuild.
             if (aSource == m_material)
@@ -2160,22 +2160,22 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 m_bRecalculateRequired = true;
             }
 
-            base.Notification(this, aSource, aData, aProgress);
+            base.ExecPropertyChanged(this, aSource, aData, aProgress);
         }
 
         /// <summary>
         /// Sets nodes parent.
         /// </summary>
         /// <param name="aParentNode">New parent node.</param>
-        internal override bool SetParent(IChartNodeInt aParentNode)
+        internal override bool ChangeParentChartNode(IChartNodeInt aParentNode)
         {
-            bool handled = base.SetParent(aParentNode);
+            bool handled = base.ChangeParentChartNode(aParentNode);
             // A parent change that was handled marks the wall for rebuild, and the material is
             // moved to the same node as the wall.
             this.m_bRecalculateRequired |= handled;
             if (m_material != null)
             {
-                handled |= m_material.SetParent(this);
+                handled |= m_material.ChangeParentChartNode(this);
             }
 
             return handled;
@@ -2272,7 +2272,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             }
 
             m_bRecalculateRequired = true;
-            Notification(this, this, 0, "");
+            ExecPropertyChanged(this, this, 0, "");
         }
 
         /// <summary>
@@ -2301,7 +2301,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             }
 
             m_bRecalculateRequired = true;
-            Notification(this, this, 0, "");
+            ExecPropertyChanged(this, this, 0, "");
         }
 
         internal static void OnFullTransparentChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)

@@ -273,7 +273,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
 
 			if (this.m_material != null)
 			{
-				this.m_material.SetOwner(this);
+				this.m_material.ChangeParentChartNode(this);
 			}
 			else if (m_bIsAlive)
 			{
@@ -287,7 +287,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
 
 			if (this.m_legendBox3DPie != null)
 			{
-				this.m_legendBox3DPie.SetOwner(this);
+				this.m_legendBox3DPie.ChangeParentChartNode(this);
 			}
 		}
 
@@ -301,7 +301,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
 
 			if (this.m_zoomPanOptions != null)
 			{
-				this.m_zoomPanOptions.SetOwner(this);
+				this.m_zoomPanOptions.ChangeParentChartNode(this);
 			}
 			else if (m_bIsAlive)
 			{
@@ -457,7 +457,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
 					{
 						if (pieSlice != null)
 						{
-							pieSlice.SetOwner(this);
+							pieSlice.ChangeParentChartNode(this);
 						}
 					}
 				}
@@ -613,7 +613,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
 					{
 						if (annotation != null)
 						{
-							annotation.SetOwner(this);
+							annotation.ChangeParentChartNode(this);
 						}
 					}
 				}
@@ -695,7 +695,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
 					{
 						if (pieSlice != null)
 						{
-							pieSlice.SetOwner(this);
+							pieSlice.ChangeParentChartNode(this);
 							bFound = true;
 
 							// NaN values are skipped and negative values count by magnitude. For
@@ -1573,19 +1573,19 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
 
 		internal override bool ChangeParentChartNode(IChartNodeInt owner)
 		{
-			bool changed = base.SetOwner(owner);
+			bool changed = base.ChangeParentChartNode(owner);
 
 			if (m_zoomPanOptions != null)
 			{
-				changed |= m_zoomPanOptions.SetOwner(this);
+				changed |= m_zoomPanOptions.ChangeParentChartNode(this);
 			}
 			if (m_material != null)
 			{
-				changed |= m_material.SetOwner(this);
+				changed |= m_material.ChangeParentChartNode(this);
 			}
 			if (m_legendBox3DPie != null)
 			{
-				changed |= m_legendBox3DPie.SetOwner(this);
+				changed |= m_legendBox3DPie.ChangeParentChartNode(this);
 			}
 			if (m_listPieItems != null)
 			{
@@ -1593,7 +1593,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
 				{
 					if (pieSlice != null)
 					{
-						changed |= pieSlice.SetOwner(this);
+						changed |= pieSlice.ChangeParentChartNode(this);
 					}
 				}
 			}
@@ -1603,7 +1603,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
 				{
 					if (annotation != null)
 					{
-						changed |= annotation.SetOwner(this);
+						changed |= annotation.ChangeParentChartNode(this);
 					}
 				}
 			}

@@ -208,7 +208,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
 			// this item.
 			if(m_palette != null)
 			{
-				m_palette.SetOwner(this);
+				m_palette.ChangeParentChartNode(this);
 			}
 			else if(m_bInitialized)
 			{

@@ -51,7 +51,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
         [Description("Set subnode owners.")]
         internal override bool ChangeParentChartNode(IChartNodeInt node)
         {
-            return base.SetOwner(node);
+            return base.ChangeParentChartNode(node);
         }
 
         protected override void Dispose(bool disposing)

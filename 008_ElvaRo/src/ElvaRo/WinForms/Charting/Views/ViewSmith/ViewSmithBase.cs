@@ -95,10 +95,10 @@ namespace ElvaRo.WinForms.Charting.Views.ViewSmith
         /// </summary>
         internal override bool ChangeParentChartNode(IChartNodeInt node)
         {
-            bool b = base.SetOwner(node);
+            bool b = base.ChangeParentChartNode(node);
             if (m_zoomPanOptions != null)
             {
-                b |= m_zoomPanOptions.SetOwner(this);
+                b |= m_zoomPanOptions.ChangeParentChartNode(this);
             }
             return b;
         }
@@ -530,7 +530,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewSmith
                     {
                         if (item != null)
                         {
-                            item.SetOwner(this);
+                            item.ChangeParentChartNode(this);
                         }
                     }
                 }
@@ -570,7 +570,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewSmith
                     {
                         if (item != null)
                         {
-                            item.SetOwner(this);
+                            item.ChangeParentChartNode(this);
                         }
                     }
                 }
@@ -603,7 +603,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewSmith
                     {
                         if (item != null)
                         {
-                            item.SetOwner(this);
+                            item.ChangeParentChartNode(this);
                         }
                     }
                 }

@@ -577,7 +577,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 			if (this.m_legendBoxIntensityScale != null)
 			{
 				// The new scales object is re-owned by this legend box.
-				this.m_legendBoxIntensityScale.SetOwner(this);
+				this.m_legendBoxIntensityScale.ChangeParentChartNode(this);
 			}
 			else if (this.m_bCreatedFromAPSX)
 			{

@@ -16,7 +16,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 		/// Child property has changed.
 		/// </summary>
 		[Description("Child property has changed.")]
-		internal override void Changed(
+		internal override void ExecPropertyChanged(
 			object sender, 
 			Object child, 
 			UInt32 childParamID, 
@@ -463,7 +463,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 
 			// The parent is notified last, with this view as sender, after all local caches have
 			// been dropped.
-			base.Changed(this, child, childParamID, childParamName);
+			base.ExecPropertyChanged(this, child, childParamID, childParamName);
 		}
 		#endregion
 

@@ -22,7 +22,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY {
             get { return m_bApplyZIndex; }
             set {
                 m_bApplyZIndex = value;
-                yyekb(this, this, 0u, "");
+                ExecPropertyChanged(this, this, 0u, "");
             }
         }
         /// <summary>
@@ -48,7 +48,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY {
             get { return m_tbMarginBorder as ThinBorderXY; }
             set {
                 nihol(value);
-                yyekb(this, this, 0u, "");
+                ExecPropertyChanged(this, this, 0u, "");
             }
         }
         /// <summary>
@@ -66,7 +66,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY {
 
                 if (m_listXAxes != null && 0 < m_listXAxes.Count) {
                     foreach (AxisX axis in m_listXAxes) {
-                        if (axis != null) { axis.yyekc(this); }
+                        if (axis != null) { axis.ChangeParentChartNode(this); }
                     }
 
                     wsnvw();
@@ -75,7 +75,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY {
                     nihoh();
                 }
 
-                yyekb(this, this, 0u, "");
+                ExecPropertyChanged(this, this, 0u, "");
             }
         }
 
@@ -102,7 +102,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY {
 
                 if (m_listYAxes != null && 0 < m_listYAxes.Count) {
                     foreach (AxisY axis in m_listYAxes) {
-                        if (axis != null) { axis.yyekc(this); }
+                        if (axis != null) { axis.ChangeParentChartNode(this); }
                     }
 
                     wsnvw();
@@ -111,7 +111,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY {
                     nihog();
                 }
 
-                yyekb(this, this, 0u, "");
+                ExecPropertyChanged(this, this, 0u, "");
             }
         }
 
@@ -143,14 +143,14 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY {
 
                 if (m_listAnnotations != null) {
                     foreach (AnnotationXY annotation in m_listAnnotations) {
-                        if (annotation != null) { annotation.yyekc(this); }
+                        if (annotation != null) { annotation.ChangeParentChartNode(this); }
                     }
                 }
                 else {
                     m_listAnnotations = new AnnotationXYList();
                 }
 
-                yyekb(this, this, 0u, "");
+                ExecPropertyChanged(this, this, 0u, "");
             }
         }
 
@@ -164,7 +164,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY {
             set {
                 // nihoj receives the value first, and the call after it runs on every set.
                 nihoj(value);
-                yyekb(this, this, 0u, "");
+                ExecPropertyChanged(this, this, 0u, "");
             }
         }
 
@@ -211,14 +211,14 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY {
 
                 if (m_listPointLineSeries != null) {
                     foreach (PointLineSeries series in m_listPointLineSeries) {
-                        if (series != null) { series.yyekc(this); }
+                        if (series != null) { series.ChangeParentChartNode(this); }
                     }
                 }
                 else {
                     m_listPointLineSeries = new PointLineSeriesList();
                 }
 
-                yyekb(this, this, 0u, "");
+                ExecPropertyChanged(this, this, 0u, "");
             }
         }
 
@@ -236,14 +236,14 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY {
 
                 if (m_listFreeformPointLineSeries != null) {
                     foreach (FreeformPointLineSeries series in m_listFreeformPointLineSeries) {
-                        if (series != null) { series.yyekc(this); }
+                        if (series != null) { series.ChangeParentChartNode(this); }
                     }
                 }
                 else {
                     m_listFreeformPointLineSeries = new FreeformPointLineSeriesList();
                 }
 
-                yyekb(this, this, 0u, "");
+                ExecPropertyChanged(this, this, 0u, "");
             }
         }
 
@@ -261,14 +261,14 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY {
 
                 if (m_listSampleDataSeries != null) {
                     foreach (SampleDataSeries series in m_listSampleDataSeries) {
-                        if (series != null) { series.yyekc(this); }
+                        if (series != null) { series.ChangeParentChartNode(this); }
                     }
                 }
                 else {
                     m_listSampleDataSeries = new SampleDataSeriesList();
                 }
 
-                yyekb(this, this, 0u, "");
+                ExecPropertyChanged(this, this, 0u, "");
             }
         }
 
@@ -286,14 +286,14 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY {
 
                 if (m_listSampleDataBlockSeries != null) {
                     foreach (SampleDataBlockSeries series in m_listSampleDataBlockSeries) {
-                        if (series != null) { series.yyekc(this); }
+                        if (series != null) { series.ChangeParentChartNode(this); }
                     }
                 }
                 else {
                     m_listSampleDataBlockSeries = new SampleDataBlockSeriesList();
                 }
 
-                yyekb(this, this, 0u, "");
+                ExecPropertyChanged(this, this, 0u, "");
             }
         }
 
@@ -311,14 +311,14 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY {
 
                 if (m_listLiteLineSeries != null) {
                     foreach (LiteLineSeries series in m_listLiteLineSeries) {
-                        if (series != null) { series.yyekc(this); }
+                        if (series != null) { series.ChangeParentChartNode(this); }
                     }
                 }
                 else {
                     m_listLiteLineSeries = new LiteLineSeriesList();
                 }
 
-                yyekb(this, this, 0u, "");
+                ExecPropertyChanged(this, this, 0u, "");
             }
         }
 
@@ -336,14 +336,14 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY {
 
                 if (m_listLiteFreeformLineSeries != null) {
                     foreach (LiteFreeformLineSeries series in m_listLiteFreeformLineSeries) {
-                        if (series != null) { series.yyekc(this); }
+                        if (series != null) { series.ChangeParentChartNode(this); }
                     }
                 }
                 else {
                     m_listLiteFreeformLineSeries = new LiteFreeformLineSeriesList();
                 }
 
-                yyekb(this, this, 0u, "");
+                ExecPropertyChanged(this, this, 0u, "");
             }
         }
 
@@ -361,14 +361,14 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY {
 
                 if (m_listDigitalLineSeries != null) {
                     foreach (DigitalLineSeries series in m_listDigitalLineSeries) {
-                        if (series != null) { series.yyekc(this); }
+                        if (series != null) { series.ChangeParentChartNode(this); }
                     }
                 }
                 else {
                     m_listDigitalLineSeries = new DigitalLineSeriesList();
                 }
 
-                yyekb(this, this, 0u, "");
+                ExecPropertyChanged(this, this, 0u, "");
             }
         }
 
@@ -388,14 +388,14 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY {
 
                 if (m_listStockStickSeries != null) {
                     foreach (StockSeries series in m_listStockStickSeries) {
-                        if (series != null) { series.yyekc(this); }
+                        if (series != null) { series.ChangeParentChartNode(this); }
                     }
                 }
                 else {
                     m_listStockStickSeries = new StockSeriesList();
                 }
 
-                yyekb(this, this, 0u, "");
+                ExecPropertyChanged(this, this, 0u, "");
             }
         }
 
@@ -413,14 +413,14 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY {
 
                 if (m_listLineCollections != null) {
                     foreach (LineCollection series in m_listLineCollections) {
-                        if (series != null) { series.yyekc(this); }
+                        if (series != null) { series.ChangeParentChartNode(this); }
                     }
                 }
                 else {
                     m_listLineCollections = new LineCollectionList();
                 }
 
-                yyekb(this, this, 0u, "");
+                ExecPropertyChanged(this, this, 0u, "");
             }
         }
 
@@ -438,14 +438,14 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY {
 
                 if (m_listIntensityGridSeries != null) {
                     foreach (IntensityGridSeries series in m_listIntensityGridSeries) {
-                        if (series != null) { series.yyekc(this); }
+                        if (series != null) { series.ChangeParentChartNode(this); }
                     }
                 }
                 else {
                     m_listIntensityGridSeries = new IntensityGridSeriesList();
                 }
 
-                yyekb(this, this, 0u, "");
+                ExecPropertyChanged(this, this, 0u, "");
             }
         }
 
@@ -463,14 +463,14 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY {
 
                 if (m_listIntensityMeshSeries != null) {
                     foreach (IntensityMeshSeries series in m_listIntensityMeshSeries) {
-                        if (series != null) { series.yyekc(this); }
+                        if (series != null) { series.ChangeParentChartNode(this); }
                     }
                 }
                 else {
                     m_listIntensityMeshSeries = new IntensityMeshSeriesList();
                 }
 
-                yyekb(this, this, 0u, "");
+                ExecPropertyChanged(this, this, 0u, "");
             }
         }
 
@@ -488,14 +488,14 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY {
 
                 if (m_listHighLowSeries != null) {
                     foreach (HighLowSeries series in m_listHighLowSeries) {
-                        if (series != null) { series.yyekc(this); }
+                        if (series != null) { series.ChangeParentChartNode(this); }
                     }
                 }
                 else {
                     m_listHighLowSeries = new HighLowSeriesList();
                 }
 
-                yyekb(this, this, 0u, "");
+                ExecPropertyChanged(this, this, 0u, "");
             }
         }
 
@@ -513,14 +513,14 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY {
 
                 if (m_listAreaSeries != null) {
                     foreach (AreaSeries series in m_listAreaSeries) {
-                        if (series != null) { series.yyekc(this); }
+                        if (series != null) { series.ChangeParentChartNode(this); }
                     }
                 }
                 else {
                     m_listAreaSeries = new AreaSeriesList();
                 }
 
-                yyekb(this, this, 0u, "");
+                ExecPropertyChanged(this, this, 0u, "");
             }
         }
 
@@ -538,14 +538,14 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY {
 
                 if (m_listConstantLineSeries != null) {
                     foreach (ConstantLine series in m_listConstantLineSeries) {
-                        if (series != null) { series.yyekc(this); }
+                        if (series != null) { series.ChangeParentChartNode(this); }
                     }
                 }
                 else {
                     m_listConstantLineSeries = new ConstantLineList();
                 }
 
-                yyekb(this, this, 0u, "");
+                ExecPropertyChanged(this, this, 0u, "");
             }
         }
 
@@ -563,14 +563,14 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY {
 
                 if (m_listBands != null) {
                     foreach (Band series in m_listBands) {
-                        if (series != null) { series.yyekc(this); }
+                        if (series != null) { series.ChangeParentChartNode(this); }
                     }
                 }
                 else {
                     m_listBands = new BandList();
                 }
 
-                yyekb(this, this, 0u, "");
+                ExecPropertyChanged(this, this, 0u, "");
             }
         }
 
@@ -588,14 +588,14 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY {
 
                 if (m_listBarSeries != null) {
                     foreach (BarSeries series in m_listBarSeries) {
-                        if (series != null) { series.yyekc(this); }
+                        if (series != null) { series.ChangeParentChartNode(this); }
                     }
                 }
                 else {
                     m_listBarSeries = new BarSeriesList();
                 }
 
-                yyekb(this, this, 0u, "");
+                ExecPropertyChanged(this, this, 0u, "");
             }
         }
 
@@ -613,14 +613,14 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY {
 
                 if (m_listPolygonSeries != null) {
                     foreach (PolygonSeries series in m_listPolygonSeries) {
-                        if (series != null) { series.yyekc(this); }
+                        if (series != null) { series.ChangeParentChartNode(this); }
                     }
                 }
                 else {
                     m_listPolygonSeries = new PolygonSeriesList();
                 }
 
-                yyekb(this, this, 0u, "");
+                ExecPropertyChanged(this, this, 0u, "");
             }
         }
 
@@ -640,14 +640,14 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY {
 
                 if (m_listCursors != null) {
                     foreach (LineSeriesCursor cursor in m_listCursors) {
-                        if (cursor != null) { cursor.yyekc(this); }
+                        if (cursor != null) { cursor.ChangeParentChartNode(this); }
                     }
                 }
                 else {
                     m_listCursors = new LineSeriesCursorList();
                 }
 
-                yyekb(this, this, 0u, "");
+                ExecPropertyChanged(this, this, 0u, "");
             }
         }
 
@@ -663,14 +663,14 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY {
 
                 if (m_listChartEventMarkers != null) {
                     foreach (ChartEventMarker marker in m_listChartEventMarkers) {
-                        if (marker != null) { marker.yyekc(this); }
+                        if (marker != null) { marker.ChangeParentChartNode(this); }
                     }
                 }
                 else {
                     m_listChartEventMarkers = new ChartEventMarkerList();
                 }
 
-                yyekb(this, this, 0u, "");
+                ExecPropertyChanged(this, this, 0u, "");
             }
         }
 
@@ -691,7 +691,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY {
                 m_map = value;
 
                 if (m_map != null) {
-                    m_map.yyekc(this);
+                    m_map.ChangeParentChartNode(this);
                 }
                 else {
                     // When the new map is null, a replacement map is built instead. Its axes are
@@ -706,7 +706,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY {
                     m_map = new Map(this, m_listXAxes[iXAxisIndex], m_listYAxes[iYAxisIndex]);
                 }
 
-                yyekb(this, this, 0u, "");
+                ExecPropertyChanged(this, this, 0u, "");
             }
         }
 
@@ -720,7 +720,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY {
             set {
                 // nihom receives the value first, and the call after it runs on every set.
                 nihom(value);
-                yyekb(this, this, 0u, "");
+                ExecPropertyChanged(this, this, 0u, "");
             }
 
         }
@@ -736,14 +736,14 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY {
 
                 if (m_listLegendBoxes != null) {
                     foreach (LegendBoxXY box in m_listLegendBoxes) {
-                        if (box != null) { box.yyekc(this); }
+                        if (box != null) { box.ChangeParentChartNode(this); }
                     }
                 }
                 else {
                     m_listLegendBoxes = new LegendBoxXYList();
                 }
 
-                yyekb(this, this, 0u, "");
+                ExecPropertyChanged(this, this, 0u, "");
             }
         }
 
@@ -759,14 +759,14 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY {
 
                 if (m_listImageLayers != null) {
                     foreach (ImageLayer box in m_listImageLayers) {
-                        if (box != null) { box.yyekc(this); }
+                        if (box != null) { box.ChangeParentChartNode(this); }
                     }
                 }
                 else {
                     m_listImageLayers = new ImageLayerList();
                 }
 
-                yyekb(this, this, 0u, "");
+                ExecPropertyChanged(this, this, 0u, "");
             }
         }
         /// <summary>
@@ -783,7 +783,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY {
                 if (m_bAutoSizeMargins != value) {
                     m_bAutoSizeMargins = value;
                     natqo = true;
-                    yyekb(this, this, 1024u, "");
+                    ExecPropertyChanged(this, this, 1024u, "");
                 }
             }
         }
@@ -799,7 +799,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY {
                 // flag and makes the call.
                 if (value != m_bUseMultithreadingForBlockSeries) {
                     m_bUseMultithreadingForBlockSeries = value;
-                    yyekb(this, this, 0u, "");
+                    ExecPropertyChanged(this, this, 0u, "");
                 }
             }
         }
@@ -813,7 +813,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY {
             set {
                 // nihrz receives the value first, and the call after it runs on every set.
                 nihrz(value);
-                yyekb(this, this, 0u, "");
+                ExecPropertyChanged(this, this, 0u, "");
             }
         }
         /// <summary>
@@ -860,7 +860,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY {
                         // the AutoPadding value and the per-side fields have been updated.
                         natiy.ibigv();
                         HandlePaddingChange();
-                        yyekb(this, this, 1024u, "");
+                        ExecPropertyChanged(this, this, 1024u, "");
                     }
                 }
             }

@@ -115,7 +115,7 @@ public partial class ViewXY : View2D
    {
     m_dHeight = value;
     // Notifies the owner chain of the change, so the layout can be recomputed.
-    yyekb(this, this, 0, "");
+    ExecPropertyChanged(this, this, 0, "");
    }
   }
  }
@@ -171,7 +171,7 @@ public partial class ViewXY : View2D
    // A new value is re-parented to this node. Assigning null while the flag is set recreates a
    // default instance, so the property does not stay null in that state.
    if (m_autoYFit != null)
-    m_autoYFit.yyekc(this);
+    m_autoYFit.ChangeParentChartNode(this);
    else if (dwjyh)
     CreateAutoYFit();
   }
@@ -185,7 +185,7 @@ public partial class ViewXY : View2D
     SetAspectRatio(value);
     // The change notification is raised after the replacement, so listeners see the new options
     // object.
-    yyekb(this, this, 0, "");
+    ExecPropertyChanged(this, this, 0, "");
    }
   }
   private void CreateAspectRatio()
@@ -200,7 +200,7 @@ public partial class ViewXY : View2D
     m_aspectRatio.Dispose();
    m_aspectRatio = value;
    if (m_aspectRatio != null)
-    m_aspectRatio.yyekc(this);
+    m_aspectRatio.ChangeParentChartNode(this);
    else if (dwjyh)
     CreateAspectRatio();
   }
@@ -433,16 +433,16 @@ public partial class ViewXY : View2D
   {
    // Sub-options missing at this point, for example after deserialization, are recreated, and the
    // result reports the change as true. Existing sub-options are re-parented to this node.
-   bool returnValue = base.yyekc(owner);
+   bool returnValue = base.ChangeParentChartNode(owner);
    if (m_autoYFit != null)
-    returnValue |= m_autoYFit.yyekc(this);
+    returnValue |= m_autoYFit.ChangeParentChartNode(this);
    else
    {
     CreateAutoYFit();
     returnValue = true;
    }
    if (m_aspectRatio != null)
-    returnValue |= m_aspectRatio.yyekc(this);
+    returnValue |= m_aspectRatio.ChangeParentChartNode(this);
    else
    {
     CreateAspectRatio();
@@ -628,7 +628,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
      natko = false;
     m_position = value;
     // Raises the change notification with code 16, so the legend layout is recomputed.
-    yyekb(this, this, 16, "");
+    ExecPropertyChanged(this, this, 16, "");
    }
   }
   internal override void wugeu(LegendBoxPosition oldPosition)

@@ -772,7 +772,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 				{
 					Axis3DBase axis3D = (axis as Axis3DBase);
 					float axis_position = 0;
-					if (axis3D.rbqad(rbmot, out axis_position))
+					if (axis3D.HitTestAxisLine(rbmot, out axis_position))
 					{
 						// A positive delta maps to true. PanAxisByWheel turns this into a shift of
 						// the range toward lower values.

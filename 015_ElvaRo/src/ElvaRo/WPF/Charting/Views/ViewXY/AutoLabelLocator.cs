@@ -1945,19 +1945,19 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 
         bool IsMouseInsideBounds(RectangleRD bounds)
         {
-            if (bounds.Right < (float)m_chart.m_viewXY.m_iMarginLeft) { return false; }
-            if (bounds.Bottom < (float)m_chart.m_viewXY.m_iMarginTop) { return false; }
-            if ((float)(m_chart.m_iChartHeight - m_chart.m_viewXY.m_iMarginBottom) < bounds.Top) { return false; }
-            if ((float)(m_chart.m_iChartWidth - m_chart.m_viewXY.m_iMarginRight) < bounds.Left) { return false; }
+            if (bounds.Right < (float)m_Chart.m_viewXY.m_iMarginLeft) { return false; }
+            if (bounds.Bottom < (float)m_Chart.m_viewXY.m_iMarginTop) { return false; }
+            if ((float)(m_Chart.m_iChartHeight - m_Chart.m_viewXY.m_iMarginBottom) < bounds.Top) { return false; }
+            if ((float)(m_Chart.m_iChartWidth - m_Chart.m_viewXY.m_iMarginRight) < bounds.Left) { return false; }
             return true;
         }
 
         bool IsMouseInsideBounds(PointFloat bounds)
         {
-            if (bounds.X < (float)m_chart.m_viewXY.m_iMarginLeft) { return false; }
-            if (bounds.Y < (float)m_chart.m_viewXY.m_iMarginTop) { return false; }
-            if ((float)(m_chart.m_iChartHeight - m_chart.m_viewXY.m_iMarginBottom) < bounds.Y) { return false; }
-            if ((float)(m_chart.m_iChartWidth - m_chart.m_viewXY.m_iMarginRight) < bounds.X) { return false; }
+            if (bounds.X < (float)m_Chart.m_viewXY.m_iMarginLeft) { return false; }
+            if (bounds.Y < (float)m_Chart.m_viewXY.m_iMarginTop) { return false; }
+            if ((float)(m_Chart.m_iChartHeight - m_Chart.m_viewXY.m_iMarginBottom) < bounds.Y) { return false; }
+            if ((float)(m_Chart.m_iChartWidth - m_Chart.m_viewXY.m_iMarginRight) < bounds.X) { return false; }
             return true;
         }
 
@@ -2014,7 +2014,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 return false;
 
             // After the output destination changes, cached positions are reported as unusable.
-            if (m_chart.m_currentGDIDestination != m_prevGDIDestination)
+            if (m_Chart.m_currentGDIDestination != m_prevGDIDestination)
                 return false;
             bool okay;
 
@@ -2074,7 +2074,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 
         internal void RenderLocations()
         {
-            if (m_chart == null || m_chart.m_viewXY == null || m_chart.m_rd == null)
+            if (m_Chart == null || m_Chart.m_viewXY == null || m_Chart.m_rd == null)
                 return;
 
             List<RenderingItem> items = new List<RenderingItem>(m_iCountListItems);
@@ -2083,12 +2083,12 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 
             AxisX usedAxisX = null;
             AxisY usedAxisY = null;
-            if (m_chart.m_viewXY.m_listXAxes != null)
-                if (m_chart.m_viewXY.m_listXAxes.Count > 0)
-                    usedAxisX = m_chart.m_viewXY.m_listXAxes[0];
-            if (m_chart.m_viewXY.m_listYAxes != null)
-                if (m_chart.m_viewXY.m_listYAxes.Count > 0)
-                    usedAxisY = m_chart.m_viewXY.m_listYAxes[0];
+            if (m_Chart.m_viewXY.m_listXAxes != null)
+                if (m_Chart.m_viewXY.m_listXAxes.Count > 0)
+                    usedAxisX = m_Chart.m_viewXY.m_listXAxes[0];
+            if (m_Chart.m_viewXY.m_listYAxes != null)
+                if (m_Chart.m_viewXY.m_listYAxes.Count > 0)
+                    usedAxisY = m_Chart.m_viewXY.m_listYAxes[0];
 
             AxisX firstAxisX = usedAxisX;
             AxisY firstAxisY = usedAxisY;
@@ -2183,18 +2183,18 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                                 title.m_boundsRel = new RectangleRD((float)(int)crect.Left, (float)(int)crect.Top, (float)(int)crect.Width, (float)(int)crect.Height);
                                 title.m_boundsAbs = title.m_boundsRel;
 
-                                if (m_chart.m_viewXY.m_onHoverTitle.HoveredTitle == title)
-                                    curri.m_color = m_chart.GetThemeColorForHoverEffect(title);
+                                if (m_Chart.m_viewXY.m_onHoverTitle.HoveredTitle == title)
+                                    curri.m_color = m_Chart.GetThemeColorForHoverEffect(title);
                                 if (title.m_fill != null && title.m_fill.m_enumStyle != GradientStyle.None)
-                                    m_chart.FillRectangle(crect, new PointFloat(0.5f, 0.5f), title.m_fill, true, m_chart.m_viewXY.m_szScrollCoordinates, title.m_dAngle, title.m_border.m_style,
+                                    m_Chart.FillRectangle(crect, new PointFloat(0.5f, 0.5f), title.m_fill, true, m_Chart.m_viewXY.m_szScrollCoordinates, title.m_dAngle, title.m_border.m_style,
                                                 (float)title.m_border.m_dWidth, title.m_border.m_color1, title.m_border.m_color2, false);
                             }
                         }
                     }
                 }
             }
-            m_chart.m_rd.AddRenderingItems(items, false);
-            m_chart.m_viewXY.m_ListAttributes.AddRange(items);
+            m_Chart.m_rd.AddRenderingItems(items, false);
+            m_Chart.m_viewXY.m_ListAttributes.AddRange(items);
             // The items were handed to the renderer and to the attribute list above, and are
             // disposed here.
             items.DisposeAllAndClear();
@@ -2208,12 +2208,12 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 
             AxisX usedAxisX = null;
             AxisY usedAxisY = null;
-            if (m_chart.m_viewXY.m_listXAxes != null)
-                if (m_chart.m_viewXY.m_listXAxes.Count > 0)
-                    usedAxisX = m_chart.m_viewXY.m_listXAxes[0];
-            if (m_chart.m_viewXY.m_listYAxes != null)
-                if (m_chart.m_viewXY.m_listYAxes.Count > 0)
-                    usedAxisY = m_chart.m_viewXY.m_listYAxes[0];
+            if (m_Chart.m_viewXY.m_listXAxes != null)
+                if (m_Chart.m_viewXY.m_listXAxes.Count > 0)
+                    usedAxisX = m_Chart.m_viewXY.m_listXAxes[0];
+            if (m_Chart.m_viewXY.m_listYAxes != null)
+                if (m_Chart.m_viewXY.m_listYAxes.Count > 0)
+                    usedAxisY = m_Chart.m_viewXY.m_listYAxes[0];
             AxisX firstAxisX = usedAxisX;
             AxisY firstAxisY = usedAxisY;
 
@@ -2278,13 +2278,13 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 
                             RectangleRD crect = new RectangleRD(activecoords.X - ri.RenderingSize.Width / 2.0f, activecoords.Y - ri.RenderingSize.Height / 2.0f, ri.RenderingSize.Width, ri.RenderingSize.Height);
                             if (title.m_fill != null && title.m_fill.m_enumStyle != GradientStyle.None)
-                                m_chart.FillShape(crect, new PointFloat(0.5f, 0.5f), title.m_fill, true, m_chart.m_viewXY.m_szScrollCoordinates, title.m_dAngle, title.m_border.m_style,
+                                m_Chart.FillShape(crect, new PointFloat(0.5f, 0.5f), title.m_fill, true, m_Chart.m_viewXY.m_szScrollCoordinates, title.m_dAngle, title.m_border.m_style,
                                 (float)title.m_border.m_dWidth, title.m_border.m_color1, title.m_border.m_color2);
                         }
                     }
                 }
             }
-            m_chart.m_visualObjects.AddVisualObjects(items);
+            m_Chart.m_visualObjects.AddVisualObjects(items);
             items.DisposeAllAndClear();
         }
 

@@ -1964,7 +1964,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             m_bRotationInProgress = false;
         }
 
-        internal override bool IsUserInteractionInProgress()
+        internal override bool IsViewActive()
         {
             // An interaction is in progress while either a pan/zoom action or a rotation is
             // active.

@@ -354,7 +354,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 			}
 		}
 
-		internal override void mtveg(bool creatingDeviceOrDisposing=false)
+		internal override void FreeAllSeriesDrawData(bool creatingDeviceOrDisposing=false)
 		{
 			foreach (RoundItemBase b in this.mueht())
 			{
@@ -448,7 +448,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 			// so an unchanged count skips this work.
 			if (count!=this.m_iItemCount)
 			{
-				this.mtveg(false);
+				this.FreeAllSeriesDrawData(false);
 				if (this.m_legendBox!=null && this.m_legendBox.m_bVisible)
 				{
 					this.muehf();
@@ -970,14 +970,14 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 			if ((flags & 1024) == 1024)
 			{
 				this.muehf();
-				this.mtveg(false);
+				this.FreeAllSeriesDrawData(false);
 				this.mtybf(jjkru.mttnt);
 				this.mtvef();
 			}
 			else if ((flags & 1) == 1)
 			{
 				this.muehf();
-				this.mtveg(false);
+				this.FreeAllSeriesDrawData(false);
 			}
 			// A round axis title change is treated as flag 16, so every round item refreshes its
 			// layout.
@@ -1024,7 +1024,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 		internal override void SizeChanged(int width, int height)
 		{
 			this.mtvef();
-			this.mtveg(false);
+			this.FreeAllSeriesDrawData(false);
 			base.SizeChanged(width, height);
 		}
 

@@ -171,7 +171,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewSmith
 
 		#region Item collection Update go here
 		//Series 
-		internal override List<RoundItemBase> GetRoundItems()
+		internal override List<RoundItemBase> mueht()
 		{
 			// Returns a new list each time, so callers can change it without affecting the series
 			// collection. With no series collection the list is empty.
@@ -402,7 +402,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewSmith
 		/// imaginary values. It returns -1 with NaN outputs when no point qualifies, for example
 		/// with an empty series.
 		/// </summary>
-		internal override int ClosestPointIndexInternal(ElvaRo.RenderingDefinitions.PointFloat mousePos, SeriesBaseRound xSeries, out double distance, out double xVal, out double yVal)
+		internal override int muehq(ElvaRo.RenderingDefinitions.PointFloat mousePos, SeriesBaseRound xSeries, out double distance, out double xVal, out double yVal)
 		{
 			xVal = Double.NaN;
 			yVal = Double.NaN;
@@ -475,14 +475,14 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewSmith
 		}
 
 		#region GetSeriesEnum
-		internal override System.Collections.IEnumerator GetSeriesEnum()
+		internal override System.Collections.IEnumerator muehr()
 		{
 			// Only the line series are listed. Markers and annotations are enumerated separately.
 			return new CombinedListEnumerator(new System.Collections.IList[] { m_listSmithLineSeries }, false);
 		}
 		#endregion
 		#region GetZoomPanOptions
-		internal override ZoomPanOptionsRound GetZoomPanOptions()
+		internal override ZoomPanOptionsRound muehv()
 		{
 			return m_zoomPanOptions;
 		}

@@ -1,0 +1,156 @@
+using ElvaRo.RenderingDefinitions;
+using ElvaRo.RenderingEngine;
+using System;
+using System.Collections.Generic;
+
+namespace ElvaRo.WPF.BindableCharting.SeriesXY
+{
+    /// <summary>
+    /// The point line series' rendering and update state that the series classes of this flavour
+    /// (PointLineSeries, FreeformPointLineSeries, HighLowSeriesBase, ProgressiveSingleLineSeriesBase)
+    /// share; typed from their assignments.
+    /// </summary>
+    public partial class PointLineSeriesBase
+    {
+        [NonSerialized]
+        internal int m_iActualPointCount;
+
+        [NonSerialized]
+        internal List<PagedDrawData> m_ddLineList0;
+
+        [NonSerialized]
+        internal List<PagedDrawData> m_ddPointsList0;
+
+        [NonSerialized]
+        internal List<DrawData> m_ddLineList1;
+
+        [NonSerialized]
+        internal int m_iLinePreviousUpdateLastSampleIndex;
+
+        [NonSerialized]
+        internal int m_iPointsPreviousUpdateLastSampleIndex;
+
+        [NonSerialized]
+        internal List<DrawData> m_ddPointsList1;
+
+        [NonSerialized]
+        internal double m_dPointsPreviousUpdateLastPointX;
+
+        [NonSerialized]
+        internal double m_dLinePreviousUpdateLastPointX;
+
+        [NonSerialized]
+        internal float m_fLinePreviousUpdateCoordX;
+
+        [NonSerialized]
+        internal DrawData m_ddLineNewData;
+
+        [NonSerialized]
+        internal int m_iLineLastRangeSeekStartPointIndex0;
+
+        [NonSerialized]
+        internal int m_iLineLastRangeSeekStartPointIndex1;
+
+        [NonSerialized]
+        internal bool m_bCancelRendering;
+
+        [NonSerialized]
+        internal DrawData m_ddLegendIconLine;
+
+        [NonSerialized]
+        internal float m_fPointsPreviousUpdateCoordX;
+
+        [NonSerialized]
+        internal int m_iPointsLastRangeSeekStartPointIndex0;
+
+        [NonSerialized]
+        internal int m_iPointsLastRangeSeekStartPointIndex1;
+
+        [NonSerialized]
+        internal float m_fScrollModeShiftError;
+
+        [NonSerialized]
+        internal DrawData m_ddLegendIconPoint;
+
+        [NonSerialized]
+        internal DrawData m_ddPoints;
+
+        [NonSerialized]
+        internal bool m_bAddedNaNPoints;
+
+        [NonSerialized]
+        internal double m_dLineXAxisMaxPreviousRound;
+
+        [NonSerialized]
+        internal int m_iVertexStrideSize;
+
+        [NonSerialized]
+        internal int m_iNextContinuousPointIndex;
+
+        [NonSerialized]
+        internal List<DrawColumnsOnAxisRange<DrawColumnForArea>> m_aCursorResolverDataPage0;
+
+        [NonSerialized]
+        internal int m_iPointCountHolder;
+
+        [NonSerialized]
+        internal float m_fPrintYMin;
+
+        [NonSerialized]
+        internal float m_fPrintYMax;
+
+        [NonSerialized]
+        internal double m_dPointsXAxisMaxPreviousRound;
+
+        [NonSerialized]
+        internal List<DrawColumnsOnAxisRange<DrawColumnForArea>> m_aCursorResolverDataPage1;
+
+        [NonSerialized]
+        internal int m_iErrorPointCountHolder;
+
+        [NonSerialized]
+        internal float m_fPrintXMin;
+
+        [NonSerialized]
+        internal float m_fPrintXMax;
+
+        [NonSerialized]
+        internal float m_fPreviousLastPointCoordX;
+
+        [NonSerialized]
+        internal double m_dValueForDataCursor;
+
+        [NonSerialized]
+        internal long m_lSolvedPointIndex;
+
+        [NonSerialized]
+        internal bool m_bPointsAddedSinceCursorResolverFullUpdate;
+
+        [NonSerialized]
+        internal int m_iLastPointColor;
+
+        [NonSerialized]
+        internal int m_iNextContinuousLinePointIndex;
+
+        [NonSerialized]
+        internal bool m_bAddedPointsWithoutInvalidatingChart;
+
+        [NonSerialized]
+        internal float m_fHighlightedPointFraction;
+
+        [NonSerialized]
+        internal int m_iSeriesEventMarkersCountPrevious;
+
+        [NonSerialized]
+        internal int m_iPitchInTexturePointPixelSurface;
+
+        [NonSerialized]
+        internal PointFloat m_pointTextureTopLeft;
+
+        [NonSerialized]
+        internal int[] m_aCustomColorsFromUser;
+
+        [NonSerialized]
+        internal int m_texturePointsPixels;
+    }
+}

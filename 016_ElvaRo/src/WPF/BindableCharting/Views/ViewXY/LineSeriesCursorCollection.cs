@@ -1,0 +1,20 @@
+// Joined from 018_ElvaRoWPFChartingMVVM/src/Views/ViewXY/LineSeriesCursorCollection.cs (this flavour holds no copy), adapted to ElvaRo.WPF.BindableCharting.
+using System.Windows;
+using System.Windows.Controls;
+
+namespace ElvaRo.WPF.BindableCharting.Views.ViewXY
+{
+    /// <summary>
+    /// Collection of LineSeriesCursors. A plain wrapper around ChildObjectCollection just to have a human readable type name in the XAML.
+    /// </summary>
+    public class LineSeriesCursorCollection : ChildObjectCollection<LineSeriesCursor>
+    {
+        /// <summary>
+        /// Collection of LineSeriesCursors. A plain wrapper around ChildObjectCollection just to have a human readable type name in the XAML.
+        /// </summary>
+        public LineSeriesCursorCollection()
+        {
+            // Nothing here.
+        }
+    }
+}
