@@ -8,6 +8,10 @@ using System.Windows.Media.Media3D;
 /// </summary>
 internal class BarGroup3D
 {
+	// Fields that this class reads and writes and that none of its files declared.
+	internal double m_dSumValue;
+	internal double m_dWidth;
+
 	internal double Location;
 	internal double Width;
 	internal double Depth;

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using ElvaRo.RenderingDefinitions;
+using ElvaRo.RenderingEngine;
 using ElvaRo.WPF.ChartingMVVM.Axes;
 using ElvaRo.WPF.ChartingMVVM.EventMarkers;
 using ElvaRo.WPF.ChartingMVVM.SeriesXY;

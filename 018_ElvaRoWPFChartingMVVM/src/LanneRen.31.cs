@@ -573,7 +573,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 												// earlier clip is restored afterwards.
 												global::ElvaRo.RenderingDefinitions.RectangleRD previousClip = amxhg.amwbt();
 												amxhg.amwbu(graphRect);
-												tasmu stripShape = amxhg.amwby(amxfy.ToArray(), axisContext.amykj.anflq, axisContext.amykj.anflq, tasil.amtzx, 0f, axisContext.amykj.anflq);
+												global::ElvaRo.RenderingEngine.DrawData stripShape = amxhg.amwby(amxfy.ToArray(), axisContext.amykj.anflq, axisContext.amykj.anflq, tasil.amtzx, 0f, axisContext.amykj.anflq);
 												amxhg.amwbf(stripShape, true);
 												global::ElvaRo.RenderingEngine.DrawData.Dispose(stripShape);
 												amxhg.amwbu(previousClip);
@@ -598,7 +598,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 										minorGridStyle.m_enumPattern = axisContext.amykj.m_minorGrid.m_enumPattern;
 										minorGridStyle.m_iPatternScale = axisContext.amykj.m_minorGrid.m_iPatternScale;
 										minorGridStyle.m_dWidth = 1.0;
-										tasmu minorGridShape = amxhg.amwbp(amycm(axisContext.amykj.anfns, false), true, minorGridStyle, false);
+										global::ElvaRo.RenderingEngine.DrawData minorGridShape = amxhg.amwbp(amycm(axisContext.amykj.anfns, false), true, minorGridStyle, false);
 										amxhg.amwbf(minorGridShape, true);
 										minorGridStyle.Dispose();
 									}
@@ -612,7 +612,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 										majorGridStyle.m_enumPattern = axisContext.amykj.m_majorGrid.m_enumPattern;
 										majorGridStyle.m_iPatternScale = axisContext.amykj.m_majorGrid.m_iPatternScale;
 										majorGridStyle.m_dWidth = 1.0;
-										tasmu majorGridShape = null;
+										global::ElvaRo.RenderingEngine.DrawData majorGridShape = null;
 										if (axisContext.amykj.m_bCustomTicksEnabled)
 										{
 											int[] gridStyles = null;
@@ -681,7 +681,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 										minorTickLineStyle.m_iPatternScale = 1;
 										minorTickLineStyle.m_dWidth = 1.0;
 										global::ElvaRo.RenderingDefinitions.PointFloat[] minorTickPoints = amxxb(axisContext.amykj.anfns, segmentTop, segmentTop + segmentHeight);
-										tasmu minorTickShape = amxhg.amwbp(minorTickPoints, true, minorTickLineStyle, true);
+										global::ElvaRo.RenderingEngine.DrawData minorTickShape = amxhg.amwbp(minorTickPoints, true, minorTickLineStyle, true);
 										amxhg.amwbf(minorTickShape, true);
 										minorTickLineStyle.Dispose();
 									}
@@ -695,7 +695,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 										majorTickLineStyle.m_enumPattern = LinePattern.Solid;
 										majorTickLineStyle.m_iPatternScale = 1;
 										majorTickLineStyle.m_dWidth = 1.0;
-										tasmu majorTickShape = null;
+										global::ElvaRo.RenderingEngine.DrawData majorTickShape = null;
 										global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref axisContext.amykj.anfmx);
 										if (axisContext.amykj.m_bCustomTicksEnabled)
 										{

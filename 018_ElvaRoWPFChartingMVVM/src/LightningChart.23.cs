@@ -48,7 +48,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             }
             System.Collections.Generic.IList<ElvaRo.WPF.ChartingMVVM.SeriesXY.PointLineSeriesBase> lineSeries = m_viewXY.GetLineSeriesOfAxisX(axisX);
             ElvaRo.RenderingDefinitions.RectangleRD currentClip = amxhg.amwbt();
-            global::tasmu clipGeometry = amxhg.amwbr(currentClip, 0d, ElvaRo.RenderingDefinitions.ColorRD.White, ElvaRo.RenderingDefinitions.ColorRD.White, 0d);
+            global::ElvaRo.RenderingEngine.DrawData clipGeometry = amxhg.amwbr(currentClip, 0d, ElvaRo.RenderingDefinitions.ColorRD.White, ElvaRo.RenderingDefinitions.ColorRD.White, 0d);
             YAxesLayout yAxesLayout = YAxesLayout.Layered;
             if ((object)m_viewXY.m_axisLayout != null)
             {
@@ -89,7 +89,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             ElvaRo.RenderingDefinitions.RectangleRD seriesClip = graphRect;
                             float segmentTop, segmentHeight;
                             axisY.GetGraphSegmentTopAndHeight(out segmentTop, out segmentHeight);
-                            global::tasmu maskGeometry;
+                            global::ElvaRo.RenderingEngine.DrawData maskGeometry;
                             bool showErrorBars;
                             ElvaRo.WPF.ChartingMVVM.SeriesXY.FreeformPointLineSeries freeformSeries;
                             if (series.m_bLimitYToStackSegment)
@@ -159,7 +159,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 // with X or Y error shown, and amuan above zero.
                                 if (showErrorBars && series.amuan > 0)
                                 {
-                                    System.Collections.Generic.List<global::tasmu> errorBars = CreateErrorBarGeometries(series, minX, maxX, 0, minX, 0);
+                                    System.Collections.Generic.List<global::ElvaRo.RenderingEngine.DrawData> errorBars = CreateErrorBarGeometries(series, minX, maxX, 0, minX, 0);
                                     // Order matters here: the clip (if clipBeforeMask), then the
                                     // mask set-up (amwbi, the clip geometry through amwbg, the
                                     // mask through amwbk, amwbj), then the clip (if not
@@ -233,7 +233,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                             // m_lineStyle, and the styled value is written back
                                             // after the geometry is drawn.
                                             float originalWidth = (float)series.m_lineStyle.m_dWidth;
-                                            global::tasmu lineGeometry;
+                                            global::ElvaRo.RenderingEngine.DrawData lineGeometry;
                                             if ((object)m_renderOptions != null && (object)m_renderOptions.m_renderOptionsViewXY != null && !m_renderOptions.m_renderOptionsViewXY.m_bGDILineSeriesCompression && m_bTriggerGDIRender && points.Length != 0)
                                             {
                                                 // In the GDI path without line compression, the
@@ -449,7 +449,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             {
                                 float top, height;
                                 axisY.GetGraphSegmentTopAndHeight(out top, out height);
-                                global::tasmu maskGeometry;
+                                global::ElvaRo.RenderingEngine.DrawData maskGeometry;
                                 if (series.m_eLimitYToSegment == LimitYToSegment.Clip)
                                 {
                                     if (yAxesLayout == YAxesLayout.Stacked || yAxesLayout == YAxesLayout.Segmented)
@@ -573,16 +573,16 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// is empty unless the series is a PointLineSeries or FreeformPointLineSeries with
         /// ErrorPoints type, at least one error direction shown, and at least one point.
         /// </summary>
-        private System.Collections.Generic.List<global::tasmu> CreateErrorBarGeometries(ElvaRo.WPF.ChartingMVVM.SeriesXY.PointLineSeriesBase series, double minX, double maxX, int pass, double passStart, int passOption)
+        private System.Collections.Generic.List<global::ElvaRo.RenderingEngine.DrawData> CreateErrorBarGeometries(ElvaRo.WPF.ChartingMVVM.SeriesXY.PointLineSeriesBase series, double minX, double maxX, int pass, double passStart, int passOption)
         {
-            System.Collections.Generic.List<global::tasmu> result = new System.Collections.Generic.List<global::tasmu>();
+            System.Collections.Generic.List<global::ElvaRo.RenderingEngine.DrawData> result = new System.Collections.Generic.List<global::ElvaRo.RenderingEngine.DrawData>();
             if ((object)series is ElvaRo.WPF.ChartingMVVM.SeriesXY.PointLineSeries || (object)series is ElvaRo.WPF.ChartingMVVM.SeriesXY.FreeformPointLineSeries)
             {
                 ElvaRo.WPF.ChartingMVVM.SeriesXY.PointLineSeries pointLineSeries = (object)series as ElvaRo.WPF.ChartingMVVM.SeriesXY.PointLineSeries;
                 ElvaRo.WPF.ChartingMVVM.SeriesXY.FreeformPointLineSeries freeformSeries = (object)series as ElvaRo.WPF.ChartingMVVM.SeriesXY.FreeformPointLineSeries;
                 ElvaRo.WPF.ChartingMVVM.Views.ViewXY.ErrorBarSettings errorBarSettings = null;
-                System.Collections.Generic.List<global::tasmu> xErrorGeometries = new System.Collections.Generic.List<global::tasmu>();
-                System.Collections.Generic.List<global::tasmu> yErrorGeometries = new System.Collections.Generic.List<global::tasmu>();
+                System.Collections.Generic.List<global::ElvaRo.RenderingEngine.DrawData> xErrorGeometries = new System.Collections.Generic.List<global::ElvaRo.RenderingEngine.DrawData>();
+                System.Collections.Generic.List<global::ElvaRo.RenderingEngine.DrawData> yErrorGeometries = new System.Collections.Generic.List<global::ElvaRo.RenderingEngine.DrawData>();
                 bool isErrorPoints = false;
                 if ((object)pointLineSeries != null)
                 {

@@ -88,12 +88,12 @@ namespace ElvaRo.WPF.ChartingMVVM
                     continue;
                 }
                 bool reversed = series.amzcp.m_bReversed;
-                List<global::tasmu> fills = new List<global::tasmu>();
-                List<global::tasmu> reverseFills = new List<global::tasmu>();
-                List<global::tasmu> lowLines = new List<global::tasmu>();
-                List<global::tasmu> highLines = new List<global::tasmu>();
-                List<global::tasmu> lowPoints = new List<global::tasmu>();
-                List<global::tasmu> highPoints = new List<global::tasmu>();
+                List<global::ElvaRo.RenderingEngine.DrawData> fills = new List<global::ElvaRo.RenderingEngine.DrawData>();
+                List<global::ElvaRo.RenderingEngine.DrawData> reverseFills = new List<global::ElvaRo.RenderingEngine.DrawData>();
+                List<global::ElvaRo.RenderingEngine.DrawData> lowLines = new List<global::ElvaRo.RenderingEngine.DrawData>();
+                List<global::ElvaRo.RenderingEngine.DrawData> highLines = new List<global::ElvaRo.RenderingEngine.DrawData>();
+                List<global::ElvaRo.RenderingEngine.DrawData> lowPoints = new List<global::ElvaRo.RenderingEngine.DrawData>();
+                List<global::ElvaRo.RenderingEngine.DrawData> highPoints = new List<global::ElvaRo.RenderingEngine.DrawData>();
                 List<HighLowSeriesBase.enrvr> segments = series.ancjy(minimum, maximum, amwza, m_viewXY.m_iMarginLeft, m_viewXY.m_iMarginRight, 0, offset, 1, 0d);
                 for (int segmentIndex = 0; segmentIndex < segments.Count; segmentIndex++)
                 {
@@ -102,15 +102,15 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // evaluated.
                     if (points != null)
                     {
-                        List<global::tasmu> segmentReverseFills = null;
-                        List<global::tasmu> segmentFills = amxhg.amwca(points, series.ancji, series.ancjh, reversed, series.ancjn || series.ancjo, series.m_fill.amvlw, series.m_fillReverse.amvlw, out segmentReverseFills);
+                        List<global::ElvaRo.RenderingEngine.DrawData> segmentReverseFills = null;
+                        List<global::ElvaRo.RenderingEngine.DrawData> segmentFills = amxhg.amwca(points, series.ancji, series.ancjh, reversed, series.ancjn || series.ancjo, series.m_fill.amvlw, series.m_fillReverse.amvlw, out segmentReverseFills);
                         fills.AddRange(segmentFills);
                         reverseFills.AddRange(segmentReverseFills);
                         if (series.m_bLineVisible || series.m_bLineVisibleLow)
                         {
                             bool highLineVisible = series.m_bLineVisible;
                             bool lowLineVisible = series.m_bLineVisibleLow;
-                            List<global::tasmu> lines = amxhg.amwbp(points, lowLineVisible, highLineVisible, series.m_lineStyleLow, series.m_lineStyle);
+                            List<global::ElvaRo.RenderingEngine.DrawData> lines = amxhg.amwbp(points, lowLineVisible, highLineVisible, series.m_lineStyleLow, series.m_lineStyle);
                             if (lines[0] != null)
                             {
                                 lowLines.Add(lines[0]);
@@ -177,7 +177,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     segmentBounds.amvlm(graphRect);
                     clipRect = segmentBounds;
                 }
-                global::tasmu mask = null;
+                global::ElvaRo.RenderingEngine.DrawData mask = null;
                 if (series.ancwk != null)
                 {
                     mask = amyce(series, minimum, maximum, segmentTop, segmentHeight);
@@ -220,7 +220,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             // FillHighLowLimits, with its limit colours and highlight, is not used
                             // here.
                             amxhg.amwbu(clipRect);
-                            foreach (global::tasmu fill in fills)
+                            foreach (global::ElvaRo.RenderingEngine.DrawData fill in fills)
                             {
                                 fill.amvzo = new System.Drawing.SolidBrush(global::tasnc.amwjk(series.m_fill.amvlw));
                             }
@@ -260,7 +260,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         else
                         {
                             amxhg.amwbu(clipRect);
-                            foreach (global::tasmu reverseFill in reverseFills)
+                            foreach (global::ElvaRo.RenderingEngine.DrawData reverseFill in reverseFills)
                             {
                                 reverseFill.amvzo = new System.Drawing.SolidBrush(global::tasnc.amwjk(series.m_fillReverse.amvlw));
                             }
@@ -281,7 +281,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // next.
                 if (mask != null)
                 {
-                    global::tasmu maskArea = amxhg.amwbr(new ElvaRo.RenderingDefinitions.RectangleRD(0f, 0f, amwza, amwyz), 0d, ElvaRo.RenderingDefinitions.ColorRD.White, ElvaRo.RenderingDefinitions.ColorRD.White, 0d);
+                    global::ElvaRo.RenderingEngine.DrawData maskArea = amxhg.amwbr(new ElvaRo.RenderingDefinitions.RectangleRD(0f, 0f, amwza, amwyz), 0d, ElvaRo.RenderingDefinitions.ColorRD.White, ElvaRo.RenderingDefinitions.ColorRD.White, 0d);
                     amxhg.amwbi();
                     amxhg.amwbg(maskArea);
                     amxhg.amwbk(mask);
@@ -407,12 +407,12 @@ namespace ElvaRo.WPF.ChartingMVVM
             amxhg.amwbg(rect);
         }
 
-        private void AddToMask(List<global::tasmu> shapes)
+        private void AddToMask(List<global::ElvaRo.RenderingEngine.DrawData> shapes)
         {
             amxhg.amwbg(shapes);
         }
 
-        private void AddToMask(global::tasmu shape)
+        private void AddToMask(global::ElvaRo.RenderingEngine.DrawData shape)
         {
             amxhg.amwbg(shape);
         }

@@ -135,7 +135,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     int rectCount = series.ancat.amzoh.Count;
                     series.amzcq.GetGraphSegmentTopAndHeight(out segmentTop, out segmentHeight);
                     // A clip mask is built only for series whose ancwk is set.
-                    tasmu clipMask = null;
+                    global::ElvaRo.RenderingEngine.DrawData clipMask = null;
                     if (series.ancwk != null)
                     {
                         clipMask = amyce(series, xAxis.m_dMinimum, xAxis.m_dMaximum, segmentTop, segmentHeight);
@@ -165,7 +165,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             shadowRects[l].Height = barRect.Height;
                         }
 
-                        tasmu shadowGeometry = amxhg.amwby(shadowRects, series.m_shadow.amvlw, series.m_shadow.amvlw, tasil.amtzx, 0f, series.m_shadow.amvlw);
+                        global::ElvaRo.RenderingEngine.DrawData shadowGeometry = amxhg.amwby(shadowRects, series.m_shadow.amvlw, series.m_shadow.amvlw, tasil.amtzx, 0f, series.m_shadow.amvlw);
                         RectangleRD shadowClip;
                         // Shadows use the segment clip only in Stacked layout; the bars below also
                         // use it in Segmented layout.
@@ -219,7 +219,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     BarSeries series = seriesOnAxis[m];
                     float seriesSegmentTop;
                     series.amzcq.GetGraphSegmentTopAndHeight(out seriesSegmentTop, out segmentHeight);
-                    tasmu clipMask = null;
+                    global::ElvaRo.RenderingEngine.DrawData clipMask = null;
                     if (series.ancwk != null)
                     {
                         clipMask = amyce(series, xAxis.m_dMinimum, xAxis.m_dMaximum, seriesSegmentTop, segmentHeight);

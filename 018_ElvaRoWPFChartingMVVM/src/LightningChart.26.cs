@@ -105,7 +105,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 float graphBottom = graphRect.Bottom;
                 // This graph-area geometry is built once per Y axis and serves as the base that
                 // each series clip is combined with in both passes.
-                global::tasmu graphRegion = amxhg.amwbr(graphRect, 0.0, ElvaRo.RenderingDefinitions.ColorRD.White, ElvaRo.RenderingDefinitions.ColorRD.White, 0.0);
+                global::ElvaRo.RenderingEngine.DrawData graphRegion = amxhg.amwbr(graphRect, 0.0, ElvaRo.RenderingDefinitions.ColorRD.White, ElvaRo.RenderingDefinitions.ColorRD.White, 0.0);
                 YAxesLayout yAxesLayout = YAxesLayout.Layered;
                 if (m_viewXY.m_axisLayout != null)
                     yAxesLayout = m_viewXY.m_axisLayout.m_YAxesLayout;
@@ -113,7 +113,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 for (int shadowSeriesIndex = 0; shadowSeriesIndex < seriesCount; ++shadowSeriesIndex)
                 {
                     ElvaRo.WPF.ChartingMVVM.SeriesXY.BarSeries barSeries = axisSeries[shadowSeriesIndex];
-                    global::tasmu seriesClip = (global::tasmu)null;
+                    global::ElvaRo.RenderingEngine.DrawData seriesClip = (global::ElvaRo.RenderingEngine.DrawData)null;
                     bool hasClip = barSeries.ancwk != null;
                     if (hasClip)
                         seriesClip = amyce(barSeries, axisX.m_dMinimum, axisX.m_dMaximum, segmentTop, segmentHeight);
@@ -140,7 +140,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             else
                                 shadowRects[rectIndex].Width = 0.0f;
                         }
-                        global::tasmu shadowGeometry = amxhg.amwby(shadowRects, barSeries.m_shadow.amvlw, barSeries.m_shadow.amvlw, global::tasil.amtzx, 0.0f, barSeries.m_shadow.amvlw);
+                        global::ElvaRo.RenderingEngine.DrawData shadowGeometry = amxhg.amwby(shadowRects, barSeries.m_shadow.amvlw, barSeries.m_shadow.amvlw, global::tasil.amtzx, 0.0f, barSeries.m_shadow.amvlw);
                         // The segment rectangle replaces the graph rectangle only when the series
                         // limits Y to its segment and the Y axes are Stacked or Segmented.
                         if (barSeries.m_bLimitYToStackSegment && (yAxesLayout == YAxesLayout.Stacked || yAxesLayout == YAxesLayout.Segmented))
@@ -195,7 +195,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 for (int barSeriesIndex = 0; barSeriesIndex < seriesCount; ++barSeriesIndex)
                 {
                     ElvaRo.WPF.ChartingMVVM.SeriesXY.BarSeries barSeries = axisSeries[barSeriesIndex];
-                    global::tasmu seriesClip = (global::tasmu)null;
+                    global::ElvaRo.RenderingEngine.DrawData seriesClip = (global::ElvaRo.RenderingEngine.DrawData)null;
                     bool hasClip = barSeries.ancwk != null;
                     if (hasClip)
                         seriesClip = amyce(barSeries, axisX.m_dMinimum, axisX.m_dMaximum, segmentTop, segmentHeight);
@@ -613,7 +613,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> texts = deferredLabels[deferredIndex];
                         bool restoreClip = deferredRestoreClip[deferredIndex];
                         ElvaRo.RenderingDefinitions.RectangleRD restoredClip = deferredSavedClips[deferredIndex];
-                        global::tasmu seriesClip = (global::tasmu)null;
+                        global::ElvaRo.RenderingEngine.DrawData seriesClip = (global::ElvaRo.RenderingEngine.DrawData)null;
                         bool hasClip = labelSeries.ancwk != null;
                         if (hasClip)
                         {

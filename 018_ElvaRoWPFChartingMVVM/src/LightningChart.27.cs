@@ -50,7 +50,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 									}
 									float left = partIndex == 0 ? line.amzcp.anfhx.Left : line.amzcp.anfhy.Left, right = partIndex == 0 ? line.amzcp.anfhx.Right : line.amzcp.anfhy.Right;
 									bool hasScaleBreak = xAxis.anfiy(partIndex);
-									tasmu path = null;
+									global::ElvaRo.RenderingEngine.DrawData path = null;
 									lineY = yAxis.anfco(line.m_dValue, segmentTop, segmentHeight);
 									if (xAxis.anfig != null) {
 										if (hasScaleBreak) {
@@ -132,7 +132,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 									if (line.ancwk != null) {
 										amxhg.amwbi();
 										amxhg.amwbh(lineRect);
-										tasmu mask = amyce(line, xAxis.m_dMinimum, xAxis.m_dMaximum, segmentTop, segmentHeight);
+										global::ElvaRo.RenderingEngine.DrawData mask = amyce(line, xAxis.m_dMinimum, xAxis.m_dMaximum, segmentTop, segmentHeight);
 										amxhg.amwbk(mask);
 										amxhg.amwbj();
 										global::ElvaRo.RenderingEngine.DrawData.Dispose(mask);
@@ -308,10 +308,10 @@ namespace ElvaRo.WPF.ChartingMVVM {
 										}
 										bool hasMask = band.ancwk != null;
 										if (hasMask) {
-											tasmu mask = amyce(band, minimum, maximum, segmentTop, segmentHeight);
+											global::ElvaRo.RenderingEngine.DrawData mask = amyce(band, minimum, maximum, segmentTop, segmentHeight);
 											// The mask area covers the whole control, from (0,0)
 											// to amwza by amwyz.
-											tasmu maskArea = amxhg.amwbr(new ElvaRo.RenderingDefinitions.RectangleRD(0f, 0f, amwza, amwyz), 0d, ElvaRo.RenderingDefinitions.ColorRD.White, ElvaRo.RenderingDefinitions.ColorRD.White, 0d);
+											global::ElvaRo.RenderingEngine.DrawData maskArea = amxhg.amwbr(new ElvaRo.RenderingDefinitions.RectangleRD(0f, 0f, amwza, amwyz), 0d, ElvaRo.RenderingDefinitions.ColorRD.White, ElvaRo.RenderingDefinitions.ColorRD.White, 0d);
 											amxhg.amwbi();
 											amxhg.amwbg(maskArea);
 											amxhg.amwbk(mask);
@@ -405,8 +405,8 @@ namespace ElvaRo.WPF.ChartingMVVM {
 										}
 										bool hasMask = band.ancwk != null;
 										if (hasMask) {
-											tasmu mask = amyce(band, minimum, maximum, m_viewXY.analy.Top, m_viewXY.analy.Height);
-											tasmu maskArea = amxhg.amwbr(new ElvaRo.RenderingDefinitions.RectangleRD(0f, 0f, amwza, amwyz), 0d, ElvaRo.RenderingDefinitions.ColorRD.White, ElvaRo.RenderingDefinitions.ColorRD.White, 0d);
+											global::ElvaRo.RenderingEngine.DrawData mask = amyce(band, minimum, maximum, m_viewXY.analy.Top, m_viewXY.analy.Height);
+											global::ElvaRo.RenderingEngine.DrawData maskArea = amxhg.amwbr(new ElvaRo.RenderingDefinitions.RectangleRD(0f, 0f, amwza, amwyz), 0d, ElvaRo.RenderingDefinitions.ColorRD.White, ElvaRo.RenderingDefinitions.ColorRD.White, 0d);
 											amxhg.amwbi();
 											amxhg.amwbg(maskArea);
 											amxhg.amwbk(mask);
@@ -601,7 +601,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 		/// through m_fillBorder inside a block set up with the border path. m_fillBorder's colour
 		/// is overwritten with the border colour on every call.
 		/// </summary>
-		private void amybu(int partIndex, Annotations.AnnotationXY annotation, tasmu borderPath, global::ElvaRo.RenderingEngine.DrawData clipGeometry) {
+		private void amybu(int partIndex, Annotations.AnnotationXY annotation, global::ElvaRo.RenderingEngine.DrawData borderPath, global::ElvaRo.RenderingEngine.DrawData clipGeometry) {
 			if (annotation.m_lineStyleBorder.amvlw.A == 255) {
 				if (clipGeometry != null) {
 					amxhg.amwbi(amxbo);

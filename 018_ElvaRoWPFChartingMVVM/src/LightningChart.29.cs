@@ -143,7 +143,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                 // The geometry covers the whole unclipped break. Only the clip rectangle set below
                 // trims it to the graph; the line ends are not moved.
-                tasmu e = this.amxhg.amwbp(lineGeometry, true,
+                global::ElvaRo.RenderingEngine.DrawData e = this.amxhg.amwbp(lineGeometry, true,
                     (float)breakRange.m_lineStyle.m_dWidth, (tasis)breakRange.m_lineStyle.m_enumPattern,
                     breakRange.m_lineStyle.m_iPatternScale, (tasit)breakRange.m_lineStyle.m_enumAntiAliasing,
                     breakRange.m_lineStyle.amyyw, breakRange.m_lineStyle.amyyx, false, false);
@@ -476,11 +476,11 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                         if (ser.ancwk != null)
                         {
-                            tasmu geom1 = this.CreateClipAreaGeometry(ser, xMin, xMax, segTop, segmentHeight);
+                            global::ElvaRo.RenderingEngine.DrawData geom1 = this.CreateClipAreaGeometry(ser, xMin, xMax, segTop, segmentHeight);
 
                             // geom0 covers the whole amwza by amwyz area; geom1 holds the clip
                             // bands.
-                            tasmu geom0 = this.amxhg.amwbr(new RectangleRD(0, 0, this.amwza, this.amwyz), 0, ColorRD.White,
+                            global::ElvaRo.RenderingEngine.DrawData geom0 = this.amxhg.amwbr(new RectangleRD(0, 0, this.amwza, this.amwyz), 0, ColorRD.White,
                                 ColorRD.White, 0);
 
                             this.amxhg.amwbi();
@@ -499,7 +499,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         // below is still placed.
                         if (ser.ancvp != null && 0 < ser.ancvp.Length)
                         {
-                            tasmu geom = new tasmu(tasmu.sitfw.amwac);
+                            global::ElvaRo.RenderingEngine.DrawData geom = new global::ElvaRo.RenderingEngine.DrawData(global::ElvaRo.RenderingEngine.DrawData.sitfw.amwac);
                             geom.amvzu(ser.ancvp);
                             geom.amvzo = new System.Drawing.SolidBrush(tasnc.amwjk(ser.m_fill.amvlw));
                             this.amxhg.amwbf(geom, true);
@@ -681,7 +681,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// <summary>
         /// Creates clip-area geometry for the series.
         /// </summary>
-        private tasmu CreateClipAreaGeometry(SeriesBaseXY ser, double xMin, double xMax, float segTop, float segmentHeight)
+        private global::ElvaRo.RenderingEngine.DrawData CreateClipAreaGeometry(SeriesBaseXY ser, double xMin, double xMax, float segTop, float segmentHeight)
         {
             ClipArea[] clipAreas = ser.ancwk;
             // Returns null when there are no clip areas, when either axis is unassigned, or when
@@ -701,7 +701,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             double yMin = ser.amzcq.m_dMinimum;
             double yMax = ser.amzcq.m_dMaximum;
 
-            tasmu geom1 = new tasmu(tasmu.sitfw.amwab);
+            global::ElvaRo.RenderingEngine.DrawData geom1 = new global::ElvaRo.RenderingEngine.DrawData(global::ElvaRo.RenderingEngine.DrawData.sitfw.amwab);
 
             double[] arrX = new double[clipAreaCount * 2];
             double[] arrY = new double[clipAreaCount * 2];
@@ -1105,7 +1105,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     if (!bDataOutsideVisible)
                     {
                         // Select geometry for the depth.
-                        tasmu geom = null;
+                        global::ElvaRo.RenderingEngine.DrawData geom = null;
                         if (depth == 0 && col.ancqh != null)
                         {
                             geom = col.ancqh;
@@ -1129,7 +1129,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 // Get unit coordinate region.
                                 col.amzcq.GetGraphSegmentTopAndHeight(out segTop, out segmentHeight);
 
-                                tasmu geom1 = this.CreateClipAreaGeometry(col, xMin, xMax, segTop, segmentHeight);
+                                global::ElvaRo.RenderingEngine.DrawData geom1 = this.CreateClipAreaGeometry(col, xMin, xMax, segTop, segmentHeight);
 
                                 this.amxhg.amwbk(geom1);
                                 this.amxhg.amwbj();
@@ -1156,7 +1156,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             // LineCollections loop ended
         }
 
-        private tasmu CreatePolygonFillGeometry(ElvaRo.RenderingDefinitions.PointFloat[] points, Fill fill)
+        private global::ElvaRo.RenderingEngine.DrawData CreatePolygonFillGeometry(ElvaRo.RenderingDefinitions.PointFloat[] points, Fill fill)
         {
             // Null for a missing or empty point array. Otherwise the points are clipped to the
             // margins before filling.
@@ -1165,7 +1165,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 return null;
             }
 
-            tasmu tgeom = new tasmu(tasmu.sitfw.amwac);
+            global::ElvaRo.RenderingEngine.DrawData tgeom = new global::ElvaRo.RenderingEngine.DrawData(global::ElvaRo.RenderingEngine.DrawData.sitfw.amwac);
 
             ElvaRo.RenderingDefinitions.PointFloat[] inside = this.ClipPointsToGraph(points);
             tgeom.amvzu(inside);

@@ -718,7 +718,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			rectCenter.X += (int)rotatedOffset.X;
 			rectCenter.Y -= (int)rotatedOffset.Y;
 			PointFloat gradientCenter = new PointFloat(0.5f, 0.5f);
-			tasmu brush = null;
+			global::ElvaRo.RenderingEngine.DrawData brush = null;
 			double gradientDirection = fill.m_dGradientDirection % 360;
 			// Both angles are reduced modulo 360. Angle 30 with gradient 350 gives 20. Negative
 			// inputs keep their sign.

@@ -53,7 +53,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				WaterfallSeries3D waterfallSeries = series as WaterfallSeries3D;
 				separatorWidth = (float)(waterfallSeries.m_contourLineStyle != WaterfallContourLineType.None ? lineWidth : 0);
 			}
-			tasmu gradientShape = new tasmu(tasmu.sitfw.amwab);
+			global::ElvaRo.RenderingEngine.DrawData gradientShape = new global::ElvaRo.RenderingEngine.DrawData(global::ElvaRo.RenderingEngine.DrawData.sitfw.amwab);
 			PointFloat[] corners = new PointFloat[] { new PointFloat(scaleRect.Location.X, scaleRect.Location.Y), new PointFloat(scaleRect.Right, scaleRect.Bottom) };
 			gradientShape.amvzu(corners);
 			// At least one step is required, because steps[0] and steps[count - 1] are read
@@ -190,7 +190,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 		{
 			// shapes stays null, and nothing is drawn, when the wireframe type is None or the
 			// series is none of the handled types.
-			List<tasmu> shapes = null;
+			List<global::ElvaRo.RenderingEngine.DrawData> shapes = null;
 			if (!(series is SurfaceGridSeries3D))
 			{
 				if (!(series is SurfaceMeshSeries3D))
@@ -231,14 +231,14 @@ namespace ElvaRo.WPF.ChartingMVVM
 			}
 			if (shapes != null)
 			{
-				foreach (tasmu shape in shapes)
+				foreach (global::ElvaRo.RenderingEngine.DrawData shape in shapes)
 				{
 					this.amxhg.amwbf(shape, true);
 				}
 			}
 		}
 
-		private List<tasmu> amydl(float x, float y, float width, float height, float stepX, float stepY, LineStyle sourceLineStyle, WaterfallWireframeType wireframeType, List<PaletteStep> steps, int stepIndex, bool gradient)
+		private List<global::ElvaRo.RenderingEngine.DrawData> amydl(float x, float y, float width, float height, float stepX, float stepY, LineStyle sourceLineStyle, WaterfallWireframeType wireframeType, List<PaletteStep> steps, int stepIndex, bool gradient)
 		{
 			// A new LineStyle is built so that the colour changes made here and in amydn do not
 			// touch the series' own wireframe style.
@@ -250,7 +250,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			{
 				lineStyle.amvlw = steps[stepIndex].amvlw;
 			}
-			List<tasmu> shapes = null;
+			List<global::ElvaRo.RenderingEngine.DrawData> shapes = null;
 			switch (wireframeType)
 			{
 				case WaterfallWireframeType.Wireframe:
@@ -281,14 +281,14 @@ namespace ElvaRo.WPF.ChartingMVVM
 		/// Same mapping as the waterfall overload, but dot types are also handled and amyyx is set
 		/// to tasiw.amvim.
 		/// </summary>
-		private List<tasmu> amydl(float x, float y, float width, float height, float stepX, float stepY, LineStyle sourceLineStyle, SurfaceWireframeType3D wireframeType, List<PaletteStep> steps, int stepIndex, bool gradient)
+		private List<global::ElvaRo.RenderingEngine.DrawData> amydl(float x, float y, float width, float height, float stepX, float stepY, LineStyle sourceLineStyle, SurfaceWireframeType3D wireframeType, List<PaletteStep> steps, int stepIndex, bool gradient)
 		{
 			LineStyle lineStyle = new LineStyle((IChartNode)null);
 			lineStyle.amvlw = sourceLineStyle.amvlw;
 			lineStyle.m_enumPattern = sourceLineStyle.m_enumPattern;
 			lineStyle.amyyx = tasiw.amvim;
 			lineStyle.m_dWidth = sourceLineStyle.m_dWidth;
-			List<tasmu> shapes = null;
+			List<global::ElvaRo.RenderingEngine.DrawData> shapes = null;
 			switch (wireframeType)
 			{
 				case SurfaceWireframeType3D.Dots:
@@ -332,9 +332,9 @@ namespace ElvaRo.WPF.ChartingMVVM
 			return shapes;
 		}
 
-		private List<tasmu> amydm(float x, float y, float width, float height, float stepX, float stepY, SurfaceWireframeType3D wireframeType, LineStyle lineStyle)
+		private List<global::ElvaRo.RenderingEngine.DrawData> amydm(float x, float y, float width, float height, float stepX, float stepY, SurfaceWireframeType3D wireframeType, LineStyle lineStyle)
 		{
-			List<tasmu> shapes = new List<tasmu>();
+			List<global::ElvaRo.RenderingEngine.DrawData> shapes = new List<global::ElvaRo.RenderingEngine.DrawData>();
 			ColorRD fromColor = ColorRD.Red;
 			ColorRD toColor = ColorRD.Violet;
 			PointFloat[] points = new PointFloat[2];
@@ -403,9 +403,9 @@ namespace ElvaRo.WPF.ChartingMVVM
 			return shapes;
 		}
 
-		private List<tasmu> amydn(float x, float y, float width, float height, float stepX, float stepY, SurfaceWireframeType3D wireframeType, List<PaletteStep> steps, int stepIndex, LineStyle lineStyle, bool gradient)
+		private List<global::ElvaRo.RenderingEngine.DrawData> amydn(float x, float y, float width, float height, float stepX, float stepY, SurfaceWireframeType3D wireframeType, List<PaletteStep> steps, int stepIndex, LineStyle lineStyle, bool gradient)
 		{
-			List<tasmu> shapes = new List<tasmu>();
+			List<global::ElvaRo.RenderingEngine.DrawData> shapes = new List<global::ElvaRo.RenderingEngine.DrawData>();
 			ColorRD endColor = steps[stepIndex].amvlw;
 			// The gradient runs from the previous step's colour to this step's colour. Step 0 has
 			// no previous step and uses its own colour at both ends.
@@ -490,9 +490,9 @@ namespace ElvaRo.WPF.ChartingMVVM
 			return shapes;
 		}
 
-		private List<tasmu> amydo(bool byColumns, float x, float y, float width, float height, float stepX, float stepY)
+		private List<global::ElvaRo.RenderingEngine.DrawData> amydo(bool byColumns, float x, float y, float width, float height, float stepX, float stepY)
 		{
-			List<tasmu> shapes = new List<tasmu>();
+			List<global::ElvaRo.RenderingEngine.DrawData> shapes = new List<global::ElvaRo.RenderingEngine.DrawData>();
 			ColorRD fromColor = ColorRD.Red;
 			ColorRD toColor = ColorRD.Violet;
 			// The column and row counts are truncated, plus one, and give an upper bound for the
@@ -555,7 +555,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			return shapes;
 		}
 
-		private List<tasmu> amydp(bool byColumns, float x, float y, float stepX, float stepY, float width, float height, SurfaceWireframeType3D wireframeType, ColorRD dotColor, List<PaletteStep> steps, int stepIndex, bool gradient, bool ascending)
+		private List<global::ElvaRo.RenderingEngine.DrawData> amydp(bool byColumns, float x, float y, float stepX, float stepY, float width, float height, SurfaceWireframeType3D wireframeType, ColorRD dotColor, List<PaletteStep> steps, int stepIndex, bool gradient, bool ascending)
 		{
 			ColorRD endColor = steps[stepIndex].amvlw;
 			ColorRD startColor = (1 > stepIndex ? endColor : steps[stepIndex - 1].amvlw);
@@ -637,7 +637,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 					}
 				}
 			}
-			return new List<tasmu>(1)
+			return new List<global::ElvaRo.RenderingEngine.DrawData>(1)
 			{
 				this.amxhg.amwcj(points, colors)
 			};

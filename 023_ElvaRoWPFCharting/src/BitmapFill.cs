@@ -12,6 +12,9 @@ namespace ElvaRo.WPF.Charting
 	[TypeConverter(typeof(TypeConverters.GeneralTypeConverter))]
 	public class BitmapFill : ChartNode
 	{
+		// Fields that this class reads and writes and that none of its files declared.
+		internal global::ElvaRo.RenderingDefinitions.ColorRD rbijz;
+
 		public BitmapFill()
 			: this(null)
 		{

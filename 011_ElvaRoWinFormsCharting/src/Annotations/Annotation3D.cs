@@ -8,6 +8,8 @@ using System.ComponentModel;
 
 namespace ElvaRo.WinForms.Charting.Annotations
 {
+    using PointFloat = ElvaRo.RenderingDefinitions.PointFloat;
+    using SizeFloat = ElvaRo.RenderingDefinitions.SizeFloat;
     [TypeConverter(typeof(GeneralTypeConverter)), Description("Annotation for 3D views."), Serializable()]
     public class Annotation3D : Annotation3DBase
     {
@@ -153,7 +155,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
         /// that faces the camera, so the target keeps its depth as seen from the camera while
         /// following the mouse.
         /// </summary>
-        protected override void MoveTargetLocationByUser(float x, float y, PointFloat vDownLocationFromTargetRenderCenter)
+        protected override void MoveTargetLocationByUser(float x, float y, Charting.PointFloat vDownLocationFromTargetRenderCenter)
         {
             if (m_targetCoordSystem == AnnotationTargetCoordinates.AxisValues)
             {

@@ -10,6 +10,8 @@ using ElvaRo.WinForms.Charting.Views.View3D;
 
 namespace ElvaRo.WinForms.Charting.Annotations
 {
+    using PointFloat = ElvaRo.RenderingDefinitions.PointFloat;
+    using SizeFloat = ElvaRo.RenderingDefinitions.SizeFloat;
     /// <summary>
     /// Annotation base class for 3D views.
     /// </summary>
@@ -22,6 +24,10 @@ namespace ElvaRo.WinForms.Charting.Annotations
     [ComponentModel.Description("Annotation base class for 3D views.")]
     public class Annotation3DBase : AnnotationBase
     {
+        // Hooks that the subclasses override; the base does nothing.
+        internal virtual void wpahl() { }
+        internal virtual void xqmdd(ref bool vooav) { }
+
         #region fields
         [NonSerialized]
         internal double m_dWheelChangeValue;
@@ -482,7 +488,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
         }
 
         protected override void MoveValueLocationByUser(
-            float x, float y, PointFloat pnRenderLocationCoordOnMouseDown)
+            float x, float y, Charting.PointFloat pnRenderLocationCoordOnMouseDown)
         {
             double zWidth = 1;
             float deltaLocationX = (float)(((x - this.m_vBeginDragBeginClick.X)) / zWidth);
@@ -491,7 +497,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
             this.m_pnLocationScreenCoords.Y = pnRenderLocationCoordOnMouseDown.Y + deltaLocationY;
         }
 
-        internal override bool ifOutOfAutoSize()
+        internal override bool ywnjz()
         {
             return (this.m_sizing == Annotation3DSizing.Automatic);
         }
@@ -639,7 +645,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
                 this.m_lineStyleTargetCrosshair.m_color.getColorRD(), m_lineStyleTargetCrosshair.m_eLineStepMode, false,
                 false);
         }
-        protected override void MoveTargetLocationByUser(float x, float y, PointFloat vButtonDownFromTargetRenderCenter)
+        protected override void MoveTargetLocationByUser(float x, float y, Charting.PointFloat vButtonDownFromTargetRenderCenter)
         {
             if (m_targetCoordSystem == AnnotationTargetCoordinates.AxisValues)
             {

@@ -13,6 +13,8 @@ using Float = System.Single;
 using ElvaRo.RenderingDefinitions;
 namespace ElvaRo.WinForms.Charting.Annotations
 {
+    using PointFloat = ElvaRo.RenderingDefinitions.PointFloat;
+    using SizeFloat = ElvaRo.RenderingDefinitions.SizeFloat;
 	/// <summary>
 	/// Annotation for ViewSmith.
 	/// </summary>
@@ -285,7 +287,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
 		/// <summary>
 		/// Calculates new absolute location in Axis Values.
 		/// </summary>
-		protected override void SetLocationFromAxisValues(PointFloat Coords)
+		protected override void SetLocationFromAxisValues(Charting.PointFloat Coords)
 		{
 			double dX, dY;
 			// Unlike the other converters, this has no null check on the first axis, so it must be
@@ -297,7 +299,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
 		/// <summary>
 		/// Move annotation location as axis values relative.
 		/// </summary>
-		protected override void MoveValueLocationByUser(Float x, Float y, PointFloat pnRenderLocationCoordOnButtonDown)
+		protected override void MoveValueLocationByUser(Float x, Float y, Charting.PointFloat pnRenderLocationCoordOnButtonDown)
 		{
 			if(m_firstAxis != null)
 			{
@@ -334,7 +336,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
 		/// <summary>
 		/// Move target in axis coordinates relative.
 		/// </summary>
-		protected override void MoveTargetLocationByUser(Float x, Float y, PointFloat vButtonDownFromTargetRenderCenter)
+		protected override void MoveTargetLocationByUser(Float x, Float y, Charting.PointFloat vButtonDownFromTargetRenderCenter)
 		{
 			if(m_targetCoordSystem == AnnotationTargetCoordinates.AxisValues)
 			{
@@ -422,7 +424,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
 		/// <summary>
 		/// Do not handle user over resize nib.
 		/// </summary>
-		internal override bool UserOverResizeNib()
+		internal override bool ywnjz()
 		{
 			// Resize-nib handling is needed only while sizing is automatic.
 			return m_sizing == AnnotationRoundSizing.Automatic;

@@ -22,6 +22,12 @@ namespace ElvaRo.WinForms.Charting.Axes
 	[Description("Base class for round axes.")]
 	public abstract class AxisRoundBase : HighlightingItemBase
 	{
+	    // Hooks that the subclasses override; the base does nothing.
+	    protected virtual void SetGridDivCount(int iNew) { }
+	    internal virtual int GetTickLineLengthPx() { return default; }
+	    internal virtual int angpo() { return default; }
+	    internal virtual bool InteractiveDeviceStateChanged(UserInteractiveDeviceEventArgs eventArgs, UserInteractiveDeviceEventType eventType, ElvaRo.Common.InternalEnums.PositionOverStatus overStatus, bool dontAllowCursorChange, bool bIsOutsideGraphArea, bool isCursorInsideResizingMargin) { return false; }
+
 	    internal bool m_bReversed;
 	    #region CursorState
 

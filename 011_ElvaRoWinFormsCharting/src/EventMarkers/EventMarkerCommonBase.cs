@@ -16,6 +16,9 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
     [Description("Event marker common base class.")]
     public abstract class EventMarkerCommonBase<SYMBOL> : DraggableObject, IDDContainer where SYMBOL : ChartNode
     {
+        // Hooks that the subclasses override; the base does nothing.
+        internal virtual bool ycjuq() { return false; }
+
         #region --Fields
         /// <summary>
         /// Per-instance render cache, rebuilt on demand, so it is excluded from serialization.

@@ -18,6 +18,24 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
     [Description("Typed base class for block series.")]
     public abstract class BlockSeriesBase<BLOCKDATATYPE> : BlockSeriesBase
     {
+        // Hooks that the subclasses override; the base does nothing.
+        internal virtual void UpdatePointCountBindableProperty() { }
+        internal virtual void uwnwa(int count) { }
+        internal virtual void CreateEmptyDataArray() { }
+        internal virtual int GetBinIndex(double x) { return default; }
+        internal virtual void mjlqe() { }
+        internal virtual void CalculateTransform(double xMin, double xMax, bool reversed, out float offset, out float scale, bool unused) { offset = default; scale = default; }
+        internal virtual int GetBlockDataLength(double[,] data) { return default; }
+        internal virtual int CalculatePointsToDelete(double xValue) { return default; }
+        internal virtual int uwnvy(double[,] data) { return default; }
+        internal virtual int uwnvz(double x) { return default; }
+        internal virtual void UpdateStatXMax() { }
+        internal virtual int uwnvy(uint[] data) { return default; }
+        internal virtual void UpdatePointCountProperty() { }
+        internal virtual void CreateBlockStorage() { }
+        internal virtual void RefreshRenderingData(double minimum, double maximum, int sweepPageIndex, int sweepPageCount, ref ElvaRo.RenderingDefinitions.ColorRD[] aColors, ref float[][] aaOffsetAndFactor, ref double[][,] aaResampledDoubleData, ref float[][][] aaaSeriesOrigDataFloatSampleBlocks, ref float[][][,] aaaSeriesOrigDataFloatPointBlocks, ref double[][][,] aaaSeriesOrigDataDoublePointBlocks, int availableWidth, bool xReversed, ElvaRo.RenderingDefinitions.MultiSeriesCommonProperties properties, bool isGdi, int seriesIndex) { }
+        internal virtual int GetBlockLength(float[] data) { return default; }
+
         [NonSerialized]
         internal BLOCKDATATYPE[] lockedBlocks;
         /////////////////////////////////////////////////////////////////////////////////////////////////////////////////

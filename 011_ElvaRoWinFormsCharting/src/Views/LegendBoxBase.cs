@@ -20,6 +20,13 @@ namespace ElvaRo.WinForms.Charting.Views
     [Description("LegendBox shows the series names and line/point styles in a box.")]
     public class LegendBoxBase : DraggableObject
     {
+        // Hooks that the subclasses override; the base does nothing.
+        internal virtual bool IsPositionUpperSideOfView() { return false; }
+        internal virtual void xycij(bool bMove, UserInteractiveObject mcc) { }
+        internal virtual LegendBoxSurfaces GetLegendBoxIntensityScales() { return default; }
+        internal virtual bool LegendBoxCategorizationIsShown() { return false; }
+        internal virtual bool IsPositionBottomSideOfView() { return false; }
+
         #region --- Internal Variables ---
         internal LegendBoxPosition m_position = LegendBoxPosition.BottomRight;
         internal PointIntXY m_offset;

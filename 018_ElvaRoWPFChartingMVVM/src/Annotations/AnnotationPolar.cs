@@ -225,7 +225,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
         /// <summary>
         /// Width, height and page are ignored; the polar axis supplies its own render area.
         /// </summary>
-        internal override PointFloat GetTargetRenderCoord(double chartWidth, double chartHeight, int pageIndex = 0)
+        internal override PointFloat angps(double chartWidth, double chartHeight, int pageIndex = 0)
         {
             PointFloat coord;
             if (m_targetCoordSystem == AnnotationTargetCoordinates.AxisValues)
@@ -257,7 +257,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
         /// Any case that falls through, such as axis values without an assigned axis, yields (0,
         /// 0).
         /// </summary>
-        internal override PointFloat GetLocationRenderCoord(double chartWidth, double chartHeight, int pageIndex = 0)
+        internal override PointFloat angpt(double chartWidth, double chartHeight, int pageIndex = 0)
         {
             PointFloat coord;
             coord.X = 0;
@@ -280,7 +280,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 // The relative offset is applied to the target's render point, so moving the
                 // target carries the location with it. Example: target (200, 150) with offset (30,
                 // -20) gives (230, 130).
-                PointFloat targetCoord = GetTargetRenderCoord(-1, -1, 0);
+                PointFloat targetCoord = angps(-1, -1, 0);
                 coord.X = targetCoord.X;
                 coord.Y = targetCoord.Y;
                 coord.X += (float)m_pnLocationRelativeOffset.X;
@@ -453,7 +453,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             SetCurrentValue(TargetAxisValuesProperty, m_pnTargetAxisValues);
         }
 
-        internal override void RaiseTargetChangedByUser(ref bool cancelRendering)
+        internal override void angpx(ref bool cancelRendering)
         {
             if (TargetChangedByUser != null)
             {
@@ -469,7 +469,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             }
         }
 
-        internal override void RaiseLocationAxisValuesChangedByUser(ref bool cancelRendering)
+        internal override void angpu(ref bool cancelRendering)
         {
             if (LocationAxisValuesChangedByUser != null)
             {
@@ -483,7 +483,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             }
         }
 
-        internal override bool IsAutomaticSizing()
+        internal override bool angpz()
         {
             return m_sizing == AnnotationRoundSizing.Automatic;
         }
@@ -543,7 +543,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             base.HandleUserOverResizeNib();
             if (m_sizing == AnnotationRoundSizing.Automatic)
             {
-                SizeFloat size = GetRenderSize(-1, -1, 0);
+                SizeFloat size = angpv(-1, -1, 0);
                 m_sizeScreenCoords.m_dWidth = size.Width;
                 m_sizeScreenCoords.m_dHeight = size.Height;
                 m_sizing = AnnotationRoundSizing.ScreenCoordinates;

@@ -96,7 +96,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
         /// Width, height and page are ignored. With sizing other than screen coordinates or
         /// automatic, the size stays 0 by 0.
         /// </summary>
-        internal override SizeFloat GetRenderSize(double chartWidth, double chartHeight, int pageIndex = 0)
+        internal override SizeFloat angpv(double chartWidth, double chartHeight, int pageIndex = 0)
         {
             SizeFloat size;
             size.Width = 0;
@@ -148,7 +148,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
         /// <summary>
         /// Uses the same sizing rules as GetRenderSize, but measures regardless of text visibility.
         /// </summary>
-        internal override SizeFloat GetSize()
+        internal override SizeFloat angpw()
         {
             SizeFloat size;
             size.Width = 0;
@@ -191,7 +191,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             return size;
         }
 
-        internal override void ApplyUserResize(PointFloat locationRenderCoord, PointFloat[] corners, SizeFloat oldSize, PointFloat targetCoord, PointFloat locationScreenCoord, float deltaTop, float deltaRight, float deltaBottom, float deltaLeft, bool finished = true)
+        internal override void angpy(PointFloat locationRenderCoord, PointFloat[] corners, SizeFloat oldSize, PointFloat targetCoord, PointFloat locationScreenCoord, float deltaTop, float deltaRight, float deltaBottom, float deltaLeft, bool finished = true)
         {
             double dAngleMin = 0; double dAngleMax = 0; double dRadiusMin = 0; double dRadiusMax = 0;
 

@@ -9,6 +9,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
     using ElvaRo.WPF.ChartingMVVM.Views.ViewXY;
     using ElvaRo.RenderingDefinitions;
     using PointFloat = ElvaRo.WPF.ChartingMVVM.PointFloat;
+    using SizeFloat = ElvaRo.WPF.ChartingMVVM.SizeFloat;
     /// <summary>
     /// Basic annotation for ViewXY with value data from ViewXY.
     /// </summary>

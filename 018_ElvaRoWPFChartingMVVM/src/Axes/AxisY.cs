@@ -204,7 +204,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 		internal global::ElvaRo.WPF.ChartingMVVM.Titles.AxisYTitle m_title = null;
 		internal global::ElvaRo.WPF.ChartingMVVM.Titles.AxisYTitle m_units = null;
 		internal int m_iSegmentIndex = 0;
-		internal global::ElvaRo.WPF.ChartingMVVM.Axes.YAxisExplicitAutoPlacementSide m_eExplicitAutoPlacementSide;
+		internal global::ElvaRo.WPF.ChartingMVVM.YAxisExplicitAutoPlacementSide m_eExplicitAutoPlacementSide;
 		[global::System.NonSerialized]
 		internal global::ElvaRo.WPF.ChartingMVVM.Views.ViewXY.ViewXY m_ownerView = null;
 		[global::System.NonSerialized]
@@ -3589,10 +3589,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 		/// <summary>
 		/// Axis automatic location, when YAxisAutoPlacement is Explicit. This is a dependency property.
 		/// </summary>
-		[global::System.ComponentModel.DefaultValue(global::ElvaRo.WPF.ChartingMVVM.Axes.YAxisExplicitAutoPlacementSide.Left)]
+		[global::System.ComponentModel.DefaultValue(global::ElvaRo.WPF.ChartingMVVM.YAxisExplicitAutoPlacementSide.Left)]
 		[global::System.ComponentModel.Description(
 			"Axis automatic location, when YAxisAutoPlacement is Explicit. This is a dependency property.")]
-		public global::ElvaRo.WPF.ChartingMVVM.Axes.YAxisExplicitAutoPlacementSide ExplicitAutoPlacementSide
+		public global::ElvaRo.WPF.ChartingMVVM.YAxisExplicitAutoPlacementSide ExplicitAutoPlacementSide
 		{
 			get
 			{

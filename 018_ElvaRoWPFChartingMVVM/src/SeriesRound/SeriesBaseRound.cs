@@ -10,6 +10,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesRound
 	using ElvaRo.WPF.ChartingMVVM.Views.ViewRound;
 	using ElvaRo.WPF.ChartingMVVM.SeriesPolar;
 	using ElvaRo.RenderingDefinitions;
+	using DrawData = ElvaRo.RenderingEngine.DrawData;
 
 
 	/// <summary>

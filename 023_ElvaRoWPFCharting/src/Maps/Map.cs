@@ -16,6 +16,23 @@ namespace ElvaRo.WPF.Charting.Maps
 	[System.ComponentModel.TypeConverter(typeof(ElvaRo.WPF.Charting.TypeConverters.GeneralTypeConverter))] 
 	public class Map : ElvaRo.WPF.Charting.ChartNode
 	{
+		// Fields that this class reads and writes and that none of its files declared.
+		internal bool m_bApplyMercatorScaleOnFirstDrawAtAnyProjection;
+		internal bool m_bNewImageRequired;
+		internal bool m_bTooltipMustBeRefreshed;
+		internal bool m_fillSet;
+		internal bool m_lineSet;
+		internal double rbory;
+		internal double rborz;
+		internal bool rbose;
+		internal global::System.Collections.Generic.List<global::ElvaRo.WPF.Charting.PointFloat>[] rbosg;
+		internal global::ElvaRo.WPF.Charting.Maps.City[] rbosh;
+		internal bool rbosj;
+		internal global::System.Collections.Generic.List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> rbosq;
+		internal global::System.Collections.Generic.List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> rbosr;
+		internal bool rjuyk;
+		internal bool rjuyl;
+
 		#region  fields
 
 		/// <summary>

@@ -17,6 +17,10 @@ namespace ElvaRo.WPF.Charting.Maps
     ]
     public class MapItem : ChartNode, IDDContainer
     {
+        // Fields that this class reads and writes and that none of its files declared.
+        internal bool rjvcm;
+        internal bool rjvcn;
+
         #region Public properties
 
         /// <summary>

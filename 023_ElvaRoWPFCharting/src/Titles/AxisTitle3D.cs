@@ -15,6 +15,9 @@ namespace ElvaRo.WPF.Charting.Titles
     [Serializable]
     public class AxisTitle3D : BorderedFilledTitle
     {
+        // Fields that this class reads and writes and that none of its files declared.
+        internal bool m_bForceRedraw;
+
         #region Fields
         /// <summary>
         /// Vertical alignment.

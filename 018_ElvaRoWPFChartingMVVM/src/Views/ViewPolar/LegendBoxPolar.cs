@@ -167,8 +167,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
         #endregion
         #region Category
         [System.ComponentModel.DescriptionAttribute("Gets or sets categorization. This is a dependency property.")]
-        [System.ComponentModel.DefaultValue(ElvaRo.WPF.ChartingMVVM.Views.ViewPolar.PolarLegendBoxCategorization.None)]
-        public ElvaRo.WPF.ChartingMVVM.Views.ViewPolar.PolarLegendBoxCategorization Categorization
+        [System.ComponentModel.DefaultValue(ElvaRo.WPF.ChartingMVVM.PolarLegendBoxCategorization.None)]
+        public ElvaRo.WPF.ChartingMVVM.PolarLegendBoxCategorization Categorization
         {
             get { return (PolarLegendBoxCategorization)GetValue(CategorizationProperty); }
             set { SetValue(CategorizationProperty, value); }

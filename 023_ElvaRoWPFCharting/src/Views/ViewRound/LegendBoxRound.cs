@@ -17,6 +17,11 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 	]
 	public class LegendBoxRound : LegendBoxBase
 	{
+		// Fields that this class reads and writes and that none of its files declared.
+		internal bool m_bManualPositionSet;
+		internal bool mtwly;
+		internal bool mtxgn;
+
 		#region --- Private variables ---
 
 		// Category symbol type.

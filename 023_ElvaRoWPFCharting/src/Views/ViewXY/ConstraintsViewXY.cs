@@ -266,6 +266,9 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
     [Description("Axis layout.")]
     public class AxisLayout : ChartNode, IChartNodeInt
     {
+        // Fields that this class reads and writes and that none of its files declared.
+        internal bool rblrm;
+
         #region internal fields
 
         internal bool m_bXAxisTitleAutoplacement = true;

@@ -21,6 +21,12 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
     [Serializable()]
     public class MiniScale : ChartNode
     {
+        // Fields that this class reads and writes and that none of its files declared.
+        internal double m_scaleLengthUX;
+        internal double m_scaleLengthUY;
+        internal double rblsm;
+        internal double rblsn;
+
         // fields
         #region fields
 

@@ -21,6 +21,11 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
     [Serializable()]
     public class PersistentSeriesRenderingIntensityLayer : PersistentSeriesRenderingLayerBase
     {
+        // Fields that this class reads and writes and that none of its files declared.
+        internal int m_renderTargetIntensity;
+        internal int rblsy;
+        internal bool rblta;
+
         /// <summary>
         /// The palette maps trace intensity to colour; it is rebuilt by CreatePalette whenever null
         /// is assigned.

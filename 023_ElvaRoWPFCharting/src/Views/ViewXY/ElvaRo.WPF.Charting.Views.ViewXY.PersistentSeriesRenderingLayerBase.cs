@@ -21,6 +21,9 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
     [Serializable()]
     public class PersistentSeriesRenderingLayerBase : ChartNode
     {
+        // Fields that this class reads and writes and that none of its files declared.
+        internal int rjlia;
+
         /// <summary>
         /// View, axis and bounding box are runtime links and must be reattached after
         /// deserialization.

@@ -19,6 +19,9 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 		: LegendBoxBase
 	{
 		// Fields that this class reads and writes and that none of its files declared.
+		internal bool rbkpw;
+
+		// Fields that this class reads and writes and that none of its files declared.
 		internal bool rjrdv;
 
 		#region Internals

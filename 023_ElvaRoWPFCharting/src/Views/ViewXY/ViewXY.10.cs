@@ -24,6 +24,34 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
     public partial class ViewXY : View2D
     {
         // Fields that this class reads and writes and that none of its files declared.
+        internal bool m_bApplyZIndex;
+        internal bool m_bDataCursorChanged;
+        internal bool m_bGDIFrameReady;
+        internal global::ElvaRo.WPF.Charting.Views.View2D.ZoomPanState m_eZoomPanState;
+        internal int m_xLabelMaximumHeight;
+        internal int m_xLabelReservedHeight;
+        internal int m_yLabelMaximumWidth;
+        internal int m_yLabelReservedWidth;
+        internal int rbltm;
+        internal int rbltn;
+        internal bool rbluc;
+        internal bool rblud;
+        internal global::ElvaRo.WPF.Charting.GraphSegmentInfo rblum;
+        internal global::ElvaRo.RenderingDefinitions.RectangleRD rbluo;
+        internal global::ElvaRo.RenderingDefinitions.RectangleRD rblup;
+        internal global::System.Collections.Generic.List<global::ElvaRo.WPF.Charting.Views.ViewXY.PersistentSeriesRenderingLayerBase> rblur;
+        internal global::System.Collections.Generic.IList<global::ElvaRo.WPF.Charting.SeriesXY.SeriesBaseXY> rblus;
+        internal int rblut;
+        internal int rbluu;
+        internal bool rbluv;
+        internal int rblux;
+        internal int rbluy;
+        internal global::ElvaRo.WPF.Charting.Maps.MapItem[][] rbluz;
+        internal global::ElvaRo.WPF.Charting.Maps.Line[][] rblva;
+        internal bool rblvl;
+        internal float rjrwl;
+
+        // Fields that this class reads and writes and that none of its files declared.
         internal int m_iPreviousAnnotationCount;
         internal int m_iPreviousCursorCount;
         internal int m_iPreviousEventMarkerCount;
@@ -40,10 +68,6 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
         internal bool rjsei;
         internal bool rjsej;
         internal int rjsek;
-        internal global::System.Collections.Generic.List<xtovi> rjseq;
-        internal global::System.Collections.Generic.List<xtovi> rjser;
-        internal global::System.Collections.Generic.List<xtovi> rjses;
-        internal global::System.Collections.Generic.List<xtovi> rjset;
         internal bool rjseu;
         internal bool rjsev;
         internal bool rjsew;

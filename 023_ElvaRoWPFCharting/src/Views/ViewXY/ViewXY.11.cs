@@ -1339,6 +1339,10 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 	[Description("Y-axis segment.")]
 	public class YAxisSegment : ChartNode
 	{
+		// Fields that this class reads and writes and that none of its files declared.
+		internal int m_iHeight;
+		internal int m_iYTop;
+
 		#region Attributes
 
 		/// <summary>

@@ -49,6 +49,10 @@ namespace ElvaRo.WinForms.Charting
     [Description("Base class for all LC objects that can be highlighted.")]
     public abstract class HighlightingItemBase : UserInteractiveObject, IHighlightingItem, IHighlightingItemInt
     {
+        // Hooks that the subclasses override; the base does nothing.
+        internal virtual bool xycid() { return false; }
+        internal virtual void whdfa() { }
+
 
         /// <summary>
         /// If true, then possible highlight when mouse passes on top of item.

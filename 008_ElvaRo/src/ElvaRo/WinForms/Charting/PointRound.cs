@@ -11,6 +11,9 @@ namespace ElvaRo.WinForms.Charting
     [Description("Round chart point.")]
     public abstract class PointRound : ChartNode, IPointRound
     {
+        // Hooks that the subclasses override; the base does nothing.
+        internal virtual void SyncDependencyProperties() { }
+
         /// <summary>
         /// In PointPolar, m_X is the amplitude and m_Y the angle in radians.
         /// </summary>

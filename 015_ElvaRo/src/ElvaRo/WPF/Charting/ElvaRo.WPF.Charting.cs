@@ -11,6 +11,27 @@ namespace ElvaRo.WPF.Charting
 	public sealed partial class LightningChart : ContentControl, global::System.Windows.IWeakEventListener, IChartNode, IChartNodeInt, global::System.IDisposable
 	{
 		// Fields that this class reads and writes and that none of its files declared.
+		internal global::ElvaRo.WPF.Charting.Primitives.tawab rbjfz;
+
+		// Fields that this class reads and writes and that none of its files declared.
+		internal int rbixi;
+		internal int rbixj;
+		internal double rbixk;
+		internal double rbixl;
+		internal int rbiyb;
+		internal global::tawfe rbiyh;
+		internal global::tawfd rbiyi;
+		internal global::tawff rbiyk;
+		internal global::ElvaRo.RenderingDefinitions.RectangleRD rbiyw;
+		internal string rbizj;
+		internal string rbizm;
+		internal global::ElvaRo.WPF.Charting.LightningChart.CaptureEventHandler rbjdp;
+		internal int rbjfp;
+		internal float[] rbjfq;
+		internal float rbjfs;
+		internal global::ElvaRo.RenderingDefinitions.RectangleRD rbjfv;
+
+		// Fields that this class reads and writes and that none of its files declared.
 		internal int m_iIndendedNextTick;
 		internal int rbixp;
 

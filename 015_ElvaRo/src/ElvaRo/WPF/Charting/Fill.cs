@@ -17,6 +17,10 @@ namespace ElvaRo.WPF.Charting
     [Description("Fill class that can be applied to a rectangle.")]
 	public class Fill	: ChartNode
     {
+		// Fields that this class reads and writes and that none of its files declared.
+		internal global::ElvaRo.RenderingDefinitions.ColorRD m_endColor;
+		internal global::ElvaRo.RenderingDefinitions.ColorRD m_gradientColor;
+
         #region Fields
         #region Non-disposables
 		/// <summary>

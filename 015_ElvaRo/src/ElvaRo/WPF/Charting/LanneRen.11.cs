@@ -75,7 +75,7 @@ namespace ElvaRo.WPF.Charting
 					else
 					{
 						series.rbivr = true;
-						vAppColor = tawak.ToColorRD(DefaultColors.rbipu);
+						vAppColor = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.rbipu);
 					}
 					// The highlight color is mixed into this material property with an amount of
 					// 50.0.

@@ -344,9 +344,9 @@ namespace ElvaRo.WPF.Charting
 							{
 								for (Int32 x8 = 0; x8 < iFillColorsCount; x8++)
 								{
-									barSeries.rbncd.rbkzy[x8].m_color = colorFillBase.rbhbi(global::tawak.ToColorRD(DefaultColors.rbipu), 50d);
-									barSeries.rbncd.rbkzy[x8].rbive = colorFillSecBase.rbhbi(global::tawak.ToColorRD(DefaultColors.rbipu), 50d);
-									barSeries.rbncd.rbkzy[x8].m_bitmapFill.rbijz = colorBitmapTint.rbhbi(global::tawak.ToColorRD(DefaultColors.rbipu), 50d);
+									barSeries.rbncd.rbkzy[x8].m_color = colorFillBase.rbhbi(global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.rbipu), 50d);
+									barSeries.rbncd.rbkzy[x8].rbive = colorFillSecBase.rbhbi(global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.rbipu), 50d);
+									barSeries.rbncd.rbkzy[x8].m_bitmapFill.rbijz = colorBitmapTint.rbhbi(global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.rbipu), 50d);
 									barSeries.rbncd.rbkzy[x8].m_enumGradientFillType = gradFillBase;
 								}
 							}

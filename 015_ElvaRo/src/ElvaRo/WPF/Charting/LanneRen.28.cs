@@ -728,7 +728,7 @@ namespace ElvaRo.WPF.Charting
                     fill.m_color = highlightColor;
                     fill.m_enumStyle = RectFillStyle.ColorOnly;
                     fill.m_enumGradientFillType = GradientFill.Solid;
-                    this.rbkby(this.m_viewXY.rbluo, fill, false);
+                    this.RenderFill(this.m_viewXY.rbluo, fill, false);
                     fill.Dispose();
                 }
                 if (series.rbkqf.m_bReversed)

@@ -354,11 +354,11 @@ namespace ElvaRo.WPF.Charting
                                     for (int fillIndex = 0; fillIndex < fillCount; fillIndex++)
                                     {
                                         seriesBar.rbncd.rbkzy[fillIndex].m_color =
-                                            fillColorOriginal.rbhbi(tawak.ToColorRD(DefaultColors.rbipu), 50.0);
+                                            fillColorOriginal.rbhbi(global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.rbipu), 50.0);
                                         seriesBar.rbncd.rbkzy[fillIndex].rbive =
-                                            gradientColor2_original.rbhbi(tawak.ToColorRD(DefaultColors.rbipu), 50.0);
+                                            gradientColor2_original.rbhbi(global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.rbipu), 50.0);
                                         seriesBar.rbncd.rbkzy[fillIndex].m_bitmapFill.rbijz =
-                                            textureColor.rbhbi(tawak.ToColorRD(DefaultColors.rbipu), 50.0);
+                                            textureColor.rbhbi(global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.rbipu), 50.0);
                                         seriesBar.rbncd.rbkzy[fillIndex].m_enumGradientFillType = gradientFillTypeOriginal;
                                     }
                                 }

@@ -550,11 +550,11 @@ namespace ElvaRo.WPF.Charting
                 // reverse fill is used.
                 if (series.rbkqf.m_bReversed ^ reversed)
                 {
-                    rbjvv(limitRect, series.m_fillReverse, false, m_viewXY.rblup);
+                    FillShape(limitRect, series.m_fillReverse, false, m_viewXY.rblup);
                 }
                 else
                 {
-                    rbjvv(limitRect, series.m_fill, false, m_viewXY.rblup);
+                    FillShape(limitRect, series.m_fill, false, m_viewXY.rblup);
                 }
                 // When limits are on and the series is highlighted, the overlay is drawn twice:
                 // here without a clip, and again after the branch with the clip.
@@ -564,7 +564,7 @@ namespace ElvaRo.WPF.Charting
                     highlightFill.m_color = highlightColor;
                     highlightFill.m_enumStyle = RectFillStyle.ColorOnly;
                     highlightFill.m_enumGradientFillType = GradientFill.Solid;
-                    rbjvv(m_viewXY.rbluo, highlightFill, false, RectangleRD.Empty);
+                    FillShape(m_viewXY.rbluo, highlightFill, false, RectangleRD.Empty);
                     highlightFill.Dispose();
                 }
                 if (series.rbkqf.m_bReversed)
@@ -586,11 +586,11 @@ namespace ElvaRo.WPF.Charting
                 RectangleRD graphRect = new RectangleRD(left, top, right - left, bottom - top);
                 if (series.rbkqf.m_bReversed ^ reversed)
                 {
-                    rbjvv(graphRect, series.m_fillReverse, false, m_viewXY.rblup);
+                    FillShape(graphRect, series.m_fillReverse, false, m_viewXY.rblup);
                 }
                 else
                 {
-                    rbjvv(graphRect, series.m_fill, false, m_viewXY.rblup);
+                    FillShape(graphRect, series.m_fill, false, m_viewXY.rblup);
                 }
             }
             if (highlighted)
@@ -599,7 +599,7 @@ namespace ElvaRo.WPF.Charting
                 overlayFill.m_color = highlightColor;
                 overlayFill.m_enumStyle = RectFillStyle.ColorOnly;
                 overlayFill.m_enumGradientFillType = GradientFill.Solid;
-                rbjvv(m_viewXY.rbluo, overlayFill, false, m_viewXY.rblup);
+                FillShape(m_viewXY.rbluo, overlayFill, false, m_viewXY.rblup);
                 overlayFill.Dispose();
             }
         }

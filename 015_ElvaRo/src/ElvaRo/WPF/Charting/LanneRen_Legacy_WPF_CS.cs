@@ -963,7 +963,7 @@ namespace ElvaRo.WPF.Charting
 					bool flag17 = annotation.m_mouseHighlight == Highlight.Blink || annotation.m_mouseHighlight == Highlight.Simple;
 					if (flag17)
 					{
-						ElvaRo.RenderingDefinitions.ColorRD color = global::tawak.ToColorRD(DefaultColors.rbipu);
+						ElvaRo.RenderingDefinitions.ColorRD color = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.rbipu);
 						bool flag18 = annotation.m_mouseHighlight == Highlight.Blink;
 						if (flag18)
 						{
@@ -976,7 +976,7 @@ namespace ElvaRo.WPF.Charting
 							bool flag19 = annotation.m_mouseHighlight == Highlight.Simple;
 							if (flag19)
 							{
-								color = global::tawak.ToColorRD(DefaultColors.rbipu);
+								color = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.rbipu);
 							}
 						}
 						Fill fill2 = new Fill(null);
@@ -1107,7 +1107,7 @@ namespace ElvaRo.WPF.Charting
 					bool flag3 = annotation.m_mouseHighlight == Highlight.Simple;
 					if (flag3)
 					{
-						highlighted = this.m_rd.MakeHighlightedTriangleDrawData(endHandle, global::tawak.ToColorRD(DefaultColors.rbipu), highlightAmount);
+						highlighted = this.m_rd.MakeHighlightedTriangleDrawData(endHandle, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.rbipu), highlightAmount);
 					}
 					else
 					{
@@ -1146,7 +1146,7 @@ namespace ElvaRo.WPF.Charting
 						bool flag8 = annotation.m_mouseHighlight == Highlight.Simple;
 						if (flag8)
 						{
-							highlighted2 = this.m_rd.MakeHighlightedTriangleDrawData(handleImage, global::tawak.ToColorRD(DefaultColors.rbipu), highlightAmount);
+							highlighted2 = this.m_rd.MakeHighlightedTriangleDrawData(handleImage, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.rbipu), highlightAmount);
 						}
 						else
 						{

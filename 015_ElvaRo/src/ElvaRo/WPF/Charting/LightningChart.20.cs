@@ -757,7 +757,7 @@ namespace ElvaRo.WPF.Charting
             }
             // A live target whose size no longer matches is released first. The following check
             // then creates a new one at the current size.
-            if (0 <= layer.rblsy && !this.m_rd.rbfzx(layer.rblsy) && !this.m_rd.rbril(layer.rblsy, this.rbixd, this.rbixc))
+            if (0 <= layer.rblsy && !this.m_rd.rbfzx(layer.rblsy) && !this.m_rd.TextureSizeMatch(layer.rblsy, this.rbixd, this.rbixc))
             {
                 tawak.rbhtj(this, ref layer.rblsy);
             }

@@ -308,11 +308,11 @@ namespace ElvaRo.WPF.Charting
                             {
                                 for (int n = 0; n < fillCount; n++)
                                 {
-                                    series3.rbncd.rbkzy[n].m_color = mColor.rbhbi(tawak.ToColorRD(DefaultColors.rbipu), 50.0);
-                                    series3.rbncd.rbkzy[n].rbive = gradientColor.rbhbi(tawak.ToColorRD(DefaultColors.rbipu), 50.0);
+                                    series3.rbncd.rbkzy[n].m_color = mColor.rbhbi(global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.rbipu), 50.0);
+                                    series3.rbncd.rbkzy[n].rbive = gradientColor.rbhbi(global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.rbipu), 50.0);
                                     if (series3.m_fill.m_enumStyle == RectFillStyle.Bitmap || series3.m_fill.m_enumStyle == RectFillStyle.ColorOverBitmap)
                                     {
-                                        series3.rbncd.rbkzy[n].m_bitmapFill.rbijz = bitmapColor.rbhbi(tawak.ToColorRD(DefaultColors.rbipu), 50.0);
+                                        series3.rbncd.rbkzy[n].m_bitmapFill.rbijz = bitmapColor.rbhbi(global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.rbipu), 50.0);
                                     }
                                     series3.rbncd.rbkzy[n].m_enumGradientFillType = m_enumGradientFillType;
                                 }

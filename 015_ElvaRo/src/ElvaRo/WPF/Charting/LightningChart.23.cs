@@ -314,7 +314,7 @@ namespace ElvaRo.WPF.Charting
 					ElvaRo.RenderingDefinitions.ColorRD savedColor3 = style.m_color3;
 					ElvaRo.RenderingDefinitions.ColorRD savedColor4 = style.rbkqy;
 					ElvaRo.RenderingDefinitions.ColorRD savedColor5 = style.rbkqz;
-					ElvaRo.RenderingDefinitions.ColorRD highlightColor = tawak.ToColorRD(DefaultColors.rbipu);
+					ElvaRo.RenderingDefinitions.ColorRD highlightColor = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.rbipu);
 					if (marker.m_mouseHighlight == Highlight.Blink) {
 						// Each blinking marker advances the counter and uses the current blink
 						// color in place of the default highlight color.

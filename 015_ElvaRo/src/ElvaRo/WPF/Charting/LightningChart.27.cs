@@ -670,7 +670,7 @@ namespace ElvaRo.WPF.Charting
 					ElvaRo.RenderingDefinitions.ColorRD savedColor3 = shapeStyle.m_color3;
 					ElvaRo.RenderingDefinitions.ColorRD savedColor4 = shapeStyle.rbkqy;
 					ElvaRo.RenderingDefinitions.ColorRD savedColor5 = shapeStyle.rbkqz;
-					ElvaRo.RenderingDefinitions.ColorRD white = global::tawak.ToColorRD(DefaultColors.rbipu);
+					ElvaRo.RenderingDefinitions.ColorRD white = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.rbipu);
 					if (marker.m_mouseHighlight == Highlight.Blink)
 					{
 						this.rbixa++;

@@ -510,7 +510,7 @@ namespace ElvaRo.WPF.Charting
                                         }
                                         else if (series.m_mouseHighlight == Highlight.Simple)
                                         {
-                                            lineColor = series.m_lineStyle.m_color.rbhbi(global::tawak.ToColorRD(DefaultColors.rbipu), 50).rbhbh();
+                                            lineColor = series.m_lineStyle.m_color.rbhbi(global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.rbipu), 50).rbhbh();
                                             lineWidth = (float)(series.m_lineStyle.m_dWidth + 2.0);
                                             series.rbivr = true;
                                         }
@@ -833,7 +833,7 @@ namespace ElvaRo.WPF.Charting
                                 }
                                 else
                                 {
-                                    highlightColor = global::tawak.ToColorRD(DefaultColors.rbipu);
+                                    highlightColor = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.rbipu);
                                 }
 
                                 color1 = series.m_pointStyle.m_color1.rbhbi(highlightColor, 50);

@@ -123,7 +123,7 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
                             // A highlighted line is drawn 2 pixels wider and in a 50% blend of its
                             // own colour with the highlight colour.
                             if (constantLine.IsHighlighted()) {
-                                ColorRD highlightColor = tawak.ToColorRD(DefaultColors.rbipu)
+                                ColorRD highlightColor = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.rbipu)
                                     ;
                                 float extraWidth = 0;
                                 if (constantLine.m_mouseHighlight == Highlight.Blink) {
@@ -137,7 +137,7 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
                                 }
                                 else {
                                     constantLine.rbivr = true;
-                                    highlightColor = tawak.ToColorRD(DefaultColors
+                                    highlightColor = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors
                                         .rbipu);
                                     extraWidth = 2;
                                 }

@@ -60,7 +60,7 @@ namespace ElvaRo.WPF.Charting
     int renderTarget = this.m_rd.GetRenderTarget();
     // If the offscreen target exists but can no longer take texW by texH, it is released through
     // rbhtj so that the check on the next line creates a new one at the current size.
-    if (0 <= this.rbiyb && !this.m_rd.rbril(
+    if (0 <= this.rbiyb && !this.m_rd.TextureSizeMatch(
      this.rbiyb, texW, texH))
      global::tawak.rbhtj(
       this, ref this.rbiyb);

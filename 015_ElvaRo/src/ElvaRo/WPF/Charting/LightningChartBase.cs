@@ -879,7 +879,7 @@ namespace ElvaRo.WPF.Charting
                         if ((((int)annotation.rbkpi != (int)Highlight.None && annotation.rbkpl) || annotation.rbivs) && (annotation.m_mouseHighlight == Highlight.Blink || annotation.m_mouseHighlight == Highlight.Simple))
 #pragma warning restore 618
                         {
-                            ElvaRo.RenderingDefinitions.ColorRD highlightColor = global::tawak.ToColorRD(DefaultColors.rbipu);
+                            ElvaRo.RenderingDefinitions.ColorRD highlightColor = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.rbipu);
 #pragma warning disable 618
                             if (annotation.m_mouseHighlight == Highlight.Blink)
 #pragma warning restore 618
@@ -891,7 +891,7 @@ namespace ElvaRo.WPF.Charting
                             else if (annotation.m_mouseHighlight == Highlight.Simple)
 #pragma warning restore 618
                             {
-                                highlightColor = global::tawak.ToColorRD(DefaultColors.rbipu);
+                                highlightColor = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.rbipu);
                             }
                             ElvaRo.WPF.Charting.Fill highlightFill = new ElvaRo.WPF.Charting.Fill((IChartNode)null);
                             // An alpha of 100 out of 255 lets the fill show through the highlight.

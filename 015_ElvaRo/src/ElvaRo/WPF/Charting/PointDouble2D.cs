@@ -12,6 +12,10 @@ namespace ElvaRo.WPF.Charting
     [Description("Point, double format.")]
     public struct PointDouble2D
     {
+        // Fields that this class reads and writes and that none of its files declared.
+        internal double m_X;
+        internal double m_Y;
+
         /// <summary>
         /// X value.
         /// </summary>

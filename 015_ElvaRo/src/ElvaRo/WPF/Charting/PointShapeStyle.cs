@@ -18,6 +18,11 @@ namespace ElvaRo.WPF.Charting
     [Description("Shape style.")]
     public class PointShapeStyle : PointShapeStyleBase<Shape>
     {
+        // Fields that this class reads and writes and that none of its files declared.
+        internal global::ElvaRo.RenderingDefinitions.ColorRD rbkqz;
+        internal bool rbkrc;
+        internal int rbkrd;
+
         /// <summary>
         /// Constructor.
         /// </summary>

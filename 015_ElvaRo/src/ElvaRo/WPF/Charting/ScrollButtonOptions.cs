@@ -107,9 +107,9 @@ namespace ElvaRo.WPF.Charting
         [System.Runtime.Serialization.OnDeserialized]
         private void OnDeserialized(System.Runtime.Serialization.StreamingContext context)
         {
-            m_symbol.m_color1 = tawak.ToColorRD(m_symbol.m_color1UI);
-            m_symbol.m_color2 = tawak.ToColorRD(m_symbol.m_color2UI);
-            m_symbol.m_color3 = tawak.ToColorRD(m_symbol.m_color3UI);
+            m_symbol.m_color1 = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(m_symbol.m_color1UI);
+            m_symbol.m_color2 = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(m_symbol.m_color2UI);
+            m_symbol.m_color3 = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(m_symbol.m_color3UI);
         }
 
         [System.ComponentModel.Description("Automatically size the scroll buttons. Width and height are set to match bar height.")]

@@ -56,9 +56,9 @@ namespace ElvaRo.WPF.Charting
         [System.Runtime.Serialization.OnDeserialized]
         private void OnDeserialized(System.Runtime.Serialization.StreamingContext context)
         {
-            m_buttonShape.m_color1 = tawak.ToColorRD(m_buttonShape.m_color1UI);
-            m_buttonShape.m_color2 = tawak.ToColorRD(m_buttonShape.m_color2UI);
-            m_buttonShape.m_color3 = tawak.ToColorRD(m_buttonShape.m_color3UI);
+            m_buttonShape.m_color1 = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(m_buttonShape.m_color1UI);
+            m_buttonShape.m_color2 = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(m_buttonShape.m_color2UI);
+            m_buttonShape.m_color3 = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(m_buttonShape.m_color3UI);
         }
 
         /// <summary>
@@ -196,7 +196,7 @@ namespace ElvaRo.WPF.Charting
                 // Both the WPF color and the rendering color are written. The getter reads the
                 // rendering color, converted back.
                 m_buttonShape.m_color1UI = value;
-                m_buttonShape.m_color1 = tawak.ToColorRD(value);
+                m_buttonShape.m_color1 = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(value);
                 OnPropertyChanged(this, (IChartNode)this, 0U, "");
             }
         }
@@ -211,7 +211,7 @@ namespace ElvaRo.WPF.Charting
             set
             {
                 m_buttonShape.m_color2UI = value;
-                m_buttonShape.m_color2 = tawak.ToColorRD(value);
+                m_buttonShape.m_color2 = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(value);
                 OnPropertyChanged(this, (IChartNode)this, 0U, "");
             }
         }
@@ -275,7 +275,7 @@ namespace ElvaRo.WPF.Charting
                 // The color is stored twice, in m_colorBorderUI and in rbkqy. The getter reads
                 // rbkqy.
                 m_buttonShape.m_colorBorderUI = value;
-                m_buttonShape.rbkqy = tawak.ToColorRD(value);
+                m_buttonShape.rbkqy = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(value);
                 OnPropertyChanged(this, (IChartNode)this, 0U, "");
             }
         }

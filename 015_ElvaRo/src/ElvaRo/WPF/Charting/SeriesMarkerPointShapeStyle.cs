@@ -13,6 +13,9 @@ namespace ElvaRo.WPF.Charting
     [System.ComponentModel.Description("Shape style.")]
     public class SeriesMarkerPointShapeStyle : PointShapeStyleBase<SeriesMarkerPointShape>
     {
+        // Fields that this class reads and writes and that none of its files declared.
+        internal int themeColorIndex;
+
         /// <summary>
         /// Builds an ownerless style with the Rectangle shape.
         /// </summary>

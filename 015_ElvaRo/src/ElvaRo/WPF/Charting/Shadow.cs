@@ -69,7 +69,7 @@ namespace ElvaRo.WPF.Charting
         private void SetColor(Color color)
         {
             m_colorUI = color;
-            m_color = tawak.ToColorRD(m_colorUI);
+            m_color = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(m_colorUI);
         }
 
         [System.Runtime.Serialization.OnDeserialized]

@@ -17,6 +17,11 @@ namespace ElvaRo.WPF.Charting
     [Description("User interaction base class, handles basic user interactions on some chart object.")]
     public class UserInteractiveObject : UserInteractiveObjectInt
     {
+        // Fields that this class reads and writes and that none of its files declared.
+        internal bool m_bMovedByUser;
+        internal global::ElvaRo.WPF.Charting.UserInteractiveObject.InteractionState m_eSavedInteractionState;
+        internal global::ElvaRo.WPF.Charting.UserInteractiveDeviceEventArgs m_eviMouseEventArgs;
+
         /// <summary>
         /// These fields are serialized, unlike the interaction state below. m_bUserInteraction is
         /// the value ProcessEvent checks and is kept in step with AllowUserInteraction.

@@ -782,6 +782,12 @@ namespace ElvaRo.WPF.Charting
 	[Serializable, Description("Bar series value for 3D bars.")]
 	public class BarSeriesValue3D
 	{
+		// Fields that this class reads and writes and that none of its files declared.
+		internal global::BarGroup3D m_barGroup;
+		internal global::ElvaRo.WPF.Charting.Series3D.BarSeries3D m_bseries;
+		internal double m_dXPosition;
+		internal int m_iIndexGroup;
+
 		#region Fields
 
 		/// <summary>

@@ -95,7 +95,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         ///     Rendering font derived from the font.
         /// </summary>
         [NonSerialized]
-        internal jjkol m_renderFont;
+        internal global::ElvaRo.RenderingDefinitions.SharedFont m_renderFont;
 
         /// <summary>
         ///     Default font size.

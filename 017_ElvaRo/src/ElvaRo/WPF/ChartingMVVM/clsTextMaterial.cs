@@ -36,10 +36,10 @@ namespace ElvaRo.WPF.ChartingMVVM
         #region ConstAndStat
         private const double AngleTolerance = 0.001;
         private const string EmptyText = "";
-        private static readonly jjkol DefaultFont = new jjkol(jjkxj.mudtt(7665), 10f, jjkom.mtpzm, jjkon.mtpzm, 16f);
+        private static readonly global::ElvaRo.RenderingDefinitions.SharedFont DefaultFont = new global::ElvaRo.RenderingDefinitions.SharedFont(jjkxj.mudtt(7665), 10f, jjkom.mtpzm, jjkon.mtpzm, 16f);
         #endregion
         #region Private
-        private jjkol font;
+        private global::ElvaRo.RenderingDefinitions.SharedFont font;
         private string text;
         private int color;
         private double angle;
@@ -53,7 +53,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         #endregion
 
         #region Public-variables
-        public jjkol Font
+        public global::ElvaRo.RenderingDefinitions.SharedFont Font
         {
             // An invalid style reports the default font, empty text and angle 0 instead of the
             // stored values.

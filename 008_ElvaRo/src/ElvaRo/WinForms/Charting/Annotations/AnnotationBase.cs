@@ -33,6 +33,11 @@ namespace ElvaRo.WinForms.Charting.Annotations
         DraggableObject,
         IDDContainer
     {
+        // Hooks that the subclasses override; the base does nothing.
+        internal virtual RD.SizeFloat angpw() { return default; }
+        internal virtual RD.SizeFloat getRenderSizeGeneric() { return default; }
+        internal virtual RD.SizeFloat GetSize() { return default; }
+
         internal enum shtrq
         {
             /// <summary>

@@ -9,6 +9,8 @@ using System.Windows;
 
 namespace ElvaRo.WinForms.Charting.Annotations
 {
+    using PointFloat = ElvaRo.RenderingDefinitions.PointFloat;
+    using SizeFloat = ElvaRo.RenderingDefinitions.SizeFloat;
     /// <summary>
     /// Annotation for ViewPolar.
     /// </summary>
@@ -336,7 +338,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
         /// Assumes an assigned axis; half the render width is passed to CoordToAxisValues, and
         /// coordinates are truncated to whole pixels.
         /// </summary>
-        protected override void SetLocationFromAxisValues(PointFloat Coords)
+        protected override void SetLocationFromAxisValues(Charting.PointFloat Coords)
         {
             double iWidth = AssignedPolarAxis.RenderWidth / 2;
             AssignedPolarAxis.CoordToAxisValues((int)Coords.X, (int)Coords.Y, iWidth, out double dAngle, out double dAmplitude, false);
@@ -382,7 +384,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
 
             return false;
         }
-        protected override void MoveValueLocationByUser(float x, float y, PointFloat pnRenderLocationCoordOnButtonDown)
+        protected override void MoveValueLocationByUser(float x, float y, Charting.PointFloat pnRenderLocationCoordOnButtonDown)
         {
             if (AssignedPolarAxis != null)
             {
@@ -414,7 +416,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
             }
         }
 
-        protected override void MoveTargetLocationByUser(float x, float y, PointFloat vButtonDownFromTargetRenderCenter)
+        protected override void MoveTargetLocationByUser(float x, float y, Charting.PointFloat vButtonDownFromTargetRenderCenter)
         {
             if (m_targetCoordSystem == AnnotationTargetCoordinates.AxisValues)
             {
@@ -484,7 +486,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
             }
         }
 
-        internal override bool IsAutomaticSizing()
+        internal override bool ywnjz()
         {
             return m_sizing == AnnotationRoundSizing.Automatic;
         }

@@ -9,6 +9,8 @@ using System.Windows;
 
 namespace ElvaRo.WinForms.Charting.Annotations
 {
+    using PointFloat = ElvaRo.RenderingDefinitions.PointFloat;
+    using SizeFloat = ElvaRo.RenderingDefinitions.SizeFloat;
     /// <summary>
     /// Annotation for round views (ViewPolar and ViewSmith).
     /// </summary>
@@ -49,7 +51,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
         /// Set Location from Axis Values.
         /// </summary>
         /// <param name="Coords">Coords structure</param>
-        protected abstract void SetLocationFromAxisValues(PointFloat Coords);
+        protected abstract void SetLocationFromAxisValues(Charting.PointFloat Coords);
 
         /// <summary>
         /// Round annotation constructor

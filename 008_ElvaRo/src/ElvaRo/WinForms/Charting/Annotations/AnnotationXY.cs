@@ -10,6 +10,8 @@ using System;
 
 namespace ElvaRo.WinForms.Charting.Annotations
 {
+    using PointFloat = ElvaRo.RenderingDefinitions.PointFloat;
+    using SizeFloat = ElvaRo.RenderingDefinitions.SizeFloat;
     /// <summary>
     /// Basic annotation for ViewXY with value data from ViewXY.
     /// </summary>
@@ -534,7 +536,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
             return tmp;
         }
 
-        internal override bool angpz()
+        internal override bool ywnjz()
         {
             if (m_sizing == AnnotationXYSizing.Automatic)
                 return true;
@@ -1080,7 +1082,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
         }
 
         protected override void MoveValueLocationByUser(float x, float y,
-            PointFloat pnRenderLocationCoordOnButtonDown)
+            Charting.PointFloat pnRenderLocationCoordOnButtonDown)
         {
             // Dragging stops here when secondary dragging is off.
             if (m_bAllowSecondaryDragging == default) return;
@@ -1100,7 +1102,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
             m_locationAxisValues.amymx();
         }
         protected override void MoveTargetLocationByUser(float x, float y,
-            PointFloat vButtonDownFromTargetRenderCenter)
+            Charting.PointFloat vButtonDownFromTargetRenderCenter)
         {
             if (!m_bAllowTargetMoveByMouse)
                 return;

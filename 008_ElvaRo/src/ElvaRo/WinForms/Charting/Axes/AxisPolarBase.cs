@@ -2152,7 +2152,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 
 		#region Interface implementations
 
-		internal override RenderingDefinitions.PointFloat CalculateDraggedTitlePositionRound(BorderedFilledTitle title)
+		internal override RenderingDefinitions.PointFloat GetTitlePosition(BorderedFilledTitle title)
 		{
 			// m_X holds a radian angle, since it is converted with RadToDeg. A sector's begin
 			// angle is added to it in the same unit.
@@ -2177,16 +2177,16 @@ namespace ElvaRo.WinForms.Charting.Axes
 
 		#endregion
 
-		internal override AngularGridSettings GetAngularGridSettings()
+		internal override AngularRenderSettings GetAngularRenderingSettings()
 		{
-			return new AngularGridSettings()
+			return new AngularRenderSettings()
 			{
 				TicksVisible = m_bAngularTicksVisible,
-				TickMarkWidth = m_majorTickStyle != null ? m_majorTickStyle.TickMarkWidth : 1,
+				TickLineWidth = m_majorTickStyle != null ? m_majorTickStyle.TickMarkWidth : 1,
 				TickColor = m_majorTickStyle != null ? m_majorTickStyle.m_color.ToArgb() : 0,
 				TickLength = m_majorTickStyle != null ? m_majorTickStyle.m_iLineLength : 5,
-				InnerCircleRadiusFactor = m_innerCircleRadiusPercentage / 200f,
-				AllowAngularLabelRepositioning = true,
+				GridLengthFactor = m_innerCircleRadiusPercentage / 200f,
+				ClampLabelsToView = true,
 				TickAlignment = Alignment.Near
 			};
 		}

@@ -947,23 +947,23 @@ namespace ElvaRo.WinForms.Charting.Axes
         /// <summary> 
         /// STRING RENDERING:
         /// </summary>
-        internal override PointFloat angpm(BorderedFilledTitle title)
+        internal override ElvaRo.RenderingDefinitions.PointFloat GetTitlePosition(BorderedFilledTitle title)
         {
             // The title position is treated as a Smith value and converted in pixels, not DIPs.
             return gtawl.amwgn(ValueToCoord(new PointSmith(title.natkn.X, title.natkn.Y), false));
         }
         
-        internal override mbjvg angpn()
+        internal override AngularRenderSettings GetAngularRenderingSettings()
         {
-            return new mbjvg()
+            return new AngularRenderSettings()
             {
-                anffi = m_AngularTickStyle != null && m_AngularTickStyle.m_bVisible,
-                anffj = m_AngularTickStyle != null ? m_AngularTickStyle.TickMarkWidth : 1,
-                anffk = m_AngularTickStyle != null ? m_AngularTickStyle.natja.ToArgb() : 0,
-                anffl = m_AngularTickStyle != null ? m_AngularTickStyle.m_iLineLength : 5,
-                anffm = 0,
-                anffn = false,
-                anffo = m_AngularTickStyle != null ? m_AngularTickStyle.m_enumAlignment : Alignment.Near
+                TicksVisible = m_AngularTickStyle != null && m_AngularTickStyle.m_bVisible,
+                TickLineWidth = m_AngularTickStyle != null ? m_AngularTickStyle.TickMarkWidth : 1,
+                TickColor = m_AngularTickStyle != null ? m_AngularTickStyle.natja.ToArgb() : 0,
+                TickLength = m_AngularTickStyle != null ? m_AngularTickStyle.m_iLineLength : 5,
+                GridLengthFactor = 0,
+                ClampLabelsToView = false,
+                TickAlignment = m_AngularTickStyle != null ? m_AngularTickStyle.m_enumAlignment : Alignment.Near
             };
         }
 

@@ -19,6 +19,22 @@ namespace ElvaRo.WinForms.Charting.DataCursor
 	[Description("DataCursor shows information about the closest data value to the mouse cursor.")]
 	public class DataCursor : ChartNode
 	{
+		// Hooks that the subclasses override; the base does nothing.
+		internal virtual void yweea(bool bGraphicsRendererDisposing) { }
+		internal virtual void DrawSignals(IRenderingEngine renderingEngine) { }
+		internal virtual void DrawHairCross(IRenderingEngine renderingEngine) { }
+		internal virtual void FreeResources(bool bDisposing) { }
+		internal virtual void FreeFrameMemory(bool everything) { }
+		internal virtual void WriteSavedPrimitivesOntoView(IRenderingEngine engine) { }
+		internal virtual void DrawDCHairCross(IRenderingEngine engine, PointFloat cursorPoint) { }
+		internal virtual void DrawCachedPrimitivesToEngine(IRenderingEngine engine) { }
+		internal virtual void DrawAll(IRenderingEngine renderingEngine) { }
+		internal virtual void Draw(IRenderingEngine engine) { }
+		internal virtual void FreeDrawResources(bool bMainChart) { }
+		internal virtual void DrawHairCrossLinesWithAxisIndicators(IRenderingEngine renderingEngine, PointFloat ptDevice) { }
+		internal virtual void DrawTrackingPointWithLabel(IRenderingEngine renderingEngine, PointFloat pointDevice) { }
+		internal virtual void yweed(IRenderingEngine engine) { }
+
 		#region fields
 
 		#region internal fields

@@ -355,7 +355,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
             gtawl.cwndv(this.m_Configure.m_AngleLineStyle.m_enumPattern), this.m_Configure.m_AngleLineStyle.m_iPatternScale, (LineAntialias)this.m_Configure.m_AngleLineStyle.m_enumAntiAliasing, this.m_Configure.m_AngleLineStyle.natjm, gtasd.nkutr, false, false, true);
         }
 
-        internal override RD.PointFloat GetNearestPointRD(IRenderingEngine engine, RD.PointFloat coord, bool bExternalTrigger)
+        internal override PointFloat GetNearestPointRD(IRenderingEngine engine, PointFloat coord, bool bExternalTrigger)
         {
             if (this.m_target == null)
                 this.m_target = new gtaze();

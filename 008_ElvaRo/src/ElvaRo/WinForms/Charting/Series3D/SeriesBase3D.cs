@@ -26,6 +26,11 @@ namespace ElvaRo.WinForms.Charting.Series3D
 	]
 	public abstract partial class SeriesBase3D : TransparencyRenderItem, ILegendBoxObjectContainer, IDataCursor<PointDouble3D>, IVisible, ILegendBoxItem
 	{
+		// Hooks that the subclasses override; the base does nothing.
+		internal virtual void andbq() { }
+		internal virtual PointDouble3D whdfg(int index) { return default; }
+		internal virtual PointDouble3D amzqp(int valueIndex) { return default; }
+
 		private View3D OwnerViewDeSerialization = null;
 
 		[ NonSerialized ]

@@ -9,6 +9,7 @@ using ElvaRo.WinForms.Charting.Views.ViewPolar;
 using ElvaRo.RenderingDefinitions;
 namespace ElvaRo.WinForms.Charting.SeriesPolar
 {
+    using PointFloat = ElvaRo.RenderingDefinitions.PointFloat;
 	/// <summary>
 	/// Polar point line series whose per-point coordinates and colours can be changed by the
 	/// CustomLinePointColoringAndShaping event.

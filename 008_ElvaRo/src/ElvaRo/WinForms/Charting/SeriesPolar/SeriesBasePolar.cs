@@ -23,6 +23,9 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
     [Description("PolarSeries base class.")]
         public abstract class SeriesBasePolar : SeriesBaseRound, IDisposable, IDataCursor<PointDouble3D>
     {
+        // Hooks that the subclasses override; the base does nothing.
+        internal virtual ColorRD ManipulateLineColorForColorStyle() { return default; }
+
         /// <summary>
         /// Backing storage for Points. It is replaced rather than resized in place, and access is
         /// guarded by m_lockDataPoints in AddPoints and OnPointsPropertyChanged.

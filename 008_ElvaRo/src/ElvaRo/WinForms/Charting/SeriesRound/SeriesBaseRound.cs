@@ -29,6 +29,9 @@ namespace ElvaRo.WinForms.Charting.SeriesRound
 	[Serializable, Description("PolarSeries base class.")]
 	public abstract class SeriesBaseRound : RoundItemBase, IDisposable, IDDContainer, ILegendBoxObjectContainer, ILegendBoxItem
 	{
+		// Hooks that the subclasses override; the base does nothing.
+		internal virtual bool GetNearestLeftDataPointIndex(out string titleText) { titleText = default; return false; }
+
 		#region Resources
 
 		/// <summary>

@@ -3191,7 +3191,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
         #region Implementation for IDataPointCursorTracked
 
-        internal override PointDouble2D SolveNearestDataPoint(int xCoordinate, int yCoordinate, out ElvaRo.RenderingDefinitions.PointFloat outputPoint)
+        internal override PointDouble2D SolveNearestDataPoint(int xCoordinate, int yCoordinate, out PointFloat outputPoint)
         {
             ElvaRo.RenderingDefinitions.PointFloat mousePoint = new ElvaRo.RenderingDefinitions.PointFloat(xCoordinate, yCoordinate);
             float minDist = float.MaxValue;

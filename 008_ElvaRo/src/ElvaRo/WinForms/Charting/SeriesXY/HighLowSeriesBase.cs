@@ -20,6 +20,9 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 	[TypeConverterAttribute(typeof(System.ComponentModel.ExpandableObjectConverter))]
 	public class HighLowSeriesBase : PointLineSeriesBase, ITrackable, IRealtimeShiftable, IPerPointColoredSeries, IDataReader, ISingleLineSeriesSolveResultReturningSeries, ElvaRo.WinForms.Charting.DataCursor.IDataCursor<PointDouble2D>, ILegendBoxItem
 	{
+        // Hooks that the subclasses override; the base does nothing.
+        internal virtual void UpdateDrawData() { }
+
         #region --- Fields ---
 
         internal bool m_bAntialias;

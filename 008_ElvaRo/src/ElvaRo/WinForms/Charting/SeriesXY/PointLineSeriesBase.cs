@@ -22,6 +22,9 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 	[Description("Base class for point line series.")]
 	public class PointLineSeriesBase : SeriesBaseXY, IDataReader, IDataCursor<PointDouble2D>, ILegendBoxItem
 	{
+		// Hooks that the subclasses override; the base does nothing.
+		internal virtual void ReleaseD2dObjectMembersSpecificToThisClass() { }
+
 		private static int m_DebugTotalCount = 0;
 
 		private readonly int m_DebugID;

@@ -12,6 +12,9 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
     [System.ComponentModel.Description("Base class for single line series which are progressive by X-value.")]
     public abstract class ProgressiveSingleLineSeriesBase : PointLineSeriesBase, ISingleLineSeriesSolveResultReturningSeries, IDataCursor<PointDouble2D>
     {
+        // Hooks that the subclasses override; the base does nothing.
+        internal virtual void SetPointsOverridedChanges() { }
+
         public abstract LineSeriesValueSolveResult SolveYValueAtXValue(double x);
 
         public ProgressiveSingleLineSeriesBase()

@@ -25,6 +25,16 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
     abstract public partial class SeriesBaseXY : HighlightingItemBase, ILegendBoxObjectContainer, IVisible, ILegendBoxItem
     {
+        // Hooks that the subclasses override; the base does nothing.
+        internal virtual void FreeLegendDrawData() { }
+        internal virtual void FreeRenderResources() { }
+        internal virtual void DisposeDataStatistics() { }
+        internal virtual void muatd() { }
+        internal virtual void FreeLegendSamples() { }
+        internal virtual ElvaRo.RenderingDefinitions.ColorRD GetLegendBoxColor() { return default; }
+        internal virtual string mueig() { return default; }
+        internal virtual bool InvokeInteractionEvents() { return false; }
+
         #region Fields
 
         /// <summary>
@@ -871,7 +881,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         /// <summary>
         /// Disposed safe way to get X and Y coordinates of point i.
         /// </summary>
-        virtual internal PointDouble2D GetPoint(int i)
+        virtual internal Charting.PointDouble2D GetPoint(int i)
         {
             return new PointDouble2D(double.NaN, double.NaN);
         }
@@ -879,7 +889,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         /// <summary>
         /// Disposed safe way to get X and Y coordinates of point i.
         /// </summary>
-        virtual internal PointDouble2D GetPoint(long i)
+        virtual internal Charting.PointDouble2D GetPoint(long i)
         {
             // Digital series do not support long indexing through this base path, so their points
             // read as NaN here.

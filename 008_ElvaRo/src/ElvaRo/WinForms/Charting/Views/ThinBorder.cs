@@ -13,6 +13,9 @@ namespace ElvaRo.WinForms.Charting.Views
 	[Description( "Border rendered around graph area." )]
 	public class ThinBorder : ChartNode
 	{
+		// Hooks that the subclasses override; the base does nothing.
+		internal virtual bool IsRenderedBehindSeries() { return false; }
+
 		internal Media.Color m_ColorUI;
 		
 

@@ -15,6 +15,17 @@ namespace ElvaRo.WinForms.Charting.Views
 	[Description( "XY graph view. Allows super-fast data visualization in XY graph." )]
 	public abstract class View2D : ViewBase
 	{
+		// Hooks that the subclasses override; the base does nothing.
+		internal virtual void FreeAxisRecs(bool creatingDeviceOrDisposing = false) { }
+		internal virtual void InvalidateAllGpuData() { }
+		internal virtual void HandleItemsLayoutChanged() { }
+		internal virtual void ClearAllPersistencyAreas() { }
+		internal virtual void PrepareInternals() { }
+		internal virtual void UpdateNodeState() { }
+		internal virtual void PreUpdatedEvent() { }
+		internal virtual void ChangeRenderingQuality() { }
+		internal virtual void GetSegmentBoundsFromDrawData() { }
+
 		#region Dependency Properties
 		public static readonly DependencyProperty GraphBackgroundProperty = DependencyProperty.Register( @"GraphBackground", typeof( Fill ), typeof( View2D ), 
 			new PropertyMetadata( null, new PropertyChangedCallback( OnGraphBackgroundChanged ) ) );

@@ -26,6 +26,10 @@ namespace ElvaRo.WinForms.Charting.Views
     [Description("View base class.")]
     public abstract class ViewBase : ChartNode, IDDContainer
     {
+        // Hooks that the subclasses override; the base does nothing.
+        internal virtual void anglx() { }
+        internal virtual void ResetUserInteraction() { }
+
         /// <summary>
         /// The delegate to use for handlers that receive the Margins changed event.
         /// </summary>
@@ -34,7 +38,7 @@ namespace ElvaRo.WinForms.Charting.Views
 
         protected abstract System.Windows.Forms.Padding GetZoomPadding(); 
 
-        internal abstract void RefreshLayout();
+        internal virtual void RefreshLayout() { }
 
         internal abstract void InvalidateDrawData(bool bAll = false);
         

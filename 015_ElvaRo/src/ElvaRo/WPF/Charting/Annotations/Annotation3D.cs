@@ -16,6 +16,11 @@ namespace ElvaRo.WPF.Charting.Annotations
     [Description("Annotation for 3D views.")]
     public class Annotation3D : Annotation3DBase
     {
+        // Fields that this class reads and writes and that none of its files declared.
+        internal bool m_bSelected;
+        internal double m_dWheelState;
+        internal bool[] m_invalidProperties;
+
         internal PointDoubleXYZ m_locationAxisValues;
         internal Axis3DBinding m_xAxisBinding;
         internal Axis3DBinding m_yAxisBinding;

@@ -11,6 +11,9 @@ namespace ElvaRo.WPF.Charting.Annotations
 {
     public abstract partial class AnnotationBase : DraggableObject, IDDContainer
     {
+        // Fields that this class reads and writes and that none of its files declared.
+        internal bool m_bMoveEvent;
+
         /// <summary>
         /// Builds the fill triangles and optional border of a rectangle from corners ordered 0 top
         /// left, 1 top right, 2 bottom left, 3 bottom right. Callout style adds a pointer toward

@@ -14,6 +14,9 @@ namespace ElvaRo.WPF.Charting.Annotations
     [Serializable, Description("Annotation for ViewSmith.")]
     public class AnnotationSmith : AnnotationRound
     {
+        // Fields that this class reads and writes and that none of its files declared.
+        internal global::ElvaRo.WPF.Charting.Axes.AxisSmith m_axisScreenCoordSys;
+
         internal PointSmith m_locationAxisValues;
         internal PointSmith m_pnTargetAxisValues;
 

@@ -19,6 +19,23 @@ namespace ElvaRo.WPF.Charting.Axes
 	[Description("3D axis base class.")]
 	public class Axis3DBase : AxisBase
 	{
+		// Fields that this class reads and writes and that none of its files declared.
+		internal bool m_bAutoHide;
+		internal bool m_bMouseOverChanged;
+		internal global::SharpDX.BoundingBox m_bounding;
+		internal double m_dDistance;
+		internal global::SharpDX.BoundingBox m_extrusionBounding;
+		internal global::SharpDX.BoundingBox m_extrusionBoundingLeftUp;
+		internal global::SharpDX.BoundingBox m_extrusionBoundingRightDown;
+		internal int m_labelCountPerSide;
+		internal global::SharpDX.Plane m_labelScalerPlane;
+		internal double[] m_majorTickValues;
+		internal bool m_needRedraw;
+		internal global::ElvaRo.RenderingDefinitions.BatchTextDrawItem m_title3D;
+		internal global::System.Collections.Generic.List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> m_title3DShadowGeometry;
+		internal global::ElvaRo.RenderingDefinitions.BatchTextDrawItem m_valueType3D;
+		internal global::System.Collections.Generic.List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> m_valueTypeShadowGeometry;
+
         #region Constructors
 
 

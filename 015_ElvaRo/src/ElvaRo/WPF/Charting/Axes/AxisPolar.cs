@@ -18,6 +18,12 @@ namespace ElvaRo.WPF.Charting.Axes
     public class AxisPolar : AxisPolarBase
     {
         // Fields that this class reads and writes and that none of its files declared.
+        internal bool m_bInvalidated;
+        internal bool m_bInvalidatedLabel;
+        internal bool m_bStyleDepedentParamsValidated;
+        internal double m_fAxisOuterRadius;
+
+        // Fields that this class reads and writes and that none of its files declared.
         internal global::System.Collections.Generic.List<global::ElvaRo.RenderingEngine.DrawData> rblgv;
         internal global::System.Collections.Generic.List<global::ElvaRo.RenderingEngine.DrawData> rblgw;
         internal float rbqeb;

@@ -19,6 +19,9 @@ namespace ElvaRo.WPF.Charting.Axes
   public class AxisPolarBase : AxisRoundBase
   {
       // Fields that this class reads and writes and that none of its files declared.
+      internal bool mgi;
+
+      // Fields that this class reads and writes and that none of its files declared.
       internal bool m_fDrawDataGridChanged;
       internal bool m_fIsInnerMarginChanged;
       internal bool m_fMouseRelatedPntrStateChanged;

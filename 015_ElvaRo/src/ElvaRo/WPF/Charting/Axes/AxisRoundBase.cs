@@ -76,7 +76,7 @@ namespace ElvaRo.WPF.Charting.Axes
         private void SetColor(Color color)
         {
             m_axisColorUI = color;
-            this.m_axisColor = global::tawak.ToColorRD(m_axisColorUI);
+            this.m_axisColor = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(m_axisColorUI);
         }
 
         #endregion
@@ -117,8 +117,8 @@ namespace ElvaRo.WPF.Charting.Axes
             // The UI colours are what gets serialized, so the render colours are recomputed from
             // them.
             SetColor(m_axisColorUI);
-            m_units.m_color = global::tawak.ToColorRD(m_units.m_colorUI);
-            m_title.m_color = global::tawak.ToColorRD(m_title.m_colorUI);
+            m_units.m_color = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(m_units.m_colorUI);
+            m_title.m_color = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(m_title.m_colorUI);
 
             m_gridVisibilityOrder = s_defaultGridVisibilityOrder;
 
@@ -284,7 +284,7 @@ namespace ElvaRo.WPF.Charting.Axes
             m_units = new RoundAxisTitle(this, tawcm.rbisq);
             m_units.m_strTitleText = tawgm.rbqwg(54089);
             m_units.m_dAngle = 90;
-            ChartTools.SetColorAndUpdateColorWPF(ref m_units.m_color, global::tawak.ToColorRD(DefaultColors.rbiqe), ref m_units.m_colorUI);
+            ChartTools.SetColorAndUpdateColorWPF(ref m_units.m_color, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.rbiqe), ref m_units.m_colorUI);
             m_units.m_shadow.m_style = TextShadowStyle.Off;
             m_units.m_iRadialOffsetPercentage = 100;
             m_units.m_iRadialOffsetPixels = 25;

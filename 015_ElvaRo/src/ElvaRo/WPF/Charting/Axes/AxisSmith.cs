@@ -18,6 +18,11 @@ namespace ElvaRo.WPF.Charting.Axes
     public class AxisSmith : AxisSmithBase
     {
         // Fields that this class reads and writes and that none of its files declared.
+        internal bool m_bAngularAxisLineVisible;
+        internal bool m_bAngularAxisValuesVisible;
+        internal double m_fAxisRadius;
+
+        // Fields that this class reads and writes and that none of its files declared.
         internal bool m_axisDirty;
         internal global::ElvaRo.RenderingDefinitions.RectangleRD m_axisRect;
         internal bool m_gridDirty;

@@ -20,6 +20,18 @@ namespace ElvaRo.WPF.Charting.Axes
     public class AxisX : AxisXYBase
     {
         // Fields that this class reads and writes and that none of its files declared.
+        internal global::ElvaRo.RenderingDefinitions.RectangleRD rbqfh;
+        internal global::ElvaRo.RenderingDefinitions.RectangleRD rbqim;
+        internal int rbqio;
+        internal int rbqip;
+        internal bool rbqiq;
+        internal int rbqjc;
+        internal double rbqlu;
+        internal float rjvwo;
+        internal float rjwdp;
+        internal int rjwdr;
+
+        // Fields that this class reads and writes and that none of its files declared.
         internal bool m_bAllowMouseScaling;
         internal global::System.Windows.Input.Cursor m_cursorNibScaleDrag;
         internal int rbqar;

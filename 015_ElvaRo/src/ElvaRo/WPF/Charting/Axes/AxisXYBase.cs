@@ -7,6 +7,9 @@ namespace ElvaRo.WPF.Charting.Axes
     /// </summary>
     public abstract class AxisXYBase : AxisBase
     {
+        // Fields that this class reads and writes and that none of its files declared.
+        internal bool rjvww;
+
         /// <summary>
         /// Drag-and-drop state of a series being dragged onto the axis.
         /// </summary>

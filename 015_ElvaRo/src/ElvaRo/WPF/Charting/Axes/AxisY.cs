@@ -15,6 +15,19 @@ namespace ElvaRo.WPF.Charting.Axes
 		: AxisXYBase
 	{
 		// Fields that this class reads and writes and that none of its files declared.
+		internal bool anfdy;
+		internal bool m_bAllowMouseScaling;
+		internal float m_fGraphSegTop;
+		internal int m_iDeltaY;
+		internal string m_strFormatLabels;
+		internal string m_strFormatLabelsNumber;
+		internal string m_strFormatLabelsTime;
+		internal bool rbqnm;
+		internal global::ElvaRo.WPF.Charting.Views.ViewXY.YAxisSegment rjwhf;
+		internal float rjwhi;
+		internal bool rjwhu;
+
+		// Fields that this class reads and writes and that none of its files declared.
 		internal int anexj;
 		internal double anexz;
 		internal double aneya;

@@ -57,13 +57,13 @@ namespace ElvaRo.WPF.Charting.DataCursor
 			m_trackingPointStyle = new PointShapeStyle(this, Shape.Rectangle, DefaultColors.rbipj, DefaultColors.rbipk, DefaultColors.rbipl, DefaultColors.rbipf, 10, 10, 1, 45, 1, GradientFillPoint.Solid, Direction.None, null);
 			m_labelBorderStyle = new Border(this);
             m_labelBorderStyle.m_color1UI = DefaultColors.rbipf;
-			m_labelBorderStyle.m_color1 = tawak.ToColorRD(m_labelBorderStyle.m_color1UI);
+			m_labelBorderStyle.m_color1 = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(m_labelBorderStyle.m_color1UI);
 			m_labelBorderStyle.m_dWidth = 2;
 			m_labelFontRD = tawcn.rbibu(tawcm.rbiuj);
 			m_labelFont = tawak.rbfbc(m_labelFontRD, this);
 			m_labelFill = new Fill(this);
             m_labelFill.m_colorUI = DefaultColors.rbipm;
-			m_labelFill.m_color = tawak.ToColorRD(m_labelFill.m_colorUI);
+			m_labelFill.m_color = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(m_labelFill.m_colorUI);
 			m_bShowHaircross = true;
 			m_bShowLabels = true;
             m_bShowResultTable = true;

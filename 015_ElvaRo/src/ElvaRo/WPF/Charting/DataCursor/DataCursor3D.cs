@@ -304,7 +304,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
 				Polygon3D polygon = node as Polygon3D;
 				if (polygon != null)
 				{
-					color = tawak.ToColorRD(polygon.m_material.m_diffuseColorUI);
+					color = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(polygon.m_material.m_diffuseColorUI);
 				}
 				else
 				{

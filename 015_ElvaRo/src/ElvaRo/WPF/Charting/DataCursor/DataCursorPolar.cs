@@ -246,7 +246,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
                         m_seriesColor = (ColorRD)amplitudeColor;
                         break;
                     case PolarColorStyle.LineStyle:
-                        m_seriesColor = tawak.ToColorRD(seriesBasePolar.LineStyle.Color);
+                        m_seriesColor = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(seriesBasePolar.LineStyle.Color);
                         break;
                     case PolarColorStyle.PalettedByAngle:
                         seriesBasePolar.ValueRangePalette.GetColorByValue(m_DrawData.rblcz.X, out System.Windows.Media.Color angleColor);
@@ -631,7 +631,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
             {
                 // An alpha of 100 out of 255 makes the label background a translucent version of
                 // the series color, so the text on top stays readable.
-                angleLabelBackground = tawak.ToColorRD(System.Windows.Media.Color.FromArgb(100, m_seriesColor.R, m_seriesColor.G, m_seriesColor.B));
+                angleLabelBackground = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(System.Windows.Media.Color.FromArgb(100, m_seriesColor.R, m_seriesColor.G, m_seriesColor.B));
             }
             else
             {
@@ -641,7 +641,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
             ColorRD amplitudeLabelBackground;
             if (m_Configure.m_bAmplitudeLabelUseSeriesColor)
             {
-                amplitudeLabelBackground = tawak.ToColorRD(System.Windows.Media.Color.FromArgb(100, m_seriesColor.R, m_seriesColor.G, m_seriesColor.B));
+                amplitudeLabelBackground = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(System.Windows.Media.Color.FromArgb(100, m_seriesColor.R, m_seriesColor.G, m_seriesColor.B));
             }
             else
             {

@@ -16,6 +16,9 @@ namespace ElvaRo.WPF.Charting.DataCursor
     [Description("Result table showing information about the closest data value to the mouse cursor.")]
     public class ResultTable : ChartNode
     {
+        // Fields that this class reads and writes and that none of its files declared.
+        internal global::System.Collections.Generic.List<global::System.Tuple<global::ElvaRo.WPF.Charting.ChartNode, string>> rbpmu;
+
         internal class ResultRow
         {
             internal string Title;
@@ -238,7 +241,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
             m_textColorUI = color;
             // The UI color and the render color are kept as a pair. This setter is the only way
             // both are updated together.
-            m_textColor = global::tawak.ToColorRD(m_textColorUI);
+            m_textColor = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(m_textColorUI);
         }
 
         /// <summary>
@@ -527,21 +530,21 @@ namespace ElvaRo.WPF.Charting.DataCursor
             // Defaults are a solid colour-only background, a 2-wide border with BorderType.None,
             // and padding of 2 on all sides.
             m_backGround = new Fill(this);
-            ChartTools.SetColorAndUpdateColorWPF(ref this.m_backGround.m_color, global::tawak.ToColorRD(DefaultColors.rbipi), ref this.m_backGround.m_colorUI);
+            ChartTools.SetColorAndUpdateColorWPF(ref this.m_backGround.m_color, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.rbipi), ref this.m_backGround.m_colorUI);
             m_backGround.m_enumStyle = RectFillStyle.ColorOnly;
             m_backGround.m_enumGradientFillType = GradientFill.Solid;
             m_border = new Border(this);
             m_border.m_dWidth = 2;
             m_border.m_style = BorderType.None;
-            ChartTools.SetColorAndUpdateColorWPF(ref this.m_border.m_color1, global::tawak.ToColorRD(DefaultColors.rbipg), ref this.m_border.m_color1UI);
-            ChartTools.SetColorAndUpdateColorWPF(ref this.m_border.m_color2, global::tawak.ToColorRD(DefaultColors.rbiph), ref this.m_border.m_color2UI);
+            ChartTools.SetColorAndUpdateColorWPF(ref this.m_border.m_color1, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.rbipg), ref this.m_border.m_color1UI);
+            ChartTools.SetColorAndUpdateColorWPF(ref this.m_border.m_color2, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.rbiph), ref this.m_border.m_color2UI);
             m_padding = new System.Windows.Thickness(2);
             m_titleRenderFont = global::tawcn.rbibu(global::tawcm.rbiuk);
             m_titleFont = global::tawak.rbfbc(m_titleRenderFont, this);
             m_dataRowRenderFont = global::tawcn.rbibu(global::tawcm.rbiul);
             m_dataRowFont = global::tawak.rbfbc(m_dataRowRenderFont, this);
             m_groups = new List<ResultGroup>();
-            ChartTools.SetColorAndUpdateColorWPF(ref this.m_textColor, global::tawak.ToColorRD(DefaultColors.rbipn), ref this.m_textColorUI);
+            ChartTools.SetColorAndUpdateColorWPF(ref this.m_textColor, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.rbipn), ref this.m_textColorUI);
             this.UpdateDefaults();
         }
 

@@ -306,7 +306,7 @@ namespace ElvaRo.WPF.Charting.EventMarkers
         {
             rbphv = default(ElvaRo.RenderingDefinitions.RectangleRD);
             rbphw = default(ElvaRo.RenderingDefinitions.RectangleRD);
-            m_label.m_color = tawak.ToColorRD(m_label.m_colorUI);
+            m_label.m_color = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(m_label.m_colorUI);
         }
 
         /// <summary>

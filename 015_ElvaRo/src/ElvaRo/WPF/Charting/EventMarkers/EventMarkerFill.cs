@@ -93,7 +93,7 @@ namespace ElvaRo.WPF.Charting.EventMarkers
             ChartTools.SetColorAndUpdateColorWPF(ref copy.m_color, source.m_color, ref copy.m_colorUI);
             // The gradient is taken from the UI colour, while the main colour is taken from the
             // rendering value. The results match as long as the two copies are in sync.
-            ChartTools.SetColorAndUpdateColorWPF(ref copy.m_colorGradient, tawak.ToColorRD(source.m_colorGradientUI), ref copy.m_colorGradientUI);
+            ChartTools.SetColorAndUpdateColorWPF(ref copy.m_colorGradient, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(source.m_colorGradientUI), ref copy.m_colorGradientUI);
             copy.m_enumGradientFillType = source.m_enumGradientFillType;
             copy.m_enumGradientDirection = source.m_enumGradientDirection;
             copy.m_enumStyle = source.m_enumStyle;
@@ -120,13 +120,13 @@ namespace ElvaRo.WPF.Charting.EventMarkers
         private void SetColor(System.Windows.Media.Color color)
         {
             m_colorUI = color;
-            m_color = tawak.ToColorRD(m_colorUI);
+            m_color = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(m_colorUI);
         }
 
         private void SetGradientColor(System.Windows.Media.Color color)
         {
             m_colorGradientUI = color;
-            m_colorGradient = tawak.ToColorRD(m_colorGradientUI);
+            m_colorGradient = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(m_colorGradientUI);
         }
 
         internal override bool SetNewParent(IChartNodeInt owner)
@@ -140,8 +140,8 @@ namespace ElvaRo.WPF.Charting.EventMarkers
         [OnDeserialized]
         private void OnFillDeserialized(StreamingContext context)
         {
-            m_color = tawak.ToColorRD(m_colorUI);
-            m_colorGradient = tawak.ToColorRD(m_colorGradientUI);
+            m_color = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(m_colorUI);
+            m_colorGradient = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(m_colorGradientUI);
         }
 
 

@@ -17,6 +17,9 @@ namespace ElvaRo.WPF.Charting.EventMarkers
     public class SeriesEventMarker : EventMarkerCommonBase<SeriesMarkerPointShapeStyle>
 	{
         // Fields that this class reads and writes and that none of its files declared.
+        internal int rbpij;
+
+        // Fields that this class reads and writes and that none of its files declared.
         internal int m_PositionDragXOffset;
         internal int m_PositionDragYOffset;
         internal bool m_UIPendingChanges;
@@ -700,7 +703,7 @@ namespace ElvaRo.WPF.Charting.EventMarkers
 				// drag offset is left out here, unlike GetMarkerPosition.
 				if (!ChartTools.IsNaN(m_markerLastDragCoordinates.m_X) && !ChartTools.IsNaN(m_markerLastDragCoordinates.m_Y))
 				{
-					x = (int)load.m_axisX.ValueToCoordInternal(m_markerLastDragCoordinates.m_X, aAxisXMin, aAxisXMax);
+					x = (int)load.m_axisX.ValueToCoordPx(m_markerLastDragCoordinates.m_X, aAxisXMin, aAxisXMax);
 					y = (int)load.m_axisY.ValueToCoord(m_markerLastDragCoordinates.m_Y, false);
 				}
 				else
@@ -745,7 +748,7 @@ namespace ElvaRo.WPF.Charting.EventMarkers
 			{
 				if (!ChartTools.IsNaN(m_markerLastDragCoordinates.m_X) && !ChartTools.IsNaN(m_markerLastDragCoordinates.m_Y))
 				{
-					x = (int)load.m_axisX.ValueToCoordInternal(m_markerLastDragCoordinates.m_X, aAxisXMin, aAxisXMax);
+					x = (int)load.m_axisX.ValueToCoordPx(m_markerLastDragCoordinates.m_X, aAxisXMin, aAxisXMax);
 					y = (int)load.m_axisY.ValueToCoord(m_markerLastDragCoordinates.m_Y, false);
 				}
 				else

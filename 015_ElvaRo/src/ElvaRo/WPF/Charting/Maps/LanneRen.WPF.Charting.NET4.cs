@@ -56,6 +56,10 @@ namespace ElvaRo.WPF.Charting.Maps
     Description("City.")]
     public class City : MapItem
     {
+        // Fields that this class reads and writes and that none of its files declared.
+        internal bool rboll;
+        internal bool rjusx;
+
         #region Fields
 
         internal PointDouble m_pointLocation;

@@ -140,7 +140,7 @@ namespace ElvaRo.WPF.Charting.Primitives
             for (int i = 0; i < count; i++)
             {
                 pointList.Add(new PointFloat(points[i].X, points[i].Y));
-                colorList.Add(tawak.ToColorRD(colors[i]));
+                colorList.Add(global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(colors[i]));
             }
             this.rbhkh.AddRange(pointList);
             this.m_colors.AddRange(colorList);
@@ -165,7 +165,7 @@ namespace ElvaRo.WPF.Charting.Primitives
             for (int i = 0; i < count; i++)
             {
                 pointList.Add(new PointFloat(points[i].X, points[i].Y));
-                colorList.Add(tawak.ToColorRD(colors[i]));
+                colorList.Add(global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(colors[i]));
             }
             this.rbhkh.AddRange(pointList);
             this.m_colors.AddRange(colorList);

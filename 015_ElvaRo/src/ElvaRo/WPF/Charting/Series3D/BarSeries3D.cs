@@ -21,6 +21,9 @@ namespace ElvaRo.WPF.Charting.Series3D
     public class BarSeries3D : SeriesBase3D, IDataCursor<PointDouble3D>
     {
         // Fields that this class reads and writes and that none of its files declared.
+        internal int m_iDepthLayer;
+
+        // Fields that this class reads and writes and that none of its files declared.
         internal bool m_bChanged;
 
 		#region Constructors

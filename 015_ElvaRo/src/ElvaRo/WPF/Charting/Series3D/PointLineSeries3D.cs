@@ -23,6 +23,9 @@ namespace ElvaRo.WPF.Charting.Series3D
 	public class PointLineSeries3D : SeriesBase3D, IDataCursor<PointDouble3D>
 	{
 		// Fields that this class reads and writes and that none of its files declared.
+		internal bool needModelUpdate;
+
+		// Fields that this class reads and writes and that none of its files declared.
 		internal bool m_bNeedsPreparing;
 
 		#region protected constants

@@ -13,6 +13,9 @@ namespace ElvaRo.WPF.Charting.Series3D
     [Description("Waterfall series. Shows multiple waterfall areas stacked Z direction. As a specialty, the strips can be freely bent, in X and Z directions.")]
     public class WaterfallSeries3D : SurfaceSeries3DBase
     {
+        // Fields that this class reads and writes and that none of its files declared.
+        internal bool rbofr;
+
         /// <summary>
         /// Base level of the waterfall area.
         /// </summary>

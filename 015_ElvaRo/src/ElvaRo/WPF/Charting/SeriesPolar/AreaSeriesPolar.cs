@@ -15,6 +15,9 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
 	[Description("Area series for polar chart.")]
 	public class AreaSeriesPolar : SeriesBasePolar
 	{
+		// Fields that this class reads and writes and that none of its files declared.
+		internal global::ElvaRo.RenderingDefinitions.ColorRD rbobc;
+
 		internal Color m_fillColorUI;
 		[NonSerialized]
 		internal ColorRD m_fillColor = ColorRD.FromArgb(120, ColorRD.SteelBlue);

@@ -23,6 +23,9 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
 	public class Sector : DraggableObject, IDDContainer, ILegendBoxObjectContainer
 	{
 		// Fields that this class reads and writes and that none of its files declared.
+		internal bool m_bInvalidatedAllSectors;
+
+		// Fields that this class reads and writes and that none of its files declared.
 		internal bool m_bMustRecalculateRects;
 		internal global::ElvaRo.WPF.Charting.UserInteractiveObject.InteractionState m_intState;
 

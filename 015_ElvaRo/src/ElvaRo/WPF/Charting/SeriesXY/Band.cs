@@ -19,6 +19,11 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 	public class Band : SeriesBaseXY
 	{
 		// Fields that this class reads and writes and that none of its files declared.
+		internal bool m_bOverYAxisFirst;
+		internal global::ElvaRo.RenderingDefinitions.RectangleRD rbnbm;
+		internal bool rjtjj;
+
+		// Fields that this class reads and writes and that none of its files declared.
 		internal bool m_bMouseActivated;
 		internal bool m_bMouseWasOverDraggable;
 		internal global::ElvaRo.WPF.Charting.UserInteractiveObject.InteractionState m_enumUserInteractionState;

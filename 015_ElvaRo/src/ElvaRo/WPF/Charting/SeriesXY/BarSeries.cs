@@ -25,6 +25,9 @@ namespace ElvaRo.WPF.Charting.SeriesXY
     [Description("Bars series present the data as vertical column(s).")]
     public class BarSeries : SeriesBaseXY, IDataCursor<PointDouble2D>
     {
+        // Fields that this class reads and writes and that none of its files declared.
+        internal bool m_bIsSeriesCurrentlyHighlighted;
+
         #region --- Runtime characteristics ---
 
         #region --- Executable code ---

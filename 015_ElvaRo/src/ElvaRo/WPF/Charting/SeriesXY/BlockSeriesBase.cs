@@ -20,6 +20,9 @@ namespace ElvaRo.WPF.Charting.SeriesXY
     public abstract class BlockSeriesBase : SeriesBaseXY, ElvaRo.WPF.Charting.DataCursor.IDataCursor<PointDouble2D>, ILegendBoxItem
     {
         // Fields that this class reads and writes and that none of its files declared.
+        internal int rbneq;
+
+        // Fields that this class reads and writes and that none of its files declared.
 
         /// <summary>
         /// Owned title, legend and drawing resources are released only when disposing, but the

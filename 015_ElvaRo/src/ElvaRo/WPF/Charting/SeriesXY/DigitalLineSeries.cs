@@ -20,6 +20,11 @@ namespace ElvaRo.WPF.Charting.SeriesXY
     public class DigitalLineSeries:BlockSeriesBase<UInt32[]>,ILevelTriggable,ISingleLineSeriesSolveResultReturningSeries,IDataReader,IRealtimeShiftable,ITrackable,IDataCursor<PointDouble2D>
     {
         // Fields that this class reads and writes and that none of its files declared.
+        internal long m_lSolvedDigitalPointIndex;
+        internal bool rbnds;
+        internal long rbnsd;
+
+        // Fields that this class reads and writes and that none of its files declared.
         internal int rbndi;
         internal bool rbndl;
         internal int rbndm;

@@ -19,6 +19,9 @@ namespace ElvaRo.WPF.Charting.SeriesXY
     public class IntensityGridSeries : IntensitySeriesBase, IDataCursor<PointDouble2D>
     {
         // Fields that this class reads and writes and that none of its files declared.
+        internal int rjtxv;
+
+        // Fields that this class reads and writes and that none of its files declared.
         internal float rbnnv;
         internal float rbnnw;
 
@@ -270,7 +273,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                                 for (int row = 0; row < sizeY; ++row)
                                 {
                                     int offset = 4 * (row * sizeX + column);
-                                    *(int*)(pixelPtr + offset) = tawak.ToColorRD(m_data[column, row].Color).rbhbh();
+                                    *(int*)(pixelPtr + offset) = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(m_data[column, row].Color).rbhbh();
                                 }
                             }
                         });
@@ -605,7 +608,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 if (0 <= ix1)
                 {
                     rbnno = weight1 * m_data[ix1, iy1].Value + weight2 * m_data[ix2, iy2].Value + weight3 * m_data[ix3, iy3].Value;
-                    rbnnp = weight1 * tawak.ToColorRD(m_data[ix1, iy1].Color) + weight2 * tawak.ToColorRD(m_data[ix2, iy2].Color) + weight3 * tawak.ToColorRD(m_data[ix3, iy3].Color);
+                    rbnnp = weight1 * global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(m_data[ix1, iy1].Color) + weight2 * global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(m_data[ix2, iy2].Color) + weight3 * global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(m_data[ix3, iy3].Color);
                 }
                 else
                     rbnno = double.NaN;

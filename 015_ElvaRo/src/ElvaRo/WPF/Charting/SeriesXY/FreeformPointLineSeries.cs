@@ -27,6 +27,12 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 	public class FreeformPointLineSeries : PointLineSeriesBase, IPerPointColoredSeries, IDataCursor<PointDouble2D>
 	{
 		// Fields that this class reads and writes and that none of its files declared.
+		internal int m_iOverflowCount;
+		internal int rbnhv;
+		internal int rbnhx;
+		internal int rbnhz;
+
+		// Fields that this class reads and writes and that none of its files declared.
 		internal int mtrbu;
 		internal int mtzrn;
 		internal bool mtzrt;

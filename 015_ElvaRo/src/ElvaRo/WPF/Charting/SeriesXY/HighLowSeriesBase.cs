@@ -24,9 +24,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		internal int rbntu;
 		internal double rbntv;
 		internal int rbnty;
-		internal global::System.Collections.Generic.List<tawdy> rbnug;
 		internal global::System.Collections.Generic.List<global::ElvaRo.RenderingEngine.DrawData> rbnuh;
-		internal global::System.Collections.Generic.List<tawdy> rbnuk;
 		internal global::System.Collections.Generic.List<global::ElvaRo.RenderingEngine.DrawData> rbnul;
 		internal float rbnup;
 		internal int rbnuu;
@@ -448,19 +446,19 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		private void SetDeceedColor(Color color)
 		{
 			m_colorDeceedUI = color;
-			rbnjv = tawak.ToColorRD(m_colorDeceedUI);
+			rbnjv = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(m_colorDeceedUI);
 		}
 
 		private void SetExceedColor(Color color)
 		{
 			m_colorExceedUI = color;
-			rbnju = tawak.ToColorRD(m_colorExceedUI);
+			rbnju = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(m_colorExceedUI);
 		}
 
 		private void SetSimpleHighlightColor(Color color)
 		{
 			m_colorSimpleHighlightUI = color;
-			rbnjt = tawak.ToColorRD(m_colorSimpleHighlightUI);
+			rbnjt = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(m_colorSimpleHighlightUI);
 		}
 
 		/// <summary>
@@ -475,9 +473,9 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 
 		private void UpdateRenderColors()
 		{
-			rbnjv = tawak.ToColorRD(m_colorDeceedUI);
-			rbnju = tawak.ToColorRD(m_colorExceedUI);
-			rbnjt = tawak.ToColorRD(m_colorSimpleHighlightUI);
+			rbnjv = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(m_colorDeceedUI);
+			rbnju = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(m_colorExceedUI);
+			rbnjt = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(m_colorSimpleHighlightUI);
 		}
 
 		/// <summary>
@@ -579,7 +577,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 				// "Previous" depends on axis direction. On a reversed X axis, earlier data lies to
 				// the right.
 				var usePrevious = (solveResult.NearestX < coordX && m_axisX.m_bReversed) || (coordX < solveResult.NearestX && !m_axisX.m_bReversed);
-				var segmentIndex = m_axisX.rbqjn(coordX);
+				var segmentIndex = m_axisX.GetRangeIndexAt(coordX);
 				var segment = m_axisX.rbqkg((int)coordX, 0, segmentIndex, true);
 				if (usePrevious)
 				{
@@ -1401,7 +1399,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			}
 			lock (m_lockCursorResolverData)
 			{
-				segmentIndex = m_axisX.rbqjn(x);
+				segmentIndex = m_axisX.GetRangeIndexAt(x);
 				if (segmentIndex < 0)
 				{
 					return new LineSeriesCoordinateSolveResult
@@ -2201,7 +2199,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			{
 				UserInteractiveObject.ConvertIntPairToPx(ref x, ref y);
 			}
-			if (!rbnxx(x, y, m_axisX))
+			if (!IsPositionInScaleSegment(x, y, m_axisX))
 			{
 				return false;
 			}
@@ -2663,7 +2661,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			snappedPosition = new PointFloat(float.NaN, float.NaN);
 			PointDouble2D result = new PointDouble2D(double.NaN, double.NaN);
 			var solveResult = SolveYCoordAtXCoord(position.X);
-			var segmentIndex = m_axisX.rbqjn(position.X);
+			var segmentIndex = m_axisX.GetRangeIndexAt(position.X);
 			var segment = m_axisX.rbqkg((int)position.X, 0, segmentIndex, true);
 			if (solveResult.SolveStatus == LineSeriesSolveStatus.OK && segment != null)
 			{

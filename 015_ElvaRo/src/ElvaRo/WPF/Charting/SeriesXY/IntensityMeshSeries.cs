@@ -27,6 +27,9 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         , IDataCursor<PointDouble2D>
     {
         // Fields that this class reads and writes and that none of its files declared.
+        internal global::ElvaRo.WPF.Charting.Axes.AxisY m_axisY;
+
+        // Fields that this class reads and writes and that none of its files declared.
         internal bool m_bColorInterpolation;
         internal global::ElvaRo.RenderingDefinitions.ColorRD m_colorCursored;
         internal double m_dCursoredValue;

@@ -14,6 +14,14 @@ namespace ElvaRo.WPF.Charting.SeriesXY
   [Serializable]
   public class LiteFreeformLineSeries : BlockSeriesBase<double[,]>, IRealtimeShiftable, IDataCursor<PointDouble2D>
   {
+      // Fields that this class reads and writes and that none of its files declared.
+      internal bool m_bolBlockRefill;
+      internal bool m_bolVertexBufferFilled;
+      internal int m_iBlockLength;
+      internal int m_iBlockOffset;
+      internal int m_iRingBufferStart;
+      internal double[][,] m_ptrZoomedDataBlocks;
+
     internal bool m_bPointCountLimitEnabled = false;
     [NonSerialized]
     private LiteFreeformLineSeries.OldDataDroppedEventHandler m_OldDataDropped;

@@ -21,6 +21,14 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 	public class PointLineSeries : ProgressiveSingleLineSeriesBase, ITrackable, ILevelTriggable, IRealtimeShiftable, IPerPointColoredSeries, IDataReader
 	{
 		// Fields that this class reads and writes and that none of its files declared.
+		internal int m_iScrollFirst;
+		internal int m_iScrollLast;
+		internal int rbnsy;
+		internal double rbnsz;
+		internal int rbnta;
+		internal double rbntb;
+
+		// Fields that this class reads and writes and that none of its files declared.
 		internal int m_iPointsArrayUsedSizeError;
 		internal int m_iPointsArrayUsedSizePoints;
 

@@ -21,6 +21,31 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 	public partial class PointLineSeriesBase : SeriesBaseXY, IDataReader, IDataCursor<PointDouble2D>
 	{
 		// Fields that this class reads and writes and that none of its files declared.
+		internal double m_dCachedX;
+		internal double m_dPreparedMinX;
+		internal float m_fMarkerErrorSummary;
+		internal int m_iCachedFirst;
+		internal int m_iCachedIndex;
+		internal int m_iCachedLast;
+		internal int m_iPreparedIndex;
+		internal bool m_isMouseHighlighted;
+		internal bool rbikn;
+		internal int rbneh;
+		internal bool rbneo;
+		internal double rbntv;
+		internal double rbntx;
+		internal int rbnty;
+		internal int rbnua;
+		internal float rbnun;
+		internal float rbnup;
+		internal int rbnur;
+		internal global::ElvaRo.RenderingDefinitions.PointFloat rbnus;
+		internal bool[] rbnux;
+		internal int rbnuy;
+		internal int[] rbnva;
+		internal int[] rbnvb;
+
+		// Fields that this class reads and writes and that none of its files declared.
 		internal int m_iHighlightedPointIndex;
 
 		///<summary>

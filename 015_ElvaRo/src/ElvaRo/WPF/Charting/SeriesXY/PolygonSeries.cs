@@ -268,7 +268,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 	void SetStartColor(System.Windows.Media.Color color)
 	{
 		m_colorSimpleHighlightUI = color;
-		rbnjt = tawak.ToColorRD(m_colorSimpleHighlightUI);
+		rbnjt = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(m_colorSimpleHighlightUI);
 	}
 
 	/// <summary>
@@ -521,7 +521,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			}
 			#endregion
 
-			m_Chart.m_viewXY.rblya(iGraphSegmentIndex, alast,
+			m_Chart.m_viewXY.rjsih(iGraphSegmentIndex, alast,
 				plotRectLeftDIP, plotRectTopDIP, xCoordSegmentStart, xCoordSegmentEnd, m_axisX, m_axisY, ref this.rbnwt);
 
 			// Shapes are kept per X axis state. The same index selects the fill, border, highlight
@@ -539,7 +539,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 				{
 					if (this.m_mouseHighlight == ElvaRo.WPF.Charting.Highlight.Simple)
 					{
-						iDrawColor = this.m_lineStyle.m_color.rbhbi(tawak.ToColorRD(DefaultColors.rbipu), 50).rbhbh();
+						iDrawColor = this.m_lineStyle.m_color.rbhbi(global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.rbipu), 50).rbhbh();
 					}
 					else
 					{
@@ -606,7 +606,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 																new PointDouble2D(pxmax, pymax)
 															};
 			PointFloat[] aDummy = null;
-			m_Chart.m_viewXY.rblya(iGraphSegmentIndex, aShapeHighlight,
+			m_Chart.m_viewXY.rjsih(iGraphSegmentIndex, aShapeHighlight,
 				plotRectLeftDIP, plotRectTopDIP,
 				xCoordSegmentStart, xCoordSegmentEnd, m_axisX, m_axisY, ref aDummy);
 			if (iGraphSegmentIndex == 0)	// main graph
@@ -634,7 +634,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			#endregion
 			#region calculate title position
 			// Calculate DIP-coordinates for polygon points. They are used when creating title position and fill shape.
-			m_Chart.m_viewXY.rblya(iGraphSegmentIndex, this.m_aPoints,
+			m_Chart.m_viewXY.rjsih(iGraphSegmentIndex, this.m_aPoints,
 				plotRectLeftDIP, plotRectTopDIP,
 				xCoordSegmentStart, xCoordSegmentEnd, m_axisX, m_axisY, ref this.rbnws);
 			// Consecutive duplicates must be removed before triangulating, because a zero-length
@@ -1518,8 +1518,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			return value;
 		}
 
-		int iSegmentIndex = m_axisX.rbqjn(position.X);
-		tawdw segment = m_axisX.rbqkg((int)position.X, 0, iSegmentIndex, true);
+		int iSegmentIndex = m_axisX.GetRangeIndexAt(position.X);
+		tawdw segment = m_axisX.FindSegment((int)position.X, 0, iSegmentIndex, true);
 		if (segment == null)
 		{
 			return value;

@@ -19,6 +19,9 @@ namespace ElvaRo.WPF.Charting.SeriesXY
     public abstract class ProgressiveSingleLineSeriesBase : PointLineSeriesBase, ISingleLineSeriesSolveResultReturningSeries, IDataCursor<PointDouble2D>
     {
         // Fields that this class reads and writes and that none of its files declared.
+        internal double m_lfLastCursorY_InAxisDataCoordinates;
+
+        // Fields that this class reads and writes and that none of its files declared.
         internal int m_iRealtimeMouseHitIndex;
 
         #region Constructors

@@ -27,6 +27,10 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         ElvaRo.WPF.Charting.SeriesXY.ILevelTriggable, ISingleLineSeriesSolveResultReturningSeries, IDataReader, IRealtimeShiftable, ITrackable
     {
         // Fields that this class reads and writes and that none of its files declared.
+        internal int m_iBinIndexActive;
+        internal int m_iRemainingPointCountInBin;
+
+        // Fields that this class reads and writes and that none of its files declared.
         internal float[][] m_aaSamples;
         internal int m_iPointsPerPixel;
 

@@ -13,6 +13,9 @@ namespace ElvaRo.WPF.Charting.Titles
 	[Description("Y-axis title.")]
 	public class AxisYTitle : AxisTitle
 	{
+		// Fields that this class reads and writes and that none of its files declared.
+		internal float anbzh;
+
 		/// <summary>
 		/// Inherited from base class.
 		/// </summary>

@@ -14,6 +14,9 @@ namespace ElvaRo.WPF.Charting.Titles
 	[Description("Bar series bars title style.")]
 	public class BarLabelsStyle : BorderedFilledTitle
 	{
+		// Fields that this class reads and writes and that none of its files declared.
+		internal global::ElvaRo.RenderingDefinitions.RectangleRD m_jTextLayout;
+
 		/// <summary>
 		/// Inherited from base class.
 		/// </summary>

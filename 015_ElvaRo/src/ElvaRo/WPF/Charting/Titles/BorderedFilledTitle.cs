@@ -14,6 +14,13 @@ namespace ElvaRo.WPF.Charting.Titles
     [System.ComponentModel.Description("Bordered, filled title. Used for creating titles with borders and fill.")]
     public class BorderedFilledTitle : TitleBase
     {
+        // Fields that this class reads and writes and that none of its files declared.
+        internal bool m_bColorCached;
+        internal bool m_bTouchingLeftPanel;
+        internal bool m_bTouchingRightPanel;
+        internal float m_fObjectAttachedHorizToViewRatio;
+        internal float m_fObjectAttachedVertToViewRatio;
+
         #region DP
         //BorderProperty
         public static readonly DependencyProperty BorderProperty =

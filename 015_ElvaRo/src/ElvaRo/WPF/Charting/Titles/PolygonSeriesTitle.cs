@@ -22,6 +22,9 @@ namespace ElvaRo.WPF.Charting.Titles
     [Description("Polygon series title class.")]
     public class PolygonSeriesTitle : BorderedFilledTitle
     {
+        // Fields that this class reads and writes and that none of its files declared.
+        internal global::ElvaRo.RenderingDefinitions.SharedFont rbnax;
+
         //---------------------------------- VARIABLES
         #region --- [public MEMBER VARIABLES] ---
         public static readonly DependencyProperty VerticalAlignProperty = DependencyProperty.Register(

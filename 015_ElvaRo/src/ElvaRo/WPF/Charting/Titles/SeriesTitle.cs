@@ -21,6 +21,11 @@ namespace ElvaRo.WPF.Charting.Titles
     public class SeriesTitle : BorderedFilledTitle
     {
         // Fields that this class reads and writes and that none of its files declared.
+        internal global::ElvaRo.RenderingDefinitions.ColorRD m_colorRD;
+        internal global::ElvaRo.RenderingDefinitions.RectangleRD m_rectLimitedBounds;
+        internal global::ElvaRo.RenderingDefinitions.RectangleRD m_rectTitle;
+
+        // Fields that this class reads and writes and that none of its files declared.
         internal global::ElvaRo.WPF.Charting.PointDouble anbyp;
 
         #region Members

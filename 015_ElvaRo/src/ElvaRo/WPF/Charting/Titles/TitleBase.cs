@@ -26,6 +26,9 @@ namespace ElvaRo.WPF.Charting.Titles
     public abstract class TitleBase : DraggableObject
     {
         // Fields that this class reads and writes and that none of its files declared.
+        internal global::ElvaRo.RenderingDefinitions.RectangleRD m_renderedRectangle;
+
+        // Fields that this class reads and writes and that none of its files declared.
         internal int nvjfm;
         internal int nvjfn;
         internal int nvjfo;

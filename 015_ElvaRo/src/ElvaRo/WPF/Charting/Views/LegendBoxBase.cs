@@ -20,6 +20,11 @@ namespace ElvaRo.WPF.Charting.Views {
 public class LegendBoxBase : DraggableObject
 {
 	// Fields that this class reads and writes and that none of its files declared.
+	internal bool m_bNeedRedraw;
+	internal object m_obj;
+	internal object m_objMouseDown;
+
+	// Fields that this class reads and writes and that none of its files declared.
 	internal global::ElvaRo.WPF.Charting.PointDouble2D rbkqc;
 
   #region constants

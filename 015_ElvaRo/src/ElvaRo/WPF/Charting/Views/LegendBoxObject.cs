@@ -17,6 +17,14 @@ namespace ElvaRo.WPF.Charting.Views
 	[Serializable()]
 	public class LegendBoxObject : IDisposable
 	{
+		// Fields that this class reads and writes and that none of its files declared.
+		internal global::ElvaRo.RenderingDefinitions.RectangleRD m_rcGraphixSymbol;
+		internal global::ElvaRo.RenderingDefinitions.RectangleRD m_rcLayout;
+		internal global::ElvaRo.RenderingDefinitions.RectangleRD m_rect_LegendBoxSample;
+		internal global::ElvaRo.RenderingDefinitions.RectangleRD m_rect_LegendBoxSampleBorder;
+		internal global::ElvaRo.RenderingDefinitions.RectangleRD rblmk;
+		internal global::ElvaRo.RenderingDefinitions.RectangleRD rblml;
+
 		[NonSerialized]
 		internal object m_obj;
 

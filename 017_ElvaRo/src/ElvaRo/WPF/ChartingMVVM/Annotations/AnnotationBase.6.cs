@@ -723,7 +723,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
 		/// Gets and sets style of the main layout of annotation. This is a dependency property.
 		/// </summary>
 		[Description("Gets and sets style of the main layout of annotation. This is a dependency property.")]
-		public ElvaRo.WPF.ChartingMVVM.Annotations.AnnotationStyle Style
+		public ElvaRo.WPF.ChartingMVVM.AnnotationStyle Style
 		{
 			get
 			{
@@ -820,7 +820,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
 		/// Gets or sets target coordinate system. This is a dependency property.
 		/// </summary>
 		[Description("Gets or sets target coordinate system. This is a dependency property.")]
-		public ElvaRo.WPF.ChartingMVVM.Annotations.AnnotationTargetCoordinates TargetCoordinateSystem
+		public ElvaRo.WPF.ChartingMVVM.AnnotationTargetCoordinates TargetCoordinateSystem
 		{
 			get
 			{

@@ -415,21 +415,21 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
         /// <summary>
         /// Implemented by each concrete annotation type. The index argument defaults to 0.
         /// </summary>
-        internal abstract ElvaRo.RenderingDefinitions.PointFloat GetScreenLocation(double x, double y, int index = 0);
+        internal abstract ElvaRo.WPF.ChartingMVVM.PointFloat angpt(double x, double y, int index = 0);
 
-        internal abstract ElvaRo.RenderingDefinitions.PointFloat GetScreenTarget(double x, double y, int index = 0);
+        internal abstract ElvaRo.WPF.ChartingMVVM.PointFloat angps(double x, double y, int index = 0);
 
-        internal abstract ElvaRo.RenderingDefinitions.SizeFloat GetScreenSize(double width, double height, int index = 0);
+        internal abstract ElvaRo.WPF.ChartingMVVM.SizeFloat angpv(double width, double height, int index = 0);
 
-        internal abstract ElvaRo.RenderingDefinitions.SizeFloat GetTextSize();
+        internal abstract ElvaRo.WPF.ChartingMVVM.SizeFloat angpw();
 
-        internal abstract void UpdateLocation(ref bool changed);
+        internal abstract void angpu(ref bool changed);
 
-        internal abstract void UpdateTarget(ref bool changed);
+        internal abstract void angpx(ref bool changed);
 
-        internal abstract void UpdateShape(ElvaRo.RenderingDefinitions.PointFloat location, ElvaRo.RenderingDefinitions.PointFloat[] corners, ElvaRo.RenderingDefinitions.SizeFloat size, ElvaRo.RenderingDefinitions.PointFloat target, ElvaRo.RenderingDefinitions.PointFloat arrowOrigin, float angle, float scaleX, float scaleY, float borderWidth, bool updateArrow = true);
+        internal abstract void angpy(ElvaRo.WPF.ChartingMVVM.PointFloat location, ElvaRo.WPF.ChartingMVVM.PointFloat[] corners, ElvaRo.WPF.ChartingMVVM.SizeFloat size, ElvaRo.WPF.ChartingMVVM.PointFloat target, ElvaRo.WPF.ChartingMVVM.PointFloat arrowOrigin, float angle, float scaleX, float scaleY, float borderWidth, bool updateArrow = true);
 
-        internal abstract bool IsPositionValid();
+        internal abstract bool angpz();
 
         #endregion Abstract members
 

@@ -246,7 +246,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
                             ValueToString(ev);
                             text = ev.ValueAsString;
                         }
-                        jjkol font = this.m_labelsFont;
+                        global::ElvaRo.RenderingDefinitions.SharedFont font = this.m_labelsFont;
                         RectangleRD labelRect = this.mtqcj.mtuvd(text, font);
                         ElvaRo.RenderingDefinitions.PointFloat labelLoc = new ElvaRo.RenderingDefinitions.PointFloat(_axLabelX, (float)(_axLabelY + lenMajorT / 2 + (this.m_dLabelTickGap + labelRect.Height / 2d + lenMajorT / 2) * direction));
                         mucyq(mucym, ref labelLoc, angle);

@@ -2310,7 +2310,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				m_labelsFontRef.anglb(this);
 			}
 
-			global::jjkol labelsFont = m_labelsFont;
+			global::ElvaRo.RenderingDefinitions.SharedFont labelsFont = m_labelsFont;
 			float val = 0f;
 			if (m_bLabelsVisible)
 			{
@@ -5014,7 +5014,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 
 		public static readonly DependencyProperty XAxisExplicitAutoPlacementSideProperty = DependencyProperty.Register("ExplicitAutoPlacementSide", typeof(XAxisExplicitAutoPlacementSide), typeof(AxisX), new PropertyMetadata(XAxisExplicitAutoPlacementSide.Bottom, OnExplicitAutoPlacementSideChanged));
 
-		private float MeasureLabel(string text, LightningChart.wjugf measureText, global::jjkol font)
+		private float MeasureLabel(string text, LightningChart.wjugf measureText, global::ElvaRo.RenderingDefinitions.SharedFont font)
 		{
 			// At 0 or 180 degrees the height is the label's text height. At ±90 or 270 width and
 			// height swap. Other angles use the rotated bounding size from mucuh.

@@ -1254,9 +1254,9 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			muajl = 0;
 			m_iLineStartIndexMain = m_iLineStartIndexOther = m_iPointStartIndexMain = m_iPointStartIndexOther = m_iErrorStartIndexMain = m_iErrorStartIndexOther = 0;
 			FreeDrawData(false);
-			ExtensionsClass.DisposeAllAndClear<global::jjkuv>(muajx);
+			ExtensionsClass.DisposeAllAndClear<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>(muajx);
 			muajy.Clear();
-			ExtensionsClass.DisposeAllAndClear<global::jjkuv>(muakb);
+			ExtensionsClass.DisposeAllAndClear<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>(muakb);
 			muakc.Clear();
 			if (m_errorDrawDataMain != null) m_errorDrawDataMain.Clear();
 			if (m_errorDrawDataOther != null) m_errorDrawDataOther.Clear();
@@ -2104,7 +2104,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 				firstPointIndex = m_iIndexOfFirstPointInArray;
 
 				if (passIndex == 0)
-					foreach (global::jjkuv drawInfo in muajx)
+					foreach (global::ElvaRo.RenderingDefinitions.BatchTextDrawItem drawInfo in muajx)
 						drawInfo.mtqts();
 				else
 					global::ElvaRo.RenderingEngine.DrawData.Dispose(muajy);
@@ -2526,7 +2526,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 					chunkStartIndex = m_iIndexOfFirstPointInArray;
 
 					if (passIndex == 0)
-						ExtensionsClass.DisposeAllAndClear<global::jjkuv>(muakb);
+						ExtensionsClass.DisposeAllAndClear<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>(muakb);
 					else
 						global::ElvaRo.RenderingEngine.DrawData.Dispose(muakc);
 					if (m_bLineVisible == false)

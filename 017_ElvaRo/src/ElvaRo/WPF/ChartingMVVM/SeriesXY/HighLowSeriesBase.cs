@@ -1007,7 +1007,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         }
 
         /// <summary>
-        /// Gathers the drawn items, taking from each jjkuv list only its first entry. It reports
+        /// Gathers the drawn items, taking from each global::ElvaRo.RenderingDefinitions.BatchTextDrawItem list only its first entry. It reports
         /// the smallest value from muebc on a normal X axis and the largest on a reversed one. It
         /// returns false when no item reports a value.
         /// </summary>
@@ -2040,21 +2040,21 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             // The lists and render colours are NonSerialized and field initializers do not run
             // during formatter deserialization, so they are rebuilt here. The render colours come
             // from the serialized UI colours.
-            mtzyk = new List<jjkuv>();
+            mtzyk = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
             mtzyl = new List<global::ElvaRo.RenderingEngine.DrawData>();
-            mtzym = new List<jjkuv>();
+            mtzym = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
             mtzyn = new List<global::ElvaRo.RenderingEngine.DrawData>();
-            muajx = new List<jjkuv>();
+            muajx = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
             muajy = new List<global::ElvaRo.RenderingEngine.DrawData>();
-            mtzyi = new List<jjkuv>();
+            mtzyi = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
             mtzyj = new List<global::ElvaRo.RenderingEngine.DrawData>();
-            mtzyg = new List<jjkuv>();
+            mtzyg = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
             mtzyh = new List<global::ElvaRo.RenderingEngine.DrawData>();
-            muakb = new List<jjkuv>();
+            muakb = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
             muakc = new List<global::ElvaRo.RenderingEngine.DrawData>();
-            mtzyu = new List<jjkuv>();
+            mtzyu = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
             mtzyv = new List<global::ElvaRo.RenderingEngine.DrawData>();
-            mtzys = new List<jjkuv>();
+            mtzys = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
             mtzyt = new List<global::ElvaRo.RenderingEngine.DrawData>();
             mtzye = new List<jjkua<jjkob>>();
             mtzyf = new List<jjkua<jjkob>>();
@@ -2397,32 +2397,32 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             {
                 if (mtzyk.Count < 1)
                 {
-                    mtzyk.Add(new jjkuv(mtwmv.mudcy));
+                    mtzyk.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(mtwmv.mudcy));
                 }
 
                 if (mtzym.Count < 1)
                 {
-                    mtzym.Add(new jjkuv(mtwmv.mudcy));
+                    mtzym.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(mtwmv.mudcy));
                 }
 
                 if (m_bLineVisible && mtzyi.Count < 1)
                 {
-                    mtzyi.Add(new jjkuv(mtwmv.mudcy));
+                    mtzyi.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(mtwmv.mudcy));
                 }
 
                 if (m_bLineVisibleLow && mtzyg.Count < 1)
                 {
-                    mtzyg.Add(new jjkuv(mtwmv.mudcy));
+                    mtzyg.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(mtwmv.mudcy));
                 }
 
                 if (m_bPointsVisibleHigh && mtzyu.Count < 1)
                 {
-                    mtzyu.Add(new jjkuv(mtwmv.mudcy));
+                    mtzyu.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(mtwmv.mudcy));
                 }
 
                 if (m_bPointsVisibleLow && mtzys.Count < 1)
                 {
-                    mtzys.Add(new jjkuv(mtwmv.mudcy));
+                    mtzys.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(mtwmv.mudcy));
                 }
 
                 return 0;
@@ -2503,26 +2503,26 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
             if (result < 0)
             {
-                mtzyk.Add(new jjkuv(mtwmv.mudcy));
-                mtzym.Add(new jjkuv(mtwmv.mudcy));
+                mtzyk.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(mtwmv.mudcy));
+                mtzym.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(mtwmv.mudcy));
                 if (m_bLineVisible)
                 {
-                    mtzyi.Add(new jjkuv(mtwmv.mudcy));
+                    mtzyi.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(mtwmv.mudcy));
                 }
 
                 if (m_bLineVisibleLow)
                 {
-                    mtzyg.Add(new jjkuv(mtwmv.mudcy));
+                    mtzyg.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(mtwmv.mudcy));
                 }
 
                 if (m_bPointsVisibleHigh)
                 {
-                    mtzyu.Add(new jjkuv(mtwmv.mudcy));
+                    mtzyu.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(mtwmv.mudcy));
                 }
 
                 if (m_bPointsVisibleLow)
                 {
-                    mtzys.Add(new jjkuv(mtwmv.mudcy));
+                    mtzys.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(mtwmv.mudcy));
                 }
             }
 
@@ -3240,27 +3240,27 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         [NonSerialized]
         internal List<jjkua<jjkob>> mtzyf = new List<jjkua<jjkob>>();
         [NonSerialized]
-        internal List<jjkuv> mtzyg = new List<jjkuv>();
+        internal List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> mtzyg = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
         [NonSerialized]
         internal List<global::ElvaRo.RenderingEngine.DrawData> mtzyh = new List<global::ElvaRo.RenderingEngine.DrawData>();
         [NonSerialized]
-        internal List<jjkuv> mtzyi = new List<jjkuv>();
+        internal List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> mtzyi = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
         [NonSerialized]
         internal List<global::ElvaRo.RenderingEngine.DrawData> mtzyj = new List<global::ElvaRo.RenderingEngine.DrawData>();
         [NonSerialized]
-        internal List<jjkuv> mtzyk = new List<jjkuv>();
+        internal List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> mtzyk = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
         [NonSerialized]
         internal List<global::ElvaRo.RenderingEngine.DrawData> mtzyl = new List<global::ElvaRo.RenderingEngine.DrawData>();
         [NonSerialized]
-        internal List<jjkuv> mtzym = new List<jjkuv>();
+        internal List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> mtzym = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
         [NonSerialized]
         internal List<global::ElvaRo.RenderingEngine.DrawData> mtzyn = new List<global::ElvaRo.RenderingEngine.DrawData>();
         [NonSerialized]
-        internal List<jjkuv> mtzys = new List<jjkuv>();
+        internal List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> mtzys = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
         [NonSerialized]
         internal List<global::ElvaRo.RenderingEngine.DrawData> mtzyt = new List<global::ElvaRo.RenderingEngine.DrawData>();
         [NonSerialized]
-        internal List<jjkuv> mtzyu = new List<jjkuv>();
+        internal List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> mtzyu = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
         [NonSerialized]
         internal List<global::ElvaRo.RenderingEngine.DrawData> mtzyv = new List<global::ElvaRo.RenderingEngine.DrawData>();
         internal bool m_bLineVisibleLow = true;

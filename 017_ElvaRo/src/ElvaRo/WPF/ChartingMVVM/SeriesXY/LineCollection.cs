@@ -17,7 +17,7 @@ using System.IO;
 using System.Threading.Tasks;
 
 using VariableBuffer = global::ElvaRo.RenderingEngine.DrawData;
-using VariableBufferGroup = global::jjkuv;
+using VariableBufferGroup = global::ElvaRo.RenderingDefinitions.BatchTextDrawItem;
 using SegmentMarkerCollection = global::jjkqy;
 using RenderHelper = global::jjkrh;
 using Pattern = global::jjkmw;

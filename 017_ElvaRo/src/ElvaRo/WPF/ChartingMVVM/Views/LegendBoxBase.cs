@@ -2966,15 +2966,15 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
         #region Dependency property internals
         /// <summary>Series title font reference.</summary>
         internal WpfFont m_fontSeriesTitleRef;
-        internal global::jjkol m_fontSeriesTitle; // Font used for rendering SeriesTitle
+        internal global::ElvaRo.RenderingDefinitions.SharedFont m_fontSeriesTitle; // Font used for rendering SeriesTitle
         /// <summary>Legendbox values text font reference.</summary>
         internal WpfFont m_fontValueTextRef;
         /// <summary>Font used for rendering values</summary>
-        internal global::jjkol m_fontValueText;
+        internal global::ElvaRo.RenderingDefinitions.SharedFont m_fontValueText;
         /// <summary>Legendbox units text font reference.</summary>
         internal WpfFont m_fontUnitsTextRef;
         /// <summary>Font used for rendering Units</summary>
-        internal global::jjkol m_fontUnitsText;
+        internal global::ElvaRo.RenderingDefinitions.SharedFont m_fontUnitsText;
         #endregion
         #endregion
     }

@@ -16,6 +16,12 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 	[Description("LegendBox shows the series names and draw styles in a box.")]
 	public class LegendBox3DBase : LegendBoxBase
 	{
+		// Hooks that the subclasses override; the base does nothing.
+		internal virtual bool FinalTest_GetCategorization() { return false; }
+		internal virtual void FinalTest_OnSeriesTitleMouseMoveOver(bool bPress, UserInteractiveObject usrInteractiveObj) { }
+		internal virtual void MouseMovedOverNotification(bool bOver, UserInteractiveObject uio) { }
+		internal virtual LegendBoxSurfaces FinalTest_GetSurfaceScale() { return default; }
+
 		#region Constructors and Init
 
 		/// <summary>

@@ -19,6 +19,10 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
     [Description("Wall base class.")]
     public class WallBase : UserInteractiveObject
     {
+        // Hooks that the subclasses override; the base does nothing.
+        internal virtual void CompileLineInformation(out int[] primaryIndex, out int[] secondaryIndex, out Vector3[] primaryGrid, out Vector3[] primarySubGrid, out Vector3[] secondaryGrid, out Vector3[] secondarySubGrid) { primaryIndex = default; secondaryIndex = default; primaryGrid = default; primarySubGrid = default; secondaryGrid = default; secondarySubGrid = default; }
+        internal virtual void CalculateGrids(out int[] longitudinalIndices, out int[] latitudinalIndices, out Vector3[] lines1, out Vector3[] lines2, out Vector3[] lines3, out Vector3[] lines4) { longitudinalIndices = default; latitudinalIndices = default; lines1 = default; lines2 = default; lines3 = default; lines4 = default; }
+
         [field: NonSerialized] internal DriverResource m_drWallMesh;
         [field: NonSerialized] internal DriverResource m_drWallXMajorGrid;
         [field: NonSerialized] internal DriverResource m_drWallXMinorGrid;

@@ -13,6 +13,7 @@ using ElvaRo.RenderingDefinitions;
 
 namespace ElvaRo.WinForms.Charting.Views.ViewPolar
 {
+    using PointFloat = ElvaRo.RenderingDefinitions.PointFloat;
 	/// <summary>
 	/// Polar chart view's base class.
 	/// </summary>
@@ -20,6 +21,12 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPolar
     [Serializable] [TypeConverter(typeof(ExpandableObjectConverter))]
 	public abstract class ViewPolarBase : ViewRoundBase
 	{
+		// Hooks that the subclasses override; the base does nothing.
+		internal virtual bool RefreshInternalDataStructures() { return false; }
+		internal virtual void CreateDataCursorPolar() { }
+		internal virtual void InvalidateImages() { }
+		internal virtual void UnscreenAxes() { }
+
 		#region fields and const
 		/// <summary>
 		/// Sector count seen by the last InitIChartNodeInt pass. When the count differs, the view
@@ -593,7 +600,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPolar
         /// Uses the precomputed screen points. The squared distance is returned in dist. When no
         /// point qualifies, dist is NaN and the point is (NaN, NaN).
         /// </summary>
-        internal override PointFloat GetClosestPoint(PointFloat pointF, ElvaRo.WinForms.Charting.SeriesRound.SeriesBaseRound series, out double dist)
+        internal override PointFloat GetNearestMarker(PointFloat pointF, ElvaRo.WinForms.Charting.SeriesRound.SeriesBaseRound series, out double dist)
 		{
 			double dClosest = Double.NaN;
             double dDist = Double.NaN;
@@ -635,7 +642,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPolar
         /// Returns -1 and NaN outputs when no point qualifies. On a hit, dist is the squared pixel
         /// distance, and angle and amplitude come from the data point at that index.
         /// </summary>
-        internal override int GetClosestPointIndex(PointFloat pointF, ElvaRo.WinForms.Charting.SeriesRound.SeriesBaseRound series, out double dist, out double angle, out double amplitude)
+        internal override int GetNearestUCPointInScreenCoords(PointFloat pointF, ElvaRo.WinForms.Charting.SeriesRound.SeriesBaseRound series, out double dist, out double angle, out double amplitude)
         {
             SeriesBasePolar pbsPolar = series as SeriesBasePolar;
             if (pbsPolar == null)

@@ -31,6 +31,10 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
 	[Description("Base class for items used in ViewRound.")]
 	public class RoundItemBase : HighlightingItemBase, ILegendBoxObjectContainer, ILegendBoxItem
 	{
+		// Hooks that the subclasses override; the base does nothing.
+		internal virtual void FreeDrawLegendBoxData() { }
+		internal virtual bool SeriesHasLegendBoxSettings(out string legendBoxName) { legendBoxName = default; return false; }
+
 
 		#region Variables
 

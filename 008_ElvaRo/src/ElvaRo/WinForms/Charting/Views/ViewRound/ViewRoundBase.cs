@@ -22,6 +22,11 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
 	[Description("Base class for Smith -and Polar views.")]
 	public abstract class ViewRoundBase : View2D
 	{
+		// Hooks that the subclasses override; the base does nothing.
+		internal virtual void SetViewAxisInitialized() { }
+		internal virtual bool CheckSizeChange() { return false; }
+		internal virtual void UpdateEventMarkers() { }
+
 		internal PointUnitCircle m_pucZoomCenter;
 
 		internal double m_dZoomScale = 1.0;

@@ -19,6 +19,7 @@ using Color = System.Drawing.Color;
 
 namespace ElvaRo.WinForms.Charting.Views.ViewSmith
 {
+    using PointFloat = ElvaRo.RenderingDefinitions.PointFloat;
     /// <summary>
     /// Smith chart view's base class.
     /// </summary>
@@ -27,6 +28,11 @@ namespace ElvaRo.WinForms.Charting.Views.ViewSmith
     [Description("Smith chart view's base class.")]
     public abstract class ViewSmithBase : ViewRoundBase
     {
+        // Hooks that the subclasses override; the base does nothing.
+        internal virtual void InitializeObjectsBeforeConstruct() { }
+        internal virtual bool IsDataSorted() { return false; }
+        internal virtual void ReleaseBitmaps() { }
+
         #region fields
         internal ZoomPanOptionsSmith m_zoomPanOptions;
         internal PointLineSeriesSmithList m_listSmithLineSeries = new PointLineSeriesSmithList();
@@ -319,7 +325,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewSmith
         /// distance when the series has no points. If two points are equally near, the first one
         /// wins.
         /// </summary>
-        internal override PointFloat GetNearestDataPointLocation(PointFloat cursorPt, SeriesBaseRound series, out double distance)
+        internal override PointFloat GetNearestMarker(PointFloat cursorPt, SeriesBaseRound series, out double distance)
         {
             var srs = series as SeriesBaseSmith;
             if (srs == null)
@@ -349,7 +355,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewSmith
         }
 
 
-        internal override int GetNearestDataPointIndex(PointFloat cursorPt, SeriesBaseRound series, out double distance, out double realValueX,
+        internal override int GetNearestUCPointInScreenCoords(PointFloat cursorPt, SeriesBaseRound series, out double distance, out double realValueX,
             out double imaginaryValueY)
         {
             realValueX = double.NaN;

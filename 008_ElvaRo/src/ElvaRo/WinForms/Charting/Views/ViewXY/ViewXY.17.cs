@@ -516,6 +516,9 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
  
  public class LegendBoxRound : LegendBoxBase
  {
+  // Hooks that the subclasses override; the base does nothing.
+  internal virtual bool IsTitleApplicableToViewType() { return false; }
+
   /// <summary>The delegate to use for handlers that receive the SeriesTitleMouseMoveOverOn event.</summary>
   [Description("The delegate to use for handlers that receive the SeriesTitleMouseMoveOverOn event.")]
   

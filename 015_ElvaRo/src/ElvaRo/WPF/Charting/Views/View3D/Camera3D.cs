@@ -20,6 +20,9 @@ namespace ElvaRo.WPF.Charting.Views.View3D
     [Description("Camera in 3D view.")]
     public class Camera3D : ChartNode
     {
+        // Fields that this class reads and writes and that none of its files declared.
+        internal global::SharpDX.Matrix rbmls;
+
         #region Private static Members
         /// <summary>
         /// Base distance used for the minimum orthographic matrices.

@@ -16,6 +16,9 @@ namespace ElvaRo.WPF.Charting.Views.View3D
     [Description("Legend box shows the series names and draw styles in a box.")]
     public class LegendBox3D : LegendBox3DBase
     {
+        // Fields that this class reads and writes and that none of its files declared.
+        internal bool rbljn;
+
         #region Members
 
         /// <summary>

@@ -24,6 +24,11 @@ namespace ElvaRo.WPF.Charting.Views.View3D
     [Description("Light in 3D.")]
     public class Light3D : ChartNode
     {
+        // Fields that this class reads and writes and that none of its files declared.
+        internal global::ElvaRo.RenderingDefinitions.ColorRD m_colAmbientColor;
+        internal global::ElvaRo.RenderingDefinitions.ColorRD m_colDiffuseColor;
+        internal global::ElvaRo.RenderingDefinitions.ColorRD m_colSpecularColor;
+
         // light enabled true/false
         [Description("Gets or sets if the light is switched on. This is a dependency property.")]
         [DefaultValue( true )]

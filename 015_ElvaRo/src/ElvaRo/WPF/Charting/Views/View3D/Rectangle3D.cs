@@ -22,6 +22,9 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 	public class Rectangle3D : TransparencyRenderItem
 	{
 		// Fields that this class reads and writes and that none of its files declared.
+		internal bool m_bSizeChanged;
+
+		// Fields that this class reads and writes and that none of its files declared.
 		internal global::ElvaRo.WPF.Charting.UserInteractiveDeviceEventArgs m_deviceEventArgs;
 		internal bool m_isOver;
 		internal bool m_stateChanged;

@@ -15,6 +15,9 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 	[Description("Transparency rendering chart item.")]
 	public class TransparencyRenderItem : HighlightingItemBase
 	{
+		// Fields that this class reads and writes and that none of its files declared.
+		internal bool rbmqz;
+
 		internal TransparencyRenderMode m_transparencyRenderMode;
 		[NonSerialized]
 		internal bool m_transparencyRenderShouldEvaluateMaterials;

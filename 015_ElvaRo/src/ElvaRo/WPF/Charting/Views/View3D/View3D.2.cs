@@ -13,13 +13,16 @@ namespace ElvaRo.WPF.Charting.Views.View3D
     public partial class View3D : View3DBase
     {
         // Fields that this class reads and writes and that none of its files declared.
+        internal bool m_bNoLegendInteraction;
+        internal global::SharpDX.Plane rbmrv;
+
+        // Fields that this class reads and writes and that none of its files declared.
         internal bool m_bDrawDataNeedUpdate;
         internal global::ElvaRo.WPF.Charting.UserInteractiveDeviceButtonAction3D m_deviceButtonActionZoomed;
         internal global::ElvaRo.WPF.Charting.UserInteractiveDeviceButtonAction3D m_prevDeviceButtonActionMode;
         internal global::SharpDX.Ray m_rayPointer;
         internal global::ElvaRo.WPF.Charting.UserInteractiveObject rblon;
         internal int rbmkg;
-        internal global::System.Collections.Generic.List<tawdj> rbmki;
         internal global::ElvaRo.WPF.Charting.Views.View3D.View3D.CameraViewChangedHandler rbmkj;
         internal global::ElvaRo.WPF.Charting.Views.View3D.View3D.DimensionsChangedHandler rbmkk;
         internal global::SharpDX.Ray rbmot;

@@ -12,6 +12,9 @@ namespace ElvaRo.WPF.Charting.Views.ViewPie3D
     [Description("LegendBox shows the slice names.")]
     public class LegendBoxPie3D : LegendBox3DBase
     {
+        // Fields that this class reads and writes and that none of its files declared.
+        internal bool rjruo;
+
         /// <summary>
         /// Handler fields are NonSerialized, so subscribers are never carried through serialization
         /// of the legend box.

@@ -17,6 +17,10 @@ namespace ElvaRo.WPF.Charting.Views.ViewPie3D;
 [Description("Pie slice.")]
 public class PieSlice : HighlightingItemBase, ILegendBoxObjectContainer
 {
+	// Fields that this class reads and writes and that none of its files declared.
+	internal bool m_bHighlightStateJustChanged;
+	internal bool rjsrq;
+
     /// <summary>
     /// True if visible in Legend box, false otherwise.
     /// </summary>

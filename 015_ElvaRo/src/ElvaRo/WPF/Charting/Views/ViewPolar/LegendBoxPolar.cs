@@ -10,6 +10,9 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
     [Serializable()]
     public class LegendBoxPolar : ElvaRo.WPF.Charting.Views.ViewRound.LegendBoxRound
     {
+        // Fields that this class reads and writes and that none of its files declared.
+        internal int m_iLegendBoxCheckBoxSize;
+
         /// <summary>
         /// Palette colour scales; the setter never leaves this null, a null value is replaced by a
         /// fresh default set.

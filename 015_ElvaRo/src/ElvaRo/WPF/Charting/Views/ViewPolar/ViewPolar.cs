@@ -23,6 +23,9 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
   public class ViewPolar : ViewPolarBase
   {
       // Fields that this class reads and writes and that none of its files declared.
+      internal double m_fDiameterAxisRoundPx;
+
+      // Fields that this class reads and writes and that none of its files declared.
       internal double currentZoomedDiameter;
       internal float m_fDiameterAxisRound;
 

@@ -24,6 +24,10 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 	[Description("Base class for Smith -and Polar views."), Serializable]
 	public abstract class ViewRoundBase : View2D
 	{
+		// Fields that this class reads and writes and that none of its files declared.
+		internal global::ElvaRo.RenderingDefinitions.RectangleRD mtxmk;
+		internal global::ElvaRo.RenderingDefinitions.RectangleRD mtxml;
+
 		public static readonly DependencyProperty ZoomScaleProperty = DependencyProperty.Register(
 			"ZoomScale", typeof(double), typeof(ViewRoundBase),
 			new PropertyMetadata(

@@ -19,6 +19,9 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
     public class LineSeriesCursor : DraggableObject, IDisposable
     {
         // Fields that this class reads and writes and that none of its files declared.
+        internal global::ElvaRo.RenderingDefinitions.RectangleRD rblsb;
+
+        // Fields that this class reads and writes and that none of its files declared.
         internal bool m_bPositionSetByDrag;
 
         #region fields

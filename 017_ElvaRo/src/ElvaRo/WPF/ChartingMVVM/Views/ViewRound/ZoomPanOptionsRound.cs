@@ -49,7 +49,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 		/// Mirrors RightToLeftZoomAction. The default matches the metadata default,
 		/// ZoomToLabelsArea.
 		/// </summary>
-		internal ElvaRo.WPF.ChartingMVVM.Views.ViewRound.RightToLeftZoomActionRound m_rightToLeftZoomAction = ElvaRo.WPF.ChartingMVVM.Views.ViewRound.RightToLeftZoomActionRound.ZoomToLabelsArea;
+		internal ElvaRo.WPF.ChartingMVVM.RightToLeftZoomActionRound m_rightToLeftZoomAction = ElvaRo.WPF.ChartingMVVM.RightToLeftZoomActionRound.ZoomToLabelsArea;
 
 		#endregion
 

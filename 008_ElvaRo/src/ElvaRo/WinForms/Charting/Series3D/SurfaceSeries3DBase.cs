@@ -1,0 +1,106 @@
+// SurfaceSeries3DBase: written from its subclasses (SurfaceGridSeries3D, SurfaceMeshSeries3D,
+// WaterfallSeries3D) and its callers; no copy of it stands in any flavour.
+using ElvaRo.WinForms.Charting.Views.View3D;
+using System;
+using System.ComponentModel;
+
+namespace ElvaRo.WinForms.Charting.Series3D
+{
+    /// <summary>
+    /// Base class of the 3D surface series: the hooks through which each surface type reports its
+    /// settings (palette, wireframe, contour lines) and hands out its cells and points.
+    /// </summary>
+    [Serializable()]
+    [Description("Base class of the 3D surface series.")]
+    public abstract class SurfaceSeries3DBase : SeriesBase3D
+    {
+        /// <summary>
+        /// Constructor.
+        /// </summary>
+        /// <param name="owner">The View3D object that owns the series.</param>
+        /// <param name="xAxis">The X axis to which to bind the series.</param>
+        /// <param name="yAxis">The Y axis to which to bind the series.</param>
+        /// <param name="zAxis">The Z axis to which to bind the series.</param>
+        protected SurfaceSeries3DBase(View3D owner, Axis3DBinding xAxis, Axis3DBinding yAxis, Axis3DBinding zAxis)
+            : base(owner, xAxis, yAxis, zAxis)
+        {
+        }
+
+        /// <summary>
+        /// Surface data, indexed [x column, z row].
+        /// </summary>
+        internal SurfacePoint[,] m_data;
+
+        /// <summary>
+        /// Clears the surface data.
+        /// </summary>
+        public override void Clear()
+        {
+            m_data = null;
+            FreeDrawData();
+        }
+
+        internal override void FreeDrawData() { }
+
+        // Settings that each surface type reports; a plain surface uses none of them.
+        internal virtual bool hasSmoothEnabled() { return false; }
+        internal virtual bool hasWireframeProperties() { return false; }
+        internal virtual bool hasVertexPointColors() { return false; }
+        internal virtual bool hasDotsMode() { return false; }
+        internal virtual bool hasPalettedPropertiesEnabled() { return false; }
+        internal virtual bool _isPaletteAutoScale() { return false; }
+        internal virtual bool _isContourLinesInUse() { return false; }
+        internal virtual bool _isContourLineByY() { return false; }
+        internal virtual bool AreWireframesUsed() { return false; }
+        internal virtual bool AreSourcePointsUsed() { return false; }
+        internal virtual bool AreColorZonesUsed() { return false; }
+        internal virtual bool IsPaletteUsed() { return false; }
+
+        internal virtual string GetTitle() { return GetTitleText(); }
+
+        internal virtual void _onRemoveSeries(ChartNode sender) { }
+        internal virtual void _generateOglZValues() { }
+        internal virtual void UpdateStaticPosBuffersAll() { }
+        protected virtual void CreatePalette() { }
+        protected virtual void CreateTitle() { }
+        protected virtual void CreateWireframeOffset() { }
+
+        /// <summary>
+        /// Creates a new data array of the given size.
+        /// </summary>
+        public virtual void CreateNewDataArray(int sizeX, int sizeZ)
+        {
+            m_data = new SurfacePoint[sizeX, sizeZ];
+            FreeDrawData();
+        }
+
+        /// <summary>
+        /// Corners and values of one surface cell; each surface type supplies its own.
+        /// </summary>
+        internal virtual void _getSingleSurfaceRectFunc(int indexX, int indexZ,
+            out double x1, out double y1, out double z1,
+            out double x2, out double y2, out double z2,
+            out double x3, out double y3, out double z3,
+            out double x4, out double y4, out double z4,
+            out double val1, out double val2, out double val3, out double val4)
+        {
+            x1 = y1 = z1 = x2 = y2 = z2 = x3 = y3 = z3 = x4 = y4 = z4 = 0;
+            val1 = val2 = val3 = val4 = 0;
+        }
+
+        /// <summary>
+        /// Bottom and top coordinates and values of two neighbouring points; the waterfall supplies them.
+        /// </summary>
+        internal virtual void GetPointsData(int _iFirstPointIndex, int _iLastPointIndex,
+            out double dXOut, out double dYOut, out double dZOut,
+            out double dXTopOut, out double dYTopOut, out double dZTopOut,
+            out double dXNextOut, out double dYNextOut, out double dZNextOut,
+            out double dXNextTopOut, out double dYNextTopOut, out double dZNextTopOut,
+            out double dValueOut, out double dValueTopOut, out double dValueNextOut, out double dValueNextTopOut)
+        {
+            dXOut = dYOut = dZOut = dXTopOut = dYTopOut = dZTopOut = 0;
+            dXNextOut = dYNextOut = dZNextOut = dXNextTopOut = dYNextTopOut = dZNextTopOut = 0;
+            dValueOut = dValueTopOut = dValueNextOut = dValueNextTopOut = 0;
+        }
+    }
+}
