@@ -574,7 +574,7 @@ namespace ElvaRo.WinForms.Trader
         /// <returns>Array of OHLC data. Null if file can not be found</returns>
         public OhlcData[] GetOhlcDataFromFile(string fileName, char delimiter=',')
         {
-            return OhlcDataRoutines.GetOhlcDataFromFile(fileName, delimiter);
+            return OhlcDataRoutines.ReadOhlcDataFromTxtFile(fileName, delimiter);
         }
 
         /// <summary>

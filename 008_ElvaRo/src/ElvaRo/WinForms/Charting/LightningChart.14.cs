@@ -886,7 +886,7 @@ namespace ElvaRo.WinForms.Charting
 				{
 					lmtlq.dyclb(axisRect, state.pwndr.nauyt);
 				}
-				if (((state.pwndr.nauxu == Axes.AxisXYBase.besig.bqsrc || state.pwndr.navcg == Axes.AxisXYBase.besie.ymjjd) && state.pwndr.m_bAllowMouseScrolling) && highlightEnabled)
+				if (((state.pwndr.nauxu == Axes.AxisXYBase.AxisAction.DraggingAxis || state.pwndr.navcg == Axes.AxisXYBase.OverlapState.RectLine) && state.pwndr.m_bAllowMouseScrolling) && highlightEnabled)
 				{
 					if (state.pwndr.m_mouseHighlight == Highlight.Simple)
 					{
@@ -1080,7 +1080,7 @@ namespace ElvaRo.WinForms.Charting
 						{
 							lmtlq.dyclb(state.pwndr.navaj, state.pwndr.m_scaleNib.natja);
 						}
-						if (state.pwndr.nauxu == Axes.AxisXYBase.besig.bqsre || state.pwndr.navcg == Axes.AxisXYBase.besie.ymjjf)
+						if (state.pwndr.nauxu == Axes.AxisXYBase.AxisAction.DraggingMaxNib || state.pwndr.navcg == Axes.AxisXYBase.OverlapState.NibMax)
 						{
 							if (state.pwndr.m_mouseHighlight == Highlight.Simple)
 							{
@@ -1111,7 +1111,7 @@ namespace ElvaRo.WinForms.Charting
 						{
 							lmtlq.dyclb(state.pwndr.navai, state.pwndr.m_scaleNib.natja);
 						}
-						if (state.pwndr.nauxu == Axes.AxisXYBase.besig.bqsrd || state.pwndr.navcg == Axes.AxisXYBase.besie.ymjje)
+						if (state.pwndr.nauxu == Axes.AxisXYBase.AxisAction.DraggingMinNib || state.pwndr.navcg == Axes.AxisXYBase.OverlapState.NibMin)
 						{
 							if (state.pwndr.m_mouseHighlight == Highlight.Simple)
 							{

@@ -79,7 +79,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 		internal global::jjkus mudcx;
 
 		[NonSerialized]
-		internal global::jjkut mudcy;
+		internal global::tasqq mudcy;
 
 		[NonSerialized]
 		internal double mudcz;
@@ -740,7 +740,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				return false;
 			}
 
-			global::jjkut segment = null;
+			global::tasqq segment = null;
 			if (muddr(xCoord, num4, out segment))
 			{
 				if (segment != null)
@@ -811,7 +811,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			return true;
 		}
 
-		internal bool muddr(int coord, int sweepIndex, out global::jjkut segment)
+		internal bool muddr(int coord, int sweepIndex, out global::tasqq segment)
 		{
 			bool result = false;
 			segment = null;
@@ -820,7 +820,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			if (muddg != null && muddg.Count > 0)
 			{
 				result = mudds(sweepIndex);
-				List<global::jjkut> list = null;
+				List<global::tasqq> list = null;
 				if (sweepIndex == 0)
 				{
 					list = mudcu.mtwxz;
@@ -865,7 +865,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 
 					for (int i = 0; i < list.Count; i++)
 					{
-						global::jjkut current = list[i];
+						global::tasqq current = list[i];
 						// The segment edges are widened by half a pixel before truncation, so a
 						// coordinate on a rounded edge still hits a segment.
 						if ((int)(current.mtwyo.Left - 0.5f) <= coord && coord <= (int)(current.mtwyo.Right + 0.5f))
@@ -974,7 +974,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				{
 					for (int num10 = 0; num10 < num3; num10++)
 					{
-						global::jjkut segment = null;
+						global::tasqq segment = null;
 						if (muddr(coords[num10], num5, out segment))
 						{
 							if (segment != null)
@@ -1049,7 +1049,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				{
 					for (int num10 = 0; num10 < num3; num10++)
 					{
-						global::jjkut segment = null;
+						global::tasqq segment = null;
 						double num14 = mtqcj.mturc - 1 - mtqcj.m_viewXY.m_iMarginLeft - mtqcj.m_viewXY.m_iMarginRight;
 						if (muddr(coords[num10], num5, out segment))
 						{
@@ -1129,7 +1129,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 		}
 
 		[MethodImpl(MethodImplOptions.AggressiveInlining)]
-		internal int muddu(double value, bool allowInBreak = false, global::jjkut segment = null)
+		internal int muddu(double value, bool allowInBreak = false, global::tasqq segment = null)
 		{
 			if (!m_bReversed)
 			{
@@ -1141,7 +1141,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			return (int)(mtyav(value, allowInBreak, segment) + 0.5) - 1;
 		}
 
-		internal float mtyav(double value, bool allowInBreak = false, global::jjkut segment = null)
+		internal float mtyav(double value, bool allowInBreak = false, global::tasqq segment = null)
 		{
 			if (mtqcj == null || mtqcj.m_viewXY == null)
 			{
@@ -1161,7 +1161,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 
 				// The first segment whose value span contains the value wins. A value on a shared
 				// boundary maps into the earlier segment.
-				foreach (global::jjkut current in mudcu.mtwxz)
+				foreach (global::tasqq current in mudcu.mtwxz)
 				{
 					if (current.mtsha <= value && value <= current.mtshb)
 					{
@@ -1194,7 +1194,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 						int num3 = -1;
 						for (int i = 0; i < mudcu.mtwxz.Count; i++)
 						{
-							global::jjkut current2 = mudcu.mtwxz[i];
+							global::tasqq current2 = mudcu.mtwxz[i];
 							if (0 <= current2.mtwyn && current2.mtwyn == scaleBreak.mudkb)
 							{
 								num3 = i - 1;
@@ -1204,7 +1204,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 
 						if (0 <= num3)
 						{
-							global::jjkut previous = mudcu.mtwxz[num3];
+							global::tasqq previous = mudcu.mtwxz[num3];
 							ScaleBreak scaleBreak2 = muddg[previous.mtwyn];
 							// Position inside the gap. For example, a break from 50 to 60 with a
 							// 20 px gap puts value 55 at 10 px past the previous segment's edge.
@@ -1217,7 +1217,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 							return (float)((double)previous.mtwyo.Right + (double)num4);
 						}
 
-						global::jjkut first = mudcu.mtwxz[0];
+						global::tasqq first = mudcu.mtwxz[0];
 						if (m_bReversed)
 						{
 							float num5 = (float)((first.mtshb - value) * scaleBreak.m_dGap / (scaleBreak.m_dEnd - scaleBreak.m_dBegin));
@@ -1359,7 +1359,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 					for (int i = 0; i < num; i++)
 					{
 						double value = values[i];
-						foreach (global::jjkut segment in mudcu.mtwxz)
+						foreach (global::tasqq segment in mudcu.mtwxz)
 						{
 							if (segment.mtsha <= value && value <= segment.mtshb)
 							{
@@ -1415,7 +1415,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				for (int k = 0; k < num; k++)
 				{
 					double value2 = values[k];
-					foreach (global::jjkut segment2 in mudcu.mtwxz)
+					foreach (global::tasqq segment2 in mudcu.mtwxz)
 					{
 						if (segment2.mtsha <= value2 && value2 <= segment2.mtshb)
 						{
@@ -2880,7 +2880,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				}
 
 				mudcu.mtwxz.Clear();
-				global::jjkut item = new global::jjkut();
+				global::tasqq item = new global::tasqq();
 				item.mtsha = m_dMinimum;
 				item.mtshb = m_dMaximum;
 				item.mtwyo = new RectangleRD(marginLeft, marginTop, num3, num4);
@@ -2919,7 +2919,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				mudcu.mtwyb.mtwyk = (double)(width - 1 - marginLeft - marginRight) / num;
 				if (num2 == 2)
 				{
-					global::jjkut sweepSegment = new global::jjkut();
+					global::tasqq sweepSegment = new global::tasqq();
 					// The sweep segment covers the next range (min + range .. max + range) but
 					// reuses the same screen rectangle, so new data overdraws the old pass in
 					// place.
@@ -3015,14 +3015,14 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				LayoutFirstSegment(width, ref left, ref right, segmentHeight, segmentTop, ref segmentStart, ref logStart, logEnd, ref firstIndex, mudcu.mtwyb.mtwyk, mudcu.mtwxz);
 				width = (int)(right - left);
 				LayoutSegments(ref width, ref left, ref right, segmentHeight, segmentTop, ref segmentStart, logStart, logEnd, firstIndex, mudcu.mtwyb.mtwyk, mudcu.mtwxz);
-				global::jjkut widestSegment = null;
+				global::tasqq widestSegment = null;
 				// The widest segment is measured first so that its tick spacing and label size set
 				// the shared label layout. The other segments are then measured one by one, with
 				// the cached size cleared each time.
 				if (!m_bCustomTicksEnabled)
 				{
 					mudcu.mtwyb.mtwyj = double.MinValue;
-					foreach (global::jjkut item2 in mudcu.mtwxz)
+					foreach (global::tasqq item2 in mudcu.mtwxz)
 					{
 						if (widestSegment == null || widestSegment.mtwyo.Width <= item2.mtwyo.Width)
 						{
@@ -3037,7 +3037,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 					muddz(mtqcj.m_viewXY.m_axisLayout, mtqcj.m_viewXY.m_listXAxes.IndexOf(this), widestSegment.mtsha, widestSegment.mtshb, mtqcj.mtuvd, (int)widestSegment.mtwyo.Width);
 				}
 
-				foreach (global::jjkut item3 in mudcu.mtwxz)
+				foreach (global::tasqq item3 in mudcu.mtwxz)
 				{
 					mudcv.Add(item3.mtwyo);
 					if (!(item3 == widestSegment))
@@ -3060,7 +3060,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			else
 			{
 				mudcu.mtwxz.Clear();
-				global::jjkut singleSegment = new global::jjkut();
+				global::tasqq singleSegment = new global::tasqq();
 				singleSegment.mtsha = m_dMinimum;
 				singleSegment.mtshb = m_dMaximum;
 				singleSegment.mtwyl = muctq(singleSegment.mtsha);
@@ -3096,7 +3096,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			}
 		}
 
-		private void LayoutSegments(ref int width, ref float left, ref float right, float height, float top, ref double segmentStart, double logStart, double logEnd, int firstIndex, double pixelsPerUnit, List<global::jjkut> segments)
+		private void LayoutSegments(ref int width, ref float left, ref float right, float height, float top, ref double segmentStart, double logStart, double logEnd, int firstIndex, double pixelsPerUnit, List<global::tasqq> segments)
 		{
 			for (int i = firstIndex; i < segments.Count; i++)
 			{
@@ -3147,7 +3147,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			}
 		}
 
-		private void LayoutFirstSegment(int width, ref float left, ref float right, float height, float top, ref double segmentStart, ref double logStart, double logEnd, ref int firstIndex, double pixelsPerUnit, List<global::jjkut> segments)
+		private void LayoutFirstSegment(int width, ref float left, ref float right, float height, float top, ref double segmentStart, ref double logStart, double logEnd, ref int firstIndex, double pixelsPerUnit, List<global::tasqq> segments)
 		{
 			if (segmentStart < segments[0].mtsha)
 			{
@@ -3249,18 +3249,18 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			return num + startGap + endGap;
 		}
 
-		private List<global::jjkut> CreateSegments(double minimum, double maximum, out List<ScaleBreak> breaks, out double valueRange, out double gapSum)
+		private List<global::tasqq> CreateSegments(double minimum, double maximum, out List<ScaleBreak> breaks, out double valueRange, out double gapSum)
 		{
 			double coveredMin;
 			double coveredMax;
 			breaks = mudeh(minimum, maximum, out coveredMin, out coveredMax);
 			valueRange = 0.0;
 			gapSum = 0.0;
-			List<global::jjkut> list = new List<global::jjkut>();
+			List<global::tasqq> list = new List<global::tasqq>();
 			if (coveredMin <= minimum && maximum <= coveredMax)
 			{
 				valueRange = maximum - minimum;
-				global::jjkut item = new global::jjkut();
+				global::tasqq item = new global::tasqq();
 				item.mtsha = minimum;
 				item.mtshb = maximum;
 				item.mtwyl = muctq(item.mtsha);
@@ -3278,7 +3278,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				double num = minimum;
 				ScaleBreak scaleBreak = breaks[0];
 				double num2 = scaleBreak.m_dBegin;
-				global::jjkut segment = new global::jjkut();
+				global::tasqq segment = new global::tasqq();
 				if (num < num2)
 				{
 					segment.mtwyn = scaleBreak.mudkb;
@@ -3305,7 +3305,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 					scaleBreak = breaks[i];
 					num2 = scaleBreak.m_dBegin;
 					double breakEnd = scaleBreak.m_dEnd;
-					segment = new global::jjkut();
+					segment = new global::tasqq();
 					segment.mtwyn = scaleBreak.mudkb;
 					segment.mtsha = num;
 					segment.mtwyl = muctq(segment.mtsha);
@@ -3335,7 +3335,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 
 				if (num < maximum)
 				{
-					segment = new global::jjkut();
+					segment = new global::tasqq();
 					segment.mtsha = num;
 					segment.mtshb = maximum;
 					segment.mtwyl = muctq(segment.mtsha);
@@ -3347,7 +3347,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			else
 			{
 				valueRange = maximum - minimum;
-				global::jjkut item2 = new global::jjkut();
+				global::tasqq item2 = new global::tasqq();
 				item2.mtsha = minimum;
 				item2.mtshb = maximum;
 				item2.mtwyl = muctq(item2.mtsha);
@@ -3513,14 +3513,14 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			return num + startGap + endGap;
 		}
 
-		internal global::jjkut mudej(int x, int y, int sweepIndex = 0, bool xOnly = false)
+		internal global::tasqq mudej(int x, int y, int sweepIndex = 0, bool xOnly = false)
 		{
 			if (mudcu != null)
 			{
-				List<global::jjkut> list = ((sweepIndex == 0) ? mudcu.mtwxz : mudcu.mtwya);
+				List<global::tasqq> list = ((sweepIndex == 0) ? mudcu.mtwxz : mudcu.mtwya);
 				if (list != null)
 				{
-					foreach (global::jjkut item in list)
+					foreach (global::tasqq item in list)
 					{
 						if (xOnly)
 						{
@@ -3823,13 +3823,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			int num2 = mtqcj.mturc - mtqcj.mturo - 1;
 			double num3 = mudcu.mtwyb.mtwyk;
 			int num4 = -1;
-			global::jjkut segment;
+			global::tasqq segment;
 			if (num <= coord && coord <= num2)
 			{
 				segment = null;
 				for (int i = 0; i < mudcu.mtwxz.Count; i++)
 				{
-					global::jjkut current = mudcu.mtwxz[i];
+					global::tasqq current = mudcu.mtwxz[i];
 					if ((float)coord < current.mtwyo.X)
 					{
 						num4 = current.mtwyn - 1;
@@ -3989,12 +3989,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			int num2 = mtqcj.mturc - mtqcj.mturo - 1;
 			double num3 = mudcu.mtwyb.mtwyk;
 			int num4 = -1;
-			global::jjkut segment;
+			global::tasqq segment;
 			if (num <= coord && coord <= num2)
 			{
 				for (int i = 0; i < mudcu.mtwxz.Count; i++)
 				{
-					global::jjkut current = mudcu.mtwxz[i];
+					global::tasqq current = mudcu.mtwxz[i];
 					if (current.mtwyo.X <= (float)coord && (float)coord <= current.mtwyo.Right)
 					{
 						return current.mtsha + ((double)current.mtwyo.Right - (double)coord) / num3;
@@ -4148,7 +4148,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 		{
 			if (axis.mudds(sweepIndex))
 			{
-				foreach (global::jjkut segment in axis.mudcu.mtwxz)
+				foreach (global::tasqq segment in axis.mudcu.mtwxz)
 				{
 					// With breaks, a value in any segment other than the main one (mudcy) counts
 					// as not drawable in the main segment.

@@ -623,9 +623,9 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                         sv.Location = muaoc(parsed[0]);
                         sv.Value = muaoc(parsed[1]);
                         sv.Text = parsed[2];
-                        sv.mtwsz = RectangleRD.Empty;
-                        // A freshly loaded value starts with an empty mtwsz and mtwta set to -1.
-                        sv.mtwta = -1;
+                        sv.amzis = RectangleRD.Empty;
+                        // A freshly loaded value starts with an empty amzis and amzit set to -1.
+                        sv.amzit = -1;
                         temp.Add(sv);
                         return true;
                     }
@@ -991,9 +991,9 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                     m_aValues[valueIndex].Location = xValue;
                     m_aValues[valueIndex].Value = yValue;
                     m_aValues[valueIndex].Text = text;
-                    // mtwsz is reset to RectangleRD.Empty so that no stored rectangle from the old
+                    // amzis is reset to RectangleRD.Empty so that no stored rectangle from the old
                     // data is kept for the changed value.
-                    m_aValues[valueIndex].mtwsz = RectangleRD.Empty;
+                    m_aValues[valueIndex].amzis = RectangleRD.Empty;
 
                     fOk = true;
                 }
@@ -1042,7 +1042,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             if (!m_bEnableCursorTracking || !m_bVisible || null == m_aValues || count < 1 || locx < 0)
                 return retval;
 
-            jjkut ds = mtwmv.mudej((int)position.X, 0, locx, true);
+            global::tasqq ds = mtwmv.mudej((int)position.X, 0, locx, true);
 
             if (ds == null)
             {

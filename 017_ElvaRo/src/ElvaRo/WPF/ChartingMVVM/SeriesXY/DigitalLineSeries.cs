@@ -9,7 +9,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
     using ElvaRo.WPF.ChartingMVVM.Axes;
     using ElvaRo.WPF.ChartingMVVM.Views.ViewXY;
 
-    using Osa = global::jjkut;
+    using Osa = global::tasqq;
     using PIDV_DigitalLineSeriesDrawType = global::jjknj;
     using StringTable = global::jjkxj;
     using HighlightUtils = global::jjkrh;

@@ -2999,7 +2999,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			return base.muein(param1);
 		}
 
-		internal override int mtzzm(ref float xCoord, bool fRoundedCoord, LineSeriesCoordinateSolveResult iResult, DigitalLineSeriesCoordinateSolveResult iResultDigital, bool bCalledForDataCursor, double firstPtX, double ptLimRight, global::jjkut yArea = null)
+		internal override int mtzzm(ref float xCoord, bool fRoundedCoord, LineSeriesCoordinateSolveResult iResult, DigitalLineSeriesCoordinateSolveResult iResultDigital, bool bCalledForDataCursor, double firstPtX, double ptLimRight, global::tasqq yArea = null)
 		{
 			if (yArea != null)
 			{
@@ -3408,7 +3408,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 				return muehy((int)coord.X, (int)coord.Y, out pxPositionNearestShape);
 
 			int horizontalSegment = mtwmv.muddq(coord.X);
-			global::jjkut verticalSegment = mtwmv.mudej((int)coord.X, (int)coord.Y, horizontalSegment, false);
+			global::tasqq verticalSegment = mtwmv.mudej((int)coord.X, (int)coord.Y, horizontalSegment, false);
 			if (verticalSegment == null)
 			{
 				pxPositionNearestShape = new PointFloat(float.NaN, float.NaN);
@@ -3545,7 +3545,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 		/// Tests one data point as a candidate on its own, by pixel distance from the cursor. It
 		/// replaces the best result only when strictly nearer.
 		/// </summary>
-		private void EvaluateJunction(double x1, double y1, PointFloat coord, global::jjkut verticalSegment, ref float minDist, ref PointFloat minDistResult, ref PointDouble2D minDistClosestPoint)
+		private void EvaluateJunction(double x1, double y1, PointFloat coord, global::tasqq verticalSegment, ref float minDist, ref PointFloat minDistResult, ref PointDouble2D minDistClosestPoint)
 		{
 			float px = mtwmv.mtyav(x1, false, verticalSegment);
 			float py = mtwmw.mtyav(y1);

@@ -195,7 +195,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 bool useLeftNeighbour = solveResult.NearestX < x && mtwmv.m_bReversed || x < solveResult.NearestX && !mtwmv.m_bReversed;
 
                 int viewportIndex = mtwmv.muddq(x);
-                jjkut viewport = mtwmv.mudej((int)x, 0, viewportIndex, true);
+                global::tasqq viewport = mtwmv.mudej((int)x, 0, viewportIndex, true);
                 int index;
                 double pointX, pointLow, pointHigh;
                 float leftLow, leftHigh, rightLow, rightHigh, dx;
@@ -2658,7 +2658,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             PointDouble2D value = new PointDouble2D(double.NaN, double.NaN);
             LineSeriesCoordinateSolveResult solveResult = SolveYCoordAtXCoord(position.X, false);
             int viewportIndex = mtwmv.muddq(position.X);
-            jjkut viewport = mtwmv.mudej((int)position.X, 0, viewportIndex, true);
+            global::tasqq viewport = mtwmv.mudej((int)position.X, 0, viewportIndex, true);
 
             if (solveResult.SolveStatus == LineSeriesSolveStatus.OK && viewport != null)
             {

@@ -22,7 +22,7 @@ using SegmentMarkerCollection = global::jjkqy;
 using RenderHelper = global::jjkrh;
 using Pattern = global::jjkmw;
 using AntiAliasing = global::jjkmx;
-using AxisSegmentRange = global::jjkut;
+using AxisSegmentRange = global::tasqq;
 using ParallelSettings = global::jjkim;
 
 namespace ElvaRo.WPF.ChartingMVVM.SeriesXY

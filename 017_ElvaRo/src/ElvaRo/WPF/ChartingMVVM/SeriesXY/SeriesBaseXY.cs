@@ -1746,7 +1746,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 		/// result is a flat list of start/end pairs. It returns null when the segment lies fully
 		/// outside the rectangle. A zero-length segment is returned unchanged as a single pair.
 		/// </summary>
-		internal List<PointFloat> muaoh(PointFloat start, PointFloat end, RectangleRD rect, jjkut dataRange, int firstIndex)
+		internal List<PointFloat> muaoh(PointFloat start, PointFloat end, RectangleRD rect, global::tasqq dataRange, int firstIndex)
 		{
 			List<PointFloat> retVal = new List<PointFloat>();
 			if (start == end)
@@ -2246,7 +2246,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 		/// when the segment is outside the data range or clips away. minDistSq, nearest and
 		/// nearestValue are updated only on improvement.
 		/// </summary>
-		internal float muaoj(PointFloat position, ref float minDistSq, ref PointFloat nearest, ref PointDouble2D nearestValue, double x1, double y1, double x2, double y2, jjkut dataRange, bool limitToSegment, out bool nearerToFirst, bool interpolate = true)
+		internal float muaoj(PointFloat position, ref float minDistSq, ref PointFloat nearest, ref PointDouble2D nearestValue, double x1, double y1, double x2, double y2, global::tasqq dataRange, bool limitToSegment, out bool nearerToFirst, bool interpolate = true)
 		{
 			nearerToFirst = true;
 			if (x1 < dataRange.mtsha && x2 < dataRange.mtsha ||
@@ -2506,7 +2506,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			return false;
 		}
 
-		internal bool muaok(float x, int firstIndex, out jjkut dataRange)
+		internal bool muaok(float x, int firstIndex, out global::tasqq dataRange)
 		{
 			dataRange = mtwmv.mudej((int)x, 0, firstIndex, true);
 
@@ -2676,7 +2676,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 		/// <param name="maxX">Range maximum.</param>
 		/// <param name="dataRange">Data range; solved from X when null.</param>
 		/// <returns>Y coordinate at the given position.</returns>
-		internal virtual int mtzzm(ref float x, bool digital, LineSeriesCoordinateSolveResult lineResult, DigitalLineSeriesCoordinateSolveResult digitalResult, bool mouseOver, double minX, double maxX, jjkut dataRange = null)
+		internal virtual int mtzzm(ref float x, bool digital, LineSeriesCoordinateSolveResult lineResult, DigitalLineSeriesCoordinateSolveResult digitalResult, bool mouseOver, double minX, double maxX, global::tasqq dataRange = null)
 		{
 			// Fills in the data range from the cursor X when the caller gave none.
 			if (dataRange == null)
@@ -2864,7 +2864,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			return iDataPointIndex;
 		}
 
-		internal void muanw(PointDouble2D p1, PointDouble2D p2, bool continuous, out float slopeX, out float slopeY, out float startX, out float endX, out float startY, out float endY, jjkut dataRange = null)
+		internal void muanw(PointDouble2D p1, PointDouble2D p2, bool continuous, out float slopeX, out float slopeY, out float startX, out float endX, out float startY, out float endY, global::tasqq dataRange = null)
 		{
 			startX = mtwmv.mtyav(p1.m_X, continuous, dataRange);
 			endX = mtwmv.mtyav(p2.m_X, continuous, dataRange);

@@ -918,7 +918,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 							SeriesBaseXY seriesBaseXY = natom.asmbq as SeriesBaseXY;
 							if (seriesBaseXY.natjo == UserInteractiveObject.InteractionState.Drag)
 							{
-								if (listYAxis.m_bAllowSeriesDragDrop && listYAxis.navcg == Axes.AxisXYBase.besie.ymjjd && listYAxis != seriesBaseXY.natkq)
+								if (listYAxis.m_bAllowSeriesDragDrop && listYAxis.navcg == Axes.AxisXYBase.OverlapState.RectLine && listYAxis != seriesBaseXY.natkq)
 								{
 									flag2 = true;
 								}

@@ -40,9 +40,9 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                             if (series.natjo == UserInteractiveObject.InteractionState.Drag)
                             {
                                 // A drop is allowed on an axis that permits series drag-drop, has
-                                // navcg equal to ymjjd and is not the series' own natkp axis. One
+                                // navcg equal to RectLine and is not the series' own natkp axis. One
                                 // allowing axis outweighs any number of denying ones.
-                                if (((axis.m_bAllowSeriesDragDrop) && (axis.navcg == AxisXYBase.besie.ymjjd))&&((axis != series.natkp)))
+                                if (((axis.m_bAllowSeriesDragDrop) && (axis.navcg == AxisXYBase.OverlapState.RectLine))&&((axis != series.natkp)))
                                     dropAllowed = true;
                                 else
                                     dropDenied = true;

@@ -1,0 +1,34 @@
+// BarSeriesValue: joined from 016_ElvaRo/src/WPF/BindableCharting/SeriesXY/BarSeriesValue.cs; 017 and 018 hold none.
+// This flavour's bar series and chart also keep each value's measured label rectangle and the font it
+// was measured with (BarSeries, LightningChart.26), so those two fields stand here too.
+using System;
+using System.ComponentModel;
+
+namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
+{
+    /// <summary>
+    /// One bar of a bar series: its location on the category axis, its value and its label text.
+    /// </summary>
+    [Serializable]
+    [Description("Bar series value: location, value and label text.")]
+    public struct BarSeriesValue
+    {
+        /// <summary>Location on the category axis.</summary>
+        [Description("Location on the category axis.")]
+        public double Location;
+
+        /// <summary>Value of the bar.</summary>
+        [Description("Value of the bar.")]
+        public double Value;
+
+        /// <summary>Label text of the bar.</summary>
+        [Description("Label text of the bar.")]
+        public string Text;
+
+        /// <summary>Measured label rectangle; Empty until the label is measured.</summary>
+        internal ElvaRo.RenderingDefinitions.RectangleRD amzis;
+
+        /// <summary>Id of the font that amzis was measured with; -1 before the first measurement.</summary>
+        internal int amzit;
+    }
+}

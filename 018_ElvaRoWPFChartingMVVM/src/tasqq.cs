@@ -1,0 +1,37 @@
+// tasqq: one horizontal segment of an X axis, declared by no file. The X axis splits its range at
+// scale breaks and, when sweeping, into pages; each piece is one of these. 018's chart reads it under
+// these names (LightningChart.23/24/26/27, AnnotationXY); 017's AxisX, whose copy is built, builds
+// it under 017's name jjkut (renamed here). Fields 018 names: minimum amvfh, maximum amvfi, screen
+// rectangle amzod, scale-break index amzoc. Fields only 017's AxisX uses keep 017's names: the screen
+// X of minimum and maximum (mtwyl, mtwym), the sweep flag (mtwyp) and the major-grid values (mtwyq).
+using ElvaRo.RenderingDefinitions;
+
+/// <summary>
+/// One segment of an X axis: a value range and the screen rectangle it is drawn in.
+/// </summary>
+internal class tasqq
+{
+    /// <summary>Minimum value of the segment.</summary>
+    internal double amvfh;
+
+    /// <summary>Maximum value of the segment.</summary>
+    internal double amvfi;
+
+    /// <summary>Screen rectangle of the segment.</summary>
+    internal RectangleRD amzod;
+
+    /// <summary>Index of the scale break that ends this segment; -1 when none.</summary>
+    internal int amzoc = -1;
+
+    /// <summary>Screen X of the minimum.</summary>
+    internal float mtwyl;
+
+    /// <summary>Screen X of the maximum.</summary>
+    internal float mtwym;
+
+    /// <summary>True for the sweep page segment that overdraws the previous pass.</summary>
+    internal bool mtwyp;
+
+    /// <summary>Major grid values of the segment; null when none are computed.</summary>
+    internal double[] mtwyq;
+}
