@@ -26,6 +26,9 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
     abstract public partial class SeriesBaseXY : HighlightingItemBase, ILegendBoxObjectContainer, IVisible, ILegendBoxItem
     {
         // Hooks that the subclasses override; the base does nothing.
+        internal virtual bool IsShownInLegendBox(out string title) { title = null; return false; }
+        internal virtual ColorRD GetMainColor() { return default; }
+        internal virtual SeriesTitle GetTitle() { return null; }
         internal virtual void FreeLegendDrawData() { }
         internal virtual void FreeRenderResources() { }
         internal virtual void DisposeDataStatistics() { }

@@ -1,0 +1,67 @@
+// IntensitySeriesBase: written from its subclasses (IntensityGridSeries, IntensityMeshSeries) and
+// its callers; no copy of it stands in any flavour.
+namespace ElvaRo.WinForms.Charting.SeriesXY
+{
+    using ElvaRo.WinForms.Charting.Titles;
+    using ElvaRo.WinForms.Charting.Views.ViewXY;
+    using System;
+    using System.ComponentModel;
+
+    /// <summary>
+    /// Base class of the intensity series (grid and mesh): their title and the hooks through which
+    /// each reports its data range and prepares its data for a view.
+    /// </summary>
+    [Serializable]
+    [Description("Base class of the intensity series.")]
+    public abstract class IntensitySeriesBase : SeriesBaseXY
+    {
+        /// <summary>
+        /// Series title.
+        /// </summary>
+        internal SeriesTitle m_title;
+
+        /// <summary>
+        /// Constructor.
+        /// </summary>
+        protected IntensitySeriesBase()
+            : base()
+        {
+        }
+
+        /// <summary>
+        /// Constructor.
+        /// </summary>
+        /// <param name="owner">The ViewXY object that owns the series.</param>
+        protected IntensitySeriesBase(ViewXY owner)
+            : base(owner)
+        {
+        }
+
+        protected override void CreateTitle()
+        {
+            base.CreateTitle();
+            if (m_title != null)
+            {
+                m_title.Dispose();
+            }
+            m_title = new SeriesTitle(this);
+        }
+
+        /// <summary>
+        /// Gets the X, Y and value ranges of the data; false when the series holds no data.
+        /// </summary>
+        public virtual bool GetMinimumsAndMaximums(out double minX, out double maxX, out double minY, out double maxY,
+            out double minValue, out double maxValue)
+        {
+            minX = maxX = minY = maxY = minValue = maxValue = 0;
+            return false;
+        }
+
+        /// <summary>
+        /// Prepares the data for the visible X range and the size of the view.
+        /// </summary>
+        internal virtual void anbbk(double dWindowMinX, double dWindowMaxX, int viewIndex, float fViewSizeX, float fViewSizeY)
+        {
+        }
+    }
+}
