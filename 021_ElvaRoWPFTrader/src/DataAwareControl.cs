@@ -1,5 +1,5 @@
-using ElvaRo.WPF.Trader.DataProviders;
-using ElvaRo.WPF.Trader.Routines;
+using ElvaRo.WinForms.Trader.DataProviders;
+using ElvaRo.WinForms.Trader.Routines;
 using System;
 using System.ComponentModel;
 using System.Threading;
@@ -195,7 +195,7 @@ namespace ElvaRo.WPF.Trader
                     else if (status == DataFetchStatus.OK && ohlcData != null)
                     {
                         // The minimum interval is derived only from a successful, non-null result.
-                        minimumIntervalSeconds = ohlcData.GetMinimumIntervalSeconds();
+                        minimumIntervalSeconds = OhlcDataRoutines.GetMinimumIntervalSeconds(ohlcData);
                         callbackWhenDone(ohlcData, minimumIntervalSeconds, message);
                         return;
                     }
@@ -210,113 +210,5 @@ namespace ElvaRo.WPF.Trader
         #endregion
         #endregion
 	}//end class
-
-    #region -- Other Classes --
-
-    #region --- Public ---
-
-    public class Definitions
-    {
-        public static Color DeepYellow = Color.FromArgb(255, 248, 195, 0);
-        public static AppearanceSettings AppearanceSettings = new AppearanceSettings();
-        public static int YAxisTitleDistanceToAxis = 10;
-
-        #region Google Finance API
-        internal static DataRequestType dataRequestType = DataRequestType.Json;
-        internal static DataProvider dataProvider = DataProvider.MarketStack;
-
-        internal static byte maximumSearchHistoryCapacityInItems = 150;
-        #endregion
-
-        #region --- Internal ---
-
-        internal static string dataDirectoryPath = "";
-        internal static OhlcData[] validDataSample = null;
-
-        #endregion
-
-        #region --  Constructor  ---
-        public Definitions()
-        {
-        }
-        #endregion
-    }//end class
-
-    public class SearchGridSelectionChangedEventArgs
-    {
-        public SecurityInfo SelectedSearchResult;
-        public int Index;
-
-        public SearchGridSelectionChangedEventArgs()
-        {
-            // -1 means no row is selected.
-            Index = -1;
-            SelectedSearchResult = null;
-        }
-    }
-
-
-    /// <summary>
-    /// Historical data bar in the context of Google Finance. You can get one by
-    /// using TradingChart.FinancialDataProvider.GetDataForRange().
-    /// </summary>
-    public struct OhlcData
-    {
-        /// <summary>
-        /// Data items time. On daily data, it is the recorded the daily close time on a market.
-        /// </summary>
-        public DateTime DateTime;
-
-        /// <summary>
-        /// Open price.
-        /// </summary>
-        public double Open;
-        /// <summary>
-        /// High price.
-        /// </summary>
-        public double High;
-        /// <summary>
-        /// Low price.
-        /// </summary>
-        public double Low;
-        /// <summary>
-        /// Close price.
-        /// </summary>
-        public double Close;
-        /// <summary>
-        /// Volume for the data item.
-        /// </summary>
-        public ulong Volume;
-        /// <summary>
-        /// RESERVED.
-        /// </summary>
-        public ulong OpenInterest;
-
-        /// <summary>
-        /// Any other field value, including Close, returns Close. The ulong Volume and OpenInterest
-        /// are widened to double.
-        /// </summary>
-        public double GetField(OhlcField field)
-        {
-            if (field == OhlcField.Open) return Open;
-            else if (field == OhlcField.High) return High;
-            else if (field == OhlcField.Low) return Low;
-            else if (field == OhlcField.Volume) return Volume;
-            else if (field == OhlcField.OpenInterest) return OpenInterest;
-            else return Close;
-        }
-    }
-
-
-    /// <summary>
-    /// Receiption class of the query.info API result.
-    /// </summary>
-    public class IntradayInfo
-    {
-        public string Name;
-        public string ExchangeName;
-    }
-	#endregion
-	#endregion
 
 }//end namespace ElvaRo.WPF.Trader

@@ -61,7 +61,7 @@ namespace ElvaRo.WPF.Trader
 
                 // Column order is fixed in the XAML. Each provider fills different SecurityInfo
                 // fields, so the unused columns are set to width 0 to hide them.
-                if (Definitions.DataSourceProvider == DataProvider.AlphaVantage)
+                if (ElvaRo.WinForms.Trader.Definitions.dataProvider == DataProvider.AlphaVantage)
                 {
                     // Width NaN makes a GridViewColumn size itself to its content.
                     symbolSearchResultGrid.Columns[0].Width = Double.NaN;
@@ -74,7 +74,7 @@ namespace ElvaRo.WPF.Trader
                     symbolSearchResultGrid.Columns[7].Width = Double.NaN;
                     symbolSearchResultGrid.Columns[8].Width = Double.NaN;
                 }
-                else if (Definitions.DataSourceProvider == DataProvider.EODHD)
+                else if (ElvaRo.WinForms.Trader.Definitions.dataProvider == DataProvider.MarketStack)
                 {
                     symbolSearchResultGrid.Columns[0].Width = Double.NaN;
                     symbolSearchResultGrid.Columns[1].Width = Double.NaN;
@@ -86,7 +86,7 @@ namespace ElvaRo.WPF.Trader
                     symbolSearchResultGrid.Columns[7].Width = 0;
                     symbolSearchResultGrid.Columns[8].Width = 0;
                 }
-                else if (Definitions.DataSourceProvider == DataProvider.WorldTradingData)
+                else if (ElvaRo.WinForms.Trader.Definitions.dataProvider == DataProvider.WorldTradingData)
                 {
                     symbolSearchResultGrid.Columns[0].Width = Double.NaN;
                     symbolSearchResultGrid.Columns[1].Width = Double.NaN;

@@ -1302,7 +1302,7 @@ namespace ElvaRo.WPF.Trader
                                     // The closes are averaged first, using the indicator's
                                     // moving-average type, and the deviation is then computed from
                                     // that averaged series rather than from the raw closes.
-                                    double[] averaged = TechnicalAnalysisRoutines.GetMA(closeValues, periodCount, stdDev.MovingAverageType, null);
+                                    double[] averaged = TechnicalAnalysisRoutines.CalculateTechnicalIndicator(closeValues, periodCount, stdDev.MovingAverageType, null);
                                     double[] stdDevValues = null;
                                     // The averaged series must be longer than the period. For
                                     // example, with a period of 20, an averaged array of 20 values

@@ -23,6 +23,8 @@ namespace ElvaRo.WinForms.Charting.Views
         // Hooks that the subclasses override; the base does nothing.
         internal virtual bool IsPositionUpperSideOfView() { return false; }
         internal virtual void xycij(bool bMove, UserInteractiveObject mcc) { }
+        internal virtual void InvokeSeriesTitleEvent(bool passMouseOverOn, UserInteractiveObject passUserInteractiveObject) { }
+        internal virtual void PerformMemoryRelease(ChartNode chartNode) { }
         internal virtual LegendBoxSurfaces GetLegendBoxIntensityScales() { return default; }
         internal virtual bool LegendBoxCategorizationIsShown() { return false; }
         internal virtual bool IsPositionBottomSideOfView() { return false; }

@@ -1,5 +1,5 @@
 using System.Windows.Media;
-using ElvaRo.WPF.Trader.Routines;
+using ElvaRo.WinForms.Trader.Routines;
 
 namespace ElvaRo.WPF.Trader.Definitions
 {

@@ -3,7 +3,7 @@ using ElvaRo.WPF.Trader.Properties;
 using ElvaRo.WPF.Charting.Axes;
 using ElvaRo.WPF.Trader.Routines;
 
-using static ElvaRo.WPF.Trader.Routines.TechnicalAnalysisRoutines;
+using static ElvaRo.WinForms.Trader.Routines.TechnicalAnalysisRoutines;
 
 
 namespace ElvaRo.WPF.Trader.TechnicalIndicators

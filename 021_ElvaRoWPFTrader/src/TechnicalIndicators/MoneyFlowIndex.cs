@@ -8,7 +8,7 @@ using ElvaRo.WPF.Charting.Interaction;
 using System.Windows;
 using ElvaRo.WPF.Trader.Properties;
 using ElvaRo.WPF.Trader.Routines;
-using static ElvaRo.WPF.Trader.Routines.TechnicalAnalysisRoutines;
+using static ElvaRo.WinForms.Trader.Routines.TechnicalAnalysisRoutines;
 
 namespace ElvaRo.WPF.Trader.TechnicalIndicators
 {

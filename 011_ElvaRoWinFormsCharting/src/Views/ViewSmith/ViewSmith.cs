@@ -140,6 +140,12 @@ namespace ElvaRo.WinForms.Charting.Views.ViewSmith
 			}
 		}
 
+		/// <summary>Drops the draw data so that the next frame rebuilds it.</summary>
+		internal override void InvalidateDrawData(bool bAll = false)
+		{
+			FreeDrawData();
+		}
+
 		/// <summary>Attaches this view and its child objects to the owner.</summary>
 		/// <param name="owner">Chart instance.</param>
 		internal override bool ChangeParentChartNode(IChartNodeInt owner)

@@ -1,6 +1,6 @@
-// IGridOptions: joined from 018_ElvaRoWPFChartingMVVM/src/IGridOptions.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 008 and 011 hold none.
+// IGridOptions: joined from 018_ElvaRoWPFChartingMVVM/src/IGridOptions.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 008 and 011 hold none. The color type is System.Drawing.Color, as its WinForms implementers take.
 using System.ComponentModel;
-using System.Windows.Media;
+using System.Drawing;
 using ElvaRo.RenderingDefinitions;
 
 namespace ElvaRo.WinForms.Charting

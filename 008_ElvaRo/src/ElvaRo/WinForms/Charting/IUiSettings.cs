@@ -1,14 +1,17 @@
-// IUiSettings: joined from 018_ElvaRoWPFChartingMVVM/src/IUiSettings.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 008 and 011 hold none.
-using System.Windows;
-
+// IUiSettings: 018_ElvaRoWPFChartingMVVM/src/IUiSettings.cs names it (008 and 011 hold none); its
+// members here are the ones that 008 calls (ChartNode's SettingsChartNode) and that UiSettings implements.
 namespace ElvaRo.WinForms.Charting
 {
     internal interface IUiSettings
     {
         /// <summary>
-        /// global:: resolves UiSettingsData from the global namespace, not this one.
+        /// Adds a node that is told when the settings change.
         /// </summary>
-        void ApplyUiSettings(global::UiSettingsData settings);
-        bool IsUiSettingsChanged(global::UiSettingsData settings);
+        void Register(IUiSettingsListener node);
+
+        /// <summary>
+        /// Removes a registered node; false when it was not registered.
+        /// </summary>
+        bool UnRegister(IUiSettingsListener node);
     }
 }

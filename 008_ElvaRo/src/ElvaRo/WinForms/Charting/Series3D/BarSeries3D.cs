@@ -1263,7 +1263,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
             return global::gtawl.cwndp(m_material.m_diffuseColorUI);
         }
 
-        PointDouble3D IDataCursor<PointDouble3D>.angmr(PointFloat location, DataCursor.DataCursor cursor, out PointFloat nearestLocation, out float distanceSquared)
+        PointDouble3D IDataCursor<PointDouble3D>.ycqvk(ElvaRo.WinForms.Charting.PointFloat location, DataCursor.DataCursor cursor, out ElvaRo.WinForms.Charting.PointFloat nearestLocation, out float distanceSquared)
         {
             nearestLocation = PointFloat.NaN;
             distanceSquared = float.MaxValue;

@@ -3159,7 +3159,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
     #region ILegendBoxItem Members
 
     ///<summary> Measurement series title returned to legend box. </summary>
-    ElvaRo.WinForms.Charting.Titles.BorderedFilledTitle ElvaRo.WinForms.Charting.Models.ILegendBoxItem.Title
+    ElvaRo.WinForms.Charting.Titles.BorderedFilledTitle ElvaRo.WinForms.Charting.ILegendBoxItem.Title
     {
       get
       {
@@ -3168,7 +3168,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
     }
 
     ///<summary> Measurement series yaxis units title returned to legend box. </summary>
-    ElvaRo.WinForms.Charting.Titles.BorderedFilledTitle ElvaRo.WinForms.Charting.Models.ILegendBoxItem.YAxisUnits
+    ElvaRo.WinForms.Charting.Titles.BorderedFilledTitle ElvaRo.WinForms.Charting.ILegendBoxItem.YAxisUnits
     {
       get
       {
@@ -3177,7 +3177,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
     }
 
     ///<summary> Y axis units text returned to legend box. </summary>
-    string ElvaRo.WinForms.Charting.Models.ILegendBoxItem.UnitsText
+    string ElvaRo.WinForms.Charting.ILegendBoxItem.UnitsText
     {
       get
       {

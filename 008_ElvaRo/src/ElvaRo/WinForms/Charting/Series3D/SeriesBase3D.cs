@@ -825,7 +825,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
 		/// The base version has no points to find. It returns NaN with the largest possible
 		/// distance, so any real point found elsewhere is closer.
 		/// </summary>
-		PointDouble3D IDataCursor<PointDouble3D>.ycqvk( RenderingDefinitions.PointFloat mousePosition, DataCursor.DataCursor dataCursor, out RenderingDefinitions.PointFloat closestPointLocation, out float pixelDistance )
+		PointDouble3D IDataCursor<PointDouble3D>.ycqvk( ElvaRo.WinForms.Charting.PointFloat mousePosition, ElvaRo.WinForms.Charting.DataCursor.DataCursor dataCursor, out ElvaRo.WinForms.Charting.PointFloat closestPointLocation, out float pixelDistance )
 		{
 			closestPointLocation = RenderingDefinitions.PointFloat.NaN;
 			pixelDistance = float.MaxValue;

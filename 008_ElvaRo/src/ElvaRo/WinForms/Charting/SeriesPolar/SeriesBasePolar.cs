@@ -743,7 +743,7 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
         /// <summary>
         /// Used by the data cursor class.
         /// </summary>
-        PointDouble3D IDataCursor<PointDouble3D>.ycqvk(RenderingDefinitions.PointFloat ptScreenLocationParam, DataCursor.DataCursor cursor, out RenderingDefinitions.PointFloat ptNearestPixelLocation, out float fMouseCursorToNearestPointDistanceInPixels)
+        PointDouble3D IDataCursor<PointDouble3D>.ycqvk(ElvaRo.WinForms.Charting.PointFloat ptScreenLocationParam, DataCursor.DataCursor cursor, out ElvaRo.WinForms.Charting.PointFloat ptNearestPixelLocation, out float fMouseCursorToNearestPointDistanceInPixels)
         {
             // The pixel location starts as NaN, and the returned data point stays NaN unless a
             // candidate is found.

@@ -1013,8 +1013,8 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
         #region IDataCursor<PointDouble2D> Members
 
-        PointDouble2D IDataCursor<PointDouble2D>.ycqvk(PointFloat pt, ElvaRo.WinForms.Charting.DataCursor.DataCursor dataCursor,
-            out PointFloat graphXYCoord, out float distanceSquared)
+        PointDouble2D IDataCursor<PointDouble2D>.ycqvk(ElvaRo.WinForms.Charting.PointFloat pt, ElvaRo.WinForms.Charting.DataCursor.DataCursor dataCursor,
+            out ElvaRo.WinForms.Charting.PointFloat graphXYCoord, out float distanceSquared)
         {
             // Setup default output as empty/max result
             graphXYCoord = new PointFloat(float.NaN, float.NaN);

@@ -1784,7 +1784,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 		}
 		#endregion
 		#region [ DATA CURSOR ]
-		PointDouble2D ElvaRo.WinForms.Charting.DataCursor.IDataCursor<PointDouble2D>.ycqvk(ElvaRo.RenderingDefinitions.PointFloat position, ElvaRo.WinForms.Charting.DataCursor.DataCursor cursor, out ElvaRo.RenderingDefinitions.PointFloat coordinate, out float distance)
+		PointDouble2D ElvaRo.WinForms.Charting.DataCursor.IDataCursor<PointDouble2D>.ycqvk(ElvaRo.WinForms.Charting.PointFloat position, ElvaRo.WinForms.Charting.DataCursor.DataCursor cursor, out ElvaRo.WinForms.Charting.PointFloat coordinate, out float distance)
 		{
 			distance = float.MaxValue;
 			if (!m_bEnableCursorTracking || !m_bVisible || this.m_lBitCount < 1)

@@ -3229,7 +3229,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             return nearestPoint;
         }
 
-        PointDouble2D IDataCursor<PointDouble2D>.GetNearest2DPoint(ElvaRo.RenderingDefinitions.PointFloat startPoint, ElvaRo.WinForms.Charting.DataCursor.DataCursor dc, out ElvaRo.RenderingDefinitions.PointFloat output_pt, out float dist)
+        PointDouble2D IDataCursor<PointDouble2D>.ycqvk(ElvaRo.WinForms.Charting.PointFloat startPoint, ElvaRo.WinForms.Charting.DataCursor.DataCursor dc, out ElvaRo.WinForms.Charting.PointFloat output_pt, out float dist)
         {
             dist = float.MaxValue;
 

@@ -2091,7 +2091,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         /// Indices are bounded by the capacity of m_points, not by the point count. Slots past the
         /// count read default values, not NaN.
         /// </summary>
-        double IDataReader.GetXValue(int index)
+        double IDataReader.ycjiy(int index)
         {
             if (m_points != null && 0 <= index && index < m_points.Length)
             {
@@ -2099,7 +2099,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             }
             return double.NaN;
         }
-        double IDataReader.GetYValue(int index)
+        double IDataReader.ycjiz(int index)
         {
             if (m_points != null && 0 <= index && index < m_points.Length)
             {
@@ -2194,9 +2194,9 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             return m_lineStyleLow.m_colorRD;
         }
 
-        PointDouble2D ElvaRo.WinForms.Charting.DataCursor.IDataCursor<PointDouble2D>.GetSnappedPosition(PointFloat position,
+        PointDouble2D ElvaRo.WinForms.Charting.DataCursor.IDataCursor<PointDouble2D>.ycqvk(ElvaRo.WinForms.Charting.PointFloat position,
             ElvaRo.WinForms.Charting.DataCursor.DataCursor cursor, 
-            out PointFloat graphicsPosition, out float displayY)
+            out ElvaRo.WinForms.Charting.PointFloat graphicsPosition, out float displayY)
         {
             displayY = float.MaxValue;
             graphicsPosition = new PointFloat(float.NaN, float.NaN);

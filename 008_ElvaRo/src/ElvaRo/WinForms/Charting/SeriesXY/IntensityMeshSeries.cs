@@ -157,7 +157,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         /// exit returns NaN coordinates and float.MaxValue distance.
         /// </summary>
         PointDouble2D IDataCursor<PointDouble2D>.ycqvk(
-            RenderingDefinitions.PointFloat refPos, DataCursor.DataCursor cursor, out RenderingDefinitions.PointFloat screenCoordinates, out float closestDistance)
+            ElvaRo.WinForms.Charting.PointFloat refPos, DataCursor.DataCursor cursor, out ElvaRo.WinForms.Charting.PointFloat screenCoordinates, out float closestDistance)
         {
             closestDistance = float.MaxValue;
             PointFloat pointfScreenCoordinates = new PointFloat(float.NaN, float.NaN);

@@ -21,6 +21,11 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         internal SeriesTitle m_title;
 
         /// <summary>
+        /// Intensity data, indexed [x column, y row].
+        /// </summary>
+        internal IntensityPoint[,] m_data;
+
+        /// <summary>
         /// Constructor.
         /// </summary>
         protected IntensitySeriesBase()
@@ -45,6 +50,15 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 m_title.Dispose();
             }
             m_title = new SeriesTitle(this);
+        }
+
+        /// <summary>
+        /// Clears the intensity data.
+        /// </summary>
+        public override void Clear()
+        {
+            m_data = null;
+            FreeDrawData(false);
         }
 
         /// <summary>

@@ -829,7 +829,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 			DropOldData(double.NaN, m_iTotalPointCount - m_iPointCountLimit, true);
 		}
 
-		PointDouble2D IDataCursor<PointDouble2D>.ycqvk(PointFloat mousePosition, DataCursor cursor, out PointFloat nearestCoord, out float distance)
+		PointDouble2D IDataCursor<PointDouble2D>.ycqvk(ElvaRo.WinForms.Charting.PointFloat mousePosition, ElvaRo.WinForms.Charting.DataCursor.DataCursor cursor, out ElvaRo.WinForms.Charting.PointFloat nearestCoord, out float distance)
 		{
 			distance = float.MaxValue;
 			if (m_bEnableCursorTracking && m_bVisible && m_iTotalPointCount >= 1)

@@ -2107,7 +2107,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             return bRet;
         }
 
-        double IDataReader.GetValueX(int index)
+        double IDataReader.ycjiy(int index)
         {
             if (m_pointsType == PointsType.Points)
             {
@@ -2125,7 +2125,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             }
             return m_pointsWithErrors[index].X;
         }
-        double IDataReader.GetValueY(int index)
+        double IDataReader.ycjiz(int index)
         {
             if (m_pointsType == PointsType.Points)
             {

@@ -552,7 +552,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             return start != noCheckStart || max != noCheckMax;
         }
 
-        PointDouble2D IDataCursor<PointDouble2D>.DataCursorGetPoint(PointFloat MouseLocation, DataCursor dataCursor, out PointFloat coordPoint, out float snapXDistance)
+        PointDouble2D IDataCursor<PointDouble2D>.ycqvk(ElvaRo.WinForms.Charting.PointFloat MouseLocation, DataCursor dataCursor, out ElvaRo.WinForms.Charting.PointFloat coordPoint, out float snapXDistance)
         {
             PointDouble2D ret = new PointDouble2D();
 

@@ -842,7 +842,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
             return false;
         }
-        PointDouble3D ElvaRo.WinForms.Charting.DataCursor.IDataCursor<PointDouble3D>.ycqvk(ElvaRo.RenderingDefinitions.PointFloat position, ElvaRo.WinForms.Charting.DataCursor.DataCursor cursor, out ElvaRo.RenderingDefinitions.PointFloat nearestPosition, out float distanceSquared)
+        PointDouble3D ElvaRo.WinForms.Charting.DataCursor.IDataCursor<PointDouble3D>.ycqvk(ElvaRo.WinForms.Charting.PointFloat position, ElvaRo.WinForms.Charting.DataCursor.DataCursor cursor, out ElvaRo.WinForms.Charting.PointFloat nearestPosition, out float distanceSquared)
         {
             nearestPosition = ElvaRo.RenderingDefinitions.PointFloat.NaN;
             distanceSquared = float.MaxValue;

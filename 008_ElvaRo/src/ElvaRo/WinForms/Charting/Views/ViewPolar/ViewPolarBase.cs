@@ -457,15 +457,15 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPolar
 		/// <summary>
 		/// Never returns null. A missing list yields an empty enumerable.
 		/// </summary>
-		internal override TypedListEnumerable<AnnotationRound> GetAnnotations(bool reverse = false)
+		internal override GridList<AnnotationRound> GetAnnotations(bool reverse = false)
 		{
             if (m_listAnnotations != null)
             {
-                TypedListEnumerable<AnnotationRound> ret = new TypedListEnumerable<AnnotationRound>(m_listAnnotations);
+                GridList<AnnotationRound> ret = new GridList<AnnotationRound>(m_listAnnotations);
                 ret.m_bReverse = reverse;
                 return ret;
             }
-            return new TypedListEnumerable<AnnotationRound>();
+            return new GridList<AnnotationRound>();
 		}
 
 		internal override List<RoundItemBase> GetSeriesPalAndTitle()

@@ -182,17 +182,17 @@ namespace ElvaRo.WinForms.Charting.Views.ViewSmith
         /// After Dispose an empty container is returned rather than null; bRemoveNulls is then
         /// ignored.
         /// </summary>
-        internal override GenericContainers.OuterContainer<AnnotationRound> GetAnnotationContainer(bool bRemoveNulls = false)
+        internal override GridList<AnnotationRound> GetAnnotations(bool bRemoveNulls = false)
         {
             if (m_listAnnotations != null)
             {
-                var oc = new GenericContainers.OuterContainer<AnnotationRound>(m_listAnnotations);
+                var oc = new GridList<AnnotationRound>(m_listAnnotations);
                 oc.RemoveNulls = bRemoveNulls;
                 return oc;
             }
             else
             {
-                var oc = new GenericContainers.OuterContainer<AnnotationRound>();
+                var oc = new GridList<AnnotationRound>();
                 return oc;
             }
         }

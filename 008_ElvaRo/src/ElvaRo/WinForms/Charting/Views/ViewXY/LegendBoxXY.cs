@@ -628,9 +628,9 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 			}
 		}
 
-		internal override void SetLegendBoxPosition(LegendBoxPosition value)
+		internal override void wugeu(LegendBoxPosition value)
 		{
-			base.SetLegendBoxPosition(value);
+			base.wugeu(value);
 		}
 
 		#region Serialization

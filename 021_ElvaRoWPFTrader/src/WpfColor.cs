@@ -1,0 +1,5 @@
+// In this assembly Color is the WPF colour. The shared files linked from 014_ElvaRoWinFormsTrader
+// (Definitions, AppearanceSettings, ColorRoutines, Trader.cs) name Color under `using System.Drawing;`;
+// an alias takes precedence over that import, so their colours are WPF colours here, as 021's
+// callers use them, while ElvaRo.WinForms.Trader builds the same files with System.Drawing.Color.
+global using Color = System.Windows.Media.Color;
