@@ -115,6 +115,34 @@ namespace ElvaRo.WPF.BindableCharting
             wpfColor = colorToSet;
         }
 
+        // SetColorAndUpdateColorRD, ColorToRGBForShader, SetNode, CopyWPFColorToRDColor and
+        // CalcUIColor are the callers' other names for SetColor and SetColorRD, in both orders.
+        internal static void SetColorAndUpdateColorRD(ref Color wpfColor, Color colorToSet, ref ColorRD colorRD) { SetColor(ref wpfColor, colorToSet, ref colorRD); }
+
+        internal static void SetColorAndUpdateColorRD(ref ColorRD colorRD, ColorRD colorToSet, ref Color wpfColor) { SetColorRD(ref colorRD, colorToSet, ref wpfColor); }
+
+        internal static void ColorToRGBForShader(ref Color wpfColor, Color colorToSet, ref ColorRD colorRD) { SetColor(ref wpfColor, colorToSet, ref colorRD); }
+
+        internal static void ColorToRGBForShader(ref ColorRD colorRD, ColorRD colorToSet, ref Color wpfColor) { SetColorRD(ref colorRD, colorToSet, ref wpfColor); }
+
+        internal static void SetNode(ref Color wpfColor, Color colorToSet, ref ColorRD colorRD) { SetColor(ref wpfColor, colorToSet, ref colorRD); }
+
+        internal static void SetNode(ref ColorRD colorRD, ColorRD colorToSet, ref Color wpfColor) { SetColorRD(ref colorRD, colorToSet, ref wpfColor); }
+
+        internal static void CopyWPFColorToRDColor(ref Color wpfColor, Color colorToSet, ref ColorRD colorRD) { SetColor(ref wpfColor, colorToSet, ref colorRD); }
+
+        internal static void CalcUIColor(ref ColorRD colorRD, ColorRD colorToSet, ref Color wpfColor) { SetColorRD(ref colorRD, colorToSet, ref wpfColor); }
+
+        /// <summary>
+        /// Converts a WPF colour to the rendering colour.
+        /// </summary>
+        internal static ColorRD CalcColor(Color color) { return color; }
+
+        /// <summary>
+        /// Converts a rendering colour to the WPF colour.
+        /// </summary>
+        internal static Color CalcColor(ColorRD color) { return color; }
+
         public static Color ColorHSVA(double hue, double saturation = 1d, double value = 1d, double alfa = 1d)
         {
             hue /= 360d;
@@ -334,6 +362,32 @@ namespace ElvaRo.WPF.BindableCharting
                 disposable.Dispose();
                 disposable = null;
             }
+        }
+
+        #endregion
+
+        #region Maps
+
+        /// <summary>
+        /// Metres per degree of latitude (and of longitude on the equator), on a sphere of the
+        /// WGS 84 equatorial radius, 6,378,137 m.
+        /// </summary>
+        private const double MetresPerDegree = 6378137.0 * Math.PI / 180.0;
+
+        /// <summary>
+        /// Converts a north-south distance in metres to degrees of latitude.
+        /// </summary>
+        internal static double LatMetresToDegrees(double metres)
+        {
+            return metres / MetresPerDegree;
+        }
+
+        /// <summary>
+        /// Converts an east-west distance in metres to degrees of longitude at the given latitude.
+        /// </summary>
+        internal static double LonMetresToDegrees(double metres, double latitude)
+        {
+            return metres / (MetresPerDegree * Math.Cos(latitude * Math.PI / 180.0));
         }
 
         #endregion

@@ -537,17 +537,17 @@ namespace ElvaRo.WinForms.Charting
             {
                 switch (lmtlp.botgm)
                 {
-                    case gtawv.amoyb:
+                    case global::ElvaRo.Common.InternalEnums.Destination.FileSVG:
                         textY -= 3;
                         break;
 
-                    case gtawv.amoxw:
-                    case gtawv.amoxy:
-                    case gtawv.amoya:
+                    case global::ElvaRo.Common.InternalEnums.Destination.Form:
+                    case global::ElvaRo.Common.InternalEnums.Destination.ClipboardEMF:
+                    case global::ElvaRo.Common.InternalEnums.Destination.FileEMF:
                         textY += 2;
                         break;
 
-                    case gtawv.amoxx:
+                    case global::ElvaRo.Common.InternalEnums.Destination.Print:
                         textY -= 1;
                         break;
 

@@ -92,7 +92,7 @@ namespace ElvaRo.WinForms.Charting
 			List<RectType[]> pointList = new List<RectType[]>(count);
 			List<RectangleRD> boundsList = new List<RectangleRD>(count);
 			List<DrawData> clipList = new List<DrawData>(count);
-			bool bSeparateClip = bSecondary && !(lmtlp.botgm == gtawv.amoyb);
+			bool bSeparateClip = bSecondary && !(lmtlp.botgm == global::ElvaRo.Common.InternalEnums.Destination.FileSVG);
 			int seriesIndex = -1;
 			// When Z-ordering is on, series are drawn in ascending ZIndex order from a sorted
 			// copy; seriesIndex counts positions in that drawing order, not in the source list.

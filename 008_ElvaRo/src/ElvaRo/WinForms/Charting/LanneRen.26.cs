@@ -145,10 +145,10 @@ namespace ElvaRo.WinForms.Charting
         {
             if (m_viewXY.m_autoLabelLocator.m_bEnableSeriesTitleAutoPlacement && 0 < m_viewXY.m_autoLabelLocator.natos.Count)
             {
-                // lmtcg is switched to amoxw only while CalculateLocations runs, and is restored
+                // lmtcg is switched to Form only while CalculateLocations runs, and is restored
                 // before anything is drawn.
-                gtawv previous = this.lmtcg;
-                this.lmtcg = gtawv.amoxw;
+                global::ElvaRo.Common.InternalEnums.Destination previous = this.lmtcg;
+                this.lmtcg = global::ElvaRo.Common.InternalEnums.Destination.Form;
                 m_viewXY.m_autoLabelLocator.m_bXAxisScrolling = xAxisScrolling;
                 m_viewXY.m_autoLabelLocator.CalculateLocations();
                 this.lmtcg = previous;

@@ -269,12 +269,12 @@ namespace ElvaRo.WinForms.Charting
             lmtep = lmten.ElapsedTicks;
             lmten.Restart();
 
-            global::gtawv rendererType = lmtcg;
-            // If the previous render was software (GDI), this frame is forced to amoxw whatever
+            global::ElvaRo.Common.InternalEnums.Destination rendererType = lmtcg;
+            // If the previous render was software (GDI), this frame is forced to Form whatever
             // lmtcg asks for.
             if (lastRenderWasGDI)
             {
-                rendererType = global::gtawv.amoxw;
+                rendererType = global::ElvaRo.Common.InternalEnums.Destination.Form;
             }
 
             m_iColorRenderDeviceClear = ColorRD.Black.ToArgb();
@@ -343,10 +343,10 @@ namespace ElvaRo.WinForms.Charting
 
                                 int xOriginalWidth = 0;
                                 int yOriginalWidth = 0;
-                                // In amoxx mode the pixel size is changed for the export and saved
+                                // In Print mode the pixel size is changed for the export and saved
                                 // here. The finally block restores it and forces a resize, so
                                 // later hardware frames use the real size.
-                                if (rendererType == global::gtawv.amoxx)
+                                if (rendererType == global::ElvaRo.Common.InternalEnums.Destination.Print)
                                 {
                                     xOriginalWidth = lmtct;
                                     yOriginalWidth = lmtcs;
@@ -420,7 +420,7 @@ namespace ElvaRo.WinForms.Charting
                                     ElvaRo.WinForms.Charting.RenderOptions.DpiHelper.DpiXFactor = dpiX_cachedX2;
                                     ElvaRo.WinForms.Charting.RenderOptions.DpiHelper.DpiYFactor = dpiY_cachedX2;
 
-                                    if (rendererType == global::gtawv.amoxx)
+                                    if (rendererType == global::ElvaRo.Common.InternalEnums.Destination.Print)
                                     {
                                         lmtcu = xOriginalWidth;
                                         lmtcv = yOriginalWidth;
@@ -438,9 +438,9 @@ namespace ElvaRo.WinForms.Charting
                                     ibikl(true);
 
                                     // After a software render the renderer kind falls back to
-                                    // amoxw, and a full repaint is queued so the screen is redrawn
+                                    // Form, and a full repaint is queued so the screen is redrawn
                                     // normally.
-                                    lmtcg = global::gtawv.amoxw;
+                                    lmtcg = global::ElvaRo.Common.InternalEnums.Destination.Form;
                                     m_viewXY.natqo = true;
                                     FullRepaint();
 
@@ -451,7 +451,7 @@ namespace ElvaRo.WinForms.Charting
                             }
                             else if (lmtbt is ViewRoundBase)
                             {
-                                if (rendererType == global::gtawv.amoxx)
+                                if (rendererType == global::ElvaRo.Common.InternalEnums.Destination.Print)
                                 {
                                     ibihr();
                                     ibihq();
@@ -716,7 +716,7 @@ namespace ElvaRo.WinForms.Charting
                     {
                         ibila();
                     }
-                    if (rendererType == global::gtawv.amoxx)
+                    if (rendererType == global::ElvaRo.Common.InternalEnums.Destination.Print)
                     {
                         ibihi(rendererType);
                     }
@@ -1261,7 +1261,7 @@ namespace ElvaRo.WinForms.Charting
                     {
                         lmtit = SaveToFile(lmtiy.ydfwf, lmtiy.ydfwg);
                     }
-                    else if (lmtcg == global::gtawv.amoya)
+                    else if (lmtcg == global::ElvaRo.Common.InternalEnums.Destination.FileEMF)
                     {
                         ibijj(lmtiy.ydfwf);
                     }
@@ -1328,7 +1328,7 @@ namespace ElvaRo.WinForms.Charting
         /// <summary>
         /// Creates the GDI renderer. gkgky is false only for round views.
         /// </summary>
-        private void ibihi(global::gtawv rendererType)
+        private void ibihi(global::ElvaRo.Common.InternalEnums.Destination rendererType)
         {
             m_reGDI = new global::gtawh(this, rendererType, lmtdp);
 

@@ -556,7 +556,7 @@ namespace ElvaRo.WinForms.Charting
 						{
 							// In this mode a missing Y axis falls back to the first one, so
 							// m_listYAxes must not be empty.
-							if (this.lmtcg == gtawv.amoxx)
+							if (this.lmtcg == global::ElvaRo.Common.InternalEnums.Destination.Print)
 							{
 								var yAxis = marker.natkq;
 								if (yAxis == null)

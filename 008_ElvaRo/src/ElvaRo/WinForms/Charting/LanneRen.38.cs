@@ -108,7 +108,7 @@ namespace ElvaRo.WinForms.Charting
 		    }
 			// clipAfter decides whether the rectangle clip is set before or after the series
 			// clip-area region is applied; the same rule is used in every draw routine here.
-			bool clipAfter = !(this.lmtlp.botgm == gtawv.amoyb);
+			bool clipAfter = !(this.lmtlp.botgm == global::ElvaRo.Common.InternalEnums.Destination.FileSVG);
 			//generate ordered enumerable
 			IList<ElvaRo.WinForms.Charting.SeriesXY.StockSeries> neOrderedSeries = new List<ElvaRo.WinForms.Charting.SeriesXY.StockSeries>(neSeriesCount);
 			//if apparently needed, order first by z-index
@@ -364,7 +364,7 @@ namespace ElvaRo.WinForms.Charting
 			// The clip is reset to the control's full clip before the loop; each series part then
 			// sets its own clip.
 			this.lmtlq.dycla(this.lmtlu);
-			bool clipAfter = !(this.lmtlp.botgm == gtawv.amoyb);
+			bool clipAfter = !(this.lmtlp.botgm == global::ElvaRo.Common.InternalEnums.Destination.FileSVG);
 			foreach ( PointLineSeriesBase series in listSerieses )
 			{
                 // Series without an assigned X or Y axis index, or with the nauip flag set, are
@@ -789,7 +789,7 @@ namespace ElvaRo.WinForms.Charting
                 #endregion
             }
             // Define clipping type.
-            bool clipAfter = !(this.lmtlp.botgm == gtawv.amoyb);
+            bool clipAfter = !(this.lmtlp.botgm == global::ElvaRo.Common.InternalEnums.Destination.FileSVG);
             // Transfer to GPU and generate rendering.
             DrawData rendererResult = null;
             // All block data is sent in one batch before the per-series loop, which then only sets

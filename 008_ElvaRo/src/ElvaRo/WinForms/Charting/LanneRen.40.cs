@@ -37,7 +37,7 @@ namespace ElvaRo.WinForms.Charting
             // setClipFirst decides the clip order for both the shadow and the fill passes. When
             // true, the series rectangle goes to dycla before the dyckf/dycke clip-area steps.
             // When false, it goes after them. The two passes must keep the same order.
-            bool setClipFirst = lmtlp.botgm != gtawv.amoyb;
+            bool setClipFirst = lmtlp.botgm != global::ElvaRo.Common.InternalEnums.Destination.FileSVG;
 
             // Layout, shadows, fills and labels all run per Y axis, using only series whose natkq
             // is that axis.

@@ -286,7 +286,7 @@ namespace ElvaRo.WinForms.Charting
 
             // This renderer mode uses a rectangle 1 px larger on the top and left, and keeps the
             // destination top on the margin itself.
-            if (lmtlp.botgm == global::gtawv.amoxx)
+            if (lmtlp.botgm == global::ElvaRo.Common.InternalEnums.Destination.Print)
             {
                 rectClip = new RectangleRD(m_viewXY.m_iMarginLeft - 1, m_viewXY.m_iMarginTop - 1,
                     m_iLwidthOld - m_viewXY.m_iMarginLeft - m_viewXY.m_iMarginRight + 1,
@@ -297,7 +297,7 @@ namespace ElvaRo.WinForms.Charting
                     height - m_viewXY.m_iMarginTop - m_viewXY.m_iMarginBottom);
             }
 
-            if (lmtlp.botgm == global::gtawv.amoyb)
+            if (lmtlp.botgm == global::ElvaRo.Common.InternalEnums.Destination.FileSVG)
             {
                 lmtlq.hjsza.tquij(_bmp, rectDest.GraphicsRect(),
                                                                      rectClip.GraphicsRect());

@@ -694,7 +694,7 @@ namespace ElvaRo.WinForms.Charting
 			lmtge = false;
 			m_bTriggerGDIRender = false;
 			lmtdp = null;
-			lmtcg = gtawv.amoxw;
+			lmtcg = global::ElvaRo.Common.InternalEnums.Destination.Form;
 			// Svg and Emf go through the GDI path. Without a file name, they write to a fresh temp
 			// file.
 			if (format == TargetImageFormat.Svg)
@@ -708,7 +708,7 @@ namespace ElvaRo.WinForms.Charting
 					lmtdp = tempFile;
 				}
 
-				lmtcg = gtawv.amoyb;
+				lmtcg = global::ElvaRo.Common.InternalEnums.Destination.FileSVG;
 			}
 			else if (format == TargetImageFormat.Emf)
 			{
@@ -721,7 +721,7 @@ namespace ElvaRo.WinForms.Charting
 					lmtdp = tempFile;
 				}
 
-				lmtcg = gtawv.amoya;
+				lmtcg = global::ElvaRo.Common.InternalEnums.Destination.FileEMF;
 			}
 
 			gdiRendering = lmtge;
@@ -959,7 +959,7 @@ namespace ElvaRo.WinForms.Charting
 			{
 				if (!gdiRendering)
 					lmtit = SaveToFile(fileName, antialiasOptions);
-				else if (lmtcg == gtawv.amoya)
+				else if (lmtcg == global::ElvaRo.Common.InternalEnums.Destination.FileEMF)
 					ibijj(fileName);
 
 				m_viewXY.m_map.m_drawOptimization = drawOptimization;

@@ -604,7 +604,7 @@ public sealed partial class LightningChart : UserControl
 		{
 			yAxesLayout = m_viewXY.m_axisLayout.m_YAxesLayout;
 		}
-		bool overlayActive = !secondaryPass && lmtlp != null && !(lmtlp.botgm == gtawv.amoyb);
+		bool overlayActive = !secondaryPass && lmtlp != null && !(lmtlp.botgm == global::ElvaRo.Common.InternalEnums.Destination.FileSVG);
 		if (m_viewXY.m_listBands != null)
 		{
 			IEnumerable<ElvaRo.WinForms.Charting.SeriesXY.Band> source = ((!m_viewXY.m_bApplyZIndex) ? ((IEnumerable<ElvaRo.WinForms.Charting.SeriesXY.Band>)m_viewXY.m_listBands) : ((IEnumerable<ElvaRo.WinForms.Charting.SeriesXY.Band>)Enumerable.ToList(Enumerable.OrderBy(m_viewXY.m_listBands, (ElvaRo.WinForms.Charting.SeriesXY.Band j) => j.m_iZIndex))));

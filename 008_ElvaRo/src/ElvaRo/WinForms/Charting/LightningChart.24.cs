@@ -604,7 +604,7 @@ namespace ElvaRo.WinForms.Charting
 				ElvaRo.RenderingDefinitions.RectangleRD savedRect = new ElvaRo.RenderingDefinitions.RectangleRD(this.m_viewXY.natrc.X, this.m_viewXY.natrc.Y, this.m_viewXY.natrc.Width, this.m_viewXY.natrc.Height);
 				// In this mode lmtdn is filled without the current transform, and the transform is
 				// put back afterwards.
-				if (this.lmtcg == gtawv.amoxx)
+				if (this.lmtcg == global::ElvaRo.Common.InternalEnums.Destination.Print)
 				{
 					System.Drawing.Drawing2D.Matrix transform = this.lmtlq.hjsyz.Transform;
 					this.lmtlq.hjsyz.ResetTransform();

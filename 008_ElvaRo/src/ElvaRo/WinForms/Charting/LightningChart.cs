@@ -137,7 +137,7 @@ namespace ElvaRo.WinForms.Charting
 					{
 						ChartTools.whynr(fileName);
 
-						ibilp(global::gtawv.amoya, fileName);	//Emf
+						ibilp(global::ElvaRo.Common.InternalEnums.Destination.FileEMF, fileName);	//Emf
 
 						// ibijj has to run after ibilp so that it patches the finished file.
 						ibijj(fileName);
@@ -154,7 +154,7 @@ namespace ElvaRo.WinForms.Charting
 
 						ChartTools.whynr(fileName);
 
-						ibilp(global::gtawv.amoyb, fileName);	//Svg
+						ibilp(global::ElvaRo.Common.InternalEnums.Destination.FileSVG, fileName);	//Svg
 
 						return true;
 					}
@@ -504,7 +504,7 @@ namespace ElvaRo.WinForms.Charting
 						if (format == TargetImageFormat.Emf)
 						{
 							// Emf.
-							ibilp(global::gtawv.amoya, tempFile);
+							ibilp(global::ElvaRo.Common.InternalEnums.Destination.FileEMF, tempFile);
 
 							ibijj(tempFile);
 						}
@@ -519,7 +519,7 @@ namespace ElvaRo.WinForms.Charting
 								return false;
 							}
 
-							ibilp(global::gtawv.amoyb, tempFile);
+							ibilp(global::ElvaRo.Common.InternalEnums.Destination.FileSVG, tempFile);
 						}
 
 						//read back into to strm
@@ -853,7 +853,7 @@ namespace ElvaRo.WinForms.Charting
 					ibijb(out previousUpdateType);
 
 					string tempFile = System.IO.Path.GetTempFileName();
-					ibilp(global::gtawv.amoya, tempFile);
+					ibilp(global::ElvaRo.Common.InternalEnums.Destination.FileEMF, tempFile);
 
 					bool copied = ibijh(tempFile);
 

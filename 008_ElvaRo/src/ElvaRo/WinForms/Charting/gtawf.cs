@@ -36,7 +36,7 @@ namespace ElvaRo.WinForms.Charting
 		[NonSerialized]
 		private RectangleRD m_clipRect;
 
-		private gtawv m_target;
+		private global::ElvaRo.Common.InternalEnums.Destination m_target;
 
 		internal bool hjszj;
 
@@ -171,7 +171,7 @@ namespace ElvaRo.WinForms.Charting
 			this.m_ownsGraphics = true;
 			switch (this.m_target)
 			{
-			case gtawv.amoxz:
+			case global::ElvaRo.Common.InternalEnums.Destination.FileImage:
 				if (this.m_fileName == null)
 				{
 					throw new Exception(gtbbp.ljpln(27840));
@@ -183,9 +183,9 @@ namespace ElvaRo.WinForms.Charting
 				this.m_bitmap = new Bitmap(this.m_owner.m_chart.lmtct, this.m_owner.m_chart.lmtcs);
 				this.hjsyz = Graphics.FromImage(this.m_bitmap);
 				break;
-			case gtawv.amoxy:
+			case global::ElvaRo.Common.InternalEnums.Destination.ClipboardEMF:
 				throw new NotSupportedException(gtbbp.ljpln(27692));
-			case gtawv.amoya:
+			case global::ElvaRo.Common.InternalEnums.Destination.FileEMF:
 				if (this.m_fileName == null)
 				{
 					throw new Exception(gtbbp.ljpln(28602));
@@ -210,14 +210,14 @@ namespace ElvaRo.WinForms.Charting
 				this.m_metafile = new Metafile(this.m_fileName, this.m_metafileReferenceGraphics.GetHdc(), EmfType.EmfPlusDual);
 				this.hjsyz = Graphics.FromImage(this.m_metafile);
 				break;
-			case gtawv.amoyb:
+			case global::ElvaRo.Common.InternalEnums.Destination.FileSVG:
 				if (this.m_fileName == null)
 				{
 					throw new Exception(gtbbp.ljpln(28584));
 				}
 				this.hjsza = new gtaux(this.m_chart.lmtct, this.m_chart.lmtcs);
 				break;
-			case gtawv.amoxw:
+			case global::ElvaRo.Common.InternalEnums.Destination.Form:
 				if (this.m_owner.m_chart.lmtbt != null && this.m_owner.m_chart.lmtbt is View2D)
 				{
 					View2D view2D = this.m_owner.m_chart.lmtbt as View2D;
@@ -237,7 +237,7 @@ namespace ElvaRo.WinForms.Charting
 					view2D.m_bResizing = resizing;
 				}
 				break;
-			case gtawv.amoxx:
+			case global::ElvaRo.Common.InternalEnums.Destination.Print:
 				// The owner supplies this Graphics, so it must not be disposed here.
 				this.hjsyz = this.m_owner.m_chart.lmtch;
 				this.m_ownsGraphics = false;
@@ -251,7 +251,7 @@ namespace ElvaRo.WinForms.Charting
 		private bool CanDisposeGraphics()
 		{
 			// Graphics is disposed only when this object created it.
-			return this.hjsyz != null && this.m_target != gtawv.amoxx && this.m_target != default(gtawv) && this.m_ownsGraphics;
+			return this.hjsyz != null && this.m_target != global::ElvaRo.Common.InternalEnums.Destination.Print && this.m_target != default(global::ElvaRo.Common.InternalEnums.Destination) && this.m_ownsGraphics;
 		}
 
 		/// <summary>
@@ -265,7 +265,7 @@ namespace ElvaRo.WinForms.Charting
 				this.hjsyz.Dispose();
 				this.hjsyz = null;
 			}
-			if (this.m_target == gtawv.amoxz)
+			if (this.m_target == global::ElvaRo.Common.InternalEnums.Destination.FileImage)
 			{
 				// The image format is picked from text found in the file name, with PNG when
 				// nothing matches.
@@ -288,11 +288,11 @@ namespace ElvaRo.WinForms.Charting
 				this.m_bitmap.Dispose();
 				this.m_bitmap = null;
 			}
-			else if (this.m_target == gtawv.amoxy)
+			else if (this.m_target == global::ElvaRo.Common.InternalEnums.Destination.ClipboardEMF)
 			{
 				throw new NotSupportedException(gtbbp.ljpln(28544));
 			}
-			else if (this.m_target == gtawv.amoxw)
+			else if (this.m_target == global::ElvaRo.Common.InternalEnums.Destination.Form)
 			{
 				Graphics graphics = this.m_owner.m_chart.CreateGraphics();
 				if (graphics != null && this.m_owner != null && gtawl.cwnah(this.m_owner.m_chart, false))
@@ -313,7 +313,7 @@ namespace ElvaRo.WinForms.Charting
 					graphics.Dispose();
 				}
 			}
-			else if (this.m_target == gtawv.amoyb)
+			else if (this.m_target == global::ElvaRo.Common.InternalEnums.Destination.FileSVG)
 			{
 				string text = this.hjsza.tquhx();
 				StreamWriter streamWriter = File.CreateText(this.m_fileName);
@@ -321,7 +321,7 @@ namespace ElvaRo.WinForms.Charting
 				streamWriter.Close();
 				this.hjsza = null;
 			}
-			else if (this.m_target == gtawv.amoya)
+			else if (this.m_target == global::ElvaRo.Common.InternalEnums.Destination.FileEMF)
 			{
 				// The metafile is disposed before its reference Graphics releases the device
 				// context, which finishes writing the file.
@@ -554,8 +554,8 @@ namespace ElvaRo.WinForms.Charting
 			{
 				if (geometry != null && (0 < geometry.m_points.Count || 0 < geometry.apfok.Count))
 				{
-					bool useGraphics = this.hjsyz != null && this.m_target != gtawv.amoyb;
-					bool useExporter = this.hjsza != null && this.m_target == gtawv.amoyb;
+					bool useGraphics = this.hjsyz != null && this.m_target != global::ElvaRo.Common.InternalEnums.Destination.FileSVG;
+					bool useExporter = this.hjsza != null && this.m_target == global::ElvaRo.Common.InternalEnums.Destination.FileSVG;
 					int count = geometry.m_points.Count;
 
 					// Draws the gathered run only when it holds at least two points, since a
@@ -1804,7 +1804,7 @@ namespace ElvaRo.WinForms.Charting
 			// is (int)10.86 + 2 = 12.
 			int ascent = (int)(size * (float)cellAscent / (float)emHeight) + 2;
 			int descent = (int)(size * (float)cellDescent / (float)emHeight) + 2;
-			if (this.m_target == gtawv.amoyb)
+			if (this.m_target == global::ElvaRo.Common.InternalEnums.Destination.FileSVG)
 			{
 				PointF point = new PointF(0f, (float)descent);
 				Matrix transform = this.hjsza.Transform;
@@ -1875,7 +1875,7 @@ namespace ElvaRo.WinForms.Charting
 				float offsetY = 0f;
 				// Only when drawing through the owner's Graphics is the existing translation kept,
 				// because the transform is reset before rotating the text.
-				if (this.m_target == gtawv.amoxx)
+				if (this.m_target == global::ElvaRo.Common.InternalEnums.Destination.Print)
 				{
 					offsetX = this.hjsyz.Transform.OffsetX;
 					offsetY = this.hjsyz.Transform.OffsetY;
@@ -1906,7 +1906,7 @@ namespace ElvaRo.WinForms.Charting
 			PointF location = new PointF((float)MathRoutines.RoundToInt(-anchor.X * width), (float)MathRoutines.RoundToInt(-anchor.Y * height));
 			Brush brush = new SolidBrush(gtawl.cwndr(color));
 			SharedFont fontCopy = gtawl.cwnbx(font);
-			if (this.m_target == gtawv.amoyb)
+			if (this.m_target == global::ElvaRo.Common.InternalEnums.Destination.FileSVG)
 			{
 				Matrix transform = this.hjsza.Transform;
 				using (Font drawFont = gtawl.cwndm(fontCopy, 1f))
@@ -1958,7 +1958,7 @@ namespace ElvaRo.WinForms.Charting
 		{
 			// Only the metafile and the unsupported target scale fonts; other targets use the font
 			// size unchanged. With a 144 DPI screen factor 1.5 the scale is 1.0.
-			if (this.m_target != gtawv.amoya && this.m_target != gtawv.amoxy)
+			if (this.m_target != global::ElvaRo.Common.InternalEnums.Destination.FileEMF && this.m_target != global::ElvaRo.Common.InternalEnums.Destination.ClipboardEMF)
 			{
 				return 1f;
 			}
@@ -2155,7 +2155,7 @@ namespace ElvaRo.WinForms.Charting
 			{
 				return result;
 			}
-			if (this.m_target == gtawv.amoyb)
+			if (this.m_target == global::ElvaRo.Common.InternalEnums.Destination.FileSVG)
 			{
 				Matrix transform = this.hjsza.Transform;
 				this.hjsza.RotateTransform((float)(-angle));
@@ -3377,7 +3377,7 @@ namespace ElvaRo.WinForms.Charting
 						// Measurement is done in pixels whatever the page unit is, except on the
 						// owner's Graphics whose unit is left as it is; the previous unit is
 						// restored before returning.
-						if (this.m_target != gtawv.amoxx)
+						if (this.m_target != global::ElvaRo.Common.InternalEnums.Destination.Print)
 						{
 							this.hjsyz.PageUnit = GraphicsUnit.Pixel;
 						}
@@ -3700,7 +3700,7 @@ namespace ElvaRo.WinForms.Charting
 				return;
 			}
 			// The vector export draws bitmap fills only when the chart enables it.
-			if (this.m_owner.botgm == gtawv.amoyb && !this.m_chart.lmtfi)
+			if (this.m_owner.botgm == global::ElvaRo.Common.InternalEnums.Destination.FileSVG && !this.m_chart.lmtfi)
 			{
 				return;
 			}
@@ -3721,7 +3721,7 @@ namespace ElvaRo.WinForms.Charting
 				float drawHeight = Math.Min(imageHeight, height);
 				float left = -anchor.X * drawWidth + margin;
 				float top = -anchor.Y * drawHeight + margin;
-				if (this.m_target == gtawv.amoyb)
+				if (this.m_target == global::ElvaRo.Common.InternalEnums.Destination.FileSVG)
 				{
 					Matrix exportTransform = this.hjsza.Transform;
 					float exportOffsetX = this.hjsza.Transform.OffsetX;
@@ -3749,7 +3749,7 @@ namespace ElvaRo.WinForms.Charting
 				float drawHeight = Math.Min(imageHeight, height);
 				float left = -anchor.X * drawWidth + margin;
 				float top = -anchor.Y * drawHeight + margin;
-				if (this.m_target == gtawv.amoyb)
+				if (this.m_target == global::ElvaRo.Common.InternalEnums.Destination.FileSVG)
 				{
 					Matrix exportTransform = this.hjsza.Transform;
 					float exportOffsetX = this.hjsza.Transform.OffsetX;
@@ -3832,7 +3832,7 @@ namespace ElvaRo.WinForms.Charting
 						imageWidth += 1f;
 						imageHeight += 1f;
 					}
-					if (this.m_target == gtawv.amoyb)
+					if (this.m_target == global::ElvaRo.Common.InternalEnums.Destination.FileSVG)
 					{
 						Matrix exportTransform = this.hjsza.Transform;
 						float exportOffsetX = this.hjsza.Transform.OffsetX;
@@ -3878,7 +3878,7 @@ namespace ElvaRo.WinForms.Charting
 				gtawf.dyclu(width, height, ref srcLeft, ref srcTop, ref srcRight, ref srcBottom, imageWidth, imageHeight);
 				RectangleF srcRect = new RectangleF(srcLeft * imageWidth, srcTop * imageHeight, (srcRight - srcLeft) * imageWidth, (srcBottom - srcTop) * imageHeight);
 				Image image = fill.m_image;
-				if (this.m_target == gtawv.amoyb)
+				if (this.m_target == global::ElvaRo.Common.InternalEnums.Destination.FileSVG)
 				{
 					Matrix exportTransform = this.hjsza.Transform;
 					float exportOffsetX = this.hjsza.Transform.OffsetX;

@@ -9,6 +9,8 @@ using FillStyle = ElvaRo.WPF.Charting.FillStyle;
 using ElvaRo.WPF.Charting;
 using LinePattern = ElvaRo.RenderingDefinitions.LinePattern;
 using ChartLinePattern = ElvaRo.WPF.Charting.LinePattern;
+using PointFloat = ElvaRo.RenderingDefinitions.PointFloat;
+using LineAntialias = ElvaRo.RenderingDefinitions.LineAntialias;
 
 namespace ElvaRo.RenderingEngines.Gdi
 {

@@ -12,6 +12,8 @@ using Graphics = System.Drawing.Graphics;
 using GraphicsState = System.Drawing.Drawing2D.GraphicsState;
 using PointFloat = ElvaRo.RenderingDefinitions.PointFloat;
 using ChartPointFloat = ElvaRo.WPF.Charting.PointFloat;
+using Alignment = ElvaRo.RenderingDefinitions.Alignment;
+using BorderType = ElvaRo.RenderingDefinitions.BorderType;
 
 namespace ElvaRo.RenderingEngines.Gdi
 {

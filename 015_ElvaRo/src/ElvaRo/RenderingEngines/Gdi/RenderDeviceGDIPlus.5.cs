@@ -9,6 +9,9 @@ using ElvaRo.WPF.Charting;
 using ElvaRo.Licensing;
 using System.Drawing.Text;
 using ElvaRo.Common.InternalExtensions;
+using PointFloat = ElvaRo.RenderingDefinitions.PointFloat;
+using Direction = ElvaRo.RenderingDefinitions.Direction;
+using GradientFillPoint = ElvaRo.RenderingDefinitions.GradientFillPoint;
 
 namespace ElvaRo.RenderingEngines.Gdi
 {

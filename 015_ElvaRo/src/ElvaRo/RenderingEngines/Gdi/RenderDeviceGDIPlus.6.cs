@@ -9,6 +9,11 @@ using ElvaRo.RenderingDefinitions;
 using ElvaRo.RenderingEngine;
 using ElvaRo.WPF.Charting;
 using PointFloat = ElvaRo.RenderingDefinitions.PointFloat;
+using SizeFloat = ElvaRo.RenderingDefinitions.SizeFloat;
+using BitmapFillLayout = ElvaRo.RenderingDefinitions.BitmapFillLayout;
+using Direction = ElvaRo.RenderingDefinitions.Direction;
+using GradientFillPoint = ElvaRo.RenderingDefinitions.GradientFillPoint;
+using Shape = ElvaRo.RenderingDefinitions.Shape;
 
 namespace ElvaRo.RenderingEngines.Gdi
 {

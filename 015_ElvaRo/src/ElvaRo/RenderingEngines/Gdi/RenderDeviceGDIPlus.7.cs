@@ -15,6 +15,10 @@ using System.Windows.Controls;
 using System.Windows.Media.Media3D;
 using ElvaRo.Common.InternalExtensions;
 using ElvaRo.WPF.Charting;
+using Cull = ElvaRo.RenderingDefinitions.Cull;
+using Direction = ElvaRo.RenderingDefinitions.Direction;
+using GradientFillPoint = ElvaRo.RenderingDefinitions.GradientFillPoint;
+using LinePattern = ElvaRo.RenderingDefinitions.LinePattern;
 
 namespace ElvaRo.RenderingEngines.Gdi
 {

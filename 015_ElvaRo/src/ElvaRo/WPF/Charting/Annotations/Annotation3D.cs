@@ -1,6 +1,7 @@
 namespace ElvaRo.WPF.Charting.Annotations
 {
     using ElvaRo.RenderingDefinitions;
+    using PointFloat = ElvaRo.WPF.Charting.PointFloat;
     using ElvaRo.WPF.Charting;
     using ElvaRo.WPF.Charting.Axes;
     using ElvaRo.WPF.Charting.Views.View3D;

@@ -35,5 +35,21 @@ namespace ElvaRo.WPF.Charting.Axes
         protected AxisXYBase() { }
 
         protected AxisXYBase(IChartNode owner) : base(owner) { }
+
+        internal AxisDragNib m_scaleNib;
+
+        protected override void Construct()
+        {
+            base.Construct();
+            CreateScaleNib();
+        }
+
+        /// <summary>
+        /// Creates the scale nib; the X and Y axes set its size after this (as 016's AxisXYBase does).
+        /// </summary>
+        protected virtual void CreateScaleNib()
+        {
+            m_scaleNib = new AxisDragNib(this);
+        }
     }
 }

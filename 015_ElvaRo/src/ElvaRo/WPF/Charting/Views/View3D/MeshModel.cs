@@ -16,6 +16,10 @@ namespace ElvaRo.WPF.Charting.Views.View3D
     using ElvaRo.WPF.Charting.TypeConverters;
     using ElvaRo.WPF.Charting.Axes;
     using SharpDX;
+    using PointFloat = ElvaRo.WPF.Charting.PointFloat;
+    using PointFloat3D = ElvaRo.WPF.Charting.PointFloat3D;
+    using Cull = ElvaRo.WPF.Charting.Cull;
+    using ShadeMode = ElvaRo.WPF.Charting.ShadeMode;
 
     /// <summary>
     /// Mesh model.

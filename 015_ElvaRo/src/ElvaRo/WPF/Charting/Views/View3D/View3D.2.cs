@@ -8,6 +8,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
     using ElvaRo.WPF.Charting.Axes;
     using ElvaRo.WPF.Charting.Series3D;
     using ElvaRo.RenderingDefinitions;
+    using PointDouble3D = ElvaRo.WPF.Charting.PointDouble3D;
     using System.Threading.Tasks;
 
     public partial class View3D : View3DBase

@@ -12,6 +12,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 	using ElvaRo.WPF.Charting.Annotations;
 
 	using ElvaRo.RenderingDefinitions;
+	using PointDouble3D = ElvaRo.WPF.Charting.PointDouble3D;
 
 	using SharpDX;
 	using Point = System.Windows.Point;

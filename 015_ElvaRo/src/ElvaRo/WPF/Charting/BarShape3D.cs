@@ -1,0 +1,57 @@
+// Joined from 016_ElvaRo/src/WPF/BindableCharting/BarShape3D.cs (this flavour holds no public copy; the core's is internal), adapted to ElvaRo.WPF.Charting.
+using System.ComponentModel;
+
+namespace ElvaRo.WPF.Charting
+{
+	/// <summary>
+	/// 3D bar shape.
+	/// </summary>
+	public enum BarShape3D
+	{
+		/// <summary>
+		/// Box.
+		/// </summary>
+        [DescriptionAttribute("Box.")]
+		Simple = 0,
+		/// <summary>
+		/// Cylinder.
+		/// </summary>
+        [DescriptionAttribute("Cylinder.")]
+		Cylinder,
+		/// <summary>
+		/// Rounded cylinder.
+		/// </summary>
+        [DescriptionAttribute("Rounded cylinder.")]
+		RoundedCylinder,
+		/// <summary>
+		/// Cone.
+		/// </summary>
+        [DescriptionAttribute("Cone.")]
+		Cone,
+		/// <summary>
+		/// Cone reversed.
+		/// </summary>
+        [DescriptionAttribute("Cone reversed.")]
+		ReversedCone,
+		/// <summary>
+		/// Pyramid.
+		/// </summary>
+        [DescriptionAttribute("Pyramid.")]
+		Pyramid,
+		/// <summary>
+		/// Pyramid reversed.
+		/// </summary>
+        [DescriptionAttribute("Pyramid reversed.")]
+		ReversedPyramid,
+		/// <summary>
+		/// Ellipsoid.
+		/// </summary>
+        [DescriptionAttribute("Ellipsoid.")]
+		Ellipsoid,
+		/// <summary>
+				/// Beveled.
+				/// </summary>
+        [DescriptionAttribute("Beveled.")]
+		Beveled
+	};
+}

@@ -1,0 +1,33 @@
+// Joined from 016_ElvaRo/src/WPF/BindableCharting/BitmapFillLayout.cs (this flavour holds no public copy; the core's is internal), adapted to ElvaRo.WPF.Charting.
+using System.ComponentModel;
+
+namespace ElvaRo.WPF.Charting
+{
+	/// <summary>
+	/// Bitmap fill layout.
+	/// </summary>
+	[DescriptionAttribute("Bitmap fill layout.")]
+	public enum BitmapFillLayout
+	{
+		/// <summary>
+		/// Center the image.
+		/// </summary>
+		[DescriptionAttribute("Center the image.")]
+		Center,
+		/// <summary>
+		/// Stretch to fit width and height.
+		/// </summary>
+		[DescriptionAttribute("Stretch to fit width and height.")]
+		Stretch,
+		/// <summary>
+		/// Tile images.
+		/// </summary>
+		[DescriptionAttribute("Tile images.")]
+		Tile,
+		/// <summary>
+		/// Fit image to fill area and keep original image aspect ratio.
+		/// </summary>
+		[DescriptionAttribute("Fit image to fill area and keep original image aspect ratio.")]
+		Fit
+	}
+}

@@ -1,0 +1,28 @@
+// Joined from 016_ElvaRo/src/WPF/BindableCharting/BorderType.cs (this flavour holds no public copy; the core's is internal), adapted to ElvaRo.WPF.Charting.
+using System.ComponentModel;
+
+namespace ElvaRo.WPF.Charting
+{
+	/// <summary>
+	/// Border type.
+	/// </summary>
+	[DescriptionAttribute("Border type.")]
+	public enum BorderType
+	{
+		/// <summary>
+		/// No border.
+		/// </summary>
+        [DescriptionAttribute("No border.")]
+		None = 0,
+		/// <summary>
+		/// Border is inside the object.
+		/// </summary>
+		[DescriptionAttribute("Border is inside the object.")]
+		Inner = 1,
+		/// <summary>
+		/// Border is outside the object.
+		/// </summary>
+		[DescriptionAttribute("Border is outside the object.")]
+		Outer = 2,
+	}
+}

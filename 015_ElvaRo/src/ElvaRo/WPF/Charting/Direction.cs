@@ -1,0 +1,51 @@
+// Joined from 016_ElvaRo/src/WPF/BindableCharting/Direction.cs (this flavour holds no public copy; the core's is internal), adapted to ElvaRo.WPF.Charting.
+using System.Windows;
+using System.ComponentModel;
+
+namespace ElvaRo.WPF.Charting
+{
+    /// <summary>
+    /// Directions.
+    /// </summary>
+    [Description("Directions.")]
+    public enum Direction
+    {
+        /// <summary>
+        /// None.
+        /// </summary>
+        [Description("None.")]
+        None,
+        /// <summary>
+        /// Right.
+        /// </summary>
+        [Description("Right.")]
+        Right,
+        /// <summary>
+        /// Up.
+        /// </summary>
+        [Description("Up.")]
+        Up,
+        /// <summary>
+        /// Left.
+        /// </summary>
+        [Description("Left.")]
+        Left,
+        /// <summary>
+        /// Down.
+        /// </summary>
+        [Description("Down.")]
+        Down,
+
+        /// <summary>
+        /// Vertical (right).
+        /// </summary>
+        [Description("Vertical (right).")]
+        Vertical,
+
+        /// <summary>
+        /// Horizontal (down).
+        /// </summary>
+        [Description("Horizontal (down).")]
+        Horizontal
+    }
+}

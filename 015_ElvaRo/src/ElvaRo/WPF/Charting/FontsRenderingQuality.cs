@@ -1,0 +1,31 @@
+// Joined from 016_ElvaRo/src/WPF/BindableCharting/FontsRenderingQuality.cs (this flavour holds no public copy; the core's is internal), adapted to ElvaRo.WPF.Charting.
+using System.ComponentModel;
+using System.Windows.Media;
+
+namespace ElvaRo.WPF.Charting
+{
+    /// <summary>
+    /// Fonts rendering quality.
+    /// </summary>
+    [Description("Fonts rendering quality.")]
+    public enum FontsRenderingQuality
+    {
+        /// <summary>
+        /// No anti-aliasing, best performance.
+        /// </summary>
+        [Description("No anti-aliasing, best performance.")]
+        Low,
+
+        /// <summary>
+        /// Anti-aliased fonts.
+        /// </summary>
+        [Description("Anti-aliased fonts.")]
+        Mid,
+
+        /// <summary>
+        /// Best anti-aliasing, lowest performance.
+        /// </summary>
+        [Description("Best anti-aliasing, lowest performance.")]
+        High
+    }
+}

@@ -1,0 +1,42 @@
+// Joined from 016_ElvaRo/src/WPF/BindableCharting/GradientFill.cs (this flavour holds no public copy; the core's is internal), adapted to ElvaRo.WPF.Charting.
+using System.ComponentModel;
+
+namespace ElvaRo.WPF.Charting
+{
+    /// <summary>
+    /// Gradient fill type.
+    /// </summary>
+    [Description("Gradient fill type.")]
+    public enum GradientFill
+    {
+        /// <summary>
+        /// Solid fill, no gradient.
+        /// </summary>
+        [Description("Solid fill, no gradient.")]
+        Solid,
+
+        /// <summary>
+        /// Linear gradient.
+        /// </summary>
+        [Description("Linear gradient.")]
+        Linear,
+
+        /// <summary>
+        /// Gradient is shaded towards circle edges.
+        /// </summary>
+        [Description("Gradient is shaded towards circle edges.")]
+        Radial,
+
+        /// <summary>
+        /// Gradient is shaded towards area edges like ellipse.
+        /// </summary>
+        [Description("Gradient is shaded towards area edges like ellipse.")]
+        RadialStretched,
+
+        /// <summary>
+        /// Gradient is shaded from color1 to color2 and back to color1..
+        /// </summary>
+        [Description("Gradient is shaded from color1 to color2 and back to color1..")]
+        Cylindrical
+    }
+}

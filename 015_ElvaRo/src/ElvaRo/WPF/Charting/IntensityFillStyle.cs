@@ -1,0 +1,36 @@
+// Joined from 016_ElvaRo/src/WPF/BindableCharting/IntensityFillStyle.cs (this flavour holds no public copy; the core's is internal), adapted to ElvaRo.WPF.Charting.
+using System.ComponentModel;
+
+namespace ElvaRo.WPF.Charting
+{
+    /// <summary>
+    /// Intensity series fill style.
+    /// </summary>
+    [Description("Intensity series fill style.")]
+    public enum IntensityFillStyle
+    {
+        /// <summary>
+        /// No fill.
+        /// </summary>
+        [Description("No fill.")]
+        None,
+
+        /// <summary>
+        /// Coloring is made from surface data point array colors. 
+        /// </summary>
+        [Description("Coloring is made from surface data point array colors.")]
+        FromSurfacePoints,
+
+        /// <summary>
+        /// Single color tone applied over base color.
+        /// </summary>
+        [Description("Single color tone applied over base color.")]
+        Toned,
+
+        /// <summary>
+        /// Paletted, various colors set by the palette, applied over base color.
+        /// </summary>
+        [Description("Paletted, various colors set by the palette, applied over base color.")]
+        Paletted
+    }
+}

@@ -1,0 +1,24 @@
+// Joined from 016_ElvaRo/src/WPF/BindableCharting/LightType.cs (this flavour holds no public copy; the core's is internal), adapted to ElvaRo.WPF.Charting.
+using System.ComponentModel;
+
+namespace ElvaRo.WPF.Charting
+{
+    /// <summary>
+    /// Light type.
+    /// </summary>
+    [Description("Light type.")]
+    public enum LightType
+    {
+        /// <summary>
+        /// Directional with parallel light beams.
+        /// </summary>
+        [Description("Directional with parallel light beams.")]
+        Directional,
+
+        /// <summary>
+        /// Point of light, like sun.
+        /// </summary>
+        [Description("Point of light, like sun.")]
+        PointOfLight
+    }
+}

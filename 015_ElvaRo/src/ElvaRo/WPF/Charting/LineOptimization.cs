@@ -1,0 +1,30 @@
+// Joined from 016_ElvaRo/src/WPF/BindableCharting/LineOptimization.cs (this flavour holds no public copy; the core's is internal), adapted to ElvaRo.WPF.Charting.
+using System.ComponentModel;
+
+namespace ElvaRo.WPF.Charting
+{
+    /// <summary>
+    /// Line rendering optimization for 3D lines.
+    /// </summary>
+    [Description("Line rendering optimization for 3D lines.")]
+    public enum LineOptimization
+    {
+        /// <summary>
+        /// Line rendering with one pixel wide line.
+        /// </summary>
+        [Description("Line rendering with one pixel wide line.")]
+        Hairline,
+
+        /// <summary>
+        /// Line rendering as flat with specified width (by world coordinates).
+        /// </summary>
+        [Description("Line rendering as flat with specified width (by world coordinates).")]
+        Normal,
+
+        /// <summary>
+        /// Line as shaded with specified width.
+        /// </summary>
+        [Description("Line as shaded with specified width.")]
+        NormalWithShading
+    }
+}

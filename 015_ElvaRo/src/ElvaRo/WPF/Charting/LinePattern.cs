@@ -1,0 +1,42 @@
+// Joined from 016_ElvaRo/src/WPF/BindableCharting/LinePattern.cs (this flavour holds no public copy; the core's is internal), adapted to ElvaRo.WPF.Charting.
+using System.ComponentModel;
+
+namespace ElvaRo.WPF.Charting
+{
+    /// <summary>
+    /// Line patterns.
+    /// </summary>
+    [Description("Line patterns.")]
+    public enum LinePattern
+    {
+        /// <summary>
+        /// Solid line.
+        /// </summary>
+        [Description("Solid line.")]
+        Solid = unchecked((int)0xffffffff),
+               
+        /// <summary>
+        /// Dot line.
+        /// </summary>
+        [Description("Dot line.")]
+        Dot = 252645135,        
+
+        /// <summary>
+        /// Dash line.
+        /// </summary>
+        [Description("Dash line.")]
+        Dash = 65535,        
+
+        /// <summary>
+        /// Dash-dot line.
+        /// </summary>
+        [Description("Dash-dot line.")]
+        DashDot = 67092528,        
+
+        /// <summary>
+        /// Small dot line.
+        /// </summary>
+        [Description("Small dot line.")]
+        SmallDot = 1431655765,        
+    }
+}

@@ -1,0 +1,6 @@
+namespace ElvaRo.WPF.BindableCharting.SeriesXY
+{
+	public abstract class IntensitySeriesBase : SeriesBaseXY
+	{
+	}
+}
