@@ -115,8 +115,8 @@ namespace ElvaRo.WPF.BindableCharting
             wpfColor = colorToSet;
         }
 
-        // SetColorAndUpdateColorRD, ColorToRGBForShader, SetNode, CopyWPFColorToRDColor and
-        // CalcUIColor are the callers' other names for SetColor and SetColorRD, in both orders.
+        // SetColorAndUpdateColorRD, ColorToRGBForShader, SetNode, CopyWPFColorToRDColor, CalcUIColor,
+        // AssignColor, AssignColorRD, SetColors and ConvertFromNetColor are the callers' other names for SetColor and SetColorRD, in both orders.
         internal static void SetColorAndUpdateColorRD(ref Color wpfColor, Color colorToSet, ref ColorRD colorRD) { SetColor(ref wpfColor, colorToSet, ref colorRD); }
 
         internal static void SetColorAndUpdateColorRD(ref ColorRD colorRD, ColorRD colorToSet, ref Color wpfColor) { SetColorRD(ref colorRD, colorToSet, ref wpfColor); }
@@ -132,6 +132,14 @@ namespace ElvaRo.WPF.BindableCharting
         internal static void CopyWPFColorToRDColor(ref Color wpfColor, Color colorToSet, ref ColorRD colorRD) { SetColor(ref wpfColor, colorToSet, ref colorRD); }
 
         internal static void CalcUIColor(ref ColorRD colorRD, ColorRD colorToSet, ref Color wpfColor) { SetColorRD(ref colorRD, colorToSet, ref wpfColor); }
+
+        internal static void AssignColor(ref Color wpfColor, Color colorToSet, ref ColorRD colorRD) { SetColor(ref wpfColor, colorToSet, ref colorRD); }
+
+        internal static void AssignColorRD(ref ColorRD colorRD, ColorRD colorToSet, ref Color wpfColor) { SetColorRD(ref colorRD, colorToSet, ref wpfColor); }
+
+        internal static void SetColors(ref ColorRD colorRD, ColorRD colorToSet, ref Color wpfColor) { SetColorRD(ref colorRD, colorToSet, ref wpfColor); }
+
+        internal static void ConvertFromNetColor(ref ColorRD colorRD, ColorRD colorToSet, ref Color wpfColor) { SetColorRD(ref colorRD, colorToSet, ref wpfColor); }
 
         /// <summary>
         /// Converts a WPF colour to the rendering colour.
@@ -362,6 +370,50 @@ namespace ElvaRo.WPF.BindableCharting
                 disposable.Dispose();
                 disposable = null;
             }
+        }
+
+        #endregion
+
+        #region Reflection and ranges
+
+        /// <summary>
+        /// Limits the value to the range [min, max].
+        /// </summary>
+        internal static void FixDoubleValueToRange(ref double value, double min, double max)
+        {
+            if (value < min)
+                value = min;
+            else if (value > max)
+                value = max;
+        }
+
+        /// <summary>
+        /// Gets the assembly that declares the object's class, with its title (its name when it
+        /// has no title attribute) and its version.
+        /// </summary>
+        internal static System.Reflection.Assembly GetAssembly(object obj, out string title, out string version)
+        {
+            System.Reflection.Assembly assembly = obj.GetType().Assembly;
+            System.Reflection.AssemblyName name = assembly.GetName();
+            var titleAttribute = (System.Reflection.AssemblyTitleAttribute)Attribute.GetCustomAttribute(assembly, typeof(System.Reflection.AssemblyTitleAttribute));
+            title = titleAttribute != null && titleAttribute.Title.Length > 0 ? titleAttribute.Title : name.Name;
+            version = name.Version.ToString();
+            return assembly;
+        }
+
+        /// <summary>
+        /// Writes the header and then one "name: value" line for each public field and readable
+        /// property of the object.
+        /// </summary>
+        internal static string WriteStructToString(string header, object obj)
+        {
+            var sb = new System.Text.StringBuilder(header);
+            foreach (var field in obj.GetType().GetFields(System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance))
+                sb.Append(Environment.NewLine).Append(field.Name).Append(": ").Append(field.GetValue(obj));
+            foreach (var property in obj.GetType().GetProperties(System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance))
+                if (property.CanRead && property.GetIndexParameters().Length == 0)
+                    sb.Append(Environment.NewLine).Append(property.Name).Append(": ").Append(property.GetValue(obj, null));
+            return sb.ToString();
         }
 
         #endregion

@@ -628,7 +628,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 			// SetMarginOuter returns false on an unchanged value, so no notification is sent.
 			if (axisObj.SetMarginOuter(newMargin))
 			{
-				axisObj.NotifyChanged(1024u, null);
+				axisObj.InvalidateChart(1024u, null);
 			}
 		}
 		private static void OnTickMarkLocationChanged(DependencyObject dependencyObject, DependencyPropertyChangedEventArgs e)
@@ -637,7 +637,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 			RoundGridTickmarkLocation newValue = (RoundGridTickmarkLocation)e.NewValue;
 			if (axisObj.SetTickMarkLocation(newValue))
 			{
-				axisObj.NotifyChanged(0u, null);
+				axisObj.InvalidateChart(0u, null);
 			}
 		}
 		private static void OnAngularUnitDisplayChanged(DependencyObject dependencyObject, DependencyPropertyChangedEventArgs e)
@@ -663,7 +663,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 					axisObj.m_units.SetValue(RoundAxisTitle.TextProperty, StringTable.Get(97667));
 					break;
 			}
-			axisObj.NotifyChanged(1024u, null);
+			axisObj.InvalidateChart(1024u, null);
 		}
 		private static void OnGridAngularChanged(DependencyObject dependencyObject, DependencyPropertyChangedEventArgs e)
 		{
@@ -678,7 +678,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 			}
 			axisObj.SetGridOptionsAngular(newValue);
 			axisObj.m_bIsAngularGridDirty = true;
-			axisObj.NotifyChanged(1024u, null);
+			axisObj.InvalidateChart(1024u, null);
 		}
 		private static void OnAntiAliasingChanged(DependencyObject dependencyObject, DependencyPropertyChangedEventArgs e)
 		{
@@ -689,7 +689,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 				return;
 			}
 			axisObj.m_bAntialiasing = bAntialiasing;
-			axisObj.NotifyChanged(0u, null);
+			axisObj.InvalidateChart(0u, null);
 		}
 		private static void OnVisibleChanged(DependencyObject dependencyObject, DependencyPropertyChangedEventArgs e)
 		{
@@ -700,7 +700,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 				return;
 			}
 			axisObj.m_bVisible = visible;
-			axisObj.NotifyChanged(1024u, null);
+			axisObj.InvalidateChart(1024u, null);
 		}
 		private static void OnAutoFormatLabelsChanged(DependencyObject dependencyObject, DependencyPropertyChangedEventArgs e)
 		{
@@ -711,7 +711,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 				return;
 			}
 			axisObj.m_bAutoFormatLabels = autoFormat;
-			axisObj.NotifyChanged(1024u, null);
+			axisObj.InvalidateChart(1024u, null);
 		}
 		private static void OnTitleChanged(DependencyObject dependencyObject, DependencyPropertyChangedEventArgs e)
 		{
@@ -722,7 +722,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 				return;
 			}
 			axisObj.SetTitle(newValue);
-			axisObj.NotifyChanged(1024u, null);
+			axisObj.InvalidateChart(1024u, null);
 		}
 		private static void OnUnitsChanged(DependencyObject dependencyObject, DependencyPropertyChangedEventArgs e)
 		{
@@ -733,7 +733,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 				return;
 			}
 			axisObj.SetUnits(newValue);
-			axisObj.NotifyChanged(1024u, null);
+			axisObj.InvalidateChart(1024u, null);
 		}
 		private static void OnAxisColorChanged(DependencyObject dependencyObject, DependencyPropertyChangedEventArgs e)
 		{
@@ -744,7 +744,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 				return;
 			}
 			axisObj.SetAxisColor(newValue);
-			axisObj.NotifyChanged(1024u, null);
+			axisObj.InvalidateChart(1024u, null);
 		}
 		private static void OnAxisThicknessChanged(DependencyObject dependencyObject, DependencyPropertyChangedEventArgs e)
 		{
@@ -756,7 +756,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 			}
 			if (axisObj.SetAxisThickness(newThickness))
 			{
-				axisObj.NotifyChanged(0u, null);
+				axisObj.InvalidateChart(0u, null);
 			}
 		}
 		private static void OnLabelTicksGapChanged(DependencyObject dependencyObject, DependencyPropertyChangedEventArgs e)
@@ -768,7 +768,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 				return;
 			}
 			axisObj.m_dLabelTickGap = newValue;
-			axisObj.NotifyChanged(1024u, null);
+			axisObj.InvalidateChart(1024u, null);
 		}
 		private static void OnAngularLabelsVisibleChanged(DependencyObject dependencyObject, DependencyPropertyChangedEventArgs e)
 		{
@@ -779,7 +779,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 				return;
 			}
 			axisObj.m_bAngularLabelsVisible = newValue;
-			axisObj.NotifyChanged(1024u, null);
+			axisObj.InvalidateChart(1024u, null);
 		}
 		private static void OnAllowScalingChanged(DependencyObject dependencyObject, DependencyPropertyChangedEventArgs e)
 		{
@@ -790,7 +790,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 				return;
 			}
 			axisObj.m_bAllowMouseScaling = allowScaling;
-			axisObj.NotifyChanged(0u, null);
+			axisObj.InvalidateChart(0u, null);
 		}
 		private static void OnScaleNibsChanged(DependencyObject dependencyObject, DependencyPropertyChangedEventArgs e)
 		{
@@ -801,7 +801,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 				return;
 			}
 			axisObj.SetScaleNib(newValue);
-			axisObj.NotifyChanged(0u, null);
+			axisObj.InvalidateChart(0u, null);
 		}
 		private static void OnMajorDivCountChanged(DependencyObject dependencyObject, DependencyPropertyChangedEventArgs e)
 		{
@@ -824,7 +824,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 				return;
 			}
 			axisObj.m_iAngularAxisMajorDivCount = divCount;
-			axisObj.NotifyChanged(1024u, null);
+			axisObj.InvalidateChart(1024u, null);
 		}
 		private static void OnAngularAxisCircleVisibleChanged(DependencyObject dependencyObject, DependencyPropertyChangedEventArgs e)
 		{
@@ -835,7 +835,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 				return;
 			}
 			axisObj.m_bAngularAxisCircleVisible = visible;
-			axisObj.NotifyChanged(1024u, null);
+			axisObj.InvalidateChart(1024u, null);
 		}
 		private static void OnAngularAxisAutoDivSpacingChanged(DependencyObject dependencyObject, DependencyPropertyChangedEventArgs e)
 		{
@@ -846,7 +846,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 				return;
 			}
 			axisObj.m_bAngularAxisAutoDivSpacing = autoSpacing;
-			axisObj.NotifyChanged(1024u, null);
+			axisObj.InvalidateChart(1024u, null);
 		}
 		private static void OnLabelsFontChanged(DependencyObject dependencyObject, DependencyPropertyChangedEventArgs e)
 		{
@@ -868,14 +868,14 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 			axisObj.m_labelsFont = RenderTools.ToCoreFont(axisObj.m_labelsFontRef);
 			// Tick text height is re-measured only when a renderer and MeasureText are available.
 			// Otherwise the previous height is kept.
-			if (RenderTools.HasRenderer(axisObj.OwnerChart, false) && axisObj.OwnerChart.MeasureText != null && axisObj.m_labelsFont != null)
+			if (RenderTools.HasRenderer(axisObj.m_chart, false) && axisObj.m_chart.MeasureText != null && axisObj.m_labelsFont != null)
 			{
-				axisObj.m_iTicktextHeight = (int)axisObj.OwnerChart.MeasureText(
+				axisObj.m_iTicktextHeight = (int)axisObj.m_chart.MeasureText(
 					StringTable.Get(97708),
 					axisObj.m_labelsFont)
 				.Height;
 			}
-			axisObj.NotifyChanged(2u, null);
+			axisObj.InvalidateChart(2u, null);
 		}
 		private static void OnGridVisibilityOrderChanged(DependencyObject dependencyObject, DependencyPropertyChangedEventArgs e)
 		{
@@ -884,7 +884,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 			// The getter reads this field, not the dependency property, so the field must be
 			// updated here.
 			axisObj._gridVisibilityOrder = newValue;
-			axisObj.NotifyChanged(0u, null);
+			axisObj.InvalidateChart(0u, null);
 		}
 
 		/// <summary>
@@ -899,7 +899,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 				return;
 			}
 			axisObj.m_bDiamAxisLineVisible = diamAxisLineVisible;
-			axisObj.NotifyChanged(1024u, null);
+			axisObj.InvalidateChart(1024u, null);
 		}
 		#endregion
 
@@ -1293,9 +1293,9 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 		{
 			// The owner chart is captured before the base call, so a change of chart can be
 			// detected and all geometry invalidated.
-			LightningChart chart = OwnerChart;
+			LightningChart chart = m_chart;
 			bool updatedAnything = base.anglb(sender);
-			bool bInvalidateAll = chart != OwnerChart;
+			bool bInvalidateAll = chart != m_chart;
 
 			if (sender != null)
 			{
@@ -1547,7 +1547,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 				double thickness = m_iAxisThickness;
 				// The arc radius is radius + thickness, so the circle line sits just outside the
 				// plotting diameter.
-				OwnerChart.m_rd.CreateArcBuffer(m_pointCenter, 0, 2 * System.Math.PI, 0, 0, radius + thickness, m_axisColor, m_axisColor, m_iAxisThickness, ref circlePoints, ref circleBounds, ref m_vertexBufferCircle);
+				m_chart.m_rd.CreateArcBuffer(m_pointCenter, 0, 2 * System.Math.PI, 0, 0, radius + thickness, m_axisColor, m_axisColor, m_iAxisThickness, ref circlePoints, ref circleBounds, ref m_vertexBufferCircle);
 				m_bIsAngularDirty = false;
 			}
 		}
@@ -1618,7 +1618,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 		internal double ApplyMinMaxMargin(double length)
 		{
 			length -= (m_iMarginOuter + m_iAxisThickness) * 2f;
-			if (OwnerChart == null)
+			if (m_chart == null)
 			{
 				return length;
 			}
@@ -1628,10 +1628,10 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 			{
 				// Calculate height of ticks
 				if (m_labelsFont != null
-					&& OwnerChart.m_rd != null
-					&& OwnerChart.MeasureText != null)
+					&& m_chart.m_rd != null
+					&& m_chart.MeasureText != null)
 				{
-					m_rectTickText = OwnerChart.MeasureText(
+					m_rectTickText = m_chart.MeasureText(
 					StringTable.Get(97501),
 					m_labelsFont);
 				}
@@ -1692,11 +1692,11 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 		public event AngleChangedEventHandler AngularAxisAngleChanged;
 		public delegate void AngleChangedEventHandler(object sender, AngleChangedEventArgs e);
 		/// <summary>
-		/// OwnerChart and m_labelsFont must be set. The measured height is truncated to an int.
+		/// m_chart and m_labelsFont must be set. The measured height is truncated to an int.
 		/// </summary>
 		internal void MeasureTickTextHeight()
 		{
-			m_iTicktextHeight = (int)OwnerChart.MeasureText(
+			m_iTicktextHeight = (int)m_chart.MeasureText(
 				StringTable.Get(97487),
 				m_labelsFont)
 			.Height;
@@ -1832,7 +1832,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 
 			double magicScaler = 1;
 			CoreFont labelsFont = m_labelsFont;
-			m_rectTickText = OwnerChart.MeasureText(
+			m_rectTickText = m_chart.MeasureText(
 				StringTable.Get(97507),
 				labelsFont);
 			// The drag ring used for hit-testing lies inside the circle for Inside ticks and
@@ -2089,9 +2089,9 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 							}
 						}
 
-						RectangleRD size = OwnerChart.MeasureText(tickText, labelsFont);
+						RectangleRD size = m_chart.MeasureText(tickText, labelsFont);
 						SizeFloat sizeTextSize = size.Size;
-						RectangleRD rect2 = OwnerChart.m_rd.GetRotatedTextBounds(
+						RectangleRD rect2 = m_chart.m_rd.GetRotatedTextBounds(
 							sizeTextSize,
 							tickTextAngle,
 							new PointFloatRD(0.5f, 0.5f),
@@ -2157,7 +2157,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 			}
 			if (settings.TicksVisible)
 			{
-				VertexBuffer buff = OwnerChart.m_rd.CreateLineListBuffer(
+				VertexBuffer buff = m_chart.m_rd.CreateLineListBuffer(
 				pointArr,
 				true,
 				settings.TickLineWidth,
@@ -2172,7 +2172,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 			}
 			if (m_gridOptionsAngular != null && m_gridOptionsAngular.m_bVisible)
 			{
-				m_vertexBufferAngularGrid = OwnerChart.m_rd.CreateLineListBuffer(
+				m_vertexBufferAngularGrid = m_chart.m_rd.CreateLineListBuffer(
 				pointLinesArr,
 				true,
 				(float)m_gridOptionsAngular.m_dLineWidth,

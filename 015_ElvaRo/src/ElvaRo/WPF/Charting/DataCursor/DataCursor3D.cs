@@ -13,6 +13,7 @@ using System.Threading;
 
 namespace ElvaRo.WPF.Charting.DataCursor
 {
+    using PointFloat = ElvaRo.RenderingDefinitions.PointFloat;
 	/// <summary>
 	/// DataCursor shows information about the closest data value to the mouse cursor.
 	/// </summary>

@@ -10,6 +10,7 @@ using ElvaRo.WPF.Charting.Axes;
 
 namespace ElvaRo.WPF.Charting.DataCursor
 {
+    using PointFloat = ElvaRo.RenderingDefinitions.PointFloat;
 	/// <summary>
 	/// DataCursor shows information about the closest data value to the mouse cursor.
 	/// </summary>

@@ -14,6 +14,7 @@ using ElvaRo.WPF.Charting.Views.ViewXY;
 
 namespace ElvaRo.WPF.Charting.DataCursor
 {
+    using PointFloat = ElvaRo.RenderingDefinitions.PointFloat;
     /// <summary>
     /// Implementation of interface IDataCursor for the XY-view type.
     /// </summary>

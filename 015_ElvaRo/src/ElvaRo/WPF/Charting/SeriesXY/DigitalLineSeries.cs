@@ -1,5 +1,6 @@
 namespace ElvaRo.WPF.Charting.SeriesXY
 {  
+    using PointFloat = ElvaRo.RenderingDefinitions.PointFloat;
     using System;
     using System.Collections.Generic;
     using System.ComponentModel;

@@ -1,6 +1,7 @@
 // FreeformPointLineSeries: joined from 017_ElvaRo/src/ElvaRo/WPF/ChartingMVVM/SeriesXY/FreeformPointLineSeries.cs (the 017_ElvaRo flavour's copy); 015 and 023 hold none.
 namespace ElvaRo.WPF.Charting.SeriesXY
 {
+    using PointFloat = ElvaRo.RenderingDefinitions.PointFloat;
 	using System;
 	using System.Collections.Generic;
 	using System.ComponentModel;
