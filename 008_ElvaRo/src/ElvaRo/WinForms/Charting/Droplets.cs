@@ -4,6 +4,7 @@ using System.ComponentModel;
 using System.Windows.Forms;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.WinForms.Charting;
+using ElvaRo.WinForms.Charting.SeriesXY;
 using ElvaRo.WPF.BindableCharting;
 using Alignment = ElvaRo.RenderingDefinitions.Alignment;
 using PointFloat = ElvaRo.RenderingDefinitions.PointFloat;

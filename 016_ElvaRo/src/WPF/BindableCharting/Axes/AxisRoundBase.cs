@@ -865,7 +865,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 				axisObj.m_labelsFontRef = null;
 			}
 			axisObj.m_labelsFontRef = newValue;
-			axisObj.m_labelsFont = RenderTools.ToCoreFont(axisObj.m_labelsFontRef);
+			axisObj.m_labelsFont = axisObj.m_labelsFontRef.ToSharedFont();
 			// Tick text height is re-measured only when a renderer and MeasureText are available.
 			// Otherwise the previous height is kept.
 			if (RenderTools.HasRenderer(axisObj.m_chart, false) && axisObj.m_chart.MeasureText != null && axisObj.m_labelsFont != null)
@@ -1161,7 +1161,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 			CreateGridOptionsAngular();
 			// The field is set before the property, so OnAxisColorChanged returns early on the
 			// same value.
-			SetAxisColor(RenderTools.ToColor(m_axisColor));
+			SetAxisColor(ChartTools.CalcColor(m_axisColor));
 			// Set current values
 			SetCurrentValue(LabelsFontProperty, m_labelsFontRef);
 			SetCurrentValue(TitleProperty, m_title);
@@ -1175,7 +1175,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 		private void SetAxisColor(Color colorUI)
 		{
 			m_axisColorUI = colorUI;
-			m_axisColor = RenderTools.ToColorRD(m_axisColorUI);
+			m_axisColor = ChartTools.CalcColor(m_axisColorUI);
 		}
 
 
@@ -1210,11 +1210,11 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 
 			SetAxisColor(m_axisColorUI);
 
-			m_units.m_color = RenderTools.ToColorRD(m_units.m_colorUI);
-			m_title.m_color = RenderTools.ToColorRD(m_title.m_colorUI);
+			m_units.m_color = ChartTools.CalcColor(m_units.m_colorUI);
+			m_title.m_color = ChartTools.CalcColor(m_title.m_colorUI);
 
 			// Labels
-			m_labelsFont = RenderTools.ToCoreFont(m_labelsFontRef);
+			m_labelsFont = m_labelsFontRef.ToSharedFont();
 		}
 
 		/// <summary>
@@ -1339,7 +1339,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 			ChartTools.AssignColor(ref m_title.m_colorUI, DefaultColors.AxisTitle, ref m_title.m_color);
 			// The second assignment replaces the default title color with a version blended with
 			// black at 50.
-			Color newColor = RenderTools.ToColor(m_title.m_color.Blend(ColorRD.FromArgb(200, 0, 0, 0), 50));
+			Color newColor = ChartTools.CalcColor(m_title.m_color.Blend(ColorRD.FromArgb(200, 0, 0, 0), 50));
 			ChartTools.AssignColor(ref m_title.m_colorUI, newColor, ref m_title.m_color);
 			m_title.m_shadow.m_style = TextShadowStyle.Off;
 			m_title.m_shadow.m_offset.m_iX = 1;
@@ -1368,7 +1368,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 			// apply defaults
 			m_units.m_strTitleText = StringTable.Get(97455);
 			m_units.m_dAngle = 90;
-			ChartTools.AssignColorRD(ref m_units.m_color, RenderTools.ToColorRD(DefaultColors.AxisUnits), ref m_units.m_colorUI);
+			ChartTools.AssignColorRD(ref m_units.m_color, ChartTools.CalcColor(DefaultColors.AxisUnits), ref m_units.m_colorUI);
 			m_units.m_shadow.m_style = TextShadowStyle.Off;
 			m_units.m_iRadialOffsetPercentage = 100;
 			m_units.m_iRadialOffsetPixels = 25;
@@ -1406,7 +1406,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 			m_gridOptionsAngular = new GridOptionsAngular(this);
 			// The grid uses the default grid-line color at one third of its alpha. Example: alpha
 			// 255 becomes 85 with integer division.
-			Color newColor = RenderTools.ToColor(ColorRD.FromArgb(
+			Color newColor = ChartTools.CalcColor(ColorRD.FromArgb(
 				DefaultColors.GridLine.A / 3,
 				DefaultColors.GridLine.R,
 				DefaultColors.GridLine.G,
