@@ -180,7 +180,7 @@ namespace ElvaRo.WinForms.Charting
                 tickCache = axis.nvkuc.vumtb;
                 if (!axis.m_bCustomTicksEnabled)
                 {
-                    tickValues = axis.nvkuc.vumsz[axis.nvktz].esqoq;
+                    tickValues = axis.nvkuc.vumsz[axis.nvktz].oqoiv;
                 }
             }
             else
@@ -188,7 +188,7 @@ namespace ElvaRo.WinForms.Charting
                 tickCache = axis.nvkuc.vumtc;
                 if (!axis.m_bCustomTicksEnabled && 0 < axis.nvkuc.vumta.Count)
                 {
-                    tickValues = axis.nvkuc.vumta[axis.nvkua].esqoq;
+                    tickValues = axis.nvkuc.vumta[axis.nvkua].oqoiv;
                 }
             }
             formatString = tickCache.wpasc;

@@ -44,7 +44,7 @@ namespace ElvaRo.WPF.ChartingMVVM
       }
 
       {
-        this.m_rd.angep();
+        this.m_rd.InitializeXYDraw();
         this.amxst();
       }
 
@@ -599,38 +599,38 @@ namespace ElvaRo.WPF.ChartingMVVM
       if (this.m_view3D.anbme != null)
       {
         var listDynamic = amxrn(this.m_view3D);
-        this.m_rd.angee(listDynamic, this.m_view3D.m_camera.anbdn);
+        this.m_rd.SetLighting(listDynamic, this.m_view3D.m_camera.anbdn);
 
-        this.m_rd.angat(global::tashx.amvej, this.m_view3D.m_camera.anbdl);
-        this.m_rd.angat(global::tashx.amvek, this.m_view3D.m_camera.anbdo);
-        this.m_rd.angat(global::tashx.amvet, global::SharpDX.Matrix.Identity);
+        this.m_rd.SetTransform(global::tashx.amvej, this.m_view3D.m_camera.anbdl);
+        this.m_rd.SetTransform(global::tashx.amvek, this.m_view3D.m_camera.anbdo);
+        this.m_rd.SetTransform(global::tashx.amvet, global::SharpDX.Matrix.Identity);
 
-        this.m_rd.amwcq(global::tashs.amvao, true);
-        this.m_rd.amwcq(global::tashs.amvah, global::tashu.amtzx);
+        this.m_rd.SetRenderState(global::tashs.amvao, true);
+        this.m_rd.SetRenderState(global::tashs.amvah, global::tashu.amtzx);
 
         var chyData = new RenderingEngineBase.smchy();
         // highlight color
         chyData.amvok = this.m_view3D.m_zoomPanOptions.anbwt;
-        this.m_rd.anbca(chyData);
+        this.m_rd.SetMaterial(chyData);
 
         // anbme is drawn only when the highlight color has nonzero alpha. anbmf is always drawn.
         if (0 < this.m_view3D.m_zoomPanOptions.anbwt.A)
         {
-          this.m_rd.angdc(this.m_view3D.anbme);
+          this.m_rd.DrawWith3DDrawData(this.m_view3D.anbme);
         }
-        this.m_rd.angdc(this.m_view3D.anbmf);
+        this.m_rd.DrawWith3DDrawData(this.m_view3D.anbmf);
 
-        this.m_rd.amwcq(global::tashs.amvao, false);
+        this.m_rd.SetRenderState(global::tashs.amvao, false);
 
         // The ambient color and the anbtm material are set back so that later draws do not inherit
         // the highlight material.
-        this.m_rd.amwcq(global::tashs.amsxb, RenderingDefinitions.ColorRD.Black.amvqd());
+        this.m_rd.SetRenderState(global::tashs.amsxb, RenderingDefinitions.ColorRD.Black.amvqd());
 
-        this.m_rd.anbca(this.m_view3D.anbtm);
+        this.m_rd.SetMaterial(this.m_view3D.anbtm);
 
-        this.m_rd.angef();
+        this.m_rd.DisableLights();
 
-        this.m_rd.amwcq(global::tashs.amvah, global::tashu.amvea);
+        this.m_rd.SetRenderState(global::tashs.amvah, global::tashu.amvea);
       }
     }
 
@@ -649,9 +649,9 @@ namespace ElvaRo.WPF.ChartingMVVM
       v[4] = new Vector3(0, 0, 0);
       v[5] = direction * length;
 
-      global::ElvaRo.RenderingEngine.DrawData model = this.m_rd.angbk(v, true, lengthHead, global::tasiu.amtyv, global::tasis.amvhf, 1,
+      global::ElvaRo.RenderingEngine.DrawData model = this.m_rd.MakeLineDrawData3D(v, true, lengthHead, global::tasiu.amtyv, global::tasis.amvhf, 1,
         global::tasit.amtzx, color, global::tasiw.amvim);
-      this.m_rd.amwbf(model);
+      this.m_rd.DrawWithDrawData(model);
 
       global::ElvaRo.RenderingEngine.DrawData.Dispose(model);
     }
@@ -806,7 +806,7 @@ namespace ElvaRo.WPF.ChartingMVVM
               hiData.amvok);
           }
 
-          this.m_rd.anbca(hiData);
+          this.m_rd.SetMaterial(hiData);
         }
         else
         {
@@ -820,12 +820,12 @@ namespace ElvaRo.WPF.ChartingMVVM
               rectFill.m_material.anbah.amvok);
           }
 
-          this.m_rd.anbca(rectFill.m_material.anbah);
+          this.m_rd.SetMaterial(rectFill.m_material.anbah);
 
           rectFill.m_material.anbah.amvok = curValue;
         }
 
-        this.m_rd.angdc(rect.amtxb);
+        this.m_rd.DrawWith3DDrawData(rect.amtxb);
 
         if (rectFill.m_bUseImage)
         {
@@ -845,7 +845,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
       rd.amwcq(global::tashs.amsxb, RenderingDefinitions.ColorRD.Black.amvqd());
 
-      this.m_rd.anbca(this.m_view3D.anbtm);
+      this.m_rd.SetMaterial(this.m_view3D.anbtm);
 
       rd.angef();
       rd.amwcq(global::tashs.amvah, global::tashu.amvea);

@@ -62,19 +62,19 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 			//set light states
 			List<taskd> listLightPOLs = amxrn(m_view3D);
-			m_rd.angee(listLightPOLs, m_view3D.m_camera.m_vecEye);
+			m_rd.SetLighting(listLightPOLs, m_view3D.m_camera.m_vecEye);
 
-			m_rd.angat(tashx.m_mtxView, m_view3D.m_camera.m_mtxView);
-			m_rd.angat(tashx.m_mtxProjection, m_view3D.m_camera.m_mtxProjection);
+			m_rd.SetTransform(tashx.m_mtxView, m_view3D.m_camera.m_mtxView);
+			m_rd.SetTransform(tashx.m_mtxProjection, m_view3D.m_camera.m_mtxProjection);
 
-            m_rd.amwcq(tashs.m_bCullNone, true);
-			m_rd.angaa(0, SamplerState.AddressU, tashw.m_texaddrMirror);
-			m_rd.angaa(0, SamplerState.AddressV, tashw.m_texaddrMirror);
-			m_rd.angaa(0, SamplerState.AddressW, tashw.m_texaddrMirror);
+            m_rd.SetRenderState(tashs.m_bCullNone, true);
+			m_rd.SetSamplerState(0, SamplerState.AddressU, tashw.m_texaddrMirror);
+			m_rd.SetSamplerState(0, SamplerState.AddressV, tashw.m_texaddrMirror);
+			m_rd.SetSamplerState(0, SamplerState.AddressW, tashw.m_texaddrMirror);
 
-			m_rd.amwcm(true);
+			m_rd.EnableAntiAlias(true);
 
-			m_rd.angay(0, -1);
+			m_rd.SetTexture(0, -1);
 
 			// Pass 0 draws the opaque list and pass 1 the translucent list, so translucent
 			// polygons always blend over opaque ones already drawn.
@@ -96,7 +96,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 						p.anbli(m_view3D);
 
 
-						m_rd.angat(tashx.m_mtxWorld, p.m_mtxWorldFinal);
+						m_rd.SetTransform(tashx.m_mtxWorld, p.m_mtxWorldFinal);
 						if (p.IsHighlighted())
 						{
 							var temp2 = p.m_material.matMat;
@@ -123,10 +123,10 @@ namespace ElvaRo.WPF.ChartingMVVM
 							finalMat.m_uiEmissiveColor = finalMat.m_uiEmissiveColor.amvqe(eColor, 50d);
 							finalMat.m_uiSpecularColor = temp2.m_uiSpecularColor;
 							finalMat.m_uiAmbientColor = temp2.m_uiAmbientColor;
-							m_rd.anbca(finalMat);
+							m_rd.SetMaterial(finalMat);
 						}
 						else
-							m_rd.anbca(p.m_material.matMat);
+							m_rd.SetMaterial(p.m_material.matMat);
 
 
 						// The axis part is drawn with depth writes off so it does not hide what
@@ -134,13 +134,13 @@ namespace ElvaRo.WPF.ChartingMVVM
 						// every polygon leaves depth writing on.
 						if (p.m_polyAxis != null)
 						{
-							m_rd.amwcq(tashs.m_bDepthWrite, eDepthBufferMode.DepthBufferOff);
-							m_rd.angdc(p.m_polyAxis);
+							m_rd.SetRenderState(tashs.m_bDepthWrite, eDepthBufferMode.DepthBufferOff);
+							m_rd.DrawWith3DDrawData(p.m_polyAxis);
 						}
 						if (p.m_mtxTransform != null)
 						{
-							m_rd.amwcq(tashs.m_bDepthWrite, eDepthBufferMode.DepthBufferOn);
-							m_rd.angdc(p.m_mtxTransform);
+							m_rd.SetRenderState(tashs.m_bDepthWrite, eDepthBufferMode.DepthBufferOn);
+							m_rd.DrawWith3DDrawData(p.m_mtxTransform);
 						}
 					}
 				}
@@ -148,13 +148,13 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 			// Restore identity world, back-face culling, fog end and the background material, so
 			// later drawing starts from a known state.
-			m_rd.angat(tashx.m_mtxWorld, m_mtxIdentity);
-			m_rd.amwcq(tashs.m_bCullNone, false);
+			m_rd.SetTransform(tashx.m_mtxWorld, m_mtxIdentity);
+			m_rd.SetRenderState(tashs.m_bCullNone, false);
 
-			m_rd.amwcq(tashs.m_fFogEnd, ColorRD.Black.amvqd());
-			m_rd.anbca(m_view3D.m_materialBackgound);
+			m_rd.SetRenderState(tashs.m_fFogEnd, ColorRD.Black.amvqd());
+			m_rd.SetMaterial(m_view3D.m_materialBackgound);
             
-            m_rd.angef();
+            m_rd.DisableLights();
 		}
 
 		/// <summary>
@@ -245,10 +245,10 @@ namespace ElvaRo.WPF.ChartingMVVM
 							vec.Normalize();
 
 
-                            m_rd.angaq(tastd.anfys(45573) + iDIRLight.ToString() + tastd.anfys(45624), vec);
+                            m_rd.CurrentEffectSetValue(tastd.anfys(45573) + iDIRLight.ToString() + tastd.anfys(45624), vec);
 
-							m_rd.angaq(tastd.anfys(45626) + iDIRLight.ToString() + tastd.anfys(45624), lgt.m_uiDiffuseColor.amvry());
-							m_rd.angaq(tastd.anfys(45656) + iDIRLight.ToString() + tastd.anfys(45624), lgt.m_uiAmbientColor.amvry());
+							m_rd.CurrentEffectSetValue(tastd.anfys(45626) + iDIRLight.ToString() + tastd.anfys(45624), lgt.m_uiDiffuseColor.amvry());
+							m_rd.CurrentEffectSetValue(tastd.anfys(45656) + iDIRLight.ToString() + tastd.anfys(45624), lgt.m_uiAmbientColor.amvry());
 
 							iDIRLight++;
 
@@ -263,15 +263,15 @@ namespace ElvaRo.WPF.ChartingMVVM
 							if (lgt.m_bLocationFromCamera)
 								vecSourcePOL = v3d.m_camera.m_vecEye;
 
-							m_rd.angaq(tastd.anfys(45695)+ iPOLLight.ToString() + tastd.anfys(45624),vecSourcePOL );
+							m_rd.CurrentEffectSetValue(tastd.anfys(45695)+ iPOLLight.ToString() + tastd.anfys(45624),vecSourcePOL );
 
 
-							m_rd.angaq(tastd.anfys(45675)+ iPOLLight.ToString() + tastd.anfys(45624),lgt.m_uiDiffuseColor.amvry());
+							m_rd.CurrentEffectSetValue(tastd.anfys(45675)+ iPOLLight.ToString() + tastd.anfys(45624),lgt.m_uiDiffuseColor.amvry());
 
-							m_rd.angaq(tastd.anfys(45955)+ iPOLLight.ToString() + tastd.anfys(45624),lgt.m_uiAmbientColor.amvry());
+							m_rd.CurrentEffectSetValue(tastd.anfys(45955)+ iPOLLight.ToString() + tastd.anfys(45624),lgt.m_uiAmbientColor.amvry());
 
 
-							m_rd.angaq(tastd.anfys(45988)+ iPOLLight.ToString() + tastd.anfys(45624),new Vector3((float)lgt.m_dAttn0, (float)lgt.m_dAttn1, (float)lgt.m_dAttn2));
+							m_rd.CurrentEffectSetValue(tastd.anfys(45988)+ iPOLLight.ToString() + tastd.anfys(45624),new Vector3((float)lgt.m_dAttn0, (float)lgt.m_dAttn1, (float)lgt.m_dAttn2));
 
 							iPOLLight++;
 						}
@@ -280,10 +280,10 @@ namespace ElvaRo.WPF.ChartingMVVM
 			}
 			// Counts are pushed only after the loop, so they always match the number of indexed
 			// entries written above.
-			m_rd.angaq(tastd.anfys(46039),iDIRLight);
-			m_rd.angaq(tastd.anfys(46029),iPOLLight);
+			m_rd.CurrentEffectSetValue(tastd.anfys(46039),iDIRLight);
+			m_rd.CurrentEffectSetValue(tastd.anfys(46029),iPOLLight);
 
-			m_rd.angas();
+			m_rd.CurrentEffectCommitChanges();
 			// The member counts are set only after angas, so they always reflect the last
 			// completed light setup.
 			m_iEnabledDirectionalLightCount = iDIRLight;
@@ -294,9 +294,9 @@ namespace ElvaRo.WPF.ChartingMVVM
 		{
 			// A no-op until the renderer exists and angge reports true. The value sent is the
 			// inverse of bState.
-			if (m_rd == null || !m_rd.angge())
+			if (m_rd == null || !m_rd.CurrentEffectLoaded())
 				return;
-			m_rd.angaq(tastd.anfys(46077),!bState);
+			m_rd.CurrentEffectSetValue(tastd.anfys(46077),!bState);
 		}
 		#endregion //Render Section
 
@@ -338,17 +338,17 @@ namespace ElvaRo.WPF.ChartingMVVM
 			// The marker is created once at the camera target of that moment and reused
 			// afterwards, so later target changes do not move it.
 			if (amwxz.m_poly3DCamera == null)
-				amwxz.m_poly3DCamera = m_rd.angbp(2.0f, 2.0f, 2.0f, new Vector3((float)amwxz.m_camera.m_target.m_dX, (float)amwxz.m_camera.m_target.m_dY, (float)amwxz.m_camera.m_target.m_dZ), ColorRD.Red);
+				amwxz.m_poly3DCamera = m_rd.MakeBoxDrawData3D(2.0f, 2.0f, 2.0f, new Vector3((float)amwxz.m_camera.m_target.m_dX, (float)amwxz.m_camera.m_target.m_dY, (float)amwxz.m_camera.m_target.m_dZ), ColorRD.Red);
 
 			List<global::taskd> listPol = amxrn(amwxz);
-			m_rd.angee(listPol, amwxz.m_camera.m_vecEye);
+			m_rd.SetLighting(listPol, amwxz.m_camera.m_vecEye);
 
-			m_rd.angat(tashx.m_mtxView, amwxz.m_camera.m_mtxView);
-			m_rd.angat(tashx.m_mtxProjection, amwxz.m_camera.m_mtxProjection);
+			m_rd.SetTransform(tashx.m_mtxView, amwxz.m_camera.m_mtxView);
+			m_rd.SetTransform(tashx.m_mtxProjection, amwxz.m_camera.m_mtxProjection);
 
 
-			m_rd.angdc(amwxz.m_poly3DCamera);
-			m_rd.angef();
+			m_rd.DrawWith3DDrawData(amwxz.m_poly3DCamera);
+			m_rd.DisableLights();
 		}
 		#endregion //Draw Dorffle
 
@@ -366,9 +366,9 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 			List<taskd> listPol = amxrn(m_view3D);
 
-			m_rd.angee(listPol, m_view3D.m_camera.m_vecEye);
+			m_rd.SetLighting(listPol, m_view3D.m_camera.m_vecEye);
 
-			m_rd.amwcq(tashs.m_bCullNone, true);
+			m_rd.SetRenderState(tashs.m_bCullNone, true);
 
 			if (m_view3D.m_listWalls != null) //ORTHO WALLS
 			{
@@ -391,9 +391,9 @@ namespace ElvaRo.WPF.ChartingMVVM
 			#region Own background opaque objects
 			// The background material and culling state are restored between the opaque and
 			// transparent wall passes, so amxsp starts from the same state each time.
-			m_rd.anbca(m_view3D.m_materialBackgound);
-			m_rd.amwcq(tashs.m_bCullNone, false);
-			m_rd.amwcq(tashs.m_fFogEnd, ColorRD.Black.amvqd());
+			m_rd.SetMaterial(m_view3D.m_materialBackgound);
+			m_rd.SetRenderState(tashs.m_bCullNone, false);
+			m_rd.SetRenderState(tashs.m_fFogEnd, ColorRD.Black.amvqd());
 			#endregion
 
 
@@ -411,7 +411,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			}
 			#endregion
 
-			m_rd.angef();
+			m_rd.DisableLights();
 		}
 		#endregion //Draw Walls
 
@@ -483,7 +483,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 					ann.anbbk();
 				}
 
-				m_rd.amwbu(RectangleRD.Empty);
+				m_rd.SetClipRect(RectangleRD.Empty);
 
 				if (ann.m_eTargetCrosshair != TargetCrossHair.Off && ann.m_targetCoordSystem == AnnotationTargetCoordinates.AxisValues)
 				{
@@ -502,18 +502,18 @@ namespace ElvaRo.WPF.ChartingMVVM
 						// caller's viewport is then restored and the view rect recomputed.
 						RectangleRD rdOldViewport = v3d.anabs;
 						v3d.anady();
-						m_rd.angau(false);
-						m_rd.anghs(v3d.m_camera.m_tdstViewRect3d);
-						m_rd.angat(tashx.m_mtxWorld, Matrix.Identity);
-						m_rd.amwcq(tashs.m_bTextureEnabled, true);
+						m_rd.PrepareFor3D(false);
+						m_rd.SetViewAndProjectionMatrix(v3d.m_camera.m_tdstViewRect3d);
+						m_rd.SetTransform(tashx.m_mtxWorld, Matrix.Identity);
+						m_rd.SetRenderState(tashs.m_bTextureEnabled, true);
 
-						m_rd.anggi(rdOldViewport);
-						m_rd.amwbf(ann.m_materialCrossHair);
-						m_rd.anggi(rdViewportRect);
+						m_rd.SetViewPort(rdOldViewport);
+						m_rd.DrawWithDrawData(ann.m_materialCrossHair);
+						m_rd.SetViewPort(rdViewportRect);
 
 						v3d.anady();
-						m_rd.anghs(v3d.m_camera.m_tdstViewRect3d);
-						m_rd.angep();
+						m_rd.SetViewAndProjectionMatrix(v3d.m_camera.m_tdstViewRect3d);
+						m_rd.InitializeXYDraw();
 					}
 				}
 
@@ -522,12 +522,12 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 			// All annotation transformations are drawn in one batch after the loop, then disposed,
 			// since the list owns them.
-			m_rd.amwbs(listAnnoTransformations, false);
+			m_rd.DrawRotatedStringBatch(listAnnoTransformations, false);
 			listAnnoTransformations.DisposeAllAndClear();
 
             // Texturing was enabled for crosshairs and is turned off so later drawing is not
             // textured.
-            m_rd.amwcq(tashs.m_bTextureEnabled, false);
+            m_rd.SetRenderState(tashs.m_bTextureEnabled, false);
         }
         #endregion //Draw Dimensions
 
@@ -539,12 +539,12 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// </summary>
         private void amxrz(out List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> listEngineAxes)
         {
-            m_rd.angef();
-            m_rd.angat(tashx.m_mtxView, amwxz.m_camera.m_mtxView);
-            m_rd.angat(tashx.m_mtxProjection, amwxz.m_camera.m_mtxProjection);
+            m_rd.DisableLights();
+            m_rd.SetTransform(tashx.m_mtxView, amwxz.m_camera.m_mtxView);
+            m_rd.SetTransform(tashx.m_mtxProjection, amwxz.m_camera.m_mtxProjection);
             // Depth is read-only while axis geometry is gathered and set back on at the end.
-            m_rd.amwcq(tashs.m_bDepthWrite, eDepthBufferMode.DepthBufferReadOnly);
-            m_rd.anbca(amwxz.m_materialBackgound);
+            m_rd.SetRenderState(tashs.m_bDepthWrite, eDepthBufferMode.DepthBufferReadOnly);
+            m_rd.SetMaterial(amwxz.m_materialBackgound);
 
             List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> listEngineAxesAdded = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
 
@@ -687,7 +687,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 listEngineAxesAdded.AddRange((IEnumerable<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>)listEngineAxesBackground);
 
             listEngineAxes = listEngineAxesAdded;
-            m_rd.amwcq(tashs.m_bDepthWrite, eDepthBufferMode.DepthBufferOn);
+            m_rd.SetRenderState(tashs.m_bDepthWrite, eDepthBufferMode.DepthBufferOn);
 
         }
 

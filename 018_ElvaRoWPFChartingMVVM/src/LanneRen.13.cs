@@ -165,7 +165,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // The three colors are passed in the order axis, highlight and grid, which is the
                 // order the highlight block above overrides them. The three cells returned here
                 // are later owned by the axis as anevc, aneva and anevb.
-                m_rd.angbf(axisColor, axisMouseHighlightColor, linearGridColor, lineThickness, axis.m_bReversed, out minorTickCell, out majorTickCell, out gridMinorCell);
+                m_rd.Initialize3DAxisDrawData(axisColor, axisMouseHighlightColor, linearGridColor, lineThickness, axis.m_bReversed, out minorTickCell, out majorTickCell, out gridMinorCell);
 
                 int noofVertices = 0;
 
@@ -905,7 +905,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                 // The axis line quad is written into minorTickCell, which becomes anevc and is
                 // drawn on every call.
-                m_rd.angbh(ref minorTickCell, ref noofVertices, ref axisVertex1, ref axisVertex2, ref axisVertex3, ref axisVertex4, ref amwxz.m_camera.anbdn, drawMinorTicks);
+                m_rd.Update3DAxisPosition(ref minorTickCell, ref noofVertices, ref axisVertex1, ref axisVertex2, ref axisVertex3, ref axisVertex4, ref amwxz.m_camera.anbdn, drawMinorTicks);
 
                 // anbcx spans line vertices 1 and 4, and anevq spans the grid bounds that amxsa
                 // returned.
@@ -918,7 +918,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     // The vertex counter starts at 0 again for every cell that is filled.
                     noofVertices = 0;
-                    m_rd.angbi(ref majorTickCell, ref noofVertices, ref nibAVertex1, ref nibAVertex2, ref nibAVertex3, ref nibAVertex4, ref amwxz.m_camera.anbdn, drawMinorTicks);
+                    m_rd.Update3DAxisNibPosition(ref majorTickCell, ref noofVertices, ref nibAVertex1, ref nibAVertex2, ref nibAVertex3, ref nibAVertex4, ref amwxz.m_camera.anbdn, drawMinorTicks);
 
                     // With a reversed axis the nib bounds swap, so anevo spans nib B and anevp
                     // spans nib A.
@@ -933,7 +933,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         axis.anevp = new BoundingBox(nibBVertex1, nibBVertex3);
                     }
                     noofVertices = 0;
-                    m_rd.angbi(ref gridMinorCell, ref noofVertices, ref nibBVertex1, ref nibBVertex2, ref nibBVertex3, ref nibBVertex4, ref amwxz.m_camera.anbdn, drawMinorTicks);
+                    m_rd.Update3DAxisNibPosition(ref gridMinorCell, ref noofVertices, ref nibBVertex1, ref nibBVertex2, ref nibBVertex3, ref nibBVertex4, ref amwxz.m_camera.anbdn, drawMinorTicks);
                 }
 
                 // planePos holds -1, 0 or +1 per component, and multiplying by half the view size
@@ -1167,7 +1167,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     _customTicksCount = axis.anexo.Length;
                 }
                 int nmbVertices = _customTicksCount * 2;
-                m_rd.angbg(nmbVertices, tasir.amtaz, ref axis.anevd);
+                m_rd.Initialize3DVertices(nmbVertices, tasir.amtaz, ref axis.anevd);
 
                 int v = 0;
                 RectangleRD labelBounds = RectangleRD.Empty;
@@ -1226,9 +1226,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // the loop under the same condition.
                 if (0 < _customTicksCount)
                 {
-                    m_rd.anggi(m_view3D.anabs);
+                    m_rd.SetViewPort(m_view3D.anabs);
                     m_view3D.anady();
-                    m_rd.anghs(m_view3D.m_camera.anbdv);
+                    m_rd.SetViewAndProjectionMatrix(m_view3D.m_camera.anbdv);
                 }
                 for (int i = 0; i < _customTicksCount; i++)
                 {
@@ -1303,9 +1303,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     // tick.
                                     customVertices[v] = majorStart;
 
-                                    m_rd.angbj(ref axis.anevd, ref v, ref majorStart, customTick.amvlw.amvqd());
+                                    m_rd.Update3DDrawDataPoint(ref axis.anevd, ref v, ref majorStart, customTick.amvlw.amvqd());
                                     customVertices[v] = majorEnd;
-                                    m_rd.angbj(ref axis.anevd, ref v, ref majorEnd, customTick.amvlw.amvqd());
+                                    m_rd.Update3DDrawDataPoint(ref axis.anevd, ref v, ref majorEnd, customTick.amvlw.amvqd());
                                     customTickAdded = true;
                                 }
                             }
@@ -1335,8 +1335,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                             majorStart = amwxz.amwrw(new Vector3(majorTickEnd.X + offsetX, majorTickEnd.Y + offsetY, majorTickEnd.Z + offsetZ), 0.5f);
                             majorEnd = amwxz.amwrw(new Vector3(majorTickStart.X + offsetX, majorTickStart.Y + offsetY, majorTickStart.Z + offsetZ), 0.5f);
 
-                            m_rd.angbj(ref axis.anevd, ref v, ref majorStart, majorTickColor2);
-                            m_rd.angbj(ref axis.anevd, ref v, ref majorEnd, majorTickColor2);
+                            m_rd.Update3DDrawDataPoint(ref axis.anevd, ref v, ref majorStart, majorTickColor2);
+                            m_rd.Update3DDrawDataPoint(ref axis.anevd, ref v, ref majorEnd, majorTickColor2);
                         }
 
                         if (axis.m_bLabelsVisible)
@@ -1399,16 +1399,16 @@ namespace ElvaRo.WPF.ChartingMVVM
                 }
                 if (0 < _customTicksCount)
                 {
-                    m_rd.anggi(m_view3D.anabs);
+                    m_rd.SetViewPort(m_view3D.anabs);
                     m_view3D.anady();
-                    m_rd.anghs(m_view3D.m_camera.anbdv);
+                    m_rd.SetViewAndProjectionMatrix(m_view3D.m_camera.anbdv);
                 }
                 if (axis.m_bCustomTicksEnabled == true)
                 {
                     // For this renderer feature only, anevd is replaced by a cell built from
                     // customVertices, so each custom tick keeps its own color. The old anevd is
                     // released with amwho before being replaced.
-                    if (m_rd.anfzt() == FeatureNumberViewPie3D)
+                    if (m_rd.GetDirectX() == FeatureNumberViewPie3D)
                     {
                         var colors = new ColorRD[customVertices.Length];
                         // Each tick color is written to both of its endpoints. Tick 0 fills slots
@@ -1419,7 +1419,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             colors[i * 2] = (ColorRD)_tickColors[i];
                             colors[i * 2 + 1] = (ColorRD)_tickColors[i];
                         }
-                        global::ElvaRo.RenderingEngine.DrawData cell = m_rd.angbk(
+                        global::ElvaRo.RenderingEngine.DrawData cell = m_rd.MakeLineDrawData3D(
                             customVertices, true, 1f,
                             tasiu.amtyv, tasis.amvhf,
                             1, tasit.amsyx, colors, tasiw.amvim);
@@ -1440,7 +1440,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     axis.anevh = amxsj(axis.anexo, axis);
                     int minTickAmnt = axis.anevh.Length;
 
-                    m_rd.angbg(minTickAmnt * 2, tasir.amtaz, ref axis.aneve);
+                    m_rd.Initialize3DVertices(minTickAmnt * 2, tasir.amtaz, ref axis.aneve);
 
                     double tickValue;
                     int vertCount = 0;
@@ -1465,8 +1465,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                             majorStart = amwxz.amwrw(new Vector3(minorTickEnd.X + offsetX, minorTickEnd.Y + offsetY, minorTickEnd.Z + offsetZ), 0.5f);
                             majorEnd = amwxz.amwrw(new Vector3(minorTickStart.X + offsetX, minorTickStart.Y + offsetY, minorTickStart.Z + offsetZ), 0.5f);
 
-                            m_rd.angbj(ref axis.aneve, ref vertCount, ref majorStart, minorTickColor2);
-                            m_rd.angbj(ref axis.aneve, ref vertCount, ref majorEnd, minorTickColor2);
+                            m_rd.Update3DDrawDataPoint(ref axis.aneve, ref vertCount, ref majorStart, minorTickColor2);
+                            m_rd.Update3DDrawDataPoint(ref axis.aneve, ref vertCount, ref majorEnd, minorTickColor2);
                         }
                     }
                 }
@@ -1612,44 +1612,44 @@ namespace ElvaRo.WPF.ChartingMVVM
                     axis.anevi.amvlw = axis.m_title.amvlw;
             }
 
-            m_rd.amwcm(true);
-            m_rd.amwcq(tashs.amvdv, tasia.amvfe);
-            m_rd.amwcq(tashs.amvcn, tasia.amvfe);
-            m_rd.amwcq(tashs.amvdu, tashy.amusr);
-            m_rd.amwcq(tashs.amvag, tashy.amusr);
-            m_rd.amwcq(tashs.amvdt, tashy.amusq);
-            m_rd.amwcq(tashs.amvaf, tashy.amusq);
+            m_rd.EnableAntiAlias(true);
+            m_rd.SetRenderState(tashs.amvdv, tasia.amvfe);
+            m_rd.SetRenderState(tashs.amvcn, tasia.amvfe);
+            m_rd.SetRenderState(tashs.amvdu, tashy.amusr);
+            m_rd.SetRenderState(tashs.amvag, tashy.amusr);
+            m_rd.SetRenderState(tashs.amvdt, tashy.amusq);
+            m_rd.SetRenderState(tashs.amvaf, tashy.amusq);
 
             // amxtm(false) and amxtm(true) bracket all the drawing below.
             amxtm(false);
 
             // The cell holding the axis line is always drawn.
-            m_rd.angdc(axis.anevc);
+            m_rd.DrawWith3DDrawData(axis.anevc);
 
             if (axis.m_bAllowMouseScaling == true)
             {
-                m_rd.angdc(axis.aneva);
-                m_rd.angdc(axis.anevb);
+                m_rd.DrawWith3DDrawData(axis.aneva);
+                m_rd.DrawWith3DDrawData(axis.anevb);
             }
             if ((axis.m_minorTickStyle != null) && (axis.m_minorTickStyle.m_bVisible) && !axis.m_bCustomTicksEnabled)
             {
-                m_rd.angdc(axis.aneve);
+                m_rd.DrawWith3DDrawData(axis.aneve);
             }
             if ((axis.m_majorTickStyle != null) && (axis.m_majorTickStyle.m_bVisible))
             {
-                m_rd.angdc(axis.anevd);
+                m_rd.DrawWith3DDrawData(axis.anevd);
             }
             
-            m_rd.amwcq(tashs.amvdu, tashy.amusr);
-            m_rd.amwcq(tashs.amvag, tashy.amusm);
-            m_rd.amwcq(tashs.amvdt, tashy.amusn);
-            m_rd.amwcq(tashs.amvaf, tashy.amusn);
+            m_rd.SetRenderState(tashs.amvdu, tashy.amusr);
+            m_rd.SetRenderState(tashs.amvag, tashy.amusm);
+            m_rd.SetRenderState(tashs.amvdt, tashy.amusn);
+            m_rd.SetRenderState(tashs.amvaf, tashy.amusn);
             bool axisTextStarted = false;
             // angep is called at most once, before the first text box. axisTextStarted stops the
             // units block from calling it again.
             if (axis.anevi != null && axis.m_title != null)
             {
-                m_rd.angep();
+                m_rd.InitializeXYDraw();
                 axisTextStarted = true;
                 // The box is centred on the text anchor using the cached measured size. For
                 // example, an anchor of (300,150) and a size of 80×20 give a top-left of
@@ -1664,7 +1664,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             {
                 if (!axisTextStarted)
                 {
-                    m_rd.angep();
+                    m_rd.InitializeXYDraw();
                 }
                 axisTextStarted = true;
                 RectangleRD rect = new RectangleRD(axis.anevj.amvlv.X - (axis.m_units.amvlr.Width / 2),
@@ -1675,10 +1675,10 @@ namespace ElvaRo.WPF.ChartingMVVM
             // These states are set only when a title or units box was drawn.
             if (axisTextStarted)
             {
-                m_rd.angat(tashx.amvej, m_view3D.m_camera.anbdl);
-                m_rd.angat(tashx.amvek, m_view3D.m_camera.anbdo);
-                m_rd.amwcq(tashs.amuzz, tasic.amvfq);
-                m_rd.amwcq(tashs.amvac, true);
+                m_rd.SetTransform(tashx.amvej, m_view3D.m_camera.anbdl);
+                m_rd.SetTransform(tashx.amvek, m_view3D.m_camera.anbdo);
+                m_rd.SetRenderState(tashs.amuzz, tasic.amvfq);
+                m_rd.SetRenderState(tashs.amvac, true);
             }
             amxtm(true);
 

@@ -27,7 +27,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 		/// </summary>
 		void RenderSurfaceSeries(SurfaceSeries3DBase series, out List<FontDrawParamsWPF> listFontParams) {
 			listFontParams = new List<FontDrawParamsWPF> ();
-			bool useShaderParams = m_rd.angge ();
+			bool useShaderParams = m_rd.CurrentEffectLoaded ();
 			if (series.m_bVisible) {
 				// Any missing reference among anbii, anbij and anbik forces the rebuild below.
 				if (series.anbii == null || series.anbij == null || series.anbik == null) {
@@ -69,20 +69,20 @@ namespace ElvaRo.WPF.ChartingMVVM {
 				}
 				// This is the view's material. The bitmap branch swaps in matParams and restores
 				// this one after drawing.
-				m_rd.anbca (m_view3D.anbtm);
+				m_rd.SetMaterial (m_view3D.anbtm);
 				if (useShaderParams) {
-					m_rd.angaq (global::tastd.anfys (85023), matParams.amvok.amvry ());
-					m_rd.angaq (global::tastd.anfys (85004), matParams.amwvw.amvry ());
-					m_rd.angaq (global::tastd.anfys (85042), matParams.amvol.amvry ());
-					m_rd.angaq (global::tastd.anfys (85024), matParams.amwvx);
+					m_rd.CurrentEffectSetValue (global::tastd.anfys (85023), matParams.amvok.amvry ());
+					m_rd.CurrentEffectSetValue (global::tastd.anfys (85004), matParams.amwvw.amvry ());
+					m_rd.CurrentEffectSetValue (global::tastd.anfys (85042), matParams.amvol.amvry ());
+					m_rd.CurrentEffectSetValue (global::tastd.anfys (85024), matParams.amwvx);
 					// The offsets are minus half of each dimension, for example width 100 gives
 					// -50.
-					m_rd.angaq (global::tastd.anfys (85078), (float)(-m_view3D.m_dimensions.m_dWidth / 2));
-					m_rd.angaq (global::tastd.anfys (85075), (float)(-m_view3D.m_dimensions.m_dHeight / 2));
-					m_rd.angaq (global::tastd.anfys (85080), (float)(-m_view3D.m_dimensions.m_dDepth / 2));
-					m_rd.angaq (global::tastd.anfys (85061), (amxez ? 1 : 0));
-					m_rd.angaq (global::tastd.anfys (85064), 0);
-					m_rd.angas ();
+					m_rd.CurrentEffectSetValue (global::tastd.anfys (85078), (float)(-m_view3D.m_dimensions.m_dWidth / 2));
+					m_rd.CurrentEffectSetValue (global::tastd.anfys (85075), (float)(-m_view3D.m_dimensions.m_dHeight / 2));
+					m_rd.CurrentEffectSetValue (global::tastd.anfys (85080), (float)(-m_view3D.m_dimensions.m_dDepth / 2));
+					m_rd.CurrentEffectSetValue (global::tastd.anfys (85061), (amxez ? 1 : 0));
+					m_rd.CurrentEffectSetValue (global::tastd.anfys (85064), 0);
+					m_rd.CurrentEffectCommitChanges ();
 				}
 				bool hasZPoints = series.angoq ();
 				bool hasAreaMap = series.angor ();
@@ -95,12 +95,12 @@ namespace ElvaRo.WPF.ChartingMVVM {
 				amxtd (series);
 				// Suppressed lighting passes null instead of the light list.
 				if (!series.m_bSuppressLighting) {
-					m_rd.angee (listLights, m_view3D.m_camera.anbdn);
+					m_rd.SetLighting (listLights, m_view3D.m_camera.anbdn);
 				}
 				else {
-					m_rd.angee (null, m_view3D.m_camera.anbdn);
+					m_rd.SetLighting (null, m_view3D.m_camera.anbdn);
 				}
-				m_rd.amwcq (State.GL_MAX_TEXTURE_SIZE, true);
+				m_rd.SetRenderState (State.GL_MAX_TEXTURE_SIZE, true);
 				// Only ShaderApproximation sets this flag. It triggers anggu after the fill, after
 				// the wireframe and after the area map.
 				bool useAlphaPrecalculated = false;;
@@ -113,7 +113,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 					// run per setting.
 					case TransparencyRenderMode.OrderingTriangles: {
 							if (series.andfj) {
-								m_rd.anggo (series.andgi, m_view3D.m_camera.anbdn);
+								m_rd.Order3DTriangles (series.andgi, m_view3D.m_camera.anbdn);
 								series.andfj = false;
 							};
 							break;
@@ -126,265 +126,265 @@ namespace ElvaRo.WPF.ChartingMVVM {
 						// nothing is drawn for this style, whereas the other styles fall back to a
 						// plain angdc.
 						if (series.m_bitmapFill != null && series.m_bitmapFill.m_image != null && useShaderParams) {
-							m_rd.angap (global::tastd.anfys (85118));
+							m_rd.CurrentEffectSetTechnique (global::tastd.anfys (85118));
 							amxsq (series.m_palette);
-							m_rd.angaq (global::tastd.anfys (85090), series.andhe.amvry());
+							m_rd.CurrentEffectSetValue (global::tastd.anfys (85090), series.andhe.amvry());
 							// Half the height scaler, for example 20 gives 10.
 							double xz = heightScaler / 2d;
-							m_rd.angaq (global::tastd.anfys (85395), (float)xz);
+							m_rd.CurrentEffectSetValue (global::tastd.anfys (85395), (float)xz);
 							// The mode depends on Z points and monochrome: without Z points 16,
 							// with colour 17, monochrome 18.
 							if (!hasZPoints) {
-								m_rd.angaq (global::tastd.anfys (85429), 16);
+								m_rd.CurrentEffectSetValue (global::tastd.anfys (85429), 16);
 							}
 							else if (hasZPoints && !isMonochrome) {
-								m_rd.angaq (global::tastd.anfys (85429), 17);
+								m_rd.CurrentEffectSetValue (global::tastd.anfys (85429), 17);
 							}
 							else {
-								m_rd.angaq (global::tastd.anfys (85429), 18);
+								m_rd.CurrentEffectSetValue (global::tastd.anfys (85429), 18);
 							}
 
-							m_rd.angaq (global::tastd.anfys (85064), 1);
+							m_rd.CurrentEffectSetValue (global::tastd.anfys (85064), 1);
 							// Saturation is a percentage scaled to 0..1, for example 75 gives
 							// 0.75.
-							m_rd.angaq (global::tastd.anfys (85433), (float)(series.m_dColorSaturation / 100d));
+							m_rd.CurrentEffectSetValue (global::tastd.anfys (85433), (float)(series.m_dColorSaturation / 100d));
 
 							var bm = series.m_bitmapFill;
 							// A negative handle, or a true result from amuoj, makes a new texture.
 							// The handle is stored back on the bitmap fill so later frames reuse
 							// it.
-							if (bm.amtqi < 0 || m_rd.amuoj (bm.amtqi)) {
-								bm.amtqi = m_rd.amune (bm.amylu, bm.m_iImageAlpha);
+							if (bm.amtqi < 0 || m_rd.IsTextureDisposed (bm.amtqi)) {
+								bm.amtqi = m_rd.CreateTexture (bm.amylu, bm.m_iImageAlpha);
 							}
-							m_rd.angar (global::tastd.anfys (85417), bm.amtqi);
-							m_rd.angas ();
-							m_rd.anbca (matParams);
+							m_rd.CurrentEffectSetTexture (global::tastd.anfys (85417), bm.amtqi);
+							m_rd.CurrentEffectCommitChanges ();
+							m_rd.SetMaterial (matParams);
 							//sampler setstate
-							m_rd.angaa (0, SamplerState.AddressU, TextureAddressMode.Border);
-							m_rd.angaa (0, SamplerState.AddressV, TextureAddressMode.Border);
-							m_rd.angaa (0, SamplerState.AddressW, TextureAddressMode.Border);
+							m_rd.SetSamplerState (0, SamplerState.AddressU, TextureAddressMode.Border);
+							m_rd.SetSamplerState (0, SamplerState.AddressV, TextureAddressMode.Border);
+							m_rd.SetSamplerState (0, SamplerState.AddressW, TextureAddressMode.Border);
 							if (bm.m_bAntialias) {
-								m_rd.angaa (0, SamplerState.MinFilter, TextureFilter.Linear);
-								m_rd.angaa (0, SamplerState.MagFilter, TextureFilter.Linear);
+								m_rd.SetSamplerState (0, SamplerState.MinFilter, TextureFilter.Linear);
+								m_rd.SetSamplerState (0, SamplerState.MagFilter, TextureFilter.Linear);
 							}
 							else {
-								m_rd.angaa (0, SamplerState.MinFilter, TextureFilter.None);
-								m_rd.angaa (0, SamplerState.MagFilter, TextureFilter.None);
+								m_rd.SetSamplerState (0, SamplerState.MinFilter, TextureFilter.None);
+								m_rd.SetSamplerState (0, SamplerState.MagFilter, TextureFilter.None);
 							}
-							m_rd.angal ();
-							m_rd.angan (0);
+							m_rd.CurrentEffectBegin ();
+							m_rd.CurrentEffectBeginPass (0);
 							amxsu (series);
 							// angdc runs only when angdv returns false. The same pattern repeats
 							// for every style.
-							if (!m_rd.angdv (series.andgi)) {
-								m_rd.angdc (series.andgi);
+							if (!m_rd.DrawWithVertexAndIndexBufferData3D (series.andgi)) {
+								m_rd.DrawWith3DDrawData (series.andgi);
 							}
-							m_rd.angao ();
-							m_rd.angam ();
+							m_rd.CurrentEffectEndPass ();
+							m_rd.CurrentEffectEnd ();
 							// After the draw, texture parameter and slot 0 are cleared with -1,
 							// then the view material is restored.
-							m_rd.angar (global::tastd.anfys (85417), -1);
-							m_rd.angay (0, -1);
-							m_rd.anbca (m_view3D.anbtm);
+							m_rd.CurrentEffectSetTexture (global::tastd.anfys (85417), -1);
+							m_rd.SetTexture (0, -1);
+							m_rd.SetMaterial (m_view3D.anbtm);
 						}
 					} else if (series.m_fillStyle == SurfaceFillStyle.Toned) {
 							if (useShaderParams) {
-								m_rd.angap (global::tastd.anfys (85118));
-								m_rd.angaq (global::tastd.anfys (85470), series.ancmn.amvry ());
-								m_rd.angaq (global::tastd.anfys (85090), series.andhe.amvry ());
+								m_rd.CurrentEffectSetTechnique (global::tastd.anfys (85118));
+								m_rd.CurrentEffectSetValue (global::tastd.anfys (85470), series.ancmn.amvry ());
+								m_rd.CurrentEffectSetValue (global::tastd.anfys (85090), series.andhe.amvry ());
 
 								double xz = heightScaler/2d;
-								m_rd.angaq (global::tastd.anfys (85395), (float)xz);
+								m_rd.CurrentEffectSetValue (global::tastd.anfys (85395), (float)xz);
 								amxsq(series.m_palette);
 								//set color array material
-								m_rd.angaq (global::tastd.anfys (85433), (float)(series.m_dColorSaturation/100d));
+								m_rd.CurrentEffectSetValue (global::tastd.anfys (85433), (float)(series.m_dColorSaturation/100d));
 								// Modes 8 and 9 need both Z points and a non-empty palette list.
 								// Anything else uses 7.
 								if (hasZPoints && 0 < series.m_palette.amztj.Count) {
 									if (!isMonochrome) {
-										m_rd.angaq (global::tastd.anfys (85429), 8);
+										m_rd.CurrentEffectSetValue (global::tastd.anfys (85429), 8);
 									}
 									else {
-										m_rd.angaq (global::tastd.anfys (85429), 9);
+										m_rd.CurrentEffectSetValue (global::tastd.anfys (85429), 9);
 									}
 								}
 								else {
-									m_rd.angaq (global::tastd.anfys (85429), 7);
+									m_rd.CurrentEffectSetValue (global::tastd.anfys (85429), 7);
 								}
-								m_rd.angas ();
-								m_rd.angal ();
-								m_rd.angan (0);
+								m_rd.CurrentEffectCommitChanges ();
+								m_rd.CurrentEffectBegin ();
+								m_rd.CurrentEffectBeginPass (0);
 								amxsu (series);
-								if (!m_rd.angdv (series.andgi)) {
-									m_rd.angdc (series.andgi);
+								if (!m_rd.DrawWithVertexAndIndexBufferData3D (series.andgi)) {
+									m_rd.DrawWith3DDrawData (series.andgi);
 								}
-								m_rd.angao ();
-								m_rd.angam ();
+								m_rd.CurrentEffectEndPass ();
+								m_rd.CurrentEffectEnd ();
 							}
-							else if (!m_rd.angdv (series.andgi)) {
-								m_rd.angdc (series.andgi);
+							else if (!m_rd.DrawWithVertexAndIndexBufferData3D (series.andgi)) {
+								m_rd.DrawWith3DDrawData (series.andgi);
 							}
 						} else if (series.m_fillStyle == SurfaceFillStyle.FromSurfacePoints) {
 							if (useShaderParams) {
-								m_rd.angap (global::tastd.anfys (85118));
+								m_rd.CurrentEffectSetTechnique (global::tastd.anfys (85118));
 								amxsq(series.m_palette);
-								m_rd.angaq (global::tastd.anfys (85090), series.andhe.amvry ());
+								m_rd.CurrentEffectSetValue (global::tastd.anfys (85090), series.andhe.amvry ());
 								double xz = heightScaler/2d;
-								m_rd.angaq (global::tastd.anfys (85395), (float)xz);
+								m_rd.CurrentEffectSetValue (global::tastd.anfys (85395), (float)xz);
 								//set color array material
 								if (hasZPoints) {
 									if (!isMonochrome) {
-										m_rd.angaq (global::tastd.anfys (85429), 5);
+										m_rd.CurrentEffectSetValue (global::tastd.anfys (85429), 5);
 									}
 									else {
-										m_rd.angaq (global::tastd.anfys (85429), 6);
+										m_rd.CurrentEffectSetValue (global::tastd.anfys (85429), 6);
 									}
 								}
 								else {
-									m_rd.angaq (global::tastd.anfys (85429), 4);
+									m_rd.CurrentEffectSetValue (global::tastd.anfys (85429), 4);
 								}
-								m_rd.angaq (global::tastd.anfys (85433), (float)(series.m_dColorSaturation/100d));
-								m_rd.angas();
-								m_rd.angal ();
-								m_rd.angan (0);
+								m_rd.CurrentEffectSetValue (global::tastd.anfys (85433), (float)(series.m_dColorSaturation/100d));
+								m_rd.CurrentEffectCommitChanges();
+								m_rd.CurrentEffectBegin ();
+								m_rd.CurrentEffectBeginPass (0);
 								amxsu (series);
-								if (!m_rd.angdv (series.andgi)) {
-									m_rd.angdc (series.andgi);
+								if (!m_rd.DrawWithVertexAndIndexBufferData3D (series.andgi)) {
+									m_rd.DrawWith3DDrawData (series.andgi);
 								}
-								m_rd.angao ();
-								m_rd.angam ();
+								m_rd.CurrentEffectEndPass ();
+								m_rd.CurrentEffectEnd ();
 							}
-							else if (!m_rd.angdv (series.andgi)) {
-								m_rd.angdc (series.andgi);
+							else if (!m_rd.DrawWithVertexAndIndexBufferData3D (series.andgi)) {
+								m_rd.DrawWith3DDrawData (series.andgi);
 							}
 						} else if (series.m_fillStyle == SurfaceFillStyle.PalettedByY) {
 							if (useShaderParams) {
-								m_rd.angap (global::tastd.anfys (85118));
+								m_rd.CurrentEffectSetTechnique (global::tastd.anfys (85118));
 								amxsq(series.m_palette);
-								m_rd.angaq (global::tastd.anfys (85090), series.andhe.amvry ());
+								m_rd.CurrentEffectSetValue (global::tastd.anfys (85090), series.andhe.amvry ());
 
 								double xz = heightScaler/2d;
-								m_rd.angaq (global::tastd.anfys (85395), (float)xz);
+								m_rd.CurrentEffectSetValue (global::tastd.anfys (85395), (float)xz);
 								//set specific material
 								if (series.m_palette.amztj.Count <= 0) {
-									m_rd.angaq (global::tastd.anfys (85429), 1); //color array says to not use color (for color array = 0)
+									m_rd.CurrentEffectSetValue (global::tastd.anfys (85429), 1); //color array says to not use color (for color array = 0)
 								}
 								else if(series.m_palette.m_type == PaletteType.Linear) {
 									if (!hasZPoints) {
-										m_rd.angaq (global::tastd.anfys (85429), 10);
+										m_rd.CurrentEffectSetValue (global::tastd.anfys (85429), 10);
 									}
 									else if (hasZPoints && !isMonochrome) {
-										m_rd.angaq (global::tastd.anfys (85429), 11);
+										m_rd.CurrentEffectSetValue (global::tastd.anfys (85429), 11);
 									}
 									else {
-										m_rd.angaq (global::tastd.anfys (85429), 12);
+										m_rd.CurrentEffectSetValue (global::tastd.anfys (85429), 12);
 									}
 								}
 								else {
 									if (!hasZPoints) {
-										m_rd.angaq (global::tastd.anfys (85429), 13);
+										m_rd.CurrentEffectSetValue (global::tastd.anfys (85429), 13);
 									}
 									else if (hasZPoints && !isMonochrome) {
-										m_rd.angaq (global::tastd.anfys (85429), 14);
+										m_rd.CurrentEffectSetValue (global::tastd.anfys (85429), 14);
 									}
 									else {
-										m_rd.angaq (global::tastd.anfys (85429), 15);
+										m_rd.CurrentEffectSetValue (global::tastd.anfys (85429), 15);
 									}
 								}
-								m_rd.angaq (global::tastd.anfys (85433), (float)(series.m_dColorSaturation/100d));
-								m_rd.angas();
-								m_rd.angal ();
-								m_rd.angan (0);
+								m_rd.CurrentEffectSetValue (global::tastd.anfys (85433), (float)(series.m_dColorSaturation/100d));
+								m_rd.CurrentEffectCommitChanges();
+								m_rd.CurrentEffectBegin ();
+								m_rd.CurrentEffectBeginPass (0);
 								amxsu (series);
-								if (!m_rd.angdv (series.andgi)) {
-									m_rd.angdc (series.andgi);
+								if (!m_rd.DrawWithVertexAndIndexBufferData3D (series.andgi)) {
+									m_rd.DrawWith3DDrawData (series.andgi);
 								}
-								m_rd.angao ();
-								m_rd.angam ();
+								m_rd.CurrentEffectEndPass ();
+								m_rd.CurrentEffectEnd ();
 							}
-							else if (!m_rd.angdv (series.andgi)) {
-								m_rd.angdc (series.andgi);
+							else if (!m_rd.DrawWithVertexAndIndexBufferData3D (series.andgi)) {
+								m_rd.DrawWith3DDrawData (series.andgi);
 							}
 						} else if (series.m_fillStyle == SurfaceFillStyle.PalettedByValue) {
 							if (useShaderParams) {
-								m_rd.angap (global::tastd.anfys (85118));
+								m_rd.CurrentEffectSetTechnique (global::tastd.anfys (85118));
 								amxsq(series.m_palette);
-								m_rd.angaq (global::tastd.anfys (85090), series.andhe.amvry ());
+								m_rd.CurrentEffectSetValue (global::tastd.anfys (85090), series.andhe.amvry ());
 								double xz = heightScaler/2d;
-								m_rd.angaq (global::tastd.anfys (85395), (float)xz);
+								m_rd.CurrentEffectSetValue (global::tastd.anfys (85395), (float)xz);
 								// This value stays in effect until a later branch overwrites it or
 								// the cleanup resets it to 0.
-								m_rd.angaq (global::tastd.anfys (85064), 3);
+								m_rd.CurrentEffectSetValue (global::tastd.anfys (85064), 3);
 								//set specific material
 								if (series.m_palette.amztj.Count <= 0) {
-									m_rd.angaq (global::tastd.anfys (85429), 1); //color array says to not use color (for color array = 0)
+									m_rd.CurrentEffectSetValue (global::tastd.anfys (85429), 1); //color array says to not use color (for color array = 0)
 								}
 								else if(series.m_palette.m_type == PaletteType.Linear) {
 									if (!hasZPoints) {
-										m_rd.angaq (global::tastd.anfys (85429), 10);
+										m_rd.CurrentEffectSetValue (global::tastd.anfys (85429), 10);
 									}
 									else if (hasZPoints && !isMonochrome) {
-										m_rd.angaq (global::tastd.anfys (85429), 11);
+										m_rd.CurrentEffectSetValue (global::tastd.anfys (85429), 11);
 									}
 									else {
-										m_rd.angaq (global::tastd.anfys (85429), 12);
+										m_rd.CurrentEffectSetValue (global::tastd.anfys (85429), 12);
 									}
 								}
 								else {
 									if (!hasZPoints) {
-										m_rd.angaq (global::tastd.anfys (85429), 13);
+										m_rd.CurrentEffectSetValue (global::tastd.anfys (85429), 13);
 									}
 									else if (hasZPoints && !isMonochrome) {
-										m_rd.angaq (global::tastd.anfys (85429), 14);
+										m_rd.CurrentEffectSetValue (global::tastd.anfys (85429), 14);
 									}
 									else {
-										m_rd.angaq (global::tastd.anfys (85429), 15);
+										m_rd.CurrentEffectSetValue (global::tastd.anfys (85429), 15);
 									}
 								}
-								m_rd.angaq (global::tastd.anfys (85433), (float)(series.m_dColorSaturation/100d));
-								m_rd.angas();
-								m_rd.angal ();
-								m_rd.angan (0);
+								m_rd.CurrentEffectSetValue (global::tastd.anfys (85433), (float)(series.m_dColorSaturation/100d));
+								m_rd.CurrentEffectCommitChanges();
+								m_rd.CurrentEffectBegin ();
+								m_rd.CurrentEffectBeginPass (0);
 								amxsu (series);
-								if (!m_rd.angdv (series.andgi)) {
-									m_rd.angdc (series.andgi);
+								if (!m_rd.DrawWithVertexAndIndexBufferData3D (series.andgi)) {
+									m_rd.DrawWith3DDrawData (series.andgi);
 								}
-								m_rd.angao ();
-								m_rd.angam ();
+								m_rd.CurrentEffectEndPass ();
+								m_rd.CurrentEffectEnd ();
 							}
-							else if (!m_rd.angdv (series.andgi)) {
-								m_rd.angdc (series.andgi);
+							else if (!m_rd.DrawWithVertexAndIndexBufferData3D (series.andgi)) {
+								m_rd.DrawWith3DDrawData (series.andgi);
 							}
 						} else if (series.m_fillStyle == SurfaceFillStyle.None) {
 							if (useShaderParams) {
-								m_rd.angap (global::tastd.anfys (85118));
+								m_rd.CurrentEffectSetTechnique (global::tastd.anfys (85118));
 								amxsq(series.m_palette);
-								m_rd.angaq (global::tastd.anfys (85090), series.andhe.amvry ());
+								m_rd.CurrentEffectSetValue (global::tastd.anfys (85090), series.andhe.amvry ());
 								double xz = heightScaler/2d;
-								m_rd.angaq (global::tastd.anfys (85395), (float)xz);
+								m_rd.CurrentEffectSetValue (global::tastd.anfys (85395), (float)xz);
 								//set specific material
 								if (!hasZPoints) {
-									m_rd.angaq (global::tastd.anfys (85429), 1);
+									m_rd.CurrentEffectSetValue (global::tastd.anfys (85429), 1);
 								}
 								else if (hasZPoints && !isMonochrome) {
-									m_rd.angaq (global::tastd.anfys (85429), 2);
+									m_rd.CurrentEffectSetValue (global::tastd.anfys (85429), 2);
 								}
 								else {
-									m_rd.angaq (global::tastd.anfys (85429), 3);
+									m_rd.CurrentEffectSetValue (global::tastd.anfys (85429), 3);
 								}
-								m_rd.angaq (global::tastd.anfys (85433), (float)(series.m_dColorSaturation/100d));
-								m_rd.angas();
-								m_rd.angal ();
-								m_rd.angan (0);
+								m_rd.CurrentEffectSetValue (global::tastd.anfys (85433), (float)(series.m_dColorSaturation/100d));
+								m_rd.CurrentEffectCommitChanges();
+								m_rd.CurrentEffectBegin ();
+								m_rd.CurrentEffectBeginPass (0);
 								amxsu (series);
-								if (!m_rd.angdv (series.andgi)) {
-									m_rd.angdc (series.andgi);
+								if (!m_rd.DrawWithVertexAndIndexBufferData3D (series.andgi)) {
+									m_rd.DrawWith3DDrawData (series.andgi);
 								}
-								m_rd.angao ();
-								m_rd.angam ();
+								m_rd.CurrentEffectEndPass ();
+								m_rd.CurrentEffectEnd ();
 							}
-							else if (!m_rd.angdv (series.andgi)) {
-								m_rd.angdc (series.andgi);
+							else if (!m_rd.DrawWithVertexAndIndexBufferData3D (series.andgi)) {
+								m_rd.DrawWith3DDrawData (series.andgi);
 							}
 						}
 				}
@@ -392,7 +392,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 				if (useAlphaPrecalculated) {
 					m_rd.anggu();
 				}
-				m_rd.amwcq (State.GL_MAX_TEXTURE_SIZE, true);
+				m_rd.SetRenderState (State.GL_MAX_TEXTURE_SIZE, true);
 
 				//wireframe draw
 				if (amxtg(series)) {
@@ -401,23 +401,23 @@ namespace ElvaRo.WPF.ChartingMVVM {
 					// exactly 1 takes the else path.
 					if (series.m_lineStyleWireframe.m_dWidth > 1 && series.angop()) {
 						if (useShaderParams) {
-							m_rd.angap (global::tastd.anfys (85118));
-							m_rd.angaq (global::tastd.anfys (85429), 19);
-							m_rd.angaq (global::tastd.anfys (85064), 2);
-							m_rd.angaq (global::tastd.anfys (85453), (float)series.m_lineStyleWireframe.m_dWidth);
-							m_rd.angaq<RawColor4> (global::tastd.anfys (85490), series.m_lineStyleWireframe.amvlw.amvry ());
+							m_rd.CurrentEffectSetTechnique (global::tastd.anfys (85118));
+							m_rd.CurrentEffectSetValue (global::tastd.anfys (85429), 19);
+							m_rd.CurrentEffectSetValue (global::tastd.anfys (85064), 2);
+							m_rd.CurrentEffectSetValue (global::tastd.anfys (85453), (float)series.m_lineStyleWireframe.m_dWidth);
+							m_rd.CurrentEffectSetValue<RawColor4> (global::tastd.anfys (85490), series.m_lineStyleWireframe.amvlw.amvry ());
 							//set perspective values
-							m_rd.angat(MatrixType.View, m_view3D.m_camera.anbdl);
-							m_rd.angat(MatrixType.Projection, m_view3D.m_camera.anbdo);
-							m_rd.angas();
+							m_rd.SetTransform(MatrixType.View, m_view3D.m_camera.anbdl);
+							m_rd.SetTransform(MatrixType.Projection, m_view3D.m_camera.anbdo);
+							m_rd.CurrentEffectCommitChanges();
 							// Culling is switched off around the draw and set to Back afterwards.
 							// It ends as Back regardless of its state before.
 							if (series.andgw) {
-								m_rd.amwcq<CullMode>(State.GL_CULL_FACE, CullMode.None);
+								m_rd.SetRenderState<CullMode>(State.GL_CULL_FACE, CullMode.None);
 							}
 							amxtm(series.m_lineStyleWireframe.m_enumLineOptimization == LineOptimization.NormalWithShading);
-							m_rd.angal();
-							m_rd.angan (0);
+							m_rd.CurrentEffectBegin();
+							m_rd.CurrentEffectBeginPass (0);
 							amxsu (series);
 							// A non-null andgu selects angdw with andgj and andgv. Otherwise andgj
 							// is drawn alone.
@@ -425,21 +425,21 @@ namespace ElvaRo.WPF.ChartingMVVM {
 								m_rd.angdw (series.andgj, series.andgv);
 							}
 							else {
-								m_rd.angdc (series.andgj);
+								m_rd.DrawWith3DDrawData (series.andgj);
 							}
-							m_rd.angao ();
-							m_rd.angam ();
+							m_rd.CurrentEffectEndPass ();
+							m_rd.CurrentEffectEnd ();
 							if (series.andgw) {
-								m_rd.amwcq<CullMode> (State.GL_CULL_FACE, CullMode.Back);
+								m_rd.SetRenderState<CullMode> (State.GL_CULL_FACE, CullMode.Back);
 							}
 						}
 					}
 					else {
 						//set perspective values
-						m_rd.angat(MatrixType.View, m_view3D.m_camera.anbdl);
-						m_rd.angat(MatrixType.Projection, m_view3D.m_camera.anbdo);
+						m_rd.SetTransform(MatrixType.View, m_view3D.m_camera.anbdl);
+						m_rd.SetTransform(MatrixType.Projection, m_view3D.m_camera.anbdo);
 						if (series.andgw) {
-							m_rd.amwcq<CullMode> (State.GL_CULL_FACE, CullMode.None);
+							m_rd.SetRenderState<CullMode> (State.GL_CULL_FACE, CullMode.None);
 						}
 						amxtm(series.m_lineStyleWireframe.m_enumLineOptimization == LineOptimization.NormalWithShading);
 						amxsu (series);
@@ -447,41 +447,41 @@ namespace ElvaRo.WPF.ChartingMVVM {
 							m_rd.angdw (series.andgj, series.andgv);
 						}
 						else {
-							m_rd.angdc (series.andgj);
+							m_rd.DrawWith3DDrawData (series.andgj);
 						}
 						if (series.andgw) {
-							m_rd.amwcq<CullMode> (State.GL_CULL_FACE, CullMode.Back);
+							m_rd.SetRenderState<CullMode> (State.GL_CULL_FACE, CullMode.Back);
 						}
 					}
 				}
 				else if (amxth(series)) {
 					if (series.m_lineStyleWireframe.m_dWidth > 1 && series.angop()) {
 						if (useShaderParams) {
-							m_rd.angap (global::tastd.anfys (85118));
-							m_rd.angaq (global::tastd.anfys (85429), 20);
-							m_rd.angaq (global::tastd.anfys (85064), 2);
-							m_rd.angaq (global::tastd.anfys (85453), (float)series.m_lineStyleWireframe.m_dWidth);
+							m_rd.CurrentEffectSetTechnique (global::tastd.anfys (85118));
+							m_rd.CurrentEffectSetValue (global::tastd.anfys (85429), 20);
+							m_rd.CurrentEffectSetValue (global::tastd.anfys (85064), 2);
+							m_rd.CurrentEffectSetValue (global::tastd.anfys (85453), (float)series.m_lineStyleWireframe.m_dWidth);
 							//set perspective values
-							m_rd.angat(MatrixType.View, m_view3D.m_camera.anbdl);
-							m_rd.angat(MatrixType.Projection, m_view3D.m_camera.anbdo);
-							m_rd.angas();
+							m_rd.SetTransform(MatrixType.View, m_view3D.m_camera.anbdl);
+							m_rd.SetTransform(MatrixType.Projection, m_view3D.m_camera.anbdo);
+							m_rd.CurrentEffectCommitChanges();
 							if (series.andgw) {
-								m_rd.amwcq<CullMode> (State.GL_CULL_FACE, CullMode.None);
+								m_rd.SetRenderState<CullMode> (State.GL_CULL_FACE, CullMode.None);
 							}
 							amxtm(series.m_lineStyleWireframe.m_enumLineOptimization == LineOptimization.NormalWithShading);
-							m_rd.angal();
-							m_rd.angan (0);
+							m_rd.CurrentEffectBegin();
+							m_rd.CurrentEffectBeginPass (0);
 							amxsu (series);
 							if (series.andgu != null) {
 								m_rd.angdw (series.andgj, series.andgv);
 							}
 							else {
-								m_rd.angdc (series.andgj);
+								m_rd.DrawWith3DDrawData (series.andgj);
 							}
-							m_rd.angao ();
-							m_rd.angam ();
+							m_rd.CurrentEffectEndPass ();
+							m_rd.CurrentEffectEnd ();
 							if (series.andgw) {
-								m_rd.amwcq<CullMode> (State.GL_CULL_FACE, CullMode.Back);
+								m_rd.SetRenderState<CullMode> (State.GL_CULL_FACE, CullMode.Back);
 							}
 						}
 					}
@@ -489,13 +489,13 @@ namespace ElvaRo.WPF.ChartingMVVM {
 						// Unlike the amxtg thin path, this path reapplies the lights unless
 						// lighting is suppressed.
 						if (!series.m_bSuppressLighting) {
-							m_rd.angee (listLights, m_view3D.m_camera.anbdn);
+							m_rd.SetLighting (listLights, m_view3D.m_camera.anbdn);
 						}
 						//set perspective values
-						m_rd.angat(MatrixType.View, m_view3D.m_camera.anbdl);
-						m_rd.angat(MatrixType.Projection, m_view3D.m_camera.anbdo);
+						m_rd.SetTransform(MatrixType.View, m_view3D.m_camera.anbdl);
+						m_rd.SetTransform(MatrixType.Projection, m_view3D.m_camera.anbdo);
 						if (series.andgw) {
-							m_rd.amwcq<CullMode> (State.GL_CULL_FACE, CullMode.None);
+							m_rd.SetRenderState<CullMode> (State.GL_CULL_FACE, CullMode.None);
 						}
 						amxtm(series.m_lineStyleWireframe.m_enumLineOptimization == LineOptimization.NormalWithShading);
 						amxsu (series);
@@ -503,61 +503,61 @@ namespace ElvaRo.WPF.ChartingMVVM {
 							m_rd.angdw (series.andgj, series.andgv);
 						}
 						else {
-							m_rd.angdc (series.andgj);
+							m_rd.DrawWith3DDrawData (series.andgj);
 						}
 						if (series.andgw) {
-							m_rd.amwcq<CullMode> (State.GL_CULL_FACE, CullMode.Back);
+							m_rd.SetRenderState<CullMode> (State.GL_CULL_FACE, CullMode.Back);
 						}
 					}
 				}
 				else if (amxti(series)) { //lines from fill style palette
 					if (useShaderParams) {
-						m_rd.angap (global::tastd.anfys (85118));
+						m_rd.CurrentEffectSetTechnique (global::tastd.anfys (85118));
 						// Thin lines, or a false angop(), use palette modes 10 or 13 with 0. Thick
 						// lines use 21 or 22 with 2, plus width and colour.
 						if (!(series.m_lineStyleWireframe.m_dWidth > 1) || !series.angop()) {
-							m_rd.angaq (global::tastd.anfys (85433), (float)(series.m_dColorSaturation/100d));
-							m_rd.angaq (global::tastd.anfys (85064), 0);
+							m_rd.CurrentEffectSetValue (global::tastd.anfys (85433), (float)(series.m_dColorSaturation/100d));
+							m_rd.CurrentEffectSetValue (global::tastd.anfys (85064), 0);
 							if (series.m_palette.m_type == PaletteType.Linear) {
-								m_rd.angaq (global::tastd.anfys (85429), 10);
+								m_rd.CurrentEffectSetValue (global::tastd.anfys (85429), 10);
 							}
 							else {
-								m_rd.angaq (global::tastd.anfys (85429), 13);
+								m_rd.CurrentEffectSetValue (global::tastd.anfys (85429), 13);
 							}
 						}
 						else {
 							if (series.m_palette.m_type == PaletteType.Linear) {
-								m_rd.angaq (global::tastd.anfys (85429), 21);
+								m_rd.CurrentEffectSetValue (global::tastd.anfys (85429), 21);
 							}
 							else {
-								m_rd.angaq (global::tastd.anfys (85429), 22);
+								m_rd.CurrentEffectSetValue (global::tastd.anfys (85429), 22);
 							}
-							m_rd.angaq (global::tastd.anfys (85064), 2);
-							m_rd.angaq (global::tastd.anfys (85453), (float)series.m_lineStyleWireframe.m_dWidth);
-							m_rd.angaq<RawColor4> (global::tastd.anfys (85490), series.m_lineStyleWireframe.amvlw.amvry ());
+							m_rd.CurrentEffectSetValue (global::tastd.anfys (85064), 2);
+							m_rd.CurrentEffectSetValue (global::tastd.anfys (85453), (float)series.m_lineStyleWireframe.m_dWidth);
+							m_rd.CurrentEffectSetValue<RawColor4> (global::tastd.anfys (85490), series.m_lineStyleWireframe.amvlw.amvry ());
 						}
 						amxsr(series);
 						//set perspective values
-						m_rd.angat(MatrixType.View, m_view3D.m_camera.anbdl);
-						m_rd.angat(MatrixType.Projection, m_view3D.m_camera.anbdo);
+						m_rd.SetTransform(MatrixType.View, m_view3D.m_camera.anbdl);
+						m_rd.SetTransform(MatrixType.Projection, m_view3D.m_camera.anbdo);
 						if (series.andgw) {
-							m_rd.amwcq<CullMode> (State.GL_CULL_FACE, CullMode.None);
+							m_rd.SetRenderState<CullMode> (State.GL_CULL_FACE, CullMode.None);
 						}
 						amxtm(series.m_lineStyleWireframe.m_enumLineOptimization == LineOptimization.NormalWithShading);
-						m_rd.angas();
-						m_rd.angal();
-						m_rd.angan (0);
+						m_rd.CurrentEffectCommitChanges();
+						m_rd.CurrentEffectBegin();
+						m_rd.CurrentEffectBeginPass (0);
 						amxsu (series);
 						if (series.andgu != null) {
 							m_rd.angdw (series.andgj, series.andgv);
 						}
 						else {
-							m_rd.angdc (series.andgj);
+							m_rd.DrawWith3DDrawData (series.andgj);
 						}
-						m_rd.angao ();
-						m_rd.angam ();
+						m_rd.CurrentEffectEndPass ();
+						m_rd.CurrentEffectEnd ();
 						if (series.andgw) {
-							m_rd.amwcq<CullMode> (State.GL_CULL_FACE, CullMode.Back);
+							m_rd.SetRenderState<CullMode> (State.GL_CULL_FACE, CullMode.Back);
 						}
 					}
 					else {
@@ -566,63 +566,63 @@ namespace ElvaRo.WPF.ChartingMVVM {
 							m_rd.angdw (series.andgj, series.andgv);
 						}
 						else {
-							m_rd.angdc (series.andgj);
+							m_rd.DrawWith3DDrawData (series.andgj);
 						}
 					}
 				}
 				else  if (amxtj(series)) { //lines from fill style palette
 					if (useShaderParams) {
-						m_rd.angap (global::tastd.anfys (85118));
+						m_rd.CurrentEffectSetTechnique (global::tastd.anfys (85118));
 						if (!(series.m_lineStyleWireframe.m_dWidth > 1) || !series.angop()) {
-							m_rd.angaq (global::tastd.anfys (85433), (float)(series.m_dColorSaturation/100d));
+							m_rd.CurrentEffectSetValue (global::tastd.anfys (85433), (float)(series.m_dColorSaturation/100d));
 							// Normal optimization selects 5 and any other selects 3. The
 							// thick-line path below uses 4.
 							if (series.m_lineStyleWireframe.m_enumLineOptimization == LineOptimization.Normal) {
-								m_rd.angaq (global::tastd.anfys (85064), 5);
+								m_rd.CurrentEffectSetValue (global::tastd.anfys (85064), 5);
 							}
 							else {
-								m_rd.angaq (global::tastd.anfys (85064), 3);
+								m_rd.CurrentEffectSetValue (global::tastd.anfys (85064), 3);
 							}
 							if (series.m_palette.m_type == PaletteType.Linear) {
-								m_rd.angaq (global::tastd.anfys (85429), 10);
+								m_rd.CurrentEffectSetValue (global::tastd.anfys (85429), 10);
 							}
 							else {
-								m_rd.angaq (global::tastd.anfys (85429), 13);
+								m_rd.CurrentEffectSetValue (global::tastd.anfys (85429), 13);
 							}
 						}
 						else {
 							if(series.m_palette.m_type == PaletteType.Linear) {
-								m_rd.angaq (global::tastd.anfys (85429), 21);
+								m_rd.CurrentEffectSetValue (global::tastd.anfys (85429), 21);
 							}
 							else {
-								m_rd.angaq (global::tastd.anfys (85429), 22);
+								m_rd.CurrentEffectSetValue (global::tastd.anfys (85429), 22);
 							}
-							m_rd.angaq (global::tastd.anfys (85064), 4);
-							m_rd.angaq (global::tastd.anfys (85453), (float)series.m_lineStyleWireframe.m_dWidth);
-							m_rd.angaq<RawColor4> (global::tastd.anfys (85490), series.m_lineStyleWireframe.amvlw.amvry ());
+							m_rd.CurrentEffectSetValue (global::tastd.anfys (85064), 4);
+							m_rd.CurrentEffectSetValue (global::tastd.anfys (85453), (float)series.m_lineStyleWireframe.m_dWidth);
+							m_rd.CurrentEffectSetValue<RawColor4> (global::tastd.anfys (85490), series.m_lineStyleWireframe.amvlw.amvry ());
 						}
 						amxsr(series);
 						//set perspective values
-						m_rd.angat(MatrixType.View, m_view3D.m_camera.anbdl);
-						m_rd.angat(MatrixType.Projection, m_view3D.m_camera.anbdo);
+						m_rd.SetTransform(MatrixType.View, m_view3D.m_camera.anbdl);
+						m_rd.SetTransform(MatrixType.Projection, m_view3D.m_camera.anbdo);
 						if (series.andgw) {
-							m_rd.amwcq<CullMode> (State.GL_CULL_FACE, CullMode.None);
+							m_rd.SetRenderState<CullMode> (State.GL_CULL_FACE, CullMode.None);
 						}
 						amxtm(series.m_lineStyleWireframe.m_enumLineOptimization == LineOptimization.NormalWithShading);
-						m_rd.angas();
-						m_rd.angal();
-						m_rd.angan (0);
+						m_rd.CurrentEffectCommitChanges();
+						m_rd.CurrentEffectBegin();
+						m_rd.CurrentEffectBeginPass (0);
 						amxsu (series);
 						if (series.andgu != null) {
 							m_rd.angdw (series.andgj, series.andgv);
 						}
 						else {
-							m_rd.angdc (series.andgj);
+							m_rd.DrawWith3DDrawData (series.andgj);
 						}
-						m_rd.angao ();
-						m_rd.angam ();
+						m_rd.CurrentEffectEndPass ();
+						m_rd.CurrentEffectEnd ();
 						if (series.andgw) {
-							m_rd.amwcq<CullMode> (State.GL_CULL_FACE, CullMode.Back);
+							m_rd.SetRenderState<CullMode> (State.GL_CULL_FACE, CullMode.Back);
 						}
 					}
 					else {
@@ -632,7 +632,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 							m_rd.angdw (series.andgj, series.andgv);
 						}
 						else {
-							m_rd.angdc (series.andgj);
+							m_rd.DrawWith3DDrawData (series.andgj);
 						}
 					}
 				}
@@ -645,8 +645,8 @@ namespace ElvaRo.WPF.ChartingMVVM {
 				//area map
 				if (series.andgk != null && (hasZPoints || isMonochrome || hasAreaMap)) {
 					//set perspective values
-					m_rd.angat(MatrixType.View, m_view3D.m_camera.anbdl);
-					m_rd.angat(MatrixType.Projection, m_view3D.m_camera.anbdo);
+					m_rd.SetTransform(MatrixType.View, m_view3D.m_camera.anbdl);
+					m_rd.SetTransform(MatrixType.Projection, m_view3D.m_camera.anbdo);
 					amxtm(false);
 					//update vbuffers
 					amxsu(series);
@@ -655,12 +655,12 @@ namespace ElvaRo.WPF.ChartingMVVM {
 					// per-matrix pass.
 					for (var i = 0; i < series.andgk.Length; i++) {
 						var h = series.andgk[i];
-						m_rd.angdc(h);
+						m_rd.DrawWith3DDrawData(h);
 					}
 					var paramsToSet = series.andgl;
 					//set material
 					if (!(isMonochrome && hasAreaMap)) {
-						m_rd.amthh(paramsToSet, series.andhe);
+						m_rd.ChangeVerticeColors3D(paramsToSet, series.andhe);
 					}
 					
 					for (var i = 0; i < series.andgk.Length; i++) {
@@ -671,15 +671,15 @@ namespace ElvaRo.WPF.ChartingMVVM {
 							if (mtx != null && mtx.Length > 0) {
 								if (isMonochrome && hasAreaMap) {
 									var step = series.m_palette.m_listSteps[i];
-									m_rd.amthh(paramsToSet, step.amvlw);
+									m_rd.ChangeVerticeColors3D(paramsToSet, step.amvlw);
 								}
 								for (var j = 0; j < mtx.Length; j++) {
-									m_rd.angat(MatrixType.World, mtx[j]);
+									m_rd.SetTransform(MatrixType.World, mtx[j]);
 									m_rd.amwer(paramsToSet);
 								}
 								// World is reset to identity after each batch so later draws are
 								// not offset.
-								m_rd.angat(MatrixType.World, Matrix.Identity);
+								m_rd.SetTransform(MatrixType.World, Matrix.Identity);
 							}
 						}
 					}
@@ -694,7 +694,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 				if (amxtg(series) || amxth(series)) {
 					// angef runs only on the thin-line path of amxtg or amxth.
 					if (!(series.m_lineStyleWireframe.m_dWidth > 1) || !series.angop()) {
-						m_rd.angef();
+						m_rd.DisableLights();
 					}
 				}
 
@@ -729,11 +729,11 @@ namespace ElvaRo.WPF.ChartingMVVM {
 
 			//cleanup
 			if (m_rd != null && useShaderParams) {
-				m_rd.angaq (global::tastd.anfys (85064), 0);
-				m_rd.angas ();
+				m_rd.CurrentEffectSetValue (global::tastd.anfys (85064), 0);
+				m_rd.CurrentEffectCommitChanges ();
 			}
-			m_rd.amwcq (State.GL_CULL_FACE, true);
-			m_rd.amwcq (State.GL_DEPTH_TEST, true);
+			m_rd.SetRenderState (State.GL_CULL_FACE, true);
+			m_rd.SetRenderState (State.GL_DEPTH_TEST, true);
 		}
 	}
 }

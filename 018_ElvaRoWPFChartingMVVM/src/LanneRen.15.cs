@@ -75,16 +75,16 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                     // The current clip is saved, replaced by the checkbox rectangle for the draw,
                     // and restored afterwards. The restore must stay after amwcc.
-                    RectangleRD rectClip = m_rd.amwbt();
-                    m_rd.amwbu(rectCheckBox);
+                    RectangleRD rectClip = m_rd.GetClipRect();
+                    m_rd.SetClipRect(rectCheckBox);
 
-                    m_rd.amwcc(iCheckboxX, iCheckboxY, iLegendSquareSize,
+                    m_rd.DrawCheckBox(iCheckboxX, iCheckboxY, iLegendSquareSize,
                         m_viewPie3D.m_legendBox3DPie.amzve,
                         pieSlice.m_bExplode,
                         m_viewPie3D.m_legendBox3DPie.amzuy,
                         m_viewPie3D.m_legendBox3DPie.amzuz);
 
-                    m_rd.amwbu(rectClip);
+                    m_rd.SetClipRect(rectClip);
                 }
                 else
                 {
@@ -100,7 +100,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // division: start 20 with width 15 gives 27.
                 if (pieSlice.anbba == null && m_viewPie3D.m_legendBox3DPie.m_bShowIcons)
                 {
-                    m_rd.amwbr(new PointFloat(0.5f, 0.5f),
+                    m_rd.MakeRectangle(new PointFloat(0.5f, 0.5f),
                         new PointFloat(iLegendStartX + iLegendItemWidth / 2, iLegendStartY), iLegendItemWidth,
                         iLegendItemHeight,
                         0f, pieSlice.anbaw, pieSlice.anbaw, ref pieSlice.anbba);
@@ -112,7 +112,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     iLegendItemWidth, iLegendItemHeight);
                 if (amxzt(m_viewPie3D.m_legendBox3DPie, ref rectBlob, false))
                 {
-                    m_rd.amwbf(pieSlice.anbba);
+                    m_rd.DrawWithDrawData(pieSlice.anbba);
                 }
             }
 
@@ -165,7 +165,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// </summary>
         private void DrawPie()
         {
-            m_rd.angep();
+            m_rd.InitializeXYDraw();
 
             //no view polar available, nothing to draw
             if (m_viewPolar == null)
@@ -184,7 +184,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 m_viewPolar.angma();
             }
 
-            m_rd.amwcm(1u < m_renderOptions.m_uiAntiAliasLevel);
+            m_rd.EnableAntiAlias(1u < m_renderOptions.m_uiAntiAliasLevel);
 
             if (m_viewPolar.anbpo())
             {
@@ -203,7 +203,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 PieLegendLayoutData pieLegendLayoutData = m_viewPolar.anazk(amxbu, amxcp);
 
 
-                m_rd.angkr(m_viewPolar.m_iMarginLeft, m_viewPolar.m_iMarginTop, m_viewPolar.m_iMarginRight,
+                m_rd.SetMargins(m_viewPolar.m_iMarginLeft, m_viewPolar.m_iMarginTop, m_viewPolar.m_iMarginRight,
                     m_viewPolar.m_iMarginBottom);
 
 
@@ -221,7 +221,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // The grid pass sets the flag from each axis's own m_bAntialiasing, so the
                 // view-wide value is set again before the series. Anti-alias levels 0 and 1 give
                 // false.
-                m_rd.amwcm(1u < m_renderOptions.m_uiAntiAliasLevel);
+                m_rd.EnableAntiAlias(1u < m_renderOptions.m_uiAntiAliasLevel);
 
                 amxty(true);
 
@@ -269,7 +269,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     ex.StackTrace, false, ex);
             }
 
-            m_rd.amwcm(false);
+            m_rd.EnableAntiAlias(false);
 
             m_viewPolar.anace();
         }
@@ -300,7 +300,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 RectangleRD realBounds;
                 realBounds = new RectangleRD();
 
-                m_rd.angcx(midVPPoint, innerRadPCurrent, innerRadPOuter, 0,
+                m_rd.MakeCircleSectorDrawData(midVPPoint, innerRadPCurrent, innerRadPOuter, 0,
                     0,
                     outerRadP,
                     ColorRD.White, ColorRD.White,
@@ -317,8 +317,8 @@ namespace ElvaRo.WPF.ChartingMVVM
             // The build may leave amxfg null; in that case the clip is not changed.
             if (amxfg != null)
             {
-                m_rd.amwbi(amxbo, 0);
-                m_rd.amwbh(amxfg);
+                m_rd.ClearStencil(amxbo, 0);
+                m_rd.DrawDataAsStencil(amxfg);
             }
         }
 
@@ -350,17 +350,17 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                     axis.anfef(false);
 
-                    m_rd.amwcm(axis.m_bAntialiasing);
+                    m_rd.EnableAntiAlias(axis.m_bAntialiasing);
                     if (axis.m_gridOptionsAngular != null && axis.m_gridOptionsAngular.m_bVisible &&
                         axis.anfdm != null)
                     {
-                        m_rd.amwbf(axis.anfdm
+                        m_rd.DrawWithDrawData(axis.anfdm
                         );
                     }
 
                     if (axis.m_bAngularAxisCircleVisible && axis.anfdo != null)
                     {
-                        m_rd.amwbf(axis.anfdo
+                        m_rd.DrawWithDrawData(axis.anfdo
                         );
                     }
 
@@ -368,7 +368,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     {
                         foreach (global::ElvaRo.RenderingEngine.DrawData shadowPath in axis.amzso)
                         {
-                            m_rd.amwbf(shadowPath
+                            m_rd.DrawWithDrawData(shadowPath
                             );
                         }
                     }
@@ -378,20 +378,20 @@ namespace ElvaRo.WPF.ChartingMVVM
                     {
                         foreach (global::ElvaRo.RenderingEngine.DrawData shadowPath in axis.amzsn)
                         {
-                            m_rd.amwbf(shadowPath
+                            m_rd.DrawWithDrawData(shadowPath
                             );
                         }
                     }
 
                     if (axis.anfdn != null)
                     {
-                        m_rd.amwbf(axis.anfdn
+                        m_rd.DrawWithDrawData(axis.anfdn
                         );
                     }
 
                     if (axis.anfdr != null)
                     {
-                        m_rd.amwbs(axis.anfdr, false);
+                        m_rd.DrawRotatedStringBatch(axis.anfdr, false);
                     }
                 }
             }
@@ -527,23 +527,23 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                     if (axisPolar.m_bDiamAxisLineVisible)
                     {
-                        m_rd.amwcm(axisPolar.m_bAntialiasing);
+                        m_rd.EnableAntiAlias(axisPolar.m_bAntialiasing);
 
                         if (axisPolar.anfbz != null)
                         {
-                            m_rd.amwbf(axisPolar.anfbz
+                            m_rd.DrawWithDrawData(axisPolar.anfbz
                             );
                         }
 
                         if (axisPolar.anfby != null)
                         {
-                            m_rd.amwbf(axisPolar.anfby
+                            m_rd.DrawWithDrawData(axisPolar.anfby
                             );
                         }
 
                         if (axisPolar.anfdp != null)
                         {
-                            m_rd.amwbf(axisPolar.anfdp
+                            m_rd.DrawWithDrawData(axisPolar.anfdp
                             );
                         }
 
@@ -583,7 +583,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 50);
                         }
 
-                        m_rd.angdq(pointF, pointFloat3, sizeF,
+                        m_rd.DrawRotatedRectBordered(pointF, pointFloat3, sizeF,
                             clrNib, clrNib, tasil.amtzx,
                             axisPolar.AmplitudeAxisRenderedAngle,
                             tasix.amvio, 0f, axisPolar.anexv,
@@ -612,7 +612,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 clrNib = axisPolar.m_scaleNib.amvlw.amvqe(ColorRD.Black, 50);
                             }
 
-                            m_rd.angdq(pointF, pointFloat3, sizeF, clrNib, clrNib,
+                            m_rd.DrawRotatedRectBordered(pointF, pointFloat3, sizeF, clrNib, clrNib,
                                 tasil.amtzx,
                                 axisPolar.m_dAngleScaleNib, tasix.amvio, 1f,
                                 axisPolar.m_scaleNib.amvlw,
@@ -637,7 +637,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             // is chosen.
                             sizeF = new SizeFloat(axisPolar.anfdu.Size.Width, axisPolar.anfdu.Size.Height);
 
-                            m_rd.angdq(pointF, pointFloat3, sizeF, clrNib, clrNib,
+                            m_rd.DrawRotatedRectBordered(pointF, pointFloat3, sizeF, clrNib, clrNib,
                                 tasil.amtzx,
                                 axisPolar.m_dAngleScaleNib, tasix.amvio, 1f,
                                 axisPolar.m_scaleNib.amvlw,
@@ -648,12 +648,12 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                     if (axisPolar.anfca != null && 0 < axisPolar.anfca.Count)
                     {
-                        m_rd.amwbs(axisPolar.anfca, false);
+                        m_rd.DrawRotatedStringBatch(axisPolar.anfca, false);
                     }
 
                     if (0 < questionsPiesLegend.Count)
                     {
-                        m_rd.amwbs(questionsPiesLegend, false);
+                        m_rd.DrawRotatedStringBatch(questionsPiesLegend, false);
                     }
                 }
             }
@@ -769,25 +769,25 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     series.CenterClipping == CenterClipping.InnerCircle);
 
 
-                            m_rd.amwbi(amxbo, 0);
+                            m_rd.ClearStencil(amxbo, 0);
                             if (series.ClipInsideGraph)
                             {
-                                m_rd.amwbh(shadowPathClip);
+                                m_rd.DrawDataAsStencil(shadowPathClip);
                             }
                             else //source - clip outside graph
                             {
-                                m_rd.amwbh(amxfw);
-                                m_rd.amwcp(shadowPathClip);
+                                m_rd.DrawDataAsStencil(amxfw);
+                                m_rd.ClearDataFromStencil(shadowPathClip);
                             }
                         }
 
                         //colors.
-                        m_rd.amwcm(true);
+                        m_rd.EnableAntiAlias(true);
 
                         //Shadow
                         if (series.andak != null)
                         {
-                            m_rd.amwbf(series.andak
+                            m_rd.DrawWithDrawData(series.andak
                             );
                         }
 
@@ -804,28 +804,28 @@ namespace ElvaRo.WPF.ChartingMVVM
                             series.m_palette.amzto();
 
 
-                            m_rd.angai(m_rd.angak(
+                            m_rd.CurrentEffectSet(m_rd.LoadEffect(
                                 EffectFlags.MultiColorLineEffect,
                                 new[] {series.m_palette.amztj.Count}));
 
 
-                            m_rd.angap(tastd.anfys(83878));
+                            m_rd.CurrentEffectSetTechnique(tastd.anfys(83878));
 
 
-                            m_rd.angaq(tastd.anfys(83922),
+                            m_rd.CurrentEffectSetValue(tastd.anfys(83922),
                                 series.m_palette.m_type == PaletteType.Gradient ? 6 : 7);
 
 
                             // Holds exactly amztj.Count entries and is read after amzto(), so
                             // floats[i] lines up with step i in the loop below.
                             float[] floats = GetPaletteStepValues(series.m_palette);
-                            m_rd.angaq(tastd.anfys(83910), series.m_palette.amztj.Count);
+                            m_rd.CurrentEffectSetValue(tastd.anfys(83910), series.m_palette.amztj.Count);
                             for (int i = 0; i < series.m_palette.amztj.Count; i++)
                             {
                                 // Each per-step name is built by placing the index between two
                                 // fixed strings. One prefix is used for the step value and another
                                 // for the step colour.
-                                m_rd.angaq(tastd.anfys(83942) + i + tastd.anfys(83738), floats[i]);
+                                m_rd.CurrentEffectSetValue(tastd.anfys(83942) + i + tastd.anfys(83738), floats[i]);
 
                                 ColorRD tval = series.m_palette.amztj[i].amvlw;
                                 if (bBlink)
@@ -837,17 +837,17 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 }
 
 
-                                m_rd.angaq(tastd.anfys(83716) + i + tastd.anfys(83738), taskl.amvry(tval));
+                                m_rd.CurrentEffectSetValue(tastd.anfys(83716) + i + tastd.anfys(83738), taskl.amvry(tval));
                             }
 
-                            m_rd.angas();
-                            m_rd.angal();
-                            m_rd.angan(0);
+                            m_rd.CurrentEffectCommitChanges();
+                            m_rd.CurrentEffectBegin();
+                            m_rd.CurrentEffectBeginPass(0);
                         }
 
 
                         //series lines drawn?
-                        m_rd.amwcm(series.m_lineStyle.m_enumAntiAliasing == LineAntialias.Normal);
+                        m_rd.EnableAntiAlias(series.m_lineStyle.m_enumAntiAliasing == LineAntialias.Normal);
 
                         // The full double range is passed as the bounds.
                         series.GetMinMaxFromAngleRange(out double minAngle, out double maxAngle, double.MinValue,
@@ -877,7 +877,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                         if (series.andal != null & bDrawStar)
                         {
-                            m_rd.amwbf(series.andal
+                            m_rd.DrawWithDrawData(series.andal
                             );
                         }
 
@@ -886,18 +886,18 @@ namespace ElvaRo.WPF.ChartingMVVM
                         if (bMultiColoring)
                         {
                             m_rd.angfl(false);
-                            m_rd.angao();
-                            m_rd.angam();
+                            m_rd.CurrentEffectEndPass();
+                            m_rd.CurrentEffectEnd();
                         }
 
                         //point marker.
                         if (series.andam != null & bDrawStar)
                         {
-                            m_rd.amwbf(series.andam
+                            m_rd.DrawWithDrawData(series.andam
                             );
                         }
 
-                        m_rd.amwcm(false);
+                        m_rd.EnableAntiAlias(false);
 
                         //title.
                         if (series.m_title.m_bVisible & bDrawStar)
@@ -925,7 +925,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         // no other.
                         if (series.ClipInsideGraph || series.CenterClipping == CenterClipping.InnerCircle)
                         {
-                            m_rd.amwbl();
+                            m_rd.DisableStencil();
                         }
 
 

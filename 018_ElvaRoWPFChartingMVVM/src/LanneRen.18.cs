@@ -35,8 +35,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                 //For Axis Grid Strips
                 if (bUpdateAxisGrid) this.amxfy.Clear();
 
-                this.m_rd.amwcm(true);
-                this.m_rd.amwcm(false);
+                this.m_rd.EnableAntiAlias(true);
+                this.m_rd.EnableAntiAlias(false);
 
                 string formatLabelsNumber;
                 string prefix = "";
@@ -681,13 +681,13 @@ namespace ElvaRo.WPF.ChartingMVVM
                                         // drawn object once it has been drawn.
                                         if (0 < this.amxfy.Count)
                                         {
-                                            RectangleRD rectClippingRectState = this.m_rd.amwbt();
-                                            this.m_rd.amwbu(axisArea);
-                                            global::ElvaRo.RenderingEngine.DrawData taso = this.m_rd.angcp(this.amxfy.ToArray(), axisState.amykj.anflq,
+                                            RectangleRD rectClippingRectState = this.m_rd.GetClipRect();
+                                            this.m_rd.SetClipRect(axisArea);
+                                            global::ElvaRo.RenderingEngine.DrawData taso = this.m_rd.MakeRectListDrawData(this.amxfy.ToArray(), axisState.amykj.anflq,
                                                 axisState.amykj.anflq, tasil.amtzx, 0, axisState.amykj.anflq); // draw gridlines
-                                            this.m_rd.amwbf(taso);
+                                            this.m_rd.DrawWithDrawData(taso);
                                             global::ElvaRo.RenderingEngine.DrawData.Dispose(taso);
-                                            this.m_rd.amwbu(rectClippingRectState);
+                                            this.m_rd.SetClipRect(rectClippingRectState);
                                         }
                                     }
                                 }
@@ -700,10 +700,10 @@ namespace ElvaRo.WPF.ChartingMVVM
                             // Draw.
                             if (bUpdateAxisGrid)
                             {
-                                RectangleRD rectClippingRectState = this.m_rd.amwbt();
+                                RectangleRD rectClippingRectState = this.m_rd.GetClipRect();
                                 // Minor and major grid lines are drawn with the clip set to
                                 // axisArea. The saved clip is restored after both.
-                                this.m_rd.amwbu(axisArea);
+                                this.m_rd.SetClipRect(axisArea);
 
                                 //MinorGrid drawing. It's here because the clipping needs to be set while it's drawing.
                                 if (axisState.amykj.m_minorGrid != null && axisState.amykj.m_minorGrid.m_bVisible &&
@@ -714,12 +714,12 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     // same holds for amzso, anfby and the major tick object.
                                     if (axisState.amykj.amzsn == null)
                                     {
-                                        this.m_rd.angbd(tasjg.amvjg, ref axisState.amykj.amzsn,
+                                        this.m_rd.MakeLineDrawData(tasjg.amvjg, ref axisState.amykj.amzsn,
                                             amxzy(axisState.amykj.anfns, false, axisState.amykj.m_minorGrid), true, 1,
                                             tasis.amvhf, 1, tasit.amtzx, axisState.amykj.m_minorGrid.amvlw.amvqd(),
                                             tasiw.amvil, true, false);
                                     }
-                                    this.m_rd.amwbf(axisState.amykj.amzsn);
+                                    this.m_rd.DrawWithDrawData(axisState.amykj.amzsn);
                                 }
                                 if (axisState.amykj.m_majorGrid != null && axisState.amykj.m_majorGrid.m_bVisible)
                                 {
@@ -732,21 +732,21 @@ namespace ElvaRo.WPF.ChartingMVVM
                                                 m_viewXY,
                                                 amwyz, amwza, axisState.amykj.m_majorGrid);
                                             //For custom ticks, the dash styles of each line are set here. Code flow is little weird so that the whole list is processed before, so that if there is lots of gridlines, it won t skip dashstyles.
-                                            this.m_rd.angbd(tasjg.amvjg, ref axisState.amykj.amzso,
+                                            this.m_rd.MakeLineDrawData(tasjg.amvjg, ref axisState.amykj.amzso,
                                                 amxzy(skippedPoints, false, axisState.amykj.m_majorGrid), true, 1,
                                                 tasis.amvhf, 1, tasit.amtzx, 0, tasiw.amvil, true, false, dashStyles);
                                         }
                                         else
                                         {
-                                            this.m_rd.angbd(tasjg.amvjg, ref axisState.amykj.amzso,
+                                            this.m_rd.MakeLineDrawData(tasjg.amvjg, ref axisState.amykj.amzso,
                                                 amxzy(skippedPoints, false, axisState.amykj.m_majorGrid), true, 1,
                                                 tasis.amvhf, 1, tasit.amtzx, axisState.amykj.m_majorGrid.amvlw.amvqd(),
                                                 tasiw.amvil, true, false);
                                         }
                                     }
-                                    this.m_rd.amwbf(axisState.amykj.amzso);
+                                    this.m_rd.DrawWithDrawData(axisState.amykj.amzso);
                                 }
-                                this.m_rd.amwbu(rectClippingRectState);
+                                this.m_rd.SetClipRect(rectClippingRectState);
                             }
                         }
 
@@ -793,29 +793,29 @@ namespace ElvaRo.WPF.ChartingMVVM
                             {
                                 // The effect is sized by the largest palette step count of all Y
                                 // axes, so one effect serves every palette axis.
-                                m_rd.angai(
-                                    m_rd.angak(
+                                m_rd.CurrentEffectSet(
+                                    m_rd.LoadEffect(
                                         EffectFlags.MultiColorLineEffect, maxPaletteCount));
                                 // When angge returns false, this axis's body, ticks, nibs, title,
                                 // units and mini scale are not drawn.
-                                if (!m_rd.angge())
+                                if (!m_rd.CurrentEffectLoaded())
                                 {
                                     continue;
                                 }
-                                this.m_rd.angap(tastd.anfys(77855));
+                                this.m_rd.CurrentEffectSetTechnique(tastd.anfys(77855));
                                 amxyd(axisState.amykj, axisState.amykj.amziy.m_palette);
-                                this.m_rd.angal();
-                                this.m_rd.angan(0);
+                                this.m_rd.CurrentEffectBegin();
+                                this.m_rd.CurrentEffectBeginPass(0);
                             }
 
-                            this.m_rd.amwbv(tempRectangleRD, axisState.amykj.anexv);
+                            this.m_rd.DrawRect(tempRectangleRD, axisState.amykj.anexv);
                             if (axisState.amykj.IsHighlighted())
                             {
                                 if (axisState.amykj.m_mouseHighlight == Highlight.Simple)
                                 {
                                     // The highlight is an inner rectangle inset one pixel on every
                                     // side. For example, a 4-wide body gets a 2-wide highlight.
-                                    this.m_rd.amwbv(new RectangleRD(tempRectangleRD.X + 1,
+                                    this.m_rd.DrawRect(new RectangleRD(tempRectangleRD.X + 1,
                                         tempRectangleRD.Y + 1, tempRectangleRD.Width - 2,
                                         tempRectangleRD.Height - 2),
                                         axisState.amykj.anexv.amvqe(
@@ -824,7 +824,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 else if (axisState.amykj.m_mouseHighlight == Highlight.Blink)
                                 {
                                     amwyx++;
-                                    this.m_rd.amwbv(new RectangleRD(tempRectangleRD.X + 1,
+                                    this.m_rd.DrawRect(new RectangleRD(tempRectangleRD.X + 1,
                                         tempRectangleRD.Y + 1, tempRectangleRD.Width - 2,
                                         tempRectangleRD.Height - 2),
                                         axisState.amykj.anexv.amvqe(amwyf, 50));
@@ -835,8 +835,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                             // run only when that setup ran.
                             if (usesPalette)
                             {
-                                m_rd.angao();
-                                m_rd.angam();
+                                m_rd.CurrentEffectEndPass();
+                                m_rd.CurrentEffectEnd();
                             }
                             if (axisState.amykj.m_minorTickStyle != null && axisState.amykj.anfns != null
                                 && axisState.amykj.anfns.Length > 0 && axisState.amykj.m_minorTickStyle.m_bVisible
@@ -846,12 +846,12 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 {
                                     PointFloat[] skippedMinorPoints =
                                         amxxb(axisState.amykj.anfns, fTop, fTop + fHeight);
-                                    this.m_rd.angbd(tasjg.amvjg, ref axisState.amykj.anfby,
+                                    this.m_rd.MakeLineDrawData(tasjg.amvjg, ref axisState.amykj.anfby,
                                         skippedMinorPoints,
                                         true, 1, tasis.amvhf, 1, tasit.amtzx,
                                         axisState.amykj.m_minorTickStyle.amvlw.amvqd(), tasiw.amvil, true, false);
                                 }
-                                this.m_rd.amwbf(axisState.amykj.anfby);
+                                this.m_rd.DrawWithDrawData(axisState.amykj.anfby);
                             }
 
                             if (axisState.amykj.m_majorTickStyle != null && gridPoints != null &&
@@ -859,19 +859,19 @@ namespace ElvaRo.WPF.ChartingMVVM
                             {
                                 if (axisState.amykj.m_bCustomTicksEnabled)
                                 {
-                                    this.m_rd.angbd(tasjg.amvjg, ref axisState.amykj.anfmx,
+                                    this.m_rd.MakeLineDrawData(tasjg.amvjg, ref axisState.amykj.anfmx,
                                         skippedPoints, true, 1, tasis.amvhf, 1, tasit.amtzx,
                                         0, tasiw.amvil, true, false, customDashStyles
                                         );
                                 }
                                 else
                                 {
-                                    this.m_rd.angbd(tasjg.amvjg, ref axisState.amykj.anfmx,
+                                    this.m_rd.MakeLineDrawData(tasjg.amvjg, ref axisState.amykj.anfmx,
                                         skippedPoints, true, 1, tasis.amvhf, 1, tasit.amtzx,
                                         axisState.amykj.m_majorTickStyle.amvlw.amvqd(), tasiw.amvil, true, false);
                                 }
 
-                                this.m_rd.amwbf(axisState.amykj.anfmx);
+                                this.m_rd.DrawWithDrawData(axisState.amykj.anfmx);
                             }
 
                             // Scale nibs are drawn only when anfmd returned true.
@@ -900,7 +900,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     axisState.amykj.anfdu = tempRect1;
                                 }
 
-                                this.m_rd.amwbv(axisState.amykj.anfdu, axisState.amykj.m_scaleNib.amvlw);
+                                this.m_rd.DrawRect(axisState.amykj.anfdu, axisState.amykj.m_scaleNib.amvlw);
 
                                 ColorRD
                                     cj = axisState.amykj.m_scaleNib.amvlw.amvqe(ColorRD.Black, 50);
@@ -919,7 +919,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     }
                                 }
 
-                                this.m_rd.amwbv(
+                                this.m_rd.DrawRect(
                                     new RectangleRD(axisState.amykj.anfdu.X + 1,
                                         axisState.amykj.anfdu.Y + 1, axisState.amykj.anfdu.Width - 2,
                                         axisState.amykj.anfdu.Height - 2), cj);
@@ -933,7 +933,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     axisState.amykj.anfdt = tempRect2;
                                 }
 
-                                this.m_rd.amwbv(axisState.amykj.anfdt, axisState.amykj.m_scaleNib.amvlw);
+                                this.m_rd.DrawRect(axisState.amykj.anfdt, axisState.amykj.m_scaleNib.amvlw);
 
                                 // The color is reset so a highlight on the first nib does not
                                 // carry over to the second.
@@ -952,7 +952,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     }
                                 }
 
-                                this.m_rd.amwbv(
+                                this.m_rd.DrawRect(
                                     new RectangleRD(axisState.amykj.anfdt.X + 1,
                                         axisState.amykj.anfdt.Y + 1, axisState.amykj.anfdt.Width - 2,
                                         axisState.amykj.anfdt.Height - 2), cj);
@@ -1160,8 +1160,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                         {
                             // Clipping is turned off while the mini scale is drawn, and the saved
                             // clip is restored after.
-                            RectangleRD tempClippingRectangle = m_rd.amwbt();
-                            m_rd.amwbu(RectangleRD.Empty);
+                            RectangleRD tempClippingRectangle = m_rd.GetClipRect();
+                            m_rd.SetClipRect(RectangleRD.Empty);
                             
                             int num1 = 0;
                             int offsetVert = 0;
@@ -1219,32 +1219,32 @@ namespace ElvaRo.WPF.ChartingMVVM
                             // offsetVertical is always 0 here.
                             amxxe(axisState.amykj, fTop, fTop + fHeight, offsetHorizontal, offsetVertical,
                                 ref listBehindNecks);
-                            this.m_rd.amwbu(tempClippingRectangle);
+                            this.m_rd.SetClipRect(tempClippingRectangle);
                         }
                     }
                 } // For loop ends
 
                 // Labels of all axes are drawn in one call after the loop, then passed to the auto
                 // label locator with the neck lists.
-                this.m_rd.amwbs(labelState.amykh, false);
+                this.m_rd.DrawRotatedStringBatch(labelState.amykh, false);
                 m_viewXY.m_autoLabelLocator.anaem(labelState.amykh);
                 m_viewXY.m_autoLabelLocator.anaem(listBehindNecks);
                 m_viewXY.m_autoLabelLocator.anaem(listAllNecks);
-                var defClippingRites = this.m_rd.amwbt();
-                this.m_rd.amwbu(RectangleRD.Empty);
+                var defClippingRites = this.m_rd.GetClipRect();
+                this.m_rd.SetClipRect(RectangleRD.Empty);
 
                 // Mini-scale necks are drawn before the others, so the others draw over them.
                 if (listBehindNecks.Count > 0)
                 {
                     //Draws the unions for mini scales first.
-                    this.m_rd.amwbs(listBehindNecks, false);
+                    this.m_rd.DrawRotatedStringBatch(listBehindNecks, false);
                 }
 
                 // analp is emptied before this call's union necks are added.
                 if (this.m_viewXY.analp != null) this.m_viewXY.analp.Clear();//Resets unions
                 if (listAllNecks.Count > 0)
                 {
-                    this.m_rd.amwbs(listAllNecks, false);
+                    this.m_rd.DrawRotatedStringBatch(listAllNecks, false);
 
                 }
                 if (0 < listUnionNeck.Count)
@@ -1252,7 +1252,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     this.m_viewXY.analp.AddRange(listUnionNeck);
                 }
 
-                this.m_rd.amwbu(defClippingRites);
+                this.m_rd.SetClipRect(defClippingRites);
                 // All lists are disposed and cleared here and rebuilt on the next call.
                 ExtensionsClass.DisposeAllAndClear(labelState.amykh);
                 ExtensionsClass.DisposeAllAndClear(listAllNecks);

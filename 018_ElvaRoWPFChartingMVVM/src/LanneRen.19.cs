@@ -342,11 +342,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                     ElvaRo.RenderingDefinitions.RectangleRD rect1 =
                         new RenderingDefinitions.RectangleRD(
                             (int)scaleX, scaleY + lineWidth, yAxis.m_miniScale.m_iThickness, barLength);
-                    m_rd.amwbv(rect1, yAxis.m_miniScale.amvlw);
+                    m_rd.DrawRect(rect1, yAxis.m_miniScale.amvlw);
                     ElvaRo.RenderingDefinitions.RectangleRD rect2 =
                         new RenderingDefinitions.RectangleRD((int)scaleX - capSize / 2 + yAxis.m_miniScale.m_iThickness / 2, scaleY,
                             capSize, lineWidth);
-                    m_rd.amwbv(rect2, yAxis.m_miniScale.amvlw);
+                    m_rd.DrawRect(rect2, yAxis.m_miniScale.amvlw);
 
                     // When the X bar meets the Y bar at the bottom, only the part of the cap left
                     // of the Y bar is drawn, and the X bar covers the rest. Otherwise the full cap
@@ -360,7 +360,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     ElvaRo.RenderingDefinitions.RectangleRD rect3 =
                         new RenderingDefinitions.RectangleRD((int)scaleX - capSize / 2 + yAxis.m_miniScale.m_iThickness / 2, scaleY + scaleHeight - lineWidth,
                             bottomCapLength, lineWidth);
-                    m_rd.amwbv(rect3, yAxis.m_miniScale.amvlw);
+                    m_rd.DrawRect(rect3, yAxis.m_miniScale.amvlw);
 
                     if (yAxis.m_miniScale.m_labelY.m_bVisible)
                     {
@@ -470,19 +470,19 @@ namespace ElvaRo.WPF.ChartingMVVM
                     ElvaRo.RenderingDefinitions.RectangleRD rect =
                         new RenderingDefinitions.RectangleRD(
                             barX, barY, xBarLength, yAxis.m_miniScale.m_iThickness);
-                    m_rd.amwbv(rect, yAxis.m_miniScale.amvlw);
+                    m_rd.DrawRect(rect, yAxis.m_miniScale.amvlw);
                     ElvaRo.RenderingDefinitions.RectangleRD rect1;
                     if (drawStartCap)
                     {
                         rect1 = new RenderingDefinitions.RectangleRD(
                                 (int)scaleX, startCapY, lineWidth, startCapHeight);
-                        m_rd.amwbv(rect1, yAxis.m_miniScale.amvlw);
+                        m_rd.DrawRect(rect1, yAxis.m_miniScale.amvlw);
                     }
                     rect1 = new RenderingDefinitions.RectangleRD(
                             (int)scaleX + scaleWidth - lineWidth,
                             barY - capSize / 2 + yAxis.m_miniScale.m_iThickness / 2,
                             lineWidth, capSize);
-                    m_rd.amwbv(rect1, yAxis.m_miniScale.amvlw);
+                    m_rd.DrawRect(rect1, yAxis.m_miniScale.amvlw);
 
                     if (yAxis.m_miniScale.m_labelX.m_bVisible)
                     {
@@ -568,8 +568,8 @@ namespace ElvaRo.WPF.ChartingMVVM
             List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> overlayItems = null;
             List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> labelItems = null;
 
-            m_rd.amwcm(true);
-            m_rd.amwcm(false);
+            m_rd.EnableAntiAlias(true);
+            m_rd.EnableAntiAlias(false);
 
             amxxk(
                 axis,
@@ -638,7 +638,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     points[i + 1].X = x;
                 }
 
-                m_rd.angbd(tasjg.amvjg, ref axis.m_triggering.amzsn, amxzy(points, true,
+                m_rd.MakeLineDrawData(tasjg.amvjg, ref axis.m_triggering.amzsn, amxzy(points, true,
                     axis.m_triggering.m_staticXGridMinorOptions),
                     true, 1, tasis.amvhf, 1, tasit.amtzx,
                     axis.m_triggering.m_staticXGridMinorOptions.amvlw.amvqd(),
@@ -655,15 +655,15 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // Each strip geometry is released right after it is passed to amwbh. amwbl is
                     // called only if any strip was used.
                     global::ElvaRo.RenderingEngine.DrawData geometry = m_rd.angcu(strip.amzod, 0, new ColorRD(255, 255, 255, 255));
-                    m_rd.amwbh(geometry);
+                    m_rd.DrawDataAsStencil(geometry);
                     global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref geometry);
                 }
             }
 
-            m_rd.amwbf(axis.m_triggering.amzsn);
+            m_rd.DrawWithDrawData(axis.m_triggering.amzsn);
             if (stripsRendered)
             {
-                m_rd.amwbl();
+                m_rd.DisableStencil();
             }
         }
 
@@ -694,7 +694,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     points[i + 1].X = x;
                 }
 
-                m_rd.angbd(tasjg.amvjg, ref axis.m_triggering.amzso, amxzy(points, true,
+                m_rd.MakeLineDrawData(tasjg.amvjg, ref axis.m_triggering.amzso, amxzy(points, true,
                     axis.m_triggering.m_staticXGridMajorOptions),
                     true, 1, tasis.amvhf, 1, tasit.amtzx,
                     axis.m_triggering.m_staticXGridMajorOptions.amvlw.amvqd(),
@@ -702,13 +702,13 @@ namespace ElvaRo.WPF.ChartingMVVM
             }
 
 
-            m_rd.amwbf(axis.m_triggering.amzso);
+            m_rd.DrawWithDrawData(axis.m_triggering.amzso);
         }
 
         private void amxxi()
         {
-            m_rd.amwcm(true);
-            m_rd.amwcm(false);
+            m_rd.EnableAntiAlias(true);
+            m_rd.EnableAntiAlias(false);
 
             bool renderLabels = true;
             bool renderGrid = false;
@@ -758,7 +758,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // first sub win (except the ending pt)
                     if (1 == m)
                     {
-                        m_rd.amwbu(ElvaRo.RenderingDefinitions.RectangleRD.Empty);
+                        m_rd.SetClipRect(ElvaRo.RenderingDefinitions.RectangleRD.Empty);
 
                         List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> lst1 = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
 
@@ -780,7 +780,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                         if (0 < lst1.Count)
                         {
-                            m_rd.amwbs(lst1, false);
+                            m_rd.DrawRotatedStringBatch(lst1, false);
                         }
 
                         if (0 < firstLabelItems.Count)
@@ -823,7 +823,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             xAxis.anfhx.Height = amwyz;
                             List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> lst = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
 
-                            m_rd.amwbu(xAxis.anfhx);
+                            m_rd.SetClipRect(xAxis.anfhx);
                             amxxk(
                                 xAxis,
                                 0,
@@ -855,8 +855,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 {
                                     xAxis.anfhx.Width = amwza - x;
                                 }
-                                m_rd.amwbu(xAxis.anfhx);
-                                m_rd.amwbs(lst, false);
+                                m_rd.SetClipRect(xAxis.anfhx);
+                                m_rd.DrawRotatedStringBatch(lst, false);
 
                                 xAxis.anfhx.X = x;
                                 xAxis.anfhx.Width = width;
@@ -866,7 +866,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 m_viewXY.analq.AddRange(firstLabelItems);
                             }
 
-                            m_rd.amwbu(ElvaRo.RenderingDefinitions.RectangleRD.Empty);
+                            m_rd.SetClipRect(ElvaRo.RenderingDefinitions.RectangleRD.Empty);
                             ExtensionsClass.DisposeAllAndClear(lst);
                         }
 
@@ -911,7 +911,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             xAxis.anfhy.Height = amwyz;
                             xAxis.anfia = 0;
 
-                            m_rd.amwbu(xAxis.anfhy);
+                            m_rd.SetClipRect(xAxis.anfhy);
                             amxxk(
                                 xAxis,
                                 1,
@@ -951,8 +951,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     }
                                 }
 
-                                m_rd.amwbu(xAxis.anfhy);
-                                m_rd.amwbs(lst, false);
+                                m_rd.SetClipRect(xAxis.anfhy);
+                                m_rd.DrawRotatedStringBatch(lst, false);
 
                                 xAxis.anfhy.X = x;
                                 xAxis.anfhy.Width = width;
@@ -962,7 +962,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 m_viewXY.analq.AddRange(labelItems);
                             }
 
-                            m_rd.amwbu(ElvaRo.RenderingDefinitions.RectangleRD.Empty);
+                            m_rd.SetClipRect(ElvaRo.RenderingDefinitions.RectangleRD.Empty);
 
                             ExtensionsClass.DisposeAllAndClear(lst);
                         }
@@ -975,7 +975,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                     List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> items = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
 
-                    m_rd.amwbu(ElvaRo.RenderingDefinitions.RectangleRD.Empty);
+                    m_rd.SetClipRect(ElvaRo.RenderingDefinitions.RectangleRD.Empty);
 
                     if (null != xAxis.anfic.amznn && 0 < xAxis.anfic.amznn.Count)
                     {
@@ -1041,7 +1041,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     }
                     if (0 < items.Count)
                     {
-                        m_rd.amwbs(items, false);
+                        m_rd.DrawRotatedStringBatch(items, false);
                     }
 
                     if (0 < labelItems.Count)
@@ -1079,13 +1079,13 @@ namespace ElvaRo.WPF.ChartingMVVM
 
             // Overlay items from all axes are drawn once at the end with an empty clip rectangle.
             // The clip that was active before is then restored.
-            var previousClip = m_rd.amwbt();
+            var previousClip = m_rd.GetClipRect();
 
-            m_rd.amwbu(ElvaRo.RenderingDefinitions.RectangleRD.Empty);
+            m_rd.SetClipRect(ElvaRo.RenderingDefinitions.RectangleRD.Empty);
 
             if (0 < overlayItems.Count)
             {
-                m_rd.amwbs(overlayItems, false);
+                m_rd.DrawRotatedStringBatch(overlayItems, false);
             }
 
             foreach (global::ElvaRo.RenderingDefinitions.BatchTextDrawItem item in overlayItems)
@@ -1098,7 +1098,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 item.Dispose();
             }
 
-            m_rd.amwbu(previousClip);
+            m_rd.SetClipRect(previousClip);
         }
         #endregion Private Methods
         #endregion Methods

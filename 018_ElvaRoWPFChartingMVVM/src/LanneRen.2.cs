@@ -327,10 +327,10 @@ namespace ElvaRo.WPF.ChartingMVVM {
         amxlj(fillStyle, segmentRect, fill, clipRect);
         // The clip is saved and restored around the grid drawing so the narrowed clip does not
         // reach later drawing.
-        ElvaRo.RenderingDefinitions.RectangleRD savedClip = this.m_rd.amwbt();
-        m_rd.amwbu(clipRect);
+        ElvaRo.RenderingDefinitions.RectangleRD savedClip = this.m_rd.GetClipRect();
+        m_rd.SetClipRect(clipRect);
         this.amxln(series, scaleX, top + offsetY + segmentHeight, gridWidth, gridHeight, scaleWidth, segmentHeight - 1f, steps, 0, topToBottom);
-        m_rd.amwbu(savedClip);
+        m_rd.SetClipRect(savedClip);
       }
       if (0f < separatorHeight) {
         if (!topToBottom) {
@@ -397,10 +397,10 @@ namespace ElvaRo.WPF.ChartingMVVM {
         clipRect = segmentRect;
         if (amxzt(legend, ref clipRect, false)) {
           amxlj(fillStyle, segmentRect, fill, clipRect);
-          RectangleRD savedStepClip = this.m_rd.amwbt();
-          m_rd.amwbu(clipRect);
+          RectangleRD savedStepClip = this.m_rd.GetClipRect();
+          m_rd.SetClipRect(clipRect);
           this.amxln(series, scaleX, posY + segmentHeight, gridWidth, gridHeight, scaleWidth, (segmentHeight), steps, stepIndex, topToBottom);
-          m_rd.amwbu(savedStepClip);
+          m_rd.SetClipRect(savedStepClip);
         }
         if (!topToBottom) {
           offsetY -= separatorHeight;
@@ -499,12 +499,12 @@ namespace ElvaRo.WPF.ChartingMVVM {
       // stroke is not cut off.
       clipRect = new ElvaRo.RenderingDefinitions.RectangleRD(borderLeft, borderTop, borderRight - borderLeft + 1f, borderBottom - borderTop + 1f);
       if (amxzt(legend, ref clipRect, false)) {
-        ElvaRo.RenderingDefinitions.RectangleRD savedBorderClip = this.m_rd.amwbt();
-        m_rd.amwbu(clipRect);
-        global::ElvaRo.RenderingEngine.DrawData border = m_rd.angbd(new PointFloat[] { new PointFloat(borderLeft - borderWidth / 2f, borderTop), new PointFloat(borderRight + borderWidth / 2f, borderTop), new PointFloat(borderRight, borderTop), new PointFloat(borderRight, borderBottom), new PointFloat(borderLeft - borderWidth / 2f, borderBottom), new PointFloat(borderRight + borderWidth / 2f, borderBottom), new PointFloat(borderLeft, borderBottom), new PointFloat(borderLeft, borderTop) }, true, borderWidth, global::tasis.amvhf, 1, global::tasit.amtzx, scale.amzzi.amvqd(), global::tasiw.amvim, true, false);
-        this.m_rd.amwbf(border);
+        ElvaRo.RenderingDefinitions.RectangleRD savedBorderClip = this.m_rd.GetClipRect();
+        m_rd.SetClipRect(clipRect);
+        global::ElvaRo.RenderingEngine.DrawData border = m_rd.MakeLineDrawData(new PointFloat[] { new PointFloat(borderLeft - borderWidth / 2f, borderTop), new PointFloat(borderRight + borderWidth / 2f, borderTop), new PointFloat(borderRight, borderTop), new PointFloat(borderRight, borderBottom), new PointFloat(borderLeft - borderWidth / 2f, borderBottom), new PointFloat(borderRight + borderWidth / 2f, borderBottom), new PointFloat(borderLeft, borderBottom), new PointFloat(borderLeft, borderTop) }, true, borderWidth, global::tasis.amvhf, 1, global::tasit.amtzx, scale.amzzi.amvqd(), global::tasiw.amvim, true, false);
+        this.m_rd.DrawWithDrawData(border);
         global::ElvaRo.RenderingEngine.DrawData.Dispose(border);
-        m_rd.amwbu(savedBorderClip);
+        m_rd.SetClipRect(savedBorderClip);
       }
     }
     /// <summary>

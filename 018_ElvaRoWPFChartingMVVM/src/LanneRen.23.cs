@@ -254,11 +254,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                             float xOffset = axisX.anapc(pointLineSeries.ancrn, false) - axisX.anapc(xMax, false);
                             // The list is copied before Clear so angdb still gets every piece;
                             // afterwards the list holds only the single object it returns.
-                            global::ElvaRo.RenderingEngine.DrawData errorBars = m_rd.angdb(new List<global::ElvaRo.RenderingEngine.DrawData>(pointLineSeries.ancgf), xOffset);
+                            global::ElvaRo.RenderingEngine.DrawData errorBars = m_rd.ShiftDataX(new List<global::ElvaRo.RenderingEngine.DrawData>(pointLineSeries.ancgf), xOffset);
                             pointLineSeries.ancgf.Clear();
                             pointLineSeries.ancgf.Add(errorBars);
 
-                            global::ElvaRo.RenderingEngine.DrawData errorBarsHi = m_rd.angdb(new List<global::ElvaRo.RenderingEngine.DrawData>(pointLineSeries.ancgh), xOffset);
+                            global::ElvaRo.RenderingEngine.DrawData errorBarsHi = m_rd.ShiftDataX(new List<global::ElvaRo.RenderingEngine.DrawData>(pointLineSeries.ancgh), xOffset);
                             pointLineSeries.ancgh.Clear();
                             pointLineSeries.ancgh.Add(errorBarsHi);
                         }
@@ -266,11 +266,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                         {
                             // Freeform series move error bars with a zero offset, and never store
                             // ancrn, so they are not shifted with the scroll.
-                            global::ElvaRo.RenderingEngine.DrawData errorBars = m_rd.angdb(new List<global::ElvaRo.RenderingEngine.DrawData>(freeformSeries.ancgf), 0);
+                            global::ElvaRo.RenderingEngine.DrawData errorBars = m_rd.ShiftDataX(new List<global::ElvaRo.RenderingEngine.DrawData>(freeformSeries.ancgf), 0);
                             freeformSeries.ancgf.Clear();
                             freeformSeries.ancgf.Add(errorBars);
 
-                            global::ElvaRo.RenderingEngine.DrawData errorBarsHi = m_rd.angdb(new List<global::ElvaRo.RenderingEngine.DrawData>(freeformSeries.ancgh), 0);
+                            global::ElvaRo.RenderingEngine.DrawData errorBarsHi = m_rd.ShiftDataX(new List<global::ElvaRo.RenderingEngine.DrawData>(freeformSeries.ancgh), 0);
                             freeformSeries.ancgh.Clear();
                             freeformSeries.ancgh.Add(errorBarsHi);
                         }
@@ -298,21 +298,21 @@ namespace ElvaRo.WPF.ChartingMVVM
 					{
                         if (pointLineSeries != null)
                         {
-                            global::ElvaRo.RenderingEngine.DrawData errorBars = m_rd.angdb(new List<global::ElvaRo.RenderingEngine.DrawData>(pointLineSeries.ancgf), errorBarOffset);
+                            global::ElvaRo.RenderingEngine.DrawData errorBars = m_rd.ShiftDataX(new List<global::ElvaRo.RenderingEngine.DrawData>(pointLineSeries.ancgf), errorBarOffset);
                             pointLineSeries.ancgf.Clear();
                             pointLineSeries.ancgf.Add(errorBars);
 
-                            global::ElvaRo.RenderingEngine.DrawData errorBarsHi = m_rd.angdb(new List<global::ElvaRo.RenderingEngine.DrawData>(pointLineSeries.ancgh), errorBarOffset);
+                            global::ElvaRo.RenderingEngine.DrawData errorBarsHi = m_rd.ShiftDataX(new List<global::ElvaRo.RenderingEngine.DrawData>(pointLineSeries.ancgh), errorBarOffset);
                             pointLineSeries.ancgh.Clear();
                             pointLineSeries.ancgh.Add(errorBarsHi);
                         }
                         else if (freeformSeries != null)
                         {
-                            global::ElvaRo.RenderingEngine.DrawData errorBars = m_rd.angdb(new List<global::ElvaRo.RenderingEngine.DrawData>(freeformSeries.ancgf), errorBarOffset);
+                            global::ElvaRo.RenderingEngine.DrawData errorBars = m_rd.ShiftDataX(new List<global::ElvaRo.RenderingEngine.DrawData>(freeformSeries.ancgf), errorBarOffset);
                             freeformSeries.ancgf.Clear();
                             freeformSeries.ancgf.Add(errorBars);
 
-                            global::ElvaRo.RenderingEngine.DrawData errorBarsHi = m_rd.angdb(new List<global::ElvaRo.RenderingEngine.DrawData>(freeformSeries.ancgh), errorBarOffset);
+                            global::ElvaRo.RenderingEngine.DrawData errorBarsHi = m_rd.ShiftDataX(new List<global::ElvaRo.RenderingEngine.DrawData>(freeformSeries.ancgh), errorBarOffset);
                             freeformSeries.ancgh.Clear();
                             freeformSeries.ancgh.Add(errorBarsHi);
                         }
@@ -535,7 +535,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     // angbd returns sets amyna, so the next call frees the draw
                                     // data before rebuilding and one list never mixes render
                                     // types.
-                                    if ( (int)m_rd.angbd( renderType, ref series.ancsy, simpleLine ? points : tasra.amzsf( points ), appendMode, lineWidth, (tasis)series.m_lineStyle.m_enumPattern, (int)series.m_lineStyle.m_iPatternScale, (tasit)series.m_lineStyle.m_enumAntiAliasing, lineColor, series.m_lineStyle.amyyx, !simpleLine, continueFromFirst, simpleLine ? segmentMap : tasra.amzsi( segmentMap ) ) != (int)renderType && (int)renderType != 0 )
+                                    if ( (int)m_rd.MakeLineDrawData( renderType, ref series.ancsy, simpleLine ? points : tasra.amzsf( points ), appendMode, lineWidth, (tasis)series.m_lineStyle.m_enumPattern, (int)series.m_lineStyle.m_iPatternScale, (tasit)series.m_lineStyle.m_enumAntiAliasing, lineColor, series.m_lineStyle.amyyx, !simpleLine, continueFromFirst, simpleLine ? segmentMap : tasra.amzsi( segmentMap ) ) != (int)renderType && (int)renderType != 0 )
                                     {
                                         series.amyna = true;
                                     }
@@ -638,7 +638,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 						{
 							if ( shiftFromVisibleRange )
 							{
-								shiftedLine = m_rd.angdb(series.ancsw[lineIndex].amzoq, pixelOffset);
+								shiftedLine = m_rd.ShiftDataX(series.ancsw[lineIndex].amzoq, pixelOffset);
 
 								series.ancue( lineIndex, pixelOffset );
 							}
@@ -648,11 +648,11 @@ namespace ElvaRo.WPF.ChartingMVVM
 								// every other line passes true.
 								if (series.m_lineStyle.amyyx == tasiw.amvim && series.m_lineStyle.m_dWidth > 1)
 								{
-									shiftedLine = m_rd.amtgs(series.ancsw[lineIndex].amzoq, pixelOffset, !series.m_dataBreaking.m_bEnabled);
+									shiftedLine = m_rd.CombineDrawData(series.ancsw[lineIndex].amzoq, pixelOffset, !series.m_dataBreaking.m_bEnabled);
 								}
 								else
 								{		
-									shiftedLine = m_rd.amtgs(series.ancsw[lineIndex].amzoq,
+									shiftedLine = m_rd.CombineDrawData(series.ancsw[lineIndex].amzoq,
 									pixelOffset, true );
 								}
 
@@ -674,7 +674,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 							global::ElvaRo.RenderingEngine.DrawData firstLine = null;
 							if ( series.ancsw[ lineIndex ].amzoq.Count > 1 )
 							{
-								shiftedLine = m_rd.amtgs(series.ancsw[lineIndex].amzoq, false, true);
+								shiftedLine = m_rd.CombineDrawData(series.ancsw[lineIndex].amzoq, false, true);
 								series.ancsw[ lineIndex ].amzoq.Clear();
 								if ( shiftedLine != null )
 								{
@@ -708,13 +708,13 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 						if ( axisX.m_enumScrollMode == XAxisScrollMode.Scrolling )
 						{
-							shiftedSecondary = m_rd.amtgs(series.ancsx, pixelOffset, true);
+							shiftedSecondary = m_rd.CombineDrawData(series.ancsx, pixelOffset, true);
 
 
 						}
 						else
 						{
-							shiftedSecondary = m_rd.amtgs(series.ancsx, false, true);
+							shiftedSecondary = m_rd.CombineDrawData(series.ancsx, false, true);
 						}
 						if ( shiftedSecondary != null )
 						{
@@ -798,9 +798,9 @@ namespace ElvaRo.WPF.ChartingMVVM
 							{
 								// Update bitmap brush if changed
 								if ( series.m_pointStyle.amtqi < 0 ||
-									m_rd.amuoj( series.m_pointStyle.amtqi ) )
+									m_rd.IsTextureDisposed( series.m_pointStyle.amtqi ) )
 								{
-									series.m_pointStyle.amtqi = m_rd.amune( series.m_pointStyle.amylu,
+									series.m_pointStyle.amtqi = m_rd.CreateTexture( series.m_pointStyle.amylu,
 										series.m_pointStyle.m_iBitmapAlphaLevel );
 								}
 							}
@@ -853,7 +853,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 								pointStyle.amvpl = gradientColor.amvqd();
 								pointStyle.amvpm = borderColor.amvqd();
 
-								m_rd.amwbx(ref series.ancsz, points, pointStyle, !series.m_bUserInteraction, pixelPoints, pointColors, colorizeArg);
+								m_rd.MakeShapeListDrawData(ref series.ancsz, points, pointStyle, !series.m_bUserInteraction, pixelPoints, pointColors, colorizeArg);
 
 							}
 							else
@@ -877,13 +877,13 @@ namespace ElvaRo.WPF.ChartingMVVM
 									series.anctn = m_rd.angke( points, dataIndex, bounds );
 
 									tasnc.amwhv( this, ref series.ancth );
-									series.ancth = m_rd.amune( series.anctn, series.m_pointStyle.amyme, bounds );
+									series.ancth = m_rd.CreateTexture( series.anctn, series.m_pointStyle.amyme, bounds );
 									// Bitmap width kept alongside the bitmap in ancth.
 									series.ancto = (int)bounds.Width;
 								}
 								else
 								{
-									m_rd.amwbx(ref series.ancsz, points, tasnc.amwio(series.m_pointStyle), !series.m_bUserInteraction, pixelPoints, pointColors, colorizeArg);
+									m_rd.MakeShapeListDrawData(ref series.ancsz, points, tasnc.amwio(series.m_pointStyle), !series.m_bUserInteraction, pixelPoints, pointColors, colorizeArg);
 								}
 							}
 						}
@@ -948,16 +948,16 @@ namespace ElvaRo.WPF.ChartingMVVM
 						{
 							if ( shiftPointsFromVisibleRange )
 							{
-								shiftedPoints = m_rd.angdb(series.ancta[lineIndex].amzoq, pixelOffset);
+								shiftedPoints = m_rd.ShiftDataX(series.ancta[lineIndex].amzoq, pixelOffset);
 							}
 							else
 							{
-								shiftedPoints = m_rd.amtgs(series.ancta[lineIndex].amzoq, pixelOffset, true);
+								shiftedPoints = m_rd.CombineDrawData(series.ancta[lineIndex].amzoq, pixelOffset, true);
 							}
 						}
 						else
 						{
-							shiftedPoints = m_rd.amtgs(series.ancta[lineIndex].amzoq, false, true);
+							shiftedPoints = m_rd.CombineDrawData(series.ancta[lineIndex].amzoq, false, true);
 						}
 						if ( shiftedPoints != null )
 						{
@@ -973,11 +973,11 @@ namespace ElvaRo.WPF.ChartingMVVM
 						global::ElvaRo.RenderingEngine.DrawData shiftedSecondaryPoints = null;
 						if ( axisX.m_enumScrollMode == XAxisScrollMode.Scrolling )
 						{
-							shiftedSecondaryPoints = m_rd.amtgs(series.anctb, pixelOffset, true);
+							shiftedSecondaryPoints = m_rd.CombineDrawData(series.anctb, pixelOffset, true);
 						}
 						else
 						{
-							shiftedSecondaryPoints = m_rd.amtgs(series.anctb, false, true);
+							shiftedSecondaryPoints = m_rd.CombineDrawData(series.anctb, false, true);
 						}
 						if ( shiftedSecondaryPoints != null )
 						{

@@ -38,7 +38,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			// amxzq may change analy. It is put back here and passed to amwbr when it changed.
 			RectangleRD rectOldGraphRect = m_viewXY.analy;
 
-			m_rd.amwcm(false);
+			m_rd.EnableAntiAlias(false);
 
 			amxkz();
 
@@ -51,10 +51,10 @@ namespace ElvaRo.WPF.ChartingMVVM
 			if (rectOldGraphRect != m_viewXY.analy)
 			{
 				m_viewXY.analy = rectOldGraphRect;
-				m_rd.amwbr(m_viewXY.analy, 0.0, ColorRD.White, ColorRD.White, ref amxfv);
+				m_rd.MakeRectangle(m_viewXY.analy, 0.0, ColorRD.White, ColorRD.White, ref amxfv);
 			}
 			// This always ends with RectangleRD.Empty, whatever rectangle was set before.
-			m_rd.amwbu(RectangleRD.Empty);
+			m_rd.SetClipRect(RectangleRD.Empty);
 		}
 
 		private void RenderChartEventMarkers(ElvaRo.WPF.ChartingMVVM.Axes.AxisX xAxis, double startValue, double endValue, int renderIndex, global::tasqq graphArea = null)
@@ -72,7 +72,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> listSeriesDataClipped = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
 			List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> listSeriesDataClippedYOver = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>(9);
 
-			RectangleRD rectAtmGraphRect = m_rd.amwbt();
+			RectangleRD rectAtmGraphRect = m_rd.GetClipRect();
 			RectangleRD graphRectYOverride = RectangleRD.amvlm(m_viewXY.analy, rectAtmGraphRect);
 			if (m_viewXY.m_listChartEventMarkers != null)
 			{
@@ -176,19 +176,19 @@ namespace ElvaRo.WPF.ChartingMVVM
 					// after each one.
 					if (marker.m_bClipInsideGraph) // temporarily change the graph renderect since this marker is for graph/bottom GUI only
 					{
-						m_rd.amwbu(graphRectYOverride);
+						m_rd.SetClipRect(graphRectYOverride);
 						RenderEventMarker(fX, fY, marker, renderIndex, ref listSeriesDataClipped, marker.m_bClipInsideXRange || marker.m_bClipInsideGraph, false, graphArea);
-						m_rd.amwbu(rectAtmGraphRect);
+						m_rd.SetClipRect(rectAtmGraphRect);
 					}
 					else if (!marker.m_bClipInsideXRange)
 					{
-						m_rd.amwbu(RectangleRD.Empty);
+						m_rd.SetClipRect(RectangleRD.Empty);
 						RenderEventMarker(fX, fY, marker, renderIndex, ref listSeriesDataFull, marker.m_bClipInsideXRange || marker.m_bClipInsideGraph, false, graphArea);
-						m_rd.amwbu(rectAtmGraphRect);
+						m_rd.SetClipRect(rectAtmGraphRect);
 					}
 					else
 					{
-						m_rd.amwbu(rectAtmGraphRect);
+						m_rd.SetClipRect(rectAtmGraphRect);
 						RenderEventMarker(fX, fY, marker, renderIndex, ref listSeriesDataClippedYOver, marker.m_bClipInsideXRange || marker.m_bClipInsideGraph, false, graphArea);
 					}
 
@@ -209,22 +209,22 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 			if (0 < listSeriesDataFull.Count)
 			{
-				m_rd.amwbu(RectangleRD.Empty);
-				m_rd.amwbs(listSeriesDataFull, false);
-				m_rd.amwbu(rectAtmGraphRect);
+				m_rd.SetClipRect(RectangleRD.Empty);
+				m_rd.DrawRotatedStringBatch(listSeriesDataFull, false);
+				m_rd.SetClipRect(rectAtmGraphRect);
 			}
 
 			if (0 < listSeriesDataClippedYOver.Count)
 			{
-				m_rd.amwbu(rectAtmGraphRect);
-				m_rd.amwbs(listSeriesDataClippedYOver, false);
+				m_rd.SetClipRect(rectAtmGraphRect);
+				m_rd.DrawRotatedStringBatch(listSeriesDataClippedYOver, false);
 			}
 
 			if (0 < listSeriesDataClipped.Count)
 			{
-				m_rd.amwbu(graphRectYOverride);
-				m_rd.amwbs(listSeriesDataClipped, false);
-				m_rd.amwbu(rectAtmGraphRect);
+				m_rd.SetClipRect(graphRectYOverride);
+				m_rd.DrawRotatedStringBatch(listSeriesDataClipped, false);
+				m_rd.SetClipRect(rectAtmGraphRect);
 			}
 		}
 
@@ -336,7 +336,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			// With no markers, the error flags are never reported.
 			if (liSoVi.Count > 0)
 			{
-				RectangleRD rectAtmGraphRect = m_rd.amwbt();
+				RectangleRD rectAtmGraphRect = m_rd.GetClipRect();
 				int iNewHeight = (amwza - amxgg - amxgi);
 				float fNewTop = amxgg;
 				float fNewHeight = (amwza - amxgi);
@@ -382,7 +382,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 						// are flushed under the current rectangle.
 						if (!marker.m_bClipInsideGraph)
 						{
-							m_rd.amwbu(RectangleRD.Empty);
+							m_rd.SetClipRect(RectangleRD.Empty);
 							RenderEventMarker(fStartX, fStartY, marker, renderIndex, ref listSeriesDataClipped, marker.m_bClipInsideGraph, false);
 
 							// A variance marker draws a second shape at the same X.
@@ -393,7 +393,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 						}
 						else
 						{
-							m_rd.amwbu(rectAtmGraphRect);
+							m_rd.SetClipRect(rectAtmGraphRect);
 							RenderEventMarker(fStartX, fStartY, marker, renderIndex, ref listSeriesDataClippedYOverride, marker.m_bClipInsideGraph, false);
 
 							if (showingVarianceValuedMarker)
@@ -417,8 +417,8 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 				if (0 < listSeriesDataClipped.Count)
 				{
-					m_rd.amwbu(RectangleRD.Empty);
-					m_rd.amwbs(listSeriesDataClipped, false);
+					m_rd.SetClipRect(RectangleRD.Empty);
+					m_rd.DrawRotatedStringBatch(listSeriesDataClipped, false);
 					// The label objects are disposed once they have been passed to amwbs.
 					foreach (global::ElvaRo.RenderingDefinitions.BatchTextDrawItem objTitle in listSeriesDataClipped)
 					{
@@ -428,15 +428,15 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 				if (0 < listSeriesDataClippedYOverride.Count)
 				{
-					m_rd.amwbu(rectAtmGraphRect);
-					m_rd.amwbs(listSeriesDataClippedYOverride, false);
+					m_rd.SetClipRect(rectAtmGraphRect);
+					m_rd.DrawRotatedStringBatch(listSeriesDataClippedYOverride, false);
 					foreach (global::ElvaRo.RenderingDefinitions.BatchTextDrawItem objTitle in listSeriesDataClippedYOverride)
 					{
 						objTitle.Dispose();
 					}
 				}
 
-				m_rd.amwbu(rectAtmGraphRect);
+				m_rd.SetClipRect(rectAtmGraphRect);
 
 				if (showErrorNoData)
 				{
@@ -462,7 +462,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			global::tasqt pointShapeStyle = marker.angrf;
 			float fPointSize = (float)pointShapeStyle.amzpg;
 
-			m_rd.amwcm(pointShapeStyle.amzpf);
+			m_rd.EnableAntiAlias(pointShapeStyle.amzpf);
 
 			Shape pst = pointShapeStyle.amzpa;
 
@@ -473,11 +473,11 @@ namespace ElvaRo.WPF.ChartingMVVM
 			{
 				if (pst == Shape.Bitmap)
 				{
-					if (marker.angrg < 0 || m_rd.amuoj(marker.angrg))
+					if (marker.angrg < 0 || m_rd.IsTextureDisposed(marker.angrg))
 					{
 						if (pointShapeStyle.amzpb != null)
 						{
-							marker.angrg = m_rd.amune(pointShapeStyle.amzpb, pointShapeStyle.amzpc);
+							marker.angrg = m_rd.CreateTexture(pointShapeStyle.amzpb, pointShapeStyle.amzpc);
 						}
 					}
 
@@ -514,7 +514,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 					pointShapeStyle.amzdt = pointShapeStyle.amzdt.amvqe(colorToAddTempFinner, 50);
 
 					global::taskg shapeParams = global::tasnc.amwio(pointShapeStyle, (global::tasip)pst, marker.angrg);
-					m_rd.angca(ref marker.amtxb, iFX, iFY, shapeParams);
+					m_rd.UpdatePointShapeDrawData(ref marker.amtxb, iFX, iFY, shapeParams);
 
 					marker.aneku = iFX;
 					marker.anekv = iFY;
@@ -528,12 +528,12 @@ namespace ElvaRo.WPF.ChartingMVVM
 					{
 						if (pst == Shape.Bitmap)
 						{
-							m_rd.angaa(0, SamplerState.MinFilter, TextureFilter.Linear);
-							m_rd.angaa(0, SamplerState.MagFilter, TextureFilter.Linear);
-							m_rd.angaa(0, SamplerState.MipFilter, TextureFilter.None);
+							m_rd.SetSamplerState(0, SamplerState.MinFilter, TextureFilter.Linear);
+							m_rd.SetSamplerState(0, SamplerState.MagFilter, TextureFilter.Linear);
+							m_rd.SetSamplerState(0, SamplerState.MipFilter, TextureFilter.None);
 						}
 
-						m_rd.amwbf(marker.amtxb);
+						m_rd.DrawWithDrawData(marker.amtxb);
 					}
 
 					pointShapeStyle.amyme = colorTempFinner;
@@ -546,7 +546,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 					shapeParams.amvpm = colorTempLabelTextHalo.amvqd();
 					shapeParams.amvpq = colorTempLabelTextColor.amvqd();
 					shapeParams.amvps = colorTempLabelTextColorGraphAndToBottom.amvqd();
-					m_rd.angca(ref marker.amtxb, iFX, iFY, shapeParams);
+					m_rd.UpdatePointShapeDrawData(ref marker.amtxb, iFX, iFY, shapeParams);
 				}
 				else
 				{
@@ -572,7 +572,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 							shapeParams.amvpu.Y = iFY;
 						}
 
-						m_rd.angca(ref marker.amtxb, iFX, iFY, shapeParams);
+						m_rd.UpdatePointShapeDrawData(ref marker.amtxb, iFX, iFY, shapeParams);
 
 						marker.aneku = iFX;
 						marker.anekv = iFY;
@@ -591,17 +591,17 @@ namespace ElvaRo.WPF.ChartingMVVM
 					{
 						if (pst == Shape.Bitmap)
 						{
-							m_rd.angaa(0, SamplerState.MinFilter, TextureFilter.Linear);
-							m_rd.angaa(0, SamplerState.MagFilter, TextureFilter.Linear);
-							m_rd.angaa(0, SamplerState.MipFilter, TextureFilter.None);
+							m_rd.SetSamplerState(0, SamplerState.MinFilter, TextureFilter.Linear);
+							m_rd.SetSamplerState(0, SamplerState.MagFilter, TextureFilter.Linear);
+							m_rd.SetSamplerState(0, SamplerState.MipFilter, TextureFilter.None);
 						}
 
-						m_rd.amwbf(marker.amtxb);
+						m_rd.DrawWithDrawData(marker.amtxb);
 
 						if (pst == Shape.Bitmap)
 						{
 							// This runs only in the non-highlighted path.
-							m_rd.angay(0, -1);
+							m_rd.SetTexture(0, -1);
 						}
 					}
 				}
@@ -772,12 +772,12 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 			// A single index is passed as a scalar. Otherwise the whole array is passed.
 			if (arrStripLineIndices != null && arrStripLineIndices.Length == 1)
-				m_rd.angbd(global::tasjg.amvjg, ref marker.anele, arrStripLineCoordinates, true, 1.0f, global::tasis.amvhf, 1, global::tasit.amtzx, arrStripLineIndices[0], global::tasiw.amvim, false, false);
+				m_rd.MakeLineDrawData(global::tasjg.amvjg, ref marker.anele, arrStripLineCoordinates, true, 1.0f, global::tasis.amvhf, 1, global::tasit.amtzx, arrStripLineIndices[0], global::tasiw.amvim, false, false);
 			else
-				m_rd.angbd(global::tasjg.amvjg, ref marker.anele, arrStripLineCoordinates, true, 1.0f, global::tasis.amvhf, 1, global::tasit.amtzx, 0, global::tasiw.amvim, false, false, arrStripLineIndices);
+				m_rd.MakeLineDrawData(global::tasjg.amvjg, ref marker.anele, arrStripLineCoordinates, true, 1.0f, global::tasis.amvhf, 1, global::tasit.amtzx, 0, global::tasiw.amvim, false, false, arrStripLineIndices);
 
 			// crops off the left side of the graph for the stripline
-			RectangleRD rectAtmGraphRect = m_rd.amwbt();
+			RectangleRD rectAtmGraphRect = m_rd.GetClipRect();
 			// This starts one pixel right of amxgg and is two pixels narrower. When the X axis has
 			// anfig, its X range replaces this one. Top and height come from amxrb.
 			RectangleRD newGraphRect = new RectangleRD((float)(amxgg + 1), fTop, (float)(amwza - amxgg - amxgi - 2), fHeight);
@@ -786,12 +786,12 @@ namespace ElvaRo.WPF.ChartingMVVM
 				newGraphRect.X = marker.amzcp.anfig.amzod.Left;
 				newGraphRect.Width = marker.amzcp.anfig.amzod.Width;
 			}
-			m_rd.amwbu(newGraphRect);
+			m_rd.SetClipRect(newGraphRect);
 
 			// render the stripLine object
-			m_rd.amwbf(marker.anele);
+			m_rd.DrawWithDrawData(marker.anele);
 
-			m_rd.amwbu(rectAtmGraphRect);
+			m_rd.SetClipRect(rectAtmGraphRect);
 		}
 	}
 }

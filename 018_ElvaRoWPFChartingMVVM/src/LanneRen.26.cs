@@ -66,7 +66,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             // The old shape is passed to global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull by ref before the assignment,
                             // since the assignment overwrites the only reference held here.
                             global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref pointLineSeriesBase.ancde);
-                            pointLineSeriesBase.ancde = m_rd.amwck(iconWidth, new ElvaRo.RenderingDefinitions.PointFloat[]
+                            pointLineSeriesBase.ancde = m_rd.MakeLegendIconLineDrawData(iconWidth, new ElvaRo.RenderingDefinitions.PointFloat[]
                             {
                                 new ElvaRo.RenderingDefinitions.PointFloat(iconX, iconCenterY),
                                 new ElvaRo.RenderingDefinitions.PointFloat(iconX + iconWidth, iconCenterY)
@@ -79,10 +79,10 @@ namespace ElvaRo.WPF.ChartingMVVM
                         // amwbu afterwards, so later drawing sees the earlier clip.
                         if (clipRect.Width > 0f && clipRect.Height > 0f)
                         {
-                            ElvaRo.RenderingDefinitions.RectangleRD previousClip = m_rd.amwbt();
-                            m_rd.amwbu(clipRect);
-                            m_rd.amwbf(pointLineSeriesBase.ancde);
-                            m_rd.amwbu(previousClip);
+                            ElvaRo.RenderingDefinitions.RectangleRD previousClip = m_rd.GetClipRect();
+                            m_rd.SetClipRect(clipRect);
+                            m_rd.DrawWithDrawData(pointLineSeriesBase.ancde);
+                            m_rd.SetClipRect(previousClip);
                         }
                     }
                     if (pointLineSeriesBase.m_bPointsVisible)
@@ -90,9 +90,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                         // A bitmap point needs a valid amzdx: it is reloaded through amune when
                         // negative or when amuoj reports it. The result is stored on the style, so
                         // later calls reuse it.
-                        if (pointLineSeriesBase.m_pointStyle.m_enumShape == ElvaRo.WPF.ChartingMVVM.SeriesXY.Shape.Bitmap && (pointLineSeriesBase.m_pointStyle.amzdx < 0 || m_rd.amuoj(pointLineSeriesBase.m_pointStyle.amzdx)))
+                        if (pointLineSeriesBase.m_pointStyle.m_enumShape == ElvaRo.WPF.ChartingMVVM.SeriesXY.Shape.Bitmap && (pointLineSeriesBase.m_pointStyle.amzdx < 0 || m_rd.IsTextureDisposed(pointLineSeriesBase.m_pointStyle.amzdx)))
                         {
-                            pointLineSeriesBase.m_pointStyle.amzdx = m_rd.amune(pointLineSeriesBase.m_pointStyle.amylu, pointLineSeriesBase.m_pointStyle.m_iBitmapAlphaLevel);
+                            pointLineSeriesBase.m_pointStyle.amzdx = m_rd.CreateTexture(pointLineSeriesBase.m_pointStyle.amylu, pointLineSeriesBase.m_pointStyle.m_iBitmapAlphaLevel);
                         }
                         if (pointLineSeriesBase.anctc == null || legendBox.amzco || scrollBarVisible)
                         {
@@ -139,9 +139,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                             }
                             if (pointLineSeriesBase.m_pointStyle.m_enumShape == ElvaRo.WPF.ChartingMVVM.SeriesXY.Shape.Bitmap && pointLineSeriesBase.m_pointStyle.amzdx < 0)
                             {
-                                pointLineSeriesBase.m_pointStyle.amzdx = m_rd.amune(pointLineSeriesBase.m_pointStyle.amylu, pointLineSeriesBase.m_pointStyle.m_iBitmapAlphaLevel);
+                                pointLineSeriesBase.m_pointStyle.amzdx = m_rd.CreateTexture(pointLineSeriesBase.m_pointStyle.amylu, pointLineSeriesBase.m_pointStyle.m_iBitmapAlphaLevel);
                             }
-                            m_rd.amwbx(ref pointLineSeriesBase.anctc, new ElvaRo.RenderingDefinitions.PointFloat[]
+                            m_rd.MakeShapeListDrawData(ref pointLineSeriesBase.anctc, new ElvaRo.RenderingDefinitions.PointFloat[]
                             {
                                 new ElvaRo.RenderingDefinitions.PointFloat(pointX + iconWidth / 2, pointY)
                             }, global::tasnc.amwio(pointLineSeriesBase.m_pointStyle), true, false, null, PointColoringTarget.Off);
@@ -155,15 +155,15 @@ namespace ElvaRo.WPF.ChartingMVVM
                         ElvaRo.RenderingDefinitions.RectangleRD clipRect = amxzu(legendBox, false);
                         if (clipRect.Width > 0f && clipRect.Height > 0f)
                         {
-                            ElvaRo.RenderingDefinitions.RectangleRD previousClip = m_rd.amwbt();
+                            ElvaRo.RenderingDefinitions.RectangleRD previousClip = m_rd.GetClipRect();
                             // The amwcl state is saved, forced true for the point draw and put
                             // back, so the surrounding drawing keeps its own setting.
-                            bool previousState = m_rd.amwcl();
-                            m_rd.amwcm(true);
-                            m_rd.amwbu(clipRect);
-                            m_rd.amwbf(pointLineSeriesBase.anctc);
-                            m_rd.amwbu(previousClip);
-                            m_rd.amwcm(previousState);
+                            bool previousState = m_rd.AntiAliasActive();
+                            m_rd.EnableAntiAlias(true);
+                            m_rd.SetClipRect(clipRect);
+                            m_rd.DrawWithDrawData(pointLineSeriesBase.anctc);
+                            m_rd.SetClipRect(previousClip);
+                            m_rd.EnableAntiAlias(previousState);
                         }
                     }
                 }
@@ -175,7 +175,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         if (blockSeriesBase.ancde == null || legendBox.amzco || scrollBarVisible)
                         {
                             global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref blockSeriesBase.ancde);
-                            blockSeriesBase.ancde = m_rd.amwck(iconWidth, new ElvaRo.RenderingDefinitions.PointFloat[]
+                            blockSeriesBase.ancde = m_rd.MakeLegendIconLineDrawData(iconWidth, new ElvaRo.RenderingDefinitions.PointFloat[]
                             {
                                 new ElvaRo.RenderingDefinitions.PointFloat(iconX, iconCenterY),
                                 new ElvaRo.RenderingDefinitions.PointFloat(iconX + iconWidth, iconCenterY)
@@ -184,10 +184,10 @@ namespace ElvaRo.WPF.ChartingMVVM
                         ElvaRo.RenderingDefinitions.RectangleRD clipRect = amxzu(legendBox, false);
                         if (clipRect.Width > 0f && clipRect.Height > 0f)
                         {
-                            ElvaRo.RenderingDefinitions.RectangleRD previousClip = m_rd.amwbt();
-                            m_rd.amwbu(clipRect);
-                            m_rd.amwbf(blockSeriesBase.ancde);
-                            m_rd.amwbu(previousClip);
+                            ElvaRo.RenderingDefinitions.RectangleRD previousClip = m_rd.GetClipRect();
+                            m_rd.SetClipRect(clipRect);
+                            m_rd.DrawWithDrawData(blockSeriesBase.ancde);
+                            m_rd.SetClipRect(previousClip);
                         }
                     }
                 }
@@ -199,7 +199,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         global::tasiw savedMode = lineCollection.m_lineStyle.amyyx;
                         lineCollection.m_lineStyle.amyyx = global::tasiw.amvim;
                         global::ElvaRo.RenderingEngine.DrawData.Dispose(lineCollection.ancqj);
-                        lineCollection.ancqj = m_rd.amwck(iconWidth, new ElvaRo.RenderingDefinitions.PointFloat[]
+                        lineCollection.ancqj = m_rd.MakeLegendIconLineDrawData(iconWidth, new ElvaRo.RenderingDefinitions.PointFloat[]
                         {
                             new ElvaRo.RenderingDefinitions.PointFloat(iconX, iconCenterY),
                             new ElvaRo.RenderingDefinitions.PointFloat(iconX + iconWidth, iconCenterY)
@@ -209,10 +209,10 @@ namespace ElvaRo.WPF.ChartingMVVM
                     ElvaRo.RenderingDefinitions.RectangleRD clipRect = amxzu(legendBox, false);
                     if (clipRect.Width > 0f && clipRect.Height > 0f)
                     {
-                        ElvaRo.RenderingDefinitions.RectangleRD previousClip = m_rd.amwbt();
-                        m_rd.amwbu(clipRect);
-                        m_rd.amwbf(lineCollection.ancqj);
-                        m_rd.amwbu(previousClip);
+                        ElvaRo.RenderingDefinitions.RectangleRD previousClip = m_rd.GetClipRect();
+                        m_rd.SetClipRect(clipRect);
+                        m_rd.DrawWithDrawData(lineCollection.ancqj);
+                        m_rd.SetClipRect(previousClip);
                     }
                 }
                 else if (series is ElvaRo.WPF.ChartingMVVM.SeriesXY.ConstantLine)
@@ -228,7 +228,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         constantLine.m_lineStyle.m_dWidth = iconHeight / 4;
                         constantLine.m_lineStyle.amyyx = global::tasiw.amvim;
                         global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref constantLine.ancde);
-                        constantLine.ancde = m_rd.amwck(iconWidth, new ElvaRo.RenderingDefinitions.PointFloat[]
+                        constantLine.ancde = m_rd.MakeLegendIconLineDrawData(iconWidth, new ElvaRo.RenderingDefinitions.PointFloat[]
                         {
                             new ElvaRo.RenderingDefinitions.PointFloat(iconX, iconCenterY),
                             new ElvaRo.RenderingDefinitions.PointFloat(iconX + iconWidth, iconCenterY)
@@ -239,10 +239,10 @@ namespace ElvaRo.WPF.ChartingMVVM
                     ElvaRo.RenderingDefinitions.RectangleRD clipRect = amxzu(legendBox, false);
                     if (clipRect.Width > 0f && clipRect.Height > 0f)
                     {
-                        ElvaRo.RenderingDefinitions.RectangleRD previousClip = m_rd.amwbt();
-                        m_rd.amwbu(clipRect);
-                        m_rd.amwbf(constantLine.ancde);
-                        m_rd.amwbu(previousClip);
+                        ElvaRo.RenderingDefinitions.RectangleRD previousClip = m_rd.GetClipRect();
+                        m_rd.SetClipRect(clipRect);
+                        m_rd.DrawWithDrawData(constantLine.ancde);
+                        m_rd.SetClipRect(previousClip);
                     }
                 }
                 else if (series is ElvaRo.WPF.ChartingMVVM.SeriesXY.BarSeries)
@@ -290,24 +290,24 @@ namespace ElvaRo.WPF.ChartingMVVM
                         amxwp(new ElvaRo.RenderingDefinitions.RectangleRD((float)(iconX + 3), (float)checkBoxY, (float)(iconWidth - 6), (float)checkBoxSize), barSeries.m_fillLegendIcon, true, iconRect);
                         if (m_viewXY.BarViewOptions.Orientation == BarsOrientation.Vertical)
                         {
-                            ElvaRo.RenderingDefinitions.RectangleRD previousClip = m_rd.amwbt();
+                            ElvaRo.RenderingDefinitions.RectangleRD previousClip = m_rd.GetClipRect();
                             ElvaRo.RenderingDefinitions.RectangleRD clipRect = amxzu(legendBox, false);
-                            m_rd.amwbu(clipRect);
+                            m_rd.SetClipRect(clipRect);
                             // For vertical bars, the 2-pixel base line sits on the bottom two rows
                             // of the checkbox row.
-                            m_rd.amwbv(new ElvaRo.RenderingDefinitions.RectangleRD((float)iconX, (float)(checkBoxY + checkBoxSize - 2), (float)iconWidth, 2f), ElvaRo.RenderingDefinitions.ColorRD.Black);
-                            m_rd.amwbu(previousClip);
+                            m_rd.DrawRect(new ElvaRo.RenderingDefinitions.RectangleRD((float)iconX, (float)(checkBoxY + checkBoxSize - 2), (float)iconWidth, 2f), ElvaRo.RenderingDefinitions.ColorRD.Black);
+                            m_rd.SetClipRect(previousClip);
                         }
                         else
                         {
-                            ElvaRo.RenderingDefinitions.RectangleRD previousClip = m_rd.amwbt();
+                            ElvaRo.RenderingDefinitions.RectangleRD previousClip = m_rd.GetClipRect();
                             ElvaRo.RenderingDefinitions.RectangleRD clipRect = amxzu(legendBox, false);
-                            m_rd.amwbu(clipRect);
+                            m_rd.SetClipRect(clipRect);
                             // For horizontal bars, a 2-pixel vertical base line iconWidth tall is
                             // centred on the checkbox row. Example: iconWidth 20 and checkBoxSize
                             // 12 start it 4 pixels above checkBoxY and end it 4 below the box.
-                            m_rd.amwbv(new ElvaRo.RenderingDefinitions.RectangleRD((float)(iconX + 1), (float)(checkBoxY - (iconWidth - checkBoxSize) / 2), 2f, (float)iconWidth), ElvaRo.RenderingDefinitions.ColorRD.Black);
-                            m_rd.amwbu(previousClip);
+                            m_rd.DrawRect(new ElvaRo.RenderingDefinitions.RectangleRD((float)(iconX + 1), (float)(checkBoxY - (iconWidth - checkBoxSize) / 2), 2f, (float)iconWidth), ElvaRo.RenderingDefinitions.ColorRD.Black);
+                            m_rd.SetClipRect(previousClip);
                         }
                     }
                 }
@@ -367,7 +367,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             ElvaRo.RenderingDefinitions.RectangleRD stickRect = new ElvaRo.RenderingDefinitions.RectangleRD((float)(iconX + iconWidth / 4 - stockSeries.m_iStickWidth / 2 - 1), (float)(checkBoxY - 2), (float)stockSeries.m_iStickWidth, (float)(iconHeight - 1));
                             if (amxzt(legendBox, ref stickRect, false))
                             {
-                                m_rd.amwbv(stickRect, stockSeries.ancxx);
+                                m_rd.DrawRect(stickRect, stockSeries.ancxx);
                             }
                             // The body starts a third of the icon height above centre, minus 1,
                             // and spans three quarters of it. Example: iconHeight 12 gives a top
@@ -377,7 +377,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             stickRect = new ElvaRo.RenderingDefinitions.RectangleRD((float)(iconX + iconWidth - iconWidth / 4 - stockSeries.m_iStickWidth / 2 - 1), (float)(checkBoxY - 2), (float)stockSeries.m_iStickWidth, (float)(iconHeight - 1));
                             if (amxzt(legendBox, ref stickRect, false))
                             {
-                                m_rd.amwbv(stickRect, stockSeries.ancxy);
+                                m_rd.DrawRect(stickRect, stockSeries.ancxy);
                             }
                             amxwp(new ElvaRo.RenderingDefinitions.RectangleRD((float)(iconX + iconWidth / 2), (float)(iconCenterY - iconHeight / 3 - 1), (float)bodyWidth, (float)(3 * iconHeight / 4)), stockSeries.ancyc, true, iconRect);
                         }
@@ -387,43 +387,43 @@ namespace ElvaRo.WPF.ChartingMVVM
                             ElvaRo.RenderingDefinitions.RectangleRD stickRect = new ElvaRo.RenderingDefinitions.RectangleRD((float)stickX, (float)(checkBoxY - 2), 2f, (float)(iconHeight - 1));
                             if (amxzt(legendBox, ref stickRect, false))
                             {
-                                m_rd.amwbv(stickRect, stockSeries.ancxx);
+                                m_rd.DrawRect(stickRect, stockSeries.ancxx);
                             }
                             // The tick shape is built for this draw only and is released by
                             // global::ElvaRo.RenderingEngine.DrawData.Dispose right after it is drawn, so nothing is cached for this
                             // style.
-                            global::ElvaRo.RenderingEngine.DrawData tick = m_rd.angbd(new ElvaRo.RenderingDefinitions.PointFloat[]
+                            global::ElvaRo.RenderingEngine.DrawData tick = m_rd.MakeLineDrawData(new ElvaRo.RenderingDefinitions.PointFloat[]
                             {
                                 new ElvaRo.RenderingDefinitions.PointFloat(stickX - 3, checkBoxY + iconHeight - 6),
                                 new ElvaRo.RenderingDefinitions.PointFloat(stickX, checkBoxY + iconHeight - 6),
                                 new ElvaRo.RenderingDefinitions.PointFloat(stickX + 1, checkBoxY + 9),
                                 new ElvaRo.RenderingDefinitions.PointFloat(stickX + 5, checkBoxY + 9)
                             }, true, 2f, global::tasis.amvhf, 1, global::tasit.amtzx, stockSeries.ancxx.amvqd(), global::tasiw.amvil, false, false);
-                            ElvaRo.RenderingDefinitions.RectangleRD previousClip = m_rd.amwbt();
-                            m_rd.amwbu(iconRect);
-                            m_rd.amwbf(tick);
+                            ElvaRo.RenderingDefinitions.RectangleRD previousClip = m_rd.GetClipRect();
+                            m_rd.SetClipRect(iconRect);
+                            m_rd.DrawWithDrawData(tick);
                             global::ElvaRo.RenderingEngine.DrawData.Dispose(tick);
-                            m_rd.amwbu(previousClip);
+                            m_rd.SetClipRect(previousClip);
                             stickX = iconX + iconWidth - iconWidth / 4 - 2;
                             stickRect = new ElvaRo.RenderingDefinitions.RectangleRD((float)stickX, (float)(checkBoxY - 2), 2f, (float)(iconHeight - 1));
                             if (amxzt(legendBox, ref stickRect, false))
                             {
-                                m_rd.amwbv(stickRect, stockSeries.ancxy);
+                                m_rd.DrawRect(stickRect, stockSeries.ancxy);
                             }
                             // The right tick mirrors the left one: it starts near the top of the
                             // checkbox row and steps down to near the bottom.
-                            tick = m_rd.angbd(new ElvaRo.RenderingDefinitions.PointFloat[]
+                            tick = m_rd.MakeLineDrawData(new ElvaRo.RenderingDefinitions.PointFloat[]
                             {
                                 new ElvaRo.RenderingDefinitions.PointFloat(stickX - 3, checkBoxY + 3),
                                 new ElvaRo.RenderingDefinitions.PointFloat(stickX, checkBoxY + 3),
                                 new ElvaRo.RenderingDefinitions.PointFloat(stickX + 1, checkBoxY + iconHeight - 6),
                                 new ElvaRo.RenderingDefinitions.PointFloat(stickX + 5, checkBoxY + iconHeight - 6)
                             }, true, 2f, global::tasis.amvhf, 1, global::tasit.amtzx, stockSeries.ancxy.amvqd(), global::tasiw.amvil, false, false);
-                            previousClip = m_rd.amwbt();
-                            m_rd.amwbu(iconRect);
-                            m_rd.amwbf(tick);
+                            previousClip = m_rd.GetClipRect();
+                            m_rd.SetClipRect(iconRect);
+                            m_rd.DrawWithDrawData(tick);
                             global::ElvaRo.RenderingEngine.DrawData.Dispose(tick);
-                            m_rd.amwbu(previousClip);
+                            m_rd.SetClipRect(previousClip);
                         }
                     }
                 }
@@ -446,8 +446,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                     ElvaRo.RenderingDefinitions.RectangleRD iconRect = new ElvaRo.RenderingDefinitions.RectangleRD((float)left, (float)top, (float)(iconWidth + 2), (float)(iconHeight + 2));
                     if (amxzt(legendBox, ref iconRect, false))
                     {
-                        ElvaRo.RenderingDefinitions.RectangleRD previousClip = m_rd.amwbt();
-                        m_rd.amwbu(iconRect);
+                        ElvaRo.RenderingDefinitions.RectangleRD previousClip = m_rd.GetClipRect();
+                        m_rd.SetClipRect(iconRect);
                         ElvaRo.RenderingDefinitions.PointFloat[] points = new ElvaRo.RenderingDefinitions.PointFloat[0];
                         if (series is ElvaRo.WPF.ChartingMVVM.SeriesXY.HighLowSeries)
                         {
@@ -497,11 +497,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                             double percent = (double)(100f * ((float)(bottom - (int)points[i].Y) / (float)iconHeight));
                             colors[i] = highLowSeriesBase.m_fill.amvlw.amvqe(highLowSeriesBase.m_fill.amyxs, percent);
                         }
-                        bool previousState = m_rd.amwcl();
-                        m_rd.amwcm(true);
+                        bool previousState = m_rd.AntiAliasActive();
+                        m_rd.EnableAntiAlias(true);
                         global::ElvaRo.RenderingEngine.DrawData fillShape = null;
-                        m_rd.amwcb(ref fillShape, points, colors, false);
-                        m_rd.amwbf(fillShape);
+                        m_rd.MakeTriangleDrawData(ref fillShape, points, colors, false);
+                        m_rd.DrawWithDrawData(fillShape);
                         global::ElvaRo.RenderingEngine.DrawData.Dispose(fillShape);
                         // The low line is drawn only for HighLowSeries itself; other
                         // HighLowSeriesBase types show just the fill, the main line and the
@@ -521,7 +521,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     highLowSeriesBase.m_lineStyleLow.m_dWidth = 2.0;
                                 }
                                 global::ElvaRo.RenderingEngine.DrawData.Dispose(highLowSeriesBase.anciz);
-                                highLowSeriesBase.anciz = m_rd.angbd(new ElvaRo.RenderingDefinitions.PointFloat[]
+                                highLowSeriesBase.anciz = m_rd.MakeLineDrawData(new ElvaRo.RenderingDefinitions.PointFloat[]
                                 {
                                     new ElvaRo.RenderingDefinitions.PointFloat(left, bottom),
                                     new ElvaRo.RenderingDefinitions.PointFloat(middle, lowerQuarter),
@@ -530,7 +530,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 highLowSeriesBase.m_lineStyleLow.amyyx = savedMode;
                                 highLowSeriesBase.m_lineStyleLow.m_dWidth = (double)savedWidth;
                             }
-                            m_rd.amwbf(highLowSeriesBase.anciz);
+                            m_rd.DrawWithDrawData(highLowSeriesBase.anciz);
                         }
                         if (highLowSeriesBase.m_bLineVisible)
                         {
@@ -544,7 +544,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 }
                                 highLowSeriesBase.m_lineStyle.amyyx = global::tasiw.amvim;
                                 global::ElvaRo.RenderingEngine.DrawData.Dispose(highLowSeriesBase.ancde);
-                                highLowSeriesBase.ancde = m_rd.angbd(new ElvaRo.RenderingDefinitions.PointFloat[]
+                                highLowSeriesBase.ancde = m_rd.MakeLineDrawData(new ElvaRo.RenderingDefinitions.PointFloat[]
                                 {
                                     new ElvaRo.RenderingDefinitions.PointFloat(left, upperQuarter),
                                     new ElvaRo.RenderingDefinitions.PointFloat(middle, top),
@@ -553,16 +553,16 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 highLowSeriesBase.m_lineStyle.amyyx = savedMode;
                                 highLowSeriesBase.m_lineStyle.m_dWidth = (double)savedWidth;
                             }
-                            m_rd.amwbf(highLowSeriesBase.ancde);
+                            m_rd.DrawWithDrawData(highLowSeriesBase.ancde);
                         }
                         // Point icons here are half of pointSize on the longer side, which is a
                         // quarter of the icon width. Example: iconWidth 20 gives 5.
                         float pointSize = (float)iconWidth / 2f;
                         if (highLowSeriesBase.m_bPointsVisibleLow)
                         {
-                            if (highLowSeriesBase.m_pointStyleLow.m_enumShape == ElvaRo.WPF.ChartingMVVM.SeriesXY.Shape.Bitmap && (highLowSeriesBase.m_pointStyleLow.amtqi < 0 || m_rd.amuoj(highLowSeriesBase.m_pointStyleLow.amtqi)))
+                            if (highLowSeriesBase.m_pointStyleLow.m_enumShape == ElvaRo.WPF.ChartingMVVM.SeriesXY.Shape.Bitmap && (highLowSeriesBase.m_pointStyleLow.amtqi < 0 || m_rd.IsTextureDisposed(highLowSeriesBase.m_pointStyleLow.amtqi)))
                             {
-                                highLowSeriesBase.m_pointStyleLow.amtqi = m_rd.amune(highLowSeriesBase.m_pointStyleLow.amylu, highLowSeriesBase.m_pointStyleLow.m_iBitmapAlphaLevel);
+                                highLowSeriesBase.m_pointStyleLow.amtqi = m_rd.CreateTexture(highLowSeriesBase.m_pointStyleLow.amylu, highLowSeriesBase.m_pointStyleLow.m_iBitmapAlphaLevel);
                             }
                             if (highLowSeriesBase.ancja == null || legendBox.amzco || scrollBarVisible)
                             {
@@ -600,9 +600,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 }
                                 if (highLowSeriesBase.m_pointStyleLow.m_enumShape == ElvaRo.WPF.ChartingMVVM.SeriesXY.Shape.Bitmap && highLowSeriesBase.m_pointStyleLow.amtqi < 0)
                                 {
-                                    highLowSeriesBase.m_pointStyleLow.amtqi = m_rd.amune(highLowSeriesBase.m_pointStyleLow.amylu, highLowSeriesBase.m_pointStyleLow.m_iBitmapAlphaLevel);
+                                    highLowSeriesBase.m_pointStyleLow.amtqi = m_rd.CreateTexture(highLowSeriesBase.m_pointStyleLow.amylu, highLowSeriesBase.m_pointStyleLow.m_iBitmapAlphaLevel);
                                 }
-                                m_rd.amwbx(ref highLowSeriesBase.ancja, new ElvaRo.RenderingDefinitions.PointFloat[]
+                                m_rd.MakeShapeListDrawData(ref highLowSeriesBase.ancja, new ElvaRo.RenderingDefinitions.PointFloat[]
                                 {
                                     new ElvaRo.RenderingDefinitions.PointFloat(pointX + iconWidth / 2, pointY + iconHeight / 2)
                                 }, global::tasnc.amwio(highLowSeriesBase.m_pointStyleLow), true, false, null, PointColoringTarget.Off);
@@ -610,13 +610,13 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 highLowSeriesBase.m_pointStyleLow.m_dHeight = savedHeight;
                                 highLowSeriesBase.m_pointStyle.m_dBorderWidth = savedBorderWidth;
                             }
-                            m_rd.amwbf(highLowSeriesBase.ancja);
+                            m_rd.DrawWithDrawData(highLowSeriesBase.ancja);
                         }
                         if (highLowSeriesBase.m_bPointsVisibleHigh)
                         {
-                            if (highLowSeriesBase.m_pointStyleHigh.m_enumShape == ElvaRo.WPF.ChartingMVVM.SeriesXY.Shape.Bitmap && (highLowSeriesBase.m_pointStyleHigh.amtqi < 0 || m_rd.amuoj(highLowSeriesBase.m_pointStyleHigh.amtqi)))
+                            if (highLowSeriesBase.m_pointStyleHigh.m_enumShape == ElvaRo.WPF.ChartingMVVM.SeriesXY.Shape.Bitmap && (highLowSeriesBase.m_pointStyleHigh.amtqi < 0 || m_rd.IsTextureDisposed(highLowSeriesBase.m_pointStyleHigh.amtqi)))
                             {
-                                highLowSeriesBase.m_pointStyleHigh.amtqi = m_rd.amune(highLowSeriesBase.m_pointStyleHigh.amylu, highLowSeriesBase.m_pointStyleHigh.m_iBitmapAlphaLevel);
+                                highLowSeriesBase.m_pointStyleHigh.amtqi = m_rd.CreateTexture(highLowSeriesBase.m_pointStyleHigh.amylu, highLowSeriesBase.m_pointStyleHigh.m_iBitmapAlphaLevel);
                             }
                             if (highLowSeriesBase.anctc == null || legendBox.amzco || scrollBarVisible)
                             {
@@ -652,9 +652,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 }
                                 if (highLowSeriesBase.m_pointStyleHigh.m_enumShape == ElvaRo.WPF.ChartingMVVM.SeriesXY.Shape.Bitmap && highLowSeriesBase.m_pointStyleHigh.amtqi < 0)
                                 {
-                                    highLowSeriesBase.m_pointStyleHigh.amtqi = m_rd.amune(highLowSeriesBase.m_pointStyleHigh.amylu, highLowSeriesBase.m_pointStyleHigh.m_iBitmapAlphaLevel);
+                                    highLowSeriesBase.m_pointStyleHigh.amtqi = m_rd.CreateTexture(highLowSeriesBase.m_pointStyleHigh.amylu, highLowSeriesBase.m_pointStyleHigh.m_iBitmapAlphaLevel);
                                 }
-                                m_rd.amwbx(ref highLowSeriesBase.anctc, new ElvaRo.RenderingDefinitions.PointFloat[]
+                                m_rd.MakeShapeListDrawData(ref highLowSeriesBase.anctc, new ElvaRo.RenderingDefinitions.PointFloat[]
                                 {
                                     new ElvaRo.RenderingDefinitions.PointFloat(pointX + iconWidth / 2, pointY - iconHeight / 2)
                                 }, global::tasnc.amwio(highLowSeriesBase.m_pointStyleHigh), true, false, null, PointColoringTarget.Off);
@@ -662,12 +662,12 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 highLowSeriesBase.m_pointStyleHigh.m_dHeight = savedHeight;
                                 highLowSeriesBase.m_pointStyleHigh.m_dBorderWidth = savedBorderWidth;
                             }
-                            m_rd.amwbf(highLowSeriesBase.anctc);
+                            m_rd.DrawWithDrawData(highLowSeriesBase.anctc);
                         }
                         // The amwcm state and the clip are restored in reverse order of how they
                         // were set at the start of this block.
-                        m_rd.amwcm(previousState);
-                        m_rd.amwbu(previousClip);
+                        m_rd.EnableAntiAlias(previousState);
+                        m_rd.SetClipRect(previousClip);
                     }
                 }
                 else if (series is ElvaRo.WPF.ChartingMVVM.SeriesXY.PolygonSeries)
@@ -684,8 +684,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                     ElvaRo.RenderingDefinitions.RectangleRD iconRect = new ElvaRo.RenderingDefinitions.RectangleRD((float)left, (float)top, (float)(iconWidth + 2), (float)(iconHeight + 2));
                     if (amxzt(legendBox, ref iconRect, false))
                     {
-                        ElvaRo.RenderingDefinitions.RectangleRD previousClip = m_rd.amwbt();
-                        m_rd.amwbu(iconRect);
+                        ElvaRo.RenderingDefinitions.RectangleRD previousClip = m_rd.GetClipRect();
+                        m_rd.SetClipRect(iconRect);
                         ElvaRo.RenderingDefinitions.PointFloat[] points = new ElvaRo.RenderingDefinitions.PointFloat[]
                         {
                             new ElvaRo.RenderingDefinitions.PointFloat(left, upperQuarter),
@@ -708,11 +708,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                             double percent = (double)(100f * ((float)(bottom - (int)points[j].Y) / (float)iconHeight));
                             colors[j] = polygonSeries.m_fill.amvlw.amvqe(polygonSeries.m_fill.amyxs, percent);
                         }
-                        bool previousState = m_rd.amwcl();
-                        m_rd.amwcm(true);
+                        bool previousState = m_rd.AntiAliasActive();
+                        m_rd.EnableAntiAlias(true);
                         global::ElvaRo.RenderingEngine.DrawData fillShape = null;
-                        m_rd.amwcb(ref fillShape, points, colors, false);
-                        m_rd.amwbf(fillShape);
+                        m_rd.MakeTriangleDrawData(ref fillShape, points, colors, false);
+                        m_rd.DrawWithDrawData(fillShape);
                         global::ElvaRo.RenderingEngine.DrawData.Dispose(fillShape);
                         if (polygonSeries.m_bBorderVisible)
                         {
@@ -728,7 +728,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 }
                                 // The outline is an open path that returns to its first point,
                                 // following the fill's outer edge.
-                                polygonSeries.ancqk = m_rd.angbd(new ElvaRo.RenderingDefinitions.PointFloat[]
+                                polygonSeries.ancqk = m_rd.MakeLineDrawData(new ElvaRo.RenderingDefinitions.PointFloat[]
                                 {
                                     new ElvaRo.RenderingDefinitions.PointFloat(left, bottom),
                                     new ElvaRo.RenderingDefinitions.PointFloat(left, upperQuarter),
@@ -746,16 +746,16 @@ namespace ElvaRo.WPF.ChartingMVVM
                             // again first. Both paths are restored below.
                             if (polygonSeries.m_lineStyle.m_enumAntiAliasing == default)
                             {
-                                m_rd.amwbf(polygonSeries.ancqk);
+                                m_rd.DrawWithDrawData(polygonSeries.ancqk);
                             }
                             else
                             {
-                                m_rd.amwcm(true);
-                                m_rd.amwbf(polygonSeries.ancqk);
+                                m_rd.EnableAntiAlias(true);
+                                m_rd.DrawWithDrawData(polygonSeries.ancqk);
                             }
                         }
-                        m_rd.amwcm(previousState);
-                        m_rd.amwbu(previousClip);
+                        m_rd.EnableAntiAlias(previousState);
+                        m_rd.SetClipRect(previousClip);
                     }
                 }
             }
@@ -794,12 +794,12 @@ namespace ElvaRo.WPF.ChartingMVVM
                 ElvaRo.RenderingDefinitions.RectangleRD checkBoxRect = new ElvaRo.RenderingDefinitions.RectangleRD((float)checkBoxX, (float)checkBoxY, (float)checkBoxSize, (float)checkBoxSize);
                 if (amxzt(legendBox, ref checkBoxRect, false))
                 {
-                    ElvaRo.RenderingDefinitions.RectangleRD previousClip = m_rd.amwbt();
-                    m_rd.amwbu(checkBoxRect);
+                    ElvaRo.RenderingDefinitions.RectangleRD previousClip = m_rd.GetClipRect();
+                    m_rd.SetClipRect(checkBoxRect);
                     // The check box is drawn clipped to its own rect and reflects
                     // series.m_bVisible.
-                    m_rd.amwcc(checkBoxX, checkBoxY, checkBoxSize, legendBox.amzve, series.m_bVisible, legendBox.amzuy, legendBox.amzuz);
-                    m_rd.amwbu(previousClip);
+                    m_rd.DrawCheckBox(checkBoxX, checkBoxY, checkBoxSize, legendBox.amzve, series.m_bVisible, legendBox.amzuy, legendBox.amzuz);
+                    m_rd.SetClipRect(previousClip);
                     series.anbaz.amzza = new ElvaRo.RenderingDefinitions.RectangleRD((float)((int)checkBoxRect.X), (float)((int)checkBoxRect.Y), (float)((int)checkBoxRect.Width), (float)((int)checkBoxRect.Height));
                     // The early return skips clearing amzza, because it was just set.
                     return;

@@ -356,7 +356,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // bDrawToRenderingEngine chooses the target, which is m_rd when set and amxhg
                     // otherwise.
                     if (bDrawToRenderingEngine) {
-                        this.m_rd.amwbv(rect, rgbColor);
+                        this.m_rd.DrawRect(rect, rgbColor);
                     }
                     else {
                         this.amxhg.amwbv(rect, rgbColor);
@@ -413,7 +413,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         rgbColor = cursor.m_lineStyle.amvlw;
                     }
                     if (bDrawToRenderingEngine) {
-                        this.m_rd.amwbv(rect, rgbColor);
+                        this.m_rd.DrawRect(rect, rgbColor);
                     }
                     else {
                         this.amxhg.amwbv(rect, rgbColor);
@@ -543,7 +543,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // Y axis swaps which end gets ancil and which gets ancim. The +1 on the lower
                 // rectangle extends it to cover the row at iBottom.
                 if(series.amzcq.m_bReversed) {//Redraw limit rectangles!
-                    m_rd.amwbv(
+                    m_rd.DrawRect(
                         new RectangleRD(
                             (float)iLeft,
                             (float)fBottom,
@@ -552,11 +552,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                         series.ancil);
 
                     //top limit rectangle
-                    m_rd.amwbv(new RectangleRD((float)iLeft, (float)iTop, (float)(iRight - iLeft), (float)(fTop - iTop + 0.5f)), series.ancim);
+                    m_rd.DrawRect(new RectangleRD((float)iLeft, (float)iTop, (float)(iRight - iLeft), (float)(fTop - iTop + 0.5f)), series.ancim);
                 }
                 else {
                     //top limit rectangle
-                    m_rd.amwbv(
+                    m_rd.DrawRect(
                         new RectangleRD(
                             (float)iLeft, 
                             (float)iTop, 
@@ -565,7 +565,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         series.ancil); 
 
                     //bottom limit rectangle
-                    m_rd.amwbv(
+                    m_rd.DrawRect(
                         new RectangleRD(
                             (float)iLeft, 
                             (float)fTop, 

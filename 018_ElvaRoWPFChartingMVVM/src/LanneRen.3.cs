@@ -119,10 +119,10 @@ namespace ElvaRo.WPF.ChartingMVVM
 				FillPaletteRect(fillStyle, stepRect, fill, clipRect);
 				// Save the scissor, clip the wireframe sample to this band, then restore it so
 				// later drawing is not clipped to the band.
-				RectangleRD scissorRect = m_rd.amwbt();
-				m_rd.amwbu(clipRect);
+				RectangleRD scissorRect = m_rd.GetClipRect();
+				m_rd.SetClipRect(clipRect);
 				DrawHorizontalWireframeSample(series, scaleLeft, scaleTop, gridWidth, gridHeight, stepWidth, scaleHeight, steps, 0);
-				m_rd.amwbu(scissorRect);
+				m_rd.SetClipRect(scissorRect);
 			}
 			if (lineWidth > 0f)
 			{
@@ -184,10 +184,10 @@ namespace ElvaRo.WPF.ChartingMVVM
 				if (amxzt(legendBox, ref clipRect, false))
 				{
 					FillPaletteRect(fillStyle, stepRect, fill, clipRect);
-					RectangleRD scissorRect2 = m_rd.amwbt();
-					m_rd.amwbu(clipRect);
+					RectangleRD scissorRect2 = m_rd.GetClipRect();
+					m_rd.SetClipRect(clipRect);
 					DrawHorizontalWireframeSample(series, (float)x + posX, (float)y + posY, gridWidth, gridHeight, stepWidth, scaleHeight, steps, i);
-					m_rd.amwbu(scissorRect2);
+					m_rd.SetClipRect(scissorRect2);
 				}
 				// The label for step i shows the boundary value of step i-1 and is centred on the
 				// left edge of step i.
@@ -296,11 +296,11 @@ namespace ElvaRo.WPF.ChartingMVVM
 			clipRect = new RectangleRD((float)scaleLeft - borderWidth, (float)scaleTop - borderWidth, (float)scaleWidth + borderWidth * 2f, (float)scaleHeight + borderWidth * 2f);
 			if (amxzt(legendBox, ref clipRect, false))
 			{
-				RectangleRD scissorRect3 = m_rd.amwbt();
+				RectangleRD scissorRect3 = m_rd.GetClipRect();
 				// The eight points pair up as the top, right, bottom and left edges. The top and
 				// bottom pairs reach half a border width past the side lines so the corners are
 				// covered.
-				global::ElvaRo.RenderingEngine.DrawData brush = m_rd.angbd(new PointFloat[8]
+				global::ElvaRo.RenderingEngine.DrawData brush = m_rd.MakeLineDrawData(new PointFloat[8]
 				{
 					new PointFloat(frameLeft - borderWidth / 2f, frameTop),
 					new PointFloat(frameRight + borderWidth / 2f, frameTop),
@@ -311,10 +311,10 @@ namespace ElvaRo.WPF.ChartingMVVM
 					new PointFloat(frameLeft, frameBottom),
 					new PointFloat(frameLeft, frameTop)
 				}, true, borderWidth, global::tasis.amvhf, 1, global::tasit.amtzx, legendBoxSurfaces.amzzi.amvqd(), global::tasiw.amvim, true, false);
-				m_rd.amwbu(clipRect);
-				m_rd.amwbf(brush);
+				m_rd.SetClipRect(clipRect);
+				m_rd.DrawWithDrawData(brush);
 				global::ElvaRo.RenderingEngine.DrawData.Dispose(brush);
-				m_rd.amwbu(scissorRect3);
+				m_rd.SetClipRect(scissorRect3);
 			}
 			// Only the last fill created is still alive here; each earlier one was disposed in the
 			// loop.
@@ -364,8 +364,8 @@ namespace ElvaRo.WPF.ChartingMVVM
 			// The lines are batched into one object, drawn and then released.
 			if (lines != null)
 			{
-				global::ElvaRo.RenderingEngine.DrawData linesBatch = m_rd.amtgs(lines, false, true);
-				m_rd.amwbf(linesBatch);
+				global::ElvaRo.RenderingEngine.DrawData linesBatch = m_rd.CombineDrawData(lines, false, true);
+				m_rd.DrawWithDrawData(linesBatch);
 				global::ElvaRo.RenderingEngine.DrawData.Dispose(linesBatch);
 			}
 		}
@@ -422,8 +422,8 @@ namespace ElvaRo.WPF.ChartingMVVM
 			}
 			if (lines != null)
 			{
-				global::ElvaRo.RenderingEngine.DrawData linesBatch = m_rd.amtgs(lines, false, true);
-				m_rd.amwbf(linesBatch);
+				global::ElvaRo.RenderingEngine.DrawData linesBatch = m_rd.CombineDrawData(lines, false, true);
+				m_rd.DrawWithDrawData(linesBatch);
 				global::ElvaRo.RenderingEngine.DrawData.Dispose(linesBatch);
 			}
 		}
@@ -460,10 +460,10 @@ namespace ElvaRo.WPF.ChartingMVVM
 					isChecked = true;
 					break;
 				}
-				RectangleRD scissorRect = m_rd.amwbt();
-				m_rd.amwbu(boxRect);
-				m_rd.amwcc(boxX, boxY, legendBox.amzvu, legendBox.amzve, isChecked, legendBox.amzuy, legendBox.amzuz);
-				m_rd.amwbu(scissorRect);
+				RectangleRD scissorRect = m_rd.GetClipRect();
+				m_rd.SetClipRect(boxRect);
+				m_rd.DrawCheckBox(boxX, boxY, legendBox.amzvu, legendBox.amzve, isChecked, legendBox.amzuy, legendBox.amzuz);
+				m_rd.SetClipRect(scissorRect);
 			}
 			else
 			{

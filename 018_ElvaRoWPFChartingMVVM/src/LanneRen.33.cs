@@ -121,7 +121,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			{
 				if( bCutText )
 				{
-					RectangleRD rectXYArea = m_rd.angkd( new SizeFloat( fl_Width, fl_Height ), oOveralyLabel.m_dAngle, new PointFloat( pntfAnchorPos.X, pntfAnchorPos.Y ), new PointFloat( (float)(oOveralyLabel.m_pnLocation.m_dX), (float)(oOveralyLabel.m_pnLocation.m_dY) ) );
+					RectangleRD rectXYArea = m_rd.CalcRotatedRectBoundsRect( new SizeFloat( fl_Width, fl_Height ), oOveralyLabel.m_dAngle, new PointFloat( pntfAnchorPos.X, pntfAnchorPos.Y ), new PointFloat( (float)(oOveralyLabel.m_pnLocation.m_dX), (float)(oOveralyLabel.m_pnLocation.m_dY) ) );
 					// With margin limiting on, the margin clip set above is combined with the
 					// label area through amvlm. Otherwise the label area alone is used.
 					if( oOveralyLabel.m_bLimitInsideGraphMargins )
@@ -219,24 +219,24 @@ namespace ElvaRo.WPF.ChartingMVVM
 				return;
 
 			// Save x,y shifts
-			int iRenderingMode = m_rd.angei();
+			int iRenderingMode = m_rd.GetRenderTarget();
             // The x and y shift values are reused below as a temporary view size, and the
             // rendering mode is kept so line 306 can hand it back to amuop.
             PointInt yShifts = m_rd.angfk( iRenderingMode );
-			int p_nSrc_height = m_rd.angdl( amwza, amwyz );
+			int p_nSrc_height = m_rd.CreateRenderTargetTexture( amwza, amwyz );
             bool bDoingGL = ( m_rd is global::tashf );
             if ( bDoingGL )
 			{
                 // bmpTemp will come upside down so we need a new y-shift
 				m_rd.angde( false );
-                m_rd.angab( yShifts.X, yShifts.Y );
+                m_rd.BeginRenderWPF( yShifts.X, yShifts.Y );
 			}
 			// set the 2D view with new view port
-			m_rd.amuop( 0, ref p_nSrc_height, false );
+			m_rd.SetRenderTarget( 0, ref p_nSrc_height, false );
 			ColorRD EmptyColor = ColorRD.Transparent;
 			// The surface is cleared with this color so that line 258 can turn every pixel left
 			// untouched into transparency.
-			m_rd.amvpd( EmptyColor, 0, 0 );
+			m_rd.Clear( EmptyColor, 0, 0 );
 
 			// Release image data including texture data:
 			foreach ( IntensitySeriesBase Intensity in arrIntensitySeries )
@@ -275,13 +275,13 @@ namespace ElvaRo.WPF.ChartingMVVM
 			// Reset belonging things
             if ( bDoingGL )
             {
-                m_rd.angdg( true, false );
-                m_rd.angad();
+                m_rd.EndDrawingFrame( true, false );
+                m_rd.EndRenderWPF();
             }
 
 			// The image is read with the height returned at line 206, before amwhv at line 260 is
 			// passed that height by ref.
-			Bitmap bmpTemp = global::tasnz.amwnc( m_rd.angeb( p_nSrc_height ) );
+			Bitmap bmpTemp = global::tasnz.amwnc( m_rd.CaptureRenderTargetToBitmap( p_nSrc_height ) );
             // Only RGB is passed, so any pixel whose RGB matches the clear color becomes
             // transparent, whatever its alpha.
             bmpTemp.MakeTransparent( global::System.Drawing.Color.FromArgb( ( int )EmptyColor.R, ( int )EmptyColor.G, ( int )EmptyColor.B ) );
@@ -338,7 +338,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			amwyz = iPrevSize_Y;
 
 			// Reset saved x,y shifts
-			m_rd.amuop( 0, ref iRenderingMode, bDoingGL );
+			m_rd.SetRenderTarget( 0, ref iRenderingMode, bDoingGL );
 		}
 
 		/// <summary>

@@ -207,7 +207,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             }
             else
             {
-                if (this.m_rd.angec())
+                if (this.m_rd.IsReadyForDrawing())
                 {
                     if (this.amxbn == dcndz.amygi)
                     {
@@ -280,7 +280,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // allocation error and amxom(true) runs.
                     if (this.m_rd != null)
                     {
-                        List<Exception> errors = this.m_rd.angki();
+                        List<Exception> errors = this.m_rd.GetInitException();
                         bool noErrors = true;
                         foreach (Exception error in errors)
                         {
@@ -304,7 +304,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             // amxqt is called.
             if (this.m_rd != null)
             {
-                this.m_rd.amwcm(false);
+                this.m_rd.EnableAntiAlias(false);
                 this.amxbn = dcndz.amygf;
             }
             else

@@ -152,7 +152,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             // dropped afterwards.
             for (int i = 0; i < walls.Count; i++)
             {
-                m_rd.angbz(walls[i].anbvf, ref eye, ref walls[i].anbvk);
+                m_rd.CalculateWallDistance(walls[i].anbvf, ref eye, ref walls[i].anbvk);
             }
 
             List<WallBase> toRender = new List<WallBase>();
@@ -227,15 +227,15 @@ namespace ElvaRo.WPF.ChartingMVVM
             if (renderableCount > 0)
             {
                 bool forceUpdate = modelsUpdated;
-                m_rd.angee(this.amxrn(this.m_view3D), this.m_view3D.m_camera.anbdn);
+                m_rd.SetLighting(this.amxrn(this.m_view3D), this.m_view3D.m_camera.anbdn);
 
                 // Matrices are uploaded only when the camera changed since the last call. A change
                 // also forces every model to update.
                 if (this.m_view3D.m_camera.anbdl != this.m_oldView ||
                      this.m_view3D.m_camera.anbdo != this.m_oldProjection)
                 {
-                    m_rd.angat(MatrixType.WVP, m_view3D.m_camera.anbdl);
-                    m_rd.angat(MatrixType.Projection, m_view3D.m_camera.anbdo);
+                    m_rd.SetTransform(MatrixType.WVP, m_view3D.m_camera.anbdl);
+                    m_rd.SetTransform(MatrixType.Projection, m_view3D.m_camera.anbdo);
                     m_oldView = m_view3D.m_camera.anbdl;
                     m_oldProjection = m_view3D.m_camera.anbdo;
                     forceUpdate = true;
@@ -243,12 +243,12 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                 foreach (VolumeModel model in models)
                 {
-                    m_rd.angat(MatrixType.World, model.amtbu);
-                    m_rd.angcl(model.anbuq, forceUpdate);
+                    m_rd.SetTransform(MatrixType.World, model.amtbu);
+                    m_rd.DrawVolume(model.anbuq, forceUpdate);
                 }
                 // Restores the identity world matrix so later drawing is not transformed by the
                 // last model's world matrix.
-                m_rd.angat(MatrixType.World, m_mtxIdentity);
+                m_rd.SetTransform(MatrixType.World, m_mtxIdentity);
             }
         }
 
@@ -267,8 +267,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                     wall.anbbk();
                 }
 
-                m_rd.anbca(wall.m_material.anbah);
-                m_rd.angdc(wall.anbvf);
+                m_rd.SetMaterial(wall.m_material.anbah);
+                m_rd.DrawWith3DDrawData(wall.anbvf);
             }
         }
 
@@ -289,13 +289,13 @@ namespace ElvaRo.WPF.ChartingMVVM
 
             // Each of the four grid line sets is optional and drawn only if it exists.
             if (wall.anbvh != null)
-                m_rd.angdc(wall.anbvh);
+                m_rd.DrawWith3DDrawData(wall.anbvh);
             if (wall.anbvj != null)
-                m_rd.angdc(wall.anbvj);
+                m_rd.DrawWith3DDrawData(wall.anbvj);
             if (wall.anbvg != null)
-                m_rd.angdc(wall.anbvg);
+                m_rd.DrawWith3DDrawData(wall.anbvg);
             if (wall.anbvi != null)
-                m_rd.angdc(wall.anbvi);
+                m_rd.DrawWith3DDrawData(wall.anbvi);
         }
 
         private void SetPaletteParameters(ValueRangePalette palette)
@@ -316,12 +316,12 @@ namespace ElvaRo.WPF.ChartingMVVM
             {
                 // Parameter names carry the step index and an "i" suffix, e.g. step 2 gives
                 // "fMax2i" and "Col2i". iNumItems tells the shader how many of them apply.
-                m_rd.angaq("fMax" + i.ToString() + "i", (float)palette.amztj[i].m_dMaxValue);
-                m_rd.angaq("Col" + i.ToString() + "i", taskl.amvry(palette.amztj[i].amvlw));
+                m_rd.CurrentEffectSetValue("fMax" + i.ToString() + "i", (float)palette.amztj[i].m_dMaxValue);
+                m_rd.CurrentEffectSetValue("Col" + i.ToString() + "i", taskl.amvry(palette.amztj[i].amvlw));
                 itemCount++;
             }
-            m_rd.angaq("iNumItems", itemCount);
-            m_rd.angas();
+            m_rd.CurrentEffectSetValue("iNumItems", itemCount);
+            m_rd.CurrentEffectCommitChanges();
         }
 
         private void SetWireframePaletteParameters(SurfaceSeries3DBase series)
@@ -366,11 +366,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     // The "w" suffix keeps wireframe palette values apart from the fill palette's
                     // "i" values. When the series is not paletted, nothing is written here.
-                    m_rd.angaq("fMax" + i.ToString() + "w", (float)series.m_palette.amztj[i].m_dMaxValue);
-                    m_rd.angaq("Col" + i.ToString() + "w", taskl.amvry(series.m_palette.amztj[i].amvlw));
+                    m_rd.CurrentEffectSetValue("fMax" + i.ToString() + "w", (float)series.m_palette.amztj[i].m_dMaxValue);
+                    m_rd.CurrentEffectSetValue("Col" + i.ToString() + "w", taskl.amvry(series.m_palette.amztj[i].amvlw));
                     itemCount++;
                 }
-                m_rd.angaq("iNumItemsWireframe", itemCount);
+                m_rd.CurrentEffectSetValue("iNumItemsWireframe", itemCount);
             }
         }
 
@@ -380,13 +380,13 @@ namespace ElvaRo.WPF.ChartingMVVM
             List<SeriesBase3D> seriesList = m_view3D.GetAll3DSeries();
             renderers = new List<SeriesRenderer>();
             var lights = this.amxrn(this.m_view3D);
-            m_rd.amwcq(EffectParams.DepthBufferFunc, DepthBufferFuncMode.LessEqual);
-            m_rd.amwcq(EffectParams.CameraStatus, CameraStatusMode.ParallelExceptAxisPrimitives);
+            m_rd.SetRenderState(EffectParams.DepthBufferFunc, DepthBufferFuncMode.LessEqual);
+            m_rd.SetRenderState(EffectParams.CameraStatus, CameraStatusMode.ParallelExceptAxisPrimitives);
             foreach (SeriesBase3D series in seriesList)
             {
                 series.anglb(this.m_view3D);
-                m_rd.angee(lights, this.m_view3D.m_camera.anbdn);
-                m_rd.amwcq(EffectParams.IsSeriesRendeing, true);
+                m_rd.SetLighting(lights, this.m_view3D.m_camera.anbdn);
+                m_rd.SetRenderState(EffectParams.IsSeriesRendeing, true);
 
                 if (series is PointLineSeries3D)
                 {
@@ -394,72 +394,72 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // drawing.
                     if (amxez)
                     {
-                        m_rd.amwcq(EffectParams.HighlightColorMode, HighlightColorMode.ClassicHighlighting);
+                        m_rd.SetRenderState(EffectParams.HighlightColorMode, HighlightColorMode.ClassicHighlighting);
                     }
-                    m_rd.amwcq(EffectParams.DepthBufferFunc, DepthBufferFuncMode.LessEqual);
+                    m_rd.SetRenderState(EffectParams.DepthBufferFunc, DepthBufferFuncMode.LessEqual);
                     amxrs(false);
                     List<SeriesRenderer> seriesRenderers = new List<SeriesRenderer>();
                     amxsw(series as PointLineSeries3D, out seriesRenderers, effectParam1, effectParam2, effectParam3);
                     renderers.AddRange(seriesRenderers);
                     if (amxez)
                     {
-                        m_rd.amwcq(EffectParams.HighlightColorMode, HighlightColorMode.AmbientLightPointCloud);
+                        m_rd.SetRenderState(EffectParams.HighlightColorMode, HighlightColorMode.AmbientLightPointCloud);
                     }
                 }
                 else if (series is SurfaceSeries3DBase)
                 {
                     // If angge() is false, a basic effect is loaded first. Shader constants are
                     // set only if that load succeeds.
-                    if (!m_rd.angge())
+                    if (!m_rd.CurrentEffectLoaded())
                     {
-                        m_rd.angai(m_rd.angak(EffectFlags.BasicEffect,
+                        m_rd.CurrentEffectSet(m_rd.LoadEffect(EffectFlags.BasicEffect,
                             new int[] { effectParam1, effectParam2, effectParam3, 0 }));
-                        if (m_rd.angge())
+                        if (m_rd.CurrentEffectLoaded())
                         {
-                            m_rd.angap("fEffectTypeCommand");
-                            m_rd.angaq("vLightDir", m_view3D.m_camera.anbdv);
-                            m_rd.angaq("vCamPos", m_view3D.m_camera.anbdn);
-                            m_rd.angaq("bIsStack3DSurfaceSeries", 0);
-                            m_rd.angaq("fDepth", (float)(-m_view3D.m_dimensions.m_dWidth / 2.0));
-                            m_rd.angaq("fHeight", (float)(-m_view3D.m_dimensions.m_dHeight / 2.0));
-                            m_rd.angaq("fWidth", (float)(-m_view3D.m_dimensions.m_dDepth / 2.0));
-                            m_rd.angaq("bOrtho", amxez == true ? 1 : 0);
-                            m_rd.angas();
+                            m_rd.CurrentEffectSetTechnique("fEffectTypeCommand");
+                            m_rd.CurrentEffectSetValue("vLightDir", m_view3D.m_camera.anbdv);
+                            m_rd.CurrentEffectSetValue("vCamPos", m_view3D.m_camera.anbdn);
+                            m_rd.CurrentEffectSetValue("bIsStack3DSurfaceSeries", 0);
+                            m_rd.CurrentEffectSetValue("fDepth", (float)(-m_view3D.m_dimensions.m_dWidth / 2.0));
+                            m_rd.CurrentEffectSetValue("fHeight", (float)(-m_view3D.m_dimensions.m_dHeight / 2.0));
+                            m_rd.CurrentEffectSetValue("fWidth", (float)(-m_view3D.m_dimensions.m_dDepth / 2.0));
+                            m_rd.CurrentEffectSetValue("bOrtho", amxez == true ? 1 : 0);
+                            m_rd.CurrentEffectCommitChanges();
                             amxrr(m_view3D);
                         }
                     }
                     List<SeriesRenderer> seriesRenderers = new List<SeriesRenderer>();
                     // Surface series use classic highlighting while drawn; the mode is set back to
                     // AmbientLightPointCloud afterwards.
-                    m_rd.amwcq(EffectParams.HighlightColorMode, HighlightColorMode.ClassicHighlighting);
+                    m_rd.SetRenderState(EffectParams.HighlightColorMode, HighlightColorMode.ClassicHighlighting);
                     // Still no effect: an information message is posted, and the lights and
                     // matrices are set directly instead.
-                    if (!m_rd.angge())
+                    if (!m_rd.CurrentEffectLoaded())
                     {
                         amxpa(MessageSeverity.Information, MessageType.ShaderModel3NotSupported, this, "Shader4 card does not support surface series window resize", "", false, null);
-                        m_rd.angee(lights, this.m_view3D.m_camera.anbdn);
-                        m_rd.angat(MatrixType.WVP, this.m_view3D.m_camera.anbdl);
-                        m_rd.angat(MatrixType.Projection, this.m_view3D.m_camera.anbdo);
+                        m_rd.SetLighting(lights, this.m_view3D.m_camera.anbdn);
+                        m_rd.SetTransform(MatrixType.WVP, this.m_view3D.m_camera.anbdl);
+                        m_rd.SetTransform(MatrixType.Projection, this.m_view3D.m_camera.anbdo);
                     }
                     SurfaceSeries3DBase chkSurfaceSeries = series as SurfaceSeries3DBase;
                     if (chkSurfaceSeries.m_bDisableZTest)
                     {
-                        m_rd.amwcq(EffectParams.DepthBufferFunc, DepthBufferFuncMode.DoNotCheck);
+                        m_rd.SetRenderState(EffectParams.DepthBufferFunc, DepthBufferFuncMode.DoNotCheck);
                     }
                     else
                     {
-                        m_rd.amwcq(EffectParams.DepthBufferFunc, DepthBufferFuncMode.LessEqual);
+                        m_rd.SetRenderState(EffectParams.DepthBufferFunc, DepthBufferFuncMode.LessEqual);
                     }
                     // amxrs receives the series' m_bSuppressLighting, so the false passed
                     // elsewhere is the lighting-on state.
                     amxrs(chkSurfaceSeries.m_bSuppressLighting);
                     amxsv(chkSurfaceSeries, out seriesRenderers);
-                    m_rd.amwcq(EffectParams.HighlightColorMode, HighlightColorMode.AmbientLightPointCloud);
+                    m_rd.SetRenderState(EffectParams.HighlightColorMode, HighlightColorMode.AmbientLightPointCloud);
                     renderers.AddRange(seriesRenderers);
                 }
                 // Depth test and lighting go back to their defaults after every series, so the
                 // next series does not inherit this one's settings.
-                m_rd.amwcq(EffectParams.DepthBufferFunc, DepthBufferFuncMode.LessEqual);
+                m_rd.SetRenderState(EffectParams.DepthBufferFunc, DepthBufferFuncMode.LessEqual);
                 amxrs(false);
             }
             // Bar series are rendered after the other series.
@@ -468,13 +468,13 @@ namespace ElvaRo.WPF.ChartingMVVM
             {
                 if (amxez)
                 {
-                    m_rd.amwcq(EffectParams.HighlightColorMode, HighlightColorMode.ClassicHighlighting);
+                    m_rd.SetRenderState(EffectParams.HighlightColorMode, HighlightColorMode.ClassicHighlighting);
                 }
                 amxte(barSeries);
                 amxsy(barSeries);
                 if (amxez)
                 {
-                    m_rd.amwcq(EffectParams.HighlightColorMode, HighlightColorMode.AmbientLightPointCloud);
+                    m_rd.SetRenderState(EffectParams.HighlightColorMode, HighlightColorMode.AmbientLightPointCloud);
                 }
             }
         }
@@ -482,15 +482,15 @@ namespace ElvaRo.WPF.ChartingMVVM
         private void ResetRenderStates()
         {
             // Full-size target without transparency approximation, plus default effect states.
-            m_rd.anggq(new RectangleRD(0, 0, amwza, amwyz), false);
-            m_rd.amwcq(EffectParams.AA, false);
-            m_rd.amwcq(EffectParams.IsSeriesRendeing, true);
-            m_rd.amwcq(EffectParams.CameraStatus, CameraStatusMode.ParallelExceptAxisPrimitives);
-            m_rd.amwcq(EffectParams.CameraStatusWireframe, CameraStatusMode.ParallelExceptAxisPrimitives);
-            m_rd.amwcq(EffectParams.PaletteEffectMode, PaletteEffectMode.Classic);
-            m_rd.amwcq(EffectParams.PaletteEffectModeWireframe, PaletteEffectMode.Classic);
-            m_rd.amwcq(EffectParams.PaletteEffectBlendingMode, PaletteEffectMode.Disabled);
-            m_rd.amwcq(EffectParams.PaletteEffectBlendingModeWireframe, PaletteEffectMode.Disabled);
+            m_rd.PrepareRenderWithBlendOIT(new RectangleRD(0, 0, amwza, amwyz), false);
+            m_rd.SetRenderState(EffectParams.AA, false);
+            m_rd.SetRenderState(EffectParams.IsSeriesRendeing, true);
+            m_rd.SetRenderState(EffectParams.CameraStatus, CameraStatusMode.ParallelExceptAxisPrimitives);
+            m_rd.SetRenderState(EffectParams.CameraStatusWireframe, CameraStatusMode.ParallelExceptAxisPrimitives);
+            m_rd.SetRenderState(EffectParams.PaletteEffectMode, PaletteEffectMode.Classic);
+            m_rd.SetRenderState(EffectParams.PaletteEffectModeWireframe, PaletteEffectMode.Classic);
+            m_rd.SetRenderState(EffectParams.PaletteEffectBlendingMode, PaletteEffectMode.Disabled);
+            m_rd.SetRenderState(EffectParams.PaletteEffectBlendingModeWireframe, PaletteEffectMode.Disabled);
         }
 
         private void SetSeriesRenderTarget(ChartNode node)
@@ -504,7 +504,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     == TransparencyRenderMode.ShaderApproximation;
             }
 
-            m_rd.anggq(bounds, transparencyApproximation);
+            m_rd.PrepareRenderWithBlendOIT(bounds, transparencyApproximation);
             // Once any series uses shader approximation, amwyy stays true; this method never
             // clears it. Nodes that are not 3D series always request no approximation.
             amwyy = amwyy || transparencyApproximation;

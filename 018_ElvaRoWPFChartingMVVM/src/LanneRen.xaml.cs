@@ -32,11 +32,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                     series.anbbk();
                     series.m_title.amvlr = RectangleRD.Empty;
                 }
-                this.m_rd.angat(RenderingEngineBase.dmagn.amvej, this.m_view3D.m_camera.anbdl);
-                this.m_rd.angat(RenderingEngineBase.dmagn.amvek, this.m_view3D.m_camera.anbdo);
-                this.m_rd.anbca(this.m_view3D.anbtm);
-                this.m_rd.amwcq<ElvaRo.RenderingEngine.RenderingEngineBase.rsmpz>(ElvaRo.RenderingEngine.RenderingEngineBase.DrawingSettings.amuzz, RenderingEngineBase.rsmpz.amvfq);
-                this.m_rd.amwcq<RenderingEngineBase.Cull>(ElvaRo.RenderingEngine.RenderingEngineBase.DrawingSettings.amvah, RenderingEngineBase.Cull.amvea);
+                this.m_rd.SetTransform(RenderingEngineBase.dmagn.amvej, this.m_view3D.m_camera.anbdl);
+                this.m_rd.SetTransform(RenderingEngineBase.dmagn.amvek, this.m_view3D.m_camera.anbdo);
+                this.m_rd.SetMaterial(this.m_view3D.anbtm);
+                this.m_rd.SetRenderState<ElvaRo.RenderingEngine.RenderingEngineBase.rsmpz>(ElvaRo.RenderingEngine.RenderingEngineBase.DrawingSettings.amuzz, RenderingEngineBase.rsmpz.amvfq);
+                this.m_rd.SetRenderState<RenderingEngineBase.Cull>(ElvaRo.RenderingEngine.RenderingEngineBase.DrawingSettings.amvah, RenderingEngineBase.Cull.amvea);
                 this.amxrs(false);
                 if (series.m_bPointsVisible && series.m_pointStyle != null)
                 {
@@ -45,7 +45,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     ColorRD savedColor = material.amwvw;
                     // A feature number of 9 selects the shader path. Material is then passed as
                     // shader variables by amxsx instead of through anbca.
-                    bool useEffect = this.m_rd.anfzt() == 9;
+                    bool useEffect = this.m_rd.GetDirectX() == 9;
                     if (series.IsHighlighted())
                     {
                         ColorRD rhs;
@@ -71,7 +71,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         material.amwvw = material.amwvw.amvqe(rhs, 50.0);
                         if (!useEffect)
                         {
-                            this.m_rd.anbca(material);
+                            this.m_rd.SetMaterial(material);
                         }
                     }
                     else
@@ -87,11 +87,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                             if (series.m_bIndividualPointColors && series.m_pointsType != PointsType3D.CompactPoints)
                             {
                                 this.m_view3D.anbto.amvol = material.amvol;
-                                this.m_rd.anbca(this.m_view3D.anbto);
+                                this.m_rd.SetMaterial(this.m_view3D.anbto);
                             }
                             else
                             {
-                                this.m_rd.anbca(material);
+                                this.m_rd.SetMaterial(material);
                             }
                         }
                     }
@@ -99,50 +99,50 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // Culling is set back to amvea at 148.
                     if (isShape2D)
                     {
-                        this.m_rd.angat(RenderingEngineBase.dmagn.amvet, this.m_mtxIdentity);
-                        this.m_rd.amwcq(RenderingEngineBase.DrawingSettings.amvao, false);
-                        this.m_rd.amwcq(RenderingEngineBase.DrawingSettings.amsxb, ColorRD.Black.amvqd());
+                        this.m_rd.SetTransform(RenderingEngineBase.dmagn.amvet, this.m_mtxIdentity);
+                        this.m_rd.SetRenderState(RenderingEngineBase.DrawingSettings.amvao, false);
+                        this.m_rd.SetRenderState(RenderingEngineBase.DrawingSettings.amsxb, ColorRD.Black.amvqd());
                         // 2D shapes that are not highlighted switch to the view's default
                         // material. This replaces whatever was set above. Highlighted ones keep
                         // the blended material.
                         if (!series.IsHighlighted())
                         {
-                            this.m_rd.anbca(this.m_view3D.anbtm);
+                            this.m_rd.SetMaterial(this.m_view3D.anbtm);
                         }
                         if (series.m_pointStyle.m_shape2D.m_enumShape == Shape.Bitmap)
                         {
                             if (series.m_pointStyle.m_shape2D.m_bAntialiasing)
                             {
-                                this.m_rd.angaa(0, ElvaRo.RenderingDefinitions.SamplerState.MinFilter, ElvaRo.RenderingDefinitions.TextureFilter.Linear);
-                                this.m_rd.angaa(0, ElvaRo.RenderingDefinitions.SamplerState.MagFilter, ElvaRo.RenderingDefinitions.TextureFilter.Linear);
+                                this.m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.MinFilter, ElvaRo.RenderingDefinitions.TextureFilter.Linear);
+                                this.m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.MagFilter, ElvaRo.RenderingDefinitions.TextureFilter.Linear);
                             }
                             else
                             {
-                                this.m_rd.angaa(0, ElvaRo.RenderingDefinitions.SamplerState.MinFilter, ElvaRo.RenderingDefinitions.TextureFilter.None);
-                                this.m_rd.angaa(0, ElvaRo.RenderingDefinitions.SamplerState.MagFilter, ElvaRo.RenderingDefinitions.TextureFilter.None);
+                                this.m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.MinFilter, ElvaRo.RenderingDefinitions.TextureFilter.None);
+                                this.m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.MagFilter, ElvaRo.RenderingDefinitions.TextureFilter.None);
                             }
                         }
-                        this.m_rd.amwcq<RenderingEngineBase.Cull>(ElvaRo.RenderingEngine.RenderingEngineBase.DrawingSettings.amvah, RenderingEngineBase.Cull.amtzx);
+                        this.m_rd.SetRenderState<RenderingEngineBase.Cull>(ElvaRo.RenderingEngine.RenderingEngineBase.DrawingSettings.amvah, RenderingEngineBase.Cull.amtzx);
                     }
                     else
                     {
                         // 3D shapes clip against the view's planes. amvam follows series.anddh and
                         // is set back to true at 153.
-                        this.m_rd.angee(this.amxrn(this.m_view3D), this.m_view3D.m_camera.anbdn);
-                        this.m_rd.amwcq(ElvaRo.RenderingEngine.RenderingEngineBase.DrawingSettings.amvam, series.anddh);
-                        this.m_rd.angat(RenderingEngineBase.dmagn.amvet, this.m_mtxIdentity);
-                        this.m_rd.amwcq<RenderingEngineBase.Cull>(ElvaRo.RenderingEngine.RenderingEngineBase.DrawingSettings.amvah, RenderingEngineBase.Cull.amvea);
+                        this.m_rd.SetLighting(this.amxrn(this.m_view3D), this.m_view3D.m_camera.anbdn);
+                        this.m_rd.SetRenderState(ElvaRo.RenderingEngine.RenderingEngineBase.DrawingSettings.amvam, series.anddh);
+                        this.m_rd.SetTransform(RenderingEngineBase.dmagn.amvet, this.m_mtxIdentity);
+                        this.m_rd.SetRenderState<RenderingEngineBase.Cull>(ElvaRo.RenderingEngine.RenderingEngineBase.DrawingSettings.amvah, RenderingEngineBase.Cull.amvea);
                     }
                     // Enables amvao for 3D shapes and disables it for 2D shapes, overriding the
                     // value set at 90.
-                    this.m_rd.amwcq(ElvaRo.RenderingEngine.RenderingEngineBase.DrawingSettings.amvao, !isShape2D);
+                    this.m_rd.SetRenderState(ElvaRo.RenderingEngine.RenderingEngineBase.DrawingSettings.amvao, !isShape2D);
                     // angal and angan(0) before the draw are matched by angao and angam after it.
                     // amuym is then reset to transparent.
                     if (useEffect)
                     {
                         this.amxsx(series, effectArg1, effectArg2, effectArg3, material);
-                        this.m_rd.angal();
-                        this.m_rd.angan(0);
+                        this.m_rd.CurrentEffectBegin();
+                        this.m_rd.CurrentEffectBeginPass(0);
                     }
                     bool approximateTransparency = false;
                     // ShaderApproximation only defers an anggu call until after the draw.
@@ -156,30 +156,30 @@ namespace ElvaRo.WPF.ChartingMVVM
                         case TransparencyRenderMode.OrderingTriangles:
                             if (series.andfj)
                             {
-                                this.m_rd.anggo(series.anddr, this.m_view3D.m_camera.anbdn);
+                                this.m_rd.Order3DTriangles(series.anddr, this.m_view3D.m_camera.anbdn);
                             }
                             break;
                     }
                     this.amxsu(series);
-                    this.m_rd.angdc(series.anddr);
+                    this.m_rd.DrawWith3DDrawData(series.anddr);
                     if (useEffect)
                     {
-                        this.m_rd.angao();
-                        this.m_rd.angam();
-                        this.m_rd.angaq<RawColor4>(RenderingEngineBase.ShaderVariables.amuym, new RawColor4(0f, 0f, 0f, 0f));
+                        this.m_rd.CurrentEffectEndPass();
+                        this.m_rd.CurrentEffectEnd();
+                        this.m_rd.CurrentEffectSetValue<RawColor4>(RenderingEngineBase.ShaderVariables.amuym, new RawColor4(0f, 0f, 0f, 0f));
                     }
                     if (isShape2D)
                     {
-                        this.m_rd.amwcq<RenderingEngineBase.Cull>(ElvaRo.RenderingEngine.RenderingEngineBase.DrawingSettings.amvah, RenderingEngineBase.Cull.amvea);
+                        this.m_rd.SetRenderState<RenderingEngineBase.Cull>(ElvaRo.RenderingEngine.RenderingEngineBase.DrawingSettings.amvah, RenderingEngineBase.Cull.amvea);
                     }
                     else
                     {
                         // The saved colour is put back only in the 3D branch.
                         material.amwvw = savedColor;
-                        this.m_rd.amwcq(ElvaRo.RenderingEngine.RenderingEngineBase.DrawingSettings.amvam, true);
+                        this.m_rd.SetRenderState(ElvaRo.RenderingEngine.RenderingEngineBase.DrawingSettings.amvam, true);
                     }
                     // Clears the effect that amxsx may have installed with angai.
-                    this.m_rd.angai(null);
+                    this.m_rd.CurrentEffectSet(null);
                     if (approximateTransparency)
                     {
                         this.m_rd.anggu();
@@ -210,11 +210,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                     ColorRD originalLineColor = series.m_lineStyle.amvlw;
                     if (highlighted)
                     {
-                        this.m_rd.amthh(series.ancek, lineColor);
+                        this.m_rd.ChangeVerticeColors3D(series.ancek, lineColor);
                     }
                     // Only Normal antialiasing turns amwcm on here. The None case sets it back to
                     // true at 255.
-                    this.m_rd.amwcm(series.m_lineStyle.m_enumAntiAliasing == LineAntialias.Normal);
+                    this.m_rd.EnableAntiAlias(series.m_lineStyle.m_enumAntiAliasing == LineAntialias.Normal);
                     // Built field by field so that only amvok carries the line colour. The other
                     // fields come from the series material.
                     ElvaRo.RenderingEngine.RenderingEngineBase.smchy lineMaterial = default(ElvaRo.RenderingEngine.RenderingEngineBase.smchy);
@@ -225,7 +225,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     lineMaterial.amwvx = series.m_material.anbah.amwvx;
                     bool withShading = series.m_lineStyle.m_enumLineOptimization == LineOptimization.NormalWithShading;
                     this.amxtm(withShading);
-                    this.m_rd.anbca(this.m_view3D.anbtm);
+                    this.m_rd.SetMaterial(this.m_view3D.anbtm);
                     bool approximateLineTransparency = false;
                     switch (series.m_transparencyRenderMode)
                     {
@@ -235,7 +235,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         case TransparencyRenderMode.OrderingTriangles:
                             if (series.andfj)
                             {
-                                this.m_rd.anggo(series.ancek, this.m_view3D.m_camera.anbdn);
+                                this.m_rd.Order3DTriangles(series.ancek, this.m_view3D.m_camera.anbdn);
                             }
                             break;
                     }
@@ -244,7 +244,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // flag stays set.
                     series.andfj = false;
                     this.amxsu(series);
-                    this.m_rd.angdc(series.ancek);
+                    this.m_rd.DrawWith3DDrawData(series.ancek);
                     if (highlighted)
                     {
                         if (series.m_bMultiColorLine)
@@ -253,7 +253,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         }
                         else
                         {
-                            this.m_rd.amthh(series.ancek, originalLineColor);
+                            this.m_rd.ChangeVerticeColors3D(series.ancek, originalLineColor);
                         }
                     }
                     // Per-point shapes (anddo) are drawn once at each anddq transform. This
@@ -266,7 +266,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         {
                             for (int index = 0; index < series.anddq.Length; ++index)
                             {
-                                this.m_rd.angat(RenderingEngineBase.dmagn.amvet, series.anddq[index]);
+                                this.m_rd.SetTransform(RenderingEngineBase.dmagn.amvet, series.anddq[index]);
                                 int pointIndex = series.anddt[index].Index;
                                 // A highlighted line ignores per-point colours. Other point types
                                 // keep the previous amvok.
@@ -276,8 +276,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     lineMaterial.amvok = Extensions.amwga(series.m_points[pointIndex].Color);
                                 else if (series.m_pointsType == PointsType3D.CompactPointsColor)
                                     lineMaterial.amvok = ColorRD.FromArgb(series.m_pointsCompactColored[pointIndex].Color);
-                                this.m_rd.anbca(this.m_view3D.anbtm);
-                                this.m_rd.amthh(series.anddo, lineMaterial.amvok);
+                                this.m_rd.SetMaterial(this.m_view3D.anbtm);
+                                this.m_rd.ChangeVerticeColors3D(series.anddo, lineMaterial.amvok);
                                 this.m_rd.amwer(series.anddo);
                             }
                         }
@@ -286,19 +286,19 @@ namespace ElvaRo.WPF.ChartingMVVM
                             // Recolours anddo once for all copies and restores it afterwards, so
                             // the stored colour is unchanged after the loop.
                             if (highlighted)
-                                this.m_rd.amthh(series.anddo, lineColor);
+                                this.m_rd.ChangeVerticeColors3D(series.anddo, lineColor);
                             for (int index = 0; index < series.anddq.Length; ++index)
                             {
-                                this.m_rd.angat(RenderingEngineBase.dmagn.amvet, series.anddq[index]);
+                                this.m_rd.SetTransform(RenderingEngineBase.dmagn.amvet, series.anddq[index]);
                                 this.m_rd.amwer(series.anddo);
                             }
                             if (highlighted)
-                                this.m_rd.amthh(series.anddo, originalLineColor);
+                                this.m_rd.ChangeVerticeColors3D(series.anddo, originalLineColor);
                         }
                     }
                     if (series.m_lineStyle.m_enumAntiAliasing == LineAntialias.None)
                     {
-                        this.m_rd.amwcm(true);
+                        this.m_rd.EnableAntiAlias(true);
                     }
                     if (approximateLineTransparency)
                     {
@@ -307,10 +307,10 @@ namespace ElvaRo.WPF.ChartingMVVM
                 }
                 // Resets the world matrix, amvao, amsxb and material before the title box is drawn
                 // in screen space.
-                this.m_rd.angat(RenderingEngineBase.dmagn.amvet, this.m_mtxIdentity);
-                this.m_rd.amwcq(RenderingEngineBase.DrawingSettings.amvao, false);
-                this.m_rd.amwcq(RenderingEngineBase.DrawingSettings.amsxb, ColorRD.Black.amvqd());
-                this.m_rd.anbca(this.m_view3D.anbtm);
+                this.m_rd.SetTransform(RenderingEngineBase.dmagn.amvet, this.m_mtxIdentity);
+                this.m_rd.SetRenderState(RenderingEngineBase.DrawingSettings.amvao, false);
+                this.m_rd.SetRenderState(RenderingEngineBase.DrawingSettings.amsxb, ColorRD.Black.amvqd());
+                this.m_rd.SetMaterial(this.m_view3D.anbtm);
                 if (series.m_title.m_bVisible && !string.IsNullOrEmpty(series.m_title.m_strTitleText))
                 {
                     // Projects the title's world offset to screen coordinates and truncates it to
@@ -325,14 +325,14 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // Shadow copies are added before the main text so they precede it in the list.
                     titleTexts.AddRange((IEnumerable<TextCreationParams>)series.m_title.m_shadow.amzru(textCreationParams));
                     titleTexts.Add(textCreationParams);
-                    this.m_rd.amwcq<ElvaRo.RenderingEngine.RenderingEngineBase.rsmpz>(ElvaRo.RenderingEngine.RenderingEngineBase.DrawingSettings.amuzz, RenderingEngineBase.rsmpz.amvfq);
+                    this.m_rd.SetRenderState<ElvaRo.RenderingEngine.RenderingEngineBase.rsmpz>(ElvaRo.RenderingEngine.RenderingEngineBase.DrawingSettings.amuzz, RenderingEngineBase.rsmpz.amvfq);
                     // Centres the box on the projected point. For example, an 80 × 20 title at
                     // (200, 100) gives the rectangle (160, 90, 80, 20).
                     RectangleRD rectangleRd = new RectangleRD((float)pointInt.X - series.m_title.amvlr.Width / 2f, (float)pointInt.Y - series.m_title.amvlr.Height / 2f, series.m_title.amvlr.Width, series.m_title.amvlr.Height);
                     ElvaRo.RenderingDefinitions.PointFloat mixPoint = new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f);
                     this.amxwq(rectangleRd, mixPoint, series.m_title.m_fill, false, RectangleRD.Empty, series.m_title.m_dAngle, series.m_title.m_border.m_style, (float)series.m_title.m_border.m_dWidth, series.m_title.m_border.amyme, series.m_title.m_border.amymf, false);
                 }
-                this.m_rd.angef();
+                this.m_rd.DisableLights();
             }
         }
 
@@ -341,16 +341,16 @@ namespace ElvaRo.WPF.ChartingMVVM
             // Creates and installs an effect only when angge is false. The fourth flag argument is
             // always 0. Angge is checked again after this, because if it is still false no shader
             // variable is set.
-            if (!this.m_rd.angge())
+            if (!this.m_rd.CurrentEffectLoaded())
             {
-                this.m_rd.angai(this.m_rd.angak(EffectFlags.BasicEffect, new int[4] { effectArg1, effectArg2, effectArg3, 0 }));
+                this.m_rd.CurrentEffectSet(this.m_rd.LoadEffect(EffectFlags.BasicEffect, new int[4] { effectArg1, effectArg2, effectArg3, 0 }));
             }
-            if (this.m_rd.angge())
+            if (this.m_rd.CurrentEffectLoaded())
             {
                 bool isShape2D = series.m_pointStyle.m_shapeType == ShapeType.Shape2D;
-                this.m_rd.angap(RenderingEngineBase.ShaderPassVariables.amuzh);
-                this.m_rd.angaq(RenderingEngineBase.ShaderVariables.amuzl, this.m_view3D.m_camera.anbdv);
-                this.m_rd.angaq(RenderingEngineBase.ShaderVariables.amvaa, this.m_view3D.m_camera.anbdn);
+                this.m_rd.CurrentEffectSetTechnique(RenderingEngineBase.ShaderPassVariables.amuzh);
+                this.m_rd.CurrentEffectSetValue(RenderingEngineBase.ShaderVariables.amuzl, this.m_view3D.m_camera.anbdv);
+                this.m_rd.CurrentEffectSetValue(RenderingEngineBase.ShaderVariables.amvaa, this.m_view3D.m_camera.anbdn);
                 if (isShape2D)
                 {
                     // The amvad/amvab pairs select the shading mode: 16/7 with the amtqi texture
@@ -358,42 +358,42 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // shapes. m_pointStyle, and m_shape2D for 2D shapes, must be non-null.
                     if (series.m_pointStyle.m_shape2D.m_enumShape == Shape.Bitmap)
                     {
-                        this.m_rd.angaq(RenderingEngineBase.ShaderVariables.amvad, 16);
-                        this.m_rd.angaq(RenderingEngineBase.ShaderVariables.amvab, 7);
-                        this.m_rd.angar(RenderingEngineBase.ShaderVariables.amoa, series.m_pointStyle.m_shape2D.amtqi);
+                        this.m_rd.CurrentEffectSetValue(RenderingEngineBase.ShaderVariables.amvad, 16);
+                        this.m_rd.CurrentEffectSetValue(RenderingEngineBase.ShaderVariables.amvab, 7);
+                        this.m_rd.CurrentEffectSetTexture(RenderingEngineBase.ShaderVariables.amoa, series.m_pointStyle.m_shape2D.amtqi);
                     }
                     else
                     {
-                        this.m_rd.angaq(RenderingEngineBase.ShaderVariables.amvad, 0);
-                        this.m_rd.angaq(RenderingEngineBase.ShaderVariables.amvab, 6);
+                        this.m_rd.CurrentEffectSetValue(RenderingEngineBase.ShaderVariables.amvad, 0);
+                        this.m_rd.CurrentEffectSetValue(RenderingEngineBase.ShaderVariables.amvab, 6);
                     }
                 }
                 else
                 {
-                    this.m_rd.angaq(RenderingEngineBase.ShaderVariables.amvad, 0);
-                    this.m_rd.angaq(RenderingEngineBase.ShaderVariables.amvab, 0);
-                    this.m_rd.angaq(RenderingEngineBase.ShaderVariables.amuu, Extensions.amvry(material.amvol));
+                    this.m_rd.CurrentEffectSetValue(RenderingEngineBase.ShaderVariables.amvad, 0);
+                    this.m_rd.CurrentEffectSetValue(RenderingEngineBase.ShaderVariables.amvab, 0);
+                    this.m_rd.CurrentEffectSetValue(RenderingEngineBase.ShaderVariables.amuu, Extensions.amvry(material.amvol));
                 }
                 // Negative half-extents of the view box. For example, a width of 200 sends -100.
-                this.m_rd.angaq(RenderingEngineBase.ShaderVariables.amvq, (float)(-this.m_view3D.m_dimensions.m_dWidth / 2.0));
-                this.m_rd.angaq(RenderingEngineBase.ShaderVariables.anb, (float)(-this.m_view3D.m_dimensions.m_dHeight / 2.0));
-                this.m_rd.angaq(RenderingEngineBase.ShaderVariables.amy, (float)(-this.m_view3D.m_dimensions.m_dDepth / 2.0));
-                this.m_rd.angaq(RenderingEngineBase.ShaderVariables.amss, this.amxez ? 1 : 0);
+                this.m_rd.CurrentEffectSetValue(RenderingEngineBase.ShaderVariables.amvq, (float)(-this.m_view3D.m_dimensions.m_dWidth / 2.0));
+                this.m_rd.CurrentEffectSetValue(RenderingEngineBase.ShaderVariables.anb, (float)(-this.m_view3D.m_dimensions.m_dHeight / 2.0));
+                this.m_rd.CurrentEffectSetValue(RenderingEngineBase.ShaderVariables.amy, (float)(-this.m_view3D.m_dimensions.m_dDepth / 2.0));
+                this.m_rd.CurrentEffectSetValue(RenderingEngineBase.ShaderVariables.amss, this.amxez ? 1 : 0);
                 // Reciprocal of the control size in pixels. For example, 800 × 600 gives (0.00125,
                 // 0.001667). Because the ints are cast to float first, a zero size gives Infinity
                 // instead of throwing.
-                this.m_rd.angaq(RenderingEngineBase.ShaderVariables.amst, new SharpDX.Vector2(1f / (float)this.amwza, 1f / (float)this.amwyz));
+                this.m_rd.CurrentEffectSetValue(RenderingEngineBase.ShaderVariables.amst, new SharpDX.Vector2(1f / (float)this.amwza, 1f / (float)this.amwyz));
                 // A non-highlighted series sends a fully transparent amvaf. The caller has already
                 // set material.amwvw to all-zero in that case.
                 if (series.IsHighlighted())
                 {
-                    this.m_rd.angaq(RenderingEngineBase.ShaderVariables.amvaf, Extensions.amvry(material.amwvw));
+                    this.m_rd.CurrentEffectSetValue(RenderingEngineBase.ShaderVariables.amvaf, Extensions.amvry(material.amwvw));
                 }
                 else
                 {
-                    this.m_rd.angaq(RenderingEngineBase.ShaderVariables.amvaf, new RawColor4(0f, 0f, 0f, 0f));
+                    this.m_rd.CurrentEffectSetValue(RenderingEngineBase.ShaderVariables.amvaf, new RawColor4(0f, 0f, 0f, 0f));
                 }
-                this.m_rd.angas();
+                this.m_rd.CurrentEffectCommitChanges();
                 this.amxrr(this.m_view3D);
             }
         }
@@ -434,24 +434,24 @@ namespace ElvaRo.WPF.ChartingMVVM
                 Comparison<ElvaRo.WPF.ChartingMVVM.Helpers.em> comparison = new Comparison<ElvaRo.WPF.ChartingMVVM.Helpers.em>(this.amxsz);
                 any_new.Sort(comparison);
                 List<ElvaRo.WPF.ChartingMVVM.Helpers.eq> clipPlanes = this.amxrn(this.m_view3D);
-                this.m_rd.angee(clipPlanes, this.m_view3D.m_camera.anbdn);
-                this.m_rd.angat(ElvaRo.RenderingEngine.RenderingEngineBase.dmagn.amvej, this.m_view3D.m_camera.anbdl);
-                this.m_rd.angat(ElvaRo.RenderingEngine.RenderingEngineBase.dmagn.amvek, this.m_view3D.m_camera.anbdo);
-                this.m_rd.amwcq(ElvaRo.RenderingEngine.RenderingEngineBase.DrawingSettings.amvao, true);
+                this.m_rd.SetLighting(clipPlanes, this.m_view3D.m_camera.anbdn);
+                this.m_rd.SetTransform(ElvaRo.RenderingEngine.RenderingEngineBase.dmagn.amvej, this.m_view3D.m_camera.anbdl);
+                this.m_rd.SetTransform(ElvaRo.RenderingEngine.RenderingEngineBase.dmagn.amvek, this.m_view3D.m_camera.anbdo);
+                this.m_rd.SetRenderState(ElvaRo.RenderingEngine.RenderingEngineBase.DrawingSettings.amvao, true);
                 this.m_view3D.anady();
                 RectangleRD viewport = this.m_view3D.anabs;
-                this.m_rd.amwbu(viewport);
+                this.m_rd.SetClipRect(viewport);
                 foreach (ElvaRo.WPF.ChartingMVVM.Helpers.em item in any_new)
                 {
                     ElvaRo.WPF.ChartingMVVM.Series3D.BarSeries3D barSeries = item.amzog;
                     // The viewport is set again for every item because drawing a value label or
                     // title (421, 440) switches it to the whole control area, 0,0 to amwza ×
                     // amwyz.
-                    this.m_rd.anggi(viewport);
-                    this.m_rd.angat(ElvaRo.RenderingEngine.RenderingEngineBase.dmagn.amvet, item.anbcv);
+                    this.m_rd.SetViewPort(viewport);
+                    this.m_rd.SetTransform(ElvaRo.RenderingEngine.RenderingEngineBase.dmagn.amvet, item.anbcv);
                     if (item.anbap != null)
                     {
-                        this.m_rd.anghs(this.m_view3D.m_camera.anbdv);
+                        this.m_rd.SetViewAndProjectionMatrix(this.m_view3D.m_camera.anbdv);
                         ElvaRo.RenderingEngine.RenderingEngineBase.smchy material = barSeries.m_material.anbah;
                         // Any highlight mode other than Blink uses the default highlight colour.
                         if (item.amzog.IsHighlighted())
@@ -474,15 +474,15 @@ namespace ElvaRo.WPF.ChartingMVVM
                         {
                             barSeries.amyys = false;
                         }
-                        this.m_rd.anbca(material);
+                        this.m_rd.SetMaterial(material);
                         // amvao is on only while the bar mesh itself is drawn.
-                        this.m_rd.amwcq<ElvaRo.RenderingEngine.RenderingEngineBase.rsmpz>(ElvaRo.RenderingEngine.RenderingEngineBase.DrawingSettings.amuzz, RenderingEngineBase.rsmpz.amvfq);
-                        this.m_rd.amwcq(ElvaRo.RenderingEngine.RenderingEngineBase.DrawingSettings.amvao, true);
+                        this.m_rd.SetRenderState<ElvaRo.RenderingEngine.RenderingEngineBase.rsmpz>(ElvaRo.RenderingEngine.RenderingEngineBase.DrawingSettings.amuzz, RenderingEngineBase.rsmpz.amvfq);
+                        this.m_rd.SetRenderState(ElvaRo.RenderingEngine.RenderingEngineBase.DrawingSettings.amvao, true);
                         if (item.anbap != null)
                         {
-                            this.m_rd.angdc(item.anbap);
+                            this.m_rd.DrawWith3DDrawData(item.anbap);
                         }
-                        this.m_rd.amwcq(ElvaRo.RenderingEngine.RenderingEngineBase.DrawingSettings.amvao, false);
+                        this.m_rd.SetRenderState(ElvaRo.RenderingEngine.RenderingEngineBase.DrawingSettings.amvao, false);
                     }
                     if (item.anbct != null)
                     {
@@ -498,18 +498,18 @@ namespace ElvaRo.WPF.ChartingMVVM
                         // change.
                         if (this.m_view3D.m_bUseFlatShading)
                         {
-                            this.m_rd.amwcq(ElvaRo.RenderingEngine.RenderingEngineBase.DrawingSettings.amvab, Extensions.amwih(ShadeMode.Gouraud));
+                            this.m_rd.SetRenderState(ElvaRo.RenderingEngine.RenderingEngineBase.DrawingSettings.amvab, Extensions.amwih(ShadeMode.Gouraud));
                         }
-                        this.m_rd.anggi(new RectangleRD(0.0f, 0.0f, (float)this.amwza, (float)this.amwyz));
+                        this.m_rd.SetViewPort(new RectangleRD(0.0f, 0.0f, (float)this.amwza, (float)this.amwyz));
                         this.m_view3D.anady();
-                        this.m_rd.anghs(this.m_view3D.m_camera.anbdv);
+                        this.m_rd.SetViewAndProjectionMatrix(this.m_view3D.m_camera.anbdv);
                         this.amxtc(new PointFloat(vector2.X, vector2.Y), barSeries.m_valueLabelStyle);
                         if (this.m_view3D.m_bUseFlatShading)
                         {
-                            this.m_rd.amwcq(ElvaRo.RenderingEngine.RenderingEngineBase.DrawingSettings.amvab, Extensions.amwih(ShadeMode.Flat));
+                            this.m_rd.SetRenderState(ElvaRo.RenderingEngine.RenderingEngineBase.DrawingSettings.amvab, Extensions.amwih(ShadeMode.Flat));
                         }
                         this.m_view3D.anady();
-                        this.m_rd.anghs(this.m_view3D.m_camera.anbdv);
+                        this.m_rd.SetViewAndProjectionMatrix(this.m_view3D.m_camera.anbdv);
                     }
                     if (item.anbcu != null && item.anbcu.m_bVisible)
                     {
@@ -517,34 +517,34 @@ namespace ElvaRo.WPF.ChartingMVVM
                         SharpDX.Vector2 vector2 = this.m_view3D.anbtu(item.anbcx.Maximum, false);
                         if (this.m_view3D.m_bUseFlatShading)
                         {
-                            this.m_rd.amwcq(ElvaRo.RenderingEngine.RenderingEngineBase.DrawingSettings.amvab, Extensions.amwih(ShadeMode.Gouraud));
+                            this.m_rd.SetRenderState(ElvaRo.RenderingEngine.RenderingEngineBase.DrawingSettings.amvab, Extensions.amwih(ShadeMode.Gouraud));
                         }
-                        this.m_rd.anggi(new RectangleRD(0.0f, 0.0f, (float)this.amwza, (float)this.amwyz));
+                        this.m_rd.SetViewPort(new RectangleRD(0.0f, 0.0f, (float)this.amwza, (float)this.amwyz));
                         this.m_view3D.anady();
-                        this.m_rd.anghs(this.m_view3D.m_camera.anbdv);
+                        this.m_rd.SetViewAndProjectionMatrix(this.m_view3D.m_camera.anbdv);
                         this.amxtc(new PointFloat(vector2.X, vector2.Y), item.anbcu);
                         if (this.m_view3D.m_bUseFlatShading)
                         {
-                            this.m_rd.amwcq(ElvaRo.RenderingEngine.RenderingEngineBase.DrawingSettings.amvab, Extensions.amwih(ShadeMode.Flat));
+                            this.m_rd.SetRenderState(ElvaRo.RenderingEngine.RenderingEngineBase.DrawingSettings.amvab, Extensions.amwih(ShadeMode.Flat));
                         }
                         this.m_view3D.anady();
-                        this.m_rd.anghs(this.m_view3D.m_camera.anbdv);
+                        this.m_rd.SetViewAndProjectionMatrix(this.m_view3D.m_camera.anbdv);
                     }
                 }
                 if (this.m_view3D.m_bUseFlatShading)
                 {
-                    this.m_rd.amwcq(ElvaRo.RenderingEngine.RenderingEngineBase.DrawingSettings.amvab, Extensions.amwih(ShadeMode.Gouraud));
+                    this.m_rd.SetRenderState(ElvaRo.RenderingEngine.RenderingEngineBase.DrawingSettings.amvab, Extensions.amwih(ShadeMode.Gouraud));
                 }
                 if (this.m_view3D.m_bUseFlatShading)
                 {
-                    this.m_rd.amwcq(ElvaRo.RenderingEngine.RenderingEngineBase.DrawingSettings.amvab, Extensions.amwih(ShadeMode.Flat));
+                    this.m_rd.SetRenderState(ElvaRo.RenderingEngine.RenderingEngineBase.DrawingSettings.amvab, Extensions.amwih(ShadeMode.Flat));
                 }
-                this.m_rd.amwcq<ElvaRo.RenderingEngine.RenderingEngineBase.rsmpz>(ElvaRo.RenderingEngine.RenderingEngineBase.DrawingSettings.amuzz, RenderingEngineBase.rsmpz.amvfq);
-                this.m_rd.angat(ElvaRo.RenderingEngine.RenderingEngineBase.dmagn.amvet, this.m_mtxIdentity);
-                this.m_rd.amwcq(ElvaRo.RenderingEngine.RenderingEngineBase.DrawingSettings.amvao, false);
-                this.m_rd.amwcq(ElvaRo.RenderingEngine.RenderingEngineBase.DrawingSettings.amsxb, ColorRD.Black.amvqd());
-                this.m_rd.anbca(this.m_view3D.anbtm);
-                this.m_rd.angef();
+                this.m_rd.SetRenderState<ElvaRo.RenderingEngine.RenderingEngineBase.rsmpz>(ElvaRo.RenderingEngine.RenderingEngineBase.DrawingSettings.amuzz, RenderingEngineBase.rsmpz.amvfq);
+                this.m_rd.SetTransform(ElvaRo.RenderingEngine.RenderingEngineBase.dmagn.amvet, this.m_mtxIdentity);
+                this.m_rd.SetRenderState(ElvaRo.RenderingEngine.RenderingEngineBase.DrawingSettings.amvao, false);
+                this.m_rd.SetRenderState(ElvaRo.RenderingEngine.RenderingEngineBase.DrawingSettings.amsxb, ColorRD.Black.amvqd());
+                this.m_rd.SetMaterial(this.m_view3D.anbtm);
+                this.m_rd.DisableLights();
             }
         }
 
@@ -585,16 +585,16 @@ namespace ElvaRo.WPF.ChartingMVVM
             if (visibleCount <= 0)
                 return;
             List<Helpers.eq> list = this.amxrn(this.m_view3D);
-            this.m_rd.angee(list, this.m_view3D.m_camera.anbdn);
-            this.m_rd.angat(ElvaRo.RenderingEngine.RenderingEngineBase.dmagn.amvej, this.m_view3D.m_camera.anbdl);
-            this.m_rd.angat(ElvaRo.RenderingEngine.RenderingEngineBase.dmagn.amvek, this.m_view3D.m_camera.anbdo);
-            this.m_rd.amwcq<ElvaRo.RenderingEngine.RenderingEngineBase.rsmpz>(ElvaRo.RenderingEngine.RenderingEngineBase.DrawingSettings.amuzz, RenderingEngineBase.rsmpz.amvfq);
+            this.m_rd.SetLighting(list, this.m_view3D.m_camera.anbdn);
+            this.m_rd.SetTransform(ElvaRo.RenderingEngine.RenderingEngineBase.dmagn.amvej, this.m_view3D.m_camera.anbdl);
+            this.m_rd.SetTransform(ElvaRo.RenderingEngine.RenderingEngineBase.dmagn.amvek, this.m_view3D.m_camera.anbdo);
+            this.m_rd.SetRenderState<ElvaRo.RenderingEngine.RenderingEngineBase.rsmpz>(ElvaRo.RenderingEngine.RenderingEngineBase.DrawingSettings.amuzz, RenderingEngineBase.rsmpz.amvfq);
             // The sampler uses anisotropic min and mag filtering with no mip filter. These
             // settings are shared by all models in this pass.
-            this.m_rd.angaa(0, ElvaRo.RenderingDefinitions.SamplerState.BorderColor, 0);
-            this.m_rd.angaa(0, ElvaRo.RenderingDefinitions.SamplerState.MagFilter, ElvaRo.RenderingDefinitions.TextureFilter.Anisotropic);
-            this.m_rd.angaa(0, ElvaRo.RenderingDefinitions.SamplerState.MinFilter, ElvaRo.RenderingDefinitions.TextureFilter.Anisotropic);
-            this.m_rd.angaa(0, ElvaRo.RenderingDefinitions.SamplerState.MipFilter, ElvaRo.RenderingDefinitions.TextureFilter.None);
+            this.m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.BorderColor, 0);
+            this.m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.MagFilter, ElvaRo.RenderingDefinitions.TextureFilter.Anisotropic);
+            this.m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.MinFilter, ElvaRo.RenderingDefinitions.TextureFilter.Anisotropic);
+            this.m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.MipFilter, ElvaRo.RenderingDefinitions.TextureFilter.None);
             foreach (ElvaRo.WPF.ChartingMVVM.Views.View3D.MeshModel meshModel in meshmodels)
             {
                 if (meshModel.m_bVisible && meshModel.m_meshModelRenderingOrder == renderingOrder && meshModel.anbil != null)
@@ -605,11 +605,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                     ColorRD emmlDColor = ColorRD.Empty;
                     // Addressing for U, V and W comes from the model's anbif value cast to the
                     // engine's mode.
-                    this.m_rd.angaa(0, ElvaRo.RenderingDefinitions.SamplerState.AddressU, (RenderingEngineBase.TextureAddressMode)meshModel.anbif);
-                    this.m_rd.angaa(0, ElvaRo.RenderingDefinitions.SamplerState.AddressV, (RenderingEngineBase.TextureAddressMode)meshModel.anbif);
-                    this.m_rd.angaa(0, ElvaRo.RenderingDefinitions.SamplerState.AddressW, (RenderingEngineBase.TextureAddressMode)meshModel.anbif);
-                    this.m_rd.amwcq<Cull>(ElvaRo.RenderingEngine.RenderingEngineBase.DrawingSettings.amvah, meshModel.m_cull);
-                    this.m_rd.angat(ElvaRo.RenderingEngine.RenderingEngineBase.dmagn.amvet, meshModel.amtbu);
+                    this.m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.AddressU, (RenderingEngineBase.TextureAddressMode)meshModel.anbif);
+                    this.m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.AddressV, (RenderingEngineBase.TextureAddressMode)meshModel.anbif);
+                    this.m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.AddressW, (RenderingEngineBase.TextureAddressMode)meshModel.anbif);
+                    this.m_rd.SetRenderState<Cull>(ElvaRo.RenderingEngine.RenderingEngineBase.DrawingSettings.amvah, meshModel.m_cull);
+                    this.m_rd.SetTransform(ElvaRo.RenderingEngine.RenderingEngineBase.dmagn.amvet, meshModel.amtbu);
                     if (meshModel.m_bRenderFill && meshModel.anbil != null)
                         colorRd_CurrentFill = meshModel.anbil.amwpn.amwph.amwvw;
                     if (meshModel.m_bRenderWireframe)
@@ -638,7 +638,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // is restored only if it was captured, so a non-Empty value is required.
                     if (meshModel.anbil != null)
                     {
-                        this.m_rd.angck(meshModel.anbil, meshModel.anbim, meshModel.m_bRenderFill, meshModel.m_bRenderWireframe, (RenderingEngineBase.Cull)meshModel.m_cull, Extensions.amwih(meshModel.m_shadeMode), highlightFillColor);
+                        this.m_rd.DrawEngineMesh(meshModel.anbil, meshModel.anbim, meshModel.m_bRenderFill, meshModel.m_bRenderWireframe, (RenderingEngineBase.Cull)meshModel.m_cull, Extensions.amwih(meshModel.m_shadeMode), highlightFillColor);
                         if (!colorRd_CurrentFill.IsEmpty)
                             meshModel.anbil.amwpn.amwph.amwvw = colorRd_CurrentFill;
                     }
@@ -648,10 +648,10 @@ namespace ElvaRo.WPF.ChartingMVVM
             }
             // Restores the identity matrix, Gouraud shading, amtzx culling and the default
             // material for later drawing.
-            this.m_rd.angat(ElvaRo.RenderingEngine.RenderingEngineBase.dmagn.amvet, this.m_mtxIdentity);
-            this.m_rd.amwcq(ElvaRo.RenderingEngine.RenderingEngineBase.DrawingSettings.amvab, Extensions.amwih(ShadeMode.Gouraud));
-            this.m_rd.amwcq<RenderingEngineBase.Cull>(ElvaRo.RenderingEngine.RenderingEngineBase.DrawingSettings.amvah, RenderingEngineBase.Cull.amtzx);
-            this.m_rd.anbca(this.m_view3D.anbtm);
+            this.m_rd.SetTransform(ElvaRo.RenderingEngine.RenderingEngineBase.dmagn.amvet, this.m_mtxIdentity);
+            this.m_rd.SetRenderState(ElvaRo.RenderingEngine.RenderingEngineBase.DrawingSettings.amvab, Extensions.amwih(ShadeMode.Gouraud));
+            this.m_rd.SetRenderState<RenderingEngineBase.Cull>(ElvaRo.RenderingEngine.RenderingEngineBase.DrawingSettings.amvah, RenderingEngineBase.Cull.amtzx);
+            this.m_rd.SetMaterial(this.m_view3D.anbtm);
         }
 
         /// <summary>
@@ -715,18 +715,18 @@ namespace ElvaRo.WPF.ChartingMVVM
             title.anbzg.Height = (int)rectangleRd.Size.Height;
             title.anbzm();
 
-            if (this.m_rd.anfzt() == FeatureNumberViewPie3D)
+            if (this.m_rd.GetDirectX() == FeatureNumberViewPie3D)
             {
-                this.m_rd.angep();
+                this.m_rd.InitializeXYDraw();
             }
             // Titles use amvfp here, where the other drawing uses amvfq.
-            this.m_rd.amwcq<ElvaRo.RenderingEngine.RenderingEngineBase.rsmpz>(ElvaRo.RenderingEngine.RenderingEngineBase.DrawingSettings.amuzz, RenderingEngineBase.rsmpz.amvfp);
+            this.m_rd.SetRenderState<ElvaRo.RenderingEngine.RenderingEngineBase.rsmpz>(ElvaRo.RenderingEngine.RenderingEngineBase.DrawingSettings.amuzz, RenderingEngineBase.rsmpz.amvfp);
             ElvaRo.RenderingDefinitions.PointFloat mixPoint = new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f);
             // The box is drawn before the texts, so the text lands over the fill.
             this.amxwq(rectangleRd, mixPoint, title.m_fill, false, RectangleRD.Empty, title.m_dAngle, title.m_border.m_style, (float)title.m_border.m_dWidth, title.m_border.amyme, title.m_border.amymf, false);
-            this.m_rd.amwbs(textCreationParamsList, false);
-            this.m_rd.amwcq(ElvaRo.RenderingEngine.RenderingEngineBase.DrawingSettings.amvac, true);
-            this.m_rd.angau(this.m_view3D.m_bUseFlatShading);
+            this.m_rd.DrawRotatedStringBatch(textCreationParamsList, false);
+            this.m_rd.SetRenderState(ElvaRo.RenderingEngine.RenderingEngineBase.DrawingSettings.amvac, true);
+            this.m_rd.PrepareFor3D(this.m_view3D.m_bUseFlatShading);
         }
 
         private void amxtd(ElvaRo.WPF.ChartingMVVM.Series3D.SurfaceSeries3DBase series)
@@ -748,25 +748,25 @@ namespace ElvaRo.WPF.ChartingMVVM
             }
             // Returns after computing the factor but before setting anything when angge reports
             // false. In that case no fade variables reach the shader.
-            if (!this.m_rd.angge())
+            if (!this.m_rd.CurrentEffectLoaded())
                 return;
             // Both branches send the same depth range, from -depth/2 to +depth/2, and the same
             // amud of 1. Only amua differs: the fade multiplier here, 1 otherwise.
             if (fadeAway)
             {
-                this.m_rd.angaq(RenderingEngineBase.ShaderVariables.amvaс, (float)(-this.m_view3D.m_dimensions.m_dDepth / 2.0));
-                this.m_rd.angaq(RenderingEngineBase.ShaderVariables.amud, 1f);
-                this.m_rd.angaq(RenderingEngineBase.ShaderVariables.amvc, (float)(this.m_view3D.m_dimensions.m_dDepth / 2.0));
-                this.m_rd.angaq(RenderingEngineBase.ShaderVariables.amua, fadeFactor);
-                this.m_rd.angas();
+                this.m_rd.CurrentEffectSetValue(RenderingEngineBase.ShaderVariables.amvaс, (float)(-this.m_view3D.m_dimensions.m_dDepth / 2.0));
+                this.m_rd.CurrentEffectSetValue(RenderingEngineBase.ShaderVariables.amud, 1f);
+                this.m_rd.CurrentEffectSetValue(RenderingEngineBase.ShaderVariables.amvc, (float)(this.m_view3D.m_dimensions.m_dDepth / 2.0));
+                this.m_rd.CurrentEffectSetValue(RenderingEngineBase.ShaderVariables.amua, fadeFactor);
+                this.m_rd.CurrentEffectCommitChanges();
             }
             else
             {
-                this.m_rd.angaq(RenderingEngineBase.ShaderVariables.amvaс, (float)(-this.m_view3D.m_dimensions.m_dDepth / 2.0));
-                this.m_rd.angaq(RenderingEngineBase.ShaderVariables.amud, 1f);
-                this.m_rd.angaq(RenderingEngineBase.ShaderVariables.amvc, (float)(this.m_view3D.m_dimensions.m_dDepth / 2.0));
-                this.m_rd.angaq(RenderingEngineBase.ShaderVariables.amua, 1f);
-                this.m_rd.angas();
+                this.m_rd.CurrentEffectSetValue(RenderingEngineBase.ShaderVariables.amvaс, (float)(-this.m_view3D.m_dimensions.m_dDepth / 2.0));
+                this.m_rd.CurrentEffectSetValue(RenderingEngineBase.ShaderVariables.amud, 1f);
+                this.m_rd.CurrentEffectSetValue(RenderingEngineBase.ShaderVariables.amvc, (float)(this.m_view3D.m_dimensions.m_dDepth / 2.0));
+                this.m_rd.CurrentEffectSetValue(RenderingEngineBase.ShaderVariables.amua, 1f);
+                this.m_rd.CurrentEffectCommitChanges();
             }
         }
     }

@@ -526,7 +526,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     // added to anacc for them here.
                                     if (!isPolygonSeriesTitle && enumPositioningMethod != tasnl.amwkm)
                                     {
-                                        RectangleRD memento_ = m_rd.amwbt();
+                                        RectangleRD memento_ = m_rd.GetClipRect();
                                         graphicsSegmentRect = new RectangleRD(m_viewXY.analy.X, top, m_viewXY.analy.Width, height);
 
                                         // A stack-segment-limited series is always clipped to its
@@ -715,12 +715,12 @@ namespace ElvaRo.WPF.ChartingMVVM
             {
                 // Margin-level titles are drawn in one batch without setting a clip, then
                 // disposed.
-                m_rd.amwbs(list_polygonSeriesTitlesAtGraphMargins, false);
+                m_rd.DrawRotatedStringBatch(list_polygonSeriesTitlesAtGraphMargins, false);
                 list_polygonSeriesTitlesAtGraphMargins.DisposeAllAndClear();
             }
             if (list_yLimitedStackSegmentTitles.Count > 0)
             {
-                RectangleRD memento_ = m_rd.amwbt();
+                RectangleRD memento_ = m_rd.GetClipRect();
                 // Each stack-limited label is clipped to its own series' Y segment across the
                 // view's width. The clip saved before the loop is restored after it.
                 foreach (global::ElvaRo.RenderingDefinitions.BatchTextDrawItem seriesLabel in list_yLimitedStackSegmentTitles)
@@ -739,21 +739,21 @@ namespace ElvaRo.WPF.ChartingMVVM
                         {
                             referenceSeries.amzcq.GetGraphSegmentTopAndHeight(out top, out height);
                         }
-                        m_rd.amwbu(new RectangleRD(m_viewXY.analy.X, top, m_viewXY.analy.Width, height));
-                        m_rd.amwbz(seriesLabel);
+                        m_rd.SetClipRect(new RectangleRD(m_viewXY.analy.X, top, m_viewXY.analy.Width, height));
+                        m_rd.DrawRotatedString(seriesLabel);
                     }
                 }
-                m_rd.amwbu(memento_);
+                m_rd.SetClipRect(memento_);
                 list_yLimitedStackSegmentTitles.DisposeAllAndClear();
             }
             if (list_titlesInsideGraphMargins.Count > 0)
             {
                 // Titles limited inside the graph margins share a single clip to analy, which is
                 // restored afterwards, and the labels are disposed once drawn.
-                RectangleRD memento_ = m_rd.amwbt();
-                m_rd.amwbu(m_viewXY.analy);
-                m_rd.amwbs(list_titlesInsideGraphMargins, false);
-                m_rd.amwbu(memento_);
+                RectangleRD memento_ = m_rd.GetClipRect();
+                m_rd.SetClipRect(m_viewXY.analy);
+                m_rd.DrawRotatedStringBatch(list_titlesInsideGraphMargins, false);
+                m_rd.SetClipRect(memento_);
                 list_titlesInsideGraphMargins.DisposeAllAndClear();
             }
             #endregion // Between all Y-axes.

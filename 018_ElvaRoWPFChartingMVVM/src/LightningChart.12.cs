@@ -52,7 +52,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         #region Private methods
         private void amxuv()
         {
-            this.m_rd.angep();
+            this.m_rd.InitializeXYDraw();
 
             amxmw();
 
@@ -251,7 +251,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
             this.m_viewXY.anaqc();
 
-            this.m_rd.angkr(this.m_viewXY.m_iMarginLeft, this.m_viewXY.m_iMarginTop, this.m_viewXY.m_iMarginRight, this.m_viewXY.m_iMarginBottom);
+            this.m_rd.SetMargins(this.m_viewXY.m_iMarginLeft, this.m_viewXY.m_iMarginTop, this.m_viewXY.m_iMarginRight, this.m_viewXY.m_iMarginBottom);
 
             this.m_viewXY.analx = this.m_viewXY.anabg();
 
@@ -425,7 +425,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                 this.m_viewXY.m_autoLabelLocator.anael();
 
-                this.m_rd.amwbu(this.m_viewXY.analy);
+                this.m_rd.SetClipRect(this.m_viewXY.analy);
 
                 {//Data grids as tiled layers
                     if (this.m_viewXY.m_listXAxes != null)
@@ -550,7 +550,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // Created once and reused through the ref argument on later passes.
                 if (this.amxfv == null)
                 {
-                    this.m_rd.amwbr(this.m_viewXY.analy, 0, ColorRD.White, ColorRD.White, ref this.amxfv);
+                    this.m_rd.MakeRectangle(this.m_viewXY.analy, 0, ColorRD.White, ColorRD.White, ref this.amxfv);
                 }
 
                 bool anyScrollModeSet = false;
@@ -597,7 +597,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 amxwz(true, false);  //AxisY Rings
 
                 // Clipping is off while texts are drawn.
-                this.m_rd.amwbu(RectangleRD.Empty);
+                this.m_rd.SetClipRect(RectangleRD.Empty);
 
                 amxuy();
 
@@ -609,9 +609,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                     }
                 }
 
-                var rect = this.m_rd.amwbt();
+                var rect = this.m_rd.GetClipRect();
 
-                this.m_rd.amwbu(rect);
+                this.m_rd.SetClipRect(rect);
                 if (this._featureNumbers[8] > 0)
                 {
                     amxws();
@@ -629,7 +629,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             amxwp(this.m_viewXY.anabb, this.m_viewXY.m_zoomPanOptions.m_zoomRectFill, true, this.m_viewXY.analx);
                         }
 
-                        this.m_rd.amwbf(this.m_viewXY.anabd);
+                        this.m_rd.DrawWithDrawData(this.m_viewXY.anabd);
                     }
 
                     if (this.m_viewXY.anabc != RectangleRD.Empty && m_viewXY.m_zoomPanOptions.m_rightToLeftZoomAction != RightToLeftZoomAction.None)
@@ -639,8 +639,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                             amxwp(this.m_viewXY.anabc, this.m_viewXY.m_zoomPanOptions.m_zoomOutRectFill, true, this.m_viewXY.analx);
                         }
 
-                        this.m_rd.amwbf(this.m_viewXY.anabd);
-                        this.m_rd.amwbf(this.m_viewXY.anabe);
+                        this.m_rd.DrawWithDrawData(this.m_viewXY.anabd);
+                        this.m_rd.DrawWithDrawData(this.m_viewXY.anabe);
                     }
                 }
 
@@ -731,11 +731,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                         if (segmentIndex >= 0 && segmentIndex < this.m_viewXY.analv.SegmentCount)
                         {
                             RectangleRD bounds = new RectangleRD(x.anfhx.Left, this.m_viewXY.analv.SegmentTops[segmentIndex], x.anfhx.Width, this.m_viewXY.analv.SegmentBottoms[segmentIndex] - this.m_viewXY.analv.SegmentTops[segmentIndex]);
-                            this.m_rd.amwbu(bounds);
+                            this.m_rd.SetClipRect(bounds);
                         }
                         else
                         {
-                            this.m_rd.amwbu(x.anfhx);
+                            this.m_rd.SetClipRect(x.anfhx);
                         }
                     }
 
@@ -828,11 +828,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                         if (segmentIndex >= 0 && segmentIndex < this.m_viewXY.analv.SegmentCount)
                         {
                             RectangleRD bounds = new RectangleRD(x.anfhx.Left, this.m_viewXY.analv.SegmentTops[segmentIndex], x.anfhx.Width, this.m_viewXY.analv.SegmentBottoms[segmentIndex] - this.m_viewXY.analv.SegmentTops[segmentIndex]);
-                            this.m_rd.amwbu(bounds);
+                            this.m_rd.SetClipRect(bounds);
                         }
                         else
                         {
-                            this.m_rd.amwbu(x.anfhx);
+                            this.m_rd.SetClipRect(x.anfhx);
                         }
                     }
 
@@ -852,7 +852,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // from 0 to amwyz.
                     x.anfhx.Y = 0; x.anfhx.Height = amwyz;
 
-                    this.m_rd.amwbu(RectangleRD.Empty);//Be sure to disable clipping
+                    this.m_rd.SetClipRect(RectangleRD.Empty);//Be sure to disable clipping
 
 
 
@@ -861,7 +861,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         if (segmentIndex >= 0 && segmentIndex < this.m_viewXY.analv.SegmentCount)
                         {
                             RectangleRD bounds = new RectangleRD(x.anfhy.Left, this.m_viewXY.analv.SegmentTops[segmentIndex], x.anfhy.Width, this.m_viewXY.analv.SegmentBottoms[segmentIndex] - this.m_viewXY.analv.SegmentTops[segmentIndex]);
-                            this.m_rd.amwbu(bounds);
+                            this.m_rd.SetClipRect(bounds);
                         }
                         else
                         {
@@ -869,7 +869,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             // Otherwise clipping stays off from the call above.
                             if (0 < x.anfhy.Width)
                             {
-                                this.m_rd.amwbu(x.anfhy);
+                                this.m_rd.SetClipRect(x.anfhy);
                             }
                         }
                     }
@@ -885,7 +885,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                     x.anfhy.Height = amwyz;
 
-                    this.m_rd.amwbu(RectangleRD.Empty);//Be sure to disable clipping
+                    this.m_rd.SetClipRect(RectangleRD.Empty);//Be sure to disable clipping
                 }
             }
             else
@@ -897,11 +897,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                     if (segmentIndex >= 0 && segmentIndex < this.m_viewXY.analv.SegmentCount)
                     {
                         RectangleRD bounds = new RectangleRD(x.anfhx.Left, this.m_viewXY.analv.SegmentTops[segmentIndex], x.anfhx.Width, this.m_viewXY.analv.SegmentBottoms[segmentIndex] - this.m_viewXY.analv.SegmentTops[segmentIndex]);
-                        this.m_rd.amwbu(bounds);
+                        this.m_rd.SetClipRect(bounds);
                     }
                     else
                     {
-                        this.m_rd.amwbu(x.anfhx);
+                        this.m_rd.SetClipRect(x.anfhx);
                     }
                 }
 
@@ -927,7 +927,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             }
 
             // Every path ends with clipping off.
-            this.m_rd.amwbu(RectangleRD.Empty);//Be sure to disable clipping
+            this.m_rd.SetClipRect(RectangleRD.Empty);//Be sure to disable clipping
         }
         #endregion
     }

@@ -121,23 +121,23 @@ namespace ElvaRo.WPF.ChartingMVVM {
                                     gPoint3DList = lineCollection.ygPointsXYZLine;
                                 }
                                 if (gPoint3DList != null) {
-                                    m_rd.amwcm(lineCollection.m_lineStyle.m_enumAntiAliasing != AntiAliasing.None);
+                                    m_rd.EnableAntiAlias(lineCollection.m_lineStyle.m_enumAntiAliasing != AntiAliasing.None);
                                     // With a clipping area, the draw call is bracketed by
                                     // amwbi/amwbh before and amwbl after. The temporary rectangle
                                     // goes back through ReturnRD once amwcp has it.
                                     if (lineCollection.m_clippingArea != null) {
-                                        m_rd.amwbi(amxbo, 0);
-                                        m_rd.amwbh(amxfv);
+                                        m_rd.ClearStencil(amxbo, 0);
+                                        m_rd.DrawDataAsStencil(amxfv);
                                         GPoint3DList rectF = ChartRDConvertIntoViewPortRD(lineCollection, dXMinimum, dXMaximum, graphSegementTop, graphSegmentHeight);
-                                        m_rd.amwcp(rectF);
+                                        m_rd.ClearDataFromStencil(rectF);
                                         GPoint3DList.ReturnRD(rectF);
                                     }
                                     else {
                                         lineCollection.m_clippingRenderData = null;
                                     }
-                                    m_rd.amwbf(gPoint3DList);
+                                    m_rd.DrawWithDrawData(gPoint3DList);
                                     if (lineCollection.m_clippingArea != null) {
-                                        m_rd.amwbl();
+                                        m_rd.DisableStencil();
                                     }
                                 }
                             }
@@ -430,7 +430,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
                     if (0 < cityPointFloatVecs[i].Count)
                     {
                         GPoint3DList gPointList = null;
-                        m_rd.amwbx(ref gPointList, cityPointFloatVecs[i].ToArray(), Global.convt(pointStyle), !m_viewXY.m_map.m_bMouseInteraction, false, null, PointColoringTarget.Off);
+                        m_rd.MakeShapeListDrawData(ref gPointList, cityPointFloatVecs[i].ToArray(), Global.convt(pointStyle), !m_viewXY.m_map.m_bMouseInteraction, false, null, PointColoringTarget.Off);
                         // Only non-empty categories add a list, so amxfs indices do not line up
                         // with category indices.
                         this.amxfs.Add(gPointList);
@@ -713,7 +713,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
                     int screenCoordCount = screenCoordVec.Count; // Reuse
                     for (int j = 0; j < screenCoordCount; j++)
                     {
-                        line.m_rec[j] = m_rd.angbd(
+                        line.m_rec[j] = m_rd.MakeLineDrawData(
                             screenCoordVec[j], false,
                             (float)lineStyle.m_dWidth,
                             (EPattern)lineStyle.m_enumPattern,

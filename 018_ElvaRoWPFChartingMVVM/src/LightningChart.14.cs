@@ -133,29 +133,29 @@ namespace ElvaRo.WPF.ChartingMVVM
                     {
                         // Keeps the current target id so the art buffer can be restored once the
                         // intermediate result has been written.
-                        restoreArtBufferId = m_rd.angei();
+                        restoreArtBufferId = m_rd.GetRenderTarget();
 
-                        if (m_rd.angku(psril.anajz, this.amwza, this.amwyz) == false)
+                        if (m_rd.TextureSizeMatch(psril.anajz, this.amwza, this.amwyz) == false)
                         {
                             Utils.amwhv(this, ref psril.anajz);
 
                         }
                         // Builds the buffer at the current amwza × amwyz whenever it is missing
                         // (-1) or amuoj reports it for replacement.
-                        if (psril.anajz == -1 || m_rd.amuoj(psril.anajz))
+                        if (psril.anajz == -1 || m_rd.IsTextureDisposed(psril.anajz))
                         {
-                            psril.anajz = m_rd.angdl(this.amwza, this.amwyz);
+                            psril.anajz = m_rd.CreateRenderTargetTexture(this.amwza, this.amwyz);
                         }
 
                         //clear intensity result buffer
-                        m_rd.amuop(0, ref psril.anajz, false);
-                        m_rd.amvpd(psril.anako, 0.0f, 0);
+                        m_rd.SetRenderTarget(0, ref psril.anajz, false);
+                        m_rd.Clear(psril.anako, 0.0f, 0);
                     }
 
                     // paletteSize is the maximum over all layers (amxyn), not this layer's own
                     // step count.
-                    m_rd.angai(m_rd.angak(EffectFlags.PersistentIntensityEffect, new int[] { paletteSize }));
-                    m_rd.angap("f1");
+                    m_rd.CurrentEffectSet(m_rd.LoadEffect(EffectFlags.PersistentIntensityEffect, new int[] { paletteSize }));
+                    m_rd.CurrentEffectSetTechnique("f1");
 
                     amxxq(psril.m_palette, false);
 
@@ -167,15 +167,15 @@ namespace ElvaRo.WPF.ChartingMVVM
                         isGradient = 0;
                     }
 
-                    m_rd.angaq("prg", isGradient);
-                    m_rd.angaq("minValue", (float)psril.m_palette.m_dMinValue);
+                    m_rd.CurrentEffectSetValue("prg", isGradient);
+                    m_rd.CurrentEffectSetValue("minValue", (float)psril.m_palette.m_dMinValue);
                     // The upper bound comes from the last entry of amztj. If amztj is empty this
                     // throws, and the catch at the end abandons this layer's draw.
-                    m_rd.angaq("maxValue", (float)psril.m_palette.amztj[psril.m_palette.amztj.Count - 1].m_dMaxValue);
-                    m_rd.angas();
+                    m_rd.CurrentEffectSetValue("maxValue", (float)psril.m_palette.amztj[psril.m_palette.amztj.Count - 1].m_dMaxValue);
+                    m_rd.CurrentEffectCommitChanges();
 
-                    m_rd.angal();
-                    m_rd.angan(0);
+                    m_rd.CurrentEffectBegin();
+                    m_rd.CurrentEffectBeginPass(0);
 
                     // When amxck is 9, the draw rectangle is one pixel smaller in each direction.
                     // Example: amwza 800 gives x 799.
@@ -183,16 +183,16 @@ namespace ElvaRo.WPF.ChartingMVVM
                     int x = this.amwza - correctionFactor;
                     int y = this.amwyz - correctionFactor;
 
-                    m_rd.amtgq(textureId, 0, 0, x, y);
+                    m_rd.DrawTexture(textureId, 0, 0, x, y);
 
-                    m_rd.angao();
-                    m_rd.angam();
+                    m_rd.CurrentEffectEndPass();
+                    m_rd.CurrentEffectEnd();
 
                     // The art buffer must be restored before the blur pass, so the blurred draw
                     // below lands in it and not in the intermediate buffer.
                     if (intResultNeedsMSAA)
                     {
-                        m_rd.amuop(0, ref restoreArtBufferId, true); //restore art buffer
+                        m_rd.SetRenderTarget(0, ref restoreArtBufferId, true); //restore art buffer
                     }
 
                     restoreArtBufferId = -1;
@@ -202,16 +202,16 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // draw must stay between the two.
                 if (doAntiAliasing)
                 {
-                    m_rd.angai(m_rd.angak(EffectFlags.BlurEffect, null));
-                    m_rd.angap("f2");
+                    m_rd.CurrentEffectSet(m_rd.LoadEffect(EffectFlags.BlurEffect, null));
+                    m_rd.CurrentEffectSetTechnique("f2");
                     // The steps are the size of one pixel in texture coordinates. Example: amwza
                     // 1000 gives x_step 0.001.
-                    m_rd.angaq("x_step", 1.0f / (float)this.amwza);
-                    m_rd.angaq("y_step", 1.0f / (float)this.amwyz);
-                    m_rd.angas();
+                    m_rd.CurrentEffectSetValue("x_step", 1.0f / (float)this.amwza);
+                    m_rd.CurrentEffectSetValue("y_step", 1.0f / (float)this.amwyz);
+                    m_rd.CurrentEffectCommitChanges();
 
-                    m_rd.angal();
-                    m_rd.angan(0);
+                    m_rd.CurrentEffectBegin();
+                    m_rd.CurrentEffectBeginPass(0);
                 }
 
                 int nextTextureId = textureId;
@@ -230,14 +230,14 @@ namespace ElvaRo.WPF.ChartingMVVM
                     int x = this.amwza - correctionFactor;
                     int y = this.amwyz - correctionFactor;
 
-                    m_rd.amtgq(nextTextureId, 0, 0, x, y);
+                    m_rd.DrawTexture(nextTextureId, 0, 0, x, y);
                 }
 
 
                 if (doAntiAliasing)
                 {
-                    m_rd.angao();
-                    m_rd.angam();
+                    m_rd.CurrentEffectEndPass();
+                    m_rd.CurrentEffectEnd();
                 }
 
                 // Set only after every step above has returned without throwing.
@@ -426,7 +426,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 }
                             }
 
-                            x_bar_list.Add(m_rd.angbd(vs, true, error_bar_settings.m_iXThickness, Rendering.API.ShapeHint.Static, 1, Rendering.API.VertexColorQuality.Max, error_color.amvqd(), Rendering.API.LinePattern.Solid, false, false));
+                            x_bar_list.Add(m_rd.MakeLineDrawData(vs, true, error_bar_settings.m_iXThickness, Rendering.API.ShapeHint.Static, 1, Rendering.API.VertexColorQuality.Max, error_color.amvqd(), Rendering.API.LinePattern.Solid, false, false));
                         }
 
                         if (error_bar_settings.m_bShowYError && (ser_points != null) && (0 < nPoints))
@@ -503,7 +503,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 series.amyys = false;
 
 
-                            y_bar_list.Add(m_rd.angbd(vs, true, error_bar_settings.m_iYThickness, Rendering.API.ShapeHint.Static, 1, Rendering.API.VertexColorQuality.Max, error_color.amvqd(), Rendering.API.LinePattern.Solid, false, false));
+                            y_bar_list.Add(m_rd.MakeLineDrawData(vs, true, error_bar_settings.m_iYThickness, Rendering.API.ShapeHint.Static, 1, Rendering.API.VertexColorQuality.Max, error_color.amvqd(), Rendering.API.LinePattern.Solid, false, false));
 
                         }
                     }
@@ -529,8 +529,8 @@ namespace ElvaRo.WPF.ChartingMVVM
 
             // Deferred-end skipping is switched off while surfaces are copied. The end of this
             // method switches it back on only if it was on here.
-            bool isSkipDeferEndAllowed = m_rd.amwcl();
-            m_rd.amwcm(false);
+            bool isSkipDeferEndAllowed = m_rd.AntiAliasActive();
+            m_rd.EnableAntiAlias(false);
 
             SurfaceDX surface_data = null;
 
@@ -570,23 +570,23 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // surfaces. Every other scrolling case goes through amtgs with the move.
                     if ((zeroMove) && (axisIndex == 0))
                     {
-                        surface_data = m_rd.angdb(x_bar_list, move);
+                        surface_data = m_rd.ShiftDataX(x_bar_list, move);
                     }
                     else
                     {
-                        surface_data = m_rd.amtgs(x_bar_list, move, true);
+                        surface_data = m_rd.CombineDrawData(x_bar_list, move, true);
                     }
                 }
                 else
                 {
                     // Outside scrolling mode the surfaces are taken over without any X shift.
-                    surface_data = m_rd.amtgs(x_bar_list, false, true);
+                    surface_data = m_rd.CombineDrawData(x_bar_list, false, true);
                 }
 
                 if (surface_data != null)
                 {
                     x_bar_list.Add(surface_data);
-                    m_rd.amwbf(surface_data);
+                    m_rd.DrawWithDrawData(surface_data);
                 }
             }
 
@@ -597,28 +597,28 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     if ((zeroMove) && (axisIndex == 0))
                     {
-                        surface_data = m_rd.angdb(y_bar_list, move);
+                        surface_data = m_rd.ShiftDataX(y_bar_list, move);
                     }
                     else
                     {
-                        surface_data = m_rd.amtgs(y_bar_list, move, true);
+                        surface_data = m_rd.CombineDrawData(y_bar_list, move, true);
                     }
                 }
                 else
                 {
-                    surface_data = m_rd.amtgs(y_bar_list, false, true);
+                    surface_data = m_rd.CombineDrawData(y_bar_list, false, true);
                 }
 
                 if (surface_data != null)
                 {
                     y_bar_list.Add(surface_data);
-                    m_rd.amwbf(surface_data);
+                    m_rd.DrawWithDrawData(surface_data);
                 }
             }
 
             if (isSkipDeferEndAllowed)
             {
-                m_rd.amwcm(true);
+                m_rd.EnableAntiAlias(true);
             }
         }
 
@@ -707,26 +707,26 @@ namespace ElvaRo.WPF.ChartingMVVM
                             segmentRectangle = new RectangleRD(vecVolumeBars.Left, graphics_top, vecVolumeBars.Width, graphics_height);
                             segmentRectangle.amvlm(vecVolumeBars);
 
-                            m_rd.amwbu(segmentRectangle);
+                            m_rd.SetClipRect(segmentRectangle);
                         }
                         else
                         { 
-                            m_rd.amwbu(vecVolumeBars);
+                            m_rd.SetClipRect(vecVolumeBars);
                         }
                     }
                     else
                     {
-                        m_rd.amwbu(vecVolumeBars);
+                        m_rd.SetClipRect(vecVolumeBars);
                     }
 
                     // amwbi/amwbh here and amwbl below use the same ancwk test, so they stay
                     // paired.
                     if (stockseries.ancwk != null)
                     {
-                        m_rd.amwbi(this.amxbo, 0);
-                        m_rd.amwbh(this.amxfv);
+                        m_rd.ClearStencil(this.amxbo, 0);
+                        m_rd.DrawDataAsStencil(this.amxfv);
                         SurfaceDX transaction = amxvi(stockseries, xMin, xMax, graphics_top, graphics_height);
-                        m_rd.amwcp(transaction);
+                        m_rd.ClearDataFromStencil(transaction);
                         // The transaction surface is passed to SurfaceDX.amuzh as soon as it has
                         // been handed to amwcp.
                         SurfaceDX.amuzh(transaction);
@@ -740,19 +740,19 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                     if (stockseries.ancwk != null)
                     {
-                        m_rd.amwbl();
+                        m_rd.DisableStencil();
                     }
 
                     // The volume bars above are drawn with the volume-area clip, and the series
                     // body below is drawn with the segment clip.
-                    m_rd.amwbu(segmentRectangle);
+                    m_rd.SetClipRect(segmentRectangle);
 
                     amxzm(xMin, xMax, stockseries, axisIndex, extraIndex);
                 }
             }
 
             //reset, for safety
-            m_rd.amwbu(axisX_graphics_clientarea);
+            m_rd.SetClipRect(axisX_graphics_clientarea);
         }
 
         /// <summary>
@@ -909,9 +909,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     if (zeroMove)
                     {
-                        toSend = m_rd.angdb(series.ancyi[arIndex].amzoq, fMove);
-                        toSend2 = m_rd.angdb(series.ancyj[arIndex].amzoq, fMove);
-                        toSend3 = m_rd.angdb(series.ancyk[arIndex].amzoq, fMove);
+                        toSend = m_rd.ShiftDataX(series.ancyi[arIndex].amzoq, fMove);
+                        toSend2 = m_rd.ShiftDataX(series.ancyj[arIndex].amzoq, fMove);
+                        toSend3 = m_rd.ShiftDataX(series.ancyk[arIndex].amzoq, fMove);
                         positions = series.ancyo[arIndex][0];
                         series.ancyo.Clear();
                         series.anczu(ref positions, fMove);
@@ -925,9 +925,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                             fMove = 0;
                         }
 
-                        toSend = m_rd.amtgs(series.ancyi[arIndex].amzoq, fMove, true);
-                        toSend2 = m_rd.amtgs(series.ancyj[arIndex].amzoq, fMove, true);
-                        toSend3 = m_rd.amtgs(series.ancyk[arIndex].amzoq, fMove, true);
+                        toSend = m_rd.CombineDrawData(series.ancyi[arIndex].amzoq, fMove, true);
+                        toSend2 = m_rd.CombineDrawData(series.ancyj[arIndex].amzoq, fMove, true);
+                        toSend3 = m_rd.CombineDrawData(series.ancyk[arIndex].amzoq, fMove, true);
                         positions = series.anczv(series.ancyo[arIndex], fMove);
                     }
 
@@ -937,9 +937,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                 }
                 else
                 {
-                    toSend = m_rd.amtgs(series.ancyi[arIndex].amzoq, false, true);
-                    toSend2 = m_rd.amtgs(series.ancyj[arIndex].amzoq, false, true);
-                    toSend3 = m_rd.amtgs(series.ancyk[arIndex].amzoq, false, true);
+                    toSend = m_rd.CombineDrawData(series.ancyi[arIndex].amzoq, false, true);
+                    toSend2 = m_rd.CombineDrawData(series.ancyj[arIndex].amzoq, false, true);
+                    toSend3 = m_rd.CombineDrawData(series.ancyk[arIndex].amzoq, false, true);
                     positions = series.anczv(series.ancyo[arIndex], fMove);
                 }
 
@@ -966,9 +966,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // angdb path.
                 if (axisX.m_enumScrollMode == XAxisScrollMode.Scrolling)
                 {
-                    toSend = m_rd.amtgs(series.ancyl, fMove, true);
-                    toSend2 = m_rd.amtgs(series.ancym, fMove, true);
-                    toSend3 = m_rd.amtgs(series.ancyn, fMove, true);
+                    toSend = m_rd.CombineDrawData(series.ancyl, fMove, true);
+                    toSend2 = m_rd.CombineDrawData(series.ancym, fMove, true);
+                    toSend3 = m_rd.CombineDrawData(series.ancyn, fMove, true);
 
                     series.anczt(fMove);
 
@@ -976,9 +976,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                 }
                 else
                 {
-                    toSend = m_rd.amtgs(series.ancyl, false, true);
-                    toSend2 = m_rd.amtgs(series.ancym, false, true);
-                    toSend3 = m_rd.amtgs(series.ancyn, false, true);
+                    toSend = m_rd.CombineDrawData(series.ancyl, false, true);
+                    toSend2 = m_rd.CombineDrawData(series.ancym, false, true);
+                    toSend3 = m_rd.CombineDrawData(series.ancyn, false, true);
                     positions = series.anczv(series.ancyp, fMove);
                 }
 

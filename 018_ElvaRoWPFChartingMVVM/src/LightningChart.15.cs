@@ -35,38 +35,38 @@ namespace ElvaRo.WPF.ChartingMVVM
 				{
 					RectangleRD segmentRect = new RectangleRD(clipRect.Left, segmentTop, clipRect.Width, segmentHeight);
 					clipRect.amvlm(segmentRect);
-					m_rd.amwbu(segmentRect);
+					m_rd.SetClipRect(segmentRect);
 				}
 				else
 				{
-					m_rd.amwbu(clipRect);
+					m_rd.SetClipRect(clipRect);
 				}
 			}
 			else
 			{
-				m_rd.amwbu(clipRect);
+				m_rd.SetClipRect(clipRect);
 			}
 			int dataIndex = series.ancoi();
 			if (pass == 0)
 			{
 				if (0 < series.ancyi.Count && 0 < series.ancyi[dataIndex].amzoq.Count)
 				{
-					m_rd.amwbf(series.ancyi[dataIndex].amzoq[0]);
+					m_rd.DrawWithDrawData(series.ancyi[dataIndex].amzoq[0]);
 				}
 				if (0 < series.ancyj.Count && 0 < series.ancyj[dataIndex].amzoq.Count)
 				{
-					m_rd.amwbf(series.ancyj[dataIndex].amzoq[0]);
+					m_rd.DrawWithDrawData(series.ancyj[dataIndex].amzoq[0]);
 				}
 			}
 			else
 			{
 				if (0 < series.ancyl.Count)
 				{
-					m_rd.amwbf(series.ancyl[0]);
+					m_rd.DrawWithDrawData(series.ancyl[0]);
 				}
 				if (0 < series.ancym.Count)
 				{
-					m_rd.amwbf(series.ancym[0]);
+					m_rd.DrawWithDrawData(series.ancym[0]);
 				}
 			}
 			if (series.ancyy)
@@ -111,12 +111,12 @@ namespace ElvaRo.WPF.ChartingMVVM
 					{
 						if (0 < series.ancyk.Count && 0 < series.ancyk[dataIndex].amzoq.Count)
 						{
-							m_rd.amwbf(series.ancyk[dataIndex].amzoq[0]);
+							m_rd.DrawWithDrawData(series.ancyk[dataIndex].amzoq[0]);
 						}
 					}
 					else if (0 < series.ancyn.Count)
 					{
-						m_rd.amwbf(series.ancyn[0]);
+						m_rd.DrawWithDrawData(series.ancyn[0]);
 					}
 				}
 			}
@@ -197,7 +197,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			{
 				return;
 			}
-			bool oldAntialias = m_rd.amwcl();
+			bool oldAntialias = m_rd.AntiAliasActive();
 			float segmentTop = 0f;
 			float segmentHeight = 0f;
 			int lineY = 0;
@@ -248,7 +248,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				{
 					global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref line.ancek);
 				}
-				m_rd.amwcm(line.m_lineStyle.m_enumAntiAliasing == LineAntialias.Normal);
+				m_rd.EnableAntiAlias(line.m_lineStyle.m_enumAntiAliasing == LineAntialias.Normal);
 				// The gap stays at -1 when anfig.amzoc is negative.
 				float gap = -1f;
 				bool reversed = axisX.m_bReversed;
@@ -315,7 +315,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 							// blended 50% with the highlight colour.
 							extraWidth = 2f;
 						}
-						line.ancek = m_rd.angbd(new PointFloat[2]
+						line.ancek = m_rd.MakeLineDrawData(new PointFloat[2]
 						{
 							new PointFloat(amxgg, lineY),
 							new PointFloat(amwza - amxgi, lineY)
@@ -324,7 +324,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 					else
 					{
 						line.amyys = false;
-						line.ancek = m_rd.angbd(new PointFloat[2]
+						line.ancek = m_rd.MakeLineDrawData(new PointFloat[2]
 						{
 							new PointFloat(amxgg, lineY),
 							new PointFloat(amwza - amxgi, lineY)
@@ -341,30 +341,30 @@ namespace ElvaRo.WPF.ChartingMVVM
 				{
 					RectangleRD segmentRect = new RectangleRD(rectangle.Left, segmentTop, rectangle.Width, segmentHeight);
 					segmentRect.amvlm(clipRect);
-					m_rd.amwbu(segmentRect);
+					m_rd.SetClipRect(segmentRect);
 				}
 				else
 				{
-					m_rd.amwbu(rectangle);
+					m_rd.SetClipRect(rectangle);
 				}
 				if (line.ancwk != null)
 				{
 					// These calls are made only when ancwk is set, matching the amwbl call after
 					// the line is drawn.
-					m_rd.amwbi(amxbo, 0);
-					m_rd.amwbh(amxfv);
+					m_rd.ClearStencil(amxbo, 0);
+					m_rd.DrawDataAsStencil(amxfv);
 					global::ElvaRo.RenderingEngine.DrawData clip = amxvi(line, axisX.m_dMinimum, axisX.m_dMaximum, segmentTop, segmentHeight);
-					m_rd.amwcp(clip);
+					m_rd.ClearDataFromStencil(clip);
 					global::ElvaRo.RenderingEngine.DrawData.Dispose(clip);
 				}
 				else
 				{
 					line.ancwl = null;
 				}
-				m_rd.amwbf(line.ancek);
+				m_rd.DrawWithDrawData(line.ancek);
 				if (line.ancwk != null)
 				{
-					m_rd.amwbl();
+					m_rd.DisableStencil();
 				}
 				// Geometry built while rebuild is true is disposed right after drawing, so it is
 				// never kept in the cache.
@@ -373,7 +373,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 					global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref line.ancek);
 				}
 			}
-			m_rd.amwcm(oldAntialias);
+			m_rd.EnableAntiAlias(oldAntialias);
 		}
 	}
 }

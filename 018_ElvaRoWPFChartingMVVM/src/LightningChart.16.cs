@@ -377,17 +377,17 @@ namespace ElvaRo.WPF.ChartingMVVM
                       {
                         if (bRenderDirect == true)
                         {
-                          m_rd.amwbi(amxbo, 0);
+                          m_rd.ClearStencil(amxbo, 0);
 
-                          GeometryRD tempGeometry = m_rd.angcp(listBandSections.ToArray(), ColorRD.White, ColorRD.White, GradientFillRD.Linear, 0f, ColorRD.White);
+                          GeometryRD tempGeometry = m_rd.MakeRectListDrawData(listBandSections.ToArray(), ColorRD.White, ColorRD.White, GradientFillRD.Linear, 0f, ColorRD.White);
 
-                          m_rd.amwbh(tempGeometry);
+                          m_rd.DrawDataAsStencil(tempGeometry);
 
                           GeometryRD.amuzh(tempGeometry);
 
                           GeometryRD firstSectionPlotMatrixGeometry = amxvi(oBand, dMin, dMax, segmentTop, segmentHeight);
 
-                          m_rd.amwcp(firstSectionPlotMatrixGeometry);
+                          m_rd.ClearDataFromStencil(firstSectionPlotMatrixGeometry);
 
                           GeometryRD.amuzh(firstSectionPlotMatrixGeometry);
                         }
@@ -456,8 +456,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                       {
                         if (bRenderDirect == true)
                         {
-                          m_rd.amwbi(amxbo, 0);
-                          m_rd.amwbl();
+                          m_rd.ClearStencil(amxbo, 0);
+                          m_rd.DisableStencil();
 
                         }
                         else
@@ -471,7 +471,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                       // starts from rectClip.
                       if (bRenderDirect == true)
                       {
-                        m_rd.amwbu(rectClip);
+                        m_rd.SetClipRect(rectClip);
                       }
                       else
                       {
@@ -606,16 +606,16 @@ namespace ElvaRo.WPF.ChartingMVVM
                       {
                         if (bRenderDirect == true)
                         {
-                          m_rd.amwbi(amxbo, 0);
+                          m_rd.ClearStencil(amxbo, 0);
 
-                          GeometryRD tempGeometry = m_rd.angcp(listBandSections.ToArray(), ColorRD.White, ColorRD.White, GradientFillRD.Linear, 0f, ColorRD.White);
+                          GeometryRD tempGeometry = m_rd.MakeRectListDrawData(listBandSections.ToArray(), ColorRD.White, ColorRD.White, GradientFillRD.Linear, 0f, ColorRD.White);
 
-                          m_rd.amwbh(tempGeometry);
+                          m_rd.DrawDataAsStencil(tempGeometry);
 
                           GeometryRD.amuzh(tempGeometry);
                           GeometryRD plotMatrixGeometry = amxvi(oBand, dMin, dMax, m_viewXY.analy.Top, m_viewXY.analy.Height);
 
-                          m_rd.amwcp(plotMatrixGeometry);
+                          m_rd.ClearDataFromStencil(plotMatrixGeometry);
 
                           GeometryRD.amuzh(plotMatrixGeometry);
                         }
@@ -694,8 +694,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                       {
                         if (bRenderDirect == true)
                         {
-                          m_rd.amwbi(amxbo, 0);
-                          m_rd.amwbl();
+                          m_rd.ClearStencil(amxbo, 0);
+                          m_rd.DisableStencil();
 
                         }
                         else
@@ -739,20 +739,20 @@ namespace ElvaRo.WPF.ChartingMVVM
       // amxza releases it.
       if (geometry != null)
       {
-        m_rd.amwbi(amxbo, 0);
+        m_rd.ClearStencil(amxbo, 0);
 
         // The clip region is amxfv for annotations limited to the graph margins and amxfw
         // otherwise.
         if (annotation.m_bLimitInsideGraphMargins == true)
         {
-          m_rd.amwbh(amxfv);
+          m_rd.DrawDataAsStencil(amxfv);
         }
         else
         {
-          m_rd.amwbh(amxfw);
+          m_rd.DrawDataAsStencil(amxfw);
         }
 
-        m_rd.amwcp(geometry);
+        m_rd.ClearDataFromStencil(geometry);
 
         return true;
       }
@@ -769,7 +769,7 @@ namespace ElvaRo.WPF.ChartingMVVM
       // A single amwbl is issued whether one or both geometries are non-null.
       if (geometry1 != null || geometry2 != null)
       {
-        m_rd.amwbl();
+        m_rd.DisableStencil();
       }
     }
     #endregion

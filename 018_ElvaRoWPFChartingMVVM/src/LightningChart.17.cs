@@ -156,11 +156,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // The shadow is the text box shifted by the shadow offset. For example, centre
                     // (200, 100), size 60x30 and offset (3, 3) give (173, 88, 60, 30).
                     RectangleRD rectangle = new RectangleRD(pointPosition.X - sizeRectText.Width / 2 + annotation.m_shadow.m_offset.m_iX, pointPosition.Y - sizeRectText.Height / 2 + annotation.m_shadow.m_offset.m_iY, sizeRectText.Width, sizeRectText.Height);
-                    m_rd.amwbu(areaXGraphMargins);
-                    m_rd.amwcm(true);
-                    m_rd.amwbi(amxbo, 0);
-                    m_rd.amwbh(rgnShadow);
-                    m_rd.amwcp(rgnBase);
+                    m_rd.SetClipRect(areaXGraphMargins);
+                    m_rd.EnableAntiAlias(true);
+                    m_rd.ClearStencil(amxbo, 0);
+                    m_rd.DrawDataAsStencil(rgnShadow);
+                    m_rd.ClearDataFromStencil(rgnBase);
 
                     // This is a temporary fill with no parent node that takes only the shadow
                     // colour. It is disposed right after the draw.
@@ -169,69 +169,69 @@ namespace ElvaRo.WPF.ChartingMVVM
                     aFillGeneratedForShadow.m_enumGradientFillType = GradientFill.Solid;
 
                     this.amxwq(rectangle, annotation.anfso, aFillGeneratedForShadow, false, RectangleRD.Empty, annotation.m_dAngle, BorderType.None, 0f, ColorRD.Transparent, ColorRD.Transparent, true);
-                    m_rd.amwbl();
-                    m_rd.amwcm(false);
+                    m_rd.DisableStencil();
+                    m_rd.EnableAntiAlias(false);
                     aFillGeneratedForShadow.Dispose();
                 }
             }
 
             // Draw: line, auxiliary lines, arrows.
             if (rgnLine != null) {
-                m_rd.amwbu(areaGraphMargin);
+                m_rd.SetClipRect(areaGraphMargin);
                 // Anti-aliasing follows the arrow line style and is switched off again at the end
                 // of this block if it was switched on.
                 bool bUseAntiAliasing = (annotation.m_lineStyleArrow.m_enumAntiAliasing != AntiAliasing.None);
                 if (bUseAntiAliasing) {
-                    m_rd.amwcm(true);
+                    m_rd.EnableAntiAlias(true);
                 }
 
                 if (annotation.anfuo() && rgnBorder_OLD != null) {
-                    m_rd.amwbi(amxbo, 0);
+                    m_rd.ClearStencil(amxbo, 0);
                     if (annotation.m_bLimitInsideGraphMargins) {
-                        m_rd.amwbh(amxfv); // Client area.
+                        m_rd.DrawDataAsStencil(amxfv); // Client area.
                     } else {
-                        m_rd.amwbh(amxfw);
+                        m_rd.DrawDataAsStencil(amxfw);
                     }
 
-                    m_rd.amwcp(rgnBorder_OLD);
+                    m_rd.ClearDataFromStencil(rgnBorder_OLD);
                     if (rgnBase != null) {
-                        m_rd.amwcp(rgnBase);
+                        m_rd.ClearDataFromStencil(rgnBase);
                     }
                 } else if (rgnBase != null) {
                     this.amxyz(annotation, rgnBase);
                 }
-                m_rd.amwbf(rgnLine);
+                m_rd.DrawWithDrawData(rgnLine);
                 // Line, area and line border are drawn in this order, so each later one is painted
                 // over the earlier ones.
-                if (rgnArea_OLD != null) m_rd.amwbf(rgnArea_OLD);
-                if (rgnLineBorder != null) m_rd.amwbf(rgnLineBorder);
+                if (rgnArea_OLD != null) m_rd.DrawWithDrawData(rgnArea_OLD);
+                if (rgnLineBorder != null) m_rd.DrawWithDrawData(rgnLineBorder);
                 amxza(rgnBorder_OLD, rgnBase);
 
                 if (bUseAntiAliasing) {
-                    m_rd.amwcm(false);
+                    m_rd.EnableAntiAlias(false);
                 }
             }
 
             // Draw: background rectangle.
-            m_rd.amwbu(areaXGraphMargins);
+            m_rd.SetClipRect(areaXGraphMargins);
             if (!bClipRegion || annotation.anfxe) { // Annotations are displayed also when using Chart scale break clip feature
                 if (rgnBorder_OLD != null) {
                     // Arrows never use the predefined border.
                     bool bUsePredefinedBorder = annotation.m_bBorderVisible && !(annotation.m_style == AnnotationStyle.Arrow);
                     if (!bUsePredefinedBorder) {
-                        m_rd.amwcm(true);
+                        m_rd.EnableAntiAlias(true);
                     }
-                    m_rd.amwbi(amxbo, 0);
-                    m_rd.amwbh(rgnBorder_OLD);
+                    m_rd.ClearStencil(amxbo, 0);
+                    m_rd.DrawDataAsStencil(rgnBorder_OLD);
 
                     if (bUsePredefinedBorder && rgnMouseHighlight != null) {
                         if (annotation.m_style == AnnotationStyle.RoundedCallout || annotation.m_style == AnnotationStyle.RoundedRectangle || annotation.m_style == AnnotationStyle.RoundedRectangleArrow) {
-                            m_rd.amwbh(rgnMouseHighlight); // Specified border
+                            m_rd.DrawDataAsStencil(rgnMouseHighlight); // Specified border
                         }
                     }
 
                     if (!bUsePredefinedBorder) {
-                        m_rd.amwcm(!bUsePredefinedBorder);
+                        m_rd.EnableAntiAlias(!bUsePredefinedBorder);
                     }
 
                     // Rectangle area fill specification.
@@ -244,8 +244,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                         if (styleFillOriginal == RectFillStyle.Bitmap) {
                             // Bitmap fills are sampled with linear min and mag filtering on
                             // sampler 0.
-                            m_rd.angaa(0, ElvaRo.RenderingDefinitions.SamplerState.MinFilter, ElvaRo.RenderingDefinitions.TextureFilter.Linear);
-                            m_rd.angaa(0, ElvaRo.RenderingDefinitions.SamplerState.MagFilter, ElvaRo.RenderingDefinitions.TextureFilter.Linear);
+                            m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.MinFilter, ElvaRo.RenderingDefinitions.TextureFilter.Linear);
+                            m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.MagFilter, ElvaRo.RenderingDefinitions.TextureFilter.Linear);
                         }
                         RectangleRD rectangle = new RectangleRD(pointPosition.X - sizeRectText.Width / 2f, pointPosition.Y - sizeRectText.Height / 2f, sizeRectText.Width, sizeRectText.Height);
                         // For a centred bitmap, the fill call draws only the colour. The bitmap is
@@ -255,7 +255,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             fillArea.m_enumStyle = RectFillStyle.ColorOnly;
                         }
 
-                        m_rd.amwcp(rgnBase);
+                        m_rd.ClearDataFromStencil(rgnBase);
                         this.amxwq(rectangle, annotation.anfso, fillArea, true, areaXGraphMargins, annotation.m_dAngle, BorderType.None, 0f, ColorRD.Transparent, ColorRD.Transparent, true);
                         if (bFillBackgroundBorderArea) { // Annotation 'borderArea' is enough for the bitmaps in Center layout
                             RectangleRD oBBAABBpx;
@@ -271,9 +271,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                             // A negative amtqi means the texture has not been created yet. Once
                             // created, its handle is stored back so later draws reuse it.
                             if (fillArea.m_bitmapFill.amtqi < 0) {
-                                fillArea.m_bitmapFill.amtqi = m_rd.amune(fillArea.m_bitmapFill.amylu, fillArea.m_bitmapFill.m_iImageAlpha);
+                                fillArea.m_bitmapFill.amtqi = m_rd.CreateTexture(fillArea.m_bitmapFill.amylu, fillArea.m_bitmapFill.m_iImageAlpha);
                             }
-                            amxbd = m_rd.amwcg(oBBAABBpxRD, oBBAABBpx, fillArea.m_bitmapFill.amtqi, (tasiv)(fillArea.m_bitmapFill.m_enumLayout), fillArea.m_bitmapFill.amylr,
+                            amxbd = m_rd.DrawRotatedTexturedRect(oBBAABBpxRD, oBBAABBpx, fillArea.m_bitmapFill.amtqi, (tasiv)(fillArea.m_bitmapFill.m_enumLayout), fillArea.m_bitmapFill.amylr,
                                 fillArea.m_bitmapFill.amyls, fillArea.m_bitmapFill.amylq, annotation.m_dAngle, 0f);
                         }
                         fillArea.m_enumStyle = styleFillOriginal; // Restore enumStyle after changing it.
@@ -300,7 +300,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         fillArea.m_enumStyle = styleFillOriginal;
                     }
 
-                    m_rd.amwbl();
+                    m_rd.DisableStencil();
                 }
 
                 // Draw: annotation border.
@@ -309,10 +309,10 @@ namespace ElvaRo.WPF.ChartingMVVM
                         bool bUseAntiAliasing = (annotation.m_lineStyleBorder.m_enumAntiAliasing != AntiAliasing.None);
                         // Anti-aliasing follows the border line style here and is switched off
                         // afterwards only if it was switched on.
-                        m_rd.amwcm(bUseAntiAliasing);
+                        m_rd.EnableAntiAlias(bUseAntiAliasing);
                         this.amxmy(iSideIndex, annotation, rgnLineMouseHighlight, rgnBase);
                         if (bUseAntiAliasing) {
-                            m_rd.amwcm(false);
+                            m_rd.EnableAntiAlias(false);
                         }
                     }
                 }
@@ -325,32 +325,32 @@ namespace ElvaRo.WPF.ChartingMVVM
                         bool bDirectAntiAliasingSwitch = this.amxyz(annotation, rgnBase);
                         this.DrawAnnotationText(annotation, coordinateText, coordinateTextAlignment);
                         if (bDirectAntiAliasingSwitch) {
-                            m_rd.amwbl();
+                            m_rd.DisableStencil();
                         }
                     }
                 }
 
                 // Drag helper lines.
                 if (annotation.amzbt || annotation.anfro != 0) {
-                    m_rd.amwcm(true);
+                    m_rd.EnableAntiAlias(true);
                     bool bDirectAntiAliasingSwitch = this.amxyz(annotation, rgnBase);
-                    m_rd.amwbu(areaXGraphMargins);
+                    m_rd.SetClipRect(areaXGraphMargins);
                     if (rgnArea != null) {
                         amxna(annotation, ref rgnArea, 50d);
                     }
-                    m_rd.amwbu(areaXGraphMargins);
+                    m_rd.SetClipRect(areaXGraphMargins);
                     amxmz(annotation, ref rgnBorder, auxiliaryLineArrows, 50d);
                     if (auxiliaryCricleMarker != null) amxnb(annotation, ref auxiliaryCricleMarker, 50d);
                     if (bDirectAntiAliasingSwitch) {
-                        m_rd.amwbl();
+                        m_rd.DisableStencil();
                     }
-                    m_rd.amwcm(false);
+                    m_rd.EnableAntiAlias(false);
                 }
             }
 
             // Restore...can become even a null rectangle.
             if (annotation.m_bLimitInsideGraphMargins) {
-                m_rd.amwbu(RectangleRD.Empty);
+                m_rd.SetClipRect(RectangleRD.Empty);
             }
 
             // rgnBase is created per call and disposed here. The per-side regions belong to the
@@ -469,7 +469,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             // Create a region.
             if (0 < listRegions.Count) {
                 if (bRendererRegion) {
-                    return m_rd.angcp(listRegions.ToArray(), ColorRD.White, ColorRD.White, tasil.amtzx, 0f, ColorRD.White);
+                    return m_rd.MakeRectListDrawData(listRegions.ToArray(), ColorRD.White, ColorRD.White, tasil.amtzx, 0f, ColorRD.White);
                 }
                 return amxhg.amwby(listRegions.ToArray(), ColorRD.White, ColorRD.White, tasil.amtzx, 0f, ColorRD.White);
             }
@@ -570,7 +570,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                         oTDO.amvmd = ptAlignmentCenter;
                                         annotation.anfsv.Add(oTDO); // Delayed drawing to save time
                                     } else {
-                                        m_rd.amwbz(sText, fptDSOriginAdjusted, ptAlignmentCenter, oFS, annotation.m_textStyle.m_shadow.amvlw, annotation.m_dAngle, ref oRectTextDS);
+                                        m_rd.DrawRotatedString(sText, fptDSOriginAdjusted, ptAlignmentCenter, oFS, annotation.m_textStyle.m_shadow.amvlw, annotation.m_dAngle, ref oRectTextDS);
                                     }
                                 } else if (annotation.m_textStyle.m_shadow.m_style == TextShadowStyle.HighContrast) {
                                     int[] iaOffsetX = new int[]
@@ -608,7 +608,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                             oTDO.amvmd = ptAlignmentCenter;
                                             annotation.anfsv.Add(oTDO); // Delayed drawing to save time
                                         } else {
-                                            m_rd.amwbz(sText, fptHCSOriginStatic, ptAlignmentCenter, oFS, annotation.m_textStyle.m_shadow.amzrs, annotation.m_dAngle, ref oRectTextHCS);
+                                            m_rd.DrawRotatedString(sText, fptHCSOriginStatic, ptAlignmentCenter, oFS, annotation.m_textStyle.m_shadow.amzrs, annotation.m_dAngle, ref oRectTextHCS);
                                         }
                                     }
                                 }
@@ -648,7 +648,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             oTDO.amvmd = ptAlignmentCenter;
                             annotation.anfsv.Add(oTDO); // Delayed drawing to save time
                         } else {
-                            m_rd.amwbz(sText, oPtTextOriginAdjusted, ptAlignmentCenter, oFS, annotation.m_textStyle.amvlw, annotation.m_dAngle, ref oRectText);
+                            m_rd.DrawRotatedString(sText, oPtTextOriginAdjusted, ptAlignmentCenter, oFS, annotation.m_textStyle.amvlw, annotation.m_dAngle, ref oRectText);
                         }
                     }
                 }
@@ -663,7 +663,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         private void DrawRectangleFills(System.Collections.Generic.List<RectangleRD> listRects, System.Collections.Generic.List<Fill> listFills, double dAngle, float fBorderWidth, ColorRD colorBorder, bool bSimpleMode) {
             int iIndex, iMax = listRects.Count;
 
-            RectangleRD oGraphMarginRect = m_rd.amwbt();
+            RectangleRD oGraphMarginRect = m_rd.GetClipRect();
             float fLeft = oGraphMarginRect.Left, fTop = oGraphMarginRect.Top, fRight = oGraphMarginRect.Right, fBottom = oGraphMarginRect.Bottom;
             for (iIndex = 0; iIndex < iMax; iIndex++) {
                 RectangleRD rect = listRects[iIndex];

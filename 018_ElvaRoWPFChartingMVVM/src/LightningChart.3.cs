@@ -355,7 +355,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         //If the wait elapsed while device loose state, try to create engine again.
                         if (m_rd != null)
                         {
-                            if (m_rd.angdh().Code != 0)
+                            if (m_rd.GetDeviceState().Code != 0)
                             {
                                 break;
                             }
@@ -483,7 +483,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         amwzy.Stop();
                     }
 
-                    if (amxhl == null || false == m_rd.angec())
+                    if (amxhl == null || false == m_rd.IsReadyForDrawing())
                     {
                         lock (amxbh)
                         {
@@ -570,7 +570,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // point. Later size changes do not recreate it here.
                     if (amxfw == null)
                     {
-                        m_rd.amwbr(new ElvaRo.RenderingDefinitions.RectangleRD(0, 0, amwza, amwyz), 0.0d, ElvaRo.RenderingDefinitions.ColorRD.White, ElvaRo.RenderingDefinitions.ColorRD.White, ref amxfw);
+                        m_rd.MakeRectangle(new ElvaRo.RenderingDefinitions.RectangleRD(0, 0, amwza, amwyz), 0.0d, ElvaRo.RenderingDefinitions.ColorRD.White, ElvaRo.RenderingDefinitions.ColorRD.White, ref amxfw);
                     }
 
                     amxov(amwza, amwyz);
@@ -597,9 +597,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                         global::taspi.amtbj(global::taspi.wktmk.amtbm);
                     }
 
-                    if (m_rd.angec()) //Rendering context exists for chart?
+                    if (m_rd.IsReadyForDrawing()) //Rendering context exists for chart?
                     {
-                        m_rd.angab(amwza, amwyz);
+                        m_rd.BeginRenderWPF(amwza, amwyz);
                     }
                     else
                     {
@@ -611,8 +611,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                         break;
                     }
                     amxbd = false;
-                    m_rd.amwbl();
-                    m_rd.amwcq(global::tashs.amuzz, false);
+                    m_rd.DisableStencil();
+                    m_rd.SetRenderState(global::tashs.amuzz, false);
 
                     amxec = true;
 
@@ -621,11 +621,11 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                     if (m_fillBackground != null)
                     {
-                        m_rd.amvpd(m_fillBackground.amvlw, 1.0f, 0);
+                        m_rd.Clear(m_fillBackground.amvlw, 1.0f, 0);
                     }
                     else
                     {
-                        m_rd.amvpd(ElvaRo.RenderingDefinitions.ColorRD.White, 1.0f, 0);
+                        m_rd.Clear(ElvaRo.RenderingDefinitions.ColorRD.White, 1.0f, 0);
                     }
 
                     amwyx = 0; //resets these each loop and may set them
@@ -653,7 +653,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 {
                                     amwxz = m_view3D;
                                     amxri();
-                                    m_rd.amwcq(global::tashs.amvab, global::tasnc.amwih(ShadeMode.Gouraud));
+                                    m_rd.SetRenderState(global::tashs.amvab, global::tasnc.amwih(ShadeMode.Gouraud));
                                     if (features[10] < 1)
                                     {
                                         if (bHas3DSeries)
@@ -781,7 +781,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     strMissingLicText = "LIC_Title_viewPie3D";
                                 }
                             }
-                            m_rd.amwcm(false);//There shouldnt be anything to draw after this point
+                            m_rd.EnableAntiAlias(false);//There shouldnt be anything to draw after this point
                         }
                     }
 
@@ -792,7 +792,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // returns amtbr.
                     if (!amwyy || m_chartType != ActiveView.View3D)
                     {
-                        m_rd.angep();
+                        m_rd.InitializeXYDraw();
                         amxkm(bDrawMissingLic, m_iRenderingLicensePresent, status, strMissingLicText, bEvaluationText);
                     }
 
@@ -808,23 +808,23 @@ namespace ElvaRo.WPF.ChartingMVVM
                     }
 
                     bCantEdit = true;
-                    global::tasib eReturn = m_rd.angdg(amwyy || m_bTweakPresentsDisabled, false);
+                    global::tasib eReturn = m_rd.EndDrawingFrame(amwyy || m_bTweakPresentsDisabled, false);
                     if (amwyy && m_chartType == ActiveView.View3D && eReturn == global::tasib.amtbr)
                     {
                         m_rd.angde(true);
-                        m_rd.amwcm(1 < m_renderOptions.m_uiAntiAliasLevel);
+                        m_rd.EnableAntiAlias(1 < m_renderOptions.m_uiAntiAliasLevel);
                         m_rd.anggs(
                             new ElvaRo.RenderingDefinitions.RectangleRD(
                             amxgg,
                             amxgh,
                             amwza - amxgg - amxgi,
                             amwyz - amxgh - amxgj));
-                        m_rd.amwcm(false);
-                        m_rd.amwbl(); // clear to black before overlay
+                        m_rd.EnableAntiAlias(false);
+                        m_rd.DisableStencil(); // clear to black before overlay
                         //Draw the missing licence rendering bar
                         amxrh();
                         amxkm(bDrawMissingLic, m_iRenderingLicensePresent, status, strMissingLicText, bEvaluationText);
-                        eReturn = m_rd.angdg(m_bTweakPresentsDisabled, false);
+                        eReturn = m_rd.EndDrawingFrame(m_bTweakPresentsDisabled, false);
                         amwyy = false;
                     }
                     // Restore zoomrect values
@@ -893,7 +893,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         // drawing.
                         if (false == bCantEdit)
                         {
-                            m_rd.angdg(true, true);
+                            m_rd.EndDrawingFrame(true, true);
                         }
                     }
                     // A null reference on a device that is not ready (anfzu false) only calls
@@ -944,7 +944,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     try
                     {
-                        m_rd.angad();
+                        m_rd.EndRenderWPF();
                     }
                     catch (Exception ex)
                     {

@@ -328,7 +328,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 options.BlurRadius = aaOptions.BlurRadius;
                 options.ResolutionDivider = aaOptions.ResolutionDivider;
             }
-            return BitmapFrame.Create(global::tasnw.amwnc(m_rd.angdz(options)));
+            return BitmapFrame.Create(global::tasnw.amwnc(m_rd.CaptureToBitmap(options)));
         }
 
         /// <summary>

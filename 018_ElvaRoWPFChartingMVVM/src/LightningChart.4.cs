@@ -249,7 +249,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             array[1].Y = 200f;
             array[2].X = 202f;
             array[2].Y = 202f;
-            m_rd.angdr(array, 1f, global::tasis.amvhf, 1, global::tasit.amtzx, ColorRD.Black.amvqd(), global::tasiw.amvil);
+            m_rd.DrawPolyLine(array, 1f, global::tasis.amvhf, 1, global::tasit.amtzx, ColorRD.Black.amvqd(), global::tasiw.amvil);
         }
 
         /// <summary>
@@ -440,7 +440,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // its height. Without a logo it sits at the canvas center.
                 location = new PointFloat((float)amxac.andmj.m_pnLocation.m_dX, (float)(amxac.andmj.m_pnLocation.m_dY + (amxac.andmj.Size.Height / 2.0)));
             }
-            m_rd.angdj(amxau, location, amxav, amxaw, global::ElvaRo.RenderingDefinitions.Alignment.amvhe, global::ElvaRo.RenderingDefinitions.Alignment.amutv);
+            m_rd.DrawString(amxau, location, amxav, amxaw, global::ElvaRo.RenderingDefinitions.Alignment.amvhe, global::ElvaRo.RenderingDefinitions.Alignment.amutv);
         }
 
         private void RenderDebugData()
@@ -533,7 +533,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             // The text is drawn at (2, 0) in light green with alpha 220.
             PointFloat location = new PointFloat(2f, 0f);
             ColorRD foreColor = ColorRD.FromArgb(220, ColorRD.LightGreen);
-            m_rd.angdj(s, location, amxat, foreColor, global::ElvaRo.RenderingDefinitions.Alignment.amutv, global::ElvaRo.RenderingDefinitions.Alignment.amutv);
+            m_rd.DrawString(s, location, amxat, foreColor, global::ElvaRo.RenderingDefinitions.Alignment.amutv, global::ElvaRo.RenderingDefinitions.Alignment.amutv);
         }
 
         /// <summary>
@@ -684,17 +684,17 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // its edge. It is switched off after the shadow in either case.
                 if (!renderBorders)
                 {
-                    m_rd.amwcm(true);
+                    m_rd.EnableAntiAlias(true);
                 }
 
-                m_rd.amwbi(amxbo, 0);
-                m_rd.amwbh(shadowA);
+                m_rd.ClearStencil(amxbo, 0);
+                m_rd.DrawDataAsStencil(shadowA);
 
                 amxwq(bounds, an.anfso, f, false, RectangleRD.Empty, an.m_dAngle, BorderType.None, 0f, ColorRD.Transparent, ColorRD.Transparent, true);
 
-                m_rd.amwbl();
+                m_rd.DisableStencil();
 
-                m_rd.amwcm(false);
+                m_rd.EnableAntiAlias(false);
 
                 f.Dispose();
             }
@@ -705,37 +705,37 @@ namespace ElvaRo.WPF.ChartingMVVM
                 bool forceAntialias = an.m_lineStyleArrow.m_enumAntiAliasing != LineAntialias.None;
                 if (forceAntialias)
                 {
-                    m_rd.amwcm(true);
+                    m_rd.EnableAntiAlias(true);
                 }
 
                 // The fill region wraps the outline only when fills render. The amwbl below uses
                 // the same flag, so both conditions must stay identical.
                 if (renderFills)
                 {
-                    m_rd.amwbi(amxbo, 0);
-                    m_rd.amwbh(amxfv);
-                    m_rd.amwcp(fillPath);
+                    m_rd.ClearStencil(amxbo, 0);
+                    m_rd.DrawDataAsStencil(amxfv);
+                    m_rd.ClearDataFromStencil(fillPath);
                 }
 
-                m_rd.amwbf(outlineA);
+                m_rd.DrawWithDrawData(outlineA);
 
                 if (aSeg != null)
                 {
-                    m_rd.amwbf(aSeg);
+                    m_rd.DrawWithDrawData(aSeg);
                 }
 
                 if (bSeg != null)
                 {
-                    m_rd.amwbf(bSeg);
+                    m_rd.DrawWithDrawData(bSeg);
                 }
 
                 if (renderFills)
                 {
-                    m_rd.amwbl();
+                    m_rd.DisableStencil();
                 }
                 if (forceAntialias)
                 {
-                    m_rd.amwcm(false);
+                    m_rd.EnableAntiAlias(false);
                 }
             }
 
@@ -745,24 +745,24 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // Normal, or the fill bitmap is smoothed.
                 if (!an.m_bBorderVisible || an.m_lineStyleBorder.m_enumAntiAliasing != LineAntialias.Normal || an.m_fill.m_bitmapSmoothingFilter != 0)
                 {
-                    m_rd.amwcm(true);
+                    m_rd.EnableAntiAlias(true);
                 }
-                m_rd.amwbi(amxbo, 0);
-                m_rd.amwbh(fillPath);
+                m_rd.ClearStencil(amxbo, 0);
+                m_rd.DrawDataAsStencil(fillPath);
                 if (roundedFillPath != null)
                 {
                     // The rounded path is added only for the three rounded styles, even when
                     // roundedFillPath exists.
                     if (an.m_style == AnnotationStyle.RoundedCallout || an.m_style == AnnotationStyle.RoundedRectangle || an.m_style == AnnotationStyle.RoundedRectangleArrow)
                     {
-                        m_rd.amwbh(roundedFillPath);
+                        m_rd.DrawDataAsStencil(roundedFillPath);
                     }
                 }
                 // It is switched off again before the fill is drawn, unless borders render and
                 // bitmap smoothing is set.
                 if (!renderBorders || an.m_fill.m_bitmapSmoothingFilter == 0)
                 {
-                    m_rd.amwcm(false);
+                    m_rd.EnableAntiAlias(false);
                 }
                 var bounds = new RectangleRD(
                     lPosition.X - anSize.Width / 2f,
@@ -808,7 +808,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                 // Closes the amwbi opened for the fill. This comes after the highlight so that the
                 // highlight uses the same region.
-                m_rd.amwbl();
+                m_rd.DisableStencil();
             }
 
             if (renderBorders)
@@ -816,12 +816,12 @@ namespace ElvaRo.WPF.ChartingMVVM
                 bool aaBorder = an.m_lineStyleBorder.m_enumAntiAliasing != LineAntialias.None;
                 if (aaBorder)
                 {
-                    m_rd.amwcm(true);
+                    m_rd.EnableAntiAlias(true);
                 }
                 DrawAnnotationBorder(0, an, borderPath);
                 if (aaBorder)
                 {
-                    m_rd.amwcm(false);
+                    m_rd.EnableAntiAlias(false);
                 }
             }
 
@@ -842,7 +842,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             {
                 // Anti-aliasing stays on for all drag highlights, drawn at transparency 50.0, and
                 // is reset afterwards.
-                m_rd.amwcm(true);
+                m_rd.EnableAntiAlias(true);
                 if (startDragPath != null)
                 {
                     DrawStartDragHighlight(an, ref startDragPath, 50.0);
@@ -852,7 +852,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     DrawEndDragHighlight(an, ref endDragPath, 50.0);
                 }
-                m_rd.amwcm(false);
+                m_rd.EnableAntiAlias(false);
             }
         }
 
@@ -864,24 +864,24 @@ namespace ElvaRo.WPF.ChartingMVVM
             {
                 if (parc2 != null)
                 {
-                    m_rd.amwbi(amxbo, 0);
-                    m_rd.amwbh(parc);
-                    m_rd.amwcp(parc2);
+                    m_rd.ClearStencil(amxbo, 0);
+                    m_rd.DrawDataAsStencil(parc);
+                    m_rd.ClearDataFromStencil(parc2);
                 }
-                m_rd.amwbf(parc);
+                m_rd.DrawWithDrawData(parc);
                 if (parc2 != null)
                 {
-                    m_rd.amwbl();
+                    m_rd.DisableStencil();
                 }
             }
             else
             {
-                m_rd.amwbi(amxbo, 0);
-                m_rd.amwbh(parc);
+                m_rd.ClearStencil(amxbo, 0);
+                m_rd.DrawDataAsStencil(parc);
 
                 if (parc2 != null)
                 {
-                    m_rd.amwcp(parc2);
+                    m_rd.ClearDataFromStencil(parc2);
                 }
                 RectangleRD rectF;
                 // Layer 0 uses anfsf; any other layer number uses anfsg.
@@ -896,7 +896,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // m_fillBorder's color is overwritten with the border line color on every call.
                 an.m_fillBorder.amvlw = an.m_lineStyleBorder.amvlw;
                 amxwq(rectF, new PointFloat(0.5f, 0.5f), an.m_fillBorder, false, RectangleRD.Empty, 0.0, BorderType.None, 0f, ColorRD.Transparent, ColorRD.Transparent, true);
-                m_rd.amwbl();
+                m_rd.DisableStencil();
             }
         }
 
@@ -910,24 +910,24 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     if (an.m_mouseHighlight == Highlight.Simple)
                     {
-                        prarc = m_rd.angfr(parc, global::tasnc.amwga(DefaultColors.amysl), highlightTransparency);
+                        prarc = m_rd.MakeHighlightedTriangleDrawData(parc, global::tasnc.amwga(DefaultColors.amysl), highlightTransparency);
                     }
                     else if (an.m_mouseHighlight == Highlight.Blink)
                     {
-                        prarc = m_rd.angfr(parc, amwyf, highlightTransparency);
+                        prarc = m_rd.MakeHighlightedTriangleDrawData(parc, amwyf, highlightTransparency);
                         amwyx++;
                     }
                 }
                 if (prarc != null)
                 {
-                    m_rd.amwbf(prarc);
+                    m_rd.DrawWithDrawData(prarc);
                     // The highlighted copy is released with amuzh after drawing; parc itself stays
                     // alive.
                     global::ElvaRo.RenderingEngine.DrawData.Dispose(prarc);
                 }
                 else
                 {
-                    m_rd.amwbf(parc);
+                    m_rd.DrawWithDrawData(parc);
                     // Without a highlight, the caller's reference is set to null after drawing.
                     // Only the caller's local copy was passed by ref, so the path stored on the
                     // annotation is untouched.
@@ -948,24 +948,24 @@ namespace ElvaRo.WPF.ChartingMVVM
                     {
                         if (an.m_mouseHighlight == Highlight.Simple)
                         {
-                            prarc3 = m_rd.angfr(prarc2, global::tasnc.amwga(DefaultColors.amysl), highlightTransparency);
+                            prarc3 = m_rd.MakeHighlightedTriangleDrawData(prarc2, global::tasnc.amwga(DefaultColors.amysl), highlightTransparency);
                         }
                         else if (an.m_mouseHighlight == Highlight.Blink)
                         {
-                            prarc3 = m_rd.angfr(prarc2, amwyf, highlightTransparency);
+                            prarc3 = m_rd.MakeHighlightedTriangleDrawData(prarc2, amwyf, highlightTransparency);
                             amwyx++;
                         }
                     }
                     if (prarc3 != null)
                     {
-                        m_rd.amwbf(prarc3);
+                        m_rd.DrawWithDrawData(prarc3);
                         // Highlighted handle copies are disposed once drawn; the original handle
                         // paths never are.
                         prarc3.Dispose();
                     }
                     else
                     {
-                        m_rd.amwbf(prarc2);
+                        m_rd.DrawWithDrawData(prarc2);
                     }
                     num++;
                 }
@@ -981,22 +981,22 @@ namespace ElvaRo.WPF.ChartingMVVM
             {
                 if (an.m_mouseHighlight == Highlight.Simple)
                 {
-                    prarc = m_rd.angfr(parc, global::tasnc.amwga(DefaultColors.amysl), highlightTransparency);
+                    prarc = m_rd.MakeHighlightedTriangleDrawData(parc, global::tasnc.amwga(DefaultColors.amysl), highlightTransparency);
                 }
                 else if (an.m_mouseHighlight == Highlight.Blink)
                 {
-                    prarc = m_rd.angfr(parc, amwyf, highlightTransparency);
+                    prarc = m_rd.MakeHighlightedTriangleDrawData(parc, amwyf, highlightTransparency);
                     amwyx++;
                 }
             }
             if (prarc != null)
             {
-                m_rd.amwbf(prarc);
+                m_rd.DrawWithDrawData(prarc);
                 global::ElvaRo.RenderingEngine.DrawData.Dispose(prarc);
             }
             else
             {
-                m_rd.amwbf(parc);
+                m_rd.DrawWithDrawData(parc);
             }
         }
 
@@ -1009,22 +1009,22 @@ namespace ElvaRo.WPF.ChartingMVVM
             {
                 if (an.m_mouseHighlight == Highlight.Simple)
                 {
-                    prarc = m_rd.angfr(parc, global::tasnc.amwga(DefaultColors.amysl), highlightTransparency);
+                    prarc = m_rd.MakeHighlightedTriangleDrawData(parc, global::tasnc.amwga(DefaultColors.amysl), highlightTransparency);
                 }
                 else if (an.m_mouseHighlight == Highlight.Blink)
                 {
-                    prarc = m_rd.angfr(parc, amwyf, highlightTransparency);
+                    prarc = m_rd.MakeHighlightedTriangleDrawData(parc, amwyf, highlightTransparency);
                     amwyx++;
                 }
             }
             if (prarc != null)
             {
-                m_rd.amwbf(prarc);
+                m_rd.DrawWithDrawData(prarc);
                 global::ElvaRo.RenderingEngine.DrawData.Dispose(prarc);
             }
             else
             {
-                m_rd.amwbf(parc);
+                m_rd.DrawWithDrawData(parc);
             }
         }
 

@@ -30,13 +30,13 @@ namespace ElvaRo.WPF.ChartingMVVM
             }
             // Paired with amwcm(true) at the end. The early return above comes before this call,
             // so the pair stays balanced on every path.
-            m_rd.amwcm(false);
+            m_rd.EnableAntiAlias(false);
             // When the view uses flat shading, the legend is drawn in Gouraud mode. Flat mode is
             // put back at the end, so this switch and the later one must stay on the same
             // condition.
             if (m_view3D.m_bUseFlatShading)
             {
-                m_rd.amwcq<ArgbShaderDataRD>(ConfigShaderRD.amvab, global::tasnc.amwih(ShadeMode.Gouraud));
+                m_rd.SetRenderState<ArgbShaderDataRD>(ConfigShaderRD.amvab, global::tasnc.amwih(ShadeMode.Gouraud));
             }
             List<SurfaceSeries3DBase> all3DSurfaceSeries = m_view3D.GetAll3DSurfaceSeries();
             List<SeriesBase3D> all3DSeries = m_view3D.GetAll3DSeries();
@@ -282,10 +282,10 @@ namespace ElvaRo.WPF.ChartingMVVM
                     {
                         // The current rectangle is saved and restored around amwbs, so entries
                         // drawn after this see the renderer as it was.
-                        RectangleRD oldRect = m_rd.amwbt();
-                        m_rd.amwbu(rect);
-                        m_rd.amwbs(listToolTipAreas, false);
-                        m_rd.amwbu(oldRect);
+                        RectangleRD oldRect = m_rd.GetClipRect();
+                        m_rd.SetClipRect(rect);
+                        m_rd.DrawRotatedStringBatch(listToolTipAreas, false);
+                        m_rd.SetClipRect(oldRect);
                     }
                 }
                 else
@@ -366,21 +366,21 @@ namespace ElvaRo.WPF.ChartingMVVM
                     RectangleRD rect = amxzu(m_legendBox3D, false);
                     if (rect.Height > 0 && rect.Width > 0)
                     {
-                        RectangleRD oldRect = m_rd.amwbt();
-                        m_rd.amwbu(rect);
-                        m_rd.amwbs(listToolTipAreas, false);
-                        m_rd.amwbu(oldRect);
+                        RectangleRD oldRect = m_rd.GetClipRect();
+                        m_rd.SetClipRect(rect);
+                        m_rd.DrawRotatedStringBatch(listToolTipAreas, false);
+                        m_rd.SetClipRect(oldRect);
                     }
                 }
             }
             if (m_view3D.m_bUseFlatShading)
             {
-                m_rd.amwcq<ArgbShaderDataRD>(ConfigShaderRD.amvab, global::tasnc.amwih(ShadeMode.Flat));
+                m_rd.SetRenderState<ArgbShaderDataRD>(ConfigShaderRD.amvab, global::tasnc.amwih(ShadeMode.Flat));
             }
             // The rectangle is reset to Empty before amwcm(true), so legend clipping state does
             // not carry over into later drawing.
-            m_rd.amwbu(RectangleRD.Empty);
-            m_rd.amwcm(true);
+            m_rd.SetClipRect(RectangleRD.Empty);
+            m_rd.EnableAntiAlias(true);
         }
 
         #region AnalyzingLegendBox_CommonMethods
@@ -826,10 +826,10 @@ namespace ElvaRo.WPF.ChartingMVVM
                         RectangleRD rect = new RectangleRD(x_rect, y_rect - iRectWidth / 2, iRectWidth, iRectHeight);
                         if (amxzt(m_legendBox3D, ref rect, false))
                         {
-                            RectangleRD oldRect = m_rd.amwbt();
-                            m_rd.amwbu(rect);
-                            m_rd.amwbf(seriesForDrawingIcon.anbba);
-                            m_rd.amwbu(oldRect);
+                            RectangleRD oldRect = m_rd.GetClipRect();
+                            m_rd.SetClipRect(rect);
+                            m_rd.DrawWithDrawData(seriesForDrawingIcon.anbba);
+                            m_rd.SetClipRect(oldRect);
                         }
                     }
                     else if (series3D is ElvaRo.WPF.ChartingMVVM.Series3D.PointLineSeries3D)
@@ -850,10 +850,10 @@ namespace ElvaRo.WPF.ChartingMVVM
                             RectangleRD rect = new RectangleRD(x_rect, y_rect - iRectWidth / 2, iRectWidth, iRectHeight);
                             if (amxzt(m_legendBox3D, ref rect, false))
                             {
-                                RectangleRD oldRect = m_rd.amwbt();
-                                m_rd.amwbu(rect);
-                                m_rd.amwbf(ser3d.anctc);
-                                m_rd.amwbu(oldRect);
+                                RectangleRD oldRect = m_rd.GetClipRect();
+                                m_rd.SetClipRect(rect);
+                                m_rd.DrawWithDrawData(ser3d.anctc);
+                                m_rd.SetClipRect(oldRect);
                             }
                         }
 
@@ -863,17 +863,17 @@ namespace ElvaRo.WPF.ChartingMVVM
                             if (ser3d.ancde == null || m_legendBox3D.amzco || scaleChanged)
                             {
                                 global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref ser3d.ancde);
-                                ser3d.ancde = m_rd.amwck(iRectWidth, new PointFloat[] { new PointFloat(x_rect, y_rect), new PointFloat(x_rect + iRectWidth, y_rect) }, false, (float)ser3d.m_lineStyle.m_dWidth,
+                                ser3d.ancde = m_rd.MakeLegendIconLineDrawData(iRectWidth, new PointFloat[] { new PointFloat(x_rect, y_rect), new PointFloat(x_rect + iRectWidth, y_rect) }, false, (float)ser3d.m_lineStyle.m_dWidth,
                                     (global::tasis)ser3d.m_lineStyle.m_enumPattern, (global::tasit)ser3d.m_lineStyle.m_enumAntiAliasing, ser3d.m_lineStyle.amyyw, ConfigLineSetRD.amvim, true, false);
                             }
 
                             RectangleRD rect = new RectangleRD(x_rect, y_rect - iRectWidth / 2, iRectWidth, iRectHeight);
                             if (amxzt(m_legendBox3D, ref rect, false))
                             {
-                                RectangleRD oldRect = m_rd.amwbt();
-                                m_rd.amwbu(rect);
-                                m_rd.amwbf(ser3d.ancde);
-                                m_rd.amwbu(oldRect);
+                                RectangleRD oldRect = m_rd.GetClipRect();
+                                m_rd.SetClipRect(rect);
+                                m_rd.DrawWithDrawData(ser3d.ancde);
+                                m_rd.SetClipRect(oldRect);
                             }
                         }
                     }
@@ -949,10 +949,10 @@ namespace ElvaRo.WPF.ChartingMVVM
                         seriesVisible = seriesState.m_bVisible;
                         seriesState.anbaz.amzza = new RectangleRD((int)rect.X, (int)rect.Y, (int)rect.Width, (int)rect.Height);
                     }
-                    RectangleRD oldRect = m_rd.amwbt();
-                    m_rd.amwbu(rect);
-                    m_rd.amwcc(x, y, iCheckBoxSize, m_legendBox3D.amzve, seriesVisible, m_view3D.m_legendBox3D.amzuy, m_view3D.m_legendBox3D.amzuz);
-                    m_rd.amwbu(oldRect);
+                    RectangleRD oldRect = m_rd.GetClipRect();
+                    m_rd.SetClipRect(rect);
+                    m_rd.DrawCheckBox(x, y, iCheckBoxSize, m_legendBox3D.amzve, seriesVisible, m_view3D.m_legendBox3D.amzuy, m_view3D.m_legendBox3D.amzuz);
+                    m_rd.SetClipRect(oldRect);
                 }
                 else
                 {

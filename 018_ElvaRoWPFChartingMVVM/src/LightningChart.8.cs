@@ -360,8 +360,8 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
 
   private void SetExportRenderStates(bool enabled)
   {
-    this.m_rd.amwcq(global::tashs.amvao, enabled);
-    this.m_rd.amwcq(global::tashs.amvbn, enabled);
+    this.m_rd.SetRenderState(global::tashs.amvao, enabled);
+    this.m_rd.SetRenderState(global::tashs.amvbn, enabled);
     this.amxrs(!enabled);
   }
 
@@ -376,33 +376,33 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
     }
     else
     {
-      this.m_rd.angep();
+      this.m_rd.InitializeXYDraw();
       if (this.m_viewPie3D.anabw.HasFlag(global::tasno.amwkx))
         this.m_viewPie3D.angma();
       ElvaRo.RenderingDefinitions.RectangleRD rectangleRd1 = ElvaRo.RenderingDefinitions.RectangleRD.Empty;
-      this.m_rd.amwbu(rectangleRd1);
-      this.m_rd.amwcq<global::tasic>(global::tashs.amuzz, global::tasic.amvfp);
+      this.m_rd.SetClipRect(rectangleRd1);
+      this.m_rd.SetRenderState<global::tasic>(global::tashs.amuzz, global::tasic.amvfp);
       this.amxmw();
-      this.m_rd.amwcq<global::tasic>(global::tashs.amuzz, global::tasic.amvfq);
+      this.m_rd.SetRenderState<global::tasic>(global::tashs.amuzz, global::tasic.amvfq);
       // The legend layout is worked out before the margins and pie viewport are applied. The
       // legend is drawn last so it lies over the slices.
       global::tasql viewportClipRect = this.m_viewPie3D.anazk(this.amxbu, this.amxcp);
-      this.m_rd.angkr(this.m_viewPie3D.m_iMarginLeft, this.m_viewPie3D.m_iMarginTop, this.m_viewPie3D.m_iMarginRight, this.m_viewPie3D.m_iMarginBottom);
+      this.m_rd.SetMargins(this.m_viewPie3D.m_iMarginLeft, this.m_viewPie3D.m_iMarginTop, this.m_viewPie3D.m_iMarginRight, this.m_viewPie3D.m_iMarginBottom);
       this.m_viewPie3D?.anglb(this);
       ElvaRo.RenderingDefinitions.RectangleRD rectangleRd2 = this.m_viewPie3D.anabs;
       // The rectangle returned when switching to the pie viewport is handed to amxry after the
       // slices are drawn.
-      rectangleRd1 = this.m_rd.anggi(rectangleRd2);
-      this.m_rd.amwbu(rectangleRd2);
+      rectangleRd1 = this.m_rd.SetViewPort(rectangleRd2);
+      this.m_rd.SetClipRect(rectangleRd2);
       this.m_viewPie3D.anady();
-      this.m_rd.angau(false);
-      this.m_rd.anghs(this.m_viewPie3D.m_camera.anbdv);
-      this.m_rd.amwcm(true);
+      this.m_rd.PrepareFor3D(false);
+      this.m_rd.SetViewAndProjectionMatrix(this.m_viewPie3D.m_camera.anbdv);
+      this.m_rd.EnableAntiAlias(true);
       this.RenderPieSlices();
-      this.m_rd.angep();
+      this.m_rd.InitializeXYDraw();
       this.m_viewPie3D.anach();
       this.amxry(rectangleRd1);
-      this.m_rd.angep();
+      this.m_rd.InitializeXYDraw();
       this.RenderPieLegendBox(viewportClipRect);
       this.m_viewPie3D.anace();
     }
@@ -410,9 +410,9 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
 
   private void RenderPieSlices()
   {
-    this.m_rd.angat(global::tashx.amvej, this.m_viewPie3D.m_camera.anbdl);
-    this.m_rd.angat(global::tashx.amvek, this.m_viewPie3D.m_camera.anbdo);
-    bool flag = this.m_rd.anfzt() == 11;
+    this.m_rd.SetTransform(global::tashx.amvej, this.m_viewPie3D.m_camera.anbdl);
+    this.m_rd.SetTransform(global::tashx.amvek, this.m_viewPie3D.m_camera.anbdo);
+    bool flag = this.m_rd.GetDirectX() == 11;
     if (this.m_viewPie3D.anbcf())
       this.m_viewPie3D.amwib();
     this.m_viewPie3D.anbcc();
@@ -462,8 +462,8 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
     // so the draw loop's direction and the comparer's sign must change together.
     slices.Sort(new Comparison<global::tasrm>(this.ComparePieSliceDepth));
     List<global::taskd> list = this.amxrn(this.m_viewPie3D);
-    this.m_rd.angee(list, this.m_viewPie3D.m_camera.anbdn);
-    this.m_rd.amwcq(global::tashs.amvao, true);
+    this.m_rd.SetLighting(list, this.m_viewPie3D.m_camera.anbdn);
+    this.m_rd.SetRenderState(global::tashs.amvao, true);
     int cl = slices.Count;
     for (int index = cl - 1; 0 <= index; --index)
     {
@@ -476,7 +476,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
         matrix = SharpDX.Matrix.Translation(slice.anbbb);
       else
         matrix = this.m_mtxIdentity;
-      this.m_rd.angat(global::tashx.amvet, matrix);
+      this.m_rd.SetTransform(global::tashx.amvet, matrix);
       ElvaRo.RenderingEngine.RenderingEngineBase.smchy material = this.m_viewPie3D.m_material.anbah;
       ElvaRo.RenderingDefinitions.ColorRD originalColor = material.amwvw;
       if (slice.IsHighlighted())
@@ -494,24 +494,24 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
       }
       else
         slice.amyys = false;
-      this.m_rd.anbca(material);
-      this.m_rd.angdc(sliceGeometry.anbap);
+      this.m_rd.SetMaterial(material);
+      this.m_rd.DrawWith3DDrawData(sliceGeometry.anbap);
       // Restores the base color so the highlight tint applied to this slice does not carry into
       // the next slice's draw.
       material.amwvw = originalColor;
     }
     // Resets the world matrix so nothing drawn after the slices is shifted by the last exploded
     // slice.
-    this.m_rd.angat(global::tashx.amvet, this.m_mtxIdentity);
-    this.m_rd.amwcq(global::tashs.amvao, false);
-    this.m_rd.amwcq(global::tashs.amsxb, ElvaRo.RenderingDefinitions.ColorRD.Black.amvqd());
-    this.m_rd.anbca(this.m_viewPie3D.anbtm);
-    this.m_rd.angef();
+    this.m_rd.SetTransform(global::tashx.amvet, this.m_mtxIdentity);
+    this.m_rd.SetRenderState(global::tashs.amvao, false);
+    this.m_rd.SetRenderState(global::tashs.amsxb, ElvaRo.RenderingDefinitions.ColorRD.Black.amvqd());
+    this.m_rd.SetMaterial(this.m_viewPie3D.anbtm);
+    this.m_rd.DisableLights();
     if (flag)
-      this.m_rd.angep();
-    this.m_rd.anggi(new ElvaRo.RenderingDefinitions.RectangleRD(0.0f, 0.0f, (float) this.amwza, (float) this.amwyz));
+      this.m_rd.InitializeXYDraw();
+    this.m_rd.SetViewPort(new ElvaRo.RenderingDefinitions.RectangleRD(0.0f, 0.0f, (float) this.amwza, (float) this.amwyz));
     this.m_viewPie3D.anady();
-    this.m_rd.anghs(this.m_viewPie3D.m_camera.anbdv);
+    this.m_rd.SetViewAndProjectionMatrix(this.m_viewPie3D.m_camera.anbdv);
     for (int index = 0; index < sliceCount; ++index)
     {
       ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D.PieSlice listPieItem = this.m_viewPie3D.m_listPieItems[index];
@@ -552,7 +552,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
       }
     }
     this.m_viewPie3D.anady();
-    this.m_rd.anghs(this.m_viewPie3D.m_camera.anbdv);
+    this.m_rd.SetViewAndProjectionMatrix(this.m_viewPie3D.m_camera.anbdv);
   }
 
   /// <summary>
@@ -590,7 +590,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
   {
     if (this.m_rd == null || this.m_viewPie3D.m_legendBox3DPie == null || !this.m_viewPie3D.m_legendBox3DPie.m_bVisible)
       return;
-    this.m_rd.amwcm(false);
+    this.m_rd.EnableAntiAlias(false);
     ElvaRo.WPF.ChartingMVVM.Views.LegendBoxBase legendBox = this.m_viewPie3D.m_legendBox3DPie;
     legendBox?.anglb(this.m_viewPie3D);
     this.amxma(legendBox, layout.amvmf, layout.amzlc, layout.amzld, layout.amzle, layout.amzlf, false);
@@ -652,10 +652,10 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
         // previous clip is restored afterwards.
         if ((double) rect.Height > 0.0 && (double) rect.Width > 0.0)
         {
-          ElvaRo.RenderingDefinitions.RectangleRD min = this.m_rd.amwbt();
-          this.m_rd.amwbu(rect);
-          this.m_rd.amwbs((IEnumerable<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>) titleTexts, false);
-          this.m_rd.amwbu(min);
+          ElvaRo.RenderingDefinitions.RectangleRD min = this.m_rd.GetClipRect();
+          this.m_rd.SetClipRect(rect);
+          this.m_rd.DrawRotatedStringBatch((IEnumerable<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>) titleTexts, false);
+          this.m_rd.SetClipRect(min);
         }
       }
       else if (legendBox.m_layout == LegendBoxLayout.Vertical || legendBox.m_layout == LegendBoxLayout.VerticalColumnSpan)
@@ -686,15 +686,15 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
         ElvaRo.RenderingDefinitions.RectangleRD rect = this.amxzu(legendBox, false);
         if ((double) rect.Height > 0.0 && (double) rect.Width > 0.0)
         {
-          ElvaRo.RenderingDefinitions.RectangleRD min = this.m_rd.amwbt();
-          this.m_rd.amwbu(rect);
-          this.m_rd.amwbs((IEnumerable<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>) titleTexts, false);
-          this.m_rd.amwbu(min);
+          ElvaRo.RenderingDefinitions.RectangleRD min = this.m_rd.GetClipRect();
+          this.m_rd.SetClipRect(rect);
+          this.m_rd.DrawRotatedStringBatch((IEnumerable<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>) titleTexts, false);
+          this.m_rd.SetClipRect(min);
         }
       }
     }
     // Clears the clip so later drawing is not confined to the legend.
-    this.m_rd.amwbu(ElvaRo.RenderingDefinitions.RectangleRD.Empty);
-    this.m_rd.amwcm(true);
+    this.m_rd.SetClipRect(ElvaRo.RenderingDefinitions.RectangleRD.Empty);
+    this.m_rd.EnableAntiAlias(true);
   }
 }

@@ -66,9 +66,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                 //Draw as overlay
                 var theirSampleWidth = amwza;
                 var theirSampleHeight = amwyz;
-                int destSamplext = m_rd.angei();
+                int destSamplext = m_rd.GetRenderTarget();
                 //Don't try to release textures if they are retained
-                if (0 <= amwzw && (!m_rd.angku(amwzw, theirSampleWidth, theirSampleHeight)))
+                if (0 <= amwzw && (!m_rd.TextureSizeMatch(amwzw, theirSampleWidth, theirSampleHeight)))
                 {
                     global::tasnc.amwhv(this, ref amwzw);
                 }
@@ -76,56 +76,56 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // current sample size.
                 if (amwzw < 0)
                 {
-                    amwzw = m_rd.angdl(theirSampleWidth, theirSampleHeight);
+                    amwzw = m_rd.CreateRenderTargetTexture(theirSampleWidth, theirSampleHeight);
                 }
-                m_rd.amuop(0, ref amwzw, false);
+                m_rd.SetRenderTarget(0, ref amwzw, false);
                 if (m_viewXY.m_fillGraph != null)
                 {
                     // Alpha 0 keeps the fill color's channels but clears the sample texture to
                     // fully transparent.
                     ColorRD color = ColorRD.FromArgb(0, m_viewXY.m_fillGraph.amvlw);
-                    m_rd.amvpd(color, 0, 0);
+                    m_rd.Clear(color, 0, 0);
                 }
                 else
                 {
-                    m_rd.amvpd(ColorRD.White, 0, 0);                                   // clear targeted frame texture
+                    m_rd.Clear(ColorRD.White, 0, 0);                                   // clear targeted frame texture
                 }
 
                 RenderPointLineSeries(validseries, graphIndex, axisX, destWidth, destHeight, false, highlightParam, -1);        // render series and depth information on target cached texture 
                 // The current clip rectangle is kept so it can be put back once the overlay is
                 // drawn.
-                RectangleRD rectForClip = m_rd.amwbt();
+                RectangleRD rectForClip = m_rd.GetClipRect();
                 // The overlay is clipped to the same graph rectangle the series used: anfhy for
                 // graph 1, anfhx otherwise.
-                if (graphIndex == 1) { m_rd.amwbu(axisX.anfhy); }
-                else { m_rd.amwbu(axisX.anfhx); }
-                m_rd.angai(m_rd.angak(EffectFlags.BlurEffect, null));         // add blur effect
+                if (graphIndex == 1) { m_rd.SetClipRect(axisX.anfhy); }
+                else { m_rd.SetClipRect(axisX.anfhx); }
+                m_rd.CurrentEffectSet(m_rd.LoadEffect(EffectFlags.BlurEffect, null));         // add blur effect
                 // If angge reports false after the blur effect is added, the method returns
                 // without drawing the overlay.
-                if (!m_rd.angge()) { return; }
-                m_rd.amuop(0, ref destSamplext, true);                                          // blur effect introduction on series image
+                if (!m_rd.CurrentEffectLoaded()) { return; }
+                m_rd.SetRenderTarget(0, ref destSamplext, true);                                          // blur effect introduction on series image
                 destSamplext = -1;
                 // Render sample image to final buffer
-                m_rd.angap(global::tastd.anfys(77545));
-                m_rd.angal();
+                m_rd.CurrentEffectSetTechnique(global::tastd.anfys(77545));
+                m_rd.CurrentEffectBegin();
                 // Set texel size for blurring
-                m_rd.angaq(global::tastd.anfys(77340), 1.0f / (theirSampleWidth - 1));
-                m_rd.angaq(global::tastd.anfys(77319), 1.0f / (theirSampleHeight - 1));
-                m_rd.angas();
+                m_rd.CurrentEffectSetValue(global::tastd.anfys(77340), 1.0f / (theirSampleWidth - 1));
+                m_rd.CurrentEffectSetValue(global::tastd.anfys(77319), 1.0f / (theirSampleHeight - 1));
+                m_rd.CurrentEffectCommitChanges();
                 // Select source sample texture
-                m_rd.angan(0);
+                m_rd.CurrentEffectBeginPass(0);
                 // When amxck is 9 the sample texture is drawn one pixel smaller in each dimension;
                 // otherwise it is drawn at full sample size.
-                if (amxck == 9) { m_rd.amtgq(amwzw, 0, 0, (int)(theirSampleWidth - 1), (int)(theirSampleHeight - 1)); }
-                else { m_rd.amtgq(amwzw, 0, 0, (int)theirSampleWidth, (int)theirSampleHeight); }
-                m_rd.angao();
-                m_rd.angam();
-                m_rd.amwbu(rectForClip);
+                if (amxck == 9) { m_rd.DrawTexture(amwzw, 0, 0, (int)(theirSampleWidth - 1), (int)(theirSampleHeight - 1)); }
+                else { m_rd.DrawTexture(amwzw, 0, 0, (int)theirSampleWidth, (int)theirSampleHeight); }
+                m_rd.CurrentEffectEndPass();
+                m_rd.CurrentEffectEnd();
+                m_rd.SetClipRect(rectForClip);
             }
             #endregion Draw to bitmap
 
             // Runs after both the direct and the overlay path, but not after the early returns.
-            m_rd.amwcm(false);
+            m_rd.EnableAntiAlias(false);
         }
 
 
@@ -151,15 +151,15 @@ namespace ElvaRo.WPF.ChartingMVVM
                 float value = yAxis.anapc(palette.amztj[i].m_dMaxValue);
                 string param = global::tastd.anfys(77322) + istr + global::tastd.anfys(77358);
 
-                m_rd.angaq(param, value);
+                m_rd.CurrentEffectSetValue(param, value);
 
                 var color = palette.amztj[i].amvlw;
                 if (halfAlpha)
                     color = ColorRD.FromArgb(color.A / 2, color.R, color.G, color.B);
 
-                m_rd.angaq(global::tastd.anfys(77352) + istr + global::tastd.anfys(77358), taskl.amvry(color));
+                m_rd.CurrentEffectSetValue(global::tastd.anfys(77352) + istr + global::tastd.anfys(77358), taskl.amvry(color));
             }     // color for step[i]
-            m_rd.angaq(global::tastd.anfys(77403), count); // stepcount
+            m_rd.CurrentEffectSetValue(global::tastd.anfys(77403), count); // stepcount
 
         }
 
@@ -249,17 +249,17 @@ namespace ElvaRo.WPF.ChartingMVVM
             // the list is drawn.
             if (bPaletteExist)
             {
-                m_rd.angai(m_rd.angak(EffectFlags.MultiColorLineEffect, new int[1] { pnMax }));
-                if (!m_rd.angge())
+                m_rd.CurrentEffectSet(m_rd.LoadEffect(EffectFlags.MultiColorLineEffect, new int[1] { pnMax }));
+                if (!m_rd.CurrentEffectLoaded())
                     return;
-                m_rd.angap(global::tastd.anfys(77435));
+                m_rd.CurrentEffectSetTechnique(global::tastd.anfys(77435));
             }
 
             YAxesLayout yAxesLayout = YAxesLayout.Layered;
             if (m_viewXY.m_axisLayout != null)
                 yAxesLayout = m_viewXY.m_axisLayout.m_YAxesLayout;
 
-            m_rd.amwcm(!m_rd.amwcl());
+            m_rd.EnableAntiAlias(!m_rd.AntiAliasActive());
 
             foreach (var series in seriesList)
             {
@@ -300,10 +300,10 @@ namespace ElvaRo.WPF.ChartingMVVM
                             if (bPaletteExist)
                             {
                                 SetPaletteShaderParameters(yAxis, series.m_palette);
-                                m_rd.angal();
+                                m_rd.CurrentEffectBegin();
                             }
                             // Set high quality anti-aliasing on/off
-                            m_rd.amwcm(series.m_lineStyle.m_enumAntiAliasing == LineAntialias.Normal);
+                            m_rd.EnableAntiAlias(series.m_lineStyle.m_enumAntiAliasing == LineAntialias.Normal);
 
                             // Set clipping area
                             RectangleRD clipRectYLimited = graphRect;
@@ -383,20 +383,20 @@ namespace ElvaRo.WPF.ChartingMVVM
                             if (clipRectYLimited.Width <= 0)
                             {
                                 if (bPaletteExist)
-                                    m_rd.angam();
+                                    m_rd.CurrentEffectEnd();
                                 continue; //There is not enough space to draw this series
                             }
 
 
-                            m_rd.amwbu(clipRectYLimited);
+                            m_rd.SetClipRect(clipRectYLimited);
 
                             // Render series component
                             if (series.ancwk != null)
                             {
-                                m_rd.amwbi(amxbo, 0);
-                                m_rd.amwbh(amxfv);
+                                m_rd.ClearStencil(amxbo, 0);
+                                m_rd.DrawDataAsStencil(amxfv);
                                 global::ElvaRo.RenderingEngine.DrawData im = amxvi(series, destWidth, destHeight, y, height);
-                                m_rd.amwcp(im);
+                                m_rd.ClearDataFromStencil(im);
                                 global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref im);
                             }
                             else
@@ -421,14 +421,14 @@ namespace ElvaRo.WPF.ChartingMVVM
                                                     plSeries.m_errorBarSettings.m_bShowYError;
                             }
                             if (bPaletteExist)
-                                m_rd.angan(0);
+                                m_rd.CurrentEffectBeginPass(0);
                             if (drawErrorBars)
                             {
                                 amxyt(series, graphIndex, 0.0f);
                             }
 
-                            m_rd.amwcq(global::tashs.amvam, true);
-                            m_rd.amwcq(global::tashs.amvcs, series.m_lineStyle.m_enumAntiAliasing == LineAntialias.Normal);
+                            m_rd.SetRenderState(global::tashs.amvam, true);
+                            m_rd.SetRenderState(global::tashs.amvcs, series.m_lineStyle.m_enumAntiAliasing == LineAntialias.Normal);
 
                             // dataIndex picks the entry in ancsw and ancta for graph 0. Graph 1
                             // uses ancsx and anctb, which are not indexed by it.
@@ -445,7 +445,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                         if (axisX.m_enumScrollMode == XAxisScrollMode.Scrolling)
                                         {
                                             if (series.ancsw[dataIndex].amzoq.Count > 0)
-                                                m_rd.amwbf(series.ancsw[dataIndex].amzoq[0]);
+                                                m_rd.DrawWithDrawData(series.ancsw[dataIndex].amzoq[0]);
                                         }
                                         else
                                         {
@@ -458,7 +458,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                                 {
                                                     m_rd.amthf(series.anctj, caLineIndex, series.ancnf);
                                                 } else
-                                                    m_rd.amwbf(caLineIndex);
+                                                    m_rd.DrawWithDrawData(caLineIndex);
                                             }
                                                 
                                         }
@@ -466,7 +466,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     else
                                     {
                                         if (series.ancsx.Count > 0)
-                                            m_rd.amwbf(series.ancsx[0]);
+                                            m_rd.DrawWithDrawData(series.ancsx[0]);
                                     }
                                 }
                             }
@@ -474,8 +474,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                             // never use the line palette.
                             if (bPaletteExist)
                             {
-                                m_rd.angao();
-                                m_rd.angam();
+                                m_rd.CurrentEffectEndPass();
+                                m_rd.CurrentEffectEnd();
                             }
                             if (series.m_bVisible | renderToCache)
                             {
@@ -497,28 +497,28 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                                         series.ancti = new PointFloat(rdYAxe.X, rdYAxe.Y);
 
-                                        amxbd = !m_rd.amuoj(series.ancth);
+                                        amxbd = !m_rd.IsTextureDisposed(series.ancth);
                                         // When amxck is 9 the rectangle is used as is; otherwise
                                         // each dimension grows by one pixel after truncation. For
                                         // example a width of 400.6 becomes 401.
-                                        if (amxck == 9) { m_rd.amtgq(series.ancth, (int)rdYAxe.Left, (int)rdYAxe.Top, (int)rdYAxe.Width, (int)rdYAxe.Height); }
-                                        else { m_rd.amtgq(series.ancth, (int)rdYAxe.Left, (int)rdYAxe.Top, (int)rdYAxe.Width + 1, (int)rdYAxe.Height + 1); }
+                                        if (amxck == 9) { m_rd.DrawTexture(series.ancth, (int)rdYAxe.Left, (int)rdYAxe.Top, (int)rdYAxe.Width, (int)rdYAxe.Height); }
+                                        else { m_rd.DrawTexture(series.ancth, (int)rdYAxe.Left, (int)rdYAxe.Top, (int)rdYAxe.Width + 1, (int)rdYAxe.Height + 1); }
                                     }
                                     else
                                     {
                                         // Set point antialias on/off
-                                        m_rd.amwcm(series.m_pointStyle.m_bAntialiasing);
+                                        m_rd.EnableAntiAlias(series.m_pointStyle.m_bAntialiasing);
 
                                         // Render points
                                         if (graphIndex == 0)
                                         {
                                             if (series.ancta[dataIndex].amzoq.Count > 0)
-                                                m_rd.amwbf(series.ancta[dataIndex].amzoq[0]);
+                                                m_rd.DrawWithDrawData(series.ancta[dataIndex].amzoq[0]);
                                         }
                                         else
                                         {
                                             if (series.anctb.Count > 0)
-                                                m_rd.amwbf(series.anctb[0]);
+                                                m_rd.DrawWithDrawData(series.anctb[0]);
                                         }
                                     }
                                 }
@@ -530,7 +530,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             // drawing this series.
                             if (series.ancwk != null)
                             {
-                                m_rd.amwbl();
+                                m_rd.DisableStencil();
                             }
                         }
                     }
@@ -574,10 +574,10 @@ namespace ElvaRo.WPF.ChartingMVVM
                 return;
 
             SetPaletteStepParameters(yAxis, palette, false);
-            m_rd.angaq(global::tastd.anfys(77590), (int)scale);                                 // transformationType
-            m_rd.angaq(global::tastd.anfys(77594), yAxis.anapc(palette.m_dMinValue));  // startvalue
-            m_rd.angaq(global::tastd.anfys(77616), yAxis.anapc(palette.amztj[palette.amztj.Count - 1].m_dMaxValue));  // endvalue
-            m_rd.angas();
+            m_rd.CurrentEffectSetValue(global::tastd.anfys(77590), (int)scale);                                 // transformationType
+            m_rd.CurrentEffectSetValue(global::tastd.anfys(77594), yAxis.anapc(palette.m_dMinValue));  // startvalue
+            m_rd.CurrentEffectSetValue(global::tastd.anfys(77616), yAxis.anapc(palette.amztj[palette.amztj.Count - 1].m_dMaxValue));  // endvalue
+            m_rd.CurrentEffectCommitChanges();
 
         }
 

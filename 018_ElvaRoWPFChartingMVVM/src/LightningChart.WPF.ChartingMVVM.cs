@@ -30,8 +30,8 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
 		}
 		// The clip is cleared so the title can be drawn outside the graph area. The saved clip is
 		// restored at the end.
-		RectangleRD previousClip = m_rd.amwbt();
-		m_rd.amwbu(RectangleRD.Empty);
+		RectangleRD previousClip = m_rd.GetClipRect();
+		m_rd.SetClipRect(RectangleRD.Empty);
 		m_title.anbzg = RectangleRD.Empty;
 		if (view.anaby == null)
 		{
@@ -89,14 +89,14 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
 			}
 		}
 		items.Add(titleItem);
-		m_rd.amwbu(RectangleRD.Empty);
-		m_rd.amwbs(items, haveBeenSorted: false);
+		m_rd.SetClipRect(RectangleRD.Empty);
+		m_rd.DrawRotatedStringBatch(items, haveBeenSorted: false);
 		// The items are disposed as soon as they have been drawn.
 		foreach (global::ElvaRo.RenderingDefinitions.BatchTextDrawItem item in items)
 		{
 			item.Dispose();
 		}
-		m_rd.amwbu(previousClip);
+		m_rd.SetClipRect(previousClip);
 	}
 
 	internal ColorRD GetHighlightColor(BorderedFilledTitle title)
@@ -131,10 +131,10 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
 			m_viewXY.m_autoLabelLocator.CalculateLocations();
 			amwyn = previousState;
 			// The clip is limited to analy while anafn runs, then restored.
-			RectangleRD previousClip = m_rd.amwbt();
-			m_rd.amwbu(m_viewXY.analy);
+			RectangleRD previousClip = m_rd.GetClipRect();
+			m_rd.SetClipRect(m_viewXY.analy);
 			m_viewXY.m_autoLabelLocator.anafn();
-			m_rd.amwbu(previousClip);
+			m_rd.SetClipRect(previousClip);
 		}
 	}
 
@@ -160,8 +160,8 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
 		}
 		if (label.m_bLimitInsideGraphMargins)
 		{
-			previousClip = m_rd.amwbt();
-			m_rd.amwbu(graphArea);
+			previousClip = m_rd.GetClipRect();
+			m_rd.SetClipRect(graphArea);
 		}
 		PointFloat anchor = new PointFloat((float)label.m_pnAnchor.m_dX, (float)label.m_pnAnchor.m_dY);
 		// The shadow box uses a solid fill in the shadow colour at the shadow offset. That fill is
@@ -188,15 +188,15 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
 		{
 			if (cutOnEdges)
 			{
-				RectangleRD labelClip = m_rd.angkd(new SizeFloat(width, height), label.m_dAngle, new PointFloat(anchor.X, anchor.Y), new PointFloat((float)label.m_pnLocation.m_dX, (float)label.m_pnLocation.m_dY));
+				RectangleRD labelClip = m_rd.CalcRotatedRectBoundsRect(new SizeFloat(width, height), label.m_dAngle, new PointFloat(anchor.X, anchor.Y), new PointFloat((float)label.m_pnLocation.m_dX, (float)label.m_pnLocation.m_dY));
 				if (label.m_bLimitInsideGraphMargins)
 				{
 					// Intersects with the graph-area clip already set, so both limits apply.
-					m_rd.amwbu(RectangleRD.amvlm(m_rd.amwbt(), labelClip));
+					m_rd.SetClipRect(RectangleRD.amvlm(m_rd.GetClipRect(), labelClip));
 				}
 				else
 				{
-					m_rd.amwbu(labelClip);
+					m_rd.SetClipRect(labelClip);
 				}
 			}
 			RectangleRD outRectangle = default(RectangleRD);
@@ -205,7 +205,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
 			if (label.m_textStyle.m_shadow.m_style == TextShadowStyle.DropShadow)
 			{
 				PointFloat shadowPoint = new PointFloat(anchorAdjusted.X + (float)label.m_textStyle.m_offset.m_iX + (float)label.m_textStyle.m_shadow.m_offset.m_iX, anchorAdjusted.Y + (float)label.m_textStyle.m_offset.m_iY + (float)label.m_textStyle.m_shadow.m_offset.m_iY);
-				m_rd.amwbz(label.m_strText, shadowPoint, labelAnchor, font, label.m_textStyle.m_shadow.amvlw, label.m_textStyle.m_dAngle + label.m_dAngle, ref outRectangle);
+				m_rd.DrawRotatedString(label.m_strText, shadowPoint, labelAnchor, font, label.m_textStyle.m_shadow.amvlw, label.m_textStyle.m_dAngle + label.m_dAngle, ref outRectangle);
 			}
 			else if (label.m_textStyle.m_shadow.m_style == TextShadowStyle.HighContrast)
 			{
@@ -216,17 +216,17 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
 				for (int i = 0; i < 8; i++)
 				{
 					PointFloat contrastPoint = new PointFloat(anchorAdjusted.X + (float)label.m_textStyle.m_offset.m_iX + (float)xOffsets[i], anchorAdjusted.Y + (float)label.m_textStyle.m_offset.m_iY + (float)yOffsets[i]);
-					m_rd.amwbz(label.m_strText, contrastPoint, labelAnchor, font, label.m_textStyle.m_shadow.amzrs, label.m_textStyle.m_dAngle + label.m_dAngle, ref outRectangle);
+					m_rd.DrawRotatedString(label.m_strText, contrastPoint, labelAnchor, font, label.m_textStyle.m_shadow.amzrs, label.m_textStyle.m_dAngle + label.m_dAngle, ref outRectangle);
 				}
 			}
 			// The text is rotated by the text style angle plus the label angle.
-			m_rd.amwbz(label.m_strText, new PointFloat(anchorAdjusted.X + (float)label.m_textStyle.m_offset.m_iX, anchorAdjusted.Y + (float)label.m_textStyle.m_offset.m_iY), labelAnchor, font, label.m_textStyle.amvlw, label.m_textStyle.m_dAngle + label.m_dAngle, ref outRectangle);
+			m_rd.DrawRotatedString(label.m_strText, new PointFloat(anchorAdjusted.X + (float)label.m_textStyle.m_offset.m_iX, anchorAdjusted.Y + (float)label.m_textStyle.m_offset.m_iY), labelAnchor, font, label.m_textStyle.amvlw, label.m_textStyle.m_dAngle + label.m_dAngle, ref outRectangle);
 		}
 		// When only edge cutting is active, previousClip is still Empty, so the clip is reset to
 		// Empty.
 		if (label.m_bLimitInsideGraphMargins || cutOnEdges)
 		{
-			m_rd.amwbu(previousClip);
+			m_rd.SetClipRect(previousClip);
 		}
 	}
 

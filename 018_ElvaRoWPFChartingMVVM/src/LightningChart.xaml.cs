@@ -155,12 +155,12 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
             {
                 // The smoothing state is saved here and restored after the last line, so per-line
                 // antialias changes do not leak into later drawing.
-                bool flag2 = m_rd.amwcl();
+                bool flag2 = m_rd.AntiAliasActive();
                 // With Individual style, lineStyle is null at this point and antialiasing is set
                 // per line instead.
                 if (lineStyle != null)
                 {
-                    m_rd.amwcm(lineStyle.m_enumAntiAliasing == LineAntialias.Normal);
+                    m_rd.EnableAntiAlias(lineStyle.m_enumAntiAliasing == LineAntialias.Normal);
                 }
 
                 int num7 = array3.Length;
@@ -175,17 +175,17 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
                     if (lineLayer.m_lineDrawStyle == ElvaRo.WPF.ChartingMVVM.Maps.Map.DrawStyle.Individual)
                     {
                         lineStyle = line.m_lineStyle;
-                        m_rd.amwcm(lineStyle.m_enumAntiAliasing == LineAntialias.Normal);
+                        m_rd.EnableAntiAlias(lineStyle.m_enumAntiAliasing == LineAntialias.Normal);
                     }
 
                     int num9 = line.anbap.Length;
                     for (int num10 = 0; num10 < num9; num10++)
                     {
-                        m_rd.amwbf(line.anbap[num10]);
+                        m_rd.DrawWithDrawData(line.anbap[num10]);
                     }
                 }
 
-                m_rd.amwcm(flag2);
+                m_rd.EnableAntiAlias(flag2);
             }
         }
     }
@@ -219,9 +219,9 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
 
             // The texture is created on first use, when the handle is below zero. It is created
             // again whenever amuoj returns true for the current handle.
-            if (mapBackground.amtqi < 0 || m_rd.amuoj(mapBackground.amtqi))
+            if (mapBackground.amtqi < 0 || m_rd.IsTextureDisposed(mapBackground.amtqi))
             {
-                mapBackground.amtqi = m_rd.amune(mapBackground.andwo, mapBackground.m_iImageAlpha);
+                mapBackground.amtqi = m_rd.CreateTexture(mapBackground.andwo, mapBackground.m_iImageAlpha);
             }
 
             ElvaRo.RenderingDefinitions.RectangleRD m_Rectangle;
@@ -254,14 +254,14 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
             ElvaRo.RenderingDefinitions.RectangleRD drawRect = new ElvaRo.RenderingDefinitions.RectangleRD((int)m_Rectangle.Location.X, (int)m_Rectangle.Location.Y, (int)m_Rectangle.Width, (int)m_Rectangle.Height);
             if (m_renderOptions.m_uiAntiAliasLevel != 0)
             {
-                m_rd.angaa(0, ElvaRo.RenderingDefinitions.SamplerState.MinFilter, ElvaRo.RenderingDefinitions.TextureFilter.Linear);
-                m_rd.angaa(0, ElvaRo.RenderingDefinitions.SamplerState.MagFilter, ElvaRo.RenderingDefinitions.TextureFilter.Linear);
+                m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.MinFilter, ElvaRo.RenderingDefinitions.TextureFilter.Linear);
+                m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.MagFilter, ElvaRo.RenderingDefinitions.TextureFilter.Linear);
             }
 
-            amxbd = !m_rd.amuoj(mapBackground.amtqi);
+            amxbd = !m_rd.IsTextureDisposed(mapBackground.amtqi);
             // The rectangle is normalised, so axis reversal is passed separately to let the image
             // be flipped.
-            m_rd.amtgq(mapBackground.amtqi, (int)drawRect.Left, (int)drawRect.Top, (int)drawRect.Width, (int)drawRect.Height, map.anbii.m_bReversed, map.anbij.m_bReversed);
+            m_rd.DrawTexture(mapBackground.amtqi, (int)drawRect.Left, (int)drawRect.Top, (int)drawRect.Width, (int)drawRect.Height, map.anbii.m_bReversed, map.anbij.m_bReversed);
         }
     }
 
@@ -292,10 +292,10 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
                     break;
             }
 
-            m_rd.amwcm(b_bAntialiasFill);
-            m_rd.amwbi(amxbo, 0);
+            m_rd.EnableAntiAlias(b_bAntialiasFill);
+            m_rd.ClearStencil(amxbo, 0);
             region.andzm.anghq();
-            m_rd.amwbh(region.andzm);
+            m_rd.DrawDataAsStencil(region.andzm);
             // andzl flags which entries of andzk are passed to amwcp. Both arrays are read with
             // the same index, so andzk must be at least as long as andzl.
             if (region.andzl != null && region.andzl.Length != 0)
@@ -305,14 +305,14 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
                     if (region.andzl[m])
                     {
                         int item = region.andzk[m];
-                        m_rd.amwcp(item);
+                        m_rd.ClearDataFromStencil(item);
                     }
                 }
             }
 
             ElvaRo.WPF.ChartingMVVM.Maps.RegionLayer regionLayer = layer as ElvaRo.WPF.ChartingMVVM.Maps.RegionLayer;
             ElvaRo.RenderingDefinitions.RectangleRD regionRect = new ElvaRo.RenderingDefinitions.RectangleRD(region.DrawMinX, region.DrawMinY, region.DrawMaxX - region.DrawMinX, region.DrawMaxY - region.DrawMinY);
-            m_rd.amwcm(b_bAntialiasFill);
+            m_rd.EnableAntiAlias(b_bAntialiasFill);
             // The highlight fill's colour and gradient are saved before the gradient is forced to
             // solid.
             ElvaRo.RenderingDefinitions.ColorRD amvlw = amwyt.amvlw;
@@ -381,7 +381,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
                 amwyt.m_enumGradientFillType = m_enumGradientFillType;
             }
 
-            m_rd.amwbl();
+            m_rd.DisableStencil();
         }
 
         if (!showLine || region.andzj.Length == 0)
@@ -389,7 +389,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
             return;
         }
 
-        m_rd.amwbl();
+        m_rd.DisableStencil();
         // Borders are drawn only for region layers; other layer types stop after the fill.
         if (!(layer is ElvaRo.WPF.ChartingMVVM.Maps.RegionLayer))
         {
@@ -422,7 +422,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
         }
 
         int num6 = region.andzj.Length;
-        m_rd.amwcm(flag);
+        m_rd.EnableAntiAlias(flag);
         // The region under the mouse gets all its borders redrawn in one colour. For Lake, Land
         // and Other it is the layer's option line colour; otherwise it is the highlight colour.
         // angeh returns the previous colour, which is put back after each draw when it differed,
@@ -445,11 +445,11 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
 
             for (int num8 = 0; num8 < num6; num8++)
             {
-                int previousColor = m_rd.angeh(region.andzj[num8], num7);
-                m_rd.amwbf(region.andzj[num8]);
+                int previousColor = m_rd.ChangeVerticeColors2D(region.andzj[num8], num7);
+                m_rd.DrawWithDrawData(region.andzj[num8]);
                 if (previousColor != num7)
                 {
-                    m_rd.angeh(region.andzj[num8], previousColor);
+                    m_rd.ChangeVerticeColors2D(region.andzj[num8], previousColor);
                 }
             }
 
@@ -458,7 +458,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
 
         for (int num9 = 0; num9 < num6; num9++)
         {
-            m_rd.amwbf(region.andzj[num9]);
+            m_rd.DrawWithDrawData(region.andzj[num9]);
         }
     }
 
@@ -481,17 +481,17 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
     {
         // amxfs objects are drawn without smoothing. Smoothing is switched back on only if it was
         // on before.
-        bool flag = m_rd.amwcl();
-        m_rd.amwcm(b_smooth: false);
+        bool flag = m_rd.AntiAliasActive();
+        m_rd.EnableAntiAlias(b_smooth: false);
         int count = amxfs.Count;
         for (int d = 0; d < count; d++)
         {
-            m_rd.amwbf(amxfs[d]);
+            m_rd.DrawWithDrawData(amxfs[d]);
         }
 
         if (flag)
         {
-            m_rd.amwcm(b_smooth: true);
+            m_rd.EnableAntiAlias(b_smooth: true);
         }
 
         count = amxfn.Count;
@@ -552,10 +552,10 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
                 {
                     // The amzru items are drawn before the labels themselves, so the labels end up
                     // on top.
-                    m_rd.amwbs(map.andtm, b_Cull: false);
+                    m_rd.DrawRotatedStringBatch(map.andtm, b_Cull: false);
                 }
 
-                m_rd.amwbs(map.andtl, b_Cull: false);
+                m_rd.DrawRotatedStringBatch(map.andtl, b_Cull: false);
             }
         }
         else
@@ -571,10 +571,10 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
 
             if (0 < list3.Count)
             {
-                m_rd.amwbs(list3, b_Cull: false);
+                m_rd.DrawRotatedStringBatch(list3, b_Cull: false);
             }
 
-            m_rd.amwbs(amxfn, b_Cull: false);
+            m_rd.DrawRotatedStringBatch(amxfn, b_Cull: false);
         }
 
         if (m_viewXY.m_map.m_mouseOverHighLight == Highlight.Blink && m_viewXY.m_map.andth != null)
@@ -584,7 +584,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
         }
 
         // Smoothing is left off on exit, whatever its state on entry.
-        m_rd.amwcm(b_smooth: false);
+        m_rd.EnableAntiAlias(b_smooth: false);
     }
 
     private void amxwn()
@@ -624,10 +624,10 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
             new ElvaRo.RenderingDefinitions.PointFloat(m_viewXY.analx.Right - num, m_viewXY.analx.Top),
             new ElvaRo.RenderingDefinitions.PointFloat(m_viewXY.analx.Right - num, m_viewXY.analx.Bottom - num)
         };
-        m_rd.amwcm(b_smooth: false);
+        m_rd.EnableAntiAlias(b_smooth: false);
 
-        global::ElvaRo.RenderingEngine.DrawData r = m_rd.angbd(array, true, 1f, tasis.amvhf, 1, tasit.amtzx, m_viewXY.m_tbMarginBorder.anaba.amvqd(), tasiw.amvil, true, false);
-        m_rd.amwbf(r);
+        global::ElvaRo.RenderingEngine.DrawData r = m_rd.MakeLineDrawData(array, true, 1f, tasis.amvhf, 1, tasit.amtzx, m_viewXY.m_tbMarginBorder.anaba.amvqd(), tasiw.amvil, true, false);
+        m_rd.DrawWithDrawData(r);
         // The line object is built on every call and released right after drawing.
         global::ElvaRo.RenderingEngine.DrawData.Dispose(r);
     }
@@ -652,8 +652,8 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
         ElvaRo.RenderingDefinitions.RectangleRD previousClip = ElvaRo.RenderingDefinitions.RectangleRD.Empty;
         if (clip)
         {
-            previousClip = m_rd.amwbt();
-            m_rd.amwbu(clipRect);
+            previousClip = m_rd.GetClipRect();
+            m_rd.SetClipRect(clipRect);
         }
 
         // ColorOverBitmap skips the colour pass here and draws it after the bitmap, so the colour
@@ -665,7 +665,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
 
         if (clip)
         {
-            m_rd.amwbu(previousClip);
+            m_rd.SetClipRect(previousClip);
         }
 
         if (fill.m_enumStyle == RectFillStyle.Bitmap || fill.m_enumStyle == RectFillStyle.ColorOverBitmap)
@@ -673,38 +673,38 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
             ElvaRo.RenderingDefinitions.RectangleRD previousClip2 = ElvaRo.RenderingDefinitions.RectangleRD.Empty;
             if (clip)
             {
-                previousClip2 = m_rd.amwbt();
-                m_rd.amwbu(clipRect);
+                previousClip2 = m_rd.GetClipRect();
+                m_rd.SetClipRect(clipRect);
             }
 
             // Same rebuild rule as map backgrounds: create the texture when the handle is negative
             // or amuoj returns true for it.
-            if (fill.m_bitmapFill.amtqi < 0 || m_rd.amuoj(fill.m_bitmapFill.amtqi))
+            if (fill.m_bitmapFill.amtqi < 0 || m_rd.IsTextureDisposed(fill.m_bitmapFill.amtqi))
             {
-                fill.m_bitmapFill.amtqi = m_rd.amune(fill.m_bitmapFill.amylu, fill.m_bitmapFill.m_iImageAlpha);
+                fill.m_bitmapFill.amtqi = m_rd.CreateTexture(fill.m_bitmapFill.amylu, fill.m_bitmapFill.m_iImageAlpha);
             }
 
             ElvaRo.RenderingDefinitions.RectangleRD m_Rectangle = new ElvaRo.RenderingDefinitions.RectangleRD((int)rect.Left, (int)rect.Top, (int)rect.Width, (int)rect.Height);
             // The fill's own smoothing filter applies only when antialiasing is on.
             if (m_renderOptions.m_uiAntiAliasLevel != 0)
             {
-                m_rd.angaa(0, ElvaRo.RenderingDefinitions.SamplerState.MinFilter, (ElvaRo.RenderingDefinitions.TextureFilter)fill.m_bitmapSmoothingFilter);
-                m_rd.angaa(0, ElvaRo.RenderingDefinitions.SamplerState.MagFilter, (ElvaRo.RenderingDefinitions.TextureFilter)fill.m_bitmapSmoothingFilter);
+                m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.MinFilter, (ElvaRo.RenderingDefinitions.TextureFilter)fill.m_bitmapSmoothingFilter);
+                m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.MagFilter, (ElvaRo.RenderingDefinitions.TextureFilter)fill.m_bitmapSmoothingFilter);
             }
 
-            amxbd = m_rd.amwcg(m_Rectangle, rect, fill.m_bitmapFill.amtqi, (tasiv)fill.m_bitmapFill.m_enumLayout, fill.m_bitmapFill.amylr, fill.m_bitmapFill.amyls, fill.m_bitmapFill.amylq, 0.0, 0f);
+            amxbd = m_rd.DrawRotatedTexturedRect(m_Rectangle, rect, fill.m_bitmapFill.amtqi, (tasiv)fill.m_bitmapFill.m_enumLayout, fill.m_bitmapFill.amylr, fill.m_bitmapFill.amyls, fill.m_bitmapFill.amylq, 0.0, 0f);
 
             // Filters are reset to None after the bitmap, so later textures are not sampled with
             // this fill's filter.
             if (m_renderOptions.m_uiAntiAliasLevel != 0)
             {
-                m_rd.angaa(0, ElvaRo.RenderingDefinitions.SamplerState.MinFilter, ElvaRo.RenderingDefinitions.TextureFilter.None);
-                m_rd.angaa(0, ElvaRo.RenderingDefinitions.SamplerState.MagFilter, ElvaRo.RenderingDefinitions.TextureFilter.None);
+                m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.MinFilter, ElvaRo.RenderingDefinitions.TextureFilter.None);
+                m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.MagFilter, ElvaRo.RenderingDefinitions.TextureFilter.None);
             }
 
             if (clip)
             {
-                m_rd.amwbu(previousClip2);
+                m_rd.SetClipRect(previousClip2);
             }
         }
 

@@ -101,11 +101,11 @@ namespace ElvaRo.WPF.ChartingMVVM
 					// overload is used.
 					if (angle % 90d == 0d && originalOrigin.X == 0.5f && originalOrigin.Y == 0.5f)
 					{
-						m_rd.amwbr(rect, angle, ColorRD.White, ColorRD.White, ref fill.amyxt);
+						m_rd.MakeRectangle(rect, angle, ColorRD.White, ColorRD.White, ref fill.amyxt);
 					}
 					else
 					{
-						m_rd.amwbr(maskOrigin, maskCenter, width, height, (float)angle, ColorRD.White, ColorRD.White, ref fill.amyxt);
+						m_rd.MakeRectangle(maskOrigin, maskCenter, width, height, (float)angle, ColorRD.White, ColorRD.White, ref fill.amyxt);
 					}
 				}
 				else
@@ -117,19 +117,19 @@ namespace ElvaRo.WPF.ChartingMVVM
 						// the +1 absorbs rounding. For example, 100x60 becomes about 142.4x85.9.
 						width = (float)(width * Math.Sqrt(2d)) + 1f;
 						height = (float)(height * Math.Sqrt(2d)) + 1f;
-						m_rd.angcy(maskCenter, 0d, 6.283185307179586d, MathRoutines.DegreesAsRadians(angle), width, height, fill.amvlw, fill.amyxs, maskDiameter, ref fill.amyxt);
+						m_rd.MakeEllipseSectorDrawData(maskCenter, 0d, 6.283185307179586d, MathRoutines.DegreesAsRadians(angle), width, height, fill.amvlw, fill.amyxs, maskDiameter, ref fill.amyxt);
 					}
 					else
 					{
 						PointFloat[] maskPoints = null;
 						RectangleRD maskBounds = default;
-						m_rd.angcx(maskCenter, 0d, 6.283185307179586d, 0d, 0d, maskDiameter / 2f, fill.amvlw, fill.amyxs, maskDiameter / 2f + 1f, ref maskPoints, ref maskBounds, ref fill.amyxt);
+						m_rd.MakeCircleSectorDrawData(maskCenter, 0d, 6.283185307179586d, 0d, 0d, maskDiameter / 2f, fill.amvlw, fill.amyxs, maskDiameter / 2f + 1f, ref maskPoints, ref maskBounds, ref fill.amyxt);
 					}
 				}
 				// Masked drawing starts here and is closed by amwbl at the end. Both steps run
 				// only when useMask is true.
-				m_rd.amwbi(amxbo, 0);
-				m_rd.amwbh(fill.amyxt);
+				m_rd.ClearStencil(amxbo, 0);
+				m_rd.DrawDataAsStencil(fill.amyxt);
 			}
 			float fillWidth = rect.Width;
 			float fillHeight = rect.Height;
@@ -206,11 +206,11 @@ namespace ElvaRo.WPF.ChartingMVVM
 					if (fill.m_enumGradientFillType == GradientFill.Cylindrical)
 					{
 						// amyxs is passed on both sides of amvlw.
-						m_rd.angcv(new PointFloat(origin.X, origin.Y), center, fillWidth, fillHeight, (float)totalAngle, fill.amyxs, fill.amvlw, fill.amyxs, ref fill.amyxr);
+						m_rd.MakeCylinder(new PointFloat(origin.X, origin.Y), center, fillWidth, fillHeight, (float)totalAngle, fill.amyxs, fill.amvlw, fill.amyxs, ref fill.amyxr);
 					}
 					else if (fill.m_enumGradientFillType == GradientFill.Linear)
 					{
-						m_rd.amwbr(new PointFloat(origin.X, origin.Y), center, fillWidth, fillHeight, (float)totalAngle, fill.amvlw, fill.amyxs, ref fill.amyxr);
+						m_rd.MakeRectangle(new PointFloat(origin.X, origin.Y), center, fillWidth, fillHeight, (float)totalAngle, fill.amvlw, fill.amyxs, ref fill.amyxr);
 					}
 					else
 					{
@@ -225,33 +225,33 @@ namespace ElvaRo.WPF.ChartingMVVM
 						{
 							width = (int)(width * Math.Sqrt(2.0)) + 1;
 							height = (int)(height * Math.Sqrt(2.0)) + 1;
-							m_rd.angcy(center, 0d, 6.283185307179586d, MathRoutines.DegreesAsRadians(angle), width, height, fill.amvlw, fill.amyxs, diameter, ref fill.amyxr);
+							m_rd.MakeEllipseSectorDrawData(center, 0d, 6.283185307179586d, MathRoutines.DegreesAsRadians(angle), width, height, fill.amvlw, fill.amyxs, diameter, ref fill.amyxr);
 						}
 						else
 						{
 							PointFloat[] points = null;
 							RectangleRD bounds = default;
-							m_rd.angcx(center, 0d, 6.283185307179586d, 0d, 0d, diameter / 2f, fill.amvlw, fill.amyxs, diameter / 2f + 1f, ref points, ref bounds, ref fill.amyxr);
+							m_rd.MakeCircleSectorDrawData(center, 0d, 6.283185307179586d, 0d, 0d, diameter / 2f, fill.amvlw, fill.amyxs, diameter / 2f + 1f, ref points, ref bounds, ref fill.amyxr);
 						}
 					}
 				}
 			}
 			else if (angle % 90d == 0d && originalOrigin.X == 0.5f && originalOrigin.Y == 0.5f)
 			{
-				m_rd.amwbr(rect, angle, fill.amvlw, fill.amvlw, ref fill.amyxr);
+				m_rd.MakeRectangle(rect, angle, fill.amvlw, fill.amvlw, ref fill.amyxr);
 			}
 			else
 			{
-				m_rd.amwbr(new PointFloat(origin.X, origin.Y), center, width, height, (float)angle, fill.amvlw, fill.amvlw, ref fill.amyxr);
+				m_rd.MakeRectangle(new PointFloat(origin.X, origin.Y), center, width, height, (float)angle, fill.amvlw, fill.amvlw, ref fill.amyxr);
 			}
 			// amyxr is drawn whenever it is non-null, including when this call built no geometry.
 			if (fill.amyxr != null)
 			{
-				m_rd.amwbf(fill.amyxr);
+				m_rd.DrawWithDrawData(fill.amyxr);
 			}
 			if (useMask)
 			{
-				m_rd.amwbl();
+				m_rd.DisableStencil();
 			}
 		}
 
@@ -275,11 +275,11 @@ namespace ElvaRo.WPF.ChartingMVVM
 					// With a fixed centred origin, only the angle decides the axis-aligned path.
 					if (angle % 90d == 0d)
 					{
-						m_rd.amwbr(rect, angle, ColorRD.White, ColorRD.White, ref fill.amyxt);
+						m_rd.MakeRectangle(rect, angle, ColorRD.White, ColorRD.White, ref fill.amyxt);
 					}
 					else
 					{
-						m_rd.amwbr(maskOrigin, maskCenter, width, height, (float)angle, ColorRD.White, ColorRD.White, ref fill.amyxt);
+						m_rd.MakeRectangle(maskOrigin, maskCenter, width, height, (float)angle, ColorRD.White, ColorRD.White, ref fill.amyxt);
 					}
 				}
 				else
@@ -289,17 +289,17 @@ namespace ElvaRo.WPF.ChartingMVVM
 					{
 						width = (float)(width * Math.Sqrt(2d)) + 1f;
 						height = (float)(height * Math.Sqrt(2d)) + 1f;
-						m_rd.angcy(maskCenter, 0d, 6.283185307179586d, MathRoutines.DegreesAsRadians(angle), width, height, fill.amvlw, fill.amyxs, maskDiameter, ref fill.amyxt);
+						m_rd.MakeEllipseSectorDrawData(maskCenter, 0d, 6.283185307179586d, MathRoutines.DegreesAsRadians(angle), width, height, fill.amvlw, fill.amyxs, maskDiameter, ref fill.amyxt);
 					}
 					else
 					{
 						PointFloat[] maskPoints = null;
 						RectangleRD maskBounds = default;
-						m_rd.angcx(maskCenter, 0d, 6.283185307179586d, 0d, 0d, maskDiameter / 2f, fill.amvlw, fill.amyxs, maskDiameter / 2f + 1f, ref maskPoints, ref maskBounds, ref fill.amyxt);
+						m_rd.MakeCircleSectorDrawData(maskCenter, 0d, 6.283185307179586d, 0d, 0d, maskDiameter / 2f, fill.amvlw, fill.amyxs, maskDiameter / 2f + 1f, ref maskPoints, ref maskBounds, ref fill.amyxt);
 					}
 				}
-				m_rd.amwbi(amxbo, 0);
-				m_rd.amwbh(fill.amyxt);
+				m_rd.ClearStencil(amxbo, 0);
+				m_rd.DrawDataAsStencil(fill.amyxt);
 			}
 			float sideA = rect.Width;
 			float sideB = rect.Height;
@@ -357,11 +357,11 @@ namespace ElvaRo.WPF.ChartingMVVM
 					PointFloat origin = new PointFloat(0.5F, 0.5F);
 					if (fill.m_enumGradientFillType == GradientFill.Cylindrical)
 					{
-						m_rd.angcv(origin, center, fillWidth, fillHeight, (float)totalAngle, fill.amyxs, fill.amvlw, fill.amyxs, ref fill.amyxr);
+						m_rd.MakeCylinder(origin, center, fillWidth, fillHeight, (float)totalAngle, fill.amyxs, fill.amvlw, fill.amyxs, ref fill.amyxr);
 					}
 					else if (fill.m_enumGradientFillType == GradientFill.Linear)
 					{
-						m_rd.amwbr(origin, center, fillWidth, fillHeight, (float)totalAngle, fill.amvlw, fill.amyxs, ref fill.amyxr);
+						m_rd.MakeRectangle(origin, center, fillWidth, fillHeight, (float)totalAngle, fill.amvlw, fill.amyxs, ref fill.amyxr);
 					}
 					else
 					{
@@ -374,33 +374,33 @@ namespace ElvaRo.WPF.ChartingMVVM
 						{
 							width = (int)(width * Math.Sqrt(2.0)) + 1;
 							height = (int)(height * Math.Sqrt(2.0)) + 1;
-							m_rd.angcy(center, 0d, 6.283185307179586d, MathRoutines.DegreesAsRadians(angle), width, height, fill.amvlw, fill.amyxs, diameter, ref fill.amyxr);
+							m_rd.MakeEllipseSectorDrawData(center, 0d, 6.283185307179586d, MathRoutines.DegreesAsRadians(angle), width, height, fill.amvlw, fill.amyxs, diameter, ref fill.amyxr);
 						}
 						else
 						{
 							PointFloat[] points = null;
 							RectangleRD bounds = default;
-							m_rd.angcx(center, 0d, 6.283185307179586d, 0d, 0d, diameter / 2f, fill.amvlw, fill.amyxs, diameter / 2f + 1f, ref points, ref bounds, ref fill.amyxr);
+							m_rd.MakeCircleSectorDrawData(center, 0d, 6.283185307179586d, 0d, 0d, diameter / 2f, fill.amvlw, fill.amyxs, diameter / 2f + 1f, ref points, ref bounds, ref fill.amyxr);
 						}
 					}
 				}
 			}
 			else if (angle % 90d == 0d)
 			{
-				m_rd.amwbr(rect, angle, fill.amvlw, fill.amvlw, ref fill.amyxr);
+				m_rd.MakeRectangle(rect, angle, fill.amvlw, fill.amvlw, ref fill.amyxr);
 			}
 			else
 			{
 				PointFloat solidOrigin = new PointFloat(0.5F, 0.5F);
-				m_rd.amwbr(solidOrigin, center, width, height, (float)angle, fill.amvlw, fill.amvlw, ref fill.amyxr);
+				m_rd.MakeRectangle(solidOrigin, center, width, height, (float)angle, fill.amvlw, fill.amvlw, ref fill.amyxr);
 			}
 			if (fill.amyxr != null)
 			{
-				m_rd.amwbf(fill.amyxr);
+				m_rd.DrawWithDrawData(fill.amyxr);
 			}
 			if (useMask)
 			{
-				m_rd.amwbl();
+				m_rd.DisableStencil();
 			}
 		}
 

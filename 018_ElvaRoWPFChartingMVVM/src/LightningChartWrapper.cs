@@ -38,7 +38,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             }
             // This value is read once before any axis is processed and is passed back to amwbu
             // after each shadow pass and after each series.
-            RectangleRD auxRenderRect = m_rd.amwbt();
+            RectangleRD auxRenderRect = m_rd.GetClipRect();
             // A null Y axis list counts as zero axes, so nothing is drawn.
             int iYAxesCount = m_viewXY.m_listYAxes?.Count ?? 0;
             for (int iYaxisIndex = 0; iYaxisIndex < iYAxesCount; iYaxisIndex++)
@@ -165,8 +165,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                         info = amxvi(currentBarSeries, dXMin, dXMax, yGraphTop, yGraphHeight);
 
                         // Ensure filled triangles for band strip under transform created
-                        m_rd.amwbi(amxbo, 0);
-                        m_rd.amwbh(amxfv);
+                        m_rd.ClearStencil(amxbo, 0);
+                        m_rd.DrawDataAsStencil(amxfv);
                     }
                     else
                     {
@@ -178,7 +178,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     if (currentBarSeries.m_shadow.m_bVisible)
                     {
                         // If a clipping zone was set due to YAxesLayout.Stacked/Segmented, Shadows also needs it so it will not overlap the top of bars
-                        m_rd.amwbu(plottingScreenRect);
+                        m_rd.SetClipRect(plottingScreenRect);
 
                         // This returns from the whole method, not only from this series. Later
                         // series and later Y axes are not processed in this call.
@@ -214,7 +214,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                         // dispose prev resource, before acquiring new one.
                         TransformInfo.amuzh(currentBarSeries.ancas);
-                        currentBarSeries.ancas = m_rd.angcp(shadowRects, currentBarSeries.m_shadow.amvlw, currentBarSeries.m_shadow.amvlw, ElvaRo.RenderingDefinitions.Thickness.ThinLine, 0.0f, currentBarSeries.m_shadow.amvlw);
+                        currentBarSeries.ancas = m_rd.MakeRectListDrawData(shadowRects, currentBarSeries.m_shadow.amvlw, currentBarSeries.m_shadow.amvlw, ElvaRo.RenderingDefinitions.Thickness.ThinLine, 0.0f, currentBarSeries.m_shadow.amvlw);
                         if (currentBarSeries.m_bLimitYToStackSegment)
                         {
                             if (enumAxesLayout == YAxesLayout.Stacked || enumAxesLayout == YAxesLayout.Segmented)
@@ -225,43 +225,43 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 RectangleRD tmpRenderRect = new RectangleRD(plottingScreenRect.Left, yGraphTop, plottingScreenRect.Width, yGraphHeight);
                                 tmpRenderRect.amvlm(plottingScreenRect);
 
-                                m_rd.amwbu(tmpRenderRect);
+                                m_rd.SetClipRect(tmpRenderRect);
                                 if (usingOnDeviceRenderingPlatform)
                                 {
                                     // A temporary transform is built from the clip rect with white
                                     // colors, applied together with info, and disposed right after
                                     // use. Only the effect of amwbh and amwcp is kept.
-                                    TransformInfo tmpTrnsfrmInfo = m_rd.angcp(new RectangleRD[] { tmpRenderRect }, ColorRD.White, ColorRD.White, ElvaRo.RenderingDefinitions.Thickness.ThinLine, 0.0f, ColorRD.White);
-                                    m_rd.amwbh(tmpTrnsfrmInfo);
-                                    m_rd.amwcp(info);
+                                    TransformInfo tmpTrnsfrmInfo = m_rd.MakeRectListDrawData(new RectangleRD[] { tmpRenderRect }, ColorRD.White, ColorRD.White, ElvaRo.RenderingDefinitions.Thickness.ThinLine, 0.0f, ColorRD.White);
+                                    m_rd.DrawDataAsStencil(tmpTrnsfrmInfo);
+                                    m_rd.ClearDataFromStencil(info);
                                     TransformInfo.amuzh(tmpTrnsfrmInfo);
                                 }
                             }
                             else
                             {
-                                m_rd.amwbu(plottingScreenRect);
+                                m_rd.SetClipRect(plottingScreenRect);
                                 if (usingOnDeviceRenderingPlatform)
                                 {
-                                    TransformInfo tmpTrnsfrmInfo = m_rd.angcp(new RectangleRD[] { plottingScreenRect }, ColorRD.White, ColorRD.White, ElvaRo.RenderingDefinitions.Thickness.ThinLine, 0.0f, ColorRD.White);
-                                    m_rd.amwbh(tmpTrnsfrmInfo);
-                                    m_rd.amwcp(info);
+                                    TransformInfo tmpTrnsfrmInfo = m_rd.MakeRectListDrawData(new RectangleRD[] { plottingScreenRect }, ColorRD.White, ColorRD.White, ElvaRo.RenderingDefinitions.Thickness.ThinLine, 0.0f, ColorRD.White);
+                                    m_rd.DrawDataAsStencil(tmpTrnsfrmInfo);
+                                    m_rd.ClearDataFromStencil(info);
                                     TransformInfo.amuzh(tmpTrnsfrmInfo);
                                 }
                             }
                         }
                         else
                         {
-                            m_rd.amwbu(plottingScreenRect);
+                            m_rd.SetClipRect(plottingScreenRect);
                             if (usingOnDeviceRenderingPlatform)
                             {
-                                TransformInfo tmpTrnsfrmInfo = m_rd.angcp(new RectangleRD[] { plottingScreenRect }, ColorRD.White, ColorRD.White, ElvaRo.RenderingDefinitions.Thickness.ThinLine, 0.0f, ColorRD.White);
-                                m_rd.amwbh(tmpTrnsfrmInfo);
-                                m_rd.amwcp(info);
+                                TransformInfo tmpTrnsfrmInfo = m_rd.MakeRectListDrawData(new RectangleRD[] { plottingScreenRect }, ColorRD.White, ColorRD.White, ElvaRo.RenderingDefinitions.Thickness.ThinLine, 0.0f, ColorRD.White);
+                                m_rd.DrawDataAsStencil(tmpTrnsfrmInfo);
+                                m_rd.ClearDataFromStencil(info);
                                 TransformInfo.amuzh(tmpTrnsfrmInfo);
                             }
                         }
-                        m_rd.amwbf(currentBarSeries.ancas);
-                        m_rd.amwbu(auxRenderRect);
+                        m_rd.DrawWithDrawData(currentBarSeries.ancas);
+                        m_rd.SetClipRect(auxRenderRect);
                     }
                     else
                     {
@@ -273,7 +273,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     if (usingOnDeviceRenderingPlatform)
                     {
                         // Finish transform
-                        m_rd.amwbl();
+                        m_rd.DisableStencil();
                     }
                     // Delete band strip transform
                     TransformInfo.amuzh(info);
@@ -319,9 +319,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                         // If fill style uses a bitmap, register its image with the renderer:
                         if ((currentBarSeries.m_fill.m_enumStyle == RectFillStyle.Bitmap || currentBarSeries.m_fill.m_enumStyle == RectFillStyle.ColorOverBitmap) &&
                             currentBarSeries.m_fill.m_bitmapFill.m_image != null &&
-                            (currentBarSeries.m_fill.m_bitmapFill.amtqi < 0 || m_rd.amuoj(currentBarSeries.m_fill.m_bitmapFill.amtqi)))
+                            (currentBarSeries.m_fill.m_bitmapFill.amtqi < 0 || m_rd.IsTextureDisposed(currentBarSeries.m_fill.m_bitmapFill.amtqi)))
                         {
-                            currentBarSeries.m_fill.m_bitmapFill.amtqi = m_rd.amune(currentBarSeries.m_fill.m_bitmapFill.amylu, currentBarSeries.m_fill.m_bitmapFill.m_iImageAlpha);
+                            currentBarSeries.m_fill.m_bitmapFill.amtqi = m_rd.CreateTexture(currentBarSeries.m_fill.m_bitmapFill.amylu, currentBarSeries.m_fill.m_bitmapFill.m_iImageAlpha);
                         }
                         // Ensure there is a fill for each bar.
                         while (currentBarSeries.ancat.amzoj.Count < barsInSeriesCount)
@@ -427,41 +427,41 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 RectangleRD tmpRenderRect = new RectangleRD(plottingScreenRect.Left, yGraphTop, plottingScreenRect.Width, yGraphHeight);
                                 tmpRenderRect.amvlm(plottingScreenRect);
 
-                                m_rd.amwbu(tmpRenderRect);
+                                m_rd.SetClipRect(tmpRenderRect);
                                 if (usingOnDeviceRenderingPlatform)
                                 {
-                                    m_rd.amwbi(amxbo, 0);
+                                    m_rd.ClearStencil(amxbo, 0);
                                     // The temporary transform is built from all bar rects with the
                                     // series border width and disposed after amwcp. Only its
                                     // effect on the renderer is kept.
-                                    TransformInfo tmpTrnsfrmInfo = m_rd.angcp(currentBarSeries.ancat.amzoh.ToArray(), ColorRD.White, ColorRD.White, ElvaRo.RenderingDefinitions.Thickness.ThinLine, (float)currentBarSeries.m_dBorderWidth, ColorRD.White);
-                                    m_rd.amwbh(tmpTrnsfrmInfo);
-                                    m_rd.amwcp(info);
+                                    TransformInfo tmpTrnsfrmInfo = m_rd.MakeRectListDrawData(currentBarSeries.ancat.amzoh.ToArray(), ColorRD.White, ColorRD.White, ElvaRo.RenderingDefinitions.Thickness.ThinLine, (float)currentBarSeries.m_dBorderWidth, ColorRD.White);
+                                    m_rd.DrawDataAsStencil(tmpTrnsfrmInfo);
+                                    m_rd.ClearDataFromStencil(info);
                                     TransformInfo.amuzh(tmpTrnsfrmInfo);
                                 }
                             }
                             else
                             {
-                                m_rd.amwbu(plottingScreenRect);
+                                m_rd.SetClipRect(plottingScreenRect);
                                 if (usingOnDeviceRenderingPlatform)
                                 {
-                                    m_rd.amwbi(amxbo, 0);
-                                    TransformInfo tmpTrnsfrmInfo = m_rd.angcp(currentBarSeries.ancat.amzoh.ToArray(), ColorRD.White, ColorRD.White, ElvaRo.RenderingDefinitions.Thickness.ThinLine, (float)currentBarSeries.m_dBorderWidth, ColorRD.White);
-                                    m_rd.amwbh(tmpTrnsfrmInfo);
-                                    m_rd.amwcp(info);
+                                    m_rd.ClearStencil(amxbo, 0);
+                                    TransformInfo tmpTrnsfrmInfo = m_rd.MakeRectListDrawData(currentBarSeries.ancat.amzoh.ToArray(), ColorRD.White, ColorRD.White, ElvaRo.RenderingDefinitions.Thickness.ThinLine, (float)currentBarSeries.m_dBorderWidth, ColorRD.White);
+                                    m_rd.DrawDataAsStencil(tmpTrnsfrmInfo);
+                                    m_rd.ClearDataFromStencil(info);
                                     TransformInfo.amuzh(tmpTrnsfrmInfo);
                                 }
                             }
                         }
                         else
                         {
-                            m_rd.amwbu(plottingScreenRect);
+                            m_rd.SetClipRect(plottingScreenRect);
                             if (usingOnDeviceRenderingPlatform)
                             {
-                                m_rd.amwbi(amxbo, 0);
-                                TransformInfo tmpTrnsfrmInfo = m_rd.angcp(currentBarSeries.ancat.amzoh.ToArray(), ColorRD.White, ColorRD.White, ElvaRo.RenderingDefinitions.Thickness.ThinLine, (float)currentBarSeries.m_dBorderWidth, ColorRD.White);
-                                m_rd.amwbh(tmpTrnsfrmInfo);
-                                m_rd.amwcp(info);
+                                m_rd.ClearStencil(amxbo, 0);
+                                TransformInfo tmpTrnsfrmInfo = m_rd.MakeRectListDrawData(currentBarSeries.ancat.amzoh.ToArray(), ColorRD.White, ColorRD.White, ElvaRo.RenderingDefinitions.Thickness.ThinLine, (float)currentBarSeries.m_dBorderWidth, ColorRD.White);
+                                m_rd.DrawDataAsStencil(tmpTrnsfrmInfo);
+                                m_rd.ClearDataFromStencil(info);
                                 TransformInfo.amuzh(tmpTrnsfrmInfo);
                             }
                         }
@@ -472,7 +472,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         // Finish (reset) rendering transform if used:
                         if (usingOnDeviceRenderingPlatform)
                         {
-                            m_rd.amwbl();
+                            m_rd.DisableStencil();
                         }
 
                         // Restore gradient angles for negative values
@@ -504,7 +504,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                     // Render labels
 
-                    m_rd.amwbu(RectangleRD.Empty);
+                    m_rd.SetClipRect(RectangleRD.Empty);
                     for (int iBarIndex = 0; iBarIndex < barsInSeriesCount; iBarIndex++)
                     {
                         // Get bar rect
@@ -725,12 +725,12 @@ namespace ElvaRo.WPF.ChartingMVVM
                         // passed back to amwbu. For other labels it stays Empty.
                         if (overlayTextOnBarStackSegment)
                         {
-                            zeroPositionRect = m_rd.amwbt();
-                            m_rd.amwbu(RectangleRD.Empty);
+                            zeroPositionRect = m_rd.GetClipRect();
+                            m_rd.SetClipRect(RectangleRD.Empty);
                         }
                         else
                         {
-                            m_rd.amwbu(plottingScreenRect);
+                            m_rd.SetClipRect(plottingScreenRect);
                         }
 
                         List<TextHelpTransformedRD> textForBar = new List<TextHelpTransformedRD>();
@@ -794,7 +794,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     if (enumAxesLayout == YAxesLayout.Stacked || enumAxesLayout == YAxesLayout.Segmented)
                                     {
                                         RectangleRD tmpRenderRectAlsoBare = new RectangleRD(plottingScreenRect.Left, yGraphTop, plottingScreenRect.Width, yGraphHeight);
-                                        m_rd.amwbu(tmpRenderRectAlsoBare);
+                                        m_rd.SetClipRect(tmpRenderRectAlsoBare);
                                     }
                                 }
                                 // Labels not deferred get their fill and border drawn here, before
@@ -825,27 +825,27 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 {
                                     RectangleRD tmpRenderRectAlsoOnBar = new RectangleRD(plottingScreenRect.Left, yGraphTop, plottingScreenRect.Width, yGraphHeight);
                                     tmpRenderRectAlsoOnBar.amvlm(plottingScreenRect);
-                                    m_rd.amwbu(tmpRenderRectAlsoOnBar);
+                                    m_rd.SetClipRect(tmpRenderRectAlsoOnBar);
                                 }
                                 else
                                 {
                                     if (currentBarSeries.m_labelStyle.m_bOutside)
-                                        m_rd.amwbu(RectangleRD.Empty); // Currently this Empty rectangle needs to be set done to allow outside text to get rendered
+                                        m_rd.SetClipRect(RectangleRD.Empty); // Currently this Empty rectangle needs to be set done to allow outside text to get rendered
                                 }
-                                m_rd.amwbs(textForBar, false);
+                                m_rd.DrawRotatedStringBatch(textForBar, false);
                             }
                         }
 
                         // Finish outer clipping
                         if (overlayTextOnBarStackSegment)
                         {
-                            m_rd.amwbu(zeroPositionRect);
+                            m_rd.SetClipRect(zeroPositionRect);
                         }
                     }
 
                     // Restore original state after each series is handled
 
-                    m_rd.amwbu(auxRenderRect);
+                    m_rd.SetClipRect(auxRenderRect);
 
                 }
 
@@ -871,10 +871,10 @@ namespace ElvaRo.WPF.ChartingMVVM
                             info = amxvi(currentBarSeries, dXMin, dXMax, yGraphTop, yGraphHeight);
 
                             // Ensure filled triangles for band strip under transform created
-                            m_rd.amwbi(amxbo, 0);
-                            m_rd.amwbh(amxfv);
+                            m_rd.ClearStencil(amxbo, 0);
+                            m_rd.DrawDataAsStencil(amxfv);
 
-                            m_rd.amwcp(info);
+                            m_rd.ClearDataFromStencil(info);
                         }
                         else
                         {
@@ -887,13 +887,13 @@ namespace ElvaRo.WPF.ChartingMVVM
                         {
                             RectangleRD tmpRenderRect = new RectangleRD(plottingScreenRect.Left, yGraphTop, plottingScreenRect.Width, yGraphHeight);
 
-                            m_rd.amwbu(tmpRenderRect);
+                            m_rd.SetClipRect(tmpRenderRect);
                         }
                         else
                         {
                             // For labels that are not segment-aligned, zeroPositionRect is Empty
                             // here.
-                            m_rd.amwbu(zeroPositionRect);
+                            m_rd.SetClipRect(zeroPositionRect);
                         }
                         TransformInfo.amuzh(info);
 
@@ -910,23 +910,23 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 RectangleRD tmpRenderRect = new RectangleRD(plottingScreenRect.Left, yGraphTop, plottingScreenRect.Width, yGraphHeight);
                                 tmpRenderRect.amvlm(plottingScreenRect);
 
-                                m_rd.amwbu(tmpRenderRect);
+                                m_rd.SetClipRect(tmpRenderRect);
                             }
                         }
 
-                        m_rd.amwbs(textForBar, false);
+                        m_rd.DrawRotatedStringBatch(textForBar, false);
 
                         // Segment-aligned labels pass the value saved before the label back to
                         // amwbu.
                         if (overlayText)
                         {
-                            m_rd.amwbu(zeroPositionRect);
+                            m_rd.SetClipRect(zeroPositionRect);
                         }
 
                         if (usingOnDeviceRenderingPlatform)
                         {
                             // Finish transform
-                            m_rd.amwbl();
+                            m_rd.DisableStencil();
                         }
                     }
                 }

@@ -32,9 +32,9 @@ namespace ElvaRo.WPF.ChartingMVVM
             float gapWidth = (float)scaleBreak.m_dGap;
             // The clip rectangle saved here is restored on the last line of the method. Every path
             // through the method must reach that line.
-            ElvaRo.RenderingDefinitions.RectangleRD rectangle = this.m_rd.amwbt();
+            ElvaRo.RenderingDefinitions.RectangleRD rectangle = this.m_rd.GetClipRect();
             RectangleRD rect = new RectangleRD((float)this.amwzj, 0f, (float)(this.amwza - this.amwzj - this.amwzk - 2), (float)this.amwyz);
-            this.m_rd.amwbu(rect);
+            this.m_rd.SetClipRect(rect);
             // With no args, the gap runs from the plot edge to the pixel position of the break's
             // end value. With args, it is placed beside args.amzod.
             if (args == null)
@@ -116,7 +116,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         }
                         lineY += spacing;
                     }
-                    global::ElvaRo.RenderingEngine.DrawData lines = this.m_rd.angbd(points, true, (float)scaleBreak.m_lineStyle.m_dWidth, (global::tasis)scaleBreak.m_lineStyle.m_enumPattern, scaleBreak.m_lineStyle.m_iPatternScale, (global::tasit)scaleBreak.m_lineStyle.m_enumAntiAliasing, scaleBreak.m_lineStyle.amyyw, scaleBreak.m_lineStyle.amyyx, false, false);
+                    global::ElvaRo.RenderingEngine.DrawData lines = this.m_rd.MakeLineDrawData(points, true, (float)scaleBreak.m_lineStyle.m_dWidth, (global::tasis)scaleBreak.m_lineStyle.m_enumPattern, scaleBreak.m_lineStyle.m_iPatternScale, (global::tasit)scaleBreak.m_lineStyle.m_enumAntiAliasing, scaleBreak.m_lineStyle.amyyw, scaleBreak.m_lineStyle.amyyx, false, false);
                     // The gap is clamped to the plot area before it becomes the clip rectangle. If
                     // nothing is left, no lines are drawn, but they are still released below.
                     if (this.m_viewXY.analx.Right < right)
@@ -131,10 +131,10 @@ namespace ElvaRo.WPF.ChartingMVVM
                     {
                         // The current clip is saved and restored around the line drawing, so only
                         // the gap area is hatched.
-                        RectangleRD rect2 = this.m_rd.amwbt();
-                        this.m_rd.amwbu(new RectangleRD(left, top, right - left, bottom - top - 1f));
-                        this.m_rd.amwbf(lines);
-                        this.m_rd.amwbu(rect2);
+                        RectangleRD rect2 = this.m_rd.GetClipRect();
+                        this.m_rd.SetClipRect(new RectangleRD(left, top, right - left, bottom - top - 1f));
+                        this.m_rd.DrawWithDrawData(lines);
+                        this.m_rd.SetClipRect(rect2);
                     }
                     global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref lines);
                 }
@@ -143,7 +143,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     this.amxpa(ElvaRo.WPF.ChartingMVVM.MessageSeverity.Information, ElvaRo.WPF.ChartingMVVM.MessageType.InvalidPropertySetting, this, string.Format(global::tastd.anfys(78216), scaleBreak.m_style), "", false, null);
                 }
             }
-            this.m_rd.amwbu(rectangle);
+            this.m_rd.SetClipRect(rectangle);
         }
 
         private int GetXAxisLabelInterval(ElvaRo.WPF.ChartingMVVM.Axes.AxisX axisX, double startValue, double endValue, string tickFormatXBase, string tickFormatXFractional, double[] aMajorTicks, int iMajTick, global::ElvaRo.RenderingDefinitions.SharedFont font, LightningChart.MeasureString measureString, ref int labelMaxLength, ref int labelMaxHeight)
@@ -492,19 +492,19 @@ namespace ElvaRo.WPF.ChartingMVVM
             int count = palette.amztj.Count;
             for (int i = 0; i < count; i++)
             {
-                this.m_rd.angaq(global::tastd.anfys(78302) + i.ToString() + global::tastd.anfys(78323), (float)palette.amztj[i].m_dMaxValue);
+                this.m_rd.CurrentEffectSetValue(global::tastd.anfys(78302) + i.ToString() + global::tastd.anfys(78323), (float)palette.amztj[i].m_dMaxValue);
                 ColorRD color = palette.amztj[i].amvlw;
                 if (halfTransparent)
                 {
                     // Only alpha is halved, with integer division: 255 becomes 127.
                     color = ColorRD.FromArgb(color.A / 2, (int)color.R, (int)color.G, (int)color.B);
                 }
-                this.m_rd.angaq<SharpDX.Mathematics.Interop.RawColor4>(global::tastd.anfys(78333) + i.ToString() + global::tastd.anfys(78323), global::taskl.amvry(color));
+                this.m_rd.CurrentEffectSetValue<SharpDX.Mathematics.Interop.RawColor4>(global::tastd.anfys(78333) + i.ToString() + global::tastd.anfys(78323), global::taskl.amvry(color));
                 stepCount++;
             }
             // The step count is set after all steps, and angas runs once at the end.
-            this.m_rd.angaq(global::tastd.anfys(78103), stepCount);
-            this.m_rd.angas();
+            this.m_rd.CurrentEffectSetValue(global::tastd.anfys(78103), stepCount);
+            this.m_rd.CurrentEffectCommitChanges();
         }
 
         private void SetWireframePaletteShaderParameters(ElvaRo.WPF.ChartingMVVM.SeriesXY.IntensitySeriesBase series)
@@ -524,12 +524,12 @@ namespace ElvaRo.WPF.ChartingMVVM
                 int count = series.m_palette.amztj.Count;
                 for (int i = 0; i < count; i++)
                 {
-                    this.m_rd.angaq(global::tastd.anfys(78088) + i.ToString() + global::tastd.anfys(78125), (float)series.m_palette.amztj[i].m_dMaxValue);
-                    this.m_rd.angaq<SharpDX.Mathematics.Interop.RawColor4>(global::tastd.anfys(78127) + i.ToString() + global::tastd.anfys(78125), global::taskl.amvry(series.m_palette.amztj[i].amvlw));
+                    this.m_rd.CurrentEffectSetValue(global::tastd.anfys(78088) + i.ToString() + global::tastd.anfys(78125), (float)series.m_palette.amztj[i].m_dMaxValue);
+                    this.m_rd.CurrentEffectSetValue<SharpDX.Mathematics.Interop.RawColor4>(global::tastd.anfys(78127) + i.ToString() + global::tastd.anfys(78125), global::taskl.amvry(series.m_palette.amztj[i].amvlw));
                     stepCount++;
                 }
-                this.m_rd.angaq(global::tastd.anfys(78145), stepCount);
-                this.m_rd.angas();
+                this.m_rd.CurrentEffectSetValue(global::tastd.anfys(78145), stepCount);
+                this.m_rd.CurrentEffectCommitChanges();
             }
         }
     }

@@ -2932,7 +2932,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                 m_listAreaRects.Add(area.oqoit);
                 m_measureInfo.vumtb.wpasc = m_strLabelsNumberFormat;
                 m_measureInfo.vumtb.wpasd = m_strLabelsTimeFormat;
-                area.esqoq = GetDivLabelValuesByDivSpacing(m_dMinimum, m_dMaximum, 0, (int)area.oqoit.Width);
+                area.oqoiv = GetDivLabelValuesByDivSpacing(m_dMinimum, m_dMaximum, 0, (int)area.oqoit.Width);
                 GetClientSize(nvjeq.m_viewXY.m_axisLayout, nvjeq.m_viewXY.m_listXAxes.IndexOf(this), area.oqoio, area.oqoip, nvjeq.oapfv, (int)area.oqoit.Width, true);
                 // The pixel scale uses the width minus one pixel, like the value-to-coordinate
                 // conversions.
@@ -2948,7 +2948,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                     splitArea.esqop = true;
                     m_measureInfo.vumta.Add(splitArea);
                     m_listAreaRects.Add(area.oqoit);
-                    splitArea.esqoq = GetDivLabelValuesByDivSpacing(splitArea.oqoio, splitArea.oqoip, 1, (int)splitArea.oqoit.Width);
+                    splitArea.oqoiv = GetDivLabelValuesByDivSpacing(splitArea.oqoio, splitArea.oqoip, 1, (int)splitArea.oqoit.Width);
                     m_clientSize = -1f;
                     m_fCachedExtent = -1f;
                     GetClientSize(nvjeq.m_viewXY.m_axisLayout, nvjeq.m_viewXY.m_listXAxes.IndexOf(this), area.oqoio, area.oqoip, nvjeq.oapfv, (int)area.oqoit.Width, false);
@@ -3045,7 +3045,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                             widestArea = candidate;
                         }
                     }
-                    widestArea.esqoq = GetDivLabelValuesByDivSpacing(widestArea.oqoio, widestArea.oqoip, 0, (int)widestArea.oqoit.Width);
+                    widestArea.oqoiv = GetDivLabelValuesByDivSpacing(widestArea.oqoio, widestArea.oqoip, 0, (int)widestArea.oqoit.Width);
                     m_clientSize = -1f;
                     m_fCachedExtent = -1f;
                     GetClientSize(nvjeq.m_viewXY.m_axisLayout, nvjeq.m_viewXY.m_listXAxes.IndexOf(this), widestArea.oqoio, widestArea.oqoip, nvjeq.oapfv, (int)widestArea.oqoit.Width, true);
@@ -3060,11 +3060,11 @@ namespace ElvaRo.WinForms.Charting.Axes
                         GetClientSize(nvjeq.m_viewXY.m_axisLayout, nvjeq.m_viewXY.m_listXAxes.IndexOf(this), otherArea.oqoio, otherArea.oqoip, nvjeq.oapfv, (int)otherArea.oqoit.Width, false);
                         if (!m_bCustomTicksEnabled)
                         {
-                            otherArea.esqoq = GetDivLabelValuesByDivSpacing(otherArea.oqoio, otherArea.oqoip, 0, (int)otherArea.oqoit.Width);
+                            otherArea.oqoiv = GetDivLabelValuesByDivSpacing(otherArea.oqoio, otherArea.oqoip, 0, (int)otherArea.oqoit.Width);
                         }
                         else
                         {
-                            otherArea.esqoq = null;
+                            otherArea.oqoiv = null;
                         }
                     }
                 }
@@ -3083,11 +3083,11 @@ namespace ElvaRo.WinForms.Charting.Axes
                 double[] divPositions = GetDivLabelValuesByDivSpacing(m_dMinimum, m_dMaximum, 0, width - marginLeft - marginRight);
                 if (divPositions != null && divPositions.Length != 0)
                 {
-                    singleArea.esqoq = divPositions;
+                    singleArea.oqoiv = divPositions;
                 }
                 else
                 {
-                    singleArea.esqoq = null;
+                    singleArea.oqoiv = null;
                 }
                 m_clientSize = -1f;
                 m_fCachedExtent = -1f;

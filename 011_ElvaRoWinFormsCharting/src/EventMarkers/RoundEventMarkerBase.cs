@@ -144,9 +144,9 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
         }
         #endregion
 
-        internal override bool HandleInput(UserInteractiveDeviceEventArgs e, UserInteractiveDeviceEventType eventType, tcwxv isZ, bool dblclk, bool dblclkCatchExt, bool runScripts)
+        internal override bool ProcessUserInteraction(UserInteractiveDeviceEventArgs e, UserInteractiveDeviceEventType eventType, gtaws isZ, bool dblclk, bool dblclkCatchExt, bool runScripts)
         {
-            return base.HandleInput(e, eventType, isZ, dblclk, dblclkCatchExt, runScripts);
+            return base.ProcessUserInteraction(e, eventType, isZ, dblclk, dblclkCatchExt, runScripts);
         }
 
         /// <summary>Returns a string that represents the current object.</summary>

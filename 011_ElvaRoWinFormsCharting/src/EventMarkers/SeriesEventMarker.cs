@@ -434,8 +434,8 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
         /// converts the drag position into marker values, raises PositionChanged when they move,
         /// and sets nvjfh to request a redraw.
         /// </summary>
-        internal override bool ycjuo(UserInteractiveDeviceEventArgs args, UserInteractiveDeviceEventType eventType,
-            tcwxv state, bool option1, bool option2, bool option3)
+        internal override bool ProcessUserInteraction(UserInteractiveDeviceEventArgs args, UserInteractiveDeviceEventType eventType,
+            gtaws state, bool option1, bool option2, bool option3)
         {
             // The values before the drag are kept so that a change can be detected after the drag
             // values are applied.
@@ -446,7 +446,7 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
                 return false;
             }
 
-            bool result = base.ycjuo(args, eventType, state, option1, option2, option3);
+            bool result = base.ProcessUserInteraction(args, eventType, state, option1, option2, option3);
             
             SeriesBaseXY series = (SeriesBaseXY)nvjep;
             // A series without both axes cannot map pixels to values, so the event is treated as

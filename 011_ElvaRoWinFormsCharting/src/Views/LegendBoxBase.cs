@@ -1466,8 +1466,8 @@ namespace ElvaRo.WinForms.Charting.Views
             return false;
         }
 
-        internal override bool ycjuo(UserInteractiveDeviceEventArgs eventArgs,
-        UserInteractiveDeviceEventType eventType, global::tcwxv deviceState, bool firstOption, bool secondOption,
+        internal override bool ProcessUserInteraction(UserInteractiveDeviceEventArgs eventArgs,
+        UserInteractiveDeviceEventType eventType, global::gtaws deviceState, bool firstOption, bool secondOption,
         bool onEdge)
         {
             bool changed = false;
@@ -1661,7 +1661,7 @@ namespace ElvaRo.WinForms.Charting.Views
             }
 
             // The onEdge flag passed to the base is true whenever an edge is set.
-            return base.ycjuo(eventArgs, eventType, deviceState, firstOption, secondOption, (uint)nvjif != 0);
+            return base.ProcessUserInteraction(eventArgs, eventType, deviceState, firstOption, secondOption, (uint)nvjif != 0);
         }
 
         /// <summary>

@@ -418,7 +418,7 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
         {
           if (amtbt.m_rd != null)
           {
-            return amtbt.m_rd.angfy(anele, x, y);
+            return amtbt.m_rd.IsMouseOverDrawData(anele, x, y);
           }
         }
       }

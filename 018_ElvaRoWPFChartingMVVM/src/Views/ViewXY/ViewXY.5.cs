@@ -632,7 +632,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                                         for (int segmentCount = line.anbap.Length, segment = 0; segment < segmentCount; segment++)
                                         {
                                             // Check for each line segment individually because segments can be overlapping.
-                                            if (amtbt.m_rd.angfy(line.anbap[segment], fx, fy))
+                                            if (amtbt.m_rd.IsMouseOverDrawData(line.anbap[segment], fx, fy))
                                             {
                                                 // A hit on a layer whose entry in m_map.andsr is
                                                 // null is ignored, and the search goes on.
@@ -707,7 +707,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                                                 RectangleRD rect = region.andzo[rectIndex];
                                                 if (rect.Left <= fx && fx <= rect.Right && rect.Top <= fy && fy <= rect.Bottom)
                                                 {
-                                                    if (amtbt.m_rd.angfy(region.andzm, fx, fy))
+                                                    if (amtbt.m_rd.IsMouseOverDrawData(region.andzm, fx, fy))
                                                     {
                                                         if (m_map.andsr[layer] != null)
                                                         {

@@ -111,7 +111,7 @@ namespace ElvaRo.WinForms.Charting
 				if (series.naubo < 1 && !bHasData) {
 					continue;
 				}
-				gtayw segment = xAxis.navbq.yxkhn[xAxis.navbn];
+				Lcal segment = xAxis.navbq.yxkhn[xAxis.navbn];
 				RectangleRD segmentBounds = segment.oqoit;
 				int segmentCount = xAxis.navbq.yxkhn.Count;
 				// The segment is fetched by navbn before this range check, so navbn must already
@@ -312,7 +312,7 @@ namespace ElvaRo.WinForms.Charting
 		/// <param name="bRenderBehindAxes">Render annotations that are behind axes.</param>
 		/// <param name="bBehind">Render annotations that are behind series.</param>
 		/// <param name="segment">Axis segment.</param>
-		private void ibitu(AxisX xAxis, double minimum, double maximum, int iType, int iIndex, RectangleRD rtBounds, bool bRenderBehindAxes, bool bBehind, gtayw segment = null)
+		private void ibitu(AxisX xAxis, double minimum, double maximum, int iType, int iIndex, RectangleRD rtBounds, bool bRenderBehindAxes, bool bBehind, Lcal segment = null)
 		{
 			// Process Annotations in a special way for faster layer grouping.
 			lmtkm.Clear();

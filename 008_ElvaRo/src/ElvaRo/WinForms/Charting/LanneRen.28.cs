@@ -53,7 +53,7 @@ namespace ElvaRo.WinForms.Charting
 			return length;
 		}
 
-		private void DrawScaleBreakX(AxisX axis, gtayw segment, ScaleBreak scaleBreak)
+		private void DrawScaleBreakX(AxisX axis, Lcal segment, ScaleBreak scaleBreak)
 		{
 			float top = this.m_viewXY.natrb.Y;
 			float bottom = this.m_viewXY.natrb.Bottom;

@@ -333,7 +333,7 @@ namespace ElvaRo.WinForms.Charting
                     int segmentCount = axisX.navbq.yxkhn.Count;
                     if (0 <= axisX.navbn && axisX.navbn < segmentCount)
                     {
-                        gtayw segment = axisX.navbq.yxkhn[axisX.navbn];
+                        Lcal segment = axisX.navbq.yxkhn[axisX.navbn];
                         RectangleRD segmentBounds = segment.oqoit;
                         // With a continuous line over a scale break, the clip is widened by the
                         // break gap. On a reversed axis it is also shifted left, so it grows on

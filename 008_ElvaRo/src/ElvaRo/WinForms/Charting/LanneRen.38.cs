@@ -53,7 +53,7 @@ namespace ElvaRo.WinForms.Charting
                 // Default clip is the marker's vertical band (top, height) across the graph width,
                 // starting one pixel right of the left edge value.
                 ElvaRo.RenderingDefinitions.RectangleRD clip = new ElvaRo.RenderingDefinitions.RectangleRD( (float) ( this.lmtkp + 1 ), top, (float) this.ibitf(), height );
-				if ( marker.natkp != null && marker.natkp.navbu != (gtayw) null )
+				if ( marker.natkp != null && marker.natkp.navbu != (Lcal) null )
 				{	//clip to axis segment
 					// When the marker's X axis has a current segment, only the horizontal extent
 					// is narrowed to that segment; top and height stay from the marker band.
@@ -410,7 +410,7 @@ namespace ElvaRo.WinForms.Charting
                                 int tickCount = axisX.navbq.yxkhn.Count;
                                 if ( ( axisX.navbn >= 0 ) && ( axisX.navbn < tickCount ) )
                                 {
-                                    gtayw axisSegment = axisX.navbq.yxkhn[ axisX.navbn ];
+                                    Lcal axisSegment = axisX.navbq.yxkhn[ axisX.navbn ];
 
                                     ElvaRo.RenderingDefinitions.RectangleRD axisSegmentArea = axisSegment.oqoit;
 
@@ -815,7 +815,7 @@ namespace ElvaRo.WinForms.Charting
 						if ( ( builtAxisY != null ) && ( ser.natkp != null ) )
 						{
 							// Get current tick.
-							gtayw axisSegment = axisX.navbq.yxkhn[ axisX.navbn ];
+							Lcal axisSegment = axisX.navbq.yxkhn[ axisX.navbn ];
 
 							// Initial clip value is X-axis segment area.
 							ElvaRo.RenderingDefinitions.RectangleRD neSecondaryClipRegion = axisSegment.oqoit;

@@ -21,7 +21,7 @@ namespace ElvaRo.WinForms.Charting
         /// layout step, a shadow pass and a fill and label pass. Labels under stacking are
         /// collected and drawn last.
         /// </summary>
-        private void ibjat(AxisX axisX, RectangleRD graphArea, gtayw segmentArea = null)
+        private void ibjat(AxisX axisX, RectangleRD graphArea, Lcal segmentArea = null)
         {
             float segmentTop = graphArea.Left;
 

@@ -693,7 +693,7 @@ namespace ElvaRo.WinForms.Charting
         /// or when groupCount is 0. A given area's right edge replaces lmtct minus the right
         /// margin.
         /// </summary>
-        private int ibimh(Axes.AxisX axisX, int groupCount, List<BarGroup> groups, gtayw area = null)
+        private int ibimh(Axes.AxisX axisX, int groupCount, List<BarGroup> groups, Lcal area = null)
         {
             int groupWidth = -1;
             int right = this.lmtct - this.m_viewXY.m_iMarginRight;

@@ -18,7 +18,7 @@ namespace ElvaRo.WinForms.Charting
     {
         #region Bar_Series
 
-		private void ibimj(Axes.AxisX axisX, Axes.AxisY axisY, int groupCount, float zeroPixel, List<BarGroup> barGroups, int groupWidth, gtayw axisSegment = null)
+		private void ibimj(Axes.AxisX axisX, Axes.AxisY axisY, int groupCount, float zeroPixel, List<BarGroup> barGroups, int groupWidth, Lcal axisSegment = null)
         {
             int bar_group_index = 0;
             int bars_bardrawingwidth = 0;

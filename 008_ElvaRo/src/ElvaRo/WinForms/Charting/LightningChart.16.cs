@@ -147,7 +147,7 @@ namespace ElvaRo.WinForms.Charting
                                 {
                                     if (0 <= xAxis.navbn && xAxis.navbn < xAxis.navbq.yxkhn.Count)
                                     {
-                                        gtayw currentInterval = xAxis.navbq.yxkhn[xAxis.navbn];
+                                        Lcal currentInterval = xAxis.navbq.yxkhn[xAxis.navbn];
                                         RectangleRD rect = currentInterval.oqoit;
                                         // For a series drawn continuously over a scale break, the
                                         // clip widens by the break's gap so the curve crosses into

@@ -585,7 +585,7 @@ public sealed partial class LightningChart : UserControl
 		int savedWidth = lmtct;
 		int savedMarginLeft = lmtkp;
 		int savedMarginRight = lmtkr;
-		gtayw scaleBreak = null;
+		Lcal scaleBreak = null;
 		if (segmentIndex >= 0)
 		{
 			if (pass == 0)

@@ -26,7 +26,7 @@ namespace ElvaRo.WinForms.Charting
 	/// </summary>
 	public sealed partial class LightningChart : UserControl, IChartNode
 	{
-		private void RenderChartEventMarkers(ElvaRo.WinForms.Charting.Axes.AxisX xAxis, double minimum, double maximum, int renderPass, global::gtayw segment = null)
+		private void RenderChartEventMarkers(ElvaRo.WinForms.Charting.Axes.AxisX xAxis, double minimum, double maximum, int renderPass, global::Lcal segment = null)
 		{
 			if (m_viewXY.m_listChartEventMarkers == null || m_viewXY.m_listChartEventMarkers.Count < 1)
 				return;
@@ -387,7 +387,7 @@ namespace ElvaRo.WinForms.Charting
 		/// <param name="y">y coordinate</param>
 		/// <param name="marker">event marker</param>
 		/// <param name="items">label item list to be added to</param>
-		private void RenderMarkerShape<f>(float x, float y, ElvaRo.WinForms.Charting.EventMarkers.EventMarkerCommonBase<f> marker, int renderPass, ref List<BatchTextDrawItem> items, bool clipToGraph, bool labelFlag, global::gtayw segment = null) where f: ChartNode
+		private void RenderMarkerShape<f>(float x, float y, ElvaRo.WinForms.Charting.EventMarkers.EventMarkerCommonBase<f> marker, int renderPass, ref List<BatchTextDrawItem> items, bool clipToGraph, bool labelFlag, global::Lcal segment = null) where f: ChartNode
 		{
 			if (ChartTools.whyno(x) || ChartTools.whyno(y))
 				return;
@@ -706,7 +706,7 @@ namespace ElvaRo.WinForms.Charting
 				
 				if (marker.natkp != null && marker.natkp.navbu != null)
 				{
-					global::gtayw gs = marker.natkp.navbu;
+					global::Lcal gs = marker.natkp.navbu;
 
 					viewportHorizontal.X = gs.oqoit.Left;
 					viewportHorizontal.Width = gs.oqoit.Width;

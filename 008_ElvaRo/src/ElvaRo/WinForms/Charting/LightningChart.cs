@@ -1282,10 +1282,10 @@ namespace ElvaRo.WinForms.Charting
 
 			//Move the scrollbars
 			foreach (HorizontalScrollBar scrollBar in m_listHorizontalScrollBars)
-				scrollBar.yqngs(deviceArgs, UserInteractiveDeviceEventType.WheelScrolled, global::gtaws.apoit, true, false, false);
+				scrollBar.ProcessUserInteraction(deviceArgs, UserInteractiveDeviceEventType.WheelScrolled, global::gtaws.apoit, true, false, false);
 
 			foreach (VerticalScrollBar scrollBar in m_listVerticalScrollBars)
-				scrollBar.yqngs(deviceArgs, UserInteractiveDeviceEventType.WheelScrolled, global::gtaws.apoit, true, false, false);
+				scrollBar.ProcessUserInteraction(deviceArgs, UserInteractiveDeviceEventType.WheelScrolled, global::gtaws.apoit, true, false, false);
 
 			bool handled = false;
 
@@ -1391,27 +1391,27 @@ namespace ElvaRo.WinForms.Charting
 			{
 				case ActiveView.ViewXY:
 				{
-					m_viewXY.yqngs(deviceArgs, deviceArgs.EventType, this);
+					m_viewXY.ProcessUserInteraction(deviceArgs, deviceArgs.EventType, this);
 					break;
 				}
 				case ActiveView.ViewPolar:
 				{
-					m_viewPolar.yqngs(deviceArgs, deviceArgs.EventType, this);
+					m_viewPolar.ProcessUserInteraction(deviceArgs, deviceArgs.EventType, this);
 					break;
 				}
 				case ActiveView.ViewSmith:
 				{
-					m_viewSmith.yqngs(deviceArgs, deviceArgs.EventType, this);
+					m_viewSmith.ProcessUserInteraction(deviceArgs, deviceArgs.EventType, this);
 					break;
 				}
 				case ActiveView.View3D:
 				{
-					m_view3D.yqngs(deviceArgs, deviceArgs.EventType, this);
+					m_view3D.ProcessUserInteraction(deviceArgs, deviceArgs.EventType, this);
 					break;
 				}
 				case ActiveView.ViewPie3D:
 				{
-					m_viewPie3D.yqngs(deviceArgs, deviceArgs.EventType, this);
+					m_viewPie3D.ProcessUserInteraction(deviceArgs, deviceArgs.EventType, this);
 					break;
 				}
 			}

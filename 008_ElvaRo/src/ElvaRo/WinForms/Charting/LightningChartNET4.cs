@@ -17,7 +17,7 @@ namespace ElvaRo.WinForms.Charting {
         /// Builds the clip region for an annotation drawing pass. It may also change bounds and
         /// clipBounds through ref, so callers must read them again after the call.
         /// </summary>
-        private DrawData ibiyi(int pass, int stage, AnnotationXY annotation, gtayw segment, bool clipSides, ref RectangleRD bounds, ref RectangleRD clipBounds, bool useRenderer) {
+        private DrawData ibiyi(int pass, int stage, AnnotationXY annotation, Lcal segment, bool clipSides, ref RectangleRD bounds, ref RectangleRD clipBounds, bool useRenderer) {
             List<RectangleRD> clipRects = new List<RectangleRD>(WM_ENABLE);
 
             // These four strips cover everything outside the graph area, so the annotation is cut
@@ -578,7 +578,7 @@ namespace ElvaRo.WinForms.Charting {
         /// Sends bar drawing to the routine for the current orientation; with no bar series,
         /// nothing happens.
         /// </summary>
-        private void ibiyo(AxisX xAxis, RectangleRD area, bool draw, gtayw segment = null) {
+        private void ibiyo(AxisX xAxis, RectangleRD area, bool draw, Lcal segment = null) {
             if (this.m_viewXY.m_listBarSeries == null || this.m_viewXY.m_listBarSeries.Count < 1) {
                 return;
             }

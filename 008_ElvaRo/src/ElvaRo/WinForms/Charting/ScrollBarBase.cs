@@ -4,6 +4,7 @@ using System.Windows.Forms;
 
 using ElvaRo.WinForms.Charting.Axes;
 using ElvaRo.RenderingDefinitions;
+using ElvaRo.RenderingEngine;
 using ElvaRo.WinForms.Charting.SeriesXY;
 using ElvaRo.WinForms.Charting.Views;
 using ElvaRo.WinForms.Charting.Views.ViewXY;
@@ -294,12 +295,12 @@ namespace ElvaRo.WinForms.Charting
 		}
 		internal void Reset()
 		{
-			RenderableObject.SafeDispose(ref rdoLabel_Up);
-			RenderableObject.SafeDispose(ref rdoLabel_Down);
-			RenderableObject.SafeDispose(ref rdoModel);
-			RenderableObject.SafeDispose(ref rdoModelQuality);
-			RenderableObject.SafeDispose(ref rdoImage_BackgroundFill);
-			RenderableObject.SafeDispose(ref rdoMesh);
+			DrawData.DisposeAndNull(ref rdoLabel_Up);
+			DrawData.DisposeAndNull(ref rdoLabel_Down);
+			DrawData.DisposeAndNull(ref rdoModel);
+			DrawData.DisposeAndNull(ref rdoModelQuality);
+			DrawData.DisposeAndNull(ref rdoImage_BackgroundFill);
+			DrawData.DisposeAndNull(ref rdoMesh);
 			if (m_backgroundFill != null) m_backgroundFill.Reset();
 		}
 		#endregion
@@ -367,17 +368,17 @@ namespace ElvaRo.WinForms.Charting
 
 		#region Rendering
 		[NonSerialized]
-        internal RenderableObject rdoLabel_Up;
+        internal DrawData rdoLabel_Up;
 		[NonSerialized]
-        internal RenderableObject rdoLabel_Down;
+        internal DrawData rdoLabel_Down;
 		[NonSerialized]
-        internal RenderableObject rdoModel;
+        internal DrawData rdoModel;
 		[NonSerialized]
-        internal RenderableObject rdoModelQuality;
+        internal DrawData rdoModelQuality;
         [NonSerialized]
-		internal RenderableObject rdoImage_BackgroundFill;
+		internal DrawData rdoImage_BackgroundFill;
         [NonSerialized]
-        internal RenderableObject rdoMesh;
+        internal DrawData rdoMesh;
 		#endregion
 
 		#endregion

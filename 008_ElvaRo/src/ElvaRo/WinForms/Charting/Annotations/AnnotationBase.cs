@@ -4238,7 +4238,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
         /// body drags are applied in the Drag state. Every user change raises its event before the
         /// change is reported through ExecPropertyChanged.
         /// </summary>
-        internal override bool yqngs(
+        internal override bool ProcessUserInteraction(
             UserInteractiveDeviceEventArgs args,
             UserInteractiveDeviceEventType eventType,
             InteractionSource source,
@@ -4267,7 +4267,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
 
             int pageIndex = DetectPositionOverSweepPageIndex((int)x);
 
-            bool handled = base.yqngs(args, eventType, InteractionSource.apoit, cursorAlreadySet, outsideMargins, otherHandled);
+            bool handled = base.ProcessUserInteraction(args, eventType, InteractionSource.apoit, cursorAlreadySet, outsideMargins, otherHandled);
 
             // This modifier snaps rotation to 15° steps and makes resizes keep proportions or stay
             // symmetric.

@@ -268,9 +268,9 @@ namespace ElvaRo.WinForms.Charting.Annotations
         internal bool m_bClipWhenXAxisSweeping = true;
         internal bool m_bRenderBehindAxes = true;
         [NonSerialized]
-        internal tasqq anfxh;
+        internal Lcal anfxh;
         [NonSerialized]
-        internal tasqq anfxi;
+        internal Lcal anfxi;
         internal int m_iAssignYAxisIndex;
         internal int m_iAssignXAxisIndex;
         internal PointDoubleXY m_locationAxisValues;
@@ -720,8 +720,8 @@ namespace ElvaRo.WinForms.Charting.Annotations
         /// </summary>
         private float ValueToBlockCoord(double minimum, double maximum, double value, int sweepPageIndex = 0)
         {
-            tasqq eAtMin = null;
-            tasqq eAtMax = null;
+            Lcal eAtMin = null;
+            Lcal eAtMax = null;
             int nDisplayBlockIndexLast = 0;
             double range = natkp.anfif.vuomg;
             if (sweepPageIndex <= 0) nDisplayBlockIndexLast = natkp.navbq.yxkhn.Count - 1;
@@ -735,7 +735,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
             // value, and from the end for the last block ending at or before it.
             for (int i = 0; i <= nDisplayBlockIndexLast; i++)
             {
-                tasqq e
+                Lcal e
                     = sweepPageIndex <= 0 ? natkp.navbq.yxkhn[i] :
                     natkp.navbq.amzno[i];
 
@@ -910,7 +910,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
         /// Tells whether any part of the annotation reaches the clip area. clipMode 2 clips to the
         /// X axis span of the sweep page, and a given block clips to that block.
         /// </summary>
-        internal bool anfxm(int sweepPageIndex, int clipMode, tasqq block = null)
+        internal bool anfxm(int sweepPageIndex, int clipMode, Lcal block = null)
         {
             if (anakm == null)
             {
@@ -1243,7 +1243,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
         /// Draws a box sized by axis values inside one display block. Edges that fall in a break
         /// are pinned to the nearest block edge, or give NaN when the break is hidden.
         /// </summary>
-        internal void anbbk(tasqq block, int sweepPageIndex, bool useSecondaryRenderer = false)
+        internal void anbbk(Lcal block, int sweepPageIndex, bool useSecondaryRenderer = false)
         {
             if (!useSecondaryRenderer)
             {
@@ -1262,13 +1262,13 @@ namespace ElvaRo.WinForms.Charting.Annotations
                 yTop = swap;
             }
             anfxe = false;
-            tasqq blockAtMin = null;
-            tasqq blockAtMax = null;
+            Lcal blockAtMin = null;
+            Lcal blockAtMax = null;
             ScaleBreak breakAtMin = natkp.anfjt(m_boundsAxisValues.m_dXMin);
             ScaleBreak breakAtMax = natkp.anfjt(m_boundsAxisValues.m_dXMax);
             bool breakAtMinVisible = breakAtMin != null ? breakAtMin.anfpg(natkp.m_dMinimum, natkp.m_dMaximum) : false;
             bool breakAtMaxVisible = breakAtMax != null ? breakAtMax.anfpg(natkp.m_dMinimum, natkp.m_dMaximum) : false;
-            List<tasqq> blocks = sweepPageIndex == 0 ? natkp.navbq.yxkhn : natkp.navbq.amzno;
+            List<Lcal> blocks = sweepPageIndex == 0 ? natkp.navbq.yxkhn : natkp.navbq.amzno;
 
             // Blocks are searched only for edges outside breaks. Max is searched from the end and
             // min from the start, so a value between blocks takes the closest block on its side.
@@ -1279,14 +1279,14 @@ namespace ElvaRo.WinForms.Charting.Annotations
                 {
                     if (breakAtMax == null)
                     {
-                        tasqq fromEnd = blocks[last - i];
+                        Lcal fromEnd = blocks[last - i];
                         if ((fromEnd.oqoio <= m_boundsAxisValues.m_dXMax && m_boundsAxisValues.m_dXMax <= fromEnd.oqoip)
                             || (blockAtMax == null && fromEnd.oqoio < m_boundsAxisValues.m_dXMax))
                             blockAtMax = fromEnd;
                     }
                     if (breakAtMin == null)
                     {
-                        tasqq fromStart = blocks[i];
+                        Lcal fromStart = blocks[i];
                         if ((fromStart.oqoio <= m_boundsAxisValues.m_dXMin && m_boundsAxisValues.m_dXMin <= fromStart.oqoip)
                             || (blockAtMin == null && m_boundsAxisValues.m_dXMin < fromStart.oqoip))
                             blockAtMin = fromStart;
@@ -1360,7 +1360,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
             anfuu(sweepPageIndex, firstFlag, secondFlag, target, center, size, renderSize);
         }
 
-        private bool IsPointInsideBlock(tasqq block, PointFloat point)
+        private bool IsPointInsideBlock(Lcal block, PointFloat point)
         {
             return block.oqoit.Left <= point.X && point.X <= block.oqoit.Right
                 && block.oqoit.Top <= point.Y && point.Y <= block.oqoit.Bottom;
@@ -1377,7 +1377,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
             for (int i = 0; i < natkp.navbq.yxkhn.Count; i++)
             {
                 double previous = nearest;
-                tasqq block = natkp.navbq.yxkhn[i];
+                Lcal block = natkp.navbq.yxkhn[i];
                 double distanceToMin = Math.Abs(block.oqoio - value);
                 if (distanceToMin <= nearest)
                 {

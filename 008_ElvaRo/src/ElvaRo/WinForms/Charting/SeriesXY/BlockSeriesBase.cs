@@ -238,8 +238,8 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 {
                     segmentIndex = natkp.xqrmz(x);
                 }
-                List<gtayw> listSegmentsX = (segmentIndex == 0) ? natkp.navbq.yxkhn : natkp.navbq.yxkho;
-                gtayw axisSegmentX = null;
+                List<Lcal> listSegmentsX = (segmentIndex == 0) ? natkp.navbq.yxkhn : natkp.navbq.yxkho;
+                Lcal axisSegmentX = null;
                 for (int nn = 0; nn < listSegmentsX.Count; nn++)
                 {
                     if (listSegmentsX[nn].oqoit.Left <= x && x <= listSegmentsX[nn].oqoit.Right)
@@ -1866,7 +1866,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         /// candidate nearest the cursor; its values come from converting the pixel position back
         /// through the axes. NaN is returned when there is no candidate.
         /// </summary>
-        internal PointFloat inhwn(PointFloat point1, PointFloat point2, gtayw segment,
+        internal PointFloat inhwn(PointFloat point1, PointFloat point2, Lcal segment,
             RectangleRD area, int segmentIndex, long index1, long index2, PointFloat cursorPoint, ref float distance, out PointDouble2D value)
         {
             List<PointFloat> list0 = new List<PointFloat>(2);
@@ -2193,7 +2193,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             }
             else
             {
-                gtayw valueRange = this.natkp.xqrnz((int)x, (int)cursorPoint.Y, segmentIndex, true);
+                Lcal valueRange = this.natkp.xqrnz((int)x, (int)cursorPoint.Y, segmentIndex, true);
                 if (valueRange == null)
                 {
                     snappedPoint = new PointFloat(float.NaN, float.NaN);

@@ -898,7 +898,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 				return;
 			}
 			int fTimeGrp = (int)natkp.xqrne((minX + maxX) / 2, false, null);
-			gtayw xAxisTimeGroup;
+			Lcal xAxisTimeGroup;
 			if (!natkp.xqrnc() || !natkp.xqrna(fTimeGrp, groupIndex, out xAxisTimeGroup))
 			{
 				xAxisTimeGroup = natkp.navbu;
@@ -1523,8 +1523,8 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 			if (useDIP) x = DpiHelper.DipToPx(x, true);
 			lock (naukh)
 			{
-				List<gtayw> listGraph = natkp.navbq.yxkho;
-				gtayw graphSource = null;
+				List<Lcal> listGraph = natkp.navbq.yxkho;
+				Lcal graphSource = null;
 				for (int i = 0; i < listGraph.Count; i++)
 				{
 					if (listGraph[i].oqoit.Left <= x && x <= listGraph[i].oqoit.Right)
@@ -1859,7 +1859,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 					this.natkp.xqrnh((int)fPxX - 1, out dXAxisValueMin, false);
 				}
 
-				gtayw graph = this.natkp.xqrnz((int)fPxX, (int)position.Y, iGraphIndex, false);
+				Lcal graph = this.natkp.xqrnz((int)fPxX, (int)position.Y, iGraphIndex, false);
 				if (graph == null || m_lBitCount < 1)
 				{
 					coordinate = new ElvaRo.RenderingDefinitions.PointFloat(float.NaN, float.NaN);

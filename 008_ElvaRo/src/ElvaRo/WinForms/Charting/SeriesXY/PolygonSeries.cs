@@ -906,10 +906,10 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 		}
 
 		#region mousehighlight events
-		internal override bool yqngs(UserInteractiveDeviceEventArgs e, UserInteractiveDeviceEventType userEventType, gtaws getClosest,
+		internal override bool ProcessUserInteraction(UserInteractiveDeviceEventArgs e, UserInteractiveDeviceEventType userEventType, gtaws getClosest,
 			bool mouseIsOverSeries, bool optimiseDimming, bool onlyIfDrawing)
 		{
-			bool bRet = base.yqngs(e, userEventType, getClosest, mouseIsOverSeries, optimiseDimming, onlyIfDrawing);
+			bool bRet = base.ProcessUserInteraction(e, userEventType, getClosest, mouseIsOverSeries, optimiseDimming, onlyIfDrawing);
 			// Cached draw data depends on the highlight state, so it is rebuilt when that state
 			// changes.
 			if (natjq != natjo) { FreeDrawData(false); }
@@ -1502,8 +1502,8 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 			if (naukb == null || !m_bVisible || natwq < 1) return rt;
 
 			int focusedGridKey = natkp.xqrmz(dataPointPx.X);
-			global::gtayw xa = natkp.xqrnz((int)dataPointPx.X, 0, focusedGridKey, true);
-			if (xa == (global::gtayw)null) return rt;
+			global::Lcal xa = natkp.xqrnz((int)dataPointPx.X, 0, focusedGridKey, true);
+			if (xa == (global::Lcal)null) return rt;
 
 			float nClosestDist = float.MaxValue;
 			int nClosestIndex = -1;

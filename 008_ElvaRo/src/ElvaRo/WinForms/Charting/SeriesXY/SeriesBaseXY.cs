@@ -919,7 +919,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         /// Calculates the y pixel coordinate of the series at the x pixel coordinate, using the nearest data points
         /// or the line between them. The x coordinate may be moved onto the nearest data point.
         /// </summary>
-        virtual internal int SolveNearestPointYValueY(ref float x, bool opposite, LineSeriesCoordinateSolveResult lineSeriesSolve, DigitalLineSeriesCoordinateSolveResult digitalSolve, bool polyLineSeries, double currentOffsetX, double currentOffsetY, ScaleBreakPartInfo scaleBreakInfo = null)
+        virtual internal int SolveNearestPointYValueY(ref float x, bool opposite, LineSeriesCoordinateSolveResult lineSeriesSolve, DigitalLineSeriesCoordinateSolveResult digitalSolve, bool polyLineSeries, double currentOffsetX, double currentOffsetY, Lcal scaleBreakInfo = null)
         {
             // The result is a y pixel coordinate, and x may be moved onto the nearest data point.
             // opposite selects the digital line path and its solve result and long indexes;
@@ -937,8 +937,8 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
             if (scaleBreakInfo != null)
             {
-                currentOffsetX = scaleBreakInfo.xMin;
-                currentOffsetY = scaleBreakInfo.xMax;
+                currentOffsetX = scaleBreakInfo.oqoio;
+                currentOffsetY = scaleBreakInfo.oqoip;
             }
 
             // The point count must match the indexing used below: long for the digital path, int
@@ -1136,7 +1136,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         /// Converts two data points to pixels and orders them left to right, swapping y along with
         /// x so the slope keeps its sign. width is never negative, and height may be.
         /// </summary>
-        internal void CalculateStepLine(PointDouble2D p1, PointDouble2D p2, bool ContinuousOverScaleBreak, out float width, out float height, out float rectLeft, out float rectRight, out float rectTop, out float rectBottom, ScaleBreakPartInfo scaleBreakInfo = null)
+        internal void CalculateStepLine(PointDouble2D p1, PointDouble2D p2, bool ContinuousOverScaleBreak, out float width, out float height, out float rectLeft, out float rectRight, out float rectTop, out float rectBottom, Lcal scaleBreakInfo = null)
         {
             rectLeft = xAxis.GetPixelCoordinate(p1.m_X, ContinuousOverScaleBreak, scaleBreakInfo);
             rectRight = xAxis.GetPixelCoordinate(p2.m_X, ContinuousOverScaleBreak, scaleBreakInfo);
@@ -2134,7 +2134,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             PointFloat p1,
             PointFloat p2,
             RectangleRD dataArea,
-            ScaleBreakPartInfo scaleBreakInfo,
+            Lcal scaleBreakInfo,
             int retHelper)
         {
             AvoidanceResults results;
@@ -2234,7 +2234,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                     // Sorted, merged areas are walked in order. Those outside the current scale
                     // break part, or already passed, are skipped. The visible gap between the
                     // previous clip end and this clip's begin becomes a keep rectangle.
-                    if (clipArea.m_ClipDirection == ClipDirection.X && !(clipArea.m_End <= scaleBreakInfo.xMin || scaleBreakInfo.xMax <= clipArea.m_Begin || clipArea.m_End <= minimum))
+                    if (clipArea.m_ClipDirection == ClipDirection.X && !(clipArea.m_End <= scaleBreakInfo.oqoio || scaleBreakInfo.oqoip <= clipArea.m_Begin || clipArea.m_End <= minimum))
                     {
                         minimum = clipArea.m_End;
 
@@ -2407,8 +2407,8 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
                             var clipRect = new RectangleRD();
 
-                            clipRect.X = scaleBreakInfo.graphRect.Left;
-                            clipRect.Width = scaleBreakInfo.graphRect.Width;
+                            clipRect.X = scaleBreakInfo.oqoit.Left;
+                            clipRect.Width = scaleBreakInfo.oqoit.Width;
                             float yp = yAxis.GetPixelCoordinate(clipArea.m_Begin);
 
                             if (yaxis_rev)
@@ -2479,8 +2479,8 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                             {
                                 var clipRect = new RectangleRD();
 
-                                clipRect.X = scaleBreakInfo.graphRect.Left;
-                                clipRect.Width = scaleBreakInfo.graphRect.Width;
+                                clipRect.X = scaleBreakInfo.oqoit.Left;
+                                clipRect.Width = scaleBreakInfo.oqoit.Width;
 
                                 if (yaxis_rev)
                                 {
@@ -2505,8 +2505,8 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                             {
                                 var clipRect = new RectangleRD();
 
-                                clipRect.X = scaleBreakInfo.graphRect.Left;
-                                clipRect.Width = scaleBreakInfo.graphRect.Width;
+                                clipRect.X = scaleBreakInfo.oqoit.Left;
+                                clipRect.Width = scaleBreakInfo.oqoit.Width;
 
                                 if (yaxis_rev)
                                 {
@@ -2655,13 +2655,13 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         /// between two data points, and returns the x of the hit or NaN. NaN means no part of the
         /// segment is in this scale break part, or no new hit was found.
         /// </summary>
-        internal float GetPointDistSq(PointFloat ip1, ref float dp1, ref PointFloat returnPoint, ref PointDouble2D xy, double point1X, double point1Y, double point2X, double point2Y, ScaleBreakPartInfo scaleBreakInfo, bool limitToStackSegment, out bool firstp1, bool usePointArray = true)
+        internal float GetPointDistSq(PointFloat ip1, ref float dp1, ref PointFloat returnPoint, ref PointDouble2D xy, double point1X, double point1Y, double point2X, double point2Y, Lcal scaleBreakInfo, bool limitToStackSegment, out bool firstp1, bool usePointArray = true)
         {
             firstp1 = true;
 
             // Both ends over scales.
-            if (point1X < scaleBreakInfo.xMin && point2X < scaleBreakInfo.xMin ||
-                scaleBreakInfo.xMax < point1X && scaleBreakInfo.xMax < point2X)
+            if (point1X < scaleBreakInfo.oqoio && point2X < scaleBreakInfo.oqoio ||
+                scaleBreakInfo.oqoip < point1X && scaleBreakInfo.oqoip < point2X)
             {
                 return float.NaN;
             }
@@ -2691,7 +2691,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             temp2.X = (int)left;
             temp2.Y = (float)System.Math.Floor(yAxis.GetPixelCoordinate(point2Y) + 0.5);
 
-            RectangleRD area = scaleBreakInfo.graphRect;
+            RectangleRD area = scaleBreakInfo.oqoit;
 
             if (limitToStackSegment)
             {
@@ -2904,7 +2904,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         /// <summary>
         /// Gets the scale break part info of the x pixel coordinate.
         /// </summary>
-        internal bool TryGetScaleBreakPartInfo(float x, int scaleBreakIndex, out ScaleBreakPartInfo scaleBreakInfo)
+        internal bool TryGetScaleBreakPartInfo(float x, int scaleBreakIndex, out Lcal scaleBreakInfo)
         {
             scaleBreakInfo = xAxis.GetScaleBreakPartInfo((int)x, 0, scaleBreakIndex, true);
             return scaleBreakInfo != null;

@@ -912,7 +912,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 					// An axis is skipped only when it is naton and idle.
 					if (naton != (object)listYAxis || listYAxis.natjo != UserInteractiveObject.InteractionState.Idle)
 					{
-						listYAxis.yqngs(deviceState, eventType, gtaws.apoit, true, tracking, false);
+						listYAxis.ProcessUserInteraction(deviceState, eventType, gtaws.apoit, true, tracking, false);
 						if (natom.asmbq is SeriesBaseXY)
 						{
 							SeriesBaseXY seriesBaseXY = natom.asmbq as SeriesBaseXY;

@@ -33,7 +33,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                     // The naton axis is skipped unless it is already out of the Normal state.
                     if ((axis != naton)||(axis.natjo != UserInteractiveObject.InteractionState.Normal))
                     {
-                        axis.yqngs(eventArgs, eventType, global::gtaws.apoit, true, flag, false);
+                        axis.ProcessUserInteraction(eventArgs, eventType, global::gtaws.apoit, true, flag, false);
                         if (natom.asmbq is SeriesBaseXY)
                         {
                             SeriesBaseXY series = (SeriesBaseXY)natom.asmbq;
