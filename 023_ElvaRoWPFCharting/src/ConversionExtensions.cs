@@ -26,7 +26,7 @@ namespace ElvaRo.WPF.Charting
         {
             return new SizeInt(value.Width, value.Height);
         }
-        internal static BorderType ToChartType(this xtouj value)
+        internal static BorderType ToChartType(this ElvaRo.RenderingDefinitions.BorderType value)
         {
             // The cast carries the numeric value across unchanged, so both enums must keep the
             // same member values in the same meaning.
@@ -42,10 +42,113 @@ namespace ElvaRo.WPF.Charting
             }
             return points;
         }
+        // Added for the engine boundary: the chart's public points, sizes and enums are handed to
+        // ElvaRo.Core, whose types of the same names are internal. Each enum pair has the same
+        // members with the same values, so a cast carries them across.
+        internal static ElvaRo.RenderingDefinitions.PointFloat[] ToRenderingType(this PointFloat[] value)
+        {
+            var points = new ElvaRo.RenderingDefinitions.PointFloat[value.Length];
+            for (int i = 0; i < value.Length; i++)
+            {
+                points[i] = new ElvaRo.RenderingDefinitions.PointFloat(value[i].X, value[i].Y);
+            }
+            return points;
+        }
+        internal static ElvaRo.RenderingDefinitions.PointFloat[] ToRenderingType(this System.Collections.Generic.IList<PointFloat> value)
+        {
+            var points = new ElvaRo.RenderingDefinitions.PointFloat[value.Count];
+            for (int i = 0; i < points.Length; i++)
+            {
+                points[i] = new ElvaRo.RenderingDefinitions.PointFloat(value[i].X, value[i].Y);
+            }
+            return points;
+        }
+        internal static ElvaRo.RenderingDefinitions.PointFloat[][] ToRenderingType(this PointFloat[][] value)
+        {
+            var arrays = new ElvaRo.RenderingDefinitions.PointFloat[value.Length][];
+            for (int i = 0; i < value.Length; i++)
+            {
+                arrays[i] = value[i]?.ToRenderingType();
+            }
+            return arrays;
+        }
+        internal static PointFloat[][] ToChartType(this ElvaRo.RenderingDefinitions.PointFloat[][] value)
+        {
+            var arrays = new PointFloat[value.Length][];
+            for (int i = 0; i < value.Length; i++)
+            {
+                arrays[i] = value[i]?.ToChartType();
+            }
+            return arrays;
+        }
+        internal static SizeFloat ToChartType(this ElvaRo.RenderingDefinitions.SizeFloat value)
+        {
+            return new SizeFloat(value.Width, value.Height);
+        }
+        internal static ElvaRo.RenderingDefinitions.SizeFloat ToRenderingType(this SizeFloat value)
+        {
+            return new ElvaRo.RenderingDefinitions.SizeFloat(value.Width, value.Height);
+        }
+        internal static PointDouble3D ToChartType(this ElvaRo.RenderingDefinitions.PointDouble3D value)
+        {
+            return new PointDouble3D(value.X, value.Y, value.Z);
+        }
+        internal static ElvaRo.RenderingDefinitions.PointDouble3D ToRenderingType(this PointDouble3D value)
+        {
+            return new ElvaRo.RenderingDefinitions.PointDouble3D(value.X, value.Y, value.Z);
+        }
+        internal static LinePattern ToChartType(this ElvaRo.RenderingDefinitions.LinePattern value)
+        {
+            return (LinePattern)(int)value;
+        }
+        internal static ElvaRo.RenderingDefinitions.LinePattern ToRenderingType(this LinePattern value)
+        {
+            return (ElvaRo.RenderingDefinitions.LinePattern)(int)value;
+        }
+        internal static Direction ToChartType(this ElvaRo.RenderingDefinitions.Direction value)
+        {
+            return (Direction)(int)value;
+        }
+        internal static ElvaRo.RenderingDefinitions.Direction ToRenderingType(this Direction value)
+        {
+            return (ElvaRo.RenderingDefinitions.Direction)(int)value;
+        }
+        internal static GradientFillPoint ToChartType(this ElvaRo.RenderingDefinitions.GradientFillPoint value)
+        {
+            return (GradientFillPoint)(int)value;
+        }
+        internal static ElvaRo.RenderingDefinitions.GradientFillPoint ToRenderingType(this GradientFillPoint value)
+        {
+            return (ElvaRo.RenderingDefinitions.GradientFillPoint)(int)value;
+        }
+        internal static Shape ToChartType(this ElvaRo.RenderingDefinitions.Shape value)
+        {
+            return (Shape)(int)value;
+        }
+        internal static ElvaRo.RenderingDefinitions.Shape ToRenderingType(this Shape value)
+        {
+            return (ElvaRo.RenderingDefinitions.Shape)(int)value;
+        }
+        internal static BitmapFillLayout ToChartType(this ElvaRo.RenderingDefinitions.BitmapFillLayout value)
+        {
+            return (BitmapFillLayout)(int)value;
+        }
+        internal static ElvaRo.RenderingDefinitions.BitmapFillLayout ToRenderingType(this BitmapFillLayout value)
+        {
+            return (ElvaRo.RenderingDefinitions.BitmapFillLayout)(int)value;
+        }
+        internal static LineAntialias ToChartType(this ElvaRo.RenderingDefinitions.LineAntialias value)
+        {
+            return (LineAntialias)(int)value;
+        }
+        internal static ElvaRo.RenderingDefinitions.LineAntialias ToRenderingType(this LineAntialias value)
+        {
+            return (ElvaRo.RenderingDefinitions.LineAntialias)(int)value;
+        }
         internal static Color ToColor(this int value)
         {
             // The int is read as packed ARGB, alpha in the top byte.
-            var c = ExtensionsClass.ToWpfColor(System.Drawing.Color.FromArgb(value));
+            var c = ConversionRoutines.ToWPFColor(System.Drawing.Color.FromArgb(value));
             return c;
         }
     }

@@ -378,10 +378,10 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
         internal ElvaRo.RenderingDefinitions.PointFloat[] rjsif(PointFloat[] intArray, float yTop, float yHeight, double xMin, double xMax, AxisX xAxis, AxisY yAxis)
         {
             // Null input gives an empty array here, not null.
-            if (intArray == null || rjleg == null) return new PointFloat[0];
+            if (intArray == null || rjleg == null) return new ElvaRo.RenderingDefinitions.PointFloat[0];
 
             int count = intArray.Length;
-            PointFloat[] pointFloat = new ElvaRo.RenderingDefinitions.PointFloat[count];
+            PointFloat[] pointFloat = new ElvaRo.WPF.Charting.PointFloat[count];
             double xDiff = 0;
             double yDiff = 0;
             if (yAxis.m_scaleType == ScaleType.Linear && xAxis.m_scaleType == ScaleType.Linear)
@@ -413,7 +413,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                     pointFloat[i].X = left + (float)((intArray[i].X - xMin) * xDiff);
                     pointFloat[i].Y = right - (float)((intArray[i].Y - min) * yDiff);
                 }
-                return pointFloat;
+                return pointFloat.ToRenderingType();
             }
 
             if (xAxis.m_scaleType == ScaleType.Linear)
@@ -482,7 +482,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                     }
                 }
             }
-            return pointFloat;
+            return pointFloat.ToRenderingType();
         }
 
         /// <summary>
@@ -727,7 +727,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             if (point == null || rjleg == null) return null;
 
             int count = point.Length;
-            PointFloat[] pointFloat = new ElvaRo.RenderingDefinitions.PointFloat[count];
+            PointFloat[] pointFloat = new ElvaRo.WPF.Charting.PointFloat[count];
             double xDiff = 0;
             double yDiff = 0;
 
@@ -769,7 +769,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 rjsij(point, yHeight - 1, xMin, xMax, xAxis, yAxis, pointFloat, xDiff, yDiff, left, right, false);
             }
 
-            return pointFloat;
+            return pointFloat.ToRenderingType();
         }
 
 

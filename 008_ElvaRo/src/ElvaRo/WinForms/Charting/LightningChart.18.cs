@@ -260,7 +260,7 @@ public sealed partial class LightningChart : UserControl
 		{
 			switch (series.m_style)
 			{
-			case StockStyle.Candlestick:
+			case StockStyle.CandleStick:
 			{
 				StockSeriesPointCoordinates[] coordinates = null;
 				if (pass == 0 && 0 < series.nauld.Count && 0 < series.nauld[bufferIndex].Count)

@@ -10,10 +10,10 @@ using ElvaRo.RenderingEngine;
 using ElvaRo.WPF.Charting;
 using PointFloat = ElvaRo.RenderingDefinitions.PointFloat;
 using SizeFloat = ElvaRo.RenderingDefinitions.SizeFloat;
-using BitmapFillLayout = ElvaRo.RenderingDefinitions.BitmapFillLayout;
-using Direction = ElvaRo.RenderingDefinitions.Direction;
-using GradientFillPoint = ElvaRo.RenderingDefinitions.GradientFillPoint;
-using Shape = ElvaRo.RenderingDefinitions.Shape;
+using BitmapFillLayout = ElvaRo.WPF.Charting.BitmapFillLayout;
+using Direction = ElvaRo.WPF.Charting.Direction;
+using GradientFillPoint = ElvaRo.WPF.Charting.GradientFillPoint;
+using Shape = ElvaRo.WPF.Charting.Shape;
 
 namespace ElvaRo.RenderingEngines.Gdi
 {

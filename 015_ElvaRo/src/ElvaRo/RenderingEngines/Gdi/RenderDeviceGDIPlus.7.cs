@@ -16,9 +16,9 @@ using System.Windows.Media.Media3D;
 using ElvaRo.Common.InternalExtensions;
 using ElvaRo.WPF.Charting;
 using Cull = ElvaRo.RenderingDefinitions.Cull;
-using Direction = ElvaRo.RenderingDefinitions.Direction;
-using GradientFillPoint = ElvaRo.RenderingDefinitions.GradientFillPoint;
-using LinePattern = ElvaRo.RenderingDefinitions.LinePattern;
+using Direction = ElvaRo.WPF.Charting.Direction;
+using GradientFillPoint = ElvaRo.WPF.Charting.GradientFillPoint;
+using LinePattern = ElvaRo.WPF.Charting.LinePattern;
 
 namespace ElvaRo.RenderingEngines.Gdi
 {

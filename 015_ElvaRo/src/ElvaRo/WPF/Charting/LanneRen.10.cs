@@ -155,7 +155,7 @@ class LightningChart : ContentControl, IWeakEventListener, IChartNode, IChartNod
 				{
 					TruncTextIfRequired(ref sText, font, rbjbe, ref rcTextRectangle, iX);
 				}
-				vecTextCache.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(legendBox, null, sText, new PointFloat(iX, iY + rcFontExtent.Y / 2), font, color,
+				vecTextCache.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(legendBox, null, sText, new ElvaRo.RenderingDefinitions.PointFloat(iX, iY + rcFontExtent.Y / 2), font, color,
 					global::ElvaRo.RenderingDefinitions.Alignment.rbgfo, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, 0, ref captionChange));
 				src.rbmdn.m_captionRectangle = new RectangleRD((int)rcTextRectangle.X, (int)rcTextRectangle.Y - rcFontExtent.Height / 2, (int)rcTextRectangle.Width, (int)rcTextRectangle.Height);
 			}

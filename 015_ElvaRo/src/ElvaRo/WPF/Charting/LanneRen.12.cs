@@ -307,7 +307,7 @@ namespace ElvaRo.WPF.Charting {
                     }
 
                     global::ElvaRo.RenderingDefinitions.BatchTextDrawItem drawinfo = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(series.m_title, series.m_title, series.m_title.m_strTitleText,
-                        new PointFloat(screenpos.X, screenpos.Y), series.m_title.rbgjr, series.m_title.m_color,
+                        new ElvaRo.RenderingDefinitions.PointFloat(screenpos.X, screenpos.Y), series.m_title.rbgjr, series.m_title.m_color,
                         global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, series.m_title.m_dAngle,
                         ref series.m_title.rbgwz);
 

@@ -584,7 +584,7 @@ namespace ElvaRo.WPF.Charting
                                     }
 
                                     //Create drawing object for series title
-                                    global::ElvaRo.RenderingDefinitions.BatchTextDrawItem titleObject = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(series, title, title.m_strTitleText, titlePosition, titleFont, title.m_color, (global::ElvaRo.RenderingDefinitions.Alignment)alignHorizontal, (global::ElvaRo.RenderingDefinitions.Alignment)alignVertical, title.m_dAngle, ref title.rbgwz);
+                                    global::ElvaRo.RenderingDefinitions.BatchTextDrawItem titleObject = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(series, title, title.m_strTitleText, titlePosition.ToRenderingType(), titleFont, title.m_color, (global::ElvaRo.RenderingDefinitions.Alignment)alignHorizontal, (global::ElvaRo.RenderingDefinitions.Alignment)alignVertical, title.m_dAngle, ref title.rbgwz);
                                     // The rectangle is built around the computed centre rather
                                     // than the anchor, so alignment and angle are already taken
                                     // into account.
@@ -688,7 +688,7 @@ namespace ElvaRo.WPF.Charting
                                             {
                                                 // titleBounds is passed by `ref`, so the new item
                                                 // works from this pass's measured rectangle.
-                                                seriesTitle.rbnay = new tawew(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(series, seriesTitle, seriesTitle.m_strTitleText, new PointFloat(), titleFont, seriesTitle.m_color, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, seriesTitle.m_dAngle, ref titleBounds));
+                                                seriesTitle.rbnay = new tawew(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(series, seriesTitle, seriesTitle.m_strTitleText, new ElvaRo.RenderingDefinitions.PointFloat(), titleFont, seriesTitle.m_color, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, seriesTitle.m_dAngle, ref titleBounds));
                                             }
                                             else
                                             {
@@ -724,7 +724,7 @@ namespace ElvaRo.WPF.Charting
                                         {
                                             if (constantLineTitle.rbnay == null)
                                             {
-                                                constantLineTitle.rbnay = new tawew(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(series, constantLineTitle, constantLineTitle.m_strTitleText, new PointFloat(), titleFont, constantLineTitle.m_color, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, constantLineTitle.m_dAngle, ref titleBounds));
+                                                constantLineTitle.rbnay = new tawew(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(series, constantLineTitle, constantLineTitle.m_strTitleText, new ElvaRo.RenderingDefinitions.PointFloat(), titleFont, constantLineTitle.m_color, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, constantLineTitle.m_dAngle, ref titleBounds));
                                             }
                                             else
                                             {

@@ -351,7 +351,7 @@ namespace ElvaRo.WPF.Charting
                 obj.m_sampleValue = new PointDouble2D(spX, spY);
             }
 
-            var objCreated = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(obj, obj, obj.m_strTitleText, renderPos, obj.m_labelsFont, obj.m_color, (TitleTextAlignment)textAlignHoriz, (TitleTextAlignment)textAlignVert, obj.m_dAngle, ref obj.m_resultDim);
+            var objCreated = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(obj, obj, obj.m_strTitleText, renderPos.ToRenderingType(), obj.m_labelsFont, obj.m_color, (TitleTextAlignment)textAlignHoriz, (TitleTextAlignment)textAlignVert, obj.m_dAngle, ref obj.m_resultDim);
 
             if (object.ReferenceEquals(obj, m_viewXY.m_mouseState.m_highlightedObject) && obj.m_mouseHighlight != MouseOverHighlight.None)
             {
@@ -450,7 +450,7 @@ namespace ElvaRo.WPF.Charting
                 obj.m_sampleValue = new PointDouble2D(spX, spY);
             }
 
-            var objCreated = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(axis, obj, obj.m_strTitleText, renderPos, obj.m_labelsFont, obj.m_color, (TitleTextAlignment)textAlignHoriz, (TitleTextAlignment)textAlignVert, obj.m_dAngle, ref obj.m_resultDim);
+            var objCreated = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(axis, obj, obj.m_strTitleText, renderPos.ToRenderingType(), obj.m_labelsFont, obj.m_color, (TitleTextAlignment)textAlignHoriz, (TitleTextAlignment)textAlignVert, obj.m_dAngle, ref obj.m_resultDim);
 
             if (calculatePropagated)   // inner axisY title
             {

@@ -702,7 +702,7 @@ namespace ElvaRo.WPF.Charting
 								barSeries,
 								null,
 								barSeries.m_aValues[iValueIndex].Text,
-								new PointFloat(iLabelsGraphLeft, (Single)iLabelsGraphBottom),
+								new ElvaRo.RenderingDefinitions.PointFloat(iLabelsGraphLeft, (Single)iLabelsGraphBottom),
 								barSeries.m_labelStyle.rbgjr,
 								barSeries.m_labelStyle.m_color,
 								(global::ElvaRo.RenderingDefinitions.Alignment)enumLabelsAlignH,

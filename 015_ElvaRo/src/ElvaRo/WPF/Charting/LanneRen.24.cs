@@ -733,7 +733,7 @@ namespace ElvaRo.WPF.Charting
                 {
                     rbjzb(ref title, titleFont, rbjbe, ref titleRect, titleX);
                 }
-                items.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(legendBox, null, title, new PointFloat(titleX, titleY + titleSize.Y / 2), titleFont, color, global::ElvaRo.RenderingDefinitions.Alignment.rbgfo,
+                items.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(legendBox, null, title, new ElvaRo.RenderingDefinitions.PointFloat(titleX, titleY + titleSize.Y / 2), titleFont, color, global::ElvaRo.RenderingDefinitions.Alignment.rbgfo,
                     global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, 0, ref itemBounds));
 
                 // The stored hit rectangle is shifted up by half the title height because the

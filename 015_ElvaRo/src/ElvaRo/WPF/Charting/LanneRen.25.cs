@@ -212,7 +212,7 @@ namespace ElvaRo.WPF.Charting
 								{
 									PointFloat[] pointFloats = this.m_viewXY.rblxy(line.rboro[k], top,
 										height, map.rbmou.m_dMinimum, map.rbmou.m_dMaximum, map.rbmou, map.rbmov);
-									rbjfx.rbhme(rbjfx.rbhmo(pointFloats, false, lineStyle, true), true);
+									rbjfx.rbhme(rbjfx.rbhmo(pointFloats.ToRenderingType(), false, lineStyle, true), true);
 								}
 								lineStyle.m_dWidth = orgw;
 							}
@@ -328,7 +328,7 @@ namespace ElvaRo.WPF.Charting
 				List<tawab> fillSurface = new List<tawab>(count);
 				for (int iFill = 0; iFill < count; ++iFill)
 				{
-					element = this.rbkbm(region.rboxs[iFill], fill2);
+					element = this.rbkbm(region.rboxs[iFill].ToRenderingType(), fill2);
 					if (rbjfw.rbhkf == tawau.rbhwf)
 					{
 						fillSurface.Add(element);

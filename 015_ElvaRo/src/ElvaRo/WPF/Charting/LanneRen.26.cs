@@ -479,7 +479,7 @@ namespace ElvaRo.WPF.Charting
 									horizAlignment = Alignment.Center;
 									vertAlignment = Alignment.Center;
 								}
-								global::ElvaRo.RenderingDefinitions.BatchTextDrawItem titleRect = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(seriesBaseXY, borderedFilledTitle, borderedFilledTitle.m_strTitleText, pointFloat, titleFont, borderedFilledTitle.m_color, (global::ElvaRo.RenderingDefinitions.Alignment)horizAlignment, (global::ElvaRo.RenderingDefinitions.Alignment)vertAlignment, borderedFilledTitle.m_dAngle, ref borderedFilledTitle.rbgwz);
+								global::ElvaRo.RenderingDefinitions.BatchTextDrawItem titleRect = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(seriesBaseXY, borderedFilledTitle, borderedFilledTitle.m_strTitleText, pointFloat.ToRenderingType(), titleFont, borderedFilledTitle.m_color, (global::ElvaRo.RenderingDefinitions.Alignment)horizAlignment, (global::ElvaRo.RenderingDefinitions.Alignment)vertAlignment, borderedFilledTitle.m_dAngle, ref borderedFilledTitle.rbgwz);
 								titleRect.rbgxg = this.rbjbe(borderedFilledTitle.m_strTitleText, titleFont);
 								PointFloat alignmentPoint = rbjol(titleRect, this.rbjbe);
 								// rbjol gives the rectangle centre. The bounds are laid out around
@@ -561,7 +561,7 @@ namespace ElvaRo.WPF.Charting
 									{
 										if (autoTitle.rbnay == null)
 										{
-											autoTitle.rbnay = new tawew(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(seriesBaseXY, autoTitle, autoTitle.m_strTitleText, new PointFloat(), titleFont, autoTitle.m_color, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, autoTitle.m_dAngle, ref boundsRect));
+											autoTitle.rbnay = new tawew(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(seriesBaseXY, autoTitle, autoTitle.m_strTitleText, new ElvaRo.RenderingDefinitions.PointFloat(), titleFont, autoTitle.m_color, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, autoTitle.m_dAngle, ref boundsRect));
 										}
 										else
 										{
@@ -591,7 +591,7 @@ namespace ElvaRo.WPF.Charting
 									{
 										if (constantLineTitle.rbnay == null)
 										{
-											constantLineTitle.rbnay = new tawew(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(seriesBaseXY, constantLineTitle, constantLineTitle.m_strTitleText, new PointFloat(), titleFont, constantLineTitle.m_color, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, constantLineTitle.m_dAngle, ref boundsRect));
+											constantLineTitle.rbnay = new tawew(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(seriesBaseXY, constantLineTitle, constantLineTitle.m_strTitleText, new ElvaRo.RenderingDefinitions.PointFloat(), titleFont, constantLineTitle.m_color, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, constantLineTitle.m_dAngle, ref boundsRect));
 										}
 										else
 										{

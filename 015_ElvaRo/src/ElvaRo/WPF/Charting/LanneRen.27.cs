@@ -256,11 +256,11 @@ namespace ElvaRo.WPF.Charting
                                 m_lineStyleStockStick.m_color = (stockSeriesPointCoordinatesArray[i].CloseAboveOpen ? colorSave : color1Save);
                                 m_lineStyleStockStick.m_dWidth = stockSeries.m_iStickWidth;
 
-                                PointFloat[] line3Points = new PointFloat[] { stockPointTemp.High, stockPointTemp.Low };
+                                PointFloat[] line3Points = new PointFloat[] { stockPointTemp.High.ToChartType(), stockPointTemp.Low.ToChartType() };
                                 // The High-to-Low vertical stick is created before the scissor and
                                 // stencil are set, and drawn after them, following the
                                 // quality-dependent ordering.
-                                SceneRenderPointFiguresData lineStockStickPointFiguresData = rbjfx.rbhmo(line3Points, true, m_lineStyleStockStick, false);
+                                SceneRenderPointFiguresData lineStockStickPointFiguresData = rbjfx.rbhmo(line3Points.ToRenderingType(), true, m_lineStyleStockStick, false);
                                 
                                 if (flagOptimalRendering)
                                 {
@@ -338,7 +338,7 @@ namespace ElvaRo.WPF.Charting
                                     // they form the vertical stick.
                                     PointFloat m_ptLeftTickStock1 = new PointFloat(stockPointTemp.Low.X, stockPointTemp.Range.Bottom);
                                     line3Points = new PointFloat[] { m_ptLeftTickStock0, m_ptLeftTickStock1 };
-                                    lineStockStickPointFiguresData = rbjfx.rbhmo(line3Points, true, m_lineStyleStockStick, false);
+                                    lineStockStickPointFiguresData = rbjfx.rbhmo(line3Points.ToRenderingType(), true, m_lineStyleStockStick, false);
                                     rbjfx.rbhme(lineStockStickPointFiguresData, true);
                                     #endregion
 
@@ -350,7 +350,7 @@ namespace ElvaRo.WPF.Charting
                                         m_ptRightTickStock1.X = stockPointTemp.Range.Left;
                                     }
                                     line3Points = new PointFloat[] { m_ptRightTickStock0, m_ptRightTickStock1 };
-                                    lineStockStickPointFiguresData = rbjfx.rbhmo(line3Points, true, m_lineStyleStockStick, false);
+                                    lineStockStickPointFiguresData = rbjfx.rbhmo(line3Points.ToRenderingType(), true, m_lineStyleStockStick, false);
                                     rbjfx.rbhme(lineStockStickPointFiguresData, true);
                                     #endregion
                                 }
@@ -364,7 +364,7 @@ namespace ElvaRo.WPF.Charting
                                     }
                                     PointFloat m_ptLeftTickStock1 = new PointFloat( stockPointTemp.High.X, stockPointTemp.Range.Top );
                                     line3Points = new PointFloat[]{m_ptLeftTickStock0, m_ptLeftTickStock1};
-                                    lineStockStickPointFiguresData = rbjfx.rbhmo( line3Points, true, m_lineStyleStockStick, false );
+                                    lineStockStickPointFiguresData = rbjfx.rbhmo( line3Points.ToRenderingType(), true, m_lineStyleStockStick, false );
                                     rbjfx.rbhme( lineStockStickPointFiguresData, true ); 
                                     #endregion
 
@@ -376,7 +376,7 @@ namespace ElvaRo.WPF.Charting
                                         m_ptRightTickStock1.X = stockPointTemp.Range.Left;
                                     }
                                     line3Points = new PointFloat[]{m_ptRightTickStock0, m_ptRightTickStock1};
-                                    lineStockStickPointFiguresData = rbjfx.rbhmo( line3Points, true, m_lineStyleStockStick, false );
+                                    lineStockStickPointFiguresData = rbjfx.rbhmo( line3Points.ToRenderingType(), true, m_lineStyleStockStick, false );
                                     rbjfx.rbhme( lineStockStickPointFiguresData, true ); 
                                     #endregion 
                                 }
@@ -642,7 +642,7 @@ namespace ElvaRo.WPF.Charting
                                                             pointLineSeriesBase.m_lineStyle.m_dWidth = 0.05;
                                                         }
                                                     }
-                                                    SceneRenderPointFiguresData finalPointFiguresData = rbjfx.rbhmo(aPoints, false, pointLineSeriesBase.m_lineStyle, true);
+                                                    SceneRenderPointFiguresData finalPointFiguresData = rbjfx.rbhmo(aPoints.ToRenderingType(), false, pointLineSeriesBase.m_lineStyle, true);
                                                     if (finalPointFiguresData != null)
                                                     {
                                                         rbjfx.rbhme(finalPointFiguresData, true);

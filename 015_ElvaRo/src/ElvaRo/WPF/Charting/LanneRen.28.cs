@@ -133,7 +133,7 @@ namespace ElvaRo.WPF.Charting
                         }
                         // The style is disposed right after the primitive is built, so the
                         // primitive has to take what it needs from the style during the call.
-                        xErrorPrimitives.Add(this.rbjfx.rbhmo(xLines, true, lineStyle, true));
+                        xErrorPrimitives.Add(this.rbjfx.rbhmo(xLines.ToRenderingType(), true, lineStyle, true));
                         lineStyle.Dispose();
                     }
                     if (errorBarSettings.m_bShowYError && errorPoints != null && 0 < count)
@@ -182,7 +182,7 @@ namespace ElvaRo.WPF.Charting
                                 lineStyle2.m_color = lineStyle2.m_color.rbhbi(DefaultColors.rbipu.ToColorRD(), 50.0);
                             }
                         }
-                        yErrorPrimitives.Add(this.rbjfx.rbhmo(yLines, true, lineStyle2, true));
+                        yErrorPrimitives.Add(this.rbjfx.rbhmo(yLines.ToRenderingType(), true, lineStyle2, true));
                         lineStyle2.Dispose();
                     }
                 }

@@ -757,7 +757,7 @@ namespace ElvaRo.WPF.Charting
                                 new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(
                                 seriesBar, null,
                                 seriesBar.m_aValues[valueIndex].Text,
-                                new PointFloat(labelX, labelY), style,
+                                new ElvaRo.RenderingDefinitions.PointFloat(labelX, labelY), style,
                                 seriesBar.m_labelStyle.m_color,
                                 (global::ElvaRo.RenderingDefinitions.Alignment)alignHorizontal, (global::ElvaRo.RenderingDefinitions.Alignment)alignVertical,
                                 seriesBar.m_labelStyle.m_dAngle,

@@ -313,7 +313,7 @@ namespace ElvaRo.WPF.Charting
                                 {
                                     if (titleRect.Width < textSize.Width)
                                         rbjzb(ref titleText, legendBox.rblrr.rbkxi, rbjbe, ref titleRect, titleX);
-                                    global::ElvaRo.RenderingDefinitions.BatchTextDrawItem titleItem = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(legendBox, null, titleText, new PointFloat(titleX, titleY), legendBox.rblrr.rbkxi, legendBox.rblrq, global::ElvaRo.RenderingDefinitions.Alignment.rbgfo, global::ElvaRo.RenderingDefinitions.Alignment.rbgfo, 0.0, ref texts[textIndex].rbgwz);
+                                    global::ElvaRo.RenderingDefinitions.BatchTextDrawItem titleItem = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(legendBox, null, titleText, new ElvaRo.RenderingDefinitions.PointFloat(titleX, titleY), legendBox.rblrr.rbkxi, legendBox.rblrq, global::ElvaRo.RenderingDefinitions.Alignment.rbgfo, global::ElvaRo.RenderingDefinitions.Alignment.rbgfo, 0.0, ref texts[textIndex].rbgwz);
                                     // The measured size is stored on the item even when the text
                                     // was shortened.
                                     titleItem.rbgxg = textSize;

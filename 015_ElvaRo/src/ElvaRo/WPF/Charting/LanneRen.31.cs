@@ -89,7 +89,7 @@ namespace ElvaRo.WPF.Charting
                         }
                         textItems.Add(new tawda(line, RectangleRD.Empty, false));
                         textEntries.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(surfaces, null, line,
-                            new PointFloat(left + titleOffset.X,
+                            new ElvaRo.RenderingDefinitions.PointFloat(left + titleOffset.X,
                             top + (lineIndex + firstRow) * lineHeight + titleOffset.Y),
                             titleFont, titleColor, global::ElvaRo.RenderingDefinitions.Alignment.rbgfo, global::ElvaRo.RenderingDefinitions.Alignment.rbgfo, 0.0,
                             ref textItems[lineIndex].rbgwz));
@@ -120,7 +120,7 @@ namespace ElvaRo.WPF.Charting
                     string line = titleLines[lineIndex];
                     textItems.Add(new tawda(line, RectangleRD.Empty, false));
                     textEntries.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(surfaces, null, line,
-                        new PointFloat(left + (lineIndex + firstRow) * lineHeight + titleOffset.X - lineHeight / 2, top + titleOffset.Y),
+                        new ElvaRo.RenderingDefinitions.PointFloat(left + (lineIndex + firstRow) * lineHeight + titleOffset.X - lineHeight / 2, top + titleOffset.Y),
                         titleFont, titleColor, global::ElvaRo.RenderingDefinitions.Alignment.rbgfo, global::ElvaRo.RenderingDefinitions.Alignment.rbgfn, 90.0,
                         ref textItems[lineIndex].rbgwz));
                     RectangleRD lineSize = rbjbe(line, titleFont);
@@ -174,7 +174,7 @@ namespace ElvaRo.WPF.Charting
                         string unitsLine = unitsLines[unitsIndex];
                         textItems.Add(new tawda(unitsLine, RectangleRD.Empty, false));
                         global::ElvaRo.RenderingDefinitions.BatchTextDrawItem entry = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(surfaces, null, unitsLine,
-                                    new PointFloat(left + unitsX, top + unitsY),
+                                    new ElvaRo.RenderingDefinitions.PointFloat(left + unitsX, top + unitsY),
                                     unitsFont, legendBox.rbliw, global::ElvaRo.RenderingDefinitions.Alignment.rbgfo, global::ElvaRo.RenderingDefinitions.Alignment.rbgfo, 0.0,
                                     ref textItems[textItems.Count - 1].rbgwz);
                         entry.rbgxg = rbjbe(unitsLine, unitsFont);
@@ -260,7 +260,7 @@ namespace ElvaRo.WPF.Charting
                         // the shortened text instead.
                         int lineWidth = (int)lineRect.Width;
                         textEntries.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(surfaces, null, line,
-                            new PointFloat(left + titleOffset.X,
+                            new ElvaRo.RenderingDefinitions.PointFloat(left + titleOffset.X,
                             top + (lineIndex + firstRow) * lineHeight + titleOffset.Y),
                             titleFont, titleColor,
                             global::ElvaRo.RenderingDefinitions.Alignment.rbgfo,
@@ -283,7 +283,7 @@ namespace ElvaRo.WPF.Charting
                     string line = titleLines[lineIndex];
                     textItems.Add(new tawda(line, RectangleRD.Empty, false));
                     textEntries.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(surfaces, null, line,
-                        new PointFloat(left + (lineIndex + firstRow) * lineHeight + titleOffset.X,
+                        new ElvaRo.RenderingDefinitions.PointFloat(left + (lineIndex + firstRow) * lineHeight + titleOffset.X,
                         top + titleOffset.Y),
                         titleFont, titleColor,
                         global::ElvaRo.RenderingDefinitions.Alignment.rbgfo,
@@ -316,7 +316,7 @@ namespace ElvaRo.WPF.Charting
                         string unitsLine = unitsLines[unitsLines.Length - unitsIndex - 1];
                         textItems.Add(new tawda(unitsLine, RectangleRD.Empty, false));
                         global::ElvaRo.RenderingDefinitions.BatchTextDrawItem entry = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(surfaces, null, unitsLine,
-                                    new PointFloat(left + unitsX, top + unitsY), unitsFont,
+                                    new ElvaRo.RenderingDefinitions.PointFloat(left + unitsX, top + unitsY), unitsFont,
                                     legendBox.rbliw, global::ElvaRo.RenderingDefinitions.Alignment.rbgfo, global::ElvaRo.RenderingDefinitions.Alignment.rbgfo, 0.0,
                                     ref textItems[textItems.Count - 1].rbgwz);
                         entry.rbgxg = rbjbe(unitsLine, unitsFont);
@@ -469,11 +469,11 @@ namespace ElvaRo.WPF.Charting
             // both sides.
             float labelY = scaleY + labelSpacing + scaleThickness + doubleBorder;
             float labelX = scaleX - labelRect.Width / 2;
-            labelRect.Location = new PointFloat((int)labelX, (int)labelY);
+            labelRect.Location = new ElvaRo.RenderingDefinitions.PointFloat((int)labelX, (int)labelY);
             if (palette.m_bShowMinValueLegendLabel)
             {
                 textItems.Add(new tawda(labelText, labelRect, false));
-                global::ElvaRo.RenderingDefinitions.BatchTextDrawItem entry = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(surfaces, null, labelText, new PointFloat(labelX, labelY),
+                global::ElvaRo.RenderingDefinitions.BatchTextDrawItem entry = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(surfaces, null, labelText, new ElvaRo.RenderingDefinitions.PointFloat(labelX, labelY),
                     labelFont, labelColor,
                     global::ElvaRo.RenderingDefinitions.Alignment.rbgfo, global::ElvaRo.RenderingDefinitions.Alignment.rbgfo, 0.0, ref textItems[textItems.Count - 1].rbgwz);
                 entry.rbgxg = rbjbe(labelText, labelFont);
@@ -576,7 +576,7 @@ namespace ElvaRo.WPF.Charting
                 labelText = taweo.rblma(item, palette, stepIndex - 1);
                 labelRect = rbjbe(labelText, labelFont);
                 labelX = segmentX - labelRect.Width / 2;
-                labelRect.Location = new PointFloat((int)labelX, (int)labelY);
+                labelRect.Location = new ElvaRo.RenderingDefinitions.PointFloat((int)labelX, (int)labelY);
                 // A label is skipped when its rectangle would overlap text already placed. The
                 // step's own flag can also hide it.
                 if (stepIndex < stepCount - 1 && !rbgwu(textItems, labelRect))
@@ -585,7 +585,7 @@ namespace ElvaRo.WPF.Charting
                     {
                         textItems.Add(new tawda(labelText, labelRect, false));
                         global::ElvaRo.RenderingDefinitions.BatchTextDrawItem entry = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(surfaces, null, labelText,
-                            new PointFloat(labelX, labelY),
+                            new ElvaRo.RenderingDefinitions.PointFloat(labelX, labelY),
                             labelFont, labelColor,
                             global::ElvaRo.RenderingDefinitions.Alignment.rbgfo, global::ElvaRo.RenderingDefinitions.Alignment.rbgfo,
                             0.0, ref textItems[textItems.Count - 1].rbgwz);
@@ -597,7 +597,7 @@ namespace ElvaRo.WPF.Charting
                 {
                     string lastText = taweo.rblma(item, palette, stepCount - 1);
                     RectangleRD lastRect = rbjbe(lastText, labelFont);
-                    lastRect.Location = new PointFloat((int)(labelX + segmentWidth), (int)labelY);
+                    lastRect.Location = new ElvaRo.RenderingDefinitions.PointFloat((int)(labelX + segmentWidth), (int)labelY);
                     if (steps[stepCount - 1].m_bShowLegendLabel && !rbgwu(textItems, labelRect))
                     {
                         // Check whether it overlaps its previous legend item.
@@ -607,7 +607,7 @@ namespace ElvaRo.WPF.Charting
                         {
                             textItems.Add(new tawda(labelText, labelRect, false));
                             global::ElvaRo.RenderingDefinitions.BatchTextDrawItem entry = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(surfaces, null, labelText,
-                                new PointFloat(labelX, labelY), labelFont, labelColor,
+                                new ElvaRo.RenderingDefinitions.PointFloat(labelX, labelY), labelFont, labelColor,
                                 global::ElvaRo.RenderingDefinitions.Alignment.rbgfo, global::ElvaRo.RenderingDefinitions.Alignment.rbgfo, 0.0,
                                 ref textItems[textItems.Count - 1].rbgwz);
                             entry.rbgxg = rbjbe(labelText, labelFont);
@@ -626,7 +626,7 @@ namespace ElvaRo.WPF.Charting
                 labelRect = rbjbe(labelText, labelFont);
                 textItems.Add(new tawda(labelText, RectangleRD.Empty, false));
                 global::ElvaRo.RenderingDefinitions.BatchTextDrawItem lastEntry = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(surfaces, null, labelText,
-                    new PointFloat(segmentX - labelRect.Width / 2, top +
+                    new ElvaRo.RenderingDefinitions.PointFloat(segmentX - labelRect.Width / 2, top +
                     offsetY + labelSpacing + scaleThickness + doubleBorder),
                     labelFont, labelColor,
                     global::ElvaRo.RenderingDefinitions.Alignment.rbgfo, global::ElvaRo.RenderingDefinitions.Alignment.rbgfo, 0.0, ref textItems[textItems.Count - 1].rbgwz);
@@ -676,7 +676,7 @@ namespace ElvaRo.WPF.Charting
                     new PointFloat(borderRight + borderWidth/2, borderBottom),
                     new PointFloat(borderLeft, borderBottom),
                     new PointFloat(borderLeft, borderTop)
-                }, true, borderLine, false), true);
+                }.ToRenderingType(), true, borderLine, false), true);
                 rbjfx.rbhmv(savedClip);
             }
             if (segmentFill != null)

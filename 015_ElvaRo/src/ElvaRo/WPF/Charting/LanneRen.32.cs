@@ -181,7 +181,7 @@ namespace ElvaRo.WPF.Charting
                 // sits centred on the left edge, showing the palette minimum.
                 float labelX = posX + offsetX - (labelRect.Width / 2);
                 float labelY = posY + scaleOffset.Y + textOffset + scaleHeight + textMargin;
-                labelRect.Location = new PointFloat((int)labelX, (int)labelY);
+                labelRect.Location = new ElvaRo.RenderingDefinitions.PointFloat((int)labelX, (int)labelY);
                 // A label is dropped if it would overlap one already placed. Earlier labels win,
                 // so crowded scales thin out from the right. The minimum label has its own
                 // visibility flag on the palette. Each other label uses the flag of the step at
@@ -200,7 +200,7 @@ namespace ElvaRo.WPF.Charting
                 {
                     string lastLabelText = LegendLabelHelper.GetPaletteStepLegendLabelText(series, palette, stepCount - 1);
                     RectangleRD lastLabelRect = rbjbe(lastLabelText, textFont);
-                    lastLabelRect.Location = new PointFloat((int)(labelX + segmentWidth + lineWidth), (int)labelY);
+                    lastLabelRect.Location = new ElvaRo.RenderingDefinitions.PointFloat((int)(labelX + segmentWidth + lineWidth), (int)labelY);
                     if (steps[stepCount - 1].m_bShowLegendLabel && !ContainsOverlapping(labelBoxes, labelRect))
                     {
                         if (!ContainsOverlapping(new List<ElvaRo.WPF.Charting.ChartTools.LegendBoxBuilder.LegendLabelBoxText>() { new ElvaRo.WPF.Charting.ChartTools.LegendBoxBuilder.LegendLabelBoxText(labelText, labelRect, false) }, lastLabelRect))

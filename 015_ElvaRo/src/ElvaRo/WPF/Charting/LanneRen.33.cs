@@ -53,7 +53,7 @@ namespace ElvaRo.WPF.Charting
                         {
                             new PointFloat(iIconX,                iIconY),
                             new PointFloat(iIconX + iIconWidth,    iIconY),
-                        },
+                        }.ToRenderingType(),
                             pls.m_lineStyle);
 
                         pls.m_lineStyle.rbkpg = tempLineStyle;
@@ -162,7 +162,7 @@ namespace ElvaRo.WPF.Charting
                         {
                             new PointFloat(iIconX,               iIconY),
                             new PointFloat(iIconX + iIconWidth,  iIconY),
-                        },
+                        }.ToRenderingType(),
                             style);
                         var legendValidationScaleRect = GetLegendContentRectangle(lgnBox, false);
                         if (legendValidationScaleRect.Width > 0 && legendValidationScaleRect.Height > 0)
@@ -188,7 +188,7 @@ namespace ElvaRo.WPF.Charting
                     {
                         new PointFloat(iIconX,                iIconY),
                         new PointFloat(iIconX + iIconWidth,    iIconY),
-                    },
+                    }.ToRenderingType(),
                         iLines.m_lineStyle);
 
                     // And render icon if valid
@@ -218,7 +218,7 @@ namespace ElvaRo.WPF.Charting
                     {
                         new PointFloat(iIconX,                iIconY),
                         new PointFloat(iIconX + iIconWidth,    iIconY),
-                    },
+                    }.ToRenderingType(),
                         iLines.m_lineStyle);
                     // Both the anti-aliasing setting and the width go back to the series before
                     // the icon is drawn.
@@ -385,7 +385,7 @@ namespace ElvaRo.WPF.Charting
                                         new PointFloat(ln, iItemY+iIconHeight-6),
                                         new PointFloat(ln+1, iItemY+9),
                                         new PointFloat(ln+5, iItemY+9)
-                                    }, true, cndlLineStyle, false);
+                                    }.ToRenderingType(), true, cndlLineStyle, false);
                             rbjfx.rbhme(candlePath, true);
 
                             ln = iIconX + iIconWidth - iIconWidth / 4 - 2;
@@ -402,7 +402,7 @@ namespace ElvaRo.WPF.Charting
                                         new PointFloat(ln, iItemY+3),
                                         new PointFloat(ln+1, iItemY+iIconHeight-6),
                                         new PointFloat(ln+5, iItemY+iIconHeight-6)
-                                    }, true, cndlLineStyle, false);
+                                    }.ToRenderingType(), true, cndlLineStyle, false);
                             rbjfx.rbhme(candlePath, true);
 
                             // The style is disposed only after both paths are built.
@@ -461,7 +461,7 @@ namespace ElvaRo.WPF.Charting
                             };
                         }
                         var fill = rbjfx.rbhnb(
-                            iconPts,
+                            iconPts.ToRenderingType(),
                             iHighLow.m_fill.m_color, false);
                         rbjfx.rbhme(fill, true);
 
@@ -479,7 +479,7 @@ namespace ElvaRo.WPF.Charting
                             }
                             var lLowPath = rbjfx.rbhmo(
                                     new[]{new PointFloat(x1,y4),new PointFloat(x2,y5),new PointFloat(x3,y5),
-                         }, false, iHighLow.m_lineStyleLow, false);
+                         }.ToRenderingType(), false, iHighLow.m_lineStyleLow, false);
 
 
                             iHighLow.m_lineStyleLow.rbkpg = tempLineStyle;
@@ -498,7 +498,7 @@ namespace ElvaRo.WPF.Charting
 
                             var lPath = rbjfx.rbhmo(
                                     new[]{new PointFloat(x1,y2),new PointFloat(x2,y1),new PointFloat(x3,y3),
-                        }, false, iHighLow.m_lineStyle, false);
+                        }.ToRenderingType(), false, iHighLow.m_lineStyle, false);
 
                             iHighLow.m_lineStyle.rbkpg = tempLineStyle;
                             iHighLow.m_lineStyle.m_dWidth = tempLineWidth;
@@ -634,7 +634,7 @@ namespace ElvaRo.WPF.Charting
                             new PointFloat(x2, y4), new PointFloat(x3, y5), new PointFloat(x3, y3)
                         };
                         var fill = rbjfx.rbhnb(
-                            vertices,
+                            vertices.ToRenderingType(),
                             iPolygon.m_fill.m_color, false);
                         rbjfx.rbhme(fill, true);
                         if (iPolygon.m_bBorderVisible)
@@ -650,7 +650,7 @@ namespace ElvaRo.WPF.Charting
                             var lBorderPath = rbjfx.rbhmo(
                                     new[]{new PointFloat(x1,y4),new PointFloat(x1,y2),new PointFloat(x2,y1),new PointFloat(x3,y3),new PointFloat(x3,y5),new PointFloat(x2,y4),
                         new PointFloat(x1,y4)
-                         }, false, iPolygon.m_lineStyle, false);
+                         }.ToRenderingType(), false, iPolygon.m_lineStyle, false);
 
                             iPolygon.m_lineStyle.rbkpg = tempLineStyle;
                             iPolygon.m_lineStyle.m_dWidth = tempLineWidth;

@@ -202,11 +202,11 @@ namespace ElvaRo.WPF.Charting
                 num15 = offsetY + num1 + iScaleSizeDim + iBorderWidth;
                 if (reversed)
                     num15 = offsetY + num1 + iBorderWidth;
-                textRect.Location = new PointFloat((int)num14, (int)num15);
+                textRect.Location = new ElvaRo.RenderingDefinitions.PointFloat((int)num14, (int)num15);
                 if (palette.m_bShowMinValueLegendLabel)
                 {
                     labels.Add(new SeriesLabel(input, textRect, false));
-                    labelItems.Add(new RectLabelLinear(scale, null, input, new PointFloat(num14, num15), labelFont,
+                    labelItems.Add(new RectLabelLinear(scale, null, input, new ElvaRo.RenderingDefinitions.PointFloat(num14, num15), labelFont,
                             labelColor, global::ElvaRo.RenderingDefinitions.Alignment.rbgfo, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, 0.0,
                             ref labels[labels.Count - 1].rbgwz));
                 }
@@ -290,7 +290,7 @@ namespace ElvaRo.WPF.Charting
                     num15 += num2 + num17 + num2 / 2f;
                 else
                     num15 += -num17 + num2 / 2f;
-                textRect.Location = new PointFloat((int)num14, (int)num15);
+                textRect.Location = new ElvaRo.RenderingDefinitions.PointFloat((int)num14, (int)num15);
                 // Inner boundary labels are added only when they do not overlap a label already
                 // placed, and only when the step allows it.
                 if (index < count2 - 1 && !rbgwu(labels, textRect))
@@ -298,7 +298,7 @@ namespace ElvaRo.WPF.Charting
                     if (steps[index - 1].m_bShowLegendLabel)
                     {
                         labels.Add(new SeriesLabel(input, textRect, false));
-                        labelItems.Add(new RectLabelLinear(scale, null, input, new PointFloat(num14, num15), labelFont,
+                        labelItems.Add(new RectLabelLinear(scale, null, input, new ElvaRo.RenderingDefinitions.PointFloat(num14, num15), labelFont,
                                 labelColor, global::ElvaRo.RenderingDefinitions.Alignment.rbgfo, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, 0.0,
                                 ref labels[labels.Count - 1].rbgwz));
                     }
@@ -314,7 +314,7 @@ namespace ElvaRo.WPF.Charting
                         !rbgwu(new List<SeriesLabel> { new SeriesLabel(input, textRect, false) }, rectangleRd3))
                     {
                         labels.Add(new SeriesLabel(input, textRect, false));
-                        labelItems.Add(new RectLabelLinear(scale, null, input, new PointFloat(num14, num15), labelFont,
+                        labelItems.Add(new RectLabelLinear(scale, null, input, new ElvaRo.RenderingDefinitions.PointFloat(num14, num15), labelFont,
                                 labelColor, global::ElvaRo.RenderingDefinitions.Alignment.rbgfo, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, 0.0,
                                 ref labels[labels.Count - 1].rbgwz));
                     }
@@ -369,7 +369,7 @@ namespace ElvaRo.WPF.Charting
                 // The maximum label is registered with an empty rectangle, so it never takes part
                 // in the overlap tests of labels placed after it.
                 labels.Add(new SeriesLabel(input, RectangleRd.Empty, false));
-                labelItems.Add(new RectLabelLinear(scale, null, input, new PointFloat(num14, num15), labelFont,
+                labelItems.Add(new RectLabelLinear(scale, null, input, new ElvaRo.RenderingDefinitions.PointFloat(num14, num15), labelFont,
                         labelColor, global::ElvaRo.RenderingDefinitions.Alignment.rbgfo, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, 0.0,
                         ref labels[labels.Count - 1].rbgwz));
             }

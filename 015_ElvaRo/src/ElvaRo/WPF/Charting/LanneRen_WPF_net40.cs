@@ -453,7 +453,7 @@ namespace ElvaRo.WPF.Charting
 			SizeFloat bitmapSize = new SizeFloat(rect.Width, rect.Height);
 			if (borderType != BorderType.None && 0f < borderWidth)
 			{
-				this.rbjfx.rbhmx(rect, origin, angle, borderType, borderWidth, borderColor1, borderColor2);
+				this.rbjfx.rbhmx(rect, origin.ToRenderingType(), angle, borderType, borderWidth, borderColor1, borderColor2);
 				// An inner border draws inside the rectangle, so the bitmap area is kept at least
 				// 1 px in each dimension. This stops a thin rectangle from producing a zero-sized
 				// bitmap.
@@ -503,12 +503,12 @@ namespace ElvaRo.WPF.Charting
 					// The rotated offsets are cut to whole pixels before they are added.
 					position.X += (int)rotated.X;
 					position.Y -= (int)rotated.Y;
-					this.rbjfx.rbhnh(new PointFloat(0.5f, 0.5f), position, bitmapSize, fill.m_bitmapFill, angle, inset);
+					this.rbjfx.rbhnh(new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f), position.ToRenderingType(), bitmapSize.ToRenderingType(), fill.m_bitmapFill, angle, inset);
 				}
 				else
 				{
 					PointFloat position = new PointFloat(rect.X + rect.Width / 2f, rect.Y + rect.Height / 2f);
-					this.rbjfx.rbhnh(origin, position, bitmapSize, fill.m_bitmapFill, angle, inset);
+					this.rbjfx.rbhnh(origin.ToRenderingType(), position.ToRenderingType(), bitmapSize.ToRenderingType(), fill.m_bitmapFill, angle, inset);
 				}
 				if (clip)
 				{
@@ -583,7 +583,7 @@ namespace ElvaRo.WPF.Charting
 				new PointFloat(left2,top2),
 				new PointFloat(left3,top2),
 			};
-			rbjfx.rbhme(rbjfx.rbhmo(points, true, borderPen, false), true);
+			rbjfx.rbhme(rbjfx.rbhmo(points.ToRenderingType(), true, borderPen, false), true);
 			// The pen is created for this call only, so it is disposed once the geometry has been
 			// drawn.
 			borderPen.Dispose();

@@ -206,7 +206,7 @@ namespace ElvaRo.WPF.Charting
                                 !(num4 < m_viewXY.rblup.Top) && !(m_viewXY.rblup.Bottom < num4))
                             {
                                 global::ElvaRo.RenderingDefinitions.SharedFont shadow = mapItemTitle.rbgjr;
-                                global::ElvaRo.RenderingDefinitions.BatchTextDrawItem viewNodeText = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(city2, mapItemTitle, city2.m_strName, new PointFloat(num3, num4), shadow, mapItemTitle.m_color, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, mapItemTitle.m_dAngle, ref city2.rbkue);
+                                global::ElvaRo.RenderingDefinitions.BatchTextDrawItem viewNodeText = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(city2, mapItemTitle, city2.m_strName, new ElvaRo.RenderingDefinitions.PointFloat(num3, num4), shadow, mapItemTitle.m_color, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, mapItemTitle.m_dAngle, ref city2.rbkue);
                                 // The label size is measured once per city and cached; the shadow
                                 // widens it by the offset for a drop shadow or by 2 pixels for
                                 // high contrast.
@@ -340,7 +340,7 @@ namespace ElvaRo.WPF.Charting
                     MapItemTitle title;
                     if (mayDraw)
                     {
-                        PointFloat[] mapPoints = line.rboro[j];
+                        PointFloat[] mapPoints = line.rboro[j].ToChartType();
                         if (mapPoints == null || mapPoints.Length < 1)
                             continue;
 
@@ -349,7 +349,7 @@ namespace ElvaRo.WPF.Charting
                         // Protection against calculations for fills which are not within the
                         // rendering area.
                         if ((min_longitude <= mapPoint0.X && mapPoint0.X <= max_longitude && min_latitude <= mapPoint0.Y && mapPoint0.Y <= max_latitude) ||
-                            this.rbjvi(mapPoints, mapPoint0, min_longitude, max_latitude, max_longitude, min_latitude))
+                            this.rbjvi(mapPoints.ToRenderingType(), mapPoint0.ToRenderingType(), min_longitude, max_latitude, max_longitude, min_latitude))
                         {
                             PointFloat[] drawingPoints = this.m_viewXY.rblxy(line.rboro[j], y0, height, min_longitude_abs, max_longitude_abs, axisX, axisY);
                             list.Add(drawingPoints);
@@ -392,7 +392,7 @@ namespace ElvaRo.WPF.Charting
                     }
                     if ((flag4 && line.Name != null) && (0 < line.Name.Length))
                     {
-                        PointFloat[] pts = new PointFloat[] { line.rborp[j] };
+                        PointFloat[] pts = new PointFloat[] { line.rborp[j].ToChartType() };
                         PointFloat nodeAbsPosition = this.m_viewXY.rblxy(pts, y0, height, min_longitude_abs, max_longitude_abs, axisX, axisY)[0];
                         // Truncated to whole pixels so labels land on pixel boundaries.
                         nodeAbsPosition.X = (int)nodeAbsPosition.X;
@@ -413,7 +413,7 @@ namespace ElvaRo.WPF.Charting
                             }
                         }
 
-                        global::ElvaRo.RenderingDefinitions.BatchTextDrawItem viewNodeText = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(line, null, line.m_strName, nodeAbsPosition, itemText, black, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, labelAngle, ref line.rbkue);
+                        global::ElvaRo.RenderingDefinitions.BatchTextDrawItem viewNodeText = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(line, null, line.m_strName, nodeAbsPosition.ToRenderingType(), itemText, black, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, labelAngle, ref line.rbkue);
                         // Once any line in the layer needs a new label measurement, valid stays
                         // true and every later label in the layer is remeasured too.
                         valid |= line.rboll;
@@ -424,7 +424,7 @@ namespace ElvaRo.WPF.Charting
                             viewNodeText.rbgxg = line.rbkue;
                         }
 
-                        line.rbkue.Location = new PointFloat(0f, 0f);
+                        line.rbkue.Location = new ElvaRo.RenderingDefinitions.PointFloat(0f, 0f);
                         // Line labels are centred on their anchor point, unlike city labels.
                         line.rbkue.rbgwv(((int)(nodeAbsPosition.X - (line.rbkue.Width / 2f))), ((int)(nodeAbsPosition.Y - (line.rbkue.Height / 2f))));
                         this.rbjee.Add(viewNodeText);

@@ -142,7 +142,7 @@ namespace ElvaRo.WPF.Charting
                         maxY = global::System.Single.MinValue;
                         for (var lineIndex = 0; lineIndex < lineCount; lineIndex++)
                         {
-                            linePoints = region.rboxn[lineIndex];
+                            linePoints = region.rboxn[lineIndex].ToRenderingType();
                             // A path needs two points to form a segment. Empty or single-point
                             // paths are skipped.
                             if ((linePoints == null) || (linePoints.Length < 2))
@@ -197,7 +197,7 @@ namespace ElvaRo.WPF.Charting
                                     if (screenPoints != null)
                                     {
                                         lineRenderables.Add(m_rd.rbqyq(screenPoints, false, (global::System.Single)lineStyle.m_dWidth, global::tawak.rbhvb(lineStyle.m_enumPattern), lineStyle.m_iPatternScale, (global::tavwa)lineStyle.m_enumAntiAliasing, lineStyle.m_color.rbhbh(), lineStyle.rbkpg, true, false, false));
-                                        region.rboxs.Add(screenPoints);
+                                        region.rboxs.Add(screenPoints.ToChartType());
                                     }
                                     bChanges |= true;
                                 }
@@ -232,7 +232,7 @@ namespace ElvaRo.WPF.Charting
             if (bShowFill)
             {
                 var polygonCount = region.rboxm.Length;
-                global::ElvaRo.RenderingDefinitions.PointFloat[][] polygons = region.rboxm;
+                global::ElvaRo.RenderingDefinitions.PointFloat[][] polygons = region.rboxm.ToRenderingType();
                 region.rboxs.Clear();
                 // int.MaxValue and int.MinValue act as sentinels. If no polygon is visible, they
                 // are left in place.
@@ -345,7 +345,7 @@ namespace ElvaRo.WPF.Charting
                             // The border path is taken from the line array with the same index as
                             // the polygon. The two arrays are expected to be parallel.
                             global::ElvaRo.RenderingDefinitions.PointFloat[] screenBorder = m_viewXY.rblxy(region.rboxn[polygonIndex], renderDimensionX, renderDimensionY, dX1, dX2, axisX, axisY);
-                            region.rboxs.Add(screenBorder);
+                            region.rboxs.Add(screenBorder.ToChartType());
                         }
                     }
                 }
@@ -552,22 +552,22 @@ namespace ElvaRo.WPF.Charting
                 }
                 // The four edges are tested in turn: top (p1 to p2), right (p2 to p4), bottom (p3
                 // to p4) and left (p1 to p3). The first hit ends the scan.
-                intersect = global::ElvaRo.WPF.Charting.MathRoutines.CalcTwoLinesIntersection(prevPoint, point, p1, p2, out cross);
+                intersect = global::ElvaRo.WPF.Charting.MathRoutines.CalcTwoLinesIntersection(prevPoint.ToChartType(), point.ToChartType(), p1.ToChartType(), p2.ToChartType(), out cross);
                 if (intersect)
                 {
                     break;
                 }
-                intersect = global::ElvaRo.WPF.Charting.MathRoutines.CalcTwoLinesIntersection(prevPoint, point, p2, p4, out cross);
+                intersect = global::ElvaRo.WPF.Charting.MathRoutines.CalcTwoLinesIntersection(prevPoint.ToChartType(), point.ToChartType(), p2.ToChartType(), p4.ToChartType(), out cross);
                 if (intersect)
                 {
                     break;
                 }
-                intersect = global::ElvaRo.WPF.Charting.MathRoutines.CalcTwoLinesIntersection(prevPoint, point, p3, p4, out cross);
+                intersect = global::ElvaRo.WPF.Charting.MathRoutines.CalcTwoLinesIntersection(prevPoint.ToChartType(), point.ToChartType(), p3.ToChartType(), p4.ToChartType(), out cross);
                 if (intersect)
                 {
                     break;
                 }
-                intersect = global::ElvaRo.WPF.Charting.MathRoutines.CalcTwoLinesIntersection(prevPoint, point, p1, p3, out cross);
+                intersect = global::ElvaRo.WPF.Charting.MathRoutines.CalcTwoLinesIntersection(prevPoint.ToChartType(), point.ToChartType(), p1.ToChartType(), p3.ToChartType(), out cross);
                 if (intersect)
                 {
                     break;

@@ -472,7 +472,7 @@ namespace ElvaRo.WPF.Charting
                 double value = tickValues[valueIndex];
                 string text = axis.rbqdr(value);
                 string formatted = axis.FormatAxisValue(value, valueFormat, text);
-                var label = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(axis.m_majorTickStyle, title, formatted, position, font, color, firstStyle, secondStyle, axis.m_dLabelsAngle, ref bounds);
+                var label = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(axis.m_majorTickStyle, title, formatted, position.ToRenderingType(), font, color, firstStyle, secondStyle, axis.m_dLabelsAngle, ref bounds);
                 var labelRect = label.rbgxg;
                 // When the label has no measured rectangle, the text is measured with the font so
                 // the overlap test has a real size.

@@ -601,7 +601,7 @@ namespace ElvaRo.WPF.Charting
                             series3.m_aValues[valueIndex].rbkuf = labelFont.rbegt;
                         }
                         RectangleRD textRect = series3.m_aValues[valueIndex].rbkue;
-                        global::ElvaRo.RenderingDefinitions.BatchTextDrawItem labelText = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(series3, null, series3.m_aValues[valueIndex].Text, new PointFloat(labelX, bottom), labelFont, series3.m_labelStyle.m_color, (global::ElvaRo.RenderingDefinitions.Alignment)horizAlignment, (global::ElvaRo.RenderingDefinitions.Alignment)vertAlignment, series3.m_labelStyle.m_dAngle, ref textRect);
+                        global::ElvaRo.RenderingDefinitions.BatchTextDrawItem labelText = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(series3, null, series3.m_aValues[valueIndex].Text, new ElvaRo.RenderingDefinitions.PointFloat(labelX, bottom), labelFont, series3.m_labelStyle.m_color, (global::ElvaRo.RenderingDefinitions.Alignment)horizAlignment, (global::ElvaRo.RenderingDefinitions.Alignment)vertAlignment, series3.m_labelStyle.m_dAngle, ref textRect);
                         PointFloat labelCenter = rbjol(labelText, rbjbe);
                         // The label rectangle has the cached text size and is centered on the
                         // point rbjol returns for the text, so culling uses the placed label and

@@ -456,7 +456,7 @@ namespace ElvaRo.WPF.Charting
 			ElvaRo.RenderingDefinitions.PointFloat[] parts = null;
 			if ((linesCount != 0) && linesCount * perType * 2 > 0)
 			{
-				parts = new PointFloat[linesCount * perType * 2];
+				parts = new ElvaRo.RenderingDefinitions.PointFloat[linesCount * perType * 2];
 
 				int parti = 0;
 				for (int i = 0; i < pointCount; i += 2)

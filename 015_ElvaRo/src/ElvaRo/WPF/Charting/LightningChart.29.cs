@@ -184,14 +184,14 @@ namespace ElvaRo.WPF.Charting
             {
                 labelY = offsetY + top + frameWidth;
             }
-            labelBounds.Location = new PointFloat((int)labelX, (int)labelY);
+            labelBounds.Location = new ElvaRo.RenderingDefinitions.PointFloat((int)labelX, (int)labelY);
             if (palette.m_bShowMinValueLegendLabel)
             {
                 labelRects.Add(new tawda(label, labelBounds, false));
                 // The label is passed a reference into the rectangle list entry, so it shares that
                 // entry's state. The entry must be added first, and the list must not be reordered
                 // afterwards.
-                labels.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(surfaces, null, label, new PointFloat(labelX, labelY), labelFont, labelColor, global::ElvaRo.RenderingDefinitions.Alignment.rbgfo, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, 0.0, ref labelRects[labelRects.Count - 1].rbgwz));
+                labels.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(surfaces, null, label, new ElvaRo.RenderingDefinitions.PointFloat(labelX, labelY), labelFont, labelColor, global::ElvaRo.RenderingDefinitions.Alignment.rbgfo, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, 0.0, ref labelRects[labelRects.Count - 1].rbgwz));
             }
             for (int i = 1; i < stepCount; i++)
             {
@@ -283,7 +283,7 @@ namespace ElvaRo.WPF.Charting
                 {
                     labelY += 0f - stepHeight + separatorHeight / 2f;
                 }
-                labelBounds.Location = new PointFloat((int)labelX, (int)labelY);
+                labelBounds.Location = new ElvaRo.RenderingDefinitions.PointFloat((int)labelX, (int)labelY);
                 // A boundary label is kept only if it does not overlap any label already placed.
                 // The last band is handled separately.
                 if (i < stepCount - 1 && !rbgwu(labelRects, labelBounds))
@@ -291,7 +291,7 @@ namespace ElvaRo.WPF.Charting
                     if (steps[i - 1].m_bShowLegendLabel)
                     {
                         labelRects.Add(new tawda(label, labelBounds, false));
-                        global::ElvaRo.RenderingDefinitions.BatchTextDrawItem stepLabel = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(surfaces, null, label, new PointFloat(labelX, labelY), labelFont, labelColor, global::ElvaRo.RenderingDefinitions.Alignment.rbgfo, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, 0.0, ref labelRects[labelRects.Count - 1].rbgwz);
+                        global::ElvaRo.RenderingDefinitions.BatchTextDrawItem stepLabel = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(surfaces, null, label, new ElvaRo.RenderingDefinitions.PointFloat(labelX, labelY), labelFont, labelColor, global::ElvaRo.RenderingDefinitions.Alignment.rbgfo, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, 0.0, ref labelRects[labelRects.Count - 1].rbgwz);
                         stepLabel.rbgxg = rbjbe(label, labelFont);
                         labels.Add(stepLabel);
                     }
@@ -309,14 +309,14 @@ namespace ElvaRo.WPF.Charting
                     {
                         lastLabelY -= lastLabelBounds.Height / 2f;
                     }
-                    lastLabelBounds.Location = new PointFloat((int)labelX, (int)lastLabelY);
+                    lastLabelBounds.Location = new ElvaRo.RenderingDefinitions.PointFloat((int)labelX, (int)lastLabelY);
                     if (steps[stepCount - 1].m_bShowLegendLabel && !rbgwu(labelRects, labelBounds) && !rbgwu(new List<tawda>
                     {
                         new tawda(label, labelBounds, false)
                     }, lastLabelBounds))
                     {
                         labelRects.Add(new tawda(label, labelBounds, false));
-                        global::ElvaRo.RenderingDefinitions.BatchTextDrawItem stepLabel = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(surfaces, null, label, new PointFloat(labelX, labelY), labelFont, labelColor, global::ElvaRo.RenderingDefinitions.Alignment.rbgfo, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, 0.0, ref labelRects[labelRects.Count - 1].rbgwz);
+                        global::ElvaRo.RenderingDefinitions.BatchTextDrawItem stepLabel = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(surfaces, null, label, new ElvaRo.RenderingDefinitions.PointFloat(labelX, labelY), labelFont, labelColor, global::ElvaRo.RenderingDefinitions.Alignment.rbgfo, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, 0.0, ref labelRects[labelRects.Count - 1].rbgwz);
                         stepLabel.rbgxg = rbjbe(label, labelFont);
                         labels.Add(stepLabel);
                     }
@@ -346,7 +346,7 @@ namespace ElvaRo.WPF.Charting
                 // The maximum label is always added, with an empty rectangle, so it never blocks
                 // the overlap test.
                 labelRects.Add(new tawda(label, RectangleRD.Empty, false));
-                global::ElvaRo.RenderingDefinitions.BatchTextDrawItem maxLabel = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(surfaces, null, label, new PointFloat(labelX, labelY), labelFont, labelColor, global::ElvaRo.RenderingDefinitions.Alignment.rbgfo, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, 0.0, ref labelRects[labelRects.Count - 1].rbgwz);
+                global::ElvaRo.RenderingDefinitions.BatchTextDrawItem maxLabel = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(surfaces, null, label, new ElvaRo.RenderingDefinitions.PointFloat(labelX, labelY), labelFont, labelColor, global::ElvaRo.RenderingDefinitions.Alignment.rbgfo, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, 0.0, ref labelRects[labelRects.Count - 1].rbgwz);
                 maxLabel.rbgxg = rbjbe(label, labelFont);
                 labels.Add(maxLabel);
             }
@@ -388,7 +388,7 @@ namespace ElvaRo.WPF.Charting
                     bottomLeft,
                     topLeft
                 };
-                rbjfx.rbhme(rbjfx.rbhmo(borderPoints, true, lineStyle, false), true);
+                rbjfx.rbhme(rbjfx.rbhmo(borderPoints.ToRenderingType(), true, lineStyle, false), true);
                 rbjfx.rbhmv(previousFrameClip);
                 lineStyle.Dispose();
             }
@@ -580,7 +580,7 @@ namespace ElvaRo.WPF.Charting
                 lineStyle.m_enumPattern = wireframeStyle.m_enumPattern;
                 lineStyle.m_dWidth = wireframeStyle.m_dWidth;
                 lineStyle.m_iPatternScale = wireframeStyle.m_iPatternScale;
-                list.Add(rbjfx.rbhmo(points, true, lineStyle, false));
+                list.Add(rbjfx.rbhmo(points.ToRenderingType(), true, lineStyle, false));
                 lineStyle.Dispose();
             }
             for (float lineY = y; y - height < lineY; lineY -= gridHeight)
@@ -612,7 +612,7 @@ namespace ElvaRo.WPF.Charting
                     segmentStyle.m_enumPattern = wireframeStyle.m_enumPattern;
                     segmentStyle.m_dWidth = wireframeStyle.m_dWidth;
                     segmentStyle.m_iPatternScale = wireframeStyle.m_iPatternScale;
-                    list.Add(rbjfx.rbhmo(points, true, segmentStyle, false));
+                    list.Add(rbjfx.rbhmo(points.ToRenderingType(), true, segmentStyle, false));
                     segmentStyle.Dispose();
                 }
             }
@@ -681,7 +681,7 @@ namespace ElvaRo.WPF.Charting
                         segmentStyle.m_enumPattern = lineStyle.m_enumPattern;
                         segmentStyle.m_dWidth = lineStyle.m_dWidth;
                         segmentStyle.m_iPatternScale = lineStyle.m_iPatternScale;
-                        list.Add(rbjfx.rbhmo(points, true, segmentStyle, false));
+                        list.Add(rbjfx.rbhmo(points.ToRenderingType(), true, segmentStyle, false));
                         lineIndex += 1.0;
                         segmentStyle.Dispose();
                     }
@@ -690,7 +690,7 @@ namespace ElvaRo.WPF.Charting
                 {
                     points[0] = new PointFloat(lineX, y);
                     points[1] = new PointFloat(lineX, y - height);
-                    list.Add(rbjfx.rbhmo(points, true, lineStyle, false));
+                    list.Add(rbjfx.rbhmo(points.ToRenderingType(), true, lineStyle, false));
                 }
             }
             lineIndex = 0.0;
@@ -711,13 +711,13 @@ namespace ElvaRo.WPF.Charting
                 {
                     double rowPercent = 100.0 * lineIndex / lineCount;
                     rowStyle.m_color = previousColor.rbhbi(color, rowPercent);
-                    list.Add(rbjfx.rbhmo(points, true, rowStyle, false));
+                    list.Add(rbjfx.rbhmo(points.ToRenderingType(), true, rowStyle, false));
                     lineIndex += 1.0;
                 }
                 else
                 {
                     rowStyle.m_color = lineStyle.m_color;
-                    list.Add(rbjfx.rbhmo(points, true, rowStyle, false));
+                    list.Add(rbjfx.rbhmo(points.ToRenderingType(), true, rowStyle, false));
                 }
                 rowStyle.Dispose();
             }

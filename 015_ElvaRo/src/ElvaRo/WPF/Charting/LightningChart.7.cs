@@ -1424,7 +1424,7 @@ namespace ElvaRo.WPF.Charting
                                 PointFloat modifiedPointRD = AdjustLabelPosition(labelPointRD, linePointFloat1, labelRectangle, angle);
 
                                 // r2 stays empty, so the label object measures or sizes itself.
-                                axis.m_tickLabels.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(axis, null, text, modifiedPointRD, labelTextSettings, axis.m_labelColor,
+                                axis.m_tickLabels.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(axis, null, text, modifiedPointRD.ToRenderingType(), labelTextSettings, axis.m_labelColor,
                                     RenderType.Normal, RenderType.Normal, axis.m_dLabelsAngle, ref r2));
                             }
                         }
@@ -1558,7 +1558,7 @@ namespace ElvaRo.WPF.Charting
                                 axis.m_title.m_sizes = m_measureText(axis.m_title.m_strTitleText, axis.m_title.m_2DTextSettings);
                             SharpDX.Vector2 titlePoint2D = m_scene3D.ProjectTo2D(title3D, false);
                             PointFloat pointRD = new PointFloat(titlePoint2D.X, titlePoint2D.Y);
-                            axis.m_title3D = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(axis.m_title, axis.m_title, axis.m_title.m_strTitleText, pointRD,
+                            axis.m_title3D = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(axis.m_title, axis.m_title, axis.m_title.m_strTitleText, pointRD.ToRenderingType(),
     axis.m_title.m_2DTextSettings, axis.m_title.m_color, RenderType.Normal, RenderType.Normal, angle2, ref axis.m_title.m_sizes);
                             axis.m_title.m_dDisplayedAngle = angle2;
                             // The hit rectangle is centred on the projected anchor and truncated
@@ -1612,7 +1612,7 @@ namespace ElvaRo.WPF.Charting
                                 axis.m_units.m_sizes = m_measureText(axis.m_units.m_strTitleText, axis.m_units.m_2DTextSettings);
                             SharpDX.Vector2 unitsPoint2D = m_scene3D.ProjectTo2D(units3D, false);
                             PointFloat pointRD = new PointFloat(unitsPoint2D.X, unitsPoint2D.Y);
-                            axis.m_valueType3D = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(axis.m_units, axis.m_units, axis.m_units.m_strTitleText, pointRD,
+                            axis.m_valueType3D = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(axis.m_units, axis.m_units, axis.m_units.m_strTitleText, pointRD.ToRenderingType(),
                                               axis.m_units.m_2DTextSettings, axis.m_units.m_color, RenderType.Normal, RenderType.Normal, angle3, ref axis.m_units.m_sizes);
                             axis.m_valueTypeShadowGeometry = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
                             axis.m_valueTypeShadowGeometry.AddRange(axis.m_units.m_shadow.CreateShadowTexts(axis.m_valueType3D));

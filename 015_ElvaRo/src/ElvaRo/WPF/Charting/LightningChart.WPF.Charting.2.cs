@@ -275,8 +275,8 @@ namespace ElvaRo.WPF.Charting
                     maxY = temp;
                 }
 
-                drawBounds.Size = new SizeFloat(maxX - minX, minY - maxY);
-                drawBounds.Location = new PointFloat(minX, maxY);
+                drawBounds.Size = new ElvaRo.RenderingDefinitions.SizeFloat(maxX - minX, minY - maxY);
+                drawBounds.Location = new ElvaRo.RenderingDefinitions.PointFloat(minX, maxY);
 
                 // Position and size are truncated to whole pixels.
                 RectangleRD rect = new RectangleRD((int)drawBounds.Location.X, (int)drawBounds.Location.Y,

@@ -461,7 +461,7 @@ namespace ElvaRo.WPF.Charting
                         }
 
                         TFontNET tmpFont = yAxis.m_miniScale.m_labelY.m_font;
-                        global::ElvaRo.RenderingDefinitions.BatchTextDrawItem tt = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem( yAxis.m_miniScale.m_labelY, null, label, new PointFloat(x,y), tmpFont, yAxis.m_miniScale.m_labelY.m_color, (TextDirection)rotationPoint, (TextDirection)textAlign, yAxis.m_miniScale.m_labelY.m_dAngle, ref yAxis.m_miniScale.m_labelY.m_textRect);
+                        global::ElvaRo.RenderingDefinitions.BatchTextDrawItem tt = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem( yAxis.m_miniScale.m_labelY, null, label, new ElvaRo.RenderingDefinitions.PointFloat(x,y), tmpFont, yAxis.m_miniScale.m_labelY.m_color, (TextDirection)rotationPoint, (TextDirection)textAlign, yAxis.m_miniScale.m_labelY.m_dAngle, ref yAxis.m_miniScale.m_labelY.m_textRect);
 
                         axesRects.AddRange(yAxis.m_miniScale.m_labelY.m_shadow.CreateShadowTexts(tt));
                         axesRects.Add(tt);
@@ -557,7 +557,7 @@ namespace ElvaRo.WPF.Charting
 
 
                         TFontNET tmpFont = yAxis.m_miniScale.m_labelX.m_font;
-                        global::ElvaRo.RenderingDefinitions.BatchTextDrawItem tt = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(yAxis.m_miniScale.m_labelX, null, label, new PointFloat(x, y), tmpFont, yAxis.m_miniScale.m_labelX.m_color, (TextDirection)rotationPoint, (TextDirection)textAlign, yAxis.m_miniScale.m_labelX.m_dAngle, ref yAxis.m_miniScale.m_labelX.m_textRect);
+                        global::ElvaRo.RenderingDefinitions.BatchTextDrawItem tt = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(yAxis.m_miniScale.m_labelX, null, label, new ElvaRo.RenderingDefinitions.PointFloat(x, y), tmpFont, yAxis.m_miniScale.m_labelX.m_color, (TextDirection)rotationPoint, (TextDirection)textAlign, yAxis.m_miniScale.m_labelX.m_dAngle, ref yAxis.m_miniScale.m_labelX.m_textRect);
 
                         axesRects.AddRange(yAxis.m_miniScale.m_labelX.m_shadow.CreateShadowTexts(tt));
                         axesRects.Add(tt);

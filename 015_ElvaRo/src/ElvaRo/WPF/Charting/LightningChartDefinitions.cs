@@ -642,7 +642,7 @@ namespace ElvaRo.WPF.Charting
                             {
                                 if (axis.rbqig == null)
                                 {
-                                    m_rd.rbqyq(global::tavwn.rbgun, ref axis.rbqig, rbjzj(minorGridPoints, true, axis.m_minorGrid), true, 1f, global::tawak.rbhvc(axis.m_minorGrid.m_enumPattern), axis.m_minorGrid.m_iPatternScale, global::tavwa.rbfla, axis.m_minorGrid.m_color.rbhbh(), global::tavwd.rbgtt, true, false, true);
+                                    m_rd.rbqyq(global::tavwn.rbgun, ref axis.rbqig, rbjzj(minorGridPoints.ToRenderingType(), true, axis.m_minorGrid), true, 1f, global::tawak.rbhvc(axis.m_minorGrid.m_enumPattern), axis.m_minorGrid.m_iPatternScale, global::tavwa.rbfla, axis.m_minorGrid.m_color.rbhbh(), global::tavwd.rbgtt, true, false, true);
                                 }
                                 // The segment clip pushed here stays active through drawing and is
                                 // popped at 580-590.
@@ -656,7 +656,7 @@ namespace ElvaRo.WPF.Charting
                             }
                             else
                             {
-                                global::tawab minorGrid = rbjfx.rbhmo(rbjzj(minorGridPoints, true, axis.m_minorGrid), true, 1f, global::tawak.rbhvb(axis.m_minorGrid.m_enumPattern), axis.m_minorGrid.m_iPatternScale, global::tavwa.rbfla, axis.m_minorGrid.m_color.rbhbh(), global::tavwd.rbgtt, true, false);
+                                global::tawab minorGrid = rbjfx.rbhmo(rbjzj(minorGridPoints.ToRenderingType(), true, axis.m_minorGrid), true, 1f, global::tawak.rbhvb(axis.m_minorGrid.m_enumPattern), axis.m_minorGrid.m_iPatternScale, global::tavwa.rbfla, axis.m_minorGrid.m_color.rbhbh(), global::tavwd.rbgtt, true, false);
                                 if (segment != null)
                                 {
                                     global::tawab clip = rbjfx.rbhmq(segment.rbkzt, 0d, ColorRD.White, ColorRD.White, 0d);
@@ -674,13 +674,13 @@ namespace ElvaRo.WPF.Charting
                             {
                                 if (axis.rbqii == null)
                                 {
-                                    m_rd.rbqyq(global::tavwn.rbgun, ref axis.rbqii, rbjzj(minorGridPoints, true, axis.m_minorGrid), true, 1f, global::tawak.rbhvc(axis.m_minorGrid.m_enumPattern), axis.m_minorGrid.m_iPatternScale, global::tavwa.rbfla, axis.m_minorGrid.m_color.rbhbh(), global::tavwd.rbgtt, true, false, true);
+                                    m_rd.rbqyq(global::tavwn.rbgun, ref axis.rbqii, rbjzj(minorGridPoints.ToRenderingType(), true, axis.m_minorGrid), true, 1f, global::tawak.rbhvc(axis.m_minorGrid.m_enumPattern), axis.m_minorGrid.m_iPatternScale, global::tavwa.rbfla, axis.m_minorGrid.m_color.rbhbh(), global::tavwd.rbgtt, true, false, true);
                                 }
                                 m_rd.rbhme(axis.rbqii);
                             }
                             else
                             {
-                                global::tawab minorGrid = rbjfx.rbhmo(rbjzj(minorGridPoints, true, axis.m_minorGrid), true, 1f, global::tawak.rbhvb(axis.m_minorGrid.m_enumPattern), axis.m_minorGrid.m_iPatternScale, global::tavwa.rbfla, axis.m_minorGrid.m_color.rbhbh(), global::tavwd.rbgtt, true, false);
+                                global::tawab minorGrid = rbjfx.rbhmo(rbjzj(minorGridPoints.ToRenderingType(), true, axis.m_minorGrid), true, 1f, global::tawak.rbhvb(axis.m_minorGrid.m_enumPattern), axis.m_minorGrid.m_iPatternScale, global::tavwa.rbfla, axis.m_minorGrid.m_color.rbhbh(), global::tavwd.rbgtt, true, false);
                                 rbjfx.rbhme(minorGrid, true);
                                 minorGrid.Dispose();
                             }
@@ -721,11 +721,11 @@ namespace ElvaRo.WPF.Charting
                                         {
                                             gridColors = axis.rbqmn(majorGridPoints, customTickColors, customTickFlags, rbixc, rbixd, axis.m_majorGrid);
                                         }
-                                        m_rd.rbqyq(global::tavwn.rbgun, ref axis.rbqih, rbjzj(majorGridPoints, true, axis.m_majorGrid), true, 1f, global::tawak.rbhvc(axis.m_majorGrid.m_enumPattern), axis.m_majorGrid.m_iPatternScale, global::tavwa.rbfla, 0, global::tavwd.rbgtt, true, false, gridColors, true);
+                                        m_rd.rbqyq(global::tavwn.rbgun, ref axis.rbqih, rbjzj(majorGridPoints.ToRenderingType(), true, axis.m_majorGrid), true, 1f, global::tawak.rbhvc(axis.m_majorGrid.m_enumPattern), axis.m_majorGrid.m_iPatternScale, global::tavwa.rbfla, 0, global::tavwd.rbgtt, true, false, gridColors, true);
                                     }
                                     else
                                     {
-                                        m_rd.rbqyq(global::tavwn.rbgun, ref axis.rbqih, rbjzj(majorGridPoints, true, axis.m_majorGrid), true, 1f, global::tawak.rbhvc(axis.m_majorGrid.m_enumPattern), axis.m_majorGrid.m_iPatternScale, global::tavwa.rbfla, axis.m_majorGrid.m_color.rbhbh(), global::tavwd.rbgtt, true, false, true);
+                                        m_rd.rbqyq(global::tavwn.rbgun, ref axis.rbqih, rbjzj(majorGridPoints.ToRenderingType(), true, axis.m_majorGrid), true, 1f, global::tawak.rbhvc(axis.m_majorGrid.m_enumPattern), axis.m_majorGrid.m_iPatternScale, global::tavwa.rbfla, axis.m_majorGrid.m_color.rbhbh(), global::tavwd.rbgtt, true, false, true);
                                     }
                                 }
                                 if (segment != null)
@@ -754,11 +754,11 @@ namespace ElvaRo.WPF.Charting
                                 if (axis.m_bCustomTicksEnabled)
                                 {
                                     int[] gridColors = axis.rbqmn(majorTickPoints, customTickColors, customTickFlags, rbixc, rbixd, axis.m_majorGrid);
-                                    majorGrid = rbjfx.rbhmp(ExtendLinesToGraphArea(majorGridPoints, true), true, gridLineStyle, false, gridColors);
+                                    majorGrid = rbjfx.rbhmp(ExtendLinesToGraphArea(majorGridPoints, true).ToRenderingType(), true, gridLineStyle, false, gridColors);
                                 }
                                 else
                                 {
-                                    majorGrid = rbjfx.rbhmo(ExtendLinesToGraphArea(majorGridPoints, true), true, gridLineStyle, false);
+                                    majorGrid = rbjfx.rbhmo(ExtendLinesToGraphArea(majorGridPoints, true).ToRenderingType(), true, gridLineStyle, false);
                                 }
                                 if (segment != null)
                                 {
@@ -782,7 +782,7 @@ namespace ElvaRo.WPF.Charting
                             {
                                 if (axis.rbqij == null)
                                 {
-                                    m_rd.rbqyq(global::tavwn.rbgun, ref axis.rbqij, rbjzj(majorGridPoints, true, axis.m_majorGrid), true, 1f, global::tawak.rbhvc(axis.m_majorGrid.m_enumPattern), axis.m_majorGrid.m_iPatternScale, global::tavwa.rbfla, axis.m_majorGrid.m_color.rbhbh(), global::tavwd.rbgtt, true, false, true);
+                                    m_rd.rbqyq(global::tavwn.rbgun, ref axis.rbqij, rbjzj(majorGridPoints.ToRenderingType(), true, axis.m_majorGrid), true, 1f, global::tawak.rbhvc(axis.m_majorGrid.m_enumPattern), axis.m_majorGrid.m_iPatternScale, global::tavwa.rbfla, axis.m_majorGrid.m_color.rbhbh(), global::tavwd.rbgtt, true, false, true);
                                 }
                                 if (segment != null)
                                 {

@@ -58,7 +58,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
         [NonSerialized]
         internal TextMeasureInfo.MeasGroupFormatInfo m_activeFormatInfo;
         [NonSerialized]
-        internal Lcal m_mainArea;
+        internal AxisRange m_mainArea;
         [NonSerialized]
         internal double m_panOffsetBegin;
         [NonSerialized]
@@ -71,6 +71,12 @@ namespace ElvaRo.WPF.BindableCharting.Axes
         internal float m_extraOffset;
         [NonSerialized]
         internal List<ScaleBreak> m_listScaleBreaks;
+
+        /// <summary>
+        /// First and last bar group along the axis, set by the chart for the bar margins, as on AxisY.
+        /// </summary>
+        [NonSerialized]
+        internal BarGroupData m_barGroupDataFirst, m_barGroupDataLast;
         [NonSerialized]
         internal int m_layerIndex;
         #endregion
@@ -523,11 +529,11 @@ namespace ElvaRo.WPF.BindableCharting.Axes
             }
             // With no chart owner or renderer there is nothing to measure with, so a fixed 20 px
             // height is returned.
-            if (nvjeq == null)
+            if (m_chart == null)
             {
                 return 20;
             }
-            if (nvjeq.m_rd == null)
+            if (m_chart.m_rd == null)
             {
                 return 20;
             }
@@ -536,11 +542,11 @@ namespace ElvaRo.WPF.BindableCharting.Axes
             // Both branches make the same call; the DIP choice has no effect here.
             if (useDip)
             {
-                bounds = nvjeq.oapfv.Invoke(text, nvksc);
+                bounds = m_chart.oapfv.Invoke(text, nvksc);
             }
             else
             {
-                bounds = nvjeq.oapfv.Invoke(text, nvksc);
+                bounds = m_chart.oapfv.Invoke(text, nvksc);
             }
             return (int)Math.Ceiling((double)tcxam.hqdak(bounds, m_dLabelsAngle, direction));
         }
@@ -551,11 +557,11 @@ namespace ElvaRo.WPF.BindableCharting.Axes
         /// </summary>
         internal int GetAreaIndexOfCoord(int coord)
         {
-            if (nvjeq == null || nvjeq.m_viewXY == null)
+            if (m_chart == null || m_chart.m_viewXY == null)
             {
                 return -1;
             }
-            if (coord < nvjeq.m_viewXY.m_iMarginLeft || coord > nvjeq.lmtct - nvjeq.m_viewXY.m_iMarginRight)
+            if (coord < m_chart.m_viewXY.m_iMarginLeft || coord > m_chart.m_iClientSizeW - m_chart.m_viewXY.m_iMarginRight)
             {
                 return -1;
             }
@@ -597,7 +603,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
         public bool CoordToValue(int xCoord, out double xValue, bool rangeValidation, bool UseDIP = true)
         {
             xValue = 0D;
-            if (nvjeq == null || nvjeq.m_viewXY == null)
+            if (m_chart == null || m_chart.m_viewXY == null)
             {
                 return false;
             }
@@ -605,10 +611,10 @@ namespace ElvaRo.WPF.BindableCharting.Axes
             {
                 // DIP coordinates are scaled to device pixels first, because all stored geometry
                 // is in pixels.
-                xCoord = (int)(xCoord * nvjeq.oapfa);
+                xCoord = (int)(xCoord * m_chart.oapfa);
             }
-            int areaLeft = nvjeq.m_viewXY.m_iMarginLeft;
-            int areaRight = nvjeq.lmtct - nvjeq.m_viewXY.m_iMarginRight;
+            int areaLeft = m_chart.m_viewXY.m_iMarginLeft;
+            int areaRight = m_chart.m_iClientSizeW - m_chart.m_viewXY.m_iMarginRight;
             if (rangeValidation)
             {
                 // Out-of-range coordinates still get the nearest end value before false is
@@ -653,20 +659,20 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                 return false;
             }
 
-            Lcal scaleBreakAxisValueLcal = null;
+            AxisRange scaleBreakAxisValueLcal = null;
             // When the axis is broken, the containing segment gives its own value range and pixel
             // bounds; a true return with no segment means the coordinate is inside a gap.
             if (ConvertScreenToAxisValue(xCoord, indexMask, out scaleBreakAxisValueLcal))
             {
                 if (scaleBreakAxisValueLcal != null)
                 {
-                    xMin = scaleBreakAxisValueLcal.oqoio;
-                    xMax = scaleBreakAxisValueLcal.oqoip;
-                    width = scaleBreakAxisValueLcal.oqoit.Width - 1;
-                    areaLeft = (int)scaleBreakAxisValueLcal.oqoit.Left;
+                    xMin = scaleBreakAxisValueLcal.Minimum;
+                    xMax = scaleBreakAxisValueLcal.Maximum;
+                    width = scaleBreakAxisValueLcal.DrawRectangle.Width - 1;
+                    areaLeft = (int)scaleBreakAxisValueLcal.DrawRectangle.Left;
                     // Right + 1 keeps the width rule (areaRight - 1 - areaLeft) consistent with
                     // the segment's own width.
-                    areaRight = (int)scaleBreakAxisValueLcal.oqoit.Right + 1;
+                    areaRight = (int)scaleBreakAxisValueLcal.DrawRectangle.Right + 1;
                 }
                 else
                 {
@@ -732,14 +738,14 @@ namespace ElvaRo.WPF.BindableCharting.Axes
         /// last segment snap to that end segment, with reversal deciding which end is which.
         /// Returns true only when a break touches the visible range or a segment was found.
         /// </summary>
-        internal bool ConvertScreenToAxisValue(int screenCoord, int indexMask, out Lcal scaleBreakAxisValueLcal)
+        internal bool ConvertScreenToAxisValue(int screenCoord, int indexMask, out AxisRange scaleBreakAxisValueLcal)
         {
             bool brokenScale = false;
             scaleBreakAxisValueLcal = null;
             if ((m_listScaleBreaks != null) && (0 < m_listScaleBreaks.Count))
             {
                 brokenScale = IsBrokenScale(indexMask);
-                List<Lcal> lcalDs = null;
+                List<AxisRange> lcalDs = null;
                 // Index 0 uses the main-area segment list; 1 uses the split-area list.
                 if (indexMask == 0)
                 {
@@ -753,12 +759,12 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                 {
                     if (m_bReversed)
                     {
-                        if (screenCoord < lcalDs[lcalDs.Count - 1].oqoit.X)
+                        if (screenCoord < lcalDs[lcalDs.Count - 1].DrawRectangle.X)
                         {
                             scaleBreakAxisValueLcal = lcalDs[lcalDs.Count - 1];
                             return true;
                         }
-                        if (lcalDs[0].oqoit.Right < screenCoord)
+                        if (lcalDs[0].DrawRectangle.Right < screenCoord)
                         {
                             scaleBreakAxisValueLcal = lcalDs[0];
                             return true;
@@ -766,19 +772,19 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                     }
                     else
                     {
-                        if (screenCoord < lcalDs[0].oqoit.X)
+                        if (screenCoord < lcalDs[0].DrawRectangle.X)
                         {
                             scaleBreakAxisValueLcal = lcalDs[0];
                             return true;
                         }
-                        if (lcalDs[lcalDs.Count - 1].oqoit.Right < screenCoord)
+                        if (lcalDs[lcalDs.Count - 1].DrawRectangle.Right < screenCoord)
                         {
                             scaleBreakAxisValueLcal = lcalDs[lcalDs.Count - 1];
                             return true;
                         }
                     }
-                    foreach (Lcal lcal2 in lcalDs)
-                        if (((int)(lcal2.oqoit.Left - 0.5f) <= screenCoord) && (screenCoord <= ((int)(lcal2.oqoit.Right + 0.5f))))
+                    foreach (AxisRange lcal2 in lcalDs)
+                        if (((int)(lcal2.DrawRectangle.Left - 0.5f) <= screenCoord) && (screenCoord <= ((int)(lcal2.DrawRectangle.Right + 0.5f))))
                         {
                             scaleBreakAxisValueLcal = lcal2;
                             return true;
@@ -813,9 +819,39 @@ namespace ElvaRo.WPF.BindableCharting.Axes
             return false;
         }
 
+        /// <summary>
+        /// Whether a range drawn on the sweep page is an enabled scale break.
+        /// </summary>
+        internal bool HasOverlappingEnabledScaleBreaks(int sweepPageIndex)
+        {
+            List<AxisRange> ranges = sweepPageIndex == 0 ? m_drawingSettings.ListVisibleRangePage0 : m_drawingSettings.ListVisibleRangePage1;
+            return HasEnabledScaleBreaks() && ranges.Exists(r => 0 <= r.ScaleBreakIndex);
+        }
+
+        /// <summary>
+        /// The visible range of the sweep page drawn at x (and at y unless ignoreY), or null.
+        /// </summary>
+        internal AxisRange GetAxisRangeOnPoint(int x, int y, int sweepPageIndex, bool ignoreY = false)
+        {
+            List<AxisRange> ranges = sweepPageIndex == 0 ? m_drawingSettings.ListVisibleRangePage0 : m_drawingSettings.ListVisibleRangePage1;
+            return ranges.Find(r => r.DrawRectangle.Left <= x && x <= r.DrawRectangle.Right && (ignoreY || r.DrawRectangle.Contains(x, y)));
+        }
+
+        /// <summary>
+        /// The sweep page whose visible ranges are drawn at the coordinate, or -1 when none is.
+        /// </summary>
+        internal int GetSweepPageIndexFromCoordinate(double coord)
+        {
+            if (m_drawingSettings.ListVisibleRangePage0.Exists(r => r.DrawRectangle.Left <= coord && coord <= r.DrawRectangle.Right))
+                return 0;
+            if (m_drawingSettings.ListVisibleRangePage1.Exists(r => r.DrawRectangle.Left <= coord && coord <= r.DrawRectangle.Right))
+                return 1;
+            return -1;
+        }
+
         /// <summary>AxisX reports whether an enabled scale break exists.</summary>
         /// <returns>True if an enabled scale break exists, false otherwise</returns>
-        internal bool HasScales()
+        internal bool HasEnabledScaleBreaks()
         {
             if (m_listScaleBreaks != null)
             {
@@ -837,16 +873,16 @@ namespace ElvaRo.WPF.BindableCharting.Axes
         public bool CoordsToValues(int[] xCoords, out double[] xValues, bool UseDIP = true)
         {
             xValues = null;
-            if (nvjeq == null || nvjeq.m_viewXY == null || xCoords == null)
+            if (m_chart == null || m_chart.m_viewXY == null || xCoords == null)
             {
                 return false;
             }
 
-            if (nvjeq.oapfa != 1.0f && UseDIP)
+            if (m_chart.oapfa != 1.0f && UseDIP)
             {
                 xCoords = (int[])xCoords.Clone();
                 int pCount = xCoords.Length;
-                var DIP = nvjeq.oapfa;
+                var DIP = m_chart.oapfa;
 
                 Parallel.For(0, pCount, new ParallelOptions { MaxDegreeOfParallelism = Environment.ProcessorCount }, i =>
                 {
@@ -869,13 +905,13 @@ namespace ElvaRo.WPF.BindableCharting.Axes
             double xMin = m_dMinimum;
             bool brokenAxis = IsBrokenScale(0);
             int indexMask = 0;
-            int originX = nvjeq.m_viewXY.m_iMarginLeft;
+            int originX = m_chart.m_viewXY.m_iMarginLeft;
 
             if (m_scaleType == ElvaRo.WPF.BindableCharting.ScaleType.Linear)
             {
                 double valuePerPixel = 0.0;
                 // Same scale as the single conversion: the drawable width minus one pixel.
-                double xInterval = (nvjeq.lmtct - 1 - nvjeq.m_viewXY.m_iMarginLeft - nvjeq.m_viewXY.m_iMarginRight);
+                double xInterval = (m_chart.m_iClientSizeW - 1 - m_chart.m_viewXY.m_iMarginLeft - m_chart.m_viewXY.m_iMarginRight);
                 if (xInterval != 0.0)
                 {
                     valuePerPixel = (xMax - xMin) / xInterval;
@@ -889,15 +925,15 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                 {
                     for (int index = 0; index < valuesCount; index++)
                     {
-                        Lcal lcalScaleBreakBegin = null;
+                        AxisRange lcalScaleBreakBegin = null;
                         if (ConvertScreenToAxisValue(xCoords[index], indexMask, out lcalScaleBreakBegin))
                         {
                             if (lcalScaleBreakBegin != null)
                             {
-                                xMin = lcalScaleBreakBegin.oqoio;
-                                xMax = lcalScaleBreakBegin.oqoip;
-                                xInterval = lcalScaleBreakBegin.oqoit.Width;
-                                originX = (int)lcalScaleBreakBegin.oqoit.Left;
+                                xMin = lcalScaleBreakBegin.Minimum;
+                                xMax = lcalScaleBreakBegin.Maximum;
+                                xInterval = lcalScaleBreakBegin.DrawRectangle.Width;
+                                originX = (int)lcalScaleBreakBegin.DrawRectangle.Left;
                                 if (xInterval != 0.0)
                                 {
                                     valuePerPixel = (xMax - xMin) / xInterval;
@@ -931,11 +967,11 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                             // used.
                             if (m_bReversed)
                             {
-                                xValues[index] = m_dMaximum - (xCoords[index] - nvjeq.m_viewXY.m_iMarginLeft) * constantValueMultiplier;
+                                xValues[index] = m_dMaximum - (xCoords[index] - m_chart.m_viewXY.m_iMarginLeft) * constantValueMultiplier;
                             }
                             else
                             {
-                                xValues[index] = m_dMinimum + (xCoords[index] - nvjeq.m_viewXY.m_iMarginLeft) * constantValueMultiplier;
+                                xValues[index] = m_dMinimum + (xCoords[index] - m_chart.m_viewXY.m_iMarginLeft) * constantValueMultiplier;
                             }
                         }
                     }
@@ -964,20 +1000,20 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                 {
                     for (int index = 0; index < valuesCount; index++)
                     {
-                        Lcal lcalScaleBreakBeginNL = null;
+                        AxisRange lcalScaleBreakBeginNL = null;
                         // The width is reset for each point so a previous segment's width does not
                         // carry into the next point.
-                        double xInterval = nvjeq.lmtct - 1 - nvjeq.m_viewXY.m_iMarginLeft - nvjeq.m_viewXY.m_iMarginRight;
+                        double xInterval = m_chart.m_iClientSizeW - 1 - m_chart.m_viewXY.m_iMarginLeft - m_chart.m_viewXY.m_iMarginRight;
                         if (ConvertScreenToAxisValue(xCoords[index], indexMask, out lcalScaleBreakBeginNL))
                         {
                             if (lcalScaleBreakBeginNL != null)
                             {
-                                xMin = lcalScaleBreakBeginNL.oqoio;
-                                xMax = lcalScaleBreakBeginNL.oqoip;
+                                xMin = lcalScaleBreakBeginNL.Minimum;
+                                xMax = lcalScaleBreakBeginNL.Maximum;
                                 logMin = nnmeo(xMin);
                                 logMax = nnmeo(xMax);
-                                originX = (int)lcalScaleBreakBeginNL.oqoit.Left;
-                                xInterval = lcalScaleBreakBeginNL.oqoit.Width - 1;
+                                originX = (int)lcalScaleBreakBeginNL.DrawRectangle.Left;
+                                xInterval = lcalScaleBreakBeginNL.DrawRectangle.Width - 1;
                                 if (m_bReversed)
                                 {
                                     double exponent = logMax - (xCoords[index] - (double)originX) * (logMax - logMin) / xInterval;
@@ -1022,12 +1058,12 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                 else
                 {
                     // without broken scales
-                    double xInterval = nvjeq.lmtct - 1 - nvjeq.m_viewXY.m_iMarginLeft - nvjeq.m_viewXY.m_iMarginRight;
+                    double xInterval = m_chart.m_iClientSizeW - 1 - m_chart.m_viewXY.m_iMarginLeft - m_chart.m_viewXY.m_iMarginRight;
                     if (m_bReversed)
                     {
                         for (int index = 0; index < valuesCount; index++)
                         {
-                            double exponent = logMax - (xCoords[index] - (double)nvjeq.m_viewXY.m_iMarginLeft) * (logMax - logMin) / xInterval;
+                            double exponent = logMax - (xCoords[index] - (double)m_chart.m_viewXY.m_iMarginLeft) * (logMax - logMin) / xInterval;
                             xValues[index] = Math.Pow(m_dLogBase, exponent);
                         }
                     }
@@ -1035,7 +1071,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                     {
                         for (int index = 0; index < valuesCount; index++)
                         {
-                            double exponent = logMin + (xCoords[index] - (double)nvjeq.m_viewXY.m_iMarginLeft) * (logMax - logMin) / xInterval;
+                            double exponent = logMin + (xCoords[index] - (double)m_chart.m_viewXY.m_iMarginLeft) * (logMax - logMin) / xInterval;
                             xValues[index] = Math.Pow(m_dLogBase, exponent);
                         }
                     }
@@ -1052,23 +1088,23 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 
         /// <exclude/>
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.AggressiveInlining)]
-        internal int ValueToCoordInt(double xValue, bool byScale = false, Lcal scaleBreakAxisValueLcal = null)
+        internal int ValueToCoordInt(double xValue, bool byScale = false, AxisRange scaleBreakAxisValueLcal = null)
         {
             if (!m_bReversed)
-                return (int)(ValueToCoordF(xValue, byScale, scaleBreakAxisValueLcal) + 0.5);
+                return (int)(ValueToCoordNonDPI(xValue, byScale, scaleBreakAxisValueLcal) + 0.5);
             else
-                return (int)(ValueToCoordF(xValue, byScale, scaleBreakAxisValueLcal) + 0.5) - 1;
+                return (int)(ValueToCoordNonDPI(xValue, byScale, scaleBreakAxisValueLcal) + 0.5) - 1;
         }
         /// <exclude/>
-        internal float ValueToCoordF(double xValue, bool byScale = false, Lcal scaleBreakAxisValueLcal = null)
+        internal float ValueToCoordNonDPI(double xValue, bool byScale = false, AxisRange scaleBreakAxisValueLcal = null)
         {
-            if (nvjeq == null || nvjeq.m_viewXY == null)
+            if (m_chart == null || m_chart.m_viewXY == null)
             {
                 return 0f;
             }
 
             double pixelsPerValue = 0.0;
-            double interval = nvjeq.lmtct - 1 - nvjeq.m_viewXY.m_iMarginLeft - nvjeq.m_viewXY.m_iMarginRight;
+            double interval = m_chart.m_iClientSizeW - 1 - m_chart.m_viewXY.m_iMarginLeft - m_chart.m_viewXY.m_iMarginRight;
             if (IsBrokenScale(0))
             {
                 if (scaleBreakAxisValueLcal != null)
@@ -1076,17 +1112,17 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                     // All broken-axis segments share one pixels-per-value scale computed in
                     // CalculateAreas.
                     pixelsPerValue = m_measureInfo.vumtb.wpasf;
-                    interval = scaleBreakAxisValueLcal.oqoit.Width;
+                    interval = scaleBreakAxisValueLcal.DrawRectangle.Width;
 
-                    return (float)ValueToCoordConversion(scaleBreakAxisValueLcal.oqoio, scaleBreakAxisValueLcal.oqoiq, scaleBreakAxisValueLcal.oqoir, xValue, pixelsPerValue, interval, scaleBreakAxisValueLcal.oqoit.Left, scaleBreakAxisValueLcal.oqoit.Right);
+                    return (float)ValueToCoordNonDPId(scaleBreakAxisValueLcal.Minimum, scaleBreakAxisValueLcal.LogMinimum, scaleBreakAxisValueLcal.LogMaximum, xValue, pixelsPerValue, interval, scaleBreakAxisValueLcal.DrawRectangle.Left, scaleBreakAxisValueLcal.DrawRectangle.Right);
                 }
-                foreach (Lcal lcal in m_measureInfo.vumsz)
+                foreach (AxisRange lcal in m_measureInfo.vumsz)
                 {
-                    if (lcal.oqoio <= xValue && xValue <= lcal.oqoip)
+                    if (lcal.Minimum <= xValue && xValue <= lcal.Maximum)
                     {
                         pixelsPerValue = m_measureInfo.vumtb.wpasf;
-                        interval = lcal.oqoit.Width;
-                        return (float)ValueToCoordConversion(lcal.oqoio, lcal.oqoiq, lcal.oqoir, xValue, pixelsPerValue, interval, lcal.oqoit.Left, lcal.oqoit.Right);
+                        interval = lcal.DrawRectangle.Width;
+                        return (float)ValueToCoordNonDPId(lcal.Minimum, lcal.LogMinimum, lcal.LogMaximum, xValue, pixelsPerValue, interval, lcal.DrawRectangle.Left, lcal.DrawRectangle.Right);
                     }
                 }
 
@@ -1109,10 +1145,10 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                         int idx = -1;
                         for (int i = 0; i < m_measureInfo.vumsz.Count; i++)
                         {
-                            Lcal area = m_measureInfo.vumsz[i];
+                            AxisRange area = m_measureInfo.vumsz[i];
                             // Looks for the segment that starts right after this break; the
                             // segment before it is the one the break's gap follows.
-                            if ((0 <= area.oqois) && (area.oqois == scaleBreak.nvkwh))
+                            if ((0 <= area.ScaleBreakIndex) && (area.ScaleBreakIndex == scaleBreak.nvkwh))
                             {
                                 idx = i - 1;
                                 break;
@@ -1120,28 +1156,28 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                         }
                         if (0 <= idx)
                         {
-                            Lcal previousArea = m_measureInfo.vumsz[idx];
-                            ScaleBreak scaleBreak2 = m_listScaleBreaks[previousArea.oqois];
+                            AxisRange previousArea = m_measureInfo.vumsz[idx];
+                            ScaleBreak scaleBreak2 = m_listScaleBreaks[previousArea.ScaleBreakIndex];
                             // Places the value inside the gap in proportion to how far it is
                             // through the break. Example: a break 10..20 with a 30 px gap puts
                             // value 15 at 15 px after the segment's end.
-                            float offset = (float)(((xValue - previousArea.oqoio) * scaleBreak2.m_dGap) / (scaleBreak2.m_dEnd - scaleBreak2.m_dBegin));
+                            float offset = (float)(((xValue - previousArea.Minimum) * scaleBreak2.m_dGap) / (scaleBreak2.m_dEnd - scaleBreak2.m_dBegin));
                             if (m_bReversed)
                             {
-                                return (float)(previousArea.oqoit.Left - offset);
+                                return (float)(previousArea.DrawRectangle.Left - offset);
                             }
-                            return (float)(previousArea.oqoit.Right + offset);
+                            return (float)(previousArea.DrawRectangle.Right + offset);
                         }
                         // When no preceding segment exists the value is placed before the first
                         // segment, measured back from its edges.
-                        Lcal firstArea = m_measureInfo.vumsz[0];
+                        AxisRange firstArea = m_measureInfo.vumsz[0];
                         if (m_bReversed)
                         {
-                            float offsetReversed = (float)(((firstArea.oqoip - xValue) * scaleBreak.m_dGap) / (scaleBreak.m_dEnd - scaleBreak.m_dBegin));
-                            return (float)(firstArea.oqoit.Right + offsetReversed);
+                            float offsetReversed = (float)(((firstArea.Maximum - xValue) * scaleBreak.m_dGap) / (scaleBreak.m_dEnd - scaleBreak.m_dBegin));
+                            return (float)(firstArea.DrawRectangle.Right + offsetReversed);
                         }
-                        float offsetBefore = (float)(((firstArea.oqoio - xValue) * scaleBreak.m_dGap) / (scaleBreak.m_dEnd - scaleBreak.m_dBegin));
-                        return (float)(firstArea.oqoit.Left - offsetBefore);
+                        float offsetBefore = (float)(((firstArea.Minimum - xValue) * scaleBreak.m_dGap) / (scaleBreak.m_dEnd - scaleBreak.m_dBegin));
+                        return (float)(firstArea.DrawRectangle.Left - offsetBefore);
                     }
                     return Single.NaN;
                 }
@@ -1151,8 +1187,8 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                 if (scaleBreakAxisValueLcal != null)
                 {
                     pixelsPerValue = m_measureInfo.vumtb.wpasf;
-                    interval = scaleBreakAxisValueLcal.oqoit.Width;
-                    return (float)ValueToCoordConversion(scaleBreakAxisValueLcal.oqoio, scaleBreakAxisValueLcal.oqoiq, scaleBreakAxisValueLcal.oqoir, xValue, pixelsPerValue, interval, scaleBreakAxisValueLcal.oqoit.Left, scaleBreakAxisValueLcal.oqoit.Right);
+                    interval = scaleBreakAxisValueLcal.DrawRectangle.Width;
+                    return (float)ValueToCoordNonDPId(scaleBreakAxisValueLcal.Minimum, scaleBreakAxisValueLcal.LogMinimum, scaleBreakAxisValueLcal.LogMaximum, xValue, pixelsPerValue, interval, scaleBreakAxisValueLcal.DrawRectangle.Left, scaleBreakAxisValueLcal.DrawRectangle.Right);
                 }
                 double range = m_dMaximum - m_dMinimum;
                 // A zero range gives a zero scale, so every value maps to the left edge instead of
@@ -1163,14 +1199,14 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                 }
             }
 
-            return (float)ValueToCoordConversion(m_dMinimum, nvkrd, nvkrc, xValue, pixelsPerValue, interval, nvjeq.m_viewXY.m_iMarginLeft, nvjeq.lmtct - nvjeq.m_viewXY.m_iMarginRight);
+            return (float)ValueToCoordNonDPId(m_dMinimum, nvkrd, nvkrc, xValue, pixelsPerValue, interval, m_chart.m_viewXY.m_iMarginLeft, m_chart.m_iClientSizeW - m_chart.m_viewXY.m_iMarginRight);
         }
 
         /// <summary>
         /// The shared mapping of one value into a pixel interval. Log scales use the exponent
         /// fraction; a reversed axis measures back from intervalMax with one pixel taken off.
         /// </summary>
-        internal double ValueToCoordConversion(double minValue, double logMin, double logMax, double xValue, double pixelsPerValue, double interval, double originX, double intervalMax)
+        internal double ValueToCoordNonDPId(double minValue, double logMin, double logMax, double xValue, double pixelsPerValue, double interval, double originX, double intervalMax)
         {
             double returnVal;
             if (m_scaleType == ElvaRo.WPF.BindableCharting.ScaleType.Logarithmic)
@@ -1200,7 +1236,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 
         public double ValueToCoordD(double xValue, bool UseDIP = true)
         {
-            double val = ValueToCoordF(xValue, false, null);
+            double val = ValueToCoordNonDPI(xValue, false, null);
             if (UseDIP)
                 return val.PxToDip(true);
             else
@@ -1219,14 +1255,14 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                 double range = maxVal - minVal;
                 if (range != 0.0)
                 {
-                    pixelsPerValue = (nvjeq.lmtct - 1 - nvjeq.m_viewXY.m_iMarginLeft - nvjeq.m_viewXY.m_iMarginRight) / range;
+                    pixelsPerValue = (m_chart.m_iClientSizeW - 1 - m_chart.m_viewXY.m_iMarginLeft - m_chart.m_viewXY.m_iMarginRight) / range;
                 }
                 float offset = (float)((xValue - minVal) * pixelsPerValue);
                 if (m_bReversed)
                 {
-                    return nvjeq.lmtct - nvjeq.m_viewXY.m_iMarginRight - offset - 1f;
+                    return m_chart.m_iClientSizeW - m_chart.m_viewXY.m_iMarginRight - offset - 1f;
                 }
-                return nvjeq.m_viewXY.m_iMarginLeft + offset;
+                return m_chart.m_viewXY.m_iMarginLeft + offset;
             }
             else
             {
@@ -1234,16 +1270,16 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                 double logMax = nnmeo(maxVal);
                 // Logarithmic offsets use the fraction of exponents across the drawable width
                 // minus one pixel.
-                float offset = (float)((nnmeo(xValue) - logMin) * (float)(nvjeq.lmtct - 1 - nvjeq.m_viewXY.m_iMarginLeft - nvjeq.m_viewXY.m_iMarginRight) / (logMax - logMin));
+                float offset = (float)((nnmeo(xValue) - logMin) * (float)(m_chart.m_iClientSizeW - 1 - m_chart.m_viewXY.m_iMarginLeft - m_chart.m_viewXY.m_iMarginRight) / (logMax - logMin));
                 if (m_bReversed)
                 {
-                    return nvjeq.lmtct - nvjeq.m_viewXY.m_iMarginRight - offset - 1f;
+                    return m_chart.m_iClientSizeW - m_chart.m_viewXY.m_iMarginRight - offset - 1f;
                 }
-                return nvjeq.m_viewXY.m_iMarginLeft + offset;
+                return m_chart.m_viewXY.m_iMarginLeft + offset;
             }
         }
 
-        internal bool CoordToValuePx(int xCoord, out double xValue, bool rangeValidation)
+        internal bool CoordToValueNonDPI(int xCoord, out double xValue, bool rangeValidation)
         {
             return CoordToValue(xCoord, out xValue, rangeValidation, false);
         }
@@ -1260,7 +1296,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
         /// </summary>
         internal float[] GetXCoordinatesOfValues(double[] xValues, double minVal, double maxVal, bool UseDIP)
         {
-            if (nvjeq == null || xValues == null)
+            if (m_chart == null || xValues == null)
             {
                 return null;
             }
@@ -1277,19 +1313,19 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                         double value = xValues[i];
                         // Each value is matched to the segment holding it; values in break gaps
                         // stay NaN.
-                        foreach (Lcal lcal2 in m_measureInfo.vumsz)
+                        foreach (AxisRange lcal2 in m_measureInfo.vumsz)
                         {
-                            if (lcal2.oqoio <= value && value <= lcal2.oqoip)
+                            if (lcal2.Minimum <= value && value <= lcal2.Maximum)
                             {
-                                double interval = lcal2.oqoit.Width;
-                                coords[i] = (float)ValueToCoordConversion(lcal2.oqoio, lcal2.oqoiq, lcal2.oqoir, value, pixelsPerValue, interval, lcal2.oqoit.Left, lcal2.oqoit.Right);
+                                double interval = lcal2.DrawRectangle.Width;
+                                coords[i] = (float)ValueToCoordNonDPId(lcal2.Minimum, lcal2.LogMinimum, lcal2.LogMaximum, value, pixelsPerValue, interval, lcal2.DrawRectangle.Left, lcal2.DrawRectangle.Right);
                                 if (!UseDIP)
                                 {
                                     break;
                                 }
                                 else
                                 {
-                                    coords[i] /= nvjeq.oapfa;
+                                    coords[i] /= m_chart.oapfa;
                                     break;
                                 }
                             }
@@ -1305,22 +1341,22 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                     double range = maxVal - minVal;
                     if (range != 0.0)
                     {
-                        pixelsPerValue = (nvjeq.lmtct - 1 - nvjeq.m_viewXY.m_iMarginLeft - nvjeq.m_viewXY.m_iMarginRight) / range;
+                        pixelsPerValue = (m_chart.m_iClientSizeW - 1 - m_chart.m_viewXY.m_iMarginLeft - m_chart.m_viewXY.m_iMarginRight) / range;
                     }
                     for (int j = 0; j < length; j++)
                     {
                         float value = (float)((xValues[j] - minVal) * pixelsPerValue);
                         if (m_bReversed)
                         {
-                            coords[j] = nvjeq.lmtct - nvjeq.m_viewXY.m_iMarginRight - value - 1f;
+                            coords[j] = m_chart.m_iClientSizeW - m_chart.m_viewXY.m_iMarginRight - value - 1f;
                         }
                         else
                         {
-                            coords[j] = nvjeq.m_viewXY.m_iMarginLeft + value;
+                            coords[j] = m_chart.m_viewXY.m_iMarginLeft + value;
                         }
                         if (UseDIP)
                         {
-                            coords[j] /= nvjeq.oapfa;
+                            coords[j] /= m_chart.oapfa;
                         }
                     }
                 }
@@ -1333,19 +1369,19 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                     for (int k = 0; k < length; k++)
                     {
                         double value = xValues[k];
-                        foreach (Lcal lcal2 in m_measureInfo.vumsz)
+                        foreach (AxisRange lcal2 in m_measureInfo.vumsz)
                         {
-                            if (lcal2.oqoio <= value && value <= lcal2.oqoip)
+                            if (lcal2.Minimum <= value && value <= lcal2.Maximum)
                             {
-                                double interval = lcal2.oqoit.Width;
-                                coords[k] = (float)ValueToCoordConversion(lcal2.oqoio, lcal2.oqoiq, lcal2.oqoir, value, pixelsPerValue, interval, lcal2.oqoit.Left, lcal2.oqoit.Right);
+                                double interval = lcal2.DrawRectangle.Width;
+                                coords[k] = (float)ValueToCoordNonDPId(lcal2.Minimum, lcal2.LogMinimum, lcal2.LogMaximum, value, pixelsPerValue, interval, lcal2.DrawRectangle.Left, lcal2.DrawRectangle.Right);
                                 if (!UseDIP)
                                 {
                                     break;
                                 }
                                 else
                                 {
-                                    coords[k] /= nvjeq.oapfa;
+                                    coords[k] /= m_chart.oapfa;
                                     break;
                                 }
                             }
@@ -1359,18 +1395,18 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                     double logMax = nnmeo(maxVal);
                     for (int l = 0; l < length; l++)
                     {
-                        float offset = (float)((nnmeo(xValues[l]) - logMin) * (float)(nvjeq.lmtct - 1 - nvjeq.m_viewXY.m_iMarginLeft - nvjeq.m_viewXY.m_iMarginRight) / (logMax - logMin));
+                        float offset = (float)((nnmeo(xValues[l]) - logMin) * (float)(m_chart.m_iClientSizeW - 1 - m_chart.m_viewXY.m_iMarginLeft - m_chart.m_viewXY.m_iMarginRight) / (logMax - logMin));
                         if (m_bReversed)
                         {
-                            coords[l] = nvjeq.lmtct - nvjeq.m_viewXY.m_iMarginRight - offset - 1f;
+                            coords[l] = m_chart.m_iClientSizeW - m_chart.m_viewXY.m_iMarginRight - offset - 1f;
                         }
                         else
                         {
-                            coords[l] = nvjeq.m_viewXY.m_iMarginLeft + offset;
+                            coords[l] = m_chart.m_viewXY.m_iMarginLeft + offset;
                         }
                         if (UseDIP)
                         {
-                            coords[l] /= nvjeq.oapfa;
+                            coords[l] /= m_chart.oapfa;
                         }
                     }
                 }
@@ -1387,7 +1423,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
             scaleChanged = false;
             double oldMaximum = m_dMaximum;
             double oldMinimum = m_dMinimum;
-            IList<SeriesBaseXY> seriesOfAxisX = nvjeq.m_viewXY.GetSeriesOfAxisX(this);
+            IList<SeriesBaseXY> seriesOfAxisX = m_chart.m_viewXY.GetSeriesOfAxisX(this);
             int seriesCount = seriesOfAxisX.Count;
             // Each parallel worker writes only its own slot, so the per-series extrema need no
             // locking.
@@ -1453,7 +1489,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                         int valueCount = barSeries.m_aValues.Length;
                         // For vertical bars X is the bar location; the lock keeps the shared bar
                         // min and max consistent.
-                        if (nvjeq.m_viewXY.m_barViewOptions.m_orientation == BarsOrientation.Vertical)
+                        if (m_chart.m_viewXY.m_barViewOptions.m_orientation == BarsOrientation.Vertical)
                         {
                             for (int k = 0; k < valueCount; k++)
                             {
@@ -1585,20 +1621,20 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 
             if (hasBars)
             {
-                BarViewOptions barOptions = nvjeq.m_viewXY.m_barViewOptions;
+                BarViewOptions barOptions = m_chart.m_viewXY.m_barViewOptions;
                 // Grouping by location widens the range on both sides by the pixel extent of the
                 // widest bar group, turned into axis units through a temporary axis.
-                if (nvjeq.m_viewXY.m_barViewOptions.m_enumGrouping == BarsGrouping.ByLocation && barOptions.m_orientation == BarsOrientation.Vertical)
+                if (m_chart.m_viewXY.m_barViewOptions.m_enumGrouping == BarsGrouping.ByLocation && barOptions.m_orientation == BarsOrientation.Vertical)
                 {
                     int leftExtent = 0;
                     int rightExtent = 0;
-                    if (nvjeq.m_viewXY.m_listYAxes != null)
+                    if (m_chart.m_viewXY.m_listYAxes != null)
                     {
-                        IList<AxisY> yAxes = nvjeq.m_viewXY.m_listYAxes;
+                        IList<AxisY> yAxes = m_chart.m_viewXY.m_listYAxes;
                         foreach (AxisY axis in yAxes ?? Empty<AxisY>.Instance)
                         {
                             bool hasBarsetsInYaxis = false;
-                            foreach (SeriesBaseXY serie in nvjeq.m_viewXY.GetSeriesOfAxisY(axis))
+                            foreach (SeriesBaseXY serie in m_chart.m_viewXY.GetSeriesOfAxisY(axis))
                             {
                                 if (serie is BarSeries && serie.m_bVisible)
                                 {
@@ -1646,8 +1682,8 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                                 AxisX axisX = new AxisX(null);
                                 axisX.m_dMinimum = barMin;
                                 axisX.m_dMaximum = barMax;
-                                barMin -= nvjeq.m_viewXY.GetDistance(axisX, leftExtent, 0, -1, -1.0);
-                                barMax += nvjeq.m_viewXY.GetDistance(axisX, rightExtent, 0, -1, -1.0);
+                                barMin -= m_chart.m_viewXY.GetDistance(axisX, leftExtent, 0, -1, -1.0);
+                                barMax += m_chart.m_viewXY.GetDistance(axisX, rightExtent, 0, -1, -1.0);
                                 axisX.Dispose();
                             }
                         }
@@ -1801,34 +1837,34 @@ namespace ElvaRo.WPF.BindableCharting.Axes
         /// </summary>
         internal void DropOldData()
         {
-            if (nvjeq == null)
+            if (m_chart == null)
             {
                 return;
             }
-            IList<SeriesBaseXY> seriesOfAxisX = nvjeq.m_viewXY.GetSeriesOfAxisX(this);
+            IList<SeriesBaseXY> seriesOfAxisX = m_chart.m_viewXY.GetSeriesOfAxisX(this);
             double minValue = m_dMinimum;
             DropOldSeriesData(seriesOfAxisX, minValue);
 
-            if (nvjeq.m_viewXY.m_bDropOldEventMarkers)
+            if (m_chart.m_viewXY.m_bDropOldEventMarkers)
             {
                 // Walks backwards so RemoveAt does not skip the item that moves into the freed
                 // slot.
-                for (int index = ((nvjeq.m_viewXY.m_listChartEventMarkers != null) ? nvjeq.m_viewXY.m_listChartEventMarkers.Count : 0) - 1; index >= 0; index--)
+                for (int index = ((m_chart.m_viewXY.m_listChartEventMarkers != null) ? m_chart.m_viewXY.m_listChartEventMarkers.Count : 0) - 1; index >= 0; index--)
                 {
-                    ChartEventMarker chartEventMarker = nvjeq.m_viewXY.m_listChartEventMarkers[index];
+                    ChartEventMarker chartEventMarker = m_chart.m_viewXY.m_listChartEventMarkers[index];
                     if (chartEventMarker.natkp == this && chartEventMarker.m_dXValue < minValue)
                     {
-                        nvjeq.m_viewXY.m_listChartEventMarkers[index].Dispose();
-                        nvjeq.m_viewXY.m_listChartEventMarkers.RemoveAt(index);
+                        m_chart.m_viewXY.m_listChartEventMarkers[index].Dispose();
+                        m_chart.m_viewXY.m_listChartEventMarkers.RemoveAt(index);
                     }
                 }
             }
-            if (nvjeq.m_viewXY.m_listBarSeries != null)
+            if (m_chart.m_viewXY.m_listBarSeries != null)
             {
-                IList<BarSeries> listBarSeries = nvjeq.m_viewXY.m_listBarSeries;
+                IList<BarSeries> listBarSeries = m_chart.m_viewXY.m_listBarSeries;
                 foreach (BarSeries barSeries in listBarSeries ?? Empty<BarSeries>.Instance)
                 {
-                    if (nvjeq.m_viewXY.m_bDropOldSeriesData && nvjeq.m_viewXY.m_barViewOptions.m_enumGrouping == BarsGrouping.ByLocation)
+                    if (m_chart.m_viewXY.m_bDropOldSeriesData && m_chart.m_viewXY.m_barViewOptions.m_enumGrouping == BarsGrouping.ByLocation)
                     {
                         bool drop = true;
                         // In scrolling mode bars are dropped only once the first bar is more than
@@ -1870,10 +1906,10 @@ namespace ElvaRo.WPF.BindableCharting.Axes
             }
             // A point is taken as off-screen once its coordinate is half a control width past the
             // left edge, or 1.5 widths for a reversed axis.
-            float limitCoord = -(float)nvjeq.lmtct / 2f;
+            float limitCoord = -(float)m_chart.m_iClientSizeW / 2f;
             if (m_bReversed)
             {
-                limitCoord = 1.5f * nvjeq.lmtct;
+                limitCoord = 1.5f * m_chart.m_iClientSizeW;
             }
 
             // Series are processed in parallel; each call changes only its own series.
@@ -1892,7 +1928,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
             {
                 dropData = false;
                 shiftData = false;
-                if (nvjeq.m_viewXY.m_bDropOldSeriesData)
+                if (m_chart.m_viewXY.m_bDropOldSeriesData)
                 {
                     if (series is PointLineSeries)
                     {
@@ -1929,7 +1965,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                     {
                         BlockSeriesBase blockSeriesBase = series as BlockSeriesBase;
                         PointDouble2D firstPoint;
-                        if (blockSeriesBase.uwnvk(0, out firstPoint) && nvjeq.m_viewXY.m_bDropOldSeriesData && firstPoint.X < m_dMinimum - (m_dMaximum - m_dMinimum) * (blockSeriesBase.m_iScrollModePointsKeepLevel / 10.0))
+                        if (blockSeriesBase.uwnvk(0, out firstPoint) && m_chart.m_viewXY.m_bDropOldSeriesData && firstPoint.X < m_dMinimum - (m_dMaximum - m_dMinimum) * (blockSeriesBase.m_iScrollModePointsKeepLevel / 10.0))
                         {
                             dropData = true;
                             shiftData = true;
@@ -1956,7 +1992,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                 }
                 // When dropping is off, series far off-screen are still shifted so their
                 // coordinates stay within range.
-                if (!shiftData && !nvjeq.m_viewXY.m_bDropOldSeriesData)
+                if (!shiftData && !m_chart.m_viewXY.m_bDropOldSeriesData)
                 {
                     float firstCoord = 0f;
                     bool hasFirstCoord = false;
@@ -2063,7 +2099,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
             }
             if (dropData)
             {
-                if (nvjeq.m_viewXY.m_bDropOldSeriesData)
+                if (m_chart.m_viewXY.m_bDropOldSeriesData)
                 {
                     if (series is PointLineSeries)
                     {
@@ -2121,7 +2157,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                         stockSeries2.dlkml(firstX, minValue);
                     }
                 }
-                if (nvjeq.m_viewXY.m_bDropOldEventMarkers)
+                if (m_chart.m_viewXY.m_bDropOldEventMarkers)
                 {
                     IList<SeriesEventMarker> list = null;
                     if (series is Band)
@@ -2459,7 +2495,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
             double[] result = null;
             // The label font height is refreshed first because the automatic spacing is based on
             // it.
-            nvkqz = CalculateLabelFontHeightPlusMargins(nvjeq.lmtik);
+            nvkqz = CalculateLabelFontHeightPlusMargins(m_chart.lmtik);
             TextMeasureInfo.MeasGroupFormatInfo measGroupFormatInfo = null;
             if (groupIndex == 0)
             {
@@ -2578,18 +2614,18 @@ namespace ElvaRo.WPF.BindableCharting.Axes
             if (m_bZoomingEnabled)
             {
                 svngc();
-                if (HasScales())
+                if (HasEnabledScaleBreaks())
                 {
-                    float coord = ValueToCoordF(nvkvd, true, null);
+                    float coord = ValueToCoordNonDPI(nvkvd, true, null);
                     nvkvg = Math.Abs(coord - panCurrentPoint.X) < Math.Abs(coord - panStartPoint.X);
                     nvkvh = CoordToBeginAxisValue((int)panStartPoint.X);
                     nvkvi = CoordToBeginAxisValue((int)panCurrentPoint.X);
                     return;
                 }
-                float coord2 = ValueToCoordF(nvkvd, false, null);
+                float coord2 = ValueToCoordNonDPI(nvkvd, false, null);
                 nvkvg = Math.Abs(coord2 - panCurrentPoint.X) < Math.Abs(coord2 - panStartPoint.X);
-                CoordToValuePx((int)panStartPoint.X, out nvkvh, false);
-                CoordToValuePx((int)panCurrentPoint.X, out nvkvi, false);
+                CoordToValueNonDPI((int)panStartPoint.X, out nvkvh, false);
+                CoordToValueNonDPI((int)panCurrentPoint.X, out nvkvi, false);
             }
         }
 
@@ -2620,13 +2656,13 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                     zoomLength = 1.0;
                 }
                 double newRange = range * (panLength / zoomLength);
-                double widthPx = nvjeq.lmtct - viewXY.m_iMarginRight - viewXY.m_iMarginLeft - 2.0;
+                double widthPx = m_chart.m_iClientSizeW - viewXY.m_iMarginRight - viewXY.m_iMarginLeft - 2.0;
                 if (m_scaleType == ElvaRo.WPF.BindableCharting.ScaleType.Linear)
                 {
                     double pixelsPerValue = widthPx / newRange;
                     if (m_bReversed)
                     {
-                        double rightEdge = nvjeq.lmtct - viewXY.m_iMarginRight - 1.0;
+                        double rightEdge = m_chart.m_iClientSizeW - viewXY.m_iMarginRight - 1.0;
                         if (nvkvg)
                         {
                             m_dZoomTo = (panCurrentPoint.X - rightEdge + pixelsPerValue * nvkvi) / pixelsPerValue;
@@ -2655,7 +2691,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                     double logMin;
                     if (m_bReversed)
                     {
-                        double rightEdge = nvjeq.lmtct - viewXY.m_iMarginRight - 1.0;
+                        double rightEdge = m_chart.m_iClientSizeW - viewXY.m_iMarginRight - 1.0;
                         if (nvkvg)
                         {
                             logMin = newRange * (panCurrentPoint.X - rightEdge + widthPx * Math.Log(nvkvi, m_dLogBase) / newRange) / widthPx;
@@ -2923,43 +2959,43 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                     }
                 }
                 m_measureInfo.vumsz.Clear();
-                Lcal area = new Lcal();
-                area.oqoio = m_dMinimum;
-                area.oqoip = m_dMaximum;
-                area.oqoit = new RectangleRD(marginLeft, marginTop, width - marginLeft - marginRight, height - marginTop - marginBottom);
-                area.oqoiq = nnmeo(area.oqoio);
-                area.oqoir = nnmeo(area.oqoip);
+                AxisRange area = new AxisRange();
+                area.Minimum = m_dMinimum;
+                area.Maximum = m_dMaximum;
+                area.DrawRectangle = new RectangleRD(marginLeft, marginTop, width - marginLeft - marginRight, height - marginTop - marginBottom);
+                area.LogMinimum = nnmeo(area.Minimum);
+                area.LogMaximum = nnmeo(area.Maximum);
                 m_measureInfo.vumsz.Add(area);
-                m_listAreaRects.Add(area.oqoit);
+                m_listAreaRects.Add(area.DrawRectangle);
                 m_measureInfo.vumtb.wpasc = m_strLabelsNumberFormat;
                 m_measureInfo.vumtb.wpasd = m_strLabelsTimeFormat;
-                area.esqoq = GetDivLabelValuesByDivSpacing(m_dMinimum, m_dMaximum, 0, (int)area.oqoit.Width);
-                GetClientSize(nvjeq.m_viewXY.m_axisLayout, nvjeq.m_viewXY.m_listXAxes.IndexOf(this), area.oqoio, area.oqoip, nvjeq.oapfv, (int)area.oqoit.Width, true);
+                area.MajorTicks = GetDivLabelValuesByDivSpacing(m_dMinimum, m_dMaximum, 0, (int)area.DrawRectangle.Width);
+                GetClientSize(m_chart.m_viewXY.m_axisLayout, m_chart.m_viewXY.m_listXAxes.IndexOf(this), area.Minimum, area.Maximum, m_chart.oapfv, (int)area.DrawRectangle.Width, true);
                 // The pixel scale uses the width minus one pixel, like the value-to-coordinate
                 // conversions.
                 m_measureInfo.vumtb.wpasf = (width - 1 - marginLeft - marginRight) / range;
                 if (layerCount == 2)
                 {
-                    Lcal splitArea = new Lcal();
-                    splitArea.oqoio = m_dMinimum + range;
-                    splitArea.oqoip = m_dMaximum + range;
-                    splitArea.oqoit = area.oqoit;
-                    splitArea.oqoiq = nnmeo(splitArea.oqoio);
-                    splitArea.oqoir = nnmeo(splitArea.oqoip);
-                    splitArea.esqop = true;
+                    AxisRange splitArea = new AxisRange();
+                    splitArea.Minimum = m_dMinimum + range;
+                    splitArea.Maximum = m_dMaximum + range;
+                    splitArea.DrawRectangle = area.DrawRectangle;
+                    splitArea.LogMinimum = nnmeo(splitArea.Minimum);
+                    splitArea.LogMaximum = nnmeo(splitArea.Maximum);
+                    splitArea.IsLastItem = true;
                     m_measureInfo.vumta.Add(splitArea);
-                    m_listAreaRects.Add(area.oqoit);
-                    splitArea.esqoq = GetDivLabelValuesByDivSpacing(splitArea.oqoio, splitArea.oqoip, 1, (int)splitArea.oqoit.Width);
+                    m_listAreaRects.Add(area.DrawRectangle);
+                    splitArea.MajorTicks = GetDivLabelValuesByDivSpacing(splitArea.Minimum, splitArea.Maximum, 1, (int)splitArea.DrawRectangle.Width);
                     m_clientSize = -1f;
                     m_fCachedExtent = -1f;
-                    GetClientSize(nvjeq.m_viewXY.m_axisLayout, nvjeq.m_viewXY.m_listXAxes.IndexOf(this), area.oqoio, area.oqoip, nvjeq.oapfv, (int)area.oqoit.Width, false);
+                    GetClientSize(m_chart.m_viewXY.m_axisLayout, m_chart.m_viewXY.m_listXAxes.IndexOf(this), area.Minimum, area.Maximum, m_chart.oapfv, (int)area.DrawRectangle.Width, false);
                     m_measureInfo.vumtc.wpasc = m_measureInfo.vumtb.wpasc;
                     m_measureInfo.vumtc.wpasd = m_measureInfo.vumtb.wpasd;
                     m_measureInfo.vumtc.wpasf = m_measureInfo.vumtb.wpasf;
                 }
                 else
                 {
-                    area.esqop = true;
+                    area.IsLastItem = true;
                 }
                 m_activeFormatInfo = m_measureInfo.vumtb;
                 m_mainArea = area;
@@ -3033,39 +3069,39 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                 CalculateAreasForScaleBreaks2(ref width, ref leftStart, ref rightEnd, areaHeight, areaTop, ref currentValue, currentLog, maxLog, searchIndex, m_measureInfo.vumtb.wpasf, m_measureInfo.vumsz);
                 TextMeasureInfo.MeasGroupFormatInfo measGroupFormatInfo = null;
                 measGroupFormatInfo = m_measureInfo.vumtb;
-                Lcal widestArea = null;
+                AxisRange widestArea = null;
                 // Labels are measured on the widest segment first so that its spacing sets the
                 // shared format.
                 if (!m_bCustomTicksEnabled)
                 {
                     measGroupFormatInfo.wpase = double.MinValue;
-                    foreach (Lcal candidate in m_measureInfo.vumsz)
+                    foreach (AxisRange candidate in m_measureInfo.vumsz)
                     {
-                        if (widestArea == null || widestArea.oqoit.Width <= candidate.oqoit.Width)
+                        if (widestArea == null || widestArea.DrawRectangle.Width <= candidate.DrawRectangle.Width)
                         {
                             widestArea = candidate;
                         }
                     }
-                    widestArea.esqoq = GetDivLabelValuesByDivSpacing(widestArea.oqoio, widestArea.oqoip, 0, (int)widestArea.oqoit.Width);
+                    widestArea.MajorTicks = GetDivLabelValuesByDivSpacing(widestArea.Minimum, widestArea.Maximum, 0, (int)widestArea.DrawRectangle.Width);
                     m_clientSize = -1f;
                     m_fCachedExtent = -1f;
-                    GetClientSize(nvjeq.m_viewXY.m_axisLayout, nvjeq.m_viewXY.m_listXAxes.IndexOf(this), widestArea.oqoio, widestArea.oqoip, nvjeq.oapfv, (int)widestArea.oqoit.Width, true);
+                    GetClientSize(m_chart.m_viewXY.m_axisLayout, m_chart.m_viewXY.m_listXAxes.IndexOf(this), widestArea.Minimum, widestArea.Maximum, m_chart.oapfv, (int)widestArea.DrawRectangle.Width, true);
                 }
-                foreach (Lcal otherArea in m_measureInfo.vumsz)
+                foreach (AxisRange otherArea in m_measureInfo.vumsz)
                 {
-                    m_listAreaRects.Add(otherArea.oqoit);
+                    m_listAreaRects.Add(otherArea.DrawRectangle);
                     if (otherArea != widestArea)
                     {
                         m_clientSize = -1f;
                         m_fCachedExtent = -1f;
-                        GetClientSize(nvjeq.m_viewXY.m_axisLayout, nvjeq.m_viewXY.m_listXAxes.IndexOf(this), otherArea.oqoio, otherArea.oqoip, nvjeq.oapfv, (int)otherArea.oqoit.Width, false);
+                        GetClientSize(m_chart.m_viewXY.m_axisLayout, m_chart.m_viewXY.m_listXAxes.IndexOf(this), otherArea.Minimum, otherArea.Maximum, m_chart.oapfv, (int)otherArea.DrawRectangle.Width, false);
                         if (!m_bCustomTicksEnabled)
                         {
-                            otherArea.esqoq = GetDivLabelValuesByDivSpacing(otherArea.oqoio, otherArea.oqoip, 0, (int)otherArea.oqoit.Width);
+                            otherArea.MajorTicks = GetDivLabelValuesByDivSpacing(otherArea.Minimum, otherArea.Maximum, 0, (int)otherArea.DrawRectangle.Width);
                         }
                         else
                         {
-                            otherArea.esqoq = null;
+                            otherArea.MajorTicks = null;
                         }
                     }
                 }
@@ -3073,26 +3109,26 @@ namespace ElvaRo.WPF.BindableCharting.Axes
             else
             {
                 m_measureInfo.vumsz.Clear();
-                Lcal singleArea = new Lcal();
-                singleArea.oqoio = m_dMinimum;
-                singleArea.oqoip = m_dMaximum;
-                singleArea.oqoiq = nnmeo(singleArea.oqoio);
-                singleArea.oqoir = nnmeo(singleArea.oqoip);
+                AxisRange singleArea = new AxisRange();
+                singleArea.Minimum = m_dMinimum;
+                singleArea.Maximum = m_dMaximum;
+                singleArea.LogMinimum = nnmeo(singleArea.Minimum);
+                singleArea.LogMaximum = nnmeo(singleArea.Maximum);
                 // Fallback when no breaks apply: one area, offset by one pixel inside the margins.
-                singleArea.oqoit = new RectangleRD(marginLeft + 1, marginTop + 1, width - marginRight - marginLeft, height - marginTop - marginBottom);
-                m_listAreaRects.Add(singleArea.oqoit);
+                singleArea.DrawRectangle = new RectangleRD(marginLeft + 1, marginTop + 1, width - marginRight - marginLeft, height - marginTop - marginBottom);
+                m_listAreaRects.Add(singleArea.DrawRectangle);
                 double[] divPositions = GetDivLabelValuesByDivSpacing(m_dMinimum, m_dMaximum, 0, width - marginLeft - marginRight);
                 if (divPositions != null && divPositions.Length != 0)
                 {
-                    singleArea.esqoq = divPositions;
+                    singleArea.MajorTicks = divPositions;
                 }
                 else
                 {
-                    singleArea.esqoq = null;
+                    singleArea.MajorTicks = null;
                 }
                 m_clientSize = -1f;
                 m_fCachedExtent = -1f;
-                GetClientSize(nvjeq.m_viewXY.m_axisLayout, nvjeq.m_viewXY.m_listXAxes.IndexOf(this), m_dMinimum, m_dMaximum, nvjeq.oapfv, (int)singleArea.oqoit.Width, true);
+                GetClientSize(m_chart.m_viewXY.m_axisLayout, m_chart.m_viewXY.m_listXAxes.IndexOf(this), m_dMinimum, m_dMaximum, m_chart.oapfv, (int)singleArea.DrawRectangle.Width, true);
                 m_measureInfo.vumsz.Add(singleArea);
             }
             if (extraScaleBreaks != null)
@@ -3106,7 +3142,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
         /// axis the last segment takes any leftover width, so rounding cannot leave a gap at the
         /// edge.
         /// </summary>
-        private void CalculateAreasForScaleBreaks2(ref int lengthPx, ref float left, ref float right, float areaHeight, float areaTop, ref double currentValue, double currentLog, double maxLog, int startIndex, double pixelsPerValue, List<Lcal> areas)
+        private void CalculateAreasForScaleBreaks2(ref int lengthPx, ref float left, ref float right, float areaHeight, float areaTop, ref double currentValue, double currentLog, double maxLog, int startIndex, double pixelsPerValue, List<AxisRange> areas)
         {
             for (int i = startIndex; i < areas.Count; i++)
             {
@@ -3115,7 +3151,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                 areaRect.Y = areaTop;
                 areaRect.Height = areaHeight;
                 // Widths are rounded to whole pixels so the segments line up on the pixel grid.
-                areaRect.Width = (float)Math.Floor((areas[i].oqoip - currentValue) * pixelsPerValue + 0.5);
+                areaRect.Width = (float)Math.Floor((areas[i].Maximum - currentValue) * pixelsPerValue + 0.5);
                 if (m_bReversed)
                 {
                     areaRect.X = right - areaRect.Width;
@@ -3129,21 +3165,21 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                         areaRect.Width = right - areaRect.X;
                     }
                 }
-                areas[i].oqoit = areaRect;
+                areas[i].DrawRectangle = areaRect;
                 // A segment with no following break is the last, so the layout stops.
-                if (0 > areas[i].oqois)
+                if (0 > areas[i].ScaleBreakIndex)
                 {
                     break;
                 }
                 if (m_bReversed)
                 {
-                    right -= (float)m_listScaleBreaks[areas[i].oqois].m_dGap;
+                    right -= (float)m_listScaleBreaks[areas[i].ScaleBreakIndex].m_dGap;
                 }
                 else
                 {
-                    left += (float)m_listScaleBreaks[areas[i].oqois].m_dGap + areaRect.Width;
+                    left += (float)m_listScaleBreaks[areas[i].ScaleBreakIndex].m_dGap + areaRect.Width;
                 }
-                currentValue = m_listScaleBreaks[areas[i].oqois].m_dEnd;
+                currentValue = m_listScaleBreaks[areas[i].ScaleBreakIndex].m_dEnd;
                 lengthPx = (int)(right - left);
             }
         }
@@ -3152,16 +3188,16 @@ namespace ElvaRo.WPF.BindableCharting.Axes
         /// Lays out the first segment when the range starts before it, and moves the start past its
         /// break.
         /// </summary>
-        private void CalculateAreasForScaleBreaks1(int lengthPx, ref float left, ref float right, float areaHeight, float areaTop, ref double currentValue, ref double currentLog, double maxLog, ref int startIndex, double pixelsPerValue, List<Lcal> areas)
+        private void CalculateAreasForScaleBreaks1(int lengthPx, ref float left, ref float right, float areaHeight, float areaTop, ref double currentValue, ref double currentLog, double maxLog, ref int startIndex, double pixelsPerValue, List<AxisRange> areas)
         {
-            if (currentValue < areas[0].oqoio)
+            if (currentValue < areas[0].Minimum)
             {
                 startIndex = 1;
                 RectangleRD areaRect;
                 areaRect = default(RectangleRD);
                 areaRect.Y = areaTop;
                 areaRect.Height = areaHeight;
-                areaRect.Width = (float)((areas[0].oqoip - areas[0].oqoio) * pixelsPerValue);
+                areaRect.Width = (float)((areas[0].Maximum - areas[0].Minimum) * pixelsPerValue);
                 if (m_bReversed)
                 {
                     areaRect.X = right - areaRect.Width;
@@ -3172,18 +3208,18 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                     areaRect.X = left;
                     left = areaRect.Right;
                 }
-                areas[0].oqoit = areaRect;
-                if (0 <= areas[0].oqois)
+                areas[0].DrawRectangle = areaRect;
+                if (0 <= areas[0].ScaleBreakIndex)
                 {
                     if (m_bReversed)
                     {
-                        right -= (float)m_listScaleBreaks[areas[0].oqois].m_dGap;
+                        right -= (float)m_listScaleBreaks[areas[0].ScaleBreakIndex].m_dGap;
                     }
                     else
                     {
-                        left += (float)m_listScaleBreaks[areas[0].oqois].m_dGap;
+                        left += (float)m_listScaleBreaks[areas[0].ScaleBreakIndex].m_dGap;
                     }
-                    currentValue = m_listScaleBreaks[areas[0].oqois].m_dEnd;
+                    currentValue = m_listScaleBreaks[areas[0].ScaleBreakIndex].m_dEnd;
                     currentLog = nnmeo(currentValue);
                     return;
                 }
@@ -3241,7 +3277,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
         /// pixels used by gaps. A range fully inside one break gives a single segment, and the last
         /// segment is always flagged as the end.
         /// </summary>
-        private List<Lcal> GetAreasForYLabelsAndXTicksForBrokenAxis(double axisMinX, double axisMaxX, out List<ScaleBreak> extraScaleBreaks, out double lineOfSight, out double divisionGap)
+        private List<AxisRange> GetAreasForYLabelsAndXTicksForBrokenAxis(double axisMinX, double axisMaxX, out List<ScaleBreak> extraScaleBreaks, out double lineOfSight, out double divisionGap)
         {
             double begin;
             double end;
@@ -3249,16 +3285,16 @@ namespace ElvaRo.WPF.BindableCharting.Axes
             extraScaleBreaks = GetExtraScaleBreaks(axisMinX, axisMaxX, out begin, out end, false);
             lineOfSight = 0.0;
             divisionGap = 0.0;
-            List<Lcal> list = new List<Lcal>();
+            List<AxisRange> list = new List<AxisRange>();
             if (begin <= axisMinX && axisMaxX <= end)
             {
                 lineOfSight = axisMaxX - axisMinX;
-                Lcal item = new Lcal();
-                item.oqoio = axisMinX;
-                item.oqoip = axisMaxX;
-                item.oqoiq = nnmeo(item.oqoio);
-                item.oqoir = nnmeo(item.oqoip);
-                item.esqop = true;
+                AxisRange item = new AxisRange();
+                item.Minimum = axisMinX;
+                item.Maximum = axisMaxX;
+                item.LogMinimum = nnmeo(item.Minimum);
+                item.LogMaximum = nnmeo(item.Maximum);
+                item.IsLastItem = true;
                 list.Add(item);
                 return list;
             }
@@ -3268,14 +3304,14 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                 double value = axisMinX;
                 ScaleBreak scaleBreak = extraScaleBreaks[0];
                 double dBegin = scaleBreak.m_dBegin;
-                Lcal item2 = new Lcal();
+                AxisRange item2 = new AxisRange();
                 if (value < dBegin)
                 {
-                    item2.oqois = scaleBreak.nvkwh;
-                    item2.oqoio = value;
-                    item2.oqoip = dBegin;
-                    item2.oqoiq = nnmeo(item2.oqoio);
-                    item2.oqoir = nnmeo(item2.oqoip);
+                    item2.ScaleBreakIndex = scaleBreak.nvkwh;
+                    item2.Minimum = value;
+                    item2.Maximum = dBegin;
+                    item2.LogMinimum = nnmeo(item2.Minimum);
+                    item2.LogMaximum = nnmeo(item2.Maximum);
                     lineOfSight = lineOfSight + (dBegin - value);
                     if (scaleBreak.m_dEnd < axisMaxX)
                     {
@@ -3299,21 +3335,21 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                     scaleBreak = extraScaleBreaks[i];
                     dBegin = scaleBreak.m_dBegin;
                     double dEnd = scaleBreak.m_dEnd;
-                    item2 = new Lcal();
-                    item2.oqois = scaleBreak.nvkwh;
-                    item2.oqoio = value;
-                    item2.oqoiq = nnmeo(item2.oqoio);
+                    item2 = new AxisRange();
+                    item2.ScaleBreakIndex = scaleBreak.nvkwh;
+                    item2.Minimum = value;
+                    item2.LogMinimum = nnmeo(item2.Minimum);
                     if (dEnd <= axisMaxX)
                     {
-                        item2.oqoip = dBegin;
-                        item2.oqoir = nnmeo(item2.oqoip);
+                        item2.Maximum = dBegin;
+                        item2.LogMaximum = nnmeo(item2.Maximum);
                         lineOfSight = lineOfSight + (dBegin - value);
                         divisionGap = divisionGap + m_listScaleBreaks[scaleBreak.nvkwh].m_dGap;
                     }
                     else
                     {
-                        item2.oqoip = dBegin;
-                        item2.oqoir = nnmeo(item2.oqoip);
+                        item2.Maximum = dBegin;
+                        item2.LogMaximum = nnmeo(item2.Maximum);
                         lineOfSight = lineOfSight + (dBegin - value);
                         divisionGap = divisionGap + (axisMaxX - dBegin) / (dEnd - dBegin) * scaleBreak.m_dGap;
                         list.Add(item2);
@@ -3325,11 +3361,11 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                 }
                 if (value < axisMaxX)
                 {
-                    item2 = new Lcal();
-                    item2.oqoio = value;
-                    item2.oqoip = axisMaxX;
-                    item2.oqoiq = nnmeo(item2.oqoio);
-                    item2.oqoir = nnmeo(item2.oqoip);
+                    item2 = new AxisRange();
+                    item2.Minimum = value;
+                    item2.Maximum = axisMaxX;
+                    item2.LogMinimum = nnmeo(item2.Minimum);
+                    item2.LogMaximum = nnmeo(item2.Maximum);
                     lineOfSight = lineOfSight + (axisMaxX - value);
                     list.Add(item2);
                 }
@@ -3337,16 +3373,16 @@ namespace ElvaRo.WPF.BindableCharting.Axes
             else
             {
                 lineOfSight = axisMaxX - axisMinX;
-                Lcal item3 = new Lcal();
-                item3.oqoio = axisMinX;
-                item3.oqoip = axisMaxX;
-                item3.oqoiq = nnmeo(item3.oqoio);
-                item3.oqoir = nnmeo(item3.oqoip);
+                AxisRange item3 = new AxisRange();
+                item3.Minimum = axisMinX;
+                item3.Maximum = axisMaxX;
+                item3.LogMinimum = nnmeo(item3.Minimum);
+                item3.LogMaximum = nnmeo(item3.Maximum);
                 list.Add(item3);
             }
             if (list != null && 0 < list.Count)
             {
-                list[list.Count - 1].esqop = true;
+                list[list.Count - 1].IsLastItem = true;
             }
             return list;
         }
@@ -3481,24 +3517,24 @@ namespace ElvaRo.WPF.BindableCharting.Axes
         /// <summary>
         /// Finds the segment holding a point; with scaleBreakOnly only the X position is tested.
         /// </summary>
-        internal Lcal GetWhichAxisAreaContainThisPoint(int screenX, int screenY, int axisValueType = 0, bool scaleBreakOnly = false)
+        internal AxisRange GetWhichAxisAreaContainThisPoint(int screenX, int screenY, int axisValueType = 0, bool scaleBreakOnly = false)
         {
             if (m_measureInfo != null)
             {
-                List<Lcal> list = ((axisValueType != 0) ? m_measureInfo.vumta : m_measureInfo.vumsz);
+                List<AxisRange> list = ((axisValueType != 0) ? m_measureInfo.vumta : m_measureInfo.vumsz);
                 if (list != null)
                 {
-                    foreach (Lcal lcal in list)
+                    foreach (AxisRange lcal in list)
                     {
                         if (scaleBreakOnly)
                         {
-                            if (!(lcal.oqoit.X <= screenX) || !(screenX <= lcal.oqoit.Right))
+                            if (!(lcal.DrawRectangle.X <= screenX) || !(screenX <= lcal.DrawRectangle.Right))
                             {
                                 continue;
                             }
                             return lcal;
                         }
-                        if (lcal.oqoit.jowil(screenX, screenY))
+                        if (lcal.DrawRectangle.jowil(screenX, screenY))
                         {
                             return lcal;
                         }
@@ -3553,7 +3589,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                 GetAreasForYLabelsAndXTicksForBrokenAxis(m_dMinimum, m_dMaximum, out extraScaleBreaks, out visibleRange, out gapsTotal);
                 ExtensionsClass.DisposeAllAndClear(extraScaleBreaks);
                 // The value per pixel excludes the break gaps from the width.
-                nvkuv = view.GetDistance(this, 100, 100, (int)(nvjeq.ylcyv - gaps), visibleRange) / 100.0;
+                nvkuv = view.GetDistance(this, 100, 100, (int)(m_chart.ylcyv - gaps), visibleRange) / 100.0;
                 deltaValue = nvkuv * delta;
                 bool beginAdjusted = false;
                 if (beginBreak != null)
@@ -3561,7 +3597,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                     if (!m_measureInfo.vumtd)
                     {
                         m_measureInfo.vumtd = true;
-                        newMinimum = m_dPanStartMinimum + deltaValue;
+                        newMinimum = m_dPanStartMin + deltaValue;
                         if (m_bMouseDragSnapToDiv)
                         {
                             newMinimum = ChartTools.RoundToNearestInterval(newMinimum, m_dMajorDivMagnitude);
@@ -3585,7 +3621,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                     // Inside a break, pixels map at break length over gap width instead of the
                     // normal scale.
                     double offset = m_panOffsetBegin + beginBreak.nvkwi / beginBreak.m_dGap * dragPx;
-                    newMinimum = m_dPanStartMinimum + offset;
+                    newMinimum = m_dPanStartMin + offset;
                     newMinimum = AdjustScaleBreakMovementByMouse(newMinimum, beginBreak, beginGap);
                     if (m_bMouseDragSnapToDiv)
                     {
@@ -3594,11 +3630,11 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                     beginAdjusted = true;
                     if (endBreak == null)
                     {
-                        newMaximum = m_dPanStartMaximum + deltaValue;
+                        newMaximum = m_dPanStartMax + deltaValue;
                         if (beginBreak.m_dEnd < newMinimum || newMaximum < beginBreak.m_dBegin)
                         {
-                            m_dPanStartMinimum = newMinimum;
-                            m_dPanStartMaximum = newMaximum;
+                            m_dPanStartMin = newMinimum;
+                            m_dPanStartMax = newMaximum;
                             m_panOffsetBegin = deltaValue;
                             view.m_pointPanStart.X = panStartCoord = currentCoord;
                             m_measureInfo.vumtd = false;
@@ -3610,8 +3646,8 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                 {
                     newMinimum = m_dMinimum;
                     newMaximum = m_dMaximum;
-                    m_dPanStartMinimum = newMinimum;
-                    m_dPanStartMaximum = newMaximum;
+                    m_dPanStartMin = newMinimum;
+                    m_dPanStartMax = newMaximum;
                     m_panOffsetBegin = deltaValue;
                     view.m_pointPanStart.X = panStartCoord = currentCoord;
                     m_measureInfo.vumtd = false;
@@ -3627,7 +3663,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                         m_measureInfo.vumte = true;
                         if (!beginAdjusted)
                         {
-                            newMinimum = m_dPanStartMinimum + deltaValue;
+                            newMinimum = m_dPanStartMin + deltaValue;
                         }
                         newMaximum = newMinimum + (m_dMaximum - m_dMinimum);
                         if (m_bMouseDragSnapToDiv)
@@ -3644,7 +3680,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                         dragPxEnd = -dragPxEnd;
                     }
                     double offsetEnd = m_panOffsetEnd + endBreak.nvkwi / endBreak.m_dGap * dragPxEnd;
-                    newMaximum = m_dPanStartMaximum + offsetEnd;
+                    newMaximum = m_dPanStartMax + offsetEnd;
                     newMaximum = AdjustScaleBreakMovementByMouse2(newMaximum, endBreak, endGap);
                     if (m_bMouseDragSnapToDiv)
                     {
@@ -3654,7 +3690,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                     {
                         if (!beginAdjusted)
                         {
-                            newMinimum = m_dPanStartMinimum + deltaValue;
+                            newMinimum = m_dPanStartMin + deltaValue;
                         }
                         if (m_bMouseDragSnapToDiv)
                         {
@@ -3662,8 +3698,8 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                         }
                         if (endBreak.m_dEnd < newMaximum || newMaximum < endBreak.m_dBegin)
                         {
-                            m_dPanStartMinimum = newMinimum;
-                            m_dPanStartMaximum = newMaximum;
+                            m_dPanStartMin = newMinimum;
+                            m_dPanStartMax = newMaximum;
                             m_panOffsetEnd = deltaValue;
                             view.m_pointPanStart.X = panStartCoord = currentCoord;
                             m_measureInfo.vumte = false;
@@ -3673,8 +3709,8 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                 }
                 else if (m_measureInfo.vumte)
                 {
-                    m_dPanStartMinimum = m_dMinimum;
-                    m_dPanStartMaximum = m_dMaximum;
+                    m_dPanStartMin = m_dMinimum;
+                    m_dPanStartMax = m_dMaximum;
                     panStartCoord = currentCoord;
                     view.m_pointPanStart.X = currentCoord;
                     m_measureInfo.vumte = false;
@@ -3686,14 +3722,14 @@ namespace ElvaRo.WPF.BindableCharting.Axes
             }
             else
             {
-                nvkuv = view.GetDistance(this, 100, 100, nvjeq.lmtct - 1 - nvjeq.lmtkp - nvjeq.lmtkr, -1.0) / 100.0;
+                nvkuv = view.GetDistance(this, 100, 100, m_chart.m_iClientSizeW - 1 - m_chart.lmtkp - m_chart.lmtkr, -1.0) / 100.0;
                 deltaValue = nvkuv * delta;
             }
             if (beginBreak == null && endBreak == null)
             {
                 m_measureInfo.vumtd = false;
                 m_measureInfo.vumte = false;
-                newMinimum = m_dPanStartMinimum + deltaValue;
+                newMinimum = m_dPanStartMin + deltaValue;
                 if (m_bMouseDragSnapToDiv)
                 {
                     newMinimum = ChartTools.RoundToNearestInterval(newMinimum, m_dMajorDivMagnitude);
@@ -3765,27 +3801,27 @@ namespace ElvaRo.WPF.BindableCharting.Axes
         /// </summary>
         internal double CoordToBeginAxisValue2(int coord)
         {
-            int areaStart = nvjeq.lmtde + 1;
-            int areaEnd = nvjeq.lmtct - nvjeq.oapcs - 1;
+            int areaStart = m_chart.lmtde + 1;
+            int areaEnd = m_chart.m_iClientSizeW - m_chart.oapcs - 1;
             int idx = -1;     
             if (areaStart <= coord && coord <= areaEnd)
             {
-                Lcal precedingArea = null;
+                AxisRange precedingArea = null;
                 for (int i = 0; i < m_measureInfo.vumsz.Count; i++)
                 {
-                    Lcal area = m_measureInfo.vumsz[i];
-                    if (coord < area.oqoit.X)
+                    AxisRange area = m_measureInfo.vumsz[i];
+                    if (coord < area.DrawRectangle.X)
                     {
-                        idx = area.oqois - 1;
+                        idx = area.ScaleBreakIndex - 1;
                         break;
                     }
-                    if (area.oqoit.X <= coord && coord <= area.oqoit.Right)
+                    if (area.DrawRectangle.X <= coord && coord <= area.DrawRectangle.Right)
                     {
-                        return area.oqoio + (coord - area.oqoit.X) / m_measureInfo.vumtb.wpasf;
+                        return area.Minimum + (coord - area.DrawRectangle.X) / m_measureInfo.vumtb.wpasf;
                     }
-                    if (area.oqoit.Right < coord && (i == m_measureInfo.vumsz.Count - 1 || (i < m_measureInfo.vumsz.Count - 1 && coord < m_measureInfo.vumsz[i + 1].oqoit.X)))
+                    if (area.DrawRectangle.Right < coord && (i == m_measureInfo.vumsz.Count - 1 || (i < m_measureInfo.vumsz.Count - 1 && coord < m_measureInfo.vumsz[i + 1].DrawRectangle.X)))
                     {
-                        idx = area.oqois;
+                        idx = area.ScaleBreakIndex;
                         precedingArea = area;
                         break;
                     }
@@ -3797,23 +3833,23 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                 ScaleBreak scaleBreak = m_listScaleBreaks[idx];
                 if (precedingArea != null)
                 {
-                    return scaleBreak.m_dBegin + (coord - precedingArea.oqoit.Right) * scaleBreak.nvkwi / scaleBreak.m_dGap;
+                    return scaleBreak.m_dBegin + (coord - precedingArea.DrawRectangle.Right) * scaleBreak.nvkwi / scaleBreak.m_dGap;
                 }
                 // Before the first segment the value runs back through the break that comes before
                 // it.
-                return m_measureInfo.vumsz[0].oqoio - (m_measureInfo.vumsz[0].oqoit.X - coord) * scaleBreak.nvkwi / scaleBreak.m_dGap;
+                return m_measureInfo.vumsz[0].Minimum - (m_measureInfo.vumsz[0].DrawRectangle.X - coord) * scaleBreak.nvkwi / scaleBreak.m_dGap;
             }
             double pixelsPerValue = m_measureInfo.vumtb.wpasf;
-            Lcal edgeArea = null;
+            AxisRange edgeArea = null;
             if (coord < areaStart)
             {
                 edgeArea = m_measureInfo.vumsz[0];
-                idx = edgeArea.oqois - 1;
+                idx = edgeArea.ScaleBreakIndex - 1;
                 if (idx < 0)
                 {
                     for (int i = m_listScaleBreaks.Count - 1; 0 <= i; i--)
                     {
-                        if (m_listScaleBreaks[i].m_dEnd <= edgeArea.oqoio)
+                        if (m_listScaleBreaks[i].m_dEnd <= edgeArea.Minimum)
                         {
                             idx = i;
                             break;
@@ -3821,12 +3857,12 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                     }
                     if (idx < 0)
                     {
-                        return edgeArea.oqoio - (edgeArea.oqoit.X - coord) / pixelsPerValue;
+                        return edgeArea.Minimum - (edgeArea.DrawRectangle.X - coord) / pixelsPerValue;
                     }
                 }
                 ScaleBreak scaleBreak = m_listScaleBreaks[idx];
-                double position = edgeArea.oqoit.X;
-                position -= (edgeArea.oqoio - scaleBreak.m_dEnd) * pixelsPerValue;
+                double position = edgeArea.DrawRectangle.X;
+                position -= (edgeArea.Minimum - scaleBreak.m_dEnd) * pixelsPerValue;
                 if (position <= coord)
                 {
                     return scaleBreak.m_dEnd + (coord - position) / pixelsPerValue;
@@ -3854,13 +3890,13 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                 return scaleBreak.m_dBegin - (position - coord) / pixelsPerValue;
             }
             edgeArea = m_measureInfo.vumsz[m_measureInfo.vumsz.Count - 1];
-            idx = edgeArea.oqois;
+            idx = edgeArea.ScaleBreakIndex;
             if (idx < 0)
             {
                 for (int i = 0; i < m_listScaleBreaks.Count; i++)
                 {
                     ScaleBreak candidate = m_listScaleBreaks[i];
-                    if (edgeArea.oqoip <= candidate.m_dBegin)
+                    if (edgeArea.Maximum <= candidate.m_dBegin)
                     {
                         idx = i;
                         break;
@@ -3869,14 +3905,14 @@ namespace ElvaRo.WPF.BindableCharting.Axes
             }
             if (idx < 0)
             {
-                return edgeArea.oqoip + (coord - edgeArea.oqoit.Right) / pixelsPerValue;
+                return edgeArea.Maximum + (coord - edgeArea.DrawRectangle.Right) / pixelsPerValue;
             }
             ScaleBreak nextBreak = m_listScaleBreaks[idx];
-            double nextPosition = edgeArea.oqoit.Right;
-            nextPosition += (nextBreak.m_dBegin - edgeArea.oqoip) * pixelsPerValue;
+            double nextPosition = edgeArea.DrawRectangle.Right;
+            nextPosition += (nextBreak.m_dBegin - edgeArea.Maximum) * pixelsPerValue;
             if (coord < nextPosition)
             {
-                return edgeArea.oqoip + (coord - edgeArea.oqoit.Right) / pixelsPerValue;
+                return edgeArea.Maximum + (coord - edgeArea.DrawRectangle.Right) / pixelsPerValue;
             }
             while (nextPosition < coord && idx < m_listScaleBreaks.Count - 1)
             {
@@ -3906,8 +3942,8 @@ namespace ElvaRo.WPF.BindableCharting.Axes
         /// </summary>
         internal double CoordToEndAxisValue(int coord)
         {
-            int areaStart = nvjeq.lmtde + 1;
-            int areaEnd = nvjeq.lmtct - nvjeq.oapcs - 1;
+            int areaStart = m_chart.lmtde + 1;
+            int areaEnd = m_chart.m_iClientSizeW - m_chart.oapcs - 1;
             double pixelsPerValue = m_measureInfo.vumtb.wpasf;
             int idx = -1;
             if (areaStart <= coord && coord <= areaEnd)
@@ -3915,19 +3951,19 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                 ScaleBreak scaleBreak;
                 for (int i = 0; i < m_measureInfo.vumsz.Count; i++)
                 {
-                    Lcal area = m_measureInfo.vumsz[i];
-                    if (area.oqoit.X <= coord && coord <= area.oqoit.Right)
+                    AxisRange area = m_measureInfo.vumsz[i];
+                    if (area.DrawRectangle.X <= coord && coord <= area.DrawRectangle.Right)
                     {
-                        return area.oqoio + (area.oqoit.Right - coord) / pixelsPerValue;
+                        return area.Minimum + (area.DrawRectangle.Right - coord) / pixelsPerValue;
                     }
-                    if (area.oqoit.Right < coord)
+                    if (area.DrawRectangle.Right < coord)
                     {
-                        idx = area.oqois - 1;
+                        idx = area.ScaleBreakIndex - 1;
                         if (idx < 0)
                         {
                             for (int j = m_listScaleBreaks.Count - 1; 0 <= j; j--)
                             {
-                                if (m_listScaleBreaks[j].m_dEnd <= area.oqoio)
+                                if (m_listScaleBreaks[j].m_dEnd <= area.Minimum)
                                 {
                                     idx = j;
                                     break;
@@ -3935,30 +3971,30 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                             }
                         }
                         scaleBreak = m_listScaleBreaks[idx];
-                        return scaleBreak.m_dEnd - (coord - area.oqoit.Right) * scaleBreak.nvkwi / scaleBreak.m_dGap;
+                        return scaleBreak.m_dEnd - (coord - area.DrawRectangle.Right) * scaleBreak.nvkwi / scaleBreak.m_dGap;
                     }
                 }
-                Lcal lastArea = m_measureInfo.vumsz[m_measureInfo.vumsz.Count - 1];
-                idx = lastArea.oqois;
+                AxisRange lastArea = m_measureInfo.vumsz[m_measureInfo.vumsz.Count - 1];
+                idx = lastArea.ScaleBreakIndex;
                 if (idx < 0)
                 {
-                    return lastArea.oqoip + (coord - lastArea.oqoit.X) / m_measureInfo.vumtb.wpasf;
+                    return lastArea.Maximum + (coord - lastArea.DrawRectangle.X) / m_measureInfo.vumtb.wpasf;
                 }
                 scaleBreak = m_listScaleBreaks[idx];
-                return scaleBreak.m_dBegin + (lastArea.oqoit.Left - coord) * scaleBreak.nvkwi / scaleBreak.m_dGap;
+                return scaleBreak.m_dBegin + (lastArea.DrawRectangle.Left - coord) * scaleBreak.nvkwi / scaleBreak.m_dGap;
             }
-            Lcal edgeArea = null;
+            AxisRange edgeArea = null;
             if (coord < areaStart)
             {
                 edgeArea = m_measureInfo.vumsz[m_measureInfo.vumsz.Count - 1];
-                idx = edgeArea.oqois;
+                idx = edgeArea.ScaleBreakIndex;
                 ScaleBreak scaleBreak2 = null;
-                double position = edgeArea.oqoit.X;
+                double position = edgeArea.DrawRectangle.X;
                 if (idx < 0)
                 {
                     for (int i = 0; i < m_listScaleBreaks.Count; i++)
                     {
-                        if (edgeArea.oqoip <= m_listScaleBreaks[i].m_dBegin)
+                        if (edgeArea.Maximum <= m_listScaleBreaks[i].m_dBegin)
                         {
                             idx = i;
                             break;
@@ -3967,13 +4003,13 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                 }
                 if (idx < 0)
                 {
-                    return edgeArea.oqoip + (edgeArea.oqoit.X - coord) / pixelsPerValue;
+                    return edgeArea.Maximum + (edgeArea.DrawRectangle.X - coord) / pixelsPerValue;
                 }
                 scaleBreak2 = m_listScaleBreaks[idx];
-                position -= (scaleBreak2.m_dBegin - edgeArea.oqoip) * pixelsPerValue;
+                position -= (scaleBreak2.m_dBegin - edgeArea.Maximum) * pixelsPerValue;
                 if (position <= coord)
                 {
-                    return edgeArea.oqoip + (edgeArea.oqoit.X - coord) / pixelsPerValue;
+                    return edgeArea.Maximum + (edgeArea.DrawRectangle.X - coord) / pixelsPerValue;
                 }
                 while (coord < position && idx < m_listScaleBreaks.Count - 1)
                 {
@@ -3999,15 +4035,15 @@ namespace ElvaRo.WPF.BindableCharting.Axes
             }
             edgeArea = m_measureInfo.vumsz[0];
             idx = -1;
-            if (0 <= edgeArea.oqois)
+            if (0 <= edgeArea.ScaleBreakIndex)
             {
-                idx = edgeArea.oqois - 1;
+                idx = edgeArea.ScaleBreakIndex - 1;
             }
             if (idx < 0)
             {
                 for (int i = m_listScaleBreaks.Count - 1; 0 <= i; i--)
                 {
-                    if (m_listScaleBreaks[i].m_dEnd <= edgeArea.oqoio)
+                    if (m_listScaleBreaks[i].m_dEnd <= edgeArea.Minimum)
                     {
                         idx = i;
                         break;
@@ -4016,14 +4052,14 @@ namespace ElvaRo.WPF.BindableCharting.Axes
             }
             if (idx < 0)
             {
-                return edgeArea.oqoio - (coord - edgeArea.oqoit.Right) / pixelsPerValue;
+                return edgeArea.Minimum - (coord - edgeArea.DrawRectangle.Right) / pixelsPerValue;
             }
             ScaleBreak scaleBreak3 = m_listScaleBreaks[idx];
-            double nextPosition = edgeArea.oqoit.Right;
-            nextPosition += (edgeArea.oqoio - scaleBreak3.m_dEnd) * pixelsPerValue;
+            double nextPosition = edgeArea.DrawRectangle.Right;
+            nextPosition += (edgeArea.Minimum - scaleBreak3.m_dEnd) * pixelsPerValue;
             if (coord < nextPosition)
             {
-                return edgeArea.oqoio - (coord - edgeArea.oqoit.Right) / pixelsPerValue;
+                return edgeArea.Minimum - (coord - edgeArea.DrawRectangle.Right) / pixelsPerValue;
             }
             while (nextPosition < coord && 0 < idx)
             {
@@ -4056,15 +4092,15 @@ namespace ElvaRo.WPF.BindableCharting.Axes
         {
             if (axis.IsBrokenScale(indexMask))
             {
-                foreach (Lcal lcal in axis.m_measureInfo.vumsz)
-                    if (lcal != axis.m_mainArea && lcal.oqoio <= value && value <= lcal.oqoip)
+                foreach (AxisRange lcal in axis.m_measureInfo.vumsz)
+                    if (lcal != axis.m_mainArea && lcal.Minimum <= value && value <= lcal.Maximum)
                     {
                         return false;
                     }
             }
             if (checkMainArea)
             {
-                return axis.m_mainArea.oqoio <= value && value <= axis.m_mainArea.oqoip;
+                return axis.m_mainArea.Minimum <= value && value <= axis.m_mainArea.Maximum;
             }
             return true;
         }
@@ -4114,7 +4150,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                 // Scale breaks and real-time scrolling are mutually exclusive, so switching to any
                 // scroll mode with an enabled break throws instead of silently ignoring the
                 // breaks.
-                if (HasScales() && value != XAxisScrollMode.None)
+                if (HasEnabledScaleBreaks() && value != XAxisScrollMode.None)
                 {
                     throw new Exception(Strings.ljpln(51176));
                 }

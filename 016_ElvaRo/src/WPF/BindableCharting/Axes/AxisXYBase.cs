@@ -224,6 +224,41 @@ namespace ElvaRo.WPF.BindableCharting.Axes
         [NonSerialized]
         internal float m_fUnitsHeight;
 
+        /// <summary>
+        /// X axis drawing state: the visible ranges and page settings of the two sweep pages, the
+        /// clip rectangle of each page, and the range and page being drawn, set by the chart.
+        /// </summary>
+        [NonSerialized]
+        internal XAxisDrawingSettings m_drawingSettings = new XAxisDrawingSettings();
+
+        [NonSerialized]
+        internal AxisPageSettings m_activePageSettings;
+
+        [NonSerialized]
+        internal AxisRange m_activeAxisRange;
+
+        [NonSerialized]
+        internal RectangleRD m_rectClipSweepPage0;
+
+        [NonSerialized]
+        internal RectangleRD m_rectClipSweepPage1;
+
+        [NonSerialized]
+        internal int m_iVisibleRangeIndex0;
+
+        [NonSerialized]
+        internal int m_iVisibleRangeIndex1;
+
+        /// <summary>
+        /// Value of the first major tick that the grid fill starts from, and the grid lines of
+        /// the two sweep pages.
+        /// </summary>
+        [NonSerialized]
+        internal double m_dGridFillStartValue;
+
+        [NonSerialized]
+        internal ElvaRo.RenderingEngine.DrawData m_ddMajorGrid0, m_ddMajorGrid1, m_ddMinorGrid0, m_ddMinorGrid1;
+
         #endregion
 
         #region Construct

@@ -196,7 +196,7 @@ namespace ElvaRo.WPF.Charting.Axes
 
             PointFloat axisLocation = new PointFloat(rbqfg.X, rbqfg.Y);
             AxisRoundBase.rbqfm(rbqfj, ref axisLocation, axisAngleRad);
-            rbqfg.Location = axisLocation;
+            rbqfg.Location = axisLocation.ToRenderingType();
             
             float buttonWidth = (float)m_scaleNib.m_size.m_dWidth;
             float buttonHeight = (float)m_scaleNib.m_size.m_dHeight;
@@ -375,7 +375,7 @@ namespace ElvaRo.WPF.Charting.Axes
                         // Labels take their color from the major grid, so m_majorGrid must be
                         // non-null whenever labels are visible.
                         ColorRD labelColor = this.m_majorGrid.rbivk;
-                        var axLab = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(m_majorTickStyle, null, str, labelPoint, tawak.rbhtx(labelFont), labelColor, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, angle, ref labelBounds);
+                        var axLab = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(m_majorTickStyle, null, str, labelPoint.ToRenderingType(), tawak.rbhtx(labelFont), labelColor, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, angle, ref labelBounds);
                         rbqee.Add(axLab);
                     }
                 }

@@ -1555,7 +1555,7 @@ namespace ElvaRo.WPF.Charting.Axes
 
 
                         RectangleRD textsize = m_Chart.rbjbe(strNewLabel, font);
-                        SizeFloat szMeasure = textsize.Size;
+                        SizeFloat szMeasure = textsize.Size.ToChartType();
                         RectangleRD axLabelTitleRect = m_Chart.m_rd.rbrhu(szMeasure, angle, new PointFloatRD(.5f, .5f), curPoint);
                         drawLabel = true;
                         double offset = radiusInner;

@@ -243,7 +243,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
 			}
 
 			var pointStyle = tawak.rbhub(m_trackingPointStyle);
-			engine.rbhmy(ref m_trackingPointDrawData, new PointFloat[] { point }, pointStyle, false, false, null, PointColoringTarget.Off);
+			engine.rbhmy(ref m_trackingPointDrawData, new PointFloat[] { point.ToChartType() }, pointStyle, false, false, null, PointColoringTarget.Off);
 		}
 
 

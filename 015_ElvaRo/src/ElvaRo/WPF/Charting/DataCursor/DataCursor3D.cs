@@ -622,7 +622,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
 			SharpDX.Vector3 cameraPosition = m_view.m_camera.rbmlk;
 			foreach (IDataCursor<PointDouble3D> trackable in trackables)
 			{
-				PointDouble3D v = trackable.rbrkj(point, this, out PointFloat v1, out float distance);
+				PointDouble3D v = trackable.rbrkj(point.ToChartType(), this, out PointFloat v1, out float distance);
 				// A NaN Y value means the trackable found no point near the mouse.
 				if (double.IsNaN(v.Y))
 					continue;

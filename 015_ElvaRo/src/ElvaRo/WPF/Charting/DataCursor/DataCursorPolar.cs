@@ -272,7 +272,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
 
             string angleText = angle.ToString(tawgm.rbqwg(56041));
             RectangleRD angleTextBounds = m_Chart.rbjbe.Invoke(angleText, CreateLabelFont());
-            m_angleLabelSize = angleTextBounds.Size;
+            m_angleLabelSize = angleTextBounds.Size.ToChartType();
             // This finds the amplitude at which the angle label sits. A screen point is taken 40
             // px beyond the axis edge (half the axis size from its center) plus half the label
             // width, and converted back to a polar value. The label then sits at that radius along
@@ -315,7 +315,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
 
             string amplitudeText = amplitude.ToString(tawgm.rbqwg(56041));
             RectangleRD amplitudeTextBounds = m_Chart.rbjbe.Invoke(amplitudeText, CreateLabelFont());
-            m_amplitudeLabelSize = amplitudeTextBounds.Size;
+            m_amplitudeLabelSize = amplitudeTextBounds.Size.ToChartType();
             // A negative rendered angle is moved into 0..360 before the flip test. For example,
             // -45 becomes 315, which flips the amplitude text by 180.
             double amplitudeAxisAngle = (axis.AmplitudeAxisRenderedAngle < 0.0) ? (axis.AmplitudeAxisRenderedAngle + 360.0) : axis.AmplitudeAxisRenderedAngle;
@@ -387,7 +387,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
             {
                 // The distance returned here is discarded and recomputed below from itemPosition,
                 // so every item is ranked by the same screen-space measure.
-                PointDouble3D closestDataPoint = item.rbrkj(mousePosition, this, out PointFloat itemPosition, out float distance);
+                PointDouble3D closestDataPoint = item.rbrkj(mousePosition.ToChartType(), this, out PointFloat itemPosition, out float distance);
                 if (itemPosition.IsNaN)
                 {
                     continue;

@@ -1789,8 +1789,8 @@ namespace ElvaRo.WPF.Charting.Maps
                                             chart.m_rd.DrawTexture(tile.TextureIndex, xPos, yPos, xExt, yExt);
                                         else
                                         {
-                                            rd.Location = new PointFloat(xPos, yPos);
-                                            rd.Size = new SizeFloat(xExt, yExt);
+                                            rd.Location = new ElvaRo.RenderingDefinitions.PointFloat(xPos, yPos);
+                                            rd.Size = new ElvaRo.RenderingDefinitions.SizeFloat(xExt, yExt);
                                             DrawBitmap(rd, chart, invertedX, invertedY, tile.ImageBuffer);
                                         }
                                     }
@@ -1920,8 +1920,8 @@ namespace ElvaRo.WPF.Charting.Maps
                                 }
                                 else
                                 {
-                                    rd.Location = new PointFloat(xPos, yPos);
-                                    rd.Size = new SizeFloat(xExt, yExt);
+                                    rd.Location = new ElvaRo.RenderingDefinitions.PointFloat(xPos, yPos);
+                                    rd.Size = new ElvaRo.RenderingDefinitions.SizeFloat(xExt, yExt);
                                     try
                                     {
                                         DrawBitmap(rd, chart, invertedX, invertedY, tile.ImageBuffer);

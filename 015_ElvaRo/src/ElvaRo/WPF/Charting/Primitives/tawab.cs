@@ -7,6 +7,7 @@ using System.Windows;
 
 namespace ElvaRo.WPF.Charting.Primitives
 {
+    using PointFloat = global::ElvaRo.RenderingDefinitions.PointFloat;
     /// <summary>
     /// Drawable shape with a point list, an optional second point list, per-point colours, a pen, a
     /// brush and an optional image.

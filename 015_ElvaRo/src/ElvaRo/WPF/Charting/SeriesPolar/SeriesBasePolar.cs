@@ -751,7 +751,7 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
         {
             // The pixel location starts as NaN, and the returned data point stays NaN unless a
             // candidate is found.
-            ptNearestPixelLocation = new RenderingDefinitions.PointFloat(float.NaN, float.NaN);
+            ptNearestPixelLocation = new ElvaRo.WPF.Charting.PointFloat(float.NaN, float.NaN);
             fMouseCursorToNearestPointDistanceInPixels = 0;
 
             //in case of defferend available series is not visible on live chart
@@ -780,7 +780,7 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
                     if(SolveNearestDataPointByCoord((double)ptScreenLocationParam.X, (double)ptScreenLocationParam.Y, out double newNearestRelativeX, out double newNearestRelativeY))
                     {
                         var scr = _axisPolar.ValueToCoordDouble(newNearestRelativeX, newNearestRelativeY, false);
-                        ptNearestPixelLocation = new RenderingDefinitions.PointFloat(scr.X, scr.Y);
+                        ptNearestPixelLocation = new ElvaRo.WPF.Charting.PointFloat(scr.X, scr.Y);
                         xyzNearestData = new PointDouble3D(newNearestRelativeX, newNearestRelativeY, double.NaN);
                         return xyzNearestData;
                     }
@@ -808,7 +808,7 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
                             // A marker hit reports the mouse position itself, so the distance is
                             // zero. Later hits overwrite earlier ones, so the last overlapping
                             // point wins.
-                            ptNearestPixelLocation = new RenderingDefinitions.PointFloat(ptScreenLocationParam.X, ptScreenLocationParam.Y);
+                            ptNearestPixelLocation = new ElvaRo.WPF.Charting.PointFloat(ptScreenLocationParam.X, ptScreenLocationParam.Y);
                             xyzNearestData = new PointDouble3D(tempPolarPoints[i].m_Angle, tempPolarPoints[i].m_Amplitude, double.NaN);
                             fMinTotalDistance = MathRoutines.DistanceBetweenPointsSize(ptScreenLocationParam, ptNearestPixelLocation);
                             bLabelPointMatch = true;
@@ -840,7 +840,7 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
                         if(fDistance1 <= fMinTotalDistance)
                         {
                             fMinTotalDistance = fDistance1;
-                            ptNearestPixelLocation = p1;
+                            ptNearestPixelLocation = p1.ToChartType();
                             iPointIndex = m; //new value to absIndex
                             m_iNearestIndex = m;
                         }
@@ -848,7 +848,7 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
                         if(fDistance2 < fMinTotalDistance)
                         {
                             fMinTotalDistance = fDistance2;
-                            ptNearestPixelLocation = p2;
+                            ptNearestPixelLocation = p2.ToChartType();
                             iPointIndex = m + 1; //new value to absIndex
                             // m_iNearestIndex is the segment start m, while iPointIndex is the
                             // actual vertex m+1.
@@ -872,7 +872,7 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
                             if(fDistance < fMinTotalDistance)
                             {
                                 fMinTotalDistance = fDistance;
-                                ptNearestPixelLocation = new RenderingDefinitions.PointFloat(correctP.X, correctP.Y);
+                                ptNearestPixelLocation = new ElvaRo.WPF.Charting.PointFloat(correctP.X, correctP.Y);
                                 m_iNearestIndex = i;
                             }
                         }
@@ -884,7 +884,7 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
                             if(fDistancep1ToMouseCursor <= fMinTotalDistance)
                             {
                                 fMinTotalDistance = fDistancep1ToMouseCursor;
-                                ptNearestPixelLocation = p1;
+                                ptNearestPixelLocation = p1.ToChartType();
                                 iPointIndex = i;
                                 m_iNearestIndex = i;
                             }
@@ -892,7 +892,7 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
                             if(fDistancep2ToMouseCursor < fMinTotalDistance)
                             {
                                 fMinTotalDistance = fDistancep2ToMouseCursor;
-                                ptNearestPixelLocation = p2;
+                                ptNearestPixelLocation = p2.ToChartType();
                                 iPointIndex = i + 1;
                                 m_iNearestIndex = i;
                             }

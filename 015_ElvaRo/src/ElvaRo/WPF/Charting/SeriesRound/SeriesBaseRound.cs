@@ -259,7 +259,7 @@ namespace ElvaRo.WPF.Charting.SeriesRound
 
                 // The cache grows only when it is too short and is never shrunk.
                 if (series.m_PreCalculatedPF.Length < series.m_aPoints.Length)
-                    series.m_PreCalculatedPF = new PointFloat[series.m_aPoints.Length];
+                    series.m_PreCalculatedPF = new ElvaRo.RenderingDefinitions.PointFloat[series.m_aPoints.Length];
 
                 int i = 0;
                 while (i < rbflq)

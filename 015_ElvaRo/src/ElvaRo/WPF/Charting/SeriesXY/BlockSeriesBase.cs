@@ -2077,7 +2077,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 {
                     new PointFloat(x, y),
                     new PointFloat(x + width, y)
-                }, lineStyle);
+                }.ToRenderingType(), lineStyle);
                 RectangleRD clientRD = LightningChart.GetLegendContentRectangle(legendBox, true);
                 if (0 < clientRD.Width && 0 < clientRD.Height)
                 {

@@ -1861,7 +1861,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                     {
                         closest = dataPointDist;
                         closestV = point;
-                        closestC = dataPoint;
+                        closestC = dataPoint.ToRenderingType();
                     }
                     ++sampleIndex;
                 }
@@ -1902,7 +1902,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                             diffY *= diffY;
                             if (diffY < closest) {
                                 closest = diffY;
-                                coord = pixelPointLeft;
+                                coord = pixelPointLeft.ToRenderingType();
                                 closestV.X = timeStampLeft;
                                 closestV.Y = dataPointLeft;
                             }

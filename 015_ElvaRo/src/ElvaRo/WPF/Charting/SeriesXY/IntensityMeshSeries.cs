@@ -179,7 +179,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             PointFloat pointfScreenCoordinates = new PointFloat(float.NaN, float.NaN);
             PointDouble2D closestValue = new PointDouble2D(double.NaN, double.NaN);
 
-            screenCoordinates = pointfScreenCoordinates;
+            screenCoordinates = pointfScreenCoordinates.ToRenderingType();
             if (m_renderingPoints == null || !m_bVisible)
             {
                 return closestValue;
@@ -235,7 +235,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                         PointFloat screenPosition ;
                         screenPosition.X = m_renderingPoints[iCol][iRow].X;
                         screenPosition.Y = m_renderingPoints[iCol][iRow].Y;
-                        float fDist = MathRoutines.RelativeDistanceOfPoints(screenPosition, refPos);
+                        float fDist = MathRoutines.RelativeDistanceOfPoints(screenPosition.ToRenderingType(), refPos);
                         if (fDist < tupleClosest.Item1)
                         {
                             tupleClosest = new Tuple<float, int, int>(fDist, iCol, iRow);
@@ -384,7 +384,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 
                 if (0 <= m_iCursoredCol)
                 {
-                    screenCoordinates = scCoord;
+                    screenCoordinates = scCoord.ToRenderingType();
                 }
                 else
                 {
@@ -407,12 +407,12 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                         int col2,
                         int row2)
                     {
-                        float fDist = MathRoutines.RDPointDistanceFromLineSquared(p1_, p2_, refPos,
+                        float fDist = MathRoutines.RDPointDistanceFromLineSquared(p1_.ToRenderingType(), p2_.ToRenderingType(), refPos,
                             out RenderingDefinitions.PointFloat closestOnLine, out float verticalDistance);
 
                         if (float.IsNaN(fDist))
                         {
-                            fDist = MathRoutines.RelativeDistanceOfPoints(p1_, refPos);
+                            fDist = MathRoutines.RelativeDistanceOfPoints(p1_.ToRenderingType(), refPos);
                             if (fDist < fClosestDistance)
                             {
                                 fClosestDistance = fDist;
@@ -422,7 +422,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                                 bClosestIsPoint = true;
                             }
 
-                            fDist = MathRoutines.RelativeDistanceOfPoints(p2_, refPos);
+                            fDist = MathRoutines.RelativeDistanceOfPoints(p2_.ToRenderingType(), refPos);
                             if (fDist < fClosestDistance)
                             {
                                 fClosestDistance = fDist;
@@ -437,7 +437,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                             if (fDist < fClosestDistance)
                             {
                                 fClosestDistance = fDist;
-                                closestScreenCoord = closestOnLine;
+                                closestScreenCoord = closestOnLine.ToChartType();
                                 iClosestCol = col;
                                 iClosestRow = row;
                                 iClosestCol2 = col2;
@@ -462,11 +462,11 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                         p1_.X = m_renderingPoints[iCol][0].X;
                         p1_.Y = m_renderingPoints[iCol][0].Y;
 
-                        SubFunc(pOld, p1_,
+                        SubFunc(pOld.ToChartType(), p1_.ToChartType(),
                             iCol - 1, 0, iCol, 0);
                         p2_.X = m_renderingPoints[iCol][iRows - 1].X;
                         p2_.Y = m_renderingPoints[iCol][iRows - 1].Y;
-                        SubFunc(pTmpNew, p2_,
+                        SubFunc(pTmpNew.ToChartType(), p2_.ToChartType(),
                             iCol - 1, iRows - 1, iCol, iRows - 1);
 
                         pOld = p1_;
@@ -484,11 +484,11 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                     {
                         p1_.X = m_renderingPoints[0][iRow].X;
                         p1_.Y = m_renderingPoints[0][iRow].Y;
-                        SubFunc(pOld, p1_,
+                        SubFunc(pOld.ToChartType(), p1_.ToChartType(),
                             0, iRow - 1, 0, iRow);
                         p2_.X = m_renderingPoints[iCols - 1][iRow].X;
                         p2_.Y = m_renderingPoints[iCols - 1][iRow].Y;
-                        SubFunc(pTmpNew, p2_,
+                        SubFunc(pTmpNew.ToChartType(), p2_.ToChartType(),
                             iCols - 1, iRow - 1, iCols - 1, iRow);
 
                         pOld = p1_;
@@ -507,7 +507,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                         double y;
                         m_axisY.CoordToValueNonDPI(closestScreenCoord.Y, out y);
                         closestValue.Y = y;
-                        screenCoordinates = closestScreenCoord;
+                        screenCoordinates = closestScreenCoord.ToRenderingType();
 
                         m_iCursoredCol = iClosestCol;
                         m_iCursoredRow = iClosestRow;

@@ -330,7 +330,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		m_lineStyle = new LineStyle(this);
 		ChartTools.SetColorAndUpdateColorWPF(ref m_lineStyle.m_color, ElvaRo.RenderingDefinitions.ColorRD.Black, ref m_lineStyle.m_colorUI);
 		m_lineStyle.m_dWidth = 2;
-		m_lineStyle.m_enumAntiAliasing = LineAntialias.Normal;
+		m_lineStyle.m_enumAntiAliasing = LineAntialias.Normal.ToChartType();
 	}
 
 	/// <summary>

@@ -951,7 +951,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 
 			// The cached drag start is set to an impossible value, so the next MovePoint call
 			// rebuilds its drag plane against the updated axes.
-			rbmrt = new PointDouble3D(double.MinValue, double.MinValue, double.MinValue);
+			rbmrt = new ElvaRo.RenderingDefinitions.PointDouble3D(double.MinValue, double.MinValue, double.MinValue);
 		}
 		private void ResetLineGDC(ElvaRo.WPF.Charting.Axes.Axis3DBase axis3D)
 		{
@@ -990,7 +990,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 
 			// Wall changes also clear the cached drag start, so the next MovePoint call rebuilds
 			// its drag plane with the new geometry.
-			rbmrt = new PointDouble3D(double.MinValue, double.MinValue, double.MinValue);
+			rbmrt = new ElvaRo.RenderingDefinitions.PointDouble3D(double.MinValue, double.MinValue, double.MinValue);
 		}
 		/// <summary>
 		/// Gets a list that contains all the walls of the 3D-chart.

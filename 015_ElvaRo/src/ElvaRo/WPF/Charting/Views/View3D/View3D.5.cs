@@ -145,7 +145,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             rbmro = new Vector3();
             rbmrp = new Vector3();
             rbmrs = UserInteractiveDeviceButtonAction3D.None;
-            rbmrt = new PointDouble3D( Double.MinValue, Double.MinValue, Double.MinValue );
+            rbmrt = new ElvaRo.RenderingDefinitions.PointDouble3D( Double.MinValue, Double.MinValue, Double.MinValue );
             rbmsa = new PointDouble3D();
             rbmsb = new PointDouble3D();
 

@@ -548,7 +548,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
 
             for (int i = 0; i < count; i++)
             {
-                pfCoordTemp = sbp.m_PreCalculatedPF[i];
+                pfCoordTemp = sbp.m_PreCalculatedPF[i].ToChartType();
                 // Points at or beyond rbmdt from the center are ignored when the series clips
                 // inside the graph. The compare uses squared values.
                 if (clip && pfCenter.DistanceSquared(pfCoordTemp) >= dCoeffSquared) continue;
@@ -584,7 +584,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
             double dCoeffSquared = Math.Pow(rbmdt, 2);
             for (int i = 0; i < count; i++)
             {
-                PointFloat pf = sbp.m_PreCalculatedPF[i];
+                PointFloat pf = sbp.m_PreCalculatedPF[i].ToChartType();
                 if (clip && pfCenter.DistanceSquared(pf) >= dCoeffSquared) continue;
                 dTemp = from.DistanceSquared(pf);
                 if (dTemp < dMin)

@@ -181,7 +181,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewSmith
                 EndAngle = 0
             };
             // Set after the initializer because CalcCenter reads Arc.Rad from the new arc.
-            Arc.Center = this.CalcCenter();
+            Arc.Center = this.CalcCenter().ToChartType();
         }
         internal double CalcRad()
         {
@@ -292,7 +292,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewSmith
             // below.
             if (rectView.Width > 0 && rectView.Height > 0)
             {
-                RenderingDefinitions.PointFloat center = Tree.m_Axis.m_View.UCValueToCoord(Arc.Center);
+                RenderingDefinitions.PointFloat center = Tree.m_Axis.m_View.UCValueToCoord(Arc.Center).ToRenderingType();
                 RenderingDefinitions.PointFloat labelPoint = Tree.m_Axis.m_View.UCValueToCoord(LabelPoint);
                 // Abs is needed because mirrored imaginary lines carry a negative radius.
                 double radPixels = Math.Abs(Tree.Rad * (Arc.Rad));
