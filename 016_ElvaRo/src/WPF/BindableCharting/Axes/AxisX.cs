@@ -335,7 +335,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
             m_triggering = triggering;
             // A null triggering is never kept: it is replaced by a new default object, so other
             // code can use m_triggering without a null check.
-            if (m_triggering != null) m_triggering.ysrit(this);
+            if (m_triggering != null) m_triggering.SetSubNodeOwners(this);
             else CreateTriggering();
         }
 
@@ -347,7 +347,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
             }
             m_title = title;
             // Unlike triggering, a null title is allowed and stays null.
-            if (m_title != null) m_title.ysrit(this);
+            if (m_title != null) m_title.SetSubNodeOwners(this);
         }
 
         private void SetUnits(AxisXTitle units)
@@ -357,7 +357,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                 m_units.Dispose();
             }
             m_units = units;
-            if (m_units != null) m_units.ysrit(this);
+            if (m_units != null) m_units.SetSubNodeOwners(this);
         }
 
         /// <summary>
@@ -703,8 +703,8 @@ namespace ElvaRo.WPF.BindableCharting.Axes
             {
                 // Log scale interpolates the exponents linearly and raises the log base to the
                 // result.
-                double logMin = nnmeo(xMin);
-                double logMax = nnmeo(xMax);
+                double logMin = LogClamp(xMin);
+                double logMax = LogClamp(xMax);
                 double logWidth = areaRight - 1 - areaLeft;
                 if (m_bReversed)
                 {
@@ -994,8 +994,8 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 
             else // NON-LINEAR
             {
-                double logMin = nnmeo(xMin);
-                double logMax = nnmeo(xMax);
+                double logMin = LogClamp(xMin);
+                double logMax = LogClamp(xMax);
                 if (brokenAxis)
                 {
                     for (int index = 0; index < valuesCount; index++)
@@ -1010,8 +1010,8 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                             {
                                 xMin = lcalScaleBreakBeginNL.Minimum;
                                 xMax = lcalScaleBreakBeginNL.Maximum;
-                                logMin = nnmeo(xMin);
-                                logMax = nnmeo(xMax);
+                                logMin = LogClamp(xMin);
+                                logMax = LogClamp(xMax);
                                 originX = (int)lcalScaleBreakBeginNL.DrawRectangle.Left;
                                 xInterval = lcalScaleBreakBeginNL.DrawRectangle.Width - 1;
                                 if (m_bReversed)
@@ -1088,7 +1088,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 
         /// <exclude/>
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.AggressiveInlining)]
-        internal int ValueToCoordInt(double xValue, bool byScale = false, AxisRange scaleBreakAxisValueLcal = null)
+        internal int ValueToCoordNonDPIRounded(double xValue, bool byScale = false, AxisRange scaleBreakAxisValueLcal = null)
         {
             if (!m_bReversed)
                 return (int)(ValueToCoordNonDPI(xValue, byScale, scaleBreakAxisValueLcal) + 0.5);
@@ -1211,7 +1211,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
             double returnVal;
             if (m_scaleType == ElvaRo.WPF.BindableCharting.ScaleType.Logarithmic)
             {
-                returnVal = (nnmeo(xValue) - logMin) * interval / (logMax - logMin);
+                returnVal = (LogClamp(xValue) - logMin) * interval / (logMax - logMin);
                 if (m_bReversed)
                 {
                     return intervalMax - returnVal - 1.0;
@@ -1266,11 +1266,11 @@ namespace ElvaRo.WPF.BindableCharting.Axes
             }
             else
             {
-                double logMin = nnmeo(minVal);
-                double logMax = nnmeo(maxVal);
+                double logMin = LogClamp(minVal);
+                double logMax = LogClamp(maxVal);
                 // Logarithmic offsets use the fraction of exponents across the drawable width
                 // minus one pixel.
-                float offset = (float)((nnmeo(xValue) - logMin) * (float)(m_chart.m_iClientSizeW - 1 - m_chart.m_viewXY.m_iMarginLeft - m_chart.m_viewXY.m_iMarginRight) / (logMax - logMin));
+                float offset = (float)((LogClamp(xValue) - logMin) * (float)(m_chart.m_iClientSizeW - 1 - m_chart.m_viewXY.m_iMarginLeft - m_chart.m_viewXY.m_iMarginRight) / (logMax - logMin));
                 if (m_bReversed)
                 {
                     return m_chart.m_iClientSizeW - m_chart.m_viewXY.m_iMarginRight - offset - 1f;
@@ -1285,7 +1285,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
         }
 
         /// <exclude/>
-        internal float[] ValuesToCoordsPx(double[] xValues, double minVal, double maxVal)
+        internal float[] ValuesToCoordsNonDPI(double[] xValues, double minVal, double maxVal)
         {
             return GetXCoordinatesOfValues(xValues, minVal, maxVal, false);
         }
@@ -1391,11 +1391,11 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                 }
                 else
                 {
-                    double logMin = nnmeo(minVal);
-                    double logMax = nnmeo(maxVal);
+                    double logMin = LogClamp(minVal);
+                    double logMax = LogClamp(maxVal);
                     for (int l = 0; l < length; l++)
                     {
-                        float offset = (float)((nnmeo(xValues[l]) - logMin) * (float)(m_chart.m_iClientSizeW - 1 - m_chart.m_viewXY.m_iMarginLeft - m_chart.m_viewXY.m_iMarginRight) / (logMax - logMin));
+                        float offset = (float)((LogClamp(xValues[l]) - logMin) * (float)(m_chart.m_iClientSizeW - 1 - m_chart.m_viewXY.m_iMarginLeft - m_chart.m_viewXY.m_iMarginRight) / (logMax - logMin));
                         if (m_bReversed)
                         {
                             coords[l] = m_chart.m_iClientSizeW - m_chart.m_viewXY.m_iMarginRight - offset - 1f;
@@ -2738,20 +2738,20 @@ namespace ElvaRo.WPF.BindableCharting.Axes
         /// Passes the owner down to title, units, triggering and breaks; the result shows whether
         /// any of them changed.
         /// </summary>
-        internal override bool ysrit(IChartNodeInt owner)
+        internal override bool SetSubNodeOwners(IChartNodeInt owner)
         {
-            bool result = base.ysrit(owner);
+            bool result = base.SetSubNodeOwners(owner);
             if (m_title != null)
             {
-                result |= m_title.ysrit(this);
+                result |= m_title.SetSubNodeOwners(this);
             }
             if (m_units != null)
             {
-                result |= m_units.ysrit(this);
+                result |= m_units.SetSubNodeOwners(this);
             }
             if (m_triggering != null)
             {
-                result |= m_triggering.ysrit(this);
+                result |= m_triggering.SetSubNodeOwners(this);
             }
             if (m_listScaleBreaks != null)
             {
@@ -2760,7 +2760,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                 {
                     if (scaleBreak != null)
                     {
-                        result |= scaleBreak.ysrit(this);
+                        result |= scaleBreak.SetSubNodeOwners(this);
                     }
                 }
             }
@@ -2963,8 +2963,8 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                 area.Minimum = m_dMinimum;
                 area.Maximum = m_dMaximum;
                 area.DrawRectangle = new RectangleRD(marginLeft, marginTop, width - marginLeft - marginRight, height - marginTop - marginBottom);
-                area.LogMinimum = nnmeo(area.Minimum);
-                area.LogMaximum = nnmeo(area.Maximum);
+                area.LogMinimum = LogClamp(area.Minimum);
+                area.LogMaximum = LogClamp(area.Maximum);
                 m_measureInfo.vumsz.Add(area);
                 m_listAreaRects.Add(area.DrawRectangle);
                 m_measureInfo.vumtb.wpasc = m_strLabelsNumberFormat;
@@ -2980,8 +2980,8 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                     splitArea.Minimum = m_dMinimum + range;
                     splitArea.Maximum = m_dMaximum + range;
                     splitArea.DrawRectangle = area.DrawRectangle;
-                    splitArea.LogMinimum = nnmeo(splitArea.Minimum);
-                    splitArea.LogMaximum = nnmeo(splitArea.Maximum);
+                    splitArea.LogMinimum = LogClamp(splitArea.Minimum);
+                    splitArea.LogMaximum = LogClamp(splitArea.Maximum);
                     splitArea.IsLastItem = true;
                     m_measureInfo.vumta.Add(splitArea);
                     m_listAreaRects.Add(area.DrawRectangle);
@@ -3008,7 +3008,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                 {
                     if (scaleBreak != null)
                     {
-                        scaleBreak.ysrit(this);
+                        scaleBreak.SetSubNodeOwners(this);
                     }
                 }
             }
@@ -3059,8 +3059,8 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                 float areaHeight = height;
                 float areaTop = 0f;
                 double currentValue = m_dMinimum;
-                double currentLog = nvkrd = nnmeo(m_dMinimum);
-                double maxLog = nvkrc = nnmeo(m_dMaximum);
+                double currentLog = nvkrd = LogClamp(m_dMinimum);
+                double maxLog = nvkrc = LogClamp(m_dMaximum);
                 int searchIndex = 0;
                 CalculateAreasForScaleBreaks1(width, ref leftStart, ref rightEnd, areaHeight, areaTop, ref currentValue, ref currentLog, maxLog, ref searchIndex, m_measureInfo.vumtb.wpasf, m_measureInfo.vumsz);
                 // The width left after the leading segment is what the remaining segments divide
@@ -3112,8 +3112,8 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                 AxisRange singleArea = new AxisRange();
                 singleArea.Minimum = m_dMinimum;
                 singleArea.Maximum = m_dMaximum;
-                singleArea.LogMinimum = nnmeo(singleArea.Minimum);
-                singleArea.LogMaximum = nnmeo(singleArea.Maximum);
+                singleArea.LogMinimum = LogClamp(singleArea.Minimum);
+                singleArea.LogMaximum = LogClamp(singleArea.Maximum);
                 // Fallback when no breaks apply: one area, offset by one pixel inside the margins.
                 singleArea.DrawRectangle = new RectangleRD(marginLeft + 1, marginTop + 1, width - marginRight - marginLeft, height - marginTop - marginBottom);
                 m_listAreaRects.Add(singleArea.DrawRectangle);
@@ -3220,7 +3220,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                         left += (float)m_listScaleBreaks[areas[0].ScaleBreakIndex].m_dGap;
                     }
                     currentValue = m_listScaleBreaks[areas[0].ScaleBreakIndex].m_dEnd;
-                    currentLog = nnmeo(currentValue);
+                    currentLog = LogClamp(currentValue);
                     return;
                 }
                 currentValue = m_dMaximum;
@@ -3292,8 +3292,8 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                 AxisRange item = new AxisRange();
                 item.Minimum = axisMinX;
                 item.Maximum = axisMaxX;
-                item.LogMinimum = nnmeo(item.Minimum);
-                item.LogMaximum = nnmeo(item.Maximum);
+                item.LogMinimum = LogClamp(item.Minimum);
+                item.LogMaximum = LogClamp(item.Maximum);
                 item.IsLastItem = true;
                 list.Add(item);
                 return list;
@@ -3310,8 +3310,8 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                     item2.ScaleBreakIndex = scaleBreak.nvkwh;
                     item2.Minimum = value;
                     item2.Maximum = dBegin;
-                    item2.LogMinimum = nnmeo(item2.Minimum);
-                    item2.LogMaximum = nnmeo(item2.Maximum);
+                    item2.LogMinimum = LogClamp(item2.Minimum);
+                    item2.LogMaximum = LogClamp(item2.Maximum);
                     lineOfSight = lineOfSight + (dBegin - value);
                     if (scaleBreak.m_dEnd < axisMaxX)
                     {
@@ -3338,18 +3338,18 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                     item2 = new AxisRange();
                     item2.ScaleBreakIndex = scaleBreak.nvkwh;
                     item2.Minimum = value;
-                    item2.LogMinimum = nnmeo(item2.Minimum);
+                    item2.LogMinimum = LogClamp(item2.Minimum);
                     if (dEnd <= axisMaxX)
                     {
                         item2.Maximum = dBegin;
-                        item2.LogMaximum = nnmeo(item2.Maximum);
+                        item2.LogMaximum = LogClamp(item2.Maximum);
                         lineOfSight = lineOfSight + (dBegin - value);
                         divisionGap = divisionGap + m_listScaleBreaks[scaleBreak.nvkwh].m_dGap;
                     }
                     else
                     {
                         item2.Maximum = dBegin;
-                        item2.LogMaximum = nnmeo(item2.Maximum);
+                        item2.LogMaximum = LogClamp(item2.Maximum);
                         lineOfSight = lineOfSight + (dBegin - value);
                         divisionGap = divisionGap + (axisMaxX - dBegin) / (dEnd - dBegin) * scaleBreak.m_dGap;
                         list.Add(item2);
@@ -3364,8 +3364,8 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                     item2 = new AxisRange();
                     item2.Minimum = value;
                     item2.Maximum = axisMaxX;
-                    item2.LogMinimum = nnmeo(item2.Minimum);
-                    item2.LogMaximum = nnmeo(item2.Maximum);
+                    item2.LogMinimum = LogClamp(item2.Minimum);
+                    item2.LogMaximum = LogClamp(item2.Maximum);
                     lineOfSight = lineOfSight + (axisMaxX - value);
                     list.Add(item2);
                 }
@@ -3376,8 +3376,8 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                 AxisRange item3 = new AxisRange();
                 item3.Minimum = axisMinX;
                 item3.Maximum = axisMaxX;
-                item3.LogMinimum = nnmeo(item3.Minimum);
-                item3.LogMaximum = nnmeo(item3.Maximum);
+                item3.LogMinimum = LogClamp(item3.Minimum);
+                item3.LogMaximum = LogClamp(item3.Maximum);
                 list.Add(item3);
             }
             if (list != null && 0 < list.Count)
@@ -3405,7 +3405,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                     ScaleBreak scaleBreak = m_listScaleBreaksFromUser[index];
                     if (scaleBreak != null)
                     {
-                        scaleBreak.ysrit(this);
+                        scaleBreak.SetSubNodeOwners(this);
                     }
                     if (scaleBreak.m_bEnabled && scaleBreak.m_dBegin < scaleBreak.m_dEnd && 0.0 < scaleBreak.m_dGap && !(scaleBreak.m_dEnd <= axisMin) && !(axisMax <= scaleBreak.m_dBegin))
                     {
@@ -3558,9 +3558,9 @@ namespace ElvaRo.WPF.BindableCharting.Axes
             return null;
         }
 
-        internal override void svngg(ElvaRo.WPF.BindableCharting.Views.ViewXY.ViewXY view, int x, int y)
+        internal override void StartPanning(ElvaRo.WPF.BindableCharting.Views.ViewXY.ViewXY view, int x, int y)
         {
-            base.svngg(view, x, y);
+            base.StartPanning(view, x, y);
             m_measureInfo.vumtd = false;
             m_measureInfo.vumte = false;
         }
@@ -3570,9 +3570,9 @@ namespace ElvaRo.WPF.BindableCharting.Axes
         /// through the break at the break's own rate, and the pan start is reset when the end
         /// leaves the break.
         /// </summary>
-        internal override void svngh(ElvaRo.WPF.BindableCharting.Views.ViewXY.ViewXY view, int moveDelta, ref int panStartCoord, int currentCoord, int lengthPx, ref double newMinimum, ref double newMaximum, double range)
+        internal override void PanLinear(ElvaRo.WPF.BindableCharting.Views.ViewXY.ViewXY view, int moveDelta, ref int panStartCoord, int currentCoord, int lengthPx, ref double newMinimum, ref double newMaximum, double range)
         {
-            base.svngh(view, moveDelta, ref panStartCoord, currentCoord, lengthPx, ref newMinimum, ref newMaximum, range);
+            base.PanLinear(view, moveDelta, ref panStartCoord, currentCoord, lengthPx, ref newMinimum, ref newMaximum, range);
             int delta = moveDelta;
             double deltaValue = 0.0;
             ScaleBreak beginBreak = null;
@@ -4117,7 +4117,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
             set
             {
                 SetTriggering(value);
-                ysris(this, this, 0u, "");
+                ChildPropertyChanged(this, this, 0u, "");
             }
         }
 
@@ -4159,7 +4159,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                 // once, so the range is corrected for the new mode without waiting for the next
                 // data update.
                 ScrollPosition = m_dScrollPos;
-                ysris(this, this, flags, "");
+                ChildPropertyChanged(this, this, flags, "");
             }
         }
 
@@ -4186,7 +4186,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                 else
                 {
                     m_bAllowMouseScaling = value;
-                    ysris(this, this, 0u, "");
+                    ChildPropertyChanged(this, this, 0u, "");
                 }
             }
         }
@@ -4246,7 +4246,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                                     flags |= 262144u;
                                 }
                                 m_bScrolled = true;
-                                ysris(this, this, flags, "");
+                                ChildPropertyChanged(this, this, flags, "");
                             }
                             else if (m_dScrollPos < m_dMinimum + scrollingGap)
                             {
@@ -4267,7 +4267,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                                     flags |= 262144u;
                                 }
                                 m_bScrolled = true;
-                                ysris(this, this, flags, "");
+                                ChildPropertyChanged(this, this, flags, "");
                             }
                             return;
                         }
@@ -4299,7 +4299,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                                     flags |= 32768u;
                                 }
                                 flags |= 128u;
-                                ysris(this, this, flags, "");
+                                ChildPropertyChanged(this, this, flags, "");
                             }
                             else if (m_dScrollPos < m_dMinimum)
                             {
@@ -4314,7 +4314,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                                     flags |= 32768u;
                                 }
                                 flags |= 128u;
-                                ysris(this, this, flags, "");
+                                ChildPropertyChanged(this, this, flags, "");
                             }
                             return;
                         }
@@ -4340,7 +4340,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                                     flags |= 32768u;
                                 }
                                 flags |= 128u;
-                                ysris(this, this, flags, "");
+                                ChildPropertyChanged(this, this, flags, "");
                             }
                             return;
                         }
@@ -4371,7 +4371,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                                 {
                                     flags |= 32768u;
                                 }
-                                ysris(this, this, flags, "");
+                                ChildPropertyChanged(this, this, flags, "");
                             }
                             break;
                         }
@@ -4418,7 +4418,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                         return;
                     }
                 }
-                ysris(this, this, 131200u, "");
+                ChildPropertyChanged(this, this, 131200u, "");
             }
         }
 
@@ -4433,7 +4433,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
             set
             {
                 m_dSteppingInterval = value;
-                ysris(this, this, 131200u, "");
+                ChildPropertyChanged(this, this, 131200u, "");
             }
         }
 
@@ -4474,7 +4474,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
             set
             {
                 m_dPositionInPercents = value;
-                ysris(this, this, 0u, "");
+                ChildPropertyChanged(this, this, 0u, "");
             }
         }
 
@@ -4489,7 +4489,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
             set
             {
                 m_enumAlignment = value;
-                ysris(this, this, 0u, "");
+                ChildPropertyChanged(this, this, 0u, "");
             }
         }
 
@@ -4504,7 +4504,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
             set
             {
                 m_enumLabelsPos = value;
-                ysris(this, this, 2u, "");
+                ChildPropertyChanged(this, this, 2u, "");
             }
         }
 
@@ -4518,7 +4518,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
             set
             {
                 SetTitle(value);
-                ysris(this, this, 0u, "");
+                ChildPropertyChanged(this, this, 0u, "");
             }
         }
 
@@ -4532,7 +4532,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
             set
             {
                 SetUnits(value);
-                ysris(this, this, 0u, "");
+                ChildPropertyChanged(this, this, 0u, "");
             }
         }
 
@@ -4584,7 +4584,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                 {
                     m_iGridSegmentIndex = value;
                 }
-                ysris(this, this, 0u, "");
+                ChildPropertyChanged(this, this, 0u, "");
             }
         }
 
@@ -4626,14 +4626,14 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                     IList<ScaleBreak> list = m_listScaleBreaksFromUser;
                     foreach (ScaleBreak scaleBreak2 in list ?? Empty<ScaleBreak>.Instance)
                     {
-                        scaleBreak2?.ysrit(this);
+                        scaleBreak2?.SetSubNodeOwners(this);
                     }
                 }
                 // The working list is rebuilt from the user list over the whole double range with
                 // index assignment on, so each user break gets the index of the merged break that
                 // covers it.
                 m_listScaleBreaks = GetExtraScaleBreaks(double.MinValue, double.MaxValue, out coveredBegin, out coveredEnd, true);
-                ysris(this, this, 128u, "");
+                ChildPropertyChanged(this, this, 128u, "");
             }
         }
 
@@ -4652,7 +4652,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                 if (value != m_eExplicitAutoPlacementSide)
                 {
                     m_eExplicitAutoPlacementSide = value;
-                    ysris(this, this, 1024u, "");
+                    ChildPropertyChanged(this, this, 1024u, "");
                 }
             }
         }
