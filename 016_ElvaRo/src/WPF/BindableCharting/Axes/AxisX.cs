@@ -1148,7 +1148,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                             AxisRange area = m_measureInfo.vumsz[i];
                             // Looks for the segment that starts right after this break; the
                             // segment before it is the one the break's gap follows.
-                            if ((0 <= area.ScaleBreakIndex) && (area.ScaleBreakIndex == scaleBreak.nvkwh))
+                            if ((0 <= area.ScaleBreakIndex) && (area.ScaleBreakIndex == scaleBreak.m_iGapRenderingIndex))
                             {
                                 idx = i - 1;
                                 break;
@@ -2280,14 +2280,14 @@ namespace ElvaRo.WPF.BindableCharting.Axes
             }
             if (m_title != null && m_title.m_bVisible)
             {
-                if (m_title.nvjuc < 0f)
+                if (m_title.m_fCachedSize < 0f)
                 {
-                    m_title.nvjuc = AxisBase.rimyq(m_title.m_strTitleText, m_title.nvjet, m_title.m_dAngle, sizeCalculation).Height;
+                    m_title.m_fCachedSize = AxisBase.rimyq(m_title.m_strTitleText, m_title.m_font, m_title.m_dAngle, sizeCalculation).Height;
                     // The title gets extra padding that grows with the log of its font size.
-                    m_title.nvjud = (float)Math.Log(m_title.nvjet.Size, 10.0) * 5f;
-                    m_title.nvjuc += m_title.nvjud;
+                    m_title.m_fLayoutValue = (float)Math.Log(m_title.m_font.Size, 10.0) * 5f;
+                    m_title.m_fCachedSize += m_title.m_fLayoutValue;
                 }
-                m_titleSize = m_title.nvjuc;
+                m_titleSize = m_title.m_fCachedSize;
             }
             else
             {
@@ -2295,11 +2295,11 @@ namespace ElvaRo.WPF.BindableCharting.Axes
             }
             if (m_units != null && m_units.m_bVisible)
             {
-                if (m_units.nvjuc < 0f)
+                if (m_units.m_fCachedSize < 0f)
                 {
-                    m_units.nvjuc = AxisBase.rimyq(m_units.m_strTitleText, m_units.nvjet, m_units.m_dAngle, sizeCalculation).Height;
+                    m_units.m_fCachedSize = AxisBase.rimyq(m_units.m_strTitleText, m_units.m_font, m_units.m_dAngle, sizeCalculation).Height;
                 }
-                m_unitsSize = m_units.nvjuc;
+                m_unitsSize = m_units.m_fCachedSize;
             }
             else
             {
@@ -2379,22 +2379,22 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                         bool outermost = (((axisLayout.m_XAxisAutoPlacement == XAxisAutoPlacement.AllTop || axisLayout.m_XAxisAutoPlacement == XAxisAutoPlacement.AllBottom) && axisIndex == 0) || (axisLayout.m_XAxisAutoPlacement == XAxisAutoPlacement.TopThenBottom && axisIndex == 0 || axisLayout.m_XAxisAutoPlacement == XAxisAutoPlacement.BottomThenTop && axisIndex == 1));
                         if (m_title.m_enumVertAlign == XAxisTitleAlignmentVertical.Top)
                         {
-                            size = Math.Max(size, m_title.m_iDistanceFromAxis + m_title.nvjuc);
+                            size = Math.Max(size, m_title.m_iDistanceFromAxis + m_title.m_fCachedSize);
                         }
                         else if (m_title.m_enumVertAlign == XAxisTitleAlignmentVertical.Center)
                         {
                             if (outermost)
                             {
-                                size = Math.Max(size, majorTickLength + m_dLabelTickGap + m_title.nvjuc / 2f);
+                                size = Math.Max(size, majorTickLength + m_dLabelTickGap + m_title.m_fCachedSize / 2f);
                             }
                             else
                             {
-                                size = Math.Max(size, majorTickLength + m_dLabelTickGap + m_title.nvjuc);
+                                size = Math.Max(size, majorTickLength + m_dLabelTickGap + m_title.m_fCachedSize);
                             }
                         }
                         else if (m_title.m_enumVertAlign == XAxisTitleAlignmentVertical.Bottom && !outermost)
                         {
-                            size = Math.Max(size, m_title.m_iDistanceFromAxis + m_title.nvjuc);
+                            size = Math.Max(size, m_title.m_iDistanceFromAxis + m_title.m_fCachedSize);
                         }
                     }
                     else
@@ -2404,23 +2404,23 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                         {
                             if (!outermost)
                             {
-                                size = Math.Max(size, m_title.m_iDistanceFromAxis + m_title.nvjuc);
+                                size = Math.Max(size, m_title.m_iDistanceFromAxis + m_title.m_fCachedSize);
                             }
                         }
                         else if (m_title.m_enumVertAlign == XAxisTitleAlignmentVertical.Center)
                         {
                             if (outermost)
                             {
-                                size = Math.Max(size, majorTickLength + m_dLabelTickGap + m_title.nvjuc / 2f);
+                                size = Math.Max(size, majorTickLength + m_dLabelTickGap + m_title.m_fCachedSize / 2f);
                             }
                             else
                             {
-                                size = Math.Max(size, majorTickLength + m_dLabelTickGap + m_title.nvjuc);
+                                size = Math.Max(size, majorTickLength + m_dLabelTickGap + m_title.m_fCachedSize);
                             }
                         }
                         else if (m_title.m_enumVertAlign == XAxisTitleAlignmentVertical.Bottom)
                         {
-                            size = Math.Max(size, m_title.m_iDistanceFromAxis + m_title.nvjuc);
+                            size = Math.Max(size, m_title.m_iDistanceFromAxis + m_title.m_fCachedSize);
                         }
                     }
                 }
@@ -3307,7 +3307,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                 AxisRange item2 = new AxisRange();
                 if (value < dBegin)
                 {
-                    item2.ScaleBreakIndex = scaleBreak.nvkwh;
+                    item2.ScaleBreakIndex = scaleBreak.m_iGapRenderingIndex;
                     item2.Minimum = value;
                     item2.Maximum = dBegin;
                     item2.LogMinimum = LogClamp(item2.Minimum);
@@ -3321,13 +3321,13 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                     {
                         // A break that runs past the maximum counts only for the part of its gap
                         // that is visible.
-                        divisionGap = divisionGap + (axisMaxX - scaleBreak.m_dBegin) / scaleBreak.nvkwi * scaleBreak.m_dGap;
+                        divisionGap = divisionGap + (axisMaxX - scaleBreak.m_dBegin) / scaleBreak.m_dRange * scaleBreak.m_dGap;
                     }
                     list.Add(item2);
                 }
                 else
                 {
-                    divisionGap = divisionGap + (scaleBreak.m_dEnd - axisMinX) / scaleBreak.nvkwi * scaleBreak.m_dGap;
+                    divisionGap = divisionGap + (scaleBreak.m_dEnd - axisMinX) / scaleBreak.m_dRange * scaleBreak.m_dGap;
                 }
                 value = scaleBreak.m_dEnd;
                 for (int i = 1; i < extraScaleBreaks.Count; i++)
@@ -3336,7 +3336,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                     dBegin = scaleBreak.m_dBegin;
                     double dEnd = scaleBreak.m_dEnd;
                     item2 = new AxisRange();
-                    item2.ScaleBreakIndex = scaleBreak.nvkwh;
+                    item2.ScaleBreakIndex = scaleBreak.m_iGapRenderingIndex;
                     item2.Minimum = value;
                     item2.LogMinimum = LogClamp(item2.Minimum);
                     if (dEnd <= axisMaxX)
@@ -3344,7 +3344,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                         item2.Maximum = dBegin;
                         item2.LogMaximum = LogClamp(item2.Maximum);
                         lineOfSight = lineOfSight + (dBegin - value);
-                        divisionGap = divisionGap + m_listScaleBreaks[scaleBreak.nvkwh].m_dGap;
+                        divisionGap = divisionGap + m_listScaleBreaks[scaleBreak.m_iGapRenderingIndex].m_dGap;
                     }
                     else
                     {
@@ -3451,12 +3451,12 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                         }
                         if (assignIndices)
                         {
-                            list[index].nvkwh = index;
+                            list[index].m_iGapRenderingIndex = index;
                             foreach (ScaleBreak scaleBreak2 in m_listScaleBreaksFromUser)
                             {
                                 if (scaleBreak2.hxmxg(list[index]))
                                 {
-                                    scaleBreak2.nvkwh = list[index].nvkwh;
+                                    scaleBreak2.m_iGapRenderingIndex = list[index].m_iGapRenderingIndex;
                                 }
                             }
                         }
@@ -3466,7 +3466,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                             {
                                 if (scaleBreak2.hxmxg(list[index]))
                                 {
-                                    list[index].nvkwh = scaleBreak2.nvkwh;
+                                    list[index].m_iGapRenderingIndex = scaleBreak2.m_iGapRenderingIndex;
                                 }
                             }
                         }
@@ -3544,7 +3544,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
             return null;
         }
 
-        internal ScaleBreak GetScaleBreakByAxisValue(double value)
+        internal ScaleBreak GetScaleBreakAtValue(double value)
         {
             if (m_listScaleBreaks != null)
             {
@@ -3620,7 +3620,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                     }
                     // Inside a break, pixels map at break length over gap width instead of the
                     // normal scale.
-                    double offset = m_panOffsetBegin + beginBreak.nvkwi / beginBreak.m_dGap * dragPx;
+                    double offset = m_panOffsetBegin + beginBreak.m_dRange / beginBreak.m_dGap * dragPx;
                     newMinimum = m_dPanStartMin + offset;
                     newMinimum = AdjustScaleBreakMovementByMouse(newMinimum, beginBreak, beginGap);
                     if (m_bMouseDragSnapToDiv)
@@ -3679,7 +3679,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                     {
                         dragPxEnd = -dragPxEnd;
                     }
-                    double offsetEnd = m_panOffsetEnd + endBreak.nvkwi / endBreak.m_dGap * dragPxEnd;
+                    double offsetEnd = m_panOffsetEnd + endBreak.m_dRange / endBreak.m_dGap * dragPxEnd;
                     newMaximum = m_dPanStartMax + offsetEnd;
                     newMaximum = AdjustScaleBreakMovementByMouse2(newMaximum, endBreak, endGap);
                     if (m_bMouseDragSnapToDiv)
@@ -3833,11 +3833,11 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                 ScaleBreak scaleBreak = m_listScaleBreaks[idx];
                 if (precedingArea != null)
                 {
-                    return scaleBreak.m_dBegin + (coord - precedingArea.DrawRectangle.Right) * scaleBreak.nvkwi / scaleBreak.m_dGap;
+                    return scaleBreak.m_dBegin + (coord - precedingArea.DrawRectangle.Right) * scaleBreak.m_dRange / scaleBreak.m_dGap;
                 }
                 // Before the first segment the value runs back through the break that comes before
                 // it.
-                return m_measureInfo.vumsz[0].Minimum - (m_measureInfo.vumsz[0].DrawRectangle.X - coord) * scaleBreak.nvkwi / scaleBreak.m_dGap;
+                return m_measureInfo.vumsz[0].Minimum - (m_measureInfo.vumsz[0].DrawRectangle.X - coord) * scaleBreak.m_dRange / scaleBreak.m_dGap;
             }
             double pixelsPerValue = m_measureInfo.vumtb.wpasf;
             AxisRange edgeArea = null;
@@ -3872,7 +3872,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                     position -= scaleBreak.m_dGap;
                     if (position <= coord)
                     {
-                        return scaleBreak.m_dBegin + (coord - position) * scaleBreak.nvkwi / scaleBreak.m_dGap;
+                        return scaleBreak.m_dBegin + (coord - position) * scaleBreak.m_dRange / scaleBreak.m_dGap;
                     }
                     idx--;
                     position -= (scaleBreak.m_dBegin - m_listScaleBreaks[idx].m_dEnd) * pixelsPerValue;
@@ -3885,7 +3885,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                 position -= scaleBreak.m_dGap;
                 if (position <= coord)
                 {
-                    return scaleBreak.m_dBegin + (coord - position) * scaleBreak.nvkwi / scaleBreak.m_dGap;
+                    return scaleBreak.m_dBegin + (coord - position) * scaleBreak.m_dRange / scaleBreak.m_dGap;
                 }
                 return scaleBreak.m_dBegin - (position - coord) / pixelsPerValue;
             }
@@ -3918,7 +3918,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
             {
                 if (coord <= nextPosition + nextBreak.m_dGap)
                 {
-                    return nextBreak.m_dBegin + (coord - nextPosition) * nextBreak.nvkwi / nextBreak.m_dGap;
+                    return nextBreak.m_dBegin + (coord - nextPosition) * nextBreak.m_dRange / nextBreak.m_dGap;
                 }
                 nextPosition += nextBreak.m_dGap;
                 idx++;
@@ -3931,7 +3931,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
             }
             if (coord < nextPosition + nextBreak.m_dGap)
             {
-                return nextBreak.m_dBegin + (coord - nextPosition) * nextBreak.nvkwi / nextBreak.m_dGap;
+                return nextBreak.m_dBegin + (coord - nextPosition) * nextBreak.m_dRange / nextBreak.m_dGap;
             }
             nextPosition += nextBreak.m_dGap;
             return nextBreak.m_dEnd + (coord - nextPosition) / pixelsPerValue;
@@ -3971,7 +3971,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                             }
                         }
                         scaleBreak = m_listScaleBreaks[idx];
-                        return scaleBreak.m_dEnd - (coord - area.DrawRectangle.Right) * scaleBreak.nvkwi / scaleBreak.m_dGap;
+                        return scaleBreak.m_dEnd - (coord - area.DrawRectangle.Right) * scaleBreak.m_dRange / scaleBreak.m_dGap;
                     }
                 }
                 AxisRange lastArea = m_measureInfo.vumsz[m_measureInfo.vumsz.Count - 1];
@@ -3981,7 +3981,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                     return lastArea.Maximum + (coord - lastArea.DrawRectangle.X) / m_measureInfo.vumtb.wpasf;
                 }
                 scaleBreak = m_listScaleBreaks[idx];
-                return scaleBreak.m_dBegin + (lastArea.DrawRectangle.Left - coord) * scaleBreak.nvkwi / scaleBreak.m_dGap;
+                return scaleBreak.m_dBegin + (lastArea.DrawRectangle.Left - coord) * scaleBreak.m_dRange / scaleBreak.m_dGap;
             }
             AxisRange edgeArea = null;
             if (coord < areaStart)
@@ -4016,7 +4016,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                     position -= scaleBreak2.m_dGap;
                     if (position <= coord)
                     {
-                        return scaleBreak2.m_dEnd - (coord - position) * scaleBreak2.nvkwi / scaleBreak2.m_dGap;
+                        return scaleBreak2.m_dEnd - (coord - position) * scaleBreak2.m_dRange / scaleBreak2.m_dGap;
                     }
                     idx++;
                     position -= (m_listScaleBreaks[idx].m_dBegin - scaleBreak2.m_dEnd) * pixelsPerValue;
@@ -4029,7 +4029,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                 position -= scaleBreak2.m_dGap;
                 if (position <= coord)
                 {
-                    return scaleBreak2.m_dEnd - (coord - position) * scaleBreak2.nvkwi / scaleBreak2.m_dGap;
+                    return scaleBreak2.m_dEnd - (coord - position) * scaleBreak2.m_dRange / scaleBreak2.m_dGap;
                 }
                 return scaleBreak2.m_dEnd + (position - coord) / pixelsPerValue;
             }
@@ -4066,7 +4066,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                 nextPosition += scaleBreak3.m_dGap;
                 if (coord <= nextPosition)
                 {
-                    return scaleBreak3.m_dBegin + (nextPosition - coord) * scaleBreak3.nvkwi / scaleBreak3.m_dGap;
+                    return scaleBreak3.m_dBegin + (nextPosition - coord) * scaleBreak3.m_dRange / scaleBreak3.m_dGap;
                 }
                 idx--;
                 nextPosition += (scaleBreak3.m_dBegin - m_listScaleBreaks[idx].m_dEnd) * pixelsPerValue;
@@ -4079,7 +4079,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
             nextPosition += scaleBreak3.m_dGap;
             if (coord < nextPosition)
             {
-                return scaleBreak3.m_dBegin + (nextPosition - coord) * scaleBreak3.nvkwi / scaleBreak3.m_dGap;
+                return scaleBreak3.m_dBegin + (nextPosition - coord) * scaleBreak3.m_dRange / scaleBreak3.m_dGap;
             }
             return scaleBreak3.m_dBegin - (coord - nextPosition) / pixelsPerValue;
         }
