@@ -1,5 +1,3 @@
-using System;
-
 namespace TordeZo.Media
 {
     /// <summary>
@@ -24,8 +22,5 @@ namespace TordeZo.Media
 
         /// Squared magnitude (power)
         public double SquaredMagnitude => Re * Re + Im * Im;
-
-        /// Magnitude
-        public double Magnitude => Math.Sqrt(SquaredMagnitude);
     }
 }

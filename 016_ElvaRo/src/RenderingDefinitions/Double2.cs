@@ -1,5 +1,5 @@
-// Double2: the core lacks it (it stands only in 011 tcwty.cs and 015 Double2.cs). Joined from
-// 015_ElvaRo/src/ElvaRo/RenderingDefinitions/Double2.cs into this flavour, in the namespace that its callers name.
+// Double2: stands only in 011's scrambled tcwty.cs; joined from there into the core, where every
+// flavour's callers find it in the namespace they name.
 using System;
 
 namespace ElvaRo.RenderingDefinitions {

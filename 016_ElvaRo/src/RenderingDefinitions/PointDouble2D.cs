@@ -1,6 +1,6 @@
-// PointDouble2D (ElvaRo.RenderingDefinitions): declared nowhere, and the core lacks it. Written from its
-// callers (ConversionExtensions' TopLeftDouble/BottomRightDouble/DistanceSquared, RenderUtility2D): the
-// engine-side twin of the flavour's public PointDouble2D, a plain pair of double coordinates.
+// PointDouble2D (ElvaRo.RenderingDefinitions): declared nowhere. Written from its callers in the
+// flavours (ConversionExtensions' TopLeftDouble/BottomRightDouble/DistanceSquared, RenderUtility2D):
+// the engine-side twin of each flavour's public PointDouble2D, a plain pair of double coordinates.
 using System;
 
 namespace ElvaRo.RenderingDefinitions {
