@@ -979,17 +979,17 @@ internal static class ConversionExtensions
 	/// The font-quality cast relies on both enums sharing the same underlying values.
 	/// </summary>
 	[DebuggerStepThrough]
-	internal static gtasu ToRenderOptions(this RenderOptionsCommon options)
+	internal static ElvaRo.RenderingDefinitions.EngineInitSettings ToRenderOptions(this RenderOptionsCommon options)
 	{
-		return new gtasu
+		return new ElvaRo.RenderingDefinitions.EngineInitSettings
 		{
-			xofsb = options.AntiAliasLevel,
-			xofsl = options.m_bD2DEnabled,
-			xofsj = (tcwsh)options.m_fontsQuality,
-			xofsd = options.m_bForceDeviceCreateOnResize,
-			xofsk = options.m_gpuPreference,
-			xofsm = options.HeadlessMode,
-			xofsc = options.m_bVSync
+			antiAliasFactor = options.AntiAliasLevel,
+			D2DEnabled = options.m_bD2DEnabled,
+			fontQuality = (ElvaRo.RenderingDefinitions.FontsRenderingQuality)options.m_fontsQuality,
+			forceDeviceCreateOnResize = options.m_bForceDeviceCreateOnResize,
+			gpuPreference = options.m_gpuPreference,
+			HeadlessMode = options.HeadlessMode,
+			waitForVSync = options.m_bVSync
 		};
 	}
 
@@ -997,15 +997,15 @@ internal static class ConversionExtensions
 	/// Every value other than Flat, including unknown ones, gets the Gouraud result.
 	/// </summary>
 	[DebuggerStepThrough]
-	internal static gtara ToRenderShadeMode(this ShadeMode shadeMode)
+	internal static ElvaRo.RenderingDefinitions.ShadeMode ToRenderShadeMode(this ShadeMode shadeMode)
 	{
 		switch (shadeMode)
 		{
 		case ShadeMode.Flat:
-			return gtara.mwtll;
+			return ElvaRo.RenderingDefinitions.ShadeMode.Flat;
 		case ShadeMode.Gouraud:
 		default:
-			return gtara.mwtlm;
+			return ElvaRo.RenderingDefinitions.ShadeMode.Gouraud;
 		}
 	}
 
@@ -1117,13 +1117,13 @@ internal static class ConversionExtensions
 	/// even, so 2.5 gives 2 and 3.5 gives 4. Any other value throws.
 	/// </summary>
 	[DebuggerStepThrough]
-	internal static PointInt ToPointInt(this Double2 value, tcwxz rounding)
+	internal static PointInt ToPointInt(this Double2 value, gtaww rounding)
 	{
-		if (rounding == default(tcwxz))
+		if (rounding == default(gtaww))
 		{
 			return new PointInt((int)value.X, (int)value.Y);
 		}
-		if (rounding == tcwxz.jqcpg)
+		if (rounding == gtaww.jqcpg)
 		{
 			return new PointInt((int)Math.Round(value.X), (int)Math.Round(value.Y));
 		}
@@ -1304,27 +1304,27 @@ internal static class ConversionExtensions
 	/// same value as Png. Unknown formats fall back to the Bmp value.
 	/// </summary>
 	[DebuggerStepThrough]
-	internal static gtasq ToRenderImageFormat(this TargetImageFormat format)
+	internal static ElvaRo.RenderingDefinitions.BitmapSaveFormat ToRenderImageFormat(this TargetImageFormat format)
 	{
 		return format switch
 		{
-			TargetImageFormat.Bmp => gtasq.owlsx, 
-			TargetImageFormat.Gif => gtasq.owlsy, 
-			TargetImageFormat.Jpg => gtasq.owlsz, 
-			TargetImageFormat.Png => gtasq.owlta, 
-			TargetImageFormat.Tif => gtasq.owltb, 
-			TargetImageFormat.Emf => ((Func<gtasq>)delegate
+			TargetImageFormat.Bmp => ElvaRo.RenderingDefinitions.BitmapSaveFormat.Bmp, 
+			TargetImageFormat.Gif => ElvaRo.RenderingDefinitions.BitmapSaveFormat.Gif, 
+			TargetImageFormat.Jpg => ElvaRo.RenderingDefinitions.BitmapSaveFormat.Jpg, 
+			TargetImageFormat.Png => ElvaRo.RenderingDefinitions.BitmapSaveFormat.Png, 
+			TargetImageFormat.Tif => ElvaRo.RenderingDefinitions.BitmapSaveFormat.Tif, 
+			TargetImageFormat.Emf => ((Func<ElvaRo.RenderingDefinitions.BitmapSaveFormat>)delegate
 			{
 				Debugger.Break();
-				return gtasq.owltc;
+				return ElvaRo.RenderingDefinitions.BitmapSaveFormat.Wmf;
 			})(), 
-			TargetImageFormat.Svg => ((Func<gtasq>)delegate
+			TargetImageFormat.Svg => ((Func<ElvaRo.RenderingDefinitions.BitmapSaveFormat>)delegate
 			{
 				Debugger.Break();
-				return gtasq.owlta;
+				return ElvaRo.RenderingDefinitions.BitmapSaveFormat.Png;
 			})(), 
-			TargetImageFormat.Wmf => gtasq.owltc, 
-			_ => gtasq.owlsx, 
+			TargetImageFormat.Wmf => ElvaRo.RenderingDefinitions.BitmapSaveFormat.Wmf, 
+			_ => ElvaRo.RenderingDefinitions.BitmapSaveFormat.Bmp, 
 		};
 	}
 
@@ -1426,16 +1426,16 @@ internal static class ConversionExtensions
 	/// Unknown values fall back to OK.
 	/// </summary>
 	[DebuggerStepThrough]
-	internal static MessageBoxButtons ToMessageBoxButtons(this gtaxc buttons)
+	internal static MessageBoxButtons ToMessageBoxButtons(this ElvaRo.Common.InternalEnums.MessageBoxButtonsCommon buttons)
 	{
 		return buttons switch
 		{
-			gtaxc.esfbo => MessageBoxButtons.OK, 
-			gtaxc.esfbp => MessageBoxButtons.OKCancel, 
-			gtaxc.esfbq => MessageBoxButtons.AbortRetryIgnore, 
-			gtaxc.esfbr => MessageBoxButtons.YesNoCancel, 
-			gtaxc.esfbs => MessageBoxButtons.YesNo, 
-			gtaxc.esfbt => MessageBoxButtons.RetryCancel, 
+			ElvaRo.Common.InternalEnums.MessageBoxButtonsCommon.OK => MessageBoxButtons.OK, 
+			ElvaRo.Common.InternalEnums.MessageBoxButtonsCommon.OKCancel => MessageBoxButtons.OKCancel, 
+			ElvaRo.Common.InternalEnums.MessageBoxButtonsCommon.AbortRetryIgnore => MessageBoxButtons.AbortRetryIgnore, 
+			ElvaRo.Common.InternalEnums.MessageBoxButtonsCommon.YesNoCancel => MessageBoxButtons.YesNoCancel, 
+			ElvaRo.Common.InternalEnums.MessageBoxButtonsCommon.YesNo => MessageBoxButtons.YesNo, 
+			ElvaRo.Common.InternalEnums.MessageBoxButtonsCommon.RetryCancel => MessageBoxButtons.RetryCancel, 
 			_ => MessageBoxButtons.OK, 
 		};
 	}
@@ -1444,15 +1444,15 @@ internal static class ConversionExtensions
 	/// Unknown values fall back to None.
 	/// </summary>
 	[DebuggerStepThrough]
-	internal static MessageBoxIcon ToMessageBoxIcon(this gtaxd icon)
+	internal static MessageBoxIcon ToMessageBoxIcon(this ElvaRo.Common.InternalEnums.MessageBoxIconCommon icon)
 	{
 		return icon switch
 		{
-			gtaxd.wamzb => MessageBoxIcon.Asterisk, 
-			gtaxd.wamyv => MessageBoxIcon.Hand, 
-			gtaxd.wamyz => MessageBoxIcon.Exclamation, 
-			gtaxd.wamyu => MessageBoxIcon.None, 
-			gtaxd.wamyy => MessageBoxIcon.Question, 
+			ElvaRo.Common.InternalEnums.MessageBoxIconCommon.Asterisk => MessageBoxIcon.Asterisk, 
+			ElvaRo.Common.InternalEnums.MessageBoxIconCommon.Hand => MessageBoxIcon.Hand, 
+			ElvaRo.Common.InternalEnums.MessageBoxIconCommon.Exclamation => MessageBoxIcon.Exclamation, 
+			ElvaRo.Common.InternalEnums.MessageBoxIconCommon.None => MessageBoxIcon.None, 
+			ElvaRo.Common.InternalEnums.MessageBoxIconCommon.Question => MessageBoxIcon.Question, 
 			_ => MessageBoxIcon.None, 
 		};
 	}
@@ -1579,9 +1579,9 @@ internal static class ConversionExtensions
 	/// cast.
 	/// </summary>
 	[DebuggerStepThrough]
-	internal static gtass ToRenderImage(this Image image)
+	internal static ElvaRo.RenderingDefinitions.IBitmapData ToRenderImage(this Image image)
 	{
-		return new tcwow((Bitmap)image);
+		return new ElvaRo.RenderingEngine.BitmapDataWinForms((Bitmap)image);
 	}
 
 	/// <summary>
@@ -1634,9 +1634,9 @@ internal static class ConversionExtensions
 	}
 
 	[DebuggerStepThrough]
-	internal static Bitmap ToBitmap(this gtass image)
+	internal static Bitmap ToBitmap(this ElvaRo.RenderingDefinitions.IBitmapData image)
 	{
-		return tcwow.ahnxt(image);
+		return ElvaRo.RenderingEngine.BitmapDataWinForms.GetImage(image);
 	}
 
 	/// <summary>

@@ -301,9 +301,9 @@ internal class SmithGridLine
 				ArcStart = start;
 				ArcEnd = end;
 			}
-			bool startInside = viewport.rbgwp(start.X, start.Y);
-			bool endInside = viewport.rbgwp(end.X, end.Y);
-			bool clipPointInside = viewport.rbgwp(clipPoint.X, clipPoint.Y);
+			bool startInside = viewport.Contains(start.X, start.Y);
+			bool endInside = viewport.Contains(end.X, end.Y);
+			bool clipPointInside = viewport.Contains(clipPoint.X, clipPoint.Y);
 			Visible = true;
 			if (Owner.ClipToViewport)
 			{

@@ -627,7 +627,7 @@ internal class tawae : IDisposable
                                 {
                                     if (perPointColors)
                                     {
-                                        colorBrush.Color = tawak.rbhux(primitive.m_colors[i]);
+                                        colorBrush.Color = ElvaRo.Common.InternalExtensions.InternalExtensions.ToWinFormsColor(primitive.m_colors[i]);
                                     }
                                     if (toGraphics)
                                     {
@@ -646,11 +646,11 @@ internal class tawae : IDisposable
                     case tawab.hsgym.rbhky:
                         // Every point needs its own entry in m_colors. A primitive with no colours
                         // fails here when the first colour is read.
-                        using (SolidBrush colorBrush = new SolidBrush(tawak.rbhux(primitive.m_colors[0])))
+                        using (SolidBrush colorBrush = new SolidBrush(ElvaRo.Common.InternalExtensions.InternalExtensions.ToWinFormsColor(primitive.m_colors[0])))
                         {
                             for (int i = 0; i < count; i++)
                             {
-                                colorBrush.Color = tawak.rbhux(primitive.m_colors[i]);
+                                colorBrush.Color = ElvaRo.Common.InternalExtensions.InternalExtensions.ToWinFormsColor(primitive.m_colors[i]);
                                 if (toGraphics)
                                 {
                                     rbhlj.FillEllipse(colorBrush, primitive.rbhkh[i].X - primitive.rbhkp / 2f, primitive.rbhkh[i].Y - primitive.rbhkq / 2f, primitive.rbhkp, primitive.rbhkq);
@@ -674,7 +674,7 @@ internal class tawae : IDisposable
                                 {
                                     // The pen belongs to the primitive, so recolouring it changes
                                     // its state for anything that draws with it afterwards.
-                                    primitive.rbhkl.Color = tawak.rbhux(primitive.rbhkj[i * colorStep]);
+                                    primitive.rbhkl.Color = ElvaRo.Common.InternalExtensions.InternalExtensions.ToWinFormsColor(primitive.rbhkj[i * colorStep]);
                                     if (toGraphics)
                                     {
                                         rbhlj.DrawLine(primitive.rbhkl, new PointF(linePoints[i].X, linePoints[i].Y),
@@ -707,7 +707,7 @@ internal class tawae : IDisposable
                                 {
                                     if (hasColors)
                                     {
-                                        primitive.rbhkl.Color = tawak.rbhux(primitive.m_colors[i]);
+                                        primitive.rbhkl.Color = ElvaRo.Common.InternalExtensions.InternalExtensions.ToWinFormsColor(primitive.m_colors[i]);
                                     }
                                     if (toGraphics)
                                     {
@@ -792,21 +792,21 @@ internal class tawae : IDisposable
                                         // exact, so 1.0001 still takes the fill path.
                                         if (rect.Width == 1f)
                                         {
-                                            using (Pen pen = new Pen(tawak.rbhux(primitive.m_colors[i])))
+                                            using (Pen pen = new Pen(ElvaRo.Common.InternalExtensions.InternalExtensions.ToWinFormsColor(primitive.m_colors[i])))
                                             {
                                                 rbhlj.DrawLine(pen, rect.Location, new PointF(rect.Location.X, rect.Location.Y + rect.Size.Height));
                                             }
                                         }
                                         else if (rect.Height == 1f)
                                         {
-                                            using (Pen pen = new Pen(tawak.rbhux(primitive.m_colors[i])))
+                                            using (Pen pen = new Pen(ElvaRo.Common.InternalExtensions.InternalExtensions.ToWinFormsColor(primitive.m_colors[i])))
                                             {
                                                 rbhlj.DrawLine(pen, rect.Location, new PointF(rect.Location.X + rect.Size.Width, rect.Location.Y));
                                             }
                                         }
                                         else
                                         {
-                                            using (SolidBrush solidBrush = new SolidBrush(tawak.rbhux(primitive.m_colors[i])))
+                                            using (SolidBrush solidBrush = new SolidBrush(ElvaRo.Common.InternalExtensions.InternalExtensions.ToWinFormsColor(primitive.m_colors[i])))
                                             {
                                                 rbhlj.FillRectangle(solidBrush, rect);
                                             }
@@ -814,7 +814,7 @@ internal class tawae : IDisposable
                                     }
                                     else if (toSvg)
                                     {
-                                        using (SolidBrush solidBrush = new SolidBrush(tawak.rbhux(primitive.m_colors[i])))
+                                        using (SolidBrush solidBrush = new SolidBrush(ElvaRo.Common.InternalExtensions.InternalExtensions.ToWinFormsColor(primitive.m_colors[i])))
                                         {
                                             rbhlk.rbrgv(solidBrush, rect);
                                         }
@@ -864,7 +864,7 @@ internal class tawae : IDisposable
                                     // A new brush is made for each coloured triangle and disposed
                                     // straight away, so memory use does not grow with the triangle
                                     // count.
-                                    using (Brush triangleBrush = new SolidBrush(tawak.rbhux(primitive.m_colors[i - 1])))
+                                    using (Brush triangleBrush = new SolidBrush(ElvaRo.Common.InternalExtensions.InternalExtensions.ToWinFormsColor(primitive.m_colors[i - 1])))
                                     {
                                         if (toGraphics)
                                         {
@@ -915,10 +915,10 @@ internal class tawae : IDisposable
                                     // The fill brush is made again only when the colour at a
                                     // polygon's first vertex changes, so runs of same-coloured
                                     // polygons share one brush.
-                                    if (polygonBrush == null || brushColor != tawak.rbhux(primitive.m_colors[offset]))
+                                    if (polygonBrush == null || brushColor != ElvaRo.Common.InternalExtensions.InternalExtensions.ToWinFormsColor(primitive.m_colors[offset]))
                                     {
                                         polygonBrush?.Dispose();
-                                        brushColor = tawak.rbhux(primitive.m_colors[offset]);
+                                        brushColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToWinFormsColor(primitive.m_colors[offset]);
                                         polygonBrush = new SolidBrush(brushColor);
                                     }
                                     if (toGraphics)
@@ -956,7 +956,7 @@ internal class tawae : IDisposable
                                 triangle[2] = new PointF(primitive.rbhkh[i].X, primitive.rbhkh[i++].Y);
                                 if (0 < primitive.m_colors.Count)
                                 {
-                                    using (Brush triangleBrush = new SolidBrush(tawak.rbhux(primitive.m_colors[i - 1])))
+                                    using (Brush triangleBrush = new SolidBrush(ElvaRo.Common.InternalExtensions.InternalExtensions.ToWinFormsColor(primitive.m_colors[i - 1])))
                                     {
                                         if (toGraphics)
                                         {
@@ -987,7 +987,7 @@ internal class tawae : IDisposable
                                 triangle[2] = new PointF(primitive.rbhki[i].X, primitive.rbhki[i++].Y);
                                 if (0 < primitive.m_colors.Count)
                                 {
-                                    using (Brush triangleBrush = new SolidBrush(tawak.rbhux(primitive.rbhkj[i - 1])))
+                                    using (Brush triangleBrush = new SolidBrush(ElvaRo.Common.InternalExtensions.InternalExtensions.ToWinFormsColor(primitive.rbhkj[i - 1])))
                                     {
                                         if (toGraphics)
                                         {
@@ -1020,7 +1020,7 @@ internal class tawae : IDisposable
             int hresultB = -2147467259;
             if (Marshal.GetHRForException(ex).Equals(hresultA) || Marshal.GetHRForException(ex).Equals(hresultB))
             {
-                rbemg.rbikp(ElvaRo.WPF.Charting.MessageSeverity.Information, ElvaRo.WPF.Charting.MessageType.DrawingOfImageFailed, this,
+                rbemg.OnChartMessage(ElvaRo.WPF.Charting.MessageSeverity.Information, ElvaRo.WPF.Charting.MessageType.DrawingOfImageFailed, this,
                     "Drawing of image failed. Possibly image path is of incorrect format or the file cannot be accessed.",
                     ex.StackTrace, false, ex);
             }
@@ -1075,7 +1075,7 @@ internal class tawae : IDisposable
         tawab primitive = new tawab(lineList
             ? tawab.hsgym.rbguq
             : tawab.hsgym.rbgur);
-        primitive.rbhkl = new Pen(tawak.rbhux(lineStyle.m_color));
+        primitive.rbhkl = new Pen(ElvaRo.Common.InternalExtensions.InternalExtensions.ToWinFormsColor(lineStyle.m_color));
         primitive.rbhkl.Width = (float)lineStyle.m_dWidth;
         // Custom dash style is set first. Each patterned case then sets a DashPattern, and the
         // solid case replaces the style. A pattern with no matching case keeps Custom with no
@@ -1129,8 +1129,8 @@ internal class tawae : IDisposable
     /// The same build as the LineStyle overload, with separate arguments. color is a packed ARGB
     /// value. Several arguments are accepted but not read.
     /// </summary>
-    public tawab rbhmo(ElvaRo.RenderingDefinitions.PointFloat[] points, bool lineList, float lineWidth, tavvz pattern,
-        int patternScale, tavwa unusedA, int color, tavwd unusedB, bool unusedFlag, bool roundCaps)
+    public tawab rbhmo(ElvaRo.RenderingDefinitions.PointFloat[] points, bool lineList, float lineWidth, ElvaRo.RenderingDefinitions.LinePattern pattern,
+        int patternScale, ElvaRo.RenderingDefinitions.LineAntialias unusedA, int color, ElvaRo.RenderingDefinitions.LineJointMitering unusedB, bool unusedFlag, bool roundCaps)
     {
         if (points == null || points.Length < 2)
         {
@@ -1156,19 +1156,19 @@ internal class tawae : IDisposable
         }
         switch (pattern)
         {
-            case tavvz.rbgsl:
+            case ElvaRo.RenderingDefinitions.LinePattern.Solid:
                 primitive.rbhkl.DashStyle = DashStyle.Solid;
                 break;
-            case tavvz.rbgtl:
+            case ElvaRo.RenderingDefinitions.LinePattern.rbgtl:
                 primitive.rbhkl.DashPattern = new float[] { patternScale * 2, patternScale * 2 };
                 break;
-            case tavvz.rbgtm:
+            case ElvaRo.RenderingDefinitions.LinePattern.rbgtm:
                 primitive.rbhkl.DashPattern = new float[] { patternScale * 2, patternScale, patternScale, patternScale };
                 break;
-            case tavvz.rbgtj:
+            case ElvaRo.RenderingDefinitions.LinePattern.rbgtj:
                 primitive.rbhkl.DashPattern = new float[] { lineWidth, lineWidth * patternScale };
                 break;
-            case tavvz.rbgto:
+            case ElvaRo.RenderingDefinitions.LinePattern.rbgto:
                 primitive.rbhkl.DashPattern = new float[] { patternScale, patternScale };
                 break;
         }
@@ -1180,8 +1180,8 @@ internal class tawae : IDisposable
     /// Segment-coloured variant. It always gives the rbhkx kind and fills rbhkj with one colour per
     /// value in segmentColors. The pen's own colour is not set here.
     /// </summary>
-    internal void rbhmo(ElvaRo.RenderingDefinitions.PointFloat[] points, bool lineList, float lineWidth, tavvz pattern,
-        int patternScale, tavwa unusedA, int color, tavwd unusedB, bool roundCaps, bool unusedFlag, int[] segmentColors, ref tawab primitive)
+    internal void rbhmo(ElvaRo.RenderingDefinitions.PointFloat[] points, bool lineList, float lineWidth, ElvaRo.RenderingDefinitions.LinePattern pattern,
+        int patternScale, ElvaRo.RenderingDefinitions.LineAntialias unusedA, int color, ElvaRo.RenderingDefinitions.LineJointMitering unusedB, bool roundCaps, bool unusedFlag, int[] segmentColors, ref tawab primitive)
     {
         if (points == null || points.Length < 2)
         {
@@ -1204,19 +1204,19 @@ internal class tawae : IDisposable
         }
         switch (pattern)
         {
-            case tavvz.rbgsl:
+            case ElvaRo.RenderingDefinitions.LinePattern.Solid:
                 primitive.rbhkl.DashStyle = DashStyle.Solid;
                 break;
-            case tavvz.rbgtl:
+            case ElvaRo.RenderingDefinitions.LinePattern.rbgtl:
                 primitive.rbhkl.DashPattern = new float[] { patternScale * 2, patternScale * 2 };
                 break;
-            case tavvz.rbgtm:
+            case ElvaRo.RenderingDefinitions.LinePattern.rbgtm:
                 primitive.rbhkl.DashPattern = new float[] { patternScale * 2, patternScale, patternScale, patternScale };
                 break;
-            case tavvz.rbgtj:
+            case ElvaRo.RenderingDefinitions.LinePattern.rbgtj:
                 primitive.rbhkl.DashPattern = new float[] { lineWidth, lineWidth * patternScale };
                 break;
-            case tavvz.rbgto:
+            case ElvaRo.RenderingDefinitions.LinePattern.rbgto:
                 primitive.rbhkl.DashPattern = new float[] { patternScale, patternScale };
                 break;
         }
@@ -1293,7 +1293,7 @@ internal class tawae : IDisposable
         }
         else
         {
-            primitive.rbhkl = new Pen(tawak.rbhux(lineStyle.m_color));
+            primitive.rbhkl = new Pen(ElvaRo.Common.InternalExtensions.InternalExtensions.ToWinFormsColor(lineStyle.m_color));
         }
         if (primitive.rbhkj != null)
         {
@@ -1351,17 +1351,17 @@ internal class tawae : IDisposable
                 // A gradient is used only when the two colours differ. The explicit two-stop blend
                 // pins color1 at 0 and color2 at 1.
                 LinearGradientBrush gradientBrush =
-                    new LinearGradientBrush(tawak.rbhuq(new RectangleRD(rect.X, rect.Y, rect.Width, rect.Height)),
-                    tawak.rbhux(color1), tawak.rbhux(color2), -(float)gradientAngle);
+                    new LinearGradientBrush(ElvaRo.Common.InternalExtensions.InternalExtensions.ToRectangle(new RectangleRD(rect.X, rect.Y, rect.Width, rect.Height)),
+                    ElvaRo.Common.InternalExtensions.InternalExtensions.ToWinFormsColor(color1), ElvaRo.Common.InternalExtensions.InternalExtensions.ToWinFormsColor(color2), -(float)gradientAngle);
                 ColorBlend colorBlend = new ColorBlend(2);
-                colorBlend.Colors = new System.Drawing.Color[] { tawak.rbhux(color1), tawak.rbhux(color2) };
+                colorBlend.Colors = new System.Drawing.Color[] { ElvaRo.Common.InternalExtensions.InternalExtensions.ToWinFormsColor(color1), ElvaRo.Common.InternalExtensions.InternalExtensions.ToWinFormsColor(color2) };
                 colorBlend.Positions = new float[] { 0f, 1f };
                 gradientBrush.InterpolationColors = colorBlend;
                 primitive.rbhkm = gradientBrush;
             }
             else
             {
-                primitive.rbhkm = new SolidBrush(tawak.rbhux(color1));
+                primitive.rbhkm = new SolidBrush(ElvaRo.Common.InternalExtensions.InternalExtensions.ToWinFormsColor(color1));
             }
         }
         else
@@ -1402,16 +1402,16 @@ internal class tawae : IDisposable
                 RectangleF bounds = new RectangleF(minX, minY, boundsWidth, boundsHeight);
                 float gradientDegrees = (float)ElvaRo.WPF.Charting.MathRoutines.RadiansAsDegrees(angle);
                 LinearGradientBrush gradientBrush =
-                    new LinearGradientBrush(bounds, tawak.rbhux(color1), tawak.rbhux(color2), gradientDegrees);
+                    new LinearGradientBrush(bounds, ElvaRo.Common.InternalExtensions.InternalExtensions.ToWinFormsColor(color1), ElvaRo.Common.InternalExtensions.InternalExtensions.ToWinFormsColor(color2), gradientDegrees);
                 ColorBlend colorBlend = new ColorBlend(2);
-                colorBlend.Colors = new System.Drawing.Color[] { tawak.rbhux(color1), tawak.rbhux(color2) };
+                colorBlend.Colors = new System.Drawing.Color[] { ElvaRo.Common.InternalExtensions.InternalExtensions.ToWinFormsColor(color1), ElvaRo.Common.InternalExtensions.InternalExtensions.ToWinFormsColor(color2) };
                 colorBlend.Positions = new float[] { 0f, 1f };
                 gradientBrush.InterpolationColors = colorBlend;
                 primitive.rbhkm = gradientBrush;
             }
             else
             {
-                primitive.rbhkm = new SolidBrush(tawak.rbhux(color1));
+                primitive.rbhkm = new SolidBrush(ElvaRo.Common.InternalExtensions.InternalExtensions.ToWinFormsColor(color1));
             }
         }
         primitive.rbhks(corners);
@@ -1446,7 +1446,7 @@ internal class tawae : IDisposable
         }
         foreach (global::ElvaRo.RenderingDefinitions.BatchTextDrawItem text in texts)
         {
-            rbhms(text.rbgwy, text.rbgxd, text.rbgxj, text.rbgxe, text.rbgxf, text.rbgjr, text.m_color, text.m_dAngle, ref text.rbgxg);
+            rbhms(text.m_strText, text.m_pnLocation, text.m_pnAnchor, text.m_enumHorizontalAlign, text.m_enumVerticalAlign, text.m_font, text.m_color, text.m_dAngle, ref text.m_rectFTextMeasured);
         }
     }
 
@@ -1457,8 +1457,8 @@ internal class tawae : IDisposable
     internal void rbhms(string text, ElvaRo.RenderingDefinitions.PointFloat position, ElvaRo.RenderingDefinitions.PointFloat unusedAnchor,
         global::ElvaRo.RenderingDefinitions.Alignment horizontalAlignment, global::ElvaRo.RenderingDefinitions.Alignment verticalAlignment, global::ElvaRo.RenderingDefinitions.SharedFont font, ColorRD color, double angle, ref RectangleRD textBounds)
     {
-        Brush textBrush = new SolidBrush(tawak.rbhux(color));
-        global::ElvaRo.RenderingDefinitions.SharedFont drawingFont = tawak.rbhtx(font);
+        Brush textBrush = new SolidBrush(ElvaRo.Common.InternalExtensions.InternalExtensions.ToWinFormsColor(color));
+        global::ElvaRo.RenderingDefinitions.SharedFont drawingFont = ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDSharedFont(font);
         RectangleRD bounds = textBounds;
         if (bounds.IsEmpty)
         {
@@ -1519,7 +1519,7 @@ internal class tawae : IDisposable
         {
             offsetY = -minY;
         }
-        Font gdiFont = tawak.rbhva(drawingFont);
+        Font gdiFont = ElvaRo.Common.InternalExtensions.InternalExtensions.ToSystemDrawingFont(drawingFont);
         int emHeight = gdiFont.FontFamily.GetEmHeight(gdiFont.Style);
         float size = gdiFont.Size;
         int cellAscent = gdiFont.FontFamily.GetCellAscent(gdiFont.Style);
@@ -1604,12 +1604,12 @@ internal class tawae : IDisposable
         float height = bounds.Height;
         PointF point = new PointF(ElvaRo.WPF.Charting.MathRoutines.RoundToInt(-anchor.X * width),
             ElvaRo.WPF.Charting.MathRoutines.RoundToInt(-anchor.Y * height));
-        Brush textBrush = new SolidBrush(tawak.rbhux(color));
-        global::ElvaRo.RenderingDefinitions.SharedFont drawingFont = tawak.rbhtx(font);
+        Brush textBrush = new SolidBrush(ElvaRo.Common.InternalExtensions.InternalExtensions.ToWinFormsColor(color));
+        global::ElvaRo.RenderingDefinitions.SharedFont drawingFont = ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDSharedFont(font);
         if (rbhkf == tawau.rbhwf)
         {
             Matrix savedMatrix = rbhlk.rbhdj;
-            using (Font gdiFont = tawak.rbhva(drawingFont))
+            using (Font gdiFont = ElvaRo.Common.InternalExtensions.InternalExtensions.ToSystemDrawingFont(drawingFont))
             {
                 // In export the baseline is moved down by the font's ascent. Text output places
                 // text by baseline, while GDI+ places it by the top of the cell.
@@ -1643,7 +1643,7 @@ internal class tawae : IDisposable
             {
                 format.FormatFlags |= StringFormatFlags.MeasureTrailingSpaces;
                 // This Font is not disposed on the Graphics path, unlike the font made for export.
-                rbhlj.DrawString(text, tawak.rbhva(drawingFont), textBrush, point, format);
+                rbhlj.DrawString(text, ElvaRo.Common.InternalExtensions.InternalExtensions.ToSystemDrawingFont(drawingFont), textBrush, point, format);
             }
             rbhlj.Restore(state);
         }
@@ -1855,7 +1855,7 @@ internal class tawae : IDisposable
         int[] pointColors = null)
     {
         tawab primitive = new tawab(tawab.hsgym.rbgup);
-        primitive.rbhkm = new SolidBrush(tawak.rbhux(shapeStyle.m_color1));
+        primitive.rbhkm = new SolidBrush(ElvaRo.Common.InternalExtensions.InternalExtensions.ToWinFormsColor(shapeStyle.m_color1));
         tavuu<ColorRD> fillColors = (tavuu<ColorRD>)shapeStyle.m_color1;
         tavuu<ColorRD> borderColors = (tavuu<ColorRD>)shapeStyle.rbkqy;
         bool hollowShape = false;
@@ -1906,7 +1906,7 @@ internal class tawae : IDisposable
                 SharpDX.Vector2[] outline;
                 ElvaRo.RenderingDefinitions.PointFloat[] borderTriangles = tawcb.rberg(
                     origin, width, height, angle,
-                    firstFillColor.rbhbh(), borderWidth, out outline);
+                    firstFillColor.ToArgb(), borderWidth, out outline);
                 tavwy[] fillVertices = tawcb.rberh(new ElvaRo.RenderingDefinitions.PointFloat[]
                 {
                     new ElvaRo.RenderingDefinitions.PointFloat(0f, 0f)
@@ -2190,7 +2190,7 @@ internal class tawae : IDisposable
             // per-point list.
             if (!fillColors.rbgkp)
             {
-                primitive.rbhkm = new SolidBrush(tawak.rbhux((ColorRD)fillColors));
+                primitive.rbhkm = new SolidBrush(ElvaRo.Common.InternalExtensions.InternalExtensions.ToWinFormsColor((ColorRD)fillColors));
             }
             tavwy[] shapeVertices = null;
             int pointCount = points.Length;
@@ -2281,7 +2281,7 @@ internal class tawae : IDisposable
                     {
                         if (rbemg != null)
                         {
-                            rbemg.rbikp(ElvaRo.WPF.Charting.MessageSeverity.Warning, ElvaRo.WPF.Charting.MessageType.InvalidPropertySetting,
+                            rbemg.OnChartMessage(ElvaRo.WPF.Charting.MessageSeverity.Warning, ElvaRo.WPF.Charting.MessageType.InvalidPropertySetting,
                                 this, "Can't draw PointShape of Bitmap type because the Bitmap is null.",
                                 new System.Diagnostics.StackTrace().ToString(), false, null);
                         }
@@ -2292,7 +2292,7 @@ internal class tawae : IDisposable
                     primitive.rbhkk = tawab.hsgym.rbekd;
                     // The image is converted to 32-bit ARGB so transparency survives the rotated
                     // DrawImage.
-                    primitive.rbhkn = ElvaRo.WPF.Charting.ChartTools.ConvertImageToFormat32bppArgb(tawak.rbhuv(shapeStyle.rbkre));
+                    primitive.rbhkn = ElvaRo.WPF.Charting.ChartTools.ConvertImageToFormat32bppArgb(ElvaRo.Common.InternalExtensions.InternalExtensions.ToBitmap(shapeStyle.rbkre));
                     primitive.rbhko = (float)shapeStyle.m_dAngle;
                     primitive.rbhkp = (float)shapeStyle.rblag;
                     primitive.rbhkq = (float)shapeStyle.rblah;
@@ -2357,7 +2357,7 @@ internal class tawae : IDisposable
         tavwy[] fillVertices = rbeqz(
             new ElvaRo.RenderingDefinitions.PointFloat(0f, 0f), (float)shapeStyle.rblag, (float)shapeStyle.rblah,
             (float)shapeStyle.m_dAngle, 1, 2, (float)shapeStyle.rblan, 0, (tavvv)shapeStyle.rblam,
-            (tavvs)shapeStyle.rblal, out fillIndices, out borderVertices, out borderIndices);
+            (ElvaRo.RenderingDefinitions.Direction)shapeStyle.rblal, out fillIndices, out borderVertices, out borderIndices);
         tavwy[] fillTriangles = rbeth(fillVertices, fillIndices);
         tavwy[] borderTriangles = rbeth(borderVertices, borderIndices);
         tavwy[] templateTriangles = new tavwy[fillTriangles.Length + borderTriangles.Length];
@@ -2469,7 +2469,7 @@ internal class tawae : IDisposable
     /// above and below. It returns null fill vertices when the fill colour index is 0.
     /// </summary>
     private tavwy[] rbeqz(ElvaRo.RenderingDefinitions.PointFloat center, float width, float height, float angle, int centerColorIndex, int edgeColorIndex,
-        float borderWidth, int borderColor, tavvv fillStyle, tavvs gradientDirection, out uint[] fillIndices, out tavwy[] borderVertices, out uint[] borderIndices)
+        float borderWidth, int borderColor, tavvv fillStyle, ElvaRo.RenderingDefinitions.Direction gradientDirection, out uint[] fillIndices, out tavwy[] borderVertices, out uint[] borderIndices)
     {
         float halfWidth = width / 2f;
         float quarterWidth = width / 4f;
@@ -2546,11 +2546,11 @@ internal class tawae : IDisposable
     /// One rectangle primitive of a single colour, made from each rectangle's top-left and
     /// bottom-right corners.
     /// </summary>
-    internal tawab rbhmz(RectangleRD[] rects, ColorRD color, ColorRD unusedColor, tavvs unusedDirection, float unusedWidth,
+    internal tawab rbhmz(RectangleRD[] rects, ColorRD color, ColorRD unusedColor, ElvaRo.RenderingDefinitions.Direction unusedDirection, float unusedWidth,
         ColorRD unusedBorderColor)
     {
         tawab primitive = new tawab(tawab.hsgym.rbhkz);
-        primitive.rbhkm = new SolidBrush(tawak.rbhux(color));
+        primitive.rbhkm = new SolidBrush(ElvaRo.Common.InternalExtensions.InternalExtensions.ToWinFormsColor(color));
         int count = rects.Length;
         for (int i = 0; i < count; i++)
         {
@@ -2809,7 +2809,7 @@ internal class tawae : IDisposable
     internal void rbhnb(ref global::ElvaRo.RenderingEngine.DrawData primitive, ElvaRo.RenderingDefinitions.PointFloat[] points, ColorRD color, bool unusedFlag)
     {
         tawab triangles = new tawab(tawab.hsgym.rbgus);
-        triangles.rbhkm = new SolidBrush(tawak.rbhux(color));
+        triangles.rbhkm = new SolidBrush(ElvaRo.Common.InternalExtensions.InternalExtensions.ToWinFormsColor(color));
         triangles.rbhkl = null;
         triangles.rbhks(points);
         primitive = triangles;
@@ -2969,7 +2969,7 @@ internal class tawae : IDisposable
         if (rbemg != null && rbemg.m_rd != null && !rbemg.m_rd.GetType().FullName.Contains("RenderingEngineGdi"))
         {
             measured = true;
-            RectangleRD bounds = rbemg.m_rd.rbhne(text, font);
+            RectangleRD bounds = rbemg.m_rd.MeasureString(text, font);
             float padding = ((rbhlk != null) ? 0 : 7);
             return new RectangleRD(bounds.X, bounds.Y, bounds.Width / rbemg.rbjaj + padding, bounds.Height / rbemg.rbjaj + padding);
         }
@@ -2997,7 +2997,7 @@ internal class tawae : IDisposable
                 return bounds;
             }
         }
-        using (Font gdiFont = tawak.rbhva(tawak.rbhtx(font)))
+        using (Font gdiFont = ElvaRo.Common.InternalExtensions.InternalExtensions.ToSystemDrawingFont(ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDSharedFont(font)))
         {
             using (StringFormat format = (StringFormat)StringFormat.GenericTypographic.Clone())
             {
@@ -3705,7 +3705,7 @@ internal class tawae : IDisposable
             return null;
         }
         tawab result = new tawab(tawab.hsgym.rbgur);
-        result.rbhkl = new Pen(tawak.rbhux(lineStyle.m_color));
+        result.rbhkl = new Pen(ElvaRo.Common.InternalExtensions.InternalExtensions.ToWinFormsColor(lineStyle.m_color));
         result.rbhkl.Width = 2f;
         result.rbhkl.DashStyle = DashStyle.Custom;
         result.rbhkl.EndCap = LineCap.Flat;
@@ -3776,7 +3776,7 @@ internal class tawae : IDisposable
         rbhml(rbhlu, primitive as tawab);
     }
 
-    internal void rbhnr(tavuz mesh, ElvaRo.WPF.Charting.Cull cull)
+    internal void rbhnr(ElvaRo.RenderingDefinitions.RenderState mesh, ElvaRo.WPF.Charting.Cull cull)
     {
     }
 
@@ -4131,8 +4131,8 @@ internal class tawae : IDisposable
 
     private static void rbevi(ElvaRo.RenderingDefinitions.PointFloat[] points, tawdz shapeStyle, tawab primitive)
     {
-        primitive.rbhkm = new SolidBrush(tawak.rbhux(shapeStyle.m_color1));
-        primitive.rbhkl = new Pen(tawak.rbhux(shapeStyle.m_color1));
+        primitive.rbhkm = new SolidBrush(ElvaRo.Common.InternalExtensions.InternalExtensions.ToWinFormsColor(shapeStyle.m_color1));
+        primitive.rbhkl = new Pen(ElvaRo.Common.InternalExtensions.InternalExtensions.ToWinFormsColor(shapeStyle.m_color1));
         primitive.rbhkk = tawab.hsgym.rbguq;
         SharpDX.Vector2[] outline;
         bool[] visible;
@@ -4143,8 +4143,8 @@ internal class tawae : IDisposable
 
     private static void rbevh(ElvaRo.RenderingDefinitions.PointFloat[] points, tawdz shapeStyle, tawab primitive)
     {
-        primitive.rbhkm = new SolidBrush(tawak.rbhux(shapeStyle.m_color1));
-        primitive.rbhkl = new Pen(tawak.rbhux(shapeStyle.m_color1));
+        primitive.rbhkm = new SolidBrush(ElvaRo.Common.InternalExtensions.InternalExtensions.ToWinFormsColor(shapeStyle.m_color1));
+        primitive.rbhkl = new Pen(ElvaRo.Common.InternalExtensions.InternalExtensions.ToWinFormsColor(shapeStyle.m_color1));
         primitive.rbhkk = tawab.hsgym.rbguq;
         SharpDX.Vector2[] outline;
         bool[] visible;
@@ -4155,8 +4155,8 @@ internal class tawae : IDisposable
 
     private void rbevg(ElvaRo.RenderingDefinitions.PointFloat[] points, tawdz shapeStyle, tawab primitive)
     {
-        primitive.rbhkm = new SolidBrush(tawak.rbhux(shapeStyle.m_color1));
-        primitive.rbhkl = new Pen(tawak.rbhux(shapeStyle.m_color1));
+        primitive.rbhkm = new SolidBrush(ElvaRo.Common.InternalExtensions.InternalExtensions.ToWinFormsColor(shapeStyle.m_color1));
+        primitive.rbhkl = new Pen(ElvaRo.Common.InternalExtensions.InternalExtensions.ToWinFormsColor(shapeStyle.m_color1));
         primitive.rbhkk = tawab.hsgym.rbguq;
         SharpDX.Vector2[] outline;
         bool[] visible;
@@ -4167,8 +4167,8 @@ internal class tawae : IDisposable
 
     private static void rbevc(ElvaRo.RenderingDefinitions.PointFloat[] points, tawdz shapeStyle, tawab primitive)
     {
-        primitive.rbhkm = new SolidBrush(tawak.rbhux(shapeStyle.m_color1));
-        primitive.rbhkl = new Pen(tawak.rbhux(shapeStyle.m_color1));
+        primitive.rbhkm = new SolidBrush(ElvaRo.Common.InternalExtensions.InternalExtensions.ToWinFormsColor(shapeStyle.m_color1));
+        primitive.rbhkl = new Pen(ElvaRo.Common.InternalExtensions.InternalExtensions.ToWinFormsColor(shapeStyle.m_color1));
         primitive.rbhkk = tawab.hsgym.rbguq;
         SharpDX.Vector2[] outline;
         bool[] visible;
@@ -4179,8 +4179,8 @@ internal class tawae : IDisposable
 
     private static void rbevd(ElvaRo.RenderingDefinitions.PointFloat[] points, tawdz shapeStyle, tawab primitive)
     {
-        primitive.rbhkm = new SolidBrush(tawak.rbhux(shapeStyle.m_color1));
-        primitive.rbhkl = new Pen(tawak.rbhux(shapeStyle.m_color1));
+        primitive.rbhkm = new SolidBrush(ElvaRo.Common.InternalExtensions.InternalExtensions.ToWinFormsColor(shapeStyle.m_color1));
+        primitive.rbhkl = new Pen(ElvaRo.Common.InternalExtensions.InternalExtensions.ToWinFormsColor(shapeStyle.m_color1));
         primitive.rbhkk = tawab.hsgym.rbguq;
         SharpDX.Vector2[] outline;
         bool[] visible;
@@ -4191,8 +4191,8 @@ internal class tawae : IDisposable
 
     private static void rbeve(ElvaRo.RenderingDefinitions.PointFloat[] points, tawdz shapeStyle, tawab primitive)
     {
-        primitive.rbhkm = new SolidBrush(tawak.rbhux(shapeStyle.m_color1));
-        primitive.rbhkl = new Pen(tawak.rbhux(shapeStyle.m_color1));
+        primitive.rbhkm = new SolidBrush(ElvaRo.Common.InternalExtensions.InternalExtensions.ToWinFormsColor(shapeStyle.m_color1));
+        primitive.rbhkl = new Pen(ElvaRo.Common.InternalExtensions.InternalExtensions.ToWinFormsColor(shapeStyle.m_color1));
         primitive.rbhkk = tawab.hsgym.rbguq;
         SharpDX.Vector2[] outline;
         bool[] visible;
@@ -4203,8 +4203,8 @@ internal class tawae : IDisposable
 
     private static void rbevf(ElvaRo.RenderingDefinitions.PointFloat[] points, tawdz shapeStyle, tawab primitive)
     {
-        primitive.rbhkm = new SolidBrush(tawak.rbhux(shapeStyle.m_color1));
-        primitive.rbhkl = new Pen(tawak.rbhux(shapeStyle.m_color1));
+        primitive.rbhkm = new SolidBrush(ElvaRo.Common.InternalExtensions.InternalExtensions.ToWinFormsColor(shapeStyle.m_color1));
+        primitive.rbhkl = new Pen(ElvaRo.Common.InternalExtensions.InternalExtensions.ToWinFormsColor(shapeStyle.m_color1));
         primitive.rbhkk = tawab.hsgym.rbguq;
         SharpDX.Vector2[] outline;
         bool[] visible;

@@ -713,8 +713,8 @@ internal class taweo
             legendBoxXY.rbljg = legendBoxXY.rblrr.rbkwp;
             legendBoxXY.rbljh = legendBoxXY.rblrr.rbkwq;
         }
-        ElvaRo.WPF.Charting.Axes.AxisX axisX = legendBoxXY.rbkqe;
-        ElvaRo.WPF.Charting.Axes.AxisY axisY = legendBoxXY.rbkqf;
+        ElvaRo.WPF.Charting.Axes.AxisX axisX = legendBoxXY.m_axisX;
+        ElvaRo.WPF.Charting.Axes.AxisY axisY = legendBoxXY.m_axisY;
         // If no axis is bound to the box, the first X or Y axis is used to turn its pixel position
         // into axis values.
         if (((object)axisX) == null)
@@ -726,7 +726,7 @@ internal class taweo
             axisY = ((view.m_listYAxes != null) ? view.m_listYAxes[0] : null);
         }
         axisX.CoordToValuePx(x, out double xValue, false);
-        axisY.rbqjt((float)y, out double yValue);
+        axisY.CoordToValueInternal((float)y, out double yValue);
         // The top-left corner is also stored in axis values.
         legendBoxXY.rbkqc = new ElvaRo.WPF.Charting.PointDouble2D(xValue, yValue);
 

@@ -18,6 +18,13 @@ using Matrix = System.Drawing.Drawing2D.Matrix;
 using Pen = System.Drawing.Pen;
 using PointFloat = ElvaRo.RenderingDefinitions.PointFloat;
 using ChartPointFloat = ElvaRo.WPF.ChartingMVVM.PointFloat;
+using ArrowStyle = ElvaRo.WPF.ChartingMVVM.ArrowStyle;
+using BorderType = ElvaRo.WPF.ChartingMVVM.BorderType;
+using LinePattern = ElvaRo.WPF.ChartingMVVM.LinePattern;
+using Shape = ElvaRo.WPF.ChartingMVVM.Shape;
+using SizeFloat = ElvaRo.RenderingDefinitions.SizeFloat;
+using Cull = ElvaRo.WPF.ChartingMVVM.Cull;
+using PointDouble2D = ElvaRo.WPF.ChartingMVVM.PointDouble2D;
 
 internal class GdiRenderer : IDisposable
 {
@@ -1026,23 +1033,23 @@ internal class GdiRenderer : IDisposable
     }
   }
 
-  private static void ApplyLinePattern(Pen pen, tasis pattern, float width, int scale)
+  private static void ApplyLinePattern(Pen pen, global::ElvaRo.RenderingDefinitions.LinePattern pattern, float width, int scale)
   {
     switch (pattern)
     {
-      case tasis.amvhf:
+      case global::ElvaRo.RenderingDefinitions.LinePattern.Solid:
         pen.DashStyle = DashStyle.Solid;
         break;
-      case tasis.amvie:
+      case global::ElvaRo.RenderingDefinitions.LinePattern.Dash:
         pen.DashPattern = new float[] { scale * 2, scale * 2 };
         break;
-      case tasis.amvif:
+      case global::ElvaRo.RenderingDefinitions.LinePattern.DashDot:
         pen.DashPattern = new float[] { scale * 2, scale, scale, scale };
         break;
-      case tasis.amvid:
+      case global::ElvaRo.RenderingDefinitions.LinePattern.Dot:
         pen.DashPattern = new float[] { width, width * scale };
         break;
-      case tasis.amvig:
+      case global::ElvaRo.RenderingDefinitions.LinePattern.SmallDot:
         pen.DashPattern = new float[] { scale, scale };
         break;
       default:
@@ -1068,7 +1075,7 @@ internal class GdiRenderer : IDisposable
     return line;
   }
 
-  public tasmu CreateLine(PointFloat[] points, bool asStrip, float width, tasis pattern, int patternScale, tasit capStyle, int argb, tasiw joinStyle, bool smoothCaps, bool roundCaps)
+  public tasmu CreateLine(PointFloat[] points, bool asStrip, float width, global::ElvaRo.RenderingDefinitions.LinePattern pattern, int patternScale, global::ElvaRo.RenderingDefinitions.LineAntialias capStyle, int argb, global::ElvaRo.RenderingDefinitions.LineJointMitering joinStyle, bool smoothCaps, bool roundCaps)
   {
     if (points == null || points.Length < 2)
     {
@@ -1086,7 +1093,7 @@ internal class GdiRenderer : IDisposable
     return line;
   }
 
-  internal void CreateLine(PointFloat[] points, bool asStrip, float width, tasis pattern, int patternScale, tasit capStyle, int argb, tasiw joinStyle, bool smoothCaps, bool roundCaps, int[] colors, ref tasmu line)
+  internal void CreateLine(PointFloat[] points, bool asStrip, float width, global::ElvaRo.RenderingDefinitions.LinePattern pattern, int patternScale, global::ElvaRo.RenderingDefinitions.LineAntialias capStyle, int argb, global::ElvaRo.RenderingDefinitions.LineJointMitering joinStyle, bool smoothCaps, bool roundCaps, int[] colors, ref tasmu line)
   {
     if (points == null || points.Length < 2)
     {
@@ -1577,7 +1584,7 @@ internal class GdiRenderer : IDisposable
     return new PointFloat[] { new PointFloat(rect.Left, rect.Top), new PointFloat(rect.Right, rect.Bottom) };
   }
 
-  internal tasmu CreatePoints(PointFloat[] points, tasqt style, PointColoringTarget coloringTarget = PointColoringTarget.Off, int[] pointColors = null)
+  internal tasmu CreatePoints(PointFloat[] points, global::ElvaRo.WPF.ChartingMVVM.MarkerSymbolData style, PointColoringTarget coloringTarget = PointColoringTarget.Off, int[] pointColors = null)
   {
     tasmu shapes = new tasmu(tasmu.sitfw.amvji);
     shapes.amvzo = new SolidBrush(tasnc.amwjk(style.amyme));
@@ -2096,7 +2103,7 @@ internal class GdiRenderer : IDisposable
     m_graphics.Transform = savedTransform;
   }
 
-  internal List<tasmu> CreateHighLowFill(tasjx[] bars, float width, float height, bool swap, bool useWhite, ColorRD upColor, ColorRD downColor, out List<tasmu> downFills)
+  internal List<tasmu> CreateHighLowFill(global::ElvaRo.RenderingDefinitions.DrawColumnForArea[] bars, float width, float height, bool swap, bool useWhite, ColorRD upColor, ColorRD downColor, out List<tasmu> downFills)
   {
     downFills = new List<tasmu>();
     if (bars.Length < 1)
@@ -2360,7 +2367,7 @@ internal class GdiRenderer : IDisposable
     return result as tasmu;
   }
 
-  internal List<tasmu> CreateWickLines(tasjx[] bars, bool drawUp, bool drawDown, LineStyle upStyle, LineStyle downStyle)
+  internal List<tasmu> CreateWickLines(global::ElvaRo.RenderingDefinitions.DrawColumnForArea[] bars, bool drawUp, bool drawDown, LineStyle upStyle, LineStyle downStyle)
   {
     if (!drawUp && !drawDown)
     {
@@ -2528,7 +2535,7 @@ internal class GdiRenderer : IDisposable
     return bounds;
   }
 
-  internal void DrawPointShape(tasqt style, int x, int y)
+  internal void DrawPointShape(global::ElvaRo.WPF.ChartingMVVM.MarkerSymbolData style, int x, int y)
   {
     if (style.amzpa == Shape.Bitmap)
     {
@@ -2547,9 +2554,9 @@ internal class GdiRenderer : IDisposable
     DrawPrimitive(shape, true);
   }
 
-  private static tasqt CreateSolidMarker(ColorRD color, Shape shape, double angle, double height, double width)
+  private static global::ElvaRo.WPF.ChartingMVVM.MarkerSymbolData CreateSolidMarker(ColorRD color, Shape shape, double angle, double height, double width)
   {
-    tasqt marker = new tasqt();
+    global::ElvaRo.WPF.ChartingMVVM.MarkerSymbolData marker = new global::ElvaRo.WPF.ChartingMVVM.MarkerSymbolData();
     marker.amzpf = false;
     marker.amzpb = null;
     marker.amzpc = 255;
@@ -2624,20 +2631,20 @@ internal class GdiRenderer : IDisposable
         startShapes.Add(CreateTriangles(ToPointFloats(head), color, false));
         if (startArrow == ArrowStyle.Caliper)
         {
-          tasqt caliper = CreateSolidMarker(style.amvlw, Shape.Rectangle, (float)MathRoutines.RadiansAsDegrees(-angle), arrowWidth, 1d);
+          global::ElvaRo.WPF.ChartingMVVM.MarkerSymbolData caliper = CreateSolidMarker(style.amvlw, Shape.Rectangle, (float)MathRoutines.RadiansAsDegrees(-angle), arrowWidth, 1d);
           startShapes.Add(CreatePoints(new PointFloat[] { points[0] }, caliper, PointColoringTarget.Off, null));
         }
       }
     }
     else if (startArrow == ArrowStyle.Circle)
     {
-      tasqt circle = CreateSolidMarker(style.amvlw, Shape.Circle, 0d, style.m_dWidth * 3d, style.m_dWidth * 3d);
+      global::ElvaRo.WPF.ChartingMVVM.MarkerSymbolData circle = CreateSolidMarker(style.amvlw, Shape.Circle, 0d, style.m_dWidth * 3d, style.m_dWidth * 3d);
       startShapes = new List<tasmu>();
       startShapes.Add(CreatePoints(new PointFloat[] { points[0] }, circle, PointColoringTarget.Off, null));
     }
     else if (startArrow == ArrowStyle.Square)
     {
-      tasqt square = CreateSolidMarker(style.amvlw, Shape.Rectangle, 0d, style.m_dWidth * 3d, style.m_dWidth * 3d);
+      global::ElvaRo.WPF.ChartingMVVM.MarkerSymbolData square = CreateSolidMarker(style.amvlw, Shape.Rectangle, 0d, style.m_dWidth * 3d, style.m_dWidth * 3d);
       startShapes = new List<tasmu>();
       startShapes.Add(CreatePoints(new PointFloat[] { points[0] }, square, PointColoringTarget.Off, null));
     }
@@ -2667,20 +2674,20 @@ internal class GdiRenderer : IDisposable
         endShapes.Add(CreateTriangles(ToPointFloats(head), color, false));
         if (endArrow == ArrowStyle.Caliper)
         {
-          tasqt caliper = CreateSolidMarker(style.amvlw, Shape.Rectangle, MathRoutines.RadiansAsDegrees(-angle) + 180d, arrowWidth, 1d);
+          global::ElvaRo.WPF.ChartingMVVM.MarkerSymbolData caliper = CreateSolidMarker(style.amvlw, Shape.Rectangle, MathRoutines.RadiansAsDegrees(-angle) + 180d, arrowWidth, 1d);
           endShapes.Add(CreatePoints(new PointFloat[] { points[count - 1] }, caliper, PointColoringTarget.Off, null));
         }
       }
     }
     else if (endArrow == ArrowStyle.Circle)
     {
-      tasqt circle = new tasqt(style.amvlw, GradientFillPoint.Solid, Shape.Circle, style.m_dWidth * 3d, style.m_dWidth * 3d);
+      global::ElvaRo.WPF.ChartingMVVM.MarkerSymbolData circle = new global::ElvaRo.WPF.ChartingMVVM.MarkerSymbolData(style.amvlw, GradientFillPoint.Solid, Shape.Circle, style.m_dWidth * 3d, style.m_dWidth * 3d);
       endShapes = new List<tasmu>();
       endShapes.Add(CreatePoints(new PointFloat[] { points[count - 1] }, circle, PointColoringTarget.Off, null));
     }
     else if (endArrow == ArrowStyle.Square)
     {
-      tasqt square = new tasqt(style.amvlw, GradientFillPoint.Solid, Shape.Rectangle, style.m_dWidth * 3d, style.m_dWidth * 3d);
+      global::ElvaRo.WPF.ChartingMVVM.MarkerSymbolData square = new global::ElvaRo.WPF.ChartingMVVM.MarkerSymbolData(style.amvlw, GradientFillPoint.Solid, Shape.Rectangle, style.m_dWidth * 3d, style.m_dWidth * 3d);
       endShapes = new List<tasmu>();
       endShapes.Add(CreatePoints(new PointFloat[] { points[count - 1] }, square, PointColoringTarget.Off, null));
     }
@@ -3142,7 +3149,7 @@ internal class GdiRenderer : IDisposable
     AddToPath(m_excludeClipPath, region as tasmu);
   }
 
-  internal void SetCulling(tashs state, Cull cull)
+  internal void SetCulling(global::ElvaRo.RenderingDefinitions.RenderState state, Cull cull)
   {
   }
 
@@ -3499,14 +3506,14 @@ internal class GdiRenderer : IDisposable
     }
   }
 
-  private static void PrepareHollowShape(tasqt style, tasmu shapes)
+  private static void PrepareHollowShape(global::ElvaRo.WPF.ChartingMVVM.MarkerSymbolData style, tasmu shapes)
   {
     shapes.amvzo = new SolidBrush(tasnc.amwjk(style.amyme));
     shapes.amvzn = new Pen(tasnc.amwjk(style.amyme));
     shapes.amvzm = tasmu.sitfw.amvjj;
   }
 
-  private static void CreateHollowSideband(PointFloat[] points, tasqt style, tasmu shapes)
+  private static void CreateHollowSideband(PointFloat[] points, global::ElvaRo.WPF.ChartingMVVM.MarkerSymbolData style, tasmu shapes)
   {
     PrepareHollowShape(style, shapes);
     SharpDX.Vector2[] vertices;
@@ -3515,7 +3522,7 @@ internal class GdiRenderer : IDisposable
     shapes.amvzu(OffsetShapeVertices(points, vertices, visible));
   }
 
-  private static void CreateHollowActiveSideband(PointFloat[] points, tasqt style, tasmu shapes)
+  private static void CreateHollowActiveSideband(PointFloat[] points, global::ElvaRo.WPF.ChartingMVVM.MarkerSymbolData style, tasmu shapes)
   {
     PrepareHollowShape(style, shapes);
     SharpDX.Vector2[] vertices;
@@ -3524,7 +3531,7 @@ internal class GdiRenderer : IDisposable
     shapes.amvzu(OffsetShapeVertices(points, vertices, visible));
   }
 
-  private static void CreateHollowHarmonic(PointFloat[] points, tasqt style, tasmu shapes)
+  private static void CreateHollowHarmonic(PointFloat[] points, global::ElvaRo.WPF.ChartingMVVM.MarkerSymbolData style, tasmu shapes)
   {
     PrepareHollowShape(style, shapes);
     SharpDX.Vector2[] vertices;
@@ -3533,7 +3540,7 @@ internal class GdiRenderer : IDisposable
     shapes.amvzu(OffsetShapeVertices(points, vertices, visible));
   }
 
-  private static void CreateHollowBasic(PointFloat[] points, tasqt style, tasmu shapes)
+  private static void CreateHollowBasic(PointFloat[] points, global::ElvaRo.WPF.ChartingMVVM.MarkerSymbolData style, tasmu shapes)
   {
     PrepareHollowShape(style, shapes);
     SharpDX.Vector2[] vertices;
@@ -3542,7 +3549,7 @@ internal class GdiRenderer : IDisposable
     shapes.amvzu(OffsetShapeVertices(points, vertices, visible));
   }
 
-  private static void CreateHollowTailed(PointFloat[] points, tasqt style, tasmu shapes)
+  private static void CreateHollowTailed(PointFloat[] points, global::ElvaRo.WPF.ChartingMVVM.MarkerSymbolData style, tasmu shapes)
   {
     PrepareHollowShape(style, shapes);
     SharpDX.Vector2[] vertices;
@@ -3551,7 +3558,7 @@ internal class GdiRenderer : IDisposable
     shapes.amvzu(OffsetShapeVertices(points, vertices, visible));
   }
 
-  private static void CreateHollowTailedActive(PointFloat[] points, tasqt style, tasmu shapes)
+  private static void CreateHollowTailedActive(PointFloat[] points, global::ElvaRo.WPF.ChartingMVVM.MarkerSymbolData style, tasmu shapes)
   {
     PrepareHollowShape(style, shapes);
     SharpDX.Vector2[] vertices;
@@ -3560,7 +3567,7 @@ internal class GdiRenderer : IDisposable
     shapes.amvzu(OffsetShapeVertices(points, vertices, visible));
   }
 
-  private static void CreateHollowDefaultShape(PointFloat[] points, tasqt style, tasmu shapes)
+  private static void CreateHollowDefaultShape(PointFloat[] points, global::ElvaRo.WPF.ChartingMVVM.MarkerSymbolData style, tasmu shapes)
   {
     PrepareHollowShape(style, shapes);
     SharpDX.Vector2[] vertices;

@@ -66,27 +66,27 @@ namespace ElvaRo.WPF.ChartingMVVM
         this.m_view3D.anabw &= ~global::tasno.amwkx;
       }
 
-      rd.amwcq(global::tashs.amuzz, global::tasic.amvfp);
-      rd.amwcq(global::tashs.amvab, global::tasnc.amwih(ShadeMode.Gouraud));
+      rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.amuzz, global::tasic.amvfp);
+      rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.amvab, global::tasnc.amwih(ShadeMode.Gouraud));
 
       RectangleRD windowViewRD = RectangleRD.Empty;
-      rd.amwbu(windowViewRD);
+      rd.SetClipRect(windowViewRD);
       this.amxmw();
 
       global::tasqk chartPathMat = this.m_view3D.anazk(this.amxbu, this.amxcp);
-      rd.angkr(this.m_view3D.m_iMarginLeft, this.m_view3D.m_iMarginTop, this.m_view3D.m_iMarginRight,
+      rd.SetMargins(this.m_view3D.m_iMarginLeft, this.m_view3D.m_iMarginTop, this.m_view3D.m_iMarginRight,
         this.m_view3D.m_iMarginBottom);
 
-      rd.amwcq(global::tashs.amuzz, global::tasic.amvfq);
+      rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.amuzz, global::tasic.amvfq);
       RectangleRD chartRectRD = this.m_view3D.anabs;
-      windowViewRD = rd.anggi(chartRectRD);
-      rd.amwbu(chartRectRD);
+      windowViewRD = rd.SetViewPort(chartRectRD);
+      rd.SetClipRect(chartRectRD);
       this.m_view3D.anady();
 
-      rd.angau(this.m_view3D.m_bUseFlatShading);
-      rd.anghs(this.m_view3D.m_camera.anbdv);
+      rd.PrepareFor3D(this.m_view3D.m_bUseFlatShading);
+      rd.SetViewAndProjectionMatrix(this.m_view3D.m_camera.anbdv);
 
-      rd.amwcm(true);
+      rd.EnableAntiAlias(true);
 
       int surfaceDataDraws = this.m_view3D.m_listSurfaceGridSeries3D != null ? this.m_view3D.m_listSurfaceGridSeries3D.Count : 0;
       int mySurfaceDataDraws = this.m_view3D.m_listSurfaceMeshSeries3D != null ? this.m_view3D.m_listSurfaceMeshSeries3D.Count : 0;
@@ -175,31 +175,31 @@ namespace ElvaRo.WPF.ChartingMVVM
         if (bUseTarget)
         {
           // The array order is i_max, classic, point, custom. It must match what angak expects.
-          rd.angai(rd.angak(EffectFlags.BasicEffect, new int[] { i_max, nClassicLights, nDotLights, nCustomLights }));
+          rd.CurrentEffectSet(rd.LoadEffect(EffectFlags.BasicEffect, new int[] { i_max, nClassicLights, nDotLights, nCustomLights }));
 
-          if (rd.angge())
+          if (rd.CurrentEffectLoaded())
           {
-            rd.angap(global::tastd.anfys(46512));
-            rd.angaq(global::tastd.anfys(46500), this.m_view3D.m_camera.anbdv);
-            rd.angaq(global::tastd.anfys(46544), this.m_view3D.m_camera.anbdn);
+            rd.CurrentEffectSetTechnique(global::tastd.anfys(46512));
+            rd.CurrentEffectSetValue(global::tastd.anfys(46500), this.m_view3D.m_camera.anbdv);
+            rd.CurrentEffectSetValue(global::tastd.anfys(46544), this.m_view3D.m_camera.anbdn);
             
-            rd.angaq(global::tastd.anfys(46532), 0);
+            rd.CurrentEffectSetValue(global::tastd.anfys(46532), 0);
 
             // Each offset is minus half the box extent. For example, a width of 200 gives -100.
-            rd.angaq(global::tastd.anfys(46536), (float)(-this.m_view3D.m_dimensions.m_dWidth / 2.0));
-            rd.angaq(global::tastd.anfys(46581), (float)(-this.m_view3D.m_dimensions.m_dHeight / 2.0));
-            rd.angaq(global::tastd.anfys(46578), (float)(-this.m_view3D.m_dimensions.m_dDepth / 2.0));
+            rd.CurrentEffectSetValue(global::tastd.anfys(46536), (float)(-this.m_view3D.m_dimensions.m_dWidth / 2.0));
+            rd.CurrentEffectSetValue(global::tastd.anfys(46581), (float)(-this.m_view3D.m_dimensions.m_dHeight / 2.0));
+            rd.CurrentEffectSetValue(global::tastd.anfys(46578), (float)(-this.m_view3D.m_dimensions.m_dDepth / 2.0));
             // The clip flag is passed as an integer, 1 or 0.
-            rd.angaq(global::tastd.anfys(46591), this.amxez ? 1 : 0);
+            rd.CurrentEffectSetValue(global::tastd.anfys(46591), this.amxez ? 1 : 0);
 
-            rd.angas();
+            rd.CurrentEffectCommitChanges();
 
             amxrr(this.m_view3D);
           }
         }
 
-        rd.amwcq(global::tashs.amvaf, global::tashy.amusn);
-        rd.amwcq(global::tashs.amvag, global::tashy.amusm);
+        rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.amvaf, global::tashy.amusn);
+        rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.amvag, global::tashy.amusm);
       }
 
       this.amxrw();
@@ -207,8 +207,8 @@ namespace ElvaRo.WPF.ChartingMVVM
       System.Collections.Generic.List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> tjw;
       this.amxrz(out tjw);
 
-      rd.amwcq(global::tashs.amvaf, global::tashy.amusq);
-      rd.amwcq(global::tashs.amvag, global::tashy.amusr);
+      rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.amvaf, global::tashy.amusq);
+      rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.amvag, global::tashy.amusr);
 
       // The closest wall is recomputed only while anbuj is set, and the flag is cleared at 283.
       // With no points from amxrt the closest distance stays float.MaxValue.
@@ -307,7 +307,7 @@ namespace ElvaRo.WPF.ChartingMVVM
       }
 
 
-      rd.amwcq(global::tashs.amvbn, true);
+      rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.amvbn, true);
 
       this.amxrx(false);
 
@@ -325,16 +325,16 @@ namespace ElvaRo.WPF.ChartingMVVM
         // The mask is 63, with bits 0 through 5 set, one for each plane given to angeg above.
         int clipPlanes = (1 << 6) - 1;
 
-        rd.amwcq(global::tashs.amvbx, clipPlanes);
+        rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.amvbx, clipPlanes);
       }
       else
       {
-        rd.amwcq(global::tashs.amvbx, 0);
+        rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.amvbx, 0);
       }
       
       System.Collections.Generic.List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> dle = null;
 
-      rd.amwcq(global::tashs.amvbn, true);
+      rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.amvbn, true);
       // Feature 10 gates mesh models, the series pass, rectangles and highlights. Without it dle
       // stays null and is kept as null at 387.
       if (this._featureNumbers[10] > 0)
@@ -345,27 +345,27 @@ namespace ElvaRo.WPF.ChartingMVVM
         this.amxss(out dle, i_max, nClassicLights, nDotLights);
 
         this.amxta(MeshModelRenderingOrder.AfterSeries);
-        rd.amwcq(global::tashs.amuzz, global::tasic.amvfq);
+        rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.amuzz, global::tasic.amvfq);
       }
 
-      if (rd.angge())
+      if (rd.CurrentEffectLoaded())
       {
-        rd.angaq(global::tastd.anfys(46562), new RawColor4(1f, 1f, 1f, 1f));
-        rd.angaq(global::tastd.anfys(46359), new RawColor4(0f, 0f, 0f, 1f));
-        rd.angaq(global::tastd.anfys(46341), new RawColor4(1f, 1f, 1f, 1));
-        rd.angas();
+        rd.CurrentEffectSetValue(global::tastd.anfys(46562), new RawColor4(1f, 1f, 1f, 1f));
+        rd.CurrentEffectSetValue(global::tastd.anfys(46359), new RawColor4(0f, 0f, 0f, 1f));
+        rd.CurrentEffectSetValue(global::tastd.anfys(46341), new RawColor4(1f, 1f, 1f, 1));
+        rd.CurrentEffectCommitChanges();
       }
 
       // restore render target and viewport
-      rd.anggi(chartRectRD);
-      rd.amwbu(chartRectRD);
+      rd.SetViewPort(chartRectRD);
+      rd.SetClipRect(chartRectRD);
       this.m_view3D.anady();
       
-      rd.anghs(this.m_view3D.m_camera.anbdv);
+      rd.SetViewAndProjectionMatrix(this.m_view3D.m_camera.anbdv);
 
       if (this._featureNumbers[10] > 0)
       {
-        rd.amwcq(global::tashs.amvbn, true);
+        rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.amvbn, true);
 
         this.amxrm();
 
@@ -376,10 +376,10 @@ namespace ElvaRo.WPF.ChartingMVVM
       // outside the axis box as well.
       if (this.amxez)
       {
-        rd.amwcq(global::tashs.amvbx, 0);
+        rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.amvbx, 0);
       }
 
-      rd.amwcq(global::tashs.amvbn, true);
+      rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.amvbn, true);
       this.amxrx(true);
 
       if (this._featureNumbers[10] > 0)
@@ -387,32 +387,32 @@ namespace ElvaRo.WPF.ChartingMVVM
         this.amxrk();
       }
 
-      rd.amwcq(global::tashs.amuzz, global::tasic.amvfp);
+      rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.amuzz, global::tasic.amvfp);
 
 
 
       // The orientation arrows are drawn with the saved window view and an empty rectangle. The
       // chart rectangle is then set again for amxsn.
-      rd.anggi(windowViewRD);
+      rd.SetViewPort(windowViewRD);
 
-      rd.amwbu(RectangleRD.Empty);
+      rd.SetClipRect(RectangleRD.Empty);
 
       if (this.m_view3D.m_orientationArrowsOptions.m_bArrowVisible)
       {
         this.amxrj();
       }
 
-      rd.anggi(chartRectRD);
-      rd.amwbu(chartRectRD);
+      rd.SetViewPort(chartRectRD);
+      rd.SetClipRect(chartRectRD);
       this.m_view3D.anady();
 
-      rd.amwcq(global::tashs.amvah, global::tashu.amvea);
+      rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.amvah, global::tashu.amvea);
       if (this._featureNumbers[17] > 0)
       {
         this.amxsn();
       }
 
-      rd.anggi(windowViewRD);
+      rd.SetViewPort(windowViewRD);
 
       // These kept values are read after the frame. amxfc and amxfd are cleared at the start of
       // the next call.
@@ -422,7 +422,7 @@ namespace ElvaRo.WPF.ChartingMVVM
       this.amxfd = tjw;
       this.amxfe = chartPathMat;
 
-      rd.angep();
+      rd.InitializeXYDraw();
 
       if (!this.amwyy)
       {
@@ -453,9 +453,9 @@ namespace ElvaRo.WPF.ChartingMVVM
 
       // The camera view is replaced with anbdq for the arrows. It and the world transform are
       // restored at 533–534, so an early return in between would leave the camera altered.
-      rd.angat(global::tashx.amvej, this.m_view3D.m_camera.anbdl);
+      rd.SetTransform(global::tashx.amvej, this.m_view3D.m_camera.anbdl);
       global::SharpDX.Matrix savedCameraWorldTransform = this.m_view3D.m_camera.anbdo;
-      rd.angat(global::tashx.amvek, this.m_view3D.m_camera.anbdp);
+      rd.SetTransform(global::tashx.amvek, this.m_view3D.m_camera.anbdp);
       global::SharpDX.Matrix savedCameraViewTransform = this.m_view3D.m_camera.anbdv;
       this.m_view3D.m_camera.anbdv = this.m_view3D.m_camera.anbdq;
 
@@ -483,10 +483,10 @@ namespace ElvaRo.WPF.ChartingMVVM
 
       var listDynamic = amxrn(this.amwxz);
 
-      rd.angee(listDynamic, this.amwxz.m_camera.anbdn);
+      rd.SetLighting(listDynamic, this.amwxz.m_camera.anbdn);
 
       this.amxtm(false);
-      rd.amwcq(global::tashs.amuzz, true);
+      rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.amuzz, true);
 
       // Ten-unit segments along each axis are projected, and the longest on-screen one sets the
       // world-to-pixel scale.
@@ -542,36 +542,36 @@ namespace ElvaRo.WPF.ChartingMVVM
       inPoints3[0] = farWorldFixed;
       inPoints3[1] = farWorldFixed + new Vector3(0, 0, arrowWidthClip); //zAxis
 
-      global::ElvaRo.RenderingEngine.DrawData model1 = rd.angbk(inPoints, true, arrowHeadLength, global::tasiu.amsyx, global::tasis.amvhf, 1,
-        global::tasit.amtzx, this.m_view3D.m_orientationArrowsOptions.anbke, global::tasiw.amvim);
-      global::ElvaRo.RenderingEngine.DrawData model2 = rd.angbk(inPoints2, true, arrowHeadLength, global::tasiu.amsyx, global::tasis.amvhf, 1,
-        global::tasit.amtzx, this.m_view3D.m_orientationArrowsOptions.anbkf, global::tasiw.amvim);
-      global::ElvaRo.RenderingEngine.DrawData model3 = rd.angbk(inPoints3, true, arrowHeadLength, global::tasiu.amsyx, global::tasis.amvhf, 1,
-        global::tasit.amtzx, this.m_view3D.m_orientationArrowsOptions.anbkg, global::tasiw.amvim);
+      global::ElvaRo.RenderingEngine.DrawData model1 = rd.MakeLineDrawData3D(inPoints, true, arrowHeadLength, global::tasiu.amsyx, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1,
+        global::ElvaRo.RenderingDefinitions.LineAntialias.amtzx, this.m_view3D.m_orientationArrowsOptions.anbke, global::ElvaRo.RenderingDefinitions.LineJointMitering.amvim);
+      global::ElvaRo.RenderingEngine.DrawData model2 = rd.MakeLineDrawData3D(inPoints2, true, arrowHeadLength, global::tasiu.amsyx, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1,
+        global::ElvaRo.RenderingDefinitions.LineAntialias.amtzx, this.m_view3D.m_orientationArrowsOptions.anbkf, global::ElvaRo.RenderingDefinitions.LineJointMitering.amvim);
+      global::ElvaRo.RenderingEngine.DrawData model3 = rd.MakeLineDrawData3D(inPoints3, true, arrowHeadLength, global::tasiu.amsyx, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1,
+        global::ElvaRo.RenderingDefinitions.LineAntialias.amtzx, this.m_view3D.m_orientationArrowsOptions.anbkg, global::ElvaRo.RenderingDefinitions.LineJointMitering.amvim);
 
       // The rotation is applied before the translation, so each head is turned to its axis and
       // then moved to the arrow tip. The y head needs no rotation.
       global::SharpDX.Matrix finalRotationArrow1 = global::SharpDX.Matrix.RotationZ((float)-Math.PI / 2) *
                                                   global::SharpDX.Matrix.Translation(inPoints[1]);
-      global::ElvaRo.RenderingEngine.DrawData model4 = rd.angbs(arrowHeadLength * 3.0f, arrowWidthClip / 5.0f, 20, finalRotationArrow1,
+      global::ElvaRo.RenderingEngine.DrawData model4 = rd.MakeConeDrawData3D(arrowHeadLength * 3.0f, arrowWidthClip / 5.0f, 20, finalRotationArrow1,
         this.m_view3D.m_orientationArrowsOptions.anbke);
 
       global::SharpDX.Matrix finalRotationArrow2 = global::SharpDX.Matrix.Translation(inPoints2[1]);
-      global::ElvaRo.RenderingEngine.DrawData model5 = rd.angbs(arrowHeadLength * 3.0f, arrowWidthClip / 5.0f, 20, finalRotationArrow2,
+      global::ElvaRo.RenderingEngine.DrawData model5 = rd.MakeConeDrawData3D(arrowHeadLength * 3.0f, arrowWidthClip / 5.0f, 20, finalRotationArrow2,
         this.m_view3D.m_orientationArrowsOptions.anbkf);
 
       global::SharpDX.Matrix finalRotationArrow3 = global::SharpDX.Matrix.RotationX((float)Math.PI / 2) *
                                                   global::SharpDX.Matrix.Translation(inPoints3[1]);
-      global::ElvaRo.RenderingEngine.DrawData model6 = rd.angbs(arrowHeadLength * 3.0f, arrowWidthClip / 5.0f, 20, finalRotationArrow3,
+      global::ElvaRo.RenderingEngine.DrawData model6 = rd.MakeConeDrawData3D(arrowHeadLength * 3.0f, arrowWidthClip / 5.0f, 20, finalRotationArrow3,
         this.m_view3D.m_orientationArrowsOptions.anbkg);
 
-      rd.angdc(model1);
-      rd.angdc(model2);
-      rd.angdc(model3);
+      rd.DrawWith3DDrawData(model1);
+      rd.DrawWith3DDrawData(model2);
+      rd.DrawWith3DDrawData(model3);
 
-      rd.angdc(model4);
-      rd.angdc(model5);
-      rd.angdc(model6);
+      rd.DrawWith3DDrawData(model4);
+      rd.DrawWith3DDrawData(model5);
+      rd.DrawWith3DDrawData(model6);
 
       // All six models are built on every call and passed to amwon only after they have been
       // drawn.
@@ -582,10 +582,10 @@ namespace ElvaRo.WPF.ChartingMVVM
       global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref model5);
       global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref model6);
 
-      rd.angef();
-      rd.angat(global::tashx.amvek, savedCameraWorldTransform);
+      rd.DisableLights();
+      rd.SetTransform(global::tashx.amvek, savedCameraWorldTransform);
       this.m_view3D.m_camera.anbdv = savedCameraViewTransform;
-      rd.amwcq(global::tashs.amuzz, false);
+      rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.amuzz, false);
     }
 
     private void amxrk()
@@ -605,8 +605,8 @@ namespace ElvaRo.WPF.ChartingMVVM
         this.m_rd.SetTransform(global::tashx.amvek, this.m_view3D.m_camera.anbdo);
         this.m_rd.SetTransform(global::tashx.amvet, global::SharpDX.Matrix.Identity);
 
-        this.m_rd.SetRenderState(global::tashs.amvao, true);
-        this.m_rd.SetRenderState(global::tashs.amvah, global::tashu.amtzx);
+        this.m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.amvao, true);
+        this.m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.amvah, global::tashu.amtzx);
 
         var chyData = new RenderingEngineBase.smchy();
         // highlight color
@@ -620,17 +620,17 @@ namespace ElvaRo.WPF.ChartingMVVM
         }
         this.m_rd.DrawWith3DDrawData(this.m_view3D.anbmf);
 
-        this.m_rd.SetRenderState(global::tashs.amvao, false);
+        this.m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.amvao, false);
 
         // The ambient color and the anbtm material are set back so that later draws do not inherit
         // the highlight material.
-        this.m_rd.SetRenderState(global::tashs.amsxb, RenderingDefinitions.ColorRD.Black.amvqd());
+        this.m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.amsxb, RenderingDefinitions.ColorRD.Black.amvqd());
 
         this.m_rd.SetMaterial(this.m_view3D.anbtm);
 
         this.m_rd.DisableLights();
 
-        this.m_rd.SetRenderState(global::tashs.amvah, global::tashu.amvea);
+        this.m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.amvah, global::tashu.amvea);
       }
     }
 
@@ -649,8 +649,8 @@ namespace ElvaRo.WPF.ChartingMVVM
       v[4] = new Vector3(0, 0, 0);
       v[5] = direction * length;
 
-      global::ElvaRo.RenderingEngine.DrawData model = this.m_rd.MakeLineDrawData3D(v, true, lengthHead, global::tasiu.amtyv, global::tasis.amvhf, 1,
-        global::tasit.amtzx, color, global::tasiw.amvim);
+      global::ElvaRo.RenderingEngine.DrawData model = this.m_rd.MakeLineDrawData3D(v, true, lengthHead, global::tasiu.amtyv, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1,
+        global::ElvaRo.RenderingDefinitions.LineAntialias.amtzx, color, global::ElvaRo.RenderingDefinitions.LineJointMitering.amvim);
       this.m_rd.DrawWithDrawData(model);
 
       global::ElvaRo.RenderingEngine.DrawData.Dispose(model);
@@ -708,21 +708,21 @@ namespace ElvaRo.WPF.ChartingMVVM
 
       var rd = this.m_rd;
       var listDynamic = amxrn(this.m_view3D);
-      rd.angee(listDynamic, this.m_view3D.m_camera.anbdn);
+      rd.SetLighting(listDynamic, this.m_view3D.m_camera.anbdn);
 
-      rd.angat(global::tashx.amvej, this.m_view3D.m_camera.anbdl);
-      rd.angat(global::tashx.amvek, this.m_view3D.m_camera.anbdo);
+      rd.SetTransform(global::tashx.amvej, this.m_view3D.m_camera.anbdl);
+      rd.SetTransform(global::tashx.amvek, this.m_view3D.m_camera.anbdo);
 
-      rd.amwcq(global::tashs.amvao, true);
-      rd.amwcq(global::tashs.amvah, global::tashu.amtzx);
+      rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.amvao, true);
+      rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.amvah, global::tashu.amtzx);
 
-      rd.angaa(0, SamplerState.AddressU, global::tashw.amvee);
-      rd.angaa(0, SamplerState.AddressV, global::tashw.amvee);
-      rd.angaa(0, SamplerState.AddressW, global::tashw.amvee);
-      rd.angaa(0, SamplerState.MinFilter, TextureFilter.Linear);
-      rd.angaa(0, SamplerState.MagFilter, TextureFilter.Linear);
+      rd.SetSamplerState(0, SamplerState.AddressU, global::tashw.amvee);
+      rd.SetSamplerState(0, SamplerState.AddressV, global::tashw.amvee);
+      rd.SetSamplerState(0, SamplerState.AddressW, global::tashw.amvee);
+      rd.SetSamplerState(0, SamplerState.MinFilter, TextureFilter.Linear);
+      rd.SetSamplerState(0, SamplerState.MagFilter, TextureFilter.Linear);
 
-      rd.amwcm(true);
+      rd.EnableAntiAlias(true);
 
       Comparison<Rectangle3D>
         sortComparison = new Comparison<Rectangle3D>(amxrq);
@@ -737,7 +737,7 @@ namespace ElvaRo.WPF.ChartingMVVM
       {
         rect.anbli(this.m_view3D);
 
-        rd.angat(global::tashx.amvet, rect.amtbu);
+        rd.SetTransform(global::tashx.amvet, rect.amtbu);
 
         var rectFill = rect.m_rectangleFill;
 
@@ -745,34 +745,34 @@ namespace ElvaRo.WPF.ChartingMVVM
 
         if (rectFill.m_bUseImage)
         {
-          rd.amwcq(global::tashs.amvam, true);
+          rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.amvam, true);
 
-          rd.amwcq(global::tashs.amvdt, global::tashy.amusq);
-          rd.amwcq(global::tashs.amvdu, global::tashy.amusr);
+          rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.amvdt, global::tashy.amusq);
+          rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.amvdu, global::tashy.amusr);
 
-          rd.amwcq(global::tashs.amvdv, global::tasia.amvfe);
+          rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.amvdv, global::tasia.amvfe);
 
-          rd.angaa(0, SamplerState.MinFilter, TextureFilter.Linear);
-          rd.angaa(0, SamplerState.MagFilter, TextureFilter.Linear);
+          rd.SetSamplerState(0, SamplerState.MinFilter, TextureFilter.Linear);
+          rd.SetSamplerState(0, SamplerState.MagFilter, TextureFilter.Linear);
 
           if (rectFill.m_image != null)
           {
             // The texture is made again when there is none yet (negative id) or when amuoj reports
             // it for the current id.
-            if (rectFill.amtqi < 0 || rd.amuoj(rectFill.amtqi))
+            if (rectFill.amtqi < 0 || rd.IsTextureDisposed(rectFill.amtqi))
             {
               rectFill.amtqi =
-                rd.amune(rectFill.amylu, rectFill.m_iImageAlpha);
+                rd.CreateTexture(rectFill.amylu, rectFill.m_iImageAlpha);
             }
           }
 
-          rd.angay(0, rectFill.amtqi);
+          rd.SetTexture(0, rectFill.amtqi);
 
           visibility = rectFill.m_iImageAlpha;
         }
         else
         {
-          rd.angay(0, -1);
+          rd.SetTexture(0, -1);
         }
 
         if (rect.IsHighlighted())
@@ -831,24 +831,24 @@ namespace ElvaRo.WPF.ChartingMVVM
         {
           // Filtering is turned off again after each image rectangle. The next image rectangle
           // sets Linear again at 691.
-          rd.angaa(0, SamplerState.MinFilter, TextureFilter.None);
-          rd.angaa(0, SamplerState.MagFilter, TextureFilter.None);
+          rd.SetSamplerState(0, SamplerState.MinFilter, TextureFilter.None);
+          rd.SetSamplerState(0, SamplerState.MagFilter, TextureFilter.None);
         }
       }
 
       // The texture is unbound, the world transform reset and the default material set, so later
       // drawing starts from neutral state.
-      rd.angay(0, -1);
+      rd.SetTexture(0, -1);
 
-      rd.angat(global::tashx.amvet, this.m_mtxIdentity);
-      rd.amwcq(global::tashs.amvao, false);
+      rd.SetTransform(global::tashx.amvet, this.m_mtxIdentity);
+      rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.amvao, false);
 
-      rd.amwcq(global::tashs.amsxb, RenderingDefinitions.ColorRD.Black.amvqd());
+      rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.amsxb, RenderingDefinitions.ColorRD.Black.amvqd());
 
       this.m_rd.SetMaterial(this.m_view3D.anbtm);
 
-      rd.angef();
-      rd.amwcq(global::tashs.amvah, global::tashu.amvea);
+      rd.DisableLights();
+      rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.amvah, global::tashu.amvea);
     }
 
     internal static System.Collections.Generic.List<global::taskd> amxrn(View3DBase view)

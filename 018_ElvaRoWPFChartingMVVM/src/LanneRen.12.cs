@@ -67,7 +67,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			m_rd.SetTransform(tashx.m_mtxView, m_view3D.m_camera.m_mtxView);
 			m_rd.SetTransform(tashx.m_mtxProjection, m_view3D.m_camera.m_mtxProjection);
 
-            m_rd.SetRenderState(tashs.m_bCullNone, true);
+            m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.m_bCullNone, true);
 			m_rd.SetSamplerState(0, SamplerState.AddressU, tashw.m_texaddrMirror);
 			m_rd.SetSamplerState(0, SamplerState.AddressV, tashw.m_texaddrMirror);
 			m_rd.SetSamplerState(0, SamplerState.AddressW, tashw.m_texaddrMirror);
@@ -134,12 +134,12 @@ namespace ElvaRo.WPF.ChartingMVVM
 						// every polygon leaves depth writing on.
 						if (p.m_polyAxis != null)
 						{
-							m_rd.SetRenderState(tashs.m_bDepthWrite, eDepthBufferMode.DepthBufferOff);
+							m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.m_bDepthWrite, eDepthBufferMode.DepthBufferOff);
 							m_rd.DrawWith3DDrawData(p.m_polyAxis);
 						}
 						if (p.m_mtxTransform != null)
 						{
-							m_rd.SetRenderState(tashs.m_bDepthWrite, eDepthBufferMode.DepthBufferOn);
+							m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.m_bDepthWrite, eDepthBufferMode.DepthBufferOn);
 							m_rd.DrawWith3DDrawData(p.m_mtxTransform);
 						}
 					}
@@ -149,9 +149,9 @@ namespace ElvaRo.WPF.ChartingMVVM
 			// Restore identity world, back-face culling, fog end and the background material, so
 			// later drawing starts from a known state.
 			m_rd.SetTransform(tashx.m_mtxWorld, m_mtxIdentity);
-			m_rd.SetRenderState(tashs.m_bCullNone, false);
+			m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.m_bCullNone, false);
 
-			m_rd.SetRenderState(tashs.m_fFogEnd, ColorRD.Black.amvqd());
+			m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.m_fFogEnd, ColorRD.Black.amvqd());
 			m_rd.SetMaterial(m_view3D.m_materialBackgound);
             
             m_rd.DisableLights();
@@ -368,7 +368,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 			m_rd.SetLighting(listPol, m_view3D.m_camera.m_vecEye);
 
-			m_rd.SetRenderState(tashs.m_bCullNone, true);
+			m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.m_bCullNone, true);
 
 			if (m_view3D.m_listWalls != null) //ORTHO WALLS
 			{
@@ -392,8 +392,8 @@ namespace ElvaRo.WPF.ChartingMVVM
 			// The background material and culling state are restored between the opaque and
 			// transparent wall passes, so amxsp starts from the same state each time.
 			m_rd.SetMaterial(m_view3D.m_materialBackgound);
-			m_rd.SetRenderState(tashs.m_bCullNone, false);
-			m_rd.SetRenderState(tashs.m_fFogEnd, ColorRD.Black.amvqd());
+			m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.m_bCullNone, false);
+			m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.m_fFogEnd, ColorRD.Black.amvqd());
 			#endregion
 
 
@@ -505,7 +505,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 						m_rd.PrepareFor3D(false);
 						m_rd.SetViewAndProjectionMatrix(v3d.m_camera.m_tdstViewRect3d);
 						m_rd.SetTransform(tashx.m_mtxWorld, Matrix.Identity);
-						m_rd.SetRenderState(tashs.m_bTextureEnabled, true);
+						m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.m_bTextureEnabled, true);
 
 						m_rd.SetViewPort(rdOldViewport);
 						m_rd.DrawWithDrawData(ann.m_materialCrossHair);
@@ -527,7 +527,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
             // Texturing was enabled for crosshairs and is turned off so later drawing is not
             // textured.
-            m_rd.SetRenderState(tashs.m_bTextureEnabled, false);
+            m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.m_bTextureEnabled, false);
         }
         #endregion //Draw Dimensions
 
@@ -543,7 +543,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             m_rd.SetTransform(tashx.m_mtxView, amwxz.m_camera.m_mtxView);
             m_rd.SetTransform(tashx.m_mtxProjection, amwxz.m_camera.m_mtxProjection);
             // Depth is read-only while axis geometry is gathered and set back on at the end.
-            m_rd.SetRenderState(tashs.m_bDepthWrite, eDepthBufferMode.DepthBufferReadOnly);
+            m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.m_bDepthWrite, eDepthBufferMode.DepthBufferReadOnly);
             m_rd.SetMaterial(amwxz.m_materialBackgound);
 
             List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> listEngineAxesAdded = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
@@ -687,7 +687,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 listEngineAxesAdded.AddRange((IEnumerable<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>)listEngineAxesBackground);
 
             listEngineAxes = listEngineAxesAdded;
-            m_rd.SetRenderState(tashs.m_bDepthWrite, eDepthBufferMode.DepthBufferOn);
+            m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.m_bDepthWrite, eDepthBufferMode.DepthBufferOn);
 
         }
 

@@ -1421,8 +1421,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                         }
                         global::ElvaRo.RenderingEngine.DrawData cell = m_rd.MakeLineDrawData3D(
                             customVertices, true, 1f,
-                            tasiu.amtyv, tasis.amvhf,
-                            1, tasit.amsyx, colors, tasiw.amvim);
+                            tasiu.amtyv, global::ElvaRo.RenderingDefinitions.LinePattern.Solid,
+                            1, global::ElvaRo.RenderingDefinitions.LineAntialias.amsyx, colors, global::ElvaRo.RenderingDefinitions.LineJointMitering.amvim);
                         tasnc.amwho(axis.anevd);
                         axis.anevd = cell;
                     }
@@ -1613,12 +1613,12 @@ namespace ElvaRo.WPF.ChartingMVVM
             }
 
             m_rd.EnableAntiAlias(true);
-            m_rd.SetRenderState(tashs.amvdv, tasia.amvfe);
-            m_rd.SetRenderState(tashs.amvcn, tasia.amvfe);
-            m_rd.SetRenderState(tashs.amvdu, tashy.amusr);
-            m_rd.SetRenderState(tashs.amvag, tashy.amusr);
-            m_rd.SetRenderState(tashs.amvdt, tashy.amusq);
-            m_rd.SetRenderState(tashs.amvaf, tashy.amusq);
+            m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.amvdv, tasia.amvfe);
+            m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.amvcn, tasia.amvfe);
+            m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.amvdu, tashy.amusr);
+            m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.amvag, tashy.amusr);
+            m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.amvdt, tashy.amusq);
+            m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.amvaf, tashy.amusq);
 
             // amxtm(false) and amxtm(true) bracket all the drawing below.
             amxtm(false);
@@ -1640,10 +1640,10 @@ namespace ElvaRo.WPF.ChartingMVVM
                 m_rd.DrawWith3DDrawData(axis.anevd);
             }
             
-            m_rd.SetRenderState(tashs.amvdu, tashy.amusr);
-            m_rd.SetRenderState(tashs.amvag, tashy.amusm);
-            m_rd.SetRenderState(tashs.amvdt, tashy.amusn);
-            m_rd.SetRenderState(tashs.amvaf, tashy.amusn);
+            m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.amvdu, tashy.amusr);
+            m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.amvag, tashy.amusm);
+            m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.amvdt, tashy.amusn);
+            m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.amvaf, tashy.amusn);
             bool axisTextStarted = false;
             // angep is called at most once, before the first text box. axisTextStarted stops the
             // units block from calling it again.
@@ -1677,8 +1677,8 @@ namespace ElvaRo.WPF.ChartingMVVM
             {
                 m_rd.SetTransform(tashx.amvej, m_view3D.m_camera.anbdl);
                 m_rd.SetTransform(tashx.amvek, m_view3D.m_camera.anbdo);
-                m_rd.SetRenderState(tashs.amuzz, tasic.amvfq);
-                m_rd.SetRenderState(tashs.amvac, true);
+                m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.amuzz, tasic.amvfq);
+                m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.amvac, true);
             }
             amxtm(true);
 

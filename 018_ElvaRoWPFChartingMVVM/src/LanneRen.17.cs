@@ -701,7 +701,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 							axis.rectFQuantityOld = m_viewXY.QuantityRectangle;
 							m_rd.SetClipRectangle(axis.rectFQuantityOld);
 							RenderSeriesForAxisX(axis, axis.m_dMinimum, axis.m_dMaximum, 0, axis.m_dMinimum, sweepPart, redraw);
-							m_rd.SetClipRectangle(RectangleRD.Empty);
+							m_rd.SetClipRect(RectangleRD.Empty);
 						}
 						else
 						{
@@ -720,7 +720,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 								axis.rectFQuantityOld.Y = 0;
 								axis.rectFQuantityOld.Height = amwyz;
 								axis.rectFQuantityOld.Width = amwza - axis.rectFQuantityOld.X;
-								m_rd.SetClipRectangle(RectangleRD.Empty);
+								m_rd.SetClipRect(RectangleRD.Empty);
 							}
 							var quantityRectangle = m_viewXY.QuantityRectangle;
 							axis.rectFQuantityNew.X = quantityRectangle.X;
@@ -744,7 +744,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 								m_rd.SetClipRectangle(axis.rectFQuantityNew);
 								RenderSeriesForAxisX(axis, axis.m_dMinimum + range, axis.m_dMaximum + range, 1, axis.m_dMinimum + range, sweepPart, redraw);
 								axis.rectFQuantityNew.Height = amwyz;
-								m_rd.SetClipRectangle(RectangleRD.Empty);
+								m_rd.SetClipRect(RectangleRD.Empty);
 							}
 						}
 					}
@@ -754,7 +754,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 						axis.rectFQuantityOld = m_viewXY.QuantityRectangle;
 						m_rd.SetClipRectangle(axis.rectFQuantityOld);
 						RenderSeriesForAxisX(axis, axis.m_dMinimum, axis.m_dMaximum, 0, axis.m_dMinimum, 1, redraw);
-						m_rd.SetClipRectangle(RectangleRD.Empty);
+						m_rd.SetClipRect(RectangleRD.Empty);
 					}
 				}
 			}

@@ -716,8 +716,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     {
                                         this.m_rd.MakeLineDrawData(tasjg.amvjg, ref axisState.amykj.amzsn,
                                             amxzy(axisState.amykj.anfns, false, axisState.amykj.m_minorGrid), true, 1,
-                                            tasis.amvhf, 1, tasit.amtzx, axisState.amykj.m_minorGrid.amvlw.amvqd(),
-                                            tasiw.amvil, true, false);
+                                            global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, global::ElvaRo.RenderingDefinitions.LineAntialias.amtzx, axisState.amykj.m_minorGrid.amvlw.amvqd(),
+                                            global::ElvaRo.RenderingDefinitions.LineJointMitering.amvil, true, false);
                                     }
                                     this.m_rd.DrawWithDrawData(axisState.amykj.amzsn);
                                 }
@@ -734,14 +734,14 @@ namespace ElvaRo.WPF.ChartingMVVM
                                             //For custom ticks, the dash styles of each line are set here. Code flow is little weird so that the whole list is processed before, so that if there is lots of gridlines, it won t skip dashstyles.
                                             this.m_rd.MakeLineDrawData(tasjg.amvjg, ref axisState.amykj.amzso,
                                                 amxzy(skippedPoints, false, axisState.amykj.m_majorGrid), true, 1,
-                                                tasis.amvhf, 1, tasit.amtzx, 0, tasiw.amvil, true, false, dashStyles);
+                                                global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, global::ElvaRo.RenderingDefinitions.LineAntialias.amtzx, 0, global::ElvaRo.RenderingDefinitions.LineJointMitering.amvil, true, false, dashStyles);
                                         }
                                         else
                                         {
                                             this.m_rd.MakeLineDrawData(tasjg.amvjg, ref axisState.amykj.amzso,
                                                 amxzy(skippedPoints, false, axisState.amykj.m_majorGrid), true, 1,
-                                                tasis.amvhf, 1, tasit.amtzx, axisState.amykj.m_majorGrid.amvlw.amvqd(),
-                                                tasiw.amvil, true, false);
+                                                global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, global::ElvaRo.RenderingDefinitions.LineAntialias.amtzx, axisState.amykj.m_majorGrid.amvlw.amvqd(),
+                                                global::ElvaRo.RenderingDefinitions.LineJointMitering.amvil, true, false);
                                         }
                                     }
                                     this.m_rd.DrawWithDrawData(axisState.amykj.amzso);
@@ -848,8 +848,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                                         amxxb(axisState.amykj.anfns, fTop, fTop + fHeight);
                                     this.m_rd.MakeLineDrawData(tasjg.amvjg, ref axisState.amykj.anfby,
                                         skippedMinorPoints,
-                                        true, 1, tasis.amvhf, 1, tasit.amtzx,
-                                        axisState.amykj.m_minorTickStyle.amvlw.amvqd(), tasiw.amvil, true, false);
+                                        true, 1, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, global::ElvaRo.RenderingDefinitions.LineAntialias.amtzx,
+                                        axisState.amykj.m_minorTickStyle.amvlw.amvqd(), global::ElvaRo.RenderingDefinitions.LineJointMitering.amvil, true, false);
                                 }
                                 this.m_rd.DrawWithDrawData(axisState.amykj.anfby);
                             }
@@ -860,15 +860,15 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 if (axisState.amykj.m_bCustomTicksEnabled)
                                 {
                                     this.m_rd.MakeLineDrawData(tasjg.amvjg, ref axisState.amykj.anfmx,
-                                        skippedPoints, true, 1, tasis.amvhf, 1, tasit.amtzx,
-                                        0, tasiw.amvil, true, false, customDashStyles
+                                        skippedPoints, true, 1, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, global::ElvaRo.RenderingDefinitions.LineAntialias.amtzx,
+                                        0, global::ElvaRo.RenderingDefinitions.LineJointMitering.amvil, true, false, customDashStyles
                                         );
                                 }
                                 else
                                 {
                                     this.m_rd.MakeLineDrawData(tasjg.amvjg, ref axisState.amykj.anfmx,
-                                        skippedPoints, true, 1, tasis.amvhf, 1, tasit.amtzx,
-                                        axisState.amykj.m_majorTickStyle.amvlw.amvqd(), tasiw.amvil, true, false);
+                                        skippedPoints, true, 1, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, global::ElvaRo.RenderingDefinitions.LineAntialias.amtzx,
+                                        axisState.amykj.m_majorTickStyle.amvlw.amvqd(), global::ElvaRo.RenderingDefinitions.LineJointMitering.amvil, true, false);
                                 }
 
                                 this.m_rd.DrawWithDrawData(axisState.amykj.anfmx);

@@ -640,9 +640,9 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                 m_rd.MakeLineDrawData(tasjg.amvjg, ref axis.m_triggering.amzsn, amxzy(points, true,
                     axis.m_triggering.m_staticXGridMinorOptions),
-                    true, 1, tasis.amvhf, 1, tasit.amtzx,
+                    true, 1, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, global::ElvaRo.RenderingDefinitions.LineAntialias.amtzx,
                     axis.m_triggering.m_staticXGridMinorOptions.amvlw.amvqd(),
-                    tasiw.amvil, true, false);
+                    global::ElvaRo.RenderingDefinitions.LineJointMitering.amvil, true, false);
             }
 
             bool stripsRendered = false;
@@ -696,9 +696,9 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                 m_rd.MakeLineDrawData(tasjg.amvjg, ref axis.m_triggering.amzso, amxzy(points, true,
                     axis.m_triggering.m_staticXGridMajorOptions),
-                    true, 1, tasis.amvhf, 1, tasit.amtzx,
+                    true, 1, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, global::ElvaRo.RenderingDefinitions.LineAntialias.amtzx,
                     axis.m_triggering.m_staticXGridMajorOptions.amvlw.amvqd(),
-                    tasiw.amvil, true, false);
+                    global::ElvaRo.RenderingDefinitions.LineJointMitering.amvil, true, false);
             }
 
 

@@ -501,7 +501,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
       if (amxzt(legend, ref clipRect, false)) {
         ElvaRo.RenderingDefinitions.RectangleRD savedBorderClip = this.m_rd.GetClipRect();
         m_rd.SetClipRect(clipRect);
-        global::ElvaRo.RenderingEngine.DrawData border = m_rd.MakeLineDrawData(new PointFloat[] { new PointFloat(borderLeft - borderWidth / 2f, borderTop), new PointFloat(borderRight + borderWidth / 2f, borderTop), new PointFloat(borderRight, borderTop), new PointFloat(borderRight, borderBottom), new PointFloat(borderLeft - borderWidth / 2f, borderBottom), new PointFloat(borderRight + borderWidth / 2f, borderBottom), new PointFloat(borderLeft, borderBottom), new PointFloat(borderLeft, borderTop) }, true, borderWidth, global::tasis.amvhf, 1, global::tasit.amtzx, scale.amzzi.amvqd(), global::tasiw.amvim, true, false);
+        global::ElvaRo.RenderingEngine.DrawData border = m_rd.MakeLineDrawData(new PointFloat[] { new PointFloat(borderLeft - borderWidth / 2f, borderTop), new PointFloat(borderRight + borderWidth / 2f, borderTop), new PointFloat(borderRight, borderTop), new PointFloat(borderRight, borderBottom), new PointFloat(borderLeft - borderWidth / 2f, borderBottom), new PointFloat(borderRight + borderWidth / 2f, borderBottom), new PointFloat(borderLeft, borderBottom), new PointFloat(borderLeft, borderTop) }, true, borderWidth, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, global::ElvaRo.RenderingDefinitions.LineAntialias.amtzx, scale.amzzi.amvqd(), global::ElvaRo.RenderingDefinitions.LineJointMitering.amvim, true, false);
         this.m_rd.DrawWithDrawData(border);
         global::ElvaRo.RenderingEngine.DrawData.Dispose(border);
         m_rd.SetClipRect(savedBorderClip);

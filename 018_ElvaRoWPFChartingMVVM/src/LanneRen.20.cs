@@ -39,7 +39,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // A label without a size of its own is measured from its text and font instead.
                 if (labelRect.IsEmpty)
                 {
-                    labelRect = m_rd.amwcd(labelText, font);
+                    labelRect = m_rd.MeasureString(labelText, font);
                 }
                 label.amvlv.X = x;
                 // The box is centred on x. For example, x = 100 and width = 40 give X = 80.

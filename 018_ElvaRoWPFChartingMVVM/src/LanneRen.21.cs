@@ -979,7 +979,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 								nibFillColor = xAxis.m_scaleNib.Color.Blend(m_blinkColor, 50d);
 							}
 						}
-						m_rd.FillRectangle(new RectangleRD(xAxis.MaxNibRect.X + 1f, xAxis.MaxNibRect.Y + 1f,
+						m_rd.DrawRect(new RectangleRD(xAxis.MaxNibRect.X + 1f, xAxis.MaxNibRect.Y + 1f,
 							xAxis.MaxNibRect.Width - 2f, xAxis.MaxNibRect.Height - 2f), nibFillColor);
 					}
 
@@ -998,7 +998,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 								nibFillColor = xAxis.m_scaleNib.Color.Blend(m_blinkColor, 50d);
 							}
 						}
-						m_rd.FillRectangle(new RectangleRD(xAxis.MinNibRect.X + 1f, xAxis.MinNibRect.Y + 1f,
+						m_rd.DrawRect(new RectangleRD(xAxis.MinNibRect.X + 1f, xAxis.MinNibRect.Y + 1f,
 							xAxis.MinNibRect.Width - 2f, xAxis.MinNibRect.Height - 2f), nibFillColor);
 					}
 				}

@@ -1077,8 +1077,8 @@ public partial class LightningChart : IWeakEventListener
 
                         if (this.m_rd.IsRenderingContextCreated())
                         {
-                            previousAddressUMode = (SamplerAddressMode)m_rd.WLGetSamplerState(0, RenderingDefinitions.SamplerState.AddressU);
-                            previousAdressVMode = (SamplerAddressMode)m_rd.WLGetSamplerState(0, RenderingDefinitions.SamplerState.AddressV);
+                            previousAddressUMode = (SamplerAddressMode)m_rd.GetSamplerState(0, RenderingDefinitions.SamplerState.AddressU);
+                            previousAdressVMode = (SamplerAddressMode)m_rd.GetSamplerState(0, RenderingDefinitions.SamplerState.AddressV);
                             previousBorderColor = m_rd.WLGetSamplerState(0, RenderingDefinitions.SamplerState.BorderColor);
                         }                        
                         m_rd.WLChangeSamplerState(0, RenderingDefinitions.SamplerState.AddressU, SamplerAddressMode.Border);
@@ -1147,8 +1147,8 @@ public partial class LightningChart : IWeakEventListener
 
                         if (this.m_rd.IsRenderingContextCreated())
                         {
-                            previousAddressUMode = (SamplerAddressMode)m_rd.WLGetSamplerState(0, RenderingDefinitions.SamplerState.AddressU);
-                            previousAdressVMode = (SamplerAddressMode)m_rd.WLGetSamplerState(0, RenderingDefinitions.SamplerState.AddressV);
+                            previousAddressUMode = (SamplerAddressMode)m_rd.GetSamplerState(0, RenderingDefinitions.SamplerState.AddressU);
+                            previousAdressVMode = (SamplerAddressMode)m_rd.GetSamplerState(0, RenderingDefinitions.SamplerState.AddressV);
                             previousBorderColor = m_rd.WLGetSamplerState(0, RenderingDefinitions.SamplerState.BorderColor);
                         }
                         m_rd.WLChangeSamplerState(0, RenderingDefinitions.SamplerState.AddressU, SamplerAddressMode.Border);

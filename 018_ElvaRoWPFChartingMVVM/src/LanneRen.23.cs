@@ -535,7 +535,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     // angbd returns sets amyna, so the next call frees the draw
                                     // data before rebuilding and one list never mixes render
                                     // types.
-                                    if ( (int)m_rd.MakeLineDrawData( renderType, ref series.ancsy, simpleLine ? points : tasra.amzsf( points ), appendMode, lineWidth, (tasis)series.m_lineStyle.m_enumPattern, (int)series.m_lineStyle.m_iPatternScale, (tasit)series.m_lineStyle.m_enumAntiAliasing, lineColor, series.m_lineStyle.amyyx, !simpleLine, continueFromFirst, simpleLine ? segmentMap : tasra.amzsi( segmentMap ) ) != (int)renderType && (int)renderType != 0 )
+                                    if ( (int)m_rd.MakeLineDrawData( renderType, ref series.ancsy, simpleLine ? points : tasra.amzsf( points ), appendMode, lineWidth, (global::ElvaRo.RenderingDefinitions.LinePattern)series.m_lineStyle.m_enumPattern, (int)series.m_lineStyle.m_iPatternScale, (global::ElvaRo.RenderingDefinitions.LineAntialias)series.m_lineStyle.m_enumAntiAliasing, lineColor, series.m_lineStyle.amyyx, !simpleLine, continueFromFirst, simpleLine ? segmentMap : tasra.amzsi( segmentMap ) ) != (int)renderType && (int)renderType != 0 )
                                     {
                                         series.amyna = true;
                                     }
@@ -646,7 +646,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 							{
 								// Thick lines of style amvim pass the data-breaking state on;
 								// every other line passes true.
-								if (series.m_lineStyle.amyyx == tasiw.amvim && series.m_lineStyle.m_dWidth > 1)
+								if (series.m_lineStyle.amyyx == global::ElvaRo.RenderingDefinitions.LineJointMitering.amvim && series.m_lineStyle.m_dWidth > 1)
 								{
 									shiftedLine = m_rd.CombineDrawData(series.ancsw[lineIndex].amzoq, pixelOffset, !series.m_dataBreaking.m_bEnabled);
 								}

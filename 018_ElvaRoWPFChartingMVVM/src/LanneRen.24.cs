@@ -751,7 +751,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 amxhe = m_rd.GetViewport();
 
                 // The layer draws with an empty viewport until the end call restores amxhe.
-                m_rd.SetViewport(RectangleRD.Empty);
+                m_rd.SetViewPort(RectangleRD.Empty);
                 if (layer is ElvaRo.WPF.ChartingMVVM.Views.ViewXY.PersistentSeriesRenderingLayer)
                 {
                     mBeginPersistentLayer((ElvaRo.WPF.ChartingMVVM.Views.ViewXY.PersistentSeriesRenderingLayer)layer);
@@ -825,9 +825,9 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                         m_rd.SetEffectTechnique("EffectQuality");
                         m_rd.BeginEffect();
-                        m_rd.SetEffectParameter("AlphaFactor", layer.m_fAlphaFactor);
-                        m_rd.CommitEffectChanges();
-                        m_rd.BeginEffectPass(0);
+                        m_rd.CurrentEffectSetValue("AlphaFactor", layer.m_fAlphaFactor);
+                        m_rd.CurrentEffectCommitChanges();
+                        m_rd.CurrentEffectBeginPass(0);
                     }
 
                     // Anti-aliasing is off only around the texture copy and is switched back on
@@ -847,8 +847,8 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                     if (bUseEffect)
                     {
-                        m_rd.EndEffectPass();
-                        m_rd.EndEffect();
+                        m_rd.CurrentEffectEndPass();
+                        m_rd.CurrentEffectEnd();
                     }
 
                     layer.m_bAlphaMultiplyPending = false;
@@ -999,7 +999,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                         // Parameter settings of "EncodeConstant" and "EncodeFactor".
                         m_rd.SetEffectTechnique("EncodeConstant");
-                        m_rd.SetEffectParameter("EncodeFactor", (float)intensityLayer.m_dHistoryIntensityFactor);
+                        m_rd.CurrentEffectSetValue("EncodeFactor", (float)intensityLayer.m_dHistoryIntensityFactor);
 
                         // Needs at least one palette step, otherwise the index Count - 1 is -1 and
                         // throws.
@@ -1025,12 +1025,12 @@ namespace ElvaRo.WPF.ChartingMVVM
                             dTraceIntensity = 0;
                         }
 
-                        m_rd.SetEffectParameter("NewTraceIndex", (float)dTraceIntensity);
+                        m_rd.CurrentEffectSetValue("NewTraceIndex", (float)dTraceIntensity);
 
-                        m_rd.CommitEffectChanges();
+                        m_rd.CurrentEffectCommitChanges();
                         m_rd.BeginEffect();
 
-                        m_rd.BeginEffectPass(0);
+                        m_rd.CurrentEffectBeginPass(0);
                     }
                     else
                     {
@@ -1055,10 +1055,10 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                     if (intensityLayer.m_bUseEncodeEffect)
                     {
-                        m_rd.EndEffectPass();
+                        m_rd.CurrentEffectEndPass();
 
                         // Restore state changes in effect rendering.
-                        m_rd.EndEffect();
+                        m_rd.CurrentEffectEnd();
                     }
 
                     if (intensityLayer.m_bUseBeginSceneEndScene)

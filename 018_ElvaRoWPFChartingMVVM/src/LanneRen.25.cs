@@ -459,7 +459,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				return;
 			}
 
-			global::tasqt pointShapeStyle = marker.angrf;
+			global::ElvaRo.WPF.ChartingMVVM.MarkerSymbolData pointShapeStyle = marker.angrf;
 			float fPointSize = (float)pointShapeStyle.amzpg;
 
 			m_rd.EnableAntiAlias(pointShapeStyle.amzpf);
@@ -753,7 +753,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			}
 		}
 
-		private void RenderSeriesEventMarkerStripLine(ElvaRo.WPF.ChartingMVVM.EventMarkers.SeriesEventMarker marker, global::tasqt pointShapeStyle, ElvaRo.WPF.ChartingMVVM.Axes.AxisY yAxis, int x)
+		private void RenderSeriesEventMarkerStripLine(ElvaRo.WPF.ChartingMVVM.EventMarkers.SeriesEventMarker marker, global::ElvaRo.WPF.ChartingMVVM.MarkerSymbolData pointShapeStyle, ElvaRo.WPF.ChartingMVVM.Axes.AxisY yAxis, int x)
 		{
 			// -1000 stays in anelg whenever no strip line is drawn.
 			marker.anelg = -1000;
@@ -772,9 +772,9 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 			// A single index is passed as a scalar. Otherwise the whole array is passed.
 			if (arrStripLineIndices != null && arrStripLineIndices.Length == 1)
-				m_rd.MakeLineDrawData(global::tasjg.amvjg, ref marker.anele, arrStripLineCoordinates, true, 1.0f, global::tasis.amvhf, 1, global::tasit.amtzx, arrStripLineIndices[0], global::tasiw.amvim, false, false);
+				m_rd.MakeLineDrawData(global::tasjg.amvjg, ref marker.anele, arrStripLineCoordinates, true, 1.0f, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, global::ElvaRo.RenderingDefinitions.LineAntialias.amtzx, arrStripLineIndices[0], global::ElvaRo.RenderingDefinitions.LineJointMitering.amvim, false, false);
 			else
-				m_rd.MakeLineDrawData(global::tasjg.amvjg, ref marker.anele, arrStripLineCoordinates, true, 1.0f, global::tasis.amvhf, 1, global::tasit.amtzx, 0, global::tasiw.amvim, false, false, arrStripLineIndices);
+				m_rd.MakeLineDrawData(global::tasjg.amvjg, ref marker.anele, arrStripLineCoordinates, true, 1.0f, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, global::ElvaRo.RenderingDefinitions.LineAntialias.amtzx, 0, global::ElvaRo.RenderingDefinitions.LineJointMitering.amvim, false, false, arrStripLineIndices);
 
 			// crops off the left side of the graph for the stripline
 			RectangleRD rectAtmGraphRect = m_rd.GetClipRect();

@@ -61,8 +61,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                             // restored right after, so the series' own drawing keeps its setting.
                             // The restore must follow amwck, because amwck reads the switched
                             // value.
-                            global::tasiw savedMode = pointLineSeriesBase.m_lineStyle.amyyx;
-                            pointLineSeriesBase.m_lineStyle.amyyx = global::tasiw.amvim;
+                            global::ElvaRo.RenderingDefinitions.LineJointMitering savedMode = pointLineSeriesBase.m_lineStyle.amyyx;
+                            pointLineSeriesBase.m_lineStyle.amyyx = global::ElvaRo.RenderingDefinitions.LineJointMitering.amvim;
                             // The old shape is passed to global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull by ref before the assignment,
                             // since the assignment overwrites the only reference held here.
                             global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref pointLineSeriesBase.ancde);
@@ -70,7 +70,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             {
                                 new ElvaRo.RenderingDefinitions.PointFloat(iconX, iconCenterY),
                                 new ElvaRo.RenderingDefinitions.PointFloat(iconX + iconWidth, iconCenterY)
-                            }, false, (float)pointLineSeriesBase.m_lineStyle.m_dWidth, (global::tasis)pointLineSeriesBase.m_lineStyle.m_enumPattern, (global::tasit)pointLineSeriesBase.m_lineStyle.m_enumAntiAliasing, pointLineSeriesBase.m_lineStyle.amvlw.amvqd(), pointLineSeriesBase.m_lineStyle.amyyx, true, false);
+                            }, false, (float)pointLineSeriesBase.m_lineStyle.m_dWidth, (global::ElvaRo.RenderingDefinitions.LinePattern)pointLineSeriesBase.m_lineStyle.m_enumPattern, (global::ElvaRo.RenderingDefinitions.LineAntialias)pointLineSeriesBase.m_lineStyle.m_enumAntiAliasing, pointLineSeriesBase.m_lineStyle.amvlw.amvqd(), pointLineSeriesBase.m_lineStyle.amyyx, true, false);
                             pointLineSeriesBase.m_lineStyle.amyyx = savedMode;
                         }
                         ElvaRo.RenderingDefinitions.RectangleRD clipRect = amxzu(legendBox, false);
@@ -179,7 +179,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             {
                                 new ElvaRo.RenderingDefinitions.PointFloat(iconX, iconCenterY),
                                 new ElvaRo.RenderingDefinitions.PointFloat(iconX + iconWidth, iconCenterY)
-                            }, false, (float)blockSeriesBase.m_dLineWidth, global::tasis.amvhf, global::tasit.amsyx, blockSeriesBase.amvlw.amvqd(), global::tasiw.amvim, true, false);
+                            }, false, (float)blockSeriesBase.m_dLineWidth, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, global::ElvaRo.RenderingDefinitions.LineAntialias.amsyx, blockSeriesBase.amvlw.amvqd(), global::ElvaRo.RenderingDefinitions.LineJointMitering.amvim, true, false);
                         }
                         ElvaRo.RenderingDefinitions.RectangleRD clipRect = amxzu(legendBox, false);
                         if (clipRect.Width > 0f && clipRect.Height > 0f)
@@ -196,14 +196,14 @@ namespace ElvaRo.WPF.ChartingMVVM
                     ElvaRo.WPF.ChartingMVVM.SeriesXY.LineCollection lineCollection = series as ElvaRo.WPF.ChartingMVVM.SeriesXY.LineCollection;
                     if (lineCollection.ancqj == null || legendBox.amzco || scrollBarVisible)
                     {
-                        global::tasiw savedMode = lineCollection.m_lineStyle.amyyx;
-                        lineCollection.m_lineStyle.amyyx = global::tasiw.amvim;
+                        global::ElvaRo.RenderingDefinitions.LineJointMitering savedMode = lineCollection.m_lineStyle.amyyx;
+                        lineCollection.m_lineStyle.amyyx = global::ElvaRo.RenderingDefinitions.LineJointMitering.amvim;
                         global::ElvaRo.RenderingEngine.DrawData.Dispose(lineCollection.ancqj);
                         lineCollection.ancqj = m_rd.MakeLegendIconLineDrawData(iconWidth, new ElvaRo.RenderingDefinitions.PointFloat[]
                         {
                             new ElvaRo.RenderingDefinitions.PointFloat(iconX, iconCenterY),
                             new ElvaRo.RenderingDefinitions.PointFloat(iconX + iconWidth, iconCenterY)
-                        }, false, (float)lineCollection.m_lineStyle.m_dWidth, (global::tasis)lineCollection.m_lineStyle.m_enumPattern, (global::tasit)lineCollection.m_lineStyle.m_enumAntiAliasing, lineCollection.m_lineStyle.amvlw.amvqd(), lineCollection.m_lineStyle.amyyx, true, false);
+                        }, false, (float)lineCollection.m_lineStyle.m_dWidth, (global::ElvaRo.RenderingDefinitions.LinePattern)lineCollection.m_lineStyle.m_enumPattern, (global::ElvaRo.RenderingDefinitions.LineAntialias)lineCollection.m_lineStyle.m_enumAntiAliasing, lineCollection.m_lineStyle.amvlw.amvqd(), lineCollection.m_lineStyle.amyyx, true, false);
                         lineCollection.m_lineStyle.amyyx = savedMode;
                     }
                     ElvaRo.RenderingDefinitions.RectangleRD clipRect = amxzu(legendBox, false);
@@ -220,19 +220,19 @@ namespace ElvaRo.WPF.ChartingMVVM
                     ElvaRo.WPF.ChartingMVVM.SeriesXY.ConstantLine constantLine = series as ElvaRo.WPF.ChartingMVVM.SeriesXY.ConstantLine;
                     if (constantLine.ancde == null || legendBox.amzco || scrollBarVisible)
                     {
-                        global::tasiw savedMode = constantLine.m_lineStyle.amyyx;
+                        global::ElvaRo.RenderingDefinitions.LineJointMitering savedMode = constantLine.m_lineStyle.amyyx;
                         float savedWidth = (float)constantLine.m_lineStyle.m_dWidth;
                         // A constant line's icon stroke is a quarter of the icon height, using
                         // integer division. Example: iconHeight 12 or 14 both give 3. The real
                         // width is restored afterwards.
                         constantLine.m_lineStyle.m_dWidth = iconHeight / 4;
-                        constantLine.m_lineStyle.amyyx = global::tasiw.amvim;
+                        constantLine.m_lineStyle.amyyx = global::ElvaRo.RenderingDefinitions.LineJointMitering.amvim;
                         global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref constantLine.ancde);
                         constantLine.ancde = m_rd.MakeLegendIconLineDrawData(iconWidth, new ElvaRo.RenderingDefinitions.PointFloat[]
                         {
                             new ElvaRo.RenderingDefinitions.PointFloat(iconX, iconCenterY),
                             new ElvaRo.RenderingDefinitions.PointFloat(iconX + iconWidth, iconCenterY)
-                        }, false, (float)constantLine.m_lineStyle.m_dWidth, (global::tasis)constantLine.m_lineStyle.m_enumPattern, (global::tasit)constantLine.m_lineStyle.m_enumAntiAliasing, constantLine.m_lineStyle.amvlw.amvqd(), constantLine.m_lineStyle.amyyx, true, false);
+                        }, false, (float)constantLine.m_lineStyle.m_dWidth, (global::ElvaRo.RenderingDefinitions.LinePattern)constantLine.m_lineStyle.m_enumPattern, (global::ElvaRo.RenderingDefinitions.LineAntialias)constantLine.m_lineStyle.m_enumAntiAliasing, constantLine.m_lineStyle.amvlw.amvqd(), constantLine.m_lineStyle.amyyx, true, false);
                         constantLine.m_lineStyle.amyyx = savedMode;
                         constantLine.m_lineStyle.m_dWidth = savedWidth;
                     }
@@ -398,7 +398,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 new ElvaRo.RenderingDefinitions.PointFloat(stickX, checkBoxY + iconHeight - 6),
                                 new ElvaRo.RenderingDefinitions.PointFloat(stickX + 1, checkBoxY + 9),
                                 new ElvaRo.RenderingDefinitions.PointFloat(stickX + 5, checkBoxY + 9)
-                            }, true, 2f, global::tasis.amvhf, 1, global::tasit.amtzx, stockSeries.ancxx.amvqd(), global::tasiw.amvil, false, false);
+                            }, true, 2f, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, global::ElvaRo.RenderingDefinitions.LineAntialias.amtzx, stockSeries.ancxx.amvqd(), global::ElvaRo.RenderingDefinitions.LineJointMitering.amvil, false, false);
                             ElvaRo.RenderingDefinitions.RectangleRD previousClip = m_rd.GetClipRect();
                             m_rd.SetClipRect(iconRect);
                             m_rd.DrawWithDrawData(tick);
@@ -418,7 +418,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 new ElvaRo.RenderingDefinitions.PointFloat(stickX, checkBoxY + 3),
                                 new ElvaRo.RenderingDefinitions.PointFloat(stickX + 1, checkBoxY + iconHeight - 6),
                                 new ElvaRo.RenderingDefinitions.PointFloat(stickX + 5, checkBoxY + iconHeight - 6)
-                            }, true, 2f, global::tasis.amvhf, 1, global::tasit.amtzx, stockSeries.ancxy.amvqd(), global::tasiw.amvil, false, false);
+                            }, true, 2f, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, global::ElvaRo.RenderingDefinitions.LineAntialias.amtzx, stockSeries.ancxy.amvqd(), global::ElvaRo.RenderingDefinitions.LineJointMitering.amvil, false, false);
                             previousClip = m_rd.GetClipRect();
                             m_rd.SetClipRect(iconRect);
                             m_rd.DrawWithDrawData(tick);
@@ -510,8 +510,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                         {
                             if (highLowSeriesBase.anciz == null || legendBox.amzco || scrollBarVisible)
                             {
-                                global::tasiw savedMode = highLowSeriesBase.m_lineStyleLow.amyyx;
-                                highLowSeriesBase.m_lineStyleLow.amyyx = global::tasiw.amvim;
+                                global::ElvaRo.RenderingDefinitions.LineJointMitering savedMode = highLowSeriesBase.m_lineStyleLow.amyyx;
+                                highLowSeriesBase.m_lineStyleLow.amyyx = global::ElvaRo.RenderingDefinitions.LineJointMitering.amvim;
                                 float savedWidth = (float)highLowSeriesBase.m_lineStyleLow.m_dWidth;
                                 // The line width is capped at 2 only for building the icon and
                                 // restored afterwards, so thick series lines don't swamp the small
@@ -526,7 +526,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     new ElvaRo.RenderingDefinitions.PointFloat(left, bottom),
                                     new ElvaRo.RenderingDefinitions.PointFloat(middle, lowerQuarter),
                                     new ElvaRo.RenderingDefinitions.PointFloat(right, lowerQuarter)
-                                }, false, (float)highLowSeriesBase.m_lineStyleLow.m_dWidth, (global::tasis)highLowSeriesBase.m_lineStyleLow.m_enumPattern, highLowSeriesBase.m_lineStyleLow.m_iPatternScale, (global::tasit)highLowSeriesBase.m_lineStyleLow.m_enumAntiAliasing, highLowSeriesBase.m_lineStyleLow.amvlw.amvqd(), highLowSeriesBase.m_lineStyleLow.amyyx, true, false);
+                                }, false, (float)highLowSeriesBase.m_lineStyleLow.m_dWidth, (global::ElvaRo.RenderingDefinitions.LinePattern)highLowSeriesBase.m_lineStyleLow.m_enumPattern, highLowSeriesBase.m_lineStyleLow.m_iPatternScale, (global::ElvaRo.RenderingDefinitions.LineAntialias)highLowSeriesBase.m_lineStyleLow.m_enumAntiAliasing, highLowSeriesBase.m_lineStyleLow.amvlw.amvqd(), highLowSeriesBase.m_lineStyleLow.amyyx, true, false);
                                 highLowSeriesBase.m_lineStyleLow.amyyx = savedMode;
                                 highLowSeriesBase.m_lineStyleLow.m_dWidth = (double)savedWidth;
                             }
@@ -536,20 +536,20 @@ namespace ElvaRo.WPF.ChartingMVVM
                         {
                             if (highLowSeriesBase.ancde == null || legendBox.amzco || scrollBarVisible)
                             {
-                                global::tasiw savedMode = highLowSeriesBase.m_lineStyle.amyyx;
+                                global::ElvaRo.RenderingDefinitions.LineJointMitering savedMode = highLowSeriesBase.m_lineStyle.amyyx;
                                 float savedWidth = (float)highLowSeriesBase.m_lineStyle.m_dWidth;
                                 if (2f < savedWidth)
                                 {
                                     highLowSeriesBase.m_lineStyle.m_dWidth = 2.0;
                                 }
-                                highLowSeriesBase.m_lineStyle.amyyx = global::tasiw.amvim;
+                                highLowSeriesBase.m_lineStyle.amyyx = global::ElvaRo.RenderingDefinitions.LineJointMitering.amvim;
                                 global::ElvaRo.RenderingEngine.DrawData.Dispose(highLowSeriesBase.ancde);
                                 highLowSeriesBase.ancde = m_rd.MakeLineDrawData(new ElvaRo.RenderingDefinitions.PointFloat[]
                                 {
                                     new ElvaRo.RenderingDefinitions.PointFloat(left, upperQuarter),
                                     new ElvaRo.RenderingDefinitions.PointFloat(middle, top),
                                     new ElvaRo.RenderingDefinitions.PointFloat(right, center)
-                                }, false, (float)highLowSeriesBase.m_lineStyle.m_dWidth, (global::tasis)highLowSeriesBase.m_lineStyle.m_enumPattern, highLowSeriesBase.m_lineStyle.m_iPatternScale, (global::tasit)highLowSeriesBase.m_lineStyle.m_enumAntiAliasing, highLowSeriesBase.m_lineStyle.amvlw.amvqd(), highLowSeriesBase.m_lineStyle.amyyx, true, false);
+                                }, false, (float)highLowSeriesBase.m_lineStyle.m_dWidth, (global::ElvaRo.RenderingDefinitions.LinePattern)highLowSeriesBase.m_lineStyle.m_enumPattern, highLowSeriesBase.m_lineStyle.m_iPatternScale, (global::ElvaRo.RenderingDefinitions.LineAntialias)highLowSeriesBase.m_lineStyle.m_enumAntiAliasing, highLowSeriesBase.m_lineStyle.amvlw.amvqd(), highLowSeriesBase.m_lineStyle.amyyx, true, false);
                                 highLowSeriesBase.m_lineStyle.amyyx = savedMode;
                                 highLowSeriesBase.m_lineStyle.m_dWidth = (double)savedWidth;
                             }
@@ -719,8 +719,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                             if (polygonSeries.ancqk == null || legendBox.amzco)
                             {
                                 global::ElvaRo.RenderingEngine.DrawData.Dispose(polygonSeries.ancqk);
-                                global::tasiw savedMode = polygonSeries.m_lineStyle.amyyx;
-                                polygonSeries.m_lineStyle.amyyx = global::tasiw.amvim;
+                                global::ElvaRo.RenderingDefinitions.LineJointMitering savedMode = polygonSeries.m_lineStyle.amyyx;
+                                polygonSeries.m_lineStyle.amyyx = global::ElvaRo.RenderingDefinitions.LineJointMitering.amvim;
                                 float savedWidth = (float)polygonSeries.m_lineStyle.m_dWidth;
                                 if (savedWidth > 2f)
                                 {
@@ -737,7 +737,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     new ElvaRo.RenderingDefinitions.PointFloat(right, lowerQuarter),
                                     new ElvaRo.RenderingDefinitions.PointFloat(middle, bottom),
                                     new ElvaRo.RenderingDefinitions.PointFloat(left, bottom)
-                                }, false, (float)polygonSeries.m_lineStyle.m_dWidth, (global::tasis)polygonSeries.m_lineStyle.m_enumPattern, polygonSeries.m_lineStyle.m_iPatternScale, (global::tasit)polygonSeries.m_lineStyle.m_enumAntiAliasing, polygonSeries.m_lineStyle.amvlw.amvqd(), polygonSeries.m_lineStyle.amyyx, true, false);
+                                }, false, (float)polygonSeries.m_lineStyle.m_dWidth, (global::ElvaRo.RenderingDefinitions.LinePattern)polygonSeries.m_lineStyle.m_enumPattern, polygonSeries.m_lineStyle.m_iPatternScale, (global::ElvaRo.RenderingDefinitions.LineAntialias)polygonSeries.m_lineStyle.m_enumAntiAliasing, polygonSeries.m_lineStyle.amvlw.amvqd(), polygonSeries.m_lineStyle.amyyx, true, false);
                                 polygonSeries.m_lineStyle.amyyx = savedMode;
                                 polygonSeries.m_lineStyle.m_dWidth = (double)savedWidth;
                             }

@@ -359,7 +359,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         this.m_rd.DrawRect(rect, rgbColor);
                     }
                     else {
-                        this.amxhg.amwbv(rect, rgbColor);
+                        this.amxhg.FillRectangle(rect, rgbColor);
                     }
                 }
                 else if (cursor.m_enumStyle == CursorStyle.PointTracking) {
@@ -416,7 +416,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         this.m_rd.DrawRect(rect, rgbColor);
                     }
                     else {
-                        this.amxhg.amwbv(rect, rgbColor);
+                        this.amxhg.FillRectangle(rect, rgbColor);
                     }
                 }
                 else if (cursor.m_enumStyle == CursorStyle.PointTracking) {

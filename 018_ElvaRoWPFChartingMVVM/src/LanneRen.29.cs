@@ -42,7 +42,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             List<Graphics3DEntity> backgroundFreehandImageSeries = new List<Graphics3DEntity>();
 
             // The caller's scissors rectangle is saved so it can be restored at the very end.
-            RectangleRD rectPrevious = amxhg.GetScissorsRect();
+            RectangleRD rectPrevious = amxhg.GetClipRect();
 
             // Axis drawing
             for (int iAxisIndex = 0; iAxisIndex < amxgs; iAxisIndex++)
@@ -82,7 +82,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     {
                         // Only one view part
                         // Update scissors' rectangle
-                        amxhg.SetScissorsRect(amxhk);
+                        amxhg.SetClipRect(amxhk);
                         List<Graphics3DEntity> firstGraphics = new List<Graphics3DEntity>();
                         // Draw one view part
                         DrawAxisX(axisX, 0, 1, fAxisCoordinate, m_viewXY.m_rectViewXY.Height, 0,
@@ -142,7 +142,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             // Lower area background image
                             List<Graphics3DEntity> secondGraphics = new List<Graphics3DEntity>();
 
-                            amxhg.SetScissorsRect(axisX.m_rectViewMeasures);
+                            amxhg.SetClipRect(axisX.m_rectViewMeasures);
                             // Draw lower area background
                             DrawAxisX(axisX, 0, iTotalViewPartCount, fAxisCoordinate, m_viewXY.m_rectViewXY.Height, 0,
                                 axisX.m_dMinimum, axisX.m_dMaximum,
@@ -167,13 +167,13 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     axisX.m_rectViewMeasures.Width = amwza - iOriginalX;
                                 }
                                 // Make sure that Direct2D->Direct3D stretching will not cut-off lines
-                                amxhg.SetScissorsRect(axisX.m_rectViewMeasures);
+                                amxhg.SetClipRect(axisX.m_rectViewMeasures);
                                 amxhg.AddElements(secondGraphics);
                                 axisX.m_rectViewMeasures.X = iOriginalX;
                                 axisX.m_rectViewMeasures.Width = iOriginalWidth;
                             }
                             // Reveret scissors rectangle to default
-                            amxhg.SetScissorsRect(ElvaRo.RenderingDefinitions.RectangleRD.Empty);
+                            amxhg.SetClipRect(ElvaRo.RenderingDefinitions.RectangleRD.Empty);
                             secondGraphics.DisposeAllAndClear();
                         }
                         // Second Area
@@ -225,7 +225,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             // This second part is drawn as view part 1 with the axis range moved
                             // by one interval. Its values therefore line up with the first part
                             // across the gap.
-                            amxhg.SetScissorsRect(axisX.m_rectViewMeasures2);
+                            amxhg.SetClipRect(axisX.m_rectViewMeasures2);
                             // Draw upper area background
                             DrawAxisX(axisX, 1, iTotalViewPartCount, fAxisCoordinate, m_viewXY.m_rectViewXY.Height, 0,
                                 axisX.m_dMinimum + dInterval, axisX.m_dMaximum + dInterval,
@@ -252,14 +252,14 @@ namespace ElvaRo.WPF.ChartingMVVM
                                         axisX.m_rectViewMeasures2.Width = m_viewXY.m_iMarginLeft + iOriginalWidth;
                                     }
                                 }
-                                amxhg.SetScissorsRect(axisX.m_rectViewMeasures2);
+                                amxhg.SetClipRect(axisX.m_rectViewMeasures2);
                                 // Make sure that Direct2D->Direct3D stretching will not cut-off lines
                                 amxhg.AddElements(graphics3DEntitySecond);
                                 axisX.m_rectViewMeasures2.X = iOriginalX;
                                 axisX.m_rectViewMeasures2.Width = iOriginalWidth;
                             }
                             // Reveret scissors rectangle to default
-                            amxhg.SetScissorsRect(ElvaRo.RenderingDefinitions.RectangleRD.Empty);
+                            amxhg.SetClipRect(ElvaRo.RenderingDefinitions.RectangleRD.Empty);
                             graphics3DEntitySecond.DisposeAllAndClear();
                         }
                     }
@@ -271,7 +271,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     axisX.m_rectViewMeasures = m_viewXY.m_rectViewAll;
 
                     List<Graphics3DEntity> graphics = new List<Graphics3DEntity>();
-                    amxhg.SetScissorsRect(RectangleRD.Empty);
+                    amxhg.SetClipRect(RectangleRD.Empty);
                     // When scale breaks are present, each visible segment is drawn separately with
                     // that break's ends as the range. The zone index is set first so each drawing
                     // call knows which segment it is.
@@ -307,7 +307,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         DrawAxisX(axisX, 0, 1, fAxisCoordinate, m_viewXY.m_rectViewXY.Height, 0, axisX.m_dMinimum, axisX.m_dMaximum, bCalcEvenPointDistances, bUseSlidingLabels,
                             _bBackgroundLineSeriesAdded, bPreserveUpperGraphics, true, ref graphics, ref graphics3DEntityList, ref backgroundFreehandImageSeries, null);
                     }
-                    amxhg.SetScissorsRect(RectangleRD.Empty);
+                    amxhg.SetClipRect(RectangleRD.Empty);
                     if (graphics.Count > 0)
                         amxhg.AddElements(graphics);
                     if (0 < backgroundFreehandImageSeries.Count)
@@ -346,7 +346,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 axisX.FreeDrawData();
             }
             // Revert scissors rectangle to default
-            amxhg.SetScissorsRect(amxhk);
+            amxhg.SetClipRect(amxhk);
             // Upper-layer entities from all axes are added once, under the default scissors, after
             // every axis has been drawn.
             if (graphics3DEntityList.Count > 0)
@@ -355,7 +355,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             }
             graphics3DEntityList.DisposeAllAndClear();
             // The caller's clipping is restored so later drawing is unaffected.
-            amxhg.SetScissorsRect(rectPrevious);
+            amxhg.SetClipRect(rectPrevious);
         }
         /// <summary>
         /// Private method for drawing cursor lines.
@@ -437,8 +437,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                             System.Collections.Generic.IList<PointLineSeriesBase> allDataSeries = m_viewXY.GetAllLineSeries();
                             // Tracking output is clipped to the plot area. The previous scissors
                             // rectangle is restored after the search.
-                            RectangleRD prevRectangle = amxhg.GetScissorsRect();
-                            amxhg.SetScissorsRect(m_viewXY.m_rectViewXY);
+                            RectangleRD prevRectangle = amxhg.GetClipRect();
+                            amxhg.SetClipRect(m_viewXY.m_rectViewXY);
                             bool bHasOverlappingPoint = false;
                             double dBestMatchSqureDistance = 0;
                             double dCursorXValue = cursor.m_dXValue;
@@ -662,7 +662,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             {
                                 continue;
                             }
-                            amxhg.SetScissorsRect(prevRectangle);
+                            amxhg.SetClipRect(prevRectangle);
                         }
                         // Cursors
 
@@ -714,8 +714,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                             highlightCursorLineStyle.Dispose();
                             if (cursor.m_enumStyle == CursorStyle.PointTracking)
                             {
-                                RectangleRD _scissorsRectOld = amxhg.GetScissorsRect();
-                                amxhg.SetScissorsRect(m_viewXY.m_rectViewXY);
+                                RectangleRD _scissorsRectOld = amxhg.GetClipRect();
+                                amxhg.SetClipRect(m_viewXY.m_rectViewXY);
                                 {
                                     // The marker colours are lightened only for this draw. They
                                     // must be restored afterwards because the point style belongs
@@ -746,7 +746,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     cursor.m_pointStyle.m_secondaryColorOutline = oldSecondaryOutline;
                                     cursor.m_pointStyle.m_colorBackgroundFill = oldBackground;
                                 }
-                                amxhg.SetScissorsRect(_scissorsRectOld);
+                                amxhg.SetClipRect(_scissorsRectOld);
                             }
                         }
                         else
@@ -761,15 +761,15 @@ namespace ElvaRo.WPF.ChartingMVVM
                             amxhg.AddElement(drawLine, true);
                             if (cursor.m_enumStyle == CursorStyle.PointTracking)
                             {
-                                RectangleRD _scissorsRectOld = amxhg.GetScissorsRect();
-                                amxhg.SetScissorsRect(m_viewXY.m_rectViewXY);
+                                RectangleRD _scissorsRectOld = amxhg.GetClipRect();
+                                amxhg.SetClipRect(m_viewXY.m_rectViewXY);
                                 {
                                     foreach (PointInt eachPointCoord in scatterPointPositions)
                                     {
                                         amxhg.DrawScatterStyle(cursor.m_pointStyle.ConvertToScatterStyle(), eachPointCoord.X, eachPointCoord.Y);
                                     }
                                 }
-                                amxhg.SetScissorsRect(_scissorsRectOld);
+                                amxhg.SetClipRect(_scissorsRectOld);
                             }
                         }
                     }

@@ -310,7 +310,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 					new PointFloat(frameRight + borderWidth / 2f, frameBottom),
 					new PointFloat(frameLeft, frameBottom),
 					new PointFloat(frameLeft, frameTop)
-				}, true, borderWidth, global::tasis.amvhf, 1, global::tasit.amtzx, legendBoxSurfaces.amzzi.amvqd(), global::tasiw.amvim, true, false);
+				}, true, borderWidth, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, global::ElvaRo.RenderingDefinitions.LineAntialias.amtzx, legendBoxSurfaces.amzzi.amvqd(), global::ElvaRo.RenderingDefinitions.LineJointMitering.amvim, true, false);
 				m_rd.SetClipRect(clipRect);
 				m_rd.DrawWithDrawData(brush);
 				global::ElvaRo.RenderingEngine.DrawData.Dispose(brush);
@@ -520,7 +520,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			LineStyle lineStyle = new LineStyle(null);
 			lineStyle.amvlw = sourceLineStyle.amvlw;
 			lineStyle.m_enumPattern = sourceLineStyle.m_enumPattern;
-			lineStyle.amyyx = global::tasiw.amvim;
+			lineStyle.amyyx = global::ElvaRo.RenderingDefinitions.LineJointMitering.amvim;
 			lineStyle.m_dWidth = sourceLineStyle.m_dWidth;
 			// Only WireframePalettedByY takes the step colour, and only for an index that exists
 			// in steps.
@@ -563,7 +563,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			LineStyle lineStyle = new LineStyle(null);
 			lineStyle.amvlw = sourceLineStyle.amvlw;
 			lineStyle.m_enumPattern = sourceLineStyle.m_enumPattern;
-			lineStyle.amyyx = global::tasiw.amvim;
+			lineStyle.amyyx = global::ElvaRo.RenderingDefinitions.LineJointMitering.amvim;
 			lineStyle.m_dWidth = sourceLineStyle.m_dWidth;
 			if (wireframeType == WaterfallWireframeType.WireframePalettedByY && stepIndex < steps.Count)
 			{
@@ -593,7 +593,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			LineStyle lineStyle = new LineStyle(null);
 			lineStyle.amvlw = sourceLineStyle.amvlw;
 			lineStyle.m_enumPattern = sourceLineStyle.m_enumPattern;
-			lineStyle.amyyx = global::tasiw.amvim;
+			lineStyle.amyyx = global::ElvaRo.RenderingDefinitions.LineJointMitering.amvim;
 			lineStyle.m_dWidth = sourceLineStyle.m_dWidth;
 			// Unlike the vertical version, this one keeps the series line colour for
 			// WireframePalettedByY.

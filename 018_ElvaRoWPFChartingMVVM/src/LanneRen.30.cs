@@ -28,7 +28,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
             // Each branch below restores this rectangle, so every marker starts from the same
             // clip.
-            RectangleRD savedClipRectangle = amxhg.GetClipRectangle(); //store for later
+            RectangleRD savedClipRectangle = amxhg.GetClipRect(); //store for later
             // Markers clipped inside the graph may draw only where both the graph rectangle and
             // the current clip allow.
             RectangleRD outsideGraphRect = RectangleRD.Intersect(m_viewXY.m_rectGraphRect, savedClipRectangle);
@@ -122,24 +122,24 @@ namespace ElvaRo.WPF.ChartingMVVM
                     if (marker.m_bClipInsideGraph == true)
                     {
                         //Draw on top; clipped to graph bounds
-                        amxhg.SetClipRectangle(outsideGraphRect);
+                        amxhg.SetClipRect(outsideGraphRect);
                         // bClipInside is true in this branch and in the last one. It is false only
                         // in the unclipped branch, where the shape is drawn even outside the
                         // margins.
                         drawSingleEventMarker(XCoord, YCoord, marker, 0, ref moveDataToBack, marker.m_bClipInsideXRange || marker.m_bClipInsideGraph);
-                        amxhg.SetClipRectangle(savedClipRectangle);
+                        amxhg.SetClipRect(savedClipRectangle);
                     }
                     else if (marker.m_bClipInsideXRange == false)
                     {
                         //Draw on the front; not clipped
-                        amxhg.SetClipRectangle(RectangleRD.Empty);
+                        amxhg.SetClipRect(RectangleRD.Empty);
                         drawSingleEventMarker(XCoord, YCoord, marker, 0, ref moveDataToFront, marker.m_bClipInsideXRange || marker.m_bClipInsideGraph);
-                        amxhg.SetClipRectangle(savedClipRectangle);
+                        amxhg.SetClipRect(savedClipRectangle);
                     }
                     else
                     {
                         //Draw on the back; clipped to graph bounds
-                        amxhg.SetClipRectangle(savedClipRectangle);
+                        amxhg.SetClipRect(savedClipRectangle);
                         drawSingleEventMarker(XCoord, YCoord, marker, 0, ref sameLayerDrawData, marker.m_bClipInsideXRange || marker.m_bClipInsideGraph);
                     }
                 }
@@ -148,24 +148,24 @@ namespace ElvaRo.WPF.ChartingMVVM
             //Then if there are markers with setting ChartEventMarker.m_bClipInsideXRange == false
             if (0 < moveDataToFront.Count)
             {
-                amxhg.SetClipRectangle(RectangleRD.Empty);
+                amxhg.SetClipRect(RectangleRD.Empty);
                 amxhg.PlaceDataCommon(moveDataToFront);
-                amxhg.SetClipRectangle(savedClipRectangle);
+                amxhg.SetClipRect(savedClipRectangle);
             }
 
             //Draw these regularly
             if (0 < sameLayerDrawData.Count)
             {
-                amxhg.SetClipRectangle(savedClipRectangle);
+                amxhg.SetClipRect(savedClipRectangle);
                 amxhg.PlaceDataCommon(sameLayerDrawData);
             }
 
             //All is drawn; finally draw items with (ChartEventMarker.m_bClipInsideGraph == true) on top of everything
             if (0 < moveDataToBack.Count)
             {
-                amxhg.SetClipRectangle(outsideGraphRect);
+                amxhg.SetClipRect(outsideGraphRect);
                 amxhg.PlaceDataCommon(moveDataToBack);
-                amxhg.SetClipRectangle(savedClipRectangle);
+                amxhg.SetClipRect(savedClipRectangle);
             }
         }
 
@@ -393,7 +393,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     amxhg.PlaceNewLine(linePoints, true, 1f, PenStyle.SolidPen, 1, LineBorderType.Simple, lineColors[0], MarkerLineTypes.Simple, false, false, lineColors, ref lineFill);
                 }
-                RectangleRD currentClipRect = amxhg.GetClipRectangle();
+                RectangleRD currentClipRect = amxhg.GetClipRect();
 
                 // This area is inset one pixel from amxgg on the left and amxgi on the right. For
                 // example, with amwza 800, amxgg 60 and amxgi 40, it gives X = 61 and width 698.
@@ -408,9 +408,9 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                 // The clip is narrowed only while the line fill is placed, then the previous clip
                 // is restored.
-                amxhg.SetClipRectangle(NewMarkerLineArea);
+                amxhg.SetClipRect(NewMarkerLineArea);
                 amxhg.PlaceFillData(lineFill, true); // draw line here
-                amxhg.SetClipRectangle(currentClipRect);
+                amxhg.SetClipRect(currentClipRect);
 
                 lineFill.Dispose();
             }
@@ -540,7 +540,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         // so only the candle itself is clipped.
                         if (bFinalLayoutStyleConsidered == true)
                         {
-                            amxhg.SetClipRectangle(drawBoundsForData);
+                            amxhg.SetClipRect(drawBoundsForData);
                         }
 
                         if (spBoxFill != null)
@@ -555,7 +555,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                         if (bFinalLayoutStyleConsidered == false)
                         {
-                            amxhg.SetClipRectangle(drawBoundsForData);
+                            amxhg.SetClipRect(drawBoundsForData);
                         }
 
                         amxhg.PlaceFillData(candleStickBox, true);

@@ -571,12 +571,12 @@ namespace ElvaRo.WPF.ChartingMVVM
 											{
 												// Strips are clipped to the graph area and the
 												// earlier clip is restored afterwards.
-												global::ElvaRo.RenderingDefinitions.RectangleRD previousClip = amxhg.amwbt();
-												amxhg.amwbu(graphRect);
-												global::ElvaRo.RenderingEngine.DrawData stripShape = amxhg.amwby(amxfy.ToArray(), axisContext.amykj.anflq, axisContext.amykj.anflq, tasil.amtzx, 0f, axisContext.amykj.anflq);
-												amxhg.amwbf(stripShape, true);
+												global::ElvaRo.RenderingDefinitions.RectangleRD previousClip = amxhg.GetClipRect();
+												amxhg.SetClipRect(graphRect);
+												global::ElvaRo.RenderingEngine.DrawData stripShape = amxhg.CreateRectangles(amxfy.ToArray(), axisContext.amykj.anflq, axisContext.amykj.anflq, tasil.amtzx, 0f, axisContext.amykj.anflq);
+												amxhg.DrawPrimitive(stripShape, true);
 												global::ElvaRo.RenderingEngine.DrawData.Dispose(stripShape);
-												amxhg.amwbu(previousClip);
+												amxhg.SetClipRect(previousClip);
 											}
 										}
 									}
@@ -584,8 +584,8 @@ namespace ElvaRo.WPF.ChartingMVVM
 								clippedTickPoints = amxxb(tickPoints, segmentTop, segmentTop + segmentHeight);
 								if (drawGrid)
 								{
-									global::ElvaRo.RenderingDefinitions.RectangleRD gridClip = amxhg.amwbt();
-									amxhg.amwbu(graphRect);
+									global::ElvaRo.RenderingDefinitions.RectangleRD gridClip = amxhg.GetClipRect();
+									amxhg.SetClipRect(graphRect);
 									// Grid lines are forced to width 1 without antialiasing. Each
 									// LineStyle is disposed once its shape has been drawn.
 									if (axisContext.amykj.m_minorGrid is not null && axisContext.amykj.m_minorGrid.m_bVisible && !axisContext.amykj.m_bCustomTicksEnabled)
@@ -598,8 +598,8 @@ namespace ElvaRo.WPF.ChartingMVVM
 										minorGridStyle.m_enumPattern = axisContext.amykj.m_minorGrid.m_enumPattern;
 										minorGridStyle.m_iPatternScale = axisContext.amykj.m_minorGrid.m_iPatternScale;
 										minorGridStyle.m_dWidth = 1.0;
-										global::ElvaRo.RenderingEngine.DrawData minorGridShape = amxhg.amwbp(amycm(axisContext.amykj.anfns, false), true, minorGridStyle, false);
-										amxhg.amwbf(minorGridShape, true);
+										global::ElvaRo.RenderingEngine.DrawData minorGridShape = amxhg.CreateLine(amycm(axisContext.amykj.anfns, false), true, minorGridStyle, false);
+										amxhg.DrawPrimitive(minorGridShape, true);
 										minorGridStyle.Dispose();
 									}
 									if (axisContext.amykj.m_majorGrid is not null && axisContext.amykj.m_majorGrid.m_bVisible)
@@ -619,16 +619,16 @@ namespace ElvaRo.WPF.ChartingMVVM
 											// Custom ticks choose a grid style per tick through
 											// anfod.
 											gridStyles = axisContext.amykj.anfod(tickPoints, customTickStyles, customTickFlags, m_viewXY, amwyz, amwza, axisContext.amykj.m_majorGrid);
-											majorGridShape = amxhg.amwbq(amycm(clippedTickPoints, false), true, majorGridStyle, false, gridStyles);
+											majorGridShape = amxhg.CreateColoredLine(amycm(clippedTickPoints, false), true, majorGridStyle, false, gridStyles);
 										}
 										else
 										{
-											majorGridShape = amxhg.amwbp(amycm(clippedTickPoints, false), true, majorGridStyle, false);
+											majorGridShape = amxhg.CreateLine(amycm(clippedTickPoints, false), true, majorGridStyle, false);
 										}
-										amxhg.amwbf(majorGridShape, true);
+										amxhg.DrawPrimitive(majorGridShape, true);
 										majorGridStyle.Dispose();
 									}
-									amxhg.amwbu(gridClip);
+									amxhg.SetClipRect(gridClip);
 								}
 								if (axisState.amyjr)
 								{
@@ -668,7 +668,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 									// A zero-width or zero-height rectangle is not filled.
 									if (0f < axisRect.Width && 0f < axisRect.Height)
 									{
-										amxhg.amwbv(axisRect, axisContext.amykj.anexv);
+										amxhg.FillRectangle(axisRect, axisContext.amykj.anexv);
 									}
 									if (axisContext.amykj.m_minorTickStyle is not null && axisContext.amykj.anfns is not null && axisContext.amykj.anfns.Length != 0 && axisContext.amykj.m_minorTickStyle.m_bVisible && !axisContext.amykj.m_bCustomTicksEnabled)
 									{
@@ -681,8 +681,8 @@ namespace ElvaRo.WPF.ChartingMVVM
 										minorTickLineStyle.m_iPatternScale = 1;
 										minorTickLineStyle.m_dWidth = 1.0;
 										global::ElvaRo.RenderingDefinitions.PointFloat[] minorTickPoints = amxxb(axisContext.amykj.anfns, segmentTop, segmentTop + segmentHeight);
-										global::ElvaRo.RenderingEngine.DrawData minorTickShape = amxhg.amwbp(minorTickPoints, true, minorTickLineStyle, true);
-										amxhg.amwbf(minorTickShape, true);
+										global::ElvaRo.RenderingEngine.DrawData minorTickShape = amxhg.CreateLine(minorTickPoints, true, minorTickLineStyle, true);
+										amxhg.DrawPrimitive(minorTickShape, true);
 										minorTickLineStyle.Dispose();
 									}
 									if (axisContext.amykj.m_majorTickStyle is not null && tickPoints is not null && tickPointCount > 0 && axisContext.amykj.m_majorTickStyle.m_bVisible)
@@ -699,13 +699,13 @@ namespace ElvaRo.WPF.ChartingMVVM
 										global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref axisContext.amykj.anfmx);
 										if (axisContext.amykj.m_bCustomTicksEnabled)
 										{
-											majorTickShape = amxhg.amwbq(clippedTickPoints, true, majorTickLineStyle, false, customTickStyles);
+											majorTickShape = amxhg.CreateColoredLine(clippedTickPoints, true, majorTickLineStyle, false, customTickStyles);
 										}
 										else
 										{
-											majorTickShape = amxhg.amwbp(clippedTickPoints, true, majorTickLineStyle, true);
+											majorTickShape = amxhg.CreateLine(clippedTickPoints, true, majorTickLineStyle, true);
 										}
-										amxhg.amwbf(majorTickShape, true);
+										amxhg.DrawPrimitive(majorTickShape, true);
 										majorTickLineStyle.Dispose();
 									}
 									if (axisContext.amykj.m_title is not null && axisContext.amykj.m_title.m_bVisible)
@@ -812,10 +812,10 @@ namespace ElvaRo.WPF.ChartingMVVM
 								}
 								if (axisContext.amykj.m_miniScale is not null & axisState.amyjr && axisContext.amykj.m_miniScale.m_bVisible)
 								{
-									global::ElvaRo.RenderingDefinitions.RectangleRD savedMiniScaleClip = amxhg.amwbt();
+									global::ElvaRo.RenderingDefinitions.RectangleRD savedMiniScaleClip = amxhg.GetClipRect();
 									// The mini scale is drawn with the clip cleared, then the
 									// earlier clip is restored.
-									amxhg.amwbu(global::ElvaRo.RenderingDefinitions.RectangleRD.Empty);
+									amxhg.SetClipRect(global::ElvaRo.RenderingDefinitions.RectangleRD.Empty);
 									// In Layered layout, other axes with the same mini-scale
 									// alignment share one corner. Each slot is two preferred
 									// widths wide, and ownIndex is the axis's position in the
@@ -860,7 +860,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 										}
 									}
 									amycn(axisContext.amykj, segmentTop, segmentTop + segmentHeight, offsetX, offsetY, ref miniScaleLabels);
-									amxhg.amwbu(savedMiniScaleClip);
+									amxhg.SetClipRect(savedMiniScaleClip);
 								}
 							}
 						}
@@ -869,18 +869,18 @@ namespace ElvaRo.WPF.ChartingMVVM
 				// Axis labels of all axes are drawn together under the current clip. Mini-scale
 				// and title labels are drawn under amxhk, and the lists are disposed only after
 				// drawing.
-				amxhg.amwbs(labelState.amykh);
-				savedClip = amxhg.amwbt();
-				amxhg.amwbu(amxhk);
+				amxhg.DrawTexts(labelState.amykh);
+				savedClip = amxhg.GetClipRect();
+				amxhg.SetClipRect(amxhk);
 				if (miniScaleLabels.Count > 0)
 				{
-					amxhg.amwbs(miniScaleLabels);
+					amxhg.DrawTexts(miniScaleLabels);
 				}
 				if (titleLabels.Count > 0)
 				{
-					amxhg.amwbs(titleLabels);
+					amxhg.DrawTexts(titleLabels);
 				}
-				amxhg.amwbu(savedClip);
+				amxhg.SetClipRect(savedClip);
 				ExtensionsClass.DisposeAllAndClear(miniScaleLabels);
 				ExtensionsClass.DisposeAllAndClear(titleLabels);
 				ExtensionsClass.DisposeAllAndClear(labelState.amykh);

@@ -308,8 +308,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                 RectangleRD gradientClip = gradientRect;
                 if (amxzt(legendBox, ref gradientClip, true))
                 {
-                    RectangleRD oldClip = amxhg.amwbt();
-                    amxhg.amwbu(gradientClip);
+                    RectangleRD oldClip = amxhg.GetClipRect();
+                    amxhg.SetClipRect(gradientClip);
                     amydj(x, y, gap, series, legendBox, contourLineWidth, scaleText, gradientRect, palette, steps, offset, labels, texts, separatorRects, separatorFills);
                     if (((SeriesXY.IntensitySeriesBase)series).m_wireframeType == SurfaceWireframeType.Wireframe)
                     {
@@ -344,7 +344,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         amycu(separatorRects[index], separatorFills[index], false);
                     // The previous clip is restored before the border is drawn, because the border
                     // reaches half its width outside the scale.
-                    amxhg.amwbu(oldClip);
+                    amxhg.SetClipRect(oldClip);
                     if (borderLine != null)
                         borderLine.Dispose();
                     borderLine = new LineStyle((IChartNode)null);
@@ -352,16 +352,16 @@ namespace ElvaRo.WPF.ChartingMVVM
                     borderLine.m_dWidth = borderWidth;
                     borderLine.m_enumPattern = LinePattern.Solid;
                     borderLine.m_enumAntiAliasing = LineAntialias.None;
-                    borderLine.amyyx = tasiw.amvim;
+                    borderLine.amyyx = global::ElvaRo.RenderingDefinitions.LineJointMitering.amvim;
                     // The border clip grows by half the border width on every side plus one pixel,
                     // so the stroke is not cut off at the edges.
                     RectangleRD borderClip = new RectangleRD(gradientRect.Left - borderWidth / 2f, gradientRect.Top - borderWidth / 2f, gradientRect.Right + borderWidth / 2f - (gradientRect.Left - borderWidth / 2f) + 1f, gradientRect.Bottom + borderWidth / 2f - (gradientRect.Top - borderWidth / 2f) + 1f);
                     if (amxzt(legendBox, ref borderClip, true))
                     {
-                        oldClip = amxhg.amwbt();
-                        amxhg.amwbu(borderClip);
-                        amxhg.amwbf(amxhg.amwbp(new PointFloat[]{new PointFloat(gradientRect.Left - borderWidth / 2f, gradientRect.Top - borderWidth / 2f), new PointFloat(gradientRect.Right + borderWidth / 2f, gradientRect.Top - borderWidth / 2f), new PointFloat(gradientRect.Right + borderWidth / 2f, gradientRect.Top - borderWidth / 2f), new PointFloat(gradientRect.Right + borderWidth / 2f, gradientRect.Bottom + borderWidth / 2f), new PointFloat(gradientRect.Left - borderWidth / 2f, gradientRect.Bottom + borderWidth / 2f), new PointFloat(gradientRect.Right + borderWidth / 2f, gradientRect.Bottom + borderWidth / 2f), new PointFloat(gradientRect.Left - borderWidth / 2f, gradientRect.Bottom + borderWidth / 2f), new PointFloat(gradientRect.Left - borderWidth / 2f, gradientRect.Top - borderWidth / 2f)}, true, borderLine, false), true);
-                        amxhg.amwbu(oldClip);
+                        oldClip = amxhg.GetClipRect();
+                        amxhg.SetClipRect(borderClip);
+                        amxhg.DrawPrimitive(amxhg.CreateLine(new PointFloat[]{new PointFloat(gradientRect.Left - borderWidth / 2f, gradientRect.Top - borderWidth / 2f), new PointFloat(gradientRect.Right + borderWidth / 2f, gradientRect.Top - borderWidth / 2f), new PointFloat(gradientRect.Right + borderWidth / 2f, gradientRect.Top - borderWidth / 2f), new PointFloat(gradientRect.Right + borderWidth / 2f, gradientRect.Bottom + borderWidth / 2f), new PointFloat(gradientRect.Left - borderWidth / 2f, gradientRect.Bottom + borderWidth / 2f), new PointFloat(gradientRect.Right + borderWidth / 2f, gradientRect.Bottom + borderWidth / 2f), new PointFloat(gradientRect.Left - borderWidth / 2f, gradientRect.Bottom + borderWidth / 2f), new PointFloat(gradientRect.Left - borderWidth / 2f, gradientRect.Top - borderWidth / 2f)}, true, borderLine, false), true);
+                        amxhg.SetClipRect(oldClip);
                     }
                     borderLine.Dispose();
                 }
@@ -380,12 +380,12 @@ namespace ElvaRo.WPF.ChartingMVVM
                 m_viewXY.analy = new RectangleRD((float)((int)clipRect.X), (float)((int)clipRect.Y), (float)((int)clipRect.Width), (float)((int)clipRect.Height));
                 amydq(fillStyle, stepRect, stepFill, stepRect);
                 m_viewXY.analy = oldView;
-                RectangleRD oldClip = amxhg.amwbt();
-                amxhg.amwbu(clipRect);
+                RectangleRD oldClip = amxhg.GetClipRect();
+                amxhg.SetClipRect(clipRect);
                 // The grid is drawn with the full scale width, but the clip set just above limits
                 // it to the first step's rectangle.
                 amydk(series, left, top, gridWidth, gridHeight, (float)scaleSize, scaleThickness, steps, 0);
-                amxhg.amwbu(oldClip);
+                amxhg.SetClipRect(oldClip);
             }
             // Value labels sit below the scale by gap plus twice the border width.
             int labelGap = surfaceLegend.m_iScaleBorderWidth * 2;
@@ -442,10 +442,10 @@ namespace ElvaRo.WPF.ChartingMVVM
                     m_viewXY.analy = new RectangleRD((float)((int)clipRect.X), (float)((int)clipRect.Y), (float)((int)clipRect.Width), (float)((int)clipRect.Height));
                     amydq(fillStyle, stepRect, stepFill, stepRect);
                     m_viewXY.analy = oldView;
-                    RectangleRD oldClip = amxhg.amwbt();
-                    amxhg.amwbu(clipRect);
+                    RectangleRD oldClip = amxhg.GetClipRect();
+                    amxhg.SetClipRect(clipRect);
                     amydk(series, stepLeft, top, gridWidth, gridHeight, stepWidth, scaleThickness, steps, step);
-                    amxhg.amwbu(oldClip);
+                    amxhg.SetClipRect(oldClip);
                 }
                 // No separator follows the last step, because the border closes that edge.
                 if (0 < separatorWidth && step < stepCount - 1)
@@ -512,8 +512,8 @@ namespace ElvaRo.WPF.ChartingMVVM
             RectangleRD scaleRect = new RectangleRD(left, top, scaleLength, scaleThickness);
             if (amxzt(legendBox, ref scaleRect, true))
             {
-                RectangleRD oldClip = amxhg.amwbt();
-                amxhg.amwbu(scaleRect);
+                RectangleRD oldClip = amxhg.GetClipRect();
+                amxhg.SetClipRect(scaleRect);
                 // Separators are collected during the step loop and drawn here, after every step
                 // fill, so no step fill can paint over them. Each separator fill is disposed once
                 // it is drawn.
@@ -523,7 +523,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     amycu(separatorRects[index], separatorFills[index], false);
                     separatorFills[index].Dispose();
                 }
-                amxhg.amwbu(oldClip);
+                amxhg.SetClipRect(oldClip);
             }
             float borderLeft = (float)(left - borderWidth / 2f);
             float borderTop = (float)(top - borderWidth / 2f);
@@ -538,11 +538,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                 borderLine.m_dWidth = borderWidth;
                 borderLine.m_enumPattern = LinePattern.Solid;
                 borderLine.m_enumAntiAliasing = LineAntialias.None;
-                borderLine.amyyx = tasiw.amvim;
-                RectangleRD oldClip = amxhg.amwbt();
-                amxhg.amwbu(clipRect);
-                amxhg.amwbf(amxhg.amwbp(new PointFloat[]{new PointFloat(borderLeft - borderWidth / 2f, borderTop), new PointFloat(borderRight + borderWidth / 2f, borderTop), new PointFloat(borderRight, borderTop), new PointFloat(borderRight, borderBottom), new PointFloat(borderLeft - borderWidth / 2f, borderBottom), new PointFloat(borderRight + borderWidth / 2f, borderBottom), new PointFloat(borderLeft, borderBottom), new PointFloat(borderLeft, borderTop)}, true, borderLine, false), true);
-                amxhg.amwbu(oldClip);
+                borderLine.amyyx = global::ElvaRo.RenderingDefinitions.LineJointMitering.amvim;
+                RectangleRD oldClip = amxhg.GetClipRect();
+                amxhg.SetClipRect(clipRect);
+                amxhg.DrawPrimitive(amxhg.CreateLine(new PointFloat[]{new PointFloat(borderLeft - borderWidth / 2f, borderTop), new PointFloat(borderRight + borderWidth / 2f, borderTop), new PointFloat(borderRight, borderTop), new PointFloat(borderRight, borderBottom), new PointFloat(borderLeft - borderWidth / 2f, borderBottom), new PointFloat(borderRight + borderWidth / 2f, borderBottom), new PointFloat(borderLeft, borderBottom), new PointFloat(borderLeft, borderTop)}, true, borderLine, false), true);
+                amxhg.SetClipRect(oldClip);
             }
             if (stepFill != null)
                 stepFill.Dispose();

@@ -62,9 +62,9 @@ namespace ElvaRo.WPF.ChartingMVVM
 			if( oOveralyLabel.m_bLimitInsideGraphMargins )
 			{
 				//Save original zoom state
-				rectPrevClip = amxhg.amwbt();
+				rectPrevClip = amxhg.GetClipRect();
 				
-				amxhg.amwbu( m_viewXY.analx );
+				amxhg.SetClipRect( m_viewXY.analx );
 			}
 
 			#endregion
@@ -125,9 +125,9 @@ namespace ElvaRo.WPF.ChartingMVVM
 					// With margin limiting on, the margin clip set above is combined with the
 					// label area through amvlm. Otherwise the label area alone is used.
 					if( oOveralyLabel.m_bLimitInsideGraphMargins )
-						amxhg.amwbu( RectangleRD.amvlm( amxhg.amwbt(), rectXYArea ) );
+						amxhg.SetClipRect( RectangleRD.amvlm( amxhg.GetClipRect(), rectXYArea ) );
 					else 
-						amxhg.amwbu( rectXYArea );
+						amxhg.SetClipRect( rectXYArea );
 				}
 
 				// Shadow copies are drawn before the main text at line 160, so the text ends up on
@@ -140,7 +140,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 						( Point1.X + oOveralyLabel.m_textStyle.m_offset.m_iX + oOveralyLabel.m_textStyle.m_shadow.m_offset.m_iX ),
 						( float )
 						( Point1.Y + oOveralyLabel.m_textStyle.m_offset.m_iY + oOveralyLabel.m_textStyle.m_shadow.m_offset.m_iY ) );
-					amxhg.amwbz( oOveralyLabel.m_strText, pointShadow, textLocation,
+					amxhg.DrawText( oOveralyLabel.m_strText, pointShadow, textLocation,
 						oOveralyLabel.m_textStyle.amuxw,
 						oOveralyLabel.m_textStyle.m_shadow.amvlw,
 						oOveralyLabel.m_textStyle.m_dAngle + oOveralyLabel.m_dAngle,
@@ -161,7 +161,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 							( Point1.X + oOveralyLabel.m_textStyle.m_offset.m_iX + arr_x[ i ] ),
 							( float )
 							( Point1.Y + oOveralyLabel.m_textStyle.m_offset.m_iY + arr_y[ i ] ) );
-						amxhg.amwbz( oOveralyLabel.m_strText, pointShadow, textLocation,
+						amxhg.DrawText( oOveralyLabel.m_strText, pointShadow, textLocation,
 							oOveralyLabel.m_textStyle.amuxw,
 							oOveralyLabel.m_textStyle.m_shadow.amzrs,
 							oOveralyLabel.m_textStyle.m_dAngle + oOveralyLabel.m_dAngle,
@@ -170,7 +170,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				}
 				// The main text is always drawn last, with its own offset but no shadow offset.
 				// Its measured rectangle is written back into amvlr by ref.
-				amxhg.amwbz( oOveralyLabel.m_strText, new PointFloat( ( float )
+				amxhg.DrawText( oOveralyLabel.m_strText, new PointFloat( ( float )
 					( Point1.X + oOveralyLabel.m_textStyle.m_offset.m_iX ),
 					( float )
 					( Point1.Y + oOveralyLabel.m_textStyle.m_offset.m_iY ) ), textLocation,
@@ -183,7 +183,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			if( oOveralyLabel.m_bLimitInsideGraphMargins || bCutText )
 			{
 				//Restore original zoom state
-				amxhg.amwbu( rectPrevClip );
+				amxhg.SetClipRect( rectPrevClip );
 			}
 		}
 
@@ -325,11 +325,11 @@ namespace ElvaRo.WPF.ChartingMVVM
 			}
             if( amxhf.amvzh == global::tasnm.amwks )
             {
-                amxhg.amwam.amvwe( bmpTemp, global::tasnc.amwjd( rdMarginArea ), global::tasnc.amwjd( rdArea ) );
+                amxhg.m_vectorWriter.amvwe( bmpTemp, global::tasnc.amwjd( rdMarginArea ), global::tasnc.amwjd( rdArea ) );
             }
             else
             {
-				amxhg.amwal.DrawImage( bmpTemp, global::tasnc.amwjd( rdMarginArea ), global::tasnc.amwjd( rdArea ), GraphicsUnit.Pixel );
+				amxhg.m_graphics.DrawImage( bmpTemp, global::tasnc.amwjd( rdMarginArea ), global::tasnc.amwjd( rdArea ), GraphicsUnit.Pixel );
             }
 			
 			bmpTemp.Dispose();

@@ -233,7 +233,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     // The built data is added to the same bar entry it was built
                                     // from.
                                     series.m_listBarsData[dataArrayIndex].AddRenderData(rda);
-                                    this.m_rd.SetAntialias(prevAntialiasing);
+                                    this.m_rd.EnableAntiAlias(prevAntialiasing);
                                     object renderTarget = null;
                                     if (!styledFill)
                                     {
@@ -286,7 +286,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 if (rda != null)
                                 {
                                     series.m_listBarsData2[dataArrayIndex].AddRenderData(rda);
-                                    this.m_rd.SetAntialias(prevAntialiasing);
+                                    this.m_rd.EnableAntiAlias(prevAntialiasing);
                                     object renderTarget2 = null;
                                     if (!styledFill)
                                     {
@@ -355,7 +355,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                             if (rda != null)
                                             {
                                                 series.m_listConvertedPointsLow[dataArrayIndex].AddRenderData(rda);
-                                                this.m_rd.SetAntialias(antiAliasLow);
+                                                this.m_rd.EnableAntiAlias(antiAliasLow);
                                                 this.m_rd.RenderCurve(rda);
                                                 rda = null;
                                             }
@@ -371,7 +371,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                             if (rda != null)
                                             {
                                                 series.m_listConvertedPoints[dataArrayIndex].AddRenderData(rda);
-                                                this.m_rd.SetAntialias(antialiasing);
+                                                this.m_rd.EnableAntiAlias(antialiasing);
                                                 this.m_rd.RenderCurve(rda);
                                             }
                                         }
@@ -430,7 +430,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                                         if (rda2 != null)
                                         {
-                                            this.m_rd.SetAntialias(antiAliasLow);
+                                            this.m_rd.EnableAntiAlias(antiAliasLow);
 
                                             if (useInstancedLineEffect)
                                                 this.m_rd.RenderInstancedLine(series.m_materialInstancedLineLow1, rda2, series.m_useReversedIndices);
@@ -477,7 +477,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                                         if (rda2 != null)
                                         {
-                                            this.m_rd.SetAntialias(antialiasing);
+                                            this.m_rd.EnableAntiAlias(antialiasing);
 
                                             if (useInstancedLineEffect)
                                                 this.m_rd.RenderInstancedLine(series.m_materialInstancedLine1, rda2, series.m_useReversedIndices);
@@ -529,7 +529,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     // points. The high style, or else the general point style, is
                                     // set before the high points.
                                     if (series.m_pointStyleLow != null)
-                                        this.m_rd.SetAntialias(series.m_pointStyleLow.m_bAntialiasing);
+                                        this.m_rd.EnableAntiAlias(series.m_pointStyleLow.m_bAntialiasing);
 
                                     if (colorMat != null)
                                     {
@@ -545,9 +545,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     }
 
                                     if (series.m_pointStyleHigh != null)
-                                        this.m_rd.SetAntialias(series.m_pointStyleHigh.m_bAntialiasing);
+                                        this.m_rd.EnableAntiAlias(series.m_pointStyleHigh.m_bAntialiasing);
                                     else if (series.m_pointStyle != null)
-                                        this.m_rd.SetAntialias(series.m_pointStyle.m_bAntialiasing);
+                                        this.m_rd.EnableAntiAlias(series.m_pointStyle.m_bAntialiasing);
 
                                     if (rdaPh != null)
                                     {
@@ -579,7 +579,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 {
                                     // The built data is appended to the list it was built from.
                                     series.m_listBarsDataHorizontal.Add(rda);
-                                    this.m_rd.SetAntialias(prevAntialiasing);
+                                    this.m_rd.EnableAntiAlias(prevAntialiasing);
                                     this.m_rd.StateBegin(amxbo, 0);
                                     this.m_rd.StateSetData(rda);
                                     if (colorMat != null)
@@ -591,7 +591,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 if (rda != null)
                                 {
                                     series.m_listBarsDataHorizontal2.Add(rda);
-                                    this.m_rd.SetAntialias(prevAntialiasing);
+                                    this.m_rd.EnableAntiAlias(prevAntialiasing);
                                     this.m_rd.StateBegin(amxbo, 0);
                                     this.m_rd.StateSetData(rda);
                                     if (colorMat != null)
@@ -628,7 +628,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     if (rda != null)
                                     {
                                         series.m_listTempLinesLow.Add(rda);
-                                        this.m_rd.SetAntialias(antiAliasLow);
+                                        this.m_rd.EnableAntiAlias(antiAliasLow);
                                         this.m_rd.RenderCurve(rda);
                                     }
 
@@ -637,7 +637,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     if (rda != null)
                                     {
                                         series.m_listTempLinesHigh.Add(rda);
-                                        this.m_rd.SetAntialias(antialiasing);
+                                        this.m_rd.EnableAntiAlias(antialiasing);
                                         this.m_rd.RenderCurve(rda);
                                     }
 
@@ -661,7 +661,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                         series.m_listTempBarsLow.Add(rda);
                                         // Unlike the vertical path, both point styles are read
                                         // here without a null test.
-                                        this.m_rd.SetAntialias(series.m_pointStyleLow.m_bAntialiasing);
+                                        this.m_rd.EnableAntiAlias(series.m_pointStyleLow.m_bAntialiasing);
                                         this.m_rd.RenderCurve(rda);
                                     }
 
@@ -669,7 +669,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     if (rda2 != null)
                                     {
                                         series.m_listTempBarsHigh.Add(rda2);
-                                        this.m_rd.SetAntialias(series.m_pointStyleHigh.m_bAntialiasing);
+                                        this.m_rd.EnableAntiAlias(series.m_pointStyleHigh.m_bAntialiasing);
                                         this.m_rd.RenderCurve(rda2);
                                     }
 
@@ -695,7 +695,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             
             // Restores the antialias setting saved at entry and the clip of the whole layout
             // rectangle for the next caller.
-            this.m_rd.SetAntialias(prevAa);
+            this.m_rd.EnableAntiAlias(prevAa);
             this.m_rd.SetClipRect(rectAll);
         } // private void RenderBars(IList<HighLowSeriesBase> a_seriesList, int a_dataIndex, AxisX xAxis, double a_min, double a_max, bool a_bDrawToOffscreenBuffer, int a_renderBarIndex)
     }

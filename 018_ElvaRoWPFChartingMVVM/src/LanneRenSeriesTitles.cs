@@ -507,10 +507,10 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     // The clip is narrowed to the stack segment only while the box
                                     // is drawn, and restored right after. The text itself is
                                     // clipped later, when its list is drawn.
-                                    RenderingDefinitions.RectangleRD clip = amxhg.amwbt();
+                                    RenderingDefinitions.RectangleRD clip = amxhg.GetClipRect();
                                     if (series.m_bLimitYToStackSegment)
                                     {
-                                        amxhg.amwbu(new RenderingDefinitions.RectangleRD(clip.X, segmentTop, clip.Width, segmentHeight));
+                                        amxhg.SetClipRect(new RenderingDefinitions.RectangleRD(clip.X, segmentTop, clip.Width, segmentHeight));
                                     }
                                     amyco(bounds, new RenderingDefinitions.PointFloat(0.5f, 0.5f), title.m_fill, limitInsideMargins, m_viewXY.analy, title.m_dAngle, title.m_border.m_style, (float)title.m_border.m_dWidth, title.m_border.amyme, title.m_border.amymf);
                                     // When this title is the one held in m_viewXY.anaby.amuyx and
@@ -522,7 +522,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     }
                                     if (series.m_bLimitYToStackSegment)
                                     {
-                                        amxhg.amwbu(clip);
+                                        amxhg.SetClipRect(clip);
                                     }
                                     // Shadow texts are added ahead of the title text, so they come
                                     // first in the list that gets drawn.
@@ -695,12 +695,12 @@ namespace ElvaRo.WPF.ChartingMVVM
             if (unclippedTexts.Count > 0)
             {
                 // Unclipped texts are drawn under whatever clip is current.
-                amxhg.amwbs(unclippedTexts);
+                amxhg.DrawTexts(unclippedTexts);
             }
 
             if (segmentTexts.Count > 0)
             {
-                RenderingDefinitions.RectangleRD savedClip = amxhg.amwbt();
+                RenderingDefinitions.RectangleRD savedClip = amxhg.GetClipRect();
                 foreach (global::ElvaRo.RenderingDefinitions.BatchTextDrawItem text in segmentTexts)
                 {
                     // Each text is clipped to its owner's Y-axis segment across the graph width
@@ -717,21 +717,21 @@ namespace ElvaRo.WPF.ChartingMVVM
                         {
                             owner.amzcq.GetGraphSegmentTopAndHeight(out top, out height);
                         }
-                        amxhg.amwbu(new RenderingDefinitions.RectangleRD(m_viewXY.analy.X, top, m_viewXY.analy.Width, height));
-                        amxhg.amwbz(text.amvlq, text.amvlv, text.amvmd, text.amuxw, text.amvlw, text.amvlz, ref text.amvma);
+                        amxhg.SetClipRect(new RenderingDefinitions.RectangleRD(m_viewXY.analy.X, top, m_viewXY.analy.Width, height));
+                        amxhg.DrawText(text.amvlq, text.amvlv, text.amvmd, text.amuxw, text.amvlw, text.amvlz, ref text.amvma);
                     }
                 }
                 // The caller's clip is restored once, after all segment texts are drawn.
-                amxhg.amwbu(savedClip);
+                amxhg.SetClipRect(savedClip);
             }
 
             if (marginTexts.Count > 0)
             {
-                RenderingDefinitions.RectangleRD savedClip = amxhg.amwbt();
+                RenderingDefinitions.RectangleRD savedClip = amxhg.GetClipRect();
                 // Margin texts share a single clip to analx, which is restored afterwards.
-                amxhg.amwbu(m_viewXY.analx);
-                amxhg.amwbs(marginTexts);
-                amxhg.amwbu(savedClip);
+                amxhg.SetClipRect(m_viewXY.analx);
+                amxhg.DrawTexts(marginTexts);
+                amxhg.SetClipRect(savedClip);
             }
         }
     }

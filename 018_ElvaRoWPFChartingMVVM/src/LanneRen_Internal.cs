@@ -34,7 +34,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 bool bTransformReset = false;
                 // The window is reset to amxhk for every axis, so a segment window set for the
                 // previous axis never carries over.
-                amxhg.SetWindow(amxhk);
+                amxhg.SetClipRect(amxhk);
                 // An axis whose segment index is out of range keeps the amxhk window.
                 if (0 <= iIndex && iIndex < m_viewXY.m_segmentLayout.SegmentCount)
                 {
@@ -47,7 +47,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         axisX.m_rdAxisPosition.Width,
                         m_viewXY.m_segmentLayout.SegmentBottoms[iIndex] - m_viewXY.m_segmentLayout.SegmentTops[iIndex]);
 
-                    amxhg.SetWindow(rectangle);
+                    amxhg.SetClipRect(rectangle);
                     bTransformReset = true;
                 }
                 
@@ -71,7 +71,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // amxhk stays in place.
                 if (bTransformReset)
                 {
-                    amxhg.SetWindow(RectangleRD.Empty);
+                    amxhg.SetClipRect(RectangleRD.Empty);
                 }
             }
         }
@@ -176,8 +176,8 @@ namespace ElvaRo.WPF.ChartingMVVM
             }
             // Both the window and the transform are saved here and restored at the end, so tile
             // drawing leaves the caller's state as it found it.
-            RectangleRD rect = amxhg.GetWindow();
-            amxhg.SetWindow(m_viewXY.m_rdInnerPosition);
+            RectangleRD rect = amxhg.GetClipRect();
+            amxhg.SetClipRect(m_viewXY.m_rdInnerPosition);
 
             System.Drawing.Drawing2D.Matrix matrix;
             if (amxhf.m_renderState == ChartRenderState.dxStateBufferRenderingMode)
@@ -223,7 +223,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             }
 
 
-            amxhg.SetWindow(rect);
+            amxhg.SetClipRect(rect);
         }
 
         private void WriteLicenseString()
@@ -352,7 +352,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             // the previous.
             WriteMapBackgrounds(map);
 
-            amxhg.SetWindow(m_viewXY.m_rdInnerPosition);
+            amxhg.SetClipRect(m_viewXY.m_rdInnerPosition);
             WriteMapLayers(map, 0, map.m_layers.Length - 1);
             WriteMapCities(map);
         }
@@ -394,7 +394,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     GraphicsBitmap gb = new GraphicsBitmap(drawingBitmapFill);
                     fill.m_image = System.Windows.Media.Imaging.BitmapFrame.Create(BitmapFrameConverter.DrawingBitmapToBitmapFrame(gb));
 
-                    amxhg.SetWindow(m_viewXY.m_rdInnerPosition);
+                    amxhg.SetClipRect(m_viewXY.m_rdInnerPosition);
                     amxhg.BitBltRect(
                         pnScale,
                         pnPosition,
@@ -424,7 +424,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 return;
             }
 
-            amxhg.SetWindow(m_viewXY.m_rdInnerPosition);
+            amxhg.SetClipRect(m_viewXY.m_rdInnerPosition);
             int iConut = map.m_layers.Length;
             List<int> priorities = new System.Collections.Generic.List<int>(iConut);
             for (int i = 0; i < iConut; i++)
@@ -621,7 +621,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             {
                 return;
             }
-            amxhg.SetWindow(m_viewXY.m_rdInnerPosition);
+            amxhg.SetClipRect(m_viewXY.m_rdInnerPosition);
             float fTop = 0;
             float fHeight = 0;
             map.m_axisY.GetGraphSegmentTopAndHeight(out fTop, out fHeight);
@@ -761,7 +761,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 }
                 fillHelper.Dispose();
 
-                amxhg.SetWindow(m_viewXY.m_rdInnerPosition);
+                amxhg.SetClipRect(m_viewXY.m_rdInnerPosition);
             }
 
             bool bHatching = false;
@@ -804,7 +804,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
         private void WriteMapCities(ElvaRo.WPF.ChartingMVVM.Maps.Map map)
         {
-            amxhg.SetWindow(m_viewXY.m_rdInnerPosition);
+            amxhg.SetClipRect(m_viewXY.m_rdInnerPosition);
             int iIndex = m_viewXY.m_map.m_cityOptions.m_listPopulationCategories.Count;
             if (m_viewXY.m_map.m_arrayPopulatedCities == null)
             {

@@ -63,10 +63,10 @@ namespace ElvaRo.WPF.ChartingMVVM
 						{
 							// The current clip rectangle is saved and restored around the icon
 							// draw, so later drawing is not clipped to the icon.
-							RectangleRD rectangle = m_rd.GetRect();
-							m_rd.SetRect(rectangleAreaIcon);
+							RectangleRD rectangle = m_rd.GetClipRect();
+							m_rd.SetClipRect(rectangleAreaIcon);
 							m_rd.DrawRawPath(seriesBaseRound.m_areaIconPolygon);
-							m_rd.SetRect(rectangle);
+							m_rd.SetClipRect(rectangle);
 						}
 					}
 
@@ -82,10 +82,10 @@ namespace ElvaRo.WPF.ChartingMVVM
 						RectangleRD rectangleLineIcon = new RectangleRD((float)iconX, (float)(iconCenterY - iconHeight / 2), (float)iconWidth, (float)iconHeight);
 						if (FitRectToLegendBox(p_legendBox, ref rectangleLineIcon, false))
 						{
-							RectangleRD rectangle = m_rd.GetRect();
-							m_rd.SetRect(rectangleLineIcon);
+							RectangleRD rectangle = m_rd.GetClipRect();
+							m_rd.SetClipRect(rectangleLineIcon);
 							m_rd.DrawRawPath(seriesBaseRound.m_lineIconPath);
-							m_rd.SetRect(rectangle);
+							m_rd.SetClipRect(rectangle);
 						}
 					}
 
@@ -120,14 +120,14 @@ namespace ElvaRo.WPF.ChartingMVVM
 						RectangleRD rectanglePointIcon = new RectangleRD((float)iconX, (float)(iconCenterY - iconHeight / 2), (float)iconWidth, (float)iconHeight);
 						if (FitRectToLegendBox(p_legendBox, ref rectanglePointIcon, false))
 						{
-							RectangleRD rectangle = m_rd.GetRect();
-							m_rd.SetRect(rectanglePointIcon);
+							RectangleRD rectangle = m_rd.GetClipRect();
+							m_rd.SetClipRect(rectanglePointIcon);
 							// Antialiasing is on only for the point icon and is switched off right
 							// after.
-							m_rd.SetAntialiasing(true);
+							m_rd.EnableAntiAlias(true);
 							m_rd.DrawRawPath(seriesBaseRound.m_pointIconPath);
-							m_rd.SetAntialiasing(false);
-							m_rd.SetRect(rectangle);
+							m_rd.EnableAntiAlias(false);
+							m_rd.SetClipRect(rectangle);
 						}
 					}
 				}
@@ -243,10 +243,10 @@ namespace ElvaRo.WPF.ChartingMVVM
 				RectangleRD rectangleBox = new RectangleRD((float)checkBoxX, (float)checkBoxY, (float)checkBoxSize, (float)checkBoxSize);
 				if (FitRectToLegendBox(p_legendBox, ref rectangleBox, false))
 				{
-					RectangleRD rectangle = m_rd.GetRect();
-					m_rd.SetRect(rectangleBox);
+					RectangleRD rectangle = m_rd.GetClipRect();
+					m_rd.SetClipRect(rectangleBox);
 					m_rd.DrawSelectionBox(checkBoxX, checkBoxY, checkBoxSize, p_legendBox.m_ActiveColor, bVisible, viewRoundBase.m_legendBox.m_enumCheckBoxStyle, viewRoundBase.m_legendBox.m_SelectionBoxBackColor);
-					m_rd.SetRect(rectangle);
+					m_rd.SetClipRect(rectangle);
 				}
 			}
 		}
@@ -318,7 +318,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				anno.UpdatePosition(-1d, -1d, 0);
 
 			// The clip rectangle is reset to empty before the annotation is drawn.
-			m_rd.SetRect(RectangleRD.Empty);
+			m_rd.SetClipRect(RectangleRD.Empty);
 			Impl_DrawAnnotation(anno, localItemLinkColl);
 		}
 
@@ -339,7 +339,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			}
 			// Antialiasing is enabled only for an antialias level above 1. It is switched off
 			// again after the try block, including after a caught exception.
-			m_rd.SetAntialiasing(1 < m_renderOptions.m_uiAntiAliasLevel);
+			m_rd.EnableAntiAlias(1 < m_renderOptions.m_uiAntiAliasLevel);
 
 			if (m_viewSmith.CheckInputBuffers())
 				m_viewSmith.PrepareInputBuffers();
@@ -352,7 +352,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 					// The drawing rectangle is stretched over the whole canvas before the
 					// background is drawn.
 					RectangleRD rectStretch = new RectangleRD(0f, 0f, m_viewSmith.m_canvasSize.X, m_viewSmith.m_canvasSize.Y);
-					m_rd.SetRect(rectStretch);
+					m_rd.SetClipRect(rectStretch);
 				}
 				Impl_DrawBackground();
 
@@ -395,7 +395,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				ReportInformationMessage(MessageSeverity.Warning, MessageType.DrawingOfImageFailed, this, exc.ToString(), exc.StackTrace, false, exc);
 			}
 
-			m_rd.SetAntialiasing(false);
+			m_rd.EnableAntiAlias(false);
 			m_viewSmith.ExportProperties();
 		}
 
@@ -449,7 +449,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				return;
 
 			// Grid pattern layers:
-			m_rd.SetAntialiasing(axis.m_bAntialiasing);
+			m_rd.EnableAntiAlias(axis.m_bAntialiasing);
 			if (axis.polyMajorGridCircularStraight != null)
 			{
 				foreach (RenderingEngineObject poly in axis.polyMajorGridCircularStraight)
@@ -579,7 +579,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				// The outer points are recalculated only after styles change.
 				axis.Impl_CalculateOuterPts();
 			}
-			m_rd.SetAntialiasing(axis.m_bAntialiasing);
+			m_rd.EnableAntiAlias(axis.m_bAntialiasing);
 
 			// --- Axis Line ---
 			if (axis.m_bDiamAxisLineVisible)

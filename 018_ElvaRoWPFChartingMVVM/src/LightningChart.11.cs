@@ -109,7 +109,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                     // Antialiasing is on only for LineAntialias.Normal. It is switched off again
                     // after the lines, so the title and the next series start with it off.
-                    m_rd.RenderState_AntiAliasing(sr.m_lineStyle.m_enumAntiAliasing == LineAntialias.Normal); //antialiasing filter
+                    m_rd.EnableAntiAlias(sr.m_lineStyle.m_enumAntiAliasing == LineAntialias.Normal); //antialiasing filter
 
                     if (sr.m_lineSegments != null)
                         m_rd.DrawLineSegments(sr.m_lineSegments);
@@ -117,7 +117,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         m_rd.DrawLineSegments(sr.m_lineCircles);
 
 
-                    m_rd.RenderState_AntiAliasing(false);
+                    m_rd.EnableAntiAlias(false);
 
                     if (sr.m_title.m_bVisible)
                     {
@@ -245,7 +245,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
             // Antialiasing is off for the whole legend box, including the frame drawn by
             // renderLegendBox.
-            m_rd.RenderState_AntiAliasing(false);
+            m_rd.EnableAntiAlias(false);
             LegendBoxRound lb = m_viewSmith.m_legendBox;
             if (lb != null)
                 lb.calcAllTransf(m_viewSmith);
@@ -374,9 +374,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                     if (rdRectangleLegent.Height > 0 && rdRectangleLegent.Width > 0)
                     {
                         RectangleRD rd = m_rd.RenderState_GetClipRectangle();
-                        m_rd.RenderState_SetClipRectangle(rdRectangleLegent);
+                        m_rd.SetClipRect(rdRectangleLegent);
                         m_rd.DrawTexts(arrayLegendItems, false);
-                        m_rd.RenderState_SetClipRectangle(rd);
+                        m_rd.SetClipRect(rd);
                     }
 
                 }
@@ -456,9 +456,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                     if (rdRectangleLegent.Height > 0 && rdRectangleLegent.Width > 0)
                     {
                         RectangleRD rd = m_rd.RenderState_GetClipRectangle();
-                        m_rd.RenderState_SetClipRectangle(rdRectangleLegent);
+                        m_rd.SetClipRect(rdRectangleLegent);
                         m_rd.DrawTexts(arrayLegendItems, false);
-                        m_rd.RenderState_SetClipRectangle(rd);
+                        m_rd.SetClipRect(rd);
                     }
                 }
                 #endregion
@@ -466,7 +466,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
             // The clip rectangle is reset to empty after the legend box, so later drawing is not
             // limited to the legend area.
-            m_rd.RenderState_SetClipRectangle(RectangleRD.Empty);
+            m_rd.SetClipRect(RectangleRD.Empty);
         }
         #endregion
     }

@@ -63,7 +63,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
                                     rectATitle.Cross(origRect);
                                 }
                             }
-                            m_rd.SetViewport(rectATitle);
+                            m_rd.SetViewPort(rectATitle);
                             if (lineCollection.IsHighlighted()) {
                                 if (lineCollection.m_mouseHighlight == Highlight.Blink) {
                                     lineCollection.SetMouseHighlightFromTimer(yIndex, false);

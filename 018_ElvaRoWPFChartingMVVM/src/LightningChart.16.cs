@@ -199,7 +199,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                   if (bRenderDirect == false)
                   {
                     // In callback mode the surface clip is reset before each band is drawn.
-                    amxhg.amwbu(RectangleRD.Empty);
+                    amxhg.SetClipRect(RectangleRD.Empty);
                   }
 
                   if (oBand.m_enumBinding == AxisBinding.YAxis)
@@ -365,7 +365,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                       if (bSeparateClip == true)
                       {
-                        amxhg.amwbu(rdPlottingBand);
+                        amxhg.SetClipRect(rdPlottingBand);
                       }
 
                       bool bBandUsesPlotMatrix = oBand.ancwk != null;
@@ -395,10 +395,10 @@ namespace ElvaRo.WPF.ChartingMVVM
                         {
                           GeometryForCallback firstSectionPlotMatrixGeometry = amyce(oBand, dMin, dMax, segmentTop, segmentHeight);
 
-                          amxhg.amwbi();
-                          amxhg.amwbg(amxhi);
-                          amxhg.amwbk(firstSectionPlotMatrixGeometry);
-                          amxhg.amwbj();
+                          amxhg.ResetClipPaths();
+                          amxhg.AddClipRegion(amxhi);
+                          amxhg.AddExcludedRegion(firstSectionPlotMatrixGeometry);
+                          amxhg.ApplyClipPaths();
 
                           GeometryRD.amuzh(firstSectionPlotMatrixGeometry);
                         }
@@ -415,7 +415,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                       // plot-matrix geometry has been applied.
                       if (bRenderDirect == false && bSeparateClip == false)
                       {
-                        amxhg.amwbu(rdPlottingBand);
+                        amxhg.SetClipRect(rdPlottingBand);
                       }
 
                       if (bRenderDirect == true)
@@ -462,8 +462,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                         }
                         else
                         {
-                          amxhg.amwbi();
-                          amxhg.amwbl();
+                          amxhg.ResetClipPaths();
+                          amxhg.RestoreClipRect();
                         }
                       }
 
@@ -475,7 +475,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                       }
                       else
                       {
-                        amxhg.amwbu(rectClip);
+                        amxhg.SetClipRect(rectClip);
                       }
                     }
                   }
@@ -597,7 +597,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                       if (bSeparateClip == true)
                       {
-                        amxhg.amwbu(rdPlottingBand);
+                        amxhg.SetClipRect(rdPlottingBand);
                       }
 
                       bool bBandUsesPlotMatrix = oBand.ancwk != null;
@@ -624,10 +624,10 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                           GeometryForCallback listGeometriesForCallback0 = amyce(oBand, dMin, dMax, m_viewXY.analy.Top, m_viewXY.analy.Height);
 
-                          amxhg.amwbi();
-                          amxhg.amwbg(amxhi);
-                          amxhg.amwbk(listGeometriesForCallback0);
-                          amxhg.amwbj();
+                          amxhg.ResetClipPaths();
+                          amxhg.AddClipRegion(amxhi);
+                          amxhg.AddExcludedRegion(listGeometriesForCallback0);
+                          amxhg.ApplyClipPaths();
 
                           GeometryRD.amuzh(listGeometriesForCallback0);
 
@@ -641,7 +641,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                       if (bRenderDirect == false && bSeparateClip == false)
                       {
-                        amxhg.amwbu(rdPlottingBand);
+                        amxhg.SetClipRect(rdPlottingBand);
                       }
 
                       if (bRenderDirect == true)
@@ -700,8 +700,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                         }
                         else
                         {
-                          amxhg.amwbi();
-                          amxhg.amwbl();
+                          amxhg.ResetClipPaths();
+                          amxhg.RestoreClipRect();
 
                         }
                       }

@@ -471,7 +471,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 if (bRendererRegion) {
                     return m_rd.MakeRectListDrawData(listRegions.ToArray(), ColorRD.White, ColorRD.White, tasil.amtzx, 0f, ColorRD.White);
                 }
-                return amxhg.amwby(listRegions.ToArray(), ColorRD.White, ColorRD.White, tasil.amtzx, 0f, ColorRD.White);
+                return amxhg.CreateRectangles(listRegions.ToArray(), ColorRD.White, ColorRD.White, tasil.amtzx, 0f, ColorRD.White);
             }
             return null;
         }

@@ -262,23 +262,23 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
                 title.m_border.m_cornerRadius, false);
             // The previous clip is restored once the title is rendered, so later drawing is not
             // affected.
-            var previousClip = m_rd.GetClipRectangle();
+            var previousClip = m_rd.GetClipRect();
             if (title.m_bLimitInsideGraphMargins)
             {
                 var graphClip = m_viewXY.m_rectGraphClip;
                 // X-bound titles are clipped to the horizontal extent of their own X segment.
                 if (band.m_enumBinding == AxisBinding.XAxis1)
-                    m_rd.SetClipRectangle(new RectangleRD(segmentBounds.X, graphClip.Y, segmentBounds.Width, graphClip.Height));
+                    m_rd.SetClipRect(new RectangleRD(segmentBounds.X, graphClip.Y, segmentBounds.Width, graphClip.Height));
                 else
                     m_rd.SetClipRectangle(graphClip);
             }
             else if (band.m_enumBinding == AxisBinding.XAxis1)
             {
-                m_rd.SetClipRectangle(new RectangleRD(segmentBounds.X, 0, segmentBounds.Width, amwyz));
+                m_rd.SetClipRect(new RectangleRD(segmentBounds.X, 0, segmentBounds.Width, amwyz));
             }
             else
             {
-                m_rd.SetClipRectangle(RectangleRD.Empty);
+                m_rd.SetClipRect(RectangleRD.Empty);
             }
 
             m_rd.RenderPrimitives(titlePrimitives, false);

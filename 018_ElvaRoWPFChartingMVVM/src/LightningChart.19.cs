@@ -167,8 +167,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                     {
                         // The caller's clipping is saved so it can be restored after the shadows
                         // are plotted.
-                        RectangleRD rectClipByDashBoardPrevious = m_rd.GetClippingRectangle();
-                        m_rd.ApplyClipping(rectDashBoard);
+                        RectangleRD rectClipByDashBoardPrevious = m_rd.GetClipRect();
+                        m_rd.SetClipRect(rectDashBoard);
 
                         // This array is indexed like m_listSpace. A zero width marks a bar whose
                         // shadow lies outside the dashboard.
@@ -216,7 +216,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             {
                                 RectangleRD rectClipThisSegment = new RectangleRD(rectDashBoard.Left, fTop, rectDashBoard.Width, fHeight);
                                 rectClipThisSegment.Restrict(rectDashBoard);
-                                this.m_rd.ApplyClipping(rectClipThisSegment);
+                                this.m_rd.SetClipRect(rectClipThisSegment);
                                 if(bWaterFall == true)
                                 {
                                     // Create the bar gradient
@@ -231,7 +231,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             }
                             else
                             {
-                                this.m_rd.ApplyClipping(rectDashBoard);
+                                this.m_rd.SetClipRect(rectDashBoard);
                                 if(bWaterFall == true)
                                 {
                                     // Create the bar gradient
@@ -244,7 +244,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         }
                         else
                         {
-                            this.m_rd.ApplyClipping(rectDashBoard);
+                            this.m_rd.SetClipRect(rectDashBoard);
                             if(bWaterFall == true)
                             {
                                 // Create the bar gradient
@@ -256,7 +256,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         }
 
                         this.m_rd.PlotGraphicsPrimitiveSet_BMode(xyBar.m_graphicsPrimitiveSet);
-                        this.m_rd.ApplyClipping(rectClipByDashBoardPrevious);
+                        this.m_rd.SetClipRect(rectClipByDashBoardPrevious);
                     }
                     else
                     {
@@ -301,7 +301,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                     // The clipping in force before this series is restored at the end of its
                     // iteration.
-                    RectangleRD rectClippingOfSeries = this.m_rd.GetClippingRectangle();
+                    RectangleRD rectClippingOfSeries = this.m_rd.GetClipRect();
                     bool bIsHighlightedBarSeries = xyBar.IsHighlighted();
                     ColorRD colorBorder = xyBar.m_borderColor;
                     if(bIsHighlightedBarSeries)
@@ -392,14 +392,14 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                         // Labels and bars start from dashboard clipping; per-segment clipping
                         // below narrows it further.
-                        this.m_rd.ApplyClipping(rectDashBoard);
+                        this.m_rd.SetClipRect(rectDashBoard);
 
                         //apply clipping for bar segment to stay in stack segment
                         if(xyBar.m_bLimitYToStackSegment && (enumLayout == YAxesLayout.Stacked || enumLayout == YAxesLayout.Segmented))
                         {
                             RectangleRD rectClipThisSegment = new RectangleRD(rectDashBoard.Left, fTop, rectDashBoard.Width, fHeight);
                             rectClipThisSegment.Restrict(rectDashBoard);
-                            this.m_rd.ApplyClipping(rectClipThisSegment);
+                            this.m_rd.SetClipRect(rectClipThisSegment);
 
                             if(bWaterFall == true)
                             {
@@ -414,7 +414,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         }
                         else
                         {
-                            this.m_rd.ApplyClipping(rectDashBoard);
+                            this.m_rd.SetClipRect(rectDashBoard);
                             if(bWaterFall == true)
                             {
                                 // Create the bar gradient
@@ -678,12 +678,12 @@ namespace ElvaRo.WPF.ChartingMVVM
                             // label.
                             if(showThisLabelPerStackWithProperOffset)
                             {
-                                rectPreviousClipping = this.m_rd.GetClippingRectangle();
-                                this.m_rd.ApplyClipping(RectangleRD.Empty);
+                                rectPreviousClipping = this.m_rd.GetClipRect();
+                                this.m_rd.SetClipRect(RectangleRD.Empty);
                             }
                             else
                             {
-                                this.m_rd.ApplyClipping(rectDashBoard);
+                                this.m_rd.SetClipRect(rectDashBoard);
                             }
 
                             List<GraphicsPrimitiveText> shadowFrame = new List<GraphicsPrimitiveText>();
@@ -777,16 +777,16 @@ namespace ElvaRo.WPF.ChartingMVVM
                                             // rectangle, so the label background cannot spill out
                                             // of either.
                                             rectClipThisSegment.Restrict(rectDrawn);
-                                            this.m_rd.ApplyClipping(rectClipThisSegment);
+                                            this.m_rd.SetClipRect(rectClipThisSegment);
                                         }
                                         else
                                         {
-                                            this.m_rd.ApplyClipping(rectDashBoard);
+                                            this.m_rd.SetClipRect(rectDashBoard);
                                         }
                                     }
                                     else
                                     {
-                                        this.m_rd.ApplyClipping(rectDashBoard);
+                                        this.m_rd.SetClipRect(rectDashBoard);
                                     }
                                     // The background and border are drawn before the text so the
                                     // text lands on top.
@@ -816,16 +816,16 @@ namespace ElvaRo.WPF.ChartingMVVM
                                             // dashboard; this is wider than the background clip
                                             // above.
                                             rectClipThisSegment.Restrict(rectDashBoard);
-                                            this.m_rd.ApplyClipping(rectClipThisSegment);
+                                            this.m_rd.SetClipRect(rectClipThisSegment);
                                         }
                                         else
                                         {
-                                            this.m_rd.ApplyClipping(rectDashBoard);
+                                            this.m_rd.SetClipRect(rectDashBoard);
                                         }
                                     }
                                     else
                                     {
-                                        this.m_rd.ApplyClipping(rectDashBoard);
+                                        this.m_rd.SetClipRect(rectDashBoard);
                                     }
                                     this.m_rd.PlotChain(shadowFrame, false);
                                 }
@@ -833,12 +833,12 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                             if(showThisLabelPerStackWithProperOffset)
                             {
-                                this.m_rd.ApplyClipping(rectPreviousClipping);
+                                this.m_rd.SetClipRect(rectPreviousClipping);
                             }
                         }
                     }
 
-                    this.m_rd.ApplyClipping(rectClippingOfSeries);
+                    this.m_rd.SetClipRect(rectClippingOfSeries);
                 }
 
                 // Queued labels are drawn here, after every series of this Y axis, using the same
@@ -860,16 +860,16 @@ namespace ElvaRo.WPF.ChartingMVVM
                             {
                                 RectangleRD rectClipThisSegment = new RectangleRD(rectDashBoard.Left, fTop, rectDashBoard.Width, fHeight);
                                 rectClipThisSegment.Restrict(rectDrawn);
-                                this.m_rd.ApplyClipping(rectClipThisSegment);
+                                this.m_rd.SetClipRect(rectClipThisSegment);
                             }
                             else
                             {
-                                this.m_rd.ApplyClipping(rectDrawn);
+                                this.m_rd.SetClipRect(rectDrawn);
                             }
                         }
                         else
                         {
-                            this.m_rd.ApplyClipping(rectDrawn);
+                            this.m_rd.SetClipRect(rectDrawn);
                         }
                         DrawRectangle(rectDrawn, new PointFloat(0.5f, 0.5f), xyBar.m_labelStyle.m_fill, !xyBar.m_labelStyle.m_bOutside, m_viewXY.m_bEdit3D, xyBar.m_labelStyle.m_dAngle, xyBar.m_labelStyle.m_border.m_style, (float)xyBar.m_labelStyle.m_border.m_dWidth, xyBar.m_labelStyle.m_border.m_color, xyBar.m_labelStyle.m_border.m_colorSecondary, false);
                         if(xyBar.m_bLimitYToStackSegment)
@@ -878,16 +878,16 @@ namespace ElvaRo.WPF.ChartingMVVM
                             {
                                 RectangleRD rectClipThisSegment = new RectangleRD(rectDashBoard.Left, fTop, rectDashBoard.Width, fHeight);
                                 rectClipThisSegment.Restrict(rectDashBoard);
-                                this.m_rd.ApplyClipping(rectClipThisSegment);
+                                this.m_rd.SetClipRect(rectClipThisSegment);
                             }
                             else
                             {
-                                this.m_rd.ApplyClipping(rectDashBoard);
+                                this.m_rd.SetClipRect(rectDashBoard);
                             }
                         }
                         else
                         {
-                            this.m_rd.ApplyClipping(rectDashBoard);
+                            this.m_rd.SetClipRect(rectDashBoard);
                         }
 
                         this.m_rd.PlotChain(shadowFrame, false);
@@ -896,7 +896,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         // restore it.
                         if(bShowLabelPerStack)
                         {
-                            this.m_rd.ApplyClipping(rectPreviousClipping);
+                            this.m_rd.SetClipRect(rectPreviousClipping);
                         }
                     }
                 }

@@ -54,7 +54,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
             float x = 110f;
             float y = 100f;
-            this.m_rd.FillRectangle(new RectangleRD(x, y, 5f, 5f), ColorRD.FromArgb(120, ColorRD.Orange));
+            this.m_rd.DrawRect(new RectangleRD(x, y, 5f, 5f), ColorRD.FromArgb(120, ColorRD.Orange));
 
             // Fractional positions on either side of half a pixel, such as 99.4, 99.5 and 99.6,
             // show how fills are rounded against that reference.
@@ -76,7 +76,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             };
             foreach (RectangleRD rect in testRectangles)
             {
-                this.m_rd.FillRectangle(rect, ColorRD.FromArgb(120, ColorRD.Red));
+                this.m_rd.DrawRect(rect, ColorRD.FromArgb(120, ColorRD.Red));
             }
         }
 

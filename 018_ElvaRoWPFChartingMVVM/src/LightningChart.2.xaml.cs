@@ -48,8 +48,8 @@ namespace ElvaRo.WPF.ChartingMVVM
             RectangleRD scissorRD = RectangleRD.Empty;
             if (bClipBeforeRotating)
             {
-                scissorRD = m_rd.GetScissorRectangle();
-                m_rd.SetScissorRectangle(scissorRectangleClip);
+                scissorRD = m_rd.GetClipRect();
+                m_rd.SetClipRect(scissorRectangleClip);
             }
 
             #region LGA_drawing_Fill
@@ -88,7 +88,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
             if (bClipBeforeRotating)
             {
-                m_rd.SetScissorRectangle(scissorRD);
+                m_rd.SetClipRect(scissorRD);
             }
 
             #region Fill Gradient / Bitmap / ColorOverBitmap
@@ -101,8 +101,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                     RectangleRD scissorRD2 = RectangleRD.Empty;
                     if (bClipBeforeRotating)
                     {
-                        scissorRD2 = m_rd.GetScissorRectangle();
-                        m_rd.SetScissorRectangle(scissorRectangleClip);
+                        scissorRD2 = m_rd.GetClipRect();
+                        m_rd.SetClipRect(scissorRectangleClip);
                     }
 
                     // An index below zero means the image is not registered yet. A dynamic image
@@ -117,13 +117,13 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // drawing.
                     if ((fill.m_bitmapSmoothingFilter != InterpolationType.None) && (m_renderOptions.m_uiAntiAliasLevel != 0))
                     {
-                        m_rd.Sampler_State_Set(0, SamplerState.MinFilter, (TextureFilter)fill.m_bitmapSmoothingFilter);
-                        m_rd.Sampler_State_Set(0, SamplerState.MagFilter, (TextureFilter)fill.m_bitmapSmoothingFilter);
+                        m_rd.SetSamplerState(0, SamplerState.MinFilter, (TextureFilter)fill.m_bitmapSmoothingFilter);
+                        m_rd.SetSamplerState(0, SamplerState.MagFilter, (TextureFilter)fill.m_bitmapSmoothingFilter);
                     }
                     else
                     {
-                        m_rd.Sampler_State_Set(0, SamplerState.MinFilter, TextureFilter.Point);
-                        m_rd.Sampler_State_Set(0, SamplerState.MagFilter, TextureFilter.Point);
+                        m_rd.SetSamplerState(0, SamplerState.MinFilter, TextureFilter.Point);
+                        m_rd.SetSamplerState(0, SamplerState.MagFilter, TextureFilter.Point);
                     }
 
                     // With an inner border, the bitmap is offset by the border thickness so the
@@ -173,13 +173,13 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                     if ((fill.m_bitmapSmoothingFilter != InterpolationType.None) && (m_renderOptions.m_uiAntiAliasLevel != 0))
                     {
-                        m_rd.Sampler_State_Set(0, SamplerState.MinFilter, TextureFilter.None);
-                        m_rd.Sampler_State_Set(0, SamplerState.MagFilter, TextureFilter.None);
+                        m_rd.SetSamplerState(0, SamplerState.MinFilter, TextureFilter.None);
+                        m_rd.SetSamplerState(0, SamplerState.MagFilter, TextureFilter.None);
                     }
 
                     if (bClipBeforeRotating)
                     {
-                        m_rd.SetScissorRectangle(scissorRD2);
+                        m_rd.SetClipRect(scissorRD2);
                     }
 
                 }
@@ -222,7 +222,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             RectangleRD scissorRD = RectangleRD.Empty;
             if (bScissor)
             {
-                scissorRD = m_rd.GetScissorRectangle();
+                scissorRD = m_rd.GetClipRect();
                 m_rd.SetScissorRectangle(m_viewXY.axisLayout);
             }
             ColorRD l_ColorUpLeft = fill.CustomColor1;
@@ -258,7 +258,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             // leaves the clip as it found it.
             if (bScissor)
             {
-                m_rd.SetScissorRectangle(scissorRD);
+                m_rd.SetClipRect(scissorRD);
             }
 
             #region Fill Gradient / Bitmap / ColorOverBitmap
@@ -269,7 +269,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 RectangleRD scissorRD2 = RectangleRD.Empty;
                 if (bScissor)
                 {
-                    scissorRD2 = m_rd.GetScissorRectangle();
+                    scissorRD2 = m_rd.GetClipRect();
                     m_rd.SetScissorRectangle(m_viewXY.axisLayout);
                 }
 
@@ -296,7 +296,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                 if (bScissor)
                 {
-                    m_rd.SetScissorRectangle(scissorRD2);
+                    m_rd.SetClipRect(scissorRD2);
                 }
             }
 

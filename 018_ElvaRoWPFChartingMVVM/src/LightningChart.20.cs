@@ -252,9 +252,9 @@ namespace ElvaRo.WPF.ChartingMVVM
 					if (rdIntensityTitleRect.Height > 0 && rdIntensityTitleRect.Width > 0)
 					{
 						RectangleRD rdVp = m_rd.GetViewport();
-						m_rd.SetViewport(rdIntensityTitleRect);
+						m_rd.SetViewPort(rdIntensityTitleRect);
 						m_rd.DrawTextItems(qlistTitelItem, false);
-						m_rd.SetViewport(rdVp);
+						m_rd.SetViewPort(rdVp);
 					}
 
 					// The title items are created anew on every call and are disposed once drawn.
@@ -343,9 +343,9 @@ namespace ElvaRo.WPF.ChartingMVVM
 					if (rdIntensityTitleRect.Height > 0 && rdIntensityTitleRect.Width > 0)
 					{
 						RectangleRD rdVp = m_rd.GetViewport();
-						m_rd.SetViewport(rdIntensityTitleRect);
+						m_rd.SetViewPort(rdIntensityTitleRect);
 						m_rd.DrawTextItems(qlistTitelItem, false);
-						m_rd.SetViewport(rdVp);
+						m_rd.SetViewPort(rdVp);
 					}
 
 					// The title items are built per call and disposed after drawing.

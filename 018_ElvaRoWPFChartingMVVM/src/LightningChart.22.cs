@@ -23,7 +23,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			int cursorCount = m_viewXY.m_listCursors != null ? m_viewXY.m_listCursors.Count : 0;
 			if (cursorCount < 1) return;
 
-			m_rd.SetAntialiasing(false);
+			m_rd.EnableAntiAlias(false);
 			// Cursors are walked from last to first, so lower-index cursors are drawn later and
 			// end up on top.
 			for (int iCur = cursorCount - 1; iCur >= 0; iCur--)
@@ -295,7 +295,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 										// left and right margins.
 										RectangleRD m_cursorRect = new RectangleRD(m_viewXY.m_iMarginLeft, fCoordYMin, (Single)(amwza - m_viewXY.m_iMarginLeft - m_viewXY.m_iMarginRight), fWidth);
 
-										m_rd.FillRectangle(m_cursorRect, colr);
+										m_rd.DrawRect(m_cursorRect, colr);
 									}
 									else
 									{
@@ -324,7 +324,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 										}
 										RectangleRD m_cursorRect = new RectangleRD(m_viewXY.m_iMarginLeft, fCoordYMin, (Single)(amwza - m_viewXY.m_iMarginLeft - m_viewXY.m_iMarginRight), fWidth);
 
-										m_rd.FillRectangle(m_cursorRect, colr);
+										m_rd.DrawRect(m_cursorRect, colr);
 
 										if (preciseFound)
 										{
@@ -353,7 +353,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 										// the bottom line.
 										m_cursorRect.Y = fCoordYMin;
 
-										m_rd.FillRectangle(m_cursorRect, colr);
+										m_rd.DrawRect(m_cursorRect, colr);
 									}
 								}
 								else if (cur.m_enumStyle == CursorStyle.PointTracking)
@@ -390,7 +390,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 						if (!success && ChartTools.IsWrongFloat(nCoordX)) continue;
 
-						m_rd.SetClipping(oldClip);
+						m_rd.SetClipRect(oldClip);
 					}
 
 
@@ -475,10 +475,10 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 							// Antialiasing is switched only when it differs from the point style,
 							// then put back to the captured value.
-							bool antialiasing = m_rd.GetAntialiasing();
+							bool antialiasing = m_rd.AntiAliasActive();
 							if (antialiasing != cur.m_pointStyle.m_bAntialiasing)
 							{
-								m_rd.SetAntialiasing(cur.m_pointStyle.m_bAntialiasing);
+								m_rd.EnableAntiAlias(cur.m_pointStyle.m_bAntialiasing);
 							}
 							RectReal cachePoint = null;
 							PointShape colPointShp = HelpSupport.GetColoredPointShape(cur.m_pointStyle);
@@ -497,7 +497,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 							if (antialiasing != cur.m_pointStyle.m_bAntialiasing)
 							{
-								m_rd.SetAntialiasing(antialiasing);
+								m_rd.EnableAntiAlias(antialiasing);
 							}
 
 
@@ -506,7 +506,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 							cur.m_pointStyle.m_clrLineColorNeg = lineClrNeg;
 							cur.m_pointStyle.m_clrShapeColorNeg = shpClrNeg;
 							cur.m_pointStyle.m_clrShapeLineColorNeg = shpLineClrNeg;
-							m_rd.SetClipping(oldClip);
+							m_rd.SetClipRect(oldClip);
 						}
 
 					}
@@ -534,10 +534,10 @@ namespace ElvaRo.WPF.ChartingMVVM
 						{
 							RectangleRD oldClip = m_rd.GetClipping();
 							m_rd.SetClipping(m_viewXY.analx);
-							bool antialiasing = m_rd.GetAntialiasing();
+							bool antialiasing = m_rd.AntiAliasActive();
 							if (antialiasing != cur.m_pointStyle.m_bAntialiasing)
 							{
-								m_rd.SetAntialiasing(cur.m_pointStyle.m_bAntialiasing);
+								m_rd.EnableAntiAlias(cur.m_pointStyle.m_bAntialiasing);
 							}
 							RectReal rectCacheHighlight = null;
 							PointShape colPointShp = HelpSupport.GetColoredPointShape(cur.m_pointStyle);
@@ -554,10 +554,10 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 							if (antialiasing != cur.m_pointStyle.m_bAntialiasing)
 							{
-								m_rd.SetAntialiasing(antialiasing);
+								m_rd.EnableAntiAlias(antialiasing);
 							}
 
-							m_rd.SetClipping(oldClip);
+							m_rd.SetClipRect(oldClip);
 						}
 					}
 				}

@@ -47,15 +47,15 @@ namespace ElvaRo.WPF.ChartingMVVM
                 return;
             }
             System.Collections.Generic.IList<ElvaRo.WPF.ChartingMVVM.SeriesXY.PointLineSeriesBase> lineSeries = m_viewXY.GetLineSeriesOfAxisX(axisX);
-            ElvaRo.RenderingDefinitions.RectangleRD currentClip = amxhg.amwbt();
-            global::ElvaRo.RenderingEngine.DrawData clipGeometry = amxhg.amwbr(currentClip, 0d, ElvaRo.RenderingDefinitions.ColorRD.White, ElvaRo.RenderingDefinitions.ColorRD.White, 0d);
+            ElvaRo.RenderingDefinitions.RectangleRD currentClip = amxhg.GetClipRect();
+            global::ElvaRo.RenderingEngine.DrawData clipGeometry = amxhg.CreateRectangle(currentClip, 0d, ElvaRo.RenderingDefinitions.ColorRD.White, ElvaRo.RenderingDefinitions.ColorRD.White, 0d);
             YAxesLayout yAxesLayout = YAxesLayout.Layered;
             if ((object)m_viewXY.m_axisLayout != null)
             {
                 yAxesLayout = m_viewXY.m_axisLayout.m_YAxesLayout;
             }
             ElvaRo.RenderingDefinitions.RectangleRD graphRect = pass == 0 ? axisX.anfhx : axisX.anfhy;
-            amxhg.amwbu(amxhk);
+            amxhg.SetClipRect(amxhk);
             // This flag sets the order of state changes for every draw below. When amxhf.amvzh is
             // not tasnm.amwks, the clip rectangle is set before the mask is pushed; otherwise it
             // is set after the mask.
@@ -167,23 +167,23 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     // drawing follows only when a mask was pushed.
                                     if (clipBeforeMask)
                                     {
-                                        amxhg.amwbu(seriesClip);
+                                        amxhg.SetClipRect(seriesClip);
                                     }
                                     if (maskGeometry != null)
                                     {
-                                        amxhg.amwbi();
-                                        amxhg.amwbg(clipGeometry);
-                                        amxhg.amwbk(maskGeometry);
-                                        amxhg.amwbj();
+                                        amxhg.ResetClipPaths();
+                                        amxhg.AddClipRegion(clipGeometry);
+                                        amxhg.AddExcludedRegion(maskGeometry);
+                                        amxhg.ApplyClipPaths();
                                     }
                                     if (!clipBeforeMask)
                                     {
-                                        amxhg.amwbu(seriesClip);
+                                        amxhg.SetClipRect(seriesClip);
                                     }
-                                    amxhg.amwbf(errorBars);
+                                    amxhg.DrawPrimitive(errorBars);
                                     if (maskGeometry != null)
                                     {
-                                        amxhg.amwbi();
+                                        amxhg.ResetClipPaths();
                                     }
                                 }
                                 if (series.m_bLineVisible && series.amuan > 0)
@@ -263,23 +263,23 @@ namespace ElvaRo.WPF.ChartingMVVM
                                             // runs again for every polyline.
                                             if (clipBeforeMask)
                                             {
-                                                amxhg.amwbu(seriesClip);
+                                                amxhg.SetClipRect(seriesClip);
                                             }
                                             if (maskGeometry != null)
                                             {
-                                                amxhg.amwbi();
-                                                amxhg.amwbg(clipGeometry);
-                                                amxhg.amwbk(maskGeometry);
-                                                amxhg.amwbj();
+                                                amxhg.ResetClipPaths();
+                                                amxhg.AddClipRegion(clipGeometry);
+                                                amxhg.AddExcludedRegion(maskGeometry);
+                                                amxhg.ApplyClipPaths();
                                             }
                                             if (!clipBeforeMask)
                                             {
-                                                amxhg.amwbu(seriesClip);
+                                                amxhg.SetClipRect(seriesClip);
                                             }
-                                            lineGeometry = amxhg.amwbp(points, lineClosed, series.m_lineStyle, true);
+                                            lineGeometry = amxhg.CreateLine(points, lineClosed, series.m_lineStyle, true);
                                             if (lineGeometry != null)
                                             {
-                                                amxhg.amwbf(lineGeometry, true);
+                                                amxhg.DrawPrimitive(lineGeometry, true);
                                                 series.m_lineStyle.m_dWidth = originalWidth;
                                                 lineGeometry.Dispose();
                                             }
@@ -295,7 +295,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                         }
                                     }
                                 }
-                                amxhg.amwbl();
+                                amxhg.RestoreClipRect();
                                 if (series.m_bPointsVisible && series.amuan > 0)
                                 {
                                     // The point scan position is saved and reset to minX and -1,
@@ -317,23 +317,23 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     // same clip and mask.
                                     if (clipBeforeMask)
                                     {
-                                        amxhg.amwbu(seriesClip);
+                                        amxhg.SetClipRect(seriesClip);
                                     }
                                     if (maskGeometry != null)
                                     {
-                                        amxhg.amwbi();
-                                        amxhg.amwbg(clipGeometry);
-                                        amxhg.amwbk(maskGeometry);
-                                        amxhg.amwbj();
+                                        amxhg.ResetClipPaths();
+                                        amxhg.AddClipRegion(clipGeometry);
+                                        amxhg.AddExcludedRegion(maskGeometry);
+                                        amxhg.ApplyClipPaths();
                                     }
                                     if (!clipBeforeMask)
                                     {
-                                        amxhg.amwbu(seriesClip);
+                                        amxhg.SetClipRect(seriesClip);
                                     }
                                     // Per-point colouring applies only to IPerPointColoredSeries;
                                     // other series pass the default target.
                                     PointColoringTarget coloringTarget = (object)series is ElvaRo.WPF.ChartingMVVM.SeriesXY.IPerPointColoredSeries ? ((object)series as ElvaRo.WPF.ChartingMVVM.SeriesXY.IPerPointColoredSeries).PointColoringTaget : default(PointColoringTarget);
-                                    amxhg.amwbf(amxhg.amwbx(pointCoords, global::tasnc.amwit(series.m_pointStyle), coloringTarget, pointIndices), true);
+                                    amxhg.DrawPrimitive(amxhg.CreatePoints(pointCoords, global::tasnc.amwit(series.m_pointStyle), coloringTarget, pointIndices), true);
                                     series.ancso = savedPointsIndex;
                                     series.ancsl = savedPointsX;
                                 }
@@ -342,8 +342,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 global::ElvaRo.RenderingEngine.DrawData.Dispose(maskGeometry);
                                 // Markers are drawn as pass 0, whatever pass this call is for.
                                 RenderSeriesEventMarkers(minX, maxX, series, 0);
-                                amxhg.amwbi();
-                                amxhg.amwbl();
+                                amxhg.ResetClipPaths();
+                                amxhg.RestoreClipRect();
                                 // The visible X minimum is recorded only for series that reached
                                 // drawing.
                                 series.m_stat.VisibleXMin = minX;
@@ -383,7 +383,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 yAxesLayout = m_viewXY.m_axisLayout.m_YAxesLayout;
             }
             // amwcm is switched from the value amwcl reports and reset to false at the end.
-            amxhg.amwcm(!amxhg.amwcl());
+            amxhg.SetMultisampling(!amxhg.UsesDirectX());
             // Width between the margins, for example 1000 - 60 - 20 = 920.
             int graphWidth = amwza - amxgg - amxgi;
             bool reversed = axisX.m_bReversed;
@@ -423,7 +423,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             clipBeforeMask = !(amxhf.amvzh == global::tasnm.amwks);
             batch = null;
             // The batch is built once from all series data before any series is drawn.
-            amxhg.amwct(ref batch, valueGrids, floatRowSets, valueGridSets, amxhc, segmentInfo);
+            amxhg.BuildSampledSeries(ref batch, valueGrids, floatRowSets, valueGridSets, amxhc, segmentInfo);
             for (int seriesIndex = 0; seriesIndex < seriesCount; seriesIndex++)
             {
                 ElvaRo.WPF.ChartingMVVM.SeriesXY.BlockSeriesBase series = blockSeries[seriesIndex];
@@ -486,7 +486,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     // the final amwcr call.
                                     if (renderPerSeries & clipBeforeMask)
                                     {
-                                        amxhg.amwbu(seriesClip);
+                                        amxhg.SetClipRect(seriesClip);
                                     }
                                     maskGeometry = null;
                                     object maskObject;
@@ -497,17 +497,17 @@ namespace ElvaRo.WPF.ChartingMVVM
                                         // mask object is then passed to global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull by reference.
                                         if (renderPerSeries)
                                         {
-                                            amxhg.amwbi(amxbo);
-                                            amxhg.amwbh(amxhi);
-                                            amxhg.amwbk(maskGeometry);
-                                            amxhg.amwbj();
+                                            amxhg.ResetClipPaths(amxbo);
+                                            amxhg.SetClipRegion(amxhi);
+                                            amxhg.AddExcludedRegion(maskGeometry);
+                                            amxhg.ApplyClipPaths();
                                             maskObject = maskGeometry;
                                             global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref maskObject);
                                         }
                                     }
                                     if (renderPerSeries && !clipBeforeMask)
                                     {
-                                        amxhg.amwbu(seriesClip);
+                                        amxhg.SetClipRect(seriesClip);
                                     }
                                     // Y values are unbounded unless the series uses
                                     // ClampToSegment, which limits them to its Y axis minimum and
@@ -531,7 +531,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     amxhc.amszk[seriesIndex] = lineWidth;
                                     if (renderPerSeries)
                                     {
-                                        amxhg.amwcr(batch, amxhc, clipBeforeMask, seriesIndex);
+                                        amxhg.DrawClippedSeries(batch, amxhc, clipBeforeMask, seriesIndex);
                                     }
                                     else
                                     {
@@ -544,7 +544,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     // possible.
                                     if (series.ancwk != null)
                                     {
-                                        amxhg.amwbl();
+                                        amxhg.RestoreClipRect();
                                     }
                                     // Event markers for block series are drawn only in per-series
                                     // mode.
@@ -560,13 +560,13 @@ namespace ElvaRo.WPF.ChartingMVVM
             }
             if (!renderPerSeries)
             {
-                amxhg.amwcr(batch, amxhc, clipBeforeMask, -1);
+                amxhg.DrawClippedSeries(batch, amxhc, clipBeforeMask, -1);
             }
             // Afterwards the graph clip, amwcm and counter-clockwise culling are set for whatever
             // draws next.
-            amxhg.amwbu(graphRect);
-            amxhg.amwcm(false);
-            amxhg.amwcq(global::tashs.amvah, Cull.CounterClockwise);
+            amxhg.SetClipRect(graphRect);
+            amxhg.SetMultisampling(false);
+            amxhg.SetCulling(global::ElvaRo.RenderingDefinitions.RenderState.amvah, Cull.CounterClockwise);
         }
         /// <summary>
         /// Builds X and Y error bar geometries for the visible range, with X bars first. The list
@@ -677,7 +677,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     xErrorLineStyle.amvlw = xErrorLineStyle.amvlw.amvqe(global::tasnc.amwga(DefaultColors.amysl), 50d);
                                 }
                             }
-                            xErrorGeometries.Add(amxhg.amwbp(xErrorPoints, true, xErrorLineStyle, true));
+                            xErrorGeometries.Add(amxhg.CreateLine(xErrorPoints, true, xErrorLineStyle, true));
                             // The line style is only needed to build the geometry and is disposed
                             // at once.
                             xErrorLineStyle.Dispose();
@@ -727,7 +727,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     yErrorLineStyle.amvlw = yErrorLineStyle.amvlw.amvqe(global::tasnc.amwga(DefaultColors.amysl), 50d);
                                 }
                             }
-                            yErrorGeometries.Add(amxhg.amwbp(yErrorPoints, true, yErrorLineStyle, true));
+                            yErrorGeometries.Add(amxhg.CreateLine(yErrorPoints, true, yErrorLineStyle, true));
                             yErrorLineStyle.Dispose();
                         }
                     }
@@ -819,7 +819,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             {
                 // The current clip is read before the loop, since the loop switches between it and
                 // an empty rectangle.
-                ElvaRo.RenderingDefinitions.RectangleRD graphClip = amxhg.amwbt();
+                ElvaRo.RenderingDefinitions.RectangleRD graphClip = amxhg.GetClipRect();
                 int graphWidth = amwza - amxgg - amxgi;
                 float left = amxgg;
                 float right = amwza - amxgi;
@@ -850,7 +850,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         // drawSecond is set, a second shape goes at markerY2 with the same X.
                         if (!marker.m_bClipInsideGraph)
                         {
-                            amxhg.amwbu(ElvaRo.RenderingDefinitions.RectangleRD.Empty);
+                            amxhg.SetClipRect(ElvaRo.RenderingDefinitions.RectangleRD.Empty);
                             this.amybd<SeriesMarkerPointShapeStyle>(markerX, markerY, marker, pass, ref unclippedMarkers, false);
                             if (drawSecond)
                             {
@@ -859,7 +859,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         }
                         else
                         {
-                            amxhg.amwbu(graphClip);
+                            amxhg.SetClipRect(graphClip);
                             this.amybd<SeriesMarkerPointShapeStyle>(markerX, markerY, marker, pass, ref clippedMarkers, false);
                             if (drawSecond)
                             {
@@ -872,13 +872,13 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // clip when clipped markers exist.
                 if (0 < unclippedMarkers.Count)
                 {
-                    amxhg.amwbu(ElvaRo.RenderingDefinitions.RectangleRD.Empty);
-                    amxhg.amwbs(unclippedMarkers);
+                    amxhg.SetClipRect(ElvaRo.RenderingDefinitions.RectangleRD.Empty);
+                    amxhg.DrawTexts(unclippedMarkers);
                 }
                 if (clippedMarkers.Count > 0)
                 {
-                    amxhg.amwbu(graphClip);
-                    amxhg.amwbs(clippedMarkers);
+                    amxhg.SetClipRect(graphClip);
+                    amxhg.DrawTexts(clippedMarkers);
                 }
                 // Data problems are reported once per call as Information messages and do not stop
                 // rendering.

@@ -97,20 +97,20 @@ namespace ElvaRo.WPF.ChartingMVVM
                 List<HighLowSeriesBase.enrvr> segments = series.ancjy(minimum, maximum, amwza, m_viewXY.m_iMarginLeft, m_viewXY.m_iMarginRight, 0, offset, 1, 0d);
                 for (int segmentIndex = 0; segmentIndex < segments.Count; segmentIndex++)
                 {
-                    global::tasjx[] points = segments[segmentIndex].anckp;
+                    global::ElvaRo.RenderingDefinitions.DrawColumnForArea[] points = segments[segmentIndex].anckp;
                     // A segment with null points adds no fills or lines, but its markers are still
                     // evaluated.
                     if (points != null)
                     {
                         List<global::ElvaRo.RenderingEngine.DrawData> segmentReverseFills = null;
-                        List<global::ElvaRo.RenderingEngine.DrawData> segmentFills = amxhg.amwca(points, series.ancji, series.ancjh, reversed, series.ancjn || series.ancjo, series.m_fill.amvlw, series.m_fillReverse.amvlw, out segmentReverseFills);
+                        List<global::ElvaRo.RenderingEngine.DrawData> segmentFills = amxhg.CreateHighLowFill(points, series.ancji, series.ancjh, reversed, series.ancjn || series.ancjo, series.m_fill.amvlw, series.m_fillReverse.amvlw, out segmentReverseFills);
                         fills.AddRange(segmentFills);
                         reverseFills.AddRange(segmentReverseFills);
                         if (series.m_bLineVisible || series.m_bLineVisibleLow)
                         {
                             bool highLineVisible = series.m_bLineVisible;
                             bool lowLineVisible = series.m_bLineVisibleLow;
-                            List<global::ElvaRo.RenderingEngine.DrawData> lines = amxhg.amwbp(points, lowLineVisible, highLineVisible, series.m_lineStyleLow, series.m_lineStyle);
+                            List<global::ElvaRo.RenderingEngine.DrawData> lines = amxhg.CreateLine(points, lowLineVisible, highLineVisible, series.m_lineStyleLow, series.m_lineStyle);
                             if (lines[0] != null)
                             {
                                 lowLines.Add(lines[0]);
@@ -135,11 +135,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                             PointColoringTarget coloringTarget = series != null ? (PointColoringTarget)((IPerPointColoredSeries)series).PointColoringTaget : default(PointColoringTarget);
                             if (lowStyle != null)
                             {
-                                lowPoints.Add(amxhg.amwbx(lowPositions, global::tasnc.amwit(lowStyle), coloringTarget, colorIndices));
+                                lowPoints.Add(amxhg.CreatePoints(lowPositions, global::tasnc.amwit(lowStyle), coloringTarget, colorIndices));
                             }
                             if (highStyle != null)
                             {
-                                highPoints.Add(amxhg.amwbx(highPositions, global::tasnc.amwit(highStyle), coloringTarget, colorIndices));
+                                highPoints.Add(amxhg.CreatePoints(highPositions, global::tasnc.amwit(highStyle), coloringTarget, colorIndices));
                             }
                         }
                     }
@@ -194,22 +194,22 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     if (!limitFill)
                     {
-                        amxhg.amwbu(clipRect);
-                        amxhg.amwbf(fills);
+                        amxhg.SetClipRect(clipRect);
+                        amxhg.DrawPrimitives(fills);
                     }
                     else
                     {
                         if (clipBeforeMask)
                         {
-                            amxhg.amwbu(clipRect);
+                            amxhg.SetClipRect(clipRect);
                         }
-                        amxhg.amwbi();
+                        amxhg.ResetClipPaths();
                         AddToMask(fills);
                         if (mask != null)
                         {
-                            amxhg.amwbk(mask);
+                            amxhg.AddExcludedRegion(mask);
                         }
-                        amxhg.amwbj();
+                        amxhg.ApplyClipPaths();
                         if (clipBeforeMask)
                         {
                             FillHighLowLimits(series, false);
@@ -219,105 +219,105 @@ namespace ElvaRo.WPF.ChartingMVVM
                             // This path repaints the fill shapes in the solid m_fill colour, so
                             // FillHighLowLimits, with its limit colours and highlight, is not used
                             // here.
-                            amxhg.amwbu(clipRect);
+                            amxhg.SetClipRect(clipRect);
                             foreach (global::ElvaRo.RenderingEngine.DrawData fill in fills)
                             {
                                 fill.amvzo = new System.Drawing.SolidBrush(global::tasnc.amwjk(series.m_fill.amvlw));
                             }
-                            amxhg.amwbf(fills);
+                            amxhg.DrawPrimitives(fills);
                         }
                     }
                 }
                 // amwbl follows each limited group even when that group had no shapes.
                 if (limitFill)
                 {
-                    amxhg.amwbl();
+                    amxhg.RestoreClipRect();
                 }
                 if (0 < reverseFills.Count)
                 {
                     if (!limitFill)
                     {
-                        amxhg.amwbu(clipRect);
-                        amxhg.amwbf(reverseFills);
+                        amxhg.SetClipRect(clipRect);
+                        amxhg.DrawPrimitives(reverseFills);
                     }
                     else
                     {
                         if (clipBeforeMask)
                         {
-                            amxhg.amwbu(clipRect);
+                            amxhg.SetClipRect(clipRect);
                         }
-                        amxhg.amwbi();
+                        amxhg.ResetClipPaths();
                         AddToMask(reverseFills);
                         if (mask != null)
                         {
-                            amxhg.amwbk(mask);
+                            amxhg.AddExcludedRegion(mask);
                         }
-                        amxhg.amwbj();
+                        amxhg.ApplyClipPaths();
                         if (clipBeforeMask)
                         {
                             FillHighLowLimits(series, true);
                         }
                         else
                         {
-                            amxhg.amwbu(clipRect);
+                            amxhg.SetClipRect(clipRect);
                             foreach (global::ElvaRo.RenderingEngine.DrawData reverseFill in reverseFills)
                             {
                                 reverseFill.amvzo = new System.Drawing.SolidBrush(global::tasnc.amwjk(series.m_fillReverse.amvlw));
                             }
-                            amxhg.amwbf(reverseFills);
+                            amxhg.DrawPrimitives(reverseFills);
                         }
                     }
                 }
                 if (limitFill)
                 {
-                    amxhg.amwbl();
+                    amxhg.RestoreClipRect();
                 }
                 if (clipBeforeMask)
                 {
-                    amxhg.amwbu(clipRect);
+                    amxhg.SetClipRect(clipRect);
                 }
                 // The series mask is applied to a white rectangle covering the whole control. This
                 // happens after both fill groups, so it affects only the lines and points drawn
                 // next.
                 if (mask != null)
                 {
-                    global::ElvaRo.RenderingEngine.DrawData maskArea = amxhg.amwbr(new ElvaRo.RenderingDefinitions.RectangleRD(0f, 0f, amwza, amwyz), 0d, ElvaRo.RenderingDefinitions.ColorRD.White, ElvaRo.RenderingDefinitions.ColorRD.White, 0d);
-                    amxhg.amwbi();
-                    amxhg.amwbg(maskArea);
-                    amxhg.amwbk(mask);
-                    amxhg.amwbj();
+                    global::ElvaRo.RenderingEngine.DrawData maskArea = amxhg.CreateRectangle(new ElvaRo.RenderingDefinitions.RectangleRD(0f, 0f, amwza, amwyz), 0d, ElvaRo.RenderingDefinitions.ColorRD.White, ElvaRo.RenderingDefinitions.ColorRD.White, 0d);
+                    amxhg.ResetClipPaths();
+                    amxhg.AddClipRegion(maskArea);
+                    amxhg.AddExcludedRegion(mask);
+                    amxhg.ApplyClipPaths();
                 }
                 // Lines and points end up inside clipRect in both modes; only the order relative
                 // to the mask differs.
                 if (!clipBeforeMask)
                 {
-                    amxhg.amwbu(clipRect);
+                    amxhg.SetClipRect(clipRect);
                 }
                 if (0 < lowLines.Count)
                 {
-                    amxhg.amwbf(lowLines);
+                    amxhg.DrawPrimitives(lowLines);
                 }
                 if (0 < highLines.Count)
                 {
-                    amxhg.amwbf(highLines);
+                    amxhg.DrawPrimitives(highLines);
                 }
                 if (series.m_bPointsVisibleLow || series.m_bPointsVisibleHigh)
                 {
                     if (0 < lowPoints.Count)
                     {
-                        amxhg.amwbf(lowPoints);
+                        amxhg.DrawPrimitives(lowPoints);
                     }
                     if (0 < highPoints.Count)
                     {
-                        amxhg.amwbf(highPoints);
+                        amxhg.DrawPrimitives(highPoints);
                     }
                 }
                 amybj(minimum, maximum, series, 0);
             }
             // The clip is reset to the whole control so drawing after this method is not confined
             // to the last series' clipRect.
-            amxhg.amwbl();
-            amxhg.amwbu(new ElvaRo.RenderingDefinitions.RectangleRD(0f, 0f, amwza, amwyz));
+            amxhg.RestoreClipRect();
+            amxhg.SetClipRect(new ElvaRo.RenderingDefinitions.RectangleRD(0f, 0f, amwza, amwyz));
         }
 
         /// <summary>
@@ -379,15 +379,15 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     // On a reversed Y axis the two outer rectangles trade sides: ancil goes below
                     // limitY2 and ancim above limitY1.
-                    amxhg.amwbv(new ElvaRo.RenderingDefinitions.RectangleRD(left, limitY2 - 0.5f, right - left, bottom - limitY2 + 1f), series.ancil);
-                    amxhg.amwbv(new ElvaRo.RenderingDefinitions.RectangleRD(left, top, right - left, limitY1 - top + 0.5f), series.ancim);
+                    amxhg.FillRectangle(new ElvaRo.RenderingDefinitions.RectangleRD(left, limitY2 - 0.5f, right - left, bottom - limitY2 + 1f), series.ancil);
+                    amxhg.FillRectangle(new ElvaRo.RenderingDefinitions.RectangleRD(left, top, right - left, limitY1 - top + 0.5f), series.ancim);
                     return;
                 }
                 // Each outer rectangle reaches half a pixel past its limit line so no gap shows at
                 // the edge. With top=20, limitY2=80, limitY1=200 and bottom=400, ancil covers 20
                 // to 80.5 and ancim covers 199.5 to 400.5.
-                amxhg.amwbv(new ElvaRo.RenderingDefinitions.RectangleRD(left, top, right - left, limitY2 - top + 0.5f), series.ancil);
-                amxhg.amwbv(new ElvaRo.RenderingDefinitions.RectangleRD(left, limitY1 - 0.5f, right - left, bottom - limitY1 + 1f), series.ancim);
+                amxhg.FillRectangle(new ElvaRo.RenderingDefinitions.RectangleRD(left, top, right - left, limitY2 - top + 0.5f), series.ancil);
+                amxhg.FillRectangle(new ElvaRo.RenderingDefinitions.RectangleRD(left, limitY1 - 0.5f, right - left, bottom - limitY1 + 1f), series.ancim);
                 return;
             }
             ElvaRo.RenderingDefinitions.RectangleRD areaRect = new ElvaRo.RenderingDefinitions.RectangleRD(left, top, right - left, bottom - top);
@@ -404,17 +404,17 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// </summary>
         private void AddToMask(ElvaRo.RenderingDefinitions.RectangleRD rect)
         {
-            amxhg.amwbg(rect);
+            amxhg.AddClipRegion(rect);
         }
 
         private void AddToMask(List<global::ElvaRo.RenderingEngine.DrawData> shapes)
         {
-            amxhg.amwbg(shapes);
+            amxhg.AddClipRegion(shapes);
         }
 
         private void AddToMask(global::ElvaRo.RenderingEngine.DrawData shape)
         {
-            amxhg.amwbg(shape);
+            amxhg.AddClipRegion(shape);
         }
 
         /// <summary>

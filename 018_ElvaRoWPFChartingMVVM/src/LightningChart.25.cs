@@ -39,7 +39,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             }
 
             // Runs once per call, before any Y axis is processed.
-            amxhg.amwbr(new RectangleRD(0f, 0f, amwza, amwyz), 0.0, ColorRD.White, ColorRD.White, 0.0);
+            amxhg.CreateRectangle(new RectangleRD(0f, 0f, amwza, amwyz), 0.0, ColorRD.White, ColorRD.White, 0.0);
             int yAxisCount = ((m_viewXY.m_listYAxes != null) ? m_viewXY.m_listYAxes.Count : 0);
             // Sets the order of clipping. When true, the clip rectangle is set before the clip
             // mask is applied; otherwise the mask goes first and the rectangle after it. Shadows
@@ -143,7 +143,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                     if (series.m_shadow.m_bVisible)
                     {
-                        RectangleRD savedClip = amxhg.amwbt();
+                        RectangleRD savedClip = amxhg.GetClipRect();
                         // One entry per bar rectangle so indices stay aligned; culled entries keep
                         // zero width.
                         RectangleRD[] shadowRects = new RectangleRD[rectCount];
@@ -165,7 +165,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             shadowRects[l].Height = barRect.Height;
                         }
 
-                        global::ElvaRo.RenderingEngine.DrawData shadowGeometry = amxhg.amwby(shadowRects, series.m_shadow.amvlw, series.m_shadow.amvlw, tasil.amtzx, 0f, series.m_shadow.amvlw);
+                        global::ElvaRo.RenderingEngine.DrawData shadowGeometry = amxhg.CreateRectangles(shadowRects, series.m_shadow.amvlw, series.m_shadow.amvlw, tasil.amtzx, 0f, series.m_shadow.amvlw);
                         RectangleRD shadowClip;
                         // Shadows use the segment clip only in Stacked layout; the bars below also
                         // use it in Segmented layout.
@@ -182,23 +182,23 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                         if (clipFirst)
                         {
-                            amxhg.amwbu(shadowClip);
+                            amxhg.SetClipRect(shadowClip);
                         }
 
                         if (clipMask != null)
                         {
-                            amxhg.amwbk(clipMask);
-                            amxhg.amwbj();
+                            amxhg.AddExcludedRegion(clipMask);
+                            amxhg.ApplyClipPaths();
                         }
 
                         if (!clipFirst)
                         {
-                            amxhg.amwbu(shadowClip);
+                            amxhg.SetClipRect(shadowClip);
                         }
 
-                        amxhg.amwbf(shadowGeometry, true);
+                        amxhg.DrawPrimitive(shadowGeometry, true);
                         // Puts back the clip that was active before this series' shadow.
-                        amxhg.amwbu(savedClip);
+                        amxhg.SetClipRect(savedClip);
                     }
                     else
                     {
@@ -225,7 +225,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         clipMask = amyce(series, xAxis.m_dMinimum, xAxis.m_dMaximum, seriesSegmentTop, segmentHeight);
                     }
 
-                    RectangleRD savedClip = amxhg.amwbt();
+                    RectangleRD savedClip = amxhg.GetClipRect();
                     bool highlighted = series.IsHighlighted();
                     _ = series.amzdr;
                     if (highlighted)
@@ -304,18 +304,18 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                         if (clipFirst)
                         {
-                            amxhg.amwbu(barClip);
+                            amxhg.SetClipRect(barClip);
                         }
 
                         if (clipMask != null)
                         {
-                            amxhg.amwbk(clipMask);
-                            amxhg.amwbj();
+                            amxhg.AddExcludedRegion(clipMask);
+                            amxhg.ApplyClipPaths();
                         }
 
                         if (!clipFirst)
                         {
-                            amxhg.amwbu(barClip);
+                            amxhg.SetClipRect(barClip);
                         }
 
                         amybq(series.ancat.amzoh, series.ancat.amzoj, 0, (float)series.m_dBorderWidth, series.amzdr, false);
@@ -547,7 +547,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             RectangleRD labelClip = amxhk;
                             if (useSegmentClip)
                             {
-                                labelClip = amxhg.amwbt();
+                                labelClip = amxhg.GetClipRect();
                                 _ = amxhk;
                             }
 
@@ -604,7 +604,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                         backgroundClip = labelRect;
                                     }
 
-                                    amxhg.amwbu(backgroundClip);
+                                    amxhg.SetClipRect(backgroundClip);
                                     amyco(labelRect, new PointFloat(0.5f, 0.5f), series.m_labelStyle.m_fill, !series.m_labelStyle.m_bOutside, m_viewXY.analy, series.m_labelStyle.m_dAngle, series.m_labelStyle.m_border.m_style, (float)series.m_labelStyle.m_border.m_dWidth, series.m_labelStyle.m_border.amyme, series.m_labelStyle.m_border.amymf);
                                 }
 
@@ -634,8 +634,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                                         textClip = graphRect;
                                     }
 
-                                    amxhg.amwbu(textClip);
-                                    amxhg.amwbs(labelItems);
+                                    amxhg.SetClipRect(textClip);
+                                    amxhg.DrawTexts(labelItems);
                                 }
 
                                 series.m_labelStyle.amvlr = savedLabelRect;
@@ -643,14 +643,14 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                             if (useSegmentClip)
                             {
-                                amxhg.amwbu(labelClip);
+                                amxhg.SetClipRect(labelClip);
                             }
                         }
                     }
 
                     // Puts back the clip saved before this series' bars. FreeDrawData comes only
                     // after the label loop, which still reads amzoh and amzok.
-                    amxhg.amwbu(savedClip);
+                    amxhg.SetClipRect(savedClip);
                     series.FreeDrawData(false);
                 }
 
@@ -686,7 +686,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             backgroundClip = labelRect;
                         }
 
-                        amxhg.amwbu(backgroundClip);
+                        amxhg.SetClipRect(backgroundClip);
                         amyco(labelRect, new PointFloat(0.5f, 0.5f), series.m_labelStyle.m_fill, !series.m_labelStyle.m_bOutside, m_viewXY.analy, series.m_labelStyle.m_dAngle, series.m_labelStyle.m_border.m_style, (float)series.m_labelStyle.m_border.m_dWidth, series.m_labelStyle.m_border.amyme, series.m_labelStyle.m_border.amymf);
                         RectangleRD textClip;
                         if (series.m_bLimitYToStackSegment && (layout == YAxesLayout.Stacked || layout == YAxesLayout.Segmented))
@@ -700,12 +700,12 @@ namespace ElvaRo.WPF.ChartingMVVM
                             textClip = graphRect;
                         }
 
-                        amxhg.amwbu(textClip);
-                        amxhg.amwbs(labelItems);
+                        amxhg.SetClipRect(textClip);
+                        amxhg.DrawTexts(labelItems);
                         // Puts back the clip captured when this label was queued.
                         if (restoreClip)
                         {
-                            amxhg.amwbu(labelClip);
+                            amxhg.SetClipRect(labelClip);
                         }
                     }
                 }

@@ -105,7 +105,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 float graphBottom = graphRect.Bottom;
                 // This graph-area geometry is built once per Y axis and serves as the base that
                 // each series clip is combined with in both passes.
-                global::ElvaRo.RenderingEngine.DrawData graphRegion = amxhg.amwbr(graphRect, 0.0, ElvaRo.RenderingDefinitions.ColorRD.White, ElvaRo.RenderingDefinitions.ColorRD.White, 0.0);
+                global::ElvaRo.RenderingEngine.DrawData graphRegion = amxhg.CreateRectangle(graphRect, 0.0, ElvaRo.RenderingDefinitions.ColorRD.White, ElvaRo.RenderingDefinitions.ColorRD.White, 0.0);
                 YAxesLayout yAxesLayout = YAxesLayout.Layered;
                 if (m_viewXY.m_axisLayout != null)
                     yAxesLayout = m_viewXY.m_axisLayout.m_YAxesLayout;
@@ -119,7 +119,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         seriesClip = amyce(barSeries, axisX.m_dMinimum, axisX.m_dMaximum, segmentTop, segmentHeight);
                     if (barSeries.m_shadow.m_bVisible)
                     {
-                        ElvaRo.RenderingDefinitions.RectangleRD savedClip = amxhg.amwbt();
+                        ElvaRo.RenderingDefinitions.RectangleRD savedClip = amxhg.GetClipRect();
                         // The array holds one slot per bar rectangle, so a culled shadow keeps its
                         // index.
                         ElvaRo.RenderingDefinitions.RectangleRD[] shadowRects = new ElvaRo.RenderingDefinitions.RectangleRD[barSeries.ancat.amzoh.Count];
@@ -140,7 +140,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             else
                                 shadowRects[rectIndex].Width = 0.0f;
                         }
-                        global::ElvaRo.RenderingEngine.DrawData shadowGeometry = amxhg.amwby(shadowRects, barSeries.m_shadow.amvlw, barSeries.m_shadow.amvlw, global::tasil.amtzx, 0.0f, barSeries.m_shadow.amvlw);
+                        global::ElvaRo.RenderingEngine.DrawData shadowGeometry = amxhg.CreateRectangles(shadowRects, barSeries.m_shadow.amvlw, barSeries.m_shadow.amvlw, global::tasil.amtzx, 0.0f, barSeries.m_shadow.amvlw);
                         // The segment rectangle replaces the graph rectangle only when the series
                         // limits Y to its segment and the Y axes are Stacked or Segmented.
                         if (barSeries.m_bLimitYToStackSegment && (yAxesLayout == YAxesLayout.Stacked || yAxesLayout == YAxesLayout.Segmented))
@@ -148,42 +148,42 @@ namespace ElvaRo.WPF.ChartingMVVM
                             ElvaRo.RenderingDefinitions.RectangleRD segmentRect = new ElvaRo.RenderingDefinitions.RectangleRD(graphRect.Left, segmentTop, graphRect.Width, segmentHeight);
                             segmentRect.amvlm(graphRect);
                             if (clipFirst)
-                                amxhg.amwbu(segmentRect);
+                                amxhg.SetClipRect(segmentRect);
                             if (hasClip)
                             {
-                                amxhg.amwbi();
-                                amxhg.amwbh(graphRegion);
-                                amxhg.amwbk(seriesClip);
-                                amxhg.amwbj();
+                                amxhg.ResetClipPaths();
+                                amxhg.SetClipRegion(graphRegion);
+                                amxhg.AddExcludedRegion(seriesClip);
+                                amxhg.ApplyClipPaths();
                             }
                             if (!clipFirst)
-                                amxhg.amwbu(segmentRect);
+                                amxhg.SetClipRect(segmentRect);
                         }
                         else
                         {
                             if (clipFirst)
-                                amxhg.amwbu(graphRect);
+                                amxhg.SetClipRect(graphRect);
                             if (hasClip)
                             {
-                                amxhg.amwbi();
-                                amxhg.amwbh(graphRegion);
-                                amxhg.amwbk(seriesClip);
-                                amxhg.amwbj();
+                                amxhg.ResetClipPaths();
+                                amxhg.SetClipRegion(graphRegion);
+                                amxhg.AddExcludedRegion(seriesClip);
+                                amxhg.ApplyClipPaths();
                             }
                             if (!clipFirst)
-                                amxhg.amwbu(graphRect);
+                                amxhg.SetClipRect(graphRect);
                         }
-                        amxhg.amwbf(shadowGeometry, true);
+                        amxhg.DrawPrimitive(shadowGeometry, true);
                         // Restores the clip captured before the shadow was drawn, so the next
                         // series starts from the same state.
-                        amxhg.amwbu(savedClip);
+                        amxhg.SetClipRect(savedClip);
                     }
                     else
                         barSeries.ancas = null;
                     // This runs under the same hasClip condition as the block that pushed the
                     // series clip, keeping the two paired.
                     if (hasClip)
-                        amxhg.amwbl();
+                        amxhg.RestoreClipRect();
                 }
                 // These five lists are filled side by side under the same deferLabel condition, so
                 // one index addresses the same label in each of them.
@@ -200,7 +200,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     if (hasClip)
                         seriesClip = amyce(barSeries, axisX.m_dMinimum, axisX.m_dMaximum, segmentTop, segmentHeight);
                     int barCount = barSeries.ancat.amzoh.Count;
-                    ElvaRo.RenderingDefinitions.RectangleRD savedClip = amxhg.amwbt();
+                    ElvaRo.RenderingDefinitions.RectangleRD savedClip = amxhg.GetClipRect();
                     if (0 < barCount)
                     {
                         bool highlighted = barSeries.IsHighlighted();
@@ -274,34 +274,34 @@ namespace ElvaRo.WPF.ChartingMVVM
                             ElvaRo.RenderingDefinitions.RectangleRD segmentRect = new ElvaRo.RenderingDefinitions.RectangleRD(graphRect.Left, segmentTop, graphRect.Width, segmentHeight);
                             segmentRect.amvlm(graphRect);
                             if (clipFirst)
-                                amxhg.amwbu(segmentRect);
+                                amxhg.SetClipRect(segmentRect);
                             if (hasClip)
                             {
-                                amxhg.amwbi();
-                                amxhg.amwbh(graphRegion);
-                                amxhg.amwbk(seriesClip);
-                                amxhg.amwbj();
+                                amxhg.ResetClipPaths();
+                                amxhg.SetClipRegion(graphRegion);
+                                amxhg.AddExcludedRegion(seriesClip);
+                                amxhg.ApplyClipPaths();
                             }
                             if (!clipFirst)
-                                amxhg.amwbu(segmentRect);
+                                amxhg.SetClipRect(segmentRect);
                         }
                         else
                         {
                             if (clipFirst)
-                                amxhg.amwbu(graphRect);
+                                amxhg.SetClipRect(graphRect);
                             if (hasClip)
                             {
-                                amxhg.amwbi();
-                                amxhg.amwbh(graphRegion);
-                                amxhg.amwbk(seriesClip);
-                                amxhg.amwbj();
+                                amxhg.ResetClipPaths();
+                                amxhg.SetClipRegion(graphRegion);
+                                amxhg.AddExcludedRegion(seriesClip);
+                                amxhg.ApplyClipPaths();
                             }
                             if (!clipFirst)
-                                amxhg.amwbu(graphRect);
+                                amxhg.SetClipRect(graphRect);
                         }
                         amybq(barSeries.ancat.amzoh, barSeries.ancat.amzoj, 0, (float)barSeries.m_dBorderWidth, barSeries.amzdr, false);
                         if (hasClip)
-                            amxhg.amwbl();
+                            amxhg.RestoreClipRect();
                         if (savedDirections != null)
                         {
                             for (int k = 0; k < directionCount; ++k)
@@ -520,11 +520,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                             // restore at the end of the loop.
                             if (segmentAligned)
                             {
-                                labelSavedClip = amxhg.amwbt();
-                                amxhg.amwbu(amxhk);
+                                labelSavedClip = amxhg.GetClipRect();
+                                amxhg.SetClipRect(amxhk);
                             }
                             else
-                                amxhg.amwbu(graphRect);
+                                amxhg.SetClipRect(graphRect);
                             List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> labelTexts = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
                             ElvaRo.RenderingDefinitions.RectangleRD valueTextRect = barSeries.m_aValues[valueIndex].amzis;
                             ElvaRo.RenderingDefinitions.RectangleRD savedLabelRect = barSeries.m_labelStyle.amvlr;
@@ -556,10 +556,10 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     {
                                         ElvaRo.RenderingDefinitions.RectangleRD clippedRect = new ElvaRo.RenderingDefinitions.RectangleRD(graphRect.Left, segmentTop, graphRect.Width, segmentHeight);
                                         clippedRect.amvlm(labelRect);
-                                        amxhg.amwbu(clippedRect);
+                                        amxhg.SetClipRect(clippedRect);
                                     }
                                     else
-                                        amxhg.amwbu(labelRect);
+                                        amxhg.SetClipRect(labelRect);
                                     amyco(labelRect, new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f), barSeries.m_labelStyle.m_fill, !barSeries.m_labelStyle.m_bOutside, m_viewXY.analy, barSeries.m_labelStyle.m_dAngle, barSeries.m_labelStyle.m_border.m_style, (float)barSeries.m_labelStyle.m_border.m_dWidth, barSeries.m_labelStyle.m_border.amyme, barSeries.m_labelStyle.m_border.amymf);
                                 }
                                 // Shadow texts go into the list ahead of the label text, so amwbs
@@ -575,7 +575,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     {
                                         ElvaRo.RenderingDefinitions.RectangleRD segmentRect = new ElvaRo.RenderingDefinitions.RectangleRD(graphRect.Left, segmentTop, graphRect.Width, segmentHeight);
                                         segmentRect.amvlm(graphRect);
-                                        amxhg.amwbu(segmentRect);
+                                        amxhg.SetClipRect(segmentRect);
                                     }
                                     else
                                     {
@@ -583,21 +583,21 @@ namespace ElvaRo.WPF.ChartingMVVM
                                         // past the graph area. Inside labels stay within
                                         // graphRect.
                                         if (barSeries.m_labelStyle.m_bOutside)
-                                            amxhg.amwbu(amxhk);
+                                            amxhg.SetClipRect(amxhk);
                                         else
-                                            amxhg.amwbu(graphRect);
+                                            amxhg.SetClipRect(graphRect);
                                     }
-                                    amxhg.amwbs(labelTexts);
+                                    amxhg.DrawTexts(labelTexts);
                                 }
                             }
                             barSeries.m_labelStyle.amvlr = savedLabelRect;
                             if (segmentAligned)
-                                amxhg.amwbu(labelSavedClip);
+                                amxhg.SetClipRect(labelSavedClip);
                         }
                     }
                     // Restores the clip captured before this series drew. FreeDrawData runs last
                     // because the label loop above still reads the ancat rectangles.
-                    amxhg.amwbu(savedClip);
+                    amxhg.SetClipRect(savedClip);
                     barSeries.FreeDrawData(false);
                 }
                 // The deferred pass rebuilds each series clip on top of amxhi, then draws the
@@ -618,34 +618,34 @@ namespace ElvaRo.WPF.ChartingMVVM
                         if (hasClip)
                         {
                             seriesClip = amyce(labelSeries, axisX.m_dMinimum, axisX.m_dMaximum, segmentTop, segmentHeight);
-                            amxhg.amwbi();
-                            amxhg.amwbh(amxhi);
-                            amxhg.amwbk(seriesClip);
-                            amxhg.amwbj();
+                            amxhg.ResetClipPaths();
+                            amxhg.SetClipRegion(amxhi);
+                            amxhg.AddExcludedRegion(seriesClip);
+                            amxhg.ApplyClipPaths();
                         }
                         if (labelSeries.m_bLimitYToStackSegment && (yAxesLayout == YAxesLayout.Stacked || yAxesLayout == YAxesLayout.Segmented))
                         {
                             ElvaRo.RenderingDefinitions.RectangleRD clippedRect = new ElvaRo.RenderingDefinitions.RectangleRD(graphRect.Left, segmentTop, graphRect.Width, segmentHeight);
                             clippedRect.amvlm(labelRect);
-                            amxhg.amwbu(clippedRect);
+                            amxhg.SetClipRect(clippedRect);
                         }
                         else
-                            amxhg.amwbu(labelRect);
+                            amxhg.SetClipRect(labelRect);
                         global::ElvaRo.RenderingEngine.DrawData.Dispose(seriesClip);
                         amyco(labelRect, new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f), labelSeries.m_labelStyle.m_fill, !labelSeries.m_labelStyle.m_bOutside, m_viewXY.analy, labelSeries.m_labelStyle.m_dAngle, labelSeries.m_labelStyle.m_border.m_style, (float)labelSeries.m_labelStyle.m_border.m_dWidth, labelSeries.m_labelStyle.m_border.amyme, labelSeries.m_labelStyle.m_border.amymf);
                         if (labelSeries.m_bLimitYToStackSegment && (yAxesLayout == YAxesLayout.Stacked || yAxesLayout == YAxesLayout.Segmented))
                         {
                             ElvaRo.RenderingDefinitions.RectangleRD segmentRect = new ElvaRo.RenderingDefinitions.RectangleRD(graphRect.Left, segmentTop, graphRect.Width, segmentHeight);
                             segmentRect.amvlm(graphRect);
-                            amxhg.amwbu(segmentRect);
+                            amxhg.SetClipRect(segmentRect);
                         }
                         else
-                            amxhg.amwbu(graphRect);
-                        amxhg.amwbs(texts);
+                            amxhg.SetClipRect(graphRect);
+                        amxhg.DrawTexts(texts);
                         if (restoreClip)
-                            amxhg.amwbu(restoredClip);
+                            amxhg.SetClipRect(restoredClip);
                         if (hasClip)
-                            amxhg.amwbl();
+                            amxhg.RestoreClipRect();
                     }
                 }
             }
@@ -658,7 +658,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         private void amybq(List<ElvaRo.RenderingDefinitions.RectangleRD> rects, List<Fill> fills, int angle, float borderWidth, ElvaRo.RenderingDefinitions.ColorRD borderColor, bool inside)
         {
             int count = rects.Count;
-            ElvaRo.RenderingDefinitions.RectangleRD clipRect = amxhg.amwbt();
+            ElvaRo.RenderingDefinitions.RectangleRD clipRect = amxhg.GetClipRect();
             ElvaRo.RenderingDefinitions.PointFloat center = new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f);
             for (int index = 0; index < count; ++index)
             {

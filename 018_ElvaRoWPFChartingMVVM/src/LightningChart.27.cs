@@ -101,10 +101,10 @@ namespace ElvaRo.WPF.ChartingMVVM {
 										// The path always spans from amxgg to amwza - amxgi. Only
 										// the clip rectangle built from left and right limits its
 										// visible horizontal extent.
-										path = amxhg.amwbp(new ElvaRo.RenderingDefinitions.PointFloat[]{new ElvaRo.RenderingDefinitions.PointFloat(amxgg, lineY), new ElvaRo.RenderingDefinitions.PointFloat(amwza - amxgi, lineY)}, false, (float) (line.m_lineStyle.m_dWidth + extraWidth), (tasis) line.m_lineStyle.m_enumPattern, line.m_lineStyle.m_iPatternScale, (tasit) line.m_lineStyle.m_enumAntiAliasing, line.m_lineStyle.amvlw.amvqe(highlightColor, 50).amvqd(), line.m_lineStyle.amyyx, true, false);
+										path = amxhg.CreateLine(new ElvaRo.RenderingDefinitions.PointFloat[]{new ElvaRo.RenderingDefinitions.PointFloat(amxgg, lineY), new ElvaRo.RenderingDefinitions.PointFloat(amwza - amxgi, lineY)}, false, (float) (line.m_lineStyle.m_dWidth + extraWidth), (global::ElvaRo.RenderingDefinitions.LinePattern) line.m_lineStyle.m_enumPattern, line.m_lineStyle.m_iPatternScale, (global::ElvaRo.RenderingDefinitions.LineAntialias) line.m_lineStyle.m_enumAntiAliasing, line.m_lineStyle.amvlw.amvqe(highlightColor, 50).amvqd(), line.m_lineStyle.amyyx, true, false);
 									} else {
 										line.amyys = false;
-										path = amxhg.amwbp(new ElvaRo.RenderingDefinitions.PointFloat[]{new ElvaRo.RenderingDefinitions.PointFloat(amxgg, lineY), new ElvaRo.RenderingDefinitions.PointFloat(amwza - amxgi, lineY)}, false, (float) line.m_lineStyle.m_dWidth, (tasis) line.m_lineStyle.m_enumPattern, line.m_lineStyle.m_iPatternScale, (tasit) line.m_lineStyle.m_enumAntiAliasing, line.m_lineStyle.amvlw.amvqd(), line.m_lineStyle.amyyx, true, false);
+										path = amxhg.CreateLine(new ElvaRo.RenderingDefinitions.PointFloat[]{new ElvaRo.RenderingDefinitions.PointFloat(amxgg, lineY), new ElvaRo.RenderingDefinitions.PointFloat(amwza - amxgi, lineY)}, false, (float) line.m_lineStyle.m_dWidth, (global::ElvaRo.RenderingDefinitions.LinePattern) line.m_lineStyle.m_enumPattern, line.m_lineStyle.m_iPatternScale, (global::ElvaRo.RenderingDefinitions.LineAntialias) line.m_lineStyle.m_enumAntiAliasing, line.m_lineStyle.amvlw.amvqd(), line.m_lineStyle.amyyx, true, false);
 									}
 									ElvaRo.RenderingDefinitions.RectangleRD lineRect = graphArea;
 									lineRect.X = left;
@@ -130,17 +130,17 @@ namespace ElvaRo.WPF.ChartingMVVM {
 									// The amwbi/amwbj block before drawing and the amwbl after it
 									// share the same ancwk test, so they always come in pairs.
 									if (line.ancwk != null) {
-										amxhg.amwbi();
-										amxhg.amwbh(lineRect);
+										amxhg.ResetClipPaths();
+										amxhg.SetClipRegion(lineRect);
 										global::ElvaRo.RenderingEngine.DrawData mask = amyce(line, xAxis.m_dMinimum, xAxis.m_dMaximum, segmentTop, segmentHeight);
-										amxhg.amwbk(mask);
-										amxhg.amwbj();
+										amxhg.AddExcludedRegion(mask);
+										amxhg.ApplyClipPaths();
 										global::ElvaRo.RenderingEngine.DrawData.Dispose(mask);
 									}
-									amxhg.amwbu(clipRect);
-									amxhg.amwbf(path, true);
+									amxhg.SetClipRect(clipRect);
+									amxhg.DrawPrimitive(path, true);
 									if (line.ancwk != null) {
-										amxhg.amwbl();
+										amxhg.RestoreClipRect();
 									}
 									path.Dispose();
 									global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref line.ancek);
@@ -158,7 +158,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 		private void amybs(Axes.AxisX xAxis, tasni layer, double minimum, double maximum, int partIndex, ElvaRo.RenderingDefinitions.RectangleRD graphArea, int sectionIndex = -1) {
 			float segmentTop, segmentHeight, bandBottom, bandRight, bandTop, bandLeft;
 			// The clip in effect on entry is set back after the loop.
-			ElvaRo.RenderingDefinitions.RectangleRD previousClip = amxhg.amwbt();
+			ElvaRo.RenderingDefinitions.RectangleRD previousClip = amxhg.GetClipRect();
 			tasqq section = null;
 			if (0 <= sectionIndex) {
 				if (partIndex == 0) {
@@ -236,7 +236,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 								bool clipFirst = !(amxhf.amvzh == tasnm.amwks);
 								// Each band starts from an Empty clip, so the previous band's clip
 								// does not carry over.
-								amxhg.amwbu(ElvaRo.RenderingDefinitions.RectangleRD.Empty);
+								amxhg.SetClipRect(ElvaRo.RenderingDefinitions.RectangleRD.Empty);
 								if (band.m_enumBinding == AxisBinding.YAxis) {
 									bool drawNow = false;
 									if (band.m_bIsBehind && layer == 0) {
@@ -304,21 +304,21 @@ namespace ElvaRo.WPF.ChartingMVVM {
 										List<Fill> fills = new List<Fill>();
 										fills.Add(band.m_fill);
 										if (clipFirst) {
-											amxhg.amwbu(clipArea);
+											amxhg.SetClipRect(clipArea);
 										}
 										bool hasMask = band.ancwk != null;
 										if (hasMask) {
 											global::ElvaRo.RenderingEngine.DrawData mask = amyce(band, minimum, maximum, segmentTop, segmentHeight);
 											// The mask area covers the whole control, from (0,0)
 											// to amwza by amwyz.
-											global::ElvaRo.RenderingEngine.DrawData maskArea = amxhg.amwbr(new ElvaRo.RenderingDefinitions.RectangleRD(0f, 0f, amwza, amwyz), 0d, ElvaRo.RenderingDefinitions.ColorRD.White, ElvaRo.RenderingDefinitions.ColorRD.White, 0d);
-											amxhg.amwbi();
-											amxhg.amwbg(maskArea);
-											amxhg.amwbk(mask);
-											amxhg.amwbj();
+											global::ElvaRo.RenderingEngine.DrawData maskArea = amxhg.CreateRectangle(new ElvaRo.RenderingDefinitions.RectangleRD(0f, 0f, amwza, amwyz), 0d, ElvaRo.RenderingDefinitions.ColorRD.White, ElvaRo.RenderingDefinitions.ColorRD.White, 0d);
+											amxhg.ResetClipPaths();
+											amxhg.AddClipRegion(maskArea);
+											amxhg.AddExcludedRegion(mask);
+											amxhg.ApplyClipPaths();
 										}
 										if (!clipFirst) {
-											amxhg.amwbu(clipArea);
+											amxhg.SetClipRect(clipArea);
 										}
 										amybq(rectangles, fills, 0, (float) band.m_dBorderWidth, band.amzdr, false);
 										if (band.m_title.m_bVisible) {
@@ -327,9 +327,9 @@ namespace ElvaRo.WPF.ChartingMVVM {
 											m_viewXY.m_autoLabelLocator.anafp(band.m_title);
 										}
 										if (hasMask) {
-											amxhg.amwbi();
+											amxhg.ResetClipPaths();
 										}
-										amxhg.amwbu(graphArea);
+										amxhg.SetClipRect(graphArea);
 									}
 								} else if (band.m_enumBinding == AxisBinding.XAxis) {
 									bool drawNow = false;
@@ -401,19 +401,19 @@ namespace ElvaRo.WPF.ChartingMVVM {
 										List<Fill> fills = new List<Fill>();
 										fills.Add(band.m_fill);
 										if (clipFirst) {
-											amxhg.amwbu(clipArea);
+											amxhg.SetClipRect(clipArea);
 										}
 										bool hasMask = band.ancwk != null;
 										if (hasMask) {
 											global::ElvaRo.RenderingEngine.DrawData mask = amyce(band, minimum, maximum, m_viewXY.analy.Top, m_viewXY.analy.Height);
-											global::ElvaRo.RenderingEngine.DrawData maskArea = amxhg.amwbr(new ElvaRo.RenderingDefinitions.RectangleRD(0f, 0f, amwza, amwyz), 0d, ElvaRo.RenderingDefinitions.ColorRD.White, ElvaRo.RenderingDefinitions.ColorRD.White, 0d);
-											amxhg.amwbi();
-											amxhg.amwbg(maskArea);
-											amxhg.amwbk(mask);
-											amxhg.amwbj();
+											global::ElvaRo.RenderingEngine.DrawData maskArea = amxhg.CreateRectangle(new ElvaRo.RenderingDefinitions.RectangleRD(0f, 0f, amwza, amwyz), 0d, ElvaRo.RenderingDefinitions.ColorRD.White, ElvaRo.RenderingDefinitions.ColorRD.White, 0d);
+											amxhg.ResetClipPaths();
+											amxhg.AddClipRegion(maskArea);
+											amxhg.AddExcludedRegion(mask);
+											amxhg.ApplyClipPaths();
 										}
 										if (!clipFirst) {
-											amxhg.amwbu(clipArea);
+											amxhg.SetClipRect(clipArea);
 										}
 										amybq(rectangles, fills, 0, (float) band.m_dBorderWidth, band.amzdr, false);
 										// The rectangle, after amvlm with graphArea, is stored per
@@ -430,7 +430,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 											m_viewXY.m_autoLabelLocator.anafp(band.m_title);
 										}
 										if (hasMask) {
-											amxhg.amwbi();
+											amxhg.ResetClipPaths();
 										}
 									}
 								}
@@ -444,7 +444,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 					}
 				}
 			}
-			amxhg.amwbu(previousClip);
+			amxhg.SetClipRect(previousClip);
 		}
 		/// <summary>
 		/// Draws one annotation for one part and returns bounds unchanged. Returns Empty when anfxm
@@ -508,7 +508,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 				// amxzc may replace both clip rectangles through ref.
 				clipGeometry = amxzc(partIndex, renderIndex, annotation, section, clipOnScaleBreak, ref clipRect, ref fillClipRect, false);
 			}
-			ElvaRo.RenderingDefinitions.RectangleRD previousClip = amxhg.amwbt();
+			ElvaRo.RenderingDefinitions.RectangleRD previousClip = amxhg.GetClipRect();
 			if (partIndex == 0) {
 				anchor = annotation.anfsk;
 				size = annotation.anfsm;
@@ -525,56 +525,56 @@ namespace ElvaRo.WPF.ChartingMVVM {
 			if (annotation.m_style != AnnotationStyle.Arrow) {
 				if (annotation.m_shadow.m_bVisible && annotation.anfrh != null) {
 					ElvaRo.RenderingDefinitions.RectangleRD shadowRect = new ElvaRo.RenderingDefinitions.RectangleRD(anchor.X - size.Width / 2f + annotation.m_shadow.m_offset.m_iX, anchor.Y - size.Height / 2f + annotation.m_shadow.m_offset.m_iY, size.Width, size.Height);
-					amxhg.amwbu(clipRect);
-					amxhg.amwbi();
+					amxhg.SetClipRect(clipRect);
+					amxhg.ResetClipPaths();
 					amybm(annotation.anfrh);
-					amxhg.amwcp(clipGeometry);
-					amxhg.amwbj();
+					amxhg.ExcludeRegion(clipGeometry);
+					amxhg.ApplyClipPaths();
 					// A new solid fill is built on each draw and disposed after use.
 					Fill shadowFill = new Fill(null);
 					shadowFill.amvlw = annotation.m_shadow.amvlw;
 					shadowFill.m_enumGradientFillType = GradientFill.Solid;
 					amyco(shadowRect, annotation.anfso, shadowFill, false, ElvaRo.RenderingDefinitions.RectangleRD.Empty, annotation.m_dAngle, BorderType.None, 0f, ElvaRo.RenderingDefinitions.ColorRD.Transparent, ElvaRo.RenderingDefinitions.ColorRD.Transparent);
-					amxhg.amwbl();
+					amxhg.RestoreClipRect();
 					shadowFill.Dispose();
 				}
 			}
 			if (annotation.anfrc != null) {
-				amxhg.amwbu(fillClipRect);
+				amxhg.SetClipRect(fillClipRect);
 				if (annotation.anfuo() && annotation.anfrg != null) {
-					amxhg.amwbi(amxbo);
+					amxhg.ResetClipPaths(amxbo);
 					if (annotation.m_bLimitInsideGraphMargins) {
-						amxhg.amwbh(amxhi);
+						amxhg.SetClipRegion(amxhi);
 					} else {
-						amxhg.amwbh(amxhj);
+						amxhg.SetClipRegion(amxhj);
 					}
-					amxhg.amwcp(annotation.anfrg);
-					amxhg.amwcp(clipGeometry);
-					amxhg.amwbj();
+					amxhg.ExcludeRegion(annotation.anfrg);
+					amxhg.ExcludeRegion(clipGeometry);
+					amxhg.ApplyClipPaths();
 				} else {
 					amybw(annotation, clipGeometry);
 				}
-				amxhg.amwbf(annotation.anfrc);
+				amxhg.DrawPrimitive(annotation.anfrc);
 				if (annotation.anfrd != null) {
-					amxhg.amwbf(annotation.anfrd);
+					amxhg.DrawPrimitive(annotation.anfrd);
 				}
 				if (annotation.anfre != null) {
-					amxhg.amwbf(annotation.anfre);
+					amxhg.DrawPrimitive(annotation.anfre);
 				}
 				amybv(annotation.anfrg, clipGeometry);
 			}
-			amxhg.amwbu(clipRect);
+			amxhg.SetClipRect(clipRect);
 			// With scale-break clipping on, fill, border and text are drawn only when anfxe is
 			// set.
 			if (!clipOnScaleBreak || annotation.anfxe) {
 				if (annotation.anfrg != null && annotation.m_fill.m_enumStyle != FillType.None && annotation.anfuo()) {
-					amxhg.amwbi();
+					amxhg.ResetClipPaths();
 					amybm(annotation.anfrg);
-					amxhg.amwcp(clipGeometry);
-					amxhg.amwbj();
+					amxhg.ExcludeRegion(clipGeometry);
+					amxhg.ApplyClipPaths();
 					ElvaRo.RenderingDefinitions.RectangleRD fillRect = new ElvaRo.RenderingDefinitions.RectangleRD(anchor.X - size.Width / 2f, anchor.Y - size.Height / 2f, size.Width, size.Height);
 					amyco(fillRect, annotation.anfso, annotation.m_fill, false, clipRect, annotation.m_dAngle, BorderType.None, 0f, ElvaRo.RenderingDefinitions.ColorRD.Transparent, ElvaRo.RenderingDefinitions.ColorRD.Transparent);
-					amxhg.amwbl();
+					amxhg.RestoreClipRect();
 				}
 				if (annotation.m_bBorderVisible && annotation.m_style != AnnotationStyle.Arrow) {
 					if (annotation.anfrf != null) {
@@ -585,7 +585,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 					bool clipped = amybw(annotation, clipGeometry);
 					amybx(annotation, textLocation, textOrigin);
 					if (clipped) {
-						amxhg.amwbl();
+						amxhg.RestoreClipRect();
 					}
 				}
 			}
@@ -593,7 +593,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 			if (clipGeometry != null) {
 				clipGeometry.Dispose();
 			}
-			amxhg.amwbu(previousClip);
+			amxhg.SetClipRect(previousClip);
 			return bounds;
 		}
 		/// <summary>
@@ -604,22 +604,22 @@ namespace ElvaRo.WPF.ChartingMVVM {
 		private void amybu(int partIndex, Annotations.AnnotationXY annotation, global::ElvaRo.RenderingEngine.DrawData borderPath, global::ElvaRo.RenderingEngine.DrawData clipGeometry) {
 			if (annotation.m_lineStyleBorder.amvlw.A == 255) {
 				if (clipGeometry != null) {
-					amxhg.amwbi(amxbo);
-					amxhg.amwbh(borderPath);
-					amxhg.amwcp(clipGeometry);
-					amxhg.amwbj();
+					amxhg.ResetClipPaths(amxbo);
+					amxhg.SetClipRegion(borderPath);
+					amxhg.ExcludeRegion(clipGeometry);
+					amxhg.ApplyClipPaths();
 				}
-				amxhg.amwbf(borderPath, true);
+				amxhg.DrawPrimitive(borderPath, true);
 				if (clipGeometry != null) {
-					amxhg.amwbl();
+					amxhg.RestoreClipRect();
 				}
 			} else {
-				amxhg.amwbi(amxbo);
-				amxhg.amwbh(borderPath);
+				amxhg.ResetClipPaths(amxbo);
+				amxhg.SetClipRegion(borderPath);
 				if (clipGeometry != null) {
-					amxhg.amwcp(clipGeometry);
+					amxhg.ExcludeRegion(clipGeometry);
 				}
-				amxhg.amwbj();
+				amxhg.ApplyClipPaths();
 				ElvaRo.RenderingDefinitions.RectangleRD borderRect;
 				if (partIndex == 0) {
 					borderRect = annotation.anfsf;
@@ -637,11 +637,11 @@ namespace ElvaRo.WPF.ChartingMVVM {
 					0, 
 					ElvaRo.RenderingDefinitions.ColorRD.Transparent, 
 					ElvaRo.RenderingDefinitions.ColorRD.Transparent);
-				amxhg.amwbl();}
+				amxhg.RestoreClipRect();}
 		}
 		private void amybv(global::ElvaRo.RenderingEngine.DrawData shapeGeometry, global::ElvaRo.RenderingEngine.DrawData clipGeometry) {
 			if (shapeGeometry != null || clipGeometry != null){
-				amxhg.amwbl();
+				amxhg.RestoreClipRect();
 			}
 		}
 		/// <summary>
@@ -650,14 +650,14 @@ namespace ElvaRo.WPF.ChartingMVVM {
 		/// </summary>
 		private bool amybw(Annotations.AnnotationXY annotation, global::ElvaRo.RenderingEngine.DrawData clipGeometry) {
 			if (clipGeometry != null){
-				amxhg.amwbi(amxbo);
+				amxhg.ResetClipPaths(amxbo);
 				if (annotation.m_bLimitInsideGraphMargins) {
-					amxhg.amwbh(amxhi);
+					amxhg.SetClipRegion(amxhi);
 				} else {
-					amxhg.amwbh(amxhj);
+					amxhg.SetClipRegion(amxhj);
 				}
-				amxhg.amwcp(clipGeometry);
-				amxhg.amwbj();
+				amxhg.ExcludeRegion(clipGeometry);
+				amxhg.ApplyClipPaths();
 				return true;
 			}
 			return false;

@@ -84,7 +84,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             }
                             else
                             {
-                                amxhg.amwbz(rowText, shadowPoint, pivot, font, annotation.m_textStyle.m_shadow.amvlw, annotation.m_dAngle, ref shadowRect);
+                                amxhg.DrawText(rowText, shadowPoint, pivot, font, annotation.m_textStyle.m_shadow.amvlw, annotation.m_dAngle, ref shadowRect);
                             }
 
                         }
@@ -106,7 +106,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 }
                                 else
                                 {
-                                    amxhg.amwbz(rowText, contrastPoint, pivot, font, annotation.m_textStyle.m_shadow.amzrs, annotation.m_dAngle, ref contrastRect);
+                                    amxhg.DrawText(rowText, contrastPoint, pivot, font, annotation.m_textStyle.m_shadow.amzrs, annotation.m_dAngle, ref contrastRect);
                                 }
 
                             }
@@ -156,7 +156,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         }
                         else
                         {
-                            amxhg.amwbz(rowText, rowPoint, pivot, font, annotation.m_textStyle.amvlw, annotation.m_dAngle, ref rowRect);
+                            amxhg.DrawText(rowText, rowPoint, pivot, font, annotation.m_textStyle.amvlw, annotation.m_dAngle, ref rowRect);
                         }
 
                     }
@@ -262,37 +262,37 @@ namespace ElvaRo.WPF.ChartingMVVM
                  band.m_title.m_dAngle, band.m_title.m_border.m_style, ((float) band.m_title.m_border.m_dWidth), band.m_title.m_border.amyme, band.m_title.m_border.amymf);
             // The current clip is saved here and restored after drawing, so the band clip does not
             // cut off later drawing.
-            savedClip = amxhg.amwbt();
+            savedClip = amxhg.GetClipRect();
             if (band.m_title.m_bLimitInsideGraphMargins)
             {
                 ElvaRo.RenderingDefinitions.RectangleRD graphRect = m_viewXY.analx;
                 if (band.m_enumBinding == AxisBinding.YAxis)
                 {
-                    amxhg.amwbu(graphRect);
+                    amxhg.SetClipRect(graphRect);
                 }
                 else
                 {
                     // X-bound titles are clipped to the band's horizontal extent but only to the
                     // graph area's height.
-                    amxhg.amwbu(new ElvaRo.RenderingDefinitions.RectangleRD(bounds.X, graphRect.Y, bounds.Width, graphRect.Height));
+                    amxhg.SetClipRect(new ElvaRo.RenderingDefinitions.RectangleRD(bounds.X, graphRect.Y, bounds.Width, graphRect.Height));
                 }
             }
             else if (band.m_enumBinding == AxisBinding.XAxis)
             {
                 // Without the margin limit, an X-bound title may run the full height of the
                 // control within the band's horizontal extent.
-                amxhg.amwbu(new ElvaRo.RenderingDefinitions.RectangleRD(bounds.X, 0, bounds.Width, this.amwyz));
+                amxhg.SetClipRect(new ElvaRo.RenderingDefinitions.RectangleRD(bounds.X, 0, bounds.Width, this.amwyz));
 
             }
             else
             {
-                amxhg.amwbu(amxhk);
+                amxhg.SetClipRect(amxhk);
 
             }
 
             band.m_title.amvlr = savedRect;
-            amxhg.amwbs(items);
-            amxhg.amwbu(savedClip);
+            amxhg.DrawTexts(items);
+            amxhg.SetClipRect(savedClip);
         }
 
         private void amybz(ElvaRo.WPF.ChartingMVVM.Axes.AxisX axis, int xStart, int xEnd, double minValue, double maxValue, int axisIndex, tasqq renderContext)

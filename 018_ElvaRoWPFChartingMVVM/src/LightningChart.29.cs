@@ -143,9 +143,9 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                 // The geometry covers the whole unclipped break. Only the clip rectangle set below
                 // trims it to the graph; the line ends are not moved.
-                global::ElvaRo.RenderingEngine.DrawData e = this.amxhg.amwbp(lineGeometry, true,
-                    (float)breakRange.m_lineStyle.m_dWidth, (tasis)breakRange.m_lineStyle.m_enumPattern,
-                    breakRange.m_lineStyle.m_iPatternScale, (tasit)breakRange.m_lineStyle.m_enumAntiAliasing,
+                global::ElvaRo.RenderingEngine.DrawData e = this.amxhg.CreateLine(lineGeometry, true,
+                    (float)breakRange.m_lineStyle.m_dWidth, (global::ElvaRo.RenderingDefinitions.LinePattern)breakRange.m_lineStyle.m_enumPattern,
+                    breakRange.m_lineStyle.m_iPatternScale, (global::ElvaRo.RenderingDefinitions.LineAntialias)breakRange.m_lineStyle.m_enumAntiAliasing,
                     breakRange.m_lineStyle.amyyw, breakRange.m_lineStyle.amyyx, false, false);
 
                 // Right edge over graph.
@@ -165,11 +165,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     // The current clip is saved and restored, so drawing after the break keeps the
                     // clip it had before.
-                    RectangleRD origClip = this.amxhg.amwbt();
-                    this.amxhg.amwbu(new RectangleRD(xStart, graphTop, xEnd - xStart, graphBottom - graphTop - 1));
-                    this.amxhg.amwbf(e, true); // draw lines inside.
+                    RectangleRD origClip = this.amxhg.GetClipRect();
+                    this.amxhg.SetClipRect(new RectangleRD(xStart, graphTop, xEnd - xStart, graphBottom - graphTop - 1));
+                    this.amxhg.DrawPrimitive(e, true); // draw lines inside.
                     e.Dispose();
-                    this.amxhg.amwbu(origClip);
+                    this.amxhg.SetClipRect(origClip);
                 }
             }
             else if (breakRange.m_style != AxisRangeGapStyle.NoGap)
@@ -471,7 +471,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         if (bClipCropping)
                         {
                             // 2D graph, rendered with full window coords.
-                            this.amxhg.amwbu(axisRect);
+                            this.amxhg.SetClipRect(axisRect);
                         }
 
                         if (ser.ancwk != null)
@@ -480,19 +480,19 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                             // geom0 covers the whole amwza by amwyz area; geom1 holds the clip
                             // bands.
-                            global::ElvaRo.RenderingEngine.DrawData geom0 = this.amxhg.amwbr(new RectangleRD(0, 0, this.amwza, this.amwyz), 0, ColorRD.White,
+                            global::ElvaRo.RenderingEngine.DrawData geom0 = this.amxhg.CreateRectangle(new RectangleRD(0, 0, this.amwza, this.amwyz), 0, ColorRD.White,
                                 ColorRD.White, 0);
 
-                            this.amxhg.amwbi();
-                            this.amxhg.amwbg(geom0);
-                            this.amxhg.amwbk(geom1);
-                            this.amxhg.amwbj();
+                            this.amxhg.ResetClipPaths();
+                            this.amxhg.AddClipRegion(geom0);
+                            this.amxhg.AddExcludedRegion(geom1);
+                            this.amxhg.ApplyClipPaths();
                         }
 
                         if (!bClipCropping)
                         {
                             // 2D graph, rendered with full window coords.
-                            this.amxhg.amwbu(axisRect);
+                            this.amxhg.SetClipRect(axisRect);
                         }
 
                         // A null or empty point array draws neither fill nor border, but the title
@@ -502,14 +502,14 @@ namespace ElvaRo.WPF.ChartingMVVM
                             global::ElvaRo.RenderingEngine.DrawData geom = new global::ElvaRo.RenderingEngine.DrawData(global::ElvaRo.RenderingEngine.DrawData.sitfw.amwac);
                             geom.amvzu(ser.ancvp);
                             geom.amvzo = new System.Drawing.SolidBrush(tasnc.amwjk(ser.m_fill.amvlw));
-                            this.amxhg.amwbf(geom, true);
+                            this.amxhg.DrawPrimitive(geom, true);
                             // The border is drawn after the fill, so it stays on top of it.
                             if (ser.m_bBorderVisible)
                             {
                                 // Render outline.
                                 // Default to highlight border width whenever series SemiTransparent and no NonHighlightOutlines
-                                var geomOutline = this.amxhg.amwbp(ser.ancvp, false, ser.m_lineStyle, true);
-                                this.amxhg.amwbf(geomOutline, true);
+                                var geomOutline = this.amxhg.CreateLine(ser.ancvp, false, ser.m_lineStyle, true);
+                                this.amxhg.DrawPrimitive(geomOutline, true);
                                 geomOutline.Dispose();
                             }
                             geom.Dispose();
@@ -519,7 +519,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         // exist.
                         if (ser.ancwk != null)
                         {
-                            this.amxhg.amwbi();
+                            this.amxhg.ResetClipPaths();
                         }
 
                         // Polygon values are only available after the polygon has been rendered
@@ -956,7 +956,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             shadowGeoms.Add(pt);
 
             // Draw all shadows and the title.
-            this.amxhg.amwbs(shadowGeoms);
+            this.amxhg.DrawTexts(shadowGeoms);
 
             // Reset rect info.
             title.amvlr = RectangleRD.Empty;
@@ -988,7 +988,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             bool bClipCropping = !(amxhf.amvzh == tasnm.amwks);
             // The clip starts at amxhk and is replaced per collection by axisRect. It is not
             // restored at the end.
-            this.amxhg.amwbu(this.amxhk);
+            this.amxhg.SetClipRect(this.amxhk);
 
             #region loop LineCollections
             for (int i = 0; i < setCount; i++, flagUnitChanged = false)
@@ -1120,7 +1120,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             if (bClipCropping)
                             {
                                 // 2D graph, rendered with full window coords.
-                                this.amxhg.amwbu(axisRect);
+                                this.amxhg.SetClipRect(axisRect);
                             }
 
                             // The segment is fetched again from amzcq for the clip areas.
@@ -1131,22 +1131,22 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                                 global::ElvaRo.RenderingEngine.DrawData geom1 = this.CreateClipAreaGeometry(col, xMin, xMax, segTop, segmentHeight);
 
-                                this.amxhg.amwbk(geom1);
-                                this.amxhg.amwbj();
+                                this.amxhg.AddExcludedRegion(geom1);
+                                this.amxhg.ApplyClipPaths();
                             }
 
                             if (!bClipCropping)
                             {
                                 // 2D graph, rendered with full window coords.
-                                this.amxhg.amwbu(axisRect);
+                                this.amxhg.SetClipRect(axisRect);
                             }
 
-                            this.amxhg.amwbf(geom, true);
+                            this.amxhg.DrawPrimitive(geom, true);
 
                             // Closes with amwbl here, where polygons use amwbi.
                             if (col.ancwk != null)
                             {
-                                this.amxhg.amwbl();
+                                this.amxhg.RestoreClipRect();
                             }
                         }
                     }

@@ -612,7 +612,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     }
                     amxbd = false;
                     m_rd.DisableStencil();
-                    m_rd.SetRenderState(global::tashs.amuzz, false);
+                    m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.amuzz, false);
 
                     amxec = true;
 
@@ -653,7 +653,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 {
                                     amwxz = m_view3D;
                                     amxri();
-                                    m_rd.SetRenderState(global::tashs.amvab, global::tasnc.amwih(ShadeMode.Gouraud));
+                                    m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.amvab, global::tasnc.amwih(ShadeMode.Gouraud));
                                     if (features[10] < 1)
                                     {
                                         if (bHas3DSeries)

@@ -369,10 +369,10 @@ namespace ElvaRo.WPF.ChartingMVVM
 					{
 						barHeight -= lineWidth;
 					}
-					amxhg.amwbv(new RectangleRD(scaleX, scaleY + lineWidth, axisY.m_miniScale.m_iThickness, barHeight), axisY.m_miniScale.amvlw);
+					amxhg.FillRectangle(new RectangleRD(scaleX, scaleY + lineWidth, axisY.m_miniScale.m_iThickness, barHeight), axisY.m_miniScale.amvlw);
 					// The tick is centred on the bar. With thickness 3 and tickSize 7, integer
 					// division puts it at scaleX - 2.
-					amxhg.amwbv(new RectangleRD(scaleX - tickSize / 2 + axisY.m_miniScale.m_iThickness / 2, scaleY, tickSize, lineWidth), axisY.m_miniScale.amvlw);
+					amxhg.FillRectangle(new RectangleRD(scaleX - tickSize / 2 + axisY.m_miniScale.m_iThickness / 2, scaleY, tickSize, lineWidth), axisY.m_miniScale.amvlw);
 					int endTickWidth = tickLength;
 					// The end tick spans the full tickSize when no X bar joins it or in Center
 					// direction. Otherwise it spans only tickLength and meets the X bar.
@@ -380,7 +380,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 					{
 						endTickWidth = tickSize;
 					}
-					amxhg.amwbv(new RectangleRD(scaleX - tickSize / 2 + axisY.m_miniScale.m_iThickness / 2, scaleY + scaleHeight - lineWidth, endTickWidth, lineWidth), axisY.m_miniScale.amvlw);
+					amxhg.FillRectangle(new RectangleRD(scaleX - tickSize / 2 + axisY.m_miniScale.m_iThickness / 2, scaleY + scaleHeight - lineWidth, endTickWidth, lineWidth), axisY.m_miniScale.amvlw);
 					
 					if (axisY.m_miniScale.m_labelY.m_bVisible)
 					{
@@ -457,12 +457,12 @@ namespace ElvaRo.WPF.ChartingMVVM
 			            startTickY = barY - tickSize / 2 + axisY.m_miniScale.m_iThickness / 2;
 			            startTickHeight = tickSize;
 			        }
-			        amxhg.amwbv(new RectangleRD(barX, barY, barWidth, axisY.m_miniScale.m_iThickness), axisY.m_miniScale.amvlw);
+			        amxhg.FillRectangle(new RectangleRD(barX, barY, barWidth, axisY.m_miniScale.m_iThickness), axisY.m_miniScale.amvlw);
 			        if (drawStartTick)
 			        {
-			            amxhg.amwbv(new RectangleRD(scaleX, startTickY, lineWidth, startTickHeight), axisY.m_miniScale.amvlw);
+			            amxhg.FillRectangle(new RectangleRD(scaleX, startTickY, lineWidth, startTickHeight), axisY.m_miniScale.amvlw);
 			        }
-			        amxhg.amwbv(new RectangleRD(scaleX + scaleWidth - lineWidth, barY - tickSize / 2 + axisY.m_miniScale.m_iThickness / 2, lineWidth, tickSize), axisY.m_miniScale.amvlw);
+			        amxhg.FillRectangle(new RectangleRD(scaleX + scaleWidth - lineWidth, barY - tickSize / 2 + axisY.m_miniScale.m_iThickness / 2, lineWidth, tickSize), axisY.m_miniScale.amvlw);
 			        
 			        if (axisY.m_miniScale.m_labelX.m_bVisible)
 			        {
@@ -491,7 +491,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			                                                           ref axisY.m_miniScale.m_labelX.amvlr);
 			            renderInfos.AddRange(axisY.m_miniScale.m_labelX.m_shadow.amzru(labelInfo));
 			            renderInfos.Add(labelInfo);
-			            axisY.m_miniScale.m_labelX.amvlr = amxhg.amwcd(labelText, axisY.m_miniScale.m_labelX.amuxw);
+			            axisY.m_miniScale.m_labelX.amvlr = amxhg.MeasureText(labelText, axisY.m_miniScale.m_labelX.amuxw);
                         PointFloat labelCenter = amxqe(labelInfo, amxcp);
 					    RectangleRD labelRect = new RectangleRD(labelCenter.X - axisY.m_miniScale.m_labelX.amvlr.Width / 2, labelCenter.Y - axisY.m_miniScale.m_labelX.amvlr.Height / 2, axisY.m_miniScale.m_labelX.amvlr.Width, axisY.m_miniScale.m_labelX.amvlr.Height);
 					    DrawRectangle(labelRect, new PointFloat(0.5f, 0.5f), axisY.m_miniScale.m_labelX.m_fill, false, RectangleRD.Empty, axisY.m_miniScale.m_labelX.m_dAngle, axisY.m_miniScale.m_labelX.m_border.m_style, (float)axisY.m_miniScale.m_labelX.m_border.m_dWidth, axisY.m_miniScale.m_labelX.m_border.amyme, axisY.m_miniScale.m_labelX.m_border.amymf);
@@ -517,8 +517,8 @@ namespace ElvaRo.WPF.ChartingMVVM
 			RectangleRD previousClip = amxhk;
 			if (useClip)
 			{
-				previousClip = amxhg.amwbt();
-				amxhg.amwbu(clipRect);
+				previousClip = amxhg.GetClipRect();
+				amxhg.SetClipRect(clipRect);
 			}
 			if (fill.m_enumStyle != RectFillStyle.None)
 			{
@@ -527,7 +527,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			SizeFloat size = new SizeFloat(rect.Width, rect.Height);
 			if (borderType != BorderType.None && 0 < borderWidth)
 			{
-				amxhg.amwbw(rect, 
+				amxhg.DrawBorder(rect, 
 				            rotationCenter,
                             angle,
 				            borderType, 
@@ -554,7 +554,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			}
 			if (useClip)
 			{
-				amxhg.amwbu(previousClip);
+				amxhg.SetClipRect(previousClip);
 			}
 			// The bitmap texture is drawn after the fill and the border.
 			if (fill.m_enumStyle == RectFillStyle.Bitmap)
@@ -562,8 +562,8 @@ namespace ElvaRo.WPF.ChartingMVVM
 				RectangleRD bitmapClip = RectangleRD.Empty;
 				if (useClip)
 				{
-					bitmapClip = amxhg.amwbt();
-					amxhg.amwbu(previousClip);
+					bitmapClip = amxhg.GetClipRect();
+					amxhg.SetClipRect(previousClip);
 				}
 				float borderInset = 0;
 				// An inner border insets the bitmap by the border width, keeping the texture
@@ -584,7 +584,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 					                                       MathRoutines.DegreesAsRadians(angle));
                     rectCenter.X += (int)rotatedOffset.X;
                     rectCenter.Y -= (int)rotatedOffset.Y;
-                    amxhg.amwcg(new PointFloat(0.5f, 0.5f), 
+                    amxhg.DrawBitmapFill(new PointFloat(0.5f, 0.5f), 
 					                         rectCenter,
 					                         size,
                                              fill.m_bitmapFill, angle, borderInset);
@@ -592,7 +592,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				else
 				{
                  	PointFloat rectCenter = new PointFloat(rect.X + rect.Width / 2, rect.Y + rect.Height / 2);
-					amxhg.amwcg(rotationCenter,
+					amxhg.DrawBitmapFill(rotationCenter,
 					                     rectCenter,
 					                     size,
                                          fill.m_bitmapFill,
@@ -600,7 +600,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				}
 			    if (useClip)
 			    {
-			        amxhg.amwbu(bitmapClip);
+			        amxhg.SetClipRect(bitmapClip);
 			    }
 			}
 		}
@@ -622,7 +622,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			lineStyle.m_dWidth = 1; 
 			lineStyle.m_enumPattern = LinePattern.Solid;
 			lineStyle.m_enumAntiAliasing = LineAntialias.None;
-			lineStyle.amyyx = tasiw.amvim;
+			lineStyle.amyyx = global::ElvaRo.RenderingDefinitions.LineJointMitering.amvim;
 			
 			// Points form pairs for the top, bottom, left and right edges. Right - 1 and Bottom -
 			// 1 keep the lines on the last pixel column and row inside the area.
@@ -637,7 +637,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				new PointFloat(m_viewXY.analx.Right - 1, m_viewXY.analx.Top),
 				new PointFloat(m_viewXY.analx.Right - 1, m_viewXY.analx.Bottom - 1),
 			};
-		    amxhg.amwbf(amxhg.amwbp(points, true, lineStyle, false), true);
+		    amxhg.DrawPrimitive(amxhg.CreateLine(points, true, lineStyle, false), true);
             // The temporary line style is disposed once the lines are drawn.
             lineStyle.Dispose();
 		}
@@ -660,10 +660,10 @@ namespace ElvaRo.WPF.ChartingMVVM
 				// transform is put back afterwards.
 				if (amwyn == tasnm.amwko)
 				{
-					System.Drawing.Drawing2D.Matrix transform = amxhg.amwal.Transform;
-					amxhg.amwal.ResetTransform();
+					System.Drawing.Drawing2D.Matrix transform = amxhg.m_graphics.Transform;
+					amxhg.m_graphics.ResetTransform();
 					FillRectangle(amwzs, m_fillBackground, false);
-					amxhg.amwal.Transform = transform;
+					amxhg.m_graphics.Transform = transform;
 				}
 				else
 				{
@@ -691,14 +691,14 @@ namespace ElvaRo.WPF.ChartingMVVM
 			RectangleRD previousClip = amxhk;
 			if (clipToGraph)
 			{
-				previousClip = amxhg.amwbt();
-				amxhg.amwbu(m_viewXY.analy);
+				previousClip = amxhg.GetClipRect();
+				amxhg.SetClipRect(m_viewXY.analy);
 			}
 			PointFloat center = new PointFloat(0.5f, 0.5f);
 			RenderFill(rect, center, 0, fill, true);
 			if (clipToGraph)
 			{
-				amxhg.amwbu(previousClip);
+				amxhg.SetClipRect(previousClip);
 			}
 		}
 
@@ -729,18 +729,18 @@ namespace ElvaRo.WPF.ChartingMVVM
 				// Other cases get a brush built from the centre and size.
 				if (angle % 90 == 0 && anchor.X == 0.5 && anchor.Y == 0.5)
 				{
-					brush = amxhg.amwbr(rect, angle, fill.amvlw, fill.m_enumGradientFillType == GradientFillType.BottomToTop ? fill.amvlw : fill.amyxs, totalDirection);
+					brush = amxhg.CreateRectangle(rect, angle, fill.amvlw, fill.m_enumGradientFillType == GradientFillType.BottomToTop ? fill.amvlw : fill.amyxs, totalDirection);
 				}
 				else
 				{
-					brush = amxhg.amwbr(gradientCenter, rectCenter, width, height, (float)angle, fill.amvlw, fill.m_enumGradientFillType == GradientFillType.BottomToTop ? fill.amvlw : fill.amyxs);
+					brush = amxhg.CreateRectangle(gradientCenter, rectCenter, width, height, (float)angle, fill.amvlw, fill.m_enumGradientFillType == GradientFillType.BottomToTop ? fill.amvlw : fill.amyxs);
 				}
 			}
 			else
 			{
-				brush = amxhg.amwbr(rect, 0, fill.amvlw, fill.m_enumGradientFillType == GradientFillType.BottomToTop ? fill.amvlw : fill.amyxs, totalDirection);
+				brush = amxhg.CreateRectangle(rect, 0, fill.amvlw, fill.m_enumGradientFillType == GradientFillType.BottomToTop ? fill.amvlw : fill.amyxs, totalDirection);
 			}
-			amxhg.amwbf(brush, true);
+			amxhg.DrawPrimitive(brush, true);
 		}
 
 		
@@ -777,7 +777,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				amycx(index);
 			}
 			m_viewXY.analy = savedGraphRect;
-			amxhg.amwbu(amxhk);
+			amxhg.SetClipRect(amxhk);
 		}
     }
 }

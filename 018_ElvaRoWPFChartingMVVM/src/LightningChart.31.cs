@@ -258,10 +258,10 @@ namespace ElvaRo.WPF.ChartingMVVM
                     RectangleRD renderedRect = amxzu( legendBoxXY, true );
                     if ( renderedRect.Height > 0f && renderedRect.Width > 0f )
                     {
-                        RectangleRD previousClip = amxhg.amwbt();
-                        amxhg.amwbu( renderedRect );
-                        amxhg.amwbs( renderItems );
-                        amxhg.amwbu( previousClip );
+                        RectangleRD previousClip = amxhg.GetClipRect();
+                        amxhg.SetClipRect( renderedRect );
+                        amxhg.DrawTexts( renderItems );
+                        amxhg.SetClipRect( previousClip );
                     }
 
                     // renderItems holds disposable items created for this pass only, so they are
@@ -377,10 +377,10 @@ namespace ElvaRo.WPF.ChartingMVVM
                     RectangleRD renderedRect = amxzu( legendBoxXY, true );
                     if ( renderedRect.Height > 0f && renderedRect.Width > 0f )
                     {
-                        RectangleRD previousClip = amxhg.amwbt();
-                        amxhg.amwbu( renderedRect );
-                        amxhg.amwbs( renderItems );
-                        amxhg.amwbu( previousClip );
+                        RectangleRD previousClip = amxhg.GetClipRect();
+                        amxhg.SetClipRect( renderedRect );
+                        amxhg.DrawTexts( renderItems );
+                        amxhg.SetClipRect( previousClip );
                     }
 
                     ExtensionsClass.DisposeAllAndClear<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>( renderItems );
@@ -460,7 +460,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             // The returned rectangle and the new clip exclude both padding and shadow. The
             // caller's previous clip is not restored here.
             renderedRect = new RectangleRD( x, y, width, height );
-            amxhg.amwbu( renderedRect );
+            amxhg.SetClipRect( renderedRect );
         }
     }
 }

@@ -146,12 +146,12 @@ namespace ElvaRo.WPF.ChartingMVVM
                 FillLegendScaleRect(fillStyle, bandRect, fill, clipRectInt);
                 // The value from amwbt is saved and handed back to amwbu after the wireframe, so
                 // the drawing that follows sees it unchanged.
-                RectangleRD oldClip = this.amxhg.amwbt();
-                this.amxhg.amwbu(clipRect);
+                RectangleRD oldClip = this.amxhg.GetClipRect();
+                this.amxhg.SetClipRect(clipRect);
                 // bottom is the band's lower edge. The height is one less than the band's, so the
                 // preview stays on the band's own pixel rows.
                 DrawLegendWireframe(series, scaleX, offsetY + bandY + bandHeight, gridWidth, gridHeight, scaleWidth, bandHeight - 1f, steps, 0, reversed);
-                this.amxhg.amwbu(oldClip);
+                this.amxhg.SetClipRect(oldClip);
             }
             // Draw thin band, if needed
             if (0f < bandGap)
@@ -248,10 +248,10 @@ namespace ElvaRo.WPF.ChartingMVVM
                     RectangleRD stepClipRectInt = new RectangleRD((float)(int)clipRect.X, (float)(int)clipRect.Y, (float)(int)clipRect.Width, (float)(int)clipRect.Height);
                     m_viewXY.analy = stepClipRectInt;
                     FillLegendScaleRect(fillStyle, bandRect, fill, stepClipRectInt);
-                    RectangleRD stepOldClip = amxhg.amwbt();
-                    amxhg.amwbu(clipRect);
+                    RectangleRD stepOldClip = amxhg.GetClipRect();
+                    amxhg.SetClipRect(clipRect);
                     DrawLegendWireframe(series, scaleX, stepY + bandHeight, gridWidth, gridHeight, scaleWidth, bandHeight - 1f, steps, i, reversed);
-                    amxhg.amwbu(stepOldClip);
+                    amxhg.SetClipRect(stepOldClip);
                 }
                 if (!reversed)
                 {
@@ -405,10 +405,10 @@ namespace ElvaRo.WPF.ChartingMVVM
                     new PointFloat(left, bottom),
                     new PointFloat(left, top)
                 };
-                RectangleRD frameOldClip = amxhg.amwbt();
-                amxhg.amwbu(clipRect);
-                amxhg.amwbf(amxhg.amwbp(points, polygon: true, lineStyle, checkLineVisibility: false), checkLineVisibility: true);
-                amxhg.amwbu(frameOldClip);
+                RectangleRD frameOldClip = amxhg.GetClipRect();
+                amxhg.SetClipRect(clipRect);
+                amxhg.DrawPrimitive(amxhg.CreateLine(points, polygon: true, lineStyle, checkLineVisibility: false), checkLineVisibility: true);
+                amxhg.SetClipRect(frameOldClip);
                 lineStyle.Dispose();
             }
 
@@ -467,7 +467,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             {
                 foreach (PolygonFillObject3D item in list)
                 {
-                    amxhg.amwbf(item, checkLineVisibility: true);
+                    amxhg.DrawPrimitive(item, checkLineVisibility: true);
                 }
             }
         }
@@ -497,10 +497,10 @@ namespace ElvaRo.WPF.ChartingMVVM
                 RectangleRD checkboxRect = new RectangleRD(left, top, legendBox.amzvu, legendBox.amzvu);
                 if (amxzt(legendBox, ref checkboxRect, doOffset: true))
                 {
-                    RectangleRD oldClip = amxhg.amwbt();
-                    amxhg.amwbu(checkboxRect);
-                    amxhg.amwcc(left, top, legendBox.amzvu, legendBox.amzve, isChecked, legendBox.amzuy, legendBox.amzuz);
-                    amxhg.amwbu(oldClip);
+                    RectangleRD oldClip = amxhg.GetClipRect();
+                    amxhg.SetClipRect(checkboxRect);
+                    amxhg.DrawCheckBox(left, top, legendBox.amzvu, legendBox.amzve, isChecked, legendBox.amzuy, legendBox.amzuz);
+                    amxhg.SetClipRect(oldClip);
                 }
             }
         }
@@ -626,7 +626,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 lineStyle.m_enumPattern = wireframeLineStyle.m_enumPattern;
                 lineStyle.m_dWidth = wireframeLineStyle.m_dWidth;
                 lineStyle.m_iPatternScale = wireframeLineStyle.m_iPatternScale;
-                list.Add(amxhg.amwbp(new PointFloat[2] { point, point2 }, polygon: true, lineStyle, checkLineVisibility: false));
+                list.Add(amxhg.CreateLine(new PointFloat[2] { point, point2 }, polygon: true, lineStyle, checkLineVisibility: false));
                 lineStyle.Dispose();
             }
             float lineY = bottom;
@@ -663,7 +663,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     lineStyle2.m_enumPattern = wireframeLineStyle.m_enumPattern;
                     lineStyle2.m_dWidth = wireframeLineStyle.m_dWidth;
                     lineStyle2.m_iPatternScale = wireframeLineStyle.m_iPatternScale;
-                    list.Add(amxhg.amwbp(new PointFloat[2] { point, point2 }, polygon: true, lineStyle2, checkLineVisibility: false));
+                    list.Add(amxhg.CreateLine(new PointFloat[2] { point, point2 }, polygon: true, lineStyle2, checkLineVisibility: false));
                     lineStyle2.Dispose();
                 }
                 lineY -= stepY;
@@ -739,7 +739,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         lineStyle.m_enumPattern = wireframeLineStyle.m_enumPattern;
                         lineStyle.m_dWidth = wireframeLineStyle.m_dWidth;
                         lineStyle.m_iPatternScale = wireframeLineStyle.m_iPatternScale;
-                        list.Add(amxhg.amwbp(points, polygon: true, lineStyle, checkLineVisibility: false));
+                        list.Add(amxhg.CreateLine(points, polygon: true, lineStyle, checkLineVisibility: false));
                         lineIndex += 1.0;
                         lineStyle.Dispose();
                     }
@@ -748,7 +748,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     points[0] = new PointFloat(lineX, bottom);
                     points[1] = new PointFloat(lineX, bottom - height);
-                    list.Add(amxhg.amwbp(points, polygon: true, wireframeLineStyle, checkLineVisibility: false));
+                    list.Add(amxhg.CreateLine(points, polygon: true, wireframeLineStyle, checkLineVisibility: false));
                 }
             }
             lineIndex = 0.0;
@@ -768,13 +768,13 @@ namespace ElvaRo.WPF.ChartingMVVM
                     double rowPercent = 100.0 * lineIndex / lineCount;
 
                     lineStyle2.amvlw = bottomColor.amvqe(topColor, rowPercent);
-                    list.Add(amxhg.amwbp(points, polygon: true, lineStyle2, checkLineVisibility: false));
+                    list.Add(amxhg.CreateLine(points, polygon: true, lineStyle2, checkLineVisibility: false));
                     lineIndex += 1.0;
                 }
                 else
                 {
                     lineStyle2.amvlw = wireframeLineStyle.amvlw;
-                    list.Add(amxhg.amwbp(points, polygon: true, lineStyle2, checkLineVisibility: false));
+                    list.Add(amxhg.CreateLine(points, polygon: true, lineStyle2, checkLineVisibility: false));
                 }
                 lineStyle2.Dispose();
             }

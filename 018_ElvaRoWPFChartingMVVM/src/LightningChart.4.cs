@@ -249,7 +249,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             array[1].Y = 200f;
             array[2].X = 202f;
             array[2].Y = 202f;
-            m_rd.DrawPolyLine(array, 1f, global::tasis.amvhf, 1, global::tasit.amtzx, ColorRD.Black.amvqd(), global::tasiw.amvil);
+            m_rd.DrawPolyLine(array, 1f, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, global::ElvaRo.RenderingDefinitions.LineAntialias.amtzx, ColorRD.Black.amvqd(), global::ElvaRo.RenderingDefinitions.LineJointMitering.amvil);
         }
 
         /// <summary>

@@ -864,7 +864,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             {
                                 global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref ser3d.ancde);
                                 ser3d.ancde = m_rd.MakeLegendIconLineDrawData(iRectWidth, new PointFloat[] { new PointFloat(x_rect, y_rect), new PointFloat(x_rect + iRectWidth, y_rect) }, false, (float)ser3d.m_lineStyle.m_dWidth,
-                                    (global::tasis)ser3d.m_lineStyle.m_enumPattern, (global::tasit)ser3d.m_lineStyle.m_enumAntiAliasing, ser3d.m_lineStyle.amyyw, ConfigLineSetRD.amvim, true, false);
+                                    (global::ElvaRo.RenderingDefinitions.LinePattern)ser3d.m_lineStyle.m_enumPattern, (global::ElvaRo.RenderingDefinitions.LineAntialias)ser3d.m_lineStyle.m_enumAntiAliasing, ser3d.m_lineStyle.amyyw, ConfigLineSetRD.amvim, true, false);
                             }
 
                             RectangleRD rect = new RectangleRD(x_rect, y_rect - iRectWidth / 2, iRectWidth, iRectHeight);

@@ -360,8 +360,8 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
 
   private void SetExportRenderStates(bool enabled)
   {
-    this.m_rd.SetRenderState(global::tashs.amvao, enabled);
-    this.m_rd.SetRenderState(global::tashs.amvbn, enabled);
+    this.m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.amvao, enabled);
+    this.m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.amvbn, enabled);
     this.amxrs(!enabled);
   }
 
@@ -381,9 +381,9 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
         this.m_viewPie3D.angma();
       ElvaRo.RenderingDefinitions.RectangleRD rectangleRd1 = ElvaRo.RenderingDefinitions.RectangleRD.Empty;
       this.m_rd.SetClipRect(rectangleRd1);
-      this.m_rd.SetRenderState<global::tasic>(global::tashs.amuzz, global::tasic.amvfp);
+      this.m_rd.SetRenderState<global::tasic>(global::ElvaRo.RenderingDefinitions.RenderState.amuzz, global::tasic.amvfp);
       this.amxmw();
-      this.m_rd.SetRenderState<global::tasic>(global::tashs.amuzz, global::tasic.amvfq);
+      this.m_rd.SetRenderState<global::tasic>(global::ElvaRo.RenderingDefinitions.RenderState.amuzz, global::tasic.amvfq);
       // The legend layout is worked out before the margins and pie viewport are applied. The
       // legend is drawn last so it lies over the slices.
       global::tasql viewportClipRect = this.m_viewPie3D.anazk(this.amxbu, this.amxcp);
@@ -463,7 +463,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
     slices.Sort(new Comparison<global::tasrm>(this.ComparePieSliceDepth));
     List<global::taskd> list = this.amxrn(this.m_viewPie3D);
     this.m_rd.SetLighting(list, this.m_viewPie3D.m_camera.anbdn);
-    this.m_rd.SetRenderState(global::tashs.amvao, true);
+    this.m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.amvao, true);
     int cl = slices.Count;
     for (int index = cl - 1; 0 <= index; --index)
     {
@@ -503,8 +503,8 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
     // Resets the world matrix so nothing drawn after the slices is shifted by the last exploded
     // slice.
     this.m_rd.SetTransform(global::tashx.amvet, this.m_mtxIdentity);
-    this.m_rd.SetRenderState(global::tashs.amvao, false);
-    this.m_rd.SetRenderState(global::tashs.amsxb, ElvaRo.RenderingDefinitions.ColorRD.Black.amvqd());
+    this.m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.amvao, false);
+    this.m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.amsxb, ElvaRo.RenderingDefinitions.ColorRD.Black.amvqd());
     this.m_rd.SetMaterial(this.m_viewPie3D.anbtm);
     this.m_rd.DisableLights();
     if (flag)

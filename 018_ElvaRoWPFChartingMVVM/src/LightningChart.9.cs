@@ -112,7 +112,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 bool fillEllipseWithColor = sector.m_fill.m_enumStyle != RectFillStyle.Bitmap &&
                                                             sector.m_fill.m_enumGradientFillType ==
                                                             GradientFill.Solid;
-                                m_rd.SetAntialiasing(true);
+                                m_rd.EnableAntiAlias(true);
                                 if (fillEllipseWithColor)
                                 {
                                     if (sector.IsHighlighted())
@@ -151,7 +151,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             }
                             if (sector.m_borderGeometry != null)
                             {
-                                m_rd.SetAntialiasing(sector.m_lineStyleBorder.m_enumAntiAliasing == LineAntialias.Normal);
+                                m_rd.EnableAntiAlias(sector.m_lineStyleBorder.m_enumAntiAliasing == LineAntialias.Normal);
 
                                 bool useClip = sector.ClipInsideGraph;
                                 if (useClip)
@@ -172,7 +172,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 }
                                 // Antialiasing is always switched off after the border, whatever
                                 // the line style chose.
-                                m_rd.SetAntialiasing(false);
+                                m_rd.EnableAntiAlias(false);
                             }
 
                             PolarSectorTitle title = sector.m_title;
@@ -405,7 +405,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 return;
             }
 
-            m_rd.SetAntialiasing(false);
+            m_rd.EnableAntiAlias(false);
 
             //check if user has zoomed the chart
             LegendBoxPolar legend = m_viewPolar.m_legendBox as LegendBoxPolar;
@@ -639,10 +639,10 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                     if (boundsRestricted.Height > 0 && boundsRestricted.Width > 0)
                     {
-                        RectangleRD prevBox = m_rd.GetClipRectangle();
-                        m_rd.SetClipRectangle(boundsRestricted);
+                        RectangleRD prevBox = m_rd.GetClipRect();
+                        m_rd.SetClipRect(boundsRestricted);
                         m_rd.RenderVertexBuffers(header, false);
-                        m_rd.SetClipRectangle(prevBox);
+                        m_rd.SetClipRect(prevBox);
                     }
 
                 }
@@ -726,15 +726,15 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                     if (boundsRestricted.Height > 0 && boundsRestricted.Width > 0)
                     {
-                        RectangleRD prevBox = m_rd.GetClipRectangle();
-                        m_rd.SetClipRectangle(boundsRestricted);
+                        RectangleRD prevBox = m_rd.GetClipRect();
+                        m_rd.SetClipRect(boundsRestricted);
                         m_rd.RenderVertexBuffers(header, false);
-                        m_rd.SetClipRectangle(prevBox);
+                        m_rd.SetClipRect(prevBox);
                     }
                 }
             }
             // The clip is cleared on every path that reaches here.
-            m_rd.SetClipRectangle(RectangleRD.Empty);
+            m_rd.SetClipRect(RectangleRD.Empty);
         }
 
         /// <summary>

@@ -427,8 +427,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 amxyt(series, graphIndex, 0.0f);
                             }
 
-                            m_rd.SetRenderState(global::tashs.amvam, true);
-                            m_rd.SetRenderState(global::tashs.amvcs, series.m_lineStyle.m_enumAntiAliasing == LineAntialias.Normal);
+                            m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.amvam, true);
+                            m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.amvcs, series.m_lineStyle.m_enumAntiAliasing == LineAntialias.Normal);
 
                             // dataIndex picks the entry in ancsw and ancta for graph 0. Graph 1
                             // uses ancsx and anctb, which are not indexed by it.

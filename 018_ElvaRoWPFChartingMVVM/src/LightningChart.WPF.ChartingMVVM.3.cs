@@ -9,7 +9,7 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
 			amxfm = true;
 			return;
 		}
-		if (amxhg == null || (object)amxhg.amwal == null)
+		if (amxhg == null || (object)amxhg.m_graphics == null)
 		{
 			amxfm = true;
 			return;
@@ -65,11 +65,11 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
 		bool renderMap = map.m_mapType != ElvaRo.WPF.ChartingMVVM.Maps.Map.MapType.NoMap && map.andsr != null;
 		if (renderMap)
 		{
-			amxhg.amwbu(m_viewXY.analy);
+			amxhg.SetClipRect(m_viewXY.analy);
 			// Map layers below the intensity-series index are drawn before the axes and series.
 			// Line 159 draws the rest afterwards.
 			amyas(map, 0, m_iRenderIntensitySeriesBeforeLayerIndex - 1);
-			amxhg.amwbu(m_viewXY.analy);
+			amxhg.SetClipRect(m_viewXY.analy);
 			// The amxvw call may change amwza and amwyz. They are saved here and restored
 			// afterwards, and analx and analv are recomputed from the restored size.
 			int savedWidth = amwza;
@@ -107,9 +107,9 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
 					if (sweepPart == 1)
 					{
 						axis.anfhx = m_viewXY.analy;
-						amxhg.amwbu(axis.anfhx);
+						amxhg.SetClipRect(axis.anfhx);
 						amydt(axis, axis.m_dMinimum, axis.m_dMaximum, 0, axis.m_dMinimum, sweepPart, renderOption);
-						amxhg.amwbu(amxhk);
+						amxhg.SetClipRect(amxhk);
 						continue;
 					}
 					// This is where the current sweep begins. With the numbers above it is 95 -
@@ -121,12 +121,12 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
 					axis.anfhx.Width = amwza - m_viewXY.m_iMarginRight - axis.anfhx.X - 1f;
 					if (axis.anfhx.Width > 0f)
 					{
-						amxhg.amwbu(axis.anfhx);
+						amxhg.SetClipRect(axis.anfhx);
 						amydt(axis, axis.m_dMinimum, axis.m_dMaximum, 0, sweepStart, sweepPart, renderOption);
 						axis.anfhx.Y = 0f;
 						axis.anfhx.Height = amwyz;
 						axis.anfhx.Width = amwza - axis.anfhx.X;
-						amxhg.amwbu(amxhk);
+						amxhg.SetClipRect(amxhk);
 					}
 					ElvaRo.RenderingDefinitions.RectangleRD graphArea = m_viewXY.analy;
 					axis.anfhy.X = graphArea.X;
@@ -144,26 +144,26 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
 					axis.anfhy.Width = sweepCoord - axis.anfhy.X;
 					if (axis.anfhy.Width > 0f)
 					{
-						amxhg.amwbu(axis.anfhy);
+						amxhg.SetClipRect(axis.anfhy);
 						// Values are shifted up by one range to draw the previous sweep into the
 						// older region.
 						amydt(axis, axis.m_dMinimum + range, axis.m_dMaximum + range, 1, axis.m_dMinimum + range, sweepPart, renderOption);
 						axis.anfhy.Height = amwyz;
-						amxhg.amwbu(amxhk);
+						amxhg.SetClipRect(amxhk);
 					}
 				}
 				else
 				{
 					axis.anfhx = m_viewXY.analy;
-					amxhg.amwbu(axis.anfhx);
+					amxhg.SetClipRect(axis.anfhx);
 					amydt(axis, axis.m_dMinimum, axis.m_dMaximum, 0, axis.m_dMinimum, 1, renderOption);
-					amxhg.amwbu(amxhk);
+					amxhg.SetClipRect(amxhk);
 				}
 			}
 		}
 		if (renderMap)
 		{
-			amxhg.amwbu(m_viewXY.analy);
+			amxhg.SetClipRect(m_viewXY.analy);
 			amxfm = true;
 			amxvw();
 			amyas(map, m_iRenderIntensitySeriesBeforeLayerIndex, map.andsr.Length - 1);
@@ -181,10 +181,10 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
 			catch (System.Exception)
 			{
 			}
-			RenderingDefinitions.RectangleRD savedClip = amxhg.amwbt();
-			amxhg.amwbu(m_viewXY.analy);
+			RenderingDefinitions.RectangleRD savedClip = amxhg.GetClipRect();
+			amxhg.SetClipRect(m_viewXY.analy);
 			m_viewXY.m_autoLabelLocator.anafo();
-			amxhg.amwbu(savedClip);
+			amxhg.SetClipRect(savedClip);
 		}
 	}
 
@@ -192,7 +192,7 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
 	{
 		if (m_title != null && m_title.m_bVisible)
 		{
-			amxhg.amwbu(amxhk);
+			amxhg.SetClipRect(amxhk);
 			// This copy of amxab is taken before drawing and put back as amxab at the end.
 			tasqb nextPlacement = new tasqb();
 			if (amxab == null)
@@ -214,7 +214,7 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
 			amyco(titleRect, new RenderingDefinitions.PointFloat(0.5f, 0.5f), m_title.m_fill, bFillBackgroundEnabled: false, RenderingDefinitions.RectangleRD.Empty, m_title.m_dAngle, m_title.m_border.m_style, (float)m_title.m_border.m_dWidth, m_title.m_border.amyme, m_title.m_border.amymf);
 			textItems.AddRange(m_title.m_shadow.amzru(titleText));
 			textItems.Add(titleText);
-			amxhg.amwbs(textItems);
+			amxhg.DrawTexts(textItems);
 			m_title.amvlr = savedRect;
 			amxab = nextPlacement;
 		}

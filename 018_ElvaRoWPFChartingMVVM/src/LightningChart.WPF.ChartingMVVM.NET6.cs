@@ -183,7 +183,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			// replaces the two end colours given to the brush constructor.
 			gradientBrush.InterpolationColors = colorBlend;
 			gradientShape.amvzo = gradientBrush;
-			this.amxhg.amwbf(gradientShape, true);
+			this.amxhg.DrawPrimitive(gradientShape, true);
 		}
 
 		private void amydk(object series, float x, float y, float stepX, float stepY, float width, float height, List<PaletteStep> steps, int stepIndex)
@@ -233,7 +233,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			{
 				foreach (global::ElvaRo.RenderingEngine.DrawData shape in shapes)
 				{
-					this.amxhg.amwbf(shape, true);
+					this.amxhg.DrawPrimitive(shape, true);
 				}
 			}
 		}
@@ -279,14 +279,14 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 		/// <summary>
 		/// Same mapping as the waterfall overload, but dot types are also handled and amyyx is set
-		/// to tasiw.amvim.
+		/// to global::ElvaRo.RenderingDefinitions.LineJointMitering.amvim.
 		/// </summary>
 		private List<global::ElvaRo.RenderingEngine.DrawData> amydl(float x, float y, float width, float height, float stepX, float stepY, LineStyle sourceLineStyle, SurfaceWireframeType3D wireframeType, List<PaletteStep> steps, int stepIndex, bool gradient)
 		{
 			LineStyle lineStyle = new LineStyle((IChartNode)null);
 			lineStyle.amvlw = sourceLineStyle.amvlw;
 			lineStyle.m_enumPattern = sourceLineStyle.m_enumPattern;
-			lineStyle.amyyx = tasiw.amvim;
+			lineStyle.amyyx = global::ElvaRo.RenderingDefinitions.LineJointMitering.amvim;
 			lineStyle.m_dWidth = sourceLineStyle.m_dWidth;
 			List<global::ElvaRo.RenderingEngine.DrawData> shapes = null;
 			switch (wireframeType)
@@ -364,7 +364,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				rowLineStyle.m_enumPattern = lineStyle.m_enumPattern;
 				rowLineStyle.m_dWidth = lineStyle.m_dWidth;
 				rowLineStyle.m_iPatternScale = lineStyle.m_iPatternScale;
-				shapes.Add(this.amxhg.amwbp(points, true, rowLineStyle, false));
+				shapes.Add(this.amxhg.CreateLine(points, true, rowLineStyle, false));
 				rowLineStyle.Dispose();
 			}
 			for (float lineX = x; lineX < x + width; lineX += stepX)
@@ -396,7 +396,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 					segmentLineStyle.m_enumPattern = lineStyle.m_enumPattern;
 					segmentLineStyle.m_dWidth = lineStyle.m_dWidth;
 					segmentLineStyle.m_iPatternScale = lineStyle.m_iPatternScale;
-					shapes.Add(this.amxhg.amwbp(points, true, segmentLineStyle, false));
+					shapes.Add(this.amxhg.CreateLine(points, true, segmentLineStyle, false));
 					segmentLineStyle.Dispose();
 				}
 			}
@@ -450,7 +450,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 						segmentLineStyle.m_enumPattern = lineStyle.m_enumPattern;
 						segmentLineStyle.m_dWidth = lineStyle.m_dWidth;
 						segmentLineStyle.m_iPatternScale = lineStyle.m_iPatternScale;
-						shapes.Add(this.amxhg.amwbp(points, true, segmentLineStyle, false));
+						shapes.Add(this.amxhg.CreateLine(points, true, segmentLineStyle, false));
 						segmentLineStyle.Dispose();
 						segment++;
 					}
@@ -459,7 +459,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				{
 					points[0] = new PointFloat(x, lineY);
 					points[1] = new PointFloat(x + width, lineY);
-					shapes.Add(this.amxhg.amwbp(points, true, lineStyle, false));
+					shapes.Add(this.amxhg.CreateLine(points, true, lineStyle, false));
 				}
 			}
 			segment = 0;
@@ -470,7 +470,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				points[1] = new PointFloat(lineX, y + height);
 				if (!gradient)
 				{
-					shapes.Add(this.amxhg.amwbp(points, true, lineStyle, false));
+					shapes.Add(this.amxhg.CreateLine(points, true, lineStyle, false));
 				}
 				else
 				{
@@ -482,7 +482,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 					columnLineStyle.m_iPatternScale = lineStyle.m_iPatternScale;
 					double columnPercent = (double)(100 * segment / segmentCount);
 					columnLineStyle.amvlw = startColor.amvqe(endColor, columnPercent);
-					shapes.Add(this.amxhg.amwbp(points, true, columnLineStyle, false));
+					shapes.Add(this.amxhg.CreateLine(points, true, columnLineStyle, false));
 					columnLineStyle.Dispose();
 					segment++;
 				}
@@ -551,7 +551,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 					}
 				}
 			}
-			shapes.Add(this.amxhg.amwcj(points, colors));
+			shapes.Add(this.amxhg.CreateColoredPoints(points, colors));
 			return shapes;
 		}
 
@@ -639,7 +639,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			}
 			return new List<global::ElvaRo.RenderingEngine.DrawData>(1)
 			{
-				this.amxhg.amwcj(points, colors)
+				this.amxhg.CreateColoredPoints(points, colors)
 			};
 		}
 

@@ -626,7 +626,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
         };
         m_rd.EnableAntiAlias(b_smooth: false);
 
-        global::ElvaRo.RenderingEngine.DrawData r = m_rd.MakeLineDrawData(array, true, 1f, tasis.amvhf, 1, tasit.amtzx, m_viewXY.m_tbMarginBorder.anaba.amvqd(), tasiw.amvil, true, false);
+        global::ElvaRo.RenderingEngine.DrawData r = m_rd.MakeLineDrawData(array, true, 1f, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, global::ElvaRo.RenderingDefinitions.LineAntialias.amtzx, m_viewXY.m_tbMarginBorder.anaba.amvqd(), global::ElvaRo.RenderingDefinitions.LineJointMitering.amvil, true, false);
         m_rd.DrawWithDrawData(r);
         // The line object is built on every call and released right after drawing.
         global::ElvaRo.RenderingEngine.DrawData.Dispose(r);

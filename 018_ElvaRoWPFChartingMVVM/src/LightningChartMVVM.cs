@@ -59,11 +59,11 @@ namespace ElvaRo.WPF.ChartingMVVM
 			m_viewXY.m_iMarginBottom = (int)amwyw.Bottom;
 			if (amxhg != null)
 			{
-				if (amxhg.amwal != null)
+				if (amxhg.m_graphics != null)
 				{
-					amxhg.amwal.ResetTransform();
+					amxhg.m_graphics.ResetTransform();
 				}
-				amxhg.amwbu(RectangleRD.Empty);
+				amxhg.SetClipRect(RectangleRD.Empty);
 			}
 			amxou();
 		}

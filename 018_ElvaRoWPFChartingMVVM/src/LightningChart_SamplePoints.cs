@@ -116,7 +116,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         }
                         lineY += spacing;
                     }
-                    global::ElvaRo.RenderingEngine.DrawData lines = this.m_rd.MakeLineDrawData(points, true, (float)scaleBreak.m_lineStyle.m_dWidth, (global::tasis)scaleBreak.m_lineStyle.m_enumPattern, scaleBreak.m_lineStyle.m_iPatternScale, (global::tasit)scaleBreak.m_lineStyle.m_enumAntiAliasing, scaleBreak.m_lineStyle.amyyw, scaleBreak.m_lineStyle.amyyx, false, false);
+                    global::ElvaRo.RenderingEngine.DrawData lines = this.m_rd.MakeLineDrawData(points, true, (float)scaleBreak.m_lineStyle.m_dWidth, (global::ElvaRo.RenderingDefinitions.LinePattern)scaleBreak.m_lineStyle.m_enumPattern, scaleBreak.m_lineStyle.m_iPatternScale, (global::ElvaRo.RenderingDefinitions.LineAntialias)scaleBreak.m_lineStyle.m_enumAntiAliasing, scaleBreak.m_lineStyle.amyyw, scaleBreak.m_lineStyle.amyyx, false, false);
                     // The gap is clamped to the plot area before it becomes the clip rectangle. If
                     // nothing is left, no lines are drawn, but they are still released below.
                     if (this.m_viewXY.analx.Right < right)

@@ -35,7 +35,7 @@ using System.Windows.Documents.DocumentStructures;
 
 namespace ElvaRo.WPF.Charting
 {
-    public sealed partial class LanneRen
+    public sealed partial class LightningChart
         : ContentControl, IWeakEventListener, IChartNode
     {
         // Fields that this class reads and writes and that none of its files declared.
@@ -77,7 +77,7 @@ namespace ElvaRo.WPF.Charting
             if (m_rd == null || m_viewPolar.m_legendBox == null || !m_viewPolar.m_legendBox.m_bVisible) return;
             // Legend box items are laid out on whole pixels, so antialiasing is switched off for
             // the whole legend pass.
-            m_rd.SetAntialiasing(false);
+            m_rd.EnableAntiAlias(false);
 
             LegendBoxPolar _legendBox = m_viewPolar.m_legendBox as LegendBoxPolar;
 
@@ -778,9 +778,9 @@ namespace ElvaRo.WPF.Charting
                     new PointFloat[]
                     {
                         new PointFloat(0, 0),
-                        new PointFloat((float)rjpce, 0),
-                        new PointFloat((float)rjpce, (float)rjpcd),
-                        new PointFloat(0, (float)rjpcd)
+                        new PointFloat((float)rbixd, 0),
+                        new PointFloat((float)rbixd, (float)rbixc),
+                        new PointFloat(0, (float)rbixc)
                     },
                     _rectCenter,
                     _iLongestDistance / 2);

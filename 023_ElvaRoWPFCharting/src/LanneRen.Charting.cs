@@ -5,7 +5,7 @@ using System.Collections.Generic;
 using System.Linq;
 using ElvaRo.RenderingDefinitions;
 namespace ElvaRo.WPF.Charting {
-   public sealed partial class LanneRen : System.Windows.Controls.ContentControl, System.Windows.IWeakEventListener, IChartNode, IChartNodeInt, IDisposable, System.Windows.Markup.IComponentConnector {
+   public sealed partial class LightningChart : System.Windows.Controls.ContentControl, System.Windows.IWeakEventListener, IChartNode, IChartNodeInt, IDisposable, System.Windows.Markup.IComponentConnector {
       /* Methods */
       private void rjqcw(int index) {
          // Draws legend box number index of the XY view: frame first, then its entries laid out in
@@ -704,7 +704,7 @@ namespace ElvaRo.WPF.Charting {
          ElvaRo.WPF.Charting.Views.LegendBoxBase legendBox,
          ref ElvaRo.RenderingDefinitions.RectangleRD rectangle,
          bool legend_box_form_coordinates = false) {
-         ElvaRo.RenderingDefinitions.RectangleRD area = LanneRen.rjqda(legendBox, legend_box_form_coordinates);
+         ElvaRo.RenderingDefinitions.RectangleRD area = LightningChart.rjqda(legendBox, legend_box_form_coordinates);
          if (rectangle.X < area.X) {
             // The rectangle's last column lies at or left of the area's first column, so it is
             // outside. For example, X 0 and width 5 against area X 4 returns false.

@@ -18,7 +18,7 @@ namespace ElvaRo.WPF.Charting
     /// </summary>
     [DescriptionAttribute("Chart control.")]
     [DefaultProperty("ChartBackground")]
-    public sealed partial class LanneRen : System.Windows.Controls.ContentControl, IWeakEventListener, IChartNode, IChartNodeInt, IDisposable
+    public sealed partial class LightningChart : System.Windows.Controls.ContentControl, IWeakEventListener, IChartNode, IChartNodeInt, IDisposable
     {
         #region Overriden, - mouse input handling overrides
 
@@ -191,10 +191,10 @@ namespace ElvaRo.WPF.Charting
             {
                 foreach (AxisX axisX in this.m_viewXY.m_listXAxes)
                 {
-                    if (axisX.m_scalingContinuation != AxisXYBase.kerfk.rjmcw)
+                    if (axisX.m_scalingContinuation != AxisXYBase.ScalingContinuationEnum.None)
                     {
-                        axisX.m_scalingContinuation = AxisXYBase.kerfk.rjmcw;
-                        axisX.rjvuv = AxisXYBase.kerfl.rjopa;
+                        axisX.m_scalingContinuation = AxisXYBase.ScalingContinuationEnum.None;
+                        axisX.m_enumMouseActionState = AxisXYBase.AxisAction.Idle;
                     }
                 }
             }
@@ -203,10 +203,10 @@ namespace ElvaRo.WPF.Charting
             {
                 foreach (AxisY axisY in this.m_viewXY.m_listYAxes)
                 {
-                    if (axisY.m_scalingContinuation != AxisXYBase.kerfk.rjmcw)
+                    if (axisY.m_scalingContinuation != AxisXYBase.ScalingContinuationEnum.None)
                     {
-                        axisY.m_scalingContinuation = AxisXYBase.kerfk.rjmcw;
-                        axisY.rjvuv = AxisXYBase.kerfl.rjopa;
+                        axisY.m_scalingContinuation = AxisXYBase.ScalingContinuationEnum.None;
+                        axisY.m_enumMouseActionState = AxisXYBase.AxisAction.Idle;
                     }
                 }
             }
@@ -380,7 +380,7 @@ namespace ElvaRo.WPF.Charting
             double x;
             if (base.FlowDirection == FlowDirection.RightToLeft)
             {
-                x = (double)(this.rjpce) - eventArgs.Position.X;
+                x = (double)(this.rbixd) - eventArgs.Position.X;
             }
             else
             {
@@ -588,7 +588,7 @@ namespace ElvaRo.WPF.Charting
                 base.PreviewKeyDown -= rjqhj;
 
                 // rjpga is incremented on every disposing call, including repeated ones.
-                LanneRen.rjpga++;
+                LightningChart.rjpga++;
             }
             this.rjpkx = null;
             this.rjpdr = RectangleRD.Empty;
@@ -597,7 +597,7 @@ namespace ElvaRo.WPF.Charting
             // called more than once.
             if (!this.m_bDisposed)
             {
-                LanneRen.rjplm(--LanneRen.rjpgc, disposing);
+                LightningChart.rjplm(--LightningChart.rjpgc, disposing);
             }
             this.m_bDisposed = true;
         }
@@ -617,7 +617,7 @@ namespace ElvaRo.WPF.Charting
                 this.ApplySize(width, height, true);
                 // The repaint and invalidate happen only when rjper is rjqit or rjqiu. In any
                 // other state, the size is applied and nothing is redrawn.
-                if (this.rjper == LanneRen.cgyyg.rjqit || this.rjper == LanneRen.cgyyg.rjqiu)
+                if (this.rjper == LightningChart.cgyyg.rjqit || this.rjper == LightningChart.cgyyg.rjqiu)
                 {
                     this.rjpnb();
                     base.InvalidateVisual();
@@ -637,9 +637,9 @@ namespace ElvaRo.WPF.Charting
                     }
                     // rjqip is left as it is. Any other state becomes rjqiq while a resize is
                     // pending.
-                    if (this.rjpek != LanneRen.cgyyf.rjqip)
+                    if (this.rjpek != LightningChart.cgyyf.rjqip)
                     {
-                        this.rjpek = LanneRen.cgyyf.rjqiq;
+                        this.rjpek = LightningChart.cgyyf.rjqiq;
                     }
                 }
 
@@ -680,14 +680,14 @@ namespace ElvaRo.WPF.Charting
             {
                 this.rjpfv--;
                 // Both pending states, rjqiq and rjqip, become rjqio under the lock.
-                if (this.rjpek == LanneRen.cgyyf.rjqiq || this.rjpek == LanneRen.cgyyf.rjqip)
+                if (this.rjpek == LightningChart.cgyyf.rjqiq || this.rjpek == LightningChart.cgyyf.rjqip)
                 {
-                    this.rjpek = LanneRen.cgyyf.rjqio;
+                    this.rjpek = LightningChart.cgyyf.rjqio;
                 }
             }
             // This test runs outside the lock. Size is applied and the chart repainted only when
             // the state is rjqin.
-            if (this.rjpek == LanneRen.cgyyf.rjqin)
+            if (this.rjpek == LightningChart.cgyyf.rjqin)
             {
                 this.ApplySize(base.ActualWidth, base.ActualHeight, true);
                 this.FullRepaint();
@@ -762,7 +762,7 @@ namespace ElvaRo.WPF.Charting
             this.rjpcg = (int)height;
             // rjpbh is only ever set here, never cleared. It turns true when the new pixel size
             // differs from the size last used by ResizeRenderingEngines.
-            this.rjpbh |= (this.rjpce != this.rjpcf || this.rjpcd != this.rjpcg);
+            this.rjpbh |= (this.rbixd != this.rjpcf || this.rbixc != this.rjpcg);
             return false;
         }
 
@@ -772,8 +772,8 @@ namespace ElvaRo.WPF.Charting
             this.FreeDrawData(false);
             // The new size is stored before the disposing check, so a later call sees it even when
             // no rebuild happens.
-            this.rjpce = width;
-            this.rjpcd = height;
+            this.rbixd = width;
+            this.rbixc = height;
             this.rjqhl();
             if (this.m_bDisposing || this.rjpeu)
             {
@@ -846,7 +846,7 @@ namespace ElvaRo.WPF.Charting
             // This overwrites the true set by NotifyActiveViewResized with the failure state.
             this.rjpbh = result;
             // This is true only when nothing threw and rjper is rjqit.
-            return !result && this.rjper == LanneRen.cgyyg.rjqit;
+            return !result && this.rjper == LightningChart.cgyyg.rjqit;
         }
 
         private void NotifyActiveViewResized()
@@ -862,7 +862,7 @@ namespace ElvaRo.WPF.Charting
         {
             RectangleRD rectanglRD = new RectangleRD(0f, 0f, (float)width, (float)height);
             // Nothing is drawn without an engine, or outside the two states rjqit and rjqiu.
-            if (this.m_rd != null && (this.rjper == LanneRen.cgyyg.rjqit || this.rjper == LanneRen.cgyyg.rjqiu))
+            if (this.m_rd != null && (this.rjper == LightningChart.cgyyg.rjqit || this.rjper == LightningChart.cgyyg.rjqiu))
             {
                 this.m_rd.rjoei(rectanglRD, 0d, ColorRD.White, ColorRD.White, ref this.rjpiz);
             }

@@ -408,7 +408,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
         /// <summary>
         /// Releases the crosshair before the base data so that it is rebuilt on the next draw.
         /// </summary>
-        internal override void FreeDrawData(global::FreeReason vooav = global::FreeReason.Graphics)
+        internal override void FreeDrawData(gtawy vooav = gtawy.jhwrg)
         {
             if (navef != null)
             {

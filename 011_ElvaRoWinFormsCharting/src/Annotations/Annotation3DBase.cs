@@ -37,7 +37,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
         internal LineStyle m_lineStyleTargetCrosshair;
         internal Annotation3DSizing m_sizing;
         [NonSerialized]
-        internal LineSeriesTypeDrawDataAbstract _crosshairRenderer;
+        internal ElvaRo.RenderingEngine.DrawData _crosshairRenderer;
         [NonSerialized]
         private ResizedByUserEventHandler resizedByUserEvent;
 
@@ -732,10 +732,10 @@ namespace ElvaRo.WinForms.Charting.Annotations
             Annotation3DBase.HandleParameterChanged(this, this, 0, "");
         }
 
-        internal override void FreeDrawData(ElvaRo.RenderingDefinitions.RenderableDataType vType = RenderableDataType.All)
+        internal override void FreeDrawData(gtawy vType = gtawy.jhwrg)
         {
             if (_crosshairRenderer != null)
-                LineSeriesTypeDrawDataAbstract.FreeDrawData(ref _crosshairRenderer);
+                ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref _crosshairRenderer);
 
             base.FreeDrawData(vType);
         }

@@ -477,7 +477,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 			m_units = new ElvaRo.WinForms.Charting.Titles.RoundAxisTitle(this, tcwyr.hjswi);
 			m_units.m_strTitleText = "Units";
 			m_units.m_dAngle = 90;
-			ChartTools.whyok(ref m_units.natja, tcwxo.cwndp(DefaultColors.PolarAxisUnits), ref m_units.m_colorUI);
+			ChartTools.AssignColor(ref m_units.natja, tcwxo.cwndp(DefaultColors.PolarAxisUnits), ref m_units.m_colorUI);
 			m_units.m_shadow.m_style = TextShadowStyle.Off;
 			m_units.m_iRadialOffsetPercentage = 100;
 			m_units.m_iRadialOffsetPixels = 25;

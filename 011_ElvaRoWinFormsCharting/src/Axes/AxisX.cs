@@ -12,6 +12,9 @@ using ElvaRo.RenderingDefinitions;
 using ElvaRo.WinForms.Charting.Titles;
 using ElvaRo.WinForms.Charting.EventMarkers;
 using System.Threading.Tasks;
+using Shape_TextBufferProxy = ElvaRo.RenderingEngine.DrawData;
+using SizeCalculationDelegate = ElvaRo.WinForms.Charting.LightningChart.dgjsu;
+using TextBoxLook = ElvaRo.RenderingDefinitions.SharedFont;
 
 namespace ElvaRo.WinForms.Charting.Axes
 {
@@ -72,6 +75,9 @@ namespace ElvaRo.WinForms.Charting.Axes
         internal List<ScaleBreak> m_listScaleBreaks;
         [NonSerialized]
         internal int m_layerIndex;
+        // The chart sets the area being drawn under the name navbn and reads the measure info as navbq.
+        internal int navbn { get { return m_layerIndex; } set { m_layerIndex = value; } }
+        internal TextMeasureInfo navbq { get { return m_measureInfo; } }
         #endregion
         #region >--- Serializable variables ---
 
@@ -434,14 +440,14 @@ namespace ElvaRo.WinForms.Charting.Axes
         internal override void FreeDrawData()
         {
             base.FreeDrawData();
-            Shape_TextBufferProxy.fdmrp(m_listTextBuffers2);
-            Shape_TextBufferProxy.fdmrp(m_listTextBuffers4);
+            Shape_TextBufferProxy.Dispose(m_listTextBuffers2);
+            Shape_TextBufferProxy.Dispose(m_listTextBuffers4);
             tcwxo.cwnai(m_textBuffer2);
             tcwxo.cwnai(m_textBuffer4);
             tcwxo.cwnai(m_textBuffer1);
             tcwxo.cwnai(m_textBuffer3);
-            Shape_TextBufferProxy.fdmrp(m_listTextBuffers1);
-            Shape_TextBufferProxy.fdmrp(m_listTextBuffers3);
+            Shape_TextBufferProxy.Dispose(m_listTextBuffers1);
+            Shape_TextBufferProxy.Dispose(m_listTextBuffers3);
             if (m_title != null)
             {
                 m_title.FreeDrawData();

@@ -12,6 +12,9 @@ namespace ElvaRo.WinForms.Charting.Axes
 
         /// <summary>Areas of a split axis's second layer.</summary>
         internal List<Lcal> vumta = new List<Lcal>();
+        // 008's chart reads the two lists as yxkhn and yxkho.
+        internal List<Lcal> yxkhn { get { return vumsz; } }
+        internal List<Lcal> yxkho { get { return vumta; } }
 
         /// <summary>Label format of the main layer.</summary>
         internal MeasGroupFormatInfo vumtb = new MeasGroupFormatInfo();

@@ -123,10 +123,10 @@ namespace ElvaRo.WinForms.Charting.DataCursor
             m_hitTestInfo = null;
         }
 
-        internal override void FreeDrawData(LifeCycles.HdrDataEventArgs eventArgs)
+        internal override void FreeDrawData(gtawy eventArgs)
         {
             base.FreeDrawData(eventArgs);
-            if (eventArgs == LifeCycles.HdrDataEventArgs.Disposed)
+            if (eventArgs == gtawy.jhwrh)
             {
                 FreeDrawResources(true);
             }
@@ -245,7 +245,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
                 renderingEngine.BindBasicEffectConstantBufferMatrixData(matrixes, m_view3D.m_camera.m_vecPosition);
             }
 
-            m_chart.ForceDefaultBindings(!forHdrColor);
+            m_Chart.ForceDefaultBindings(!forHdrColor);
 
             renderingEngine.SetEffectParam(EffectParam.HdrEnabled, forHdrColor);
             renderingEngine.SetEffectParam(EffectParam.BackgroundColor, ColorRD.Black.Color);
@@ -359,13 +359,13 @@ namespace ElvaRo.WinForms.Charting.DataCursor
                 renderingEngine.SetEffectVariable( Strings.csLA_POINT_OFFSET_X, (float) (-m_view3D.m_dimensions.m_dWidth / 2.0));
                 renderingEngine.SetEffectVariable( Strings.csLA_POINT_OFFSET_Y, (float) (-m_view3D.m_dimensions.m_dHeight / 2.0));
                 renderingEngine.SetEffectVariable( Strings.csLA_POINT_OFFSET_Z, (float) (-m_view3D.m_dimensions.m_dDepth / 2.0));
-                renderingEngine.SetEffectVariable( Strings.csLA_HQ_LINES, (m_chart.m_bHighQualityLines) ? (1) : (0));
+                renderingEngine.SetEffectVariable( Strings.csLA_HQ_LINES, (m_Chart.m_bHighQualityLines) ? (1) : (0));
                 // This is the reciprocal of the drawing surface size in pixels, so a width of 800
                 // gives 0.00125.
-                renderingEngine.SetEffectVariable( Strings.csLA_INVERSE_CHART_SIZE, new SharpDX.Vector2( 1.0f / m_chart.m_iDrawingSurfaceWidth, 1.0f/ m_chart.m_iDrawingSurfaceHeight));
+                renderingEngine.SetEffectVariable( Strings.csLA_INVERSE_CHART_SIZE, new SharpDX.Vector2( 1.0f / m_Chart.m_iDrawingSurfaceWidth, 1.0f/ m_Chart.m_iDrawingSurfaceHeight));
                 renderingEngine.SetEffectVariable( Strings.csLA_COLOR_OFFSET, new SharpDX.Mathematics.Interop.RawColor4(0.0f, 0f, 0f, 0f));
                 renderingEngine.UpdateEffectConstants();
-                m_chart.RestoreEffectBindings(m_view3D);
+                m_Chart.RestoreEffectBindings(m_view3D);
             }
         }
 

@@ -9,6 +9,8 @@ using System.Linq;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.RenderingEngine;
 using SharpDX;
+using IRenderingObject = ElvaRo.RenderingEngine.DrawData;
+using FontRD = ElvaRo.RenderingDefinitions.SharedFont;
 
 namespace ElvaRo.WinForms.Charting.DataCursor
 {
@@ -181,11 +183,11 @@ namespace ElvaRo.WinForms.Charting.DataCursor
         /// <summary>
         /// Frees resources locked for drawing the control.
         /// </summary>
-        internal override void FreeDrawData(DisposeCacheSet SetType)
+        internal override void FreeDrawData(gtawy SetType)
         {
             base.FreeDrawData(SetType);
 
-            if (SetType == DisposeCacheSet.Draw)
+            if (SetType == gtawy.jhwrh)
             {
                 RenderUtils.FreeRObject(m_poindicator_TEST);
                 RenderUtils.FreeRObject(m_pPointCursorBackground);
@@ -264,16 +266,16 @@ namespace ElvaRo.WinForms.Charting.DataCursor
             string realLabelText = "";
             // Labels show either the absolute value or the value normalized through AbsToNorm,
             // following the chart axis setting; the result table uses the same choice.
-            if (m_chart.ViewSmith.m_Axis.ShowAbsoluteValues)
+            if (m_Chart.ViewSmith.m_Axis.ShowAbsoluteValues)
             {
                 realLabelText = real.ToString(LanguageCulture.InvariantCulture);
             }
             else
             {
-                var norm = m_chart.ViewSmith.m_Axis.AbsToNorm(real);
+                var norm = m_Chart.ViewSmith.m_Axis.AbsToNorm(real);
                 realLabelText = norm.ToString(LanguageCulture.InvariantCulture);
             }
-            var render_labelText = this.m_chart.m_measureString.Invoke(realLabelText, QFont);
+            var render_labelText = this.m_Chart.m_measureString.Invoke(realLabelText, QFont);
             m_realLabelSize = render_labelText.Size;
 
             mRealLabelCoord = axis.ValueToCoord(new PointSmith(real, 0, null), false).CoordToFloat();
@@ -325,19 +327,19 @@ namespace ElvaRo.WinForms.Charting.DataCursor
             var pointPolar = new PointPolar(0, real, null);
 
             string imgLabelText = "";
-            if (m_chart.ViewSmith.m_Axis.ShowAbsoluteValues)
+            if (m_Chart.ViewSmith.m_Axis.ShowAbsoluteValues)
             {
                 imgLabelText = img.ToString(LanguageCulture.InvariantCulture);
             }
             else
             {
-                var norm = m_chart.ViewSmith.m_Axis.AbsToNorm(img);
+                var norm = m_Chart.ViewSmith.m_Axis.AbsToNorm(img);
                 imgLabelText = norm.ToString(LanguageCulture.InvariantCulture);
             }
-            var render_labelText2 = this.m_chart.m_measureString.Invoke(imgLabelText, QFont);
+            var render_labelText2 = this.m_Chart.m_measureString.Invoke(imgLabelText, QFont);
 
             m_imgLabelSize = render_labelText2.Size;
-            pt2.SetMagAngle(m_chart.ViewSmith.m_Axis.m_dRefValue);
+            pt2.SetMagAngle(m_Chart.ViewSmith.m_Axis.m_dRefValue);
             // The rotation is the angle from the viewport origin to the label point, in degrees.
             // The Y difference is negated because screen Y grows downward.
             this.m_dImgLabelRotation = Extensions.Extensions.RadToDeg(Math.Atan2((double)(-(mImgLabelCoord.Y - axis.m_plotViewPortRD.Y)), (double)(mImgLabelCoord.X - axis.m_plotViewPortRD.X)));
@@ -368,7 +370,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
             engine.CreatePolyline(ref m_poindicator_TEST, new PointFloat[] { new PointFloat() { X = coordsbb[0].X, Y = coordsbb[0].Y }, new PointFloat() { X = coordsbb[3].X, Y = coordsbb[3].Y }, new PointFloat() { X = mImgLabelCoord_2.X, Y = mImgLabelCoord_2.Y } }, m_Configure.m_ImgBorderColor, true);
             engine.CreateCircleSector(angleLocationTrans, 0, 2 * Math.PI, 0f, 0f, radius_default / 2.0f, m_Configure.m_ImgLineStyle.m_color, m_Configure.m_ImgLineStyle.m_color, m_Configure.m_ImgLineStyle.m_dWidth, false, (DashStyleRD)m_Configure.m_ImgLineStyle.m_enumPattern, m_Configure.m_ImgLineStyle.m_iPatternScale, ref pointList, ref boundingArea, ref m_pImgLine);
 
-            var boundingArea_2 = m_chart.m_viewSmith.m_viewportRD;
+            var boundingArea_2 = m_Chart.m_viewSmith.m_viewportRD;
             TextPicture rFnt = null;
             double drawScale = 0.0f;
             PointFloat drawOrigin = default;
@@ -385,7 +387,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
                 mData = new DataCursorData();
 
             IList<IDataCursor<PointDouble3D>> pointSeriesList = new List<IDataCursor<PointDouble3D>>();
-            var tempPointLineSeriesSmithList = (m_chart.ViewSmith).PointLineSeries;
+            var tempPointLineSeriesSmithList = (m_Chart.ViewSmith).PointLineSeries;
             // Dynamic rows are cleared before the search so the table only shows series that share
             // the current point.
             m_results.ClearDynamicRows();
@@ -544,7 +546,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
             if (series.PointsVisible || series.LineVisible)
             {
                 resultList.Clear();
-                if (m_chart.ViewSmith.m_Axis.ShowAbsoluteValues)
+                if (m_Chart.ViewSmith.m_Axis.ShowAbsoluteValues)
                 {
                     // The values are formatted with the current culture, unlike the axis labels,
                     // which use the invariant culture.
@@ -556,10 +558,10 @@ namespace ElvaRo.WinForms.Charting.DataCursor
                 }
                 else
                 {
-                    resultList.Add(m_chart.ViewSmith.m_Axis.AbsToNorm(mData.m_pointSmith.X).ToString());
+                    resultList.Add(m_Chart.ViewSmith.m_Axis.AbsToNorm(mData.m_pointSmith.X).ToString());
                     WriteResults(series, title, "Re(z)", resultList);
                     resultList.Clear();
-                    resultList.Add(m_chart.ViewSmith.m_Axis.AbsToNorm(mData.m_pointSmith.Y).ToString());
+                    resultList.Add(m_Chart.ViewSmith.m_Axis.AbsToNorm(mData.m_pointSmith.Y).ToString());
                     WriteResults(series, title, "Img(z)", resultList);
                 }
 

@@ -126,6 +126,11 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
         /// </summary>
         internal virtual ElvaRo.WinForms.Charting.MarkerSymbolData UniformData { get { return null; } }
         /// <summary>
+        /// Engine texture index of the symbol's bitmap; -1 when none. The chart sets it when it loads
+        /// the bitmap; the base keeps no texture, so reads give -1 and writes are ignored.
+        /// </summary>
+        internal virtual int srxsa { get { return -1; } set { } }
+        /// <summary>
         /// Fallback used when a derived class does not override: reports an informational error and
         /// returns a bitmap shape.
         /// </summary>

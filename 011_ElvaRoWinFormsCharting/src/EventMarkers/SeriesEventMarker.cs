@@ -10,6 +10,7 @@ using ElvaRo.WinForms.Charting.Views.ViewXY;
 using System.Windows.Forms;
 using ElvaRo.WinForms.Charting.Titles;
 using ElvaRo.RenderingDefinitions;
+using dgjti = ElvaRo.WinForms.Charting.LightningChart.dgjti;
 
 namespace ElvaRo.WinForms.Charting.EventMarkers
 {
@@ -180,7 +181,7 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
         /// The style object is reused and refreshed from the symbol on every read, so symbol
         /// changes take effect without rebuilding it.
         /// </summary>
-        internal override ElvaRo.WinForms.Charting.MarkerSymbolData yinxx
+        internal override ElvaRo.WinForms.Charting.MarkerSymbolData UniformData
         {
             get
             {
@@ -978,7 +979,7 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
                     // [graphLeft, graphRight) are always kept.
                     if (m_bClipInsideGraph
                         && !(xAxis.m_enumScrollMode == XAxisScrollMode.Scrolling && graphLeft <= coordX && coordX < graphRight)
-                        && (graphLeft > coordX + yinxx.m_dWidth / 2.0 || coordX - yinxx.m_dWidth / 2.0 > graphRight))
+                        && (graphLeft > coordX + UniformData.m_dWidth / 2.0 || coordX - UniformData.m_dWidth / 2.0 > graphRight))
                     {
                         return false;
                     }

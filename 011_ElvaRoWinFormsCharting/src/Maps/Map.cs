@@ -2234,8 +2234,8 @@ namespace ElvaRo.WinForms.Charting.Maps
             }
             this.m_landOptions = new RegionOptions(this);
             this.m_landOptions.m_fill.m_enumGradientFillType = GradientFill.Linear;
-            ChartTools.whyok(ref this.m_landOptions.m_fill.natja, Map.ColorLandFill1, ref this.m_landOptions.m_fill.m_colorUI);
-            ChartTools.whyok(ref this.m_landOptions.m_fill.natjg, Map.ColorLandFill2, ref this.m_landOptions.m_fill.m_colorGradientUI);
+            ChartTools.AssignColor(ref this.m_landOptions.m_fill.m_color, Map.ColorLandFill1, ref this.m_landOptions.m_fill.m_colorUI);
+            ChartTools.AssignColor(ref this.m_landOptions.m_fill.m_colorGradient, Map.ColorLandFill2, ref this.m_landOptions.m_fill.m_colorGradientUI);
             // The font object is disposed before being rebuilt, so it is not leaked when the
             // defaults are applied again.
             if (this.m_landOptions.m_itemNameTextStyle.m_fontRef != null)
@@ -2244,7 +2244,7 @@ namespace ElvaRo.WinForms.Charting.Maps
             }
             this.m_landOptions.m_itemNameTextStyle.nvjet = global::gtaxp.bnqlm(global::tcwyr.hjsxt);
             this.m_landOptions.m_itemNameTextStyle.m_fontRef = global::tcwxo.cwndl(this.m_landOptions.m_itemNameTextStyle.nvjet, this.m_landOptions.m_itemNameTextStyle);
-            ChartTools.whyok(ref this.m_landOptions.m_lineStyle.natja, Map.ColorBorder, ref this.m_landOptions.m_lineStyle.m_colorUI);
+            ChartTools.AssignColor(ref this.m_landOptions.m_lineStyle.natja, Map.ColorBorder, ref this.m_landOptions.m_lineStyle.m_colorUI);
             this.m_landOptions.m_lineStyle.m_enumAntiAliasing = LineAntialias.Normal;
             // Land borders are 1.8 wide and antialiased. Lake borders are hidden by default.
             this.m_landOptions.m_lineStyle.m_dWidth = 1.8;
@@ -2258,8 +2258,8 @@ namespace ElvaRo.WinForms.Charting.Maps
             }
             this.m_lakeOptions = new RegionOptions(this);
             this.m_lakeOptions.m_fill.m_enumGradientFillType = GradientFill.Radial;
-            ChartTools.whyok(ref this.m_lakeOptions.m_fill.natja, Map.ColorLakeFill1, ref this.m_lakeOptions.m_fill.m_colorUI);
-            ChartTools.whyok(ref this.m_lakeOptions.m_fill.natjg, Map.ColorLakeFill2, ref this.m_lakeOptions.m_fill.m_colorGradientUI);
+            ChartTools.AssignColor(ref this.m_lakeOptions.m_fill.m_color, Map.ColorLakeFill1, ref this.m_lakeOptions.m_fill.m_colorUI);
+            ChartTools.AssignColor(ref this.m_lakeOptions.m_fill.m_colorGradient, Map.ColorLakeFill2, ref this.m_lakeOptions.m_fill.m_colorGradientUI);
             if (this.m_lakeOptions.m_itemNameTextStyle.m_fontRef != null)
             {
                 this.m_lakeOptions.m_itemNameTextStyle.m_fontRef.Dispose();
@@ -2267,7 +2267,7 @@ namespace ElvaRo.WinForms.Charting.Maps
             this.m_lakeOptions.m_itemNameTextStyle.nvjet = global::gtaxp.bnqlm(global::tcwyr.hjsxu);
             this.m_lakeOptions.m_itemNameTextStyle.m_fontRef = global::tcwxo.cwndl(this.m_lakeOptions.m_itemNameTextStyle.nvjet, this.m_lakeOptions.m_itemNameTextStyle);
             this.m_lakeOptions.m_bShowLine = false;
-            ChartTools.whyok(ref this.m_lakeOptions.m_lineStyle.natja, Map.ColorLakeFill2, ref this.m_lakeOptions.m_lineStyle.m_colorUI);
+            ChartTools.AssignColor(ref this.m_lakeOptions.m_lineStyle.natja, Map.ColorLakeFill2, ref this.m_lakeOptions.m_lineStyle.m_colorUI);
         }
 
         void CreateDefaultRiverOptions()
@@ -2278,7 +2278,7 @@ namespace ElvaRo.WinForms.Charting.Maps
                 this.m_riverOptions.Dispose();
             }
             this.m_riverOptions = new LineOptions(this);
-            ChartTools.whyok(ref this.m_riverOptions.m_lineStyle.natja, Map.ColorRiver, ref this.m_riverOptions.m_lineStyle.m_colorUI);
+            ChartTools.AssignColor(ref this.m_riverOptions.m_lineStyle.natja, Map.ColorRiver, ref this.m_riverOptions.m_lineStyle.m_colorUI);
             this.m_riverOptions.m_lineStyle.m_enumAntiAliasing = LineAntialias.Normal;
             #endregion
 
@@ -2298,7 +2298,7 @@ namespace ElvaRo.WinForms.Charting.Maps
                 this.m_roadOptions.Dispose();
             }
             this.m_roadOptions = new LineOptions(this);
-            ChartTools.whyok(ref this.m_roadOptions.m_lineStyle.natja, Map.ColorRoad, ref this.m_roadOptions.m_lineStyle.m_colorUI);
+            ChartTools.AssignColor(ref this.m_roadOptions.m_lineStyle.natja, Map.ColorRoad, ref this.m_roadOptions.m_lineStyle.m_colorUI);
             this.m_roadOptions.m_lineStyle.m_enumAntiAliasing = LineAntialias.Normal;
             #endregion
             if (this.m_roadOptions.m_itemNameTextStyle.m_fontRef != null)
@@ -2309,11 +2309,11 @@ namespace ElvaRo.WinForms.Charting.Maps
             this.m_roadOptions.m_itemNameTextStyle.m_fontRef = global::tcwxo.cwndl(this.m_roadOptions.m_itemNameTextStyle.nvjet, this.m_roadOptions.m_itemNameTextStyle);
             // The shadow colors are semi-transparent white (alpha 60 and 200) so road labels stay
             // readable over dark lines.
-            ChartTools.whyok(
+            ChartTools.AssignColor(
                 ref this.m_roadOptions.m_itemNameTextStyle.m_shadow.natja,
                 ColorRD.FromArgb(60, 255, 255, 255),
                 ref this.m_roadOptions.m_itemNameTextStyle.m_shadow.m_colorUI);
-            ChartTools.whyok(
+            ChartTools.AssignColor(
                 ref this.m_roadOptions.m_itemNameTextStyle.m_shadow.nvjhe,
                 ColorRD.FromArgb(200, 255, 255, 255),
                 ref this.m_roadOptions.m_itemNameTextStyle.m_shadow.m_contrastColorUI);
@@ -2333,9 +2333,9 @@ namespace ElvaRo.WinForms.Charting.Maps
             this.m_otherOptions.m_itemNameTextStyle.nvjet = global::gtaxp.bnqlm(global::tcwyr.hjsxx);
             this.m_otherOptions.m_itemNameTextStyle.m_fontRef = global::tcwxo.cwndl(this.m_otherOptions.m_itemNameTextStyle.nvjet, this.m_otherOptions.m_itemNameTextStyle);
             this.m_otherOptions.m_fill.m_enumGradientFillType = GradientFill.Radial;
-            ChartTools.whyok(ref this.m_otherOptions.m_fill.natja, Map.ColorOthersRegion1, ref this.m_otherOptions.m_fill.m_colorUI);
-            ChartTools.whyok(ref this.m_otherOptions.m_fill.natjg, Map.ColorOthersRegion2, ref this.m_otherOptions.m_fill.m_colorGradientUI);
-            ChartTools.whyok(ref this.m_otherOptions.m_lineStyle.natja, Map.ColorOthersRegion2, ref this.m_otherOptions.m_lineStyle.m_colorUI);
+            ChartTools.AssignColor(ref this.m_otherOptions.m_fill.m_color, Map.ColorOthersRegion1, ref this.m_otherOptions.m_fill.m_colorUI);
+            ChartTools.AssignColor(ref this.m_otherOptions.m_fill.m_colorGradient, Map.ColorOthersRegion2, ref this.m_otherOptions.m_fill.m_colorGradientUI);
+            ChartTools.AssignColor(ref this.m_otherOptions.m_lineStyle.natja, Map.ColorOthersRegion2, ref this.m_otherOptions.m_lineStyle.m_colorUI);
         }
 
         #region Internal

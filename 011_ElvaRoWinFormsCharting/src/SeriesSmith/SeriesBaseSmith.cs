@@ -66,7 +66,7 @@ namespace ElvaRo.WinForms.Charting.SeriesSmith
             {
                 // Without a chart there is nothing to attach to, so the parent change is reported
                 // as not handled.
-                if (m_chart == null)
+                if (m_Chart == null)
                 {
                     return false;
                 }
@@ -157,7 +157,7 @@ namespace ElvaRo.WinForms.Charting.SeriesSmith
 
             if (m_bLineVisible)
             {
-                m_polylineMainIDs = m_chart.m_rd.CreatePolyLine(coords, false, (float)m_lineStyle.m_dWidth + lineHighlightOffset, (LinePatternRD)m_lineStyle.m_enumPattern, m_lineStyle.m_iPatternScale, (LineAntialiasRD)m_lineStyle.m_enumAntiAliasing, m_lineStyle.m_colorRD.ColorToInt32(), m_lineStyle.m_iAlphaLevel, true, false);
+                m_polylineMainIDs = m_Chart.m_rd.CreatePolyLine(coords, false, (float)m_lineStyle.m_dWidth + lineHighlightOffset, (LinePatternRD)m_lineStyle.m_enumPattern, m_lineStyle.m_iPatternScale, (LineAntialiasRD)m_lineStyle.m_enumAntiAliasing, m_lineStyle.m_colorRD.ColorToInt32(), m_lineStyle.m_iAlphaLevel, true, false);
             }
 
             #endregion //LineStyle
@@ -170,8 +170,8 @@ namespace ElvaRo.WinForms.Charting.SeriesSmith
                 {
                     // The bitmap handle is created lazily, and again after the renderer disposes
                     // it, so the point shape always refers to a live bitmap.
-                    if (m_pointStyle.m_iBitmapImageHandle < 0 || m_chart.m_rd.BitmapIsDisposed(m_pointStyle.m_iBitmapImageHandle))
-                        m_pointStyle.m_iBitmapImageHandle = m_chart.m_rd.CreateBitmap(m_pointStyle.m_bitmapImage, m_pointStyle.m_iBitmapAlphaLevel);
+                    if (m_pointStyle.m_iBitmapImageHandle < 0 || m_Chart.m_rd.BitmapIsDisposed(m_pointStyle.m_iBitmapImageHandle))
+                        m_pointStyle.m_iBitmapImageHandle = m_Chart.m_rd.CreateBitmap(m_pointStyle.m_bitmapImage, m_pointStyle.m_iBitmapAlphaLevel);
                 }
                 //Points
                 if (IsHighlighted())
@@ -181,8 +181,8 @@ namespace ElvaRo.WinForms.Charting.SeriesSmith
                     {
                         // Blink highlighting advances the chart-wide effect counter each time a
                         // highlighted series is calculated.
-                        m_chart.m_iEffectMouseHighlight++;
-                        highlightColor = m_chart.m_aEffectMouseHighlightColor;
+                        m_Chart.m_iEffectMouseHighlight++;
+                        highlightColor = m_Chart.m_aEffectMouseHighlightColor;
                     }
                     else
                     {
@@ -199,11 +199,11 @@ namespace ElvaRo.WinForms.Charting.SeriesSmith
                         m_iBitmapImageHandle = m_pointStyle.m_iBitmapImageHandle,
                         m_colorGradientFocal = m_pointStyle.m_colorGradientFocal.GetColorRD(highlightColor, 50).ColorToInt32()
                     };
-                    m_chart.m_rd.RenderPointShape(ref m_pointsIDs, coords, pointStyleHighlightTemp, !m_bUserInteraction, false, null, PointColoringTarget.Off);
+                    m_Chart.m_rd.RenderPointShape(ref m_pointsIDs, coords, pointStyleHighlightTemp, !m_bUserInteraction, false, null, PointColoringTarget.Off);
                 }
                 else
                 {
-                    m_chart.m_rd.RenderPointShape(ref m_pointsIDs, coords, ChartHelpers.ToPointStyleItem(m_pointStyle), !m_bUserInteraction, false, null, PointColoringTarget.Off);
+                    m_Chart.m_rd.RenderPointShape(ref m_pointsIDs, coords, ChartHelpers.ToPointStyleItem(m_pointStyle), !m_bUserInteraction, false, null, PointColoringTarget.Off);
                 }
             }
             #endregion
@@ -269,7 +269,7 @@ namespace ElvaRo.WinForms.Charting.SeriesSmith
             float dMaxDistance = Single.MaxValue;
             if (m_bPointsVisible)
             {
-                if (m_chart.m_viewSmith.m_dataCursor.m_bSnapToNearestDataPoint)
+                if (m_Chart.m_viewSmith.m_dataCursor.m_bSnapToNearestDataPoint)
                 {
                     double realComponent = 0;
                     double imgComponent = 0;
@@ -328,7 +328,7 @@ namespace ElvaRo.WinForms.Charting.SeriesSmith
             #region Find the point from LineStyle
             if (m_bLineVisible)
             {
-                if (m_chart.m_viewSmith.m_dataCursor.m_bSnapToNearestDataPoint)
+                if (m_Chart.m_viewSmith.m_dataCursor.m_bSnapToNearestDataPoint)
                 {
                     #region Find point by snapping...
                     // Checks every vertex; the strict comparison for the second vertex of each
@@ -471,9 +471,9 @@ namespace ElvaRo.WinForms.Charting.SeriesSmith
                         }
                         catch (OutOfMemoryException e)
                         {
-                            if (ChartHelpers.IsValid(m_chart, false))
+                            if (ChartHelpers.IsValid(m_Chart, false))
                             {
-                                m_chart.OnError(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, "Memory allocation error: Failed to expand array by " + iNewSize + " elements.", e.StackTrace, false, e);
+                                m_Chart.OnError(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, "Memory allocation error: Failed to expand array by " + iNewSize + " elements.", e.StackTrace, false, e);
                             }
                             return m_iPointCount;
                         }

@@ -47,8 +47,8 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         {
             if (disposing)
             {
-                global::DrawDataResource.Release(m_lineDrawData);
-                global::DrawDataResource.Release(m_statisticsDrawData);
+                ElvaRo.RenderingEngine.DrawData.Dispose(m_lineDrawData);
+                ElvaRo.RenderingEngine.DrawData.Dispose(m_statisticsDrawData);
                 if (m_lineStyle != null)
                 {
                     m_lineStyle.Dispose();
@@ -106,9 +106,9 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         [NonSerialized]
         internal bool m_bNeedsUpdate = true;
         [NonSerialized]
-        internal global::DrawDataResource m_lineDrawData;
+        internal ElvaRo.RenderingEngine.DrawData m_lineDrawData;
         [NonSerialized]
-        internal global::DrawDataResource m_statisticsDrawData;
+        internal ElvaRo.RenderingEngine.DrawData m_statisticsDrawData;
         [NonSerialized]
         internal lcRenderingDefinitions.RectangleRD m_lineRect;
         #endregion
@@ -345,7 +345,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 m_title.FreeDrawData();
             }
 
-            global::DrawDataResource.ReleaseAndClear(ref m_lineDrawData);
+            ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_lineDrawData);
 
             m_fDrawnPosition = 0;
             m_bNeedsUpdate = true;
@@ -355,7 +355,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
         internal override void DisposeDataStatistics()
         {
-            global::DrawDataResource.ReleaseAndClear(ref m_statisticsDrawData);
+            ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_statisticsDrawData);
             base.DisposeDataStatistics();
         }
         #endregion
@@ -433,7 +433,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         #endregion
 
 
-        internal override bool HandleUserInteraction(UserInteractiveDeviceEventArgs args, UserInteractiveDeviceEventType eventType, global::InteractionRoute route, bool cursorAlreadySet, bool isHandled, bool isPrimary)
+        internal override bool ProcessUserInteraction(UserInteractiveDeviceEventArgs args, UserInteractiveDeviceEventType eventType, gtaws route, bool cursorAlreadySet, bool isHandled, bool isPrimary)
         {
             // Check is visible.
             if (!m_bVisible || !m_bUserInteraction)
@@ -442,7 +442,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             }
 
             // Check base.
-            bool bResult = base.HandleUserInteraction(args, eventType, route, true, isHandled, isPrimary);
+            bool bResult = base.ProcessUserInteraction(args, eventType, route, true, isHandled, isPrimary);
 
 
             // The event is reported as unhandled when the pointer is neither interacting with nor

@@ -80,7 +80,7 @@ namespace ElvaRo.WinForms.Charting.Titles
 
 			nvjtw.m_fontRef = ChartTools.cwndl(nvjet, nvjtw);
 
-			ChartTools.whyok(ref nvjtw.natja, natja, ref nvjtw.m_colorUI);
+			ChartTools.AssignColor(ref nvjtw.natja, natja, ref nvjtw.m_colorUI);
 		}
 
 		protected virtual void CreateFont()

@@ -351,38 +351,38 @@ namespace ElvaRo.WinForms.Charting.Views
             m_horizontalScrollBar = new HorizontalScrollBar();
             m_horizontalScrollBar.m_size.Height = 8;
             m_horizontalScrollBar.m_border.m_style = BorderType.Outer;
-            ChartTools.whyok(ref m_horizontalScrollBar.m_border.natir, natku,
+            ChartTools.AssignColor(ref m_horizontalScrollBar.m_border.natir, natku,
             ref m_horizontalScrollBar.m_border.m_color1UI);
-            ChartTools.whyok(ref m_horizontalScrollBar.m_border.natis, natku,
+            ChartTools.AssignColor(ref m_horizontalScrollBar.m_border.natis, natku,
             ref m_horizontalScrollBar.m_border.m_color2UI);
             m_horizontalScrollBar.m_border.m_dWidth = 1;
             m_horizontalScrollBar.m_buttonOptions.m_buttonShape.m_dBorderWidth = 0;
             m_horizontalScrollBar.m_buttonOptions.m_buttonShape.m_enumGradientFill
             = GradientFillPoint.Solid;
-            ChartTools.whyok(
+            ChartTools.AssignColor(
                 ref m_horizontalScrollBar.m_buttonOptions.m_buttonShape.natir, natku,
                 ref m_horizontalScrollBar.m_buttonOptions.m_buttonShape.m_color1UI);
             m_horizontalScrollBar.m_buttonOptions.m_symbol.m_dWidth = 6;
             m_horizontalScrollBar.m_buttonOptions.m_symbol.m_dHeight = 6;
             m_horizontalScrollBar.m_buttonOptions.m_symbol.m_enumGradientFill
             = GradientFillPoint.Solid;
-            ChartTools.whyok(
-                ref m_horizontalScrollBar.m_buttonOptions.m_symbol.natir, m_fill.natjg,
+            ChartTools.AssignColor(
+                ref m_horizontalScrollBar.m_buttonOptions.m_symbol.natir, m_fill.m_colorGradient,
                 ref m_horizontalScrollBar.m_buttonOptions.m_symbol.m_color1UI);
             m_horizontalScrollBar.m_scrollThumbOptions.m_bAutoSize = false;
             m_horizontalScrollBar.m_scrollThumbOptions.m_buttonShape.m_dBorderWidth
             = 0;
             m_horizontalScrollBar.m_scrollThumbOptions.m_buttonShape.m_enumGradientFill
             = GradientFillPoint.Solid;
-            ChartTools.whyok(
+            ChartTools.AssignColor(
                 ref m_horizontalScrollBar.m_scrollThumbOptions.m_buttonShape.natir,
                 natku, ref
                 m_horizontalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color1UI);
             m_horizontalScrollBar.m_scrollThumbOptions.m_dHeight = 6;
             m_horizontalScrollBar.m_backgroundFill.m_enumGradientFillType =
             GradientFill.Solid;
-            ChartTools.whyok(
-                ref m_horizontalScrollBar.m_backgroundFill.natja,
+            ChartTools.AssignColor(
+                ref m_horizontalScrollBar.m_backgroundFill.m_color,
                 ElvaRo.RenderingDefinitions.ColorRD.Transparent,
                 ref m_horizontalScrollBar.m_backgroundFill.m_colorUI);
             // LargeChange is one more than Maximum. The draw code then finds LargeChange above the
@@ -395,38 +395,38 @@ namespace ElvaRo.WinForms.Charting.Views
             m_verticalScrollBar = new VerticalScrollBar();
             m_verticalScrollBar.m_size.Width = 8;
             m_verticalScrollBar.m_border.m_style = BorderType.Outer;
-            ChartTools.whyok(ref m_verticalScrollBar.m_border.natir, natku, ref
+            ChartTools.AssignColor(ref m_verticalScrollBar.m_border.natir, natku, ref
             m_verticalScrollBar.m_border.m_color1UI);
-            ChartTools.whyok(ref m_verticalScrollBar.m_border.natis, natku, ref
+            ChartTools.AssignColor(ref m_verticalScrollBar.m_border.natis, natku, ref
             m_verticalScrollBar.m_border.m_color2UI);
             m_verticalScrollBar.m_border.m_dWidth = 1;
             m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_dBorderWidth = 0;
             m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_enumGradientFill =
             GradientFillPoint.Solid;
-            ChartTools.whyok(
+            ChartTools.AssignColor(
                 ref m_verticalScrollBar.m_buttonOptions.m_buttonShape.natir, natku,
                 ref m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_color1UI);
             m_verticalScrollBar.m_buttonOptions.m_symbol.m_dWidth = 6;
             m_verticalScrollBar.m_buttonOptions.m_symbol.m_dHeight = 6;
             m_verticalScrollBar.m_buttonOptions.m_symbol.m_enumGradientFill =
             GradientFillPoint.Solid;
-            ChartTools.whyok(
-                ref m_verticalScrollBar.m_buttonOptions.m_symbol.natir, m_fill.natjg,
+            ChartTools.AssignColor(
+                ref m_verticalScrollBar.m_buttonOptions.m_symbol.natir, m_fill.m_colorGradient,
                 ref m_verticalScrollBar.m_buttonOptions.m_symbol.m_color1UI);
             m_verticalScrollBar.m_scrollThumbOptions.m_bAutoSize = false;
             m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.m_dBorderWidth =
             0;
             m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.m_enumGradientFill =
             GradientFillPoint.Solid;
-            ChartTools.whyok(
+            ChartTools.AssignColor(
                 ref m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.natir,
                 natku, ref
                 m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color1UI);
             m_verticalScrollBar.m_scrollThumbOptions.m_dHeight = 6;
             m_verticalScrollBar.m_backgroundFill.m_enumGradientFillType =
             GradientFill.Solid;
-            ChartTools.whyok(
-                ref m_verticalScrollBar.m_backgroundFill.natja,
+            ChartTools.AssignColor(
+                ref m_verticalScrollBar.m_backgroundFill.m_color,
                 ElvaRo.RenderingDefinitions.ColorRD.Transparent,
                 ref m_verticalScrollBar.m_backgroundFill.m_colorUI);
             m_verticalScrollBar.m_dLargeChange = m_verticalScrollBar.m_dMaximum + 1;
@@ -455,22 +455,22 @@ namespace ElvaRo.WinForms.Charting.Views
         {
             if (m_horizontalScrollBar != null)
             {
-                ChartTools.whyok(ref m_horizontalScrollBar.m_border.natir, natku, ref
+                ChartTools.AssignColor(ref m_horizontalScrollBar.m_border.natir, natku, ref
                 m_horizontalScrollBar.m_border.m_color1UI);
-                ChartTools.whyok(ref m_horizontalScrollBar.m_border.natis, natku, ref
+                ChartTools.AssignColor(ref m_horizontalScrollBar.m_border.natis, natku, ref
                 m_horizontalScrollBar.m_border.m_color2UI);
-                ChartTools.whyok(
+                ChartTools.AssignColor(
                     ref
                     m_horizontalScrollBar.m_buttonOptions.m_buttonShape.natir,
                     natku,
                     ref
                     m_horizontalScrollBar.m_buttonOptions.m_buttonShape.m_color1UI);
-                ChartTools.whyok(
+                ChartTools.AssignColor(
                     ref m_horizontalScrollBar.m_buttonOptions.m_symbol.natir,
-                    m_fill.natjg,
+                    m_fill.m_colorGradient,
                     ref
                     m_horizontalScrollBar.m_buttonOptions.m_symbol.m_color1UI);
-                ChartTools.whyok(
+                ChartTools.AssignColor(
                     ref
                     m_horizontalScrollBar.m_scrollThumbOptions.m_buttonShape.natir,
                     natku,
@@ -479,19 +479,19 @@ namespace ElvaRo.WinForms.Charting.Views
             }
             if (m_verticalScrollBar != null)
             {
-                ChartTools.whyok(ref m_verticalScrollBar.m_border.natir, natku, ref
+                ChartTools.AssignColor(ref m_verticalScrollBar.m_border.natir, natku, ref
                 m_verticalScrollBar.m_border.m_color1UI);
-                ChartTools.whyok(ref m_verticalScrollBar.m_border.natis, natku, ref
+                ChartTools.AssignColor(ref m_verticalScrollBar.m_border.natis, natku, ref
                 m_verticalScrollBar.m_border.m_color2UI);
-                ChartTools.whyok(ref m_verticalScrollBar.m_buttonOptions.m_buttonShape.natir,
+                ChartTools.AssignColor(ref m_verticalScrollBar.m_buttonOptions.m_buttonShape.natir,
                 natku,
                 ref m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_color1UI);
-                ChartTools.whyok(
+                ChartTools.AssignColor(
                     ref m_verticalScrollBar.m_buttonOptions.m_symbol.natir,
-                    m_fill.natjg,
+                    m_fill.m_colorGradient,
                     ref
                     m_verticalScrollBar.m_buttonOptions.m_symbol.m_color1UI);
-                ChartTools.whyok(
+                ChartTools.AssignColor(
                     ref
                     m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.natir,
                     natku,
@@ -508,9 +508,9 @@ namespace ElvaRo.WinForms.Charting.Views
             }
             m_fill = new Fill(this);
             ChartTools.cyjff(ref m_fill.m_colorUI, Charting.DefaultColors.LegendBox,
-            ref m_fill.natja);
+            ref m_fill.m_color);
             ChartTools.cyjff(ref m_fill.m_colorGradientUI,
-            Charting.DefaultColors.LegendBoxGradient, ref m_fill.natjg);
+            Charting.DefaultColors.LegendBoxGradient, ref m_fill.m_colorGradient);
         }
 
         private void CreateShadow()
@@ -1392,7 +1392,7 @@ namespace ElvaRo.WinForms.Charting.Views
                     // gradient fill colour. They are copied again only when either differs from
                     // what the bars hold now. This needs both scroll bars to exist whenever
                     // AutoSize is off.
-                    if (m_fill.natjg !=
+                    if (m_fill.m_colorGradient !=
                     m_horizontalScrollBar.m_buttonOptions.m_symbol.natir || natku
                     != m_horizontalScrollBar.m_border.natir)
                     {

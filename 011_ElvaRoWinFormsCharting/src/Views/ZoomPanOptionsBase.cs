@@ -1,6 +1,7 @@
 using System;
 using System.ComponentModel;
 using System.Windows.Forms;
+using MessageSeverity = ElvaRo.WPF.BindableCharting.MessageSeverity;
 
 
 namespace ElvaRo.WinForms.Charting.Views

@@ -160,7 +160,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 fillPoints[fillIndex++].Y = calloutEnd.Y;
             }
             global::ElvaRo.RenderingEngine.DrawData primitive = null;
-            amtbt.amxhg.amwcb(ref primitive, fillPoints, LRD.ColorRD.FromArgb(anfsy), false);
+            amtbt.amxhg.CreateTriangles(ref primitive, fillPoints, LRD.ColorRD.FromArgb(anfsy), false);
             fill = primitive as global::tasmu;
 
             if (this.m_bBorderVisible)
@@ -223,7 +223,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 //closing point
                 borderPoints[borderIndex].X = corners[0].X;
                 borderPoints[borderIndex++].Y = corners[0].Y;
-                border = amtbt.amxhg.amwbp(borderPoints, false, m_lineStyleBorder, true);
+                border = amtbt.amxhg.CreateLine(borderPoints, false, m_lineStyleBorder, true);
             }
         }
         /// <summary>
@@ -710,7 +710,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             // triangles that were filled in.
             if (fillIndex != fillPointCount) System.Array.Resize(ref fillPoints, fillIndex);
             global::ElvaRo.RenderingEngine.DrawData primitive = null;
-            amtbt.amxhg.amwcb(ref primitive, fillPoints, LRD.ColorRD.FromArgb(anfsy), false);
+            amtbt.amxhg.CreateTriangles(ref primitive, fillPoints, LRD.ColorRD.FromArgb(anfsy), false);
             fill = primitive as global::tasmu;
 
             if (this.m_bBorderVisible)
@@ -839,7 +839,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 //closing point
                 borderPoints[borderIndex].X = borderPoints[0].X;
                 borderPoints[borderIndex++].Y = borderPoints[0].Y;
-                border = amtbt.amxhg.amwbp(borderPoints, false, m_lineStyleBorder, true);
+                border = amtbt.amxhg.CreateLine(borderPoints, false, m_lineStyleBorder, true);
             }
         }
 
@@ -907,7 +907,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             }
             if (fillIndex != fillPointCount) System.Array.Resize(ref fillPoints, fillIndex);
             global::ElvaRo.RenderingEngine.DrawData primitive = null;
-            amtbt.amxhg.amwcb(ref primitive, fillPoints, ElvaRo.RenderingDefinitions.ColorRD.FromArgb(anfsy), false);
+            amtbt.amxhg.CreateTriangles(ref primitive, fillPoints, ElvaRo.RenderingDefinitions.ColorRD.FromArgb(anfsy), false);
             fill = primitive as global::tasmu;
 
             if (this.m_bBorderVisible)
@@ -922,7 +922,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
 
                 borderPoints[borderIndex].X = ellipse[0].X;
                 borderPoints[borderIndex++].Y = ellipse[0].Y;
-                border = amtbt.amxhg.amwbp(borderPoints, false, m_lineStyleBorder, true);
+                border = amtbt.amxhg.CreateLine(borderPoints, false, m_lineStyleBorder, true);
             }
         }
 
@@ -956,7 +956,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             fillPoints[2].Y = triangle[2].Y;
 
             global::ElvaRo.RenderingEngine.DrawData primitive = null;
-            amtbt.amxhg.amwcb(ref primitive, fillPoints, ElvaRo.RenderingDefinitions.ColorRD.FromArgb(anfsy), false);
+            amtbt.amxhg.CreateTriangles(ref primitive, fillPoints, ElvaRo.RenderingDefinitions.ColorRD.FromArgb(anfsy), false);
             fill = primitive as global::tasmu;
 
             if (this.m_bBorderVisible)
@@ -971,7 +971,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 // The first vertex is repeated so the outline closes.
                 borderPoints[borderIndex].X = triangle[0].X;
                 borderPoints[borderIndex++].Y = triangle[0].Y;
-                border = amtbt.amxhg.amwbp(borderPoints, false, m_lineStyleBorder, true);
+                border = amtbt.amxhg.CreateLine(borderPoints, false, m_lineStyleBorder, true);
             }
         }
 

@@ -18,9 +18,9 @@ using TextDrawingProperties = global::ElvaRo.RenderingDefinitions.BatchTextDrawI
 using CaptionAlignment = global::ElvaRo.RenderingDefinitions.Alignment;
 using IndicatorArrowType = global::tasil;
 using IndicatorDirection = global::tasix;
-using SeparatorLineStyle = global::tasis;
-using SeparatorLineFill = global::tasit;
-using LineAnchoring = global::tasiw;
+using SeparatorLineStyle = global::ElvaRo.RenderingDefinitions.LinePattern;
+using SeparatorLineFill = global::ElvaRo.RenderingDefinitions.LineAntialias;
+using LineAnchoring = global::ElvaRo.RenderingDefinitions.LineJointMitering;
 
 namespace ElvaRo.WPF.ChartingMVVM.DataCursor {
     /// <summary>
@@ -332,10 +332,10 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor {
                 return;
             }
             if(m_trackingPointStyle.m_enumShape == Shape.Bitmap) {
-                if((m_trackingPointStyle.amtqi < 0) || (engine.amuoj(m_trackingPointStyle.amtqi))) {
+                if((m_trackingPointStyle.amtqi < 0) || (engine.IsTextureDisposed(m_trackingPointStyle.amtqi))) {
                     m_trackingPointDrawData.amwho();
                     m_trackingPointDrawData = null;
-                    m_trackingPointStyle.amtqi = engine.amune(m_trackingPointStyle.amylu, m_trackingPointStyle.m_iBitmapAlphaLevel);
+                    m_trackingPointStyle.amtqi = engine.CreateTexture(m_trackingPointStyle.amylu, m_trackingPointStyle.m_iBitmapAlphaLevel);
                 }
 
             } else if(m_trackingPointStyle.amtqi > 0) {
@@ -345,7 +345,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor {
                 m_trackingPointDrawData = null;
             }
             PointDrawOptions aOptions = m_trackingPointStyle.amwio();
-            engine.amwbx(ref m_trackingPointDrawData, new PointFloat[] { point }, aOptions, false, false, null, PointColoringTarget.Off);
+            engine.MakeShapeListDrawData(ref m_trackingPointDrawData, new PointFloat[] { point }, aOptions, false, false, null, PointColoringTarget.Off);
         }
 
 
@@ -511,7 +511,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor {
         internal virtual void RenderHaircross(IRenderingEngine engine) { }
 
         internal virtual void RenderTrackingPoint(IRenderingEngine engine) {
-            engine.amwbf(m_trackingPointDrawData);
+            engine.DrawWithDrawData(m_trackingPointDrawData);
         }
 
         /// <summary>
@@ -613,7 +613,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor {
                         AxisRoundBase.anfdz(finalDisplacement, ref unrotatedArrowRndBasePoint, anRotationAngleR);
                         unrotatedArrowRndBasePoint += aRotationPoint;
 
-                        engine.angdq(
+                        engine.DrawRotatedRectBordered(
                             aRelativeRowOrigin,
                             unrotatedArrowRndBasePoint,
                             arrowRndSize,
@@ -647,7 +647,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor {
                         ref anRenderPosition);
                     aRowCaptionProps.amvma = RectangleRD.Empty;
 
-                    engine.amwbz(aRowCaptionProps);
+                    engine.DrawRotatedString(aRowCaptionProps);
 
                     var aTitleBottom = anRenderPosition.Bottom;
                     // Together with the 2 px above, this moves Y down by exactly the title row
@@ -683,7 +683,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor {
                                 aRotationAngle,
                                 ref rowItemAnRenderPosition);
 
-                            engine.amwbz(aColKeyCaptionProps);
+                            engine.DrawRotatedString(aColKeyCaptionProps);
                             aCurrentLocation.X += rowKeyWidth;
 
                             for(int valueItrK = 0; valueItrK < rowItem.andmu.Count; valueItrK++) {
@@ -706,7 +706,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor {
                                     aRotationAngle,
                                     ref rowItemAnRenderPosition);
 
-                                engine.amwbz(aValueCaptionProps);
+                                engine.DrawRotatedString(aValueCaptionProps);
                             }
                             aCurrentLocation.Y += rowItem.anerz;
                             aCurrentLocation.X = colWidth;
@@ -724,7 +724,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor {
 
                         // Column and row separator lines are half the border width and use the
                         // border colour.
-                        engine.angdr(
+                        engine.DrawPolyLine(
                             new[] { aColPoint1, aColPoint2 },
                             (float)(w / 2),
                             SeparatorLineStyle.amvhf,
@@ -747,7 +747,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor {
                             aSeparatorLineStart += aRotationPoint;
                             aSeparatorLineEnd += aRotationPoint;
 
-                            engine.angdr(new[] { aSeparatorLineStart, aSeparatorLineEnd }, (float)(w / 2), SeparatorLineStyle.amvhf, 1,
+                            engine.DrawPolyLine(new[] { aSeparatorLineStart, aSeparatorLineEnd }, (float)(w / 2), SeparatorLineStyle.amvhf, 1,
                                 SeparatorLineFill.amtzx, m_results.m_border.amyme.Color, LineAnchoring.amvim);
                         }
                     }

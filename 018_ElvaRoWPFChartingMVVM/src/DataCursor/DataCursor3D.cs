@@ -433,31 +433,31 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
         {
             // The margins and viewport are set before the camera and states so that the cursor
             // draws in the same area as the view.
-            engine.angkr(m_view.m_iMarginLeft, m_view.m_iMarginTop, m_view.m_iMarginRight, m_view.m_iMarginBottom);
-            engine.amwcq<global::tasic>(global::tashs.amuzz, global::tasic.amvfq);
-            engine.amwcq(global::tashs.amvac, true);
+            engine.SetMargins(m_view.m_iMarginLeft, m_view.m_iMarginTop, m_view.m_iMarginRight, m_view.m_iMarginBottom);
+            engine.SetRenderState<global::tasic>(global::ElvaRo.RenderingDefinitions.RenderState.amuzz, global::tasic.amvfq);
+            engine.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.amvac, true);
             RectangleRD viewport = m_view.anabs;
-            engine.anggi(viewport);
-            engine.amwbu(viewport);
+            engine.SetViewPort(viewport);
+            engine.SetClipRect(viewport);
             m_view.anady();
-            engine.angau(m_view.m_bUseFlatShading);
-            engine.anghs(m_view.m_camera.anbdv);
-            engine.amwcm(true);
-            engine.amwcq<Cull>(global::tashs.amvah, Cull.None);
+            engine.PrepareFor3D(m_view.m_bUseFlatShading);
+            engine.SetViewAndProjectionMatrix(m_view.m_camera.anbdv);
+            engine.EnableAntiAlias(true);
+            engine.SetRenderState<Cull>(global::ElvaRo.RenderingDefinitions.RenderState.amvah, Cull.None);
             // Floor points are set up only for the full setup used by the tracking point. The
             // floor-drawing passes call this with false.
             if (fullSetup)
             {
                 List<global::taskd> pointsForFloor = LightningChart.amxrn(m_view);
-                engine.angee(pointsForFloor, m_view.m_camera.anbdn);
+                engine.SetLighting(pointsForFloor, m_view.m_camera.anbdn);
             }
 
             // amtbt and the two render states depend on the same flag, so the full and partial
             // setups differ only through these and the floor step.
             amtbt.amxrs(!fullSetup);
-            engine.amwcq(global::tashs.amvao, fullSetup);
-            engine.amwcq(global::tashs.amsxb, ColorRD.Black.Color);
-            engine.amwcq(global::tashs.amvbn, fullSetup);
+            engine.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.amvao, fullSetup);
+            engine.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.amsxb, ColorRD.Black.Color);
+            engine.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.amvbn, fullSetup);
         }
 
         /// <summary>
@@ -466,7 +466,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
         /// <param name="engine"></param>
         internal void EndCursorDrawing(RenderingEngine.IRenderingEngine engine)
         {
-            engine.angep();
+            engine.InitializeXYDraw();
         }
 
         /// <summary>
@@ -560,30 +560,30 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
         private void ApplyTrackingPointEffect(RenderingEngine.IRenderingEngine engine, ColorRD color)
         {
             // The effect is created only once. Later calls just set its parameters.
-            if (!engine.angge())
+            if (!engine.CurrentEffectLoaded())
             {
-                engine.angai(engine.angak(EffectFlags.BasicEffect, new int[] { m_iShaderProgramId0, m_iShaderProgramId1, m_iShaderProgramId2, 0 }));
+                engine.CurrentEffectSet(engine.LoadEffect(EffectFlags.BasicEffect, new int[] { m_iShaderProgramId0, m_iShaderProgramId1, m_iShaderProgramId2, 0 }));
             }
 
-            if (engine.angge())
+            if (engine.CurrentEffectLoaded())
             {
-                engine.angap(global::tastd.anfys(33226));
-                engine.angaq(global::tastd.anfys(33278), m_view.m_camera.anbdv);
-                engine.angaq(global::tastd.anfys(33258), m_view.m_camera.anbdn);
-                engine.angaq(global::tastd.anfys(33054), 0);
-                engine.angaq(global::tastd.anfys(33026), 0);
-                engine.angaq<SharpDX.Mathematics.Interop.RawColor4>(global::tastd.anfys(33072), global::taskl.amvry(color));
+                engine.CurrentEffectSetTechnique(global::tastd.anfys(33226));
+                engine.CurrentEffectSetValue(global::tastd.anfys(33278), m_view.m_camera.anbdv);
+                engine.CurrentEffectSetValue(global::tastd.anfys(33258), m_view.m_camera.anbdn);
+                engine.CurrentEffectSetValue(global::tastd.anfys(33054), 0);
+                engine.CurrentEffectSetValue(global::tastd.anfys(33026), 0);
+                engine.CurrentEffectSetValue<SharpDX.Mathematics.Interop.RawColor4>(global::tastd.anfys(33072), global::taskl.amvry(color));
                 // These are offsets of half the view dimensions, negated. Example: a width of 200
                 // gives -100.
-                engine.angaq(global::tastd.anfys(33062), (float)(-m_view.m_dimensions.m_dWidth / 2.0));
-                engine.angaq(global::tastd.anfys(33059), (float)(-m_view.m_dimensions.m_dHeight / 2.0));
-                engine.angaq(global::tastd.anfys(33066), (float)(-m_view.m_dimensions.m_dDepth / 2.0));
-                engine.angaq(global::tastd.anfys(33111), amtbt.amxez ? 1 : 0);
+                engine.CurrentEffectSetValue(global::tastd.anfys(33062), (float)(-m_view.m_dimensions.m_dWidth / 2.0));
+                engine.CurrentEffectSetValue(global::tastd.anfys(33059), (float)(-m_view.m_dimensions.m_dHeight / 2.0));
+                engine.CurrentEffectSetValue(global::tastd.anfys(33066), (float)(-m_view.m_dimensions.m_dDepth / 2.0));
+                engine.CurrentEffectSetValue(global::tastd.anfys(33111), amtbt.amxez ? 1 : 0);
                 // Passed as reciprocals of the two values from amtbt. Example: 1024 gives about
                 // 0.000977.
-                engine.angaq<SharpDX.Vector2>(global::tastd.anfys(33114), new SharpDX.Vector2(1f / amtbt.amwza, 1f / amtbt.amwyz));
-                engine.angaq<SharpDX.Mathematics.Interop.RawColor4>(global::tastd.anfys(33095), new SharpDX.Mathematics.Interop.RawColor4(0f, 0f, 0f, 0f));
-                engine.angas();
+                engine.CurrentEffectSetValue<SharpDX.Vector2>(global::tastd.anfys(33114), new SharpDX.Vector2(1f / amtbt.amwza, 1f / amtbt.amwyz));
+                engine.CurrentEffectSetValue<SharpDX.Mathematics.Interop.RawColor4>(global::tastd.anfys(33095), new SharpDX.Mathematics.Interop.RawColor4(0f, 0f, 0f, 0f));
+                engine.CurrentEffectCommitChanges();
                 amtbt.amxrr(m_view);
             }
         }
@@ -598,20 +598,20 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
             RenderingEngine.RenderingEngineBase.smchy material = m_trackingPointStyle.m_material.anbah;
             // The effect path is used only when the engine reports 9. The effect calls and their
             // closing calls are paired under the same condition.
-            bool useEffect = engine.anfzt() == 9;
+            bool useEffect = engine.GetDirectX() == 9;
             if (useEffect)
             {
                 ApplyTrackingPointEffect(engine, material.amvol);
-                engine.angal();
-                engine.angan(0);
+                engine.CurrentEffectBegin();
+                engine.CurrentEffectBeginPass(0);
             }
 
-            engine.anbca(material);
-            engine.amwbf(anenb);
+            engine.SetMaterial(material);
+            engine.DrawWithDrawData(anenb);
             if (useEffect)
             {
-                engine.angao();
-                engine.angam();
+                engine.CurrentEffectEndPass();
+                engine.CurrentEffectEnd();
             }
 
             EndCursorDrawing(engine);
@@ -894,7 +894,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
                 array[i] = m_axisTickGrid.GetPoint(list[i]);
             }
 
-            engine.angbl(ref anena, array, true, (float)m_lineStyle.m_dWidth, global::tasiu.amtyv, (global::tasis)m_lineStyle.m_enumPattern, m_lineStyle.m_iPatternScale, (global::tasit)m_lineStyle.m_enumAntiAliasing, (ColorRD)m_lineStyle.amyyw, global::tasiw.amvim);
+            engine.angbl(ref anena, array, true, (float)m_lineStyle.m_dWidth, global::tasiu.amtyv, (global::ElvaRo.RenderingDefinitions.LinePattern)m_lineStyle.m_enumPattern, m_lineStyle.m_iPatternScale, (global::ElvaRo.RenderingDefinitions.LineAntialias)m_lineStyle.m_enumAntiAliasing, (ColorRD)m_lineStyle.amyyw, global::ElvaRo.RenderingDefinitions.LineJointMitering.amvim);
         }
 
         /// <summary>
@@ -1230,16 +1230,16 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
             // Draw*AxisValueIndicator methods. Each is drawn only as it currently exists in the
             // cursor data.
             BeginCursorDrawing(engine, false);
-            engine.amwbf(m_cursorData.amzra);
-            engine.amwbf(m_cursorData.amzrb);
-            engine.amwbf(m_cursorData.amzrn);
+            engine.DrawWithDrawData(m_cursorData.amzra);
+            engine.DrawWithDrawData(m_cursorData.amzrb);
+            engine.DrawWithDrawData(m_cursorData.amzrn);
             EndCursorDrawing(engine);
         }
 
         internal override void angpi(RenderingEngine.IRenderingEngine engine)
         {
             BeginCursorDrawing(engine, false);
-            engine.amwbf(anena);
+            engine.DrawWithDrawData(anena);
             EndCursorDrawing(engine);
         }
 

@@ -271,7 +271,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
             for (int i = 0; i < m_entries.Count; i++)
             {
                 SeriesEntry entry = m_entries[i];
-                ElvaRo.RenderingDefinitions.RectangleRD titleBounds = engine.amwcd(entry.Title, m_titleFontRD);
+                ElvaRo.RenderingDefinitions.RectangleRD titleBounds = engine.MeasureString(entry.Title, m_titleFontRD);
                 m_entries[i].TitleBounds = titleBounds;
                 float titleWidth = (float)titleBounds.Width;
                 if (maxWidth < titleWidth)
@@ -296,7 +296,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
                     // Line height is taken from the measured height of a single "H" in the data
                     // row font, rounded to whole pixels, so every text line in a row gets the same
                     // height.
-                    int lineHeight = MathRoutines.RoundToInt(engine.amwcd("H", m_dataRowFontRD).Height);
+                    int lineHeight = MathRoutines.RoundToInt(engine.MeasureString("H", m_dataRowFontRD).Height);
                     int lineCount = 0;
                     for (int j = 0; j < rows.Count; j++)
                     {
@@ -305,7 +305,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
                         string[] titleLines = rows[j].Title.Split(new string[] { Environment.NewLine, "\n", "\r", global::tastd.anfys(34032) }, StringSplitOptions.None);
                         foreach (string line in titleLines)
                         {
-                            float lineWidth = engine.amwcd(line, m_dataRowFontRD).Width;
+                            float lineWidth = engine.MeasureString(line, m_dataRowFontRD).Width;
                             if (rowTitleWidth < lineWidth)
                             {
                                 rowTitleWidth = lineWidth;
@@ -322,7 +322,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
                             // row.
                             if (rows[j].Values[k] != null)
                             {
-                                float valueWidth = engine.amwcd(rows[j].Values[k], m_dataRowFontRD).Width;
+                                float valueWidth = engine.MeasureString(rows[j].Values[k], m_dataRowFontRD).Width;
                                 // Each value adds its measured width plus a gap of 4 to the row's
                                 // values width.
                                 rowValuesWidth += valueWidth + 4f;

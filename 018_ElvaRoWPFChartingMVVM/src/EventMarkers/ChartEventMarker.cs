@@ -106,14 +106,14 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
          SetCurrentValue(SymbolProperty, m_symbol);
       }
 
-      internal override tasqt angrf
+      internal override global::ElvaRo.WPF.ChartingMVVM.MarkerSymbolData angrf
       {
          get
          {
             // Created on first use and then refreshed from the symbol on each read.
             if(aneko == null)
             {
-               aneko = new tasqt();
+               aneko = new global::ElvaRo.WPF.ChartingMVVM.MarkerSymbolData();
             }
             if(m_symbol != null)
             {

@@ -149,7 +149,7 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
 		// *** END OF DEPENDENCY PROPERTIES ***
 
 		[NonSerialized]
-		internal tasqt aneko;
+		internal global::ElvaRo.WPF.ChartingMVVM.MarkerSymbolData aneko;
 		
 		private int m_resourceIndex;
 		internal EventMarkerTitle m_label;
@@ -201,7 +201,7 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
 			CreateOffset();
 		}
 
-		internal virtual tasqt angrf
+		internal virtual global::ElvaRo.WPF.ChartingMVVM.MarkerSymbolData angrf
 		{
 			get
 			{

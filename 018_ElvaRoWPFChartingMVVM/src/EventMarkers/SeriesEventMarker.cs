@@ -180,13 +180,13 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
     /// The draw style object is created once and then refreshed from the symbol on every read. This
     /// property requires m_symbol to be non-null.
     /// </summary>
-    internal override tasqt angrf
+    internal override global::ElvaRo.WPF.ChartingMVVM.MarkerSymbolData angrf
     {
       get
       {
         if (aneko == null)
         {
-          aneko = new tasqt();
+          aneko = new global::ElvaRo.WPF.ChartingMVVM.MarkerSymbolData();
         }
 
         aneko.amzpf = m_symbol.m_bAntialiasing;

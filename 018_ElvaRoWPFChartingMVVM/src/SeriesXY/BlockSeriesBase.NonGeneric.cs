@@ -260,10 +260,10 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 natkp.xqrnh(MathRoutines.RoundToInt(x), out dVal, false);
                 int min = nauar;
                 int nMin = 0, max;
-                int nResult = uwnvu(dVal, out min, out nMin);
+                int nResult = FindBlockForX(dVal, out min, out nMin);
                 max = naucj[min];
                 PointDouble2D ptMin, ptMax;
-                if (!uwnvk(nResult, ref min, ref max, out ptMin))
+                if (!TryGetPoint(nResult, ref min, ref max, out ptMin))
                 {
                     return new LineSeriesCoordinateSolveResult { SolveStatus = LineSeriesSolveStatus.NoPointsFound };
                 }
@@ -278,7 +278,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 {
                     dMinVal = dMaxVal = ptMin.Y;
                 }
-                if (uwnvk(nResult + 1, ref min, ref max, out ptMax))
+                if (TryGetPoint(nResult + 1, ref min, ref max, out ptMax))
                 {
                     if (ptMax.Y < dMinVal)
                     {
@@ -357,14 +357,14 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                     }
                     int min;
                     int nextmin;
-                    int result = uwnvu(dVal, out min, out nextmin);
+                    int result = FindBlockForX(dVal, out min, out nextmin);
                     if (result < 0 || natwq <= result)
                     {
                         return false;
                     }
                     nextmin = naucj[min];
                     float dWidth = (float)natiy.ibitf();
-                    uwnvv(natkp.m_dMinimum, natkp.m_dMaximum, dWidth);
+                    ComputeRenderStartX(natkp.m_dMinimum, natkp.m_dMaximum, dWidth);
                     float dDistance = (float)(m_dLineWidth / 2 + 2);
                     if (useDIP)
                     {
@@ -376,7 +376,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                     // segments cannot be closer and the walk stops.
                     if (!nauch)
                     {
-                        uwnvk(result, ref min, ref nextmin, out var pt);
+                        TryGetPoint(result, ref min, ref nextmin, out var pt);
                         float dPointDistance = float.MaxValue;
                         float dPrevDistance = float.MaxValue;
                         PointFloat ptCoord = new PointFloat(natkp.ValueToCoord(pt.X, useDIP), natkq.ValueToCoord(pt.Y + m_dOffset, useDIP));
@@ -385,7 +385,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                         {
                             min = nauar;
                             nextmin = naucj[min];
-                            uwnvk(result, ref min, ref nextmin, out var pt2);
+                            TryGetPoint(result, ref min, ref nextmin, out var pt2);
                             PointFloat ptCoord2 = new PointFloat(natkp.ValueToCoord(pt2.X, useDIP), natkq.ValueToCoord(pt2.Y + m_dOffset, useDIP));
                             dPointDistance = MathRoutines.PointDistanceFromLineSegment(ptCoord, ptCoord2, ptTarget);
                             if (dPointDistance <= dDistance)
@@ -405,7 +405,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                         nextmin = naucj[min];
                         while (result + 1 < natwq)
                         {
-                            uwnvk(result, ref min, ref nextmin, out var pt2);
+                            TryGetPoint(result, ref min, ref nextmin, out var pt2);
                             PointFloat ptCoord2 = new PointFloat(natkp.ValueToCoord(pt2.X, useDIP), 
                                 natkq.ValueToCoord(pt2.Y + m_dOffset, useDIP));
                             dPointDistance = MathRoutines.PointDistanceFromLineSegment(ptCoord, ptCoord2, ptTarget);
@@ -576,13 +576,13 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 return false;
             }
             int block = blockIndex;
-            int count = uwnvl(block);
+            int count = GetBlockLength(block);
             while (0 < count)
             {
                 if (index < blockStart + count)
                 {
                     blockIndex = block;
-                    value = uwnvm(block, index - blockStart);
+                    value = GetBlockY(block, index - blockStart);
                     return true;
                 }
                 blockStart += count;
@@ -591,7 +591,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 {
                     block = 0;
                 }
-                count = uwnvl(block);
+                count = GetBlockLength(block);
             }
             return false;
         }
@@ -715,7 +715,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         internal override PointDouble2D GetDataPoint(int index)
         {
             PointDouble2D pt;
-            if (0 <= index && index < whdff() && uwnvk(index, out pt))
+            if (0 <= index && index < whdff() && TryGetPoint(index, out pt))
             {
                 return pt;
             }
@@ -750,22 +750,22 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             if (max < min)
             {
                 // Circular buffer
-                if (naucj[0] <= index && index < naucj[max] + uwnvl(max))
+                if (naucj[0] <= index && index < naucj[max] + GetBlockLength(max))
                 {
                     min = 0;
                 }
-                else if (naucj[min] <= index && index < naucj[nauaq - 1] + uwnvl(nauaq - 1))
+                else if (naucj[min] <= index && index < naucj[nauaq - 1] + GetBlockLength(nauaq - 1))
                 {
                     max = nauaq - 1;
                 }
                 else if (max < min)
                 {
                     // Critical area
-                    if (naucj[0] <= index && index < naucj[max] + uwnvl(max))
+                    if (naucj[0] <= index && index < naucj[max] + GetBlockLength(max))
                     {
                         min = 0;
                     }
-                    else if (naucj[min] <= index && index < naucj[nauaq - 1] + uwnvl(nauaq - 1))
+                    else if (naucj[min] <= index && index < naucj[nauaq - 1] + GetBlockLength(nauaq - 1))
                     {
                         max = nauaq - 1;
                     }
@@ -790,7 +790,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                     if (max + 1 == n)
                     {
                         // Last is smaller
-                        if (index < naucj[max] + uwnvl(max))
+                        if (index < naucj[max] + GetBlockLength(max))
                         {
                             // Is in range
                             blockIndex = max;
@@ -818,7 +818,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             // checks each block's end.
             for (n = min; n <= max; n++)
             {
-                if (0 <= index && index < naucj[n] + uwnvl(n))
+                if (0 <= index && index < naucj[n] + GetBlockLength(n))
                 {
                     blockIndex = n;
                     indexInBlock = index - naucj[blockIndex];
@@ -835,7 +835,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         {
             return uwnwb(natwq - 1);
         }
-        internal virtual bool uwnvk(int index, out PointDouble2D point)
+        internal virtual bool TryGetPoint(int index, out PointDouble2D point)
         {
             point = new PointDouble2D();
             lock (naukh)
@@ -850,19 +850,19 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 }
                 if (inhwf(index, out var block, out var indexInBlock))
                 {
-                    point = uwnvp(block, indexInBlock);
+                    point = GetBlockPoint(block, indexInBlock);
                     return true;
                 }
             }
             return false;
         }
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
-        internal virtual int uwnvl(int blockIndex)
+        internal virtual int GetBlockLength(int blockIndex)
         {
             throw new NotSupportedException(gtbbp.ljpln(11058));
         }
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
-        internal virtual double uwnvm(int blockIndex, int indexInBlock)
+        internal virtual double GetBlockY(int blockIndex, int indexInBlock)
         {
             throw new NotSupportedException(gtbbp.ljpln(11010));
         }
@@ -874,7 +874,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         {
             return 2 * (float)(widthRatio / xRange);
         }
-        internal virtual float uwnvo(float chartWidth, float widthRatio,
+        internal virtual float CalculateDeviceX(float chartWidth, float widthRatio,
             float yReference, double firstX, double minX, double xRange, float scaleX)
         {
             throw new NotSupportedException();
@@ -890,7 +890,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             // X's distance from minX as a fraction of the range.
             return (float)(-1F + 2 * (yReference / chartWidth + widthRatio * (firstX - minX) / xRange));
         }
-        internal virtual PointDouble2D uwnvp(int blockIndex, int indexInBlock)
+        internal virtual PointDouble2D GetBlockPoint(int blockIndex, int indexInBlock)
         {
             throw new NotSupportedException(gtbbp.ljpln(11114));
         }
@@ -951,7 +951,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         }
 
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
-        internal virtual void uwnvq(double minX, double maxX, int lastIndex)
+        internal virtual void PrepareForRendering(double minX, double maxX, int lastIndex)
         {
             nauav = lastIndex;
         }
@@ -972,11 +972,11 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             {
                 double w = (maxX - minX) * 1.2;
                 double min = minX - w / 10;
-                int first = uwnvu(min, out var nn, out var numn);
+                int first = FindBlockForX(min, out var nn, out var numn);
                 nauaw = nn;
                 nauax = numn;
                 double max = min + w;
-                int hit = uwnvu(max, out nn, out numn);
+                int hit = FindBlockForX(max, out nn, out numn);
                 nauaz = hit - first + 1;
                 nauav = nn;
             }
@@ -1037,7 +1037,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                     bool bForceRefresh = false;
                     if (0 < nauci)
                     {
-                        int firstIndex = uwnvu(minX, out var blockIndex, out var indexInBlock);
+                        int firstIndex = FindBlockForX(minX, out var blockIndex, out var indexInBlock);
                         // If the first visible sample is older than the oldest bin, the bins no
                         // longer cover the view and must be rebuilt.
                         if (uwnwb(firstIndex) < naubl[naubj, BIN_X0])
@@ -1050,7 +1050,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                             // visible sample also forces a rebuild.
                             if (!natkp.navbp && !nauco && natkp.m_enumScrollMode != XAxisScrollMode.Sweeping)
                             {
-                                int lastIndex = uwnvu(maxX, out blockIndex, out indexInBlock);
+                                int lastIndex = FindBlockForX(maxX, out blockIndex, out indexInBlock);
                                 double dLastX = uwnwb(lastIndex);
                                 if (naubl[naubn, BIN_Y0] < dLastX)
                                 {
@@ -1095,7 +1095,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                         naubm = false;
                         naubo = 0;
                         naucg = true;
-                        n = uwnvu(minX, out nauba, out _);
+                        n = FindBlockForX(minX, out nauba, out _);
                         nauci = -1;
                         naubd = naube = n;
                         naubg = naubh = minX;
@@ -1268,7 +1268,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 }
                 if (refreshLevel == 0)
                 {
-                    uwnvv(minX, maxX, graphWidth);
+                    ComputeRenderStartX(minX, maxX, graphWidth);
                     nauce = natkp.navbt.vuomg;
                 }
                 natkq.GetGraphSegmentTopAndHeight(out var yTop, out var yHeight);
@@ -1484,11 +1484,11 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             naucj = new int[nauaq];
         }
 
-        internal virtual int uwnvu(double x, out int blockIndex, out int indexInBlock)
+        internal virtual int FindBlockForX(double x, out int blockIndex, out int indexInBlock)
         {
             throw new NotSupportedException();
         }
-        internal virtual bool uwnvk(int index, ref int blockIndex,
+        internal virtual bool TryGetPoint(int index, ref int blockIndex,
             ref int blockStart, out PointDouble2D point)
         {
             throw new NotSupportedException();
@@ -1499,7 +1499,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         /// example a span of 5000 over 800 pixels gives 6.25 and a bin width of 6. The unrounded
         /// ratio is returned.
         /// </summary>
-        internal virtual double uwnvv(double minX, double maxX, float graphWidth)
+        internal virtual double ComputeRenderStartX(double minX, double maxX, float graphWidth)
         {
             double pointsPerPixel = (maxX - minX) / graphWidth;
             int pointsPerPixelInt = (int)pointsPerPixel;
@@ -1737,8 +1737,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                     val = minX - w / 10;
                     val2 = val + w;
                 }
-                var min = uwnvu(val, out nauaw, out nauax);
-                var max = uwnvu(val2, out _, out _);
+                var min = FindBlockForX(val, out nauaw, out nauax);
+                var max = FindBlockForX(val2, out _, out _);
                 // One extra sample on each side keeps the lines to off-screen neighbours drawn;
                 // the count is capped at the samples that remain.
                 nauaz = max - min + 2;
@@ -1756,7 +1756,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                         scaleX = -scaleX;
                         widthRatio = -widthRatio;
                     }
-                    offsetX = uwnvo(natiy.lmtct, widthRatio, yReference, firstX, minX, maxX - minX, scaleX);
+                    offsetX = CalculateDeviceX(natiy.lmtct, widthRatio, yReference, firstX, minX, maxX - minX, scaleX);
                     return;
                 }
             }
@@ -2134,10 +2134,10 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             PointFloat ptClosestSnappedDataPoint = new PointFloat(float.NaN, float.NaN);
             if (cursor.m_bSnapToNearestDataPoint)
             {
-                int i = this.uwnvu(xValue, out int minIndex, out int minNextIndex);
+                int i = this.FindBlockForX(xValue, out int minIndex, out int minNextIndex);
                 int nextminnext = this.naucj[minIndex];
                 int iBack = i - 1;
-                while (this.uwnvk(i, ref minIndex, ref nextminnext, out var pt))
+                while (this.TryGetPoint(i, ref minIndex, ref nextminnext, out var pt))
                 {
                     pt.Y += m_dOffset;
                     var ptCoordDataPoint = viewXY.nihqp(pt.X, pt.Y, segmentTop, segmentHeight, this.natkp, this.natkq);
@@ -2230,7 +2230,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 }
                 else
                 {
-                    index = this.uwnvu(xValue, out blockIndex, out _);
+                    index = this.FindBlockForX(xValue, out blockIndex, out _);
                     if (index < 0) index = 0;
                     lastIndex = this.natwq - 1;
                 }
@@ -2243,7 +2243,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 }
                 else
                 {
-                    if (!this.uwnvk(index, ref blockIndex, ref blockStart, out pair))
+                    if (!this.TryGetPoint(index, ref blockIndex, ref blockStart, out pair))
                     {
                         snappedPoint = new PointFloat(float.NaN, float.NaN);
                         return new PointDouble2D(double.NaN, double.NaN);
@@ -2277,7 +2277,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                         }
                         else
                         {
-                            if (!this.uwnvk(index, ref blockIndex, ref blockStart, out pair))
+                            if (!this.TryGetPoint(index, ref blockIndex, ref blockStart, out pair))
                             {
                                 break;
                             }

@@ -274,7 +274,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 // there.
                 int iIndex = m_iStartBlockIndexForAllData;
                 int nIndexToBlockStart = m_aSampleIndex[iIndex];
-                if (uwnvk(index, ref iIndex, ref nIndexToBlockStart, out PointDouble2D value))
+                if (TryGetPoint(index, ref iIndex, ref nIndexToBlockStart, out PointDouble2D value))
                 {
                     return value;
                 }
@@ -296,7 +296,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         }
 
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
-        internal override int uwnvl(int blockIndex)
+        internal override int GetBlockLength(int blockIndex)
         {
             // Precondition: the block slot must be filled; an empty slot throws a
             // NullReferenceException here.
@@ -304,17 +304,17 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         }
 
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
-        internal override double uwnvm(int blockIndex, int subindex)
+        internal override double GetBlockY(int blockIndex, int subindex)
         {
             return m_aaSamples[blockIndex][subindex];
         }
 
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
-        internal override PointDouble2D uwnvp(int blockIndex, int subIndex)
+        internal override PointDouble2D GetBlockPoint(int blockIndex, int subIndex)
         {
             // Block start index plus offset gives the global sample index, which the sampling rate
             // converts to x.
-            return new PointDouble2D(GetSeriesXFromIndex(m_aSampleIndex[blockIndex] + subIndex), uwnvm(blockIndex, subIndex));
+            return new PointDouble2D(GetSeriesXFromIndex(m_aSampleIndex[blockIndex] + subIndex), GetBlockY(blockIndex, subIndex));
         }
 
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
@@ -342,7 +342,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             return m_dFirstSampleTimeStamp + ((double)index) / m_dSamplingFrequency;
         }
 
-        internal override void uwnvq(double axisMin, double axisMax, int renderBlockLastIndex)
+        internal override void PrepareForRendering(double axisMin, double axisMax, int renderBlockLastIndex)
         {
             if (IsHighlighted())
             {
@@ -366,7 +366,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         /// sample at or below. x before the first sample returns 0, and x past the end is clamped
         /// to the last index.
         /// </summary>
-        internal override int uwnvu(double x, out int blockIndex, out int indexAtBlock)
+        internal override int FindBlockForX(double x, out int blockIndex, out int indexAtBlock)
         {
             blockIndex = m_iStartBlockIndexForAllData;
             indexAtBlock = 0;
@@ -393,7 +393,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             return -1;
         }
 
-        internal override bool uwnvk(int index, ref int startBlockIndex, ref int indexToBlockStart, out PointDouble2D value)
+        internal override bool TryGetPoint(int index, ref int startBlockIndex, ref int indexToBlockStart, out PointDouble2D value)
         {
             // When the index is out of range the point is NaN,NaN and false is returned, so
             // callers can tell a miss from a real zero.
@@ -479,7 +479,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             return 2 * (float)((relativeWidth / axisRange) / m_dSamplingFrequency);
         }
 
-        internal override float uwnvo(float clientWidth, float relativeWidth, float xEdge, double axisValue, 
+        internal override float CalculateDeviceX(float clientWidth, float relativeWidth, float xEdge, double axisValue, 
             double axisMin, double axisRange, float xFactor)
         {
             // The axis distance to the first drawn value is turned into samples by multiplying by
@@ -505,7 +505,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         /// Returns the real, fractional samples per pixel. The integer part drives binning.
         /// Example: range 10 s, 1000 Hz, 500 px gives 20.
         /// </summary>
-        internal override double uwnvv(double xAxisMin, double xAxisMax, float fAvailWidth)
+        internal override double ComputeRenderStartX(double xAxisMin, double xAxisMax, float fAvailWidth)
         {
             double dXRange = xAxisMax - xAxisMin;
             double dRealPointsPerPixel = dXRange * this.m_dSamplingFrequency / fAvailWidth;

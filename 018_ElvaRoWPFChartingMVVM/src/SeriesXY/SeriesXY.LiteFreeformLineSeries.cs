@@ -209,7 +209,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			{
 				int block = m_iFirstBlock;
 				int blockStart = m_aiBlockOffsets[block];
-				if (uwnvk(index, ref block, ref blockStart, out PointDouble2D point))
+				if (TryGetPoint(index, ref block, ref blockStart, out PointDouble2D point))
 				{
 					return point;
 				}
@@ -303,7 +303,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			SetValue(PointCountProperty, m_iTotalPointCount);
 		}
 
-		internal override double uwnvv(double xMin, double xMax, float width)
+		internal override double ComputeRenderStartX(double xMin, double xMax, float width)
 		{
 			// The start X is pinned one unit before the end X, whatever X range is passed in.
 			m_dRenderStartX = m_dRenderEndX - 1d;
@@ -311,7 +311,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 		}
 
 		[MethodImpl(MethodImplOptions.AggressiveInlining)]
-		internal override int uwnvl(int block)
+		internal override int GetBlockLength(int block)
 		{
 			if (m_aBlocks[block] == null)
 			{
@@ -321,13 +321,13 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 		}
 
 		[MethodImpl(MethodImplOptions.AggressiveInlining)]
-		internal override double uwnvm(int block, int index)
+		internal override double GetBlockY(int block, int index)
 		{
 			return m_aBlocks[block][index, 1];
 		}
 
 		[MethodImpl(MethodImplOptions.AggressiveInlining)]
-		internal override PointDouble2D uwnvp(int block, int index)
+		internal override PointDouble2D GetBlockPoint(int block, int index)
 		{
 			return new PointDouble2D(m_aBlocks[block][index, 0], m_aBlocks[block][index, 1]);
 		}
@@ -353,9 +353,9 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			return GetPointAt(index).X;
 		}
 
-		internal override void uwnvq(double xMin, double xMax, int segment)
+		internal override void PrepareForRendering(double xMin, double xMax, int segment)
 		{
-			base.uwnvq(xMin, xMax, segment);
+			base.PrepareForRendering(xMin, xMax, segment);
 			if (IsHighlighted())
 			{
 				if (m_mouseHighlight == Highlight.Blink)
@@ -366,14 +366,14 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			}
 		}
 
-		internal override int uwnvu(double x, out int block, out int index)
+		internal override int FindBlockForX(double x, out int block, out int index)
 		{
 			block = m_iFirstBlock;
 			index = 0;
 			return 0;
 		}
 
-		internal override float uwnvo(float totalWidth, float scale, float left, double firstX, double rangeMin, double rangeLength, float unused)
+		internal override float CalculateDeviceX(float totalWidth, float scale, float left, double firstX, double rangeMin, double rangeLength, float unused)
 		{
 			// Maps to device X in the range -1..1. For example, left=50, totalWidth=1000 and
 			// firstX equal to rangeMin give -1 + 2*0.05 = -0.9.
@@ -394,7 +394,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			while (i < m_iTotalPointCount)
 			{
 				PointDouble2D point;
-				if (uwnvk(i, ref iNextBlock, ref index, out point))
+				if (TryGetPoint(i, ref iNextBlock, ref index, out point))
 				{
 					double x = point.X;
 					if (xRangeMin <= x && x <= xRangeMax)
@@ -426,7 +426,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 		/// blockStart so each call resumes where the last one stopped. The index must not be lower
 		/// than blockStart.
 		/// </summary>
-		internal override bool uwnvk(int index, ref int block, ref int blockStart, out PointDouble2D point)
+		internal override bool TryGetPoint(int index, ref int block, ref int blockStart, out PointDouble2D point)
 		{
 			point = new PointDouble2D(double.NaN, double.NaN);
 			// Indices at or past the total count fail at once, without walking the blocks.
@@ -435,7 +435,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 				return false;
 			}
 			int currentBlock = block;
-			int length = uwnvl(currentBlock);
+			int length = GetBlockLength(currentBlock);
 			// An empty or null block ends the search. The point is then reported as not found and
 			// stays NaN.
 			while (0 < length)
@@ -443,7 +443,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 				if (index < blockStart + length)
 				{
 					block = currentBlock;
-					point = uwnvp(currentBlock, index - blockStart);
+					point = GetBlockPoint(currentBlock, index - blockStart);
 					return true;
 				}
 				blockStart += length;
@@ -452,7 +452,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 				{
 					currentBlock = 0;
 				}
-				length = uwnvl(currentBlock);
+				length = GetBlockLength(currentBlock);
 			}
 			return false;
 		}
@@ -475,7 +475,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			}
 			// The offset is anchored on the X of the first point in the first block, so that block
 			// must hold at least one point.
-			offset = uwnvo(m_graphArea.ViewportWidth, widthRatio, left, m_aBlocks[m_iFirstBlock][0, 0], xMin, xMax - xMin, 0f);
+			offset = CalculateDeviceX(m_graphArea.ViewportWidth, widthRatio, left, m_aBlocks[m_iFirstBlock][0, 0], xMin, xMax - xMin, 0f);
 			m_iRenderFirstIndex = 0;
 			// All points are always rendered, starting from index 0. No visible-range culling is
 			// done here.
@@ -523,14 +523,14 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 					int iNextBlock = m_iFirstBlock;
 					int index = 0;
 					PointDouble2D point;
-					uwnvk(0, ref iNextBlock, ref index, out point);
+					TryGetPoint(0, ref iNextBlock, ref index, out point);
 					xMin = point.X;
 					xMax = point.X;
 					double yMin = point.Y;
 					double yMax = point.Y;
 					for (int i = 1; i < m_iTotalPointCount; i++)
 					{
-						if (!uwnvk(i, ref iNextBlock, ref index, out point))
+						if (!TryGetPoint(i, ref iNextBlock, ref index, out point))
 						{
 							break;
 						}
@@ -643,12 +643,12 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 					return result;
 				}
 				// In this series, the lookup always yields index 0 in the first block.
-				int index = uwnvu(x, out int block, out int blockIndex);
+				int index = FindBlockForX(x, out int block, out int blockIndex);
 				if (index < 0)
 				{
 					return result;
 				}
-				PointDouble2D point = uwnvp(block, blockIndex);
+				PointDouble2D point = GetBlockPoint(block, blockIndex);
 				// An exact X match returns that point's Y without interpolating.
 				if (point.X == x)
 				{
@@ -710,7 +710,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			for (int i = 0; i < m_iTotalPointCount; i++)
 			{
 				PointDouble2D point;
-				if (!uwnvk(i, ref iNextBlock, ref index, out point))
+				if (!TryGetPoint(i, ref iNextBlock, ref index, out point))
 				{
 					break;
 				}
@@ -771,7 +771,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 				{
 					yTolerance = 0.0 - yTolerance;
 				}
-				if (uwnvk(0, ref iNextBlock, ref index, out var previous))
+				if (TryGetPoint(0, ref iNextBlock, ref index, out var previous))
 				{
 					// The Y offset of the series is added, so hit testing matches the shifted line
 					// that is drawn.
@@ -781,7 +781,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 					double minY = previous.Y;
 					for (int i = 1; i < m_iTotalPointCount; i++)
 					{
-						uwnvk(i, ref iNextBlock, ref index, out var current);
+						TryGetPoint(i, ref iNextBlock, ref index, out var current);
 						if (!previousCoordValid)
 						{
 							// The screen coordinate of the previous point is computed again only
@@ -864,7 +864,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 					int pointIndex = 0;
 					int block = m_iFirstBlock;
 					int blockStart = m_aiBlockOffsets[pointIndex];
-					while (uwnvk(pointIndex, ref block, ref blockStart, out var point))
+					while (TryGetPoint(pointIndex, ref block, ref blockStart, out var point))
 					{
 						PointFloat pointCoord = view.ValueToCoordinate(point.X, point.Y, top, height, m_axisX, m_axisY);
 						float pointDistance = MathRoutines.Distance(pointCoord, mousePosition);
@@ -888,7 +888,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 					int block = m_iFirstBlock;
 					int blockStart = m_aiBlockOffsets[block];
 					int lastIndex = m_iTotalPointCount - 1;
-					if (uwnvk(0, ref block, ref blockStart, out var first))
+					if (TryGetPoint(0, ref block, ref blockStart, out var first))
 					{
 						double pdXValue = first.X;
 						double pdYValue = first.Y;
@@ -896,7 +896,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 						// the mouse position.
 						for (int j = 1; j <= lastIndex; j++)
 						{
-							if (!uwnvk(j, ref block, ref blockStart, out var current))
+							if (!TryGetPoint(j, ref block, ref blockStart, out var current))
 							{
 								break;
 							}

@@ -13,9 +13,6 @@ namespace ElvaRo.WPF.Charting.Axes
     [TypeConverter(typeof(GeneralTypeConverter))]
     public class ScaleBreak : ChartNode, IComparable<ScaleBreak>
     {
-        // Fields that this class reads and writes and that none of its files declared.
-        internal int rbqox;
-
         #region fields
         internal double m_dBegin;
         /// <summary>

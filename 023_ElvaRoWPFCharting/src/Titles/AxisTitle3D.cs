@@ -120,8 +120,8 @@ namespace ElvaRo.WPF.Charting.Titles
                 // The point is rotated about the rectangle centre so that an unrotated rectangle
                 // test works for a rotated title. For a rectangle 0..100 by 0..20 the centre is
                 // (50, 10).
-                float tempCenterPointX = (m_rectangle.Left + m_rectangle.Right) / 2.0f;
-                float tempCenterPointY = (m_rectangle.Top + m_rectangle.Bottom) / 2.0f;
+                float tempCenterPointX = (m_rectDraw.Left + m_rectDraw.Right) / 2.0f;
+                float tempCenterPointY = (m_rectDraw.Top + m_rectDraw.Bottom) / 2.0f;
                 PointFloat relativeRotatedCoords = MathRoutines.Rotate(
                             new PointFloat(x - tempCenterPointX, y - tempCenterPointY),
                                 MathRoutines.DegreesAsRadians(m_rotationAngle));
@@ -132,8 +132,8 @@ namespace ElvaRo.WPF.Charting.Titles
 
             }
             // Check if somewhere over
-            if (m_rectangle != RectangleRD.Empty &&
-                m_rectangle.Left <= x && x <= m_rectangle.Right && m_rectangle.Top <= y && y <= m_rectangle.Bottom)
+            if (m_rectDraw != RectangleRD.Empty &&
+                m_rectDraw.Left <= x && x <= m_rectDraw.Right && m_rectDraw.Top <= y && y <= m_rectDraw.Bottom)
                 return true;
             return false;
         }

@@ -281,7 +281,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 		[field:NonSerialized]
 		internal int m_iOverwriteAlphaUpdateID= -1;
 		[field:NonSerialized]
-		internal gtass m_colorTexture;
+		internal ElvaRo.RenderingDefinitions.IBitmapData m_colorTexture;
 		#endregion
 
 		#region Constructors

@@ -192,9 +192,9 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 			}
 
 			// Reconciles the axis reference with the axis index once the chart is usable.
-			if( InternalTools.UChartObjectIsUsable( m_chart, false ) && m_chart.m_viewXY != null )
+			if( InternalTools.UChartObjectIsUsable( m_Chart, false ) && m_Chart.m_viewXY != null )
 			{
-				ViewXY viewXY = ( (ChartXY)m_chart ).m_viewXY;
+				ViewXY viewXY = ( (ChartXY)m_Chart ).m_viewXY;
 				if( this.m_axisX == null )
 				{
 					// With no axis reference, the setter resolves the stored index into an axis,
@@ -262,7 +262,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 		bool _UI_MakeMouseInteraction( UserInteractiveDeviceEventArgs e, UserInteractiveDeviceEventType eventType, UserInteractiveObjectEventArgs objectEventArgs,
 			bool bWasOver, bool bAllowObjectInteraction, bool bAllowOtherHoveringToObject )
 		{
-			if( ( m_chart == null ) || ( (ChartXY)m_chart ).m_viewXY == null )
+			if( ( m_Chart == null ) || ( (ChartXY)m_Chart ).m_viewXY == null )
 			{
 				return false;
 			}
@@ -330,8 +330,8 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 						};
 						// High-low series are appended to the list returned by GetAllLineSeries,
 						// so one loop covers both kinds.
-						IList<PointLineSeriesBase> liSeries = m_chart.m_viewXY.GetAllLineSeries();
-						foreach (var iHighLowSeries in m_chart.m_viewXY.GetAllHighLowSeries())
+						IList<PointLineSeriesBase> liSeries = m_Chart.m_viewXY.GetAllLineSeries();
+						foreach (var iHighLowSeries in m_Chart.m_viewXY.GetAllHighLowSeries())
 						{
 							liSeries.Add(iHighLowSeries);
 						}
@@ -379,13 +379,13 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 
 						// Support for solving Sample data series cursor tracking position.
 						// Check if there is any sample data series available for solving
-						if (m_chart.m_viewXY.m_listSampleDataBlockSeries != null &&
-							0 < m_chart.m_viewXY.m_listSampleDataBlockSeries.Count)
+						if (m_Chart.m_viewXY.m_listSampleDataBlockSeries != null &&
+							0 < m_Chart.m_viewXY.m_listSampleDataBlockSeries.Count)
 						{
 							// Got the any.
 							// Itereate sample data series for solving CursorPos, if no sample data series is available
 							// then this is skipped without errors.
-							foreach (SampleDataBlockSeries sampleDataSeriesToSolvePos in m_chart.m_viewXY.m_listSampleDataBlockSeries)
+							foreach (SampleDataBlockSeries sampleDataSeriesToSolvePos in m_Chart.m_viewXY.m_listSampleDataBlockSeries)
 							{
 								// Filter out the non tracking and series set to track cursor that don't contain this cursor.
 								if (sampleDataSeriesToSolvePos.m_bEnableCursorTracking &&
@@ -424,10 +424,10 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 							}
 						}
 
-						if (m_chart.m_viewXY.m_listLiteLineSeries != null &&
-							0 < m_chart.m_viewXY!.m_listLiteLineSeries.Count)
+						if (m_Chart.m_viewXY.m_listLiteLineSeries != null &&
+							0 < m_Chart.m_viewXY!.m_listLiteLineSeries.Count)
 						{
-							foreach (LiteLineSeries litesample in m_chart.m_viewXY.m_listLiteLineSeries)
+							foreach (LiteLineSeries litesample in m_Chart.m_viewXY.m_listLiteLineSeries)
 							{
 								if (litesample.m_bEnableCursorTracking &&
 								  litesample.m_axisX == this.m_axisX)
@@ -471,10 +471,10 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 						DigitalLineSeriesCoordinateSolveResult digitalSolveResult = new DigitalLineSeriesCoordinateSolveResult();
 						digitalSolveResult.MinIndex = -1;
 
-						if (m_chart.m_viewXY.m_listDigitalLineSeries != null &&
-							0 < m_chart.m_viewXY.m_listDigitalLineSeries.Count)
+						if (m_Chart.m_viewXY.m_listDigitalLineSeries != null &&
+							0 < m_Chart.m_viewXY.m_listDigitalLineSeries.Count)
 						{
-							foreach (DigitalLineSeries litesample in m_chart.m_viewXY.m_listDigitalLineSeries)
+							foreach (DigitalLineSeries litesample in m_Chart.m_viewXY.m_listDigitalLineSeries)
 							{
 								// Filter out the non tracking and series set to track cursor that don't contain this cursor.
 								if (litesample.m_bEnableCursorTracking &&

@@ -13,7 +13,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
         private
 		void __iAssignXAxisIndexBeforeLayout( int iIndex )
 		{
-			if( InternalTools.UChartObjectIsUsable( m_chart, false ) )
+			if( InternalTools.UChartObjectIsUsable( m_Chart, false ) )
 			{
 				var oldAxis = m_axisX;
 
@@ -22,9 +22,9 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 				{
 					this.m_axisX = null;
 				}
-				else if( iIndex >= 0 && iIndex < ( m_chart.m_viewXY.m_listXAxes != null ? m_chart.m_viewXY.m_listXAxes.Count : 0 ) )
+				else if( iIndex >= 0 && iIndex < ( m_Chart.m_viewXY.m_listXAxes != null ? m_Chart.m_viewXY.m_listXAxes.Count : 0 ) )
 				{
-					m_axisX = m_chart.m_viewXY.m_listXAxes[iIndex];
+					m_axisX = m_Chart.m_viewXY.m_listXAxes[iIndex];
 				}
 				else
 				{
@@ -84,7 +84,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 			uint uChartChanges = 0;
             bool cancelRendering = false;
 
-            if (InternalTools.UChartObjectIsUsable(m_chart, false) && PositionChanged != null)
+            if (InternalTools.UChartObjectIsUsable(m_Chart, false) && PositionChanged != null)
             {
                 PositionChangedEventArgs dragdropArgs = new PositionChangedEventArgs();
                 dragdropArgs.CancelRendering = cancelRendering;

@@ -19,11 +19,11 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 		{
 			get
 			{
-				if( InternalTools.UChartObjectIsUsable( m_chart, false ) && ( m_axisX != null ) )
+				if( InternalTools.UChartObjectIsUsable( m_Chart, false ) && ( m_axisX != null ) )
 				{
 					// While the chart is usable the index is read live from the axis list, so it
 					// follows reordering and becomes -1 if the axis was removed.
-					return m_chart.m_viewXY.m_listXAxes.IndexOf( m_axisX );
+					return m_Chart.m_viewXY.m_listXAxes.IndexOf( m_axisX );
 				}
 
 				return m_iAssignXAxisIndex;

@@ -15,6 +15,9 @@ namespace ElvaRo.WPF.BindableCharting
         [Description("Solid fill, no gradient.")]
         Solid,
 
+        [Description("Solid fill, no gradient (the name the draw code uses).")]
+        None = Solid,
+
         /// <summary>
         /// Linear gradient.
         /// </summary>
@@ -37,6 +40,9 @@ namespace ElvaRo.WPF.BindableCharting
         /// Gradient is shaded from color1 to color2 and back to color1..
         /// </summary>
         [Description("Gradient is shaded from color1 to color2 and back to color1..")]
-        Cylindrical
+        Cylindrical,
+
+        [Description("Gradient is shaded towards area edges, stretched perpendicular to the gradient direction.")]
+        RadialPerpendicularStretched
     }
 }

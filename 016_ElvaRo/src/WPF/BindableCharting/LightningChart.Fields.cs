@@ -140,5 +140,33 @@ namespace ElvaRo.WPF.BindableCharting
         internal bool m_bDrawingFirstTime;
         internal bool m_bThrowTimeredError;
         internal int m_iEngineInitFailCount;
+        internal ActiveView m_chartType;
+        internal Annotations.AnnotationXY m_annotationMapPowered;
+        internal System.Collections.Generic.List<Axes.AxisX> m_listVisibleXAxes = new System.Collections.Generic.List<Axes.AxisX>();
+        internal System.Collections.Generic.List<Axes.AxisY> m_listVisibleYAxes = new System.Collections.Generic.List<Axes.AxisY>();
+        internal System.Collections.Generic.List<int> m_listXAxisHeight = new System.Collections.Generic.List<int>();
+        internal DeviceState m_deviceState = DeviceState.DeviceNotCreated;
+        internal RenderingState m_renderingState = RenderingState.DrawingEnabled;
+        internal readonly object m_renderingStateLock = new object();
+        internal SpinLock m_spinLockAllowRendering = new SpinLock(false);
+        internal ChartTitlePosition m_titlePosition;
+        private System.Windows.Threading.DispatcherTimer m_timerRenderDeviceRecreater;
+        internal System.Collections.Generic.List<RectangleRD> m_listGridFillRectsX = new System.Collections.Generic.List<RectangleRD>();
+        internal System.Collections.Generic.List<RectangleRD> m_listGridFillRectsY = new System.Collections.Generic.List<RectangleRD>();
+        internal int m_renderTargetTextureEnhancedAA = -1;
+        internal DrawDataGdi m_ddFillChartStencilGDI;
+        internal ElvaRo.RenderingEngine.DrawData m_ddFillWholeArea;
+        internal HorizontalScrollBarCollection m_listHorizontalScrollBars;
+        internal VerticalScrollBarCollection m_listVerticalScrollBars;
+        internal ScrollBarBase m_scrollBarUnderDragging;
+        internal System.Windows.Controls.Canvas m_canvas;
+        internal RectangleRD m_rectForVectorPrint;
+        internal System.Collections.Generic.List<Annotations.AnnotationXY> m_listDrawedAnnotations = new System.Collections.Generic.List<Annotations.AnnotationXY>();
+        internal ElvaRo.RenderingEngine.IRenderingEngine m_OrgEngine;
+        internal ChartManager m_chartManager;
+        internal System.Drawing.Graphics m_destinationGraphicsPrintGDI;
+        internal PointFloat[] m_aCurrentPoints;
+        internal PointFloat[] m_aLastPoints;
+        internal PointFloat[] m_aLastZoomPoints;
     }
 }

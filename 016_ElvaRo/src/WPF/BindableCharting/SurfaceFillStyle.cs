@@ -19,6 +19,12 @@ namespace ElvaRo.WPF.BindableCharting
         /// </summary>
         [Description("No fill.")]
         None = 0,
+
+        /// <summary>
+        /// No fill (the name the draw code uses).
+        /// </summary>
+        [Description("No fill.")]
+        NoFill = None,
         [Description("Coloring is made from surface data point array colors.")]
         FromSurfacePoints = 1,
         [Description("Single color tone applied over base color.")]

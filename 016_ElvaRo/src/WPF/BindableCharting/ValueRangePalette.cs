@@ -3,6 +3,7 @@ using System;
 using System.ComponentModel;
 using System.Runtime.Serialization;
 using System.Collections.Generic;
+using ElvaRo.Common.InternalExtensions;
 using ElvaRo.WPF.BindableCharting.Series3D;
 using ElvaRo.WPF.BindableCharting.Views.View3D;
 
@@ -26,7 +27,7 @@ namespace ElvaRo.WPF.BindableCharting {
 		public event FormatStepValueTextHandler FormatStepValueText;
 		#endregion
 		#region Methods, internal
-		internal string rblhh(double step) {
+		internal string FormatStepTextByEvent(double step) {
 			if (FormatStepValueText != null) {
 				return FormatStepValueText(this, step);
 			}
@@ -41,10 +42,10 @@ namespace ElvaRo.WPF.BindableCharting {
 
 		#region Non-serialized
 		[field: NonSerialized]
-		internal List<PaletteStep> rblhf = new List<PaletteStep>();
+		internal List<PaletteStep> m_listSortedScaledPaletteSteps = new List<PaletteStep>();
 
 		[field: NonSerialized]
-		internal List<PaletteStep> rblhg = new List<PaletteStep>();
+		internal List<PaletteStep> m_listSortedPaletteStepsForLegendBox = new List<PaletteStep>();
 		#endregion
 
 		#region Serialized
@@ -72,15 +73,15 @@ namespace ElvaRo.WPF.BindableCharting {
 		public ValueRangePalette(IChartNode ownerSeries)
 			: base( ownerSeries ) {
 			Init();
-			rblhk();
+			UpdateSortedScaledPalette();
 		}
 
 		/// <summary> Destructor of ValueRangePalette. </summary>
 		protected override void Dispose( bool disposing ) {
 			if( disposing ) {
-				if( m_listSteps != null ) { this.rblhj(); }
-				if( rblhg != null ) { rblhg.DisposeAllAndClear(); }
-				if( rblhf != null ) { rblhf.DisposeAllAndClear(); }
+				if( m_listSteps != null ) { this.DisposePaletteSteps(); }
+				if( m_listSortedPaletteStepsForLegendBox != null ) { m_listSortedPaletteStepsForLegendBox.DisposeAllAndClear(); }
+				if( m_listSortedScaledPaletteSteps != null ) { m_listSortedScaledPaletteSteps.DisposeAllAndClear(); }
 			}
 
 			base.Dispose(disposing);
@@ -93,25 +94,25 @@ namespace ElvaRo.WPF.BindableCharting {
 		}
 
 		private void CreateDefaultStepList(){
-			this.rblhj();
+			this.DisposePaletteSteps();
 			m_listSteps = new PaletteStepList();
-			m_listSteps.Add( new PaletteStep(this, tawak.rbhuy(ElvaRo.RenderingDefinitions.ColorRD.Red), 25, true) );
-			m_listSteps.Add( new PaletteStep(this, tawak.rbhuy(ElvaRo.RenderingDefinitions.ColorRD.Blue), 50, true) );
-			m_listSteps.Add( new PaletteStep(this, tawak.rbhuy(ElvaRo.RenderingDefinitions.ColorRD.Lime), 75, true) );
-			m_listSteps.Add( new PaletteStep(this, tawak.rbhuy(ElvaRo.RenderingDefinitions.ColorRD.White), 100, true) );
+			m_listSteps.Add( new PaletteStep(this, (ElvaRo.RenderingDefinitions.ColorRD.Red).ToPlatColor(), 25, true) );
+			m_listSteps.Add( new PaletteStep(this, (ElvaRo.RenderingDefinitions.ColorRD.Blue).ToPlatColor(), 50, true) );
+			m_listSteps.Add( new PaletteStep(this, (ElvaRo.RenderingDefinitions.ColorRD.Lime).ToPlatColor(), 75, true) );
+			m_listSteps.Add( new PaletteStep(this, (ElvaRo.RenderingDefinitions.ColorRD.White).ToPlatColor(), 100, true) );
 		}
 
-		internal void rblhj() {
+		internal void DisposePaletteSteps() {
 			if( m_listSteps != null ) { m_listSteps.DisposeAllAndClear(); }
 		}
 
-		internal void rblhk() {
+		internal void UpdateSortedScaledPalette() {
 			if( m_listSteps != null ) {
 				UpdateSortedSteps();
-				if( this.rblhf == null ) { this.rblhf = new List<PaletteStep>(); }
+				if( this.m_listSortedScaledPaletteSteps == null ) { this.m_listSortedScaledPaletteSteps = new List<PaletteStep>(); }
 				else {
-					foreach( PaletteStep ps in this.rblhf ) { ps.Dispose(); }
-					this.rblhf.Clear();
+					foreach( PaletteStep ps in this.m_listSortedScaledPaletteSteps ) { ps.Dispose(); }
+					this.m_listSortedScaledPaletteSteps.Clear();
 				}
 
 				List<PaletteStep> newList = new List<PaletteStep>();
@@ -125,10 +126,10 @@ namespace ElvaRo.WPF.BindableCharting {
 					// the limit mapped through the 3D view, otherwise the raw limit. The user's
 					// step list is never changed.
 					PointDouble3D pt = new PointDouble3D(0, ps.m_dMaxValue, 0 );
-					if( rbiko is SurfaceSeries3DBase ) {
-						SurfaceSeries3DBase surface = rbiko as SurfaceSeries3DBase;
-						if( surface.rbiko != null ) {
-							maxValue = (surface.rbiko as View3D).rbmtx( pt.X, pt.Y, pt.Z, surface).Y;
+					if( m_owner is SurfaceSeries3DBase ) {
+						SurfaceSeries3DBase surface = m_owner as SurfaceSeries3DBase;
+						if( surface.m_owner != null ) {
+							maxValue = (surface.m_owner as View3D).Point3DToCoordW( pt.X, pt.Y, pt.Z, surface).Y;
 						}
 					}
 					else {
@@ -142,13 +143,13 @@ namespace ElvaRo.WPF.BindableCharting {
 				System.Comparison<PaletteStep> comparison = new System.Comparison<PaletteStep>(CompareByMaxValue);
 				newList.Sort(comparison);
 
-				if( rbiko is SurfaceSeries3DBase ) {
-					SurfaceSeries3DBase surface = rbiko as SurfaceSeries3DBase;
+				if( m_owner is SurfaceSeries3DBase ) {
+					SurfaceSeries3DBase surface = m_owner as SurfaceSeries3DBase;
 					// A reversed axis appends an extra step at MinValue. In bands mode every color
 					// then shifts up one slot, so each band takes the color of the step below it.
-					if( (surface.rbmov != null) && surface.rbmov.m_bReversed) {
+					if( (surface.m_yAxis != null) && surface.m_yAxis.m_bReversed) {
 						PointDouble3D pt = new PointDouble3D( 0, this.m_dMinValue, 0);
-						maxValue = (surface.rbiko as View3D).rbmtx(pt.X, pt.Y, pt.Z, surface).Y;
+						maxValue = (surface.m_owner as View3D).Point3DToCoordW(pt.X, pt.Y, pt.Z, surface).Y;
 						PaletteStep ps = new PaletteStep(this);
 						ps.m_dMaxValue = maxValue;
 						int iLast = newList.Count;
@@ -180,7 +181,7 @@ namespace ElvaRo.WPF.BindableCharting {
 					else { addStep = (ps.m_dMaxValue > prevMaxValue); }
 					iCount++;
 					prevMaxValue = ps.m_dMaxValue;
-					if( addStep ) { this.rblhf.Add(ps); }
+					if( addStep ) { this.m_listSortedScaledPaletteSteps.Add(ps); }
 					else { ps.Dispose(); }
 				}
 			}
@@ -194,7 +195,7 @@ namespace ElvaRo.WPF.BindableCharting {
 				if ( MinValue <= 0 ) {
 					return false;
 				}
-				foreach( PaletteStep step in this.rblhg ) {
+				foreach( PaletteStep step in this.m_listSortedPaletteStepsForLegendBox ) {
 					if ( step.m_dMaxValue <= 0 ) {
 						return false;
 					}
@@ -207,15 +208,15 @@ namespace ElvaRo.WPF.BindableCharting {
 
 		private void UpdateSortedSteps() {
 			if( m_listSteps != null ) {
-				if( rblhg == null ) { rblhg = new List<PaletteStep>(); }
-				else { rblhg.Clear(); }
+				if( m_listSortedPaletteStepsForLegendBox == null ) { m_listSortedPaletteStepsForLegendBox = new List<PaletteStep>(); }
+				else { m_listSortedPaletteStepsForLegendBox.Clear(); }
 
-				rblhg.AddRange(m_listSteps);
+				m_listSortedPaletteStepsForLegendBox.AddRange(m_listSteps);
 				System.Comparison<PaletteStep> comparison = new System.Comparison<PaletteStep>(CompareByMaxValue);
-				rblhg.Sort(comparison);
+				m_listSortedPaletteStepsForLegendBox.Sort(comparison);
 				// Sorted steps whose limit is below MinValue are discarded.
-				while ((0 < rblhg.Count) && (rblhg[0].m_dMaxValue < m_dMinValue)) {
-					rblhg.RemoveAt(0);
+				while ((0 < m_listSortedPaletteStepsForLegendBox.Count) && (m_listSortedPaletteStepsForLegendBox[0].m_dMaxValue < m_dMinValue)) {
+					m_listSortedPaletteStepsForLegendBox.RemoveAt(0);
 				}
 			}
 		}
@@ -237,51 +238,51 @@ namespace ElvaRo.WPF.BindableCharting {
 		/// <param name="color">Result color of palette.</param>
 		/// <returns>True if ok, otherwise false.</returns>
 		public bool GetColorByValue(double value, out System.Windows.Media.Color color) {
-			color = tawak.rbhuy(ElvaRo.RenderingDefinitions.ColorRD.Transparent);
+			color = (ElvaRo.RenderingDefinitions.ColorRD.Transparent).ToPlatColor();
 			// A count mismatch between the steps and the prepared list triggers a rebuild. This is
 			// a count check only, so edited values with an unchanged count are not caught here.
-			if( rblhf.Count != (m_listSteps != null ? m_listSteps.Count : 0)) { this.rblhk(); }
-			int count = rblhf.Count;
+			if( m_listSortedScaledPaletteSteps.Count != (m_listSteps != null ? m_listSteps.Count : 0)) { this.UpdateSortedScaledPalette(); }
+			int count = m_listSortedScaledPaletteSteps.Count;
 			if( count == 0 ) { return false; }
 			else if( count == 1 ) {
-				color = this.rblhf[0].m_colorUI;
+				color = this.m_listSortedScaledPaletteSteps[0].m_colorUI;
 				return true;
 			}
 
-			if( rbiko is SurfaceSeries3DBase ) {
-				SurfaceSeries3DBase surface = (rbiko as SurfaceSeries3DBase);
+			if( m_owner is SurfaceSeries3DBase ) {
+				SurfaceSeries3DBase surface = (m_owner as SurfaceSeries3DBase);
 				// For surface owners, the value is mapped through the 3D view the same way the
-				// step limits were mapped in rblhk, so both sides are compared in the same space.
-				value = (surface.rbiko as View3D).rbmtx(0, value, 0, surface).Y;
+				// step limits were mapped in UpdateSortedScaledPalette, so both sides are compared in the same space.
+				value = (surface.m_owner as View3D).Point3DToCoordW(0, value, 0, surface).Y;
 			}
 			if( m_type == PaletteType.Gradient ) {
 				for (int i=0; i<count; i++) {
-					if(value <= rblhf[i].m_dMaxValue) {
+					if(value <= m_listSortedScaledPaletteSteps[i].m_dMaxValue) {
 						if( i > 0 ) {
 							// Linear blend percentage between the surrounding steps. Example:
 							// steps at 25 and 50 with value 30 give (30-25)/(50-25)*100 = 20.
-							double num = (value-rblhf[i-1].m_dMaxValue)/(rblhf[i].m_dMaxValue-rblhf[i-1].m_dMaxValue) * 100;
-							color = tawak.rbhuy(rblhf[i-1].m_color.rbhbi(rblhf[i].m_color, num));
+							double num = (value-m_listSortedScaledPaletteSteps[i-1].m_dMaxValue)/(m_listSortedScaledPaletteSteps[i].m_dMaxValue-m_listSortedScaledPaletteSteps[i-1].m_dMaxValue) * 100;
+							color = m_listSortedScaledPaletteSteps[i-1].m_color.CalculateGradient(m_listSortedScaledPaletteSteps[i].m_color, num).ToPlatColor();
 							return true;
 						}
 						else {
-							color = rblhf[i].m_colorUI;
+							color = m_listSortedScaledPaletteSteps[i].m_colorUI;
 							return true;
 						}
 					}
 				}
 				// A value above the last step gets the last color, but the method still returns
 				// false.
-				color = rblhf[count-1].m_colorUI;
+				color = m_listSortedScaledPaletteSteps[count-1].m_colorUI;
 			}
 			else if( m_type == PaletteType.Default ) {
 				for (int i=0; i<count; i++) {
-					if(value <= rblhf[i].m_dMaxValue){
-						color = rblhf[i].m_colorUI;
+					if(value <= m_listSortedScaledPaletteSteps[i].m_dMaxValue){
+						color = m_listSortedScaledPaletteSteps[i].m_colorUI;
 						return true;
 					}
 				}
-				color = this.rblhf[count-1].m_colorUI;
+				color = this.m_listSortedScaledPaletteSteps[count-1].m_colorUI;
 			}
 			return false;
 		}
@@ -300,16 +301,16 @@ namespace ElvaRo.WPF.BindableCharting {
 
 			// A step count that differs from the prepared list forces a rebuild, even when no step
 			// reported a change.
-			if( rblhf != null ) { flag |= listStepsCount != rblhf.Count; }
+			if( m_listSortedScaledPaletteSteps != null ) { flag |= listStepsCount != m_listSortedScaledPaletteSteps.Count; }
 			m_iListStepLastCount = listStepsCount;
 
-			if( flag ) { rblhk(); }
+			if( flag ) { UpdateSortedScaledPalette(); }
 			return flag;
 		}
 
 		internal override void ChildPropertyChanged(object sender, object source, uint changeFlags, string info) {
 			if (source is PaletteStep) {
-				rblhk();
+				UpdateSortedScaledPalette();
 			}
 
 			base.ChildPropertyChanged(this, source, changeFlags, info);
@@ -323,9 +324,9 @@ namespace ElvaRo.WPF.BindableCharting {
 		[OnDeserialized()]
 		private void AfterDeserialization( StreamingContext context ) {
 			// The lists are not serialized, so they are recreated empty after deserialization. The
-			// next rblhk call rebuilds them.
-			rblhg = new List<PaletteStep>();
-			rblhf = new List<PaletteStep>();
+			// next UpdateSortedScaledPalette call rebuilds them.
+			m_listSortedPaletteStepsForLegendBox = new List<PaletteStep>();
+			m_listSortedScaledPaletteSteps = new List<PaletteStep>();
 		}
 
 		#endregion
@@ -340,10 +341,10 @@ namespace ElvaRo.WPF.BindableCharting {
 		public static List<PaletteStep> CreateDefaultSteps()
 		{
 			List<PaletteStep> renderSteps = new List<PaletteStep>(4){
-				new PaletteStep{ Color = tawak.rbhuy(ElvaRo.RenderingDefinitions.ColorRD.Red),	MaxValue  = 25,},
-				new PaletteStep{ Color = tawak.rbhuy(ElvaRo.RenderingDefinitions.ColorRD.Blue),	MaxValue = 50,},
-				new PaletteStep{ Color = tawak.rbhuy(ElvaRo.RenderingDefinitions.ColorRD.Lime),	MaxValue = 75,},
-				new PaletteStep{ Color = tawak.rbhuy(ElvaRo.RenderingDefinitions.ColorRD.White),	MaxValue = 100,},
+				new PaletteStep{ Color = (ElvaRo.RenderingDefinitions.ColorRD.Red).ToPlatColor(),	MaxValue  = 25,},
+				new PaletteStep{ Color = (ElvaRo.RenderingDefinitions.ColorRD.Blue).ToPlatColor(),	MaxValue = 50,},
+				new PaletteStep{ Color = (ElvaRo.RenderingDefinitions.ColorRD.Lime).ToPlatColor(),	MaxValue = 75,},
+				new PaletteStep{ Color = (ElvaRo.RenderingDefinitions.ColorRD.White).ToPlatColor(),	MaxValue = 100,},
 	 		};
 			return renderSteps;
 		}
@@ -357,13 +358,13 @@ namespace ElvaRo.WPF.BindableCharting {
 		public PaletteStepList Steps {
 			get { return m_listSteps; }
 			set {
-				rblhj();
+				DisposePaletteSteps();
 				m_listSteps = value;
 				if (m_listSteps != null){
 					foreach( PaletteStep ps in m_listSteps ) { if( ps != null ) { ps.SetSubNodeOwners(this); } }
 				}
 				else { CreateDefaultStepList(); }
-				rblhk();
+				UpdateSortedScaledPalette();
 				ChildPropertyChanged(this, this, 0, "");
 			}
 		}
@@ -377,7 +378,7 @@ namespace ElvaRo.WPF.BindableCharting {
 				// on, and the old value stays.
 				if (m_LegendLabelShowMode == LegendLabelShowMode.ValueDependedLogarithmical
 					&& value <= 0) {
-					rbemg.rbikp( MessageSeverity.Warning, MessageType.InvalidPropertySetting, tawgm.rbqwg(40991), tawgm.rbqwg(40999), "", false, null );
+					HandleChartMessage(MessageSeverity.Warning, MessageType.InvalidPropertySetting, StringTable.Get(40991), StringTable.Get(40999));
 				} else {
 					m_dMinValue = value;
 					UpdateSortedSteps();
@@ -408,7 +409,7 @@ namespace ElvaRo.WPF.BindableCharting {
 			get { return m_LegendLabelShowMode; }
 			set {
 				if (value == LegendLabelShowMode.ValueDependedLogarithmical && m_dMinValue <= 0) {
-					rbemg.rbikp( MessageSeverity.Warning, MessageType.InvalidPropertySetting, tawgm.rbqwg(49051), tawgm.rbqwg(48994), "", false, null );
+					HandleChartMessage(MessageSeverity.Warning, MessageType.InvalidPropertySetting, StringTable.Get(49051), StringTable.Get(48994));
 				} else {
 					m_LegendLabelShowMode = value;
 					ChildPropertyChanged(this, this, 0, "");

@@ -120,7 +120,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
         private void SetXAxisBinding(Axis3DBinding value)
         {
             m_xAxisBinding = value;
-            View3D view = Owner as View3D;
+            View3D view = m_Parent as View3D;
             if (m_xAxisBinding == Axis3DBinding.Primary)
             {
                 m_xAxis = view.m_XAxisPrimary3D;
@@ -137,7 +137,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
         private void SetYAxisBinding(Axis3DBinding value)
         {
             m_yAxisBinding = value;
-            View3D view = Owner as View3D;
+            View3D view = m_Parent as View3D;
             if (m_yAxisBinding == Axis3DBinding.Primary)
             {
                 m_yAxis = view.m_YAxisPrimary3D;
@@ -152,7 +152,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
         private void SetZAxisBinding(Axis3DBinding value)
         {
             m_zAxisBinding = value;
-            View3D view = Owner as View3D;
+            View3D view = m_Parent as View3D;
             if (m_zAxisBinding == Axis3DBinding.Primary)
             {
                 m_zAxis = view.m_ZAxisPrimary3D;
@@ -173,7 +173,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             var largest = width > height ? width : height;
             // Returns 0 when one grid row would not fit under the renderer's maximum texture
             // dimension, so callers must treat 0 as "does not fit" rather than a row count.
-            if (slicesPerRow * largest < Chart.m_rd.GetMaximumDimensions())
+            if (slicesPerRow * largest < m_Chart.m_rd.GetMaximumDimensions())
             {
                 return slicesPerRow;
             }
@@ -191,7 +191,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
         /// </summary>
         public VolumeModel(LightningChart chart)
         {
-            Chart = chart;
+            m_Chart = chart;
             Construct();
         }
 
@@ -202,7 +202,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
         /// </summary>
         public VolumeModel(LightningChart chart, string folderPath)
         {
-            Chart = chart;
+            m_Chart = chart;
             Construct();
             LoadFromSlices(folderPath);
         }
@@ -227,7 +227,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
         /// </summary>
         public VolumeModel(LightningChart chart, string filePath, int amountOfSlices)
         {
-            Chart = chart;
+            m_Chart = chart;
             Construct();
             LoadFromSliceMap(filePath, amountOfSlices);
         }
@@ -236,7 +236,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
         /// <param name="imgs">Bitmap frames containing data that will be displayed</param>
         public VolumeModel(LightningChart chart, BitmapFrame[] imgs)
         {
-            Chart = chart;
+            m_Chart = chart;
             Construct();
             LoadFromSlices(imgs);
         }
@@ -248,7 +248,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
         /// </summary>
         public VolumeModel(LightningChart chart, BitmapFrame img, int amountOfSlices)
         {
-            Chart = chart;
+            m_Chart = chart;
             Construct();
             LoadFromSliceMap(img, amountOfSlices);
         }
@@ -262,7 +262,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
         /// </summary>
         public VolumeModel(LightningChart chart, byte[] data, int width, int height, int slicesAmount)
         {
-            Chart = chart;
+            m_Chart = chart;
             Construct();
             LoadFromBytes(data, width, height, slicesAmount);
         }
@@ -305,11 +305,11 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                 // volume or creates a new one, and pushes every render option again.
                 m_imgOutOfDate = true;
                 m_voluneModelOptionsChanged = true;
-                if (Chart != null)
+                if (m_Chart != null)
                 {
                     // A redraw is requested only when a chart is attached; otherwise the data
                     // waits for the first draw.
-                    Chart.RenderFrame();
+                    m_Chart.RenderFrame();
                 }
             }
             else
@@ -337,17 +337,17 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             {
                 // Chart is used here without a null check, so loading through a constructor
                 // without a chart depends on no exception being raised.
-                Chart.ChartException(MessageSeverity.Warning, MessageType.VolumeModelError, this,
+                m_Chart.ChartException(MessageSeverity.Warning, MessageType.VolumeModelError, this,
                     "The Volume image is too large to be rendered by GPU.", "", false, e);
             }
             catch (FileNotFoundException e)
             {
-                Chart.ChartException(MessageSeverity.Warning, MessageType.VolumeModelNotFound, this,
+                m_Chart.ChartException(MessageSeverity.Warning, MessageType.VolumeModelNotFound, this,
                     "Requested file was not found.", "", false, e);
             }
             catch (DirectoryNotFoundException e)
             {
-                Chart.ChartException(MessageSeverity.Warning, MessageType.VolumeModelNotFound, this,
+                m_Chart.ChartException(MessageSeverity.Warning, MessageType.VolumeModelNotFound, this,
                     "Requested file was not found.", "", false, e);
             }
         }
@@ -394,29 +394,29 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             }
             catch (OutOfMemoryException e)
             {
-                Chart.ChartException(MessageSeverity.Warning, MessageType.VolumeModelError, this,
+                m_Chart.ChartException(MessageSeverity.Warning, MessageType.VolumeModelError, this,
                     "The Volume Image is too large to be rendered by GPU.", e.StackTrace, false, e);
             }
             catch (FileNotFoundException e)
             {
-                Chart.ChartException(MessageSeverity.Warning, MessageType.VolumeModelNotFound, this,
+                m_Chart.ChartException(MessageSeverity.Warning, MessageType.VolumeModelNotFound, this,
                     "Requested path was not found.", e.StackTrace, false, e);
             }
             catch (DirectoryNotFoundException e)
             {
-                Chart.ChartException(MessageSeverity.Warning, MessageType.VolumeModelNotFound, this,
+                m_Chart.ChartException(MessageSeverity.Warning, MessageType.VolumeModelNotFound, this,
                     "Requested path was not found.", e.StackTrace, false, e);
             }
             catch (Exception e)
             {
-                Chart.ChartException(MessageSeverity.Warning, MessageType.VolumeModelError, this,
+                m_Chart.ChartException(MessageSeverity.Warning, MessageType.VolumeModelError, this,
                     e.Message, e.StackTrace, false, e);
             }
         }
 
         public void SetChart(LightningChart chart)
         {
-            Chart = chart;
+            m_Chart = chart;
         }
 
         public VolumeModel(View3D owner) : base(owner)
@@ -626,7 +626,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
         /// </summary>
         internal void ResetModelDXResources()
         {
-            if (ChartTools.IsNotNull(Chart, false) && Chart.m_rd != null)
+            if (ChartTools.IsNotNull(m_Chart, false) && m_Chart.m_rd != null)
             {
                 DeleteModel();
             }
@@ -650,7 +650,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 
         internal void DrawModel()
         {
-            if (Chart.m_rd != null && m_imgData != null)
+            if (m_Chart.m_rd != null && m_imgData != null)
             {
                 try
                 {
@@ -659,19 +659,19 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                     // is still cleared, so the warning is not repeated every frame.
                     if (m_imgOutOfDate)
                     {
-                        int maximumSide = Chart.m_rd.GetMaximumDimensions();
+                        int maximumSide = m_Chart.m_rd.GetMaximumDimensions();
                         if (maximumSide < m_width || maximumSide < m_height)
                         {
-                            Chart.ChartException(MessageSeverity.Warning, MessageType.VolumeModelError, this,
+                            m_Chart.ChartException(MessageSeverity.Warning, MessageType.VolumeModelError, this,
                                 "The Volume Image is too large to be rendered by GPU.", "", false, null);
                         }
                        else if (m_vmImage != null)
                         {
-                            Chart.m_rd.ReloadVolumeModelImage(m_vmImage, m_imgData, m_width, m_height, m_amountOfSlices);
+                            m_Chart.m_rd.ReloadVolumeModelImage(m_vmImage, m_imgData, m_width, m_height, m_amountOfSlices);
                         }
                         else
                         {
-                            m_vmImage = Chart.m_rd.CreateVolumeModelObject(m_imgData, m_width, m_height, m_amountOfSlices);
+                            m_vmImage = m_Chart.m_rd.CreateVolumeModelObject(m_imgData, m_width, m_height, m_amountOfSlices);
                         }
 
                         m_imgOutOfDate = false;
@@ -682,7 +682,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                     // GPU object attempt here.
                     if (m_vmImage == null)
                     {
-                        m_vmImage = Chart.m_rd.CreateVolumeModelObject(m_imgData, m_width, m_height, m_amountOfSlices);
+                        m_vmImage = m_Chart.m_rd.CreateVolumeModelObject(m_imgData, m_width, m_height, m_amountOfSlices);
                     }
 
                     // Creation can yield null; in that case nothing is drawn, and the model matrix
@@ -695,24 +695,24 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                     // All render options are pushed on every draw, not only when the
                     // options-changed flag is set, so the GPU side always mirrors the current
                     // property values.
-                    Chart.m_rd.SetVolumeModelSamplingOptions(m_vmImage, m_samplingRateOptions.m_enabled, m_samplingRateOptions.m_manualSamplingRate,m_samplingRateOptions.m_targetFPS, m_samplingRateOptions.SamplingRateRange.Start, m_samplingRateOptions.SamplingRateRange.End,m_samplingRateOptions.m_inerthness);
-                    Chart.m_rd.SetVolumeModelBrightness(m_vmImage, (float)m_brightness.m_dR, (float)m_brightness.m_dG, (float)m_brightness.m_dB);
-                    Chart.m_rd.SetVolumeModelRayFunction(m_vmImage, m_rayFunction);
-                    Chart.m_rd.SetVolumeModelDarkness(m_vmImage, (float)m_darkness.m_dR, (float)m_darkness.m_dG, (float)m_darkness.m_dB);
-                    Chart.m_rd.SetVolumeModelSliceRange(m_vmImage, (float)m_sliceRange.m_rangeMin.m_dX, (float)m_sliceRange.m_rangeMin.m_dY, (float)m_sliceRange.m_rangeMin.m_dZ, (float)m_sliceRange.m_rangeMax.m_dX, (float)m_sliceRange.m_rangeMax.m_dY, (float)m_sliceRange.m_rangeMax.m_dZ);
-                    Chart.m_rd.SetVolumeModelThresholdRange(m_vmImage, (float)m_threshold.m_rangeMin.m_dR, (float)m_threshold.m_rangeMin.m_dG, (float)m_threshold.m_rangeMin.m_dB, (float)m_threshold.m_rangeMax.m_dR, (float)m_threshold.m_rangeMax.m_dG, (float)m_threshold.m_rangeMax.m_dB);
-                    Chart.m_rd.SetVolumeModelClipRange(m_vmImage, (float)m_ColorRangeToClip.m_rangeMin.m_dR, (float)m_ColorRangeToClip.m_rangeMin.m_dG, (float)m_ColorRangeToClip.m_rangeMin.m_dB, (float)m_ColorRangeToClip.m_rangeMax.m_dR, (float)m_ColorRangeToClip.m_rangeMax.m_dG, (float)m_ColorRangeToClip.m_rangeMax.m_dB,m_ClipColorRange);
-                    Chart.m_rd.SetVolumeModelOpacity(m_vmImage, m_opacity);
-                    Chart.m_rd.SetVolumeModelSmoothness(m_vmImage, m_smoothness);
-                    Chart.m_rd.SetVolumeModelEmptySpaceSkipping(m_vmImage, m_emptySpaceSkipping);
+                    m_Chart.m_rd.SetVolumeModelSamplingOptions(m_vmImage, m_samplingRateOptions.m_enabled, m_samplingRateOptions.m_manualSamplingRate,m_samplingRateOptions.m_targetFPS, m_samplingRateOptions.SamplingRateRange.Start, m_samplingRateOptions.SamplingRateRange.End,m_samplingRateOptions.m_inerthness);
+                    m_Chart.m_rd.SetVolumeModelBrightness(m_vmImage, (float)m_brightness.m_dR, (float)m_brightness.m_dG, (float)m_brightness.m_dB);
+                    m_Chart.m_rd.SetVolumeModelRayFunction(m_vmImage, m_rayFunction);
+                    m_Chart.m_rd.SetVolumeModelDarkness(m_vmImage, (float)m_darkness.m_dR, (float)m_darkness.m_dG, (float)m_darkness.m_dB);
+                    m_Chart.m_rd.SetVolumeModelSliceRange(m_vmImage, (float)m_sliceRange.m_rangeMin.m_dX, (float)m_sliceRange.m_rangeMin.m_dY, (float)m_sliceRange.m_rangeMin.m_dZ, (float)m_sliceRange.m_rangeMax.m_dX, (float)m_sliceRange.m_rangeMax.m_dY, (float)m_sliceRange.m_rangeMax.m_dZ);
+                    m_Chart.m_rd.SetVolumeModelThresholdRange(m_vmImage, (float)m_threshold.m_rangeMin.m_dR, (float)m_threshold.m_rangeMin.m_dG, (float)m_threshold.m_rangeMin.m_dB, (float)m_threshold.m_rangeMax.m_dR, (float)m_threshold.m_rangeMax.m_dG, (float)m_threshold.m_rangeMax.m_dB);
+                    m_Chart.m_rd.SetVolumeModelClipRange(m_vmImage, (float)m_ColorRangeToClip.m_rangeMin.m_dR, (float)m_ColorRangeToClip.m_rangeMin.m_dG, (float)m_ColorRangeToClip.m_rangeMin.m_dB, (float)m_ColorRangeToClip.m_rangeMax.m_dR, (float)m_ColorRangeToClip.m_rangeMax.m_dG, (float)m_ColorRangeToClip.m_rangeMax.m_dB,m_ClipColorRange);
+                    m_Chart.m_rd.SetVolumeModelOpacity(m_vmImage, m_opacity);
+                    m_Chart.m_rd.SetVolumeModelSmoothness(m_vmImage, m_smoothness);
+                    m_Chart.m_rd.SetVolumeModelEmptySpaceSkipping(m_vmImage, m_emptySpaceSkipping);
                 }
                 catch (Exception e)
                 {
-                    Chart.ChartException(MessageSeverity.RecoverableError, MessageType.VolumeModelError, this, "DrawVolumeModel failed.", e.StackTrace, false, e);
+                    m_Chart.ChartException(MessageSeverity.RecoverableError, MessageType.VolumeModelError, this, "DrawVolumeModel failed.", e.StackTrace, false, e);
                 }
 
                 // Prepare matrix for use in model interaction (mouse hover + tooltip)
-                if (Owner != null)
+                if (m_Parent != null)
                 {
                     UpdateModelMatrix();
                     // The options-changed flag is cleared only when an owner exists, so a model
@@ -732,8 +732,8 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                 AxisBindingsChanged();
             }
 
-            if (m_rotation == null || m_position == null || Owner == null || m_xAxis == null || m_yAxis == null ||
-                m_zAxis == null || Chart == null || Chart.m_rd == null)
+            if (m_rotation == null || m_position == null || m_Parent == null || m_xAxis == null || m_yAxis == null ||
+                m_zAxis == null || m_Chart == null || m_Chart.m_rd == null)
                 return;
 
             // Rotation is stored in degrees as X = pitch, Y = yaw, Z = roll and converted to
@@ -741,12 +741,12 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             Matrix matRotation = Matrix.RotationYawPitchRoll((float)(Math.PI * m_rotation.m_dY / 180),
                 (float)(Math.PI * m_rotation.m_dX / 180), (float)(Math.PI * m_rotation.m_dZ / 180));
 
-            View3D m_view = Owner as View3D;
+            View3D m_view = m_Parent as View3D;
             // Position is in axis values and is mapped to view space through the bound axis and
             // the view dimension of the matching direction.
-            float posX = m_xAxis.ConvertStoreToOrthographicUsingViewDimension(m_position.X, m_view.m_dimensions.m_dWidth);
-            float posY = m_yAxis.ConvertStoreToOrthographicUsingViewDimension(m_position.Y, m_view.m_dimensions.m_dHeight);
-            float posZ = m_zAxis.ConvertStoreToOrthographicUsingViewDimension(m_position.Z, m_view.m_dimensions.m_dDepth);
+            float posX = m_xAxis.ValueToCoordinate(m_position.X, m_view.m_dimensions.m_dWidth);
+            float posY = m_yAxis.ValueToCoordinate(m_position.Y, m_view.m_dimensions.m_dHeight);
+            float posZ = m_zAxis.ValueToCoordinate(m_position.Z, m_view.m_dimensions.m_dDepth);
 
             Matrix matScaling = Matrix.Scaling((float)m_size.m_dWidth, (float)m_size.m_dHeight, (float)m_size.m_dDepth);
             // SharpDX uses row vectors, so this product applies rotation first, then scaling along
@@ -757,12 +757,12 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 
         private void AxisBindingsChanged()
         {
-            if (Owner == null)
+            if (m_Parent == null)
             {
                 return;
             }
 
-            View3D m_view = Owner as View3D;
+            View3D m_view = m_Parent as View3D;
             if (m_xAxisBinding == Axis3DBinding.Primary)
             {
                 m_xAxis = m_view.m_XAxisPrimary3D;
@@ -845,7 +845,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 
             float funcResult = 0;
             Vector3[] noPoints = null;
-            if (Chart.m_rd.CheckModelBoxHit(m_vmImage, x, y, localRay, noPoints, noPoints, out funcResult, true))
+            if (m_Chart.m_rd.CheckModelBoxHit(m_vmImage, x, y, localRay, noPoints, noPoints, out funcResult, true))
             {
                 intersectionPointX = funcResult;
                 return true;
@@ -859,7 +859,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 
         internal void Get_Outlines<T>(ref T _outline) where T : IList<Vector3>
         {
-            if (Owner is View3D)
+            if (m_Parent is View3D)
             {
                 //Slice out volume box, and calculate from there coordinates for disk slices box
                 float offsetX = (float)(m_sliceRange.m_rangeMin.m_dX + (m_sliceRange.m_rangeMax.m_dX - m_sliceRange.m_rangeMin.m_dX) / 2 - 0.5);
@@ -877,10 +877,10 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                     (float)(Math.PI * m_rotation.m_dX / 180), (float)(Math.PI * m_rotation.m_dZ / 180));
 
                 //Position
-                View3D m_view = Owner as View3D;
-                Vector3 _pos = new Vector3(m_xAxis.ConvertStoreToOrthographicUsingViewDimension(m_position.m_dX, m_view.m_dimensions.m_dWidth),
-                    m_yAxis.ConvertStoreToOrthographicUsingViewDimension(m_position.m_dY, m_view.m_dimensions.m_dHeight),
-                    m_zAxis.ConvertStoreToOrthographicUsingViewDimension(m_position.m_dZ, m_view.m_dimensions.m_dDepth));
+                View3D m_view = m_Parent as View3D;
+                Vector3 _pos = new Vector3(m_xAxis.ValueToCoordinate(m_position.m_dX, m_view.m_dimensions.m_dWidth),
+                    m_yAxis.ValueToCoordinate(m_position.m_dY, m_view.m_dimensions.m_dHeight),
+                    m_zAxis.ValueToCoordinate(m_position.m_dZ, m_view.m_dimensions.m_dDepth));
 
                 // The corners are rotated and then offset by the axis-mapped position. No scaling
                 // matrix is used here because size is already built into the box dimensions.

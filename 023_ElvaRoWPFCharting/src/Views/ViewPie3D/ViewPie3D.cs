@@ -521,7 +521,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPie3D
 			rjsio(all ? DrawData.rjmcw : DrawData.rjona);
 		}
 
-		internal override void rjpow()
+		internal override void FreeAxesDrawData()
 		{
 		}
 
@@ -570,7 +570,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPie3D
 			// The name describes the opposite of the field it negates. Use the value as shown.
 			bool isChartFocused = !m_bUserInteractiveDeviceIsOverGraph;
 
-			Double2 position = rjleg.rjped;
+			Double2 position = m_Chart.rjped;
 			int iMouseX = (int)position.X;
 			int iMouseY = (int)position.Y;
 
@@ -586,9 +586,9 @@ namespace ElvaRo.WPF.Charting.Views.ViewPie3D
 			#region Check drag and action
 			if (!rjtfh)
 			{
-				if (rjrza.rjnca is UserInteractiveObject activeIdle)
+				if (mibMouseOn.Item is UserInteractiveObject activeIdle)
 				{
-					if (activeIdle.rjrda != UserInteractiveObject.InteractionState.IdleOver && activeIdle.rjrda != UserInteractiveObject.InteractionState.Idle && activeIdle.rjrda != UserInteractiveObject.InteractionState.Release)
+					if (activeIdle.m_interactionState != UserInteractiveObject.InteractionState.IdleOver && activeIdle.m_interactionState != UserInteractiveObject.InteractionState.Idle && activeIdle.m_interactionState != UserInteractiveObject.InteractionState.Release)
 					{
 						objectConsumedThisAction = activeIdle;
 						if (HandleDeviceMoveAction(eventArguments, isChartFocused, activeIdle))
@@ -597,12 +597,12 @@ namespace ElvaRo.WPF.Charting.Views.ViewPie3D
 						}
 						else
 						{
-							rjrza.rjnca = null;
+							mibMouseOn.Item = null;
 						}
 					}
-					else if (activeIdle.rjrda == UserInteractiveObject.InteractionState.Idle)
+					else if (activeIdle.m_interactionState == UserInteractiveObject.InteractionState.Idle)
 					{
-						rjrza.rjnca = null;
+						mibMouseOn.Item = null;
 					}
 				}
 			}
@@ -611,9 +611,9 @@ namespace ElvaRo.WPF.Charting.Views.ViewPie3D
 			#region Graph children mouse moved
 
 			#region Title
-			if (rjleg.m_title.m_bVisible && rjleg.m_title.m_bUserInteraction && rjleg.m_title != objectConsumedThisAction)
+			if (m_Chart.m_title.m_bVisible && m_Chart.m_title.m_bUserInteraction && m_Chart.m_title != objectConsumedThisAction)
 			{
-				if (HandleDeviceMoveAction(eventArguments, isChartFocused, rjleg.m_title))
+				if (HandleDeviceMoveAction(eventArguments, isChartFocused, m_Chart.m_title))
 				{
 					return true;
 				}
@@ -694,11 +694,11 @@ namespace ElvaRo.WPF.Charting.Views.ViewPie3D
 
 					if (stateIsUpdated)
 					{
-						m_legendBox3DPie.rjrdb = m_legendBox3DPie.rjrda;
+						m_legendBox3DPie.rjrdb = m_legendBox3DPie.m_interactionState;
 						m_legendBox3DPie.rjruo = true;
-						if (rjrza.rjnca == null)
+						if (mibMouseOn.Item == null)
 						{
-							rjrza.rjnca = m_legendBox3DPie;
+							mibMouseOn.Item = m_legendBox3DPie;
 						}
 
 						m_legendBox3DPie.rjrdc = true;
@@ -708,7 +708,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPie3D
 
 				// When the legend box goes idle after having highlighted an entry, every highlight
 				// is cleared once and the flag is reset.
-				if (m_legendBox3DPie.rjruo && (m_legendBox3DPie.rjrda == UserInteractiveObject.InteractionState.Idle))
+				if (m_legendBox3DPie.rjruo && (m_legendBox3DPie.m_interactionState == UserInteractiveObject.InteractionState.Idle))
 				{
 					if (m_listPieItems != null)
 					{
@@ -837,16 +837,16 @@ namespace ElvaRo.WPF.Charting.Views.ViewPie3D
 
 			bool isChartFocused = !m_bUserInteractiveDeviceIsOverGraph;
 
-			Double2 position = rjleg.rjped;
+			Double2 position = m_Chart.rjped;
 			int iMouseX = (int)position.X;
 			int iMouseY = (int)position.Y;
 
 			#region Title
-			if (rjleg.m_title != null)
+			if (m_Chart.m_title != null)
 			{
-				if (rjleg.m_title.m_bVisible && rjleg.m_title.m_bUserInteraction && rjleg.m_title.m_bAllowDragging)
+				if (m_Chart.m_title.m_bVisible && m_Chart.m_title.m_bUserInteraction && m_Chart.m_title.m_bAllowDragging)
 				{
-					if (HandleDeviceButtonDownAction(eventArguments, isChartFocused, rjleg.m_title))
+					if (HandleDeviceButtonDownAction(eventArguments, isChartFocused, m_Chart.m_title))
 					{
 						return true;
 					}
@@ -998,17 +998,17 @@ namespace ElvaRo.WPF.Charting.Views.ViewPie3D
 
 			bool isChartFocused = !m_bUserInteractiveDeviceIsOverGraph;
 
-			Double2 position = rjleg.rjped;
+			Double2 position = m_Chart.rjped;
 			int iMouseX = (int)position.X;
 			int iMouseY = (int)position.Y;
 
 			#region Title
-			if (rjleg.m_title.m_bVisible && rjleg.m_title.m_bUserInteraction)
+			if (m_Chart.m_title.m_bVisible && m_Chart.m_title.m_bUserInteraction)
 			{
-				rjleg.m_title.rjxkk(eventArguments, eventType, InteractionDrawData.rjona, true, isChartFocused, false);
-				if (rjleg.m_title.rjrda != UserInteractiveObject.InteractionState.Idle)
+				m_Chart.m_title.rjxkk(eventArguments, eventType, InteractionDrawData.rjona, true, isChartFocused, false);
+				if (m_Chart.m_title.rjrda != UserInteractiveObject.InteractionState.Idle)
 				{
-					rjrza.rjnca = rjleg.m_title;
+					mibMouseOn.Item = m_Chart.m_title;
 					return true;
 				}
 			}
@@ -1063,10 +1063,10 @@ namespace ElvaRo.WPF.Charting.Views.ViewPie3D
 				{
 					return true;
 				}
-				m_legendBox3DPie.rjxkk(eventArguments, eventType, InteractionDrawData.rjona, false, isChartFocused, false);
-				if (m_legendBox3DPie.rjrda != UserInteractiveObject.InteractionState.Idle)
+				m_legendBox3DPie.InteractiveDeviceStateChanged(eventArguments, eventType, InteractionDrawData.rjona, false, isChartFocused, false);
+				if (m_legendBox3DPie.m_interactionState != UserInteractiveObject.InteractionState.Idle)
 				{
-					rjrza.rjnca = m_legendBox3DPie;
+					mibMouseOn.Item = m_legendBox3DPie;
 					return true;
 				}
 			}
@@ -1078,10 +1078,10 @@ namespace ElvaRo.WPF.Charting.Views.ViewPie3D
 			{
 				Annotation3DPie annotation = m_listAnnotations[i];
 
-				annotation.rjxkk(eventArguments, eventType, InteractionDrawData.rjona, false, false, false);
-				if (annotation.rjrda != UserInteractiveObject.InteractionState.Idle)
+				annotation.InteractiveDeviceStateChanged(eventArguments, eventType, InteractionDrawData.rjona, false, false, false);
+				if (annotation.m_interactionState != UserInteractiveObject.InteractionState.Idle)
 				{
-					rjrza.rjnca = annotation;
+					mibMouseOn.Item = annotation;
 
 					// update state of other annotations
 					if (annotation.rjrdd)
@@ -1113,10 +1113,10 @@ namespace ElvaRo.WPF.Charting.Views.ViewPie3D
 				foreach (PieSlice slice in items ?? Array.Empty<PieSlice>())
 				{
 					SeriesTitle3D title = slice.m_title;
-					title.rjxkk(eventArguments, eventType, InteractionDrawData.rjona, true, isChartFocused, false);
-					if (title.rjrda != UserInteractiveObject.InteractionState.Idle)
+					title.InteractiveDeviceStateChanged(eventArguments, eventType, InteractionDrawData.rjona, true, isChartFocused, false);
+					if (title.m_interactionState != UserInteractiveObject.InteractionState.Idle)
 					{
-						rjrza.rjnca = title;
+						mibMouseOn.Item = title;
 						return true;
 					}
 				}
@@ -1133,9 +1133,9 @@ namespace ElvaRo.WPF.Charting.Views.ViewPie3D
 					(hitObject as PieSlice).rjxkk(eventArguments, eventType, rjswj, InteractionDrawData.rjomy);
 				}
 
-				if (hitObject.rjrda != UserInteractiveObject.InteractionState.Idle)
+				if (hitObject.m_interactionState != UserInteractiveObject.InteractionState.Idle)
 				{
-					rjrza.rjnca = hitObject;
+					mibMouseOn.Item = hitObject;
 					return true;
 				}
 			}
@@ -1156,14 +1156,14 @@ namespace ElvaRo.WPF.Charting.Views.ViewPie3D
 			bool noneOfUserInteractiveObjectsWasIdleOfActive = true;
 			bool userInteractiveObjectWasActive = false;
 
-			Double2 position = rjleg.rjped;
+			Double2 position = m_Chart.rjped;
 			int iMouseX = (int)position.X;
 			int iMouseY = (int)position.Y;
 
 			#region Title
-			if (rjleg.m_title.m_bVisible && rjleg.m_title.m_bUserInteraction)
+			if (m_Chart.m_title.m_bVisible && m_Chart.m_title.m_bUserInteraction)
 			{
-				HandleDeviceButtonUpAction(eventArguments, eventType, isChartFocused, ref noneOfUserInteractiveObjectsWasIdleOfActive, ref userInteractiveObjectWasActive, rjleg.m_title);
+				HandleDeviceButtonUpAction(eventArguments, eventType, isChartFocused, ref noneOfUserInteractiveObjectsWasIdleOfActive, ref userInteractiveObjectWasActive, m_Chart.m_title);
 			}
 			#endregion
 
@@ -1263,9 +1263,9 @@ namespace ElvaRo.WPF.Charting.Views.ViewPie3D
 						SetInteractiveObjectToIdle(hitObject);
 					}
 
-					if (rjrza.rjnca == null)
+					if (mibMouseOn.Item == null)
 					{
-						rjrza.rjnca = hitObject;
+						mibMouseOn.Item = hitObject;
 					}
 
 					noneOfUserInteractiveObjectsWasIdleOfActive = false;
@@ -1300,13 +1300,13 @@ namespace ElvaRo.WPF.Charting.Views.ViewPie3D
 
 			if (!rjtfh)
 			{
-				if (rjrza.rjnca is UserInteractiveObject activeIdle)
+				if (mibMouseOn.Item is UserInteractiveObject activeIdle)
 				{
-					if (activeIdle.rjrda != UserInteractiveObject.InteractionState.IdleOver && activeIdle.rjrda != UserInteractiveObject.InteractionState.Idle)
+					if (activeIdle.m_interactionState != UserInteractiveObject.InteractionState.IdleOver && activeIdle.m_interactionState != UserInteractiveObject.InteractionState.Idle)
 					{
 						activeIdle.rjxkk(eventArguments, UserInteractiveDeviceEventType.WheelScrolled, InteractionDrawData.rjona, false, isChartFocused, false);
 
-						if (activeIdle.rjrda != UserInteractiveObject.InteractionState.Idle)
+						if (activeIdle.m_interactionState != UserInteractiveObject.InteractionState.Idle)
 						{
 							return true;
 						}
@@ -1348,31 +1348,31 @@ namespace ElvaRo.WPF.Charting.Views.ViewPie3D
 			// Operator precedence binds the first IdleOver test to the active-object check only.
 			// The other states consume the event for any object. Being IdleOver while not the
 			// active object falls through to the next branch.
-			if (interactiveObject == rjrza.rjnca && interactiveObject.rjrda == UserInteractiveObject.InteractionState.IdleOver ||
-				interactiveObject.rjrda == UserInteractiveObject.InteractionState.Drag ||
-				interactiveObject.rjrda == UserInteractiveObject.InteractionState.Resize || interactiveObject.rjrda == UserInteractiveObject.InteractionState.Rotate ||
-				interactiveObject.rjrda == UserInteractiveObject.InteractionState.Selecting ||
-				interactiveObject.rjrda == UserInteractiveObject.InteractionState.ContextMenuSelecting ||
-				interactiveObject.rjrda == UserInteractiveObject.InteractionState.OtherUserInteractiveDeviceButtonSelecting ||
-				interactiveObject.rjrda == UserInteractiveObject.InteractionState.Selected
+			if (interactiveObject == mibMouseOn.Item && interactiveObject.m_interactionState == UserInteractiveObject.InteractionState.IdleOver ||
+				interactiveObject.m_interactionState == UserInteractiveObject.InteractionState.Drag ||
+				interactiveObject.m_interactionState == UserInteractiveObject.InteractionState.Resize || interactiveObject.m_interactionState == UserInteractiveObject.InteractionState.Rotate ||
+				interactiveObject.m_interactionState == UserInteractiveObject.InteractionState.Selecting ||
+				interactiveObject.m_interactionState == UserInteractiveObject.InteractionState.ContextMenuSelecting ||
+				interactiveObject.m_interactionState == UserInteractiveObject.InteractionState.OtherUserInteractiveDeviceButtonSelecting ||
+				interactiveObject.m_interactionState == UserInteractiveObject.InteractionState.Selected
 			   )
 			{
 				interactiveObject.rjrdc = true;
 				consumed = true;
-				if (rjrza.rjnca == null)
+				if (mibMouseOn.Item == null)
 				{
-					rjrza.rjnca = interactiveObject;
+					mibMouseOn.Item = interactiveObject;
 				}
 			}
-			else if (interactiveObject.rjrda == UserInteractiveObject.InteractionState.IdleOver || interactiveObject.rjrda == UserInteractiveObject.InteractionState.Release)
+			else if (interactiveObject.m_interactionState == UserInteractiveObject.InteractionState.IdleOver || interactiveObject.m_interactionState == UserInteractiveObject.InteractionState.Release)
 			{
-				if (rjrza.rjnca == null)
+				if (mibMouseOn.Item == null)
 				{
-					rjrza.rjnca = interactiveObject;
+					mibMouseOn.Item = interactiveObject;
 				}
 				consumed = true;
 			}
-			else if (interactiveObject.rjrda == UserInteractiveObject.InteractionState.Idle && rjrza.rjnca == interactiveObject)
+			else if (interactiveObject.m_interactionState == UserInteractiveObject.InteractionState.Idle && mibMouseOn.Item == interactiveObject)
 			{
 				// failsafe
 				if (interactiveObject is AnnotationBase)
@@ -1380,24 +1380,24 @@ namespace ElvaRo.WPF.Charting.Views.ViewPie3D
 					// do not nil user interactive object, it might require moving outside the chart
 					if (!(interactiveObject as AnnotationBase).rjrdd)
 					{
-						rjrza.rjnca = null;
+						mibMouseOn.Item = null;
 					}
 				}
 				else
 				{
-					rjrza.rjnca = null;
+					mibMouseOn.Item = null;
 				}
 			}
 
 			return consumed;
 		}
 
-		internal override void rjxkr()
+		internal override void ResetZoomPanState()
 		{
-			base.rjxkr();
+			base.ResetZoomPanState();
 
-			rjleg.m_viewPie3D.rjtfd = UserInteractiveDeviceButtonAction3D.None;
-			rjleg.m_viewPie3D.rjtfh = false;
+			m_Chart.m_viewPie3D.rjtfd = UserInteractiveDeviceButtonAction3D.None;
+			m_Chart.m_viewPie3D.rjtfh = false;
 		}
 
 
@@ -1726,7 +1726,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPie3D
 		{
 			if (m_cameraViewChanged != null)
 			{
-				rjleg.rjppa(m_cameraViewChanged, new object[] { this.m_camera, this, rjqpt });
+				m_Chart.rjppa(m_cameraViewChanged, new object[] { this.m_camera, this, rjqpt });
 			}
 		}
 
@@ -1734,7 +1734,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPie3D
 		{
 			if (m_dimensionsChanged != null)
 			{
-				rjleg.rjppa(m_dimensionsChanged, new object[] { m_dimensions.m_dWidth, m_dimensions.m_dHeight, m_dimensions.m_dDepth, this, rjqpt });
+				m_Chart.rjppa(m_dimensionsChanged, new object[] { m_dimensions.m_dWidth, m_dimensions.m_dHeight, m_dimensions.m_dDepth, this, rjqpt });
 			}
 		}
 
@@ -1764,9 +1764,9 @@ namespace ElvaRo.WPF.Charting.Views.ViewPie3D
 			}
 		}
 
-		internal override void rjrsr(int width, int height)
+		internal override void SetViewSize(int width, int height)
 		{
-			base.rjrsr(width, height);
+			base.SetViewSize(width, height);
 
 			rjsak();
 			FreePieDrawData();
@@ -1812,13 +1812,13 @@ namespace ElvaRo.WPF.Charting.Views.ViewPie3D
 				findShare.rjrko = (int)findShare.rjrkx;
 				findShare.rjrkn = num2;
 				findShare.rjrkl = 1;
-				if (findShare.rjrko * num2 > chart.rjpce && legendBox.m_layout == LegendBoxLayout.HorizontalRowSpan)
+				if (findShare.rjrko * num2 > chart.rbixd && legendBox.m_layout == LegendBoxLayout.HorizontalRowSpan)
 				{
 					// HorizontalRowSpan wraps entries into enough rows to fit the chart width.
 					// Example: 5 entries 100 wide with a width of 260 give ceil(500/260) = 2 rows.
 					// That gives floor(5/2) = 2 per row, and the loop raises the row count to 3 so
 					// 3 × 2 ≥ 5.
-					findShare.rjrkl = (int)Math.Ceiling((float)findShare.rjrko * (float)num2 / chart.rjpce);
+					findShare.rjrkl = (int)Math.Ceiling((float)findShare.rjrko * (float)num2 / chart.rbixd);
 					if (findShare.rjrkl > num2)
 					{
 						findShare.rjrkl = num2;
@@ -1859,12 +1859,12 @@ namespace ElvaRo.WPF.Charting.Views.ViewPie3D
 				int num3 = num7;
 				findShare.rjrko = Math.Max((int)findShare.rjrkx, findShare.rjrla);
 				findShare.rjrkl = (int)((float)num3 / (float)findShare.rjrkm);
-				if (num3 > chart.rjpcd && legendBox.m_layout == LegendBoxLayout.VerticalColumnSpan)
+				if (num3 > chart.rbixc && legendBox.m_layout == LegendBoxLayout.VerticalColumnSpan)
 				{
 					// VerticalColumnSpan splits the total entry height into columns that fit the
 					// chart height. The column count then grows until columns times rows cover
 					// every entry.
-					findShare.rjrkn = (int)Math.Ceiling((float)num3 / (float)chart.rjpcd);
+					findShare.rjrkn = (int)Math.Ceiling((float)num3 / (float)chart.rbixc);
 					findShare.rjrkl = (int)((float)num3 / (float)findShare.rjrkn / (float)findShare.rjrkm);
 					if (0 < findShare.rjrkl)
 					{

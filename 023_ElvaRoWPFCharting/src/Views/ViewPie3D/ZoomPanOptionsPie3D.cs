@@ -84,7 +84,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPie3D
         {
             // The guard checks rjqpt, yet the series list below is read through rjsdr, so both
             // must be set before this call.
-            if (rjqpt == null)
+            if (m_owner == null)
             {
                 // The no-range result is an inverted range (minimum above maximum), so callers
                 // must check the return value before using it.

@@ -103,7 +103,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewSmith
         {
             // The data cursor is made before base construction, since the base constructor may
             // reach members that use it.
-            MakeDataCursor();
+            CreateDataCursor();
             base.Construct();
 
             // The zoom center starts at real part 50, imaginary 0; it is rebuilt here because the
@@ -117,7 +117,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewSmith
         /// <summary>
         /// Make data cursor.
         /// </summary>
-        internal override void MakeDataCursor()
+        internal override void CreateDataCursor()
         {
             m_dataCursor = new DataCursorSmith(this);
         }

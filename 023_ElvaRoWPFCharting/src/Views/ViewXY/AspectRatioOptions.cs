@@ -57,10 +57,10 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 
 				int iMax = 0;
 
-				if (ChartTools.rjoko(rjleg, false) && rjleg.m_viewXY != null)
+				if (ChartTools.rjoko(m_Chart, false) && m_Chart.m_viewXY != null)
 				{
 					// With an empty axis list iMax becomes -1, so the index ends as -1.
-					iMax = rjleg.m_viewXY.m_listXAxes.Count - 1;
+					iMax = m_Chart.m_viewXY.m_listXAxes.Count - 1;
 				}
 
 				if (iMax < m_iXAxisIndex)
@@ -90,10 +90,10 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 
 				int iMax = 0;
 
-				if (ChartTools.rjoko(rjleg, false) && rjleg.m_viewXY != null)
+				if (ChartTools.rjoko(m_Chart, false) && m_Chart.m_viewXY != null)
 				{
 					// With an empty Y axis list iMax becomes -1, and the index ends as -1.
-					iMax = rjleg.m_viewXY.m_listYAxes.Count - 1;
+					iMax = m_Chart.m_viewXY.m_listYAxes.Count - 1;
 				}
 
 				if (iMax < m_iYAxisIndex)
@@ -180,13 +180,13 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 			}
 			else
 			{
-				if (viewOwnerXY != null && viewOwnerXY.m_axisLayout != null && ChartTools.rjoko(viewOwnerXY.rjleg, false))
+				if (viewOwnerXY != null && viewOwnerXY.m_axisLayout != null && ChartTools.rjoko(viewOwnerXY.m_Chart, false))
 				{
 					// Stacked and segmented Y layouts cannot keep a fixed ratio, so the mode is
 					// forced back to Off with a warning.
 					if (viewOwnerXY.m_axisLayout.m_YAxesLayout == YAxesLayout.Stacked || viewOwnerXY.m_axisLayout.m_YAxesLayout == YAxesLayout.Segmented)
 					{
-						viewOwnerXY.rjleg.rjprt(MessageSeverity.Warning, MessageType.InvalidPropertySetting, this, LocalizationRuntime.rjwxm(51490) + aspectRatioValue.ToString() + LocalizationRuntime.rjwxm(51560), "", false, null);
+						viewOwnerXY.m_Chart.rjprt(MessageSeverity.Warning, MessageType.InvalidPropertySetting, this, LocalizationRuntime.rjwxm(51490) + aspectRatioValue.ToString() + LocalizationRuntime.rjwxm(51560), "", false, null);
 						m_aspectRatio = ViewAspectRatio.Off;
 					}
 					else
@@ -281,9 +281,9 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 			// it.
 			if (m_bUpdatedAspectRatioByPropertySetter == false && m_aspectRatio == ViewAspectRatio.Off)
 			{
-				if (viewOwnerXY != null && ChartTools.rjoko(rjleg, false) && rjleg.m_plotPosition.m_x > 0 && rjleg.m_plotPosition.m_y > 0)
+				if (viewOwnerXY != null && ChartTools.rjoko(m_Chart, false) && m_Chart.m_plotPosition.m_x > 0 && m_Chart.m_plotPosition.m_y > 0)
 				{
-					double dAspectRatioRendering = (double) rjleg.m_plotPosition.m_x / (double) rjleg.m_plotPosition.m_y;
+					double dAspectRatioRendering = (double) m_Chart.m_plotPosition.m_x / (double) m_Chart.m_plotPosition.m_y;
 
 					int iXAxisCount = viewOwnerXY.m_listXAxes != null ? viewOwnerXY.m_listXAxes.Count : 0;
 					int iYAxisCount = viewOwnerXY.m_listYAxes != null ? viewOwnerXY.m_listYAxes.Count : 0;

@@ -6,7 +6,7 @@ using System.ComponentModel;
 using System.Drawing.Imaging;
 using System.Linq;
 using System.Windows;
-using LanneRen;
+using LightningChart;
 using ElvaRo.WPF.Charting.Annotations;
 using ElvaRo.WPF.Charting.Axes;
 using ElvaRo.WPF.Charting.DataCursor;
@@ -168,12 +168,12 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 
         internal bool AssignSeriesXAxis(SeriesBaseXY series)
         {
-            return this.TryAssignAxis(m_listXAxes, series, ref series.rjrdw, ref series.m_iAssignXAxisIndex);
+            return this.TryAssignAxis(m_listXAxes, series, ref series.m_axisX, ref series.m_iAssignXAxisIndex);
         }
 
         internal bool AssignSeriesYAxis(SeriesBaseXY series)
         {
-            return this.TryAssignAxis(m_listYAxes, series, ref series.rjrdx, ref series.m_iAssignYAxisIndex);
+            return this.TryAssignAxis(m_listYAxes, series, ref series.m_axisY, ref series.m_iAssignYAxisIndex);
         }
 
         /// <summary>
@@ -303,12 +303,12 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
         {
             // Without an attached rendering target, text measures as zero size rather than
             // failing.
-            if (null == this.rjleg)
+            if (null == this.m_Chart)
             {
                 return new PointInt(0, 0);
             }
 
-            return this.rjleg.MeasureText(text, font);
+            return this.m_Chart.MeasureText(text, font);
         }
 
         /// <summary>
@@ -316,16 +316,16 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
         /// after the base release. Every fill and title chain is null-checked step by step because
         /// any link may be absent.
         /// </summary>
-        internal override void rjssk()
+        internal override void FreeAllBitmapFillTextures()
         {
-            base.rjssk();
+            base.FreeAllBitmapFillTextures();
 
             //Legend box
-            if (this.rjleg != null)
+            if (this.m_Chart != null)
             {
                 if (this.m_map != null && 0 <= this.m_map.rjuya)
                 {
-                    xtoyp.rjokw(rjleg, ref m_map.rjuya);
+                    xtoyp.rjokw(m_Chart, ref m_map.rjuya);
                 }
             }
 
@@ -560,12 +560,12 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
         {
             // If no rendering target is attached yet, one attach attempt is made. Without it, no
             // positions can be computed and the method returns false.
-            if (null == this.rjleg)
+            if (null == this.m_Chart)
             {
                 this.SetNewParent(this);
             }
 
-            if (null == this.rjleg)
+            if (null == this.m_Chart)
             {
                 return false;
             }
@@ -588,14 +588,14 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             // list is empty. With automatic legend spacing, the per-axis legend space array must
             // already exist, or the layout is skipped.
             int iCountAxesY = this.m_listYAxes.Count - 1;
-            if (iCountAxesY < 0 || this.m_bAutoSpaceLegendBoxes && null == this.rjleg.rjphh.rjrwj)
+            if (iCountAxesY < 0 || this.m_bAutoSpaceLegendBoxes && null == this.m_Chart.rjphh.rjrwj)
             {
                 return false;
             }
 
             // Available height is clamped to at least 1 so that the later divisions and heights
             // stay positive.
-            float fMaxHeight = this.rjleg.rjpcd - this.m_iMarginTop - m_iMarginBottom;
+            float fMaxHeight = this.m_Chart.rbixc - this.m_iMarginTop - m_iMarginBottom;
             if (fMaxHeight < 1f)
             {
                 fMaxHeight = 1f;
@@ -611,9 +611,9 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             {
                 if (this.m_bAutoSpaceLegendBoxes)
                 {
-                    hRemaining -= this.rjleg.rjphh.rjrwj[0];
-                    hRemaining -= this.rjleg.rjphh.rjrwk[0];
-                    curY += (int)this.rjleg.rjphh.rjrwj[0];
+                    hRemaining -= this.m_Chart.rjphh.rjrwj[0];
+                    hRemaining -= this.m_Chart.rjphh.rjrwk[0];
+                    curY += (int)this.m_Chart.rjphh.rjrwj[0];
                 }
 
                 for (int i = 0; i < this.m_listYAxes.Count; i++)
@@ -638,8 +638,8 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                     for (int i = 0; i <= iCountAxesY; i++)
                     {
                         {
-                            hRemaining -= this.rjleg.rjphh.rjrwj[i];
-                            hRemaining -= this.rjleg.rjphh.rjrwk[i];
+                            hRemaining -= this.m_Chart.rjphh.rjrwj[i];
+                            hRemaining -= this.m_Chart.rjphh.rjrwk[i];
                         }
                     }
                 }
@@ -672,7 +672,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 {
                     if (this.m_bAutoSpaceLegendBoxes)
                     {
-                        curY += (int)this.rjleg.rjphh.rjrwj[i];
+                        curY += (int)this.m_Chart.rjphh.rjrwj[i];
                     }
 
                     if (1f < ha * i - gap_removed)
@@ -698,19 +698,19 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                     gap_removed += hRemaining + gap;
                     if (this.m_bAutoSpaceLegendBoxes)
                     {
-                        curY += (int)this.rjleg.rjphh.rjrwk[i];
+                        curY += (int)this.m_Chart.rjphh.rjrwk[i];
                     }
                 }
 
                 if (this.m_bAutoSpaceLegendBoxes)
                 {
-                    curY += (int)this.rjleg.rjphh.rjrwj[iCountAxesY];
+                    curY += (int)this.m_Chart.rjphh.rjrwj[iCountAxesY];
                 }
 
                 // The last axis fills down to the bottom margin. In the 100 px example it gets 100
                 // - 66 = 34 px, which absorbs the rounding loss. If earlier axes overflow, its
                 // height is clamped to zero.
-                var hCurrent = this.rjleg.rjpcd - this.m_iMarginBottom - curY;
+                var hCurrent = this.m_Chart.rbixc - this.m_iMarginBottom - curY;
                 if (hCurrent < 0)
                 {
                     hCurrent = 0;
@@ -729,7 +729,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 // been assigned.
                 if (this.m_bAutoSpaceLegendBoxes)
                 {
-                    this.m_listYAxes[iCountAxesY].rjwhv -= (int)this.rjleg.rjphh.rjrwk[iCountAxesY];
+                    this.m_listYAxes[iCountAxesY].rjwhv -= (int)this.m_Chart.rjphh.rjrwk[iCountAxesY];
                 }
             }
 
@@ -887,7 +887,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
         /// <summary>
         /// Always replaces the data cursor with a fresh one, disposing any existing cursor first.
         /// </summary>
-        internal override void rjxks()
+        internal override void CreateDataCursor()
         {
             if (null != this.m_dataCursor)
             {

@@ -60,13 +60,13 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             }
             else
             {
-                if (xtoyp.rjoko(rjleg, false))
+                if (xtoyp.rjoko(m_Chart, false))
                 {
                     // Only a leftover zoom cursor is reset to Default. Any other cursor is left as
                     // it is.
-                    if (rjleg.Cursor == MouseCursors.ZoomX ||
-                        rjleg.Cursor == MouseCursors.ZoomY ||
-                        rjleg.Cursor == MouseCursors.ZoomXY)
+                    if (m_Chart.Cursor == MouseCursors.ZoomX ||
+                        m_Chart.Cursor == MouseCursors.ZoomY ||
+                        m_Chart.Cursor == MouseCursors.ZoomXY)
                     {
                         SetChartCursor(MouseCursors.Default);
                     }
@@ -74,7 +74,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             }
 
             // Also returns true in the rjrym state, even when no cursor was set.
-            return e || rjryk == qgwat.rjrym;
+            return e || ZoomPanStateInternal == ZoomPanState.RectangleZooming;
         }
 
         /// <summary>
@@ -99,7 +99,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 
             // For a pan direction other than these three the cursor is left unchanged. The return
             // depends only on the rjryq state.
-            return rjryk == qgwat.rjryq;
+            return ZoomPanStateInternal == ZoomPanState.Panning;
         }
 
         /// <summary>
@@ -121,8 +121,8 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                                                   || m_zoomPanOptions.m_mouseButtonActionMiddle == UserInteractiveDeviceButtonAction.Zoom
                                                   || m_zoomPanOptions.m_mouseButtonActionRight == UserInteractiveDeviceButtonAction.Zoom;
 
-            // The cursor is updated only while no object is stored in rjrza.rjnca.
-            if (rjrza.rjnca == null)
+            // The cursor is updated only while no object is stored in mibMouseOn.Item.
+            if (mibMouseOn.Item == null)
             {
                 if (wheelState == xtoyu.rjnkb || wheelState == xtoyu.rjnkc)
                     if (anyAxisVerticalLimitActionZoom || m_zoomPanOptions.m_mouseWheelZooming != 0)
@@ -139,13 +139,13 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
         /// <returns></returns>
         protected override bool PositionOverGraph(CoordXY coord)
         {
-            if (rjleg == null)   // Safety
+            if (m_Chart == null)   // Safety
                 return false;
 
             // All bounds are inclusive. With rjpce = 800, m_iMarginLeft = 50 and m_iMarginRight =
             // 30, X from 50 through 770 is inside.
-            return (coord.X >= m_iMarginLeft && coord.X <= rjleg.rjpce - m_iMarginRight &&
-                coord.Y >= m_iMarginTop && coord.Y <= rjleg.rjpcd - m_iMarginBottom);
+            return (coord.X >= m_iMarginLeft && coord.X <= m_Chart.rbixd - m_iMarginRight &&
+                coord.Y >= m_iMarginTop && coord.Y <= m_Chart.rbixc - m_iMarginBottom);
         }
 
 
@@ -156,7 +156,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
         /// <param name="eventType">Press/Release.</param>
         protected override bool DeviceButtonClicked(UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, LightningChart chart)
         {
-            if (rjleg == null)   // Safety
+            if (m_Chart == null)   // Safety
                 return false;
 
             base.DeviceButtonClicked(eventArguments, eventType, chart);
@@ -167,21 +167,21 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             // event.
             bool bFirstInteraction = !m_bUserInteractiveDeviceIsOverGraph;
 
-            Double2 ptPos = rjleg.rjped;
+            Double2 ptPos = m_Chart.rjped;
             // The casts truncate toward zero, so 12.7 becomes 12 and -0.5 becomes 0.
             int iX = (int)ptPos.X;
             int iY = (int)ptPos.Y;
 
             // 1. Handle fullscreen
-            if (rjrza.rjnca != null)
+            if (mibMouseOn.Item != null)
             {
                 // The stored object gets the event first and keeps it while it stays non-Idle. A
                 // stored object that is not a UserInteractiveObject is skipped.
-                UserInteractiveObject uiO = rjrza.rjnca as UserInteractiveObject;
+                UserInteractiveObject uiO = mibMouseOn.Item as UserInteractiveObject;
                 if (uiO != null)
                 {
                     uiO.rjxkk(eventArguments, eventType, xtoyw.rjona, false, bFirstInteraction, false);
-                    if (uiO.rjrda != UserInteractiveObject.InteractionState.Idle)
+                    if (uiO.m_interactionState != UserInteractiveObject.InteractionState.Idle)
                     {
                         return true;
                     }
@@ -189,12 +189,12 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             }
 
             // 2. Handle title click
-            if (rjleg.m_title != null && rjleg.m_title.m_bVisible && rjleg.m_title.m_bUserInteraction)
+            if (m_Chart.m_title != null && m_Chart.m_title.m_bVisible && m_Chart.m_title.m_bUserInteraction)
             {
-                rjleg.m_title.rjxkk(eventArguments, eventType, xtoyw.rjona, true, bFirstInteraction, false);
-                if (rjleg.m_title.rjrda != UserInteractiveObject.InteractionState.Idle)
+                m_Chart.m_title.rjxkk(eventArguments, eventType, xtoyw.rjona, true, bFirstInteraction, false);
+                if (m_Chart.m_title.rjrda != UserInteractiveObject.InteractionState.Idle)
                 {
-                    rjrza.rjnca = rjleg.m_title;
+                    mibMouseOn.Item = m_Chart.m_title;
                     return true;
                 }
             }
@@ -256,10 +256,10 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                         return true;
                     }
 
-                    ls.rjxkk(eventArguments, eventType, xtoyw.rjona, true, bFirstInteraction, false);
-                    if (ls.rjrda != UserInteractiveObject.InteractionState.Idle)
+                    ls.InteractiveDeviceStateChanged(eventArguments, eventType, xtoyw.rjona, true, bFirstInteraction, false);
+                    if (ls.m_interactionState != UserInteractiveObject.InteractionState.Idle)
                     {
-                        rjrza.rjnca = ls;
+                        mibMouseOn.Item = ls;
                         return true;
                     }
                 }
@@ -267,16 +267,16 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 
             // 2. Annotations
             // 2.1 Annotations (behind series and grid)
-            int iAnnotationCount = rjleg.rjpiy.Count;
+            int iAnnotationCount = m_Chart.rjpiy.Count;
             // Passes 2.1 and 2.2 are skipped in the rjrym state, the same state that makes
             // SetZoomCursor return true.
-            if (rjryk != qgwat.rjrym)
+            if (ZoomPanStateInternal != ZoomPanState.RectangleZooming)
             {
                 if (0 < iAnnotationCount)
                 {
                     for (int ia = iAnnotationCount - 1; 0 <= ia; ia--)
                     {
-                        AnnotationXY ac = rjleg.rjpiy[ia];
+                        AnnotationXY ac = m_Chart.rjpiy[ia];
                         // Each visible annotation is offered to exactly one of three passes,
                         // decided by its two flags: here when neither m_bBehind nor
                         // m_bRenderBehindAxes is set, in 3.6 when exactly one is set, and in 7
@@ -284,26 +284,26 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                         if (ac.m_bVisible && !ac.m_bBehind && !ac.m_bRenderBehindAxes)
                         {
                             // The result is ignored, so a hit here never stops dispatch.
-                            ac.rjxkk(eventArguments, eventType, xtoyw.rjona, false, false, false);
+                            ac.InteractiveDeviceStateChanged(eventArguments, eventType, xtoyw.rjona, false, false, false);
                         }
                     }
                 }
             }
 
             // 2.2 Highlight annotation
-            if (rjryk != qgwat.rjrym)
+            if (ZoomPanStateInternal != ZoomPanState.RectangleZooming)
             {
-                if (rjleg.rjpjj != null)
+                if (m_Chart.rjpjj != null)
                 {
-                    AnnotationXY acH = rjleg.rjpjj;
+                    AnnotationXY acH = m_Chart.rjpjj;
                     // User interaction is enabled only for this call. Afterwards the flag is set
                     // to false rather than its prior value, and rjrdd and rjwky are reset, on
                     // every event.
                     acH.m_bUserInteraction = true;
-                    acH.rjxkk(eventArguments, eventType, xtoyw.rjona, true, bFirstInteraction, false);
-                    if (acH.rjrda != UserInteractiveObject.InteractionState.Idle)
+                    acH.InteractiveDeviceStateChanged(eventArguments, eventType, xtoyw.rjona, true, bFirstInteraction, false);
+                    if (acH.m_interactionState != UserInteractiveObject.InteractionState.Idle)
                     {
-                        rjleg.rjpyw(acH, eventArguments);
+                        m_Chart.rjpyw(acH, eventArguments);
                     }
                     acH.m_bUserInteraction = false;
                     acH.rjrdd = false;
@@ -323,10 +323,10 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                     if (rjrze[ti].rjnoy != null)
                     {
                         Charting.Titles.TitleBase ut = rjrze[ti].rjnoy as Charting.Titles.TitleBase;
-                        ut.rjxkk(eventArguments, eventType, xtoyw.rjona, false, bFirstInteraction, false);
-                        if (ut.rjrda != UserInteractiveObject.InteractionState.Idle)
+                        ut.InteractiveDeviceStateChanged(eventArguments, eventType, xtoyw.rjona, false, bFirstInteraction, false);
+                        if (ut.m_interactionState != UserInteractiveObject.InteractionState.Idle)
                         {
-                            rjrza.rjnca = ut;
+                            mibMouseOn.Item = ut;
                             return true;
                         }
                     }
@@ -342,10 +342,10 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                     if (rjseq[ti].rjnoy != null)
                     {
                         Charting.Titles.TitleBase ut = rjseq[ti].rjnoy as Charting.Titles.TitleBase;
-                        ut.rjxkk(eventArguments, eventType, xtoyw.rjona, false, bFirstInteraction, false);
-                        if (ut.rjrda != UserInteractiveObject.InteractionState.Idle)
+                        ut.InteractiveDeviceStateChanged(eventArguments, eventType, xtoyw.rjona, false, bFirstInteraction, false);
+                        if (ut.m_interactionState != UserInteractiveObject.InteractionState.Idle)
                         {
-                            rjrza.rjnca = ut;
+                            mibMouseOn.Item = ut;
                             return true;
                         }
                     }
@@ -361,10 +361,10 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                     if (rjset[ti].rjnoy != null)
                     {
                         Charting.Titles.TitleBase ut = rjset[ti].rjnoy as Charting.Titles.TitleBase;
-                        ut.rjxkk(eventArguments, eventType, xtoyw.rjona, false, bFirstInteraction, false);
-                        if (ut.rjrda != UserInteractiveObject.InteractionState.Idle)
+                        ut.InteractiveDeviceStateChanged(eventArguments, eventType, xtoyw.rjona, false, bFirstInteraction, false);
+                        if (ut.m_interactionState != UserInteractiveObject.InteractionState.Idle)
                         {
-                            rjrza.rjnca = ut;
+                            mibMouseOn.Item = ut;
                             return true;
                         }
                     }
@@ -382,10 +382,10 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                     Charting.Titles.TitleBase axisTitle = m_listYAxes[ai].m_title;
                     if (axisTitle.m_bVisible && axisTitle.m_bUserInteraction)
                     {
-                        axisTitle.rjxkk(eventArguments, eventType, xtoyw.rjona, false, bFirstInteraction, false);
-                        if (axisTitle.rjrda != UserInteractiveObject.InteractionState.Idle)
+                        axisTitle.InteractiveDeviceStateChanged(eventArguments, eventType, xtoyw.rjona, false, bFirstInteraction, false);
+                        if (axisTitle.m_interactionState != UserInteractiveObject.InteractionState.Idle)
                         {
-                            rjrza.rjnca = axisTitle;
+                            mibMouseOn.Item = axisTitle;
                             return true;
                         }
                     }
@@ -398,10 +398,10 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                     Charting.Titles.TitleBase axisUnits = m_listYAxes[ai].m_units;
                     if (axisUnits.m_bVisible && axisUnits.m_bUserInteraction)
                     {
-                        axisUnits.rjxkk(eventArguments, eventType, xtoyw.rjona, false, bFirstInteraction, false);
-                        if (axisUnits.rjrda != UserInteractiveObject.InteractionState.Idle)
+                        axisUnits.InteractiveDeviceStateChanged(eventArguments, eventType, xtoyw.rjona, false, bFirstInteraction, false);
+                        if (axisUnits.m_interactionState != UserInteractiveObject.InteractionState.Idle)
                         {
-                            rjrza.rjnca = axisUnits;
+                            mibMouseOn.Item = axisUnits;
                             return true;
                         }
                     }
@@ -419,10 +419,10 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                         Charting.Titles.TitleBase axisTitle = m_listXAxes[ai].m_title;
                         if (axisTitle.m_bVisible && axisTitle.m_bUserInteraction)
                         {
-                            axisTitle.rjxkk(eventArguments, eventType, xtoyw.rjona, false, bFirstInteraction, false);
-                            if (axisTitle.rjrda != UserInteractiveObject.InteractionState.Idle)
+                            axisTitle.InteractiveDeviceStateChanged(eventArguments, eventType, xtoyw.rjona, false, bFirstInteraction, false);
+                            if (axisTitle.m_interactionState != UserInteractiveObject.InteractionState.Idle)
                             {
-                                rjrza.rjnca = axisTitle;
+                                mibMouseOn.Item = axisTitle;
                                 return true;
                             }
                         }
@@ -435,10 +435,10 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                         Charting.Titles.TitleBase axisUnits = m_listXAxes[ai].m_units;
                         if (axisUnits.m_bVisible && axisUnits.m_bUserInteraction)
                         {
-                            axisUnits.rjxkk(eventArguments, eventType, xtoyw.rjona, false, bFirstInteraction, false);
-                            if (axisUnits.rjrda != UserInteractiveObject.InteractionState.Idle)
+                            axisUnits.InteractiveDeviceStateChanged(eventArguments, eventType, xtoyw.rjona, false, bFirstInteraction, false);
+                            if (axisUnits.m_interactionState != UserInteractiveObject.InteractionState.Idle)
                             {
-                                rjrza.rjnca = axisUnits;
+                                mibMouseOn.Item = axisUnits;
                                 return true;
                             }
                         }
@@ -449,15 +449,15 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             // 3.6 Annotations (over series and grid)
             for (int ia = iAnnotationCount - 1; ia >= 0; ia--)
             {
-                AnnotationXY ac = rjleg.rjpiy[ia];
+                AnnotationXY ac = m_Chart.rjpiy[ia];
                 // The XOR admits annotations with exactly one of m_bBehind and m_bRenderBehindAxes
                 // set, so no annotation is also handled by pass 2.1 or pass 7.
                 if (ac.m_bVisible && ac.m_bBehind ^ ac.m_bRenderBehindAxes)
                 {
-                    ac.rjxkk(eventArguments, eventType, xtoyw.rjona, false, bFirstInteraction, false);
-                    if (ac.rjrda != UserInteractiveObject.InteractionState.Idle)
+                    ac.InteractiveDeviceStateChanged(eventArguments, eventType, xtoyw.rjona, false, bFirstInteraction, false);
+                    if (ac.m_interactionState != UserInteractiveObject.InteractionState.Idle)
                     {
-                        rjrza.rjnca = ac;
+                        mibMouseOn.Item = ac;
                         // Reset other highlight if required
                         if (ac.rjrdd)
                         {
@@ -497,18 +497,18 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             {
                 LineSeriesCursor cs = m_listCursors[si];
                 // Every cursor receives the event with no early return, so several can turn
-                // non-Idle and rjrza.rjnca ends as the last of them. Cursors with m_bBehind set
+                // non-Idle and mibMouseOn.Item ends as the last of them. Cursors with m_bBehind set
                 // are handled later in 6.1, after series.
                 if (cs.m_bBehind == false)
                 {
-                    if (cs.rjrda == UserInteractiveObject.InteractionState.Drag)
+                    if (cs.m_interactionState == UserInteractiveObject.InteractionState.Drag)
                     {
                         csrH = cs;
                     }
-                    cs.rjxkk(eventArguments, eventType, xtoyw.rjona, false, bFirstInteraction, false);
-                    if (cs.rjrda != UserInteractiveObject.InteractionState.Idle)
+                    cs.InteractiveDeviceStateChanged(eventArguments, eventType, xtoyw.rjona, false, bFirstInteraction, false);
+                    if (cs.m_interactionState != UserInteractiveObject.InteractionState.Idle)
                     {
-                        rjrza.rjnca = cs;
+                        mibMouseOn.Item = cs;
                         if (csrH == null)
                         {
                             csrH = cs;
@@ -519,7 +519,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             }
 
             // When the preferred cursor is not the stored active object, it is kept in rjrzb.
-            if (csrH != null && csrH != rjrza.rjnca)
+            if (csrH != null && csrH != mibMouseOn.Item)
             {
                 rjrzb = csrH;
             }
@@ -533,13 +533,13 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             {
                 ChartEventMarker em = m_listChartEventMarkers[bi];
                 // The handler's return value is added to bHandled.
-                bHandled |= em.rjxkk(eventArguments, eventType, xtoyw.rjona, false, bFirstInteraction, false);
-                if (em.rjrda != UserInteractiveObject.InteractionState.Idle)
+                bHandled |= em.InteractiveDeviceStateChanged(eventArguments, eventType, xtoyw.rjona, false, bFirstInteraction, false);
+                if (em.m_interactionState != UserInteractiveObject.InteractionState.Idle)
                 {
                     // A marker without rjrdq is forced back to Idle, yet the event still counts as
                     // consumed at the return below. With rjrdq, a preferred cursor that also has
                     // rjrdq wins over the marker.
-                    if (!em.rjrdq)
+                    if (!em.m_bClipInsideGraph)
                     {
                         ViewBase.SetInteractiveObjectToIdle(em);
                     }
@@ -547,13 +547,13 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                     {
                         if (csrH != null && csrH.rjrdq)
                         {
-                            rjrza.rjnca = csrH;
+                            mibMouseOn.Item = csrH;
                             ViewBase.SetInteractiveObjectToIdle(em);
                             return true;
                         }
                         else
                         {
-                            rjrza.rjnca = em;
+                            mibMouseOn.Item = em;
                         }
                     }
                     // Any marker that left Idle ends dispatch, even one just forced back to Idle.
@@ -565,8 +565,8 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 // check after 5.2.
                 if (em.m_label != null && em.m_label.m_bVisible)
                 {
-                    em.m_label.rjxkk(eventArguments, eventType, xtoyw.rjona, false, bFirstInteraction, false);
-                    if (em.m_label.rjrda != UserInteractiveObject.InteractionState.Idle)
+                    em.m_label.InteractiveDeviceStateChanged(eventArguments, eventType, xtoyw.rjona, false, bFirstInteraction, false);
+                    if (em.m_label.m_interactionState != UserInteractiveObject.InteractionState.Idle)
                     {
                         if (!em.m_label.rjrdq)
                         {
@@ -574,7 +574,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                         }
                         else
                         {
-                            rjrza.rjnca = em.m_label;
+                            mibMouseOn.Item = em.m_label;
                             bHandled = true;
                         }
                     }
@@ -612,10 +612,10 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                         SeriesEventMarker em = listSEM[bi];
                         if (em.m_bVisible)
                         {
-                            em.rjxkk(eventArguments, eventType, xtoyw.rjona, false, bFirstInteraction, false);
-                            if (em.rjrda != UserInteractiveObject.InteractionState.Idle)
+                            em.InteractiveDeviceStateChanged(eventArguments, eventType, xtoyw.rjona, false, bFirstInteraction, false);
+                            if (em.m_interactionState != UserInteractiveObject.InteractionState.Idle)
                             {
-                                if (!em.rjrdq)
+                                if (!em.m_bClipInsideGraph)
                                 {
                                     ViewBase.SetInteractiveObjectToIdle(em);
                                 }
@@ -623,21 +623,21 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                                 {
                                     if (csrH != null && csrH.rjrdq)
                                     {
-                                        rjrza.rjnca = csrH;
+                                        mibMouseOn.Item = csrH;
                                         ViewBase.SetInteractiveObjectToIdle(em);
                                         return true;
                                     }
                                     else
                                     {
-                                        rjrza.rjnca = em;
+                                        mibMouseOn.Item = em;
                                     }
                                 }
                                 bHandled = true;
                             }
                             else if (em.m_label != null && em.m_label.m_bVisible)
                             {
-                                em.m_label.rjxkk(eventArguments, eventType, xtoyw.rjona, false, bFirstInteraction, false);
-                                if (em.m_label.rjrda != UserInteractiveObject.InteractionState.Idle)
+                                em.m_label.InteractiveDeviceStateChanged(eventArguments, eventType, xtoyw.rjona, false, bFirstInteraction, false);
+                                if (em.m_label.m_interactionState != UserInteractiveObject.InteractionState.Idle)
                                 {
                                     if (!em.m_label.rjrdq)
                                     {
@@ -645,7 +645,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                                     }
                                     else
                                     {
-                                        rjrza.rjnca = em.m_label;
+                                        mibMouseOn.Item = em.m_label;
                                         bHandled = true;
                                     }
                                 }
@@ -678,13 +678,13 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                     if (ax.rjwfv != AxisXYBase.mmaib.rjsnf)
                     {
                         bHandled = true;
-                        rjrza.rjnca = ax;
+                        mibMouseOn.Item = ax;
                     }
                 }
             }
 
             // 5.4 Series
-            bool bNoFullScreen = rjrza.rjnca == null;
+            bool bNoFullScreen = mibMouseOn.Item == null;
             bHandled |= HandleSeriesDeviceButtonClicked(eventArguments, eventType, bFirstInteraction, ref bNoFullScreen, enumerable);
             if (bHandled)
             {
@@ -699,14 +699,14 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 LineSeriesCursor cs = m_listCursors[si];
                 if (cs.m_bBehind == true)
                 {
-                    if (cs.rjrda == UserInteractiveObject.InteractionState.Drag)
+                    if (cs.m_interactionState == UserInteractiveObject.InteractionState.Drag)
                     {
                         csrH = cs;
                     }
-                    cs.rjxkk(eventArguments, eventType, xtoyw.rjona, false, bFirstInteraction, false);
-                    if (cs.rjrda != UserInteractiveObject.InteractionState.Idle)
+                    cs.InteractiveDeviceStateChanged(eventArguments, eventType, xtoyw.rjona, false, bFirstInteraction, false);
+                    if (cs.m_interactionState != UserInteractiveObject.InteractionState.Idle)
                     {
-                        rjrza.rjnca = cs;
+                        mibMouseOn.Item = cs;
                         if (csrH == null)
                         {
                             csrH = cs;
@@ -716,7 +716,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 }
             }
 
-            if (csrH != null && csrH != rjrza.rjnca)
+            if (csrH != null && csrH != mibMouseOn.Item)
             {
                 rjrzb = csrH;
             }
@@ -727,16 +727,16 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             }
 
             // 7. Annotations (infront of series & grid & axes)
-            iAnnotationCount = rjleg.rjpiy.Count;
+            iAnnotationCount = m_Chart.rjpiy.Count;
             for (int ia = iAnnotationCount - 1; ia >= 0; ia--)
             {
-                AnnotationXY ac = rjleg.rjpiy[ia];
+                AnnotationXY ac = m_Chart.rjpiy[ia];
                 if (ac.m_bVisible && ac.m_bBehind && ac.m_bRenderBehindAxes)
                 {
-                    ac.rjxkk(eventArguments, eventType, xtoyw.rjona, false, bFirstInteraction, false);
-                    if (ac.rjrda != UserInteractiveObject.InteractionState.Idle)
+                    ac.InteractiveDeviceStateChanged(eventArguments, eventType, xtoyw.rjona, false, bFirstInteraction, false);
+                    if (ac.m_interactionState != UserInteractiveObject.InteractionState.Idle)
                     {
-                        rjrza.rjnca = ac;
+                        mibMouseOn.Item = ac;
                         // Reset other highlight if required
                         if (ac.rjrdd)
                         {
@@ -784,7 +784,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
         /// Offers the event to every series in list order and picks one winner. The first non-Idle
         /// Band with rjtjj set beats everything; otherwise the first non-Idle series wins. Every
         /// other series that turned non-Idle is forced back to Idle. Returns true if any series
-        /// left Idle. noActiveObject is cleared when the winner is stored in rjrza.rjnca.
+        /// left Idle. noActiveObject is cleared when the winner is stored in mibMouseOn.Item.
         /// </summary>
         private bool HandleSeriesDeviceButtonClicked(UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, bool firstInteraction, ref bool noActiveObject, List<SeriesBaseXY> seriesList)
         {
@@ -797,7 +797,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             {
                 SeriesBaseXY seriesBaseXY2 = seriesList[i];
                 seriesBaseXY2.rjxkk(eventArguments, eventType, xtoyw.rjona, true, firstInteraction, false);
-                if (seriesBaseXY2.rjrda != 0)
+                if (seriesBaseXY2.m_interactionState != 0)
                 {
                     result = true;
                     // Breaking here means series after the band never see this event, while
@@ -812,7 +812,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                     {
                         seriesBaseXY = seriesBaseXY2;
                     }
-                    else if (seriesBaseXY2.rjrda != 0)
+                    else if (seriesBaseXY2.m_interactionState != 0)
                     {
                         list.Add(seriesBaseXY2);
                     }
@@ -826,15 +826,15 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 // band is set Idle instead.
                 if (noActiveObject)
                 {
-                    rjrza.rjnca = band;
+                    mibMouseOn.Item = band;
                     noActiveObject = false;
                 }
-                else if (rjrza.rjnca != band)
+                else if (mibMouseOn.Item != band)
                 {
-                    if (rjrza.rjnca is SeriesBaseXY)
+                    if (mibMouseOn.Item is SeriesBaseXY)
                     {
-                        SetInteractiveObjectToIdle(rjrza.rjnca as SeriesBaseXY);
-                        rjrza.rjnca = band;
+                        SetInteractiveObjectToIdle(mibMouseOn.Item as SeriesBaseXY);
+                        mibMouseOn.Item = band;
                     }
                     else
                     {
@@ -859,34 +859,34 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             {
                 if (noActiveObject)
                 {
-                    rjrza.rjnca = seriesBaseXY;
+                    mibMouseOn.Item = seriesBaseXY;
                     noActiveObject = false;
                 }
-                else if (rjrza.rjnca != seriesBaseXY)
+                else if (mibMouseOn.Item != seriesBaseXY)
                 {
-                    if (rjrza.rjnca is SeriesBaseXY)
+                    if (mibMouseOn.Item is SeriesBaseXY)
                     {
-                        SetInteractiveObjectToIdle(rjrza.rjnca as SeriesBaseXY);
-                        rjrza.rjnca = seriesBaseXY;
+                        SetInteractiveObjectToIdle(mibMouseOn.Item as SeriesBaseXY);
+                        mibMouseOn.Item = seriesBaseXY;
                     }
-                    else if (rjrza.rjnca is UserInteractiveObject)
+                    else if (mibMouseOn.Item is UserInteractiveObject)
                     {
-                        UserInteractiveObject userInteractiveObject = rjrza.rjnca as UserInteractiveObject;
-                        if (userInteractiveObject.rjrda == UserInteractiveObject.InteractionState.Idle)
+                        UserInteractiveObject userInteractiveObject = mibMouseOn.Item as UserInteractiveObject;
+                        if (userInteractiveObject.m_interactionState == UserInteractiveObject.InteractionState.Idle)
                         {
                             if (eventType == UserInteractiveDeviceEventType.ButtonUp)
                             {
                                 rjrzb = null;
                             }
 
-                            rjrza.rjnca = seriesBaseXY;
+                            mibMouseOn.Item = seriesBaseXY;
                         }
-                        else if (userInteractiveObject.rjrda == UserInteractiveObject.InteractionState.Drag)
+                        else if (userInteractiveObject.m_interactionState == UserInteractiveObject.InteractionState.Drag)
                         {
                             if (!userInteractiveObject.rjrdq)
                             {
                                 SetInteractiveObjectToIdle(userInteractiveObject);
-                                rjrza.rjnca = seriesBaseXY;
+                                mibMouseOn.Item = seriesBaseXY;
                             }
                             else
                             {
@@ -914,17 +914,17 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 
             // No series was hit. Only the stored object is reconciled here, and the result stays
             // false.
-            if (rjrza.rjnca is UserInteractiveObject)
+            if (mibMouseOn.Item is UserInteractiveObject)
             {
-                UserInteractiveObject userInteractiveObject2 = rjrza.rjnca as UserInteractiveObject;
-                if (userInteractiveObject2.rjrda == UserInteractiveObject.InteractionState.Idle)
+                UserInteractiveObject userInteractiveObject2 = mibMouseOn.Item as UserInteractiveObject;
+                if (userInteractiveObject2.m_interactionState == UserInteractiveObject.InteractionState.Idle)
                 {
                     if (eventType == UserInteractiveDeviceEventType.ButtonUp)
                     {
                         rjrzb = null;
                     }
                 }
-                else if (userInteractiveObject2.rjrda == UserInteractiveObject.InteractionState.Drag)
+                else if (userInteractiveObject2.m_interactionState == UserInteractiveObject.InteractionState.Drag)
                 {
                     if (!userInteractiveObject2.rjrdq)
                     {

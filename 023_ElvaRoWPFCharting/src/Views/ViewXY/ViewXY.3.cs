@@ -21,7 +21,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY {
 		/// <returns></returns>
 		protected override bool DeviceButtonUp(UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, LightningChart chart) {
 			// Without rjleg nothing can be routed, so the release is reported as not handled.
-			if(rjleg == null) {
+			if(m_Chart == null) {
 				return false;
 			}
 
@@ -30,13 +30,13 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY {
 
 			bool canSelect = true;
 			bool ret = false;
-			if(rjryk != qgwat.rjrym) {
+			if(ZoomPanStateInternal != ZoomPanState.RectangleZooming) {
 				#region GRAPH TITLE CHECK
 				// the title is checked here to respect the layering order
-				if(rjleg.m_title != null && rjleg.m_title.m_bVisible && rjleg.m_title.m_bUserInteraction)
-					HandleDeviceButtonUpAction(eventArguments, eventType, bWasOutOfRange, ref canSelect, ref ret, rjleg.m_title);
+				if(m_Chart.m_title != null && m_Chart.m_title.m_bVisible && m_Chart.m_title.m_bUserInteraction)
+					HandleDeviceButtonUpAction(eventArguments, eventType, bWasOutOfRange, ref canSelect, ref ret, m_Chart.m_title);
 				#endregion
-			} // if(rjryk != qgwat.rjrym)
+			} // if(ZoomPanStateInternal != ZoomPanState.RectangleZooming)
 
 			// this must be checked first because if we zoom inside the scrollbar we don't have
 			// to zoom inside the chart...
@@ -50,13 +50,13 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY {
 
 			// Casting to int truncates toward zero; for example 10.7 becomes 10 before hit
 			// testing.
-			Double2 mousePosition = rjleg.rjped;
+			Double2 mousePosition = m_Chart.rjped;
 			int mouseX = (int)mousePosition.X;
 			int mouseY = (int)mousePosition.Y;
 
 			#region LEGEND BOXES CHECK
 
-			if(rjryk != qgwat.rjrym) {
+			if(ZoomPanStateInternal != ZoomPanState.RectangleZooming) {
 				
 				if(m_listLegendBoxes != null && 0 < m_listLegendBoxes.Count) {
 
@@ -117,15 +117,15 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY {
 					#endregion	
 				}
 
-			} // if(rjryk != qgwat.rjrym)
+			} // if(ZoomPanStateInternal != ZoomPanState.RectangleZooming)
 			#endregion
 
 
 			#region GRAPH ANNOTATIONS CHECK
-			int countAnnotation = rjleg.rjpiy.Count;
+			int countAnnotation = m_Chart.rjpiy.Count;
 			// Only annotations that are neither behind nor rendered behind axes are checked at
 			// this point; the behind-axes ones come later, after the titles.
-			if(rjryk == default && countAnnotation > 0) {
+			if(ZoomPanStateInternal == default && countAnnotation > 0) {
 				HandleAnnotationsDeviceButtonUp(eventArguments, eventType, bWasOutOfRange, ref canSelect, ref ret, countAnnotation, false, false);
 			}
 			#endregion
@@ -134,7 +134,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY {
 
 			// the titles are checked here to respect the layering order
 			int countTitles = rjrze.Count;
-			if(rjryk != qgwat.rjrym && 0 < countTitles) {
+			if(ZoomPanStateInternal != ZoomPanState.RectangleZooming && 0 < countTitles) {
 				for(int i = countTitles -1; 0 <=i; i--) { // must be like this to respect layering order
 					if(rjrze[i].rjnoy != null) {
 						HandleDeviceButtonUpAction(eventArguments, eventType, bWasOutOfRange, ref canSelect, ref ret, rjrze[i].rjnoy as TitleBase);
@@ -142,7 +142,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY {
 				}
 			}
 			int _2bottomTitles = rjseq.Count;
-			if(rjryk != qgwat.rjrym && 0 < _2bottomTitles) {
+			if(ZoomPanStateInternal != ZoomPanState.RectangleZooming && 0 < _2bottomTitles) {
 				for(int i = _2bottomTitles - 1; 0 <= i; i--) { // must be like this to respect layering order
 					if(rjseq[i].rjnoy != null) {
 						HandleDeviceButtonUpAction(eventArguments, eventType, bWasOutOfRange, ref canSelect, ref ret, rjseq[i].rjnoy as TitleBase);
@@ -150,7 +150,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY {
 				}
 			}
 			int rightTitles = rjset.Count;
-			if(rjryk != qgwat.rjrym && 0 < rightTitles) {
+			if(ZoomPanStateInternal != ZoomPanState.RectangleZooming && 0 < rightTitles) {
 				for(int i = rightTitles - 1; 0 <= i; i--) { // must be like this to respect layering order
 					if(rjset[i].rjnoy != null) {
 						HandleDeviceButtonUpAction(eventArguments, eventType, bWasOutOfRange, ref canSelect, ref ret, rjset[i].rjnoy as TitleBase);
@@ -163,7 +163,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY {
 
 			// Y AXIS
 			int countYAxes = m_listYAxes != null ? m_listYAxes.Count : 0;
-			if(rjryk != qgwat.rjrym && 0 < countYAxes) {
+			if(ZoomPanStateInternal != ZoomPanState.RectangleZooming && 0 < countYAxes) {
 				// Titles
 				for(int i = countYAxes - 1; i >= 0; i--) {
 					// A hidden axis skips its title even if the title itself is visible.
@@ -188,7 +188,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY {
 			// X AXIS
 
 			int countXAxes = m_listXAxes != null ? m_listXAxes.Count : 0;
-			if(rjryk != qgwat.rjrym && countXAxes > 0) {
+			if(ZoomPanStateInternal != ZoomPanState.RectangleZooming && countXAxes > 0) {
 				// Titles
 				for(int i = countXAxes - 1; 0 <= i; i--) {
 					if(m_listXAxes[i] != null && m_listXAxes[i].m_bVisible && m_listXAxes[i].m_title != null) {
@@ -211,7 +211,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY {
 			#endregion
 
 			// CLICK ON THE GRAPH
-			if(rjryk == default) {
+			if(ZoomPanStateInternal == default) {
 
 				// These must be checked here. If cursors and annotations are checked with point lining series, the layering is not correct.
 				#region GRAPH ANNOTATIONS CHECK
@@ -247,15 +247,15 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY {
 						AxisXYBase axis = axes[i];
 						if(axis == null || !axis.m_bVisible)
 							continue;
-						// ret becomes true when the axis already held in rjrza.rjnca is visited,
+						// ret becomes true when the axis already held in mibMouseOn.Item is visited,
 						// even if rjxkk reports nothing.
-						ret |= rjrza.rjnca == axis;
+						ret |= mibMouseOn.Item == axis;
 						bool tmp = axis.rjxkk(eventArguments, eventType, xtoyw.rjona, true, bWasOutOfRange, false);
 						if (tmp) {
 							// Only the first axis that reports a hit while canSelect is true
-							// becomes rjrza.rjnca; later hits are set idle instead.
+							// becomes mibMouseOn.Item; later hits are set idle instead.
 							if (canSelect) {
-								rjrza.rjnca = axis;
+								mibMouseOn.Item = axis;
 							}
 							else {
 								SetInteractiveObjectToIdle(axis);
@@ -290,22 +290,22 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY {
 							// The drop completes on the first axis, Y before X, whose rjwfv is
 							// kerfj.rjwgy and that allows series drag-drop. Returning here means
 							// later axes never get rjxkk.
-							if(axis.rjwfv == AxisXYBase.kerfj.rjwgy && axis.m_bAllowSeriesDragDrop) {
-								// rjxku and the rjxjx notification run only when the target index
+							if(axis.m_eDragDropState == AxisXYBase.DragDropState.SeriesOver && axis.m_bAllowSeriesDragDrop) {
+								// FreeAllLegendBoxIconData and the rjxjx notification run only when the target index
 								// differs; the manager call and the reset below run even when it
 								// is unchanged.
 								if(rjseb.m_iAssignYAxisIndex != i) {
 									rjseb.AssignYAxisIndex = i;
-									rjxku();
+									FreeAllLegendBoxIconData();
 									rjseb.rjrda = UserInteractiveObject.InteractionState.Idle;
-									((IChartNodeInt)rjleg).rjxjx(this, rjseb, 1u, "");
+									((IChartNodeInt)m_Chart).rjxjx(this, rjseb, 1u, "");
 								}
-								if(rjleg.m_chartManager != null)
-									rjleg.m_chartManager.rjvts(rjleg, this, rjseb);
+								if(m_Chart.m_chartManager != null)
+									m_Chart.m_chartManager.rjvts(m_Chart, this, rjseb);
 								rjseb.rjrda = UserInteractiveObject.InteractionState.Idle;
 								rjseb.FreeDrawData(false);
 								rjseb = null;
-								rjrza.rjnca = axis;
+								mibMouseOn.Item = axis;
 								HandleAnnotationsDeviceButtonUp(eventArguments, eventType, bWasOutOfRange, ref canSelect, ref ret, countAnnotation, true, true);
 								return true;// for sure
 							}
@@ -316,10 +316,10 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY {
 						}
 					}
 					// assign new graph...
-					if(rjleg.m_chartManager != null) {
+					if(m_Chart.m_chartManager != null) {
 						// No axis took the dropped series, so the manager gets it with the release
 						// point; without a manager rjseb stays set.
-						rjleg.m_chartManager.rjvtq(rjleg, this, rjseb, new PointFloatXY((float)mouseX, (float)mouseY));
+						m_Chart.m_chartManager.rjvtq(m_Chart, this, rjseb, new PointFloatXY((float)mouseX, (float)mouseY));
 						rjseb = null;
 					}
 
@@ -333,7 +333,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY {
 
 					#region CURSORS
 					if(ret) {
-						if(rjryk != qgwat.rjrym && 0 < countCursors) {
+						if(ZoomPanStateInternal != ZoomPanState.RectangleZooming && 0 < countCursors) {
 							for (int i = 0; i < countCursors; i++) {// this must not be ordered backwards so that the previous cursor receives the DeviceButtonUp message
 								if (m_listCursors[i].m_bBehind) {
 									HandleDeviceButtonUpAction(eventArguments, eventType, bWasOutOfRange, ref canSelect, ref ret, m_listCursors[i]);
@@ -344,12 +344,12 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY {
 							HandleDeviceButtonUpAction(eventArguments, eventType, bWasOutOfRange, ref canSelect, ref ret, rjseb);
 							// The dragged series becomes the selected object, and whatever was
 							// selected before is set idle.
-							if(rjrza.rjnca != null && rjrza.rjnca != rjseb) {
-								SetInteractiveObjectToIdle(rjrza.rjnca as UserInteractiveObject);
+							if(mibMouseOn.Item != null && mibMouseOn.Item != rjseb) {
+								SetInteractiveObjectToIdle(mibMouseOn.Item as UserInteractiveObject);
 								rjseb.rjrdb = UserInteractiveObject.InteractionState.Selected;
 								rjseb.rjrda = UserInteractiveObject.InteractionState.Release;
 							}
-							rjrza.rjnca = rjseb;
+							mibMouseOn.Item = rjseb;
 						}
 						else
 							HandleSeriesDeviceButtonClicked(eventArguments, eventType, bWasOutOfRange, ref canSelect, pointLineSeries);
@@ -364,7 +364,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY {
 
 				// |= keeps any earlier handled result rather than overwriting it.
 				ret |= HandleSeriesDeviceButtonClicked(eventArguments, eventType, bWasOutOfRange, ref canSelect, pointLineSeries);
-				if (rjryk != qgwat.rjrym && 0 < countCursors) {
+				if (ZoomPanStateInternal != ZoomPanState.RectangleZooming && 0 < countCursors) {
 					for (int i = 0; i < countCursors; i++) {
 						if (m_listCursors[i].m_bBehind) {
 							HandleDeviceButtonUpAction(eventArguments, eventType, bWasOutOfRange, ref canSelect, ref ret, m_listCursors[i]);
@@ -382,7 +382,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY {
 			}
 
 			#region ZOOM MESSAGE HANDLING
-			else if(rjryk == qgwat.rjrym) {
+			else if(ZoomPanStateInternal == ZoomPanState.RectangleZooming) {
 
 
 				if( (m_zoomPanOptions.m_mouseButtonActionLeft == UserInteractiveDeviceButtonAction.Zoom) || 
@@ -398,26 +398,26 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY {
 					// The zoom rectangle runs from the press coordinates to the release point,
 					// which rjsgy may already have clamped.
 					rjshm(m_pnMouseDownCoord.X, m_pnMouseDownCoord.Y, mouseX, mouseY, limitedX1, limitedX2, limitedY1, limitedY2);
-					SetInteractiveObjectToIdle(rjrza.rjnca as UserInteractiveObject);
+					SetInteractiveObjectToIdle(mibMouseOn.Item as UserInteractiveObject);
 
 					ret = true;
 
 				}
 
 				// These resets run even when no button action is Zoom, so this state always ends
-				// at qgwat.rjopa.
+				// at ZoomPanState.None.
 				rjrye = RectangleRD.Empty;
 				rjryf = RectangleRD.Empty;
-				rjryk = qgwat.rjopa;
+				ZoomPanStateInternal = ZoomPanState.None;
 				rjsep.rjsjv();
 			}
 			#endregion
-			else if(rjryk == qgwat.rjryq) {
+			else if(ZoomPanStateInternal == ZoomPanState.Panning) {
 				// clear rectangule selection also in map
 				if(m_map != null)
 					m_map.rjvar();
 
-				rjryk = qgwat.rjopa;
+				ZoomPanStateInternal = ZoomPanState.None;
 				// rjsfg is a one-shot flag: it is cleared here and forces a true result once.
 				if(rjsfg) {
 					rjsfg = false;
@@ -460,7 +460,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY {
 				for (int i = annotationCount - 1; 0 <= i; i--) {
 					// annotationCount was read before the handlers ran, so rjleg.rjpiy must not
 					// shrink during this method.
-					AnnotationXY annotation = rjleg.rjpiy[i];
+					AnnotationXY annotation = m_Chart.rjpiy[i];
 					if(annotation.m_bVisible && annotation.m_bBehind == behind && annotation.m_bRenderBehindAxes == renderBehindAxes)
 						HandleDeviceButtonUpAction(eventArguments, eventType, bWasOutOfRange, ref canSelect, ref handled, annotation);
 				}

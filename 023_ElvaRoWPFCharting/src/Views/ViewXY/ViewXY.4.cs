@@ -201,7 +201,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                                 maxY = startY;
                                 minY = maxY - height;
                             }
-                            ChartTools.rjqrx<int>(m_iMarginLeft - 1, rjleg.rjpce - m_iMarginRight - 1, ref minX, ref maxX);
+                            ChartTools.rjqrx<int>(m_iMarginLeft - 1, m_Chart.rbixd - m_iMarginRight - 1, ref minX, ref maxX);
                         }
                         ClampZoomRectangleVertically(limitInsideGraph, ref minY, ref maxY);
                         break;
@@ -228,22 +228,22 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                         }
                         if (limitInsideGraph)
                         {
-                            ChartTools.rjqrx<int>(m_iMarginLeft - 1, rjleg.rjpce - m_iMarginRight - 1, ref minX, ref maxX);
+                            ChartTools.rjqrx<int>(m_iMarginLeft - 1, m_Chart.rbixd - m_iMarginRight - 1, ref minX, ref maxX);
                         }
                         break;
                     case RectangleZoomMode.Horizontal:
                         // Horizontal zoom covers the full graph height, and Vertical covers the
                         // full width.
                         minY = m_iMarginTop + 1;
-                        maxY = rjleg.rjpcd - m_iMarginBottom - 1;
+                        maxY = m_Chart.rbixc - m_iMarginBottom - 1;
                         if (limitInsideGraph)
                         {
-                            ChartTools.rjqrx<int>(m_iMarginLeft - 1, rjleg.rjpce - m_iMarginRight - 1, ref minX, ref maxX);
+                            ChartTools.rjqrx<int>(m_iMarginLeft - 1, m_Chart.rbixd - m_iMarginRight - 1, ref minX, ref maxX);
                         }
                         break;
                     case RectangleZoomMode.Vertical:
                         minX = m_iMarginLeft - 1;
-                        maxX = rjleg.rjpce - m_iMarginRight - 1;
+                        maxX = m_Chart.rbixd - m_iMarginRight - 1;
                         ClampZoomRectangleVertically(limitInsideGraph, ref minY, ref maxY);
                         break;
                     default:
@@ -273,7 +273,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                         // to int.
                         handleRectangleZoom(minX, minY, maxX, maxY, out dataX1, out dataX2, out dataY1, out dataY2, false, out xAxis, out yAxis);
                         float segmentTop = m_iMarginTop + 1;
-                        float segmentHeight = rjleg.rjpcd - m_iMarginBottom - m_iMarginTop - 2;
+                        float segmentHeight = m_Chart.rbixc - m_iMarginBottom - m_iMarginTop - 2;
                         if (yAxis != null)
                         {
                             yAxis.GetGraphSegmentTopAndHeight(out segmentTop, out segmentHeight);
@@ -301,7 +301,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             {
                 if (limitInsideGraph)
                 {
-                    ChartTools.rjqrx<int>(m_iMarginTop + 1, rjleg.rjpcd - m_iMarginBottom - 1, ref top, ref bottom);
+                    ChartTools.rjqrx<int>(m_iMarginTop + 1, m_Chart.rbixc - m_iMarginBottom - 1, ref top, ref bottom);
                 }
                 return;
             }
@@ -323,7 +323,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 return false;
             }
             double value;
-            axis.rjwee(x, out value, false);
+            axis.CoordToValuePx(x, out value, false);
 
             double halfSpan = Math.Abs(value - axis.m_dZoomOrigin);
             if (limitInsideGraph)
@@ -422,8 +422,8 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             {
                 return;
             }
-            double graphWidth = rjleg.rjpce - m_iMarginLeft - m_iMarginRight - 2;
-            double graphHeight = rjleg.rjpcd - m_iMarginTop - m_iMarginBottom - 2;
+            double graphWidth = m_Chart.rbixd - m_iMarginLeft - m_iMarginRight - 2;
+            double graphHeight = m_Chart.rbixc - m_iMarginTop - m_iMarginBottom - 2;
             // List indexers throw ArgumentOutOfRangeException for configured axis indices out of
             // range, and a null list throws on access.
             _ = m_listXAxes[m_zoomPanOptions.m_aspectRatio.m_iXAxisIndex];
@@ -508,9 +508,9 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                         minY = startY - leftVerticalSpan;
                         maxY = startY + leftVerticalSpan;
                     }
-                    if (rjleg.rjpce - m_iMarginRight - 1 < maxX)
+                    if (m_Chart.rbixd - m_iMarginRight - 1 < maxX)
                     {
-                        maxX = rjleg.rjpce - m_iMarginRight - 1;
+                        maxX = m_Chart.rbixd - m_iMarginRight - 1;
                         int rightSpan = maxX - startX;
                         minX = startX - rightSpan;
                         int rightVerticalSpan = (int)(rightSpan / ratio);
@@ -526,9 +526,9 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                         minX = startX - topHorizontalSpan;
                         maxX = startX + topHorizontalSpan;
                     }
-                    if (rjleg.rjpcd - m_iMarginBottom - 1 < maxY)
+                    if (m_Chart.rbixc - m_iMarginBottom - 1 < maxY)
                     {
-                        maxY = rjleg.rjpcd - m_iMarginBottom - 1;
+                        maxY = m_Chart.rbixc - m_iMarginBottom - 1;
                         int bottomSpan = maxY - startY;
                         minY = startY - bottomSpan;
                         int bottomHorizontalSpan = (int)(bottomSpan * ratio);
@@ -584,9 +584,9 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                             width = maxX - minX;
                         }
                     }
-                    if (rjleg.rjpce - m_iMarginRight - 1 < maxX)
+                    if (m_Chart.rbixd - m_iMarginRight - 1 < maxX)
                     {
-                        maxX = rjleg.rjpce - m_iMarginRight - 1;
+                        maxX = m_Chart.rbixd - m_iMarginRight - 1;
                         minX = startX;
                         width = maxX - minX;
                         if (endY < startY)
@@ -601,9 +601,9 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                         }
                         height = maxY - minY;
                     }
-                    if (rjleg.rjpcd - m_iMarginBottom - 1 < maxY)
+                    if (m_Chart.rbixc - m_iMarginBottom - 1 < maxY)
                     {
-                        maxY = rjleg.rjpcd - m_iMarginBottom - 1;
+                        maxY = m_Chart.rbixc - m_iMarginBottom - 1;
                         if (startY < endY)
                         {
                             minY = startY;
@@ -638,9 +638,9 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             // dereferenced, so both must be non-null.
             bool reversed = false;
             int graphTop = m_iMarginTop + 1;
-            int graphBottom = rjleg.rjpcd - m_iMarginBottom - 1;
+            int graphBottom = m_Chart.rbixc - m_iMarginBottom - 1;
             int graphLeft = m_iMarginLeft + 1;
-            int graphRight = rjleg.rjpce - m_iMarginRight - 1;
+            int graphRight = m_Chart.rbixd - m_iMarginRight - 1;
             AxisY yAxis = null;
             if (m_zoomPanOptions.m_rectangleZoomMode == RectangleZoomMode.HorizontalAndVertical)
             {
@@ -655,7 +655,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 reversed = (stopX <= startX);
                 // Off mode spans the full height, starting at m_iMarginTop.
                 minY = m_iMarginTop;
-                maxY = rjleg.rjpcd - m_iMarginBottom - 1;
+                maxY = m_Chart.rbixc - m_iMarginBottom - 1;
             }
             else if (m_zoomPanOptions.m_rectangleZoomMode == RectangleZoomMode.Vertical)
             {
@@ -667,7 +667,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                     maxY = minY;
                 }
                 minX = m_iMarginLeft;
-                maxX = rjleg.rjpce - m_iMarginRight - 1;
+                maxX = m_Chart.rbixd - m_iMarginRight - 1;
             }
             else if (m_zoomPanOptions.m_rectangleZoomMode == RectangleZoomMode.AboutXYZoomOrigin)
             {
@@ -866,8 +866,8 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 y = m_iMarginTop + 1;
                 clampedTop = true;
             }
-            int right = rjleg.rjpce - m_iMarginRight;
-            int bottom = rjleg.rjpcd - m_iMarginBottom;
+            int right = m_Chart.rbixd - m_iMarginRight;
+            int bottom = m_Chart.rbixc - m_iMarginBottom;
             if (right - 1 < x)
             {
                 x = right - 1;
@@ -886,13 +886,13 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
         /// </summary>
         private void SetBandActive(List<ElvaRo.WPF.Charting.SeriesXY.SeriesBaseXY> seriesToIdle, ElvaRo.WPF.Charting.SeriesXY.Band band, ElvaRo.WPF.Charting.SeriesXY.SeriesBaseXY series, UserInteractiveObject.InteractionState state)
         {
-            if (rjrza.rjnca == null || band.rjrda == UserInteractiveObject.InteractionState.Resize || band.rjtjj)
+            if (mibMouseOn.Item == null || band.m_interactionState == UserInteractiveObject.InteractionState.Resize || band.rjtjj)
             {
-                if (rjrza.rjnca != band && rjrza.rjnca is ElvaRo.WPF.Charting.SeriesXY.SeriesBaseXY && !seriesToIdle.Contains(rjrza.rjnca as ElvaRo.WPF.Charting.SeriesXY.SeriesBaseXY))
+                if (mibMouseOn.Item != band && mibMouseOn.Item is ElvaRo.WPF.Charting.SeriesXY.SeriesBaseXY && !seriesToIdle.Contains(mibMouseOn.Item as ElvaRo.WPF.Charting.SeriesXY.SeriesBaseXY))
                 {
-                    seriesToIdle.Add(rjrza.rjnca as ElvaRo.WPF.Charting.SeriesXY.SeriesBaseXY);
+                    seriesToIdle.Add(mibMouseOn.Item as ElvaRo.WPF.Charting.SeriesXY.SeriesBaseXY);
                 }
-                rjrza.rjnca = band;
+                mibMouseOn.Item = band;
             }
             // rjrzb is never idled here, and idled bands also get rjtjj cleared.
             foreach (ElvaRo.WPF.Charting.SeriesXY.SeriesBaseXY idleSeries in seriesToIdle)
@@ -911,7 +911,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             if (series != band && series != rjrzb)
             {
                 SetInteractiveObjectToIdle(series);
-                if (series.rjrdb != UserInteractiveObject.InteractionState.Normal)
+                if (series.rjrdb != UserInteractiveObject.InteractionState.Idle)
                 {
                     series.rjrdb = state;
                 }
@@ -923,7 +923,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
         /// </summary>
         private bool HandleYAxesInteraction(UserInteractiveDeviceEventArgs args, UserInteractiveDeviceEventType eventType, bool flag)
         {
-            if (rjleg == null)
+            if (m_Chart == null)
             {
                 return false;
             }
@@ -933,21 +933,21 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             foreach (AxisY axis in m_listYAxes ?? Enumerable.Empty<AxisY>())
             {
                 // An axis is skipped only when it is rjrzb and still in Normal state.
-                if (!object.ReferenceEquals(rjrzb, axis) || axis.rjrda != UserInteractiveObject.InteractionState.Normal)
+                if (!object.ReferenceEquals(rjrzb, axis) || axis.m_interactionState != UserInteractiveObject.InteractionState.Idle)
                 {
                     axis.rjxkk(args, eventType, xtoyw.rjona, true, flag, false);
                     
                     //XY graph custom cursors
-                    if (rjrza.rjnca is ElvaRo.WPF.Charting.SeriesXY.SeriesBaseXY)
+                    if (mibMouseOn.Item is ElvaRo.WPF.Charting.SeriesXY.SeriesBaseXY)
                     {
-                        var series = rjrza.rjnca as ElvaRo.WPF.Charting.SeriesXY.SeriesBaseXY;
-                        if (series.rjrda == UserInteractiveObject.InteractionState.Drag)
+                        var series = mibMouseOn.Item as ElvaRo.WPF.Charting.SeriesXY.SeriesBaseXY;
+                        if (series.m_interactionState == UserInteractiveObject.InteractionState.Drag)
                         {
                             // A dragged series may drop on an axis that allows series drag drop,
                             // has rjwfv equal to rjwgy, and is not the series' own rjrdx. One
                             // allowing axis is enough for the Hand cursor, whatever the others
                             // report.
-                            if (axis.m_bAllowSeriesDragDrop && axis.rjwfv == AxisXYBase.kerfj.rjwgy && !object.ReferenceEquals(axis, series.rjrdx))
+                            if (axis.m_bAllowSeriesDragDrop && axis.m_eDragDropState == AxisXYBase.DragDropState.SeriesOver && !object.ReferenceEquals(axis, series.m_axisY))
                             {
                                 dropAllowed = true;
                             }
@@ -960,12 +960,12 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                     
                     // A later axis in a non-Normal state replaces an earlier one as the active
                     // object.
-                    if (axis.rjrda != UserInteractiveObject.InteractionState.Normal)
+                    if (axis.m_interactionState != UserInteractiveObject.InteractionState.Idle)
                     {
-                        rjrza.rjnca = axis;
+                        mibMouseOn.Item = axis;
                         handled = true;
                         // m_map.rjuyk is set when the axis has grid lines or is being dragged.
-                        if (axis.rjvuv != ChartGridLineType.Off || axis.rjrda == UserInteractiveObject.InteractionState.Drag)
+                        if (axis.rjvuv != ChartGridLineType.Off || axis.m_interactionState == UserInteractiveObject.InteractionState.Drag)
                         {                   
                             if (m_map != null)
                             {
@@ -983,34 +983,34 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             }
             else if (dropNotAllowed)
             {
-                // The cursor checks read rjrza.rjnca after the loop, so an axis that became active
+                // The cursor checks read mibMouseOn.Item after the loop, so an axis that became active
                 // there is tested instead of the dragged series.
-                Double2 position = rjleg.rjped;
+                Double2 position = m_Chart.rjped;
                 int x = (int)position.X;
                 int y = (int)position.Y;
                 //Support custom cursors
-                if (rjrza.rjnca is ElvaRo.WPF.Charting.SeriesXY.ConstantLine)
+                if (mibMouseOn.Item is ElvaRo.WPF.Charting.SeriesXY.ConstantLine)
                 {
-                    if (rjleg.IsPositionOver(x, y))
+                    if (m_Chart.IsPositionOver(x, y))
                     {
                         SetChartCursor(MouseCursors.HSplit);
                     }
                 }
-                else if (rjrza.rjnca is ElvaRo.WPF.Charting.SeriesXY.Band)
+                else if (mibMouseOn.Item is ElvaRo.WPF.Charting.SeriesXY.Band)
                 {
-                    if (rjleg.IsPositionOver(x, y))
+                    if (m_Chart.IsPositionOver(x, y))
                     {
-                        (rjrza.rjnca as ElvaRo.WPF.Charting.SeriesXY.Band).SetProperCursor();
+                        (mibMouseOn.Item as ElvaRo.WPF.Charting.SeriesXY.Band).SetProperCursor();
                     }
                 }
-                else if (rjrza.rjnca is UserInteractiveObject && (rjrza.rjnca as UserInteractiveObject).rjrda == UserInteractiveObject.InteractionState.Drag && rjleg.Cursor != MouseCursors.No)
+                else if (mibMouseOn.Item is UserInteractiveObject && (mibMouseOn.Item as UserInteractiveObject).rjrda == UserInteractiveObject.InteractionState.Drag && m_Chart.Cursor != MouseCursors.No)
                 {
                     // A dragged series gets the No cursor only when its dragging is disabled; any
                     // other dragged object always gets it. Nothing changes when the cursor is
                     // already No.
-                    if(rjrza.rjnca is ElvaRo.WPF.Charting.SeriesXY.SeriesBaseXY)
+                    if(mibMouseOn.Item is ElvaRo.WPF.Charting.SeriesXY.SeriesBaseXY)
                     {
-                        if ((rjrza.rjnca as ElvaRo.WPF.Charting.SeriesXY.SeriesBaseXY).m_bDisableDragging)
+                        if ((mibMouseOn.Item as ElvaRo.WPF.Charting.SeriesXY.SeriesBaseXY).m_bDisableDragging)
                             SetChartCursor(MouseCursors.No);
                     }
                     else

@@ -34,7 +34,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
         private bool UpdateMouseOvers(UserInteractiveDeviceEventArgs eventArguments
             , UserInteractiveDeviceEventType eventType, bool calculate)
         {
-            if (m_rectangleArea == null)
+            if (m_Chart == null)
                 return false;
 
             bool MouseOverUpdated = false;
@@ -82,20 +82,20 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             }
             else if (dropForbidden)   // Sets cursor 'forbidden' if the dragged object can't be dropped here.
             {
-                Double2 mousePosition = m_rectangleArea.FmousePosition;
+                Double2 mousePosition = m_Chart.FmousePosition;
                 int px = (int)mousePosition.X;
                 int py = (int)mousePosition.Y;
 
                 if (m_interactions.FmouseOverObject is ConstantLine)
                 {
-                    if (m_rectangleArea.IsPositionOver(px, py))
+                    if (m_Chart.IsPositionOver(px, py))
                     {
                         SetChartCursor(MouseCursors.HSplit); // = NS Resize
                     }
                 }
                 else if (m_interactions.FmouseOverObject is Band)
                 {
-                    if (m_rectangleArea.IsPositionOver(px, py))
+                    if (m_Chart.IsPositionOver(px, py))
                     {
                         (m_interactions.FmouseOverObject as Band).SetProperCursor();
                     }
@@ -130,11 +130,11 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
         // ***********************************************
         public override bool WheelScrolled(UserInteractiveDeviceEventArgs eventArguments, LightningChart chart)
         {
-            if (m_rectangleArea == null || m_zoomPanOptions == null)
+            if (m_Chart == null || m_zoomPanOptions == null)
                 return false;
 
-            PointInt p = Utility.Convert2Int(m_rectangleArea.MousePointWin2DD(eventArguments, false), RenderDevice.Default);
-            m_rectangleArea.FmousePosition = new Double2(p.X, p.Y);
+            PointInt p = Utility.Convert2Int(m_Chart.MousePointWin2DD(eventArguments, false), RenderDevice.Default);
+            m_Chart.FmousePosition = new Double2(p.X, p.Y);
 
             if (m_zoomPanOptions.m_mouseWheelAction != AxisWheelAction.NoAction)
             {
@@ -242,14 +242,14 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 
             base.WheelScrolled(eventArguments, chart);
 
-            KeyModifiers modifierKeys = m_rectangleArea.GetModifierKeys();
+            KeyModifiers modifierKeys = m_Chart.GetModifierKeys();
             SetModifierKeys(modifierKeys);
             bool aspectRatioLocked = m_zoomPanOptions.m_aspectRatio.m_aspectRatio != ViewAspectRatio.Off;
-            bool shiftNotPlocked = m_zoomPanOptions.m_bShiftEnabled && (m_rectangleArea.GetModifierKeys() & KeyModifiers.Shift) != 0;
-            bool ctrlNotPlocked = m_zoomPanOptions.m_bCtrlEnabled && (m_rectangleArea.GetModifierKeys() & KeyModifiers.Control) != 0;
+            bool shiftNotPlocked = m_zoomPanOptions.m_bShiftEnabled && (m_Chart.GetModifierKeys() & KeyModifiers.Shift) != 0;
+            bool ctrlNotPlocked = m_zoomPanOptions.m_bCtrlEnabled && (m_Chart.GetModifierKeys() & KeyModifiers.Control) != 0;
 
             if (m_zoomPanOptions.m_mouseWheelZooming != WheelZooming.NoAction &&
-                m_rectangleArea.MouseDraggingObject == null && eventArguments.Delta != 0)
+                m_Chart.MouseDraggingObject == null && eventArguments.Delta != 0)
             {
                 bool zoomHorizontal = !aspectRatioLocked &&
                     (m_zoomPanOptions.m_mouseWheelZooming == WheelZooming.Horizontal ||
@@ -263,7 +263,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 if (!ctrlNotPlocked && shiftNotPlocked)
                     zoomVertical = false;
 
-                PointInt containerPoint = Utility.Convert2Int(m_rectangleArea.FmousePosition, RenderDevice.Default);
+                PointInt containerPoint = Utility.Convert2Int(m_Chart.FmousePosition, RenderDevice.Default);
 
                 if (aspectRatioLocked)
                 {
@@ -348,9 +348,9 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 
                 if (axis is AxisX axisX && axisX.IsPixelBasedPanning())
                 {
-                    int diff = directionSign * (m_rectangleArea.m_width - m_iMarginLeft - m_iMarginRight - 2) / 100;
+                    int diff = directionSign * (m_Chart.m_width - m_iMarginLeft - m_iMarginRight - 2) / 100;
                     min = axisX.PixelToValue(m_iMarginLeft + diff);
-                    max = axisX.PixelToValue(m_rectangleArea.m_width - m_iMarginRight + diff);
+                    max = axisX.PixelToValue(m_Chart.m_width - m_iMarginRight + diff);
                 }
                 else
                 {
@@ -408,9 +408,9 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             {
                 if (!double.IsNaN(mouseValue))
                 {
-                    int graphSegmentLength = m_rectangleArea.m_width - m_iMarginRight - m_iMarginLeft;
+                    int graphSegmentLength = m_Chart.m_width - m_iMarginRight - m_iMarginLeft;
                     int graphSegmentDeltaLeft = pMouseCoord - m_iMarginLeft;
-                    int graphSegmentDeltaRight = m_rectangleArea.m_width - m_iMarginRight - pMouseCoord;
+                    int graphSegmentDeltaRight = m_Chart.m_width - m_iMarginRight - pMouseCoord;
 
                     if (axis.IsPolar(0))
                     {
@@ -461,7 +461,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 if (!double.IsNaN(mouseValue))
                 { 
                     int graphSegmentDeltaLeft = pMouseCoord - m_iMarginLeft;
-                    int graphSegmentDeltaRight = m_rectangleArea.m_width - m_iMarginRight - pMouseCoord;
+                    int graphSegmentDeltaRight = m_Chart.m_width - m_iMarginRight - pMouseCoord;
 
                     double zooma = (pDirection ? 1.0 / mZoomFactor : mZoomFactor);
                     double hajaL = zooma * graphSegmentDeltaLeft;
@@ -537,21 +537,21 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
         // ***********************************************
         private bool MouseOverForMap(UserInteractiveDeviceEventArgs eventArguments)
         {
-            if (m_rectangleArea == null || m_map == null)
+            if (m_Chart == null || m_map == null)
                 return false;
 
             var map = m_map;
             MapItem previousMouseOverShape = map.m_mouseOverMapItem;
             map.m_mouseOverMapItem = null;
-            Double2 p = m_rectangleArea.FmousePosition;
+            Double2 p = m_Chart.FmousePosition;
             int mx = (int)p.X;
             int my = (int)p.Y;
 
             if (map.m_bMouseInteraction == false)
                 return false;
 
-            if (mx < m_iMarginLeft || mx > m_rectangleArea.m_width - m_iMarginRight
-                || my < m_iMarginTop || my > m_rectangleArea.m_height - m_iMarginBottom)
+            if (mx < m_iMarginLeft || mx > m_Chart.m_width - m_iMarginRight
+                || my < m_iMarginTop || my > m_Chart.m_height - m_iMarginBottom)
                 return false;
 
             if (map.m_mapType != Map.MapType.Off && rjsfj != null)
@@ -579,7 +579,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 
                                         for (int n = 0; n < nn; n++)
                                         {
-                                            if (m_rectangleArea.m_rd.IsPointOverRenderDataXY(l.m_lineData[n], x, y)
+                                            if (m_Chart.m_rd.IsPointOverRenderDataXY(l.m_lineData[n], x, y)
                                                 && map.m_aLayers[i] != null)
                                             {
                                                 map.m_mouseOverMapItem = l;
@@ -646,7 +646,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 
                                             if (r.Left <= x && x <= r.Right && r.Top <= y && y <= r.Bottom)
                                             {
-                                                if (m_rectangleArea.m_rd.IsPointOverRenderDataXY(region.m_renderShape, x, y)
+                                                if (m_Chart.m_rd.IsPointOverRenderDataXY(region.m_renderShape, x, y)
                                                     && map.m_aLayers[i] != null)
                                                 {
                                                     map.m_mouseOverMapItem = region;
@@ -787,8 +787,8 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             if (deltaX == 0 && deltaY == 0)
                 return;
 
-            if (!IsPositionOverGraphArea((int)(x / m_rectangleArea.FeffectiveZoomHoriz)
-                , (int)(y / m_rectangleArea.FeffectiveZoomHoriz)))
+            if (!IsPositionOverGraphArea((int)(x / m_Chart.FeffectiveZoomHoriz)
+                , (int)(y / m_Chart.FeffectiveZoomHoriz)))
             {
                 return;
             }

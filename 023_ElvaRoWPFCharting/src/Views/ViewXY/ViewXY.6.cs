@@ -14,14 +14,14 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 		[System.ComponentModel.Description("Pan the view.")]
 		internal void PanHelper(int iX, int iY, System.Collections.Generic.List<AxisX> xAxes, System.Collections.Generic.List<AxisY> yAxes, bool bIsFollowerPan = false)
 		{
-			if (m_pGraphics == null)
+			if (m_Chart == null)
 				return;
 
 			// The counter under the rjpel lock is raised for the whole pan and lowered at the end;
 			// every path past the null check must reach the matching decrement.
-			lock (this.m_pGraphics.rjpel)
+			lock (this.m_Chart.rjpel)
 			{
-				this.m_pGraphics.rjpfv++;
+				this.m_Chart.rjpfv++;
 			}
 
 			bool bPanX = ((this.m_zoomPanOptions.m_panDirection == PanDirection.Both) || (this.m_zoomPanOptions.m_panDirection == PanDirection.Horizontal));
@@ -44,27 +44,27 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 							// does not disturb this view's own drag reference in rjpec.
 							if (bIsFollowerPan)
 							{
-								int iX1 = (int)this.m_pGraphics.rjpgg;
-								axisX.rbrnk(this, iX, ref iX1, (int)this.m_pGraphics.rjpgi, (int)this.m_pGraphics.rjpgi, ref newMin, ref newMax, newRange);
-								this.m_pGraphics.rjpgg = iX1;
+								int iX1 = (int)this.m_Chart.rjpgg;
+								axisX.PanLinear(this, iX, ref iX1, (int)this.m_Chart.rjpgi, (int)this.m_Chart.rjpgi, ref newMin, ref newMax, newRange);
+								this.m_Chart.rjpgg = iX1;
 							}
 							else
 							{
-								ElvaRo.RenderingDefinitions.Double2 segment = this.m_pGraphics.rjpec;
+								ElvaRo.RenderingDefinitions.Double2 segment = this.m_Chart.rjpec;
 								int iX1 = (int)segment.X;
-								ElvaRo.RenderingDefinitions.Double2 segment1 = this.m_pGraphics.rjped;
+								ElvaRo.RenderingDefinitions.Double2 segment1 = this.m_Chart.rjped;
 								int iY1 = (int)segment1.X;
 								int iY2 = (int)segment1.Y;
-								axisX.rbrnk(this, iX, ref iX1, iY1, iY2, ref newMin, ref newMax, newRange);
+								axisX.PanLinear(this, iX, ref iX1, iY1, iY2, ref newMin, ref newMax, newRange);
 								// Only the X component of rjpec is updated; the Y component is
 								// carried over unchanged.
-								this.m_pGraphics.rjpec = new ElvaRo.RenderingDefinitions.Double2(iX1, segment.Y);
+								this.m_Chart.rjpec = new ElvaRo.RenderingDefinitions.Double2(iX1, segment.Y);
 							}
 						}
 						else
 						{
-							float minu = axisX.ValueToCoord(axisX.rjwgb, true);
-							float maxu = axisX.ValueToCoord(axisX.rjwgc, true);
+							float minu = axisX.ValueToCoord(axisX.m_dMinimum, true);
+							float maxu = axisX.ValueToCoord(axisX.m_dPanStartMax, true);
 							newMin = 0;
 							newMax = 0;
 							axisX.CoordToValue((int)minu + iX, out newMin, false, true);
@@ -101,7 +101,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 								// maximum by stepping the plot width (control width minus both
 								// margins) in pixels from the clamp's coordinate, so the visible
 								// pixel span stays the same.
-								int maxPos = this.m_pGraphics.rjpce - m_iMarginRight - m_iMarginLeft;
+								int maxPos = this.m_Chart.rjpce - m_iMarginRight - m_iMarginLeft;
 								axisX.CoordToValue((int)(minPos + maxPos), out newMax, false, true);
 								// m_bMinOverMaxLog is set only when the axis already sat at or
 								// below the clamp before this pan, meaning the user keeps dragging
@@ -138,12 +138,12 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 
 						if (axisY.m_scaleType == AxisScaleType.Linear)
 						{
-							// The linear Y shift is taken as a value delta and added to rjwgb,
+							// The linear Y shift is taken as a value delta and added to m_dPanStartMin,
 							// with the current span kept; for a range 0..100 and a delta of 5 the
-							// pending range becomes 5..105 when rjwgb is 0.
+							// pending range becomes 5..105 when m_dPanStartMin is 0.
 							double deltaValue = PanHelper_CalculatePanYAxis(axisY, 0, iY, -1, -1);
 
-							double min = axisY.rjwgb;
+							double min = axisY.m_dMinimum;
 							double range = axisY.m_dMaximum - axisY.m_dMinimum;
 
 							axisY.rjvwr = min + deltaValue;
@@ -153,8 +153,8 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 						{
 							float top, height;
 							axisY.GetGraphSegmentTopAndHeight(out top, out height);
-							float posMinimum = axisY.LogScaleValueToCoord(axisY.rjwgb, top, height);
-							float posMaximum = axisY.LogScaleValueToCoord(axisY.rjwgc, top, height);
+							float posMinimum = axisY.LogScaleValueToCoord(axisY.m_dMinimum, top, height);
+							float posMaximum = axisY.LogScaleValueToCoord(axisY.m_dPanStartMax, top, height);
 
 							// The pixel delta is subtracted for Y because screen Y grows downwards
 							// while values grow upwards; dragging down by 10 pixels raises the
@@ -177,7 +177,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 							{
 								newMinimum = axisY.m_dZeroLogClamp;
 								float minPos = axisY.YValueModified(newMinimum);
-								int maxPos = this.m_pGraphics.rjpcd - m_iMarginBottom - m_iMarginTop;
+								int maxPos = this.m_Chart.rjpcd - m_iMarginBottom - m_iMarginTop;
 
 								// Screen Y grows downwards, so on a normal axis the maximum lies
 								// the plot height above the clamp's coordinate, and on a reversed
@@ -226,9 +226,9 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 				m_autoLabelLocator.m_bUseSeriesTitleLocationsFromForm = bUseSeriesTitleLocationsFromForm;
 			}
 
-			lock (this.m_pGraphics.rjpel)
+			lock (this.m_Chart.rjpel)
 			{
-				this.m_pGraphics.rjpfv--;
+				this.m_Chart.rjpfv--;
 			}
 			return;
 		}
@@ -358,18 +358,18 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 		{
 			// The counter is raised before the Escape check so that it is always lowered again,
 			// whether or not the action runs.
-			lock (this.m_pGraphics.rjpel)
+			lock (this.m_Chart.rjpel)
 			{
-				this.m_pGraphics.rjpfv++;
+				this.m_Chart.rjpfv++;
 			}
 
 			// Skip the action while Escape is held down.
 			if (!System.Windows.Input.Keyboard.IsKeyDown(System.Windows.Input.Key.Escape))
 				ActionChartHelper(iCoordX, iCoordY, iDeltaX, iDeltaY, bShift, bCtrl, bAlt, bWin);
 
-			lock (this.m_pGraphics.rjpel)
+			lock (this.m_Chart.rjpel)
 			{
-				this.m_pGraphics.rjpfv--;
+				this.m_Chart.rjpfv--;
 			}
 		}
 
@@ -429,7 +429,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 			// The previous zoom drawing is released before any early return, so a discarded drag
 			// does not leave its rectangle behind.
 			FreeZoomDrawData();
-			if (m_pGraphics == null || m_zoomPanOptions == null || m_zoomPanOptions.m_rectangleZoomingThreshold == null)
+			if (m_Chart == null || m_zoomPanOptions == null || m_zoomPanOptions.m_rectangleZoomingThreshold == null)
 				return;
 
 			// Gets graph segment.
@@ -462,8 +462,8 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 						bool bZoomOutX = false;
 						bool bZoomOutY = false;
 
-						bool bIsShiftZoom = this.m_zoomPanOptions.m_bShiftEnabled && ((this.m_pGraphics.rjpsj() & VirtualKeys.Shift) != 0);
-						bool bIsCtrlZoom = this.m_zoomPanOptions.m_bCtrlEnabled && ((this.m_pGraphics.rjpsj() & VirtualKeys.Control) != 0);
+						bool bIsShiftZoom = this.m_zoomPanOptions.m_bShiftEnabled && ((this.m_Chart.rjpsj() & VirtualKeys.Shift) != 0);
+						bool bIsCtrlZoom = this.m_zoomPanOptions.m_bCtrlEnabled && ((this.m_Chart.rjpsj() & VirtualKeys.Control) != 0);
 
 						// With no modifier both axes zoom; Shift alone zooms only X, Ctrl alone
 						// only Y, and both keys zoom both.
@@ -480,7 +480,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 						{
 							bZoomOutY = true;
 						}
-						m_pGraphics.rjoku();
+						m_Chart.rjoku();
 
 						// The inverse of the zoom factor is passed so the same factor that zooms
 						// in also zooms out; with a factor of 2 the value is 0.5.
@@ -502,13 +502,13 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 								// keeps its earlier value.
 								if (axisX.m_dRangeRevertMinimum > axisX.m_dRangeRevertMaximum)
 								{
-									axisX.rjvwp = axisX.m_dRangeRevertMaximum;
-									axisX.rjvwq = axisX.m_dRangeRevertMinimum;
+									axisX.m_dBeforeZoomMin = axisX.m_dRangeRevertMaximum;
+									axisX.m_dBeforeZoomMax = axisX.m_dRangeRevertMinimum;
 								}
 								else if (axisX.m_dRangeRevertMaximum > axisX.m_dRangeRevertMinimum)
 								{
-									axisX.rjvwp = axisX.m_dRangeRevertMinimum;
-									axisX.rjvwq = axisX.m_dRangeRevertMaximum;
+									axisX.m_dBeforeZoomMin = axisX.m_dRangeRevertMinimum;
+									axisX.m_dBeforeZoomMax = axisX.m_dRangeRevertMaximum;
 								}
 							}
 						}
@@ -520,17 +520,17 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 								yAxes.Add(axisY);
 								if (axisY.m_dRangeRevertMinimum > axisY.m_dRangeRevertMaximum)
 								{
-									axisY.rjvwp = axisY.m_dRangeRevertMaximum;
-									axisY.rjvwq = axisY.m_dRangeRevertMinimum;
+									axisY.m_dBeforeZoomMin = axisY.m_dRangeRevertMaximum;
+									axisY.m_dBeforeZoomMax = axisY.m_dRangeRevertMinimum;
 								}
 								else if (axisY.m_dRangeRevertMaximum > axisY.m_dRangeRevertMinimum)
 								{
-									axisY.rjvwp = axisY.m_dRangeRevertMinimum;
-									axisY.rjvwq = axisY.m_dRangeRevertMaximum;
+									axisY.m_dBeforeZoomMin = axisY.m_dRangeRevertMinimum;
+									axisY.m_dBeforeZoomMax = axisY.m_dRangeRevertMaximum;
 								}
 							}
 						}
-						m_pGraphics.rjoku();
+						m_Chart.rjoku();
 						this.ZoomTo(xAxes, yAxes, true, false);
 
 						if (!rjseu)
@@ -594,16 +594,16 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 									if (axisX.m_bReversed)
 									{
 										if (!bMinX)
-											axisX.rjwee(System.Math.Max(gsl, gsll), out minNew, false);
+											axisX.CoordToValuePx(System.Math.Max(gsl, gsll), out minNew, false);
 										if (!bMaxX)
-											axisX.rjwee(System.Math.Min(gsl, gsll), out maxNew, false);
+											axisX.CoordToValuePx(System.Math.Min(gsl, gsll), out maxNew, false);
 									}
 									else
 									{
 										if (!bMinX)
-											axisX.rjwee(System.Math.Min(gsl, gsll), out minNew, false);
+											axisX.CoordToValuePx(System.Math.Min(gsl, gsll), out minNew, false);
 										if (!bMaxX)
-											axisX.rjwee(System.Math.Max(gsl, gsll), out maxNew, false);
+											axisX.CoordToValuePx(System.Math.Max(gsl, gsll), out maxNew, false);
 									}
 
 									// A NaN end skips this axis entirely, leaving its pending
@@ -611,7 +611,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 									if (double.IsNaN(minNew) || double.IsNaN(maxNew))
 										continue;
 								}
-								ChartTools.SortMinMaxValues<double>(minNew, maxNew, out axisX.rjvwp, out axisX.rjvwq);
+								ChartTools.SortMinMaxValues<double>(minNew, maxNew, out axisX.m_dBeforeZoomMin, out axisX.m_dBeforeZoomMax);
 							}
 							break;
 						default:
@@ -663,8 +663,8 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 								}
 								if (this.m_zoomPanOptions.m_bRectangleZoomUnitsLinkYAxes)
 									strTitle = axisY.m_units.m_strTitleText;
-								axisY.rjvwp = minNew;
-								axisY.rjvwq = maxNew;
+								axisY.m_dBeforeZoomMin = minNew;
+								axisY.m_dBeforeZoomMax = maxNew;
 								bIsYZoomed = true;
 							}
 
@@ -686,8 +686,8 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 									{
 										// zoom all with same title
 										bIsYZoomed = true;
-										axisYY.rjvwp = minNew;
-										axisYY.rjvwq = maxNew;
+										axisYY.m_dBeforeZoomMin = minNew;
+										axisYY.m_dBeforeZoomMax = maxNew;
 									}
 									else
 										zoomYAxis(yLayout, bAltPressed, bWinPressed, gsr, gslr, iSegmentInd, axisYY);
@@ -736,7 +736,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 											axisY.CoordToValueInternal((float)(System.Math.Min(gsr, gslr)), out maxNew);
 									}
 								}
-								ChartTools.SortMinMaxValues<double>(minNew, maxNew, out axisY.rjvwp, out axisY.rjvwq);
+								ChartTools.SortMinMaxValues<double>(minNew, maxNew, out axisY.m_dBeforeZoomMin, out axisY.m_dBeforeZoomMax);
 							}
 						}
 					}
@@ -745,7 +745,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 					if (bIsXZoomed || bIsYZoomed)
 					{
 						// Take changes in use
-						m_pGraphics.rjoku();
+						m_Chart.rjoku();
 
 						// Rasterize view on next time Invalidate occurs.
 						this.ZoomTo(this.m_listXAxes, this.m_listYAxes, true, false);
@@ -776,7 +776,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 						}
 
 						// Make change in object visible.
-						this.m_pGraphics.rjokv(true);
+						this.m_Chart.rjokv(true);
 					}
 				}
 				else		// Aspect ratio control
@@ -790,39 +790,39 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 
 					if (axisX.m_bZoomingEnabled)
 					{
-						axisX.rjwee(gsl, out minXNew, false);
-						axisX.rjwee(gsll, out maxXNew, false);
+						axisX.CoordToValuePx(gsl, out minXNew, false);
+						axisX.CoordToValuePx(gsll, out maxXNew, false);
 
 						if (minXNew < maxXNew)
 						{
-							axisX.rjvwp = minXNew;
-							axisX.rjvwq = maxXNew;
+							axisX.m_dBeforeZoomMin = minXNew;
+							axisX.m_dBeforeZoomMax = maxXNew;
 						}
 						else
 						{
-							axisX.rjvwp = maxXNew;
-							axisX.rjvwq = minXNew;
+							axisX.m_dBeforeZoomMin = maxXNew;
+							axisX.m_dBeforeZoomMax = minXNew;
 						}
 
 						// About the origin, the maximum mirrors the minimum through m_dZoomOrigin;
 						// with origin 0 and a minimum of -3 the range becomes -3..3.
 						if (this.m_zoomPanOptions.m_bRectangleZoomAboutOrigin)
 						{
-							axisX.rjvwp = minXNew;
-							axisX.rjvwq = axisX.m_dZoomOrigin + (axisX.m_dZoomOrigin - minXNew);
+							axisX.m_dBeforeZoomMin = minXNew;
+							axisX.m_dBeforeZoomMax = axisX.m_dZoomOrigin + (axisX.m_dZoomOrigin - minXNew);
 						}
 						else
 						{
 							// This overwrites the sorted values just set, so the order from the
 							// mouse positions is what is finally stored.
-							axisX.rjvwp = minXNew;
-							axisX.rjvwq = maxXNew;
+							axisX.m_dBeforeZoomMin = minXNew;
+							axisX.m_dBeforeZoomMax = maxXNew;
 						}
 					}
 					else
 					{
-						axisX.rjvwp = axisX.m_dMinimum;
-						axisX.rjvwq = axisX.m_dMaximum;
+						axisX.m_dBeforeZoomMin = axisX.m_dMinimum;
+						axisX.m_dBeforeZoomMax = axisX.m_dMaximum;
 					}
 
 					if (axisY.m_bZoomingEnabled)
@@ -832,30 +832,30 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 
 						if (minYNew < maxYNew)
 						{
-							axisY.rjvwp = minYNew;
-							axisY.rjvwq = maxYNew;
+							axisY.m_dBeforeZoomMin = minYNew;
+							axisY.m_dBeforeZoomMax = maxYNew;
 						}
 						else
 						{
-							axisY.rjvwp = maxYNew;
-							axisY.rjvwq = minYNew;
+							axisY.m_dBeforeZoomMin = maxYNew;
+							axisY.m_dBeforeZoomMax = minYNew;
 						}
 
 						if (this.m_zoomPanOptions.m_bRectangleZoomAboutOrigin)
 						{
-							axisY.rjvwp = minYNew;
-							axisY.rjvwq = axisY.m_dZoomOrigin + (axisY.m_dZoomOrigin - minYNew);
+							axisY.m_dBeforeZoomMin = minYNew;
+							axisY.m_dBeforeZoomMax = axisY.m_dZoomOrigin + (axisY.m_dZoomOrigin - minYNew);
 						}
 						else
 						{
-							axisY.rjvwp = minYNew;
-							axisY.rjvwq = maxYNew;
+							axisY.m_dBeforeZoomMin = minYNew;
+							axisY.m_dBeforeZoomMax = maxYNew;
 						}
 					}
 					else
 					{
-						axisY.rjvwp = axisY.m_dMinimum;
-						axisY.rjvwq = axisY.m_dMaximum;
+						axisY.m_dBeforeZoomMin = axisY.m_dMinimum;
+						axisY.m_dBeforeZoomMax = axisY.m_dMaximum;
 					}
 
 					// All other zoom-enabled axes keep their current range so ZoomTo leaves them
@@ -866,8 +866,8 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 							continue;
 						if (axisXX.m_bZoomingEnabled)
 						{
-							axisXX.rjvwp = axisXX.m_dMinimum;
-							axisXX.rjvwq = axisXX.m_dMaximum;
+							axisXX.m_dBeforeZoomMin = axisXX.m_dMinimum;
+							axisXX.m_dBeforeZoomMax = axisXX.m_dMaximum;
 						}
 					}
 
@@ -877,13 +877,13 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 							continue;
 						if (axisYY.m_bZoomingEnabled)
 						{
-							axisYY.rjvwp = axisYY.m_dMinimum;
-							axisYY.rjvwq = axisYY.m_dMaximum;
+							axisYY.m_dBeforeZoomMin = axisYY.m_dMinimum;
+							axisYY.m_dBeforeZoomMax = axisYY.m_dMaximum;
 						}
 					}
 
 					// Take changes in use
-					m_pGraphics.rjoku();
+					m_Chart.rjoku();
 
 					// Rasterize view on next time Invalidate occurs.
 					this.ZoomTo(this.m_listXAxes, this.m_listYAxes, true, false);
@@ -906,7 +906,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 					}
 
 					// Make change in object visible.
-					this.m_pGraphics.rjokv(true);
+					this.m_Chart.rjokv(true);
 				}
 			}
 		}
@@ -920,8 +920,8 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 			// No use changing axes that are not streched at all Or clicked axis is not zoomed any case.
 			if (yLayout == YAxesLayout.Stacked || axisY.m_iSegmentIndex != iSegmentInd)
 			{
-				axisY.rjvwp = axisY.m_dMinimum;
-				axisY.rjvwq = axisY.m_dMaximum;
+				axisY.m_dBeforeZoomMin = axisY.m_dMinimum;
+				axisY.m_dBeforeZoomMax = axisY.m_dMaximum;
 			}
 			else
 			{
@@ -952,8 +952,8 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 					maxNew = minNew;
 					minNew = tmp;
 				}
-				axisY.rjvwp = minNew;
-				axisY.rjvwq = maxNew;
+				axisY.m_dBeforeZoomMin = minNew;
+				axisY.m_dBeforeZoomMax = maxNew;
 			}
 		}
 
@@ -978,7 +978,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 			{
 				// An axis whose pending range equals its current one fires nothing and is not
 				// reset.
-				if (axis.m_dMinimum == axis.rjvwp && axis.m_dMaximum == axis.rjvwq)
+				if (axis.m_dMinimum == axis.m_dBeforeZoomMin && axis.m_dMaximum == axis.m_dBeforeZoomMax)
 					return;
 
 				//if changed axis is autolabelled then labels and ticks are released
@@ -1003,7 +1003,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 				}
 
 				// Change axis to new range. Last update with immediate visual intent is made elsewhere.
-				axis.SetRange(axis.rjvwp, axis.rjvwq);
+				axis.SetRange(axis.m_dBeforeZoomMin, axis.m_dBeforeZoomMax);
 			}
 		}
 

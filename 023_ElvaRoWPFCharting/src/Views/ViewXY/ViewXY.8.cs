@@ -29,7 +29,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             GraphSegmentInfo gsi = new GraphSegmentInfo();
             // Returns an empty info with no segment arrays when there is no chart or no Y axis.
             // Every later branch relies on m_listYAxes[0] existing.
-            if (chart == null || m_listYAxes == null || m_listYAxes.Count < 1)
+            if (m_Chart == null || m_listYAxes == null || m_listYAxes.Count < 1)
             {
                 return gsi;
             }
@@ -63,7 +63,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             // margins and two more pixels.
             if (Margins.Height == 0.0f)
             {
-                gsi.GraphHeight = chart.rjpcd - m_iMarginBottom - m_iMarginTop - 2;
+                gsi.GraphHeight = m_Chart.rjpcd - m_iMarginBottom - m_iMarginTop - 2;
             }
             else
             {
@@ -150,7 +150,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 for (int i = 0; i < axisCount; i++)
                 {
                     gsi.SegmentTops[i] = m_axisLayout.m_listYAxisSegments[i].rjruf;
-                    gsi.SegmentBottoms[i] = gsi.SegmentTops[i] + m_axisLayout.m_listYAxisSegments[i].rjsks;
+                    gsi.SegmentBottoms[i] = gsi.SegmentTops[i] + m_axisLayout.m_listYAxisSegments[i].m_iPixelHeight;
                 }
                 gsi.FirstSegmentTop = m_axisLayout.m_listYAxisSegments[0].rjruf;
             }
@@ -166,16 +166,16 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
         [Description("View autoscale. Fits all axes so that all series data is shown.")]
         public void ZoomToFit()
         {
-            if (chart == null)
+            if (m_Chart == null)
             {
                 return;
             }
 
             // Every exit after this call reaches chart.rjokv(true). Keep that pairing when adding
             // new return paths.
-            chart.rjoku();
+            m_Chart.rjoku();
 
-            Free2DDrawData(false);
+            FreeAllSeriesDrawData(false);
             // An active map fits to its own bounds and takes precedence over both the aspect-ratio
             // fit and the free fit.
             if (m_map != null && m_map.m_mapType != MapType.None)
@@ -187,7 +187,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 m_map.rjuyl = true;
                 m_map.Fit(minx, maxx, miny, maxy);
             }
-            else if (m_zoomPanOptions.m_aspectRatio.m_aspectRatio == ViewAspectRatio.None)
+            else if (m_zoomPanOptions.m_aspectRatio.m_aspectRatio == ViewAspectRatio.Off)
             {
                 //
                 // X-axis
@@ -213,7 +213,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                     {
                         ay.SetNewParent(this);
                     }
-                    ay.rjwig(true, 0, m_zoomPanOptions.m_iViewFitYMarginPixels, out bUpdated, false, igzl, false, 0, 0);
+                    ay.Fit(true, 0, m_zoomPanOptions.m_iViewFitYMarginPixels, out bUpdated, false, igzl, false, 0, 0);
                 }
             }
             else
@@ -226,7 +226,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 // update opened by rjoku is still closed before returning.
                 if (ratioOpt.m_iXAxisIndex < 0 || m_listXAxes == null || m_listXAxes.Count <= ratioOpt.m_iXAxisIndex || ratioOpt.m_iYAxisIndex < 0 || m_listYAxes == null || m_listYAxes.Count <= ratioOpt.m_iYAxisIndex)
                 {
-                    chart.rjokv(true);
+                    m_Chart.rjokv(true);
                     return;
                 }
                 AxisX ax = m_listXAxes != null ? m_listXAxes[ratioOpt.m_iXAxisIndex] : null;
@@ -236,7 +236,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 // In this path both fits pass true, unlike the free fit. The ranges are then
                 // widened below to keep the ratio.
                 ax.Fit(out bUpdated, true);
-                ay.rjwig(true, 0, m_zoomPanOptions.m_iViewFitYMarginPixels, out bUpdated, true, igzl, false, 0, 0);
+                ay.Fit(true, 0, m_zoomPanOptions.m_iViewFitYMarginPixels, out bUpdated, true, igzl, false, 0, 0);
 
                 //
                 // Calculate values.
@@ -245,7 +245,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 double latForRatio = (ay.m_dMaximum + ay.m_dMinimum) / 2.0;  // Latitude for reciprocal stretch.
                 // Plot-area width over height in pixels, with margins excluded. Example: 1000x500
                 // with 100 px left and right margins and 50 px top and bottom gives 800/400 = 2.
-                double aspectRatio = (double)(chart.rjpce - m_iMarginLeft - m_iMarginRight) / (double)(chart.rjpcd - m_iMarginTop - m_iMarginBottom);
+                double aspectRatio = (double)(m_Chart.rjpce - m_iMarginLeft - m_iMarginRight) / (double)(m_Chart.rjpcd - m_iMarginTop - m_iMarginBottom);
                 ViewAspectRatio mar = ratioOpt.m_aspectRatio;
 
                 if (mar == ViewAspectRatio.Manual)
@@ -305,7 +305,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             {
                 m_autoLabelLocator.rjsao();
             }
-            chart.rjokv(true);
+            m_Chart.rjokv(true);
         }
         #endregion Public Members
 
@@ -357,7 +357,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             return null;
         }
 
-        internal void rjsil()
+        internal void FreeStaticXGridDrawData()
         {
             // Both triggering objects are released and then dropped, so a later pass skips nothing
             // twice. When m_triggering is set, both must be non-null.
@@ -375,18 +375,18 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 
         public List<PersistentSeriesRenderingLayerBase> GetPersistentSeriesRenderingLayers()
         {
-            return rjsfc;
+            return m_listPersistentRenderingLayers;
         }
         #endregion Public (internal) methods
 
         #region Internal or Protected Members
 
-        internal override void rjxkv()
+        internal override void PendingFreeLegendBoxIconData()
         {
-            base.rjxkv();
+            base.PendingFreeLegendBoxIconData();
             foreach (SeriesBaseXY s in GetAll2DSeries())
             {
-                s.rjujg();
+                s.FreeLegendBoxIconData();
             }
         }
 
@@ -404,7 +404,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             }
         }
 
-        internal override void rjpow()
+        internal override void FreeAxesDrawData()
         {
             if (m_listYAxes != null)
             {
@@ -420,9 +420,9 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                     ax.FreeDrawData();
                 }
             }
-            if (chart.rjoko(false))
+            if (m_Chart.rjoko(false))
             {
-                chart.rjpiq = true;
+                m_Chart.rjpiq = true;
             }
         }
 
@@ -432,10 +432,10 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             FreeDrawData();
             // An index of -1 marks a layer with no engine resource, so each resource is released
             // once. The second resource is released only in Native mode.
-            if (chart != null && chart.m_rd is RenderingEngineBase && rjsfc != null)
+            if (m_Chart != null && m_Chart.m_rd is RenderingEngineBase && m_listPersistentRenderingLayers != null)
             {
-                RenderingEngineBase r = chart.m_rd as RenderingEngineBase;
-                foreach (PersistentSeriesRenderingLayerBase ly in rjsfc)
+                RenderingEngineBase r = m_Chart.m_rd as RenderingEngineBase;
+                foreach (PersistentSeriesRenderingLayerBase ly in m_listPersistentRenderingLayers)
                 {
                     if (ly.rjlia >= 0)
                     {
@@ -459,7 +459,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             // Bar series are freed first. Native resources are disposed only in Native nameplot
             // mode. The base class is freed last, after everything this view owns.
             rjsin();
-            Free2DDrawData(m_enumCustomNameplotsRenderMode == CustomNameplotsRenderingMode.Native);
+            FreeAllSeriesDrawData(m_enumCustomNameplotsRenderMode == CustomNameplotsRenderingMode.Native);
             this.rjsio(m_enumCustomNameplotsRenderMode);
             foreach (LegendBoxXY box in m_listLegendBoxes ?? Enumerable.Empty<LegendBoxXY>())
             {
@@ -518,7 +518,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 m_autoLabelLocator.m_bRecalculate = true;
             }
         }
-        internal override void Free2DDrawData(bool disposeNative = false)
+        internal override void FreeAllSeriesDrawData(bool disposeNative = false)
         {
             //
             // Series.
@@ -543,9 +543,9 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             if (rjser != null) foreach (xtovi s in rjser) s.Dispose();
             if (rjses != null) rjses.Clear();
             if (rjser != null) rjser.Clear();
-            if (chart != null)
+            if (m_Chart != null)
             {
-                chart.rjpiq = true;
+                m_Chart.rjpiq = true;
             }
             if (m_autoLabelLocator != null)
             {
@@ -584,9 +584,9 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             {
                 se.FreeDrawData(false);
             }
-            if (chart.rjoko(false))
+            if (m_Chart.rjoko(false))
             {
-                chart.rjpiq = true;
+                m_Chart.rjpiq = true;
             }
             if (m_autoLabelLocator != null)
             {
@@ -605,9 +605,9 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                     se.FreeDrawData(false);
                 }
             }
-            if (chart.rjoko(false))
+            if (m_Chart.rjoko(false))
             {
-                chart.rjpiq = true;
+                m_Chart.rjpiq = true;
             }
             if (m_autoLabelLocator != null)
             {
@@ -623,7 +623,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             RectangleZoomMode validMode = m_zoomPanOptions.m_rectangleZoomMode;
             // An active aspect ratio forces zooming in both directions, since zooming one axis
             // alone would break the ratio.
-            if (m_zoomPanOptions.m_aspectRatio.m_aspectRatio != ViewAspectRatio.None && validMode != RectangleZoomMode.HorizontalAndVertical)
+            if (m_zoomPanOptions.m_aspectRatio.m_aspectRatio != ViewAspectRatio.Off && validMode != RectangleZoomMode.HorizontalAndVertical)
             {
                 validMode = RectangleZoomMode.HorizontalAndVertical;
             }
@@ -644,11 +644,11 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             {
                 if (s != null)
                 {
-                    if (s.rjrdx == null)
+                    if (s.m_axisY == null)
                     {
                         s.SetNewParent(this);
                     }
-                    if (s.rjrdx == axisY)
+                    if (s.m_axisY == axisY)
                     {
                         listSeries.Add(s);
                     }
@@ -668,11 +668,11 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             {
                 if (s != null)
                 {
-                    if (s.rjrdw == null)
+                    if (s.m_axisX == null)
                     {
                         s.SetNewParent(this);
                     }
-                    if (s.rjrdw == axisX)
+                    if (s.m_axisX == axisX)
                     {
                         listSeries.Add(s);
                     }
@@ -800,9 +800,9 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 {
                     m_map.Dispose();
                 }
-                if (rjsfc != null)
+                if (m_listPersistentRenderingLayers != null)
                 {
-                    rjsfc.rjokc();
+                    m_listPersistentRenderingLayers.rjokc();
                 }
                 m_listLegendBoxes.DisposeAllAndClear();
                 if (m_autoLabelLocator != null)

@@ -86,11 +86,11 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 						// The round counter is raised and lowered under lock so the Y range
 						// changes made by the fit count as one batch. Only axes allowed to
 						// auto-fit are changed, unless the fit targets all Y axes.
-						if (rjleg.rjoko(false))
+						if (m_Chart.rjoko(false))
 						{
-							lock (rjleg.rjpel)
+							lock (m_Chart.rjpel)
 							{
-								rjleg.rjpfv++;
+								m_Chart.rjpfv++;
 							}
 
 							foreach (AxisY axis in m_listYAxes ?? Enumerable.Empty<AxisY>())
@@ -102,9 +102,9 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 								}
 							}
 
-							lock (rjleg.rjpel)
+							lock (m_Chart.rjpel)
 							{
-								rjleg.rjpfv--;
+								m_Chart.rjpfv--;
 							}
 						}
 					}
@@ -121,9 +121,9 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 					}
 				}
 
-				if (rjleg.rjoko(false))
+				if (m_Chart.rjoko(false))
 				{
-					rjleg.rjpdf = null;
+					m_Chart.rjpdf = null;
 				}
 			}
 
@@ -142,7 +142,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 						LegendBoxXY lbox = m_listLegendBoxes[bser.m_iLegendBoxIndex];
 						if (lbox != null && lbox.m_bVisible)
 						{
-							bser.rjujg();
+							bser.FreeLegendBoxIconData();
 						}
 					}
 				}
@@ -205,7 +205,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 				{
 					foreach (ElvaRo.WPF.Charting.Annotations.AnnotationXY ann in m_listAnnotations ?? Enumerable.Empty<AnnotationXY>())
 					{
-						if (ann.rjrdx == oReporter)
+						if (ann.m_axisY == oReporter)
 						{
 							ann.FreeDrawData(Annotations.AnnotationAxisInvalidationType.YAxisDashedRangeBoundsChange);
 						}
@@ -219,9 +219,9 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 						InvalidateCachedMargins();
 						AdjustMargins(false);
 
-						if (rjleg.rjoko(false))
+						if (m_Chart.rjoko(false))
 						{
-							rjleg.rjpdf = null;
+							m_Chart.rjpdf = null;
 						}
 					}
 				}
@@ -244,7 +244,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 				{
 					foreach (ElvaRo.WPF.Charting.Annotations.AnnotationXY ann in m_listAnnotations ?? Enumerable.Empty<AnnotationXY>())
 					{
-						if (ann.rjrdw == oReporter)
+						if (ann.m_axisX == oReporter)
 						{
 							ann.FreeDrawData(Annotations.AnnotationAxisInvalidationType.YAxisDashedRangeBoundsChange);
 						}
@@ -257,9 +257,9 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 					{
 						InvalidateCachedMargins();
 
-						if (rjleg.rjoko(false))
+						if (m_Chart.rjoko(false))
 						{
-							rjleg.rjpdf = null;
+							m_Chart.rjpdf = null;
 						}
 					}
 				}
@@ -270,7 +270,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 			}
 			else if (oReporter is LegendBoxBase)
 			{
-				rjxku();
+				FreeAllLegendBoxIconData();
 			}
 			else if (oReporter is AnnotationXY)
 			{
@@ -295,9 +295,9 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 				{
 					InvalidateCachedMargins();
 
-					if (rjleg.rjoko(false))
+					if (m_Chart.rjoko(false))
 					{
-						rjleg.rjpdf = null;
+						m_Chart.rjpdf = null;
 					}
 				}
 				else
@@ -316,17 +316,17 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 					}
 				}
 
-				if (rjleg.rjoko(false))
+				if (m_Chart.rjoko(false))
 				{
-					rjleg.rjpdf = null;
+					m_Chart.rjpdf = null;
 				}
 			}
 
 			if (oReporter == m_fillGraph)
 			{
-				if (rjleg.rjoko(false))
+				if (m_Chart.rjoko(false))
 				{
-					rjleg.rjpiq = true;
+					m_Chart.rjpiq = true;
 				}
 			}
 
@@ -372,9 +372,9 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 					if (rjsek != m_axisLayout.m_listYAxisSegments.Count)
 					{
 						rjsek = m_axisLayout.m_listYAxisSegments.Count;
-						if (rjleg.rjoko(false))
+						if (m_Chart.rjoko(false))
 						{
-							rjleg.rjolc(false);
+							m_Chart.rjolc(false);
 						}
 					}
 				}
@@ -382,9 +382,9 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 
 			if ((uCode & 16384u) == 16384u)
 			{
-				if (rjleg.rjoko(false))
+				if (m_Chart.rjoko(false))
 				{
-					rjleg.rjpiq = true;
+					m_Chart.rjpiq = true;
 				}
 			}
 
@@ -743,7 +743,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 			if (yAxCount != m_iPreviousTimerRoundYAxisCount || xAxCount != m_iPreviousTimerRoundXAxisCount)
 			{
 				InvalidateCachedMargins();
-				rjxku();
+				FreeAllLegendBoxIconData();
 				AdjustMargins(false);
 
 				m_iPreviousTimerRoundYAxisCount = yAxCount;
@@ -751,8 +751,8 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 
 				bRes = true;
 
-				if (rjleg != null)
-					rjleg.rjppi();
+				if (m_Chart != null)
+					m_Chart.rjppi();
 			}
 
 			IList<SeriesBaseXY> seralls = this.GetAll2DSeries();
@@ -767,27 +767,27 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 					// With no resolved axis, assigning the index to itself makes the series look
 					// up its axis again. A series whose axis was removed from the list is unbound
 					// with index -1, so it is never drawn against a detached axis.
-					if (ser.rjrdx == null)
+					if (ser.m_axisY == null)
 					{
 						ser.AssignYAxisIndex = ser.AssignYAxisIndex;
 					}
-					else if (ser.rjrdx != null)
+					else if (ser.m_axisY != null)
 					{
 						// m_listYAxes is used here without a null check, unlike the X-axis branch
 						// below.
-						if (m_listYAxes.IndexOf(ser.rjrdx) < 0)
+						if (m_listYAxes.IndexOf(ser.m_axisY) < 0)
 						{
 							ser.AssignYAxisIndex = -1;
 						}
 					}
 
-					if (ser.rjrdw == null)
+					if (ser.m_axisX == null)
 					{
 						ser.AssignXAxisIndex = ser.AssignXAxisIndex;
 					}
-					else if (ser.rjrdw != null)
+					else if (ser.m_axisX != null)
 					{
-						if ((m_listXAxes != null ? m_listXAxes.IndexOf(ser.rjrdw) : -1) < 0)
+						if ((m_listXAxes != null ? m_listXAxes.IndexOf(ser.m_axisX) : -1) < 0)
 						{
 							ser.AssignXAxisIndex = -1;
 						}
@@ -812,7 +812,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 
 				if (bHasVisibleLegend)
 				{
-					rjxku();
+					FreeAllLegendBoxIconData();
 				}
 
 				AdjustMargins(false);
@@ -867,9 +867,9 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 		/// Full reset: segment info and cached values are rebuilt before margins are invalidated
 		/// and recomputed, because margin adjustment reads them.
 		/// </summary>
-		internal override void rjoob()
+		internal override void BeginResize()
 		{
-			base.rjoob();
+			base.BeginResize();
 
 			if (m_autoLabelLocator != null)
 				m_autoLabelLocator.rjsao();
@@ -887,7 +887,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 			InvalidateCachedMargins();
 			this.ResetAxisBarOffsets();
 			this.FreeBarDrawData();
-			this.rjxku();
+			this.FreeAllLegendBoxIconData();
 			this.AdjustMargins(false);
 			this.rjsio(Annotations.AnnotationAxisInvalidationType.Reset);
 			this.FreeLegendBoxDrawData();
@@ -962,11 +962,11 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 		public void CancelRectangleZooming()
 		{
 			// Terminate rectangle editing.
-			if (rjryk == View2D.qgwat.rjrym)
+			if (ZoomPanStateInternal == View2D.ZoomPanState.RectangleZooming)
 			{
 				this.rjseu = true;
 				this.FreeZoomDrawData();
-				rjryk = View2D.qgwat.rjopa;
+				ZoomPanStateInternal = View2D.ZoomPanState.None;
 				OnPropertyChanged(this, this, 0, "");
 			}
 		}
@@ -983,9 +983,9 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 				List<RangeChangeInfo> rangeChangeInfos = rjsey.Pop();
 				if (rangeChangeInfos.Count > 0)
 				{
-					lock (rjleg.rjpel)
+					lock (m_Chart.rjpel)
 					{
-						rjleg.rjpfv++;
+						m_Chart.rjpfv++;
 					}
 
 					foreach (RangeChangeInfo zoomInfo in rangeChangeInfos)
@@ -1004,9 +1004,9 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 						this.rjsib();
 					}
 
-					lock (rjleg.rjpel)
+					lock (m_Chart.rjpel)
 					{
-						rjleg.rjpfv--;
+						m_Chart.rjpfv--;
 					}
 
 					if (!this.rjseu)

@@ -687,11 +687,11 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             this.m_listPersistentRenderingLayers = new List<PersistentSeriesRenderingLayerBase>();
         }
         #endregion
-        internal override void Initialize()
+        internal override void ClearUserInteractiveObjects()
         {
             // Base initialization runs first, so annotations and legend boxes are set up on an
             // already initialized view.
-            base.Initialize();
+            base.ClearUserInteractiveObjects();
             initAnnotationsAndLegendBoxes();
         }
 

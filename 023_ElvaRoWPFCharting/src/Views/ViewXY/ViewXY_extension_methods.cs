@@ -26,23 +26,23 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             int debugOffset = 1;
 
 
-            if (rjleg == null) return;
+            if (m_Chart == null) return;
 
             rjshv(m_listXAxes, m_listYAxes);
 
-            if (zoomOutCoord.X > m_iMarginLeft && zoomOutCoord.X < rjleg.rjpce - m_iMarginRight && zoomOutCoord.Y > m_iMarginTop && zoomOutCoord.Y < rjleg.rjpcd - m_iMarginBottom)
+            if (zoomOutCoord.X > m_iMarginLeft && zoomOutCoord.X < m_Chart.rbixd - m_iMarginRight && zoomOutCoord.Y > m_iMarginTop && zoomOutCoord.Y < m_Chart.rbixc - m_iMarginBottom)
             {
                 // Clamping keeps 1.0 / zoomfactor finite, so one call widens a range at most 1000
                 // times.
                 if (zoomfactor < 0.001) zoomfactor = 0.001;
 
                 bool renderingStarted = false;
-                lock (rjleg.rjpel)
+                lock (m_Chart.rjpel)
                 {
                     // The counter is raised for the whole zoom and lowered at the end. rjpmy runs
                     // only when it drops back to zero, so nested calls leave it to the outermost
                     // one.
-                    rjleg.rjpfv++;
+                    m_Chart.rjpfv++;
                 }
                 renderingStarted = true;
 
@@ -57,8 +57,8 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                             // Seeding the new limits with the current ones keeps the axis
                             // unchanged when no branch below assigns them, for example with a null
                             // segment or a NaN value.
-                            ax.rjvwp = ax.m_dMinimum;
-                            ax.rjvwq = ax.m_dMaximum;
+                            ax.m_dBeforeZoomMin = ax.m_dMinimum;
+                            ax.m_dBeforeZoomMax = ax.m_dMaximum;
 
 
                             GraphSegment seg = ax.ConvertIntPairToPx(zoomOutCoord.X, zoomOutCoord.Y);
@@ -69,14 +69,14 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                                     if (ax.m_scaleType == ScaleType.Linear)
                                     {
                                         double newCoord = 0;
-                                        ax.rjwee(zoomOutCoord.X, out newCoord);
+                                        ax.CoordToValuePx(zoomOutCoord.X, out newCoord);
                                         if (!Double.IsNaN(newCoord))
                                         {
-                                            int editorWidth = rjleg.rjpce - rjleg.rjpcn - rjleg.rjpco;
-                                            int distanceFromLeft = zoomOutCoord.X - rjleg.rjpcn;
+                                            int editorWidth = m_Chart.rbixd - m_Chart.rjpcn - m_Chart.rjpco;
+                                            int distanceFromLeft = zoomOutCoord.X - m_Chart.rjpcn;
                                             // debugOffset takes one pixel off the right distance,
                                             // so the two distances add up to editorWidth - 1.
-                                            int distanceFromRight = rjleg.rjpce - rjleg.rjpco - zoomOutCoord.X - debugOffset;
+                                            int distanceFromRight = m_Chart.rbixd - m_Chart.rjpco - zoomOutCoord.X - debugOffset;
 
 
                                             if (ax.rjweb())
@@ -97,13 +97,13 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                                                     // so the smaller one always becomes the new minimum.
                                                     if (newMinimum < newMaximum)
                                                     {
-                                                        ax.rjvwp = newMinimum;
-                                                        ax.rjvwq = newMaximum;
+                                                        ax.m_dBeforeZoomMin = newMinimum;
+                                                        ax.m_dBeforeZoomMax = newMaximum;
                                                     }
                                                     else
                                                     {
-                                                        ax.rjvwp = newMaximum;
-                                                        ax.rjvwq = newMinimum;
+                                                        ax.m_dBeforeZoomMin = newMaximum;
+                                                        ax.m_dBeforeZoomMax = newMinimum;
                                                     }
                                                 }
 
@@ -122,23 +122,23 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                                                     // zoomfactor 2, editorWidth 400, distances 100 and
                                                     // 299 give a span of 50, minimum newCoord - 12.5 and
                                                     // maximum newCoord + 37.375.
-                                                    ax.rjvwp = newCoord - startSegment * distanceFromLeft / editorWidth;
-                                                    ax.rjvwq = newCoord + startSegment * distanceFromRight / editorWidth;
+                                                    ax.m_dBeforeZoomMin = newCoord - startSegment * distanceFromLeft / editorWidth;
+                                                    ax.m_dBeforeZoomMax = newCoord + startSegment * distanceFromRight / editorWidth;
                                                 }
                                                 else
                                                 {
                                                     // On a reversed axis values grow right to left, so
                                                     // the left and right distances swap sides.
-                                                    ax.rjvwp = newCoord - startSegment * distanceFromRight / editorWidth;
-                                                    ax.rjvwq = newCoord + startSegment * distanceFromLeft / editorWidth;
+                                                    ax.m_dBeforeZoomMin = newCoord - startSegment * distanceFromRight / editorWidth;
+                                                    ax.m_dBeforeZoomMax = newCoord + startSegment * distanceFromLeft / editorWidth;
                                                 }
                                             }
                                         }
                                     }
                                     else
                                     {
-                                        int distanceFromLeft = zoomOutCoord.X - rjleg.rjpcn;
-                                        int distanceFromRight = rjleg.rjpce - rjleg.rjpco - zoomOutCoord.X;
+                                        int distanceFromLeft = zoomOutCoord.X - m_Chart.rjpcn;
+                                        int distanceFromRight = m_Chart.rbixd - m_Chart.rjpco - zoomOutCoord.X;
                                         // On a logarithmic axis the pixel distances from the
                                         // cursor are shrunk instead, and both ends are read back
                                         // through rjwee. The zoom is therefore uniform on screen,
@@ -147,22 +147,22 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                                         double distanceL = 1.0 / zoomfactor * distanceFromLeft;
                                         double distanceR = 1.0 / zoomfactor * distanceFromRight;
 
-                                        ax.rjwee(zoomOutCoord.X - (int)distanceL, out left);
-                                        ax.rjwee(zoomOutCoord.X + (int)distanceR, out right);
+                                        ax.CoordToValuePx(zoomOutCoord.X - (int)distanceL, out left);
+                                        ax.CoordToValuePx(zoomOutCoord.X + (int)distanceR, out right);
 
                                         if (!Double.IsNaN(left) && !Double.IsNaN(right))
                                         {
                                             if (!ax.m_bReversed)
                                             {
-                                                ax.rjvwp = left;
-                                                ax.rjvwq = right;
+                                                ax.m_dBeforeZoomMin = left;
+                                                ax.m_dBeforeZoomMax = right;
                                             }
                                             else
                                             {
                                                 // When the axis is reversed, the left pixel maps to
                                                 // the larger value, so the ends swap.
-                                                ax.rjvwp = right;
-                                                ax.rjvwq = left;
+                                                ax.m_dBeforeZoomMin = right;
+                                                ax.m_dBeforeZoomMax = left;
                                             }
                                         }
                                     }
@@ -180,7 +180,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                     // mode, every zoomable Y axis zooms about its own middle rather than the
                     // cursor. Holding Alt, when the option allows it, falls through to cursor
                     // zooming instead.
-                    if (!(m_zoomPanOptions.m_bAltEnabled && (rjleg.rjpsj() & Keys.Alt) != 0) &&
+                    if (!(m_zoomPanOptions.m_bAltEnabled && (m_Chart.rjpsj() & Keys.Alt) != 0) &&
                         (m_axisLayout.m_YAxesLayout == YAxesLayout.Stacked ||
                          m_axisLayout.m_YAxesLayout == YAxesLayout.Segmented) &&
                         !moveOnlyMode &&
@@ -196,8 +196,8 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                                     // Example: a range of 0..10 with zoomfactor 2 gives center 5,
                                     // halfrange 2.5 and a new range of 2.5..7.5.
                                     double halfrange = (ay.m_dMaximum - ay.m_dMinimum) / zoomfactor / 2;
-                                    ay.rjvwp = center - halfrange;
-                                    ay.rjvwq = center + halfrange;
+                                    ay.m_dBeforeZoomMin = center - halfrange;
+                                    ay.m_dBeforeZoomMax = center + halfrange;
                                 }
                                 else
                                 {
@@ -223,8 +223,8 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                                     double newMinimum, newMaximum;
                                     ay.CoordToValue(newMinCoord, out newMinimum);
                                     ay.CoordToValue(newMaxCoord, out newMaximum);
-                                    ay.rjvwp = newMinimum;
-                                    ay.rjvwq = newMaximum;
+                                    ay.m_dBeforeZoomMin = newMinimum;
+                                    ay.m_dBeforeZoomMax = newMaximum;
                                 }
                             }
                         }
@@ -246,7 +246,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                                     {
                                         if (yAx.m_scaleType == ScaleType.Linear)
                                         {
-                                            double center = yAx.rjvzg(zoomOutCoord.Y, top, height);
+                                            double center = yAx.CoordToValue(zoomOutCoord.Y, top, height);
                                             double range = yAx.m_dMaximum - yAx.m_dMinimum;
                                             double startSegment = 1.0 / zoomfactor * range;
                                             double distLeft = zoomOutCoord.Y - top;
@@ -258,18 +258,18 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                                                 // minimum moves and the distance to the top sets the
                                                 // maximum, because screen Y grows downward. A
                                                 // reversed axis swaps the two.
-                                                yAx.rjvwp = center - startSegment * distRight / ((double)height - debugOffset);
-                                                yAx.rjvwq = center + startSegment * distLeft / ((double)height - debugOffset);
+                                                yAx.m_dBeforeZoomMin = center - startSegment * distRight / ((double)height - debugOffset);
+                                                yAx.m_dBeforeZoomMax = center + startSegment * distLeft / ((double)height - debugOffset);
                                             }
                                             else
                                             {
-                                                yAx.rjvwp = center - startSegment * distLeft / ((double)height - debugOffset);
-                                                yAx.rjvwq = center + startSegment * distRight / ((double)height - debugOffset);
+                                                yAx.m_dBeforeZoomMin = center - startSegment * distLeft / ((double)height - debugOffset);
+                                                yAx.m_dBeforeZoomMax = center + startSegment * distRight / ((double)height - debugOffset);
                                             }
                                         }
                                         else
                                         {
-                                            double center = yAx.rjvzg(zoomOutCoord.Y, top, height);
+                                            double center = yAx.CoordToValue(zoomOutCoord.Y, top, height);
                                             double distLeft = zoomOutCoord.Y - top;
                                             double distRight = top + height - debugOffset - zoomOutCoord.Y;
                                             double zoomL = 1.0 / zoomfactor * distLeft;
@@ -277,18 +277,18 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                                             // min is read at the upper pixel and max at the lower
                                             // one. On a normal axis that makes min the larger
                                             // value, which is why the assignment below swaps them.
-                                            double min = yAx.rjvzg((float)(zoomOutCoord.Y - zoomL), top, height);
-                                            double max = yAx.rjvzg((float)(zoomOutCoord.Y + zoomR), top, height);
+                                            double min = yAx.CoordToValue((float)(zoomOutCoord.Y - zoomL), top, height);
+                                            double max = yAx.CoordToValue((float)(zoomOutCoord.Y + zoomR), top, height);
 
                                             if (!yAx.m_bReversed)
                                             {
-                                                yAx.rjvwp = max;
-                                                yAx.rjvwq = min;
+                                                yAx.m_dBeforeZoomMin = max;
+                                                yAx.m_dBeforeZoomMax = min;
                                             }
                                             else
                                             {
-                                                yAx.rjvwp = min;
-                                                yAx.rjvwq = max;
+                                                yAx.m_dBeforeZoomMin = min;
+                                                yAx.m_dBeforeZoomMax = max;
                                             }
                                         }
                                     }
@@ -313,35 +313,35 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                     // Apu-tekstin uusiminen.
                     if (m_autoLabelLocator != null) m_autoLabelLocator.rjsao();
 
-                    rjryk = qgwat.rjryn;
+                    ZoomPanStateInternal = ZoomPanState.Finishing;
                 }
 
 
 
-                lock (rjleg.rjpel)
+                lock (m_Chart.rjpel)
                 {
-                    rjleg.rjpfv--;
+                    m_Chart.rjpfv--;
                 }
 
                 // The count is read after the lock is released.
-                if (rjleg.rjpfv == 0)
+                if (m_Chart.rjpfv == 0)
                 {
-                    rjleg.rjpmy();
+                    m_Chart.rjpmy();
                 }
             }
         }
 
-        internal override void rjxkz()
+        internal override void ResetZoomPanState()
         {
-            base.rjxkz();
+            base.ResetZoomPanState();
 
-            // The base reset runs first, then rjryk is set to rjopa. The zoom sets it to rjryn.
-            rjryk = qgwat.rjopa;
+            // The base reset runs first, then ZoomPanStateInternal is set to rjopa. The zoom sets it to rjryn.
+            ZoomPanStateInternal = ZoomPanState.None;
         }
 
         internal PointFloat rjsie(double dX, double dY, float yTop, float yHeight, AxisX xAxis, AxisY yAxis)
         {
-            if (rjleg == null) return new PointFloat(float.NaN, float.NaN);
+            if (m_Chart == null) return new PointFloat(float.NaN, float.NaN);
 
             PointFloat pointFloat = new PointFloat();
 
@@ -378,7 +378,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
         internal ElvaRo.RenderingDefinitions.PointFloat[] rjsif(PointFloat[] intArray, float yTop, float yHeight, double xMin, double xMax, AxisX xAxis, AxisY yAxis)
         {
             // Null input gives an empty array here, not null.
-            if (intArray == null || rjleg == null) return new ElvaRo.RenderingDefinitions.PointFloat[0];
+            if (intArray == null || m_Chart == null) return new ElvaRo.RenderingDefinitions.PointFloat[0];
 
             int count = intArray.Length;
             PointFloat[] pointFloat = new ElvaRo.WPF.Charting.PointFloat[count];
@@ -387,7 +387,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             if (yAxis.m_scaleType == ScaleType.Linear && xAxis.m_scaleType == ScaleType.Linear)
             {
                 if (xMax - xMin != 0)
-                    xDiff = (rjleg.rjpce - 1 - m_iMarginLeft - m_iMarginRight) / (xMax - xMin);
+                    xDiff = (m_Chart.rbixd - 1 - m_iMarginLeft - m_iMarginRight) / (xMax - xMin);
                 if (yAxis.m_dMaximum - yAxis.m_dMinimum != 0)
                     yDiff = (yHeight - 1) / (yAxis.m_dMaximum - yAxis.m_dMinimum);
 
@@ -396,7 +396,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 float right = yTop + yHeight - 1;
                 if (xAxis.m_bReversed)
                 {
-                    left = rjleg.rjpce - m_iMarginRight;
+                    left = m_Chart.rbixd - m_iMarginRight;
                     xDiff = -xDiff;
                 }
                 if (yAxis.m_bReversed)
@@ -419,10 +419,10 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             if (xAxis.m_scaleType == ScaleType.Linear)
             {
                 if (xMax - xMin != 0)
-                    xDiff = (rjleg.rjpce - 1 - m_iMarginLeft - m_iMarginRight) / (xMax - xMin);
+                    xDiff = (m_Chart.rbixd - 1 - m_iMarginLeft - m_iMarginRight) / (xMax - xMin);
                 if (xAxis.m_bReversed)
                     for (int i = 0; i < count; ++i)
-                        pointFloat[i].X = (rjleg.rjpce) - m_iMarginRight - (float)((intArray[i].X - xMin) * xDiff);
+                        pointFloat[i].X = (m_Chart.rbixd) - m_iMarginRight - (float)((intArray[i].X - xMin) * xDiff);
                 else
                     for (int i = 0; i < count; ++i)
                         pointFloat[i].X = m_iMarginLeft + (float)((intArray[i].X - xMin) * xDiff);
@@ -436,13 +436,13 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                     for (int i = 0; i < count; ++i)
                     {
                         double xVal = intArray[i].X;
-                        pointFloat[i].X = rjleg.rjpce - m_iMarginRight - (float)((xAxis.rjvxv(xVal) - logMax) * (rjleg.rjpce - 1 - m_iMarginLeft - m_iMarginRight) / logDiff);
+                        pointFloat[i].X = m_Chart.rbixd - m_iMarginRight - (float)((xAxis.rjvxv(xVal) - logMax) * (m_Chart.rbixd - 1 - m_iMarginLeft - m_iMarginRight) / logDiff);
                     }
                 else
                     for (int i = 0; i < count; ++i)
                     {
                         double xVal = intArray[i].X;
-                        pointFloat[i].X = m_iMarginLeft + (float)((xAxis.rjvxv(xVal) - logMax) * (rjleg.rjpce - 1 - m_iMarginLeft - m_iMarginRight) / logDiff);
+                        pointFloat[i].X = m_iMarginLeft + (float)((xAxis.rjvxv(xVal) - logMax) * (m_Chart.rbixd - 1 - m_iMarginLeft - m_iMarginRight) / logDiff);
                     }
             }
 
@@ -517,7 +517,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             AnonObj.rjskg = xAxis;
             AnonObj.rjskh = yAxis;
 
-            if (AnonObj.rjmye == null || rjleg == null)
+            if (AnonObj.rjmye == null || m_Chart == null)
             {
                 xyArray = null;
                 return;
@@ -538,7 +538,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 
             if (xMax - AnonObj.rjqmr != 0)
             {
-                AnonObj.rjqmt = (rjleg.rjpce - 1 - m_iMarginLeft - m_iMarginRight) / (xMax - AnonObj.rjqmr);
+                AnonObj.rjqmt = (m_Chart.rbixd - 1 - m_iMarginLeft - m_iMarginRight) / (xMax - AnonObj.rjqmr);
             }
             if (AnonObj.rjskh.m_dMaximum - AnonObj.rjskh.m_dMinimum != 0)
             {
@@ -550,7 +550,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             ElvaRo.RenderingDefinitions.ColorRD white = ElvaRo.RenderingDefinitions.ColorRD.White;
             closure.rjskf = white.rjnsw();
             float left = m_iMarginLeft;
-            float right = rjleg.rjpce - m_iMarginRight;
+            float right = m_Chart.rbixd - m_iMarginRight;
             // With countAlongX zero and both rjwdi and rjwde present, the pixel span, scale and X
             // limits come from the axis instead of the margins. This must happen before the
             // reversal step, which negates whatever scale is set here.
@@ -598,7 +598,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 AnonObj2.rjskn = rjmxv - AnonObj2.rjskl;
                 // The logarithmic X pass gets the transformed start, the transformed span and the
                 // pixel width. The span is negated for a reversed axis.
-                AnonObj2.rjskm = rjleg.rjpce - 1 - m_iMarginLeft - m_iMarginRight;
+                AnonObj2.rjskm = m_Chart.rbixd - 1 - m_iMarginLeft - m_iMarginRight;
                 if (AnonObj2.rjlof.rjskg.m_bReversed)
                 {
                     AnonObj2.rjskn = -AnonObj2.rjskn;
@@ -636,7 +636,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 
         internal void rjsih(int intCount, PointDouble2D[] point, float yTop, float yHeight, double xMin, double xMax, AxisX xAxis, AxisY yAxis, ref ElvaRo.RenderingDefinitions.PointFloat[] outPoints)
         {
-            if (point == null || rjleg == null)
+            if (point == null || m_Chart == null)
             {
                 outPoints = null;
                 return;
@@ -664,7 +664,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             else
             {
                 left = m_iMarginLeft;
-                right = rjleg.rjpce - m_iMarginRight - 1;
+                right = m_Chart.rbixd - m_iMarginRight - 1;
             }
 
             // A transform on the axis supplies the scale directly. Otherwise it is derived from
@@ -676,7 +676,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             else
             {
                 if (xDelta != 0)
-                    xDiff = (rjleg.rjpce - 1 - m_iMarginLeft - m_iMarginRight) / xDelta;
+                    xDiff = (m_Chart.rbixd - 1 - m_iMarginLeft - m_iMarginRight) / xDelta;
             }
 
             float xStart = left;
@@ -724,7 +724,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
         internal ElvaRo.RenderingDefinitions.PointFloat[] rjsii(PointDouble2D[] point, float yTop, float yHeight, double xMin, double xMax, AxisX xAxis, AxisY yAxis)
         {
             // Null input gives null here, unlike rjsif.
-            if (point == null || rjleg == null) return null;
+            if (point == null || m_Chart == null) return null;
 
             int count = point.Length;
             PointFloat[] pointFloat = new ElvaRo.WPF.Charting.PointFloat[count];
@@ -734,7 +734,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             double delta = xMax - xMin;
             if (delta != 0)
             {
-                xDiff = (rjleg.rjpce - 1 - m_iMarginLeft - m_iMarginRight) / delta;
+                xDiff = (m_Chart.rbixd - 1 - m_iMarginLeft - m_iMarginRight) / delta;
             }
             delta = yAxis.m_dMaximum - yAxis.m_dMinimum;
             if (delta != 0)
@@ -745,7 +745,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             float right = yTop + yHeight - 1;
             if (xAxis.m_bReversed)
             {
-                left = rjleg.rjpce - m_iMarginRight;
+                left = m_Chart.rbixd - m_iMarginRight;
                 xDiff = -xDiff;
             }
             if (yAxis.m_bReversed)
@@ -787,7 +787,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             }
             else
             {
-                segWidth = rjleg.rjpce - 1 - m_iMarginLeft - m_iMarginRight;
+                segWidth = m_Chart.rbixd - 1 - m_iMarginLeft - m_iMarginRight;
             }
             double xLogMin = xAxis.rjvxv(xMin);
             double xLogDiff = xAxis.rjvxv(xMax) - xLogMin;
@@ -859,7 +859,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             else if (yxAxis is AxisX)
             {
                 // Only the X branch depends on rjleg, and it returns 0 when rjleg is null.
-                if (rjleg == null) return 0;
+                if (m_Chart == null) return 0;
 
                 // X-selvitys
                 double right = 0;
@@ -871,7 +871,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 }
                 else
                 {
-                    right = rjleg.rjpce - 1 - m_iMarginLeft - m_iMarginRight;
+                    right = m_Chart.rbixd - 1 - m_iMarginLeft - m_iMarginRight;
                 }
                 double blah = 0;
                 if (right != 0)

@@ -878,27 +878,27 @@ namespace ElvaRo.WinForms.Charting
             return result;
             }
 
-        internal static gtasu ToRenderSettings(this RenderOptionsCommon options)
+        internal static ElvaRo.RenderingDefinitions.EngineInitSettings ToRenderSettings(this RenderOptionsCommon options)
             {
-            return new gtasu
+            return new ElvaRo.RenderingDefinitions.EngineInitSettings
                 {
-                ijwen = options.AntiAliasLevel,
-                ijwex = options.m_bD2DEnabled,
-                ijwev = (gtarc)options.m_fontsQuality,
-                ijwep = options.m_bForceDeviceCreateOnResize,
-                ijwew = options.m_gpuPreference,
-                ijwey = options.HeadlessMode,
-                ijweo = options.m_bVSync
+                antiAliasFactor = options.AntiAliasLevel,
+                D2DEnabled = options.m_bD2DEnabled,
+                fontQuality = (ElvaRo.RenderingDefinitions.FontsRenderingQuality)options.m_fontsQuality,
+                forceDeviceCreateOnResize = options.m_bForceDeviceCreateOnResize,
+                gpuPreference = options.m_gpuPreference,
+                HeadlessMode = options.HeadlessMode,
+                waitForVSync = options.m_bVSync
                 };
             }
 
-        internal static gtara ToShading(this ShadeMode mode)
+        internal static ElvaRo.RenderingDefinitions.ShadeMode ToShading(this ShadeMode mode)
             {
             switch(mode)
                 {
-                case ShadeMode.Flat: return gtara.fobke;
+                case ShadeMode.Flat: return ElvaRo.RenderingDefinitions.ShadeMode.Flat;
                 // Every mode other than Flat maps to fobkf.
-                default: return gtara.fobkf;
+                default: return ElvaRo.RenderingDefinitions.ShadeMode.Gouraud;
                 }
             }
 
@@ -1158,21 +1158,21 @@ namespace ElvaRo.WinForms.Charting
                 }
             }
 
-        internal static gtasq ToImageFileFormat(this TargetImageFormat format)
+        internal static ElvaRo.RenderingDefinitions.BitmapSaveFormat ToImageFileFormat(this TargetImageFormat format)
             {
             switch(format)
                 {
-                case TargetImageFormat.Bmp: return gtasq.dciki;
-                case TargetImageFormat.Gif: return gtasq.dcikj;
-                case TargetImageFormat.Jpg: return gtasq.dcikk;
-                case TargetImageFormat.Png: return gtasq.dcikl;
-                case TargetImageFormat.Tif: return gtasq.dcikm;
+                case TargetImageFormat.Bmp: return ElvaRo.RenderingDefinitions.BitmapSaveFormat.Bmp;
+                case TargetImageFormat.Gif: return ElvaRo.RenderingDefinitions.BitmapSaveFormat.Gif;
+                case TargetImageFormat.Jpg: return ElvaRo.RenderingDefinitions.BitmapSaveFormat.Jpg;
+                case TargetImageFormat.Png: return ElvaRo.RenderingDefinitions.BitmapSaveFormat.Png;
+                case TargetImageFormat.Tif: return ElvaRo.RenderingDefinitions.BitmapSaveFormat.Tif;
                 // Svg has no matching member here. It breaks into an attached debugger and then
-                // falls back to gtasq.dcikl.
-                case TargetImageFormat.Svg: { System.Diagnostics.Debugger.Break(); return gtasq.dcikl; }
+                // falls back to ElvaRo.RenderingDefinitions.BitmapSaveFormat.Png.
+                case TargetImageFormat.Svg: { System.Diagnostics.Debugger.Break(); return ElvaRo.RenderingDefinitions.BitmapSaveFormat.Png; }
                 }
-            // Unlisted formats, Emf among them, fall back to gtasq.dciki.
-            return gtasq.dciki;
+            // Unlisted formats, Emf among them, fall back to ElvaRo.RenderingDefinitions.BitmapSaveFormat.Bmp.
+            return ElvaRo.RenderingDefinitions.BitmapSaveFormat.Bmp;
             }
 
         internal static System.Drawing.Imaging.ImageFormat ToImageFormat(this TargetImageFormat format)
@@ -1268,30 +1268,30 @@ namespace ElvaRo.WinForms.Charting
             return toBytes.PackBytes();
             }
 
-        internal static MessageBoxButtons ToMessageBoxButtons(this gtaxc buttons)
+        internal static MessageBoxButtons ToMessageBoxButtons(this ElvaRo.Common.InternalEnums.MessageBoxButtonsCommon buttons)
             {
             switch(buttons)
                 {
-                case gtaxc.fdxuf: return MessageBoxButtons.OK;
-                case gtaxc.fdxug: return MessageBoxButtons.OKCancel;
-                case gtaxc.fdxuh: return MessageBoxButtons.AbortRetryIgnore;
-                case gtaxc.fdxui: return MessageBoxButtons.YesNoCancel;
-                case gtaxc.fdxuj: return MessageBoxButtons.YesNo;
-                case gtaxc.fdxuk: return MessageBoxButtons.RetryCancel;
+                case ElvaRo.Common.InternalEnums.MessageBoxButtonsCommon.OK: return MessageBoxButtons.OK;
+                case ElvaRo.Common.InternalEnums.MessageBoxButtonsCommon.OKCancel: return MessageBoxButtons.OKCancel;
+                case ElvaRo.Common.InternalEnums.MessageBoxButtonsCommon.AbortRetryIgnore: return MessageBoxButtons.AbortRetryIgnore;
+                case ElvaRo.Common.InternalEnums.MessageBoxButtonsCommon.YesNoCancel: return MessageBoxButtons.YesNoCancel;
+                case ElvaRo.Common.InternalEnums.MessageBoxButtonsCommon.YesNo: return MessageBoxButtons.YesNo;
+                case ElvaRo.Common.InternalEnums.MessageBoxButtonsCommon.RetryCancel: return MessageBoxButtons.RetryCancel;
                 }
             // Unlisted values fall back to OK.
             return MessageBoxButtons.OK;
             }
 
-        internal static MessageBoxIcon ToMessageBoxIcon(this gtaxd icon)
+        internal static MessageBoxIcon ToMessageBoxIcon(this ElvaRo.Common.InternalEnums.MessageBoxIconCommon icon)
             {
             switch(icon)
                 {
-                case gtaxd.jnxhg: return MessageBoxIcon.Asterisk;
-                case gtaxd.jnxha: return MessageBoxIcon.Hand;
-                case gtaxd.jnxhe: return MessageBoxIcon.Exclamation;
-                case gtaxd.jnxgz: return MessageBoxIcon.None;
-                case gtaxd.jnxhd: return MessageBoxIcon.Question;
+                case ElvaRo.Common.InternalEnums.MessageBoxIconCommon.Asterisk: return MessageBoxIcon.Asterisk;
+                case ElvaRo.Common.InternalEnums.MessageBoxIconCommon.Hand: return MessageBoxIcon.Hand;
+                case ElvaRo.Common.InternalEnums.MessageBoxIconCommon.Exclamation: return MessageBoxIcon.Exclamation;
+                case ElvaRo.Common.InternalEnums.MessageBoxIconCommon.None: return MessageBoxIcon.None;
+                case ElvaRo.Common.InternalEnums.MessageBoxIconCommon.Question: return MessageBoxIcon.Question;
                 }
             // Unlisted values fall back to no icon.
             return MessageBoxIcon.None;
@@ -1363,7 +1363,7 @@ namespace ElvaRo.WinForms.Charting
             return gtawz.udemg;
             }
 
-        internal static gtass ToImageResource(this System.Drawing.Image image)
+        internal static ElvaRo.RenderingDefinitions.IBitmapData ToImageResource(this System.Drawing.Image image)
             {
             // The image must be a Bitmap; any other Image type throws InvalidCastException here.
             return new BitmapDataWinForms((System.Drawing.Bitmap)image, false);
@@ -1422,9 +1422,9 @@ namespace ElvaRo.WinForms.Charting
                 };
             }
 
-        internal static System.Drawing.Bitmap ToBitmap(this gtass image)
+        internal static System.Drawing.Bitmap ToBitmap(this ElvaRo.RenderingDefinitions.IBitmapData image)
             {
-            return BitmapDataWinForms.ujcmr(image);
+            return BitmapDataWinForms.GetImage(image);
             }
 
         internal static SharedFont ToFontInfo(this System.Drawing.Font font)

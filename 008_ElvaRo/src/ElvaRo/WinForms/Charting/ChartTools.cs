@@ -506,6 +506,23 @@ namespace ElvaRo.WinForms.Charting
             wpfColor = colorRD.ConvertFormatToWpfColor();
         }
 
+        internal static void AssignColor(ref ColorRD colorRD, ColorRD colorToSet, ref System.Drawing.Color color)
+        {
+            colorRD = colorToSet;
+            color = colorRD.ToDrawingColor();
+        }
+
+        internal static void AssignColor(ref ColorRD colorRD, ColorRD colorToSet, ref System.Windows.Media.Color wpfColor)
+        {
+            SetColorAndUpdateColorWPF(ref colorRD, colorToSet, ref wpfColor);
+        }
+
+        internal static void AssignColorUI(ref System.Drawing.Color color, System.Drawing.Color colorToSet, ref ColorRD colorRD)
+        {
+            color = colorToSet;
+            colorRD = color.ColorToRD();
+        }
+
         /// <summary>
         /// Converts RectangleRD to RectangleXY helper structure.
         /// </summary>
@@ -1581,6 +1598,15 @@ namespace ElvaRo.WinForms.Charting
                 (byte)(colorFrom.B + (int)(positionPercents * (colorTo.B - colorFrom.B) / 100.0))
                 );
             return ret;
+        }
+
+        /// <summary>
+        /// The same blend on System.Drawing colours.
+        /// </summary>
+        public static System.Drawing.Color CalcGradient(System.Drawing.Color colorFrom, System.Drawing.Color colorTo, double positionPercents)
+        {
+            Color ret = CalcGradient(Color.FromArgb(colorFrom.A, colorFrom.R, colorFrom.G, colorFrom.B), Color.FromArgb(colorTo.A, colorTo.R, colorTo.G, colorTo.B), positionPercents);
+            return System.Drawing.Color.FromArgb(ret.A, ret.R, ret.G, ret.B);
         }
 
         /// <summary>

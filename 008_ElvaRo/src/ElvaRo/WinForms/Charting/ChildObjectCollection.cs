@@ -11,6 +11,7 @@ using System.Windows.Documents;
 using System.Windows.Threading;
 using System.Windows;
 using System;
+using MessageSeverity = ElvaRo.WPF.BindableCharting.MessageSeverity;
 
 namespace ElvaRo.WinForms.Charting
 {

@@ -210,11 +210,11 @@ namespace ElvaRo.WinForms.Charting
             double valX = x, valY = y;
             this.m_bItemDragged = true;
 
-            if (gtawl.cwnah(this.natiy, false))
+            if (ChartExtensions.IsValid(this.m_Chart, false))
             {
-                if (this.natiy.m_chartType == ActiveView.ViewXY)
+                if (this.m_Chart.m_chartType == ActiveView.ViewXY)
                 {
-                    ViewXY view = this.natiy.m_viewXY;
+                    ViewXY view = this.m_Chart.m_viewXY;
                     AxisX valueAxisX = null;
                     AxisY valueAxisY = null;
 
@@ -274,7 +274,7 @@ namespace ElvaRo.WinForms.Charting
                         valueAxisY.CoordToValue(y, out valY, false);
                     }
                 }
-                else if (this.natiy.m_chartType == ActiveView.ViewPolar)
+                else if (this.m_Chart.m_chartType == ActiveView.ViewPolar)
                 {
                     AxisPolar p = this.m_ownerPolarAxis;
                     if (this.natiw is AxisPolar)
@@ -307,9 +307,9 @@ namespace ElvaRo.WinForms.Charting
                         }
                     }
                 }
-                else if (this.natiy.m_chartType == ActiveView.ViewSmith)
+                else if (this.m_Chart.m_chartType == ActiveView.ViewSmith)
                 {
-                    AxisSmith smith = this.natiy.m_viewSmith.Axis;
+                    AxisSmith smith = this.m_Chart.m_viewSmith.Axis;
                     if (smith == null)
                     {
                         // A Smith view without an axis throws instead of storing pixel values.
@@ -379,7 +379,7 @@ namespace ElvaRo.WinForms.Charting
 		/// <returns>Returns true if event invocation is not cancelled.</returns>
         protected virtual bool InvokeDraggedEvent()
 		{
-			return (gtawl.cwnah(this.natiy, false) && this.natiy.ibiic(this.DraggedByUser, new object[] { this, this.m_tievent.rgtrl }));
+			return (ChartExtensions.IsValid(this.m_Chart, false) && this.m_Chart.ibiic(this.DraggedByUser, new object[] { this, this.m_tievent.rgtrl }));
 		}
 		#endregion
 

@@ -59,10 +59,10 @@ namespace ElvaRo.WinForms.Charting
             // right after construction.
             InitializeComponent();
 			#region Color field
-		ChartTools.SetNode(ref m_color, m_color, ref	this . m_colorUI);
+		ChartTools.AssignColor(ref m_color, m_color, ref	this . m_colorUI);
 		#endregion
 		#region GradientFillColor field
-		ChartTools.SetNode(ref m_colorGradient, m_colorGradient, ref	this . m_colorGradientUI);
+		ChartTools.AssignColor(ref m_colorGradient, m_colorGradient, ref	this . m_colorGradientUI);
 		#endregion
         }
 
@@ -238,7 +238,7 @@ namespace ElvaRo.WinForms.Charting
             set
             {
 				// Sets the UI colour and the rendering colour together.
-				ChartTools.SetNode(ref m_colorUI, value, ref m_color);
+				ChartTools.AssignColorUI(ref m_colorUI, value, ref m_color);
                 this.ExecPropertyChanged(this, this , 0, "");
             }
         }
@@ -252,7 +252,7 @@ namespace ElvaRo.WinForms.Charting
             get { return m_colorGradientUI; }
             set 
 			{ 
-				ChartTools.SetNode(ref m_colorGradientUI, value, ref m_colorGradient);
+				ChartTools.AssignColorUI(ref m_colorGradientUI, value, ref m_colorGradient);
                 this.ExecPropertyChanged(this, this , 0, "");
             }
         }

@@ -50,7 +50,7 @@ namespace ElvaRo.WinForms.Charting
 			#region Color field
 		// Keeps the UI Color and the rendering ColorRD of the line colour in step from
 		// construction on.
-		ChartTools.SetNode(ref m_color, m_color, ref	this . m_colorUI);
+		ChartTools.AssignColor(ref m_color, m_color, ref	this . m_colorUI);
 		#endregion
 		}
 

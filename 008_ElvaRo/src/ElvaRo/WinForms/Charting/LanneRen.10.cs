@@ -23,27 +23,27 @@ namespace ElvaRo.WinForms.Charting
 			if (m_view3D.natxj != null)
 			{
 				RDLight3DList lightList = LightningChart.CreateLightList(m_view3D);
-				m_rd.xwzig(lightList, m_view3D.m_camera.natug);
-				m_rd.xwziu(gtare.oghrl, m_view3D.m_camera.natue);
-				m_rd.xwziu(gtare.oghrm, m_view3D.m_camera.natuh);
-				m_rd.xwziu(gtare.oghrv, SharpDX.Matrix.Identity);
-				m_rd.xwzim(gtaqz.kexwd, true);
-				m_rd.xwzim<gtarb>(gtaqz.CullMode, gtarb.dlhnm);
+				m_rd.SetLighting(lightList, m_view3D.m_camera.natug);
+				m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.View, m_view3D.m_camera.natue);
+				m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.Projection, m_view3D.m_camera.natuh);
+				m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.World, SharpDX.Matrix.Identity);
+				m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.SpecularEnable, true);
+				m_rd.SetRenderState<gtarb>(ElvaRo.RenderingDefinitions.RenderState.CullMode, gtarb.dlhnm);
 				RenderingEngineBase.pogrb material = default(RenderingEngineBase.pogrb);
 				material.cwyhl = this.m_view3D.m_zoomPanOptions.natzj;
-				this.m_rd.xwzih(material);
+				this.m_rd.SetMaterial(material);
 				// The fill is drawn only when its colour has some opacity. The outline geometry is
 				// drawn in either case.
 				if (0 < this.m_view3D.m_zoomPanOptions.natzj.A)
 				{
-					this.m_rd.xwzdj(this.m_view3D.natxj);
+					this.m_rd.DrawWith3DDrawData(this.m_view3D.natxj);
 				}
-				this.m_rd.xwzdj(this.m_view3D.natxk);
-				this.m_rd.xwzim(gtaqz.kexwd, false);
-				this.m_rd.xwzim(gtaqz.kexxd, ColorRD.Black.ToArgb());
-				this.m_rd.xwzih(this.m_view3D.natyp);
-				this.m_rd.xwzcj();
-				this.m_rd.xwzim<gtarb>(gtaqz.CullMode, gtarb.dlhno);
+				this.m_rd.DrawWith3DDrawData(this.m_view3D.natxk);
+				this.m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.SpecularEnable, false);
+				this.m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.kexxd, ColorRD.Black.ToArgb());
+				this.m_rd.SetMaterial(this.m_view3D.natyp);
+				this.m_rd.DisableAuxDepthStencilSurface();
+				this.m_rd.SetRenderState<gtarb>(ElvaRo.RenderingDefinitions.RenderState.CullMode, gtarb.dlhno);
 			}
 		}
 
@@ -61,7 +61,7 @@ namespace ElvaRo.WinForms.Charting
 				default(SharpDX.Vector3),
 				direction * length
 			};
-			DrawData line = this.m_rd.xwzgk(points, true, 1f, gtasb.gnode, LinePattern.Solid, 1, LineAntialias.bvras, color, gtasd.nkutr);
+			DrawData line = this.m_rd.MakeLineDrawData3D(points, true, 1f, gtasb.gnode, LinePattern.Solid, 1, LineAntialias.bvras, color, gtasd.nkutr);
 			this.m_rd.DrawWithDrawData(line);
 			// The line buffer is created and released on every call, so nothing is kept between
 			// frames.
@@ -110,11 +110,11 @@ namespace ElvaRo.WinForms.Charting
 				return;
 			}
 			RDLight3DList lightList = LightningChart.CreateLightList(this.m_view3D);
-			this.m_rd.xwzig(lightList, this.m_view3D.m_camera.natug);
-			this.m_rd.xwziu(gtare.oghrl, this.m_view3D.m_camera.natue);
-			this.m_rd.xwziu(gtare.oghrm, this.m_view3D.m_camera.natuh);
-			this.m_rd.xwzim(gtaqz.kexwd, true);
-			this.m_rd.xwzim<gtarb>(gtaqz.CullMode, gtarb.dlhnm);
+			this.m_rd.SetLighting(lightList, this.m_view3D.m_camera.natug);
+			this.m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.View, this.m_view3D.m_camera.natue);
+			this.m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.Projection, this.m_view3D.m_camera.natuh);
+			this.m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.SpecularEnable, true);
+			this.m_rd.SetRenderState<gtarb>(ElvaRo.RenderingDefinitions.RenderState.CullMode, gtarb.dlhnm);
 			this.m_rd.SetSamplerState(0, RenderingDefinitions.SamplerState.AddressU, TextureAddress.Wrap);
 			this.m_rd.SetSamplerState(0, RenderingDefinitions.SamplerState.AddressV, TextureAddress.Wrap);
 			this.m_rd.SetSamplerState(0, RenderingDefinitions.SamplerState.AddressW, TextureAddress.Wrap);
@@ -142,39 +142,39 @@ namespace ElvaRo.WinForms.Charting
 				if (rectangle.m_bIgnoreDepth != ignoreDepth)
 				{
 					ignoreDepth = rectangle.m_bIgnoreDepth;
-					m_rd.xwzim<ZBufferType>(gtaqz.ZEnable, ignoreDepth ? ZBufferType.Disabled : ZBufferType.Enabled);
-					if (m_rd.xwzbv())
+					m_rd.SetRenderState<ZBufferType>(ElvaRo.RenderingDefinitions.RenderState.ZEnable, ignoreDepth ? ZBufferType.Disabled : ZBufferType.Enabled);
+					if (m_rd.CurrentEffectLoaded())
 					{
-						m_rd.xwzbs();
+						m_rd.CurrentEffectCommitChanges();
 					}
 				}
 				rectangle.srrpq(m_view3D);
 				bool stateChanged = false;
 				ibiom(rectangle, ref stateChanged, new DrawData[] { rectangle.natpf }, true);
-				m_rd.xwziu(gtare.oghrv, rectangle.natwi);
+				m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.World, rectangle.natwi);
 				RectangleFill rectangleFill = rectangle.m_rectangleFill;
 				int alpha = 255;
 				if (rectangleFill.m_bUseImage)
 				{
-					m_rd.xwzim(gtaqz.kexwb, true);
-					m_rd.xwzim<gtarf>(gtaqz.kexzk, gtarf.xwmwv);
-					m_rd.xwzim<gtarf>(gtaqz.kexzl, gtarf.xwmww);
-					m_rd.xwzim<gtarh>(gtaqz.kexzm, gtarh.kmmkt);
+					m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.AlphaBlendEnable, true);
+					m_rd.SetRenderState<gtarf>(ElvaRo.RenderingDefinitions.RenderState.kexzk, gtarf.xwmwv);
+					m_rd.SetRenderState<gtarf>(ElvaRo.RenderingDefinitions.RenderState.kexzl, gtarf.xwmww);
+					m_rd.SetRenderState<gtarh>(ElvaRo.RenderingDefinitions.RenderState.kexzm, gtarh.kmmkt);
 					m_rd.SetSamplerState(0, RenderingDefinitions.SamplerState.MinFilter, RenderingDefinitions.TextureFilter.Linear);
 					m_rd.SetSamplerState(0, RenderingDefinitions.SamplerState.MagFilter, RenderingDefinitions.TextureFilter.Linear);
 					// A texture is created when none exists yet (a negative handle) or when the
 					// engine check on the current handle succeeds. Otherwise the handle cached in
 					// the fill is reused across frames.
-					if (rectangleFill.m_image != null && (rectangleFill.natip < 0 || m_rd.xwzfe(rectangleFill.natip)))
+					if (rectangleFill.m_image != null && (rectangleFill.natip < 0 || m_rd.IsTextureDisposed(rectangleFill.natip)))
 					{
 						rectangleFill.natip = m_rd.CreateTexture(rectangleFill.natiq, rectangleFill.m_iImageAlpha);
 					}
-					m_rd.xwzis(0, rectangleFill.natip);
+					m_rd.SetTexture(0, rectangleFill.natip);
 					alpha = rectangleFill.m_iImageAlpha;
 				}
 				else
 				{
-					m_rd.xwzis(0, -1);
+					m_rd.SetTexture(0, -1);
 				}
 				if (rectangle.IsHighlighted())
 				{
@@ -187,7 +187,7 @@ namespace ElvaRo.WinForms.Charting
 					}
 					else if (rectangle.m_mouseHighlight == Highlight.Simple)
 					{
-						highlightColor = gtawl.cwndp(DefaultColors.SimpleHighlightGradient);
+						highlightColor = ChartExtensions.ColorToRD(DefaultColors.SimpleHighlightGradient);
 					}
 					RenderingEngineBase.pogrb value = default(RenderingEngineBase.pogrb);
 					value.cwyhk = material.cwyhk;
@@ -201,7 +201,7 @@ namespace ElvaRo.WinForms.Charting
 					{
 						value.cwyhl = ColorRD.FromArgb(alpha, value.cwyhl);
 					}
-					m_rd.xwzih(value);
+					m_rd.SetMaterial(value);
 				}
 				else
 				{
@@ -213,10 +213,10 @@ namespace ElvaRo.WinForms.Charting
 						// the stored material keeps its own alpha.
 						rectangleFill.m_material.natti.cwyhl = ColorRD.FromArgb(alpha, rectangleFill.m_material.natti.cwyhl);
 					}
-					m_rd.xwzih(rectangleFill.m_material.natti);
+					m_rd.SetMaterial(rectangleFill.m_material.natti);
 					rectangleFill.m_material.natti.cwyhl = diffuseColor;
 				}
-				m_rd.xwzdj(rectangle.natpf);
+				m_rd.DrawWith3DDrawData(rectangle.natpf);
 				// Filtering is put back to None after each textured rectangle, so the next
 				// rectangle or pass starts without the Linear filter set above.
 				if (rectangleFill.m_bUseImage)
@@ -230,19 +230,19 @@ namespace ElvaRo.WinForms.Charting
 			// passes are not drawn without it.
 			if (ignoreDepth)
 			{
-				m_rd.xwzim<ZBufferType>(gtaqz.ZEnable, ZBufferType.UseZBuffer);
-				if (m_rd.xwzbv())
+				m_rd.SetRenderState<ZBufferType>(ElvaRo.RenderingDefinitions.RenderState.ZEnable, ZBufferType.UseZBuffer);
+				if (m_rd.CurrentEffectLoaded())
 				{
-					m_rd.xwzbs();
+					m_rd.CurrentEffectCommitChanges();
 				}
 			}
-			m_rd.xwzis(0, -1);
-			m_rd.xwziu(gtare.oghrv, m_mtxIdentity);
-			m_rd.xwzim(gtaqz.kexwd, false);
-			m_rd.xwzim(gtaqz.kexxd, ColorRD.Black.ToArgb());
-			m_rd.xwzih(m_view3D.natyp);
-			m_rd.xwzcj();
-			m_rd.xwzim<gtarb>(gtaqz.CullMode, gtarb.dlhno);
+			m_rd.SetTexture(0, -1);
+			m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.World, m_mtxIdentity);
+			m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.SpecularEnable, false);
+			m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.kexxd, ColorRD.Black.ToArgb());
+			m_rd.SetMaterial(m_view3D.natyp);
+			m_rd.DisableAuxDepthStencilSurface();
+			m_rd.SetRenderState<gtarb>(ElvaRo.RenderingDefinitions.RenderState.CullMode, gtarb.dlhno);
 		}
 
 		/// <summary>
@@ -253,8 +253,8 @@ namespace ElvaRo.WinForms.Charting
 		internal static RDLight3DList CreateLightList(View3DBase view)
 		{
 			RDLight3DList lightList = new RDLight3DList();
-			view.natiy.m_iEnabledDirectionalLightCount = 0;
-			view.natiy.m_iEnabledPointLightCount = 0;
+			view.m_Chart.m_iEnabledDirectionalLightCount = 0;
+			view.m_Chart.m_iEnabledPointLightCount = 0;
 			if (view.m_listLights != null)
 			{
 				foreach (Light3D light3D in view.m_listLights)
@@ -264,11 +264,11 @@ namespace ElvaRo.WinForms.Charting
 						lightList.Add(new gtatk(light3D.m_bEnabled, (gtasf)light3D.m_type, light3D.natva, light3D.natvb, light3D.natvc, new PointDouble3D(light3D.m_target.X, light3D.m_target.Y, light3D.m_target.Z), light3D.m_bLocationFromCamera, new PointDouble3D(light3D.m_location.X, light3D.m_location.Y, light3D.m_location.Z), light3D.m_dSpotlightDistribution, light3D.m_dSpotlightConeAngle, light3D.m_dAttn0, light3D.m_dAttn1, light3D.m_dAttn2));
 						if (light3D.m_type == LightType.DirectionalLight)
 						{
-							view.natiy.m_iEnabledDirectionalLightCount++;
+							view.m_Chart.m_iEnabledDirectionalLightCount++;
 						}
 						else
 						{
-							view.natiy.m_iEnabledPointLightCount++;
+							view.m_Chart.m_iEnabledPointLightCount++;
 						}
 					}
 				}
@@ -302,15 +302,15 @@ namespace ElvaRo.WinForms.Charting
 				return;
 			}
 			RDLight3DList lightList = LightningChart.CreateLightList(this.m_view3D);
-			this.m_rd.xwzig(lightList, this.m_view3D.m_camera.natug);
-			this.m_rd.xwziu(gtare.oghrl, this.m_view3D.m_camera.natue);
-			this.m_rd.xwziu(gtare.oghrm, this.m_view3D.m_camera.natuh);
-			this.m_rd.xwzim(gtaqz.kexwd, true);
+			this.m_rd.SetLighting(lightList, this.m_view3D.m_camera.natug);
+			this.m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.View, this.m_view3D.m_camera.natue);
+			this.m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.Projection, this.m_view3D.m_camera.natuh);
+			this.m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.SpecularEnable, true);
 			this.m_rd.SetSamplerState(0, RenderingDefinitions.SamplerState.AddressU, TextureAddress.Wrap);
 			this.m_rd.SetSamplerState(0, RenderingDefinitions.SamplerState.AddressV, TextureAddress.Wrap);
 			this.m_rd.SetSamplerState(0, RenderingDefinitions.SamplerState.AddressW, TextureAddress.Wrap);
 			this.m_rd.EnableAntiAlias(true);
-			this.m_rd.xwzis(0, -1);
+			this.m_rd.SetTexture(0, -1);
 			// Pass 0 draws the opaque polygons and pass 1 the transparent ones, so transparent
 			// surfaces blend over finished opaque geometry. The transparent list is not sorted by
 			// distance here.
@@ -341,7 +341,7 @@ namespace ElvaRo.WinForms.Charting
 							bool stateChanged = false;
 							ibiom(polygon3D, ref stateChanged, new DrawData[] { polygon3D.natpf, polygon3D.natwp }, true);
 							polygon3D.uyhpf(this.m_view3D);
-							m_rd.xwziu(gtare.oghrv, polygon3D.natwi);
+							m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.World, polygon3D.natwi);
 							if (polygon3D.IsHighlighted())
 							{
 								RenderingEngineBase.pogrb material = polygon3D.m_material.natti;
@@ -353,7 +353,7 @@ namespace ElvaRo.WinForms.Charting
 								}
 								else if (polygon3D.m_mouseHighlight == Highlight.Simple)
 								{
-									highlightColor = gtawl.cwndp(DefaultColors.SimpleHighlightGradient);
+									highlightColor = ChartExtensions.ColorToRD(DefaultColors.SimpleHighlightGradient);
 								}
 								RenderingEngineBase.pogrb value = default(RenderingEngineBase.pogrb);
 								value.cwyhk = material.cwyhk;
@@ -361,35 +361,35 @@ namespace ElvaRo.WinForms.Charting
 								value.cwyhm = value.cwyhm.ivhfx(highlightColor, 50.0);
 								value.cwyhn = material.cwyhn;
 								value.cwyho = material.cwyho;
-								m_rd.xwzih(value);
+								m_rd.SetMaterial(value);
 							}
 							else
 							{
-								m_rd.xwzih(polygon3D.m_material.natti);
+								m_rd.SetMaterial(polygon3D.m_material.natti);
 							}
 							// The second buffer is drawn before the main geometry, each with its
 							// own mode on the same state key. The mode is left at dlhno
 							// afterwards.
 							if (polygon3D.natwp != null)
 							{
-								m_rd.xwzim<gtarb>(gtaqz.CullMode, gtarb.dlhnn);
-								m_rd.xwzdj(polygon3D.natwp);
+								m_rd.SetRenderState<gtarb>(ElvaRo.RenderingDefinitions.RenderState.CullMode, gtarb.dlhnn);
+								m_rd.DrawWith3DDrawData(polygon3D.natwp);
 							}
 							if (polygon3D.natpf != null)
 							{
-								m_rd.xwzim<gtarb>(gtaqz.CullMode, gtarb.dlhno);
-								m_rd.xwzdj(polygon3D.natpf);
+								m_rd.SetRenderState<gtarb>(ElvaRo.RenderingDefinitions.RenderState.CullMode, gtarb.dlhno);
+								m_rd.DrawWith3DDrawData(polygon3D.natpf);
 							}
 							ibion(stateChanged);
 						}
 					}
 				}
 			}
-			m_rd.xwziu(gtare.oghrv, m_mtxIdentity);
-			m_rd.xwzim(gtaqz.kexwd, false);
-			m_rd.xwzim(gtaqz.kexxd, ColorRD.Black.ToArgb());
-			m_rd.xwzih(m_view3D.natyp);
-			m_rd.xwzcj();
+			m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.World, m_mtxIdentity);
+			m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.SpecularEnable, false);
+			m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.kexxd, ColorRD.Black.ToArgb());
+			m_rd.SetMaterial(m_view3D.natyp);
+			m_rd.DisableAuxDepthStencilSurface();
 		}
 
 		private int ComparePolygonsByDistance(Polygon3D first, Polygon3D second)
@@ -494,14 +494,14 @@ namespace ElvaRo.WinForms.Charting
 			m_rd.CurrentEffectSetValue(global::gtbbp.ljpln(83869), pointCount);
 			// The counts are written before this call so the shader sees the arrays and their
 			// lengths together. The member fields are updated only after the upload.
-			m_rd.xwzbs();
+			m_rd.CurrentEffectCommitChanges();
 			this.m_iEnabledDirectionalLightCount = directionalCount;
 			this.m_iEnabledPointLightCount = pointCount;
 		}
 
 		internal void SetShaderSwitch(bool enabled)
 		{
-			if (this.m_rd == null || !this.m_rd.xwzbv())
+			if (this.m_rd == null || !this.m_rd.CurrentEffectLoaded())
 			{
 				return;
 			}
@@ -543,14 +543,14 @@ namespace ElvaRo.WinForms.Charting
 		{
 			if (this.lmtbs.natyd == null)
 			{
-				this.lmtbs.natyd = this.m_rd.xwzfn(2f, 2f, 2f, new SharpDX.Vector3((float)this.lmtbs.m_camera.m_target.m_dX, (float)this.lmtbs.m_camera.m_target.m_dY, (float)this.lmtbs.m_camera.m_target.m_dZ), ColorRD.Red);
+				this.lmtbs.natyd = this.m_rd.MakeBoxDrawData3D(2f, 2f, 2f, new SharpDX.Vector3((float)this.lmtbs.m_camera.m_target.m_dX, (float)this.lmtbs.m_camera.m_target.m_dY, (float)this.lmtbs.m_camera.m_target.m_dZ), ColorRD.Red);
 			}
 			RDLight3DList lightList = LightningChart.CreateLightList(this.lmtbs);
-			this.m_rd.xwzig(lightList, this.lmtbs.m_camera.natug);
-			this.m_rd.xwziu(gtare.oghrl, this.lmtbs.m_camera.natue);
-			this.m_rd.xwziu(gtare.oghrm, this.lmtbs.m_camera.natuh);
-			this.m_rd.xwzdj(this.lmtbs.natyd);
-			this.m_rd.xwzcj();
+			this.m_rd.SetLighting(lightList, this.lmtbs.m_camera.natug);
+			this.m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.View, this.lmtbs.m_camera.natue);
+			this.m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.Projection, this.lmtbs.m_camera.natuh);
+			this.m_rd.DrawWith3DDrawData(this.lmtbs.natyd);
+			this.m_rd.DisableAuxDepthStencilSurface();
 			this.lmtbs.natyd.Dispose();
 			this.lmtbs.natyd = null;
 		}
@@ -570,8 +570,8 @@ namespace ElvaRo.WinForms.Charting
 				return;
 			}
 			RDLight3DList lightList = LightningChart.CreateLightList(this.m_view3D);
-			this.m_rd.xwzig(lightList, this.m_view3D.m_camera.natug);
-			this.m_rd.xwzim(gtaqz.kexwd, true);
+			this.m_rd.SetLighting(lightList, this.m_view3D.m_camera.natug);
+			this.m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.SpecularEnable, true);
 			foreach (WallBase wallBase in this.m_view3D.natwz)
 			{
 				if (frontWalls)
@@ -591,9 +591,9 @@ namespace ElvaRo.WinForms.Charting
 			}
 			// The view's default material and the lighting-off state are restored between the two
 			// loops, so the second loop draws without lighting.
-			this.m_rd.xwzih(this.m_view3D.natyp);
-			this.m_rd.xwzim(gtaqz.kexwd, false);
-			this.m_rd.xwzim(gtaqz.kexxd, ColorRD.Black.ToArgb());
+			this.m_rd.SetMaterial(this.m_view3D.natyp);
+			this.m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.SpecularEnable, false);
+			this.m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.kexxd, ColorRD.Black.ToArgb());
 			using (List<WallBase>.Enumerator enumerator = this.m_view3D.natwz.GetEnumerator())
 			{
 				while (enumerator.MoveNext())
@@ -612,7 +612,7 @@ namespace ElvaRo.WinForms.Charting
 					}
 				}
 			}
-			this.m_rd.xwzcj();
+			this.m_rd.DisableAuxDepthStencilSurface();
 		}
 
 		private void RenderAnnotations3D(RectangleRD viewport)
@@ -694,25 +694,25 @@ namespace ElvaRo.WinForms.Charting
 						// that follows.
 						RectangleRD viewRectangle = view.natog;
 						view.ysdal();
-						this.m_rd.xwzhs(false);
+						this.m_rd.PrepareFor3D(false);
 						this.m_rd.qodnp(view.m_camera.natuo);
-						this.m_rd.xwziu(gtare.oghrv, SharpDX.Matrix.Identity);
-						this.m_rd.xwzim(gtaqz.ZEnable, true);
-						this.m_rd.xwzjw(viewRectangle);
+						this.m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.World, SharpDX.Matrix.Identity);
+						this.m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.ZEnable, true);
+						this.m_rd.SetViewPort(viewRectangle);
 						this.m_rd.DrawWithDrawData(annotation3DBase.navef);
-						this.m_rd.xwzjw(viewport);
+						this.m_rd.SetViewPort(viewport);
 						view.ysdal();
 						this.m_rd.qodnp(view.m_camera.natuo);
-						this.m_rd.xwzal();
+						this.m_rd.EndRenderWPF();
 					}
 				}
 				this.ibiit(annotation3DBase, renderItems);
 			}
 			// All annotation items are drawn in one batch after the loop and then disposed, so
 			// none of them outlive this frame.
-			this.m_rd.xwzdb(renderItems, false);
+			this.m_rd.DrawRotatedStringBatch(renderItems, false);
 			ExtensionsClass.DisposeAllAndClear<BatchTextDrawItem>(renderItems);
-			this.m_rd.xwzim(gtaqz.ZEnable, false);
+			this.m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.ZEnable, false);
 		}
 	}
 }

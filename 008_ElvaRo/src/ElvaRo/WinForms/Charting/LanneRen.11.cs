@@ -33,7 +33,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
         {
             // Always non-null. The list stays empty when the series or its title is hidden.
             titleTexts = new List<BatchTextDrawItem>();
-            bool directX11 = m_rd.xwzbv();
+            bool directX11 = m_rd.CurrentEffectLoaded();
             if (series.m_bVisible)
             {
                 // If any of the three axes is missing, the geometry is marked for rebuilding.
@@ -70,7 +70,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                     else
                     {
                         series.natjj = true;
-                        color = gtawl.cwndp(DefaultColors.SimpleHighlightGradient);
+                        color = ChartExtensions.ColorToRD(DefaultColors.SimpleHighlightGradient);
                     }
                     // Only the diffuse colour is tinted for highlighting. Ambient and specular
                     // stay as the material has them.
@@ -84,7 +84,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                 }
                 // The view material is the default for every pass. Only the bitmap branch switches
                 // away from it, and it restores it afterwards.
-                m_rd.xwzih(m_view3D.natyp);
+                m_rd.SetMaterial(m_view3D.natyp);
                 if (directX11)
                 {
                     m_rd.CurrentEffectSetValue("AmbientColor", gtatt.asgdw(material.cwyhl));
@@ -100,7 +100,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                     // Starts each series at 0. Branches that need another normals mode set it
                     // themselves, and the end of the method puts 0 back.
                     m_rd.CurrentEffectSetValue("CalculateSurfaceNormalsOption", 0);
-                    m_rd.xwzbs();
+                    m_rd.CurrentEffectCommitChanges();
                 }
                 bool showContours = series.ksoht();
                 bool coloredContours = series.ksohu();
@@ -114,13 +114,13 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                 // With suppressed lighting, a null list is passed in place of the scene lights.
                 if (!series.m_bSuppressLighting)
                 {
-                    m_rd.xwzig(light3DList, m_view3D.m_camera.natug);
+                    m_rd.SetLighting(light3DList, m_view3D.m_camera.natug);
                 }
                 else
                 {
-                    m_rd.xwzig(null, m_view3D.m_camera.natug);
+                    m_rd.SetLighting(null, m_view3D.m_camera.natug);
                 }
-                m_rd.xwzim(gtaqz.kexwd, val: true);
+                m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.SpecularEnable, val: true);
                 bool switchBlendParamsToDefault = false;
                 // nauoh is passed as a one-element array. ibiom may set
                 // switchBlendParamsToDefault, and that flag later decides whether xwzkd runs.
@@ -135,7 +135,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                         // at all. The other fill styles fall back to a plain xwzdj draw of nauoh.
                         if (series.m_bitmapFill != null && series.m_bitmapFill.m_image != null && directX11)
                         {
-                            m_rd.xwzbw("LightPointSCe_UVInGrid");
+                            m_rd.CurrentEffectSetTechnique("LightPointSCe_UVInGrid");
                             ibipq(series.m_palette);
                             // In the shader fill branches, SpecularColor and SpecularExponent are
                             // overwritten with naupd and half the zone height. The material values
@@ -160,16 +160,16 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                             // A negative natip means no texture has been made yet. The texture is
                             // also rebuilt whenever xwzfe(natip) returns true, and the new handle
                             // is kept on the fill.
-                            if (bitmapFill.natip < 0 || m_rd.xwzfe(bitmapFill.natip))
+                            if (bitmapFill.natip < 0 || m_rd.IsTextureDisposed(bitmapFill.natip))
                             {
                                 bitmapFill.natip = m_rd.CreateTexture(bitmapFill.natiq, bitmapFill.m_iImageAlpha);
                             }
-                            m_rd.xwzby("SpecularTexture", bitmapFill.natip);
-                            m_rd.xwzbs();
+                            m_rd.CurrentEffectSetTexture("SpecularTexture", bitmapFill.natip);
+                            m_rd.CurrentEffectCommitChanges();
                             // Bitmap fill alone switches to the series material here. It must be
                             // switched back to the view material afterwards, or later draws keep
                             // it.
-                            m_rd.xwzih(material);
+                            m_rd.SetMaterial(material);
                             // All three address modes are set the same way for sampler slot 0,
                             // which the bitmap texture uses.
                             m_rd.SetSamplerState(0, SamplerState.AddressU, TextureAddress.uoavw);
@@ -187,27 +187,27 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                                 m_rd.SetSamplerState(0, SamplerState.MinFilter, TextureFilter.None);
                                 m_rd.SetSamplerState(0, SamplerState.MagFilter, TextureFilter.None);
                             }
-                            m_rd.xwzbq();
-                            m_rd.xwzbr(0);
+                            m_rd.CurrentEffectBegin();
+                            m_rd.CurrentEffectBeginPass(0);
                             ibipu(series);
-                            if (!m_rd.xwzdo(series.nauoh))
+                            if (!m_rd.DrawWithVertexAndIndexBufferData3D(series.nauoh))
                             {
-                                m_rd.xwzdj(series.nauoh);
+                                m_rd.DrawWith3DDrawData(series.nauoh);
                             }
-                            m_rd.xwzbu();
-                            m_rd.xwzbt();
+                            m_rd.CurrentEffectEndPass();
+                            m_rd.CurrentEffectEnd();
                             // Unbinds the texture and sampler slot 0, then restores the view
                             // material, so later passes do not sample this bitmap.
-                            m_rd.xwzby("SpecularTexture", -1);
-                            m_rd.xwzis(0, -1);
-                            m_rd.xwzih(m_view3D.natyp);
+                            m_rd.CurrentEffectSetTexture("SpecularTexture", -1);
+                            m_rd.SetTexture(0, -1);
+                            m_rd.SetMaterial(m_view3D.natyp);
                         }
                     }
                     else if (series.m_fillStyle == SurfaceFillStyle.Toned)
                     {
                         if (directX11)
                         {
-                            m_rd.xwzbw("LightPointSCe_UVInGrid");
+                            m_rd.CurrentEffectSetTechnique("LightPointSCe_UVInGrid");
                             m_rd.CurrentEffectSetValue("ReflectedVectorInHG", gtatt.asgdw(series.naufy));
                             m_rd.CurrentEffectSetValue("SpecularColor", gtatt.asgdw(series.naupd));
                             m_rd.CurrentEffectSetValue("SpecularExponent", (float)(fastContourZoneHeight / 2.0));
@@ -231,27 +231,27 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                             {
                                 m_rd.CurrentEffectSetValue("OptionsSCeFC", 7);
                             }
-                            m_rd.xwzbs();
-                            m_rd.xwzbq();
-                            m_rd.xwzbr(0);
+                            m_rd.CurrentEffectCommitChanges();
+                            m_rd.CurrentEffectBegin();
+                            m_rd.CurrentEffectBeginPass(0);
                             ibipu(series);
-                            if (!m_rd.xwzdo(series.nauoh))
+                            if (!m_rd.DrawWithVertexAndIndexBufferData3D(series.nauoh))
                             {
-                                m_rd.xwzdj(series.nauoh);
+                                m_rd.DrawWith3DDrawData(series.nauoh);
                             }
-                            m_rd.xwzbu();
-                            m_rd.xwzbt();
+                            m_rd.CurrentEffectEndPass();
+                            m_rd.CurrentEffectEnd();
                         }
-                        else if (!m_rd.xwzdo(series.nauoh))
+                        else if (!m_rd.DrawWithVertexAndIndexBufferData3D(series.nauoh))
                         {
-                            m_rd.xwzdj(series.nauoh);
+                            m_rd.DrawWith3DDrawData(series.nauoh);
                         }
                     }
                     else if (series.m_fillStyle == SurfaceFillStyle.FromSurfacePoints)
                     {
                         if (directX11)
                         {
-                            m_rd.xwzbw("LightPointSCe_UVInGrid");
+                            m_rd.CurrentEffectSetTechnique("LightPointSCe_UVInGrid");
                             ibipq(series.m_palette);
                             m_rd.CurrentEffectSetValue("SpecularColor", gtatt.asgdw(series.naupd));
                             m_rd.CurrentEffectSetValue("SpecularExponent", (float)(fastContourZoneHeight / 2.0));
@@ -271,27 +271,27 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                                 m_rd.CurrentEffectSetValue("OptionsSCeFC", 4);
                             }
                             m_rd.CurrentEffectSetValue("ColorSaturation", (float)(series.m_dColorSaturation / 100.0));
-                            m_rd.xwzbs();
-                            m_rd.xwzbq();
-                            m_rd.xwzbr(0);
+                            m_rd.CurrentEffectCommitChanges();
+                            m_rd.CurrentEffectBegin();
+                            m_rd.CurrentEffectBeginPass(0);
                             ibipu(series);
-                            if (!m_rd.xwzdo(series.nauoh))
+                            if (!m_rd.DrawWithVertexAndIndexBufferData3D(series.nauoh))
                             {
-                                m_rd.xwzdj(series.nauoh);
+                                m_rd.DrawWith3DDrawData(series.nauoh);
                             }
-                            m_rd.xwzbu();
-                            m_rd.xwzbt();
+                            m_rd.CurrentEffectEndPass();
+                            m_rd.CurrentEffectEnd();
                         }
-                        else if (!m_rd.xwzdo(series.nauoh))
+                        else if (!m_rd.DrawWithVertexAndIndexBufferData3D(series.nauoh))
                         {
-                            m_rd.xwzdj(series.nauoh);
+                            m_rd.DrawWith3DDrawData(series.nauoh);
                         }
                     }
                     else if (series.m_fillStyle == SurfaceFillStyle.PalettedByY)
                     {
                         if (directX11)
                         {
-                            m_rd.xwzbw("LightPointSCe_UVInGrid");
+                            m_rd.CurrentEffectSetTechnique("LightPointSCe_UVInGrid");
                             ibipq(series.m_palette);
                             m_rd.CurrentEffectSetValue("SpecularColor", gtatt.asgdw(series.naupd));
                             m_rd.CurrentEffectSetValue("SpecularExponent", (float)(fastContourZoneHeight / 2.0));
@@ -329,27 +329,27 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                                 m_rd.CurrentEffectSetValue("OptionsSCeFC", 15);
                             }
                             m_rd.CurrentEffectSetValue("ColorSaturation", (float)(series.m_dColorSaturation / 100.0));
-                            m_rd.xwzbs();
-                            m_rd.xwzbq();
-                            m_rd.xwzbr(0);
+                            m_rd.CurrentEffectCommitChanges();
+                            m_rd.CurrentEffectBegin();
+                            m_rd.CurrentEffectBeginPass(0);
                             ibipu(series);
-                            if (!m_rd.xwzdo(series.nauoh))
+                            if (!m_rd.DrawWithVertexAndIndexBufferData3D(series.nauoh))
                             {
-                                m_rd.xwzdj(series.nauoh);
+                                m_rd.DrawWith3DDrawData(series.nauoh);
                             }
-                            m_rd.xwzbu();
-                            m_rd.xwzbt();
+                            m_rd.CurrentEffectEndPass();
+                            m_rd.CurrentEffectEnd();
                         }
-                        else if (!m_rd.xwzdo(series.nauoh))
+                        else if (!m_rd.DrawWithVertexAndIndexBufferData3D(series.nauoh))
                         {
-                            m_rd.xwzdj(series.nauoh);
+                            m_rd.DrawWith3DDrawData(series.nauoh);
                         }
                     }
                     else if (series.m_fillStyle == SurfaceFillStyle.PalettedByValue)
                     {
                         if (directX11)
                         {
-                            m_rd.xwzbw("LightPointSCe_UVInGrid");
+                            m_rd.CurrentEffectSetTechnique("LightPointSCe_UVInGrid");
                             ibipq(series.m_palette);
                             m_rd.CurrentEffectSetValue("SpecularColor", gtatt.asgdw(series.naupd));
                             m_rd.CurrentEffectSetValue("SpecularExponent", (float)(fastContourZoneHeight / 2.0));
@@ -388,27 +388,27 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                                 m_rd.CurrentEffectSetValue("OptionsSCeFC", 15);
                             }
                             m_rd.CurrentEffectSetValue("ColorSaturation", (float)(series.m_dColorSaturation / 100.0));
-                            m_rd.xwzbs();
-                            m_rd.xwzbq();
-                            m_rd.xwzbr(0);
+                            m_rd.CurrentEffectCommitChanges();
+                            m_rd.CurrentEffectBegin();
+                            m_rd.CurrentEffectBeginPass(0);
                             ibipu(series);
-                            if (!m_rd.xwzdo(series.nauoh))
+                            if (!m_rd.DrawWithVertexAndIndexBufferData3D(series.nauoh))
                             {
-                                m_rd.xwzdj(series.nauoh);
+                                m_rd.DrawWith3DDrawData(series.nauoh);
                             }
-                            m_rd.xwzbu();
-                            m_rd.xwzbt();
+                            m_rd.CurrentEffectEndPass();
+                            m_rd.CurrentEffectEnd();
                         }
-                        else if (!m_rd.xwzdo(series.nauoh))
+                        else if (!m_rd.DrawWithVertexAndIndexBufferData3D(series.nauoh))
                         {
-                            m_rd.xwzdj(series.nauoh);
+                            m_rd.DrawWith3DDrawData(series.nauoh);
                         }
                     }
                     else if (series.m_fillStyle == SurfaceFillStyle.NoFill)
                     {
                         if (directX11)
                         {
-                            m_rd.xwzbw("LightPointSCe_UVInGrid");
+                            m_rd.CurrentEffectSetTechnique("LightPointSCe_UVInGrid");
                             ibipq(series.m_palette);
                             m_rd.CurrentEffectSetValue("SpecularColor", gtatt.asgdw(series.naupd));
                             m_rd.CurrentEffectSetValue("SpecularExponent", (float)(fastContourZoneHeight / 2.0));
@@ -425,26 +425,26 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                                 m_rd.CurrentEffectSetValue("OptionsSCeFC", 3);
                             }
                             m_rd.CurrentEffectSetValue("ColorSaturation", (float)(series.m_dColorSaturation / 100.0));
-                            m_rd.xwzbs();
-                            m_rd.xwzbq();
-                            m_rd.xwzbr(0);
+                            m_rd.CurrentEffectCommitChanges();
+                            m_rd.CurrentEffectBegin();
+                            m_rd.CurrentEffectBeginPass(0);
                             ibipu(series);
-                            if (!m_rd.xwzdo(series.nauoh))
+                            if (!m_rd.DrawWithVertexAndIndexBufferData3D(series.nauoh))
                             {
-                                m_rd.xwzdj(series.nauoh);
+                                m_rd.DrawWith3DDrawData(series.nauoh);
                             }
-                            m_rd.xwzbu();
-                            m_rd.xwzbt();
+                            m_rd.CurrentEffectEndPass();
+                            m_rd.CurrentEffectEnd();
                         }
-                        else if (!m_rd.xwzdo(series.nauoh))
+                        else if (!m_rd.DrawWithVertexAndIndexBufferData3D(series.nauoh))
                         {
-                            m_rd.xwzdj(series.nauoh);
+                            m_rd.DrawWith3DDrawData(series.nauoh);
                         }
                     }
                 }
                 ibion(switchBlendParamsToDefault);
                 // Set again after the fill passes and ibion, before any wireframe pass.
-                m_rd.xwzim(gtaqz.kexwd, val: true);
+                m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.SpecularEnable, val: true);
                 // The four wireframe kinds are exclusive, and the first test that holds wins. In
                 // each, lines wider than 1.0 with ksohs() go through the shader with
                 // WireThickness. All other lines take the plain draw.
@@ -456,7 +456,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                         // plain-line fallback in this branch.
                         if (directX11)
                         {
-                            m_rd.xwzbw("LightPointSCe_UVInGrid");
+                            m_rd.CurrentEffectSetTechnique("LightPointSCe_UVInGrid");
                             m_rd.CurrentEffectSetValue("OptionsSCeFC", 19);
                             m_rd.CurrentEffectSetValue("CalculateSurfaceNormalsOption", 2);
                             m_rd.CurrentEffectSetValue("WireThickness", (float)series.m_lineStyleWireframe.m_dWidth);
@@ -464,18 +464,18 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                             // Both camera matrices must be in place before any wire or contour
                             // draw. Every draw path sets them again rather than relying on an
                             // earlier pass.
-                            m_rd.xwziu(gtare.oghrl, m_view3D.m_camera.natue);
-                            m_rd.xwziu(gtare.oghrm, m_view3D.m_camera.natuh);
-                            m_rd.xwzbs();
+                            m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.View, m_view3D.m_camera.natue);
+                            m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.Projection, m_view3D.m_camera.natuh);
+                            m_rd.CurrentEffectCommitChanges();
                             // techf is set only around this draw and replaced by techg straight
                             // after, so nauov never leaves techf active for later passes.
                             if (series.nauov)
                             {
-                                m_rd.xwzim(gtaqz.ZEnable, ZBufferType.techf);
+                                m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.ZEnable, ZBufferType.techf);
                             }
                             ibiqn(series.m_lineStyleWireframe.m_enumLineOptimization == LineOptimization.NormalWithShading);
-                            m_rd.xwzbq();
-                            m_rd.xwzbr(0);
+                            m_rd.CurrentEffectBegin();
+                            m_rd.CurrentEffectBeginPass(0);
                             ibipu(series);
                             if (series.nauot != null)
                             {
@@ -483,23 +483,23 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                             }
                             else
                             {
-                                m_rd.xwzdj(series.nauoi);
+                                m_rd.DrawWith3DDrawData(series.nauoi);
                             }
-                            m_rd.xwzbu();
-                            m_rd.xwzbt();
+                            m_rd.CurrentEffectEndPass();
+                            m_rd.CurrentEffectEnd();
                             if (series.nauov)
                             {
-                                m_rd.xwzim(gtaqz.ZEnable, ZBufferType.UseZBuffer);
+                                m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.ZEnable, ZBufferType.UseZBuffer);
                             }
                         }
                     }
                     else
                     {
-                        m_rd.xwziu(gtare.oghrl, m_view3D.m_camera.natue);
-                        m_rd.xwziu(gtare.oghrm, m_view3D.m_camera.natuh);
+                        m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.View, m_view3D.m_camera.natue);
+                        m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.Projection, m_view3D.m_camera.natuh);
                         if (series.nauov)
                         {
-                            m_rd.xwzim(gtaqz.ZEnable, ZBufferType.techf);
+                            m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.ZEnable, ZBufferType.techf);
                         }
                         ibiqn(series.m_lineStyleWireframe.m_enumLineOptimization == LineOptimization.NormalWithShading);
                         ibipu(series);
@@ -509,11 +509,11 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                         }
                         else
                         {
-                            m_rd.xwzdj(series.nauoi);
+                            m_rd.DrawWith3DDrawData(series.nauoi);
                         }
                         if (series.nauov)
                         {
-                            m_rd.xwzim(gtaqz.ZEnable, ZBufferType.UseZBuffer);
+                            m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.ZEnable, ZBufferType.UseZBuffer);
                         }
                     }
                 }
@@ -523,22 +523,22 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                     {
                         if (directX11)
                         {
-                            m_rd.xwzbw("LightPointSCe_UVInGrid");
+                            m_rd.CurrentEffectSetTechnique("LightPointSCe_UVInGrid");
                             // Unlike option 19 above, no WireColor is set here. The shader keeps
                             // whatever value was set last.
                             m_rd.CurrentEffectSetValue("OptionsSCeFC", 20);
                             m_rd.CurrentEffectSetValue("CalculateSurfaceNormalsOption", 2);
                             m_rd.CurrentEffectSetValue("WireThickness", (float)series.m_lineStyleWireframe.m_dWidth);
-                            m_rd.xwziu(gtare.oghrl, m_view3D.m_camera.natue);
-                            m_rd.xwziu(gtare.oghrm, m_view3D.m_camera.natuh);
-                            m_rd.xwzbs();
+                            m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.View, m_view3D.m_camera.natue);
+                            m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.Projection, m_view3D.m_camera.natuh);
+                            m_rd.CurrentEffectCommitChanges();
                             if (series.nauov)
                             {
-                                m_rd.xwzim(gtaqz.ZEnable, ZBufferType.techf);
+                                m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.ZEnable, ZBufferType.techf);
                             }
                             ibiqn(series.m_lineStyleWireframe.m_enumLineOptimization == LineOptimization.NormalWithShading);
-                            m_rd.xwzbq();
-                            m_rd.xwzbr(0);
+                            m_rd.CurrentEffectBegin();
+                            m_rd.CurrentEffectBeginPass(0);
                             ibipu(series);
                             if (series.nauot != null)
                             {
@@ -546,13 +546,13 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                             }
                             else
                             {
-                                m_rd.xwzdj(series.nauoi);
+                                m_rd.DrawWith3DDrawData(series.nauoi);
                             }
-                            m_rd.xwzbu();
-                            m_rd.xwzbt();
+                            m_rd.CurrentEffectEndPass();
+                            m_rd.CurrentEffectEnd();
                             if (series.nauov)
                             {
-                                m_rd.xwzim(gtaqz.ZEnable, ZBufferType.UseZBuffer);
+                                m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.ZEnable, ZBufferType.UseZBuffer);
                             }
                         }
                     }
@@ -562,13 +562,13 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                         // is suppressed. The fill passes may have run with other settings.
                         if (!series.m_bSuppressLighting)
                         {
-                            m_rd.xwzig(light3DList, m_view3D.m_camera.natug);
+                            m_rd.SetLighting(light3DList, m_view3D.m_camera.natug);
                         }
-                        m_rd.xwziu(gtare.oghrl, m_view3D.m_camera.natue);
-                        m_rd.xwziu(gtare.oghrm, m_view3D.m_camera.natuh);
+                        m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.View, m_view3D.m_camera.natue);
+                        m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.Projection, m_view3D.m_camera.natuh);
                         if (series.nauov)
                         {
-                            m_rd.xwzim(gtaqz.ZEnable, ZBufferType.techf);
+                            m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.ZEnable, ZBufferType.techf);
                         }
                         ibiqn(series.m_lineStyleWireframe.m_enumLineOptimization == LineOptimization.NormalWithShading);
                         ibipu(series);
@@ -578,11 +578,11 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                         }
                         else
                         {
-                            m_rd.xwzdj(series.nauoi);
+                            m_rd.DrawWith3DDrawData(series.nauoi);
                         }
                         if (series.nauov)
                         {
-                            m_rd.xwzim(gtaqz.ZEnable, ZBufferType.UseZBuffer);
+                            m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.ZEnable, ZBufferType.UseZBuffer);
                         }
                     }
                 }
@@ -590,7 +590,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                 {
                     if (directX11)
                     {
-                        m_rd.xwzbw("LightPointSCe_UVInGrid");
+                        m_rd.CurrentEffectSetTechnique("LightPointSCe_UVInGrid");
                         if (series.m_lineStyleWireframe.m_dWidth > 1.0 && series.ksohs())
                         {
                             // Palette-coloured wire uses option 21 for a continuous palette and 22
@@ -623,16 +623,16 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                             }
                         }
                         ibipr(series);
-                        m_rd.xwziu(gtare.oghrl, m_view3D.m_camera.natue);
-                        m_rd.xwziu(gtare.oghrm, m_view3D.m_camera.natuh);
+                        m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.View, m_view3D.m_camera.natue);
+                        m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.Projection, m_view3D.m_camera.natuh);
                         if (series.nauov)
                         {
-                            m_rd.xwzim(gtaqz.ZEnable, ZBufferType.techf);
+                            m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.ZEnable, ZBufferType.techf);
                         }
                         ibiqn(series.m_lineStyleWireframe.m_enumLineOptimization == LineOptimization.NormalWithShading);
-                        m_rd.xwzbs();
-                        m_rd.xwzbq();
-                        m_rd.xwzbr(0);
+                        m_rd.CurrentEffectCommitChanges();
+                        m_rd.CurrentEffectBegin();
+                        m_rd.CurrentEffectBeginPass(0);
                         ibipu(series);
                         if (series.nauot != null)
                         {
@@ -640,13 +640,13 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                         }
                         else
                         {
-                            m_rd.xwzdj(series.nauoi);
+                            m_rd.DrawWith3DDrawData(series.nauoi);
                         }
-                        m_rd.xwzbu();
-                        m_rd.xwzbt();
+                        m_rd.CurrentEffectEndPass();
+                        m_rd.CurrentEffectEnd();
                         if (series.nauov)
                         {
-                            m_rd.xwzim(gtaqz.ZEnable, ZBufferType.UseZBuffer);
+                            m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.ZEnable, ZBufferType.UseZBuffer);
                         }
                     }
                     else
@@ -658,7 +658,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                         }
                         else
                         {
-                            m_rd.xwzdj(series.nauoi);
+                            m_rd.DrawWith3DDrawData(series.nauoi);
                         }
                     }
                 }
@@ -666,7 +666,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                 {
                     if (directX11)
                     {
-                        m_rd.xwzbw("LightPointSCe_UVInGrid");
+                        m_rd.CurrentEffectSetTechnique("LightPointSCe_UVInGrid");
                         if (series.m_lineStyleWireframe.m_dWidth > 1.0 && series.ksohs())
                         {
                             if (series.m_palette.m_type == SurfacePaletteType.Continuous)
@@ -704,16 +704,16 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                             }
                         }
                         ibipr(series);
-                        m_rd.xwziu(gtare.oghrl, m_view3D.m_camera.natue);
-                        m_rd.xwziu(gtare.oghrm, m_view3D.m_camera.natuh);
+                        m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.View, m_view3D.m_camera.natue);
+                        m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.Projection, m_view3D.m_camera.natuh);
                         if (series.nauov)
                         {
-                            m_rd.xwzim(gtaqz.ZEnable, ZBufferType.techf);
+                            m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.ZEnable, ZBufferType.techf);
                         }
                         ibiqn(series.m_lineStyleWireframe.m_enumLineOptimization == LineOptimization.NormalWithShading);
-                        m_rd.xwzbs();
-                        m_rd.xwzbq();
-                        m_rd.xwzbr(0);
+                        m_rd.CurrentEffectCommitChanges();
+                        m_rd.CurrentEffectBegin();
+                        m_rd.CurrentEffectBeginPass(0);
                         ibipu(series);
                         if (series.nauot != null)
                         {
@@ -721,13 +721,13 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                         }
                         else
                         {
-                            m_rd.xwzdj(series.nauoi);
+                            m_rd.DrawWith3DDrawData(series.nauoi);
                         }
-                        m_rd.xwzbu();
-                        m_rd.xwzbt();
+                        m_rd.CurrentEffectEndPass();
+                        m_rd.CurrentEffectEnd();
                         if (series.nauov)
                         {
-                            m_rd.xwzim(gtaqz.ZEnable, ZBufferType.UseZBuffer);
+                            m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.ZEnable, ZBufferType.UseZBuffer);
                         }
                     }
                     else
@@ -740,7 +740,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                         }
                         else
                         {
-                            m_rd.xwzdj(series.nauoi);
+                            m_rd.DrawWith3DDrawData(series.nauoi);
                         }
                     }
                 }
@@ -749,14 +749,14 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                 ibiqn(val: true);
                 if (switchBlendParamsToDefault)
                 {
-                    m_rd.xwzkd();
+                    m_rd.RestoreFromBlendOITRendering();
                 }
                 // Contours draw only when contour objects exist and at least one of the three
                 // contour flags is on.
                 if (series.nauoj != null && (showContours || paletteContours || coloredContours))
                 {
-                    m_rd.xwziu(gtare.oghrl, m_view3D.m_camera.natue);
-                    m_rd.xwziu(gtare.oghrm, m_view3D.m_camera.natuh);
+                    m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.View, m_view3D.m_camera.natue);
+                    m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.Projection, m_view3D.m_camera.natuh);
                     // Contour lines are drawn with ibiqn false, and the flag is set again before
                     // the next series.
                     ibiqn(val: false);
@@ -764,7 +764,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                     for (int i = 0; i < series.nauoj.Length; i++)
                     {
                         DrawData gObject = series.nauoj[i];
-                        m_rd.xwzdj(gObject);
+                        m_rd.DrawWith3DDrawData(gObject);
                     }
                     var contourLabelObject = series.nauok;
                     // With stepColors, contour level j takes the colour of palette step j.
@@ -775,7 +775,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                     {
                         // Without step colours, every label uses the single naupd colour, set once
                         // before the loop.
-                        m_rd.xwzar(contourLabelObject, series.naupd);
+                        m_rd.ChangeVerticeColors3D(contourLabelObject, series.naupd);
                     }
                     for (int j = 0; j < series.nauoj.Length; j++)
                     {
@@ -793,28 +793,28 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                         if (stepColors)
                         {
                             PaletteStep step = series.m_palette.m_listSteps[j];
-                            m_rd.xwzar(contourLabelObject, step.natja);
+                            m_rd.ChangeVerticeColors3D(contourLabelObject, step.natja);
                         }
                         for (int k = 0; k < transforms.Length; k++)
                         {
                             // Each transform places one copy of the same label object.
-                            m_rd.xwziu(gtare.oghrv, transforms[k]);
-                            m_rd.xwzct(contourLabelObject);
+                            m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.World, transforms[k]);
+                            m_rd.DrawMesh(contourLabelObject);
                         }
                         // Reset to identity so draws after the labels are not placed with the last
                         // label transform.
-                        m_rd.xwziu(gtare.oghrv, SharpDX.Matrix.Identity);
+                        m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.World, SharpDX.Matrix.Identity);
                     }
                 }
                 if (switchBlendParamsToDefault)
                 {
-                    m_rd.xwzkd();
+                    m_rd.RestoreFromBlendOITRendering();
                 }
                 // Same condition as the thin wireframe paths of the first two kinds. xwzcj runs
                 // only after those plain-line draws, not after the shader ones.
                 if ((ibiqh(series) || ibiqi(series)) && (!(series.m_lineStyleWireframe.m_dWidth > 1.0) || !series.ksohs()))
                 {
-                    m_rd.xwzcj();
+                    m_rd.DisableAuxDepthStencilSurface();
                 }
                 if (series.m_title.m_bVisible)
                 {
@@ -846,9 +846,9 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
             if (m_rd != null && directX11)
             {
                 m_rd.CurrentEffectSetValue("CalculateSurfaceNormalsOption", 0);
-                m_rd.xwzbs();
+                m_rd.CurrentEffectCommitChanges();
             }
-            m_rd.xwzim(gtaqz.ZEnable, val: true);
-            m_rd.xwzim(gtaqz.kexvr, val: true);
+            m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.ZEnable, val: true);
+            m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.ZWriteEnable, val: true);
         }
 }

@@ -4,6 +4,7 @@ using System.Windows.Forms;
 using SharpDX.Mathematics.Interop;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.RenderingEngine;
+using MessageSeverity = ElvaRo.WPF.BindableCharting.MessageSeverity;
 
 namespace ElvaRo.WinForms.Charting
 {
@@ -34,12 +35,12 @@ namespace ElvaRo.WinForms.Charting
 					series.m_title.natzp = ElvaRo.RenderingDefinitions.RectangleRD.Empty;
 				}
 
-				m_rd.xwziu(gtare.oghrl, m_view3D.m_camera.natue);
-				m_rd.xwziu(gtare.oghrm, m_view3D.m_camera.natuh);
-				m_rd.xwziu(gtare.oghrv, m_mtxIdentity);
-				m_rd.xwzih(m_view3D.natyp);
-				m_rd.xwzim<ZBufferType>(gtaqz.ZEnable, ZBufferType.UseZBuffer);
-				m_rd.xwzim<gtarb>(gtaqz.CullMode, gtarb.dlhno);
+				m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.View, m_view3D.m_camera.natue);
+				m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.Projection, m_view3D.m_camera.natuh);
+				m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.World, m_mtxIdentity);
+				m_rd.SetMaterial(m_view3D.natyp);
+				m_rd.SetRenderState<ZBufferType>(ElvaRo.RenderingDefinitions.RenderState.ZEnable, ZBufferType.UseZBuffer);
+				m_rd.SetRenderState<gtarb>(ElvaRo.RenderingDefinitions.RenderState.CullMode, gtarb.dlhno);
 				ibiox(false);
 
 				ElvaRo.RenderingDefinitions.ColorRD selectionColor;
@@ -47,10 +48,10 @@ namespace ElvaRo.WinForms.Charting
 				//POINTS
 				if (series.m_bPointsVisible && series.m_pointStyle != null)
 				{
-					bool bShaderMode = m_rd.xwzee() == 9;
-					if (bShaderMode && !m_rd.xwzbv())
+					bool bShaderMode = m_rd.GetDirectX() == 9;
+					if (bShaderMode && !m_rd.CurrentEffectLoaded())
 					{
-						m_rd.xwzbx(m_rd.xwzfj(ElvaRo.RenderingDefinitions.EffectFlags.BasicEffect, new int[] { effectParam, directionalLightCount, pointLightCount, 0 }));
+						m_rd.CurrentEffectSet(m_rd.LoadEffect(ElvaRo.RenderingDefinitions.EffectFlags.BasicEffect, new int[] { effectParam, directionalLightCount, pointLightCount, 0 }));
 						ibiox(false);
 					}
 
@@ -70,7 +71,7 @@ namespace ElvaRo.WinForms.Charting
 						else if (series.m_mouseHighlight == Highlight.Simple)
 						{
 							series.natjj = true;
-							selectionColor = gtawl.cwndp(DefaultColors.SimpleHighlightGradient);
+							selectionColor = ChartExtensions.ColorToRD(DefaultColors.SimpleHighlightGradient);
 						}
 						else
 						{
@@ -83,7 +84,7 @@ namespace ElvaRo.WinForms.Charting
 						// In shader mode the material reaches the effect through
 						// SetPointLineSeries3DShaderParameters instead.
 						if (!bShaderMode)
-							m_rd.xwzih(pc_material);
+							m_rd.SetMaterial(pc_material);
 					}
 					else
 					{
@@ -98,11 +99,11 @@ namespace ElvaRo.WinForms.Charting
 							if (series.m_bIndividualPointColors && series.m_pointsType != PointsType3D.CompactPoints)
 							{
 								m_view3D.natyr.cwyho = pc_material.cwyho;
-								m_rd.xwzih(m_view3D.natyr);
+								m_rd.SetMaterial(m_view3D.natyr);
 							}
 							else
 							{
-								m_rd.xwzih(pc_material);
+								m_rd.SetMaterial(pc_material);
 							}
 						}
 					}
@@ -110,11 +111,11 @@ namespace ElvaRo.WinForms.Charting
 					// Shared 2D shapes draw with dlhnm culling, and 147 restores dlhno.
 					if (bSharedMesh2D)
 					{
-						m_rd.xwziu(gtare.oghrv, m_mtxIdentity);
-						m_rd.xwzim(gtaqz.kexwd, false);
-						m_rd.xwzim(gtaqz.kexxd, ElvaRo.RenderingDefinitions.ColorRD.Black.ToArgb());
+						m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.World, m_mtxIdentity);
+						m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.SpecularEnable, false);
+						m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.kexxd, ElvaRo.RenderingDefinitions.ColorRD.Black.ToArgb());
 						if (!series.IsHighlighted())
-							m_rd.xwzih(m_view3D.natyp);
+							m_rd.SetMaterial(m_view3D.natyp);
 						if (series.m_pointStyle.m_shape2D.m_enumShape == Shape.Bitmap)
 						{
 							if (series.m_pointStyle.m_shape2D.m_bAntialiasing)
@@ -128,24 +129,24 @@ namespace ElvaRo.WinForms.Charting
 								m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.MagFilter, ElvaRo.RenderingDefinitions.TextureFilter.None);
 							}
 						}
-						m_rd.xwzim<gtarb>(gtaqz.CullMode, gtarb.dlhnm);
+						m_rd.SetRenderState<gtarb>(ElvaRo.RenderingDefinitions.RenderState.CullMode, gtarb.dlhnm);
 					}
 					else //3D
 					{
-						m_rd.xwzig(ibios(m_view3D), m_view3D.m_camera.natug);
-						m_rd.xwzim(gtaqz.kexwb, series.naunj);
-						m_rd.xwziu(gtare.oghrv, m_mtxIdentity);
-						m_rd.xwzim<gtarb>(gtaqz.CullMode, gtarb.dlhno);
+						m_rd.SetLighting(ibios(m_view3D), m_view3D.m_camera.natug);
+						m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.AlphaBlendEnable, series.naunj);
+						m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.World, m_mtxIdentity);
+						m_rd.SetRenderState<gtarb>(ElvaRo.RenderingDefinitions.RenderState.CullMode, gtarb.dlhno);
 					}
 
 					// The kexwd state is on only for 3D point shapes.
-					m_rd.xwzim(gtaqz.kexwd, !bSharedMesh2D);
+					m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.SpecularEnable, !bSharedMesh2D);
 
 					if (bShaderMode)
 					{
 						SetPointLineSeries3DShaderParameters(series, effectParam, directionalLightCount, pointLightCount, pc_material);
-						m_rd.xwzbq();
-						m_rd.xwzbr(0);
+						m_rd.CurrentEffectBegin();
+						m_rd.CurrentEffectBeginPass(0);
 					}
 
 					// ibiom stores the previous fill state here, and ibion must get it back after
@@ -154,25 +155,25 @@ namespace ElvaRo.WinForms.Charting
 					ibiom(series, ref prevFillState, new DrawData[] { series.naunv }, true);
 
 					ibioh(series);
-					m_rd.xwzdj(series.naunv);
+					m_rd.DrawWith3DDrawData(series.naunv);
 
 					if (bShaderMode)
 					{
-						m_rd.xwzbu();
-						m_rd.xwzbt();
+						m_rd.CurrentEffectEndPass();
+						m_rd.CurrentEffectEnd();
 						m_rd.CurrentEffectSetValue<RawColor4>(gtbbp.ljpln(84350), new RawColor4(0, 0, 0, 0));
 					}
 
 					if (bSharedMesh2D)
-						m_rd.xwzim<gtarb>(gtaqz.CullMode, gtarb.dlhno);
+						m_rd.SetRenderState<gtarb>(ElvaRo.RenderingDefinitions.RenderState.CullMode, gtarb.dlhno);
 					else
 					{
 						pc_material.cwyhm = origPointColor;
-						m_rd.xwzim(gtaqz.kexwb, true);
+						m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.AlphaBlendEnable, true);
 					}
 
 					// The effect is detached so that the line pass below starts without it.
-					m_rd.xwzbx(null);
+					m_rd.CurrentEffectSet(null);
 					ibion(prevFillState);
 				}
 				//LINES
@@ -191,7 +192,7 @@ namespace ElvaRo.WinForms.Charting
 						}
 						else if (series.m_mouseHighlight == Highlight.Simple)
 						{
-							selectionColor = selectionColor.ivhfx(gtawl.cwndp(DefaultColors.SimpleHighlightGradient), 50.0);
+							selectionColor = selectionColor.CalculateGradient(ChartExtensions.ColorToRD(DefaultColors.SimpleHighlightGradient), 50.0);
 							isSelected = true;
 						}
 					}
@@ -200,7 +201,7 @@ namespace ElvaRo.WinForms.Charting
 					// The line buffer is recoloured only while drawing, and it is reverted after
 					// 201.
 					if (isSelected)
-						m_rd.xwzar(series.naucv, selectionColor);
+						m_rd.ChangeVerticeColors3D(series.naucv, selectionColor);
 
 					m_rd.EnableAntiAlias(series.m_lineStyle.m_enumAntiAliasing == LineAntialias.Normal);
 
@@ -216,13 +217,13 @@ namespace ElvaRo.WinForms.Charting
 					bool shading = series.m_lineStyle.m_enumLineOptimization == LineOptimization.NormalWithShading;
 					ibiqn(shading);
 
-					m_rd.xwzih(m_view3D.natyp);
+					m_rd.SetMaterial(m_view3D.natyp);
 
 					bool prevFillState = false;
 					ibiom(series, ref prevFillState, new DrawData[] { series.naucv }, true);
 
 					ibioh(series);
-					m_rd.xwzdj(series.naucv);
+					m_rd.DrawWith3DDrawData(series.naucv);
 
 					if (isSelected)
 					{
@@ -231,7 +232,7 @@ namespace ElvaRo.WinForms.Charting
 						if (series.m_bMultiColorLine)
 							series.FreeDrawData();
 						else
-							m_rd.xwzar(series.naucv, normalColor);
+							m_rd.ChangeVerticeColors3D(series.naucv, normalColor);
 					}
 
 					#region Segmented Lines
@@ -246,7 +247,7 @@ namespace ElvaRo.WinForms.Charting
 							// lie inside the point array in use.
 							for (int segment = 0; segment < series.naunu.Length; segment++)
 							{
-								m_rd.xwziu(gtare.oghrv, series.naunu[segment]);
+								m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.World, series.naunu[segment]);
 								int pointIndex = series.naunx[segment].Index;
 
 								// A selected line wins over per-point colours. For other point
@@ -255,14 +256,14 @@ namespace ElvaRo.WinForms.Charting
 								if (isSelected)
 									pc_material.cwyhl = selectionColor;
 								else if (series.m_pointsType == PointsType3D.Points)
-									pc_material.cwyhl = gtawl.cwndp(series.m_points[pointIndex].Color);
+									pc_material.cwyhl = ChartExtensions.ColorToRD(series.m_points[pointIndex].Color);
 								else if (series.m_pointsType == PointsType3D.CompactPointsColor)
 									pc_material.cwyhl = ElvaRo.RenderingDefinitions.ColorRD.FromArgb(series.m_pointsCompactColored[pointIndex].Color);
 
-								m_rd.xwzih(m_view3D.natyp);
-								m_rd.xwzar(series.nauns, pc_material.cwyhl);
+								m_rd.SetMaterial(m_view3D.natyp);
+								m_rd.ChangeVerticeColors3D(series.nauns, pc_material.cwyhl);
 
-								m_rd.xwzct(series.nauns);
+								m_rd.DrawMesh(series.nauns);
 							}
 						}
 						else
@@ -270,16 +271,16 @@ namespace ElvaRo.WinForms.Charting
 							// One colour serves all segments, so the buffer is recoloured once
 							// around the loop instead of per segment.
 							if (isSelected)
-								m_rd.xwzar(series.nauns, selectionColor);
+								m_rd.ChangeVerticeColors3D(series.nauns, selectionColor);
 
 							for (int segment = 0; segment < series.naunu.Length; segment++)
 							{
-								m_rd.xwziu(gtare.oghrv, series.naunu[segment]);
-								m_rd.xwzct(series.nauns);
+								m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.World, series.naunu[segment]);
+								m_rd.DrawMesh(series.nauns);
 							}
 
 							if (isSelected)
-								m_rd.xwzar(series.nauns, normalColor);
+								m_rd.ChangeVerticeColors3D(series.nauns, normalColor);
 						}
 					}
 					#endregion
@@ -293,11 +294,11 @@ namespace ElvaRo.WinForms.Charting
 				}
 
 				//RESTORE THE PREVIOUS STATES......
-				m_rd.xwziu(gtare.oghrv, m_mtxIdentity);
-				m_rd.xwzim(gtaqz.kexwd, false);
-				m_rd.xwzim(gtaqz.kexxd, ElvaRo.RenderingDefinitions.ColorRD.Black.ToArgb());
+				m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.World, m_mtxIdentity);
+				m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.SpecularEnable, false);
+				m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.kexxd, ElvaRo.RenderingDefinitions.ColorRD.Black.ToArgb());
 
-				m_rd.xwzih(m_view3D.natyp);
+				m_rd.SetMaterial(m_view3D.natyp);
 
 				if (series.m_title.m_bVisible && !String.IsNullOrEmpty(series.m_title.m_strTitleText))
 				{
@@ -320,7 +321,7 @@ namespace ElvaRo.WinForms.Charting
 					geometries.AddRange(series.m_title.m_shadow.pchmz(title_geom));
 					geometries.Add(title_geom);
 
-					m_rd.xwzim<ZBufferType>(gtaqz.ZEnable, ZBufferType.UseZBuffer);
+					m_rd.SetRenderState<ZBufferType>(ElvaRo.RenderingDefinitions.RenderState.ZEnable, ZBufferType.UseZBuffer);
 
 					// The quad is centred on the anchor. A 80 by 20 title at (200, 100) gives the
 					// rectangle (160, 90, 80, 20), rotated about its centre.
@@ -332,7 +333,7 @@ namespace ElvaRo.WinForms.Charting
 						false, ElvaRo.RenderingDefinitions.RectangleRD.Empty, series.m_title.m_dAngle,
 						series.m_title.m_border.m_style, (float)series.m_title.m_border.m_dWidth, series.m_title.m_border.natir, series.m_title.m_border.natis, false, false);
 				}
-				m_rd.xwzcj();
+				m_rd.DisableAuxDepthStencilSurface();
 			} //VISIBLE SERIES
 		}
 
@@ -340,16 +341,16 @@ namespace ElvaRo.WinForms.Charting
 		internal void SetPointLineSeries3DShaderParameters(ElvaRo.WinForms.Charting.Series3D.PointLineSeries3D series, int effectParam, int directionalLightCount, int pointLightCount, ElvaRo.RenderingEngine.RenderingEngineBase.pogrb pc_mat)
 		{
 			// If the effect still cannot be created, every parameter below is skipped.
-			if (!m_rd.xwzbv())
+			if (!m_rd.CurrentEffectLoaded())
 			{
-				m_rd.xwzbx(m_rd.xwzfj(ElvaRo.RenderingDefinitions.EffectFlags.BasicEffect, new int[] { effectParam, directionalLightCount, pointLightCount, 0 }));
+				m_rd.CurrentEffectSet(m_rd.LoadEffect(ElvaRo.RenderingDefinitions.EffectFlags.BasicEffect, new int[] { effectParam, directionalLightCount, pointLightCount, 0 }));
 			}
 
-			if (m_rd.xwzbv())
+			if (m_rd.CurrentEffectLoaded())
 			{
 				var is2D = series.m_pointStyle.m_shapeType == ShapeType.Shape2D;
 
-				m_rd.xwzbw(gtbbp.ljpln(84328));
+				m_rd.CurrentEffectSetTechnique(gtbbp.ljpln(84328));
 				m_rd.CurrentEffectSetValue(gtbbp.ljpln(84308), m_view3D.m_camera.natuo);
 				m_rd.CurrentEffectSetValue(gtbbp.ljpln(84296), m_view3D.m_camera.natug);
 
@@ -359,7 +360,7 @@ namespace ElvaRo.WinForms.Charting
 					{
 						m_rd.CurrentEffectSetValue(gtbbp.ljpln(84148), 16);
 						m_rd.CurrentEffectSetValue(gtbbp.ljpln(84128), 7);
-						m_rd.xwzby(gtbbp.ljpln(84114), series.m_pointStyle.m_shape2D.natip);
+						m_rd.CurrentEffectSetTexture(gtbbp.ljpln(84114), series.m_pointStyle.m_shape2D.natip);
 					}
 					else
 					{
@@ -389,7 +390,7 @@ namespace ElvaRo.WinForms.Charting
 				else
 					m_rd.CurrentEffectSetValue<RawColor4>(gtbbp.ljpln(84181), new RawColor4(0, 0, 0, 0));
 
-				m_rd.xwzbs();
+				m_rd.CurrentEffectCommitChanges();
 
 				ibiow(m_view3D);
 			}
@@ -433,11 +434,11 @@ namespace ElvaRo.WinForms.Charting
 			allBars.Sort(mySC);
 
 			var lightList = ibios(m_view3D);
-			m_rd.xwzig(lightList, m_view3D.m_camera.natug);
-			m_rd.xwziu(gtare.oghrl, m_view3D.m_camera.natue);
-			m_rd.xwziu(gtare.oghrm, m_view3D.m_camera.natuh);
+			m_rd.SetLighting(lightList, m_view3D.m_camera.natug);
+			m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.View, m_view3D.m_camera.natue);
+			m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.Projection, m_view3D.m_camera.natuh);
 
-			m_rd.xwzim(gtaqz.kexwd, true);
+			m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.SpecularEnable, true);
 
 			m_view3D.ysdal();
 			var lastRect = m_view3D.natog;
@@ -449,9 +450,9 @@ namespace ElvaRo.WinForms.Charting
 
 				// The clip rectangle is set again for every bar, because the label drawing below
 				// switches it to the whole control.
-				m_rd.xwzjw(lastRect);
+				m_rd.SetViewPort(lastRect);
 
-				m_rd.xwziu(gtare.oghrv, item.dpxlo);
+				m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.World, item.dpxlo);
 
 				if (item.dpxlq != null)
 				{
@@ -471,7 +472,7 @@ namespace ElvaRo.WinForms.Charting
 						else
 						{
 							series.natjj = true;
-							highlightColor = gtawl.cwndp(DefaultColors.SimpleHighlightGradient);
+							highlightColor = ChartExtensions.ColorToRD(DefaultColors.SimpleHighlightGradient);
 						}
 						pmat.cwyhm = pmat.cwyhm.ivhfx(highlightColor, 50.0);
 					}
@@ -479,18 +480,18 @@ namespace ElvaRo.WinForms.Charting
 					{
 						series.natjj = false;
 					}
-					m_rd.xwzih(pmat);
+					m_rd.SetMaterial(pmat);
 
-					m_rd.xwzim<ZBufferType>(gtaqz.ZEnable, ZBufferType.UseZBuffer);
-					m_rd.xwzim(gtaqz.kexwd, true);
+					m_rd.SetRenderState<ZBufferType>(ElvaRo.RenderingDefinitions.RenderState.ZEnable, ZBufferType.UseZBuffer);
+					m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.SpecularEnable, true);
 
 					bool prevFillState = false;
 					ibiom(series, ref prevFillState, new DrawData[] { item.dpxlq }, true);
 					if (item.dpxlq != null)
-						m_rd.xwzdj(item.dpxlq);
+						m_rd.DrawWith3DDrawData(item.dpxlq);
 					ibion(prevFillState);
 
-					m_rd.xwzim(gtaqz.kexwd, false);
+					m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.SpecularEnable, false);
 				}
 
 				//VALUE LABLES
@@ -504,11 +505,11 @@ namespace ElvaRo.WinForms.Charting
 
 					// Text is drawn with Gouraud shading, and flat shading is put back afterwards.
 					if (m_view3D.m_bUseFlatShading)
-						m_rd.xwzim<gtara>(gtaqz.kexvq, gtawl.cwnbp(ShadeMode.Gouraud));
+						m_rd.SetRenderState<ElvaRo.RenderingDefinitions.ShadeMode>(ElvaRo.RenderingDefinitions.RenderState.ShadeMode, ChartExtensions.ToShading(ShadeMode.Gouraud));
 
 					// Labels are drawn in a lmtct by lmtcs rectangle from the origin; 399 restores
 					// lastRect for the next bar.
-					m_rd.xwzjw(new ElvaRo.RenderingDefinitions.RectangleRD(0, 0, (float)lmtct, (float)lmtcs));
+					m_rd.SetViewPort(new ElvaRo.RenderingDefinitions.RectangleRD(0, 0, (float)lmtct, (float)lmtcs));
 
 					m_view3D.ysdal();
 
@@ -516,7 +517,7 @@ namespace ElvaRo.WinForms.Charting
 					ibiqd(new PointFloat(coord3d.X, coord3d.Y), series.m_valueLabelStyle);
 
 					if (m_view3D.m_bUseFlatShading)
-						m_rd.xwzim<gtara>(gtaqz.kexvq, gtawl.cwnbp(ShadeMode.Flat));
+						m_rd.SetRenderState<ElvaRo.RenderingDefinitions.ShadeMode>(ElvaRo.RenderingDefinitions.RenderState.ShadeMode, ChartExtensions.ToShading(ShadeMode.Flat));
 
 					m_view3D.ysdal();
 					m_rd.qodnp(m_view3D.m_camera.natuo);
@@ -528,16 +529,16 @@ namespace ElvaRo.WinForms.Charting
 					var coord3d = m_view3D.ysdat(item.dpxlr.Maximum, false);
 
 					if (m_view3D.m_bUseFlatShading)
-						m_rd.xwzim<gtara>(gtaqz.kexvq, gtawl.cwnbp(ShadeMode.Gouraud));
+						m_rd.SetRenderState<ElvaRo.RenderingDefinitions.ShadeMode>(ElvaRo.RenderingDefinitions.RenderState.ShadeMode, ChartExtensions.ToShading(ShadeMode.Gouraud));
 
-					m_rd.xwzjw(new ElvaRo.RenderingDefinitions.RectangleRD(0, 0, (float)lmtct, (float)lmtcs));
+					m_rd.SetViewPort(new ElvaRo.RenderingDefinitions.RectangleRD(0, 0, (float)lmtct, (float)lmtcs));
 
 					m_view3D.ysdal();
 					m_rd.qodnp(m_view3D.m_camera.natuo);
 					ibiqd(new PointFloat(coord3d.X, coord3d.Y), item.dpxln);
 
 					if (m_view3D.m_bUseFlatShading)
-						m_rd.xwzim<gtara>(gtaqz.kexvq, gtawl.cwnbp(ShadeMode.Flat));
+						m_rd.SetRenderState<ElvaRo.RenderingDefinitions.ShadeMode>(ElvaRo.RenderingDefinitions.RenderState.ShadeMode, ChartExtensions.ToShading(ShadeMode.Flat));
 
 					m_view3D.ysdal();
 					m_rd.qodnp(m_view3D.m_camera.natuo);
@@ -545,17 +546,17 @@ namespace ElvaRo.WinForms.Charting
 			}
 
 			if (m_view3D.m_bUseFlatShading)
-				m_rd.xwzim<gtara>(gtaqz.kexvq, gtawl.cwnbp(ShadeMode.Gouraud));
+				m_rd.SetRenderState<ElvaRo.RenderingDefinitions.ShadeMode>(ElvaRo.RenderingDefinitions.RenderState.ShadeMode, ChartExtensions.ToShading(ShadeMode.Gouraud));
 
 			if (m_view3D.m_bUseFlatShading)
-				m_rd.xwzim<gtara>(gtaqz.kexvq, gtawl.cwnbp(ShadeMode.Flat));
+				m_rd.SetRenderState<ElvaRo.RenderingDefinitions.ShadeMode>(ElvaRo.RenderingDefinitions.RenderState.ShadeMode, ChartExtensions.ToShading(ShadeMode.Flat));
 
-			m_rd.xwzim<ZBufferType>(gtaqz.ZEnable, ZBufferType.UseZBuffer);
-			m_rd.xwziu(gtare.oghrv, m_mtxIdentity);
-			m_rd.xwzim(gtaqz.kexwd, false);
-			m_rd.xwzim(gtaqz.kexxd, ElvaRo.RenderingDefinitions.ColorRD.Black.ToArgb());
-			m_rd.xwzih(m_view3D.natyp);
-			m_rd.xwzcj();
+			m_rd.SetRenderState<ZBufferType>(ElvaRo.RenderingDefinitions.RenderState.ZEnable, ZBufferType.UseZBuffer);
+			m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.World, m_mtxIdentity);
+			m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.SpecularEnable, false);
+			m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.kexxd, ElvaRo.RenderingDefinitions.ColorRD.Black.ToArgb());
+			m_rd.SetMaterial(m_view3D.natyp);
+			m_rd.DisableAuxDepthStencilSurface();
 		} //BarSeries3D
 
 		//BarSeries3D
@@ -590,26 +591,26 @@ namespace ElvaRo.WinForms.Charting
 			{
 				var lightList = ibios(m_view3D);
 
-				var bShaderMode = m_rd.xwzee() == 9;
+				var bShaderMode = m_rd.GetDirectX() == 9;
 				if (bShaderMode)
 				{
-					m_rd.xwzbx(m_rd.xwzfj(ElvaRo.RenderingDefinitions.EffectFlags.BasicEffect, new int[] { 0, m_iEnabledDirectionalLightCount, m_iEnabledPointLightCount, 0 }));
-					if (m_rd.xwzbv())
+					m_rd.CurrentEffectSet(m_rd.LoadEffect(ElvaRo.RenderingDefinitions.EffectFlags.BasicEffect, new int[] { 0, m_iEnabledDirectionalLightCount, m_iEnabledPointLightCount, 0 }));
+					if (m_rd.CurrentEffectLoaded())
 					{
-						m_rd.xwzbw(gtbbp.ljpln(83992));
+						m_rd.CurrentEffectSetTechnique(gtbbp.ljpln(83992));
 						m_rd.CurrentEffectSetValue(gtbbp.ljpln(83972), 23);
 					}
 				}
 				else
 				{
-					m_rd.xwzbx(null);
+					m_rd.CurrentEffectSet(null);
 				}
 
-				m_rd.xwzig(lightList, m_view3D.m_camera.natug);
-				m_rd.xwziu(gtare.oghrl, m_view3D.m_camera.natue);
-				m_rd.xwziu(gtare.oghrm, m_view3D.m_camera.natuh);
+				m_rd.SetLighting(lightList, m_view3D.m_camera.natug);
+				m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.View, m_view3D.m_camera.natue);
+				m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.Projection, m_view3D.m_camera.natuh);
 
-				m_rd.xwzim<ZBufferType>(gtaqz.ZEnable, ZBufferType.UseZBuffer);
+				m_rd.SetRenderState<ZBufferType>(ElvaRo.RenderingDefinitions.RenderState.ZEnable, ZBufferType.UseZBuffer);
 
 				m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.BorderColor, 0);
 				m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.MagFilter, ElvaRo.RenderingDefinitions.TextureFilter.Anisotropic);
@@ -633,7 +634,7 @@ namespace ElvaRo.WinForms.Charting
 						m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.AddressU, (TextureAddress)item.natvw);
 						m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.AddressV, (TextureAddress)item.natvw);
 						m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.AddressW, (TextureAddress)item.natvw);
-						m_rd.xwzim<Cull>(gtaqz.CullMode, item.m_cull);
+						m_rd.SetRenderState<Cull>(ElvaRo.RenderingDefinitions.RenderState.CullMode, item.m_cull);
 
 						if (item.m_bRenderFill && item.natwd != null)
 						{
@@ -660,7 +661,7 @@ namespace ElvaRo.WinForms.Charting
 								highlightColor = lmtby;
 							}
 							else
-								highlightColor = gtawl.cwndp(DefaultColors.SimpleHighlightGradient);
+								highlightColor = ChartExtensions.ColorToRD(DefaultColors.SimpleHighlightGradient);
 
 							if (item.natwd != null)
 								highlightMaterialColor = item.natwd.Material.iljyg.cwyhm.ivhfx(highlightColor, 25.0);
@@ -671,13 +672,13 @@ namespace ElvaRo.WinForms.Charting
 							// detached.
 							if (item.natiq != null)
 							{
-								if (!m_rd.xwzbv())
+								if (!m_rd.CurrentEffectLoaded())
 								{
-									m_rd.xwzbx(m_rd.xwzfj(ElvaRo.RenderingDefinitions.EffectFlags.BasicEffect, new int[] { 0, m_iEnabledDirectionalLightCount, m_iEnabledPointLightCount, 0 }));
+									m_rd.CurrentEffectSet(m_rd.LoadEffect(ElvaRo.RenderingDefinitions.EffectFlags.BasicEffect, new int[] { 0, m_iEnabledDirectionalLightCount, m_iEnabledPointLightCount, 0 }));
 								}
-								if (m_rd.xwzbv())
+								if (m_rd.CurrentEffectLoaded())
 								{
-									m_rd.xwzbw(gtbbp.ljpln(83992));
+									m_rd.CurrentEffectSetTechnique(gtbbp.ljpln(83992));
 									m_rd.CurrentEffectSetValue(gtbbp.ljpln(83972), 24);
 									m_rd.CurrentEffectSetValue(gtbbp.ljpln(84080), 9);
 									m_rd.CurrentEffectSetValue(gtbbp.ljpln(84066), 1f);
@@ -690,18 +691,18 @@ namespace ElvaRo.WinForms.Charting
 									m_rd.CurrentEffectSetValue(gtbbp.ljpln(84905), (float)-m_view3D.m_dimensions.m_dDepth / 2.0f);
 									m_rd.CurrentEffectSetValue(gtbbp.ljpln(84882), (lmtji ? 1 : 0));
 
-									m_rd.xwzbs();
+									m_rd.CurrentEffectCommitChanges();
 
 									ibiow(m_view3D);
 								}
 							}
 							else
 							{
-								m_rd.xwzbx(null);
+								m_rd.CurrentEffectSet(null);
 							}
 						}
 
-						m_rd.xwziu(gtare.oghrv, item.natwi);
+						m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.World, item.natwi);
 
 						bool prevFillState = false;
 						// Textures come from both the fill chain and the wireframe chain.
@@ -710,7 +711,7 @@ namespace ElvaRo.WinForms.Charting
 						//render the mesh
 						if (item.natwd != null)
 						{
-							m_rd.xwzcu(item.natwd, item.natwe, item.m_bRenderFill, item.m_bRenderWireframe, (gtarb)item.m_cull, gtawl.cwnbp(item.m_shadeMode), highlightMaterialColor);
+							m_rd.DrawEngineMesh(item.natwd, item.natwe, item.m_bRenderFill, item.m_bRenderWireframe, (gtarb)item.m_cull, ChartExtensions.ToShading(item.m_shadeMode), highlightMaterialColor);
 							if (!fillColorM.IsEmpty)
 								item.natwd.Material.iljyg.cwyhm = fillColorM;
 						}
@@ -722,11 +723,11 @@ namespace ElvaRo.WinForms.Charting
 				// Shared states are put back so later passes start from identity, Gouraud shading,
 				// dlhnm culling and no effect.
 				ibioj();
-				m_rd.xwziu(gtare.oghrv, m_mtxIdentity);
-				m_rd.xwzim<gtara>(gtaqz.kexvq, gtawl.cwnbp(ShadeMode.Gouraud));
-				m_rd.xwzim<gtarb>(gtaqz.CullMode, gtarb.dlhnm);
-				m_rd.xwzih(m_view3D.natyp);
-				m_rd.xwzbx(null);
+				m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.World, m_mtxIdentity);
+				m_rd.SetRenderState<ElvaRo.RenderingDefinitions.ShadeMode>(ElvaRo.RenderingDefinitions.RenderState.ShadeMode, ChartExtensions.ToShading(ShadeMode.Gouraud));
+				m_rd.SetRenderState<gtarb>(ElvaRo.RenderingDefinitions.RenderState.CullMode, gtarb.dlhnm);
+				m_rd.SetMaterial(m_view3D.natyp);
+				m_rd.CurrentEffectSet(null);
 			}
 		}
 

@@ -34,7 +34,7 @@ namespace ElvaRo.WinForms.Charting
                 }
                 else if (model.m_mouseHighlight == Highlight.Simple)
                 {
-                    highlightColor = gtawl.cwndp(DefaultColors.SimpleHighlightGradient);
+                    highlightColor = ChartExtensions.ColorToRD(DefaultColors.SimpleHighlightGradient);
                 }
 
                 var highlighted = new RenderingEngine.RenderingEngineBase.pogrb();
@@ -98,14 +98,14 @@ namespace ElvaRo.WinForms.Charting
             title.natzv.Width = (int) bounds.Size.Width;
             title.natzv.Height = (int) bounds.Size.Height;
 
-            if (m_rd.xwzee() == 11)
+            if (m_rd.GetDirectX() == 11)
             {
-                m_rd.xwzal();
+                m_rd.EndRenderWPF();
             }
 
             // The fill and border are drawn with this state switched off. Line 105 switches it
             // back on, so the two calls must stay paired.
-            m_rd.xwzim(gtaqz.ZEnable, ZBufferType.techf);
+            m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.ZEnable, ZBufferType.techf);
 
             ibivo(bounds, new PointFloat(0.5f, 0.5f),
                 title.m_fill, false, RectangleRD.Empty,
@@ -113,12 +113,12 @@ namespace ElvaRo.WinForms.Charting
                 (float) title.m_border.m_dWidth,
                 title.m_border.natir, title.m_border.natis, false, false);
 
-            m_rd.xwzdb(texts, false);
+            m_rd.DrawRotatedStringBatch(texts, false);
 
-            m_rd.xwzim(gtaqz.kexvr, true);
+            m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.ZWriteEnable, true);
 
             // Restores the view's flat shading setting after drawing the 2D title.
-            m_rd.xwzhs(m_view3D.m_bUseFlatShading);
+            m_rd.PrepareFor3D(m_view3D.m_bUseFlatShading);
         }
 
         /// <summary>
@@ -148,7 +148,7 @@ namespace ElvaRo.WinForms.Charting
 
             // Nothing is set when this check is false, so the renderer keeps whatever fade values
             // it had before.
-            if (m_rd.xwzbv())
+            if (m_rd.CurrentEffectLoaded())
             {
                 if (IsFadeAwayEffectEnabled)
                 {
@@ -159,7 +159,7 @@ namespace ElvaRo.WinForms.Charting
                         (float) (m_view3D.m_dimensions.m_dDepth / 2.0d));
                     m_rd.CurrentEffectSetValue(gtbbp.ljpln(84990),
                         FadeAwayGradientStart);
-                    m_rd.xwzbs();
+                    m_rd.CurrentEffectCommitChanges();
                 }
                 else
                 {
@@ -171,7 +171,7 @@ namespace ElvaRo.WinForms.Charting
                     // A start of 1 puts the gradient at the far end, which leaves the fade
                     // disabled.
                     m_rd.CurrentEffectSetValue(gtbbp.ljpln(84990), 1f);
-                    m_rd.xwzbs();
+                    m_rd.CurrentEffectCommitChanges();
                 }
             }
         }
@@ -710,8 +710,8 @@ namespace ElvaRo.WinForms.Charting
         /// </summary>
         private void ibiqn(bool enable)
         {
-            m_rd.xwzim(gtaqz.kexwd, enable);
-            m_rd.xwzim(gtaqz.kexxc, enable);
+            m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.SpecularEnable, enable);
+            m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.Lighting, enable);
             ibiox(!enable);
         }
 
@@ -813,7 +813,7 @@ namespace ElvaRo.WinForms.Charting
             }
             else
             {
-                rctStateScissor = m_rd.xwzea();
+                rctStateScissor = m_rd.GetClipRect();
             }
 
             legendBox.ChangeParentChartNode(view);
@@ -999,7 +999,7 @@ namespace ElvaRo.WinForms.Charting
                 else
                 {
                     m_rd.SetClipRect(clipRect);
-                    m_rd.xwzdb(vertexStorage, false);
+                    m_rd.DrawRotatedStringBatch(vertexStorage, false);
                     m_rd.SetClipRect(rctStateScissor);
                 }
             }

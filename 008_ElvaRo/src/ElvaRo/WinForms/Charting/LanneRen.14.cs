@@ -148,7 +148,7 @@ namespace ElvaRo.WinForms.Charting
                 // saved first and restored afterwards, so later drawing is not cut off.
                 if (!useOverlayRenderer)
                 {
-                    rectClipping = m_rd.xwzea();
+                    rectClipping = m_rd.GetClipRect();
                     m_rd.SetClipRect(rc);
                 }
                 else
@@ -175,7 +175,7 @@ namespace ElvaRo.WinForms.Charting
                 rctTone = new RectangleRD((float)((int)(fltLocalX + fltToneHeight0)), (float)((int)(fltLocalY)), fltFrameThickness, fltToneDepth);
                 // The fill object is reused for the separator, with its colour taken from ibiro
                 // and its style forced to a solid plain colour.
-                fill.natja = ibiro(item, 0);
+                fill.m_color = ibiro(item, 0);
                 fill.m_enumGradientFillType = GradientFill.Solid;
                 fill.m_enumStyle = RectFillStyle.ColorOnly;
 
@@ -275,7 +275,7 @@ namespace ElvaRo.WinForms.Charting
                     RectangleRD rectClipping = RectangleRD.Empty;
                     if (!useOverlayRenderer)
                     {
-                        rectClipping = m_rd.xwzea();
+                        rectClipping = m_rd.GetClipRect();
                         m_rd.SetClipRect(rc);
                     }
                     else
@@ -337,7 +337,7 @@ namespace ElvaRo.WinForms.Charting
                 if (fltFrameThickness > 0f && a < iSteps - 1)
                 {
                     rctTone = new RectangleRD((float)((int)(x + fltLocX + fltToneHeight0)), (float)((int)(y + fltLocY)), fltFrameThickness, fltToneDepth);
-                    fill.natja = ibiro(item, a);
+                    fill.m_color = ibiro(item, a);
                     fill.m_enumStyle = RectFillStyle.ColorOnly;
                     fill.m_enumGradientFillType = GradientFill.Solid;
 
@@ -363,7 +363,7 @@ namespace ElvaRo.WinForms.Charting
             if (fltFrameThickness > 0f && 0 < iSteps)
             {
                 rctTone = new RectangleRD((float)((int)(x + fltLocX - fltFrameThickness)), (float)((int)(y + fltLocY)), fltFrameThickness, fltToneDepth);
-                fill.natja = ibiro(item, iSteps - 1);
+                fill.m_color = ibiro(item, iSteps - 1);
                 fill.m_enumStyle = RectFillStyle.ColorOnly;
                 fill.m_enumGradientFillType = GradientFill.Solid;
 
@@ -442,7 +442,7 @@ namespace ElvaRo.WinForms.Charting
             {
                 if (!useOverlayRenderer)
                 {
-                    RectangleRD rectClipping = m_rd.xwzea();
+                    RectangleRD rectClipping = m_rd.GetClipRect();
                     // The horizontal edges extend half a border width past the vertical ones, so
                     // the corners are filled where the thick strokes meet.
                     global::ElvaRo.RenderingEngine.DrawData tri = m_rd.MakeLineDrawData(new[] { new PointFloat(xborder1 - fltToneWidth / 2.0f, yborder1), new PointFloat(xborder2 + fltToneWidth / 2.0f, yborder1), new PointFloat(xborder2, yborder1), new PointFloat(xborder2, yborder2), new PointFloat(xborder1 - fltToneWidth / 2.0f, yborder2), new PointFloat(xborder2 + fltToneWidth / 2.0f, yborder2), new PointFloat(xborder1, yborder2), new PointFloat(xborder1, yborder1) }, true, fltToneWidth, global::LinePattern.Solid, 1, global::LineAntialias.bvras, csurf.natnu.ToArgb(), global::gtasd.nkutr, true, false, true);
@@ -612,7 +612,7 @@ namespace ElvaRo.WinForms.Charting
                 {
                     bState = item.IsVisible;
                     item.whdev(rcCheckBox);
-                    RectangleRD rectClipping = m_rd.xwzea();
+                    RectangleRD rectClipping = m_rd.GetClipRect();
                     m_rd.SetClipRect(rcCheckBox);
 
                     //Draw checkbox

@@ -196,7 +196,7 @@ namespace ElvaRo.WinForms.Charting
                     // A fresh LineStyle is built per segment so the caller's line keeps its
                     // colour; it is disposed once the copy renderer has been given it.
                     LineStyle line2 = new LineStyle((IChartNode)null);
-                    line2.natja = color1.ivhfx(color2, val);
+                    line2.natja = color1.CalculateGradient(color2, val);
                     line2.m_enumAntiAliasing = line.m_enumAntiAliasing;
                     line2.natjn = line.natjn;
                     line2.m_enumPattern = line.m_enumPattern;
@@ -208,8 +208,8 @@ namespace ElvaRo.WinForms.Charting
                 else
                 {
                     primitives.Add(this.m_rd.MakeLineDrawData(points, true, (float)line.m_dWidth,
-                  gtawl.cwndv(line.m_enumPattern), line.m_iPatternScale,
-                  (LineAntialias)line.m_enumAntiAliasing, color1.ivhfx(color2, val).ToArgb(),
+                  ChartExtensions.ToLineDash(line.m_enumPattern), line.m_iPatternScale,
+                  (LineAntialias)line.m_enumAntiAliasing, color1.CalculateGradient(color2, val).ToArgb(),
                   line.natjn, true, false, true));
                 }
             }
@@ -242,7 +242,7 @@ namespace ElvaRo.WinForms.Charting
                     if (useCopy)
                     {
                         LineStyle line2 = new LineStyle((IChartNode)null);
-                        line2.natja = color1.ivhfx(color2, val);
+                        line2.natja = color1.CalculateGradient(color2, val);
                         line2.m_enumAntiAliasing = line.m_enumAntiAliasing;
                         line2.natjn = line.natjn;
                         line2.m_enumPattern = line.m_enumPattern;
@@ -254,8 +254,8 @@ namespace ElvaRo.WinForms.Charting
                     else
                     {
                         primitives.Add(this.m_rd.MakeLineDrawData(points, true, (float)line.m_dWidth,
-                          gtawl.cwndv(line.m_enumPattern), line.m_iPatternScale,
-                          (LineAntialias)line.m_enumAntiAliasing, color1.ivhfx(color2, val).ToArgb(),
+                          ChartExtensions.ToLineDash(line.m_enumPattern), line.m_iPatternScale,
+                          (LineAntialias)line.m_enumAntiAliasing, color1.CalculateGradient(color2, val).ToArgb(),
                           line.natjn, true, false, true));
                     }
                 }
@@ -336,7 +336,7 @@ namespace ElvaRo.WinForms.Charting
                         // ir counts finished columns, so the blend moves from color2 towards
                         // color1 as columns are drawn from right to left.
                         double val = 100 * ir / dx;
-                        currentColor = color2.ivhfx(color1, val);
+                        currentColor = color2.CalculateGradient(color1, val);
                         ir++;
                     }
                     for (float z = 0; z < height; z += wfStepY)
@@ -355,7 +355,7 @@ namespace ElvaRo.WinForms.Charting
                     if (colorChange)
                     {
                         double val = 100 * ir / dy;
-                        currentColor = color2.ivhfx(color1, val);
+                        currentColor = color2.CalculateGradient(color1, val);
                         ir++;
                     }
                     for (float x = 0; x < width; x += wfStepX)
@@ -375,7 +375,7 @@ namespace ElvaRo.WinForms.Charting
                     if (colorChange)
                     {
                         double val = 100 * ir / dy;
-                        currentColor = color2.ivhfx(color1, val);
+                        currentColor = color2.CalculateGradient(color1, val);
                         ir++;
                     }
                     for (float x = 0; x < width; x += wfStepX)
@@ -392,7 +392,7 @@ namespace ElvaRo.WinForms.Charting
             }
             else
             {
-                primitives.Add(this.m_rd.xwzgp(points, colors));
+                primitives.Add(this.m_rd.MakePointDrawData(points, colors));
             }
             return primitives;
         }
@@ -446,7 +446,7 @@ namespace ElvaRo.WinForms.Charting
                         color2 = ColorSpectrumArray[alpha + 1];
                         // Each dot gets the blend between the two spectrum colours around its
                         // position.
-                        colors[n] = color1.ivhfx(color2, val);
+                        colors[n] = color1.CalculateGradient(color2, val);
                         positions[n++] = new ElvaRo.RenderingDefinitions.PointFloat(left + x + wfStepX / 2, bottom + z + wfStepY / 2);
                     }
                 }
@@ -469,7 +469,7 @@ namespace ElvaRo.WinForms.Charting
 
                         color1 = ColorSpectrumArray[alpha];
                         color2 = ColorSpectrumArray[alpha + 1];
-                        colors[n] = color1.ivhfx(color2, val);
+                        colors[n] = color1.CalculateGradient(color2, val);
                         positions[n++] = new ElvaRo.RenderingDefinitions.PointFloat(left + x + wfStepX / 2, bottom + z - wfStepY / 2);
                     }
                 }
@@ -481,7 +481,7 @@ namespace ElvaRo.WinForms.Charting
             }
             else
             {
-                primitives.Add(this.m_rd.xwzgp(positions, colors));
+                primitives.Add(this.m_rd.MakePointDrawData(positions, colors));
             }
             return primitives;
         }
@@ -565,7 +565,7 @@ namespace ElvaRo.WinForms.Charting
                         if (useCopy)
                         {
                             LineStyle line2 = new LineStyle((IChartNode)null);
-                            line2.natja = color2.ivhfx(color1, val);
+                            line2.natja = color2.CalculateGradient(color1, val);
                             line2.m_enumAntiAliasing = line.m_enumAntiAliasing;
                             line2.natjn = line.natjn;
                             line2.m_enumPattern = line.m_enumPattern;
@@ -577,8 +577,8 @@ namespace ElvaRo.WinForms.Charting
                         else
                         {
                             primitives.Add(this.m_rd.MakeLineDrawData(points, true, (float)line.m_dWidth,
-                              gtawl.cwndv(line.m_enumPattern), line.m_iPatternScale,
-                              (LineAntialias)line.m_enumAntiAliasing, color2.ivhfx(color1, val).ToArgb(),
+                              ChartExtensions.ToLineDash(line.m_enumPattern), line.m_iPatternScale,
+                              (LineAntialias)line.m_enumAntiAliasing, color2.CalculateGradient(color1, val).ToArgb(),
                               line.natjn, true, false, true));
                         }
                         alpha++;
@@ -596,7 +596,7 @@ namespace ElvaRo.WinForms.Charting
                     else
                     {
                         primitives.Add(this.m_rd.MakeLineDrawData(points, true, (float)line.m_dWidth,
-                             gtawl.cwndv(line.m_enumPattern), line.m_iPatternScale,
+                             ChartExtensions.ToLineDash(line.m_enumPattern), line.m_iPatternScale,
                              (LineAntialias)line.m_enumAntiAliasing, line.natja.ToArgb(),
                              line.natjn, true, false, true));
                     }
@@ -622,7 +622,7 @@ namespace ElvaRo.WinForms.Charting
                     if (gridRowsWire)
                     {
                         double val = 100 * alpha / Steps;
-                        line2.natja = color2.ivhfx(color1, val);
+                        line2.natja = color2.CalculateGradient(color1, val);
                         primitives.Add((DrawData)this.lmtlq.dyckn(points, true, line2, false));
                         alpha++;
                     }
@@ -639,15 +639,15 @@ namespace ElvaRo.WinForms.Charting
                     {
                         double val = 100 * alpha / Steps;
                         primitives.Add(this.m_rd.MakeLineDrawData(points, true, (float)line.m_dWidth,
-                              gtawl.cwndv(line.m_enumPattern), line.m_iPatternScale,
-                              (LineAntialias)line.m_enumAntiAliasing, color2.ivhfx(color1, val).ToArgb(),
+                              ChartExtensions.ToLineDash(line.m_enumPattern), line.m_iPatternScale,
+                              (LineAntialias)line.m_enumAntiAliasing, color2.CalculateGradient(color1, val).ToArgb(),
                               line.natjn, true, false, true));
                         alpha++;
                     }
                     else
                     {
                         primitives.Add(this.m_rd.MakeLineDrawData(points, true, (float)line.m_dWidth,
-                                  gtawl.cwndv(line.m_enumPattern), line.m_iPatternScale,
+                                  ChartExtensions.ToLineDash(line.m_enumPattern), line.m_iPatternScale,
                                   (LineAntialias)line.m_enumAntiAliasing, line.natja.ToArgb(),
                                   line.natjn, true, false, true));
                     }
@@ -716,7 +716,7 @@ namespace ElvaRo.WinForms.Charting
                         if (useCopy)
                         {
                             LineStyle line2 = new LineStyle((IChartNode)null);
-                            line2.natja = color2.ivhfx(color1, val);
+                            line2.natja = color2.CalculateGradient(color1, val);
                             line2.m_enumAntiAliasing = line.m_enumAntiAliasing;
                             line2.natjn = line.natjn;
                             line2.m_enumPattern = line.m_enumPattern;
@@ -728,8 +728,8 @@ namespace ElvaRo.WinForms.Charting
                         else
                         {
                             primitives.Add(this.m_rd.MakeLineDrawData(points, true, (float)line.m_dWidth,
-                                 gtawl.cwndv(line.m_enumPattern), line.m_iPatternScale,
-                                 (LineAntialias)line.m_enumAntiAliasing, color2.ivhfx(color1, val).ToArgb(),
+                                 ChartExtensions.ToLineDash(line.m_enumPattern), line.m_iPatternScale,
+                                 (LineAntialias)line.m_enumAntiAliasing, color2.CalculateGradient(color1, val).ToArgb(),
                                  line.natjn, true, false, true));
                         }
                         alpha++;
@@ -746,7 +746,7 @@ namespace ElvaRo.WinForms.Charting
                     else
                     {
                         primitives.Add(this.m_rd.MakeLineDrawData(points, true, (float)line.m_dWidth,
-                             gtawl.cwndv(line.m_enumPattern), line.m_iPatternScale,
+                             ChartExtensions.ToLineDash(line.m_enumPattern), line.m_iPatternScale,
                              (LineAntialias)line.m_enumAntiAliasing, line.natja.ToArgb(),
                              line.natjn, true, false, true));
                     }
@@ -773,15 +773,15 @@ namespace ElvaRo.WinForms.Charting
                         line2.m_enumPattern = line.m_enumPattern;
                         line2.m_dWidth = line.m_dWidth;
                         line2.m_iPatternScale = line.m_iPatternScale;
-                        line2.natja = color2.ivhfx(color1, val);
+                        line2.natja = color2.CalculateGradient(color1, val);
                         primitives.Add((DrawData)this.lmtlq.dyckn(points, true, line2, false));
                         line2.Dispose();
                     }
                     else
                     {
                         primitives.Add(this.m_rd.MakeLineDrawData(points, true, (float)line.m_dWidth,
-                              gtawl.cwndv(line.m_enumPattern), line.m_iPatternScale,
-                              (LineAntialias)line.m_enumAntiAliasing, color2.ivhfx(color1, val).ToArgb(),
+                              ChartExtensions.ToLineDash(line.m_enumPattern), line.m_iPatternScale,
+                              (LineAntialias)line.m_enumAntiAliasing, color2.CalculateGradient(color1, val).ToArgb(),
                               line.natjn, true, false, true));
                     }
                     alpha++;
@@ -795,7 +795,7 @@ namespace ElvaRo.WinForms.Charting
                     else
                     {
                         primitives.Add(this.m_rd.MakeLineDrawData(points, true, (float)line.m_dWidth,
-                               gtawl.cwndv(line.m_enumPattern), line.m_iPatternScale,
+                               ChartExtensions.ToLineDash(line.m_enumPattern), line.m_iPatternScale,
                                (LineAntialias)line.m_enumAntiAliasing, line.natja.ToArgb(),
                                line.natjn, true, false, true));
                     }
@@ -872,7 +872,7 @@ namespace ElvaRo.WinForms.Charting
                 if (useCopy)
                 {
                     LineStyle line2 = new LineStyle((IChartNode)null);
-                    line2.natja = color1.ivhfx(color2, val);
+                    line2.natja = color1.CalculateGradient(color2, val);
                     line2.m_enumAntiAliasing = line.m_enumAntiAliasing;
                     line2.natjn = line.natjn;
                     line2.m_enumPattern = line.m_enumPattern;
@@ -884,8 +884,8 @@ namespace ElvaRo.WinForms.Charting
                 else
                 {
                     primitives.Add(this.m_rd.MakeLineDrawData(points, true, (float)line.m_dWidth,
-                          gtawl.cwndv(line.m_enumPattern), line.m_iPatternScale,
-                          (LineAntialias)line.m_enumAntiAliasing, color1.ivhfx(color2, val).ToArgb(),
+                          ChartExtensions.ToLineDash(line.m_enumPattern), line.m_iPatternScale,
+                          (LineAntialias)line.m_enumAntiAliasing, color1.CalculateGradient(color2, val).ToArgb(),
                           line.natjn, true, false, true));
                 }
             }
@@ -921,7 +921,7 @@ namespace ElvaRo.WinForms.Charting
                     if (useCopy)
                     {
                         LineStyle line2 = new LineStyle((IChartNode)null);
-                        line2.natja = color1.ivhfx(color2, val);
+                        line2.natja = color1.CalculateGradient(color2, val);
                         line2.m_enumAntiAliasing = line.m_enumAntiAliasing;
                         line2.natjn = line.natjn;
                         line2.m_enumPattern = line.m_enumPattern;
@@ -933,8 +933,8 @@ namespace ElvaRo.WinForms.Charting
                     else
                     {
                         primitives.Add(this.m_rd.MakeLineDrawData(points, true, (float)line.m_dWidth,
-                             gtawl.cwndv(line.m_enumPattern), line.m_iPatternScale,
-                             (LineAntialias)line.m_enumAntiAliasing, color1.ivhfx(color2, val).ToArgb(),
+                             ChartExtensions.ToLineDash(line.m_enumPattern), line.m_iPatternScale,
+                             (LineAntialias)line.m_enumAntiAliasing, color1.CalculateGradient(color2, val).ToArgb(),
                              line.natjn, true, false, true));
                     }
                 }

@@ -42,8 +42,8 @@ namespace ElvaRo.WinForms.Charting {
 			// Both fill colours are saved before any highlight change so that the restore after
 			// drawing puts back the user's colours; without the restore, each redraw would tint
 			// the fill again and the colour would drift.
-			ColorRD eclNormalBrush = legendBox.m_fill.natja; //store current normal brush color.
-			ColorRD eclNormalBrush2 = legendBox.m_fill.natjg; //store current normal brush color.
+			ColorRD eclNormalBrush = legendBox.m_fill.m_color; //store current normal brush color.
+			ColorRD eclNormalBrush2 = legendBox.m_fill.m_colorGradient; //store current normal brush color.
 			if(Highlight.Off != legendBox.natjo)
 			{
 				//to overwrite current normal brush color
@@ -54,14 +54,14 @@ namespace ElvaRo.WinForms.Charting {
 					// percent toward the blink colour, so a blinking box changes tint from frame
 					// to frame.
 					this.lmtcq++;
-					legendBox.m_fill.natja = legendBox.m_fill.natja.ivhfx(this.lmtby, 50d);
+					legendBox.m_fill.m_color = legendBox.m_fill.m_color.CalculateGradient(this.lmtby, 50d);
 				}
 				else if(Highlight.Simple == legendBox.m_mouseHighlight)
 				{
 					// Simple highlighting changes both gradient colours, whereas blinking changes
 					// only the first.
-					legendBox.m_fill.natja = LegendBoxBase.xychw(legendBox.m_fill.natja);
-					legendBox.m_fill.natjg = LegendBoxBase.xychw(legendBox.m_fill.natjg);
+					legendBox.m_fill.m_color = LegendBoxBase.xychw(legendBox.m_fill.m_color);
+					legendBox.m_fill.m_colorGradient = LegendBoxBase.xychw(legendBox.m_fill.m_colorGradient);
 				}
 			}
 
@@ -74,10 +74,10 @@ namespace ElvaRo.WinForms.Charting {
 			legendBox.xychs(x, y, width, height);
 
 			// restore normal brush color
-			legendBox.m_fill.natja = eclNormalBrush;
+			legendBox.m_fill.m_color = eclNormalBrush;
 			// The colours are restored after the box and its items are drawn, so the highlight
 			// affects this frame only.
-			legendBox.m_fill.natjg = eclNormalBrush2;
+			legendBox.m_fill.m_colorGradient = eclNormalBrush2;
 
 			// A deferred draw hands the box bounds to the graph engine and leaves the rendering
 			// engine alone, so the two paths never receive the same rectangle twice.
@@ -161,7 +161,7 @@ namespace ElvaRo.WinForms.Charting {
 				// right after drawing, so the caller's fill is never changed.
 				Fill fgFill = new Fill(null);
 
-				fgFill.natja = shadow.natja;
+				fgFill.m_color = shadow.natja;
 				fgFill.m_enumStyle = RectFillStyle.ColorOnly;
 				fgFill.m_enumGradientFillType = GradientFill.Solid;
 				// The shadow is drawn first, offset from the box, so the box painted next covers
@@ -261,7 +261,7 @@ namespace ElvaRo.WinForms.Charting {
 					if(null != lb)
 					{
 						this.ClearLegendHighlighting(lb,
-							global::gtawl.cwnbl<LegendBoxObject>(this.m_viewXY.GetAll2DSeries()),
+							ChartExtensions.ToTypedArray<LegendBoxObject>(this.m_viewXY.GetAll2DSeries()),
 							true);
 					}
 				}
@@ -269,28 +269,28 @@ namespace ElvaRo.WinForms.Charting {
 			if(null != this.m_view3D.m_legendBox3D)
 			{
 				this.ClearLegendHighlighting(this.m_view3D.m_legendBox3D,
-					global::gtawl.cwnbl<LegendBoxObject>(this.m_view3D.GetAll3DSeries()),
+					ChartExtensions.ToTypedArray<LegendBoxObject>(this.m_view3D.GetAll3DSeries()),
 					true);
 			}
 			if(null != this.m_viewPie3D.m_legendBox3DPie)
 			{
 				this.ClearLegendHighlighting(this.m_viewPie3D.m_legendBox3DPie,
-					global::gtawl.cwnbl<LegendBoxObject>(this.m_viewPie3D.m_listPieItems), true);
+					ChartExtensions.ToTypedArray<LegendBoxObject>(this.m_viewPie3D.m_listPieItems), true);
 			}
 			if(null != this.m_viewPolar.m_legendBox)
 			{
 				// The polar legend lists both round items and sectors, so the first pass keeps the
 				// state and the second resets it.
 				this.ClearLegendHighlighting(this.m_viewPolar.m_legendBox,
-					global::gtawl.cwmzo<RoundItemBase>(this.m_viewPolar.ykdph()),
+					ChartExtensions.ToLegendBoxObjects<RoundItemBase>(this.m_viewPolar.ykdph()),
 					false);
 				this.ClearLegendHighlighting(this.m_viewPolar.m_legendBox,
-					global::gtawl.cwnbl<LegendBoxObject>(this.m_viewPolar.m_listSectors), true);
+					ChartExtensions.ToTypedArray<LegendBoxObject>(this.m_viewPolar.m_listSectors), true);
 			}
 			if(null != this.m_viewSmith.m_legendBox)
 			{
 				this.ClearLegendHighlighting(this.m_viewSmith.m_legendBox,
-					global::gtawl.cwnbl<LegendBoxObject>(this.m_viewSmith.ykdpr()), true);
+					ChartExtensions.ToTypedArray<LegendBoxObject>(this.m_viewSmith.ykdpr()), true);
 			}
 		}
 
@@ -312,8 +312,8 @@ namespace ElvaRo.WinForms.Charting {
 				// With no palette steps the fill is transparent, so nothing visible is drawn.
 				if(null == paletteSteps || 1 > paletteSteps.Count)
 				{
-					fgFill.natja = ColorRD.Transparent;
-					fgFill.natjg = fgFill.natja;
+					fgFill.m_color = ColorRD.Transparent;
+					fgFill.m_colorGradient = fgFill.m_color;
 					fgFill.m_enumGradientFillType = GradientFill.Solid;
 				}
 				else
@@ -324,8 +324,8 @@ namespace ElvaRo.WinForms.Charting {
 						2 > paletteSteps.Count ||
 						0 == stepIndex)
 					{
-						fgFill.natja = paletteSteps[stepIndex].natja;
-						fgFill.natjg = paletteSteps[stepIndex].natja;
+						fgFill.m_color = paletteSteps[stepIndex].natja;
+						fgFill.m_colorGradient = paletteSteps[stepIndex].natja;
 						fgFill.m_enumGradientFillType = GradientFill.Solid;
 					}
 					else
@@ -333,8 +333,8 @@ namespace ElvaRo.WinForms.Charting {
 						// A gradient palette blends from the previous step into this one, so
 						// stepIndex must be at least 1 here. Vertical gradients run at 90 degrees,
 						// or at 270 when reversed.
-						fgFill.natja = paletteSteps[stepIndex - 1].natja;
-						fgFill.natjg = paletteSteps[stepIndex].natja;
+						fgFill.m_color = paletteSteps[stepIndex - 1].natja;
+						fgFill.m_colorGradient = paletteSteps[stepIndex].natja;
 						if(bHorizontal)
 							fgFill.m_dGradientDirection = 0;
 						else
@@ -346,15 +346,15 @@ namespace ElvaRo.WinForms.Charting {
 			}
 			else if(SurfaceFillStyle.Toned == fillStyle)
 			{
-				fgFill.natja = toneColor;
-				fgFill.natjg = toneColor;
+				fgFill.m_color = toneColor;
+				fgFill.m_colorGradient = toneColor;
 				fgFill.m_enumStyle = RectFillStyle.ColorOnly;
 				fgFill.m_enumGradientFillType = GradientFill.Solid;
 			}
 			else if(SurfaceFillStyle.FromSurfacePoints == fillStyle)
 			{
-				fgFill.natja = ColorRD.Red;
-				fgFill.natjg = ColorRD.Violet;
+				fgFill.m_color = ColorRD.Red;
+				fgFill.m_colorGradient = ColorRD.Violet;
 				if(bHorizontal)
 					fgFill.m_dGradientDirection = 90.0;
 				else
@@ -379,7 +379,7 @@ namespace ElvaRo.WinForms.Charting {
 			// leave the old one behind.
 			if(fill == null || bRecreate)
 			{
-				global::gtawl.cwnai(fill);
+				ChartExtensions.SafeDispose(fill);
 
 				//Create Fill for rectangle
 				fill = new Fill(owner);
@@ -388,9 +388,9 @@ namespace ElvaRo.WinForms.Charting {
 				// The palette colour is taken from the middle step. For example, 5 steps gives
 				// index 2, and 4 steps also gives index 2.
 				if(null != palette)
-					fill.natja = palette.natme[palette.natme.Count / 2].natja;
+					fill.m_color = palette.natme[palette.natme.Count / 2].natja;
 				else
-					fill.natja = ColorRD.Green;
+					fill.m_color = ColorRD.Green;
 			}
 		}
 
@@ -432,7 +432,7 @@ namespace ElvaRo.WinForms.Charting {
 					null, false, null);
 				return;
 			}
-			m_rd.xwzal();
+			m_rd.EndRenderWPF();
 
 			//Update container for all slices.
 			if(this.m_viewPie3D.natok.HasFlag(global::gtawx.ovbef))
@@ -441,9 +441,9 @@ namespace ElvaRo.WinForms.Charting {
 			}
 			RectangleRD rd = RectangleRD.Empty;
 			m_rd.SetClipRect(rd);
-			m_rd.xwzim<global::ZBufferType>(global::gtaqz.ZEnable, global::ZBufferType.techf);
+			m_rd.SetRenderState<global::ZBufferType>(ElvaRo.RenderingDefinitions.RenderState.ZEnable, global::ZBufferType.techf);
 			this.ibiis();
-			m_rd.xwzim<global::ZBufferType>(global::gtaqz.ZEnable, global::ZBufferType.UseZBuffer);
+			m_rd.SetRenderState<global::ZBufferType>(ElvaRo.RenderingDefinitions.RenderState.ZEnable, global::ZBufferType.UseZBuffer);
 			// The legend item count must be known before the legend box is set up and the axes
 			// rectangle is laid out, because both use it for sizing.
 			int aLegendItemCount = this.ibihg();
@@ -470,16 +470,16 @@ namespace ElvaRo.WinForms.Charting {
 			}
 
 			RectangleRD rdlegend = this.m_viewPie3D.natog;
-			rd = m_rd.xwzjw(rdlegend);
+			rd = m_rd.SetViewPort(rdlegend);
 
 			m_rd.SetClipRect(rdlegend);
 			this.m_viewPie3D.ysdal();
-			m_rd.xwzhs(false);
+			m_rd.PrepareFor3D(false);
 			m_rd.qodnp(m_viewPie3D.m_camera.natuo);
 			m_rd.EnableAntiAlias(true);
 			// Slices are drawn before the legend, so the legend ends up on top.
 			this.DrawPieSlices();
-			m_rd.xwzal();
+			m_rd.EndRenderWPF();
 
 			//DRAW LEGENDBOX.
 			
@@ -490,7 +490,7 @@ namespace ElvaRo.WinForms.Charting {
 				aLegendItemCount);
 			this.m_viewPie3D.myxmr(this.m_rd, false);
 			this.ibipd(rd);
-			m_rd.xwzal();
+			m_rd.EndRenderWPF();
 			this.ibiqp(m_viewPie3D.m_legendBox3DPie, m_viewPie3D, 0, false);
 
 			//Release existing DirectX resources from memory.
@@ -505,10 +505,10 @@ namespace ElvaRo.WinForms.Charting {
 		private void DrawPieSlices()
 		{
 			//>Set-up light values as array
-			m_rd.xwziu(global::gtare.oghrl, m_viewPie3D.m_camera.natue);
-			m_rd.xwziu(global::gtare.oghrm, m_viewPie3D.m_camera.natuh);
+			m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.View, m_viewPie3D.m_camera.natue);
+			m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.Projection, m_viewPie3D.m_camera.natuh);
 
-			bool bAntiAliasingBeforeDrawing = 11 == this.m_rd.xwzee();
+			bool bAntiAliasingBeforeDrawing = 11 == this.m_rd.GetDirectX();
 
 			if(m_viewPie3D.wsnvr())
 				m_viewPie3D.wsnvp();
@@ -593,9 +593,9 @@ namespace ElvaRo.WinForms.Charting {
 			#endregion
 			
 			lights = ibios(this.m_viewPie3D);
-			m_rd.xwzig(lights, m_viewPie3D.m_camera.natug);
+			m_rd.SetLighting(lights, m_viewPie3D.m_camera.natug);
 
-			m_rd.xwzim(global::gtaqz.kexwd, true);
+			m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.SpecularEnable, true);
 
 			int count = slices.Count;
 
@@ -617,7 +617,7 @@ namespace ElvaRo.WinForms.Charting {
 				{
 					matExplodeTranslation = m_mtxIdentity;
 				}
-				m_rd.xwziu(global::gtare.oghrv, matExplodeTranslation);
+				m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.World, matExplodeTranslation);
 
 				RenderingEngineBase.pogrb shape = m_viewPie3D.m_material.natti;
 				// The material colour is saved and restored after each slice, so a highlight tint
@@ -626,7 +626,7 @@ namespace ElvaRo.WinForms.Charting {
 				if(part.IsHighlighted())
 				{
 					part.natjj = (Highlight.Off != part.m_mouseHighlight);
-					ColorRD dunce = global::gtawl.cwndp(DefaultColors.SimpleHighlightGradient);
+					ColorRD dunce = ChartExtensions.ColorToRD(DefaultColors.SimpleHighlightGradient);
 					if(part.m_bBlinkOnMouseOver)
 					{
 						this.lmtcq++;
@@ -641,25 +641,25 @@ namespace ElvaRo.WinForms.Charting {
 					part.natjj = false;
 				}
 
-				m_rd.xwzih(shape);
-				m_rd.xwzdj(slice.lfyyk);
+				m_rd.SetMaterial(shape);
+				m_rd.DrawWith3DDrawData(slice.lfyyk);
 				shape.cwyhm = belandPirayaPurple;
 			}
 
 			// Dismiss lighting transformations.
-			m_rd.xwziu(global::gtare.oghrv, this.m_mtxIdentity);
-			m_rd.xwzim(global::gtaqz.kexwd, false);
-			m_rd.xwzim(global::gtaqz.kexxd, ColorRD.Black.ToArgb());
-			m_rd.xwzih(this.m_viewPie3D.natyp);
+			m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.World, this.m_mtxIdentity);
+			m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.SpecularEnable, false);
+			m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.kexxd, ColorRD.Black.ToArgb());
+			m_rd.SetMaterial(this.m_viewPie3D.natyp);
 
-			m_rd.xwzcj();
+			m_rd.DisableAuxDepthStencilSurface();
 
 			if (bAntiAliasingBeforeDrawing)
 			{
-				m_rd.xwzal();
+				m_rd.EndRenderWPF();
 			}
 			// The viewport is reset to the whole control before the 2D titles are placed.
-			m_rd.xwzjw(new RectangleRD(0f, 0f, lmtct, lmtcs));
+			m_rd.SetViewPort(new RectangleRD(0f, 0f, lmtct, lmtcs));
 
 			this.m_viewPie3D.ysdal();
 			//Reset world matrix
@@ -787,7 +787,7 @@ namespace ElvaRo.WinForms.Charting {
 		/// </summary>
 		private void DrawViewPolar()
 		{
-			this.m_rd.xwzal();
+			this.m_rd.EndRenderWPF();
 
 			if(null == this.m_viewPolar)
 				return;
@@ -871,7 +871,7 @@ namespace ElvaRo.WinForms.Charting {
 				#endregion
 
 				//Update display.
-				if(null != this.m_rd && this.m_rd.xwzfi() && null != this.m_viewPolar
+				if(null != this.m_rd && this.m_rd.IsUsingHardwareRendering() && null != this.m_viewPolar
 					&& null != this.m_viewPolar.m_dataCursor
 					&& this.m_viewPolar.m_dataCursor.m_bVisible && lmtjb)
 				{
@@ -930,7 +930,7 @@ namespace ElvaRo.WinForms.Charting {
 			{
 				RenderingDefinitions.PointFloat[] rotatedPoints = null;
 				RectangleRD rdAABBOfRotatedPoints = default(RectangleRD);
-				m_rd.xwzfp(center, fangleOfHighPartInDegs,
+				m_rd.MakeCircleSectorDrawData(center, fangleOfHighPartInDegs,
 					fangleOfLowPartInDegs,
 					0, 0, fSize, ColorRD.White, ColorRD.White,
 					fSize, ref rotatedPoints, ref rdAABBOfRotatedPoints,
@@ -945,8 +945,8 @@ namespace ElvaRo.WinForms.Charting {
 			// Draw shape data.
 			if(null != lmtjp)
 			{
-				m_rd.xwzau(this.lmtfs, 0);
-				m_rd.xwzcs(this.lmtjp);
+				m_rd.ClearStencil(this.lmtfs, 0);
+				m_rd.DrawDataAsStencil(this.lmtjp);
 			}
 		}
 
@@ -1027,7 +1027,7 @@ namespace ElvaRo.WinForms.Charting {
 					}
 					if(null != axisPolar.navag)
 					{
-						this.m_rd.xwzdb(axisPolar.navag, false);
+						this.m_rd.DrawRotatedStringBatch(axisPolar.navag, false);
 					}
 				}
 			}

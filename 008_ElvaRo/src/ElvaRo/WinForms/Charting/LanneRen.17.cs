@@ -140,7 +140,7 @@ namespace ElvaRo.WinForms.Charting
 						{
 							color = axPolar.nauyt.ivhfx(ElvaRo.RenderingDefinitions.ColorRD.Black, 50);
 						}
-						this.m_rd.xwzcy(origin, location, size, color, color, ElvaRo.RenderingDefinitions.RectangleShape4.Rectangle, axPolar.AmplitudeAxisRenderedAngle, ElvaRo.RenderingDefinitions.WindowRD2.None, 0, axPolar.nauyt, axPolar.nauyt);
+						this.m_rd.DrawRotatedRectBordered(origin, location, size, color, color, ElvaRo.RenderingDefinitions.RectangleShape4.Rectangle, axPolar.AmplitudeAxisRenderedAngle, ElvaRo.RenderingDefinitions.WindowRD2.None, 0, axPolar.nauyt, axPolar.nauyt);
 						if (axPolar.m_bAllowMouseScaling)
 						{
 							// Scale nib for angle range
@@ -162,7 +162,7 @@ namespace ElvaRo.WinForms.Charting
 								color = axPolar.m_scaleNib.natja.ivhfx(ElvaRo.RenderingDefinitions.ColorRD.Black, 50);
 							}
 
-							this.m_rd.xwzcy(origin, location, size, color, color, ElvaRo.RenderingDefinitions.RectangleShape4.Rectangle, axPolar.m_dAngleScaleNib, ElvaRo.RenderingDefinitions.WindowRD2.None, 1, axPolar.m_scaleNib.natja, axPolar.m_scaleNib.natja);
+							this.m_rd.DrawRotatedRectBordered(origin, location, size, color, color, ElvaRo.RenderingDefinitions.RectangleShape4.Rectangle, axPolar.m_dAngleScaleNib, ElvaRo.RenderingDefinitions.WindowRD2.None, 1, axPolar.m_scaleNib.natja, axPolar.m_scaleNib.natja);
 
 							// Scale nib for radial range
 							location = new PointFloat(axPolar.navaj.Left, axPolar.navaj.Top);
@@ -179,7 +179,7 @@ namespace ElvaRo.WinForms.Charting
 							}
 
 							size = new SizeFloat(axPolar.navaj.Size.Width, axPolar.navaj.Size.Height);
-							this.m_rd.xwzcy(origin, location, size, color, color, ElvaRo.RenderingDefinitions.RectangleShape4.Rectangle, axPolar.m_dAngleScaleNib, ElvaRo.RenderingDefinitions.WindowRD2.None, 1, axPolar.m_scaleNib.natja, axPolar.m_scaleNib.natja);
+							this.m_rd.DrawRotatedRectBordered(origin, location, size, color, color, ElvaRo.RenderingDefinitions.RectangleShape4.Rectangle, axPolar.m_dAngleScaleNib, ElvaRo.RenderingDefinitions.WindowRD2.None, 1, axPolar.m_scaleNib.natja, axPolar.m_scaleNib.natja);
 						}
 					}
 					// Draw conventional grid
@@ -187,11 +187,11 @@ namespace ElvaRo.WinForms.Charting
 					{
 						// The grid is drawn after the needle and nibs, and the label texts after
 						// the grid, so the labels stay on top.
-						this.m_rd.xwzdb(axPolar.nauzq, false);
+						this.m_rd.DrawRotatedStringBatch(axPolar.nauzq, false);
 					}
 					if (0 < listTexts.Count)
 					{
-						this.m_rd.xwzdb(listTexts, false);
+						this.m_rd.DrawRotatedStringBatch(listTexts, false);
 					}
 				}
 			}
@@ -279,7 +279,7 @@ namespace ElvaRo.WinForms.Charting
 							// override is applied whatever the highlight mode.
 							if (item.IsHighlighted())
 							{
-								((ElvaRo.WinForms.Charting.SeriesPolar.AreaSeriesPolar)item).naumd = colorItemHighlight.ivhfx(colorItemHightlightBlink, 50);
+								((ElvaRo.WinForms.Charting.SeriesPolar.AreaSeriesPolar)item).naumd = colorItemHighlight.CalculateGradient(colorItemHightlightBlink, 50);
 							}
 						}
 						else
@@ -287,7 +287,7 @@ namespace ElvaRo.WinForms.Charting
 							// Blend
 							if (item.IsHighlighted())
 							{
-								seriesPolar.m_lineStyle.natja = colorItemHighlight.ivhfx(colorItemHightlightBlink, 50);
+								seriesPolar.m_lineStyle.natja = colorItemHighlight.CalculateGradient(colorItemHightlightBlink, 50);
 							}
 						}
 					}
@@ -315,19 +315,19 @@ namespace ElvaRo.WinForms.Charting
 						// The same clip area is used two ways. With ClipInsideGraph drawing is
 						// kept inside it; otherwise the whole lmtkf area is allowed and the area
 						// is cut out, leaving a hole for the inner circle.
-						this.m_rd.xwzau(colorScale, 0);
+						this.m_rd.ClearStencil(colorScale, 0);
 
 						if (item.ClipInsideGraph)
 						{
 							// Set clipping
-							this.m_rd.xwzcs(clipArea);
+							this.m_rd.DrawDataAsStencil(clipArea);
 						}
 						else
 						{
 							// Set clipping
-							this.m_rd.xwzcs(this.lmtkf);
+							this.m_rd.DrawDataAsStencil(this.lmtkf);
 							// Exclude clipping area
-							this.m_rd.xwzat(clipArea);
+							this.m_rd.ClearDataFromStencil(clipArea);
 						}
 					}
 					// Turn series antialiasing ON
@@ -349,17 +349,17 @@ namespace ElvaRo.WinForms.Charting
 						iGrid.efars();
 					if (palColorsEnabled)
                     {
-						this.m_rd.xwzia(true);
+						this.m_rd.SetPrimitiveVerticesPalettedByValue(true);
 						item.m_palette.sbqrn();
 						// The effect is created with the step count, which must equal the number
 						// of Value…Threshold and Value…Color pairs set below.
-						this.m_rd.xwzbx(m_rd.xwzfj(RenderingDefinitions.EffectFlags.MultiColorLineEffect, new int[] { item.m_palette.natmd.Count }));
+						this.m_rd.CurrentEffectSet(m_rd.LoadEffect(RenderingDefinitions.EffectFlags.MultiColorLineEffect, new int[] { item.m_palette.natmd.Count }));
 
 						// The heatmap shader is used only on the DX2DGPU driver for intensity
 						// grids; every other case falls back to the PolarPalette effect.
-						if (m_rd.xwzee() == RenderingDefinitions.GraphicsDriverType.DX2DGPU && iGrid != null)
+						if (m_rd.GetDirectX() == RenderingDefinitions.GraphicsDriverType.DX2DGPU && iGrid != null)
                         {
-							m_rd.xwzbw("PolarHeatmap");
+							m_rd.CurrentEffectSetTechnique("PolarHeatmap");
 							// Style codes are 0 for gradient and 1 otherwise in the heatmap
 							// effect, and 6 and 7 in the palette effect.
 							m_rd.CurrentEffectSetValue("Style", item.m_palette.m_type == PaletteType.Gradient ? 0 : 1);
@@ -376,7 +376,7 @@ namespace ElvaRo.WinForms.Charting
 						}
 						else
                         {
-							m_rd.xwzbw("PolarPalette");
+							m_rd.CurrentEffectSetTechnique("PolarPalette");
 							m_rd.CurrentEffectSetValue("Style", item.m_palette.m_type == PaletteType.Gradient ? 6 : 7);
 						}
 
@@ -393,13 +393,13 @@ namespace ElvaRo.WinForms.Charting
 							// While highlighted, every palette colour is mixed with the highlight
 							// colour at the weight of 50, not only the line colour.
 							if (bHighlight)
-								col = col.ivhfx(colorItemHightlightBlink, 50);
+								col = col.CalculateGradient(colorItemHightlightBlink, 50);
 							m_rd.CurrentEffectSetValue("Value" + step + "Color", ElvaRo.Core.Extensions.CoreExtensions.asgdw(col));
 						}
 
-						m_rd.xwzbs(); // apply
-						m_rd.xwzbq(); // begin rendering batch
-						m_rd.xwzbr(0);
+						m_rd.CurrentEffectCommitChanges(); // apply
+						m_rd.CurrentEffectBegin(); // begin rendering batch
+						m_rd.CurrentEffectBeginPass(0);
 					}
 					if (seriesPolar != null)
 					{
@@ -439,9 +439,9 @@ namespace ElvaRo.WinForms.Charting
 					// next item are drawn.
 					if (palColorsEnabled)
 					{
-						this.m_rd.xwzia(false);
-						this.m_rd.xwzbu(); // end batch
-						this.m_rd.xwzbt(); // clear effect
+						this.m_rd.SetPrimitiveVerticesPalettedByValue(false);
+						this.m_rd.CurrentEffectEndPass(); // end batch
+						this.m_rd.CurrentEffectEnd(); // clear effect
 					}
 					if (seriesPolar != null && seriesPolar.nauly != null && bInAmplitudeRange)
 					{
@@ -474,7 +474,7 @@ namespace ElvaRo.WinForms.Charting
 					if (item.ClipInsideGraph || item.m_centerClipping == CenterClipping.InnerCircle)
 					{
 						// Clear clipping
-						this.m_rd.xwzck();
+						this.m_rd.DisableLights();
 					}
 					// natsc keeps whether the item was highlighted this frame, so the frame after
 					// a highlight ends still forces one animation update.
@@ -550,12 +550,12 @@ namespace ElvaRo.WinForms.Charting
 						if (sector.m_mouseHighlight == Highlight.Blink)
 						{
 							sector.natjj = true;
-							this.lmtcn.natja = sector.Fill.natja.ivhfx(this.lmtcb, 50);
+							this.lmtcn.m_color = sector.Fill.m_color.CalculateGradient(this.lmtcb, 50);
 						}
 						else
 						{
 							sector.natjj = true;
-							this.lmtcn.natja = sector.Fill.natja.ivhfx(ElvaRo.RenderingDefinitions.ColorRD.White, 50);
+							this.lmtcn.m_color = sector.Fill.m_color.CalculateGradient(ElvaRo.RenderingDefinitions.ColorRD.White, 50);
 						}
 					}
 					else
@@ -579,20 +579,20 @@ namespace ElvaRo.WinForms.Charting
 						{
 							if (sector.IsHighlighted())
 							{
-								this.m_rd.xwzaq(sector.naumt, this.lmtcn.natja.Color);
+								this.m_rd.ChangeVerticeColors2D(sector.naumt, this.lmtcn.m_color.Color);
 							}
 							else
 							{
-								this.m_rd.xwzaq(sector.naumt, sector.m_fill.natja.Color);
+								this.m_rd.ChangeVerticeColors2D(sector.naumt, sector.m_fill.m_color.Color);
 							}
 							this.m_rd.DrawWithDrawData(sector.naumt);
 						}
 						else
 						{
 							ElvaRo.RenderingDefinitions.ColorRD transperentWindowHolder = this.lmtfs;
-							this.m_rd.xwzau(transperentWindowHolder, 0);
+							this.m_rd.ClearStencil(transperentWindowHolder, 0);
 
-							this.m_rd.xwzcs(sector.naumt);
+							this.m_rd.DrawDataAsStencil(sector.naumt);
 							
 							// The fill rectangle is truncated to whole pixels.
 							ElvaRo.RenderingDefinitions.RectangleRD outerRect = new RectangleRD((float)(int)sector.naumq.X, (float)(int)sector.naumq.Y, (float)(int)sector.naumq.Width, (float)(int)sector.naumq.Height);
@@ -605,7 +605,7 @@ namespace ElvaRo.WinForms.Charting
 								this.ibivn(sector.naumq, this.lmtcn, false, outerRect, false, false);
 							}
 							
-							this.m_rd.xwzck();
+							this.m_rd.DisableLights();
 						}
 					}
 					if (sector.naumu != null)
@@ -617,8 +617,8 @@ namespace ElvaRo.WinForms.Charting
 							// Set clipping
 							this.m_viewPolar.ixkxn();
 							var clipArea = this.ViewPolar.ixkxq(axPolar, true, false);
-							this.m_rd.xwzau(this.lmtfs, 0);
-							this.m_rd.xwzcs(clipArea);
+							this.m_rd.ClearStencil(this.lmtfs, 0);
+							this.m_rd.DrawDataAsStencil(clipArea);
 						}
 
 						this.m_rd.DrawWithDrawData(sector.naumu);
@@ -626,7 +626,7 @@ namespace ElvaRo.WinForms.Charting
 						if (bClipInside)
 						{
 							// Clear clipping
-							this.m_rd.xwzck();
+							this.m_rd.DisableLights();
 						}
 						this.m_rd.EnableAntiAlias(false);
 					}
@@ -683,7 +683,7 @@ namespace ElvaRo.WinForms.Charting
 						title.natzv = new ElvaRo.RenderingDefinitions.RectangleRD((int)rectTitle.Left, (int)rectTitle.Top, (int)rectTitle.Width, (int)rectTitle.Height);
 						this.ibivo(rectTitle, new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f), title.m_fill, false, ElvaRo.RenderingDefinitions.RectangleRD.Empty, title.m_dAngle, title.m_border.m_style, (float)title.m_border.m_dWidth, title.m_border.natir, title.m_border.natis, false, false);
 						// Draw all titles I have generated
-						this.m_rd.xwzdb(listTexts, false);
+						this.m_rd.DrawRotatedStringBatch(listTexts, false);
 					}
 					// Kept so the frame after a highlight ends still updates the animation.
 					sector.natsc = bItemNeededRedraw;
@@ -724,7 +724,7 @@ namespace ElvaRo.WinForms.Charting
 			if (0 < listAllTexts.Count)
 			{
 				// Draw all titles I have generated
-				this.m_rd.xwzdb(listAllTexts, false);
+				this.m_rd.DrawRotatedStringBatch(listAllTexts, false);
 			}
 			// The texts are disposed right after drawing and must not be kept past this method.
 			foreach (ElvaRo.RenderingEngine.ICoreText curText in listAllTexts)
@@ -780,7 +780,7 @@ namespace ElvaRo.WinForms.Charting
 				this.ibisp(annotation, ref textHandles);
 			}
 			// Draw all titles I have generated
-			this.m_rd.xwzdb(textHandles, false);
+			this.m_rd.DrawRotatedStringBatch(textHandles, false);
 		}
 
         void ibisl(ElvaRo.WinForms.Charting.Views.ViewRound.ViewRoundBase view)

@@ -15,6 +15,7 @@ using ElvaRo.WinForms.Charting.SeriesSmith;
 using ElvaRo.WinForms.Charting.Titles;
 using ElvaRo.WinForms.Charting.Views.ViewRound;
 using ElvaRo.WinForms.Charting.Views.ViewSmith;
+using MessageSeverity = ElvaRo.WPF.BindableCharting.MessageSeverity;
 namespace ElvaRo.WinForms.Charting
 {
     public sealed partial class LightningChart : UserControl, IChartNode

@@ -8,6 +8,7 @@ using ElvaRo.WinForms.Charting.Axes;
 using ElvaRo.WinForms.Charting.Maps;
 using ElvaRo.WinForms.Charting.Views.ViewXY;
 using ElvaRo.WinForms.Charting.SeriesXY;
+using MessageSeverity = ElvaRo.WPF.BindableCharting.MessageSeverity;
 namespace ElvaRo.WinForms.Charting
 {
 	/// <summary>
@@ -24,7 +25,7 @@ namespace ElvaRo.WinForms.Charting
 		{
 			// Renderer state is prepared before any early return, so a frame with no view or no
 			// axes still starts from the same renderer setup.
-			m_rd.xwzal();
+			m_rd.EndRenderWPF();
 			m_rd.qodpo(m_renderOptions.m_bUseStencilForLineRendering);
 			ibiis();
 			// If no ViewXY, no render at all.
@@ -378,7 +379,7 @@ namespace ElvaRo.WinForms.Charting
 					a.navbp = false;
 				}
 			}
-			RectangleRD fullBounds = m_rd.xwzea();
+			RectangleRD fullBounds = m_rd.GetClipRect();
 			// The clip is widened to the full target for the overlays, which may extend beyond the
 			// graph area.
 			m_rd.SetClipRect(fullBounds);
@@ -413,7 +414,7 @@ namespace ElvaRo.WinForms.Charting
 			m_viewXY.natrb = bounds;
 			// The redraw-request flags are cleared only when the renderer and all map buffers
 			// exist; otherwise they stay set for the next frame.
-			if (m_rd != null && m_rd.xwzfi() && m_viewXY != null && m_viewXY.m_listYAxes != null && m_viewXY.m_listXAxes != null && m_viewXY.m_map != null && m_viewXY.m_map.natwa != null && m_viewXY.m_map.natwb != null && m_viewXY.m_map.naupq != null)
+			if (m_rd != null && m_rd.IsUsingHardwareRendering() && m_viewXY != null && m_viewXY.m_listYAxes != null && m_viewXY.m_listXAxes != null && m_viewXY.m_map != null && m_viewXY.m_map.natwa != null && m_viewXY.m_map.natwb != null && m_viewXY.m_map.naupq != null)
 			{
 				lmtjv = false;
 				m_viewXY.m_map.naupz = false;
@@ -434,7 +435,7 @@ namespace ElvaRo.WinForms.Charting
 			}
 			// The data cursor follows the last stored mouse position and only draws while lmtjb is
 			// set.
-			if (m_rd != null && m_rd.xwzfi() && m_viewXY != null && m_viewXY.m_dataCursor != null && m_viewXY.m_dataCursor.m_bVisible && lmtjb)
+			if (m_rd != null && m_rd.IsUsingHardwareRendering() && m_viewXY != null && m_viewXY.m_dataCursor != null && m_viewXY.m_dataCursor.m_bVisible && lmtjb)
 			{
 				PointFloat mousePosition = new PointFloat((float)lmtfd.X, (float)lmtfd.Y);
 				m_viewXY.m_dataCursor.ChangeParentChartNode(m_viewXY);

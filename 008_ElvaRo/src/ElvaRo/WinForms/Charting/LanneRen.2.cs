@@ -20,6 +20,8 @@ using ElvaRo.WinForms.Charting.Views.ViewPolar;
 using ElvaRo.WinForms.Charting.Views.ViewSmith;
 using ElvaRo.WinForms.Charting.Views.ViewPie3D;
 using ElvaRo.WinForms.Charting.Views.ViewRound;
+using EngineMessageType = ElvaRo.WPF.BindableCharting.EngineMessageType;
+using MessageSeverity = ElvaRo.WPF.BindableCharting.MessageSeverity;
 
 namespace ElvaRo.WinForms.Charting
 {
@@ -341,8 +343,8 @@ namespace ElvaRo.WinForms.Charting
                 m_fillBackground.Dispose();
 
             m_fillBackground = new ElvaRo.WinForms.Charting.Fill((IChartNode)this);
-            ChartTools.whyoj(ref m_fillBackground.m_colorUI, DefaultColors.Background, ref m_fillBackground.natja);
-            ChartTools.whyoj(ref m_fillBackground.m_colorGradientUI, DefaultColors.BackgroundGradient, ref m_fillBackground.natjg);
+            ChartTools.AssignColorUI(ref m_fillBackground.m_colorUI, DefaultColors.Background, ref m_fillBackground.m_color);
+            ChartTools.AssignColorUI(ref m_fillBackground.m_colorGradientUI, DefaultColors.BackgroundGradient, ref m_fillBackground.m_colorGradient);
             m_fillBackground.m_dGradientDirection = -45;
             m_fillBackground.m_enumGradientFillType = GradientFill.RadialStretched;
         }
@@ -584,21 +586,21 @@ namespace ElvaRo.WinForms.Charting
 			{
 				lmtby = ((ElvaRo.RenderingDefinitions.ColorRD)DefaultColors.BlinkGradientStart).ivhfx((ElvaRo.RenderingDefinitions.ColorRD)DefaultColors.BlinkGradientStop, dNormalizedBlinkTimer*2);
 
-				lmtca = ElvaRo.RenderingDefinitions.ColorRD.Black.ivhfx(ElvaRo.RenderingDefinitions.ColorRD.White, dNormalizedBlinkTimer*2);
-				lmtbz = ElvaRo.RenderingDefinitions.ColorRD.Black.ivhfx(ElvaRo.RenderingDefinitions.ColorRD.White, dNormalizedBlinkTimer*2);
-				lmtcc = ElvaRo.RenderingDefinitions.ColorRD.Black.ivhfx(ElvaRo.RenderingDefinitions.ColorRD.White, dNormalizedBlinkTimer*2);
-				lmtcd = ElvaRo.RenderingDefinitions.ColorRD.Black.ivhfx(ElvaRo.RenderingDefinitions.ColorRD.White, dNormalizedBlinkTimer*2);
-				lmtcb = ElvaRo.RenderingDefinitions.ColorRD.Black.ivhfx(ElvaRo.RenderingDefinitions.ColorRD.White, dNormalizedBlinkTimer*2);
+				lmtca = ElvaRo.RenderingDefinitions.ColorRD.Black.CalculateGradient(ElvaRo.RenderingDefinitions.ColorRD.White, dNormalizedBlinkTimer*2);
+				lmtbz = ElvaRo.RenderingDefinitions.ColorRD.Black.CalculateGradient(ElvaRo.RenderingDefinitions.ColorRD.White, dNormalizedBlinkTimer*2);
+				lmtcc = ElvaRo.RenderingDefinitions.ColorRD.Black.CalculateGradient(ElvaRo.RenderingDefinitions.ColorRD.White, dNormalizedBlinkTimer*2);
+				lmtcd = ElvaRo.RenderingDefinitions.ColorRD.Black.CalculateGradient(ElvaRo.RenderingDefinitions.ColorRD.White, dNormalizedBlinkTimer*2);
+				lmtcb = ElvaRo.RenderingDefinitions.ColorRD.Black.CalculateGradient(ElvaRo.RenderingDefinitions.ColorRD.White, dNormalizedBlinkTimer*2);
 			}
 			else
 			{
 				lmtby = ((ElvaRo.RenderingDefinitions.ColorRD)DefaultColors.BlinkGradientStop).ivhfx((ElvaRo.RenderingDefinitions.ColorRD)DefaultColors.BlinkGradientStart, (dNormalizedBlinkTimer-50)*2);
 
-				lmtca = ElvaRo.RenderingDefinitions.ColorRD.White.ivhfx(ElvaRo.RenderingDefinitions.ColorRD.Black, (dNormalizedBlinkTimer-50)*2);
-				lmtbz = ElvaRo.RenderingDefinitions.ColorRD.White.ivhfx(ElvaRo.RenderingDefinitions.ColorRD.Black, (dNormalizedBlinkTimer-50)*2);
-				lmtcc = ElvaRo.RenderingDefinitions.ColorRD.White.ivhfx(ElvaRo.RenderingDefinitions.ColorRD.Black, (dNormalizedBlinkTimer-50)*2);
-				lmtcd = ElvaRo.RenderingDefinitions.ColorRD.White.ivhfx(ElvaRo.RenderingDefinitions.ColorRD.Black, (dNormalizedBlinkTimer-50)*2);
-				lmtcb = ElvaRo.RenderingDefinitions.ColorRD.White.ivhfx(ElvaRo.RenderingDefinitions.ColorRD.Black, (dNormalizedBlinkTimer-50)*2);
+				lmtca = ElvaRo.RenderingDefinitions.ColorRD.White.CalculateGradient(ElvaRo.RenderingDefinitions.ColorRD.Black, (dNormalizedBlinkTimer-50)*2);
+				lmtbz = ElvaRo.RenderingDefinitions.ColorRD.White.CalculateGradient(ElvaRo.RenderingDefinitions.ColorRD.Black, (dNormalizedBlinkTimer-50)*2);
+				lmtcc = ElvaRo.RenderingDefinitions.ColorRD.White.CalculateGradient(ElvaRo.RenderingDefinitions.ColorRD.Black, (dNormalizedBlinkTimer-50)*2);
+				lmtcd = ElvaRo.RenderingDefinitions.ColorRD.White.CalculateGradient(ElvaRo.RenderingDefinitions.ColorRD.Black, (dNormalizedBlinkTimer-50)*2);
+				lmtcb = ElvaRo.RenderingDefinitions.ColorRD.White.CalculateGradient(ElvaRo.RenderingDefinitions.ColorRD.Black, (dNormalizedBlinkTimer-50)*2);
 			}
 
 			// The fade colours get the same alpha applied again after blending, so only the RGB
@@ -908,7 +910,7 @@ namespace ElvaRo.WinForms.Charting
 			if (engine == null && m_rd != null)
 			{
 				lmtgt = new dgjsu(m_rd.xwzho);
-				lmtgu = new dgjsu(m_rd.xwzhp);
+				lmtgu = new dgjsu(m_rd.MeasureStringTight);
                 return;
 			}
             

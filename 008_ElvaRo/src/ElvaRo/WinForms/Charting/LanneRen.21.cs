@@ -47,7 +47,7 @@ namespace ElvaRo.WinForms.Charting
 				return;
 			}
 			bool bUsesVisibilityConnect = false;
-			if (!m_viewXY.nihrj<BlockSeriesBase>(minimum, maximum, (!bSecondary) ? ((IDisposable)m_rd) : ((IDisposable)lmtlq), iType, iIndex, gtawl.cwmzn(m_viewXY.m_listDigitalLineSeries), out bUsesVisibilityConnect, out _)) {
+			if (!m_viewXY.nihrj<BlockSeriesBase>(minimum, maximum, (!bSecondary) ? ((IDisposable)m_rd) : ((IDisposable)lmtlq), iType, iIndex, ChartExtensions.DigitalLineToBlockSeries(m_viewXY.m_listDigitalLineSeries), out bUsesVisibilityConnect, out _)) {
 				return;
 			}
 			RectangleRD clippingBounds = xAxis.navbu.oqoit;
@@ -150,9 +150,9 @@ namespace ElvaRo.WinForms.Charting
 							object clipObject = clipArea;
 							DrawData.cfdul(ref clipObject);
 						} else {
-							m_rd.xwzau(lmtfs, 0);
-							m_rd.xwzcs(lmtke);
-							m_rd.xwzat(clipArea);
+							m_rd.ClearStencil(lmtfs, 0);
+							m_rd.DrawDataAsStencil(lmtke);
+							m_rd.ClearDataFromStencil(clipArea);
 						}
 						// The clip area was already handed to the renderer above, so the local
 						// reference is released right after use.
@@ -209,7 +209,7 @@ namespace ElvaRo.WinForms.Charting
 						m_rd.SetClipRect(clippingBounds);
 						m_rd.EnableAntiAlias(bVisibilityConnect: false);
 						if (series.m_aClipAreas != null) {
-							m_rd.xwzck();
+							m_rd.DisableLights();
 						}
 					}
 					if (bSecondary) {
@@ -244,7 +244,7 @@ namespace ElvaRo.WinForms.Charting
 			} else {
 				m_rd.SetClipRect(RectangleRD.Empty);
 				m_rd.EnableAntiAlias(bVisibilityConnect: false);
-				m_rd.xwzim(gtaqz.CullMode, Cull.CounterClockwise);
+				m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.CullMode, Cull.CounterClockwise);
 			}
 		}
 		#endregion
@@ -339,7 +339,7 @@ namespace ElvaRo.WinForms.Charting
 			}
 			// Layer-grouped annotation parts from all matching annotations are submitted in one
 			// call.
-			m_rd.xwzdb(lmtkm, bVisibilityConnect: false);
+			m_rd.DrawRotatedStringBatch(lmtkm, bVisibilityConnect: false);
 		}
 		#endregion
 		#region Method - GetClipAreaForSeriesCache
@@ -489,7 +489,7 @@ namespace ElvaRo.WinForms.Charting
 				return null;
 			}
 			DrawData ttsp = null;
-			m_rd.xwzhj(ref ttsp, vertices, -1, bVisibilityConnect: true);
+			m_rd.MakeTriangleDrawData(ref ttsp, vertices, -1, bVisibilityConnect: true);
 			return ttsp;
 		}
 		private void ibitw(ref float fStart, ref float fEnd) {

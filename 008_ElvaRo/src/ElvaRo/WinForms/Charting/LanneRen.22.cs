@@ -782,7 +782,7 @@ namespace ElvaRo.WinForms.Charting {
                 if (axis.m_minorTickStyle != null) {
                     axis.m_minorTickStyle.m_enumAlignment = alignment;
                 }
-                axis.m_dPositionInPercents = ((1.0 - global::gtawl.cwnax(alignment)) * 100.0);
+                axis.m_dPositionInPercents = ((1.0 - ChartExtensions.ToFactor(alignment)) * 100.0);
                 axis.m_enumAlignment = (AlignmentHorizontal)(alignment);
                 hasAlignment = true;
             } else if (hasAlignment) {
@@ -790,10 +790,10 @@ namespace ElvaRo.WinForms.Charting {
             }
             if (hasAlignment && layout.m_bYAxisTitleAutoplacement) {
                 if (axis.m_title != null) {
-                    axis.m_title.m_enumHorizAlign = global::gtawl.cwnbd(alignment);
+                    axis.m_title.m_enumHorizAlign = ChartExtensions.ToTitleAlignment(alignment);
                 }
                 if (axis.m_units != null) {
-                    axis.m_units.m_enumHorizAlign = global::gtawl.cwnbd(alignment);
+                    axis.m_units.m_enumHorizAlign = ChartExtensions.ToTitleAlignment(alignment);
                 }
             }
         }

@@ -36,7 +36,7 @@ namespace ElvaRo.WinForms.Charting
                 {
                     m_title.ChangeParentChartNode(this);
                 }
-                RectangleRD rectangleRD = m_rd.xwzea();
+                RectangleRD rectangleRD = m_rd.GetClipRect();
                 m_rd.SetClipRect(RectangleRD.Empty);
                 m_title.natzv = RectangleRD.Empty;
                 // The view's natom must exist before natom.asmbq is read below.
@@ -104,7 +104,7 @@ namespace ElvaRo.WinForms.Charting
                 // xwzic is reset to Empty just before the list is drawn, and the saved rectangle
                 // is put back afterwards.
                 m_rd.SetClipRect(RectangleRD.Empty);
-                m_rd.xwzdb(list, false);
+                m_rd.DrawRotatedStringBatch(list, false);
                 // The list owns these items, so every item, the title text included, is disposed
                 // once xwzdb returns.
                 foreach (BatchTextDrawItem item in list)
@@ -154,7 +154,7 @@ namespace ElvaRo.WinForms.Charting
                 this.lmtcg = previous;
                 // wuevd runs with xwzic set to natrc, and the previous rectangle is restored
                 // afterwards.
-                RectangleRD rectangleRD = m_rd.xwzea();
+                RectangleRD rectangleRD = m_rd.GetClipRect();
                 m_rd.SetClipRect(m_viewXY.natrc);
                 this.m_viewXY.m_autoLabelLocator.wuevd();
                 m_rd.SetClipRect(rectangleRD);
@@ -195,14 +195,14 @@ namespace ElvaRo.WinForms.Charting
                 // in rectangleRD2 before the margins are applied.
                 if (label.m_bLimitInsideGraphMargins)
                 {
-                    rectangleRD2 = m_rd.xwzea();
+                    rectangleRD2 = m_rd.GetClipRect();
                     m_rd.SetClipRect(rectangleRD3);
                 }
                 PointFloat anchor = new PointFloat( (float)label.m_pnAnchor.m_dX, (float)label.m_pnAnchor.m_dY );
                 if (label.m_shadow.m_bVisible)
                 {
                     Fill fillStyle = new Fill( (IChartNode) null );
-                    fillStyle.natja = label.m_shadow.natja;
+                    fillStyle.m_color = label.m_shadow.natja;
                     fillStyle.m_enumGradientFillType = GradientFill.Solid;
                     // The shadow is a solid box the size of the label, moved by the shadow offset.
                     // It is drawn before the label fill so it lies underneath.
@@ -230,7 +230,7 @@ namespace ElvaRo.WinForms.Charting
                         // with the margin rectangle already set, rather than replacing it.
                         if (label.m_bLimitInsideGraphMargins)
                         {
-                            m_rd.SetClipRect(RectangleRD.cqfde( m_rd.xwzea(), rectangleRD5 ));
+                            m_rd.SetClipRect(RectangleRD.cqfde( m_rd.GetClipRect(), rectangleRD5 ));
                         }
                         else
                         {

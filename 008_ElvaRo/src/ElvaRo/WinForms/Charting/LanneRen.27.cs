@@ -87,7 +87,7 @@ namespace ElvaRo.WinForms.Charting
                         {
                             if (useRenderingEngine)
                             {
-                                m_rd.xwzdb(ls_rd_list, false);
+                                m_rd.DrawRotatedStringBatch(ls_rd_list, false);
                             }
                             else
                             {
@@ -163,7 +163,7 @@ namespace ElvaRo.WinForms.Charting
                                 if (useRenderingEngine)
                                 {
                                     m_rd.SetClipRect(axisX.navbl);
-                                    m_rd.xwzdb(ls_rd_list, false);
+                                    m_rd.DrawRotatedStringBatch(ls_rd_list, false);
                                 }
                                 else
                                 {
@@ -276,7 +276,7 @@ namespace ElvaRo.WinForms.Charting
                                 if (useRenderingEngine)
                                 {
                                     m_rd.SetClipRect(axisX.navbm);
-                                    m_rd.xwzdb(ls_rd_list, false);
+                                    m_rd.DrawRotatedStringBatch(ls_rd_list, false);
                                 }
                                 else
                                 {
@@ -357,7 +357,7 @@ namespace ElvaRo.WinForms.Charting
                     {
                         if (ls_rd_list.Count > 0)
                         {
-                            m_rd.xwzdb(ls_rd_list, false);
+                            m_rd.DrawRotatedStringBatch(ls_rd_list, false);
                         }
                     }
                     else
@@ -428,11 +428,11 @@ namespace ElvaRo.WinForms.Charting
             {
                 // On the engine path the bounds are read here. On the other path they were read
                 // before the loop.
-                renderingBounds = m_rd.xwzea();
+                renderingBounds = m_rd.GetClipRect();
                 m_rd.SetClipRect(ElvaRo.RenderingDefinitions.RectangleRD.Empty);
                 if (0 < aXLScissorRects.Count)
                 {
-                    m_rd.xwzdb(aXLScissorRects, false);
+                    m_rd.DrawRotatedStringBatch(aXLScissorRects, false);
                 }
                 m_rd.SetClipRect(renderingBounds);
             }

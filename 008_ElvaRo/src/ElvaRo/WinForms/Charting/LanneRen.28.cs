@@ -9,6 +9,7 @@ using SharpDX.Mathematics.Interop;
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
+using MessageSeverity = ElvaRo.WPF.BindableCharting.MessageSeverity;
 #pragma warning disable CA1416
 
 namespace ElvaRo.WinForms.Charting
@@ -62,7 +63,7 @@ namespace ElvaRo.WinForms.Charting
 			float gap = (float)scaleBreak.m_dGap;
 			// The clip is the control area less the left and right margins. The old clip is
 			// restored at the end, also when an unsupported style is reported.
-			RectangleRD oldClip = this.m_rd.xwzea();
+			RectangleRD oldClip = this.m_rd.GetClipRect();
 			RectangleRD clip = new RectangleRD((float)this.lmtde, 0f, (float)(this.lmtct - this.lmtde - this.lmtdf - 2), (float)this.lmtcs);
 			this.m_rd.SetClipRect(clip);
 			// With no segment the break runs from the plot edge to the screen position of m_dEnd,
@@ -139,7 +140,7 @@ namespace ElvaRo.WinForms.Charting
 					}
 					lineY += spacing;
 				}
-				DrawData line = this.m_rd.MakeLineDrawData(points, true, (float)scaleBreak.m_lineStyle.m_dWidth, gtawl.cwndv(scaleBreak.m_lineStyle.m_enumPattern), scaleBreak.m_lineStyle.m_iPatternScale, (LineAntialias)scaleBreak.m_lineStyle.m_enumAntiAliasing, scaleBreak.m_lineStyle.natjm, scaleBreak.m_lineStyle.natjn, false, false, true);
+				DrawData line = this.m_rd.MakeLineDrawData(points, true, (float)scaleBreak.m_lineStyle.m_dWidth, ChartExtensions.ToLineDash(scaleBreak.m_lineStyle.m_enumPattern), scaleBreak.m_lineStyle.m_iPatternScale, (LineAntialias)scaleBreak.m_lineStyle.m_enumAntiAliasing, scaleBreak.m_lineStyle.natjm, scaleBreak.m_lineStyle.natjn, false, false, true);
 				// Lines span the whole gap, so the clip is narrowed to the part inside the plot
 				// area. Drawing is skipped when nothing is left, but the line is released below in
 				// either case.
@@ -153,7 +154,7 @@ namespace ElvaRo.WinForms.Charting
 				}
 				if (left < right)
 				{
-					RectangleRD lineClip = this.m_rd.xwzea();
+					RectangleRD lineClip = this.m_rd.GetClipRect();
 					this.m_rd.SetClipRect(new RectangleRD(left, top, right - left, bottom - top - 1f));
 					this.m_rd.DrawWithDrawData(line);
 					this.m_rd.SetClipRect(lineClip);
@@ -512,7 +513,7 @@ namespace ElvaRo.WinForms.Charting
 			}
 			// The step count is written after every per-step value and before xwzbs.
 			this.m_rd.CurrentEffectSetValue(gtbbp.ljpln(85737), stepCount);
-			this.m_rd.xwzbs();
+			this.m_rd.CurrentEffectCommitChanges();
 		}
 
 		private void SetWireframePaletteShaderValues(IntensitySeriesBase series)
@@ -534,7 +535,7 @@ namespace ElvaRo.WinForms.Charting
 					stepCount++;
 				}
 				this.m_rd.CurrentEffectSetValue(gtbbp.ljpln(85535), stepCount);
-				this.m_rd.xwzbs();
+				this.m_rd.CurrentEffectCommitChanges();
 			}
 		}
 	}

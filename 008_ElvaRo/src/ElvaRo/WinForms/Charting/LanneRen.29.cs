@@ -71,11 +71,11 @@ namespace ElvaRo.WinForms.Charting {
 				}
 			}
 
-			var oPalettedTexture = bIsPalettedTextureNeeded ? this.m_rd.xwzfj(ElvaRo.RenderingDefinitions.EffectFlags.IntensityEffect2D, new int[] { iMaxDataValueCount }) : null;
+			var oPalettedTexture = bIsPalettedTextureNeeded ? this.m_rd.LoadEffect(ElvaRo.RenderingDefinitions.EffectFlags.IntensityEffect2D, new int[] { iMaxDataValueCount }) : null;
 
 			bool bRebuildSurfaceDrawData = false;
 			bool bDrawingSuppressed = false;
-			ElvaRo.RenderingDefinitions.RectangleRD oGraphArea = this.m_rd.xwzea();
+			ElvaRo.RenderingDefinitions.RectangleRD oGraphArea = this.m_rd.GetClipRect();
 			YAxesLayout oYAxesLayout = YAxesLayout.Layered;
 			if (m_viewXY.m_axisLayout != null) {
 				oYAxesLayout = m_viewXY.m_axisLayout.m_YAxesLayout;
@@ -106,14 +106,14 @@ namespace ElvaRo.WinForms.Charting {
 							// effect parameters are set.
 							if (intensityGridSeries.paqcf()) {
 								bRebuildSurfaceDrawData = true;
-								this.m_rd.xwzbx(oPalettedTexture);
-								if (!this.m_rd.xwzbv()) {
+								this.m_rd.CurrentEffectSet(oPalettedTexture);
+								if (!this.m_rd.CurrentEffectLoaded()) {
 									continue;
 								}
 							}
 							else {
 								bRebuildSurfaceDrawData = false;
-								this.m_rd.xwzbx(null);
+								this.m_rd.CurrentEffectSet(null);
 							}
 							// The Y and X axis objects are looked up from their indices once and
 							// then cached on the series. An index outside the axis lists skips the
@@ -153,11 +153,11 @@ namespace ElvaRo.WinForms.Charting {
 									}
 								}
 								this.m_rd.SetClipRect(oLocalGraphArea);
-								m_rd.xwzau(lmtfs, 0);
+								m_rd.ClearStencil(lmtfs, 0);
 
 								// Paired with the call after the series loop, which runs even when
 								// no series was drawn.
-								this.m_rd.xwzim(global::gtaqz.CullMode, global::gtarb.dlhnm);
+								this.m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.CullMode, global::gtarb.dlhnm);
 
 								// The stencil is invalidated before the masks are applied, so
 								// masks drawn from it below reflect the rebuild.
@@ -182,9 +182,9 @@ namespace ElvaRo.WinForms.Charting {
 								if (intensityGridSeries.m_aClipAreas != null && intensityGridSeries.m_aClipAreas.Count > 0) {
 									global::ElvaRo.RenderingEngine.DrawData oMesh = ibitv(intensityGridSeries, dMin, dMax, fTop, fBottom);
 									if (!bDrawedClipEnd) {
-										this.m_rd.xwzcs(lmtke);
+										this.m_rd.DrawDataAsStencil(lmtke);
 									}
-									this.m_rd.xwzat(oMesh);
+									this.m_rd.ClearDataFromStencil(oMesh);
 									global::ElvaRo.RenderingEngine.DrawData.Dispose(oMesh);
 								}
 								else {
@@ -218,7 +218,7 @@ namespace ElvaRo.WinForms.Charting {
 								}
 
 								if (bRebuildSurfaceDrawData) {
-									this.m_rd.xwzbw(global::gtbbp.ljpln(85620));
+									this.m_rd.CurrentEffectSetTechnique(global::gtbbp.ljpln(85620));
 									this.m_rd.CurrentEffectSetValue(global::gtbbp.ljpln(85604), global::gtatt.asgdw(intensityGridSeries.naufy));
 									this.m_rd.CurrentEffectSetValue(global::gtbbp.ljpln(85591), global::gtatt.asgdw(intensityGridSeries.m_contourLineStyle.natja));
 									// The shader gets half of the fast contour zone range; a range
@@ -363,7 +363,7 @@ namespace ElvaRo.WinForms.Charting {
 
 									if (bRebuildSurfaceDrawData) {
 										this.m_rd.CurrentEffectSetValue(global::gtbbp.ljpln(86428), ( int )oRebuildNeeded);
-										this.m_rd.xwzbs();
+										this.m_rd.CurrentEffectCommitChanges();
 									}
 
 									if (!bSkipFill) {
@@ -384,17 +384,17 @@ namespace ElvaRo.WinForms.Charting {
 											bAggressiveRectClipping = true;
 										}
 										if (bRebuildSurfaceDrawData) {
-											this.m_rd.xwzbq();
+											this.m_rd.CurrentEffectBegin();
 											// xwzbr(0) and the xwzbu after the draw must stay
 											// paired under the same condition. Both are left out
 											// when aggressive rect clipping is on.
 											if (!bAggressiveRectClipping) {
-												this.m_rd.xwzbr(0);
+												this.m_rd.CurrentEffectBeginPass(0);
 											}
 										}
 										DrawIntensitySurfaceData(intensityGridSeries, iPass, k, bHasToRelaseMesh);
 										if (( bRebuildSurfaceDrawData ) && !( bAggressiveRectClipping )) {
-											this.m_rd.xwzbu();
+											this.m_rd.CurrentEffectEndPass();
 										}
 										// A highlighted series is drawn a second time with the
 										// highlight color at 0.5. The technique index is 1
@@ -416,30 +416,30 @@ namespace ElvaRo.WinForms.Charting {
 												if (bRebuildSurfaceDrawData) {
 													this.m_rd.CurrentEffectSetValue(global::gtbbp.ljpln(86408), global::gtatt.asgdw(lmtby));
 													this.m_rd.CurrentEffectSetValue(global::gtbbp.ljpln(86517), 0.5f);
-													this.m_rd.xwzbs();
-													this.m_rd.xwzbr(iIndex);
+													this.m_rd.CurrentEffectCommitChanges();
+													this.m_rd.CurrentEffectBeginPass(iIndex);
 												}
 												DrawIntensitySurfaceData(intensityGridSeries, iPass, k, bHasToRelaseMesh);
 												if (bRebuildSurfaceDrawData) {
-													this.m_rd.xwzbu();
+													this.m_rd.CurrentEffectEndPass();
 												}
 											}
 											else
 												if (intensityGridSeries.m_mouseHighlight == Highlight.Simple) {
 												if (bRebuildSurfaceDrawData) {
-													this.m_rd.CurrentEffectSetValue(global::gtbbp.ljpln(86408), global::gtatt.asgdw(global::gtawl.cwndp(DefaultColors.SimpleHighlightGradient)));
+													this.m_rd.CurrentEffectSetValue(global::gtbbp.ljpln(86408), global::gtatt.asgdw(ChartExtensions.ColorToRD(DefaultColors.SimpleHighlightGradient)));
 													this.m_rd.CurrentEffectSetValue(global::gtbbp.ljpln(86517), 0.5f);
-													this.m_rd.xwzbs();
-													this.m_rd.xwzbr(iIndex);
+													this.m_rd.CurrentEffectCommitChanges();
+													this.m_rd.CurrentEffectBeginPass(iIndex);
 												}
 												DrawIntensitySurfaceData(intensityGridSeries, iPass, k, bHasToRelaseMesh);
 												if (bRebuildSurfaceDrawData) {
-													this.m_rd.xwzbu();
+													this.m_rd.CurrentEffectEndPass();
 												}
 											}
 										}
 										if (bRebuildSurfaceDrawData) {
-											this.m_rd.xwzbt();
+											this.m_rd.CurrentEffectEnd();
 										}
 										// Reset after every fill, whether or not it was turned on
 										// for a mesh series.
@@ -475,8 +475,8 @@ namespace ElvaRo.WinForms.Charting {
 									if (intensityGridSeries.m_wireframeType == SurfaceWireframeType.WireframePalettedByValue || intensityGridSeries.m_wireframeType == SurfaceWireframeType.DotsPaletted) {
 									// Paletted wireframes need the effect. Without it, the same
 									// wireframe data is drawn without palette coloring.
-									if (this.m_rd.xwzbv()) {
-										this.m_rd.xwzbw(global::gtbbp.ljpln(85620));
+									if (this.m_rd.CurrentEffectLoaded()) {
+										this.m_rd.CurrentEffectSetTechnique(global::gtbbp.ljpln(85620));
 										// Steps and gradient palettes use different technique ids.
 										if (intensityGridSeries.m_palette.m_type == PaletteType.Steps) {
 											this.m_rd.CurrentEffectSetValue(global::gtbbp.ljpln(86428), WM_GETTEXTLENGTH);
@@ -485,16 +485,16 @@ namespace ElvaRo.WinForms.Charting {
 											this.m_rd.CurrentEffectSetValue(global::gtbbp.ljpln(86428), 16);
 										}
 										ibiwt(intensityGridSeries);
-										this.m_rd.xwzbq();
-										this.m_rd.xwzbr(0);
+										this.m_rd.CurrentEffectBegin();
+										this.m_rd.CurrentEffectBeginPass(0);
 										if (iPass == 0 && intensityGridSeries.naugd.Count > 0 && intensityGridSeries.naugd != null && 0 < intensityGridSeries.naugd.Count && 0 < intensityGridSeries.naugd[iIndx].paodn.Count) {
 											this.m_rd.DrawWithDrawData(intensityGridSeries.naugd[iIndx].paodn[0]);
 										}
 										if (iPass == 1 && intensityGridSeries.nauge != null) {
 											this.m_rd.DrawWithDrawData(intensityGridSeries.nauge);
 										}
-										this.m_rd.xwzbu();
-										this.m_rd.xwzbt();
+										this.m_rd.CurrentEffectEndPass();
+										this.m_rd.CurrentEffectEnd();
 									}
 									else {
 										if (iPass == 0 && intensityGridSeries.naugd.Count > 0 && intensityGridSeries.naugd != null && 0 < intensityGridSeries.naugd.Count && 0 < intensityGridSeries.naugd[iIndx].paodn.Count) {
@@ -522,20 +522,20 @@ namespace ElvaRo.WinForms.Charting {
 												if (( intensityGridSeries.m_intensitySeriesStencil == null ) ||
 													( intensityGridSeries.m_intensitySeriesStencil.m_listSubtractiveStencilData == null ) ||
 													( 0 >= intensityGridSeries.m_intensitySeriesStencil.m_listSubtractiveStencilData.Count )) {
-													this.m_rd.xwzcs(lmtke);
+													this.m_rd.DrawDataAsStencil(lmtke);
 												}
 											}
 										}
 										for (int i1 = 0; i1 < iCount; i1++) {
 											ElvaRo.RenderingDefinitions.RectangleRD oRect = intensityGridSeries.naugz[i1].osovb;
-											oClippingRegion = m_rd.xwzgy(oRect, intensityGridSeries.naugz[i1].m_dAngle, ElvaRo.RenderingDefinitions.ColorRD.White);
-											m_rd.xwzat(oClippingRegion);
+											oClippingRegion = m_rd.MakeRectangleRotatedDrawData(oRect, intensityGridSeries.naugz[i1].m_dAngle, ElvaRo.RenderingDefinitions.ColorRD.White);
+											m_rd.ClearDataFromStencil(oClippingRegion);
 											global::ElvaRo.RenderingEngine.DrawData.cfdum(ref oClippingRegion);
 										}
 										foreach (global::ElvaRo.RenderingEngine.DrawData cList in intensityGridSeries.naugf[iIndx].paodn) {
 											this.m_rd.DrawWithDrawData(cList);
 										}
-										m_rd.xwzck();
+										m_rd.DisableLights();
 										// After the contour lines, the stencil masks are applied
 										// again before the labels are drawn. The flag tells xwzdc
 										// whether a mask is in place.
@@ -554,10 +554,10 @@ namespace ElvaRo.WinForms.Charting {
 												bFirstMaskingHasBeenDone = true;
 											}
 											if (bFirstMaskingHasBeenDone) {
-												this.m_rd.xwzdc(intensityGridSeries.naugz, true);
+												this.m_rd.DrawRotatedContourStringBatch(intensityGridSeries.naugz, true);
 											}
 											else {
-												this.m_rd.xwzdc(intensityGridSeries.naugz, false);
+												this.m_rd.DrawRotatedContourStringBatch(intensityGridSeries.naugz, false);
 											}
 										}
 										m_rd.EnableAntiAlias(false);
@@ -576,7 +576,7 @@ namespace ElvaRo.WinForms.Charting {
 											if (( intensityGridSeries.m_intensitySeriesStencil == null ) ||
 												( intensityGridSeries.m_intensitySeriesStencil.m_listSubtractiveStencilData == null ) ||
 												( 0 >= intensityGridSeries.m_intensitySeriesStencil.m_listSubtractiveStencilData.Count )) {
-												this.m_rd.xwzcs(lmtke);
+												this.m_rd.DrawDataAsStencil(lmtke);
 											}
 										}
 									}
@@ -587,15 +587,15 @@ namespace ElvaRo.WinForms.Charting {
 										// = 105 and Height = 10.
 										oRect.Y = oRect.Y + oRect.Height / 4f;
 										oRect.Height = oRect.Height / 2f;
-										oClippingRegion = m_rd.xwzgy(oRect, intensityGridSeries.nauha[i2].m_dAngle, ElvaRo.RenderingDefinitions.ColorRD.White);
-										m_rd.xwzat(oClippingRegion);
+										oClippingRegion = m_rd.MakeRectangleRotatedDrawData(oRect, intensityGridSeries.nauha[i2].m_dAngle, ElvaRo.RenderingDefinitions.ColorRD.White);
+										m_rd.ClearDataFromStencil(oClippingRegion);
 										global::ElvaRo.RenderingEngine.DrawData.Dispose(oClippingRegion);
 									}
 									global::ElvaRo.RenderingEngine.DrawData.cfdum(ref oClippingRegion);
 									foreach (global::ElvaRo.RenderingEngine.DrawData cList in intensityGridSeries.naugg) {
 										this.m_rd.DrawWithDrawData(cList);
 									}
-									m_rd.xwzck();
+									m_rd.DisableLights();
 									if (intensityGridSeries.m_contourLabelsOptions.m_bVisible && intensityGridSeries.nauha != null) {
 										bool bFirstMaskingHasBeenDone = false;
 										if (( intensityGridSeries.m_intensitySeriesStencil != null ) &&
@@ -611,10 +611,10 @@ namespace ElvaRo.WinForms.Charting {
 											bFirstMaskingHasBeenDone = true;
 										}
 										if (bFirstMaskingHasBeenDone) {
-											this.m_rd.xwzdc(intensityGridSeries.nauha, true);
+											this.m_rd.DrawRotatedContourStringBatch(intensityGridSeries.nauha, true);
 										}
 										else {
-											this.m_rd.xwzdc(intensityGridSeries.nauha, false);
+											this.m_rd.DrawRotatedContourStringBatch(intensityGridSeries.nauha, false);
 										}
 									}
 									m_rd.EnableAntiAlias(false);
@@ -633,14 +633,14 @@ namespace ElvaRo.WinForms.Charting {
 									this.m_rd.EnableAntiAlias(false);
 								}
 								// Closes the drawing of this series before the next one starts.
-								this.m_rd.xwzck();
+								this.m_rd.DisableLights();
 							}
 						}
 					}
 				}
 			}
 			// Restores the state set before each series was drawn.
-			m_rd.xwzim(global::gtaqz.CullMode, global::gtarb.dlhno);
+			m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.CullMode, global::gtarb.dlhno);
 		}
 
 		/// <summary>
@@ -665,15 +665,15 @@ namespace ElvaRo.WinForms.Charting {
 							int iLen = oMesh.Length;
 							if (bIgnoreHoles) {
 								for (int iMesh = 0; iMesh < iLen; iMesh++) {
-									m_rd.xwzcs(oMesh[iMesh]);
+									m_rd.DrawDataAsStencil(oMesh[iMesh]);
 								}
 							}
 							else {
 								for (int iMesh = 0; iMesh < iLen; iMesh++) {
 									if (oAdd[iMesh])
-										m_rd.xwzat(oMesh[iMesh]);
+										m_rd.ClearDataFromStencil(oMesh[iMesh]);
 									else
-										m_rd.xwzcs(oMesh[iMesh]);
+										m_rd.DrawDataAsStencil(oMesh[iMesh]);
 								}
 							}
 						}
@@ -705,7 +705,7 @@ namespace ElvaRo.WinForms.Charting {
 								if (bAdditiveApplied) {
 									for (int iMesh = 0; iMesh < iLen; iMesh++) {
 										if (!oAdd[iMesh]) {
-											m_rd.xwzat(oMesh[iMesh]);
+											m_rd.ClearDataFromStencil(oMesh[iMesh]);
 										}
 									}
 								}
@@ -714,17 +714,17 @@ namespace ElvaRo.WinForms.Charting {
 								if (bAdditiveApplied) {
 									for (int iMesh = 0; iMesh < iLen; iMesh++) {
 										if (oAdd[iMesh]) {
-											m_rd.xwzcs(oMesh[iMesh]);
+											m_rd.DrawDataAsStencil(oMesh[iMesh]);
 										}
 										else {
-											m_rd.xwzat(oMesh[iMesh]);
+											m_rd.ClearDataFromStencil(oMesh[iMesh]);
 										}
 									}
 								}
 								else {
 									for (int iMesh = 0; iMesh < iLen; iMesh++) {
 										if (oAdd[iMesh]) {
-											m_rd.xwzcs(oMesh[iMesh]);
+											m_rd.DrawDataAsStencil(oMesh[iMesh]);
 										}
 									}
 								}
@@ -752,10 +752,10 @@ namespace ElvaRo.WinForms.Charting {
 							int iBorderColor_old = 0;
 							// Previous sampler states are read only when xwzjd() allows it.
 							// Otherwise they are restored to uoavv and border color 0.
-							if (this.m_rd.xwzjd()) {
-								oAddressU_old = (global::TextureAddress)this.m_rd.xwzej(0, ElvaRo.RenderingDefinitions.SamplerState.AddressU);
-								oAddressV_old = (global::TextureAddress)this.m_rd.xwzej(0, ElvaRo.RenderingDefinitions.SamplerState.AddressV);
-								iBorderColor_old = this.m_rd.xwzej(0, ElvaRo.RenderingDefinitions.SamplerState.BorderColor);
+							if (this.m_rd.SupportGettingSamplerState()) {
+								oAddressU_old = (global::TextureAddress)this.m_rd.GetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.AddressU);
+								oAddressV_old = (global::TextureAddress)this.m_rd.GetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.AddressV);
+								iBorderColor_old = this.m_rd.GetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.BorderColor);
 							}
 							// Both address modes and the border color of sampler 0 are changed
 							// only for the shading draw and restored right after it. Other draws
@@ -803,10 +803,10 @@ namespace ElvaRo.WinForms.Charting {
 							global::TextureAddress oAddressU_old = global::TextureAddress.Wrap;
 							global::TextureAddress oAddressV_old = global::TextureAddress.Wrap;
 							int iBorderColor_old = 0;
-							if (this.m_rd.xwzjd()) {
-								oAddressU_old = (global::TextureAddress)this.m_rd.xwzej(0, ElvaRo.RenderingDefinitions.SamplerState.AddressU);
-								oAddressV_old = (global::TextureAddress)this.m_rd.xwzej(0, ElvaRo.RenderingDefinitions.SamplerState.AddressV);
-								iBorderColor_old = this.m_rd.xwzej(0, ElvaRo.RenderingDefinitions.SamplerState.BorderColor);
+							if (this.m_rd.SupportGettingSamplerState()) {
+								oAddressU_old = (global::TextureAddress)this.m_rd.GetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.AddressU);
+								oAddressV_old = (global::TextureAddress)this.m_rd.GetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.AddressV);
+								iBorderColor_old = this.m_rd.GetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.BorderColor);
 							}
 							this.m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.AddressU, global::TextureAddress.uoavy);
 							this.m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.AddressV, global::TextureAddress.uoavy);

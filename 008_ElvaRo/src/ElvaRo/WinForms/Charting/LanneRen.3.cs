@@ -7,6 +7,7 @@ using ElvaRo.WinForms.Charting.Views.ViewPolar;
 using ElvaRo.WinForms.Charting.Views.ViewRound;
 using ElvaRo.WinForms.Charting.Views.ViewSmith;
 using ElvaRo.WinForms.Charting.Views.ViewXY;
+using MessageSeverity = ElvaRo.WPF.BindableCharting.MessageSeverity;
 
 namespace ElvaRo.WinForms.Charting
 {
@@ -280,7 +281,7 @@ namespace ElvaRo.WinForms.Charting
             m_iColorRenderDeviceClear = ColorRD.Black.ToArgb();
             if (m_fillBackground != null)
             {
-                m_iColorRenderDeviceClear = m_fillBackground.natja.ToArgb();
+                m_iColorRenderDeviceClear = m_fillBackground.m_color.ToArgb();
             }
 
             lmtge = false;
@@ -295,7 +296,7 @@ namespace ElvaRo.WinForms.Charting
                     {
                         if (lmtbt != null)
                         {
-                            if (lmtbt.natiy == null)
+                            if (lmtbt.m_Chart == null)
                             {
                                 lmtbt.ChangeParentChartNode(this);
                             }
@@ -515,7 +516,7 @@ namespace ElvaRo.WinForms.Charting
                     ChartTools.whynp(WM_ENABLE);
                     if (m_rd != null)
                     {
-                        if (m_rd.xwzed().Code != 0)
+                        if (m_rd.GetDeviceState().Code != 0)
                         {
                             return true;
                         }
@@ -655,7 +656,7 @@ namespace ElvaRo.WinForms.Charting
             {
                 // A missing or unusable device resets the engine and ends the frame with the busy
                 // mark cleared and the completion callback called.
-                if (m_rd == null || m_rd.xwzfi() == false)
+                if (m_rd == null || m_rd.IsUsingHardwareRendering() == false)
                 {
                     ibiib();
 
@@ -813,33 +814,33 @@ namespace ElvaRo.WinForms.Charting
                     }
                     lmtgx--;
                 }
-                if (!m_rd.xwzey())
+                if (!m_rd.IsFpuPrecisionPreserved())
                 {
                     global::gtaxr.pijsl(global::gtaxr.ofmye.vbgtg);
                 }
                 // The device may be lost inside the handler, so it is checked again before
                 // drawing.
-                if (!m_rd.xwzfi())
+                if (!m_rd.IsUsingHardwareRendering())
                 {
                     ibiib();
                     return true;
                 }
                 m_rd.qodpm(m_renderOptions.m_bUseShaderForLinePattern);
                 lmtfh = false;
-                m_rd.xwzck();
-                m_rd.xwzim(global::gtaqz.ZEnable, false);
+                m_rd.DisableLights();
+                m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.ZEnable, false);
                 lmtik = true;
-                m_rd.xwziy(true);
+                m_rd.StartDrawingFrame(true);
                 // From here until present, a failure leaves an open scene that the catch block
                 // must end.
                 beginSceneSucceeded = false;
                 if (m_fillBackground != null)
                 {
-                    m_rd.xwzas(m_fillBackground.natja, 1f, 0);
+                    m_rd.Clear(m_fillBackground.m_color, 1f, 0);
                 }
                 else
                 {
-                    m_rd.xwzas(ColorRD.White, 1f, 0);
+                    m_rd.Clear(ColorRD.White, 1f, 0);
                 }
                 lmtcq = 0;
 
@@ -875,7 +876,7 @@ namespace ElvaRo.WinForms.Charting
                                 {
                                     lmtbs = m_view3D;
                                     ibiol();
-                                    m_rd.xwzim(global::gtaqz.kexvq, global::gtawl.cwnbp(ShadeMode.Gouraud));
+                                    m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.ShadeMode, ChartExtensions.ToShading(ShadeMode.Gouraud));
                                     if (staticFeatureNumbers[3] < 1)
                                     {
                                         if (has3DSeries)
@@ -990,7 +991,7 @@ namespace ElvaRo.WinForms.Charting
                 // the first present.
                 if (lmtcr == false || m_chartType != ElvaRo.WinForms.Charting.ActiveView.View3D)
                 {
-                    m_rd.xwzal();
+                    m_rd.EndRenderWPF();
 
                     ibihf(drawResultsignInRenderingLoop, dwLicensed, state, licensingLine, runCustomDirectXRendererFirst);
                 }
@@ -1002,7 +1003,7 @@ namespace ElvaRo.WinForms.Charting
                 lmten.Restart();
                 // Present is suppressed while lmtcr or m_bTweakPresentsDisabled is set. The kind
                 // it returns drives the recovery switch below.
-                global::EnumEndDrawingFrameResult kind = m_rd.xwzdu(lmtcr || m_bTweakPresentsDisabled, false);
+                global::EnumEndDrawingFrameResult kind = m_rd.EndDrawingFrame(lmtcr || m_bTweakPresentsDisabled, false);
                 lmten.Stop();
                 lmter = lmten.ElapsedTicks;
                 lmten.Restart();
@@ -1012,9 +1013,9 @@ namespace ElvaRo.WinForms.Charting
                 // with margins 10 and 20 gives 770.
                 if (lmtcr && m_chartType == ElvaRo.WinForms.Charting.ActiveView.View3D && kind == default(global::EnumEndDrawingFrameResult))
                 {
-                    m_rd.xwziy(true);
+                    m_rd.StartDrawingFrame(true);
                     m_rd.EnableAntiAlias(1u < m_renderOptions.m_uiAntiAliasLevel);
-                    m_rd.xwzkc(new RectangleRD(
+                    m_rd.RenderWithBlendOIT(new RectangleRD(
                       lmtkp,
                       lmtkq,
                       lmtct - lmtkp - lmtkr,
@@ -1024,7 +1025,7 @@ namespace ElvaRo.WinForms.Charting
 
                     ibihf(drawResultsignInRenderingLoop, dwLicensed, state, licensingLine, runCustomDirectXRendererFirst);
 
-                    kind = m_rd.xwzdu(m_bTweakPresentsDisabled, false );
+                    kind = m_rd.EndDrawingFrame(m_bTweakPresentsDisabled, false );
                     lmten.Stop();
                     lmtes = lmten.ElapsedTicks;
                     lmten.Start();
@@ -1078,7 +1079,7 @@ namespace ElvaRo.WinForms.Charting
                 {
                     if (beginSceneSucceeded == false)
                     {
-                        m_rd.xwzdu(true, true);
+                        m_rd.EndDrawingFrame(true, true);
                     }
                 }
 
@@ -1086,7 +1087,7 @@ namespace ElvaRo.WinForms.Charting
                 // loss and resets the engine. Otherwise it is reported as recoverable.
                 if (e is System.NullReferenceException)
                 {
-                    if (m_rd != null && m_rd.xwzfi() == false)
+                    if (m_rd != null && m_rd.IsUsingHardwareRendering() == false)
                     {
                         ibiib();
                     }
@@ -1332,7 +1333,7 @@ namespace ElvaRo.WinForms.Charting
         {
             m_reGDI = new global::gtawh(this, rendererType, lmtdp);
 
-            global::gtasu iabb = ibimx();
+            ElvaRo.RenderingDefinitions.EngineInitSettings iabb = ibimx();
 
             m_reGDI.xwzem(this, iabb);
 

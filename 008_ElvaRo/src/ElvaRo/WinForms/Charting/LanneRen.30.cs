@@ -53,7 +53,7 @@ namespace ElvaRo.WinForms.Charting
             // The blur path below runs only when m_enhancedAA is its default value, or is
             // IfNotSupportedByHardware while m_rd.xwzev() returns false. Every other setting draws
             // the series straight to the current target and returns.
-            if (!(m_renderOptions.m_renderOptionsViewXY.m_enhancedAA == default(EnhancedAntiAliasing) || (m_renderOptions.m_renderOptionsViewXY.m_enhancedAA == EnhancedAntiAliasing.IfNotSupportedByHardware && !m_rd.xwzev())))
+            if (!(m_renderOptions.m_renderOptionsViewXY.m_enhancedAA == default(EnhancedAntiAliasing) || (m_renderOptions.m_renderOptionsViewXY.m_enhancedAA == EnhancedAntiAliasing.IfNotSupportedByHardware && !m_rd.IsAntiAliasSupported())))
             {
                 DrawLineSeriesList(seriesToDraw, areaIndex, axisX, xMin, xMax, bRenderingLegendItem: false, layer, -1);
                 m_rd.EnableAntiAlias(false);
@@ -64,33 +64,33 @@ namespace ElvaRo.WinForms.Charting
             // The current target is kept so it can be restored before the blur pass draws the
             // texture back.
             int previousTarget = m_rd.GetRenderTarget();
-            // A handle that fails qodoa for the current size goes through gtawl.cwnas. If lmtds is
+            // A handle that fails qodoa for the current size goes through ChartExtensions.ReleaseRendererObject. If lmtds is
             // still non-negative afterwards it is reused, and a negative value makes a new one at
             // the current size.
             if (0 <= lmtds && !m_rd.qodoa(lmtds, textureWidth, textureHeight))
             {
-                gtawl.cwnas(this, ref lmtds);
+                ChartExtensions.ReleaseRendererObject(this, ref lmtds);
             }
             if (lmtds < 0)
             {
-                lmtds = m_rd.xwzbi(textureWidth, textureHeight);
+                lmtds = m_rd.CreateNewRenderTarget(textureWidth, textureHeight);
             }
-            m_rd.xwziq(0, ref lmtds, resetTargetOnly: false);
+            m_rd.SetRenderTarget(0, ref lmtds, resetTargetOnly: false);
             if (m_viewXY.m_fillGraph != null)
             {
                 // Alpha 0 leaves pixels without lines fully transparent, while keeping the fill's
                 // colour channels.
-                ColorRD color = ColorRD.FromArgb(0, m_viewXY.m_fillGraph.natja);
-                m_rd.xwzas(color, 0f, 0);
+                ColorRD color = ColorRD.FromArgb(0, m_viewXY.m_fillGraph.m_color);
+                m_rd.Clear(color, 0f, 0);
             }
             else
             {
-                m_rd.xwzas(ColorRD.White, 0f, 0);
+                m_rd.Clear(ColorRD.White, 0f, 0);
             }
             DrawLineSeriesList(seriesToDraw, areaIndex, axisX, xMin, xMax, bRenderingLegendItem: false, layer, -1);
             // The clip is narrowed to the area for the blur pass and restored to this value
             // afterwards.
-            RectangleRD previousClip = m_rd.xwzea();
+            RectangleRD previousClip = m_rd.GetClipRect();
             if (areaIndex == 1)
             {
                 m_rd.SetClipRect(axisX.navbm);
@@ -99,31 +99,31 @@ namespace ElvaRo.WinForms.Charting
             {
                 m_rd.SetClipRect(axisX.navbl);
             }
-            m_rd.xwzbx(m_rd.xwzfj(EffectFlags.BlurEffect, null));
-            if (!m_rd.xwzbv())
+            m_rd.CurrentEffectSet(m_rd.LoadEffect(EffectFlags.BlurEffect, null));
+            if (!m_rd.CurrentEffectLoaded())
             {
                 return;
             }
-            m_rd.xwziq(0, ref previousTarget, resetTargetOnly: true);
-            m_rd.xwzbw(gtbbp.ljpln(86503));
-            m_rd.xwzbq();
+            m_rd.SetRenderTarget(0, ref previousTarget, resetTargetOnly: true);
+            m_rd.CurrentEffectSetTechnique(gtbbp.ljpln(86503));
+            m_rd.CurrentEffectBegin();
             // These are per-pixel steps, e.g. a width of 1025 gives 1/1024.
             m_rd.CurrentEffectSetValue(gtbbp.ljpln(86482), 1f / (textureWidth - 1));
             m_rd.CurrentEffectSetValue(gtbbp.ljpln(86489), 1f / (textureHeight - 1));
-            m_rd.xwzbs();
-            m_rd.xwzbr(0);
+            m_rd.CurrentEffectCommitChanges();
+            m_rd.CurrentEffectBeginPass(0);
             // When lmtgo is 9 the quad is one pixel smaller in each direction than in the other
             // case. The sprite draw below follows the same rule.
             if (lmtgo == 9)
             {
-                m_rd.xwzdh(lmtds, 0, 0, textureWidth - 1, textureHeight - 1);
+                m_rd.DrawTexture(lmtds, 0, 0, textureWidth - 1, textureHeight - 1);
             }
             else
             {
-                m_rd.xwzdh(lmtds, 0, 0, textureWidth, textureHeight);
+                m_rd.DrawTexture(lmtds, 0, 0, textureWidth, textureHeight);
             }
-            m_rd.xwzbu();
-            m_rd.xwzbt();
+            m_rd.CurrentEffectEndPass();
+            m_rd.CurrentEffectEnd();
             m_rd.SetClipRect(previousClip);
             m_rd.EnableAntiAlias(false);
         }
@@ -256,12 +256,12 @@ namespace ElvaRo.WinForms.Charting
             {
                 // The effect is built once, sized by the largest step count of any series in the
                 // list, so each series' palette fits in it.
-                m_rd.xwzbx(m_rd.xwzfj(EffectFlags.MultiColorLineEffect, new int[1] { maxStepCount }));
-                if (!m_rd.xwzbv())
+                m_rd.CurrentEffectSet(m_rd.LoadEffect(EffectFlags.MultiColorLineEffect, new int[1] { maxStepCount }));
+                if (!m_rd.CurrentEffectLoaded())
                 {
                     return;
                 }
-                m_rd.xwzbw(gtbbp.ljpln(86389));
+                m_rd.CurrentEffectSetTechnique(gtbbp.ljpln(86389));
             }
             yAxesLayout = YAxesLayout.Layered;
             if (m_viewXY.m_axisLayout != null)
@@ -312,7 +312,7 @@ namespace ElvaRo.WinForms.Charting
                 if (usePalette)
                 {
                     SetPaletteParameters(axisY, series.m_palette);
-                    m_rd.xwzbq();
+                    m_rd.CurrentEffectBegin();
                 }
                 m_rd.EnableAntiAlias(series.m_lineStyle.m_enumAntiAliasing == LineAntialias.Normal);
                 RectangleRD clipRect = areaRect;
@@ -356,17 +356,17 @@ namespace ElvaRo.WinForms.Charting
                 {
                     if (usePalette)
                     {
-                        m_rd.xwzbt();
+                        m_rd.CurrentEffectEnd();
                     }
                     continue;
                 }
                 m_rd.SetClipRect(clipRect);
                 if (series.m_aClipAreas != null && 0 < series.m_aClipAreas.Count)
                 {
-                    m_rd.xwzau(lmtfs, 0);
-                    m_rd.xwzcs(lmtke);
+                    m_rd.ClearStencil(lmtfs, 0);
+                    m_rd.DrawDataAsStencil(lmtke);
                     DrawData clipGeometry = ibitv(series, xMin, xMax, segmentTop, segmentHeight);
-                    m_rd.xwzat(clipGeometry);
+                    m_rd.ClearDataFromStencil(clipGeometry);
                     // The clip geometry is released by ref right after it is applied.
                     DrawData.cfdum(ref clipGeometry);
                 }
@@ -386,7 +386,7 @@ namespace ElvaRo.WinForms.Charting
                 }
                 if (usePalette)
                 {
-                    m_rd.xwzbr(0);
+                    m_rd.CurrentEffectBeginPass(0);
                 }
                 // Error bars are drawn before the line, so the line ends up on top of them.
                 if (showErrorBars)
@@ -418,7 +418,7 @@ namespace ElvaRo.WinForms.Charting
                             {
                                 if (series.naujd != null)
                                 {
-                                    m_rd.xwzdp(series.naujd, lineGeometry, series.naugr);
+                                    m_rd.DrawWithVertexBufferData(series.naujd, lineGeometry, series.naugr);
                                 }
                                 else
                                 {
@@ -436,8 +436,8 @@ namespace ElvaRo.WinForms.Charting
                 // colours.
                 if (usePalette)
                 {
-                    m_rd.xwzbu();
-                    m_rd.xwzbt();
+                    m_rd.CurrentEffectEndPass();
+                    m_rd.CurrentEffectEnd();
                 }
                 if ((series.m_bVisible | bRenderingLegendItem) && series.m_bPointsVisible)
                 {
@@ -447,14 +447,14 @@ namespace ElvaRo.WinForms.Charting
                     {
                         RectangleRD spriteRect = ((areaIndex != 0) ? RectangleRD.cqfde(axisX.navbm, m_viewXY.natrc) : RectangleRD.cqfde(axisX.navbl, m_viewXY.natrc));
                         series.naujc = new PointFloat(spriteRect.X, spriteRect.Y);
-                        lmtfh = !m_rd.xwzfe(series.naujb);
+                        lmtfh = !m_rd.IsTextureDisposed(series.naujb);
                         if (lmtgo == 9)
                         {
-                            m_rd.xwzdh(series.naujb, (int)spriteRect.Left, (int)spriteRect.Top, (int)spriteRect.Width, (int)spriteRect.Height);
+                            m_rd.DrawTexture(series.naujb, (int)spriteRect.Left, (int)spriteRect.Top, (int)spriteRect.Width, (int)spriteRect.Height);
                         }
                         else
                         {
-                            m_rd.xwzdh(series.naujb, (int)spriteRect.Left, (int)spriteRect.Top, (int)spriteRect.Width + 1, (int)spriteRect.Height + 1);
+                            m_rd.DrawTexture(series.naujb, (int)spriteRect.Left, (int)spriteRect.Top, (int)spriteRect.Width + 1, (int)spriteRect.Height + 1);
                         }
                     }
                     else
@@ -478,7 +478,7 @@ namespace ElvaRo.WinForms.Charting
                 ibiys(xMin, xMax, series, areaIndex, layer);
                 if (series.m_aClipAreas != null)
                 {
-                    m_rd.xwzck();
+                    m_rd.DisableLights();
                 }
             }
         }
@@ -506,7 +506,7 @@ namespace ElvaRo.WinForms.Charting
                 // The upper limit is the last step's maximum, and the lower limit is m_dMinValue,
                 // both mapped by the y axis.
                 m_rd.CurrentEffectSetValue(gtbbp.ljpln(86222), axisY.faozf(palette.natmd[palette.natmd.Count - 1].m_dMaxValue));
-                m_rd.xwzbs();
+                m_rd.CurrentEffectCommitChanges();
             }
         }
     }

@@ -17,7 +17,7 @@ namespace ElvaRo.WinForms.Charting
 	{
 		internal void ibixo(PersistentSeriesRenderingLayerBase layer)
 		{
-			if (this.m_rd != null && this.m_rd.xwzfi() && this.lmtfr == dgjsz.phltk)
+			if (this.m_rd != null && this.m_rd.IsUsingHardwareRendering() && this.lmtfr == dgjsz.phltk)
 			{
 				if (layer is PersistentSeriesRenderingIntensityLayer)
 				{
@@ -26,51 +26,51 @@ namespace ElvaRo.WinForms.Charting
 					int y_RenderingTargetHeight = this.lmtcs;
 					if (persistentSeriesRenderingIntensityLayer.m_bUseBeginSceneEndScene)
 					{
-						this.m_rd.xwzdw();
+						this.m_rd.EndScene();
 					}
 					// A target that still exists but fails qodoa for the current lmtct×lmtcs size
-					// is handed to gtawl.cwnas first. The next check then creates a new target of
+					// is handed to ChartExtensions.ReleaseRendererObject first. The next check then creates a new target of
 					// that size.
-					if (0 <= persistentSeriesRenderingIntensityLayer.natps && !this.m_rd.xwzfe(persistentSeriesRenderingIntensityLayer.natps) && !this.m_rd.qodoa(persistentSeriesRenderingIntensityLayer.natps, this.lmtct, this.lmtcs))
+					if (0 <= persistentSeriesRenderingIntensityLayer.natps && !this.m_rd.IsTextureDisposed(persistentSeriesRenderingIntensityLayer.natps) && !this.m_rd.qodoa(persistentSeriesRenderingIntensityLayer.natps, this.lmtct, this.lmtcs))
 					{
-						gtawl.cwnas(this, ref persistentSeriesRenderingIntensityLayer.natps);
+						ChartExtensions.ReleaseRendererObject(this, ref persistentSeriesRenderingIntensityLayer.natps);
 					}
-					if (persistentSeriesRenderingIntensityLayer.natps < 0 || this.m_rd.xwzfe(persistentSeriesRenderingIntensityLayer.natps))
+					if (persistentSeriesRenderingIntensityLayer.natps < 0 || this.m_rd.IsTextureDisposed(persistentSeriesRenderingIntensityLayer.natps))
 					{
-						persistentSeriesRenderingIntensityLayer.natps = this.m_rd.xwzbi(this.lmtct, this.lmtcs);
+						persistentSeriesRenderingIntensityLayer.natps = this.m_rd.CreateNewRenderTarget(this.lmtct, this.lmtcs);
 					}
 					if (persistentSeriesRenderingIntensityLayer.m_bUseEncodeEffect)
 					{
 						// The effect is requested with the largest step count among all intensity
 						// layers, not this layer's own count.
 						int stepCount = this.ibixq();
-						this.m_rd.xwzbx(this.m_rd.xwzfj(EffectFlags.PersistentIntensityEffect, new int[]
+						this.m_rd.CurrentEffectSet(this.m_rd.LoadEffect(EffectFlags.PersistentIntensityEffect, new int[]
 						{
 							stepCount
 						}));
 						// When xwzbv fails, the clip is restored and the method returns without
 						// drawing or swapping the targets.
-						if (!this.m_rd.xwzbv())
+						if (!this.m_rd.CurrentEffectLoaded())
 						{
 							if (!this.m_rd.qodos() && !this.m_rd.qodot() && 0 <= layer.natpx)
 							{
 								if (this.lmtgo == 9)
 								{
-									gtawl.cwnas(this, ref layer.natpx);
+									ChartExtensions.ReleaseRendererObject(this, ref layer.natpx);
 								}
 							}
 							this.m_rd.SetClipRect(this.lmtlo);
 							return;
 						}
-						this.m_rd.xwziq(0, ref persistentSeriesRenderingIntensityLayer.natps, false);
+						this.m_rd.SetRenderTarget(0, ref persistentSeriesRenderingIntensityLayer.natps, false);
 						if (persistentSeriesRenderingIntensityLayer.m_bUseBeginSceneEndScene)
 						{
-							this.m_rd.xwziy(false);
+							this.m_rd.StartDrawingFrame(false);
 						}
-						this.m_rd.xwzas(layer.natpw, 0f, 0);
-						this.m_rd.xwzby(gtbbp.ljpln(86543), persistentSeriesRenderingIntensityLayer.natip);
-						this.m_rd.xwzby(gtbbp.ljpln(86648), persistentSeriesRenderingIntensityLayer.natpr);
-						this.m_rd.xwzbw(gtbbp.ljpln(86634));
+						this.m_rd.Clear(layer.natpw, 0f, 0);
+						this.m_rd.CurrentEffectSetTexture(gtbbp.ljpln(86543), persistentSeriesRenderingIntensityLayer.natip);
+						this.m_rd.CurrentEffectSetTexture(gtbbp.ljpln(86648), persistentSeriesRenderingIntensityLayer.natpr);
+						this.m_rd.CurrentEffectSetTechnique(gtbbp.ljpln(86634));
 						this.m_rd.CurrentEffectSetValue(gtbbp.ljpln(86592), (float)persistentSeriesRenderingIntensityLayer.m_dHistoryIntensityFactor);
 						// natmd must hold at least one entry, because its last entry supplies the
 						// maximum. An empty list throws here.
@@ -94,37 +94,37 @@ namespace ElvaRo.WinForms.Charting
 							value = 0.0;
 						}
 						this.m_rd.CurrentEffectSetValue(gtbbp.ljpln(87457), (float)value);
-						this.m_rd.xwzbs();
-						this.m_rd.xwzbq();
-						this.m_rd.xwzbr(0);
+						this.m_rd.CurrentEffectCommitChanges();
+						this.m_rd.CurrentEffectBegin();
+						this.m_rd.CurrentEffectBeginPass(0);
 					}
 					else
 					{
-						this.m_rd.xwziq(0, ref persistentSeriesRenderingIntensityLayer.natps, false);
+						this.m_rd.SetRenderTarget(0, ref persistentSeriesRenderingIntensityLayer.natps, false);
 						if (persistentSeriesRenderingIntensityLayer.m_bUseBeginSceneEndScene)
 						{
-							this.m_rd.xwziy(false);
+							this.m_rd.StartDrawingFrame(false);
 						}
-						this.m_rd.xwzas(layer.natpw, 0f, 0);
+						this.m_rd.Clear(layer.natpw, 0f, 0);
 					}
 					// When lmtgo is 9, the draw size is one pixel smaller in each direction. An
 					// 800×600 target is drawn as 799×599.
 					if (this.lmtgo == 9)
 					{
-						this.m_rd.xwzdh(layer.natip, 0, 0, x_RenderingTargetWidth - 1, y_RenderingTargetHeight - 1);
+						this.m_rd.DrawTexture(layer.natip, 0, 0, x_RenderingTargetWidth - 1, y_RenderingTargetHeight - 1);
 					}
 					else
 					{
-						this.m_rd.xwzdh(layer.natip, 0, 0, x_RenderingTargetWidth, y_RenderingTargetHeight);
+						this.m_rd.DrawTexture(layer.natip, 0, 0, x_RenderingTargetWidth, y_RenderingTargetHeight);
 					}
 					if (persistentSeriesRenderingIntensityLayer.m_bUseEncodeEffect)
 					{
-						this.m_rd.xwzbu();
-						this.m_rd.xwzbt();
+						this.m_rd.CurrentEffectEndPass();
+						this.m_rd.CurrentEffectEnd();
 					}
 					if (persistentSeriesRenderingIntensityLayer.m_bUseBeginSceneEndScene)
 					{
-						this.m_rd.xwzdw();
+						this.m_rd.EndScene();
 					}
 					// Exchange the two target indices. This call bound natps as target 0 and drew
 					// natip into it with the effect. After the swap, the next call passes this
@@ -136,12 +136,12 @@ namespace ElvaRo.WinForms.Charting
 				}
 				else if (this.lmtgo == 9)
 				{
-					this.m_rd.xwzdw();
+					this.m_rd.EndScene();
 				}
-				this.m_rd.xwziq(0, ref layer.natpx, false);
+				this.m_rd.SetRenderTarget(0, ref layer.natpx, false);
 				if (this.lmtgo == 9 && !this.m_rd.qodos() && !this.m_rd.qodot() && 0 <= layer.natpx)
 				{
-					gtawl.cwnas(this, ref layer.natpx);
+					ChartExtensions.ReleaseRendererObject(this, ref layer.natpx);
 				}
 				this.m_rd.SetClipRect(this.lmtlo);
 			}
@@ -241,7 +241,7 @@ namespace ElvaRo.WinForms.Charting
 					loadedFromStream = true;
 					using (MemoryStream memoryStream = new MemoryStream())
 					{
-						layer.natpv.ujcms(memoryStream, gtasq.dcikl);
+						layer.natpv.ujcms(memoryStream, ElvaRo.RenderingDefinitions.BitmapSaveFormat.Png);
 						memoryStream.Position = 0L;
 						this.m_rd.qodox(target, memoryStream);
 					}
@@ -259,20 +259,20 @@ namespace ElvaRo.WinForms.Charting
 						previousTarget = this.m_rd.GetRenderTarget();
 						if (!this.m_rd.qodoa(persistentSeriesRenderingIntensityLayer.natps, this.lmtct, this.lmtcs))
 						{
-							gtawl.cwnas(this, ref persistentSeriesRenderingIntensityLayer.natps);
+							ChartExtensions.ReleaseRendererObject(this, ref persistentSeriesRenderingIntensityLayer.natps);
 						}
-						if (persistentSeriesRenderingIntensityLayer.natps == -1 || this.m_rd.xwzfe(persistentSeriesRenderingIntensityLayer.natps))
+						if (persistentSeriesRenderingIntensityLayer.natps == -1 || this.m_rd.IsTextureDisposed(persistentSeriesRenderingIntensityLayer.natps))
 						{
-							persistentSeriesRenderingIntensityLayer.natps = this.m_rd.xwzbi(this.lmtct, this.lmtcs);
+							persistentSeriesRenderingIntensityLayer.natps = this.m_rd.CreateNewRenderTarget(this.lmtct, this.lmtcs);
 						}
-						this.m_rd.xwziq(0, ref persistentSeriesRenderingIntensityLayer.natps, false);
-						this.m_rd.xwzas(layer.natpw, 0f, 0);
+						this.m_rd.SetRenderTarget(0, ref persistentSeriesRenderingIntensityLayer.natps, false);
+						this.m_rd.Clear(layer.natpw, 0f, 0);
 					}
-					this.m_rd.xwzbx(this.m_rd.xwzfj(EffectFlags.PersistentIntensityEffect, new int[]
+					this.m_rd.CurrentEffectSet(this.m_rd.LoadEffect(EffectFlags.PersistentIntensityEffect, new int[]
 					{
 						stepCount
 					}));
-					this.m_rd.xwzbw(gtbbp.ljpln(87431));
+					this.m_rd.CurrentEffectSetTechnique(gtbbp.ljpln(87431));
 					this.ibiws(persistentSeriesRenderingIntensityLayer.m_palette, false);
 					int paletteMode = 1;
 					if (persistentSeriesRenderingIntensityLayer.m_palette.m_type == PaletteType.Gradient)
@@ -282,32 +282,32 @@ namespace ElvaRo.WinForms.Charting
 					this.m_rd.CurrentEffectSetValue(gtbbp.ljpln(87549), paletteMode);
 					this.m_rd.CurrentEffectSetValue(gtbbp.ljpln(87507), (float)persistentSeriesRenderingIntensityLayer.m_palette.m_dMinValue);
 					this.m_rd.CurrentEffectSetValue(gtbbp.ljpln(87488), (float)persistentSeriesRenderingIntensityLayer.m_palette.natmd[persistentSeriesRenderingIntensityLayer.m_palette.natmd.Count - 1].m_dMaxValue);
-					this.m_rd.xwzbs();
-					this.m_rd.xwzbq();
-					this.m_rd.xwzbr(0);
+					this.m_rd.CurrentEffectCommitChanges();
+					this.m_rd.CurrentEffectBegin();
+					this.m_rd.CurrentEffectBeginPass(0);
 					// Same one-pixel reduction when lmtgo is 9 as in the encode draw.
 					int border = (this.lmtgo == 9) ? 1 : 0;
 					width = this.lmtct - border;
 					height = this.lmtcs - border;
-					this.m_rd.xwzdh(target, 0, 0, width, height);
-					this.m_rd.xwzbu();
-					this.m_rd.xwzbt();
+					this.m_rd.DrawTexture(target, 0, 0, width, height);
+					this.m_rd.CurrentEffectEndPass();
+					this.m_rd.CurrentEffectEnd();
 					if (decodeWithAntiAliasing)
 					{
-						this.m_rd.xwziq(0, ref previousTarget, true);
+						this.m_rd.SetRenderTarget(0, ref previousTarget, true);
 					}
 					previousTarget = -1;
 				}
 				if (antiAliasing)
 				{
-					this.m_rd.xwzbx(this.m_rd.xwzfj(EffectFlags.BlurEffect, null));
-					this.m_rd.xwzbw(gtbbp.ljpln(87345));
+					this.m_rd.CurrentEffectSet(this.m_rd.LoadEffect(EffectFlags.BlurEffect, null));
+					this.m_rd.CurrentEffectSetTechnique(gtbbp.ljpln(87345));
 					// Blur step is one pixel in texture units. A width of 800 gives 0.00125.
 					this.m_rd.CurrentEffectSetValue(gtbbp.ljpln(87356), 1f / (float)this.lmtct);
 					this.m_rd.CurrentEffectSetValue(gtbbp.ljpln(87339), 1f / (float)this.lmtcs);
-					this.m_rd.xwzbs();
-					this.m_rd.xwzbq();
-					this.m_rd.xwzbr(0);
+					this.m_rd.CurrentEffectCommitChanges();
+					this.m_rd.CurrentEffectBegin();
+					this.m_rd.CurrentEffectBeginPass(0);
 				}
 				int sourceTarget = target;
 				if (decodeWithAntiAliasing)
@@ -322,16 +322,16 @@ namespace ElvaRo.WinForms.Charting
 					int border = (this.lmtgo == 9) ? 1 : 0;
 					width = this.lmtct - border;
 					height = this.lmtcs - border;
-					this.m_rd.xwzdh(sourceTarget, 0, 0, width, height);
+					this.m_rd.DrawTexture(sourceTarget, 0, 0, width, height);
 				}
 				if (antiAliasing)
 				{
-					this.m_rd.xwzbu();
-					this.m_rd.xwzbt();
+					this.m_rd.CurrentEffectEndPass();
+					this.m_rd.CurrentEffectEnd();
 				}
 				if (loadedFromStream)
 				{
-					gtawl.cwnas(this, ref target);
+					ChartExtensions.ReleaseRendererObject(this, ref target);
 				}
 				layer.m_bTexturePresentedOnBackbufferAtLeastOnce = true;
 			}
@@ -471,7 +471,7 @@ namespace ElvaRo.WinForms.Charting
 								else
 								{
 									series.natjj = true;
-									xColor = errorBarSettings.natoz.ivhfx(gtawl.cwndp(DefaultColors.SimpleHighlightGradient), 50.0);
+									xColor = errorBarSettings.natoz.ivhfx(ChartExtensions.ColorToRD(DefaultColors.SimpleHighlightGradient), 50.0);
 								}
 							}
 							xErrorGeometries.Add(this.m_rd.MakeLineDrawData(xPoints, true, (float)errorBarSettings.m_iXThickness, LinePattern.Solid, 1, LineAntialias.bvras, xColor.ToArgb(), gtasd.nkutq, false, false, true));
@@ -510,12 +510,12 @@ namespace ElvaRo.WinForms.Charting
 								{
 									series.natjj = true;
 									this.lmtcq++;
-									yColor = yColor.ivhfx(this.lmtby, 50.0);
+									yColor = yColor.CalculateGradient(this.lmtby, 50.0);
 								}
 								else
 								{
 									series.natjj = true;
-									yColor = yColor.ivhfx(gtawl.cwndp(DefaultColors.SimpleHighlightGradient), 50.0);
+									yColor = yColor.CalculateGradient(ChartExtensions.ColorToRD(DefaultColors.SimpleHighlightGradient), 50.0);
 								}
 							}
 							else
@@ -572,7 +572,7 @@ namespace ElvaRo.WinForms.Charting
 					// the geometry with xwzax.
 					if (incremental && pass == 0)
 					{
-						geometry = this.m_rd.xwziw(xErrorGeometries, offset);
+						geometry = this.m_rd.ShiftDataX(xErrorGeometries, offset);
 					}
 					else
 					{
@@ -595,7 +595,7 @@ namespace ElvaRo.WinForms.Charting
 				{
 					if (incremental && pass == 0)
 					{
-						geometry = this.m_rd.xwziw(yErrorGeometries, offset);
+						geometry = this.m_rd.ShiftDataX(yErrorGeometries, offset);
 					}
 					else
 					{
@@ -709,10 +709,10 @@ namespace ElvaRo.WinForms.Charting
 					// The clip geometry is passed to gtanv.cfduk right after it is applied.
 					if (stockSeries3.m_aClipAreas != null)
 					{
-						this.m_rd.xwzau(this.lmtfs, 0);
-						this.m_rd.xwzcs(this.lmtke);
+						this.m_rd.ClearStencil(this.lmtfs, 0);
+						this.m_rd.DrawDataAsStencil(this.lmtke);
 						DrawData clipGeometry = this.ibitv(stockSeries3, minimum, maximum, top, height);
-						this.m_rd.xwzat(clipGeometry);
+						this.m_rd.ClearDataFromStencil(clipGeometry);
 						DrawData.Dispose(clipGeometry);
 					}
 					else
@@ -722,7 +722,7 @@ namespace ElvaRo.WinForms.Charting
 					this.ibiya(pass, stockSeries3, seriesRect);
 					if (stockSeries3.m_aClipAreas != null)
 					{
-						this.m_rd.xwzck();
+						this.m_rd.DisableLights();
 					}
 					// ibiys gets clipRect, which stays the full graph rectangle unless the series
 					// is limited to its stack segment. The sub-rectangle applies only to ibiya.

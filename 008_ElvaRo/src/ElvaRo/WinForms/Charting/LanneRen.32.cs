@@ -56,7 +56,7 @@ namespace ElvaRo.WinForms.Charting
 
 			// This is the clip in force on entry. It is restored after each series' shadow and
 			// labels so every series starts from the same clip.
-			RectangleRD PrevClipRect = m_rd.xwzea();
+			RectangleRD PrevClipRect = m_rd.GetClipRect();
 
 			// A null axis list counts as zero axes, and then nothing is drawn.
 			int Count = m_viewXY.m_listYAxes != null ? m_viewXY.m_listYAxes.Count : 0;
@@ -187,8 +187,8 @@ namespace ElvaRo.WinForms.Charting
 					if (AreaClipHolder)
 					{
 						serieClipArea = ibitv(serie, dSegmentMinimumVal, dSegmentMaximumVal, SingleSegmentStart, SingleSegmentHeight);
-						m_rd.xwzau(lmtfs, 0);
-						m_rd.xwzcs(lmtke);
+						m_rd.ClearStencil(lmtfs, 0);
+						m_rd.DrawDataAsStencil(lmtke);
 					}
 					else {
 						serie.naukf = null;
@@ -236,7 +236,7 @@ namespace ElvaRo.WinForms.Charting
 						}
 
 						// Draw shadow
-						DrawData.Dispose(serie.nauam); serie.nauam = m_rd.xwzha(offsetRect, serie.m_shadow.natja, serie.m_shadow.natja, Direction.None, 0, serie.m_shadow.natja);
+						DrawData.Dispose(serie.nauam); serie.nauam = m_rd.MakeRectListDrawData(offsetRect, serie.m_shadow.natja, serie.m_shadow.natja, Direction.None, 0, serie.m_shadow.natja);
 
 
 
@@ -255,10 +255,10 @@ namespace ElvaRo.WinForms.Charting
 								{
 									// The temporary white primitive is used only to set up the
 									// clip area and is released right after.
-									DrawData InverseClip = m_rd.xwzha(new RectangleRD[] { tmpRect }, ColorRD.White,
+									DrawData InverseClip = m_rd.MakeRectListDrawData(new RectangleRD[] { tmpRect }, ColorRD.White,
 										ColorRD.White, Direction.None, 0, ColorRD.White);
-									m_rd.xwzcs(InverseClip);
-									m_rd.xwzat(serieClipArea);
+									m_rd.DrawDataAsStencil(InverseClip);
+									m_rd.ClearDataFromStencil(serieClipArea);
 									DrawData.Dispose(InverseClip);
 								}
 							}
@@ -267,10 +267,10 @@ namespace ElvaRo.WinForms.Charting
 								m_rd.SetClipRect(dxsxx);
 								if (AreaClipHolder)
 								{
-									DrawData InverseClip = m_rd.xwzha(new RectangleRD[] { dxsxx }, ColorRD.White,
+									DrawData InverseClip = m_rd.MakeRectListDrawData(new RectangleRD[] { dxsxx }, ColorRD.White,
 										ColorRD.White, Direction.None, 0, ColorRD.White);
-									m_rd.xwzcs(InverseClip);
-									m_rd.xwzat(serieClipArea);
+									m_rd.DrawDataAsStencil(InverseClip);
+									m_rd.ClearDataFromStencil(serieClipArea);
 									DrawData.Dispose(InverseClip);
 								}
 							}
@@ -281,10 +281,10 @@ namespace ElvaRo.WinForms.Charting
 							m_rd.SetClipRect(dxsxx);
 							if (AreaClipHolder)
 							{
-								DrawData InverseClip = m_rd.xwzha(new RectangleRD[] { dxsxx }, ColorRD.White,
+								DrawData InverseClip = m_rd.MakeRectListDrawData(new RectangleRD[] { dxsxx }, ColorRD.White,
 										ColorRD.White, Direction.None, 0, ColorRD.White);
-								m_rd.xwzcs(InverseClip);
-								m_rd.xwzat(serieClipArea);
+								m_rd.DrawDataAsStencil(InverseClip);
+								m_rd.ClearDataFromStencil(serieClipArea);
 								DrawData.Dispose(InverseClip);
 							}
 						}
@@ -302,7 +302,7 @@ namespace ElvaRo.WinForms.Charting
 					// above.
 					if (AreaClipHolder)
 					{
-						m_rd.xwzck();
+						m_rd.DisableLights();
 					}
 
 
@@ -342,7 +342,7 @@ namespace ElvaRo.WinForms.Charting
 
 						// A bitmap handle is made when none exists yet (negative) or when xwzfe
 						// reports on the current one.
-						if ((serie.m_fill.m_enumStyle == RectFillStyle.Bitmap || serie.m_fill.m_enumStyle == RectFillStyle.ColorOverBitmap) && null != serie.m_fill.m_bitmapFill.m_image && (0 > serie.m_fill.m_bitmapFill.natip || m_rd.xwzfe(serie.m_fill.m_bitmapFill.natip)))
+						if ((serie.m_fill.m_enumStyle == RectFillStyle.Bitmap || serie.m_fill.m_enumStyle == RectFillStyle.ColorOverBitmap) && null != serie.m_fill.m_bitmapFill.m_image && (0 > serie.m_fill.m_bitmapFill.natip || m_rd.IsTextureDisposed(serie.m_fill.m_bitmapFill.natip)))
 						{
 							serie.m_fill.m_bitmapFill.natip = m_rd.CreateTexture(serie.m_fill.m_bitmapFill.natiq, serie.m_fill.m_bitmapFill.m_iImageAlpha);
 						}
@@ -382,8 +382,8 @@ namespace ElvaRo.WinForms.Charting
 						int BarGraphicsCount = serie.nauan.fbhiz.Count;
 						// The highlight overwrites per-bar colours, so the series originals are
 						// saved here and written back once the bars are drawn.
-						ColorRD OriginalColor1 = serie.m_fill.natja;
-						ColorRD OriginalColor2 = serie.m_fill.natjg;
+						ColorRD OriginalColor1 = serie.m_fill.m_color;
+						ColorRD OriginalColor2 = serie.m_fill.m_colorGradient;
 						ColorRD OriginalBitmapColor = serie.m_fill.m_bitmapFill.natil;
 
 						double OriginalGradientDirection = serie.m_fill.m_dGradientDirection;
@@ -398,9 +398,9 @@ namespace ElvaRo.WinForms.Charting
 								lmtcq++;
 								for (int highlighted_fills_iter = 0; highlighted_fills_iter < BarGraphicsCount; ++highlighted_fills_iter)
 								{
-									serie.nauan.fbhiz[highlighted_fills_iter].natja = OriginalColor1.ivhfx(lmtby, 50);
-									serie.nauan.fbhiz[highlighted_fills_iter].natjg = OriginalColor2.ivhfx(lmtby, 50);
-									serie.nauan.fbhiz[highlighted_fills_iter].m_bitmapFill.natil = OriginalBitmapColor.ivhfx(lmtby, 50);
+									serie.nauan.fbhiz[highlighted_fills_iter].natja = OriginalColor1.CalculateGradient(lmtby, 50);
+									serie.nauan.fbhiz[highlighted_fills_iter].natjg = OriginalColor2.CalculateGradient(lmtby, 50);
+									serie.nauan.fbhiz[highlighted_fills_iter].m_bitmapFill.natil = OriginalBitmapColor.CalculateGradient(lmtby, 50);
 									serie.nauan.fbhiz[highlighted_fills_iter].m_enumGradientFillType = OriginalDirectionType;
 								}
 							}
@@ -408,9 +408,9 @@ namespace ElvaRo.WinForms.Charting
 							{
 								for (int highlighted_fills_iter = 0; highlighted_fills_iter < BarGraphicsCount; ++highlighted_fills_iter)
 								{
-									serie.nauan.fbhiz[highlighted_fills_iter].natja = OriginalColor1.ivhfx(gtawl.cwndp(DefaultColors.SimpleHighlightGradient), 50);
-									serie.nauan.fbhiz[highlighted_fills_iter].natjg = OriginalColor2.ivhfx(gtawl.cwndp(DefaultColors.SimpleHighlightGradient), 50);
-									serie.nauan.fbhiz[highlighted_fills_iter].m_bitmapFill.natil = OriginalBitmapColor.ivhfx(gtawl.cwndp(DefaultColors.SimpleHighlightGradient), 50);
+									serie.nauan.fbhiz[highlighted_fills_iter].natja = OriginalColor1.CalculateGradient(ChartExtensions.ColorToRD(DefaultColors.SimpleHighlightGradient), 50);
+									serie.nauan.fbhiz[highlighted_fills_iter].natjg = OriginalColor2.CalculateGradient(ChartExtensions.ColorToRD(DefaultColors.SimpleHighlightGradient), 50);
+									serie.nauan.fbhiz[highlighted_fills_iter].m_bitmapFill.natil = OriginalBitmapColor.CalculateGradient(ChartExtensions.ColorToRD(DefaultColors.SimpleHighlightGradient), 50);
 									serie.nauan.fbhiz[highlighted_fills_iter].m_enumGradientFillType = OriginalDirectionType;
 								}
 							}
@@ -451,10 +451,10 @@ namespace ElvaRo.WinForms.Charting
 
 								if (AreaClipHolder)
 								{
-									m_rd.xwzau(lmtfs, 0);
-									DrawData InverseClip = m_rd.xwzha(serie.nauan.fbhix.ToArray(), ColorRD.White, ColorRD.White, Direction.None, (float)serie.m_dBorderWidth, ColorRD.White);
-									m_rd.xwzcs(InverseClip);
-									m_rd.xwzat(serieClipArea);
+									m_rd.ClearStencil(lmtfs, 0);
+									DrawData InverseClip = m_rd.MakeRectListDrawData(serie.nauan.fbhix.ToArray(), ColorRD.White, ColorRD.White, Direction.None, (float)serie.m_dBorderWidth, ColorRD.White);
+									m_rd.DrawDataAsStencil(InverseClip);
+									m_rd.ClearDataFromStencil(serieClipArea);
 									DrawData.Dispose(InverseClip);
 								}
 							}
@@ -463,10 +463,10 @@ namespace ElvaRo.WinForms.Charting
 								m_rd.SetClipRect(dxsxx);
 								if (AreaClipHolder)
 								{
-									m_rd.xwzau(lmtfs, 0);
-									DrawData InverseClip = m_rd.xwzha(serie.nauan.fbhix.ToArray(), ColorRD.White, ColorRD.White, Direction.None, (float)serie.m_dBorderWidth, ColorRD.White);
-									m_rd.xwzcs(InverseClip);
-									m_rd.xwzat(serieClipArea);
+									m_rd.ClearStencil(lmtfs, 0);
+									DrawData InverseClip = m_rd.MakeRectListDrawData(serie.nauan.fbhix.ToArray(), ColorRD.White, ColorRD.White, Direction.None, (float)serie.m_dBorderWidth, ColorRD.White);
+									m_rd.DrawDataAsStencil(InverseClip);
+									m_rd.ClearDataFromStencil(serieClipArea);
 									DrawData.Dispose(InverseClip);
 								}
 							}
@@ -476,10 +476,10 @@ namespace ElvaRo.WinForms.Charting
 							m_rd.SetClipRect(dxsxx);
 							if (AreaClipHolder)
 							{
-								m_rd.xwzau(lmtfs, 0);
-								DrawData InverseClip = m_rd.xwzha(serie.nauan.fbhix.ToArray(), ColorRD.White, ColorRD.White, Direction.None, (float)serie.m_dBorderWidth, ColorRD.White);
-								m_rd.xwzcs(InverseClip);
-								m_rd.xwzat(serieClipArea);
+								m_rd.ClearStencil(lmtfs, 0);
+								DrawData InverseClip = m_rd.MakeRectListDrawData(serie.nauan.fbhix.ToArray(), ColorRD.White, ColorRD.White, Direction.None, (float)serie.m_dBorderWidth, ColorRD.White);
+								m_rd.DrawDataAsStencil(InverseClip);
+								m_rd.ClearDataFromStencil(serieClipArea);
 								DrawData.Dispose(InverseClip);
 							}
 						}
@@ -489,7 +489,7 @@ namespace ElvaRo.WinForms.Charting
 
 						if (AreaClipHolder)
 						{
-							m_rd.xwzck();
+							m_rd.DisableLights();
 						}
 
 						// Restore original gradient directions
@@ -503,8 +503,8 @@ namespace ElvaRo.WinForms.Charting
 
 						if (IsHighlighted)
 						{
-							serie.m_fill.natja = OriginalColor1;
-							serie.m_fill.natjg = OriginalColor2;
+							serie.m_fill.m_color = OriginalColor1;
+							serie.m_fill.m_colorGradient = OriginalColor2;
 							for (int bar_iter = 0; bar_iter < BarGraphicsCount; ++bar_iter)
 							{
 								serie.nauan.fbhiz[bar_iter].natja = OriginalColor1;
@@ -779,7 +779,7 @@ namespace ElvaRo.WinForms.Charting
 
 								if (ForceStackSegmentTop)
 								{
-									PrevClip = m_rd.xwzea();
+									PrevClip = m_rd.GetClipRect();
 									m_rd.SetClipRect(RectangleRD.Empty);
 								}
 								else
@@ -879,7 +879,7 @@ namespace ElvaRo.WinForms.Charting
 											}
 										}
 
-										m_rd.xwzdb(GradientTextList, false);
+										m_rd.DrawRotatedStringBatch(GradientTextList, false);
 									}
 								}
 
@@ -920,9 +920,9 @@ namespace ElvaRo.WinForms.Charting
 						{
 							serieClipArea = ibitv(serie, dSegmentMinimumVal, dSegmentMaximumVal, SingleSegmentStart, SingleSegmentHeight);
 
-							m_rd.xwzau(lmtfs, 0);
-							m_rd.xwzcs(lmtke);
-							m_rd.xwzat(serieClipArea);
+							m_rd.ClearStencil(lmtfs, 0);
+							m_rd.DrawDataAsStencil(lmtke);
+							m_rd.ClearDataFromStencil(serieClipArea);
 						}
 						else {
 							serie.naukf = null;
@@ -977,7 +977,7 @@ namespace ElvaRo.WinForms.Charting
 							m_rd.SetClipRect(dxsxx);
 						}
 
-						m_rd.xwzdb(gradient_primitive, false);
+						m_rd.DrawRotatedStringBatch(gradient_primitive, false);
 
 						if (ForceStackSegmentTop)
 						{
@@ -988,7 +988,7 @@ namespace ElvaRo.WinForms.Charting
 
 						if (AreaClipHolder)
 						{
-							m_rd.xwzck();
+							m_rd.DisableLights();
 						}
 					}
 				}

@@ -454,7 +454,7 @@ namespace ElvaRo.WinForms.Charting
 					{
 						// With colour mixing on, the cursor colour is blended with the series
 						// colour at a weight of 40.
-						hairColor = cursor.m_lineStyle.natja.ivhfx(seriesColor, 40);
+						hairColor = cursor.m_lineStyle.natja.CalculateGradient(seriesColor, 40);
 					}
 					else
 					{
@@ -463,7 +463,7 @@ namespace ElvaRo.WinForms.Charting
 					// useRenderer chooses between the main renderer and the lmtlq target. Both get
 					// the same rectangle and colour.
 					if (useRenderer)
-						m_rd.xwzcw(hairRect, hairColor);
+						m_rd.DrawRect(hairRect, hairColor);
 					else
 						lmtlq.dyclb(hairRect, hairColor);
 				}
@@ -508,14 +508,14 @@ namespace ElvaRo.WinForms.Charting
 					ColorRD hairColor;
 					if (cursor.m_bHairCrossColorMixing)
 					{
-						hairColor = cursor.m_lineStyle.natja.ivhfx(seriesColor, 40);
+						hairColor = cursor.m_lineStyle.natja.CalculateGradient(seriesColor, 40);
 					}
 					else
 					{
 						hairColor = cursor.m_lineStyle.natja;
 					}
 					if (useRenderer)
-						m_rd.xwzcw(hairRect, hairColor);
+						m_rd.DrawRect(hairRect, hairColor);
 					else
 						lmtlq.dyclb(hairRect, hairColor);
 				}
@@ -619,7 +619,7 @@ namespace ElvaRo.WinForms.Charting
 				if (highlighted)
 				{
 					Fill highlightFill = new Fill((IChartNode)null);
-					highlightFill.natja = highlightColor;
+					highlightFill.m_color = highlightColor;
 					highlightFill.m_enumStyle = RectFillStyle.ColorOnly;
 					highlightFill.m_enumGradientFillType = GradientFill.Solid;
 					ibivn(m_viewXY.natrb, highlightFill, false, RectangleRD.Empty, false, false);
@@ -631,13 +631,13 @@ namespace ElvaRo.WinForms.Charting
 					// The bands outside the limits swap sides when the Y axis is reversed. The +1
 					// and +0.5 extend the bands so that no pixel gap is left at the plot edge or
 					// the limit line.
-					m_rd.xwzcw(new RectangleRD(left, highCoord, right - left, bottom - highCoord + 1), series.naudv);
-					m_rd.xwzcw(new RectangleRD(left, top, right - left, lowCoord - top + 0.5f), series.naudw);
+					m_rd.DrawRect(new RectangleRD(left, highCoord, right - left, bottom - highCoord + 1), series.naudv);
+					m_rd.DrawRect(new RectangleRD(left, top, right - left, lowCoord - top + 0.5f), series.naudw);
 				}
 				else
 				{
-					m_rd.xwzcw(new RectangleRD(left, top, right - left, highCoord - top), series.naudv);
-					m_rd.xwzcw(new RectangleRD(left, lowCoord, right - left, bottom - lowCoord + 1), series.naudw);
+					m_rd.DrawRect(new RectangleRD(left, top, right - left, highCoord - top), series.naudv);
+					m_rd.DrawRect(new RectangleRD(left, lowCoord, right - left, bottom - lowCoord + 1), series.naudw);
 				}
 			}
 			else
@@ -652,7 +652,7 @@ namespace ElvaRo.WinForms.Charting
 			if (highlighted)
 			{
 				Fill highlightFill = new Fill((IChartNode)null);
-				highlightFill.natja = highlightColor;
+				highlightFill.m_color = highlightColor;
 				highlightFill.m_enumStyle = RectFillStyle.ColorOnly;
 				highlightFill.m_enumGradientFillType = GradientFill.Solid;
 				ibivn(m_viewXY.natrb, highlightFill, false, m_viewXY.natrc, false, false);

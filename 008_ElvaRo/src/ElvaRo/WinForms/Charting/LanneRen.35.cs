@@ -7,6 +7,7 @@ using ElvaRo.WinForms.Charting.Annotations;
 using ElvaRo.WinForms.Charting.Axes;
 using ElvaRo.WinForms.Charting.SeriesXY;
 using ElvaRo.WinForms.Charting.Views.ViewXY;
+using MessageSeverity = ElvaRo.WPF.BindableCharting.MessageSeverity;
 
 namespace ElvaRo.WinForms.Charting
 {

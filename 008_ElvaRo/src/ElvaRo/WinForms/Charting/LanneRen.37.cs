@@ -231,7 +231,7 @@ namespace ElvaRo.WinForms.Charting
 								RenderingDefinitions.ColorRD hairColor;
 
 								if (cursor.m_bHairCrossColorMixing == true)
-									hairColor = cursor.m_lineStyle.natja.ivhfx(highLowSeries.m_lineStyle.natja, 40);
+									hairColor = cursor.m_lineStyle.natja.CalculateGradient(highLowSeries.m_lineStyle.natja, 40);
 								else
 									hairColor = cursor.m_lineStyle.natja;
 
@@ -356,12 +356,12 @@ namespace ElvaRo.WinForms.Charting
 						// bumps lmtcq on each highlighted draw.
 						if (cursor.m_mouseHighlight == ElvaRo.WinForms.Charting.Highlight.Simple)
 						{
-							highlightColor = cursor.m_lineStyle.natja.ivhfx(RenderingDefinitions.ColorRD.FromArgb(cursor.m_lineStyle.natja.A, RenderingDefinitions.ColorRD.White), 50);
+							highlightColor = cursor.m_lineStyle.natja.CalculateGradient(RenderingDefinitions.ColorRD.FromArgb(cursor.m_lineStyle.natja.A, RenderingDefinitions.ColorRD.White), 50);
 						}
 						else if (cursor.m_mouseHighlight == ElvaRo.WinForms.Charting.Highlight.Blink)
 						{
 							this.lmtcq++;
-							highlightColor = cursor.m_lineStyle.natja.ivhfx(this.lmtby, 50);
+							highlightColor = cursor.m_lineStyle.natja.CalculateGradient(this.lmtby, 50);
 						}
 
 						// This temporary copy of the cursor line style changes only the color and
@@ -405,7 +405,7 @@ namespace ElvaRo.WinForms.Charting
 
 							foreach (var trackPoint in trackPoints)
 							{
-								this.lmtlq.dyclr(gtawl.cwncs(cursor.m_pointStyle), trackPoint.X, trackPoint.Y);
+								this.lmtlq.dyclr(ChartExtensions.ToShapeStyleData(cursor.m_pointStyle), trackPoint.X, trackPoint.Y);
 							}
 
 							cursor.m_pointStyle.natir = savedFillColor;
@@ -435,7 +435,7 @@ namespace ElvaRo.WinForms.Charting
 							
 							foreach (var trackPoint in trackPoints)
 							{
-								this.lmtlq.dyclr(gtawl.cwncs(cursor.m_pointStyle), trackPoint.X, trackPoint.Y);
+								this.lmtlq.dyclr(ChartExtensions.ToShapeStyleData(cursor.m_pointStyle), trackPoint.X, trackPoint.Y);
 							}
 
 							this.lmtlq.dycla(pointClip);
@@ -678,7 +678,7 @@ namespace ElvaRo.WinForms.Charting
 					var savedColor4 = symbol.m_colorBorder;
 					var savedColor5 = symbol.ifikz;
 
-					var highlightColor = gtawl.cwndp(DefaultColors.SimpleHighlightGradient);
+					var highlightColor = ChartExtensions.ColorToRD(DefaultColors.SimpleHighlightGradient);
 					if (marker.m_mouseHighlight == Highlight.Blink)
 					{
 						this.lmtcq++;
@@ -828,7 +828,7 @@ namespace ElvaRo.WinForms.Charting
 					false,
 					ElvaRo.RenderingDefinitions.RectangleRD.Empty, 
 					marker.m_label.m_dAngle, 
-					gtawl.cwnea(marker.m_label.m_border.m_style),
+					ChartExtensions.ToBorderKind(marker.m_label.m_border.m_style),
 					(float)marker.m_label.m_border.m_dWidth,
 					marker.m_label.m_border.natir,
 					marker.m_label.m_border.natis);

@@ -193,10 +193,10 @@ namespace ElvaRo.WinForms.Charting
                             // start.
                             ElvaRo.RenderingDefinitions.ColorRD originalUp = neSeries.naukn;
                             ElvaRo.RenderingDefinitions.ColorRD originalDown = neSeries.nauko;
-                            ElvaRo.RenderingDefinitions.ColorRD originalFillUp = neSeries.m_fillUp.natja;
-                            ElvaRo.RenderingDefinitions.ColorRD originalFillDown = neSeries.m_fillDown.natja;
-                            ElvaRo.RenderingDefinitions.ColorRD originalBrushUp = neSeries.m_fillUp.natjg;
-                            ElvaRo.RenderingDefinitions.ColorRD originalBrushDown = neSeries.m_fillDown.natjg;
+                            ElvaRo.RenderingDefinitions.ColorRD originalFillUp = neSeries.m_fillUp.m_color;
+                            ElvaRo.RenderingDefinitions.ColorRD originalFillDown = neSeries.m_fillDown.m_color;
+                            ElvaRo.RenderingDefinitions.ColorRD originalBrushUp = neSeries.m_fillUp.m_colorGradient;
+                            ElvaRo.RenderingDefinitions.ColorRD originalBrushDown = neSeries.m_fillDown.m_colorGradient;
 
 							// A single style object is reused for every tick; only its color and
 							// width change per tick, and it is disposed after the loop.
@@ -262,16 +262,16 @@ namespace ElvaRo.WinForms.Charting
                                     ElvaRo.RenderingDefinitions.PointFloat pfBody = new ElvaRo.RenderingDefinitions.PointFloat( (float) 0.5, (float) 0.5 );
                                     // Get fill - optimized to do change color requiring new renders.
                                     Fill fillBody = rgndCoordinates[ tick ].CloseAboveOpen ? neSeries.m_fillUp : neSeries.m_fillDown;
-                                    ElvaRo.RenderingDefinitions.ColorRD fillBodyColor = fillBody.natja;
-                                    ElvaRo.RenderingDefinitions.ColorRD fillBodyBrushColor = fillBody.natjg;
+                                    ElvaRo.RenderingDefinitions.ColorRD fillBodyColor = fillBody.m_color;
+                                    ElvaRo.RenderingDefinitions.ColorRD fillBodyBrushColor = fillBody.m_colorGradient;
                                     // The shared up/down Fill is set to the colors captured before
                                     // the loop while drawing the body, then put back, so the
                                     // series' Fill objects are the same after the call.
-                                    fillBody.natja = rgndCoordinates[ tick ].CloseAboveOpen ? originalFillUp : originalFillDown;
-                                    fillBody.natjg = rgndCoordinates[ tick ].CloseAboveOpen ? originalBrushUp : originalBrushDown;
+                                    fillBody.m_color = rgndCoordinates[ tick ].CloseAboveOpen ? originalFillUp : originalFillDown;
+                                    fillBody.m_colorGradient = rgndCoordinates[ tick ].CloseAboveOpen ? originalBrushUp : originalBrushDown;
                                     if ( neSeries.m_style == StockStyle.CandleStick )
                                     {
-										ibjbo(pc.Range, pfBody, fillBody, false, m_viewXY.natrc, 0d, gtawl.cwnea(neSeries.m_border.m_style), (float)neSeries.m_border.m_dWidth, neSeries.m_border.natir, neSeries.m_border.natis);
+										ibjbo(pc.Range, pfBody, fillBody, false, m_viewXY.natrc, 0d, ChartExtensions.ToBorderKind(neSeries.m_border.m_style), (float)neSeries.m_border.m_dWidth, neSeries.m_border.natir, neSeries.m_border.natis);
                                     }
                                     else
                                     {
@@ -280,8 +280,8 @@ namespace ElvaRo.WinForms.Charting
                                         // settings are.
                                         ibjbo(pc.Range, pfBody, fillBody, false, m_viewXY.natrc, 0d, BorderType.bvpmd, 0f, neSeries.m_border.natir, neSeries.m_border.natis);
                                     }
-                                    fillBody.natja = fillBodyColor;
-                                    fillBody.natjg = fillBodyBrushColor;
+                                    fillBody.m_color = fillBodyColor;
+                                    fillBody.m_colorGradient = fillBodyBrushColor;
                                 }
                                 else if(rgndCoordinates[tick].CloseAboveOpen)
 								{
@@ -590,7 +590,7 @@ namespace ElvaRo.WinForms.Charting
 										if(isNanEtc != null)
 										{
 											bool intoNonClearPath = false;
-											this.lmtlq.dyckp(intoNonClearPath ? newClusterSource : gtazh.eekcq(newClusterSource), false, (float)series.m_lineStyle.m_dWidth, gtawl.cwndv(series.m_lineStyle.m_enumPattern), series.m_lineStyle.m_iPatternScale, LineAntialias.bvrat, series.m_lineStyle.natjm, gtasd.nkutq, false, false, intoNonClearPath ? isNanEtc : gtazh.eekct(isNanEtc), ref neNewWLPath);
+											this.lmtlq.dyckp(intoNonClearPath ? newClusterSource : gtazh.eekcq(newClusterSource), false, (float)series.m_lineStyle.m_dWidth, ChartExtensions.ToLineDash(series.m_lineStyle.m_enumPattern), series.m_lineStyle.m_iPatternScale, LineAntialias.bvrat, series.m_lineStyle.natjm, gtasd.nkutq, false, false, intoNonClearPath ? isNanEtc : gtazh.eekct(isNanEtc), ref neNewWLPath);
 										}
 										else
 										{
@@ -667,7 +667,7 @@ namespace ElvaRo.WinForms.Charting
 
                                 // The point path is disposed by the using block right after
                                 // drawing.
-                                using ( var neNewPointsPath = this.lmtlq.dycld( pointsSource, gtawl.cwncs( series.m_pointStyle ), neIgnoreRegionFill, newPointsInsideAxis ) )
+                                using ( var neNewPointsPath = this.lmtlq.dycld( pointsSource, ChartExtensions.ToShapeStyleData( series.m_pointStyle ), neIgnoreRegionFill, newPointsInsideAxis ) )
                                 {
                                     this.lmtlq.dyckj( neNewPointsPath, true );
                                 }
@@ -954,7 +954,7 @@ namespace ElvaRo.WinForms.Charting
 			// limited to the last series' clip.
 			this.lmtlq.dycla( neDefaultClip );
 			this.lmtlq.dyclz( false );
-            this.lmtlq.dycme( gtaqz.CullMode, Cull.CounterClockwise );
+            this.lmtlq.dycme( ElvaRo.RenderingDefinitions.RenderState.CullMode, Cull.CounterClockwise );
 		}
 	}
 

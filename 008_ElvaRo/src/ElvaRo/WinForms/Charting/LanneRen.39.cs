@@ -7,6 +7,7 @@ using ElvaRo.WinForms.Charting.Axes;
 using ElvaRo.WinForms.Charting.EventMarkers;
 using ElvaRo.WinForms.Charting.SeriesXY;
 using ElvaRo.WinForms.Charting.Views.ViewXY;
+using MessageSeverity = ElvaRo.WPF.BindableCharting.MessageSeverity;
 
 namespace ElvaRo.WinForms.Charting
 {
@@ -115,11 +116,11 @@ namespace ElvaRo.WinForms.Charting
                                 // lmtcq is incremented once per blinking direction, so a series
                                 // showing both X and Y errors increments it twice per call.
                                 this.lmtcq++;
-                                lineStyle.natja = lineStyle.natja.ivhfx(this.lmtby, 50.0);
+                                lineStyle.natja = lineStyle.natja.CalculateGradient(this.lmtby, 50.0);
                             }
                             else
                             {
-                                lineStyle.natja = lineStyle.natja.ivhfx(RenderConverter.cwndp(DefaultColors.SimpleHighlightGradient), 50.0);
+                                lineStyle.natja = lineStyle.natja.CalculateGradient(RenderConverter.cwndp(DefaultColors.SimpleHighlightGradient), 50.0);
                             }
                         }
                         xErrorGeometries.Add(this.lmtlq.dyckn(xErrorPoints, true, lineStyle, true));
@@ -162,11 +163,11 @@ namespace ElvaRo.WinForms.Charting
                             if (series.m_mouseHighlight == Highlight.Blink)
                             {
                                 this.lmtcq++;
-                                lineStyle.natja = lineStyle.natja.ivhfx(this.lmtby, 50.0);
+                                lineStyle.natja = lineStyle.natja.CalculateGradient(this.lmtby, 50.0);
                             }
                             else
                             {
-                                lineStyle.natja = lineStyle.natja.ivhfx(RenderConverter.cwndp(DefaultColors.SimpleHighlightGradient), 50.0);
+                                lineStyle.natja = lineStyle.natja.CalculateGradient(RenderConverter.cwndp(DefaultColors.SimpleHighlightGradient), 50.0);
                             }
                         }
                         yErrorGeometries.Add(this.lmtlq.dyckn(yErrorPoints, true, lineStyle, true));
@@ -430,7 +431,7 @@ namespace ElvaRo.WinForms.Charting
                             if (graph != null)
                             {
                                 List<Geometry> reverseFills = null;
-                                List<Geometry> fills = this.lmtlq.dyclk(graph, highLowSeriesBase.naues, highLowSeriesBase.nauer, reversed, highLowSeriesBase.nauex || highLowSeriesBase.nauey, highLowSeriesBase.m_fill.natja, highLowSeriesBase.m_fillReverse.natja, out reverseFills);
+                                List<Geometry> fills = this.lmtlq.dyclk(graph, highLowSeriesBase.naues, highLowSeriesBase.nauer, reversed, highLowSeriesBase.nauex || highLowSeriesBase.nauey, highLowSeriesBase.m_fill.m_color, highLowSeriesBase.m_fillReverse.m_color, out reverseFills);
                                 fillGeometries.AddRange(fills);
                                 reverseFillGeometries.AddRange(reverseFills);
                                 if (highLowSeriesBase.m_bLineVisible || highLowSeriesBase.m_bLineVisibleLow)
@@ -558,7 +559,7 @@ namespace ElvaRo.WinForms.Charting
                                 {
                                     // Each geometry gets a new SolidBrush in place of apfop, so
                                     // this path draws the flat m_fill color.
-                                    fillGeometry.m_brush = new SolidBrush(RenderConverter.cwndr(highLowSeriesBase.m_fill.natja));
+                                    fillGeometry.m_brush = new SolidBrush(RenderConverter.cwndr(highLowSeriesBase.m_fill.m_color));
                                 }
                                 this.lmtlq.dycjx(fillGeometries);
                             }
@@ -599,7 +600,7 @@ namespace ElvaRo.WinForms.Charting
                                 this.lmtlq.dycla(clipRect);
                                 foreach (Geometry reverseFillGeometry in reverseFillGeometries)
                                 {
-                                    reverseFillGeometry.m_brush = new SolidBrush(RenderConverter.cwndr(highLowSeriesBase.m_fillReverse.natja));
+                                    reverseFillGeometry.m_brush = new SolidBrush(RenderConverter.cwndr(highLowSeriesBase.m_fillReverse.m_color));
                                 }
                                 this.lmtlq.dycjx(reverseFillGeometries);
                             }
@@ -705,7 +706,7 @@ namespace ElvaRo.WinForms.Charting
                 {
                     // This temporary Fill is disposed right after use.
                     Fill fill = new Fill((IChartNode)null);
-                    fill.natja = highlightColor;
+                    fill.m_color = highlightColor;
                     fill.m_enumStyle = RectFillStyle.ColorOnly;
                     fill.m_enumGradientFillType = GradientFill.Solid;
                     // When highlighted, the whole natrb area is covered with a solid highlight

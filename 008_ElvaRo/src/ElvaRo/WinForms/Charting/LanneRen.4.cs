@@ -22,6 +22,7 @@ using ElvaRo.WinForms.Charting.Annotations;
 using ElvaRo.WinForms.Charting.EventMarkers;
 using ElvaRo.WinForms.Charting.Views.ViewSmith;
 using System.Collections.Concurrent;
+using MessageSeverity = ElvaRo.WPF.BindableCharting.MessageSeverity;
 
 
 namespace ElvaRo.WinForms.Charting
@@ -35,7 +36,7 @@ namespace ElvaRo.WinForms.Charting
             if (m_renderOptions != null
                 && m_renderOptions.m_fontsQuality == FontsRenderingQuality.High
                 && m_fillBackground != null
-                && m_fillBackground.natja.A == 0
+                && m_fillBackground.m_color.A == 0
                 && m_iDirectXVersion == 11)
             {
                 // Reported once per conflicting state; the flag is cleared in the else branch so
@@ -77,7 +78,7 @@ namespace ElvaRo.WinForms.Charting
             dpi_y = DpiHelper.DpiYFactor;
             if (m_rd != null)
             {
-                m_rd.xwzjv(dpi_x, dpi_y, m_iDpiAwareness);
+                m_rd.SetDpiFactor(dpi_x, dpi_y, m_iDpiAwareness);
             }
             else
             {
@@ -214,16 +215,16 @@ namespace ElvaRo.WinForms.Charting
                     {
                         // A Solid fill passes its first colour as both end colours, giving a
                         // uniform shadow.
-                        dshadow = m_overlayRenderer.dyckt(rect, angle, bf.natja, ((bf.m_enumGradientFillType == GradientFill.Solid) ? bf.natja : bf.natjg), teta);
+                        dshadow = m_overlayRenderer.dyckt(rect, angle, bf.m_color, ((bf.m_enumGradientFillType == GradientFill.Solid) ? bf.m_color : bf.m_colorGradient), teta);
                     }
                     else
                     {
-                        dshadow = m_overlayRenderer.dycku(focus, center, shadowWidth, shadowHeight, (float)angle, bf.natja, ((bf.m_enumGradientFillType == GradientFill.Solid) ? bf.natja : bf.natjg));
+                        dshadow = m_overlayRenderer.dycku(focus, center, shadowWidth, shadowHeight, (float)angle, bf.m_color, ((bf.m_enumGradientFillType == GradientFill.Solid) ? bf.m_color : bf.m_colorGradient));
                     }
                 }
                 else
                 {
-                    dshadow = m_overlayRenderer.dyckt(rect, 0, bf.natja, ((bf.m_enumGradientFillType == GradientFill.Solid) ? bf.natja : bf.natjg), teta);
+                    dshadow = m_overlayRenderer.dyckt(rect, 0, bf.m_color, ((bf.m_enumGradientFillType == GradientFill.Solid) ? bf.m_color : bf.m_colorGradient), teta);
                 }
                 m_overlayRenderer.dyckj(dshadow, true);
 
@@ -280,11 +281,11 @@ namespace ElvaRo.WinForms.Charting
                         // ellipse reach the corners; e.g. 100 becomes about 142.4.
                         rectW = (float)(rectW * Math.Sqrt(2)) + 1;
                         rectH = (float)(rectH * Math.Sqrt(2)) + 1;
-                        m_rd.xwzfu(
+                        m_rd.MakeEllipseSectorDrawData(
                             center1, 0, 2 * Math.PI,
                             MathRoutines.DegreesAsRadians(angle),
                             rectW, rectH,
-                            bf.natja, bf.natjg,
+                            bf.m_color, bf.m_colorGradient,
                             maxSize, ref bf.natjh);
                     }
                     else
@@ -292,19 +293,19 @@ namespace ElvaRo.WinForms.Charting
                         pointsYxzc = null;
                         rectq = new ElvaRo.RenderingDefinitions.RectangleRD();
 
-                        m_rd.xwzfp(
+                        m_rd.MakeCircleSectorDrawData(
                             center1, 0, 2 * Math.PI,
                             0, 0,
                             maxSize / 2f,
-                            bf.natja, bf.natjg,
+                            bf.m_color, bf.m_colorGradient,
                             maxSize / 2f + 1,
                             ref pointsYxzc, ref rectq,
                             ref bf.natjh);
                     }
                 }
 
-                m_rd.xwzau(m_opacity, 0);
-                m_rd.xwzcs(bf.natjh);
+                m_rd.ClearStencil(m_opacity, 0);
+                m_rd.DrawDataAsStencil(bf.natjh);
             }
 
             var width = rect.Width;
@@ -397,11 +398,11 @@ namespace ElvaRo.WinForms.Charting
                         {
                             // The cylindrical brush is given the second colour at both ends and
                             // the first in the middle.
-                            m_rd.xwzfs(new global::ElvaRo.RenderingDefinitions.PointFloat(focusPoint.X, focusPoint.Y), center1, width, height, (float)teta, bf.natjg, bf.natja, bf.natjg, ref bf.natjf);
+                            m_rd.MakeCylinder(new global::ElvaRo.RenderingDefinitions.PointFloat(focusPoint.X, focusPoint.Y), center1, width, height, (float)teta, bf.m_colorGradient, bf.m_color, bf.m_colorGradient, ref bf.natjf);
                         }
                         else if (bf.m_enumGradientFillType == GradientFill.Linear)
                         {
-                            m_rd.MakeRectangle(new global::ElvaRo.RenderingDefinitions.PointFloat(focusPoint.X, focusPoint.Y), center1, width, height, (float)teta, bf.natja, bf.natjg, ref bf.natjf);
+                            m_rd.MakeRectangle(new global::ElvaRo.RenderingDefinitions.PointFloat(focusPoint.X, focusPoint.Y), center1, width, height, (float)teta, bf.m_color, bf.m_colorGradient, ref bf.natjf);
                         }
                         else
                         {
@@ -417,11 +418,11 @@ namespace ElvaRo.WinForms.Charting
                             {
                                 rectW = (int)(rectW * Math.Sqrt(2)) + 1;
                                 rectH = (int)(rectH * Math.Sqrt(2)) + 1;
-                                m_rd.xwzfu(
+                                m_rd.MakeEllipseSectorDrawData(
                                     center1, 0, 2 * Math.PI,
                                     MathRoutines.DegreesAsRadians(angle),
                                     rectW, rectH,
-                                    bf.natja, bf.natjg,
+                                    bf.m_color, bf.m_colorGradient,
                                     maxSize, ref bf.natjf);
                             }
                             else
@@ -429,11 +430,11 @@ namespace ElvaRo.WinForms.Charting
                                 pointsYxzc = null;
                                 rectq = new global::ElvaRo.RenderingDefinitions.RectangleRD();
 
-                                m_rd.xwzfp(
+                                m_rd.MakeCircleSectorDrawData(
                                     center1, 0, 2 * Math.PI,
                                     0, 0,
                                     maxSize / 2f,
-                                    bf.natja, bf.natjg,
+                                    bf.m_color, bf.m_colorGradient,
                                     maxSize / 2f + 1,
                                     ref pointsYxzc, ref rectq,
                                     ref bf.natjf);
@@ -447,11 +448,11 @@ namespace ElvaRo.WinForms.Charting
                         // only valid for an axis-aligned angle with a centred focus.
                         if ((angle % 90) == 0 && focus1.X == 0.5 && focus1.Y == 0.5)
                         {
-                            m_rd.MakeRectangle(rect, angle, bf.natja, bf.natja, ref bf.natjf);
+                            m_rd.MakeRectangle(rect, angle, bf.m_color, bf.m_color, ref bf.natjf);
                         }
                         else
                         {
-                            m_rd.MakeRectangle(new global::ElvaRo.RenderingDefinitions.PointFloat(focusPoint.X, focusPoint.Y), center1, rectW, rectH, (float)angle, bf.natja, bf.natja, ref bf.natjf);
+                            m_rd.MakeRectangle(new global::ElvaRo.RenderingDefinitions.PointFloat(focusPoint.X, focusPoint.Y), center1, rectW, rectH, (float)angle, bf.m_color, bf.m_color, ref bf.natjf);
                         }
                         break;
                     }
@@ -465,7 +466,7 @@ namespace ElvaRo.WinForms.Charting
             // Closes the mask pass opened at the start of the method; both must stay paired.
             if (bSizeTariConvert)
             {
-                m_rd.xwzck();
+                m_rd.DisableLights();
             }
         }
 
@@ -518,11 +519,11 @@ namespace ElvaRo.WinForms.Charting
                     {
                         rectW = (float)(rectW * Math.Sqrt(2)) + 1;
                         rectH = (float)(rectH * Math.Sqrt(2)) + 1;
-                        m_rd.xwzfu(
+                        m_rd.MakeEllipseSectorDrawData(
                             center, 0, 2 * Math.PI,
                             MathRoutines.DegreesAsRadians(angle),
                             rectW, rectH,
-                            bf.natja, bf.natjg,
+                            bf.m_color, bf.m_colorGradient,
                             maxSize, ref bf.natjh);
                     }
                     else
@@ -530,19 +531,19 @@ namespace ElvaRo.WinForms.Charting
                         ElvaRo.RenderingDefinitions.PointFloat[] pointsYxzc = null;
                         rectq = new ElvaRo.RenderingDefinitions.RectangleRD();
 
-                        m_rd.xwzfp(
+                        m_rd.MakeCircleSectorDrawData(
                             center, 0, 2 * Math.PI,
                             0, 0,
                             maxSize / 2f,
-                            bf.natja, bf.natjg,
+                            bf.m_color, bf.m_colorGradient,
                             maxSize / 2f + 1,
                             ref pointsYxzc, ref rectq,
                             ref bf.natjh);
                     }
                 }
 
-                m_rd.xwzau(m_opacity, 0);
-                m_rd.xwzcs(bf.natjh);
+                m_rd.ClearStencil(m_opacity, 0);
+                m_rd.DrawDataAsStencil(bf.natjh);
             }
 
             sizeTariW = rect.Width;
@@ -612,11 +613,11 @@ namespace ElvaRo.WinForms.Charting
                         var temp = new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f);
                         if (bf.m_enumGradientFillType == GradientFill.Cylindrical)
                         {
-                            m_rd.xwzfs(temp, center, width, height, (float)teta, bf.natjg, bf.natja, bf.natjg, ref bf.natjf);
+                            m_rd.MakeCylinder(temp, center, width, height, (float)teta, bf.m_colorGradient, bf.m_color, bf.m_colorGradient, ref bf.natjf);
                         }
                         else if (bf.m_enumGradientFillType == GradientFill.Linear)
                         {
-                            m_rd.MakeRectangle(temp, center, width, height, (float)teta, bf.natja, bf.natjg, ref bf.natjf);
+                            m_rd.MakeRectangle(temp, center, width, height, (float)teta, bf.m_color, bf.m_colorGradient, ref bf.natjf);
                         }
                         else
                         {
@@ -630,11 +631,11 @@ namespace ElvaRo.WinForms.Charting
                             {
                                 rectW = (int)(rectW * Math.Sqrt(2)) + 1;
                                 rectH = (int)(rectH * Math.Sqrt(2)) + 1;
-                                m_rd.xwzfu(
+                                m_rd.MakeEllipseSectorDrawData(
                                     center, 0, 2 * Math.PI,
                                     MathRoutines.DegreesAsRadians(angle),
                                     rectW, rectH,
-                                    bf.natja, bf.natjg,
+                                    bf.m_color, bf.m_colorGradient,
                                     maxSize, ref bf.natjf);
                             }
                             else
@@ -642,11 +643,11 @@ namespace ElvaRo.WinForms.Charting
                                 ElvaRo.RenderingDefinitions.PointFloat[] points = null;
                                 rectq = new ElvaRo.RenderingDefinitions.RectangleRD();
 
-                                m_rd.xwzfp(
+                                m_rd.MakeCircleSectorDrawData(
                                     center, 0, 2 * Math.PI,
                                     0, 0,
                                     maxSize / 2f,
-                                    bf.natja, bf.natjg,
+                                    bf.m_color, bf.m_colorGradient,
                                     maxSize / 2f + 1,
                                     ref points, ref rectq,
                                     ref bf.natjf);
@@ -658,12 +659,12 @@ namespace ElvaRo.WinForms.Charting
                     {
                         if ((angle % 90) == 0)
                         {
-                            m_rd.MakeRectangle(rect, angle, bf.natja, bf.natja, ref bf.natjf);
+                            m_rd.MakeRectangle(rect, angle, bf.m_color, bf.m_color, ref bf.natjf);
                         }
                         else
                         {
                             var temp = new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f);
-                            m_rd.MakeRectangle(temp, center, rectW, rectH, (float)angle, bf.natja, bf.natja, ref bf.natjf);
+                            m_rd.MakeRectangle(temp, center, rectW, rectH, (float)angle, bf.m_color, bf.m_color, ref bf.natjf);
                         }
                         break;
                     }
@@ -676,7 +677,7 @@ namespace ElvaRo.WinForms.Charting
 
             if (bSizeTariConvert)
             {
-                m_rd.xwzck();
+                m_rd.DisableLights();
             }
         }
 
@@ -755,7 +756,7 @@ namespace ElvaRo.WinForms.Charting
         {
             if (m_rd != null)
             {
-                global::gtawl.cwnas(this, ref m_gpuDisposalState);
+                ChartExtensions.ReleaseRendererObject(this, ref m_gpuDisposalState);
 
                 bool reinitResources = (renderResult == global::gtawy.jhwrh || renderResult == global::gtawy.jhwri);
                 if (m_viewXY != null)
@@ -956,7 +957,7 @@ namespace ElvaRo.WinForms.Charting
             points[1].Y = 200f;
             points[2].X = 202;
             points[2].Y = 202;
-            m_rd.xwzcv(points, 1f, global::LinePattern.Solid, 1, global::LineAntialias.bvras, global::ElvaRo.RenderingDefinitions.ColorRD.Black.ToArgb(), global::gtasd.nkutq);
+            m_rd.DrawPolyLine(points, 1f, global::LinePattern.Solid, 1, global::LineAntialias.bvras, global::ElvaRo.RenderingDefinitions.ColorRD.Black.ToArgb(), global::gtasd.nkutq);
         }
 
         void AddPointValueTipToCollection(string strText)

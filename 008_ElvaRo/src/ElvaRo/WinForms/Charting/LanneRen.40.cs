@@ -260,8 +260,8 @@ namespace ElvaRo.WinForms.Charting
                         // fills, then written back after ibjav draws. This keeps the tint from
                         // carrying into the next draw.
                         int fillCount = series.nauan.fbhiz.Count;
-                        ColorRD color1 = series.m_fill.natja;
-                        ColorRD color2 = series.m_fill.natjg;
+                        ColorRD color1 = series.m_fill.m_color;
+                        ColorRD color2 = series.m_fill.m_colorGradient;
                         ColorRD backColor = series.m_fill.m_bitmapFill.natil;
                         GradientFill gradientFillType = series.m_fill.m_enumGradientFillType;
                         if (highlighted)
@@ -272,9 +272,9 @@ namespace ElvaRo.WinForms.Charting
                                 lmtcq++;
                                 for (int fillIndex = 0; fillIndex < fillCount; fillIndex++)
                                 {
-                                    series.nauan.fbhiz[fillIndex].natja = color1.ivhfx(lmtby, 50.0);
-                                    series.nauan.fbhiz[fillIndex].natjg = color2.ivhfx(lmtby, 50.0);
-                                    series.nauan.fbhiz[fillIndex].m_bitmapFill.natil = backColor.ivhfx(lmtby, 50.0);
+                                    series.nauan.fbhiz[fillIndex].natja = color1.CalculateGradient(lmtby, 50.0);
+                                    series.nauan.fbhiz[fillIndex].natjg = color2.CalculateGradient(lmtby, 50.0);
+                                    series.nauan.fbhiz[fillIndex].m_bitmapFill.natil = backColor.CalculateGradient(lmtby, 50.0);
                                     series.nauan.fbhiz[fillIndex].m_enumGradientFillType = gradientFillType;
                                 }
                             }
@@ -282,9 +282,9 @@ namespace ElvaRo.WinForms.Charting
                             {
                                 for (int fillIndex = 0; fillIndex < fillCount; fillIndex++)
                                 {
-                                    series.nauan.fbhiz[fillIndex].natja = color1.ivhfx(gtawl.cwndp(DefaultColors.SimpleHighlightGradient), 50.0);
-                                    series.nauan.fbhiz[fillIndex].natjg = color2.ivhfx(gtawl.cwndp(DefaultColors.SimpleHighlightGradient), 50.0);
-                                    series.nauan.fbhiz[fillIndex].m_bitmapFill.natil = backColor.ivhfx(gtawl.cwndp(DefaultColors.SimpleHighlightGradient), 50.0);
+                                    series.nauan.fbhiz[fillIndex].natja = color1.CalculateGradient(ChartExtensions.ColorToRD(DefaultColors.SimpleHighlightGradient), 50.0);
+                                    series.nauan.fbhiz[fillIndex].natjg = color2.CalculateGradient(ChartExtensions.ColorToRD(DefaultColors.SimpleHighlightGradient), 50.0);
+                                    series.nauan.fbhiz[fillIndex].m_bitmapFill.natil = backColor.CalculateGradient(ChartExtensions.ColorToRD(DefaultColors.SimpleHighlightGradient), 50.0);
                                     series.nauan.fbhiz[fillIndex].m_enumGradientFillType = gradientFillType;
                                 }
                             }
@@ -323,8 +323,8 @@ namespace ElvaRo.WinForms.Charting
                         // only assigned it its own saved value.
                         if (highlighted)
                         {
-                            series.m_fill.natja = color1;
-                            series.m_fill.natjg = color2;
+                            series.m_fill.m_color = color1;
+                            series.m_fill.m_colorGradient = color2;
                             for (int fillIndex = 0; fillIndex < fillCount; fillIndex++)
                             {
                                 series.nauan.fbhiz[fillIndex].natja = color1;
@@ -611,7 +611,7 @@ namespace ElvaRo.WinForms.Charting
                                     lmtlq.dycla(labelBounds);
                                 }
 
-                                ibjbo(labelBounds, new PointFloat(0.5f, 0.5f), series.m_labelStyle.m_fill, !series.m_labelStyle.m_bOutside, m_viewXY.natrc, series.m_labelStyle.m_dAngle, gtawl.cwnea(series.m_labelStyle.m_border.m_style), (float)series.m_labelStyle.m_border.m_dWidth, series.m_labelStyle.m_border.natir, series.m_labelStyle.m_border.natis);
+                                ibjbo(labelBounds, new PointFloat(0.5f, 0.5f), series.m_labelStyle.m_fill, !series.m_labelStyle.m_bOutside, m_viewXY.natrc, series.m_labelStyle.m_dAngle, ChartExtensions.ToBorderKind(series.m_labelStyle.m_border.m_style), (float)series.m_labelStyle.m_border.m_dWidth, series.m_labelStyle.m_border.natir, series.m_labelStyle.m_border.natis);
                             }
 
                             // Shadow text items are queued before the main text so the main text
@@ -691,7 +691,7 @@ namespace ElvaRo.WinForms.Charting
                         lmtlq.dycla(labelBounds);
                     }
 
-                    ibjbo(labelBounds, new PointFloat(0.5f, 0.5f), series.m_labelStyle.m_fill, !series.m_labelStyle.m_bOutside, m_viewXY.natrc, series.m_labelStyle.m_dAngle, gtawl.cwnea(series.m_labelStyle.m_border.m_style), (float)series.m_labelStyle.m_border.m_dWidth, series.m_labelStyle.m_border.natir, series.m_labelStyle.m_border.natis);
+                    ibjbo(labelBounds, new PointFloat(0.5f, 0.5f), series.m_labelStyle.m_fill, !series.m_labelStyle.m_bOutside, m_viewXY.natrc, series.m_labelStyle.m_dAngle, ChartExtensions.ToBorderKind(series.m_labelStyle.m_border.m_style), (float)series.m_labelStyle.m_border.m_dWidth, series.m_labelStyle.m_border.natir, series.m_labelStyle.m_border.natis);
                     if (series.m_bLimitYToStackSegment && (yAxesLayout == YAxesLayout.Stacked || yAxesLayout == YAxesLayout.Segmented))
                     {
                         RectangleRD segmentRect = new RectangleRD(graphArea.Left, segmentTop, graphArea.Width, segmentHeight);

@@ -19,6 +19,7 @@ using SharpDX.Mathematics.Interop;
 using System.Runtime.CompilerServices;
 using System.Drawing.Text;
 using ElvaRo.WinForms.Charting.Views.View2D.Full2DRenderings;
+using MessageSeverity = ElvaRo.WPF.BindableCharting.MessageSeverity;
 
 namespace ElvaRo.WinForms.Charting
 {
@@ -233,7 +234,7 @@ namespace ElvaRo.WinForms.Charting
                                         ExtensionsElvaRo.ToPenAlignment(deya_constantLine.m_lineStyle.m_enumPattern),
                                         deya_constantLine.m_lineStyle.m_iPatternScale,
                                         (AntiAliasing)deya_constantLine.m_lineStyle.m_enumAntiAliasing,
-                                        deya_constantLine.m_lineStyle.natja.ivhfx(lerm_color, 50.0).ToArgb(),
+                                        deya_constantLine.m_lineStyle.natja.CalculateGradient(lerm_color, 50.0).ToArgb(),
                                         deya_constantLine.m_lineStyle.natjn,
                                         true, false);
                                 } else {
@@ -491,7 +492,7 @@ namespace ElvaRo.WinForms.Charting
                 // This is a temporary solid fill using the shadow color. It is disposed after
                 // drawing so it does not persist.
                 Fill fill = new Fill(null);
-                fill.natja = dely_annotation.m_shadow.natja;
+                fill.m_color = dely_annotation.m_shadow.natja;
                 fill.m_enumGradientFillType = GradientFill.Solid;
                 
                 ibjbo(
@@ -668,7 +669,7 @@ namespace ElvaRo.WinForms.Charting
                 
                 // Copying the line color into the border fill makes the fill use the border's
                 // alpha.
-                dele_annotation.m_fillBorder.natja = dele_annotation.m_lineStyleBorder.natja;        //apply line's alpha to the border fill
+                dele_annotation.m_fillBorder.m_color = dele_annotation.m_lineStyleBorder.natja;        //apply line's alpha to the border fill
                 ibjbo(
                     eled_border,
                     new PointFloat(0.5f, 0.5f),

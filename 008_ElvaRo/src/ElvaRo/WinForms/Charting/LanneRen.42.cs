@@ -274,7 +274,7 @@ namespace ElvaRo.WinForms.Charting
                 m_rd.FlipGL5Enabled(true, false);
 
 
-            Bitmap _bmp = global::BitmapDataWinForms.ujcmr(m_rd.xwzan(iRenderingBitmap));
+            Bitmap _bmp = global::BitmapDataWinForms.GetImage(m_rd.CaptureRenderTargetToBitmap(iRenderingBitmap));
 
             //need to crop 1px on top and left to make "margins" same as in "normal renderer"
             RectangleRD rectClip = new RectangleRD((m_viewXY.m_iMarginLeft + 1), (m_viewXY.m_iMarginTop + 1),

@@ -508,7 +508,7 @@ namespace ElvaRo.WinForms.Charting
                 case global::gtawz.udemu:
                     return keyArgs.Modifiers.HasFlag(Keys.Shift);
                 default:
-                    return key == global::gtawl.cwndo(keyArgs.KeyCode);
+                    return key == ChartExtensions.KeysToKeyCode(keyArgs.KeyCode);
             }
         }
 
@@ -751,12 +751,12 @@ namespace ElvaRo.WinForms.Charting
                     localantialias.ActualPixelWeight = aaOptions.ActualPixelWeight;
                     localantialias.BlurRadius = aaOptions.BlurRadius;
                     localantialias.ResolutionDivider = aaOptions.ResolutionDivider;
-                    Bitmap result = global::gtawl.cwndi(m_currentRenderingEngine.xwzao(localantialias));
+                    Bitmap result = ChartExtensions.ToBitmap(m_currentRenderingEngine.CaptureToBitmap(localantialias));
                     return result;
                 }
                 else
                 {
-                    Bitmap result = global::gtawl.cwndi(m_currentRenderingEngine.xwzao(null));
+                    Bitmap result = ChartExtensions.ToBitmap(m_currentRenderingEngine.CaptureToBitmap(null));
                     return result;
                 }
             }
@@ -780,7 +780,7 @@ namespace ElvaRo.WinForms.Charting
             {
                 return false;
             }
-            image.Save(filePath, global::gtawl.cwncr(imageType));
+            image.Save(filePath, ChartExtensions.ToImageFormat(imageType));
             image.Dispose();
             return true;
         }

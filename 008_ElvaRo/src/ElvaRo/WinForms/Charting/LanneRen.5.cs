@@ -49,7 +49,7 @@ namespace ElvaRo.WinForms.Charting
 						(lmtdx.ybddz.Size.Height) / 2D));
 			}
 
-			m_rd.xwzdf(lmtey, textPosition, lmtez,
+			m_rd.DrawString(lmtey, textPosition, lmtez,
 				lmtfa, ElvaRo.RenderingDefinitions.Alignment.Center, ElvaRo.RenderingDefinitions.Alignment.Far);
 		}
 
@@ -151,7 +151,7 @@ namespace ElvaRo.WinForms.Charting
 
 			var textColor = ColorRD.FromArgb(220, ColorRD.LightGreen);
 
-			m_rd.xwzdf(text, textPosition, lmtex, textColor, ElvaRo.RenderingDefinitions.Alignment.Far, ElvaRo.RenderingDefinitions.Alignment.Far);
+			m_rd.DrawString(text, textPosition, lmtex, textColor, ElvaRo.RenderingDefinitions.Alignment.Far, ElvaRo.RenderingDefinitions.Alignment.Far);
 
 		}
 
@@ -254,8 +254,8 @@ namespace ElvaRo.WinForms.Charting
 				if (!drawBorder)
 					m_rd.EnableAntiAlias(true);
 
-				m_rd.xwzau(lmtfs, 0);
-				m_rd.xwzcs(pathShadow);
+				m_rd.ClearStencil(lmtfs, 0);
+				m_rd.DrawDataAsStencil(pathShadow);
 				// The shadow box is the annotation box moved by the shadow offset. For example,
 				// center (100,50), size 40x20 and offset (3,4) give (83,44,40,20).
 				var shadowBounds = new RectangleRD(
@@ -263,7 +263,7 @@ namespace ElvaRo.WinForms.Charting
 					center.Y - (size.Height / 2f) + annotation.m_shadow.m_offset.m_iY,
 					size.Width, size.Height);
 				Fill shadowFill = new Fill(null);
-				shadowFill.natja = annotation.m_shadow.natja;
+				shadowFill.m_color = annotation.m_shadow.natja;
 				shadowFill.m_enumGradientFillType = GradientFill.Solid;
 
 				ibivo(shadowBounds, annotation.navgn, shadowFill, false,
@@ -271,7 +271,7 @@ namespace ElvaRo.WinForms.Charting
 					BorderType.None, 0.0f,
 					ColorRD.Transparent, ColorRD.Transparent, true, false);
 
-				m_rd.xwzck();
+				m_rd.DisableLights();
 				m_rd.EnableAntiAlias(false);
 				shadowFill.Dispose();
 			}
@@ -289,9 +289,9 @@ namespace ElvaRo.WinForms.Charting
 				// and fillPath.
 				if (drawFill)
 				{
-					m_rd.xwzau(lmtfs, 0);
-					m_rd.xwzcs(lmtke);
-					m_rd.xwzat(fillPath);
+					m_rd.ClearStencil(lmtfs, 0);
+					m_rd.DrawDataAsStencil(lmtke);
+					m_rd.ClearDataFromStencil(fillPath);
 				}
 
 				m_rd.DrawWithDrawData(arrowPath);
@@ -302,7 +302,7 @@ namespace ElvaRo.WinForms.Charting
 					m_rd.DrawWithDrawData(arrowEndPath);
 
 				if (drawFill)
-					m_rd.xwzck();
+					m_rd.DisableLights();
 
 				if (arrowAntialiased)
 					m_rd.EnableAntiAlias(false);
@@ -318,8 +318,8 @@ namespace ElvaRo.WinForms.Charting
 					m_rd.EnableAntiAlias(true);
 				}
 
-				m_rd.xwzau(lmtfs, 0);
-				m_rd.xwzcs(fillPath);
+				m_rd.ClearStencil(lmtfs, 0);
+				m_rd.DrawDataAsStencil(fillPath);
 				// The corner path joins the clip only for the three rounded styles.
 				if (cornerPath != null)
 				{
@@ -327,7 +327,7 @@ namespace ElvaRo.WinForms.Charting
 						annotation.m_style == AnnotationStyle.RoundedRectangle ||
 						annotation.m_style == AnnotationStyle.RoundedRectangleArrow)
 					{
-						m_rd.xwzcs(cornerPath);
+						m_rd.DrawDataAsStencil(cornerPath);
 					}
 				}
 
@@ -354,7 +354,7 @@ namespace ElvaRo.WinForms.Charting
 					if (annotation.m_mouseHighlight == Highlight.Blink ||
 						annotation.m_mouseHighlight == Highlight.Simple)
 					{
-						ColorRD highlightColor = gtawl.cwndp(DefaultColors.SimpleHighlightGradient);
+						ColorRD highlightColor = ChartExtensions.ColorToRD(DefaultColors.SimpleHighlightGradient);
 						// Blink takes its color from lmtby and counts each highlighted draw in
 						// lmtcq.
 						if (annotation.m_mouseHighlight == Highlight.Blink)
@@ -363,11 +363,11 @@ namespace ElvaRo.WinForms.Charting
 							lmtcq++;
 						}
 						else if (annotation.m_mouseHighlight == Highlight.Simple)
-							highlightColor = gtawl.cwndp(DefaultColors.SimpleHighlightGradient);
+							highlightColor = ChartExtensions.ColorToRD(DefaultColors.SimpleHighlightGradient);
 
 						Fill highlightFill = new Fill(null);
 						// The highlight is a fill at alpha 100 laid over the normal fill.
-						highlightFill.natja = ColorRD.FromArgb(100, highlightColor);
+						highlightFill.m_color = ColorRD.FromArgb(100, highlightColor);
 						highlightFill.m_enumStyle = RectFillStyle.ColorOnly;
 						highlightFill.m_enumGradientFillType = GradientFill.Solid;
 
@@ -381,7 +381,7 @@ namespace ElvaRo.WinForms.Charting
 					}
 				}
 
-				m_rd.xwzck();
+				m_rd.DisableLights();
 			}
 
 			if (drawBorder)
@@ -433,20 +433,20 @@ namespace ElvaRo.WinForms.Charting
 			{
 				if (clipPath != null)
 				{
-					m_rd.xwzau(lmtfs, 0);
-					m_rd.xwzcs(path);
-					m_rd.xwzat(clipPath);
+					m_rd.ClearStencil(lmtfs, 0);
+					m_rd.DrawDataAsStencil(path);
+					m_rd.ClearDataFromStencil(clipPath);
 				}
 				m_rd.DrawWithDrawData(path);
 				if (clipPath != null)
-					m_rd.xwzck();
+					m_rd.DisableLights();
 			}
 			else
 			{
-				m_rd.xwzau(lmtfs, 0);
-				m_rd.xwzcs(path);
+				m_rd.ClearStencil(lmtfs, 0);
+				m_rd.DrawDataAsStencil(path);
 				if (clipPath != null)
-					m_rd.xwzat(clipPath);
+					m_rd.ClearDataFromStencil(clipPath);
 
 				RectangleRD bounds;
 				if (boundsIndex == 0)
@@ -454,14 +454,14 @@ namespace ElvaRo.WinForms.Charting
 				else
 					bounds = annotation.navgf;
 
-				annotation.m_fillBorder.natja = annotation.m_lineStyleBorder.natja;
+				annotation.m_fillBorder.m_color = annotation.m_lineStyleBorder.natja;
 
 				ibivo(bounds, new PointFloat(0.5f, 0.5f),
 					annotation.m_fillBorder, false, RectangleRD.Empty, 0,
 					BorderType.None, 0.0f, ColorRD.Transparent,
 					ColorRD.Transparent, true, false);
 
-				m_rd.xwzck();
+				m_rd.DisableLights();
 			}
 		}
 
@@ -480,10 +480,10 @@ namespace ElvaRo.WinForms.Charting
 					annotation.navfn == AnnotationBase.shtrr.ludno)
 				{
 					if (annotation.m_mouseHighlight == Highlight.Simple)
-						highlightPath = m_rd.xwzfv(path, gtawl.cwndp(DefaultColors.SimpleHighlightGradient), width);
+						highlightPath = m_rd.MakeHighlightedTriangleDrawData(path, ChartExtensions.ColorToRD(DefaultColors.SimpleHighlightGradient), width);
 					else if (annotation.m_mouseHighlight == Highlight.Blink)
 					{
-						highlightPath = m_rd.xwzfv(path, lmtby, width);
+						highlightPath = m_rd.MakeHighlightedTriangleDrawData(path, lmtby, width);
 						lmtcq++;
 					}
 				}
@@ -513,10 +513,10 @@ namespace ElvaRo.WinForms.Charting
 						annotation.navfn == AnnotationBase.shtrr.ludnn)
 					{
 						if (annotation.m_mouseHighlight == Highlight.Simple)
-							highlightPath = m_rd.xwzfv(item, gtawl.cwndp(DefaultColors.SimpleHighlightGradient), width);
+							highlightPath = m_rd.MakeHighlightedTriangleDrawData(item, ChartExtensions.ColorToRD(DefaultColors.SimpleHighlightGradient), width);
 						else if (annotation.m_mouseHighlight == Highlight.Blink)
 						{
-							highlightPath = m_rd.xwzfv(item, lmtby, width);
+							highlightPath = m_rd.MakeHighlightedTriangleDrawData(item, lmtby, width);
 							lmtcq++;
 						}
 					}
@@ -542,10 +542,10 @@ namespace ElvaRo.WinForms.Charting
 				annotation.navfn == AnnotationBase.shtrr.ludnp)
 			{
 				if (annotation.m_mouseHighlight == Highlight.Simple)
-					highlightPath = m_rd.xwzfv(path, gtawl.cwndp(DefaultColors.SimpleHighlightGradient), width);
+					highlightPath = m_rd.MakeHighlightedTriangleDrawData(path, ChartExtensions.ColorToRD(DefaultColors.SimpleHighlightGradient), width);
 				else if (annotation.m_mouseHighlight == Highlight.Blink)
 				{
-					highlightPath = m_rd.xwzfv(path, lmtby, width);
+					highlightPath = m_rd.MakeHighlightedTriangleDrawData(path, lmtby, width);
 					lmtcq++;
 				}
 			}
@@ -567,10 +567,10 @@ namespace ElvaRo.WinForms.Charting
 				annotation.navfn == AnnotationBase.shtrr.ludnm)
 			{
 				if (annotation.m_mouseHighlight == Highlight.Simple)
-					highlightPath = m_rd.xwzfv(path, gtawl.cwndp(DefaultColors.SimpleHighlightGradient), width);
+					highlightPath = m_rd.MakeHighlightedTriangleDrawData(path, ChartExtensions.ColorToRD(DefaultColors.SimpleHighlightGradient), width);
 				else if (annotation.m_mouseHighlight == Highlight.Blink)
 				{
-					highlightPath = m_rd.xwzfv(path, lmtby, width);
+					highlightPath = m_rd.MakeHighlightedTriangleDrawData(path, lmtby, width);
 					lmtcq++;
 				}
 			}
@@ -657,7 +657,7 @@ namespace ElvaRo.WinForms.Charting
 
 			lmtfo = false;
 
-			m_rd.xwzdv(width, height);
+			m_rd.EndRenderingForSave(width, height);
 			ibikg(width, height, false);
 
 			ibigt(true);
@@ -950,7 +950,7 @@ namespace ElvaRo.WinForms.Charting
 			// ibijc removes itself from eqgiw, so it runs for this export only. It also sets
 			// lmtir, which the wait below tests.
 			eqgiw += ibijc;
-			m_rd.xwzht(width, height);
+			m_rd.PrepareRenderTargetSurfaceForSave(width, height);
 			ibikg(width, height, false);
 
 			// Waits only 1 ms for the render to signal lmtir. If it has not arrived, the request

@@ -78,115 +78,115 @@ namespace ElvaRo.WinForms.Charting
 
             //Original Themes
 
-            ColorRD[] DefaultSeriesColors = gtawl.cwnbl<ColorRD>(DefaultColors.SeriesForBlackBackground);
+            ColorRD[] DefaultSeriesColors = ChartExtensions.ToTypedArray<ColorRD>(DefaultColors.SeriesForBlackBackground);
 
             // These defaults stay in effect for any theme other than SkyBlue and LightGray that
             // reaches this point. The two branches below overwrite them field by field, and
             // anything a branch leaves out keeps its default.
-            ColorRD chartBackground = gtawl.cwndp(DefaultColors.Background);
+            ColorRD chartBackground = ChartExtensions.ColorToRD(DefaultColors.Background);
 
-            ColorRD chartBackgroundGradient = gtawl.cwndp(DefaultColors.BackgroundGradient);
+            ColorRD chartBackgroundGradient = ChartExtensions.ColorToRD(DefaultColors.BackgroundGradient);
 
-            ColorRD graphBackground = gtawl.cwndp(DefaultColors.GraphBackground);
+            ColorRD graphBackground = ChartExtensions.ColorToRD(DefaultColors.GraphBackground);
 
-            ColorRD graphBackgroundGradient = gtawl.cwndp(DefaultColors.GraphBackgroundGradient);
+            ColorRD graphBackgroundGradient = ChartExtensions.ColorToRD(DefaultColors.GraphBackgroundGradient);
 
-            ColorRD title = gtawl.cwndp(DefaultColors.Title);
+            ColorRD title = ChartExtensions.ColorToRD(DefaultColors.Title);
 
-            ColorRD graphBorder = gtawl.cwndp(DefaultColors.GraphBorder);
+            ColorRD graphBorder = ChartExtensions.ColorToRD(DefaultColors.GraphBorder);
 
-            ColorRD axisTitle = gtawl.cwndp(DefaultColors.AxisTitle);
+            ColorRD axisTitle = ChartExtensions.ColorToRD(DefaultColors.AxisTitle);
 
-            ColorRD xAxis = gtawl.cwndp(DefaultColors.XAxis);
+            ColorRD xAxis = ChartExtensions.ColorToRD(DefaultColors.XAxis);
 
-            ColorRD irPolarAxis = gtawl.cwndp(DefaultColors.PolarAxis);
+            ColorRD irPolarAxis = ChartExtensions.ColorToRD(DefaultColors.PolarAxis);
 
-            ColorRD zAxis = gtawl.cwndp(DefaultColors.YAxis);
+            ColorRD zAxis = ChartExtensions.ColorToRD(DefaultColors.YAxis);
 
-            ColorRD axisNib = gtawl.cwndp(DefaultColors.AxisNibs2D);
+            ColorRD axisNib = ChartExtensions.ColorToRD(DefaultColors.AxisNibs2D);
 
-            ColorRD axisNib3D = gtawl.cwndp(DefaultColors.AxisNibs3D);
+            ColorRD axisNib3D = ChartExtensions.ColorToRD(DefaultColors.AxisNibs3D);
 
-            ColorRD axisTick2D = gtawl.cwndp(DefaultColors.AxisMajorDivTick);
+            ColorRD axisTick2D = ChartExtensions.ColorToRD(DefaultColors.AxisMajorDivTick);
 
-            ColorRD axisTick3D = gtawl.cwndp(DefaultColors.AxisMajorDivTick3D);
+            ColorRD axisTick3D = ChartExtensions.ColorToRD(DefaultColors.AxisMajorDivTick3D);
 
-            ColorRD axisLabels = gtawl.cwndp(DefaultColors.AxisLabels);
+            ColorRD axisLabels = ChartExtensions.ColorToRD(DefaultColors.AxisLabels);
 
-            ColorRD annotationBorder = gtawl.cwndp(DefaultColors.AnnotationBorder);
+            ColorRD annotationBorder = ChartExtensions.ColorToRD(DefaultColors.AnnotationBorder);
 
-            ColorRD annotationArrow = gtawl.cwndp(DefaultColors.AnnotationArrow);
+            ColorRD annotationArrow = ChartExtensions.ColorToRD(DefaultColors.AnnotationArrow);
 
-            ColorRD annotationFill = gtawl.cwndp(DefaultColors.AnnotFill);
+            ColorRD annotationFill = ChartExtensions.ColorToRD(DefaultColors.AnnotFill);
 
-            ColorRD annotationFillGradient = gtawl.cwndp(DefaultColors.AnnotFillGradient);
+            ColorRD annotationFillGradient = ChartExtensions.ColorToRD(DefaultColors.AnnotFillGradient);
 
-            ColorRD annotationText = gtawl.cwndp(DefaultColors.Annottext);
+            ColorRD annotationText = ChartExtensions.ColorToRD(DefaultColors.Annottext);
 
-            ColorRD legendBoxFill = gtawl.cwndp(DefaultColors.LegendBox);
+            ColorRD legendBoxFill = ChartExtensions.ColorToRD(DefaultColors.LegendBox);
 
-            ColorRD legendBoxFillGradient = gtawl.cwndp(DefaultColors.LegendBoxGradient);
+            ColorRD legendBoxFillGradient = ChartExtensions.ColorToRD(DefaultColors.LegendBoxGradient);
 
-            ColorRD legendBoxBorder = gtawl.cwndp(DefaultColors.LegendBoxBorder);
+            ColorRD legendBoxBorder = ChartExtensions.ColorToRD(DefaultColors.LegendBoxBorder);
 
-            ColorRD legendBoxCategory = gtawl.cwndp(DefaultColors.LegendBoxCategory);
+            ColorRD legendBoxCategory = ChartExtensions.ColorToRD(DefaultColors.LegendBoxCategory);
 
-            ColorRD legendBoxText = gtawl.cwndp(DefaultColors.LegendBoxText);
+            ColorRD legendBoxText = ChartExtensions.ColorToRD(DefaultColors.LegendBoxText);
 
-            ColorRD legendBoxCheckBox = gtawl.cwndp(DefaultColors.LegendBoxCheckBox);
+            ColorRD legendBoxCheckBox = ChartExtensions.ColorToRD(DefaultColors.LegendBoxCheckBox);
 
-            ColorRD legendBoxCheckMark = gtawl.cwndp(DefaultColors.LegendBoxCheckMark);
+            ColorRD legendBoxCheckMark = ChartExtensions.ColorToRD(DefaultColors.LegendBoxCheckMark);
 
-            ColorRD legendBoxShadow = gtawl.cwndp(DefaultColors.LegendBoxShadow);
+            ColorRD legendBoxShadow = ChartExtensions.ColorToRD(DefaultColors.LegendBoxShadow);
 
-            ColorRD legendBoxValueLabels = gtawl.cwndp(DefaultColors.LegendBoxValueLabels);
+            ColorRD legendBoxValueLabels = ChartExtensions.ColorToRD(DefaultColors.LegendBoxValueLabels);
 
             // Unit labels start from the same default as value labels.
-            ColorRD legendBoxUnitLabels = gtawl.cwndp(DefaultColors.LegendBoxValueLabels);
+            ColorRD legendBoxUnitLabels = ChartExtensions.ColorToRD(DefaultColors.LegendBoxValueLabels);
 
-            ColorRD cursor = gtawl.cwndp(DefaultColors.LineSeriesCursor);
+            ColorRD cursor = ChartExtensions.ColorToRD(DefaultColors.LineSeriesCursor);
 
-            ColorRD zoomRect = gtawl.cwndp(DefaultColors.ZoomRectangle);
+            ColorRD zoomRect = ChartExtensions.ColorToRD(DefaultColors.ZoomRectangle);
 
             // Zoom-out line and fill start from the same defaults as the zoom-in rectangle.
-            ColorRD zoomOutRect = gtawl.cwndp(DefaultColors.ZoomRectangle);
+            ColorRD zoomOutRect = ChartExtensions.ColorToRD(DefaultColors.ZoomRectangle);
 
-            ColorRD zoomRectFill = gtawl.cwndp(DefaultColors.ZoomRectangleFill);
+            ColorRD zoomRectFill = ChartExtensions.ColorToRD(DefaultColors.ZoomRectangleFill);
 
-            ColorRD zoomOutRectFill = gtawl.cwndp(DefaultColors.ZoomRectangleFill);
+            ColorRD zoomOutRectFill = ChartExtensions.ColorToRD(DefaultColors.ZoomRectangleFill);
 
             // This value is not only a border color. In dark mode it is the second argument of
             // every series ivhfx call below. Changing it in a theme branch shifts all series
             // colors of that theme, not just the data cursor table.
             ColorRD dataCursorTableBorder = ColorRD.White;
 
-            ColorRD sbBgBackgroundFill = gtawl.cwndp(DefaultColors.ScrollBar_BackgroundFill_Color);
+            ColorRD sbBgBackgroundFill = ChartExtensions.ColorToRD(DefaultColors.ScrollBar_BackgroundFill_Color);
 
-            ColorRD sbBgBackgroundFillGradient = gtawl.cwndp(DefaultColors.ScrollBar_BackgroundFill_GradientColor);
+            ColorRD sbBgBackgroundFillGradient = ChartExtensions.ColorToRD(DefaultColors.ScrollBar_BackgroundFill_GradientColor);
 
-            ColorRD sbBgColor1 = gtawl.cwndp(DefaultColors.ScrollBar_Border_Color1);
+            ColorRD sbBgColor1 = ChartExtensions.ColorToRD(DefaultColors.ScrollBar_Border_Color1);
 
-            ColorRD sbBgColor2 = gtawl.cwndp(DefaultColors.ScrollBar_Border_Color2);
+            ColorRD sbBgColor2 = ChartExtensions.ColorToRD(DefaultColors.ScrollBar_Border_Color2);
 
-            ColorRD sbBoBorderColor = gtawl.cwndp(DefaultColors.ScrollBar_ButtonOptions_BorderColor);
+            ColorRD sbBoBorderColor = ChartExtensions.ColorToRD(DefaultColors.ScrollBar_ButtonOptions_BorderColor);
 
-            ColorRD sbBoColor1 = gtawl.cwndp(DefaultColors.ScrollBar_ButtonOptions_Color1);
+            ColorRD sbBoColor1 = ChartExtensions.ColorToRD(DefaultColors.ScrollBar_ButtonOptions_Color1);
 
-            ColorRD sbBoColor2 = gtawl.cwndp(DefaultColors.ScrollBar_ButtonOptions_Color2);
+            ColorRD sbBoColor2 = ChartExtensions.ColorToRD(DefaultColors.ScrollBar_ButtonOptions_Color2);
 
-            ColorRD sbBoiBorderColor = gtawl.cwndp(DefaultColors.ScrollBar_ButtonOptions_Icon_BorderColor);
+            ColorRD sbBoiBorderColor = ChartExtensions.ColorToRD(DefaultColors.ScrollBar_ButtonOptions_Icon_BorderColor);
 
-            ColorRD sbBoiColor1 = gtawl.cwndp(DefaultColors.ScrollBar_ButtonOptions_Icon_Color1);
+            ColorRD sbBoiColor1 = ChartExtensions.ColorToRD(DefaultColors.ScrollBar_ButtonOptions_Icon_Color1);
 
-            ColorRD sbBoiColor2 = gtawl.cwndp(DefaultColors.ScrollBar_ButtonOptions_Icon_Color2);
+            ColorRD sbBoiColor2 = ChartExtensions.ColorToRD(DefaultColors.ScrollBar_ButtonOptions_Icon_Color2);
 
-            ColorRD sbSoBorderColor = gtawl.cwndp(DefaultColors.ScrollBar_ScrollThumbOptions_BorderColor);
+            ColorRD sbSoBorderColor = ChartExtensions.ColorToRD(DefaultColors.ScrollBar_ScrollThumbOptions_BorderColor);
 
-            ColorRD sbSoColor1 = gtawl.cwndp(DefaultColors.ScrollBar_ScrollThumbOptions_Color1);
+            ColorRD sbSoColor1 = ChartExtensions.ColorToRD(DefaultColors.ScrollBar_ScrollThumbOptions_Color1);
 
-            ColorRD sbSoColor2 = gtawl.cwndp(DefaultColors.ScrollBar_ScrollThumbOptions_Color2);
+            ColorRD sbSoColor2 = ChartExtensions.ColorToRD(DefaultColors.ScrollBar_ScrollThumbOptions_Color2);
 
-            ColorRD dataCursorResults = gtawl.cwndp(DefaultColors.DataCursorTableText);
+            ColorRD dataCursorResults = ChartExtensions.ColorToRD(DefaultColors.DataCursorTableText);
 
             // This is used only for the polar area series fills.
             int AlphaValue = 160;
@@ -206,7 +206,7 @@ namespace ElvaRo.WinForms.Charting
             // or it will keep the default value.
             if (theme == ColorTheme.SkyBlue)
             {
-                DefaultSeriesColors = gtawl.cwnbl<ColorRD>(DefaultColors.Series);
+                DefaultSeriesColors = ChartExtensions.ToTypedArray<ColorRD>(DefaultColors.Series);
 
                 chartBackground = ColorRD.White;
 
@@ -215,9 +215,9 @@ namespace ElvaRo.WinForms.Charting
                 // This depends on chartBackgroundGradient already holding SteelBlue from the line
                 // above. Moving that assignment below would derive the graph background from the
                 // default gradient instead.
-                graphBackground = ColorRD.White.ivhfx(chartBackgroundGradient, 10.0);
+                graphBackground = ColorRD.White.CalculateGradient(chartBackgroundGradient, 10.0);
 
-                graphBackgroundGradient = ColorRD.White.ivhfx(chartBackgroundGradient, 30.0);
+                graphBackgroundGradient = ColorRD.White.CalculateGradient(chartBackgroundGradient, 30.0);
 
                 title = ColorRD.White;
 
@@ -315,7 +315,7 @@ namespace ElvaRo.WinForms.Charting
             }
             else if (theme == ColorTheme.LightGray)
             {
-                DefaultSeriesColors = gtawl.cwnbl<ColorRD>(DefaultColors.Series);
+                DefaultSeriesColors = ChartExtensions.ToTypedArray<ColorRD>(DefaultColors.Series);
 
                 chartBackground = ColorRD.White;
 
@@ -324,9 +324,9 @@ namespace ElvaRo.WinForms.Charting
                 // The graph background here is derived from chartBackground, which is White, while
                 // the gradient below uses chartBackgroundGradient. Both must be assigned before
                 // these two lines.
-                graphBackground = ColorRD.White.ivhfx(chartBackground, 10.0);
+                graphBackground = ColorRD.White.CalculateGradient(chartBackground, 10.0);
 
-                graphBackgroundGradient = ColorRD.White.ivhfx(chartBackgroundGradient, 50.0);
+                graphBackgroundGradient = ColorRD.White.CalculateGradient(chartBackgroundGradient, 50.0);
 
                 title = ColorRD.DarkGray;
 
@@ -447,8 +447,8 @@ namespace ElvaRo.WinForms.Charting
             m_title.natja = title;
             // The chart title and outer background are set for every theme, even when no view is
             // present.
-            m_fillBackground.natja = chartBackground;
-            m_fillBackground.natjg = chartBackgroundGradient;
+            m_fillBackground.m_color = chartBackground;
+            m_fillBackground.m_colorGradient = chartBackgroundGradient;
 
             if (m_viewXY != null)//Theme for XY-view
             {
@@ -458,12 +458,12 @@ namespace ElvaRo.WinForms.Charting
                 {
                     // Each color is written together with its UI counterpart in one call, so the
                     // pair is passed by ref together.
-                    ChartTools.whyok(ref model.m_fillGraph.natja, graphBackground, ref model.m_fillGraph.m_colorUI);
-                    ChartTools.whyok(ref model.m_fillGraph.natjg, graphBackgroundGradient, ref model.m_fillGraph.m_colorGradientUI);
+                    ChartTools.AssignColor(ref model.m_fillGraph.m_color, graphBackground, ref model.m_fillGraph.m_colorUI);
+                    ChartTools.AssignColor(ref model.m_fillGraph.m_colorGradient, graphBackgroundGradient, ref model.m_fillGraph.m_colorGradientUI);
                 }
 
                 //Border
-                ChartTools.whyok(ref model.m_tbMarginBorder.natny, graphBorder, ref model.m_tbMarginBorder.m_ColorUI);
+                ChartTools.AssignColor(ref model.m_tbMarginBorder.natny, graphBorder, ref model.m_tbMarginBorder.m_ColorUI);
 
                 // Each zoom element is checked separately, so a missing line or fill skips only
                 // that element.
@@ -471,64 +471,64 @@ namespace ElvaRo.WinForms.Charting
                 {
                     if (model.m_zoomPanOptions.m_zoomRectLine != null)
                     {
-                        ChartTools.whyok(ref model.m_zoomPanOptions.m_zoomRectLine.natja, zoomRect, ref model.m_zoomPanOptions.m_zoomRectLine.m_colorUI);
+                        ChartTools.AssignColor(ref model.m_zoomPanOptions.m_zoomRectLine.natja, zoomRect, ref model.m_zoomPanOptions.m_zoomRectLine.m_colorUI);
                     }
 
                     if (model.m_zoomPanOptions.m_zoomOutRectLine != null)
                     {
-                        ChartTools.whyok(ref model.m_zoomPanOptions.m_zoomOutRectLine.natja, zoomOutRect, ref model.m_zoomPanOptions.m_zoomOutRectLine.m_colorUI);
+                        ChartTools.AssignColor(ref model.m_zoomPanOptions.m_zoomOutRectLine.natja, zoomOutRect, ref model.m_zoomPanOptions.m_zoomOutRectLine.m_colorUI);
                     }
 
                     if (model.m_zoomPanOptions.m_zoomRectFill != null)
                     {
-                        ChartTools.whyok(ref model.m_zoomPanOptions.m_zoomRectFill.natja, zoomRectFill, ref model.m_zoomPanOptions.m_zoomRectFill.m_colorUI);
+                        ChartTools.AssignColor(ref model.m_zoomPanOptions.m_zoomRectFill.m_color, zoomRectFill, ref model.m_zoomPanOptions.m_zoomRectFill.m_colorUI);
                     }
 
                     if (model.m_zoomPanOptions.m_zoomOutRectFill != null)
                     {
-                        ChartTools.whyok(ref model.m_zoomPanOptions.m_zoomOutRectFill.natja, zoomOutRectFill, ref model.m_zoomPanOptions.m_zoomOutRectFill.m_colorUI);
+                        ChartTools.AssignColor(ref model.m_zoomPanOptions.m_zoomOutRectFill.m_color, zoomOutRectFill, ref model.m_zoomPanOptions.m_zoomOutRectFill.m_colorUI);
                     }
                 }
 
                 if (model.m_listXAxes != null)
                     foreach (AxisX axisX in model.m_listXAxes)
                     {
-                        ChartTools.whyok(ref axisX.m_title.natja, axisTitle, ref axisX.m_title.m_colorUI);
+                        ChartTools.AssignColor(ref axisX.m_title.natja, axisTitle, ref axisX.m_title.m_colorUI);
                         // Major ticks use the full tick color, minor ticks the 50% shade, major
                         // grid the 25% shade and minor grid the one-eighth shade.
-                        ChartTools.whyok(ref axisX.m_majorTickStyle.natja, axisTick2D, ref axisX.m_majorTickStyle.m_colorUI);
-                        ChartTools.whyok(ref axisX.m_minorTickStyle.natja, axisTick2D50, ref axisX.m_minorTickStyle.m_colorUI);
-                        ChartTools.whyok(ref axisX.m_majorGrid.natja, axisTick2D25, ref axisX.m_majorGrid.m_colorUI);
-                        ChartTools.whyok(ref axisX.m_minorGrid.natja, axisTick2D12, ref axisX.m_minorGrid.m_colorUI);
-                        ChartTools.whyok(ref axisX.nauyu, axisLabels, ref axisX.m_labelsFontColorUI);
-                        ChartTools.whyok(ref axisX.nauyt, xAxis, ref axisX.m_axisColorUI);
-                        ChartTools.whyok(ref axisX.m_scaleNib.natja, axisNib, ref axisX.m_scaleNib.m_colorUI);
+                        ChartTools.AssignColor(ref axisX.m_majorTickStyle.natja, axisTick2D, ref axisX.m_majorTickStyle.m_colorUI);
+                        ChartTools.AssignColor(ref axisX.m_minorTickStyle.natja, axisTick2D50, ref axisX.m_minorTickStyle.m_colorUI);
+                        ChartTools.AssignColor(ref axisX.m_majorGrid.natja, axisTick2D25, ref axisX.m_majorGrid.m_colorUI);
+                        ChartTools.AssignColor(ref axisX.m_minorGrid.natja, axisTick2D12, ref axisX.m_minorGrid.m_colorUI);
+                        ChartTools.AssignColor(ref axisX.nauyu, axisLabels, ref axisX.m_labelsFontColorUI);
+                        ChartTools.AssignColor(ref axisX.nauyt, xAxis, ref axisX.m_axisColorUI);
+                        ChartTools.AssignColor(ref axisX.m_scaleNib.natja, axisNib, ref axisX.m_scaleNib.m_colorUI);
                     }
 
                 if (model.m_listYAxes != null)
                     foreach (AxisY tmpAxis in model.m_listYAxes)
                     {
-                        ChartTools.whyok(ref tmpAxis.m_title.natja, axisTitle, ref tmpAxis.m_title.m_colorUI);
-                        ChartTools.whyok(ref tmpAxis.m_majorTickStyle.natja, axisTick2D, ref tmpAxis.m_majorTickStyle.m_colorUI);
-                        ChartTools.whyok(ref tmpAxis.m_minorTickStyle.natja, axisTick2D50, ref tmpAxis.m_minorTickStyle.m_colorUI);
-                        ChartTools.whyok(ref tmpAxis.m_majorGrid.natja, axisTick2D25, ref tmpAxis.m_majorGrid.m_colorUI);
-                        ChartTools.whyok(ref tmpAxis.m_minorGrid.natja, axisTick2D12, ref tmpAxis.m_minorGrid.m_colorUI);
-                        ChartTools.whyok(ref tmpAxis.nauyu, axisLabels, ref tmpAxis.m_labelsFontColorUI);
+                        ChartTools.AssignColor(ref tmpAxis.m_title.natja, axisTitle, ref tmpAxis.m_title.m_colorUI);
+                        ChartTools.AssignColor(ref tmpAxis.m_majorTickStyle.natja, axisTick2D, ref tmpAxis.m_majorTickStyle.m_colorUI);
+                        ChartTools.AssignColor(ref tmpAxis.m_minorTickStyle.natja, axisTick2D50, ref tmpAxis.m_minorTickStyle.m_colorUI);
+                        ChartTools.AssignColor(ref tmpAxis.m_majorGrid.natja, axisTick2D25, ref tmpAxis.m_majorGrid.m_colorUI);
+                        ChartTools.AssignColor(ref tmpAxis.m_minorGrid.natja, axisTick2D12, ref tmpAxis.m_minorGrid.m_colorUI);
+                        ChartTools.AssignColor(ref tmpAxis.nauyu, axisLabels, ref tmpAxis.m_labelsFontColorUI);
                         // Y axes take the xAxis color for their axis line. zAxis is used only by
                         // the 3D axes.
-                        ChartTools.whyok(ref tmpAxis.nauyt, xAxis, ref tmpAxis.m_axisColorUI);
-                        ChartTools.whyok(ref tmpAxis.m_scaleNib.natja, axisNib, ref tmpAxis.m_scaleNib.m_colorUI);
+                        ChartTools.AssignColor(ref tmpAxis.nauyt, xAxis, ref tmpAxis.m_axisColorUI);
+                        ChartTools.AssignColor(ref tmpAxis.m_scaleNib.natja, axisNib, ref tmpAxis.m_scaleNib.m_colorUI);
                     }
 
                 //Annotations
                 if (model.m_listAnnotations != null)
                     foreach (AnnotationXY annotationXY in model.m_listAnnotations)
                     {
-                        ChartTools.whyok(ref annotationXY.m_lineStyleBorder.natja, annotationBorder, ref annotationXY.m_lineStyleBorder.m_colorUI);
-                        ChartTools.whyok(ref annotationXY.m_lineStyleArrow.natja, annotationArrow, ref annotationXY.m_lineStyleArrow.m_colorUI);
-                        ChartTools.whyok(ref annotationXY.m_fill.natja, annotationFill, ref annotationXY.m_fill.m_colorUI);
-                        ChartTools.whyok(ref annotationXY.m_fill.natjg, annotationFillGradient, ref annotationXY.m_fill.m_colorGradientUI);
-                        ChartTools.whyok(ref annotationXY.m_textStyle.natja, annotationText, ref annotationXY.m_textStyle.m_colorUI);
+                        ChartTools.AssignColor(ref annotationXY.m_lineStyleBorder.natja, annotationBorder, ref annotationXY.m_lineStyleBorder.m_colorUI);
+                        ChartTools.AssignColor(ref annotationXY.m_lineStyleArrow.natja, annotationArrow, ref annotationXY.m_lineStyleArrow.m_colorUI);
+                        ChartTools.AssignColor(ref annotationXY.m_fill.m_color, annotationFill, ref annotationXY.m_fill.m_colorUI);
+                        ChartTools.AssignColor(ref annotationXY.m_fill.m_colorGradient, annotationFillGradient, ref annotationXY.m_fill.m_colorGradientUI);
+                        ChartTools.AssignColor(ref annotationXY.m_textStyle.natja, annotationText, ref annotationXY.m_textStyle.m_colorUI);
                     }
 
                 // Line series
@@ -542,11 +542,11 @@ namespace ElvaRo.WinForms.Charting
                 {
                     if (bDarkMode)
                     {
-                        tmpSerie.m_lineStyle.kwker(gtawl.cwndq(DefaultSeriesColors[index % DefaultSeriesColors.Length].ivhfx(dataCursorTableBorder, 50.0)));
+                        tmpSerie.m_lineStyle.kwker(ChartExtensions.ToColor(DefaultSeriesColors[index % DefaultSeriesColors.Length].CalculateGradient(dataCursorTableBorder, 50.0)));
                     }
                     else
                     {
-                        tmpSerie.m_lineStyle.kwker(gtawl.cwndq(DefaultSeriesColors[index % DefaultSeriesColors.Length]));
+                        tmpSerie.m_lineStyle.kwker(ChartExtensions.ToColor(DefaultSeriesColors[index % DefaultSeriesColors.Length]));
                     }
                     index++;
                 }
@@ -559,11 +559,11 @@ namespace ElvaRo.WinForms.Charting
                 {
                     if (bDarkMode)
                     {
-                        tmpSerie.Color = gtawl.cwndq(DefaultSeriesColors[index % DefaultSeriesColors.Length].ivhfx(dataCursorTableBorder, 50.0));
+                        tmpSerie.Color = ChartExtensions.ToColor(DefaultSeriesColors[index % DefaultSeriesColors.Length].CalculateGradient(dataCursorTableBorder, 50.0));
                     }
                     else
                     {
-                        tmpSerie.Color = gtawl.cwndq(DefaultSeriesColors[index % DefaultSeriesColors.Length]);
+                        tmpSerie.Color = ChartExtensions.ToColor(DefaultSeriesColors[index % DefaultSeriesColors.Length]);
                     }
 
                     index++;
@@ -575,11 +575,11 @@ namespace ElvaRo.WinForms.Charting
                 {
                     if (bDarkMode)
                     {
-                        tmpSerie.m_lineStyle.kwker(gtawl.cwndq(DefaultSeriesColors[index % DefaultSeriesColors.Length].ivhfx(dataCursorTableBorder, 50.0)));
+                        tmpSerie.m_lineStyle.kwker(ChartExtensions.ToColor(DefaultSeriesColors[index % DefaultSeriesColors.Length].CalculateGradient(dataCursorTableBorder, 50.0)));
                     }
                     else
                     {
-                        tmpSerie.m_lineStyle.kwker(gtawl.cwndq(DefaultSeriesColors[index % DefaultSeriesColors.Length]));
+                        tmpSerie.m_lineStyle.kwker(ChartExtensions.ToColor(DefaultSeriesColors[index % DefaultSeriesColors.Length]));
                     }
                     index++;
                 }
@@ -592,7 +592,7 @@ namespace ElvaRo.WinForms.Charting
                 {
                     if (bDarkMode)
                     {
-                        series.m_lineStyle.kwker((Color)DefaultSeriesColors[index % DefaultSeriesColors.Length].ivhfx(dataCursorTableBorder, 50.0));
+                        series.m_lineStyle.kwker((Color)DefaultSeriesColors[index % DefaultSeriesColors.Length].CalculateGradient(dataCursorTableBorder, 50.0));
                     }
                     else
                     {
@@ -602,8 +602,8 @@ namespace ElvaRo.WinForms.Charting
                     // The fill is derived from m_lineStyle.natja read after the kwker call above,
                     // so these two lines must stay below it. The fill is that color with Black at
                     // 20, and the gradient is with White at 40, the same pair used for bar fills.
-                    ChartTools.whyok(ref series.m_fill.natja, series.m_lineStyle.natja.ivhfx(ColorRD.Black, 20.0), ref series.m_fill.m_colorUI);
-                    ChartTools.whyok(ref series.m_fill.natjg, series.m_lineStyle.natja.ivhfx(ColorRD.White, 40.0), ref series.m_fill.m_colorGradientUI);
+                    ChartTools.AssignColor(ref series.m_fill.m_color, series.m_lineStyle.natja.CalculateGradient(ColorRD.Black, 20.0), ref series.m_fill.m_colorUI);
+                    ChartTools.AssignColor(ref series.m_fill.m_colorGradient, series.m_lineStyle.natja.CalculateGradient(ColorRD.White, 40.0), ref series.m_fill.m_colorGradientUI);
 
                     index++;
                 }
@@ -618,13 +618,13 @@ namespace ElvaRo.WinForms.Charting
                             // Bar fills darken the palette color with Black at 20 and lighten the
                             // gradient with White at 40. In dark mode the dataCursorTableBorder
                             // blend is applied first.
-                            ChartTools.whyok(ref tmpSerie.m_fill.natja, DefaultSeriesColors[index % DefaultSeriesColors.Length].ivhfx(dataCursorTableBorder, 50.0).ivhfx(ColorRD.Black, 20.0), ref tmpSerie.m_fill.m_colorUI);
-                            ChartTools.whyok(ref tmpSerie.m_fill.natjg, DefaultSeriesColors[index % DefaultSeriesColors.Length].ivhfx(dataCursorTableBorder, 50.0).ivhfx(ColorRD.White, 40.0), ref tmpSerie.m_fill.m_colorGradientUI);
+                            ChartTools.AssignColor(ref tmpSerie.m_fill.m_color, DefaultSeriesColors[index % DefaultSeriesColors.Length].CalculateGradient(dataCursorTableBorder, 50.0).ivhfx(ColorRD.Black, 20.0), ref tmpSerie.m_fill.m_colorUI);
+                            ChartTools.AssignColor(ref tmpSerie.m_fill.m_colorGradient, DefaultSeriesColors[index % DefaultSeriesColors.Length].CalculateGradient(dataCursorTableBorder, 50.0).ivhfx(ColorRD.White, 40.0), ref tmpSerie.m_fill.m_colorGradientUI);
                         }
                         else
                         {
-                            ChartTools.whyok(ref tmpSerie.m_fill.natja, DefaultSeriesColors[index % DefaultSeriesColors.Length].ivhfx(ColorRD.Black, 20.0), ref tmpSerie.m_fill.m_colorUI);
-                            ChartTools.whyok(ref tmpSerie.m_fill.natjg, DefaultSeriesColors[index % DefaultSeriesColors.Length].ivhfx(ColorRD.White, 40.0), ref tmpSerie.m_fill.m_colorGradientUI);
+                            ChartTools.AssignColor(ref tmpSerie.m_fill.m_color, DefaultSeriesColors[index % DefaultSeriesColors.Length].CalculateGradient(ColorRD.Black, 20.0), ref tmpSerie.m_fill.m_colorUI);
+                            ChartTools.AssignColor(ref tmpSerie.m_fill.m_colorGradient, DefaultSeriesColors[index % DefaultSeriesColors.Length].CalculateGradient(ColorRD.White, 40.0), ref tmpSerie.m_fill.m_colorGradientUI);
                         }
 
                         index++;
@@ -639,11 +639,11 @@ namespace ElvaRo.WinForms.Charting
                 {
                     if (bDarkMode)
                     {
-                        ChartTools.whyok(ref constantLine.m_lineStyle.natja, DefaultSeriesColors[index % DefaultSeriesColors.Length].ivhfx(dataCursorTableBorder, 50.0).ivhfx(ColorRD.Black, 20.0), ref constantLine.m_lineStyle.m_colorUI);
+                        ChartTools.AssignColor(ref constantLine.m_lineStyle.natja, DefaultSeriesColors[index % DefaultSeriesColors.Length].CalculateGradient(dataCursorTableBorder, 50.0).ivhfx(ColorRD.Black, 20.0), ref constantLine.m_lineStyle.m_colorUI);
                     }
                     else
                     {
-                        ChartTools.whyok(ref constantLine.m_lineStyle.natja, DefaultSeriesColors[index % DefaultSeriesColors.Length].ivhfx(ColorRD.Black, 20.0), ref constantLine.m_lineStyle.m_colorUI);
+                        ChartTools.AssignColor(ref constantLine.m_lineStyle.natja, DefaultSeriesColors[index % DefaultSeriesColors.Length].CalculateGradient(ColorRD.Black, 20.0), ref constantLine.m_lineStyle.m_colorUI);
                     }
 
                     index++;
@@ -653,7 +653,7 @@ namespace ElvaRo.WinForms.Charting
                 if (model.m_listCursors != null)
                     foreach (LineSeriesCursor lineSeriesCursor in model.m_listCursors)
                     {
-                        ChartTools.whyok(ref lineSeriesCursor.m_lineStyle.natja, cursor, ref lineSeriesCursor.m_lineStyle.m_colorUI);
+                        ChartTools.AssignColor(ref lineSeriesCursor.m_lineStyle.natja, cursor, ref lineSeriesCursor.m_lineStyle.m_colorUI);
                     }
 
                 //Legendbox
@@ -669,23 +669,23 @@ namespace ElvaRo.WinForms.Charting
                             // polar, Smith and pie legend boxes use whyok with the model field
                             // first. Keep the order matching the helper when copying lines between
                             // blocks.
-                            ChartTools.whyoj(ref legendBox.m_fill.m_colorUI, gtawl.cwndq(legendBoxFill), ref legendBox.m_fill.natja);
-                            ChartTools.whyoj(ref legendBox.m_fill.m_colorGradientUI, gtawl.cwndq(legendBoxFillGradient), ref legendBox.m_fill.natjg);
-                            ChartTools.whyoj(ref legendBox.m_colorBorderUI, gtawl.cwndq(legendBoxBorder), ref legendBox.natku);
-                            ChartTools.whyoj(ref legendBox.m_colorCategoryUI, gtawl.cwndq(legendBoxCategory), ref legendBox.natnl);
-                            ChartTools.whyoj(ref legendBox.m_colorSeriesTitleUI, gtawl.cwndq(legendBoxText), ref legendBox.natmj);
-                            ChartTools.whyoj(ref legendBox.m_colorCheckBoxUI, gtawl.cwndq(legendBoxCheckBox), ref legendBox.natmh);
-                            ChartTools.whyoj(ref legendBox.m_colorCheckMarkUI, (Color)legendBoxCheckMark, ref legendBox.natmi);
-                            ChartTools.whyoj(ref legendBox.m_shadow.m_colorUI, (Color)legendBoxShadow, ref legendBox.m_shadow.natja);
-                            ChartTools.whyoj(ref legendBox.m_colorSeriesValueUI, (Color)legendBoxValueLabels, ref legendBox.natmk);
-                            ChartTools.whyoj(ref legendBox.m_colorUnitsUI, (Color)legendBoxUnitLabels, ref legendBox.natml);
+                            ChartTools.AssignColorUI(ref legendBox.m_fill.m_colorUI, ChartExtensions.ToColor(legendBoxFill), ref legendBox.m_fill.m_color);
+                            ChartTools.AssignColorUI(ref legendBox.m_fill.m_colorGradientUI, ChartExtensions.ToColor(legendBoxFillGradient), ref legendBox.m_fill.m_colorGradient);
+                            ChartTools.AssignColorUI(ref legendBox.m_colorBorderUI, ChartExtensions.ToColor(legendBoxBorder), ref legendBox.natku);
+                            ChartTools.AssignColorUI(ref legendBox.m_colorCategoryUI, ChartExtensions.ToColor(legendBoxCategory), ref legendBox.natnl);
+                            ChartTools.AssignColorUI(ref legendBox.m_colorSeriesTitleUI, ChartExtensions.ToColor(legendBoxText), ref legendBox.natmj);
+                            ChartTools.AssignColorUI(ref legendBox.m_colorCheckBoxUI, ChartExtensions.ToColor(legendBoxCheckBox), ref legendBox.natmh);
+                            ChartTools.AssignColorUI(ref legendBox.m_colorCheckMarkUI, (Color)legendBoxCheckMark, ref legendBox.natmi);
+                            ChartTools.AssignColorUI(ref legendBox.m_shadow.m_colorUI, (Color)legendBoxShadow, ref legendBox.m_shadow.natja);
+                            ChartTools.AssignColorUI(ref legendBox.m_colorSeriesValueUI, (Color)legendBoxValueLabels, ref legendBox.natmk);
+                            ChartTools.AssignColorUI(ref legendBox.m_colorUnitsUI, (Color)legendBoxUnitLabels, ref legendBox.natml);
                         }
                     }
 
                 //Data Cursor
                 if ((model.m_dataCursor != null) && (model.m_dataCursor.m_results != null))
                 {
-                    model.m_dataCursor.m_results.kjjga(gtawl.cwndq(dataCursorResults));
+                    model.m_dataCursor.m_results.kjjga(ChartExtensions.ToColor(dataCursorResults));
                 }
             }
 
@@ -702,37 +702,37 @@ namespace ElvaRo.WinForms.Charting
                 // tick shades for its ticks and grids.
                 foreach (var tmpAxis in model.GetAxes())
                 {
-                    ChartTools.whyoj(ref tmpAxis.m_axisColorUI, gtawl.cwndq(zAxis), ref tmpAxis.nauyt);
-                    ChartTools.whyoj(ref tmpAxis.m_title.m_colorUI, gtawl.cwndq(axisTitle), ref tmpAxis.m_title.natja);
-                    ChartTools.whyoj(ref tmpAxis.m_majorTickStyle.m_colorUI, gtawl.cwndq(axisTick3D), ref tmpAxis.m_majorTickStyle.natja);
-                    ChartTools.whyoj(ref tmpAxis.m_minorTickStyle.m_colorUI, gtawl.cwndq(axisTick3D50), ref tmpAxis.m_minorTickStyle.natja);
-                    ChartTools.whyoj(ref tmpAxis.m_majorGrid.m_colorUI, gtawl.cwndq(axisTick3D25), ref tmpAxis.m_majorGrid.natja);
-                    ChartTools.whyoj(ref tmpAxis.m_minorGrid.m_colorUI, gtawl.cwndq(axisTick3D12), ref tmpAxis.m_minorGrid.natja);
-                    ChartTools.whyoj(ref tmpAxis.m_labelsFontColorUI, gtawl.cwndq(axisLabels), ref tmpAxis.nauyu);
-                    ChartTools.whyoj(ref tmpAxis.m_axisDragNib.m_colorUI, gtawl.cwndq(axisNib3D), ref tmpAxis.m_axisDragNib.natja);
+                    ChartTools.AssignColorUI(ref tmpAxis.m_axisColorUI, ChartExtensions.ToColor(zAxis), ref tmpAxis.nauyt);
+                    ChartTools.AssignColorUI(ref tmpAxis.m_title.m_colorUI, ChartExtensions.ToColor(axisTitle), ref tmpAxis.m_title.natja);
+                    ChartTools.AssignColorUI(ref tmpAxis.m_majorTickStyle.m_colorUI, ChartExtensions.ToColor(axisTick3D), ref tmpAxis.m_majorTickStyle.natja);
+                    ChartTools.AssignColorUI(ref tmpAxis.m_minorTickStyle.m_colorUI, ChartExtensions.ToColor(axisTick3D50), ref tmpAxis.m_minorTickStyle.natja);
+                    ChartTools.AssignColorUI(ref tmpAxis.m_majorGrid.m_colorUI, ChartExtensions.ToColor(axisTick3D25), ref tmpAxis.m_majorGrid.natja);
+                    ChartTools.AssignColorUI(ref tmpAxis.m_minorGrid.m_colorUI, ChartExtensions.ToColor(axisTick3D12), ref tmpAxis.m_minorGrid.natja);
+                    ChartTools.AssignColorUI(ref tmpAxis.m_labelsFontColorUI, ChartExtensions.ToColor(axisLabels), ref tmpAxis.nauyu);
+                    ChartTools.AssignColorUI(ref tmpAxis.m_axisDragNib.m_colorUI, ChartExtensions.ToColor(axisNib3D), ref tmpAxis.m_axisDragNib.natja);
                 }
 
                 // The 3D annotation list and m_legendBox3D below are used without null checks, so
                 // both must exist whenever m_view3D is set.
                 foreach (Annotation3D annotationXY in model.m_listAnnotations)
                 {
-                    ChartTools.whyok(ref annotationXY.m_lineStyleBorder.natja, annotationBorder, ref annotationXY.m_lineStyleBorder.m_colorUI);
-                    ChartTools.whyok(ref annotationXY.m_lineStyleArrow.natja, annotationArrow, ref annotationXY.m_lineStyleArrow.m_colorUI);
-                    ChartTools.whyok(ref annotationXY.m_fill.natja, annotationFill, ref annotationXY.m_fill.m_colorUI);
-                    ChartTools.whyok(ref annotationXY.m_fill.natjg, annotationFillGradient, ref annotationXY.m_fill.m_colorGradientUI);
-                    ChartTools.whyok(ref annotationXY.m_textStyle.natja, annotationText, ref annotationXY.m_textStyle.m_colorUI);
+                    ChartTools.AssignColor(ref annotationXY.m_lineStyleBorder.natja, annotationBorder, ref annotationXY.m_lineStyleBorder.m_colorUI);
+                    ChartTools.AssignColor(ref annotationXY.m_lineStyleArrow.natja, annotationArrow, ref annotationXY.m_lineStyleArrow.m_colorUI);
+                    ChartTools.AssignColor(ref annotationXY.m_fill.m_color, annotationFill, ref annotationXY.m_fill.m_colorUI);
+                    ChartTools.AssignColor(ref annotationXY.m_fill.m_colorGradient, annotationFillGradient, ref annotationXY.m_fill.m_colorGradientUI);
+                    ChartTools.AssignColor(ref annotationXY.m_textStyle.natja, annotationText, ref annotationXY.m_textStyle.m_colorUI);
                 }
 
-                ChartTools.whyok(ref model.m_legendBox3D.m_fill.natja, legendBoxFill, ref model.m_legendBox3D.m_fill.m_colorUI);
-                ChartTools.whyok(ref model.m_legendBox3D.m_fill.natjg, legendBoxFillGradient, ref model.m_legendBox3D.m_fill.m_colorGradientUI);
-                ChartTools.whyok(ref model.m_legendBox3D.natku, legendBoxBorder, ref model.m_legendBox3D.m_colorBorderUI);
-                ChartTools.whyok(ref model.m_legendBox3D.natnl, legendBoxCategory, ref model.m_legendBox3D.m_colorCategoryUI);
-                ChartTools.whyok(ref model.m_legendBox3D.natmj, legendBoxText, ref model.m_legendBox3D.m_colorSeriesTitleUI);
-                ChartTools.whyok(ref model.m_legendBox3D.natmh, legendBoxCheckBox, ref model.m_legendBox3D.m_colorCheckBoxUI);
-                ChartTools.whyok(ref model.m_legendBox3D.natmi, legendBoxCheckMark, ref model.m_legendBox3D.m_colorCheckMarkUI);
-                ChartTools.whyok(ref model.m_legendBox3D.m_shadow.natja, legendBoxShadow, ref model.m_legendBox3D.m_shadow.m_colorUI);
-                ChartTools.whyok(ref model.m_legendBox3D.natmk, legendBoxValueLabels, ref model.m_legendBox3D.m_colorSeriesValueUI);
-                ChartTools.whyok(ref model.m_legendBox3D.natml, legendBoxUnitLabels, ref model.m_legendBox3D.m_colorUnitsUI);
+                ChartTools.AssignColor(ref model.m_legendBox3D.m_fill.m_color, legendBoxFill, ref model.m_legendBox3D.m_fill.m_colorUI);
+                ChartTools.AssignColor(ref model.m_legendBox3D.m_fill.m_colorGradient, legendBoxFillGradient, ref model.m_legendBox3D.m_fill.m_colorGradientUI);
+                ChartTools.AssignColor(ref model.m_legendBox3D.natku, legendBoxBorder, ref model.m_legendBox3D.m_colorBorderUI);
+                ChartTools.AssignColor(ref model.m_legendBox3D.natnl, legendBoxCategory, ref model.m_legendBox3D.m_colorCategoryUI);
+                ChartTools.AssignColor(ref model.m_legendBox3D.natmj, legendBoxText, ref model.m_legendBox3D.m_colorSeriesTitleUI);
+                ChartTools.AssignColor(ref model.m_legendBox3D.natmh, legendBoxCheckBox, ref model.m_legendBox3D.m_colorCheckBoxUI);
+                ChartTools.AssignColor(ref model.m_legendBox3D.natmi, legendBoxCheckMark, ref model.m_legendBox3D.m_colorCheckMarkUI);
+                ChartTools.AssignColor(ref model.m_legendBox3D.m_shadow.natja, legendBoxShadow, ref model.m_legendBox3D.m_shadow.m_colorUI);
+                ChartTools.AssignColor(ref model.m_legendBox3D.natmk, legendBoxValueLabels, ref model.m_legendBox3D.m_colorSeriesValueUI);
+                ChartTools.AssignColor(ref model.m_legendBox3D.natml, legendBoxUnitLabels, ref model.m_legendBox3D.m_colorUnitsUI);
             }
 
             //Polar Chart
@@ -756,8 +756,8 @@ namespace ElvaRo.WinForms.Charting
                 //Background fill
                 if (model.m_fillGraph != null)
                 {
-                    ChartTools.whyok(ref model.m_fillGraph.natja, graphBackground, ref model.m_fillGraph.m_colorUI);
-                    ChartTools.whyok(ref model.m_fillGraph.natjg, graphBackgroundGradient, ref model.m_fillGraph.m_colorGradientUI);
+                    ChartTools.AssignColor(ref model.m_fillGraph.m_color, graphBackground, ref model.m_fillGraph.m_colorUI);
+                    ChartTools.AssignColor(ref model.m_fillGraph.m_colorGradient, graphBackgroundGradient, ref model.m_fillGraph.m_colorGradientUI);
                 }
 
                 //Zoom pad
@@ -768,56 +768,56 @@ namespace ElvaRo.WinForms.Charting
                 {
                     if (zoomPanOptions.m_zoomRectLine != null)
                     {
-                        ChartTools.whyok(ref zoomPanOptions.m_zoomRectLine.natja, zoomRect, ref zoomPanOptions.m_zoomRectLine.m_colorUI);
+                        ChartTools.AssignColor(ref zoomPanOptions.m_zoomRectLine.natja, zoomRect, ref zoomPanOptions.m_zoomRectLine.m_colorUI);
                     }
 
                     if (zoomPanOptions.m_zoomRectFill != null)
                     {
-                        ChartTools.whyok(ref zoomPanOptions.m_zoomRectFill.natja, zoomRectFill, ref zoomPanOptions.m_zoomRectFill.m_colorUI);
+                        ChartTools.AssignColor(ref zoomPanOptions.m_zoomRectFill.m_color, zoomRectFill, ref zoomPanOptions.m_zoomRectFill.m_colorUI);
                     }
 
                     if (zoomPanOptions.m_zoomOutRectLine != null)
                     {
-                        ChartTools.whyok(ref zoomPanOptions.m_zoomOutRectLine.natja, zoomOutRect, ref zoomPanOptions.m_zoomOutRectLine.m_colorUI);
+                        ChartTools.AssignColor(ref zoomPanOptions.m_zoomOutRectLine.natja, zoomOutRect, ref zoomPanOptions.m_zoomOutRectLine.m_colorUI);
                     }
 
                     if (zoomPanOptions.m_zoomOutRectFill != null)
                     {
-                        ChartTools.whyok(ref zoomPanOptions.m_zoomOutRectFill.natja, zoomOutRectFill, ref zoomPanOptions.m_zoomOutRectFill.m_colorUI);
+                        ChartTools.AssignColor(ref zoomPanOptions.m_zoomOutRectFill.m_color, zoomOutRectFill, ref zoomPanOptions.m_zoomOutRectFill.m_colorUI);
                     }
                 }
 
                 //Annotations
                 foreach (AnnotationPolar annotationXY in model.m_listAnnotations)
                 {
-                    ChartTools.whyok(ref annotationXY.m_lineStyleBorder.natja, annotationBorder, ref annotationXY.m_lineStyleBorder.m_colorUI);
-                    ChartTools.whyok(ref annotationXY.m_lineStyleArrow.natja, annotationArrow, ref annotationXY.m_lineStyleArrow.m_colorUI);
-                    ChartTools.whyok(ref annotationXY.m_fill.natja, annotationFill, ref annotationXY.m_fill.m_colorUI);
-                    ChartTools.whyok(ref annotationXY.m_fill.natjg, annotationFillGradient, ref annotationXY.m_fill.m_colorGradientUI);
-                    ChartTools.whyok(ref annotationXY.m_textStyle.natja, annotationText, ref annotationXY.m_textStyle.m_colorUI);
+                    ChartTools.AssignColor(ref annotationXY.m_lineStyleBorder.natja, annotationBorder, ref annotationXY.m_lineStyleBorder.m_colorUI);
+                    ChartTools.AssignColor(ref annotationXY.m_lineStyleArrow.natja, annotationArrow, ref annotationXY.m_lineStyleArrow.m_colorUI);
+                    ChartTools.AssignColor(ref annotationXY.m_fill.m_color, annotationFill, ref annotationXY.m_fill.m_colorUI);
+                    ChartTools.AssignColor(ref annotationXY.m_fill.m_colorGradient, annotationFillGradient, ref annotationXY.m_fill.m_colorGradientUI);
+                    ChartTools.AssignColor(ref annotationXY.m_textStyle.natja, annotationText, ref annotationXY.m_textStyle.m_colorUI);
                 }
 
                 //Polar axis
                 foreach (AxisPolar axis in model.Axes)
                 {
-                    ChartTools.whyok(ref axis.nauyt, axisSerieColor, ref axis.m_axisColorUI);
-                    ChartTools.whyok(ref axis.m_units.natja, axisSerieColor, ref axis.m_units.m_colorUI);
+                    ChartTools.AssignColor(ref axis.nauyt, axisSerieColor, ref axis.m_axisColorUI);
+                    ChartTools.AssignColor(ref axis.m_units.natja, axisSerieColor, ref axis.m_units.m_colorUI);
 
                     // Angular grid
-                    ChartTools.whyok(ref axis.m_gridOptionsAngular.natja, (ColorRD)SetColorAlpha((Color)gridAngular, gridAngularAlpha2), ref axis.m_gridOptionsAngular.m_colorUI);
-                    ChartTools.whyok(ref axis.m_gridOptionsAngular.natji, axisLabelsColor, ref axis.m_gridOptionsAngular.m_colLabelColorUI);
-                    ChartTools.whyok(ref axis.m_title.natja, axisTitle, ref axis.m_title.m_colorUI);
+                    ChartTools.AssignColor(ref axis.m_gridOptionsAngular.natja, (ColorRD)SetColorAlpha((Color)gridAngular, gridAngularAlpha2), ref axis.m_gridOptionsAngular.m_colorUI);
+                    ChartTools.AssignColor(ref axis.m_gridOptionsAngular.natji, axisLabelsColor, ref axis.m_gridOptionsAngular.m_colLabelColorUI);
+                    ChartTools.AssignColor(ref axis.m_title.natja, axisTitle, ref axis.m_title.m_colorUI);
                     // The scale nib is the axis color with White at 30 rather than the axisNib
                     // value used by the XY axes.
-                    ChartTools.whyok(ref axis.m_scaleNib.natja, axisSerieColor.ivhfx(ColorRD.White, 30.0), ref axis.m_scaleNib.m_colorUI);
-                    ChartTools.whyok(ref axis.m_majorGrid.natji, axisLabelsColor, ref axis.m_majorGrid.m_colLabelColorUI);
-                    ChartTools.whyok(ref axis.m_minorGrid.natji, axisLabelsColor, ref axis.m_minorGrid.m_colLabelColorUI);
+                    ChartTools.AssignColor(ref axis.m_scaleNib.natja, axisSerieColor.CalculateGradient(ColorRD.White, 30.0), ref axis.m_scaleNib.m_colorUI);
+                    ChartTools.AssignColor(ref axis.m_majorGrid.natji, axisLabelsColor, ref axis.m_majorGrid.m_colLabelColorUI);
+                    ChartTools.AssignColor(ref axis.m_minorGrid.natji, axisLabelsColor, ref axis.m_minorGrid.m_colLabelColorUI);
                     // The major and minor ticks and grids start from the 2D tick shades and are
                     // then passed through SetColorAlpha with the fixed polar alpha values above.
-                    ChartTools.whyok(ref axis.m_majorTickStyle.natja, (ColorRD)SetColorAlpha((Color)axisTick2D, gridAngularAlpha), ref axis.m_majorTickStyle.m_colorUI);
-                    ChartTools.whyok(ref axis.m_minorTickStyle.natja, (ColorRD)SetColorAlpha((Color)axisTick2D50, gridAngularAlpha2), ref axis.m_minorTickStyle.m_colorUI);
-                    ChartTools.whyok(ref axis.m_majorGrid.natja, (ColorRD)SetColorAlpha((Color)axisTick2D25, gridAngularAlpha2), ref axis.m_majorGrid.m_colorUI);
-                    ChartTools.whyok(ref axis.m_minorGrid.natja, (ColorRD)SetColorAlpha((Color)axisTick2D12, gridAngularAlpha4), ref axis.m_minorGrid.m_colorUI);
+                    ChartTools.AssignColor(ref axis.m_majorTickStyle.natja, (ColorRD)SetColorAlpha((Color)axisTick2D, gridAngularAlpha), ref axis.m_majorTickStyle.m_colorUI);
+                    ChartTools.AssignColor(ref axis.m_minorTickStyle.natja, (ColorRD)SetColorAlpha((Color)axisTick2D50, gridAngularAlpha2), ref axis.m_minorTickStyle.m_colorUI);
+                    ChartTools.AssignColor(ref axis.m_majorGrid.natja, (ColorRD)SetColorAlpha((Color)axisTick2D25, gridAngularAlpha2), ref axis.m_majorGrid.m_colorUI);
+                    ChartTools.AssignColor(ref axis.m_minorGrid.natja, (ColorRD)SetColorAlpha((Color)axisTick2D12, gridAngularAlpha4), ref axis.m_minorGrid.m_colorUI);
                 }
 
                 //Line beries
@@ -827,11 +827,11 @@ namespace ElvaRo.WinForms.Charting
                 {
                     if (bDarkMode)
                     {
-                        tmpSerie.m_lineStyle.kwker(gtawl.cwndq(DefaultSeriesColors[index % DefaultSeriesColors.Length].ivhfx(dataCursorTableBorder, 50.0)));
+                        tmpSerie.m_lineStyle.kwker(ChartExtensions.ToColor(DefaultSeriesColors[index % DefaultSeriesColors.Length].CalculateGradient(dataCursorTableBorder, 50.0)));
                     }
                     else
                     {
-                        tmpSerie.m_lineStyle.kwker(gtawl.cwndq(DefaultSeriesColors[index % DefaultSeriesColors.Length]));
+                        tmpSerie.m_lineStyle.kwker(ChartExtensions.ToColor(DefaultSeriesColors[index % DefaultSeriesColors.Length]));
                     }
 
                     index++;
@@ -845,21 +845,21 @@ namespace ElvaRo.WinForms.Charting
                 // and the line is the palette entry with White at 30.
                 for (int i = 0; i < tmpArSeries.Count; i++)
                 {
-                    ChartTools.whyok(ref tmpArSeries[i].naumd, (ColorRD)SetColorAlpha((Color)DefaultSeriesColors[i % DefaultSeriesColors.Length], AlphaValue), ref tmpArSeries[i].m_fillColorUI);
-                    ChartTools.whyok(ref tmpArSeries[i].m_lineStyle.natja, DefaultSeriesColors[i % DefaultSeriesColors.Length].ivhfx(ColorRD.White, 30), ref tmpArSeries[i].m_lineStyle.m_colorUI);
+                    ChartTools.AssignColor(ref tmpArSeries[i].naumd, (ColorRD)SetColorAlpha((Color)DefaultSeriesColors[i % DefaultSeriesColors.Length], AlphaValue), ref tmpArSeries[i].m_fillColorUI);
+                    ChartTools.AssignColor(ref tmpArSeries[i].m_lineStyle.natja, DefaultSeriesColors[i % DefaultSeriesColors.Length].CalculateGradient(ColorRD.White, 30), ref tmpArSeries[i].m_lineStyle.m_colorUI);
                 }
 
                 //Legendbox
                 if (model.m_legendBox != null)
                 {
-                    ChartTools.whyok(ref model.m_legendBox.m_fill.natja, legendBoxFill, ref model.m_legendBox.m_fill.m_colorUI);
-                    ChartTools.whyok(ref model.m_legendBox.m_fill.natjg, legendBoxFillGradient, ref model.m_legendBox.m_fill.m_colorGradientUI);
-                    ChartTools.whyok(ref model.m_legendBox.natku, legendBoxBorder, ref model.m_legendBox.m_colorBorderUI);
-                    ChartTools.whyok(ref model.m_legendBox.natnl, legendBoxCategory, ref model.m_legendBox.m_colorCategoryUI);
-                    ChartTools.whyok(ref model.m_legendBox.natmj, legendBoxText, ref model.m_legendBox.m_colorSeriesTitleUI);
-                    ChartTools.whyok(ref model.m_legendBox.natmh, legendBoxCheckBox, ref model.m_legendBox.m_colorCheckBoxUI);
-                    ChartTools.whyok(ref model.m_legendBox.natmi, legendBoxCheckMark, ref model.m_legendBox.m_colorCheckMarkUI);
-                    ChartTools.whyok(ref model.m_legendBox.m_shadow.natja, legendBoxShadow, ref model.m_legendBox.m_shadow.m_colorUI);
+                    ChartTools.AssignColor(ref model.m_legendBox.m_fill.m_color, legendBoxFill, ref model.m_legendBox.m_fill.m_colorUI);
+                    ChartTools.AssignColor(ref model.m_legendBox.m_fill.m_colorGradient, legendBoxFillGradient, ref model.m_legendBox.m_fill.m_colorGradientUI);
+                    ChartTools.AssignColor(ref model.m_legendBox.natku, legendBoxBorder, ref model.m_legendBox.m_colorBorderUI);
+                    ChartTools.AssignColor(ref model.m_legendBox.natnl, legendBoxCategory, ref model.m_legendBox.m_colorCategoryUI);
+                    ChartTools.AssignColor(ref model.m_legendBox.natmj, legendBoxText, ref model.m_legendBox.m_colorSeriesTitleUI);
+                    ChartTools.AssignColor(ref model.m_legendBox.natmh, legendBoxCheckBox, ref model.m_legendBox.m_colorCheckBoxUI);
+                    ChartTools.AssignColor(ref model.m_legendBox.natmi, legendBoxCheckMark, ref model.m_legendBox.m_colorCheckMarkUI);
+                    ChartTools.AssignColor(ref model.m_legendBox.m_shadow.natja, legendBoxShadow, ref model.m_legendBox.m_shadow.m_colorUI);
                 }
 
             }
@@ -872,8 +872,8 @@ namespace ElvaRo.WinForms.Charting
                 //Background fill
                 if (model.m_fillGraph != null)
                 {
-                    ChartTools.whyok(ref model.m_fillGraph.natja, graphBackground, ref model.m_fillGraph.m_colorUI);
-                    ChartTools.whyok(ref model.m_fillGraph.natjg, graphBackgroundGradient, ref model.m_fillGraph.m_colorGradientUI);
+                    ChartTools.AssignColor(ref model.m_fillGraph.m_color, graphBackground, ref model.m_fillGraph.m_colorUI);
+                    ChartTools.AssignColor(ref model.m_fillGraph.m_colorGradient, graphBackgroundGradient, ref model.m_fillGraph.m_colorGradientUI);
                 }
 
                 //Zoom pad
@@ -882,57 +882,57 @@ namespace ElvaRo.WinForms.Charting
                 {
                     if (zoomPanOptions.m_zoomRectLine != null)
                     {
-                        ChartTools.whyok(ref zoomPanOptions.m_zoomRectLine.natja, zoomRect, ref zoomPanOptions.m_zoomRectLine.m_colorUI);
+                        ChartTools.AssignColor(ref zoomPanOptions.m_zoomRectLine.natja, zoomRect, ref zoomPanOptions.m_zoomRectLine.m_colorUI);
                     }
                     if (zoomPanOptions.m_zoomRectFill != null)
                     {
-                        ChartTools.whyok(ref zoomPanOptions.m_zoomRectFill.natja, zoomRectFill, ref zoomPanOptions.m_zoomRectFill.m_colorUI);
+                        ChartTools.AssignColor(ref zoomPanOptions.m_zoomRectFill.m_color, zoomRectFill, ref zoomPanOptions.m_zoomRectFill.m_colorUI);
                     }
                     if (zoomPanOptions.m_zoomOutRectLine != null)
                     {
-                        ChartTools.whyok(ref zoomPanOptions.m_zoomOutRectLine.natja, zoomOutRect, ref zoomPanOptions.m_zoomOutRectLine.m_colorUI);
+                        ChartTools.AssignColor(ref zoomPanOptions.m_zoomOutRectLine.natja, zoomOutRect, ref zoomPanOptions.m_zoomOutRectLine.m_colorUI);
                     }
                     if (zoomPanOptions.m_zoomOutRectFill != null)
                     {
-                        ChartTools.whyok(ref zoomPanOptions.m_zoomOutRectFill.natja, zoomOutRectFill, ref zoomPanOptions.m_zoomOutRectFill.m_colorUI);
+                        ChartTools.AssignColor(ref zoomPanOptions.m_zoomOutRectFill.m_color, zoomOutRectFill, ref zoomPanOptions.m_zoomOutRectFill.m_colorUI);
                     }
                 }
 
                 //Axis
-                ChartTools.whyok(ref model.m_Axis.m_GridOptionsReal.natja, (ColorRD)SetColorAlpha((Color)gridAngular, gridAngularAlpha2), ref model.m_Axis.m_GridOptionsReal.m_colorUI);
-                ChartTools.whyok(ref model.m_Axis.m_gridOptionsAngular.natja, (ColorRD)SetColorAlpha((Color)gridAngular, gridAngularAlpha2), ref model.m_Axis.m_gridOptionsAngular.m_colorUI);
+                ChartTools.AssignColor(ref model.m_Axis.m_GridOptionsReal.natja, (ColorRD)SetColorAlpha((Color)gridAngular, gridAngularAlpha2), ref model.m_Axis.m_GridOptionsReal.m_colorUI);
+                ChartTools.AssignColor(ref model.m_Axis.m_gridOptionsAngular.natja, (ColorRD)SetColorAlpha((Color)gridAngular, gridAngularAlpha2), ref model.m_Axis.m_gridOptionsAngular.m_colorUI);
 
-                ChartTools.whyok(ref model.m_Axis.m_gridOptionsAngular.natji, axisLabelsColor, ref model.m_Axis.m_gridOptionsAngular.m_colLabelColorUI);
+                ChartTools.AssignColor(ref model.m_Axis.m_gridOptionsAngular.natji, axisLabelsColor, ref model.m_Axis.m_gridOptionsAngular.m_colLabelColorUI);
                 // Angular ticks use the full 160 alpha, while the real, angular and imaginary
                 // grids use 80.
-                ChartTools.whyok(ref model.m_Axis.m_AngularTickStyle.natja, (ColorRD)SetColorAlpha((Color)gridAngular, gridAngularAlpha), ref model.m_Axis.m_AngularTickStyle.m_colorUI);
-                ChartTools.whyok(ref model.m_Axis.m_GridOptionsReal.natji, axisLabelsColor, ref model.m_Axis.m_GridOptionsReal.m_colLabelColorUI);
-                ChartTools.whyok(ref model.m_Axis.m_GridOptionsImg.natji, axisLabelsColor, ref model.m_Axis.m_GridOptionsImg.m_colLabelColorUI);
-                ChartTools.whyok(ref model.m_Axis.m_GridOptionsImg.natja, (ColorRD)SetColorAlpha((Color)gridAngular, gridAngularAlpha2), ref model.m_Axis.m_GridOptionsImg.m_colorUI);
-                ChartTools.whyok(ref model.m_Axis.nauyt, axisSerieColor, ref model.m_Axis.m_axisColorUI);
-                ChartTools.whyok(ref model.m_Axis.m_units.natja, axisSerieColor, ref model.m_Axis.m_units.m_colorUI);
+                ChartTools.AssignColor(ref model.m_Axis.m_AngularTickStyle.natja, (ColorRD)SetColorAlpha((Color)gridAngular, gridAngularAlpha), ref model.m_Axis.m_AngularTickStyle.m_colorUI);
+                ChartTools.AssignColor(ref model.m_Axis.m_GridOptionsReal.natji, axisLabelsColor, ref model.m_Axis.m_GridOptionsReal.m_colLabelColorUI);
+                ChartTools.AssignColor(ref model.m_Axis.m_GridOptionsImg.natji, axisLabelsColor, ref model.m_Axis.m_GridOptionsImg.m_colLabelColorUI);
+                ChartTools.AssignColor(ref model.m_Axis.m_GridOptionsImg.natja, (ColorRD)SetColorAlpha((Color)gridAngular, gridAngularAlpha2), ref model.m_Axis.m_GridOptionsImg.m_colorUI);
+                ChartTools.AssignColor(ref model.m_Axis.nauyt, axisSerieColor, ref model.m_Axis.m_axisColorUI);
+                ChartTools.AssignColor(ref model.m_Axis.m_units.natja, axisSerieColor, ref model.m_Axis.m_units.m_colorUI);
 
                 //Annotations
                 foreach (AnnotationSmith annotationXY in model.m_listAnnotations)
                 {
-                    ChartTools.whyok(ref annotationXY.m_lineStyleBorder.natja, annotationBorder, ref annotationXY.m_lineStyleBorder.m_colorUI);
-                    ChartTools.whyok(ref annotationXY.m_lineStyleArrow.natja, annotationArrow, ref annotationXY.m_lineStyleArrow.m_colorUI);
-                    ChartTools.whyok(ref annotationXY.m_fill.natja, annotationFill, ref annotationXY.m_fill.m_colorUI);
-                    ChartTools.whyok(ref annotationXY.m_fill.natjg, annotationFillGradient, ref annotationXY.m_fill.m_colorGradientUI);
-                    ChartTools.whyok(ref annotationXY.m_textStyle.natja, annotationText, ref annotationXY.m_textStyle.m_colorUI);
+                    ChartTools.AssignColor(ref annotationXY.m_lineStyleBorder.natja, annotationBorder, ref annotationXY.m_lineStyleBorder.m_colorUI);
+                    ChartTools.AssignColor(ref annotationXY.m_lineStyleArrow.natja, annotationArrow, ref annotationXY.m_lineStyleArrow.m_colorUI);
+                    ChartTools.AssignColor(ref annotationXY.m_fill.m_color, annotationFill, ref annotationXY.m_fill.m_colorUI);
+                    ChartTools.AssignColor(ref annotationXY.m_fill.m_colorGradient, annotationFillGradient, ref annotationXY.m_fill.m_colorGradientUI);
+                    ChartTools.AssignColor(ref annotationXY.m_textStyle.natja, annotationText, ref annotationXY.m_textStyle.m_colorUI);
                 }
 
                 //Legendbox
                 if (model.m_legendBox != null)
                 {
-                    ChartTools.whyok(ref model.m_legendBox.m_fill.natja, legendBoxFill, ref model.m_legendBox.m_fill.m_colorUI);
-                    ChartTools.whyok(ref model.m_legendBox.m_fill.natjg, legendBoxFillGradient, ref model.m_legendBox.m_fill.m_colorGradientUI);
-                    ChartTools.whyok(ref model.m_legendBox.natku, legendBoxBorder, ref model.m_legendBox.m_colorBorderUI);
-                    ChartTools.whyok(ref model.m_legendBox.natnl, legendBoxCategory, ref model.m_legendBox.m_colorCategoryUI);
-                    ChartTools.whyok(ref model.m_legendBox.natmj, legendBoxText, ref model.m_legendBox.m_colorSeriesTitleUI);
-                    ChartTools.whyok(ref model.m_legendBox.natmh, legendBoxCheckBox, ref model.m_legendBox.m_colorCheckBoxUI);
-                    ChartTools.whyok(ref model.m_legendBox.natmi, legendBoxCheckMark, ref model.m_legendBox.m_colorCheckMarkUI);
-                    ChartTools.whyok(ref model.m_legendBox.m_shadow.natja, legendBoxShadow, ref model.m_legendBox.m_shadow.m_colorUI);
+                    ChartTools.AssignColor(ref model.m_legendBox.m_fill.m_color, legendBoxFill, ref model.m_legendBox.m_fill.m_colorUI);
+                    ChartTools.AssignColor(ref model.m_legendBox.m_fill.m_colorGradient, legendBoxFillGradient, ref model.m_legendBox.m_fill.m_colorGradientUI);
+                    ChartTools.AssignColor(ref model.m_legendBox.natku, legendBoxBorder, ref model.m_legendBox.m_colorBorderUI);
+                    ChartTools.AssignColor(ref model.m_legendBox.natnl, legendBoxCategory, ref model.m_legendBox.m_colorCategoryUI);
+                    ChartTools.AssignColor(ref model.m_legendBox.natmj, legendBoxText, ref model.m_legendBox.m_colorSeriesTitleUI);
+                    ChartTools.AssignColor(ref model.m_legendBox.natmh, legendBoxCheckBox, ref model.m_legendBox.m_colorCheckBoxUI);
+                    ChartTools.AssignColor(ref model.m_legendBox.natmi, legendBoxCheckMark, ref model.m_legendBox.m_colorCheckMarkUI);
+                    ChartTools.AssignColor(ref model.m_legendBox.m_shadow.natja, legendBoxShadow, ref model.m_legendBox.m_shadow.m_colorUI);
                 }
             }
 
@@ -945,11 +945,11 @@ namespace ElvaRo.WinForms.Charting
                 if (model.m_listAnnotations != null)
                     foreach (var annotationXY in model.m_listAnnotations)
                     {
-                        ChartTools.whyok(ref annotationXY.m_lineStyleBorder.natja, annotationBorder, ref annotationXY.m_lineStyleBorder.m_colorUI);
-                        ChartTools.whyok(ref annotationXY.m_lineStyleArrow.natja, annotationArrow, ref annotationXY.m_lineStyleArrow.m_colorUI);
-                        ChartTools.whyok(ref annotationXY.m_fill.natja, annotationFill, ref annotationXY.m_fill.m_colorUI);
-                        ChartTools.whyok(ref annotationXY.m_fill.natjg, annotationFillGradient, ref annotationXY.m_fill.m_colorGradientUI);
-                        ChartTools.whyok(ref annotationXY.m_textStyle.natja, annotationText, ref annotationXY.m_textStyle.m_colorUI);
+                        ChartTools.AssignColor(ref annotationXY.m_lineStyleBorder.natja, annotationBorder, ref annotationXY.m_lineStyleBorder.m_colorUI);
+                        ChartTools.AssignColor(ref annotationXY.m_lineStyleArrow.natja, annotationArrow, ref annotationXY.m_lineStyleArrow.m_colorUI);
+                        ChartTools.AssignColor(ref annotationXY.m_fill.m_color, annotationFill, ref annotationXY.m_fill.m_colorUI);
+                        ChartTools.AssignColor(ref annotationXY.m_fill.m_colorGradient, annotationFillGradient, ref annotationXY.m_fill.m_colorGradientUI);
+                        ChartTools.AssignColor(ref annotationXY.m_textStyle.natja, annotationText, ref annotationXY.m_textStyle.m_colorUI);
                     }
 
                 int index = 0;
@@ -960,11 +960,11 @@ namespace ElvaRo.WinForms.Charting
                     {
                         if (bDarkMode)
                         {
-                            ChartTools.whyok(ref pieItem.nattj, DefaultSeriesColors[index % DefaultSeriesColors.Length].ivhfx(dataCursorTableBorder, 50.0), ref pieItem.m_colorPieUI);
+                            ChartTools.AssignColor(ref pieItem.nattj, DefaultSeriesColors[index % DefaultSeriesColors.Length].CalculateGradient(dataCursorTableBorder, 50.0), ref pieItem.m_colorPieUI);
                         }
                         else
                         {
-                            ChartTools.whyok(ref pieItem.nattj, DefaultSeriesColors[index % DefaultSeriesColors.Length], ref pieItem.m_colorPieUI);
+                            ChartTools.AssignColor(ref pieItem.nattj, DefaultSeriesColors[index % DefaultSeriesColors.Length], ref pieItem.m_colorPieUI);
                         }
 
                         index++;
@@ -973,15 +973,15 @@ namespace ElvaRo.WinForms.Charting
                 //Legendbox
                 if (model.m_legendBox3DPie != null)
                 {
-                    ChartTools.whyok(ref model.m_legendBox3DPie.m_fill.natja, legendBoxFill, ref model.m_legendBox3DPie.m_fill.m_colorUI);
-                    ChartTools.whyok(ref model.m_legendBox3DPie.m_fill.natjg, legendBoxFillGradient, ref model.m_legendBox3DPie.m_fill.m_colorGradientUI);
-                    ChartTools.whyok(ref model.m_legendBox3DPie.natku, legendBoxBorder, ref model.m_legendBox3DPie.m_colorBorderUI);
-                    ChartTools.whyok(ref model.m_legendBox3DPie.natmj, legendBoxText, ref model.m_legendBox3DPie.m_colorSeriesTitleUI);
-                    ChartTools.whyok(ref model.m_legendBox3DPie.natmh, legendBoxCheckBox, ref model.m_legendBox3DPie.m_colorCheckBoxUI);
-                    ChartTools.whyok(ref model.m_legendBox3DPie.natmi, legendBoxCheckMark, ref model.m_legendBox3DPie.m_colorCheckMarkUI);
-                    ChartTools.whyok(ref model.m_legendBox3DPie.m_shadow.natja, legendBoxShadow, ref model.m_legendBox3DPie.m_shadow.m_colorUI);
-                    ChartTools.whyok(ref model.m_legendBox3DPie.natmk, legendBoxValueLabels, ref model.m_legendBox3DPie.m_colorSeriesValueUI);
-                    ChartTools.whyok(ref model.m_legendBox3DPie.natml, legendBoxUnitLabels, ref model.m_legendBox3DPie.m_colorUnitsUI);
+                    ChartTools.AssignColor(ref model.m_legendBox3DPie.m_fill.m_color, legendBoxFill, ref model.m_legendBox3DPie.m_fill.m_colorUI);
+                    ChartTools.AssignColor(ref model.m_legendBox3DPie.m_fill.m_colorGradient, legendBoxFillGradient, ref model.m_legendBox3DPie.m_fill.m_colorGradientUI);
+                    ChartTools.AssignColor(ref model.m_legendBox3DPie.natku, legendBoxBorder, ref model.m_legendBox3DPie.m_colorBorderUI);
+                    ChartTools.AssignColor(ref model.m_legendBox3DPie.natmj, legendBoxText, ref model.m_legendBox3DPie.m_colorSeriesTitleUI);
+                    ChartTools.AssignColor(ref model.m_legendBox3DPie.natmh, legendBoxCheckBox, ref model.m_legendBox3DPie.m_colorCheckBoxUI);
+                    ChartTools.AssignColor(ref model.m_legendBox3DPie.natmi, legendBoxCheckMark, ref model.m_legendBox3DPie.m_colorCheckMarkUI);
+                    ChartTools.AssignColor(ref model.m_legendBox3DPie.m_shadow.natja, legendBoxShadow, ref model.m_legendBox3DPie.m_shadow.m_colorUI);
+                    ChartTools.AssignColor(ref model.m_legendBox3DPie.natmk, legendBoxValueLabels, ref model.m_legendBox3DPie.m_colorSeriesValueUI);
+                    ChartTools.AssignColor(ref model.m_legendBox3DPie.natml, legendBoxUnitLabels, ref model.m_legendBox3DPie.m_colorUnitsUI);
                 }
             }
 
@@ -989,37 +989,37 @@ namespace ElvaRo.WinForms.Charting
             // null checks, so they must be non-null even when empty.
             foreach (HorizontalScrollBar model in m_listHorizontalScrollBars)
             {
-                ChartTools.whyok(ref model.m_backgroundFill.natja, sbBgBackgroundFill, ref model.m_backgroundFill.m_colorUI);
-                ChartTools.whyok(ref model.m_backgroundFill.natjg, sbBgBackgroundFillGradient, ref model.m_backgroundFill.m_colorGradientUI);
-                ChartTools.whyok(ref model.m_border.natir, sbBgColor1, ref model.m_border.m_color1UI);
-                ChartTools.whyok(ref model.m_border.natis, sbBgColor2, ref model.m_border.m_color2UI);
-                ChartTools.whyok(ref model.m_buttonOptions.m_buttonShape.natku, sbBoBorderColor, ref model.m_buttonOptions.m_buttonShape.m_colorBorderUI);
-                ChartTools.whyok(ref model.m_buttonOptions.m_buttonShape.natir, sbBoColor1, ref model.m_buttonOptions.m_buttonShape.m_color1UI);
-                ChartTools.whyok(ref model.m_buttonOptions.m_buttonShape.natis, sbBoColor2, ref model.m_buttonOptions.m_buttonShape.m_color2UI);
-                ChartTools.whyok(ref model.m_buttonOptions.m_symbol.natir, sbBoiColor1, ref model.m_buttonOptions.m_symbol.m_color1UI);
-                ChartTools.whyok(ref model.m_buttonOptions.m_symbol.natis, sbBoiColor2, ref model.m_buttonOptions.m_symbol.m_color2UI);
-                ChartTools.whyok(ref model.m_buttonOptions.m_symbol.natku, sbBoiBorderColor, ref model.m_buttonOptions.m_symbol.m_colorBorderUI);
-                ChartTools.whyok(ref model.m_scrollThumbOptions.m_buttonShape.natku, sbSoBorderColor, ref model.m_scrollThumbOptions.m_buttonShape.m_colorBorderUI);
-                ChartTools.whyok(ref model.m_scrollThumbOptions.m_buttonShape.natir, sbSoColor1, ref model.m_scrollThumbOptions.m_buttonShape.m_color1UI);
-                ChartTools.whyok(ref model.m_scrollThumbOptions.m_buttonShape.natis, sbSoColor2, ref model.m_scrollThumbOptions.m_buttonShape.m_color2UI);
+                ChartTools.AssignColor(ref model.m_backgroundFill.m_color, sbBgBackgroundFill, ref model.m_backgroundFill.m_colorUI);
+                ChartTools.AssignColor(ref model.m_backgroundFill.m_colorGradient, sbBgBackgroundFillGradient, ref model.m_backgroundFill.m_colorGradientUI);
+                ChartTools.AssignColor(ref model.m_border.natir, sbBgColor1, ref model.m_border.m_color1UI);
+                ChartTools.AssignColor(ref model.m_border.natis, sbBgColor2, ref model.m_border.m_color2UI);
+                ChartTools.AssignColor(ref model.m_buttonOptions.m_buttonShape.natku, sbBoBorderColor, ref model.m_buttonOptions.m_buttonShape.m_colorBorderUI);
+                ChartTools.AssignColor(ref model.m_buttonOptions.m_buttonShape.natir, sbBoColor1, ref model.m_buttonOptions.m_buttonShape.m_color1UI);
+                ChartTools.AssignColor(ref model.m_buttonOptions.m_buttonShape.natis, sbBoColor2, ref model.m_buttonOptions.m_buttonShape.m_color2UI);
+                ChartTools.AssignColor(ref model.m_buttonOptions.m_symbol.natir, sbBoiColor1, ref model.m_buttonOptions.m_symbol.m_color1UI);
+                ChartTools.AssignColor(ref model.m_buttonOptions.m_symbol.natis, sbBoiColor2, ref model.m_buttonOptions.m_symbol.m_color2UI);
+                ChartTools.AssignColor(ref model.m_buttonOptions.m_symbol.natku, sbBoiBorderColor, ref model.m_buttonOptions.m_symbol.m_colorBorderUI);
+                ChartTools.AssignColor(ref model.m_scrollThumbOptions.m_buttonShape.natku, sbSoBorderColor, ref model.m_scrollThumbOptions.m_buttonShape.m_colorBorderUI);
+                ChartTools.AssignColor(ref model.m_scrollThumbOptions.m_buttonShape.natir, sbSoColor1, ref model.m_scrollThumbOptions.m_buttonShape.m_color1UI);
+                ChartTools.AssignColor(ref model.m_scrollThumbOptions.m_buttonShape.natis, sbSoColor2, ref model.m_scrollThumbOptions.m_buttonShape.m_color2UI);
             }
 
             // The vertical bars use exactly the same colors as the horizontal bars above.
             foreach (VerticalScrollBar model in m_listVerticalScrollBars)
             {
-                ChartTools.whyok(ref model.m_backgroundFill.natja, sbBgBackgroundFill, ref model.m_backgroundFill.m_colorUI);
-                ChartTools.whyok(ref model.m_backgroundFill.natjg, sbBgBackgroundFillGradient, ref model.m_backgroundFill.m_colorGradientUI);
-                ChartTools.whyok(ref model.m_border.natir, sbBgColor1, ref model.m_border.m_color1UI);
-                ChartTools.whyok(ref model.m_border.natis, sbBgColor2, ref model.m_border.m_color2UI);
-                ChartTools.whyok(ref model.m_buttonOptions.m_buttonShape.natku, sbBoBorderColor, ref model.m_buttonOptions.m_buttonShape.m_colorBorderUI);
-                ChartTools.whyok(ref model.m_buttonOptions.m_buttonShape.natir, sbBoColor1, ref model.m_buttonOptions.m_buttonShape.m_color1UI);
-                ChartTools.whyok(ref model.m_buttonOptions.m_buttonShape.natis, sbBoColor2, ref model.m_buttonOptions.m_buttonShape.m_color2UI);
-                ChartTools.whyok(ref model.m_buttonOptions.m_symbol.natir, sbBoiColor1, ref model.m_buttonOptions.m_symbol.m_color1UI);
-                ChartTools.whyok(ref model.m_buttonOptions.m_symbol.natis, sbBoiColor2, ref model.m_buttonOptions.m_symbol.m_color2UI);
-                ChartTools.whyok(ref model.m_buttonOptions.m_symbol.natku, sbBoiBorderColor, ref model.m_buttonOptions.m_symbol.m_colorBorderUI);
-                ChartTools.whyok(ref model.m_scrollThumbOptions.m_buttonShape.natku, sbSoBorderColor, ref model.m_scrollThumbOptions.m_buttonShape.m_colorBorderUI);
-                ChartTools.whyok(ref model.m_scrollThumbOptions.m_buttonShape.natir, sbSoColor1, ref model.m_scrollThumbOptions.m_buttonShape.m_color1UI);
-                ChartTools.whyok(ref model.m_scrollThumbOptions.m_buttonShape.natis, sbSoColor2, ref model.m_scrollThumbOptions.m_buttonShape.m_color2UI);
+                ChartTools.AssignColor(ref model.m_backgroundFill.m_color, sbBgBackgroundFill, ref model.m_backgroundFill.m_colorUI);
+                ChartTools.AssignColor(ref model.m_backgroundFill.m_colorGradient, sbBgBackgroundFillGradient, ref model.m_backgroundFill.m_colorGradientUI);
+                ChartTools.AssignColor(ref model.m_border.natir, sbBgColor1, ref model.m_border.m_color1UI);
+                ChartTools.AssignColor(ref model.m_border.natis, sbBgColor2, ref model.m_border.m_color2UI);
+                ChartTools.AssignColor(ref model.m_buttonOptions.m_buttonShape.natku, sbBoBorderColor, ref model.m_buttonOptions.m_buttonShape.m_colorBorderUI);
+                ChartTools.AssignColor(ref model.m_buttonOptions.m_buttonShape.natir, sbBoColor1, ref model.m_buttonOptions.m_buttonShape.m_color1UI);
+                ChartTools.AssignColor(ref model.m_buttonOptions.m_buttonShape.natis, sbBoColor2, ref model.m_buttonOptions.m_buttonShape.m_color2UI);
+                ChartTools.AssignColor(ref model.m_buttonOptions.m_symbol.natir, sbBoiColor1, ref model.m_buttonOptions.m_symbol.m_color1UI);
+                ChartTools.AssignColor(ref model.m_buttonOptions.m_symbol.natis, sbBoiColor2, ref model.m_buttonOptions.m_symbol.m_color2UI);
+                ChartTools.AssignColor(ref model.m_buttonOptions.m_symbol.natku, sbBoiBorderColor, ref model.m_buttonOptions.m_symbol.m_colorBorderUI);
+                ChartTools.AssignColor(ref model.m_scrollThumbOptions.m_buttonShape.natku, sbSoBorderColor, ref model.m_scrollThumbOptions.m_buttonShape.m_colorBorderUI);
+                ChartTools.AssignColor(ref model.m_scrollThumbOptions.m_buttonShape.natir, sbSoColor1, ref model.m_scrollThumbOptions.m_buttonShape.m_color1UI);
+                ChartTools.AssignColor(ref model.m_scrollThumbOptions.m_buttonShape.natis, sbSoColor2, ref model.m_scrollThumbOptions.m_buttonShape.m_color2UI);
             }
 
             // The theme is recorded only after every view and scroll bar has been recolored. The

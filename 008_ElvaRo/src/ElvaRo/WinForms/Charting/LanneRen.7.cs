@@ -114,16 +114,16 @@ namespace ElvaRo.WinForms.Charting
             // The legend gradient is darkened toward black by GradientStrength. Border, category,
             // shadow, value and units colours are the legend fill mixed toward white by fixed
             // amounts: 80, 40, 40, 60 and 80.
-            ColorRD legendFillGradientColor = theme.LegendFillGradientColor.ToColorRD().MixWith(ColorRD.Black, theme.GradientStrength);
-            ColorRD legendBorderColor = theme.LegendFillColor.ToColorRD().MixWith(ColorRD.White, 80.0);
-            ColorRD legendCategoryColor = theme.LegendFillColor.ToColorRD().MixWith(ColorRD.White, 40.0);
+            ColorRD legendFillGradientColor = theme.LegendFillGradientColor.ToColorRD().CalculateGradient(ColorRD.Black, theme.GradientStrength);
+            ColorRD legendBorderColor = theme.LegendFillColor.ToColorRD().CalculateGradient(ColorRD.White, 80.0);
+            ColorRD legendCategoryColor = theme.LegendFillColor.ToColorRD().CalculateGradient(ColorRD.White, 40.0);
             // The check box uses a fixed mix of 100.0 toward black rather than GradientStrength.
-            ColorRD legendCheckBoxColor = theme.LegendFillColor.ToColorRD().MixWith(ColorRD.Black, 100.0);
+            ColorRD legendCheckBoxColor = theme.LegendFillColor.ToColorRD().CalculateGradient(ColorRD.Black, 100.0);
             // The check mark is white for every theme.
             ColorRD legendCheckMarkColor = ColorRD.White;
-            ColorRD legendShadowColor = theme.LegendFillColor.ToColorRD().MixWith(ColorRD.White, 40.0);
-            ColorRD legendSeriesValueColor = theme.LegendFillColor.ToColorRD().MixWith(ColorRD.White, 60.0);
-            ColorRD legendUnitsColor = theme.LegendFillColor.ToColorRD().MixWith(ColorRD.White, 80.0);
+            ColorRD legendShadowColor = theme.LegendFillColor.ToColorRD().CalculateGradient(ColorRD.White, 40.0);
+            ColorRD legendSeriesValueColor = theme.LegendFillColor.ToColorRD().CalculateGradient(ColorRD.White, 60.0);
+            ColorRD legendUnitsColor = theme.LegendFillColor.ToColorRD().CalculateGradient(ColorRD.White, 80.0);
             // The title takes chartTitleColor, which may have been forced white above.
             m_title.m_colorRD = chartTitleColor;
             // A non-zero DynamicBackgroundImage selects the image and also replaces the layout and
@@ -139,7 +139,7 @@ namespace ElvaRo.WinForms.Charting
             {
                 m_fillBackground.m_bitmapFill.Image = null;
             }
-            m_fillBackground.m_colorRD = backgroundColor;
+            m_fillBackground.m_color = backgroundColor;
             m_fillBackground.m_colorGradientRD = backgroundGradientColor;
             // The background gradient direction is reset to 45.0 on every theme change.
             m_fillBackground.m_dGradientDirection = 45.0;
@@ -148,7 +148,7 @@ namespace ElvaRo.WinForms.Charting
                 ViewXY viewXY = m_viewXY;
                 if (viewXY.m_fillGraph != null)
                 {
-                    ChartTools.AssignColor(ref viewXY.m_fillGraph.m_colorRD, graphBackgroundColor, ref viewXY.m_fillGraph.m_colorUI);
+                    ChartTools.AssignColor(ref viewXY.m_fillGraph.m_color, graphBackgroundColor, ref viewXY.m_fillGraph.m_colorUI);
                     ChartTools.AssignColor(ref viewXY.m_fillGraph.m_colorGradientRD, graphBackgroundGradientColor, ref viewXY.m_fillGraph.m_colorGradientUI);
                 }
                 ChartTools.AssignColor(ref viewXY.m_tbMarginBorder.m_colorRD, borderColor, ref viewXY.m_tbMarginBorder.m_ColorUI);
@@ -160,7 +160,7 @@ namespace ElvaRo.WinForms.Charting
                     }
                     if (viewXY.m_zoomPanOptions.m_zoomRectFill != null)
                     {
-                        ChartTools.AssignColor(ref viewXY.m_zoomPanOptions.m_zoomRectFill.m_colorRD, zoomRectFillColor, ref viewXY.m_zoomPanOptions.m_zoomRectFill.m_colorUI);
+                        ChartTools.AssignColor(ref viewXY.m_zoomPanOptions.m_zoomRectFill.m_color, zoomRectFillColor, ref viewXY.m_zoomPanOptions.m_zoomRectFill.m_colorUI);
                     }
                     if (viewXY.m_zoomPanOptions.m_zoomOutRectLine != null)
                     {
@@ -168,7 +168,7 @@ namespace ElvaRo.WinForms.Charting
                     }
                     if (viewXY.m_zoomPanOptions.m_zoomOutRectFill != null)
                     {
-                        ChartTools.AssignColor(ref viewXY.m_zoomPanOptions.m_zoomOutRectFill.m_colorRD, zoomOutRectFillColor, ref viewXY.m_zoomPanOptions.m_zoomOutRectFill.m_colorUI);
+                        ChartTools.AssignColor(ref viewXY.m_zoomPanOptions.m_zoomOutRectFill.m_color, zoomOutRectFillColor, ref viewXY.m_zoomPanOptions.m_zoomOutRectFill.m_colorUI);
                     }
                 }
                 // Regenerated with this collection's count because the loop indexes colors[i]. An
@@ -194,18 +194,18 @@ namespace ElvaRo.WinForms.Charting
                             // The label follows the line unless labels are forced white. The tick
                             // colour is the label mixed 50.0 with the line, so it mixes the line
                             // with itself except when labels are forced white.
-                            lineColor = colors[i].MixWith(zoomRectColor, 50.0);
+                            lineColor = colors[i].CalculateGradient(zoomRectColor, 50.0);
                             if (!theme.ForceLabelsWhite)
                             {
                                 labelColor = lineColor;
                             }
-                            tickColor = labelColor.MixWith(lineColor, 50.0);
+                            tickColor = labelColor.CalculateGradient(lineColor, 50.0);
                         }
                         ChartTools.AssignColor(ref viewXY.m_listXAxes[i].m_labelsFontColorRD, labelColor, ref viewXY.m_listXAxes[i].m_labelsFontColorUI);
                         ChartTools.AssignColor(ref viewXY.m_listXAxes[i].m_title.m_colorRD, lineColor, ref viewXY.m_listXAxes[i].m_title.m_colorUI);
                         ChartTools.AssignColor(ref viewXY.m_listXAxes[i].m_axisColorRD, lineColor, ref viewXY.m_listXAxes[i].m_axisColorUI);
                         // The scale nib is the axis line colour mixed 30.0 toward white.
-                        ChartTools.AssignColor(ref viewXY.m_listXAxes[i].m_scaleNib.m_colorRD, lineColor.MixWith(ColorRD.White, 30.0), ref viewXY.m_listXAxes[i].m_scaleNib.m_colorUI);
+                        ChartTools.AssignColor(ref viewXY.m_listXAxes[i].m_scaleNib.m_colorRD, lineColor.CalculateGradient(ColorRD.White, 30.0), ref viewXY.m_listXAxes[i].m_scaleNib.m_colorUI);
                         ChartTools.AssignColor(ref viewXY.m_listXAxes[i].m_majorTickStyle.m_colorRD, (ColorRD)WithAlpha((Color)tickColor, majorTickAlpha), ref viewXY.m_listXAxes[i].m_majorTickStyle.m_colorUI);
                         ChartTools.AssignColor(ref viewXY.m_listXAxes[i].m_minorTickStyle.m_colorRD, (ColorRD)WithAlpha((Color)tickColor, minorTickAlpha), ref viewXY.m_listXAxes[i].m_minorTickStyle.m_colorUI);
                         ChartTools.AssignColor(ref viewXY.m_listXAxes[i].m_majorGrid.m_colorRD, (ColorRD)WithAlpha((Color)tickColor, majorGridAlpha), ref viewXY.m_listXAxes[i].m_majorGrid.m_colorUI);
@@ -231,17 +231,17 @@ namespace ElvaRo.WinForms.Charting
                         ColorRD tickColor = axisColor;
                         if (theme.MultiColorAxis)
                         {
-                            lineColor = colors[i].MixWith(zoomRectColor, 50.0);
+                            lineColor = colors[i].CalculateGradient(zoomRectColor, 50.0);
                             if (!theme.ForceLabelsWhite)
                             {
                                 labelColor = lineColor;
                             }
-                            tickColor = labelColor.MixWith(lineColor, 50.0);
+                            tickColor = labelColor.CalculateGradient(lineColor, 50.0);
                         }
                         ChartTools.AssignColor(ref viewXY.m_listYAxes[i].m_labelsFontColorRD, labelColor, ref viewXY.m_listYAxes[i].m_labelsFontColorUI);
                         ChartTools.AssignColor(ref viewXY.m_listYAxes[i].m_title.m_colorRD, lineColor, ref viewXY.m_listYAxes[i].m_title.m_colorUI);
                         ChartTools.AssignColor(ref viewXY.m_listYAxes[i].m_axisColorRD, lineColor, ref viewXY.m_listYAxes[i].m_axisColorUI);
-                        ChartTools.AssignColor(ref viewXY.m_listYAxes[i].m_scaleNib.m_colorRD, lineColor.MixWith(ColorRD.White, 30.0), ref viewXY.m_listYAxes[i].m_scaleNib.m_colorUI);
+                        ChartTools.AssignColor(ref viewXY.m_listYAxes[i].m_scaleNib.m_colorRD, lineColor.CalculateGradient(ColorRD.White, 30.0), ref viewXY.m_listYAxes[i].m_scaleNib.m_colorUI);
                         ChartTools.AssignColor(ref viewXY.m_listYAxes[i].m_majorTickStyle.m_colorRD, (ColorRD)WithAlpha((Color)tickColor, majorTickAlpha), ref viewXY.m_listYAxes[i].m_majorTickStyle.m_colorUI);
                         ChartTools.AssignColor(ref viewXY.m_listYAxes[i].m_minorTickStyle.m_colorRD, (ColorRD)WithAlpha((Color)tickColor, minorTickAlpha), ref viewXY.m_listYAxes[i].m_minorTickStyle.m_colorUI);
                         ChartTools.AssignColor(ref viewXY.m_listYAxes[i].m_majorGrid.m_colorRD, (ColorRD)WithAlpha((Color)tickColor, majorGridAlpha), ref viewXY.m_listYAxes[i].m_majorGrid.m_colorUI);
@@ -254,7 +254,7 @@ namespace ElvaRo.WinForms.Charting
                     {
                         ChartTools.AssignColor(ref annotation.m_lineStyleBorder.m_colorRD, annotationBorderColor, ref annotation.m_lineStyleBorder.m_colorUI);
                         ChartTools.AssignColor(ref annotation.m_lineStyleArrow.m_colorRD, annotationArrowColor, ref annotation.m_lineStyleArrow.m_colorUI);
-                        ChartTools.AssignColor(ref annotation.m_fill.m_colorRD, annotationFillColor, ref annotation.m_fill.m_colorUI);
+                        ChartTools.AssignColor(ref annotation.m_fill.m_color, annotationFillColor, ref annotation.m_fill.m_colorUI);
                         ChartTools.AssignColor(ref annotation.m_fill.m_colorGradientRD, annotationFillGradientColor, ref annotation.m_fill.m_colorGradientUI);
                         ChartTools.AssignColor(ref annotation.m_textStyle.m_colorRD, annotationTextColor, ref annotation.m_textStyle.m_colorUI);
                     }
@@ -298,20 +298,20 @@ namespace ElvaRo.WinForms.Charting
                     // The line takes the generated colour as is. The point fill is that colour
                     // mixed toward the theme's gradient target by GradientStrength.
                     allLineSeries[i].m_lineStyle.SetColor((Color)colors[i]);
-                    ChartTools.AssignColor(ref allLineSeries[i].m_pointStyle.m_color1RD, colors[i].MixWith(gradientTargetColor, gradientStrength), ref allLineSeries[i].m_pointStyle.m_color1UI);
+                    ChartTools.AssignColor(ref allLineSeries[i].m_pointStyle.m_color1RD, colors[i].CalculateGradient(gradientTargetColor, gradientStrength), ref allLineSeries[i].m_pointStyle.m_color1UI);
                     // Only freeform series also get error bar colours, mixed toward white, and
                     // per-series event marker colours. The marker fill is the point fill colour
                     // set to alpha 180; the marker border is the same colour without that alpha
                     // change.
                     if (allLineSeries[i] is FreeformPointLineSeries)
                     {
-                        ChartTools.AssignColor(ref (allLineSeries[i] as FreeformPointLineSeries).m_errorBarSettings.m_colorXRD, colors[i].MixWith(ColorRD.White, gradientStrength), ref (allLineSeries[i] as FreeformPointLineSeries).m_errorBarSettings.m_colorXUI);
-                        ChartTools.AssignColor(ref (allLineSeries[i] as FreeformPointLineSeries).m_errorBarSettings.m_colorYRD, colors[i].MixWith(ColorRD.White, gradientStrength), ref (allLineSeries[i] as FreeformPointLineSeries).m_errorBarSettings.m_colorYUI);
-                        ChartTools.AssignColor(ref allLineSeries[i].m_pointStyle.m_color1RD, colors[i].MixWith(gradientTargetColor, gradientStrength), ref allLineSeries[i].m_pointStyle.m_color1UI);
+                        ChartTools.AssignColor(ref (allLineSeries[i] as FreeformPointLineSeries).m_errorBarSettings.m_colorXRD, colors[i].CalculateGradient(ColorRD.White, gradientStrength), ref (allLineSeries[i] as FreeformPointLineSeries).m_errorBarSettings.m_colorXUI);
+                        ChartTools.AssignColor(ref (allLineSeries[i] as FreeformPointLineSeries).m_errorBarSettings.m_colorYRD, colors[i].CalculateGradient(ColorRD.White, gradientStrength), ref (allLineSeries[i] as FreeformPointLineSeries).m_errorBarSettings.m_colorYUI);
+                        ChartTools.AssignColor(ref allLineSeries[i].m_pointStyle.m_color1RD, colors[i].CalculateGradient(gradientTargetColor, gradientStrength), ref allLineSeries[i].m_pointStyle.m_color1UI);
                         for (int j = 0; j < allLineSeries[i].m_listSeriesEventMarkers.Count; j++)
                         {
-                            ChartTools.AssignColor(ref allLineSeries[i].m_listSeriesEventMarkers[j].m_symbol.m_color1RD, (ColorRD)WithAlpha((Color)colors[i].MixWith(gradientTargetColor, gradientStrength), 180), ref allLineSeries[i].m_listSeriesEventMarkers[j].m_symbol.m_color1UI);
-                            ChartTools.AssignColor(ref allLineSeries[i].m_listSeriesEventMarkers[j].m_symbol.m_colorBorderRD, colors[i].MixWith(gradientTargetColor, gradientStrength), ref allLineSeries[i].m_listSeriesEventMarkers[j].m_symbol.m_colorBorderUI);
+                            ChartTools.AssignColor(ref allLineSeries[i].m_listSeriesEventMarkers[j].m_symbol.m_color1RD, (ColorRD)WithAlpha((Color)colors[i].CalculateGradient(gradientTargetColor, gradientStrength), 180), ref allLineSeries[i].m_listSeriesEventMarkers[j].m_symbol.m_color1UI);
+                            ChartTools.AssignColor(ref allLineSeries[i].m_listSeriesEventMarkers[j].m_symbol.m_colorBorderRD, colors[i].CalculateGradient(gradientTargetColor, gradientStrength), ref allLineSeries[i].m_listSeriesEventMarkers[j].m_symbol.m_colorBorderUI);
                         }
                     }
                 }
@@ -345,8 +345,8 @@ namespace ElvaRo.WinForms.Charting
                 {
                     // The polygon fill runs from the generated colour to its mix with the gradient
                     // target, both at the theme alpha level.
-                    ChartTools.AssignColor(ref listPolygonSeries[i].m_fill.m_colorGradientRD, (ColorRD)WithAlpha((Color)colors[i].MixWith(gradientTargetColor, gradientStrength), alphaLevel), ref listPolygonSeries[i].m_fill.m_colorGradientUI);
-                    ChartTools.AssignColor(ref listPolygonSeries[i].m_fill.m_colorRD, (ColorRD)WithAlpha((Color)colors[i], alphaLevel), ref listPolygonSeries[i].m_fill.m_colorUI);
+                    ChartTools.AssignColor(ref listPolygonSeries[i].m_fill.m_colorGradientRD, (ColorRD)WithAlpha((Color)colors[i].CalculateGradient(gradientTargetColor, gradientStrength), alphaLevel), ref listPolygonSeries[i].m_fill.m_colorGradientUI);
+                    ChartTools.AssignColor(ref listPolygonSeries[i].m_fill.m_color, (ColorRD)WithAlpha((Color)colors[i], alphaLevel), ref listPolygonSeries[i].m_fill.m_colorUI);
                 }
                 if (theme.UsePalette)
                 {
@@ -425,7 +425,7 @@ namespace ElvaRo.WinForms.Charting
                 {
                     // Band fills are mixed toward the gradient target but take no theme alpha
                     // level, unlike polygon fills.
-                    ChartTools.AssignColor(ref bands[i].m_fill.m_colorRD, colors[i].MixWith(gradientTargetColor, gradientStrength), ref bands[i].m_fill.m_colorUI);
+                    ChartTools.AssignColor(ref bands[i].m_fill.m_color, colors[i].CalculateGradient(gradientTargetColor, gradientStrength), ref bands[i].m_fill.m_colorUI);
                 }
                 IList<HighLowSeriesBase> allHighLowSeries = viewXY.GetAllHighLowSeries();
                 if (theme.UsePalette)
@@ -451,19 +451,19 @@ namespace ElvaRo.WinForms.Charting
                     // mixed toward white.
                     if (allHighLowSeries[i] is AreaSeries)
                     {
-                        ChartTools.AssignColor(ref (allHighLowSeries[i] as AreaSeries).m_pointStyleHigh.m_color1RD, colors[i].MixWith(ColorRD.White, gradientStrength), ref (allHighLowSeries[i] as AreaSeries).m_pointStyleHigh.m_color1UI);
+                        ChartTools.AssignColor(ref (allHighLowSeries[i] as AreaSeries).m_pointStyleHigh.m_color1RD, colors[i].CalculateGradient(ColorRD.White, gradientStrength), ref (allHighLowSeries[i] as AreaSeries).m_pointStyleHigh.m_color1UI);
                     }
                     // The fill runs from the colour mixed toward black to the colour mixed toward
                     // white, both at the theme alpha level.
-                    ChartTools.AssignColor(ref allHighLowSeries[i].m_fill.m_colorRD, (ColorRD)WithAlpha((Color)colors[i].MixWith(ColorRD.Black, gradientStrength), alphaLevel), ref allHighLowSeries[i].m_fill.m_colorUI);
-                    ChartTools.AssignColor(ref allHighLowSeries[i].m_fill.m_colorGradientRD, (ColorRD)WithAlpha((Color)colors[i].MixWith(ColorRD.White, gradientStrength), alphaLevel), ref allHighLowSeries[i].m_fill.m_colorGradientUI);
+                    ChartTools.AssignColor(ref allHighLowSeries[i].m_fill.m_color, (ColorRD)WithAlpha((Color)colors[i].CalculateGradient(ColorRD.Black, gradientStrength), alphaLevel), ref allHighLowSeries[i].m_fill.m_colorUI);
+                    ChartTools.AssignColor(ref allHighLowSeries[i].m_fill.m_colorGradientRD, (ColorRD)WithAlpha((Color)colors[i].CalculateGradient(ColorRD.White, gradientStrength), alphaLevel), ref allHighLowSeries[i].m_fill.m_colorGradientUI);
                     // HighLowSeries also paint the reverse fill and the low line with Invert
                     // applied to the same colours. This keeps them distinct from the high-side
                     // fill and line.
                     if (allHighLowSeries[i] is HighLowSeries)
                     {
-                        ChartTools.AssignColor(ref allHighLowSeries[i].m_fillReverse.m_colorRD, (ColorRD)WithAlpha(Invert((Color)colors[i].MixWith(ColorRD.Black, gradientStrength)), alphaLevel), ref allHighLowSeries[i].m_fillReverse.m_colorUI);
-                        ChartTools.AssignColor(ref allHighLowSeries[i].m_fillReverse.m_colorGradientRD, (ColorRD)WithAlpha(Invert((Color)colors[i].MixWith(ColorRD.White, gradientStrength)), alphaLevel), ref allHighLowSeries[i].m_fillReverse.m_colorGradientUI);
+                        ChartTools.AssignColor(ref allHighLowSeries[i].m_fillReverse.m_color, (ColorRD)WithAlpha(Invert((Color)colors[i].CalculateGradient(ColorRD.Black, gradientStrength)), alphaLevel), ref allHighLowSeries[i].m_fillReverse.m_colorUI);
+                        ChartTools.AssignColor(ref allHighLowSeries[i].m_fillReverse.m_colorGradientRD, (ColorRD)WithAlpha(Invert((Color)colors[i].CalculateGradient(ColorRD.White, gradientStrength)), alphaLevel), ref allHighLowSeries[i].m_fillReverse.m_colorGradientUI);
                         allHighLowSeries[i].m_lineStyleLow.SetColor(Invert((Color)colors[i]));
                     }
                 }
@@ -481,8 +481,8 @@ namespace ElvaRo.WinForms.Charting
                     {
                         // Bar fills run from darker to lighter like the high-low fills but without
                         // the theme alpha level.
-                        ChartTools.AssignColor(ref viewXY.m_listBarSeries[i].m_fill.m_colorRD, colors[i].MixWith(ColorRD.Black, gradientStrength), ref viewXY.m_listBarSeries[i].m_fill.m_colorUI);
-                        ChartTools.AssignColor(ref viewXY.m_listBarSeries[i].m_fill.m_colorGradientRD, colors[i].MixWith(ColorRD.White, gradientStrength), ref viewXY.m_listBarSeries[i].m_fill.m_colorGradientUI);
+                        ChartTools.AssignColor(ref viewXY.m_listBarSeries[i].m_fill.m_color, colors[i].CalculateGradient(ColorRD.Black, gradientStrength), ref viewXY.m_listBarSeries[i].m_fill.m_colorUI);
+                        ChartTools.AssignColor(ref viewXY.m_listBarSeries[i].m_fill.m_colorGradientRD, colors[i].CalculateGradient(ColorRD.White, gradientStrength), ref viewXY.m_listBarSeries[i].m_fill.m_colorGradientUI);
                     }
                 }
                 if (viewXY.m_listConstantLineSeries != null)
@@ -499,7 +499,7 @@ namespace ElvaRo.WinForms.Charting
                     {
                         // Constant lines take the generated colour mixed toward black by
                         // GradientStrength.
-                        ChartTools.AssignColor(ref viewXY.m_listConstantLineSeries[i].m_lineStyle.m_colorRD, colors[i].MixWith(ColorRD.Black, gradientStrength), ref viewXY.m_listConstantLineSeries[i].m_lineStyle.m_colorUI);
+                        ChartTools.AssignColor(ref viewXY.m_listConstantLineSeries[i].m_lineStyle.m_colorRD, colors[i].CalculateGradient(ColorRD.Black, gradientStrength), ref viewXY.m_listConstantLineSeries[i].m_lineStyle.m_colorUI);
                     }
                 }
                 // Cursors always take CreateCursorColors, whatever UsePalette and MultiColorAxis
@@ -544,7 +544,7 @@ namespace ElvaRo.WinForms.Charting
                         // of the theme.
                         if (viewXY.m_listLegendBoxes[i] != null)
                         {
-                            ChartTools.AssignColorUI(ref viewXY.m_listLegendBoxes[i].m_fill.m_colorUI, legendFillColor.ToColor(), ref viewXY.m_listLegendBoxes[i].m_fill.m_colorRD);
+                            ChartTools.AssignColorUI(ref viewXY.m_listLegendBoxes[i].m_fill.m_colorUI, legendFillColor.ToColor(), ref viewXY.m_listLegendBoxes[i].m_fill.m_color);
                             ChartTools.AssignColorUI(ref viewXY.m_listLegendBoxes[i].m_fill.m_colorGradientUI, legendFillGradientColor.ToColor(), ref viewXY.m_listLegendBoxes[i].m_fill.m_colorGradientRD);
                             ChartTools.AssignColorUI(ref viewXY.m_listLegendBoxes[i].m_colorBorderUI, legendBorderColor.ToColor(), ref viewXY.m_listLegendBoxes[i].m_colorBorderRD);
                             ChartTools.AssignColorUI(ref viewXY.m_listLegendBoxes[i].m_colorCategoryUI, legendCategoryColor.ToColor(), ref viewXY.m_listLegendBoxes[i].m_colorCategoryRD);
@@ -584,19 +584,19 @@ namespace ElvaRo.WinForms.Charting
                     // white.
                     if (theme.MultiColorAxis)
                     {
-                        lineColor = colors[i].MixWith(zoomRectColor, 50.0);
+                        lineColor = colors[i].CalculateGradient(zoomRectColor, 50.0);
                         if (!theme.ForceLabelsWhite)
                         {
                             labelColor = lineColor;
                         }
-                        tickColor = labelColor.MixWith(lineColor, 50.0);
+                        tickColor = labelColor.CalculateGradient(lineColor, 50.0);
                     }
                     ChartTools.AssignColorUI(ref axes[i].m_axisColorUI, lineColor.ToColor(), ref axes[i].m_axisColorRD);
                     ChartTools.AssignColorUI(ref axes[i].m_title.m_colorUI, lineColor.ToColor(), ref axes[i].m_title.m_colorRD);
                     ChartTools.AssignColorUI(ref axes[i].m_majorTickStyle.m_colorUI, WithAlpha((Color)tickColor, majorTickAlpha), ref axes[i].m_majorTickStyle.m_colorRD);
                     ChartTools.AssignColorUI(ref axes[i].m_minorTickStyle.m_colorUI, WithAlpha((Color)tickColor, minorTickAlpha), ref axes[i].m_minorTickStyle.m_colorRD);
                     ChartTools.AssignColorUI(ref axes[i].m_labelsFontColorUI, labelColor.ToColor(), ref axes[i].m_labelsFontColorRD);
-                    ChartTools.AssignColorUI(ref axes[i].m_axisDragNib.m_colorUI, lineColor.MixWith(ColorRD.White, 30.0).ToColor(), ref axes[i].m_axisDragNib.m_colorRD);
+                    ChartTools.AssignColorUI(ref axes[i].m_axisDragNib.m_colorUI, lineColor.CalculateGradient(ColorRD.White, 30.0).ToColor(), ref axes[i].m_axisDragNib.m_colorRD);
                     ChartTools.AssignColorUI(ref axes[i].m_majorGrid.m_colorUI, WithAlpha((Color)tickColor, majorGridAlpha), ref axes[i].m_majorGrid.m_colorRD);
                     ChartTools.AssignColorUI(ref axes[i].m_minorGrid.m_colorUI, WithAlpha((Color)tickColor, minorGridAlpha), ref axes[i].m_minorGrid.m_colorRD);
                 }
@@ -707,11 +707,11 @@ namespace ElvaRo.WinForms.Charting
                 {
                     ChartTools.AssignColor(ref listAnnotations[i].m_lineStyleBorder.m_colorRD, annotationBorderColor, ref listAnnotations[i].m_lineStyleBorder.m_colorUI);
                     ChartTools.AssignColor(ref listAnnotations[i].m_lineStyleArrow.m_colorRD, annotationArrowColor, ref listAnnotations[i].m_lineStyleArrow.m_colorUI);
-                    ChartTools.AssignColor(ref listAnnotations[i].m_fill.m_colorRD, annotationFillColor, ref listAnnotations[i].m_fill.m_colorUI);
+                    ChartTools.AssignColor(ref listAnnotations[i].m_fill.m_color, annotationFillColor, ref listAnnotations[i].m_fill.m_colorUI);
                     ChartTools.AssignColor(ref listAnnotations[i].m_fill.m_colorGradientRD, annotationFillGradientColor, ref listAnnotations[i].m_fill.m_colorGradientUI);
                     ChartTools.AssignColor(ref listAnnotations[i].m_textStyle.m_colorRD, annotationTextColor, ref listAnnotations[i].m_textStyle.m_colorUI);
                 }
-                ChartTools.AssignColor(ref view3D.m_legendBox3D.m_fill.m_colorRD, legendFillColor, ref view3D.m_legendBox3D.m_fill.m_colorUI);
+                ChartTools.AssignColor(ref view3D.m_legendBox3D.m_fill.m_color, legendFillColor, ref view3D.m_legendBox3D.m_fill.m_colorUI);
                 ChartTools.AssignColor(ref view3D.m_legendBox3D.m_fill.m_colorGradientRD, legendFillGradientColor, ref view3D.m_legendBox3D.m_fill.m_colorGradientUI);
                 ChartTools.AssignColor(ref view3D.m_legendBox3D.m_colorBorderRD, legendBorderColor, ref view3D.m_legendBox3D.m_colorBorderUI);
                 ChartTools.AssignColor(ref view3D.m_legendBox3D.m_colorCategoryRD, legendCategoryColor, ref view3D.m_legendBox3D.m_colorCategoryUI);
@@ -727,7 +727,7 @@ namespace ElvaRo.WinForms.Charting
                 ViewPolar viewPolar = m_viewPolar;
                 if (viewPolar.m_fillGraph != null)
                 {
-                    ChartTools.AssignColor(ref viewPolar.m_fillGraph.m_colorRD, graphBackgroundColor, ref viewPolar.m_fillGraph.m_colorUI);
+                    ChartTools.AssignColor(ref viewPolar.m_fillGraph.m_color, graphBackgroundColor, ref viewPolar.m_fillGraph.m_colorUI);
                     ChartTools.AssignColor(ref viewPolar.m_fillGraph.m_colorGradientRD, graphBackgroundGradientColor, ref viewPolar.m_fillGraph.m_colorGradientUI);
                 }
                 ZoomPanOptionsRound zoomOptions = viewPolar.GetZoomPanOptions();
@@ -739,7 +739,7 @@ namespace ElvaRo.WinForms.Charting
                     }
                     if (zoomOptions.m_zoomRectFill != null)
                     {
-                        ChartTools.AssignColor(ref zoomOptions.m_zoomRectFill.m_colorRD, zoomRectFillColor, ref zoomOptions.m_zoomRectFill.m_colorUI);
+                        ChartTools.AssignColor(ref zoomOptions.m_zoomRectFill.m_color, zoomRectFillColor, ref zoomOptions.m_zoomRectFill.m_colorUI);
                     }
                     if (zoomOptions.m_zoomOutRectLine != null)
                     {
@@ -747,7 +747,7 @@ namespace ElvaRo.WinForms.Charting
                     }
                     if (zoomOptions.m_zoomOutRectFill != null)
                     {
-                        ChartTools.AssignColor(ref zoomOptions.m_zoomOutRectFill.m_colorRD, zoomOutRectFillColor, ref zoomOptions.m_zoomOutRectFill.m_colorUI);
+                        ChartTools.AssignColor(ref zoomOptions.m_zoomOutRectFill.m_color, zoomOutRectFillColor, ref zoomOptions.m_zoomOutRectFill.m_colorUI);
                     }
                 }
                 // Area and line series each get their own array, so both lists start at the first
@@ -775,7 +775,7 @@ namespace ElvaRo.WinForms.Charting
                     // The area fill uses the theme alpha level. The outline is the same colour
                     // mixed toward white.
                     ChartTools.AssignColor(ref listAreaSeriesPolar[i].m_fillColorRD, (ColorRD)WithAlpha((Color)colors[i], alphaLevel), ref listAreaSeriesPolar[i].m_fillColorUI);
-                    ChartTools.AssignColor(ref listAreaSeriesPolar[i].m_lineStyle.m_colorRD, colors[i].MixWith(ColorRD.White, gradientStrength), ref listAreaSeriesPolar[i].m_lineStyle.m_colorUI);
+                    ChartTools.AssignColor(ref listAreaSeriesPolar[i].m_lineStyle.m_colorRD, colors[i].CalculateGradient(ColorRD.White, gradientStrength), ref listAreaSeriesPolar[i].m_lineStyle.m_colorUI);
                 }
                 if (theme.UsePalette)
                 {
@@ -788,7 +788,7 @@ namespace ElvaRo.WinForms.Charting
                 for (int i = 0; i < listPolarLineSeries.Count; i++)
                 {
                     ChartTools.AssignColor(ref listPolarLineSeries[i].m_lineStyle.m_colorRD, colors[i], ref listPolarLineSeries[i].m_lineStyle.m_colorUI);
-                    ChartTools.AssignColor(ref listPolarLineSeries[i].m_pointStyle.m_color1RD, colors[i].MixWith(ColorRD.White, gradientStrength), ref listPolarLineSeries[i].m_pointStyle.m_color1UI);
+                    ChartTools.AssignColor(ref listPolarLineSeries[i].m_pointStyle.m_color1RD, colors[i].CalculateGradient(ColorRD.White, gradientStrength), ref listPolarLineSeries[i].m_pointStyle.m_color1UI);
                     ValueRangePalette palette = new ValueRangePalette();
                     palette.m_listSteps.Clear();
                     palette.m_dMinValue = theme.CustomPalette.MinValue;
@@ -835,18 +835,18 @@ namespace ElvaRo.WinForms.Charting
                 {
                     if (theme.MultiColorSeries)
                     {
-                        ChartTools.AssignColor(ref listSectors[i].m_fill.m_colorRD, (ColorRD)WithAlpha((Color)colors[i], alphaLevel), ref listSectors[i].m_fill.m_colorUI);
+                        ChartTools.AssignColor(ref listSectors[i].m_fill.m_color, (ColorRD)WithAlpha((Color)colors[i], alphaLevel), ref listSectors[i].m_fill.m_colorUI);
                     }
                     else
                     {
-                        ChartTools.AssignColor(ref listSectors[i].m_fill.m_colorRD, (ColorRD)WithAlpha((Color)sectorSingleColor, alphaLevel), ref listSectors[i].m_fill.m_colorUI);
+                        ChartTools.AssignColor(ref listSectors[i].m_fill.m_color, (ColorRD)WithAlpha((Color)sectorSingleColor, alphaLevel), ref listSectors[i].m_fill.m_colorUI);
                     }
                 }
                 for (int i = 0; i < viewPolar.m_listAnnotations.Count; i++)
                 {
                     ChartTools.AssignColor(ref viewPolar.m_listAnnotations[i].m_lineStyleBorder.m_colorRD, annotationBorderColor, ref viewPolar.m_listAnnotations[i].m_lineStyleBorder.m_colorUI);
                     ChartTools.AssignColor(ref viewPolar.m_listAnnotations[i].m_lineStyleArrow.m_colorRD, annotationArrowColor, ref viewPolar.m_listAnnotations[i].m_lineStyleArrow.m_colorUI);
-                    ChartTools.AssignColor(ref viewPolar.m_listAnnotations[i].m_fill.m_colorRD, annotationFillColor, ref viewPolar.m_listAnnotations[i].m_fill.m_colorUI);
+                    ChartTools.AssignColor(ref viewPolar.m_listAnnotations[i].m_fill.m_color, annotationFillColor, ref viewPolar.m_listAnnotations[i].m_fill.m_colorUI);
                     ChartTools.AssignColor(ref viewPolar.m_listAnnotations[i].m_fill.m_colorGradientRD, annotationFillGradientColor, ref viewPolar.m_listAnnotations[i].m_fill.m_colorGradientUI);
                     ChartTools.AssignColor(ref viewPolar.m_listAnnotations[i].m_textStyle.m_colorRD, annotationTextColor, ref viewPolar.m_listAnnotations[i].m_textStyle.m_colorUI);
                 }
@@ -868,12 +868,12 @@ namespace ElvaRo.WinForms.Charting
                     ColorRD tickColor = axisColor;
                     if (theme.MultiColorAxis)
                     {
-                        lineColor = colors[i].MixWith(zoomRectColor, 50.0);
+                        lineColor = colors[i].CalculateGradient(zoomRectColor, 50.0);
                         if (!theme.ForceLabelsWhite)
                         {
                             labelColor = lineColor;
                         }
-                        tickColor = labelColor.MixWith(lineColor, 50.0);
+                        tickColor = labelColor.CalculateGradient(lineColor, 50.0);
                     }
                     ChartTools.AssignColor(ref viewPolar.Axes[i].m_axisColorRD, lineColor, ref viewPolar.Axes[i].m_axisColorUI);
                     ChartTools.AssignColor(ref viewPolar.Axes[i].m_units.m_colorRD, lineColor, ref viewPolar.Axes[i].m_units.m_colorUI);
@@ -882,7 +882,7 @@ namespace ElvaRo.WinForms.Charting
                     ChartTools.AssignColor(ref viewPolar.Axes[i].m_gridOptionsAngular.m_colorRD, (ColorRD)WithAlpha((Color)tickColor, majorGridAlpha), ref viewPolar.Axes[i].m_gridOptionsAngular.m_colorUI);
                     ChartTools.AssignColor(ref viewPolar.Axes[i].m_gridOptionsAngular.m_colLabelColorRD, labelColor, ref viewPolar.Axes[i].m_gridOptionsAngular.m_colLabelColorUI);
                     ChartTools.AssignColor(ref viewPolar.Axes[i].m_title.m_colorRD, lineColor, ref viewPolar.Axes[i].m_title.m_colorUI);
-                    ChartTools.AssignColor(ref viewPolar.Axes[i].m_scaleNib.m_colorRD, lineColor.MixWith(ColorRD.White, 30.0), ref viewPolar.Axes[i].m_scaleNib.m_colorUI);
+                    ChartTools.AssignColor(ref viewPolar.Axes[i].m_scaleNib.m_colorRD, lineColor.CalculateGradient(ColorRD.White, 30.0), ref viewPolar.Axes[i].m_scaleNib.m_colorUI);
                     ChartTools.AssignColor(ref viewPolar.Axes[i].m_majorGrid.m_colLabelColorRD, labelColor, ref viewPolar.Axes[i].m_majorGrid.m_colLabelColorUI);
                     ChartTools.AssignColor(ref viewPolar.Axes[i].m_minorGrid.m_colLabelColorRD, labelColor, ref viewPolar.Axes[i].m_minorGrid.m_colLabelColorUI);
                     ChartTools.AssignColor(ref viewPolar.Axes[i].m_majorTickStyle.m_colorRD, (ColorRD)WithAlpha((Color)tickColor, majorTickAlpha), ref viewPolar.Axes[i].m_majorTickStyle.m_colorUI);
@@ -892,7 +892,7 @@ namespace ElvaRo.WinForms.Charting
                 }
                 if (viewPolar.m_legendBox != null)
                 {
-                    ChartTools.AssignColor(ref viewPolar.m_legendBox.m_fill.m_colorRD, legendFillColor, ref viewPolar.m_legendBox.m_fill.m_colorUI);
+                    ChartTools.AssignColor(ref viewPolar.m_legendBox.m_fill.m_color, legendFillColor, ref viewPolar.m_legendBox.m_fill.m_colorUI);
                     ChartTools.AssignColor(ref viewPolar.m_legendBox.m_fill.m_colorGradientRD, legendFillGradientColor, ref viewPolar.m_legendBox.m_fill.m_colorGradientUI);
                     ChartTools.AssignColor(ref viewPolar.m_legendBox.m_colorBorderRD, legendBorderColor, ref viewPolar.m_legendBox.m_colorBorderUI);
                     ChartTools.AssignColor(ref viewPolar.m_legendBox.m_colorCategoryRD, legendCategoryColor, ref viewPolar.m_legendBox.m_colorCategoryUI);
@@ -909,7 +909,7 @@ namespace ElvaRo.WinForms.Charting
                 ViewSmith viewSmith = m_viewSmith;
                 if (viewSmith.m_fillGraph != null)
                 {
-                    ChartTools.AssignColor(ref viewSmith.m_fillGraph.m_colorRD, graphBackgroundColor, ref viewSmith.m_fillGraph.m_colorUI);
+                    ChartTools.AssignColor(ref viewSmith.m_fillGraph.m_color, graphBackgroundColor, ref viewSmith.m_fillGraph.m_colorUI);
                     ChartTools.AssignColor(ref viewSmith.m_fillGraph.m_colorGradientRD, graphBackgroundGradientColor, ref viewSmith.m_fillGraph.m_colorGradientUI);
                 }
                 ZoomPanOptionsRound zoomOptions = viewSmith.GetZoomPanOptions();
@@ -921,7 +921,7 @@ namespace ElvaRo.WinForms.Charting
                     }
                     if (zoomOptions.m_zoomRectFill != null)
                     {
-                        ChartTools.AssignColor(ref zoomOptions.m_zoomRectFill.m_colorRD, zoomRectFillColor, ref zoomOptions.m_zoomRectFill.m_colorUI);
+                        ChartTools.AssignColor(ref zoomOptions.m_zoomRectFill.m_color, zoomRectFillColor, ref zoomOptions.m_zoomRectFill.m_colorUI);
                     }
                     if (zoomOptions.m_zoomOutRectLine != null)
                     {
@@ -929,14 +929,14 @@ namespace ElvaRo.WinForms.Charting
                     }
                     if (zoomOptions.m_zoomOutRectFill != null)
                     {
-                        ChartTools.AssignColor(ref zoomOptions.m_zoomOutRectFill.m_colorRD, zoomOutRectFillColor, ref zoomOptions.m_zoomOutRectFill.m_colorUI);
+                        ChartTools.AssignColor(ref zoomOptions.m_zoomOutRectFill.m_color, zoomOutRectFillColor, ref zoomOptions.m_zoomOutRectFill.m_colorUI);
                     }
                 }
                 for (int i = 0; i < viewSmith.m_listAnnotations.Count; i++)
                 {
                     ChartTools.AssignColor(ref viewSmith.m_listAnnotations[i].m_lineStyleBorder.m_colorRD, annotationBorderColor, ref viewSmith.m_listAnnotations[i].m_lineStyleBorder.m_colorUI);
                     ChartTools.AssignColor(ref viewSmith.m_listAnnotations[i].m_lineStyleArrow.m_colorRD, annotationArrowColor, ref viewSmith.m_listAnnotations[i].m_lineStyleArrow.m_colorUI);
-                    ChartTools.AssignColor(ref viewSmith.m_listAnnotations[i].m_fill.m_colorRD, annotationFillColor, ref viewSmith.m_listAnnotations[i].m_fill.m_colorUI);
+                    ChartTools.AssignColor(ref viewSmith.m_listAnnotations[i].m_fill.m_color, annotationFillColor, ref viewSmith.m_listAnnotations[i].m_fill.m_colorUI);
                     ChartTools.AssignColor(ref viewSmith.m_listAnnotations[i].m_fill.m_colorGradientRD, annotationFillGradientColor, ref viewSmith.m_listAnnotations[i].m_fill.m_colorGradientUI);
                     ChartTools.AssignColor(ref viewSmith.m_listAnnotations[i].m_textStyle.m_colorRD, annotationTextColor, ref viewSmith.m_listAnnotations[i].m_textStyle.m_colorUI);
                 }
@@ -957,7 +957,7 @@ namespace ElvaRo.WinForms.Charting
                     if (list[i] is SeriesBaseRound seriesBaseRound)
                     {
                         ChartTools.AssignColor(ref seriesBaseRound.m_lineStyle.m_colorRD, colors[i], ref seriesBaseRound.m_lineStyle.m_colorUI);
-                        ChartTools.AssignColor(ref seriesBaseRound.m_pointStyle.m_color1RD, colors[i].MixWith(ColorRD.White, 20.0), ref seriesBaseRound.m_pointStyle.m_color1UI);
+                        ChartTools.AssignColor(ref seriesBaseRound.m_pointStyle.m_color1RD, colors[i].CalculateGradient(ColorRD.White, 20.0), ref seriesBaseRound.m_pointStyle.m_color1UI);
                     }
                 }
                 List<SmithEventMarker> smithEventMarkers = viewSmith.m_listEventMarkers;
@@ -988,12 +988,12 @@ namespace ElvaRo.WinForms.Charting
                 ColorRD tickColor = axisColor;
                 if (theme.MultiColorAxis)
                 {
-                    lineColor = colors[0].MixWith(zoomRectColor, 50.0);
+                    lineColor = colors[0].CalculateGradient(zoomRectColor, 50.0);
                     if (!theme.ForceLabelsWhite)
                     {
                         labelColor = lineColor;
                     }
-                    tickColor = labelColor.MixWith(lineColor, 50.0);
+                    tickColor = labelColor.CalculateGradient(lineColor, 50.0);
                 }
                 // Real, imaginary and angular grids all use the major grid alpha. The angular
                 // ticks use the major tick alpha.
@@ -1008,7 +1008,7 @@ namespace ElvaRo.WinForms.Charting
                 ChartTools.AssignColor(ref viewSmith.m_Axis.m_units.m_colorRD, lineColor, ref viewSmith.m_Axis.m_units.m_colorUI);
                 if (viewSmith.m_legendBox != null)
                 {
-                    ChartTools.AssignColor(ref viewSmith.m_legendBox.m_fill.m_colorRD, legendFillColor, ref viewSmith.m_legendBox.m_fill.m_colorUI);
+                    ChartTools.AssignColor(ref viewSmith.m_legendBox.m_fill.m_color, legendFillColor, ref viewSmith.m_legendBox.m_fill.m_colorUI);
                     ChartTools.AssignColor(ref viewSmith.m_legendBox.m_fill.m_colorGradientRD, legendFillGradientColor, ref viewSmith.m_legendBox.m_fill.m_colorGradientUI);
                     ChartTools.AssignColor(ref viewSmith.m_legendBox.m_colorBorderRD, legendBorderColor, ref viewSmith.m_legendBox.m_colorBorderUI);
                     ChartTools.AssignColor(ref viewSmith.m_legendBox.m_colorCategoryRD, legendCategoryColor, ref viewSmith.m_legendBox.m_colorCategoryUI);
@@ -1029,7 +1029,7 @@ namespace ElvaRo.WinForms.Charting
                     {
                         ChartTools.AssignColor(ref annotation.m_lineStyleBorder.m_colorRD, annotationBorderColor, ref annotation.m_lineStyleBorder.m_colorUI);
                         ChartTools.AssignColor(ref annotation.m_lineStyleArrow.m_colorRD, annotationArrowColor, ref annotation.m_lineStyleArrow.m_colorUI);
-                        ChartTools.AssignColor(ref annotation.m_fill.m_colorRD, annotationFillColor, ref annotation.m_fill.m_colorUI);
+                        ChartTools.AssignColor(ref annotation.m_fill.m_color, annotationFillColor, ref annotation.m_fill.m_colorUI);
                         ChartTools.AssignColor(ref annotation.m_fill.m_colorGradientRD, annotationFillGradientColor, ref annotation.m_fill.m_colorGradientUI);
                         ChartTools.AssignColor(ref annotation.m_textStyle.m_colorRD, annotationTextColor, ref annotation.m_textStyle.m_colorUI);
                     }
@@ -1054,7 +1054,7 @@ namespace ElvaRo.WinForms.Charting
                 // of the other views.
                 if (viewPie3D.m_legendBox3DPie != null)
                 {
-                    ChartTools.AssignColor(ref viewPie3D.m_legendBox3DPie.m_fill.m_colorRD, legendFillColor, ref viewPie3D.m_legendBox3DPie.m_fill.m_colorUI);
+                    ChartTools.AssignColor(ref viewPie3D.m_legendBox3DPie.m_fill.m_color, legendFillColor, ref viewPie3D.m_legendBox3DPie.m_fill.m_colorUI);
                     ChartTools.AssignColor(ref viewPie3D.m_legendBox3DPie.m_fill.m_colorGradientRD, legendFillGradientColor, ref viewPie3D.m_legendBox3DPie.m_fill.m_colorGradientUI);
                     ChartTools.AssignColor(ref viewPie3D.m_legendBox3DPie.m_colorBorderRD, legendBorderColor, ref viewPie3D.m_legendBox3DPie.m_colorBorderUI);
                     ChartTools.AssignColor(ref viewPie3D.m_legendBox3DPie.m_colorSeriesTitleRD, legendTextColor, ref viewPie3D.m_legendBox3DPie.m_colorSeriesTitleUI);
@@ -1070,7 +1070,7 @@ namespace ElvaRo.WinForms.Charting
             // front fill colour.
             foreach (HorizontalScrollBar scrollBar in m_listHorizontalScrollBars)
             {
-                ChartTools.AssignColor(ref scrollBar.m_backgroundFill.m_colorRD, scrollBackgroundColor, ref scrollBar.m_backgroundFill.m_colorUI);
+                ChartTools.AssignColor(ref scrollBar.m_backgroundFill.m_color, scrollBackgroundColor, ref scrollBar.m_backgroundFill.m_colorUI);
                 ChartTools.AssignColor(ref scrollBar.m_backgroundFill.m_colorGradientRD, scrollBackgroundGradientColor, ref scrollBar.m_backgroundFill.m_colorGradientUI);
                 ChartTools.AssignColor(ref scrollBar.m_border.m_color1RD, scrollBorderColor1, ref scrollBar.m_border.m_color1UI);
                 ChartTools.AssignColor(ref scrollBar.m_border.m_color2RD, scrollBorderColor2, ref scrollBar.m_border.m_color2UI);
@@ -1086,7 +1086,7 @@ namespace ElvaRo.WinForms.Charting
             }
             foreach (VerticalScrollBar scrollBar in m_listVerticalScrollBars)
             {
-                ChartTools.AssignColor(ref scrollBar.m_backgroundFill.m_colorRD, scrollBackgroundColor, ref scrollBar.m_backgroundFill.m_colorUI);
+                ChartTools.AssignColor(ref scrollBar.m_backgroundFill.m_color, scrollBackgroundColor, ref scrollBar.m_backgroundFill.m_colorUI);
                 ChartTools.AssignColor(ref scrollBar.m_backgroundFill.m_colorGradientRD, scrollBackgroundGradientColor, ref scrollBar.m_backgroundFill.m_colorGradientUI);
                 ChartTools.AssignColor(ref scrollBar.m_border.m_color1RD, scrollBorderColor1, ref scrollBar.m_border.m_color1UI);
                 ChartTools.AssignColor(ref scrollBar.m_border.m_color2RD, scrollBorderColor2, ref scrollBar.m_border.m_color2UI);

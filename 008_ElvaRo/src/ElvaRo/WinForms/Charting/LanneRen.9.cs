@@ -674,7 +674,7 @@ namespace ElvaRo.WinForms.Charting
             // array.
             if (m_rd is RenderingEngine11 device)
             {
-                return gtawl.cwnbl<object>(device.ceihr());
+                return ChartExtensions.ToTypedArray<object>(device.ceihr());
             }
 
             return new object[0];
@@ -1014,7 +1014,7 @@ namespace ElvaRo.WinForms.Charting
 		/// Returns whether hardware rendering (Device >= DX9) is being used currently.
 		/// </summary>
 		/// <returns></returns>
-		public bool IsUsingHardwareRendering() => m_rd is not null && m_rd.xwzfh();
+		public bool IsUsingHardwareRendering() => m_rd is not null && m_rd.IsReadyForDrawing();
 
         /// <summary>
         /// Forcefully reinitialize the graphics device using the values in Chart Render options. Useful possibly if the machine has a low startup video memory due to which the initial rendering device was fallen back to.
@@ -1028,9 +1028,9 @@ namespace ElvaRo.WinForms.Charting
                 return false;
 
             var oldDevice = m_rd; 
-            // Without force, the device is rebuilt only when gtawl.cwnbm rejects the configured
+            // Without force, the device is rebuilt only when ChartExtensions.IsCompatibleDevice rejects the configured
             // device type together with lmtgp.
-            if (force || !gtawl.cwnbm(m_renderOptions.m_deviceType, lmtgp))
+            if (force || !ChartExtensions.IsCompatibleDevice(m_renderOptions.m_deviceType, lmtgp))
                 ibila();
 
 
@@ -1061,7 +1061,7 @@ namespace ElvaRo.WinForms.Charting
             // writable.
             if (ibill() && m_rd is not null && m_streamOutput is not null && m_streamOutput.CanWrite)
             {
-                var buffer = m_rd.xwzap(out lastOutputW, out lastOutputH, out lastOutputFormat);
+                var buffer = m_rd.CaptureToByteArray(out lastOutputW, out lastOutputH, out lastOutputFormat);
                 m_streamOutput.Write(buffer, 0, buffer.Length);
             }
 
@@ -1145,20 +1145,20 @@ namespace ElvaRo.WinForms.Charting
             return sb.ToString();
         }
 
-        private gtasu ibimx()
+        private ElvaRo.RenderingDefinitions.EngineInitSettings ibimx()
         {
             // Building device options needs render options; without them an ArgumentException is
             // thrown.
             if (m_renderOptions == null)
                 throw new System.ArgumentException(gtbbp.ljpln(82653));
 
-            // The options from gtawl.cwnbo are overridden with this control's fields and its
+            // The options from ChartExtensions.ToRenderSettings are overridden with this control's fields and its
             // current DPI scale factors, so the device sees the actual scaling.
-            var oo = gtawl.cwnbo(m_renderOptions);
-            oo.ijweu = lmtfw;
-            oo.ijwes = lmtgn;
-            oo.ijwet = new SizeFloat(DpiHelper.DpiXFactor, DpiHelper.DpiYFactor);
-            oo.ijwer = ibilr();
+            var oo = ChartExtensions.ToRenderSettings(m_renderOptions);
+            oo.DpiAware = lmtfw;
+            oo.wpfControl = lmtgn;
+            oo.sizeDPIFactor = new SizeFloat(DpiHelper.DpiXFactor, DpiHelper.DpiYFactor);
+            oo.designMode = ibilr();
             return oo;
         }
     }

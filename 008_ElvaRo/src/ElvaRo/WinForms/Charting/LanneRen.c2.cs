@@ -4,6 +4,7 @@ using ElvaRo.RenderingDefinitions;
 using ElvaRo.WinForms.Charting.Axes;
 using ElvaRo.WinForms.Charting.Series3D;
 using ElvaRo.WinForms.Charting.Views.View3D;
+using MessageSeverity = ElvaRo.WPF.BindableCharting.MessageSeverity;
 
 namespace ElvaRo.WinForms.Charting
 {
@@ -135,7 +136,7 @@ namespace ElvaRo.WinForms.Charting
 			// run before the sort.
 			foreach (WallBase wallBase in walls)
 			{
-				m_rd.xwzam(wallBase.natyv, ref np, ref wallBase.natza);
+				m_rd.CalculateWallDistance(wallBase.natyv, ref np, ref wallBase.natza);
 			}
 			List<WallBase> list = new List<WallBase>();
 			foreach (WallBase wallBase2 in walls)
@@ -204,9 +205,9 @@ namespace ElvaRo.WinForms.Charting
 			if (modelCount > 0)
 			{
 				bool viewChanged = rebuilt;
-				m_rd.xwzig(ibios(m_view3D), m_view3D.m_camera.natug);
-				m_rd.xwziu(gtare.oghrl, m_view3D.m_camera.natue);
-				m_rd.xwziu(gtare.oghrm, m_view3D.m_camera.natuh);
+				m_rd.SetLighting(ibios(m_view3D), m_view3D.m_camera.natug);
+				m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.View, m_view3D.m_camera.natue);
+				m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.Projection, m_view3D.m_camera.natuh);
 				// The matrices are cached, so xwzdm sees a change only when the camera moved or a
 				// model was rebuilt.
 				if (m_view3D.m_camera.natue != m_oldView || m_view3D.m_camera.natuh != m_oldProjection)
@@ -223,13 +224,13 @@ namespace ElvaRo.WinForms.Charting
 						// lmtcr is only OR-ed here and never cleared. Once it is true, every
 						// visible model calls sppld on later passes.
 						lmtcr |= rfyfg;
-						m_rd.xwziu(gtare.oghrv, volumeModel2.natwi);
-						m_rd.xwzdm(volumeModel2.natyu, viewChanged);
+						m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.World, volumeModel2.natwi);
+						m_rd.DrawVolume(volumeModel2.natyu, viewChanged);
 					}
 				}
 				// Restores identity for oghrv so later draws don't inherit the last model's
 				// matrix.
-				m_rd.xwziu(gtare.oghrv, m_mtxIdentity);
+				m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.World, m_mtxIdentity);
 			}
 		}
 
@@ -247,8 +248,8 @@ namespace ElvaRo.WinForms.Charting
 				{
 					wall.ymfrl();
 				}
-				m_rd.xwzih(wall.m_material.natti);
-				m_rd.xwzdj(wall.natyv);
+				m_rd.SetMaterial(wall.m_material.natti);
+				m_rd.DrawWith3DDrawData(wall.natyv);
 			}
 		}
 
@@ -269,19 +270,19 @@ namespace ElvaRo.WinForms.Charting
 			// Each of the four grid buffers is optional, and null ones are skipped.
 			if (wall.natyx != null)
 			{
-				m_rd.xwzdj(wall.natyx);
+				m_rd.DrawWith3DDrawData(wall.natyx);
 			}
 			if (wall.natyz != null)
 			{
-				m_rd.xwzdj(wall.natyz);
+				m_rd.DrawWith3DDrawData(wall.natyz);
 			}
 			if (wall.natyw != null)
 			{
-				m_rd.xwzdj(wall.natyw);
+				m_rd.DrawWith3DDrawData(wall.natyw);
 			}
 			if (wall.natyy != null)
 			{
-				m_rd.xwzdj(wall.natyy);
+				m_rd.DrawWith3DDrawData(wall.natyy);
 			}
 		}
 
@@ -308,7 +309,7 @@ namespace ElvaRo.WinForms.Charting
 			}
 			// The step count is sent after all steps, then xwzbs is called once.
 			m_rd.CurrentEffectSetValue(global::gtbbp.ljpln(83805), stepCount);
-			m_rd.xwzbs();
+			m_rd.CurrentEffectCommitChanges();
 		}
 
 		private void SetWireframePaletteShaderParameters( SurfaceSeries3DBase series)
@@ -359,43 +360,43 @@ namespace ElvaRo.WinForms.Charting
 			List<SeriesBase3D> list = m_view3D.GetAll3DSeries();
 			renderItems = new List<BatchTextDrawItem>();
 			RDLight3DList lights = ibios(m_view3D);
-			m_rd.xwzim<ZBufferType>(gtaqz.ZEnable, ZBufferType.UseZBuffer);
-			m_rd.xwzim<gtarh>(gtaqz.kexyd, gtarh.kmmkt);
+			m_rd.SetRenderState<ZBufferType>(ElvaRo.RenderingDefinitions.RenderState.ZEnable, ZBufferType.UseZBuffer);
+			m_rd.SetRenderState<gtarh>(ElvaRo.RenderingDefinitions.RenderState.BlendOperation, gtarh.kmmkt);
 
             List<BarSeries3D> list2;
             foreach (SeriesBase3D series3DBase in list)
             {
                 series3DBase.ChangeParentChartNode(m_view3D);
-                m_rd.xwzig(lights, m_view3D.m_camera.natug);
-                m_rd.xwzim(gtaqz.kexwb, true);
+                m_rd.SetLighting(lights, m_view3D.m_camera.natug);
+                m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.AlphaBlendEnable, true);
                 if (series3DBase is PointLineSeries3D)
                 {
                     ibioh(series3DBase);
-                    m_rd.xwzbx(null);
+                    m_rd.CurrentEffectSet(null);
                     if (lmtji)
                     {
-                        m_rd.xwzim<gtarb>(gtaqz.CullMode, gtarb.dlhnm);
+                        m_rd.SetRenderState<gtarb>(ElvaRo.RenderingDefinitions.RenderState.CullMode, gtarb.dlhnm);
                     }
-                    m_rd.xwzim<ZBufferType>(gtaqz.ZEnable, ZBufferType.UseZBuffer);
+                    m_rd.SetRenderState<ZBufferType>(ElvaRo.RenderingDefinitions.RenderState.ZEnable, ZBufferType.UseZBuffer);
                     ibiox(false);
                     List<BatchTextDrawItem> list3 = new List<BatchTextDrawItem>();
                     ibipw(series3DBase as PointLineSeries3D, out list3, effectFlag0, effectFlag1, effectFlag2);
                     renderItems.AddRange(list3);
                     if (lmtji)
                     {
-                        m_rd.xwzim<gtarb>(gtaqz.CullMode, gtarb.dlhno);
+                        m_rd.SetRenderState<gtarb>(ElvaRo.RenderingDefinitions.RenderState.CullMode, gtarb.dlhno);
                     }
                 }
                 else if (series3DBase is SurfaceSeries3DBase)
                 {
                     // The effect is created only when none is bound, and its parameters are set
                     // only if creation succeeded.
-                    if (!m_rd.xwzbv())
+                    if (!m_rd.CurrentEffectLoaded())
                     {
-                        m_rd.xwzbx(m_rd.xwzfj(EffectFlags.BasicEffect, new int[] { effectFlag0, effectFlag1, effectFlag2, 0 }));
-                        if (m_rd.xwzbv())
+                        m_rd.CurrentEffectSet(m_rd.LoadEffect(EffectFlags.BasicEffect, new int[] { effectFlag0, effectFlag1, effectFlag2, 0 }));
+                        if (m_rd.CurrentEffectLoaded())
                         {
-                            m_rd.xwzbw(global::gtbbp.ljpln(83688));
+                            m_rd.CurrentEffectSetTechnique(global::gtbbp.ljpln(83688));
                             m_rd.CurrentEffectSetValue(global::gtbbp.ljpln(83668), m_view3D.m_camera.natuo);
                             m_rd.CurrentEffectSetValue(global::gtbbp.ljpln(83656), m_view3D.m_camera.natug);
                             m_rd.CurrentEffectSetValue(global::gtbbp.ljpln(83508), 0);
@@ -405,38 +406,38 @@ namespace ElvaRo.WinForms.Charting
                             m_rd.CurrentEffectSetValue(global::gtbbp.ljpln(83493), (float)(-m_view3D.m_dimensions.m_dHeight / 2.0));
                             m_rd.CurrentEffectSetValue(global::gtbbp.ljpln(83502), (float)(-m_view3D.m_dimensions.m_dDepth / 2.0));
                             m_rd.CurrentEffectSetValue(global::gtbbp.ljpln(83475), lmtji ? 1 : 0);
-                            m_rd.xwzbs();
+                            m_rd.CurrentEffectCommitChanges();
                             ibiow(m_view3D);
                         }
                     }
                     List<BatchTextDrawItem> list4 = new List<BatchTextDrawItem>();
-                    m_rd.xwzim<gtarb>(gtaqz.CullMode, gtarb.dlhnm);
+                    m_rd.SetRenderState<gtarb>(ElvaRo.RenderingDefinitions.RenderState.CullMode, gtarb.dlhnm);
                     // If there is still no effect, a ShaderModel3NotSupported message is raised
                     // and lights, view and projection are set directly.
-                    if (!m_rd.xwzbv())
+                    if (!m_rd.CurrentEffectLoaded())
                     {
                         ibikr( MessageSeverity.Information, MessageType.ShaderModel3NotSupported, this, global::gtbbp.ljpln(83486), "", false, null);
-                        m_rd.xwzig(lights, m_view3D.m_camera.natug);
-                        m_rd.xwziu(gtare.oghrl, m_view3D.m_camera.natue);
-                        m_rd.xwziu(gtare.oghrm, m_view3D.m_camera.natuh);
+                        m_rd.SetLighting(lights, m_view3D.m_camera.natug);
+                        m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.View, m_view3D.m_camera.natue);
+                        m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.Projection, m_view3D.m_camera.natuh);
                     }
                     SurfaceSeries3DBase surfaceSeries = series3DBase as SurfaceSeries3DBase;
                     if (surfaceSeries.m_bDisableZTest)
                     {
-                        m_rd.xwzim<ZBufferType>(gtaqz.ZEnable, ZBufferType.techf);
+                        m_rd.SetRenderState<ZBufferType>(ElvaRo.RenderingDefinitions.RenderState.ZEnable, ZBufferType.techf);
                     }
                     else
                     {
-                        m_rd.xwzim<ZBufferType>(gtaqz.ZEnable, ZBufferType.UseZBuffer);
+                        m_rd.SetRenderState<ZBufferType>(ElvaRo.RenderingDefinitions.RenderState.ZEnable, ZBufferType.UseZBuffer);
                     }
                     ibiox(surfaceSeries.m_bSuppressLighting);
                     ibipv(surfaceSeries, out list4);
-                    m_rd.xwzim<gtarb>(gtaqz.CullMode, gtarb.dlhno);
+                    m_rd.SetRenderState<gtarb>(ElvaRo.RenderingDefinitions.RenderState.CullMode, gtarb.dlhno);
                     renderItems.AddRange(list4);
                 }
                 // Restores defaults after every series so each one starts from the same state.
                 ibioj();
-                m_rd.xwzim<ZBufferType>(gtaqz.ZEnable, ZBufferType.UseZBuffer);
+                m_rd.SetRenderState<ZBufferType>(ElvaRo.RenderingDefinitions.RenderState.ZEnable, ZBufferType.UseZBuffer);
                 ibiox(false);
             }
             // Bar series are drawn after all other 3D series.
@@ -445,13 +446,13 @@ namespace ElvaRo.WinForms.Charting
             {
                 if (lmtji)
                 {
-                    m_rd.xwzim<gtarb>(gtaqz.CullMode, gtarb.dlhnm);
+                    m_rd.SetRenderState<gtarb>(ElvaRo.RenderingDefinitions.RenderState.CullMode, gtarb.dlhnm);
                 }
                 ibiqf(list2);
                 ibipy(list2);
                 if (lmtji)
                 {
-                    m_rd.xwzim<gtarb>(gtaqz.CullMode, gtarb.dlhno);
+                    m_rd.SetRenderState<gtarb>(ElvaRo.RenderingDefinitions.RenderState.CullMode, gtarb.dlhno);
                 }
             }
         }
@@ -459,22 +460,22 @@ namespace ElvaRo.WinForms.Charting
 		private void ResetRenderStates()
 		{
 
-			m_rd.xwzkb(new ElvaRo.RenderingDefinitions.RectangleRD( 0f,  0f, lmtct, lmtcs ),false);
-			m_rd.xwzim(gtaqz.kexzj, false);
-			m_rd.xwzim(gtaqz.kexwb, true);
-			m_rd.xwzim<gtarh>(gtaqz.kexyd, gtarh.kmmkt);
-			m_rd.xwzim<gtarh>(gtaqz.kexzm, gtarh.kmmkt);
-			m_rd.xwzim<gtarf>(gtaqz.kexvu, gtarf.xwmwv);
-			m_rd.xwzim<gtarf>(gtaqz.kexzk, gtarf.xwmws);
-			m_rd.xwzim<gtarf>(gtaqz.kexzl, gtarf.xwmww);
-			m_rd.xwzim<gtarf>(gtaqz.kexvv, gtarf.xwmww);
+			m_rd.PrepareRenderWithBlendOIT(new ElvaRo.RenderingDefinitions.RectangleRD( 0f,  0f, lmtct, lmtcs ),false);
+			m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.kexzj, false);
+			m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.AlphaBlendEnable, true);
+			m_rd.SetRenderState<gtarh>(ElvaRo.RenderingDefinitions.RenderState.BlendOperation, gtarh.kmmkt);
+			m_rd.SetRenderState<gtarh>(ElvaRo.RenderingDefinitions.RenderState.kexzm, gtarh.kmmkt);
+			m_rd.SetRenderState<gtarf>(ElvaRo.RenderingDefinitions.RenderState.SourceBlend, gtarf.xwmwv);
+			m_rd.SetRenderState<gtarf>(ElvaRo.RenderingDefinitions.RenderState.kexzk, gtarf.xwmws);
+			m_rd.SetRenderState<gtarf>(ElvaRo.RenderingDefinitions.RenderState.kexzl, gtarf.xwmww);
+			m_rd.SetRenderState<gtarf>(ElvaRo.RenderingDefinitions.RenderState.DestinationBlend, gtarf.xwmww);
 		}
 
 		private void SetTransparencyRenderTarget( TransparencyRenderItem item)
 		{
 			ElvaRo.RenderingDefinitions.RectangleRD rectangle = new ElvaRo.RenderingDefinitions.RectangleRD(0f, 0f, (float)lmtct, (float)lmtcs);
 			bool shaderApproximation = item.m_transparencyRenderMode == TransparencyRenderMode.ShaderApproximation;
-            m_rd.xwzkb(rectangle, shaderApproximation);
+            m_rd.PrepareRenderWithBlendOIT(rectangle, shaderApproximation);
 			// A single ShaderApproximation item keeps lmtcr set, since it is only OR-ed.
 			lmtcr |= shaderApproximation;
 		}

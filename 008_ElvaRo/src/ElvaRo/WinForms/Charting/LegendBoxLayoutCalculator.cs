@@ -615,7 +615,7 @@ namespace ElvaRo.WinForms.Charting
 			string unitsText = item.UnitsText;
 			// The title is also passed through the chart's own lmtgt delegate before this
 			// measurement.
-			legendBox.natiy.lmtgt.Invoke(title.m_strTitleText, titleFont);
+			legendBox.m_Chart.lmtgt.Invoke(title.m_strTitleText, titleFont);
 			RectangleRD titleRect = measureText.Invoke(title.m_strTitleText, titleFont);
 			if (surfaces.m_surfaceScaleTitlePosition == SurfaceLegendBoxTitlePosition.Top)
 			{
@@ -868,7 +868,7 @@ namespace ElvaRo.WinForms.Charting
 			int y = 0;
 			int titleOffset = 0;
 
-			LightningChart chart = legendBox.natiy;
+			LightningChart chart = legendBox.m_Chart;
 			if (chart != null && chart.m_title != null && chart.m_title.m_bVisible && view.m_bAutoSizeMargins)
 			{
 				ChartTitle title = chart.m_title;

@@ -202,11 +202,11 @@ namespace ElvaRo.WinForms.Charting
                 {
                     // This runs only while lmtjv is set. The handle is passed by reference so it
                     // can be replaced.
-                    global::gtawl.cwnas(this, ref mapBackground.natip);
+                    ChartExtensions.ReleaseRendererObject(this, ref mapBackground.natip);
                 }
 
                 //Check if graphics engine has image. If not: try to upload
-                if ((mapBackground.natip < 0) || (m_rd.xwzfe(mapBackground.natip)))
+                if ((mapBackground.natip < 0) || (m_rd.IsTextureDisposed(mapBackground.natip)))
                 {
                     mapBackground.natip = m_rd.CreateTexture(mapBackground.nauqz, mapBackground.m_iImageAlpha);
                 }
@@ -253,9 +253,9 @@ namespace ElvaRo.WinForms.Charting
                 }
 
                 // Records whether the engine holds the image after the upload attempt.
-                lmtfh = !m_rd.xwzfe(mapBackground.natip);
+                lmtfh = !m_rd.IsTextureDisposed(mapBackground.natip);
 
-                m_rd.xwzdh(
+                m_rd.DrawTexture(
                     mapBackground.natip,
                     (int)rect2.Left,
                     (int)rect2.Top,
@@ -295,9 +295,9 @@ namespace ElvaRo.WinForms.Charting
                 }
 
                 m_rd.EnableAntiAlias(antiAlias);
-                m_rd.xwzau(lmtfs, 0);
+                m_rd.ClearStencil(lmtfs, 0);
                 region.naurm.MarkVertexDataDirty();
-                m_rd.xwzcs(region.naurm);
+                m_rd.DrawDataAsStencil(region.naurm);
                 if ((region.naurl != null) && (0 < region.naurl.Length))
                 {
                     // naurl flags which naurk entries are passed on, so naurk must be at least as
@@ -306,7 +306,7 @@ namespace ElvaRo.WinForms.Charting
                     {
                         if (region.naurl[tt])
                         {
-                            m_rd.xwzat(region.naurk[tt]);
+                            m_rd.ClearDataFromStencil(region.naurk[tt]);
                         }
                     }
                 }
@@ -317,7 +317,7 @@ namespace ElvaRo.WinForms.Charting
 
                 //Set line/fill color per layer type
                 //Fill
-                ElvaRo.RenderingDefinitions.ColorRD col = lmtcm.natja;
+                ElvaRo.RenderingDefinitions.ColorRD col = lmtcm.m_color;
                 GradientFill gfill = lmtcm.m_enumGradientFillType;
                 lmtcm.m_enumGradientFillType = GradientFill.Solid;
 
@@ -354,7 +354,7 @@ namespace ElvaRo.WinForms.Charting
                 else
                 {
                     //Printing="highlight color" (highlights counterpart region)
-                    lmtcm.natja = (ElvaRo.RenderingDefinitions.ColorRD.FromArgb(SWP_HIDEWINDOW, lmtcm.natja));
+                    lmtcm.m_color = (ElvaRo.RenderingDefinitions.ColorRD.FromArgb(SWP_HIDEWINDOW, lmtcm.m_color));
                     lmtcm.m_enumGradientFillType = GradientFill.Solid;
                 }
 
@@ -375,18 +375,18 @@ namespace ElvaRo.WinForms.Charting
 
                 if (!fillVisible)
                 {
-                    lmtcm.natja = col;
+                    lmtcm.m_color = col;
                     lmtcm.m_enumGradientFillType = gfill;
                 }
 
                 //Line
-                m_rd.xwzck();
+                m_rd.DisableLights();
             }
 
             //More points - note - This is after drawing the region filling.
             if (lineVisible && region.naurj.Length != 0)
             {
-                this.m_rd.xwzck();
+                this.m_rd.DisableLights();
                 // Non-region layers stop here, after xwzck has been called.
                 if (!(mapLayer is ElvaRo.WinForms.Charting.Maps.RegionLayer))
                 {
@@ -428,7 +428,7 @@ namespace ElvaRo.WinForms.Charting
                 // differed. Other layer types keep the lmtcm colour.
                 if (((object)map.nauqh == (object)region) && (map.m_mouseOverHighLight != ElvaRo.WinForms.Charting.Maps.Map.Highlight.None))
                 {
-                    int col = lmtcm.natja.ToArgb();
+                    int col = lmtcm.m_color.ToArgb();
                     if (mapLayer.m_layerType == ElvaRo.WinForms.Charting.Maps.MapLayer.LayerType.Lake)
                     {
                         col = map.m_lakeOptions.m_lineStyle.natja.ToArgb();
@@ -443,11 +443,11 @@ namespace ElvaRo.WinForms.Charting
                     }
                     for (int tt = 0; tt < iLen; tt++)
                     {
-                        int col2 = m_rd.xwzaq(region.naurj[tt], col);//color save
+                        int col2 = m_rd.ChangeVerticeColors2D(region.naurj[tt], col);//color save
                         m_rd.DrawWithDrawData(region.naurj[tt]);
                         if (col2 != col)
                         {
-                            m_rd.xwzaq(region.naurj[tt], col2);//restore color
+                            m_rd.ChangeVerticeColors2D(region.naurj[tt], col2);//restore color
                         }
                     }
                 }
@@ -565,9 +565,9 @@ namespace ElvaRo.WinForms.Charting
                     if (0 < map.nauqm.Count)
                     {
                         // Outlines go first so the label text is drawn over them.
-                        m_rd.xwzdb(map.nauqm, false);
+                        m_rd.DrawRotatedStringBatch(map.nauqm, false);
                     }
-                    m_rd.xwzdb(map.nauql, false);
+                    m_rd.DrawRotatedStringBatch(map.nauql, false);
                 }
             }
             else
@@ -583,9 +583,9 @@ namespace ElvaRo.WinForms.Charting
                 }
                 if (0 < labelTasks2.Count)
                 {
-                    m_rd.xwzdb(labelTasks2, false);
+                    m_rd.DrawRotatedStringBatch(labelTasks2, false);
                 }
-                m_rd.xwzdb(lmtjw, false);
+                m_rd.DrawRotatedStringBatch(lmtjw, false);
             }
 
             if ((m_viewXY.m_map.m_mouseOverHighLight == Maps.Map.Highlight.Blink) && (m_viewXY.m_map.nauqh != null))
@@ -667,7 +667,7 @@ namespace ElvaRo.WinForms.Charting
                 if (clip)
                 {
                     // save clipping area
-                    clipSubTaskPrev = m_rd.xwzea();
+                    clipSubTaskPrev = m_rd.GetClipRect();
                     m_rd.SetClipRect(clipRect);
                 }
                 // For ColorOverBitmap the colour is drawn after the bitmap instead of before, so
@@ -688,11 +688,11 @@ namespace ElvaRo.WinForms.Charting
                     if (clip)
                     {
                         // save clipping area
-                        clipSubTaskPrev2 = m_rd.xwzea();
+                        clipSubTaskPrev2 = m_rd.GetClipRect();
                         m_rd.SetClipRect(clipRect);
                     }
                     // check engine image existence update if engine is dx
-                    if ((fill.m_bitmapFill.natip < 0) || (m_rd.xwzfe(fill.m_bitmapFill.natip)))
+                    if ((fill.m_bitmapFill.natip < 0) || (m_rd.IsTextureDisposed(fill.m_bitmapFill.natip)))
                     {
                         fill.m_bitmapFill.natip = m_rd.CreateTexture(fill.m_bitmapFill.natiq, fill.m_bitmapFill.m_iImageAlpha);
                     }
@@ -708,7 +708,7 @@ namespace ElvaRo.WinForms.Charting
                     }
 
                     // lmtfh keeps the result of the bitmap draw.
-                    lmtfh = m_rd.xwzde(pixelRect, rect, fill.m_bitmapFill.natip, (global::gtasc)fill.m_bitmapFill.m_enumLayout, fill.m_bitmapFill.natim, fill.m_bitmapFill.natin, fill.m_bitmapFill.natil, 0d, 0f);
+                    lmtfh = m_rd.DrawRotatedTexturedRect(pixelRect, rect, fill.m_bitmapFill.natip, (global::gtasc)fill.m_bitmapFill.m_enumLayout, fill.m_bitmapFill.natim, fill.m_bitmapFill.natin, fill.m_bitmapFill.natil, 0d, 0f);
 
                     if (m_renderOptions.m_uiAntiAliasLevel != 0)
                     {

@@ -10,6 +10,7 @@ using ElvaRo.WinForms.Charting.Titles;
 using System.Collections.Generic;
 
 using ElvaRo.RenderingEngine;
+using MessageSeverity = ElvaRo.WPF.BindableCharting.MessageSeverity;
 
 namespace ElvaRo.WinForms.Charting
 {

@@ -33,7 +33,7 @@ namespace ElvaRo.WinForms.Charting
 			{
 				// The cull mode is set only for the hardware renderer. The software path has no
 				// matching call.
-				m_rd.xwzim<Cull>(gtaqz.CullMode, Cull.CounterClockwise);
+				m_rd.SetRenderState<Cull>(ElvaRo.RenderingDefinitions.RenderState.CullMode, Cull.CounterClockwise);
 			}
 			Views.ViewXY.AxisLayout axisLayout = m_viewXY.m_axisLayout;
 			XAxisAutoPlacement autoPlacement = XAxisAutoPlacement.Off;
@@ -498,19 +498,19 @@ namespace ElvaRo.WinForms.Charting
 										var stripStart = 0f;
 										var stripEnd = 0f;
 										var addStrip = false;
-										if (gtawl.cwnar(tickValues, startTick.m_dValue) && gtawl.cwnar(tickValues, endTick.m_dValue))
+										if (ChartExtensions.ContainsValue(tickValues, startTick.m_dValue) && ChartExtensions.ContainsValue(tickValues, endTick.m_dValue))
 										{
 											stripStart = startX;
 											stripEnd = endX;
 											addStrip = true;
 										}
-										else if (gtawl.cwnar(tickValues, startTick.m_dValue) && !gtawl.cwnar(tickValues, endTick.m_dValue))
+										else if (ChartExtensions.ContainsValue(tickValues, startTick.m_dValue) && !ChartExtensions.ContainsValue(tickValues, endTick.m_dValue))
 										{
 											stripStart = startX;
 											stripEnd = MathRoutines.RoundToInt((float)state.pwndr.xqrnf(state.pwnds, state.pwndr.nnmeo(state.pwnds), state.pwndr.nnmeo(state.pwndt), state.pwndr.m_dMaximum, labelState.txyvu, state.pwndu, state.pwndv, state.pwndw));
 											addStrip = true;
 										}
-										else if (!gtawl.cwnar(tickValues, startTick.m_dValue) && gtawl.cwnar(tickValues, endTick.m_dValue))
+										else if (!ChartExtensions.ContainsValue(tickValues, startTick.m_dValue) && ChartExtensions.ContainsValue(tickValues, endTick.m_dValue))
 										{
 											stripStart = MathRoutines.RoundToInt((float)state.pwndr.xqrnf(state.pwnds, state.pwndr.nnmeo(state.pwnds), state.pwndr.nnmeo(state.pwndt), state.pwndr.m_dMinimum, labelState.txyvu, state.pwndu, state.pwndv, state.pwndw));
 											stripEnd = endX;
@@ -591,7 +591,7 @@ namespace ElvaRo.WinForms.Charting
 							{
 								// The clip area is restricted to the segment or plot area for the
 								// strips and then restored.
-								var previousClip = m_rd.xwzea();
+								var previousClip = m_rd.GetClipRect();
 								if (segment != null)
 								{
 									m_rd.SetClipRect(segment.oqoit);
@@ -600,7 +600,7 @@ namespace ElvaRo.WinForms.Charting
 								{
 									m_rd.SetClipRect(new RenderingDefinitions.RectangleRD(lmtkp, lmtkq, state.pwndu, lmtcs - lmtkq - lmtks));
 								}
-								var stripShape = m_rd.xwzha(lmtkg.ToArray(), state.pwndr.navcu, state.pwndr.navcu, Direction.None, 0f, state.pwndr.navcu);
+								var stripShape = m_rd.MakeRectListDrawData(lmtkg.ToArray(), state.pwndr.navcu, state.pwndr.navcu, Direction.None, 0f, state.pwndr.navcu);
 								m_rd.DrawWithDrawData(stripShape);
 								m_rd.SetClipRect(previousClip);
 								DrawData.Dispose(stripShape);
@@ -642,14 +642,14 @@ namespace ElvaRo.WinForms.Charting
 								if (state.pwndr.navbf == null)
 								{
 									m_rd.MakeLineDrawData(ref state.pwndr.navbf, ibiyz(minorGridPoints, true, state.pwndr.m_minorGrid),
-										true, 1f, gtawl.cwndw(state.pwndr.m_minorGrid.m_enumPattern), state.pwndr.m_minorGrid.m_iPatternScale,
+										true, 1f, ChartExtensions.ToLineDashAlt(state.pwndr.m_minorGrid.m_enumPattern), state.pwndr.m_minorGrid.m_iPatternScale,
 										LineAntialias.bvras, state.pwndr.m_minorGrid.natja.ToArgb(),
 										gtasd.nkutq, true, false, true);
 								}
 								if (segment != null)
 								{
-									var clipShape = m_rd.xwzgy(segment.oqoit, 0d, RenderingDefinitions.ColorRD.White);
-									m_rd.xwzcs(clipShape);
+									var clipShape = m_rd.MakeRectangleRotatedDrawData(segment.oqoit, 0d, RenderingDefinitions.ColorRD.White);
+									m_rd.DrawDataAsStencil(clipShape);
 									DrawData.cfdum(ref clipShape);
 								}
 								m_rd.DrawWithDrawData(state.pwndr.navbf);
@@ -657,7 +657,7 @@ namespace ElvaRo.WinForms.Charting
 							else
 							{
 								var gridShape = lmtlq.dycko(ibiyz(minorGridPoints, true, state.pwndr.m_minorGrid),
-									true, 1f, gtawl.cwndv(state.pwndr.m_minorGrid.m_enumPattern), state.pwndr.m_minorGrid.m_iPatternScale, LineAntialias.bvras,
+									true, 1f, ChartExtensions.ToLineDash(state.pwndr.m_minorGrid.m_enumPattern), state.pwndr.m_minorGrid.m_iPatternScale, LineAntialias.bvras,
 									state.pwndr.m_minorGrid.natja.ToArgb(), gtasd.nkutq, true, false);
 								if (segment != null)
 								{
@@ -676,7 +676,7 @@ namespace ElvaRo.WinForms.Charting
 							{
 								if (state.pwndr.navbh == null)
 								{
-									m_rd.MakeLineDrawData(ref state.pwndr.navbh, ibiyz(minorGridPoints, true, state.pwndr.m_minorGrid), true, 1f, gtawl.cwndw(state.pwndr.m_minorGrid.m_enumPattern), state.pwndr.m_minorGrid.m_iPatternScale,
+									m_rd.MakeLineDrawData(ref state.pwndr.navbh, ibiyz(minorGridPoints, true, state.pwndr.m_minorGrid), true, 1f, ChartExtensions.ToLineDashAlt(state.pwndr.m_minorGrid.m_enumPattern), state.pwndr.m_minorGrid.m_iPatternScale,
 										LineAntialias.bvras, state.pwndr.m_minorGrid.natja.ToArgb(), gtasd.nkutq, true, false, true);
 								}
 								m_rd.DrawWithDrawData(state.pwndr.navbh);
@@ -684,7 +684,7 @@ namespace ElvaRo.WinForms.Charting
 							else
 							{
 								var gridShape = lmtlq.dycko(ibiyz(minorGridPoints, true, state.pwndr.m_minorGrid),
-									true, 1f, gtawl.cwndv(state.pwndr.m_minorGrid.m_enumPattern), state.pwndr.m_minorGrid.m_iPatternScale, LineAntialias.bvras,
+									true, 1f, ChartExtensions.ToLineDash(state.pwndr.m_minorGrid.m_enumPattern), state.pwndr.m_minorGrid.m_iPatternScale, LineAntialias.bvras,
 									state.pwndr.m_minorGrid.natja.ToArgb(), gtasd.nkutq, true, false);
 								lmtlq.dyckj(gridShape, true);
 								gridShape.Dispose();
@@ -694,7 +694,7 @@ namespace ElvaRo.WinForms.Charting
 						{
 							if (hardwareRendering)
 							{
-								m_rd.xwzck();
+								m_rd.DisableLights();
 							}
 							else
 							{
@@ -726,28 +726,28 @@ namespace ElvaRo.WinForms.Charting
 											lineColors = state.pwndr.hadfu(majorGridPoints, tickColors, tickGridVisible, lmtcs, lmtct, state.pwndr.m_majorGrid);
 										}
 										m_rd.MakeLineDrawData(ref state.pwndr.navbg,
-											ibiyz(majorGridPoints, true, state.pwndr.m_majorGrid), true, 1f, gtawl.cwndw(state.pwndr.m_majorGrid.m_enumPattern), state.pwndr.m_majorGrid.m_iPatternScale,
+											ibiyz(majorGridPoints, true, state.pwndr.m_majorGrid), true, 1f, ChartExtensions.ToLineDashAlt(state.pwndr.m_majorGrid.m_enumPattern), state.pwndr.m_majorGrid.m_iPatternScale,
 											LineAntialias.bvras,
 											gridColor, gtasd.nkutq, true, false, lineColors, true);
 									}
 									else
 									{
 										m_rd.MakeLineDrawData(ref state.pwndr.navbg,
-											ibiyz(majorGridPoints, true, state.pwndr.m_majorGrid), true, 1f, gtawl.cwndw(state.pwndr.m_majorGrid.m_enumPattern), state.pwndr.m_majorGrid.m_iPatternScale,
+											ibiyz(majorGridPoints, true, state.pwndr.m_majorGrid), true, 1f, ChartExtensions.ToLineDashAlt(state.pwndr.m_majorGrid.m_enumPattern), state.pwndr.m_majorGrid.m_iPatternScale,
 											LineAntialias.bvras,
 											gridColor, gtasd.nkutq, true, false, true);
 									}
 								}
 								if (segment != null)
 								{
-									var clipShape = m_rd.xwzgy(segment.oqoit, 0d, RenderingDefinitions.ColorRD.White);
-									m_rd.xwzcs(clipShape);
+									var clipShape = m_rd.MakeRectangleRotatedDrawData(segment.oqoit, 0d, RenderingDefinitions.ColorRD.White);
+									m_rd.DrawDataAsStencil(clipShape);
 									DrawData.cfdum(ref clipShape);
 								}
 								m_rd.DrawWithDrawData(state.pwndr.navbg);
 								if (segment != null)
 								{
-									m_rd.xwzck();
+									m_rd.DisableLights();
 								}
 							}
 							else
@@ -791,25 +791,25 @@ namespace ElvaRo.WinForms.Charting
 								if (state.pwndr.navbi == null)
 								{
 									m_rd.MakeLineDrawData(ref state.pwndr.navbi, ibiyz(majorGridPoints, true, state.pwndr.m_majorGrid),
-										true, 1f, gtawl.cwndw(state.pwndr.m_majorGrid.m_enumPattern), state.pwndr.m_majorGrid.m_iPatternScale, LineAntialias.bvras,
+										true, 1f, ChartExtensions.ToLineDashAlt(state.pwndr.m_majorGrid.m_enumPattern), state.pwndr.m_majorGrid.m_iPatternScale, LineAntialias.bvras,
 										state.pwndr.m_majorGrid.natja.ToArgb(), gtasd.nkutq, true, false, true);
 								}
 								if (segment != null)
 								{
-									var clipShape = m_rd.xwzgy(segment.oqoit, 0d, RenderingDefinitions.ColorRD.White);
-									m_rd.xwzcs(clipShape);
+									var clipShape = m_rd.MakeRectangleRotatedDrawData(segment.oqoit, 0d, RenderingDefinitions.ColorRD.White);
+									m_rd.DrawDataAsStencil(clipShape);
 									DrawData.cfdum(ref clipShape);
 								}
 								m_rd.DrawWithDrawData(state.pwndr.navbi);
 								if (segment != null)
 								{
-									m_rd.xwzck();
+									m_rd.DisableLights();
 								}
 							}
 							else
 							{
 								var gridShape = lmtlq.dycko(ibiyz(majorGridPoints, true, state.pwndr.m_majorGrid),
-									true, 1f, gtawl.cwndw(state.pwndr.m_majorGrid.m_enumPattern), state.pwndr.m_majorGrid.m_iPatternScale, LineAntialias.bvras,
+									true, 1f, ChartExtensions.ToLineDashAlt(state.pwndr.m_majorGrid.m_enumPattern), state.pwndr.m_majorGrid.m_iPatternScale, LineAntialias.bvras,
 									state.pwndr.m_majorGrid.natja.ToArgb(), gtasd.nkutq, true, false);
 								if (segment != null)
 								{
@@ -861,8 +861,8 @@ namespace ElvaRo.WinForms.Charting
 					clipRect.Height = lmtcs;
 					if (hardwareRendering)
 					{
-						var clipShape = m_rd.xwzgy(clipRect, 0d, RenderingDefinitions.ColorRD.White);
-						m_rd.xwzcs(clipShape);
+						var clipShape = m_rd.MakeRectangleRotatedDrawData(clipRect, 0d, RenderingDefinitions.ColorRD.White);
+						m_rd.DrawDataAsStencil(clipShape);
 						DrawData.cfdum(ref clipShape);
 					}
 					else
@@ -880,7 +880,7 @@ namespace ElvaRo.WinForms.Charting
 				state.pwndr.navah = axisRect;
 				if (hardwareRendering)
 				{
-					m_rd.xwzcw(axisRect, state.pwndr.nauyt);
+					m_rd.DrawRect(axisRect, state.pwndr.nauyt);
 				}
 				else
 				{
@@ -892,7 +892,7 @@ namespace ElvaRo.WinForms.Charting
 					{
 						if (hardwareRendering)
 						{
-							m_rd.xwzcw(new RenderingDefinitions.RectangleRD(axisRect.X + 1, axisRect.Y + 1, axisRect.Width - 2, axisRect.Height - 2),
+							m_rd.DrawRect(new RenderingDefinitions.RectangleRD(axisRect.X + 1, axisRect.Y + 1, axisRect.Width - 2, axisRect.Height - 2),
 								state.pwndr.nauyt.ivhfx(RenderingDefinitions.ColorRD.White, 50d));
 						}
 					}
@@ -901,7 +901,7 @@ namespace ElvaRo.WinForms.Charting
 						if (hardwareRendering)
 						{
 							lmtcq++;
-							m_rd.xwzcw(new RenderingDefinitions.RectangleRD(axisRect.X + 1, axisRect.Y + 1, axisRect.Width - 2, axisRect.Height - 2),
+							m_rd.DrawRect(new RenderingDefinitions.RectangleRD(axisRect.X + 1, axisRect.Y + 1, axisRect.Width - 2, axisRect.Height - 2),
 								state.pwndr.nauyt.ivhfx(lmtby, 50d));
 						}
 					}
@@ -989,7 +989,7 @@ namespace ElvaRo.WinForms.Charting
 						if (state.pwndr.m_bCustomTicksEnabled)
 						{
 							m_rd.DrawWithDrawData(customTickShape);
-							gtawl.cwnai(customTickShape);
+							ChartExtensions.SafeDispose(customTickShape);
 						}
 						else
 						{
@@ -1029,7 +1029,7 @@ namespace ElvaRo.WinForms.Charting
 				{
 					if (hardwareRendering)
 					{
-						m_rd.xwzck();
+						m_rd.DisableLights();
 					}
 					else
 					{
@@ -1074,7 +1074,7 @@ namespace ElvaRo.WinForms.Charting
 					{
 						if (hardwareRendering)
 						{
-							m_rd.xwzcw(state.pwndr.navaj, state.pwndr.m_scaleNib.natja);
+							m_rd.DrawRect(state.pwndr.navaj, state.pwndr.m_scaleNib.natja);
 						}
 						else
 						{
@@ -1094,7 +1094,7 @@ namespace ElvaRo.WinForms.Charting
 						}
 						if (hardwareRendering)
 						{
-							m_rd.xwzcw(new RenderingDefinitions.RectangleRD(state.pwndr.navaj.X + 1, state.pwndr.navaj.Y + 1, state.pwndr.navaj.Width - 2, state.pwndr.navaj.Height - 2), nibColor);
+							m_rd.DrawRect(new RenderingDefinitions.RectangleRD(state.pwndr.navaj.X + 1, state.pwndr.navaj.Y + 1, state.pwndr.navaj.Width - 2, state.pwndr.navaj.Height - 2), nibColor);
 						}
 						else
 						{
@@ -1105,7 +1105,7 @@ namespace ElvaRo.WinForms.Charting
 					{
 						if (hardwareRendering)
 						{
-							m_rd.xwzcw(state.pwndr.navai, state.pwndr.m_scaleNib.natja);
+							m_rd.DrawRect(state.pwndr.navai, state.pwndr.m_scaleNib.natja);
 						}
 						else
 						{
@@ -1125,7 +1125,7 @@ namespace ElvaRo.WinForms.Charting
 						}
 						if (hardwareRendering)
 						{
-							m_rd.xwzcw(new RenderingDefinitions.RectangleRD(state.pwndr.navai.X + 1, state.pwndr.navai.Y + 1, state.pwndr.navai.Width - 2, state.pwndr.navai.Height - 2), nibColor);
+							m_rd.DrawRect(new RenderingDefinitions.RectangleRD(state.pwndr.navai.X + 1, state.pwndr.navai.Y + 1, state.pwndr.navai.Width - 2, state.pwndr.navai.Height - 2), nibColor);
 						}
 						else
 						{
@@ -1243,7 +1243,7 @@ namespace ElvaRo.WinForms.Charting
 					else
 					{
 						ibjbo(titleRect, new RenderingDefinitions.PointFloat(0.5f, 0.5f), state.pwndr.m_title.m_fill, false,
-							RenderingDefinitions.RectangleRD.Empty, state.pwndr.m_title.m_dAngle, gtawl.cwnea(state.pwndr.m_title.m_border.m_style),
+							RenderingDefinitions.RectangleRD.Empty, state.pwndr.m_title.m_dAngle, ChartExtensions.ToBorderKind(state.pwndr.m_title.m_border.m_style),
 							(float)state.pwndr.m_title.m_border.m_dWidth, state.pwndr.m_title.m_border.natir, state.pwndr.m_title.m_border.natis);
 					}
 				}
@@ -1305,7 +1305,7 @@ namespace ElvaRo.WinForms.Charting
 					{
 						ibjbo(unitsRect, new RenderingDefinitions.PointFloat(0.5f, 0.5f), state.pwndr.m_units.m_fill,
 							false, RenderingDefinitions.RectangleRD.Empty, state.pwndr.m_units.m_dAngle,
-							gtawl.cwnea(state.pwndr.m_units.m_border.m_style), (float)state.pwndr.m_units.m_border.m_dWidth,
+							ChartExtensions.ToBorderKind(state.pwndr.m_units.m_border.m_style), (float)state.pwndr.m_units.m_border.m_dWidth,
 							state.pwndr.m_units.m_border.natir, state.pwndr.m_units.m_border.natis);
 					}
 				}

@@ -103,7 +103,7 @@ namespace ElvaRo.WinForms.Charting
 
 
             if (xAxis.m_enumScrollMode == XAxisScrollMode.Scrolling && xAxis.ScrollPosition != 0)
-                this.m_rd.xwzgh();
+                this.m_rd.ChangeGeometryShader();
 
             int bufferIndex = series.mdmek();
             // An empty cache for a visible line or point layer must be rebuilt even without new
@@ -207,10 +207,10 @@ namespace ElvaRo.WinForms.Charting
                             float errorShift = xAxis.xqrne(pointLineSeries.nauhu, false, null) - xAxis.xqrne(xMax, false, null);
                             // A copy of the list is passed because the list is cleared and
                             // refilled with the single merged block right after.
-                            DrawData xErrors = this.m_rd.xwziw(new List<DrawData>(pointLineSeries.naudm), errorShift);
+                            DrawData xErrors = this.m_rd.ShiftDataX(new List<DrawData>(pointLineSeries.naudm), errorShift);
                             pointLineSeries.naudm.Clear();
                             pointLineSeries.naudm.Add(xErrors);
-                            DrawData yErrors = this.m_rd.xwziw(new List<DrawData>(pointLineSeries.naudo), errorShift);
+                            DrawData yErrors = this.m_rd.ShiftDataX(new List<DrawData>(pointLineSeries.naudo), errorShift);
                             pointLineSeries.naudo.Clear();
                             pointLineSeries.naudo.Add(yErrors);
                         }
@@ -219,11 +219,11 @@ namespace ElvaRo.WinForms.Charting
                             // Freeform series keep no error-bar end X, so their blocks are only
                             // merged, never moved.
                             float noShift = 0;
-                            DrawData xErrors = this.m_rd.xwziw(new List<DrawData>(freeformSeries.naudm), noShift);
+                            DrawData xErrors = this.m_rd.ShiftDataX(new List<DrawData>(freeformSeries.naudm), noShift);
                             freeformSeries.naudm.Clear();
                             freeformSeries.naudm.Add(xErrors);
 
-                            DrawData yErrors = this.m_rd.xwziw(new List<DrawData>(freeformSeries.naudo), noShift);
+                            DrawData yErrors = this.m_rd.ShiftDataX(new List<DrawData>(freeformSeries.naudo), noShift);
                             freeformSeries.naudo.Clear();
                             freeformSeries.naudo.Add(yErrors);
                         }
@@ -251,19 +251,19 @@ namespace ElvaRo.WinForms.Charting
                     {
                         if (pointLineSeries != null)
                         {
-                            DrawData xErrors = this.m_rd.xwziw(new List<DrawData>(pointLineSeries.naudm), errorShift);
+                            DrawData xErrors = this.m_rd.ShiftDataX(new List<DrawData>(pointLineSeries.naudm), errorShift);
                             pointLineSeries.naudm.Clear();
                             pointLineSeries.naudm.Add(xErrors);
-                            DrawData yErrors = this.m_rd.xwziw(new List<DrawData>(pointLineSeries.naudo), errorShift);
+                            DrawData yErrors = this.m_rd.ShiftDataX(new List<DrawData>(pointLineSeries.naudo), errorShift);
                             pointLineSeries.naudo.Clear();
                             pointLineSeries.naudo.Add(yErrors);
                         }
                         else if (freeformSeries != null)
                         {
-                            DrawData xErrors = this.m_rd.xwziw(new List<DrawData>(freeformSeries.naudm), errorShift);
+                            DrawData xErrors = this.m_rd.ShiftDataX(new List<DrawData>(freeformSeries.naudm), errorShift);
                             freeformSeries.naudm.Clear();
                             freeformSeries.naudm.Add(xErrors);
-                            DrawData yErrors = this.m_rd.xwziw(new List<DrawData>(freeformSeries.naudo), errorShift);
+                            DrawData yErrors = this.m_rd.ShiftDataX(new List<DrawData>(freeformSeries.naudo), errorShift);
                             freeformSeries.naudo.Clear();
                             freeformSeries.naudo.Add(yErrors);
                         }
@@ -439,7 +439,7 @@ namespace ElvaRo.WinForms.Charting
                                             // Each blinking draw bumps lmtcq, and the colour is a
                                             // 50 blend toward lmtby.
                                             this.lmtcq++;
-                                            lineColor = series.m_lineStyle.natja.ivhfx(this.lmtby, 50).ToArgb();
+                                            lineColor = series.m_lineStyle.natja.CalculateGradient(this.lmtby, 50).ToArgb();
                                             lineWidth = (float)(series.m_lineStyle.m_dWidth + 2);
                                             // Highlighted lines are drawn 2 units wider than the
                                             // set width; natjj records that highlight styling is
@@ -448,7 +448,7 @@ namespace ElvaRo.WinForms.Charting
                                         }
                                         else if (series.m_mouseHighlight == Highlight.Simple)
                                         {
-                                            lineColor = series.m_lineStyle.natja.ivhfx(gtawl.cwndp(DefaultColors.SimpleHighlightGradient), 50).ToArgb();
+                                            lineColor = series.m_lineStyle.natja.CalculateGradient(ChartExtensions.ColorToRD(DefaultColors.SimpleHighlightGradient), 50).ToArgb();
                                             lineWidth = (float)(series.m_lineStyle.m_dWidth + 2);
                                             series.natjj = true;
                                         }
@@ -459,7 +459,7 @@ namespace ElvaRo.WinForms.Charting
                                         series.natjj = false;
 
 
-                                    this.m_rd.MakeLineDrawData(ref series.nauis, fixLines ? points : gtazh.eekcq(points), false, lineWidth, gtawl.cwndv(series.m_lineStyle.m_enumPattern), series.m_lineStyle.m_iPatternScale, (LineAntialias)series.m_lineStyle.m_enumAntiAliasing, lineColor, series.m_lineStyle.natjn, false, connectToPrevious, fixLines ? gapIndices : gtazh.eekct(gapIndices), series is FreeformPointLineSeries);
+                                    this.m_rd.MakeLineDrawData(ref series.nauis, fixLines ? points : gtazh.eekcq(points), false, lineWidth, ChartExtensions.ToLineDash(series.m_lineStyle.m_enumPattern), series.m_lineStyle.m_iPatternScale, (LineAntialias)series.m_lineStyle.m_enumAntiAliasing, lineColor, series.m_lineStyle.natjn, false, connectToPrevious, fixLines ? gapIndices : gtazh.eekct(gapIndices), series is FreeformPointLineSeries);
 
                                     // The palette flag is true only when palette use is on and at
                                     // least one palette entry exists.
@@ -553,7 +553,7 @@ namespace ElvaRo.WinForms.Charting
                             {
                                 // A pure scroll only moves the existing blocks; xwziw does not
                                 // join new geometry.
-                                merged = this.m_rd.xwziw(series.nauiq[bufferIndex].paodn, shiftPixels);
+                                merged = this.m_rd.ShiftDataX(series.nauiq[bufferIndex].paodn, shiftPixels);
                                 series.mdmdf(bufferIndex, shiftPixels);
                             }
                             else
@@ -596,12 +596,12 @@ namespace ElvaRo.WinForms.Charting
 
                             // If xwzex holds for the first block, the sweep gap is not used, and
                             // any old gap resource is released and cleared.
-                            if (useSweepGap && this.m_rd.xwzex(firstBlock))
+                            if (useSweepGap && this.m_rd.IsDrawDataTooBigForVertexBuffer(firstBlock))
                             {
                                 useSweepGap = false;
                                 if (series.naujd != null)
                                 {
-                                    this.m_rd.xwzcp(ref series.naujd);
+                                    this.m_rd.DisposeTexture(ref series.naujd);
                                     series.naujd = null;
                                 }
                             }
@@ -699,7 +699,7 @@ namespace ElvaRo.WinForms.Charting
                             {
                                 // The bitmap texture is rebuilt when not yet created or when xwzfe
                                 // reports it for that id.
-                                if (series.m_pointStyle.natip < 0 || this.m_rd.xwzfe(series.m_pointStyle.natip))
+                                if (series.m_pointStyle.natip < 0 || this.m_rd.IsTextureDisposed(series.m_pointStyle.natip))
                                     series.m_pointStyle.natip = this.m_rd.CreateTexture(series.m_pointStyle.natiq, series.m_pointStyle.m_iBitmapAlphaLevel);
                             }
 
@@ -720,7 +720,7 @@ namespace ElvaRo.WinForms.Charting
                                 }
                                 else
                                 {
-                                    highlightColor = gtawl.cwndp(DefaultColors.SimpleHighlightGradient);
+                                    highlightColor = ChartExtensions.ColorToRD(DefaultColors.SimpleHighlightGradient);
                                 }
                                 ColorRD fillColor = series.m_pointStyle.natir.ivhfx(highlightColor, 50);
                                 ColorRD borderColor = series.m_pointStyle.natis.ivhfx(highlightColor, 50);
@@ -735,16 +735,16 @@ namespace ElvaRo.WinForms.Charting
                                     {
                                         // Each index writes only its own slot, so the parallel
                                         // loop needs no locking.
-                                        Parallel.For(0, pointColors.Length, SM.DefaultParallelOptions, k => pointColors[k] = gtawl.cwncw(pointColors[k], highlightArgb, 50));
+                                        Parallel.For(0, pointColors.Length, SM.DefaultParallelOptions, k => pointColors[k] = ChartExtensions.BlendPacked(pointColors[k], highlightArgb, 50));
                                     }
                                     else
                                     {
                                         for (int k = 0; k < pointColors.Length; k++)
-                                            pointColors[k] = gtawl.cwncw(pointColors[k], highlightArgb, 50);
+                                            pointColors[k] = ChartExtensions.BlendPacked(pointColors[k], highlightArgb, 50);
                                     }
                                 }
 
-                                PointShapeData pointStyleData = gtawl.cwnch(series.m_pointStyle);
+                                PointShapeData pointStyleData = ChartExtensions.ToShapeSettings(series.m_pointStyle);
                                 pointStyleData.wrnwx = fillColor.ToArgb();
                                 pointStyleData.wrnwy = borderColor.ToArgb();
                                 pointStyleData.wrnwz = secondFillColor.ToArgb();
@@ -775,13 +775,13 @@ namespace ElvaRo.WinForms.Charting
 
                                     // The previous bitmap is released first so each redraw does
                                     // not leak a texture.
-                                    gtawl.cwnas(this, ref series.naujb);
+                                    ChartExtensions.ReleaseRendererObject(this, ref series.naujb);
                                     series.naujb = this.m_rd.CreateTexture(series.nauji, series.m_pointStyle.natir, area);
                                     series.naujj = (int)area.Width;
                                 }
                                 else
                                 {
-                                    this.m_rd.MakeShapeListDrawData(ref series.nauit, pointsToDraw, gtawl.cwnch(series.m_pointStyle), !series.m_bUserInteraction, asPixels, pointColors, coloringTarget);
+                                    this.m_rd.MakeShapeListDrawData(ref series.nauit, pointsToDraw, ChartExtensions.ToShapeSettings(series.m_pointStyle), !series.m_bUserInteraction, asPixels, pointColors, coloringTarget);
                                 }
                             }
                         }
@@ -845,7 +845,7 @@ namespace ElvaRo.WinForms.Charting
                             {
                                 if (shiftPointsOnly)
                                 {
-                                    merged = this.m_rd.xwziw(series.nauiu[bufferIndex].paodn, shiftPixels);
+                                    merged = this.m_rd.ShiftDataX(series.nauiu[bufferIndex].paodn, shiftPixels);
                                 }
                                 else
                                 {

@@ -50,12 +50,12 @@ namespace ElvaRo.WinForms.Charting
             }
             if (usePaletteEffect)
             {
-                m_rd.xwzbx(m_rd.xwzfj(ElvaRo.RenderingDefinitions.EffectFlags.MultiColorLineEffect,
+                m_rd.CurrentEffectSet(m_rd.LoadEffect(ElvaRo.RenderingDefinitions.EffectFlags.MultiColorLineEffect,
                     new int[] { maxPaletteSteps }));
                 // If the multi-colour effect cannot be applied, nothing is drawn for any series in
                 // this call and the renderer state is left untouched.
-                if (!m_rd.xwzbv()) return;
-                m_rd.xwzbw(global::gtbbp.ljpln(86817));
+                if (!m_rd.CurrentEffectLoaded()) return;
+                m_rd.CurrentEffectSetTechnique(global::gtbbp.ljpln(86817));
             }
             YAxesLayout yAxesLayout = YAxesLayout.Layered;
             if (m_viewXY.m_axisLayout != null)
@@ -195,8 +195,8 @@ namespace ElvaRo.WinForms.Charting
                                     // before the fill and lines, and are released again after the
                                     // lower fill.
                                     ibixg(series.natkq, series.m_palette);
-                                    m_rd.xwzbq();
-                                    m_rd.xwzbr(0);
+                                    m_rd.CurrentEffectBegin();
+                                    m_rd.CurrentEffectBeginPass(0);
                                 }
                             }
                             if (drawPass == 0)
@@ -215,7 +215,7 @@ namespace ElvaRo.WinForms.Charting
                                     // rebuilds from the chunk list only when it holds items.
                                     if (newChunkAdded)
                                     {
-                                        geometry = m_rd.xwziw(series.naued[dataIndex].paodn, series.naueu);
+                                        geometry = m_rd.ShiftDataX(series.naued[dataIndex].paodn, series.naueu);
                                     }
                                     else
                                     {
@@ -262,27 +262,27 @@ namespace ElvaRo.WinForms.Charting
                                         // the current clip object is saved and restored around the
                                         // gradient fill so the fill does not change it for the
                                         // following draws.
-                                        if (includeHidden && m_rd.xwziz())
+                                        if (includeHidden && m_rd.StencilTestOnRenderTargetTextureNeedsDepthStencilSurface())
                                         {
-                                            clip2 = m_rd.xwzeb();
-                                            m_rd.xwzds();
+                                            clip2 = m_rd.GetDepthStencilSurface();
+                                            m_rd.EnableAuxDepthStencilSurface();
                                         }
-                                        m_rd.xwzau(lmtfs, 0);
-                                        m_rd.xwzcs(geometry);
+                                        m_rd.ClearStencil(lmtfs, 0);
+                                        m_rd.DrawDataAsStencil(geometry);
                                         if (clip != null)
                                         {
-                                            m_rd.xwzat(clip);
+                                            m_rd.ClearDataFromStencil(clip);
                                         }
                                         // false selects the upper fill; the lower fill below
                                         // passes true.
                                         ibizg(series, false);
-                                        if (includeHidden && m_rd.xwziz())
+                                        if (includeHidden && m_rd.StencilTestOnRenderTargetTextureNeedsDepthStencilSurface())
                                         {
-                                            m_rd.xwzid(clip2);
+                                            m_rd.SetDepthStencilSurface(clip2);
                                         }
                                         if (clip2 != null)
                                         {
-                                            m_rd.xwzcn(clip2);
+                                            m_rd.DisposeMesh(clip2);
                                         }
                                     }
                                     geometry = null;
@@ -290,7 +290,7 @@ namespace ElvaRo.WinForms.Charting
 
                                 if (areaOrLineGradient)
                                 {
-                                    m_rd.xwzck();
+                                    m_rd.DisableLights();
                                 }
 
                                 // LOWER LINES
@@ -319,23 +319,23 @@ namespace ElvaRo.WinForms.Charting
                                     }
                                     else
                                     {
-                                        if (includeHidden && m_rd.xwziz())
+                                        if (includeHidden && m_rd.StencilTestOnRenderTargetTextureNeedsDepthStencilSurface())
                                         {
-                                            clip2 = m_rd.xwzeb();
-                                            m_rd.xwzds();
+                                            clip2 = m_rd.GetDepthStencilSurface();
+                                            m_rd.EnableAuxDepthStencilSurface();
                                         }
-                                        m_rd.xwzau(lmtfs, 0);
-                                        m_rd.xwzcs(geometry);
+                                        m_rd.ClearStencil(lmtfs, 0);
+                                        m_rd.DrawDataAsStencil(geometry);
                                         if (clip != null)
                                         {
-                                            m_rd.xwzat(clip);
+                                            m_rd.ClearDataFromStencil(clip);
                                         }
                                         // The saved clip object is restored here but, unlike the
                                         // upper fill, not passed to the second restore call.
                                         ibizg(series, true);
-                                        if (includeHidden && m_rd.xwziz())
+                                        if (includeHidden && m_rd.StencilTestOnRenderTargetTextureNeedsDepthStencilSurface())
                                         {
-                                            m_rd.xwzid(clip2);
+                                            m_rd.SetDepthStencilSurface(clip2);
                                         }
                                     }
                                     geometry = null;
@@ -346,14 +346,14 @@ namespace ElvaRo.WinForms.Charting
                                 {
                                     if ((series.m_palette.m_listSteps != null ? series.m_palette.m_listSteps.Count : 0) > 0)
                                     {
-                                        m_rd.xwzbu();
-                                        m_rd.xwzbt();
+                                        m_rd.CurrentEffectEndPass();
+                                        m_rd.CurrentEffectEnd();
                                     }
                                 }
 
                                 if (areaOrLineGradient)
                                 {
-                                    m_rd.xwzck();
+                                    m_rd.DisableLights();
                                 }
 
                                 // Draw LINES.
@@ -369,7 +369,7 @@ namespace ElvaRo.WinForms.Charting
                                         {
                                             if (newChunkAdded)
                                             {
-                                                geometry = m_rd.xwziw(series.naudz[dataIndex].paodn, series.naueu);
+                                                geometry = m_rd.ShiftDataX(series.naudz[dataIndex].paodn, series.naueu);
                                             }
                                             else
                                             {
@@ -379,9 +379,9 @@ namespace ElvaRo.WinForms.Charting
                                             {
                                                 // With clip areas, a masked region is opened once
                                                 // here and closed after both lines are drawn.
-                                                m_rd.xwzau(lmtfs, 0);
-                                                m_rd.xwzcs(lmtke);
-                                                m_rd.xwzat(clip);
+                                                m_rd.ClearStencil(lmtfs, 0);
+                                                m_rd.DrawDataAsStencil(lmtke);
+                                                m_rd.ClearDataFromStencil(clip);
                                             }
                                             if (geometry != null)
                                             {
@@ -396,7 +396,7 @@ namespace ElvaRo.WinForms.Charting
                                         {
                                             if (newChunkAdded)
                                             {
-                                                geometry = m_rd.xwziw(series.naueb[dataIndex].paodn, series.naueu);
+                                                geometry = m_rd.ShiftDataX(series.naueb[dataIndex].paodn, series.naueu);
                                             }
                                             else
                                             {
@@ -411,7 +411,7 @@ namespace ElvaRo.WinForms.Charting
                                         }
                                         if (clip != null)
                                         {
-                                            m_rd.xwzck();
+                                            m_rd.DisableLights();
                                         }
                                     }
                                     else
@@ -439,12 +439,12 @@ namespace ElvaRo.WinForms.Charting
                                             // When the renderer reports the geometry as changed,
                                             // the cached lower line object is released and rebuilt
                                             // below, so a stale buffer is never drawn.
-                                            if (m_rd.xwzex(geometryLower))
+                                            if (m_rd.IsDrawDataTooBigForVertexBuffer(geometryLower))
                                             {
                                                 reuseLinegraphGeometry = false;
                                                 if (series.naueh != null)
                                                 {
-                                                    m_rd.xwzcp(ref series.naueh);
+                                                    m_rd.DisposeTexture(ref series.naueh);
                                                     series.naueh = null;
                                                 }
                                             }
@@ -460,16 +460,16 @@ namespace ElvaRo.WinForms.Charting
 
                                         if (clip != null)
                                         {
-                                            m_rd.xwzau(lmtfs, 0);
-                                            m_rd.xwzcs(lmtke);
-                                            m_rd.xwzat(clip);
+                                            m_rd.ClearStencil(lmtfs, 0);
+                                            m_rd.DrawDataAsStencil(lmtke);
+                                            m_rd.ClearDataFromStencil(clip);
                                         }
                                         if (geometryLower != null)
                                         {
                                             m_rd.EnableAntiAlias(lowLineAntialias);
                                             if (reuseLinegraphGeometry)
                                             {
-                                                m_rd.xwzdp(series.naueh, geometryLower, series.naugr);
+                                                m_rd.DrawWithVertexBufferData(series.naueh, geometryLower, series.naugr);
                                             }
                                             else
                                             {
@@ -496,12 +496,12 @@ namespace ElvaRo.WinForms.Charting
                                         // The upper line always tries the cache, regardless of
                                         // line pattern or scroll mode, unlike the lower line.
                                         reuseLinegraphGeometry = true;
-                                        if (m_rd.xwzex(geometryLower))
+                                        if (m_rd.IsDrawDataTooBigForVertexBuffer(geometryLower))
                                         {
                                             reuseLinegraphGeometry = false;
                                             if (series.nauei != null)
                                             {
-                                                m_rd.xwzcp(ref series.nauei);
+                                                m_rd.DisposeTexture(ref series.nauei);
                                                 series.nauei = null;
                                             }
                                         }
@@ -519,7 +519,7 @@ namespace ElvaRo.WinForms.Charting
                                             m_rd.EnableAntiAlias(lineAntialias);
                                             if (reuseLinegraphGeometry)
                                             {
-                                                m_rd.xwzdp(series.nauei, geometryLower, series.naugr);
+                                                m_rd.DrawWithVertexBufferData(series.nauei, geometryLower, series.naugr);
                                             }
                                             else
                                             {
@@ -529,7 +529,7 @@ namespace ElvaRo.WinForms.Charting
 
                                         if (clip != null)
                                         {
-                                            m_rd.xwzck();
+                                            m_rd.DisableLights();
                                         }
                                     }
                                 }
@@ -547,11 +547,11 @@ namespace ElvaRo.WinForms.Charting
                                         {
                                             if (series.m_bPointsVisibleLow && 0 < series.nauel.Count)
                                             {
-                                                pointsLower = m_rd.xwziw(series.nauel[dataIndex].paodn, series.nauev);
+                                                pointsLower = m_rd.ShiftDataX(series.nauel[dataIndex].paodn, series.nauev);
                                             }
                                             if (series.m_bPointsVisibleHigh && 0 < series.nauen.Count)
                                             {
-                                                pointsUpper = m_rd.xwziw(series.nauen[dataIndex].paodn, series.nauev);
+                                                pointsUpper = m_rd.ShiftDataX(series.nauen[dataIndex].paodn, series.nauev);
                                             }
                                         }
                                         else
@@ -588,9 +588,9 @@ namespace ElvaRo.WinForms.Charting
 
                                     if (clip != null)
                                     {
-                                        m_rd.xwzau(lmtfs, 0);
-                                        m_rd.xwzcs(lmtke);
-                                        m_rd.xwzat(clip);
+                                        m_rd.ClearStencil(lmtfs, 0);
+                                        m_rd.DrawDataAsStencil(lmtke);
+                                        m_rd.ClearDataFromStencil(clip);
                                     }
 
                                     if (pointsLower != null)
@@ -616,7 +616,7 @@ namespace ElvaRo.WinForms.Charting
 
                                     if (clip != null)
                                     {
-                                        m_rd.xwzck();
+                                        m_rd.DisableLights();
                                     }
                                 }
 
@@ -645,12 +645,12 @@ namespace ElvaRo.WinForms.Charting
                                 {
                                     series.nauee.Add(geometry);
                                     m_rd.EnableAntiAlias(antialias);
-                                    m_rd.xwzau(lmtfs, 0);
-                                    m_rd.xwzcs(geometry);
+                                    m_rd.ClearStencil(lmtfs, 0);
+                                    m_rd.DrawDataAsStencil(geometry);
 
                                     if (lineAnimationClipGeometry != null)
                                     {
-                                        m_rd.xwzat(lineAnimationClipGeometry);
+                                        m_rd.ClearDataFromStencil(lineAnimationClipGeometry);
                                     }
                                     ibizg(series, false);
                                 }
@@ -659,12 +659,12 @@ namespace ElvaRo.WinForms.Charting
                                 {
                                     series.naueg.Add(geometry);
                                     m_rd.EnableAntiAlias(antialias);
-                                    m_rd.xwzau(lmtfs, 0);
-                                    m_rd.xwzcs(geometry);
+                                    m_rd.ClearStencil(lmtfs, 0);
+                                    m_rd.DrawDataAsStencil(geometry);
 
                                     if (lineAnimationClipGeometry != null)
                                     {
-                                        m_rd.xwzat(lineAnimationClipGeometry);
+                                        m_rd.ClearDataFromStencil(lineAnimationClipGeometry);
                                     }
                                     ibizg(series, true);
                                 }
@@ -674,23 +674,23 @@ namespace ElvaRo.WinForms.Charting
                                 {
                                     if ((series.m_palette.m_listSteps != null ? series.m_palette.m_listSteps.Count : 0) > 0)
                                     {
-                                        m_rd.xwzbu();
-                                        m_rd.xwzbt();
+                                        m_rd.CurrentEffectEndPass();
+                                        m_rd.CurrentEffectEnd();
                                     }
                                 }
 
                                 // This always closes the mask opened for the fill, even when no
                                 // fill geometry was built.
-                                m_rd.xwzck();
+                                m_rd.DisableLights();
 
                                 if (series.m_bLineVisible && 0 < series.nauec.Count || series.m_bLineVisibleLow && 0 < series.nauea.Count)
                                 {
                                     geometry = m_rd.CombineDrawData(series.nauea, false, true, series.naujo);
                                     if (lineAnimationClipGeometry != null)
                                     {
-                                        m_rd.xwzau(lmtfs, 0);
-                                        m_rd.xwzcs(lmtke);
-                                        m_rd.xwzat(lineAnimationClipGeometry);
+                                        m_rd.ClearStencil(lmtfs, 0);
+                                        m_rd.DrawDataAsStencil(lmtke);
+                                        m_rd.ClearDataFromStencil(lineAnimationClipGeometry);
                                     }
                                     if (geometry != null)
                                     {
@@ -708,7 +708,7 @@ namespace ElvaRo.WinForms.Charting
 
                                     if (lineAnimationClipGeometry != null)
                                     {
-                                        m_rd.xwzck();
+                                        m_rd.DisableLights();
                                     }
                                 }
 
@@ -716,9 +716,9 @@ namespace ElvaRo.WinForms.Charting
                                 {
                                     if (lineAnimationClipGeometry != null)
                                     {
-                                        m_rd.xwzau(lmtfs, 0);
-                                        m_rd.xwzcs(lmtke);
-                                        m_rd.xwzat(lineAnimationClipGeometry);
+                                        m_rd.ClearStencil(lmtfs, 0);
+                                        m_rd.DrawDataAsStencil(lmtke);
+                                        m_rd.ClearDataFromStencil(lineAnimationClipGeometry);
                                     }
 
                                     geometry = m_rd.CombineDrawData(series.nauem, false, true, false);
@@ -742,7 +742,7 @@ namespace ElvaRo.WinForms.Charting
 
                                     if (lineAnimationClipGeometry != null)
                                     {
-                                        m_rd.xwzck();
+                                        m_rd.DisableLights();
                                     }
                                 }
                                 DrawData.Dispose(lineAnimationClipGeometry);

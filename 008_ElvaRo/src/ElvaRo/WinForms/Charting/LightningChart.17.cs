@@ -192,7 +192,7 @@ namespace ElvaRo.WinForms.Charting
                                 // xwzfw fills naueq and nauep by reference. They are handed to
                                 // storage and then set to null, so the next storage element starts
                                 // empty and shares no reference.
-                                m_rd.xwzfw(ref series.naueq, aquadDrawProgress, series.naues, series.nauer, boXAxisReversed, series.nauex || series.nauey, series.m_fill.natja, series.m_fillReverse.natja, ref series.nauep);
+                                m_rd.MakeHighLowAreaStencilDrawData(ref series.naueq, aquadDrawProgress, series.naues, series.nauer, boXAxisReversed, series.nauex || series.nauey, series.m_fill.m_color, series.m_fillReverse.m_color, ref series.nauep);
                                 if (drawDataIndex == 0)
                                 {
                                     // Index 0 places data into the slot for iObjectStatIndex.
@@ -216,7 +216,7 @@ namespace ElvaRo.WinForms.Charting
 
                                 if (series.m_bLineVisible || series.m_bLineVisibleLow)
                                 {
-                                    m_rd.xwzee();
+                                    m_rd.GetDirectX();
                                     bool boLineVisible = series.m_bLineVisible;
                                     bool boLineVisibleLow = series.m_bLineVisibleLow;
                                     if (series.IsHighlighted())
@@ -248,29 +248,29 @@ namespace ElvaRo.WinForms.Charting
                                             // lmtby as the blend colour, and simple highlight uses
                                             // DefaultColors.SimpleHighlightGradient.
                                             lmtcq++;
-                                            lsHighlight.natja = series.m_lineStyle.natja.ivhfx(lmtby, 50d);
+                                            lsHighlight.natja = series.m_lineStyle.natja.CalculateGradient(lmtby, 50d);
                                             if (lsHighlightLow != null)
                                             {
-                                                lsHighlightLow.natja = series.m_lineStyleLow.natja.ivhfx(lmtby, 50d);
+                                                lsHighlightLow.natja = series.m_lineStyleLow.natja.CalculateGradient(lmtby, 50d);
                                             }
                                         }
                                         else
                                         {
-                                            lsHighlight.natja = series.m_lineStyle.natja.ivhfx(gtawl.cwndp(DefaultColors.SimpleHighlightGradient), 50d);
+                                            lsHighlight.natja = series.m_lineStyle.natja.CalculateGradient(ChartExtensions.ColorToRD(DefaultColors.SimpleHighlightGradient), 50d);
                                             if (lsHighlightLow != null)
                                             {
-                                                lsHighlightLow.natja = series.m_lineStyleLow.natja.ivhfx(gtawl.cwndp(DefaultColors.SimpleHighlightGradient), 50d);
+                                                lsHighlightLow.natja = series.m_lineStyleLow.natja.CalculateGradient(ChartExtensions.ColorToRD(DefaultColors.SimpleHighlightGradient), 50d);
                                             }
                                         }
                                         List<DrawData> lpolyHighlights = null;
                                         if (lsHighlightLow != null)
                                         {
-                                            lpolyHighlights = m_rd.MakeLineDrawData(aquadDrawProgress, boLineVisibleLow, boLineVisible, false, (float)lsHighlightLow.m_dWidth, gtawl.cwndv(lsHighlightLow.m_enumPattern), lsHighlightLow.m_iPatternScale, (LineAntialias)lsHighlightLow.m_enumAntiAliasing, lsHighlightLow.natjn, lsHighlightLow.natja.ToArgb(), (float)lsHighlight.m_dWidth, gtawl.cwndv(lsHighlight.m_enumPattern), lsHighlight.m_iPatternScale, (LineAntialias)lsHighlight.m_enumAntiAliasing, lsHighlight.natjn, lsHighlight.natja.ToArgb(), iStatTickStorageIndex);
+                                            lpolyHighlights = m_rd.MakeLineDrawData(aquadDrawProgress, boLineVisibleLow, boLineVisible, false, (float)lsHighlightLow.m_dWidth, ChartExtensions.ToLineDash(lsHighlightLow.m_enumPattern), lsHighlightLow.m_iPatternScale, (LineAntialias)lsHighlightLow.m_enumAntiAliasing, lsHighlightLow.natjn, lsHighlightLow.natja.ToArgb(), (float)lsHighlight.m_dWidth, ChartExtensions.ToLineDash(lsHighlight.m_enumPattern), lsHighlight.m_iPatternScale, (LineAntialias)lsHighlight.m_enumAntiAliasing, lsHighlight.natjn, lsHighlight.natja.ToArgb(), iStatTickStorageIndex);
                                         }
                                         else
                                         {
                                             // lineseries mode ignore
-                                            lpolyHighlights = m_rd.MakeLineDrawData(aquadDrawProgress, false, boLineVisible, false, 1f, LinePattern.Solid, 1, LineAntialias.bvras, gtasd.nkutr, 0, (float)lsHighlight.m_dWidth, gtawl.cwndv(lsHighlight.m_enumPattern), lsHighlight.m_iPatternScale, (LineAntialias)lsHighlight.m_enumAntiAliasing, lsHighlight.natjn, lsHighlight.natja.ToArgb(), iStatTickStorageIndex);
+                                            lpolyHighlights = m_rd.MakeLineDrawData(aquadDrawProgress, false, boLineVisible, false, 1f, LinePattern.Solid, 1, LineAntialias.bvras, gtasd.nkutr, 0, (float)lsHighlight.m_dWidth, ChartExtensions.ToLineDash(lsHighlight.m_enumPattern), lsHighlight.m_iPatternScale, (LineAntialias)lsHighlight.m_enumAntiAliasing, lsHighlight.natjn, lsHighlight.natja.ToArgb(), iStatTickStorageIndex);
                                         }
                                         // The temporary styles have no parent node and are
                                         // disposed here once xwzge has built the polylines from
@@ -315,12 +315,12 @@ namespace ElvaRo.WinForms.Charting
                                         List<DrawData> lpolyLoadings = null;
                                         if (series.m_lineStyleLow != null)
                                         {
-                                            lpolyLoadings = m_rd.MakeLineDrawData(aquadDrawProgress, boLineVisibleLow, boLineVisible, false, (float)series.m_lineStyleLow.m_dWidth, gtawl.cwndv(series.m_lineStyleLow.m_enumPattern), series.m_lineStyleLow.m_iPatternScale, (LineAntialias)series.m_lineStyleLow.m_enumAntiAliasing, series.m_lineStyleLow.natjn, series.m_lineStyleLow.natja.ToArgb(), (float)series.m_lineStyle.m_dWidth, gtawl.cwndv(series.m_lineStyle.m_enumPattern), series.m_lineStyle.m_iPatternScale, (LineAntialias)series.m_lineStyle.m_enumAntiAliasing, series.m_lineStyle.natjn, series.m_lineStyle.natja.ToArgb(), iStatTickStorageIndex);
+                                            lpolyLoadings = m_rd.MakeLineDrawData(aquadDrawProgress, boLineVisibleLow, boLineVisible, false, (float)series.m_lineStyleLow.m_dWidth, ChartExtensions.ToLineDash(series.m_lineStyleLow.m_enumPattern), series.m_lineStyleLow.m_iPatternScale, (LineAntialias)series.m_lineStyleLow.m_enumAntiAliasing, series.m_lineStyleLow.natjn, series.m_lineStyleLow.natja.ToArgb(), (float)series.m_lineStyle.m_dWidth, ChartExtensions.ToLineDash(series.m_lineStyle.m_enumPattern), series.m_lineStyle.m_iPatternScale, (LineAntialias)series.m_lineStyle.m_enumAntiAliasing, series.m_lineStyle.natjn, series.m_lineStyle.natja.ToArgb(), iStatTickStorageIndex);
                                         }
                                         else
                                         {
                                             // lineseries mode ignore
-                                            lpolyLoadings = m_rd.MakeLineDrawData(aquadDrawProgress, false, boLineVisible, false, 1f, LinePattern.Solid, 1, LineAntialias.bvras, gtasd.nkutr, 0, (float)series.m_lineStyle.m_dWidth, gtawl.cwndv(series.m_lineStyle.m_enumPattern), series.m_lineStyle.m_iPatternScale, (LineAntialias)series.m_lineStyle.m_enumAntiAliasing, series.m_lineStyle.natjn, series.m_lineStyle.natja.ToArgb(), iStatTickStorageIndex);
+                                            lpolyLoadings = m_rd.MakeLineDrawData(aquadDrawProgress, false, boLineVisible, false, 1f, LinePattern.Solid, 1, LineAntialias.bvras, gtasd.nkutr, 0, (float)series.m_lineStyle.m_dWidth, ChartExtensions.ToLineDash(series.m_lineStyle.m_enumPattern), series.m_lineStyle.m_iPatternScale, (LineAntialias)series.m_lineStyle.m_enumAntiAliasing, series.m_lineStyle.natjn, series.m_lineStyle.natja.ToArgb(), iStatTickStorageIndex);
                                         }
                                         if (drawDataIndex == 0)
                                         {
@@ -420,14 +420,14 @@ namespace ElvaRo.WinForms.Charting
                                     // A bitmap marker is uploaded again through xwzbp, with the
                                     // style's alpha level, when its natip is negative or xwzfe
                                     // reports it.
-                                    if (series.m_pointStyleHigh.natip < 0 || m_rd.xwzfe(series.m_pointStyleHigh.natip))
+                                    if (series.m_pointStyleHigh.natip < 0 || m_rd.IsTextureDisposed(series.m_pointStyleHigh.natip))
                                     {
                                         series.m_pointStyleHigh.natip = m_rd.CreateTexture(series.m_pointStyleHigh.natiq, series.m_pointStyleHigh.m_iBitmapAlphaLevel);
                                     }
                                 }
                                 if (series.m_bPointsVisibleLow && series.m_pointStyleLow != null && series.m_pointStyleLow.m_enumShape == Shape.Bitmap)
                                 {
-                                    if (series.m_pointStyleLow.natip < 0 || m_rd.xwzfe(series.m_pointStyleLow.natip))
+                                    if (series.m_pointStyleLow.natip < 0 || m_rd.IsTextureDisposed(series.m_pointStyleLow.natip))
                                     {
                                         series.m_pointStyleLow.natip = m_rd.CreateTexture(series.m_pointStyleLow.natiq, series.m_pointStyleLow.m_iBitmapAlphaLevel);
                                     }
@@ -457,7 +457,7 @@ namespace ElvaRo.WinForms.Charting
                                         // The highlight marker is 2 larger in width and height.
                                         // Its fill colours are blended 50 with the highlight
                                         // colour, and its border colour and geometry are kept.
-                                        highlightStyleHigh = new PointShapeStyle(null, pstyleHigh.m_enumShape, gtawl.cwndq(pstyleHigh.natir.ivhfx((ColorRD)highlightColor, 50d)), gtawl.cwndq(pstyleHigh.natis.ivhfx((ColorRD)highlightColor, 50d)), gtawl.cwndq(pstyleHigh.natkv.ivhfx((ColorRD)highlightColor, 50d)), pstyleHigh.BorderColor, pstyleHigh.m_dWidth + 2d, pstyleHigh.m_dHeight + 2d, pstyleHigh.m_dBorderWidth, pstyleHigh.m_dAngle, pstyleHigh.m_dBodyThickness, pstyleHigh.m_enumGradientFill, pstyleHigh.m_enumLinearGradientDirection, null);
+                                        highlightStyleHigh = new PointShapeStyle(null, pstyleHigh.m_enumShape, ChartExtensions.ToColor(pstyleHigh.natir.ivhfx((ColorRD)highlightColor, 50d)), ChartExtensions.ToColor(pstyleHigh.natis.ivhfx((ColorRD)highlightColor, 50d)), ChartExtensions.ToColor(pstyleHigh.natkv.ivhfx((ColorRD)highlightColor, 50d)), pstyleHigh.BorderColor, pstyleHigh.m_dWidth + 2d, pstyleHigh.m_dHeight + 2d, pstyleHigh.m_dBorderWidth, pstyleHigh.m_dAngle, pstyleHigh.m_dBodyThickness, pstyleHigh.m_enumGradientFill, pstyleHigh.m_enumLinearGradientDirection, null);
                                         // lsouc and lsoud both refer to pointsMeta, so the colour
                                         // updates below change pointsMeta in place. lsouc is set
                                         // only when a high style exists, and otherwise stays null
@@ -479,7 +479,7 @@ namespace ElvaRo.WinForms.Charting
                                             {
                                                 for (int pointIndex = 0; pointIndex < pointsMeta.Length; pointIndex++)
                                                 {
-                                                    highColorUpdater.kkjac.lsouc[pointIndex] = gtawl.cwncw(highColorUpdater.kkjac.lsouc[pointIndex], highColorUpdater.kkjab, 50d);
+                                                    highColorUpdater.kkjac.lsouc[pointIndex] = ChartExtensions.BlendPacked(highColorUpdater.kkjac.lsouc[pointIndex], highColorUpdater.kkjab, 50d);
                                                 }
                                             }
                                         }
@@ -497,7 +497,7 @@ namespace ElvaRo.WinForms.Charting
                                     PointShapeStyle highlightStyleLow = null;
                                     if (pstyleLow != null)
                                     {
-                                        highlightStyleLow = new PointShapeStyle(null, pstyleLow.m_enumShape, gtawl.cwndq(pstyleLow.natir.ivhfx((ColorRD)highlightColor, 50d)), gtawl.cwndq(pstyleLow.natis.ivhfx((ColorRD)highlightColor, 50d)), gtawl.cwndq(pstyleLow.natkv.ivhfx((ColorRD)highlightColor, 50d)), pstyleLow.BorderColor, (float)(pstyleLow.m_dWidth + 2d), (float)(pstyleLow.m_dHeight + 2d), (float)pstyleLow.m_dBorderWidth, (float)pstyleLow.m_dAngle, (float)pstyleLow.m_dBodyThickness, pstyleLow.m_enumGradientFill, pstyleLow.m_enumLinearGradientDirection, null);
+                                        highlightStyleLow = new PointShapeStyle(null, pstyleLow.m_enumShape, ChartExtensions.ToColor(pstyleLow.natir.ivhfx((ColorRD)highlightColor, 50d)), ChartExtensions.ToColor(pstyleLow.natis.ivhfx((ColorRD)highlightColor, 50d)), ChartExtensions.ToColor(pstyleLow.natkv.ivhfx((ColorRD)highlightColor, 50d)), pstyleLow.BorderColor, (float)(pstyleLow.m_dWidth + 2d), (float)(pstyleLow.m_dHeight + 2d), (float)pstyleLow.m_dBorderWidth, (float)pstyleLow.m_dAngle, (float)pstyleLow.m_dBodyThickness, pstyleLow.m_enumGradientFill, pstyleLow.m_enumLinearGradientDirection, null);
                                         if (enumPointColoringType != PointColoringTarget.Off)
                                         {
                                             dgjtu lowColorUpdater = new dgjtu();
@@ -511,7 +511,7 @@ namespace ElvaRo.WinForms.Charting
                                             {
                                                 for (int pointIndex = 0; pointIndex < pointsMeta.Length; pointIndex++)
                                                 {
-                                                    lowColorUpdater.iwvto.lsoud[pointIndex] = gtawl.cwncw(lowColorUpdater.iwvto.lsoud[pointIndex], lowColorUpdater.iwvtn, 50d);
+                                                    lowColorUpdater.iwvto.lsoud[pointIndex] = ChartExtensions.BlendPacked(lowColorUpdater.iwvto.lsoud[pointIndex], lowColorUpdater.iwvtn, 50d);
                                                 }
                                             }
                                         }
@@ -529,13 +529,13 @@ namespace ElvaRo.WinForms.Charting
                                             DrawData lowPoints = null;
                                             // Hit data is built only when user interaction is off,
                                             // because the flag is passed negated.
-                                            m_rd.MakeShapeListDrawData(ref lowPoints, lowPointDrawArray, gtawl.cwnch(highlightStyleLow), !series.m_bUserInteraction, false, pointColors.lsouc, enumPointColoringType);
+                                            m_rd.MakeShapeListDrawData(ref lowPoints, lowPointDrawArray, ChartExtensions.ToShapeSettings(highlightStyleLow), !series.m_bUserInteraction, false, pointColors.lsouc, enumPointColoringType);
                                             series.nauel[iObjectStatIndex].jdtsm(lowPoints);
                                         }
                                         if (highlightStyleHigh != null)
                                         {
                                             DrawData highPoints = null;
-                                            m_rd.MakeShapeListDrawData(ref highPoints, pointDrawArray, gtawl.cwnch(highlightStyleHigh), !series.m_bUserInteraction, false, pointColors.lsoud, enumPointColoringType);
+                                            m_rd.MakeShapeListDrawData(ref highPoints, pointDrawArray, ChartExtensions.ToShapeSettings(highlightStyleHigh), !series.m_bUserInteraction, false, pointColors.lsoud, enumPointColoringType);
                                             series.nauen[iObjectStatIndex].jdtsm(highPoints);
                                         }
                                     }
@@ -544,13 +544,13 @@ namespace ElvaRo.WinForms.Charting
                                         if (highlightStyleLow != null)
                                         {
                                             DrawData lowPoints = null;
-                                            m_rd.MakeShapeListDrawData(ref lowPoints, lowPointDrawArray, gtawl.cwnch(highlightStyleLow), !series.m_bUserInteraction, false, pointColors.lsouc, enumPointColoringType);
+                                            m_rd.MakeShapeListDrawData(ref lowPoints, lowPointDrawArray, ChartExtensions.ToShapeSettings(highlightStyleLow), !series.m_bUserInteraction, false, pointColors.lsouc, enumPointColoringType);
                                             series.nauem.Add(lowPoints);
                                         }
                                         if (highlightStyleHigh != null)
                                         {
                                             DrawData highPoints = null;
-                                            m_rd.MakeShapeListDrawData(ref highPoints, pointDrawArray, gtawl.cwnch(highlightStyleHigh), !series.m_bUserInteraction, false, pointColors.lsoud, enumPointColoringType);
+                                            m_rd.MakeShapeListDrawData(ref highPoints, pointDrawArray, ChartExtensions.ToShapeSettings(highlightStyleHigh), !series.m_bUserInteraction, false, pointColors.lsoud, enumPointColoringType);
                                             series.naueo.Add(highPoints);
                                         }
                                     }
@@ -572,13 +572,13 @@ namespace ElvaRo.WinForms.Charting
                                         if (pstyleLow != null)
                                         {
                                             DrawData lowPoints = null;
-                                            m_rd.MakeShapeListDrawData(ref lowPoints, lowPointDrawArray, gtawl.cwnch(pstyleLow), !series.m_bUserInteraction, false, pointsMeta, enumPointColoringType);
+                                            m_rd.MakeShapeListDrawData(ref lowPoints, lowPointDrawArray, ChartExtensions.ToShapeSettings(pstyleLow), !series.m_bUserInteraction, false, pointsMeta, enumPointColoringType);
                                             series.nauel[iObjectStatIndex].jdtsm(lowPoints);
                                         }
                                         if (pstyleHigh != null)
                                         {
                                             DrawData highPoints = null;
-                                            m_rd.MakeShapeListDrawData(ref highPoints, pointDrawArray, gtawl.cwnch(pstyleHigh), !series.m_bUserInteraction, false, pointsMeta, enumPointColoringType);
+                                            m_rd.MakeShapeListDrawData(ref highPoints, pointDrawArray, ChartExtensions.ToShapeSettings(pstyleHigh), !series.m_bUserInteraction, false, pointsMeta, enumPointColoringType);
                                             series.nauen[iObjectStatIndex].jdtsm(highPoints);
                                         }
                                     }
@@ -587,13 +587,13 @@ namespace ElvaRo.WinForms.Charting
                                         if (pstyleLow != null)
                                         {
                                             DrawData lowPoints = null;
-                                            m_rd.MakeShapeListDrawData(ref lowPoints, lowPointDrawArray, gtawl.cwnch(pstyleLow), !series.m_bUserInteraction, false, pointsMeta, enumPointColoringType);
+                                            m_rd.MakeShapeListDrawData(ref lowPoints, lowPointDrawArray, ChartExtensions.ToShapeSettings(pstyleLow), !series.m_bUserInteraction, false, pointsMeta, enumPointColoringType);
                                             series.nauem.Add(lowPoints);
                                         }
                                         if (pstyleHigh != null)
                                         {
                                             DrawData highPoints = null;
-                                            m_rd.MakeShapeListDrawData(ref highPoints, pointDrawArray, gtawl.cwnch(pstyleHigh), !series.m_bUserInteraction, false, pointsMeta, enumPointColoringType);
+                                            m_rd.MakeShapeListDrawData(ref highPoints, pointDrawArray, ChartExtensions.ToShapeSettings(pstyleHigh), !series.m_bUserInteraction, false, pointsMeta, enumPointColoringType);
                                             series.naueo.Add(highPoints);
                                         }
                                     }
@@ -648,12 +648,12 @@ namespace ElvaRo.WinForms.Charting
             if (m_rd != null && lmtfr == dgjsz.phltk)
             {
                 // When xwzee returns 11, xwziy(true) is called before anything else.
-                if (m_rd.xwzee() == 11)
+                if (m_rd.GetDirectX() == 11)
                 {
-                    m_rd.xwziy(true);
+                    m_rd.StartDrawingFrame(true);
                 }
                 // lmtlo keeps the value of xwzea read before xwzic is given an empty rectangle.
-                lmtlo = m_rd.xwzea();
+                lmtlo = m_rd.GetClipRect();
                 m_rd.SetClipRect(RectangleRD.Empty);
                 if (layer is PersistentSeriesRenderingLayer)
                 {
@@ -675,30 +675,30 @@ namespace ElvaRo.WinForms.Charting
         /// </summary>
         internal void BeginPersistentSeriesLayerRendering(PersistentSeriesRenderingLayer layer)
         {
-            if ((layer.natip < 0 || m_rd.xwzfe(layer.natip)))
+            if ((layer.natip < 0 || m_rd.IsTextureDisposed(layer.natip)))
             {
                 layer.jiaec();
             }
             // Nothing is bound or cleared unless xwzfi holds.
-            if (m_rd.xwzfi())
+            if (m_rd.IsUsingHardwareRendering())
             {
-                if (layer.natpx < 0 || m_rd.xwzfe(layer.natpx))
+                if (layer.natpx < 0 || m_rd.IsTextureDisposed(layer.natpx))
                 {
                     layer.natpx = m_rd.GetRenderTarget();
                 }
-                m_rd.xwziq(0, ref layer.natip, false);
+                m_rd.SetRenderTarget(0, ref layer.natip, false);
                 // With lmtgo 9 xwziy(false) is called, and the old texture copies end one pixel
                 // short in each axis.
                 if (lmtgo == 9)
                 {
-                    m_rd.xwziy(false);
+                    m_rd.StartDrawingFrame(false);
                 }
                 // The clear is done at most once per begin. The fade and copy paths below skip
                 // their own clear when it has already run.
                 bool boQueuedClear = false;
                 if (layer.m_bClearPending)
                 {
-                    m_rd.xwzas(layer.natpw, 0f, 0);
+                    m_rd.Clear(layer.natpw, 0f, 0);
                     layer.m_bClearPending = false;
                     boQueuedClear = true;
                 }
@@ -706,7 +706,7 @@ namespace ElvaRo.WinForms.Charting
                 {
                     if (!boQueuedClear)
                     {
-                        m_rd.xwzas(layer.natpw, 0f, 0);
+                        m_rd.Clear(layer.natpw, 0f, 0);
                     }
                     // Despite the names, these hold the layer's full width and height, so the copy
                     // covers the whole target. When lmtgo is 9 the far corner is one pixel less,
@@ -719,12 +719,12 @@ namespace ElvaRo.WinForms.Charting
                     bool boUseTemporaryTexture = layer.m_bAlphaMultiplyPending;
                     if (boUseTemporaryTexture)
                     {
-                        m_rd.xwzbx(m_rd.xwzfj(EffectFlags.BlurEffect, null));
+                        m_rd.CurrentEffectSet(m_rd.LoadEffect(EffectFlags.BlurEffect, null));
                         // If the effect cannot be started, the method returns with
                         // m_bAlphaMultiplyPending still set, so the fade is tried again on the
                         // next begin. Target 0 is already bound at this point, and a pending clear
                         // has already been done.
-                        if (!m_rd.xwzbv())
+                        if (!m_rd.CurrentEffectLoaded())
                         {
                             return;
                         }
@@ -732,28 +732,28 @@ namespace ElvaRo.WinForms.Charting
                         // the layer's m_fAlphaFactor. Each begin therefore multiplies the kept
                         // image by that factor once, which fades earlier content over successive
                         // frames.
-                        m_rd.xwzbw("pvbbn");
-                        m_rd.xwzbq();
+                        m_rd.CurrentEffectSetTechnique("pvbbn");
+                        m_rd.CurrentEffectBegin();
                         m_rd.CurrentEffectSetValue("fvbaq", layer.m_fAlphaFactor);
-                        m_rd.xwzbs();
-                        m_rd.xwzbr(0);
+                        m_rd.CurrentEffectCommitChanges();
+                        m_rd.CurrentEffectBeginPass(0);
                     }
                     // xwzim for kexwb is turned off only around the old texture draw, and restored
                     // afterwards.
-                    m_rd.xwzim(gtaqz.kexwb, false);
+                    m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.AlphaBlendEnable, false);
                     if (lmtgo == 9)
                     {
-                        m_rd.xwzdh(layer.m_oldTexture, 0, 0, iBorderOffset - 1, iBorderOffset2 - 1);
+                        m_rd.DrawTexture(layer.m_oldTexture, 0, 0, iBorderOffset - 1, iBorderOffset2 - 1);
                     }
                     else
                     {
-                        m_rd.xwzdh(layer.m_oldTexture, 0, 0, iBorderOffset, iBorderOffset2);
+                        m_rd.DrawTexture(layer.m_oldTexture, 0, 0, iBorderOffset, iBorderOffset2);
                     }
-                    m_rd.xwzim(gtaqz.kexwb, true);
+                    m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.AlphaBlendEnable, true);
                     if (boUseTemporaryTexture)
                     {
-                        m_rd.xwzbu();
-                        m_rd.xwzbt();
+                        m_rd.CurrentEffectEndPass();
+                        m_rd.CurrentEffectEnd();
                     }
                     layer.m_bAlphaMultiplyPending = false;
                 }
@@ -765,20 +765,20 @@ namespace ElvaRo.WinForms.Charting
                     {
                         if (!boQueuedClear)
                         {
-                            m_rd.xwzas(layer.natpw, 0f, 0);
+                            m_rd.Clear(layer.natpw, 0f, 0);
                         }
-                        m_rd.xwzim(gtaqz.kexwb, false);
+                        m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.AlphaBlendEnable, false);
                         int iBorderOffset = layer.m_iWidth;
                         int iBorderOffset2 = layer.m_iHeight;
                         if (lmtgo == 9)
                         {
-                            m_rd.xwzdh(layer.m_oldTexture, 0, 0, iBorderOffset - 1, iBorderOffset2 - 1);
+                            m_rd.DrawTexture(layer.m_oldTexture, 0, 0, iBorderOffset - 1, iBorderOffset2 - 1);
                         }
                         else
                         {
-                            m_rd.xwzdh(layer.m_oldTexture, 0, 0, iBorderOffset, iBorderOffset2);
+                            m_rd.DrawTexture(layer.m_oldTexture, 0, 0, iBorderOffset, iBorderOffset2);
                         }
-                        m_rd.xwzim(gtaqz.kexwb, true);
+                        m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.AlphaBlendEnable, true);
                         layer.m_bTextureRecreatingCloneFromOldTexture = false;
                     }
                     else
@@ -787,7 +787,7 @@ namespace ElvaRo.WinForms.Charting
                         // clear above has already run.
                         if (!boQueuedClear)
                         {
-                            m_rd.xwzau(ColorRD.Transparent, 0);
+                            m_rd.ClearStencil(ColorRD.Transparent, 0);
                         }
                     }
                 }
@@ -799,7 +799,7 @@ namespace ElvaRo.WinForms.Charting
         /// </summary>
         internal void BeginPersistentIntensityLayerRendering(PersistentSeriesRenderingIntensityLayer layer)
         {
-            if ((layer.natip < 0 || m_rd.xwzfe(layer.natip)))
+            if ((layer.natip < 0 || m_rd.IsTextureDisposed(layer.natip)))
             {
                 // natpt is false only while Clear runs on a layer whose handle fails the check.
                 layer.natpt = false;
@@ -807,28 +807,28 @@ namespace ElvaRo.WinForms.Charting
                 layer.natpt = true;
             }
             // A live target that qodoa reports as not matching lmtct x lmtcs is passed to
-            // gtawl.cwnas before the creation check below.
-            if (layer.natpr >= 0 && !m_rd.xwzfe(layer.natpr) && !m_rd.qodoa(layer.natpr, this.lmtct, this.lmtcs))
+            // ChartExtensions.ReleaseRendererObject before the creation check below.
+            if (layer.natpr >= 0 && !m_rd.IsTextureDisposed(layer.natpr) && !m_rd.qodoa(layer.natpr, this.lmtct, this.lmtcs))
             {
-                gtawl.cwnas(this, ref layer.natpr);
+                ChartExtensions.ReleaseRendererObject(this, ref layer.natpr);
             }
-            if (layer.natpr == -1 || m_rd.xwzfe(layer.natpr))
+            if (layer.natpr == -1 || m_rd.IsTextureDisposed(layer.natpr))
             {
                 // A missing target is created at lmtct x lmtcs.
-                layer.natpr = m_rd.xwzbi(this.lmtct, this.lmtcs);
+                layer.natpr = m_rd.CreateNewRenderTarget(this.lmtct, this.lmtcs);
             }
-            if (layer.natpx == -1 || m_rd.xwzfe(layer.natpx))
+            if (layer.natpx == -1 || m_rd.IsTextureDisposed(layer.natpx))
             {
                 layer.natpx = m_rd.GetRenderTarget();
             }
-            m_rd.xwziq(0, ref layer.natpr, false);
+            m_rd.SetRenderTarget(0, ref layer.natpr, false);
             // Stored on the layer so later drawing can tell whether lmtgo was 9 at begin time.
             layer.m_bUseBeginSceneEndScene = (lmtgo == 9);
             if (layer.m_bUseBeginSceneEndScene)
             {
-                m_rd.xwziy(false);
+                m_rd.StartDrawingFrame(false);
             }
-            m_rd.xwzas(layer.natpw, 0f, 0);
+            m_rd.Clear(layer.natpw, 0f, 0);
         }
     }
 }

@@ -119,9 +119,9 @@ public sealed partial class LightningChart : UserControl
 			{
 				if (shiftExisting)
 				{
-					firstGeometry = m_rd.xwziw(series.naukx[bufferIndex].paodn, scrollOffset);
-					secondGeometry = m_rd.xwziw(series.nauky[bufferIndex].paodn, scrollOffset);
-					bodyGeometry = m_rd.xwziw(series.naukz[bufferIndex].paodn, scrollOffset);
+					firstGeometry = m_rd.ShiftDataX(series.naukx[bufferIndex].paodn, scrollOffset);
+					secondGeometry = m_rd.ShiftDataX(series.nauky[bufferIndex].paodn, scrollOffset);
+					bodyGeometry = m_rd.ShiftDataX(series.naukz[bufferIndex].paodn, scrollOffset);
 					newCoordinates = series.nauld[bufferIndex][0];
 					series.nauld.Clear();
 					series.evlxm(ref newCoordinates, scrollOffset);
@@ -283,13 +283,13 @@ public sealed partial class LightningChart : UserControl
 					// The fill colours are swapped temporarily to the series' up or down colours
 					// and restored after each candle.
 					Fill fill = (point.CloseAboveOpen ? series.m_fillUp : series.m_fillDown);
-					ColorRD savedColor = fill.natja;
-					ColorRD savedGradientColor = fill.natjg;
-					fill.natja = (point.CloseAboveOpen ? series.naulf : series.naulh);
-					fill.natjg = (point.CloseAboveOpen ? series.naulg : series.nauli);
+					ColorRD savedColor = fill.m_color;
+					ColorRD savedGradientColor = fill.m_colorGradient;
+					fill.m_color = (point.CloseAboveOpen ? series.naulf : series.naulh);
+					fill.m_colorGradient = (point.CloseAboveOpen ? series.naulg : series.nauli);
 					ibivo(point.Range, origo, fill, left: true, clipRect, 0.0, series.m_border.Style, (float)series.m_border.m_dWidth, series.m_border.natir, series.m_border.natis, series.m_aClipAreas != null, shadow: false);
-					fill.natja = savedColor;
-					fill.natjg = savedGradientColor;
+					fill.m_color = savedColor;
+					fill.m_colorGradient = savedGradientColor;
 				}
 				break;
 			}
@@ -331,8 +331,8 @@ public sealed partial class LightningChart : UserControl
 				// The up and down fills are shared by all bars. Their colours are changed per bar
 				// and restored after drawing so that the next bar starts from the base colours.
 				Fill barFill = (barPoint.CloseAboveOpen ? series.m_fillUp : series.m_fillDown);
-				ColorRD savedBarColor = barFill.natja;
-				ColorRD savedBarGradientColor = barFill.natjg;
+				ColorRD savedBarColor = barFill.m_color;
+				ColorRD savedBarGradientColor = barFill.m_colorGradient;
 				RectangleRD range = barCoordinates[j].Range;
 				// The bar is re-centred on the same midpoint with width naulp[j]. For example,
 				// X=10 and Width=8 with naulp[j]=4 give X=12 and Width=4. naulp and the four
@@ -341,13 +341,13 @@ public sealed partial class LightningChart : UserControl
 				range.Width = series.naulp[j];
 				if (barPoint.CloseAboveOpen)
 				{
-					barFill.natja = ColorRD.FromArgb(series.nauls[j]);
-					barFill.natjg = ColorRD.FromArgb(series.nault[j]);
+					barFill.m_color = ColorRD.FromArgb(series.nauls[j]);
+					barFill.m_colorGradient = ColorRD.FromArgb(series.nault[j]);
 				}
 				else
 				{
-					barFill.natja = ColorRD.FromArgb(series.naulu[j]);
-					barFill.natjg = ColorRD.FromArgb(series.naulv[j]);
+					barFill.m_color = ColorRD.FromArgb(series.naulu[j]);
+					barFill.m_colorGradient = ColorRD.FromArgb(series.naulv[j]);
 				}
 				if (series.IsHighlighted())
 				{
@@ -357,14 +357,14 @@ public sealed partial class LightningChart : UserControl
 						// lmtcq counts each blink-highlighted item drawn in this frame, one per
 						// bar.
 						lmtcq++;
-						barFill.natja = barFill.natja.ivhfx(lmtby, 50.0);
-						barFill.natjg = barFill.natjg.ivhfx(lmtby, 50.0);
+						barFill.m_color = barFill.m_color.CalculateGradient(lmtby, 50.0);
+						barFill.m_colorGradient = barFill.m_colorGradient.CalculateGradient(lmtby, 50.0);
 					}
 					else
 					{
 						series.natjj = true;
-						barFill.natja = barFill.natja.ivhfx(gtawl.cwndp(DefaultColors.SimpleHighlightGradient), 50.0);
-						barFill.natjg = barFill.natjg.ivhfx(gtawl.cwndp(DefaultColors.SimpleHighlightGradient), 50.0);
+						barFill.m_color = barFill.m_color.CalculateGradient(ChartExtensions.ColorToRD(DefaultColors.SimpleHighlightGradient), 50.0);
+						barFill.m_colorGradient = barFill.m_colorGradient.CalculateGradient(ChartExtensions.ColorToRD(DefaultColors.SimpleHighlightGradient), 50.0);
 					}
 				}
 				else
@@ -372,8 +372,8 @@ public sealed partial class LightningChart : UserControl
 					series.natjj = false;
 				}
 				ibivo(range, barOrigo, barFill, left: true, clipRect, 0.0, series.m_border.Style, (float)series.m_border.m_dWidth, series.m_border.natir, series.m_border.natis, series.m_aClipAreas != null, shadow: false);
-				barFill.natja = savedBarColor;
-				barFill.natjg = savedBarGradientColor;
+				barFill.m_color = savedBarColor;
+				barFill.m_colorGradient = savedBarGradientColor;
 			}
 		}
 	}
@@ -493,7 +493,7 @@ public sealed partial class LightningChart : UserControl
 				}
 				if (line.IsHighlighted())
 				{
-					ColorRD color = gtawl.cwndp(DefaultColors.SimpleHighlightGradient);
+					ColorRD color = ChartExtensions.ColorToRD(DefaultColors.SimpleHighlightGradient);
 					float widthIncrease = 0f;
 					// A highlighted line is drawn 2 px wider and blended 50% toward the highlight
 					// colour.
@@ -507,14 +507,14 @@ public sealed partial class LightningChart : UserControl
 					else
 					{
 						line.natjj = true;
-						color = gtawl.cwndp(DefaultColors.SimpleHighlightGradient);
+						color = ChartExtensions.ColorToRD(DefaultColors.SimpleHighlightGradient);
 						widthIncrease = 2f;
 					}
 					line.naucv = m_rd.MakeLineDrawData(new PointFloat[2]
 					{
 						new PointFloat(lmtkp, lineY),
 						new PointFloat(lmtct - lmtkr, lineY)
-					}, close: false, (float)(line.m_lineStyle.m_dWidth + widthIncrease), gtawl.cwndv(line.m_lineStyle.m_enumPattern), line.m_lineStyle.m_iPatternScale, (LineAntialias)line.m_lineStyle.m_enumAntiAliasing, line.m_lineStyle.natja.ivhfx(color, 50.0).ToArgb(), line.m_lineStyle.natjn, useShadow: true, round: false, intRound: true);
+					}, close: false, (float)(line.m_lineStyle.m_dWidth + widthIncrease), ChartExtensions.ToLineDash(line.m_lineStyle.m_enumPattern), line.m_lineStyle.m_iPatternScale, (LineAntialias)line.m_lineStyle.m_enumAntiAliasing, line.m_lineStyle.natja.CalculateGradient(color, 50.0).ToArgb(), line.m_lineStyle.natjn, useShadow: true, round: false, intRound: true);
 				}
 				else
 				{
@@ -523,7 +523,7 @@ public sealed partial class LightningChart : UserControl
 					{
 						new PointFloat(lmtkp, lineY),
 						new PointFloat(lmtct - lmtkr, lineY)
-					}, close: false, (float)line.m_lineStyle.m_dWidth, gtawl.cwndv(line.m_lineStyle.m_enumPattern), line.m_lineStyle.m_iPatternScale, (LineAntialias)line.m_lineStyle.m_enumAntiAliasing, line.m_lineStyle.natja.ToArgb(), line.m_lineStyle.natjn, useShadow: true, round: false, intRound: true);
+					}, close: false, (float)line.m_lineStyle.m_dWidth, ChartExtensions.ToLineDash(line.m_lineStyle.m_enumPattern), line.m_lineStyle.m_iPatternScale, (LineAntialias)line.m_lineStyle.m_enumAntiAliasing, line.m_lineStyle.natja.ToArgb(), line.m_lineStyle.natjn, useShadow: true, round: false, intRound: true);
 				}
 			}
 			RectangleRD lineClip = clipRect;
@@ -551,10 +551,10 @@ public sealed partial class LightningChart : UserControl
 			// mask is cleared with xwzck only after the line itself has been drawn.
 			if (line.m_aClipAreas != null)
 			{
-				m_rd.xwzau(lmtfs, 0);
-				m_rd.xwzcs(lmtke);
+				m_rd.ClearStencil(lmtfs, 0);
+				m_rd.DrawDataAsStencil(lmtke);
 				DrawData clipGeometry = ibitv(line, axisX.m_dMinimum, axisX.m_dMaximum, segmentTop, segmentHeight);
-				m_rd.xwzat(clipGeometry);
+				m_rd.ClearDataFromStencil(clipGeometry);
 				DrawData.Dispose(clipGeometry);
 			}
 			else
@@ -564,7 +564,7 @@ public sealed partial class LightningChart : UserControl
 			m_rd.DrawWithDrawData(line.naucv);
 			if (line.m_aClipAreas != null)
 			{
-				m_rd.xwzck();
+				m_rd.DisableLights();
 			}
 			// When the axis forces a rebuild, the geometry is used for this draw only and
 			// recreated on the next one.
@@ -689,24 +689,24 @@ public sealed partial class LightningChart : UserControl
 				{
 					drawBounds = bounds;
 				}
-				ColorRD savedColor = band.m_fill.natja;
-				ColorRD savedGradientColor = band.m_fill.natjg;
+				ColorRD savedColor = band.m_fill.m_color;
+				ColorRD savedGradientColor = band.m_fill.m_colorGradient;
 				ColorRD savedBitmapColor = band.m_fill.m_bitmapFill.natil;
 				if (band.IsHighlighted())
 				{
 					band.natjj = true;
 					if (band.m_mouseHighlight == Highlight.Blink)
 					{
-						band.m_fill.natja = band.m_fill.natja.ivhfx(lmtby, 40.0);
-						band.m_fill.natjg = band.m_fill.natjg.ivhfx(lmtby, 40.0);
+						band.m_fill.m_color = band.m_fill.m_color.CalculateGradient(lmtby, 40.0);
+						band.m_fill.m_colorGradient = band.m_fill.m_colorGradient.CalculateGradient(lmtby, 40.0);
 						band.m_fill.m_bitmapFill.natil = band.m_fill.m_bitmapFill.natil.ivhfx(lmtby, 40.0);
 						lmtcq++;
 					}
 					else
 					{
-						band.m_fill.natja = band.m_fill.natja.ivhfx(gtawl.cwndp(DefaultColors.SimpleHighlightGradient), 40.0);
-						band.m_fill.natjg = band.m_fill.natjg.ivhfx(gtawl.cwndp(DefaultColors.SimpleHighlightGradient), 40.0);
-						band.m_fill.m_bitmapFill.natil = band.m_fill.m_bitmapFill.natil.ivhfx(gtawl.cwndp(DefaultColors.SimpleHighlightGradient), 40.0);
+						band.m_fill.m_color = band.m_fill.m_color.CalculateGradient(ChartExtensions.ColorToRD(DefaultColors.SimpleHighlightGradient), 40.0);
+						band.m_fill.m_colorGradient = band.m_fill.m_colorGradient.CalculateGradient(ChartExtensions.ColorToRD(DefaultColors.SimpleHighlightGradient), 40.0);
+						band.m_fill.m_bitmapFill.natil = band.m_fill.m_bitmapFill.natil.ivhfx(ChartExtensions.ColorToRD(DefaultColors.SimpleHighlightGradient), 40.0);
 					}
 				}
 				else
@@ -730,8 +730,8 @@ public sealed partial class LightningChart : UserControl
 				// every colour change made above.
 				if (band.natjj)
 				{
-					band.m_fill.natja = savedColor;
-					band.m_fill.natjg = savedGradientColor;
+					band.m_fill.m_color = savedColor;
+					band.m_fill.m_colorGradient = savedGradientColor;
 					band.m_fill.m_bitmapFill.natil = savedBitmapColor;
 				}
 			}

@@ -18,6 +18,7 @@ using System.Xml.Serialization;
 using ElvaRo.WinForms.Charting.Views.ViewXY;
 using ElvaRo.WinForms.Charting.Views.ViewPolar;
 using ElvaRo.WinForms.Charting.Views.View3D;
+using MessageSeverity = ElvaRo.WPF.BindableCharting.MessageSeverity;
 
 namespace ElvaRo.WinForms.Charting
 {
@@ -42,7 +43,7 @@ namespace ElvaRo.WinForms.Charting
 			List<BatchTextDrawItem> slowPoints = new List<BatchTextDrawItem>();
 			List<BatchTextDrawItem> fastItems = new List<BatchTextDrawItem>(9);
 
-			RectangleRD originalVP = m_rd.xwzea();
+			RectangleRD originalVP = m_rd.GetClipRect();
 			RectangleRD extendedVP = ElvaRo.RenderingDefinitions.RectangleRD.cqfde(m_viewXY.natrc, originalVP);
 
 			if (m_viewXY.m_listChartEventMarkers != null)
@@ -187,7 +188,7 @@ namespace ElvaRo.WinForms.Charting
 			if (0 < slowLabels.Count)
 			{
 				m_rd.SetClipRect(ElvaRo.RenderingDefinitions.RectangleRD.Empty);
-				m_rd.xwzdb(slowLabels, false);
+				m_rd.DrawRotatedStringBatch(slowLabels, false);
 				m_rd.SetClipRect(originalVP);
 				foreach (var dispItem in slowLabels)
 					dispItem.Dispose();
@@ -195,14 +196,14 @@ namespace ElvaRo.WinForms.Charting
 			if (0 < fastItems.Count)
 			{
 				m_rd.SetClipRect(originalVP);
-				m_rd.xwzdb(fastItems, false);
+				m_rd.DrawRotatedStringBatch(fastItems, false);
 				foreach (var dispItem in fastItems)
 					dispItem.Dispose();
 			}
 			if (0 < slowPoints.Count)
 			{
 				m_rd.SetClipRect(extendedVP);
-				m_rd.xwzdb(slowPoints, false);
+				m_rd.DrawRotatedStringBatch(slowPoints, false);
 				m_rd.SetClipRect(originalVP);
 				foreach (var dispItem in slowPoints)
 					dispItem.Dispose();
@@ -292,7 +293,7 @@ namespace ElvaRo.WinForms.Charting
 			if (markers.Count > 0)
 
 			{
-				RectangleRD OriginalArea = m_rd.xwzea();
+				RectangleRD OriginalArea = m_rd.GetClipRect();
 				int graphWidth = ibitf();
 				float clipX = lmtkp;
 				float clipY = lmtct - lmtkr;
@@ -355,7 +356,7 @@ namespace ElvaRo.WinForms.Charting
 				if (0 < slowItems.Count)
 				{
 					m_rd.SetClipRect(ElvaRo.RenderingDefinitions.RectangleRD.Empty);
-					m_rd.xwzdb(slowItems, false);
+					m_rd.DrawRotatedStringBatch(slowItems, false);
 					foreach (var dispItem in slowItems)
 						dispItem.Dispose();
 				}
@@ -363,7 +364,7 @@ namespace ElvaRo.WinForms.Charting
 				if (0 < fastItems.Count)
 				{
 					m_rd.SetClipRect(OriginalArea);
-					m_rd.xwzdb(fastItems, false);
+					m_rd.DrawRotatedStringBatch(fastItems, false);
 					foreach (var dispItem in fastItems)
 						dispItem.Dispose();
 				}
@@ -408,7 +409,7 @@ namespace ElvaRo.WinForms.Charting
 			{
 				if (shape == Shape.Bitmap)
 				{
-					if (marker.srxsa < 0 || m_rd.xwzfe(marker.srxsa))
+					if (marker.srxsa < 0 || m_rd.IsTextureDisposed(marker.srxsa))
 					{
 						if (style.m_bitmapImage != null)
 							marker.srxsa = m_rd.CreateTexture(style.m_bitmapImage, style.m_iBitmapAlphaLevel);
@@ -427,7 +428,7 @@ namespace ElvaRo.WinForms.Charting
 					ColorRD savedColor5 = style.ifikz;
 					// Blink counts each highlighted draw in lmtcq and blends with lmtby instead of
 					// the default highlight gradient.
-					ColorRD highlightColor = gtawl.cwndp(DefaultColors.SimpleHighlightGradient);
+					ColorRD highlightColor = ChartExtensions.ColorToRD(DefaultColors.SimpleHighlightGradient);
 					if (marker.m_mouseHighlight == Highlight.Blink)
 					{
 						lmtcq++;
@@ -438,7 +439,7 @@ namespace ElvaRo.WinForms.Charting
 					style.m_color3 = style.m_color3.ivhfx(highlightColor, 50);
 					style.m_colorBorder = style.m_colorBorder.ivhfx(highlightColor, 50);
 					style.ifikz = style.ifikz.ivhfx(highlightColor, 50);
-					global::PointShapeData shapeData = gtawl.cwnck(style, (global::Shape)shape, marker.srxsa);
+					global::PointShapeData shapeData = ChartExtensions.ShapeSettingsFrom(style, (global::Shape)shape, marker.srxsa);
 					m_rd.UpdatePointShapeDrawData(ref marker.natpf, pixelX, pixelY, shapeData);
 					marker.nautu = pixelX;
 					marker.nautv = pixelY;
@@ -476,7 +477,7 @@ namespace ElvaRo.WinForms.Charting
 					if (marker.natpf == null || marker.natpf.VertexDataDirty || marker.nautu != pixelX || marker.nautv != pixelY)
 					{
 						// update the vertices for the shape
-						global::PointShapeData shapeData = gtawl.cwnck(style, (global::Shape)shape, marker.srxsa);
+						global::PointShapeData shapeData = ChartExtensions.ShapeSettingsFrom(style, (global::Shape)shape, marker.srxsa);
 						// Reuse the previous anchor only when the shape data matches the cached
 						// nautt and the old position lies within ±10,000,000 pixels. Otherwise the
 						// shape is anchored at the new pixel.
@@ -515,7 +516,7 @@ namespace ElvaRo.WinForms.Charting
 						m_rd.DrawWithDrawData(marker.natpf);
 						if (shape == Shape.Bitmap)
 						{
-							m_rd.xwzis(0, -1);
+							m_rd.SetTexture(0, -1);
 						}
 					}
 				}
@@ -698,7 +699,7 @@ namespace ElvaRo.WinForms.Charting
 				}
 
 
-				RectangleRD originalVP = m_rd.xwzea();
+				RectangleRD originalVP = m_rd.GetClipRect();
 				// The line viewport spans the graph width from lmtkp + 1 unless the marker's X
 				// axis has a segment, whose horizontal extent then replaces it. The previous
 				// viewport is restored after drawing.

@@ -17,6 +17,7 @@ using System.Threading;
 using System.Linq;
 using Microsoft.Win32;
 using ElvaRo.Licensing;
+using MessageSeverity = ElvaRo.WPF.BindableCharting.MessageSeverity;
 
 namespace ElvaRo.WinForms.Charting
 {

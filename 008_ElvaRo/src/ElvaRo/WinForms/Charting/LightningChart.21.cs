@@ -267,7 +267,7 @@ namespace ElvaRo.WinForms.Charting
                               false,
                               ElvaRo.RenderingDefinitions.RectangleRD.Empty,
                               m_title.m_dAngle,
-                              gtawl.cwnea(m_title.m_border.m_style),
+                              ChartExtensions.ToBorderKind(m_title.m_border.m_style),
                               (float)m_title.m_border.m_dWidth,
                               m_title.m_border.natir,
                               m_title.m_border.natis);

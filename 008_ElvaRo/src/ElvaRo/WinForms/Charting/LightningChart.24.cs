@@ -12,6 +12,7 @@ using ElvaRo.WinForms.Charting.Axes;
 using ElvaRo.WinForms.Charting.Titles;
 using ElvaRo.WinForms.Charting.SeriesXY;
 using ElvaRo.RenderingDefinitions;
+using MessageSeverity = ElvaRo.WPF.BindableCharting.MessageSeverity;
 
 
 namespace ElvaRo.WinForms.Charting
@@ -348,7 +349,7 @@ namespace ElvaRo.WinForms.Charting
 						axis.m_miniScale.m_labelY.natzp = this.lmtgt.Invoke(text, axis.m_miniScale.m_labelY.natjb);
 						ElvaRo.RenderingDefinitions.PointFloat center = this.ibimb(item, this.lmtgt);
 						ElvaRo.RenderingDefinitions.RectangleRD labelRect = new ElvaRo.RenderingDefinitions.RectangleRD(center.X - axis.m_miniScale.m_labelY.natzp.Width / 2f, center.Y - axis.m_miniScale.m_labelY.natzp.Height / 2f, axis.m_miniScale.m_labelY.natzp.Width, axis.m_miniScale.m_labelY.natzp.Height);
-						this.RenderRectangle(labelRect, new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f), axis.m_miniScale.m_labelY.m_fill, false, ElvaRo.RenderingDefinitions.RectangleRD.Empty, axis.m_miniScale.m_labelY.m_dAngle, gtawl.cwnea(axis.m_miniScale.m_labelY.m_border.m_style), (float)axis.m_miniScale.m_labelY.m_border.m_dWidth, axis.m_miniScale.m_labelY.m_border.natir, axis.m_miniScale.m_labelY.m_border.natis);
+						this.RenderRectangle(labelRect, new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f), axis.m_miniScale.m_labelY.m_fill, false, ElvaRo.RenderingDefinitions.RectangleRD.Empty, axis.m_miniScale.m_labelY.m_dAngle, ChartExtensions.ToBorderKind(axis.m_miniScale.m_labelY.m_border.m_style), (float)axis.m_miniScale.m_labelY.m_border.m_dWidth, axis.m_miniScale.m_labelY.m_border.natir, axis.m_miniScale.m_labelY.m_border.natis);
 					}
 				}
 			}
@@ -429,7 +430,7 @@ namespace ElvaRo.WinForms.Charting
 						axis.m_miniScale.m_labelX.natzp = this.lmtlq.dyclq(text, axis.m_miniScale.m_labelX.natjb);
 						ElvaRo.RenderingDefinitions.PointFloat center = this.ibimb(item, this.lmtgt);
 						ElvaRo.RenderingDefinitions.RectangleRD labelRect = new ElvaRo.RenderingDefinitions.RectangleRD(center.X - axis.m_miniScale.m_labelX.natzp.Width / 2f, center.Y - axis.m_miniScale.m_labelX.natzp.Height / 2f, axis.m_miniScale.m_labelX.natzp.Width, axis.m_miniScale.m_labelX.natzp.Height);
-						this.RenderRectangle(labelRect, new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f), axis.m_miniScale.m_labelX.m_fill, false, ElvaRo.RenderingDefinitions.RectangleRD.Empty, axis.m_miniScale.m_labelX.m_dAngle, gtawl.cwnea(axis.m_miniScale.m_labelX.m_border.m_style), (float)axis.m_miniScale.m_labelX.m_border.m_dWidth, axis.m_miniScale.m_labelX.m_border.natir, axis.m_miniScale.m_labelX.m_border.natis);
+						this.RenderRectangle(labelRect, new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f), axis.m_miniScale.m_labelX.m_fill, false, ElvaRo.RenderingDefinitions.RectangleRD.Empty, axis.m_miniScale.m_labelX.m_dAngle, ChartExtensions.ToBorderKind(axis.m_miniScale.m_labelX.m_border.m_style), (float)axis.m_miniScale.m_labelX.m_border.m_dWidth, axis.m_miniScale.m_labelX.m_border.natir, axis.m_miniScale.m_labelX.m_border.natis);
 					}
 				}
 			}
@@ -645,16 +646,16 @@ namespace ElvaRo.WinForms.Charting
 				if (angle % 90.0 == 0.0 && rotationOrigin.X == 0.5 && rotationOrigin.Y == 0.5)
 				{
 					// Full2Color passes natja as both colours.
-					gradient = this.lmtlq.dyckt(rect, angle, fill.natja, (fill.m_enumGradientFillType == GradientFillType.Full2Color) ? fill.natja : fill.natjg, gradientAngle);
+					gradient = this.lmtlq.dyckt(rect, angle, fill.m_color, (fill.m_enumGradientFillType == GradientFillType.Full2Color) ? fill.m_color : fill.m_colorGradient, gradientAngle);
 				}
 				else
 				{
-					gradient = this.lmtlq.dycku(transformOrigin, center, width, height, (float)angle, fill.natja, (fill.m_enumGradientFillType == GradientFillType.Full2Color) ? fill.natja : fill.natjg);
+					gradient = this.lmtlq.dycku(transformOrigin, center, width, height, (float)angle, fill.m_color, (fill.m_enumGradientFillType == GradientFillType.Full2Color) ? fill.m_color : fill.m_colorGradient);
 				}
 			}
 			else
 			{
-				gradient = this.lmtlq.dyckt(rect, 0.0, fill.natja, (fill.m_enumGradientFillType == GradientFillType.Full2Color) ? fill.natja : fill.natjg, gradientAngle);
+				gradient = this.lmtlq.dyckt(rect, 0.0, fill.m_color, (fill.m_enumGradientFillType == GradientFillType.Full2Color) ? fill.m_color : fill.m_colorGradient, gradientAngle);
 			}
 			this.lmtlq.dyckj(gradient, true);
 		}

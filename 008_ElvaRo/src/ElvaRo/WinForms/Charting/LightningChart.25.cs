@@ -536,7 +536,7 @@ namespace ElvaRo.WinForms.Charting
         }
 
         /// <summary>
-        /// Applies gtawl.cwncw with mfrhu and 50.0 to each element in place. Each call touches only
+        /// Applies ChartExtensions.BlendPacked with mfrhu and 50.0 to each element in place. Each call touches only
         /// its own index.
         /// </summary>
         private sealed class dgjtr
@@ -546,7 +546,7 @@ namespace ElvaRo.WinForms.Charting
 
             internal void byiqr(int index)
             {
-                this.mfrht[index] = gtawl.cwncw(this.mfrht[index], this.mfrhu, 50.0);
+                this.mfrht[index] = ChartExtensions.BlendPacked(this.mfrht[index], this.mfrhu, 50.0);
             }
         }
 
@@ -566,7 +566,7 @@ namespace ElvaRo.WinForms.Charting
 
             internal void bpqfl(int index)
             {
-                this.kkjac.lsouc[index] = gtawl.cwncw(this.kkjac.lsouc[index], this.kkjab, 50.0);
+                this.kkjac.lsouc[index] = ChartExtensions.BlendPacked(this.kkjac.lsouc[index], this.kkjab, 50.0);
             }
         }
 
@@ -577,7 +577,7 @@ namespace ElvaRo.WinForms.Charting
 
             internal void tubkz(int index)
             {
-                this.iwvto.lsoud[index] = gtawl.cwncw(this.iwvto.lsoud[index], this.iwvtn, 50.0);
+                this.iwvto.lsoud[index] = ChartExtensions.BlendPacked(this.iwvto.lsoud[index], this.iwvtn, 50.0);
             }
         }
 

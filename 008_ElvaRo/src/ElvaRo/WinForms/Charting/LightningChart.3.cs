@@ -101,7 +101,7 @@ namespace ElvaRo.WinForms.Charting
 			}
 			// The caller's clip rectangle is saved here and restored at the end, so the bar can
 			// draw outside the plot margins.
-			RectangleRD rectTemp = m_rd.xwzea(); 
+			RectangleRD rectTemp = m_rd.GetClipRect(); 
 			m_rd.SetClipRect(new RectangleRD(0, 0, lmtct, lmtcs));
 			scrollBar.natll = new ElvaRo.RenderingDefinitions.RectangleRD(iX, iY, lockowidth, dHeight);
 			// The outline is built once and kept in natlk. It is offset by half the line width,
@@ -122,7 +122,7 @@ namespace ElvaRo.WinForms.Charting
 					dHeight + 2 * lfBorderExtent + (float)scrollBar.m_lineStyle.m_dWidth), 
 					true,
 					(float)scrollBar.m_lineStyle.m_dWidth,
-					gtawl.cwndv(scrollBar.m_lineStyle.m_enumPattern),
+					ChartExtensions.ToLineDash(scrollBar.m_lineStyle.m_enumPattern),
 					scrollBar.m_lineStyle.m_iPatternScale,
 					(LineAntialias)scrollBar.m_lineStyle.m_enumAntiAliasing,
 					scrollBar.m_lineStyle.natja.ToArgb(),
@@ -137,14 +137,14 @@ namespace ElvaRo.WinForms.Charting
 					scrollBar.m_buttonOptions.m_buttonShape.natir = lrgbButtonColor2;
 					scrollBar.m_buttonOptions.m_buttonShape.natis = lrgbButtonColor1;
 				}
-				m_rd.MakeShapeListDrawData(ref scrollBar.natlf, new ElvaRo.RenderingDefinitions.PointFloat[] { new ElvaRo.RenderingDefinitions.PointFloat(iX + lbtnWidth / 2f, iButtonY + lbtnHeight / 2f)}, gtawl.cwnch(scrollBar.m_buttonOptions.m_buttonShape), false, false, null, PointColoringTarget.Off);
+				m_rd.MakeShapeListDrawData(ref scrollBar.natlf, new ElvaRo.RenderingDefinitions.PointFloat[] { new ElvaRo.RenderingDefinitions.PointFloat(iX + lbtnWidth / 2f, iButtonY + lbtnHeight / 2f)}, ChartExtensions.ToShapeSettings(scrollBar.m_buttonOptions.m_buttonShape), false, false, null, PointColoringTarget.Off);
 				scrollBar.m_buttonOptions.m_buttonShape.natir = lrgbButtonColor1;
 				scrollBar.m_buttonOptions.m_buttonShape.natis = lrgbButtonColor2;				
 				if(scrollBar.natle == ScrollBarBase.xapax.dtpgp && scrollBar.natld == ScrollBarBase.xapaw.qamdo) {
 					scrollBar.m_buttonOptions.m_buttonShape.natir = lrgbButtonColor2;
 					scrollBar.m_buttonOptions.m_buttonShape.natis = lrgbButtonColor1;
 				}
-				m_rd.MakeShapeListDrawData(ref scrollBar.natlg, new ElvaRo.RenderingDefinitions.PointFloat[] { new ElvaRo.RenderingDefinitions.PointFloat(iX + lockowidth - lbtnWidth / 2f, iButtonY + lbtnHeight / 2f)}, gtawl.cwnch(scrollBar.m_buttonOptions.m_buttonShape), false, false, null, PointColoringTarget.Off);
+				m_rd.MakeShapeListDrawData(ref scrollBar.natlg, new ElvaRo.RenderingDefinitions.PointFloat[] { new ElvaRo.RenderingDefinitions.PointFloat(iX + lockowidth - lbtnWidth / 2f, iButtonY + lbtnHeight / 2f)}, ChartExtensions.ToShapeSettings(scrollBar.m_buttonOptions.m_buttonShape), false, false, null, PointColoringTarget.Off);
 				scrollBar.m_buttonOptions.m_buttonShape.natir = lrgbButtonColor1;
 				scrollBar.m_buttonOptions.m_buttonShape.natis = lrgbButtonColor2;
 								
@@ -164,9 +164,9 @@ namespace ElvaRo.WinForms.Charting
 				// A bitmap symbol is loaded again when it has no handle or when xwzfe reports true
 				// for the current one.
 				if(scrollBar.m_buttonOptions.m_symbol.m_enumShape == Shape.Bitmap)
-					if(scrollBar.m_buttonOptions.m_symbol.natip < 0 || m_rd.xwzfe(scrollBar.m_buttonOptions.m_symbol.natip))
+					if(scrollBar.m_buttonOptions.m_symbol.natip < 0 || m_rd.IsTextureDisposed(scrollBar.m_buttonOptions.m_symbol.natip))
 						scrollBar.m_buttonOptions.m_symbol.natip = m_rd.CreateTexture(scrollBar.m_buttonOptions.m_symbol.natiq, scrollBar.m_buttonOptions.m_symbol.m_iBitmapAlphaLevel);
-				m_rd.MakeShapeListDrawData(ref scrollBar.natlh, new ElvaRo.RenderingDefinitions.PointFloat[] { new ElvaRo.RenderingDefinitions.PointFloat(iX + lbtnWidth / 2f + offsetX, iButtonY + lbtnHeight / 2f + offsetY)}, gtawl.cwnch(scrollBar.m_buttonOptions.m_symbol), false, false, null, PointColoringTarget.Off);
+				m_rd.MakeShapeListDrawData(ref scrollBar.natlh, new ElvaRo.RenderingDefinitions.PointFloat[] { new ElvaRo.RenderingDefinitions.PointFloat(iX + lbtnWidth / 2f + offsetX, iButtonY + lbtnHeight / 2f + offsetY)}, ChartExtensions.ToShapeSettings(scrollBar.m_buttonOptions.m_symbol), false, false, null, PointColoringTarget.Off);
 				scrollBar.m_buttonOptions.m_symbol.m_dAngle = symbolAngle;
 				offsetX = 0;
 				offsetY = 0;
@@ -174,7 +174,7 @@ namespace ElvaRo.WinForms.Charting
 					offsetX = 1;
 					offsetY = 1;
 				}
-				m_rd.MakeShapeListDrawData(ref scrollBar.natli, new ElvaRo.RenderingDefinitions.PointFloat[] { new ElvaRo.RenderingDefinitions.PointFloat(iX + lockowidth - lbtnWidth / 2f + offsetX, iButtonY + lbtnHeight / 2f + offsetY)}, gtawl.cwnch(scrollBar.m_buttonOptions.m_symbol), false, false, null, PointColoringTarget.Off);
+				m_rd.MakeShapeListDrawData(ref scrollBar.natli, new ElvaRo.RenderingDefinitions.PointFloat[] { new ElvaRo.RenderingDefinitions.PointFloat(iX + lockowidth - lbtnWidth / 2f + offsetX, iButtonY + lbtnHeight / 2f + offsetY)}, ChartExtensions.ToShapeSettings(scrollBar.m_buttonOptions.m_symbol), false, false, null, PointColoringTarget.Off);
 			}
 			if(scrollBar.natlj == null) {
 				ColorRD lrgbButtonColor1 = scrollBar.m_scrollThumbOptions.m_buttonShape.natir;
@@ -186,7 +186,7 @@ namespace ElvaRo.WinForms.Charting
 				}
 				// The thumb center uses the drawn length including the 10 px minimum, with integer
 				// halving.
-				m_rd.MakeShapeListDrawData(ref scrollBar.natlj, new ElvaRo.RenderingDefinitions.PointFloat[] { new ElvaRo.RenderingDefinitions.PointFloat(iThumbX + iMinThumbWidth / 2, iThumbY + iThumbHeight / 2)}, gtawl.cwnch(scrollBar.m_scrollThumbOptions.m_buttonShape), false, false, null, PointColoringTarget.Off);
+				m_rd.MakeShapeListDrawData(ref scrollBar.natlj, new ElvaRo.RenderingDefinitions.PointFloat[] { new ElvaRo.RenderingDefinitions.PointFloat(iThumbX + iMinThumbWidth / 2, iThumbY + iThumbHeight / 2)}, ChartExtensions.ToShapeSettings(scrollBar.m_scrollThumbOptions.m_buttonShape), false, false, null, PointColoringTarget.Off);
 				if(highlightThumb) {
 					scrollBar.m_scrollThumbOptions.m_buttonShape.natir = lrgbButtonColor1;
 					scrollBar.m_scrollThumbOptions.m_buttonShape.natis = lrgbButtonColor2;
@@ -306,7 +306,7 @@ namespace ElvaRo.WinForms.Charting
 				scrollBar.m_scrollThumbOptions.m_buttonShape.m_dHeight = iThumbHeight - 2*lscrollThumb;
 				iThumbX        = iX;
 			}
-			RectangleRD rectTemp = m_rd.xwzea(); 
+			RectangleRD rectTemp = m_rd.GetClipRect(); 
 			m_rd.SetClipRect(new RectangleRD(0, 0, lmtct, lmtcs));
 			scrollBar.natll = new ElvaRo.RenderingDefinitions.RectangleRD(iX, iY, lockowidth, dHeight);
 			if(scrollBar.natlc && (scrollBar.natlk == null)) {
@@ -324,7 +324,7 @@ namespace ElvaRo.WinForms.Charting
 					dHeight + 2 * lfBorderExtent + (float)scrollBar.m_lineStyle.m_dWidth), 
 					true,
 					(float)scrollBar.m_lineStyle.m_dWidth,
-					gtawl.cwndv(scrollBar.m_lineStyle.m_enumPattern),
+					ChartExtensions.ToLineDash(scrollBar.m_lineStyle.m_enumPattern),
 					scrollBar.m_lineStyle.m_iPatternScale,
 					(LineAntialias)scrollBar.m_lineStyle.m_enumAntiAliasing,
 					scrollBar.m_lineStyle.natja.ToArgb(),
@@ -337,14 +337,14 @@ namespace ElvaRo.WinForms.Charting
 					scrollBar.m_buttonOptions.m_buttonShape.natir = lrgbButtonColor2;
 					scrollBar.m_buttonOptions.m_buttonShape.natis = lrgbButtonColor1;
 				}
-				m_rd.MakeShapeListDrawData(ref scrollBar.natlf, new ElvaRo.RenderingDefinitions.PointFloat[] { new ElvaRo.RenderingDefinitions.PointFloat(iX + lockowidth / 2f, iButtonH1 + lbtnHeight / 2f)}, gtawl.cwnch(scrollBar.m_buttonOptions.m_buttonShape), false, false, null, PointColoringTarget.Off);
+				m_rd.MakeShapeListDrawData(ref scrollBar.natlf, new ElvaRo.RenderingDefinitions.PointFloat[] { new ElvaRo.RenderingDefinitions.PointFloat(iX + lockowidth / 2f, iButtonH1 + lbtnHeight / 2f)}, ChartExtensions.ToShapeSettings(scrollBar.m_buttonOptions.m_buttonShape), false, false, null, PointColoringTarget.Off);
 				scrollBar.m_buttonOptions.m_buttonShape.natir = lrgbButtonColor1;
 				scrollBar.m_buttonOptions.m_buttonShape.natis = lrgbButtonColor2;				
 				if(scrollBar.natle == ScrollBarBase.xapax.dtpgp && scrollBar.natld == ScrollBarBase.xapaw.qamdo) {
 					scrollBar.m_buttonOptions.m_buttonShape.natir = lrgbButtonColor2;
 					scrollBar.m_buttonOptions.m_buttonShape.natis = lrgbButtonColor1;
 				}
-				m_rd.MakeShapeListDrawData(ref scrollBar.natlg, new ElvaRo.RenderingDefinitions.PointFloat[] { new ElvaRo.RenderingDefinitions.PointFloat(iX + lockowidth / 2f, iButtonH2 + lbtnHeight / 2f)}, gtawl.cwnch(scrollBar.m_buttonOptions.m_buttonShape), false, false, null, PointColoringTarget.Off);
+				m_rd.MakeShapeListDrawData(ref scrollBar.natlg, new ElvaRo.RenderingDefinitions.PointFloat[] { new ElvaRo.RenderingDefinitions.PointFloat(iX + lockowidth / 2f, iButtonH2 + lbtnHeight / 2f)}, ChartExtensions.ToShapeSettings(scrollBar.m_buttonOptions.m_buttonShape), false, false, null, PointColoringTarget.Off);
 				scrollBar.m_buttonOptions.m_buttonShape.natir = lrgbButtonColor1;
 				scrollBar.m_buttonOptions.m_buttonShape.natis = lrgbButtonColor2;
 			}
@@ -358,9 +358,9 @@ namespace ElvaRo.WinForms.Charting
 					offsetY = 1;
 				}
 				if(scrollBar.m_buttonOptions.m_symbol.m_enumShape == Shape.Bitmap)
-					if(scrollBar.m_buttonOptions.m_symbol.natip < 0 || m_rd.xwzfe(scrollBar.m_buttonOptions.m_symbol.natip))
+					if(scrollBar.m_buttonOptions.m_symbol.natip < 0 || m_rd.IsTextureDisposed(scrollBar.m_buttonOptions.m_symbol.natip))
 						scrollBar.m_buttonOptions.m_symbol.natip = m_rd.CreateTexture(scrollBar.m_buttonOptions.m_symbol.natiq, scrollBar.m_buttonOptions.m_symbol.m_iBitmapAlphaLevel);
-				m_rd.MakeShapeListDrawData(ref scrollBar.natlh, new ElvaRo.RenderingDefinitions.PointFloat[] { new ElvaRo.RenderingDefinitions.PointFloat(iX + lockowidth / 2f + offsetX, iButtonH1 + lbtnHeight / 2f + offsetY)}, gtawl.cwnch(scrollBar.m_buttonOptions.m_symbol), false, false, null, PointColoringTarget.Off);
+				m_rd.MakeShapeListDrawData(ref scrollBar.natlh, new ElvaRo.RenderingDefinitions.PointFloat[] { new ElvaRo.RenderingDefinitions.PointFloat(iX + lockowidth / 2f + offsetX, iButtonH1 + lbtnHeight / 2f + offsetY)}, ChartExtensions.ToShapeSettings(scrollBar.m_buttonOptions.m_symbol), false, false, null, PointColoringTarget.Off);
 				scrollBar.m_buttonOptions.m_symbol.m_dAngle = symbolAngle;
 				offsetX = 0;
 				offsetY = 0;
@@ -368,7 +368,7 @@ namespace ElvaRo.WinForms.Charting
 					offsetX = 1;
 					offsetY = 1;
 				}
-				m_rd.MakeShapeListDrawData(ref scrollBar.natli, new ElvaRo.RenderingDefinitions.PointFloat[] { new ElvaRo.RenderingDefinitions.PointFloat(iX + lockowidth / 2f + offsetX, iButtonH2 + lbtnHeight / 2f + offsetY)}, gtawl.cwnch(scrollBar.m_buttonOptions.m_symbol), false, false, null, PointColoringTarget.Off);
+				m_rd.MakeShapeListDrawData(ref scrollBar.natli, new ElvaRo.RenderingDefinitions.PointFloat[] { new ElvaRo.RenderingDefinitions.PointFloat(iX + lockowidth / 2f + offsetX, iButtonH2 + lbtnHeight / 2f + offsetY)}, ChartExtensions.ToShapeSettings(scrollBar.m_buttonOptions.m_symbol), false, false, null, PointColoringTarget.Off);
 			}
 			if(scrollBar.natlj == null) {
 				ColorRD lrgbButtonColor1 = scrollBar.m_scrollThumbOptions.m_buttonShape.natir;
@@ -379,7 +379,7 @@ namespace ElvaRo.WinForms.Charting
 					scrollBar.m_scrollThumbOptions.m_buttonShape.natis = lrgbButtonColor1;
 				}
 				// The thumb is centered on the bar's axis whatever its own width is.
-				m_rd.MakeShapeListDrawData(ref scrollBar.natlj, new ElvaRo.RenderingDefinitions.PointFloat[] { new ElvaRo.RenderingDefinitions.PointFloat(iThumbX + lockowidth / 2f, iThumbY + iThumbHeight / 2)}, gtawl.cwnch(scrollBar.m_scrollThumbOptions.m_buttonShape), false, false, null, PointColoringTarget.Off);
+				m_rd.MakeShapeListDrawData(ref scrollBar.natlj, new ElvaRo.RenderingDefinitions.PointFloat[] { new ElvaRo.RenderingDefinitions.PointFloat(iThumbX + lockowidth / 2f, iThumbY + iThumbHeight / 2)}, ChartExtensions.ToShapeSettings(scrollBar.m_scrollThumbOptions.m_buttonShape), false, false, null, PointColoringTarget.Off);
 				if(highlightThumb) {
 					scrollBar.m_scrollThumbOptions.m_buttonShape.natir = lrgbButtonColor1;
 					scrollBar.m_scrollThumbOptions.m_buttonShape.natis = lrgbButtonColor2;
@@ -424,7 +424,7 @@ namespace ElvaRo.WinForms.Charting
 			ElvaRo.WinForms.Charting.Views.ViewXY.ViewXY viewXY = view as ElvaRo.WinForms.Charting.Views.ViewXY.ViewXY; 
 			// ViewXY views use natrc as the message area, and other views use natoh.
 			RectangleRD rect = viewXY != null ? viewXY.natrc : view.natoh; 
-			RectangleRD rt = m_rd.xwzea();
+			RectangleRD rt = m_rd.GetClipRect();
 			try
 			{
 				m_rd.SetClipRect(rect);
@@ -451,8 +451,8 @@ namespace ElvaRo.WinForms.Charting
 				// The box is padded by 6 px on each side. For example, 100x20 text gives a 112x32
 				// box, with the text drawn at x+6, y+6.
 				int num = 6;
-				m_rd.xwzcy(new PointFloat(0f, 0f), new PointFloat(x, y), new SizeFloat(ltpti.X + 2 * num, ltpti.Y + 2 * num), gtawl.cwndp(lmtgw.BackgroundColor), gtawl.cwndp(lmtgw.BackgroundColor), BoxSurfaceType.Flat, 0.0, PointColoringTarget.Off, 1f, ColorRD.DimGray, ColorRD.DimGray);
-				m_rd.xwzdf(text, new PointFloat(x + num, y + num), lmtgw.natjd, gtawl.cwndp(lmtgw.ForegroundColor), TextAlignment.Near, TextAlignment.Near);
+				m_rd.DrawRotatedRectBordered(new PointFloat(0f, 0f), new PointFloat(x, y), new SizeFloat(ltpti.X + 2 * num, ltpti.Y + 2 * num), ChartExtensions.ColorToRD(lmtgw.BackgroundColor), ChartExtensions.ColorToRD(lmtgw.BackgroundColor), BoxSurfaceType.Flat, 0.0, PointColoringTarget.Off, 1f, ColorRD.DimGray, ColorRD.DimGray);
+				m_rd.DrawString(text, new PointFloat(x + num, y + num), lmtgw.natjd, ChartExtensions.ColorToRD(lmtgw.ForegroundColor), TextAlignment.Near, TextAlignment.Near);
 			}
 			finally
 			{

@@ -445,14 +445,14 @@ namespace ElvaRo.WinForms.Charting
 
 			// A cursor that has not yet been attached to a chart is attached to this one before
 			// its position is updated.
-			if (cursor.m_chart == null)
+			if (cursor.m_Chart == null)
 			{
-				cursor.m_chart = this;
+				cursor.m_Chart = this;
 			}
 
 			// Order matters: the cursor position is updated, then the cursor values are
 			// recalculated, then the display position that depends on them.
-			cursor.UpdateCursorPosition(cursor.m_chart);
+			cursor.UpdateCursorPosition(cursor.m_Chart);
 			cursor.RecalcCursor(m_rd, scrPoint);
 			cursor.RecalcCursorDisplayPosition(m_rd);
 		}

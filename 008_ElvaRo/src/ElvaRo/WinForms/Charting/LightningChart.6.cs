@@ -15,13 +15,13 @@ namespace ElvaRo.WinForms.Charting
         /// </summary>
         private void ibipe(out System.Collections.Generic.List<BatchTextDrawItem> dxsxw)
         {
-            m_rd.xwzcj();
-            m_rd.xwziu(global::gtare.oghrl, lmtbs.m_camera.natue);
-            m_rd.xwziu(global::gtare.oghrm, lmtbs.m_camera.natuh);
+            m_rd.DisableAuxDepthStencilSurface();
+            m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.View, lmtbs.m_camera.natue);
+            m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.Projection, lmtbs.m_camera.natuh);
             // The same setting is switched to dlhno at the end of the method, so everything
             // between runs with dlhnm.
-            m_rd.xwzim<global::gtarb>(global::gtaqz.CullMode, global::gtarb.dlhnm);
-            m_rd.xwzih(lmtbs.natyp);
+            m_rd.SetRenderState<global::gtarb>(ElvaRo.RenderingDefinitions.RenderState.CullMode, global::gtarb.dlhnm);
+            m_rd.SetMaterial(lmtbs.natyp);
             System.Collections.Generic.List<global::BatchTextDrawItem> list1, list2, list3, list4;
             System.Collections.Generic.List<global::BatchTextDrawItem> textLists, crosshairTextLists;
             global::BatchTextDrawItem slAxis, slCrosshair;
@@ -147,7 +147,7 @@ namespace ElvaRo.WinForms.Charting
 
             dxsxw = list1;
 
-            m_rd.xwzim<global::gtarb>(global::gtaqz.CullMode, global::gtarb.dlhno);
+            m_rd.SetRenderState<global::gtarb>(ElvaRo.RenderingDefinitions.RenderState.CullMode, global::gtarb.dlhno);
         }
 	}
 }

@@ -4,6 +4,7 @@ using System.Windows.Forms;
 using ElvaRo.WinForms.Charting.Axes;
 using ElvaRo.RenderingDefinitions;
 using SharpDX;
+using MessageSeverity = ElvaRo.WPF.BindableCharting.MessageSeverity;
 namespace ElvaRo.WinForms.Charting
 {
     public sealed partial class LightningChart : UserControl, IChartNode, IChartNodeInt, IDisposable
@@ -153,7 +154,7 @@ namespace ElvaRo.WinForms.Charting
 
                 // The three buffers created here belong to this call until the end of the rebuild,
                 // where they replace the buffers cached on the axis after those are released.
-                m_rd.xwzen(lAxisColor1, lAxisColor2, lAxisColor3, lSegmentCount,
+                m_rd.Initialize3DAxisDrawData(lAxisColor1, lAxisColor2, lAxisColor3, lSegmentCount,
                  axis.m_bReversed, out lrftAxisDrawing, out lRDclrAxisDrawing,
                  out lRDrtfRectangle);
 
@@ -1188,7 +1189,7 @@ namespace ElvaRo.WinForms.Charting
                     out lBoundsMin, out lBoundsMax);
 
                 // draw axis line.
-                m_rd.xwzep(ref lrftAxisDrawing, ref lArrayIndex, ref lAxisCorner1,
+                m_rd.Update3DAxisPosition(ref lrftAxisDrawing, ref lArrayIndex, ref lAxisCorner1,
                     ref lAxisCorner2, ref lAxisCorner3, ref lAxisCorner4,
                     ref lmtbs.m_camera.natug, lbDrawFlag);
 
@@ -1205,7 +1206,7 @@ namespace ElvaRo.WinForms.Charting
                     lArrayIndex = 0; //nullify
 
                     // Draw axis cursorHandles
-                    m_rd.xwzeq(ref lRDclrAxisDrawing, ref lArrayIndex,
+                    m_rd.Update3DAxisNibPosition(ref lRDclrAxisDrawing, ref lArrayIndex,
                    ref lHandleCorner1, ref lHandleCorner2,
                    ref lHandleCorner3, ref lHandleCorner4,
                    ref lmtbs.m_camera.natug, lbDrawFlag);
@@ -1232,7 +1233,7 @@ namespace ElvaRo.WinForms.Charting
                     lArrayIndex = 0; //nullify
 
                     // Draw axis cursorHandles
-                    m_rd.xwzeq(ref lRDrtfRectangle, ref lArrayIndex,
+                    m_rd.Update3DAxisNibPosition(ref lRDrtfRectangle, ref lArrayIndex,
                    ref lRectCorner1, ref lRectCorner2,
                    ref lRectCorner3, ref lRectCorner4,
                    ref lmtbs.m_camera.natug, lbDrawFlag);
@@ -1505,7 +1506,7 @@ namespace ElvaRo.WinForms.Charting
 
                 // nauwx is sized for lrfclength vertices. lrftcount below counts only the vertices
                 // actually written.
-                m_rd.xwzeo(lrfclength, global::gtary.epdqy, ref axis.nauwx);
+                m_rd.Initialize3DVertices(lrfclength, global::gtary.epdqy, ref axis.nauwx);
 
                 int lrftcount = 0;
 
@@ -1539,7 +1540,7 @@ namespace ElvaRo.WinForms.Charting
                 // after the loop.
                 if (0 < lAxisCoordinateCount)
                 {
-                    m_rd.xwzjw(m_view3D.natog);
+                    m_rd.SetViewPort(m_view3D.natog);
 
                     m_view3D.ysdal();
 
@@ -1641,11 +1642,11 @@ namespace ElvaRo.WinForms.Charting
                                 // Each endpoint goes into ldrfDivPositionsLvl3 at lrftcount before
                                 // xwzer advances that index, so the two arrays stay index-aligned.
                                 ldrfDivPositionsLvl3[lrftcount] = One;
-                                m_rd.xwzer(ref axis.nauwx, ref lrftcount,
+                                m_rd.Update3DDrawDataPoint(ref axis.nauwx, ref lrftcount,
                                     ref One, lheltc.natja.ToArgb());
 
                                 ldrfDivPositionsLvl3[lrftcount] = Two;
-                                m_rd.xwzer(ref axis.nauwx, ref lrftcount,
+                                m_rd.Update3DDrawDataPoint(ref axis.nauwx, ref lrftcount,
                                     ref Two, lheltc.natja.ToArgb());
                             }
                             else
@@ -1670,8 +1671,8 @@ namespace ElvaRo.WinForms.Charting
                                 lMajorTickEnd.Z + lShiftZ), 0.5f);
 
                             // Regular ticks all use the major style colour.
-                            m_rd.xwzer(ref axis.nauwx, ref lrftcount, ref One, lintForeground);
-                            m_rd.xwzer(ref axis.nauwx, ref lrftcount, ref Two, lintForeground);
+                            m_rd.Update3DDrawDataPoint(ref axis.nauwx, ref lrftcount, ref One, lintForeground);
+                            m_rd.Update3DDrawDataPoint(ref axis.nauwx, ref lrftcount, ref Two, lintForeground);
                         }
                         #endregion
                         if (axis.m_bLabelsVisible)
@@ -1706,13 +1707,13 @@ namespace ElvaRo.WinForms.Charting
                             {
                                 bpnt1 = One + btrans1;
 
-                                pnt1 = global::gtawl.cwnaw(lmtbs.ysdat(Two, false));
+                                pnt1 = ChartExtensions.Vector2ToPointRD(lmtbs.ysdat(Two, false));
                             }
                             else
                             {
                                 bpnt1 = Two + btrans1;
 
-                                pnt1 = global::gtawl.cwnaw(lmtbs.ysdat(One, false));
+                                pnt1 = ChartExtensions.Vector2ToPointRD(lmtbs.ysdat(One, false));
                             }
 
                             bpnt2 = lmtbs.ysdat(bpnt1, false);
@@ -1740,7 +1741,7 @@ namespace ElvaRo.WinForms.Charting
 
                 if (0 < lAxisCoordinateCount)
                 {
-                    m_rd.xwzjw(m_view3D.natog);
+                    m_rd.SetViewPort(m_view3D.natog);
 
                     m_view3D.ysdal();
 
@@ -1750,7 +1751,7 @@ namespace ElvaRo.WinForms.Charting
                 // For custom ticks, when xwzee() returns 11, nauwx is replaced by a buffer built
                 // from ldrfDivPositionsLvl3 with one colour per vertex. The old buffer is released
                 // with cwnai before its reference is overwritten.
-                if (axis.m_bCustomTicksEnabled && m_rd.xwzee() == 11)
+                if (axis.m_bCustomTicksEnabled && m_rd.GetDirectX() == 11)
                 {
                     ColorRD[] tmppixcolors = new ColorRD[ldrfDivPositionsLvl3.Length];
                     // Each kept tick colour is written twice, once per endpoint: colours [a, b]
@@ -1762,12 +1763,12 @@ namespace ElvaRo.WinForms.Charting
                         tmppixcolors[zz * 2 + 1] = (ColorRD)lintDivPositionsColors[zz];
                     }
 
-                    global::ElvaRo.RenderingEngine.DrawData tmppix = m_rd.xwzgk(ldrfDivPositionsLvl3, true,
+                    global::ElvaRo.RenderingEngine.DrawData tmppix = m_rd.MakeLineDrawData3D(ldrfDivPositionsLvl3, true,
                             1f, global::gtasb.gnode, global::LinePattern.Solid,
                             1, global::LineAntialias.bvrat,
                             tmppixcolors, global::gtasd.nkutr);
 
-                    global::gtawl.cwnai(axis.nauwx);
+                    ChartExtensions.SafeDispose(axis.nauwx);
 
                     axis.nauwx = tmppix;
                 }
@@ -1784,7 +1785,7 @@ namespace ElvaRo.WinForms.Charting
                     lArrayIndex = axis.nauxb.Length;
                     lrfclength = lArrayIndex * 2;
 
-                    m_rd.xwzeo(lrfclength, global::gtary.epdqy, ref axis.nauwy);
+                    m_rd.Initialize3DVertices(lrfclength, global::gtary.epdqy, ref axis.nauwy);
 
                     double temp;
 
@@ -1821,8 +1822,8 @@ namespace ElvaRo.WinForms.Charting
                                 lMinorTickEnd.Y + lShiftY,
                                 lMinorTickEnd.Z + lShiftZ), 0.5f);
 
-                            m_rd.xwzer(ref axis.nauwy, ref lintLength, ref One, lintForeground);
-                            m_rd.xwzer(ref axis.nauwy, ref lintLength, ref Two, lintForeground);
+                            m_rd.Update3DDrawDataPoint(ref axis.nauwy, ref lintLength, ref One, lintForeground);
+                            m_rd.Update3DDrawDataPoint(ref axis.nauwy, ref lintLength, ref Two, lintForeground);
                         }
                     }
                 }
@@ -2015,34 +2016,34 @@ namespace ElvaRo.WinForms.Charting
             // Render state for the axis geometry. ibiqn(false) here is paired with ibiqn(true)
             // after the title and units boxes.
             m_rd.EnableAntiAlias(true);
-            m_rd.xwzim<global::gtarh>(global::gtaqz.kexzm, global::gtarh.kmmkt);
-            m_rd.xwzim<global::gtarh>(global::gtaqz.kexyd, global::gtarh.kmmkt);
-            m_rd.xwzim<global::gtarf>(global::gtaqz.kexzl, global::gtarf.xwmww);
-            m_rd.xwzim<global::gtarf>(global::gtaqz.kexvv, global::gtarf.xwmww);
-            m_rd.xwzim<global::gtarf>(global::gtaqz.kexzk, global::gtarf.xwmwv);
-            m_rd.xwzim<global::gtarf>(global::gtaqz.kexvu, global::gtarf.xwmwv);
+            m_rd.SetRenderState<global::gtarh>(ElvaRo.RenderingDefinitions.RenderState.kexzm, global::gtarh.kmmkt);
+            m_rd.SetRenderState<global::gtarh>(ElvaRo.RenderingDefinitions.RenderState.BlendOperation, global::gtarh.kmmkt);
+            m_rd.SetRenderState<global::gtarf>(ElvaRo.RenderingDefinitions.RenderState.kexzl, global::gtarf.xwmww);
+            m_rd.SetRenderState<global::gtarf>(ElvaRo.RenderingDefinitions.RenderState.DestinationBlend, global::gtarf.xwmww);
+            m_rd.SetRenderState<global::gtarf>(ElvaRo.RenderingDefinitions.RenderState.kexzk, global::gtarf.xwmwv);
+            m_rd.SetRenderState<global::gtarf>(ElvaRo.RenderingDefinitions.RenderState.SourceBlend, global::gtarf.xwmwv);
             ibiqn(false);
 
             // The axis line is always drawn. Handles and minor ticks use the same conditions under
             // which their buffers were built. Major ticks also need their style to be visible.
-            m_rd.xwzdj(axis.nauww);
+            m_rd.DrawWith3DDrawData(axis.nauww);
             if (axis.m_bAllowMouseScaling)
             {
-                m_rd.xwzdj(axis.nauwu);
-                m_rd.xwzdj(axis.nauwv);
+                m_rd.DrawWith3DDrawData(axis.nauwu);
+                m_rd.DrawWith3DDrawData(axis.nauwv);
             }
             if (axis.m_minorTickStyle != null && axis.m_minorTickStyle.m_bVisible &&
                 !axis.m_bCustomTicksEnabled)
-            { m_rd.xwzdj(axis.nauwy); }
+            { m_rd.DrawWith3DDrawData(axis.nauwy); }
 
             if (axis.m_majorTickStyle != null && axis.m_majorTickStyle.m_bVisible)
-            { m_rd.xwzdj(axis.nauwx); }
+            { m_rd.DrawWith3DDrawData(axis.nauwx); }
 
             // The states are switched again before the title and units boxes.
-            m_rd.xwzim<global::gtarf>(global::gtaqz.kexzl, global::gtarf.xwmww);
-            m_rd.xwzim<global::gtarf>(global::gtaqz.kexvv, global::gtarf.xwmwr);
-            m_rd.xwzim<global::gtarf>(global::gtaqz.kexzk, global::gtarf.xwmws);
-            m_rd.xwzim<global::gtarf>(global::gtaqz.kexvu, global::gtarf.xwmws);
+            m_rd.SetRenderState<global::gtarf>(ElvaRo.RenderingDefinitions.RenderState.kexzl, global::gtarf.xwmww);
+            m_rd.SetRenderState<global::gtarf>(ElvaRo.RenderingDefinitions.RenderState.DestinationBlend, global::gtarf.xwmwr);
+            m_rd.SetRenderState<global::gtarf>(ElvaRo.RenderingDefinitions.RenderState.kexzk, global::gtarf.xwmws);
+            m_rd.SetRenderState<global::gtarf>(ElvaRo.RenderingDefinitions.RenderState.SourceBlend, global::gtarf.xwmws);
 
             // Tracks whether any box was drawn, so xwzal runs at most once and the states below
             // are restored only when needed.
@@ -2050,7 +2051,7 @@ namespace ElvaRo.WinForms.Charting
 
             if (axis.nauxc != null && axis.m_title != null)
             {
-                m_rd.xwzal();
+                m_rd.EndRenderWPF();
 
                 lbReturn1 = true;
 
@@ -2070,7 +2071,7 @@ namespace ElvaRo.WinForms.Charting
             {
                 if (lbReturn1 == false)
                 {
-                    m_rd.xwzal();
+                    m_rd.EndRenderWPF();
                 }
 
                 lbReturn1 = true;
@@ -2087,10 +2088,10 @@ namespace ElvaRo.WinForms.Charting
             // Restores state only when a title or units box was drawn.
             if (lbReturn1)
             {
-                m_rd.xwziu(global::gtare.oghrl, m_view3D.m_camera.natue);
-                m_rd.xwziu(global::gtare.oghrm, m_view3D.m_camera.natuh);
-                m_rd.xwzim<global::ZBufferType>(global::gtaqz.ZEnable, global::ZBufferType.UseZBuffer);
-                m_rd.xwzim(global::gtaqz.kexvr, true);
+                m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.View, m_view3D.m_camera.natue);
+                m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.Projection, m_view3D.m_camera.natuh);
+                m_rd.SetRenderState<global::ZBufferType>(ElvaRo.RenderingDefinitions.RenderState.ZEnable, global::ZBufferType.UseZBuffer);
+                m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.ZWriteEnable, true);
             }
 
             ibiqn(true);

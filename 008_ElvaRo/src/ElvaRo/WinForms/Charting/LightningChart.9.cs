@@ -112,7 +112,7 @@ namespace ElvaRo.WinForms.Charting
                     }
                     else
                     {
-                        RectangleRD previousClip = m_rd.xwzea();
+                        RectangleRD previousClip = m_rd.GetClipRect();
                         m_rd.SetClipRect(clip);
                         // On screen, the icon is told whether scroll bars exist, through natko or
                         // through scrollBarsShown.
@@ -236,7 +236,7 @@ namespace ElvaRo.WinForms.Charting
             LegendBoxSurfaces surfaces = legendBox.xycih();
             PointInt offset = legendBox.natnk.cyjln;
             ColorRD textColor = legendBox.natmk;
-            SharedFont labelFont = gtawl.cwnbx(legendBox.natns);
+            SharedFont labelFont = ChartExtensions.CloneFont(legendBox.natns);
             SizeDoubleXY gridSize = surfaces.m_sizeGrid;
             float dpiFactor = legendBox.bmtbz() ? DpiHelper.DpiXFactor : 1.0f;
             // The contour width is rounded to a whole number. For example, 1.4 becomes 1 and 1.5
@@ -358,7 +358,7 @@ namespace ElvaRo.WinForms.Charting
                 if (ibiqq(legendBox, ref clipRect, export))
                 {
                     this.ibiqv(fillStyle, rect, fill, clipRect, false);
-                    RectangleRD previousClip = m_rd.xwzea();
+                    RectangleRD previousClip = m_rd.GetClipRect();
                     m_rd.SetClipRect(clipRect);
                     ibira(item, barX, top + y + rowHeight, gridWidth, gridHeight, barWidth, rowHeight - 1, 0, reversed, false);
                     m_rd.SetClipRect(previousClip);
@@ -380,7 +380,7 @@ namespace ElvaRo.WinForms.Charting
 
                 rect = new RectangleRD((int)barX, (int)(top + y), barWidth, contourWidth);
                 // The separator is drawn with the same Fill object, changed to a solid colour.
-                fill.natja = ibiro(item, 0);
+                fill.m_color = ibiro(item, 0);
                 fill.m_enumGradientFillType = GradientFill.Solid;
                 fill.m_enumStyle = RectFillStyle.ColorOnly;
 
@@ -490,7 +490,7 @@ namespace ElvaRo.WinForms.Charting
                     if (ibiqq(legendBox, ref clipRect, export))
                     {
                         this.ibiqv(fillStyle, rect, fill, clipRect, false);
-                        RectangleRD previousClip = m_rd.xwzea();
+                        RectangleRD previousClip = m_rd.GetClipRect();
                         m_rd.SetClipRect(clipRect);
                         ibira(item, barX, labelY + rowHeight, gridWidth, gridHeight, barWidth, rowHeight - 1, index, reversed, false);
                         m_rd.SetClipRect(previousClip);
@@ -515,7 +515,7 @@ namespace ElvaRo.WinForms.Charting
                     if (index < count - 1)
                     {
                         rect = new RectangleRD((int)barX, (int)labelY, barWidth, contourWidth);
-                        fill.natja = ibiro(item, index);
+                        fill.m_color = ibiro(item, index);
                         fill.m_enumStyle = RectFillStyle.ColorOnly;
                         fill.m_enumGradientFillType = GradientFill.Solid;
 
@@ -606,7 +606,7 @@ namespace ElvaRo.WinForms.Charting
                         rect = new RectangleRD((int)barX, top + baseY + barHeight, barWidth, contourWidth);
                     }
 
-                    fill.natja = ibiro(item, count - 1);
+                    fill.m_color = ibiro(item, count - 1);
                     fill.m_enumStyle = RectFillStyle.ColorOnly;
                     fill.m_enumGradientFillType = GradientFill.Solid;
 
@@ -701,13 +701,13 @@ namespace ElvaRo.WinForms.Charting
             }
             else if (ibiqq(legendBox, ref rect, export))
             {
-                RectangleRD previousClip = m_rd.xwzea();
+                RectangleRD previousClip = m_rd.GetClipRect();
                 m_rd.SetClipRect(rect);
 
                 global::ElvaRo.RenderingEngine.DrawData frameGeometry = null;
                 // The screen frame is built from pairs of inner and outer corner points, which
                 // form a strip around the bar. The geometry is released after drawing.
-                m_rd.xwzhm(
+                m_rd.MakeTriangleStripDrawData(
                     ref frameGeometry,
                     new PointFloat[]
                     {
@@ -746,8 +746,8 @@ namespace ElvaRo.WinForms.Charting
                 for (int i = 0; i < ColorSpectrumArray.Length - 1; i++)
                 {
                     RectangleRD segment = new RectangleRD(x, rect.Y, segmentWidth, rect.Height);
-                    fill.natja = ColorSpectrumArray[i];
-                    fill.natjg = ColorSpectrumArray[i + 1];
+                    fill.m_color = ColorSpectrumArray[i];
+                    fill.m_colorGradient = ColorSpectrumArray[i + 1];
                     ibivn(segment, fill, true, clip, false, export);
                     x += segmentWidth;
                 }
@@ -770,8 +770,8 @@ namespace ElvaRo.WinForms.Charting
                 for (int i = 0; i < ColorSpectrumArray.Length - 1; i++)
                 {
                     RectangleRD segment = new RectangleRD(rect.X, y, rect.Width, segmentHeight);
-                    fill.natja = ColorSpectrumArray[i + 1];
-                    fill.natjg = ColorSpectrumArray[i];
+                    fill.m_color = ColorSpectrumArray[i + 1];
+                    fill.m_colorGradient = ColorSpectrumArray[i];
                     ibivn(segment, fill, true, clip, false, export);
                     y += segmentHeight;
                 }

@@ -237,22 +237,22 @@ namespace ElvaRo.WinForms.Charting
         /// </summary>
         private void SetClipPlanes3D(float minX, float maxX, float minY, float maxY, float minZ, float maxZ)
         {
-            m_rd.xwzib(0, new SharpDX.Mathematics.Interop.RawVector4(-1f, 0f, 0f, maxX));
-            m_rd.xwzib(1, new SharpDX.Mathematics.Interop.RawVector4(1f, 0f, 0f, -minX));
-            m_rd.xwzib(2, new SharpDX.Mathematics.Interop.RawVector4(0f, 0f, -1f, maxZ));
-            m_rd.xwzib(3, new SharpDX.Mathematics.Interop.RawVector4(0f, 0f, 1f, -minZ));
-            m_rd.xwzib(4, new SharpDX.Mathematics.Interop.RawVector4(0f, -1f, 0f, maxY));
-            m_rd.xwzib(5, new SharpDX.Mathematics.Interop.RawVector4(0f, 1f, 0f, -minY));
+            m_rd.SetClipPlane(0, new SharpDX.Mathematics.Interop.RawVector4(-1f, 0f, 0f, maxX));
+            m_rd.SetClipPlane(1, new SharpDX.Mathematics.Interop.RawVector4(1f, 0f, 0f, -minX));
+            m_rd.SetClipPlane(2, new SharpDX.Mathematics.Interop.RawVector4(0f, 0f, -1f, maxZ));
+            m_rd.SetClipPlane(3, new SharpDX.Mathematics.Interop.RawVector4(0f, 0f, 1f, -minZ));
+            m_rd.SetClipPlane(4, new SharpDX.Mathematics.Interop.RawVector4(0f, -1f, 0f, maxY));
+            m_rd.SetClipPlane(5, new SharpDX.Mathematics.Interop.RawVector4(0f, 1f, 0f, -minY));
             // 63 sets bits 0 to 5, which enables exactly the six planes written above. Writing 0
             // elsewhere disables all of them.
-            m_rd.xwzim(global::gtaqz.kexxn, 63);
+            m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.ClipPlaneEnable, 63);
         }
 
         private void ApplyDefaultClipPlanes3D()
         {
             if (!lmtji)
             {
-                m_rd.xwzim(global::gtaqz.kexxn, 0);
+                m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.ClipPlaneEnable, 0);
                 return;
             }
 
@@ -276,9 +276,9 @@ namespace ElvaRo.WinForms.Charting
             m_rd.SetClipRect(lmtjk);
             if (lmtjm != null)
             {
-                m_rd.xwzdb(lmtjm, false);
+                m_rd.DrawRotatedStringBatch(lmtjm, false);
             }
-            m_rd.xwzdb(lmtjn, false);
+            m_rd.DrawRotatedStringBatch(lmtjn, false);
             ExtensionsClass.DisposeAllAndClear<global::BatchTextDrawItem>(lmtjm);
 
             m_view3D.ysdal();
@@ -291,7 +291,7 @@ namespace ElvaRo.WinForms.Charting
                 ibiqp(m_view3D.m_legendBox3D, m_view3D, 0, false);
             }
 
-            if (m_rd != null && m_rd.xwzfi() && m_view3D != null && lmtjb)
+            if (m_rd != null && m_rd.IsUsingHardwareRendering() && m_view3D != null && lmtjb)
             {
                 ElvaRo.RenderingDefinitions.PointFloat cursorPoint = new ElvaRo.RenderingDefinitions.PointFloat((float)lmtfd.X, (float)lmtfd.Y);
                 ibind(m_view3D.m_dataCursor, cursorPoint, false);
@@ -327,7 +327,7 @@ namespace ElvaRo.WinForms.Charting
                 return;
             }
 
-            m_rd.xwzal();
+            m_rd.EndRenderWPF();
             ibipt();
 
             // Checked again because the calls just above can change the renderer, view or camera.
@@ -349,22 +349,22 @@ namespace ElvaRo.WinForms.Charting
             m_view3D.myxne(m_title, m_view3D.m_legendBox3D, ref lmtkp, ref lmtkq, ref lmtkr, ref lmtks);
             lmtil.twwik(this, m_view3D.m_legendBox3D, legendOffset);
 
-            m_rd.xwzim<global::ZBufferType>(global::gtaqz.ZEnable, global::ZBufferType.techf);
-            m_rd.xwzim<global::gtara>(global::gtaqz.kexvq, global::gtawl.cwnbp(ShadeMode.Gouraud));
+            m_rd.SetRenderState<global::ZBufferType>(ElvaRo.RenderingDefinitions.RenderState.ZEnable, global::ZBufferType.techf);
+            m_rd.SetRenderState<ElvaRo.RenderingDefinitions.ShadeMode>(ElvaRo.RenderingDefinitions.RenderState.ShadeMode, ChartExtensions.ToShading(ShadeMode.Gouraud));
 
             ElvaRo.RenderingDefinitions.RectangleRD previousViewport = ElvaRo.RenderingDefinitions.RectangleRD.Empty;
             m_rd.SetClipRect(previousViewport);
             ibiis();
             m_rd.qodov(m_view3D.m_iMarginLeft, m_view3D.m_iMarginTop, m_view3D.m_iMarginRight, m_view3D.m_iMarginBottom);
-            m_rd.xwzim<global::ZBufferType>(global::gtaqz.ZEnable, global::ZBufferType.UseZBuffer);
+            m_rd.SetRenderState<global::ZBufferType>(ElvaRo.RenderingDefinitions.RenderState.ZEnable, global::ZBufferType.UseZBuffer);
 
             ElvaRo.RenderingDefinitions.RectangleRD viewRect = m_view3D.natog;
-            previousViewport = m_rd.xwzjw(viewRect);
+            previousViewport = m_rd.SetViewPort(viewRect);
             m_rd.SetClipRect(viewRect);
             m_view3D.ysdal();
 
             m_view3D.m_camera.kaymj();
-            m_rd.xwzhs(m_view3D.m_bUseFlatShading);
+            m_rd.PrepareFor3D(m_view3D.m_bUseFlatShading);
             m_rd.qodnp(m_view3D.m_camera.natuo);
             m_rd.EnableAntiAlias(true);
 
@@ -380,7 +380,7 @@ namespace ElvaRo.WinForms.Charting
             {
                 foreach (ElvaRo.WinForms.Charting.Series3D.PointLineSeries3D series in m_view3D.m_listPointLineSeries3D)
                 {
-                    if (series.natiw == null || series.natiy == null)
+                    if (series.natiw == null || series.m_Chart == null)
                     {
                         series.ChangeParentChartNode(m_view3D);
                     }
@@ -451,11 +451,11 @@ namespace ElvaRo.WinForms.Charting
             if (useShaderEffect)
             {
                 int[] effectParameters = new int[] { maxPaletteSteps, directionalLightCount, pointLightCount, spotLightCount };
-                m_rd.xwzbx(m_rd.xwzfj(ElvaRo.RenderingDefinitions.EffectFlags.BasicEffect, effectParameters));
+                m_rd.CurrentEffectSet(m_rd.LoadEffect(ElvaRo.RenderingDefinitions.EffectFlags.BasicEffect, effectParameters));
 
-                if (m_rd.xwzbv())
+                if (m_rd.CurrentEffectLoaded())
                 {
-                    m_rd.xwzbw(global::gtbbp.ljpln(83294));
+                    m_rd.CurrentEffectSetTechnique(global::gtbbp.ljpln(83294));
                     m_rd.CurrentEffectSetValue(global::gtbbp.ljpln(83274), m_view3D.m_camera.natuo);
                     m_rd.CurrentEffectSetValue(global::gtbbp.ljpln(83134), m_view3D.m_camera.natug);
                     m_rd.CurrentEffectSetValue(global::gtbbp.ljpln(83114), 0);
@@ -463,39 +463,39 @@ namespace ElvaRo.WinForms.Charting
                     m_rd.CurrentEffectSetValue(global::gtbbp.ljpln(83099), (float)(-m_view3D.m_dimensions.m_dHeight / 2d));
                     m_rd.CurrentEffectSetValue(global::gtbbp.ljpln(83100), (float)(-m_view3D.m_dimensions.m_dDepth / 2d));
                     m_rd.CurrentEffectSetValue(global::gtbbp.ljpln(83073), lmtji ? 1 : 0);
-                    m_rd.xwzbs();
+                    m_rd.CurrentEffectCommitChanges();
                     ibiow(m_view3D);
                 }
             }
             else
             {
-                m_rd.xwzbx(null);
+                m_rd.CurrentEffectSet(null);
             }
 
-            m_rd.xwzim<global::gtarh>(global::gtaqz.kexyd, global::gtarh.kmmkt);
-            m_rd.xwzim<global::gtarh>(global::gtaqz.kexzm, global::gtarh.kmmkt);
-            m_rd.xwzim<global::gtarf>(global::gtaqz.kexvu, global::gtarf.xwmws);
-            m_rd.xwzim<global::gtarf>(global::gtaqz.kexzk, global::gtarf.xwmws);
-            m_rd.xwzim<global::gtarf>(global::gtaqz.kexvv, global::gtarf.xwmww);
-            m_rd.xwzim<global::gtarf>(global::gtaqz.kexzl, global::gtarf.xwmww);
-            m_rd.xwzim(global::gtaqz.kexwb, true);
-            m_rd.xwziu(global::gtare.oghrl, m_view3D.m_camera.natue);
-            m_rd.xwziu(global::gtare.oghrm, m_view3D.m_camera.natuh);
+            m_rd.SetRenderState<global::gtarh>(ElvaRo.RenderingDefinitions.RenderState.BlendOperation, global::gtarh.kmmkt);
+            m_rd.SetRenderState<global::gtarh>(ElvaRo.RenderingDefinitions.RenderState.kexzm, global::gtarh.kmmkt);
+            m_rd.SetRenderState<global::gtarf>(ElvaRo.RenderingDefinitions.RenderState.SourceBlend, global::gtarf.xwmws);
+            m_rd.SetRenderState<global::gtarf>(ElvaRo.RenderingDefinitions.RenderState.kexzk, global::gtarf.xwmws);
+            m_rd.SetRenderState<global::gtarf>(ElvaRo.RenderingDefinitions.RenderState.DestinationBlend, global::gtarf.xwmww);
+            m_rd.SetRenderState<global::gtarf>(ElvaRo.RenderingDefinitions.RenderState.kexzl, global::gtarf.xwmww);
+            m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.AlphaBlendEnable, true);
+            m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.View, m_view3D.m_camera.natue);
+            m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.Projection, m_view3D.m_camera.natuh);
 
             ibipb();
 
             List<global::BatchTextDrawItem> overlayPrimitives;
             ibipe(out overlayPrimitives);
 
-            m_rd.xwzim<global::gtarf>(global::gtaqz.kexvu, global::gtarf.xwmwv);
-            m_rd.xwzim<global::gtarf>(global::gtaqz.kexvv, global::gtarf.xwmww);
+            m_rd.SetRenderState<global::gtarf>(ElvaRo.RenderingDefinitions.RenderState.SourceBlend, global::gtarf.xwmwv);
+            m_rd.SetRenderState<global::gtarf>(ElvaRo.RenderingDefinitions.RenderState.DestinationBlend, global::gtarf.xwmww);
 
             if (m_view3D.kpbty)
             {
                 UpdateWallOrdering3D();
             }
 
-            m_rd.xwzim(global::gtaqz.kexxc, true);
+            m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.Lighting, true);
             ibipc(false);
 
             // Walls and overlays are drawn before clipping starts. From here, series and models
@@ -509,11 +509,11 @@ namespace ElvaRo.WinForms.Charting
             }
             else
             {
-                m_rd.xwzim(global::gtaqz.kexxn, 0);
+                m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.ClipPlaneEnable, 0);
             }
 
             List<global::BatchTextDrawItem> seriesPrimitives = null;
-            m_rd.xwzim(global::gtaqz.kexxc, true);
+            m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.Lighting, true);
             ibipt();
 
             if (_featureNumbers[3] > 0)
@@ -522,25 +522,25 @@ namespace ElvaRo.WinForms.Charting
                 seriesPrimitives = new List<global::BatchTextDrawItem>();
                 ibips(out seriesPrimitives, maxPaletteSteps, directionalLightCount, pointLightCount);
                 ibiqa(MeshModelRenderingOrder.AfterSeries);
-                m_rd.xwzim<global::ZBufferType>(global::gtaqz.ZEnable, global::ZBufferType.UseZBuffer);
+                m_rd.SetRenderState<global::ZBufferType>(ElvaRo.RenderingDefinitions.RenderState.ZEnable, global::ZBufferType.UseZBuffer);
             }
 
-            if (m_rd.xwzbv())
+            if (m_rd.CurrentEffectLoaded())
             {
                 m_rd.CurrentEffectSetValue<SharpDX.Mathematics.Interop.RawColor4>(global::gtbbp.ljpln(83084), new SharpDX.Mathematics.Interop.RawColor4(1f, 1f, 1f, 1f));
                 m_rd.CurrentEffectSetValue<SharpDX.Mathematics.Interop.RawColor4>(global::gtbbp.ljpln(83193), new SharpDX.Mathematics.Interop.RawColor4(0f, 0f, 0f, 1f));
                 m_rd.CurrentEffectSetValue<SharpDX.Mathematics.Interop.RawColor4>(global::gtbbp.ljpln(83179), new SharpDX.Mathematics.Interop.RawColor4(1f, 1f, 1f, 1f));
-                m_rd.xwzbs();
+                m_rd.CurrentEffectCommitChanges();
             }
 
-            m_rd.xwzjw(viewRect);
+            m_rd.SetViewPort(viewRect);
             m_rd.SetClipRect(viewRect);
             m_view3D.ysdal();
             m_rd.qodnp(m_view3D.m_camera.natuo);
 
             if (_featureNumbers[3] > 0)
             {
-                m_rd.xwzim(global::gtaqz.kexxc, true);
+                m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.Lighting, true);
                 ibior();
                 ibiot();
             }
@@ -549,10 +549,10 @@ namespace ElvaRo.WinForms.Charting
             // those are never cut by the series box.
             if (lmtji)
             {
-                m_rd.xwzim(global::gtaqz.kexxn, 0);
+                m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.ClipPlaneEnable, 0);
             }
 
-            m_rd.xwzim(global::gtaqz.kexxc, true);
+            m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.Lighting, true);
             ibipc(true);
 
             if (_featureNumbers[3] > 0)
@@ -560,8 +560,8 @@ namespace ElvaRo.WinForms.Charting
                 ibiop();
             }
 
-            m_rd.xwzim<global::ZBufferType>(global::gtaqz.ZEnable, global::ZBufferType.techf);
-            m_rd.xwzjw(previousViewport);
+            m_rd.SetRenderState<global::ZBufferType>(ElvaRo.RenderingDefinitions.RenderState.ZEnable, global::ZBufferType.techf);
+            m_rd.SetViewPort(previousViewport);
             m_rd.SetClipRect(ElvaRo.RenderingDefinitions.RectangleRD.Empty);
 
             if (m_view3D.m_orientationArrowsOptions.m_bArrowVisible)
@@ -569,17 +569,17 @@ namespace ElvaRo.WinForms.Charting
                 RenderOrientationArrows3D();
             }
 
-            m_rd.xwzjw(viewRect);
+            m_rd.SetViewPort(viewRect);
             m_rd.SetClipRect(viewRect);
             m_view3D.ysdal();
-            m_rd.xwzim<global::gtarb>(global::gtaqz.CullMode, global::gtarb.dlhno);
+            m_rd.SetRenderState<global::gtarb>(ElvaRo.RenderingDefinitions.RenderState.CullMode, global::gtarb.dlhno);
 
             if (_featureNumbers[16] > 0)
             {
                 ibipn();
             }
 
-            m_rd.xwzjw(previousViewport);
+            m_rd.SetViewPort(previousViewport);
 
             // Stored for RenderCachedView3D, which replays this frame without rebuilding it.
             lmtjk = viewRect;
@@ -588,8 +588,8 @@ namespace ElvaRo.WinForms.Charting
             lmtjn = overlayPrimitives;
 
             ibipt();
-            m_rd.xwzim(global::gtaqz.ZEnable, false);
-            m_rd.xwzal();
+            m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.ZEnable, false);
+            m_rd.EndRenderWPF();
 
             // When lmtcr is not set, the stored frame is drawn straight away through the cached
             // path. The cached series primitives are released in that draw.
@@ -598,7 +598,7 @@ namespace ElvaRo.WinForms.Charting
                 RenderCachedView3D();
             }
 
-            if (m_rd != null && m_rd.xwzfi() && m_view3D != null && lmtjb)
+            if (m_rd != null && m_rd.IsUsingHardwareRendering() && m_view3D != null && lmtjb)
             {
                 ElvaRo.RenderingDefinitions.PointFloat cursorPoint = new ElvaRo.RenderingDefinitions.PointFloat((float)lmtfd.X, (float)lmtfd.Y);
                 m_view3D.m_dataCursor.hmhmx(0, directionalLightCount, pointLightCount);
@@ -684,7 +684,7 @@ namespace ElvaRo.WinForms.Charting
                         {
                             if (primitive != null)
                             {
-                                m_rd.xwzka(primitive, m_view3D.m_camera.natug);
+                                m_rd.Order3DTriangles(primitive, m_view3D.m_camera.natug);
                             }
                         }
                         item.natwy = false;
@@ -709,7 +709,7 @@ namespace ElvaRo.WinForms.Charting
         {
             if (useShaderApproximation)
             {
-                m_rd.xwzkd();
+                m_rd.RestoreFromBlendOITRendering();
             }
         }
 
@@ -720,9 +720,9 @@ namespace ElvaRo.WinForms.Charting
         /// </summary>
         private void RenderOrientationArrows3D()
         {
-            m_rd.xwziu(global::gtare.oghrl, m_view3D.m_camera.natue);
+            m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.View, m_view3D.m_camera.natue);
             SharpDX.Matrix savedView = m_view3D.m_camera.natuh;
-            m_rd.xwziu(global::gtare.oghrm, m_view3D.m_camera.natui);
+            m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.Projection, m_view3D.m_camera.natui);
 
             SharpDX.Matrix savedViewProjection = m_view3D.m_camera.natuo;
             m_view3D.m_camera.natuo = m_view3D.m_camera.natuj;
@@ -749,9 +749,9 @@ namespace ElvaRo.WinForms.Charting
             SharpDX.Vector3 origin = nearWorld + direction * 100f;
 
             ElvaRo.RenderingDefinitions.RDLight3DList lights = ibios(lmtbs);
-            m_rd.xwzig(lights, lmtbs.m_camera.natug);
+            m_rd.SetLighting(lights, lmtbs.m_camera.natug);
             ibiqn(false);
-            m_rd.xwzim(global::gtaqz.ZEnable, true);
+            m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.ZEnable, true);
 
             float halfUnit = unit / 2f;
             // Each axis gets a 10-unit world segment centred on the origin, projected to screen.
@@ -780,9 +780,9 @@ namespace ElvaRo.WinForms.Charting
             SharpDX.Vector3[] yLine = new SharpDX.Vector3[] { origin, origin + new SharpDX.Vector3(0f, worldLength, 0f) };
             SharpDX.Vector3[] zLine = new SharpDX.Vector3[] { origin, origin + new SharpDX.Vector3(0f, 0f, worldLength) };
 
-            global::ElvaRo.RenderingEngine.DrawData xShaft = m_rd.xwzgk(xLine, true, worldWidth, global::gtasb.gnodf, global::LinePattern.Solid, 1, global::LineAntialias.bvras, m_view3D.m_orientationArrowsOptions.natwl, global::gtasd.nkutr);
-            global::ElvaRo.RenderingEngine.DrawData yShaft = m_rd.xwzgk(yLine, true, worldWidth, global::gtasb.gnodf, global::LinePattern.Solid, 1, global::LineAntialias.bvras, m_view3D.m_orientationArrowsOptions.natwm, global::gtasd.nkutr);
-            global::ElvaRo.RenderingEngine.DrawData zShaft = m_rd.xwzgk(zLine, true, worldWidth, global::gtasb.gnodf, global::LinePattern.Solid, 1, global::LineAntialias.bvras, m_view3D.m_orientationArrowsOptions.natwn, global::gtasd.nkutr);
+            global::ElvaRo.RenderingEngine.DrawData xShaft = m_rd.MakeLineDrawData3D(xLine, true, worldWidth, global::gtasb.gnodf, global::LinePattern.Solid, 1, global::LineAntialias.bvras, m_view3D.m_orientationArrowsOptions.natwl, global::gtasd.nkutr);
+            global::ElvaRo.RenderingEngine.DrawData yShaft = m_rd.MakeLineDrawData3D(yLine, true, worldWidth, global::gtasb.gnodf, global::LinePattern.Solid, 1, global::LineAntialias.bvras, m_view3D.m_orientationArrowsOptions.natwm, global::gtasd.nkutr);
+            global::ElvaRo.RenderingEngine.DrawData zShaft = m_rd.MakeLineDrawData3D(zLine, true, worldWidth, global::gtasb.gnodf, global::LinePattern.Solid, 1, global::LineAntialias.bvras, m_view3D.m_orientationArrowsOptions.natwn, global::gtasd.nkutr);
 
             // Heads are three times the shaft width in radius and one fifth of the shaft length,
             // so they scale with the arrows.
@@ -792,21 +792,21 @@ namespace ElvaRo.WinForms.Charting
             // The Y head uses no rotation, so the cone's default axis is +Y. Rotating by -π/2
             // about Z turns it to +X, and then it is moved to the shaft tip.
             SharpDX.Matrix headTransform = SharpDX.Matrix.RotationZ(-1.5707964f) * SharpDX.Matrix.Translation(xLine[1]);
-            global::ElvaRo.RenderingEngine.DrawData xHead = m_rd.xwzfr(headRadius, headLength, 20, headTransform, m_view3D.m_orientationArrowsOptions.natwl);
+            global::ElvaRo.RenderingEngine.DrawData xHead = m_rd.MakeConeDrawData3D(headRadius, headLength, 20, headTransform, m_view3D.m_orientationArrowsOptions.natwl);
 
             headTransform = SharpDX.Matrix.Translation(yLine[1]);
-            global::ElvaRo.RenderingEngine.DrawData yHead = m_rd.xwzfr(headRadius, headLength, 20, headTransform, m_view3D.m_orientationArrowsOptions.natwm);
+            global::ElvaRo.RenderingEngine.DrawData yHead = m_rd.MakeConeDrawData3D(headRadius, headLength, 20, headTransform, m_view3D.m_orientationArrowsOptions.natwm);
 
             // Rotating by +π/2 about X turns the cone's +Y axis to +Z.
             headTransform = SharpDX.Matrix.RotationX(1.5707964f) * SharpDX.Matrix.Translation(zLine[1]);
-            global::ElvaRo.RenderingEngine.DrawData zHead = m_rd.xwzfr(headRadius, headLength, 20, headTransform, m_view3D.m_orientationArrowsOptions.natwn);
+            global::ElvaRo.RenderingEngine.DrawData zHead = m_rd.MakeConeDrawData3D(headRadius, headLength, 20, headTransform, m_view3D.m_orientationArrowsOptions.natwn);
 
-            m_rd.xwzdj(xShaft);
-            m_rd.xwzdj(yShaft);
-            m_rd.xwzdj(zShaft);
-            m_rd.xwzdj(xHead);
-            m_rd.xwzdj(yHead);
-            m_rd.xwzdj(zHead);
+            m_rd.DrawWith3DDrawData(xShaft);
+            m_rd.DrawWith3DDrawData(yShaft);
+            m_rd.DrawWith3DDrawData(zShaft);
+            m_rd.DrawWith3DDrawData(xHead);
+            m_rd.DrawWith3DDrawData(yHead);
+            m_rd.DrawWith3DDrawData(zHead);
 
             // Primitives are rebuilt every frame and released right after drawing, so none outlive
             // this call.
@@ -817,12 +817,12 @@ namespace ElvaRo.WinForms.Charting
             global::ElvaRo.RenderingEngine.DrawData.cfdum(ref yHead);
             global::ElvaRo.RenderingEngine.DrawData.cfdum(ref zHead);
 
-            m_rd.xwzcj();
+            m_rd.DisableAuxDepthStencilSurface();
             // Restores the chart view and view-projection saved above. Later passes depend on
             // them.
-            m_rd.xwziu(global::gtare.oghrm, savedView);
+            m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.Projection, savedView);
             m_view3D.m_camera.natuo = savedViewProjection;
-            m_rd.xwzim(global::gtaqz.ZEnable, false);
+            m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.ZEnable, false);
         }
     }
 }

@@ -3,6 +3,7 @@ using System.Drawing;
 using System.Windows.Forms;
 using System.ComponentModel;
 using System.Drawing.Imaging;
+using MessageSeverity = ElvaRo.WPF.BindableCharting.MessageSeverity;
 
 namespace ElvaRo.WinForms.Charting
 {
@@ -90,7 +91,7 @@ namespace ElvaRo.WinForms.Charting
 					// When xwzfi reports false, one reinitialization is tried through lmtfq and
 					// ibihh and then checked again. A second false ends the save with a warning,
 					// and there are no further retries.
-					if (!m_rd.xwzfi())
+					if (!m_rd.IsUsingHardwareRendering())
 					{
 						lmtfq = true;
 						ibihh();
@@ -105,7 +106,7 @@ namespace ElvaRo.WinForms.Charting
 							null
 						);
 
-						if (!m_rd.xwzfi())
+						if (!m_rd.IsUsingHardwareRendering())
 						{
 							ibikr(MessageSeverity.Warning, MessageType.CantCompleteOperation, this, global::gtbbp.ljpln(46626)/* "Native engine is lost, can't complete operation." */, new System.Diagnostics.StackTrace().ToString(), false, null);
 							return false;
@@ -388,7 +389,7 @@ namespace ElvaRo.WinForms.Charting
 
 			if (m_rd != null)
 			{
-				if (!m_rd.xwzfi())
+				if (!m_rd.IsUsingHardwareRendering())
 				{
 					lmtfq = true;
 					ibihh();
@@ -403,7 +404,7 @@ namespace ElvaRo.WinForms.Charting
 						null
 					);
 
-					if (!m_rd.xwzfi())
+					if (!m_rd.IsUsingHardwareRendering())
 					{
 						ibikr(MessageSeverity.Warning, MessageType.CantCompleteOperation, this, global::gtbbp.ljpln(47405)/* "Native engine is lost, can't complete operation." */, new System.Diagnostics.StackTrace().ToString(), false, null);
 						return false;
@@ -415,7 +416,7 @@ namespace ElvaRo.WinForms.Charting
 				if (format == TargetImageFormat.Bmp || format == TargetImageFormat.Gif || format == TargetImageFormat.Jpg || format == TargetImageFormat.Png || format == TargetImageFormat.Tif)
 				{
 					System.Drawing.Bitmap bitmap = null;
-					global::gtass capturedImage = null;
+					ElvaRo.RenderingDefinitions.IBitmapData capturedImage = null;
 
 					BitmapAntialiasOptions antialias = null;
 					// A fresh BitmapAntialiasOptions is filled from the caller's values so that
@@ -429,11 +430,11 @@ namespace ElvaRo.WinForms.Charting
 						antialias.ResolutionDivider = antialiasOptions.ResolutionDivider;
 					}
 
-					capturedImage = m_rd.xwzao(antialias);
+					capturedImage = m_rd.CaptureToBitmap(antialias);
 
 					if (capturedImage != null)
 					{
-						bitmap = global::BitmapDataWinForms.ujcmr(capturedImage);
+						bitmap = global::BitmapDataWinForms.GetImage(capturedImage);
 						if (bitmap != null)
 						{
 							// new Bitmap(bitmap) makes an independent copy, so the source can be
@@ -665,7 +666,7 @@ namespace ElvaRo.WinForms.Charting
 			// one step with respect to other holders of that lock.
 			lock (lmtfl)
 			{
-				m_rd.xwzht(width, height);
+				m_rd.PrepareRenderTargetSurfaceForSave(width, height);
 
 				ibikg(width, height, false);
 			}
@@ -700,7 +701,7 @@ namespace ElvaRo.WinForms.Charting
 			if(ibill() && m_rd!= null)
 			{ 
 				PixelFormat pixelFormat;
-				var data = m_rd.xwzap(out width, out height, out pixelFormat);
+				var data = m_rd.CaptureToByteArray(out width, out height, out pixelFormat);
 				//Assign to out variable
 				format = pixelFormat;
 				return data;
@@ -934,7 +935,7 @@ namespace ElvaRo.WinForms.Charting
 
 			lock (lmtfl)
 			{
-				m_rd.xwzht(width, height);
+				m_rd.PrepareRenderTargetSurfaceForSave(width, height);
 				ibikg(width, height, false);
 			}
 
@@ -1055,7 +1056,7 @@ namespace ElvaRo.WinForms.Charting
 			{
 				// The converted bitmap is stretched into e.ClipRectangle and disposed by the using
 				// block. With no m_rd, only the base print runs.
-				using (var bitmap = global::BitmapDataWinForms.ujcmr(m_rd.xwzan(-1)))
+				using (var bitmap = global::BitmapDataWinForms.GetImage(m_rd.CaptureRenderTargetToBitmap(-1)))
 				{
 					e.Graphics.DrawImage(bitmap, e.ClipRectangle);
 				}
@@ -1137,7 +1138,7 @@ namespace ElvaRo.WinForms.Charting
 			// The base handler runs first, so KeyDown subscribers see the key before the chart
 			// does, and nothing is forwarded after disposal.
 			base.OnKeyDown(eventArgs);
-			var key = global::gtawl.cwndo(eventArgs.KeyCode);
+			var key = ChartExtensions.KeysToKeyCode(eventArgs.KeyCode);
 
 			if (m_bDisposed) return;
 			var modifiers = ibilk();
@@ -1175,10 +1176,10 @@ namespace ElvaRo.WinForms.Charting
 				// scroll bars here. Modifiers come from the event arguments rather than from
 				// ibilk.
 				foreach (HorizontalScrollBar horizontalScrollBar in m_listHorizontalScrollBars)
-					horizontalScrollBar.bwkkc(global::gtawl.cwndo(eventArgs.KeyCode), global::gtawl.cwndn(eventArgs.Modifiers), global::gtawq.huwud);
+					horizontalScrollBar.bwkkc(ChartExtensions.KeysToKeyCode(eventArgs.KeyCode), ChartExtensions.KeysToModifiers(eventArgs.Modifiers), global::gtawq.huwud);
 
 				foreach (VerticalScrollBar verticalScrollBar in m_listVerticalScrollBars)
-					verticalScrollBar.bwkkc(global::gtawl.cwndo(eventArgs.KeyCode), global::gtawl.cwndn(eventArgs.Modifiers), global::gtawq.huwud);
+					verticalScrollBar.bwkkc(ChartExtensions.KeysToKeyCode(eventArgs.KeyCode), ChartExtensions.KeysToModifiers(eventArgs.Modifiers), global::gtawq.huwud);
 			}
 		}
 
@@ -1211,7 +1212,7 @@ namespace ElvaRo.WinForms.Charting
 		protected override void OnKeyUp(KeyEventArgs eventArgs)
 		{
 			base.OnKeyUp(eventArgs);
-			var key = global::gtawl.cwndo(eventArgs.KeyCode);
+			var key = ChartExtensions.KeysToKeyCode(eventArgs.KeyCode);
 
 			if (m_bDisposed) return;
 			var modifiers = ibilk();
@@ -1278,7 +1279,7 @@ namespace ElvaRo.WinForms.Charting
 
 			// All scroll bars take the wheel before the active view does, whether or not the view
 			// handles it.
-			var deviceArgs = global::gtawl.cwndh(eventArgs, this, UserInteractiveDeviceEventType.WheelScrolled);
+			var deviceArgs = ChartExtensions.ToDeviceEventArgs(eventArgs, this, UserInteractiveDeviceEventType.WheelScrolled);
 
 			//Move the scrollbars
 			foreach (HorizontalScrollBar scrollBar in m_listHorizontalScrollBars)

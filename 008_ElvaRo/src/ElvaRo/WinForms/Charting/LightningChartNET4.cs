@@ -119,7 +119,7 @@ namespace ElvaRo.WinForms.Charting {
                     // Two drawing backends use the same rect list; useRenderer chooses which one
                     // builds the clip.
                     if (useRenderer) {
-                        return this.m_rd.xwzha(clipRects.ToArray(), ColorRD.White, ColorRD.White, Direction.None, 0f, ColorRD.White);
+                        return this.m_rd.MakeRectListDrawData(clipRects.ToArray(), ColorRD.White, ColorRD.White, Direction.None, 0f, ColorRD.White);
                     }
 
                     return this.lmtlq.dyclj(clipRects.ToArray(), ColorRD.White, ColorRD.White, Direction.None, 0f, ColorRD.White);
@@ -286,7 +286,7 @@ namespace ElvaRo.WinForms.Charting {
         /// </summary>
         private void ibiyk(List<RectangleRD> rects, List<Fill> fills, double angle, float borderWidth, ColorRD borderColor, bool bFillRect, BorderType borderType = BorderType.Inner) {
             int count = rects.Count;
-            RectangleRD clip = this.m_rd.xwzea();
+            RectangleRD clip = this.m_rd.GetClipRect();
             float left = clip.Left;
             float top = clip.Top;
             float right = clip.Right;
@@ -312,8 +312,8 @@ namespace ElvaRo.WinForms.Charting {
             bool autoPlace = m_title.m_bAutoPlacement && this.m_viewXY.m_autoLabelLocator.m_bEnableSeriesTitleAutoPlacement;
             int titleX = 0;
             int titleY = 0;
-            Alignment horizAlign = gtawl.cwnbb(AlignmentHorizontal.Right);
-            Alignment vertAlign = gtawl.cwnbc(AlignmentVertical.Top);
+            Alignment horizAlign = ChartExtensions.HorizontalToAlignment(AlignmentHorizontal.Right);
+            Alignment vertAlign = ChartExtensions.VerticalToAlignment(AlignmentVertical.Top);
             RectangleRD rect = RectangleRD.Empty;
             AxisY yAxis = band.natkq;
             float segmentTop = 0f;
@@ -508,7 +508,7 @@ namespace ElvaRo.WinForms.Charting {
                     this.ibivo(titleRect, new PointFloat(0.5f, 0.5f), m_title.m_fill, m_title.m_bLimitInsideGraphMargins, this.m_viewXY.natrc, m_title.m_dAngle, m_title.m_border.m_style, (float)m_title.m_border.m_dWidth, m_title.m_border.natir, m_title.m_border.natis, false, false);
                     // The renderer clip is saved and set back after drawing, so the title's own
                     // clip does not affect later drawing.
-                    RectangleRD previousClip = this.m_rd.xwzea();
+                    RectangleRD previousClip = this.m_rd.GetClipRect();
                     if (m_title.m_bLimitInsideGraphMargins) {
                         RectangleRD graphArea = this.m_viewXY.natrb;
                         if (band.m_enumBinding == AxisBinding.YAxis) {
@@ -524,11 +524,11 @@ namespace ElvaRo.WinForms.Charting {
                         this.m_rd.SetClipRect(RectangleRD.Empty);
                     }
 
-                    this.m_rd.xwzdb(texts, false);
+                    this.m_rd.DrawRotatedStringBatch(texts, false);
                     this.m_viewXY.natqu.AddRange(texts);
                     this.m_rd.SetClipRect(previousClip);
                 } else {
-                    this.ibjbo(titleRect, new PointFloat(0.5f, 0.5f), m_title.m_fill, m_title.m_bLimitInsideGraphMargins, this.m_viewXY.natrc, m_title.m_dAngle, gtawl.cwnea(m_title.m_border.m_style), (float)m_title.m_border.m_dWidth, m_title.m_border.natir, m_title.m_border.natis);
+                    this.ibjbo(titleRect, new PointFloat(0.5f, 0.5f), m_title.m_fill, m_title.m_bLimitInsideGraphMargins, this.m_viewXY.natrc, m_title.m_dAngle, ChartExtensions.ToBorderKind(m_title.m_border.m_style), (float)m_title.m_border.m_dWidth, m_title.m_border.natir, m_title.m_border.natis);
                     RectangleRD previousClip2 = this.lmtlq.dyckz();
                     if (m_title.m_bLimitInsideGraphMargins) {
                         RectangleRD graphArea2 = this.m_viewXY.natrb;

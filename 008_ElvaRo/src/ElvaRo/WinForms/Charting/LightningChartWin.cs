@@ -212,12 +212,12 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
 				// Starts a stencil/clip pass. The band region is drawn as the base, then the
 				// band's clip areas are applied as a second region. Both region objects are
 				// released right after they are used.
-				m_rd.xwzau(lmtfs, 0);
-				DrawData regionContext = m_rd.xwzha(regionRects, ColorRD.White, ColorRD.White, Direction.None, 0f, ColorRD.White);
-				m_rd.xwzcs(regionContext);
+				m_rd.ClearStencil(lmtfs, 0);
+				DrawData regionContext = m_rd.MakeRectListDrawData(regionRects, ColorRD.White, ColorRD.White, Direction.None, 0f, ColorRD.White);
+				m_rd.DrawDataAsStencil(regionContext);
 				DrawData.Dispose(regionContext);
 				DrawData regionContext2 = ibitv(band, minimum, maximum, top, height);
-				m_rd.xwzat(regionContext2);
+				m_rd.ClearDataFromStencil(regionContext2);
 				DrawData.Dispose(regionContext2);
 			}
 			else
@@ -261,8 +261,8 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
 		{
 			if (renderDirect)
 			{
-				m_rd.xwzau(lmtfs, 0);
-				m_rd.xwzck();
+				m_rd.ClearStencil(lmtfs, 0);
+				m_rd.DisableLights();
 			}
 			else
 			{
@@ -392,15 +392,15 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
 						regionRects[0].Width += extra * 2f;
 					}
 				}
-				m_rd.xwzau(lmtfs, 0);
-				DrawData regionContext = m_rd.xwzha(regionRects, ColorRD.White, ColorRD.White, Direction.None, 0f, ColorRD.White);
-				m_rd.xwzcs(regionContext);
+				m_rd.ClearStencil(lmtfs, 0);
+				DrawData regionContext = m_rd.MakeRectListDrawData(regionRects, ColorRD.White, ColorRD.White, Direction.None, 0f, ColorRD.White);
+				m_rd.DrawDataAsStencil(regionContext);
 				DrawData.Dispose(regionContext);
 				// In the clip-area path, the segment limits are recomputed unconditionally, even
 				// for layered layouts, before the clip path is built.
 				ibjcv(band, ref top, ref height);
 				DrawData regionContext2 = ibitv(band, minimum, maximum, top, height);
-				m_rd.xwzat(regionContext2);
+				m_rd.ClearDataFromStencil(regionContext2);
 				DrawData.Dispose(regionContext2);
 			}
 			else
@@ -463,8 +463,8 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
 		}
 		if (renderDirect)
 		{
-			m_rd.xwzau(lmtfs, 0);
-			m_rd.xwzck();
+			m_rd.ClearStencil(lmtfs, 0);
+			m_rd.DisableLights();
 		}
 		else
 		{
@@ -482,16 +482,16 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
 	{
 		if (clipRegion != null)
 		{
-			m_rd.xwzau(lmtfs, 0);
+			m_rd.ClearStencil(lmtfs, 0);
 			if (annotation.m_bLimitInsideGraphMargins)
 			{
-				m_rd.xwzcs(lmtke);
+				m_rd.DrawDataAsStencil(lmtke);
 			}
 			else
 			{
-				m_rd.xwzcs(lmtkf);
+				m_rd.DrawDataAsStencil(lmtkf);
 			}
-			m_rd.xwzat(clipRegion);
+			m_rd.ClearDataFromStencil(clipRegion);
 			return true;
 		}
 		return false;
@@ -505,7 +505,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
 	{
 		if (bodyRegion != null || clipRegion != null)
 		{
-			m_rd.xwzck();
+			m_rd.DisableLights();
 		}
 	}
 
@@ -658,14 +658,14 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
 			RectangleRD shadowRect = new RectangleRD(center.X - size.Width / 2f + annotation.m_shadow.m_offset.m_iX, center.Y - size.Height / 2f + annotation.m_shadow.m_offset.m_iY, size.Width, size.Height);
 			m_rd.SetClipRect(clipRect);
 			m_rd.EnableAntiAlias(true);
-			m_rd.xwzau(lmtfs, 0);
-			m_rd.xwzcs(shadowRegion);
-			m_rd.xwzat(scaleBreakClip);
+			m_rd.ClearStencil(lmtfs, 0);
+			m_rd.DrawDataAsStencil(shadowRegion);
+			m_rd.ClearDataFromStencil(scaleBreakClip);
 			Fill fill = new Fill((IChartNode)null);
-			fill.natja = annotation.m_shadow.natja;
+			fill.m_color = annotation.m_shadow.natja;
 			fill.m_enumGradientFillType = GradientFill.Solid;
 			ibivo(shadowRect, annotation.navgn, fill, false, RectangleRD.Empty, annotation.m_dAngle, BorderType.None, 0f, ColorRD.Transparent, ColorRD.Transparent, true, false);
-			m_rd.xwzck();
+			m_rd.DisableLights();
 			m_rd.EnableAntiAlias(false);
 			fill.Dispose();
 		}
@@ -679,19 +679,19 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
 			}
 			if (annotation.pablr() && bodyRegion != null)
 			{
-				m_rd.xwzau(lmtfs, 0);
+				m_rd.ClearStencil(lmtfs, 0);
 				if (annotation.m_bLimitInsideGraphMargins)
 				{
-					m_rd.xwzcs(lmtke);
+					m_rd.DrawDataAsStencil(lmtke);
 				}
 				else
 				{
-					m_rd.xwzcs(lmtkf);
+					m_rd.DrawDataAsStencil(lmtkf);
 				}
-				m_rd.xwzat(bodyRegion);
+				m_rd.ClearDataFromStencil(bodyRegion);
 				if (scaleBreakClip != null)
 				{
-					m_rd.xwzat(scaleBreakClip);
+					m_rd.ClearDataFromStencil(scaleBreakClip);
 				}
 			}
 			else if (scaleBreakClip != null)
@@ -724,11 +724,11 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
 				{
 					m_rd.EnableAntiAlias(true);
 				}
-				m_rd.xwzau(lmtfs, 0);
-				m_rd.xwzcs(bodyRegion);
+				m_rd.ClearStencil(lmtfs, 0);
+				m_rd.DrawDataAsStencil(bodyRegion);
 				if (drawBorder && roundedRegion != null && (annotation.m_style == AnnotationStyle.RoundedCallout || annotation.m_style == AnnotationStyle.RoundedRectangle || annotation.m_style == AnnotationStyle.RoundedRectangleArrow))
 				{
-					m_rd.xwzcs(roundedRegion);
+					m_rd.DrawDataAsStencil(roundedRegion);
 				}
 				// drawBorder is false in this block, so the argument passed is true.
 				if (!drawBorder)
@@ -753,7 +753,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
 					{
 						m_fill.m_enumStyle = RectFillStyle.ColorOnly;
 					}
-					m_rd.xwzat(scaleBreakClip);
+					m_rd.ClearDataFromStencil(scaleBreakClip);
 					ibivo(fillRect, annotation.navgn, m_fill, true, clipRect, annotation.m_dAngle, BorderType.None, 0f, ColorRD.Transparent, ColorRD.Transparent, true, false);
 					if (centeredBitmap)
 					{
@@ -765,14 +765,14 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
 						{
 							m_fill.m_bitmapFill.natip = m_rd.CreateTexture(m_fill.m_bitmapFill.natiq, m_fill.m_bitmapFill.m_iImageAlpha);
 						}
-						lmtfh = m_rd.xwzde(pixelAlignedRect, bitmapRect, m_fill.m_bitmapFill.natip, (gtasc)m_fill.m_bitmapFill.m_enumLayout, m_fill.m_bitmapFill.natim, m_fill.m_bitmapFill.natin, m_fill.m_bitmapFill.natil, annotation.m_dAngle, 0f);
+						lmtfh = m_rd.DrawRotatedTexturedRect(pixelAlignedRect, bitmapRect, m_fill.m_bitmapFill.natip, (gtasc)m_fill.m_bitmapFill.m_enumLayout, m_fill.m_bitmapFill.natim, m_fill.m_bitmapFill.natin, m_fill.m_bitmapFill.natil, annotation.m_dAngle, 0f);
 					}
 					m_fill.m_enumStyle = enumStyle;
 					if ((annotation.natjo != gtaxf.jhawe && annotation.natjs) || annotation.natjk)
 					{
 						if (annotation.m_mouseHighlight == Highlight.Blink || annotation.m_mouseHighlight == Highlight.Simple)
 						{
-							ColorRD highlightColor = gtawl.cwndp(DefaultColors.SimpleHighlightGradient);
+							ColorRD highlightColor = ChartExtensions.ColorToRD(DefaultColors.SimpleHighlightGradient);
 							if (annotation.m_mouseHighlight == Highlight.Blink)
 							{
 								highlightColor = lmtby;
@@ -780,12 +780,12 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
 							}
 							else if (annotation.m_mouseHighlight == Highlight.Simple)
 							{
-								highlightColor = gtawl.cwndp(DefaultColors.SimpleHighlightGradient);
+								highlightColor = ChartExtensions.ColorToRD(DefaultColors.SimpleHighlightGradient);
 							}
 							Fill fill2 = new Fill((IChartNode)null);
 							// The highlight is drawn over the fill at alpha 100 of 255. Blink mode
 							// also advances the lmtcq counter on every draw.
-							fill2.natja = ColorRD.FromArgb(100, highlightColor);
+							fill2.m_color = ColorRD.FromArgb(100, highlightColor);
 							fill2.m_enumStyle = RectFillStyle.ColorOnly;
 							fill2.m_enumGradientFillType = GradientFill.Solid;
 							ibivo(fillRect, annotation.navgn, fill2, true, clipRect, annotation.m_dAngle, BorderType.None, 0f, ColorRD.Transparent, ColorRD.Transparent, true, false);
@@ -797,7 +797,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
 				{
 					m_fill.m_enumStyle = enumStyle;
 				}
-				m_rd.xwzck();
+				m_rd.DisableLights();
 			}
 			if (annotation.m_bBorderVisible && annotation.m_style != AnnotationStyle.Arrow && borderGeometry != null)
 			{
@@ -815,7 +815,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
 				ibiyj(annotation, textStart, textEnd);
 				if (textClipped)
 				{
-					m_rd.xwzck();
+					m_rd.DisableLights();
 				}
 			}
 			if (annotation.natjs || annotation.navfn != gtaxf.jhawe)
@@ -835,7 +835,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
 				}
 				if (handlesClipped)
 				{
-					m_rd.xwzck();
+					m_rd.DisableLights();
 				}
 				m_rd.EnableAntiAlias(false);
 			}

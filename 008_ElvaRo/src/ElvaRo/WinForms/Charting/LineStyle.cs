@@ -117,7 +117,7 @@ namespace ElvaRo.WinForms.Charting
         public LineStyle(IChartNode owner) : base(owner)
         {
             // The initial colour is derived from the default series colour held in natja.
-            this.kwker(gtawl.cwndq(this.natja));
+            this.kwker(ChartExtensions.ToColor(this.natja));
             this.kwkeq();
         }
 
@@ -160,7 +160,7 @@ namespace ElvaRo.WinForms.Charting
         internal void kwker(Color color)
         {
             this.m_colorUI = color;
-            this.natja = gtawl.cwndp(this.m_colorUI);
+            this.natja = ChartExtensions.ColorToRD(this.m_colorUI);
             this.natjm = this.natja.Color;
         }
 
@@ -181,7 +181,7 @@ namespace ElvaRo.WinForms.Charting
         internal LineStyle kwket()
         {
             LineStyle copy = new LineStyle();
-            ChartTools.whyok(ref copy.natja, this.natja, ref copy.m_colorUI);
+            ChartTools.AssignColor(ref copy.natja, this.natja, ref copy.m_colorUI);
             copy.natjm = this.natjm;
             copy.m_enumAntiAliasing = this.m_enumAntiAliasing;
             copy.natjn = this.natjn;

@@ -50,7 +50,7 @@ namespace ElvaRo.WinForms.Charting
 		/// Not serialized; OnDeserialized rebuilds it from m_colorUI.
 		/// </summary>
 		[NonSerialized]
-		internal RenderingDefinitions.ColorRD m_rdcInternal = gtawl.cwndp(DefaultColors.ZoomRectangle);
+		internal RenderingDefinitions.ColorRD m_rdcInternal = ChartExtensions.ColorToRD(DefaultColors.ZoomRectangle);
 
 		[NonSerialized]
 		internal int m_carInternalArgb = DefaultColors.ZoomRectangle.ToArgb();
@@ -102,7 +102,7 @@ namespace ElvaRo.WinForms.Charting
 		{
 			// The UI color is derived from the default rendering color, so all three color fields
 			// start out consistent with each other.
-			SetColor(gtawl.cwndq(this.m_rdcInternal));
+			SetColor(ChartExtensions.ToColor(this.m_rdcInternal));
 		}
 
 		/// <summary>
@@ -112,7 +112,7 @@ namespace ElvaRo.WinForms.Charting
 		private void SetColor(Color color)
 		{
 			this.m_colorUI = color;
-			this.m_rdcInternal = gtawl.cwndp(this.m_colorUI);
+			this.m_rdcInternal = ChartExtensions.ColorToRD(this.m_colorUI);
 			this.m_carInternalArgb = this.m_rdcInternal.Color;
 		}
 		#endregion

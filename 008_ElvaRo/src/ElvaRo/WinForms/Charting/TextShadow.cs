@@ -38,8 +38,8 @@ namespace ElvaRo.WinForms.Charting
             CreateDefaultOffset();
             // The UI colours start as conversions of the default rendering colours, so both pairs
             // agree from construction on.
-            m_colorUI = global::gtawl.cwndq(m_color);
-            m_contrastColorUI = global::gtawl.cwndq(m_contrastColor);
+            m_colorUI = ChartExtensions.ToColor(m_color);
+            m_contrastColorUI = ChartExtensions.ToColor(m_contrastColor);
         }
 
         protected override void Dispose(bool disposing)
@@ -88,12 +88,12 @@ namespace ElvaRo.WinForms.Charting
         private void SetDropColor(Color color)
         {
             m_colorUI = color;
-            m_color = global::gtawl.cwndp(m_colorUI);
+            m_color = ChartExtensions.ColorToRD(m_colorUI);
         }
         private void SetContrastColor(Color color)
         {
             m_contrastColorUI = color;
-            m_contrastColor = global::gtawl.cwndp(m_contrastColorUI);
+            m_contrastColor = ChartExtensions.ColorToRD(m_contrastColorUI);
         }
         /// <summary>
         /// DropShadow yields one copy moved by DropOffset in the drop colour. HighContrast yields

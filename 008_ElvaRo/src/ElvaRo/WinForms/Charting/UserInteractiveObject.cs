@@ -325,12 +325,12 @@ namespace ElvaRo.WinForms.Charting
         internal virtual bool ProcessUserInteraction(UserInteractiveDeviceEventArgs pievent, UserInteractiveDeviceEventType enumInputWhat, gtaws eCallerType, bool bOverPaddle, bool bFireHighlightEvent, bool resizeRequest)
 		{
 			// Returns false before touching any state when natiw, natiy or its m_rd is null.
-			if(this.natiw == null || this.natiy == null || this.natiy.m_rd == null) return false;
+			if(this.natiw == null || this.m_Chart == null || this.m_Chart.m_rd == null) return false;
 			this.m_tievent = pievent;
 			this.m_enumInputWhat = enumInputWhat;
 
 			// The position is taken from natiy, not from pievent.
-			Double2 position = this.natiy.lmtfd;
+			Double2 position = this.m_Chart.lmtfd;
 
 			int x = MathRoutines.npnxo(position.X);
 			int y = MathRoutines.npnxo(position.Y);
@@ -589,9 +589,9 @@ namespace ElvaRo.WinForms.Charting
         {
 			// The cursor is changed only when natiy passes the cwnah check and chart options allow
 			// internal cursor changes.
-			if(gtawl.cwnah(this.natiy, false) && this.natiy.m_chartOptions.m_bAllowInternalMouseCursorChange)
+			if(ChartExtensions.IsValid(this.m_Chart, false) && this.m_Chart.m_chartOptions.m_bAllowInternalMouseCursorChange)
 			{
-				this.natiy.ibijr(cursor);
+				this.m_Chart.ibijr(cursor);
 			}
 		}
 
@@ -674,7 +674,7 @@ namespace ElvaRo.WinForms.Charting
 		/// <returns>Returns true if event is fired.</returns>
         protected virtual bool InvokeOverOnEvent()
 		{
-			if(gtawl.cwnah(this.natiy, false))
+			if(ChartExtensions.IsValid(this.m_Chart, false))
 			{
 				// The highlight notification comes before the public event. Over-on and over-off
 				// both report Hover as the source.
@@ -684,7 +684,7 @@ namespace ElvaRo.WinForms.Charting
 				}
 				// Handlers receive this object and m_tievent.rgtrl, invoked through natiy.ibiic,
 				// whose result is returned.
-				return this.natiy.ibiic(this.MouseOverOn, new object[] { this, this.m_tievent.rgtrl });
+				return this.m_Chart.ibiic(this.MouseOverOn, new object[] { this, this.m_tievent.rgtrl });
 			}
 			return false;
 		}
@@ -695,13 +695,13 @@ namespace ElvaRo.WinForms.Charting
 		/// <returns>Returns true if event invocation is not cancelled.</returns>
         protected virtual bool InvokeOverOffEvent()
 		{
-			if(gtawl.cwnah(this.natiy, false))
+			if(ChartExtensions.IsValid(this.m_Chart, false))
 			{
 				if(this is IHighlightingItemInt)
 				{
 					((IHighlightingItemInt)this).InvokeHighlightedStateChangedEvent(HighlightStateSource.Hover);
 				}
-				return this.natiy.ibiic(this.MouseOverOff, new object[] { this, this.m_tievent.rgtrl });
+				return this.m_Chart.ibiic(this.MouseOverOff, new object[] { this, this.m_tievent.rgtrl });
 			}
 			return false;
 		}
@@ -712,7 +712,7 @@ namespace ElvaRo.WinForms.Charting
 		/// <returns>Returns true if event invocation is not cancelled.</returns>
         protected virtual bool InvokeButtonDownEvent()
 		{
-			return (gtawl.cwnah(this.natiy, false) && this.natiy.ibiic(this.MouseDown, new object[] { this, this.m_tievent.rgtrl }));
+			return (ChartExtensions.IsValid(this.m_Chart, false) && this.m_Chart.ibiic(this.MouseDown, new object[] { this, this.m_tievent.rgtrl }));
 		}
 
 		/// <summary>
@@ -721,7 +721,7 @@ namespace ElvaRo.WinForms.Charting
 		/// <returns>Returns true if event invocation is not cancelled.</returns>
         protected virtual bool InvokeButtonClickEvent()
 		{
-			return (gtawl.cwnah(this.natiy, false) && this.natiy.ibiic(this.MouseClick, new object[] { this, this.m_tievent.rgtrl }));
+			return (ChartExtensions.IsValid(this.m_Chart, false) && this.m_Chart.ibiic(this.MouseClick, new object[] { this, this.m_tievent.rgtrl }));
 		}
 
 		/// <summary>
@@ -730,7 +730,7 @@ namespace ElvaRo.WinForms.Charting
 		/// <returns>Returns true if event invocation is not cancelled.</returns>
         protected virtual bool InvokeButtonUpEvent()
 		{
-			return (gtawl.cwnah(this.natiy, false) && this.natiy.ibiic(this.MouseUp, new object[] { this, this.m_tievent.rgtrl }));
+			return (ChartExtensions.IsValid(this.m_Chart, false) && this.m_Chart.ibiic(this.MouseUp, new object[] { this, this.m_tievent.rgtrl }));
 		}
 
 		/// <summary>
@@ -739,7 +739,7 @@ namespace ElvaRo.WinForms.Charting
 		/// <returns>Returns true if event invocation is not cancelled.</returns>
         protected virtual bool InvokeButtonDoubleClickEvent()
 		{
-			return (gtawl.cwnah(this.natiy, false) && this.natiy.ibiic(this.MouseDoubleClick, new object[] { this, this.m_tievent.rgtrl }));
+			return (ChartExtensions.IsValid(this.m_Chart, false) && this.m_Chart.ibiic(this.MouseDoubleClick, new object[] { this, this.m_tievent.rgtrl }));
 		}
 
         /// <summary>

@@ -295,7 +295,7 @@ namespace ElvaRo.WinForms.Charting
 			else if (this.m_target == global::ElvaRo.Common.InternalEnums.Destination.Form)
 			{
 				Graphics graphics = this.m_owner.m_chart.CreateGraphics();
-				if (graphics != null && this.m_owner != null && gtawl.cwnah(this.m_owner.m_chart, false))
+				if (graphics != null && this.m_owner != null && ChartExtensions.IsValid(this.m_owner.m_chart, false))
 				{
 					View2D view2D = this.m_owner.m_chart.lmtbt as View2D;
 					Bitmap bitmap = null;
@@ -631,7 +631,7 @@ namespace ElvaRo.WinForms.Charting
 							{
 								if (hasPointColors)
 								{
-									solidBrush.Color = gtawl.cwndr(geometry.apfol[i]);
+									solidBrush.Color = ChartExtensions.ToDrawingColor(geometry.apfol[i]);
 								}
 								if (useGraphics)
 								{
@@ -646,11 +646,11 @@ namespace ElvaRo.WinForms.Charting
 						break;
 					}
 					case DrawDataGdi.DDType.PointsColored:
-						using (SolidBrush solidBrush = new SolidBrush(gtawl.cwndr(geometry.apfol[0])))
+						using (SolidBrush solidBrush = new SolidBrush(ChartExtensions.ToDrawingColor(geometry.apfol[0])))
 						{
 							for (int i = 0; i < count; i++)
 							{
-								solidBrush.Color = gtawl.cwndr(geometry.apfol[i]);
+								solidBrush.Color = ChartExtensions.ToDrawingColor(geometry.apfol[i]);
 								if (useGraphics)
 								{
 									this.hjsyz.FillEllipse(solidBrush, geometry.m_points[i].X - geometry.m_fPointWidth / 2f, geometry.m_points[i].Y - geometry.m_fPointHeight / 2f, geometry.m_fPointWidth, geometry.m_fPointHeight);
@@ -675,7 +675,7 @@ namespace ElvaRo.WinForms.Charting
 						{
 							if (i < geometry.m_customcolors.Count)
 							{
-								geometry.m_pen.Color = gtawl.cwndr(geometry.m_customcolors[i * colorStep]);
+								geometry.m_pen.Color = ChartExtensions.ToDrawingColor(geometry.m_customcolors[i * colorStep]);
 								if (useGraphics)
 								{
 									this.hjsyz.DrawLine(geometry.m_pen, new PointF(points[i].X, points[i].Y), new PointF(points[i + 1].X, points[i + 1].Y));
@@ -710,7 +710,7 @@ namespace ElvaRo.WinForms.Charting
 								{
 									if (hasLineColors)
 									{
-										geometry.m_pen.Color = gtawl.cwndr(geometry.apfol[index]);
+										geometry.m_pen.Color = ChartExtensions.ToDrawingColor(geometry.apfol[index]);
 									}
 									if (useGraphics)
 									{
@@ -800,21 +800,21 @@ namespace ElvaRo.WinForms.Charting
 										// pixel rules.
 										if (rectangleF.Width == 1f)
 										{
-											using (Pen pen = new Pen(gtawl.cwndr(geometry.apfol[i])))
+											using (Pen pen = new Pen(ChartExtensions.ToDrawingColor(geometry.apfol[i])))
 											{
 												this.hjsyz.DrawLine(pen, rectangleF.Location, new PointF(rectangleF.Location.X, rectangleF.Location.Y + rectangleF.Size.Height));
 											}
 										}
 										else if (rectangleF.Height == 1f)
 										{
-											using (Pen pen = new Pen(gtawl.cwndr(geometry.apfol[i])))
+											using (Pen pen = new Pen(ChartExtensions.ToDrawingColor(geometry.apfol[i])))
 											{
 												this.hjsyz.DrawLine(pen, rectangleF.Location, new PointF(rectangleF.Location.X + rectangleF.Size.Width, rectangleF.Location.Y));
 											}
 										}
 										else
 										{
-											using (SolidBrush solidBrush = new SolidBrush(gtawl.cwndr(geometry.apfol[i])))
+											using (SolidBrush solidBrush = new SolidBrush(ChartExtensions.ToDrawingColor(geometry.apfol[i])))
 											{
 												this.hjsyz.FillRectangle(solidBrush, rectangleF);
 											}
@@ -822,7 +822,7 @@ namespace ElvaRo.WinForms.Charting
 									}
 									else if (useExporter)
 									{
-										using (SolidBrush solidBrush = new SolidBrush(gtawl.cwndr(geometry.apfol[i])))
+										using (SolidBrush solidBrush = new SolidBrush(ChartExtensions.ToDrawingColor(geometry.apfol[i])))
 										{
 											this.hjsza.tqulc(solidBrush, rectangleF);
 										}
@@ -869,7 +869,7 @@ namespace ElvaRo.WinForms.Charting
 							{
 								// The colour of a triangle is taken from its last vertex; i has
 								// already been advanced past all three.
-								using (Brush brush = new SolidBrush(gtawl.cwndr(geometry.apfol[i - 1])))
+								using (Brush brush = new SolidBrush(ChartExtensions.ToDrawingColor(geometry.apfol[i - 1])))
 								{
 									if (useGraphics)
 									{
@@ -895,11 +895,11 @@ namespace ElvaRo.WinForms.Charting
 					case DrawDataGdi.DDType.Polygon:
 						if (useGraphics)
 						{
-							this.hjsyz.FillPolygon(geometry.m_brush, gtawl.cwnbl<PointF>(geometry.m_points));
+							this.hjsyz.FillPolygon(geometry.m_brush, ChartExtensions.ToTypedArray<PointF>(geometry.m_points));
 						}
 						else if (useExporter)
 						{
-							this.hjsza.tquli(geometry.m_brush, gtawl.cwnbl<PointF>(geometry.m_points));
+							this.hjsza.tquli(geometry.m_brush, ChartExtensions.ToTypedArray<PointF>(geometry.m_points));
 						}
 						break;
 					case DrawDataGdi.DDType.PolygonListFixed:
@@ -909,7 +909,7 @@ namespace ElvaRo.WinForms.Charting
 						int polygonCount = geometry.m_points.Count / geometry.apfou;
 						int offset = 0;
 						PointF[] polygon = new PointF[geometry.apfou];
-						PointF[] allPoints = gtawl.cwnbl<PointF>(geometry.m_points);
+						PointF[] allPoints = ChartExtensions.ToTypedArray<PointF>(geometry.m_points);
 						SolidBrush solidBrush = null;
 						Color color = Color.Black;
 						for (int i = 0; i < polygonCount; i++)
@@ -921,9 +921,9 @@ namespace ElvaRo.WinForms.Charting
 								// the previous one; the brush is still disposed after every
 								// polygon, so the check mainly avoids repeated conversions within
 								// one iteration.
-								if (solidBrush == null || color != gtawl.cwndr(geometry.apfol[offset]))
+								if (solidBrush == null || color != ChartExtensions.ToDrawingColor(geometry.apfol[offset]))
 								{
-									color = gtawl.cwndr(geometry.apfol[offset]);
+									color = ChartExtensions.ToDrawingColor(geometry.apfol[offset]);
 									solidBrush = new SolidBrush(color);
 								}
 								if (useGraphics)
@@ -963,7 +963,7 @@ namespace ElvaRo.WinForms.Charting
 							triangle[2] = new PointF(geometry.m_points[i].X, geometry.m_points[i++].Y);
 							if (0 < geometry.apfol.Count)
 							{
-								using (Brush brush = new SolidBrush(gtawl.cwndr(geometry.apfol[i - 1])))
+								using (Brush brush = new SolidBrush(ChartExtensions.ToDrawingColor(geometry.apfol[i - 1])))
 								{
 									if (useGraphics)
 									{
@@ -995,7 +995,7 @@ namespace ElvaRo.WinForms.Charting
 							{
 								// Triangles of the second vertex list take their colours from the
 								// second colour list, indexed by the last vertex of each triangle.
-								using (Brush brush = new SolidBrush(gtawl.cwndr(geometry.m_customcolors[i - 1])))
+								using (Brush brush = new SolidBrush(ChartExtensions.ToDrawingColor(geometry.m_customcolors[i - 1])))
 								{
 									if (useGraphics)
 									{
@@ -1301,7 +1301,7 @@ namespace ElvaRo.WinForms.Charting
 			}
 			DrawDataGdi geometry = new DrawDataGdi(asLineList ? DrawDataGdi.DDType.LineList : DrawDataGdi.DDType.LineStrip)
 			{
-				m_pen = new Pen(gtawl.cwndr(lineStyle.natja))
+				m_pen = new Pen(ChartExtensions.ToDrawingColor(lineStyle.natja))
 				{
 					Width = (float)lineStyle.m_dWidth,
 					DashStyle = DashStyle.Custom
@@ -1578,7 +1578,7 @@ namespace ElvaRo.WinForms.Charting
 			}
 			else
 			{
-				geometry.m_pen = new Pen(gtawl.cwndr(lineStyle.natja));
+				geometry.m_pen = new Pen(ChartExtensions.ToDrawingColor(lineStyle.natja));
 			}
 			if (geometry.m_customcolors != null)
 			{
@@ -1628,12 +1628,12 @@ namespace ElvaRo.WinForms.Charting
 				{
 					// The gradient rectangle is at least 1 by 1 because LinearGradientBrush throws
 					// on an empty rectangle.
-					LinearGradientBrush linearGradientBrush = new LinearGradientBrush(gtawl.cwndd(new RectangleRD(rect.X, rect.Y, Math.Max(1f, rect.Width), Math.Max(1f, rect.Height))), gtawl.cwndr(color1), gtawl.cwndr(color2), -(float)gradientAngle);
+					LinearGradientBrush linearGradientBrush = new LinearGradientBrush(ChartExtensions.ToRectangle(new RectangleRD(rect.X, rect.Y, Math.Max(1f, rect.Width), Math.Max(1f, rect.Height))), ChartExtensions.ToDrawingColor(color1), ChartExtensions.ToDrawingColor(color2), -(float)gradientAngle);
 					colorBlend = new ColorBlend(2);
 					colorBlend.Colors = new Color[]
 					{
-						gtawl.cwndr(color1),
-						gtawl.cwndr(color2)
+						ChartExtensions.ToDrawingColor(color1),
+						ChartExtensions.ToDrawingColor(color2)
 					};
 					colorBlend.Positions = new float[]
 					{
@@ -1645,7 +1645,7 @@ namespace ElvaRo.WinForms.Charting
 				}
 				else
 				{
-					geometry.m_brush = new SolidBrush(gtawl.cwndr(color1));
+					geometry.m_brush = new SolidBrush(ChartExtensions.ToDrawingColor(color1));
 				}
 			}
 			else
@@ -1686,12 +1686,12 @@ namespace ElvaRo.WinForms.Charting
 					float height = Math.Max(Math.Max(Math.Max(corners[0].Y, corners[1].Y), corners[2].Y), corners[3].Y) - minY;
 					RectangleF bounds = new RectangleF(minX, minY, width, height);
 					float brushAngle = (float)MathRoutines.RadiansAsDegrees(angle);
-					LinearGradientBrush linearGradientBrush = new LinearGradientBrush(bounds, gtawl.cwndr(color1), gtawl.cwndr(color2), brushAngle);
+					LinearGradientBrush linearGradientBrush = new LinearGradientBrush(bounds, ChartExtensions.ToDrawingColor(color1), ChartExtensions.ToDrawingColor(color2), brushAngle);
 					colorBlend = new ColorBlend(2);
 					colorBlend.Colors = new Color[]
 					{
-						gtawl.cwndr(color1),
-						gtawl.cwndr(color2)
+						ChartExtensions.ToDrawingColor(color1),
+						ChartExtensions.ToDrawingColor(color2)
 					};
 					colorBlend.Positions = new float[]
 					{
@@ -1703,7 +1703,7 @@ namespace ElvaRo.WinForms.Charting
 				}
 				else
 				{
-					geometry.m_brush = new SolidBrush(gtawl.cwndr(color1));
+					geometry.m_brush = new SolidBrush(ChartExtensions.ToDrawingColor(color1));
 				}
 			}
 			geometry.AddPoints(corners);
@@ -1735,8 +1735,8 @@ namespace ElvaRo.WinForms.Charting
 
 		internal void dyckw(string text, PointFloatRD position, PointFloatRD dxsxy, ElvaRo.RenderingDefinitions.Alignment horizontalAlignment, ElvaRo.RenderingDefinitions.Alignment verticalAlignment, SharedFont font, ColorRD color, double angle, ref RectangleRD bounds)
 		{
-			Brush brush = new SolidBrush(gtawl.cwndr(color));
-			SharedFont fontCopy = gtawl.cwnbx(font);
+			Brush brush = new SolidBrush(ChartExtensions.ToDrawingColor(color));
+			SharedFont fontCopy = ChartExtensions.CloneFont(font);
 			RectangleRD textBounds = bounds;
 			if (textBounds.IsEmpty)
 			{
@@ -1794,7 +1794,7 @@ namespace ElvaRo.WinForms.Charting
 			{
 				alignOffsetY = -minY;
 			}
-			Font drawFont = gtawl.cwndm(fontCopy, this.GetFontScale());
+			Font drawFont = ChartExtensions.ToScaledFont(fontCopy, this.GetFontScale());
 			int emHeight = drawFont.FontFamily.GetEmHeight(drawFont.Style);
 			float size = drawFont.Size;
 			int cellAscent = drawFont.FontFamily.GetCellAscent(drawFont.Style);
@@ -1904,12 +1904,12 @@ namespace ElvaRo.WinForms.Charting
 			float width = textBounds.Width;
 			float height = textBounds.Height;
 			PointF location = new PointF((float)MathRoutines.RoundToInt(-anchor.X * width), (float)MathRoutines.RoundToInt(-anchor.Y * height));
-			Brush brush = new SolidBrush(gtawl.cwndr(color));
-			SharedFont fontCopy = gtawl.cwnbx(font);
+			Brush brush = new SolidBrush(ChartExtensions.ToDrawingColor(color));
+			SharedFont fontCopy = ChartExtensions.CloneFont(font);
 			if (this.m_target == global::ElvaRo.Common.InternalEnums.Destination.FileSVG)
 			{
 				Matrix transform = this.hjsza.Transform;
-				using (Font drawFont = gtawl.cwndm(fontCopy, 1f))
+				using (Font drawFont = ChartExtensions.ToScaledFont(fontCopy, 1f))
 				{
 					// The baseline is cell ascent scaled by the font height over the line spacing,
 					// moving the text down so its top rather than its baseline sits at the
@@ -1943,7 +1943,7 @@ namespace ElvaRo.WinForms.Charting
 				this.hjsyz.TranslateTransform(x, y, MatrixOrder.Append);
 				using (StringFormat stringFormat = (StringFormat)StringFormat.GenericTypographic.Clone())
 				{
-					using (Font drawFont = gtawl.cwndm(fontCopy, this.GetFontScale()))
+					using (Font drawFont = ChartExtensions.ToScaledFont(fontCopy, this.GetFontScale()))
 					{
 						stringFormat.FormatFlags |= StringFormatFlags.MeasureTrailingSpaces;
 						this.hjsyz.DrawString(text, drawFont, brush, location, stringFormat);
@@ -2180,7 +2180,7 @@ namespace ElvaRo.WinForms.Charting
 		internal DrawDataGdi dycld(PointFloatRD[] points, MarkerSymbolData shape, PointColoringTarget coloringTarget = PointColoringTarget.Off, int[] argbColors = null)
 		{
 			DrawDataGdi geometry = new DrawDataGdi(DrawDataGdi.DDType.Points);
-			geometry.m_brush = new SolidBrush(gtawl.cwndr(shape.ifikk));
+			geometry.m_brush = new SolidBrush(ChartExtensions.ToDrawingColor(shape.ifikk));
 			gtaqu<ColorRD> fillColors = (gtaqu<ColorRD>)shape.ifikk;
 			gtaqu<ColorRD> borderColors = (gtaqu<ColorRD>)shape.m_colorBorder;
 			bool isHollowShape = false;
@@ -2570,7 +2570,7 @@ namespace ElvaRo.WinForms.Charting
 			{
 				if (!fillColors.qpgwu)
 				{
-					geometry.m_brush = new SolidBrush(gtawl.cwndr((ColorRD)fillColors));
+					geometry.m_brush = new SolidBrush(ChartExtensions.ToDrawingColor((ColorRD)fillColors));
 				}
 				PointFloatColored[] shapeVertices = null;
 				int pointCount = points.Length;
@@ -2654,7 +2654,7 @@ namespace ElvaRo.WinForms.Charting
 						return geometry;
 					}
 					geometry.m_ddType = DrawDataGdi.DDType.Texture;
-					geometry.m_bitmap = ChartTools.ConvertImageToFormat32bppArgb(gtawl.cwndi(shape.m_bitmapImage));
+					geometry.m_bitmap = ChartTools.ConvertImageToFormat32bppArgb(ChartExtensions.ToBitmap(shape.m_bitmapImage));
 					geometry.m_fBitmapAngle = (float)shape.m_dAngle;
 					geometry.m_fPointWidth = (float)shape.m_dWidth;
 					geometry.m_fPointHeight = (float)shape.m_dHeight;
@@ -2898,7 +2898,7 @@ namespace ElvaRo.WinForms.Charting
 		internal DrawDataGdi dyclj(RectangleRD[] rects, ColorRD fillColor, ColorRD dxsxy, Direction direction, float borderWidth, ColorRD borderColor)
 		{
 			DrawDataGdi geometry = new DrawDataGdi(DrawDataGdi.DDType.RectList);
-			geometry.m_brush = new SolidBrush(gtawl.cwndr(fillColor));
+			geometry.m_brush = new SolidBrush(ChartExtensions.ToDrawingColor(fillColor));
 			int count = rects.Length;
 			for (int i = 0; i < count; i++)
 			{
@@ -3146,7 +3146,7 @@ namespace ElvaRo.WinForms.Charting
 		internal void dycll(ref DrawData result, PointFloatRD[] points, ColorRD color, bool dxsxz)
 		{
 			DrawDataGdi geometry = new DrawDataGdi(DrawDataGdi.DDType.TriangleList);
-			geometry.m_brush = new SolidBrush(gtawl.cwndr(color));
+			geometry.m_brush = new SolidBrush(ChartExtensions.ToDrawingColor(color));
 			geometry.m_pen = null;
 			geometry.AddPoints(points);
 			result = geometry;
@@ -3335,7 +3335,7 @@ namespace ElvaRo.WinForms.Charting
 			if (this.m_chart != null && this.m_chart.m_rd != null && !this.m_chart.m_rd.GetType().FullName.Contains(gtbbp.ljpln(32057)))
 			{
 				measured = true;
-				RectangleRD bounds = this.m_chart.m_rd.xwzhp(text, font);
+				RectangleRD bounds = this.m_chart.m_rd.MeasureStringTight(text, font);
 				float scaleX = (DpiHelper.DpiXFactor > 0f) ? DpiHelper.DpiXFactor : this.m_chart.lmtfy;
 				float scaleY = (DpiHelper.DpiYFactor > 0f) ? DpiHelper.DpiYFactor : this.m_chart.lmtfz;
 				return new RectangleRD(bounds.X, bounds.Y, bounds.Width / scaleX, bounds.Height / scaleY - 4f);
@@ -3360,7 +3360,7 @@ namespace ElvaRo.WinForms.Charting
 					return result;
 				}
 			}
-			using (Font drawFont = gtawl.cwndm(gtawl.cwnbx(font), this.GetFontScale()))
+			using (Font drawFont = ChartExtensions.ToScaledFont(ChartExtensions.CloneFont(font), this.GetFontScale()))
 			{
 				using (StringFormat stringFormat = (StringFormat)StringFormat.GenericTypographic.Clone())
 				{
@@ -3454,7 +3454,7 @@ namespace ElvaRo.WinForms.Charting
 				this.hjsyz.Transform = new Matrix();
 				this.hjsyz.RotateTransform((float)(-shape.m_dAngle));
 				this.hjsyz.TranslateTransform((float)x + offsetX, (float)y + offsetY, MatrixOrder.Append);
-				this.hjsyz.DrawImage(BitmapDataWinForms.ujcmr(shape.m_bitmapImage), 0, 0, shape.ifile, shape.ifilf);
+				this.hjsyz.DrawImage(BitmapDataWinForms.GetImage(shape.m_bitmapImage), 0, 0, shape.ifile, shape.ifilf);
 				this.hjsyz.Transform = transform;
 				return;
 			}
@@ -4081,7 +4081,7 @@ namespace ElvaRo.WinForms.Charting
 				return null;
 			}
 			DrawDataGdi geometry = new DrawDataGdi(DrawDataGdi.DDType.LineStrip);
-			geometry.m_pen = new Pen(gtawl.cwndr(lineStyle.natja));
+			geometry.m_pen = new Pen(ChartExtensions.ToDrawingColor(lineStyle.natja));
 			geometry.m_pen.Width = 2f;
 			geometry.m_pen.DashStyle = DashStyle.Custom;
 			geometry.m_pen.EndCap = LineCap.Flat;
@@ -4167,7 +4167,7 @@ namespace ElvaRo.WinForms.Charting
 			gtawf.AddGeometryToPath(this.m_excludeClipPath, geometry as DrawDataGdi);
 		}
 
-		internal void dycme(gtaqz mesh, Cull cull)
+		internal void dycme(ElvaRo.RenderingDefinitions.RenderState mesh, Cull cull)
 		{
 		}
 
@@ -4539,7 +4539,7 @@ namespace ElvaRo.WinForms.Charting
 				// font.
 				if (font.nwruv || font.hhwhy == 0f || font.hhwhz == 0f)
 				{
-					Font drawFont = gtawl.cwndm(font, 1f);
+					Font drawFont = ChartExtensions.ToScaledFont(font, 1f);
 					int emHeight = drawFont.FontFamily.GetEmHeight(drawFont.Style);
 					float size = drawFont.Size;
 					int cellAscent = drawFont.FontFamily.GetCellAscent(drawFont.Style);
@@ -4553,8 +4553,8 @@ namespace ElvaRo.WinForms.Charting
 
 		private static void SetHollowSidebandShape(PointFloatRD[] points, MarkerSymbolData shape, DrawDataGdi geometry)
 		{
-			geometry.m_brush = new SolidBrush(gtawl.cwndr(shape.ifikk));
-			geometry.m_pen = new Pen(gtawl.cwndr(shape.ifikk));
+			geometry.m_brush = new SolidBrush(ChartExtensions.ToDrawingColor(shape.ifikk));
+			geometry.m_pen = new Pen(ChartExtensions.ToDrawingColor(shape.ifikk));
 			geometry.m_ddType = DrawDataGdi.DDType.LineList;
 			SharpDX.Vector2[] outline;
 			bool[] visible;
@@ -4565,8 +4565,8 @@ namespace ElvaRo.WinForms.Charting
 
 		private static void SetHollowActiveSidebandShape(PointFloatRD[] points, MarkerSymbolData shape, DrawDataGdi geometry)
 		{
-			geometry.m_brush = new SolidBrush(gtawl.cwndr(shape.ifikk));
-			geometry.m_pen = new Pen(gtawl.cwndr(shape.ifikk));
+			geometry.m_brush = new SolidBrush(ChartExtensions.ToDrawingColor(shape.ifikk));
+			geometry.m_pen = new Pen(ChartExtensions.ToDrawingColor(shape.ifikk));
 			geometry.m_ddType = DrawDataGdi.DDType.LineList;
 			SharpDX.Vector2[] outline;
 			bool[] visible;
@@ -4577,8 +4577,8 @@ namespace ElvaRo.WinForms.Charting
 
 		private void SetHollowHarmonicShape(PointFloatRD[] points, MarkerSymbolData shape, DrawDataGdi geometry)
 		{
-			geometry.m_brush = new SolidBrush(gtawl.cwndr(shape.ifikk));
-			geometry.m_pen = new Pen(gtawl.cwndr(shape.ifikk));
+			geometry.m_brush = new SolidBrush(ChartExtensions.ToDrawingColor(shape.ifikk));
+			geometry.m_pen = new Pen(ChartExtensions.ToDrawingColor(shape.ifikk));
 			geometry.m_ddType = DrawDataGdi.DDType.LineList;
 			SharpDX.Vector2[] outline;
 			bool[] visible;
@@ -4589,8 +4589,8 @@ namespace ElvaRo.WinForms.Charting
 
 		private static void SetHollowBasicShape(PointFloatRD[] points, MarkerSymbolData shape, DrawDataGdi geometry)
 		{
-			geometry.m_brush = new SolidBrush(gtawl.cwndr(shape.ifikk));
-			geometry.m_pen = new Pen(gtawl.cwndr(shape.ifikk));
+			geometry.m_brush = new SolidBrush(ChartExtensions.ToDrawingColor(shape.ifikk));
+			geometry.m_pen = new Pen(ChartExtensions.ToDrawingColor(shape.ifikk));
 			geometry.m_ddType = DrawDataGdi.DDType.LineList;
 			SharpDX.Vector2[] outline;
 			bool[] visible;
@@ -4601,8 +4601,8 @@ namespace ElvaRo.WinForms.Charting
 
 		private static void SetHollowTailedShape(PointFloatRD[] points, MarkerSymbolData shape, DrawDataGdi geometry)
 		{
-			geometry.m_brush = new SolidBrush(gtawl.cwndr(shape.ifikk));
-			geometry.m_pen = new Pen(gtawl.cwndr(shape.ifikk));
+			geometry.m_brush = new SolidBrush(ChartExtensions.ToDrawingColor(shape.ifikk));
+			geometry.m_pen = new Pen(ChartExtensions.ToDrawingColor(shape.ifikk));
 			geometry.m_ddType = DrawDataGdi.DDType.LineList;
 			SharpDX.Vector2[] outline;
 			bool[] visible;
@@ -4613,8 +4613,8 @@ namespace ElvaRo.WinForms.Charting
 
 		private static void SetHollowTailedActiveShape(PointFloatRD[] points, MarkerSymbolData shape, DrawDataGdi geometry)
 		{
-			geometry.m_brush = new SolidBrush(gtawl.cwndr(shape.ifikk));
-			geometry.m_pen = new Pen(gtawl.cwndr(shape.ifikk));
+			geometry.m_brush = new SolidBrush(ChartExtensions.ToDrawingColor(shape.ifikk));
+			geometry.m_pen = new Pen(ChartExtensions.ToDrawingColor(shape.ifikk));
 			geometry.m_ddType = DrawDataGdi.DDType.LineList;
 			SharpDX.Vector2[] outline;
 			bool[] visible;
@@ -4625,8 +4625,8 @@ namespace ElvaRo.WinForms.Charting
 
 		private static void SetHollowBasicActiveShape(PointFloatRD[] points, MarkerSymbolData shape, DrawDataGdi geometry)
 		{
-			geometry.m_brush = new SolidBrush(gtawl.cwndr(shape.ifikk));
-			geometry.m_pen = new Pen(gtawl.cwndr(shape.ifikk));
+			geometry.m_brush = new SolidBrush(ChartExtensions.ToDrawingColor(shape.ifikk));
+			geometry.m_pen = new Pen(ChartExtensions.ToDrawingColor(shape.ifikk));
 			geometry.m_ddType = DrawDataGdi.DDType.LineList;
 			SharpDX.Vector2[] outline;
 			bool[] visible;

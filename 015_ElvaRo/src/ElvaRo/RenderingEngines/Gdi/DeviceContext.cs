@@ -4,15 +4,15 @@ namespace ElvaRo.RenderingEngines.Gdi {
 	/// </summary>
 	internal class DeviceContext {
 		internal Common.InternalEnums.Destination m_destination;
-		internal WPF.Charting.LanneRen m_chart;
+		internal WPF.Charting.LightningChart m_chart;
 		internal string m_filename;
 
-		public DeviceContext(WPF.Charting.LanneRen parent, Common.InternalEnums.Destination destination) {
+		public DeviceContext(WPF.Charting.LightningChart parent, Common.InternalEnums.Destination destination) {
 			m_destination = destination;
 			m_chart = parent;
 		}
 
-		public DeviceContext(WPF.Charting.LanneRen parent, Common.InternalEnums.Destination destination, string fileName) {
+		public DeviceContext(WPF.Charting.LightningChart parent, Common.InternalEnums.Destination destination, string fileName) {
 			m_destination = destination;
 			m_chart = parent;
 			m_filename = fileName;

@@ -57,7 +57,7 @@ namespace ElvaRo.RenderingEngines.Gdi
         private Destination m_destination;
 
         string m_strEmfTempFileForWMF;
-        private WPF.Charting.LanneRen m_chart = null;
+        private WPF.Charting.LightningChart m_chart = null;
 
         internal bool m_bDisposed = false;
 
@@ -79,7 +79,7 @@ namespace ElvaRo.RenderingEngines.Gdi
         /// <summary>
         /// RenderDeviceGDIPlus constructor.
         /// </summary>
-        public RenderDeviceGDIPlus(DeviceContext dc, WPF.Charting.LanneRen chart)
+        public RenderDeviceGDIPlus(DeviceContext dc, WPF.Charting.LightningChart chart)
         {
             m_dc = dc;
             m_chart = chart;
@@ -394,7 +394,7 @@ namespace ElvaRo.RenderingEngines.Gdi
                         if (g != null && m_dc != null && m_dc.m_chart.IsValidRef())
                         {
                             //Dont size check here. It causes trouble.
-                            WPF.Charting.LanneRen chart = m_dc.m_chart;
+                            WPF.Charting.LightningChart chart = m_dc.m_chart;
                             WPF.Charting.Views.View2D view2D = chart.m_activeView as WPF.Charting.Views.View2D;
                             Bitmap bitmapForm = null;
                             if (view2D != null)

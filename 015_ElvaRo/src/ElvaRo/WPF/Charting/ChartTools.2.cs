@@ -28,7 +28,7 @@ namespace ElvaRo.WPF.Charting
         }
 
         internal static ExceptionInfo GatherApplicationInformation(ExceptionInfo exceptionInfo,
-            GatherDataOptions queryOptions, LanneRen chart = null)
+            GatherDataOptions queryOptions, LightningChart chart = null)
         {
             try
             {
@@ -65,7 +65,7 @@ namespace ElvaRo.WPF.Charting
 #if !NETFRAMEWORK
         [System.Security.SecurityCritical]
 #endif
-        public static string GatherApplicationInformation(GatherDataOptions options, LanneRen chart = null, string path = null, string fileName = null)
+        public static string GatherApplicationInformation(GatherDataOptions options, LightningChart chart = null, string path = null, string fileName = null)
         {
             string retValue = "";
             if (options.HasFlag(GatherDataOptions.GetSystemInfo))

@@ -16,7 +16,7 @@ namespace ElvaRo.WPF.Charting
         /// Zooms the active view of the chart to fit data and labels area before next rendering.
         /// </summary>
         /// <param name="chart"></param>
-        public static void ZoomToDataAndLabelsArea(LanneRen chart)
+        public static void ZoomToDataAndLabelsArea(LightningChart chart)
         {
             if (chart is null)
                 return;
@@ -28,7 +28,7 @@ namespace ElvaRo.WPF.Charting
 
         private static void Chart_BeforeRenderingZoomToFit(object sender, BeforeRenderingEventArgs e)
         {
-            LanneRen chart = sender as LanneRen;
+            LightningChart chart = sender as LightningChart;
             if (chart is null)
                 return;
             // Unsubscribes first, so the zoom runs only on the next rendering pass.

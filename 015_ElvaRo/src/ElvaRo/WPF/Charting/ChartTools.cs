@@ -2187,6 +2187,16 @@ namespace ElvaRo.WPF.Charting
             return float.IsNaN(value);
         }
 
+        internal static bool IsNanOrInf(double value)
+        {
+            return double.IsNaN(value) || double.IsInfinity(value);
+        }
+
+        internal static bool IsNanOrInf(float value)
+        {
+            return float.IsNaN(value) || float.IsInfinity(value);
+        }
+
         internal static void Sleep(int milliseconds)
         {
             System.Threading.Thread.Sleep(milliseconds);

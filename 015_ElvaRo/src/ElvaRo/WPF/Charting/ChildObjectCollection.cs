@@ -135,7 +135,7 @@ namespace ElvaRo.WPF.Charting
             // previous value.
             m_iPreviousCount = Count;
         }
-        internal virtual void InvalidateChart(uint flags = 0) { if (m_ownerWeakReference.IsAlive) { if (m_ownerWeakReference.Target is ChartNode) { (m_ownerWeakReference.Target as ChartNode).InvalidateChart(flags); } else if (m_ownerWeakReference.Target is LightningChart) { (m_ownerWeakReference.Target as LightningChart).InvalidateChart(flags); } } }
+        internal virtual void InvalidateChart(uint flags = 0) { if (m_ownerWeakReference.IsAlive) { if (m_ownerWeakReference.Target is ChartNode) { (m_ownerWeakReference.Target as ChartNode).SetProperty(flags); } else if (m_ownerWeakReference.Target is LightningChart) { (m_ownerWeakReference.Target as LightningChart).InvalidateChart(flags); } } }
         internal virtual void SubscribeToCollectionChanged() { m_collectionChangedHandlers.Add(new CollectionChangedEventHandler(Collection_CollectionChanged)); }
         /// <summary>
         /// Removal works because delegates to the same instance method on the same target compare
@@ -162,7 +162,7 @@ namespace ElvaRo.WPF.Charting
                 case NotifyCollectionChangedAction.Reset:
                     // A disposed node owner gets no invalidation, and the chart branch is not
                     // tried instead.
-                    if ((owner != null) && !owner.IsDisposed) { owner.InvalidateChart(m_uiFlagsForCollectionChange); }
+                    if ((owner != null) && !owner.IsDisposed) { owner.SetProperty(m_uiFlagsForCollectionChange); }
                     else if (chart != null) { chart.RequestRenderingWpf(); }
                     break;
                 // Any action outside the five standard ones is rejected.

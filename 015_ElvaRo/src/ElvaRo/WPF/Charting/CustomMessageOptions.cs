@@ -57,7 +57,7 @@ namespace ElvaRo.WPF.Charting
 			this._foregroundColor = foregroundColor;
 			this._backgroundColor = backgroundColor;
 			this.m_font = font;
-			this.m_fontData = global::tawak.rbhuz(this.m_font);
+			this.m_fontData = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(this.m_font);
 			this._SetChartMessageAsCustomMessage = auto;
 			this._customMessageSeverity = severity;
 			this.m_offset = offset;
@@ -67,7 +67,7 @@ namespace ElvaRo.WPF.Charting
 		private void CreateDefaultFont()
 		{
 			m_fontData = global::tawcn.rbibu(m_defaultFontKind);
-			m_font = global::tawak.rbfbc(m_fontData, this);
+			m_font = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatFont(m_fontData, this);
 		}
 
 		private void UpdateInternals()
@@ -116,7 +116,7 @@ namespace ElvaRo.WPF.Charting
 				// Setting null keeps the previous m_fontData.
 				if (m_font != null)
 				{
-					m_fontData = global::tawak.rbhuz(m_font);
+					m_fontData = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(m_font);
 					m_font.SetNewParent(this);
 				}
 				// Font changes pass 524288 to OnPropertyChanged, where the other setters pass 0.

@@ -76,7 +76,7 @@ namespace ElvaRo.WPF.Charting
 			bool bNewValue = (bool)e.NewValue;
 			if (_this.SetAllowDragging(bNewValue))
 			{
-				_this.InvalidateChart(0, null);
+				_this.SetProperty(0, null);
 			}
 		}
 

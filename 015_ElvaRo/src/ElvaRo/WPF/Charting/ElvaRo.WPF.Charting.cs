@@ -143,7 +143,7 @@ namespace ElvaRo.WPF.Charting
 			}
 			// rbhnn is set false for the whole legend and set back to true at the end, so the
 			// legend draws with the other setting from the rest of the chart.
-			m_rd.EnableAntiAlias(newVal: false);
+			m_rd.EnableAntiAlias(enable: false);
 			global::ElvaRo.WPF.Charting.Views.LegendBoxBase legendBox = m_viewPie3D.m_legendBox3DPie;
 			if (legendBox != null)
 			{
@@ -218,7 +218,7 @@ namespace ElvaRo.WPF.Charting
 						// into later drawing.
 						global::ElvaRo.RenderingDefinitions.RectangleRD previousClip = m_rd.GetClipRect();
 						m_rd.SetClipRect(clipRect);
-						m_rd.rbhmr(texts, bGlowingText: false);
+						m_rd.DrawRotatedStringBatch(texts, false);
 						m_rd.SetClipRect(previousClip);
 					}
 				}
@@ -253,7 +253,7 @@ namespace ElvaRo.WPF.Charting
 					{
 						global::ElvaRo.RenderingDefinitions.RectangleRD previousClip = m_rd.GetClipRect();
 						m_rd.SetClipRect(clipRect);
-						m_rd.rbhmr(texts, bGlowingText: false);
+						m_rd.DrawRotatedStringBatch(texts, false);
 						m_rd.SetClipRect(previousClip);
 					}
 				}
@@ -261,7 +261,7 @@ namespace ElvaRo.WPF.Charting
 			// Clearing the clip here means later drawing is not cut to a clip set during the
 			// legend.
 			m_rd.SetClipRect(global::ElvaRo.RenderingDefinitions.RectangleRD.Empty);
-			m_rd.EnableAntiAlias(newVal: true);
+			m_rd.EnableAntiAlias(enable: true);
 		}
 
 		/// <summary>
@@ -282,7 +282,7 @@ namespace ElvaRo.WPF.Charting
 					global::ElvaRo.RenderingDefinitions.RectangleRD previousClip = m_rd.GetClipRect();
 					m_rd.SetClipRect(checkBoxRect);
 					// The checked state shown is the slice's m_bExplode flag.
-					m_rd.rbhnc(checkBoxX, checkBoxY, checkBoxSize, m_viewPie3D.m_legendBox3DPie.rbliy, slice.m_bExplode, m_viewPie3D.m_legendBox3DPie.rblis, m_viewPie3D.m_legendBox3DPie.rblit, m_viewPie3D.m_legendBox3DPie.m_checkMarkStyle);
+					m_rd.DrawCheckBox(checkBoxX, checkBoxY, checkBoxSize, m_viewPie3D.m_legendBox3DPie.rbliy, slice.m_bExplode, m_viewPie3D.m_legendBox3DPie.rblis, m_viewPie3D.m_legendBox3DPie.rblit, m_viewPie3D.m_legendBox3DPie.m_checkMarkStyle);
 					m_rd.SetClipRect(previousClip);
 				}
 				else
@@ -296,14 +296,14 @@ namespace ElvaRo.WPF.Charting
 				// from its first build, so later calls reuse that shape as it is.
 				if (slice.rbmjt == null && m_viewPie3D.m_legendBox3DPie.m_bShowIcons)
 				{
-					m_rd.rbhmq(new global::ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f), new global::ElvaRo.RenderingDefinitions.PointFloat(iconX + iconWidth / 2, iconY), iconWidth, iconHeight, 0f, slice.rbmjq, slice.rbmjq, ref slice.rbmjt);
+					m_rd.MakeRectangle(new global::ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f), new global::ElvaRo.RenderingDefinitions.PointFloat(iconX + iconWidth / 2, iconY), iconWidth, iconHeight, 0f, slice.rbmjq, slice.rbmjq, ref slice.rbmjt);
 				}
 				// The icon is centred on iconY. For example, iconY 20 and height 10 give a box
 				// from 15 to 25.
 				global::ElvaRo.RenderingDefinitions.RectangleRD iconRect = new global::ElvaRo.RenderingDefinitions.RectangleRD(iconX, iconY - iconHeight / 2, iconWidth, iconHeight);
 				if (rbjzd(m_viewPie3D.m_legendBox3DPie, ref iconRect, false))
 				{
-					m_rd.rbhme(slice.rbmjt);
+					m_rd.DrawWithDrawData(slice.rbmjt);
 				}
 			}
 			global::ElvaRo.RenderingDefinitions.RectangleRD textBounds = global::ElvaRo.RenderingDefinitions.RectangleRD.Empty;
@@ -386,7 +386,7 @@ namespace ElvaRo.WPF.Charting
 				rbjss(layoutInfo);
 				// The data cursor is drawn last, over everything else, and only when the renderer
 				// check, the cursor's visibility and rbjdj all hold.
-				if (m_rd != null && m_rd.rbqxi() && m_viewPolar != null && m_viewPolar.m_dataCursor != null && m_viewPolar.m_dataCursor.m_bVisible && rbjdj)
+				if (m_rd != null && m_rd.IsValidDevice() && m_viewPolar != null && m_viewPolar.m_dataCursor != null && m_viewPolar.m_dataCursor.m_bVisible && rbjdj)
 				{
 					global::ElvaRo.RenderingDefinitions.PointFloat cursorPosition = new global::ElvaRo.RenderingDefinitions.PointFloat((float)rbizo.X, (float)rbizo.Y);
 					m_viewPolar.m_dataCursor.SetNewParent(m_viewPolar);
@@ -400,7 +400,7 @@ namespace ElvaRo.WPF.Charting
 			}
 			// This runs whether or not drawing failed, so anti-aliasing never stays on for the
 			// next drawing pass.
-			m_rd.EnableAntiAlias(newVal: false);
+			m_rd.EnableAntiAlias(enable: false);
 			m_viewPolar.rbloq();
 			rbjne(m_viewPolar);
 		}
@@ -426,7 +426,7 @@ namespace ElvaRo.WPF.Charting
 			{
 				global::ElvaRo.RenderingDefinitions.PointFloat[] points = null;
 				global::ElvaRo.RenderingDefinitions.RectangleRD bounds = default(global::ElvaRo.RenderingDefinitions.RectangleRD);
-				m_rd.rbrak(position, firstValue, secondValue, 0.0, 0.0, width, global::ElvaRo.RenderingDefinitions.ColorRD.White, global::ElvaRo.RenderingDefinitions.ColorRD.White, width, ref points, ref bounds, ref rbjdx);
+				m_rd.MakeCircleSectorDrawData(position, firstValue, secondValue, 0.0, 0.0, width, global::ElvaRo.RenderingDefinitions.ColorRD.White, global::ElvaRo.RenderingDefinitions.ColorRD.White, width, ref points, ref bounds, ref rbjdx);
 				rbjdy = position;
 				rbjdz = width;
 				rbjea = firstValue;
@@ -435,7 +435,7 @@ namespace ElvaRo.WPF.Charting
 			if (rbjdx != null)
 			{
 				m_rd.ClearStencil(rbjad, 0);
-				m_rd.rbhmg(rbjdx);
+				m_rd.DrawDataAsStencil(rbjdx);
 			}
 		}
 
@@ -464,18 +464,18 @@ namespace ElvaRo.WPF.Charting
 				m_rd.EnableAntiAlias(axisPolar.m_bAntialiasing);
 				if (axisPolar.m_gridOptionsAngular != null && axisPolar.m_gridOptionsAngular.m_bVisible && axisPolar.rbqfa != null)
 				{
-					m_rd.rbhme(axisPolar.rbqfa);
+					m_rd.DrawWithDrawData(axisPolar.rbqfa);
 				}
 				if (axisPolar.m_bAngularAxisCircleVisible && axisPolar.rbqfc != null)
 				{
-					m_rd.rbhme(axisPolar.rbqfc);
+					m_rd.DrawWithDrawData(axisPolar.rbqfc);
 				}
 				if (axisPolar.rblgw != null)
 				{
 					global::ElvaRo.RenderingEngine.DrawData[] shapes = axisPolar.rblgw;
 					foreach (global::ElvaRo.RenderingEngine.DrawData shape in shapes)
 					{
-						m_rd.rbhme(shape);
+						m_rd.DrawWithDrawData(shape);
 					}
 				}
 				if (axisPolar.rblgv != null)
@@ -483,18 +483,18 @@ namespace ElvaRo.WPF.Charting
 					global::ElvaRo.RenderingEngine.DrawData[] shapes = axisPolar.rblgv;
 					foreach (global::ElvaRo.RenderingEngine.DrawData shape in shapes)
 					{
-						m_rd.rbhme(shape);
+						m_rd.DrawWithDrawData(shape);
 					}
 				}
 				if (axisPolar.rbqfb != null)
 				{
-					m_rd.rbhme(axisPolar.rbqfb);
+					m_rd.DrawWithDrawData(axisPolar.rbqfb);
 				}
 				if (axisPolar.rbqff != null)
 				{
 					// Grid texts are drawn after all grid shapes of the axis, so they sit on top
 					// of them.
-					m_rd.rbhmr(axisPolar.rbqff, false);
+					m_rd.DrawRotatedStringBatch(axisPolar.rbqff, false);
 				}
 			}
 		}
@@ -580,15 +580,15 @@ namespace ElvaRo.WPF.Charting
 					m_rd.EnableAntiAlias(axis.m_bAntialiasing);
 					if (axis.rbqed != null)
 					{
-						m_rd.rbhme(axis.rbqed);
+						m_rd.DrawWithDrawData(axis.rbqed);
 					}
 					if (axis.rbqec != null)
 					{
-						m_rd.rbhme(axis.rbqec);
+						m_rd.DrawWithDrawData(axis.rbqec);
 					}
 					if (axis.rbqfd != null)
 					{
-						m_rd.rbhme(axis.rbqfd);
+						m_rd.DrawWithDrawData(axis.rbqfd);
 					}
 					global::ElvaRo.RenderingDefinitions.PointFloat origin = new global::ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f);
 					global::ElvaRo.RenderingDefinitions.PointFloat amplitudeAxisThicknessPadding = new global::ElvaRo.RenderingDefinitions.PointFloat(axis.rbqfg.X, axis.rbqfg.Y);
@@ -620,7 +620,7 @@ namespace ElvaRo.WPF.Charting
 					{
 						axisColor = axis.rbqbp.rbhbi(global::ElvaRo.RenderingDefinitions.ColorRD.Black, 50.0);
 					}
-					m_rd.rbrbd(origin, amplitudeAxisThicknessPadding, amplitudeAxisThicknessSize, axisColor, axisColor, tavvs.rbfla, axis.AmplitudeAxisRenderedAngle, tavwe.rbgtw, 0f, axis.rbqbp, axis.rbqbp);
+					m_rd.DrawRotatedRectBordered(origin, amplitudeAxisThicknessPadding, amplitudeAxisThicknessSize, axisColor, axisColor, ElvaRo.RenderingDefinitions.Direction.None, axis.AmplitudeAxisRenderedAngle, ElvaRo.RenderingDefinitions.BorderType.Outer, 0f, axis.rbqbp, axis.rbqbp);
 					// Two scale nibs are drawn at rbqfh and rbqfi with the same m_dAngleScaleNib
 					// angle. Each one takes the White argument only for its own mouse state.
 					if (axis.m_bAllowMouseScaling)
@@ -643,7 +643,7 @@ namespace ElvaRo.WPF.Charting
 						{
 							axisColor = axis.m_scaleNib.m_color.rbhbi(global::ElvaRo.RenderingDefinitions.ColorRD.Black, 50.0);
 						}
-						m_rd.rbrbd(origin, amplitudeAxisThicknessPadding, amplitudeAxisThicknessSize, axisColor, axisColor, tavvs.rbfla, axis.m_dAngleScaleNib, tavwe.rbgtw, 1f, axis.m_scaleNib.m_color, axis.m_scaleNib.m_color);
+						m_rd.DrawRotatedRectBordered(origin, amplitudeAxisThicknessPadding, amplitudeAxisThicknessSize, axisColor, axisColor, ElvaRo.RenderingDefinitions.Direction.None, axis.m_dAngleScaleNib, ElvaRo.RenderingDefinitions.BorderType.Outer, 1f, axis.m_scaleNib.m_color, axis.m_scaleNib.m_color);
 						amplitudeAxisThicknessPadding = new global::ElvaRo.RenderingDefinitions.PointFloat(axis.rbqfi.Left, axis.rbqfi.Top);
 						if (axis.m_bUserInteraction)
 						{
@@ -661,18 +661,18 @@ namespace ElvaRo.WPF.Charting
 							axisColor = axis.m_scaleNib.m_color.rbhbi(global::ElvaRo.RenderingDefinitions.ColorRD.Black, 50.0);
 						}
 						amplitudeAxisThicknessSize = new global::ElvaRo.RenderingDefinitions.SizeFloat(axis.rbqfi.Size.Width, axis.rbqfi.Size.Height);
-						m_rd.rbrbd(origin, amplitudeAxisThicknessPadding, amplitudeAxisThicknessSize, axisColor, axisColor, tavvs.rbfla, axis.m_dAngleScaleNib, tavwe.rbgtw, 1f, axis.m_scaleNib.m_color, axis.m_scaleNib.m_color);
+						m_rd.DrawRotatedRectBordered(origin, amplitudeAxisThicknessPadding, amplitudeAxisThicknessSize, axisColor, axisColor, ElvaRo.RenderingDefinitions.Direction.None, axis.m_dAngleScaleNib, ElvaRo.RenderingDefinitions.BorderType.Outer, 1f, axis.m_scaleNib.m_color, axis.m_scaleNib.m_color);
 					}
 				}
 				// Tick texts and then title and unit texts are drawn after the axis lines and
 				// nibs, so they stay readable above them.
 				if (axis.rbqee != null && 0 < axis.rbqee.Count)
 				{
-					m_rd.rbhmr(axis.rbqee, false);
+					m_rd.DrawRotatedStringBatch(axis.rbqee, false);
 				}
 				if (0 < texts.Count)
 				{
-					m_rd.rbhmr(texts, false);
+					m_rd.DrawRotatedStringBatch(texts, false);
 				}
 			}
 		}

@@ -64,7 +64,7 @@ class LightningChart : ContentControl, IWeakEventListener, IChartNode, IChartNod
 							// Viewport is narrowed to the icon rectangle while drawing and
 							// restored afterwards so later drawing is not clipped.
 							m_rd.SetClipRect(rcIcon);
-							m_rd.rbhme(targetSeries.m_clvNSeriesLegendIconHandle);
+							m_rd.DrawWithDrawData(targetSeries.m_clvNSeriesLegendIconHandle);
 							m_rd.SetClipRect(rcView);
 						}
 					}
@@ -77,7 +77,7 @@ class LightningChart : ContentControl, IWeakEventListener, IChartNode, IChartNod
 						{
 							if (targetCast.m_nseriesPointIcon == null || legendBox.m_bNSeriesModified || bScrollbarVisible)
 							{
-								global::ElvaRo.RenderingEngine.DrawData.rbgkz(targetCast.m_nseriesPointIcon);
+								global::ElvaRo.RenderingEngine.DrawData.Dispose(targetCast.m_nseriesPointIcon);
 								targetCast.m_nseriesPointIcon = m_rd.rbrim(new PointFloat(iIconX + iIconWidth / 2, iIconY), iIconWidth, iIconHeight,
 									(tavvq)targetCast.m_pointStyle.m_shape, targetCast.m_material.m_fill.m_color);
 							}
@@ -88,7 +88,7 @@ class LightningChart : ContentControl, IWeakEventListener, IChartNode, IChartNod
 							{
 								RectangleRD rcView = m_rd.GetClipRect();
 								m_rd.SetClipRect(rcIcon);
-								m_rd.rbhme(targetCast.m_nseriesPointIcon);
+								m_rd.DrawWithDrawData(targetCast.m_nseriesPointIcon);
 								m_rd.SetClipRect(rcView);
 							}
 						}
@@ -99,11 +99,11 @@ class LightningChart : ContentControl, IWeakEventListener, IChartNode, IChartNod
 						{
 							if (targetCast.m_nseriesLineIcon == null || legendBox.m_bNSeriesModified || bScrollbarVisible)
 							{
-								global::ElvaRo.RenderingEngine.DrawData.rbiae(ref targetCast.m_nseriesLineIcon);
-								targetCast.m_nseriesLineIcon = m_rd.rbhnl(
+								global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref targetCast.m_nseriesLineIcon);
+								targetCast.m_nseriesLineIcon = m_rd.MakeLegendIconLineDrawData(
 									iIconWidth, new PointFloat[] { new PointFloat(iIconX, iIconY), new PointFloat(iIconX + iIconWidth, iIconY) },
-									false, (float)targetCast.m_lineStyle.m_dWidth, tawak.rbhvb(targetCast.m_lineStyle.m_enumPattern),
-									(tavwa)targetCast.m_lineStyle.m_enumAntiAliasing, targetCast.m_lineStyle.m_rdColor, tavwd.rbgtu, true, false);
+									false, (float)targetCast.m_lineStyle.m_dWidth, ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(targetCast.m_lineStyle.m_enumPattern),
+									(ElvaRo.RenderingDefinitions.LineAntialias)targetCast.m_lineStyle.m_enumAntiAliasing, targetCast.m_lineStyle.m_rdColor, ElvaRo.RenderingDefinitions.LineJointMitering.Mitered, true, false);
 
 							}
 
@@ -113,7 +113,7 @@ class LightningChart : ContentControl, IWeakEventListener, IChartNode, IChartNod
 							{
 								RectangleRD rcView = m_rd.GetClipRect();
 								m_rd.SetClipRect(rcIcon);
-								m_rd.rbhme(targetCast.m_nseriesLineIcon);
+								m_rd.DrawWithDrawData(targetCast.m_nseriesLineIcon);
 								m_rd.SetClipRect(rcView);
 							}
 						}
@@ -184,7 +184,7 @@ class LightningChart : ContentControl, IWeakEventListener, IChartNode, IChartNod
 
 					RectangleRD rdRectangle = m_rd.GetClipRect();
 					m_rd.SetClipRect(rectangleRD2);
-					m_rd.rbhnc(iCheckBoxIconX, iCheckBoxIconY, iCheckBoxIconSize, legendBox.m_bCheckBoxIcons, bIsVisible, m_view3D.m_legendBox3D.m_colSeriesCheckedMarkColor, m_view3D.m_legendBox3D.m_colSeriesUncheckedMarkColor, m_view3D.m_legendBox3D.m_checkMarkStyle);
+					m_rd.DrawCheckBox(iCheckBoxIconX, iCheckBoxIconY, iCheckBoxIconSize, legendBox.m_bCheckBoxIcons, bIsVisible, m_view3D.m_legendBox3D.m_colSeriesCheckedMarkColor, m_view3D.m_legendBox3D.m_colSeriesUncheckedMarkColor, m_view3D.m_legendBox3D.m_checkMarkStyle);
 					m_rd.SetClipRect(rdRectangle);
 				}
 				else if ((object)target2 != null)
@@ -393,9 +393,9 @@ class LightningChart : ContentControl, IWeakEventListener, IChartNode, IChartNod
 			if (volumeCount > 0)
 			{
 				bool bCameraStateChanged = bPreDrawerStateChanged;
-                m_rd.rbrbr(RDLight3DList(m_view3D), m_view3D.m_camera.rbmlk);
-				m_rd.rbqyg(tavve.rbgpq, m_view3D.m_camera.rbmli);
-				m_rd.rbqyg(tavve.rbgpr, m_view3D.m_camera.rbmll);
+                m_rd.SetLighting(RDLight3DList(m_view3D), m_view3D.m_camera.rbmlk);
+				m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.View, m_view3D.m_camera.rbmli);
+				m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.Projection, m_view3D.m_camera.rbmll);
 
 				// Camera matrices are cached so the render call can skip work when neither view
 				// nor projection changed since the last frame.
@@ -417,13 +417,13 @@ class LightningChart : ContentControl, IWeakEventListener, IChartNode, IChartNod
 						bool bIsApproximationRendering = m.rbmyt.rbijn = m.m_transparencyRenderMode == TransparencyRenderMode.ShaderApproximation;
 						rbixb |= bIsApproximationRendering;
 
-						m_rd.rbqyg(tavve.rbgqa, m.rbemh);
+						m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.World, m.rbemh);
 						m_rd.rbqzy(m.rbmyt, bCameraStateChanged);
 					}
 				}
 				// World matrix is put back to identity so later drawing is not affected by the
 				// last volume's transform.
-				m_rd.rbqyg(tavve.rbgqa, m_mtxIdentity);
+				m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.World, m_mtxIdentity);
 			}
 		}
 		/// <summary>
@@ -442,8 +442,8 @@ class LightningChart : ContentControl, IWeakEventListener, IChartNode, IChartNod
 			{
 				m_wall.rbmkd();
 			}
-			m_rd.rbmko(m_wall.m_material.m_fill);
-			m_rd.rbrap(m_wall.m_meshData);
+			m_rd.SetMaterial(m_wall.m_material.m_fill);
+			m_rd.DrawWith3DDrawData(m_wall.m_meshData);
 		}
 
 		/// <summary>
@@ -464,13 +464,13 @@ class LightningChart : ContentControl, IWeakEventListener, IChartNode, IChartNod
 			}
 
 			if (m_wall.m_innerRing != null)
-				m_rd.rbrap(m_wall.m_innerRing);
+				m_rd.DrawWith3DDrawData(m_wall.m_innerRing);
 			if (m_wall.m_leftRing != null)
-				m_rd.rbrap(m_wall.m_leftRing);
+				m_rd.DrawWith3DDrawData(m_wall.m_leftRing);
 			if (m_wall.m_rightRing != null)
-				m_rd.rbrap(m_wall.m_rightRing);
+				m_rd.DrawWith3DDrawData(m_wall.m_rightRing);
 			if (m_wall.m_outerRing != null)
-				m_rd.rbrap(m_wall.m_outerRing);
+				m_rd.DrawWith3DDrawData(m_wall.m_outerRing);
 		}
 
 
@@ -559,16 +559,16 @@ class LightningChart : ContentControl, IWeakEventListener, IChartNode, IChartNod
 			lvct = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
 
 			RDLight3DList l = RDLight3DList(m_view3D);
-			m_rd.rbhnr(tavuz.rbglh, tavvj.rbgqx);
-			m_rd.rbhnr(tavuz.rbgnu, tavvh.rbgql);
+			m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.ZEnable, ElvaRo.RenderingDefinitions.ZBufferType.UseZBuffer);
+			m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.BlendOperation, ElvaRo.RenderingDefinitions.BlendOperation.Add);
 
 			foreach (ElvaRo.WPF.Charting.Series3D.SeriesBase3D a in m_seriesList)
 			{
 				a.SetNewParent(m_view3D);
-				m_rd.rbrbr(l, m_view3D.m_camera.rbmlk);
+				m_rd.SetLighting(l, m_view3D.m_camera.rbmlk);
 				// Depth buffering is re-enabled for each series because earlier series may have
 				// changed it.
-				m_rd.rbhnr(tavuz.rbglu, true); //just to make sure that zbuffer is in the default state
+				m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.AlphaBlendEnable, true); //just to make sure that zbuffer is in the default state
 
 				//POINT LINE SERIES
 				if (a is ElvaRo.WPF.Charting.Series3D.PointLineSeries3D)
@@ -576,26 +576,26 @@ class LightningChart : ContentControl, IWeakEventListener, IChartNode, IChartNod
 					// When the flag is set the render target is switched for the series and
 					// switched back after drawing.
 					if (rbjdq)
-						m_rd.rbhnr(tavuz.rbglp, tavvb.rbfla);
+						m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.CullMode, ElvaRo.RenderingDefinitions.Cull.None);
 
-					m_rd.rbhnr(tavuz.rbglh, tavvj.rbgqx);
+					m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.ZEnable, ElvaRo.RenderingDefinitions.ZBufferType.UseZBuffer);
 					rbjqi(false);
 
 					List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> thisSeriesLegendBoxItems = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
 					rbjrm(a as ElvaRo.WPF.Charting.Series3D.PointLineSeries3D, out thisSeriesLegendBoxItems, iDynamicBgOffsetX, iDynamicBgOffsetY, iDrawBufferHeight);
 					lvct.AddRange(thisSeriesLegendBoxItems);
 					if (rbjdq)
-						m_rd.rbhnr(tavuz.rbglp, tavvb.rbgph);
+						m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.CullMode, ElvaRo.RenderingDefinitions.Cull.Counterclockwise);
 				}
 
 				//SURFACE SERIES
 				else if (a is ElvaRo.WPF.Charting.Series3D.SurfaceSeries3DBase)
 				{
 					//If shader isn't loaded lets try load it
-					if (!m_rd.rbrdr())
+					if (!m_rd.CurrentEffectLoaded())
 					{
                         m_rd.CurrentEffectSet(m_rd.LoadEffect(ElvaRo.RenderingDefinitions.EffectFlags.BasicEffect, new int[] { iDynamicBgOffsetX, iDynamicBgOffsetY, iDrawBufferHeight, 0 }));
-						if (m_rd.rbrdr())
+						if (m_rd.CurrentEffectLoaded())
 						{
 							m_rd.CurrentEffectSetTechnique(tawgm.rbqwg(53052));
 							m_rd.CurrentEffectSetValue(tawgm.rbqwg(53024), m_view3D.m_camera.rbmls);
@@ -611,38 +611,38 @@ class LightningChart : ContentControl, IWeakEventListener, IChartNode, IChartNod
 					}
 
 					List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> thisSeriesLegendBoxItems = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
-					m_rd.rbhnr(tavuz.rbglp, tavvb.rbfla);
+					m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.CullMode, ElvaRo.RenderingDefinitions.Cull.None);
 					// Without shader support an information message is raised and plain lighting
 					// and camera matrices are set instead.
-					if (!m_rd.rbrdr())
+					if (!m_rd.CurrentEffectLoaded())
 					{
 						rbikp(MessageSeverity.Information, MessageType.ShaderModel3NotSupported, this,
 							"Shader support required is not available to render series effect", string.Empty, false, null);
-						m_rd.rbrbr(l, m_view3D.m_camera.rbmlk);
-						m_rd.rbqyg(tavve.rbgpq, m_view3D.m_camera.rbmli);
-						m_rd.rbqyg(tavve.rbgpr, m_view3D.m_camera.rbmll);
+						m_rd.SetLighting(l, m_view3D.m_camera.rbmlk);
+						m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.View, m_view3D.m_camera.rbmli);
+						m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.Projection, m_view3D.m_camera.rbmll);
 					}
 					ElvaRo.WPF.Charting.Series3D.SurfaceSeries3DBase surf = a as ElvaRo.WPF.Charting.Series3D.SurfaceSeries3DBase;
 					// Disabling the depth test lets the surface draw regardless of what is already
 					// in the depth buffer.
 					if (surf.m_bDisableZTest)
-						m_rd.rbhnr(tavuz.rbglh, tavvj.rbgqw);
+						m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.ZEnable, ElvaRo.RenderingDefinitions.ZBufferType.DontUseZBuffer);
 					else
-						m_rd.rbhnr(tavuz.rbglh, tavvj.rbgqx);
+						m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.ZEnable, ElvaRo.RenderingDefinitions.ZBufferType.UseZBuffer);
 
 					rbjqi(surf.m_bSuppressLighting);
 
 					rbjrl(surf, out thisSeriesLegendBoxItems);
 
 					//disable rendertarget
-					m_rd.rbhnr(tavuz.rbglp, tavvb.rbgph);
+					m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.CullMode, ElvaRo.RenderingDefinitions.Cull.Counterclockwise);
 
 					lvct.AddRange(thisSeriesLegendBoxItems);
 
 				}
 
 				//Restore the defaults
-				m_rd.rbhnr(tavuz.rbglh, tavvj.rbgqx);
+				m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.ZEnable, ElvaRo.RenderingDefinitions.ZBufferType.UseZBuffer);
 				rbjqi(false);
 			}
 
@@ -650,11 +650,11 @@ class LightningChart : ContentControl, IWeakEventListener, IChartNode, IChartNod
 			List<ElvaRo.WPF.Charting.Series3D.BarSeries3D> barlist = m_view3D.rbmtj();
 			if (barlist.Count > 0)
 			{
-				if (rbjdq) m_rd.rbhnr(tavuz.rbglp, tavvb.rbfla);
+				if (rbjdq) m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.CullMode, ElvaRo.RenderingDefinitions.Cull.None);
 				rbjru(barlist);
 				rbjro(barlist);
 
-				if (rbjdq) m_rd.rbhnr(tavuz.rbglp, tavvb.rbgph);
+				if (rbjdq) m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.CullMode, ElvaRo.RenderingDefinitions.Cull.Counterclockwise);
 			}
 
 		}
@@ -665,14 +665,14 @@ class LightningChart : ContentControl, IWeakEventListener, IChartNode, IChartNod
 		private void ResetRenderStates()
 		{
 			m_rd.PrepareRenderWithBlendOIT(new RectangleRD(0, 0, rbixd, rbixc), false);
-			m_rd.rbhnr(tavuz.rbgoz, false);
-			m_rd.rbhnr(tavuz.rbglu, true);
-			m_rd.rbhnr(tavuz.rbgnu, tavvh.rbgql);
-			m_rd.rbhnr(tavuz.rbgpc, tavvh.rbgql);
-			m_rd.rbhnr(tavuz.rbgln, tavvf.rbgeg);
-			m_rd.rbhnr(tavuz.rbgpa, tavvf.rbged);
-			m_rd.rbhnr(tavuz.rbgpb, tavvf.rbgeh);
-			m_rd.rbhnr(tavuz.rbglo, tavvf.rbgeh);
+			m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.SeparateAlphaBlendEnable, false);
+			m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.AlphaBlendEnable, true);
+			m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.BlendOperation, ElvaRo.RenderingDefinitions.BlendOperation.Add);
+			m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.BlendOperationAlpha, ElvaRo.RenderingDefinitions.BlendOperation.Add);
+			m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.SourceBlend, tavvf.rbgeg);
+			m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.SourceBlendAlpha, tavvf.rbged);
+			m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.DestinationBlendAlpha, tavvf.rbgeh);
+			m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.DestinationBlend, tavvf.rbgeh);
 		}
 	    /// <summary>
 	    /// Sets the render target for a transparency render item

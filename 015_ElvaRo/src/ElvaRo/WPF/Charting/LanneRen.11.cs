@@ -31,7 +31,7 @@ namespace ElvaRo.WPF.Charting
 			// Created before the visibility check, so callers always get a list, empty for a
 			// hidden series.
 			titleLabels = new System.Collections.Generic.List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
-			bool shadersEnabled = m_rd.rbrdr();
+			bool shadersEnabled = m_rd.CurrentEffectLoaded();
 			if (series.m_bVisible)
 			{
 				// Any of these three being null forces the rebuild below through rbmdm.
@@ -85,7 +85,7 @@ namespace ElvaRo.WPF.Charting
 				{
 					series.rbivr = false;
 				}
-				m_rd.rbmko(m_view3D.rbmxs);
+				m_rd.SetMaterial(m_view3D.rbmxs);
 				if (shadersEnabled)
 				{
 					m_rd.CurrentEffectSetValue(tawgm.rbqwg(52812), tavxs.rbhdc(material.rbgzr));
@@ -114,13 +114,13 @@ namespace ElvaRo.WPF.Charting
 				// With suppressed lighting, null is passed instead of the light list.
 				if (!series.m_bSuppressLighting)
 				{
-					m_rd.rbrbr(lights, m_view3D.m_camera.rbmlk);
+					m_rd.SetLighting(lights, m_view3D.m_camera.rbmlk);
 				}
 				else
 				{
-					m_rd.rbrbr(null, m_view3D.m_camera.rbmlk);
+					m_rd.SetLighting(null, m_view3D.m_camera.rbmlk);
 				}
-				m_rd.rbhnr(tavuz.rbglw, true);
+				m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.SpecularEnable, true);
 				bool vInSeries = false;
 				// rbjpx sets vInSeries; rbjpy and rbreh below depend on it.
 				rbjpx(series, ref vInSeries, new global::ElvaRo.RenderingEngine.DrawData[1] { series.rbofg }, false);
@@ -154,7 +154,7 @@ namespace ElvaRo.WPF.Charting
 							BitmapFill3D bitmapFill = series.m_bitmapFill;
 							// A negative handle means no texture yet. The new handle is stored on
 							// the fill so later frames reuse it.
-							if ((bitmapFill.rbfbk < 0) || m_rd.rbfzx(bitmapFill.rbfbk))
+							if ((bitmapFill.rbfbk < 0) || m_rd.IsTextureDisposed(bitmapFill.rbfbk))
 							{
 								bitmapFill.rbfbk = m_rd.CreateTexture(bitmapFill.rbikd, bitmapFill.m_iImageAlpha);
 							}
@@ -164,10 +164,10 @@ namespace ElvaRo.WPF.Charting
 							m_rd.CurrentEffectCommitChanges();
 							// The series material replaces the view material for the textured
 							// draw; the view material is restored after it.
-							m_rd.rbmko(material);
-							m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.AddressU, tavvd.rbgpm);
-							m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.AddressV, tavvd.rbgpm);
-							m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.AddressW, tavvd.rbgpm);
+							m_rd.SetMaterial(material);
+							m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.AddressU, ElvaRo.RenderingDefinitions.TextureAddress.Mirror);
+							m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.AddressV, ElvaRo.RenderingDefinitions.TextureAddress.Mirror);
+							m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.AddressW, ElvaRo.RenderingDefinitions.TextureAddress.Mirror);
 							if (bitmapFill.m_bAntialias)
 							{
 								m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.MinFilter, ElvaRo.RenderingDefinitions.TextureFilter.Linear);
@@ -185,15 +185,15 @@ namespace ElvaRo.WPF.Charting
 							rbjrk(series);
 							// rbrap is the fallback, used only when rbrbi returns false for the
 							// buffer.
-							if (!m_rd.rbrbi(series.rbofg))
+							if (!m_rd.DrawWithVertexAndIndexBufferData3D(series.rbofg))
 							{
-								m_rd.rbrap(series.rbofg);
+								m_rd.DrawWith3DDrawData(series.rbofg);
 							}
 							m_rd.CurrentEffectEndPass();
 							m_rd.CurrentEffectEnd();
 							m_rd.CurrentEffectSetTexture(tawgm.rbqwg(51551), -1);
 							m_rd.SetTexture(0, -1);
-							m_rd.rbmko(m_view3D.rbmxs);
+							m_rd.SetMaterial(m_view3D.rbmxs);
 						}
 					}
 					else if (series.m_fillStyle == SurfaceFillStyle.Toned)
@@ -227,16 +227,16 @@ namespace ElvaRo.WPF.Charting
 							m_rd.CurrentEffectBegin();
 							m_rd.CurrentEffectBeginPass(0);
 							rbjrk(series);
-							if (!m_rd.rbrbi(series.rbofg))
+							if (!m_rd.DrawWithVertexAndIndexBufferData3D(series.rbofg))
 							{
-								m_rd.rbrap(series.rbofg);
+								m_rd.DrawWith3DDrawData(series.rbofg);
 							}
 							m_rd.CurrentEffectEndPass();
 							m_rd.CurrentEffectEnd();
 						}
-						else if (!m_rd.rbrbi(series.rbofg))
+						else if (!m_rd.DrawWithVertexAndIndexBufferData3D(series.rbofg))
 						{
-							m_rd.rbrap(series.rbofg);
+							m_rd.DrawWith3DDrawData(series.rbofg);
 						}
 					}
 					else if (series.m_fillStyle == SurfaceFillStyle.FromSurfacePoints)
@@ -267,16 +267,16 @@ namespace ElvaRo.WPF.Charting
 							m_rd.CurrentEffectBegin();
 							m_rd.CurrentEffectBeginPass(0);
 							rbjrk(series);
-							if (!m_rd.rbrbi(series.rbofg))
+							if (!m_rd.DrawWithVertexAndIndexBufferData3D(series.rbofg))
 							{
-								m_rd.rbrap(series.rbofg);
+								m_rd.DrawWith3DDrawData(series.rbofg);
 							}
 							m_rd.CurrentEffectEndPass();
 							m_rd.CurrentEffectEnd();
 						}
-						else if (!m_rd.rbrbi(series.rbofg))
+						else if (!m_rd.DrawWithVertexAndIndexBufferData3D(series.rbofg))
 						{
-							m_rd.rbrap(series.rbofg);
+							m_rd.DrawWith3DDrawData(series.rbofg);
 						}
 					}
 					else if (series.m_fillStyle == SurfaceFillStyle.PalettedByY)
@@ -325,16 +325,16 @@ namespace ElvaRo.WPF.Charting
 							m_rd.CurrentEffectBegin();
 							m_rd.CurrentEffectBeginPass(0);
 							rbjrk(series);
-							if (!m_rd.rbrbi(series.rbofg))
+							if (!m_rd.DrawWithVertexAndIndexBufferData3D(series.rbofg))
 							{
-								m_rd.rbrap(series.rbofg);
+								m_rd.DrawWith3DDrawData(series.rbofg);
 							}
 							m_rd.CurrentEffectEndPass();
 							m_rd.CurrentEffectEnd();
 						}
-						else if (!m_rd.rbrbi(series.rbofg))
+						else if (!m_rd.DrawWithVertexAndIndexBufferData3D(series.rbofg))
 						{
-							m_rd.rbrap(series.rbofg);
+							m_rd.DrawWith3DDrawData(series.rbofg);
 						}
 					}
 					else if (series.m_fillStyle == SurfaceFillStyle.PalettedByValue)
@@ -383,16 +383,16 @@ namespace ElvaRo.WPF.Charting
 							m_rd.CurrentEffectBegin();
 							m_rd.CurrentEffectBeginPass(0);
 							rbjrk(series);
-							if (!m_rd.rbrbi(series.rbofg))
+							if (!m_rd.DrawWithVertexAndIndexBufferData3D(series.rbofg))
 							{
-								m_rd.rbrap(series.rbofg);
+								m_rd.DrawWith3DDrawData(series.rbofg);
 							}
 							m_rd.CurrentEffectEndPass();
 							m_rd.CurrentEffectEnd();
 						}
-						else if (!m_rd.rbrbi(series.rbofg))
+						else if (!m_rd.DrawWithVertexAndIndexBufferData3D(series.rbofg))
 						{
-							m_rd.rbrap(series.rbofg);
+							m_rd.DrawWith3DDrawData(series.rbofg);
 						}
 					}
 					else if (series.m_fillStyle == SurfaceFillStyle.None)
@@ -420,22 +420,22 @@ namespace ElvaRo.WPF.Charting
 							m_rd.CurrentEffectBegin();
 							m_rd.CurrentEffectBeginPass(0);
 							rbjrk(series);
-							if (!m_rd.rbrbi(series.rbofg))
+							if (!m_rd.DrawWithVertexAndIndexBufferData3D(series.rbofg))
 							{
-								m_rd.rbrap(series.rbofg);
+								m_rd.DrawWith3DDrawData(series.rbofg);
 							}
 							m_rd.CurrentEffectEndPass();
 							m_rd.CurrentEffectEnd();
 						}
-						else if (!m_rd.rbrbi(series.rbofg))
+						else if (!m_rd.DrawWithVertexAndIndexBufferData3D(series.rbofg))
 						{
-							m_rd.rbrap(series.rbofg);
+							m_rd.DrawWith3DDrawData(series.rbofg);
 						}
 					}
 				}
 				// Closes what rbjpx opened, using the same flag.
 				rbjpy(vInSeries);
-				m_rd.rbhnr(tavuz.rbglw, true);
+				m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.SpecularEnable, true);
 				// Only the first of these four wireframe checks that holds is drawn.
 				if (rbjrw(series))
 				{
@@ -450,14 +450,14 @@ namespace ElvaRo.WPF.Charting
 							m_rd.CurrentEffectSetValue(tawgm.rbqwg(51655), 2);
 							m_rd.CurrentEffectSetValue(tawgm.rbqwg(49915), (float)series.m_lineStyleWireframe.m_dWidth);
 							m_rd.CurrentEffectSetValue(tawgm.rbqwg(49750), tavxs.rbhdc(series.m_lineStyleWireframe.m_color));
-							m_rd.rbqyg(tavve.rbgpq, m_view3D.m_camera.rbmli);
-							m_rd.rbqyg(tavve.rbgpr, m_view3D.m_camera.rbmll);
+							m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.View, m_view3D.m_camera.rbmli);
+							m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.Projection, m_view3D.m_camera.rbmll);
 							m_rd.CurrentEffectCommitChanges();
 							// rbofu switches this state to rbgqw only for the wireframe draw and
 							// back to rbgqx right after it.
 							if (series.rbofu)
 							{
-								m_rd.rbhnr(tavuz.rbglh, tavvj.rbgqw);
+								m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.ZEnable, ElvaRo.RenderingDefinitions.ZBufferType.DontUseZBuffer);
 							}
 							rbjsc(series.m_lineStyleWireframe.m_enumLineOptimization == LineOptimization.NormalWithShading);
 							m_rd.CurrentEffectBegin();
@@ -467,41 +467,41 @@ namespace ElvaRo.WPF.Charting
 							// rbofh buffer goes through rbrap.
 							if (series.rbofs != null)
 							{
-								m_rd.rbrbj(series.rbofh, series.rboft);
+								m_rd.DrawWithVertexBufferData3D(series.rbofh, series.rboft);
 							}
 							else
 							{
-								m_rd.rbrap(series.rbofh);
+								m_rd.DrawWith3DDrawData(series.rbofh);
 							}
 							m_rd.CurrentEffectEndPass();
 							m_rd.CurrentEffectEnd();
 							if (series.rbofu)
 							{
-								m_rd.rbhnr(tavuz.rbglh, tavvj.rbgqx);
+								m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.ZEnable, ElvaRo.RenderingDefinitions.ZBufferType.UseZBuffer);
 							}
 						}
 					}
 					else
 					{
-						m_rd.rbqyg(tavve.rbgpq, m_view3D.m_camera.rbmli);
-						m_rd.rbqyg(tavve.rbgpr, m_view3D.m_camera.rbmll);
+						m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.View, m_view3D.m_camera.rbmli);
+						m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.Projection, m_view3D.m_camera.rbmll);
 						if (series.rbofu)
 						{
-							m_rd.rbhnr(tavuz.rbglh, tavvj.rbgqw);
+							m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.ZEnable, ElvaRo.RenderingDefinitions.ZBufferType.DontUseZBuffer);
 						}
 						rbjsc(series.m_lineStyleWireframe.m_enumLineOptimization == LineOptimization.NormalWithShading);
 						rbjrk(series);
 						if (series.rbofs != null)
 						{
-							m_rd.rbrbj(series.rbofh, series.rboft);
+							m_rd.DrawWithVertexBufferData3D(series.rbofh, series.rboft);
 						}
 						else
 						{
-							m_rd.rbrap(series.rbofh);
+							m_rd.DrawWith3DDrawData(series.rbofh);
 						}
 						if (series.rbofu)
 						{
-							m_rd.rbhnr(tavuz.rbglh, tavvj.rbgqx);
+							m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.ZEnable, ElvaRo.RenderingDefinitions.ZBufferType.UseZBuffer);
 						}
 					}
 				}
@@ -515,12 +515,12 @@ namespace ElvaRo.WPF.Charting
 							m_rd.CurrentEffectSetValue(tawgm.rbqwg(51641), 20);
 							m_rd.CurrentEffectSetValue(tawgm.rbqwg(51655), 2);
 							m_rd.CurrentEffectSetValue(tawgm.rbqwg(49915), (float)series.m_lineStyleWireframe.m_dWidth);
-							m_rd.rbqyg(tavve.rbgpq, m_view3D.m_camera.rbmli);
-							m_rd.rbqyg(tavve.rbgpr, m_view3D.m_camera.rbmll);
+							m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.View, m_view3D.m_camera.rbmli);
+							m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.Projection, m_view3D.m_camera.rbmll);
 							m_rd.CurrentEffectCommitChanges();
 							if (series.rbofu)
 							{
-								m_rd.rbhnr(tavuz.rbglh, tavvj.rbgqw);
+								m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.ZEnable, ElvaRo.RenderingDefinitions.ZBufferType.DontUseZBuffer);
 							}
 							rbjsc(series.m_lineStyleWireframe.m_enumLineOptimization == LineOptimization.NormalWithShading);
 							m_rd.CurrentEffectBegin();
@@ -528,17 +528,17 @@ namespace ElvaRo.WPF.Charting
 							rbjrk(series);
 							if (series.rbofs != null)
 							{
-								m_rd.rbrbj(series.rbofh, series.rboft);
+								m_rd.DrawWithVertexBufferData3D(series.rbofh, series.rboft);
 							}
 							else
 							{
-								m_rd.rbrap(series.rbofh);
+								m_rd.DrawWith3DDrawData(series.rbofh);
 							}
 							m_rd.CurrentEffectEndPass();
 							m_rd.CurrentEffectEnd();
 							if (series.rbofu)
 							{
-								m_rd.rbhnr(tavuz.rbglh, tavvj.rbgqx);
+								m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.ZEnable, ElvaRo.RenderingDefinitions.ZBufferType.UseZBuffer);
 							}
 						}
 					}
@@ -546,27 +546,27 @@ namespace ElvaRo.WPF.Charting
 					{
 						if (!series.m_bSuppressLighting)
 						{
-							m_rd.rbrbr(lights, m_view3D.m_camera.rbmlk);
+							m_rd.SetLighting(lights, m_view3D.m_camera.rbmlk);
 						}
-						m_rd.rbqyg(tavve.rbgpq, m_view3D.m_camera.rbmli);
-						m_rd.rbqyg(tavve.rbgpr, m_view3D.m_camera.rbmll);
+						m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.View, m_view3D.m_camera.rbmli);
+						m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.Projection, m_view3D.m_camera.rbmll);
 						if (series.rbofu)
 						{
-							m_rd.rbhnr(tavuz.rbglh, tavvj.rbgqw);
+							m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.ZEnable, ElvaRo.RenderingDefinitions.ZBufferType.DontUseZBuffer);
 						}
 						rbjsc(series.m_lineStyleWireframe.m_enumLineOptimization == LineOptimization.NormalWithShading);
 						rbjrk(series);
 						if (series.rbofs != null)
 						{
-							m_rd.rbrbj(series.rbofh, series.rboft);
+							m_rd.DrawWithVertexBufferData3D(series.rbofh, series.rboft);
 						}
 						else
 						{
-							m_rd.rbrap(series.rbofh);
+							m_rd.DrawWith3DDrawData(series.rbofh);
 						}
 						if (series.rbofu)
 						{
-							m_rd.rbhnr(tavuz.rbglh, tavvj.rbgqx);
+							m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.ZEnable, ElvaRo.RenderingDefinitions.ZBufferType.UseZBuffer);
 						}
 					}
 				}
@@ -603,11 +603,11 @@ namespace ElvaRo.WPF.Charting
 							}
 						}
 						rbjrh(series);
-						m_rd.rbqyg(tavve.rbgpq, m_view3D.m_camera.rbmli);
-						m_rd.rbqyg(tavve.rbgpr, m_view3D.m_camera.rbmll);
+						m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.View, m_view3D.m_camera.rbmli);
+						m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.Projection, m_view3D.m_camera.rbmll);
 						if (series.rbofu)
 						{
-							m_rd.rbhnr(tavuz.rbglh, tavvj.rbgqw);
+							m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.ZEnable, ElvaRo.RenderingDefinitions.ZBufferType.DontUseZBuffer);
 						}
 						rbjsc(series.m_lineStyleWireframe.m_enumLineOptimization == LineOptimization.NormalWithShading);
 						m_rd.CurrentEffectCommitChanges();
@@ -616,17 +616,17 @@ namespace ElvaRo.WPF.Charting
 						rbjrk(series);
 						if (series.rbofs != null)
 						{
-							m_rd.rbrbj(series.rbofh, series.rboft);
+							m_rd.DrawWithVertexBufferData3D(series.rbofh, series.rboft);
 						}
 						else
 						{
-							m_rd.rbrap(series.rbofh);
+							m_rd.DrawWith3DDrawData(series.rbofh);
 						}
 						m_rd.CurrentEffectEndPass();
 						m_rd.CurrentEffectEnd();
 						if (series.rbofu)
 						{
-							m_rd.rbhnr(tavuz.rbglh, tavvj.rbgqx);
+							m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.ZEnable, ElvaRo.RenderingDefinitions.ZBufferType.UseZBuffer);
 						}
 					}
 					else
@@ -634,11 +634,11 @@ namespace ElvaRo.WPF.Charting
 						rbjrk(series);
 						if (series.rbofs != null)
 						{
-							m_rd.rbrbj(series.rbofh, series.rboft);
+							m_rd.DrawWithVertexBufferData3D(series.rbofh, series.rboft);
 						}
 						else
 						{
-							m_rd.rbrap(series.rbofh);
+							m_rd.DrawWith3DDrawData(series.rbofh);
 						}
 					}
 				}
@@ -682,11 +682,11 @@ namespace ElvaRo.WPF.Charting
 							}
 						}
 						rbjrh(series);
-						m_rd.rbqyg(tavve.rbgpq, m_view3D.m_camera.rbmli);
-						m_rd.rbqyg(tavve.rbgpr, m_view3D.m_camera.rbmll);
+						m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.View, m_view3D.m_camera.rbmli);
+						m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.Projection, m_view3D.m_camera.rbmll);
 						if (series.rbofu)
 						{
-							m_rd.rbhnr(tavuz.rbglh, tavvj.rbgqw);
+							m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.ZEnable, ElvaRo.RenderingDefinitions.ZBufferType.DontUseZBuffer);
 						}
 						rbjsc(series.m_lineStyleWireframe.m_enumLineOptimization == LineOptimization.NormalWithShading);
 						m_rd.CurrentEffectCommitChanges();
@@ -695,17 +695,17 @@ namespace ElvaRo.WPF.Charting
 						rbjrk(series);
 						if (series.rbofs != null)
 						{
-							m_rd.rbrbj(series.rbofh, series.rboft);
+							m_rd.DrawWithVertexBufferData3D(series.rbofh, series.rboft);
 						}
 						else
 						{
-							m_rd.rbrap(series.rbofh);
+							m_rd.DrawWith3DDrawData(series.rbofh);
 						}
 						m_rd.CurrentEffectEndPass();
 						m_rd.CurrentEffectEnd();
 						if (series.rbofu)
 						{
-							m_rd.rbhnr(tavuz.rbglh, tavvj.rbgqx);
+							m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.ZEnable, ElvaRo.RenderingDefinitions.ZBufferType.UseZBuffer);
 						}
 					}
 					else
@@ -714,11 +714,11 @@ namespace ElvaRo.WPF.Charting
 						rbjrk(series);
 						if (series.rbofs != null)
 						{
-							m_rd.rbrbj(series.rbofh, series.rboft);
+							m_rd.DrawWithVertexBufferData3D(series.rbofh, series.rboft);
 						}
 						else
 						{
-							m_rd.rbrap(series.rbofh);
+							m_rd.DrawWith3DDrawData(series.rbofh);
 						}
 					}
 				}
@@ -731,21 +731,21 @@ namespace ElvaRo.WPF.Charting
 				// Contour meshes are drawn only if they exist and at least one contour mode is on.
 				if (series.rbofi != null && (drawContours | vApproximate | paletteContours))
 				{
-					m_rd.rbqyg(tavve.rbgpq, m_view3D.m_camera.rbmli);
-					m_rd.rbqyg(tavve.rbgpr, m_view3D.m_camera.rbmll);
+					m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.View, m_view3D.m_camera.rbmli);
+					m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.Projection, m_view3D.m_camera.rbmll);
 					rbjsc(false);
 					rbjrk(series);
 					for (int i = 0; i < series.rbofi.Length; i++)
 					{
 						global::ElvaRo.RenderingEngine.DrawData deviceBundle = series.rbofi[i];
-						m_rd.rbrap(deviceBundle);
+						m_rd.DrawWith3DDrawData(deviceBundle);
 					}
 					object contourMesh = series.rbofj;
 					// With both approximate and palette contours, each contour group takes its own
 					// palette step color below; otherwise one color is set here for every group.
 					if (!(vApproximate && paletteContours))
 					{
-						m_rd.rbesi(contourMesh, series.rbogc);
+						m_rd.ChangeVerticeColors3D(contourMesh, series.rbogc);
 					}
 					for (int j = 0; j < series.rbofi.Length; j++)
 					{
@@ -770,12 +770,12 @@ namespace ElvaRo.WPF.Charting
 						for (int k = 0; k < matrices.Length; k++)
 						{
 							// Each matrix places the one contour mesh for a single draw.
-							m_rd.rbqyg(tavve.rbgqa, matrices[k]);
+							m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.World, matrices[k]);
 							m_rd.DrawMesh(contourMesh);
 						}
 						// Reset to identity after each group so later draws are not moved by the
 						// last contour transform.
-						m_rd.rbqyg(tavve.rbgqa, Matrix.Identity);
+						m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.World, Matrix.Identity);
 					}
 				}
 				if (vInSeries)
@@ -788,7 +788,7 @@ namespace ElvaRo.WPF.Charting
 				{
 					if (!(series.m_lineStyleWireframe.m_dWidth > 1.0) || !series.rbrmk())
 					{
-						m_rd.rbrbs();
+						m_rd.DisableLights();
 					}
 				}
 				if (series.m_title.m_bVisible)
@@ -820,8 +820,8 @@ namespace ElvaRo.WPF.Charting
 				m_rd.CurrentEffectCommitChanges();
 			}
 			// Both states are left true on return, whatever the branches above set.
-			m_rd.rbhnr(tavuz.rbglh, true);
-			m_rd.rbhnr(tavuz.rbglk, true);
+			m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.ZEnable, true);
+			m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.ZWriteEnable, true);
 		}
 	}
 }

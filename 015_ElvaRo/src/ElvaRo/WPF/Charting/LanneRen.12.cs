@@ -31,12 +31,12 @@ namespace ElvaRo.WPF.Charting {
                     series.m_title.rbgwz = RectangleRD.Empty;
                 }
                 // set camera matrices
-                m_rd.rbqyg(global::tavve.rbgpq, m_view3D.m_camera.rbmli);
-                m_rd.rbqyg(global::tavve.rbgpr, m_view3D.m_camera.rbmll);
-                m_rd.rbmko(m_view3D.rbmxs);
+                m_rd.SetTransform(global::ElvaRo.RenderingDefinitions.TransformState.View, m_view3D.m_camera.rbmli);
+                m_rd.SetTransform(global::ElvaRo.RenderingDefinitions.TransformState.Projection, m_view3D.m_camera.rbmll);
+                m_rd.SetMaterial(m_view3D.rbmxs);
                 // set culling
-                m_rd.rbhnr(global::tavuz.rbglh, global::tavvj.rbgqx);
-                m_rd.rbhnr(global::tavuz.rbglp, global::tavvb.rbgph);
+                m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.ZEnable, global::ElvaRo.RenderingDefinitions.ZBufferType.UseZBuffer);
+                m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.CullMode, global::ElvaRo.RenderingDefinitions.Cull.Counterclockwise);
                 rbjqi(false);
 
                 // draw points of the series
@@ -45,7 +45,7 @@ namespace ElvaRo.WPF.Charting {
                     bool isPointSprite = m_rd.GetDirectX() == (int)global::tavum.PointSprites;
                     // The effect is built with the same shaderVariant and light counts that rbjrn
                     // uses, so these arguments must stay in step.
-                    if (isPointSprite && !m_rd.rbrdr()) {
+                    if (isPointSprite && !m_rd.CurrentEffectLoaded()) {
                         m_rd.CurrentEffectSet(m_rd.LoadEffect(ElvaRo.RenderingDefinitions.EffectFlags.BasicEffect, new int[] { shaderVariant, directionalLightCount, pointLightCount, 0 }));
                         rbjqi(false);
                     }
@@ -76,7 +76,7 @@ namespace ElvaRo.WPF.Charting {
                         // apply the highlight color to the material immediately if we don't support shader info
                         // as per point sprite
                         if (!isPointSprite) {
-                            m_rd.rbmko(material);
+                            m_rd.SetMaterial(material);
                         }
                     }
                     else {
@@ -90,24 +90,24 @@ namespace ElvaRo.WPF.Charting {
                             if (series.m_bIndividualPointColors && series.m_pointsType != PointsType3D.CompactPoints) {
                                 // set material color for drawing shapes
                                 this.m_view3D.rbmxu.rbgzs = material.rbgzs;
-                                m_rd.rbmko(m_view3D.rbmxu);
+                                m_rd.SetMaterial(m_view3D.rbmxu);
                             }
                             else {
-                                m_rd.rbmko(material);
+                                m_rd.SetMaterial(material);
                             }
                         }
                     }
 
                     // set vertex shader only in case of 2D shape point
                     if (sprite2DEnabled) {
-                        m_rd.rbqyg(global::tavve.rbgqa, m_mtxIdentity);
-                        m_rd.rbhnr(global::tavuz.rbglw, false);
-                        m_rd.rbhnr(global::tavuz.rbehs, RenderingDefinitions.ColorRD.Black.rbhbh());
+                        m_rd.SetTransform(global::ElvaRo.RenderingDefinitions.TransformState.World, m_mtxIdentity);
+                        m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.SpecularEnable, false);
+                        m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.rbehs, RenderingDefinitions.ColorRD.Black.ToArgb());
 
                         // A highlighted 2D-shape series keeps the blended material set above.
                         // Otherwise the default rbmxs material replaces it.
                         if (!series.IsHighlighted()) {
-                            m_rd.rbmko(m_view3D.rbmxs);
+                            m_rd.SetMaterial(m_view3D.rbmxs);
                         }
                         if (series.m_pointStyle.m_shape2D.m_enumShape == Shape.Bitmap) {
                             if (series.m_pointStyle.m_shape2D.m_bAntialiasing) {
@@ -131,17 +131,17 @@ namespace ElvaRo.WPF.Charting {
                                     ElvaRo.RenderingDefinitions.TextureFilter.None);
                             }
                         }
-                        m_rd.rbhnr<global::tavvb>(global::tavuz.rbglp, global::tavvb.rbfla);
+                        m_rd.SetRenderState<global::ElvaRo.RenderingDefinitions.Cull>(global::ElvaRo.RenderingDefinitions.RenderState.CullMode, global::ElvaRo.RenderingDefinitions.Cull.None);
                     }
                     else {
-                        m_rd.rbrbr(rbjqd(m_view3D), m_view3D.m_camera.rbmlk);
-                        m_rd.rbhnr(global::tavuz.rbglu, series.rbocv);
+                        m_rd.SetLighting(rbjqd(m_view3D), m_view3D.m_camera.rbmlk);
+                        m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.AlphaBlendEnable, series.rbocv);
                         // remove transformation matrix
-                        m_rd.rbqyg(global::tavve.rbgqa, m_mtxIdentity);
-                        m_rd.rbhnr<global::tavvb>(global::tavuz.rbglp, global::tavvb.rbgph);
+                        m_rd.SetTransform(global::ElvaRo.RenderingDefinitions.TransformState.World, m_mtxIdentity);
+                        m_rd.SetRenderState<global::ElvaRo.RenderingDefinitions.Cull>(global::ElvaRo.RenderingDefinitions.RenderState.CullMode, global::ElvaRo.RenderingDefinitions.Cull.Counterclockwise);
                     }
                     // 2D shapes keep rbglw off, and 3D shapes turn it on.
-                    m_rd.rbhnr<bool>(global::tavuz.rbglw, !sprite2DEnabled);
+                    m_rd.SetRenderState<bool>(global::ElvaRo.RenderingDefinitions.RenderState.SpecularEnable, !sprite2DEnabled);
 
                     // draw points
                     if (isPointSprite) {
@@ -154,7 +154,7 @@ namespace ElvaRo.WPF.Charting {
                     // rbjpx and rbjpy must bracket the draw and receive the same hastranspcolor
                     // flag.
                     this.rbjpx(series, ref hastranspcolor, new global::ElvaRo.RenderingEngine.DrawData[] { series.rbodf }, true);
-                    m_rd.rbrap(series.rbodf);
+                    m_rd.DrawWith3DDrawData(series.rbodf);
                     if (isPointSprite) {
                         // After the sprite pass, a color constant is left at transparent black.
                         m_rd.CurrentEffectEndPass();
@@ -166,11 +166,11 @@ namespace ElvaRo.WPF.Charting {
 
                     // set default shading
                     if (sprite2DEnabled) {
-                        m_rd.rbhnr(global::tavuz.rbglp, global::tavvb.rbgph);
+                        m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.CullMode, global::ElvaRo.RenderingDefinitions.Cull.Counterclockwise);
                     }
                     else {
                         material.rbihq = origAmbientColor;
-                        m_rd.rbhnr(global::tavuz.rbglu, true);
+                        m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.AlphaBlendEnable, true);
                     }
 
                     // The effect is cleared so that the line and joints below are drawn without
@@ -193,7 +193,7 @@ namespace ElvaRo.WPF.Charting {
                             effectenabled = true;
                         }
                         else if (series.m_mouseHighlight == Highlight.Simple) {
-                            highlightColor = highlightColor.rbhbi(DefaultColors.rbipu.ToColorRD(), 50);
+                            highlightColor = highlightColor.CalculateGradient(DefaultColors.rbipu.ToColorRD(), 50);
                             effectenabled = true;
                         }
                     }
@@ -202,7 +202,7 @@ namespace ElvaRo.WPF.Charting {
                     // restore it after a highlighted draw.
                     RenderingDefinitions.ColorRD previousColor = series.m_lineStyle.m_color;
                     if (effectenabled) {
-                        m_rd.rbesi(series.rbnfn, highlightColor);
+                        m_rd.ChangeVerticeColors3D(series.rbnfn, highlightColor);
                     }
 
                     m_rd.EnableAntiAlias((series.m_lineStyle.m_enumAntiAliasing == LineAntialias.Normal));
@@ -218,12 +218,12 @@ namespace ElvaRo.WPF.Charting {
                     // set shading mode
                     bool shaded = series.m_lineStyle.m_enumLineOptimization == LineOptimization.NormalWithShading;
                     rbjsc(shaded);
-                    m_rd.rbmko(m_view3D.rbmxs);
+                    m_rd.SetMaterial(m_view3D.rbmxs);
 
                     bool hastranspcolor = false;
                     rbjpx(series, ref hastranspcolor, new global::ElvaRo.RenderingEngine.DrawData[] { series.rbnfn }, true);
 
-                    m_rd.rbrap(series.rbnfn);
+                    m_rd.DrawWith3DDrawData(series.rbnfn);
 
                     if (effectenabled) {
                         // A multi-color line cannot be restored with one color, so its draw data
@@ -232,7 +232,7 @@ namespace ElvaRo.WPF.Charting {
                             series.FreeDrawData(); // protect: change color
                         }
                         else {
-                            m_rd.rbesi(series.rbnfn, previousColor);
+                            m_rd.ChangeVerticeColors3D(series.rbnfn, previousColor);
                         }
                     }
 
@@ -242,7 +242,7 @@ namespace ElvaRo.WPF.Charting {
                         && series.rbode != null && series.rbode.Length > 0) {
                         if (series.m_bMultiColorLine) {
                             for (int n = 0; n < series.rbode.Length; n++) {
-                                m_rd.rbqyg(global::tavve.rbgqa, series.rbode[n]);
+                                m_rd.SetTransform(global::ElvaRo.RenderingDefinitions.TransformState.World, series.rbode[n]);
                                 // rbodh[n].Index maps joint n to its point, so rbodh must hold at
                                 // least as many entries as rbode.
                                 int actualPointIndex = series.rbodh[n].Index;
@@ -256,8 +256,8 @@ namespace ElvaRo.WPF.Charting {
                                     selectionMaterial.rbgzr = RenderingDefinitions.ColorRD.FromArgb(series.m_pointsCompactColored[actualPointIndex].Color);
                                 }
 
-                                m_rd.rbmko(m_view3D.rbmxs);
-                                m_rd.rbesi(series.rbodc, selectionMaterial.rbgzr);
+                                m_rd.SetMaterial(m_view3D.rbmxs);
+                                m_rd.ChangeVerticeColors3D(series.rbodc, selectionMaterial.rbgzr);
                                 m_rd.DrawMesh(series.rbodc);
                             }
                         }
@@ -265,14 +265,14 @@ namespace ElvaRo.WPF.Charting {
                             // With a single-color line, the joint mesh is recolored once before
                             // the loop and restored after it.
                             if (effectenabled) {
-                                m_rd.rbesi(series.rbodc, highlightColor);
+                                m_rd.ChangeVerticeColors3D(series.rbodc, highlightColor);
                             }
                             for (int n = 0; n < series.rbode.Length; n++) {
-                                m_rd.rbqyg(global::tavve.rbgqa, series.rbode[n]);
+                                m_rd.SetTransform(global::ElvaRo.RenderingDefinitions.TransformState.World, series.rbode[n]);
                                 m_rd.DrawMesh(series.rbodc);
                             }
                             if (effectenabled) {
-                                m_rd.rbesi(series.rbodc, previousColor);
+                                m_rd.ChangeVerticeColors3D(series.rbodc, previousColor);
                             }
                         }
                     }
@@ -285,11 +285,11 @@ namespace ElvaRo.WPF.Charting {
                 }
 
                 // restore matrix
-                m_rd.rbqyg(global::tavve.rbgqa, m_mtxIdentity);
-                m_rd.rbhnr(global::tavuz.rbglw, false);
-                m_rd.rbhnr(global::tavuz.rbehs, RenderingDefinitions.ColorRD.Black.rbhbh());
+                m_rd.SetTransform(global::ElvaRo.RenderingDefinitions.TransformState.World, m_mtxIdentity);
+                m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.SpecularEnable, false);
+                m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.rbehs, RenderingDefinitions.ColorRD.Black.ToArgb());
 
-                m_rd.rbmko(m_view3D.rbmxs);
+                m_rd.SetMaterial(m_view3D.rbmxs);
 
                 // draw titles
                 if (series.m_title.m_bVisible && !string.IsNullOrEmpty(series.m_title.m_strTitleText)) {
@@ -316,7 +316,7 @@ namespace ElvaRo.WPF.Charting {
 
                     titleDrawInfos.Add(drawinfo);
 
-                    m_rd.rbhnr<global::tavvj>(global::tavuz.rbglh, global::tavvj.rbgqx);
+                    m_rd.SetRenderState<global::ElvaRo.RenderingDefinitions.ZBufferType>(global::ElvaRo.RenderingDefinitions.RenderState.ZEnable, global::ElvaRo.RenderingDefinitions.ZBufferType.UseZBuffer);
 
                     // set title area and draw
                     RectangleRD corners = new RectangleRD(
@@ -332,15 +332,15 @@ namespace ElvaRo.WPF.Charting {
                         series.m_title.m_border.m_color1, series.m_title.m_border.m_color2, false);
                 }
 
-                m_rd.rbrbs();
+                m_rd.DisableLights();
             }
         }
         internal void rbjrn(ElvaRo.WPF.Charting.Series3D.PointLineSeries3D series, int shaderVariant, int directionalLightCount, int pointLightCount, ElvaRo.RenderingEngine.RenderingEngineBase.jjbmh material) {
             // The effect is built on demand. If it is still unavailable, no constants are set.
-            if (!m_rd.rbrdr()) {
+            if (!m_rd.CurrentEffectLoaded()) {
                 m_rd.CurrentEffectSet(m_rd.LoadEffect(ElvaRo.RenderingDefinitions.EffectFlags.BasicEffect, new int[] { shaderVariant, directionalLightCount, pointLightCount, 0 }));
             }
-            if (m_rd.rbrdr()) {
+            if (m_rd.CurrentEffectLoaded()) {
                 // Unlike the caller, this does not test m_shape2D for null, so a Shape2D point
                 // style must carry one here.
                 bool sprite2DEnabled = series.m_pointStyle.m_shapeType == ShapeType.Shape2D;
@@ -421,10 +421,10 @@ namespace ElvaRo.WPF.Charting {
             // Farthest bars come first, so nearer bars are drawn over the ones behind them.
             bars.Sort(comparison);
             ElvaRo.RenderingEngine.RDLight3DList rdLights = this.rbjqd(this.m_view3D);
-            m_rd.rbrbr(rdLights, m_view3D.m_camera.rbmlk);
-            m_rd.rbqyg(global::tavve.rbgpq, m_view3D.m_camera.rbmli);
-            m_rd.rbqyg(global::tavve.rbgpr, m_view3D.m_camera.rbmll);
-            m_rd.rbhnr(global::tavuz.rbglw, true);
+            m_rd.SetLighting(rdLights, m_view3D.m_camera.rbmlk);
+            m_rd.SetTransform(global::ElvaRo.RenderingDefinitions.TransformState.View, m_view3D.m_camera.rbmli);
+            m_rd.SetTransform(global::ElvaRo.RenderingDefinitions.TransformState.Projection, m_view3D.m_camera.rbmll);
+            m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.SpecularEnable, true);
             m_view3D.rblpu();
             ElvaRo.RenderingDefinitions.RectangleRD viewport = m_view3D.rblof;
             m_rd.SetClipRect(viewport);
@@ -432,7 +432,7 @@ namespace ElvaRo.WPF.Charting {
                 ElvaRo.WPF.Charting.Series3D.BarSeries3D series = bar.rbkzw;
                 // set for each bargeometry
                 m_rd.SetViewPort(viewport);
-                m_rd.rbqyg(global::tavve.rbgqa, bar.rbmkx);
+                m_rd.SetTransform(global::ElvaRo.RenderingDefinitions.TransformState.World, bar.rbmkx);
 
                 // render bar
                 if (bar.rbmjj != null) {
@@ -456,19 +456,19 @@ namespace ElvaRo.WPF.Charting {
                     else {
                         series.rbivr = false;
                     }
-                    m_rd.rbmko(material);
-                    m_rd.rbhnr(global::tavuz.rbglh, global::tavvj.rbgqx);
-                    m_rd.rbhnr(global::tavuz.rbglw, true);
+                    m_rd.SetMaterial(material);
+                    m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.ZEnable, global::ElvaRo.RenderingDefinitions.ZBufferType.UseZBuffer);
+                    m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.SpecularEnable, true);
 
                     bool hastranspcolor = false;
                     rbjpx(series, ref hastranspcolor, new global::ElvaRo.RenderingEngine.DrawData[] { bar.rbmjj }, true);
 
                     if (bar.rbmjj != null) {
-                        m_rd.rbrap(bar.rbmjj);
+                        m_rd.DrawWith3DDrawData(bar.rbmjj);
                     }
 
                     rbjpy(hastranspcolor);
-                    m_rd.rbhnr(global::tavuz.rbglw, false);
+                    m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.SpecularEnable, false);
                 }
                 if (bar.rbmkv != null) {
                     m_view3D.rblpu();
@@ -480,7 +480,7 @@ namespace ElvaRo.WPF.Charting {
                     // Under flat shading, the shade mode is switched to Gouraud only while the
                     // label draws and is set back to Flat afterwards.
                     if (m_view3D.m_bUseFlatShading) {
-                        m_rd.rbhnr(global::tavuz.rbglj, global::tawak.rbhtu(ShadeMode.Gouraud));
+                        m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.ShadeMode, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToEngineShadeMode(ShadeMode.Gouraud));
                     }
 
                     m_rd.SetViewPort(new ElvaRo.RenderingDefinitions.RectangleRD(0f, 0f, (float)rbixd, (float)rbixc));
@@ -488,7 +488,7 @@ namespace ElvaRo.WPF.Charting {
                     m_rd.SetViewAndProjectionMatrix(m_view3D.m_camera.rbmls);
                     rbjrs(new PointFloat(vector.X, vector.Y), series.m_valueLabelStyle);
                     if (m_view3D.m_bUseFlatShading) {
-                        m_rd.rbhnr(global::tavuz.rbglj, global::tawak.rbhtu(ShadeMode.Flat));
+                        m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.ShadeMode, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToEngineShadeMode(ShadeMode.Flat));
                     }
                     m_view3D.rblpu();
                     m_rd.SetViewAndProjectionMatrix(m_view3D.m_camera.rbmls);
@@ -497,31 +497,31 @@ namespace ElvaRo.WPF.Charting {
                     m_view3D.rblpu();
                     SharpDX.Vector2 vector2 = m_view3D.rbmxz(bar.rbmkz.Maximum, false);
                     if (m_view3D.m_bUseFlatShading) {
-                        m_rd.rbhnr(global::tavuz.rbglj, global::tawak.rbhtu(ShadeMode.Gouraud));
+                        m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.ShadeMode, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToEngineShadeMode(ShadeMode.Gouraud));
                     }
                     m_rd.SetViewPort(new ElvaRo.RenderingDefinitions.RectangleRD(0f, 0f, (float)rbixd, (float)rbixc));
                     m_view3D.rblpu();
                     m_rd.SetViewAndProjectionMatrix(m_view3D.m_camera.rbmls);
                     rbjrs(new PointFloat(vector2.X, vector2.Y), bar.rbmkw);
                     if (m_view3D.m_bUseFlatShading) {
-                        m_rd.rbhnr(global::tavuz.rbglj, global::tawak.rbhtu(ShadeMode.Flat));
+                        m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.ShadeMode, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToEngineShadeMode(ShadeMode.Flat));
                     }
                     m_view3D.rblpu();
                     m_rd.SetViewAndProjectionMatrix(m_view3D.m_camera.rbmls);
                 }
             }
             if (m_view3D.m_bUseFlatShading) {
-                m_rd.rbhnr(global::tavuz.rbglj, global::tawak.rbhtu(ShadeMode.Gouraud));
+                m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.ShadeMode, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToEngineShadeMode(ShadeMode.Gouraud));
             }
             if (m_view3D.m_bUseFlatShading) {
-                m_rd.rbhnr(global::tavuz.rbglj, global::tawak.rbhtu(ShadeMode.Flat));
+                m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.ShadeMode, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToEngineShadeMode(ShadeMode.Flat));
             }
-            m_rd.rbhnr(global::tavuz.rbglh, global::tavvj.rbgqx);
-            m_rd.rbqyg(global::tavve.rbgqa, m_mtxIdentity);
-            m_rd.rbhnr(global::tavuz.rbglw, false);
-            m_rd.rbhnr(global::tavuz.rbehs, RenderingDefinitions.ColorRD.Black.rbhbh());
-            m_rd.rbmko(m_view3D.rbmxs);
-            m_rd.rbrbs();
+            m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.ZEnable, global::ElvaRo.RenderingDefinitions.ZBufferType.UseZBuffer);
+            m_rd.SetTransform(global::ElvaRo.RenderingDefinitions.TransformState.World, m_mtxIdentity);
+            m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.SpecularEnable, false);
+            m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.rbehs, RenderingDefinitions.ColorRD.Black.ToArgb());
+            m_rd.SetMaterial(m_view3D.rbmxs);
+            m_rd.DisableLights();
         }
 
         /// <summary>
@@ -561,7 +561,7 @@ namespace ElvaRo.WPF.Charting {
                 bool isplotareaeffectenabled = m_rd.GetDirectX() == (int)global::tavum.PointSprites;
                 if (isplotareaeffectenabled) {
                     m_rd.CurrentEffectSet(m_rd.LoadEffect(ElvaRo.RenderingDefinitions.EffectFlags.BasicEffect, new int[] { 0, m_iEnabledDirectionalLightCount, m_iEnabledPointLightCount, 0 }));
-                    if (m_rd.rbrdr()) {
+                    if (m_rd.CurrentEffectLoaded()) {
                         m_rd.CurrentEffectSetTechnique(global::tawgm.rbqwg(53404));
                         // Textured models later set this constant to 0x18 and add more.
                         m_rd.CurrentEffectSetValue(global::tawgm.rbqwg(53389), 0x17);
@@ -571,11 +571,11 @@ namespace ElvaRo.WPF.Charting {
                     m_rd.CurrentEffectSet(null);
                 }
 
-                m_rd.rbrbr(lights, m_view3D.m_camera.rbmlk);
+                m_rd.SetLighting(lights, m_view3D.m_camera.rbmlk);
 
-                m_rd.rbqyg(global::tavve.rbgpq, m_view3D.m_camera.rbmli);
-                m_rd.rbqyg(global::tavve.rbgpr, m_view3D.m_camera.rbmll);
-                m_rd.rbhnr(global::tavuz.rbglh, global::tavvj.rbgqx);
+                m_rd.SetTransform(global::ElvaRo.RenderingDefinitions.TransformState.View, m_view3D.m_camera.rbmli);
+                m_rd.SetTransform(global::ElvaRo.RenderingDefinitions.TransformState.Projection, m_view3D.m_camera.rbmll);
+                m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.ZEnable, global::ElvaRo.RenderingDefinitions.ZBufferType.UseZBuffer);
 
                 // border color for clamp mode
                 m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.BorderColor, 0);
@@ -597,12 +597,12 @@ namespace ElvaRo.WPF.Charting {
 
                     RenderingDefinitions.ColorRD highlightColor;
 
-                    m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.AddressU, (global::tavvd)model.rbmor);
-                    m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.AddressV, (global::tavvd)model.rbmor);
-                    m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.AddressW, (global::tavvd)model.rbmor);
+                    m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.AddressU, (global::ElvaRo.RenderingDefinitions.TextureAddress)model.rbmor);
+                    m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.AddressV, (global::ElvaRo.RenderingDefinitions.TextureAddress)model.rbmor);
+                    m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.AddressW, (global::ElvaRo.RenderingDefinitions.TextureAddress)model.rbmor);
 
                     // restore culling
-                    m_rd.rbhnr<Cull>(global::tavuz.rbglp, model.m_cull);
+                    m_rd.SetRenderState<Cull>(global::ElvaRo.RenderingDefinitions.RenderState.CullMode, model.m_cull);
                     // get material colors
                     if (model.m_bRenderFill && model.rbmox != null) {
                         highlighttempcolor = model.rbmox.rbibe.rbiay.rbihq;
@@ -631,10 +631,10 @@ namespace ElvaRo.WPF.Charting {
                     // update effect constants for textured models
                     if (isplotareaeffectenabled) {
                         if (model.rbikd != null) {
-                            if (!m_rd.rbrdr()) {
+                            if (!m_rd.CurrentEffectLoaded()) {
                                 m_rd.CurrentEffectSet(m_rd.LoadEffect(ElvaRo.RenderingDefinitions.EffectFlags.BasicEffect, new int[] { 0, m_iEnabledDirectionalLightCount, m_iEnabledPointLightCount, 0 }));
                             }
-                            if (m_rd.rbrdr()) {
+                            if (m_rd.CurrentEffectLoaded()) {
                                 m_rd.CurrentEffectSetTechnique(global::tawgm.rbqwg(53404));
                                 m_rd.CurrentEffectSetValue(global::tawgm.rbqwg(53389), 0x18);
                                 m_rd.CurrentEffectSetValue(global::tawgm.rbqwg(53369), 9);
@@ -659,7 +659,7 @@ namespace ElvaRo.WPF.Charting {
                         }
                     }
 
-                    m_rd.rbqyg(global::tavve.rbgqa, model.rbemh);
+                    m_rd.SetTransform(global::ElvaRo.RenderingDefinitions.TransformState.World, model.rbemh);
                     bool hasTransparentColor = false;
                     // The transparency check covers both fill and wireframe data, passing null for
                     // whichever is absent.
@@ -673,8 +673,8 @@ namespace ElvaRo.WPF.Charting {
                             model.rbmoy,
                             model.m_bRenderFill,
                             model.m_bRenderWireframe,
-                            (global::tavvb)model.m_cull,
-                            model.m_shadeMode.rbhtu(),
+                            (global::ElvaRo.RenderingDefinitions.Cull)model.m_cull,
+                            ElvaRo.Common.InternalExtensions.InternalExtensions.ToEngineShadeMode(model.m_shadeMode),
                             selectioncolor);
 
                         if (!highlighttempcolor.IsEmpty) {
@@ -688,10 +688,10 @@ namespace ElvaRo.WPF.Charting {
                     this.rbjpy(hasTransparentColor);
                 }
                 // Shared render states are reset once after all models, not after each one.
-                m_rd.rbqyg(global::tavve.rbgqa, m_mtxIdentity);
-                m_rd.rbhnr(global::tavuz.rbglp, global::tavvb.rbfla);
-                m_rd.rbhnr(global::tavuz.rbglj, global::tawak.rbhtu(ShadeMode.Gouraud));
-                m_rd.rbmko(m_view3D.rbmxs);
+                m_rd.SetTransform(global::ElvaRo.RenderingDefinitions.TransformState.World, m_mtxIdentity);
+                m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.CullMode, global::ElvaRo.RenderingDefinitions.Cull.None);
+                m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.ShadeMode, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToEngineShadeMode(ShadeMode.Gouraud));
+                m_rd.SetMaterial(m_view3D.rbmxs);
                 m_rd.CurrentEffectSet(null);
             }
         }

@@ -239,7 +239,7 @@ namespace ElvaRo.WPF.Charting
                         // legend.
                         RectangleRD previousClip = this.m_rd.GetClipRect();
                         this.m_rd.SetClipRect(legendArea);
-                        this.m_rd.rbhmr(texts, false);
+                        this.m_rd.DrawRotatedStringBatch(texts, false);
                         this.m_rd.SetClipRect(previousClip);
                     }
                 }
@@ -326,7 +326,7 @@ namespace ElvaRo.WPF.Charting
                     {
                         RectangleRD previousClip = this.m_rd.GetClipRect();
                         this.m_rd.SetClipRect(legendArea);
-                        this.m_rd.rbhmr(texts, false);
+                        this.m_rd.DrawRotatedStringBatch(texts, false);
                         this.m_rd.SetClipRect(previousClip);
                     }
                 }
@@ -350,7 +350,7 @@ namespace ElvaRo.WPF.Charting
                         this.rbjvv(view.rblno, zoomOptions.m_zoomRectFill, false, RectangleRD.Empty);
                     }
                     // The outline is drawn even when the fill style is NoColor.
-                    this.m_rd.rbhme(view.rblnq);
+                    this.m_rd.DrawWithDrawData(view.rblnq);
                 }
                 if ((zoomOptions.m_rightToLeftZoomAction != RoundRightToLeftZoomAction.RightAlwaysZoomOut) && (view.rblnp != RectangleRD.Empty))
                 {
@@ -359,8 +359,8 @@ namespace ElvaRo.WPF.Charting
                         this.rbjvv(view.rblnp, zoomOptions.m_zoomOutRectFill, false, RectangleRD.Empty);
                     }
                     // The zoom-out rectangle gets a second outline, rblnr, on top of rblnq.
-                    this.m_rd.rbhme(view.rblnq);
-                    this.m_rd.rbhme(view.rblnr);
+                    this.m_rd.DrawWithDrawData(view.rblnq);
+                    this.m_rd.DrawWithDrawData(view.rblnr);
                 }
             }
         }

@@ -58,7 +58,7 @@ namespace ElvaRo.WPF.Charting
                         // cached geometry was built at the unscrolled position.
                         if (roundSeries.rboau == null || viewRound.m_legendBox.rbkqd || scrolled)
                         {
-                            m_rd.rbhmq(new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f), new ElvaRo.RenderingDefinitions.PointFloat(iconX + iconWidth / 2, iconY), iconWidth, iconHeight, 0f, (series as AreaSeriesPolar).rbobc, (series as AreaSeriesPolar).rbobc, ref roundSeries.rboau);
+                            m_rd.MakeRectangle(new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f), new ElvaRo.RenderingDefinitions.PointFloat(iconX + iconWidth / 2, iconY), iconWidth, iconHeight, 0f, (series as AreaSeriesPolar).rbobc, (series as AreaSeriesPolar).rbobc, ref roundSeries.rboau);
         		        }
         		        // Icons are centred vertically on the item row, so the box starts half an
         		        // icon height above the row's Y; with iconY 20 and height 12 the box spans
@@ -72,7 +72,7 @@ namespace ElvaRo.WPF.Charting
                             // drawing is not confined to the icon box.
                             ElvaRo.RenderingDefinitions.RectangleRD renderingViewport = m_rd.GetClipRect();
                             m_rd.SetClipRect(areaRect);
-                            m_rd.rbhme(roundSeries.rboau);
+                            m_rd.DrawWithDrawData(roundSeries.rboau);
                             m_rd.SetClipRect(renderingViewport);
         		        }
         		    }
@@ -82,15 +82,15 @@ namespace ElvaRo.WPF.Charting
                         {
         		            // The old line object is released before a new one is assigned to the
         		            // same field, so the cached line is replaced rather than stacked.
-        		            global::ElvaRo.RenderingEngine.DrawData.rbiae(ref roundSeries.rbnek);
-        		            roundSeries.rbnek = m_rd.rbhnl(iconWidth, new ElvaRo.RenderingDefinitions.PointFloat[]{new ElvaRo.RenderingDefinitions.PointFloat(iconX, iconY), new ElvaRo.RenderingDefinitions.PointFloat(iconX + iconWidth, iconY)}, false, (float)roundSeries.m_lineStyle.m_dWidth, global::tawak.rbhvb(roundSeries.m_lineStyle.m_enumPattern), (global::tavwa)roundSeries.m_lineStyle.m_enumAntiAliasing, roundSeries.m_lineStyle.m_color.rbhbh(), global::tavwd.rbgtu, true, false);
+        		            global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref roundSeries.rbnek);
+        		            roundSeries.rbnek = m_rd.MakeLegendIconLineDrawData(iconWidth, new ElvaRo.RenderingDefinitions.PointFloat[]{new ElvaRo.RenderingDefinitions.PointFloat(iconX, iconY), new ElvaRo.RenderingDefinitions.PointFloat(iconX + iconWidth, iconY)}, false, (float)roundSeries.m_lineStyle.m_dWidth, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(roundSeries.m_lineStyle.m_enumPattern), (global::ElvaRo.RenderingDefinitions.LineAntialias)roundSeries.m_lineStyle.m_enumAntiAliasing, roundSeries.m_lineStyle.m_color.ToArgb(), global::ElvaRo.RenderingDefinitions.LineJointMitering.Mitered, true, false);
         		        }
         		        ElvaRo.RenderingDefinitions.RectangleRD lineRect = new ElvaRo.RenderingDefinitions.RectangleRD(iconX, iconY - iconHeight / 2, iconWidth, iconHeight);
         		        if (rbjzd(legendBox, ref lineRect, false))
                         {
         		            ElvaRo.RenderingDefinitions.RectangleRD renderingViewport = m_rd.GetClipRect();
         		            m_rd.SetClipRect(lineRect);
-        		            m_rd.rbhme(roundSeries.rbnek);
+        		            m_rd.DrawWithDrawData(roundSeries.rbnek);
         		            m_rd.SetClipRect(renderingViewport);
         		        }
         		    }
@@ -98,7 +98,7 @@ namespace ElvaRo.WPF.Charting
         		    {
                         if (roundSeries.m_pointStyle.m_enumShape == Shape.Bitmap)
                         {
-                            if (roundSeries.m_pointStyle.rbfbk < 0 || m_rd.rbfzx(roundSeries.m_pointStyle.rbfbk))
+                            if (roundSeries.m_pointStyle.rbfbk < 0 || m_rd.IsTextureDisposed(roundSeries.m_pointStyle.rbfbk))
                             {
                                 roundSeries.m_pointStyle.rbfbk = m_rd.CreateTexture(roundSeries.m_pointStyle.rbikd, roundSeries.m_pointStyle.m_iBitmapAlphaLevel);
                             }
@@ -114,7 +114,7 @@ namespace ElvaRo.WPF.Charting
         		            // itself keeps its own marker size.
         		            roundSeries.m_pointStyle.m_dWidth = 2d * iconWidth / 3d;
         		            roundSeries.m_pointStyle.m_dHeight = 2d * iconHeight / 3d;
-        		            m_rd.rbhmy(ref roundSeries.rbnum, new ElvaRo.RenderingDefinitions.PointFloat[]{new ElvaRo.RenderingDefinitions.PointFloat(iconX + iconWidth / 2, iconY)}, global::tawak.rbhub(roundSeries.m_pointStyle), !roundSeries.m_bUserInteraction, false, null, PointColoringTarget.Off);
+        		            m_rd.MakeShapeListDrawData(ref roundSeries.rbnum, new ElvaRo.RenderingDefinitions.PointFloat[]{new ElvaRo.RenderingDefinitions.PointFloat(iconX + iconWidth / 2, iconY)}, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(roundSeries.m_pointStyle), !roundSeries.m_bUserInteraction, false, null, PointColoringTarget.Off);
         		            roundSeries.m_pointStyle.m_dWidth = pointWidth;
         		            roundSeries.m_pointStyle.m_dHeight = pointHeight;
         		        }
@@ -127,7 +127,7 @@ namespace ElvaRo.WPF.Charting
         		            // afterwards, so the point icon is smoothed regardless of the
         		            // surrounding state.
         		            m_rd.EnableAntiAlias(true);
-        		            m_rd.rbhme(roundSeries.rbnum);
+        		            m_rd.DrawWithDrawData(roundSeries.rbnum);
         		            m_rd.EnableAntiAlias(false);
         		            m_rd.SetClipRect(renderingViewport);
         		        }
@@ -227,7 +227,7 @@ namespace ElvaRo.WPF.Charting
                 {
         		    ElvaRo.RenderingDefinitions.RectangleRD renderingViewport = m_rd.GetClipRect();
         		    m_rd.SetClipRect(position);
-        		    m_rd.rbhnc(checkBoxX, checkBoxY, checkBoxSize, legendBox.rbliy, visible, viewRound.m_legendBox.rblis, viewRound.m_legendBox.rblit, viewRound.m_legendBox.m_checkMarkStyle);
+        		    m_rd.DrawCheckBox(checkBoxX, checkBoxY, checkBoxSize, legendBox.rbliy, visible, viewRound.m_legendBox.rblis, viewRound.m_legendBox.rblit, viewRound.m_legendBox.m_checkMarkStyle);
         		    m_rd.SetClipRect(renderingViewport);
         		}
         	}
@@ -275,7 +275,7 @@ namespace ElvaRo.WPF.Charting
         	roundSeriesTitle.rbnbe = new ElvaRo.RenderingDefinitions.RectangleRD((int)rCenter.Left, (int)rCenter.Top, (int)rCenter.Width, (int)rCenter.Height);
         	rbjvw(rCenter, new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f), roundSeriesTitle.m_fill, false, ElvaRo.RenderingDefinitions.RectangleRD.Empty, roundSeriesTitle.m_dAngle, roundSeriesTitle.m_border.m_style, (float)roundSeriesTitle.m_border.m_dWidth, roundSeriesTitle.m_border.m_color1, roundSeriesTitle.m_border.m_color2, false);
         	view.rbmee.AddRange(seriesTitleElements);
-        	m_rd.rbhmr(seriesTitleElements, false);
+        	m_rd.DrawRotatedStringBatch(seriesTitleElements, false);
         }
 
         private void DrawAnnotation(AnnotationBase annotation, ref List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> allElements)
@@ -350,7 +350,7 @@ namespace ElvaRo.WPF.Charting
                 rbjtj();
                 rbjtk(saveViewMatrix);
                 // The data cursor is drawn last so it lies over everything else.
-                if (m_rd != null && m_rd.rbqxi() && m_viewSmith != null && m_viewSmith.m_dataCursor != null && m_viewSmith.m_dataCursor.m_bVisible && rbjdj)
+                if (m_rd != null && m_rd.IsValidDevice() && m_viewSmith != null && m_viewSmith.m_dataCursor != null && m_viewSmith.m_dataCursor.m_bVisible && rbjdj)
                 {
                     ElvaRo.RenderingDefinitions.PointFloat cursorPosition = new ElvaRo.RenderingDefinitions.PointFloat((float)rbizo.X, (float)rbizo.Y);
                     m_viewSmith.m_dataCursor.SetNewParent(m_viewSmith);
@@ -387,7 +387,7 @@ namespace ElvaRo.WPF.Charting
             {
         	    foreach (global::ElvaRo.RenderingEngine.DrawData element in ViewSmith.rbmea)
         	    {
-        	        m_rd.rbhme(element);
+        	        m_rd.DrawWithDrawData(element);
         	    }
         	}
         }
@@ -422,33 +422,33 @@ namespace ElvaRo.WPF.Charting
             {
         	    foreach (global::ElvaRo.RenderingEngine.DrawData gridElement in axisSmith.rbqhg)
         	    {
-        	        m_rd.rbhme(gridElement);
+        	        m_rd.DrawWithDrawData(gridElement);
         	    }
         	}
         	if (axisSmith.rbqhh != null)
             {
         	    foreach (global::ElvaRo.RenderingEngine.DrawData gridElement in axisSmith.rbqhh)
                 {
-        	        m_rd.rbhme(gridElement);
+        	        m_rd.DrawWithDrawData(gridElement);
                 }
         	}
-        	m_rd.rbhme(axisSmith.rbqhe);
-        	m_rd.rbhme(axisSmith.rbqhf);
+        	m_rd.DrawWithDrawData(axisSmith.rbqhe);
+        	m_rd.DrawWithDrawData(axisSmith.rbqhf);
         	if (axisSmith.rbqfc != null)
             {
-        	    m_rd.rbhme(axisSmith.rbqfc);
+        	    m_rd.DrawWithDrawData(axisSmith.rbqfc);
         	}
         	if (axisSmith.m_gridOptionsAngular != null && axisSmith.m_gridOptionsAngular.m_bVisible && axisSmith.rbqfa != null)
             {
-        	    m_rd.rbhme(axisSmith.rbqfa);
+        	    m_rd.DrawWithDrawData(axisSmith.rbqfa);
         	}
         	if (axisSmith.rbqfb != null)
             {
-        	    m_rd.rbhme(axisSmith.rbqfb);
+        	    m_rd.DrawWithDrawData(axisSmith.rbqfb);
         	}
         	if (axisSmith.rbqff != null)
             {
-        	    m_rd.rbhmr(axisSmith.rbqff, false);
+        	    m_rd.DrawRotatedStringBatch(axisSmith.rbqff, false);
         	}
         }
 
@@ -457,8 +457,8 @@ namespace ElvaRo.WPF.Charting
             ElvaRo.RenderingDefinitions.PointFloat[] points = new ElvaRo.RenderingDefinitions.PointFloat[]{from, to};
             // The line object is created, drawn and disposed at once, so no guide line is kept
             // between frames.
-            global::ElvaRo.RenderingEngine.DrawData line = m_rd.rbqyq(points, false, 5f, global::tavvz.rbgsl, 1, global::tavwa.rbejn, color.rbhbh(), global::tavwd.rbgtu, false, false, true);
-            m_rd.rbhme(line);
+            global::ElvaRo.RenderingEngine.DrawData line = m_rd.MakeLineDrawData(points, false, 5f, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, global::ElvaRo.RenderingDefinitions.LineAntialias.Normal, color.ToArgb(), global::ElvaRo.RenderingDefinitions.LineJointMitering.Mitered, false, false, true);
+            m_rd.DrawWithDrawData(line);
             line.Dispose();
         }
 
@@ -534,7 +534,7 @@ namespace ElvaRo.WPF.Charting
             {
                 if (axis.rbqfd != null)
                 {
-                    m_rd.rbhme(axis.rbqfd);
+                    m_rd.DrawWithDrawData(axis.rbqfd);
                 }
                 ElvaRo.RenderingDefinitions.PointFloat origin = new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f);
                 ElvaRo.RenderingDefinitions.PointFloat position = new ElvaRo.RenderingDefinitions.PointFloat(axis.rbqfg.X, axis.rbqfg.Y);
@@ -559,7 +559,7 @@ namespace ElvaRo.WPF.Charting
                 {
                     nibColor = axis.rbqbp.rbhbi(ElvaRo.RenderingDefinitions.ColorRD.Black, 50d);
                 }
-                m_rd.rbrbd(origin, position, size, nibColor, nibColor, global::tavvs.rbfla, axis.AmplitudeAxisRenderedAngle, global::tavwe.rbgtw, 0f, axis.rbqbp, axis.rbqbp);
+                m_rd.DrawRotatedRectBordered(origin, position, size, nibColor, nibColor, global::ElvaRo.RenderingDefinitions.Direction.None, axis.AmplitudeAxisRenderedAngle, global::ElvaRo.RenderingDefinitions.BorderType.Outer, 0f, axis.rbqbp, axis.rbqbp);
                 // The scale handle is drawn only when mouse scaling is allowed, and only when the
                 // diameter axis line is visible.
                 if (axis.m_bAllowMouseScaling)
@@ -575,13 +575,13 @@ namespace ElvaRo.WPF.Charting
                         nibColor = axis.m_scaleNib.m_color.rbhbi(ElvaRo.RenderingDefinitions.ColorRD.Black, 50d);
                     }
                     size = new ElvaRo.RenderingDefinitions.SizeFloat(axis.rbqfi.Size.Width, axis.rbqfi.Size.Height);
-                    m_rd.rbrbd(origin, position, size, nibColor, nibColor, global::tavvs.rbfla, axis.m_dAngleScaleNib, global::tavwe.rbgtw, 1f, axis.m_scaleNib.m_color, axis.m_scaleNib.m_color);
+                    m_rd.DrawRotatedRectBordered(origin, position, size, nibColor, nibColor, global::ElvaRo.RenderingDefinitions.Direction.None, axis.m_dAngleScaleNib, global::ElvaRo.RenderingDefinitions.BorderType.Outer, 1f, axis.m_scaleNib.m_color, axis.m_scaleNib.m_color);
                 }
             }
             // Titles and units are drawn last so they sit above the diameter line and handles.
             if (0 < titleElements.Count)
             {
-                m_rd.rbhmr(titleElements, false);
+                m_rd.DrawRotatedStringBatch(titleElements, false);
             }
         }
         #endregion

@@ -48,13 +48,13 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
                     hasLogarithmicAxis = (hasLogarithmicAxis || axisX.m_scaleType == ScaleType.Logarithmic);
                     this.rbjfj++;
                 }
-                if (axisX.rbqjd != null)
+                if (axisX.m_listScaleBreaks != null)
                 {
-                    axisX.rbqjd.DisposeAllAndClear<ScaleBreak>();
+                    axisX.m_listScaleBreaks.DisposeAllAndClear<ScaleBreak>();
                 }
                 // Scale breaks are rebuilt on every pass over the whole double range. The old ones
                 // are disposed first, so each pass starts from an empty set.
-                axisX.rbqjd = axisX.rbqke(double.MinValue, double.MaxValue, out var _, out var _, true);
+                axisX.m_listScaleBreaks = axisX.rbqke(double.MinValue, double.MaxValue, out var _, out var _, true);
                 if (axisX.rbqjb != null)
                 {
                     axisX.rbqjb.Clear();
@@ -309,24 +309,24 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
             }
             if (pageCount == 1)
             {
-                xAxis.rbqim = this.m_viewXY.rblup;
+                xAxis.m_rectPrimaryRange = this.m_viewXY.rblup;
                 int gridSegmentIndex = xAxis.m_iGridSegmentIndex;
                 if (gridSegmentIndex >= 0 && gridSegmentIndex < this.m_viewXY.rblum.SegmentCount)
                 {
-                    RectangleRD segmentRect = new RectangleRD(xAxis.rbqim.Left, this.m_viewXY.rblum.SegmentTops[gridSegmentIndex], xAxis.rbqim.Width, this.m_viewXY.rblum.SegmentBottoms[gridSegmentIndex] - this.m_viewXY.rblum.SegmentTops[gridSegmentIndex]);
+                    RectangleRD segmentRect = new RectangleRD(xAxis.m_rectPrimaryRange.Left, this.m_viewXY.rblum.SegmentTops[gridSegmentIndex], xAxis.m_rectPrimaryRange.Width, this.m_viewXY.rblum.SegmentBottoms[gridSegmentIndex] - this.m_viewXY.rblum.SegmentTops[gridSegmentIndex]);
                     this.m_rd.SetClipRect(segmentRect);
                 }
                 else
                 {
-                    this.m_rd.SetClipRect(xAxis.rbqim);
+                    this.m_rd.SetClipRect(xAxis.m_rectPrimaryRange);
                 }
                 if (annotationsOnly)
                 {
-                    this.RenderAnnotationsForSegments(xAxis, 0, 1, xAxis.rbqir.rbkze, false, false);
+                    this.RenderAnnotationsForSegments(xAxis, 0, 1, xAxis.m_segments.ListVisibleRangePage0, false, false);
                 }
                 else
                 {
-                    this.RenderSeriesForSegments(0, 1, renderOption1, renderOption2, renderStage, xAxis, xAxis.rbqir.rbkze);
+                    this.RenderSeriesForSegments(0, 1, renderOption1, renderOption2, renderStage, xAxis, xAxis.m_segments.ListVisibleRangePage0);
                 }
             }
             else
@@ -336,18 +336,18 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
                 // Page 0 (rbqim) runs from this value to the right edge, or to the left edge when
                 // reversed.
                 double gapStart = xAxis.m_dScrollPos - range + gap;
-                xAxis.rbqim.X = MathRoutines.RoundToInt(xAxis.rblxx(gapStart, false, null));
-                xAxis.rbqim.Y = this.m_viewXY.rblup.Y;
-                xAxis.rbqim.Height = this.m_viewXY.rblup.Height;
-                xAxis.rbqim.Width = (float)this.rbixd - (float)this.m_viewXY.m_iMarginRight - xAxis.rbqim.X - 1f;
+                xAxis.m_rectPrimaryRange.X = MathRoutines.RoundToInt(xAxis.ValueToCoordPx(gapStart, false, null));
+                xAxis.m_rectPrimaryRange.Y = this.m_viewXY.rblup.Y;
+                xAxis.m_rectPrimaryRange.Height = this.m_viewXY.rblup.Height;
+                xAxis.m_rectPrimaryRange.Width = (float)this.rbixd - (float)this.m_viewXY.m_iMarginRight - xAxis.m_rectPrimaryRange.X - 1f;
                 if (xAxis.m_bReversed)
                 {
                     float x = this.m_viewXY.rblup.X;
-                    xAxis.rbqim.X = x;
-                    xAxis.rbqim.Width = (float)MathRoutines.RoundToInt(xAxis.rblxx(gapStart, false, null)) - x - 1f;
+                    xAxis.m_rectPrimaryRange.X = x;
+                    xAxis.m_rectPrimaryRange.Width = (float)MathRoutines.RoundToInt(xAxis.ValueToCoordPx(gapStart, false, null)) - x - 1f;
                 }
-                xAxis.rbqim.Y = this.m_viewXY.rblup.Y;
-                xAxis.rbqim.Height = this.m_viewXY.rblup.Height;
+                xAxis.m_rectPrimaryRange.Y = this.m_viewXY.rblup.Y;
+                xAxis.m_rectPrimaryRange.Height = this.m_viewXY.rblup.Height;
                 RectangleRD graphArea = this.m_viewXY.rblup;
                 // The gap is turned into pixels from the full width minus both margins, not from
                 // the axis. For example, a width of 1000, margins of 50 and 50 and a 10 % gap give
@@ -355,101 +355,101 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
                 int gapWidth = MathRoutines.RoundToInt((float)(this.rbixd - this.m_viewXY.m_iMarginLeft - this.m_viewXY.m_iMarginRight) * xAxis.m_dSweepingGapPercents / 100.0);
                 if (xAxis.m_bReversed)
                 {
-                    int reversedPosition = MathRoutines.RoundToInt(xAxis.rblxx(xAxis.m_dScrollPos - range, false, null));
-                    xAxis.rbqin.X = reversedPosition;
+                    int reversedPosition = MathRoutines.RoundToInt(xAxis.ValueToCoordPx(xAxis.m_dScrollPos - range, false, null));
+                    xAxis.m_rectSecondaryRange.X = reversedPosition;
                     // In reversed mode page 1 grows from the position to the right edge. When the
                     // gap would cross the left edge, the width is capped at the plot width minus
                     // the gap.
                     if ((float)reversedPosition - (float)gapWidth < graphArea.Left)
                     {
-                        xAxis.rbqin.Width = graphArea.Right - graphArea.Left - (float)gapWidth;
+                        xAxis.m_rectSecondaryRange.Width = graphArea.Right - graphArea.Left - (float)gapWidth;
                     }
                     else
                     {
-                        xAxis.rbqin.Width = graphArea.Right - (float)reversedPosition;
+                        xAxis.m_rectSecondaryRange.Width = graphArea.Right - (float)reversedPosition;
                     }
                 }
                 else
                 {
-                    int position = MathRoutines.RoundToInt(xAxis.rblxx(xAxis.m_dScrollPos - range, false, null));
-                    xAxis.rbqin.X = graphArea.X;
+                    int position = MathRoutines.RoundToInt(xAxis.ValueToCoordPx(xAxis.m_dScrollPos - range, false, null));
+                    xAxis.m_rectSecondaryRange.X = graphArea.X;
                     // If the gap would run past the right plot edge, page 1 (rbqin) starts later
                     // by the overflow, so the gap stays inside the plot. For example, position
                     // 880, gap 90 and right edge 950 move X right by 20.
                     if (position + gapWidth > this.rbixd - this.m_viewXY.m_iMarginRight)
                     {
-                        xAxis.rbqin.X += (float)((float)position + (float)gapWidth - ((float)this.rbixd - (float)this.m_viewXY.m_iMarginRight));
+                        xAxis.m_rectSecondaryRange.X += (float)((float)position + (float)gapWidth - ((float)this.rbixd - (float)this.m_viewXY.m_iMarginRight));
                     }
-                    xAxis.rbqin.Width = (float)position - xAxis.rbqin.X;
+                    xAxis.m_rectSecondaryRange.Width = (float)position - xAxis.m_rectSecondaryRange.X;
                 }
-                xAxis.rbqin.Y = graphArea.Y;
-                xAxis.rbqin.Height = graphArea.Height;
+                xAxis.m_rectSecondaryRange.Y = graphArea.Y;
+                xAxis.m_rectSecondaryRange.Height = graphArea.Height;
                 int gridSegmentIndex2 = xAxis.m_iGridSegmentIndex;
                 if (gridSegmentIndex2 >= 0 && gridSegmentIndex2 < this.m_viewXY.rblum.SegmentCount)
                 {
-                    RectangleRD segmentRect2 = new RectangleRD(xAxis.rbqim.Left, this.m_viewXY.rblum.SegmentTops[gridSegmentIndex2], xAxis.rbqim.Width, this.m_viewXY.rblum.SegmentBottoms[gridSegmentIndex2] - this.m_viewXY.rblum.SegmentTops[gridSegmentIndex2]);
+                    RectangleRD segmentRect2 = new RectangleRD(xAxis.m_rectPrimaryRange.Left, this.m_viewXY.rblum.SegmentTops[gridSegmentIndex2], xAxis.m_rectPrimaryRange.Width, this.m_viewXY.rblum.SegmentBottoms[gridSegmentIndex2] - this.m_viewXY.rblum.SegmentTops[gridSegmentIndex2]);
                     this.m_rd.SetClipRect(segmentRect2);
                 }
                 else
                 {
-                    this.m_rd.SetClipRect(xAxis.rbqim);
+                    this.m_rd.SetClipRect(xAxis.m_rectPrimaryRange);
                 }
                 xAxis.rbqio = 0;
                 // If page 0 has no width, its series are skipped and only its annotations are
                 // drawn. The last argument is then true, so it picks the annotations rendered
                 // behind axes; in an annotations-only pass it is false.
-                if (annotationsOnly || xAxis.rbqim.Width <= 0f)
+                if (annotationsOnly || xAxis.m_rectPrimaryRange.Width <= 0f)
                 {
-                    this.RenderAnnotationsForSegments(xAxis, 0, 2, xAxis.rbqir.rbkze, false, !annotationsOnly);
+                    this.RenderAnnotationsForSegments(xAxis, 0, 2, xAxis.m_segments.ListVisibleRangePage0, false, !annotationsOnly);
                 }
                 else
                 {
-                    this.RenderSeriesForSegments(0, 2, renderOption1, renderOption2, renderStage, xAxis, xAxis.rbqir.rbkze);
+                    this.RenderSeriesForSegments(0, 2, renderOption1, renderOption2, renderStage, xAxis, xAxis.m_segments.ListVisibleRangePage0);
                 }
                 // The vertical extent of rbqim and rbqin is widened to the full control height
                 // (rbixc) after drawing, so later users of these rectangles do not see the
                 // graph-area clip height.
-                xAxis.rbqim.Y = 0f;
-                xAxis.rbqim.Height = this.rbixc;
+                xAxis.m_rectPrimaryRange.Y = 0f;
+                xAxis.m_rectPrimaryRange.Height = this.rbixc;
                 this.m_rd.SetClipRect(RectangleRD.Empty);
                 int gridSegmentIndex3 = xAxis.m_iGridSegmentIndex;
                 if (gridSegmentIndex3 >= 0 && gridSegmentIndex3 < this.m_viewXY.rblum.SegmentCount)
                 {
-                    RectangleRD segmentRect3 = new RectangleRD(xAxis.rbqin.Left, this.m_viewXY.rblum.SegmentTops[gridSegmentIndex3], xAxis.rbqin.Width, this.m_viewXY.rblum.SegmentBottoms[gridSegmentIndex3] - this.m_viewXY.rblum.SegmentTops[gridSegmentIndex3]);
+                    RectangleRD segmentRect3 = new RectangleRD(xAxis.m_rectSecondaryRange.Left, this.m_viewXY.rblum.SegmentTops[gridSegmentIndex3], xAxis.m_rectSecondaryRange.Width, this.m_viewXY.rblum.SegmentBottoms[gridSegmentIndex3] - this.m_viewXY.rblum.SegmentTops[gridSegmentIndex3]);
                     this.m_rd.SetClipRect(segmentRect3);
                 }
-                else if (0f < xAxis.rbqin.Width)
+                else if (0f < xAxis.m_rectSecondaryRange.Width)
                 {
-                    this.m_rd.SetClipRect(xAxis.rbqin);
+                    this.m_rd.SetClipRect(xAxis.m_rectSecondaryRange);
                 }
-                if (annotationsOnly || xAxis.rbqin.Width <= 0f)
+                if (annotationsOnly || xAxis.m_rectSecondaryRange.Width <= 0f)
                 {
-                    this.RenderAnnotationsForSegments(xAxis, 1, 2, xAxis.rbqir.rbkzf, false, !annotationsOnly);
+                    this.RenderAnnotationsForSegments(xAxis, 1, 2, xAxis.m_segments.ListVisibleRangePage1, false, !annotationsOnly);
                 }
-                else if (xAxis.rbqin.Width > 0f)
+                else if (xAxis.m_rectSecondaryRange.Width > 0f)
                 {
-                    this.RenderSeriesForSegments(1, 2, renderOption1, renderOption2, renderStage, xAxis, xAxis.rbqir.rbkzf);
+                    this.RenderSeriesForSegments(1, 2, renderOption1, renderOption2, renderStage, xAxis, xAxis.m_segments.ListVisibleRangePage1);
                 }
-                xAxis.rbqin.Height = this.rbixc;
+                xAxis.m_rectSecondaryRange.Height = this.rbixc;
                 this.m_rd.SetClipRect(RectangleRD.Empty);
             }
         }
         else
         {
-            xAxis.rbqim = this.rbjud(xAxis);
+            xAxis.m_rectPrimaryRange = this.rbjud(xAxis);
             int gridSegmentIndex4 = xAxis.m_iGridSegmentIndex;
             if (gridSegmentIndex4 >= 0 && gridSegmentIndex4 < this.m_viewXY.rblum.SegmentCount)
             {
-                RectangleRD segmentRect4 = new RectangleRD(xAxis.rbqim.Left, this.m_viewXY.rblum.SegmentTops[gridSegmentIndex4], xAxis.rbqim.Width, this.m_viewXY.rblum.SegmentBottoms[gridSegmentIndex4] - this.m_viewXY.rblum.SegmentTops[gridSegmentIndex4]);
+                RectangleRD segmentRect4 = new RectangleRD(xAxis.m_rectPrimaryRange.Left, this.m_viewXY.rblum.SegmentTops[gridSegmentIndex4], xAxis.m_rectPrimaryRange.Width, this.m_viewXY.rblum.SegmentBottoms[gridSegmentIndex4] - this.m_viewXY.rblum.SegmentTops[gridSegmentIndex4]);
                 this.m_rd.SetClipRect(segmentRect4);
             }
             else
             {
-                this.m_rd.SetClipRect(xAxis.rbqim);
+                this.m_rd.SetClipRect(xAxis.m_rectPrimaryRange);
             }
             // Without sweeping, nothing is drawn when the axis has no screen segments. The margins
             // are restored afterwards, because the segment loops overwrite them.
-            if (xAxis.rbqir.rbkze != null && 0 < xAxis.rbqir.rbkze.Count)
+            if (xAxis.m_segments.ListVisibleRangePage0 != null && 0 < xAxis.m_segments.ListVisibleRangePage0.Count)
             {
                 int savedLeft = this.rbjex;
                 int savedRight = this.rbjez;
@@ -457,11 +457,11 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
                 int iMarginRight = this.m_viewXY.m_iMarginRight;
                 if (annotationsOnly)
                 {
-                    this.RenderAnnotationsForSegments(xAxis, 0, 1, xAxis.rbqir.rbkze, false, false);
+                    this.RenderAnnotationsForSegments(xAxis, 0, 1, xAxis.m_segments.ListVisibleRangePage0, false, false);
                 }
                 else
                 {
-                    this.RenderSeriesForSegments(0, 1, renderOption1, renderOption2, renderStage, xAxis, xAxis.rbqir.rbkze);
+                    this.RenderSeriesForSegments(0, 1, renderOption1, renderOption2, renderStage, xAxis, xAxis.m_segments.ListVisibleRangePage0);
                 }
                 this.rbjex = savedLeft;
                 this.rbjez = savedRight;
@@ -483,7 +483,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
         int iMarginLeft = this.m_viewXY.m_iMarginLeft;
         int iMarginRight = this.m_viewXY.m_iMarginRight;
         RectangleRD savedClip = this.m_rd.GetClipRect();
-        bool segmented = xAxis.rbqjp(pageIndex);
+        bool segmented = xAxis.HasScaleBreaksInRange(pageIndex);
         for (int i = 0; i < segments.Count; i++)
         {
             ScreenwiseAxisSegment screenwiseAxisSegment = segments[i];
@@ -497,12 +497,12 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
                 xAxis.rbqio = i;
                 // In segmented mode each segment gets its own rectangle. The vertical extent
                 // always comes from rbqim, even on page 1.
-                segmentArea = ((!segmented) ? xAxis.rbqim : new RectangleRD((int)screenwiseAxisSegment.rbkzt.X, (int)xAxis.rbqim.Y, (int)screenwiseAxisSegment.rbkzt.Width, (int)xAxis.rbqim.Height));
+                segmentArea = ((!segmented) ? xAxis.m_rectPrimaryRange : new RectangleRD((int)screenwiseAxisSegment.rbkzt.X, (int)xAxis.m_rectPrimaryRange.Y, (int)screenwiseAxisSegment.rbkzt.Width, (int)xAxis.m_rectPrimaryRange.Height));
             }
             else
             {
                 xAxis.rbqip = i;
-                segmentArea = ((!segmented) ? xAxis.rbqin : new RectangleRD((int)screenwiseAxisSegment.rbkzt.X, (int)xAxis.rbqim.Y, (int)screenwiseAxisSegment.rbkzt.Width, (int)xAxis.rbqim.Height));
+                segmentArea = ((!segmented) ? xAxis.m_rectSecondaryRange : new RectangleRD((int)screenwiseAxisSegment.rbkzt.X, (int)xAxis.m_rectPrimaryRange.Y, (int)screenwiseAxisSegment.rbkzt.Width, (int)xAxis.m_rectPrimaryRange.Height));
             }
             // The segment is taken again for this page and index after the area has been computed
             // from the list entry.
@@ -516,13 +516,13 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
             {
                 if (annotation.m_bVisible && annotation.m_bBehind == behind && annotation.m_bRenderBehindAxes == behindAxes)
                 {
-                    if (annotation.rbkqe != null)
+                    if (annotation.m_axisX != null)
                     {
-                        if (annotation.rbkqe == xAxis)
+                        if (annotation.m_axisX == xAxis)
                         {
                             // Annotations bound to an axis are drawn only in the pass for that
                             // axis.
-                            this.rbjyl(annotation.rbkqe.m_dMinimum, annotation.rbkqe.m_dMaximum, pageIndex, pageCount, segmentArea, annotation, screenwiseAxisSegment);
+                            this.rbjyl(annotation.m_axisX.m_dMinimum, annotation.m_axisX.m_dMaximum, pageIndex, pageCount, segmentArea, annotation, screenwiseAxisSegment);
                         }
                     }
                     else
@@ -597,7 +597,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
         bool segmented = false;
         // A segmented page has its layout refreshed under the rbluv flag, which is cleared again
         // right afterwards.
-        if (xAxis.rbqjp(pageIndex))
+        if (xAxis.HasScaleBreaksInRange(pageIndex))
         {
             this.m_viewXY.rbluv = true;
             this.rbjkh();
@@ -619,12 +619,12 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
             if (pageIndex == 0)
             {
                 xAxis.rbqio = i;
-                segmentArea = ((!segmented) ? xAxis.rbqim : new RectangleRD((int)screenwiseAxisSegment.rbkzt.X, (int)xAxis.rbqim.Y, (int)screenwiseAxisSegment.rbkzt.Width, (int)xAxis.rbqim.Height));
+                segmentArea = ((!segmented) ? xAxis.m_rectPrimaryRange : new RectangleRD((int)screenwiseAxisSegment.rbkzt.X, (int)xAxis.m_rectPrimaryRange.Y, (int)screenwiseAxisSegment.rbkzt.Width, (int)xAxis.m_rectPrimaryRange.Height));
             }
             else
             {
                 xAxis.rbqip = i;
-                segmentArea = ((!segmented) ? xAxis.rbqin : new RectangleRD((int)screenwiseAxisSegment.rbkzt.X, (int)xAxis.rbqim.Y, (int)screenwiseAxisSegment.rbkzt.Width, (int)xAxis.rbqim.Height));
+                segmentArea = ((!segmented) ? xAxis.m_rectSecondaryRange : new RectangleRD((int)screenwiseAxisSegment.rbkzt.X, (int)xAxis.m_rectPrimaryRange.Y, (int)screenwiseAxisSegment.rbkzt.Width, (int)xAxis.m_rectPrimaryRange.Height));
             }
             // Each segment is drawn with its own range (rbgqo..rbgqp) and the area computed above.
             // The segment index is passed so each segment can be identified.

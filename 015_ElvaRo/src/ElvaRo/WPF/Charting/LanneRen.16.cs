@@ -24,8 +24,8 @@ namespace ElvaRo.WPF.Charting
       int savedOffset = this.rbixd;
       int savedMarginLeft = this.rbjex;
       int savedMarginRight = this.rbjez;
-      bool axisFlag = xAxis.rbqjp(dir);
-      tawdw rangeInfo = LightningChart.rbjty(dir, xAxis, rangeIndex);
+      bool axisFlag = xAxis.HasScaleBreaksInRange(dir);
+      AxisRange rangeInfo = LightningChart.rbjty(dir, xAxis, rangeIndex);
       if (!axisAlreadyRendered)
       {
         // Axis drawing is skipped when the caller has already drawn this axis, so a second call
@@ -186,22 +186,22 @@ namespace ElvaRo.WPF.Charting
     /// other value reads the second. A negative index gives null. The result is also stored on the
     /// axis, and another axis field is reset from the range container first.
     /// </summary>
-    private static tawdw rbjty(int dir, AxisX xAxis, int rangeIndex)
+    private static AxisRange rbjty(int dir, AxisX xAxis, int rangeIndex)
     {
-      tawdw range = null;
-      xAxis.rbqiu = xAxis.rbqir.rbkzg;
+      AxisRange range = null;
+      xAxis.m_activePageSettings = xAxis.m_segments.PageSettings0;
       if (0 <= rangeIndex)
       {
         if (dir == 0)
         {
-          range = xAxis.rbqir.rbkze[rangeIndex];
+          range = xAxis.m_segments.ListVisibleRangePage0[rangeIndex];
         }
         else
         {
-          range = xAxis.rbqir.rbkzf[rangeIndex];
+          range = xAxis.m_segments.ListVisibleRangePage1[rangeIndex];
         }
       }
-      xAxis.rbqiv = range;
+      xAxis.m_activeAxisRange = range;
       return range;
     }
 
@@ -226,7 +226,7 @@ namespace ElvaRo.WPF.Charting
       int bb_Count = 0;
       for (int bc_i = 0; bc_i < aa_List.Count; bc_i++)
       {
-        if (ReferenceEquals(aa_List[bc_i].rbkqe, aa_EventData))
+        if (ReferenceEquals(aa_List[bc_i].m_axisX, aa_EventData))
         {
           bb_Count++;
         }
@@ -246,14 +246,14 @@ namespace ElvaRo.WPF.Charting
 
       // The Y rendering rectangle starts from the current range rectangle and is then combined
       // with the axis rectangle for this direction.
-      var yAxisRenderingInfo = aa_EventData.rbqiv.rbkzt;
+      var yAxisRenderingInfo = aa_EventData.m_activeAxisRange.DrawRectangle;
       if (aa_iDir == 0)
       {
-        yAxisRenderingInfo.rbgwu(aa_EventData.rbqim);
+        yAxisRenderingInfo.rbgwu(aa_EventData.m_rectPrimaryRange);
       }
       else
       {
-        yAxisRenderingInfo.rbgwu(aa_EventData.rbqin);
+        yAxisRenderingInfo.rbgwu(aa_EventData.m_rectSecondaryRange);
       }
 
       var yAxesLayout = YAxesLayout.Layered;
@@ -289,7 +289,7 @@ namespace ElvaRo.WPF.Charting
         Parallel.For(0, bb_Count, tavrp.rbegm,
           bc_i =>
         {
-          if (ReferenceEquals(aa_List[bc_i].rbkqe, aa_EventData))
+          if (ReferenceEquals(aa_List[bc_i].m_axisX, aa_EventData))
           {
             aa_List[bc_i].rbnsq(aa_dYMinView, aa_dYMaxView, aa_iDir, aa_iPhase,
               ref a_Colors, ref bb_fpsSegments, ref bb_lfpsYCoords,
@@ -309,7 +309,7 @@ namespace ElvaRo.WPF.Charting
       {
         for (int bc_i = 0; bc_i < bb_Count; bc_i++)
         {
-          if (ReferenceEquals(aa_List[bc_i].rbkqe, aa_EventData))
+          if (ReferenceEquals(aa_List[bc_i].m_axisX, aa_EventData))
             aa_List[bc_i].rbnsq(aa_dYMinView, aa_dYMaxView, aa_iDir, aa_iPhase,
               ref a_Colors, ref bb_fpsSegments, ref bb_lfpsYCoords,
               ref bb_fpsSegmentsGroupToGPU, ref bb_fpsSegmentsGroupToGPUWithMinMaxWithThresholdData,
@@ -334,22 +334,22 @@ namespace ElvaRo.WPF.Charting
             if (a_Series.m_iAssignYAxisIndex >= 0)
               if (a_Series.rbncy >= 2 || is_Visible)
               {
-                AxisY bb_yAxis = a_Series.rbkqf;
+                AxisY bb_yAxis = a_Series.m_axisY;
                 if (bb_yAxis != null)
-                  if (a_Series.rbkqe != null)
-                    if (ReferenceEquals(a_Series.rbkqe, aa_EventData))
+                  if (a_Series.m_axisX != null)
+                    if (ReferenceEquals(a_Series.m_axisX, aa_EventData))
                     {
                       aa_This.rbjft.rbgyt[bc_i] = is_Visible;
                       // This indexes the range list with the axis's current range index before
                       // checking that index; the check below only decides whether the Y rectangle
                       // is combined in.
-                      tawdw dataRange_ = aa_EventData.rbqir.rbkze[aa_EventData.rbqio];
-                      RectangleRD bb_xYRenderingRectCopy = dataRange_.rbkzt;
+                      AxisRange dataRange_ = aa_EventData.m_segments.ListVisibleRangePage0[aa_EventData.rbqio];
+                      RectangleRD bb_xYRenderingRectCopy = dataRange_.DrawRectangle;
 
-                      int ci = aa_EventData.rbqir.rbkze.Count;
+                      int ci = aa_EventData.m_segments.ListVisibleRangePage0.Count;
                       if (0 <= aa_EventData.rbqio && aa_EventData.rbqio < ci)
                       {
-                        bb_xYRenderingRectCopy.rbgwu(yAxisRenderingInfo);
+                        bb_xYRenderingRectCopy.Intersect(yAxisRenderingInfo);
                       }
 
                       if (1 < a_Series.rbncy)
@@ -383,9 +383,9 @@ namespace ElvaRo.WPF.Charting
                           if (render)
                           {
                             m_rd.ClearStencil(rbjad, 0);
-                            m_rd.rbhmg(rbjem);
-                            m_rd.rbhnq(pg_Geo);
-                            global::ElvaRo.RenderingEngine.DrawData.rbiae(ref pg_Geo);
+                            m_rd.DrawDataAsStencil(rbjem);
+                            m_rd.ClearDataFromStencil(pg_Geo);
+                            global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref pg_Geo);
                           }
                         }
                         else
@@ -406,7 +406,7 @@ namespace ElvaRo.WPF.Charting
                         aa_This.rbjft.rbejy[bc_i] = lineWidth;
                         if (render)
                         {
-                          m_rd.rbrdz(geometry, rbjft, bc_i);
+                          m_rd.RenderMultiSeriesDrawData(geometry, rbjft, bc_i);
                         }
                         else
                         {
@@ -438,12 +438,12 @@ namespace ElvaRo.WPF.Charting
       // whole batch.
       if (!render)
       {
-        m_rd.rbrdz(geometry, rbjft, -1);
+        m_rd.RenderMultiSeriesDrawData(geometry, rbjft, -1);
       }
       m_rd.SetClipRect(RectangleRD.Empty);
       m_rd.EnableAntiAlias(false);
       // The cull mode is put back to counter-clockwise after drawing.
-      m_rd.rbhnr<Cull>(tavuz.rbglp, Cull.CounterClockwise);
+      m_rd.SetRenderState<Cull>(ElvaRo.RenderingDefinitions.RenderState.CullMode, Cull.CounterClockwise);
     }
     
     /// <summary>
@@ -453,7 +453,7 @@ namespace ElvaRo.WPF.Charting
     /// behind series. In direction 0, a valid range index further combines the result with the
     /// range rectangle.
     /// </summary>
-    private RectangleRD rbjua(AxisX aa_EventData, int aa_iDir, RectangleRD bb_xYRenderingRectCopy, YAxesLayout aa_YAxesLayout, BlockSeriesBase aa_Series, tawdw aa_xRenderingInformation, int aa_xAxisIndexCount, float aa_RangeTop, float aa_RangeHeight)
+    private RectangleRD rbjua(AxisX aa_EventData, int aa_iDir, RectangleRD bb_xYRenderingRectCopy, YAxesLayout aa_YAxesLayout, BlockSeriesBase aa_Series, AxisRange aa_xRenderingInformation, int aa_xAxisIndexCount, float aa_RangeTop, float aa_RangeHeight)
     {
       var xRenderingRect = bb_xYRenderingRectCopy;
       if (aa_Series.m_eLimitYToSegment == LimitYToSegment.Clip || aa_Series.m_bLimitYToStackSegment)
@@ -464,8 +464,8 @@ namespace ElvaRo.WPF.Charting
           if (!m_viewXY.Border.m_RenderBehindSeries)
             segmentRect = new RectangleRD(m_viewXY.rblup.Left, aa_RangeTop, m_viewXY.rblup.Width, aa_RangeHeight);
           else
-            segmentRect = new RectangleRD(aa_xRenderingInformation.rbkzt.X, aa_RangeTop, aa_xRenderingInformation.rbkzt.Width, aa_RangeHeight);
-          segmentRect.rbgwu(bb_xYRenderingRectCopy);
+            segmentRect = new RectangleRD(aa_xRenderingInformation.DrawRectangle.X, aa_RangeTop, aa_xRenderingInformation.DrawRectangle.Width, aa_RangeHeight);
+          segmentRect.Intersect(bb_xYRenderingRectCopy);
           xRenderingRect = segmentRect;
         }
       }
@@ -475,8 +475,8 @@ namespace ElvaRo.WPF.Charting
         {
           if (aa_EventData.rbqio < aa_xAxisIndexCount)
           {
-            RectangleRD a_XYRendRect = aa_xRenderingInformation.rbkzt;
-            a_XYRendRect.rbgwu(xRenderingRect);
+            RectangleRD a_XYRendRect = aa_xRenderingInformation.DrawRectangle;
+            a_XYRendRect.Intersect(xRenderingRect);
             xRenderingRect = a_XYRendRect;
           }
         }
@@ -497,7 +497,7 @@ namespace ElvaRo.WPF.Charting
       int bb_Count = 0;
       for (int bc_i = 0; bc_i < m_viewXY.m_listDigitalLineSeries.Count; bc_i++)
       {
-        if (ReferenceEquals(m_viewXY.m_listDigitalLineSeries[bc_i].rbkqe, aa_EventData))
+        if (ReferenceEquals(m_viewXY.m_listDigitalLineSeries[bc_i].m_axisX, aa_EventData))
         {
           bb_Count++;
         }
@@ -512,14 +512,14 @@ namespace ElvaRo.WPF.Charting
           out processedDataPointsCount))
         return;
 
-      var yAxisRenderingInfo = aa_EventData.rbqiv.rbkzt;
+      var yAxisRenderingInfo = aa_EventData.m_activeAxisRange.DrawRectangle;
       if (aa_iDir == 0)
       {
-        yAxisRenderingInfo.rbgwu(aa_EventData.rbqim);
+        yAxisRenderingInfo.rbgwu(aa_EventData.m_rectPrimaryRange);
       }
       else
       {
-        yAxisRenderingInfo.rbgwu(aa_EventData.rbqin);
+        yAxisRenderingInfo.rbgwu(aa_EventData.m_rectSecondaryRange);
       }
 
       var yAxesLayout = YAxesLayout.Layered;
@@ -552,9 +552,9 @@ namespace ElvaRo.WPF.Charting
                   aa_Series.m_bVisible
                   && (aa_Series.m_iAssignXAxisIndex >= 0)
                   && (aa_Series.m_iAssignYAxisIndex >= 0)
-                  && (aa_Series.rbkqf != null)
-                  && (aa_Series.rbkqe != null)
-                && ReferenceEquals(aa_Series.rbkqe, aa_EventData)
+                  && (aa_Series.m_axisY != null)
+                  && (aa_Series.m_axisX != null)
+                && ReferenceEquals(aa_Series.m_axisX, aa_EventData)
                 )
               {
                 aa_Series.rbnsq(aa_dYMinView, aa_dYMaxView, aa_iDir, aa_iPhase);
@@ -571,9 +571,9 @@ namespace ElvaRo.WPF.Charting
               aa_Series.m_bVisible
               && (aa_Series.m_iAssignXAxisIndex >= 0)
               && (aa_Series.m_iAssignYAxisIndex >= 0)
-              && (aa_Series.rbkqf != null)
-              && (aa_Series.rbkqe != null)
-            && ReferenceEquals(aa_Series.rbkqe, aa_EventData)
+              && (aa_Series.m_axisY != null)
+              && (aa_Series.m_axisX != null)
+            && ReferenceEquals(aa_Series.m_axisX, aa_EventData)
             )
           {
             aa_Series.rbnsq(aa_dYMinView, aa_dYMaxView, aa_iDir, aa_iPhase);
@@ -609,10 +609,10 @@ namespace ElvaRo.WPF.Charting
           if (aa_Series.m_iAssignXAxisIndex >= 0)
             if (aa_Series.m_iAssignYAxisIndex >= 0)
             {
-              AxisY bb_yAxis = aa_Series.rbkqf;
+              AxisY bb_yAxis = aa_Series.m_axisY;
               if (bb_yAxis != null)
-                if (aa_Series.rbkqe != null)
-                  if (ReferenceEquals(aa_Series.rbkqe, aa_EventData))
+                if (aa_Series.m_axisX != null)
+                  if (ReferenceEquals(aa_Series.m_axisX, aa_EventData))
                   {
                     var isVisible = aa_Series.rbjxe(aa_dYMinView, aa_dYMaxView);
                     // A digital series passes when it has at least one point, or when the helper
@@ -620,13 +620,13 @@ namespace ElvaRo.WPF.Charting
                     if ((1 <= aa_Series.rbndn) || isVisible)
                     {
                       #region xSegmentAndRepeat
-                      tawdw dataRange_ = aa_EventData.rbqir.rbkze[aa_EventData.rbqio];
-                      RectangleRD xYRenderingRectCopy_ = dataRange_.rbkzt;
+                      AxisRange dataRange_ = aa_EventData.m_segments.ListVisibleRangePage0[aa_EventData.rbqio];
+                      RectangleRD xYRenderingRectCopy_ = dataRange_.DrawRectangle;
 
-                      int subSegmentCount = aa_EventData.rbqir.rbkze.Count;
+                      int subSegmentCount = aa_EventData.m_segments.ListVisibleRangePage0.Count;
                       if (0 <= aa_EventData.rbqio && aa_EventData.rbqio < subSegmentCount)
                       {
-                        xYRenderingRectCopy_.rbgwu(yAxisRenderingInfo);
+                        xYRenderingRectCopy_.Intersect(yAxisRenderingInfo);
                       }
 
                       float rangeTop;
@@ -668,8 +668,8 @@ namespace ElvaRo.WPF.Charting
                           if (!aa_IsSelection)
                           {
                             m_rd.ClearStencil(rbjad, 0);
-                            m_rd.rbhmg(rbjem);
-                            m_rd.rbhnq(pg_Geo);
+                            m_rd.DrawDataAsStencil(rbjem);
+                            m_rd.ClearDataFromStencil(pg_Geo);
                           }
                           else
                           {
@@ -681,9 +681,9 @@ namespace ElvaRo.WPF.Charting
                             rbjfx.rbhmj(clipGeometry);
                             rbjfx.rbhmi();
                             object geometryObject = pg_Geo;
-                            global::ElvaRo.RenderingEngine.DrawData.rbiae(ref geometryObject);
+                            global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref geometryObject);
                           }
-                          global::ElvaRo.RenderingEngine.DrawData.rbiae(ref pg_Geo);
+                          global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref pg_Geo);
                         }
                         else
                           pg_Geos.Add(pg_Geo);
@@ -730,7 +730,7 @@ namespace ElvaRo.WPF.Charting
                             aa_dYMinView,
                             aa_Series.rbned,
                             aa_Series.rbndt,
-                            aa_Series.rbkqf.m_dMinimum - aa_Series.m_dOffset,
+                            aa_Series.m_axisY.m_dMinimum - aa_Series.m_dOffset,
                             aa_Series.rbnee,
                             aa_Series.rbndu,
                             aa_Series.rbncx,
@@ -757,7 +757,7 @@ namespace ElvaRo.WPF.Charting
                         }
                         else
                         {
-                          m_rd.rbrfm(bb_fpsYCoordsSegments, colors, a_parameters, segmentInfos, xRenderingRects, pg_Geos, rbjad, rbjem,
+                          m_rd.RenderRectangles(bb_fpsYCoordsSegments, colors, a_parameters, segmentInfos, xRenderingRects, pg_Geos, rbjad, rbjem,
                             ref m_viewXY.rblub,
                             si
                             );
@@ -796,7 +796,7 @@ namespace ElvaRo.WPF.Charting
         }
         else
         {
-          m_rd.rbrfm(bb_fpsYCoordsSegments, colors, a_parameters, segmentInfos, xRenderingRects, pg_Geos, rbjad, rbjem,
+          m_rd.RenderRectangles(bb_fpsYCoordsSegments, colors, a_parameters, segmentInfos, xRenderingRects, pg_Geos, rbjad, rbjem,
             ref m_viewXY.rblub,
             -1
             );
@@ -813,7 +813,7 @@ namespace ElvaRo.WPF.Charting
       {
         m_rd.SetClipRect(RectangleRD.Empty);
         m_rd.EnableAntiAlias(false);
-        m_rd.rbhnr<Cull>(tavuz.rbglp, Cull.CounterClockwise);
+        m_rd.SetRenderState<Cull>(ElvaRo.RenderingDefinitions.RenderState.CullMode, Cull.CounterClockwise);
       }
     }
     
@@ -830,19 +830,19 @@ namespace ElvaRo.WPF.Charting
         bool clipSet = false;
         if (segmentIndex >= 0 && segmentIndex < this.m_viewXY.rblum.SegmentCount)
         {
-          xAxis.rbqim = this.rbjud(xAxis);
-          RectangleRD segmentRect = new RectangleRD(xAxis.rbqim.Left, this.m_viewXY.rblum.SegmentTops[segmentIndex], xAxis.rbqim.Width, this.m_viewXY.rblum.SegmentBottoms[segmentIndex] - this.m_viewXY.rblum.SegmentTops[segmentIndex]);
+          xAxis.m_rectPrimaryRange = this.rbjud(xAxis);
+          RectangleRD segmentRect = new RectangleRD(xAxis.m_rectPrimaryRange.Left, this.m_viewXY.rblum.SegmentTops[segmentIndex], xAxis.m_rectPrimaryRange.Width, this.m_viewXY.rblum.SegmentBottoms[segmentIndex] - this.m_viewXY.rblum.SegmentTops[segmentIndex]);
           this.m_rd.SetClipRect(segmentRect);
           clipSet = true;
         }
         // A non-null list always passes the count check, so an empty list draws nothing, while a
         // null list falls back to drawing once over the axis minimum and maximum.
-        if (xAxis.rbqir.rbkze != null && 0 <= xAxis.rbqir.rbkze.Count)
+        if (xAxis.m_segments.ListVisibleRangePage0 != null && 0 <= xAxis.m_segments.ListVisibleRangePage0.Count)
         {
-          for (int rangeIndex = 0; rangeIndex < xAxis.rbqir.rbkze.Count; rangeIndex++)
+          for (int rangeIndex = 0; rangeIndex < xAxis.m_segments.ListVisibleRangePage0.Count; rangeIndex++)
           {
             xAxis.rbqio = rangeIndex;
-            this.rbjwm(xAxis, 0, 1, xAxis.rbqir.rbkze[rangeIndex].rbgqo, xAxis.rbqir.rbkze[rangeIndex].rbgqp, axisIndex, xAxis.rbqir.rbkze[rangeIndex]);
+            this.rbjwm(xAxis, 0, 1, xAxis.m_segments.ListVisibleRangePage0[rangeIndex].Minimum, xAxis.m_segments.ListVisibleRangePage0[rangeIndex].Maximum, axisIndex, xAxis.m_segments.ListVisibleRangePage0[rangeIndex]);
           }
         }
         else
@@ -867,7 +867,7 @@ namespace ElvaRo.WPF.Charting
     /// grouped-layer list is cleared on each call, while the other annotation list only grows and
     /// never holds duplicates.
     /// </summary>
-    private void rbjtt(AxisX xAxis, double yMinView, double yMaxView, int dir, int phase, RectangleRD renderRect, bool renderBehindAxes, bool behind, tawdw rangeInfo = null)
+    private void rbjtt(AxisX xAxis, double yMinView, double yMaxView, int dir, int phase, RectangleRD renderRect, bool renderBehindAxes, bool behind, AxisRange rangeInfo = null)
     {
       this.rbjeu.Clear();
       foreach (AnnotationXY annotationXY in this.m_viewXY.m_listAnnotations)
@@ -878,7 +878,7 @@ namespace ElvaRo.WPF.Charting
         {
           annotationXY.SetNewParent(this.m_viewXY);
         }
-        if (annotationXY.m_bVisible && ReferenceEquals(annotationXY.rbkqe, xAxis) && annotationXY.m_bBehind == behind && annotationXY.m_bRenderBehindAxes == renderBehindAxes)
+        if (annotationXY.m_bVisible && ReferenceEquals(annotationXY.m_axisX, xAxis) && annotationXY.m_bBehind == behind && annotationXY.m_bRenderBehindAxes == renderBehindAxes)
         {
           annotationXY.rbqsb.Clear();
           if (rbjyl(yMinView, yMaxView, dir, phase, renderRect, annotationXY, rangeInfo) != RectangleRD.Empty)
@@ -894,7 +894,7 @@ namespace ElvaRo.WPF.Charting
           }
         }
       }
-      this.m_rd.rbhmr(this.rbjeu, false);
+      this.m_rd.DrawRotatedStringBatch(this.rbjeu, false);
     }
   }
 }

@@ -421,7 +421,7 @@ namespace ElvaRo.WPF.Charting
                                         // value mapped into this segment, rather than at a segment
                                         // edge. Vertical alignment then chooses which side of the
                                         // line the text sits on.
-                                        titleY = (float)MathRoutines.rblfn(constantLine.rbkqf.rbqes(constantLine.m_dValue, segmentTop, segmentHeight));
+                                        titleY = (float)MathRoutines.rblfn(constantLine.m_axisY.rbqes(constantLine.m_dValue, segmentTop, segmentHeight));
 
                                         if (constantLineTitle.m_enumVertAlign == AlignmentVertical.Top)
                                         {
@@ -577,8 +577,8 @@ namespace ElvaRo.WPF.Charting
                                         // location, converted through its own X and Y axes. The
                                         // (int) casts truncate to whole pixels, and the text is
                                         // centred on that point.
-                                        titlePosition.X = (int)series.rbkqe.rblxx(title.rbnav.rbejo, false, null);
-                                        titlePosition.Y = (int)series.rbkqf.rbqes(title.rbnav.rbejp, segmentTop, segmentHeight);
+                                        titlePosition.X = (int)series.m_axisX.ValueToCoordPx(title.rbnav.rbejo, false, null);
+                                        titlePosition.Y = (int)series.m_axisY.rbqes(title.rbnav.rbejp, segmentTop, segmentHeight);
                                         alignHorizontal = Alignment.Center;
                                         alignVertical = Alignment.Center;
                                     }
@@ -821,7 +821,7 @@ namespace ElvaRo.WPF.Charting
             // disposed right after it is drawn.
             if (outsideTitles.Count > 0)
             {
-                m_rd.rbhmr(outsideTitles, false);
+                m_rd.DrawRotatedStringBatch(outsideTitles, false);
                 outsideTitles.DisposeAllAndClear();
             }
             if (stackSegmentTitles.Count > 0)
@@ -833,7 +833,7 @@ namespace ElvaRo.WPF.Charting
                 {
                     // The series is recovered from the title object's owner. If it is not a
                     // SeriesBaseXY, the title is not drawn at all, but it is still disposed below.
-                    SeriesBaseXY titleSeries = (renderObject.rbgxi as SeriesTitle).rbiko as SeriesBaseXY;
+                    SeriesBaseXY titleSeries = (renderObject.m_titleRelated as SeriesTitle).rbiko as SeriesBaseXY;
                     if (titleSeries != null)
                     {
                         float top = this.m_viewXY.m_iMarginTop;
@@ -841,9 +841,9 @@ namespace ElvaRo.WPF.Charting
                         // rbixc of 400 with top 30 and bottom 50 gives a height of 320. It is used
                         // only when the series has no rbkqf.
                         float height = rbixc - top - this.m_viewXY.m_iMarginBottom;
-                        if (titleSeries.rbkqf != null)
+                        if (titleSeries.m_axisY != null)
                         {
-                            titleSeries.rbkqf.GetGraphSegmentTopAndHeight(out top, out height);
+                            titleSeries.m_axisY.GetGraphSegmentTopAndHeight(out top, out height);
                         }
                         m_rd.SetClipRect(new RectangleRD(this.m_viewXY.rblup.X, top, this.m_viewXY.rblup.Width, height));
                         m_rd.DrawRotatedString(renderObject);
@@ -858,7 +858,7 @@ namespace ElvaRo.WPF.Charting
                 // clip is passed back to rbhmv afterwards.
                 RectangleRD savedClip = m_rd.GetClipRect();
                 m_rd.SetClipRect(this.m_viewXY.rblup);
-                m_rd.rbhmr(insideMarginTitles, false);
+                m_rd.DrawRotatedStringBatch(insideMarginTitles, false);
                 m_rd.SetClipRect(savedClip);
                 insideMarginTitles.DisposeAllAndClear();
             }

@@ -135,7 +135,7 @@ namespace ElvaRo.WPF.Charting
                          // The screen point used here is the title origin shifted by half the
                          // stored title size, which is the centre of the title in pixels.
                          axisX.CoordToValuePx((int)(rbiyg.rbhvx.X + (m_title.rbnbe.Width / 2f)), out userX, false);
-                         axisY.rbqjt((rbiyg.rbhvx.Y + (m_title.rbnbe.Height / 2f)), out userY);
+                         axisY.CoordToValueInternal((rbiyg.rbhvx.Y + (m_title.rbnbe.Height / 2f)), out userY);
                         m_title.rbkqc = new PointDouble2D(userX, userY);
                     }
                 }
@@ -144,7 +144,7 @@ namespace ElvaRo.WPF.Charting
                 // The drawing area is cleared again because the shadow and highlight helpers above
                 // may have changed it.
                 m_rd.SetClipRect(RectangleRD.Empty);
-                m_rd.rbhmr(listPaintCommands, false);
+                m_rd.DrawRotatedStringBatch(listPaintCommands, false);
 
                 // Each paint command is disposed after rendering, because a new list is built on
                 // every call.
@@ -175,7 +175,7 @@ namespace ElvaRo.WPF.Charting
             if (objChartTitle.m_mouseHighlight == Highlight.Blink)
             {
                 rbixa++;
-                return objChartTitle.m_color.rbhbi(this.rbiwi, 50);
+                return objChartTitle.m_color.CalculateGradient(this.rbiwi, 50);
             }
 
             // Nearly grey colours, where all channels lie within 5 of each other and near
@@ -319,7 +319,7 @@ namespace ElvaRo.WPF.Charting
                       {
                           if (cutingRectRequired)
                           {
-                              RenderingDefinitions.RectangleRD rdClientRect =  m_rd.rbrhu(
+                              RenderingDefinitions.RectangleRD rdClientRect =  m_rd.CalcRotatedRectBoundsRect(
                                   new RenderingDefinitions.SizeFloat((float)label.m_size.m_dWidth, (float)label.m_size.m_dHeight), label.m_dAngle, new RenderingDefinitions.PointFloat(anchor.X, anchor.Y),
                                   new RenderingDefinitions.PointFloat((float)label.m_pnLocation.m_dX, (float)label.m_pnLocation.m_dY));
 
@@ -328,7 +328,7 @@ namespace ElvaRo.WPF.Charting
                               // the label box alone is used.
                               if (label.m_bLimitInsideGraphMargins)
                               {
-                                  m_rd.SetClipRect(RectangleRD.rbgwu(m_rd.GetClipRect(), rdClientRect));
+                                  m_rd.SetClipRect(RectangleRD.Intersect(m_rd.GetClipRect(), rdClientRect));
                               }
                               else
                               {
@@ -350,7 +350,7 @@ namespace ElvaRo.WPF.Charting
                                   label.m_textStyle.m_shadow.m_offset.m_iX, textLocation.Y + label.m_textStyle.m_offset.m_iY +
                                   label.m_textStyle.m_shadow.m_offset.m_iY);
 
-                              m_rd.rbhmt(label.m_strText, shadowLocation, pivot, textStyle, label.m_textStyle.m_shadow.m_color, label.m_textStyle.m_dAngle + label.m_dAngle, ref textBounds);
+                              m_rd.DrawRotatedString(label.m_strText, shadowLocation, pivot, textStyle, label.m_textStyle.m_shadow.m_color, label.m_textStyle.m_dAngle + label.m_dAngle, ref textBounds);
   
                           }
                           else if (label.m_textStyle.m_shadow.m_style == TextShadowStyle.HighContrast)
@@ -366,12 +366,12 @@ namespace ElvaRo.WPF.Charting
                                       offsetsX[i], textLocation.Y + label.m_textStyle.m_offset.m_iY +
                                       offsetsY[i]);
 
-                                  m_rd.rbhmt(label.m_strText, outlineLocation, pivot, textStyle, label.m_textStyle.m_shadow.rblgd, label.m_textStyle.m_dAngle + label.m_dAngle, ref textBounds);
+                                  m_rd.DrawRotatedString(label.m_strText, outlineLocation, pivot, textStyle, label.m_textStyle.m_shadow.rblgd, label.m_textStyle.m_dAngle + label.m_dAngle, ref textBounds);
                               }
                           }
                           // The text angle is added to the label angle, so the text rotates
                           // relative to the box around the same pivot.
-                          m_rd.rbhmt(label.m_strText, new PointFloat(textLocation.X + label.m_textStyle.m_offset.m_iX, textLocation.Y + label.m_textStyle.m_offset.m_iY), pivot, textStyle, label.m_textStyle.m_color, label.m_textStyle.m_dAngle + label.m_dAngle, ref textBounds);
+                          m_rd.DrawRotatedString(label.m_strText, new PointFloat(textLocation.X + label.m_textStyle.m_offset.m_iX, textLocation.Y + label.m_textStyle.m_offset.m_iY), pivot, textStyle, label.m_textStyle.m_color, label.m_textStyle.m_dAngle + label.m_dAngle, ref textBounds);
 
 
                       }

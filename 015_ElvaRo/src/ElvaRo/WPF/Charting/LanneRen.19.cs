@@ -67,9 +67,9 @@ namespace ElvaRo.WPF.Charting
             float gapLeft = 0f;
             float gapRight = 0f;
             float gapWidth = (float)scaleBreak.m_dGap;
-            RectangleRD oldClip = m_rd.GetClipRectangle();
+            RectangleRD oldClip = m_rd.GetClipRect();
             RectangleRD chartClip = new RectangleRD((float)rbixo, 0f, (float)(rbixd - rbixo - rbixp - 2), (float)rbixc);
-            m_rd.SetClipRectangle(chartClip);
+            m_rd.SetClipRect(chartClip);
             // With no segment the gap runs from the graph edge to the break end value, so its
             // width comes from the axis, not from m_dGap.
             if (segment == null)
@@ -162,10 +162,10 @@ namespace ElvaRo.WPF.Charting
                 // Nothing is drawn when the clamped gap lies wholly outside the graph.
                 if (gapLeft < gapRight)
                 {
-                    RectangleRD savedClip = m_rd.GetClipRectangle();
-                    m_rd.SetClipRectangle(new RectangleRD(gapLeft, graphTop, gapRight - gapLeft, graphBottom - graphTop - 1f));
+                    RectangleRD savedClip = m_rd.GetClipRect();
+                    m_rd.SetClipRect(new RectangleRD(gapLeft, graphTop, gapRight - gapLeft, graphBottom - graphTop - 1f));
                     m_rd.RenderLineList(lines);
-                    m_rd.SetClipRectangle(savedClip);
+                    m_rd.SetClipRect(savedClip);
                 }
                 // The line list is released whether or not it was drawn.
                 LineListRD.DisposeAndNull(ref lines);
@@ -175,7 +175,7 @@ namespace ElvaRo.WPF.Charting
                 // Unknown styles are reported, not thrown; Empty draws nothing on purpose.
                 ReportMessage(MessageSeverity.Information, MessageType.InvalidPropertySetting, this, string.Format("Scale break style {0} is not supported.", scaleBreak.m_style), "", false, null);
             }
-            m_rd.SetClipRectangle(oldClip);
+            m_rd.SetClipRect(oldClip);
         }
 
         /// <summary>
@@ -562,7 +562,7 @@ namespace ElvaRo.WPF.Charting
 
             for (int i = 0, valueCount = palette.m_stepIndexCache.Count; i < valueCount; i++)
             {
-                m_rd.SetShaderParameter("ValueRange" + i.ToString() + ".maxValue", (float)palette.m_stepIndexCache[i].m_dMaxValue);
+                m_rd.CurrentEffectSetValue("ValueRange" + i.ToString() + ".maxValue", (float)palette.m_stepIndexCache[i].m_dMaxValue);
 
                 ColorRD c = palette.m_stepIndexCache[i].m_color;
                 if (isBayes)
@@ -571,12 +571,12 @@ namespace ElvaRo.WPF.Charting
                     c = ColorRD.FromArgb(c.A / 2, c.R, c.G, c.B);
                 }
 
-                m_rd.SetShaderParameter("ValueRange" + i.ToString() + ".color", RenderColors.ConvertToRawColor4(c));
+                m_rd.CurrentEffectSetValue("ValueRange" + i.ToString() + ".color", RenderColors.ConvertToRawColor4(c));
                 index++;
             }
 
             // The shader must get the count after the entries, before the final update.
-            m_rd.SetShaderParameter("valueRangeCount", index);
+            m_rd.CurrentEffectSetValue("valueRangeCount", index);
             m_rd.UpdateShaderParameters();
         }
 
@@ -597,11 +597,11 @@ namespace ElvaRo.WPF.Charting
             {
                 for (int i = series.m_palette.m_stepIndexCache.Count, j = 0; j < i; j++)
                 {
-                    m_rd.SetShaderParameter("wireframeColorChangeByValueCounter" + j.ToString() + ".maxValue", (float)series.m_palette.m_stepIndexCache[j].m_dMaxValue);
-                    m_rd.SetShaderParameter("wireframeColorChangeByValueCounter" + j.ToString() + ".color", RenderColors.ConvertToRawColor4(series.m_palette.m_stepIndexCache[j].m_color));
+                    m_rd.CurrentEffectSetValue("wireframeColorChangeByValueCounter" + j.ToString() + ".maxValue", (float)series.m_palette.m_stepIndexCache[j].m_dMaxValue);
+                    m_rd.CurrentEffectSetValue("wireframeColorChangeByValueCounter" + j.ToString() + ".color", RenderColors.ConvertToRawColor4(series.m_palette.m_stepIndexCache[j].m_color));
                     index++;
                 }
-                m_rd.SetShaderParameter("wireframeColorChangeByValueCounter", index);
+                m_rd.CurrentEffectSetValue("wireframeColorChangeByValueCounter", index);
                 m_rd.UpdateShaderParameters();
             }
         }

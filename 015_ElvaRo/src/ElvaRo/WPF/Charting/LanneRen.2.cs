@@ -189,12 +189,12 @@ namespace ElvaRo.WPF.Charting
                     if (angle % 90 == 0 && fillCenter.X == 0.5 && fillCenter.Y == 0.5)
                     {
                         // No need to use rotation, coordinates are axis aligned
-                        m_rd.rbhmq(bounds, angle, ColorRD.White, ColorRD.White, ref fill.rbivf);
+                        m_rd.MakeRectangle(bounds, angle, ColorRD.White, ColorRD.White, ref fill.rbivf);
                     }
                     else
                     {
                         // Apply rotation
-                        m_rd.rbhmq(centerWhite, cWhiteFill, w, h, (float)angle, ColorRD.White, ColorRD.White, ref fill.rbivf);
+                        m_rd.MakeRectangle(centerWhite, cWhiteFill, w, h, (float)angle, ColorRD.White, ColorRD.White, ref fill.rbivf);
                     }
                 }
                 else
@@ -207,20 +207,20 @@ namespace ElvaRo.WPF.Charting
                         // Enlarge radius
                         w = (float)(w * Math.Sqrt(2) + 1);
                         h = (float)(h * Math.Sqrt(2) + 1);
-                        m_rd.rbral(cWhiteFill, 0, Math.PI * 2, MathRoutines.DegreesAsRadians(angle), w, h, fill.m_color, fill.rbive, m, ref fill.rbivf);
+                        m_rd.MakeEllipseSectorDrawData(cWhiteFill, 0, Math.PI * 2, MathRoutines.DegreesAsRadians(angle), w, h, fill.m_color, fill.rbive, m, ref fill.rbivf);
                     }
                     else
                     {
                         // For this case, circle in the middle
                         PointFloat[] tmp = null;
                         RectangleRD tmp2 = new RectangleRD();
-                        m_rd.rbrak(cWhiteFill, 0, Math.PI * 2, 0, 0, m / 2, fill.m_color, fill.rbive, m / 2 + 1, ref tmp, ref tmp2, ref fill.rbivf);
+                        m_rd.MakeCircleSectorDrawData(cWhiteFill, 0, Math.PI * 2, 0, 0, m / 2, fill.m_color, fill.rbive, m / 2 + 1, ref tmp, ref tmp2, ref fill.rbivf);
                     }
                 }
                 // The white fill is built into fill.rbivf before the main brush goes into
                 // fill.rbivd.
                 m_rd.ClearStencil(rbjad, 0);
-                m_rd.rbhmg(fill.rbivf);
+                m_rd.DrawDataAsStencil(fill.rbivf);
             }
             float a, b;
             a = bounds.Width;
@@ -231,11 +231,11 @@ namespace ElvaRo.WPF.Charting
                 case GradientFill.Solid:
                     if (angle % 90 == 0 && fillCenter.X == 0.5 && fillCenter.Y == 0.5)
                     {
-                        m_rd.rbhmq(bounds, angle, fill.m_color, fill.m_color, ref fill.rbivd);
+                        m_rd.MakeRectangle(bounds, angle, fill.m_color, fill.m_color, ref fill.rbivd);
                     }
                     else
                     {
-                        m_rd.rbhmq(new PointFloat(center.X, center.Y), center2, w, h, (float)angle, fill.m_color, fill.m_color, ref fill.rbivd);
+                        m_rd.MakeRectangle(new PointFloat(center.X, center.Y), center2, w, h, (float)angle, fill.m_color, fill.m_color, ref fill.rbivd);
                     }
                     break;
                 case GradientFill.Cylindrical:
@@ -309,11 +309,11 @@ namespace ElvaRo.WPF.Charting
                         }
                         if (fill.m_enumGradientFillType == GradientFill.Cylindrical)
                         {
-                            m_rd.rbrai(new PointFloat(center.X, center.Y), center2, a, b, (float)r, fill.rbive, fill.m_color, fill.rbive, ref fill.rbivd);
+                            m_rd.MakeCylinder(new PointFloat(center.X, center.Y), center2, a, b, (float)r, fill.rbive, fill.m_color, fill.rbive, ref fill.rbivd);
                         }
                         else if (fill.m_enumGradientFillType == GradientFill.Linear)
                         {
-                            m_rd.rbhmq(new PointFloat(center.X, center.Y), center2, a, b, (float)r, fill.m_color, fill.rbive, ref fill.rbivd);
+                            m_rd.MakeRectangle(new PointFloat(center.X, center.Y), center2, a, b, (float)r, fill.m_color, fill.rbive, ref fill.rbivd);
                         }
                         else
                         {
@@ -332,14 +332,14 @@ namespace ElvaRo.WPF.Charting
                                 // Enlarge radius
                                 w = (int)(w * Math.Sqrt(2) + 1);
                                 h = (int)(h * Math.Sqrt(2) + 1);
-                                m_rd.rbral(center2, 0, Math.PI * 2, MathRoutines.DegreesAsRadians(angle), w, h, fill.m_color, fill.rbive, m2, ref fill.rbivd);
+                                m_rd.MakeEllipseSectorDrawData(center2, 0, Math.PI * 2, MathRoutines.DegreesAsRadians(angle), w, h, fill.m_color, fill.rbive, m2, ref fill.rbivd);
                             }
                             else
                             {
                                 // For this case, circle in the middle
                                 PointFloat[] tmp = null;
                                 RectangleRD tmp2 = new RectangleRD();
-                                m_rd.rbrak(center2, 0, Math.PI * 2, 0, 0, m2 / 2, fill.m_color, fill.rbive, m2 / 2 + 1, ref tmp, ref tmp2, ref fill.rbivd);
+                                m_rd.MakeCircleSectorDrawData(center2, 0, Math.PI * 2, 0, 0, m2 / 2, fill.m_color, fill.rbive, m2 / 2 + 1, ref tmp, ref tmp2, ref fill.rbivd);
                             }
                         }
                     }
@@ -349,7 +349,7 @@ namespace ElvaRo.WPF.Charting
             // Apply gradient fill
             if (fill.rbivd != null)
             {
-                m_rd.rbhme(fill.rbivd);
+                m_rd.DrawWithDrawData(fill.rbivd);
             }
             // This runs only when the white-fill steps at the start ran, so the two stay paired.
             if (displayWholeDirectXSurface)
@@ -378,12 +378,12 @@ namespace ElvaRo.WPF.Charting
                     if (angle % 90 == 0)
                     {
                         // No need to use rotation, coordinates are axis aligned
-                        m_rd.rbhmq(bounds, angle, ColorRD.White, ColorRD.White, ref fill.rbivf);
+                        m_rd.MakeRectangle(bounds, angle, ColorRD.White, ColorRD.White, ref fill.rbivf);
                     }
                     else
                     {
                         // Apply rotation
-                        m_rd.rbhmq(centerWhite, cWhiteFill, w, h, (float)angle, ColorRD.White, ColorRD.White, ref fill.rbivf);
+                        m_rd.MakeRectangle(centerWhite, cWhiteFill, w, h, (float)angle, ColorRD.White, ColorRD.White, ref fill.rbivf);
                     }
                 }
                 else
@@ -396,18 +396,18 @@ namespace ElvaRo.WPF.Charting
                         // Enlarge radius
                         w = (float)(w * Math.Sqrt(2) + 1);
                         h = (float)(h * Math.Sqrt(2) + 1);
-                        m_rd.rbral(cWhiteFill, 0, Math.PI * 2, MathRoutines.DegreesAsRadians(angle), w, h, fill.m_color, fill.rbive, m, ref fill.rbivf);
+                        m_rd.MakeEllipseSectorDrawData(cWhiteFill, 0, Math.PI * 2, MathRoutines.DegreesAsRadians(angle), w, h, fill.m_color, fill.rbive, m, ref fill.rbivf);
                     }
                     else
                     {
                         // For this case, circle in the middle
                         PointFloat[] helper30 = null;
                         RectangleRD helper31 = new RectangleRD();
-                        m_rd.rbrak(cWhiteFill, 0, Math.PI * 2, 0, 0, m / 2, fill.m_color, fill.rbive, m / 2 + 1, ref helper30, ref helper31, ref fill.rbivf);
+                        m_rd.MakeCircleSectorDrawData(cWhiteFill, 0, Math.PI * 2, 0, 0, m / 2, fill.m_color, fill.rbive, m / 2 + 1, ref helper30, ref helper31, ref fill.rbivf);
                     }
                 }
                 m_rd.ClearStencil(rbjad, 0);
-                m_rd.rbhmg(fill.rbivf);
+                m_rd.DrawDataAsStencil(fill.rbivf);
             }
 
             float width, height;
@@ -466,11 +466,11 @@ namespace ElvaRo.WPF.Charting
                     // axis-aligned call is used.
                     if (angle % 90 == 0)
                     {
-                        m_rd.rbhmq(bounds, angle, fill.m_color, fill.m_color, ref fill.rbivd);
+                        m_rd.MakeRectangle(bounds, angle, fill.m_color, fill.m_color, ref fill.rbivd);
                     }
                     else
                     {
-                        m_rd.rbhmq(new PointFloat(0.5f, 0.5f), center2, a, b, (float)angle, fill.m_color, fill.m_color, ref fill.rbivd);
+                        m_rd.MakeRectangle(new PointFloat(0.5f, 0.5f), center2, a, b, (float)angle, fill.m_color, fill.m_color, ref fill.rbivd);
                     }
                     break;
                 case GradientFill.Cylindrical:
@@ -481,11 +481,11 @@ namespace ElvaRo.WPF.Charting
                         PointFloat centerHelp = new PointFloat(0.5f, 0.5f);
                         if (fill.m_enumGradientFillType == GradientFill.Cylindrical)
                         {
-                            m_rd.rbrai(centerHelp, center2, w2, h2, (float)r, fill.rbive, fill.m_color, fill.rbive, ref fill.rbivd);
+                            m_rd.MakeCylinder(centerHelp, center2, w2, h2, (float)r, fill.rbive, fill.m_color, fill.rbive, ref fill.rbivd);
                         }
                         else if (fill.m_enumGradientFillType == GradientFill.Linear)
                         {
-                            m_rd.rbhmq(centerHelp, center2, w2, h2, (float)r, fill.m_color, fill.rbive, ref fill.rbivd);
+                            m_rd.MakeRectangle(centerHelp, center2, w2, h2, (float)r, fill.m_color, fill.rbive, ref fill.rbivd);
                         }
                         else
                         {
@@ -501,14 +501,14 @@ namespace ElvaRo.WPF.Charting
                                 // Enlarge radius
                                 a = (int)(a * Math.Sqrt(2) + 1);
                                 b = (int)(b * Math.Sqrt(2) + 1);
-                                m_rd.rbral(center2, 0, Math.PI * 2, MathRoutines.DegreesAsRadians(angle), a, b, fill.m_color, fill.rbive, m2, ref fill.rbivd);
+                                m_rd.MakeEllipseSectorDrawData(center2, 0, Math.PI * 2, MathRoutines.DegreesAsRadians(angle), a, b, fill.m_color, fill.rbive, m2, ref fill.rbivd);
                             }
                             else
                             {
                                 // For this case, circle in the middle
                                 PointFloat[] helper37 = null;
                                 RectangleRD helper38 = new RectangleRD();
-                                m_rd.rbrak(center2, 0, Math.PI * 2, 0, 0, m2 / 2, fill.m_color, fill.rbive, m2 / 2 + 1, ref helper37, ref helper38, ref fill.rbivd);
+                                m_rd.MakeCircleSectorDrawData(center2, 0, Math.PI * 2, 0, 0, m2 / 2, fill.m_color, fill.rbive, m2 / 2 + 1, ref helper37, ref helper38, ref fill.rbivd);
                             }
                         }
                     }
@@ -518,7 +518,7 @@ namespace ElvaRo.WPF.Charting
             // Apply gradient fill
             if (fill.rbivd != null)
             {
-                m_rd.rbhme(fill.rbivd);
+                m_rd.DrawWithDrawData(fill.rbivd);
             }
             if (displayWholeDirectXSurface)
             {

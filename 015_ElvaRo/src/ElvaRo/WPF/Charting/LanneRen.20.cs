@@ -1,3 +1,4 @@
+using ElvaRo.Common.InternalExtensions;
 using System;
 using System.Linq;
 using System.Resources;
@@ -41,15 +42,15 @@ namespace ElvaRo.WPF.Charting {
             // Both axis references are resolved lazily from the view; if they still cannot be
             // resolved after one attempt, the series has nothing to map against and no geometry is
             // updated.
-            if (series.rbkqe == null || series.rbkqf == null) series.SetNewParent(m_viewXY);
-            if (series.rbkqe == null || series.rbkqf == null) return;
+            if (series.m_axisX == null || series.m_axisY == null) series.SetNewParent(m_viewXY);
+            if (series.m_axisX == null || series.m_axisY == null) return;
             bool shiftOnly = false;
             float shift = 0;
-            ElvaRo.WPF.Charting.Axes.AxisX xAxis = series.rbkqe;
+            ElvaRo.WPF.Charting.Axes.AxisX xAxis = series.m_axisX;
             // A scroll condition on the primary viewport, when the axis value checked here is not
             // negative, flags that viewport for a full rebuild instead of a shift of the cached
             // geometry.
-            if (xAxis.rbqjp(viewportIndex) && viewportIndex == 0 && !(xAxis.rbqio < 0)) series.rbnem[viewportIndex] = true;
+            if (xAxis.HasScaleBreaksInRange(viewportIndex) && viewportIndex == 0 && !(xAxis.rbqio < 0)) series.rbnem[viewportIndex] = true;
             bool rebuild = series.rbnem[viewportIndex];
             int setIndex = series.rbnps();
             if (viewportIndex == 0) {
@@ -104,15 +105,15 @@ namespace ElvaRo.WPF.Charting {
                     // The shift is the pixel distance between two axis values. For example, if the
                     // previous value maps to 500 px and the current one to 480 px, the cached
                     // geometry moves by 20 px.
-                    if (dataBehind) shift = xAxis.rblxx(series.rbntw, false, null) - xAxis.rblxx(maximum, false, null);
-                    else shift = xAxis.rblxx(previousValue, false, null) - xAxis.rblxx(currentValue, false, null);
+                    if (dataBehind) shift = xAxis.ValueToCoordPx(series.rbntw, false, null) - xAxis.ValueToCoordPx(maximum, false, null);
+                    else shift = xAxis.ValueToCoordPx(previousValue, false, null) - xAxis.ValueToCoordPx(currentValue, false, null);
                 }
                 // The new coordinates are handed over by ref, so the series receives this array as
                 // its new cached coordinates.
                 if (newCoordinates != null) series.rblad(viewportIndex, ref newCoordinates);
             } else if (xAxis.rbqiq) {
                 if (xAxis.m_enumScrollMode == XAxisScrollMode.Scrolling) {
-                    shift = xAxis.rblxx(series.rbntw, false, null) - xAxis.rblxx(maximum, false, null);
+                    shift = xAxis.ValueToCoordPx(series.rbntw, false, null) - xAxis.ValueToCoordPx(maximum, false, null);
                     shift = rbjxz(series, shift);
                 }
                 shiftOnly = true;
@@ -126,9 +127,9 @@ namespace ElvaRo.WPF.Charting {
             if (viewportIndex == 0) {
                 if (xAxis.m_enumScrollMode == XAxisScrollMode.Scrolling) {
                     if (shiftOnly) {
-                        upGeometry = m_rd.rbrao(series.rbnzb[setIndex].rblaf, shift);
-                        downGeometry = m_rd.rbrao(series.rbnzc[setIndex].rblaf, shift);
-                        bodyGeometry = m_rd.rbrao(series.rbnzd[setIndex].rblaf, shift);
+                        upGeometry = m_rd.ShiftDataX(series.rbnzb[setIndex].rblaf, shift);
+                        downGeometry = m_rd.ShiftDataX(series.rbnzc[setIndex].rblaf, shift);
+                        bodyGeometry = m_rd.ShiftDataX(series.rbnzd[setIndex].rblaf, shift);
                         coordinates = series.rbnzh[setIndex][0];
                         // The coordinate cache is cleared after its first array is taken out; the
                         // shifted array is added back at the end of this branch, so only one entry
@@ -139,16 +140,16 @@ namespace ElvaRo.WPF.Charting {
                         // If the previous maximum is already past the new one, the geometry was
                         // built for the current range, so no translation is applied.
                         if (series.rbntw > maximum) shift = 0;
-                        upGeometry = m_rd.rbers(series.rbnzb[setIndex].rblaf, shift, true);
-                        downGeometry = m_rd.rbers(series.rbnzc[setIndex].rblaf, shift, true);
-                        bodyGeometry = m_rd.rbers(series.rbnzd[setIndex].rblaf, shift, true);
+                        upGeometry = m_rd.CombineDrawData(series.rbnzb[setIndex].rblaf, shift, true);
+                        downGeometry = m_rd.CombineDrawData(series.rbnzc[setIndex].rblaf, shift, true);
+                        bodyGeometry = m_rd.CombineDrawData(series.rbnzd[setIndex].rblaf, shift, true);
                         coordinates = series.rboao(series.rbnzh[setIndex], shift);
                     }
                     series.rboam(shift);
                 } else {
-                    upGeometry = m_rd.rbers(series.rbnzb[setIndex].rblaf, false, true);
-                    downGeometry = m_rd.rbers(series.rbnzc[setIndex].rblaf, false, true);
-                    bodyGeometry = m_rd.rbers(series.rbnzd[setIndex].rblaf, false, true);
+                    upGeometry = m_rd.CombineDrawData(series.rbnzb[setIndex].rblaf, false, true);
+                    downGeometry = m_rd.CombineDrawData(series.rbnzc[setIndex].rblaf, false, true);
+                    bodyGeometry = m_rd.CombineDrawData(series.rbnzd[setIndex].rblaf, false, true);
                     coordinates = series.rboao(series.rbnzh[setIndex], shift);
                 }
                 // Null results are not stored, which leaves the existing list entry unchanged.
@@ -158,15 +159,15 @@ namespace ElvaRo.WPF.Charting {
                 if (coordinates != null) series.rbnzh[setIndex].Add(coordinates);
             } else {
                 if (xAxis.m_enumScrollMode == XAxisScrollMode.Scrolling) {
-                    upGeometry = m_rd.rbers(series.rbnze, shift, true);
-                    downGeometry = m_rd.rbers(series.rbnzf, shift, true);
-                    bodyGeometry = m_rd.rbers(series.rbnzg, shift, true);
+                    upGeometry = m_rd.CombineDrawData(series.rbnze, shift, true);
+                    downGeometry = m_rd.CombineDrawData(series.rbnzf, shift, true);
+                    bodyGeometry = m_rd.CombineDrawData(series.rbnzg, shift, true);
                     series.rboam(shift);
                     coordinates = series.rboao(series.rbnzi, shift);
                 } else {
-                    upGeometry = m_rd.rbers(series.rbnze, false, true);
-                    downGeometry = m_rd.rbers(series.rbnzf, false, true);
-                    bodyGeometry = m_rd.rbers(series.rbnzg, false, true);
+                    upGeometry = m_rd.CombineDrawData(series.rbnze, false, true);
+                    downGeometry = m_rd.CombineDrawData(series.rbnzf, false, true);
+                    bodyGeometry = m_rd.CombineDrawData(series.rbnzg, false, true);
                     coordinates = series.rboao(series.rbnzi, shift);
                 }
                 if (upGeometry != null) series.rbnze.Add(upGeometry);
@@ -200,12 +201,12 @@ namespace ElvaRo.WPF.Charting {
                 // In Stacked or Segmented layouts, the clip area is narrowed to the Y axis segment
                 // so candles cannot draw into neighbouring segments. Layered layout keeps the full
                 // graph area.
-                series.rbkqf.GetGraphSegmentTopAndHeight(out segmentTop, out segmentHeight);
+                series.m_axisY.GetGraphSegmentTopAndHeight(out segmentTop, out segmentHeight);
                 YAxesLayout layout = YAxesLayout.Layered;
                 if ((object)m_viewXY.m_axisLayout != null) layout = m_viewXY.m_axisLayout.m_YAxesLayout;
                 if (layout == YAxesLayout.Stacked || layout == YAxesLayout.Segmented) {
                     ElvaRo.RenderingDefinitions.RectangleRD segmentArea = new ElvaRo.RenderingDefinitions.RectangleRD(graphArea.Left, segmentTop, graphArea.Width, segmentHeight);
-                    graphArea.rbgwu(segmentArea);
+                    graphArea.Intersect(segmentArea);
                     m_rd.SetClipRect(segmentArea);
                 } else m_rd.SetClipRect(graphArea);
             } else m_rd.SetClipRect(graphArea);
@@ -213,11 +214,11 @@ namespace ElvaRo.WPF.Charting {
             if (viewportIndex == 0) {
                 // The up and down geometries are drawn first, so the candle bodies drawn after
                 // them are painted on top.
-                if (0 < series.rbnzb.Count && 0 < series.rbnzb[setIndex].rblaf.Count) m_rd.rbhme(series.rbnzb[setIndex].rblaf[0]);
-                if (0 < series.rbnzc.Count && 0 < series.rbnzc[setIndex].rblaf.Count) m_rd.rbhme(series.rbnzc[setIndex].rblaf[0]);
+                if (0 < series.rbnzb.Count && 0 < series.rbnzb[setIndex].rblaf.Count) m_rd.DrawWithDrawData(series.rbnzb[setIndex].rblaf[0]);
+                if (0 < series.rbnzc.Count && 0 < series.rbnzc[setIndex].rblaf.Count) m_rd.DrawWithDrawData(series.rbnzc[setIndex].rblaf[0]);
             } else {
-                if (0 < series.rbnze.Count) m_rd.rbhme(series.rbnze[0]);
-                if (0 < series.rbnzf.Count) m_rd.rbhme(series.rbnzf[0]);
+                if (0 < series.rbnze.Count) m_rd.DrawWithDrawData(series.rbnze[0]);
+                if (0 < series.rbnzf.Count) m_rd.DrawWithDrawData(series.rbnzf[0]);
             }
             if (series.rbnzr) {
                 if (series.m_style == StockStyle.CandleStick) {
@@ -245,8 +246,8 @@ namespace ElvaRo.WPF.Charting {
                     // The optimized style draws every body as a single cached geometry instead of
                     // one rectangle per point.
                     if (viewportIndex == 0) {
-                        if (0 < series.rbnzd.Count && 0 < series.rbnzd[setIndex].rblaf.Count) m_rd.rbhme(series.rbnzd[setIndex].rblaf[0]);
-                    } else if (0 < series.rbnzg.Count) m_rd.rbhme(series.rbnzg[0]);
+                        if (0 < series.rbnzd.Count && 0 < series.rbnzd[setIndex].rblaf.Count) m_rd.DrawWithDrawData(series.rbnzd[setIndex].rblaf[0]);
+                    } else if (0 < series.rbnzg.Count) m_rd.DrawWithDrawData(series.rbnzg[0]);
                     return;
                 }
             } else {
@@ -281,11 +282,11 @@ namespace ElvaRo.WPF.Charting {
                         if (series.m_mouseHighlight == Highlight.Blink) {
                             series.rbivr = true;
                             rbixa++;
-                            fill.m_color = fill.m_color.rbhbi(rbiwi, 50);
+                            fill.m_color = fill.m_color.CalculateGradient(rbiwi, 50);
                             fill.rbive = fill.rbive.rbhbi(rbiwi, 50);
                         } else {
                             series.rbivr = true;
-                            fill.m_color = fill.m_color.rbhbi(DefaultColors.rbipu.ToColorRD(), 50);
+                            fill.m_color = fill.m_color.CalculateGradient(DefaultColors.rbipu.ToColorRD(), 50);
                             fill.rbive = fill.rbive.rbhbi(DefaultColors.rbipu.ToColorRD(), 50);
                         }
                     } else series.rbivr = false;
@@ -316,7 +317,7 @@ namespace ElvaRo.WPF.Charting {
             // The current antialiasing state is saved because each line sets its own setting, and
             // the state is restored once all lines are drawn.
             if (m_viewXY.m_listConstantLineSeries == null || m_viewXY.m_listConstantLineSeries.Count < 1) return;
-            bool previousAntialiasing = m_rd.rbhnm();
+            bool previousAntialiasing = m_rd.AntiAliasActive();
             float segmentTop = 0;
             float segmentHeight = 0;
             float y;
@@ -331,34 +332,34 @@ namespace ElvaRo.WPF.Charting {
                     // Axis indices are validated before the X axis match, so an invalid assignment
                     // throws even for lines that belong to another X axis.
                     if (!m_viewXY.rblyt(line)) throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, ElvaRo.Res.AtLeastOneAssignedAxisIndexOfConstantLineIsInvalid, false);
-                    if (object.ReferenceEquals(line.rbkqe, xAxis)) {
+                    if (object.ReferenceEquals(line.m_axisX, xAxis)) {
                         if (!m_viewXY.rblyu(line)) throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, ElvaRo.Res.ConstantLineIndicesAreInvalid, false);
                         // Lines marked as behind are drawn in layer Zero, and all other lines are
                         // drawn in layer First.
                         if ((line.m_bIsBehind && layer == ElvaRo.RenderingDefinitions.AxisIndex.Zero) || (!line.m_bIsBehind && layer == ElvaRo.RenderingDefinitions.AxisIndex.First)) {
-                            ElvaRo.WPF.Charting.Axes.AxisY yAxis = line.rbkqf;
+                            ElvaRo.WPF.Charting.Axes.AxisY yAxis = line.m_axisY;
                             yAxis.GetGraphSegmentTopAndHeight(out segmentTop, out segmentHeight);
                             line.rbnxy(ref skip);
                             if (!skip) {
                                 // The cached line geometry is discarded whenever the highlight
                                 // state or highlight mode differs from before, so it is rebuilt
                                 // with the right colour and width.
-                                if (line.rbkpi != Highlight.None && line.m_mouseHighlight != Highlight.None || line.rbkpi != line.rbkpj || line.IsHighlighted()) global::ElvaRo.RenderingEngine.DrawData.rbiae(ref line.rbnfn);
+                                if (line.rbkpi != Highlight.None && line.m_mouseHighlight != Highlight.None || line.rbkpi != line.rbkpj || line.IsHighlighted()) global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref line.rbnfn);
                                 m_rd.EnableAntiAlias(line.m_lineStyle.m_enumAntiAliasing == LineAntialias.Normal);
                                 float gap = -1;
                                 bool reversed = xAxis.m_bReversed;
-                                if (0 <= xAxis.rbqiv.rbkzs) gap = (float)xAxis.rbqjd[xAxis.rbqiv.rbkzs].m_dGap;
-                                float left = viewportIndex == 0 ? line.rbkqe.rbqim.Left : line.rbkqe.rbqin.Left;
-                                float right = viewportIndex == 0 ? line.rbkqe.rbqim.Right : line.rbkqe.rbqin.Right;
-                                bool scrolling = xAxis.rbqjp(viewportIndex);
+                                if (0 <= xAxis.m_activeAxisRange.ScaleBreakIndex) gap = (float)xAxis.m_listScaleBreaks[xAxis.m_activeAxisRange.ScaleBreakIndex].m_dGap;
+                                float left = viewportIndex == 0 ? line.m_axisX.m_rectPrimaryRange.Left : line.m_axisX.m_rectSecondaryRange.Left;
+                                float right = viewportIndex == 0 ? line.m_axisX.m_rectPrimaryRange.Right : line.m_axisX.m_rectSecondaryRange.Right;
+                                bool scrolling = xAxis.HasScaleBreaksInRange(viewportIndex);
                                 ElvaRo.RenderingDefinitions.RectangleRD clipRect;
                                 // The line geometry is rebuilt when there is no cache, or on every
                                 // frame while the axis scrolls, because the horizontal clip limits
                                 // change during scrolling.
                                 if (line.rbnfn == null | scrolling) {
-                                    if (line.rbnfn != null) global::ElvaRo.RenderingEngine.DrawData.rbiae(ref line.rbnfn);
+                                    if (line.rbnfn != null) global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref line.rbnfn);
                                     y = (float)MathRoutines.rblfn(yAxis.ValueToCoordInternal(line.m_dValue, segmentTop, segmentHeight));
-                                    if (xAxis.rbqiv != null) {
+                                    if (xAxis.m_activeAxisRange != null) {
                                         if (scrolling) {
                                             if (reversed) {
                                                 // While scrolling, only the newly revealed strip is
@@ -367,11 +368,11 @@ namespace ElvaRo.WPF.Charting {
                                                 // scale gap. The first frame after a reset uses the
                                                 // full axis extent.
                                                 if (!line.rbnbs) right = line.rbnbt;
-                                                left = (int)(xAxis.rbqiv.rbkzt.Left - gap);
+                                                left = (int)(xAxis.m_activeAxisRange.DrawRectangle.Left - gap);
                                                 line.rbnbt = left;
                                             } else {
                                                 if (!line.rbnbs) left = line.rbnbt;
-                                                right = xAxis.rbqiv.rbkzt.Right + gap;
+                                                right = xAxis.m_activeAxisRange.DrawRectangle.Right + gap;
                                                 line.rbnbt = (int)right;
                                             }
                                         }
@@ -395,16 +396,16 @@ namespace ElvaRo.WPF.Charting {
                                             highlightColor = DefaultColors.rbipu.ToColorRD();
                                             extraWidth = 2;
                                         }
-                                        line.rbnfn = m_rd.rbqyq(new PointFloat[] {
+                                        line.rbnfn = m_rd.MakeLineDrawData(new PointFloat[] {
                                             new PointFloat(rbjex, y),
                                             new PointFloat(rbixd - rbjez, y)
-                                        }, false, (float)(line.m_lineStyle.m_dWidth + extraWidth), line.m_lineStyle.m_enumPattern.rbhvb(), line.m_lineStyle.m_iPatternScale, (global::tavwa)line.m_lineStyle.m_enumAntiAliasing, line.m_lineStyle.m_color.rbhbi(highlightColor, 50).rbhbh(), line.m_lineStyle.rbkpg, true, false, true);
+                                        }, false, (float)(line.m_lineStyle.m_dWidth + extraWidth), line.m_lineStyle.m_enumPattern.ToRDLinePattern(), line.m_lineStyle.m_iPatternScale, (global::ElvaRo.RenderingDefinitions.LineAntialias)line.m_lineStyle.m_enumAntiAliasing, line.m_lineStyle.m_color.CalculateGradient(highlightColor, 50).rbhbh(), line.m_lineStyle.rbkpg, true, false, true);
                                     } else {
                                         line.rbivr = false;
-                                        line.rbnfn = m_rd.rbqyq(new PointFloat[] {
+                                        line.rbnfn = m_rd.MakeLineDrawData(new PointFloat[] {
                                             new PointFloat(rbjex, y),
                                             new PointFloat(rbixd - rbjez, y)
-                                        }, false, (float)line.m_lineStyle.m_dWidth, line.m_lineStyle.m_enumPattern.rbhvb(), line.m_lineStyle.m_iPatternScale, (global::tavwa)line.m_lineStyle.m_enumAntiAliasing, line.m_lineStyle.m_color.rbhbh(), line.m_lineStyle.rbkpg, true, false, true);
+                                        }, false, (float)line.m_lineStyle.m_dWidth, line.m_lineStyle.m_enumPattern.ToRDLinePattern(), line.m_lineStyle.m_iPatternScale, (global::ElvaRo.RenderingDefinitions.LineAntialias)line.m_lineStyle.m_enumAntiAliasing, line.m_lineStyle.m_color.ToArgb(), line.m_lineStyle.rbkpg, true, false, true);
                                     }
                                 }
                                 // The clip rectangle keeps the graph's vertical extent but uses
@@ -418,7 +419,7 @@ namespace ElvaRo.WPF.Charting {
                                 if (line.m_bLimitYToStackSegment) {
                                     if (layout == YAxesLayout.Stacked || layout == YAxesLayout.Segmented) {
                                         ElvaRo.RenderingDefinitions.RectangleRD segmentRect = new ElvaRo.RenderingDefinitions.RectangleRD(clipRect.Left, segmentTop, clipRect.Width, segmentHeight);
-                                        segmentRect.rbgwu(graphArea);
+                                        segmentRect.Intersect(graphArea);
                                         m_rd.SetClipRect(segmentRect);
                                     } else m_rd.SetClipRect(clipRect);
                                 } else m_rd.SetClipRect(clipRect);
@@ -426,16 +427,16 @@ namespace ElvaRo.WPF.Charting {
                                 // released right after being set and is popped after the draw.
                                 if (line.m_aClipAreas != null) {
                                     m_rd.ClearStencil(rbjad, 0);
-                                    m_rd.rbhmg(rbjem);
+                                    m_rd.DrawDataAsStencil(rbjem);
                                     global::ElvaRo.RenderingEngine.DrawData clipGeometry = rbjue(line, xAxis.m_dMinimum, xAxis.m_dMaximum, segmentTop, segmentHeight);
-                                    m_rd.rbhnq(clipGeometry);
-                                    global::ElvaRo.RenderingEngine.DrawData.rbgkz(clipGeometry);
+                                    m_rd.ClearDataFromStencil(clipGeometry);
+                                    global::ElvaRo.RenderingEngine.DrawData.Dispose(clipGeometry);
                                 } else line.rbnxj = null;
-                                m_rd.rbhme(line.rbnfn);
+                                m_rd.DrawWithDrawData(line.rbnfn);
                                 if (line.m_aClipAreas != null) m_rd.DisableStencil();
                                 // The geometry is dropped after drawing while scrolling, because
                                 // the next frame needs different horizontal limits.
-                                if (scrolling) global::ElvaRo.RenderingEngine.DrawData.rbiae(ref line.rbnfn);
+                                if (scrolling) global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref line.rbnfn);
                             }
                         }
                     }
@@ -479,10 +480,10 @@ namespace ElvaRo.WPF.Charting {
             int savedWidth = rbixd;
             int savedMarginLeft = rbjex;
             int savedMarginRight = rbjez;
-            global::tawdw scale = null;
+            AxisRange scale = null;
             if (0 <= scaleIndex) {
-                if (viewportIndex == 0) scale = xAxis.rbqir.rbkze[scaleIndex];
-                else scale = xAxis.rbqir.rbkzf[scaleIndex];
+                if (viewportIndex == 0) scale = xAxis.m_segments.ListVisibleRangePage0[scaleIndex];
+                else scale = xAxis.m_segments.ListVisibleRangePage1[scaleIndex];
             }
             YAxesLayout layout = YAxesLayout.Layered;
             if ((object)m_viewXY.m_axisLayout != null) layout = m_viewXY.m_axisLayout.m_YAxesLayout;
@@ -496,8 +497,8 @@ namespace ElvaRo.WPF.Charting {
                         // only in layer First.
                         if (band.m_bIsBehind && layer == ElvaRo.RenderingDefinitions.AxisIndex.First) continue;
                         else if (!band.m_bIsBehind && layer == ElvaRo.RenderingDefinitions.AxisIndex.Zero) continue;
-                        if ((band.rbkqe == null && band.m_enumBinding == AxisBinding.XAxis) || (band.rbkqf == null && band.m_enumBinding == AxisBinding.YAxis)) band.SetNewParent(m_viewXY);
-                        if (object.ReferenceEquals(band.rbkqe, xAxis)) {
+                        if ((band.m_axisX == null && band.m_enumBinding == AxisBinding.XAxis) || (band.m_axisY == null && band.m_enumBinding == AxisBinding.YAxis)) band.SetNewParent(m_viewXY);
+                        if (object.ReferenceEquals(band.m_axisX, xAxis)) {
                             if (band.m_enumBinding == AxisBinding.XAxis && !m_viewXY.rblyt(band)) {
                                 rbixd = savedWidth;
                                 rbjex = savedMarginLeft;
@@ -517,7 +518,7 @@ namespace ElvaRo.WPF.Charting {
                             // X-bound bands are skipped when they fall entirely outside the
                             // visible range. Bands bound to Y are always drawn, because they span
                             // the X range.
-                            if (band.m_enumBinding != AxisBinding.XAxis || (object.ReferenceEquals(band.rbkqe, xAxis) && !(maximum < begin) && !(end < minimum))) {
+                            if (band.m_enumBinding != AxisBinding.XAxis || (object.ReferenceEquals(band.m_axisX, xAxis) && !(maximum < begin) && !(end < minimum))) {
                                 if (!m_viewXY.rblyt(band)) throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, ElvaRo.Res.AtLeastOneAxisIndexOfXAxisBandIsInvalid, false);
                                 if (!m_viewXY.rblyu(band)) throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, ElvaRo.Res.BandIndicesAreInvalid, false);
                                 if (band.m_enumBinding == AxisBinding.YAxis) {
@@ -530,7 +531,7 @@ namespace ElvaRo.WPF.Charting {
                                         throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, ElvaRo.Res.AtLeastOneAxisIndexOfYAxisBandIsInvalid, false);
                                     }
                                 }
-                                ElvaRo.WPF.Charting.Axes.AxisY yAxis = band.rbkqf;
+                                ElvaRo.WPF.Charting.Axes.AxisY yAxis = band.m_axisY;
                                 band.rbnxy(ref skip);
                                 if (!skip) {
                                     ElvaRo.RenderingDefinitions.RectangleRD area;
@@ -543,7 +544,7 @@ namespace ElvaRo.WPF.Charting {
                                         yAxis.GetGraphSegmentTopAndHeight(out segmentTop, out segmentHeight);
                                         if (layout == YAxesLayout.Stacked || layout == YAxesLayout.Segmented) {
                                             ElvaRo.RenderingDefinitions.RectangleRD segmentRect = new ElvaRo.RenderingDefinitions.RectangleRD(m_viewXY.rblup.Left, segmentTop, m_viewXY.rblup.Width, segmentHeight);
-                                            segmentRect.rbgwu(area);
+                                            segmentRect.Intersect(area);
                                             clipRect = segmentRect;
                                         } else clipRect = area;
                                     } else clipRect = area;
@@ -558,14 +559,14 @@ namespace ElvaRo.WPF.Charting {
                                         if (band.m_mouseHighlight == Highlight.Blink) {
                                             // Bands blend 40% toward the highlight colour, which
                                             // is lighter than the 50% used for candles and lines.
-                                            band.m_fill.m_color = band.m_fill.m_color.rbhbi(rbiwi, 40);
+                                            band.m_fill.m_color = band.m_fill.m_color.CalculateGradient(rbiwi, 40);
                                             band.m_fill.rbive = band.m_fill.rbive.rbhbi(rbiwi, 40);
-                                            band.m_fill.m_bitmapFill.rbijz = band.m_fill.m_bitmapFill.rbijz.rbhbi(rbiwi, 40);
+                                            band.m_fill.m_bitmapFill.rbijz = band.m_fill.m_bitmapFill.rbijz.CalculateGradient(rbiwi, 40);
                                             rbixa++;
                                         } else {
-                                            band.m_fill.m_color = band.m_fill.m_color.rbhbi(DefaultColors.rbipu.ToColorRD(), 40);
+                                            band.m_fill.m_color = band.m_fill.m_color.CalculateGradient(DefaultColors.rbipu.ToColorRD(), 40);
                                             band.m_fill.rbive = band.m_fill.rbive.rbhbi(DefaultColors.rbipu.ToColorRD(), 40);
-                                            band.m_fill.m_bitmapFill.rbijz = band.m_fill.m_bitmapFill.rbijz.rbhbi(DefaultColors.rbipu.ToColorRD(), 40);
+                                            band.m_fill.m_bitmapFill.rbijz = band.m_fill.m_bitmapFill.rbijz.CalculateGradient(DefaultColors.rbipu.ToColorRD(), 40);
                                         }
                                     } else band.rbivr = false;
                                     // Without band clipping, the clip on the offscreen target is

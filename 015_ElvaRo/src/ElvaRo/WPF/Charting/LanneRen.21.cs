@@ -5,7 +5,7 @@ namespace ElvaRo.WPF.Charting {
         /// textClipRect for sweep passes. Returns null when no mask rectangle was collected, so
         /// callers must handle a null mask.
         /// </summary>
-        private global::ElvaRo.RenderingEngine.DrawData CreateAnnotationClipMask(int passIndex, int passCount, ElvaRo.WPF.Charting.Annotations.AnnotationXY annotation, global::tawdw segment, bool clipOutsideSegment, ref ElvaRo.RenderingDefinitions.RectangleRD clipRect, ref ElvaRo.RenderingDefinitions.RectangleRD textClipRect, bool useRenderDevice) {
+        private global::ElvaRo.RenderingEngine.DrawData CreateAnnotationClipMask(int passIndex, int passCount, ElvaRo.WPF.Charting.Annotations.AnnotationXY annotation, AxisRange segment, bool clipOutsideSegment, ref ElvaRo.RenderingDefinitions.RectangleRD clipRect, ref ElvaRo.RenderingDefinitions.RectangleRD textClipRect, bool useRenderDevice) {
             // Collects every rectangle to be masked out. The capacity of 10 covers the four
             // margins plus the sweep or segment rectangles, though the list can grow past it.
             System.Collections.Generic.List<ElvaRo.RenderingDefinitions.RectangleRD> masks = new System.Collections.Generic.List<ElvaRo.RenderingDefinitions.RectangleRD>(10);
@@ -25,7 +25,7 @@ namespace ElvaRo.WPF.Charting {
             }
             // In sweeping scroll mode, the clipping depends on which pass is being drawn and on
             // the two sweep page rectangles rbqim and rbqin.
-            if (annotation.rbkqe != null && annotation.rbkqe.m_enumScrollMode == XAxisScrollMode.Sweeping) {
+            if (annotation.m_axisX != null && annotation.m_axisX.m_enumScrollMode == XAxisScrollMode.Sweeping) {
                 // A single pass draws across the whole control width, so the horizontal clip is
                 // reset to the full width.
                 if (passIndex == 0 && passCount == 1) {
@@ -34,50 +34,50 @@ namespace ElvaRo.WPF.Charting {
                 } else if (annotation.m_bClipWhenXAxisSweeping) {
                     // When one sweep page has no width, only the other page is visible. Everything
                     // in the graph to the left and right of that page is masked.
-                    if (annotation.rbkqe.rbqim.Width <= 0f) {
-                        ElvaRo.RenderingDefinitions.RectangleRD leftPart = new ElvaRo.RenderingDefinitions.RectangleRD(m_viewXY.rblup.Left, m_viewXY.rblup.Top, annotation.rbkqe.rbqin.Left - m_viewXY.rblup.Left, m_viewXY.rblup.Height);
-                        ElvaRo.RenderingDefinitions.RectangleRD rightPart = new ElvaRo.RenderingDefinitions.RectangleRD(annotation.rbkqe.rbqin.Right, leftPart.Top, m_viewXY.rblup.Right - annotation.rbkqe.rbqin.Right, leftPart.Height);
+                    if (annotation.m_axisX.m_rectPrimaryRange.Width <= 0f) {
+                        ElvaRo.RenderingDefinitions.RectangleRD leftPart = new ElvaRo.RenderingDefinitions.RectangleRD(m_viewXY.rblup.Left, m_viewXY.rblup.Top, annotation.m_axisX.m_rectSecondaryRange.Left - m_viewXY.rblup.Left, m_viewXY.rblup.Height);
+                        ElvaRo.RenderingDefinitions.RectangleRD rightPart = new ElvaRo.RenderingDefinitions.RectangleRD(annotation.m_axisX.m_rectSecondaryRange.Right, leftPart.Top, m_viewXY.rblup.Right - annotation.m_axisX.m_rectSecondaryRange.Right, leftPart.Height);
                         masks.Add(leftPart);
                         masks.Add(rightPart);
-                    } else if (annotation.rbkqe.rbqin.Width <= 0f) {
-                        ElvaRo.RenderingDefinitions.RectangleRD leftPart = new ElvaRo.RenderingDefinitions.RectangleRD(m_viewXY.rblup.Left, m_viewXY.rblup.Top, annotation.rbkqe.rbqim.Left - m_viewXY.rblup.Left, m_viewXY.rblup.Height);
-                        ElvaRo.RenderingDefinitions.RectangleRD rightPart = new ElvaRo.RenderingDefinitions.RectangleRD(annotation.rbkqe.rbqim.Right, leftPart.Top, m_viewXY.rblup.Right - annotation.rbkqe.rbqim.Right, leftPart.Height);
+                    } else if (annotation.m_axisX.m_rectSecondaryRange.Width <= 0f) {
+                        ElvaRo.RenderingDefinitions.RectangleRD leftPart = new ElvaRo.RenderingDefinitions.RectangleRD(m_viewXY.rblup.Left, m_viewXY.rblup.Top, annotation.m_axisX.m_rectPrimaryRange.Left - m_viewXY.rblup.Left, m_viewXY.rblup.Height);
+                        ElvaRo.RenderingDefinitions.RectangleRD rightPart = new ElvaRo.RenderingDefinitions.RectangleRD(annotation.m_axisX.m_rectPrimaryRange.Right, leftPart.Top, m_viewXY.rblup.Right - annotation.m_axisX.m_rectPrimaryRange.Right, leftPart.Height);
                         masks.Add(leftPart);
                         masks.Add(rightPart);
-                    } else if (annotation.rbkqe.m_bReversed) {
-                        ElvaRo.RenderingDefinitions.RectangleRD gap = new ElvaRo.RenderingDefinitions.RectangleRD(annotation.rbkqe.rbqim.Right, m_viewXY.rblup.Top, annotation.rbkqe.rbqin.Left - annotation.rbkqe.rbqim.Right, m_viewXY.rblup.Height);
+                    } else if (annotation.m_axisX.m_bReversed) {
+                        ElvaRo.RenderingDefinitions.RectangleRD gap = new ElvaRo.RenderingDefinitions.RectangleRD(annotation.m_axisX.m_rectPrimaryRange.Right, m_viewXY.rblup.Top, annotation.m_axisX.m_rectSecondaryRange.Left - annotation.m_axisX.m_rectPrimaryRange.Right, m_viewXY.rblup.Height);
                         masks.Add(gap);
                     } else {
-                        ElvaRo.RenderingDefinitions.RectangleRD gap = new ElvaRo.RenderingDefinitions.RectangleRD(annotation.rbkqe.rbqin.Right, m_viewXY.rblup.Top, annotation.rbkqe.rbqim.Left - annotation.rbkqe.rbqin.Right, m_viewXY.rblup.Height);
+                        ElvaRo.RenderingDefinitions.RectangleRD gap = new ElvaRo.RenderingDefinitions.RectangleRD(annotation.m_axisX.m_rectSecondaryRange.Right, m_viewXY.rblup.Top, annotation.m_axisX.m_rectPrimaryRange.Left - annotation.m_axisX.m_rectSecondaryRange.Right, m_viewXY.rblup.Height);
                         masks.Add(gap);
                     }
                 }
                 // In two-pass drawing, each pass is clipped horizontally to one page's side of the
                 // control. The vertical clip always covers the full height rbixc.
                 if (passCount == 2) {
-                    bool reversed = annotation.rbkqe.m_bReversed;
+                    bool reversed = annotation.m_axisX.m_bReversed;
                     if (passIndex == 0) {
                         if (reversed) {
                             // On a reversed axis the first pass ends at the left edge of rbqin. If
                             // rbqim has no width, the first pass falls back to the whole control.
-                            if (0f < annotation.rbkqe.rbqim.Width) {
+                            if (0f < annotation.m_axisX.m_rectPrimaryRange.Width) {
                                 clipRect.X = 0f;
-                                clipRect.Width = annotation.rbkqe.rbqin.Left;
+                                clipRect.Width = annotation.m_axisX.m_rectSecondaryRange.Left;
                             } else {
                                 clipRect = new ElvaRo.RenderingDefinitions.RectangleRD(0f, 0f, (float)rbixd, (float)rbixc);
                             }
-                        } else if (0f < annotation.rbkqe.rbqim.Width && 0f < annotation.rbkqe.rbqin.Width) {
-                            clipRect.X = annotation.rbkqe.rbqin.Right;
+                        } else if (0f < annotation.m_axisX.m_rectPrimaryRange.Width && 0f < annotation.m_axisX.m_rectSecondaryRange.Width) {
+                            clipRect.X = annotation.m_axisX.m_rectSecondaryRange.Right;
                             clipRect.Width = rbixd - clipRect.X;
                         } else {
                             clipRect = new ElvaRo.RenderingDefinitions.RectangleRD(0f, 0f, (float)rbixd, (float)rbixc);
                         }
                     } else if (reversed) {
-                        clipRect.X = annotation.rbkqe.rbqin.Right;
+                        clipRect.X = annotation.m_axisX.m_rectSecondaryRange.Right;
                         clipRect.Width = rbixd - clipRect.X;
                     } else {
                         clipRect.X = 0f;
-                        clipRect.Width = annotation.rbkqe.rbqin.Right;
+                        clipRect.Width = annotation.m_axisX.m_rectSecondaryRange.Right;
                     }
                     clipRect.Y = 0f;
                     clipRect.Height = rbixc;
@@ -86,24 +86,24 @@ namespace ElvaRo.WPF.Charting {
                 }
             } else if (segment != null) {
                 if (annotation.m_bLimitInsideGraphMargins) {
-                    clipRect = segment.rbkzt;
+                    clipRect = segment.DrawRectangle;
                 }
                 textClipRect = clipRect;
                 // Masks everything left and right of the segment over the full height. The right
                 // strip's width is the whole control width rbixd, which is more than enough to
                 // reach the edge.
                 if (clipOutsideSegment) {
-                    masks.Add(new ElvaRo.RenderingDefinitions.RectangleRD(0f, 0f, segment.rbkzt.X, (float)rbixc));
-                    masks.Add(new ElvaRo.RenderingDefinitions.RectangleRD(segment.rbkzt.Right, 0f, (float)rbixd, (float)rbixc));
+                    masks.Add(new ElvaRo.RenderingDefinitions.RectangleRD(0f, 0f, segment.DrawRectangle.X, (float)rbixc));
+                    masks.Add(new ElvaRo.RenderingDefinitions.RectangleRD(segment.DrawRectangle.Right, 0f, (float)rbixd, (float)rbixc));
                 }
             }
             // The same mask rectangles go either to the render device m_rd or to rbjfx, depending
             // on useRenderDevice.
             if (0 < masks.Count) {
                 if (useRenderDevice) {
-                    return m_rd.rbrac(masks.ToArray(), ElvaRo.RenderingDefinitions.ColorRD.White, ElvaRo.RenderingDefinitions.ColorRD.White, global::tavvs.rbfla, 0f, ElvaRo.RenderingDefinitions.ColorRD.White);
+                    return m_rd.MakeRectListDrawData(masks.ToArray(), ElvaRo.RenderingDefinitions.ColorRD.White, ElvaRo.RenderingDefinitions.ColorRD.White, global::ElvaRo.RenderingDefinitions.Direction.None, 0f, ElvaRo.RenderingDefinitions.ColorRD.White);
                 }
-                return rbjfx.rbhmz(masks.ToArray(), ElvaRo.RenderingDefinitions.ColorRD.White, ElvaRo.RenderingDefinitions.ColorRD.White, global::tavvs.rbfla, 0f, ElvaRo.RenderingDefinitions.ColorRD.White);
+                return rbjfx.rbhmz(masks.ToArray(), ElvaRo.RenderingDefinitions.ColorRD.White, ElvaRo.RenderingDefinitions.ColorRD.White, global::ElvaRo.RenderingDefinitions.Direction.None, 0f, ElvaRo.RenderingDefinitions.ColorRD.White);
             }
             return null;
         }
@@ -181,10 +181,10 @@ namespace ElvaRo.WPF.Charting {
                                         // text colour, while direct drawing uses the shadow
                                         // colour.
                                         textItem = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(annotation, null, rowText, shadowPosition, font, annotation.m_textStyle.m_color, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, annotation.m_dAngle, ref shadowRect);
-                                        textItem.rbgxj = center;
+                                        textItem.m_pnAnchor = center;
                                         annotation.rbqsb.Add(textItem);
                                     } else {
-                                        m_rd.rbhmt(rowText, shadowPosition, center, font, annotation.m_textStyle.m_shadow.m_color, annotation.m_dAngle, ref shadowRect);
+                                        m_rd.DrawRotatedString(rowText, shadowPosition, center, font, annotation.m_textStyle.m_shadow.m_color, annotation.m_dAngle, ref shadowRect);
                                     }
                                 } else if (annotation.m_textStyle.m_shadow.m_style == TextShadowStyle.HighContrast) {
                                     // The high-contrast outline draws the row eight times, at
@@ -200,10 +200,10 @@ namespace ElvaRo.WPF.Charting {
                                             // colour, while direct drawing uses the shadow's rblgd
                                             // colour.
                                             textItem = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(annotation, null, rowText, contrastPosition, font, annotation.m_textStyle.m_color, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, annotation.m_dAngle, ref contrastRect);
-                                            textItem.rbgxj = center;
+                                            textItem.m_pnAnchor = center;
                                             annotation.rbqsb.Add(textItem);
                                         } else {
-                                            m_rd.rbhmt(rowText, contrastPosition, center, font, annotation.m_textStyle.m_shadow.rblgd, annotation.m_dAngle, ref contrastRect);
+                                            m_rd.DrawRotatedString(rowText, contrastPosition, center, font, annotation.m_textStyle.m_shadow.rblgd, annotation.m_dAngle, ref contrastRect);
                                         }
                                     }
                                 }
@@ -237,10 +237,10 @@ namespace ElvaRo.WPF.Charting {
                         }
                         if (annotation.m_bLayerGrouping) {
                             textItem = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(annotation, null, rowText, rowPosition, font, annotation.m_textStyle.m_color, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, annotation.m_dAngle, ref rowRect);
-                            textItem.rbgxj = center;
+                            textItem.m_pnAnchor = center;
                             annotation.rbqsb.Add(textItem);
                         } else {
-                            m_rd.rbhmt(rowText, rowPosition, center, font, annotation.m_textStyle.m_color, annotation.m_dAngle, ref rowRect);
+                            m_rd.DrawRotatedString(rowText, rowPosition, center, font, annotation.m_textStyle.m_color, annotation.m_dAngle, ref rowRect);
                         }
                     }
                 }
@@ -281,11 +281,11 @@ namespace ElvaRo.WPF.Charting {
             bool autoPlace = title.m_bAutoPlacement && m_viewXY.m_autoLabelLocator.m_bEnableSeriesTitleAutoPlacement;
             int x = 0;
             int y = 0;
-            Alignment horizAlign = global::tawak.rbhtm(AlignmentHorizontal.Right);
-            Alignment vertAlign = global::tawak.rbhtm(AlignmentVertical.Top);
+            Alignment horizAlign = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToAlign(AlignmentHorizontal.Right);
+            Alignment vertAlign = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToAlign(AlignmentVertical.Top);
             ElvaRo.RenderingDefinitions.PointFloat position;
             ElvaRo.RenderingDefinitions.RectangleRD bounds = ElvaRo.RenderingDefinitions.RectangleRD.Empty;
-            ElvaRo.WPF.Charting.Axes.AxisY axisY = band.rbkqf;
+            ElvaRo.WPF.Charting.Axes.AxisY axisY = band.m_axisY;
             float segmentTop = 0f;
             // A segment height of -1 marks that the stack segment has not been measured yet.
             float segmentHeight = -1f;
@@ -333,13 +333,13 @@ namespace ElvaRo.WPF.Charting {
                 if (band.m_title.m_bLimitInsideGraphMargins) {
                     // Limits the bounds to the band between the top margin rbjey and the bottom
                     // margin rbjfa.
-                    bounds.rbgwu(new ElvaRo.RenderingDefinitions.RectangleRD(0f, (float)rbjey, (float)rbixd, (float)(rbixc - rbjfa - rbjey)));
+                    bounds.Intersect(new ElvaRo.RenderingDefinitions.RectangleRD(0f, (float)rbjey, (float)rbixd, (float)(rbixc - rbjfa - rbjey)));
                 }
                 if (band.m_bLimitYToStackSegment) {
                     if (segmentHeight == -1f && axisY != null) {
                         axisY.GetGraphSegmentTopAndHeight(out segmentTop, out segmentHeight);
                     }
-                    bounds.rbgwu(new ElvaRo.RenderingDefinitions.RectangleRD(0f, segmentTop, (float)rbixd, segmentHeight));
+                    bounds.Intersect(new ElvaRo.RenderingDefinitions.RectangleRD(0f, segmentTop, (float)rbixd, segmentHeight));
                 }
             }
             switch (title.m_enumHorizAlign) {
@@ -386,8 +386,8 @@ namespace ElvaRo.WPF.Charting {
                         y = boundsTop;
                     }
                 } else if (band.m_enumBinding == AxisBinding.YAxis) {
-                    int beginY = MathRoutines.RoundToInt(band.rbkqf.rblxx(band.m_dValueBegin));
-                    int endY = MathRoutines.RoundToInt(band.rbkqf.rblxx(band.m_dValueEnd));
+                    int beginY = MathRoutines.RoundToInt(band.m_axisY.ValueToCoordPx(band.m_dValueBegin));
+                    int endY = MathRoutines.RoundToInt(band.m_axisY.ValueToCoordPx(band.m_dValueEnd));
                     // On a Y axis the smaller screen Y of the band's two values is the upper edge,
                     // whichever value is larger.
                     y = System.Math.Min(beginY, endY);
@@ -424,8 +424,8 @@ namespace ElvaRo.WPF.Charting {
                             y = boundsBottom;
                         }
                     } else if (band.m_enumBinding == AxisBinding.YAxis) {
-                        int beginY = MathRoutines.RoundToInt(band.rbkqf.rblxx(band.m_dValueBegin));
-                        int endY = MathRoutines.RoundToInt(band.rbkqf.rblxx(band.m_dValueEnd));
+                        int beginY = MathRoutines.RoundToInt(band.m_axisY.ValueToCoordPx(band.m_dValueBegin));
+                        int endY = MathRoutines.RoundToInt(band.m_axisY.ValueToCoordPx(band.m_dValueEnd));
                         // The larger screen Y is the band's lower edge.
                         y = System.Math.Max(beginY, endY);
                         if (band.m_title.m_bLimitInsideGraphMargins) {
@@ -503,7 +503,7 @@ namespace ElvaRo.WPF.Charting {
                         // limited to the graph margins.
                         m_rd.SetClipRect(ElvaRo.RenderingDefinitions.RectangleRD.Empty);
                     }
-                    m_rd.rbhmr(items, false);
+                    m_rd.DrawRotatedStringBatch(items, false);
                     m_viewXY.rblui.AddRange(items);
                     m_rd.SetClipRect(previousClip);
                 } else {
@@ -558,7 +558,7 @@ namespace ElvaRo.WPF.Charting {
         /// Does nothing when there are no bar series. Otherwise it hands off by orientation, and
         /// any other orientation value draws nothing.
         /// </summary>
-        private void RenderBarSeries(ElvaRo.WPF.Charting.Axes.AxisX axisX, ElvaRo.RenderingDefinitions.RectangleRD graphRect, bool render, global::tawdw segment = null) {
+        private void RenderBarSeries(ElvaRo.WPF.Charting.Axes.AxisX axisX, ElvaRo.RenderingDefinitions.RectangleRD graphRect, bool render, AxisRange segment = null) {
             if (m_viewXY.m_listBarSeries == null || m_viewXY.m_listBarSeries.Count < 1) {
                 return;
             }

@@ -22,7 +22,7 @@ namespace ElvaRo.WPF.Charting
 		/// Labels for any stacking mode other than Default are deferred until every series of the
 		/// axis has its fill drawn.
 		/// </summary>
-		private void rbjyt(AxisX axisXSecondary, RectangleRD rectGraphBounds, Boolean bFillValuesXToRangeValues, global::tawdw segment = null)
+		private void rbjyt(AxisX axisXSecondary, RectangleRD rectGraphBounds, Boolean bFillValuesXToRangeValues, AxisRange segment = null)
 		{
 			Single fStackingGraphPartTop = 0F;
 			Single fStackingGraphPartHeight = 0F;
@@ -32,8 +32,8 @@ namespace ElvaRo.WPF.Charting
 			// and clipping.
 			if (segment != null)
 			{
-				dSegmentMinimum = segment.rbgqo;
-				dSegmentMaximum = segment.rbgqp;
+				dSegmentMinimum = segment.Minimum;
+				dSegmentMaximum = segment.Maximum;
 			}
 			// Read once before any axis is drawn and written back after each series, so every
 			// series starts from the same clip.
@@ -67,11 +67,11 @@ namespace ElvaRo.WPF.Charting
 					// stops the render.
 					if (!m_viewXY.rblyt(barSeries))
 						throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, global::tawgm.rbqwg(79413), false);
-					if (barSeries.rbkqe == axisXSecondary)
+					if (barSeries.m_axisX == axisXSecondary)
 					{
 						if (!m_viewXY.rblyu(barSeries))
 							throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, global::tawgm.rbqwg(79304), false);
-						if (barSeries.rbkqf == axisYSecondary && barSeries.m_aValues != null)
+						if (barSeries.m_axisY == axisYSecondary && barSeries.m_aValues != null)
 						{
 							// rbnxy can set bReversed through the ref argument. The flag is
 							// declared once per vertical axis and is not reset between series, so
@@ -143,7 +143,7 @@ namespace ElvaRo.WPF.Charting
 					{
 						barSeriesRg = rbjue(barSeries, dSegmentMinimum, dSegmentMaximum, fStackingGraphPartTop, fStackingGraphPartHeight);
 						m_rd.ClearStencil(rbjad, 0);
-						m_rd.rbhmg(rbjem);
+						m_rd.DrawDataAsStencil(rbjem);
 					}
 					else
 					{
@@ -188,12 +188,12 @@ namespace ElvaRo.WPF.Charting
 						}
 
 						// Gradient fill is not used for shadows.
-						global::ElvaRo.RenderingEngine.DrawData.rbgkz(barSeries.rbncc);
-						barSeries.rbncc = m_rd.rbrac(
+						global::ElvaRo.RenderingEngine.DrawData.Dispose(barSeries.rbncc);
+						barSeries.rbncc = m_rd.MakeRectListDrawData(
 							sr,
 							barSeries.m_shadow.m_color,
 							barSeries.m_shadow.m_color,
-							global::tavvs.rbfla,
+							global::ElvaRo.RenderingDefinitions.Direction.None,
 							0,
 							barSeries.m_shadow.m_color);
 
@@ -204,15 +204,15 @@ namespace ElvaRo.WPF.Charting
 								// The stack-segment rectangle is built from the stack top and
 								// height and then combined with the graph bounds through rbgwu.
 								RectangleRD rSeriesClipping = new RectangleRD(rectGraphBounds.Left, fStackingGraphPartTop, rectGraphBounds.Width, fStackingGraphPartHeight);
-								rSeriesClipping.rbgwu(rectGraphBounds);
+								rSeriesClipping.Intersect(rectGraphBounds);
 								m_rd.SetClipRect(rSeriesClipping);
 
 								if (bClippingEnabled)
 								{
-									global::ElvaRo.RenderingEngine.DrawData rgStackSegM = m_rd.rbrac(new RectangleRD[] { rSeriesClipping }, ColorRD.White, ColorRD.White, global::tavvs.rbfla, 0, ColorRD.White);
-									m_rd.rbhmg(rgStackSegM);
-									m_rd.rbhnq(barSeriesRg);
-									global::ElvaRo.RenderingEngine.DrawData.rbgkz(rgStackSegM);
+									global::ElvaRo.RenderingEngine.DrawData rgStackSegM = m_rd.MakeRectListDrawData(new RectangleRD[] { rSeriesClipping }, ColorRD.White, ColorRD.White, global::ElvaRo.RenderingDefinitions.Direction.None, 0, ColorRD.White);
+									m_rd.DrawDataAsStencil(rgStackSegM);
+									m_rd.ClearDataFromStencil(barSeriesRg);
+									global::ElvaRo.RenderingEngine.DrawData.Dispose(rgStackSegM);
 								}
 							}
 							else
@@ -220,10 +220,10 @@ namespace ElvaRo.WPF.Charting
 								m_rd.SetClipRect(rectGraphBounds);
 								if(bClippingEnabled)
 								{
-									global::ElvaRo.RenderingEngine.DrawData rgStackSegM = m_rd.rbrac(new RectangleRD[] { rectGraphBounds }, ColorRD.White, ColorRD.White, global::tavvs.rbfla, 0, ColorRD.White);
-									m_rd.rbhmg(rgStackSegM);
-									m_rd.rbhnq(barSeriesRg);
-									global::ElvaRo.RenderingEngine.DrawData.rbgkz(rgStackSegM);
+									global::ElvaRo.RenderingEngine.DrawData rgStackSegM = m_rd.MakeRectListDrawData(new RectangleRD[] { rectGraphBounds }, ColorRD.White, ColorRD.White, global::ElvaRo.RenderingDefinitions.Direction.None, 0, ColorRD.White);
+									m_rd.DrawDataAsStencil(rgStackSegM);
+									m_rd.ClearDataFromStencil(barSeriesRg);
+									global::ElvaRo.RenderingEngine.DrawData.Dispose(rgStackSegM);
 								}
 							}
 						} // barSeries.m_bLimitYToStackSegment
@@ -232,19 +232,19 @@ namespace ElvaRo.WPF.Charting
 							m_rd.SetClipRect(rectGraphBounds);
 							if(bClippingEnabled)
 							{
-								global::ElvaRo.RenderingEngine.DrawData rgStackSegM = m_rd.rbrac(new RectangleRD[] { rectGraphBounds }, ColorRD.White, ColorRD.White, global::tavvs.rbfla, 0, ColorRD.White);
-								m_rd.rbhmg(rgStackSegM);
-								m_rd.rbhnq(barSeriesRg);
-								global::ElvaRo.RenderingEngine.DrawData.rbgkz(rgStackSegM);
+								global::ElvaRo.RenderingEngine.DrawData rgStackSegM = m_rd.MakeRectListDrawData(new RectangleRD[] { rectGraphBounds }, ColorRD.White, ColorRD.White, global::ElvaRo.RenderingDefinitions.Direction.None, 0, ColorRD.White);
+								m_rd.DrawDataAsStencil(rgStackSegM);
+								m_rd.ClearDataFromStencil(barSeriesRg);
+								global::ElvaRo.RenderingEngine.DrawData.Dispose(rgStackSegM);
 							}
 						}
 
-						m_rd.rbhme(barSeries.rbncc);
+						m_rd.DrawWithDrawData(barSeries.rbncc);
 						m_rd.SetClipRect(prevClip);
 					}
 					else
 					{
-						global::ElvaRo.RenderingEngine.DrawData.rbgkz(barSeries.rbncc);
+						global::ElvaRo.RenderingEngine.DrawData.Dispose(barSeries.rbncc);
 						barSeries.rbncc = null;
 					}
 
@@ -252,7 +252,7 @@ namespace ElvaRo.WPF.Charting
 					// that case.
 					if(bClippingEnabled)
 						m_rd.DisableStencil();
-					global::ElvaRo.RenderingEngine.DrawData.rbgkz(barSeriesRg);
+					global::ElvaRo.RenderingEngine.DrawData.Dispose(barSeriesRg);
 				}
 
 				// Render bar series' filled rectangles
@@ -286,7 +286,7 @@ namespace ElvaRo.WPF.Charting
 						barSeries.rbivr = bHighlighted;
 							if ((barSeries.m_fill.m_enumStyle == RectFillStyle.Bitmap || barSeries.m_fill.m_enumStyle == RectFillStyle.ColorOverBitmap)
 							&& barSeries.m_fill.m_bitmapFill.rbijy != null
-							&& !(barSeries.m_fill.m_bitmapFill.rbfbk >= 0 && !m_rd.rbfzx(barSeries.m_fill.m_bitmapFill.rbfbk)))
+							&& !(barSeries.m_fill.m_bitmapFill.rbfbk >= 0 && !m_rd.IsTextureDisposed(barSeries.m_fill.m_bitmapFill.rbfbk)))
 						{
 							barSeries.m_fill.m_bitmapFill.rbfbk = m_rd.CreateTexture(barSeries.m_fill.m_bitmapFill.rbikd, barSeries.m_fill.m_bitmapFill.m_iImageAlpha);
 						}
@@ -333,9 +333,9 @@ namespace ElvaRo.WPF.Charting
 								{
 									// The Blink colours are blended toward rbiwi, while Simple
 									// blends toward DefaultColors.rbipu, each at 50.
-									barSeries.rbncd.rbkzy[x8].m_color = colorFillBase.rbhbi(rbiwi, 50d);
-									barSeries.rbncd.rbkzy[x8].rbive = colorFillSecBase.rbhbi(rbiwi, 50d);
-									barSeries.rbncd.rbkzy[x8].m_bitmapFill.rbijz = colorBitmapTint.rbhbi(rbiwi, 50d);
+									barSeries.rbncd.rbkzy[x8].m_color = colorFillBase.CalculateGradient(rbiwi, 50d);
+									barSeries.rbncd.rbkzy[x8].rbive = colorFillSecBase.CalculateGradient(rbiwi, 50d);
+									barSeries.rbncd.rbkzy[x8].m_bitmapFill.rbijz = colorBitmapTint.CalculateGradient(rbiwi, 50d);
 
 									barSeries.rbncd.rbkzy[x8].m_enumGradientFillType = gradFillBase;
 								}
@@ -344,9 +344,9 @@ namespace ElvaRo.WPF.Charting
 							{
 								for (Int32 x8 = 0; x8 < iFillColorsCount; x8++)
 								{
-									barSeries.rbncd.rbkzy[x8].m_color = colorFillBase.rbhbi(global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.rbipu), 50d);
-									barSeries.rbncd.rbkzy[x8].rbive = colorFillSecBase.rbhbi(global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.rbipu), 50d);
-									barSeries.rbncd.rbkzy[x8].m_bitmapFill.rbijz = colorBitmapTint.rbhbi(global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.rbipu), 50d);
+									barSeries.rbncd.rbkzy[x8].m_color = colorFillBase.CalculateGradient(global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.rbipu), 50d);
+									barSeries.rbncd.rbkzy[x8].rbive = colorFillSecBase.CalculateGradient(global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.rbipu), 50d);
+									barSeries.rbncd.rbkzy[x8].m_bitmapFill.rbijz = colorBitmapTint.CalculateGradient(global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.rbipu), 50d);
 									barSeries.rbncd.rbkzy[x8].m_enumGradientFillType = gradFillBase;
 								}
 							}
@@ -382,21 +382,21 @@ namespace ElvaRo.WPF.Charting
 							if (yAxesLayout == YAxesLayout.Stacked || yAxesLayout == YAxesLayout.Segmented)
 							{
 								RectangleRD crop = new RectangleRD(rectGraphBounds.Left, fStackingGraphPartTop, rectGraphBounds.Width, fStackingGraphPartHeight);
-								crop.rbgwu(rectGraphBounds);
+								crop.Intersect(rectGraphBounds);
 								m_rd.SetClipRect(crop);
 								if (bClippingEnabled)
 								{
 									m_rd.ClearStencil(rbjad, 0);
-									global::ElvaRo.RenderingEngine.DrawData rg = m_rd.rbrac(
+									global::ElvaRo.RenderingEngine.DrawData rg = m_rd.MakeRectListDrawData(
 									barSeries.rbncd.m_rectangles.ToArray(),
 									ColorRD.White, // Not used when fill is disabled
 									ColorRD.White,
-									global::tavvs.rbfla,
+									global::ElvaRo.RenderingDefinitions.Direction.None,
 									(Single)barSeries.m_dBorderWidth,
 									ColorRD.White);
-									m_rd.rbhmg(rg);
-									m_rd.rbhnq(barSeriesRg);
-									global::ElvaRo.RenderingEngine.DrawData.rbgkz(rg);
+									m_rd.DrawDataAsStencil(rg);
+									m_rd.ClearDataFromStencil(barSeriesRg);
+									global::ElvaRo.RenderingEngine.DrawData.Dispose(rg);
 								}
 							}
 							else
@@ -405,16 +405,16 @@ namespace ElvaRo.WPF.Charting
 								if (bClippingEnabled)
 								{
 									m_rd.ClearStencil(rbjad, 0);
-									global::ElvaRo.RenderingEngine.DrawData rg = m_rd.rbrac(
+									global::ElvaRo.RenderingEngine.DrawData rg = m_rd.MakeRectListDrawData(
 									barSeries.rbncd.m_rectangles.ToArray(),
 									ColorRD.White, // Not used when fill is disabled
 									ColorRD.White,
-									global::tavvs.rbfla,
+									global::ElvaRo.RenderingDefinitions.Direction.None,
 									(Single)barSeries.m_dBorderWidth,
 									ColorRD.White);
-									m_rd.rbhmg(rg);
-									m_rd.rbhnq(barSeriesRg);
-									global::ElvaRo.RenderingEngine.DrawData.rbgkz(rg);
+									m_rd.DrawDataAsStencil(rg);
+									m_rd.ClearDataFromStencil(barSeriesRg);
+									global::ElvaRo.RenderingEngine.DrawData.Dispose(rg);
 								}
 							}
 						}// barSeries.m_bLimitYToStackSegment
@@ -424,16 +424,16 @@ namespace ElvaRo.WPF.Charting
 							if(bClippingEnabled)
 							{
 								m_rd.ClearStencil(rbjad, 0);
-								global::ElvaRo.RenderingEngine.DrawData rg = m_rd.rbrac(
+								global::ElvaRo.RenderingEngine.DrawData rg = m_rd.MakeRectListDrawData(
 								barSeries.rbncd.m_rectangles.ToArray(),
 								ColorRD.White,
 								ColorRD.White,
-								global::tavvs.rbfla,
+								global::ElvaRo.RenderingDefinitions.Direction.None,
 								(Single)barSeries.m_dBorderWidth,
 								ColorRD.White);
-								m_rd.rbhmg(rg);
-								m_rd.rbhnq(barSeriesRg);
-								global::ElvaRo.RenderingEngine.DrawData.rbgkz(rg);
+								m_rd.DrawDataAsStencil(rg);
+								m_rd.ClearDataFromStencil(barSeriesRg);
+								global::ElvaRo.RenderingEngine.DrawData.Dispose(rg);
 							}
 						}
 
@@ -468,7 +468,7 @@ namespace ElvaRo.WPF.Charting
 						}
 					}
 
-					global::ElvaRo.RenderingEngine.DrawData.rbgkz(barSeriesRg);
+					global::ElvaRo.RenderingEngine.DrawData.Dispose(barSeriesRg);
 
 
 					m_rd.SetClipRect(RectangleRD.Empty);
@@ -727,10 +727,10 @@ namespace ElvaRo.WPF.Charting
 								// The label position is reset to the centre of the measured
 								// rectangle, and both alignments are set to rbgsk, so rendering
 								// uses that centre.
-								renderDataValueLabel.rbgxd.X = valueLabelRect.X + valueLabelRect.Width / 2;
-								renderDataValueLabel.rbgxd.Y = valueLabelRect.Y + valueLabelRect.Height / 2;
-								renderDataValueLabel.rbgxe = global::ElvaRo.RenderingDefinitions.Alignment.rbgsk;
-								renderDataValueLabel.rbgxf = global::ElvaRo.RenderingDefinitions.Alignment.rbgsk;
+								renderDataValueLabel.m_pnLocation.X = valueLabelRect.X + valueLabelRect.Width / 2;
+								renderDataValueLabel.m_pnLocation.Y = valueLabelRect.Y + valueLabelRect.Height / 2;
+								renderDataValueLabel.m_enumHorizontalAlign = global::ElvaRo.RenderingDefinitions.Alignment.rbgsk;
+								renderDataValueLabel.m_enumVerticalAlign = global::ElvaRo.RenderingDefinitions.Alignment.rbgsk;
 
 								if (stackingTest)
 								{
@@ -783,7 +783,7 @@ namespace ElvaRo.WPF.Charting
 										if (yAxesLayout == YAxesLayout.Stacked || yAxesLayout == YAxesLayout.Segmented)
 										{
 											RectangleRD rSeriesClipping = new RectangleRD(rectGraphBounds.Left, fStackingGraphPartTop, rectGraphBounds.Width, fStackingGraphPartHeight);
-											rSeriesClipping.rbgwu(rectGraphBounds);
+											rSeriesClipping.Intersect(rectGraphBounds);
 											m_rd.SetClipRect(rSeriesClipping);
 										}
 										else
@@ -795,7 +795,7 @@ namespace ElvaRo.WPF.Charting
 									{
 										if (barSeries.m_labelStyle.m_bOutside) m_rd.SetClipRect(RectangleRD.Empty);
 									}
-									m_rd.rbhmr(listRenderDataMap1, false);
+									m_rd.DrawRotatedStringBatch(listRenderDataMap1, false);
 								}
 							}
 							if (bStacking0)
@@ -831,8 +831,8 @@ namespace ElvaRo.WPF.Charting
 						{
 							rg = rbjue(barSeriesForLabels, dSegmentMinimum, dSegmentMaximum, fStackingGraphPartTop, fStackingGraphPartHeight);
 							m_rd.ClearStencil(rbjad, 0);
-							m_rd.rbhmg(rbjem);
-							m_rd.rbhnq(rg);
+							m_rd.DrawDataAsStencil(rbjem);
+							m_rd.ClearDataFromStencil(rg);
 						}
 						else
 						{
@@ -855,7 +855,7 @@ namespace ElvaRo.WPF.Charting
 							m_rd.SetClipRect(rectInternal);
 						}
 						// rg is released after being passed to rbhnq, before the label is drawn.
-						global::ElvaRo.RenderingEngine.DrawData.rbgkz(rg);
+						global::ElvaRo.RenderingEngine.DrawData.Dispose(rg);
 
 						rbjvw(
 							valueLabelRect,
@@ -877,7 +877,7 @@ namespace ElvaRo.WPF.Charting
 							if (yAxesLayout == YAxesLayout.Stacked || yAxesLayout == YAxesLayout.Segmented)
 							{
 								RectangleRD rSeriesClipping = new RectangleRD(rectGraphBounds.Left, fStackingGraphPartTop, rectGraphBounds.Width, fStackingGraphPartHeight);
-								rSeriesClipping.rbgwu(rectGraphBounds);
+								rSeriesClipping.Intersect(rectGraphBounds);
 								m_rd.SetClipRect(rSeriesClipping);
 							}
 							else
@@ -892,7 +892,7 @@ namespace ElvaRo.WPF.Charting
 
 
 						// Render.
-						m_rd.rbhmr(listRenderDataMap2, false);
+						m_rd.DrawRotatedStringBatch(listRenderDataMap2, false);
 
 						// Segment-aligned labels restore the clip that was read before the label
 						// was placed.

@@ -40,11 +40,11 @@ namespace ElvaRo.WPF.Charting
                         {
                             // The previous geometry is released before it is replaced so that it
                             // is not leaked.
-                            global::ElvaRo.RenderingEngine.DrawData.rbiae(ref pointLineSeries.rbnek);
+                            global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref pointLineSeries.rbnek);
 
-                            pointLineSeries.rbnek = m_rd.rbhnl((int)iconWidth, new PointFloat[] { new PointFloat((float)iconX, (float)iconY), new PointFloat((float)(iconX + iconWidth), (float)iconY) },
-                                false, (float)pointLineSeries.m_lineStyle.m_dWidth, global::tawak.rbhvb(pointLineSeries.m_lineStyle.m_enumPattern), (global::tavwa)pointLineSeries.m_lineStyle.m_enumAntiAliasing,
-                                 pointLineSeries.m_lineStyle.m_color.rbhbh(), global::tavwd.rbgtu, true, false);                        
+                            pointLineSeries.rbnek = m_rd.MakeLegendIconLineDrawData((int)iconWidth, new PointFloat[] { new PointFloat((float)iconX, (float)iconY), new PointFloat((float)(iconX + iconWidth), (float)iconY) },
+                                false, (float)pointLineSeries.m_lineStyle.m_dWidth, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(pointLineSeries.m_lineStyle.m_enumPattern), (global::ElvaRo.RenderingDefinitions.LineAntialias)pointLineSeries.m_lineStyle.m_enumAntiAliasing,
+                                 pointLineSeries.m_lineStyle.m_color.ToArgb(), global::ElvaRo.RenderingDefinitions.LineJointMitering.Mitered, true, false);                        
                         }
                         RectangleRD lineClip = rbjze(legendBox, false);
                         if (lineClip.Width > 0 && lineClip.Height > 0)
@@ -54,7 +54,7 @@ namespace ElvaRo.WPF.Charting
                             // Nothing is drawn when the clip is empty.
                             RectangleRD previousClip = m_rd.GetClipRect();
                             m_rd.SetClipRect(lineClip);
-                            m_rd.rbhme(pointLineSeries.rbnek);
+                            m_rd.DrawWithDrawData(pointLineSeries.rbnek);
                             m_rd.SetClipRect(previousClip);
                         }
                     }
@@ -65,7 +65,7 @@ namespace ElvaRo.WPF.Charting
                         if (pointLineSeries.m_pointStyle.m_enumShape == Shape.Bitmap)
                         {
                             // bitmap has been disposed
-                            if (pointLineSeries.m_pointStyle.rbkrd < 0 || m_rd.rbfzx(pointLineSeries.m_pointStyle.rbkrd))
+                            if (pointLineSeries.m_pointStyle.rbkrd < 0 || m_rd.IsTextureDisposed(pointLineSeries.m_pointStyle.rbkrd))
                             {
                                 pointLineSeries.m_pointStyle.rbkrd = m_rd.CreateTexture(pointLineSeries.m_pointStyle.rbikd, pointLineSeries.m_pointStyle.m_iBitmapAlphaLevel);
                             }
@@ -127,7 +127,7 @@ namespace ElvaRo.WPF.Charting
                             }
                             // The marker is placed at the horizontal centre of the icon on the
                             // icon's middle row.
-                            m_rd.rbhmy(ref pointLineSeries.rbnum, new PointFloat[] { new PointFloat((float)(pointX + iconWidth / 2), (float)pointY) }, global::tawak.rbhub(pointLineSeries.m_pointStyle),
+                            m_rd.MakeShapeListDrawData(ref pointLineSeries.rbnum, new PointFloat[] { new PointFloat((float)(pointX + iconWidth / 2), (float)pointY) }, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(pointLineSeries.m_pointStyle),
                                 true, false, null, PointColoringTarget.Off);                            
                             pointLineSeries.m_pointStyle.m_dWidth = savedWidth;
                             pointLineSeries.m_pointStyle.m_dHeight = savedHeight;
@@ -139,10 +139,10 @@ namespace ElvaRo.WPF.Charting
                             RectangleRD previousClip = m_rd.GetClipRect();
                             // Points are always drawn anti-aliased in the icon, and the renderer's
                             // previous setting is put back afterwards.
-                            bool previousAntiAliasing = m_rd.rbhnm();
+                            bool previousAntiAliasing = m_rd.AntiAliasActive();
                             m_rd.EnableAntiAlias(true);
                             m_rd.SetClipRect(pointClip);
-                            m_rd.rbhme(pointLineSeries.rbnum);
+                            m_rd.DrawWithDrawData(pointLineSeries.rbnum);
                             m_rd.SetClipRect(previousClip);
                             m_rd.EnableAntiAlias(previousAntiAliasing);
                         }                        
@@ -155,10 +155,10 @@ namespace ElvaRo.WPF.Charting
                     {
                         if (blockSeries.rbnek == null || legendBox.rbkqd || recreate)
                         {
-                            global::ElvaRo.RenderingEngine.DrawData.rbiae(ref blockSeries.rbnek);
+                            global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref blockSeries.rbnek);
 
-                            blockSeries.rbnek = m_rd.rbhnl((int)iconWidth, new PointFloat[] { new PointFloat((float)iconX, (float)iconY), new PointFloat((float)(iconX + iconWidth), (float)iconY) },
-                                false, (float)blockSeries.m_dLineWidth, global::tavvz.rbgsl, global::tavwa.rbejn, blockSeries.m_color.rbhbh(), global::tavwd.rbgtu, 
+                            blockSeries.rbnek = m_rd.MakeLegendIconLineDrawData((int)iconWidth, new PointFloat[] { new PointFloat((float)iconX, (float)iconY), new PointFloat((float)(iconX + iconWidth), (float)iconY) },
+                                false, (float)blockSeries.m_dLineWidth, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, global::ElvaRo.RenderingDefinitions.LineAntialias.Normal, blockSeries.m_color.rbhbh(), global::ElvaRo.RenderingDefinitions.LineJointMitering.Mitered, 
                                 true, false);
                         }
                         RectangleRD blockClip = rbjze(legendBox, false);
@@ -166,7 +166,7 @@ namespace ElvaRo.WPF.Charting
                         {
                             RectangleRD previousClip = m_rd.GetClipRect();
                             m_rd.SetClipRect(blockClip);
-                            m_rd.rbhme(blockSeries.rbnek);
+                            m_rd.DrawWithDrawData(blockSeries.rbnek);
                             m_rd.SetClipRect(previousClip);
                         }
                     }
@@ -179,13 +179,13 @@ namespace ElvaRo.WPF.Charting
                         // The collection's drawing direction is set to rbgtu while the horizontal
                         // icon line is built, then restored so the series itself still uses its
                         // own direction.
-                        global::tavwd savedDirection = lineCollection.m_lineStyle.rbkpg;
-                        lineCollection.m_lineStyle.rbkpg = global::tavwd.rbgtu;                        
-                        global::ElvaRo.RenderingEngine.DrawData.rbgkz(lineCollection.rbnga);
+                        global::ElvaRo.RenderingDefinitions.LineJointMitering savedDirection = lineCollection.m_lineStyle.rbkpg;
+                        lineCollection.m_lineStyle.rbkpg = global::ElvaRo.RenderingDefinitions.LineJointMitering.Mitered;                        
+                        global::ElvaRo.RenderingEngine.DrawData.Dispose(lineCollection.rbnga);
 
-                        lineCollection.rbnga = m_rd.rbhnl((int)iconWidth, new PointFloat[] { new PointFloat((float)iconX, (float)iconY), new PointFloat((float)(iconX + iconWidth), (float)iconY) },
-                            false, (float)lineCollection.m_lineStyle.m_dWidth, global::tawak.rbhvb(lineCollection.m_lineStyle.m_enumPattern), (global::tavwa)lineCollection.m_lineStyle.m_enumAntiAliasing,
-                            lineCollection.m_lineStyle.m_color.rbhbh(), lineCollection.m_lineStyle.rbkpg, true, false);
+                        lineCollection.rbnga = m_rd.MakeLegendIconLineDrawData((int)iconWidth, new PointFloat[] { new PointFloat((float)iconX, (float)iconY), new PointFloat((float)(iconX + iconWidth), (float)iconY) },
+                            false, (float)lineCollection.m_lineStyle.m_dWidth, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(lineCollection.m_lineStyle.m_enumPattern), (global::ElvaRo.RenderingDefinitions.LineAntialias)lineCollection.m_lineStyle.m_enumAntiAliasing,
+                            lineCollection.m_lineStyle.m_color.ToArgb(), lineCollection.m_lineStyle.rbkpg, true, false);
 
                         lineCollection.m_lineStyle.rbkpg = savedDirection;                        
                     }
@@ -194,7 +194,7 @@ namespace ElvaRo.WPF.Charting
                     {
                         RectangleRD previousClip = m_rd.GetClipRect();
                         m_rd.SetClipRect(collectionClip);
-                        m_rd.rbhme(lineCollection.rbnga);
+                        m_rd.DrawWithDrawData(lineCollection.rbnga);
                         m_rd.SetClipRect(previousClip);
                     }
                 }
@@ -203,18 +203,18 @@ namespace ElvaRo.WPF.Charting
                     ConstantLine constantLine = series as ConstantLine;
                     if (constantLine.rbnek == null || legendBox.rbkqd || recreate)
                     {
-                        global::tavwd savedDirection = constantLine.m_lineStyle.rbkpg;
+                        global::ElvaRo.RenderingDefinitions.LineJointMitering savedDirection = constantLine.m_lineStyle.rbkpg;
                         float savedWidth = (float)constantLine.m_lineStyle.m_dWidth;
                         // Constant lines are drawn a quarter of the icon height thick, for example
                         // 4 pixels for a 16-pixel icon. The real width and direction are restored
                         // after the build.
                         constantLine.m_lineStyle.m_dWidth = iconHeight / 4;
-                        constantLine.m_lineStyle.rbkpg = global::tavwd.rbgtu;                        
-                        global::ElvaRo.RenderingEngine.DrawData.rbiae(ref constantLine.rbnek);
+                        constantLine.m_lineStyle.rbkpg = global::ElvaRo.RenderingDefinitions.LineJointMitering.Mitered;                        
+                        global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref constantLine.rbnek);
 
-                        constantLine.rbnek = m_rd.rbhnl(iconWidth, new PointFloat[] { new PointFloat((float)iconX, (float)iconY), new PointFloat((float)(iconX + iconWidth), (float)iconY) },
-                            false, (float)constantLine.m_lineStyle.m_dWidth, global::tawak.rbhvb(constantLine.m_lineStyle.m_enumPattern), (global::tavwa)constantLine.m_lineStyle.m_enumAntiAliasing,
-                            constantLine.m_lineStyle.m_color.rbhbh(), constantLine.m_lineStyle.rbkpg, true, false);
+                        constantLine.rbnek = m_rd.MakeLegendIconLineDrawData(iconWidth, new PointFloat[] { new PointFloat((float)iconX, (float)iconY), new PointFloat((float)(iconX + iconWidth), (float)iconY) },
+                            false, (float)constantLine.m_lineStyle.m_dWidth, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(constantLine.m_lineStyle.m_enumPattern), (global::ElvaRo.RenderingDefinitions.LineAntialias)constantLine.m_lineStyle.m_enumAntiAliasing,
+                            constantLine.m_lineStyle.m_color.ToArgb(), constantLine.m_lineStyle.rbkpg, true, false);
 
                         constantLine.m_lineStyle.rbkpg = savedDirection;
                         constantLine.m_lineStyle.m_dWidth = savedWidth;
@@ -224,7 +224,7 @@ namespace ElvaRo.WPF.Charting
                     {
                         RectangleRD previousClip = m_rd.GetClipRect();
                         m_rd.SetClipRect(constantLineClip);
-                        m_rd.rbhme(constantLine.rbnek);
+                        m_rd.DrawWithDrawData(constantLine.rbnek);
                         m_rd.SetClipRect(previousClip);
                     }
                 }
@@ -357,13 +357,13 @@ namespace ElvaRo.WPF.Charting
                             {
                                 m_rd.DrawRect(stickRect, stockSeries.rbnyq);
                             }
-                            global::ElvaRo.RenderingEngine.DrawData ticks = m_rd.rbqyq(new PointFloat[] { new PointFloat(stickX - 3, checkBoxY + iconHeight - 6), new PointFloat(stickX, checkBoxY + iconHeight - 6),
-                                new PointFloat(stickX+1, checkBoxY +  9), new PointFloat(stickX + 5, checkBoxY + 9)}, true, 2, global::tavvz.rbgsl, 1, global::tavwa.rbfla,
-                                stockSeries.rbnyq.rbhbh(), global::tavwd.rbgtt, false, false, true);
+                            global::ElvaRo.RenderingEngine.DrawData ticks = m_rd.MakeLineDrawData(new PointFloat[] { new PointFloat(stickX - 3, checkBoxY + iconHeight - 6), new PointFloat(stickX, checkBoxY + iconHeight - 6),
+                                new PointFloat(stickX+1, checkBoxY +  9), new PointFloat(stickX + 5, checkBoxY + 9)}, true, 2, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, global::ElvaRo.RenderingDefinitions.LineAntialias.None,
+                                stockSeries.rbnyq.rbhbh(), global::ElvaRo.RenderingDefinitions.LineJointMitering.Rounded, false, false, true);
                             RectangleRD previousClip = m_rd.GetClipRect();
                             m_rd.SetClipRect(iconRect);
-                            m_rd.rbhme(ticks);
-                            global::ElvaRo.RenderingEngine.DrawData.rbgkz(ticks);
+                            m_rd.DrawWithDrawData(ticks);
+                            global::ElvaRo.RenderingEngine.DrawData.Dispose(ticks);
                             m_rd.SetClipRect(previousClip);
 
                             stickX = iconX + iconWidth - iconWidth / 4 - 2;
@@ -372,13 +372,13 @@ namespace ElvaRo.WPF.Charting
                             {
                                 m_rd.DrawRect(stickRect, stockSeries.rbnyr);
                             }
-                            ticks = m_rd.rbqyq(new PointFloat[] { new PointFloat(stickX - 3, checkBoxY + 3), new PointFloat(stickX, checkBoxY + 3),
-                                new PointFloat(stickX+1, checkBoxY +  iconHeight - 6), new PointFloat(stickX + 5, checkBoxY + iconHeight - 6)}, true, 2, global::tavvz.rbgsl, 1, 
-                                global::tavwa.rbfla, stockSeries.rbnyr.rbhbh(), global::tavwd.rbgtt, false, false, true);
+                            ticks = m_rd.MakeLineDrawData(new PointFloat[] { new PointFloat(stickX - 3, checkBoxY + 3), new PointFloat(stickX, checkBoxY + 3),
+                                new PointFloat(stickX+1, checkBoxY +  iconHeight - 6), new PointFloat(stickX + 5, checkBoxY + iconHeight - 6)}, true, 2, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, 
+                                global::ElvaRo.RenderingDefinitions.LineAntialias.None, stockSeries.rbnyr.rbhbh(), global::ElvaRo.RenderingDefinitions.LineJointMitering.Rounded, false, false, true);
                             previousClip = m_rd.GetClipRect();
                             m_rd.SetClipRect(iconRect);
-                            m_rd.rbhme(ticks);
-                            global::ElvaRo.RenderingEngine.DrawData.rbgkz(ticks);
+                            m_rd.DrawWithDrawData(ticks);
+                            global::ElvaRo.RenderingEngine.DrawData.Dispose(ticks);
                             m_rd.SetClipRect(previousClip);
                         }
                     }
@@ -427,16 +427,16 @@ namespace ElvaRo.WPF.Charting
                             // 100, and one at the bottom gives 0. Without the float conversion,
                             // the integer division would round down to 0.
                             double percent = percentScale * ((bottom - areaPoints[i].Y) / iconHeight);
-                            areaColors[i] = highLowSeries.m_fill.m_color.rbhbi(highLowSeries.m_fill.rbive, percent);
+                            areaColors[i] = highLowSeries.m_fill.m_color.CalculateGradient(highLowSeries.m_fill.rbive, percent);
                         }
-                        bool previousAntiAliasing = m_rd.rbhnm();
+                        bool previousAntiAliasing = m_rd.AntiAliasActive();
                         m_rd.EnableAntiAlias(true);
 
                         global::ElvaRo.RenderingEngine.DrawData area = null;
 
-                        m_rd.rbhnb(ref area, areaPoints, areaColors, false);
-                        m_rd.rbhme(area);
-                        global::ElvaRo.RenderingEngine.DrawData.rbgkz(area);
+                        m_rd.MakeTriangleDrawData(ref area, areaPoints, areaColors, false);
+                        m_rd.DrawWithDrawData(area);
+                        global::ElvaRo.RenderingEngine.DrawData.Dispose(area);
 
                         // The low line is drawn only for HighLowSeries, and both line widths are
                         // capped at 2 pixels while the icon is built.
@@ -444,41 +444,41 @@ namespace ElvaRo.WPF.Charting
                         {
                             if (highLowSeries.rbnki == null || legendBox.rbkqd || recreate)
                             {
-                                global::tavwd savedDirection = highLowSeries.m_lineStyleLow.rbkpg;
-                                highLowSeries.m_lineStyleLow.rbkpg = global::tavwd.rbgtu;
+                                global::ElvaRo.RenderingDefinitions.LineJointMitering savedDirection = highLowSeries.m_lineStyleLow.rbkpg;
+                                highLowSeries.m_lineStyleLow.rbkpg = global::ElvaRo.RenderingDefinitions.LineJointMitering.Mitered;
                                 float savedWidth = (float)highLowSeries.m_lineStyleLow.m_dWidth;
                                 if (savedWidth > 2)
                                 {
                                     highLowSeries.m_lineStyleLow.m_dWidth = 2;
                                 }
-                                global::ElvaRo.RenderingEngine.DrawData.rbgkz(highLowSeries.rbnki);
-                                highLowSeries.rbnki = m_rd.rbqyq(new PointFloat[] { new PointFloat(left, bottom), new PointFloat(centerX, lowerQuarter), new PointFloat(right, lowerQuarter) }, false, (float)highLowSeries.m_lineStyleLow.m_dWidth,
-                                    global::tawak.rbhvb(highLowSeries.m_lineStyleLow.m_enumPattern), highLowSeries.m_lineStyleLow.m_iPatternScale, (global::tavwa)highLowSeries.m_lineStyleLow.m_enumAntiAliasing,
-                                    highLowSeries.m_lineStyleLow.m_color.rbhbh(), highLowSeries.m_lineStyleLow.rbkpg, true, false, true);                                    
+                                global::ElvaRo.RenderingEngine.DrawData.Dispose(highLowSeries.rbnki);
+                                highLowSeries.rbnki = m_rd.MakeLineDrawData(new PointFloat[] { new PointFloat(left, bottom), new PointFloat(centerX, lowerQuarter), new PointFloat(right, lowerQuarter) }, false, (float)highLowSeries.m_lineStyleLow.m_dWidth,
+                                    global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(highLowSeries.m_lineStyleLow.m_enumPattern), highLowSeries.m_lineStyleLow.m_iPatternScale, (global::ElvaRo.RenderingDefinitions.LineAntialias)highLowSeries.m_lineStyleLow.m_enumAntiAliasing,
+                                    highLowSeries.m_lineStyleLow.m_color.ToArgb(), highLowSeries.m_lineStyleLow.rbkpg, true, false, true);                                    
                                 highLowSeries.m_lineStyleLow.rbkpg = savedDirection;
                                 highLowSeries.m_lineStyleLow.m_dWidth = savedWidth;
                             }
-                            m_rd.rbhme(highLowSeries.rbnki);
+                            m_rd.DrawWithDrawData(highLowSeries.rbnki);
                         }
                         if (highLowSeries.m_bLineVisible)
                         {
                             if (highLowSeries.rbnek == null || legendBox.rbkqd || recreate)
                             {
-                                global::tavwd savedDirection = highLowSeries.m_lineStyle.rbkpg;
+                                global::ElvaRo.RenderingDefinitions.LineJointMitering savedDirection = highLowSeries.m_lineStyle.rbkpg;
                                 float savedWidth = (float)highLowSeries.m_lineStyle.m_dWidth;
                                 if (2 < savedWidth)
                                 {
                                     highLowSeries.m_lineStyle.m_dWidth = 2;
                                 }
-                                highLowSeries.m_lineStyle.rbkpg = global::tavwd.rbgtu;
-                                global::ElvaRo.RenderingEngine.DrawData.rbgkz(highLowSeries.rbnek);
-                                highLowSeries.rbnek = m_rd.rbqyq(new PointFloat[] { new PointFloat(left, upperQuarter), new PointFloat(centerX, top), new PointFloat(right, centerY) }, false, (float)highLowSeries.m_lineStyle.m_dWidth,
-                                    global::tawak.rbhvb(highLowSeries.m_lineStyle.m_enumPattern), highLowSeries.m_lineStyle.m_iPatternScale, (global::tavwa)highLowSeries.m_lineStyle.m_enumAntiAliasing,
-                                    highLowSeries.m_lineStyle.m_color.rbhbh(), highLowSeries.m_lineStyle.rbkpg, true, false, true);                                    
+                                highLowSeries.m_lineStyle.rbkpg = global::ElvaRo.RenderingDefinitions.LineJointMitering.Mitered;
+                                global::ElvaRo.RenderingEngine.DrawData.Dispose(highLowSeries.rbnek);
+                                highLowSeries.rbnek = m_rd.MakeLineDrawData(new PointFloat[] { new PointFloat(left, upperQuarter), new PointFloat(centerX, top), new PointFloat(right, centerY) }, false, (float)highLowSeries.m_lineStyle.m_dWidth,
+                                    global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(highLowSeries.m_lineStyle.m_enumPattern), highLowSeries.m_lineStyle.m_iPatternScale, (global::ElvaRo.RenderingDefinitions.LineAntialias)highLowSeries.m_lineStyle.m_enumAntiAliasing,
+                                    highLowSeries.m_lineStyle.m_color.ToArgb(), highLowSeries.m_lineStyle.rbkpg, true, false, true);                                    
                                 highLowSeries.m_lineStyle.rbkpg = savedDirection;
                                 highLowSeries.m_lineStyle.m_dWidth = savedWidth;
                             }
-                            m_rd.rbhme(highLowSeries.rbnek);
+                            m_rd.DrawWithDrawData(highLowSeries.rbnek);
                         }
                         // High and low markers are sized from a quarter of the icon width, so they
                         // are smaller than the marker used for point-line series.
@@ -488,7 +488,7 @@ namespace ElvaRo.WPF.Charting
                             if (highLowSeries.m_pointStyleLow.m_enumShape == Shape.Bitmap)
                             {
                                 // bitmap has been disposed
-                                if (highLowSeries.m_pointStyleLow.rbfbk < 0 || m_rd.rbfzx(highLowSeries.m_pointStyleLow.rbfbk))
+                                if (highLowSeries.m_pointStyleLow.rbfbk < 0 || m_rd.IsTextureDisposed(highLowSeries.m_pointStyleLow.rbfbk))
                                 {
                                     highLowSeries.m_pointStyleLow.rbfbk = m_rd.CreateTexture(highLowSeries.m_pointStyleLow.rbikd, highLowSeries.m_pointStyleLow.m_iBitmapAlphaLevel);
                                 }
@@ -536,21 +536,21 @@ namespace ElvaRo.WPF.Charting
                                 }
                                 // The low marker sits half the icon height below the middle, and
                                 // the high marker sits half the icon height above it.
-                                m_rd.rbhmy(ref highLowSeries.rbnkj, new PointFloat[] { new PointFloat(pointX + iconWidth / 2, pointY + iconHeight / 2) },
-                                    global::tawak.rbhub(highLowSeries.m_pointStyleLow),
+                                m_rd.MakeShapeListDrawData(ref highLowSeries.rbnkj, new PointFloat[] { new PointFloat(pointX + iconWidth / 2, pointY + iconHeight / 2) },
+                                    global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(highLowSeries.m_pointStyleLow),
                                 true, false, null, PointColoringTarget.Off);                                    
                                 highLowSeries.m_pointStyleLow.m_dWidth = savedWidth;
                                 highLowSeries.m_pointStyleLow.m_dHeight = savedHeight;
                                 highLowSeries.m_pointStyleLow.m_dBorderWidth = savedBorderWidth;
                             }
-                            m_rd.rbhme(highLowSeries.rbnkj);
+                            m_rd.DrawWithDrawData(highLowSeries.rbnkj);
                         }
                         if (highLowSeries.m_bPointsVisibleHigh)
                         {
                             if (highLowSeries.m_pointStyleHigh.m_enumShape == Shape.Bitmap)
                             {
                                 // bitmap has been disposed
-                                if (highLowSeries.m_pointStyleHigh.rbfbk < 0 || m_rd.rbfzx(highLowSeries.m_pointStyleHigh.rbfbk))
+                                if (highLowSeries.m_pointStyleHigh.rbfbk < 0 || m_rd.IsTextureDisposed(highLowSeries.m_pointStyleHigh.rbfbk))
                                 {
                                     highLowSeries.m_pointStyleHigh.rbfbk = m_rd.CreateTexture(highLowSeries.m_pointStyleHigh.rbikd, highLowSeries.m_pointStyleHigh.m_iBitmapAlphaLevel);
                                 }
@@ -595,14 +595,14 @@ namespace ElvaRo.WPF.Charting
                                 {
                                     highLowSeries.m_pointStyleHigh.rbfbk = m_rd.CreateTexture(highLowSeries.m_pointStyleHigh.rbikd, highLowSeries.m_pointStyleHigh.m_iBitmapAlphaLevel);
                                 }
-                                m_rd.rbhmy(ref highLowSeries.rbnum, new PointFloat[] { new PointFloat(pointX + iconWidth / 2, pointY - iconHeight / 2) }, 
-                                    global::tawak.rbhub(highLowSeries.m_pointStyleHigh),
+                                m_rd.MakeShapeListDrawData(ref highLowSeries.rbnum, new PointFloat[] { new PointFloat(pointX + iconWidth / 2, pointY - iconHeight / 2) }, 
+                                    global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(highLowSeries.m_pointStyleHigh),
                                 true, false, null, PointColoringTarget.Off);                                    
                                 highLowSeries.m_pointStyleHigh.m_dWidth = savedWidth;
                                 highLowSeries.m_pointStyleHigh.m_dHeight = savedHeight;
                                 highLowSeries.m_pointStyleHigh.m_dBorderWidth = savedBorderWidth;
                             }
-                            m_rd.rbhme(highLowSeries.rbnum);
+                            m_rd.DrawWithDrawData(highLowSeries.rbnum);
                         }
                         m_rd.EnableAntiAlias(previousAntiAliasing);
                         m_rd.SetClipRect(previousClip);
@@ -635,16 +635,16 @@ namespace ElvaRo.WPF.Charting
                         {
                             const float percentScale = 100f;
                             double percent = percentScale * ((bottom - areaPoints[i].Y) / iconHeight);
-                            areaColors[i] = polygonSeries.m_fill.m_color.rbhbi(polygonSeries.m_fill.rbive, percent);
+                            areaColors[i] = polygonSeries.m_fill.m_color.CalculateGradient(polygonSeries.m_fill.rbive, percent);
                         }
-                        bool previousAntiAliasing = m_rd.rbhnm();
+                        bool previousAntiAliasing = m_rd.AntiAliasActive();
                         m_rd.EnableAntiAlias(true);
 
                         global::ElvaRo.RenderingEngine.DrawData area = null;
 
-                        m_rd.rbhnb(ref area, areaPoints, areaColors, false);
-                        m_rd.rbhme(area);
-                        global::ElvaRo.RenderingEngine.DrawData.rbgkz(area);
+                        m_rd.MakeTriangleDrawData(ref area, areaPoints, areaColors, false);
+                        m_rd.DrawWithDrawData(area);
+                        global::ElvaRo.RenderingEngine.DrawData.Dispose(area);
 
                         if (polygonSeries.m_bBorderVisible)
                         {
@@ -653,18 +653,18 @@ namespace ElvaRo.WPF.Charting
                             // returning to its first point.
                             if (polygonSeries.rbnqw == null || legendBox.rbkqd)
                             {
-                                global::ElvaRo.RenderingEngine.DrawData.rbgkz(polygonSeries.rbnqw);
+                                global::ElvaRo.RenderingEngine.DrawData.Dispose(polygonSeries.rbnqw);
                                 {
-                                    global::tavwd savedDirection = polygonSeries.m_lineStyle.rbkpg;
-                                    polygonSeries.m_lineStyle.rbkpg = global::tavwd.rbgtu;
+                                    global::ElvaRo.RenderingDefinitions.LineJointMitering savedDirection = polygonSeries.m_lineStyle.rbkpg;
+                                    polygonSeries.m_lineStyle.rbkpg = global::ElvaRo.RenderingDefinitions.LineJointMitering.Mitered;
                                     float savedWidth = (float)polygonSeries.m_lineStyle.m_dWidth;
                                     if (savedWidth > 2)
                                     {
                                         polygonSeries.m_lineStyle.m_dWidth = 2;
                                     }
-                                    polygonSeries.rbnqw = m_rd.rbqyq(new PointFloat[] { new PointFloat(left, bottom), new PointFloat(left, upperQuarter), new PointFloat(centerX, top), new PointFloat(right, centerY), new PointFloat(right, lowerQuarter), new PointFloat(centerX, bottom), new PointFloat(left, bottom) }, false, (float)polygonSeries.m_lineStyle.m_dWidth,
-                                        global::tawak.rbhvb(polygonSeries.m_lineStyle.m_enumPattern), polygonSeries.m_lineStyle.m_iPatternScale, (global::tavwa)polygonSeries.m_lineStyle.m_enumAntiAliasing,
-                                        polygonSeries.m_lineStyle.m_color.rbhbh(), polygonSeries.m_lineStyle.rbkpg, true, false, true);                                    
+                                    polygonSeries.rbnqw = m_rd.MakeLineDrawData(new PointFloat[] { new PointFloat(left, bottom), new PointFloat(left, upperQuarter), new PointFloat(centerX, top), new PointFloat(right, centerY), new PointFloat(right, lowerQuarter), new PointFloat(centerX, bottom), new PointFloat(left, bottom) }, false, (float)polygonSeries.m_lineStyle.m_dWidth,
+                                        global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(polygonSeries.m_lineStyle.m_enumPattern), polygonSeries.m_lineStyle.m_iPatternScale, (global::ElvaRo.RenderingDefinitions.LineAntialias)polygonSeries.m_lineStyle.m_enumAntiAliasing,
+                                        polygonSeries.m_lineStyle.m_color.ToArgb(), polygonSeries.m_lineStyle.rbkpg, true, false, true);                                    
                                     polygonSeries.m_lineStyle.rbkpg = savedDirection;
                                     polygonSeries.m_lineStyle.m_dWidth = savedWidth;
                                 }
@@ -673,12 +673,12 @@ namespace ElvaRo.WPF.Charting
                             // asks for it; the caller's setting is restored after the block.
                             if (polygonSeries.m_lineStyle.m_enumAntiAliasing == LineAntialias.None)
                             {
-                                m_rd.rbhme(polygonSeries.rbnqw);
+                                m_rd.DrawWithDrawData(polygonSeries.rbnqw);
                             }
                             else
                             {
                                 m_rd.EnableAntiAlias(true);
-                                m_rd.rbhme(polygonSeries.rbnqw);
+                                m_rd.DrawWithDrawData(polygonSeries.rbnqw);
                             }
                         }
                         m_rd.EnableAntiAlias(previousAntiAliasing);
@@ -693,7 +693,7 @@ namespace ElvaRo.WPF.Charting
                     if (imageLayer.rbnga == null || legendBox.rbkqd)
                     {
                         imageLayer.rbngk(iconX, iconY, iconWidth, iconHeight, out var imagePoints, out var imageColors);
-                        m_rd.rbhnb(ref imageLayer.rbnga, imagePoints, imageColors, false);
+                        m_rd.MakeTriangleDrawData(ref imageLayer.rbnga, imagePoints, imageColors, false);
                     }
 
                     RectangleRD iconRect = new RectangleRD((float)iconX, (float)(iconY - iconHeight / 2), (float)(iconWidth + 2), (float)(iconHeight + 2));
@@ -702,9 +702,9 @@ namespace ElvaRo.WPF.Charting
                         RectangleRD previousClip = m_rd.GetClipRect();
                         m_rd.SetClipRect(iconRect);                        
 
-                        bool previousAntiAliasing = m_rd.rbhnm();
+                        bool previousAntiAliasing = m_rd.AntiAliasActive();
                         m_rd.EnableAntiAlias(true);
-                        m_rd.rbhme(imageLayer.rbnga);
+                        m_rd.DrawWithDrawData(imageLayer.rbnga);
                         m_rd.EnableAntiAlias(previousAntiAliasing);
 
                         m_rd.SetClipRect(previousClip);
@@ -753,7 +753,7 @@ namespace ElvaRo.WPF.Charting
                 {
                     RectangleRD previousClip = m_rd.GetClipRect();
                     m_rd.SetClipRect(checkBoxRect);                    
-                    m_rd.rbhnc(checkBoxX, checkBoxY, checkBoxSize, legendBox.rbliy, series.m_bVisible, legendBox.rblis, legendBox.rblit, legendBox.m_checkMarkStyle);
+                    m_rd.DrawCheckBox(checkBoxX, checkBoxY, checkBoxSize, legendBox.rbliy, series.m_bVisible, legendBox.rblis, legendBox.rblit, legendBox.m_checkMarkStyle);
                     m_rd.SetClipRect(previousClip);
 
                     series.rbmdn.rblmk = new RectangleRD((int)checkBoxRect.X, (int)checkBoxRect.Y, (int)checkBoxRect.Width, (int)checkBoxRect.Height);

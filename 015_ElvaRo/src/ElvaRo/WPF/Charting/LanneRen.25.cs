@@ -349,7 +349,7 @@ namespace ElvaRo.WPF.Charting
 				if (rbjfw.rbhkf == tawau.rbhwf)
 				{
 					this.rbjfx.rbhmi();
-					System.Drawing.Brush gdiBrush = new System.Drawing.SolidBrush(tawak.rbhux(region.m_fillArea.m_color));
+					System.Drawing.Brush gdiBrush = new System.Drawing.SolidBrush(ElvaRo.Common.InternalExtensions.InternalExtensions.ToWinFormsColor(region.m_fillArea.m_color));
 					foreach (var surface in fillSurface)
 					{
 						surface.rbhkm = gdiBrush;
@@ -631,8 +631,8 @@ namespace ElvaRo.WPF.Charting
 						}
 						if (pass == 1)
 						{
-							current.rbqim = this.m_viewXY.rblup;
-							rbjfx.rbhmv(current.rbqim);
+							current.m_rectPrimaryRange = this.m_viewXY.rblup;
+							rbjfx.rbhmv(current.m_rectPrimaryRange);
 							this.rbkcx(current, current.m_dMinimum, current.m_dMaximum, 0, current.m_dMinimum, pass, renderOption);
 							this.rbjfx.rbhmv(this.rbjgb);
 						}
@@ -642,25 +642,25 @@ namespace ElvaRo.WPF.Charting
 							// margin, then the old part of the sweep shifted by one range into the
 							// clip between the left edge and the scroll position.
 							double sweepStart = current.m_dScrollPos - range + gap;
-							current.rbqim.X = (float)MathRoutines.RoundToInt(current.ValueToCoord(sweepStart,
+							current.m_rectPrimaryRange.X = (float)MathRoutines.RoundToInt(current.ValueToCoord(sweepStart,
 								true));
-							current.rbqim.Y = this.m_viewXY.rblup.Y;
-							current.rbqim.Height = this.m_viewXY.rblup.Height;
-							current.rbqim.Width = this.rbixd - this.m_viewXY.m_iMarginRight - current.rbqim.X - 1f;
-							if (current.rbqim.Width > 0f)
+							current.m_rectPrimaryRange.Y = this.m_viewXY.rblup.Y;
+							current.m_rectPrimaryRange.Height = this.m_viewXY.rblup.Height;
+							current.m_rectPrimaryRange.Width = this.rbixd - this.m_viewXY.m_iMarginRight - current.m_rectPrimaryRange.X - 1f;
+							if (current.m_rectPrimaryRange.Width > 0f)
 							{
-								this.rbjfx.rbhmv(current.rbqim);
+								this.rbjfx.rbhmv(current.m_rectPrimaryRange);
 								this.rbkcx(current, current.m_dMinimum, current.m_dMaximum, 0, sweepStart, pass, renderOption);
-								current.rbqim.Y = 0f;
-								current.rbqim.Height = (float)this.rbixc;
-								current.rbqim.Width = (float)this.rbixd - current.rbqim.X;
+								current.m_rectPrimaryRange.Y = 0f;
+								current.m_rectPrimaryRange.Height = (float)this.rbixc;
+								current.m_rectPrimaryRange.Width = (float)this.rbixd - current.m_rectPrimaryRange.X;
 								this.rbjfx.rbhmv(this.rbjgb);
 							}
 
 							RectangleRD graphRect = this.m_viewXY.rblup;
-							current.rbqin.X = graphRect.X;
-							current.rbqin.Y = graphRect.Y;
-							current.rbqin.Height = graphRect.Height;
+							current.m_rectSecondaryRange.X = graphRect.X;
+							current.m_rectSecondaryRange.Y = graphRect.Y;
+							current.m_rectSecondaryRange.Height = graphRect.Height;
 							int scrollCoord = MathRoutines.RoundToInt(current.ValueToCoord(current.m_dScrollPos -
 								range, true));
 							int gapWidth = MathRoutines.RoundToInt((float)(this.rbixd - this.m_viewXY.m_iMarginLeft -
@@ -669,24 +669,24 @@ namespace ElvaRo.WPF.Charting
 							// start moves right by the overflow so the gap stays visible.
 							if (scrollCoord + gapWidth > this.rbixd - this.m_viewXY.m_iMarginRight)
 							{
-								current.rbqin.X = current.rbqin.X + ((float)(scrollCoord + gapWidth) - (this.rbixd -
+								current.m_rectSecondaryRange.X = current.m_rectSecondaryRange.X + ((float)(scrollCoord + gapWidth) - (this.rbixd -
 									this.m_viewXY.m_iMarginRight));
 							}
-							current.rbqin.Width = scrollCoord - current.rbqin.X;
-							if (current.rbqin.Width > 0f)
+							current.m_rectSecondaryRange.Width = scrollCoord - current.m_rectSecondaryRange.X;
+							if (current.m_rectSecondaryRange.Width > 0f)
 							{
-								this.rbjfx.rbhmv(current.rbqin);
+								this.rbjfx.rbhmv(current.m_rectSecondaryRange);
 								this.rbkcx(current, current.m_dMinimum + range, current.m_dMaximum + range, 1,
 									current.m_dMinimum + range, pass, renderOption);
-								current.rbqin.Height = this.rbixc;
+								current.m_rectSecondaryRange.Height = this.rbixc;
 								this.rbjfx.rbhmv(this.rbjgb);
 							}
 						}
 					}
 					else
 					{
-						current.rbqim = this.m_viewXY.rblup;
-						rbjfx.rbhmv(current.rbqim);
+						current.m_rectPrimaryRange = this.m_viewXY.rblup;
+						rbjfx.rbhmv(current.m_rectPrimaryRange);
 						this.rbkcx(current, current.m_dMinimum, current.m_dMaximum, 0, current.m_dMinimum, 1, renderOption);
 						this.rbjfx.rbhmv(this.rbjgb);
 					}
@@ -743,7 +743,7 @@ namespace ElvaRo.WPF.Charting
 			this.m_title.rbgwz = this.rbjbe(this.m_title.m_strTitleText, this.m_title.rbgjr);
 			global::ElvaRo.RenderingDefinitions.BatchTextDrawItem titleText = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem
 				(this.m_title, this.m_title, this.m_title.m_strTitleText, this.rbiyg.rbhvx, this.m_title.rbgjr, this.m_title.m_color, (global::ElvaRo.RenderingDefinitions.Alignment)this.rbiyg.rbkvr, (global::ElvaRo.RenderingDefinitions.Alignment)this.rbiyg.rbkvq, this.m_title.m_dAngle, ref this.m_title.rbgwz);
-			titleText.rbgxg = this.m_title.rbgwz;
+			titleText.m_rectFTextMeasured = this.m_title.rbgwz;
 			PointFloat top2 = this.rbjol(titleText, this.rbjbe);
 			// The background box is centered on the computed title position.
 			RectangleRD top3 = new RectangleRD(top2.X - this.m_title.rbgwz.Width / 2f, top2.Y - this.m_title.rbgwz.Height / 2f, this.m_title.rbgwz.Width, this.m_title.rbgwz.Height);

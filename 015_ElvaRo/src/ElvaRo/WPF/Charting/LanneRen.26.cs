@@ -352,7 +352,7 @@ namespace ElvaRo.WPF.Charting
 									// mapped into segment pixels and rounded. Top alignment puts
 									// the text below the line (Near) and Bottom puts it above
 									// (Far).
-									titleY = (float)MathRoutines.rblfn(constantLine.rbkqf.rbqes(constantLine.m_dValue, segmentTop, segmentHeight));
+									titleY = (float)MathRoutines.rblfn(constantLine.m_axisY.rbqes(constantLine.m_dValue, segmentTop, segmentHeight));
 									if (lineTitle.m_enumVertAlign == AlignmentVertical.Top)
 									{
 										vertAlignment = Alignment.Near;
@@ -474,13 +474,13 @@ namespace ElvaRo.WPF.Charting
 									// A locked automatic position is stored in axis values and
 									// converted to pixels on each draw, so it follows zooming and
 									// panning. The result is truncated to whole pixels.
-									pointFloat.X = (int)seriesBaseXY.rbkqe.rblxx(borderedFilledTitle.rbnav.rbejo, false, (tawdw)null);
-									pointFloat.Y = (int)seriesBaseXY.rbkqf.rbqes(borderedFilledTitle.rbnav.rbejp, segmentTop, segmentHeight);
+									pointFloat.X = (int)seriesBaseXY.m_axisX.ValueToCoordPx(borderedFilledTitle.rbnav.rbejo, false, (AxisRange)null);
+									pointFloat.Y = (int)seriesBaseXY.m_axisY.rbqes(borderedFilledTitle.rbnav.rbejp, segmentTop, segmentHeight);
 									horizAlignment = Alignment.Center;
 									vertAlignment = Alignment.Center;
 								}
 								global::ElvaRo.RenderingDefinitions.BatchTextDrawItem titleRect = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(seriesBaseXY, borderedFilledTitle, borderedFilledTitle.m_strTitleText, pointFloat.ToRenderingType(), titleFont, borderedFilledTitle.m_color, (global::ElvaRo.RenderingDefinitions.Alignment)horizAlignment, (global::ElvaRo.RenderingDefinitions.Alignment)vertAlignment, borderedFilledTitle.m_dAngle, ref borderedFilledTitle.rbgwz);
-								titleRect.rbgxg = this.rbjbe(borderedFilledTitle.m_strTitleText, titleFont);
+								titleRect.m_rectFTextMeasured = this.rbjbe(borderedFilledTitle.m_strTitleText, titleFont);
 								PointFloat alignmentPoint = rbjol(titleRect, this.rbjbe);
 								// rbjol gives the rectangle centre. The bounds are laid out around
 								// it using the scaled-font extent.
@@ -687,17 +687,17 @@ namespace ElvaRo.WPF.Charting
 				RectangleRD savedSegmentClip = this.rbjfx.rbhmu();
 				foreach (global::ElvaRo.RenderingDefinitions.BatchTextDrawItem segmentRect in segmentClippedRects)
 				{
-					SeriesXY.SeriesBaseXY rectSeries = segmentRect.rbgxh as SeriesXY.SeriesBaseXY;
+					SeriesXY.SeriesBaseXY rectSeries = segmentRect.m_objectRelated as SeriesXY.SeriesBaseXY;
 					if (rectSeries != null)
 					{
 						float top = this.m_viewXY.m_iMarginTop;
 						float height = (float)(this.rbixc - top - this.m_viewXY.m_iMarginBottom);
-						if (rectSeries.rbkqf != null)
+						if (rectSeries.m_axisY != null)
 						{
-							rectSeries.rbkqf.GetGraphSegmentTopAndHeight(out top, out height);
+							rectSeries.m_axisY.GetGraphSegmentTopAndHeight(out top, out height);
 						}
 						this.rbjfx.rbhmv(new RectangleRD(this.m_viewXY.rblup.X, top, this.m_viewXY.rblup.Width, height));
-						this.rbjfx.rbhms(segmentRect.rbgwy, segmentRect.rbgxd, segmentRect.rbgxj, segmentRect.rbgxe, segmentRect.rbgxf, segmentRect.rbgjr, segmentRect.m_color, segmentRect.m_dAngle, ref segmentRect.rbgxg);
+						this.rbjfx.rbhms(segmentRect.m_strText, segmentRect.m_pnLocation, segmentRect.m_pnAnchor, segmentRect.m_enumHorizontalAlign, segmentRect.m_enumVerticalAlign, segmentRect.m_font, segmentRect.m_color, segmentRect.m_dAngle, ref segmentRect.m_rectFTextMeasured);
 					}
 				}
 				this.rbjfx.rbhmv(savedSegmentClip);

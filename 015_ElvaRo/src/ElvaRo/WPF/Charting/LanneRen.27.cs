@@ -76,10 +76,10 @@ namespace ElvaRo.WPF.Charting
                 RectangleRD rdOver = new RectangleRD(this.rbjex + 1, flSegmentTop, this.rbjtp(), flSegmentHeight);
                 // When the marker's X axis has an active section rectangle, the clip is narrowed
                 // horizontally to that section, while the segment's vertical extent is kept.
-                if (eventMarker.rbkqe != null && eventMarker.rbkqe.rbqiv != null)
+                if (eventMarker.m_axisX != null && eventMarker.m_axisX.m_activeAxisRange != null)
                 {
-                    rdOver.X = eventMarker.rbkqe.rbqiv.rbkzt.Left;
-                    rdOver.Width = eventMarker.rbkqe.rbqiv.rbkzt.Width;
+                    rdOver.X = eventMarker.m_axisX.m_activeAxisRange.DrawRectangle.Left;
+                    rdOver.Width = eventMarker.m_axisX.m_activeAxisRange.DrawRectangle.Width;
                 }
                 rbjfx.rbhmv(rdOver);
                 rbjfx.rbhme(pointFiguresData, true);
@@ -110,17 +110,17 @@ namespace ElvaRo.WPF.Charting
             // section can narrow this further below.
             if (renderPass == 0)
             {
-                rectDefaultRenderArea = axisX.rbqim;
+                rectDefaultRenderArea = axisX.m_rectPrimaryRange;
             }
             else
             {
-                rectDefaultRenderArea = axisX.rbqin;
+                rectDefaultRenderArea = axisX.m_rectSecondaryRange;
             }
 
             // flag4 comes from rbqjp for this pass. It gates section clipping below, and so does
             // renderPass == 0; the single '&' evaluates both sides, which is harmless here because
             // both are plain booleans.
-            bool flag4 = axisX.rbqjp(renderPass);
+            bool flag4 = axisX.HasScaleBreaksInRange(renderPass);
             // A full-area rectangle figure. Together with the series clip figures it forms the
             // stencil for per-series clip areas.
             SceneRenderPointFiguresData pointFiguresData1 = rbjfx.rbhmq(rectDefaultRenderArea, 0.0, ColorRD.White, ColorRD.White, 0.0);
@@ -170,12 +170,12 @@ namespace ElvaRo.WPF.Charting
                 // already filtered on it. A series is drawn only if it is bound to this X axis,
                 // has a Y axis, and has a nonzero rbnyt.
                 if ( stockSeries.m_bVisible
-                    && stockSeries.rbkqe == axisX
-                    && stockSeries.rbkqf != null
+                    && stockSeries.m_axisX == axisX
+                    && stockSeries.m_axisY != null
                     && stockSeries.m_bBehindLineSeries == behindLineSeries && stockSeries.rbnyt != 0)
 				{
 					//Get AxisY index.
-					int iAxisYIndex = ( m_viewXY.m_listYAxes != null ? m_viewXY.m_listYAxes.IndexOf( stockSeries.rbkqf ) : -1 );
+					int iAxisYIndex = ( m_viewXY.m_listYAxes != null ? m_viewXY.m_listYAxes.IndexOf( stockSeries.m_axisY ) : -1 );
 					//Override AxisY index for layered Y axis layout.
 					if ( m_viewXY.m_axisLayout.m_YAxesLayout == YAxesLayout.Layered )
 					{
@@ -188,15 +188,15 @@ namespace ElvaRo.WPF.Charting
 					if ( iAxisYIndex >= 0 )
 					{
                         float m_flSegmentTopTemp, m_flSegmentHeightTemp;
-                        stockSeries.rbkqf.GetGraphSegmentTopAndHeight(out m_flSegmentTopTemp, out m_flSegmentHeightTemp);
+                        stockSeries.m_axisY.GetGraphSegmentTopAndHeight(out m_flSegmentTopTemp, out m_flSegmentHeightTemp);
                         RectangleRD rectInitialSerieGraphArea = rectDefaultRenderArea;
                         RectangleRD defaultRenderArea = rectDefaultRenderArea;
                         // In pass 0, the area is intersected with the current scroll section's
                         // rectangle. The rbqio range check guards the rbkze list index.
-                        if (renderPass == 0 & flag4 && 0 <= axisX.rbqio && axisX.rbqio < axisX.rbqir.rbkze.Count)
+                        if (renderPass == 0 & flag4 && 0 <= axisX.rbqio && axisX.rbqio < axisX.m_segments.ListVisibleRangePage0.Count)
                         {
-                            RectangleRD rgClip = axisX.rbqir.rbkze[axisX.rbqio].rbkzt;
-                            rgClip.rbgwu(defaultRenderArea);
+                            RectangleRD rgClip = axisX.m_segments.ListVisibleRangePage0[axisX.rbqio].DrawRectangle;
+                            rgClip.Intersect(defaultRenderArea);
                             defaultRenderArea = rgClip;
                         }
 
@@ -234,7 +234,7 @@ namespace ElvaRo.WPF.Charting
                                 {
                                     rectInitialSerieGraphArea = new RectangleRD(defaultRenderArea.Left, m_flSegmentTopTemp,
                                         defaultRenderArea.Width, m_flSegmentHeightTemp);
-                                    rectInitialSerieGraphArea.rbgwu(defaultRenderArea);
+                                    rectInitialSerieGraphArea.Intersect(defaultRenderArea);
                                     defaultRenderArea = rectInitialSerieGraphArea;
                                 }
                             }
@@ -411,7 +411,7 @@ namespace ElvaRo.WPF.Charting
                 yAxesLayout_temp = m_viewXY.m_axisLayout.m_YAxesLayout;
             }
 
-            RectangleRD defaultRenderArea = renderPass == 0 ? axisX.rbqim : axisX.rbqin;
+            RectangleRD defaultRenderArea = renderPass == 0 ? axisX.m_rectPrimaryRange : axisX.m_rectSecondaryRange;
             // rbjgb is set as the scissor before any series is drawn; each series then narrows it
             // to rdTemp.
             rbjfx.rbhmv(rbjgb);
@@ -443,9 +443,9 @@ namespace ElvaRo.WPF.Charting
                             {
                                 throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, Localization.GetString(78202), false);
                             }
-                            if (pointLineSeriesBase.rbkqe != null)
+                            if (pointLineSeriesBase.m_axisX != null)
                             {
-                                AxisY seriesAxisY = pointLineSeriesBase.rbkqf;
+                                AxisY seriesAxisY = pointLineSeriesBase.m_axisY;
                                 if (seriesAxisY != null)
                                 {
                                     RectangleRD rdTemp = defaultRenderArea;
@@ -460,16 +460,16 @@ namespace ElvaRo.WPF.Charting
                                             // then intersected with the pass area.
                                             RectangleRD rdSegment = new RectangleRD(m_viewXY.rblup.Left, m_flSegmentTopTemp,
                                                 m_viewXY.rblup.Width, m_flSegmentHeightTemp);
-                                            rdSegment.rbgwu(defaultRenderArea);
+                                            rdSegment.Intersect(defaultRenderArea);
                                             rdTemp = rdSegment;
                                         }
                                     }
                                     if (renderPass == 0)
                                     {
-                                        int count = axisX.rbqir.rbkze.Count;
+                                        int count = axisX.m_segments.ListVisibleRangePage0.Count;
                                         if (0 <= axisX.rbqio && axisX.rbqio < count)
                                         {
-                                            RenderAreaRect sectionArea = axisX.rbqir.rbkze[axisX.rbqio];
+                                            RenderAreaRect sectionArea = axisX.m_segments.ListVisibleRangePage0[axisX.rbqio];
                                             RectangleRD rgClip = sectionArea.rbkzt;
                                             // A series continuous over a scale break gets the
                                             // section clip widened by that break's gap, so the
@@ -480,14 +480,14 @@ namespace ElvaRo.WPF.Charting
                                             // the axis is reversed.
                                             if (pointLineSeriesBase.m_bContinuousOverScaleBreak && 0 <= sectionArea.rbkzs)
                                             {
-                                                float flGap = (float)axisX.rbqjd[sectionArea.rbkzs].m_dGap;
+                                                float flGap = (float)axisX.m_listScaleBreaks[sectionArea.rbkzs].m_dGap;
                                                 rgClip.Width += flGap;
                                                 if (axisX.m_bReversed)
                                                 {
                                                     rgClip.X -= flGap;
                                                 }
                                             }
-                                            rgClip.rbgwu(rdTemp);
+                                            rgClip.Intersect(rdTemp);
                                             rdTemp = rgClip;
                                         }
                                     }
@@ -552,7 +552,7 @@ namespace ElvaRo.WPF.Charting
 
                                         if (pointLineSeriesBase.m_bLineVisible && pointLineSeriesBase.rbflq > 0)
                                         {
-                                            bool m_bAxisIsVertical = axisX.rbqjp(renderPass);
+                                            bool m_bAxisIsVertical = axisX.HasScaleBreaksInRange(renderPass);
                                             double dLineStartXSave = pointLineSeriesBase.rbnuo;
                                             int iLineStartPointsIndexSave = pointLineSeriesBase.rbneh;
                                             // For freeform series, rbnhv is zeroed during line
@@ -757,11 +757,11 @@ namespace ElvaRo.WPF.Charting
             RectangleRD RenderArea5;
             if (sharedState.rbkmb == 0)
             {
-                RenderArea5 = axisX.rbqim;
+                RenderArea5 = axisX.m_rectPrimaryRange;
             }
             else
             {
-                RenderArea5 = axisX.rbqin;
+                RenderArea5 = axisX.m_rectSecondaryRange;
             }
             YAxesLayout yAxesLayout_temp = YAxesLayout.Layered;
             if (m_viewXY.m_axisLayout != null)
@@ -841,12 +841,12 @@ namespace ElvaRo.WPF.Charting
                     // data inside the current range.
                     if ( currSerie.rbncy >= 1 || currSerie.rbjxe( sharedState.rbkoa, sharedState.rbkob ))
                     {
-                        AxisY seriesAxisY = currSerie.rbkqf;
-                        if (seriesAxisY != null && currSerie.rbkqe != null)
+                        AxisY seriesAxisY = currSerie.m_axisY;
+                        if (seriesAxisY != null && currSerie.m_axisX != null)
                         {
                             //We assume that SerieYAxis belongs to the series we are rendering.
-                            RenderAreaRect rrectInitial = axisX.rbqir.rbkze[axisX.rbqio];
-                            int sectionCount = axisX.rbqir.rbkze.Count;
+                            RenderAreaRect rrectInitial = axisX.m_segments.ListVisibleRangePage0[axisX.rbqio];
+                            int sectionCount = axisX.m_segments.ListVisibleRangePage0.Count;
 
                             RectangleRD TempRect1 = RenderArea5;
                             // Per-series clip state is written only when rbncy exceeds 1; series
@@ -873,14 +873,14 @@ namespace ElvaRo.WPF.Charting
                                         {
                                             rdSegment = new RectangleRD(rrectInitial.rbkzt.X, flSegmentTopTemp, rrectInitial.rbkzt.Width, flSegmentHeightTemp);//if border is behind series, slices has to be visible too
                                         }
-                                        rdSegment.rbgwu(RenderArea5);
+                                        rdSegment.Intersect(RenderArea5);
                                         TempRect1 = rdSegment;
                                     }
                                 }
                                 if (sharedState.rbkmb == 0 && 0 <= axisX.rbqio && axisX.rbqio < sectionCount)
                                 {
                                     RectangleRD rgClip = rrectInitial.rbkzt;
-                                    rgClip.rbgwu(TempRect1);
+                                    rgClip.Intersect(TempRect1);
                                     TempRect1 = rgClip;
                                 }
 
@@ -924,8 +924,8 @@ namespace ElvaRo.WPF.Charting
                                     double d4temp = double.MaxValue;
                                     if (currSerie.m_eLimitYToSegment == LimitYToSegment.ClampToSegment)
                                     {
-                                        d3temp = currSerie.rbkqf.m_dMinimum;
-                                        d4temp = currSerie.rbkqf.m_dMaximum;
+                                        d3temp = currSerie.m_axisY.m_dMinimum;
+                                        d4temp = currSerie.m_axisY.m_dMaximum;
                                     }
                                     rbjft.rbgxy[iSeriesIndex, 0] = d3temp;
                                     rbjft.rbgxy[iSeriesIndex, 1] = d4temp;

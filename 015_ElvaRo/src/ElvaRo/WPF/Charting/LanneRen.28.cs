@@ -1,3 +1,4 @@
+using ElvaRo.Common.InternalExtensions;
 using System;
 using System.Collections.Generic;
 using System.Windows;
@@ -124,11 +125,11 @@ namespace ElvaRo.WPF.Charting
                             {
                                 // rbixa is incremented each time the blink color is applied.
                                 this.rbixa++;
-                                lineStyle.m_color = lineStyle.m_color.rbhbi(this.rbiwi, 50.0);
+                                lineStyle.m_color = lineStyle.m_color.CalculateGradient(this.rbiwi, 50.0);
                             }
                             else
                             {
-                                lineStyle.m_color = lineStyle.m_color.rbhbi(DefaultColors.rbipu.ToColorRD(), 50.0);
+                                lineStyle.m_color = lineStyle.m_color.CalculateGradient(DefaultColors.rbipu.ToColorRD(), 50.0);
                             }
                         }
                         // The style is disposed right after the primitive is built, so the
@@ -142,7 +143,7 @@ namespace ElvaRo.WPF.Charting
                         float halfThicknessY = errorBarSettings.m_iYThickness / 2f;
                         // On a reversed Y axis the plus and minus ends swap sides on screen, so
                         // the inset is negated to keep pulling the bar ends toward the point.
-                        if (series.rbkqf.m_bReversed)
+                        if (series.m_axisY.m_bReversed)
                         {
                             halfThicknessY = -halfThicknessY;
                         }
@@ -175,11 +176,11 @@ namespace ElvaRo.WPF.Charting
                             if (series.m_mouseHighlight == Highlight.Blink)
                             {
                                 this.rbixa++;
-                                lineStyle2.m_color = lineStyle2.m_color.rbhbi(this.rbiwi, 50.0);
+                                lineStyle2.m_color = lineStyle2.m_color.CalculateGradient(this.rbiwi, 50.0);
                             }
                             else
                             {
-                                lineStyle2.m_color = lineStyle2.m_color.rbhbi(DefaultColors.rbipu.ToColorRD(), 50.0);
+                                lineStyle2.m_color = lineStyle2.m_color.CalculateGradient(DefaultColors.rbipu.ToColorRD(), 50.0);
                             }
                         }
                         yErrorPrimitives.Add(this.rbjfx.rbhmo(yLines.ToRenderingType(), true, lineStyle2, true));
@@ -215,13 +216,13 @@ namespace ElvaRo.WPF.Charting
             {
                 throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, tawgm.rbqwg(78056), false);
             }
-            if (series.rbkqf == null || series.rbkqe == null)
+            if (series.m_axisY == null || series.m_axisX == null)
             {
                 return;
             }
             float top;
             float height;
-            series.rbkqf.GetGraphSegmentTopAndHeight(out top, out height);
+            series.m_axisY.GetGraphSegmentTopAndHeight(out top, out height);
             bool invalidResolverData = false;
             bool notTrackable = false;
             // This starts as an empty list, so series types with no marker list end up at the
@@ -283,7 +284,7 @@ namespace ElvaRo.WPF.Charting
             // axisX is null here and rbkqe was checked for null above, so this condition always
             // holds and rbjpp always fills in axisX, the offsets, the show area limits and the Z
             // value.
-            if (series.rbkqe != axisX)
+            if (series.m_axisX != axisX)
             {
                 this.GetSeriesAxisRange(series, minX, maxX, passIndex, ref clipTopOffset, ref left, ref right, out axisX, ref graphicsYShowAreaMinGraphically, ref graphicsYShowAreaMaxGraphically, out zGraphicsValue);
             }
@@ -344,11 +345,11 @@ namespace ElvaRo.WPF.Charting
             // flags.
             if (invalidResolverData)
             {
-                this.rbikp(MessageSeverity.Information, MessageType.InvalidSeriesResolverDataWithSeriesEventMarker, this, tawgm.rbqwg(77916), "", false, null);
+                this.OnChartMessage(MessageSeverity.Information, MessageType.InvalidSeriesResolverDataWithSeriesEventMarker, this, tawgm.rbqwg(77916), "", false, null);
             }
             if (notTrackable)
             {
-                this.rbikp(MessageSeverity.Information, MessageType.SeriesIsNotTrackable, this, tawgm.rbqwg(69537), "", false, null);
+                this.OnChartMessage(MessageSeverity.Information, MessageType.SeriesIsNotTrackable, this, tawgm.rbqwg(69537), "", false, null);
             }
         }
 
@@ -373,11 +374,11 @@ namespace ElvaRo.WPF.Charting
             // Pass 0 uses the rbqim rectangle of the axis and every other pass uses rbqin.
             if (passIndex == 0)
             {
-                graphRect = axisX.rbqim;
+                graphRect = axisX.m_rectPrimaryRange;
             }
             else
             {
-                graphRect = axisX.rbqin;
+                graphRect = axisX.m_rectSecondaryRange;
             }
             // When the view has no axis layout, the Layered layout is assumed.
             YAxesLayout yaxesLayout = YAxesLayout.Layered;
@@ -393,7 +394,7 @@ namespace ElvaRo.WPF.Charting
                 }
                 if (highLowSeriesBase.m_bVisible || drawHidden)
                 {
-                    if ((highLowSeriesBase.rbkqf != null) && (highLowSeriesBase.rbnuf == false))
+                    if ((highLowSeriesBase.m_axisY != null) && (highLowSeriesBase.rbnuf == false))
                     {
                         if (!highLowSeriesBase.AssignHighlightingToProperAxis(this.m_viewXY))
                         {
@@ -411,7 +412,7 @@ namespace ElvaRo.WPF.Charting
                         // valid Y axis is drawn whatever its position in the Y axis list. In other
                         // layouts a Y axis that is not in the list gives -1 and the series is
                         // skipped.
-                        int yAxisIndex = (this.m_viewXY.m_listYAxes != null) ? this.m_viewXY.m_listYAxes.IndexOf(highLowSeriesBase.rbkqf) : -1;
+                        int yAxisIndex = (this.m_viewXY.m_listYAxes != null) ? this.m_viewXY.m_listYAxes.IndexOf(highLowSeriesBase.m_axisY) : -1;
                         if (yaxesLayout == YAxesLayout.Layered)
                         {
                             yAxisIndex = 0;
@@ -419,7 +420,7 @@ namespace ElvaRo.WPF.Charting
                         if (yAxisIndex >= 0)
                         {
                             // The reversed flag is taken from rbkqe, not from rbkqf.
-                            bool isAxisReversed = highLowSeriesBase.rbkqe.m_bReversed;
+                            bool isAxisReversed = highLowSeriesBase.m_axisX.m_bReversed;
                             List<tawab> fillPrimitives = new List<tawab>();
                             List<tawab> reverseFillPrimitives = new List<tawab>();
                             List<tawab> lowLinePrimitives = new List<tawab>();
@@ -492,7 +493,7 @@ namespace ElvaRo.WPF.Charting
                             }
                             float top;
                             float height;
-                            highLowSeriesBase.rbkqf.GetGraphSegmentTopAndHeight(out top, out height);
+                            highLowSeriesBase.m_axisY.GetGraphSegmentTopAndHeight(out top, out height);
                             RectangleRD clipRect = graphRect;
                             // Clipping to the stack segment is used only for the Stacked and
                             // Segmented layouts. The segment rectangle is intersected with the
@@ -500,30 +501,30 @@ namespace ElvaRo.WPF.Charting
                             if (highLowSeriesBase.m_bLimitYToStackSegment && (yaxesLayout == YAxesLayout.Stacked || yaxesLayout == YAxesLayout.Segmented))
                             {
                                 RectangleRD segmentRect = new RectangleRD(graphRect.Left, top, graphRect.Width, height);
-                                segmentRect.rbgwu(graphRect);
+                                segmentRect.Intersect(graphRect);
                                 clipRect = segmentRect;
                             }
                             // When the current scale break segment index is valid, clipping to the
                             // scale break applies on pass 0 only, and it replaces the segment clip
                             // set above.
-                            if (passIndex == 0 && axisX.rbqjp(passIndex) && 0 <= axisX.rbqio && axisX.rbqio < axisX.rbqir.rbkze.Count)
+                            if (passIndex == 0 && axisX.HasScaleBreaksInRange(passIndex) && 0 <= axisX.rbqio && axisX.rbqio < axisX.m_segments.ListVisibleRangePage0.Count)
                             {
-                                tawdw scaleBreakSegment = axisX.rbqir.rbkze[axisX.rbqio];
-                                RectangleRD breakRect = scaleBreakSegment.rbkzt;
-                                if (highLowSeriesBase.m_bContinuousOverScaleBreak && 0 <= scaleBreakSegment.rbkzs)
+                                AxisRange scaleBreakSegment = axisX.m_segments.ListVisibleRangePage0[axisX.rbqio];
+                                RectangleRD breakRect = scaleBreakSegment.DrawRectangle;
+                                if (highLowSeriesBase.m_bContinuousOverScaleBreak && 0 <= scaleBreakSegment.ScaleBreakIndex)
                                 {
                                     // A series that runs on across a scale break has its clip
                                     // widened by the break gap. With width 200 and gap 10 the clip
                                     // becomes 210 wide; on a reversed X axis it also moves 10 to
                                     // the left, so the extra width lies on the other side.
-                                    float gap = (float)axisX.rbqjd[scaleBreakSegment.rbkzs].m_dGap;
+                                    float gap = (float)axisX.m_listScaleBreaks[scaleBreakSegment.ScaleBreakIndex].m_dGap;
                                     breakRect.Width += gap;
                                     if (axisX.m_bReversed)
                                     {
                                         breakRect.X -= gap;
                                     }
                                 }
-                                breakRect.rbgwu(graphRect);
+                                breakRect.Intersect(graphRect);
                                 clipRect = breakRect;
                             }
                             tawab clipAreaMask = null;
@@ -573,7 +574,7 @@ namespace ElvaRo.WPF.Charting
                                         {
                                             // The fill color replaces each primitive's brush
                                             // before the primitives are drawn under the mask.
-                                            fillPrimitive.rbhkm = new System.Drawing.SolidBrush(highLowSeriesBase.m_fill.m_color.rbhux());
+                                            fillPrimitive.rbhkm = new System.Drawing.SolidBrush(highLowSeriesBase.m_fill.m_color.ToWinFormsColor());
                                         }
                                         this.rbjfx.rbhme(fillPrimitives);
                                     }
@@ -616,7 +617,7 @@ namespace ElvaRo.WPF.Charting
                                         this.rbjfx.rbhmv(clipRect);
                                         foreach (tawab reverseFillPrimitive in reverseFillPrimitives)
                                         {
-                                            reverseFillPrimitive.rbhkm = new System.Drawing.SolidBrush(highLowSeriesBase.m_fillReverse.m_color.rbhux());
+                                            reverseFillPrimitive.rbhkm = new System.Drawing.SolidBrush(highLowSeriesBase.m_fillReverse.m_color.ToWinFormsColor());
                                         }
                                         this.rbjfx.rbhme(reverseFillPrimitives);
                                     }
@@ -712,7 +713,7 @@ namespace ElvaRo.WPF.Charting
             {
                 // minY and the height are cut to whole pixels before the band is filled.
                 RectangleRD limitRect = new RectangleRD((float)left, (float)((int)minY), (float)(right - left), (float)((int)limitHeight));
-                if (series.rbkqf.m_bReversed ^ reverseFill)
+                if (series.m_axisY.m_bReversed ^ reverseFill)
                 {
                     this.RenderFill(limitRect, series.m_fillReverse, false);
                 }
@@ -731,7 +732,7 @@ namespace ElvaRo.WPF.Charting
                     this.RenderFill(this.m_viewXY.rbluo, fill, false);
                     fill.Dispose();
                 }
-                if (series.rbkqf.m_bReversed)
+                if (series.m_axisY.m_bReversed)
                 {
                     // The bands above and below the limits overlap the limit line by half a pixel,
                     // so no gap shows. On a reversed Y axis the high band runs down to the bottom
@@ -748,7 +749,7 @@ namespace ElvaRo.WPF.Charting
             {
                 // Without limits, the whole graph area gets one fill and no outer bands.
                 RectangleRD areaRect = new RectangleRD((float)left, (float)top, (float)(right - left), (float)(bottom - top));
-                if (series.rbkqf.m_bReversed ^ reverseFill)
+                if (series.m_axisY.m_bReversed ^ reverseFill)
                 {
                     this.RenderFill(areaRect, series.m_fillReverse, false);
                     return;

@@ -24,7 +24,7 @@ namespace ElvaRo.WPF.Charting
     {
         //--------------------------------------------------------------------
         //area DrawMisc
-        private void DrawBarSeries(ElvaRo.WPF.Charting.Axes.AxisX axisX, RectangleRD rectGraph, tawdw range = default(tawdw))
+        private void DrawBarSeries(ElvaRo.WPF.Charting.Axes.AxisX axisX, RectangleRD rectGraph, AxisRange range = default(AxisRange))
         {
             float segmentTop = 0f;
             float segmentHeight = 0f;
@@ -35,8 +35,8 @@ namespace ElvaRo.WPF.Charting
             // minimum and maximum.
             if (range != null)
             {
-                minimum = range.rbgqo;
-                maximum = range.rbgqp;
+                minimum = range.Minimum;
+                maximum = range.Maximum;
             }
             int yAxisCount = ((m_viewXY.m_listYAxes != null) ?
                 m_viewXY.m_listYAxes.Count : 0);
@@ -78,14 +78,14 @@ namespace ElvaRo.WPF.Charting
                             }
                             // Only series bound to this X axis, and then to the current Y axis,
                             // are collected. Series on other axes wait for their own pass.
-                            if (barSeries.rbkqe == axisX)
+                            if (barSeries.m_axisX == axisX)
                             {
                                 if (!m_viewXY.rblyu(barSeries))
                                 {
                                     throw new ChartException(
                                         this, MessageType.InvalidAxisIndexForSeries, tawgm.rbqwg(69134), false);
                                 }
-                                if (barSeries.rbkqf == axisY)
+                                if (barSeries.m_axisY == axisY)
                                 {
                                     barSeries.rbnxy(ref noValues);
                                     if (!noValues)
@@ -185,7 +185,7 @@ namespace ElvaRo.WPF.Charting
                         }
                         // The shadow uses one solid colour for all its rectangles.
                         tawab shadowColorDX = rbjfx.rbhmz(arectShadow, seriesShadow.m_shadow.m_color,
-                            seriesShadow.m_shadow.m_color, tavvs.rbfla, 0.0f, seriesShadow.m_shadow.m_color);
+                            seriesShadow.m_shadow.m_color, ElvaRo.RenderingDefinitions.Direction.None, 0.0f, seriesShadow.m_shadow.m_color);
                         // Limiting to the stack segment only matters for stacked or segmented Y
                         // layouts. With layered axes, the whole graph rectangle is used.
                         if (seriesShadow.m_bLimitYToStackSegment)
@@ -196,7 +196,7 @@ namespace ElvaRo.WPF.Charting
                                 // the full graph width. rbgwu is then applied to it with the graph
                                 // rectangle.
                                 RectangleRD rectYAxis = new RectangleRD(rectGraph.Left, segmentTop, rectGraph.Width, segmentHeight);
-                                rectYAxis.rbgwu(rectGraph);
+                                rectYAxis.Intersect(rectGraph);
                                 if (clipFirst)
                                 {
                                     rbjfx.rbhmv(rectYAxis);
@@ -341,11 +341,11 @@ namespace ElvaRo.WPF.Charting
                                         // texture colour is blended 50 with rbiwi. Simple mode
                                         // blends them with DefaultColors.rbipu instead.
                                         seriesBar.rbncd.rbkzy[fillIndex].m_color =
-                                            fillColorOriginal.rbhbi(rbiwi, 50.0);
+                                            fillColorOriginal.CalculateGradient(rbiwi, 50.0);
                                         seriesBar.rbncd.rbkzy[fillIndex].rbive =
-                                            gradientColor2_original.rbhbi(rbiwi, 50.0);
+                                            gradientColor2_original.CalculateGradient(rbiwi, 50.0);
                                         seriesBar.rbncd.rbkzy[fillIndex].m_bitmapFill.rbijz =
-                                            textureColor.rbhbi(rbiwi, 50.0);
+                                            textureColor.CalculateGradient(rbiwi, 50.0);
                                         seriesBar.rbncd.rbkzy[fillIndex].m_enumGradientFillType = gradientFillTypeOriginal;
                                     }
                                 }
@@ -354,11 +354,11 @@ namespace ElvaRo.WPF.Charting
                                     for (int fillIndex = 0; fillIndex < fillCount; fillIndex++)
                                     {
                                         seriesBar.rbncd.rbkzy[fillIndex].m_color =
-                                            fillColorOriginal.rbhbi(global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.rbipu), 50.0);
+                                            fillColorOriginal.CalculateGradient(global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.rbipu), 50.0);
                                         seriesBar.rbncd.rbkzy[fillIndex].rbive =
-                                            gradientColor2_original.rbhbi(global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.rbipu), 50.0);
+                                            gradientColor2_original.CalculateGradient(global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.rbipu), 50.0);
                                         seriesBar.rbncd.rbkzy[fillIndex].m_bitmapFill.rbijz =
-                                            textureColor.rbhbi(global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.rbipu), 50.0);
+                                            textureColor.CalculateGradient(global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.rbipu), 50.0);
                                         seriesBar.rbncd.rbkzy[fillIndex].m_enumGradientFillType = gradientFillTypeOriginal;
                                     }
                                 }
@@ -396,7 +396,7 @@ namespace ElvaRo.WPF.Charting
                                         enumYAxesLayout == YAxesLayout.Segmented)
                                     {
                                         RectangleRD rectYAxis = new RectangleRD(rectGraph.Left, segmentTop, rectGraph.Width, segmentHeight);
-                                        rectYAxis.rbgwu(rectGraph);
+                                        rectYAxis.Intersect(rectGraph);
                                         if (clipFirst)
                                         {
                                             rbjfx.rbhmv(rectYAxis);
@@ -559,13 +559,13 @@ namespace ElvaRo.WPF.Charting
                                     || m_viewXY.m_barViewOptions.m_enumStacking == BarsStacking.Stack)
                                 {
                                     if (seriesBar.m_labelStyle.m_enumVertAlign == BarsTitleVerticalAlign.BarTop
-                                        && !seriesBar.rbkqf.m_bReversed && 0 <= value
+                                        && !seriesBar.m_axisY.m_bReversed && 0 <= value
                                         || seriesBar.m_labelStyle.m_enumVertAlign == BarsTitleVerticalAlign.BarTop
-                                        && seriesBar.rbkqf.m_bReversed && value < 0
+                                        && seriesBar.m_axisY.m_bReversed && value < 0
                                         || seriesBar.m_labelStyle.m_enumVertAlign == BarsTitleVerticalAlign.BarBottom
-                                        && seriesBar.rbkqf.m_bReversed && 0 <= value
+                                        && seriesBar.m_axisY.m_bReversed && 0 <= value
                                         || seriesBar.m_labelStyle.m_enumVertAlign == BarsTitleVerticalAlign.BarBottom
-                                         && !seriesBar.rbkqf.m_bReversed && value < 0)
+                                         && !seriesBar.m_axisY.m_bReversed && value < 0)
                                     {
                                         labelAtBarTop = true;
                                     }
@@ -575,8 +575,8 @@ namespace ElvaRo.WPF.Charting
                                     // In the other stacking modes only the alignment and axis
                                     // reversal matter. The value's sign is ignored.
                                     labelAtBarTop = ((seriesBar.m_labelStyle.m_enumVertAlign == BarsTitleVerticalAlign.BarTop
-                                        && !seriesBar.rbkqf.m_bReversed) || (seriesBar.m_labelStyle.m_enumVertAlign ==
-                                        BarsTitleVerticalAlign.BarBottom && seriesBar.rbkqf.m_bReversed));
+                                        && !seriesBar.m_axisY.m_bReversed) || (seriesBar.m_labelStyle.m_enumVertAlign ==
+                                        BarsTitleVerticalAlign.BarBottom && seriesBar.m_axisY.m_bReversed));
                                 }
                                 // Bar-edge labels are deferred until every bar in this axis is
                                 // drawn, except in overlay mode. Centre and segment labels never
@@ -762,7 +762,7 @@ namespace ElvaRo.WPF.Charting
                                 (global::ElvaRo.RenderingDefinitions.Alignment)alignHorizontal, (global::ElvaRo.RenderingDefinitions.Alignment)alignVertical,
                                 seriesBar.m_labelStyle.m_dAngle,
                                 ref seriesBar.m_labelStyle.rbgwz);
-                            cachedDrawNormal.rbgxg =
+                            cachedDrawNormal.m_rectFTextMeasured =
                                 rbjbe(
                                     seriesBar.m_aValues[valueIndex].Text, style);
                             // rbjol gives the label's centre. The bounding rectangle is centred on
@@ -802,7 +802,7 @@ namespace ElvaRo.WPF.Charting
                                             RectangleRD rectYAxis =
                                                 new RectangleRD(rectGraph.Left,
                                                 segmentTop, rectGraph.Width, segmentHeight);
-                                            rectYAxis.rbgwu(ore1Positional);
+                                            rectYAxis.Intersect(ore1Positional);
                                             rbjfx.rbhmv(rectYAxis);
                                         }
                                         else
@@ -849,7 +849,7 @@ namespace ElvaRo.WPF.Charting
                                         RectangleRD rectYAxis =
                                             new RectangleRD(rectGraph.Left,
                                             segmentTop, rectGraph.Width, segmentHeight);
-                                        rectYAxis.rbgwu(rectGraph);
+                                        rectYAxis.Intersect(rectGraph);
                                         rbjfx.rbhmv(rectYAxis);
                                     }
                                     else if (seriesBar.m_labelStyle.m_bOutside)
@@ -919,7 +919,7 @@ namespace ElvaRo.WPF.Charting
                                 RectangleRD rectYAxis =
                                     new RectangleRD(rectGraph.Left,
                                     segmentTop, rectGraph.Width, segmentHeight);
-                                rectYAxis.rbgwu(ore1Positional);
+                                rectYAxis.Intersect(ore1Positional);
                                 rbjfx.rbhmv(rectYAxis);
                             }
                             else
@@ -931,7 +931,7 @@ namespace ElvaRo.WPF.Charting
                         {
                             rbjfx.rbhmv(ore1Positional);
                         }
-                        global::ElvaRo.RenderingEngine.DrawData.rbgkz(clipGeometry);
+                        global::ElvaRo.RenderingEngine.DrawData.Dispose(clipGeometry);
                         rbkbs(ore1Positional,
                             new PointFloat(0.5f, 0.5f),
                             seriesDeferred.m_labelStyle.m_fill,
@@ -953,7 +953,7 @@ namespace ElvaRo.WPF.Charting
                                 RectangleRD rectYAxis =
                                     new RectangleRD(rectGraph.Left,
                                     segmentTop, rectGraph.Width, segmentHeight);
-                                rectYAxis.rbgwu(rectGraph);
+                                rectYAxis.Intersect(rectGraph);
                                 rbjfx.rbhmv(rectYAxis);
                             }
                             else

@@ -316,7 +316,7 @@ namespace ElvaRo.WPF.Charting
                                     global::ElvaRo.RenderingDefinitions.BatchTextDrawItem titleItem = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(legendBox, null, titleText, new ElvaRo.RenderingDefinitions.PointFloat(titleX, titleY), legendBox.rblrr.rbkxi, legendBox.rblrq, global::ElvaRo.RenderingDefinitions.Alignment.rbgfo, global::ElvaRo.RenderingDefinitions.Alignment.rbgfo, 0.0, ref texts[textIndex].rbgwz);
                                     // The measured size is stored on the item even when the text
                                     // was shortened.
-                                    titleItem.rbgxg = textSize;
+                                    titleItem.m_rectFTextMeasured = textSize;
                                     textItems.Add(titleItem);
                                 }
                             }

@@ -177,7 +177,7 @@ namespace ElvaRo.WPF.Charting
                                     new ElvaRo.RenderingDefinitions.PointFloat(left + unitsX, top + unitsY),
                                     unitsFont, legendBox.rbliw, global::ElvaRo.RenderingDefinitions.Alignment.rbgfo, global::ElvaRo.RenderingDefinitions.Alignment.rbgfo, 0.0,
                                     ref textItems[textItems.Count - 1].rbgwz);
-                        entry.rbgxg = rbjbe(unitsLine, unitsFont);
+                        entry.m_rectFTextMeasured = rbjbe(unitsLine, unitsFont);
                         textEntries.Add(entry);
                         unitsY += unitsLineHeight;
                     }
@@ -319,7 +319,7 @@ namespace ElvaRo.WPF.Charting
                                     new ElvaRo.RenderingDefinitions.PointFloat(left + unitsX, top + unitsY), unitsFont,
                                     legendBox.rbliw, global::ElvaRo.RenderingDefinitions.Alignment.rbgfo, global::ElvaRo.RenderingDefinitions.Alignment.rbgfo, 0.0,
                                     ref textItems[textItems.Count - 1].rbgwz);
-                        entry.rbgxg = rbjbe(unitsLine, unitsFont);
+                        entry.m_rectFTextMeasured = rbjbe(unitsLine, unitsFont);
                         textEntries.Add(entry);
                         unitsY -= unitsLineHeight;
                     }
@@ -476,7 +476,7 @@ namespace ElvaRo.WPF.Charting
                 global::ElvaRo.RenderingDefinitions.BatchTextDrawItem entry = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(surfaces, null, labelText, new ElvaRo.RenderingDefinitions.PointFloat(labelX, labelY),
                     labelFont, labelColor,
                     global::ElvaRo.RenderingDefinitions.Alignment.rbgfo, global::ElvaRo.RenderingDefinitions.Alignment.rbgfo, 0.0, ref textItems[textItems.Count - 1].rbgwz);
-                entry.rbgxg = rbjbe(labelText, labelFont);
+                entry.m_rectFTextMeasured = rbjbe(labelText, labelFont);
                 textEntries.Add(entry);
             }
             offsetX += segmentWidth;
@@ -589,7 +589,7 @@ namespace ElvaRo.WPF.Charting
                             labelFont, labelColor,
                             global::ElvaRo.RenderingDefinitions.Alignment.rbgfo, global::ElvaRo.RenderingDefinitions.Alignment.rbgfo,
                             0.0, ref textItems[textItems.Count - 1].rbgwz);
-                        entry.rbgxg = rbjbe(labelText, labelFont);
+                        entry.m_rectFTextMeasured = rbjbe(labelText, labelFont);
                         textEntries.Add(entry);
                     }
                 }
@@ -610,7 +610,7 @@ namespace ElvaRo.WPF.Charting
                                 new ElvaRo.RenderingDefinitions.PointFloat(labelX, labelY), labelFont, labelColor,
                                 global::ElvaRo.RenderingDefinitions.Alignment.rbgfo, global::ElvaRo.RenderingDefinitions.Alignment.rbgfo, 0.0,
                                 ref textItems[textItems.Count - 1].rbgwz);
-                            entry.rbgxg = rbjbe(labelText, labelFont);
+                            entry.m_rectFTextMeasured = rbjbe(labelText, labelFont);
                             textEntries.Add(entry);
                         }
                     }
@@ -630,7 +630,7 @@ namespace ElvaRo.WPF.Charting
                     offsetY + labelSpacing + scaleThickness + doubleBorder),
                     labelFont, labelColor,
                     global::ElvaRo.RenderingDefinitions.Alignment.rbgfo, global::ElvaRo.RenderingDefinitions.Alignment.rbgfo, 0.0, ref textItems[textItems.Count - 1].rbgwz);
-                lastEntry.rbgxg = rbjbe(labelText, labelFont);
+                lastEntry.m_rectFTextMeasured = rbjbe(labelText, labelFont);
                 textEntries.Add(lastEntry);
             }
             // Separators are drawn only after all bands, so they lie on top of the fills. Their
@@ -662,7 +662,7 @@ namespace ElvaRo.WPF.Charting
                 borderLine.m_dWidth = borderWidth;
                 borderLine.m_enumPattern = LinePattern.Solid;
                 borderLine.m_enumAntiAliasing = LineAntialias.None;
-                borderLine.rbkpg = tavwd.rbgtu;
+                borderLine.rbkpg = ElvaRo.RenderingDefinitions.LineJointMitering.Mitered;
                 RectangleRD savedClip = rbjfx.rbhmu();
                 rbjfx.rbhmv(clipRect);
                 // The top and bottom segments are extended by another half width at both ends so

@@ -46,7 +46,7 @@ namespace ElvaRo.WPF.Charting
                         var tempLineStyle = pls.m_lineStyle.rbkpg;
 
                         // Temporarily disable anti-aliasing BECAUSE there are problems with LineJoin and odd line width, when line is horizontal
-                        pls.m_lineStyle.rbkpg = tavwd.rbgtu;
+                        pls.m_lineStyle.rbkpg = ElvaRo.RenderingDefinitions.LineJointMitering.Mitered;
 
                         // Allocate path template representing legend item line
                         var aLineLegendItemPath = rbjfx.rbhnl(iIconWidth, new[]
@@ -157,7 +157,7 @@ namespace ElvaRo.WPF.Charting
                         style.Pattern = LinePattern.Solid;
                         style.Color = (System.Windows.Media.Color)block.m_color;
                         style.AntiAliasing = LineAntialias.Normal;
-                        style.rbkpg = tavwd.rbgtu;
+                        style.rbkpg = ElvaRo.RenderingDefinitions.LineJointMitering.Mitered;
                         var icon = rbjfx.rbhnl(iIconWidth, new[]
                         {
                             new PointFloat(iIconX,               iIconY),
@@ -181,7 +181,7 @@ namespace ElvaRo.WPF.Charting
                     var iLines = series as ElvaRo.WPF.Charting.SeriesXY.LineCollection;
                     var tempLineStyle = iLines.m_lineStyle.rbkpg;
                     // Temporarily disable anti-aliasing BECAUSE there are problems with LineJoin and odd line width, when line is horizontal
-                    iLines.m_lineStyle.rbkpg = tavwd.rbgtu;
+                    iLines.m_lineStyle.rbkpg = ElvaRo.RenderingDefinitions.LineJointMitering.Mitered;
 
                     // Allocate path template representing legend item line
                     var aLinesLegendItemPath = rbjfx.rbhnl(iIconWidth, new[]
@@ -208,7 +208,7 @@ namespace ElvaRo.WPF.Charting
                     var tempLineStyle = iLines.m_lineStyle.rbkpg;
 
                     // Temporarily disable anti-aliasing BECAUSE there are problems with LineJoin and odd line width, when line is horizontal
-                    iLines.m_lineStyle.rbkpg = tavwd.rbgtu;
+                    iLines.m_lineStyle.rbkpg = ElvaRo.RenderingDefinitions.LineJointMitering.Mitered;
                     float tempLineWidth = (float)iLines.m_lineStyle.m_dWidth;
                     // The icon line is a quarter of the icon height, using integer division: 16
                     // gives 4, and 3 gives 0.
@@ -468,7 +468,7 @@ namespace ElvaRo.WPF.Charting
                         if (iHighLow.m_bLineVisibleLow && series is ElvaRo.WPF.Charting.SeriesXY.HighLowSeries)
                         {
                             var tempLineStyle = iHighLow.m_lineStyleLow.rbkpg;
-                            iHighLow.m_lineStyleLow.rbkpg = tavwd.rbgtu; // Disable antialiasing - seems to help preventing artifacts
+                            iHighLow.m_lineStyleLow.rbkpg = ElvaRo.RenderingDefinitions.LineJointMitering.Mitered; // Disable antialiasing - seems to help preventing artifacts
 
                             var tempLineWidth = (float)iHighLow.m_lineStyleLow.m_dWidth;
                             // Lines wider than 2 are capped at 2 in the icon. The original width
@@ -494,7 +494,7 @@ namespace ElvaRo.WPF.Charting
                             {
                                 iHighLow.m_lineStyle.m_dWidth = 2;
                             }
-                            iHighLow.m_lineStyle.rbkpg = tavwd.rbgtu; // Disable antialiasing - seems to help preventing artifacts
+                            iHighLow.m_lineStyle.rbkpg = ElvaRo.RenderingDefinitions.LineJointMitering.Mitered; // Disable antialiasing - seems to help preventing artifacts
 
                             var lPath = rbjfx.rbhmo(
                                     new[]{new PointFloat(x1,y2),new PointFloat(x2,y1),new PointFloat(x3,y3),
@@ -640,7 +640,7 @@ namespace ElvaRo.WPF.Charting
                         if (iPolygon.m_bBorderVisible)
                         {
                             var tempLineStyle = iPolygon.m_lineStyle.rbkpg;
-                            iPolygon.m_lineStyle.rbkpg = tavwd.rbgtu; // Disable antialiasing - seems to help preventing artifacts
+                            iPolygon.m_lineStyle.rbkpg = ElvaRo.RenderingDefinitions.LineJointMitering.Mitered; // Disable antialiasing - seems to help preventing artifacts
 
                             var tempLineWidth = (float)iPolygon.m_lineStyle.m_dWidth;
                             if (tempLineWidth > 2)

@@ -33,7 +33,7 @@ namespace ElvaRo.WPF.Charting
         {
             LegendBoxSurfaces scale = rbjjn(legendBox);
             var labelColor = legendBox.rbliv;
-            var labelFont = tawak.rbhtx(legendBox.rbljr);
+            var labelFont = ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDSharedFont(legendBox.rbljr);
             var sizeDoubleXy = scale.m_sizeGrid;
             var num1 = (float)position.Y + labelGap;
             var num2 = 0.0f;
@@ -388,7 +388,7 @@ namespace ElvaRo.WPF.Charting
             m_rd.SetClipRect(rect1);
             // Corner points are pushed out by half the border width along the horizontal edges so
             // the thick strokes close the corners without gaps.
-            var figParam = m_rd.rbqyq(new PointFloat[]
+            var figParam = m_rd.MakeLineDrawData(new PointFloat[]
                 {
                     new PointFloat(num22 - iBorderWidth / 2f, num21),
                     new PointFloat(num23 + iBorderWidth / 2f, num21),
@@ -398,10 +398,10 @@ namespace ElvaRo.WPF.Charting
                     new PointFloat(num23 + iBorderWidth / 2f, num24),
                     new PointFloat(num22, num24),
                     new PointFloat(num22, num21)
-                }, true, iBorderWidth, tavvz.rbgsl, 1,
-                tavwa.rbfla, scale.rblms.rbhbh(), tavwd.rbgtu, true, false, true);
-            m_rd.rbhme(figParam);
-            global::ElvaRo.RenderingEngine.DrawData.rbgkz(figParam);
+                }, true, iBorderWidth, ElvaRo.RenderingDefinitions.LinePattern.Solid, 1,
+                ElvaRo.RenderingDefinitions.LineAntialias.None, scale.rblms.rbhbh(), ElvaRo.RenderingDefinitions.LineJointMitering.Mitered, true, false, true);
+            m_rd.DrawWithDrawData(figParam);
+            global::ElvaRo.RenderingEngine.DrawData.Dispose(figParam);
             m_rd.SetClipRect(rectangleRd5);
         }
 

@@ -1,3 +1,4 @@
+using ElvaRo.Common.InternalExtensions;
 using System;
 using System.Windows;
 using System.Collections.Generic;
@@ -147,8 +148,8 @@ namespace ElvaRo.WPF.Charting
 				backgroundColor2 = ElvaRo.RenderingDefinitions.ColorRD.SteelBlue;
 				// Derived from the two background colors through rbhbi, with 10 and 30. The
 				// results go to the graph fill of the XY, polar and Smith views, not to a title.
-				titleColor = backgroundColor.rbhbi(backgroundColor2, 10);
-				borderColor = backgroundColor.rbhbi(backgroundColor2, 30);
+				titleColor = backgroundColor.CalculateGradient(backgroundColor2, 10);
+				borderColor = backgroundColor.CalculateGradient(backgroundColor2, 30);
 				axisColor = ElvaRo.RenderingDefinitions.ColorRD.White;
 				axisTextColor = ElvaRo.RenderingDefinitions.ColorRD.DarkBlue;
 				borderColor2 = ElvaRo.RenderingDefinitions.ColorRD.RoyalBlue;
@@ -206,8 +207,8 @@ namespace ElvaRo.WPF.Charting
 				backgroundColor2 = ElvaRo.RenderingDefinitions.ColorRD.FromArgb(210, 210, 210);
 				// The rbhbi call runs on White, and backgroundColor is also White. The title color
 				// is therefore a blend of White with itself.
-				titleColor = ElvaRo.RenderingDefinitions.ColorRD.White.rbhbi(backgroundColor, 10);
-				borderColor = ElvaRo.RenderingDefinitions.ColorRD.White.rbhbi(backgroundColor2, 50);
+				titleColor = ElvaRo.RenderingDefinitions.ColorRD.White.CalculateGradient(backgroundColor, 10);
+				borderColor = ElvaRo.RenderingDefinitions.ColorRD.White.CalculateGradient(backgroundColor2, 50);
 				axisColor = ElvaRo.RenderingDefinitions.ColorRD.DarkGray;
 				axisTextColor = ElvaRo.RenderingDefinitions.ColorRD.DimGray;
 				borderColor2 = ElvaRo.RenderingDefinitions.ColorRD.DarkGray;
@@ -363,11 +364,11 @@ namespace ElvaRo.WPF.Charting
 				{
 					if (useLowOpacityLines)
 					{
-						item.m_lineStyle.SetColor(custom[i % custom.Length].rbhbi(buttonSymbolColor, 50).rbhuy());
+						item.m_lineStyle.SetColor(custom[i % custom.Length].CalculateGradient(buttonSymbolColor, 50).ToPlatColor());
 					}
 					else
 					{
-						item.m_lineStyle.SetColor(custom[i % custom.Length].rbhuy());
+						item.m_lineStyle.SetColor(custom[i % custom.Length].ToPlatColor());
 					}
 					i++;
 				}
@@ -378,11 +379,11 @@ namespace ElvaRo.WPF.Charting
 				{
 					if (useLowOpacityLines)
 					{
-						item.Color = custom[i % custom.Length].rbhbi(buttonSymbolColor, 50).rbhuy();
+						item.Color = custom[i % custom.Length].CalculateGradient(buttonSymbolColor, 50).ToPlatColor();
 					}
 					else
 					{
-						item.Color = custom[i % custom.Length].rbhuy();
+						item.Color = custom[i % custom.Length].ToPlatColor();
 					}
 					i++;
 				}
@@ -391,11 +392,11 @@ namespace ElvaRo.WPF.Charting
 				{
 					if (useLowOpacityLines)
 					{
-						item.m_lineStyle.SetColor(custom[i % custom.Length].rbhbi(buttonSymbolColor, 50).rbhuy());
+						item.m_lineStyle.SetColor(custom[i % custom.Length].CalculateGradient(buttonSymbolColor, 50).ToPlatColor());
 					}
 					else
 					{
-						item.m_lineStyle.SetColor(custom[i % custom.Length].rbhuy());
+						item.m_lineStyle.SetColor(custom[i % custom.Length].ToPlatColor());
 					}
 					i++;
 				}
@@ -408,14 +409,14 @@ namespace ElvaRo.WPF.Charting
 						// derived from the stored line color: blended 20 with Black for the base
 						// and 40 with White for the gradient. This means SetColor must run before
 						// those two lines.
-						item.m_lineStyle.SetColor((Color)custom[i % custom.Length].rbhbi(buttonSymbolColor, 50));
+						item.m_lineStyle.SetColor((Color)custom[i % custom.Length].CalculateGradient(buttonSymbolColor, 50));
 					}
 					else
 					{
 						item.m_lineStyle.SetColor((Color)custom[i % custom.Length]);
 					}
-					ChartTools.SetColorAndUpdateColorWPF(ref item.m_fill.m_color, item.m_lineStyle.m_color.rbhbi(ElvaRo.RenderingDefinitions.ColorRD.Black, 20), ref item.m_fill.m_colorUI);
-					ChartTools.SetColorAndUpdateColorWPF(ref item.m_fill.rbive, item.m_lineStyle.m_color.rbhbi(ElvaRo.RenderingDefinitions.ColorRD.White, 40), ref item.m_fill.m_colorGradientUI);
+					ChartTools.SetColorAndUpdateColorWPF(ref item.m_fill.m_color, item.m_lineStyle.m_color.CalculateGradient(ElvaRo.RenderingDefinitions.ColorRD.Black, 20), ref item.m_fill.m_colorUI);
+					ChartTools.SetColorAndUpdateColorWPF(ref item.m_fill.rbive, item.m_lineStyle.m_color.CalculateGradient(ElvaRo.RenderingDefinitions.ColorRD.White, 40), ref item.m_fill.m_colorGradientUI);
 					i++;
 				}
 				i = 0;
@@ -428,13 +429,13 @@ namespace ElvaRo.WPF.Charting
 							// Bars get no line color. The palette color, blended 50 first when
 							// useLowOpacityLines is set, is blended 20 with Black for the fill and
 							// 40 with White for the gradient.
-							ChartTools.SetColorAndUpdateColorWPF(ref item.m_fill.m_color, custom[i % custom.Length].rbhbi(buttonSymbolColor, 50).rbhbi(ElvaRo.RenderingDefinitions.ColorRD.Black, 20), ref item.m_fill.m_colorUI);
-							ChartTools.SetColorAndUpdateColorWPF(ref item.m_fill.rbive, custom[i % custom.Length].rbhbi(buttonSymbolColor, 50).rbhbi(ElvaRo.RenderingDefinitions.ColorRD.White, 40), ref item.m_fill.m_colorGradientUI);
+							ChartTools.SetColorAndUpdateColorWPF(ref item.m_fill.m_color, custom[i % custom.Length].CalculateGradient(buttonSymbolColor, 50).rbhbi(ElvaRo.RenderingDefinitions.ColorRD.Black, 20), ref item.m_fill.m_colorUI);
+							ChartTools.SetColorAndUpdateColorWPF(ref item.m_fill.rbive, custom[i % custom.Length].CalculateGradient(buttonSymbolColor, 50).rbhbi(ElvaRo.RenderingDefinitions.ColorRD.White, 40), ref item.m_fill.m_colorGradientUI);
 						}
 						else
 						{
-							ChartTools.SetColorAndUpdateColorWPF(ref item.m_fill.m_color, custom[i % custom.Length].rbhbi(ElvaRo.RenderingDefinitions.ColorRD.Black, 20), ref item.m_fill.m_colorUI);
-							ChartTools.SetColorAndUpdateColorWPF(ref item.m_fill.rbive, custom[i % custom.Length].rbhbi(ElvaRo.RenderingDefinitions.ColorRD.White, 40), ref item.m_fill.m_colorGradientUI);
+							ChartTools.SetColorAndUpdateColorWPF(ref item.m_fill.m_color, custom[i % custom.Length].CalculateGradient(ElvaRo.RenderingDefinitions.ColorRD.Black, 20), ref item.m_fill.m_colorUI);
+							ChartTools.SetColorAndUpdateColorWPF(ref item.m_fill.rbive, custom[i % custom.Length].CalculateGradient(ElvaRo.RenderingDefinitions.ColorRD.White, 40), ref item.m_fill.m_colorGradientUI);
 						}
 						i++;
 					}
@@ -444,11 +445,11 @@ namespace ElvaRo.WPF.Charting
 				{
 					if (useLowOpacityLines)
 					{
-						ChartTools.SetColorAndUpdateColorWPF(ref item.m_lineStyle.m_color, custom[i % custom.Length].rbhbi(buttonSymbolColor, 50).rbhbi(ElvaRo.RenderingDefinitions.ColorRD.Black, 20), ref item.m_lineStyle.m_colorUI);
+						ChartTools.SetColorAndUpdateColorWPF(ref item.m_lineStyle.m_color, custom[i % custom.Length].CalculateGradient(buttonSymbolColor, 50).rbhbi(ElvaRo.RenderingDefinitions.ColorRD.Black, 20), ref item.m_lineStyle.m_colorUI);
 					}
 					else
 					{
-						ChartTools.SetColorAndUpdateColorWPF(ref item.m_lineStyle.m_color, custom[i % custom.Length].rbhbi(ElvaRo.RenderingDefinitions.ColorRD.Black, 20), ref item.m_lineStyle.m_colorUI);
+						ChartTools.SetColorAndUpdateColorWPF(ref item.m_lineStyle.m_color, custom[i % custom.Length].CalculateGradient(ElvaRo.RenderingDefinitions.ColorRD.Black, 20), ref item.m_lineStyle.m_colorUI);
 					}
 					i++;
 				}
@@ -472,12 +473,12 @@ namespace ElvaRo.WPF.Charting
 							// reverse of rbimz. Most targets get a rbhuy-converted color, but the
 							// check-mark, shadow, series value and unit text use a plain (Color)
 							// cast instead.
-							ChartTools.SetColorAndUpdateColorRD(ref item.m_fill.m_colorUI, legendBoxBackgroundColor2.rbhuy(), ref item.m_fill.m_color);
-							ChartTools.SetColorAndUpdateColorRD(ref item.m_fill.m_colorGradientUI, legendBoxTitleColor.rbhuy(), ref item.m_fill.rbive);
-							ChartTools.SetColorAndUpdateColorRD(ref item.m_colorBorderUI, legendBoxBorderColor.rbhuy(), ref item.rbkqy);
-							ChartTools.SetColorAndUpdateColorRD(ref item.m_colorCategoryUI, legendBoxCategoryColor.rbhuy(), ref item.rblrq);
-							ChartTools.SetColorAndUpdateColorRD(ref item.m_colorSeriesTitleUI, legendBoxShadowColor.rbhuy(), ref item.rbliu);
-							ChartTools.SetColorAndUpdateColorRD(ref item.m_colorCheckBoxUI, legendBoxItemColor.rbhuy(), ref item.rblis);
+							ChartTools.SetColorAndUpdateColorRD(ref item.m_fill.m_colorUI, legendBoxBackgroundColor2.ToPlatColor(), ref item.m_fill.m_color);
+							ChartTools.SetColorAndUpdateColorRD(ref item.m_fill.m_colorGradientUI, legendBoxTitleColor.ToPlatColor(), ref item.m_fill.rbive);
+							ChartTools.SetColorAndUpdateColorRD(ref item.m_colorBorderUI, legendBoxBorderColor.ToPlatColor(), ref item.rbkqy);
+							ChartTools.SetColorAndUpdateColorRD(ref item.m_colorCategoryUI, legendBoxCategoryColor.ToPlatColor(), ref item.rblrq);
+							ChartTools.SetColorAndUpdateColorRD(ref item.m_colorSeriesTitleUI, legendBoxShadowColor.ToPlatColor(), ref item.rbliu);
+							ChartTools.SetColorAndUpdateColorRD(ref item.m_colorCheckBoxUI, legendBoxItemColor.ToPlatColor(), ref item.rblis);
 							ChartTools.SetColorAndUpdateColorRD(ref item.m_colorCheckMarkUI, (Color)legendBoxValueText, ref item.rblit);
 							ChartTools.SetColorAndUpdateColorRD(ref item.m_shadow.m_colorUI, (Color)legendBoxUnitText, ref item.m_shadow.m_color);
 							ChartTools.SetColorAndUpdateColorRD(ref item.m_colorSeriesValueUI, (Color)scrollBarBG1, ref item.rbliv);
@@ -489,7 +490,7 @@ namespace ElvaRo.WPF.Charting
 				{
 					// The data cursor's result text is recolored only when both the cursor and its
 					// results exist.
-					viewXY1.m_dataCursor.m_results.rbpmy(dataCursorTextColor.rbhuy());
+					viewXY1.m_dataCursor.m_results.rbpmy(dataCursorTextColor.ToPlatColor());
 				}
 			}
 			if (m_view3D != null)
@@ -505,14 +506,14 @@ namespace ElvaRo.WPF.Charting
 					// 3D axes use SetColor with the UI field first. Ticks and grids take the
 					// annotation-line-based colors, not the polar-axis-based colors used for the
 					// XY axes.
-					ChartTools.SetColorAndUpdateColorRD(ref item.m_axisColorUI, polarTickColor.rbhuy(), ref item.rbqbp);
-					ChartTools.SetColorAndUpdateColorRD(ref item.m_title.m_colorUI, borderColor2.rbhuy(), ref item.m_title.m_color);
-					ChartTools.SetColorAndUpdateColorRD(ref item.m_majorTickStyle.m_colorUI, annotationLineColor.rbhuy(), ref item.m_majorTickStyle.m_color);
-					ChartTools.SetColorAndUpdateColorRD(ref item.m_minorTickStyle.m_colorUI, polarAnnularTickColor.rbhuy(), ref item.m_minorTickStyle.m_color);
-					ChartTools.SetColorAndUpdateColorRD(ref item.m_majorGrid.m_colorUI, polarAnnularMajorGridColor.rbhuy(), ref item.m_majorGrid.m_color);
-					ChartTools.SetColorAndUpdateColorRD(ref item.m_minorGrid.m_colorUI, polarAnnularMinorGridColor.rbhuy(), ref item.m_minorGrid.m_color);
-					ChartTools.SetColorAndUpdateColorRD(ref item.m_labelsFontColorUI, annotationArrowColor.rbhuy(), ref item.rbqbq);
-					ChartTools.SetColorAndUpdateColorRD(ref item.m_axisDragNib.m_colorUI, polarMinorGridColor.rbhuy(), ref item.m_axisDragNib.m_color);
+					ChartTools.SetColorAndUpdateColorRD(ref item.m_axisColorUI, polarTickColor.ToPlatColor(), ref item.rbqbp);
+					ChartTools.SetColorAndUpdateColorRD(ref item.m_title.m_colorUI, borderColor2.ToPlatColor(), ref item.m_title.m_color);
+					ChartTools.SetColorAndUpdateColorRD(ref item.m_majorTickStyle.m_colorUI, annotationLineColor.ToPlatColor(), ref item.m_majorTickStyle.m_color);
+					ChartTools.SetColorAndUpdateColorRD(ref item.m_minorTickStyle.m_colorUI, polarAnnularTickColor.ToPlatColor(), ref item.m_minorTickStyle.m_color);
+					ChartTools.SetColorAndUpdateColorRD(ref item.m_majorGrid.m_colorUI, polarAnnularMajorGridColor.ToPlatColor(), ref item.m_majorGrid.m_color);
+					ChartTools.SetColorAndUpdateColorRD(ref item.m_minorGrid.m_colorUI, polarAnnularMinorGridColor.ToPlatColor(), ref item.m_minorGrid.m_color);
+					ChartTools.SetColorAndUpdateColorRD(ref item.m_labelsFontColorUI, annotationArrowColor.ToPlatColor(), ref item.rbqbq);
+					ChartTools.SetColorAndUpdateColorRD(ref item.m_axisDragNib.m_colorUI, polarMinorGridColor.ToPlatColor(), ref item.m_axisDragNib.m_color);
 				}
 				// The 3D annotation list and the legend box are used without a null check, so both
 				// must exist whenever the 3D view exists.
@@ -597,7 +598,7 @@ namespace ElvaRo.WPF.Charting
 					ChartTools.SetColorAndUpdateColorWPF(ref item.m_gridOptionsAngular.m_color, (ElvaRo.RenderingDefinitions.ColorRD)ColorWithAlpha((Color)annotationArrowColorUI2, num3), ref item.m_gridOptionsAngular.m_colorUI);
 					ChartTools.SetColorAndUpdateColorWPF(ref item.m_gridOptionsAngular.rbivk, annotationArrowColor, ref item.m_gridOptionsAngular.m_colLabelColorUI);
 					ChartTools.SetColorAndUpdateColorWPF(ref item.m_title.m_color, borderColor2, ref item.m_title.m_colorUI);
-					ChartTools.SetColorAndUpdateColorWPF(ref item.m_scaleNib.m_color, polarAxisTextColor.rbhbi(ElvaRo.RenderingDefinitions.ColorRD.White, 30), ref item.m_scaleNib.m_colorUI);
+					ChartTools.SetColorAndUpdateColorWPF(ref item.m_scaleNib.m_color, polarAxisTextColor.CalculateGradient(ElvaRo.RenderingDefinitions.ColorRD.White, 30), ref item.m_scaleNib.m_colorUI);
 					ChartTools.SetColorAndUpdateColorWPF(ref item.m_majorGrid.rbivk, annotationArrowColor, ref item.m_majorGrid.m_colLabelColorUI);
 					ChartTools.SetColorAndUpdateColorWPF(ref item.m_minorGrid.rbivk, annotationArrowColor, ref item.m_minorGrid.m_colLabelColorUI);
 					// Ticks and grids run colors that are already alpha-scaled through rbiox once
@@ -614,11 +615,11 @@ namespace ElvaRo.WPF.Charting
 				{
 					if (useLowOpacityLines)
 					{
-						item.m_lineStyle.SetColor(custom[i % custom.Length].rbhbi(buttonSymbolColor, 50).rbhuy());
+						item.m_lineStyle.SetColor(custom[i % custom.Length].CalculateGradient(buttonSymbolColor, 50).ToPlatColor());
 					}
 					else
 					{
-						item.m_lineStyle.SetColor(custom[i % custom.Length].rbhuy());
+						item.m_lineStyle.SetColor(custom[i % custom.Length].ToPlatColor());
 					}
 					i++;
 				}
@@ -630,7 +631,7 @@ namespace ElvaRo.WPF.Charting
 				for (int j = 0; j < listAreaSeriesPolar.Count; j++)
 				{
 					ChartTools.SetColorAndUpdateColorWPF(ref listAreaSeriesPolar[j].rbobc, (ElvaRo.RenderingDefinitions.ColorRD)ColorWithAlpha((Color)custom[j % custom.Length], pieBrightnessModifier), ref listAreaSeriesPolar[j].m_fillColorUI);
-					ChartTools.SetColorAndUpdateColorWPF(ref listAreaSeriesPolar[j].m_lineStyle.m_color, custom[j % custom.Length].rbhbi(ElvaRo.RenderingDefinitions.ColorRD.White, 30), ref listAreaSeriesPolar[j].m_lineStyle.m_colorUI);
+					ChartTools.SetColorAndUpdateColorWPF(ref listAreaSeriesPolar[j].m_lineStyle.m_color, custom[j % custom.Length].CalculateGradient(ElvaRo.RenderingDefinitions.ColorRD.White, 30), ref listAreaSeriesPolar[j].m_lineStyle.m_colorUI);
 				}
 				// Unlike the XY and pie legend boxes, the polar and Smith legend boxes do not get
 				// series value or unit text colors.
@@ -732,7 +733,7 @@ namespace ElvaRo.WPF.Charting
 					{
 						if (useLowOpacityLines)
 						{
-							ChartTools.SetColorAndUpdateColorWPF(ref item.rbmjq, custom[i % custom.Length].rbhbi(buttonSymbolColor, 50), ref item.m_colorPieUI);
+							ChartTools.SetColorAndUpdateColorWPF(ref item.rbmjq, custom[i % custom.Length].CalculateGradient(buttonSymbolColor, 50), ref item.m_colorPieUI);
 						}
 						else
 						{

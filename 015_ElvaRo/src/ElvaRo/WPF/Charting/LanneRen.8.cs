@@ -776,7 +776,7 @@ namespace ElvaRo.WPF.Charting
 		/// </summary>
 		public bool IsUsingHardwareRendering()
 		{
-			return m_rd != null && m_rd.IsHardwareRendering();
+			return m_rd != null && m_rd.IsUsingHardwareRendering();
 		}
 
 		/// <summary>

@@ -28,11 +28,11 @@ using ElvaRo.RenderingDefinitions;
 		{
 			// The camera view and transform are handed to m_rd before any axis items are built,
 			// and the rendering mode stays DrawFrameBuffer for the whole gathering pass.
-			this.m_rd.rbrbs();
-			this.m_rd.rbqyg(ElvaRo.WPF.Charting.CommonEnums.CameraMatrixTypes.CameraView, this.rbiwc.m_camera.rbmli);
-			this.m_rd.rbqyg(ElvaRo.WPF.Charting.CommonEnums.CameraMatrixTypes.CameraTransform, this.rbiwc.m_camera.rbmll);
-			this.m_rd.rbhnr<ElvaRo.WPF.Charting.Renderer.ERenderingMode>(ElvaRo.WPF.Charting.Renderer.ERenderingParameter.RenderingMode, ElvaRo.WPF.Charting.Renderer.ERenderingMode.DrawFrameBuffer);
-			this.m_rd.rbmko(this.rbiwc.rbmxs);
+			this.m_rd.DisableLights();
+			this.m_rd.SetTransform(ElvaRo.WPF.Charting.CommonEnums.CameraMatrixTypes.CameraView, this.rbiwc.m_camera.rbmli);
+			this.m_rd.SetTransform(ElvaRo.WPF.Charting.CommonEnums.CameraMatrixTypes.CameraTransform, this.rbiwc.m_camera.rbmll);
+			this.m_rd.SetRenderState<ElvaRo.WPF.Charting.Renderer.ERenderingMode>(ElvaRo.WPF.Charting.Renderer.ERenderingParameter.RenderingMode, ElvaRo.WPF.Charting.Renderer.ERenderingMode.DrawFrameBuffer);
+			this.m_rd.SetMaterial(this.rbiwc.rbmxs);
 
 			// Each rbjqt call overwrites all five out locals, so every result has to be copied
 			// into these lists before the next axis is visited.
@@ -183,7 +183,7 @@ using ElvaRo.RenderingDefinitions;
 			
 			// No try/finally surrounds the pass, so an exception from rbjqt leaves the mode at
 			// DrawFrameBuffer.
-			this.m_rd.rbhnr<ElvaRo.WPF.Charting.Renderer.ERenderingMode>(ElvaRo.WPF.Charting.Renderer.ERenderingParameter.RenderingMode, ElvaRo.WPF.Charting.Renderer.ERenderingMode.DrawObject);
+			this.m_rd.SetRenderState<ElvaRo.WPF.Charting.Renderer.ERenderingMode>(ElvaRo.WPF.Charting.Renderer.ERenderingParameter.RenderingMode, ElvaRo.WPF.Charting.Renderer.ERenderingMode.DrawObject);
 		}
 
 		#endregion

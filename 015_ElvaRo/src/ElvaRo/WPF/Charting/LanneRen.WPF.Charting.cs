@@ -59,11 +59,11 @@ namespace ElvaRo.WPF.Charting
 
             RDLight3DList lights = CreateLightList(m_view3D);
 
-            m_rd.rbrbr(lights, m_view3D.m_camera.rbmlk);
-            m_rd.rbqyg(ElvaRo.RenderingDefinitions.EffectMatrix.View, m_view3D.m_camera.rbmli);
-            m_rd.rbqyg(ElvaRo.RenderingDefinitions.EffectMatrix.Projection, m_view3D.m_camera.rbmll);
-            m_rd.rbhnr(ElvaRo.RenderingDefinitions.EffectParameter.IS3D, true);
-            m_rd.rbhnr(ElvaRo.RenderingDefinitions.EffectParameter.ImageType, ElvaRo.RenderingDefinitions.ImageType.Material);
+            m_rd.SetLighting(lights, m_view3D.m_camera.rbmlk);
+            m_rd.SetTransform(ElvaRo.RenderingDefinitions.EffectMatrix.View, m_view3D.m_camera.rbmli);
+            m_rd.SetTransform(ElvaRo.RenderingDefinitions.EffectMatrix.Projection, m_view3D.m_camera.rbmll);
+            m_rd.SetRenderState(ElvaRo.RenderingDefinitions.EffectParameter.IS3D, true);
+            m_rd.SetRenderState(ElvaRo.RenderingDefinitions.EffectParameter.ImageType, ElvaRo.RenderingDefinitions.ImageType.Material);
             m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.AddressU, ElvaRo.RenderingDefinitions.TextureAddressType.Clamp);
             m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.AddressV, ElvaRo.RenderingDefinitions.TextureAddressType.Clamp);
             m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.AddressW, ElvaRo.RenderingDefinitions.TextureAddressType.Clamp);
@@ -89,17 +89,17 @@ namespace ElvaRo.WPF.Charting
 
                 rbjpx(item, ref stateChanged, new ElvaRo.RenderingDefinitions.GraphicsObjectRD[] { item.rbfid }, true);
 
-                m_rd.rbqyg(ElvaRo.RenderingDefinitions.EffectMatrix.World, item.rbemh);
+                m_rd.SetTransform(ElvaRo.RenderingDefinitions.EffectMatrix.World, item.rbemh);
 
                 ElvaRo.WPF.Charting.Views.View3D.RectangleFill rectangleFill = item.m_rectangleFill;
                 int imageAlpha = 255;
                 if (rectangleFill.m_bUseImage)
                 {
-                    m_rd.rbhnr(ElvaRo.RenderingDefinitions.EffectParameter.UseTexture, true);
+                    m_rd.SetRenderState(ElvaRo.RenderingDefinitions.EffectParameter.UseTexture, true);
 
-                    m_rd.rbhnr(ElvaRo.RenderingDefinitions.EffectParameter.AmbienceMaterialSource, ElvaRo.RenderingDefinitions.MaterialSource.Material);
-                    m_rd.rbhnr(ElvaRo.RenderingDefinitions.EffectParameter.DiffuseMaterialSource, ElvaRo.RenderingDefinitions.MaterialSource.Texture);
-                    m_rd.rbhnr(ElvaRo.RenderingDefinitions.EffectParameter.SpecularMaterialSource, ElvaRo.RenderingDefinitions.SpecularSource.ConstantColor0);
+                    m_rd.SetRenderState(ElvaRo.RenderingDefinitions.EffectParameter.AmbienceMaterialSource, ElvaRo.RenderingDefinitions.MaterialSource.Material);
+                    m_rd.SetRenderState(ElvaRo.RenderingDefinitions.EffectParameter.DiffuseMaterialSource, ElvaRo.RenderingDefinitions.MaterialSource.Texture);
+                    m_rd.SetRenderState(ElvaRo.RenderingDefinitions.EffectParameter.SpecularMaterialSource, ElvaRo.RenderingDefinitions.SpecularSource.ConstantColor0);
 
                     m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.MinFilter, ElvaRo.RenderingDefinitions.TextureFilter.Linear);
                     m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.MagFilter, ElvaRo.RenderingDefinitions.TextureFilter.Linear);
@@ -109,7 +109,7 @@ namespace ElvaRo.WPF.Charting
                         // The texture is created again when no handle exists yet (negative) or
                         // when the renderer reports the current handle through this check, and the
                         // image alpha is passed along with it.
-                        if (rectangleFill.rbfbk < 0 || m_rd.rbfzx(rectangleFill.rbfbk))
+                        if (rectangleFill.rbfbk < 0 || m_rd.IsTextureDisposed(rectangleFill.rbfbk))
                         {
                             rectangleFill.rbfbk = m_rd.CreateTexture(rectangleFill.rbikd, rectangleFill.m_iImageAlpha);
                         }
@@ -158,7 +158,7 @@ namespace ElvaRo.WPF.Charting
                     {
                         highlightMaterial.rbgzr = ElvaRo.RenderingDefinitions.ColorRD.FromArgb(imageAlpha, highlightMaterial.rbgzr);
                     }
-                    m_rd.rbmko(highlightMaterial);
+                    m_rd.SetMaterial(highlightMaterial);
                 }
                 else
                 {
@@ -172,11 +172,11 @@ namespace ElvaRo.WPF.Charting
                         // 100 is blended at 100 no matter what alpha its material holds.
                         rectangleFill.m_material.rbmjf.rbgzr = ElvaRo.RenderingDefinitions.ColorRD.FromArgb(imageAlpha, rectangleFill.m_material.rbmjf.rbgzr);
                     }
-                    m_rd.rbmko(rectangleFill.m_material.rbmjf);
+                    m_rd.SetMaterial(rectangleFill.m_material.rbmjf);
                     rectangleFill.m_material.rbmjf.rbgzr = originalDiffuse;
                 }
 
-                m_rd.rbrap(item.rbfid);
+                m_rd.DrawWith3DDrawData(item.rbfid);
                 if (rectangleFill.m_bUseImage)
                 {
                     // After a textured item, filtering is set to None, so the linear filtering set
@@ -191,16 +191,16 @@ namespace ElvaRo.WPF.Charting
             // Texture, world matrix and 3D flag are reset here so the 2D drawing that follows
             // starts from identity and no texture.
             m_rd.SetTexture(0, -1);
-            m_rd.rbqyg(ElvaRo.RenderingDefinitions.EffectMatrix.World, m_mtxIdentity);
-            m_rd.rbhnr(ElvaRo.RenderingDefinitions.EffectParameter.IS3D, false);
+            m_rd.SetTransform(ElvaRo.RenderingDefinitions.EffectMatrix.World, m_mtxIdentity);
+            m_rd.SetRenderState(ElvaRo.RenderingDefinitions.EffectParameter.IS3D, false);
 
-            m_rd.rbhnr(ElvaRo.RenderingDefinitions.EffectParameter.ColorFog, ElvaRo.RenderingDefinitions.ColorRD.Black.rbhbh());
+            m_rd.SetRenderState(ElvaRo.RenderingDefinitions.EffectParameter.ColorFog, ElvaRo.RenderingDefinitions.ColorRD.Black.ToArgb());
 
-            m_rd.rbmko(m_view3D.rbmxs);
-            m_rd.rbrbs();
+            m_rd.SetMaterial(m_view3D.rbmxs);
+            m_rd.DisableLights();
             // The image type is set back to Mono because it was switched to Material for the whole
             // rectangle pass.
-            m_rd.rbhnr(ElvaRo.RenderingDefinitions.EffectParameter.ImageType, ElvaRo.RenderingDefinitions.ImageType.Mono);
+            m_rd.SetRenderState(ElvaRo.RenderingDefinitions.EffectParameter.ImageType, ElvaRo.RenderingDefinitions.ImageType.Mono);
         }
 
         /// <summary>
@@ -277,10 +277,10 @@ namespace ElvaRo.WPF.Charting
 
             RDLight3DList lights = CreateLightList(m_view3D);
 
-            m_rd.rbrbr(lights, m_view3D.m_camera.rbmlk);
-            m_rd.rbqyg(ElvaRo.RenderingDefinitions.EffectMatrix.View, m_view3D.m_camera.rbmli);
-            m_rd.rbqyg(ElvaRo.RenderingDefinitions.EffectMatrix.Projection, m_view3D.m_camera.rbmll);
-            m_rd.rbhnr(ElvaRo.RenderingDefinitions.EffectParameter.IS3D, true);
+            m_rd.SetLighting(lights, m_view3D.m_camera.rbmlk);
+            m_rd.SetTransform(ElvaRo.RenderingDefinitions.EffectMatrix.View, m_view3D.m_camera.rbmli);
+            m_rd.SetTransform(ElvaRo.RenderingDefinitions.EffectMatrix.Projection, m_view3D.m_camera.rbmll);
+            m_rd.SetRenderState(ElvaRo.RenderingDefinitions.EffectParameter.IS3D, true);
 
             m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.AddressU, ElvaRo.RenderingDefinitions.TextureAddressType.Clamp);
             m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.AddressV, ElvaRo.RenderingDefinitions.TextureAddressType.Clamp);
@@ -320,7 +320,7 @@ namespace ElvaRo.WPF.Charting
 
                         item.SeriesMatrix_Recalculate(m_view3D);
 
-                        m_rd.rbqyg(ElvaRo.RenderingDefinitions.EffectMatrix.World, item.rbemh);
+                        m_rd.SetTransform(ElvaRo.RenderingDefinitions.EffectMatrix.World, item.rbemh);
 
                         if (item.IsHighlighted())
                         {
@@ -343,24 +343,24 @@ namespace ElvaRo.WPF.Charting
                             highlightMaterial.rbihr = material.rbihr;
                             highlightMaterial.rbgzs = material.rbgzs;
 
-                            m_rd.rbmko(highlightMaterial);
+                            m_rd.SetMaterial(highlightMaterial);
                         }
                         else
                         {
-                            m_rd.rbmko(item.m_material.rbmjf);
+                            m_rd.SetMaterial(item.m_material.rbmjf);
                         }
 
                         // The second object is drawn first in HalfStencil mode, then the main
                         // object in Mono mode, so the image type ends as Mono after each polygon.
                         if (item.rbmqh != null)
                         {
-                            m_rd.rbhnr(ElvaRo.RenderingDefinitions.EffectParameter.ImageType, ElvaRo.RenderingDefinitions.ImageType.HalfStencil);
-                            m_rd.rbrap(item.rbmqh);
+                            m_rd.SetRenderState(ElvaRo.RenderingDefinitions.EffectParameter.ImageType, ElvaRo.RenderingDefinitions.ImageType.HalfStencil);
+                            m_rd.DrawWith3DDrawData(item.rbmqh);
                         }
                         if (item.rbfid != null)
                         {
-                            m_rd.rbhnr(ElvaRo.RenderingDefinitions.EffectParameter.ImageType, ElvaRo.RenderingDefinitions.ImageType.Mono);
-                            m_rd.rbrap(item.rbfid);
+                            m_rd.SetRenderState(ElvaRo.RenderingDefinitions.EffectParameter.ImageType, ElvaRo.RenderingDefinitions.ImageType.Mono);
+                            m_rd.DrawWith3DDrawData(item.rbfid);
                         }
 
                         rbjpy(stateChanged);
@@ -368,13 +368,13 @@ namespace ElvaRo.WPF.Charting
                 }
             }
 
-            m_rd.rbqyg(ElvaRo.RenderingDefinitions.EffectMatrix.World, m_mtxIdentity);
-            m_rd.rbhnr(ElvaRo.RenderingDefinitions.EffectParameter.IS3D, false);
+            m_rd.SetTransform(ElvaRo.RenderingDefinitions.EffectMatrix.World, m_mtxIdentity);
+            m_rd.SetRenderState(ElvaRo.RenderingDefinitions.EffectParameter.IS3D, false);
 
-            m_rd.rbhnr(ElvaRo.RenderingDefinitions.EffectParameter.ColorFog, ElvaRo.RenderingDefinitions.ColorRD.Black.rbhbh());
+            m_rd.SetRenderState(ElvaRo.RenderingDefinitions.EffectParameter.ColorFog, ElvaRo.RenderingDefinitions.ColorRD.Black.ToArgb());
 
-            m_rd.rbmko(m_view3D.rbmxs);
-            m_rd.rbrbs();
+            m_rd.SetMaterial(m_view3D.rbmxs);
+            m_rd.DisableLights();
         }
 
         //returns 1 if polygon1 is closer to the camera than polygon2, 0 if they are at the same distance and -1 if polygon1 is further away from the camera than polygon2
@@ -504,7 +504,7 @@ namespace ElvaRo.WPF.Charting
         internal void SetUseDirectLightOnly(bool useDirectLightOnly)
         {
             // Does nothing when there is no renderer or the renderer check fails.
-            if (m_rd == null || !m_rd.rbrdr())
+            if (m_rd == null || !m_rd.CurrentEffectLoaded())
             {
                 return;
             }
@@ -547,11 +547,11 @@ namespace ElvaRo.WPF.Charting
             }
 
             RDLight3DList lights = CreateLightList(rbiwc);
-            m_rd.rbrbr(lights, rbiwc.m_camera.rbmlk);
-            m_rd.rbqyg(ElvaRo.RenderingDefinitions.EffectMatrix.View, rbiwc.m_camera.rbmli);
-            m_rd.rbqyg(ElvaRo.RenderingDefinitions.EffectMatrix.Projection, rbiwc.m_camera.rbmll);
-            m_rd.rbrap(rbiwc.rbmxl);
-            m_rd.rbrbs();
+            m_rd.SetLighting(lights, rbiwc.m_camera.rbmlk);
+            m_rd.SetTransform(ElvaRo.RenderingDefinitions.EffectMatrix.View, rbiwc.m_camera.rbmli);
+            m_rd.SetTransform(ElvaRo.RenderingDefinitions.EffectMatrix.Projection, rbiwc.m_camera.rbmll);
+            m_rd.DrawWith3DDrawData(rbiwc.rbmxl);
+            m_rd.DisableLights();
 
             rbiwc.rbmxl.Dispose();
             rbiwc.rbmxl = null;
@@ -574,8 +574,8 @@ namespace ElvaRo.WPF.Charting
             }
 
             RDLight3DList lights = CreateLightList(m_view3D);
-            m_rd.rbrbr(lights, m_view3D.m_camera.rbmlk);
-            m_rd.rbhnr(ElvaRo.RenderingDefinitions.EffectParameter.IS3D, true);
+            m_rd.SetLighting(lights, m_view3D.m_camera.rbmlk);
+            m_rd.SetRenderState(ElvaRo.RenderingDefinitions.EffectParameter.IS3D, true);
             foreach (ElvaRo.WPF.Charting.Views.View3D.WallBase item in m_view3D.rbmrb)
             {
                 if (beforeSeries)
@@ -598,9 +598,9 @@ namespace ElvaRo.WPF.Charting
                     rbjre(item);
                 }
             }
-            m_rd.rbmko(m_view3D.rbmxs);
-            m_rd.rbhnr(ElvaRo.RenderingDefinitions.EffectParameter.IS3D, false);
-            m_rd.rbhnr(ElvaRo.RenderingDefinitions.EffectParameter.ColorFog, ElvaRo.RenderingDefinitions.ColorRD.Black.rbhbh());
+            m_rd.SetMaterial(m_view3D.rbmxs);
+            m_rd.SetRenderState(ElvaRo.RenderingDefinitions.EffectParameter.IS3D, false);
+            m_rd.SetRenderState(ElvaRo.RenderingDefinitions.EffectParameter.ColorFog, ElvaRo.RenderingDefinitions.ColorRD.Black.ToArgb());
             // The second loop runs over the same distance split but also covers fully transparent
             // walls.
             foreach (ElvaRo.WPF.Charting.Views.View3D.WallBase item in m_view3D.rbmrb)
@@ -618,7 +618,7 @@ namespace ElvaRo.WPF.Charting
                 }
             }
 
-            m_rd.rbrbs();
+            m_rd.DisableLights();
         }
 
         //on demand draw of 3D annotations
@@ -718,13 +718,13 @@ namespace ElvaRo.WPF.Charting
 
                         m_rd.SetViewAndProjectionMatrix(view.m_camera.rbmls);
 
-                        m_rd.rbqyg(ElvaRo.RenderingDefinitions.EffectMatrix.World, SharpDX.Matrix.Identity);
+                        m_rd.SetTransform(ElvaRo.RenderingDefinitions.EffectMatrix.World, SharpDX.Matrix.Identity);
 
-                        m_rd.rbhnr(ElvaRo.RenderingDefinitions.EffectParameter.UseFlatColor, true);
+                        m_rd.SetRenderState(ElvaRo.RenderingDefinitions.EffectParameter.UseFlatColor, true);
 
                         m_rd.SetViewPort(savedViewport);
 
-                        m_rd.rbhme(item.rbqpj);
+                        m_rd.DrawWithDrawData(item.rbqpj);
 
                         m_rd.SetViewPort(viewport);
                         view.rblpu();
@@ -739,14 +739,14 @@ namespace ElvaRo.WPF.Charting
             }
             // All annotation objects are drawn in one call after the loop, then disposed and the
             // list cleared, so none survive to the next frame.
-            m_rd.rbhmr(annotationObjects, false);
+            m_rd.DrawRotatedStringBatch(annotationObjects, false);
 
 
             global::ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeAllAndClear<ElvaRo.WPF.Charting.Annotations.Annotation3DRD>(annotationObjects);
 
             // Flat color may have been switched on for a crosshair and is switched off in every
             // case.
-            m_rd.rbhnr(ElvaRo.RenderingDefinitions.EffectParameter.UseFlatColor, false);
+            m_rd.SetRenderState(ElvaRo.RenderingDefinitions.EffectParameter.UseFlatColor, false);
         }
     }
 }

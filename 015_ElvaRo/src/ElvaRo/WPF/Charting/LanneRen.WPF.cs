@@ -42,26 +42,26 @@ namespace ElvaRo.WPF.Charting
                     // The axis is looked up once from m_iAssignXAxisIndex and cached in rbkqe. A
                     // negative index or one at or past the axis count leaves the cursor unbound,
                     // and the axisX comparison below then skips drawing it.
-                    if (lineSeriesCursor.rbkqe == null && lineSeriesCursor.m_iAssignXAxisIndex >= 0)
+                    if (lineSeriesCursor.m_axisX == null && lineSeriesCursor.m_iAssignXAxisIndex >= 0)
                     {
                         int axisCount = (this.m_viewXY.m_listXAxes != null) ? this.m_viewXY.m_listXAxes.Count : 0;
                         if (lineSeriesCursor.m_iAssignXAxisIndex < axisCount)
                         {
-                            lineSeriesCursor.rbkqe = this.m_viewXY.m_listXAxes[lineSeriesCursor.m_iAssignXAxisIndex];
+                            lineSeriesCursor.m_axisX = this.m_viewXY.m_listXAxes[lineSeriesCursor.m_iAssignXAxisIndex];
                         }
                     }
                     List<ElvaRo.RenderingDefinitions.PointInt> trackPoints = new List<ElvaRo.RenderingDefinitions.PointInt>();
-                    if (lineSeriesCursor.Visible && lineSeriesCursor.rbkqe == axisX)
+                    if (lineSeriesCursor.Visible && lineSeriesCursor.m_axisX == axisX)
                     {
                         float cursorCoord = 0f;
                         float lineCoord = 0f;
                         if (lineSeriesCursor.rbkqd)
                         {
-                            lineCoord = lineSeriesCursor.rbkqe.rblxx(lineSeriesCursor.m_dXValue, minimum, maximum);
+                            lineCoord = lineSeriesCursor.m_axisX.ValueToCoordPx(lineSeriesCursor.m_dXValue, minimum, maximum);
                         }
                         else
                         {
-                            lineCoord = axisX.rblxx(lineSeriesCursor.m_dXValue, minimum, maximum);
+                            lineCoord = axisX.ValueToCoordPx(lineSeriesCursor.m_dXValue, minimum, maximum);
                         }
                         // cursorCoord keeps the unadjusted coordinate for the built-in solvers.
                         // lineCoord may move to a scale-break edge just below.
@@ -70,18 +70,18 @@ namespace ElvaRo.WPF.Charting
                         // this pass, the cursor is moved to the nearer edge of the break that
                         // contains its X. For example, with a break from 10 to 20 and X = 13, it
                         // lands on 10; with X = 15 it lands on 20, because ties go to the end.
-                        if (ChartTools.rbimf(lineCoord) && lineSeriesCursor.rbkqe.rbqjp(pass))
+                        if (ChartTools.rbimf(lineCoord) && lineSeriesCursor.m_axisX.HasScaleBreaksInRange(pass))
                         {
-                            ElvaRo.WPF.Charting.Axes.ScaleBreak scaleBreak = lineSeriesCursor.rbkqe.rbqkh(lineSeriesCursor.m_dXValue);
+                            ElvaRo.WPF.Charting.Axes.ScaleBreak scaleBreak = lineSeriesCursor.m_axisX.FindScaleBreakAt(lineSeriesCursor.m_dXValue);
                             if (scaleBreak != null)
                             {
                                 if (Math.Abs(scaleBreak.m_dBegin - lineSeriesCursor.m_dXValue) < Math.Abs(scaleBreak.m_dEnd - lineSeriesCursor.m_dXValue))
                                 {
-                                    lineCoord = lineSeriesCursor.rbkqe.rblxx(scaleBreak.m_dBegin, false, null);
+                                    lineCoord = lineSeriesCursor.m_axisX.ValueToCoordPx(scaleBreak.m_dBegin, false, null);
                                 }
                                 else
                                 {
-                                    lineCoord = lineSeriesCursor.rbkqe.rblxx(scaleBreak.m_dEnd, false, null);
+                                    lineCoord = lineSeriesCursor.m_axisX.ValueToCoordPx(scaleBreak.m_dEnd, false, null);
                                 }
                             }
                         }
@@ -110,7 +110,7 @@ namespace ElvaRo.WPF.Charting
                             bool anyTracked = false;
                             foreach (ElvaRo.WPF.Charting.SeriesXY.PointLineSeriesBase pointLineSeriesBase in allLineSeries)
                             {
-                                if (pointLineSeriesBase.m_bVisible && pointLineSeriesBase.m_bEnableCursorTracking && pointLineSeriesBase.rbkqe == axisX)
+                                if (pointLineSeriesBase.m_bVisible && pointLineSeriesBase.m_bEnableCursorTracking && pointLineSeriesBase.m_axisX == axisX)
                                 {
                                     ElvaRo.WPF.Charting.SeriesXY.ITrackable trackable = pointLineSeriesBase as ElvaRo.WPF.Charting.SeriesXY.ITrackable;
                                     // When TrackLineSeries is null, every eligible series is
@@ -197,7 +197,7 @@ namespace ElvaRo.WPF.Charting
                             IList<ElvaRo.WPF.Charting.SeriesXY.HighLowSeriesBase> allHighLowSeries = this.m_viewXY.GetAllHighLowSeries();
                             foreach (ElvaRo.WPF.Charting.SeriesXY.HighLowSeriesBase highLowSeries in allHighLowSeries)
                             {
-                                if (highLowSeries.m_bVisible && highLowSeries.m_bEnableCursorTracking && highLowSeries.rbkqe == axisX)
+                                if (highLowSeries.m_bVisible && highLowSeries.m_bEnableCursorTracking && highLowSeries.m_axisX == axisX)
                                 {
                                     float highLowCoord = lineCoord;
                                     ElvaRo.WPF.Charting.SeriesXY.ISingleLineSeriesSolveResultReturningSeries solver = highLowSeries;
@@ -268,7 +268,7 @@ namespace ElvaRo.WPF.Charting
                                                 {
                                                     // The cross-hair colour blends the cursor colour
                                                     // with the series colour using a factor of 40.
-                                                    crossColor = lineSeriesCursor.m_lineStyle.m_color.rbhbi(highLowSeries.m_lineStyle.m_color, 40.0);
+                                                    crossColor = lineSeriesCursor.m_lineStyle.m_color.CalculateGradient(highLowSeries.m_lineStyle.m_color, 40.0);
                                                 }
                                                 else
                                                 {
@@ -405,7 +405,7 @@ namespace ElvaRo.WPF.Charting
                         // A bitmap marker is loaded into the renderer when it has no handle yet
                         // (negative) or when rbfzx reports that the existing handle needs
                         // reloading.
-                        if (lineSeriesCursor.m_pointStyle.m_enumShape == Shape.Bitmap && (lineSeriesCursor.m_pointStyle.rbfbk < 0 || this.m_rd.rbfzx(lineSeriesCursor.m_pointStyle.rbfbk)))
+                        if (lineSeriesCursor.m_pointStyle.m_enumShape == Shape.Bitmap && (lineSeriesCursor.m_pointStyle.rbfbk < 0 || this.m_rd.IsTextureDisposed(lineSeriesCursor.m_pointStyle.rbfbk)))
                         {
                             lineSeriesCursor.m_pointStyle.rbfbk = this.m_rd.CreateTexture(lineSeriesCursor.m_pointStyle.rbikd, lineSeriesCursor.m_pointStyle.m_iBitmapAlphaLevel);
                         }
@@ -414,22 +414,22 @@ namespace ElvaRo.WPF.Charting
                             ElvaRo.RenderingDefinitions.ColorRD lineColor = lineSeriesCursor.m_lineStyle.m_color;
                             if (lineSeriesCursor.m_mouseHighlight == Highlight.Simple)
                             {
-                                lineColor = lineSeriesCursor.m_lineStyle.m_color.rbhbi(ElvaRo.RenderingDefinitions.ColorRD.FromArgb((int)lineSeriesCursor.m_lineStyle.m_color.A, ElvaRo.RenderingDefinitions.ColorRD.White), 50.0);
+                                lineColor = lineSeriesCursor.m_lineStyle.m_color.CalculateGradient(ElvaRo.RenderingDefinitions.ColorRD.FromArgb((int)lineSeriesCursor.m_lineStyle.m_color.A, ElvaRo.RenderingDefinitions.ColorRD.White), 50.0);
                             }
                             else if (lineSeriesCursor.m_mouseHighlight == Highlight.Blink)
                             {
                                 // Each highlighted frame advances the blink counter. The line is
                                 // blended with rbiwi at a factor of 50.
                                 this.rbixa++;
-                                lineColor = lineSeriesCursor.m_lineStyle.m_color.rbhbi(this.rbiwi, 50.0);
+                                lineColor = lineSeriesCursor.m_lineStyle.m_color.CalculateGradient(this.rbiwi, 50.0);
                             }
                             float lineX = (float)(lineSeriesCursor.rblsb.Left + lineSeriesCursor.m_lineStyle.m_dWidth / 2.0);
-                            this.m_rd.rbqyq(global::tavwn.rbgun, ref lineSeriesCursor.rbfid, new ElvaRo.RenderingDefinitions.PointFloat[]
+                            this.m_rd.MakeLineDrawData(global::ElvaRo.RenderingDefinitions.LineDrawDataType.Undefined, ref lineSeriesCursor.rbfid, new ElvaRo.RenderingDefinitions.PointFloat[]
                             {
                                 new ElvaRo.RenderingDefinitions.PointFloat(lineX, lineSeriesCursor.rblsb.Top), 
                                 new ElvaRo.RenderingDefinitions.PointFloat(lineX, lineSeriesCursor.rblsb.Bottom)
-                            }, true, (float)lineSeriesCursor.m_lineStyle.m_dWidth, global::tawak.rbhvb(lineSeriesCursor.m_lineStyle.m_enumPattern), lineSeriesCursor.m_lineStyle.m_iPatternScale, (global::tavwa)lineSeriesCursor.m_lineStyle.m_enumAntiAliasing, lineColor.rbhbh(), lineSeriesCursor.m_lineStyle.rbkpg, false, false, true);
-                            this.m_rd.rbhme(lineSeriesCursor.rbfid);
+                            }, true, (float)lineSeriesCursor.m_lineStyle.m_dWidth, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(lineSeriesCursor.m_lineStyle.m_enumPattern), lineSeriesCursor.m_lineStyle.m_iPatternScale, (global::ElvaRo.RenderingDefinitions.LineAntialias)lineSeriesCursor.m_lineStyle.m_enumAntiAliasing, lineColor.ToArgb(), lineSeriesCursor.m_lineStyle.rbkpg, false, false, true);
+                            this.m_rd.DrawWithDrawData(lineSeriesCursor.rbfid);
                             if (lineSeriesCursor.m_enumStyle == CursorStyle.PointTracking)
                             {
                                 ElvaRo.RenderingDefinitions.RectangleRD previousClip = this.m_rd.GetClipRect();
@@ -452,26 +452,26 @@ namespace ElvaRo.WPF.Charting
                                 // Antialiasing is switched to the marker's own setting only when
                                 // it differs, and switched back afterwards so later drawing is
                                 // unaffected.
-                                bool antialiasing = this.m_rd.rbhnm();
+                                bool antialiasing = this.m_rd.AntiAliasActive();
                                 if (antialiasing != lineSeriesCursor.m_pointStyle.m_bAntialiasing)
                                 {
                                     this.m_rd.EnableAntiAlias(lineSeriesCursor.m_pointStyle.m_bAntialiasing);
                                 }
                                 global::ElvaRo.RenderingEngine.DrawData pointMesh = null;
-                                global::tavxn pointSettings = global::tawak.rbhub(lineSeriesCursor.m_pointStyle);
+                                global::tavxn pointSettings = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(lineSeriesCursor.m_pointStyle);
                                 foreach (ElvaRo.RenderingDefinitions.PointInt trackPoint in trackPoints)
                                 {
                                     // The marker mesh is created on the first point and reused for
                                     // the others. rbhbe and rbhax record the previous marker's
                                     // position for the next call, and the mesh is released after
                                     // the loop.
-                                    this.m_rd.rbqzn(ref pointMesh, trackPoint.X, trackPoint.Y, pointSettings);
-                                    this.m_rd.rbhme(pointMesh);
+                                    this.m_rd.UpdatePointShapeDrawData(ref pointMesh, trackPoint.X, trackPoint.Y, pointSettings);
+                                    this.m_rd.DrawWithDrawData(pointMesh);
                                     pointSettings.rbhbe = true;
                                     pointSettings.rbhax.X = (double)trackPoint.X;
                                     pointSettings.rbhax.Y = (double)trackPoint.Y;
                                 }
-                                global::ElvaRo.RenderingEngine.DrawData.rbgkz(pointMesh);
+                                global::ElvaRo.RenderingEngine.DrawData.Dispose(pointMesh);
                                 if (antialiasing != lineSeriesCursor.m_pointStyle.m_bAntialiasing)
                                 {
                                     this.m_rd.EnableAntiAlias(antialiasing);
@@ -487,32 +487,32 @@ namespace ElvaRo.WPF.Charting
                         else
                         {
                             float lineX = (float)(lineSeriesCursor.rblsb.Left + lineSeriesCursor.m_lineStyle.m_dWidth / 2.0);
-                            this.m_rd.rbqyq(global::tavwn.rbgun, ref lineSeriesCursor.rbfid, new ElvaRo.RenderingDefinitions.PointFloat[]
+                            this.m_rd.MakeLineDrawData(global::ElvaRo.RenderingDefinitions.LineDrawDataType.Undefined, ref lineSeriesCursor.rbfid, new ElvaRo.RenderingDefinitions.PointFloat[]
                             {
                                 new ElvaRo.RenderingDefinitions.PointFloat(lineX, lineSeriesCursor.rblsb.Top), 
                                 new ElvaRo.RenderingDefinitions.PointFloat(lineX, lineSeriesCursor.rblsb.Bottom)
-                            }, true, (float)lineSeriesCursor.m_lineStyle.m_dWidth, global::tawak.rbhvb(lineSeriesCursor.m_lineStyle.m_enumPattern), lineSeriesCursor.m_lineStyle.m_iPatternScale, (global::tavwa)lineSeriesCursor.m_lineStyle.m_enumAntiAliasing, lineSeriesCursor.m_lineStyle.m_color.rbhbh(), lineSeriesCursor.m_lineStyle.rbkpg, false, false, true);
-                            this.m_rd.rbhme(lineSeriesCursor.rbfid);
+                            }, true, (float)lineSeriesCursor.m_lineStyle.m_dWidth, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(lineSeriesCursor.m_lineStyle.m_enumPattern), lineSeriesCursor.m_lineStyle.m_iPatternScale, (global::ElvaRo.RenderingDefinitions.LineAntialias)lineSeriesCursor.m_lineStyle.m_enumAntiAliasing, lineSeriesCursor.m_lineStyle.m_color.ToArgb(), lineSeriesCursor.m_lineStyle.rbkpg, false, false, true);
+                            this.m_rd.DrawWithDrawData(lineSeriesCursor.rbfid);
                             if (lineSeriesCursor.m_enumStyle == CursorStyle.PointTracking)
                             {
                                 ElvaRo.RenderingDefinitions.RectangleRD previousClip = this.m_rd.GetClipRect();
                                 this.m_rd.SetClipRect(this.m_viewXY.rbluo);
-                                bool antialiasing = this.m_rd.rbhnm();
+                                bool antialiasing = this.m_rd.AntiAliasActive();
                                 if (antialiasing != lineSeriesCursor.m_pointStyle.m_bAntialiasing)
                                 {
                                     this.m_rd.EnableAntiAlias(lineSeriesCursor.m_pointStyle.m_bAntialiasing);
                                 }
                                 global::ElvaRo.RenderingEngine.DrawData pointMesh = null;
-                                global::tavxn pointSettings = global::tawak.rbhub(lineSeriesCursor.m_pointStyle);
+                                global::tavxn pointSettings = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(lineSeriesCursor.m_pointStyle);
                                 foreach (ElvaRo.RenderingDefinitions.PointInt trackPoint in trackPoints)
                                 {
-                                    this.m_rd.rbqzn(ref pointMesh, trackPoint.X, trackPoint.Y, pointSettings);
-                                    this.m_rd.rbhme(pointMesh);
+                                    this.m_rd.UpdatePointShapeDrawData(ref pointMesh, trackPoint.X, trackPoint.Y, pointSettings);
+                                    this.m_rd.DrawWithDrawData(pointMesh);
                                     pointSettings.rbhbe = true;
                                     pointSettings.rbhax.X = (double)trackPoint.X;
                                     pointSettings.rbhax.Y = (double)trackPoint.Y;
                                 }
-                                global::ElvaRo.RenderingEngine.DrawData.rbgkz(pointMesh);
+                                global::ElvaRo.RenderingEngine.DrawData.Dispose(pointMesh);
                                 if (antialiasing != lineSeriesCursor.m_pointStyle.m_bAntialiasing)
                                 {
                                     this.m_rd.EnableAntiAlias(antialiasing);
@@ -557,7 +557,7 @@ namespace ElvaRo.WPF.Charting
         /// </summary>
         private void rbjzm(ElvaRo.WPF.Charting.Axes.AxisX axisX, double minimum, double maximum, ElvaRo.WPF.Charting.Views.ViewXY.LineSeriesCursor cursor, List<ElvaRo.RenderingDefinitions.PointInt> trackPoints, float coord, ref bool snapped, ref double snappedX, double originalX, ref double nearestDelta, ElvaRo.WPF.Charting.SeriesXY.BlockSeriesBase series, bool track = true)
         {
-            if (series.m_bVisible && series.m_bEnableCursorTracking && series.rbkqe == axisX)
+            if (series.m_bVisible && series.m_bEnableCursorTracking && series.m_axisX == axisX)
             {
                 float trackCoord = coord;
                 LineSeriesCoordinateSolveResult lineSeriesCoordinateSolveResult = new LineSeriesCoordinateSolveResult
@@ -607,8 +607,8 @@ namespace ElvaRo.WPF.Charting
                                     // Top and bottom are equal here, because a digital level is a
                                     // single Y value and the series offset is added before
                                     // conversion.
-                                    digitalLineSeriesCoordinateSolveResult.CoordTop = (digitalLineSeriesCoordinateSolveResult.CoordBottom = digitalLineSeries.rbkqf.rblxx(digitalValueResult.YMin + digitalLineSeries.m_dOffset));
-                                    digitalLineSeriesCoordinateSolveResult.NearestX = axisX.rblxx(point.X, minimum, maximum);
+                                    digitalLineSeriesCoordinateSolveResult.CoordTop = (digitalLineSeriesCoordinateSolveResult.CoordBottom = digitalLineSeries.m_axisY.ValueToCoordPx(digitalValueResult.YMin + digitalLineSeries.m_dOffset));
+                                    digitalLineSeriesCoordinateSolveResult.NearestX = axisX.ValueToCoordPx(point.X, minimum, maximum);
                                 }
                             }
                             else
@@ -616,8 +616,8 @@ namespace ElvaRo.WPF.Charting
                                 PointDouble2D previousPoint;
                                 if (digitalLineSeries.rbnsm(digitalLineSeriesCoordinateSolveResult.MinIndex, ref iLowProgressiveSide, ref progressiveIndex, out previousPoint, limitY, false))
                                 {
-                                    digitalLineSeriesCoordinateSolveResult.CoordTop = (digitalLineSeriesCoordinateSolveResult.CoordBottom = digitalLineSeries.rbkqf.rblxx(previousPoint.Y + digitalLineSeries.m_dOffset));
-                                    digitalLineSeriesCoordinateSolveResult.NearestX = axisX.rblxx(previousPoint.X, minimum, maximum);
+                                    digitalLineSeriesCoordinateSolveResult.CoordTop = (digitalLineSeriesCoordinateSolveResult.CoordBottom = digitalLineSeries.m_axisY.ValueToCoordPx(previousPoint.Y + digitalLineSeries.m_dOffset));
+                                    digitalLineSeriesCoordinateSolveResult.NearestX = axisX.ValueToCoordPx(previousPoint.X, minimum, maximum);
                                 }
                             }
                             digitalLineSeriesCoordinateSolveResult.SolveStatus = LineSeriesSolveStatus.OK;
@@ -647,15 +647,15 @@ namespace ElvaRo.WPF.Charting
                             {
                                 PointDouble2D point;
                                 series.uwnvk(lineSeriesCoordinateSolveResult.MinIndex, out point);
-                                lineSeriesCoordinateSolveResult.CoordTop = (lineSeriesCoordinateSolveResult.CoordBottom = series.rbkqf.rblxx(valueResult.YMin + series.m_dOffset));
-                                lineSeriesCoordinateSolveResult.NearestX = axisX.rblxx(point.X, minimum, maximum);
+                                lineSeriesCoordinateSolveResult.CoordTop = (lineSeriesCoordinateSolveResult.CoordBottom = series.m_axisY.ValueToCoordPx(valueResult.YMin + series.m_dOffset));
+                                lineSeriesCoordinateSolveResult.NearestX = axisX.ValueToCoordPx(point.X, minimum, maximum);
                             }
                             else
                             {
                                 PointDouble2D previousPoint;
                                 series.uwnvk(lineSeriesCoordinateSolveResult.MinIndex, out previousPoint);
-                                lineSeriesCoordinateSolveResult.CoordTop = (lineSeriesCoordinateSolveResult.CoordBottom = series.rbkqf.rblxx(previousPoint.Y + series.m_dOffset));
-                                lineSeriesCoordinateSolveResult.NearestX = axisX.rblxx(previousPoint.X, minimum, maximum);
+                                lineSeriesCoordinateSolveResult.CoordTop = (lineSeriesCoordinateSolveResult.CoordBottom = series.m_axisY.ValueToCoordPx(previousPoint.Y + series.m_dOffset));
+                                lineSeriesCoordinateSolveResult.NearestX = axisX.ValueToCoordPx(previousPoint.X, minimum, maximum);
                             }
                             lineSeriesCoordinateSolveResult.SolveStatus = LineSeriesSolveStatus.OK;
                         }

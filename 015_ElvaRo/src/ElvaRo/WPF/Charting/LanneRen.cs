@@ -312,7 +312,7 @@ namespace ElvaRo.WPF.Charting
                     ChartTools.Sleep(10);
                     if (m_rd != null)
                     {
-                        if (m_rd.CheckDeviceState().Code != 0)
+                        if (m_rd.GetDeviceState().Code != 0)
                             return true;
                         m_status = LightningChart.ChartStatus.Running;
                     }
@@ -401,7 +401,7 @@ namespace ElvaRo.WPF.Charting
             try
             {
                 // With no valid device, a new one is requested and this frame is skipped.
-                if (m_rd == null || !m_rd.IsDeviceValid())
+                if (m_rd == null || !m_rd.IsValidDevice())
                 {
                     RecreateRenderDevice();
 
@@ -524,9 +524,9 @@ namespace ElvaRo.WPF.Charting
                 m_rd.Clear(true);
                 bSceneClosed = false;
                 if (m_fillBackground != null)
-                    m_rd.FillBackground(m_fillBackground.m_color, 1f, 0);
+                    m_rd.Clear(m_fillBackground.m_color, 1f, 0);
                 else
-                    m_rd.FillBackground(ElvaRo.RenderingDefinitions.ColorRD.White, 1f, 0);
+                    m_rd.Clear(ElvaRo.RenderingDefinitions.ColorRD.White, 1f, 0);
                 m_iPendingRenderCount = 0;
 
                 String a1 = null;
@@ -553,7 +553,7 @@ namespace ElvaRo.WPF.Charting
                                 {
                                     if (b1[10] > 0 || b1[17] > 0)
                                     {
-                                        m_currentActiveRenderee = m_view3D;
+                                        rbiwc = m_view3D;
                                         BindView3DRenderersToDevice();
                                         m_rd.SetRenderState<ShadeModeRD>(RenderStateType.ShadeMode, RenderConversions.ToShadeModeRD(ShadeMode.Gouraud));
                                         if (b1[10] < 1)
@@ -638,13 +638,13 @@ namespace ElvaRo.WPF.Charting
                                 {
                                     if (b1[FeatureNumberViewPie3D] > 0)
                                     {
-                                        m_currentActiveRenderee = m_viewPie3D;
+                                        rbiwc = m_viewPie3D;
                                         BindViewPie3DRenderersToDevice();
                                     }
                                     else
                                         a1 = "Source of restriction: Pie 3D.";
                                 }
-                                m_rd.SetRenderState_AntiAliasing(false);
+                                m_rd.EnableAntiAlias(false);
                             }
                             break;
                     }
@@ -675,7 +675,7 @@ namespace ElvaRo.WPF.Charting
                 m_swMeasureRenderTime.Restart();
 
                 // Presenting is suppressed when either tweak flag is set.
-                ElvaRo.RenderingDefinitions.RESULT ereo = m_rd.EndRendering(m_bTweakFlag || m_bTweakPresentsDisabled, false);
+                ElvaRo.RenderingDefinitions.RESULT ereo = m_rd.EndDrawingFrame(m_bTweakFlag || m_bTweakPresentsDisabled, false);
                 m_swMeasureRenderTime.Stop();
                 m_iMeasurePresentTime = m_swMeasureRenderTime.ElapsedTicks;
                 m_swMeasureRenderTime.Restart();
@@ -684,13 +684,13 @@ namespace ElvaRo.WPF.Charting
                 if (m_bTweakFlag && m_chartType == ActiveView.View3D && ereo == ElvaRo.RenderingDefinitions.RESULT.OK)
                 {
                     m_rd.Clear(true);
-                    m_rd.SetRenderState_AntiAliasing(1u < m_renderOptions.m_uiAntiAliasLevel);
+                    m_rd.EnableAntiAlias(1u < m_renderOptions.m_uiAntiAliasLevel);
                     m_rd.SetScissorRect(new ElvaRo.RenderingDefinitions.RectangleRD((float)m_iShiftX, (float)m_iShiftY, (float)(m_iPhysicalWidth - m_iShiftX - m_iShiftXRight), (float)(m_iPhysicalHeight - m_iShiftY - m_iShiftYTop)));
-                    m_rd.SetRenderState_AntiAliasing(false);
+                    m_rd.EnableAntiAlias(false);
 
                     ApplyPerformSSAATweak();
                     RenderContent(f1, status, iIdentifyResult, a1, bRestrictedFrameRate);
-                    ereo = m_rd.EndRendering(m_bTweakPresentsDisabled, false);
+                    ereo = m_rd.EndDrawingFrame(m_bTweakPresentsDisabled, false);
                     m_swMeasureRenderTime.Stop();
                     m_lMeasureSecondPresentTime = m_swMeasureRenderTime.ElapsedTicks;
                     m_swMeasureRenderTime.Start();
@@ -748,12 +748,12 @@ namespace ElvaRo.WPF.Charting
             {
                 // Closes an open scene without presenting so the device is not left mid-frame.
                 if (m_rd != null && !bSceneClosed)
-                    m_rd.EndRendering(true, true);
+                    m_rd.EndDrawingFrame(true, true);
                 if (ex is NullReferenceException)
                 {
                     // A null reference together with an invalid device is treated as device loss
                     // and only triggers recreation.
-                    if (m_rd != null && !m_rd.IsDeviceValid())
+                    if (m_rd != null && !m_rd.IsValidDevice())
                         RecreateRenderDevice();
                     else
                         HandleChartMessage(MessageSeverity.RecoverableError, MessageType.NullReference, ex.Source, ex.Message, ex.StackTrace, false, ex);

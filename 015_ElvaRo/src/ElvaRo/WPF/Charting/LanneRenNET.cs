@@ -101,13 +101,13 @@ namespace ElvaRo.WPF.Charting
                     lineResult.MinIndex = nearestIndex;
                     if (pointLineSeries.m_pointsType == PointsType.Points)
                     {
-                        top = bottom = pointLineSeries.rbkqf.rblxx(pointLineSeries.m_points[nearestIndex].Y);
-                        lineResult.NearestX = (int)pointLineSeries.rbkqe.rblxx(pointLineSeries.m_points[nearestIndex].X, false, null);
+                        top = bottom = pointLineSeries.m_axisY.ValueToCoordPx(pointLineSeries.m_points[nearestIndex].Y);
+                        lineResult.NearestX = (int)pointLineSeries.m_axisX.ValueToCoordPx(pointLineSeries.m_points[nearestIndex].X, false, null);
                     }
                     else
                     {
-                        top = bottom = pointLineSeries.rbkqf.rblxx(pointLineSeries.m_pointsWithErrors[nearestIndex].Y);
-                        lineResult.NearestX = (int)pointLineSeries.rbkqe.rblxx(pointLineSeries.m_pointsWithErrors[nearestIndex].X, false, null);
+                        top = bottom = pointLineSeries.m_axisY.ValueToCoordPx(pointLineSeries.m_pointsWithErrors[nearestIndex].Y);
+                        lineResult.NearestX = (int)pointLineSeries.m_axisX.ValueToCoordPx(pointLineSeries.m_pointsWithErrors[nearestIndex].X, false, null);
                     }
                     // The coordinates are overwritten only when the scan moved to another point.
                     // Otherwise the solve's own CoordTop and CoordBottom, which may span a Y
@@ -144,15 +144,15 @@ namespace ElvaRo.WPF.Charting
                         // The pixel X is derived from the sample index and not from the cursor, so
                         // the mark sits exactly on the sample: time = index / frequency + first
                         // time stamp.
-                        lineResult.NearestX = (float)Math.Round(axisX.rblxx(sampleIndex / sampleSeries.m_dSamplingFrequency + sampleSeries.m_dFirstSampleTimeStamp, axisMin, axisMax));
+                        lineResult.NearestX = (float)Math.Round(axisX.ValueToCoordPx(sampleIndex / sampleSeries.m_dSamplingFrequency + sampleSeries.m_dFirstSampleTimeStamp, axisMin, axisMax));
                         lineResult.MinIndex = sampleIndex;
                         if (sampleSeries.m_enumSampleFormat == SampleFormat.DoubleFloat)
                         {
-                            lineResult.CoordTop = lineResult.CoordBottom = sampleSeries.rbkqf.ValueToCoord(sampleSeries.m_aSamplesDouble[sampleIndex], false);
+                            lineResult.CoordTop = lineResult.CoordBottom = sampleSeries.m_axisY.ValueToCoord(sampleSeries.m_aSamplesDouble[sampleIndex], false);
                         }
                         else
                         {
-                            lineResult.CoordTop = lineResult.CoordBottom = sampleSeries.rbkqf.ValueToCoord(sampleSeries.m_aSamplesSingle[sampleIndex], false);
+                            lineResult.CoordTop = lineResult.CoordBottom = sampleSeries.m_axisY.ValueToCoord(sampleSeries.m_aSamplesSingle[sampleIndex], false);
                         }
                         lineResult.PointCount = 1;
                     }
@@ -167,8 +167,8 @@ namespace ElvaRo.WPF.Charting
                     // equal the count and may still be chosen below.
                     if (0L <= digitalIndex && digitalIndex < digitalSeries.rbnrp)
                     {
-                        float coordAtIndex = (float)Math.Round(axisX.rblxx(digitalIndex / digitalSeries.m_dSamplingFrequency + digitalSeries.m_dFirstSampleTimeStamp, axisMin, axisMax));
-                        float coordAtNext = (float)Math.Round(axisX.rblxx((digitalIndex + 1L) / digitalSeries.m_dSamplingFrequency + digitalSeries.m_dFirstSampleTimeStamp, axisMin, axisMax));
+                        float coordAtIndex = (float)Math.Round(axisX.ValueToCoordPx(digitalIndex / digitalSeries.m_dSamplingFrequency + digitalSeries.m_dFirstSampleTimeStamp, axisMin, axisMax));
+                        float coordAtNext = (float)Math.Round(axisX.ValueToCoordPx((digitalIndex + 1L) / digitalSeries.m_dSamplingFrequency + digitalSeries.m_dFirstSampleTimeStamp, axisMin, axisMax));
                         // The choice compares the solved NearestX with the pixel positions of the
                         // two samples. On a tie it takes the later sample.
                         if (Math.Abs(coordAtIndex - digitalResult.NearestX) < Math.Abs(coordAtNext - digitalResult.NearestX))
@@ -183,7 +183,7 @@ namespace ElvaRo.WPF.Charting
                         double sampleY = digitalSeries.rbrkv(digitalResult.MinIndex).Y;
                         // Y is shifted by the series offset before it is converted to a
                         // coordinate, so the mark matches the drawn, offset trace.
-                        digitalResult.CoordTop = digitalResult.CoordBottom = digitalSeries.rbkqf.ValueToCoord(sampleY + digitalSeries.m_dOffset, false);
+                        digitalResult.CoordTop = digitalResult.CoordBottom = digitalSeries.m_axisY.ValueToCoord(sampleY + digitalSeries.m_dOffset, false);
                         digitalResult.PointCount = 1L;
                         double distance = Math.Abs(cursorValue - sampleX);
                         if (!nearestFound || distance < nearestDistance)
@@ -204,8 +204,8 @@ namespace ElvaRo.WPF.Charting
                     // even when it equals the count.
                     if (0 <= blockIndex && blockIndex < blockSeries.rbflq)
                     {
-                        float coordAtIndex = (float)Math.Round(axisX.rblxx(blockIndex / blockSeries.m_dSamplingFrequency + blockSeries.m_dFirstSampleTimeStamp, axisMin, axisMax));
-                        float coordAtNext = (float)Math.Round(axisX.rblxx((blockIndex + 1) / blockSeries.m_dSamplingFrequency + blockSeries.m_dFirstSampleTimeStamp, axisMin, axisMax));
+                        float coordAtIndex = (float)Math.Round(axisX.ValueToCoordPx(blockIndex / blockSeries.m_dSamplingFrequency + blockSeries.m_dFirstSampleTimeStamp, axisMin, axisMax));
+                        float coordAtNext = (float)Math.Round(axisX.ValueToCoordPx((blockIndex + 1) / blockSeries.m_dSamplingFrequency + blockSeries.m_dFirstSampleTimeStamp, axisMin, axisMax));
                         if (Math.Abs(coordAtIndex - lineResult.NearestX) < Math.Abs(coordAtNext - lineResult.NearestX))
                         {
                             lineResult.MinIndex = blockIndex;
@@ -217,7 +217,7 @@ namespace ElvaRo.WPF.Charting
                         double sampleX = lineResult.MinIndex / blockSeries.m_dSamplingFrequency + blockSeries.m_dFirstSampleTimeStamp;
                         double sampleY;
                         blockSeries.inhwe(lineResult.MinIndex, out sampleY);
-                        lineResult.CoordTop = lineResult.CoordBottom = blockSeries.rbkqf.ValueToCoord(sampleY + blockSeries.m_dOffset, false);
+                        lineResult.CoordTop = lineResult.CoordBottom = blockSeries.m_axisY.ValueToCoord(sampleY + blockSeries.m_dOffset, false);
                         lineResult.PointCount = 1;
                         double distance = Math.Abs(cursorValue - sampleX);
                         if (!nearestFound || distance < nearestDistance)
@@ -258,7 +258,7 @@ namespace ElvaRo.WPF.Charting
                         {
                             liteSeries.uwnvk(pointIndex, ref segmentIndex, ref segmentStart, out point);
                         }
-                        lineResult.CoordTop = lineResult.CoordBottom = liteSeries.rbkqf.ValueToCoord(point.Y + liteSeries.m_dOffset, false);
+                        lineResult.CoordTop = lineResult.CoordBottom = liteSeries.m_axisY.ValueToCoord(point.Y + liteSeries.m_dOffset, false);
                         lineResult.PointCount = 1;
                         double pointX = point.X;
                         double distance = Math.Abs(cursorValue - pointX);
@@ -295,7 +295,7 @@ namespace ElvaRo.WPF.Charting
                 {
                     singlePoint = true;
                 }
-                var _ = series.rbkqf;
+                var _ = series.m_axisY;
                 if (isDigital)
                 {
                     coordTop = digitalResult.CoordTop;
@@ -362,7 +362,7 @@ namespace ElvaRo.WPF.Charting
                     {
                         // With colour mixing on, the line colour is blended with the background
                         // colour using a weight of 40.
-                        lineColor = cursor.m_lineStyle.m_color.rbhbi(backgroundColor, 40d);
+                        lineColor = cursor.m_lineStyle.m_color.CalculateGradient(backgroundColor, 40d);
                     }
                     else
                     {
@@ -421,7 +421,7 @@ namespace ElvaRo.WPF.Charting
                     ColorRD lineColor;
                     if (cursor.m_bHairCrossColorMixing)
                     {
-                        lineColor = cursor.m_lineStyle.m_color.rbhbi(backgroundColor, 40d);
+                        lineColor = cursor.m_lineStyle.m_color.CalculateGradient(backgroundColor, 40d);
                     }
                     else
                     {
@@ -466,7 +466,7 @@ namespace ElvaRo.WPF.Charting
                 for (; i < highLowCount; i++)
                 {
                     HighLowSeries highLow = m_viewXY.m_listHighLowSeries[i];
-                    if (highLow.rbkqe == axisX && highLow.m_bVisible)
+                    if (highLow.m_axisX == axisX && highLow.m_bVisible)
                     {
                         seriesList.Add(highLow);
                     }
@@ -478,7 +478,7 @@ namespace ElvaRo.WPF.Charting
                 for (; j < areaCount; j++)
                 {
                     AreaSeries area = m_viewXY.m_listAreaSeries[j];
-                    if (area.rbkqe == axisX && area.m_bVisible)
+                    if (area.m_axisX == axisX && area.m_bVisible)
                     {
                         seriesList.Add(area);
                     }
@@ -548,7 +548,7 @@ namespace ElvaRo.WPF.Charting
                 RectangleRD limitRect = new RectangleRD(left, limitTop, right - left, limitHeight);
                 // XOR: when exactly one of Y-axis reversal and the reversed argument is set, the
                 // reverse fill is used.
-                if (series.rbkqf.m_bReversed ^ reversed)
+                if (series.m_axisY.m_bReversed ^ reversed)
                 {
                     FillShape(limitRect, series.m_fillReverse, false, m_viewXY.rblup);
                 }
@@ -567,7 +567,7 @@ namespace ElvaRo.WPF.Charting
                     FillShape(m_viewXY.rbluo, highlightFill, false, RectangleRD.Empty);
                     highlightFill.Dispose();
                 }
-                if (series.rbkqf.m_bReversed)
+                if (series.m_axisY.m_bReversed)
                 {
                     // When the Y axis is reversed, the low coordinate is at the top edge, so the
                     // two outer areas swap sides. The +1 and +0.5 extend the fills to cover the
@@ -584,7 +584,7 @@ namespace ElvaRo.WPF.Charting
             else
             {
                 RectangleRD graphRect = new RectangleRD(left, top, right - left, bottom - top);
-                if (series.rbkqf.m_bReversed ^ reversed)
+                if (series.m_axisY.m_bReversed ^ reversed)
                 {
                     FillShape(graphRect, series.m_fillReverse, false, m_viewXY.rblup);
                 }
@@ -793,7 +793,7 @@ namespace ElvaRo.WPF.Charting
                     foreach (AxisX axis in m_viewXY.m_listXAxes)
                     {
                         axis.rbqjz(m_viewXY, rbixd, rbixc, rbjex, rbjey, rbjez, rbjfa);
-                        if (axis.rbqir.rbkze != null && 0 < axis.rbqir.rbkze.Count)
+                        if (axis.m_segments.ListVisibleRangePage0 != null && 0 < axis.m_segments.ListVisibleRangePage0.Count)
                         {
                             hasXAxisData = true;
                         }

@@ -52,7 +52,7 @@ namespace ElvaRo.WPF.Charting
                     throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, global::tawgm.rbqwg(68821), false);
                 }
                 // Series with unresolved axes are skipped.
-                if (series.rbkqe == null || series.rbkqf == null)
+                if (series.m_axisX == null || series.m_axisY == null)
                 {
                     continue;
                 }
@@ -82,11 +82,11 @@ namespace ElvaRo.WPF.Charting
                 bool isEmpty = false;
                 series.rbnxy(ref isEmpty);
                 // A series is drawn only in the call for its own X axis and only when it has data.
-                if (series.rbkqe != axisX || isEmpty == true)
+                if (series.m_axisX != axisX || isEmpty == true)
                 {
                     continue;
                 }
-                ElvaRo.WPF.Charting.Axes.AxisY axisY = series.rbkqf;
+                ElvaRo.WPF.Charting.Axes.AxisY axisY = series.m_axisY;
                 // Reset for each series, because an earlier stacked series may have narrowed
                 // graphArea.
                 graphArea = fullArea;
@@ -98,7 +98,7 @@ namespace ElvaRo.WPF.Charting
                     if (yAxesLayout == YAxesLayout.Stacked || yAxesLayout == YAxesLayout.Segmented)
                     {
                         graphArea = new ElvaRo.RenderingDefinitions.RectangleRD(fullArea.Left, (int)topPix, fullArea.Width, (int)heightPix);
-                        graphArea.rbgwu(fullArea);
+                        graphArea.Intersect(fullArea);
                     }
                 }
                 series.rbmkd(topPix, heightPix, minX, maxX, rbjea.rbibf.rbend, m_viewXY.rblup);
@@ -136,7 +136,7 @@ namespace ElvaRo.WPF.Charting
                             // drawn.
                             global::tawab fillShape = new global::tawab(global::tawab.hsgym.rbhla);
                             fillShape.rbhks(series.rbnwt);
-                            fillShape.rbhkm = new System.Drawing.SolidBrush(global::tawak.rbhux(series.m_fill.m_color));
+                            fillShape.rbhkm = new System.Drawing.SolidBrush(global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToWinFormsColor(series.m_fill.m_color));
                             rbjfx.rbhme(fillShape, true);
                             // The shape and its brush are made new for each series, so they are
                             // released right after drawing.
@@ -242,7 +242,7 @@ namespace ElvaRo.WPF.Charting
                         title.rbnax = scaledFont;
                         title.rbgwz = rbjbe(title.m_strTitleText, scaledFont);
                         global::ElvaRo.RenderingDefinitions.BatchTextDrawItem titleText = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(series, title, title.m_strTitleText, position, scaledFont, title.m_color, (global::ElvaRo.RenderingDefinitions.Alignment)horizAlign, (global::ElvaRo.RenderingDefinitions.Alignment)verticalAlign, title.m_dAngle, ref title.rbgwz);
-                        titleText.rbgxg = rbjbe(title.m_strTitleText, scaledFont);
+                        titleText.m_rectFTextMeasured = rbjbe(title.m_strTitleText, scaledFont);
                         ElvaRo.RenderingDefinitions.PointFloat center = rbjol(titleText, rbjbe);
                         // The title rectangle is centred on the computed text centre.
                         ElvaRo.RenderingDefinitions.RectangleRD titleRect = new ElvaRo.RenderingDefinitions.RectangleRD(center.X - (title.rbgwz.Width / 2), center.Y - (title.rbgwz.Height / 2), title.rbgwz.Width, title.rbgwz.Height);
@@ -278,12 +278,12 @@ namespace ElvaRo.WPF.Charting
             series.rbnxu();
             // A null is returned when there is nothing to clip or the axes are not resolved. The
             // caller passes it on as the clip shape.
-            if (series.rbnxj == null || series.rbkqe == null || series.rbkqf == null)
+            if (series.rbnxj == null || series.m_axisX == null || series.m_axisY == null)
             {
                 return null;
             }
             ClipArea[] clipAreas = series.rbnxj.ToArray();
-            if (clipAreas == null || series.rbkqe == null || series.rbkqf == null)
+            if (clipAreas == null || series.m_axisX == null || series.m_axisY == null)
             {
                 return null;
             }
@@ -293,8 +293,8 @@ namespace ElvaRo.WPF.Charting
             {
                 return null;
             }
-            double minY = series.rbkqf.m_dMinimum;
-            double maxY = series.rbkqf.m_dMaximum;
+            double minY = series.m_axisY.m_dMinimum;
+            double maxY = series.m_axisY.m_dMaximum;
             // This shape holds two corner points per visible clip area: X areas first, then Y
             // areas.
             global::tawab outputFeedbackMode = new global::tawab(global::tawab.hsgym.rbhkz);
@@ -355,7 +355,7 @@ namespace ElvaRo.WPF.Charting
                 {
                     System.Array.Resize(ref xClip, i_xclip);
                 }
-                xConv = series.rbkqe.rblxy(xClip, minX, maxX);
+                xConv = series.m_axisX.rblxy(xClip, minX, maxX);
                 float x1, x2;
                 for (int j = 0; j < i_xclip; j += 2)
                 {
@@ -387,7 +387,7 @@ namespace ElvaRo.WPF.Charting
                 }
                 // Y values are converted within the series' own segment, so stacked or segmented
                 // axes map into their own band.
-                yConv = series.rbkqf.rblya(yClip, segmentTop, segmentHeight, false);
+                yConv = series.m_axisY.rblya(yClip, segmentTop, segmentHeight, false);
                 float y1, y2;
                 for (int k = 0; k < i_yclip; k += 2)
                 {
@@ -419,11 +419,11 @@ namespace ElvaRo.WPF.Charting
         {
             // The capacity is 9: up to eight outline copies plus the title itself.
             System.Collections.Generic.List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> texts = new System.Collections.Generic.List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>(9);
-            ElvaRo.WPF.Charting.SeriesXY.PolygonSeries series = titleText.rbgxh as ElvaRo.WPF.Charting.SeriesXY.PolygonSeries;
-            ElvaRo.RenderingDefinitions.PointFloat position = titleText.rbgxd;
+            ElvaRo.WPF.Charting.SeriesXY.PolygonSeries series = titleText.m_objectRelated as ElvaRo.WPF.Charting.SeriesXY.PolygonSeries;
+            ElvaRo.RenderingDefinitions.PointFloat position = titleText.m_pnLocation;
             ElvaRo.WPF.Charting.Titles.PolygonSeriesTitle title = series.m_title;
-            global::ElvaRo.RenderingDefinitions.Alignment vertAlign = titleText.rbgxf;
-            global::ElvaRo.RenderingDefinitions.Alignment horizAlign = titleText.rbgxe;
+            global::ElvaRo.RenderingDefinitions.Alignment vertAlign = titleText.m_enumVerticalAlign;
+            global::ElvaRo.RenderingDefinitions.Alignment horizAlign = titleText.m_enumHorizontalAlign;
             ElvaRo.RenderingDefinitions.RectangleRD titleRect = title.rbnbe;
             float posX = position.X;
             float posY = position.Y;
@@ -441,7 +441,7 @@ namespace ElvaRo.WPF.Charting
                 }
                 ElvaRo.RenderingDefinitions.RectangleRD shadowRect = ElvaRo.RenderingDefinitions.RectangleRD.Empty;
                 global::ElvaRo.RenderingDefinitions.BatchTextDrawItem shadowText = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(series, title, title.m_strTitleText, shadowPos, font, title.m_color, horizAlign, vertAlign, title.m_dAngle, ref shadowRect);
-                shadowText.rbgxg = rbjbe(title.m_strTitleText, font);
+                shadowText.m_rectFTextMeasured = rbjbe(title.m_strTitleText, font);
                 texts.Add(shadowText);
             }
             else if (title.m_shadow.m_style == TextShadowStyle.HighContrast)
@@ -461,7 +461,7 @@ namespace ElvaRo.WPF.Charting
                 {
                     ElvaRo.RenderingDefinitions.PointFloat outlinePos = new ElvaRo.RenderingDefinitions.PointFloat(posX + x[i], posY + y[i]);
                     global::ElvaRo.RenderingDefinitions.BatchTextDrawItem outlineText = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(series, title, title.m_strTitleText, outlinePos, font, title.m_shadow.rblgd, horizAlign, vertAlign, title.m_dAngle, ref outlineRect);
-                    outlineText.rbgxg = rbjbe(title.m_strTitleText, font);
+                    outlineText.m_rectFTextMeasured = rbjbe(title.m_strTitleText, font);
                     texts.Add(outlineText);
                 }
             }
@@ -521,15 +521,15 @@ namespace ElvaRo.WPF.Charting
                 {
                     continue;
                 }
-                if (collection.rbkqe == null || collection.rbkqf == null)
+                if (collection.m_axisX == null || collection.m_axisY == null)
                 {
                     collection.SetNewParent(m_viewXY);
                 }
-                if (collection.rbkqe != axisX && !allAxes)
+                if (collection.m_axisX != axisX && !allAxes)
                 {
                     continue;
                 }
-                ElvaRo.WPF.Charting.Axes.AxisY axisY = collection.rbkqf;
+                ElvaRo.WPF.Charting.Axes.AxisY axisY = collection.m_axisY;
                 if (axisY == null)
                 {
                     continue;
@@ -543,7 +543,7 @@ namespace ElvaRo.WPF.Charting
                     if (yAxesLayout == YAxesLayout.Stacked || yAxesLayout == YAxesLayout.Segmented)
                     {
                         graphArea = new ElvaRo.RenderingDefinitions.RectangleRD(fullArea.Left, topPix, fullArea.Width, heightPix);
-                        graphArea.rbgwu(fullArea);
+                        graphArea.Intersect(fullArea);
                     }
                 }
                 if (collection.IsHighlighted() && collection.m_mouseHighlight == Highlight.Blink)
@@ -592,7 +592,7 @@ namespace ElvaRo.WPF.Charting
                         if (collection.m_aClipAreas != null)
                         {
                             // Clip strips use this collection's own Y axis segment.
-                            collection.rbkqf.GetGraphSegmentTopAndHeight(out topPix, out heightPix);
+                            collection.m_axisY.GetGraphSegmentTopAndHeight(out topPix, out heightPix);
                             global::tawab clipShape = rbkbj(collection, minX, maxX, topPix, heightPix);
                             rbjfx.rbhmj(clipShape);
                             rbjfx.rbhmi();
@@ -624,7 +624,7 @@ namespace ElvaRo.WPF.Charting
             // The points are trimmed to the graph margins before they become the fill polygon.
             ElvaRo.RenderingDefinitions.PointFloat[] new_pl = rbkbn(points);
             outputFeedbackMode.rbhks(new_pl);
-            outputFeedbackMode.rbhkm = new System.Drawing.SolidBrush(global::tawak.rbhux(fill.m_color));
+            outputFeedbackMode.rbhkm = new System.Drawing.SolidBrush(global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToWinFormsColor(fill.m_color));
             return outputFeedbackMode;
         }
 
@@ -852,7 +852,7 @@ namespace ElvaRo.WPF.Charting
             {
                 // For any other setting, the title follows the Y value m_dAlignToValue, converted
                 // to pixels.
-                posY = axisY.rblxx(title.m_dAlignToValue);
+                posY = axisY.ValueToCoordPx(title.m_dAlignToValue);
                 vertAlign = Alignment.Center;
             }
             Alignment horizAlign;
@@ -883,7 +883,7 @@ namespace ElvaRo.WPF.Charting
                 position = rbkbp(title, ref vertAlign, ref horizAlign);
             }
             global::ElvaRo.RenderingDefinitions.BatchTextDrawItem titleText = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(axisY, title, title.m_strTitleText, position, title.rbgjr, title.m_color, (global::ElvaRo.RenderingDefinitions.Alignment)horizAlign, (global::ElvaRo.RenderingDefinitions.Alignment)vertAlign, title.m_dAngle, ref title.rbgwz);
-            titleText.rbgxg = rbjbe(title.m_strTitleText, title.rbgjr);
+            titleText.m_rectFTextMeasured = rbjbe(title.m_strTitleText, title.rbgjr);
             // The shadow texts are added before the title, so the title is drawn on top.
             texts.AddRange(title.m_shadow.rblgf(titleText));
             texts.Add(titleText);

@@ -177,7 +177,7 @@ namespace ElvaRo.WPF.Charting
 			bool flag = this.m_rd != null;
 			if (flag)
 			{
-				global::tawak.rbhtj(this, ref this.rbiyb);
+				global::ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeTexture(this, ref this.rbiyb);
 				bool freeAll = reason == global::tawax.rbhwk || reason == global::tawax.rbhwl;
 				bool flag2 = this.m_viewXY != null;
 				if (flag2)
@@ -195,7 +195,7 @@ namespace ElvaRo.WPF.Charting
 							bool flag4 = freeAll;
 							if (flag4)
 							{
-								global::ElvaRo.RenderingEngine.DrawData.rbiae(ref chartEventMarker.rbfid);
+								global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref chartEventMarker.rbfid);
 							}
 							else
 							{
@@ -240,24 +240,24 @@ namespace ElvaRo.WPF.Charting
 				bool flag11 = this.rbjem != null;
 				if (flag11)
 				{
-					global::ElvaRo.RenderingEngine.DrawData.rbiae(ref this.rbjem);
+					global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref this.rbjem);
 				}
 				bool flag12 = this.rbjen != null;
 				if (flag12)
 				{
-					global::ElvaRo.RenderingEngine.DrawData.rbiae(ref this.rbjen);
+					global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref this.rbjen);
 				}
 			}
 			bool flag13 = this.m_fillBackground != null;
 			if (flag13)
 			{
-				global::ElvaRo.RenderingEngine.DrawData.rbiae(ref this.m_fillBackground.rbivd);
-				global::ElvaRo.RenderingEngine.DrawData.rbiae(ref this.m_fillBackground.rbivf);
+				global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref this.m_fillBackground.rbivd);
+				global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref this.m_fillBackground.rbivf);
 			}
 			bool flag14 = this.rbjdx != null;
 			if (flag14)
 			{
-				global::ElvaRo.RenderingEngine.DrawData.rbiae(ref this.rbjdx);
+				global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref this.rbjdx);
 			}
 		}
 
@@ -370,7 +370,7 @@ namespace ElvaRo.WPF.Charting
 								bool flag5 = method == null || target == null;
 								if (flag5)
 								{
-									this.rbikp(MessageSeverity.RecoverableError, MessageType.EventSystemError, global::tawgm.rbqwg(45523), global::tawgm.rbqwg(45405), new StackTrace().ToString(), false, null);
+									this.OnChartMessage(MessageSeverity.RecoverableError, MessageType.EventSystemError, global::tawgm.rbqwg(45523), global::tawgm.rbqwg(45405), new StackTrace().ToString(), false, null);
 								}
 								else
 								{
@@ -380,7 +380,7 @@ namespace ElvaRo.WPF.Charting
 						}
 						catch (TargetInvocationException)
 						{
-							this.rbikp(MessageSeverity.RecoverableError, MessageType.EventSystemError, global::tawgm.rbqwg(45241), global::tawgm.rbqwg(45173), new StackTrace().ToString(), false, null);
+							this.OnChartMessage(MessageSeverity.RecoverableError, MessageType.EventSystemError, global::tawgm.rbqwg(45241), global::tawgm.rbqwg(45173), new StackTrace().ToString(), false, null);
 						}
 					}
 				}
@@ -405,7 +405,7 @@ namespace ElvaRo.WPF.Charting
 				array[1].Y = 200f;
 				array[2].X = 202f;
 				array[2].Y = 202f;
-				this.m_rd.rbrbe(array, 1f, global::tavvz.rbgsl, 1, global::tavwa.rbfla, ElvaRo.RenderingDefinitions.ColorRD.Black.rbhbh(), global::tavwd.rbgtt);
+				this.m_rd.DrawPolyLine(array, 1f, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, global::ElvaRo.RenderingDefinitions.LineAntialias.None, ElvaRo.RenderingDefinitions.ColorRD.Black.ToArgb(), global::ElvaRo.RenderingDefinitions.LineJointMitering.Rounded);
 			}
 		}
 
@@ -623,7 +623,7 @@ namespace ElvaRo.WPF.Charting
 						{
 							point = new ElvaRo.RenderingDefinitions.PointFloat((float)this.rbiyh.rbokn.m_pnLocation.m_dX, (float)(this.rbiyh.rbokn.m_pnLocation.m_dY + this.rbiyh.rbokn.Size.Height / 2.0));
 						}
-						this.m_rd.rbraw(this.rbizj, point, this.rbizk, this.rbizl, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, global::ElvaRo.RenderingDefinitions.Alignment.rbgfo);
+						this.m_rd.DrawString(this.rbizj, point, this.rbizk, this.rbizl, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, global::ElvaRo.RenderingDefinitions.Alignment.rbgfo);
 					}
 				}
 			}
@@ -749,7 +749,7 @@ namespace ElvaRo.WPF.Charting
 				// alpha 220.
 				ElvaRo.RenderingDefinitions.PointFloat point = new ElvaRo.RenderingDefinitions.PointFloat(2f, 0f);
 				ElvaRo.RenderingDefinitions.ColorRD fontColourRD = ElvaRo.RenderingDefinitions.ColorRD.FromArgb(220, ElvaRo.RenderingDefinitions.ColorRD.LightGreen);
-				this.m_rd.rbraw(text, point, this.rbizi, fontColourRD, global::ElvaRo.RenderingDefinitions.Alignment.rbgfo, global::ElvaRo.RenderingDefinitions.Alignment.rbgfo);
+				this.m_rd.DrawString(text, point, this.rbizi, fontColourRD, global::ElvaRo.RenderingDefinitions.Alignment.rbgfo, global::ElvaRo.RenderingDefinitions.Alignment.rbgfo);
 			}
 		}
 
@@ -874,7 +874,7 @@ namespace ElvaRo.WPF.Charting
 						this.m_rd.EnableAntiAlias(true);
 					}
 					this.m_rd.ClearStencil(this.rbjad, 0);
-					this.m_rd.rbhmg(texture2);
+					this.m_rd.DrawDataAsStencil(texture2);
 					// The shadow rectangle is the annotation rectangle, centred on point and moved
 					// by the shadow offset.
 					ElvaRo.RenderingDefinitions.RectangleRD rectangleRD = new ElvaRo.RenderingDefinitions.RectangleRD(point.X - size.Width / 2f + (float)annotation.m_shadow.m_offset.m_iX, point.Y - size.Height / 2f + (float)annotation.m_shadow.m_offset.m_iY, size.Width, size.Height);
@@ -902,19 +902,19 @@ namespace ElvaRo.WPF.Charting
 				if (flag6)
 				{
 					this.m_rd.ClearStencil(this.rbjad, 0);
-					this.m_rd.rbhmg(this.rbjem);
-					this.m_rd.rbhnq(rect);
+					this.m_rd.DrawDataAsStencil(this.rbjem);
+					this.m_rd.ClearDataFromStencil(rect);
 				}
-				this.m_rd.rbhme(texture3);
+				this.m_rd.DrawWithDrawData(texture3);
 				bool flag7 = annotationImage != null;
 				if (flag7)
 				{
-					this.m_rd.rbhme(annotationImage);
+					this.m_rd.DrawWithDrawData(annotationImage);
 				}
 				bool flag8 = tailImage != null;
 				if (flag8)
 				{
-					this.m_rd.rbhme(tailImage);
+					this.m_rd.DrawWithDrawData(tailImage);
 				}
 				bool flag9 = flag2;
 				if (flag9)
@@ -938,14 +938,14 @@ namespace ElvaRo.WPF.Charting
 					this.m_rd.EnableAntiAlias(true);
 				}
 				this.m_rd.ClearStencil(this.rbjad, 0);
-				this.m_rd.rbhmg(rect);
+				this.m_rd.DrawDataAsStencil(rect);
 				bool flag13 = outerLinesImage != null;
 				if (flag13)
 				{
 					bool flag14 = annotation.m_style == AnnotationStyle.RoundedCallout || annotation.m_style == AnnotationStyle.RoundedRectangle || annotation.m_style == AnnotationStyle.RoundedRectangleArrow;
 					if (flag14)
 					{
-						this.m_rd.rbhmg(outerLinesImage);
+						this.m_rd.DrawDataAsStencil(outerLinesImage);
 					}
 				}
 				bool flag15 = !flag || annotation.m_fill.m_bitmapSmoothingFilter == BitmapSmoothingFilter.NearestNeighbor;
@@ -1056,10 +1056,10 @@ namespace ElvaRo.WPF.Charting
 				if (flag2)
 				{
 					this.m_rd.ClearStencil(this.rbjad, 0);
-					this.m_rd.rbhmg(image);
-					this.m_rd.rbhnq(clip);
+					this.m_rd.DrawDataAsStencil(image);
+					this.m_rd.ClearDataFromStencil(clip);
 				}
-				this.m_rd.rbhme(image);
+				this.m_rd.DrawWithDrawData(image);
 				bool flag3 = clip != null;
 				if (flag3)
 				{
@@ -1069,11 +1069,11 @@ namespace ElvaRo.WPF.Charting
 			else
 			{
 				this.m_rd.ClearStencil(this.rbjad, 0);
-				this.m_rd.rbhmg(image);
+				this.m_rd.DrawDataAsStencil(image);
 				bool flag4 = clip != null;
 				if (flag4)
 				{
-					this.m_rd.rbhnq(clip);
+					this.m_rd.ClearDataFromStencil(clip);
 				}
 				ElvaRo.RenderingDefinitions.RectangleRD rectangle;
 				if (rectIndex == 0)
@@ -1114,7 +1114,7 @@ namespace ElvaRo.WPF.Charting
 						bool flag4 = annotation.m_mouseHighlight == Highlight.Blink;
 						if (flag4)
 						{
-							highlighted = this.m_rd.rbrde(endHandle, this.rbiwi, highlightAmount);
+							highlighted = this.m_rd.MakeHighlightedTriangleDrawData(endHandle, this.rbiwi, highlightAmount);
 							this.rbixa++;
 						}
 					}
@@ -1122,12 +1122,12 @@ namespace ElvaRo.WPF.Charting
 				bool flag5 = highlighted != null;
 				if (flag5)
 				{
-					this.m_rd.rbhme(highlighted);
-					global::ElvaRo.RenderingEngine.DrawData.rbgkz(highlighted);
+					this.m_rd.DrawWithDrawData(highlighted);
+					global::ElvaRo.RenderingEngine.DrawData.Dispose(highlighted);
 				}
 				else
 				{
-					this.m_rd.rbhme(endHandle);
+					this.m_rd.DrawWithDrawData(endHandle);
 					endHandle = null;
 				}
 			}
@@ -1153,7 +1153,7 @@ namespace ElvaRo.WPF.Charting
 							bool flag9 = annotation.m_mouseHighlight == Highlight.Blink;
 							if (flag9)
 							{
-								highlighted2 = this.m_rd.rbrde(handleImage, this.rbiwi, highlightAmount);
+								highlighted2 = this.m_rd.MakeHighlightedTriangleDrawData(handleImage, this.rbiwi, highlightAmount);
 								this.rbixa++;
 							}
 						}
@@ -1161,12 +1161,12 @@ namespace ElvaRo.WPF.Charting
 					bool flag10 = highlighted2 != null;
 					if (flag10)
 					{
-						this.m_rd.rbhme(highlighted2);
+						this.m_rd.DrawWithDrawData(highlighted2);
 						highlighted2.Dispose();
 					}
 					else
 					{
-						this.m_rd.rbhme(handleImage);
+						this.m_rd.DrawWithDrawData(handleImage);
 					}
 					num++;
 				}

@@ -51,9 +51,9 @@ namespace ElvaRo.WPF.Charting
 				{
 					SeriesBaseXY sb = title.rbiko as SeriesBaseXY;
 					// get x axis
-					if (sb.rbkqe != null)
+					if (sb.m_axisX != null)
 					{
-						axis = sb.rbkqe;
+						axis = sb.m_axisX;
 					}
 					// A series title needs both of its axes. If either axis is missing, the
 					// position (0,0) is returned without setting verticalAlignment or counting a
@@ -63,9 +63,9 @@ namespace ElvaRo.WPF.Charting
 						return new PointFloat();
 					}
 					//get y axis
-					if (sb.rbkqf != null)
+					if (sb.m_axisY != null)
 					{
-						axisXPos = sb.rbkqf.rblxx(title.rbkqc.m_Y);
+						axisXPos = sb.m_axisY.ValueToCoordPx(title.rbkqc.m_Y);
 					}
 					else
 					{
@@ -85,7 +85,7 @@ namespace ElvaRo.WPF.Charting
 
 				if (is_axis_locked)
 				{
-					alignment = new PointFloat(axis.rblxx(title.rbkqc.m_X, false,null) - title.rbgwz.Width / 2f, axisXPos);
+					alignment = new PointFloat(axis.ValueToCoordPx(title.rbkqc.m_X, false,null) - title.rbgwz.Width / 2f, axisXPos);
 				}
 
 				else if (title.rbkpu)
@@ -100,9 +100,9 @@ namespace ElvaRo.WPF.Charting
 				{
                     if(this.m_viewXY.m_listYAxes != null && m_viewXY.m_listYAxes.Count > 0)
 					{
-                        axisXPos = m_viewXY.m_listYAxes[0].rblxx(title.rbkqc.m_Y);
+                        axisXPos = m_viewXY.m_listYAxes[0].ValueToCoordPx(title.rbkqc.m_Y);
 					}
-					alignment = new PointFloat(axis.rblxx(title.rbkqc.m_X, false,null) - title.rbgwz.Width / 2f, axisXPos);
+					alignment = new PointFloat(axis.ValueToCoordPx(title.rbkqc.m_X, false,null) - title.rbgwz.Width / 2f, axisXPos);
 
 				}
 			}
@@ -205,8 +205,8 @@ namespace ElvaRo.WPF.Charting
 			}
 			// The mini scale length in pixels is the pixel distance between value 0 and the chosen
 			// step value. The sign depends on the axis direction, so it is made positive below.
-			int scaleWidth = (int)(axisX.rblxx(axisY.m_miniScale.rblsm) - axisX.rblxx(0.0));
-			int scaleHeight = (int)(axisY.rblxx(axisY.m_miniScale.rblsn) - axisY.rblxx(0.0));
+			int scaleWidth = (int)(axisX.ValueToCoordPx(axisY.m_miniScale.rblsm) - axisX.ValueToCoordPx(0.0));
+			int scaleHeight = (int)(axisY.ValueToCoordPx(axisY.m_miniScale.rblsn) - axisY.ValueToCoordPx(0.0));
 			if (scaleWidth < 0)
 			{
 				scaleWidth = -scaleWidth;
@@ -241,13 +241,13 @@ namespace ElvaRo.WPF.Charting
 				}
 				else
 				{
-					scaleX = (int)axisX.rblxx(axisY.m_miniScale.rblsq);
+					scaleX = (int)axisX.ValueToCoordPx(axisY.m_miniScale.rblsq);
 				}
 				scaleX += offsetX;
 			}
 			else
 			{
-				scaleX = (int)axisX.rblxx(axisY.m_miniScale.rblsq);
+				scaleX = (int)axisX.ValueToCoordPx(axisY.m_miniScale.rblsq);
 			}
 			if (ChartTools.rbimf(axisY.m_miniScale.rblsr))
 			{
@@ -269,14 +269,14 @@ namespace ElvaRo.WPF.Charting
 				}
 				else
 				{
-					scaleY = axisY.rblxx(axisY.m_miniScale.rblsr);
+					scaleY = axisY.ValueToCoordPx(axisY.m_miniScale.rblsr);
 				}
 				scaleX += offsetX;
 				scaleY += offsetY;
 			}
 			else
 			{
-				scaleY = axisY.rblxx(axisY.m_miniScale.rblsr);
+				scaleY = axisY.ValueToCoordPx(axisY.m_miniScale.rblsr);
 			}
 			int lineWidth = 1;
 			int tickGap = 2;
@@ -287,7 +287,7 @@ namespace ElvaRo.WPF.Charting
 			{
 				if (axisY.m_scaleType == ScaleType.Logarithmic)
 				{
-					this.rbikp(MessageSeverity.Information, MessageType.InvalidLogAxisOperation, this, "AxesMiniScaleMiniScalesAreCurrentlyNotAvailableForLogarithmicAxes", "", false, null);
+					this.OnChartMessage(MessageSeverity.Information, MessageType.InvalidLogAxisOperation, this, "AxesMiniScaleMiniScalesAreCurrentlyNotAvailableForLogarithmicAxes", "", false, null);
 				}
 				else
 				{
@@ -355,7 +355,7 @@ namespace ElvaRo.WPF.Charting
 				// at this point, so a logarithmic X axis skips only the X bar and its label.
 				if (axisX.m_scaleType == ScaleType.Logarithmic)
 				{
-					this.rbikp(MessageSeverity.Information, MessageType.InvalidLogAxisOperation, this, "AxesMiniScaleMiniScalesAreCurrentlyNotAvailableForLogarithmicAxes", "", false, null);
+					this.OnChartMessage(MessageSeverity.Information, MessageType.InvalidLogAxisOperation, this, "AxesMiniScaleMiniScalesAreCurrentlyNotAvailableForLogarithmicAxes", "", false, null);
 					return;
 				}
 				float barY = scaleY;

@@ -66,7 +66,7 @@ namespace ElvaRo.WPF.Charting
                         // with either the blink colour or the default highlight colour. It is
                         // written into the line style only for this draw and put back after the
                         // title is drawn, so the stored colour never keeps the blend.
-                        smithLineSeries.m_lineStyle.m_color = originalColor.rbhbi(blendColor, 50.0);
+                        smithLineSeries.m_lineStyle.m_color = originalColor.CalculateGradient(blendColor, 50.0);
                     }
                     else
                         smithLineSeries.rbivr = false;
@@ -82,16 +82,16 @@ namespace ElvaRo.WPF.Charting
                     {
                         global::ElvaRo.RenderingEngine.DrawData clipArea = this.ViewSmith.rbmev(axis, true, false);
                         this.m_rd.ClearStencil(this.rbjad, 0);
-                        this.m_rd.rbhmg(clipArea);
+                        this.m_rd.DrawDataAsStencil(clipArea);
                     }
                     // Antialiasing follows each series' own line setting while its shapes are
                     // drawn. It is switched off again right after, so titles and later items draw
                     // without it.
                     this.m_rd.EnableAntiAlias(smithLineSeries.m_lineStyle.m_enumAntiAliasing == LineAntialias.Normal);
                     if (smithLineSeries.rboas != null)
-                        this.m_rd.rbhme(smithLineSeries.rboas);
+                        this.m_rd.DrawWithDrawData(smithLineSeries.rboas);
                     if (smithLineSeries.rboat != null)
-                        this.m_rd.rbhme(smithLineSeries.rboat);
+                        this.m_rd.DrawWithDrawData(smithLineSeries.rboat);
                     this.m_rd.EnableAntiAlias(false);
                     if (smithLineSeries.m_title.m_bVisible)
                     {
@@ -117,10 +117,10 @@ namespace ElvaRo.WPF.Charting
         {
             AxisSmith axis = this.m_viewSmith.Axis;
             if (axis.rbqhi != null)
-                this.m_rd.rbhmr(axis.rbqhi, false);
+                this.m_rd.DrawRotatedStringBatch(axis.rbqhi, false);
             if (axis.rbqhj == null)
                 return;
-            this.m_rd.rbhmr(axis.rbqhj, false);
+            this.m_rd.DrawRotatedStringBatch(axis.rbqhj, false);
         }
 
         private void rbjth()
@@ -144,7 +144,7 @@ namespace ElvaRo.WPF.Charting
             // The renderer is not called at all when no marker produced shapes.
             if (allShapes.Count <= 0)
                 return;
-            this.m_rd.rbhmr(allShapes, false);
+            this.m_rd.DrawRotatedStringBatch(allShapes, false);
         }
 
         private void rbjti(
@@ -180,7 +180,7 @@ namespace ElvaRo.WPF.Charting
                 if (listAnnotation.m_bVisible && listAnnotation.rbkqh != null)
                     this.DrawAnnotation(listAnnotation, ref shapes);
             }
-            this.m_rd.rbhmr(shapes, false);
+            this.m_rd.DrawRotatedStringBatch(shapes, false);
         }
 
         private void rbjtk(tawdo layout)
@@ -271,7 +271,7 @@ namespace ElvaRo.WPF.Charting
                     {
                         RectangleRD rectangleRd = this.m_rd.GetClipRect();
                         this.m_rd.SetClipRect(rect);
-                        this.m_rd.rbhmr(shapes, false);
+                        this.m_rd.DrawRotatedStringBatch(shapes, false);
                         this.m_rd.SetClipRect(rectangleRd);
                     }
                 }
@@ -331,7 +331,7 @@ namespace ElvaRo.WPF.Charting
                     {
                         RectangleRD rectangleRd = this.m_rd.GetClipRect();
                         this.m_rd.SetClipRect(rect);
-                        this.m_rd.rbhmr(shapes, false);
+                        this.m_rd.DrawRotatedStringBatch(shapes, false);
                         this.m_rd.SetClipRect(rectangleRd);
                     }
                 }
@@ -393,7 +393,7 @@ namespace ElvaRo.WPF.Charting
                 // The message is raised only when margins are set by hand and the chart is larger
                 // than 1×1. Auto-adjusted margins, and a chart that is not yet sized, stay silent.
                 if (!this.m_viewXY.m_axisLayout.m_bAutoAdjustMargins && 1 < this.rbixd && 1 < this.rbixc)
-                    this.rbikp(MessageSeverity.Information, MessageType.InvalidPropertySetting, (object) this, tawgm.rbqwg(76842), "", false, (object) null);
+                    this.OnChartMessage(MessageSeverity.Information, MessageType.InvalidPropertySetting, (object) this, tawgm.rbqwg(76842), "", false, (object) null);
                 this.rbjtu();
             }
             else
@@ -422,7 +422,7 @@ namespace ElvaRo.WPF.Charting
                         foreach (AxisX listXAxis in this.m_viewXY.m_listXAxes)
                         {
                             listXAxis.rbqjz(this.m_viewXY, this.rbixd, this.rbixc, this.rbjex, this.rbjey, this.rbjez, this.rbjfa);
-                            if (listXAxis.rbqir.rbkze != null && 0 < listXAxis.rbqir.rbkze.Count)
+                            if (listXAxis.m_segments.ListVisibleRangePage0 != null && 0 < listXAxis.m_segments.ListVisibleRangePage0.Count)
                                 hasTicks = true;
                         }
                     }
@@ -544,7 +544,7 @@ namespace ElvaRo.WPF.Charting
                         // The white graph-sized resource is created once and then reused on later
                         // frames.
                         if (this.rbjem == null)
-                            this.m_rd.rbhmq(this.m_viewXY.rblup, 0.0, ColorRD.White, ColorRD.White, ref this.rbjem);
+                            this.m_rd.MakeRectangle(this.m_viewXY.rblup, 0.0, ColorRD.White, ColorRD.White, ref this.rbjem);
                         bool anyScrolling = false;
                         this.rbixo = this.rbjex;
                         this.rbixp = this.rbjez;
@@ -600,21 +600,21 @@ namespace ElvaRo.WPF.Charting
                             {
                                 if (this.m_viewXY.m_zoomPanOptions.m_zoomRectFill.m_enumStyle != RectFillStyle.NoFill)
                                     this.rbjvv(this.m_viewXY.rblno, this.m_viewXY.m_zoomPanOptions.m_zoomRectFill, true, this.m_viewXY.rbluo);
-                                this.m_rd.rbhme(this.m_viewXY.rblnq);
+                                this.m_rd.DrawWithDrawData(this.m_viewXY.rblnq);
                             }
                             if (this.m_viewXY.rblnp != RectangleRD.Empty && this.m_viewXY.m_zoomPanOptions.m_rightToLeftZoomAction != ZoomOutActionX.None)
                             {
                                 if (this.m_viewXY.m_zoomPanOptions.m_zoomOutRectFill.m_enumStyle != RectFillStyle.NoFill)
                                     this.rbjvv(this.m_viewXY.rblnp, this.m_viewXY.m_zoomPanOptions.m_zoomOutRectFill, true, this.m_viewXY.rbluo);
-                                this.m_rd.rbhme(this.m_viewXY.rblnq);
-                                this.m_rd.rbhme(this.m_viewXY.rblnr);
+                                this.m_rd.DrawWithDrawData(this.m_viewXY.rblnq);
+                                this.m_rd.DrawWithDrawData(this.m_viewXY.rblnr);
                             }
                         }
                         this.m_viewXY.rbluo = rectangleRd;
                         // The map's redraw flags are cleared only when the renderer check passes
                         // and every map resource checked here exists. Otherwise the redraw carries
                         // over to the next frame.
-                        if (this.m_rd != null && this.m_rd.rbqxi() && this.m_viewXY != null && this.m_viewXY.m_listYAxes != null && this.m_viewXY.m_listXAxes != null && this.m_viewXY.m_map != null && this.m_viewXY.m_map.rbmou != null && this.m_viewXY.m_map.rbmov != null && this.m_viewXY.m_map.rborv != null)
+                        if (this.m_rd != null && this.m_rd.IsValidDevice() && this.m_viewXY != null && this.m_viewXY.m_listYAxes != null && this.m_viewXY.m_listXAxes != null && this.m_viewXY.m_map != null && this.m_viewXY.m_map.rbmou != null && this.m_viewXY.m_map.rbmov != null && this.m_viewXY.m_map.rborv != null)
                         {
                             this.rbjed = false;
                             this.m_viewXY.m_map.rbose = false;
@@ -631,7 +631,7 @@ namespace ElvaRo.WPF.Charting
                             this.rbjyz();
                         // The data cursor follows the last stored mouse position, and is drawn
                         // only when the renderer check and the chart flag both pass.
-                        if (this.m_rd != null && this.m_rd.rbqxi() && this.m_viewXY != null && this.m_viewXY.m_dataCursor != null && this.m_viewXY.m_dataCursor.m_bVisible && this.rbjdj)
+                        if (this.m_rd != null && this.m_rd.IsValidDevice() && this.m_viewXY != null && this.m_viewXY.m_dataCursor != null && this.m_viewXY.m_dataCursor.m_bVisible && this.rbjdj)
                         {
                             PointFloat mouse = new PointFloat((float) this.rbizo.X, (float) this.rbizo.Y);
                             this.m_viewXY.m_dataCursor.SetNewParent(this.m_viewXY);

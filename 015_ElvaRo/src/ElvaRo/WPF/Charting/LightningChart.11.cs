@@ -27,8 +27,8 @@ namespace ElvaRo.WPF.Charting
 		  float fYStart, float fYEnd)
 		{
 			series.rbnxu();
-			if (series.rbnxj == null || series.rbkqe == null ||
-			  series.rbkqf == null)
+			if (series.rbnxj == null || series.m_axisX == null ||
+			  series.m_axisY == null)
 				return null;
 
 			ClipArea[] areas = series.rbnxj.ToArray();
@@ -36,8 +36,8 @@ namespace ElvaRo.WPF.Charting
 			if (iNumClipAreas == 0)
 				return null;
 
-			_ = series.rbkqf.m_dMinimum;
-			_ = series.rbkqf.m_dMaximum;
+			_ = series.m_axisY.m_dMinimum;
+			_ = series.m_axisY.m_dMaximum;
 
 			double[] adCritsX = new double[iNumClipAreas* 2];
 			int[] aiMarginsX = new int[iNumClipAreas * 2];
@@ -104,7 +104,7 @@ namespace ElvaRo.WPF.Charting
 					Array.Resize(ref aiMarginsX, iNumCritsX);
 				}
 
-				afM0x = series.rbkqe.rblxy(adCritsX, dXMin, dXMax);
+				afM0x = series.m_axisX.rblxy(adCritsX, dXMin, dXMax);
 
 				for (int bb = 0; bb < iNumCritsX; bb += 2)
 				{
@@ -166,7 +166,7 @@ namespace ElvaRo.WPF.Charting
 					Array.Resize(ref aiMarginsY, iNumCritsY);
 				}
 
-				afM0y = series.rbkqf.rblya(adCritsY, fYStart, fYEnd, false);
+				afM0y = series.m_axisY.rblya(adCritsY, fYStart, fYEnd, false);
 
 				for (int bb = 0; bb < iNumCritsY; bb += 2)
 				{
@@ -209,7 +209,7 @@ namespace ElvaRo.WPF.Charting
 			if (areaPnts.Length > 0)
 			{
 				global::ElvaRo.RenderingEngine.DrawData tempRDAreaUnclipped = null;
-				m_rd.rbhnb(ref tempRDAreaUnclipped, areaPnts, -1,
+				m_rd.MakeTriangleDrawData(ref tempRDAreaUnclipped, areaPnts, -1,
 				  true);
 				return tempRDAreaUnclipped;
 			}

@@ -16,14 +16,14 @@ namespace ElvaRo.WPF.Charting
 				return;
 			}
 			this.m_rd.SetClipRect(graphArea);
-			bool antialias = this.m_rd.rbhnm();
+			bool antialias = this.m_rd.AntiAliasActive();
 			global::ElvaRo.RenderingDefinitions.RectangleRD fullArea = new global::ElvaRo.RenderingDefinitions.RectangleRD(graphArea.X, graphArea.Y, graphArea.Width, graphArea.Height);
 			global::ElvaRo.WPF.Charting.YAxesLayout yAxesLayout = global::ElvaRo.WPF.Charting.YAxesLayout.Layered;
 			if (this.m_viewXY.m_axisLayout != null)
 			{
 				yAxesLayout = this.m_viewXY.m_axisLayout.m_YAxesLayout;
 			}
-			this.m_rd.rbhnr(global::tavuz.rbglp, global::tavvb.rbfla);
+			this.m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.CullMode, global::ElvaRo.RenderingDefinitions.Cull.None);
 			// When z-ordering is on, series are drawn sorted by m_iZIndex ascending, so higher
 			// values paint later and end up on top. OrderBy is stable, so equal indexes keep list
 			// order. The sorted copy is a new list and the stored list is left unchanged.
@@ -43,7 +43,7 @@ namespace ElvaRo.WPF.Charting
 					{
 						throw new global::ElvaRo.WPF.Charting.ChartException(this, global::ElvaRo.WPF.Charting.MessageType.InvalidAxisIndexForSeries, global::tawgm.rbqwg(75080), false);
 					}
-					if (series.rbkqe != null && series.rbkqf != null)
+					if (series.m_axisX != null && series.m_axisY != null)
 					{
 						// On the rbgii pass only series with m_bBehind set are drawn, and on every
 						// other layer only series without it, so each series is drawn once per
@@ -60,11 +60,11 @@ namespace ElvaRo.WPF.Charting
 							{
 								bool skipSeries = false;
 								series.rbnxy(ref skipSeries);
-								if (series.rbkqe == axisX && !skipSeries)
+								if (series.m_axisX == axisX && !skipSeries)
 								{
 									float offset;
 									float size;
-									series.rbkqf.GetGraphSegmentTopAndHeight(out offset, out size);
+									series.m_axisY.GetGraphSegmentTopAndHeight(out offset, out size);
 									// graphArea is reset to the full area for every series.
 									// Without this, one series clamped to a stack segment would
 									// also shrink the area used by the series after it.
@@ -75,7 +75,7 @@ namespace ElvaRo.WPF.Charting
 									if (series.m_bLimitYToStackSegment && (yAxesLayout == global::ElvaRo.WPF.Charting.YAxesLayout.Stacked || yAxesLayout == global::ElvaRo.WPF.Charting.YAxesLayout.Segmented))
 									{
 										graphArea = new global::ElvaRo.RenderingDefinitions.RectangleRD(fullArea.Left, offset, fullArea.Width, size);
-										graphArea.rbgwu(fullArea);
+										graphArea.Intersect(fullArea);
 									}
 									this.m_rd.SetClipRect(graphArea);
 									this.m_rd.EnableAntiAlias(series.m_bAntialias);
@@ -107,7 +107,7 @@ namespace ElvaRo.WPF.Charting
 									// for update, when the X axis scrolls, or when the cache for
 									// the current mode is empty: mode 0 needs at least one entry
 									// in rbnwi, mode 1 needs rbnwj set.
-									bool recompute = blinking || series.rbkpk || series.rbkqe.m_enumScrollMode != global::ElvaRo.WPF.Charting.Views.ViewXY.ScrollMode.None || (mode == 0 && series.rbnwi.Count < 1) || (mode == 1 && series.rbnwj == null);
+									bool recompute = blinking || series.rbkpk || series.m_axisX.m_enumScrollMode != global::ElvaRo.WPF.Charting.Views.ViewXY.ScrollMode.None || (mode == 0 && series.rbnwi.Count < 1) || (mode == 1 && series.rbnwj == null);
 									// With segmented drawing in mode 0 and a non-negative rbqio on
 									// the X axis, the cached geometry is always rebuilt, even if
 									// nothing else asks for it.
@@ -144,18 +144,18 @@ namespace ElvaRo.WPF.Charting
 											{
 												if (series.rbnwi != null && series.rbnwi.Count > 0 && series.rbnwi[index].rblaf.Count > 0)
 												{
-													this.m_rd.rbhmg(series.rbnwi[index].rblaf[0]);
+													this.m_rd.DrawDataAsStencil(series.rbnwi[index].rblaf[0]);
 												}
 												if (series.rbnwm != null && series.rbnwm.Count > 0 && series.rbnwm[index].rblaf.Count > 0)
 												{
-													this.m_rd.rbhmg(series.rbnwm[index].rblaf[0]);
+													this.m_rd.DrawDataAsStencil(series.rbnwm[index].rblaf[0]);
 												}
 												if (clipGeometry != null)
 												{
 													// The clip geometry is applied after the two rbhmg
 													// calls and before the fill, so it limits both the
 													// fill and the highlight overlay.
-													this.m_rd.rbhnq(clipGeometry);
+													this.m_rd.ClearDataFromStencil(clipGeometry);
 												}
 												this.FillShape(series.rbnwo[index], series.m_fill, false, graphArea);
 												if (highlighted)
@@ -166,11 +166,11 @@ namespace ElvaRo.WPF.Charting
 										}
 										else if (series.rbnwj != null)
 										{
-											this.m_rd.rbhmg(series.rbnwj);
-											this.m_rd.rbhmg(series.rbnwn);
+											this.m_rd.DrawDataAsStencil(series.rbnwj);
+											this.m_rd.DrawDataAsStencil(series.rbnwn);
 											if (clipGeometry != null)
 											{
-												this.m_rd.rbhnq(clipGeometry);
+												this.m_rd.ClearDataFromStencil(clipGeometry);
 											}
 											this.FillShape(series.rbnwp, series.m_fill, false, graphArea);
 											if (highlighted)
@@ -181,7 +181,7 @@ namespace ElvaRo.WPF.Charting
 										// The clip geometry is released through rbiae with the
 										// variable passed by ref, after both fill paths have used
 										// it.
-										global::ElvaRo.RenderingEngine.DrawData.rbiae(ref clipGeometry);
+										global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref clipGeometry);
 										// rbivr is set again here from the highlight state read
 										// before the fill.
 										series.rbivr = highlighted;
@@ -200,7 +200,7 @@ namespace ElvaRo.WPF.Charting
 											// setting, not the series' m_bAntialias used for the
 											// fill.
 											this.m_rd.EnableAntiAlias((uint)series.m_lineStyle.m_enumAntiAliasing != 0u);
-											this.m_rd.rbhme(lineGeometry);
+											this.m_rd.DrawWithDrawData(lineGeometry);
 										}
 										this.m_rd.DisableStencil();
 										if (series.rbnwq && series.m_title.m_bVisible)
@@ -378,11 +378,11 @@ namespace ElvaRo.WPF.Charting
 			System.Collections.Generic.List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> list = new System.Collections.Generic.List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>(9);
 			// The label's owner is cast with "as", so the label must belong to a PolygonSeries.
 			// Otherwise series is null and reading m_title throws.
-			global::ElvaRo.WPF.Charting.SeriesXY.PolygonSeries series = label.rbgxh as global::ElvaRo.WPF.Charting.SeriesXY.PolygonSeries;
-			global::ElvaRo.RenderingDefinitions.PointFloat position = label.rbgxd;
+			global::ElvaRo.WPF.Charting.SeriesXY.PolygonSeries series = label.m_objectRelated as global::ElvaRo.WPF.Charting.SeriesXY.PolygonSeries;
+			global::ElvaRo.RenderingDefinitions.PointFloat position = label.m_pnLocation;
 			global::ElvaRo.WPF.Charting.Titles.PolygonSeriesTitle title = series.m_title;
-			global::ElvaRo.RenderingDefinitions.Alignment horizAlign = label.rbgxf;
-			global::ElvaRo.RenderingDefinitions.Alignment vertAlign = label.rbgxe;
+			global::ElvaRo.RenderingDefinitions.Alignment horizAlign = label.m_enumVerticalAlign;
+			global::ElvaRo.RenderingDefinitions.Alignment vertAlign = label.m_enumHorizontalAlign;
 			global::ElvaRo.RenderingDefinitions.RectangleRD titleRect = title.rbnbe;
 			float x = position.X;
 			float y = position.Y;
@@ -396,9 +396,9 @@ namespace ElvaRo.WPF.Charting
 				// its height is rbixc minus both margins. Note that GetGraphSegmentTopAndHeight
 				// returns a height, not a bottom.
 				float bottom = (float)this.rbixc - top - (float)this.m_viewXY.m_iMarginBottom;
-				if (series.rbkqf != null)
+				if (series.m_axisY != null)
 				{
-					series.rbkqf.GetGraphSegmentTopAndHeight(out top, out bottom);
+					series.m_axisY.GetGraphSegmentTopAndHeight(out top, out bottom);
 				}
 				segmentRect.X = graphArea.X;
 				segmentRect.Y = top;
@@ -458,7 +458,7 @@ namespace ElvaRo.WPF.Charting
 				label.m_color = this.rbjwa(title);
 			}
 			list.Add(label);
-			this.m_rd.rbhmr(list, false);
+			this.m_rd.DrawRotatedStringBatch(list, false);
 			// The earlier clip is restored only in the stack-segment case. Otherwise the clip set
 			// to graphArea stays in place.
 			if (series.m_bLimitYToStackSegment)
@@ -501,7 +501,7 @@ namespace ElvaRo.WPF.Charting
 						{
 							throw new global::ElvaRo.WPF.Charting.ChartException(this, global::ElvaRo.WPF.Charting.MessageType.InvalidAxisIndexForSeries, global::tawgm.rbqwg(74145), false);
 						}
-						if (collection.rbkqe == null || collection.rbkqf == null)
+						if (collection.m_axisX == null || collection.m_axisY == null)
 						{
 							collection.SetNewParent(this.m_viewXY);
 						}
@@ -509,9 +509,9 @@ namespace ElvaRo.WPF.Charting
 						// another X axis or if an earlier collection set skipSeries. skipSeries is
 						// never reset inside the loop, so once it is set, every collection after
 						// that is skipped too.
-						if (!(collection.rbkqe != axisX | skipSeries))
+						if (!(collection.m_axisX != axisX | skipSeries))
 						{
-							global::ElvaRo.WPF.Charting.Axes.AxisY axisY = collection.rbkqf;
+							global::ElvaRo.WPF.Charting.Axes.AxisY axisY = collection.m_axisY;
 							if (axisY != null)
 							{
 								collection.rbnxy(ref skipSeries);
@@ -522,7 +522,7 @@ namespace ElvaRo.WPF.Charting
 								if (collection.m_bLimitYToStackSegment && (yAxesLayout == global::ElvaRo.WPF.Charting.YAxesLayout.Stacked || yAxesLayout == global::ElvaRo.WPF.Charting.YAxesLayout.Segmented))
 								{
 									graphArea = new global::ElvaRo.RenderingDefinitions.RectangleRD(fullArea.Left, offset, fullArea.Width, size);
-									graphArea.rbgwu(fullArea);
+									graphArea.Intersect(fullArea);
 								}
 								this.m_rd.SetClipRect(graphArea);
 								if (collection.IsHighlighted())
@@ -572,7 +572,7 @@ namespace ElvaRo.WPF.Charting
 											// In segmented drawing, only the first cached segment
 											// matching the axis value rbqiv is drawn. Otherwise
 											// the first segment is taken.
-											if (!segmented || segment.rbgwp(collection.rbkqe.rbqiv))
+											if (!segmented || segment.rbgwp(collection.m_axisX.m_activeAxisRange))
 											{
 												lines = segment.rblaf[0];
 												break;
@@ -589,19 +589,19 @@ namespace ElvaRo.WPF.Charting
 										if (collection.m_aClipAreas != null)
 										{
 											this.m_rd.ClearStencil(this.rbjad, 0f);
-											this.m_rd.rbhmg(this.rbjem);
+											this.m_rd.DrawDataAsStencil(this.rbjem);
 											global::ElvaRo.RenderingEngine.DrawData clipGeometry = this.rbjue(collection, minX, maxX, offset, size);
-											this.m_rd.rbhnq(clipGeometry);
+											this.m_rd.ClearDataFromStencil(clipGeometry);
 											// The clip geometry is released right after it is
 											// applied with rbhnq and before the lines are drawn
 											// with rbhme.
-											global::ElvaRo.RenderingEngine.DrawData.rbgkz(clipGeometry);
+											global::ElvaRo.RenderingEngine.DrawData.Dispose(clipGeometry);
 										}
 										else
 										{
 											collection.rbnxj = null;
 										}
-										this.m_rd.rbhme(lines);
+										this.m_rd.DrawWithDrawData(lines);
 										// rbhmk is called only when the clip branch ran, which
 										// keeps it paired with the rbhmh call made before drawing.
 										if (collection.m_aClipAreas != null)

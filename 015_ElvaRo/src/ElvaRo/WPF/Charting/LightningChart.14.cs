@@ -80,7 +80,7 @@ namespace ElvaRo.WPF.Charting
             }
             if (0 <= map.rboru)
             {
-                tawak.rbhtj(this, ref map.rboru);
+                ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeTexture(this, ref map.rboru);
             }
 
             // X bounds are stored maximum first, unlike Y; the assignments cross on purpose as
@@ -213,7 +213,7 @@ namespace ElvaRo.WPF.Charting
                                 if (city2.rboll)
                                 {
                                     city2.rboll = false;
-                                    city2.rbkue = this.rbjbe(viewNodeText.rbgwy, viewNodeText.rbgjr);
+                                    city2.rbkue = this.rbjbe(viewNodeText.m_strText, viewNodeText.m_font);
                                     if (mapItemTitle.m_shadow.m_style == TextShadowStyle.DropShadow)
                                     {
                                         city2.rbkue.Size = new SizeFloat(city2.rbkue.Width + Math.Abs(mapItemTitle.m_shadow.m_offset.m_iX), city2.rbkue.Height + Math.Abs(mapItemTitle.m_shadow.m_offset.m_iY));
@@ -222,13 +222,13 @@ namespace ElvaRo.WPF.Charting
                                     {
                                         city2.rbkue.Size = new SizeFloat(city2.rbkue.Width + 2f, city2.rbkue.Height + 2f);
                                     }
-                                    viewNodeText.rbgxg = city2.rbkue;
+                                    viewNodeText.m_rectFTextMeasured = city2.rbkue;
                                 }
                                 city2.rbkue.Location = new PointFloat(0f, 0f);
                                 // The label box is centred horizontally on the city and sits just
                                 // above it.
                                 city2.rbkue.rbgwv(num3 - city2.rbkue.Width / 2f, num4 - city2.rbkue.Height);
-                                viewNodeText.rbgxd.Y -= city2.rbkue.Height / 2f;
+                                viewNodeText.m_pnLocation.Y -= city2.rbkue.Height / 2f;
                                 this.rbjee.Add(viewNodeText);
                                 this.rbjef.Add(city2.rbkue);
                                 // City labels are never rotated, so their angle entry is zero to
@@ -259,8 +259,8 @@ namespace ElvaRo.WPF.Charting
                     if (0 < lists_points[i].Count)
                     {
                         global::ElvaRo.RenderingEngine.DrawData shapeCity = null;
-                        m_rd.rbhmy(ref shapeCity, lists_points[i].ToArray(),
-                            tawak.rbhub(style),
+                        m_rd.MakeShapeListDrawData(ref shapeCity, lists_points[i].ToArray(),
+                            ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(style),
                             !m_viewXY.m_map.m_bMouseInteraction, false, null, PointColoringTarget.Off);
                         rbjej.Add(shapeCity);
                     }
@@ -420,13 +420,13 @@ namespace ElvaRo.WPF.Charting
                         if (valid)
                         {
                             line.rboll = false;
-                            line.rbkue = this.rbjbe(viewNodeText.rbgwy, viewNodeText.rbgjr);
-                            viewNodeText.rbgxg = line.rbkue;
+                            line.rbkue = this.rbjbe(viewNodeText.m_strText, viewNodeText.m_font);
+                            viewNodeText.m_rectFTextMeasured = line.rbkue;
                         }
 
                         line.rbkue.Location = new ElvaRo.RenderingDefinitions.PointFloat(0f, 0f);
                         // Line labels are centred on their anchor point, unlike city labels.
-                        line.rbkue.rbgwv(((int)(nodeAbsPosition.X - (line.rbkue.Width / 2f))), ((int)(nodeAbsPosition.Y - (line.rbkue.Height / 2f))));
+                        line.rbkue.Translate(((int)(nodeAbsPosition.X - (line.rbkue.Width / 2f))), ((int)(nodeAbsPosition.Y - (line.rbkue.Height / 2f))));
                         this.rbjee.Add(viewNodeText);
                         this.rbjef.Add(line.rbkue);
                         this.rbjeg.Add(labelAngle);
@@ -537,8 +537,8 @@ namespace ElvaRo.WPF.Charting
                     int num9 = list.Count;
                     for (int k = 0; k < num9; k++)
                     {
-                        line.rbmjj[k] = this.m_rd.rbqyq(list[k], false, (float)style.m_dWidth, tawak.rbhvb(style.m_enumPattern), 
-                            style.m_iPatternScale, (tavwa)style.m_enumAntiAliasing, style.m_color.rbhbh(), style.rbkpg, true, false, false);
+                        line.rbmjj[k] = this.m_rd.MakeLineDrawData(list[k], false, (float)style.m_dWidth, ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(style.m_enumPattern), 
+                            style.m_iPatternScale, (ElvaRo.RenderingDefinitions.LineAntialias)style.m_enumAntiAliasing, style.m_color.ToArgb(), style.rbkpg, true, false, false);
                     }
 
                     // Restores the saved width so the next line, and later passes, scale from the

@@ -42,9 +42,9 @@ namespace ElvaRo.WPF.Charting
                 // Cached renderables are disposed before the references are cleared so their
                 // resources are released. The cached bounds are dropped too, which forces the fill
                 // to be rebuilt later.
-                global::ElvaRo.RenderingEngine.DrawData.rbgkz(region.rboxp);
-                global::ElvaRo.RenderingEngine.DrawData.rbgkz(region.rboxr);
-                global::ElvaRo.RenderingEngine.DrawData.rbgkz(region.rboxo);
+                global::ElvaRo.RenderingEngine.DrawData.Dispose(region.rboxp);
+                global::ElvaRo.RenderingEngine.DrawData.Dispose(region.rboxr);
+                global::ElvaRo.RenderingEngine.DrawData.Dispose(region.rboxo);
                 region.rboxp = null;
                 region.rboxr = null;
                 region.rboxo = null;
@@ -102,14 +102,14 @@ namespace ElvaRo.WPF.Charting
                 if (bTitlesChanged)
                 {
                     region.rboll = false;
-                    region.rbkue = rbjbe(titleItem.rbgwy, titleItem.rbgjr);
-                    titleItem.rbgxg = region.rbkue;
+                    region.rbkue = rbjbe(titleItem.m_strText, titleItem.m_font);
+                    titleItem.m_rectFTextMeasured = region.rbkue;
                 }
                 // The location is reset first so that the shift below is measured from the origin.
                 // The title rectangle ends up centered on the title position: with a 40 by 10 size
                 // at (100, 50), the corner lands at (80, 45).
                 region.rbkue.Location = new global::ElvaRo.RenderingDefinitions.PointFloat(0, 0);
-                region.rbkue.rbgwv(titlePosition.X - (region.rbkue.Width / 2f), titlePosition.Y - (region.rbkue.Height / 2f));
+                region.rbkue.Translate(titlePosition.X - (region.rbkue.Width / 2f), titlePosition.Y - (region.rbkue.Height / 2f));
                 // These five lists are filled in step, one entry per drawn title. They must stay
                 // the same length.
                 rbjee.Add(titleItem);
@@ -196,7 +196,7 @@ namespace ElvaRo.WPF.Charting
                                 {
                                     if (screenPoints != null)
                                     {
-                                        lineRenderables.Add(m_rd.rbqyq(screenPoints, false, (global::System.Single)lineStyle.m_dWidth, global::tawak.rbhvb(lineStyle.m_enumPattern), lineStyle.m_iPatternScale, (global::tavwa)lineStyle.m_enumAntiAliasing, lineStyle.m_color.rbhbh(), lineStyle.rbkpg, true, false, false));
+                                        lineRenderables.Add(m_rd.MakeLineDrawData(screenPoints, false, (global::System.Single)lineStyle.m_dWidth, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(lineStyle.m_enumPattern), lineStyle.m_iPatternScale, (global::ElvaRo.RenderingDefinitions.LineAntialias)lineStyle.m_enumAntiAliasing, lineStyle.m_color.ToArgb(), lineStyle.rbkpg, true, false, false));
                                         region.rboxs.Add(screenPoints.ToChartType());
                                     }
                                     bChanges |= true;
@@ -210,7 +210,7 @@ namespace ElvaRo.WPF.Charting
             // is never null. The array may be empty, and an empty array still counts as cached.
             if ((region.rboxo == null && lineRenderables != null) || (bUpdateRegion && lineRenderables != null))
             {
-                global::ElvaRo.RenderingEngine.DrawData.rbgkz(region.rboxo);
+                global::ElvaRo.RenderingEngine.DrawData.Dispose(region.rboxo);
                 region.rboxo = lineRenderables.ToArray();
             }
             else
@@ -339,7 +339,7 @@ namespace ElvaRo.WPF.Charting
                             global::ElvaRo.RenderingEngine.DrawData fillRenderable = null;
                             // When exactly one of the two axes is reversed, the winding order is
                             // flipped. With two reversed axes the flips cancel out.
-                            m_rd.rbhnb(ref fillRenderable, screenPolygon, global::ElvaRo.RenderingDefinitions.ColorRD.Beige, axisX.m_bReversed ^ axisY.m_bReversed);
+                            m_rd.MakeTriangleDrawData(ref fillRenderable, screenPolygon, global::ElvaRo.RenderingDefinitions.ColorRD.Beige, axisX.m_bReversed ^ axisY.m_bReversed);
                             fillRenderables.Add(fillRenderable);
                             holeFlags.Add(bIsHole);
                             // The border path is taken from the line array with the same index as
@@ -384,7 +384,7 @@ namespace ElvaRo.WPF.Charting
                     var boundsLength = region.rboxt.Length;
                     for (var index = 0; index < boundsLength; index++)
                     {
-                        region.rboxt[index].rbgwv(map.rbosu, map.rbosv);
+                        region.rboxt[index].Translate(map.rbosu, map.rbosv);
                     }
                 }
                 region.DrawMaxX = region.DrawMaxX + map.rbosu;
@@ -609,7 +609,7 @@ namespace ElvaRo.WPF.Charting
                 rbjed = true;
                 return;
             }
-            if (m_rd == null || !m_rd.rbqxi())
+            if (m_rd == null || !m_rd.IsValidDevice())
             {
                 rbjed = true;
                 return;
@@ -659,11 +659,11 @@ namespace ElvaRo.WPF.Charting
             // reversal is combined in as well.
             if (map.rbmov.m_bReversed)
             {
-                m_rd.rbhnr(global::tavuz.rbglp, global::tavvb.rbfla);
+                m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.CullMode, global::ElvaRo.RenderingDefinitions.Cull.None);
             }
             else
             {
-                m_rd.rbhnr(global::tavuz.rbglp, global::tavvb.rbgph);
+                m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.CullMode, global::ElvaRo.RenderingDefinitions.Cull.Counterclockwise);
             }
             // With combined layers, all layers go into a single cached bitmap. Otherwise each
             // layer is drawn directly, clipped to the graph area.
@@ -678,7 +678,7 @@ namespace ElvaRo.WPF.Charting
                 rbjvm(map);
             }
             // The renderer setting is restored to its default after drawing.
-            m_rd.rbhnr(global::tavuz.rbglp, global::tavvb.rbgph);
+            m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.CullMode, global::ElvaRo.RenderingDefinitions.Cull.Counterclockwise);
         }
 
         /// <summary>
@@ -692,7 +692,7 @@ namespace ElvaRo.WPF.Charting
                 rbjed = true;
                 return;
             }
-            if (m_rd == null || !m_rd.rbqxi())
+            if (m_rd == null || !m_rd.IsValidDevice())
             {
                 rbjed = true;
                 return;
@@ -746,14 +746,14 @@ namespace ElvaRo.WPF.Charting
                 m_rd.SetClipRect(m_viewXY.rblup);
                 if (map.rbmov.m_bReversed ^ map.rbmou.m_bReversed)
                 {
-                    m_rd.rbhnr(global::tavuz.rbglp, global::tavvb.rbfla);
+                    m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.CullMode, global::ElvaRo.RenderingDefinitions.Cull.None);
                 }
                 else
                 {
-                    m_rd.rbhnr(global::tavuz.rbglp, global::tavvb.rbgph);
+                    m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.CullMode, global::ElvaRo.RenderingDefinitions.Cull.Counterclockwise);
                 }
                 rbjvn(map, 0, splitLayerIndex - 1);
-                m_rd.rbhnr(global::tavuz.rbglp, global::tavvb.rbgph);
+                m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.CullMode, global::ElvaRo.RenderingDefinitions.Cull.Counterclockwise);
             }
             if (m_viewXY.m_listXAxes != null)
             {
@@ -762,8 +762,8 @@ namespace ElvaRo.WPF.Charting
                 {
                     if (axisX.m_enumScrollMode != XAxisScrollMode.Sweeping)
                     {
-                        axisX.rbqim = m_viewXY.rblup;
-                        m_rd.SetClipRect(axisX.rbqim);
+                        axisX.m_rectPrimaryRange = m_viewXY.rblup;
+                        m_rd.SetClipRect(axisX.m_rectPrimaryRange);
                         rbjxa(axisX, axisX.m_dMinimum, axisX.m_dMaximum, 0, axisX.m_dMinimum, 1, bRender, false);
                         m_rd.SetClipRect(global::ElvaRo.RenderingDefinitions.RectangleRD.Empty);
                         continue;
@@ -781,8 +781,8 @@ namespace ElvaRo.WPF.Charting
                     }
                     if (sweepPass == 1)
                     {
-                        axisX.rbqim = m_viewXY.rblup;
-                        m_rd.SetClipRect(axisX.rbqim);
+                        axisX.m_rectPrimaryRange = m_viewXY.rblup;
+                        m_rd.SetClipRect(axisX.m_rectPrimaryRange);
                         rbjxa(axisX, axisX.m_dMinimum, axisX.m_dMaximum, 0, axisX.m_dMinimum, sweepPass, bRender, false);
                         m_rd.SetClipRect(global::ElvaRo.RenderingDefinitions.RectangleRD.Empty);
                         continue;
@@ -790,41 +790,41 @@ namespace ElvaRo.WPF.Charting
                     // The first part covers the range from sweepStart to the right margin. For
                     // example, with scroll position 150, range 100 and gap 10, sweepStart is 60.
                     var sweepStart = axisX.m_dScrollPos - range + gap;
-                    axisX.rbqim.X = (float)global::ElvaRo.WPF.Charting.MathRoutines.RoundToInt(axisX.rblxx(sweepStart, false, (global::tawdw)null));
-                    axisX.rbqim.Y = m_viewXY.rblup.Y;
-                    axisX.rbqim.Height = m_viewXY.rblup.Height;
-                    axisX.rbqim.Width = rbixd - m_viewXY.m_iMarginRight - axisX.rbqim.X;
-                    if (axisX.rbqim.Width > 0.0f)
+                    axisX.m_rectPrimaryRange.X = (float)global::ElvaRo.WPF.Charting.MathRoutines.RoundToInt(axisX.ValueToCoordPx(sweepStart, false, (AxisRange)null));
+                    axisX.m_rectPrimaryRange.Y = m_viewXY.rblup.Y;
+                    axisX.m_rectPrimaryRange.Height = m_viewXY.rblup.Height;
+                    axisX.m_rectPrimaryRange.Width = rbixd - m_viewXY.m_iMarginRight - axisX.m_rectPrimaryRange.X;
+                    if (axisX.m_rectPrimaryRange.Width > 0.0f)
                     {
-                        m_rd.SetClipRect(axisX.rbqim);
+                        m_rd.SetClipRect(axisX.m_rectPrimaryRange);
                         rbjxa(axisX, axisX.m_dMinimum, axisX.m_dMaximum, 0, sweepStart, sweepPass, bRender, false);
                         // After drawing, the clip rectangle is stretched to the full control
                         // height and to the right edge.
-                        axisX.rbqim.Y = 0.0f;
-                        axisX.rbqim.Height = rbixc;
-                        axisX.rbqim.Width = rbixd - axisX.rbqim.X;
+                        axisX.m_rectPrimaryRange.Y = 0.0f;
+                        axisX.m_rectPrimaryRange.Height = rbixc;
+                        axisX.m_rectPrimaryRange.Width = rbixd - axisX.m_rectPrimaryRange.X;
                         m_rd.SetClipRect(global::ElvaRo.RenderingDefinitions.RectangleRD.Empty);
                     }
                     var graphArea = m_viewXY.rblup;
-                    axisX.rbqin.X = (float)graphArea.Left;
-                    axisX.rbqin.Y = (float)graphArea.Top;
-                    axisX.rbqin.Height = (float)graphArea.Height;
+                    axisX.m_rectSecondaryRange.X = (float)graphArea.Left;
+                    axisX.m_rectSecondaryRange.Y = (float)graphArea.Top;
+                    axisX.m_rectSecondaryRange.Height = (float)graphArea.Height;
                     // The second part is drawn shifted by one range, from the graph's left edge up
                     // to the current scroll position in pixels.
-                    var scrollX = global::ElvaRo.WPF.Charting.MathRoutines.RoundToInt(axisX.rblxx(axisX.m_dScrollPos - range, false, (global::tawdw)null));
+                    var scrollX = global::ElvaRo.WPF.Charting.MathRoutines.RoundToInt(axisX.ValueToCoordPx(axisX.m_dScrollPos - range, false, (AxisRange)null));
                     var gapWidth = global::ElvaRo.WPF.Charting.MathRoutines.RoundToInt((rbixd - m_viewXY.m_iMarginLeft - m_viewXY.m_iMarginRight) * axisX.m_dSweepingGapPercents / 100.0);
                     // When the pixel gap would reach past the right margin, the left edge of the
                     // second part is pushed right by the overflow.
                     if (scrollX + gapWidth > rbixd - m_viewXY.m_iMarginRight)
                     {
-                        axisX.rbqin.X = axisX.rbqin.X + (scrollX + gapWidth - (rbixd - m_viewXY.m_iMarginRight));
+                        axisX.m_rectSecondaryRange.X = axisX.m_rectSecondaryRange.X + (scrollX + gapWidth - (rbixd - m_viewXY.m_iMarginRight));
                     }
-                    axisX.rbqin.Width = scrollX - axisX.rbqin.X;
-                    if (axisX.rbqin.Width > 0f)
+                    axisX.m_rectSecondaryRange.Width = scrollX - axisX.m_rectSecondaryRange.X;
+                    if (axisX.m_rectSecondaryRange.Width > 0f)
                     {
-                        m_rd.SetClipRect(axisX.rbqin);
+                        m_rd.SetClipRect(axisX.m_rectSecondaryRange);
                         rbjxa(axisX, axisX.m_dMinimum + range, axisX.m_dMaximum + range, 1, axisX.m_dMinimum + range, sweepPass, bRender, false);
-                        axisX.rbqin.Height = rbixc;
+                        axisX.m_rectSecondaryRange.Height = rbixc;
                         m_rd.SetClipRect(global::ElvaRo.RenderingDefinitions.RectangleRD.Empty);
                     }
                 }
@@ -834,11 +834,11 @@ namespace ElvaRo.WPF.Charting
                 m_rd.SetClipRect(m_viewXY.rblup);
                 if (map.rbmov.m_bReversed ^ map.rbmou.m_bReversed)
                 {
-                    m_rd.rbhnr(global::tavuz.rbglp, global::tavvb.rbfla);
+                    m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.CullMode, global::ElvaRo.RenderingDefinitions.Cull.None);
                 }
                 else
                 {
-                    m_rd.rbhnr(global::tavuz.rbglp, global::tavvb.rbgph);
+                    m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.CullMode, global::ElvaRo.RenderingDefinitions.Cull.Counterclockwise);
                 }
                 rbjvp(map, splitLayerIndex, map.rborv.Length - 1);
                 rbjvo(map);
@@ -855,7 +855,7 @@ namespace ElvaRo.WPF.Charting
             {
                 return;
             }
-            if (m_rd == null || !m_rd.rbqxi())
+            if (m_rd == null || !m_rd.IsValidDevice())
             {
                 return;
             }
@@ -903,14 +903,14 @@ namespace ElvaRo.WPF.Charting
                     rbjvo(map);
                     return;
                 }
-                global::tawak.rbhtj(this, ref map.rboru);
+                global::ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeTexture(this, ref map.rboru);
                 return;
             }
             // A new transparent target is created with the control's size, and the previous target
             // is kept so it can be restored.
             map.rboru = m_rd.rbrax(rbixd, rbixc);
             var previousTarget = m_rd.GetRenderTarget();
-            m_rd.rbgaf(0, ref map.rboru, false);
+            m_rd.SetRenderTarget(0, ref map.rboru, false);
             m_rd.Clear(global::ElvaRo.RenderingDefinitions.ColorRD.Transparent, 0.0f, 0);
             var savedArea = new global::ElvaRo.RenderingDefinitions.RectangleRD(
                     m_viewXY.rbluo.Location,
@@ -935,13 +935,13 @@ namespace ElvaRo.WPF.Charting
             }
             m_rd.EnableAntiAlias(false);
             // The previous target has to be restored before the bitmap is drawn onto it.
-            m_rd.rbgaf(0, ref previousTarget, true);
+            m_rd.SetRenderTarget(0, ref previousTarget, true);
             if (m_rd.DrawMapTexture(map.rboru, 0, 0, rbixd, rbixc, ref graphArea))
             {
                 rbjvo(map);
                 return;
             }
-            global::tawak.rbhtj(this, ref map.rboru);
+            global::ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeTexture(this, ref map.rboru);
         }
 
         /// <summary>
@@ -981,9 +981,9 @@ namespace ElvaRo.WPF.Charting
                     var renderableCount = line2D.rbmjj.Length;
                     for (var i = 0; i < renderableCount; i++)
                     {
-                        var previousColor = m_rd.rbrbu(line2D.rbmjj[i], highlightColor);
-                        m_rd.rbhme(line2D.rbmjj[i]);
-                        m_rd.rbrbu(line2D.rbmjj[i], previousColor);
+                        var previousColor = m_rd.ChangeVerticeColors2D(line2D.rbmjj[i], highlightColor);
+                        m_rd.DrawWithDrawData(line2D.rbmjj[i]);
+                        m_rd.ChangeVerticeColors2D(line2D.rbmjj[i], previousColor);
                     }
                 }
             }

@@ -45,7 +45,7 @@ namespace ElvaRo.WPF.Charting {
             // For ColorOverBitmap the color pass is deferred until after the bitmap, so the color
             // is drawn over the image.
             if (fill.m_enumStyle != RectFillStyle.ColorOverBitmap) {
-                m_rd.rbrbd(pivotPoint, (PointFloat)location, (SizeFloat)markerSize, fillColor, colorEnd, (global::tavvs)enumDirection, angle, (global::tavwe)borderType, borderWidth, borderColor, borderColor2);
+                m_rd.DrawRotatedRectBordered(pivotPoint, (PointFloat)location, (SizeFloat)markerSize, fillColor, colorEnd, (global::ElvaRo.RenderingDefinitions.Direction)enumDirection, angle, (global::ElvaRo.RenderingDefinitions.BorderType)borderType, borderWidth, borderColor, borderColor2);
             }
             if (clipToGraph) {
                 m_rd.SetClipRect(previousClip);
@@ -58,7 +58,7 @@ namespace ElvaRo.WPF.Charting {
                 }
                 // The bitmap is uploaded again when it has no handle yet (negative) or when the
                 // check on the stored handle passes, and the new handle is kept on the fill.
-                if (fill.m_bitmapFill.rbfbk < 0 || m_rd.rbfzx(fill.m_bitmapFill.rbfbk)) {
+                if (fill.m_bitmapFill.rbfbk < 0 || m_rd.IsTextureDisposed(fill.m_bitmapFill.rbfbk)) {
                     fill.m_bitmapFill.rbfbk = m_rd.CreateTexture(fill.m_bitmapFill.rbikd, fill.m_bitmapFill.m_iImageAlpha);
                 }
                 float borderInset = 0f;
@@ -67,13 +67,13 @@ namespace ElvaRo.WPF.Charting {
                 if (borderType == BorderType.Inner) {
                     borderInset = borderWidth;
                 }
-                rbizs = m_rd.rbhnh(pivotPoint, new PointFloat(location.X, location.Y), new SizeFloat(markerSize.Width, markerSize.Height), fill.m_bitmapFill.rbfbk, (global::tavwc)fill.m_bitmapFill.m_enumLayout, fill.m_bitmapFill.rbika, fill.m_bitmapFill.rbikb, fill.m_bitmapFill.rbijz, angle, borderInset);
+                rbizs = m_rd.DrawRotatedTexturedRect(pivotPoint, new PointFloat(location.X, location.Y), new SizeFloat(markerSize.Width, markerSize.Height), fill.m_bitmapFill.rbfbk, (global::ElvaRo.RenderingDefinitions.BitmapFillLayout)fill.m_bitmapFill.m_enumLayout, fill.m_bitmapFill.rbika, fill.m_bitmapFill.rbikb, fill.m_bitmapFill.rbijz, angle, borderInset);
                 if (clipToGraph) {
                     m_rd.SetClipRect(previousBitmapClip);
                 }
             }
             if (fill.m_enumStyle == RectFillStyle.ColorOverBitmap) {
-                m_rd.rbrbd(pivotPoint, (PointFloat)location, (SizeFloat)markerSize, fillColor, colorEnd, (global::tavvs)enumDirection, angle, (global::tavwe)borderType, borderWidth, borderColor, borderColor2);
+                m_rd.DrawRotatedRectBordered(pivotPoint, (PointFloat)location, (SizeFloat)markerSize, fillColor, colorEnd, (global::ElvaRo.RenderingDefinitions.Direction)enumDirection, angle, (global::ElvaRo.RenderingDefinitions.BorderType)borderType, borderWidth, borderColor, borderColor2);
             }
         }
     }

@@ -102,7 +102,7 @@ namespace ElvaRo.WPF.Charting
                         {
                             if (useRenderingEngine)
                             {
-                                m_rd.rbhmr(drawItems, false);
+                                m_rd.DrawRotatedStringBatch(drawItems, false);
                             }
                             else
                             {
@@ -132,30 +132,30 @@ namespace ElvaRo.WPF.Charting
                         // gapStart to the right margin.
                         if (axisX.m_bReversed)
                         {
-                            axisX.rbqim.X = graphArea.X - 1f;
-                            axisX.rbqim.Width =
-                                MathRoutines.RoundToInt(axisX.rblxx(gapStart) - (float)m_viewXY.m_iMarginLeft);
+                            axisX.m_rectPrimaryRange.X = graphArea.X - 1f;
+                            axisX.m_rectPrimaryRange.Width =
+                                MathRoutines.RoundToInt(axisX.ValueToCoordPx(gapStart) - (float)m_viewXY.m_iMarginLeft);
                         }
                         else
                         {
-                            axisX.rbqim.X = MathRoutines.RoundToInt(axisX.rblxx(gapStart));
-                            axisX.rbqim.Width = rbixd - m_viewXY.m_iMarginRight - axisX.rbqim.X + 1.0f;
+                            axisX.m_rectPrimaryRange.X = MathRoutines.RoundToInt(axisX.ValueToCoordPx(gapStart));
+                            axisX.m_rectPrimaryRange.Width = rbixd - m_viewXY.m_iMarginRight - axisX.m_rectPrimaryRange.X + 1.0f;
                         }
 
                         // A zero or negative width means none of the old sweep is visible, so the
                         // first pass is skipped.
-                        if (axisX.rbqim.Width > 0f)
+                        if (axisX.m_rectPrimaryRange.Width > 0f)
                         {
-                            axisX.rbqim.Y = 0f;
-                            axisX.rbqim.Height = (float)rbixc;
+                            axisX.m_rectPrimaryRange.Y = 0f;
+                            axisX.m_rectPrimaryRange.Height = (float)rbixc;
                             var firstPassItems = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
                             if (useRenderingEngine)
                             {
-                                m_rd.SetClipRect(axisX.rbqim);
+                                m_rd.SetClipRect(axisX.m_rectPrimaryRange);
                             }
                             else
                             {
-                                rbjfx.rbhmv(axisX.rbqim);
+                                rbjfx.rbhmv(axisX.m_rectPrimaryRange);
                             }
                             rbjwr(axisX, 0, passCount, axisPosition, m_viewXY.rbluo.Height, axisIndex, axisX.m_dMinimum,
                                 axisX.m_dMaximum, settingC, axisState, settingA, settingB, true, ref firstPassItems, ref commonLabels,
@@ -165,29 +165,29 @@ namespace ElvaRo.WPF.Charting
                                 // The clip is widened into the outer margin only while the items
                                 // are rendered, so tick labels at the edge are not cut. It is then
                                 // restored, because later code reads rbqim as the plot-area clip.
-                                int savedWidth = (int)axisX.rbqim.Width;
-                                int savedX = (int)axisX.rbqim.X;
+                                int savedWidth = (int)axisX.m_rectPrimaryRange.Width;
+                                int savedX = (int)axisX.m_rectPrimaryRange.X;
                                 if (axisX.m_bReversed)
                                 {
-                                    axisX.rbqim.Width = m_viewXY.m_iMarginLeft + savedWidth;
-                                    axisX.rbqim.X = 0f;
+                                    axisX.m_rectPrimaryRange.Width = m_viewXY.m_iMarginLeft + savedWidth;
+                                    axisX.m_rectPrimaryRange.X = 0f;
                                 }
                                 else
                                 {
-                                    axisX.rbqim.Width = rbixd - savedX;
+                                    axisX.m_rectPrimaryRange.Width = rbixd - savedX;
                                 }
                                 if (useRenderingEngine)
                                 {
-                                    m_rd.SetClipRect(axisX.rbqim);
-                                    m_rd.rbhmr(firstPassItems, false);
+                                    m_rd.SetClipRect(axisX.m_rectPrimaryRange);
+                                    m_rd.DrawRotatedStringBatch(firstPassItems, false);
                                 }
                                 else
                                 {
-                                    rbjfx.rbhmv(axisX.rbqim);
+                                    rbjfx.rbhmv(axisX.m_rectPrimaryRange);
                                     rbjfx.rbhmr(firstPassItems);
                                 }
-                                axisX.rbqim.X = savedX;
-                                axisX.rbqim.Width = savedWidth;
+                                axisX.m_rectPrimaryRange.X = savedX;
+                                axisX.m_rectPrimaryRange.Width = savedWidth;
                             }
                             // Primary labels are added to the view's label list only in
                             // rendering-engine mode. The clip is reset to empty in both modes
@@ -212,51 +212,51 @@ namespace ElvaRo.WPF.Charting
                         {
                             // The new sweep covers values one range above the old one, so its edge
                             // lies at the pixel of scrollPos - range.
-                            int startX = MathRoutines.RoundToInt(axisX.rblxx(axisX.m_dScrollPos - range));
-                            axisX.rbqin.X = startX;
+                            int startX = MathRoutines.RoundToInt(axisX.ValueToCoordPx(axisX.m_dScrollPos - range));
+                            axisX.m_rectSecondaryRange.X = startX;
                             // If the gap would reach past the left graph edge, the width is cut by
                             // the gap instead. The flag stops the width from being widened into
                             // the margin later.
                             if (startX - gapPixels < graphArea.Left)
                             {
-                                axisX.rbqin.Width = graphArea.Right - graphArea.Left - gapPixels;
+                                axisX.m_rectSecondaryRange.Width = graphArea.Right - graphArea.Left - gapPixels;
                                 clipped = true;
                             }
                             else
                             {
-                                axisX.rbqin.Width = graphArea.Right - startX;
+                                axisX.m_rectSecondaryRange.Width = graphArea.Right - startX;
                             }
                         }
                         else
                         {
-                            int endX = MathRoutines.RoundToInt(axisX.rblxx(axisX.m_dScrollPos - range));
+                            int endX = MathRoutines.RoundToInt(axisX.ValueToCoordPx(axisX.m_dScrollPos - range));
                             // This mirrors the reversed case. When the new sweep plus the gap
                             // would reach the right margin, the width is cut by the gap.
                             if (endX + gapPixels > rbixd - m_viewXY.m_iMarginRight)
                             {
-                                axisX.rbqin.Width = rbixd - gapPixels - m_viewXY.m_iMarginLeft - m_viewXY.m_iMarginRight;
+                                axisX.m_rectSecondaryRange.Width = rbixd - gapPixels - m_viewXY.m_iMarginLeft - m_viewXY.m_iMarginRight;
                                 clipped = true;
                             }
                             else
                             {
-                                axisX.rbqin.X = graphArea.X - 1f;
-                                axisX.rbqin.Width = endX - axisX.rbqin.X;
+                                axisX.m_rectSecondaryRange.X = graphArea.X - 1f;
+                                axisX.m_rectSecondaryRange.Width = endX - axisX.m_rectSecondaryRange.X;
                             }
                         }
-                        if (axisX.rbqin.Width > 0f)
+                        if (axisX.m_rectSecondaryRange.Width > 0f)
                         {
                             var secondPassItems = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
-                            axisX.rbqin.Y = 0f;
-                            axisX.rbqin.Height = (float)rbixc;
+                            axisX.m_rectSecondaryRange.Y = 0f;
+                            axisX.m_rectSecondaryRange.Height = (float)rbixc;
                             // The second pass starts its own index count from zero.
                             axisX.rbqip = 0;
                             if (useRenderingEngine)
                             {
-                                m_rd.SetClipRect(axisX.rbqin);
+                                m_rd.SetClipRect(axisX.m_rectSecondaryRange);
                             }
                             else
                             {
-                                rbjfx.rbhmv(axisX.rbqin);
+                                rbjfx.rbhmv(axisX.m_rectSecondaryRange);
                             }
                             // The range is shifted up by one full range, so ticks show the values
                             // of the new sweep rather than repeat the old ones.
@@ -265,34 +265,34 @@ namespace ElvaRo.WPF.Charting
                                 true, ref secondPassItems, ref commonLabels, ref secondaryLabels, useRenderingEngine);
                             if (secondPassItems.Count > 0)
                             {
-                                int savedWidth = (int)axisX.rbqin.Width;
-                                int savedX = (int)axisX.rbqin.X;
+                                int savedWidth = (int)axisX.m_rectSecondaryRange.Width;
+                                int savedX = (int)axisX.m_rectSecondaryRange.X;
                                 if (axisX.m_bReversed)
                                 {
                                     // A clipped area is not widened into the margin, because that
                                     // would draw over the gap.
                                     if (!clipped)
                                     {
-                                        axisX.rbqin.Width = rbixd - savedX;
+                                        axisX.m_rectSecondaryRange.Width = rbixd - savedX;
                                     }
                                 }
                                 else if (!clipped)
                                 {
-                                    axisX.rbqin.X = 0f;
-                                    axisX.rbqin.Width = m_viewXY.m_iMarginLeft + savedWidth;
+                                    axisX.m_rectSecondaryRange.X = 0f;
+                                    axisX.m_rectSecondaryRange.Width = m_viewXY.m_iMarginLeft + savedWidth;
                                 }
                                 if (useRenderingEngine)
                                 {
-                                    m_rd.SetClipRect(axisX.rbqin);
-                                    m_rd.rbhmr(secondPassItems, false);
+                                    m_rd.SetClipRect(axisX.m_rectSecondaryRange);
+                                    m_rd.DrawRotatedStringBatch(secondPassItems, false);
                                 }
                                 else
                                 {
-                                    rbjfx.rbhmv(axisX.rbqin);
+                                    rbjfx.rbhmv(axisX.m_rectSecondaryRange);
                                     rbjfx.rbhmr(secondPassItems);
                                 }
-                                axisX.rbqin.X = savedX;
-                                axisX.rbqin.Width = savedWidth;
+                                axisX.m_rectSecondaryRange.X = savedX;
+                                axisX.m_rectSecondaryRange.Width = savedWidth;
                             }
                             if (useRenderingEngine)
                             {
@@ -313,7 +313,7 @@ namespace ElvaRo.WPF.Charting
                 else
                 {
                     // Non-sweeping axes use the view's whole axis clip.
-                    axisX.rbqim = m_viewXY.rblup;
+                    axisX.m_rectPrimaryRange = m_viewXY.rblup;
                     var items = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
                     if (useRenderingEngine)
                     {
@@ -325,13 +325,13 @@ namespace ElvaRo.WPF.Charting
                     }
                     // With scale breaks, each segment is drawn with its own min and max. rbqio
                     // tells the drawing code which segment is current.
-                    if (axisX.rbqir.rbkze != null && 0 < axisX.rbqir.rbkze.Count)
+                    if (axisX.m_segments.ListVisibleRangePage0 != null && 0 < axisX.m_segments.ListVisibleRangePage0.Count)
                     {
-                        for (int segmentIndex = 0; segmentIndex < axisX.rbqir.rbkze.Count; segmentIndex++)
+                        for (int segmentIndex = 0; segmentIndex < axisX.m_segments.ListVisibleRangePage0.Count; segmentIndex++)
                         {
-                            var segment = axisX.rbqir.rbkze[segmentIndex];
+                            var segment = axisX.m_segments.ListVisibleRangePage0[segmentIndex];
                             axisX.rbqio = segmentIndex;
-                            rbjwr(axisX, 0, 1, axisPosition, m_viewXY.rbluo.Height, axisIndex, segment.rbgqo, segment.rbgqp,
+                            rbjwr(axisX, 0, 1, axisPosition, m_viewXY.rbluo.Height, axisIndex, segment.Minimum, segment.Maximum,
                                 settingC, axisState, settingA, settingB, true, ref items, ref commonLabels, ref secondaryLabels, useRenderingEngine,
                                 segment);
                         }
@@ -365,7 +365,7 @@ namespace ElvaRo.WPF.Charting
                     {
                         if (items.Count > 0)
                         {
-                            m_rd.rbhmr(items, false);
+                            m_rd.DrawRotatedStringBatch(items, false);
                         }
                     }
                     else
@@ -422,7 +422,7 @@ namespace ElvaRo.WPF.Charting
                 m_rd.SetClipRect(RectangleRD.Empty);
                 if (commonLabels.Count > 0)
                 {
-                    m_rd.rbhmr(commonLabels, false);
+                    m_rd.DrawRotatedStringBatch(commonLabels, false);
                 }
                 m_rd.SetClipRect(savedClip);
             }
@@ -473,28 +473,28 @@ namespace ElvaRo.WPF.Charting
                 string text = axis.rbqdr(value);
                 string formatted = axis.FormatAxisValue(value, valueFormat, text);
                 var label = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(axis.m_majorTickStyle, title, formatted, position.ToRenderingType(), font, color, firstStyle, secondStyle, axis.m_dLabelsAngle, ref bounds);
-                var labelRect = label.rbgxg;
+                var labelRect = label.m_rectFTextMeasured;
                 // When the label has no measured rectangle, the text is measured with the font so
                 // the overlap test has a real size.
                 if (labelRect.IsEmpty)
                 {
-                    labelRect = m_rd.rbhne(formatted, font);
+                    labelRect = m_rd.MeasureString(formatted, font);
                 }
-                label.rbgxd.X = labelX;
+                label.m_pnLocation.X = labelX;
                 // Both rectangles are centred horizontally on their anchor X at their anchor Y, so
                 // they are compared in the same way.
-                labelRect.X = label.rbgxd.X - labelRect.Width / 2f;
-                labelRect.Y = label.rbgxd.Y;
+                labelRect.X = label.m_pnLocation.X - labelRect.Width / 2f;
+                labelRect.Y = label.m_pnLocation.Y;
                 bool overlaps = false;
                 foreach (var existing in labels)
                 {
-                    var existingRect = existing.rbgxg;
+                    var existingRect = existing.m_rectFTextMeasured;
                     if (existingRect.IsEmpty)
                     {
-                        existingRect = m_rd.rbhne(existing.rbgwy, font);
+                        existingRect = m_rd.MeasureString(existing.m_strText, font);
                     }
-                    existingRect.X = existing.rbgxd.X - existingRect.Width / 2f;
-                    existingRect.Y = existing.rbgxd.Y;
+                    existingRect.X = existing.m_pnLocation.X - existingRect.Width / 2f;
+                    existingRect.Y = existing.m_pnLocation.Y;
                     if (labelRect.rbgws(existingRect))
                     {
                         overlaps = true;

@@ -123,7 +123,7 @@ namespace ElvaRo.WPF.Charting
             // mask when no additive stencil filled the stencil.
             if (rbjem == null)
             {
-                m_rd.rbhmq(m_viewXY.rblup, 0, ColorRD.White, ColorRD.White, ref rbjem);
+                m_rd.MakeRectangle(m_viewXY.rblup, 0, ColorRD.White, ColorRD.White, ref rbjem);
             }
 
             foreach (IntensitySeriesBase series in seriesList)
@@ -166,7 +166,7 @@ namespace ElvaRo.WPF.Charting
 
                     // Even when the series wants the effect, it is skipped entirely if rbrdr
                     // reports false after binding it.
-                    if (!m_rd.rbrdr())
+                    if (!m_rd.CurrentEffectLoaded())
                     {
                         continue;
                     }
@@ -179,16 +179,16 @@ namespace ElvaRo.WPF.Charting
 
                 // The axis references are resolved lazily from the assigned indexes and cached on
                 // the series. An index outside either axis list skips the series for this call.
-                if (series.rbkqf == null)
+                if (series.m_axisY == null)
                 {
                     if ((series.m_iAssignYAxisIndex < 0) || (yAxisCount <= series.m_iAssignYAxisIndex))
                     {
                         continue;
                     }
 
-                    series.rbkqf = m_viewXY.m_listYAxes[series.m_iAssignYAxisIndex];
+                    series.m_axisY = m_viewXY.m_listYAxes[series.m_iAssignYAxisIndex];
                 }
-                if (series.rbkqe == null)
+                if (series.m_axisX == null)
                 {
                     if (series.m_iAssignXAxisIndex < 0)
                     {
@@ -200,16 +200,16 @@ namespace ElvaRo.WPF.Charting
                         continue;
                     }
 
-                    series.rbkqe = m_viewXY.m_listXAxes[series.m_iAssignXAxisIndex];
+                    series.m_axisX = m_viewXY.m_listXAxes[series.m_iAssignXAxisIndex];
                 }
                 // Only series whose resolved X axis is the one being drawn are rendered. Series on
                 // other X axes are left for their own call.
-                if (axisX != series.rbkqe)
+                if (axisX != series.m_axisX)
                 {
                     continue;
                 }
 
-                series.rbkqf.GetGraphSegmentTopAndHeight(out float segmentTop, out float segmentHeight);
+                series.m_axisY.GetGraphSegmentTopAndHeight(out float segmentTop, out float segmentHeight);
 
                 RectangleRD clipRect = graphArea;
 
@@ -222,14 +222,14 @@ namespace ElvaRo.WPF.Charting
                         clipRect = new RectangleRD(graphArea.Left, segmentTop, graphArea.Width, segmentHeight);
                         // rbgwu is applied against the graph area so the segment rectangle is
                         // bounded by it.
-                        clipRect.rbgwu(graphArea);
+                        clipRect.Intersect(graphArea);
                     }
                 }
 
                 m_rd.SetClipRect(clipRect);
                 m_rd.ClearStencil(rbjad, 0.0f);
 
-                m_rd.rbhnr(T105.rbglp, T703.rbfla);
+                m_rd.SetRenderState(T105.rbglp, T703.rbfla);
 
                 // A pending rebuild flag for this target, or a forced update, invalidates the
                 // stencil before the stencil masks are redrawn below.
@@ -261,10 +261,10 @@ namespace ElvaRo.WPF.Charting
 
                     if (!stencilUsed)
                     {
-                        m_rd.rbhmg(rbjem);
+                        m_rd.DrawDataAsStencil(rbjem);
                     }
 
-                    m_rd.rbhnq(clipTarget);
+                    m_rd.ClearDataFromStencil(clipTarget);
                     // The clip target is released right after use; it is rebuilt for each series
                     // on each call.
                     RenderTarget.rbgkz(clipTarget);
@@ -619,31 +619,31 @@ namespace ElvaRo.WPF.Charting
                 {
                     if ((targetIndex == 0) && (series.rbnoc != null) && (0 < series.rbnoc.Count) && (0 < series.rbnoc[drawDataIndex].rblaf.Count))
                     {
-                        m_rd.rbhme(series.rbnoc[drawDataIndex].rblaf[0]);
+                        m_rd.DrawWithDrawData(series.rbnoc[drawDataIndex].rblaf[0]);
                     }
 
                     if ((targetIndex == 1) && (series.rbnod != null))
                     {
-                        m_rd.rbhme(series.rbnod);
+                        m_rd.DrawWithDrawData(series.rbnod);
                     }
                 }
                 else if ((series.m_wireframeType == SurfaceWireframeType.WireframeSourcePointColored) || (series.m_wireframeType == SurfaceWireframeType.DotsSourcePointColored))
                 {
                     if ((targetIndex == 0) && (series.rbnoc != null) && (series.rbnoc != null) && (0 < series.rbnoc.Count) && (0 < series.rbnoc[drawDataIndex].rblaf.Count))
                     {
-                        m_rd.rbhme(series.rbnoc[drawDataIndex].rblaf[0]);
+                        m_rd.DrawWithDrawData(series.rbnoc[drawDataIndex].rblaf[0]);
                     }
 
                     if ((targetIndex == 1) && (series.rbnod != null))
                     {
-                        m_rd.rbhme(series.rbnod);
+                        m_rd.DrawWithDrawData(series.rbnod);
                     }
                 }
                 else if ((series.m_wireframeType == SurfaceWireframeType.WireframePalettedByValue) || (series.m_wireframeType == SurfaceWireframeType.DotsPaletted))
                 {
                     // Paletted wireframes use shader mode 13 for ColorsByIndex palettes and 16
                     // otherwise. Without rbrdr they are drawn with no shader set.
-                    if (m_rd.rbrdr())
+                    if (m_rd.CurrentEffectLoaded())
                     {
                         m_rd.CurrentEffectSetTechnique(TopShaderTask.rbqwg(80992));
 
@@ -662,12 +662,12 @@ namespace ElvaRo.WPF.Charting
 
                         if ((targetIndex == 0) && (series.rbnoc.Count > 0) && (series.rbnoc != null) && (0 < series.rbnoc.Count) && (0 < series.rbnoc[drawDataIndex].rblaf.Count))
                         {
-                            m_rd.rbhme(series.rbnoc[drawDataIndex].rblaf[0]);
+                            m_rd.DrawWithDrawData(series.rbnoc[drawDataIndex].rblaf[0]);
                         }
 
                         if ((targetIndex == 1) && (series.rbnod != null))
                         {
-                            m_rd.rbhme(series.rbnod);
+                            m_rd.DrawWithDrawData(series.rbnod);
                         }
 
                         m_rd.CurrentEffectEndPass();
@@ -677,12 +677,12 @@ namespace ElvaRo.WPF.Charting
                     {
                         if ((targetIndex == 0) && (series.rbnoc.Count > 0) && (series.rbnoc != null) && (0 < series.rbnoc.Count) && (0 < series.rbnoc[drawDataIndex].rblaf.Count))
                         {
-                            m_rd.rbhme(series.rbnoc[drawDataIndex].rblaf[0]);
+                            m_rd.DrawWithDrawData(series.rbnoc[drawDataIndex].rblaf[0]);
                         }
 
                         if ((targetIndex == 1) && (series.rbnod != null))
                         {
-                            m_rd.rbhme(series.rbnod);
+                            m_rd.DrawWithDrawData(series.rbnod);
                         }
                     }
                 }
@@ -712,7 +712,7 @@ namespace ElvaRo.WPF.Charting
                             {
                                 if ((series.m_intensitySeriesStencil == null) || (series.m_intensitySeriesStencil.m_listSubtractiveStencilData == null) || (0 >= series.m_intensitySeriesStencil.m_listSubtractiveStencilData.Count))
                                 {
-                                    m_rd.rbhmg(rbjem);
+                                    m_rd.DrawDataAsStencil(rbjem);
                                 }
                             }
                         }
@@ -722,15 +722,15 @@ namespace ElvaRo.WPF.Charting
                         for (int labelIndex = 0; labelIndex < labelCount; labelIndex++)
                         {
                             RectangleRD labelRect = series.rbnox[labelIndex].rbgxg;
-                            labelMask = m_rd.rbrah(labelRect, series.rbnox[labelIndex].m_dAngle, ColorRD.White);
-                            m_rd.rbhnq(labelMask);
+                            labelMask = m_rd.MakeRectangleRotatedDrawData(labelRect, series.rbnox[labelIndex].m_dAngle, ColorRD.White);
+                            m_rd.ClearDataFromStencil(labelMask);
 
                             RenderTarget.rbiae(ref labelMask);
                         }
 
                         foreach (RenderTarget renderTarget in series.rbnoe[drawDataIndex].rblaf)
                         {
-                            m_rd.rbhme(renderTarget);
+                            m_rd.DrawWithDrawData(renderTarget);
                         }
 
                         // rbhmk follows the contour lines and comes before the stencils are
@@ -787,7 +787,7 @@ namespace ElvaRo.WPF.Charting
                             {
                                 if ((series.m_intensitySeriesStencil == null) || (series.m_intensitySeriesStencil.m_listSubtractiveStencilData == null) || (0 >= series.m_intensitySeriesStencil.m_listSubtractiveStencilData.Count))
                                 {
-                                    m_rd.rbhmg(rbjem);
+                                    m_rd.DrawDataAsStencil(rbjem);
                                 }
                             }
                         }
@@ -801,8 +801,8 @@ namespace ElvaRo.WPF.Charting
                             labelRect.Y += labelRect.Height / 4;
                             labelRect.Height = labelRect.Height / 2;
 
-                            labelMask = m_rd.rbrah(labelRect, series.rbnoy[labelIndex].m_dAngle, ColorRD.White);
-                            m_rd.rbhnq(labelMask);
+                            labelMask = m_rd.MakeRectangleRotatedDrawData(labelRect, series.rbnoy[labelIndex].m_dAngle, ColorRD.White);
+                            m_rd.ClearDataFromStencil(labelMask);
 
                             // Each label mask is released with rbgkz inside the loop, and the last
                             // reference is then passed to rbiae after the loop.
@@ -813,7 +813,7 @@ namespace ElvaRo.WPF.Charting
 
                         foreach (RenderTarget renderTarget in series.rbnof)
                         {
-                            m_rd.rbhme(renderTarget);
+                            m_rd.DrawWithDrawData(renderTarget);
                         }
 
                         m_rd.DisableStencil();
@@ -855,7 +855,7 @@ namespace ElvaRo.WPF.Charting
                     if (0 < series.rbnog[drawDataIndex].rblaf.Count)
                     {
                         m_rd.EnableAntiAlias(true);
-                        m_rd.rbhme(series.rbnog[drawDataIndex].rblaf[0]);
+                        m_rd.DrawWithDrawData(series.rbnog[drawDataIndex].rblaf[0]);
                         m_rd.EnableAntiAlias(false);
                     }
                 }
@@ -864,7 +864,7 @@ namespace ElvaRo.WPF.Charting
                     if (series.rbnoh != null)
                     {
                         m_rd.EnableAntiAlias(true);
-                        m_rd.rbhme(series.rbnoh);
+                        m_rd.DrawWithDrawData(series.rbnoh);
                         m_rd.EnableAntiAlias(false);
                     }
                 }
@@ -875,7 +875,7 @@ namespace ElvaRo.WPF.Charting
 
             // After all series, the image data setting that was switched to rbfla at the start of
             // each series is set to rbgph.
-            m_rd.rbhnr(T105.rbglp, T703.rbgph);
+            m_rd.SetRenderState(T105.rbglp, T703.rbgph);
         }
 
         /// <summary>
@@ -917,7 +917,7 @@ namespace ElvaRo.WPF.Charting
                         {
                             for (int i = 0; i < targetCount; i++)
                             {
-                                m_rd.rbhmg(targets[i]);
+                                m_rd.DrawDataAsStencil(targets[i]);
                             }
                         }
                         else
@@ -926,11 +926,11 @@ namespace ElvaRo.WPF.Charting
                             {
                                 if (isHole[i])
                                 {
-                                    m_rd.rbhnq(targets[i]);
+                                    m_rd.ClearDataFromStencil(targets[i]);
                                 }
                                 else
                                 {
-                                    m_rd.rbhmg(targets[i]);
+                                    m_rd.DrawDataAsStencil(targets[i]);
                                 }
                             }
                         }
@@ -980,7 +980,7 @@ namespace ElvaRo.WPF.Charting
                                 {
                                     if (!isHole[i])
                                     {
-                                        m_rd.rbhnq(targets[i]);
+                                        m_rd.ClearDataFromStencil(targets[i]);
                                     }
                                 }
                             }
@@ -993,11 +993,11 @@ namespace ElvaRo.WPF.Charting
                                 {
                                     if (isHole[i])
                                     {
-                                        m_rd.rbhmg(targets[i]);
+                                        m_rd.DrawDataAsStencil(targets[i]);
                                     }
                                     else
                                     {
-                                        m_rd.rbhnq(targets[i]);
+                                        m_rd.ClearDataFromStencil(targets[i]);
                                     }
                                 }
                             }
@@ -1007,7 +1007,7 @@ namespace ElvaRo.WPF.Charting
                                 {
                                     if (isHole[i])
                                     {
-                                        m_rd.rbhmg(targets[i]);
+                                        m_rd.DrawDataAsStencil(targets[i]);
                                     }
                                 }
                             }
@@ -1045,7 +1045,7 @@ namespace ElvaRo.WPF.Charting
                             {
                                 addressU = (T705)m_rd.GetSamplerState(0, SamplerState.AddressU);
                                 addressV = (T705)m_rd.GetSamplerState(0, SamplerState.AddressV);
-                                borderColor = m_rd.rbqxm(0, SamplerState.BorderColor);
+                                borderColor = m_rd.GetSamplerState(0, SamplerState.BorderColor);
                             }
 
                             // The grid texture is drawn with rbgpo addressing and a zero border
@@ -1054,7 +1054,7 @@ namespace ElvaRo.WPF.Charting
                             m_rd.SetSamplerState(0, SamplerState.AddressV, T705.rbgpo);
                             m_rd.SetSamplerState(0, SamplerState.BorderColor, 0);
 
-                            m_rd.rbhme(gridSeries.rbnlu);
+                            m_rd.DrawWithDrawData(gridSeries.rbnlu);
 
                             m_rd.SetSamplerState(0, SamplerState.AddressU, addressU);
                             m_rd.SetSamplerState(0, SamplerState.AddressV, addressV);
@@ -1075,7 +1075,7 @@ namespace ElvaRo.WPF.Charting
 
                             if (0 < series.rbnny[drawDataIndex].rblaf.Count)
                             {
-                                m_rd.rbhme(series.rbnny[drawDataIndex].rblaf[0]);
+                                m_rd.DrawWithDrawData(series.rbnny[drawDataIndex].rblaf[0]);
                             }
                         }
                     }
@@ -1094,7 +1094,7 @@ namespace ElvaRo.WPF.Charting
 
                         if (series.rbnoa[drawDataIndex].rblaf.Count > 0)
                         {
-                            m_rd.rbhme(series.rbnoa[drawDataIndex].rblaf[0]);
+                            m_rd.DrawWithDrawData(series.rbnoa[drawDataIndex].rblaf[0]);
                         }
                     }
                 }
@@ -1117,14 +1117,14 @@ namespace ElvaRo.WPF.Charting
                             {
                                 addressU = (T705)m_rd.GetSamplerState(0, SamplerState.AddressU);
                                 addressV = (T705)m_rd.GetSamplerState(0, SamplerState.AddressV);
-                                borderColor = m_rd.rbqxm(0, SamplerState.BorderColor);
+                                borderColor = m_rd.GetSamplerState(0, SamplerState.BorderColor);
                             }
 
                             m_rd.SetSamplerState(0, SamplerState.AddressU, T705.rbgpo);
                             m_rd.SetSamplerState(0, SamplerState.AddressV, T705.rbgpo);
                             m_rd.SetSamplerState(0, SamplerState.BorderColor, 0);
 
-                            m_rd.rbhme(gridSeries.rbnlv);
+                            m_rd.DrawWithDrawData(gridSeries.rbnlv);
 
                             m_rd.SetSamplerState(0, SamplerState.AddressU, addressU);
                             m_rd.SetSamplerState(0, SamplerState.AddressV, addressV);
@@ -1139,7 +1139,7 @@ namespace ElvaRo.WPF.Charting
                         }
                         else
                         {
-                            m_rd.rbhme(series.rbnnz);
+                            m_rd.DrawWithDrawData(series.rbnnz);
                         }
                     }
                 }
@@ -1151,7 +1151,7 @@ namespace ElvaRo.WPF.Charting
                     }
                     else
                     {
-                        m_rd.rbhme(series.rbnob);
+                        m_rd.DrawWithDrawData(series.rbnob);
                     }
                 }
             }

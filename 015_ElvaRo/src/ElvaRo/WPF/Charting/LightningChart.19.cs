@@ -72,14 +72,14 @@ namespace ElvaRo.WPF.Charting
             }
             if (usePaletteEffect)
             {
-                m_rd.SetEffect(m_rd.LoadEffect(ElvaRo.RenderingDefinitions.EffectFlags.MultiColorLineEffect, new int[] { maxColorCount }));
+                m_rd.CurrentEffectSet(m_rd.LoadEffect(ElvaRo.RenderingDefinitions.EffectFlags.MultiColorLineEffect, new int[] { maxColorCount }));
                 // If the multi-colour effect cannot be created, no series in this list is drawn at
                 // all. The method then returns before the antialiasing and the clip are restored.
                 if (!m_rd.IsEffectValid())
                 {
                     return;
                 }
-                m_rd.SetEffectTechnique(StringHelper.ToString(80213));
+                m_rd.CurrentEffectSetTechnique(StringHelper.ToString(80213));
             }
             // With no axis layout object present, the layout is treated as Layered.
             YAxesLayout yAxesLayout = YAxesLayout.Layered;
@@ -194,7 +194,7 @@ namespace ElvaRo.WPF.Charting
                                 }
                                 clipRect = segmentBounds;
                             }
-                            m_rd.SetClipRectangle(clipRect);
+                            m_rd.SetClipRect(clipRect);
                             // The effect pass begun here is ended after the fills in both
                             // branches, so the lines and points are drawn outside it.
                             if (highLow.m_bUsePalette && highLow.m_palette != null)
@@ -202,8 +202,8 @@ namespace ElvaRo.WPF.Charting
                                 if ((highLow.m_palette.m_listSteps != null ? highLow.m_palette.m_listSteps.Count : 0) > 0)
                                 {
                                     SetPaletteEffectParameters(highLow.m_yAxis, highLow.m_palette);
-                                    m_rd.BeginEffect();
-                                    m_rd.BeginEffectPass(0);
+                                    m_rd.CurrentEffectBegin();
+                                    m_rd.CurrentEffectBeginPass(0);
                                 }
                             }
                             if (boundsIndex == 0)
@@ -219,16 +219,16 @@ namespace ElvaRo.WPF.Charting
                                 {
                                     if (circularBuffer)
                                     {
-                                        repository = m_rd.CreateCircularDataRepository(highLow.m_listFillData[dataIndex].m_listRepositories, highLow.m_lineScrollCache);
+                                        repository = m_rd.ShiftDataX(highLow.m_listFillData[dataIndex].m_listRepositories, highLow.m_lineScrollCache);
                                     }
                                     else
                                     {
-                                        repository = m_rd.CreateDataRepository(highLow.m_listFillData[dataIndex].m_listRepositories, highLow.m_lineScrollCache, true);
+                                        repository = m_rd.CombineDrawData(highLow.m_listFillData[dataIndex].m_listRepositories, highLow.m_lineScrollCache, true);
                                     }
                                 }
                                 else if (highLow.m_listFillData[dataIndex].m_listRepositories.Count > 0)
                                 {
-                                    repository = m_rd.CreateDataRepository(highLow.m_listFillData[dataIndex].m_listRepositories, false, true);
+                                    repository = m_rd.CombineDrawData(highLow.m_listFillData[dataIndex].m_listRepositories, false, true);
                                 }
                                 DataRepository clipRepository = null;
                                 // With no clip areas, the series' cached clip-area data is dropped
@@ -249,11 +249,11 @@ namespace ElvaRo.WPF.Charting
                                     // The repository is added to its source list. Later passes
                                     // therefore see one more entry in that list.
                                     highLow.m_listFillData[dataIndex].AddRepository(repository);
-                                    m_rd.SetAntialiasing(fillAntialias);
+                                    m_rd.EnableAntiAlias(fillAntialias);
                                     object savedTarget = null;
                                     if (!useFillMask)
                                     {
-                                        m_rd.DrawDataRepository(repository);
+                                        m_rd.DrawWithDrawData(repository);
                                     }
                                     else
                                     {
@@ -268,11 +268,11 @@ namespace ElvaRo.WPF.Charting
                                         // The fill shape is written into the stencil and then cut
                                         // by the clip areas. RenderFillEffect then paints only
                                         // where both allow.
-                                        m_rd.BeginStencilMask(rbjad, 0);
-                                        m_rd.DrawStencilMask(repository);
+                                        m_rd.ClearStencil(rbjad, 0);
+                                        m_rd.DrawDataAsStencil(repository);
                                         if (clipRepository != null)
                                         {
-                                            m_rd.ApplyStencilClip(clipRepository);
+                                            m_rd.ClearDataFromStencil(clipRepository);
                                         }
                                         RenderFillEffect(highLow, false);
                                         if (renderAll && m_rd.SupportsOffscreenTargets())
@@ -290,27 +290,27 @@ namespace ElvaRo.WPF.Charting
                                 // created and no mask was begun.
                                 if (useFillMask)
                                 {
-                                    m_rd.EndStencilMask();
+                                    m_rd.DisableStencil();
                                 }
                                 // The reverse fill is drawn only when reverse data exists. In
                                 // scrolling mode it uses the scroll cache, but it never uses the
                                 // circular variant.
                                 if (axisX.m_enumScrollMode == XAxisScrollMode.Scrolling && 0 < highLow.m_listFillDataReverse.Count)
                                 {
-                                    repository = m_rd.CreateDataRepository(highLow.m_listFillDataReverse[dataIndex].m_listRepositories, highLow.m_lineScrollCache, true);
+                                    repository = m_rd.CombineDrawData(highLow.m_listFillDataReverse[dataIndex].m_listRepositories, highLow.m_lineScrollCache, true);
                                 }
                                 else if (highLow.m_listFillDataReverse.Count > 0)
                                 {
-                                    repository = m_rd.CreateDataRepository(highLow.m_listFillDataReverse[dataIndex].m_listRepositories, false, true);
+                                    repository = m_rd.CombineDrawData(highLow.m_listFillDataReverse[dataIndex].m_listRepositories, false, true);
                                 }
                                 if (repository != null)
                                 {
                                     highLow.m_listFillDataReverse[dataIndex].AddRepository(repository);
-                                    m_rd.SetAntialiasing(fillAntialias);
+                                    m_rd.EnableAntiAlias(fillAntialias);
                                     object savedTargetReverse = null;
                                     if (!useFillMask)
                                     {
-                                        m_rd.DrawDataRepository(repository);
+                                        m_rd.DrawWithDrawData(repository);
                                     }
                                     else
                                     {
@@ -319,11 +319,11 @@ namespace ElvaRo.WPF.Charting
                                             savedTargetReverse = m_rd.SaveRenderTarget();
                                             m_rd.BeginOffscreenTarget();
                                         }
-                                        m_rd.BeginStencilMask(rbjad, 0);
-                                        m_rd.DrawStencilMask(repository);
+                                        m_rd.ClearStencil(rbjad, 0);
+                                        m_rd.DrawDataAsStencil(repository);
                                         if (clipRepository != null)
                                         {
-                                            m_rd.ApplyStencilClip(clipRepository);
+                                            m_rd.ClearDataFromStencil(clipRepository);
                                         }
                                         RenderFillEffect(highLow, true);
                                         if (renderAll && m_rd.SupportsOffscreenTargets())
@@ -340,13 +340,13 @@ namespace ElvaRo.WPF.Charting
                                 {
                                     if ((highLow.m_palette.m_listSteps != null ? highLow.m_palette.m_listSteps.Count : 0) > 0)
                                     {
-                                        m_rd.EndEffectPass();
-                                        m_rd.EndEffect();
+                                        m_rd.CurrentEffectEndPass();
+                                        m_rd.CurrentEffectEnd();
                                     }
                                 }
                                 if (useFillMask)
                                 {
-                                    m_rd.EndStencilMask();
+                                    m_rd.DisableStencil();
                                 }
                                 // Lines are drawn if the high or the low line is visible and has
                                 // repositories at the active index. Inside this block, each line
@@ -363,26 +363,26 @@ namespace ElvaRo.WPF.Charting
                                         {
                                             if (circularBuffer)
                                             {
-                                                repository = m_rd.CreateCircularDataRepository(highLow.m_listLowLineData[dataIndex].m_listRepositories, highLow.m_lineScrollCache);
+                                                repository = m_rd.ShiftDataX(highLow.m_listLowLineData[dataIndex].m_listRepositories, highLow.m_lineScrollCache);
                                             }
                                             else
                                             {
-                                                repository = m_rd.CreateDataRepository(highLow.m_listLowLineData[dataIndex].m_listRepositories, highLow.m_lineScrollCache, true);
+                                                repository = m_rd.CombineDrawData(highLow.m_listLowLineData[dataIndex].m_listRepositories, highLow.m_lineScrollCache, true);
                                             }
                                             if (clipRepository != null)
                                             {
                                                 // When there are clip areas, lines and points are
                                                 // drawn through a stencil that is built from the
                                                 // clip repository.
-                                                m_rd.BeginStencilMask(rbjad, 0);
-                                                m_rd.DrawStencilMask(rbjem);
-                                                m_rd.ApplyStencilClip(clipRepository);
+                                                m_rd.ClearStencil(rbjad, 0);
+                                                m_rd.DrawDataAsStencil(rbjem);
+                                                m_rd.ClearDataFromStencil(clipRepository);
                                             }
                                             if (repository != null)
                                             {
                                                 highLow.m_listLowLineData[dataIndex].AddRepository(repository);
-                                                m_rd.SetAntialiasing(lowLineAntialias);
-                                                m_rd.DrawDataRepository(repository);
+                                                m_rd.EnableAntiAlias(lowLineAntialias);
+                                                m_rd.DrawWithDrawData(repository);
                                                 repository = null;
                                             }
                                         }
@@ -390,22 +390,22 @@ namespace ElvaRo.WPF.Charting
                                         {
                                             if (circularBuffer)
                                             {
-                                                repository = m_rd.CreateCircularDataRepository(highLow.m_listHighLineData[dataIndex].m_listRepositories, highLow.m_lineScrollCache);
+                                                repository = m_rd.ShiftDataX(highLow.m_listHighLineData[dataIndex].m_listRepositories, highLow.m_lineScrollCache);
                                             }
                                             else
                                             {
-                                                repository = m_rd.CreateDataRepository(highLow.m_listHighLineData[dataIndex].m_listRepositories, highLow.m_lineScrollCache, true);
+                                                repository = m_rd.CombineDrawData(highLow.m_listHighLineData[dataIndex].m_listRepositories, highLow.m_lineScrollCache, true);
                                             }
                                             if (repository != null)
                                             {
                                                 highLow.m_listHighLineData[dataIndex].AddRepository(repository);
-                                                m_rd.SetAntialiasing(highLineAntialias);
-                                                m_rd.DrawDataRepository(repository);
+                                                m_rd.EnableAntiAlias(highLineAntialias);
+                                                m_rd.DrawWithDrawData(repository);
                                             }
                                         }
                                         if (clipRepository != null)
                                         {
-                                            m_rd.EndStencilMask();
+                                            m_rd.DisableStencil();
                                         }
                                     }
                                     else
@@ -417,7 +417,7 @@ namespace ElvaRo.WPF.Charting
                                         DataRepository lineRepository = null;
                                         if (highLow.m_listLowLineData != null && 0 < highLow.m_listLowLineData.Count && 0 < highLow.m_listLowLineData[dataIndex].m_listRepositories.Count)
                                         {
-                                            repository = m_rd.CreateDataRepository(highLow.m_listLowLineData[dataIndex].m_listRepositories, false, true);
+                                            repository = m_rd.CombineDrawData(highLow.m_listLowLineData[dataIndex].m_listRepositories, false, true);
                                             if (repository != null)
                                             {
                                                 highLow.m_listLowLineData[dataIndex].AddRepository(repository);
@@ -453,27 +453,27 @@ namespace ElvaRo.WPF.Charting
                                         }
                                         if (clipRepository != null)
                                         {
-                                            m_rd.BeginStencilMask(rbjad, 0);
-                                            m_rd.DrawStencilMask(rbjem);
-                                            m_rd.ApplyStencilClip(clipRepository);
+                                            m_rd.ClearStencil(rbjad, 0);
+                                            m_rd.DrawDataAsStencil(rbjem);
+                                            m_rd.ClearDataFromStencil(clipRepository);
                                         }
                                         if (lineRepository != null)
                                         {
-                                            m_rd.SetAntialiasing(lowLineAntialias);
+                                            m_rd.EnableAntiAlias(lowLineAntialias);
                                             if (useLineCache)
                                             {
                                                 m_rd.DrawCachedLine(highLow.m_lowLineCache, lineRepository, highLow.m_iCachedLineCount);
                                             }
                                             else
                                             {
-                                                m_rd.DrawDataRepository(lineRepository);
+                                                m_rd.DrawWithDrawData(lineRepository);
                                             }
                                         }
                                         repository = null;
                                         lineRepository = null;
                                         if (dataIndex < highLow.m_listHighLineData.Count && 0 < highLow.m_listHighLineData[dataIndex].m_listRepositories.Count)
                                         {
-                                            repository = m_rd.CreateDataRepository(highLow.m_listHighLineData[dataIndex].m_listRepositories, false, true);
+                                            repository = m_rd.CombineDrawData(highLow.m_listHighLineData[dataIndex].m_listRepositories, false, true);
                                             if (repository != null)
                                             {
                                                 highLow.m_listHighLineData[dataIndex].AddRepository(repository);
@@ -504,19 +504,19 @@ namespace ElvaRo.WPF.Charting
                                         }
                                         if (lineRepository != null)
                                         {
-                                            m_rd.SetAntialiasing(highLineAntialias);
+                                            m_rd.EnableAntiAlias(highLineAntialias);
                                             if (useLineCache)
                                             {
                                                 m_rd.DrawCachedLine(highLow.m_highLineCache, lineRepository, highLow.m_iCachedLineCount);
                                             }
                                             else
                                             {
-                                                m_rd.DrawDataRepository(lineRepository);
+                                                m_rd.DrawWithDrawData(lineRepository);
                                             }
                                         }
                                         if (clipRepository != null)
                                         {
-                                            m_rd.EndStencilMask();
+                                            m_rd.DisableStencil();
                                         }
                                     }
                                 }
@@ -534,22 +534,22 @@ namespace ElvaRo.WPF.Charting
                                         {
                                             if (highLow.m_bPointsVisibleLow && 0 < highLow.m_listLowPointData.Count)
                                             {
-                                                lowPoints = m_rd.CreateCircularDataRepository(highLow.m_listLowPointData[dataIndex].m_listRepositories, highLow.m_pointScrollCache);
+                                                lowPoints = m_rd.ShiftDataX(highLow.m_listLowPointData[dataIndex].m_listRepositories, highLow.m_pointScrollCache);
                                             }
                                             if (highLow.m_bPointsVisibleHigh && 0 < highLow.m_listHighPointData.Count)
                                             {
-                                                highPoints = m_rd.CreateCircularDataRepository(highLow.m_listHighPointData[dataIndex].m_listRepositories, highLow.m_pointScrollCache);
+                                                highPoints = m_rd.ShiftDataX(highLow.m_listHighPointData[dataIndex].m_listRepositories, highLow.m_pointScrollCache);
                                             }
                                         }
                                         else
                                         {
                                             if (highLow.m_bPointsVisibleLow && 0 < highLow.m_listLowPointData.Count)
                                             {
-                                                lowPoints = m_rd.CreateDataRepository(highLow.m_listLowPointData[dataIndex].m_listRepositories, highLow.m_pointScrollCache, true);
+                                                lowPoints = m_rd.CombineDrawData(highLow.m_listLowPointData[dataIndex].m_listRepositories, highLow.m_pointScrollCache, true);
                                             }
                                             if (highLow.m_bPointsVisibleHigh && 0 < highLow.m_listHighPointData.Count)
                                             {
-                                                highPoints = m_rd.CreateDataRepository(highLow.m_listHighPointData[dataIndex].m_listRepositories, highLow.m_pointScrollCache, true);
+                                                highPoints = m_rd.CombineDrawData(highLow.m_listHighPointData[dataIndex].m_listRepositories, highLow.m_pointScrollCache, true);
                                             }
                                         }
                                     }
@@ -557,44 +557,44 @@ namespace ElvaRo.WPF.Charting
                                     {
                                         if (highLow.m_bPointsVisibleLow && 0 < highLow.m_listLowPointData.Count)
                                         {
-                                            lowPoints = m_rd.CreateDataRepository(highLow.m_listLowPointData[dataIndex].m_listRepositories, false, true);
+                                            lowPoints = m_rd.CombineDrawData(highLow.m_listLowPointData[dataIndex].m_listRepositories, false, true);
                                         }
                                         if (highLow.m_bPointsVisibleHigh && 0 < highLow.m_listHighPointData.Count)
                                         {
-                                            highPoints = m_rd.CreateDataRepository(highLow.m_listHighPointData[dataIndex].m_listRepositories, false, true);
+                                            highPoints = m_rd.CombineDrawData(highLow.m_listHighPointData[dataIndex].m_listRepositories, false, true);
                                         }
                                     }
                                     if (highLow.m_pointStyleLow != null)
                                     {
-                                        m_rd.SetAntialiasing(highLow.m_pointStyleLow.m_bAntialiasing);
+                                        m_rd.EnableAntiAlias(highLow.m_pointStyleLow.m_bAntialiasing);
                                     }
                                     if (clipRepository != null)
                                     {
-                                        m_rd.BeginStencilMask(rbjad, 0);
-                                        m_rd.DrawStencilMask(rbjem);
-                                        m_rd.ApplyStencilClip(clipRepository);
+                                        m_rd.ClearStencil(rbjad, 0);
+                                        m_rd.DrawDataAsStencil(rbjem);
+                                        m_rd.ClearDataFromStencil(clipRepository);
                                     }
                                     if (lowPoints != null)
                                     {
                                         highLow.m_listLowPointData[dataIndex].AddRepository(lowPoints);
-                                        m_rd.DrawDataRepository(lowPoints);
+                                        m_rd.DrawWithDrawData(lowPoints);
                                     }
                                     if (highLow.m_pointStyleHigh != null)
                                     {
-                                        m_rd.SetAntialiasing(highLow.m_pointStyleHigh.m_bAntialiasing);
+                                        m_rd.EnableAntiAlias(highLow.m_pointStyleHigh.m_bAntialiasing);
                                     }
                                     else if (highLow.m_pointStyle != null)
                                     {
-                                        m_rd.SetAntialiasing(highLow.m_pointStyle.m_bAntialiasing);
+                                        m_rd.EnableAntiAlias(highLow.m_pointStyle.m_bAntialiasing);
                                     }
                                     if (highPoints != null)
                                     {
                                         highLow.m_listHighPointData[dataIndex].AddRepository(highPoints);
-                                        m_rd.DrawDataRepository(highPoints);
+                                        m_rd.DrawWithDrawData(highPoints);
                                     }
                                     if (clipRepository != null)
                                     {
-                                        m_rd.EndStencilMask();
+                                        m_rd.DisableStencil();
                                     }
                                 }
                                 // The clip repository is built for each series and disposed after
@@ -616,29 +616,29 @@ namespace ElvaRo.WPF.Charting
                                     highLow.m_clipAreaData = null;
                                 }
                                 DataRepository repositoryX2 = null;
-                                repositoryX2 = m_rd.CreateDataRepository(highLow.m_listFillData2, false, true);
+                                repositoryX2 = m_rd.CombineDrawData(highLow.m_listFillData2, false, true);
                                 if (repositoryX2 != null)
                                 {
                                     highLow.m_listFillData2.Add(repositoryX2);
-                                    m_rd.SetAntialiasing(fillAntialias);
-                                    m_rd.BeginStencilMask(rbjad, 0);
-                                    m_rd.DrawStencilMask(repositoryX2);
+                                    m_rd.EnableAntiAlias(fillAntialias);
+                                    m_rd.ClearStencil(rbjad, 0);
+                                    m_rd.DrawDataAsStencil(repositoryX2);
                                     if (clipRepositoryX2 != null)
                                     {
-                                        m_rd.ApplyStencilClip(clipRepositoryX2);
+                                        m_rd.ClearDataFromStencil(clipRepositoryX2);
                                     }
                                     RenderFillEffect(highLow, false);
                                 }
-                                repositoryX2 = m_rd.CreateDataRepository(highLow.m_listFillDataReverse2, false, true);
+                                repositoryX2 = m_rd.CombineDrawData(highLow.m_listFillDataReverse2, false, true);
                                 if (repositoryX2 != null)
                                 {
                                     highLow.m_listFillDataReverse2.Add(repositoryX2);
-                                    m_rd.SetAntialiasing(fillAntialias);
-                                    m_rd.BeginStencilMask(rbjad, 0);
-                                    m_rd.DrawStencilMask(repositoryX2);
+                                    m_rd.EnableAntiAlias(fillAntialias);
+                                    m_rd.ClearStencil(rbjad, 0);
+                                    m_rd.DrawDataAsStencil(repositoryX2);
                                     if (clipRepositoryX2 != null)
                                     {
-                                        m_rd.ApplyStencilClip(clipRepositoryX2);
+                                        m_rd.ClearDataFromStencil(clipRepositoryX2);
                                     }
                                     RenderFillEffect(highLow, true);
                                 }
@@ -646,69 +646,69 @@ namespace ElvaRo.WPF.Charting
                                 {
                                     if ((highLow.m_palette.m_listSteps != null ? highLow.m_palette.m_listSteps.Count : 0) > 0)
                                     {
-                                        m_rd.EndEffectPass();
-                                        m_rd.EndEffect();
+                                        m_rd.CurrentEffectEndPass();
+                                        m_rd.CurrentEffectEnd();
                                     }
                                 }
                                 // A single EndStencilMask follows both fills, even though each
                                 // fill that exists begins its own mask.
-                                m_rd.EndStencilMask();
+                                m_rd.DisableStencil();
                                 // The same rule applies as on the main path: once either line
                                 // qualifies, both are drawn from whatever data exists.
                                 if (highLow.m_bLineVisible && 0 < highLow.m_listHighLineData2.Count || highLow.m_bLineVisibleLow && 0 < highLow.m_listLowLineData2.Count)
                                 {
-                                    repositoryX2 = m_rd.CreateDataRepository(highLow.m_listLowLineData2, false, true);
+                                    repositoryX2 = m_rd.CombineDrawData(highLow.m_listLowLineData2, false, true);
                                     if (clipRepositoryX2 != null)
                                     {
-                                        m_rd.BeginStencilMask(rbjad, 0);
-                                        m_rd.DrawStencilMask(rbjem);
-                                        m_rd.ApplyStencilClip(clipRepositoryX2);
+                                        m_rd.ClearStencil(rbjad, 0);
+                                        m_rd.DrawDataAsStencil(rbjem);
+                                        m_rd.ClearDataFromStencil(clipRepositoryX2);
                                     }
                                     if (repositoryX2 != null)
                                     {
                                         highLow.m_listLowLineData2.Add(repositoryX2);
-                                        m_rd.SetAntialiasing(lowLineAntialias);
-                                        m_rd.DrawDataRepository(repositoryX2);
+                                        m_rd.EnableAntiAlias(lowLineAntialias);
+                                        m_rd.DrawWithDrawData(repositoryX2);
                                     }
-                                    repositoryX2 = m_rd.CreateDataRepository(highLow.m_listHighLineData2, false, true);
+                                    repositoryX2 = m_rd.CombineDrawData(highLow.m_listHighLineData2, false, true);
                                     if (repositoryX2 != null)
                                     {
                                         highLow.m_listHighLineData2.Add(repositoryX2);
-                                        m_rd.SetAntialiasing(highLineAntialias);
-                                        m_rd.DrawDataRepository(repositoryX2);
+                                        m_rd.EnableAntiAlias(highLineAntialias);
+                                        m_rd.DrawWithDrawData(repositoryX2);
                                     }
                                     if (clipRepositoryX2 != null)
                                     {
-                                        m_rd.EndStencilMask();
+                                        m_rd.DisableStencil();
                                     }
                                 }
                                 if (highLow.m_bPointsVisibleLow || highLow.m_bPointsVisibleHigh)
                                 {
                                     if (clipRepositoryX2 != null)
                                     {
-                                        m_rd.BeginStencilMask(rbjad, 0);
-                                        m_rd.DrawStencilMask(rbjem);
-                                        m_rd.ApplyStencilClip(clipRepositoryX2);
+                                        m_rd.ClearStencil(rbjad, 0);
+                                        m_rd.DrawDataAsStencil(rbjem);
+                                        m_rd.ClearDataFromStencil(clipRepositoryX2);
                                     }
-                                    repositoryX2 = m_rd.CreateDataRepository(highLow.m_listLowPointData2, false, true);
+                                    repositoryX2 = m_rd.CombineDrawData(highLow.m_listLowPointData2, false, true);
                                     if (repositoryX2 != null)
                                     {
                                         highLow.m_listLowPointData2.Add(repositoryX2);
                                         // Unlike the main path, these two lines read the low and
                                         // high point styles without a null check.
-                                        m_rd.SetAntialiasing(highLow.m_pointStyleLow.m_bAntialiasing);
-                                        m_rd.DrawDataRepository(repositoryX2);
+                                        m_rd.EnableAntiAlias(highLow.m_pointStyleLow.m_bAntialiasing);
+                                        m_rd.DrawWithDrawData(repositoryX2);
                                     }
-                                    DataRepository highPointsX2 = m_rd.CreateDataRepository(highLow.m_listHighPointData2, false, true);
+                                    DataRepository highPointsX2 = m_rd.CombineDrawData(highLow.m_listHighPointData2, false, true);
                                     if (highPointsX2 != null)
                                     {
                                         highLow.m_listHighPointData2.Add(highPointsX2);
-                                        m_rd.SetAntialiasing(highLow.m_pointStyleHigh.m_bAntialiasing);
-                                        m_rd.DrawDataRepository(highPointsX2);
+                                        m_rd.EnableAntiAlias(highLow.m_pointStyleHigh.m_bAntialiasing);
+                                        m_rd.DrawWithDrawData(highPointsX2);
                                     }
                                     if (clipRepositoryX2 != null)
                                     {
-                                        m_rd.EndStencilMask();
+                                        m_rd.DisableStencil();
                                     }
                                 }
                                 DataRepository.SafeDispose(clipRepositoryX2);
@@ -721,9 +721,9 @@ namespace ElvaRo.WPF.Charting
                     }
                 }
             }
-            m_rd.SetAntialiasing(previousAntialias);
+            m_rd.EnableAntiAlias(previousAntialias);
             // The grid bounds become the clip again for whatever draws after these series.
-            m_rd.SetClipRectangle(gridBounds);
+            m_rd.SetClipRect(gridBounds);
         }
 
         #endregion

@@ -194,8 +194,8 @@ namespace ElvaRo.WPF.Charting
                 RectangleRD prevClip = RectangleRD.Empty;
                 if (useRenderer)
                 {
-                    prevClip = m_rd.GetClip();
-                    m_rd.SetClip(clipRect);
+                    prevClip = m_rd.GetClipRect();
+                    m_rd.SetClipRect(clipRect);
                 }
                 else
                 {
@@ -206,7 +206,7 @@ namespace ElvaRo.WPF.Charting
                 if (useRenderer)
                 {
                     DrawScaleWireframe(series, pos_x, pos_y, Value, Value2, stepWidth, sDim2, _steps, 0);
-                    m_rd.SetClip(prevClip);
+                    m_rd.SetClipRect(prevClip);
                 }
                 else
                 {
@@ -328,8 +328,8 @@ namespace ElvaRo.WPF.Charting
                     RectangleRD prevClip = RectangleRD.Empty;
                     if (useRenderer)
                     {
-                        prevClip = m_rd.GetClip();
-                        m_rd.SetClip(clipRect);
+                        prevClip = m_rd.GetClipRect();
+                        m_rd.SetClipRect(clipRect);
                     }
                     else
                     {
@@ -340,7 +340,7 @@ namespace ElvaRo.WPF.Charting
                     if (useRenderer)
                     {
                         DrawScaleWireframe(series, offsetX + startPos_x, offsetY + startPos_y, Value, Value2, stepWidth, sDim2, _steps, i);
-                        m_rd.SetClip(prevClip);
+                        m_rd.SetClipRect(prevClip);
                     }
                     else
                     {
@@ -488,7 +488,7 @@ namespace ElvaRo.WPF.Charting
             {
                 if (useRenderer)
                 {
-                    ElvaRo.RenderingDefinitions.RectangleRD prevClip = m_rd.GetClip();
+                    ElvaRo.RenderingDefinitions.RectangleRD prevClip = m_rd.GetClipRect();
                     // Each horizontal edge is extended by half the border at both ends, so the
                     // thick lines join without notches at the corners.
                     var drawElements = m_rd.CreateLines(new ElvaRo.RenderingDefinitions.PointFloat[]{new ElvaRo.RenderingDefinitions.PointFloat(pal_t - border / 2.0f, pal_r)
@@ -505,10 +505,10 @@ namespace ElvaRo.WPF.Charting
 
                     // The frame is clipped to its visible part within the legend, and the previous
                     // clip is put back afterwards.
-                    m_rd.SetClip(rect);
+                    m_rd.SetClipRect(rect);
                     m_rd.Draw(drawElements);
                     global::RenderElement.Release(drawElements);
-                    m_rd.SetClip(prevClip);
+                    m_rd.SetClipRect(prevClip);
                 }
                 else
                 {
@@ -703,12 +703,12 @@ namespace ElvaRo.WPF.Charting
                         // box is always shown ticked and no rectangle is stored for it.
                         isChecked = true;
                     }
-                    RectangleRD prevClip = m_rd.GetClip();
+                    RectangleRD prevClip = m_rd.GetClipRect();
                     // The checkbox is clipped to its visible part, and the previous clip is
                     // restored after drawing.
-                    m_rd.SetClip(checkRect);
+                    m_rd.SetClipRect(checkRect);
                     m_rd.DrawCheckBox(checkX, checkY, legend.m_iCheckWH, legend.m_checkMarkColor, isChecked, legend.m_checkBoxBorderColor, legend.m_boxBackground, legend.m_checkMarkStyle);
-                    m_rd.SetClip(prevClip);
+                    m_rd.SetClipRect(prevClip);
                 }
                 else
                 {

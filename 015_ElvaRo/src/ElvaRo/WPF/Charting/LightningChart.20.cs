@@ -34,7 +34,7 @@ namespace ElvaRo.WPF.Charting
             {
                 throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, global::tawgm.rbqwg(80024), false);
             }
-            int num = (m_viewXY.m_listYAxes != null) ? m_viewXY.m_listYAxes.IndexOf(series.rbkqf) : -1;
+            int num = (m_viewXY.m_listYAxes != null) ? m_viewXY.m_listYAxes.IndexOf(series.m_axisY) : -1;
             YAxesLayout yAxesLayout = YAxesLayout.Layered;
             if (m_viewXY.m_axisLayout != null)
             {
@@ -50,7 +50,7 @@ namespace ElvaRo.WPF.Charting
             {
                 return;
             }
-            AxisX axisX = series.rbkqe;
+            AxisX axisX = series.m_axisX;
             // The X axis is resolved lazily from m_iAssignXAxisIndex and cached on the series. An
             // index at or beyond the axis count leaves it null, and the method then returns
             // without drawing.
@@ -58,10 +58,10 @@ namespace ElvaRo.WPF.Charting
             {
                 if (series.m_iAssignXAxisIndex < ((m_viewXY.m_listXAxes != null) ? m_viewXY.m_listXAxes.Count : 0))
                 {
-                    axisX = (series.rbkqe = m_viewXY.m_listXAxes[series.m_iAssignXAxisIndex]);
+                    axisX = (series.m_axisX = m_viewXY.m_listXAxes[series.m_iAssignXAxisIndex]);
                 }
             }
-            if (axisX == null || series.rbkqf == null)
+            if (axisX == null || series.m_axisY == null)
             {
                 return;
             }
@@ -78,8 +78,8 @@ namespace ElvaRo.WPF.Charting
             bool flag3 = false;
             // This reads rbkqe, which at this point is the same axis as axisX, because the lookup
             // above stores into it.
-            bool bReversed = series.rbkqe.m_bReversed;
-            if (axisX.rbqjp(segmentIndex) && axisX.rbqjd != null && 0 < axisX.rbqjd.Count && segmentIndex == 0 && 0 <= axisX.rbqio)
+            bool bReversed = series.m_axisX.m_bReversed;
+            if (axisX.HasScaleBreaksInRange(segmentIndex) && axisX.m_listScaleBreaks != null && 0 < axisX.m_listScaleBreaks.Count && segmentIndex == 0 && 0 <= axisX.rbqio)
             {
                 series.m_aHasPointsChangedSinceLastDrawdataUpdate[segmentIndex] = true;
             }
@@ -134,7 +134,7 @@ namespace ElvaRo.WPF.Charting
                 // X minus the shift already applied. For example, 250.4 px minus 10.0 gives 240.4.
                 if (axisX.rbqiq && previousX != double.MinValue)
                 {
-                    num2 = axisX.rblxx(previousX, false, null) - previousShift;
+                    num2 = axisX.ValueToCoordPx(previousX, false, null) - previousShift;
                     if (series.m_bScrollModeShiftPixelRounding)
                     {
                         num2 = this.rbjxz(series, num2);
@@ -153,7 +153,7 @@ namespace ElvaRo.WPF.Charting
                         {
                             flag8 = 0;
                         }
-                        else if (series.rbneh > 0 && !axisX.rbqjp(segmentIndex))
+                        else if (series.rbneh > 0 && !axisX.HasScaleBreaksInRange(segmentIndex))
                         {
                             flag8 = 1;
                         }
@@ -220,31 +220,31 @@ namespace ElvaRo.WPF.Charting
                                             // rbiwi is mixed 50% into the line colour, while the
                                             // steady highlight mixes in a fixed default colour.
                                             this.rbixa++;
-                                            lineStyle.m_color = series.m_lineStyle.m_color.rbhbi(this.rbiwi, 50.0);
+                                            lineStyle.m_color = series.m_lineStyle.m_color.CalculateGradient(this.rbiwi, 50.0);
                                             if (lineStyle2 != null)
                                             {
-                                                lineStyle2.m_color = series.m_lineStyleLow.m_color.rbhbi(this.rbiwi, 50.0);
+                                                lineStyle2.m_color = series.m_lineStyleLow.m_color.CalculateGradient(this.rbiwi, 50.0);
                                             }
                                         }
                                         else
                                         {
-                                            lineStyle.m_color = series.m_lineStyle.m_color.rbhbi(DefaultColors.rbipu.ToColorRD(), 50.0);
+                                            lineStyle.m_color = series.m_lineStyle.m_color.CalculateGradient(DefaultColors.rbipu.ToColorRD(), 50.0);
                                             if (lineStyle2 != null)
                                             {
-                                                lineStyle2.m_color = series.m_lineStyleLow.m_color.rbhbi(DefaultColors.rbipu.ToColorRD(), 50.0);
+                                                lineStyle2.m_color = series.m_lineStyleLow.m_color.CalculateGradient(DefaultColors.rbipu.ToColorRD(), 50.0);
                                             }
                                         }
                                         List<global::ElvaRo.RenderingEngine.DrawData> list2 = null;
                                         if (lineStyle2 != null)
                                         {
-                                            list2 = this.m_rd.rbqyq(samples, m_bLineVisibleLow, m_bLineVisible, flag7, (float)lineStyle2.m_dWidth, tawak.rbhvb(lineStyle2.m_enumPattern), lineStyle2.m_iPatternScale, (global::tavwa)lineStyle2.m_enumAntiAliasing, lineStyle2.rbkpg, lineStyle2.m_color.rbhbh(), (float)lineStyle.m_dWidth, tawak.rbhvb(lineStyle.m_enumPattern), lineStyle.m_iPatternScale, (global::tavwa)lineStyle.m_enumAntiAliasing, lineStyle.rbkpg, lineStyle.m_color.rbhbh(), flag8);
+                                            list2 = this.m_rd.MakeLineDrawData(samples, m_bLineVisibleLow, m_bLineVisible, flag7, (float)lineStyle2.m_dWidth, ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(lineStyle2.m_enumPattern), lineStyle2.m_iPatternScale, (global::ElvaRo.RenderingDefinitions.LineAntialias)lineStyle2.m_enumAntiAliasing, lineStyle2.rbkpg, lineStyle2.m_color.ToArgb(), (float)lineStyle.m_dWidth, ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(lineStyle.m_enumPattern), lineStyle.m_iPatternScale, (global::ElvaRo.RenderingDefinitions.LineAntialias)lineStyle.m_enumAntiAliasing, lineStyle.rbkpg, lineStyle.m_color.ToArgb(), flag8);
                                         }
                                         else
                                         {
                                             // Without a low line style, the low line is disabled
                                             // and filler style values are passed in its place.
                                             // Only the high line parameters matter here.
-                                            list2 = this.m_rd.rbqyq(samples, false, m_bLineVisible, flag7, 1f, global::tavvz.rbgsl, 1, global::tavwa.rbfla, global::tavwd.rbgtu, 0, (float)lineStyle.m_dWidth, tawak.rbhvb(lineStyle.m_enumPattern), lineStyle.m_iPatternScale, (global::tavwa)lineStyle.m_enumAntiAliasing, lineStyle.rbkpg, lineStyle.m_color.rbhbh(), flag8);
+                                            list2 = this.m_rd.MakeLineDrawData(samples, false, m_bLineVisible, flag7, 1f, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, global::ElvaRo.RenderingDefinitions.LineAntialias.None, global::ElvaRo.RenderingDefinitions.LineJointMitering.Mitered, 0, (float)lineStyle.m_dWidth, ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(lineStyle.m_enumPattern), lineStyle.m_iPatternScale, (global::ElvaRo.RenderingDefinitions.LineAntialias)lineStyle.m_enumAntiAliasing, lineStyle.rbkpg, lineStyle.m_color.ToArgb(), flag8);
                                         }
                                         // The temporary highlight styles are needed only for this
                                         // rbqyq call and are disposed right after.
@@ -288,11 +288,11 @@ namespace ElvaRo.WPF.Charting
                                         List<global::ElvaRo.RenderingEngine.DrawData> list3 = null;
                                         if (series.m_lineStyleLow != null)
                                         {
-                                            list3 = this.m_rd.rbqyq(samples, m_bLineVisibleLow, m_bLineVisible, flag7, (float)series.m_lineStyleLow.m_dWidth, tawak.rbhvb(series.m_lineStyleLow.m_enumPattern), series.m_lineStyleLow.m_iPatternScale, (global::tavwa)series.m_lineStyleLow.m_enumAntiAliasing, series.m_lineStyleLow.rbkpg, series.m_lineStyleLow.m_color.rbhbh(), (float)series.m_lineStyle.m_dWidth, tawak.rbhvb(series.m_lineStyle.m_enumPattern), series.m_lineStyle.m_iPatternScale, (global::tavwa)series.m_lineStyle.m_enumAntiAliasing, series.m_lineStyle.rbkpg, series.m_lineStyle.m_color.rbhbh(), flag8);
+                                            list3 = this.m_rd.MakeLineDrawData(samples, m_bLineVisibleLow, m_bLineVisible, flag7, (float)series.m_lineStyleLow.m_dWidth, ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(series.m_lineStyleLow.m_enumPattern), series.m_lineStyleLow.m_iPatternScale, (global::ElvaRo.RenderingDefinitions.LineAntialias)series.m_lineStyleLow.m_enumAntiAliasing, series.m_lineStyleLow.rbkpg, series.m_lineStyleLow.m_color.ToArgb(), (float)series.m_lineStyle.m_dWidth, ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(series.m_lineStyle.m_enumPattern), series.m_lineStyle.m_iPatternScale, (global::ElvaRo.RenderingDefinitions.LineAntialias)series.m_lineStyle.m_enumAntiAliasing, series.m_lineStyle.rbkpg, series.m_lineStyle.m_color.ToArgb(), flag8);
                                         }
                                         else
                                         {
-                                            list3 = this.m_rd.rbqyq(samples, false, m_bLineVisible, flag7, 1f, global::tavvz.rbgsl, 1, global::tavwa.rbfla, global::tavwd.rbgtu, 0, (float)series.m_lineStyle.m_dWidth, tawak.rbhvb(series.m_lineStyle.m_enumPattern), series.m_lineStyle.m_iPatternScale, (global::tavwa)series.m_lineStyle.m_enumAntiAliasing, series.m_lineStyle.rbkpg, series.m_lineStyle.m_color.rbhbh(), flag8);
+                                            list3 = this.m_rd.MakeLineDrawData(samples, false, m_bLineVisible, flag7, 1f, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, global::ElvaRo.RenderingDefinitions.LineAntialias.None, global::ElvaRo.RenderingDefinitions.LineJointMitering.Mitered, 0, (float)series.m_lineStyle.m_dWidth, ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(series.m_lineStyle.m_enumPattern), series.m_lineStyle.m_iPatternScale, (global::ElvaRo.RenderingDefinitions.LineAntialias)series.m_lineStyle.m_enumAntiAliasing, series.m_lineStyle.rbkpg, series.m_lineStyle.m_color.ToArgb(), flag8);
                                         }
                                         if (segmentIndex == 0)
                                         {
@@ -359,7 +359,7 @@ namespace ElvaRo.WPF.Charting
                             // Scrolling mode. That way the shift is never taken twice in one call.
                             if (axisX.rbqiq && previousX != double.MinValue && !flag5 && axisX.m_enumScrollMode == XAxisScrollMode.Scrolling)
                             {
-                                num2 = axisX.rblxx(previousPointX, false, null) - previousPointShift;
+                                num2 = axisX.ValueToCoordPx(previousPointX, false, null) - previousPointShift;
                                 if (series.m_bScrollModeShiftPixelRounding)
                                 {
                                     num2 = this.rbjxz(series, num2);
@@ -371,14 +371,14 @@ namespace ElvaRo.WPF.Charting
                                 {
                                     // The bitmap texture is created on first use (negative handle)
                                     // or again when rbfzx reports the existing handle.
-                                    if (series.m_pointStyleHigh.rbfbk < 0 || this.m_rd.rbfzx(series.m_pointStyleHigh.rbfbk))
+                                    if (series.m_pointStyleHigh.rbfbk < 0 || this.m_rd.IsTextureDisposed(series.m_pointStyleHigh.rbfbk))
                                     {
                                         series.m_pointStyleHigh.rbfbk = this.m_rd.CreateTexture(series.m_pointStyleHigh.rbikd, series.m_pointStyleHigh.m_iBitmapAlphaLevel);
                                     }
                                 }
                                 if (series.m_bPointsVisibleLow && series.m_pointStyleLow != null && series.m_pointStyleLow.m_enumShape == Shape.Bitmap)
                                 {
-                                    if (series.m_pointStyleLow.rbfbk < 0 || this.m_rd.rbfzx(series.m_pointStyleLow.rbfbk))
+                                    if (series.m_pointStyleLow.rbfbk < 0 || this.m_rd.IsTextureDisposed(series.m_pointStyleLow.rbfbk))
                                     {
                                         series.m_pointStyleLow.rbfbk = this.m_rd.CreateTexture(series.m_pointStyleLow.rbikd, series.m_pointStyleLow.m_iBitmapAlphaLevel);
                                     }
@@ -412,7 +412,7 @@ namespace ElvaRo.WPF.Charting
                                         // The highlighted high marker is 2 units larger in width
                                         // and height. All three fill colours are mixed 50% toward
                                         // the highlight colour, and the border colour is kept.
-                                        pointShapeStyle3 = new PointShapeStyle(null, pointShapeStyle2.m_enumShape, tawak.rbhuy(pointShapeStyle2.m_color1.rbhbi((ColorRD)highlightColor, 50.0)), tawak.rbhuy(pointShapeStyle2.m_color2.rbhbi((ColorRD)highlightColor, 50.0)), tawak.rbhuy(pointShapeStyle2.m_color3.rbhbi((ColorRD)highlightColor, 50.0)), pointShapeStyle2.BorderColor, pointShapeStyle2.m_dWidth + 2.0, pointShapeStyle2.m_dHeight + 2.0, pointShapeStyle2.m_dBorderWidth, pointShapeStyle2.m_dAngle, pointShapeStyle2.m_dBodyThickness, pointShapeStyle2.m_enumGradientFill, pointShapeStyle2.m_enumLinearGradientDirection, null);
+                                        pointShapeStyle3 = new PointShapeStyle(null, pointShapeStyle2.m_enumShape, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(pointShapeStyle2.m_color1.rbhbi((ColorRD)highlightColor, 50.0)), ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(pointShapeStyle2.m_color2.rbhbi((ColorRD)highlightColor, 50.0)), ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(pointShapeStyle2.m_color3.rbhbi((ColorRD)highlightColor, 50.0)), pointShapeStyle2.BorderColor, pointShapeStyle2.m_dWidth + 2.0, pointShapeStyle2.m_dHeight + 2.0, pointShapeStyle2.m_dBorderWidth, pointShapeStyle2.m_dAngle, pointShapeStyle2.m_dBodyThickness, pointShapeStyle2.m_enumGradientFill, pointShapeStyle2.m_enumLinearGradientDirection, null);
                                         highlightColors.rbkmk = array8;
                                         if (pointColoringTarget != PointColoringTarget.Off)
                                         {
@@ -444,7 +444,7 @@ namespace ElvaRo.WPF.Charting
                                         pointShapeStyle3.rbkra = pointShapeStyle2.rbkra;
                                         pointShapeStyle3.rbkrb = pointShapeStyle2.rbkrb;
                                         pointShapeStyle3.rbfbk = pointShapeStyle2.rbfbk;
-                                        pointShapeStyle3.rbkqz = pointShapeStyle2.rbkqz.rbhbi((ColorRD)highlightColor, 50.0);
+                                        pointShapeStyle3.rbkqz = pointShapeStyle2.rbkqz.CalculateGradient((ColorRD)highlightColor, 50.0);
                                     }
                                     highlightColors.rbkml = array8;
                                     PointShapeStyle pointShapeStyle4 = null;
@@ -453,7 +453,7 @@ namespace ElvaRo.WPF.Charting
                                         // Sizes and angles pass through float before being widened
                                         // back, so the temporary low style carries float
                                         // precision.
-                                        pointShapeStyle4 = new PointShapeStyle(null, pointShapeStyle.m_enumShape, tawak.rbhuy(pointShapeStyle.m_color1.rbhbi((ColorRD)highlightColor, 50.0)), tawak.rbhuy(pointShapeStyle.m_color2.rbhbi((ColorRD)highlightColor, 50.0)), tawak.rbhuy(pointShapeStyle.m_color3.rbhbi((ColorRD)highlightColor, 50.0)), pointShapeStyle.BorderColor, (double)((float)(pointShapeStyle.m_dWidth + 2.0)), (double)((float)(pointShapeStyle.m_dHeight + 2.0)), (double)((float)pointShapeStyle.m_dBorderWidth), (double)((float)pointShapeStyle.m_dAngle), (double)((float)pointShapeStyle.m_dBodyThickness), pointShapeStyle.m_enumGradientFill, pointShapeStyle.m_enumLinearGradientDirection, null);
+                                        pointShapeStyle4 = new PointShapeStyle(null, pointShapeStyle.m_enumShape, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(pointShapeStyle.m_color1.rbhbi((ColorRD)highlightColor, 50.0)), ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(pointShapeStyle.m_color2.rbhbi((ColorRD)highlightColor, 50.0)), ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(pointShapeStyle.m_color3.rbhbi((ColorRD)highlightColor, 50.0)), pointShapeStyle.BorderColor, (double)((float)(pointShapeStyle.m_dWidth + 2.0)), (double)((float)(pointShapeStyle.m_dHeight + 2.0)), (double)((float)pointShapeStyle.m_dBorderWidth), (double)((float)pointShapeStyle.m_dAngle), (double)((float)pointShapeStyle.m_dBodyThickness), pointShapeStyle.m_enumGradientFill, pointShapeStyle.m_enumLinearGradientDirection, null);
                                         if (pointColoringTarget != PointColoringTarget.Off)
                                         {
                                             LightningChart.dkamn lowBlender = new LightningChart.dkamn();
@@ -476,7 +476,7 @@ namespace ElvaRo.WPF.Charting
                                         pointShapeStyle4.rbkra = pointShapeStyle.rbkra;
                                         pointShapeStyle4.rbkrb = pointShapeStyle.rbkrb;
                                         pointShapeStyle4.rbfbk = pointShapeStyle.rbfbk;
-                                        pointShapeStyle4.rbkqz = pointShapeStyle.rbkqz.rbhbi((ColorRD)highlightColor, 50.0);
+                                        pointShapeStyle4.rbkqz = pointShapeStyle.rbkqz.CalculateGradient((ColorRD)highlightColor, 50.0);
                                     }
                                     // Low markers use the array6 positions with rbkmk colours, and
                                     // high markers use array with rbkml colours.
@@ -485,13 +485,13 @@ namespace ElvaRo.WPF.Charting
                                         if (pointShapeStyle4 != null)
                                         {
                                             global::ElvaRo.RenderingEngine.DrawData value = null;
-                                            this.m_rd.rbhmy(ref value, array6, tawak.rbhub(pointShapeStyle4), !series.m_bUserInteraction, false, highlightColors.rbkmk, pointColoringTarget);
+                                            this.m_rd.MakeShapeListDrawData(ref value, array6, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(pointShapeStyle4), !series.m_bUserInteraction, false, highlightColors.rbkmk, pointColoringTarget);
                                             series.rbnkk[segment].rblad(value);
                                         }
                                         if (pointShapeStyle3 != null)
                                         {
                                             global::ElvaRo.RenderingEngine.DrawData value2 = null;
-                                            this.m_rd.rbhmy(ref value2, array, tawak.rbhub(pointShapeStyle3), !series.m_bUserInteraction, false, highlightColors.rbkml, pointColoringTarget);
+                                            this.m_rd.MakeShapeListDrawData(ref value2, array, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(pointShapeStyle3), !series.m_bUserInteraction, false, highlightColors.rbkml, pointColoringTarget);
                                             series.rbnkm[segment].rblad(value2);
                                         }
                                     }
@@ -500,13 +500,13 @@ namespace ElvaRo.WPF.Charting
                                         if (pointShapeStyle4 != null)
                                         {
                                             global::ElvaRo.RenderingEngine.DrawData value3 = null;
-                                            this.m_rd.rbhmy(ref value3, array6, tawak.rbhub(pointShapeStyle4), !series.m_bUserInteraction, false, highlightColors.rbkmk, pointColoringTarget);
+                                            this.m_rd.MakeShapeListDrawData(ref value3, array6, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(pointShapeStyle4), !series.m_bUserInteraction, false, highlightColors.rbkmk, pointColoringTarget);
                                             series.rbnkl.Add(value3);
                                         }
                                         if (pointShapeStyle3 != null)
                                         {
                                             global::ElvaRo.RenderingEngine.DrawData value4 = null;
-                                            this.m_rd.rbhmy(ref value4, array, tawak.rbhub(pointShapeStyle3), !series.m_bUserInteraction, false, highlightColors.rbkml, pointColoringTarget);
+                                            this.m_rd.MakeShapeListDrawData(ref value4, array, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(pointShapeStyle3), !series.m_bUserInteraction, false, highlightColors.rbkml, pointColoringTarget);
                                             series.rbnkn.Add(value4);
                                         }
                                     }
@@ -531,13 +531,13 @@ namespace ElvaRo.WPF.Charting
                                         if (pointShapeStyle != null)
                                         {
                                             global::ElvaRo.RenderingEngine.DrawData value5 = null;
-                                            this.m_rd.rbhmy(ref value5, array6, tawak.rbhub(pointShapeStyle), !series.m_bUserInteraction, false, array8, pointColoringTarget);
+                                            this.m_rd.MakeShapeListDrawData(ref value5, array6, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(pointShapeStyle), !series.m_bUserInteraction, false, array8, pointColoringTarget);
                                             series.rbnkk[segment].rblad(value5);
                                         }
                                         if (pointShapeStyle2 != null)
                                         {
                                             global::ElvaRo.RenderingEngine.DrawData value6 = null;
-                                            this.m_rd.rbhmy(ref value6, array, tawak.rbhub(pointShapeStyle2), !series.m_bUserInteraction, false, array8, pointColoringTarget);
+                                            this.m_rd.MakeShapeListDrawData(ref value6, array, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(pointShapeStyle2), !series.m_bUserInteraction, false, array8, pointColoringTarget);
                                             series.rbnkm[segment].rblad(value6);
                                         }
                                     }
@@ -546,13 +546,13 @@ namespace ElvaRo.WPF.Charting
                                         if (pointShapeStyle != null)
                                         {
                                             global::ElvaRo.RenderingEngine.DrawData value7 = null;
-                                            this.m_rd.rbhmy(ref value7, array6, tawak.rbhub(pointShapeStyle), !series.m_bUserInteraction, false, array8, pointColoringTarget);
+                                            this.m_rd.MakeShapeListDrawData(ref value7, array6, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(pointShapeStyle), !series.m_bUserInteraction, false, array8, pointColoringTarget);
                                             series.rbnkl.Add(value7);
                                         }
                                         if (pointShapeStyle2 != null)
                                         {
                                             global::ElvaRo.RenderingEngine.DrawData value8 = null;
-                                            this.m_rd.rbhmy(ref value8, array, tawak.rbhub(pointShapeStyle2), !series.m_bUserInteraction, false, array8, pointColoringTarget);
+                                            this.m_rd.MakeShapeListDrawData(ref value8, array, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(pointShapeStyle2), !series.m_bUserInteraction, false, array8, pointColoringTarget);
                                             series.rbnkn.Add(value8);
                                         }
                                     }
@@ -575,7 +575,7 @@ namespace ElvaRo.WPF.Charting
                     // xMin. For example, if the old minimum maps to 120 px and xMin maps to 100
                     // px, the shift is 20. The shift is added to rbnep before rounding, so the
                     // stored running shift keeps its fractional part.
-                    num2 = axisX.rblxx(series.m_stat.VisibleXMin, false, null) - axisX.rblxx(xMin, false, null);
+                    num2 = axisX.ValueToCoordPx(series.m_stat.VisibleXMin, false, null) - axisX.ValueToCoordPx(xMin, false, null);
                     series.rbnep += num2;
                     if (series.m_bScrollModeShiftPixelRounding)
                     {
@@ -634,17 +634,17 @@ namespace ElvaRo.WPF.Charting
         internal void rbjxr(PersistentSeriesRenderingLayer layer)
         {
             // The layer is recreated when it has no handle yet or rbfzx reports the handle.
-            if (layer.rbfbk < 0 || this.m_rd.rbfzx(layer.rbfbk))
+            if (layer.rbfbk < 0 || this.m_rd.IsTextureDisposed(layer.rbfbk))
             {
                 layer.rbltg();
             }
-            if (this.m_rd.rbqxi())
+            if (this.m_rd.IsValidDevice())
             {
-                if (layer.rbeqa < 0 || this.m_rd.rbfzx(layer.rbeqa))
+                if (layer.rbeqa < 0 || this.m_rd.IsTextureDisposed(layer.rbeqa))
                 {
                     layer.rbeqa = this.m_rd.GetRenderTarget();
                 }
-                this.m_rd.rbgaf(0, ref layer.rbfbk, false);
+                this.m_rd.SetRenderTarget(0, ref layer.rbfbk, false);
                 // When rbjaz is 9, rbrar(false) is called after binding the layer target. rbjaz 9
                 // also changes the copy extent below.
                 if (this.rbjaz == 9)
@@ -678,7 +678,7 @@ namespace ElvaRo.WPF.Charting
                         // If this call fails, the method returns with m_bAlphaMultiplyPending
                         // still set. The fade is then attempted again on the next preparation
                         // rather than lost.
-                        if (!this.m_rd.rbrdr())
+                        if (!this.m_rd.CurrentEffectLoaded())
                         {
                             return;
                         }
@@ -689,7 +689,7 @@ namespace ElvaRo.WPF.Charting
                         this.m_rd.CurrentEffectBeginPass(0);
                     }
                     // rbhnr(rbglu) is turned off only for the copy and restored right after.
-                    this.m_rd.rbhnr(tavuz.rbglu, false);
+                    this.m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.AlphaBlendEnable, false);
                     if (this.rbjaz == 9)
                     {
                         // When rbjaz is 9, the copy covers one pixel less in width and height than
@@ -700,7 +700,7 @@ namespace ElvaRo.WPF.Charting
                     {
                         this.m_rd.DrawTexture(layer.m_oldTexture, 0, 0, m_iWidth, m_iHeight);
                     }
-                    this.m_rd.rbhnr(tavuz.rbglu, true);
+                    this.m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.AlphaBlendEnable, true);
                     if (m_bAlphaMultiplyPending)
                     {
                         this.m_rd.CurrentEffectEndPass();
@@ -716,7 +716,7 @@ namespace ElvaRo.WPF.Charting
                     {
                         this.m_rd.Clear(layer.rbltf, 0f, 0);
                     }
-                    this.m_rd.rbhnr(tavuz.rbglu, false);
+                    this.m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.AlphaBlendEnable, false);
                     int m_iWidth = layer.m_iWidth;
                     int m_iHeight = layer.m_iHeight;
                     if (this.rbjaz == 9)
@@ -727,7 +727,7 @@ namespace ElvaRo.WPF.Charting
                     {
                         this.m_rd.DrawTexture(layer.m_oldTexture, 0, 0, m_iWidth, m_iHeight);
                     }
-                    this.m_rd.rbhnr(tavuz.rbglu, true);
+                    this.m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.AlphaBlendEnable, true);
                     // The copy from the old texture runs once; the flag is cleared so later frames
                     // keep drawing on top.
                     layer.m_bTextureRecreatingCloneFromOldTexture = false;
@@ -748,7 +748,7 @@ namespace ElvaRo.WPF.Charting
         /// </summary>
         internal void rbjxs(PersistentSeriesRenderingIntensityLayer layer)
         {
-            if (layer.rbfbk < 0 || this.m_rd.rbfzx(layer.rbfbk))
+            if (layer.rbfbk < 0 || this.m_rd.IsTextureDisposed(layer.rbfbk))
             {
                 // rblta is lowered around Clear and then set back to true.
                 layer.rblta = false;
@@ -757,19 +757,19 @@ namespace ElvaRo.WPF.Charting
             }
             // A live target whose size no longer matches is released first. The following check
             // then creates a new one at the current size.
-            if (0 <= layer.rblsy && !this.m_rd.rbfzx(layer.rblsy) && !this.m_rd.TextureSizeMatch(layer.rblsy, this.rbixd, this.rbixc))
+            if (0 <= layer.rblsy && !this.m_rd.IsTextureDisposed(layer.rblsy) && !this.m_rd.TextureSizeMatch(layer.rblsy, this.rbixd, this.rbixc))
             {
-                tawak.rbhtj(this, ref layer.rblsy);
+                ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeTexture(this, ref layer.rblsy);
             }
-            if (layer.rblsy == -1 || this.m_rd.rbfzx(layer.rblsy))
+            if (layer.rblsy == -1 || this.m_rd.IsTextureDisposed(layer.rblsy))
             {
                 layer.rblsy = this.m_rd.CreateRenderTargetTexture(this.rbixd, this.rbixc);
             }
-            if (layer.rbeqa == -1 || this.m_rd.rbfzx(layer.rbeqa))
+            if (layer.rbeqa == -1 || this.m_rd.IsTextureDisposed(layer.rbeqa))
             {
                 layer.rbeqa = this.m_rd.GetRenderTarget();
             }
-            this.m_rd.rbgaf(0, ref layer.rblsy, false);
+            this.m_rd.SetRenderTarget(0, ref layer.rblsy, false);
             // The rbjaz 9 case is recorded on the layer so the matching rbrar(false) pairing is
             // known later.
             layer.m_bUseBeginSceneEndScene = (this.rbjaz == 9);

@@ -45,7 +45,7 @@ namespace ElvaRo.WPF.Charting
                         // The effect is built for the largest palette step count of all intensity
                         // layers, so one effect instance fits every layer's palette.
                         int nMaxEffectSteps = GetMaxEffectSteps();
-                        m_rd.SetEffect(m_rd.LoadEffect(EffectFlags.PersistentIntensityEffect, new int[] { nMaxEffectSteps }));
+                        m_rd.CurrentEffectSet(m_rd.LoadEffect(EffectFlags.PersistentIntensityEffect, new int[] { nMaxEffectSteps }));
 
                         // When the device is unavailable, nothing is drawn this frame; only the
                         // output target may be released and the clip rectangle restored so later
@@ -73,7 +73,7 @@ namespace ElvaRo.WPF.Charting
                         m_rd.SetEffectTexture(StringTable.Get(79980), pLayer.m_intensityDecodeOut);
                         m_rd.CurrentEffectSetTechnique(StringTable.Get(79890));
 
-                        m_rd.SetEffectParameter(StringTable.Get(79924), (float)pLayer.m_dHistoryIntensityFactor);
+                        m_rd.CurrentEffectSetValue(StringTable.Get(79924), (float)pLayer.m_dHistoryIntensityFactor);
 
                         // The palette must have at least one sorted step here; an empty step list
                         // throws on the index.
@@ -92,12 +92,12 @@ namespace ElvaRo.WPF.Charting
                         if (valueNew < 0)
                             valueNew = 0;
 
-                        m_rd.SetEffectParameter(StringTable.Get(79829), (float)valueNew);
+                        m_rd.CurrentEffectSetValue(StringTable.Get(79829), (float)valueNew);
 
-                        m_rd.SendEffectsParametersToGPU();
+                        m_rd.CurrentEffectCommitChanges();
 
                         m_rd.ActivateEffect();
-                        m_rd.BeginEffectPass(0);
+                        m_rd.CurrentEffectBeginPass(0);
                     }
                     else
                     {
@@ -120,7 +120,7 @@ namespace ElvaRo.WPF.Charting
                     // above.
                     if (pLayer.m_bUseEncodeEffect)
                     {
-                        m_rd.EndEffectPass();
+                        m_rd.CurrentEffectEndPass();
                         m_rd.DeactivateEffect();
                     }
 
@@ -278,7 +278,7 @@ namespace ElvaRo.WPF.Charting
                         m_rd.ClearRenderTarget(pLayer.m_defaultrendertarget, 0.0f, 0);
                     }
 
-                    m_rd.SetEffect(m_rd.LoadEffect(EffectFlags.PersistentIntensityEffect, new int[] { iNumOfPaletteSteps }));
+                    m_rd.CurrentEffectSet(m_rd.LoadEffect(EffectFlags.PersistentIntensityEffect, new int[] { iNumOfPaletteSteps }));
 
                     m_rd.CurrentEffectSetTechnique(StringTable.Get(79863));
 
@@ -291,15 +291,15 @@ namespace ElvaRo.WPF.Charting
                     if (pLayer.m_palette.m_type == PaletteType.Gradient)
                         continuous = 0;
 
-                    m_rd.SetEffectParameter(StringTable.Get(79849), continuous);
-                    m_rd.SetEffectParameter(StringTable.Get(79771), (float)pLayer.m_palette.m_dMinValue);
+                    m_rd.CurrentEffectSetValue(StringTable.Get(79849), continuous);
+                    m_rd.CurrentEffectSetValue(StringTable.Get(79771), (float)pLayer.m_palette.m_dMinValue);
                     // The palette must have at least one sorted step; its last step's maximum is
                     // the top of the color range.
-                    m_rd.SetEffectParameter(StringTable.Get(79796), (float)pLayer.m_palette.m_sortedSteps[pLayer.m_palette.m_sortedSteps.Count - 1].m_dMaxValue);
+                    m_rd.CurrentEffectSetValue(StringTable.Get(79796), (float)pLayer.m_palette.m_sortedSteps[pLayer.m_palette.m_sortedSteps.Count - 1].m_dMaxValue);
 
-                    m_rd.SendEffectsParametersToGPU();
+                    m_rd.CurrentEffectCommitChanges();
                     m_rd.ActivateEffect();
-                    m_rd.BeginEffectPass(0);
+                    m_rd.CurrentEffectBeginPass(0);
 
                     int myMargin = (rbjaz == 9) ? 1 : 0;
                     width = rbixd - myMargin;
@@ -307,7 +307,7 @@ namespace ElvaRo.WPF.Charting
 
                     m_rd.DrawTexture(lastSourceTarget, 0, 0, width, height);
 
-                    m_rd.EndEffectPass();
+                    m_rd.CurrentEffectEndPass();
                     m_rd.DeactivateEffect();
 
                     if (bAAAfter)
@@ -323,15 +323,15 @@ namespace ElvaRo.WPF.Charting
 
                 if (bAntiAliasing)
                 {
-                    m_rd.SetEffect(m_rd.CreateEffect(EffectFlags.BlurEffect, null));
+                    m_rd.CurrentEffectSet(m_rd.LoadEffect(EffectFlags.BlurEffect, null));
                     m_rd.CurrentEffectSetTechnique(StringTable.Get(79781));
                     // Blur offsets are one texel, e.g. a 500-pixel wide target gives 0.002.
-                    m_rd.SetEffectParameter(StringTable.Get(79784), 1.0f / rbixd);
-                    m_rd.SetEffectParameter(StringTable.Get(79699), 1.0f / rbixc);
+                    m_rd.CurrentEffectSetValue(StringTable.Get(79784), 1.0f / rbixd);
+                    m_rd.CurrentEffectSetValue(StringTable.Get(79699), 1.0f / rbixc);
 
-                    m_rd.SendEffectsParametersToGPU();
+                    m_rd.CurrentEffectCommitChanges();
                     m_rd.ActivateEffect();
-                    m_rd.BeginEffectPass(0);
+                    m_rd.CurrentEffectBeginPass(0);
                 }
 
                 int textureshowtemp = lastSourceTarget;
@@ -351,7 +351,7 @@ namespace ElvaRo.WPF.Charting
 
                 if (bAntiAliasing)
                 {
-                    m_rd.EndEffectPass();
+                    m_rd.CurrentEffectEndPass();
                     m_rd.DeactivateEffect();
                 }
 
@@ -693,7 +693,7 @@ namespace ElvaRo.WPF.Charting
             if (m_viewXY.m_bApplyZIndex)
             {
                 // OrderBy is stable, so series with equal Z index keep their list order.
-                foreach (StockSeries seriesKeyValue in m_viewXY.m_listStockStickSeries.OrderBy(x => x.m_nZIndex))
+                foreach (StockSeries seriesKeyValue in m_viewXY.m_listStockStickSeries.OrderBy(x => x.m_iZIndex))
                 {
                     if (bBehindLineSeries == seriesKeyValue.m_bBehindLineSeries)
                     {

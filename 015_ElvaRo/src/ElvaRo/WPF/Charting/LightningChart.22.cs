@@ -12,15 +12,15 @@ namespace ElvaRo.WPF.Charting
 {
     public sealed partial class LightningChart
     {
-        private void rbjyu(AxisX axisX, RectangleRD graphRect, bool clearRectangles, tawdw zoomArea = null)
+        private void rbjyu(AxisX axisX, RectangleRD graphRect, bool clearRectangles, AxisRange zoomArea = null)
         {
             float segmentTop = (float)graphRect.Left;
             double axisMin = axisX.m_dMinimum;
             double axisMax = axisX.m_dMaximum;
             if (zoomArea != null)
             {
-                axisMin = zoomArea.rbgqo;
-                axisMax = zoomArea.rbgqp;
+                axisMin = zoomArea.Minimum;
+                axisMax = zoomArea.Maximum;
             }
             // Layered applies when no axis layout exists. Only Stacked and Segmented let a series
             // be limited to its segment.
@@ -38,7 +38,7 @@ namespace ElvaRo.WPF.Charting
                 int maxValueCount = 0;
                 // This is the coordinate rblxx gives for value 0 on this X axis, computed once per
                 // Y axis and passed to the group layout.
-                float zeroCoord = axisX.rblxx(0.0, false);
+                float zeroCoord = axisX.ValueToCoordPx(0.0, false);
                 // The flag is passed by ref to each series' rbnxy and is not reset between series,
                 // so its value carries from one series to the next. A series is collected only
                 // while it is false after its own call.
@@ -62,7 +62,7 @@ namespace ElvaRo.WPF.Charting
                     {
                         throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, tawgm.rbqwg(79235));
                     }
-                    if (value.rbkqe == axisX)
+                    if (value.m_axisX == axisX)
                     {
                         if (!m_viewXY.rblyu(value))
                         {
@@ -70,7 +70,7 @@ namespace ElvaRo.WPF.Charting
                         }
                         // Series without values are left out. maxValueCount becomes the longest
                         // value array, so lengths 3 and 5 give 5.
-                        if (value.rbkqf == axisY && value.m_aValues != null)
+                        if (value.m_axisY == axisY && value.m_aValues != null)
                         {
                             value.rbnxy(ref enough);
                             if (!enough)
@@ -130,7 +130,7 @@ namespace ElvaRo.WPF.Charting
                         return;
                     }
                     int rectCount = series2.rbncd.m_rectangles.Count;
-                    series2.rbkqf.GetGraphSegmentTopAndHeight(out segmentTop, out height);
+                    series2.m_axisY.GetGraphSegmentTopAndHeight(out segmentTop, out height);
                     global::ElvaRo.RenderingEngine.DrawData clipMask = null;
                     // A clip mask is built only when m_aClipAreas is set, from the visible range
                     // axisMin..axisMax. Otherwise rbnxj is cleared so no old value stays on the
@@ -171,27 +171,27 @@ namespace ElvaRo.WPF.Charting
                                 shadowRects[index].Width = 0;
                             }
                         }
-                        // The previous rbncc is passed to global::ElvaRo.RenderingEngine.DrawData.rbgkz before it is replaced, the
+                        // The previous rbncc is passed to global::ElvaRo.RenderingEngine.DrawData.Dispose before it is replaced, the
                         // same call used on the clip masks once they are drawn.
-                        global::ElvaRo.RenderingEngine.DrawData.rbgkz(series2.rbncc);
-                        series2.rbncc = m_rd.rbrac(shadowRects, series2.m_shadow.m_color, series2.m_shadow.m_color, tavvs.rbfla, 0f, series2.m_shadow.m_color);
+                        global::ElvaRo.RenderingEngine.DrawData.Dispose(series2.rbncc);
+                        series2.rbncc = m_rd.MakeRectListDrawData(shadowRects, series2.m_shadow.m_color, series2.m_shadow.m_color, ElvaRo.RenderingDefinitions.Direction.None, 0f, series2.m_shadow.m_color);
                         // When a series is limited to its stack segment, the scissor covers the
                         // full graph width over the segment's vertical span, adjusted by rbgwu
                         // with graphRect. This applies only in Stacked or Segmented layout.
                         if (series2.m_bLimitYToStackSegment && (stackingLayout == YAxesLayout.Stacked || stackingLayout == YAxesLayout.Segmented))
                         {
                             RectangleRD rectangle = new RectangleRD(graphRect.Left, segmentTop, graphRect.Width, height);
-                            rectangle.rbgwu(graphRect);
+                            rectangle.Intersect(graphRect);
                             m_rd.SetClipRect(rectangle);
                             if (useClipRectangles)
                             {
                                 // With clip areas, a white rectangle over the allowed area goes to
                                 // rbhmg and the clip mask to rbhnq before the shadow is drawn. The
                                 // matching rbhmk runs after drawing.
-                                global::ElvaRo.RenderingEngine.DrawData camera = m_rd.rbrac(new RectangleRD[1] { rectangle }, ColorRD.White, ColorRD.White, tavvs.rbfla, 0f, ColorRD.White);
-                                m_rd.rbhmg(camera);
-                                m_rd.rbhnq(clipMask);
-                                global::ElvaRo.RenderingEngine.DrawData.rbgkz(camera);
+                                global::ElvaRo.RenderingEngine.DrawData camera = m_rd.MakeRectListDrawData(new RectangleRD[1] { rectangle }, ColorRD.White, ColorRD.White, ElvaRo.RenderingDefinitions.Direction.None, 0f, ColorRD.White);
+                                m_rd.DrawDataAsStencil(camera);
+                                m_rd.ClearDataFromStencil(clipMask);
+                                global::ElvaRo.RenderingEngine.DrawData.Dispose(camera);
                             }
                         }
                         else
@@ -199,13 +199,13 @@ namespace ElvaRo.WPF.Charting
                             m_rd.SetClipRect(graphRect);
                             if (useClipRectangles)
                             {
-                                global::ElvaRo.RenderingEngine.DrawData camera2 = m_rd.rbrac(new RectangleRD[1] { graphRect }, ColorRD.White, ColorRD.White, tavvs.rbfla, 0f, ColorRD.White);
-                                m_rd.rbhmg(camera2);
-                                m_rd.rbhnq(clipMask);
-                                global::ElvaRo.RenderingEngine.DrawData.rbgkz(camera2);
+                                global::ElvaRo.RenderingEngine.DrawData camera2 = m_rd.MakeRectListDrawData(new RectangleRD[1] { graphRect }, ColorRD.White, ColorRD.White, ElvaRo.RenderingDefinitions.Direction.None, 0f, ColorRD.White);
+                                m_rd.DrawDataAsStencil(camera2);
+                                m_rd.ClearDataFromStencil(clipMask);
+                                global::ElvaRo.RenderingEngine.DrawData.Dispose(camera2);
                             }
                         }
-                        m_rd.rbhme(series2.rbncc);
+                        m_rd.DrawWithDrawData(series2.rbncc);
                         m_rd.SetClipRect(scissorBox);
                     }
                     else
@@ -219,7 +219,7 @@ namespace ElvaRo.WPF.Charting
                     {
                         m_rd.DisableStencil();
                     }
-                    global::ElvaRo.RenderingEngine.DrawData.rbgkz(clipMask);
+                    global::ElvaRo.RenderingEngine.DrawData.Dispose(clipMask);
                 }
 
                 List<List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>> deferredLabels = new List<List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>>();
@@ -229,7 +229,7 @@ namespace ElvaRo.WPF.Charting
                 List<bool> deferredRestoreFlags = new List<bool>();
                 foreach (BarSeries series3 in m_viewXY.m_bApplyZIndex ? System.Linq.Enumerable.ToList(series.OrderBy(p => p.m_iZIndex)) : series)
                 {
-                    series3.rbkqf.GetGraphSegmentTopAndHeight(out float seriesTop, out height);
+                    series3.m_axisY.GetGraphSegmentTopAndHeight(out float seriesTop, out height);
                     global::ElvaRo.RenderingEngine.DrawData clipMask2 = null;
                     bool useClipRectangles = series3.m_aClipAreas != null;
                     if (useClipRectangles)
@@ -260,7 +260,7 @@ namespace ElvaRo.WPF.Charting
                         if ((series3.m_fill.m_enumStyle == RectFillStyle.Bitmap || series3.m_fill.m_enumStyle == RectFillStyle.ColorOverBitmap) && series3.m_fill.m_bitmapFill != null)
                         {
                             bitmapColor = series3.m_fill.m_bitmapFill.rbijz;
-                            if (series3.m_fill.m_bitmapFill.rbijy != null && (series3.m_fill.m_bitmapFill.rbfbk < 0 || m_rd.rbfzx(series3.m_fill.m_bitmapFill.rbfbk)))
+                            if (series3.m_fill.m_bitmapFill.rbijy != null && (series3.m_fill.m_bitmapFill.rbfbk < 0 || m_rd.IsTextureDisposed(series3.m_fill.m_bitmapFill.rbfbk)))
                             {
                                 series3.m_fill.m_bitmapFill.rbfbk = m_rd.CreateTexture(series3.m_fill.m_bitmapFill.rbikd, series3.m_fill.m_bitmapFill.m_iImageAlpha);
                             }
@@ -295,11 +295,11 @@ namespace ElvaRo.WPF.Charting
                                 rbixa++;
                                 for (int n = 0; n < fillCount; n++)
                                 {
-                                    series3.rbncd.rbkzy[n].m_color = mColor.rbhbi(rbiwi, 50.0);
-                                    series3.rbncd.rbkzy[n].rbive = gradientColor.rbhbi(rbiwi, 50.0);
+                                    series3.rbncd.rbkzy[n].m_color = mColor.CalculateGradient(rbiwi, 50.0);
+                                    series3.rbncd.rbkzy[n].rbive = gradientColor.CalculateGradient(rbiwi, 50.0);
                                     if (series3.m_fill.m_enumStyle == RectFillStyle.Bitmap || series3.m_fill.m_enumStyle == RectFillStyle.ColorOverBitmap)
                                     {
-                                        series3.rbncd.rbkzy[n].m_bitmapFill.rbijz = bitmapColor.rbhbi(rbiwi, 50.0);
+                                        series3.rbncd.rbkzy[n].m_bitmapFill.rbijz = bitmapColor.CalculateGradient(rbiwi, 50.0);
                                     }
                                     series3.rbncd.rbkzy[n].m_enumGradientFillType = m_enumGradientFillType;
                                 }
@@ -308,11 +308,11 @@ namespace ElvaRo.WPF.Charting
                             {
                                 for (int n = 0; n < fillCount; n++)
                                 {
-                                    series3.rbncd.rbkzy[n].m_color = mColor.rbhbi(global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.rbipu), 50.0);
-                                    series3.rbncd.rbkzy[n].rbive = gradientColor.rbhbi(global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.rbipu), 50.0);
+                                    series3.rbncd.rbkzy[n].m_color = mColor.CalculateGradient(global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.rbipu), 50.0);
+                                    series3.rbncd.rbkzy[n].rbive = gradientColor.CalculateGradient(global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.rbipu), 50.0);
                                     if (series3.m_fill.m_enumStyle == RectFillStyle.Bitmap || series3.m_fill.m_enumStyle == RectFillStyle.ColorOverBitmap)
                                     {
-                                        series3.rbncd.rbkzy[n].m_bitmapFill.rbijz = bitmapColor.rbhbi(global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.rbipu), 50.0);
+                                        series3.rbncd.rbkzy[n].m_bitmapFill.rbijz = bitmapColor.CalculateGradient(global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.rbipu), 50.0);
                                     }
                                     series3.rbncd.rbkzy[n].m_enumGradientFillType = m_enumGradientFillType;
                                 }
@@ -322,7 +322,7 @@ namespace ElvaRo.WPF.Charting
                         if (series3.m_bLimitYToStackSegment && (stackingLayout == YAxesLayout.Stacked || stackingLayout == YAxesLayout.Segmented))
                         {
                             RectangleRD segmentRect = new RectangleRD(graphRect.Left, segmentTop, graphRect.Width, height);
-                            segmentRect.rbgwu(graphRect);
+                            segmentRect.Intersect(graphRect);
                             m_rd.SetClipRect(segmentRect);
                             if (useClipRectangles)
                             {
@@ -330,10 +330,10 @@ namespace ElvaRo.WPF.Charting
                                 // Here the mask outline is built from the bar rectangles
                                 // themselves, with the series border width, rather than from the
                                 // whole drawing area.
-                                global::ElvaRo.RenderingEngine.DrawData camera3 = m_rd.rbrac(series3.rbncd.m_rectangles.ToArray(), ColorRD.White, ColorRD.White, tavvs.rbfla, (float)series3.m_dBorderWidth, ColorRD.White);
-                                m_rd.rbhmg(camera3);
-                                m_rd.rbhnq(clipMask2);
-                                global::ElvaRo.RenderingEngine.DrawData.rbgkz(camera3);
+                                global::ElvaRo.RenderingEngine.DrawData camera3 = m_rd.MakeRectListDrawData(series3.rbncd.m_rectangles.ToArray(), ColorRD.White, ColorRD.White, ElvaRo.RenderingDefinitions.Direction.None, (float)series3.m_dBorderWidth, ColorRD.White);
+                                m_rd.DrawDataAsStencil(camera3);
+                                m_rd.ClearDataFromStencil(clipMask2);
+                                global::ElvaRo.RenderingEngine.DrawData.Dispose(camera3);
                             }
                         }
                         else
@@ -342,10 +342,10 @@ namespace ElvaRo.WPF.Charting
                             if (useClipRectangles)
                             {
                                 m_rd.ClearStencil(rbjad, 0);
-                                global::ElvaRo.RenderingEngine.DrawData camera4 = m_rd.rbrac(series3.rbncd.m_rectangles.ToArray(), ColorRD.White, ColorRD.White, tavvs.rbfla, (float)series3.m_dBorderWidth, ColorRD.White);
-                                m_rd.rbhmg(camera4);
-                                m_rd.rbhnq(clipMask2);
-                                global::ElvaRo.RenderingEngine.DrawData.rbgkz(camera4);
+                                global::ElvaRo.RenderingEngine.DrawData camera4 = m_rd.MakeRectListDrawData(series3.rbncd.m_rectangles.ToArray(), ColorRD.White, ColorRD.White, ElvaRo.RenderingDefinitions.Direction.None, (float)series3.m_dBorderWidth, ColorRD.White);
+                                m_rd.DrawDataAsStencil(camera4);
+                                m_rd.ClearDataFromStencil(clipMask2);
+                                global::ElvaRo.RenderingEngine.DrawData.Dispose(camera4);
                             }
                         }
                         rbjyo(series3.rbncd.m_rectangles, series3.rbncd.rbkzy, 0, (float)series3.m_dBorderWidth, series3.rbkqy, useClipRectangles);
@@ -370,7 +370,7 @@ namespace ElvaRo.WPF.Charting
                     }
                     // The mask is handed off before the labels, so labels are not limited by the
                     // clip areas.
-                    global::ElvaRo.RenderingEngine.DrawData.rbgkz(clipMask2);
+                    global::ElvaRo.RenderingEngine.DrawData.Dispose(clipMask2);
                     for (int rectIndex = 0; rectIndex < rectCount; rectIndex++)
                     {
                         RectangleRD barRect = series3.rbncd.m_rectangles[rectIndex];
@@ -512,14 +512,14 @@ namespace ElvaRo.WPF.Charting
                                         // negative value on a non-reversed axis anchors at the
                                         // right edge. With stacking, only reversal swaps sides,
                                         // and the label is deferred.
-                                        leftEdge = (series3.m_labelStyle.m_enumHorizAlign == BarsTitleHorizontalAlign.BarLeft && !series3.rbkqe.m_bReversed && 0.0 <= barValue)
-                                            || (series3.m_labelStyle.m_enumHorizAlign == BarsTitleHorizontalAlign.BarLeft && series3.rbkqe.m_bReversed && barValue < 0.0)
-                                            || (series3.m_labelStyle.m_enumHorizAlign == BarsTitleHorizontalAlign.BarRight && series3.rbkqe.m_bReversed && 0.0 <= barValue)
-                                            || (series3.m_labelStyle.m_enumHorizAlign == BarsTitleHorizontalAlign.BarRight && !series3.rbkqe.m_bReversed && barValue < 0.0);
+                                        leftEdge = (series3.m_labelStyle.m_enumHorizAlign == BarsTitleHorizontalAlign.BarLeft && !series3.m_axisX.m_bReversed && 0.0 <= barValue)
+                                            || (series3.m_labelStyle.m_enumHorizAlign == BarsTitleHorizontalAlign.BarLeft && series3.m_axisX.m_bReversed && barValue < 0.0)
+                                            || (series3.m_labelStyle.m_enumHorizAlign == BarsTitleHorizontalAlign.BarRight && series3.m_axisX.m_bReversed && 0.0 <= barValue)
+                                            || (series3.m_labelStyle.m_enumHorizAlign == BarsTitleHorizontalAlign.BarRight && !series3.m_axisX.m_bReversed && barValue < 0.0);
                                     }
                                     else
                                     {
-                                        leftEdge = ((series3.m_labelStyle.m_enumHorizAlign == BarsTitleHorizontalAlign.BarLeft && !series3.rbkqe.m_bReversed) || (series3.m_labelStyle.m_enumHorizAlign == BarsTitleHorizontalAlign.BarRight && series3.rbkqe.m_bReversed));
+                                        leftEdge = ((series3.m_labelStyle.m_enumHorizAlign == BarsTitleHorizontalAlign.BarLeft && !series3.m_axisX.m_bReversed) || (series3.m_labelStyle.m_enumHorizAlign == BarsTitleHorizontalAlign.BarRight && series3.m_axisX.m_bReversed));
                                         applyYOffsetLater = true;
                                     }
                                     if (leftEdge)
@@ -611,8 +611,8 @@ namespace ElvaRo.WPF.Charting
                         float leftLimit = m_viewXY.m_iMarginLeft;
                         if (zoomArea != null)
                         {
-                            leftLimit = (float)zoomArea.rbkzt.Left;
-                            rightLimit = (float)zoomArea.rbkzt.Right;
+                            leftLimit = (float)zoomArea.DrawRectangle.Left;
+                            rightLimit = (float)zoomArea.DrawRectangle.Right;
                         }
                         bool labelClipped = false;
                         // A label is culled when it lies outside the vertical graph range, or
@@ -638,7 +638,7 @@ namespace ElvaRo.WPF.Charting
                                 if (series3.m_bLimitYToStackSegment && (stackingLayout == YAxesLayout.Stacked || stackingLayout == YAxesLayout.Segmented))
                                 {
                                     RectangleRD segmentRect = new RectangleRD(graphRect.Left, segmentTop, graphRect.Width, height);
-                                    segmentRect.rbgwu(labelRect);
+                                    segmentRect.Intersect(labelRect);
                                     m_rd.SetClipRect(segmentRect);
                                 }
                                 else
@@ -665,14 +665,14 @@ namespace ElvaRo.WPF.Charting
                                 if (series3.m_bLimitYToStackSegment && (stackingLayout == YAxesLayout.Stacked || stackingLayout == YAxesLayout.Segmented))
                                 {
                                     RectangleRD segmentRect = new RectangleRD(graphRect.Left, segmentTop, graphRect.Width, height);
-                                    segmentRect.rbgwu(graphRect);
+                                    segmentRect.Intersect(graphRect);
                                     m_rd.SetClipRect(segmentRect);
                                 }
                                 else
                                 {
                                     m_rd.SetClipRect(graphRect);
                                 }
-                                m_rd.rbhmr(labelTexts, false);
+                                m_rd.DrawRotatedStringBatch(labelTexts, false);
                             }
                         }
                         if (stackSegmentLabel)
@@ -698,7 +698,7 @@ namespace ElvaRo.WPF.Charting
                         if (barSeries.m_bLimitYToStackSegment && (stackingLayout == YAxesLayout.Stacked || stackingLayout == YAxesLayout.Segmented))
                         {
                             RectangleRD segmentRect = new RectangleRD(graphRect.Left, segmentTop, graphRect.Width, height);
-                            segmentRect.rbgwu(deferredRect);
+                            segmentRect.Intersect(deferredRect);
                             m_rd.SetClipRect(segmentRect);
                         }
                         else
@@ -709,14 +709,14 @@ namespace ElvaRo.WPF.Charting
                         if (barSeries.m_bLimitYToStackSegment && (stackingLayout == YAxesLayout.Stacked || stackingLayout == YAxesLayout.Segmented))
                         {
                             RectangleRD segmentRect = new RectangleRD(graphRect.Left, segmentTop, graphRect.Width, height);
-                            segmentRect.rbgwu(graphRect);
+                            segmentRect.Intersect(graphRect);
                             m_rd.SetClipRect(segmentRect);
                         }
                         else
                         {
                             m_rd.SetClipRect(graphRect);
                         }
-                        m_rd.rbhmr(labels, false);
+                        m_rd.DrawRotatedStringBatch(labels, false);
                         // The scissor saved for a stack-segment label is handed back only after
                         // that label's text is drawn.
                         if (restoreClip)

@@ -10,7 +10,7 @@ namespace ElvaRo.WPF.Charting
 		/// into three batches by clip mode: cleared clip, original clip, or graph area. The batches
 		/// are drawn after all markers.
 		/// </summary>
-		private void RenderChartEventMarkers(ElvaRo.WPF.Charting.Axes.AxisX xAxis, double minimum, double maximum, int renderPass, tawdw clipArea = null) {
+		private void RenderChartEventMarkers(ElvaRo.WPF.Charting.Axes.AxisX xAxis, double minimum, double maximum, int renderPass, AxisRange clipArea = null) {
 			if (m_viewXY.m_listChartEventMarkers == null || m_viewXY.m_listChartEventMarkers.Count < 1) { return; }
 			float markerX;
 			float markerY;
@@ -19,17 +19,17 @@ namespace ElvaRo.WPF.Charting
 			List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> graphClippedTexts = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
 			List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> rangeClippedTexts = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>(9);
 			ElvaRo.RenderingDefinitions.RectangleRD originalClip = m_rd.GetClipRect();
-			ElvaRo.RenderingDefinitions.RectangleRD graphClip = ElvaRo.RenderingDefinitions.RectangleRD.rbgwu(m_viewXY.rblup, originalClip);
+			ElvaRo.RenderingDefinitions.RectangleRD graphClip = ElvaRo.RenderingDefinitions.RectangleRD.Intersect(m_viewXY.rblup, originalClip);
 			if (m_viewXY.m_listChartEventMarkers != null) {
 				foreach (ElvaRo.WPF.Charting.EventMarkers.ChartEventMarker item in m_viewXY.m_listChartEventMarkers) {
-					if (item.rbkqe == null && item.m_bBindToXAxis) { item.SetNewParent(m_viewXY); }
+					if (item.m_axisX == null && item.m_bBindToXAxis) { item.SetNewParent(m_viewXY); }
 					if (item.m_bVisible) {
 						if (item.m_bBindToXAxis) {
 							// A marker bound to another X axis is skipped, so each marker is drawn
 							// only in the call for its own axis. A marker that fails the range
 							// test on this axis is skipped as well.
-							if (item.rbkqe != xAxis || !ElvaRo.WPF.Charting.Axes.AxisX.IsValueInPrimarySegment(xAxis, 0, item.m_dXValue, item.m_bClipInsideXRange)) { continue; }
-							markerX = xAxis.rblxx(item.m_dXValue, minimum, maximum);
+							if (item.m_axisX != xAxis || !ElvaRo.WPF.Charting.Axes.AxisX.IsValueInPrimarySegment(xAxis, 0, item.m_dXValue, item.m_bClipInsideXRange)) { continue; }
+							markerX = xAxis.ValueToCoordPx(item.m_dXValue, minimum, maximum);
 						} else {
 							markerX = 0f;
 						}
@@ -63,7 +63,7 @@ namespace ElvaRo.WPF.Charting
 							if (item.m_bBindToXAxis) {
 								// The offset is subtracted here because it is added back below for
 								// both branches; without this the offset would be applied twice.
-								markerX = xAxis.rblxx(item.rbkqc.m_X, false, null) - item.m_offset.m_iX;
+								markerX = xAxis.ValueToCoordPx(item.rbkqc.m_X, false, null) - item.m_offset.m_iX;
 							} else {
 								markerX = item.rbkpp + item.rbkpr - item.m_offset.m_iX + item.rbnat;
 							}
@@ -72,13 +72,13 @@ namespace ElvaRo.WPF.Charting
 							double xValue;
 							double yValue;
 							ElvaRo.WPF.Charting.Axes.AxisX markerXAxis = xAxis;
-							ElvaRo.WPF.Charting.Axes.AxisY markerYAxis = item.rbkqf;
+							ElvaRo.WPF.Charting.Axes.AxisY markerYAxis = item.m_axisY;
 							// When no axis is given, the first X and Y axes of the view are used.
 							// This assumes those lists hold at least one entry.
 							if (markerXAxis == null) { markerXAxis = (m_viewXY.m_listXAxes != null) ? m_viewXY.m_listXAxes[0] : null; }
 							if (markerYAxis == null) { markerYAxis = (m_viewXY.m_listYAxes != null) ? m_viewXY.m_listYAxes[0] : null; }
 							markerXAxis.CoordToValuePx((int) markerX + item.rbnat, out xValue, item.m_bClipInsideGraph);
-							markerYAxis.rbqjt(markerY, out yValue);
+							markerYAxis.CoordToValueInternal(markerY, out yValue);
 							item.rbkqc = new PointDouble2D(xValue, yValue);
 						}
 						// The offset is applied after the data-value round trip, so rbkqc holds
@@ -132,7 +132,7 @@ namespace ElvaRo.WPF.Charting
 			// marker shape; the clip is cleared for the batch and then restored.
 			if (0 < unclippedTexts.Count) {
 				m_rd.SetClipRect(ElvaRo.RenderingDefinitions.RectangleRD.Empty);
-				m_rd.rbhmr(unclippedTexts, false);
+				m_rd.DrawRotatedStringBatch(unclippedTexts, false);
 				m_rd.SetClipRect(originalClip);
 				// Label texts are disposed right after drawing because the lists are rebuilt on
 				// every call.
@@ -144,14 +144,14 @@ namespace ElvaRo.WPF.Charting
 			// label is cut off exactly where its marker is.
 			if (0 < rangeClippedTexts.Count) {
 				m_rd.SetClipRect(originalClip);
-				m_rd.rbhmr(rangeClippedTexts, false);
+				m_rd.DrawRotatedStringBatch(rangeClippedTexts, false);
 				foreach (global::ElvaRo.RenderingDefinitions.BatchTextDrawItem item in rangeClippedTexts) {
 					item.Dispose();
 				}
 			}
 			if (0 < graphClippedTexts.Count) {
 				m_rd.SetClipRect(graphClip);
-				m_rd.rbhmr(graphClippedTexts, false);
+				m_rd.DrawRotatedStringBatch(graphClippedTexts, false);
 				m_rd.SetClipRect(originalClip);
 				foreach (global::ElvaRo.RenderingDefinitions.BatchTextDrawItem item in graphClippedTexts) {
 					item.Dispose();
@@ -168,10 +168,10 @@ namespace ElvaRo.WPF.Charting
 			if (!series.AssignHighlightingToProperAxis(m_viewXY)) { series.SetNewParent(m_viewXY); }
 			if (!m_viewXY.rblyt(series)) { throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, tawgm.rbqwg(79111), false); }
 			if (!m_viewXY.rblyu(series)) { throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, tawgm.rbqwg(79049), false); }
-			if (series.rbkqf == null || series.rbkqe == null) { return; }
+			if (series.m_axisY == null || series.m_axisX == null) { return; }
 			float segmentTop;
 			float segmentHeight;
-			series.rbkqf.GetGraphSegmentTopAndHeight(out segmentTop, out segmentHeight);
+			series.m_axisY.GetGraphSegmentTopAndHeight(out segmentTop, out segmentHeight);
 			bool invalidResolverData = false;
 			bool notTrackable = false;
 			List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> unclippedTexts = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
@@ -220,7 +220,7 @@ namespace ElvaRo.WPF.Charting
 				// xAxis is always null at this point, so this runs whenever the series has an X
 				// axis. It fills in the graph width, edges, range and scale that the marker
 				// position calculation uses.
-				if (series.rbkqe != xAxis) {
+				if (series.m_axisX != xAxis) {
 					GetSeriesAxisRange(series, minimum, maximum, renderPass, ref graphWidth, ref graphLeft, ref graphRight, out xAxis, ref xRangeMin, ref xRangeMax, out xScale);
 				}
 				foreach (ElvaRo.WPF.Charting.EventMarkers.SeriesEventMarker item in markers) {
@@ -259,14 +259,14 @@ namespace ElvaRo.WPF.Charting
 				}
 				if (0 < unclippedTexts.Count) {
 					m_rd.SetClipRect(ElvaRo.RenderingDefinitions.RectangleRD.Empty);
-					m_rd.rbhmr(unclippedTexts, false);
+					m_rd.DrawRotatedStringBatch(unclippedTexts, false);
 					foreach (global::ElvaRo.RenderingDefinitions.BatchTextDrawItem item in unclippedTexts) {
 						item.Dispose();
 					}
 				}
 				if (0 < clippedTexts.Count) {
 					m_rd.SetClipRect(originalClip);
-					m_rd.rbhmr(clippedTexts, false);
+					m_rd.DrawRotatedStringBatch(clippedTexts, false);
 					foreach (global::ElvaRo.RenderingDefinitions.BatchTextDrawItem item in clippedTexts) {
 						item.Dispose();
 					}
@@ -284,7 +284,7 @@ namespace ElvaRo.WPF.Charting
 		/// text itself, so the caller can draw all labels later in one batch. Coordinates that fail
 		/// the rbimf check skip everything, including the hit-test bounds.
 		/// </summary>
-		private void RenderEventMarker<TStyle>(float x, float y, ElvaRo.WPF.Charting.EventMarkers.EventMarkerCommonBase<TStyle> marker, int renderPass, ref List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> labelTexts, bool clipHorizontally, bool labelOption, tawdw clipArea = null) where TStyle : ChartNode {
+		private void RenderEventMarker<TStyle>(float x, float y, ElvaRo.WPF.Charting.EventMarkers.EventMarkerCommonBase<TStyle> marker, int renderPass, ref List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> labelTexts, bool clipHorizontally, bool labelOption, AxisRange clipArea = null) where TStyle : ChartNode {
 			if (ChartTools.rbimf(x) || ChartTools.rbimf(y)) { return; }
 			tawdz style = marker.rbrpa;
 			float lineWidth = (float) style.rblau;
@@ -296,7 +296,7 @@ namespace ElvaRo.WPF.Charting
 				if (shape == Shape.Bitmap) {
 					// The bitmap resource is created again when no id exists yet (negative) or
 					// when the renderer reports the stored id through rbfzx.
-					if (marker.rbrpb < 0 || m_rd.rbfzx(marker.rbrpb)) {
+					if (marker.rbrpb < 0 || m_rd.IsTextureDisposed(marker.rbrpb)) {
 						if (style.rbkre != null) {
 							marker.rbrpb = m_rd.CreateTexture(style.rbkre, style.rblaq);
 						}
@@ -326,8 +326,8 @@ namespace ElvaRo.WPF.Charting
 					style.m_color3 = style.m_color3.rbhbi(highlightColor, 50.0);
 					style.rbkqy = style.rbkqy.rbhbi(highlightColor, 50.0);
 					style.rbkqz = style.rbkqz.rbhbi(highlightColor, 50.0);
-					tavxn shapeParams = tawak.rbhub(style, (tavvw) shape, marker.rbrpb);
-					m_rd.rbqzn(ref marker.rbfid, pixelX, pixelY, shapeParams);
+					tavxn shapeParams = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(style, (tavvw) shape, marker.rbrpb);
+					m_rd.UpdatePointShapeDrawData(ref marker.rbfid, pixelX, pixelY, shapeParams);
 					marker.rbpia = pixelX;
 					marker.rbpib = pixelY;
 					if (marker is ElvaRo.WPF.Charting.EventMarkers.SeriesEventMarker) { RenderSeriesMarkerVerticalLine(marker as ElvaRo.WPF.Charting.EventMarkers.SeriesEventMarker, style, marker.rbkqf, pixelX); }
@@ -337,25 +337,25 @@ namespace ElvaRo.WPF.Charting
 							m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.MagFilter, ElvaRo.RenderingDefinitions.TextureFilter.Linear);
 							m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.MipFilter, ElvaRo.RenderingDefinitions.TextureFilter.None);
 						}
-						m_rd.rbhme(marker.rbfid);
+						m_rd.DrawWithDrawData(marker.rbfid);
 					}
 					style.m_color1 = savedColor1;
 					style.m_color2 = savedColor2;
 					style.m_color3 = savedColor3;
 					style.rbkqy = savedColor4;
 					style.rbkqz = savedColor5;
-					shapeParams.color1 = savedColor1.rbhbh();
-					shapeParams.color2 = savedColor2.rbhbh();
-					shapeParams.color3 = savedColor3.rbhbh();
-					shapeParams.rbhat = savedColor4.rbhbh();
-					shapeParams.rbhav = savedColor5.rbhbh();
-					m_rd.rbqzn(ref marker.rbfid, pixelX, pixelY, shapeParams);
+					shapeParams.color1 = savedColor1.ToArgb();
+					shapeParams.color2 = savedColor2.ToArgb();
+					shapeParams.color3 = savedColor3.ToArgb();
+					shapeParams.rbhat = savedColor4.ToArgb();
+					shapeParams.rbhav = savedColor5.ToArgb();
+					m_rd.UpdatePointShapeDrawData(ref marker.rbfid, pixelX, pixelY, shapeParams);
 				} else {
 					// The shape is rebuilt only when it is missing, when rbiaf is set on it, or
 					// when its pixel position has changed. Otherwise the cached geometry is drawn
 					// as it is.
 					if (marker.rbfid == null || marker.rbfid.rbiaf || marker.rbpia != pixelX || marker.rbpib != pixelY) {
-						tavxn shapeParams = tawak.rbhub(style, (tavvw) shape, marker.rbrpb);
+						tavxn shapeParams = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(style, (tavvw) shape, marker.rbrpb);
 						// When the new parameters pass the rbejs test against the previous ones,
 						// the old pixel position is passed along with rbhbe set, so the renderer
 						// can move the existing shape instead of rebuilding it.
@@ -367,7 +367,7 @@ namespace ElvaRo.WPF.Charting
 							shapeParams.rbhax.X = pixelX;
 							shapeParams.rbhax.Y = pixelY;
 						}
-						m_rd.rbqzn(ref marker.rbfid, pixelX, pixelY, shapeParams);
+						m_rd.UpdatePointShapeDrawData(ref marker.rbfid, pixelX, pixelY, shapeParams);
 						marker.rbpia = pixelX;
 						marker.rbpib = pixelY;
 						marker.rbphz = shapeParams;
@@ -381,7 +381,7 @@ namespace ElvaRo.WPF.Charting
 							m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.MagFilter, ElvaRo.RenderingDefinitions.TextureFilter.Linear);
 							m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.MipFilter, ElvaRo.RenderingDefinitions.TextureFilter.None);
 						}
-						m_rd.rbhme(marker.rbfid);
+						m_rd.DrawWithDrawData(marker.rbfid);
 						if (shape == Shape.Bitmap) { m_rd.SetTexture(0, -1); }
 					}
 				}
@@ -407,7 +407,7 @@ namespace ElvaRo.WPF.Charting
 				bool clipToXRange = true;
 				if (marker is ElvaRo.WPF.Charting.EventMarkers.ChartEventMarker) { clipToXRange = (marker as ElvaRo.WPF.Charting.EventMarkers.ChartEventMarker).m_bClipInsideXRange; }
 				if (clipArea != null & clipToXRange) {
-					if (markerBounds.rbgws(clipArea.rbkzt)) {
+					if (markerBounds.IntersectsWith(clipArea.DrawRectangle)) {
 						marker.rbphv = markerBounds;
 					}
 				} else {
@@ -454,7 +454,7 @@ namespace ElvaRo.WPF.Charting
 				if (marker.m_label.rbgwz == ElvaRo.RenderingDefinitions.RectangleRD.Empty) {
 					marker.m_label.rbgwz = rbjbe(marker.m_label.m_strTitleText, marker.m_label.rbgjr);
 				}
-				labelText.rbgxg = marker.m_label.rbgwz;
+				labelText.m_rectFTextMeasured = marker.m_label.rbgwz;
 				ElvaRo.RenderingDefinitions.PointFloat labelCenter = rbjol(labelText, rbjbe);
 				// The label rectangle is centered on the anchor point that rbjol computes from the
 				// alignment. It is used for the label fill and border, and its integer copy in
@@ -481,21 +481,21 @@ namespace ElvaRo.WPF.Charting
 				// When there is exactly one segment length, its value goes to the single-length
 				// form of the call; otherwise the whole array is passed.
 				if (segmentLengths != null && segmentLengths.Length == 1) {
-					m_rd.rbqyq(tavwn.rbgun, ref marker.rbpih, points, true, 1f, tavvz.rbgsl, 1, tavwa.rbfla, segmentLengths[0], tavwd.rbgtu, false, false, true);
+					m_rd.MakeLineDrawData(ElvaRo.RenderingDefinitions.LineDrawDataType.Undefined, ref marker.rbpih, points, true, 1f, ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, ElvaRo.RenderingDefinitions.LineAntialias.None, segmentLengths[0], ElvaRo.RenderingDefinitions.LineJointMitering.Mitered, false, false, true);
 				} else {
-					m_rd.rbqyq(tavwn.rbgun, ref marker.rbpih, points, true, 1f, tavvz.rbgsl, 1, tavwa.rbfla, 0, tavwd.rbgtu, false, false, segmentLengths, true);
+					m_rd.MakeLineDrawData(ElvaRo.RenderingDefinitions.LineDrawDataType.Undefined, ref marker.rbpih, points, true, 1f, ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, ElvaRo.RenderingDefinitions.LineAntialias.None, 0, ElvaRo.RenderingDefinitions.LineJointMitering.Mitered, false, false, segmentLengths, true);
 				}
 				ElvaRo.RenderingDefinitions.RectangleRD originalClip = m_rd.GetClipRect();
 				// By default the line is clipped to the graph width, starting one pixel right of
 				// the left edge and spanning the Y-axis segment. When the marker's X axis has an
 				// rbqiv area, that area's horizontal extent is used instead.
 				ElvaRo.RenderingDefinitions.RectangleRD lineClip = new ElvaRo.RenderingDefinitions.RectangleRD(rbjex + 1, top, rbjtp(), height);
-				if (marker.rbkqe != null && marker.rbkqe.rbqiv != null) {
-					lineClip.X = marker.rbkqe.rbqiv.rbkzt.Left;
-					lineClip.Width = marker.rbkqe.rbqiv.rbkzt.Width;
+				if (marker.m_axisX != null && marker.m_axisX.m_activeAxisRange != null) {
+					lineClip.X = marker.m_axisX.m_activeAxisRange.DrawRectangle.Left;
+					lineClip.Width = marker.m_axisX.m_activeAxisRange.DrawRectangle.Width;
 				}
 				m_rd.SetClipRect(lineClip);
-				m_rd.rbhme(marker.rbpih);
+				m_rd.DrawWithDrawData(marker.rbpih);
 				m_rd.SetClipRect(originalClip);
 			}
 		}
@@ -523,7 +523,7 @@ namespace ElvaRo.WPF.Charting
 			}
 			if (graphArea != m_viewXY.rblup) {
 				m_viewXY.rblup = graphArea;
-				m_rd.rbhmq(m_viewXY.rblup, 0.0, ElvaRo.RenderingDefinitions.ColorRD.White, ElvaRo.RenderingDefinitions.ColorRD.White, ref rbjem);
+				m_rd.MakeRectangle(m_viewXY.rblup, 0.0, ElvaRo.RenderingDefinitions.ColorRD.White, ElvaRo.RenderingDefinitions.ColorRD.White, ref rbjem);
 			}
 			// The clip is left cleared after the legends are drawn.
 			m_rd.SetClipRect(ElvaRo.RenderingDefinitions.RectangleRD.Empty);

@@ -240,7 +240,7 @@ namespace ElvaRo.WPF.Charting
                     {
                         ElvaRo.RenderingDefinitions.RectangleRD savedClip = this.m_rd.GetClipRect();
                         this.m_rd.SetClipRect(clipRect);
-                        this.m_rd.rbhmr(drawItems, false);
+                        this.m_rd.DrawRotatedStringBatch(drawItems, false);
                         // The earlier clip is restored so later drawing is not confined to the
                         // legend box.
                         this.m_rd.SetClipRect(savedClip);
@@ -312,7 +312,7 @@ namespace ElvaRo.WPF.Charting
                 {
                     ElvaRo.RenderingDefinitions.RectangleRD verticalSavedClip = this.m_rd.GetClipRect();
                     this.m_rd.SetClipRect(verticalClipRect);
-                    this.m_rd.rbhmr(verticalDrawItems, false);
+                    this.m_rd.DrawRotatedStringBatch(verticalDrawItems, false);
                     this.m_rd.SetClipRect(verticalSavedClip);
                 }
                 foreach (global::ElvaRo.RenderingDefinitions.BatchTextDrawItem drawItem in verticalDrawItems)

@@ -76,7 +76,7 @@ namespace ElvaRo.WPF.Charting
 
 						if (axisX != null)
 						{
-							System.Single x = MathRoutines.RoundToInt((System.Single)(axisX.rbqjs(conversionArg, 0, 0, value, rangeArg1, rangeArg2, originalPlotMin, originalPlotMax)));
+							System.Single x = MathRoutines.RoundToInt((System.Single)(axisX.ValueToCoordInSegment(conversionArg, 0, 0, value, rangeArg1, rangeArg2, originalPlotMin, originalPlotMax)));
 							points[i].X = x;
 							points[i].Y = lineStart;
 							points[i + 1].X = x;
@@ -84,7 +84,7 @@ namespace ElvaRo.WPF.Charting
 						}
 						else
 						{
-							System.Single y = MathRoutines.RoundToInt(axisY.rblxx(value));
+							System.Single y = MathRoutines.RoundToInt(axisY.ValueToCoordPx(value));
 							points[i].X = lineStart;
 							points[i].Y = y;
 							points[i + 1].X = lineEnd;
@@ -111,7 +111,7 @@ namespace ElvaRo.WPF.Charting
 					if (axisX != null)
 					{
 						System.Single x = MathRoutines.RoundToInt(
-							(System.Single)(axisX.rbqjs(conversionArg, 0, 0, value, rangeArg1, rangeArg2, originalPlotMin, originalPlotMax)));
+							(System.Single)(axisX.ValueToCoordInSegment(conversionArg, 0, 0, value, rangeArg1, rangeArg2, originalPlotMin, originalPlotMax)));
 						if ((plotMin <= x && !reversed)
 						  || (x <= plotMin && reversed))
 						{
@@ -124,7 +124,7 @@ namespace ElvaRo.WPF.Charting
 					}
 					else
 					{
-						System.Single y = MathRoutines.RoundToInt(axisY.rblxx(value));
+						System.Single y = MathRoutines.RoundToInt(axisY.ValueToCoordPx(value));
 						// On Y the pixel direction runs opposite to the value direction, so lines
 						// below the first major must satisfy y <= plotMax, not y >= plotMin.
 						if ((y <= plotMax && !reversed)
@@ -149,7 +149,7 @@ namespace ElvaRo.WPF.Charting
 					if (axisX != null)
 					{
 						System.Single x = MathRoutines.RoundToInt(
-							(System.Single)(axisX.rbqjs(conversionArg, 0, 0, value, rangeArg1, rangeArg2, originalPlotMin, originalPlotMax)));
+							(System.Single)(axisX.ValueToCoordInSegment(conversionArg, 0, 0, value, rangeArg1, rangeArg2, originalPlotMin, originalPlotMax)));
 						if ((x <= plotMax && !reversed)
 						  || (plotMax <= x && reversed))
 						{
@@ -162,7 +162,7 @@ namespace ElvaRo.WPF.Charting
 					}
 					else
 					{
-						System.Single y = MathRoutines.RoundToInt(axisY.rblxx(value));
+						System.Single y = MathRoutines.RoundToInt(axisY.ValueToCoordPx(value));
 						if ((y >= plotMin && !reversed)
 						  || (y <= plotMin && reversed))
 						{
@@ -231,7 +231,7 @@ namespace ElvaRo.WPF.Charting
 					for (System.Int32 n = 0; n < minorDivCount; n++)
 					{
 						coordinate =
-						  axisX.rblxx(h, false, null);
+						  axisX.ValueToCoordPx(h, false, null);
 						if (plotStart <= coordinate && coordinate <= plotEnd)
 						{
 							// Add new tick to it...
@@ -282,7 +282,7 @@ namespace ElvaRo.WPF.Charting
 			{
 				if (isXAxis)
 				{
-					coordinate = axisX.rblxx(value, false, null);
+					coordinate = axisX.ValueToCoordPx(value, false, null);
 					if (plotStart <= coordinate && coordinate <= plotEnd)
 					{
 						points[j].X = coordinate;
@@ -322,7 +322,7 @@ namespace ElvaRo.WPF.Charting
 			{
 				if (isXAxis)
 				{
-					coordinate = axisX.rblxx(value, false, null);
+					coordinate = axisX.ValueToCoordPx(value, false, null);
 					if (plotStart <= coordinate && coordinate <= plotEnd)
 					{
 						points[j].X = coordinate;

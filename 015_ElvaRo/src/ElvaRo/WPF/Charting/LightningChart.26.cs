@@ -53,13 +53,13 @@ namespace ElvaRo.WPF.Charting
                     // In the single-part case the axis area starts as the whole graph area and is
                     // widened by one pixel on each side when the margin border is drawn, so the
                     // border stays inside the clip.
-                    axis.rbqim = this.m_viewXY.rblup;
+                    axis.m_rectPrimaryRange = this.m_viewXY.rblup;
                     if (this.m_viewXY.m_tbMarginBorder.rbrjl())
                     {
-                        axis.rbqim.X -= 1;
-                        axis.rbqim.Y -= 1;
-                        axis.rbqim.Width += 2;
-                        axis.rbqim.Height += 2;
+                        axis.m_rectPrimaryRange.X -= 1;
+                        axis.m_rectPrimaryRange.Y -= 1;
+                        axis.m_rectPrimaryRange.Width += 2;
+                        axis.m_rectPrimaryRange.Height += 2;
                     }
                     // A grid segment index outside 0..SegmentCount-1 means the axis is not bound
                     // to a segment, so the clip falls back to the full axis rectangle.
@@ -68,20 +68,20 @@ namespace ElvaRo.WPF.Charting
                     if (c >= 0 && c < this.m_viewXY.rblum.SegmentCount)
                     {
                         // Modify available rendering rectangle to fit grid segment area.
-                        var rect = new ElvaRo.RenderingDefinitions.RectangleRD(axis.rbqim.Left, this.m_viewXY.rblum.SegmentTops[c], axis.rbqim.Width, this.m_viewXY.rblum.SegmentBottoms[c] - this.m_viewXY.rblum.SegmentTops[c]);
+                        var rect = new ElvaRo.RenderingDefinitions.RectangleRD(axis.m_rectPrimaryRange.Left, this.m_viewXY.rblum.SegmentTops[c], axis.m_rectPrimaryRange.Width, this.m_viewXY.rblum.SegmentBottoms[c] - this.m_viewXY.rblum.SegmentTops[c]);
                         this.rbjfx.rbhmv(rect);
                     }
                     else
                     {
-                        this.rbjfx.rbhmv(axis.rbqim);
+                        this.rbjfx.rbhmv(axis.m_rectPrimaryRange);
                     }
                     if (annotationsOnly)
                     {
-                        this.rbjzs(axis, 0, 1, axis.rbqir.rbkze, false, false);
+                        this.rbjzs(axis, 0, 1, axis.m_segments.ListVisibleRangePage0, false, false);
                     }
                     else
                     {
-						this.rbjzt(0, 1, renderOverlays, skipScaleRendering, axisIndex, axis, axis.rbqir.rbkze);
+						this.rbjzt(0, 1, renderOverlays, skipScaleRendering, axisIndex, axis, axis.m_segments.ListVisibleRangePage0);
                     }
                 }
                 else
@@ -91,27 +91,27 @@ namespace ElvaRo.WPF.Charting
                     double scMin = axis.m_dScrollPos - b + s;
 
                     /* part 1: "sub" lower stationary cache, upper sweeping cache */
-                    axis.rbqim.X = MathRoutines.RoundToInt(axis.ValueToCoord(scMin, false));
-                    axis.rbqim.Y = this.m_viewXY.rblup.Y;
-                    axis.rbqim.Height = this.m_viewXY.rblup.Height;
-                    axis.rbqim.Width = this.rbixd - this.m_viewXY.m_iMarginRight - axis.rbqim.X - 1;
+                    axis.m_rectPrimaryRange.X = MathRoutines.RoundToInt(axis.ValueToCoord(scMin, false));
+                    axis.m_rectPrimaryRange.Y = this.m_viewXY.rblup.Y;
+                    axis.m_rectPrimaryRange.Height = this.m_viewXY.rblup.Height;
+                    axis.m_rectPrimaryRange.Width = this.rbixd - this.m_viewXY.m_iMarginRight - axis.m_rectPrimaryRange.X - 1;
                     // Check inversion.
                     if (axis.m_bReversed)
                     {
                         int limit = (int)this.m_viewXY.rblup.X;
-                        axis.rbqim.X = limit;
-                        axis.rbqim.Width = MathRoutines.RoundToInt(axis.ValueToCoord(scMin, false)) - limit - 1;
+                        axis.m_rectPrimaryRange.X = limit;
+                        axis.m_rectPrimaryRange.Width = MathRoutines.RoundToInt(axis.ValueToCoord(scMin, false)) - limit - 1;
                     }
-                    axis.rbqim.Y = this.m_viewXY.rblup.Y;
-                    axis.rbqim.Height = this.m_viewXY.rblup.Height;
+                    axis.m_rectPrimaryRange.Y = this.m_viewXY.rblup.Y;
+                    axis.m_rectPrimaryRange.Height = this.m_viewXY.rblup.Height;
 
                     // Only Y, Height and Width grow here. X stays put so part 1 does not move over
                     // the gap to its left.
                     if (this.m_viewXY.m_tbMarginBorder.rbrjl())
                     {
-                        axis.rbqim.Y -= 1;
-                        axis.rbqim.Height += 2;
-                        axis.rbqim.Width += 1;
+                        axis.m_rectPrimaryRange.Y -= 1;
+                        axis.m_rectPrimaryRange.Height += 2;
+                        axis.m_rectPrimaryRange.Width += 1;
                     }
 
                     /* part 2: "add" lower sweeping cache, upper stationary cache */
@@ -126,45 +126,45 @@ namespace ElvaRo.WPF.Charting
                     {
                         // Part 2 is the freshly swept data. Its edge is the coordinate of the
                         // value one full range behind the scroll position.
-                        int rXmax = MathRoutines.RoundToInt(axis.rblxx(axis.m_dScrollPos - b, false, null));
+                        int rXmax = MathRoutines.RoundToInt(axis.ValueToCoordPx(axis.m_dScrollPos - b, false, null));
 
-                        axis.rbqin.X = rXmax;
+                        axis.m_rectSecondaryRange.X = rXmax;
                         // If the gap would run past the left edge, part 2 is shortened by the gap
                         // instead of reaching to rXmax.
                         if (rXmax - gapPc < maxRC.Left)
                         {
-                            axis.rbqin.Width = maxRC.Right - maxRC.Left - gapPc;
+                            axis.m_rectSecondaryRange.Width = maxRC.Right - maxRC.Left - gapPc;
                         }
                         else
                         {
-                            axis.rbqin.Width = maxRC.Right - rXmax;
+                            axis.m_rectSecondaryRange.Width = maxRC.Right - rXmax;
                         }
                     }
                     else
                     {
-                        int rXmax = MathRoutines.RoundToInt(axis.rblxx(axis.m_dScrollPos - b, false, null));
+                        int rXmax = MathRoutines.RoundToInt(axis.ValueToCoordPx(axis.m_dScrollPos - b, false, null));
 
-                        axis.rbqin.X = maxRC.X;
+                        axis.m_rectSecondaryRange.X = maxRC.X;
                         // If the gap would run past the right margin, the start of part 2 moves
                         // right by that overflow. Without this, part 2 would draw over the data
                         // still visible behind the gap.
                         if (rXmax + gapPc > this.rbixd - this.m_viewXY.m_iMarginRight)
                         {
-                            axis.rbqin.X += rXmax + gapPc - (this.rbixd - this.m_viewXY.m_iMarginRight);
+                            axis.m_rectSecondaryRange.X += rXmax + gapPc - (this.rbixd - this.m_viewXY.m_iMarginRight);
                         }
                         // The width can come out zero or negative when the sweep edge is at or
                         // left of the start. The check at line 176 then skips part 2.
-                        axis.rbqin.Width = rXmax - axis.rbqin.X;
+                        axis.m_rectSecondaryRange.Width = rXmax - axis.m_rectSecondaryRange.X;
                     }
-                    axis.rbqin.Y = maxRC.Y;
-                    axis.rbqin.Height = maxRC.Height;
+                    axis.m_rectSecondaryRange.Y = maxRC.Y;
+                    axis.m_rectSecondaryRange.Height = maxRC.Height;
 
                     if (this.m_viewXY.m_tbMarginBorder.rbrjl())
                     {
-                        axis.rbqin.X -= 1;
-                        axis.rbqin.Y -= 1;
-                        axis.rbqin.Height += 2;
-                        axis.rbqin.Width += 1;
+                        axis.m_rectSecondaryRange.X -= 1;
+                        axis.m_rectSecondaryRange.Y -= 1;
+                        axis.m_rectSecondaryRange.Height += 2;
+                        axis.m_rectSecondaryRange.Width += 1;
                     }
 
                     int c = axis.m_iGridSegmentIndex;
@@ -172,12 +172,12 @@ namespace ElvaRo.WPF.Charting
                     if (c >= 0 && c < this.m_viewXY.rblum.SegmentCount)
                     {
                         // Modify available rendering rectangle to fit grid segment area.
-                        var rect = new ElvaRo.RenderingDefinitions.RectangleRD(axis.rbqim.Left, this.m_viewXY.rblum.SegmentTops[c], axis.rbqim.Width, this.m_viewXY.rblum.SegmentBottoms[c] - this.m_viewXY.rblum.SegmentTops[c]);
+                        var rect = new ElvaRo.RenderingDefinitions.RectangleRD(axis.m_rectPrimaryRange.Left, this.m_viewXY.rblum.SegmentTops[c], axis.m_rectPrimaryRange.Width, this.m_viewXY.rblum.SegmentBottoms[c] - this.m_viewXY.rblum.SegmentTops[c]);
                         this.rbjfx.rbhmv(rect);
                     }
                     else
                     {
-                        this.rbjfx.rbhmv(axis.rbqim);
+                        this.rbjfx.rbhmv(axis.m_rectPrimaryRange);
                     }
 
                     // The segment index of part 0 is reset before the parts are drawn. The loops
@@ -186,49 +186,49 @@ namespace ElvaRo.WPF.Charting
                     // When part 1 has no width, only its annotations are drawn. Otherwise the
                     // annotations go through the behind-axes flag set to the opposite of
                     // annotationsOnly.
-                    if (annotationsOnly || axis.rbqim.Width <= 0)
+                    if (annotationsOnly || axis.m_rectPrimaryRange.Width <= 0)
                     {
-                        this.rbjzs(axis, 0, 2, axis.rbqir.rbkze, false, !annotationsOnly);
+                        this.rbjzs(axis, 0, 2, axis.m_segments.ListVisibleRangePage0, false, !annotationsOnly);
                     }
                     else
                     {
-						this.rbjzt(0, 2, renderOverlays, skipScaleRendering, axisIndex, axis, axis.rbqir.rbkze);
+						this.rbjzt(0, 2, renderOverlays, skipScaleRendering, axisIndex, axis, axis.m_segments.ListVisibleRangePage0);
                     }
 
                     // Part 1 is given back the full control height after drawing, so later users
                     // of rbqim are not limited to the graph area.
-                    axis.rbqim.Y = 0;
-                    axis.rbqim.Height = this.rbixc;
+                    axis.m_rectPrimaryRange.Y = 0;
+                    axis.m_rectPrimaryRange.Height = this.rbixc;
                     // Restore canvas.
                     this.rbjfx.rbhmv(ElvaRo.RenderingDefinitions.RectangleRD.Empty);
 					
                     // Part 2 is drawn only when it has a positive width, which also keeps its clip
                     // from being set to an empty or inverted rectangle.
-                    if (axis.rbqin.Width > 0)
+                    if (axis.m_rectSecondaryRange.Width > 0)
                     {
                         int c1 = axis.m_iGridSegmentIndex;
                         // Check if segmented grid was rendered and axis can be assigned on one segment.
                         if (c1 >= 0 && c1 < this.m_viewXY.rblum.SegmentCount)
                         {
                             // Modify available rendering rectangle to fit grid segment area.
-                            var rect = new ElvaRo.RenderingDefinitions.RectangleRD(axis.rbqin.Left, this.m_viewXY.rblum.SegmentTops[c1], axis.rbqin.Width, this.m_viewXY.rblum.SegmentBottoms[c1] - this.m_viewXY.rblum.SegmentTops[c1]);
+                            var rect = new ElvaRo.RenderingDefinitions.RectangleRD(axis.m_rectSecondaryRange.Left, this.m_viewXY.rblum.SegmentTops[c1], axis.m_rectSecondaryRange.Width, this.m_viewXY.rblum.SegmentBottoms[c1] - this.m_viewXY.rblum.SegmentTops[c1]);
                             this.rbjfx.rbhmv(rect);
                         }
                         else
                         {
-                            this.rbjfx.rbhmv(axis.rbqin);
+                            this.rbjfx.rbhmv(axis.m_rectSecondaryRange);
                         }
-                        if (annotationsOnly || axis.rbqin.Width <= 0)
+                        if (annotationsOnly || axis.m_rectSecondaryRange.Width <= 0)
                         {
-                            this.rbjzs(axis, 1, 2, axis.rbqir.rbkzf, false, !annotationsOnly);
+                            this.rbjzs(axis, 1, 2, axis.m_segments.ListVisibleRangePage1, false, !annotationsOnly);
                         }
                         else
                         {
-							this.rbjzt(1, 2, renderOverlays, skipScaleRendering, axisIndex, axis, axis.rbqir.rbkzf);
+							this.rbjzt(1, 2, renderOverlays, skipScaleRendering, axisIndex, axis, axis.m_segments.ListVisibleRangePage1);
                         }
                         // Like part 1, part 2 goes back to the full control height once it has
                         // been drawn.
-                        axis.rbqin.Height = this.rbixc;
+                        axis.m_rectSecondaryRange.Height = this.rbixc;
                         // Restore canvas.
                         this.rbjfx.rbhmv(ElvaRo.RenderingDefinitions.RectangleRD.Empty);
                     }
@@ -237,24 +237,24 @@ namespace ElvaRo.WPF.Charting
             else
             {
                 // Without sweeping there is one part, whose rectangle comes from rbjud.
-                axis.rbqim = this.rbjud(axis);
+                axis.m_rectPrimaryRange = this.rbjud(axis);
 
                 int c = axis.m_iGridSegmentIndex;
                 // Check if segmented grid was rendered and axis can be assigned on one segment.
                 if (c >= 0 && c < this.m_viewXY.rblum.SegmentCount)
                 {
                     // Modify available rendering rectangle to fit grid segment area.
-                    var rect = new ElvaRo.RenderingDefinitions.RectangleRD(axis.rbqim.Left, this.m_viewXY.rblum.SegmentTops[c], axis.rbqim.Width, this.m_viewXY.rblum.SegmentBottoms[c] - this.m_viewXY.rblum.SegmentTops[c]);
+                    var rect = new ElvaRo.RenderingDefinitions.RectangleRD(axis.m_rectPrimaryRange.Left, this.m_viewXY.rblum.SegmentTops[c], axis.m_rectPrimaryRange.Width, this.m_viewXY.rblum.SegmentBottoms[c] - this.m_viewXY.rblum.SegmentTops[c]);
                     this.rbjfx.rbhmv(rect);
                 }
                 else
                 {
-                    this.rbjfx.rbhmv(axis.rbqim);
+                    this.rbjfx.rbhmv(axis.m_rectPrimaryRange);
                 }
 
                 // Without sweeping, nothing is drawn when the axis has no segments in its first
                 // list.
-                if (axis.rbqir.rbkze != null && 0 < axis.rbqir.rbkze.Count)
+                if (axis.m_segments.ListVisibleRangePage0 != null && 0 < axis.m_segments.ListVisibleRangePage0.Count)
                 {
                     // rbjki and the segment loops overwrite these margins, so they are saved here
                     // and put back after drawing.
@@ -267,11 +267,11 @@ namespace ElvaRo.WPF.Charting
 
                     if (annotationsOnly)
                     {
-                        this.rbjzs(axis, 0, 1, axis.rbqir.rbkze, false, false);
+                        this.rbjzs(axis, 0, 1, axis.m_segments.ListVisibleRangePage0, false, false);
                     }
                     else
                     {
-						this.rbjzt(0, 1, renderOverlays, skipScaleRendering, axisIndex, axis, axis.rbqir.rbkze);
+						this.rbjzt(0, 1, renderOverlays, skipScaleRendering, axisIndex, axis, axis.m_segments.ListVisibleRangePage0);
                     }
 
                     // Restore the status prior to X-axis segments check.
@@ -292,7 +292,7 @@ namespace ElvaRo.WPF.Charting
 		/// <param name="segments">Segments of the axis part.</param>
 		/// <param name="behind">Render annotations set behind.</param>
 		/// <param name="behindAxes">Render annotations set behind the axes.</param>
-		private void rbjzs(ElvaRo.WPF.Charting.Axes.AxisX axis, int part, int partCount, System.Collections.Generic.List<global::tawdw> segments, bool behind, bool behindAxes)
+		private void rbjzs(ElvaRo.WPF.Charting.Axes.AxisX axis, int part, int partCount, System.Collections.Generic.List<AxisRange> segments, bool behind, bool behindAxes)
 		{
 			if (segments != null && 0 < segments.Count)
 			{
@@ -305,15 +305,15 @@ namespace ElvaRo.WPF.Charting
 				var bkup = this.rbjfx.rbhmu();
 				// When the split area is active, each segment is clipped to its own X range.
 				// Otherwise the whole part rectangle is used.
-				var isSplitAreaActive = axis.rbqjp(part);
+				var isSplitAreaActive = axis.HasScaleBreaksInRange(part);
 				// Scan each segment of X-axis in at least given axis.
 				for (int i = 0; i < segments.Count; i++)
 				{
-					global::tawdw seg = segments[i];
+					AxisRange seg = segments[i];
 
 					// Set X-axis scroller-margin values to segment bounds.
-					this.rbjex = this.m_viewXY.m_iMarginLeft = (int)seg.rbkzt.Left;
-					this.rbjez = this.m_viewXY.m_iMarginRight = (int)(this.rbixd - seg.rbkzt.Right);
+					this.rbjex = this.m_viewXY.m_iMarginLeft = (int)seg.DrawRectangle.Left;
+					this.rbjez = this.m_viewXY.m_iMarginRight = (int)(this.rbixd - seg.DrawRectangle.Right);
 					
 					ElvaRo.RenderingDefinitions.RectangleRD rect;
 					if(part == 0)
@@ -324,12 +324,12 @@ namespace ElvaRo.WPF.Charting
 						if (isSplitAreaActive)
 						{
 							// Segment X limits
-							rect = new ElvaRo.RenderingDefinitions.RectangleRD((int)seg.rbkzt.X, (int)axis.rbqim.Y, (int)seg.rbkzt.Width, (int)axis.rbqim.Height);
+							rect = new ElvaRo.RenderingDefinitions.RectangleRD((int)seg.DrawRectangle.X, (int)axis.m_rectPrimaryRange.Y, (int)seg.DrawRectangle.Width, (int)axis.m_rectPrimaryRange.Height);
 						}
 						else
 						{
 							// Axis limits
-							rect = axis.rbqim;
+							rect = axis.m_rectPrimaryRange;
 						}
 					}
 					else
@@ -338,15 +338,15 @@ namespace ElvaRo.WPF.Charting
 						if (isSplitAreaActive)
 						{
 							// Segment X limits
-							rect = new ElvaRo.RenderingDefinitions.RectangleRD((int)seg.rbkzt.X, (int)axis.rbqim.Y, (int)seg.rbkzt.Width, (int)axis.rbqim.Height);
+							rect = new ElvaRo.RenderingDefinitions.RectangleRD((int)seg.DrawRectangle.X, (int)axis.m_rectPrimaryRange.Y, (int)seg.DrawRectangle.Width, (int)axis.m_rectPrimaryRange.Height);
 						}
 						else
 						{
 							// Axis limits
-							rect = axis.rbqin;
+							rect = axis.m_rectSecondaryRange;
 						}
 					}
-					global::tawdw activeSeg = this.rbjty(part, axis, i);
+					AxisRange activeSeg = this.rbjty(part, axis, i);
 					var listAnnotations = this.m_viewXY.m_listAnnotations;
 					if (listAnnotations != null)
 					{
@@ -356,11 +356,11 @@ namespace ElvaRo.WPF.Charting
 							// match the requested layer are drawn in this pass.
 							if (annotation.m_bVisible == true && annotation.m_bBehind == behind && annotation.m_bRenderBehindAxes == behindAxes)
 							{
-								if (annotation.rbkqe != null)
+								if (annotation.m_axisX != null)
 								{
-									if (annotation.rbkqe == axis)
+									if (annotation.m_axisX == axis)
 									{
-										this.rbkbb(annotation.rbkqe.m_dMinimum, annotation.rbkqe.m_dMaximum, part, partCount, rect, annotation, activeSeg);
+										this.rbkbb(annotation.m_axisX.m_dMinimum, annotation.m_axisX.m_dMaximum, part, partCount, rect, annotation, activeSeg);
 									}
 								}
 								else
@@ -392,7 +392,7 @@ namespace ElvaRo.WPF.Charting
 		/// <param name="axisIndex">Index of the axis.</param>
 		/// <param name="axis">X-axis.</param>
 		/// <param name="segments">Segments of the axis part.</param>
-		private void rbjzt(int part, int partCount, bool renderOverlays, bool skipScaleRendering, int axisIndex, ElvaRo.WPF.Charting.Axes.AxisX axis, System.Collections.Generic.List<global::tawdw> segments)
+		private void rbjzt(int part, int partCount, bool renderOverlays, bool skipScaleRendering, int axisIndex, ElvaRo.WPF.Charting.Axes.AxisX axis, System.Collections.Generic.List<AxisRange> segments)
 		{
 			if (segments != null && 0 < segments.Count)
 			{
@@ -401,7 +401,7 @@ namespace ElvaRo.WPF.Charting
 				int tmpMarginLeft = this.m_viewXY.m_iMarginLeft;
 				int tmpMarginRight = this.m_viewXY.m_iMarginRight;
 				// rbjki and rblyx run once before the loop, not once per segment.
-				var isSplitAreaActive = axis.rbqjp(part);
+				var isSplitAreaActive = axis.HasScaleBreaksInRange(part);
 				rbjki();
 				this.m_viewXY.rblyx();
 
@@ -411,8 +411,8 @@ namespace ElvaRo.WPF.Charting
 					var seg = segments[i];
 
 					// Set X-axis scroller-margin values to segment bounds.
-					this.rbjex = this.m_viewXY.m_iMarginLeft = (int)seg.rbkzt.Left;
-					this.rbjez = this.m_viewXY.m_iMarginRight = (int)(this.rbixd - seg.rbkzt.Right);
+					this.rbjex = this.m_viewXY.m_iMarginLeft = (int)seg.DrawRectangle.Left;
+					this.rbjez = this.m_viewXY.m_iMarginRight = (int)(this.rbixd - seg.DrawRectangle.Right);
 
 					ElvaRo.RenderingDefinitions.RectangleRD rect;
 					if (part == 0)
@@ -421,12 +421,12 @@ namespace ElvaRo.WPF.Charting
 						if (isSplitAreaActive)
 						{
 							// Segment X limits
-							rect = new ElvaRo.RenderingDefinitions.RectangleRD((int)seg.rbkzt.X, (int)axis.rbqim.Y, (int)seg.rbkzt.Width, (int)axis.rbqim.Height);
+							rect = new ElvaRo.RenderingDefinitions.RectangleRD((int)seg.DrawRectangle.X, (int)axis.m_rectPrimaryRange.Y, (int)seg.DrawRectangle.Width, (int)axis.m_rectPrimaryRange.Height);
 						}
 						else
 						{
 							// Axis limits
-							rect = axis.rbqim;
+							rect = axis.m_rectPrimaryRange;
 						}
 					}
 					else // part == 1
@@ -435,17 +435,17 @@ namespace ElvaRo.WPF.Charting
 						if (isSplitAreaActive)
 						{
 							// Segment X limits
-							rect = new ElvaRo.RenderingDefinitions.RectangleRD((int)seg.rbkzt.X, (int)axis.rbqim.Y, (int)seg.rbkzt.Width, (int)axis.rbqim.Height);
+							rect = new ElvaRo.RenderingDefinitions.RectangleRD((int)seg.DrawRectangle.X, (int)axis.m_rectPrimaryRange.Y, (int)seg.DrawRectangle.Width, (int)axis.m_rectPrimaryRange.Height);
 						}
 						else
 						{
 							// Axis limits
-							rect = axis.rbqin;
+							rect = axis.m_rectSecondaryRange;
 						}
 					}
 					
 					// The segment minimum is passed twice, as both the minimum and the origin.
-					this.rbjzu(part, partCount, renderOverlays, skipScaleRendering, axisIndex, seg.rbgqo, seg.rbgqp, seg.rbgqo, rect, axis, i);
+					this.rbjzu(part, partCount, renderOverlays, skipScaleRendering, axisIndex, seg.Minimum, seg.Maximum, seg.Minimum, rect, axis, i);
 				}
 				
 				// Restore the status prior to X-axis segments check.
@@ -477,7 +477,7 @@ namespace ElvaRo.WPF.Charting
 			int tmpRbixd = this.rbixd;
 			int tmpRbjex = this.rbjex;
 			int tmpRbjez = this.rbjez;
-			var isSplitAreaActive = axis.rbqjp(part);
+			var isSplitAreaActive = axis.HasScaleBreaksInRange(part);
 
             #region Advanced XAxis Features
 
@@ -619,20 +619,20 @@ namespace ElvaRo.WPF.Charting
                 this.rbjfx.rbhmv(this.rbjgb);
                 if (gridSegmentIndex >= 0 && gridSegmentIndex < this.m_viewXY.rblum.SegmentCount)
                 {
-                    a.rbqim = this.rbjud(a);
+                    a.m_rectPrimaryRange = this.rbjud(a);
                     // Modify available rendering rectangle to fit grid segment area.
-                    var rect = new ElvaRo.RenderingDefinitions.RectangleRD(a.rbqim.Left, this.m_viewXY.rblum.SegmentTops[gridSegmentIndex], a.rbqim.Width, this.m_viewXY.rblum.SegmentBottoms[gridSegmentIndex] - this.m_viewXY.rblum.SegmentTops[gridSegmentIndex]);
+                    var rect = new ElvaRo.RenderingDefinitions.RectangleRD(a.m_rectPrimaryRange.Left, this.m_viewXY.rblum.SegmentTops[gridSegmentIndex], a.m_rectPrimaryRange.Width, this.m_viewXY.rblum.SegmentBottoms[gridSegmentIndex] - this.m_viewXY.rblum.SegmentTops[gridSegmentIndex]);
                     this.rbjfx.rbhmv(rect);
                     doSegmentedXArea = true;
                 }
                 // The count test is always true for a list that is not null, so the else branch
                 // runs only when the list is null. It then draws the whole axis range.
-                if (a.rbqir.rbkze != null && 0 <= a.rbqir.rbkze.Count)
+                if (a.m_segments.ListVisibleRangePage0 != null && 0 <= a.m_segments.ListVisibleRangePage0.Count)
 				{
-					for (int j = 0; j < a.rbqir.rbkze.Count; j++)
+					for (int j = 0; j < a.m_segments.ListVisibleRangePage0.Count; j++)
 					{
 						a.rbqio = j;
-						this.rbkbg(a, 0, 1, a.rbqir.rbkze[j].rbgqo, a.rbqir.rbkze[j].rbgqp, i, a.rbqir.rbkze[j]);
+						this.rbkbg(a, 0, 1, a.m_segments.ListVisibleRangePage0[j].Minimum, a.m_segments.ListVisibleRangePage0[j].Maximum, i, a.m_segments.ListVisibleRangePage0[j]);
 					}
 				}
 				else 
@@ -699,7 +699,7 @@ namespace ElvaRo.WPF.Charting
         /// <param name="behindAxes">Render annotations set behind the axes.</param>
         /// <param name="behind">Render annotations set behind.</param>
         /// <param name="segment">Active segment.</param>
-        private void rbjzs(ElvaRo.WPF.Charting.Axes.AxisX axis, double min, double max, int part, int partCount, ElvaRo.RenderingDefinitions.RectangleRD area, bool behindAxes, bool behind, global::tawdw segment = null)
+        private void rbjzs(ElvaRo.WPF.Charting.Axes.AxisX axis, double min, double max, int part, int partCount, ElvaRo.RenderingDefinitions.RectangleRD area, bool behindAxes, bool behind, AxisRange segment = null)
 		{
 			var listBackAndFore = new System.Collections.Generic.List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
 			var listAnnotations = this.m_viewXY.m_listAnnotations;
@@ -708,7 +708,7 @@ namespace ElvaRo.WPF.Charting
 			{
 				// Each annotation gets the view before its flags are tested.
 				if (annotation != null) annotation.SetNewParent(this.m_viewXY);
-                if (annotation.m_bVisible == true && annotation.rbkqe == axis && annotation.m_bBehind == behind && annotation.m_bRenderBehindAxes == behindAxes)
+                if (annotation.m_bVisible == true && annotation.m_axisX == axis && annotation.m_bBehind == behind && annotation.m_bRenderBehindAxes == behindAxes)
                 {
 					annotation.rbqsb.Clear();
 

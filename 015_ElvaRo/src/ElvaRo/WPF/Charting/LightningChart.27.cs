@@ -41,25 +41,25 @@ namespace ElvaRo.WPF.Charting
 					// The cursor is bound to an X axis through its assigned index only when it has
 					// none yet and the index is inside the axis list. An out-of-range index leaves
 					// it unbound, and an unbound cursor matches no axis and is not drawn.
-					if (lineSeriesCursor.rbkqe == null && lineSeriesCursor.m_iAssignXAxisIndex >= 0 && lineSeriesCursor.m_iAssignXAxisIndex < ((this.m_viewXY.m_listXAxes != null) ? this.m_viewXY.m_listXAxes.Count : 0))
+					if (lineSeriesCursor.m_axisX == null && lineSeriesCursor.m_iAssignXAxisIndex >= 0 && lineSeriesCursor.m_iAssignXAxisIndex < ((this.m_viewXY.m_listXAxes != null) ? this.m_viewXY.m_listXAxes.Count : 0))
 					{
-						lineSeriesCursor.rbkqe = this.m_viewXY.m_listXAxes[lineSeriesCursor.m_iAssignXAxisIndex];
+						lineSeriesCursor.m_axisX = this.m_viewXY.m_listXAxes[lineSeriesCursor.m_iAssignXAxisIndex];
 					}
 					// This list is filled only by the tracking code below. It is still used
 					// afterwards to rebuild the hit rectangles, so a hidden or untracked cursor
 					// ends up with an empty hit list.
 					List<ElvaRo.RenderingDefinitions.PointInt> trackPoints = new List<ElvaRo.RenderingDefinitions.PointInt>();
-					if (lineSeriesCursor.Visible && lineSeriesCursor.rbkqe == xAxis)
+					if (lineSeriesCursor.Visible && lineSeriesCursor.m_axisX == xAxis)
 					{
 						float cursorCoord = 0f;
 						float xCoord;
 						if (lineSeriesCursor.rbkqd)
 						{
-							xCoord = lineSeriesCursor.rbkqe.rblxx(lineSeriesCursor.m_dXValue, coordArgA, coordArgB);
+							xCoord = lineSeriesCursor.m_axisX.ValueToCoordPx(lineSeriesCursor.m_dXValue, coordArgA, coordArgB);
 						}
 						else
 						{
-							xCoord = xAxis.rblxx(lineSeriesCursor.m_dXValue, coordArgA, coordArgB);
+							xCoord = xAxis.ValueToCoordPx(lineSeriesCursor.m_dXValue, coordArgA, coordArgB);
 						}
 						// The coordinate before any scale-break snapping is kept here. The series
 						// solvers below get this value, not the snapped one.
@@ -69,18 +69,18 @@ namespace ElvaRo.WPF.Charting
 						// moved onto the nearer edge of a scale break that contains it. For
 						// example, with a break from 10 to 20 and a value of 12, the break begins
 						// at 10, so the cursor lands there. At an exact tie the end edge wins.
-						if (ChartTools.rbimf(xCoord) && lineSeriesCursor.rbkqe.rbqjp(segment))
+						if (ChartTools.rbimf(xCoord) && lineSeriesCursor.m_axisX.HasScaleBreaksInRange(segment))
 						{
-							ElvaRo.WPF.Charting.Axes.ScaleBreak scaleBreak = lineSeriesCursor.rbkqe.rbqkh(lineSeriesCursor.m_dXValue);
+							ElvaRo.WPF.Charting.Axes.ScaleBreak scaleBreak = lineSeriesCursor.m_axisX.FindScaleBreakAt(lineSeriesCursor.m_dXValue);
 							if (scaleBreak != null)
 							{
 								if (System.Math.Abs(scaleBreak.m_dBegin - lineSeriesCursor.m_dXValue) < System.Math.Abs(scaleBreak.m_dEnd - lineSeriesCursor.m_dXValue))
 								{
-									xCoord = lineSeriesCursor.rbkqe.rblxx(scaleBreak.m_dBegin, false, null);
+									xCoord = lineSeriesCursor.m_axisX.ValueToCoordPx(scaleBreak.m_dBegin, false, null);
 								}
 								else
 								{
-									xCoord = lineSeriesCursor.rbkqe.rblxx(scaleBreak.m_dEnd, false, null);
+									xCoord = lineSeriesCursor.m_axisX.ValueToCoordPx(scaleBreak.m_dEnd, false, null);
 								}
 							}
 						}
@@ -107,7 +107,7 @@ namespace ElvaRo.WPF.Charting
 									// A series takes part only if it is visible, has tracking
 									// enabled and uses this X axis. When the cursor has a
 									// TrackLineSeries filter, the filter must also accept it.
-									if (pointLineSeriesBase.m_bVisible && pointLineSeriesBase.m_bEnableCursorTracking && pointLineSeriesBase.rbkqe == xAxis && ((lineSeriesCursor.TrackLineSeries != null) ? lineSeriesCursor.TrackLineSeries(pointLineSeriesBase as ElvaRo.WPF.Charting.SeriesXY.ITrackable) : true))
+									if (pointLineSeriesBase.m_bVisible && pointLineSeriesBase.m_bEnableCursorTracking && pointLineSeriesBase.m_axisX == xAxis && ((lineSeriesCursor.TrackLineSeries != null) ? lineSeriesCursor.TrackLineSeries(pointLineSeriesBase as ElvaRo.WPF.Charting.SeriesXY.ITrackable) : true))
 									{
 										float seriesCoord = xCoord;
 										LineSeriesCoordinateSolveResult lineSeriesCoordinateSolveResult = new LineSeriesCoordinateSolveResult
@@ -121,7 +121,7 @@ namespace ElvaRo.WPF.Charting
 										if (customSolveResult != null)
 										{
 											lineSeriesCoordinateSolveResult = customSolveResult.GetValueOrDefault();
-											if (lineSeriesCoordinateSolveResult.SolveStatus == LineSeriesSolveStatus.Found)
+											if (lineSeriesCoordinateSolveResult.SolveStatus == LineSeriesSolveStatus.OK)
 											{
 												seriesCoord = lineSeriesCoordinateSolveResult.NearestX;
 											}
@@ -166,7 +166,7 @@ namespace ElvaRo.WPF.Charting
 								// collects their points.
 								foreach (ElvaRo.WPF.Charting.SeriesXY.HighLowSeriesBase highLowSeriesBase in this.m_viewXY.GetAllHighLowSeries())
 								{
-									if (highLowSeriesBase.m_bVisible && highLowSeriesBase.m_bEnableCursorTracking && highLowSeriesBase.rbkqe == xAxis)
+									if (highLowSeriesBase.m_bVisible && highLowSeriesBase.m_bEnableCursorTracking && highLowSeriesBase.m_axisX == xAxis)
 									{
 										float seriesX = xCoord;
 										ElvaRo.WPF.Charting.SeriesXY.ISingleLineSeriesSolveResultReturningSeries singleLineSeriesSolveResultReturningSeries = highLowSeriesBase;
@@ -178,7 +178,7 @@ namespace ElvaRo.WPF.Charting
 										if (customSolveResult != null)
 										{
 											lineSeriesCoordinateSolveResult = customSolveResult.GetValueOrDefault();
-											if (lineSeriesCoordinateSolveResult.SolveStatus == LineSeriesSolveStatus.Found)
+											if (lineSeriesCoordinateSolveResult.SolveStatus == LineSeriesSolveStatus.OK)
 											{
 												seriesX = lineSeriesCoordinateSolveResult.NearestX;
 											}
@@ -187,7 +187,7 @@ namespace ElvaRo.WPF.Charting
 										{
 											lineSeriesCoordinateSolveResult = singleLineSeriesSolveResultReturningSeries.SolveYCoordAtXCoord(cursorCoord, false);
 										}
-										if (lineSeriesCoordinateSolveResult.SolveStatus == LineSeriesSolveStatus.Found)
+										if (lineSeriesCoordinateSolveResult.SolveStatus == LineSeriesSolveStatus.OK)
 										{
 											bool singlePoint = false;
 											// With snapping on, the crosshair moves to the nearest
@@ -206,7 +206,7 @@ namespace ElvaRo.WPF.Charting
 											if (!this.rbjzk(seriesX))
 											{
 												anyTracked = true;
-												_ = highLowSeriesBase.rbkqf;
+												_ = highLowSeriesBase.m_axisY;
 												float bottomCoord = 0f;
 												float topCoord = 0f;
 												highLowSeriesBase.rbnle(ref seriesX, lineSeriesCoordinateSolveResult, singlePoint, ref bottomCoord, ref topCoord, coordArgA, coordArgB);
@@ -232,7 +232,7 @@ namespace ElvaRo.WPF.Charting
 														// Colour mixing blends the cursor colour with the
 														// series colour at a factor of 40, so each crosshair
 														// takes on part of the series' colour.
-														color = lineSeriesCursor.m_lineStyle.m_color.rbhbi(highLowSeriesBase.m_lineStyle.m_color, 40d);
+														color = lineSeriesCursor.m_lineStyle.m_color.CalculateGradient(highLowSeriesBase.m_lineStyle.m_color, 40d);
 													}
 													else
 													{
@@ -373,12 +373,12 @@ namespace ElvaRo.WPF.Charting
 									// Simple highlight mixes the line colour 50% toward white
 									// while keeping its alpha. Blink mixes toward the control's
 									// blink colour and steps its blink counter on each draw.
-									lineColor = lineSeriesCursor.m_lineStyle.m_color.rbhbi(ElvaRo.RenderingDefinitions.ColorRD.FromArgb((int)lineSeriesCursor.m_lineStyle.m_color.A, ElvaRo.RenderingDefinitions.ColorRD.White), 50.0);
+									lineColor = lineSeriesCursor.m_lineStyle.m_color.CalculateGradient(ElvaRo.RenderingDefinitions.ColorRD.FromArgb((int)lineSeriesCursor.m_lineStyle.m_color.A, ElvaRo.RenderingDefinitions.ColorRD.White), 50.0);
 								}
 								else if (lineSeriesCursor.m_mouseHighlight == Highlight.Blink)
 								{
 									this.rbixa++;
-									lineColor = lineSeriesCursor.m_lineStyle.m_color.rbhbi(this.rbiwi, 50.0);
+									lineColor = lineSeriesCursor.m_lineStyle.m_color.CalculateGradient(this.rbiwi, 50.0);
 								}
 								// A temporary style copies the cursor's line settings with only
 								// the colour swapped, so the cursor's own style is never changed.
@@ -492,14 +492,14 @@ namespace ElvaRo.WPF.Charting
 			List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> graphClippedLabels = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
 			ElvaRo.RenderingDefinitions.RectangleRD previousClip = this.rbjfx.rbhmu();
 			// The graph clip combines the graph area with the current clip.
-			ElvaRo.RenderingDefinitions.RectangleRD graphClip = ElvaRo.RenderingDefinitions.RectangleRD.rbgwu(this.m_viewXY.rblup, previousClip);
+			ElvaRo.RenderingDefinitions.RectangleRD graphClip = ElvaRo.RenderingDefinitions.RectangleRD.Intersect(this.m_viewXY.rblup, previousClip);
 			if (this.m_viewXY.m_listChartEventMarkers != null)
 			{
 				foreach (ElvaRo.WPF.Charting.EventMarkers.ChartEventMarker chartEventMarker in this.m_viewXY.m_listChartEventMarkers)
 				{
 					// A marker bound to the X axis but not yet given one is attached to the view
 					// first.
-					if (chartEventMarker.rbkqe == null && chartEventMarker.m_bBindToXAxis)
+					if (chartEventMarker.m_axisX == null && chartEventMarker.m_bBindToXAxis)
 					{
 						chartEventMarker.SetNewParent(this.m_viewXY);
 					}
@@ -511,11 +511,11 @@ namespace ElvaRo.WPF.Charting
 							// An axis-bound marker is skipped if it belongs to another axis or
 							// fails the axis range test. Unbound markers start at X 0, so without
 							// an offset they sit at the left edge.
-							if (chartEventMarker.rbkqe != xAxis || !ElvaRo.WPF.Charting.Axes.AxisX.IsValueInPrimarySegment(xAxis, 0, chartEventMarker.m_dXValue, chartEventMarker.m_bClipInsideXRange))
+							if (chartEventMarker.m_axisX != xAxis || !ElvaRo.WPF.Charting.Axes.AxisX.IsValueInPrimarySegment(xAxis, 0, chartEventMarker.m_dXValue, chartEventMarker.m_bClipInsideXRange))
 							{
 								continue;
 							}
-							markerX = xAxis.rblxx(chartEventMarker.m_dXValue, coordArgA, coordArgB);
+							markerX = xAxis.ValueToCoordPx(chartEventMarker.m_dXValue, coordArgA, coordArgB);
 						}
 						else
 						{
@@ -556,13 +556,13 @@ namespace ElvaRo.WPF.Charting
 						{
 							if (this.rbiwq == global::tawau.rbhwb)
 							{
-								ElvaRo.WPF.Charting.Axes.AxisY axisY = chartEventMarker.rbkqf;
+								ElvaRo.WPF.Charting.Axes.AxisY axisY = chartEventMarker.m_axisY;
 								if (axisY == null)
 								{
 									axisY = this.m_viewXY.m_listYAxes[0];
 								}
 								markerX = xAxis.ValueToCoord(chartEventMarker.rbkqc.m_X, true);
-								markerY = axisY.rblxx(chartEventMarker.rbkqc.m_Y);
+								markerY = axisY.ValueToCoordPx(chartEventMarker.rbkqc.m_Y);
 							}
 							else
 							{
@@ -574,10 +574,10 @@ namespace ElvaRo.WPF.Charting
 								{
 									markerX = (float)(chartEventMarker.rbkpp + chartEventMarker.rbkpr - chartEventMarker.m_offset.m_iX + chartEventMarker.rbnat);
 								}
-								ElvaRo.WPF.Charting.Axes.AxisY axisY2 = chartEventMarker.rbkqf;
+								ElvaRo.WPF.Charting.Axes.AxisY axisY2 = chartEventMarker.m_axisY;
 								if (axisY2 != null)
 								{
-									markerY = axisY2.rblxx(chartEventMarker.rbkqc.m_Y);
+									markerY = axisY2.ValueToCoordPx(chartEventMarker.rbkqc.m_Y);
 								}
 								else
 								{
@@ -771,7 +771,7 @@ namespace ElvaRo.WPF.Charting
 					labelX += (float)flagOffsetX;
 				}
 				global::ElvaRo.RenderingDefinitions.BatchTextDrawItem labelItem = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(marker, null, marker.m_label.m_strTitleText, new ElvaRo.RenderingDefinitions.PointFloat(labelX, labelY), marker.m_label.rbgjr, marker.m_label.m_color, (global::ElvaRo.RenderingDefinitions.Alignment)enumHorizontalAlignment, (global::ElvaRo.RenderingDefinitions.Alignment)enumVerticalAlignment, marker.m_label.m_dAngle, ref marker.m_label.rbgwz);
-				labelItem.rbgxg = this.rbjbe(marker.m_label.m_strTitleText, marker.m_label.rbgjr);
+				labelItem.m_rectFTextMeasured = this.rbjbe(marker.m_label.m_strTitleText, marker.m_label.rbgjr);
 				if (marker.m_label.m_shadow != null)
 				{
 					labels.AddRange(marker.m_label.m_shadow.rblgf(labelItem));

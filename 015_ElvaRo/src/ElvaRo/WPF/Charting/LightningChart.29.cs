@@ -292,7 +292,7 @@ namespace ElvaRo.WPF.Charting
                     {
                         labelRects.Add(new tawda(label, labelBounds, false));
                         global::ElvaRo.RenderingDefinitions.BatchTextDrawItem stepLabel = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(surfaces, null, label, new ElvaRo.RenderingDefinitions.PointFloat(labelX, labelY), labelFont, labelColor, global::ElvaRo.RenderingDefinitions.Alignment.rbgfo, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, 0.0, ref labelRects[labelRects.Count - 1].rbgwz);
-                        stepLabel.rbgxg = rbjbe(label, labelFont);
+                        stepLabel.m_rectFTextMeasured = rbjbe(label, labelFont);
                         labels.Add(stepLabel);
                     }
                 }
@@ -317,7 +317,7 @@ namespace ElvaRo.WPF.Charting
                     {
                         labelRects.Add(new tawda(label, labelBounds, false));
                         global::ElvaRo.RenderingDefinitions.BatchTextDrawItem stepLabel = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(surfaces, null, label, new ElvaRo.RenderingDefinitions.PointFloat(labelX, labelY), labelFont, labelColor, global::ElvaRo.RenderingDefinitions.Alignment.rbgfo, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, 0.0, ref labelRects[labelRects.Count - 1].rbgwz);
-                        stepLabel.rbgxg = rbjbe(label, labelFont);
+                        stepLabel.m_rectFTextMeasured = rbjbe(label, labelFont);
                         labels.Add(stepLabel);
                     }
                 }
@@ -347,7 +347,7 @@ namespace ElvaRo.WPF.Charting
                 // the overlap test.
                 labelRects.Add(new tawda(label, RectangleRD.Empty, false));
                 global::ElvaRo.RenderingDefinitions.BatchTextDrawItem maxLabel = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(surfaces, null, label, new ElvaRo.RenderingDefinitions.PointFloat(labelX, labelY), labelFont, labelColor, global::ElvaRo.RenderingDefinitions.Alignment.rbgfo, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, 0.0, ref labelRects[labelRects.Count - 1].rbgwz);
-                maxLabel.rbgxg = rbjbe(label, labelFont);
+                maxLabel.m_rectFTextMeasured = rbjbe(label, labelFont);
                 labels.Add(maxLabel);
             }
             // The frame rectangle is centred on the band edges with a half-width offset, so a
@@ -364,7 +364,7 @@ namespace ElvaRo.WPF.Charting
                 lineStyle.m_dWidth = frameWidth;
                 lineStyle.m_enumPattern = LinePattern.Solid;
                 lineStyle.m_enumAntiAliasing = LineAntialias.None;
-                lineStyle.rbkpg = tavwd.rbgtu;
+                lineStyle.rbkpg = ElvaRo.RenderingDefinitions.LineJointMitering.Mitered;
                 RectangleRD previousFrameClip = rbjfx.rbhmu();
                 rbjfx.rbhmv(frameRect);
                 // The horizontal edges extend by half the border width on each side so the corners
@@ -484,7 +484,7 @@ namespace ElvaRo.WPF.Charting
             LineStyle lineStyle = new LineStyle((IChartNode)null);
             lineStyle.m_color = wireframeStyle.m_color;
             lineStyle.m_enumPattern = wireframeStyle.m_enumPattern;
-            lineStyle.rbkpg = tavwd.rbgtu;
+            lineStyle.rbkpg = ElvaRo.RenderingDefinitions.LineJointMitering.Mitered;
             lineStyle.m_dWidth = wireframeStyle.m_dWidth;
             // Colour by Y takes the band's own step colour. The index is bounds-checked so an
             // out-of-range step keeps the style colour.
@@ -523,7 +523,7 @@ namespace ElvaRo.WPF.Charting
             LineStyle lineStyle = new LineStyle((IChartNode)null);
             lineStyle.m_color = wireframeStyle.m_color;
             lineStyle.m_enumPattern = wireframeStyle.m_enumPattern;
-            lineStyle.rbkpg = tavwd.rbgtu;
+            lineStyle.rbkpg = ElvaRo.RenderingDefinitions.LineJointMitering.Mitered;
             lineStyle.m_dWidth = wireframeStyle.m_dWidth;
             // Unlike the surface overload, this one indexes the step list without a bounds check,
             // so stepIndex must be valid.
@@ -574,7 +574,7 @@ namespace ElvaRo.WPF.Charting
                 points[0] = new PointFloat(lineX, y);
                 points[1] = new PointFloat(lineX, y - height);
                 LineStyle lineStyle = new LineStyle((IChartNode)null);
-                lineStyle.m_color = startColor.rbhbi(endColor, percent);
+                lineStyle.m_color = startColor.CalculateGradient(endColor, percent);
                 lineStyle.m_enumAntiAliasing = wireframeStyle.m_enumAntiAliasing;
                 lineStyle.rbkpg = wireframeStyle.rbkpg;
                 lineStyle.m_enumPattern = wireframeStyle.m_enumPattern;
@@ -606,7 +606,7 @@ namespace ElvaRo.WPF.Charting
                     points[0] = new PointFloat(segmentX, lineY);
                     points[1] = new PointFloat(segmentX + gridWidth, lineY);
                     LineStyle segmentStyle = new LineStyle((IChartNode)null);
-                    segmentStyle.m_color = startColor.rbhbi(endColor, percent);
+                    segmentStyle.m_color = startColor.CalculateGradient(endColor, percent);
                     segmentStyle.m_enumAntiAliasing = wireframeStyle.m_enumAntiAliasing;
                     segmentStyle.rbkpg = wireframeStyle.rbkpg;
                     segmentStyle.m_enumPattern = wireframeStyle.m_enumPattern;
@@ -675,7 +675,7 @@ namespace ElvaRo.WPF.Charting
                         points[0] = new PointFloat(lineX, segmentY);
                         points[1] = new PointFloat(lineX, segmentY - gridHeight);
                         LineStyle segmentStyle = new LineStyle((IChartNode)null);
-                        segmentStyle.m_color = previousColor.rbhbi(color, percent);
+                        segmentStyle.m_color = previousColor.CalculateGradient(color, percent);
                         segmentStyle.m_enumAntiAliasing = lineStyle.m_enumAntiAliasing;
                         segmentStyle.rbkpg = lineStyle.rbkpg;
                         segmentStyle.m_enumPattern = lineStyle.m_enumPattern;
@@ -710,7 +710,7 @@ namespace ElvaRo.WPF.Charting
                 if (gradient)
                 {
                     double rowPercent = 100.0 * lineIndex / lineCount;
-                    rowStyle.m_color = previousColor.rbhbi(color, rowPercent);
+                    rowStyle.m_color = previousColor.CalculateGradient(color, rowPercent);
                     list.Add(rbjfx.rbhmo(points.ToRenderingType(), true, rowStyle, false));
                     lineIndex += 1.0;
                 }

@@ -319,11 +319,11 @@ namespace ElvaRo.WPF.Charting
 				line[0] = new RenderingDefinitions.PointFloat(h, i_kStart);
 				line[1] = new RenderingDefinitions.PointFloat(h, i_kStart - i_kLength);
 
-				wireframeEntity.Add(m_rd.rbqyq(line, true, (float)i_lineStyle.m_dWidth,
+				wireframeEntity.Add(m_rd.MakeLineDrawData(line, true, (float)i_lineStyle.m_dWidth,
 				Types.rbhvb(i_lineStyle.m_enumPattern),
 				i_lineStyle.m_iPatternScale,
 				(TranslucencyTmp)i_lineStyle.m_enumAntiAliasing,
-				color1.rbhbi(color2, colorIndex).rbhbh(),
+				color1.CalculateGradient(color2, colorIndex).rbhbh(),
 				i_lineStyle.rbkpg,
 				true, false, true));
 			}
@@ -352,11 +352,11 @@ namespace ElvaRo.WPF.Charting
 					line[0] = new RenderingDefinitions.PointFloat(h, k);
 					line[1] = new RenderingDefinitions.PointFloat(h + i_hScale, k);
 
-					wireframeEntity.Add(m_rd.rbqyq(line, true, (float)i_lineStyle.m_dWidth,
+					wireframeEntity.Add(m_rd.MakeLineDrawData(line, true, (float)i_lineStyle.m_dWidth,
 					Types.rbhvb(i_lineStyle.m_enumPattern),
 					i_lineStyle.m_iPatternScale,
 					(TranslucencyTmp)i_lineStyle.m_enumAntiAliasing,
-					color1.rbhbi(color2, colorIndex).rbhbh(),
+					color1.CalculateGradient(color2, colorIndex).rbhbh(),
 					i_lineStyle.rbkpg,
 					true, false, true));
 				}
@@ -412,11 +412,11 @@ namespace ElvaRo.WPF.Charting
 				line[0] = new RenderingDefinitions.PointFloat(i_hStart, h);
 				line[1] = new RenderingDefinitions.PointFloat(i_hStart + i_hLength, h);
 
-				wireframeEntity.Add(m_rd.rbqyq(line, true, (float)i_lineStyle.m_dWidth,
+				wireframeEntity.Add(m_rd.MakeLineDrawData(line, true, (float)i_lineStyle.m_dWidth,
 				Types.rbhvb(i_lineStyle.m_enumPattern),
 				i_lineStyle.m_iPatternScale,
 				(TranslucencyTmp)i_lineStyle.m_enumAntiAliasing,
-				color1.rbhbi(color2, colorIndex).rbhbh(),
+				color1.CalculateGradient(color2, colorIndex).rbhbh(),
 				i_lineStyle.rbkpg,
 				true, false, true));
 			}
@@ -441,11 +441,11 @@ namespace ElvaRo.WPF.Charting
 					line[0] = new RenderingDefinitions.PointFloat(h, j);
 					line[1] = new RenderingDefinitions.PointFloat(h, j + i_kScale);
 
-					wireframeEntity.Add(m_rd.rbqyq(line, true, (float)i_lineStyle.m_dWidth,
+					wireframeEntity.Add(m_rd.MakeLineDrawData(line, true, (float)i_lineStyle.m_dWidth,
 					Types.rbhvb(i_lineStyle.m_enumPattern),
 					i_lineStyle.m_iPatternScale,
 					(TranslucencyTmp)i_lineStyle.m_enumAntiAliasing,
-					color1.rbhbi(color2, colorIndex).rbhbh(),
+					color1.CalculateGradient(color2, colorIndex).rbhbh(),
 					i_lineStyle.rbkpg,
 					true, false, true));
 				}
@@ -535,7 +535,7 @@ namespace ElvaRo.WPF.Charting
 						// Blends from the lower step toward this step across the rows. For
 						// example, with 4 rows the row indices 0..3 give 0, 25, 50 and 75 percent.
 						double colorIndex = ((step / rows) * 100);
-						i_dotsColor = nextColor.rbhbi(color1, colorIndex);
+						i_dotsColor = nextColor.CalculateGradient(color1, colorIndex);
 						step++;
 					}
 
@@ -563,7 +563,7 @@ namespace ElvaRo.WPF.Charting
 						if (reversedPalette)
 						{
 							double colorIndex = ((step / columns) * 100);
-							i_dotsColor = nextColor.rbhbi(color1, colorIndex);
+							i_dotsColor = nextColor.CalculateGradient(color1, colorIndex);
 							step++;
 						}
 
@@ -585,7 +585,7 @@ namespace ElvaRo.WPF.Charting
 						if (reversedPalette)
 						{
 							double colorIndex = ((step / columns) * 100);
-							i_dotsColor = nextColor.rbhbi(color1, colorIndex);
+							i_dotsColor = nextColor.CalculateGradient(color1, colorIndex);
 							step++;
 						}
 
@@ -666,7 +666,7 @@ namespace ElvaRo.WPF.Charting
 						color1 = ColorSpectrumArray[stepColor];
 						color2 = ColorSpectrumArray[stepColor + 1];
 
-						colors[counter] = color1.rbhbi(color2, colorIndex);
+						colors[counter] = color1.CalculateGradient(color2, colorIndex);
 
 						points[counter++] = new RenderingDefinitions.PointFloat(
 							i_hStart + columnCounter + i_hScale / 2,
@@ -702,7 +702,7 @@ namespace ElvaRo.WPF.Charting
 						color1 = ColorSpectrumArray[stepColor];
 						color2 = ColorSpectrumArray[stepColor + 1];
 
-						colors[counter] = color1.rbhbi(color2, colorIndex);
+						colors[counter] = color1.CalculateGradient(color2, colorIndex);
 
 						points[counter++] = new RenderingDefinitions.PointFloat(
 							i_hStart + rowCounter + i_hScale / 2,
@@ -813,12 +813,12 @@ namespace ElvaRo.WPF.Charting
 						line[0] = new RenderingDefinitions.PointFloat(h, k);
 						line[1] = new RenderingDefinitions.PointFloat(h, k - i_kScale);
 
-						frontLineEntity.Add(m_rd.rbqyq(line,
+						frontLineEntity.Add(m_rd.MakeLineDrawData(line,
 							true, (float)i_lineStyle.m_dWidth,
 							Types.rbhvb(i_lineStyle.m_enumPattern),
 							i_lineStyle.m_iPatternScale,
 							(TranslucencyTmp)i_lineStyle.m_enumAntiAliasing,
-							color2.rbhbi(color1, colorIndex).rbhbh(),
+							color2.CalculateGradient(color1, colorIndex).rbhbh(),
 							i_lineStyle.rbkpg,
 							true, false, true));
 						step++;
@@ -829,12 +829,12 @@ namespace ElvaRo.WPF.Charting
 					line[0] = new RenderingDefinitions.PointFloat(h, i_kStart);
 					line[1] = new RenderingDefinitions.PointFloat(h, i_kStart - i_kLength);
 
-					frontLineEntity.Add(m_rd.rbqyq(line,
+					frontLineEntity.Add(m_rd.MakeLineDrawData(line,
 						true, (float)i_lineStyle.m_dWidth,
 						Types.rbhvb(i_lineStyle.m_enumPattern),
 						i_lineStyle.m_iPatternScale,
 						(TranslucencyTmp)i_lineStyle.m_enumAntiAliasing,
-						i_lineStyle.m_color.rbhbh(),
+						i_lineStyle.m_color.ToArgb(),
 						i_lineStyle.rbkpg,
 						true, false, true));
 				}
@@ -853,24 +853,24 @@ namespace ElvaRo.WPF.Charting
 				{
 					double colorIndex = ((100 * step) / stepDivisor);
 
-					frontLineEntity.Add(m_rd.rbqyq(line,
+					frontLineEntity.Add(m_rd.MakeLineDrawData(line,
 						true, (float)i_lineStyle.m_dWidth,
 						Types.rbhvb(i_lineStyle.m_enumPattern),
 						i_lineStyle.m_iPatternScale,
 						(TranslucencyTmp)i_lineStyle.m_enumAntiAliasing,
-						color2.rbhbi(color1, colorIndex).rbhbh(),
+						color2.CalculateGradient(color1, colorIndex).rbhbh(),
 						i_lineStyle.rbkpg,
 						true, false, true));
 					step++;
 				}
 				else
 				{
-					frontLineEntity.Add(m_rd.rbqyq(line,
+					frontLineEntity.Add(m_rd.MakeLineDrawData(line,
 						true, (float)i_lineStyle.m_dWidth,
 						Types.rbhvb(i_lineStyle.m_enumPattern),
 						i_lineStyle.m_iPatternScale,
 						(TranslucencyTmp)i_lineStyle.m_enumAntiAliasing,
-						i_lineStyle.m_color.rbhbh(),
+						i_lineStyle.m_color.ToArgb(),
 						i_lineStyle.rbkpg,
 						true, false, true));
 				}
@@ -949,12 +949,12 @@ namespace ElvaRo.WPF.Charting
 						line[0] = new RenderingDefinitions.PointFloat(x, y);
 						line[1] = new RenderingDefinitions.PointFloat(x + i_hScale, y);
 
-						frontLineEntity.Add(m_rd.rbqyq(line,
+						frontLineEntity.Add(m_rd.MakeLineDrawData(line,
 							true, (float)i_lineStyle.m_dWidth,
 							Types.rbhvb(i_lineStyle.m_enumPattern),
 							i_lineStyle.m_iPatternScale,
 							(TranslucencyTmp)i_lineStyle.m_enumAntiAliasing,
-							color2.rbhbi(color1, colorIndex).rbhbh(),
+							color2.CalculateGradient(color1, colorIndex).rbhbh(),
 							i_lineStyle.rbkpg,
 							true, false, true));
 						step++;
@@ -965,12 +965,12 @@ namespace ElvaRo.WPF.Charting
 					line[0] = new RenderingDefinitions.PointFloat(i_hStart, y);
 					line[1] = new RenderingDefinitions.PointFloat(i_hStart + i_hLength, y);
 
-					frontLineEntity.Add(m_rd.rbqyq(line,
+					frontLineEntity.Add(m_rd.MakeLineDrawData(line,
 						true, (float)i_lineStyle.m_dWidth,
 						Types.rbhvb(i_lineStyle.m_enumPattern),
 						i_lineStyle.m_iPatternScale,
 						(TranslucencyTmp)i_lineStyle.m_enumAntiAliasing,
-						i_lineStyle.m_color.rbhbh(),
+						i_lineStyle.m_color.ToArgb(),
 						i_lineStyle.rbkpg,
 						true, false, true));
 				}
@@ -989,24 +989,24 @@ namespace ElvaRo.WPF.Charting
 				{
 					double colorIndex = ((100 * step) / stepDivisor);
 
-					frontLineEntity.Add(m_rd.rbqyq(line,
+					frontLineEntity.Add(m_rd.MakeLineDrawData(line,
 						true, (float)i_lineStyle.m_dWidth,
 						Types.rbhvb(i_lineStyle.m_enumPattern),
 						i_lineStyle.m_iPatternScale,
 						(TranslucencyTmp)i_lineStyle.m_enumAntiAliasing,
-						color2.rbhbi(color1, colorIndex).rbhbh(),
+						color2.CalculateGradient(color1, colorIndex).rbhbh(),
 						i_lineStyle.rbkpg,
 						true, false, true));
 					step++;
 				}
 				else
 				{
-					frontLineEntity.Add(m_rd.rbqyq(line,
+					frontLineEntity.Add(m_rd.MakeLineDrawData(line,
 						true, (float)i_lineStyle.m_dWidth,
 						Types.rbhvb(i_lineStyle.m_enumPattern),
 						i_lineStyle.m_iPatternScale,
 						(TranslucencyTmp)i_lineStyle.m_enumAntiAliasing,
-						i_lineStyle.m_color.rbhbh(),
+						i_lineStyle.m_color.ToArgb(),
 						i_lineStyle.rbkpg,
 						true, false, true));
 				}
@@ -1123,7 +1123,7 @@ namespace ElvaRo.WPF.Charting
 					// Advances the shared blink counter on each highlighted draw. The fill is
 					// blended halfway toward rbiwi.
 					rbixa++;
-					i_legendBox.m_fill.m_color = i_legendBox.m_fill.m_color.rbhbi(rbiwi, 50);
+					i_legendBox.m_fill.m_color = i_legendBox.m_fill.m_color.CalculateGradient(rbiwi, 50);
 				}
 				else if (i_legendBox.m_mouseHighlight == Highlight.Simple)
 				{

@@ -76,41 +76,41 @@ namespace ElvaRo.WPF.Charting
         {
             // The measured size is cached on the object. Only a rectangle equal to
             // RectangleRD.Empty triggers a new measurement through measureString.
-            if (circularString.rbgxg == RectangleRD.Empty)
+            if (circularString.m_rectFTextMeasured == RectangleRD.Empty)
             {
-                circularString.rbgxg = measureString(circularString.rbgwy, circularString.rbgjr);
+                circularString.m_rectFTextMeasured = measureString(circularString.m_strText, circularString.m_font);
             }
             if (circularString.m_dAngle == 0)
             {
                 PointFloat subtractlocationPF = new PointFloat(
-                    circularString.rbgxd.X, circularString.rbgxd.Y
+                    circularString.m_pnLocation.X, circularString.m_pnLocation.Y
                 );
                 // rbgfn shifts back by half the size and rbgfo forward by half. Any other value
                 // leaves that coordinate at rbgxd.
-                if (circularString.rbgxe == global::ElvaRo.RenderingDefinitions.Alignment.rbgfn)
+                if (circularString.m_enumHorizontalAlign == global::ElvaRo.RenderingDefinitions.Alignment.rbgfn)
                 {
-                    subtractlocationPF.X -= circularString.rbgxg.Width / 2;
+                    subtractlocationPF.X -= circularString.m_rectFTextMeasured.Width / 2;
                 }
-                else if (circularString.rbgxe == global::ElvaRo.RenderingDefinitions.Alignment.rbgfo)
+                else if (circularString.m_enumHorizontalAlign == global::ElvaRo.RenderingDefinitions.Alignment.rbgfo)
                 {
-                    subtractlocationPF.X += circularString.rbgxg.Width / 2;
+                    subtractlocationPF.X += circularString.m_rectFTextMeasured.Width / 2;
                 }
 
-                if (circularString.rbgxf == global::ElvaRo.RenderingDefinitions.Alignment.rbgfn)
+                if (circularString.m_enumVerticalAlign == global::ElvaRo.RenderingDefinitions.Alignment.rbgfn)
                 {
-                    subtractlocationPF.Y -= circularString.rbgxg.Height / 2;
+                    subtractlocationPF.Y -= circularString.m_rectFTextMeasured.Height / 2;
                 }
-                else if (circularString.rbgxf == global::ElvaRo.RenderingDefinitions.Alignment.rbgfo)
+                else if (circularString.m_enumVerticalAlign == global::ElvaRo.RenderingDefinitions.Alignment.rbgfo)
                 {
-                    subtractlocationPF.Y += circularString.rbgxg.Height / 2;
+                    subtractlocationPF.Y += circularString.m_rectFTextMeasured.Height / 2;
                 }
 
                 return subtractlocationPF;
             }
             else
             {
-                float width = circularString.rbgxg.Width;
-                float height = circularString.rbgxg.Height;
+                float width = circularString.m_rectFTextMeasured.Width;
+                float height = circularString.m_rectFTextMeasured.Height;
 
                 // The angle is in degrees and is negated before rotation.
                 Matrix transform = Matrix.RotationZ(-(float)(System.Math.PI / 180.0 * circularString.m_dAngle));
@@ -167,25 +167,25 @@ namespace ElvaRo.WPF.Charting
                 // minimum edge does. Example: a 40x10 box at 90 degrees rotates to corners at x ±5
                 // and y ±20, so rbgfn on both axes gives an offset of (-5, -20). At angle 0 this
                 // gives the same result as the unrotated branch.
-                if (circularString.rbgxe == global::ElvaRo.RenderingDefinitions.Alignment.rbgfn)
+                if (circularString.m_enumHorizontalAlign == global::ElvaRo.RenderingDefinitions.Alignment.rbgfn)
                 {
                     x = -maxX;
                 }
-                else if (circularString.rbgxe == global::ElvaRo.RenderingDefinitions.Alignment.rbgfo)
+                else if (circularString.m_enumHorizontalAlign == global::ElvaRo.RenderingDefinitions.Alignment.rbgfo)
                 {
                     x = -minX;
                 }
 
-                if (circularString.rbgxf == global::ElvaRo.RenderingDefinitions.Alignment.rbgfn)
+                if (circularString.m_enumVerticalAlign == global::ElvaRo.RenderingDefinitions.Alignment.rbgfn)
                 {
                     y = -maxY;
                 }
-                else if (circularString.rbgxf == global::ElvaRo.RenderingDefinitions.Alignment.rbgfo)
+                else if (circularString.m_enumVerticalAlign == global::ElvaRo.RenderingDefinitions.Alignment.rbgfo)
                 {
                     y = -minY;
                 }
 
-                return new PointFloat(circularString.rbgxd.X + x, circularString.rbgxd.Y + y);
+                return new PointFloat(circularString.m_pnLocation.X + x, circularString.m_pnLocation.Y + y);
             }
         }
         /// <summary>
@@ -865,7 +865,7 @@ namespace ElvaRo.WPF.Charting
                groupCount,
             List<tawdf>
                barGroups,
-            tawdw
+            AxisRange
                segment = null
         )
         {
@@ -876,7 +876,7 @@ namespace ElvaRo.WPF.Charting
                 // With a segment, reversed layouts start from the segment's right edge. The slot
                 // widths in ByIndex and ByIndexFitWidth still come from rbixd and the view
                 // margins.
-                rightEdge = (int)segment.rbkzt.Right;
+                rightEdge = (int)segment.DrawRectangle.Right;
             }
 
             if (m_viewXY.m_barViewOptions.m_enumGrouping == BarsGrouping.ByLocation)
@@ -890,19 +890,19 @@ namespace ElvaRo.WPF.Charting
                 {
                     // Inside a segment, rbkvf is mapped using the segment's own value range and
                     // pixel bounds.
-                    double wanted = xAxis.rbqir.rbkzg.rbkzp;
+                    double wanted = xAxis.m_segments.PageSettings0.XFactor;
                     for (int seriesIndex = 0; seriesIndex < groupCount; seriesIndex++)
                     {
-                        barGroups[seriesIndex].rbkvj = MathRoutines.RoundToInt(xAxis.rbqjs(
-                            segment.rbgqo,
-                            xAxis.rbqde(segment.rbgqo),
-                            xAxis.rbqde(segment.rbgqp),
+                        barGroups[seriesIndex].rbkvj = MathRoutines.RoundToInt(xAxis.ValueToCoordInSegment(
+                            segment.Minimum,
+                            xAxis.LogClamp(segment.Minimum),
+                            xAxis.LogClamp(segment.Maximum),
 
                             barGroups[seriesIndex].rbkvf,
                             wanted,
-                            segment.rbkzt.Width,
-                            segment.rbkzt.Left,
-                            segment.rbkzt.Right
+                            segment.DrawRectangle.Width,
+                            segment.DrawRectangle.Left,
+                            segment.DrawRectangle.Right
                         ));
                     }
                 }
@@ -910,7 +910,7 @@ namespace ElvaRo.WPF.Charting
                 {
                     for (int seriesIndex = 0; seriesIndex < groupCount; seriesIndex++)
                     {
-                        barGroups[seriesIndex].rbkvj = MathRoutines.RoundToInt(xAxis.rblxx(barGroups[seriesIndex].rbkvf, false, null));
+                        barGroups[seriesIndex].rbkvj = MathRoutines.RoundToInt(xAxis.ValueToCoordPx(barGroups[seriesIndex].rbkvf, false, null));
                     }
                 }
 

@@ -171,12 +171,12 @@ namespace ElvaRo.WPF.Charting
 				{
 					// Missing axis bindings are resolved from the stored axis indices before the
 					// visibility check.
-					if ((object)annotation.rbkqe == null)
+					if ((object)annotation.m_axisX == null)
 					{
 						annotation.rbnxs(annotation.m_iAssignXAxisIndex);
 					}
 
-					if ((object)annotation.rbkqf == null)
+					if ((object)annotation.m_axisY == null)
 					{
 						annotation.rbnxr(annotation.m_iAssignYAxisIndex);
 					}
@@ -222,9 +222,9 @@ namespace ElvaRo.WPF.Charting
 
 		private bool IsAnnotationInVisibleRange(AnnotationXY annotation)
 		{
-			if ((object)annotation.rbkqe != null && annotation.rbkqe.m_enumScrollMode == XAxisScrollMode.Sweeping)
+			if ((object)annotation.m_axisX != null && annotation.m_axisX.m_enumScrollMode == XAxisScrollMode.Sweeping)
 			{
-				AxisX axisX = annotation.rbkqe;
+				AxisX axisX = annotation.m_axisX;
 				double range = axisX.m_dMaximum - axisX.m_dMinimum;
 				// The gap is a percentage of the axis range. For range 100 and a 10% setting, gap
 				// = 10, so a scroll position above Maximum - 10 counts as two pages.
@@ -235,9 +235,9 @@ namespace ElvaRo.WPF.Charting
 					pageCount = 2;
 				}
 
-				for (int i = 0; i < axisX.rbqir.rbkze.Count; i++)
+				for (int i = 0; i < axisX.m_segments.ListVisibleRangePage0.Count; i++)
 				{
-					var segment = axisX.rbqir.rbkze[i];
+					var segment = axisX.m_segments.ListVisibleRangePage0[i];
 					if (annotation.rbqvg(0, pageCount, segment))
 					{
 						return true;
@@ -247,9 +247,9 @@ namespace ElvaRo.WPF.Charting
 				// The second segment list is checked only when the scroll position has entered the
 				// sweeping gap, which means two pages are on screen. 1 < pageCount is part of the
 				// loop condition and cuts the loop off on a single page.
-				for (int i = 0; 1 < pageCount && i < axisX.rbqir.rbkzf.Count; i++)
+				for (int i = 0; 1 < pageCount && i < axisX.m_segments.ListVisibleRangePage1.Count; i++)
 				{
-					var segment = axisX.rbqir.rbkzf[i];
+					var segment = axisX.m_segments.ListVisibleRangePage1[i];
 					if (annotation.rbqvg(1, pageCount, segment))
 					{
 						return true;
@@ -454,22 +454,22 @@ namespace ElvaRo.WPF.Charting
 			int nbOfColors, ref int baseColor, ref float valueRangeStart, ref float valueRangeEnd,
 			out AxisX axisX, ref double valueX1, ref double valueX2, out double maximumXData)
 		{
-			axisX = serie.rbkqe;
+			axisX = serie.m_axisX;
 
 			if (axisX.m_scaleType == ScaleType.Logarithmic)
 			{
-				valueX1 = axisX.rbqde(axisMinValue);
-				valueX2 = axisX.rbqde(axisMaxValue);
+				valueX1 = axisX.LogClamp(axisMinValue);
+				valueX2 = axisX.LogClamp(axisMaxValue);
 			}
 
-			if (null != axisX.rbqiv)
+			if (null != axisX.m_activeAxisRange)
 			{
-				valueRangeStart = (int)axisX.rbqiv.rbkzt.Left;
-				valueRangeEnd = (int)(valueRangeEnd < axisX.rbqiv.rbkzt.Right ? valueRangeEnd : axisX.rbqiv.rbkzt.Right + 0.5f);
+				valueRangeStart = (int)axisX.m_activeAxisRange.DrawRectangle.Left;
+				valueRangeEnd = (int)(valueRangeEnd < axisX.m_activeAxisRange.DrawRectangle.Right ? valueRangeEnd : axisX.m_activeAxisRange.DrawRectangle.Right + 0.5f);
 				baseColor = (int)(valueRangeEnd - valueRangeStart);
 			}
 
-			maximumXData = axisX.rbqir.rbkzg.rbkzp;
+			maximumXData = axisX.m_segments.PageSettings0.XFactor;
 		}
 		#endregion
 

@@ -1270,7 +1270,7 @@ namespace ElvaRo.WPF.Charting
                     // again after the loop.
                     if (tickCount > 0)
                     {
-                        m_rd.SetViewport(m_view3D.m_viewport);
+                        m_rd.SetViewPort(m_view3D.m_viewport);
                         m_view3D.ApplyCamera();
                         m_rd.SetTransform(m_view3D.m_camera.m_viewProjection);
                     }
@@ -1340,10 +1340,10 @@ namespace ElvaRo.WPF.Charting
                                     // The end points are recorded in order so the colored-line
                                     // mesh built later gets the same segments.
                                     lineForwards[lineIndex] = lineStart;
-                                    m_rd.AddLineVertex(ref axis.m_majorTickMesh, ref lineIndex, ref lineStart, customAxisTick.m_color.ToColorInt());
+                                    m_rd.Update3DDrawDataPoint(ref axis.m_majorTickMesh, ref lineIndex, ref lineStart, customAxisTick.m_color.ToColorInt());
 
                                     lineForwards[lineIndex] = lineEnd;
-                                    m_rd.AddLineVertex(ref axis.m_majorTickMesh, ref lineIndex, ref lineEnd, customAxisTick.m_color.ToColorInt());
+                                    m_rd.Update3DDrawDataPoint(ref axis.m_majorTickMesh, ref lineIndex, ref lineEnd, customAxisTick.m_color.ToColorInt());
                                 }
                                 else
                                 {
@@ -1373,8 +1373,8 @@ namespace ElvaRo.WPF.Charting
 
                                 lineStart = m_scene3D.ApplyDepthOffset(new SharpDX.Vector3(majorTickStart.X + tiX, majorTickStart.Y + tiY, majorTickStart.Z + tiZ), 0.5f);
                                 lineEnd = m_scene3D.ApplyDepthOffset(new SharpDX.Vector3(majorTickEnd.X + tiX, majorTickEnd.Y + tiY, majorTickEnd.Z + tiZ), 0.5f);
-                                m_rd.AddLineVertex(ref axis.m_majorTickMesh, ref lineIndex, ref lineStart, color);
-                                m_rd.AddLineVertex(ref axis.m_majorTickMesh, ref lineIndex, ref lineEnd, color);
+                                m_rd.Update3DDrawDataPoint(ref axis.m_majorTickMesh, ref lineIndex, ref lineStart, color);
+                                m_rd.Update3DDrawDataPoint(ref axis.m_majorTickMesh, ref lineIndex, ref lineEnd, color);
                             }
 
                             /////////////
@@ -1434,7 +1434,7 @@ namespace ElvaRo.WPF.Charting
                     // view transform set for drawing.
                     if (tickCount > 0)
                     {
-                        m_rd.SetViewport(m_view3D.m_viewport);
+                        m_rd.SetViewPort(m_view3D.m_viewport);
                         m_view3D.ApplyCamera();
                         m_rd.SetTransform(m_view3D.m_camera.m_viewProjection);
                     }
@@ -1499,8 +1499,8 @@ namespace ElvaRo.WPF.Charting
                                         lineStart = m_scene3D.ApplyDepthOffset(new SharpDX.Vector3(minorTickStart.X + tiX, minorTickStart.Y + tiY, minorTickStart.Z + tiZ), 0.5f);
                                         lineEnd = m_scene3D.ApplyDepthOffset(new SharpDX.Vector3(minorTickEnd.X + tiX, minorTickEnd.Y + tiY, minorTickEnd.Z + tiZ), 0.5f);
 
-                                        m_rd.AddLineVertex(ref axis.m_minorTickMesh, ref minorLineIndex, ref lineStart, minorColor);
-                                        m_rd.AddLineVertex(ref axis.m_minorTickMesh, ref minorLineIndex, ref lineEnd, minorColor);
+                                        m_rd.Update3DDrawDataPoint(ref axis.m_minorTickMesh, ref minorLineIndex, ref lineStart, minorColor);
+                                        m_rd.Update3DDrawDataPoint(ref axis.m_minorTickMesh, ref minorLineIndex, ref lineEnd, minorColor);
                                     }
                                 }
                             }

@@ -349,9 +349,9 @@ namespace ElvaRo.WPF.Charting
                 && parentRectLegend.Width > 0)
                     {
                        var vr = m_rd.GetViewport();
-                       m_rd.SetViewport(parentRectLegend);
+                       m_rd.SetViewPort(parentRectLegend);
                        m_rd.RenderTriStripArray(fillRectangles, false);
-                       m_rd.SetViewport(vr);
+                       m_rd.SetViewPort(vr);
                     }
                  }
                  //End Render plots from buffer.
@@ -501,9 +501,9 @@ namespace ElvaRo.WPF.Charting
                 && parentRectLegend.Width > 0)
                     {
                        var vr = m_rd.GetViewport();
-                       m_rd.SetViewport(parentRectLegend);
+                       m_rd.SetViewPort(parentRectLegend);
                        m_rd.RenderTriStripArray(fillRectangles, false);
-                       m_rd.SetViewport(vr);
+                       m_rd.SetViewPort(vr);
                     }
                     //End Render plots from buffer.
                  }
@@ -518,7 +518,7 @@ namespace ElvaRo.WPF.Charting
            }
            // The viewport is cleared and depth testing restored on every path that reaches here.
            // The early return at the top changes neither, so the two stay balanced.
-           m_rd.SetViewport(RectangleRD.Empty);
+           m_rd.SetViewPort(RectangleRD.Empty);
            m_rd.EnableDepthTest(true);
         }
 

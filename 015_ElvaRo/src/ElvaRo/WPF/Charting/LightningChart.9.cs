@@ -88,12 +88,12 @@ namespace ElvaRo.WPF.Charting
                                 savedColor = (item as AreaSeriesPolar).rbobc;
 
                                 if (item.IsHighlighted())
-                                    (item as AreaSeriesPolar).rbobc = savedColor.rbhbi(highlightColor, 50.0d);
+                                    (item as AreaSeriesPolar).rbobc = savedColor.CalculateGradient(highlightColor, 50.0d);
                             }
                             else
                             {
                                 if (item.IsHighlighted())
-                                    series.m_lineStyle.m_color = savedColor.rbhbi(highlightColor, 50.0d);
+                                    series.m_lineStyle.m_color = savedColor.CalculateGradient(highlightColor, 50.0d);
                             }
                         }
                         else
@@ -117,11 +117,11 @@ namespace ElvaRo.WPF.Charting
                             global::ElvaRo.RenderingEngine.DrawData clipGeometry = ViewPolar.rbmev(axis, item.ClipInsideGraph, item.m_centerClipping == CenterClipping.InnerCircle);
                             this.m_rd.ClearStencil(this.rbjad, 0);
                             if (item.ClipInsideGraph)
-                                this.m_rd.rbhmg(clipGeometry);
+                                this.m_rd.DrawDataAsStencil(clipGeometry);
                             else
                             {
-                                this.m_rd.rbhmg(this.rbjen);
-                                this.m_rd.rbhnq(clipGeometry);
+                                this.m_rd.DrawDataAsStencil(this.rbjen);
+                                this.m_rd.ClearDataFromStencil(clipGeometry);
                             }
                         }
 
@@ -132,7 +132,7 @@ namespace ElvaRo.WPF.Charting
                         if (series != null)
                         {
                             if (series.rboar != null)
-                                this.m_rd.rbhme(series.rboar);
+                                this.m_rd.DrawWithDrawData(series.rboar);
                             useMultiColor &= series.ColorStyle != 0;
                         }
 
@@ -187,7 +187,7 @@ namespace ElvaRo.WPF.Charting
                                 // toward the highlight colour, matching the single-colour case.
                                 if (isHighlighted)
                                 {
-                                    col = col.rbhbi(highlightColor, 50.0d);
+                                    col = col.CalculateGradient(highlightColor, 50.0d);
                                 }
                                 this.m_rd.CurrentEffectSetValue("rbixu" + step.ToString() + "]", col.rbhdc());
                             }
@@ -216,7 +216,7 @@ namespace ElvaRo.WPF.Charting
                          !(item.m_centerClipping == CenterClipping.Center && axis.m_bAmplitudeReversed && dMinAngleRad > (axis.rbqfe / 2.0d) / dAngleEnd + axis.m_dMinAmplitude);
 
                         if (series != null && series.rboas != null && inRange)
-                            this.m_rd.rbhme(series.rboas);
+                            this.m_rd.DrawWithDrawData(series.rboas);
 
 
 
@@ -235,7 +235,7 @@ namespace ElvaRo.WPF.Charting
                         }
 
                         if (series != null && series.rboat != null && inRange)
-                            this.m_rd.rbhme(series.rboat);
+                            this.m_rd.DrawWithDrawData(series.rboat);
 
                         this.m_rd.EnableAntiAlias(false);
                         if (item.m_title.m_bVisible && inRange)
@@ -325,12 +325,12 @@ namespace ElvaRo.WPF.Charting
                                 if (sector.m_mouseHighlight == Highlight.Blink)
                                 {
                                     sector.rbivr = true;
-                                    this.rbiwx.m_color = sector.Fill.m_color.rbhbi(this.rbiwl, 50.0d);
+                                    this.rbiwx.m_color = sector.Fill.m_color.CalculateGradient(this.rbiwl, 50.0d);
                                 }
                                 else
                                 {
                                     sector.rbivr = true;
-                                    this.rbiwx.m_color = sector.Fill.m_color.rbhbi(ColorRD.White, 50.0d);
+                                    this.rbiwx.m_color = sector.Fill.m_color.CalculateGradient(ColorRD.White, 50.0d);
                                 }
                             }
                             else
@@ -354,15 +354,15 @@ namespace ElvaRo.WPF.Charting
                                 if (solidFill)
                                 {
                                     if (sector.IsHighlighted())
-                                        this.m_rd.rbrbu(sector.rbobt, rbiwx.m_color.Color);
+                                        this.m_rd.ChangeVerticeColors2D(sector.rbobt, rbiwx.m_color.Color);
                                     else
-                                        this.m_rd.rbrbu(sector.rbobt, sector.m_fill.m_color.Color);
-                                    this.m_rd.rbhme(sector.rbobt);
+                                        this.m_rd.ChangeVerticeColors2D(sector.rbobt, sector.m_fill.m_color.Color);
+                                    this.m_rd.DrawWithDrawData(sector.rbobt);
                                 }
                                 else
                                 {
                                     this.m_rd.ClearStencil(rbjad, 0);
-                                    this.m_rd.rbhmg(sector.rbobt);
+                                    this.m_rd.DrawDataAsStencil(sector.rbobt);
                                     RectangleRD rect = new RectangleRD((float)(int)sector.rbobq.X, (float)(int)sector.rbobq.Y, (float)(int)sector.rbobq.Width, (float)(int)sector.rbobq.Height);
 
                                     rbjvv(sector.rbobq, sector.m_fill, false, rect);
@@ -384,9 +384,9 @@ namespace ElvaRo.WPF.Charting
                                     this.m_viewPolar.rbmet();
                                     global::ElvaRo.RenderingEngine.DrawData clipGeometry = ViewPolar.rbmev(axis, true, false);
                                     this.m_rd.ClearStencil(rbjad, 0);
-                                    this.m_rd.rbhmg(clipGeometry);
+                                    this.m_rd.DrawDataAsStencil(clipGeometry);
                                 }
-                                this.m_rd.rbhme(sector.rbobu);
+                                this.m_rd.DrawWithDrawData(sector.rbobu);
                                 if (clip)
                                     this.m_rd.DisableStencil();
                                 this.m_rd.EnableAntiAlias(false);
@@ -449,7 +449,7 @@ namespace ElvaRo.WPF.Charting
                                 title.rbnbe = new RectangleRD((float)(int)titleRect.Left, (float)(int)titleRect.Top, (float)(int)titleRect.Width, (float)(int)titleRect.Height);
                                 rbjvw(titleRect, new PointFloat(0.5f, 0.5f), title.m_fill, false, RectangleRD.Empty, title.m_dAngle, title.m_border.m_style, (float)title.m_border.m_dWidth, title.m_border.m_color1, title.m_border.m_color2, false);
 
-                                this.m_rd.rbhmr(saTextForRender, false);
+                                this.m_rd.DrawRotatedStringBatch(saTextForRender, false);
                             }
                             #endregion
 
@@ -490,7 +490,7 @@ namespace ElvaRo.WPF.Charting
                 }
             }
             if (texts.Count > 0)
-                this.m_rd.rbhmr(texts, false);
+                this.m_rd.DrawRotatedStringBatch(texts, false);
             foreach (global::ElvaRo.RenderingDefinitions.BatchTextDrawItem text in texts)
                 text.Dispose();
         }
@@ -545,7 +545,7 @@ namespace ElvaRo.WPF.Charting
                 if (annotation.m_bVisible && annotation.rbkqg != null)
                     this.DrawAnnotation(annotation, ref texts);
             }
-            this.m_rd.rbhmr(texts, false);
+            this.m_rd.DrawRotatedStringBatch(texts, false);
         }
 
         #endregion

@@ -60,7 +60,7 @@ namespace ElvaRo.WPF.Charting
             {
                 throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, global::tawgm.rbqwg(80468), false);
             }
-            global::ElvaRo.WPF.Charting.Axes.AxisX xAxis = series.rbkqe;
+            global::ElvaRo.WPF.Charting.Axes.AxisX xAxis = series.m_axisX;
             if (xAxis == null || series.m_iAssignXAxisIndex < 0)
             {
                 return;
@@ -69,7 +69,7 @@ namespace ElvaRo.WPF.Charting
             {
                 throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, global::tawgm.rbqwg(80490), false);
             }
-            if (series.rbkqf == null || series.m_iAssignYAxisIndex < 0)
+            if (series.m_axisY == null || series.m_iAssignYAxisIndex < 0)
             {
                 return;
             }
@@ -163,7 +163,7 @@ namespace ElvaRo.WPF.Charting
             }
 
             // A Y axis that is not in the view's list ends the update without building anything.
-            int yAxisIndex = m_viewXY.m_listYAxes != null ? m_viewXY.m_listYAxes.IndexOf(series.rbkqf) : -1;
+            int yAxisIndex = m_viewXY.m_listYAxes != null ? m_viewXY.m_listYAxes.IndexOf(series.m_axisY) : -1;
             if (yAxisIndex < 0)
             {
                 return;
@@ -241,7 +241,7 @@ namespace ElvaRo.WPF.Charting
                             // Pixel distance between the old and new visible maximum. For example,
                             // old max mapping to 800 px and new max to 790 px gives an error-bar
                             // shift of 10 px.
-                            float errorShift = xAxis.rblxx(pointLineSeries.rbntb) - xAxis.rblxx(visibleXMax);
+                            float errorShift = xAxis.ValueToCoordPx(pointLineSeries.rbntb) - xAxis.ValueToCoordPx(visibleXMax);
 
                             // Existing error-bar pieces are merged into one geometry, moved by the
                             // shift, before new bars are added, so the cache stays a single entry
@@ -279,12 +279,12 @@ namespace ElvaRo.WPF.Charting
                     if (series.m_bLineVisible)
                     {
                         lastValue = series.rbnuo;
-                        shiftDelta = xAxis.rblxx(series.rbntw) - xAxis.rblxx(visibleXMax);
+                        shiftDelta = xAxis.ValueToCoordPx(series.rbntw) - xAxis.ValueToCoordPx(visibleXMax);
                     }
                     else
                     {
                         lastValue = series.rbntv;
-                        shiftDelta = xAxis.rblxx(series.rbntx) - xAxis.rblxx(visibleXMax);
+                        shiftDelta = xAxis.ValueToCoordPx(series.rbntx) - xAxis.ValueToCoordPx(visibleXMax);
                     }
 
                     if (xAxis.rbqiq && lastValue != double.MinValue)
@@ -323,7 +323,7 @@ namespace ElvaRo.WPF.Charting
             pixelOffset = series.rbnuq;
             if (series.m_bLineVisible)
             {
-                global::ElvaRo.RenderingEngine.DrawData.rbiae(ref series.rbnui);
+                global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref series.rbnui);
 
                 bool shiftOnly = false;
 
@@ -371,7 +371,7 @@ namespace ElvaRo.WPF.Charting
                         {
                             // Shift from the old line offset to the pixel position of the last
                             // value, so older geometry lines up with the newly built part.
-                            shift = xAxis.rblxx(lastValue) - previousLineOffset;
+                            shift = xAxis.ValueToCoordPx(lastValue) - previousLineOffset;
                             if (series.m_bScrollModeShiftPixelRounding)
                             {
                                 shift = rbjxz(series, shift);
@@ -383,7 +383,7 @@ namespace ElvaRo.WPF.Charting
 
                     if (lineSegments != null && 0 < lineSegments.Count)
                     {
-                        bool axisFlag = xAxis.rbqjp(segment);
+                        bool axisFlag = xAxis.HasScaleBreaksInRange(segment);
                         bool anyDrawn = false;
                         for (int part = 0; part < lineSegments.Count; part++)
                         {
@@ -399,13 +399,13 @@ namespace ElvaRo.WPF.Charting
                                         0 < series.rbnug.Count &&
                                         0 < series.rbnug[layerIndex].rblaf.Count)
                                     {
-                                        global::ElvaRo.RenderingEngine.DrawData.rbiae(ref series.rbnui);
+                                        global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref series.rbnui);
                                     }
                                 }
                                 else if (series.rbnuh != null &&
                                     0 < series.rbnuh.Count)
                                 {
-                                    global::ElvaRo.RenderingEngine.DrawData.rbiae(ref series.rbnui);
+                                    global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref series.rbnui);
                                 }
                                 if (points != null && 1 < points.Length)
                                 {
@@ -432,7 +432,7 @@ namespace ElvaRo.WPF.Charting
                                                 // as the cache. With pixel rounding, offset plus
                                                 // sub-pixel remainder is rounded half away from
                                                 // zero, for example -3.6 becomes -4.
-                                                offsetX = xAxis.rblxx(series.rbntw) - xAxis.rblxx(visibleXMax);
+                                                offsetX = xAxis.ValueToCoordPx(series.rbntw) - xAxis.ValueToCoordPx(visibleXMax);
 
                                                 if (series.m_bScrollModeShiftPixelRounding)
                                                 {
@@ -504,13 +504,13 @@ namespace ElvaRo.WPF.Charting
                                             // Blink highlighting advances a counter that is shared
                                             // with point highlighting.
                                             rbixa++;
-                                            lineColor = series.m_lineStyle.m_color.rbhbi(rbiwi, 50).rbhbh();
+                                            lineColor = series.m_lineStyle.m_color.CalculateGradient(rbiwi, 50).rbhbh();
                                             lineWidth = (float)(series.m_lineStyle.m_dWidth + 2.0);
                                             series.rbivr = true;
                                         }
                                         else if (series.m_mouseHighlight == Highlight.Simple)
                                         {
-                                            lineColor = series.m_lineStyle.m_color.rbhbi(global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.rbipu), 50).rbhbh();
+                                            lineColor = series.m_lineStyle.m_color.CalculateGradient(global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.rbipu), 50).rbhbh();
                                             lineWidth = (float)(series.m_lineStyle.m_dWidth + 2.0);
                                             series.rbivr = true;
                                         }
@@ -524,11 +524,11 @@ namespace ElvaRo.WPF.Charting
                                         series.rbivr = false;
                                     }
 
-                                    global::tavwn previousFormat = global::tavwn.rbgun;
+                                    global::ElvaRo.RenderingDefinitions.LineDrawDataType previousFormat = global::ElvaRo.RenderingDefinitions.LineDrawDataType.Undefined;
 
                                     if (segment == 0)
                                     {
-                                        previousFormat = 0 < series.rbnug[layerIndex].rblaf.Count ? m_rd.rbrei(series.rbnug[layerIndex].rblaf[0]) : default(global::tavwn);
+                                        previousFormat = 0 < series.rbnug[layerIndex].rblaf.Count ? m_rd.rbrei(series.rbnug[layerIndex].rblaf[0]) : default(global::ElvaRo.RenderingDefinitions.LineDrawDataType);
                                     }
                                     else
                                     {
@@ -542,7 +542,7 @@ namespace ElvaRo.WPF.Charting
                                     // rbqyq returns the format it used. A format that differs from
                                     // a non-default existing one marks the series so the next pass
                                     // frees and rebuilds all draw data.
-                                    if (m_rd.rbqyq(previousFormat, ref series.rbnui, directPoints ? points : global::taweh.rblgn(points), specialLine, lineWidth, global::tawak.rbhvb(series.m_lineStyle.m_enumPattern), series.m_lineStyle.m_iPatternScale, (global::tavwa)series.m_lineStyle.m_enumAntiAliasing, lineColor, series.m_lineStyle.rbkpg, !directPoints, continueLine, directPoints ? breaks : global::taweh.rblgq(breaks), series is global::ElvaRo.WPF.Charting.SeriesXY.FreeformPointLineSeries) != previousFormat && previousFormat != default(global::tavwn))
+                                    if (m_rd.MakeLineDrawData(previousFormat, ref series.rbnui, directPoints ? points : global::taweh.rblgn(points), specialLine, lineWidth, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(series.m_lineStyle.m_enumPattern), series.m_lineStyle.m_iPatternScale, (global::ElvaRo.RenderingDefinitions.LineAntialias)series.m_lineStyle.m_enumAntiAliasing, lineColor, series.m_lineStyle.rbkpg, !directPoints, continueLine, directPoints ? breaks : global::taweh.rblgq(breaks), series is global::ElvaRo.WPF.Charting.SeriesXY.FreeformPointLineSeries) != previousFormat && previousFormat != default(global::ElvaRo.RenderingDefinitions.LineDrawDataType))
                                     {
                                         series.rbikn = true;
                                     }
@@ -600,7 +600,7 @@ namespace ElvaRo.WPF.Charting
                         {
                             // Shift-only path: the pixel distance between the previous and current
                             // visible minimum. For example, 100 px to 90 px gives 10.
-                            shift = xAxis.rblxx(previousXMin) - xAxis.rblxx(visibleXMin);
+                            shift = xAxis.ValueToCoordPx(previousXMin) - xAxis.ValueToCoordPx(visibleXMin);
                             if (series.m_bScrollModeShiftPixelRounding)
                             {
                                 shift = rbjxz(series, shift);
@@ -618,7 +618,7 @@ namespace ElvaRo.WPF.Charting
                     // The shift is recomputed from the stored line maximum, which replaces any
                     // value set above, and it also moves the stored offset and, when one geometry
                     // is cached, the last end X.
-                    shift = xAxis.rblxx(series.rbntw) - xAxis.rblxx(visibleXMax);
+                    shift = xAxis.ValueToCoordPx(series.rbntw) - xAxis.ValueToCoordPx(visibleXMax);
 
                     series.rbnuq = pixelOffset;
                     if (series.m_bScrollModeShiftPixelRounding)
@@ -645,20 +645,20 @@ namespace ElvaRo.WPF.Charting
                             {
                                 // Shift-only merges the layer moved by the shift. A rebuild merges
                                 // old and new pieces with the shift applied.
-                                merged = m_rd.rbrao(series.rbnug[layerIndex].rblaf, shift);
+                                merged = m_rd.ShiftDataX(series.rbnug[layerIndex].rblaf, shift);
                                 series.PutRightByDelta(layerIndex, shift);
                             }
                             else
                             {
-                                if (series.m_lineStyle.rbkpg == global::tavwd.rbgtu && series.m_lineStyle.m_dWidth > 1.0)
+                                if (series.m_lineStyle.rbkpg == global::ElvaRo.RenderingDefinitions.LineJointMitering.Mitered && series.m_lineStyle.m_dWidth > 1.0)
                                 {
                                     // Wide lines of this style skip the flag when data breaking is
                                     // on, so breaks stay separate.
-                                    merged = m_rd.rbers(series.rbnug[layerIndex].rblaf, shift, !series.m_dataBreaking.m_bEnabled);
+                                    merged = m_rd.CombineDrawData(series.rbnug[layerIndex].rblaf, shift, !series.m_dataBreaking.m_bEnabled);
                                 }
                                 else
                                 {
-                                    merged = m_rd.rbers(series.rbnug[layerIndex].rblaf, shift, true);
+                                    merged = m_rd.CombineDrawData(series.rbnug[layerIndex].rblaf, shift, true);
                                 }
                                 series.PutRightByDelta(layerIndex, shift);
                             }
@@ -680,7 +680,7 @@ namespace ElvaRo.WPF.Charting
                             // a single geometry.
                             if (series.rbnug[layerIndex].rblaf.Count > 1)
                             {
-                                merged = m_rd.rbers(series.rbnug[layerIndex].rblaf, false, true);
+                                merged = m_rd.CombineDrawData(series.rbnug[layerIndex].rblaf, false, true);
                                 series.rbnug[layerIndex].rblaf.Clear();
                                 if (merged != null)
                                 {
@@ -715,11 +715,11 @@ namespace ElvaRo.WPF.Charting
                         global::ElvaRo.RenderingEngine.DrawData mergedSecondary = null;
                         if (xAxis.m_enumScrollMode == XAxisScrollMode.Scrolling)
                         {
-                            mergedSecondary = m_rd.rbers(series.rbnuh, shift, true);
+                            mergedSecondary = m_rd.CombineDrawData(series.rbnuh, shift, true);
                         }
                         else
                         {
-                            mergedSecondary = m_rd.rbers(series.rbnuh, false, true);
+                            mergedSecondary = m_rd.CombineDrawData(series.rbnuh, false, true);
                         }
                         if (mergedSecondary != null)
                         {
@@ -785,7 +785,7 @@ namespace ElvaRo.WPF.Charting
                             !series.m_bLineVisible &&
                             xAxis.m_enumScrollMode == XAxisScrollMode.Scrolling)
                         {
-                            shift = xAxis.rblxx(lastValue) - previousPointOffset;
+                            shift = xAxis.ValueToCoordPx(lastValue) - previousPointOffset;
                             if (series.m_bScrollModeShiftPixelRounding)
                             {
                                 shift = rbjxz(series, shift);
@@ -804,12 +804,12 @@ namespace ElvaRo.WPF.Charting
                             // reports the held one.
                             if (series.m_pointStyle.m_enumShape == Shape.Bitmap &&
                                 (series.m_pointStyle.rbfbk < 0 ||
-                                m_rd.rbfzx(series.m_pointStyle.rbfbk)))
+                                m_rd.IsTextureDisposed(series.m_pointStyle.rbfbk)))
                             {
                                 series.m_pointStyle.rbfbk = m_rd.CreateTexture(series.m_pointStyle.rbikd, series.m_pointStyle.m_iBitmapAlphaLevel);
                             }
 
-                            global::ElvaRo.RenderingEngine.DrawData.rbiae(ref series.rbnuj);
+                            global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref series.rbnuj);
 
                             // Pixel drawing is used for Pixels, and for LotsOfPixels when the X
                             // axis does not use the default scroll mode. With the default mode,
@@ -839,11 +839,11 @@ namespace ElvaRo.WPF.Charting
                                 color1 = series.m_pointStyle.m_color1.rbhbi(highlightColor, 50);
                                 color2 = series.m_pointStyle.m_color2.rbhbi(highlightColor, 50);
                                 color3 = series.m_pointStyle.m_color3.rbhbi(highlightColor, 50);
-                                series.m_pointStyle.rbkqz.rbhbi(highlightColor, 50);
+                                series.m_pointStyle.rbkqz.CalculateGradient(highlightColor, 50);
 
                                 if (coloringTarget != default(PointColoringTarget))
                                 {
-                                    colorWork.rbkmi = highlightColor.rbhbh();
+                                    colorWork.rbkmi = highlightColor.ToArgb();
 
                                     // Above 100000 per-point colors the blend runs in parallel;
                                     // smaller arrays are blended in a plain loop.
@@ -860,12 +860,12 @@ namespace ElvaRo.WPF.Charting
                                     }
                                 }
 
-                                global::tavxn pointStyle = global::tawak.rbhub(series.m_pointStyle);
-                                pointStyle.color1 = color1.rbhbh();
-                                pointStyle.color2 = color2.rbhbh();
-                                pointStyle.color3 = color3.rbhbh();
+                                global::tavxn pointStyle = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(series.m_pointStyle);
+                                pointStyle.color1 = color1.ToArgb();
+                                pointStyle.color2 = color2.ToArgb();
+                                pointStyle.color3 = color3.ToArgb();
 
-                                m_rd.rbhmy(ref series.rbnuj, pointData, pointStyle, !series.m_bUserInteraction, drawAsPixels, colorWork.rbexc, coloringTarget);
+                                m_rd.MakeShapeListDrawData(ref series.rbnuj, pointData, pointStyle, !series.m_bUserInteraction, drawAsPixels, colorWork.rbexc, coloringTarget);
                             }
                             else
                             {
@@ -876,11 +876,11 @@ namespace ElvaRo.WPF.Charting
                                     ElvaRo.RenderingDefinitions.RectangleRD bounds;
                                     if (segment == 0)
                                     {
-                                        bounds = ElvaRo.RenderingDefinitions.RectangleRD.rbgwu(xAxis.rbqim, m_viewXY.rblup);
+                                        bounds = ElvaRo.RenderingDefinitions.RectangleRD.Intersect(xAxis.m_rectPrimaryRange, m_viewXY.rblup);
                                     }
                                     else
                                     {
-                                        bounds = ElvaRo.RenderingDefinitions.RectangleRD.rbgwu(xAxis.rbqin, m_viewXY.rblup);
+                                        bounds = ElvaRo.RenderingDefinitions.RectangleRD.Intersect(xAxis.m_rectSecondaryRange, m_viewXY.rblup);
                                     }
                                     // Bounds are widened by one pixel in each direction so points
                                     // on the far edges still fit.
@@ -888,13 +888,13 @@ namespace ElvaRo.WPF.Charting
                                     bounds.Height += 1;
                                     series.rbnux = m_rd.CoordsToOnOffPixels(pointData, segment, bounds);
 
-                                    global::tawak.rbhtj(this, ref series.rbnur);
+                                    global::ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeTexture(this, ref series.rbnur);
                                     series.rbnur = m_rd.CreateTexture(series.rbnux, series.m_pointStyle.m_color1, bounds);
                                     series.rbnuy = (int)bounds.Width;
                                 }
                                 else
                                 {
-                                    m_rd.rbhmy(ref series.rbnuj, pointData, global::tawak.rbhub(series.m_pointStyle), !series.m_bUserInteraction, drawAsPixels, colorWork.rbexc, coloringTarget);
+                                    m_rd.MakeShapeListDrawData(ref series.rbnuj, pointData, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(series.m_pointStyle), !series.m_bUserInteraction, drawAsPixels, colorWork.rbexc, coloringTarget);
                                 }
                             }
                         }
@@ -916,7 +916,7 @@ namespace ElvaRo.WPF.Charting
                         {
                             // Shift-only points move by the change in visible minimum when no line
                             // supplies the shift.
-                            shift = xAxis.rblxx(series.m_stat.VisibleXMin) - xAxis.rblxx(visibleXMin);
+                            shift = xAxis.ValueToCoordPx(series.m_stat.VisibleXMin) - xAxis.ValueToCoordPx(visibleXMin);
                             series.rbnup += shift;
                             if (series.m_bScrollModeShiftPixelRounding)
                             {
@@ -933,7 +933,7 @@ namespace ElvaRo.WPF.Charting
                     xAxis.m_enumScrollMode == XAxisScrollMode.Scrolling)
                 {
                     // The point shift is always rounded here, whatever the rounding setting.
-                    shift = xAxis.rblxx(series.rbntx) - xAxis.rblxx(visibleXMax);
+                    shift = xAxis.ValueToCoordPx(series.rbntx) - xAxis.ValueToCoordPx(visibleXMax);
                     if (pointsShifted)
                     {
                         series.rbnuq = pixelOffset;
@@ -956,16 +956,16 @@ namespace ElvaRo.WPF.Charting
                         {
                             if (shiftPointsOnly)
                             {
-                                mergedPoints = m_rd.rbrao(series.rbnuk[layerIndex].rblaf, shift);
+                                mergedPoints = m_rd.ShiftDataX(series.rbnuk[layerIndex].rblaf, shift);
                             }
                             else
                             {
-                                mergedPoints = m_rd.rbers(series.rbnuk[layerIndex].rblaf, shift, true);
+                                mergedPoints = m_rd.CombineDrawData(series.rbnuk[layerIndex].rblaf, shift, true);
                             }
                         }
                         else
                         {
-                            mergedPoints = m_rd.rbers(series.rbnuk[layerIndex].rblaf, false, true);
+                            mergedPoints = m_rd.CombineDrawData(series.rbnuk[layerIndex].rblaf, false, true);
                         }
                         if (mergedPoints != null)
                         {
@@ -981,11 +981,11 @@ namespace ElvaRo.WPF.Charting
                         global::ElvaRo.RenderingEngine.DrawData mergedSecondaryPoints = null;
                         if (xAxis.m_enumScrollMode == XAxisScrollMode.Scrolling)
                         {
-                            mergedSecondaryPoints = m_rd.rbers(series.rbnul, shift, true);
+                            mergedSecondaryPoints = m_rd.CombineDrawData(series.rbnul, shift, true);
                         }
                         else
                         {
-                            mergedSecondaryPoints = m_rd.rbers(series.rbnul, false, true);
+                            mergedSecondaryPoints = m_rd.CombineDrawData(series.rbnul, false, true);
                         }
                         if (mergedSecondaryPoints != null)
                         {
@@ -1017,15 +1017,15 @@ namespace ElvaRo.WPF.Charting
 
             // The X axis reference is taken from the view's list when it is missing and the index
             // is in range.
-            if (series.rbkqe == null && series.m_iAssignXAxisIndex >= 0)
+            if (series.m_axisX == null && series.m_iAssignXAxisIndex >= 0)
             {
                 if (series.m_iAssignXAxisIndex < (m_viewXY.m_listXAxes != null ? m_viewXY.m_listXAxes.Count : 0))
                 {
-                    series.rbkqe = m_viewXY.m_listXAxes[series.m_iAssignXAxisIndex];
+                    series.m_axisX = m_viewXY.m_listXAxes[series.m_iAssignXAxisIndex];
                 }
             }
 
-            if (!series.m_bVisible || series.rbkqe != xAxis)
+            if (!series.m_bVisible || series.m_axisX != xAxis)
             {
                 return;
             }
@@ -1044,7 +1044,7 @@ namespace ElvaRo.WPF.Charting
                 throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, global::tawgm.rbqwg(80363), false);
             }
 
-            int yAxisIndex = m_viewXY.m_listYAxes != null ? m_viewXY.m_listYAxes.IndexOf(series.rbkqf) : -1;
+            int yAxisIndex = m_viewXY.m_listYAxes != null ? m_viewXY.m_listYAxes.IndexOf(series.m_axisY) : -1;
 
             YAxesLayout yAxesLayout = YAxesLayout.Layered;
 
@@ -1065,7 +1065,7 @@ namespace ElvaRo.WPF.Charting
 
             // A set rbnuf flag from an earlier check skips the series before the flag is reset and
             // checked again.
-            if (!series.m_bVisible || series.rbkqf == null || series.rbnuf)
+            if (!series.m_bVisible || series.m_axisY == null || series.rbnuf)
             {
                 return;
             }

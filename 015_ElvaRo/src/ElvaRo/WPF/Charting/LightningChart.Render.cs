@@ -101,16 +101,16 @@ namespace ElvaRo.WPF.Charting
 			{ m_rd.InitializeXYDraw(); }
 
 
-			m_rd.rbhnr(RDE.TransformType, TransformType.Normal2D);
+			m_rd.SetRenderState(RDE.TransformType, TransformType.Normal2D);
 
 
 			this.rbjvw(rect, new RenderingDefinitions.PointFloat(0.5f, 0.5f), title.m_fill, false, RectangleRD.Empty,
 				title.m_dAngle, title.m_border.m_style, (float)title.m_border.m_dWidth,
 				title.m_border.m_color1, title.m_border.m_color2, false);
-			m_rd.rbhmr(rtd, false);
+			m_rd.DrawRotatedStringBatch(rtd, false);
 
 			// The depth buffer is turned back on because 3D rendering continues after the title.
-			m_rd.rbhnr(RDE.ZBufferEnabled, true);
+			m_rd.SetRenderState(RDE.ZBufferEnabled, true);
 
 			m_rd.PrepareFor3D(m_view3D.m_bUseFlatShading);
 		}
@@ -138,7 +138,7 @@ namespace ElvaRo.WPF.Charting
 
 			// set fade wall
 
-			if (m_rd.rbrdr())
+			if (m_rd.CurrentEffectLoaded())
 			{
 				if (fadeAway)
 				{
@@ -668,8 +668,8 @@ namespace ElvaRo.WPF.Charting
 		/// </summary>
 		private void SetSpecularEnabled(bool enabled)
 		{
-			m_rd.rbhnr(RDE.SpecularHighlight, enabled);
-			m_rd.rbhnr(RDE.EnvironmentMapping, enabled);
+			m_rd.SetRenderState(RDE.SpecularHighlight, enabled);
+			m_rd.SetRenderState(RDE.EnvironmentMapping, enabled);
 
 			rbjqi(!enabled);
 		}
@@ -700,13 +700,13 @@ namespace ElvaRo.WPF.Charting
 			m_rd.SetClipRect(rectCurrent);
 
 
-			m_rd.rbhnr(RDE.TransformType, TransformType.Normal2D);
+			m_rd.SetRenderState(RDE.TransformType, TransformType.Normal2D);
 
 
 			rbjlb();
 
 
-			m_rd.rbhnr(RDE.TransformType, TransformType.Perspective3D);
+			m_rd.SetRenderState(RDE.TransformType, TransformType.Perspective3D);
 
 			var pointLcOffset = m_viewPie3D.rbmip(rbjaj, rbjbe);
 
@@ -767,8 +767,8 @@ namespace ElvaRo.WPF.Charting
 
 		private void RenderPieSlices()
 		{
-			m_rd.rbqyg(rdt.rbgpq, m_viewPie3D.m_camera.rbmli);
-			m_rd.rbqyg(rdt.rbgpr, m_viewPie3D.m_camera.rbmll);
+			m_rd.SetTransform(rdt.rbgpq, m_viewPie3D.m_camera.rbmli);
+			m_rd.SetTransform(rdt.rbgpr, m_viewPie3D.m_camera.rbmll);
 
 			// The wireframe flag is read before drawing; when set, depth is cleared again after
 			// the edges.
@@ -845,8 +845,8 @@ namespace ElvaRo.WPF.Charting
 			listDistanceSorter.Sort(new Comparison<PieItemAssistData>(CompareBackToFront));
 
 			RDLight3DList lights = rbjqd(m_viewPie3D);
-			m_rd.rbrbr(lights, m_viewPie3D.m_camera.rbmlk);
-			m_rd.rbhnr(RDE.SpecularHighlight, true);
+			m_rd.SetLighting(lights, m_viewPie3D.m_camera.rbmlk);
+			m_rd.SetRenderState(RDE.SpecularHighlight, true);
 
 			int cSorted = listDistanceSorter.Count;
 			SharpDX.Matrix mtxSlice = m_mtxIdentity;
@@ -863,7 +863,7 @@ namespace ElvaRo.WPF.Charting
 				else
 				{ mtxSlice = m_mtxIdentity; }
 
-				m_rd.rbqyg(rdt.rbgqa, mtxSlice);
+				m_rd.SetTransform(rdt.rbgqa, mtxSlice);
 
 				RenderingEngineBase.jjbmh materialDraw = m_viewPie3D.m_material.rbmjf;
 
@@ -892,9 +892,9 @@ namespace ElvaRo.WPF.Charting
 					itemPie.rbivr = false;
 				}
 
-				m_rd.rbmko(materialDraw);
+				m_rd.SetMaterial(materialDraw);
 
-				m_rd.rbrap(assistData.rbmjj);
+				m_rd.DrawWith3DDrawData(assistData.rbmjj);
 
 				// Undo-Modification
 				materialDraw.rbihq = colorOld;
@@ -902,17 +902,17 @@ namespace ElvaRo.WPF.Charting
 
 
 			// Reset ModelView Matrix on Device
-			m_rd.rbqyg(rdt.rbgqa, m_mtxIdentity);
+			m_rd.SetTransform(rdt.rbgqa, m_mtxIdentity);
 
 
-			m_rd.rbhnr(RDE.SpecularHighlight, false);
+			m_rd.SetRenderState(RDE.SpecularHighlight, false);
 			// fill lines between sectors in black
-			m_rd.rbhnr(RDE.EdgeMaterialColor, ColorRD.Black.rbhbh());
+			m_rd.SetRenderState(RDE.EdgeMaterialColor, ColorRD.Black.ToArgb());
 
 
-			m_rd.rbmko(m_viewPie3D.rbmxs);
+			m_rd.SetMaterial(m_viewPie3D.rbmxs);
 
-			m_rd.rbrbs();
+			m_rd.DisableLights();
 
 
 			if (wireFrame)

@@ -1,5 +1,6 @@
 // The chart's views, its public view properties and BeginUpdate/EndUpdate: the programs, the custom
 // controls and the chart's own pieces call them, and no piece of 015 or 023 holds them.
+using ElvaRo.Common.InternalExtensions;
 using ElvaRo.WPF.Charting.Views.View3D;
 using ElvaRo.WPF.Charting.Views.ViewPie3D;
 using ElvaRo.WPF.Charting.Views.ViewPolar;
@@ -29,6 +30,9 @@ namespace ElvaRo.WPF.Charting
 			m_viewPolar = new ViewPolar(this);
 			m_viewSmith = new ViewSmith(this);
 			m_viewPie3D = new ViewPie3D(this);
+			m_renderOptions = new Views.RenderOptionsCommon(this);
+			m_chartOptions = new ChartOptions(this);
+			m_fillBackground = new Fill(this);
 		}
 
 		/// <summary>XY view.</summary>

@@ -180,7 +180,7 @@ namespace ElvaRo.WPF.Charting
                             bool optionAntiAliased = m_rd.GetShapeAntiAliased();
                             if (null != layerLineStyle)
                             {
-                                m_rd.SetShapeAntiAliased(LineAntialias.Normal == layerLineStyle.m_enumAntiAliasing);
+                                m_rd.EnableAntiAlias(LineAntialias.Normal == layerLineStyle.m_enumAntiAliasing);
                             }
 
                             int length = listDrawLines.Length;
@@ -195,7 +195,7 @@ namespace ElvaRo.WPF.Charting
                                     if (Map.DrawStyle.Individual == localLayer.m_lineDrawStyle)
                                     {
                                         layerLineStyle = line.m_lineStyle;
-                                        m_rd.SetShapeAntiAliased(LineAntialias.Normal == layerLineStyle.m_enumAntiAliasing);
+                                        m_rd.EnableAntiAlias(LineAntialias.Normal == layerLineStyle.m_enumAntiAliasing);
                                     }
 
                                     int pointCount = line.m_arMapPoints.Length;
@@ -206,7 +206,7 @@ namespace ElvaRo.WPF.Charting
                                 }
                             }
 
-                            m_rd.SetShapeAntiAliased(optionAntiAliased);
+                            m_rd.EnableAntiAlias(optionAntiAliased);
                         }
                     }
                 }
@@ -244,16 +244,16 @@ namespace ElvaRo.WPF.Charting
 
                 // The native bitmap is created again when it has no index yet or its resource is
                 // waiting to be disposed.
-                if (background.BitmapIndex < 0 || m_rd.IsNativeResourceDisposalPending(background.BitmapIndex))
+                if (background.BitmapIndex < 0 || m_rd.IsTextureDisposed(background.BitmapIndex))
                 {
-                    background.BitmapIndex = m_rd.CreateBitmapResource(background.Bitmap, background.m_iImageAlpha);
+                    background.BitmapIndex = m_rd.CreateTexture(background.Bitmap, background.m_iImageAlpha);
                 }
 
                 RectangleRD drawBounds = new RectangleRD();
 
                 // Longitude (x-axis) position from map view position
-                float minX = xAxis.GetLocationFromMapAxisLocation(background.m_dLongitudeMin, false, null);
-                float maxX = xAxis.GetLocationFromMapAxisLocation(background.m_dLongitudeMax, false, null);
+                float minX = xAxis.ValueToCoordPx(background.m_dLongitudeMin, false, null);
+                float maxX = xAxis.ValueToCoordPx(background.m_dLongitudeMax, false, null);
 
                 // Latitude (y-axis) position from map view position
                 float minY = map.m_yAxisLatitude.GetLocationFromMapAxisLocation(background.m_dLatitudeMin);
@@ -289,7 +289,7 @@ namespace ElvaRo.WPF.Charting
                     m_rd.SetSamplerState(0, SamplerState.MagFilter, TextureFilter.Linear);
                 }
 
-                rbizs = !m_rd.IsNativeResourceDisposalPending(background.BitmapIndex);
+                rbizs = !m_rd.IsTextureDisposed(background.BitmapIndex);
                 m_rd.DrawBitmap(background.BitmapIndex, (int)rect.Left, (int)rect.Top, (int)rect.Width, (int)rect.Height, map.m_xAxisLongitude.m_bReversed, map.m_yAxisLatitude.m_bReversed);
             }
         }
@@ -328,7 +328,7 @@ namespace ElvaRo.WPF.Charting
                     }
 
                     // Enable/disable region antialiasing
-                    m_rd.SetShapeAntiAliased(aaFill);
+                    m_rd.EnableAntiAlias(aaFill);
 
                     m_rd.SetDepthTest(rbjad, 0);
 
@@ -355,7 +355,7 @@ namespace ElvaRo.WPF.Charting
                     RectangleRD drawBounds = new RectangleRD((float)region.DrawMinX, (float)region.DrawMinY,
                         (float)(region.DrawMaxX - region.DrawMinX), (float)(region.DrawMaxY - region.DrawMinY));
 
-                    m_rd.SetShapeAntiAliased(aaFill);
+                    m_rd.EnableAntiAlias(aaFill);
 
                     // Reference to original fill style
                     ColorRD originalFillStyleColor = rbiww.m_color;
@@ -472,7 +472,7 @@ namespace ElvaRo.WPF.Charting
 
                 int countLines = region.DetailsAreaPoints.Length;
 
-                m_rd.SetShapeAntiAliased(LineAntiAliased);
+                m_rd.EnableAntiAlias(LineAntiAliased);
 
                 // The selected region's outline gets the line colour from its layer options,
                 // falling back to rbiww's colour. Each point list's own colour is put back after
@@ -543,7 +543,7 @@ namespace ElvaRo.WPF.Charting
         {
             bool optionAntiAliased = m_rd.GetShapeAntiAliased();
 
-            m_rd.SetShapeAntiAliased(false);
+            m_rd.EnableAntiAlias(false);
 
             int matrixCount = rbjej.Count;
             for (int i = 0; i < matrixCount; i++)
@@ -553,7 +553,7 @@ namespace ElvaRo.WPF.Charting
 
             if (optionAntiAliased)
             {
-                m_rd.SetShapeAntiAliased(true);
+                m_rd.EnableAntiAlias(true);
             }
 
             int iconCount = rbjee.Count;
@@ -638,7 +638,7 @@ namespace ElvaRo.WPF.Charting
                 rbixa++;
             }
 
-            m_rd.SetShapeAntiAliased(false);
+            m_rd.EnableAntiAlias(false);
         }
 
         private void DrawFill()
@@ -699,9 +699,9 @@ namespace ElvaRo.WPF.Charting
                     m_rd.SetDepthTestArea(AAArea);
                 }
 
-                if (fill.m_bitmapFill.BitmapIndex < 0 || m_rd.IsNativeResourceDisposalPending(fill.m_bitmapFill.BitmapIndex))
+                if (fill.m_bitmapFill.BitmapIndex < 0 || m_rd.IsTextureDisposed(fill.m_bitmapFill.BitmapIndex))
                 {
-                    fill.m_bitmapFill.BitmapIndex = m_rd.CreateBitmapResource(fill.m_bitmapFill.ImageData, fill.m_bitmapFill.m_iImageAlpha);
+                    fill.m_bitmapFill.BitmapIndex = m_rd.CreateTexture(fill.m_bitmapFill.ImageData, fill.m_bitmapFill.m_iImageAlpha);
                 }
 
                 RectangleRD rect = new RectangleRD((int)shape.Left, (int)shape.Top, (int)shape.Width, (int)shape.Height);
@@ -825,9 +825,9 @@ namespace ElvaRo.WPF.Charting
                         m_rd.SetDepthTestArea(AAArea);
                     }
 
-                    if (fill.m_bitmapFill.BitmapIndex < 0 || m_rd.IsNativeResourceDisposalPending(fill.m_bitmapFill.BitmapIndex))
+                    if (fill.m_bitmapFill.BitmapIndex < 0 || m_rd.IsTextureDisposed(fill.m_bitmapFill.BitmapIndex))
                     {
-                        fill.m_bitmapFill.BitmapIndex = m_rd.CreateBitmapResource(fill.m_bitmapFill.ImageData, fill.m_bitmapFill.m_iImageAlpha);
+                        fill.m_bitmapFill.BitmapIndex = m_rd.CreateTexture(fill.m_bitmapFill.ImageData, fill.m_bitmapFill.m_iImageAlpha);
                     }
 
                     if (fill.m_bitmapSmoothingFilter != BitmapSmoothingFilter.Disabled &&

@@ -51,7 +51,7 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
 
                 // Each call draws only the lines whose X axis is the given one, so this method
                 // runs once per X axis and each line is drawn on exactly one of those calls.
-                if (constantLine.rbkqe == axisX) {
+                if (constantLine.m_axisX == axisX) {
                     if (!this.m_viewXY.rblyu(constantLine)) {
                         throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, tawgm.rbqwg(68999), false);
                     }
@@ -59,7 +59,7 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
                     // Lines placed behind are drawn in the behind-series phase and the others in
                     // the later phase, so every visible line is drawn exactly once per frame.
                     if ((constantLine.m_bIsBehind && avwyiIsFirstPhase(renderPhase)) || (!constantLine.m_bIsBehind && renderPhase == tawaq.rbhvn)) {
-                        constantLine.rbkqf.GetGraphSegmentTopAndHeight(
+                        constantLine.m_axisY.GetGraphSegmentTopAndHeight(
                             out segmentTop,
                             out segmentHeight);
                         constantLine.rbnxy(ref skipLine);
@@ -68,18 +68,18 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
                             bool reversed = axisX.m_bReversed;
                             // A negative index means no scale-break segment is current, and the
                             // gap stays at -1.
-                            if (0 <= axisX.rbqiv.rbkzs) {
-                                gap = (float)axisX.rbqjd[axisX.rbqiv.rbkzs].m_dGap;
+                            if (0 <= axisX.m_activeAxisRange.ScaleBreakIndex) {
+                                gap = (float)axisX.m_listScaleBreaks[axisX.m_activeAxisRange.ScaleBreakIndex].m_dGap;
                             }
                             // Pass 0 and the other pass read their horizontal extent from
                             // different axis rectangles; every pass-dependent value below follows
                             // the same 0/other split.
-                            float left = pass == 0 ? constantLine.rbkqe.rbqim.Left : constantLine.rbkqe.rbqin.Left;
-                            float right = pass == 0 ? constantLine.rbkqe.rbqim.Right : constantLine.rbkqe.rbqin.Right;
-                            bool hasScaleBreak = axisX.rbqjp(pass);
+                            float left = pass == 0 ? constantLine.m_axisX.m_rectPrimaryRange.Left : constantLine.m_axisX.m_rectSecondaryRange.Left;
+                            float right = pass == 0 ? constantLine.m_axisX.m_rectPrimaryRange.Right : constantLine.m_axisX.m_rectSecondaryRange.Right;
+                            bool hasScaleBreak = axisX.HasScaleBreaksInRange(pass);
                             tawab linePath = null;
-                            lineY = (float)MathRoutines.rblfn(constantLine.rbkqf.rbqes(constantLine.m_dValue, segmentTop, segmentHeight));
-                            if (axisX.rbqiv != null) {
+                            lineY = (float)MathRoutines.rblfn(constantLine.m_axisY.rbqes(constantLine.m_dValue, segmentTop, segmentHeight));
+                            if (axisX.m_activeAxisRange != null) {
                                 // Under a scale break the clip extent spans segments. The edge
                                 // that was stored on the previous segment becomes one side, and
                                 // this segment's edge, widened by the gap, becomes the other. That
@@ -94,14 +94,14 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
                                         if (!constantLine.rbnbs) {
                                             right = constantLine.rbnbt;
                                         }
-                                        left = (int)(axisX.rbqiv.rbkzt.Left - gap);
+                                        left = (int)(axisX.m_activeAxisRange.DrawRectangle.Left - gap);
                                         constantLine.rbnbt = (int)left;
                                     }
                                     else {
                                         if (!constantLine.rbnbs) {
                                             left = constantLine.rbnbt;
                                         }
-                                        right = axisX.rbqiv.rbkzt.Right + gap;
+                                        right = axisX.m_activeAxisRange.DrawRectangle.Right + gap;
                                         constantLine.rbnbt = (int)right;
                                     }
                                 }
@@ -146,8 +146,8 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
                                 linePath = this.rbjfx.rbhmo(new ElvaRo.RenderingDefinitions.PointFloat[] { new ElvaRo.RenderingDefinitions.PointFloat (
                                     this.rbjex, lineY), new ElvaRo.RenderingDefinitions.PointFloat (this.rbixd - this.rbjez, lineY)
                                     }
-                                    , false, (float)(constantLine.m_lineStyle.m_dWidth + extraWidth), tawak.rbhvb(constantLine.m_lineStyle.m_enumPattern), constantLine.m_lineStyle.m_iPatternScale, (tavwa)constantLine.m_lineStyle.m_enumAntiAliasing
-                                    , constantLine.m_lineStyle.m_color.rbhbi(highlightColor, 50d).rbhbh(), constantLine.m_lineStyle.rbkpg
+                                    , false, (float)(constantLine.m_lineStyle.m_dWidth + extraWidth), ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(constantLine.m_lineStyle.m_enumPattern), constantLine.m_lineStyle.m_iPatternScale, (ElvaRo.RenderingDefinitions.LineAntialias)constantLine.m_lineStyle.m_enumAntiAliasing
+                                    , constantLine.m_lineStyle.m_color.CalculateGradient(highlightColor, 50d).rbhbh(), constantLine.m_lineStyle.rbkpg
                                     , true, false);
                             }
                             else {
@@ -155,8 +155,8 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
                                 linePath = this.rbjfx.rbhmo(new ElvaRo.RenderingDefinitions.PointFloat[] { new ElvaRo.RenderingDefinitions.PointFloat (
                                     this.rbjex, lineY), new ElvaRo.RenderingDefinitions.PointFloat (this.rbixd - this.rbjez, lineY)
                                     }
-                                    , false, (float)constantLine.m_lineStyle.m_dWidth, tawak.rbhvb(constantLine.m_lineStyle.m_enumPattern), constantLine.m_lineStyle.m_iPatternScale, (tavwa)constantLine.m_lineStyle.m_enumAntiAliasing
-                                    , constantLine.m_lineStyle.m_color.rbhbh(), constantLine.m_lineStyle.rbkpg, true, false);
+                                    , false, (float)constantLine.m_lineStyle.m_dWidth, ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(constantLine.m_lineStyle.m_enumPattern), constantLine.m_lineStyle.m_iPatternScale, (ElvaRo.RenderingDefinitions.LineAntialias)constantLine.m_lineStyle.m_enumAntiAliasing
+                                    , constantLine.m_lineStyle.m_color.ToArgb(), constantLine.m_lineStyle.rbkpg, true, false);
                             }
 
                             clipRect = graphArea;
@@ -173,7 +173,7 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
                                     RectangleRD segmentRect = new RectangleRD(clipRect.Left, segmentTop, clipRect.Width, segmentHeight);
                                     // The segment rectangle is limited to the graph area so the
                                     // line never leaves the graph.
-                                    segmentRect.rbgwu(graphArea);
+                                    segmentRect.Intersect(graphArea);
                                     drawRect = segmentRect;
                                 }
                                 else {
@@ -194,7 +194,7 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
                                 tawab clipPath = this.rbkbj(constantLine, axisX.m_dMinimum, axisX.m_dMaximum, segmentTop, segmentHeight);
                                 this.rbjfx.rbhmj(clipPath);
                                 this.rbjfx.rbhmi();
-                                global::ElvaRo.RenderingEngine.DrawData.rbgkz(clipPath);
+                                global::ElvaRo.RenderingEngine.DrawData.Dispose(clipPath);
                             }
 
                             this.rbjfx.rbhmv(drawRect);
@@ -206,7 +206,7 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
                             // be disposed here.
                             linePath.Dispose();
 
-                            global::ElvaRo.RenderingEngine.DrawData.rbiae(ref constantLine.rbnfn);
+                            global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref constantLine.rbnfn);
                         }
                     }
                 }
@@ -231,7 +231,7 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
         int stage,
         ElvaRo.RenderingDefinitions.RectangleRD result,
         ElvaRo.WPF.Charting.Annotations.AnnotationXY annotation,
-        tawdw segment = null) {
+        AxisRange segment = null) {
         // Bind the annotation, its text style and both axes before the visibility test, since that
         // test and the later layout read them.
         if (!annotation.rbqtn(this.m_viewXY))
@@ -242,10 +242,10 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
                 annotation.m_textStyle.SetNewParent(annotation);
             }
 
-            if (annotation.rbkqe == null) {
+            if (annotation.m_axisX == null) {
                 annotation.rbnxs(annotation.m_iAssignXAxisIndex);
             }
-            if (annotation.rbkqf == null) {
+            if (annotation.m_axisY == null) {
                 annotation.rbnxr(annotation.m_iAssignYAxisIndex);
             }
 
@@ -261,7 +261,7 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
                     annotation.rbmkd(segment, pass, true);
                 }
                 else {
-                    annotation.rbnre(segment.rbgqo, segment.rbgqp, pass);
+                    annotation.rbnre(segment.Minimum, segment.Maximum, pass);
                 }
             }
             else {
@@ -273,12 +273,12 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
             ElvaRo.WPF.Charting.Axes.AxisX axisX = null;
             bool clipOnScaleBreak = false;
             XAxisScrollMode scrollMode = XAxisScrollMode.None;
-            if (annotation.rbkqe != null) {
-                axisX = annotation.rbkqe;
+            if (annotation.m_axisX != null) {
+                axisX = annotation.m_axisX;
                 scrollMode = axisX.m_enumScrollMode;
                 // Clipping at scale breaks applies only in pass 0 and only when the axis does not
                 // scroll. In every other case the annotation is drawn across breaks.
-                clipOnScaleBreak = axisX.rbqjp(pass) && annotation.m_bClipOnScaleBreak && (pass == 0 && annotation.rbkqe.m_enumScrollMode == XAxisScrollMode.None);
+                clipOnScaleBreak = axisX.HasScaleBreaksInRange(pass) && annotation.m_bClipOnScaleBreak && (pass == 0 && annotation.m_axisX.m_enumScrollMode == XAxisScrollMode.None);
             }
 
             ElvaRo.RenderingDefinitions.RectangleRD textArea = new ElvaRo.RenderingDefinitions.RectangleRD(0, 0, this.rbixd, this.rbixc);
@@ -292,7 +292,7 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
                     if (!clipOnScaleBreak) {
                         if (annotation.m_bLimitInsideGraphMargins)
                         {
-                            textArea = axisX.rbqim;
+                            textArea = axisX.m_rectPrimaryRange;
                             // Limit the background drawing area to current axis' margins
                             backgroundArea = textArea;
                             limitedToAxis = true;
@@ -566,7 +566,7 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
                         if (annotation.m_bLayerGrouping) {
                             textItem = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(annotation, null, rowText, shadowPosition, 
                             font, annotation.m_textStyle.m_color, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, annotation.m_dAngle, ref shadowRect);
-                            textItem.rbgxj = textZoomCenter;
+                            textItem.m_pnAnchor = textZoomCenter;
                             annotation.rbqsb.Add(textItem);
                         }
                         else {
@@ -587,7 +587,7 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
                                 // colour rather than the contrast colour.
                                 textItem = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(annotation, null, rowText, contrastPosition, 
                                 font, annotation.m_textStyle.m_color, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, annotation.m_dAngle, ref contrastRect);
-                                textItem.rbgxj = textZoomCenter;
+                                textItem.m_pnAnchor = textZoomCenter;
                                 annotation.rbqsb.Add(textItem);
                             }
                             else {
@@ -626,7 +626,7 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
                     if (annotation.m_bLayerGrouping) {
                         textItem = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(annotation, null, rowText, rowPosition, font, 
                         annotation.m_textStyle.m_color, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, annotation.m_dAngle, ref rowRect);
-                        textItem.rbgxj = textZoomCenter;
+                        textItem.m_pnAnchor = textZoomCenter;
                         annotation.rbqsb.Add(textItem);
                     }
                     else {
@@ -640,7 +640,7 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
     /// <summary>
     ///     Renders the major grid of the given X axis.
     /// </summary>
-    private void RenderXAxisMajorGrid(ElvaRo.WPF.Charting.Axes.AxisX axisX, int pass, int stage, double minimum, double maximum, int level, tawdw segment) {
+    private void RenderXAxisMajorGrid(ElvaRo.WPF.Charting.Axes.AxisX axisX, int pass, int stage, double minimum, double maximum, int level, AxisRange segment) {
         if (axisX.m_majorGrid == null || !axisX.m_majorGrid.m_bVisible) {
             return;
         }
@@ -655,7 +655,7 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
     /// <summary>
     ///     Renders the gap of a scale break on the given X axis.
     /// </summary>
-    private void RenderScaleBreakGap(ElvaRo.WPF.Charting.Axes.AxisX axisX, tawdw segment, ElvaRo.WPF.Charting.Axes.ScaleBreak scaleBreak) {
+    private void RenderScaleBreakGap(ElvaRo.WPF.Charting.Axes.AxisX axisX, AxisRange segment, ElvaRo.WPF.Charting.Axes.ScaleBreak scaleBreak) {
         float top = this.m_viewXY.rbluo.Y;
         float bottom = this.m_viewXY.rbluo.Bottom;
         float gapLeft = 0;
@@ -667,22 +667,22 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
         if (segment == null) {
             if (axisX.m_bReversed) {
                 gapRight = m_viewXY.rbluo.Right - 1;
-                gapWidth = (float)(gapRight - axisX.rblxx(scaleBreak.m_dEnd, false, null));
+                gapWidth = (float)(gapRight - axisX.ValueToCoordPx(scaleBreak.m_dEnd, false, null));
                 gapLeft = gapRight - gapWidth;
             }
             else {
                 gapLeft = m_viewXY.rbluo.X;
-                gapWidth = (float)(axisX.rblxx(scaleBreak.m_dEnd, false, null) - gapLeft);
+                gapWidth = (float)(axisX.ValueToCoordPx(scaleBreak.m_dEnd, false, null) - gapLeft);
                 gapRight = gapLeft + gapWidth;
             }
         }
         else {
             if (axisX.m_bReversed) {
-                gapLeft = segment.rbkzt.Left - gapWidth;
-                gapRight = segment.rbkzt.Left;
+                gapLeft = segment.DrawRectangle.Left - gapWidth;
+                gapRight = segment.DrawRectangle.Left;
             }
             else {
-                gapLeft = segment.rbkzt.Right;
+                gapLeft = segment.DrawRectangle.Right;
                 // In the forward direction the gap is one pixel narrower so it does not overlap
                 // the next segment's first pixel.
                 gapWidth--;
@@ -731,7 +731,7 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
                 }
                 lineY += lineSpacing;
             }
-            tawab linesPath = this.rbjfx.rbhmo(linePoints, true, (float)scaleBreak.m_lineStyle.m_dWidth, tawak.rbhvb(scaleBreak.m_lineStyle.m_enumPattern), scaleBreak.m_lineStyle.m_iPatternScale, (tavwa)scaleBreak.m_lineStyle.m_enumAntiAliasing, scaleBreak.m_lineStyle.rbkpf, scaleBreak.m_lineStyle.rbkpg, false, false);
+            tawab linesPath = this.rbjfx.rbhmo(linePoints, true, (float)scaleBreak.m_lineStyle.m_dWidth, ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(scaleBreak.m_lineStyle.m_enumPattern), scaleBreak.m_lineStyle.m_iPatternScale, (ElvaRo.RenderingDefinitions.LineAntialias)scaleBreak.m_lineStyle.m_enumAntiAliasing, scaleBreak.m_lineStyle.rbkpf, scaleBreak.m_lineStyle.rbkpg, false, false);
             // The clip is limited to the graph area. If the gap lies fully outside it, nothing is
             // drawn.
             if (m_viewXY.rbluo.Right < gapRight) {
@@ -754,7 +754,7 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
             // Styles other than None are reported as an information message instead of being
             // drawn.
             if (scaleBreak.m_style != AxisRangeGapStyle.None) {
-                this.rbikp(MessageSeverity.Information, MessageType.InvalidPropertySetting, this, string.Format(tawgm.rbqwg(68933), scaleBreak.m_style), "", false, null);
+                this.OnChartMessage(MessageSeverity.Information, MessageType.InvalidPropertySetting, this, string.Format(tawgm.rbqwg(68933), scaleBreak.m_style), "", false, null);
             }
             break;
         }

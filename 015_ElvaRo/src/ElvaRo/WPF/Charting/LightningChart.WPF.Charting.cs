@@ -54,8 +54,8 @@ namespace ElvaRo.WPF.Charting
 			}
 
 			// Check background color
-			this.m_rd.rbhnr(global::tavuz.rbglh, global::tavvj.rbgqw);
-			this.m_rd.rbhnr(global::tavuz.rbglj, global::tawak.rbhtu(ShadeMode.Gouraud));
+			this.m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.ZEnable, global::ElvaRo.RenderingDefinitions.ZBufferType.DontUseZBuffer);
+			this.m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.ShadeMode, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToEngineShadeMode(ShadeMode.Gouraud));
 			RectangleRD rctBakViewport = RectangleRD.Empty;
 			this.m_rd.SetClipRect(rctBakViewport);
 			this.rbjlb();
@@ -69,7 +69,7 @@ namespace ElvaRo.WPF.Charting
 			m_rd.SetMargins(m_view3D.m_iMarginLeft, m_view3D.m_iMarginTop, m_view3D.m_iMarginRight, m_view3D.m_iMarginBottom);
 
 			// Apply scene color
-			this.m_rd.rbhnr(global::tavuz.rbglh, global::tavvj.rbgqx);
+			this.m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.ZEnable, global::ElvaRo.RenderingDefinitions.ZBufferType.UseZBuffer);
 			RectangleRD rctScene = m_view3D.rblof;
 			rctBakViewport = this.m_rd.SetViewPort(rctScene);
 			this.m_rd.SetClipRect(rctScene);
@@ -169,7 +169,7 @@ namespace ElvaRo.WPF.Charting
 				this.m_rd.CurrentEffectSet(this.m_rd.LoadEffect(global::ElvaRo.RenderingDefinitions.EffectFlags.BasicEffect, new int[] {iPalettedRenderablesCount, iDirectionalLightCount, iPointLightCount, iLaserLightCount}));
 				// Effect parameters are pushed only when the renderer reports a parameter change,
 				// so skipping this block on an unchanged frame leaves the previous values bound.
-				if (this.m_rd.rbrdr()) // Do it only if there has been change in parameters.
+				if (this.m_rd.CurrentEffectLoaded()) // Do it only if there has been change in parameters.
 				{
 					this.m_rd.CurrentEffectSetTechnique(global::tawgm.rbqwg(59692));
 					this.m_rd.CurrentEffectSetValue(global::tawgm.rbqwg(59597), m_view3D.m_camera.rbmls);
@@ -191,29 +191,29 @@ namespace ElvaRo.WPF.Charting
 				this.m_rd.CurrentEffectSet(null);
 			}
 
-			this.m_rd.rbhnr(global::tavuz.rbgnu, global::tavvh.rbgql);
-			this.m_rd.rbhnr(global::tavuz.rbgpc, global::tavvh.rbgql);
+			this.m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.BlendOperation, global::ElvaRo.RenderingDefinitions.BlendOperation.Add);
+			this.m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.BlendOperationAlpha, global::ElvaRo.RenderingDefinitions.BlendOperation.Add);
 
 			// Initial check that no cull flags are in place
-			this.m_rd.rbhnr(global::tavuz.rbgln, global::tavvf.rbged);
-			this.m_rd.rbhnr(global::tavuz.rbgpa, global::tavvf.rbged);
-			this.m_rd.rbhnr(global::tavuz.rbglo, global::tavvf.rbgeh);
-			this.m_rd.rbhnr(global::tavuz.rbgpb, global::tavvf.rbgeh);
+			this.m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.SourceBlend, global::tavvf.rbged);
+			this.m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.SourceBlendAlpha, global::tavvf.rbged);
+			this.m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.DestinationBlend, global::tavvf.rbgeh);
+			this.m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.DestinationBlendAlpha, global::tavvf.rbgeh);
 
 			// Apply default normal transforms
-			this.m_rd.rbhnr(global::tavuz.rbglu, true);
+			this.m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.AlphaBlendEnable, true);
 
 			// Apply camera matrices
-			this.m_rd.rbqyg(global::tavve.rbgpq, m_view3D.m_camera.rbmli);
-			this.m_rd.rbqyg(global::tavve.rbgpr, m_view3D.m_camera.rbmll);
+			this.m_rd.SetTransform(global::ElvaRo.RenderingDefinitions.TransformState.View, m_view3D.m_camera.rbmli);
+			this.m_rd.SetTransform(global::ElvaRo.RenderingDefinitions.TransformState.Projection, m_view3D.m_camera.rbmll);
 
 			this.rbjqm();
 
 			List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> listTempPointLineLegendsGLOES;
 			this.rbjqp(out listTempPointLineLegendsGLOES);
 
-			this.m_rd.rbhnr(global::tavuz.rbgln, global::tavvf.rbgeg);
-			this.m_rd.rbhnr(global::tavuz.rbglo, global::tavvf.rbgeh);
+			this.m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.SourceBlend, global::tavvf.rbgeg);
+			this.m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.DestinationBlend, global::tavvf.rbgeh);
 
 			// Check the surrounding boundaries
 			if (m_view3D.rbmym)
@@ -300,7 +300,7 @@ namespace ElvaRo.WPF.Charting
 			}
 			
 
-			this.m_rd.rbhnr(global::tavuz.rbgmu, true);
+			this.m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.Lighting, true);
 			this.rbjqn(false);
 
 			if (rbjdq)
@@ -318,15 +318,15 @@ namespace ElvaRo.WPF.Charting
 				// The bit mask 0b111111 (63) turns on exactly the six planes set above, indexes 0
 				// through 5. Adding a plane without widening this mask leaves it inactive.
 				int iEnabledClipPlaneFlags = (1 << 0) | (1 << 1) | (1 << 2) | (1 << 3) | (1 << 4) | (1 << 5);
-				this.m_rd.rbhnr(global::tavuz.rbgne, iEnabledClipPlaneFlags);
+				this.m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.ClipPlaneEnable, iEnabledClipPlaneFlags);
 			}
 			else
 			{
-				this.m_rd.rbhnr(global::tavuz.rbgne, 0);
+				this.m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.ClipPlaneEnable, 0);
 			}
 
 			List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> listTempPointLineLabels_MMOES = null;
-			this.m_rd.rbhnr(global::tavuz.rbgmu, true);
+			this.m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.Lighting, true);
 			this.rbjrj();
 			// Feature slot 10 gates mesh models, series rendering and point-line draw modes
 			// together.
@@ -340,12 +340,12 @@ namespace ElvaRo.WPF.Charting
 				this.RenderSeries(out listTempPointLineLabels_MMOES, iPalettedRenderablesCount, iDirectionalLightCount, iPointLightCount);
 
 				this.rbjrq(MeshModelRenderingOrder.AfterSeries);
-				this.m_rd.rbhnr(global::tavuz.rbglh, global::tavvj.rbgqx);
+				this.m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.ZEnable, global::ElvaRo.RenderingDefinitions.ZBufferType.UseZBuffer);
 			}
 
 			// These three colors are set after series rendering only when parameters changed, for
 			// the passes that follow.
-			if (this.m_rd.rbrdr())
+			if (this.m_rd.CurrentEffectLoaded())
 			{
 				this.m_rd.CurrentEffectSetValue(global::tawgm.rbqwg(59531), new global::SharpDX.Mathematics.Interop.RawColor4(1f, 1f, 1f, 1f));
 				this.m_rd.CurrentEffectSetValue(global::tawgm.rbqwg(59576), new global::SharpDX.Mathematics.Interop.RawColor4(0f, 0f, 0f, 1f));
@@ -359,7 +359,7 @@ namespace ElvaRo.WPF.Charting
 			this.m_rd.SetViewAndProjectionMatrix(m_view3D.m_camera.rbmls);
 			if (_featureNumbers[10] > 0)
 			{
-				this.m_rd.rbhnr(global::tavuz.rbgmu, true);
+				this.m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.Lighting, true);
 				this.rbjqc();
 				this.rbjqe();
 			}
@@ -367,15 +367,15 @@ namespace ElvaRo.WPF.Charting
 			// draw modes that follow are not cut at the axis ranges.
 			if (rbjdq)
 			{
-				this.m_rd.rbhnr(global::tavuz.rbgne, 0);
+				this.m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.ClipPlaneEnable, 0);
 			}
-			this.m_rd.rbhnr(global::tavuz.rbgmu, true);
+			this.m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.Lighting, true);
 			this.rbjqn(true);
 			if (_featureNumbers[10] > 0)
 			{
 				this.RenderPointLineDrawModes();
 			}
-			this.m_rd.rbhnr(global::tavuz.rbglh, global::tavvj.rbgqw);
+			this.m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.ZEnable, global::ElvaRo.RenderingDefinitions.ZBufferType.DontUseZBuffer);
 
 			// Reset viewports
 			this.m_rd.SetViewPort(rctBakViewport);
@@ -396,7 +396,7 @@ namespace ElvaRo.WPF.Charting
 			#region Draw Point-Line series 3D Marker and Line Legends
 			m_view3D.rblpu();
 
-			this.m_rd.rbhnr(global::tavuz.rbglp, global::tavvb.rbgph);
+			this.m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.CullMode, global::ElvaRo.RenderingDefinitions.Cull.Counterclockwise);
 			// Feature slot 17 gates the legend pass.
 			if (_featureNumbers[17] > 0)
 			{
@@ -415,7 +415,7 @@ namespace ElvaRo.WPF.Charting
 			this.rbjrj();
 			#endregion
 
-			this.m_rd.rbhnr(global::tavuz.rbglh, false);
+			this.m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.ZEnable, false);
 
 			this.m_rd.InitializeXYDraw();
 
@@ -427,7 +427,7 @@ namespace ElvaRo.WPF.Charting
 
 			#region Draw Data Cursor
 			// Draw Data Cursor
-			if (this.m_rd != null && this.m_rd.rbqxi() && this.m_view3D != null && rbjdj)
+			if (this.m_rd != null && this.m_rd.IsValidDevice() && this.m_view3D != null && rbjdj)
 			{
 				ElvaRo.RenderingDefinitions.PointFloat ptCPosition = new ElvaRo.RenderingDefinitions.PointFloat((float)rbizo.X, (float)rbizo.Y);
 				m_view3D.m_dataCursor.rbpjx(0, iDirectionalLightCount, iPointLightCount);
@@ -492,9 +492,9 @@ namespace ElvaRo.WPF.Charting
 		private void RenderOrientationArrows()
 		{
 			#region Get Camera matrices
-			this.m_rd.rbqyg(global::tavve.rbgpq, m_view3D.m_camera.rbmli);
+			this.m_rd.SetTransform(global::ElvaRo.RenderingDefinitions.TransformState.View, m_view3D.m_camera.rbmli);
 			SharpDX.Matrix orientBak = m_view3D.m_camera.rbmll;
-			this.m_rd.rbqyg(global::tavve.rbgpr, m_view3D.m_camera.rbmlm);
+			this.m_rd.SetTransform(global::ElvaRo.RenderingDefinitions.TransformState.Projection, m_view3D.m_camera.rbmlm);
 			SharpDX.Matrix projBak = m_view3D.m_camera.rbmls;
 			// The arrow pass temporarily swaps the camera projection. It is restored at the end of
 			// this method, so an early return in between would leave the wrong projection in
@@ -519,9 +519,9 @@ namespace ElvaRo.WPF.Charting
 
 			#region Lighting
 			RDLight3DList lightList = rbjqd(rbiwc);
-			this.m_rd.rbrbr(lightList, rbiwc.m_camera.rbmlk);
+			this.m_rd.SetLighting(lightList, rbiwc.m_camera.rbmlk);
 			this.rbjsc(false);
-			this.m_rd.rbhnr(global::tavuz.rbglh, true);
+			this.m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.ZEnable, true);
 			#endregion
 
 			#region Fit arrow size to screen
@@ -566,9 +566,9 @@ namespace ElvaRo.WPF.Charting
 			Vector3[] dvYCone = new Vector3[2] { tip, tip + new Vector3(0, arrowLength, 0) };
 			Vector3[] dvZCone = new Vector3[2] { tip, tip + new Vector3(0, 0, arrowLength) };
 
-			arrowX = this.m_rd.rbqyx(dvXCone, true, arrowWidth, global::tavwb.rbejn, global::tavvz.rbgsl, 1, global::tavwa.rbfla, m_view3D.m_orientationArrowsOptions.rbmqa, tavwd.rbgtu);
-			arrowY = this.m_rd.rbqyx(dvYCone, true, arrowWidth, global::tavwb.rbejn, global::tavvz.rbgsl, 1, global::tavwa.rbfla, m_view3D.m_orientationArrowsOptions.rbmqb, tavwd.rbgtu);
-			arrowZ = this.m_rd.rbqyx(dvZCone, true, arrowWidth, global::tavwb.rbejn, global::tavvz.rbgsl, 1, global::tavwa.rbfla, m_view3D.m_orientationArrowsOptions.rbmqc, tavwd.rbgtu);
+			arrowX = this.m_rd.MakeLineDrawData3D(dvXCone, true, arrowWidth, global::ElvaRo.RenderingDefinitions.LineOptimization.Normal, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, global::ElvaRo.RenderingDefinitions.LineAntialias.None, m_view3D.m_orientationArrowsOptions.rbmqa, ElvaRo.RenderingDefinitions.LineJointMitering.Mitered);
+			arrowY = this.m_rd.MakeLineDrawData3D(dvYCone, true, arrowWidth, global::ElvaRo.RenderingDefinitions.LineOptimization.Normal, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, global::ElvaRo.RenderingDefinitions.LineAntialias.None, m_view3D.m_orientationArrowsOptions.rbmqb, ElvaRo.RenderingDefinitions.LineJointMitering.Mitered);
+			arrowZ = this.m_rd.MakeLineDrawData3D(dvZCone, true, arrowWidth, global::ElvaRo.RenderingDefinitions.LineOptimization.Normal, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, global::ElvaRo.RenderingDefinitions.LineAntialias.None, m_view3D.m_orientationArrowsOptions.rbmqc, ElvaRo.RenderingDefinitions.LineJointMitering.Mitered);
 			#endregion
 			#region Arrowheads
 			// Cone heads point up +Y by default. Rotating by -90 degrees about Z aligns the head
@@ -577,39 +577,39 @@ namespace ElvaRo.WPF.Charting
 			SharpDX.Matrix XT = SharpDX.Matrix.RotationZ(-(float)Math.PI / 2) * SharpDX.Matrix.Translation(dvXCone[1]);
 			// Each head is three times the shaft width and one fifth of the shaft length, built
 			// with 20 segments.
-			headX = this.m_rd.rbqzf(arrowWidth * 3, arrowLength / 5.0F, 20, XT, m_view3D.m_orientationArrowsOptions.rbmqa);
+			headX = this.m_rd.MakeConeDrawData3D(arrowWidth * 3, arrowLength / 5.0F, 20, XT, m_view3D.m_orientationArrowsOptions.rbmqa);
 			SharpDX.Matrix YT = SharpDX.Matrix.Translation(dvYCone[1]);
-			headY = this.m_rd.rbqzf(arrowWidth * 3, arrowLength / 5.0F, 20, YT, m_view3D.m_orientationArrowsOptions.rbmqb);
+			headY = this.m_rd.MakeConeDrawData3D(arrowWidth * 3, arrowLength / 5.0F, 20, YT, m_view3D.m_orientationArrowsOptions.rbmqb);
 			SharpDX.Matrix ZT = SharpDX.Matrix.RotationX((float)Math.PI / 2) * SharpDX.Matrix.Translation(dvZCone[1]);
-			headZ = this.m_rd.rbqzf(arrowWidth * 3, arrowLength / 5.0F, 20, ZT, m_view3D.m_orientationArrowsOptions.rbmqc);
+			headZ = this.m_rd.MakeConeDrawData3D(arrowWidth * 3, arrowLength / 5.0F, 20, ZT, m_view3D.m_orientationArrowsOptions.rbmqc);
 			#endregion
 
-			this.m_rd.rbrap(arrowX);
-			this.m_rd.rbrap(arrowY);
-			this.m_rd.rbrap(arrowZ);
+			this.m_rd.DrawWith3DDrawData(arrowX);
+			this.m_rd.DrawWith3DDrawData(arrowY);
+			this.m_rd.DrawWith3DDrawData(arrowZ);
 
-			this.m_rd.rbrap(headX);
-			this.m_rd.rbrap(headY);
-			this.m_rd.rbrap(headZ);
+			this.m_rd.DrawWith3DDrawData(headX);
+			this.m_rd.DrawWith3DDrawData(headY);
+			this.m_rd.DrawWith3DDrawData(headZ);
 
 			// The renderables are released only after all six draw calls.
-			global::ElvaRo.RenderingEngine.DrawData.rbiae(ref arrowX);
-			global::ElvaRo.RenderingEngine.DrawData.rbiae(ref arrowY);
-			global::ElvaRo.RenderingEngine.DrawData.rbiae(ref arrowZ);
+			global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref arrowX);
+			global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref arrowY);
+			global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref arrowZ);
 
-			global::ElvaRo.RenderingEngine.DrawData.rbiae(ref headX);
-			global::ElvaRo.RenderingEngine.DrawData.rbiae(ref headY);
-			global::ElvaRo.RenderingEngine.DrawData.rbiae(ref headZ);
+			global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref headX);
+			global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref headY);
+			global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref headZ);
 
-			this.m_rd.rbrbs();
+			this.m_rd.DisableLights();
 			#endregion
 
 			#region Restore Camera matrices
-			this.m_rd.rbqyg(global::tavve.rbgpr, orientBak);
+			this.m_rd.SetTransform(global::ElvaRo.RenderingDefinitions.TransformState.Projection, orientBak);
 			m_view3D.m_camera.rbmls = projBak;
 			#endregion
 
-			this.m_rd.rbhnr(global::tavuz.rbglh, false);
+			this.m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.ZEnable, false);
 		}
 
 		/// <summary>
@@ -625,34 +625,34 @@ namespace ElvaRo.WPF.Charting
 				if (m_view3D.rbmrl != null)
 				{
 					RDLight3DList lightList = rbjqd(m_view3D);
-					this.m_rd.rbrbr(lightList, m_view3D.m_camera.rbmlk);
+					this.m_rd.SetLighting(lightList, m_view3D.m_camera.rbmlk);
 
-					this.m_rd.rbqyg(global::tavve.rbgpq, m_view3D.m_camera.rbmli);
-					this.m_rd.rbqyg(global::tavve.rbgpr, m_view3D.m_camera.rbmll);
-					this.m_rd.rbqyg(global::tavve.rbgqa, SharpDX.Matrix.Identity);
+					this.m_rd.SetTransform(global::ElvaRo.RenderingDefinitions.TransformState.View, m_view3D.m_camera.rbmli);
+					this.m_rd.SetTransform(global::ElvaRo.RenderingDefinitions.TransformState.Projection, m_view3D.m_camera.rbmll);
+					this.m_rd.SetTransform(global::ElvaRo.RenderingDefinitions.TransformState.World, SharpDX.Matrix.Identity);
 
-					this.m_rd.rbhnr(global::tavuz.rbglw, true);
-					this.m_rd.rbhnr(global::tavuz.rbglp, global::tavvb.rbfla);
+					this.m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.SpecularEnable, true);
+					this.m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.CullMode, global::ElvaRo.RenderingDefinitions.Cull.None);
 					ElvaRo.RenderingEngine.RenderingEngineBase.jjbmh flhVertexBinaryDefLayer = default(ElvaRo.RenderingEngine.RenderingEngineBase.jjbmh);
 					flhVertexBinaryDefLayer.rbgzr = m_view3D.m_zoomPanOptions.rbnac;
-					this.m_rd.rbmko(flhVertexBinaryDefLayer);
+					this.m_rd.SetMaterial(flhVertexBinaryDefLayer);
 
 					// The fill renderable is drawn only when the fill color's alpha is nonzero.
 					// The outline renderable is always drawn.
 					if ((int)m_view3D.m_zoomPanOptions.rbnac.A > 0)
 					{
-						this.m_rd.rbrap(m_view3D.rbmrl);
+						this.m_rd.DrawWith3DDrawData(m_view3D.rbmrl);
 					}
 
-					this.m_rd.rbrap(m_view3D.rbmrm);
+					this.m_rd.DrawWith3DDrawData(m_view3D.rbmrm);
 
-					this.m_rd.rbhnr(global::tavuz.rbglw, false);
+					this.m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.SpecularEnable, false);
 
-					this.m_rd.rbhnr(global::tavuz.rbehs, ElvaRo.RenderingDefinitions.ColorRD.Black.rbhbh());
+					this.m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.rbehs, ElvaRo.RenderingDefinitions.ColorRD.Black.ToArgb());
 
-					this.m_rd.rbmko(m_view3D.rbmxs);
-					this.m_rd.rbrbs();
-					this.m_rd.rbhnr(global::tavuz.rbglp, global::tavvb.rbgph);
+					this.m_rd.SetMaterial(m_view3D.rbmxs);
+					this.m_rd.DisableLights();
+					this.m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.CullMode, global::ElvaRo.RenderingDefinitions.Cull.Counterclockwise);
 				}
 			}
 		}
@@ -672,10 +672,10 @@ namespace ElvaRo.WPF.Charting
 			vertices[4] = new Vector3(0F, 0F, 0F);
 			vertices[5] = (Vector3)(direction * fLength);
 
-			global::ElvaRo.RenderingEngine.DrawData lineRenderable = m_rd.rbqyx(vertices, true, 1.0f, global::tavwb.rbfjx, global::tavvz.rbgsl, 1, global::tavwa.rbfla, color, tavwd.rbgtu);
+			global::ElvaRo.RenderingEngine.DrawData lineRenderable = m_rd.MakeLineDrawData3D(vertices, true, 1.0f, global::ElvaRo.RenderingDefinitions.LineOptimization.rbfjx, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, global::ElvaRo.RenderingDefinitions.LineAntialias.None, color, ElvaRo.RenderingDefinitions.LineJointMitering.Mitered);
 
-			this.m_rd.rbhme(lineRenderable);
-			global::ElvaRo.RenderingEngine.DrawData.rbgkz(lineRenderable);
+			this.m_rd.DrawWithDrawData(lineRenderable);
+			global::ElvaRo.RenderingEngine.DrawData.Dispose(lineRenderable);
 		}
 		#endregion 3D Render
 	}

@@ -62,11 +62,11 @@ namespace ElvaRo.WPF.Charting
     // rbhtj so that the check on the next line creates a new one at the current size.
     if (0 <= this.rbiyb && !this.m_rd.TextureSizeMatch(
      this.rbiyb, texW, texH))
-     global::tawak.rbhtj(
+     global::ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeTexture(
       this, ref this.rbiyb);
     if (this.rbiyb < 0)
      this.rbiyb = this.m_rd.CreateRenderTargetTexture(texW, texH);
-    this.m_rd.rbgaf(0, ref this.rbiyb, /*clearColor*/false);
+    this.m_rd.SetRenderTarget(0, ref this.rbiyb, /*clearColor*/false);
     //Graph background
     ElvaRo.RenderingDefinitions.RectangleRD viewXYBackground;
     if (null != this.m_viewXY.m_fillGraph)
@@ -86,17 +86,17 @@ namespace ElvaRo.WPF.Charting
     // Mode 1 clips to rbqin and every other mode clips to rbqim. Only modes 0 and 1 can reach this
     // point.
     if (mode == 1)
-     this.m_rd.SetClipRect(axisX.rbqin);
+     this.m_rd.SetClipRect(axisX.m_rectSecondaryRange);
     else
-     this.m_rd.SetClipRect(axisX.rbqim);
+     this.m_rd.SetClipRect(axisX.m_rectPrimaryRange);
     //Render blur effect
     this.m_rd.CurrentEffectSet(this.m_rd.LoadEffect(ElvaRo.RenderingDefinitions.EffectFlags.BlurEffect, null));
     // If the blur effect could not be set up, the method returns while the offscreen target is
     // still bound, and it skips the rbhnn(false) reset at the end.
-    if (!this.m_rd.rbrdr())
+    if (!this.m_rd.CurrentEffectLoaded())
      return;
     //Go back to rendertarget bitmap width and height
-    this.m_rd.rbgaf(0, ref renderTarget, /*clearColor*/true);
+    this.m_rd.SetRenderTarget(0, ref renderTarget, /*clearColor*/true);
     // Once renderTarget has been handed back to the renderer it is set to -1 so the index is not
     // reused or treated as still owned here.
     renderTarget = -1;//mark as not used
@@ -143,7 +143,7 @@ namespace ElvaRo.WPF.Charting
    for (int i = 0; i < n; i++)
    {
     string i2 = i.ToString();
-    float maxValF = axisY.rblxx(palette.rblhf[i].m_dMaxValue);
+    float maxValF = axisY.ValueToCoordPx(palette.rblhf[i].m_dMaxValue);
     // Each step i gets its own maximum-value parameter and its own colour parameter, and both
     // names are built from the step index. The step count is written last.
     string paramName = global_tawgm.rbqwg(80816) + i2 + global_tawgm.rbqwg(80724);
@@ -235,9 +235,9 @@ namespace ElvaRo.WPF.Charting
   {
    ElvaRo.RenderingDefinitions.RectangleRD axisXRect;
    if (mode == 0)
-    axisXRect = axisX.rbqim;
+    axisXRect = axisX.m_rectPrimaryRange;
    else
-    axisXRect = axisX.rbqin;
+    axisXRect = axisX.m_rectSecondaryRange;
    //Determine can colour palettes be used
    int maxEntryCount = 0;
    bool bUseAnyPalette = false;
@@ -258,7 +258,7 @@ namespace ElvaRo.WPF.Charting
    {
     this.m_rd.CurrentEffectSet(this.m_rd.LoadEffect(ElvaRo.RenderingDefinitions.EffectFlags.MultiColorLineEffect, new int[] { maxEntryCount }));
     // If the multi-colour effect cannot be prepared, no series is drawn at all.
-    if (!this.m_rd.rbrdr())  return;
+    if (!this.m_rd.CurrentEffectLoaded())  return;
     this.m_rd.CurrentEffectSetTechnique(global_tawgm.rbqwg(80737));
    }
    YAxesLayout yAxesLayout = YAxesLayout.Layered;
@@ -266,7 +266,7 @@ namespace ElvaRo.WPF.Charting
     yAxesLayout = this.m_viewXY.m_axisLayout.m_YAxesLayout;
    // This toggles the anti-aliasing state from its current value. Each series then sets it again
    // from its own line style.
-   this.m_rd.EnableAntiAlias(!this.m_rd.rbhnm());
+   this.m_rd.EnableAntiAlias(!this.m_rd.AntiAliasActive());
    for (int i = 0; i < seriesList.Count; i++)//each series
    {
     PointLineSeriesBase pls = seriesList[i];
@@ -281,7 +281,7 @@ namespace ElvaRo.WPF.Charting
      throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, global_tawgm.rbqwg(80656), false);
     if (!m_viewXY.rblyu(pls))
      throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, global_tawgm.rbqwg(80594), false);
-    ElvaRo.WPF.Charting.Axes.AxisY axisY = pls.rbkqf;
+    ElvaRo.WPF.Charting.Axes.AxisY axisY = pls.m_axisY;
     if (axisY == null)
     {
      int count = m_viewXY.m_listYAxes != null ? m_viewXY.m_listYAxes.Count : 0;
@@ -291,7 +291,7 @@ namespace ElvaRo.WPF.Charting
       continue;
      axisY = m_viewXY.m_listYAxes[pls.m_iAssignYAxisIndex];
     }
-    if (pls.rbkqe != null && !pls.rbnuf)
+    if (pls.m_axisX != null && !pls.rbnuf)
     {
      // bUseAnyPalette is recalculated for each series, so the begin and end calls for the effect
      // below always pair up within the same series.
@@ -318,29 +318,29 @@ namespace ElvaRo.WPF.Charting
        tmpRect = new ElvaRo.RenderingDefinitions.RectangleRD(m_viewXY.rblup.Left, yGraphSegment_Top, m_viewXY.rblup.Width, yGraphSegment_Height);
       else //behind series - clip to segment area.
       {
-       global::tawdw clippingSeg = axisX.rbqir.rbkze[axisX.rbqio];
-       tmpRect = new ElvaRo.RenderingDefinitions.RectangleRD(clippingSeg.rbkzt.X, yGraphSegment_Top, clippingSeg.rbkzt.Width, yGraphSegment_Height);
+       AxisRange clippingSeg = axisX.m_segments.ListVisibleRangePage0[axisX.rbqio];
+       tmpRect = new ElvaRo.RenderingDefinitions.RectangleRD(clippingSeg.DrawRectangle.X, yGraphSegment_Top, clippingSeg.DrawRectangle.Width, yGraphSegment_Height);
       }
-      tmpRect.rbgwu(yRect);
+      tmpRect.Intersect(yRect);
       yRect = tmpRect;
      }
      if (mode == 0)
      {
-      int axisSegmentCount = axisX.rbqir.rbkze.Count;
+      int axisSegmentCount = axisX.m_segments.ListVisibleRangePage0.Count;
       if (0 <= axisX.rbqio && axisX.rbqio < axisSegmentCount)
       {
-       global::tawdw seg = axisX.rbqir.rbkze[axisX.rbqio];
-       ElvaRo.RenderingDefinitions.RectangleRD tmpRect = seg.rbkzt;
+       AxisRange seg = axisX.m_segments.ListVisibleRangePage0[axisX.rbqio];
+       ElvaRo.RenderingDefinitions.RectangleRD tmpRect = seg.DrawRectangle;
        // When the line runs continuously across a scale break, the segment is widened by the break
        // gap. On a reversed axis the segment is also shifted left by that gap, so the widening
        // falls on the other side.
-       if (pls.m_bContinuousOverScaleBreak && 0 <= seg.rbkzs)
+       if (pls.m_bContinuousOverScaleBreak && 0 <= seg.ScaleBreakIndex)
        {
-        float gap = (float)axisX.rbqjd[seg.rbkzs].m_dGap;
+        float gap = (float)axisX.m_listScaleBreaks[seg.ScaleBreakIndex].m_dGap;
         tmpRect.Width = tmpRect.Width + gap;
         if (axisX.m_bReversed) tmpRect.X = tmpRect.X - gap;
        }
-       tmpRect.rbgwu(yRect);
+       tmpRect.Intersect(yRect);
        yRect = tmpRect;
       }
      }
@@ -359,10 +359,10 @@ namespace ElvaRo.WPF.Charting
      if (null != pls.m_aClipAreas && 0 < pls.m_aClipAreas.Count)
      {
       this.m_rd.ClearStencil(this.rbjad, 0);
-      this.m_rd.rbhmg(this.rbjem);
+      this.m_rd.DrawDataAsStencil(this.rbjem);
       global::ElvaRo.RenderingEngine.DrawData clipGeometry = rbjue(pls, y0, y1, yGraphSegment_Top, yGraphSegment_Height);
-      this.m_rd.rbhnq(clipGeometry);
-      global::ElvaRo.RenderingEngine.DrawData.rbiae(ref clipGeometry);
+      this.m_rd.ClearDataFromStencil(clipGeometry);
+      global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref clipGeometry);
      }
      else
       pls.rbnxj = null;
@@ -374,8 +374,8 @@ namespace ElvaRo.WPF.Charting
      if (showErrorBars)
       this.DrawErrorBarsOneSeries(pls, mode, 0f, false);
      //draw series line
-     this.m_rd.rbhnr(global::tavuz.rbglu, true);
-     this.m_rd.rbhnr(global::tavuz.rbgnz, pls.m_lineStyle.m_enumAntiAliasing == LineAntialias.Normal);
+     this.m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.AlphaBlendEnable, true);
+     this.m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.AntialiasedLineEnable, pls.m_lineStyle.m_enumAntiAliasing == LineAntialias.Normal);
      int si = pls.rbnlp();
      if (pls.m_bVisible | bypassInvisibility && pls.m_bLineVisible)
      {
@@ -387,7 +387,7 @@ namespace ElvaRo.WPF.Charting
        {
         if (pls.rbnug[si].rblaf.Count > 0)
         {
-         m_rd.rbhme(pls.rbnug[si].rblaf[0]);
+         m_rd.DrawWithDrawData(pls.rbnug[si].rblaf[0]);
         }
        }
        else
@@ -400,13 +400,13 @@ namespace ElvaRo.WPF.Charting
         if (lineBuffer != null)
         {
          if (pls.rbnut != null) this.m_rd.rbesg(pls.rbnut, lineBuffer, pls.rbnop);
-         else m_rd.rbhme(lineBuffer);
+         else m_rd.DrawWithDrawData(lineBuffer);
         }
        }
       }
       else if (pls.rbnuh.Count > 0)
       {
-       m_rd.rbhme(pls.rbnuh[0]);
+       m_rd.DrawWithDrawData(pls.rbnuh[0]);
       }
      }
      if (bUseAnyPalette)
@@ -421,13 +421,13 @@ namespace ElvaRo.WPF.Charting
       {
        ElvaRo.RenderingDefinitions.RectangleRD fRect;
        if (mode == 0)
-        fRect = ElvaRo.RenderingDefinitions.RectangleRD.rbgwu(axisX.rbqim, m_viewXY.rblup);
+        fRect = ElvaRo.RenderingDefinitions.RectangleRD.Intersect(axisX.m_rectPrimaryRange, m_viewXY.rblup);
        else
-        fRect = ElvaRo.RenderingDefinitions.RectangleRD.rbgwu(axisX.rbqin, m_viewXY.rblup);
+        fRect = ElvaRo.RenderingDefinitions.RectangleRD.Intersect(axisX.m_rectSecondaryRange, m_viewXY.rblup);
        pls.rbnus = new ElvaRo.RenderingDefinitions.PointFloat((float)fRect.X, (float)fRect.Y);
        // rbizs records whether the point bitmap rbnur is missing or invalid at the moment it is
        // drawn.
-       rbizs = !this.m_rd.rbfzx(pls.rbnur);
+       rbizs = !this.m_rd.IsTextureDisposed(pls.rbnur);
        if (rbjaz == 9)
        {
         this.m_rd.DrawTexture(pls.rbnur, (int)fRect.Left, (int)fRect.Top, (int)fRect.Width, (int)fRect.Height);
@@ -440,9 +440,9 @@ namespace ElvaRo.WPF.Charting
        this.m_rd.EnableAntiAlias(pls.m_pointStyle.m_bAntialiasing);
        if (mode == 0)
        {
-        if (pls.rbnuk[si].rblaf.Count > 0) m_rd.rbhme(pls.rbnuk[si].rblaf[0]);
+        if (pls.rbnuk[si].rblaf.Count > 0) m_rd.DrawWithDrawData(pls.rbnuk[si].rblaf[0]);
        }
-       else if (pls.rbnul.Count > 0) m_rd.rbhme(pls.rbnul[0]);
+       else if (pls.rbnul.Count > 0) m_rd.DrawWithDrawData(pls.rbnul[0]);
       }
      }
      //RENDER ERRORBARS
@@ -481,10 +481,10 @@ namespace ElvaRo.WPF.Charting
    if (pPalette.rblhf.Count < 1) return;// There must be atleast one entry. Either gradient palette's default entry, single entry, or gradient steps min and max entry.
    SetPaletteStepParameters(axisY, pPalette, false);
    this.m_rd.CurrentEffectSetValue(global_tawgm.rbqwg(80540), (int)orient);
-   this.m_rd.CurrentEffectSetValue(global_tawgm.rbqwg(80512), axisY.rblxx(pPalette.m_dMinValue));
+   this.m_rd.CurrentEffectSetValue(global_tawgm.rbqwg(80512), axisY.ValueToCoordPx(pPalette.m_dMinValue));
    // The top of the range is the last entry's maximum, so entries must be in ascending order for
    // the range to come out right.
-   this.m_rd.CurrentEffectSetValue(global_tawgm.rbqwg(80574), axisY.rblxx(pPalette.rblhf[pPalette.rblhf.Count - 1].m_dMaxValue));
+   this.m_rd.CurrentEffectSetValue(global_tawgm.rbqwg(80574), axisY.ValueToCoordPx(pPalette.rblhf[pPalette.rblhf.Count - 1].m_dMaxValue));
    this.m_rd.CurrentEffectCommitChanges();
   }
  }

@@ -17,11 +17,11 @@ namespace ElvaRo.WPF.Charting
         /// between two vertical positions. The same routine serves chart drawing (drawToChart true,
         /// through m_rd) and tooltip drawing (through rbjfx).
         /// </summary>
-        private void rbjyh(ElvaRo.WPF.Charting.SeriesXY.Band band, bool drawToChart, ElvaRo.WPF.Charting.Axes.AxisX xAxis, tawaq area, double minimum, double maximum, int partIndex, ElvaRo.RenderingDefinitions.RectangleRD graphClip, tawdw segment, bool setClipFirst, ElvaRo.WPF.Charting.Axes.AxisY yAxis, ElvaRo.RenderingDefinitions.RectangleRD tooltipClip)
+        private void rbjyh(ElvaRo.WPF.Charting.SeriesXY.Band band, bool drawToChart, ElvaRo.WPF.Charting.Axes.AxisX xAxis, tawaq area, double minimum, double maximum, int partIndex, ElvaRo.RenderingDefinitions.RectangleRD graphClip, AxisRange segment, bool setClipFirst, ElvaRo.WPF.Charting.Axes.AxisY yAxis, ElvaRo.RenderingDefinitions.RectangleRD tooltipClip)
         {
             float segTop;
             float segHeight;
-            band.rbkqf.GetGraphSegmentTopAndHeight(out segTop, out segHeight);
+            band.m_axisY.GetGraphSegmentTopAndHeight(out segTop, out segHeight);
             float bottom;
             float top;
             // The XOR picks which value becomes the top edge. A reversed axis or a descending
@@ -85,10 +85,10 @@ namespace ElvaRo.WPF.Charting
             if (segment != null)
             {
                 float gap = 0;
-                var hasScaleBreak = xAxis.rbqjp(partIndex);
-                if (0 <= segment.rbkzs)
+                var hasScaleBreak = xAxis.HasScaleBreaksInRange(partIndex);
+                if (0 <= segment.ScaleBreakIndex)
                 {
-                    gap = (float)xAxis.rbqjd[segment.rbkzs].m_dGap;
+                    gap = (float)xAxis.m_listScaleBreaks[segment.ScaleBreakIndex].m_dGap;
                 }
                 // The single & evaluates both operands. While rbnbs is false, the span starts at
                 // the edge stored in band.rbnbt by an earlier call and runs to the rbqiv edge,
@@ -97,39 +97,39 @@ namespace ElvaRo.WPF.Charting
                 {
                     if (reversed)
                     {
-                        left = xAxis.rbqiv.rbkzt.Left - gap - 0.5f;
+                        left = xAxis.m_activeAxisRange.DrawRectangle.Left - gap - 0.5f;
                         right = band.rbnbt;
                     }
                     else
                     {
                         left = band.rbnbt;
-                        right = xAxis.rbqiv.rbkzt.Right + gap;
+                        right = xAxis.m_activeAxisRange.DrawRectangle.Right + gap;
                     }
                 }
                 else if (hasScaleBreak)
                 {
                     if (reversed)
                     {
-                        left = segment.rbkzt.Left - gap - 0.5f;
-                        right = segment.rbkzt.Right;
+                        left = segment.DrawRectangle.Left - gap - 0.5f;
+                        right = segment.DrawRectangle.Right;
                     }
                     else
                     {
-                        left = segment.rbkzt.Left;
-                        right = segment.rbkzt.Right + gap;
+                        left = segment.DrawRectangle.Left;
+                        right = segment.DrawRectangle.Right + gap;
                     }
                 }
                 else
                 {
                     if (partIndex == 0)
                     {
-                        left = xAxis.rbqim.Left;
-                        right = xAxis.rbqim.Right;
+                        left = xAxis.m_rectPrimaryRange.Left;
+                        right = xAxis.m_rectPrimaryRange.Right;
                     }
                     else
                     {
-                        left = xAxis.rbqin.Left;
-                        right = xAxis.rbqin.Right;
+                        left = xAxis.m_rectSecondaryRange.Left;
+                        right = xAxis.m_rectSecondaryRange.Right;
                     }
                 }
                 // The stored edge is cast to int, so any fraction is dropped. A reversed axis
@@ -152,14 +152,14 @@ namespace ElvaRo.WPF.Charting
             band.rbnbm = new ElvaRo.RenderingDefinitions.RectangleRD(rbixo + 1, top, rbixd - rbixp - (rbixo) - 2, height);
             if (m_viewXY.m_autoLabelLocator.m_bEnableSeriesTitleAutoPlacement && band.m_title.m_bAutoPlacement)
             {
-                band.rbnbm.rbgwu(m_viewXY.rblup);
+                band.rbnbm.Intersect(m_viewXY.rblup);
             }
 
             // The fill rectangle grows by the border on both sides vertically. titleRect keeps
             // this size before any clipping.
             ElvaRo.RenderingDefinitions.RectangleRD fillRect = new ElvaRo.RenderingDefinitions.RectangleRD(band.rbnbm.X, top - borderWidth, band.rbnbm.Width, height + borderWidth * 2);
             ElvaRo.RenderingDefinitions.RectangleRD titleRect = fillRect;
-            ElvaRo.RenderingDefinitions.RectangleRD.rbgwu(fillRect, m_viewXY.rblup);
+            ElvaRo.RenderingDefinitions.RectangleRD.Intersect(fillRect, m_viewXY.rblup);
             // Any change rbgwu makes to Y and Height is undone, so only its horizontal result is
             // kept. The border is then added on the left and right.
             fillRect.Y = titleRect.Y;
@@ -194,7 +194,7 @@ namespace ElvaRo.WPF.Charting
                         // while its height is below 1.
                         if (textSize.Height < 1)
                         {
-                            textSize = m_rd.rbhne(band.m_title.m_strTitleText, band.m_title.rbgjr);
+                            textSize = m_rd.MeasureString(band.m_title.m_strTitleText, band.m_title.rbgjr);
                             band.m_title.rbgwz = textSize;
                         }
                         if (tmpRects[0].Height < textSize.Height * 2)
@@ -209,14 +209,14 @@ namespace ElvaRo.WPF.Charting
                     // matched.
                     m_rd.ClearStencil(rbjad, 0);
 
-                    var titleClip = m_rd.rbrac(tmpRects, ElvaRo.RenderingDefinitions.ColorRD.White, ElvaRo.RenderingDefinitions.ColorRD.White,
-                                                tavvs.rbfla, 0f, ElvaRo.RenderingDefinitions.ColorRD.White);
-                    m_rd.rbhmg(titleClip);
-                    global::ElvaRo.RenderingEngine.DrawData.rbgkz(titleClip);
+                    var titleClip = m_rd.MakeRectListDrawData(tmpRects, ElvaRo.RenderingDefinitions.ColorRD.White, ElvaRo.RenderingDefinitions.ColorRD.White,
+                                                ElvaRo.RenderingDefinitions.Direction.None, 0f, ElvaRo.RenderingDefinitions.ColorRD.White);
+                    m_rd.DrawDataAsStencil(titleClip);
+                    global::ElvaRo.RenderingEngine.DrawData.Dispose(titleClip);
 
                     var seriesClip = rbjue(band, minimum, maximum, segTop, segHeight);
-                    m_rd.rbhnq(seriesClip);
-                    global::ElvaRo.RenderingEngine.DrawData.rbgkz(seriesClip);
+                    m_rd.ClearDataFromStencil(seriesClip);
+                    global::ElvaRo.RenderingEngine.DrawData.Dispose(seriesClip);
                 }
                 else
                 {
@@ -227,7 +227,7 @@ namespace ElvaRo.WPF.Charting
                     rbjfx.rbhmf(rbjfz);
                     rbjfx.rbhmj(tmpClip);
                     rbjfx.rbhmi();
-                    global::ElvaRo.RenderingEngine.DrawData.rbgkz(tmpClip);
+                    global::ElvaRo.RenderingEngine.DrawData.Dispose(tmpClip);
                 }
             }
             else
@@ -288,9 +288,9 @@ namespace ElvaRo.WPF.Charting
         /// graph. It returns early, after handing the title to rblrf, when nothing would be
         /// visible.
         /// </summary>
-        private void rbjyi(ElvaRo.WPF.Charting.SeriesXY.Band band, bool drawToChart, ElvaRo.WPF.Charting.Axes.AxisX xAxis, tawaq area, double minimum, double maximum, int partIndex, ElvaRo.RenderingDefinitions.RectangleRD graphClip, tawdw segment, bool setClipFirst, ElvaRo.RenderingDefinitions.RectangleRD tooltipClip)
+        private void rbjyi(ElvaRo.WPF.Charting.SeriesXY.Band band, bool drawToChart, ElvaRo.WPF.Charting.Axes.AxisX xAxis, tawaq area, double minimum, double maximum, int partIndex, ElvaRo.RenderingDefinitions.RectangleRD graphClip, AxisRange segment, bool setClipFirst, ElvaRo.RenderingDefinitions.RectangleRD tooltipClip)
         {
-            var graphScale = xAxis.rbqir.rbkzg.rbkzp;
+            var graphScale = xAxis.m_segments.PageSettings0.XFactor;
 
             float graphLeft = rbjex;
             float graphRight = rbixd - rbjez;
@@ -302,8 +302,8 @@ namespace ElvaRo.WPF.Charting
             // 100..400.2, the right edge is 400 and the width is 300.
             if (segment != null)
             {
-                graphLeft = (int)segment.rbkzt.Left;
-                graphRight = (int)((graphRight < segment.rbkzt.Right) ? graphRight : segment.rbkzt.Right + 0.5f);
+                graphLeft = (int)segment.DrawRectangle.Left;
+                graphRight = (int)((graphRight < segment.DrawRectangle.Right) ? graphRight : segment.DrawRectangle.Right + 0.5f);
                 graphWidth = (int)(graphRight - graphLeft);
             }
 
@@ -326,18 +326,18 @@ namespace ElvaRo.WPF.Charting
             // start and end.
             if (xAxis.m_bReversed ^ band.m_dValueEnd < band.m_dValueBegin)
             {
-                start = (float)xAxis.rbqjs(minimum, xAxis.rbqde(minimum), xAxis.rbqde(maximum),
+                start = (float)xAxis.ValueToCoordInSegment(minimum, xAxis.LogClamp(minimum), xAxis.LogClamp(maximum),
                                           band.m_dValueEnd, graphScale, graphWidth, graphLeft, graphRight);
 
-                end = (float)xAxis.rbqjs(minimum, xAxis.rbqde(minimum), xAxis.rbqde(maximum),
+                end = (float)xAxis.ValueToCoordInSegment(minimum, xAxis.LogClamp(minimum), xAxis.LogClamp(maximum),
                                           band.m_dValueBegin, graphScale, graphWidth, graphLeft, graphRight);
             }
             else
             {
-                start = (float)xAxis.rbqjs(minimum, xAxis.rbqde(minimum), xAxis.rbqde(maximum),
+                start = (float)xAxis.ValueToCoordInSegment(minimum, xAxis.LogClamp(minimum), xAxis.LogClamp(maximum),
                                         band.m_dValueBegin, graphScale, graphWidth, graphLeft, graphRight);
 
-                end = (float)xAxis.rbqjs(minimum, xAxis.rbqde(minimum), xAxis.rbqde(maximum),
+                end = (float)xAxis.ValueToCoordInSegment(minimum, xAxis.LogClamp(minimum), xAxis.LogClamp(maximum),
                                           band.m_dValueEnd, graphScale, graphWidth, graphLeft, graphRight);
             }
 
@@ -376,7 +376,7 @@ namespace ElvaRo.WPF.Charting
             if (m_viewXY.m_autoLabelLocator.m_bEnableSeriesTitleAutoPlacement && band.m_title.m_bAutoPlacement)
             {
                 // This clipped rectangle is used only to test whether anything stays visible.
-                bandRect.rbgwu(graphClip);
+                bandRect.Intersect(graphClip);
             }
             if (bandRect.Width <= 0 || bandRect.Height <= 0)
             {
@@ -411,7 +411,7 @@ namespace ElvaRo.WPF.Charting
                         // Unlike the Y-axis band, the cache is tested on Width.
                         if (textSize.Width < 1)
                         {
-                            textSize = m_rd.rbhne(band.m_title.m_strTitleText, band.m_title.rbgjr);
+                            textSize = m_rd.MeasureString(band.m_title.m_strTitleText, band.m_title.rbgjr);
                             band.m_title.rbgwz = textSize;
                         }
                         // The strip is widened to twice the text height. Width 10 and text height
@@ -426,10 +426,10 @@ namespace ElvaRo.WPF.Charting
 
                     m_rd.ClearStencil(rbjad, 0);
 
-                    var titleClip = m_rd.rbrac(tmpRects, ElvaRo.RenderingDefinitions.ColorRD.White, ElvaRo.RenderingDefinitions.ColorRD.White,
-                                                tavvs.rbfla, 0f, ElvaRo.RenderingDefinitions.ColorRD.White);
-                    m_rd.rbhmg(titleClip);
-                    global::ElvaRo.RenderingEngine.DrawData.rbgkz(titleClip);
+                    var titleClip = m_rd.MakeRectListDrawData(tmpRects, ElvaRo.RenderingDefinitions.ColorRD.White, ElvaRo.RenderingDefinitions.ColorRD.White,
+                                                ElvaRo.RenderingDefinitions.Direction.None, 0f, ElvaRo.RenderingDefinitions.ColorRD.White);
+                    m_rd.DrawDataAsStencil(titleClip);
+                    global::ElvaRo.RenderingEngine.DrawData.Dispose(titleClip);
 
                     // Inside the clip-area path, rbkdy runs whether or not the band is limited to
                     // its stack segment. The clip is therefore built from the segment-narrowed
@@ -437,8 +437,8 @@ namespace ElvaRo.WPF.Charting
                     rbkdy(band, ref seg_top, ref seg_height);
 
                     var seriesClip = rbjue(band, minimum, maximum, seg_top, seg_height);
-                    m_rd.rbhnq(seriesClip);
-                    global::ElvaRo.RenderingEngine.DrawData.rbgkz(seriesClip);
+                    m_rd.ClearDataFromStencil(seriesClip);
+                    global::ElvaRo.RenderingEngine.DrawData.Dispose(seriesClip);
                 }
                 else
                 {
@@ -449,7 +449,7 @@ namespace ElvaRo.WPF.Charting
                     rbjfx.rbhmf(rbjfz);
                     rbjfx.rbhmj(tmpClip);
                     rbjfx.rbhmi();
-                    global::ElvaRo.RenderingEngine.DrawData.rbgkz(tmpClip);
+                    global::ElvaRo.RenderingEngine.DrawData.Dispose(tmpClip);
                 }
             }
             else
@@ -471,7 +471,7 @@ namespace ElvaRo.WPF.Charting
             // tmp keeps the unclipped rectangle for title placement. The clipped copy is appended
             // to rbnbk for part 0 and to rbnbl otherwise.
             ElvaRo.RenderingDefinitions.RectangleRD tmp = bandRect;
-            bandRect.rbgwu(graphClip);
+            bandRect.Intersect(graphClip);
             if (partIndex == 0)
             {
                 band.rbnbk.Add(bandRect);
@@ -517,13 +517,13 @@ namespace ElvaRo.WPF.Charting
                 m_rd.ClearStencil(rbjad, 0);
                 if (annotation.m_bLimitInsideGraphMargins)
                 {
-                    m_rd.rbhmg(rbjem);
+                    m_rd.DrawDataAsStencil(rbjem);
                 }
                 else
                 {
-                    m_rd.rbhmg(rbjen);
+                    m_rd.DrawDataAsStencil(rbjen);
                 }
-                m_rd.rbhnq(clip);
+                m_rd.ClearDataFromStencil(clip);
                 return true;
             }
             return false;
@@ -542,7 +542,7 @@ namespace ElvaRo.WPF.Charting
         /// Draws one annotation for one part (0 or 1) and one draw pass. It returns Empty when
         /// nothing is drawn, otherwise bounds unchanged.
         /// </summary>
-        private ElvaRo.RenderingDefinitions.RectangleRD rbjyl(double xCoord, double yCoord, int partIndex, int drawPass, ElvaRo.RenderingDefinitions.RectangleRD bounds, ElvaRo.WPF.Charting.Annotations.AnnotationXY annotation, tawdw segment = null)
+        private ElvaRo.RenderingDefinitions.RectangleRD rbjyl(double xCoord, double yCoord, int partIndex, int drawPass, ElvaRo.RenderingDefinitions.RectangleRD bounds, ElvaRo.WPF.Charting.Annotations.AnnotationXY annotation, AxisRange segment = null)
         {
             if (!annotation.rbqtn(m_viewXY))
                 annotation.SetNewParent(m_viewXY);
@@ -551,11 +551,11 @@ namespace ElvaRo.WPF.Charting
             {
                 annotation.m_textStyle.SetNewParent(annotation);
             }
-            if (annotation.rbkqe == null)
+            if (annotation.m_axisX == null)
             {
                 annotation.rbnxs(annotation.m_iAssignXAxisIndex);
             }
-            if (annotation.rbkqf == null)
+            if (annotation.m_axisY == null)
             {
                 annotation.rbnxr(annotation.m_iAssignYAxisIndex);
             }
@@ -579,16 +579,16 @@ namespace ElvaRo.WPF.Charting
                     {
                         return ElvaRo.RenderingDefinitions.RectangleRD.Empty;
                     }
-                    ElvaRo.RenderingDefinitions.PointFloat segmentCenter = annotation.rbrno(segment.rbgqo, segment.rbgqp, 0);
-                    ElvaRo.RenderingDefinitions.SizeFloat segmentSize = annotation.rbrnq(segment.rbgqo, segment.rbgqp, 0);
+                    ElvaRo.RenderingDefinitions.PointFloat segmentCenter = annotation.GetLocationCoordinate(segment.Minimum, segment.Maximum, 0);
+                    ElvaRo.RenderingDefinitions.SizeFloat segmentSize = annotation.GetSizeInScreenCoordinates(segment.Minimum, segment.Maximum, 0);
                     ElvaRo.RenderingDefinitions.RectangleRD segmentRect = new ElvaRo.RenderingDefinitions.RectangleRD(segmentCenter.X - segmentSize.Width / 2, segmentCenter.Y - segmentSize.Height / 2, segmentSize.Width, segmentSize.Height);
-                    if (annotation.rbkqe != null)
+                    if (annotation.m_axisX != null)
                     {
-                        if (partIndex == 0 && !MathRoutines.rbler(segmentRect, annotation.m_dAngle, annotation.rbkqe.rbqim, 0))
+                        if (partIndex == 0 && !MathRoutines.rbler(segmentRect, annotation.m_dAngle, annotation.m_axisX.m_rectPrimaryRange, 0))
                         {
                             return ElvaRo.RenderingDefinitions.RectangleRD.Empty;
                         }
-                        if (partIndex == 1 && !MathRoutines.rbler(segmentRect, annotation.m_dAngle, annotation.rbkqe.rbqin, 0))
+                        if (partIndex == 1 && !MathRoutines.rbler(segmentRect, annotation.m_dAngle, annotation.m_axisX.m_rectSecondaryRange, 0))
                         {
                             return ElvaRo.RenderingDefinitions.RectangleRD.Empty;
                         }
@@ -600,7 +600,7 @@ namespace ElvaRo.WPF.Charting
                 }
                 else
                 {
-                    annotation.rbmkd(segment.rbgqo, segment.rbgqp, partIndex);
+                    annotation.rbmkd(segment.Minimum, segment.Maximum, partIndex);
                 }
             }
             else if (annotation.rbqqp[partIndex])
@@ -611,13 +611,13 @@ namespace ElvaRo.WPF.Charting
             Axes.AxisX xAxis = null;
             var clipOnBreak = false;
             var scrollMode = XAxisScrollMode.None;
-            if (annotation.rbkqe != null)
+            if (annotation.m_axisX != null)
             {
-                xAxis = annotation.rbkqe;
+                xAxis = annotation.m_axisX;
                 scrollMode = xAxis.m_enumScrollMode;
                 // Scale-break clipping applies only to part 0, only with no scroll mode, and only
                 // when the axis has a break in that part and the annotation asks for it.
-                clipOnBreak = xAxis.rbqjp(partIndex) && annotation.m_bClipOnScaleBreak && partIndex == 0 && scrollMode == XAxisScrollMode.None;
+                clipOnBreak = xAxis.HasScaleBreaksInRange(partIndex) && annotation.m_bClipOnScaleBreak && partIndex == 0 && scrollMode == XAxisScrollMode.None;
             }
 
             ElvaRo.RenderingDefinitions.RectangleRD drawArea;
@@ -635,7 +635,7 @@ namespace ElvaRo.WPF.Charting
             {
                 if (!clipOnBreak && annotation.m_bLimitInsideGraphMargins)
                 {
-                    drawArea = xAxis.rbqim;
+                    drawArea = xAxis.m_rectPrimaryRange;
                     arrowArea = drawArea;
                 }
                 else
@@ -725,8 +725,8 @@ namespace ElvaRo.WPF.Charting
 
                 m_rd.EnableAntiAlias(true);
                 m_rd.ClearStencil(rbjad, 0);
-                m_rd.rbhmg(shadowArea);
-                m_rd.rbhnq(fillClip);
+                m_rd.DrawDataAsStencil(shadowArea);
+                m_rd.ClearDataFromStencil(fillClip);
 
                 ElvaRo.WPF.Charting.Fill fill = new ElvaRo.WPF.Charting.Fill((IChartNode)null);
 
@@ -757,16 +757,16 @@ namespace ElvaRo.WPF.Charting
                     m_rd.ClearStencil(rbjad, 0);
                     if (annotation.m_bLimitInsideGraphMargins)
                     {
-                        m_rd.rbhmg(rbjem);
+                        m_rd.DrawDataAsStencil(rbjem);
                     }
                     else
                     {
-                        m_rd.rbhmg(rbjen);
+                        m_rd.DrawDataAsStencil(rbjen);
                     }
-                    m_rd.rbhnq(fillArea);
+                    m_rd.ClearDataFromStencil(fillArea);
                     if (fillClip != null)
                     {
-                        m_rd.rbhnq(fillClip);
+                        m_rd.ClearDataFromStencil(fillClip);
                     }
                 }
                 else
@@ -777,14 +777,14 @@ namespace ElvaRo.WPF.Charting
                     }
                 }
 
-                m_rd.rbhme(arrowLine);
+                m_rd.DrawWithDrawData(arrowLine);
                 if (arrowHead1 != null)
                 {
-                    m_rd.rbhme(arrowHead1);
+                    m_rd.DrawWithDrawData(arrowHead1);
                 }
                 if (arrowHead2 != null)
                 {
-                    m_rd.rbhme(arrowHead2);
+                    m_rd.DrawWithDrawData(arrowHead2);
                 }
 
                 rbjyk(fillArea, fillClip);
@@ -809,14 +809,14 @@ namespace ElvaRo.WPF.Charting
                         m_rd.EnableAntiAlias(true);
                     }
                     m_rd.ClearStencil(rbjad, 0);
-                    m_rd.rbhmg(fillArea);
+                    m_rd.DrawDataAsStencil(fillArea);
                     if (borderVisible)
                     {
                         if (roundedArea != null)
                         {
                             if (annotation.m_style == AnnotationStyle.RoundedCallout || annotation.m_style == AnnotationStyle.RoundedRectangle || annotation.m_style == AnnotationStyle.RoundedRectangleArrow)
                             {
-                                m_rd.rbhmg(roundedArea);
+                                m_rd.DrawDataAsStencil(roundedArea);
                             }
                         }
                     }
@@ -846,7 +846,7 @@ namespace ElvaRo.WPF.Charting
                             annotationFill.m_enumStyle = RectFillStyle.ColorOnly;
                         }
 
-                        m_rd.rbhnq(fillClip);
+                        m_rd.ClearDataFromStencil(fillClip);
                         rbjvw(fillRect, annotation.rbqru, annotationFill, true, drawArea, annotation.m_dAngle, ElvaRo.WPF.Charting.BorderType.None, 0, ElvaRo.RenderingDefinitions.ColorRD.Transparent, ElvaRo.RenderingDefinitions.ColorRD.Transparent, true);
 
                         if (centeredBitmap == true)
@@ -870,7 +870,7 @@ namespace ElvaRo.WPF.Charting
                             {
                                 annotationFill.m_bitmapFill.rbfbk = m_rd.CreateTexture(annotationFill.m_bitmapFill.rbikd, annotationFill.m_bitmapFill.m_iImageAlpha);
                             }
-                            rbizs = m_rd.rbhnh(bitmapRect, bitmapArea, annotationFill.m_bitmapFill.rbfbk, (tavwc)annotationFill.m_bitmapFill.m_enumLayout, annotationFill.m_bitmapFill.rbika, annotationFill.m_bitmapFill.rbikb, annotationFill.m_bitmapFill.rbijz, annotation.m_dAngle, 0f);
+                            rbizs = m_rd.DrawRotatedTexturedRect(bitmapRect, bitmapArea, annotationFill.m_bitmapFill.rbfbk, (ElvaRo.RenderingDefinitions.BitmapFillLayout)annotationFill.m_bitmapFill.m_enumLayout, annotationFill.m_bitmapFill.rbika, annotationFill.m_bitmapFill.rbikb, annotationFill.m_bitmapFill.rbijz, annotation.m_dAngle, 0f);
                         }
 
                         annotationFill.m_enumStyle = fillStyle;

@@ -15,7 +15,7 @@ namespace ElvaRo.WPF.Charting
         /// and in hardware mode also to renderedTitles. An invisible axis returns before anything
         /// is changed.
         /// </summary>
-        private void RenderAxisX(AxisX axis, int layer, int segmentIndex, float graphTop, float graphHeight, int axisIndex, double minimum, double maximum, bool highlightEnabled, bool drawScaleNibs, bool drawAxis, bool drawGrid, bool drawTitles, ref List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> labels, ref List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> titleLabels, ref List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> renderedTitles, bool hardware = true, global::tawdw segment = null)
+        private void RenderAxisX(AxisX axis, int layer, int segmentIndex, float graphTop, float graphHeight, int axisIndex, double minimum, double maximum, bool highlightEnabled, bool drawScaleNibs, bool drawAxis, bool drawGrid, bool drawTitles, ref List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> labels, ref List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> titleLabels, ref List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> renderedTitles, bool hardware = true, AxisRange segment = null)
         {
             // These values live in the state struct because labelState.rbkly receives it by ref at
             // 360 and 366.
@@ -31,7 +31,7 @@ namespace ElvaRo.WPF.Charting
             axis.rbqkp(global::tawgm.rbqwg(81262));
             if (hardware)
             {
-                m_rd.rbhnr<Cull>(global::tavuz.rbglp, Cull.CounterClockwise);
+                m_rd.SetRenderState<Cull>(global::ElvaRo.RenderingDefinitions.RenderState.CullMode, Cull.CounterClockwise);
             }
             AxisLayout axisLayout = m_viewXY.m_axisLayout;
             XAxisAutoPlacement autoPlacement = XAxisAutoPlacement.Off;
@@ -178,7 +178,7 @@ namespace ElvaRo.WPF.Charting
             float minorTickBottom = minorTickTop + minorTickLength;
 
             string valueFormat;
-            global::tawdv segmentInfo = axis.rbqir.rbkzg;
+            AxisPageSettings segmentInfo = axis.m_segments.PageSettings0;
             // Layer 0 reads ticks from rbkze at rbqio, and other layers from rbkzf at rbqip. If
             // rbkzf is empty, tickValues stays null and every tick, label and grid step below is
             // skipped. Custom ticks keep the values from 53.
@@ -186,12 +186,12 @@ namespace ElvaRo.WPF.Charting
             {
                 if (!axis.m_bCustomTicksEnabled)
                 {
-                    tickValues = axis.rbqir.rbkze[axis.rbqio].rbkzv;
+                    tickValues = axis.m_segments.ListVisibleRangePage0[axis.rbqio].MajorTicks;
                 }
             }
-            else if (!axis.m_bCustomTicksEnabled && 0 < axis.rbqir.rbkzf.Count)
+            else if (!axis.m_bCustomTicksEnabled && 0 < axis.m_segments.ListVisibleRangePage1.Count)
             {
-                tickValues = axis.rbqir.rbkzf[axis.rbqip].rbkzv;
+                tickValues = axis.m_segments.ListVisibleRangePage1[axis.rbqip].MajorTicks;
             }
             valueFormat = axis.rbqls;
             state.rbklk = axis.rbqlt;
@@ -202,8 +202,8 @@ namespace ElvaRo.WPF.Charting
             // recomputed from the narrowed ends.
             if (segment != null)
             {
-                state.rbklg = (int)segment.rbkzt.Left;
-                state.rbklh = (int)(state.rbklh < segment.rbkzt.Right ? state.rbklh : segment.rbkzt.Right + 0.5f);
+                state.rbklg = (int)segment.DrawRectangle.Left;
+                state.rbklh = (int)(state.rbklh < segment.DrawRectangle.Right ? state.rbklh : segment.DrawRectangle.Right + 0.5f);
                 state.rbklf = (int)(state.rbklh - state.rbklg);
             }
 
@@ -269,7 +269,7 @@ namespace ElvaRo.WPF.Charting
                 {
                     if (segment != null)
                     {
-                        lastLabelEdge = (int)(segment.rbkzt.Right + axis.rbqar / 2);
+                        lastLabelEdge = (int)(segment.DrawRectangle.Right + axis.rbqar / 2);
                     }
                     else
                     {
@@ -279,7 +279,7 @@ namespace ElvaRo.WPF.Charting
                 bool showAllLabels = axis.m_bCustomTicksEnabled && !axis.m_bDivisionReduction;
                 // Minimum pixel gap between neighbouring labels in the overlap tests below.
                 labelState.rbkln = 4;
-                labelState.rbklo = segmentInfo.rbkzp;
+                labelState.rbklo = segmentInfo.XFactor;
                 int pointIndex = 0;
                 // rbqko is rerun whenever its cached list is missing or no longer matches the tick
                 // count.
@@ -291,7 +291,7 @@ namespace ElvaRo.WPF.Charting
                 for (int tickIndex = 0; tickIndex < tickCount; tickIndex++)
                 {
                     double tickValue = tickValues[tickIndex];
-                    labelState.rbgxl = (float)axis.rbqjs(state.rbkld, axis.rbqde(state.rbkld), axis.rbqde(state.rbkle), tickValue, labelState.rbklo, state.rbklf, state.rbklg, state.rbklh);
+                    labelState.rbgxl = (float)axis.ValueToCoordInSegment(state.rbkld, axis.LogClamp(state.rbkld), axis.LogClamp(state.rbkle), tickValue, labelState.rbklo, state.rbklf, state.rbklg, state.rbklh);
                     // Ticks and labels use the rounded X so they fall on whole pixel columns.
                     labelState.rbklp = MathRoutines.RoundToInt(labelState.rbgxl);
                     majorTickPoints[pointIndex].X = labelState.rbklp;
@@ -481,12 +481,12 @@ namespace ElvaRo.WPF.Charting
                                 for (int customIndex = 0; customIndex < customTickCount; customIndex++)
                                 {
                                     CustomAxisTick startTick = axis.rbqbc[customIndex];
-                                    float startX = MathRoutines.RoundToInt((float)axis.rbqjs(state.rbkld, axis.rbqde(state.rbkld), axis.rbqde(state.rbkle), startTick.m_dValue, labelState.rbklo, state.rbklf, state.rbklg, state.rbklh));
+                                    float startX = MathRoutines.RoundToInt((float)axis.ValueToCoordInSegment(state.rbkld, axis.LogClamp(state.rbkld), axis.LogClamp(state.rbkle), startTick.m_dValue, labelState.rbklo, state.rbklf, state.rbklg, state.rbklh));
                                     customIndex++;
                                     if (customIndex < customTickCount)
                                     {
                                         CustomAxisTick endTick = axis.rbqbc[customIndex];
-                                        float endX = MathRoutines.RoundToInt((float)axis.rbqjs(state.rbkld, axis.rbqde(state.rbkld), axis.rbqde(state.rbkle), endTick.m_dValue, labelState.rbklo, state.rbklf, state.rbklg, state.rbklh));
+                                        float endX = MathRoutines.RoundToInt((float)axis.ValueToCoordInSegment(state.rbkld, axis.LogClamp(state.rbkld), axis.LogClamp(state.rbkle), endTick.m_dValue, labelState.rbklo, state.rbklf, state.rbklg, state.rbklh));
                                         float stripStart = 0f;
                                         float stripEnd = 0f;
                                         bool hasStrip = false;
@@ -499,12 +499,12 @@ namespace ElvaRo.WPF.Charting
                                         else if (global::tawak.rbgwp<double>(tickValues, startTick.m_dValue) && !global::tawak.rbgwp<double>(tickValues, endTick.m_dValue))
                                         {
                                             stripStart = startX;
-                                            stripEnd = MathRoutines.RoundToInt((float)axis.rbqjs(state.rbkld, axis.rbqde(state.rbkld), axis.rbqde(state.rbkle), axis.m_dMaximum, labelState.rbklo, state.rbklf, state.rbklg, state.rbklh));
+                                            stripEnd = MathRoutines.RoundToInt((float)axis.ValueToCoordInSegment(state.rbkld, axis.LogClamp(state.rbkld), axis.LogClamp(state.rbkle), axis.m_dMaximum, labelState.rbklo, state.rbklf, state.rbklg, state.rbklh));
                                             hasStrip = true;
                                         }
                                         else if (!global::tawak.rbgwp<double>(tickValues, startTick.m_dValue) && global::tawak.rbgwp<double>(tickValues, endTick.m_dValue))
                                         {
-                                            stripStart = MathRoutines.RoundToInt((float)axis.rbqjs(state.rbkld, axis.rbqde(state.rbkld), axis.rbqde(state.rbkle), axis.m_dMinimum, labelState.rbklo, state.rbklf, state.rbklg, state.rbklh));
+                                            stripStart = MathRoutines.RoundToInt((float)axis.ValueToCoordInSegment(state.rbkld, axis.LogClamp(state.rbkld), axis.LogClamp(state.rbkle), axis.m_dMinimum, labelState.rbklo, state.rbklf, state.rbklg, state.rbklh));
                                             stripEnd = endX;
                                             hasStrip = true;
                                         }
@@ -593,32 +593,32 @@ namespace ElvaRo.WPF.Charting
                                 RectangleRD previousClip = m_rd.GetClipRect();
                                 if (segment != null)
                                 {
-                                    m_rd.SetClipRect(segment.rbkzt);
+                                    m_rd.SetClipRect(segment.DrawRectangle);
                                 }
                                 else
                                 {
                                     m_rd.SetClipRect(new RectangleRD((float)rbjex, (float)rbjey, (float)state.rbklf, (float)(rbixc - rbjey - rbjfa)));
                                 }
-                                global::ElvaRo.RenderingEngine.DrawData strips = m_rd.rbrac(rbjeo.ToArray(), axis.rbqlw, axis.rbqlw, global::tavvs.rbfla, 0f, axis.rbqlw);
-                                m_rd.rbhme(strips);
+                                global::ElvaRo.RenderingEngine.DrawData strips = m_rd.MakeRectListDrawData(rbjeo.ToArray(), axis.rbqlw, axis.rbqlw, global::ElvaRo.RenderingDefinitions.Direction.None, 0f, axis.rbqlw);
+                                m_rd.DrawWithDrawData(strips);
                                 m_rd.SetClipRect(previousClip);
-                                global::ElvaRo.RenderingEngine.DrawData.rbgkz(strips);
+                                global::ElvaRo.RenderingEngine.DrawData.Dispose(strips);
                             }
                             else
                             {
                                 RectangleRD previousClip = rbjfx.rbhmu();
                                 if (segment != null)
                                 {
-                                    rbjfx.rbhmv(segment.rbkzt);
+                                    rbjfx.rbhmv(segment.DrawRectangle);
                                 }
                                 else
                                 {
                                     rbjfx.rbhmv(new RectangleRD((float)rbjex, (float)rbjey, (float)state.rbklf, (float)(rbixc - rbjey - rbjfa)));
                                 }
-                                global::tawab strips = rbjfx.rbhmz(rbjeo.ToArray(), axis.rbqlw, axis.rbqlw, global::tavvs.rbfla, 0f, axis.rbqlw);
+                                global::tawab strips = rbjfx.rbhmz(rbjeo.ToArray(), axis.rbqlw, axis.rbqlw, global::ElvaRo.RenderingDefinitions.Direction.None, 0f, axis.rbqlw);
                                 rbjfx.rbhme(strips, true);
                                 rbjfx.rbhmv(previousClip);
-                                global::ElvaRo.RenderingEngine.DrawData.rbgkz(strips);
+                                global::ElvaRo.RenderingEngine.DrawData.Dispose(strips);
                             }
                         }
                     }
@@ -634,32 +634,32 @@ namespace ElvaRo.WPF.Charting
                             // Layer 0 hardware minor-grid geometry is kept on the axis and rebuilt
                             // only after rbqjp(layer) releases it. Layer 1 keeps separate geometry
                             // in rbqii.
-                            if (axis.rbqjp(layer))
+                            if (axis.HasScaleBreaksInRange(layer))
                             {
-                                global::ElvaRo.RenderingEngine.DrawData.rbiae(ref axis.rbqig);
+                                global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref axis.rbqig);
                             }
                             if (hardware)
                             {
                                 if (axis.rbqig == null)
                                 {
-                                    m_rd.rbqyq(global::tavwn.rbgun, ref axis.rbqig, rbjzj(minorGridPoints.ToRenderingType(), true, axis.m_minorGrid), true, 1f, global::tawak.rbhvc(axis.m_minorGrid.m_enumPattern), axis.m_minorGrid.m_iPatternScale, global::tavwa.rbfla, axis.m_minorGrid.m_color.rbhbh(), global::tavwd.rbgtt, true, false, true);
+                                    m_rd.MakeLineDrawData(global::ElvaRo.RenderingDefinitions.LineDrawDataType.Undefined, ref axis.rbqig, rbjzj(minorGridPoints.ToRenderingType(), true, axis.m_minorGrid), true, 1f, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePatternDense(axis.m_minorGrid.m_enumPattern), axis.m_minorGrid.m_iPatternScale, global::ElvaRo.RenderingDefinitions.LineAntialias.None, axis.m_minorGrid.m_color.ToArgb(), global::ElvaRo.RenderingDefinitions.LineJointMitering.Rounded, true, false, true);
                                 }
                                 // The segment clip pushed here stays active through drawing and is
                                 // popped at 580-590.
                                 if (segment != null)
                                 {
-                                    global::ElvaRo.RenderingEngine.DrawData clip = m_rd.rbrah(segment.rbkzt, 0d, ColorRD.White);
-                                    m_rd.rbhmg(clip);
-                                    global::ElvaRo.RenderingEngine.DrawData.rbiae(ref clip);
+                                    global::ElvaRo.RenderingEngine.DrawData clip = m_rd.MakeRectangleRotatedDrawData(segment.DrawRectangle, 0d, ColorRD.White);
+                                    m_rd.DrawDataAsStencil(clip);
+                                    global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref clip);
                                 }
-                                m_rd.rbhme(axis.rbqig);
+                                m_rd.DrawWithDrawData(axis.rbqig);
                             }
                             else
                             {
-                                global::tawab minorGrid = rbjfx.rbhmo(rbjzj(minorGridPoints.ToRenderingType(), true, axis.m_minorGrid), true, 1f, global::tawak.rbhvb(axis.m_minorGrid.m_enumPattern), axis.m_minorGrid.m_iPatternScale, global::tavwa.rbfla, axis.m_minorGrid.m_color.rbhbh(), global::tavwd.rbgtt, true, false);
+                                global::tawab minorGrid = rbjfx.rbhmo(rbjzj(minorGridPoints.ToRenderingType(), true, axis.m_minorGrid), true, 1f, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(axis.m_minorGrid.m_enumPattern), axis.m_minorGrid.m_iPatternScale, global::ElvaRo.RenderingDefinitions.LineAntialias.None, axis.m_minorGrid.m_color.ToArgb(), global::ElvaRo.RenderingDefinitions.LineJointMitering.Rounded, true, false);
                                 if (segment != null)
                                 {
-                                    global::tawab clip = rbjfx.rbhmq(segment.rbkzt, 0d, ColorRD.White, ColorRD.White, 0d);
+                                    global::tawab clip = rbjfx.rbhmq(segment.DrawRectangle, 0d, ColorRD.White, ColorRD.White, 0d);
                                     rbjfx.rbhmg(clip);
                                     rbjfx.rbhmi();
                                     clip.Dispose();
@@ -674,13 +674,13 @@ namespace ElvaRo.WPF.Charting
                             {
                                 if (axis.rbqii == null)
                                 {
-                                    m_rd.rbqyq(global::tavwn.rbgun, ref axis.rbqii, rbjzj(minorGridPoints.ToRenderingType(), true, axis.m_minorGrid), true, 1f, global::tawak.rbhvc(axis.m_minorGrid.m_enumPattern), axis.m_minorGrid.m_iPatternScale, global::tavwa.rbfla, axis.m_minorGrid.m_color.rbhbh(), global::tavwd.rbgtt, true, false, true);
+                                    m_rd.MakeLineDrawData(global::ElvaRo.RenderingDefinitions.LineDrawDataType.Undefined, ref axis.rbqii, rbjzj(minorGridPoints.ToRenderingType(), true, axis.m_minorGrid), true, 1f, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePatternDense(axis.m_minorGrid.m_enumPattern), axis.m_minorGrid.m_iPatternScale, global::ElvaRo.RenderingDefinitions.LineAntialias.None, axis.m_minorGrid.m_color.ToArgb(), global::ElvaRo.RenderingDefinitions.LineJointMitering.Rounded, true, false, true);
                                 }
-                                m_rd.rbhme(axis.rbqii);
+                                m_rd.DrawWithDrawData(axis.rbqii);
                             }
                             else
                             {
-                                global::tawab minorGrid = rbjfx.rbhmo(rbjzj(minorGridPoints.ToRenderingType(), true, axis.m_minorGrid), true, 1f, global::tawak.rbhvb(axis.m_minorGrid.m_enumPattern), axis.m_minorGrid.m_iPatternScale, global::tavwa.rbfla, axis.m_minorGrid.m_color.rbhbh(), global::tavwd.rbgtt, true, false);
+                                global::tawab minorGrid = rbjfx.rbhmo(rbjzj(minorGridPoints.ToRenderingType(), true, axis.m_minorGrid), true, 1f, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(axis.m_minorGrid.m_enumPattern), axis.m_minorGrid.m_iPatternScale, global::ElvaRo.RenderingDefinitions.LineAntialias.None, axis.m_minorGrid.m_color.ToArgb(), global::ElvaRo.RenderingDefinitions.LineJointMitering.Rounded, true, false);
                                 rbjfx.rbhme(minorGrid, true);
                                 minorGrid.Dispose();
                             }
@@ -715,26 +715,26 @@ namespace ElvaRo.WPF.Charting
                                         int[] gridColors = null;
                                         if (segment != null)
                                         {
-                                            gridColors = axis.rbqmn(majorGridPoints, customTickColors, customTickFlags, rbixc, (int)segment.rbkzt.Width, axis.m_majorGrid);
+                                            gridColors = axis.rbqmn(majorGridPoints, customTickColors, customTickFlags, rbixc, (int)segment.DrawRectangle.Width, axis.m_majorGrid);
                                         }
                                         else
                                         {
                                             gridColors = axis.rbqmn(majorGridPoints, customTickColors, customTickFlags, rbixc, rbixd, axis.m_majorGrid);
                                         }
-                                        m_rd.rbqyq(global::tavwn.rbgun, ref axis.rbqih, rbjzj(majorGridPoints.ToRenderingType(), true, axis.m_majorGrid), true, 1f, global::tawak.rbhvc(axis.m_majorGrid.m_enumPattern), axis.m_majorGrid.m_iPatternScale, global::tavwa.rbfla, 0, global::tavwd.rbgtt, true, false, gridColors, true);
+                                        m_rd.MakeLineDrawData(global::ElvaRo.RenderingDefinitions.LineDrawDataType.Undefined, ref axis.rbqih, rbjzj(majorGridPoints.ToRenderingType(), true, axis.m_majorGrid), true, 1f, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePatternDense(axis.m_majorGrid.m_enumPattern), axis.m_majorGrid.m_iPatternScale, global::ElvaRo.RenderingDefinitions.LineAntialias.None, 0, global::ElvaRo.RenderingDefinitions.LineJointMitering.Rounded, true, false, gridColors, true);
                                     }
                                     else
                                     {
-                                        m_rd.rbqyq(global::tavwn.rbgun, ref axis.rbqih, rbjzj(majorGridPoints.ToRenderingType(), true, axis.m_majorGrid), true, 1f, global::tawak.rbhvc(axis.m_majorGrid.m_enumPattern), axis.m_majorGrid.m_iPatternScale, global::tavwa.rbfla, axis.m_majorGrid.m_color.rbhbh(), global::tavwd.rbgtt, true, false, true);
+                                        m_rd.MakeLineDrawData(global::ElvaRo.RenderingDefinitions.LineDrawDataType.Undefined, ref axis.rbqih, rbjzj(majorGridPoints.ToRenderingType(), true, axis.m_majorGrid), true, 1f, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePatternDense(axis.m_majorGrid.m_enumPattern), axis.m_majorGrid.m_iPatternScale, global::ElvaRo.RenderingDefinitions.LineAntialias.None, axis.m_majorGrid.m_color.ToArgb(), global::ElvaRo.RenderingDefinitions.LineJointMitering.Rounded, true, false, true);
                                     }
                                 }
                                 if (segment != null)
                                 {
-                                    global::ElvaRo.RenderingEngine.DrawData clip = m_rd.rbrah(segment.rbkzt, 0d, ColorRD.White);
-                                    m_rd.rbhmg(clip);
-                                    global::ElvaRo.RenderingEngine.DrawData.rbiae(ref clip);
+                                    global::ElvaRo.RenderingEngine.DrawData clip = m_rd.MakeRectangleRotatedDrawData(segment.DrawRectangle, 0d, ColorRD.White);
+                                    m_rd.DrawDataAsStencil(clip);
+                                    global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref clip);
                                 }
-                                m_rd.rbhme(axis.rbqih);
+                                m_rd.DrawWithDrawData(axis.rbqih);
                                 if (segment != null)
                                 {
                                     m_rd.DisableStencil();
@@ -762,7 +762,7 @@ namespace ElvaRo.WPF.Charting
                                 }
                                 if (segment != null)
                                 {
-                                    global::tawab clip = rbjfx.rbhmq(segment.rbkzt, 0d, ColorRD.White, ColorRD.White, 0d);
+                                    global::tawab clip = rbjfx.rbhmq(segment.DrawRectangle, 0d, ColorRD.White, ColorRD.White, 0d);
                                     rbjfx.rbhmh();
                                     rbjfx.rbhmg(clip);
                                     rbjfx.rbhmi();
@@ -782,15 +782,15 @@ namespace ElvaRo.WPF.Charting
                             {
                                 if (axis.rbqij == null)
                                 {
-                                    m_rd.rbqyq(global::tavwn.rbgun, ref axis.rbqij, rbjzj(majorGridPoints.ToRenderingType(), true, axis.m_majorGrid), true, 1f, global::tawak.rbhvc(axis.m_majorGrid.m_enumPattern), axis.m_majorGrid.m_iPatternScale, global::tavwa.rbfla, axis.m_majorGrid.m_color.rbhbh(), global::tavwd.rbgtt, true, false, true);
+                                    m_rd.MakeLineDrawData(global::ElvaRo.RenderingDefinitions.LineDrawDataType.Undefined, ref axis.rbqij, rbjzj(majorGridPoints.ToRenderingType(), true, axis.m_majorGrid), true, 1f, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePatternDense(axis.m_majorGrid.m_enumPattern), axis.m_majorGrid.m_iPatternScale, global::ElvaRo.RenderingDefinitions.LineAntialias.None, axis.m_majorGrid.m_color.ToArgb(), global::ElvaRo.RenderingDefinitions.LineJointMitering.Rounded, true, false, true);
                                 }
                                 if (segment != null)
                                 {
-                                    global::ElvaRo.RenderingEngine.DrawData clip = m_rd.rbrah(segment.rbkzt, 0d, ColorRD.White);
-                                    m_rd.rbhmg(clip);
-                                    global::ElvaRo.RenderingEngine.DrawData.rbiae(ref clip);
+                                    global::ElvaRo.RenderingEngine.DrawData clip = m_rd.MakeRectangleRotatedDrawData(segment.DrawRectangle, 0d, ColorRD.White);
+                                    m_rd.DrawDataAsStencil(clip);
+                                    global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref clip);
                                 }
-                                m_rd.rbhme(axis.rbqij);
+                                m_rd.DrawWithDrawData(axis.rbqij);
                                 if (segment != null)
                                 {
                                     m_rd.DisableStencil();
@@ -828,19 +828,19 @@ namespace ElvaRo.WPF.Charting
                 // horizontally. It is popped at 856-866 after the ticks.
                 if (segment != null)
                 {
-                    axisRect.X = segment.rbkzt.Left;
+                    axisRect.X = segment.DrawRectangle.Left;
                     if (state.rbklh < axisRect.Right)
                     {
                         axisRect.Width = state.rbklh - axisRect.Left;
                     }
-                    RectangleRD clipRect = segment.rbkzt;
+                    RectangleRD clipRect = segment.DrawRectangle;
                     clipRect.Y = 0f;
                     clipRect.Height = rbixc;
                     if (hardware)
                     {
                         global::ElvaRo.RenderingEngine.DrawData clip = m_rd.MakeRectangleRotatedDrawData(clipRect, 0d, ColorRD.White);
-                        m_rd.rbhmg(clip);
-                        global::ElvaRo.RenderingEngine.DrawData.rbiae(ref clip);
+                        m_rd.DrawDataAsStencil(clip);
+                        global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref clip);
                     }
                     else
                     {
@@ -867,7 +867,7 @@ namespace ElvaRo.WPF.Charting
                 // The bar is highlighted only while the axis is hovered, mouse scrolling is
                 // allowed and highlighting is enabled. The highlight is an inner rectangle inset
                 // by 1 px and is drawn only in hardware mode.
-                if (((axis.rbpzp == AxisXYBase.tdjvn.rbqak || axis.rbqli == AxisXYBase.tdjvl.rbqmo) && axis.m_bAllowMouseScrolling) & highlightEnabled)
+                if (((axis.m_enumMouseActionState == AxisXYBase.AxisAction.DraggingAxis || axis.m_eOverlapState == AxisXYBase.OverlapState.RectLine) && axis.m_bAllowMouseScrolling) & highlightEnabled)
                 {
                     if (axis.m_mouseHighlight == Highlight.Simple)
                     {
@@ -903,16 +903,16 @@ namespace ElvaRo.WPF.Charting
                             PointFloat[] minorPoints = rbjwj(minorTickPoints, state.rbklg, state.rbklh);
                             if (minorTickCache[axisIndex] != null)
                             {
-                                global::ElvaRo.RenderingEngine.DrawData.rbgkz(minorTickCache[axisIndex]);
+                                global::ElvaRo.RenderingEngine.DrawData.Dispose(minorTickCache[axisIndex]);
                             }
-                            minorTickCache[axisIndex] = m_rd.rbqyq(minorPoints, true, 1f, global::tavvz.rbgsl, 1, global::tavwa.rbfla, axis.m_minorTickStyle.m_color.rbhbh(), global::tavwd.rbgtt, true, false, true);
+                            minorTickCache[axisIndex] = m_rd.MakeLineDrawData(minorPoints, true, 1f, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, global::ElvaRo.RenderingDefinitions.LineAntialias.None, axis.m_minorTickStyle.m_color.rbhbh(), global::ElvaRo.RenderingDefinitions.LineJointMitering.Rounded, true, false, true);
                         }
-                        m_rd.rbhme(minorTickCache[axisIndex]);
+                        m_rd.DrawWithDrawData(minorTickCache[axisIndex]);
                     }
                     else
                     {
                         PointFloat[] minorPoints = rbjwj(minorTickPoints, state.rbklg, state.rbklh);
-                        global::tawab minorTicks = rbjfx.rbhmo(minorPoints, true, 1f, global::tavvz.rbgsl, 1, global::tavwa.rbfla, axis.m_minorTickStyle.m_color.rbhbh(), global::tavwd.rbgtt, true, false);
+                        global::tawab minorTicks = rbjfx.rbhmo(minorPoints, true, 1f, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, global::ElvaRo.RenderingDefinitions.LineAntialias.None, axis.m_minorTickStyle.m_color.rbhbh(), global::ElvaRo.RenderingDefinitions.LineJointMitering.Rounded, true, false);
                         rbjfx.rbhme(minorTicks, true);
                         minorTicks.Dispose();
                     }
@@ -935,22 +935,22 @@ namespace ElvaRo.WPF.Charting
                             PointFloat[] majorPoints = rbjwj(majorTickPoints, state.rbklg, state.rbklh);
                             if (axis.m_bCustomTicksEnabled)
                             {
-                                m_rd.rbqyq(global::tavwn.rbgun, ref customMajorTicks, majorPoints, true, 1f, global::tavvz.rbgsl, 1, global::tavwa.rbfla, 0, global::tavwd.rbgtt, true, false, customTickColors, true);
+                                m_rd.MakeLineDrawData(global::ElvaRo.RenderingDefinitions.LineDrawDataType.Undefined, ref customMajorTicks, majorPoints, true, 1f, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, global::ElvaRo.RenderingDefinitions.LineAntialias.None, 0, global::ElvaRo.RenderingDefinitions.LineJointMitering.Rounded, true, false, customTickColors, true);
                             }
                             else
                             {
-                                majorTickCache[axisIndex] = m_rd.rbqyq(majorPoints, true, 1f, global::tavvz.rbgsl, 1, global::tavwa.rbfla, axis.m_majorTickStyle.m_color.rbhbh(), global::tavwd.rbgtt, true, false, true);
+                                majorTickCache[axisIndex] = m_rd.MakeLineDrawData(majorPoints, true, 1f, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, global::ElvaRo.RenderingDefinitions.LineAntialias.None, axis.m_majorTickStyle.m_color.rbhbh(), global::ElvaRo.RenderingDefinitions.LineJointMitering.Rounded, true, false, true);
                             }
                         }
                         if (axis.m_bCustomTicksEnabled)
                         {
-                            m_rd.rbhme(customMajorTicks);
+                            m_rd.DrawWithDrawData(customMajorTicks);
                             global::tawak.rbhtc(customMajorTicks);
                         }
                         else
                         {
-                            m_rd.rbhme(majorTickCache[axisIndex]);
-                            global::ElvaRo.RenderingEngine.DrawData.rbgkz(majorTickCache);
+                            m_rd.DrawWithDrawData(majorTickCache[axisIndex]);
+                            global::ElvaRo.RenderingEngine.DrawData.Dispose(majorTickCache);
                         }
                     }
                     else
@@ -965,11 +965,11 @@ namespace ElvaRo.WPF.Charting
                         PointFloat[] majorPoints = rbjwj(majorTickPoints, rbjex, rbixd - rbjez);
                         if (axis.m_bCustomTicksEnabled)
                         {
-                            rbjfx.rbhmo(majorPoints, true, 1f, global::tavvz.rbgsl, 1, global::tavwa.rbfla, 0, global::tavwd.rbgtt, true, false, customTickColors, ref majorTicks);
+                            rbjfx.rbhmo(majorPoints, true, 1f, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, global::ElvaRo.RenderingDefinitions.LineAntialias.None, 0, global::ElvaRo.RenderingDefinitions.LineJointMitering.Rounded, true, false, customTickColors, ref majorTicks);
                         }
                         else
                         {
-                            majorTicks = rbjfx.rbhmo(majorPoints, true, 1f, global::tavvz.rbgsl, 1, global::tavwa.rbfla, axis.m_majorTickStyle.m_color.rbhbh(), global::tavwd.rbgtt, true, false);
+                            majorTicks = rbjfx.rbhmo(majorPoints, true, 1f, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, global::ElvaRo.RenderingDefinitions.LineAntialias.None, axis.m_majorTickStyle.m_color.rbhbh(), global::ElvaRo.RenderingDefinitions.LineJointMitering.Rounded, true, false);
                         }
                         rbjfx.rbhme(majorTicks, true);
                         tickLineStyle.Dispose();
@@ -1035,7 +1035,7 @@ namespace ElvaRo.WPF.Charting
                         {
                             rbjfx.rbhmw(axis.rbqfi, axis.m_scaleNib.m_color);
                         }
-                        if (axis.rbpzp == AxisXYBase.tdjvn.rbqam || axis.rbqli == AxisXYBase.tdjvl.rbqmq)
+                        if (axis.m_enumMouseActionState == AxisXYBase.AxisAction.DraggingMaxNib || axis.m_eOverlapState == AxisXYBase.OverlapState.NibMax)
                         {
                             if (axis.m_mouseHighlight == Highlight.Simple)
                             {
@@ -1066,7 +1066,7 @@ namespace ElvaRo.WPF.Charting
                         {
                             rbjfx.rbhmw(axis.rbqfh, axis.m_scaleNib.m_color);
                         }
-                        if (axis.rbpzp == AxisXYBase.tdjvn.rbqal || axis.rbqli == AxisXYBase.tdjvl.rbqmp)
+                        if (axis.m_enumMouseActionState == AxisXYBase.AxisAction.DraggingMinNib || axis.m_eOverlapState == AxisXYBase.OverlapState.NibMin)
                         {
                             if (axis.m_mouseHighlight == Highlight.Simple)
                             {
@@ -1091,9 +1091,9 @@ namespace ElvaRo.WPF.Charting
 
                 // Scale-break marks are drawn only for a segment with a non-negative break index,
                 // and only when rbqjp(layer) is true.
-                if (axis.rbqjp(layer) && segment != null && 0 <= segment.rbkzs)
+                if (axis.HasScaleBreaksInRange(layer) && segment != null && 0 <= segment.ScaleBreakIndex)
                 {
-                    ScaleBreak scaleBreak = axis.rbqjd[segment.rbkzs];
+                    ScaleBreak scaleBreak = axis.m_listScaleBreaks[segment.ScaleBreakIndex];
                     if (scaleBreak.m_style != ScaleBreakStyle.Empty)
                     {
                         if (hardware)

@@ -119,7 +119,7 @@ namespace ElvaRo.WPF.Charting
 		[NonSerialized()]
 		internal int m_iColorCached;
 		[NonSerialized()]
-		internal global::tavwd m_dashStyle;
+		internal global::ElvaRo.RenderingDefinitions.LineJointMitering m_dashStyle;
 
 		#endregion
 
@@ -141,7 +141,7 @@ namespace ElvaRo.WPF.Charting
 		{
 			// The UI colour and both caches start from the same default colour, so all three agree
 			// from construction.
-			SetColor(m_color.rbhuy());
+			SetColor(ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_color));
 			InitCache();
 		}
 
@@ -173,7 +173,7 @@ namespace ElvaRo.WPF.Charting
 		private void OnDeserialized(StreamingContext ctx)
 		{
 			SetColor(m_colorUI);
-			m_dashStyle = global::tavwd.rbgtt;
+			m_dashStyle = global::ElvaRo.RenderingDefinitions.LineJointMitering.Rounded;
 		}
 
 		/// <summary>

@@ -128,7 +128,7 @@ namespace ElvaRo.WPF.Charting
 		[NonSerialized()]
 		internal int m_iColorCached = ExtensionsClass.rbhbh(DefaultColors.rbirz[0]);
 		[NonSerialized()]
-		internal global::tavwd m_dashStyle;
+		internal global::ElvaRo.RenderingDefinitions.LineJointMitering m_dashStyle;
 
 		#endregion
 
@@ -147,7 +147,7 @@ namespace ElvaRo.WPF.Charting
 		public LineStyle3D(IChartNode owner)
 			: base(owner)
 		{
-			SetColor(m_color.rbhuy());
+			SetColor(ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_color));
 		}
 
 		[System.Runtime.Serialization.OnDeserialized]
@@ -156,7 +156,7 @@ namespace ElvaRo.WPF.Charting
 			// This does the same as SetColor but leaves m_colorUI as it was deserialized.
 			m_color = m_colorUI.ToColorRD();
 			m_iColorCached = m_color.Color;
-			m_dashStyle = global::tavwd.rbgtt;
+			m_dashStyle = global::ElvaRo.RenderingDefinitions.LineJointMitering.Rounded;
 		}
 
 		void SetColor(System.Windows.Media.Color color)
@@ -296,7 +296,7 @@ namespace ElvaRo.WPF.Charting
 		public LineStyle3DZoomBox(IChartNode owner)
 			: base(owner)
 		{
-			SetColor(m_color.rbhuy());
+			SetColor(ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_color));
 		}
 
 		void SetColor(System.Windows.Media.Color color)

@@ -48,7 +48,7 @@ namespace ElvaRo.WPF.Charting
             if (obj.m_dMaxValue == newValue)
                 return;
             obj.m_dMaxValue = newValue;
-            obj.InvalidateChart(0, null);
+            obj.SetProperty(0, null);
         }
 
         internal static void ShowLegendLabelChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -58,7 +58,7 @@ namespace ElvaRo.WPF.Charting
             if (obj.m_bShowLegendLabel == newValue)
                 return;
             obj.m_bShowLegendLabel = newValue;
-            obj.InvalidateChart(0, null);
+            obj.SetProperty(0, null);
         }
         internal static void ColorChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
@@ -69,7 +69,7 @@ namespace ElvaRo.WPF.Charting
             // SetColor keeps m_colorUI and the render colour m_color in step. Colours should be
             // set only through it.
             obj.SetColor(newValue);
-            obj.InvalidateChart(0, null);
+            obj.SetProperty(0, null);
         }
 
         #endregion Dependency property callbacks

@@ -89,7 +89,7 @@ namespace ElvaRo.WPF.Charting
                 return;
 
             p.m_dX = newV;
-            p.InvalidateChart();
+            p.SetProperty();
         }
         internal static void YChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
@@ -99,7 +99,7 @@ namespace ElvaRo.WPF.Charting
                 return;
 
             p.m_dY = newV;
-            p.InvalidateChart();
+            p.SetProperty();
         }
 
         internal void UpdateDPValues()

@@ -900,7 +900,7 @@ namespace ElvaRo.WPF.Charting
         /// <summary>
         /// Constructs a new instance of ScrollBar class.
         /// </summary>
-        public ScrollBarBase(LanneRen owner) : base(owner)
+        public ScrollBarBase(LightningChart owner) : base(owner)
         {
             InitializeDefaults();
         }

@@ -189,7 +189,7 @@ namespace ElvaRo.WPF.Charting
         {
             get
             {
-                return tawak.rbhuy(m_buttonShape.m_color1);
+                return ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_buttonShape.m_color1);
             }
             set
             {
@@ -206,7 +206,7 @@ namespace ElvaRo.WPF.Charting
         {
             get
             {
-                return tawak.rbhuy(m_buttonShape.m_color2);
+                return ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_buttonShape.m_color2);
             }
             set
             {
@@ -268,7 +268,7 @@ namespace ElvaRo.WPF.Charting
         {
             get
             {
-                return tawak.rbhuy(m_buttonShape.rbkqy);
+                return ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_buttonShape.rbkqy);
             }
             set
             {

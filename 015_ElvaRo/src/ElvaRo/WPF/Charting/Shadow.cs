@@ -21,7 +21,7 @@ namespace ElvaRo.WPF.Charting
             CreateDefaultOffset();
             // m_colorUI is derived from the m_color initializer, so the two start in sync. m_color
             // is not serialized and is rebuilt from m_colorUI in OnDeserialized.
-            SetColor(tawak.rbhuy(m_color));
+            SetColor(ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_color));
         }
 
         protected override void Dispose(bool disposing)

@@ -257,7 +257,7 @@ namespace ElvaRo.WPF.Charting {
 			SeriesBaseXY seriesBaseXY = rblgx as SeriesBaseXY;
 			// Without a triggering series, or when that series has no value behind rbkqf, nothing
 			// is searched and no event is raised.
-			if( (seriesBaseXY == null) || (seriesBaseXY.rbkqf == null) ) {
+			if( (seriesBaseXY == null) || (seriesBaseXY.m_axisY == null) ) {
 				return false;
 			}
 

@@ -109,7 +109,7 @@ namespace ElvaRo.WPF.Charting
 			if (font.rbiko is Titles.TitleBase)
 			{
 				Titles.TitleBase title = font.rbiko as Titles.TitleBase;
-				title.rbgjr = tawak.rbhuz(title.m_fontRef);
+				title.rbgjr = ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(title.m_fontRef);
 				title.rbnbf = new RenderingDefinitions.SizeFloat(-1f, -1f);
 				title.rbgwz = RenderingDefinitions.RectangleRD.Empty;
 				if (title.rbiko is SeriesXY.BarSeries)
@@ -133,13 +133,13 @@ namespace ElvaRo.WPF.Charting
 			else if (font.rbiko is Axes.AxisBase)
 			{
 				Axes.AxisBase axis = font.rbiko as Axes.AxisBase;
-				axis.rbqch = tawak.rbhuz(axis.m_labelsFontRef);
+				axis.rbqch = ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(axis.m_labelsFontRef);
 				axis.rbqbs = -1f;
 			}
 			else if (font.rbiko is Axes.AxisPolarBase)
 			{
 				Axes.AxisPolarBase polarAxis = font.rbiko as Axes.AxisPolarBase;
-				polarAxis.rbqch = tawak.rbhuz(polarAxis.m_labelsFontRef);
+				polarAxis.rbqch = ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(polarAxis.m_labelsFontRef);
 				if (polarAxis.rbiko is Views.ViewPolar.ViewPolar)
 				{
 					Views.ViewPolar.ViewPolar view = polarAxis.rbiko as Views.ViewPolar.ViewPolar;
@@ -152,30 +152,30 @@ namespace ElvaRo.WPF.Charting
 			else if (font.rbiko is Annotations.AnnotationTextStyle)
 			{
 				Annotations.AnnotationTextStyle textStyle = font.rbiko as Annotations.AnnotationTextStyle;
-				textStyle.rbgjr = tawak.rbhuz(textStyle.rbqux);
+				textStyle.rbgjr = ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(textStyle.rbqux);
 				if (textStyle.rbiko is Annotations.AnnotationBase)
 					(textStyle.rbiko as Annotations.AnnotationBase).FreeDrawData(tawax.rbfla);
 			}
 			else if (font.rbiko is Views.LegendBoxBase)
 			{
 				Views.LegendBoxBase legend = font.rbiko as Views.LegendBoxBase;
-				legend.rbljq = tawak.rbhuz(legend.m_fontSeriesTitleRef);
-				legend.rbljs = tawak.rbhuz(legend.m_fontUnitsTextRef);
-				legend.rbljr = tawak.rbhuz(legend.m_fontValueTextRef);
+				legend.rbljq = ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(legend.m_fontSeriesTitleRef);
+				legend.rbljs = ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(legend.m_fontUnitsTextRef);
+				legend.rbljr = ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(legend.m_fontValueTextRef);
 				if (font.rbiko is Views.ViewXY.LegendBoxXY)
 				{
 					Views.ViewXY.LegendBoxXY legendXY = font.rbiko as Views.ViewXY.LegendBoxXY;
-					legendXY.rblru = tawak.rbhuz(legendXY.m_fontCategoryRef);
+					legendXY.rblru = ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(legendXY.m_fontCategoryRef);
 				}
 				else if (font.rbiko is Views.View3D.LegendBox3D)
 				{
 					Views.View3D.LegendBox3D legend3D = font.rbiko as Views.View3D.LegendBox3D;
-					legend3D.rblru = tawak.rbhuz(legend3D.m_fontCategoryRef);
+					legend3D.rblru = ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(legend3D.m_fontCategoryRef);
 				}
 				else if (font.rbiko is Views.ViewPolar.LegendBoxPolar)
 				{
 					Views.ViewPolar.LegendBoxPolar legendPolar = font.rbiko as Views.ViewPolar.LegendBoxPolar;
-					legendPolar.rblru = tawak.rbhuz(legendPolar.m_fontCategoryRef);
+					legendPolar.rblru = ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(legendPolar.m_fontCategoryRef);
 				}
 				if (legend.rbiko is Views.ViewBase)
 					(legend.rbiko as Views.ViewBase).rbrjq();
@@ -183,17 +183,17 @@ namespace ElvaRo.WPF.Charting
 			else if (font.rbiko is DataCursor.ResultTable)
 			{
 				DataCursor.ResultTable resultTable = font.rbiko as DataCursor.ResultTable;
-				resultTable.rbpms = tawak.rbhuz(resultTable.m_titleFont);
-				resultTable.rbpmt = tawak.rbhuz(resultTable.m_dataRowFont);
+				resultTable.rbpms = ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(resultTable.m_titleFont);
+				resultTable.rbpmt = ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(resultTable.m_dataRowFont);
 			}
 			else if (font.rbiko is DataCursor.DataCursor)
 			{
 				DataCursor.DataCursor dataCursor = font.rbiko as DataCursor.DataCursor;
-				dataCursor.rbpix = tawak.rbhuz(dataCursor.m_labelFont);
+				dataCursor.rbpix = ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(dataCursor.m_labelFont);
 			}
 			else if (font.rbiko is CustomMessageOptions)
 			{
-				(font.rbiko as CustomMessageOptions).rbios = tawak.rbhuz(font);
+				(font.rbiko as CustomMessageOptions).rbios = ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(font);
 			}
 		}
 

@@ -1,6 +1,7 @@
 // Joined from 017_ElvaRo/src/ElvaRo/WPF/ChartingMVVM/Axes/Axis3DBase.cs (this flavour holds no copy), adapted to ElvaRo.WPF.BindableCharting.
 using ElvaRo.Common.InternalExtensions;
 using ElvaRo.RenderingDefinitions;
+using ElvaRo.WPF.BindableCharting.Series3D;
 using ElvaRo.WPF.BindableCharting.SeriesXY;
 using ElvaRo.WPF.BindableCharting.Titles;
 using ElvaRo.WPF.BindableCharting.Views.View3D;
@@ -423,11 +424,11 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 
 		private void CreateTitle()
 		{
-			m_title = new AxisTitle3D(this, jjktj.mtumb);
+			m_title = new AxisTitle3D(this, FontUsage.Axis3DTitle);
 			m_title.m_strTitleText = "";
 			m_title.m_dAngle = 0.0;
-			ChartTools.SetColor(ref m_title.m_colorUI, DefaultColors.mtujr, ref m_title.m_color);
-			ColorRD colorRD = m_title.m_color.mtssg(new ColorRD(200, 0, 0, 0), 50.0);
+			ChartTools.SetColor(ref m_title.m_colorUI, DefaultColors.AxisTitle, ref m_title.m_color);
+			ColorRD colorRD = m_title.m_color.CalculateGradient(new ColorRD(200, 0, 0, 0), 50.0);
             ChartTools.SetColor(ref m_title.m_shadow.m_colorUI, (colorRD).ToPlatColor(), ref m_title.m_shadow.m_color);
 			m_title.m_shadow.m_style = TextShadowStyle.Off;
 			m_title.m_shadow.m_offset.m_iX = 1;
@@ -450,7 +451,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 
 		private void CreateUnits()
 		{
-			m_units = new AxisTitle3D(this, jjktj.mtumc);
+			m_units = new AxisTitle3D(this, FontUsage.Axis3DUnits);
 			m_units.m_bVisible = false;
 			m_units.m_dAngle = 0.0;
 			m_units.m_dDistanceToAxis = 8.0;
@@ -607,7 +608,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 		/// coord -100 gives 0, or 100 when the axis is reversed. A size of 0 makes the scale factor
 		/// 0, so the result is the minimum.
 		/// </summary>
-		internal double CoordToAxisValue(double coord, double size)
+		internal double CoordWToValue(double coord, double size)
 		{
 			double valuePerUnit = 0.0;
 			if (m_scaleType == AxisScaleType.Linear)
@@ -639,15 +640,15 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 			}
 			if (m_dimension == AxisDimension3D.X)
 			{
-				return CoordToAxisValue(coord, view3D.m_dimensions.m_dWidth);
+				return CoordWToValue(coord, view3D.m_dimensions.m_dWidth);
 			}
 			if (m_dimension == AxisDimension3D.Y)
 			{
-				return CoordToAxisValue(coord, view3D.m_dimensions.m_dHeight);
+				return CoordWToValue(coord, view3D.m_dimensions.m_dHeight);
 			}
 			if (m_dimension == AxisDimension3D.Z)
 			{
-				return CoordToAxisValue(coord, view3D.m_dimensions.m_dDepth);
+				return CoordWToValue(coord, view3D.m_dimensions.m_dDepth);
 			}
 			return double.NaN;
 		}
@@ -665,15 +666,15 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 			}
 			if (m_dimension == AxisDimension3D.X)
 			{
-				return AxisValueToCoord(value, view3D.m_dimensions.m_dWidth);
+				return ValueToCoordW(value, view3D.m_dimensions.m_dWidth);
 			}
 			if (m_dimension == AxisDimension3D.Y)
 			{
-				return AxisValueToCoord(value, view3D.m_dimensions.m_dHeight);
+				return ValueToCoordW(value, view3D.m_dimensions.m_dHeight);
 			}
 			if (m_dimension == AxisDimension3D.Z)
 			{
-				return AxisValueToCoord(value, view3D.m_dimensions.m_dDepth);
+				return ValueToCoordW(value, view3D.m_dimensions.m_dDepth);
 			}
 			return float.NaN;
 		}
@@ -696,10 +697,10 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 		}
 
 		/// <summary>
-		/// This is the inverse of CoordToAxisValue. With a range of 0..100 and size 200, the value
+		/// This is the inverse of CoordWToValue. With a range of 0..100 and size 200, the value
 		/// 25 maps to -50, or to +50 when reversed. A zero range maps every value to the lower end.
 		/// </summary>
-		internal float AxisValueToCoord(double value, double size)
+		internal float ValueToCoordW(double value, double size)
 		{
 			double unitsPerValue = 0.0;
 			if (m_scaleType == AxisScaleType.Linear)
@@ -714,15 +715,15 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 				}
 				return (float)(-size / 2.0 + (value - m_dMinimum) * unitsPerValue);
 			}
-			return LogAxisValueToCoord(value, (float)size);
+			return LogAxisValueToCoordW(value, (float)size);
 		}
 
 		/// <summary>
-		/// Batch form of AxisValueToCoord. Reversal is folded into the signs of size and scale
+		/// Batch form of ValueToCoordW. Reversal is folded into the signs of size and scale
 		/// once, outside the loop. An empty or null input sets coords to null, and the output array
 		/// is reused only when its length matches.
 		/// </summary>
-		internal void AxisValuesToCoords(double[] values, double size, ref float[] coords)
+		internal void ValuesToCoordsW(double[] values, double size, ref float[] coords)
 		{
 			if (values == null || values.Length < 1)
 			{
@@ -757,7 +758,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 			}
 			for (int j = 0; j < values.Length; j++)
 			{
-				coords[j] = LogAxisValueToCoord(values[j], (float)size);
+				coords[j] = LogAxisValueToCoordW(values[j], (float)size);
 			}
 		}
 
@@ -766,17 +767,17 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 		/// full row or column. Each task writes only its own cells, so the tasks never touch the
 		/// same element.
 		/// </summary>
-		internal void AxisValuesToCoords(SurfacePoint[,] points, double size, ref float[,] coords)
+		internal void ValuesToCoordsW(SurfacePointMatrix points, double size, ref float[,] coords)
 		{
 			SurfaceConversion conversion = new SurfaceConversion();
 			conversion.Points = points;
-			if (conversion.Points == null || conversion.Points.Length < 1)
+			if (conversion.Points == null || conversion.Points.Count < 1 || conversion.Points[0].Count < 1)
 			{
 				coords = null;
 				return;
 			}
-			conversion.RowCount = conversion.Points.GetLength(0);
-			conversion.ColumnCount = conversion.Points.GetLength(1);
+			conversion.RowCount = conversion.Points.Count;
+			conversion.ColumnCount = conversion.Points[0].Count;
 			if (coords == null || coords.GetLength(0) != conversion.RowCount || coords.GetLength(1) != conversion.ColumnCount)
 			{
 				coords = new float[conversion.RowCount, conversion.ColumnCount];
@@ -812,7 +813,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 			{
 				for (int j = 0; j < conversion.ColumnCount; j++)
 				{
-					conversion.Result[i, j] = LogAxisValueToCoord(conversion.Points[i, j].Value, (float)size);
+					conversion.Result[i, j] = LogAxisValueToCoordW(conversion.Points[i][j].Y, (float)size);
 				}
 			}
 		}
@@ -821,7 +822,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
         /// Negative values are clamped to 0 before LogClamp. A zero log range (m_dLogMaximum equal to m_dLogMinimum)
         /// divides by zero.
         /// </summary>
-        internal float LogAxisValueToCoord(double value, double size)
+        internal float LogAxisValueToCoordW(double value, double size)
         {
             float result = 0f;
             if (value < 0.0)
@@ -1239,8 +1240,8 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                     // These conversions read the live minimum and maximum, not the drag-start
                     // values, so each move event converts against the range left by the previous
                     // event.
-                    newMinimum = CoordToAxisValue(AxisValueToCoord(m_dDragStartMinimum, size) + shift, size);
-                    newMaximum = CoordToAxisValue(AxisValueToCoord(m_dDragStartMaximum, size) + shift, size);
+                    newMinimum = CoordWToValue(ValueToCoordW(m_dDragStartMinimum, size) + shift, size);
+                    newMaximum = CoordWToValue(ValueToCoordW(m_dDragStartMaximum, size) + shift, size);
                     // A log axis cannot reach zero or below. The new minimum is raised to
                     // m_dZeroLogClamp, and when the current minimum already sits at or under that
                     // clamp the whole update is skipped so the range does not shrink from one side
@@ -1335,7 +1336,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
             m_dLogMaximum = m_dDragStartLogMaximum;
             if (this is AxisX3D)
             {
-                float startCoordX = AxisValueToCoord(startValue, view.m_dimensions.m_dWidth);
+                float startCoordX = ValueToCoordW(startValue, view.m_dimensions.m_dWidth);
                 // The shift direction follows the nib's reversal flag, matching the linear delta
                 // in HandleUserInteraction.
                 float shiftX = (!m_axisDragNib.m_bReversed) ? (currentPoint.X - startPoint.X) : (startPoint.X - currentPoint.X);
@@ -1344,19 +1345,19 @@ namespace ElvaRo.WPF.BindableCharting.Axes
             }
             else if (this is AxisY3D)
             {
-                float startCoordY = AxisValueToCoord(startValue, view.m_dimensions.m_dHeight);
+                float startCoordY = ValueToCoordW(startValue, view.m_dimensions.m_dHeight);
                 float shiftY = (!m_axisDragNib.m_bReversed) ? (currentPoint.Y - startPoint.Y) : (startPoint.Y - currentPoint.Y);
                 coord = startCoordY + shiftY;
                 size = view.m_dimensions.m_dHeight;
             }
             else if (this is AxisZ3D)
             {
-                float startCoordZ = AxisValueToCoord(startValue, view.m_dimensions.m_dDepth);
+                float startCoordZ = ValueToCoordW(startValue, view.m_dimensions.m_dDepth);
                 float shiftZ = (!m_axisDragNib.m_bReversed) ? (currentPoint.Z - startPoint.Z) : (startPoint.Z - currentPoint.Z);
                 coord = startCoordZ + shiftZ;
                 size = view.m_dimensions.m_dDepth;
             }
-            double result = CoordToAxisValue(coord, size);
+            double result = CoordWToValue(coord, size);
             m_dMinimum = savedMinimum;
             m_dMaximum = savedMaximum;
             m_dLogMinimum = savedLogMinimum;
@@ -1417,8 +1418,8 @@ namespace ElvaRo.WPF.BindableCharting.Axes
             double savedMaximum = m_dMaximum;
             m_dMinimum = m_dDragStartMinimum;
             m_dMaximum = m_dDragStartMaximum;
-            startValue = CoordToAxisValue(startCoord, size);
-            currentValue = CoordToAxisValue(currentCoord, size);
+            startValue = CoordWToValue(startCoord, size);
+            currentValue = CoordWToValue(currentCoord, size);
             m_dMinimum = savedMinimum;
             m_dMaximum = savedMaximum;
             return true;
@@ -1603,21 +1604,21 @@ namespace ElvaRo.WPF.BindableCharting.Axes
             {
                 if (m_dimension == AxisDimension3D.X)
                 {
-                    return CoordToAxisValue(hitPoint.X, m_chart.mtuqb.m_dimensions.m_dWidth);
+                    return CoordWToValue(hitPoint.X, m_chart.mtuqb.m_dimensions.m_dWidth);
                 }
                 if (m_dimension == AxisDimension3D.Y)
                 {
-                    return CoordToAxisValue(hitPoint.Y, m_chart.mtuqb.m_dimensions.m_dHeight);
+                    return CoordWToValue(hitPoint.Y, m_chart.mtuqb.m_dimensions.m_dHeight);
                 }
                 if (m_dimension == AxisDimension3D.Z)
                 {
-                    return CoordToAxisValue(hitPoint.Z, m_chart.mtuqb.m_dimensions.m_dDepth);
+                    return CoordWToValue(hitPoint.Z, m_chart.mtuqb.m_dimensions.m_dDepth);
                 }
             }
             return double.NaN;
         }
 
-        internal float RayToCoord(SharpDX.Ray ray)
+        internal float CoordWOnRay(SharpDX.Ray ray)
         {
             SharpDX.Vector3 hitPoint;
             if (ray.Intersects(ref m_axisPickBounds, out hitPoint))
@@ -1862,7 +1863,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
         {
             public float[,] Result;
 
-            public SurfacePoint[,] Points;
+            public SurfacePointMatrix Points;
 
             public int ColumnCount;
 
@@ -1878,7 +1879,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
             {
                 for (int i = 0; i < ColumnCount; i++)
                 {
-                    Result[row, i] = (float)((Points[row, i].Value - Minimum) * Scale) - Offset;
+                    Result[row, i] = (float)((Points[row][i].Y - Minimum) * Scale) - Offset;
                 }
             }
 
@@ -1886,7 +1887,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
             {
                 for (int i = 0; i < RowCount; i++)
                 {
-                    Result[i, column] = (float)((Points[i, column].Value - Minimum) * Scale) - Offset;
+                    Result[i, column] = (float)((Points[i][column].Y - Minimum) * Scale) - Offset;
                 }
             }
         }

@@ -963,7 +963,11 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 		internal int m_iDrawRadiusInnerDragArea;
 		internal int m_iDrawRadiusOuterDragArea;
 		[NonSerialized]
-		internal PointFloatRD m_pointCenter;
+		internal PointFloatRD m_drawCenter;
+		/// <summary>
+		/// Largest grid diameter that the view lays out for the axis, in pixels; the views set it.
+		/// </summary>
+		internal double m_dGridDiameterMax;
 		internal double m_dAmplitudeAxisRenderedAngleRad;
 		internal double m_dAngularAxisRenderedAngleRad;
 		[NonSerialized]
@@ -1111,14 +1115,14 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 
 		internal PointFloatRD PointCenter
 		{
-			get { return m_pointCenter; }
+			get { return m_drawCenter; }
 			set
 			{
 				// Moving the center invalidates the axis and circle geometry. The grid flag is not
 				// touched here.
-				if (value != m_pointCenter)
+				if (value != m_drawCenter)
 				{
-					m_pointCenter = value;
+					m_drawCenter = value;
 					m_bIsAxisDirty = true;
 					m_bIsAngularDirty = true;
 				}
@@ -1199,7 +1203,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 			m_rectNibMin = new RectangleRD();
 			m_rectNibMax = new RectangleRD();
 			m_rectTickText = new RectangleRD();
-			m_pointCenter = new PointFloatRD();
+			m_drawCenter = new PointFloatRD();
 			// Reset to the default order, not read back from the dependency property.
 			_gridVisibilityOrder = defaultGridVisibilityOrder;
 			m_diameter = 0;
@@ -1547,7 +1551,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 				double thickness = m_iAxisThickness;
 				// The arc radius is radius + thickness, so the circle line sits just outside the
 				// plotting diameter.
-				m_chart.m_rd.CreateArcBuffer(m_pointCenter, 0, 2 * System.Math.PI, 0, 0, radius + thickness, m_axisColor, m_axisColor, m_iAxisThickness, ref circlePoints, ref circleBounds, ref m_vertexBufferCircle);
+				m_chart.m_rd.CreateArcBuffer(m_drawCenter, 0, 2 * System.Math.PI, 0, 0, radius + thickness, m_axisColor, m_axisColor, m_iAxisThickness, ref circlePoints, ref circleBounds, ref m_vertexBufferCircle);
 				m_bIsAngularDirty = false;
 			}
 		}
@@ -1733,11 +1737,11 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 		{
 			double rotAngle = m_dAngleScaleNib;
 			PointFloatRD pointOrig = new PointFloatRD(nibMinNibMaxMaxArr.X, nibMinNibMaxMaxArr.Y);
-			PointToOriginalRotation(m_pointCenter, ref pointOrig, -rotAngle);
+			PointToOriginalRotation(m_drawCenter, ref pointOrig, -rotAngle);
 			float x = m_iMouseX;
 			float y = m_iMouseY;
 			PointFloatRD pTemp = new PointFloatRD(x, y);
-			PointToOriginalRotation(m_pointCenter, ref pTemp, -rotAngle);
+			PointToOriginalRotation(m_drawCenter, ref pTemp, -rotAngle);
 			x = pTemp.X;
 			y = pTemp.Y;
 
@@ -1762,14 +1766,14 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 							m_rectAmplitudeAxis.X,
 							m_rectAmplitudeAxis.Y);
 			PointToOriginalRotation(
-				m_pointCenter,
+				m_drawCenter,
 				ref pointOrig,
 				-m_dAmplitudeAxisRenderedAngleRad);
 			float x_ = x;
 			float y_ = y;
 			PointFloatRD pTemp = new PointFloatRD(x_, y_);
 			PointToOriginalRotation(
-				m_pointCenter,
+				m_drawCenter,
 				ref pTemp,
 				-m_dAmplitudeAxisRenderedAngleRad);
 			x_ = pTemp.X;
@@ -1789,8 +1793,8 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 		/// </summary>
 		internal bool IsInsideAngularAxisDragArea(int x, int y)
 		{
-			double dx = x - m_pointCenter.X;
-			double dy = m_pointCenter.Y - y;
+			double dx = x - m_drawCenter.X;
+			double dy = m_drawCenter.Y - y;
 			double vectorLength = global::System.Math.Sqrt(dx * dx + dy * dy);
 			bool insideAngularDragArea = (m_iDrawRadiusInnerDragArea <= vectorLength) &&
 					  (vectorLength <= m_iDrawRadiusOuterDragArea);
@@ -2014,8 +2018,8 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 					float cosAngle = (float)System.Math.Cos(sectionBaseAngle);
 					float sinAngle = (float)System.Math.Sin(sectionBaseAngle);
 					// tick start
-					diamPointChain.X = (float)(m_pointCenter.X + (renderRadius * cosAngle));
-					diamPointChain.Y = (float)(m_pointCenter.Y - (renderRadius * sinAngle));
+					diamPointChain.X = (float)(m_drawCenter.X + (renderRadius * cosAngle));
+					diamPointChain.Y = (float)(m_drawCenter.Y - (renderRadius * sinAngle));
 					if (settings.TicksVisible)
 					{
 						pointArr[i * 2] = diamPointChain;
@@ -2024,16 +2028,16 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 
 					// main diam
 					diamPointChain = new PointFloatRD();
-					diamPointChain.X = (float)(m_pointCenter.X + (minMaxMarginedChainRadius * cosAngle));
-					diamPointChain.Y = (float)(m_pointCenter.Y - (minMaxMarginedChainRadius * sinAngle));
+					diamPointChain.X = (float)(m_drawCenter.X + (minMaxMarginedChainRadius * cosAngle));
+					diamPointChain.Y = (float)(m_drawCenter.Y - (minMaxMarginedChainRadius * sinAngle));
 					pointLinesArr[i * 2] = diamPointChain;
 
 					// divs
 					if (settings.TicksVisible)
 					{
 						diamPointChain = new PointFloatRD();
-						diamPointChain.X = (float)(m_pointCenter.X + (diamDiffCounterDivs * cosAngle));
-						diamPointChain.Y = (float)(m_pointCenter.Y - (diamDiffCounterDivs * sinAngle));
+						diamPointChain.X = (float)(m_drawCenter.X + (diamDiffCounterDivs * cosAngle));
+						diamPointChain.Y = (float)(m_drawCenter.Y - (diamDiffCounterDivs * sinAngle));
 						pointArr[i * 2 + 1] = diamPointChain;
 					}
 
@@ -2109,8 +2113,8 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 							tickTextC = diamDiffCounterDivs + (tgDiff + m_dLabelTickGap) * m;
 						}
 						// Label anchors are truncated to whole pixels.
-						diamEndDivs.X = (int)(m_pointCenter.X + (tickTextC * cosAngle));
-						diamEndDivs.Y = (int)(m_pointCenter.Y - (tickTextC * sinAngle));
+						diamEndDivs.X = (int)(m_drawCenter.X + (tickTextC * cosAngle));
+						diamEndDivs.Y = (int)(m_drawCenter.Y - (tickTextC * sinAngle));
 						// Check boundaries, don't draw outside axisrect
 						if (settings.AutoHideLabels)
 						{
@@ -2125,10 +2129,10 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 								if (!rectAutoHide.Contains(diamEndDivs))
 								{
 									diamEndDivs = RenderTools.IntersectionOrPoint(
-										RenderTools.IntersectWithRect(rectAutoHide, m_pointCenter, diamEndDivs),
+										RenderTools.IntersectWithRect(rectAutoHide, m_drawCenter, diamEndDivs),
 										diamEndDivs);
 
-									correctSize = (diamEndDivs.DistanceSquared(m_pointCenter) > System.Math.Pow(minMaxMarginedChainRadius, 2));
+									correctSize = (diamEndDivs.DistanceSquared(m_drawCenter) > System.Math.Pow(minMaxMarginedChainRadius, 2));
 								}
 							}
 						}

@@ -1284,6 +1284,24 @@ namespace ElvaRo.WPF.BindableCharting.Axes
             return CoordToValue(xCoord, out xValue, rangeValidation, false);
         }
 
+        /// <summary>
+        /// The axis value at a pixel X, through the scale breaks; NaN in a break gap.
+        /// </summary>
+        internal double CoordToValueWithScaleBreaks(int xCoord)
+        {
+            double xValue;
+            CoordToValue(xCoord, out xValue, false, false);
+            return xValue;
+        }
+
+        /// <summary>
+        /// The unrounded pixel X of a value (the name that the series' highlighting calls).
+        /// </summary>
+        internal float ValueToCoordExact(double xValue, bool byScale = false, AxisRange scaleBreakAxisValueLcal = null)
+        {
+            return ValueToCoordNonDPI(xValue, byScale, scaleBreakAxisValueLcal);
+        }
+
         /// <exclude/>
         internal float[] ValuesToCoordsNonDPI(double[] xValues, double minVal, double maxVal)
         {

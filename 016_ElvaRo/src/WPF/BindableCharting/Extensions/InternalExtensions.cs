@@ -1526,11 +1526,6 @@ namespace ElvaRo.Common.InternalExtensions
             return ColorPlat.FromArgb(color.A, color.R, color.G, color.B);
         }
 
-        internal static ColorRD ToColorRD(this System.Windows.Media.Color color)
-        {            
-            return ColorRD.FromArgb(color.A, color.R, color.G, color.B);
-        }
-
         internal static System.Windows.Media.Color ToPlatColor(this ColorRD color)
         {
             return System.Windows.Media.Color.FromArgb(color.A, color.R, color.G, color.B);

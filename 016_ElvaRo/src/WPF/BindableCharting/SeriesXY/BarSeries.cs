@@ -108,9 +108,9 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 			int rectIndex = -1;
 			// Only bars whose cross extent contains the cursor are tested; among them the bar with
 			// the closest edge wins, and later bars win ties only if strictly closer.
-			for (int i = 0; i < m_BarSeriesDrawData.m_rectangles.Count; i++)
+			for (int i = 0; i < m_barRenderingData.m_rectangles.Count; i++)
 			{
-				var rect = m_BarSeriesDrawData.m_rectangles[i];
+				var rect = m_barRenderingData.m_rectangles[i];
 
 				// hit-test the interior of rect
 				if (isHorizontal)
@@ -147,9 +147,9 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 							// Snaps to whichever end of the bar is nearer in value: the base level
 							// or the bar's reference value. Example: base 0, value 10, cursor at 7
 							// gives 10; cursor at 2 gives 0.
-							if (Math.Abs(valueX - BaseLevel) < Math.Abs(valueX - m_BarSeriesDrawData.m_refValues[i]))
+							if (Math.Abs(valueX - BaseLevel) < Math.Abs(valueX - m_barRenderingData.m_values[i]))
 								bestValue = BaseLevel;
-							else bestValue = m_BarSeriesDrawData.m_refValues[i];
+							else bestValue = m_barRenderingData.m_values[i];
 							// Only X is set here; the highlight Y is taken from the cursor once
 							// the winner is known.
 							bestHighlightPoint.X = m_axisX.GetScreenCoord(bestValue);
@@ -198,9 +198,9 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 							rectIndex = i;
 							// Same snap as the horizontal case, but on the Y value: base level or
 							// bar value, whichever is nearer to the cursor.
-							if (Math.Abs(valueY - BaseLevel) < Math.Abs(valueY - m_BarSeriesDrawData.m_refValues[i]))
+							if (Math.Abs(valueY - BaseLevel) < Math.Abs(valueY - m_barRenderingData.m_values[i]))
 								bestValue = BaseLevel;
-							else bestValue = m_BarSeriesDrawData.m_refValues[i];
+							else bestValue = m_barRenderingData.m_values[i];
 							bestHighlightPoint.Y = m_axisY.GetScreenCoord(bestValue);
 						}
 					}
@@ -490,7 +490,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
             
 			// Draw data is created before the fill, shadow, labels and title, which attach to this
 			// series.
-			m_BarSeriesDrawData = new BarSeriesDrawData(this);
+			m_barRenderingData = new XYBarRenderingData(this);
 			
 			m_colorBorderUI = ColorTools.ToColor(m_colorBorderRD);
 
@@ -536,7 +536,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
                 // Background CSV loading is stopped before draw data is disposed, since the worker
                 // could still be using it.
                 if (m_threadLoadValuesFromCSV != null) WorkerThread.ClearThread(ref m_threadLoadValuesFromCSV);
-                if (m_BarSeriesDrawData != null) m_BarSeriesDrawData.Dispose();
+                if (m_barRenderingData != null) m_barRenderingData.Dispose();
 				if (m_shadow != null) m_shadow.Dispose();
 				if (m_title != null) m_title.Dispose();
 				if (m_fill != null) m_fill.Dispose();
@@ -547,7 +547,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
             // References are nulled even when disposing is false, so later access fails clearly
             // instead of using released objects.
             m_aValues = null;
-            m_BarSeriesDrawData = null;
+            m_barRenderingData = null;
 			m_shadow = null;
 			m_title = null;
 			m_fill = null;
@@ -566,7 +566,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
         {
 			// Fields marked NonSerialized come back null after deserialization and must be rebuilt
 			// here before any drawing or hit-testing.
-			m_BarSeriesDrawData = new BarSeriesDrawData(this);
+			m_barRenderingData = new XYBarRenderingData(this);
 			m_rects = new List<RectangleRD>();
 			m_bValuesCreatedByDesignerRandomizer = false;
 
@@ -748,8 +748,8 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 
 			if (m_title != null) m_title.FreeDrawData();
 
-			if (m_BarSeriesDrawData != null)
-				m_BarSeriesDrawData.Clear();
+			if (m_barRenderingData != null)
+				m_barRenderingData.Clear();
 			if (m_rects != null)
 				m_rects.Clear();
 
@@ -777,9 +777,9 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
         {
             // The visible rectangles are appended to m_rects without clearing it first; the list
             // is cleared elsewhere, in FreeDrawData.
-            if (m_BarSeriesDrawData == null || m_BarSeriesDrawData.m_rectangles == null) return;
+            if (m_barRenderingData == null || m_barRenderingData.m_rectangles == null) return;
 
-            foreach (RectangleRD rect in m_BarSeriesDrawData.m_rectangles)
+            foreach (RectangleRD rect in m_barRenderingData.m_rectangles)
             {
                 // update segmentRect
                 if (0 < visibleSegmentRect.Width) rect.GetVisibleXSegment(visibleSegmentRect);
@@ -845,17 +845,17 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
                 UserInteractiveObject.ConvertDipsToPixels(ref x, ref y);
             }
 
-            if (m_BarSeriesDrawData != null)
+            if (m_barRenderingData != null)
             {
                 // Unlike the other overload, this one tests the unclipped draw rectangles and maps
-                // a hit back through m_rectangleIndexes to an index in Values, since drawn
+                // a hit back through m_dataIndexs to an index in Values, since drawn
                 // rectangles need not follow value order one to one.
-                for (int j = 0; j < m_BarSeriesDrawData.m_rectangles.Count; j++)
+                for (int j = 0; j < m_barRenderingData.m_rectangles.Count; j++)
                 {
-                    RectangleRD rectangle = m_BarSeriesDrawData.m_rectangles[j];
+                    RectangleRD rectangle = m_barRenderingData.m_rectangles[j];
                     if ((x >= rectangle.X) && (x <= rectangle.Right) && (y>= rectangle.Y) && (y <= rectangle.Bottom))
                     {
-                        valueIndex = m_BarSeriesDrawData.m_rectangleIndexes[j];
+                        valueIndex = m_barRenderingData.m_dataIndexs[j];
                         return true;
                     }
                 }
@@ -869,15 +869,15 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 		/// <returns></returns>
 		public RectangleXY[] GetBarRectangles()
 		{
-			if (m_BarSeriesDrawData != null)
+			if (m_barRenderingData != null)
 			{
 				// Coordinates are truncated to whole pixels. Returns null rather than an empty
 				// array when there is no draw data.
-				RectangleXY[] arr = new RectangleXY[m_BarSeriesDrawData.m_rectangles.Count];
+				RectangleXY[] arr = new RectangleXY[m_barRenderingData.m_rectangles.Count];
 				for (int i = 0; i < arr.Length; i++)
 				{
-					arr[i] = new RectangleXY((int)m_BarSeriesDrawData.m_rectangles[i].X, (int)m_BarSeriesDrawData.m_rectangles[i].Y,
-						(int)m_BarSeriesDrawData.m_rectangles[i].Width, (int)m_BarSeriesDrawData.m_rectangles[i].Height);
+					arr[i] = new RectangleXY((int)m_barRenderingData.m_rectangles[i].X, (int)m_barRenderingData.m_rectangles[i].Y,
+						(int)m_barRenderingData.m_rectangles[i].Width, (int)m_barRenderingData.m_rectangles[i].Height);
 				}
 				return arr;
 			}
@@ -894,16 +894,16 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 			int removedCount = count;
 			// The count is limited to the list length, but position is not checked; a position
 			// near the end can still go past it.
-			if (m_BarSeriesDrawData.m_rectanglesDataCursor.Count < count) removedCount = m_BarSeriesDrawData.m_rectanglesDataCursor.Count;
+			if (m_barRenderingData.m_rectanglesDataCursor.Count < count) removedCount = m_barRenderingData.m_rectanglesDataCursor.Count;
 
 			int removedIndex = position;
 			for (int i = 0; i < removedCount; i++)
 			{
 				// Each removed rectangle is disposed before the range is taken out of the list.
-				m_BarSeriesDrawData.m_rectanglesDataCursor[removedIndex++].Dispose();
+				m_barRenderingData.m_rectanglesDataCursor[removedIndex++].Dispose();
 			}
 
-            m_BarSeriesDrawData.m_rectanglesDataCursor.RemoveRange(position, removedCount);
+            m_barRenderingData.m_rectanglesDataCursor.RemoveRange(position, removedCount);
 		}
 
 
@@ -1285,7 +1285,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 		private List<RectangleRD> m_rects = new List<RectangleRD>();
 		internal double m_dBaseLevel;
 		[NonSerialized]
-		internal BarSeriesDrawData m_BarSeriesDrawData;
+		internal XYBarRenderingData m_barRenderingData;
 		internal Fill m_fillLegendIcon;
 		[NonSerialized]
 		internal WorkerThread m_threadLoadValuesFromCSV;

@@ -54,8 +54,8 @@ namespace ElvaRo.WPF.BindableCharting.Titles
         {
             InitializeState();
         }
-        internal AxisTitle3D(IChartNode owner, DeserializationContextController context)
-            : base(owner, context)
+        internal AxisTitle3D(IChartNode owner, FontUsage fontUsage)
+            : base(owner, fontUsage)
         {
             InitializeState();
         }
@@ -69,7 +69,7 @@ namespace ElvaRo.WPF.BindableCharting.Titles
             // Dragging is always turned off for 3D axis titles, and the AllowDragging property
             // below is read-only, so the user cannot re-enable it.
             m_bAllowDragging = false;
-            ChartTools.SetColorAndUpdateColorRD(ref m_colorUI, DefaultColors.AxisTitleColor, ref m_color);
+            ChartTools.SetColorAndUpdateColorRD(ref m_colorUI, DefaultColors.AxisTitle, ref m_color);
         }
         /// <summary>
         /// Set to True, if user can change title position by mouse click and drag inside View3D control. Regardless of this property, user always can move title object programmatically.
@@ -94,8 +94,6 @@ namespace ElvaRo.WPF.BindableCharting.Titles
             if (disposing && m_fontRef != null) m_fontRef.Dispose();
 
             m_fontRef = null;
-
-            m_textResource = null;
             
             base.Dispose(disposing);
         }
@@ -111,15 +109,15 @@ namespace ElvaRo.WPF.BindableCharting.Titles
 
             // Get transformed DIP coordinates:
             if (useDIP)
-                UserInteractiveObject.TransformDipCoordinates(ref x, ref y);
+                UserInteractiveObject.ConvertDIPsToPixels(ref x, ref y);
             // If title is rotated, rotate point around title center:
             if (m_rotationAngle != 0)
             {
                 // The point is rotated about the rectangle centre so that an unrotated rectangle
                 // test works for a rotated title. For a rectangle 0..100 by 0..20 the centre is
                 // (50, 10).
-                float tempCenterPointX = (m_rectangle.Left + m_rectangle.Right) / 2.0f;
-                float tempCenterPointY = (m_rectangle.Top + m_rectangle.Bottom) / 2.0f;
+                float tempCenterPointX = (m_rectDraw.Left + m_rectDraw.Right) / 2.0f;
+                float tempCenterPointY = (m_rectDraw.Top + m_rectDraw.Bottom) / 2.0f;
                 PointFloat relativeRotatedCoords = MathRoutines.Rotate(
                             new PointFloat(x - tempCenterPointX, y - tempCenterPointY),
                                 MathRoutines.DegreesAsRadians(m_rotationAngle));
@@ -130,8 +128,8 @@ namespace ElvaRo.WPF.BindableCharting.Titles
 
             }
             // Check if somewhere over
-            if (m_rectangle != RectangleRD.Empty &&
-                m_rectangle.Left <= x && x <= m_rectangle.Right && m_rectangle.Top <= y && y <= m_rectangle.Bottom)
+            if (m_rectDraw != RectangleRD.Empty &&
+                m_rectDraw.Left <= x && x <= m_rectDraw.Right && m_rectDraw.Top <= y && y <= m_rectDraw.Bottom)
                 return true;
             return false;
         }
@@ -150,16 +148,23 @@ namespace ElvaRo.WPF.BindableCharting.Titles
         [Description("Vertical alignment.")]
         public AxisTitleAlignment3D Alignment
         {
-            set
-            {
-                m_alignment = value;
-                // Alignment changes notify the owner so the 3D view redoes its layout.
-                NotifyChange(this, this, (uint)0, "");
-            }
-            get
-            {
-                return m_alignment;
-            }
+            set { SetValue(AlignmentProperty, value); }
+            get { return (AxisTitleAlignment3D)GetValue(AlignmentProperty); }
+        }
+
+        /// <summary> Alignment dependency property. </summary>
+        public static readonly DependencyProperty AlignmentProperty = DependencyProperty.Register("Alignment", typeof(AxisTitleAlignment3D), typeof(AxisTitle3D),
+            new PropertyMetadata(AxisTitleAlignment3D.OutsideCenter, OnAlignmentChanged));
+
+        internal static void OnAlignmentChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            AxisTitle3D title = (AxisTitle3D)d;
+            AxisTitleAlignment3D value = (AxisTitleAlignment3D)e.NewValue;
+            if (title.m_alignment == value)
+                return;
+            title.m_alignment = value;
+            // Alignment changes notify the owner so the 3D view redoes its layout.
+            title.InvalidateChart(0, null);
         }
 
         /// <summary>
@@ -168,17 +173,24 @@ namespace ElvaRo.WPF.BindableCharting.Titles
         [Description("Title distance to axis line.")]
         public double DistanceToAxis
         {
-            set
-            {
-                // The distance is not range-checked, so zero and negative values are accepted and
-                // passed to the layout as they are.
-                m_dDistanceToAxis = value;
-                NotifyChange(this, this, (uint)0, "");
-            }
-            get
-            {
-                return m_dDistanceToAxis;
-            }
+            set { SetValue(DistanceToAxisProperty, value); }
+            get { return (double)GetValue(DistanceToAxisProperty); }
+        }
+
+        /// <summary> Distance to axis dependency property. </summary>
+        public static readonly DependencyProperty DistanceToAxisProperty = DependencyProperty.Register("DistanceToAxis", typeof(double), typeof(AxisTitle3D),
+            new PropertyMetadata(8.0, OnDistanceToAxisChanged));
+
+        internal static void OnDistanceToAxisChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            AxisTitle3D title = (AxisTitle3D)d;
+            double value = (double)e.NewValue;
+            if (title.m_dDistanceToAxis == value)
+                return;
+            // The distance is not range-checked, so zero and negative values are accepted and
+            // passed to the layout as they are.
+            title.m_dDistanceToAxis = value;
+            title.InvalidateChart(0, null);
         }
 
         /// <summary>
@@ -192,7 +204,7 @@ namespace ElvaRo.WPF.BindableCharting.Titles
                 m_bAllowUpsideDown = value;
                 // A change notification is raised so the title is laid out again with or without
                 // flipping.
-                NotifyChange(this, this, (uint)0, "");
+                InvalidateChart(0, null);
             }
             get
             {

@@ -35,7 +35,7 @@ namespace ElvaRo.WPF.BindableCharting.Titles
         /// Initializes a new instance of the <see cref="AxisXTitle" /> class.
         /// </summary>
         public AxisXTitle()
-            : this(null, jjktj.mtumh)
+            : this(null, FontUsage.AxisXTitle)
         {
 
         }
@@ -45,7 +45,7 @@ namespace ElvaRo.WPF.BindableCharting.Titles
         /// </summary>
         /// <param name="owner">The owner chart component.</param>
         public AxisXTitle(IChartNode owner)
-            : this(owner, jjktj.mtumh)
+            : this(owner, FontUsage.AxisXTitle)
         {
 
         }
@@ -58,7 +58,7 @@ namespace ElvaRo.WPF.BindableCharting.Titles
         /// Both public constructors route here with the same axis value. The default constructor
         /// passes no owner.
         /// </summary>
-        internal AxisXTitle(IChartNode owner, jjktj axis)
+        internal AxisXTitle(IChartNode owner, FontUsage axis)
             : base(owner, axis)
         {
             SetDefaults();
@@ -89,11 +89,11 @@ namespace ElvaRo.WPF.BindableCharting.Titles
 
             // The font is derived from the axis value that the constructors pass in, so the X and
             // Y titles get their own default font.
-            mtsaa = jjktk.mttta(jjktj.mtumh);
-            m_fontRef = jjkrh.mtqrg(mtsaa, this);
+            m_font = DefaultFonts.Create(FontUsage.AxisXTitle);
+            m_fontRef = m_font.ToPlatFont(this);
 
             //Shadow
-            ChartTools.mtufp(ref m_shadow.m_colorUI, jjkrh.mttmc(mtsnw.mtssg(ColorRD.FromArgb((byte)200, 0, 0, 0), (double)90.0)), ref m_shadow.mtsnw);
+            ChartTools.SetColor(ref m_shadow.m_colorUI, (m_color.CalculateGradient(ColorRD.FromArgb((byte)200, 0, 0, 0), (double)90.0)).ToPlatColor(), ref m_shadow.m_color);
             // The drop shadow is offset one pixel right and one pixel down.
             m_shadow.m_style = TextShadowStyle.DropShadow;
             m_shadow.m_offset.m_iX = 1;
@@ -142,7 +142,7 @@ namespace ElvaRo.WPF.BindableCharting.Titles
             titleRef.m_enumVertAlign = newAlignment;
             // Unlike the 3D title, an alignment change here sets no layout flag and only calls the
             // refresh.
-            titleRef.mtvhe();
+            titleRef.InvalidateChart(0);
         }
 
         /// <summary> On horizontal align changed callback. </summary>
@@ -155,7 +155,7 @@ namespace ElvaRo.WPF.BindableCharting.Titles
                 return;
             }
             titleRef.m_enumHorizAlign = newAlignment;
-            titleRef.mtvhe();
+            titleRef.InvalidateChart(0);
         }
 
         # region Dependency properties

@@ -35,7 +35,7 @@ namespace ElvaRo.WPF.BindableCharting.Titles
         /// Initializes a new instance of the <see cref="AxisYTitle" /> class.
         /// </summary>
         public AxisYTitle()
-            : this(null, jjktj.mtumj)
+            : this(null, FontUsage.AxisYTitle)
         {
 
         }
@@ -45,7 +45,7 @@ namespace ElvaRo.WPF.BindableCharting.Titles
         /// </summary>
         /// <param name="owner">The owner chart component.</param>
         public AxisYTitle(IChartNode owner)
-            : this(owner, jjktj.mtumj)
+            : this(owner, FontUsage.AxisYTitle)
         {
 
         }
@@ -58,7 +58,7 @@ namespace ElvaRo.WPF.BindableCharting.Titles
         /// Both public constructors route here with the Y axis value. The default constructor
         /// passes no owner.
         /// </summary>
-        internal AxisYTitle(IChartNode owner, jjktj axis)
+        internal AxisYTitle(IChartNode owner, FontUsage axis)
             : base(owner, axis)
         {
             SetDefaults();
@@ -89,11 +89,11 @@ namespace ElvaRo.WPF.BindableCharting.Titles
             }
 
             // The font is derived from the axis value, so it differs from the X title's font.
-            mtsaa = jjktk.mttta(jjktj.mtumj);
-            m_fontRef = jjkrh.mtqrg(mtsaa, this);
+            m_font = DefaultFonts.Create(FontUsage.AxisYTitle);
+            m_fontRef = m_font.ToPlatFont(this);
 
             //Shadow
-            ChartTools.mtufp(ref m_shadow.m_colorUI, jjkrh.mttmc(mtsnw.mtssg(ColorRD.FromArgb((byte)200, 0, 0, 0), (double)90.0)), ref m_shadow.mtsnw);
+            ChartTools.SetColor(ref m_shadow.m_colorUI, (m_color.CalculateGradient(ColorRD.FromArgb((byte)200, 0, 0, 0), (double)90.0)).ToPlatColor(), ref m_shadow.m_color);
             // The drop shadow is offset one pixel right and one pixel down, the same as the X
             // title.
             m_shadow.m_style = TextShadowStyle.DropShadow;
@@ -135,7 +135,7 @@ namespace ElvaRo.WPF.BindableCharting.Titles
             }
             titleRef.m_enumVertAlign = newAlignment;
             // An alignment change here calls only the refresh, with no layout flag.
-            titleRef.mtvhe();
+            titleRef.InvalidateChart(0);
         }
 
         /// <summary> On horizontal align changed callback. </summary>
@@ -148,7 +148,7 @@ namespace ElvaRo.WPF.BindableCharting.Titles
                 return;
             }
             titleRef.m_enumHorizAlign = newAlignment;
-            titleRef.mtvhe();
+            titleRef.InvalidateChart(0);
         }
 
         # region Dependency properties

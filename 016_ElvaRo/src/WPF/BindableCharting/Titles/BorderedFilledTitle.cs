@@ -42,9 +42,13 @@ namespace ElvaRo.WPF.BindableCharting.Titles
         [NonSerialized]
         internal int m_iMouseFromItemCenterY;
 
+        //Label that the automatic title placement (AutoLabelLocator) moves for this title
+        [NonSerialized]
+        internal AutoLabelItem m_autoLabelItem;
+
         //Drawing start position
         [NonSerialized]
-        internal PointRD m_drawStartPositionRD = new PointRD(double.NaN, double.NaN);
+        internal PointDouble2D m_drawStartPositionRD = new PointDouble2D(double.NaN, double.NaN);
         #endregion
 
         #region Serialization
@@ -58,7 +62,7 @@ namespace ElvaRo.WPF.BindableCharting.Titles
             // Field initializers do not run during deserialization and this field is not
             // serialized, so NaN is restored here. Without this line the start position would read
             // as (0, 0).
-            m_drawStartPositionRD = new PointRD(double.NaN, double.NaN);
+            m_drawStartPositionRD = new PointDouble2D(double.NaN, double.NaN);
             // After loading, the UI colors are the source and the rendering colors are rebuilt
             // from them. This requires m_border and m_fill to have been deserialized non-null.
             m_border.m_color1 = ChartTools.CalcColor(m_border.m_color1UI);
@@ -78,12 +82,12 @@ namespace ElvaRo.WPF.BindableCharting.Titles
 
         //Constructor
         public BorderedFilledTitle(IChartNode owner)
-            : this(owner, FreezableType.BorderedFilledTitle)
+            : this(owner, FontUsage.Default)
         {
         }
 
         //Internal constructor
-        internal BorderedFilledTitle(IChartNode _owner, FreezableType _type)
+        internal BorderedFilledTitle(IChartNode _owner, FontUsage _type)
             : base(_owner, _type)
         {
             // CreateFill and CreateBorder are virtual, so a subclass override runs here, before
@@ -197,7 +201,7 @@ namespace ElvaRo.WPF.BindableCharting.Titles
 
             m_border = border;
             if (m_border != null)
-                m_border.ChangeOwner(this);
+                m_border.SetSubNodeOwners(this);
             else
                 CreateBorder();
         }
@@ -216,7 +220,7 @@ namespace ElvaRo.WPF.BindableCharting.Titles
 
             m_fill = fill;
             if (m_fill != null)
-                m_fill.ChangeOwner(this);
+                m_fill.SetSubNodeOwners(this);
             else
                 CreateFill();
         }
@@ -236,19 +240,16 @@ namespace ElvaRo.WPF.BindableCharting.Titles
         {
             base.SetItemDragStartPosition();
 
-            m_iMouseStartX = m_iMouseX;
-            m_iMouseStartY = m_iMouseY;
-
             // This is the offset from the pointer to the item center, truncated to int. Example: X
             // = 100, Width = 51 and pointer at 110 give 125 - 110 = 15.
-            m_iMouseFromItemCenterX = (int)(m_itemDrawPos.X + m_itemDrawPos.Width / 2) - m_iMouseX;
-            m_iMouseFromItemCenterY = (int)(m_itemDrawPos.Y + m_itemDrawPos.Height / 2) - m_iMouseY;
+            m_iMouseFromItemCenterX = (int)(m_rectDraw.Left + m_rectDraw.Width / 2) - m_iMouseX;
+            m_iMouseFromItemCenterY = (int)(m_rectDraw.Top + m_rectDraw.Height / 2) - m_iMouseY;
         }
 
         //Query changes
-        internal override bool SetNewParent(IChartNodeInt sender)
+        internal override bool SetSubNodeOwners(IChartNodeInt sender)
         {
-            bool b = base.SetNewParent(sender);
+            bool b = base.SetSubNodeOwners(sender);
 
             // A null border marks an element whose parts were cleared, as Dispose does. Both parts
             // are rebuilt and a change is reported.
@@ -261,9 +262,9 @@ namespace ElvaRo.WPF.BindableCharting.Titles
             {
                 // |= does not short-circuit, so every child is still processed after an earlier
                 // one reports a change.
-                b |= m_border.ProcessChanges(this);
+                b |= m_border.SetSubNodeOwners(this);
                 if (m_fill != null)
-                    b |= m_fill.ProcessChanges(this);
+                    b |= m_fill.SetSubNodeOwners(this);
             }
             return b;
         }
@@ -283,8 +284,7 @@ namespace ElvaRo.WPF.BindableCharting.Titles
             if (_this.m_border == value) return;
 
             _this.SetBorderInternal(value);
-            _this.m_bColorCached = false;//Redraw
-            _this.ChangeReport(ProcessStatus.OK, null);
+            _this.InvalidateChart(0, null);
         }
 
         //OnFillPropertyChanged
@@ -297,8 +297,7 @@ namespace ElvaRo.WPF.BindableCharting.Titles
             if (_this.m_fill == value) return;
 
             _this.SetFillInternal(value);
-            _this.m_bColorCached = false;//Redraw
-            _this.ChangeReport(ProcessStatus.OK, null);
+            _this.InvalidateChart(0, null);
         }
         #endregion
 

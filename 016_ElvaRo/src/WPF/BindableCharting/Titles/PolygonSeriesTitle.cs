@@ -1,6 +1,7 @@
 // Joined from 015_ElvaRo/src/ElvaRo/WPF/Charting/Titles/PolygonSeriesTitle.cs (this flavour holds no copy), adapted to ElvaRo.WPF.BindableCharting.
 // PolygonSeriesTitle: joined from 018_ElvaRoWPFChartingMVVM/src/Titles/PolygonSeriesTitle.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 015 and 023 hold none.
 using System;
+using ElvaRo.Common.InternalExtensions;
 using System.ComponentModel;
 using System.Security;
 using ElvaRo.WPF.BindableCharting;
@@ -68,7 +69,7 @@ namespace ElvaRo.WPF.BindableCharting.Titles
             // default.
             TitleBase.VisibleProperty.OverrideMetadata(
                 typeof(PolygonSeriesTitle),
-                new FrameworkPropertyMetadata(false, FrameworkPropertyMetadataOptions.AffectsRender, new PropertyChangedCallback(TitleBase.anbzl)));
+                new FrameworkPropertyMetadata(false, FrameworkPropertyMetadataOptions.AffectsRender, new PropertyChangedCallback(TitleBase.OnVisibleChanged)));
         }
 
         /// <summary>
@@ -107,23 +108,23 @@ namespace ElvaRo.WPF.BindableCharting.Titles
 
         #region --- [MISC. FUNCTIONS] ---
         /// <summary>
-        /// Uses taspf.amyvy, the same font info that CreateFont passes to taspg.amwqd.
+        /// Uses FontUsage.PolygonSeriesTitle, the same font info that CreateFont passes to taspg.amwqd.
         /// </summary>
-        public PolygonSeriesTitle(IChartNode owner) : base(owner, taspf.amyvy)
+        public PolygonSeriesTitle(IChartNode owner) : base(owner, FontUsage.PolygonSeriesTitle)
         {
             InitializeClass();
         }
         #endregion --- [MISC. FUNCTIONS] ---
         #region --- [Serialization] ---
         /// <summary>
-        /// Runs after the object is deserialized. amvlw and amuxw are rebuilt from the loaded
+        /// Runs after the object is deserialized. m_color and m_font are rebuilt from the loaded
         /// m_colorUI and m_fontRef, so those two must already hold their loaded values here.
         /// </summary>
         [System.Runtime.Serialization.OnDeserialized]
         protected void OnDeserialized(StreamingContext context)
         {
-            amvlw = tasnc.amwga(m_colorUI);
-            amuxw = tasnc.amwjm(m_fontRef);
+            m_color = m_colorUI.ToColorRD();
+            m_font = m_fontRef.ToSharedFont();
         }
         #endregion --- [Serialization] ---
         /// <summary>
@@ -136,7 +137,7 @@ namespace ElvaRo.WPF.BindableCharting.Titles
             m_bVisible = false;
             m_strTitleText = tastd.anfys(57239);
             m_dAngle = 0;
-            ChartTools.amypq(ref amvlw, ColorRD.Red, ref m_colorUI);
+            ChartTools.SetColorRD(ref m_color, ColorRD.Red, ref m_colorUI);
             CreateOfList();
 
             // Set DP values after the base has been created
@@ -178,8 +179,8 @@ namespace ElvaRo.WPF.BindableCharting.Titles
         {
             if (m_fontRef != null)
                 m_fontRef.Dispose();
-            amuxw = taspg.amwqd(taspf.amyvy);
-            m_fontRef = tasnc.amtqa(amuxw, this);
+            m_font = DefaultFonts.Create(FontUsage.PolygonSeriesTitle);
+            m_fontRef = tasnc.amtqa(m_font, this);
             SetCurrentValue(TitleBase.FontProperty, m_fontRef);
         }
 
@@ -188,7 +189,7 @@ namespace ElvaRo.WPF.BindableCharting.Titles
             base.CreateShadow();
             // The shadow color is black at alpha 200 out of 255, about 78 percent opaque. The
             // offset is set to 1 on both X and Y.
-            ChartTools.amypq(ref m_shadow.amvlw, ColorRD.FromArgb(200, ColorRD.Black), ref m_shadow.m_colorUI);
+            ChartTools.SetColorRD(ref m_shadow.m_color, ColorRD.FromArgb(200, ColorRD.Black), ref m_shadow.m_colorUI);
             m_shadow.m_style = TextShadowStyle.DropShadow;
             m_shadow.m_offset.m_iX = 1;
             m_shadow.m_offset.m_iY = 1;
@@ -259,7 +260,7 @@ namespace ElvaRo.WPF.BindableCharting.Titles
                 m_offset.Dispose();
             m_offset = offset;
             if (m_offset != null)
-                m_offset.SetNewParent(this);
+                m_offset.SetSubNodeOwners(this);
             else
                 CreateOfList();
         }
@@ -350,19 +351,19 @@ namespace ElvaRo.WPF.BindableCharting.Titles
         #endregion --- [Public PROPERTIES] ---
 
         #region --- [XML Load/Save] ---
-        internal override bool SetNewParent(IChartNodeInt owner)
+        internal override bool SetSubNodeOwners(IChartNodeInt owner)
         {
             // Any exception makes the method report no layout change instead of propagating.
-            // Unlike the other titles, this one also passes m_fontRef through anglb.
+            // Unlike the other titles, this one also passes m_fontRef through SetSubNodeOwners.
             try
             {
                 bool chartLayoutChanged;
 
-                chartLayoutChanged = base.SetNewParent(owner);
+                chartLayoutChanged = base.SetSubNodeOwners(owner);
                 if (m_offset != null)
-                    chartLayoutChanged |= m_offset.SetNewParent(this);
+                    chartLayoutChanged |= m_offset.SetSubNodeOwners(this);
                 if (m_fontRef != null)
-                    chartLayoutChanged |= m_fontRef.SetNewParent(this);
+                    chartLayoutChanged |= m_fontRef.SetSubNodeOwners(this);
 
                 return chartLayoutChanged;
             }
@@ -380,7 +381,7 @@ namespace ElvaRo.WPF.BindableCharting.Titles
                 return;
 
             g.m_enumVertAlign = nextValue;
-            g.amxoy(0, null);
+            g.InvalidateChart(0, null);
         }
 
         internal static void OnHorizontalAlignChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -391,7 +392,7 @@ namespace ElvaRo.WPF.BindableCharting.Titles
                 return;
 
             g.m_enumHorizAlign = nextValue;
-            g.amxoy(0, null);
+            g.InvalidateChart(0, null);
         }
 
         internal static void OnOffsetChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -402,7 +403,7 @@ namespace ElvaRo.WPF.BindableCharting.Titles
                 return;
 
             g.SetOffset(nextValue);
-            g.amxoy(0, null);
+            g.InvalidateChart(0, null);
         }
 
         internal static void OnLimitInsideGraphMarginsChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -413,7 +414,7 @@ namespace ElvaRo.WPF.BindableCharting.Titles
                 return;
 
             g.m_bLimitInsideGraphMargins = nextValue;
-            g.amxoy(0, null);
+            g.InvalidateChart(0, null);
         }
         internal static void OnAutoPlacementChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
@@ -424,7 +425,7 @@ namespace ElvaRo.WPF.BindableCharting.Titles
 
             g.m_bAutoPlacement = nextValue;
             // This handler passes 1 to amxoy, where every other handler in this class passes 0.
-            g.amxoy(1, null);
+            g.InvalidateChart(1, null);
         }
 
         internal static void OnLockAutoPositionChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -436,7 +437,7 @@ namespace ElvaRo.WPF.BindableCharting.Titles
 
             // The position state is updated before amxoy, so the following call sees it.
             g.SetLockAutoPosition(nextValue);
-            g.amxoy(0, null);
+            g.InvalidateChart(0, null);
         }
         #endregion
 

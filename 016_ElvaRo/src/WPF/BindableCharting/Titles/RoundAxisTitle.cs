@@ -7,6 +7,7 @@ using ElvaRo.WPF.BindableCharting.TypeConverters;
 using ElvaRo.RenderingDefinitions;
 using System.Windows;
 using System;
+using ElvaRo.Common.InternalExtensions;
 
 namespace ElvaRo.WPF.BindableCharting.Titles
 {
@@ -91,7 +92,7 @@ namespace ElvaRo.WPF.BindableCharting.Titles
         {
         }
 
-        internal RoundAxisTitle(IChartNode owner, taspf fiFontInfo) : base(owner, fiFontInfo)
+        internal RoundAxisTitle(IChartNode owner, FontUsage fiFontInfo) : base(owner, fiFontInfo)
         {
         }
 
@@ -105,13 +106,13 @@ namespace ElvaRo.WPF.BindableCharting.Titles
             // With useDIP, the coordinates are converted by UserInteractiveObject.amzci before any
             // other step.
             if(useDIP)
-                UserInteractiveObject.amzci(ref x, ref y);
+                UserInteractiveObject.ConvertDIPsToPixels(ref x, ref y);
 
             if (m_dDrawAngle != 0)
             {
                 // The centre is kept as a float. For example, Left 0 and Right 101 give 50.5.
                 float cx = (anbzg.Left + anbzg.Right) / 2f, cy = (anbzg.Top + anbzg.Bottom) / 2f;
-                PointFloat p = MathRoutines.amvkw(new PointFloat(x - cx, y - cy), MathRoutines.DegreesAsRadians(m_dDrawAngle));
+                PointFloat p = MathRoutines.Rotate(new PointFloat(x - cx, y - cy), MathRoutines.DegreesAsRadians(m_dDrawAngle));
                 // The casts truncate toward zero, so a rotated coordinate of 12.9 is tested as 12.
                 x = (int)(p.X + cx);
                 y = (int)(p.Y + cy);
@@ -210,7 +211,7 @@ namespace ElvaRo.WPF.BindableCharting.Titles
                 return;
 
             g.m_enumVertAlign = nextValue;
-            g.amxoy(0, null);
+            g.InvalidateChart(0, null);
         }
 
         internal static void OnDistanceToAxisChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -221,7 +222,7 @@ namespace ElvaRo.WPF.BindableCharting.Titles
                 return;
 
             g.m_iDistanceFromAxis = nextValue;
-            g.amxoy(0, null);
+            g.InvalidateChart(0, null);
         }
 
         internal static void OnRadialOffsetPercentageChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -232,7 +233,7 @@ namespace ElvaRo.WPF.BindableCharting.Titles
                 return;
 
             g.m_iRadialOffsetPercentage = nextValue;
-            g.amxoy(0, null);
+            g.InvalidateChart(0, null);
         }
 
         internal static void OnRadialOffsetPixelsChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -245,7 +246,7 @@ namespace ElvaRo.WPF.BindableCharting.Titles
                 return;
 
             g.m_iRadialOffsetPixels = nextValue;
-            g.amxoy(0, null);
+            g.InvalidateChart(0, null);
         }
         #endregion
 

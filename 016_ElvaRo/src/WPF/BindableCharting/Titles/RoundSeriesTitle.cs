@@ -40,7 +40,7 @@ namespace ElvaRo.WPF.BindableCharting.Titles
         /// Create series title with given owner.
         /// </summary>
         /// <param name="owner">Title owner.</param>
-        public RoundSeriesTitle(IChartNode owner) : this(owner, taspf.amyvq) { }
+        public RoundSeriesTitle(IChartNode owner) : this(owner, FontUsage.SeriesBaseRoundTitle) { }
         #endregion --- [public MEMBER VARIABLES] ---
 
         #region --- [internal MEMBER VARIABLES] ---
@@ -50,9 +50,9 @@ namespace ElvaRo.WPF.BindableCharting.Titles
 
         #region --- [MISC. FUNCTIONS] ---
         /// <summary>
-        /// Both public constructors end up here, using taspf.amyvq as font info.
+        /// Both public constructors end up here, using FontUsage.SeriesBaseRoundTitle as font info.
         /// </summary>
-        internal RoundSeriesTitle(IChartNode owner, taspf fiFontInfo) : base(owner, fiFontInfo)
+        internal RoundSeriesTitle(IChartNode owner, FontUsage fiFontInfo) : base(owner, fiFontInfo)
         {
             InitializeClass();
         }
@@ -105,7 +105,7 @@ namespace ElvaRo.WPF.BindableCharting.Titles
             m_pointOffset = offset;
             // Null is replaced by a fresh (0,0) offset, so the property does not stay null.
             if (m_pointOffset != null)
-                m_pointOffset.SetNewParent(this);
+                m_pointOffset.SetSubNodeOwners(this);
             else
                 CreateOfList();
         }
@@ -113,13 +113,13 @@ namespace ElvaRo.WPF.BindableCharting.Titles
 
         #region --- [XML Load/Save] ---
 
-        internal override bool SetNewParent(IChartNodeInt owner)
+        internal override bool SetSubNodeOwners(IChartNodeInt owner)
         {
             bool chartLayoutChanged;
 
-            chartLayoutChanged = base.SetNewParent(owner);
+            chartLayoutChanged = base.SetSubNodeOwners(owner);
             if (m_pointOffset != null)
-                chartLayoutChanged |= m_pointOffset.SetNewParent(this);
+                chartLayoutChanged |= m_pointOffset.SetSubNodeOwners(this);
 
             return chartLayoutChanged;
         }
@@ -136,7 +136,7 @@ namespace ElvaRo.WPF.BindableCharting.Titles
                 return;
 
             g.SetOffset(nextValue);
-            g.amxoy(0, null);
+            g.InvalidateChart(0, null);
         }
         #endregion
 

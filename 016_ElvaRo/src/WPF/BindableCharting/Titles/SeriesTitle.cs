@@ -1,6 +1,7 @@
 // Joined from 015_ElvaRo/src/ElvaRo/WPF/Charting/Titles/SeriesTitle.cs (this flavour holds no copy), adapted to ElvaRo.WPF.BindableCharting.
 // SeriesTitle: joined from 018_ElvaRoWPFChartingMVVM/src/Titles/SeriesTitle.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 015 and 023 hold none.
 using System;
+using ElvaRo.Common.InternalExtensions;
 using System.ComponentModel;
 using System.Windows;
 using System.Windows.Controls;
@@ -26,7 +27,7 @@ namespace ElvaRo.WPF.BindableCharting.Titles
         internal bool m_bLockAutoPosition;
         /// <summary> A temporary variable for holding series object. </summary>
         [NonSerialized]
-        internal SeriesBase m_tempSeries;
+        internal SeriesBaseXY m_tempSeries;
         internal AlignmentVertical m_enumVertAlign = AlignmentVertical.Center;
         internal AlignmentHorizontal m_enumHorizAlign = AlignmentHorizontal.Left;
         internal bool m_bLimitInsideGraphMargins = true;
@@ -35,16 +36,16 @@ namespace ElvaRo.WPF.BindableCharting.Titles
         #region Construction
         /// <summary> Constructor. </summary>
         public SeriesTitle()
-            : this(null, ConstructionArgs.amyvo)
+            : this(null, FontUsage.SeriesTitle)
         {
         }
         /// <summary> Constructor. </summary>
         public SeriesTitle(IChartNode owner)
-            : this(owner, ConstructionArgs.amyvo)
+            : this(owner, FontUsage.SeriesTitle)
         {
         }
         /// <summary> Constructor. </summary>
-        internal SeriesTitle(IChartNode owner, ConstructionArgs args)
+        internal SeriesTitle(IChartNode owner, FontUsage args)
             : base(owner, args)
         {
             InitializeMembers();
@@ -53,9 +54,9 @@ namespace ElvaRo.WPF.BindableCharting.Titles
         [OnDeserialized]
         protected void OnDeserialized(StreamingContext context)
         {
-            // amvlw is rebuilt from the deserialized m_colorUI, matching how both are set together
+            // m_color is rebuilt from the deserialized m_colorUI, matching how both are set together
             // in InitializeMembers.
-            amvlw = m_colorUI.amwga();
+            m_color = m_colorUI.ToColorRD();
         }
         private void InitializeMembers()
         {
@@ -63,8 +64,8 @@ namespace ElvaRo.WPF.BindableCharting.Titles
             m_bVisible = false;
             m_strTitleText = "New Title";
             m_dAngle = 0;
-            // amvlw and m_colorUI are both set here by reference from the same red color.
-            ChartTools.amypq(ref amvlw, ColorRD.Red, ref m_colorUI);
+            // m_color and m_colorUI are both set here by reference from the same red color.
+            ChartTools.SetColorRD(ref m_color, ColorRD.Red, ref m_colorUI);
             m_enumHorizAlign = AlignmentHorizontal.Left;
             m_enumVertAlign = AlignmentVertical.Center;
             CreateOffset();
@@ -74,7 +75,7 @@ namespace ElvaRo.WPF.BindableCharting.Titles
             SetCurrentValue(VisibleProperty, m_bVisible);
             SetCurrentValue(TextProperty, m_strTitleText);
             SetCurrentValue(AngleProperty, m_dAngle);
-            SetCurrentValue(ColorProperty, amvlw.amwjl());
+            SetCurrentValue(ColorProperty, m_color.ToPlatColor());
             SetCurrentValue(HorizontalAlignProperty, m_enumHorizAlign);
             SetCurrentValue(VerticalAlignProperty, m_enumVertAlign);
         }
@@ -109,8 +110,8 @@ namespace ElvaRo.WPF.BindableCharting.Titles
         {
             base.CreateShadow();
             // The shadow is semi-transparent black, with alpha 200 out of 255.
-            ChartTools.amypq(
-                ref m_shadow.amvlw,
+            ChartTools.SetColorRD(
+                ref m_shadow.m_color,
                 ColorRD.FromArgb(200, ColorRD.Black),
                 ref m_shadow.m_colorUI);
             m_shadow.m_style = TextShadowStyle.DropShadow;
@@ -119,7 +120,7 @@ namespace ElvaRo.WPF.BindableCharting.Titles
             m_shadow.m_offset.m_iY = 1;
             // Each field set above is mirrored into its dependency property so that the property
             // getters report the same values.
-            m_shadow.SetCurrentValue(TextShadow.DropColorProperty, m_shadow.amvlw.amwjl());
+            m_shadow.SetCurrentValue(TextShadow.DropColorProperty, m_shadow.m_color.ToPlatColor());
             m_shadow.SetCurrentValue(TextShadow.StyleProperty, m_shadow.m_style);
             m_shadow.m_offset.SetCurrentValue(PointIntXY.XProperty, m_shadow.m_offset.m_iX);
             m_shadow.m_offset.SetCurrentValue(PointIntXY.YProperty, m_shadow.m_offset.m_iY);
@@ -136,7 +137,7 @@ namespace ElvaRo.WPF.BindableCharting.Titles
             if (m_offset != null)
             {
                 // The new offset is attached to this title as its parent.
-                m_offset.SetNewParent(this);
+                m_offset.SetSubNodeOwners(this);
             }
             else
             {
@@ -171,31 +172,31 @@ namespace ElvaRo.WPF.BindableCharting.Titles
                     amzby = amzbw;
                     // The screen centre is turned into axis values only for XY series. Other
                     // owners leave anbyp unchanged.
-                    if (amynb is SeriesBaseXY)
+                    if (m_owner is SeriesBaseXY)
                     {
-                        SeriesBaseXY series = amynb as SeriesBaseXY;
+                        SeriesBaseXY series = m_owner as SeriesBaseXY;
                         double x2 = 0;
                         double y2 = 0;
                         // The series' own X axis is used first. Without one, the first X axis of
-                        // the view is used, but only when amtbt.amwhn(false) holds and the view
+                        // the view is used, but only when m_chart.IsValidRef(false) holds and the view
                         // has at least one X axis. If neither applies, x2 stays 0.
-                        if (series.amzcp != null)
+                        if (series.m_axisX != null)
                         {
-                            series.amzcp.CoordToValue(amzbv, out x2, false, false);
+                            series.m_axisX.CoordToValue(amzbv, out x2, false, false);
                         }
-                        else if (amtbt.amwhn(false) && amtbt.m_viewXY != null && amtbt.m_viewXY.m_listXAxes != null && amtbt.m_viewXY.m_listXAxes.Count > 0)
+                        else if (m_chart.IsValidRef(false) && m_chart.m_viewXY != null && m_chart.m_viewXY.m_listXAxes != null && m_chart.m_viewXY.m_listXAxes.Count > 0)
                         {
-                            amtbt.m_viewXY.m_listXAxes[0].CoordToValue(amzbv, out x2, false, false);
+                            m_chart.m_viewXY.m_listXAxes[0].CoordToValue(amzbv, out x2, false, false);
                         }
                         // The same fallback applies to Y: the series axis first, then the view's
                         // first Y axis, otherwise 0.
-                        if (series.amzcq != null)
+                        if (series.m_axisY != null)
                         {
-                            series.amzcq.CoordToValue(amzbw, out y2, false);
+                            series.m_axisY.CoordToValue(amzbw, out y2, false);
                         }
-                        else if (amtbt.amwhn(false) && amtbt.m_viewXY != null && amtbt.m_viewXY.m_listYAxes != null && amtbt.m_viewXY.m_listYAxes.Count > 0)
+                        else if (m_chart.IsValidRef(false) && m_chart.m_viewXY != null && m_chart.m_viewXY.m_listYAxes != null && m_chart.m_viewXY.m_listYAxes.Count > 0)
                         {
-                            amtbt.m_viewXY.m_listYAxes[0].CoordToValue(amzbw, out y2, false);
+                            m_chart.m_viewXY.m_listYAxes[0].CoordToValue(amzbw, out y2, false);
                         }
                         anbyp = new PointDouble(x2, y2);
                     }
@@ -217,50 +218,50 @@ namespace ElvaRo.WPF.BindableCharting.Titles
             // move.
             base.SetItemDragPosition(x, y, FinalPosition);
             amzco = true;
-            if (amynb is SeriesBaseXY)
+            if (m_owner is SeriesBaseXY)
             {
-                SeriesBaseXY series = amynb as SeriesBaseXY;
+                SeriesBaseXY series = m_owner as SeriesBaseXY;
                 double x2 = 0;
                 double y2 = 0;
-                if (series.amzcp != null)
+                if (series.m_axisX != null)
                 {
                     // The screen position passed in, not the base's result, is converted to axis
                     // values using the same axis fallback as SetLockAutoPosition. An axis that
                     // cannot be found leaves its value at 0.
-                    series.amzcp.CoordToValue(x, out x2, false, false);
+                    series.m_axisX.CoordToValue(x, out x2, false, false);
                 }
-                else if (amtbt.amwhn(false) && amtbt.m_viewXY != null && amtbt.m_viewXY.m_listXAxes != null && amtbt.m_viewXY.m_listXAxes.Count > 0)
+                else if (m_chart.IsValidRef(false) && m_chart.m_viewXY != null && m_chart.m_viewXY.m_listXAxes != null && m_chart.m_viewXY.m_listXAxes.Count > 0)
                 {
-                    amtbt.m_viewXY.m_listXAxes[0].CoordToValue(x, out x2, false, false);
+                    m_chart.m_viewXY.m_listXAxes[0].CoordToValue(x, out x2, false, false);
                 }
-                if (series.amzcq != null)
+                if (series.m_axisY != null)
                 {
-                    series.amzcq.CoordToValue(y, out y2, false);
+                    series.m_axisY.CoordToValue(y, out y2, false);
                 }
-                else if (amtbt.amwhn(false) && amtbt.m_viewXY != null && amtbt.m_viewXY.m_listYAxes != null && amtbt.m_viewXY.m_listYAxes.Count > 0)
+                else if (m_chart.IsValidRef(false) && m_chart.m_viewXY != null && m_chart.m_viewXY.m_listYAxes != null && m_chart.m_viewXY.m_listYAxes.Count > 0)
                 {
-                    amtbt.m_viewXY.m_listYAxes[0].CoordToValue(y, out y2, false);
+                    m_chart.m_viewXY.m_listYAxes[0].CoordToValue(y, out y2, false);
                 }
                 amzcn = new PointDouble2D(x2, y2);
             }
             else
             {
                 // Dragging a title is supported only when its owner is a SeriesBaseXY.
-                throw new Exception("Type of m_owner is not SeriesBaseXY: " + amynb.ToString());
+                throw new Exception("Type of m_owner is not SeriesBaseXY: " + m_owner.ToString());
             }
         }
-        internal override bool SetNewParent(IChartNodeInt parent)
+        internal override bool SetSubNodeOwners(IChartNodeInt parent)
         {
             // The non-short-circuiting |= makes sure every child is re-parented even after an
             // earlier one has reported a change.
-            bool bVisibilityChanged = base.SetNewParent(parent);
+            bool bVisibilityChanged = base.SetSubNodeOwners(parent);
             if (m_offset != null)
             {
-                bVisibilityChanged |= m_offset.SetNewParent(this);
+                bVisibilityChanged |= m_offset.SetSubNodeOwners(this);
             }
             if (m_fontRef != null)
             {
-                bVisibilityChanged |= m_fontRef.SetNewParent(this);
+                bVisibilityChanged |= m_fontRef.SetSubNodeOwners(this);
             }
             return bVisibilityChanged;
         }
@@ -314,7 +315,7 @@ namespace ElvaRo.WPF.BindableCharting.Titles
             {
                 o.m_enumVertAlign = NewValue;
                 // The display is refreshed only after the field has changed.
-                o.amxoy(0, null);
+                o.InvalidateChart(0, null);
             }
         }
         internal static void OnHorizontalAlignChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -324,7 +325,7 @@ namespace ElvaRo.WPF.BindableCharting.Titles
             if (o.m_enumHorizAlign != NewValue)
             {
                 o.m_enumHorizAlign = NewValue;
-                o.amxoy(0, null);
+                o.InvalidateChart(0, null);
             }
         }
         internal static void OnOffsetChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -337,7 +338,7 @@ namespace ElvaRo.WPF.BindableCharting.Titles
             if (o.m_offset != NewValue)
             {
                 o.SetOffset(NewValue);
-                o.amxoy(0, null);
+                o.InvalidateChart(0, null);
             }
         }
         internal static void OnLimitInsideGraphMarginsChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -347,7 +348,7 @@ namespace ElvaRo.WPF.BindableCharting.Titles
             if (o.m_bLimitInsideGraphMargins != NewValue)
             {
                 o.m_bLimitInsideGraphMargins = NewValue;
-                o.amxoy(0, null);
+                o.InvalidateChart(0, null);
             }
         }
         internal static void OnAutoPlacementChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -357,7 +358,7 @@ namespace ElvaRo.WPF.BindableCharting.Titles
             if (o.m_bAutoPlacement != NewValue)
             {
                 o.m_bAutoPlacement = NewValue;
-                o.amxoy(1, null);
+                o.InvalidateChart(1, null);
             }
         }
         internal static void OnLockAutoPositionChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -369,7 +370,7 @@ namespace ElvaRo.WPF.BindableCharting.Titles
                 // The lock state is captured or cleared before the refresh, so the refresh sees
                 // the updated anbyp.
                 o.SetLockAutoPosition(NewValue);
-                o.amxoy(0, null);
+                o.InvalidateChart(0, null);
             }
         }
         #endregion
@@ -496,11 +497,11 @@ namespace ElvaRo.WPF.BindableCharting.Titles
         }
         /// <summary> Constructor. </summary>
         public SeriesTitle3D(IChartNode owner)
-            : this(owner, ConstructionArgs.amyvo)
+            : this(owner, FontUsage.SeriesTitle)
         {
         }
         /// <summary> Constructor. </summary>
-        internal SeriesTitle3D(IChartNode owner, ConstructionArgs args)
+        internal SeriesTitle3D(IChartNode owner, FontUsage args)
             : base(owner, args)
         {
             InitializeMembers();
@@ -545,7 +546,7 @@ namespace ElvaRo.WPF.BindableCharting.Titles
             m_worldOffset = value;
             if (m_worldOffset != null)
             {
-                m_worldOffset.SetNewParent(this);
+                m_worldOffset.SetSubNodeOwners(this);
             }
             else
             {
@@ -554,9 +555,9 @@ namespace ElvaRo.WPF.BindableCharting.Titles
                 CreateWorldOffset();
             }
         }
-        internal override bool SetNewParent(IChartNodeInt parent)
+        internal override bool SetSubNodeOwners(IChartNodeInt parent)
         {
-            bool bVisibilityChanged = base.SetNewParent(parent);
+            bool bVisibilityChanged = base.SetSubNodeOwners(parent);
             // A missing world offset is recreated at the origin and reported as a change. Unlike
             // CreateWorldOffset, this does not write the new point into WorldOffsetProperty.
             if (m_worldOffset == null)
@@ -568,7 +569,7 @@ namespace ElvaRo.WPF.BindableCharting.Titles
             {
                 // An existing world offset is re-parented to this title, and any change it reports
                 // is merged in.
-                bVisibilityChanged |= m_worldOffset.SetNewParent(this);
+                bVisibilityChanged |= m_worldOffset.SetSubNodeOwners(this);
             }
             return bVisibilityChanged;
         }
@@ -587,7 +588,7 @@ namespace ElvaRo.WPF.BindableCharting.Titles
             if (o.m_worldOffset != NewValue)
             {
                 o.SetWorldOffset(NewValue);
-                o.amxoy(0, null);
+                o.InvalidateChart(0, null);
             }
         }
         #endregion
@@ -636,11 +637,11 @@ namespace ElvaRo.WPF.BindableCharting.Titles
         }
         /// <summary> Constructor. </summary>
         public SeriesTitle3DBar(IChartNode owner)
-            : this(owner, ConstructionArgs.amyvx)
+            : this(owner, FontUsage.BarSeries3DTitle)
         {
         }
         /// <summary> Constructor. </summary>
-        internal SeriesTitle3DBar(IChartNode owner, ConstructionArgs args)
+        internal SeriesTitle3DBar(IChartNode owner, FontUsage args)
             : base(owner, args)
         {
             InitializeMembers();
@@ -685,7 +686,7 @@ namespace ElvaRo.WPF.BindableCharting.Titles
             m_worldOffset = value;
             if (m_worldOffset != null)
             {
-                m_worldOffset.SetNewParent(this);
+                m_worldOffset.SetSubNodeOwners(this);
             }
             else
             {
@@ -693,9 +694,9 @@ namespace ElvaRo.WPF.BindableCharting.Titles
                 CreateWorldOffset();
             }
         }
-        internal override bool SetNewParent(IChartNodeInt parent)
+        internal override bool SetSubNodeOwners(IChartNodeInt parent)
         {
-            bool bVisibilityChanged = base.SetNewParent(parent);
+            bool bVisibilityChanged = base.SetSubNodeOwners(parent);
             // A missing world offset is recreated at the origin and reported as a change. This
             // does not write the new point into WorldOffsetProperty.
             if (m_worldOffset == null)
@@ -705,7 +706,7 @@ namespace ElvaRo.WPF.BindableCharting.Titles
             }
             else
             {
-                bVisibilityChanged |= m_worldOffset.SetNewParent(this);
+                bVisibilityChanged |= m_worldOffset.SetSubNodeOwners(this);
             }
             return bVisibilityChanged;
         }
@@ -724,7 +725,7 @@ namespace ElvaRo.WPF.BindableCharting.Titles
             if (o.m_worldOffset != NewValue)
             {
                 o.SetWorldOffset(NewValue);
-                o.amxoy(0, null);
+                o.InvalidateChart(0, null);
             }
         }
         #endregion
@@ -774,7 +775,7 @@ namespace ElvaRo.WPF.BindableCharting.Titles
         {
         }
         /// <summary> Constructor. </summary>
-        internal SeriesTitle3DBase(IChartNode owner, ConstructionArgs args)
+        internal SeriesTitle3DBase(IChartNode owner, FontUsage args)
             : base(owner, args)
         {
         }

@@ -753,7 +753,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             // added.
                             if (dls.MinIndex == vres.NearestDataPointIndex)
                             {
-                                if (ds.muahq(dls.MinIndex, ref seg, ref ssc, out point2D, useStack))
+                                if (ds.TryGetPoint(dls.MinIndex, ref seg, ref ssc, out point2D, useStack))
                                 {
                                     dls.CoordTop = dls.CoordBottom = (Single)ds.mtwmw.mtyav(vres.YMin + ds.m_dOffset);
                                     dls.NearestX = axisX.mtyav(point2D.m_X, xMin, xMax);
@@ -761,7 +761,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             }
                             else
                             {
-                                if (ds.muahq(dls.MinIndex, ref seg, ref ssc, out PointDouble2D p2D, useStack))
+                                if (ds.TryGetPoint(dls.MinIndex, ref seg, ref ssc, out PointDouble2D p2D, useStack))
                                 {
                                     dls.CoordTop = dls.CoordBottom = (Single)ds.mtwmw.mtyav(p2D.m_Y + ds.m_dOffset);
                                     dls.NearestX = axisX.mtyav(p2D.m_X, xMin, xMax);
@@ -789,13 +789,13 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                             if (ls.MinIndex == vres.NearestDataPointIndex)
                             {
-                                series.muahq(ls.MinIndex, out point2D);
+                                series.TryGetPoint(ls.MinIndex, out point2D);
                                 ls.CoordTop = ls.CoordBottom = (Single)series.mtwmw.mtyav(vres.YMin + series.m_dOffset);
                                 ls.NearestX = axisX.mtyav(point2D.m_X, xMin, xMax);
                             }
                             else
                             {
-                                series.muahq(ls.MinIndex, out PointDouble2D p2D);
+                                series.TryGetPoint(ls.MinIndex, out PointDouble2D p2D);
                                 ls.CoordTop = ls.CoordBottom = (Single)series.mtwmw.mtyav(p2D.m_Y + series.m_dOffset);
                                 ls.NearestX = axisX.mtyav(p2D.m_X, xMin, xMax);
                             }

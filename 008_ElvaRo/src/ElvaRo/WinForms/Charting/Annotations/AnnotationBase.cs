@@ -622,7 +622,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
             navga = default(RD.PointFloat);
             navgb = default(RD.PointFloat);
             m_fillBorder = new Fill(null);
-            ChartTools.whyok(ref this.m_fillBorder.natja, RD.ColorRD.White, ref this.m_fillBorder.m_colorUI);
+            ChartTools.AssignColor(ref this.m_fillBorder.m_color, RD.ColorRD.White, ref this.m_fillBorder.m_colorUI);
             this.m_fillBorder.m_enumStyle = RectFillStyle.ColorOnly;
             this.m_fillBorder.m_enumGradientFillType = GradientFill.Solid;
             CreateLocationRelativeOffset();
@@ -712,8 +712,8 @@ namespace ElvaRo.WinForms.Charting.Annotations
                 m_fill.Dispose();
             }
             m_fill = new Fill(this);
-            ChartTools.whyoj(ref this.m_fill.m_colorUI, ConvertTools.cwndq(RD.ColorRD.FromArgb(alpha, 255, 255, 192)), ref this.m_fill.natja);
-            ChartTools.whyoj(ref this.m_fill.m_colorGradientUI, ConvertTools.cwndq(RD.ColorRD.FromArgb(alpha, 255, 128, 0)), ref this.m_fill.natjg);
+            ChartTools.AssignColorUI(ref this.m_fill.m_colorUI, ConvertTools.cwndq(RD.ColorRD.FromArgb(alpha, 255, 255, 192)), ref this.m_fill.m_color);
+            ChartTools.AssignColorUI(ref this.m_fill.m_colorGradientUI, ConvertTools.cwndq(RD.ColorRD.FromArgb(alpha, 255, 128, 0)), ref this.m_fill.m_colorGradient);
             this.m_fill.m_enumGradientFillType = GradientFill.Linear;
         }
 
@@ -724,7 +724,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
                 m_lineStyleBorder.Dispose();
             }
             m_lineStyleBorder = new LineStyle(this);
-            ChartTools.whyok(ref m_lineStyleBorder.natja, ConvertTools.cwndp(DefaultColors.AnnotationBorder), ref m_lineStyleBorder.m_colorUI);
+            ChartTools.AssignColor(ref m_lineStyleBorder.natja, ConvertTools.cwndp(DefaultColors.AnnotationBorder), ref m_lineStyleBorder.m_colorUI);
             m_lineStyleBorder.m_dWidth = 2.0;
             m_lineStyleBorder.m_enumAntiAliasing = LineAntialias.Normal;
 
@@ -733,7 +733,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
                 m_lineStyleHelper.Dispose();
             }
             m_lineStyleHelper = new LineStyle();
-            ChartTools.whyok(ref m_lineStyleHelper.natja, RD.ColorRD.White, ref m_lineStyleHelper.m_colorUI);
+            ChartTools.AssignColor(ref m_lineStyleHelper.natja, RD.ColorRD.White, ref m_lineStyleHelper.m_colorUI);
             m_lineStyleHelper.m_dWidth = 1.0;
         }
 
@@ -763,7 +763,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
                 m_lineStyleArrow.Dispose();
             }
             m_lineStyleArrow = new LineStyle(this);
-            ChartTools.whyok(ref m_lineStyleArrow.natja, ConvertTools.cwndp(DefaultColors.AnnotationArrow), ref m_lineStyleArrow.m_colorUI);
+            ChartTools.AssignColor(ref m_lineStyleArrow.natja, ConvertTools.cwndp(DefaultColors.AnnotationArrow), ref m_lineStyleArrow.m_colorUI);
             m_lineStyleArrow.m_dWidth = 3;
             m_lineStyleArrow.m_enumAntiAliasing = LineAntialias.Normal;
         }
@@ -1330,7 +1330,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
             return natiw != null
             && view != null
             && natiw == view
-            && ConvertTools.cwnah(natiy, false);
+            && ConvertTools.cwnah(m_Chart, false);
         }
 
         internal bool pablj()
@@ -1355,9 +1355,9 @@ namespace ElvaRo.WinForms.Charting.Annotations
         {
             FontObject font = m_textStyle.natjb;
 
-            if (natiy == null
-            || (pathOutput && natiy.lmtlq == null)
-            || (!pathOutput && natiy.m_rd == null))
+            if (m_Chart == null
+            || (pathOutput && m_Chart.lmtlq == null)
+            || (!pathOutput && m_Chart.m_rd == null))
             {
                 return;
             }
@@ -1384,7 +1384,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
             // Only path output gets 4 extra pixels per row, and only when bmtbz() is false.
             float fCorrector = (pathOutput && !bmtbz()) ? 4 : 0;
 
-            m_fRowHeight = FontTools.wrpvk(font, natiy.lmtgt) + fCorrector;
+            m_fRowHeight = FontTools.wrpvk(font, m_Chart.lmtgt) + fCorrector;
 
             // For a single row, the last measured width is reused as-is. The loop below still
             // re-measures it when the text is not empty.
@@ -1414,7 +1414,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
                             continue;
                         }
 
-                        RD.RectangleRD rowRect = natiy.lmtgt.Invoke(value, font);
+                        RD.RectangleRD rowRect = m_Chart.lmtgt.Invoke(value, font);
 
                         m_fRowHeight = Math.Max(
                             m_fRowHeight,
@@ -1436,8 +1436,8 @@ namespace ElvaRo.WinForms.Charting.Annotations
 
         internal void pabll(double rangeMin, double rangeMax, int sweepPageIndex)
         {
-            if (natiy == null
-            || natiy.m_rd == null)
+            if (m_Chart == null
+            || m_Chart.m_rd == null)
             {
                 return;
             }
@@ -1471,7 +1471,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
                 {
                     navhb = Math.Sqrt(m_dArrowEndAspectRatio);
                 }
-                natiy.m_rd.xwzfz(
+                m_Chart.m_rd.xwzfz(
                     new RD.PointFloat[]
                     {
                     new RD.PointFloat(location.X, location.Y),
@@ -1579,7 +1579,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
                 float shadowOffsetY = m_shadow.m_offset.m_iY;
                 // The shadow is derived from the fill item, so it exists only when a fill item was
                 // produced.
-                shadowItem = natiy.m_rd.xwzix(fillItem, shadowOffsetX, shadowOffsetY);
+                shadowItem = m_Chart.m_rd.ShiftDrawData2D(fillItem, shadowOffsetX, shadowOffsetY);
             }
 
             AlignmentHorizontal horizAlign = m_textStyle.m_enumHorizAlign;
@@ -1986,7 +1986,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
             RD.PointFloat[] fillPoints = CreateRectangleFillPoints(
                 center, corners, target, ref calloutStart, ref calloutEnd, ref onTop, ref onBottom, ref onLeft, ref onRight, ref found);
 
-            natiy.m_rd.xwzhk(
+            m_Chart.m_rd.MakeTriangleListDrawData(
                 ref fillItem,
                 fillPoints,
                 m_iGeometryColor);
@@ -1995,7 +1995,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
             {
                 RD.PointFloat[] borderPoints = CreateRectangleBorderPoints(corners, target, calloutStart, calloutEnd, onTop, onBottom, onLeft, onRight, found);
 
-                natiy.m_rd.MakeLineDrawData(
+                m_Chart.m_rd.MakeLineDrawData(
                     ref borderItem,
                     borderPoints,
                     false,
@@ -2282,7 +2282,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
             {
                 Array.Resize<RD.PointFloat>(ref fillPoints, index);
             }
-            natiy.m_rd.xwzhk(
+            m_Chart.m_rd.MakeTriangleListDrawData(
                 ref fillItem,
                 fillPoints,
                 m_iGeometryColor);
@@ -2301,7 +2301,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
                 borderPoints[borderIndex++].Y = ellipsePoints[0].Y;
                 borderPoints[borderIndex].X = ellipsePoints[1].X;
                 borderPoints[borderIndex].Y = ellipsePoints[1].Y;
-                natiy.m_rd.MakeLineDrawData(
+                m_Chart.m_rd.MakeLineDrawData(
                     ref borderItem,
                     borderPoints,
                     false,
@@ -2341,7 +2341,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
             array2[1].Y = array[1].Y;
             array2[2].X = array[2].X;
             array2[2].Y = array[2].Y;
-            natiy.m_rd.xwzhj(
+            m_Chart.m_rd.MakeTriangleDrawData(
                 ref fillItem,
                 array2,
                 m_iGeometryColor,
@@ -2361,7 +2361,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
                 array3[index++].Y = array[0].Y;
                 array3[index].X = array[0].X;
                 array3[index].Y = array[0].Y;
-                natiy.m_rd.MakeLineDrawData(
+                m_Chart.m_rd.MakeLineDrawData(
                     ref borderItem,
                     array3,
                     false,
@@ -2860,7 +2860,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
             {
                 Array.Resize<RD.PointFloat>(ref fillPoints, fillIndex);
             }
-            natiy.m_rd.xwzhj(
+            m_Chart.m_rd.MakeTriangleDrawData(
                 ref fillItem,
                 fillPoints,
                 m_iGeometryColor,
@@ -2998,7 +2998,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
             {
                 // The border item is replaced rather than refreshed through ref. The caller frees
                 // the previous item because the reference changes.
-                borderItem = natiy.m_rd.MakeLineDrawData(
+                borderItem = m_Chart.m_rd.MakeLineDrawData(
                     borderPoints,
                     false,
                     (float)m_lineStyleBorder.m_dWidth,
@@ -3062,15 +3062,15 @@ namespace ElvaRo.WinForms.Charting.Annotations
         /// </summary>
         internal void pablz(double rangeMin, double rangeMax, int sweepPageIndex)
         {
-            if (natiy == null
-            || natiy.m_rd == null)
+            if (m_Chart == null
+            || m_Chart.m_rd == null)
             {
                 return;
             }
 
             // Refresh the position onscreen.
             pablg(sweepPageIndex, true);
-            if (this.natiy.lmtlq != null)
+            if (this.m_Chart.lmtlq != null)
             {
                 pablk(true);
             }
@@ -3136,8 +3136,8 @@ namespace ElvaRo.WinForms.Charting.Annotations
             // Free old data
             pabmw(true);
 
-            if (natiy == null
-            || natiy.lmtlq == null)
+            if (m_Chart == null
+            || m_Chart.lmtlq == null)
             {
                 return;
             }
@@ -3164,7 +3164,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
                 {
                     navhb = (float)Math.Sqrt(m_dArrowEndAspectRatio);
                 }
-                natiy.lmtlq.dycls(
+                m_Chart.lmtlq.dycls(
                     new RD.PointFloat[]
                     {
                     new RD.PointFloat(location.X, location.Y),
@@ -3260,7 +3260,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
                     }
                 }
                 RenderItem shadowItem = null;
-                natiy.lmtlq.dycll(
+                m_Chart.lmtlq.dycll(
                     ref shadowItem,
                     shadowPoints,
                     RD.ColorRD.FromArgb(m_iGeometryColor),
@@ -3309,8 +3309,8 @@ namespace ElvaRo.WinForms.Charting.Annotations
         {
             fillPath = null;
             borderPath = null;
-            if (natiy == null
-            || natiy.lmtlq == null)
+            if (m_Chart == null
+            || m_Chart.lmtlq == null)
             {
                 return;
             }
@@ -3331,7 +3331,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
 
             RenderItem temp = null;
 
-            natiy.lmtlq.dycll(
+            m_Chart.lmtlq.dycll(
                     ref temp,
                     fillPoints,
                     RD.ColorRD.FromArgb(m_iGeometryColor),
@@ -3343,7 +3343,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
             {
                 RD.PointFloat[] borderPoints = CreateRectangleBorderPoints(corners, target, calloutStart, calloutEnd, onTop, onBottom, onLeft, onRight, found);
 
-                borderPath = natiy.lmtlq.dyckn(borderPoints, false, m_lineStyleBorder, true);
+                borderPath = m_Chart.lmtlq.dyckn(borderPoints, false, m_lineStyleBorder, true);
             }
         }
 
@@ -3356,8 +3356,8 @@ namespace ElvaRo.WinForms.Charting.Annotations
         {
             fillPath = null;
             borderPath = null;
-            if (natiy == null
-            || natiy.lmtlq == null)
+            if (m_Chart == null
+            || m_Chart.lmtlq == null)
             {
                 return;
             }
@@ -3789,7 +3789,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
             }
             RenderItem temp = null;
 
-            natiy.lmtlq.dycll(
+            m_Chart.lmtlq.dycll(
                     ref temp,
                     fillPoints,
                     RD.ColorRD.FromArgb(m_iGeometryColor),
@@ -3923,7 +3923,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
                 }
                 borderPoints[borderIndex].X = borderPoints[0].X;
                 borderPoints[borderIndex++].Y = borderPoints[0].Y;
-                borderPath = natiy.lmtlq.dyckn(borderPoints, false, m_lineStyleBorder, true);
+                borderPath = m_Chart.lmtlq.dyckn(borderPoints, false, m_lineStyleBorder, true);
             }
         }
 
@@ -3935,8 +3935,8 @@ namespace ElvaRo.WinForms.Charting.Annotations
         {
             fillPath = null;
             borderPath = null;
-            if (natiy == null
-            || natiy.lmtlq == null)
+            if (m_Chart == null
+            || m_Chart.lmtlq == null)
             {
                 return;
             }
@@ -3989,7 +3989,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
             }
             RenderItem temp = null;
 
-            natiy.lmtlq.dycll(
+            m_Chart.lmtlq.dycll(
                     ref temp,
                     fillPoints,
                     RD.ColorRD.FromArgb(m_iGeometryColor),
@@ -4008,7 +4008,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
                 }
                 borderPoints[borderIndex].X = ellipsePoints[0].X;
                 borderPoints[borderIndex++].Y = ellipsePoints[0].Y;
-                borderPath = natiy.lmtlq.dyckn(borderPoints, false, m_lineStyleBorder, true);
+                borderPath = m_Chart.lmtlq.dyckn(borderPoints, false, m_lineStyleBorder, true);
             }
         }
 
@@ -4016,8 +4016,8 @@ namespace ElvaRo.WinForms.Charting.Annotations
         {
             fillPath = null;
             borderPath = null;
-            if (natiy == null
-            || natiy.lmtlq == null)
+            if (m_Chart == null
+            || m_Chart.lmtlq == null)
             {
                 return;
             }
@@ -4039,7 +4039,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
 
             RenderItem temp = null;
 
-            natiy.lmtlq.dycll(
+            m_Chart.lmtlq.dycll(
                     ref temp,
                     array2,
                     RD.ColorRD.FromArgb(m_iGeometryColor),
@@ -4058,7 +4058,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
                 }
                 array3[index].X = array[0].X;
                 array3[index++].Y = array[0].Y;
-                borderPath = natiy.lmtlq.dyckn(array3, false, m_lineStyleBorder, true);
+                borderPath = m_Chart.lmtlq.dyckn(array3, false, m_lineStyleBorder, true);
             }
         }
 
@@ -4074,13 +4074,13 @@ namespace ElvaRo.WinForms.Charting.Annotations
             rotateNib = null;
             anchorNib = null;
             targetNib = null;
-            if (natiy == null
-            || natiy.m_rd == null)
+            if (m_Chart == null
+            || m_Chart.m_rd == null)
             {
                 return;
             }
 
-            RInt.IRenderingEngine engine = natiy.m_rd;
+            RInt.IRenderingEngine engine = m_Chart.m_rd;
             RD.PointFloat topMiddle;
             {
                 topMiddle.X = (corners[0].X + corners[1].X) / 2f;
@@ -4256,12 +4256,12 @@ namespace ElvaRo.WinForms.Charting.Annotations
             {
                 return false;
             }
-            if (natiy == null)
+            if (m_Chart == null)
             {
                 return false;
             }
 
-            RD.Double2 position = natiy.lmtfd;
+            RD.Double2 position = m_Chart.lmtfd;
             float x = (float)position.X,
                   y = (float)position.Y;
 
@@ -4271,7 +4271,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
 
             // This modifier snaps rotation to 15° steps and makes resizes keep proportions or stay
             // symmetric.
-            bool constrained = (natiy.ibilk() & InteractionModifiers.Shift) != 0;
+            bool constrained = (m_Chart.ibilk() & InteractionModifiers.Shift) != 0;
 
             bool primaryPressed = args.IsButtonPressed(UserInteractiveDeviceButton.Primary);
             bool buttonsPressed = args.weggq();
@@ -5019,15 +5019,15 @@ namespace ElvaRo.WinForms.Charting.Annotations
                 targetNib = navfa;
             }
 
-            if (natiy == null
-            || natiy.m_rd == null)
+            if (m_Chart == null
+            || m_Chart.m_rd == null)
             {
                 navfn = AnnotationBase.shtrr.ludnk;
                 return;
             }
 
-            RInt.IRenderingEngine engine = natiy.m_rd;
-            if (engine.xwzfa(anchorNib, x, y))
+            RInt.IRenderingEngine engine = m_Chart.m_rd;
+            if (engine.IsMouseOverDrawData(anchorNib, x, y))
             {
                 navfn = AnnotationBase.shtrr.ludnm;
             }
@@ -5038,7 +5038,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
                     int index = resizeNibs.Length - 1;
                     while (0 <= index)
                     {
-                        if (engine.xwzfa(resizeNibs[index], x, y))
+                        if (engine.IsMouseOverDrawData(resizeNibs[index], x, y))
                         {
                             navfl = index;
                             // The active resize nib index is latched only when natju is 0, so a
@@ -5055,12 +5055,12 @@ namespace ElvaRo.WinForms.Charting.Annotations
                         index--;
                     }
                 }
-                if (engine.xwzfa(rotateNib, x, y))
+                if (engine.IsMouseOverDrawData(rotateNib, x, y))
                 {
                     navfn = AnnotationBase.shtrr.ludno;
                 }
                 else
-                if (engine.xwzfa(targetNib, x, y))
+                if (engine.IsMouseOverDrawData(targetNib, x, y))
                 {
                     navfn = AnnotationBase.shtrr.ludnp;
                 }
@@ -5069,17 +5069,17 @@ namespace ElvaRo.WinForms.Charting.Annotations
 
         private RInt.IRenderingEngine GetRenderingEngine(bool gdi = true)
         {
-            if (natiy == null)
+            if (m_Chart == null)
             {
                 return null;
             }
 
             if (gdi)
             {
-                return natiy.m_reGDI;
+                return m_Chart.m_reGDI;
             }
 
-            return natiy.m_rd;
+            return m_Chart.m_rd;
         }
 
         /// <summary>
@@ -5142,8 +5142,8 @@ namespace ElvaRo.WinForms.Charting.Annotations
         {
             navfn = AnnotationBase.shtrr.ludnk;
 
-            if (natiy == null
-            || natiy.m_rd == null)
+            if (m_Chart == null
+            || m_Chart.m_rd == null)
             {
                 return false;
             }
@@ -5219,7 +5219,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
             }
             for (int i = 0; i < items.Length; i++)
             {
-                if (natiy.m_rd.xwzfa(items[i], x, y))
+                if (m_Chart.m_rd.IsMouseOverDrawData(items[i], x, y))
                 {
                     return true;
                 }
@@ -5327,7 +5327,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
             float rowHeight = 0;
             for (int i = 0; i < iRowCounter; i++)
             {
-                RD.RectangleRD rowRect = natiy.lmtgt.Invoke(
+                RD.RectangleRD rowRect = m_Chart.lmtgt.Invoke(
                     m_sRowStrings[i],
                     m_textStyle.natjb);
 
@@ -5688,9 +5688,9 @@ namespace ElvaRo.WinForms.Charting.Annotations
                         if (value)
                         {
                             rejected = true;
-                            if (ConvertTools.cwnah(this.natiy, false))
+                            if (ConvertTools.cwnah(this.m_Chart, false))
                             {
-                                this.natiy.ibikr(
+                                this.m_Chart.ibikr(
                                     MessageSeverity.Warning,
                                     MessageType.InvalidPropertySetting,
                                     this,
@@ -5736,9 +5736,9 @@ namespace ElvaRo.WinForms.Charting.Annotations
                         if ((this as AnnotationXY).m_sizing == AnnotationXYSizing.AxisValuesBoundaries)
                         {
                             rejected = true;
-                            if (ConvertTools.cwnah(this.natiy, false))
+                            if (ConvertTools.cwnah(this.m_Chart, false))
                             {
-                                this.natiy.ibikr(
+                                this.m_Chart.ibikr(
                                     MessageSeverity.Warning,
                                     MessageType.InvalidPropertySetting,
                                     this,
@@ -6000,9 +6000,9 @@ namespace ElvaRo.WinForms.Charting.Annotations
                         if (value != 0.0)
                         {
                             rejected = true;
-                            if (ConvertTools.cwnah(this.natiy, false))
+                            if (ConvertTools.cwnah(this.m_Chart, false))
                             {
-                                this.natiy.ibikr(
+                                this.m_Chart.ibikr(
                                     MessageSeverity.Information,
                                     MessageType.InvalidPropertySetting,
                                     this,

@@ -14,6 +14,7 @@ using System.Runtime.Serialization;
 using System.Threading.Tasks;
 using System.Windows;
 using System;
+using jjkoa = ElvaRo.RenderingEngine.DrawData;
 
 namespace ElvaRo.WinForms.Charting.Axes
 {
@@ -1035,7 +1036,7 @@ namespace ElvaRo.WinForms.Charting.Axes
             return list;
         }
 
-        internal bool HandleUserInteraction(UserInteractiveDeviceEventArgs args, UserInteractiveDeviceEventType eventType, SharpDX.Ray ray, jjkro hitType)
+        internal bool HandleUserInteraction(UserInteractiveDeviceEventArgs args, UserInteractiveDeviceEventType eventType, SharpDX.Ray ray, gtaws hitType)
         {
             m_lastRay = ray;
             HitPart previousHitPart = m_hitPart;
@@ -1043,7 +1044,7 @@ namespace ElvaRo.WinForms.Charting.Axes
             UserInteractiveObject.InteractionState previousState = mtwlw;
             // The base handler runs first and can update the hit part and pointer fields that the
             // branches below read.
-            base.muegv(args, eventType, jjkro.mttmw, true, false, false);
+            base.ProcessUserInteraction(args, eventType, gtaws.apoit, true, false, false);
             if (mtqcj.mtuqb == null)
             {
                 return false;

@@ -916,7 +916,7 @@ namespace ElvaRo.WinForms.Charting.Axes
             axis.m_scaleType = newValue;
             if (axis.m_scaleType == ScaleType.Logarithmic)
             {
-                LightningChart chart = axis.m_chart;
+                LightningChart chart = axis.m_Chart;
                 if ((chart != null) && (chart.m_viewXY != null) && (chart.m_viewXY.m_zoomPanOptions != null) && (chart.m_viewXY.m_zoomPanOptions.m_aspectRatio != null) && (chart.m_viewXY.m_zoomPanOptions.m_aspectRatio.m_aspectRatio != ViewAspectRatio.Off))
                 {
                     chart.m_viewXY.m_zoomPanOptions.m_aspectRatio.m_aspectRatio = ViewAspectRatio.Off;
@@ -1814,7 +1814,7 @@ namespace ElvaRo.WinForms.Charting.Axes
             axis.m_labelsFont = axis.m_labelsFontRef.ToSharedFont();
             // Label extent is measured only while a chart with a measuring delegate exists. AxisY
             // uses its largest label height; other axes use the height of the test string.
-            if (axis.m_chart.IsValidRef() && axis.m_chart.m_measureString != null && axis.m_labelsFontRef != null)
+            if (axis.m_Chart.IsValidRef() && axis.m_Chart.m_measureString != null && axis.m_labelsFontRef != null)
             {
                 if (axis is AxisY)
                 {
@@ -1822,7 +1822,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                 }
                 else
                 {
-                    axis.m_iLabelsDimensionsOnAxis = (int)axis.m_chart.m_measureString(csLabelsTestString, axis.m_labelsFont).Height;
+                    axis.m_iLabelsDimensionsOnAxis = (int)axis.m_Chart.m_measureString(csLabelsTestString, axis.m_labelsFont).Height;
                 }
             }
 
@@ -2281,10 +2281,10 @@ namespace ElvaRo.WinForms.Charting.Axes
         {
             uint flags = 131072u;
             CallChildPropertyChangedWithFreeAllSeriesDrawDataOfAxis(flags | 32768u, dropOldData);
-            uint frameCountBefore = (m_chart != null && m_chart.m_rd != null) ? (uint)m_chart.m_rd.FrameCount : 0;
+            uint frameCountBefore = (m_Chart != null && m_Chart.m_rd != null) ? (uint)m_Chart.m_rd.FrameCount : 0;
             bool cancelRendering = false;
             RaiseRangeChangedEvent(ref cancelRendering);
-            uint frameCountAfter = (m_chart != null && m_chart.m_rd != null) ? (uint)m_chart.m_rd.FrameCount : 0;
+            uint frameCountAfter = (m_Chart != null && m_Chart.m_rd != null) ? (uint)m_Chart.m_rd.FrameCount : 0;
             // When the frame count is 0, nothing has been rendered yet and the second notice is
             // skipped.
             if (0 < frameCountAfter && frameCountBefore == frameCountAfter)
@@ -2389,9 +2389,9 @@ namespace ElvaRo.WinForms.Charting.Axes
                     newMaximum = axisX.m_dScrollPos + scrollingGap;
                     newMinimum = newMaximum - range;
                     m_dMinimum = newMinimum;
-                    if (m_chart != null)
+                    if (m_Chart != null)
                     {
-                        foreach (ElvaRo.WinForms.Charting.SeriesXY.SeriesBaseXY series in m_chart.m_viewXY.GetSeriesOfAxisX(axisX))
+                        foreach (ElvaRo.WinForms.Charting.SeriesXY.SeriesBaseXY series in m_Chart.m_viewXY.GetSeriesOfAxisX(axisX))
                         {
                             series.FreeDrawData(false);
                         }
@@ -2889,7 +2889,7 @@ namespace ElvaRo.WinForms.Charting.Axes
         /// </summary>
         internal void RaiseRangeChangedEvent(ref bool cancelRendering)
         {
-            if (m_chart.IsValidRef() && m_bAllowRangeChangedEvent && RangeChanged != null) //chart can become null when destroyed, but stil someone in dispatcher loop tries to access ranges for example
+            if (m_Chart.IsValidRef() && m_bAllowRangeChangedEvent && RangeChanged != null) //chart can become null when destroyed, but stil someone in dispatcher loop tries to access ranges for example
             {
                 double oldMin = this.m_dMinimum;
                 double oldMax = this.m_dMaximum;
@@ -3156,9 +3156,9 @@ namespace ElvaRo.WinForms.Charting.Axes
                     maxLabels = (int)dimensionLen;
                     tickSpace = (maximum - minimum) / dimensionLen;
 
-                    if (m_chart != null && m_bCustomTicksEnabled == false)
+                    if (m_Chart != null && m_bCustomTicksEnabled == false)
                     {
-                        m_chart.HandleChartMessage(MessageSeverity.Warning, MessageType.InvalidPropertySetting, this, "AutoDivSpacing is not set and division count is about to exceed graph space. Reducing division. Consider using AutoDivSpacing or DivisionReduction.", null, false, null);
+                        m_Chart.HandleChartMessage(MessageSeverity.Warning, MessageType.InvalidPropertySetting, this, "AutoDivSpacing is not set and division count is about to exceed graph space. Reducing division. Consider using AutoDivSpacing or DivisionReduction.", null, false, null);
                     }
                 }
             }

@@ -1147,7 +1147,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 
 		internal void RaiseRangeChangedEvent(ref bool cancelRendering)
 		{
-			if (m_chart.IsValidRef(false) && m_bAllowRangeChangedEvent && RangeChanged != null)
+			if (m_Chart.IsValidRef(false) && m_bAllowRangeChangedEvent && RangeChanged != null)
 			{
 				RangeChangedPolarEventArgs args = new RangeChangedPolarEventArgs();
 				args.Axis = this;
@@ -2066,7 +2066,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 		public PointPolar CoordToValue(PointFloat Coord, bool UseDip = true)
 		{
 			// Without a chart, both components are NaN.
-			if (m_chart == null)
+			if (m_Chart == null)
 			{
 				return new PointPolar(Double.NaN, Double.NaN, null);
 			}
@@ -2094,7 +2094,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 		{
 			// according to the selected measurement units set the factor
 
-			PointFloat unitsfactor = (UseDip) ? new PointFloat(m_chart.m_fDPIXCoeff, m_chart.m_fDPIYCoeff) : new PointFloat(1.0f, 1.0f);
+			PointFloat unitsfactor = (UseDip) ? new PointFloat(m_Chart.m_fDPIXCoeff, m_Chart.m_fDPIYCoeff) : new PointFloat(1.0f, 1.0f);
 
 			// table all needed variables
 			double fLengthX = x * unitsfactor.X - m_drawCenter.X;

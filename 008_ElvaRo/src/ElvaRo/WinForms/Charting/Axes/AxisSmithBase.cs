@@ -10,7 +10,7 @@ using System;
 namespace ElvaRo.WinForms.Charting.Axes
 {
     /// <summary>Base class for smith axes.</summary>
-	[TypeConverter(typeof(WPF.ChartingMVVM.TypeConverters.GeneralTypeConverter))]
+	[TypeConverter(typeof(TypeConverters.GeneralTypeConverter))]
     [Description("Base class for smith axes.")]
     [Serializable()]
     public abstract class AxisSmithBase : AxisRoundBase
@@ -187,9 +187,9 @@ namespace ElvaRo.WinForms.Charting.Axes
         [NonSerialized]
         internal List<ElvaRo.RenderingEngine.DrawData> anfgf = null;
         [NonSerialized]
-        internal List<tasjw> m_fill = null;
+        internal List<ElvaRo.RenderingEngine.DrawData> m_fill = null;
         [NonSerialized]
-        internal List<tasjw> m_fillLegendIcon = null;
+        internal List<ElvaRo.RenderingEngine.DrawData> m_fillLegendIcon = null;
         internal GridOptionsSmith m_GridOptionsReal = null;
         internal GridOptionsSmith m_GridOptionsImg = null;
 
@@ -568,7 +568,7 @@ namespace ElvaRo.WinForms.Charting.Axes
         /// <summary>
         /// MOUSE INTERACTION HANDLER
         /// </summary>
-        internal override bool HandleEvent(UserInteractiveDeviceEventArgs e, UserInteractiveDeviceEventType enumEventType, TranslationState mp, bool bLeftMouseButtonPressed, bool bOutside, bool bAxis)
+        internal override bool ProcessUserInteraction(UserInteractiveDeviceEventArgs e, UserInteractiveDeviceEventType enumEventType, gtaws mp, bool bLeftMouseButtonPressed, bool bOutside, bool bAxis)
         {
             // A hidden axis ignores all mouse input and reports no change.
             if (m_bVisible == false)
@@ -576,7 +576,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                 return false;
             }
 
-            base.HandleEvent(e, enumEventType, mp, true, bOutside, bAxis);
+            base.ProcessUserInteraction(e, enumEventType, mp, true, bOutside, bAxis);
 
             anfdh = m_mouseOverState;
             m_mouseOverState = mbjvf.amtxn;

@@ -211,7 +211,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 		private void SetColor(Color color)
 		{
 			m_colorUI = color;
-			m_colorRD = gtawl.cwndp(m_colorUI);
+			m_colorRD = ChartExtensions.ColorToRD(m_colorUI);
 		}
 		#endregion
 

@@ -274,7 +274,7 @@ namespace ElvaRo.WinForms.Charting.Axes
             // Units start hidden, unrotated and without shadow, aligned top-left.
             this.m_units.m_bVisible = false;
             this.m_units.m_dAngle = 0;
-            ChartTools.whyoj(ref this.m_units.m_colorUI, DefaultColors.AxisUnits, ref this.m_units.natja);
+            ChartTools.AssignColorUI(ref this.m_units.m_colorUI, DefaultColors.AxisUnits, ref this.m_units.natja);
             this.m_units.m_shadow.m_style = TextShadowStyle.Off;
             this.m_units.m_enumHorizAlign = YAxisTitleAlignmentHorizontal.Left;
             this.m_units.m_enumVertAlign = YAxisTitleAlignmentVertical.Top;
@@ -318,7 +318,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 
             // The units colour is rebuilt from its stored value, because it is not restored
             // directly.
-            m_units.m_colorUI = global::gtawl.cwndq(m_units.natja);
+            m_units.m_colorUI = ChartExtensions.ToColor(m_units.natja);
         }
 
         // -------------------------------------------
@@ -487,7 +487,7 @@ namespace ElvaRo.WinForms.Charting.Axes
         {
             // Skips the work when there is no chart, or when a format is already selected and
             // labels exist. Precedence makes this (no chart) or (format set and labels set).
-            if (natiy == null || !string.IsNullOrEmpty(this.strSelectedAutoFormat) && this.nauya != null)
+            if (m_Chart == null || !string.IsNullOrEmpty(this.strSelectedAutoFormat) && this.nauya != null)
                 return;
 
             if (this.m_bAutoFormatLabels == true)
@@ -497,7 +497,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 
                 //major div count:
                 int steps;
-                double majorStep = CalculateStep(areaHeight, out steps, this.natiy.lmtgt);
+                double majorStep = CalculateStep(areaHeight, out steps, this.m_Chart.lmtgt);
 
                 string formatString = this.strSelectedAutoFormat;
 
@@ -581,13 +581,13 @@ namespace ElvaRo.WinForms.Charting.Axes
 
             // Without a chart, renderer or string measurer the gap cannot be measured, and a fixed
             // 20 by 20 pixel gap is returned.
-            if (natiy == null)
+            if (m_Chart == null)
                 return (20, 20);
 
-            if (natiy.m_rd == null)
+            if (m_Chart.m_rd == null)
                 return (20, 20);
 
-            if (!returnSubGap && natiy.lmtlq == null)
+            if (!returnSubGap && m_Chart.lmtlq == null)
                 return (20, 20);
 
             float height, topY;
@@ -618,7 +618,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                     strTimeFormat = m_strLabelsTimeFormat;
                 }
 
-                this.nauya = CalculateMajorLabels(ref nauyw, height, this.natiy.lmtgt);
+                this.nauya = CalculateMajorLabels(ref nauyw, height, this.m_Chart.lmtgt);
                 this.natsc = true;
             }
 
@@ -653,7 +653,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                         //Exception is the 'minus' sign
                         labelText = labelText.Replace(global::gtbbp.ljpln(35876), global::gtbbp.ljpln(35947));
 
-                        RectangleRD textBounds = natiy.lmtgt.Invoke(labelText, nauzl);
+                        RectangleRD textBounds = m_Chart.lmtgt.Invoke(labelText, nauzl);
 
                         // The extents are taken after rotating the text bounds by the label angle:
                         // the vertical extent along (0,1) and the horizontal along (1,0). Both are
@@ -803,7 +803,7 @@ namespace ElvaRo.WinForms.Charting.Axes
         {
             // Without a view or chart the value is 0 and false is returned, so callers must check
             // the result.
-            if (_viewXY != null && natiy != null)
+            if (_viewXY != null && m_Chart != null)
             {
                 float graphSegmentTop;
                 float graphSegmentHeight;
@@ -1014,14 +1014,14 @@ namespace ElvaRo.WinForms.Charting.Axes
             scaleChanged = false;
 
             // The fit is bracketed by ibigs and ibigt, and runs only when cwnah accepts the chart.
-            if (global::gtawl.cwnah(natiy, false))
-                natiy.ibigs();
+            if (ChartExtensions.IsValid(m_Chart, false))
+                m_Chart.ibigs();
 
             FittingXaxis(false, marginPercents, 0, out scaleChanged,
                 thorough, ignoreLogZeros, false, 0, 0);
 
-            if (global::gtawl.cwnah(natiy, false))
-                natiy.ibigt(true);
+            if (ChartExtensions.IsValid(m_Chart, false))
+                m_Chart.ibigt(true);
         }
 
         ///<summary>
@@ -1032,14 +1032,14 @@ namespace ElvaRo.WinForms.Charting.Axes
         {
             scaleChanged = false;
 
-            if (global::gtawl.cwnah(natiy, false))
-                natiy.ibigs();
+            if (ChartExtensions.IsValid(m_Chart, false))
+                m_Chart.ibigs();
 
             FittingXaxis(false, marginPercents, 0, out scaleChanged,
                 thorough, ignoreLogZeros, true, limitMinimum, limitMaximum);
 
-            if (global::gtawl.cwnah(natiy, false))
-                natiy.ibigt(true);
+            if (ChartExtensions.IsValid(m_Chart, false))
+                m_Chart.ibigt(true);
         }
 
         ///<summary>
@@ -1050,15 +1050,15 @@ namespace ElvaRo.WinForms.Charting.Axes
         {
             scaleChanged = false;
 
-            if (natiy == null)
+            if (m_Chart == null)
                 return;
 
-            natiy.ibigs();
+            m_Chart.ibigs();
 
             FittingXaxis(true, 0, marginPixels, out scaleChanged,
                 thorough, ignoreLogZeros, false, 0, 0);
 
-            natiy.ibigt(true);
+            m_Chart.ibigt(true);
         }
 
         ///<summary>
@@ -1069,15 +1069,15 @@ namespace ElvaRo.WinForms.Charting.Axes
         {
             scaleChanged = false;
 
-            if (this.natiy == null)
+            if (this.m_Chart == null)
                 return;
 
-            natiy.ibigs();
+            m_Chart.ibigs();
 
             FittingXaxis(true, 0, marginPixels, out scaleChanged,
                 thorough, ignoreLogZeros, true, limitMinimum, limitMaximum);
 
-            natiy.ibigt(true);
+            m_Chart.ibigt(true);
         }
 
         /// <summary> Returns min and max values of series bound to this axis </summary>
@@ -1138,9 +1138,9 @@ namespace ElvaRo.WinForms.Charting.Axes
                     barsResult = true;
 
                     //Because X-min & X-Max appear from all bars of all x-axes, we need to find the minimum & maximum of them all:
-                    if (this.natiy.m_viewXY.m_listBarSeries != null)
+                    if (this.m_Chart.m_viewXY.m_listBarSeries != null)
                     {
-                        foreach (BarSeries barSeries in this.natiy.m_viewXY.m_listBarSeries)
+                        foreach (BarSeries barSeries in this.m_Chart.m_viewXY.m_listBarSeries)
                         {
                             if (barSeries.m_bVisible == true)
                             {
@@ -1159,14 +1159,14 @@ namespace ElvaRo.WinForms.Charting.Axes
                     int minPixels = 0;
                     int maxPixels = 0;
 
-                    BarViewOptions temp2 = this.natiy.m_viewXY.m_barViewOptions;
+                    BarViewOptions temp2 = this.m_Chart.m_viewXY.m_barViewOptions;
 
-                    if (this.natiy.m_viewXY.m_listXAxes != null)
+                    if (this.m_Chart.m_viewXY.m_listXAxes != null)
                     {
-                        foreach (AxisX axis in this.natiy.m_viewXY.m_listXAxes)
+                        foreach (AxisX axis in this.m_Chart.m_viewXY.m_listXAxes)
                         {
                             bool visibleBarsFound = false;
-                            foreach (SeriesBaseXY series in this.natiy.m_viewXY.GetSeriesOfAxisX(axis))
+                            foreach (SeriesBaseXY series in this.m_Chart.m_viewXY.GetSeriesOfAxisX(axis))
                             {
                                 if (series is BarSeries && series.m_bVisible == true)
                                 {
@@ -1214,8 +1214,8 @@ namespace ElvaRo.WinForms.Charting.Axes
                                 otherYaxis.ChangeParentChartNode(_viewXY);
                                 otherYaxis.m_dMinimum = barsMin;
                                 otherYaxis.m_dMaximum = barsMax;
-                                barsMin -= natiy.m_viewXY.nihqv(otherYaxis, 0, minPixels, -1, -1d);
-                                barsMax += natiy.m_viewXY.nihqv(otherYaxis, 0, maxPixels, -1, -1d);
+                                barsMin -= m_Chart.m_viewXY.nihqv(otherYaxis, 0, minPixels, -1, -1d);
+                                barsMax += m_Chart.m_viewXY.nihqv(otherYaxis, 0, maxPixels, -1, -1d);
 
                                 otherYaxis.Dispose();
                             }
@@ -1843,10 +1843,10 @@ namespace ElvaRo.WinForms.Charting.Axes
 
             base.FreeDrawData();
             // reset rendering pipeline specific things
-            global::gtawl.cwnai(this.m_renderData);
-            global::gtawl.cwnai(this.gridTextRenderer);
-            global::gtawl.cwnai(this.gridTextRendererFontHash);
-            global::gtawl.cwnai(lastGapTextRendererInstance);
+            ChartExtensions.SafeDispose(this.m_renderData);
+            ChartExtensions.SafeDispose(this.gridTextRenderer);
+            ChartExtensions.SafeDispose(this.gridTextRendererFontHash);
+            ChartExtensions.SafeDispose(lastGapTextRendererInstance);
 
             customTickSymbol = null;
 
@@ -1896,7 +1896,7 @@ namespace ElvaRo.WinForms.Charting.Axes
         /// <summary> This method calculates coordinate positions needed. </summary>
         public float[] ValuesToCoords(double[] values, bool useDIP = true)
         {
-            if (_viewXY == null || natiy == null)
+            if (_viewXY == null || m_Chart == null)
                 return null;
 
             float graphSegmentTop;
@@ -1956,7 +1956,7 @@ namespace ElvaRo.WinForms.Charting.Axes
             double[] values = new double[count];
             // DIP input coordinates are multiplied by the chart's factor to get device pixels
             // before mapping.
-            float dipFactor = useDIP ? natiy.lmtfz : 1f;
+            float dipFactor = useDIP ? m_Chart.lmtfz : 1f;
 
             if (m_scaleType == ScaleType.Linear)
             {
@@ -2036,7 +2036,7 @@ namespace ElvaRo.WinForms.Charting.Axes
             {
                 if (nauya == null)
                 {
-                    nauya = CalculateMajorLabels(ref nauyw, segmentHeight, natiy.lmtgt);
+                    nauya = CalculateMajorLabels(ref nauyw, segmentHeight, m_Chart.lmtgt);
                     natsc = true;
                 }
 
@@ -2094,7 +2094,7 @@ namespace ElvaRo.WinForms.Charting.Axes
             //Calculate title gaps
             Double titleMargin = 0;
             FillTitleAndUnitInfo(m_title, ref m_titleSize, ref titleMargin);
-            titleAlignment = global::gtawl.cwnba(m_title.m_enumHorizAlign);
+            titleAlignment = ChartExtensions.TitleToAlignment(m_title.m_enumHorizAlign);
 
             Double unitMargin = 0;
             FillTitleAndUnitInfo(m_units, ref m_unitsSize, ref unitMargin);
@@ -2102,16 +2102,16 @@ namespace ElvaRo.WinForms.Charting.Axes
             if (m_unitsSize > 0)
                 m_unitsSize += 4;
 
-            Charting.Alignment unitAlignment = global::gtawl.cwnba(m_units.m_enumHorizAlign);
+            Charting.Alignment unitAlignment = ChartExtensions.TitleToAlignment(m_units.m_enumHorizAlign);
 
             bool adjustTitle = false;
             if (layout != null)
                 adjustTitle = layout.m_bYAxisTitleAutoplacement;
 
-            double titleLayoutPriority = global::gtawl.cwnax(titleAlignment);
-            double unitLayoutPriority = global::gtawl.cwnax(unitAlignment);
-            double ticksLayoutPriority = global::gtawl.cwnax(ticksAlignment);
-            double minorTicksLayoutPriority = global::gtawl.cwnax(minorTicksAlignment);
+            double titleLayoutPriority = ChartExtensions.ToFactor(titleAlignment);
+            double unitLayoutPriority = ChartExtensions.ToFactor(unitAlignment);
+            double ticksLayoutPriority = ChartExtensions.ToFactor(ticksAlignment);
+            double minorTicksLayoutPriority = ChartExtensions.ToFactor(minorTicksAlignment);
 
             double titleAxisMarginPerc = 0.5;
 
@@ -2638,7 +2638,7 @@ namespace ElvaRo.WinForms.Charting.Axes
         {
             // Time and number formats start from the label formats, so the checks on the active
             // format see non-empty strings.
-            ChartTools.whyoj(ref this.m_axisColorUI, DefaultColors.YAxis, ref this.nauyt);
+            ChartTools.AssignColorUI(ref this.m_axisColorUI, DefaultColors.YAxis, ref this.nauyt);
             this.m_valueType = AxisValueType.Number;
             this.nauzd = this.m_strLabelsTimeFormat;
             this.nauzc = this.m_strLabelsNumberFormat;

@@ -4,6 +4,7 @@ using System.Drawing;
 using System.Drawing.Design;
 using System.Runtime.Serialization;
 using ElvaRo.RenderingDefinitions;
+using EventInfoObject = System.EventArgs;
 
 namespace ElvaRo.WinForms.Charting.DataCursor
 {

@@ -5,6 +5,8 @@ using System.Drawing;
 using ElvaRo.WinForms.Charting.Axes;
 using ElvaRo.RenderingEngine;
 using ElvaRo.RenderingDefinitions;
+using IRenderingCompatibleImage = ElvaRo.RenderingEngine.DrawData;
+using IRenderingCompatibleFont = ElvaRo.RenderingDefinitions.SharedFont;
 
 
 
@@ -203,11 +205,11 @@ namespace ElvaRo.WinForms.Charting.DataCursor
 		/// FreeDrawData, clears drawing cache.
 		/// </summary>
 		/// <param name="aType">DrawDataType to clear.</param>
-		internal virtual void FreeDrawData(DrawDataType aType)
+		internal virtual void FreeDrawData(gtawy aType)
 		{
 			// Cached images are freed only for StaticOnly. The result table receives every
 			// DrawDataType.
-			if (aType == DrawDataType.StaticOnly)
+			if (aType == gtawy.jhwrh)
 			{
 				RenderingUtils.DisposeImage(m_executeDrawingImage);
 				RenderingUtils.DisposeImage(m_trackingPointImage);

@@ -149,10 +149,10 @@ namespace ElvaRo.WinForms.Charting.DataCursor
             // connectors and lines.
             if (renderingPhase == gtawy.jhwrh)
             {
-                gtawl.cwnai(this.m_angleLabelConnector);
-                gtawl.cwnai(this.m_amplitudeLabelConnector);
-                gtawl.cwnai(this.m_amplitudeCircle);
-                gtawl.cwnai(this.m_angleLine);
+                ChartExtensions.SafeDispose(this.m_angleLabelConnector);
+                ChartExtensions.SafeDispose(this.m_amplitudeLabelConnector);
+                ChartExtensions.SafeDispose(this.m_amplitudeCircle);
+                ChartExtensions.SafeDispose(this.m_angleLine);
                 this.m_angleLabelConnector = null;
                 this.m_amplitudeLabelConnector = null;
                 this.m_amplitudeCircle = null;
@@ -170,10 +170,10 @@ namespace ElvaRo.WinForms.Charting.DataCursor
             // released. This stops yweed from drawing outdated lines later.
             if (!this.m_bShowPolarAxisIndicator || this.m_target.dnoel == null || this.m_Configure == null)
             {
-                gtawl.cwnai(this.m_angleLabelConnector);
-                gtawl.cwnai(this.m_amplitudeLabelConnector);
-                gtawl.cwnai(this.m_amplitudeCircle);
-                gtawl.cwnai(this.m_angleLine);
+                ChartExtensions.SafeDispose(this.m_angleLabelConnector);
+                ChartExtensions.SafeDispose(this.m_amplitudeLabelConnector);
+                ChartExtensions.SafeDispose(this.m_amplitudeCircle);
+                ChartExtensions.SafeDispose(this.m_angleLine);
                 this.m_angleLabelConnector = null;
                 this.m_amplitudeLabelConnector = null;
                 this.m_amplitudeCircle = null;
@@ -209,7 +209,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
 
             string sAngle = angle.ToString(gtbbp.ljpln(34940));
 
-            var labelSize = this.natiy.lmtgt(sAngle, this.GetLabelTextStyle());
+            var labelSize = this.m_Chart.lmtgt(sAngle, this.GetLabelTextStyle());
             this.m_angleLabelSize = labelSize.Size;
 
             // The angle label sits 40 px beyond the axis edge plus half the label width. That
@@ -220,7 +220,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
 
             // The angle line runs from the cursor to the axis rim. The rim is the minimum
             // amplitude when the amplitude axis is reversed and the maximum otherwise.
-            var zeroCoord = gtawl.cwmxs(polarAxis.ValueToCoordDouble(angle, (polarAxis.m_bAmplitudeReversed ? polarAxis.m_dMinAmplitude : polarAxis.m_dMaxAmplitude), false));
+            var zeroCoord = ChartExtensions.PointToPointRD(polarAxis.ValueToCoordDouble(angle, (polarAxis.m_bAmplitudeReversed ? polarAxis.m_dMinAmplitude : polarAxis.m_dMaxAmplitude), false));
 
             // A NaN rim coordinate (for example, an unmappable angle) leaves the indicator
             // unchanged for this frame.
@@ -235,9 +235,9 @@ namespace ElvaRo.WinForms.Charting.DataCursor
             PointPolar originPt = new PointPolar(angle, polarAxis.m_bAmplitudeReversed ? polarAxis.m_dMinAmplitude : polarAxis.m_dMaxAmplitude, null);
 
 
-            this.m_angleLabelPosition = gtawl.cwmxs(polarAxis.ValueToCoord(opposite, false));
+            this.m_angleLabelPosition = ChartExtensions.PointToPointRD(polarAxis.ValueToCoord(opposite, false));
 
-            RD.PointFloat originCoord = gtawl.cwmxs(polarAxis.ValueToCoord(originPt, false));
+            RD.PointFloat originCoord = ChartExtensions.PointToPointRD(polarAxis.ValueToCoord(originPt, false));
 
 
             // The rotation follows the on-screen direction of the angle, adding the axis's
@@ -266,14 +266,14 @@ namespace ElvaRo.WinForms.Charting.DataCursor
             this.m_amplitudeLabelRotation = (polarAxis.AmplitudeAxisRenderedAngle - 90.0d) % 360.0d;
 
             PointPolar amplAxisPt = new PointPolar(polarAxis.AmplitudeAxisAngle, ampl, null);
-            this.m_amplitudeLabelPosition = gtawl.cwmxs(polarAxis.ValueToCoord(amplAxisPt, false));
+            this.m_amplitudeLabelPosition = ChartExtensions.PointToPointRD(polarAxis.ValueToCoord(amplAxisPt, false));
 
 
 
 
             string strAmpl = ampl.ToString(gtbbp.ljpln(34940));
 
-            var amplLabelSize = this.natiy.lmtgt(strAmpl, this.GetLabelTextStyle());
+            var amplLabelSize = this.m_Chart.lmtgt(strAmpl, this.GetLabelTextStyle());
             this.m_amplitudeLabelSize = amplLabelSize.Size;
 
 
@@ -313,7 +313,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
             // edge to the rim point on the target angle.
             SharpDX.Vector2[] p34 = this.GetRotatedRectangle(anglelabelSize, this.m_angleLabelRotation, this.m_angleLabelPosition);
 
-            engine.xwzhj(ref this.m_angleLabelConnector,
+            engine.MakeTriangleDrawData(ref this.m_angleLabelConnector,
                 new RD.PointFloat[]{
                 
                     new RD.PointFloat()
@@ -338,12 +338,12 @@ namespace ElvaRo.WinForms.Charting.DataCursor
             RD.PointFloat[] ptCopy = null;
             RD.RectangleRD rcCopy;
             rcCopy = new RD.RectangleRD();
-            engine.xwzfl(
+            engine.MakeArcSectorDrawData(
                 polarAxis.navan,
                 0, 2.0d * Math.PI, 0, 0, axisRad + 0.5,
                 this.m_Configure.m_AmplitudeLineStyle.natja, this.m_Configure.m_AmplitudeLineStyle.natja,
                 this.m_Configure.m_AmplitudeLineStyle.m_dWidth, false,
-                gtawl.cwndv(this.m_Configure.m_AmplitudeLineStyle.m_enumPattern),
+                ChartExtensions.ToLineDash(this.m_Configure.m_AmplitudeLineStyle.m_enumPattern),
                 this.m_Configure.m_AmplitudeLineStyle.m_iPatternScale,
                 ref ptCopy,
                 ref rcCopy,
@@ -352,7 +352,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
 
             engine.MakeLineDrawData(ref this.m_angleLine,
             new RD.PointFloat[] { new RD.PointFloat(coord.X, coord.Y), zeroCoord }, true, (float)this.m_Configure.m_AngleLineStyle.m_dWidth,
-            gtawl.cwndv(this.m_Configure.m_AngleLineStyle.m_enumPattern), this.m_Configure.m_AngleLineStyle.m_iPatternScale, (LineAntialias)this.m_Configure.m_AngleLineStyle.m_enumAntiAliasing, this.m_Configure.m_AngleLineStyle.natjm, gtasd.nkutr, false, false, true);
+            ChartExtensions.ToLineDash(this.m_Configure.m_AngleLineStyle.m_enumPattern), this.m_Configure.m_AngleLineStyle.m_iPatternScale, (LineAntialias)this.m_Configure.m_AngleLineStyle.m_enumAntiAliasing, this.m_Configure.m_AngleLineStyle.natjm, gtasd.nkutr, false, false, true);
         }
 
         internal override PointFloat GetNearestPointRD(IRenderingEngine engine, PointFloat coord, bool bExternalTrigger)
@@ -363,7 +363,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
 
             IList<IDataCursor<PointDouble3D>> targetObjectList = new List<IDataCursor<PointDouble3D>>();
 
-            IList<ElvaRo.WinForms.Charting.Views.ViewRound.RoundItemBase> viewItems = this.natiy.ViewPolar.ykdph();
+            IList<ElvaRo.WinForms.Charting.Views.ViewRound.RoundItemBase> viewItems = this.m_Chart.ViewPolar.ykdph();
 
             this.m_results.kjjgc();
 
@@ -608,19 +608,19 @@ namespace ElvaRo.WinForms.Charting.DataCursor
                         {
                             System.Drawing.Color c;
                             seriesDrawData.ValueRangePalette.GetColorByValue(this.m_target.dnofa.Y, out c);
-                            return gtawl.cwndp(c);
+                            return ChartExtensions.ColorToRD(c);
                         }
                     case PolarColorStyle.PalettedByAngle:
                         {
                             System.Drawing.Color c;
                             seriesDrawData.ValueRangePalette.GetColorByValue(this.m_target.dnofa.X, out c);
-                            return gtawl.cwndp(c);
+                            return ChartExtensions.ColorToRD(c);
                         }
                     case PolarColorStyle.PalettedByValue:
                         {
                             System.Drawing.Color c;
                             seriesDrawData.ValueRangePalette.GetColorByValue(this.m_target.dnofa.Z, out c);
-                            return gtawl.cwndp(c);
+                            return ChartExtensions.ColorToRD(c);
                         }
                     case PolarColorStyle.LineStyle:
                     default:
@@ -634,7 +634,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
                 {
                     System.Drawing.Color c;
                     intengridPolar.m_palette.GetColorByValue(this.m_target.dnofa.Z, out c);
-                    return gtawl.cwndp(c);
+                    return ChartExtensions.ColorToRD(c);
                 }
             }
             return this.m_Configure.m_AmplitudeLabelBorderColor;
@@ -659,7 +659,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
             {
                 RD.ColorRD angleLabelBackground;
                 if (this.m_Configure.m_bAngleLabelUseSeriesColor)
-                    angleLabelBackground = gtawl.cwndp(System.Drawing.Color.FromArgb(100, this.m_seriesColor.R,
+                    angleLabelBackground = ChartExtensions.ColorToRD(System.Drawing.Color.FromArgb(100, this.m_seriesColor.R,
                                               this.m_seriesColor.G,
                                               this.m_seriesColor.B));
                 else
@@ -669,7 +669,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
 
 
                 if (this.m_Configure.m_bAmplitudeLabelUseSeriesColor)
-                    amplLabelBackground = gtawl.cwndp(System.Drawing.Color.FromArgb(100, this.m_seriesColor.R,
+                    amplLabelBackground = ChartExtensions.ColorToRD(System.Drawing.Color.FromArgb(100, this.m_seriesColor.R,
                                               this.m_seriesColor.G,
                                               this.m_seriesColor.B));
                 else
@@ -691,7 +691,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
                     {
                         // The 0.5, 0.5 origin centres the box on the label position. This matches
                         // the centred corners computed by GetRotatedRectangle.
-                        engine.xwzcy(new RD.PointFloat() { X = 0.5f, Y = 0.5f },
+                        engine.DrawRotatedRectBordered(new RD.PointFloat() { X = 0.5f, Y = 0.5f },
                                     this.m_angleLabelPosition,
                                     this.m_angleLabelSize, angleLabelBackground, angleLabelBackground, Direction.bouhp, this.m_angleLabelRotation,
                                             BorderType.Outer,
@@ -704,7 +704,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
 
                     if (this.m_Configure.m_bAmplitudeLabelVisible)
                     {
-                        engine.xwzcy(new RD.PointFloat() { X = 0.5f, Y = 0.5f },
+                        engine.DrawRotatedRectBordered(new RD.PointFloat() { X = 0.5f, Y = 0.5f },
                                     this.m_amplitudeLabelPosition,
                                     this.m_amplitudeLabelSize, amplLabelBackground, amplLabelBackground, Direction.bouhp, this.m_amplitudeLabelRotation,
                                             BorderType.Outer,

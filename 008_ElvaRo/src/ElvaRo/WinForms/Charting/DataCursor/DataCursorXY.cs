@@ -157,7 +157,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
             pdb = null;
         }
 
-        internal override void FreeDrawData(DataCursorDrawData drawData)
+        internal override void FreeDrawData(gtawy drawData)
         {
             base.FreeDrawData(drawData);
         }

@@ -80,10 +80,10 @@ namespace ElvaRo.WinForms.Charting.DataCursor
         internal WpfFont m_dataRowFont;
 
         [NonSerialized]
-        internal global::taskh m_titleFontRD;
+        internal ElvaRo.RenderingDefinitions.SharedFont m_titleFontRD;
 
         [NonSerialized]
-        internal global::taskh m_dataRowFontRD;
+        internal ElvaRo.RenderingDefinitions.SharedFont m_dataRowFontRD;
 
         /// <summary>
         /// Rebuilt empty after deserialization, because entries reference live series.
@@ -165,7 +165,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
         /// Shared by both fonts. It disposes the old font when it is replaced and rebuilds the
         /// cached rendering font, so the font and its cached counterpart always change together.
         /// </summary>
-        internal void SetFont(WpfFont value, ref WpfFont font, ref global::taskh renderFont)
+        internal void SetFont(WpfFont value, ref WpfFont font, ref ElvaRo.RenderingDefinitions.SharedFont renderFont)
         {
             if (font != null && font != value)
             {
@@ -183,7 +183,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
         internal void SetTextColor(Color value)
         {
             m_textColorUI = value;
-            m_textColor = global::gtawl.cwndp(m_textColorUI);
+            m_textColor = ChartExtensions.ColorToRD(m_textColorUI);
         }
 
 
@@ -412,21 +412,21 @@ namespace ElvaRo.WinForms.Charting.DataCursor
         private void init()
         {
             m_backGround = new Fill(this);
-            ChartTools.amypq(ref m_backGround.natja, global::gtawl.cwndp(DefaultColors.amyrz), ref m_backGround.m_colorUI);
+            ChartTools.amypq(ref m_backGround.m_color, ChartExtensions.ColorToRD(DefaultColors.amyrz), ref m_backGround.m_colorUI);
             m_backGround.m_enumStyle = RectFillStyle.ColorOnly;
             m_backGround.m_enumGradientFillType = GradientFill.Solid;
             m_border = new Border(this);
             m_border.m_dWidth = 2;
             m_border.m_style = BorderType.None;
-            ChartTools.amypq(ref m_border.amyme, global::gtawl.cwndp(DefaultColors.amyrx), ref m_border.m_color1UI);
-            ChartTools.amypq(ref m_border.amymf, global::gtawl.cwndp(DefaultColors.amyry), ref m_border.m_color2UI);
+            ChartTools.amypq(ref m_border.amyme, ChartExtensions.ColorToRD(DefaultColors.amyrx), ref m_border.m_color1UI);
+            ChartTools.amypq(ref m_border.amymf, ChartExtensions.ColorToRD(DefaultColors.amyry), ref m_border.m_color2UI);
             m_padding = new Thickness(2);
             m_titleFontRD = global::taspg.amwqd(global::taspf.amyxa);
             m_titleFont = global::gtawl.amtqa(m_titleFontRD, this);
             m_dataRowFontRD = global::taspg.amwqd(global::taspf.amyxb);
             m_dataRowFont = global::gtawl.amtqa(m_dataRowFontRD, this);
             m_entries = new List<SeriesEntry>();
-            ChartTools.amypq(ref m_textColor, global::gtawl.cwndp(DefaultColors.amyse), ref m_textColorUI);
+            ChartTools.amypq(ref m_textColor, ChartExtensions.ColorToRD(DefaultColors.amyse), ref m_textColorUI);
             // Done last, because the change callbacks compare against the fields set above and
             // return early when they already match, so nothing is disposed or rebuilt here.
             UpdateDependencyProperties();
@@ -459,9 +459,9 @@ namespace ElvaRo.WinForms.Charting.DataCursor
         /// <summary>
         /// Only the one event kind is acted on; any other event type is ignored.
         /// </summary>
-        internal void HandleRenderingEvent(global::tasnp eventType)
+        internal void HandleRenderingEvent(gtawy eventType)
         {
-            if (eventType == global::tasnp.amwky)
+            if (eventType == gtawy.jhwrh)
             {
                 m_backGround.amyxu();
             }
@@ -772,7 +772,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
             }
             // Passes the colour through the same conversion as the default colour before storing
             // it, so the UI copy and the rendering copy come from the same value.
-            resultTable.SetTextColor((Color)global::gtawl.cwndp(newValue));
+            resultTable.SetTextColor((Color)ChartExtensions.ColorToRD(newValue));
             resultTable.amxoy(0u, null);
         }
         #endregion 

@@ -168,9 +168,9 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
 
         #endregion
 
-        #region internal override int BasePointIndex
+        #region internal override int Index
 
-        internal override int BasePointIndex
+        internal override int Index
         {
             get
             {
@@ -295,9 +295,9 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
 
         #endregion
 
-        #region internal override bool SetToolInteractive(UserInteractiveDeviceEventArgs e, UserInteractiveDeviceEventType tpUIDevice, UIHitInfo hitInfo, bool bLButtonDown, bool bDraggingOutside, bool bForceToTool)
+        #region internal override bool ProcessUserInteraction(UserInteractiveDeviceEventArgs e, UserInteractiveDeviceEventType tpUIDevice, gtaws hitInfo, bool bLButtonDown, bool bDraggingOutside, bool bForceToTool)
 
-        internal override bool SetToolInteractive(UserInteractiveDeviceEventArgs e, UserInteractiveDeviceEventType tpUIDevice, UIHitInfo hitInfo, bool bLButtonDown, bool bDraggingOutside, bool bForceToTool)
+        internal override bool ProcessUserInteraction(UserInteractiveDeviceEventArgs e, UserInteractiveDeviceEventType tpUIDevice, gtaws hitInfo, bool bLButtonDown, bool bDraggingOutside, bool bForceToTool)
         {
             if (!m_bVisible)
                 return false;
@@ -309,7 +309,7 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
             // when the drag actually moves XValue.
             double valueOrg = m_dXValue;
 
-            bool bRet = base.SetToolInteractive(e, tpUIDevice, hitInfo, bLButtonDown, bDraggingOutside, bForceToTool);
+            bool bRet = base.ProcessUserInteraction(e, tpUIDevice, hitInfo, bLButtonDown, bDraggingOutside, bForceToTool);
 
             if (m_enumState == UserInteractiveObject.InteractionState.Drag)
             {

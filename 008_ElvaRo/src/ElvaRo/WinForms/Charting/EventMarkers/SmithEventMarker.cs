@@ -116,13 +116,13 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
 
             bool ret = base.ChangeParentChartNode(sender);
 
-            if (Global.Exists(m_chart, false))
+            if (Global.Exists(m_Chart, false))
             {
                 // The comparison is by reference, so a new axis object triggers the resync even
                 // when its settings match the old one.
-                if (m_chart.m_viewSmith != null && m_axis != m_chart.m_viewSmith.Axis)
+                if (m_Chart.m_viewSmith != null && m_axis != m_Chart.m_viewSmith.Axis)
                 {
-                    m_axis = m_chart.m_viewSmith.Axis;
+                    m_axis = m_Chart.m_viewSmith.Axis;
                     RecalculatePosition(true);
                 }
             }

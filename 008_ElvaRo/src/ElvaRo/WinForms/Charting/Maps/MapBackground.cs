@@ -4,6 +4,7 @@ using System.ComponentModel;
 using System.Windows.Media.Imaging;
 using System.Windows;
 using System;
+using ImageDataBase = ElvaRo.RenderingDefinitions.IBitmapData;
 
 namespace ElvaRo.WinForms.Charting.Maps
 {

@@ -12,6 +12,7 @@ using System.Runtime.Serialization;
 using System.Windows.Threading;
 using System.Windows;
 using System;
+using ImageBuffer = ElvaRo.RenderingDefinitions.IBitmapData;
 
 namespace ElvaRo.WinForms.Charting.Maps
 {

@@ -459,8 +459,8 @@ namespace ElvaRo.WinForms.Charting.Series3D
             m_valueLabelStyle.m_border.m_dWidth = 2.0;
             m_valueLabelStyle.m_fill.m_enumStyle = RectFillStyle.ColorOnly;
             m_valueLabelStyle.m_fill.m_enumGradientFillType = GradientFill.Radial;
-            ChartTools.amypq(ref m_valueLabelStyle.m_fill.natja, ColorRD.LightGray, ref m_valueLabelStyle.m_fill.m_colorUI);
-            ChartTools.amypq(ref m_valueLabelStyle.m_fill.natjg, ColorRD.DarkGray, ref m_valueLabelStyle.m_fill.m_colorGradientUI);
+            ChartTools.amypq(ref m_valueLabelStyle.m_fill.m_color, ColorRD.LightGray, ref m_valueLabelStyle.m_fill.m_colorUI);
+            ChartTools.amypq(ref m_valueLabelStyle.m_fill.m_colorGradient, ColorRD.DarkGray, ref m_valueLabelStyle.m_fill.m_colorGradientUI);
             m_valueLabelStyle.m_shadow.m_style = TextShadowStyle.Off;
             m_valueLabelStyle.SetCurrentValue(TitleBase.VisibleProperty, m_valueLabelStyle.m_bVisible);
             m_valueLabelStyle.SetCurrentValue(TitleBase.TextProperty, m_valueLabelStyle.m_strTitleText);
@@ -470,8 +470,8 @@ namespace ElvaRo.WinForms.Charting.Series3D
             m_valueLabelStyle.m_border.SetCurrentValue(Border.WidthProperty, m_valueLabelStyle.m_border.m_dWidth);
             m_valueLabelStyle.m_fill.SetCurrentValue(Fill.StyleProperty, m_valueLabelStyle.m_fill.m_enumStyle);
             m_valueLabelStyle.m_fill.SetCurrentValue(Fill.GradientFillProperty, m_valueLabelStyle.m_fill.m_enumGradientFillType);
-            m_valueLabelStyle.m_fill.SetCurrentValue(Fill.ColorProperty, global::gtawl.amwjl(m_valueLabelStyle.m_fill.natja));
-            m_valueLabelStyle.m_fill.SetCurrentValue(Fill.GradientColorProperty, global::gtawl.amwjl(m_valueLabelStyle.m_fill.natjg));
+            m_valueLabelStyle.m_fill.SetCurrentValue(Fill.ColorProperty, global::gtawl.amwjl(m_valueLabelStyle.m_fill.m_color));
+            m_valueLabelStyle.m_fill.SetCurrentValue(Fill.GradientColorProperty, global::gtawl.amwjl(m_valueLabelStyle.m_fill.m_colorGradient));
             m_valueLabelStyle.m_shadow.SetCurrentValue(TextShadow.StyleProperty, m_valueLabelStyle.m_shadow.m_style);
             SetCurrentValue(ValueLabelSettingsProperty, m_valueLabelStyle);
         }
@@ -701,9 +701,9 @@ namespace ElvaRo.WinForms.Charting.Series3D
             return "";
         }
 
-        internal override bool anbjh(UserInteractiveDeviceEventArgs args, UserInteractiveDeviceEventType eventType, SharpDX.Ray ray, global::TranslationState state)
+        internal override bool DoMouseMove(UserInteractiveDeviceEventArgs args, UserInteractiveDeviceEventType eventType, SharpDX.Ray ray, gtaws state)
         {
-            return base.anbjh(args, eventType, ray, state);
+            return base.DoMouseMove(args, eventType, ray, state);
         }
 
         /// <summary>
@@ -1022,7 +1022,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
                             barDrawData3D.anbcx.Minimum = view3D.anboq(x, baseY, z, this) - new SharpDX.Vector3(num4 / 2f, 0f, num5 / 2f);
                             barDrawData3D.anbcx.Maximum = view3D.anboq(x, y + baseY, z, this) + new SharpDX.Vector3(num4 / 2f, 0f, num5 / 2f);
                             barDrawData3D.naupl = amtbt.m_rd.angcf(num / 2f, m_iDetailLevel / 2, m_iDetailLevel / 2);
-                            amtbt.m_rd.xwzar(barDrawData3D.naupl, global::gtawl.cwndp(m_material.DiffuseColor));
+                            amtbt.m_rd.xwzar(barDrawData3D.naupl, ChartExtensions.ColorToRD(m_material.DiffuseColor));
                             // The scale is applied to the mesh itself, and the stored scale matrix
                             // is then reset to identity so it is not applied a second time.
                             float num15 = (float)Math.Abs(num17 - num16);
@@ -1242,7 +1242,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
             return new PointDouble3D(double.MinValue, double.MinValue, double.MinValue);
         }
 
-        internal override string GetTitleText()
+        public override string GetTitleText()
         {
             if (m_title == null)
             {
@@ -1260,7 +1260,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
             {
                 return ColorRD.Transparent;
             }
-            return global::gtawl.cwndp(m_material.m_diffuseColorUI);
+            return ChartExtensions.ColorToRD(m_material.m_diffuseColorUI);
         }
 
         PointDouble3D IDataCursor<PointDouble3D>.ycqvk(ElvaRo.WinForms.Charting.PointFloat location, DataCursor.DataCursor cursor, out ElvaRo.WinForms.Charting.PointFloat nearestLocation, out float distanceSquared)

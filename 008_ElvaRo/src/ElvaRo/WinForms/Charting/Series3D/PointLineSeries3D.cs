@@ -303,7 +303,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
         m_lineStyle.Dispose();
       }
       m_lineStyle = new LineStyle3D(this);
-      ChartTools.whyok(ref m_lineStyle.natja, RenderingDefinitions.ColorRD.Yellow, ref m_lineStyle.m_colorUI);
+      ChartTools.AssignColor(ref m_lineStyle.natja, RenderingDefinitions.ColorRD.Yellow, ref m_lineStyle.m_colorUI);
     }
 
     /// <summary>
@@ -314,8 +314,8 @@ namespace ElvaRo.WinForms.Charting.Series3D
       m_title = new SeriesTitle3D(this, "PointLineSeries3D");
       m_title.m_bVisible = false;
       m_title.m_dAngle = 0.0;
-      ChartTools.whyok(ref m_title.natja, RenderingDefinitions.ColorRD.Red, ref m_title.m_colorUI);
-      ChartTools.whyok(ref m_title.m_shadow.natja, RenderingDefinitions.ColorRD.Yellow, ref m_title.m_shadow.m_colorUI);
+      ChartTools.AssignColor(ref m_title.natja, RenderingDefinitions.ColorRD.Red, ref m_title.m_colorUI);
+      ChartTools.AssignColor(ref m_title.m_shadow.natja, RenderingDefinitions.ColorRD.Yellow, ref m_title.m_shadow.m_colorUI);
       m_title.m_shadow.m_style = TextShadowStyle.DropShadow;
       m_title.m_shadow.m_offset.m_iX = 1;
       m_title.m_shadow.m_offset.m_iY = 1;
@@ -720,7 +720,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
 
           if (value == PointsType3D.CompactPoints && m_bIndividualPointColors)
           {
-            natiy.ibikr(MessageSeverity.Information, MessageType.InvalidPropertySetting,
+            m_Chart.ibikr(MessageSeverity.Information, MessageType.InvalidPropertySetting,
               this, "Individual point colors are possible only with Point and CompactPointsColor structures.", "", false, null);
           }
         }
@@ -760,7 +760,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
 
         if (value && m_pointsType == PointsType3D.CompactPoints)
         {
-          natiy.ibikr(MessageSeverity.Information, MessageType.InvalidPropertySetting,
+          m_Chart.ibikr(MessageSeverity.Information, MessageType.InvalidPropertySetting,
             this, "Individual point colors are possible only with Point and CompactPointsColor structures.", "", false, null);
         }
       }
@@ -872,9 +872,9 @@ namespace ElvaRo.WinForms.Charting.Series3D
       // Nothing is stored, so the three arrays never mix formats.
       if (m_pointsType != PointsType3D.Points)
       {
-        if (global::gtawl.cwnah(natiy, false))
+        if (ChartExtensions.IsValid(m_Chart, false))
         {
-          natiy.ibikr(MessageSeverity.Warning, MessageType.DataPointTypeMismatch, this,
+          m_Chart.ibikr(MessageSeverity.Warning, MessageType.DataPointTypeMismatch, this,
           "Use PointsCompact property to add points of this structure type. Points property can be used to add points for Points structure data type only.",
           "", false, null);
         }
@@ -910,9 +910,9 @@ namespace ElvaRo.WinForms.Charting.Series3D
             }
             catch (OutOfMemoryException exmem)
             {
-              if (global::gtawl.cwnah(natiy, false))
+              if (ChartExtensions.IsValid(m_Chart, false))
               {
-                natiy.ibikr(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this,
+                m_Chart.ibikr(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this,
                 "Can't allocate memory for new data points. Out of memory?",
                 exmem.StackTrace, false, exmem);
               }
@@ -957,9 +957,9 @@ namespace ElvaRo.WinForms.Charting.Series3D
 
       if (m_pointsType != PointsType3D.CompactPoints)
       {
-        if (global::gtawl.cwnah(natiy, false))
+        if (ChartExtensions.IsValid(m_Chart, false))
         {
-          natiy.ibikr(MessageSeverity.Warning, MessageType.DataPointTypeMismatch, this,
+          m_Chart.ibikr(MessageSeverity.Warning, MessageType.DataPointTypeMismatch, this,
           "Use Points property to add points of this structure type. PointsCompact property can be used to add points for CompactPoints structure data type only.",
           "", false, null);
         }
@@ -990,9 +990,9 @@ namespace ElvaRo.WinForms.Charting.Series3D
             }
             catch (OutOfMemoryException exmem)
             {
-              if (global::gtawl.cwnah(natiy, false))
+              if (ChartExtensions.IsValid(m_Chart, false))
               {
-                natiy.ibikr(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this,
+                m_Chart.ibikr(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this,
                 "Can't allocate memory for new data points. Out of memory?",
                 exmem.StackTrace, false, exmem);
               }
@@ -1031,9 +1031,9 @@ namespace ElvaRo.WinForms.Charting.Series3D
 
       if (m_pointsType != PointsType3D.CompactPointsColor)
       {
-        if (global::gtawl.cwnah(natiy, false))
+        if (ChartExtensions.IsValid(m_Chart, false))
         {
-          natiy.ibikr(MessageSeverity.Warning, MessageType.DataPointTypeMismatch, this,
+          m_Chart.ibikr(MessageSeverity.Warning, MessageType.DataPointTypeMismatch, this,
           "Use Points property to add points of this structure type. PointsCompactColored property can be used to add points for CompactPointsColor structure data type only.",
           "", false, null);
         }
@@ -1066,9 +1066,9 @@ namespace ElvaRo.WinForms.Charting.Series3D
             }
             catch (OutOfMemoryException exmem)
             {
-              if (global::gtawl.cwnah(natiy, false))
+              if (ChartExtensions.IsValid(m_Chart, false))
               {
-                natiy.ibikr(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this,
+                m_Chart.ibikr(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this,
                 "Can't allocate memory for new data points. Out of memory?",
                 exmem.StackTrace, false, exmem);
               }
@@ -1198,7 +1198,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
     {
       // Nothing can be built without a rendering engine. Existing graphics are left untouched in
       // that case.
-      if (natiy == null || natiy.m_rd == null)
+      if (m_Chart == null || m_Chart.m_rd == null)
       {
         return;
       }
@@ -1210,7 +1210,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
 
       // Previous line and point graphics are released before rebuilding, so early returns below
       // leave the series with no graphics rather than stale ones.
-      natiy.m_rd.xwzcm(ref m_lineGraphicsData);
+      m_Chart.m_rd.DisposeIndexBuffer(ref m_lineGraphicsData);
 
       global::ElvaRo.RenderingEngine.DrawData.cfdum(ref m_lineGraphics);
       global::ElvaRo.RenderingEngine.DrawData.cfdum(ref m_pointGraphics);
@@ -1229,7 +1229,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
       }
       natsc = false;
 
-      IRenderingEngine rd = natiy.m_rd;
+      IRenderingEngine rd = m_Chart.m_rd;
 
       View3D owner = natiw as View3D;
       bool bBuildColors = IsBreakingEnabled();
@@ -1273,13 +1273,13 @@ namespace ElvaRo.WinForms.Charting.Series3D
             if (bBuildPointColors)
             {
               updatePointsArray();
-              m_pointGraphics = natiy.m_rd.xwzgs(m_worldPositions, this.m_renderColors, iCountt);
+              m_pointGraphics = m_Chart.m_rd.MakePointDrawData3D(m_worldPositions, this.m_renderColors, iCountt);
 
             }
             else
             {
               // render engine call
-              m_pointGraphics = natiy.m_rd.xwzgs(m_worldPositions, this.m_material.natti.cwyhl, iCountt);
+              m_pointGraphics = m_Chart.m_rd.MakePointDrawData3D(m_worldPositions, this.m_material.natti.cwyhl, iCountt);
             }
           }
           else
@@ -1354,18 +1354,18 @@ namespace ElvaRo.WinForms.Charting.Series3D
             }
 
             // render engine call
-            PointShapeData pargs = global::gtawl.cwnci(this.m_pointStyle);
+            PointShapeData pargs = ChartExtensions.ToShapeSettings3D(this.m_pointStyle);
             if (m_pointStyle.m_shapeType == ShapeType.Shape3D)
             {
               pargs.wrnwx = this.m_material.natti.cwyhl.ToArgb();
             }
             else if (m_pointStyle.m_shape2D != null && m_pointStyle.m_shape2D.m_enumShape == Shape.Bitmap)
             {
-              pargs.wrnwt = natiy.m_rd.CreateTexture(m_pointStyle.m_shape2D.natiq, m_pointStyle.m_shape2D.m_iBitmapAlphaLevel);
+              pargs.wrnwt = m_Chart.m_rd.CreateTexture(m_pointStyle.m_shape2D.natiq, m_pointStyle.m_shape2D.m_iBitmapAlphaLevel);
               m_pointStyle.m_shape2D.natip = pargs.wrnwt;
             }
 
-            natiy.m_rd.xwzgs(ref this.m_pointGraphics, positions, colors, size2d, size3d, pargs, this.m_bUseGSForPixelRendering);
+            m_Chart.m_rd.MakePointDrawData3D(ref this.m_pointGraphics, positions, colors, size2d, size3d, pargs, this.m_bUseGSForPixelRendering);
           }
 
           // Prepare for hit test
@@ -1383,7 +1383,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
           bool bFlipLineWidth = false;
           // For this engine type, with this flag and line optimization off, the width is negated
           // while the line is built. It is restored after the line graphics are built, below.
-          if (natiy.m_rd.xwzee() == 9/*Directx11*/ && natiy.lmtji && m_lineStyle.m_enumLineOptimization == LineOptimization.Off)
+          if (m_Chart.m_rd.GetDirectX() == 9/*Directx11*/ && m_Chart.lmtji && m_lineStyle.m_enumLineOptimization == LineOptimization.Off)
           {
             bFlipLineWidth = true;
             m_lineStyle.m_dWidth = -m_lineStyle.m_dWidth;
@@ -1406,8 +1406,8 @@ namespace ElvaRo.WinForms.Charting.Series3D
               iCount = 3;
             }
 
-            m_lineSegmentModel = rd.xwzbj(fLineWidth, iCount, iCount);
-            natiy.m_rd.xwzar(m_lineSegmentModel, m_lineStyle.natja);
+            m_lineSegmentModel = rd.CreateSphere(fLineWidth, iCount, iCount);
+            m_Chart.m_rd.ChangeVerticeColors3D(m_lineSegmentModel, m_lineStyle.natja);
 
             if (m_lineTransforms == null || m_lineTransforms.Length < iPointCount)
             {
@@ -1430,7 +1430,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
             verticesArray = new SharpDX.Vector3[iPointCount * 2];
             int iOut = 0;
             m_renderColors = new RenderingDefinitions.ColorRD[iPointCount * 2];
-            ColorRD lineC = global::gtawl.cwndp(m_material.DiffuseColor);
+            ColorRD lineC = ChartExtensions.ColorToRD(m_material.DiffuseColor);
 
             for (int i = 0; i < iPointCount - 1; ++i)
             {
@@ -1445,7 +1445,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
 
                 if (this.m_pointsType == PointsType3D.Points)
                 {
-                  m_renderColors[iOut] = global::gtawl.cwndp(m_points[m_worldPositions[i].Index].Color);
+                  m_renderColors[iOut] = ChartExtensions.ColorToRD(m_points[m_worldPositions[i].Index].Color);
                 }
                 else
                 {
@@ -1459,7 +1459,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
 
                 if (this.m_pointsType == PointsType3D.Points)
                 {
-                  m_renderColors[iOut] = global::gtawl.cwndp(m_points[m_worldPositions[i + 1].Index].Color);
+                  m_renderColors[iOut] = ChartExtensions.ColorToRD(m_points[m_worldPositions[i + 1].Index].Color);
                 }
                 else
                 {
@@ -1491,7 +1491,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
 
               if (this.m_pointsType == PointsType3D.Points)
               {
-                m_renderColors[i] = global::gtawl.cwndp(m_points[m_worldPositions[i].Index].Color);
+                m_renderColors[i] = ChartExtensions.ColorToRD(m_points[m_worldPositions[i].Index].Color);
               }
               else if (m_pointsType == PointsType3D.CompactPointsColor)
               {
@@ -1506,13 +1506,13 @@ namespace ElvaRo.WinForms.Charting.Series3D
 
           if (m_bMultiColorLine)
           {
-            m_lineGraphics = natiy.m_rd.xwzgk(verticesArray, bBuildColors,
+            m_lineGraphics = m_Chart.m_rd.MakeLineDrawData3D(verticesArray, bBuildColors,
               (float)m_lineStyle.m_dWidth, (gtasb)m_lineStyle.m_enumLineOptimization, (LinePattern)m_lineStyle.m_enumPattern, m_lineStyle.m_iPatternScale,
               (LineAntialias)m_lineStyle.m_enumAntiAliasing, m_renderColors, m_lineStyle.natjn);
           }
           else
           {
-            m_lineGraphics = natiy.m_rd.xwzgk(verticesArray, bBuildColors,
+            m_lineGraphics = m_Chart.m_rd.MakeLineDrawData3D(verticesArray, bBuildColors,
               (float)m_lineStyle.m_dWidth, (gtasb)m_lineStyle.m_enumLineOptimization, (LinePattern)m_lineStyle.m_enumPattern, m_lineStyle.m_iPatternScale,
               (LineAntialias)m_lineStyle.m_enumAntiAliasing, m_lineStyle.natja, m_lineStyle.natjn);
           }
@@ -1585,7 +1585,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
         {
           if (m_pointModels[j] != null)
           {
-            global::gtawl.cwnai(m_pointModels[j] as IDisposable);
+            ChartExtensions.SafeDispose(m_pointModels[j] as IDisposable);
             m_pointModels[j] = null;
           }
         }
@@ -1609,10 +1609,10 @@ namespace ElvaRo.WinForms.Charting.Series3D
     /// </summary>
     internal override void FreeDrawData()
     {
-      global::gtawl.cwnai(m_lineGraphicsData as IDisposable);
+      ChartExtensions.SafeDispose(m_lineGraphicsData as IDisposable);
       m_lineGraphicsData = null;
 
-      global::gtawl.cwnai(m_lineSegmentModel as IDisposable);
+      ChartExtensions.SafeDispose(m_lineSegmentModel as IDisposable);
       m_lineSegmentModel = null;
 
       global::ElvaRo.RenderingEngine.DrawData.cfdum(ref m_lineGraphics);
@@ -1623,7 +1623,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
       // it can be recreated on the next build.
       if (m_pointStyle != null && m_pointStyle.m_shape2D != null && 0 <= m_pointStyle.m_shape2D.natip)
       {
-        global::gtawl.cwnas(natiy, ref m_pointStyle.m_shape2D.natip);
+        ChartExtensions.ReleaseRendererObject(m_Chart, ref m_pointStyle.m_shape2D.natip);
       }
 
       natsc = true;
@@ -1658,7 +1658,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
       {
         if (m_lineGraphicsData != null)
         {
-          global::gtawl.cwnai(m_lineGraphicsData as IDisposable);
+          ChartExtensions.SafeDispose(m_lineGraphicsData as IDisposable);
           m_lineGraphicsData = null;
         }
 
@@ -1707,9 +1707,9 @@ namespace ElvaRo.WinForms.Charting.Series3D
     /// <param name="ray3D"></param>
     /// <param name="hitInfo"></param>
     /// <returns></returns>
-    internal override bool whdfc(UserInteractiveDeviceEventArgs evt, UserInteractiveDeviceEventType type, SharpDX.Ray ray3D, global::gtaws hitInfo)
+    internal override bool DoMouseMove(UserInteractiveDeviceEventArgs evt, UserInteractiveDeviceEventType type, SharpDX.Ray ray3D, global::gtaws hitInfo)
     {
-      return base.whdfc(evt, type, ray3D, hitInfo);
+      return base.DoMouseMove(evt, type, ray3D, hitInfo);
     }
 
     /// <summary>
@@ -1728,7 +1728,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
       overLine = false;
       overPoint = false;
 
-      if (natiy == null || natiy.lmtbs == null)
+      if (m_Chart == null || m_Chart.lmtbs == null)
       {
         return false;
       }
@@ -1738,7 +1738,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
         UserInteractiveObject.brtpk(ref x, ref y);
       }
 
-      SharpDX.Ray ray3D = natiy.lmtbs.ysdax(new SharpDX.Vector2(x, y)); // Ray unprojected from 3D space to mouse position
+      SharpDX.Ray ray3D = m_Chart.lmtbs.ysdax(new SharpDX.Vector2(x, y)); // Ray unprojected from 3D space to mouse position
       float fMinDistToRay;
       bool overUIelem = m_bUserInteraction;
       // The public hit test works even when user interaction is off. The setting is forced on for
@@ -1820,7 +1820,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
         }
         else
         {
-          pointsWithIndex = natiy.m_view3D.ysdao(this);
+          pointsWithIndex = m_Chart.m_view3D.ysdao(this);
         }
 
         if (pointsWithIndex != null)
@@ -1838,7 +1838,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
             {
               // A hit is kept only if the engine reports the 3D hit point as visible, so segments
               // hidden behind the view clipping are ignored.
-              if (natiy.ibiof(this, vHit))
+              if (m_Chart.ibiof(this, vHit))
               {
                 // Each entry is added only when it is closer than all earlier ones, so after
                 // sorting the first entry is the nearest hit.
@@ -1883,9 +1883,9 @@ namespace ElvaRo.WinForms.Charting.Series3D
           {
             points = m_worldPositions;
           }
-          else if (natiy != null && natiy.m_view3D != null)
+          else if (m_Chart != null && m_Chart.m_view3D != null)
           {
-            points = natiy.m_view3D.ysdao(this);
+            points = m_Chart.m_view3D.ysdao(this);
           }
 
           if (this.m_pointHitBoxes == null && points != null)
@@ -1915,7 +1915,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
             {
               // When no world positions are known, or i runs past them, the box is tested without
               // the visibility check.
-              if (points == null || i >= points.Length || natiy.ibiof(this, new SharpDX.Vector3((float)points[i].X, (float)points[i].Y, (float)points[i].Z)))
+              if (points == null || i >= points.Length || m_Chart.ibiof(this, new SharpDX.Vector3((float)points[i].X, (float)points[i].Y, (float)points[i].Z)))
               {
                 if (ray3D.Intersects(ref m_pointHitBoxes[i], out hit))
                 {
@@ -1956,10 +1956,10 @@ namespace ElvaRo.WinForms.Charting.Series3D
             {
               if (py0 <= y && y <= py0 + lfSize2DHeight)
               {
-                PointDouble3D value3d = natiy.m_view3D.ConvertSeriesValueTo3DWorldCoord(this,
+                PointDouble3D value3d = m_Chart.m_view3D.ConvertSeriesValueTo3DWorldCoord(this,
                   m_sortedPoints[i].Value.X, m_sortedPoints[i].Value.Y, m_sortedPoints[i].Value.Z);
 
-                if (natiy.ibiof(this, new SharpDX.Vector3((float)value3d.X, (float)value3d.Y, (float)value3d.Z)))
+                if (m_Chart.ibiof(this, new SharpDX.Vector3((float)value3d.X, (float)value3d.Y, (float)value3d.Z)))
                 {
                   fMinDistToCamera = SharpDX.Vector3.Distance(ray3D.Position, new SharpDX.Vector3((float)value3d.X, (float)value3d.Y, (float)value3d.Z));
 
@@ -2002,9 +2002,9 @@ namespace ElvaRo.WinForms.Charting.Series3D
       {
         m_bPositionsChanged = false;
 
-        SortByCameraDistance(natiy.m_view3D);
+        SortByCameraDistance(m_Chart.m_view3D);
 
-        PointInt[] screenPositions = natiy.m_view3D.dgndx(that, that.m_sortedPoints);
+        PointInt[] screenPositions = m_Chart.m_view3D.dgndx(that, that.m_sortedPoints);
         if (screenPositions != null)
         {
           // Each iteration writes only its own list slot, so the parallel loop never writes the
@@ -2021,14 +2021,14 @@ namespace ElvaRo.WinForms.Charting.Series3D
                 double worldZ = pos.Value.Z;
 
                 bool bAdd = true;
-                if (that.natiy.m_view3D.m_bClipDrawingOnAxesRange)
+                if (that.m_Chart.m_view3D.m_bClipDrawingOnAxesRange)
                 {
-                  if (worldX < that.natiy.m_view3D.m_XAxisPrimary3D.m_dMinimum ||
-                    worldX > that.natiy.m_view3D.m_XAxisPrimary3D.m_dMaximum ||
-                    worldY < that.natiy.m_view3D.m_YAxisPrimary3D.m_dMinimum ||
-                    worldY > that.natiy.m_view3D.m_YAxisPrimary3D.m_dMaximum ||
-                    worldZ < that.natiy.m_view3D.m_ZAxisPrimary3D.m_dMinimum ||
-                    worldZ > that.natiy.m_view3D.m_ZAxisPrimary3D.m_dMaximum)
+                  if (worldX < that.m_Chart.m_view3D.m_XAxisPrimary3D.m_dMinimum ||
+                    worldX > that.m_Chart.m_view3D.m_XAxisPrimary3D.m_dMaximum ||
+                    worldY < that.m_Chart.m_view3D.m_YAxisPrimary3D.m_dMinimum ||
+                    worldY > that.m_Chart.m_view3D.m_YAxisPrimary3D.m_dMaximum ||
+                    worldZ < that.m_Chart.m_view3D.m_ZAxisPrimary3D.m_dMinimum ||
+                    worldZ > that.m_Chart.m_view3D.m_ZAxisPrimary3D.m_dMaximum)
                   {
                     bAdd = false;
                   }
@@ -2073,8 +2073,8 @@ namespace ElvaRo.WinForms.Charting.Series3D
       SharpDX.Vector2 pos_screen_dip1, pos_screen_dip2;
 
       // Line segment end points on screen
-      pos_screen_dip1 = natiy.m_view3D.ysdat(start3d, useDIP);
-      pos_screen_dip2 = natiy.m_view3D.ysdat(end3d, useDIP);
+      pos_screen_dip1 = m_Chart.m_view3D.ysdat(start3d, useDIP);
+      pos_screen_dip2 = m_Chart.m_view3D.ysdat(end3d, useDIP);
 
       PointFloat p1 = new PointFloat(pos_screen_dip1.X, pos_screen_dip1.Y);
       PointFloat p2 = new PointFloat(pos_screen_dip2.X, pos_screen_dip2.Y);
@@ -2095,7 +2095,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
       }
       else
       {
-        if (natiy != null && natiy.m_rd != null)
+        if (m_Chart != null && m_Chart.m_rd != null)
         {
           width *= 10;
         }
@@ -2331,7 +2331,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
         if (m_bCursorOnLine && this.m_iCursorIndex < this.m_iPointCount - 1)
         {
           RenderingDefinitions.ColorRD cEnd = GetPointColor(this.m_iCursorIndex + 1);
-          return cStart.ivhfx(cEnd, (double)m_fCursorSegmentRatio * 100.0);
+          return cStart.CalculateGradient(cEnd, (double)m_fCursorSegmentRatio * 100.0);
         }
         return cStart;
       }
@@ -2346,7 +2346,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
         default:
           if (this.m_bIndividualPointColors && m_points != null && 0 <= m_iCursorIndex)
           {
-            return global::gtawl.cwndp(this.m_points[this.m_iCursorIndex].Color);
+            return ChartExtensions.ColorToRD(this.m_points[this.m_iCursorIndex].Color);
           }
           if (this.m_pointStyle.m_shapeType == ShapeType.Shape2D)
           {
@@ -2354,7 +2354,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
           }
           else
           {
-            return global::gtawl.cwndp(this.m_material.m_diffuseColorUI);
+            return ChartExtensions.ColorToRD(this.m_material.m_diffuseColorUI);
           }
         case PointsType3D.CompactPoints:
           if (m_pointStyle.m_shapeType == ShapeType.Shape2D)
@@ -2363,7 +2363,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
           }
           else
           {
-            return global::gtawl.cwndp(m_material.m_diffuseColorUI);
+            return ChartExtensions.ColorToRD(m_material.m_diffuseColorUI);
           }
         case PointsType3D.CompactPointsColor:
           if (this.m_bIndividualPointColors && m_pointsCompactColored != null && 0 <= m_iCursorIndex)
@@ -2378,7 +2378,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
             }
             else
             {
-              return global::gtawl.cwndp(m_material.m_diffuseColorUI);
+              return ChartExtensions.ColorToRD(m_material.m_diffuseColorUI);
             }
           }
       }
@@ -2404,7 +2404,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
           {
             return m_lineStyle.natja;
           }
-          return global::gtawl.cwndp(m_points[index].Color);
+          return ChartExtensions.ColorToRD(m_points[index].Color);
         case PointsType3D.CompactPointsColor:
           if (m_pointsCompactColored == null)
           {
@@ -2695,9 +2695,9 @@ namespace ElvaRo.WinForms.Charting.Series3D
           SeriesPoint3D[] worldPoints = new SeriesPoint3D[2] { new SeriesPoint3D(worldResultValue.X, worldResultValue.Y, worldResultValue.Z), new SeriesPoint3D(valueTarget.X, valueTarget.Y, valueTarget.Z) };
           CoordXYZ[] hitTestLine = owner.ConvertSeriesPointsTo3DWorldCoords(this, worldPoints);
           RenderingDefinitions.PointFloat3D hit;
-          MathRoutines.npnyp(natiy.lmtbs.ysdax(global::gtawl.cwnbw(state.TargetPoint)),
-            global::gtawl.cwnbu(hitTestLine[0]),
-            global::gtawl.cwnbu(hitTestLine[1]),
+          MathRoutines.npnyp(m_Chart.lmtbs.ysdax(ChartExtensions.PointRDToVector2(state.TargetPoint)),
+            ChartExtensions.CoordToPoint3DRD(hitTestLine[0]),
+            ChartExtensions.CoordToPoint3DRD(hitTestLine[1]),
             out hit);
 
           valueResult = owner.Convert3DWorldCoordToSeriesValue(this, hit.X, hit.Y, hit.Z);
@@ -2730,7 +2730,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
       {
         positionsInside = this.m_worldPositions;
       }
-      else if (natiy != null && owner != null)
+      else if (m_Chart != null && owner != null)
       {
         positionsInside = owner.ysdao(this);
       }
@@ -2753,7 +2753,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
           // Check against point set
           for (int i = 0; i < positionsInside.Length; i++)
           {
-            RenderingDefinitions.PointFloat3D tp = global::gtawl.cwnbq(positionsInside[i]);
+            RenderingDefinitions.PointFloat3D tp = ChartExtensions.IndexedToPoint3D(positionsInside[i]);
             RenderingDefinitions.PointFloat3D closestPoint;
             float fDist = MathRoutines.npnyo(ray3D, tp, out closestPoint);
             if (fDist < fBestDist)
@@ -2771,11 +2771,11 @@ namespace ElvaRo.WinForms.Charting.Series3D
         }
 
         // Check against segments
-        RenderingDefinitions.PointFloat3D tp0 = global::gtawl.cwnbq(positionsInside[0]);
+        RenderingDefinitions.PointFloat3D tp0 = ChartExtensions.IndexedToPoint3D(positionsInside[0]);
 
         for (int i = 1; i < positionsInside.Length; i++)
         {
-          RenderingDefinitions.PointFloat3D tp1 = global::gtawl.cwnbq(positionsInside[i]);
+          RenderingDefinitions.PointFloat3D tp1 = ChartExtensions.IndexedToPoint3D(positionsInside[i]);
           RenderingDefinitions.PointFloat3D closestToSegment;
 
           float fDistToSegment = MathRoutines.npnyp(ray3D, tp0, tp1, out closestToSegment);
@@ -2913,7 +2913,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
       catch (Exception ex)
       {
         context.Success = false;
-        this.natiy.ibikr(MessageSeverity.Information, MessageType.LoadingFromFileFailed, this, "Unexpected error occurred while loading PointLine series from csv: " + ex.ToString(), ex.StackTrace, false, ex);
+        this.m_Chart.ibikr(MessageSeverity.Information, MessageType.LoadingFromFileFailed, this, "Unexpected error occurred while loading PointLine series from csv: " + ex.ToString(), ex.StackTrace, false, ex);
       }
 
       // Data is replaced only after the whole file parses. Assigning through the properties also
@@ -3218,7 +3218,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
 
         if (LightningChart.ibiqq(legendBox, ref rectTotal, false) == true)
         {
-          RenderingDefinitions.RectangleRD rcClipOrig = renderingEngine.xwzea();
+          RenderingDefinitions.RectangleRD rcClipOrig = renderingEngine.GetClipRect();
           renderingEngine.SetClipRect(rectTotal);
           renderingEngine.DrawWithDrawData(m_legendPointGraphics);
           renderingEngine.SetClipRect(rcClipOrig);
@@ -3231,9 +3231,9 @@ namespace ElvaRo.WinForms.Charting.Series3D
         {
           global::ElvaRo.RenderingEngine.DrawData.cfdum(ref m_legendLineGraphics);
 
-          m_legendLineGraphics = renderingEngine.xwzgf(width, new PointFloat[] { new PointFloat(x, y), 
+          m_legendLineGraphics = renderingEngine.MakeLegendIconLineDrawData(width, new PointFloat[] { new PointFloat(x, y), 
           new PointFloat(x + width, y) },
-            false, (float)m_lineStyle.m_dWidth, global::gtawl.cwndv(m_lineStyle.m_enumPattern),
+            false, (float)m_lineStyle.m_dWidth, ChartExtensions.ToLineDash(m_lineStyle.m_enumPattern),
             (LineAntialias)m_lineStyle.m_enumAntiAliasing, m_lineStyle.natjm,
             gtasd.nkutr, true, false);
 
@@ -3245,7 +3245,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
 
         if (LightningChart.ibiqq(legendBox, ref rectTotal, false) == true)
         {
-          RenderingDefinitions.RectangleRD rcClipOrig = renderingEngine.xwzea();
+          RenderingDefinitions.RectangleRD rcClipOrig = renderingEngine.GetClipRect();
 
           renderingEngine.SetClipRect(rectTotal);
           renderingEngine.DrawWithDrawData(m_legendLineGraphics);
@@ -3332,7 +3332,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
         if (count > 3)
         {
           int color = int.Parse(values[3]);
-          point.Color = global::gtawl.cwndq(RenderingDefinitions.ColorRD.FromArgb(color));
+          point.Color = ChartExtensions.ToColor(RenderingDefinitions.ColorRD.FromArgb(color));
         }
 
         if (count > 4)

@@ -1,4 +1,5 @@
 using ElvaRo.RenderingDefinitions;
+using ValueRangePaletteFrame = ElvaRo.WinForms.Charting.ValueRangePalette;
 namespace ElvaRo.WinForms.Charting.Series3D
 {
 	using System;
@@ -528,7 +529,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
 		/// <param name="pickRay">Picking ray.</param>
 		/// <param name="overMode">How the mouse-over state is determined.</param>
 		/// <returns></returns>
-		internal virtual bool DoMouseMove( UserInteractiveDeviceEventArgs args, UserInteractiveDeviceEventType eventType, SharpDX.Ray pickRay, MouseOverMode overMode )
+		internal virtual bool DoMouseMove( UserInteractiveDeviceEventArgs args, UserInteractiveDeviceEventType eventType, SharpDX.Ray pickRay, gtaws overMode )
 		{
 			// When user interaction is off, the state is forced to Idle and the method reports no
 			// change, even if the state was something else before.
@@ -565,13 +566,13 @@ namespace ElvaRo.WinForms.Charting.Series3D
 			m_lastY	= mouseY;
 			m_oldState = m_currState;
 
-			// ForceOver and ForceNotOver set the hover state without testing the ray. Only HitTest
+			// The default value and apois set the hover state without testing the ray. Only apoit
 			// calls IsPositionOver.
-			if ( overMode == MouseOverMode.ForceOver )
+			if ( overMode == default(gtaws) )
 				m_bIsAffected = true;
-			if ( overMode == MouseOverMode.ForceNotOver )
+			if ( overMode == gtaws.apois )
 				m_bIsAffected = false;
-			if ( overMode == MouseOverMode.HitTest )
+			if ( overMode == gtaws.apoit )
 			{
 				float t = 0;
 				m_bIsAffected = IsPositionOver( m_lastX, m_lastY, pickRay, out t );

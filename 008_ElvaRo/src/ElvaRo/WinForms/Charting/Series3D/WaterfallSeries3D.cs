@@ -111,9 +111,9 @@ namespace ElvaRo.WinForms.Charting.Series3D
         {
             DisposeStaticBuffers(true, true, true);
 
-            if (m_chart == null) return;
+            if (m_Chart == null) return;
             if (m_d3DGraphics == null || m_d3DGraphicsWireFrame == null || m_d3DGraphicsWireFrame_NotTransformed == null)
-                InitializeDataAll(m_chart.m_view3D);
+                InitializeDataAll(m_Chart.m_view3D);
             if (m_data == null || m_data.GetLength(0) == 0 || m_data.GetLength(1) == 0)
                 return;
 
@@ -162,7 +162,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
 
             Vector3 v3WireframeOffset = new Vector3((float)m_wireframeOffset.m_dX, (float)m_wireframeOffset.m_dY, (float)m_wireframeOffset.m_dZ);
             // generate all buffers + VB indexing
-            m_chart.m_rd.UpdateGSSH4StaticPosBuffersWaterfallSeries3D(
+            m_Chart.m_rd.UpdateGSSH4StaticPosBuffersWaterfallSeries3D(
                 ref m_staticSurfaceBuffer, ref m_staticWireframeBuffer, ref m_staticBaseBuffer,
                 (RenderingEngineBase.FillStyle)m_fillStyle, (RenderWireframeType)m_wireframeStyle,
                 AreWireframesUsed(), AreSourcePointsUsed(), m_lineStyleWireframe.m_colorFill.ToABGR(),
@@ -407,7 +407,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
         /// <returns>
         /// The new instance.
         /// </returns>
-        protected override Freezable CreateInstanceCore()
+        protected Freezable CreateInstanceCore()
         {
             return new WaterfallSeries3D();
         }

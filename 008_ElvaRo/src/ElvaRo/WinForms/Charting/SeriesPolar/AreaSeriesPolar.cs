@@ -18,6 +18,7 @@ using ElvaRo.RenderingEngine;
 using LightningChart = ElvaRo.WinForms.Charting.LightningChart;
 
 using System.Drawing.Imaging;
+using ViewPolar = ElvaRo.WinForms.Charting.Views.ViewPolar;
 
 namespace ElvaRo.WinForms.Charting.SeriesPolar
 {

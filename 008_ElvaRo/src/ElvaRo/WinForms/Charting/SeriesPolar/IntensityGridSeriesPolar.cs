@@ -7,6 +7,7 @@ using ElvaRo.WinForms.Charting.DataCursor;
 using ElvaRo.WinForms.Charting.Axes;
 using System;
 using System.ComponentModel;
+using IntensityGridBuffer = ElvaRo.RenderingEngine.DrawData;
 namespace ElvaRo.WinForms.Charting.SeriesPolar
 {
 	/// <summary>

@@ -14,6 +14,7 @@ using ElvaRo.WinForms.Charting.SeriesXY;
 using ElvaRo.WinForms.Charting.SeriesPolar;
 using ElvaRo.WinForms.Charting.Views;
 using ElvaRo.WinForms.Charting.Views.ViewPolar;
+using dInt = ElvaRo.RenderingEngine.DrawData;
 namespace ElvaRo.WinForms.Charting.SeriesPolar
 {
     /// <summary>
@@ -253,8 +254,8 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
         /// </summary>
         internal void FreeDrawData()
         {
-            dInt.ReleaseDDResource(ref m_intPtrFill);
-            dInt.ReleaseDDResource(ref m_intPtrBorder);
+            dInt.DisposeAndNull(ref m_intPtrFill);
+            dInt.DisposeAndNull(ref m_intPtrBorder);
             if (m_fill != null)
                 m_fill.FreeDDResources();
             m_bNeedDrawData = true;
@@ -265,8 +266,8 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
         /// </summary>
         internal void DisposeDrawData()
         {
-            dInt.DisposeItem(m_intPathGeometryBorder);
-            dInt.DisposeItem(m_intPathGeometryFill);
+            dInt.Dispose(m_intPathGeometryBorder);
+            dInt.Dispose(m_intPathGeometryFill);
             if (m_fillLegendIcon != null) m_fillLegendIcon.Dispose();
 
             m_intPathGeometryBorder = null;
@@ -465,7 +466,7 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
                 SetChartCursor(MouseCursors.Default);
             }
         }
-        internal override bool ProcessMouseEvent(UserInteractiveDeviceEventArgs e, UserInteractiveDeviceEventType eventType, HitTest hitTest, bool shiftPressed, bool isClipped, bool bDisableInteractivity)
+        internal override bool ProcessUserInteraction(UserInteractiveDeviceEventArgs e, UserInteractiveDeviceEventType eventType, gtaws hitTest, bool shiftPressed, bool isClipped, bool bDisableInteractivity)
         {
             // Without a view, renderer or axis context, or when clipped with ClipInsideGraph on,
             // the sector drops to Idle and does not react to the mouse.
@@ -474,7 +475,7 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
                 State = InteractionState.Idle;
                 return false;
             }
-            base.ProcessMouseEvent(e , eventType, hitTest, shiftPressed, isClipped, bDisableInteractivity);
+            base.ProcessUserInteraction(e , eventType, hitTest, shiftPressed, isClipped, bDisableInteractivity);
 
             if (State == InteractionState.Selecting)
             {
@@ -769,7 +770,7 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
 
             }
             // The previous border resource is released before every path below is rebuilt.
-            dInt.ReleaseDDResource(ref m_intPtrBorder);
+            dInt.DisposeAndNull(ref m_intPtrBorder);
 
             m_axisPolar.RadiusAsRelAmplitudeRange(out second_pres_x, out first_pres_x, dRadiusOut, dRadiusIn, m_bClipInsideGraph);
             dRingWidth = first_pres_x - second_pres_x;

@@ -81,7 +81,7 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
 
             // Lazily binds the axis from the owner view when no axis reference exists yet. An
             // index of -1 means the series is deliberately unassigned.
-            if(_axisPolar == null && m_chart != null && 0 <= m_iAssignPolarAxisIndex)
+            if(_axisPolar == null && m_Chart != null && 0 <= m_iAssignPolarAxisIndex)
             {
                 ViewPolar view = owner as ViewPolar;
 
@@ -105,7 +105,7 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
 
             if( (m_iAssignPolarAxisIndex >= 0 && tAxisOwner != _xAxisCartesian) || _axisPolar == null)
             {
-                if(m_chart == null)
+                if(m_Chart == null)
                 {
                     return false;
                 }
@@ -113,9 +113,9 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
                 {
                     // The Count check guards the index lookup. If it fails, the result stays
                     // whatever base.CheckAxes returned.
-                    if(m_chart.m_viewPolar.m_listAxesPolar != null && m_chart.m_viewPolar.m_listAxesPolar.Count > m_iAssignPolarAxisIndex)
+                    if(m_Chart.m_viewPolar.m_listAxesPolar != null && m_Chart.m_viewPolar.m_listAxesPolar.Count > m_iAssignPolarAxisIndex)
                     {
-                        _axisPolar = m_chart.m_viewPolar.m_listAxesPolar[m_iAssignPolarAxisIndex];
+                        _axisPolar = m_Chart.m_viewPolar.m_listAxesPolar[m_iAssignPolarAxisIndex];
                         bAxisCheckOK = true;
                     }
                 }
@@ -298,7 +298,7 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
 
             if(isArea)
             {
-                m_aSeriesSurfaceGraphics = m_chart.m_rd.MakeSeriesSurface(_axisPolar.m_fZLineCoord, tempPolarPointsF, (this as AreaSeriesPolar).m_bGround, _axisPolar.m_bReversed);
+                m_aSeriesSurfaceGraphics = m_Chart.m_rd.MakeSeriesSurface(_axisPolar.m_fZLineCoord, tempPolarPointsF, (this as AreaSeriesPolar).m_bGround, _axisPolar.m_bReversed);
             }
 
 
@@ -350,14 +350,14 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
                     SeriesGraphics lineGraphics = null;
 
                     if(unexitigentLine)
-                        m_chart.m_rd.GenerateIntensityLines(RenderingPlace.mainRenderTarget, ref lineGraphics, tempPolarPointsF, false, (float)m_lineStyle.m_dWidth + fSelectionWidthProportion, m_lineStyle.m_enumPattern.ToLocal(), m_lineStyle.m_iPatternScale, (PrimitiveAntialiasing)m_lineStyle.m_enumAntiAliasing, m_lineStyle.Palette.ToLocal(), m_lineStyle.ColorBoost, false, false, customStyleInfoIndexes, false);
+                        m_Chart.m_rd.GenerateIntensityLines(RenderingPlace.mainRenderTarget, ref lineGraphics, tempPolarPointsF, false, (float)m_lineStyle.m_dWidth + fSelectionWidthProportion, m_lineStyle.m_enumPattern.ToLocal(), m_lineStyle.m_iPatternScale, (PrimitiveAntialiasing)m_lineStyle.m_enumAntiAliasing, m_lineStyle.Palette.ToLocal(), m_lineStyle.ColorBoost, false, false, customStyleInfoIndexes, false);
                     else
                     {
                         // Both arrays are converted to the renderer's cached format before this
                         // overload is called with per-vertex styling enabled.
                         RenderingDefinitions.PointFloat[] temTress = tempPolarPointsF.ToCachedNetFriendly();
                         int[] netFriendlyIndexes = customStyleInfoIndexes.ToCachedNetFriendly();
-                        m_chart.m_rd.GenerateIntensityLines(RenderingPlace.mainRenderTarget, ref lineGraphics, temTress, false, (float)m_lineStyle.m_dWidth + fSelectionWidthProportion, m_lineStyle.m_enumPattern.ToLocal(), m_lineStyle.m_iPatternScale, (PrimitiveAntialiasing)m_lineStyle.m_enumAntiAliasing, m_lineStyle.Palette.ToLocal(), m_lineStyle.ColorBoost, true, false, netFriendlyIndexes, false);
+                        m_Chart.m_rd.GenerateIntensityLines(RenderingPlace.mainRenderTarget, ref lineGraphics, temTress, false, (float)m_lineStyle.m_dWidth + fSelectionWidthProportion, m_lineStyle.m_enumPattern.ToLocal(), m_lineStyle.m_iPatternScale, (PrimitiveAntialiasing)m_lineStyle.m_enumAntiAliasing, m_lineStyle.Palette.ToLocal(), m_lineStyle.ColorBoost, true, false, netFriendlyIndexes, false);
                     }
 
                     m_aLineSurfaceGraphicsTransposed = lineGraphics;
@@ -370,7 +370,7 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
                 {
                     // In paletted mode, colorMappingInfo holds one amplitude, angle or value per
                     // vertex, and the renderer maps it through the line palette.
-                    m_chart.m_rd.GenerateIntensityLines(ref m_aLineSurfaceGraphicsTransposed, tempPolarPointsF, false, (float)m_lineStyle.m_dWidth + fSelectionWidthProportion, m_lineStyle.m_enumPattern.ToLocal(), m_lineStyle.m_iPatternScale, (PrimitiveAntialiasing)m_lineStyle.m_enumAntiAliasing, m_lineStyle.Palette.ToLocal(), m_lineStyle.ColorBoost, true, false, colorMappingInfo);
+                    m_Chart.m_rd.GenerateIntensityLines(ref m_aLineSurfaceGraphicsTransposed, tempPolarPointsF, false, (float)m_lineStyle.m_dWidth + fSelectionWidthProportion, m_lineStyle.m_enumPattern.ToLocal(), m_lineStyle.m_iPatternScale, (PrimitiveAntialiasing)m_lineStyle.m_enumAntiAliasing, m_lineStyle.Palette.ToLocal(), m_lineStyle.ColorBoost, true, false, colorMappingInfo);
                 }
             }
 
@@ -383,9 +383,9 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
                 {
                     // If the bitmap handle is missing or was disposed by the renderer, it is
                     // reloaded before the point definition is built.
-                    if(m_pointStyle.m_iBitmapImageIndex < 0 || true == m_chart.m_rd.IsD2DBitmapDisposed(m_pointStyle.m_iBitmapImageIndex))
+                    if(m_pointStyle.m_iBitmapImageIndex < 0 || true == m_Chart.m_rd.IsD2DBitmapDisposed(m_pointStyle.m_iBitmapImageIndex))
                     {
-                        m_pointStyle.m_iBitmapImageIndex = m_chart.m_rd.LoadImageBitmap(m_pointStyle.m_bmpImage, m_pointStyle.m_iBitmapAlphaLevel);
+                        m_pointStyle.m_iBitmapImageIndex = m_Chart.m_rd.LoadImageBitmap(m_pointStyle.m_bmpImage, m_pointStyle.m_iBitmapAlphaLevel);
                     }
                 }
 
@@ -397,7 +397,7 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
                 // can also apply the image's own size.
                 if(m_pointStyle.Shape == Shape.Bitmap && info.imageIndex < 0 && m_pointStyle.m_bmpImage != null)
                 {
-                    info.imageIndex = m_chart.m_rd.LoadImageBitmap(m_pointStyle.m_bmpImage, m_pointStyle.m_iBitmapAlphaLevel);
+                    info.imageIndex = m_Chart.m_rd.LoadImageBitmap(m_pointStyle.m_bmpImage, m_pointStyle.m_iBitmapAlphaLevel);
 
                     if(m_pointStyle.m_bUseImageSize)
                     {
@@ -414,8 +414,8 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
                     {
                         // In blink mode, the shared chart counter advances and the shadow colour
                         // changes on every redraw.
-                        m_chart.m_shadowCounter++;
-                        hColor = m_chart.m_shadow;
+                        m_Chart.m_shadowCounter++;
+                        hColor = m_Chart.m_shadow;
                     }
                     else
                     {
@@ -434,7 +434,7 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
                     info.height += 2;
                 }
 
-                m_chart.m_rd.GeneratePoints(ref m_aPointGraphicsTransposed, tempPolarPointsF, info, !m_bUserInteraction, false, null, PointColoringTarget.Off);
+                m_Chart.m_rd.GeneratePoints(ref m_aPointGraphicsTransposed, tempPolarPointsF, info, !m_bUserInteraction, false, null, PointColoringTarget.Off);
             }
 
             // This is reached only after a full rebuild. Early returns above leave the redraw flag
@@ -706,9 +706,9 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
                         }
                         catch(System.OutOfMemoryException e)
                         {
-                            if(m_chart != null)
+                            if(m_Chart != null)
                             {
-                                m_chart.InvokeMessageEvent(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, "Out of memory, additional points could not be stored.", e.StackTrace, false, e);
+                                m_Chart.InvokeMessageEvent(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, "Out of memory, additional points could not be stored.", e.StackTrace, false, e);
                             }
                             // On failure, the existing points are kept and the error is reported
                             // as a chart message instead of an exception.
@@ -771,7 +771,7 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
             {
                 // In snap mode with visible points, the view's nearest-point query decides the
                 // result and the method returns immediately on success.
-                if(m_chart.m_viewPolar.m_dataCursor.m_bSnapToNearestDataPoint)
+                if(m_Chart.m_viewPolar.m_dataCursor.m_bSnapToNearestDataPoint)
                 {
                     if(SolveNearestDataPointByCoord((double)ptScreenLocationParam.X, (double)ptScreenLocationParam.Y, out double newNearestRelativeX, out double newNearestRelativeY))
                     {
@@ -821,7 +821,7 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
                 //i.e. the closest index is found
                 //Y value is what user has defined to axis
 
-                if(m_chart.m_viewPolar.m_dataCursor.m_bSnapToNearestDataPoint)
+                if(m_Chart.m_viewPolar.m_dataCursor.m_bSnapToNearestDataPoint)
                 {
                     // In snap mode, only vertex distances are compared. Each interior vertex is
                     // tested twice, once as p2 and once as p1.
@@ -969,7 +969,7 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
             // is attached yet.
             polarseries.m_iAssignPolarAxisIndex = (int)e.NewValue;
 
-            if(polarseries.m_chart != null)
+            if(polarseries.m_Chart != null)
             {
                 AxisPolar originalAxis = polarseries._axisPolar;
 
@@ -977,9 +977,9 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
                 {
                     polarseries._axisPolar = null;
                 }
-                else if(polarseries.m_iAssignPolarAxisIndex >= 0 && polarseries.m_iAssignPolarAxisIndex < polarseries.m_chart.m_viewPolar.m_listAxesPolar.Count)
+                else if(polarseries.m_iAssignPolarAxisIndex >= 0 && polarseries.m_iAssignPolarAxisIndex < polarseries.m_Chart.m_viewPolar.m_listAxesPolar.Count)
                 {
-                    polarseries._axisPolar = polarseries.m_chart.m_viewPolar.m_listAxesPolar[polarseries.m_iAssignPolarAxisIndex];
+                    polarseries._axisPolar = polarseries.m_Chart.m_viewPolar.m_listAxesPolar[polarseries.m_iAssignPolarAxisIndex];
                 }
                 else
                 {

@@ -18,6 +18,7 @@ using ElvaRo.RenderingEngine;
 using ElvaRo.WinForms.Charting.Views.ViewRound;
 
 using LightningChart = ElvaRo.WinForms.Charting.LightningChart;
+using RenderData = ElvaRo.RenderingEngine.DrawData;
 
 namespace ElvaRo.WinForms.Charting.SeriesRound
 {
@@ -614,7 +615,7 @@ namespace ElvaRo.WinForms.Charting.SeriesRound
 		/// Interaction is turned off when user interaction is disabled, when there is no chart or
 		/// renderer, or in the designer while clipping is on. Note that &amp; binds before ||.
 		/// </summary>
-		internal override bool ProcessLightningMouseEvent(UserInteractiveDeviceEventArgs mea, UserInteractiveDeviceEventType eventType, InteractionContext context, bool test, bool isDesigner, bool isEditing)
+		internal override bool ProcessUserInteraction(UserInteractiveDeviceEventArgs mea, UserInteractiveDeviceEventType eventType, gtaws context, bool test, bool isDesigner, bool isEditing)
 		{
 			if (!m_bUserInteraction || this.Chart == null || this.Chart.m_rd == null || ClipInsideGraph & isDesigner)
 			{
@@ -622,7 +623,7 @@ namespace ElvaRo.WinForms.Charting.SeriesRound
 				return false;
 			}
 
-			base.ProcessLightningMouseEvent(mea, eventType, context, test, isDesigner, isEditing);
+			base.ProcessUserInteraction(mea, eventType, context, test, isDesigner, isEditing);
 
 			// A click, double click or button-up ends a drag. Tooltips and crosshair stay paused
 			// for that event, and true is returned so the caller redraws.
@@ -661,9 +662,9 @@ namespace ElvaRo.WinForms.Charting.SeriesRound
 			m_bLegendBoxUpdateRequired = true;
 			// Releasing the series buffers also drops the legend buffers and bounds, so everything
 			// is rebuilt on the next draw.
-			RenderData.Release(ref m_areaData);
-			RenderData.Release(ref m_lineData);
-			RenderData.Release(ref m_pointsData);
+			RenderData.DisposeAndNull(ref m_areaData);
+			RenderData.DisposeAndNull(ref m_lineData);
+			RenderData.DisposeAndNull(ref m_pointsData);
 			FreeDrawLegendBoxData();
 		}
 
@@ -820,7 +821,7 @@ namespace ElvaRo.WinForms.Charting.SeriesRound
 			{
 				if (m_legendLineData == null || seriesTypeChanged)
 				{
-					RenderData.Release(ref m_legendLineData);
+					RenderData.DisposeAndNull(ref m_legendLineData);
 					m_legendLineData = renderingEngine.CreatePolyline(
 						width,
 						new PointFloat[] { new PointFloat(x, y), new PointFloat(x + width, y) },

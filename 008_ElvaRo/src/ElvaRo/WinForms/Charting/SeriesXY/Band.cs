@@ -1,4 +1,5 @@
 using ElvaRo.RenderingDefinitions;
+using RenderObject = ElvaRo.RenderingEngine.DrawData;
 namespace ElvaRo.WinForms.Charting.SeriesXY
 {
     using System;
@@ -355,7 +356,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         internal override void FreeRenderResources()
         {
             base.FreeRenderResources();
-            RenderObject.Release(ref m_borderRenderObject);
+            RenderObject.DisposeAndNull(ref m_borderRenderObject);
 
             // this frees memory pressure
             if (m_fillLegendIcon != null)
@@ -552,7 +553,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         }
 
         /// <inheritdoc/>
-        internal override bool HandleDeviceEvent(UserInteractiveDeviceEventArgs e, UserInteractiveDeviceEventType EventType, PlottingEventArgs2D e2D, bool bCallFromParentObj, bool bIsPick, bool bLess)
+        internal override bool ProcessUserInteraction(UserInteractiveDeviceEventArgs e, UserInteractiveDeviceEventType EventType, gtaws e2D, bool bCallFromParentObj, bool bIsPick, bool bLess)
         {
             // A hidden or non-interactive band resets all of its hover and interaction state, so
             // it is not left stuck in Drag or Resize when it is hidden in the middle of a gesture.
@@ -566,7 +567,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 return false;
             }
 
-            bool ret = base.HandleDeviceEvent(e, EventType, e2D, bCallFromParentObj, bIsPick, bLess);
+            bool ret = base.ProcessUserInteraction(e, EventType, e2D, bCallFromParentObj, bIsPick, bLess);
             // Returns false when the base class handled the event but left the band idle, so the
             // band does not claim the event.
             if (ret && m_interactionState == UserInteractiveObject.InteractionState.Idle)
@@ -679,7 +680,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                         {
                             // On a linear Y axis, screen Y grows downward, so the value offset is
                             // subtracted. The X branch adds its offset instead.
-                            double dOffset = m_chart.m_viewXY.CoordDistanceToValue(m_axisY, 0, m_iCurrentY - m_iStartY, -1, -1.0);
+                            double dOffset = m_Chart.m_viewXY.CoordDistanceToValue(m_axisY, 0, m_iCurrentY - m_iStartY, -1, -1.0);
 
                             double valueR = m_dValueEnd - m_dValueBegin;
 
@@ -738,9 +739,9 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                             // Both edges move by the same pixel distance, and their values are
                             // then read back through the axis scale.
                             m_axisY.GetGraphSegmentTopAndHeight(out var top, out var height);
-                            float dOffset = m_chart.m_viewXY.ValuesToCoords(0, m_dValueBeginClickTemp, top, height, m_axisX, m_axisY).Y;
+                            float dOffset = m_Chart.m_viewXY.ValuesToCoords(0, m_dValueBeginClickTemp, top, height, m_axisX, m_axisY).Y;
 
-                            float dOffset2 = m_chart.m_viewXY.ValuesToCoords(0, m_dValueEndClickTemp, top, height, m_axisX, m_axisY).Y;
+                            float dOffset2 = m_Chart.m_viewXY.ValuesToCoords(0, m_dValueEndClickTemp, top, height, m_axisX, m_axisY).Y;
 
                             int diff = m_iCurrentY - m_iStartY;
 
@@ -757,13 +758,13 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                                     if (valueB2 < m_dMinLimit)
                                     {
                                         valueB = m_dMinLimit;
-                                        float fpos = m_chart.m_viewXY.ValuesToCoords(0, m_dMinLimit, top, height, m_axisX, m_axisY).Y + valueR;
+                                        float fpos = m_Chart.m_viewXY.ValuesToCoords(0, m_dMinLimit, top, height, m_axisX, m_axisY).Y + valueR;
                                         valueE = m_axisY.SegmentCoordToValue(fpos, top, height);
                                     }
                                     else if (valueE2 > m_dMaxLimit)
                                     {
                                         valueE = m_dMaxLimit;
-                                        float fpos = m_chart.m_viewXY.ValuesToCoords(0, m_dMaxLimit, top, height, m_axisX, m_axisY).Y - valueR;
+                                        float fpos = m_Chart.m_viewXY.ValuesToCoords(0, m_dMaxLimit, top, height, m_axisX, m_axisY).Y - valueR;
                                         valueB = m_axisY.SegmentCoordToValue(fpos, top, height);
                                     }
                                     else
@@ -777,13 +778,13 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                                     if (valueB2 > m_dMaxLimit)
                                     {
                                         valueB = m_dMaxLimit;
-                                        float fpos = m_chart.m_viewXY.ValuesToCoords(0, m_dMaxLimit, top, height, m_axisX, m_axisY).Y + valueR;
+                                        float fpos = m_Chart.m_viewXY.ValuesToCoords(0, m_dMaxLimit, top, height, m_axisX, m_axisY).Y + valueR;
                                         valueE = m_axisY.SegmentCoordToValue(fpos, top, height);
                                     }
                                     else if (valueE2 < m_dMinLimit)
                                     {
                                         valueE = m_dMinLimit;
-                                        float fpos = m_chart.m_viewXY.ValuesToCoords(0, m_dMinLimit, top, height, m_axisX, m_axisY).Y - valueR;
+                                        float fpos = m_Chart.m_viewXY.ValuesToCoords(0, m_dMinLimit, top, height, m_axisX, m_axisY).Y - valueR;
                                         valueB = m_axisY.SegmentCoordToValue(fpos, top, height);
                                     }
                                     else
@@ -819,7 +820,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                         }
                         else
                         {
-                            dOffset = m_chart.m_viewXY.CoordDistanceToValue(m_axisX, m_iCurrentX - m_iStartX, 0, -1, -1.0);
+                            dOffset = m_Chart.m_viewXY.CoordDistanceToValue(m_axisX, m_iCurrentX - m_iStartX, 0, -1, -1.0);
                         }
 
                         double valueR = m_dValueEnd - m_dValueBegin;
@@ -955,7 +956,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                     {
                         if (m_axisY.m_scaleType == ScaleType.Linear)
                         {
-                            double dOffset = m_chart.m_viewXY.CoordDistanceToValue(m_axisY, 0, m_iCurrentY - m_iStartY, -1, -1.0);
+                            double dOffset = m_Chart.m_viewXY.CoordDistanceToValue(m_axisY, 0, m_iCurrentY - m_iStartY, -1, -1.0);
 
                             if (m_bIsOverBegin)
                             {
@@ -1010,7 +1011,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                             // The pixel difference here is start minus current, the reverse of the
                             // Y branch, so subtracting the offset again moves the edge in the
                             // pointer's direction.
-                            double dOffset = m_chart.m_viewXY.CoordDistanceToValue(m_axisX, m_iStartX - m_iCurrentX, 0, -1, -1.0);
+                            double dOffset = m_Chart.m_viewXY.CoordDistanceToValue(m_axisX, m_iStartX - m_iCurrentX, 0, -1, -1.0);
 
                             if (m_bIsOverBegin)
                             {
@@ -1238,9 +1239,9 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         /// <returns>Event invocation result.</returns>
         protected virtual bool InvokeDraggedByUserEvent()
         {
-            if (Tools.CanRaiseEvents(m_chart, false))
+            if (Tools.CanRaiseEvents(m_Chart, false))
             {
-                return m_chart.InvokeGenericEvent(DraggedByUser, new object[] { this, m_lastDeviceEventArgs.OriginalEventArgs });
+                return m_Chart.InvokeGenericEvent(DraggedByUser, new object[] { this, m_lastDeviceEventArgs.OriginalEventArgs });
             }
             else
             {
@@ -1260,7 +1261,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             // start values always compare as different, so the first resize is always reported.
             if (m_prevValueBegin != m_dValueBegin || m_prevValueEnd != m_dValueEnd)
             {
-                if (Tools.CanRaiseEvents(m_chart, false))
+                if (Tools.CanRaiseEvents(m_Chart, false))
                 {
                     m_prevValueBegin = m_dValueBegin;
                     m_prevValueEnd = m_dValueEnd;
@@ -1269,7 +1270,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                     ev.ValueBegin = m_dValueBegin;
                     ev.ValueEnd = m_dValueEnd;
                     ev.CancelRendering = false;
-                    ret = m_chart.InvokeGenericEvent(ResizedByUser, new object[] { this, ev });
+                    ret = m_Chart.InvokeGenericEvent(ResizedByUser, new object[] { this, ev });
                 }
                 else
                 {
@@ -1291,12 +1292,12 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
         void ILegendBoxItem.whdex(int x, int y, int width, int height, bool draw, ElvaRo.RenderingEngine.IRenderingEngine gs, ElvaRo.WinForms.Charting.Views.LegendBoxBase legendBox)
         {
-            LightningChart.RenderLegendBoxFillIcon(m_chart, x, y, width, height, this.m_fill, draw, gs, legendBox, false);
+            LightningChart.RenderLegendBoxFillIcon(m_Chart, x, y, width, height, this.m_fill, draw, gs, legendBox, false);
         }
 
         void ILegendBoxItem.whdey(int x, int y, int width, int height, gtawf gs, ElvaRo.WinForms.Charting.Views.LegendBoxBase legendBox)
         {
-            LightningChart.RenderLegendBoxFillIcon(m_chart, x, y, width, height, this.m_fill, true, null, legendBox, true);
+            LightningChart.RenderLegendBoxFillIcon(m_Chart, x, y, width, height, this.m_fill, true, null, legendBox, true);
         }
         #endregion
 

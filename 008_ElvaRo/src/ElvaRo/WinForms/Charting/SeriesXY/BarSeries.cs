@@ -1,3 +1,5 @@
+using DrawDataBuffer = ElvaRo.RenderingEngine.DrawData;
+using CustomLegendBoxRenderer = ElvaRo.RenderingEngine.IRenderingEngine;
 namespace ElvaRo.WinForms.Charting.SeriesXY
 {
     using ElvaRo.RenderingDefinitions;
@@ -171,7 +173,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             {
                 if (m_bufferBars != null)
                 {
-                    DrawDataBuffer.FreeBuffer(ref m_bufferBars);
+                    DrawDataBuffer.DisposeAndNull(ref m_bufferBars);
                 }
                 if (m_drawHelper != null)
                 {
@@ -420,8 +422,8 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 m_listReductedRectangles.Clear();
             }
 
-            DrawDataBuffer.FreeBuffer(ref m_bufferBars);
-            DrawDataBuffer.FreeBuffer(ref m_bufferLegendIcon);
+            DrawDataBuffer.DisposeAndNull(ref m_bufferBars);
+            DrawDataBuffer.DisposeAndNull(ref m_bufferLegendIcon);
 
             if (m_fill != null)
             {
@@ -432,7 +434,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         internal override void FreeLegendDrawData()
         {
             base.FreeLegendDrawData();
-            DrawDataBuffer.FreeBuffer(ref m_bufferLegendIcon);
+            DrawDataBuffer.DisposeAndNull(ref m_bufferLegendIcon);
             if (m_fillLegendIcon != null)
             {
                 m_fillLegendIcon.Dispose();

@@ -61,7 +61,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             nauat = 0;
             natwq = 0;
             natja = ColorRD.Yellow;
-            m_colorRef = gtawl.cwndq(natja);
+            m_colorRef = ChartExtensions.ToColor(natja);
         }
         protected override void CreateTitle()
         {
@@ -333,7 +333,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 y = (int)DpiHelper.DipToPx((float)y, false);
             }
             double dVal;
-            if (natiy != null && natkp != null && natkq != null && 0 < natwq)
+            if (m_Chart != null && natkp != null && natkq != null && 0 < natwq)
             {
                 if (natkp.CoordToValue(x, out dVal, false, useDIP))
                 {
@@ -359,7 +359,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                         return false;
                     }
                     nextmin = naucj[min];
-                    float dWidth = (float)natiy.ibitf();
+                    float dWidth = (float)m_Chart.ibitf();
                     uwnvv(natkp.m_dMinimum, natkp.m_dMaximum, dWidth);
                     float dDistance = (float)(m_dLineWidth / 2 + 2);
                     if (useDIP)
@@ -453,7 +453,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         [OnDeserialized]
         void RestoreAfterDeserialization(StreamingContext context)
         {
-            natja = gtawl.cwndp(m_colorRef);
+            natja = ChartExtensions.ColorToRD(m_colorRef);
             naucr = -1;
         }
         /// <summary>
@@ -644,7 +644,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                     throw new ObjectDisposedException(gtbbp.ljpln(12246), gtbbp.ljpln(12230));
                 }
                 m_colorRef = value;
-                natja = gtawl.cwndp(m_colorRef);
+                natja = ChartExtensions.ColorToRD(m_colorRef);
                 ExecPropertyChanged(this, this, 96u, "");
             }
         }
@@ -1108,10 +1108,10 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                     bool bReversedX = natkp.m_bReversed;
                     if (refreshLevel == 0)
                     {
-                        naubu = natiy.m_viewXY.m_iMarginLeft;
+                        naubu = m_Chart.m_viewXY.m_iMarginLeft;
                         if (bReversedX)
                         {
-                            naubu = natiy.lmtct - natiy.m_viewXY.m_iMarginRight;
+                            naubu = m_Chart.lmtct - m_Chart.m_viewXY.m_iMarginRight;
                         }
                     }
                     GetPointY(n);
@@ -1304,7 +1304,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             int graphWidth, bool reversedY, MultiSeriesCommonProperties renderData, bool forceUpdate, int seriesIndex, bool grabVisible)
         {
             naubc = false;
-            if (natiy == null || natiy.m_viewXY == null || natkp == null || natkq == null)
+            if (m_Chart == null || m_Chart.m_viewXY == null || natkp == null || natkq == null)
             {
                 transforms[seriesIndex] = new float[4];
                 return;
@@ -1331,12 +1331,12 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 {
                     if (m_mouseHighlight == Highlight.Blink)
                     {
-                        natiy.lmtcq++;
-                        colors[seriesIndex] = natiy.lmtby;
+                        m_Chart.lmtcq++;
+                        colors[seriesIndex] = m_Chart.lmtby;
                     }
                     else
                     {
-                        colors[seriesIndex] = gtawl.cwndp(DefaultColors.SimpleHighlightGradient);
+                        colors[seriesIndex] = ChartExtensions.ColorToRD(DefaultColors.SimpleHighlightGradient);
                     }
                 }
                 else
@@ -1698,7 +1698,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             {
                 heightCoord = 1;
             }
-            scaleY = 2 / natiy.lmtcs;
+            scaleY = 2 / m_Chart.lmtcs;
             float dBottomStay = coordinateMin;
             if (natkq.m_bReversed)
             {
@@ -1708,7 +1708,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             {
                 dBottomStay += heightCoord;
             }
-            offsetY = 1 - (dBottomStay) / natiy.lmtcs * 2 + (float)(m_dOffset * naucf * scaleY);
+            offsetY = 1 - (dBottomStay) / m_Chart.lmtcs * 2 + (float)(m_dOffset * naucf * scaleY);
         }
 
         /// <summary>
@@ -1719,10 +1719,10 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             bool grabVisible, out float offsetX, out float scaleX)
         {
             offsetX = 0;
-            float widthRatio = (float)natiy.ibitf() / (float)natiy.lmtct;
+            float widthRatio = (float)m_Chart.ibitf() / (float)m_Chart.lmtct;
             if (!nauch)
             {
-                scaleX = uwnvn(widthRatio, maxX - minX, natiy.lmtct);
+                scaleX = uwnvn(widthRatio, maxX - minX, m_Chart.lmtct);
                 double val = minX, val2 = maxX;
                 if (grabVisible)
                 {
@@ -1745,20 +1745,20 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 if (0 < nauaz)
                 {
                     double firstX = GetPointY(min);
-                    float yReference = natiy.lmtkp;
+                    float yReference = m_Chart.lmtkp;
                     if (reversedY)
                     {
-                        yReference = natiy.lmtct - natiy.lmtkr;
+                        yReference = m_Chart.lmtct - m_Chart.lmtkr;
                         scaleX = -scaleX;
                         widthRatio = -widthRatio;
                     }
-                    offsetX = uwnvo(natiy.lmtct, widthRatio, yReference, firstX, minX, maxX - minX, scaleX);
+                    offsetX = uwnvo(m_Chart.lmtct, widthRatio, yReference, firstX, minX, maxX - minX, scaleX);
                     return;
                 }
             }
             else
             {
-                scaleX = inhxh(natiy.lmtct);
+                scaleX = inhxh(m_Chart.lmtct);
                 if (!naubc) inhwk(minX);
                 if (naubo <= 0) return;
                 double firstBinX = naubk[naubj, 0];
@@ -1770,14 +1770,14 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                     nauaz *= 2;
                 }
                 double xRange = maxX - minX;
-                float yReference2 = natiy.lmtkp;
+                float yReference2 = m_Chart.lmtkp;
                 if (reversedY)
                 {
-                    yReference2 = natiy.lmtct - natiy.lmtkr;
+                    yReference2 = m_Chart.lmtct - m_Chart.lmtkr;
                     scaleX = -scaleX;
                     widthRatio = -widthRatio;
                 }
-                offsetX = inhxi(natiy.lmtct, widthRatio, yReference2, firstBinX, minX, xRange);
+                offsetX = inhxi(m_Chart.lmtct, widthRatio, yReference2, firstBinX, minX, xRange);
             }
         }
         #region --- Internal ---
@@ -2039,7 +2039,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 if (naucl == null || rebuild)
                 {
                     DrawData.cfdum(ref naucl);
-                    naucl = engine.xwzgf(width, new PointFloat[2]
+                    naucl = engine.MakeLegendIconLineDrawData(width, new PointFloat[2]
                     {
                         new PointFloat(x, y),
                         new PointFloat(x + width, y)
@@ -2048,7 +2048,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 RectangleRD clientRD = LightningChart.ibiqr(legendBox, false);
                 if (0 < clientRD.Width && 0 < clientRD.Height)
                 {
-                    RectangleRD previousClip = engine.xwzea();
+                    RectangleRD previousClip = engine.GetClipRect();
                     engine.SetClipRect(clientRD);
                     engine.DrawWithDrawData(naucl);
                     engine.SetClipRect(previousClip);

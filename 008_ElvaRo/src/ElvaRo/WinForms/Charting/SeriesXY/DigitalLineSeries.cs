@@ -470,10 +470,10 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 			{
 				if (this.m_mouseHighlight == ElvaRo.WinForms.Charting.Highlight.Blink)
 				{
-					_ = this.natiy.lmtby;
+					_ = this.m_Chart.lmtby;
 					return;
 				}
-				gtawl.cwndp(DefaultColors.SimpleHighlightGradient);
+				ChartExtensions.ColorToRD(DefaultColors.SimpleHighlightGradient);
 			}
 		}
 		[MethodImpl(MethodImplOptions.AggressiveInlining)]
@@ -1349,7 +1349,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 			if (dwjyf) throw new ObjectDisposedException("DigitalLineSeries", "This object instance has already been disposed.");
 			if (useDIP) y = (int)DpiHelper.DipToPx((float)y, false);
 			double vX, vY;
-			if (this.natiy != null && this.natkp != null && this.natkq != null && 0 < this.natwq)
+			if (this.m_Chart != null && this.natkp != null && this.natkq != null && 0 < this.natwq)
 			{
 				if (natkp.CoordToValue(x, out vX, false, useDIP) && natkq.CoordToValue(y, out vY, false))
 				{

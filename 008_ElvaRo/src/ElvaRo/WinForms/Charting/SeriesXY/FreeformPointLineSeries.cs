@@ -9,6 +9,8 @@ using ElvaRo.WinForms.Charting.Axes;
 using ElvaRo.WinForms.Charting.DataCursor;
 using ElvaRo.WinForms.Charting.Views.ViewXY;
 using ElvaRo.WPF.BindableCharting;
+using LineRenderData = ElvaRo.RenderingEngine.DrawData;
+using XAxisSegment = global::Lcal;
 
 namespace ElvaRo.WinForms.Charting.SeriesXY
 {
@@ -406,9 +408,9 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                             }
                             catch(System.OutOfMemoryException ex)
                             {
-                                if (this.m_chart != null)
+                                if (this.m_Chart != null)
                                 {
-                                    this.m_chart.ShowMessageBasedOnDebugState(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, "Internal data allocation failed", ex.StackTrace, false, ex);
+                                    this.m_Chart.ShowMessageBasedOnDebugState(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, "Internal data allocation failed", ex.StackTrace, false, ex);
                                 }
                                 return;
                             }
@@ -541,9 +543,9 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                                 }
                                 catch(System.OutOfMemoryException ex)
                                 {
-                                    if (this.m_chart != null)
+                                    if (this.m_Chart != null)
                                     {
-                                        this.m_chart.ShowMessageBasedOnDebugState(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, "Internal data allocation failed", ex.StackTrace, false, ex);
+                                        this.m_Chart.ShowMessageBasedOnDebugState(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, "Internal data allocation failed", ex.StackTrace, false, ex);
                                     }
                                     return;
                                 }
@@ -595,9 +597,9 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                         }
                         catch(System.OutOfMemoryException ex)
                         {
-                            if (this.m_chart != null)
+                            if (this.m_Chart != null)
                             {
-                                this.m_chart.ShowMessageBasedOnDebugState(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, "Internal data allocation failed", ex.StackTrace, false, ex);
+                                this.m_Chart.ShowMessageBasedOnDebugState(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, "Internal data allocation failed", ex.StackTrace, false, ex);
                             }
                             return;
                         }
@@ -630,9 +632,9 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         {
             if (this.m_pointsType != PointsType.NormalPoints)
             {
-                if (this.m_chart != null)
+                if (this.m_Chart != null)
                 {
-                    this.m_chart.ShowMessageBasedOnDebugState(MessageSeverity.Warning, MessageType.DataPointTypeMismatch, this, "Points don't contain errors.", "", false, null);
+                    this.m_Chart.ShowMessageBasedOnDebugState(MessageSeverity.Warning, MessageType.DataPointTypeMismatch, this, "Points don't contain errors.", "", false, null);
                 }
                 return this.m_iPointCount;
             }
@@ -662,9 +664,9 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 }
                 catch (System.OutOfMemoryException ex)
                 {
-                    if (this.m_chart != null)
+                    if (this.m_Chart != null)
                     {
-                        this.m_chart.ShowMessageBasedOnDebugState(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, "Internal data allocation failed.", ex.StackTrace, false, ex);
+                        this.m_Chart.ShowMessageBasedOnDebugState(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, "Internal data allocation failed.", ex.StackTrace, false, ex);
                     }
                     return this.m_iPointCount;
                 }
@@ -683,9 +685,9 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         {
             if (this.m_pointsType != PointsType.ErrorPoints)
             {
-                if (this.m_chart != null)
+                if (this.m_Chart != null)
                 {
-                    this.m_chart.ShowMessageBasedOnDebugState(MessageSeverity.Warning, MessageType.DataPointTypeMismatch, this, "Points don't contain errors.", "", false, null);
+                    this.m_Chart.ShowMessageBasedOnDebugState(MessageSeverity.Warning, MessageType.DataPointTypeMismatch, this, "Points don't contain errors.", "", false, null);
                 }
                 return this.m_iPointCount;
             }
@@ -801,9 +803,9 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                             }
                             catch(System.OutOfMemoryException ex)
                             {
-                                if (this.m_chart != null)
+                                if (this.m_Chart != null)
                                 {
-                                    this.m_chart.ShowMessageBasedOnDebugState(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, "Internal data allocation failed.", ex.StackTrace, false, ex);
+                                    this.m_Chart.ShowMessageBasedOnDebugState(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, "Internal data allocation failed.", ex.StackTrace, false, ex);
                                 }
                                 return this.m_iPointCount;
                             }
@@ -822,7 +824,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
 			
             bool bReplaceOldestPoints = false;
-            if (this.m_chart != null && this.m_axisX != null)
+            if (this.m_Chart != null && this.m_axisX != null)
             {
                 bReplaceOldestPoints = (this.m_axisX.m_enumScrollMode == XAxisScrollMode.Sweeping &&
                     this.m_axisX.m_dScrollPos > this.m_axisX.m_dMaximum);
@@ -846,9 +848,9 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         {
             if (this.m_pointsType != PointsType.NormalPoints)
             {
-                if (this.m_chart != null)
+                if (this.m_Chart != null)
                 {
-                    this.m_chart.ShowMessageBasedOnDebugState(MessageSeverity.Warning, MessageType.DataPointTypeMismatch, this, "Points contain errors.", "", false, null);
+                    this.m_Chart.ShowMessageBasedOnDebugState(MessageSeverity.Warning, MessageType.DataPointTypeMismatch, this, "Points contain errors.", "", false, null);
                 }
                 return this.m_iPointCount;
             }
@@ -946,9 +948,9 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                             }
                             catch(System.OutOfMemoryException ex)
                             {
-                                if (this.m_chart != null)
+                                if (this.m_Chart != null)
                                 {
-                                    this.m_chart.ShowMessageBasedOnDebugState(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, "Internal data allocation failed.", ex.StackTrace, false, ex);
+                                    this.m_Chart.ShowMessageBasedOnDebugState(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, "Internal data allocation failed.", ex.StackTrace, false, ex);
                                 }
                                 return this.m_iPointCount;
                             }
@@ -967,7 +969,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             }
 
 			bool bReplaceOldestPoints = false;
-            if (this.m_chart != null && this.m_axisX != null)
+            if (this.m_Chart != null && this.m_axisX != null)
             {
                 bReplaceOldestPoints = (this.m_axisX.m_enumScrollMode == XAxisScrollMode.Sweeping &&
                     this.m_axisX.m_dScrollPos > this.m_axisX.m_dMaximum);
@@ -1198,7 +1200,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             nearestPointYValue = 0;
 
             if (this.m_axisX == null || this.m_axisY == null) { return false; }
-            if (this.m_chart == null) { return false; }
+            if (this.m_Chart == null) { return false; }
 
             // get mouse-coordinated in absolute values.
             double mouseXValue = 0;
@@ -1242,7 +1244,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             nearestPointYValue = 0;
             int pointCount = this.m_iPointCount;
 
-            if (this.m_axisX == null || this.m_axisY == null || this.m_chart == null || m_chart.m_viewXY == null) { return false; }
+            if (this.m_axisX == null || this.m_axisY == null || this.m_Chart == null || m_Chart.m_viewXY == null) { return false; }
 
             if (this.m_axisX.m_scaleType == ScaleType.Linear && this.m_axisY.m_scaleType == ScaleType.Linear)
             {
@@ -1388,7 +1390,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                     double tmp;
                     // Value differences are scaled to pixels so that X and Y distances are
                     // comparable. For example, 400 px over a 0..100 X range gives 4 px per unit.
-                    double scaleX = (this.m_chart.m_iChartWidth - this.m_chart.m_viewXY.m_margins.Left - this.m_chart.m_viewXY.m_margins.Right) / (this.m_axisX.m_dMaximum - this.m_axisX.m_dMinimum);
+                    double scaleX = (this.m_Chart.m_iChartWidth - this.m_Chart.m_viewXY.m_margins.Left - this.m_Chart.m_viewXY.m_margins.Right) / (this.m_axisX.m_dMaximum - this.m_axisX.m_dMinimum);
                     float segmentTop, segmentHeight;
                     this.m_axisY.GetGraphSegmentTopAndHeight(out segmentTop, out segmentHeight);
                     double scaleY = segmentHeight / (this.m_axisY.m_dMaximum - this.m_axisY.m_dMinimum);
@@ -1554,26 +1556,26 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         {
             IList<LineSeriesValueSolveResult> rlist = new List<LineSeriesValueSolveResult>();
 
-            if (null == this.m_chart)
+            if (null == this.m_Chart)
             {
                 return rlist;
             }
 
             if (ChartTools.IsNaN(x))
             {
-                this.m_chart.ShowMessageBasedOnDebugState(MessageSeverity.Warning, MessageType.RequirementsNotMet, this, "X given to SolveYValueAtXValue(x) is not a number.", "", false, null);
+                this.m_Chart.ShowMessageBasedOnDebugState(MessageSeverity.Warning, MessageType.RequirementsNotMet, this, "X given to SolveYValueAtXValue(x) is not a number.", "", false, null);
                 return rlist;
             }
 
             if (null == this.m_axisX || null == this.m_axisY)
             {
-                this.m_chart.ShowMessageBasedOnDebugState(MessageSeverity.Warning, MessageType.NullReference, this, "X and Y Axes were not set for line series.", "", false, null);
+                this.m_Chart.ShowMessageBasedOnDebugState(MessageSeverity.Warning, MessageType.NullReference, this, "X and Y Axes were not set for line series.", "", false, null);
                 return rlist;
             }
 
             if (this.m_iPointCount < 1)
             {
-                this.m_chart.ShowMessageBasedOnDebugState(MessageSeverity.Information, MessageType.RequirementsNotMet, this, "Points have not been added.", "", false, null);
+                this.m_Chart.ShowMessageBasedOnDebugState(MessageSeverity.Information, MessageType.RequirementsNotMet, this, "Points have not been added.", "", false, null);
                 return rlist;
             }
 
@@ -1766,7 +1768,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
             this.m_bHasDataBreaks = false;
             // At least two points are needed to form a line segment.
-            if (this.m_axisY == null || this.m_axisX == null || this.m_chart == null || m_iPointCount < 2)
+            if (this.m_axisY == null || this.m_axisX == null || this.m_Chart == null || m_iPointCount < 2)
                 return null;
 
             float yTop;
@@ -1837,7 +1839,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 }
                 else
                 {
-                    LineRenderData.DisposeAll(p_aVisibleDataPoints1);
+                    LineRenderData.Dispose(p_aVisibleDataPoints1);
                 }
                 
                 m_stat.XMax = double.MinValue;
@@ -1945,9 +1947,9 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 }
                 catch(System.OutOfMemoryException ex)
                 {
-                    if (this.m_chart != null)
+                    if (this.m_Chart != null)
                     {
-                        this.m_chart.ShowMessageBasedOnDebugState(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, "Internal data allocation failed", ex.StackTrace, false, ex);
+                        this.m_Chart.ShowMessageBasedOnDebugState(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, "Internal data allocation failed", ex.StackTrace, false, ex);
                     }
                     return null;
                 }
@@ -2044,9 +2046,9 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                                 }
                                 catch(System.OutOfMemoryException ex)
                                 {
-                                    if (this.m_chart != null)
+                                    if (this.m_Chart != null)
                                     {
-                                        this.m_chart.ShowMessageBasedOnDebugState(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, "Internal data allocation failed", ex.StackTrace, false, ex);
+                                        this.m_Chart.ShowMessageBasedOnDebugState(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, "Internal data allocation failed", ex.StackTrace, false, ex);
                                     }
                                     return null;
                                 }
@@ -2264,7 +2266,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         {
             sourceIndices = new int [0];
 
-            if (this.m_axisY == null || this.m_axisX == null || this.m_chart == null || m_iPointCount == 0)
+            if (this.m_axisY == null || this.m_axisX == null || this.m_Chart == null || m_iPointCount == 0)
             {
                 return null;
             }
@@ -2325,7 +2327,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                     }
                     else
                     {
-                        LineRenderData.DisposeAll(p_aVisibleDataPoints_Grav1);
+                        LineRenderData.Dispose(p_aVisibleDataPoints_Grav1);
                     }
                     // The limited ring resets X and Y statistics here only when the line is
                     // hidden. When the line is visible, the line export has already restarted
@@ -2371,9 +2373,9 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                     }
                     catch(System.OutOfMemoryException ex)
                     {
-                        if (this.m_chart != null)
+                        if (this.m_Chart != null)
                         {
-                            this.m_chart.ShowMessageBasedOnDebugState(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, "Internal data allocation failed.", ex.StackTrace, false, ex);
+                            this.m_Chart.ShowMessageBasedOnDebugState(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, "Internal data allocation failed.", ex.StackTrace, false, ex);
                         }
                         return null;
                     }
@@ -2572,7 +2574,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
         internal virtual SeriesErrorPoint[] p_exportAsScreenCoordinatesForError(double fXMin, double fXMax, int iWidth, int iLeftMargin, int iRightMargin, int iPass, double dStackOffset, int iOffsetY)
         {
-            if (this.m_axisY == null || this.m_axisX == null || this.m_chart == null)
+            if (this.m_axisY == null || this.m_axisX == null || this.m_Chart == null)
             {
                 return null;
             }
@@ -2664,9 +2666,9 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 }
                 catch (System.OutOfMemoryException ex)
                 {
-                    if (this.m_chart != null)
+                    if (this.m_Chart != null)
                     {
-                        this.m_chart.ShowMessageBasedOnDebugState(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, "Internal data allocation failed.", ex.StackTrace, false, ex);
+                        this.m_Chart.ShowMessageBasedOnDebugState(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, "Internal data allocation failed.", ex.StackTrace, false, ex);
                     }
                     return null;
                 }
@@ -2803,8 +2805,8 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 		{
             if (segment != null)
             {
-                xRangeMin = segment.MinValue;
-                xRangeMax = segment.MaxValue;
+                xRangeMin = segment.oqoio;
+                xRangeMax = segment.oqoip;
             }
 
             int segmentpoints = p_getPointCount();
@@ -2907,10 +2909,10 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             m_iPointStartIndex1 = 0;
             m_iDrawIndex0 = 0;
             m_iDrawIndex1 = 0;
-            LineRenderData.DisposeAll(m_errorBarsX0);
-            LineRenderData.DisposeAll(m_errorBarsX1);
-            LineRenderData.DisposeAll(m_errorBarsY0);
-            LineRenderData.DisposeAll(m_errorBarsY1);
+            LineRenderData.Dispose(m_errorBarsX0);
+            LineRenderData.Dispose(m_errorBarsX1);
+            LineRenderData.Dispose(m_errorBarsY0);
+            LineRenderData.Dispose(m_errorBarsY1);
             m_pointCoordinates = null;
             m_pointCoordinatesSourceIndices = null;
             base.FreeDrawData(start);

@@ -377,7 +377,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                         }
                         catch (OutOfMemoryException ex)
                         {
-                            m_chart.ReportMessage(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, "Out of memory when adding points.", ex.StackTrace, false, ex);
+                            m_Chart.ReportMessage(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, "Out of memory when adding points.", ex.StackTrace, false, ex);
                         }
                     }
                     Array.Copy(m_points, newPoints, m_pointCount);
@@ -401,7 +401,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 }
 
                 sweepingPastMaximum = false;
-                if (ChartControl.IsValid(m_chart, false) && m_axisX != null)
+                if (ChartControl.IsValid(m_Chart, false) && m_axisX != null)
                 {
                     // In sweeping scroll mode with the scroll position past the axis maximum, flag
                     // 0 is left false. Flag 1 and m_bPointsChanged are set on every change.

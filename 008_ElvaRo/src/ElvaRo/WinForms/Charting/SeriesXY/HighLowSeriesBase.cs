@@ -112,6 +112,10 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         [NonSerialized]
         internal bool m_bAntialiasUsed = true;
         internal HighLowSeriesPoint[] m_points = new HighLowSeriesPoint[0];
+        /// <summary>Number of used entries in m_points.</summary>
+        [NonSerialized]
+        internal int m_iPointCount;
+        internal override int natwq { get { return m_iPointCount; } set { m_iPointCount = value; } }
 
         #endregion
 
@@ -191,7 +195,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 			if(m_fill != null)
 				m_fill.Dispose();
 			m_fill = new Fill(this);
-			ChartTools.SetupFillColor(ref m_fill.m_colorRD, ColorRD.Yellow, ref m_fill.m_colorUI);
+			ChartTools.SetupFillColor(ref m_fill.m_color, ColorRD.Yellow, ref m_fill.m_colorUI);
 		}
 
         protected virtual void CreateReversedFill() 
@@ -199,7 +203,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             if(m_fillReverse != null)
 				m_fillReverse.Dispose();
 			m_fillReverse = new Fill(this);
-			ChartTools.SetupFillColor(ref m_fillReverse.m_colorRD, ColorRD.Purple, ref m_fillReverse.m_colorUI);
+			ChartTools.SetupFillColor(ref m_fillReverse.m_color, ColorRD.Purple, ref m_fillReverse.m_colorUI);
         }
 
 		protected override void CreateLineStyle()
@@ -2359,7 +2363,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
 			if (LightningChart.IsSeriesLegendVisible(ownerLegendBox, ref legendRect, false))
 			{
-				RectangleRD clipRectOriginal = rd.xwzea();
+				RectangleRD clipRectOriginal = rd.GetClipRect();
 				rd.SetClipRect(legendRect);
 
 				PointFloat[] drawPoints = GenerateMarkerTriangle(left, top, width, height);
@@ -2372,7 +2376,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 					// 100 at the top. The weight blends the fill color with the back color.
 					// Example: height 16 with the vertex 4 px above the bottom gives 25.
 					double weight = 100f * ((yBottom - drawPoints[i].Y) / height);
-					colors[i] = m_fill.m_colorRD.ivhfx(m_fill.m_backColorRD, weight);
+					colors[i] = m_fill.m_color.ivhfx(m_fill.m_backColorRD, weight);
 				}
 				
 				// The renderer's antialias and clip states are changed for the icon and restored
@@ -2381,7 +2385,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 				rd.EnableAntiAlias(true);
 
 				DrawData fillPath = null;
-				rd.xwzhj(ref fillPath, drawPoints, colors, false); 
+				rd.MakeTriangleDrawData(ref fillPath, drawPoints, colors, false); 
 				rd.DrawWithDrawData(fillPath);
 				DrawData.Dispose(fillPath);
 
@@ -2465,7 +2469,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 					{
 						// The bitmap resource is loaded again when it is missing or when the
 						// renderer reports the handle.
-						if ((m_pointStyleLow.ResourceHandle < 0) || rd.xwzfe(m_pointStyleLow.ResourceHandle))
+						if ((m_pointStyleLow.ResourceHandle < 0) || rd.IsTextureDisposed(m_pointStyleLow.ResourceHandle))
 							m_pointStyleLow.ResourceHandle = rd.CreateTexture(m_pointStyleLow.targetBitmapFile, m_pointStyleLow.m_iBitmapAlphaLevel);
 					}
 
@@ -2540,7 +2544,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 				{
 					if (m_pointStyleHigh.m_enumShape == Shape.Bitmap)
 					{
-						if ((m_pointStyleHigh.ResourceHandle < 0) || rd.xwzfe(m_pointStyleHigh.ResourceHandle))
+						if ((m_pointStyleHigh.ResourceHandle < 0) || rd.IsTextureDisposed(m_pointStyleHigh.ResourceHandle))
 							m_pointStyleHigh.ResourceHandle = rd.CreateTexture(m_pointStyleHigh.targetBitmapFile, this.m_pointStyleHigh.m_iBitmapAlphaLevel);
 					}
 
@@ -2638,7 +2642,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
 				PointFloat[] points = GenerateMarkerTriangle(left, top, width, height);
 
-				exporter.AddItem(exporter.CreatePolygon(points, m_fill.m_colorRD, false), true);
+				exporter.AddItem(exporter.CreatePolygon(points, m_fill.m_color, false), true);
 
 				if (this.m_bLineVisibleLow && this is HighLowSeries)
 				{

@@ -14,6 +14,8 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows;
 using System;
+using OpenGLTessellatorVBOIndices = ElvaRo.RenderingEngine.DrawData;
+using OpenGLTessellatorIndexBufferBase = ElvaRo.RenderingEngine.DrawData;
 
 namespace ElvaRo.WinForms.Charting.SeriesXY
 {
@@ -127,8 +129,8 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             // remaining draw data and the indices are kept for reuse.
             if (bFreeIndices)
             {
-                OpenGLTessellatorVBOIndices.amwon(ref m_vboIndices);
-                OpenGLTessellatorVBOIndices.amwon(ref m_vboIndicesSecondary);
+                OpenGLTessellatorVBOIndices.DisposeAndNull(ref m_vboIndices);
+                OpenGLTessellatorVBOIndices.DisposeAndNull(ref m_vboIndicesSecondary);
                 if (m_indexBuffer != null)
                 {
                     m_indexBuffer.Dispose();
@@ -278,12 +280,12 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 if (viewIndex == 0)
                 {
                     // free volumetric geometry
-                    OpenGLTessellatorVBOIndices.amwon(ref m_vboIndices);
+                    OpenGLTessellatorVBOIndices.DisposeAndNull(ref m_vboIndices);
                 }
                 else
                 {
                     // free volumetric geometry
-                    OpenGLTessellatorVBOIndices.amwon(ref m_vboIndicesSecondary);
+                    OpenGLTessellatorVBOIndices.DisposeAndNull(ref m_vboIndicesSecondary);
                 }
 
                 // Grid point coordinates are not updated while pixel rendering is on, so they are
@@ -307,8 +309,8 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             // cleared in every case.
             if (disposing)
             {
-                OpenGLTessellatorVBOIndices.amwon(ref m_vboIndices);
-                OpenGLTessellatorVBOIndices.amwon(ref m_vboIndicesSecondary);
+                OpenGLTessellatorVBOIndices.DisposeAndNull(ref m_vboIndices);
+                OpenGLTessellatorVBOIndices.DisposeAndNull(ref m_vboIndicesSecondary);
             }
             m_vboIndices = null;
             m_vboIndicesSecondary = null;
@@ -1263,7 +1265,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
         #region --- Freezable implementation ---
 
-        protected override Freezable CreateInstanceCore()
+        protected Freezable CreateInstanceCore()
         {
             // Required by Freezable so WPF can create clones of this series type.
             return new IntensityGridSeries();

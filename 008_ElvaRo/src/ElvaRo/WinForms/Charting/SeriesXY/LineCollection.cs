@@ -14,6 +14,9 @@ using System.Windows.Media;
 using System.Windows.Shapes;
 using System.Windows;
 using System;
+using VariableBufferGroup = global::gtayy;
+using VariableBuffer = ElvaRo.RenderingEngine.DrawData;
+using SegmentMarkerCollection = ElvaRo.RenderingEngine.DrawData;
 
 namespace ElvaRo.WinForms.Charting.SeriesXY
 {
@@ -307,11 +310,11 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
                 // Disposes the buffers first, then nulls every field in both paths, so that a
                 // finalizer-path call leaves no references behind.
-                VariableBuffer.mttrk(ref mtztl);
-                VariableBuffer.mttrk(ref muafz);
+                VariableBuffer.DisposeAndNull(ref mtztl);
+                VariableBuffer.DisposeAndNull(ref muafz);
                 muafu.DisposeAllAndClear();
                 RenderHelper.mttkg(muafv);
-                VariableBuffer.mttrk(ref m_bsMarkerData);
+                VariableBuffer.DisposeAndNull(ref m_bsMarkerData);
                 if (muafx != null)
                 {
                     muafx.Dispose();
@@ -716,7 +719,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             // Detect if pointer is over line segments.
             foreach (VariableBufferGroup value in muafu)
             {
-                if (value.mtwti(x, y, mtqcj.m_rd))
+                if (value.jdtsp(x, y, mtqcj.m_rd))
                 {
                     return true;
                 }
@@ -940,7 +943,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             {
                 for (int i = 0; i < muafu.Count; i++)
                 {
-                    if (muafu[i].mtsnh(mtwmv.mudcy))
+                    if (muafu[i].jdtso(mtwmv.mudcy))
                     {
                         index = i;
                         break;
@@ -975,9 +978,9 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
                 if (yAxisIndex == 0)
                 {
-                    // A buffer flagged by mttro is dropped and not reused, so a new one is created
+                    // A disposed buffer is dropped and not reused, so a new one is created
                     // by mudwc.
-                    if (muafv != null && muafv.mttro)
+                    if (muafv != null && muafv.Disposed)
                     {
                         muafv = null;
                     }
@@ -999,7 +1002,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 }
                 else
                 {
-                    if (m_bsMarkerData != null && m_bsMarkerData.mttro)
+                    if (m_bsMarkerData != null && m_bsMarkerData.Disposed)
                     {
                         m_bsMarkerData = null;
                     }
@@ -1015,7 +1018,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             {
                 if (yAxisIndex == 0)
                 {
-                    if (muafv != null && muafv.mttro)
+                    if (muafv != null && muafv.Disposed)
                     {
                         muafv = null;
                     }
@@ -1035,7 +1038,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 }
                 else
                 {
-                    if (m_bsMarkerData != null && m_bsMarkerData.mttro)
+                    if (m_bsMarkerData != null && m_bsMarkerData.Disposed)
                     {
                         m_bsMarkerData = null;
                     }
@@ -1365,7 +1368,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 if (userCleared)
                 {
                     muafu.DisposeAllAndClear();
-                    VariableBuffer.mttrk(ref muafv);
+                    VariableBuffer.DisposeAndNull(ref muafv);
                 }
                 else
                 {
@@ -1388,7 +1391,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             {
                 if (userCleared)
                 {
-                    VariableBuffer.mttrk(ref m_bsMarkerData);
+                    VariableBuffer.DisposeAndNull(ref m_bsMarkerData);
                 }
                 muagb = true;
             }
@@ -1407,8 +1410,8 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
         internal override void muatd()
         {
-            VariableBuffer.mttrk(ref mtztl);
-            VariableBuffer.mttrk(ref muafz);
+            VariableBuffer.DisposeAndNull(ref mtztl);
+            VariableBuffer.DisposeAndNull(ref muafz);
             base.muatd();
         }
 

@@ -372,11 +372,11 @@ public class LiteLineSeries : BlockSeriesBase<double[,]>, ILevelTriggable, ISing
 		{
 			if (m_mouseHighlight == Highlight.Blink)
 			{
-				_ = natiy.lmtby;
+				_ = m_Chart.lmtby;
 			}
 			else
 			{
-				global::gtawl.cwndp(DefaultColors.SimpleHighlightGradient);
+				ChartExtensions.ColorToRD(DefaultColors.SimpleHighlightGradient);
 			}
 		}
 	}

@@ -25,6 +25,24 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         internal Regression m_regressionFitting = Regression.None;
         internal int m_iRegressionPolyOrder = 3;
         internal int m_iScrollModePointsKeepLevel = 5;
+        // Fields of the same class in 015_ElvaRo's copy (this copy reads them and declares none).
+        internal int m_iPointsArrayUsedSizeError;
+        internal int m_iPointsArrayUsedSizePoints;
+        internal bool m_bDataRegisterSkipNextDrawdataUpdate;
+        internal bool m_bHasPointsChangedSinceLastRegress;
+        internal double m_dLastProcessedX;
+        internal float m_fLastProcessedXCoord;
+        internal int m_iDrawDataStartIndex;
+        internal int m_iLastProcessedPointIndex;
+        internal int m_iLastRealIndexVisibleRangeStart;
+        internal int m_iLastRealIndexVisibleRangeStart_XMinIndex;
+        internal int m_iPendingFirstPointColor;
+        internal int m_iPendingStartIndex;
+        // The base class keeps the used size as m_iPointCount (and natwq); this copy names it so.
+        internal int m_iPointsArrayUsedSize { get { return m_iPointCount; } set { m_iPointCount = value; } }
+        internal int m_iRegressionOldestPoint;
+        internal int m_iVisibleRangeStartIndex;
+        internal int m_iVisibleRangeStartIndexSecond;
         [NonSerialized]
         private double[] m_aFactors;
         [NonSerialized]
@@ -651,9 +669,9 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         {
             if (m_pointsType != PointsType.Points)
             {
-                if (ChartNode.CCheck(m_chart, false))
+                if (ChartNode.CCheck(m_Chart, false))
                 {
-                    m_chart.RaiseMessage(MessageSeverity.Warning, MessageType.DataPointTypeMismatch, this,
+                    m_Chart.RaiseMessage(MessageSeverity.Warning, MessageType.DataPointTypeMismatch, this,
                         "Try assigning the type PointsType.Points before adding data points.",
                         "", false, null);
                 }
@@ -692,9 +710,9 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                         }
                         catch (OutOfMemoryException ex)
                         {
-                            if (ChartNode.CCheck(m_chart, false))
+                            if (ChartNode.CCheck(m_Chart, false))
                             {
-                                m_chart.RaiseMessage(
+                                m_Chart.RaiseMessage(
                                     MessageSeverity.RecoverableError,
                                     MessageType.MemoryAllocationError, this, "",
                                     ex.StackTrace, false, ex);
@@ -719,7 +737,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 }
             }
             bool bVisibilityWorkaround = false;
-            if (ChartNode.CCheck(m_chart, false)
+            if (ChartNode.CCheck(m_Chart, false)
                 && m_axisX != null)
             {
                 bVisibilityWorkaround = m_axisX.m_enumScrollMode == XAxisScrollMode.Sweeping
@@ -732,7 +750,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             m_aHasPointsChangedSinceLastDrawdataUpdate[1] = true;
             m_bHasPointsChangedSinceLastRegress = true;
             m_bRegressionDataMustBeCalculated = true;
-            if (ChartNode.CCheck(m_chart, false) && m_chart.m_enumStatAutoCalcLevel == StatisticsAutoCalculationLevel.Off)
+            if (ChartNode.CCheck(m_Chart, false) && m_Chart.m_enumStatAutoCalcLevel == StatisticsAutoCalculationLevel.Off)
             {
                 // This applies only when statistics auto calculation is off. An append that does
                 // not invalidate the chart skips the next draw-data update, so many silent appends
@@ -756,9 +774,9 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         {
             if (m_pointsType != PointsType.ErrorPoints)
             {
-                if (ChartNode.CCheck(m_chart, false))
+                if (ChartNode.CCheck(m_Chart, false))
                 {
-                    m_chart.RaiseMessage(MessageSeverity.Warning, MessageType.DataPointTypeMismatch, this,
+                    m_Chart.RaiseMessage(MessageSeverity.Warning, MessageType.DataPointTypeMismatch, this,
                         "Try assigning the type PointsType.ErrorPoints before adding data points.",
                         "", false, null);
                 }
@@ -790,9 +808,9 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                         }
                         catch (OutOfMemoryException ex)
                         {
-                            if (ChartNode.CCheck(m_chart, false))
+                            if (ChartNode.CCheck(m_Chart, false))
                             {
-                                m_chart.RaiseMessage(
+                                m_Chart.RaiseMessage(
                                     MessageSeverity.RecoverableError,
                                     MessageType.MemoryAllocationError, this, "",
                                     ex.StackTrace, false, ex);
@@ -814,7 +832,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 }
             }
             bool bVisibilityWorkaround = false;
-            if (ChartNode.CCheck(m_chart, false)
+            if (ChartNode.CCheck(m_Chart, false)
                 && m_axisX != null)
             {
                 bVisibilityWorkaround = m_axisX.m_enumScrollMode == XAxisScrollMode.Sweeping
@@ -824,7 +842,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             m_aHasPointsChangedSinceLastDrawdataUpdate[1] = true;
             m_bHasPointsChangedSinceLastRegress = true;
             m_bRegressionDataMustBeCalculated = true;
-            if (ChartNode.CCheck(m_chart, false) && m_chart.m_enumStatAutoCalcLevel == StatisticsAutoCalculationLevel.Off)
+            if (ChartNode.CCheck(m_Chart, false) && m_Chart.m_enumStatAutoCalcLevel == StatisticsAutoCalculationLevel.Off)
             {
                 m_bDataRegisterSkipNextDrawdataUpdate = !invalidateChart;
             }
@@ -846,9 +864,9 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         {
             if (m_pointsType != PointsType.Points)
             {
-                if (ChartNode.CCheck(m_chart, false))
+                if (ChartNode.CCheck(m_Chart, false))
                 {
-                    m_chart.RaiseMessage(MessageSeverity.Warning, MessageType.DataPointTypeMismatch, this,
+                    m_Chart.RaiseMessage(MessageSeverity.Warning, MessageType.DataPointTypeMismatch, this,
                         "To use this method, try changing PointsType to PointsType.Points.",
                         "", false, null);
                 }
@@ -879,9 +897,9 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 }
                 catch (OutOfMemoryException ex)
                 {
-                    if (ChartNode.CCheck(m_chart, false))
+                    if (ChartNode.CCheck(m_Chart, false))
                     {
-                        m_chart.RaiseMessage(
+                        m_Chart.RaiseMessage(
                             MessageSeverity.RecoverableError,
                             MessageType.MemoryAllocationError, this, "",
                             ex.StackTrace, false, ex);
@@ -1041,9 +1059,9 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                         }
                         catch (OutOfMemoryException ex)
                         {
-                            if (ChartNode.CCheck(m_chart, false))
+                            if (ChartNode.CCheck(m_Chart, false))
                             {
-                                m_chart.RaiseMessage(
+                                m_Chart.RaiseMessage(
                                     MessageSeverity.RecoverableError,
                                     MessageType.MemoryAllocationError, this, "",
                                     ex.StackTrace, false, ex);
@@ -1083,9 +1101,9 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                         }
                         catch (OutOfMemoryException ex)
                         {
-                            if (ChartNode.CCheck(m_chart, false))
+                            if (ChartNode.CCheck(m_Chart, false))
                             {
-                                m_chart.RaiseMessage(
+                                m_Chart.RaiseMessage(
                                    MessageSeverity.RecoverableError,
                                    MessageType.MemoryAllocationError, this, "",
                                    ex.StackTrace, false, ex);
@@ -1196,11 +1214,11 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             {
                 if (bReversed)
                 {
-                    m_chart.m_rd.TrimGeometryReversed(geometries[i], fCoord);
+                    m_Chart.m_rd.TrimGeometryReversed(geometries[i], fCoord);
                 }
                 else
                 {
-                    m_chart.m_rd.TrimGeometry(geometries[i], fCoord);
+                    m_Chart.m_rd.TrimGeometry(geometries[i], fCoord);
                 }
             }
         }
@@ -1586,7 +1604,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             for (int i = 0; i < geometries.Count; i++)
             {
                 RenderPrimitive geometry = geometries[i];
-                if (m_chart.m_rd.GetOldestAndNewestYPixel(geometry, out fY))
+                if (m_Chart.m_rd.GetOldestAndNewestYPixel(geometry, out fY))
                 {
                     if (bNotReversed && fY < fMin)
                     {
@@ -1620,7 +1638,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             {
                 return false;
             }
-            if (m_chart == null)
+            if (m_Chart == null)
             {
                 return false;
             }
@@ -2408,7 +2426,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             int marginRight, int callId, double drawFromX, int pointsBefore, double xOffset, out int[] pointColors)
         {
             pointColors = new int[0];
-            if (m_axisY == null || m_axisX == null || m_chart == null)
+            if (m_axisY == null || m_axisX == null || m_Chart == null)
             {
                 return null;
             }
@@ -2862,7 +2880,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         internal virtual SeriesErrorPoint[] GetErrorDrawData(double beginView, double endView, int totalWidth, int marginLeft,
             int marginRight, int callId, double drawFromX, int pointsBefore)
         {
-            if (m_axisY == null || m_axisX == null || m_chart == null)
+            if (m_axisY == null || m_axisX == null || m_Chart == null)
             {
                 return null;
             }

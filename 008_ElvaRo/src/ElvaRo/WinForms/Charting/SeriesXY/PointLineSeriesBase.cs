@@ -12,6 +12,8 @@ using ElvaRo.WinForms.Charting.Titles;
 using ElvaRo.WinForms.Charting.Views;
 using ElvaRo.WinForms.Charting.Views.ViewXY;
 using SharpDX;
+using SegmentArea = global::Lcal;
+using SpatialIndex = global::gtayy;
 
 namespace ElvaRo.WinForms.Charting.SeriesXY
 {
@@ -71,6 +73,53 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 		[NonSerialized] internal PointFloat m_lastPoint;
 		[NonSerialized] internal int m_iPreviousPointCount;
 		[NonSerialized] internal int m_iPointCount;
+		internal override int natwq { get { return m_iPointCount; } set { m_iPointCount = value; } }
+
+		// The chart's drawing state on the series (LightningChart.15/.17, LanneRen.19/.30/.38), declared
+		// nowhere. Pass 0 is the axis's main page, pass 1 the sweeping page.
+		/// <summary>Line geometry per X-axis area (pass 0), and of pass 1.</summary>
+		[NonSerialized] internal List<gtayy> nauiq = new List<gtayy>();
+		[NonSerialized] internal List<DrawData> nauir = new List<DrawData>();
+		/// <summary>Line and point geometry being built, handed to the engine by reference.</summary>
+		[NonSerialized] internal DrawData nauis;
+		[NonSerialized] internal DrawData nauit;
+		/// <summary>Point geometry per X-axis area (pass 0), and of pass 1.</summary>
+		[NonSerialized] internal List<gtayy> nauiu = new List<gtayy>();
+		[NonSerialized] internal List<DrawData> nauiv = new List<DrawData>();
+		/// <summary>Vertex buffer of the first line block for the sweeping gap, and its vertex size.</summary>
+		[NonSerialized] internal object naujd;
+		[NonSerialized] internal int naugr;
+		/// <summary>Index, X and pixel X up to which the line was built.</summary>
+		[NonSerialized] internal int nauci = -1;
+		[NonSerialized] internal double nauiy = double.MinValue;
+		[NonSerialized] internal float naucq;
+		/// <summary>Index and X up to which the points were built.</summary>
+		[NonSerialized] internal int nauii = -1;
+		[NonSerialized] internal double nauif = double.MinValue;
+		/// <summary>Axis maximum that the line and the points were last built for.</summary>
+		[NonSerialized] internal double nauig = double.MinValue;
+		[NonSerialized] internal double nauih = double.MinValue;
+		/// <summary>Pixel X of the last built line end and point.</summary>
+		[NonSerialized] internal float nauix;
+		[NonSerialized] internal float nauiz;
+		/// <summary>Data gap indices and segment starts of the last built line.</summary>
+		[NonSerialized] internal int[] naujl;
+		[NonSerialized] internal int[] naujm;
+		/// <summary>One-shot request to shift and rebuild; pending invalidations of the line and the points.</summary>
+		[NonSerialized] internal bool naucp;
+		[NonSerialized] internal bool nativ;
+		[NonSerialized] internal bool natjp;
+		/// <summary>Rounding remainder of the scroll shifts.</summary>
+		[NonSerialized] internal float nauja;
+		// The chart names these fields of the series so.
+		internal bool[] nauji { get { return m_abPointsHitMap; } set { m_abPointsHitMap = value; } }
+		internal int naujj { get { return m_iPointsHitMapWidth; } set { m_iPointsHitMapWidth = value; } }
+		internal PointFloat naujc { get { return m_pointsBitmapOrigin; } set { m_pointsBitmapOrigin = value; } }
+		internal int nauik { get { return m_iEventMarkerCount; } set { m_iEventMarkerCount = value; } }
+		internal float nauil { get { return m_fCoordXMin; } }
+		internal float nauim { get { return m_fCoordXMax; } }
+		internal float nauin { get { return m_fCoordYMin; } }
+		internal float nauio { get { return m_fCoordYMax; } }
 		[NonSerialized] internal int m_iRenderStartIndex;
 		[NonSerialized] internal int m_iRenderEndIndex;
 		[NonSerialized] internal int m_iDrawnStartIndex;
@@ -248,13 +297,13 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 				if (m_lineStyle != null)
 					m_lineStyle.Dispose();
 
-				if (m_pointsTexture != null && RenderHelper.IsChartAlive(m_chart, false) && m_chart.m_rd != null)
-					m_chart.m_rd.FreeResource(ref m_pointsTexture);
+				if (m_pointsTexture != null && RenderHelper.IsChartAlive(m_Chart, false) && m_Chart.m_rd != null)
+					m_Chart.m_rd.FreeResource(ref m_pointsTexture);
 
 				if (m_pointStyle != null)
 					m_pointStyle.Dispose();
 
-				RenderHelper.FreeBitmap(m_chart, ref m_iPointsResourceId);
+				RenderHelper.FreeBitmap(m_Chart, ref m_iPointsResourceId);
 
 				if (m_title != null)
 					m_title.Dispose();
@@ -720,8 +769,8 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
 			if (m_pointsTexture != null)
 			{
-				if (RenderHelper.IsChartAlive(m_chart, false) && m_chart.m_rd != null)
-					m_chart.m_rd.FreeResource(ref m_pointsTexture);
+				if (RenderHelper.IsChartAlive(m_Chart, false) && m_Chart.m_rd != null)
+					m_Chart.m_rd.FreeResource(ref m_pointsTexture);
 				m_pointsTexture = null;
 			}
 
@@ -732,7 +781,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 				m_listSweepColumnGroups.Clear();
 
 			if (0 <= m_iPointsResourceId)
-				RenderHelper.FreeBitmap(m_chart, ref m_iPointsResourceId);
+				RenderHelper.FreeBitmap(m_Chart, ref m_iPointsResourceId);
 
 			m_fAccumulatedShift = 0;
 
@@ -764,6 +813,12 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 		/// <summary>
 		/// Overload for callers that do not need the per-point data indices.
 		/// </summary>
+		/// <summary>The chart's name for CreateContinuousSeriesRenderData.</summary>
+		internal List<PointFloat[]> uqrxm(double dTranformationSegment_X_Begin, double dTranformationSegment_Y_Begin, int nTranformationSegment_width, int nTranformationSegment_height, int nLinePointLeft, int nLinePointTop, double dVisiblePointCoord_YBegin, int nVisiblePointBeginCoordX, double dVisiblePointBeginEndX, bool bPointsPresent, out List<int[]> listIndexesPerFillPath_Line, out List<int[]> listIndexesPerFillPath_Points, bool bReturnRenderPoints = true)
+		{
+			return CreateContinuousSeriesRenderData(dTranformationSegment_X_Begin, dTranformationSegment_Y_Begin, nTranformationSegment_width, nTranformationSegment_height, nLinePointLeft, nLinePointTop, dVisiblePointCoord_YBegin, nVisiblePointBeginCoordX, dVisiblePointBeginEndX, bPointsPresent, out listIndexesPerFillPath_Line, out listIndexesPerFillPath_Points, bReturnRenderPoints);
+		}
+
 		internal virtual List<PointFloat[]> CreateContinuousSeriesRenderData(double dTranformationSegment_X_Begin, double dTranformationSegment_Y_Begin, int nTranformationSegment_width, int nTranformationSegment_height, int nLinePointLeft, int nLinePointTop, double dVisiblePointCoord_YBegin, int nVisiblePointBeginCoordX, double dVisiblePointBeginEndX, bool bPointsPresent, out List<int[]> listIndexesPerFillPath_Line, out List<int[]> listIndexesPerFillPath_Points, bool bReturnRenderPoints = true)
 		{
 			int[] apPointIndeces;
@@ -852,7 +907,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 			dNearestY = 0;
 			int iPointCount = m_iPointCount;
 
-			if (m_xAxis == null || m_yAxis == null || m_chart == null || m_chart.m_viewXY == null)
+			if (m_xAxis == null || m_yAxis == null || m_Chart == null || m_Chart.m_viewXY == null)
 				return false;
 
 			bool bStandardPoints = pointsType == PointsType.Points;
@@ -863,7 +918,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 			if (m_xAxis.m_scaleType == ScaleType.Linear && m_yAxis.m_scaleType == ScaleType.Linear)
 			{
 				double dMinSqDist = double.MaxValue;
-				double dXFactor = (m_chart.m_iWidth - m_chart.m_viewXY.m_margins.Left - m_chart.m_viewXY.m_margins.Right) / (m_xAxis.m_dMaximum - m_xAxis.m_dMinimum);
+				double dXFactor = (m_Chart.m_iWidth - m_Chart.m_viewXY.m_margins.Left - m_Chart.m_viewXY.m_margins.Right) / (m_xAxis.m_dMaximum - m_xAxis.m_dMinimum);
 				float fGraphTop, fGraphHeight;
 				m_yAxis.GetGraphSegmentTopAndHeight(out fGraphTop, out fGraphHeight);
 				double dYFactor = fGraphHeight / (m_yAxis.m_dMaximum - m_yAxis.m_dMinimum);
@@ -945,7 +1000,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 		/// </summary>
 		public override bool IsPositionOver(int x, int y, bool useDIP = false)
 		{
-			if (m_chart == null || m_chart.m_rd == null)
+			if (m_Chart == null || m_Chart.m_rd == null)
 				return false;
 
 			if (useDIP)
@@ -958,13 +1013,13 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 			{
 				for (int i = 0; i < m_listLineSpatialIndexes.Count; i++)
 				{
-					if (m_listLineSpatialIndexes[i].HitTest(x, y, m_chart.m_rd))
+					if (m_listLineSpatialIndexes[i].jdtsp(x, y, m_Chart.m_rd))
 						return true;
 				}
 
 				for (int i = 0; i < m_listLineHitGeometries.Count; i++)
 				{
-					if (m_chart.m_rd.HitTest(m_listLineHitGeometries[i], x, y))
+					if (m_Chart.m_rd.HitTest(m_listLineHitGeometries[i], x, y))
 						return true;
 				}
 			}
@@ -992,13 +1047,13 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 				{
 					for (int i = 0; i < m_listPointSpatialIndexes.Count; i++)
 					{
-						if (m_listPointSpatialIndexes[i].HitTest(x, y, m_chart.m_rd))
+						if (m_listPointSpatialIndexes[i].jdtsp(x, y, m_Chart.m_rd))
 							return true;
 					}
 
 					for (int i = 0; i < m_listPointHitGeometries.Count; i++)
 					{
-						if (m_chart.m_rd.HitTest(m_listPointHitGeometries[i], x, y))
+						if (m_Chart.m_rd.HitTest(m_listPointHitGeometries[i], x, y))
 							return true;
 					}
 				}
@@ -1052,7 +1107,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 				int[] _colors = new int[aPoints.Length];
 				float fDpiXFactor = 1;
 				float fDpiYFactor = 1;
-				if (this.m_chart != null)
+				if (this.m_Chart != null)
 				{
 					fDpiXFactor = DpiHelper.DpiXFactor;
 					fDpiYFactor = DpiHelper.DpiYFactor;
@@ -1355,7 +1410,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 			{
 				for (int i = 0; i < m_listLineSpatialIndexes.Count; i++)
 				{
-					if (m_listLineSpatialIndexes[i].IsFor(m_xAxis.m_scaleStateKey))
+					if (m_listLineSpatialIndexes[i].jdtso(m_xAxis.m_scaleStateKey))
 					{
 						bIndex = i;
 						break;
@@ -1366,7 +1421,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 			{
 				for (int i = 0; i < m_listPointSpatialIndexes.Count; i++)
 				{
-					if (m_listPointSpatialIndexes[i].IsFor(m_xAxis.m_scaleStateKey))
+					if (m_listPointSpatialIndexes[i].jdtso(m_xAxis.m_scaleStateKey))
 					{
 						bIndex = i;
 						break;

@@ -323,13 +323,13 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 			CreateBorder();
 			CreateTitle();
 			nauck.StatDataValid = false;
-			SetSimpleHighlightColor(global::gtawl.cwndq(naudu));
+			SetSimpleHighlightColor(ChartExtensions.ToColor(naudu));
 		}
 
 		private void SetSimpleHighlightColor(Color value)
 		{
 			m_colorSimpleHighlightUI = value;
-			naudu = global::gtawl.cwndp(m_colorSimpleHighlightUI);
+			naudu = ChartExtensions.ColorToRD(m_colorSimpleHighlightUI);
 		}
 
 		/// <summary>
@@ -401,7 +401,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 				m_lineStyle.Dispose();
 			}
 			m_lineStyle = new LineStyle(this);
-			ChartTools.whyok(ref m_lineStyle.natja, ColorRD.Black, ref m_lineStyle.m_colorUI);
+			ChartTools.AssignColor(ref m_lineStyle.natja, ColorRD.Black, ref m_lineStyle.m_colorUI);
 			m_lineStyle.m_dWidth = 2.0;
 			m_lineStyle.m_enumAntiAliasing = LineAntialias.Normal;
 		}
@@ -522,7 +522,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 			RectangleRD graphMarginsRectF)
 		{
 			// Nothing is drawn without both axes, a view, at least one point, or visibility.
-			if (natkq == null || natkp == null || natiy.m_viewXY == null || natwq < 1 || !m_bVisible || natiy == null) { return; }
+			if (natkq == null || natkp == null || m_Chart.m_viewXY == null || natwq < 1 || !m_bVisible || m_Chart == null) { return; }
 			double StackYMin = natkq.m_dMinimum, StackYMax = natkq.m_dMaximum;
 
 			lock (naukh)
@@ -580,7 +580,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 				}
 				else { points = m_aPoints; }
 
-				natiy.m_viewXY.nihqs(nPanelIndex, points, 
+				m_Chart.m_viewXY.nihqs(nPanelIndex, points, 
 					nGraphLeftPx, nGraphTopPx, dVisibleCrossingMinX, dVisibleCrossingMaxX, 
 					natkp, natkq, ref naukc);
 
@@ -598,15 +598,15 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 					{
 						// change color on highlight
 						if (m_mouseHighlight == Highlight.Simple)
-						{ borderARGB = m_lineStyle.natja.ivhfx(global::gtawl.cwndp(DefaultColors.SimpleHighlightGradient), 50.0).ToArgb(); }
+						{ borderARGB = m_lineStyle.natja.CalculateGradient(ChartExtensions.ColorToRD(DefaultColors.SimpleHighlightGradient), 50.0).ToArgb(); }
 						else
-						{ natiy.lmtcq++; borderARGB = m_lineStyle.natja.ivhfx(natiy.lmtby, 50.0).ToArgb(); }
+						{ m_Chart.lmtcq++; borderARGB = m_lineStyle.natja.CalculateGradient(m_Chart.lmtby, 50.0).ToArgb(); }
 					}
 					if (nPanelIndex == 0)
 					{
-						global::ElvaRo.RenderingEngine.DrawData borderLine = natiy.m_rd.MakeLineDrawData(naukc, false,
+						global::ElvaRo.RenderingEngine.DrawData borderLine = m_Chart.m_rd.MakeLineDrawData(naukc, false,
 							(float)m_lineStyle.m_dWidth,
-							global::gtawl.cwndv(m_lineStyle.m_enumPattern),
+							ChartExtensions.ToLineDash(m_lineStyle.m_enumPattern),
 							m_lineStyle.m_iPatternScale,
 							(LineAntialias)m_lineStyle.m_enumAntiAliasing,
 							borderARGB,
@@ -618,7 +618,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 						
 						// A second one-pixel solid copy of the border is kept next to the styled
 						// one in its own list.
-						borderLine = natiy.m_rd.MakeLineDrawData(naukc, false,
+						borderLine = m_Chart.m_rd.MakeLineDrawData(naukc, false,
 							1f,
 							LinePattern.Solid,
 							m_lineStyle.m_iPatternScale,
@@ -631,13 +631,13 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 					}
 					else
 					{
-						nauju = natiy.m_rd.MakeLineDrawData(naukc, false,
+						nauju = m_Chart.m_rd.MakeLineDrawData(naukc, false,
 							(float)m_lineStyle.m_dWidth,
-							global::gtawl.cwndv(m_lineStyle.m_enumPattern),
+							ChartExtensions.ToLineDash(m_lineStyle.m_enumPattern),
 							m_lineStyle.m_iPatternScale,
 							(LineAntialias)m_lineStyle.m_enumAntiAliasing, borderARGB, m_lineStyle.natjn, true, false, false);
 
-						naujw = natiy.m_rd.MakeLineDrawData(naukc, false,
+						naujw = m_Chart.m_rd.MakeLineDrawData(naukc, false,
 							1f,
 							LinePattern.Solid,
 							m_lineStyle.m_iPatternScale,
@@ -652,7 +652,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 				PointDouble2D[] polyPointsDbl = new PointDouble2D[]{ new PointDouble2D(XMin, YMin),
 					new PointDouble2D(XMax, YMax)};
 				PointFloat[] polyPointsF = null;
-				natiy.m_viewXY.nihqs(nPanelIndex, polyPointsDbl,
+				m_Chart.m_viewXY.nihqs(nPanelIndex, polyPointsDbl,
 					nGraphLeftPx, nGraphTopPx, dVisibleCrossingMinX, dVisibleCrossingMaxX, natkp, natkq, ref polyPointsF);
 
 				if (nPanelIndex == 0)
@@ -671,7 +671,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 				}
 
 				//---
-				natiy.m_viewXY.nihqs(nPanelIndex, m_aPoints,
+				m_Chart.m_viewXY.nihqs(nPanelIndex, m_aPoints,
 					nGraphLeftPx, nGraphTopPx, dVisibleCrossingMinX, dVisibleCrossingMaxX,
 					natkp, natkq, ref naukb);
 				// Duplicates are removed before triangulation because a zero-length edge turns the
@@ -699,13 +699,13 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 						DrawData tempJ = null;
 						// Triangle winding is flipped when exactly one axis is reversed, which is
 						// why the XOR is used.
-						natiy.m_rd.xwzhj(ref tempJ, naukb, ColorRD.White, (natkq.m_bReversed ^ natkp.m_bReversed));
+						m_Chart.m_rd.MakeTriangleDrawData(ref tempJ, naukb, ColorRD.White, (natkq.m_bReversed ^ natkp.m_bReversed));
 						naujr[idrc].jdtsm(tempJ);
 						return;
 					}
 					else
 					{
-						natiy.m_rd.xwzhj(ref naujs, naukb, ColorRD.White, (natkq.m_bReversed ^ natkp.m_bReversed));
+						m_Chart.m_rd.MakeTriangleDrawData(ref naujs, naukb, ColorRD.White, (natkq.m_bReversed ^ natkp.m_bReversed));
 						return;
 					}
 				}
@@ -849,7 +849,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 		internal void oswrt()
 		{
 			if (0 <= m_fill.m_bitmapFill.natip)
-			{ global::gtawl.cwnas(natiy, ref m_fill.m_bitmapFill.natip); }
+			{ ChartExtensions.ReleaseRendererObject(m_Chart, ref m_fill.m_bitmapFill.natip); }
 		}
 
 		#endregion
@@ -925,7 +925,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 		/// <returns>Whether point is over element.</returns>
 		public override bool IsPositionOver(int x, int y, bool useDIP = false)
 		{
-			if (natiy == null || natiy.m_rd == null) { return false; }
+			if (m_Chart == null || m_Chart.m_rd == null) { return false; }
 			if (useDIP)
 			{
 				UserInteractiveObject.brtpk(ref x, ref y);
@@ -967,24 +967,24 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
 			foreach (gtayy bbt in naujr)
 			{
-				if (bbt.jdtsp(x, y, natiy.m_rd))
+				if (bbt.jdtsp(x, y, m_Chart.m_rd))
 				{
 					return true;
 				}
 			}
 
-			if (natiy.m_rd.xwzfa(naujs, x, y))
+			if (m_Chart.m_rd.IsMouseOverDrawData(naujs, x, y))
 			{
 				return true;
 			}
 			foreach (gtayy bbt in naujt)
 			{
-				if (bbt.jdtsp(x, y, natiy.m_rd))
+				if (bbt.jdtsp(x, y, m_Chart.m_rd))
 				{
 					return true;
 				}
 			}
-			if (natiy.m_rd.xwzfa(nauju, x, y))
+			if (m_Chart.m_rd.IsMouseOverDrawData(nauju, x, y))
 			{
 				return true;
 			}
@@ -1487,7 +1487,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
 		internal override ColorRD GetSeriesColor()
 		{
-			return m_fill.natja;
+			return m_fill.m_color;
 		}
 		#endregion
 
@@ -1697,7 +1697,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 			RectangleRD rcArea = new RectangleRD(x, topH, w + 2, h + 2);
 			if (LightningChart.ibiqq(lbbParent, ref rcArea, false))
 			{
-				RectangleRD pb = rd.xwzea();
+				RectangleRD pb = rd.GetClipRect();
 				rd.SetClipRect(rcArea);
 
 				// render filling
@@ -1710,14 +1710,14 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 					// The gradient percentage grows with height above the lower base line: a
 					// corner at zeroLine gives 0 and one a full h higher gives 100.
 					double fGrossPercentDown = 100f * ((zeroLine - pts[i].Y) / h);
-					c[i] = this.m_fill.natja.ivhfx(this.m_fill.natjg, fGrossPercentDown);
+					c[i] = this.m_fill.m_color.CalculateGradient(this.m_fill.m_colorGradient, fGrossPercentDown);
 				}
 
 				// fill
 				bool zprv2 = rd.qodet();
 				rd.EnableAntiAlias(true);
 				global::ElvaRo.RenderingEngine.DrawData bb = null;
-				rd.xwzhj(ref bb, pts, c, false);
+				rd.MakeTriangleDrawData(ref bb, pts, c, false);
 				rd.DrawWithDrawData(bb);
 				global::ElvaRo.RenderingEngine.DrawData.Dispose(bb);
 
@@ -1737,7 +1737,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 						{ m_lineStyle.m_dWidth = 2.0; }
 						nauhk = rd.MakeLineDrawData(GetLegendBorderPoints(x, y, w, h), false,
 							(float)m_lineStyle.m_dWidth,
-							global::gtawl.cwndv(m_lineStyle.m_enumPattern),
+							ChartExtensions.ToLineDash(m_lineStyle.m_enumPattern),
 							m_lineStyle.m_iPatternScale,
 							(LineAntialias)m_lineStyle.m_enumAntiAliasing,
 							m_lineStyle.natja.ToArgb(),
@@ -1772,7 +1772,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 				PointFloat[] pts = GetLegendFillTriangles(x, y, w, h);
 
 				// fill
-				ece.dyckj(ece.dyclm(pts, m_fill.natja, false), true);
+				ece.dyckj(ece.dyclm(pts, m_fill.m_color, false), true);
 
 				if (m_bBorderVisible)
 				{

@@ -52,6 +52,17 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         [NonSerialized]
         internal AxisX xAxis;
 
+        // The series, the chart and the cursors read the assigned axes under other names too
+        // (natkp/m_axisX/axisXRef/m_xAxis and natkq/m_axisY/axisYRef/m_yAxis): they are these two.
+        internal AxisX natkp { get { return xAxis; } set { xAxis = value; } }
+        internal AxisX m_axisX { get { return xAxis; } set { xAxis = value; } }
+        internal AxisX axisXRef { get { return xAxis; } set { xAxis = value; } }
+        internal AxisX m_xAxis { get { return xAxis; } set { xAxis = value; } }
+        internal AxisY natkq { get { return yAxis; } set { yAxis = value; } }
+        internal AxisY m_axisY { get { return yAxis; } set { yAxis = value; } }
+        internal AxisY axisYRef { get { return yAxis; } set { yAxis = value; } }
+        internal AxisY m_yAxis { get { return yAxis; } set { yAxis = value; } }
+
         /// <summary>
         /// AxisY Index to assign view's y-axes to series.
         /// </summary>
@@ -112,6 +123,40 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         /// Index of series in ZOrder. Larger the value, the higher the z-order. -1 = automatic.
         /// </summary>
         internal int m_iZIndex = -1;
+
+        // The views and the chart read the z-index as m_zIndex and m_iZOrder, and the legend box
+        // order as m_nZValueLegendBoxOrder.
+        internal int m_zIndex { get { return m_iZIndex; } set { m_iZIndex = value; } }
+        internal int m_iZOrder { get { return m_iZIndex; } set { m_iZIndex = value; } }
+        internal int m_nZValueLegendBoxOrder { get { return m_iLegendBoxOrderIndex; } set { m_iLegendBoxOrderIndex = value; } }
+
+        /// <summary>
+        /// Set when a BeforeRendering handler cancelled the series' drawing in this frame
+        /// (the chart resets it and passes it to opjyy).
+        /// </summary>
+        [NonSerialized]
+        internal bool nauip;
+
+        /// <summary>
+        /// True when the series' draw data was last built in its highlighted look.
+        /// </summary>
+        [NonSerialized]
+        internal bool natjj;
+
+        /// <summary>
+        /// Clip areas that the chart applies while drawing the series; null when none.
+        /// </summary>
+        [NonSerialized]
+        internal List<ClipArea> naukf;
+
+        [NonSerialized]
+        private int m_iDataCount;
+
+        /// <summary>
+        /// Number of data points, as the chart and the block, polygon and line series read it;
+        /// series that keep their own count return that.
+        /// </summary>
+        internal virtual int natwq { get { return m_iDataCount; } set { m_iDataCount = value; } }
 
         /// <summary>
         /// Index used if no pairings between mouse event coordinates and point coordinates are found.
@@ -1338,7 +1383,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         /// <param name="base_proto">GChart core.</param>
         /// <param name="SuppressVisualCursorHandling"></param>
         /// <param name="SuppressCursorReset"></param>
-        internal override bool ProcessUserDeviceEvent(UserInteractiveDeviceEventArgs evt, UserInteractiveDeviceEventType type, IGChart base_proto, bool SuppressVisualCursorHandling, bool SuppressCursorReset, bool SuppressSelecting)
+        internal override bool ProcessUserInteraction(UserInteractiveDeviceEventArgs evt, UserInteractiveDeviceEventType type, gtaws base_proto, bool SuppressVisualCursorHandling, bool SuppressCursorReset, bool SuppressSelecting)
         {
             // Hidden or non-interactive series ignore device events. Turning interaction off also
             // resets the state, so no drag is left hanging.
@@ -1351,7 +1396,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 return false;
             }
 
-            bool triggered = base.ProcessUserDeviceEvent(evt, type, base_proto, SuppressVisualCursorHandling, SuppressCursorReset, SuppressSelecting);
+            bool triggered = base.ProcessUserInteraction(evt, type, base_proto, SuppressVisualCursorHandling, SuppressCursorReset, SuppressSelecting);
 
             // A press becomes a drag only after the pointer has moved more than 5 pixels in
             // Manhattan distance from the press point, and only if dragging is enabled.
@@ -1504,6 +1549,18 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         /// Can be used to abort rendering of series.
         /// </summary>
         /// <param name="cancel">Values returns after communication.</param>
+        /// <summary>The chart's name for SignalSeriesRendering.</summary>
+        internal void opjyy(ref bool cancel)
+        {
+            SignalSeriesRendering(ref cancel);
+        }
+
+        /// <summary>The chart's name for ChartOwnerAndValidXAndYAxes.</summary>
+        internal bool opjyo(ViewBase ownerViewBaseTarget)
+        {
+            return ChartOwnerAndValidXAndYAxes(ownerViewBaseTarget);
+        }
+
         internal void SignalSeriesRendering(ref bool cancel)
         {
             // cancel is always overwritten, so a true value passed in by the caller is discarded

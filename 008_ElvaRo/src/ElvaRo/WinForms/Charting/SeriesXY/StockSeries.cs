@@ -1,7 +1,7 @@
 // StockSeries: declared nowhere in the repository. Written from its callers (008's ViewXY, ZoomBar and
 // the stock drawing in LightningChart.18/.19, LanneRen.30/.31; 014's TradingChart, SecondarySymbol,
 // the Fibonacci tools and DataCursor), on the pattern of PolygonSeries, with only the members they use.
-// The drawing state that the engine keeps on the series (naukx.., evlxa..) is not written yet.
+// The drawing state that the engine keeps on the series (naukx.., evlxa..) is in StockSeries.Rendering.cs.
 using System;
 using System.ComponentModel;
 using System.Drawing;
@@ -15,7 +15,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 	/// </summary>
 	[Serializable]
 	[Description("Stock series. Open, high, low and close values as candle sticks or bars.")]
-	public class StockSeries : SeriesBaseXY
+	public partial class StockSeries : SeriesBaseXY
 	{
 		#region fields
 
@@ -152,13 +152,13 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 				m_fillUp.Dispose();
 			}
 			m_fillUp = new Fill(this);
-			ChartTools.whyok(ref m_fillUp.m_color, ColorRD.White, ref m_fillUp.m_colorUI);
+			ChartTools.AssignColor(ref m_fillUp.m_color, ColorRD.White, ref m_fillUp.m_colorUI);
 			if (m_fillDown != null)
 			{
 				m_fillDown.Dispose();
 			}
 			m_fillDown = new Fill(this);
-			ChartTools.whyok(ref m_fillDown.m_color, ColorRD.Black, ref m_fillDown.m_colorUI);
+			ChartTools.AssignColor(ref m_fillDown.m_color, ColorRD.Black, ref m_fillDown.m_colorUI);
 			if (m_border != null)
 			{
 				m_border.Dispose();
@@ -283,7 +283,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 			set
 			{
 				m_colorStickUpUI = value;
-				m_colorStickUp = global::gtawl.cwndp(m_colorStickUpUI);
+				m_colorStickUp = ChartExtensions.ColorToRD(m_colorStickUpUI);
 				ExecPropertyChanged(this, this, 0x20, "");
 			}
 		}
@@ -298,7 +298,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 			set
 			{
 				m_colorStickDownUI = value;
-				m_colorStickDown = global::gtawl.cwndp(m_colorStickDownUI);
+				m_colorStickDown = ChartExtensions.ColorToRD(m_colorStickDownUI);
 				ExecPropertyChanged(this, this, 0x20, "");
 			}
 		}

@@ -31,7 +31,7 @@ namespace ElvaRo.WinForms.Charting.Titles
         /// </summary>
         private void Initialize()
         {
-            ChartTools.whyok(ref natja, ColorRD.White, ref m_colorUI);
+            ChartTools.AssignColor(ref natja, ColorRD.White, ref m_colorUI);
             m_dAngle = 90.0;
             CreateOffset();
         }
@@ -69,7 +69,7 @@ namespace ElvaRo.WinForms.Charting.Titles
                 this.m_fontRef.Dispose();
             }
             natjb = global::gtaxq.uwaha(gtaxp.mytni);
-            this.m_fontRef = global::gtawl.cwndl(natjb, this);
+            this.m_fontRef = ChartExtensions.ToFont(natjb, this);
         }
 
         protected override void CreateShadow()

@@ -29,10 +29,10 @@ namespace ElvaRo.WinForms.Charting.Titles
         protected void OnDeserialized(StreamingContext context)
         {
             natzo = new global::gtaya(double.NaN, double.NaN);
-            m_border.natir = global::gtawl.cwndp(m_border.m_color1UI);
-            m_border.natis = global::gtawl.cwndp(m_border.m_color2UI);
-            m_fill.natja = global::gtawl.cwndp(m_fill.m_colorUI);
-            m_fill.natjg = global::gtawl.cwndp(m_fill.m_colorGradientUI);
+            m_border.natir = ChartExtensions.ColorToRD(m_border.m_color1UI);
+            m_border.natis = ChartExtensions.ColorToRD(m_border.m_color2UI);
+            m_fill.m_color = ChartExtensions.ColorToRD(m_fill.m_colorUI);
+            m_fill.m_colorGradient = ChartExtensions.ColorToRD(m_fill.m_colorGradientUI);
         }
 
         public BorderedFilledTitle() : this(null)
@@ -83,8 +83,8 @@ namespace ElvaRo.WinForms.Charting.Titles
                 this.m_fill.Dispose();
             }
             this.m_fill = new Fill(this);
-            ChartTools.whyok(ref this.m_fill.natja, ColorRD.FromArgb(120, ColorRD.White), ref this.m_fill.m_colorUI);
-            ChartTools.whyok(ref this.m_fill.natjg, ColorRD.FromArgb(120, ColorRD.Gray), ref this.m_fill.m_colorGradientUI);
+            ChartTools.AssignColor(ref this.m_fill.m_color, ColorRD.FromArgb(120, ColorRD.White), ref this.m_fill.m_colorUI);
+            ChartTools.AssignColor(ref this.m_fill.m_colorGradient, ColorRD.FromArgb(120, ColorRD.Gray), ref this.m_fill.m_colorGradientUI);
             this.m_fill.m_dGradientDirection = 270.0;
             this.m_fill.m_enumStyle = RectFillStyle.None;
         }
@@ -102,8 +102,8 @@ namespace ElvaRo.WinForms.Charting.Titles
             this.m_border = new Border(this);
             this.m_border.m_style = BorderType.None;
             this.m_border.m_dWidth = 3.0;
-            ChartTools.whyok(ref this.m_border.natir, ColorRD.FromArgb(180, ColorRD.Silver), ref this.m_border.m_color1UI);
-            ChartTools.whyok(ref this.m_border.natis, ColorRD.FromArgb(180, ColorRD.Black), ref this.m_border.m_color2UI);
+            ChartTools.AssignColor(ref this.m_border.natir, ColorRD.FromArgb(180, ColorRD.Silver), ref this.m_border.m_color1UI);
+            ChartTools.AssignColor(ref this.m_border.natis, ColorRD.FromArgb(180, ColorRD.Black), ref this.m_border.m_color2UI);
         }
 
         /// <summary>

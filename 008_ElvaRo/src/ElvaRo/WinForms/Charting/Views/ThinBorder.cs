@@ -118,7 +118,7 @@ namespace ElvaRo.WinForms.Charting.Views
 
 
 		[NonSerialized]
-		internal ElvaRo.RenderingDefinitions.ColorRD anaba = gtawl.cwndp( DefaultColors.amytl );
+		internal ElvaRo.RenderingDefinitions.ColorRD anaba = ChartExtensions.ColorToRD( DefaultColors.amytl );
 
 
 		public ThinBorder()
@@ -142,7 +142,7 @@ namespace ElvaRo.WinForms.Charting.Views
 		{
 			// Rebuilds the non-serialized render colour from the serialized UI colour, since anaba
 			// is skipped by serialization and would otherwise keep its field-initializer default.
-			anaba = gtawl.cwndp( m_ColorUI );
+			anaba = ChartExtensions.ColorToRD( m_ColorUI );
 		}
 
 		public override string ToString()

@@ -154,8 +154,8 @@ namespace ElvaRo.WinForms.Charting.Views
 				m_fillGraph.Dispose();
 
 			m_fillGraph = new Fill( this );
-			ChartTools.amypp( ref m_fillGraph.m_colorUI, DefaultColors.amytm, ref m_fillGraph.natja );
-			ChartTools.amypp( ref m_fillGraph.m_colorGradientUI, DefaultColors.amytn, ref m_fillGraph.natjg );
+			ChartTools.amypp( ref m_fillGraph.m_colorUI, DefaultColors.amytm, ref m_fillGraph.m_color );
+			ChartTools.amypp( ref m_fillGraph.m_colorGradientUI, DefaultColors.amytn, ref m_fillGraph.m_colorGradient );
 			m_fillGraph.m_enumGradientFillType = GradientFill.Linear;
 			// Pushes the defaults into the fill's dependency properties with SetCurrentValue so
 			// that existing bindings are not overwritten.

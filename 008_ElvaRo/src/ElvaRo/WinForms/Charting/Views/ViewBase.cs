@@ -122,12 +122,12 @@ namespace ElvaRo.WinForms.Charting.Views
 
         internal void ProcessScrollBarInteractions()
         {
-            foreach (HorizontalScrollBar hsb in this.m_chart.HorizontalScrollBars)
+            foreach (HorizontalScrollBar hsb in this.m_Chart.HorizontalScrollBars)
             {
                 hsb.ProccessInteractions();
             }
 
-            foreach (VerticalScrollBar vsb in this.m_chart.VerticalScrollBars)
+            foreach (VerticalScrollBar vsb in this.m_Chart.VerticalScrollBars)
             {
                 vsb.ProccessInteractions();
             }
@@ -187,12 +187,12 @@ namespace ElvaRo.WinForms.Charting.Views
                 this.m_rectMargins = new RectangleRD((float)this.m_iMarginLeft, (float)this.m_iMarginTop, (float)(this.m_iMarginRight - this.m_iMarginLeft), (float)(this.m_iMarginBottom - this.m_iMarginTop));
                 this.m_margins = new System.Windows.Forms.Padding(this.m_iMarginLeft, this.m_iMarginTop, this.m_iMarginRight, this.m_iMarginBottom);
 
-                if (Common.FnIsChartValid(this.m_chart, false))
+                if (Common.FnIsChartValid(this.m_Chart, false))
                 {
-                    this.m_chart.CalcViewRect();
+                    this.m_Chart.CalcViewRect();
                     // The control cannot shrink below the sum of opposite margins; with the
                     // default 80/30/30/60 at factor 1 the minimum is 110 x 90 pixels.
-                    this.m_chart.MinimumSize = new System.Drawing.Size(this.m_iMarginLeft + this.m_iMarginRight, this.m_iMarginTop + this.m_iMarginBottom);
+                    this.m_Chart.MinimumSize = new System.Drawing.Size(this.m_iMarginLeft + this.m_iMarginRight, this.m_iMarginTop + this.m_iMarginBottom);
                 }
 
                 this.HandleMarginsChanged();
@@ -402,7 +402,7 @@ namespace ElvaRo.WinForms.Charting.Views
                 }
                 else
                 {
-                    if (this.m_chart != null && this.m_chart.m_directX9Device != null)
+                    if (this.m_Chart != null && this.m_Chart.m_directX9Device != null)
                     {
                         PolygonRD marginPolygon = null;
 
@@ -427,8 +427,8 @@ namespace ElvaRo.WinForms.Charting.Views
                         new ElvaRo.RenderingDefinitions.PointFloat(x1,y1), new ElvaRo.RenderingDefinitions.PointFloat(x1a,y1a) 
                         };
 
-                        this.m_chart.m_directX9Device.CreateTriangleList(ref marginPolygon, triangles, (ColorRD)m_tbMarginBorder.m_listColors.GetFirst(), true);
-                        this.m_chart.m_directX9Device.RenderItem(marginPolygon as IDDKeyItem, false);
+                        this.m_Chart.m_directX9Device.CreateTriangleList(ref marginPolygon, triangles, (ColorRD)m_tbMarginBorder.m_listColors.GetFirst(), true);
+                        this.m_Chart.m_directX9Device.RenderItem(marginPolygon as IDDKeyItem, false);
                         // This polygon is built, drawn and disposed within each call, so nothing
                         // is cached on this path.
                         marginPolygon.Dispose();
@@ -506,7 +506,7 @@ namespace ElvaRo.WinForms.Charting.Views
 
         internal virtual void SetControlSize(int width, int height)
         {
-            if (this.m_chart != null)
+            if (this.m_Chart != null)
             {
                 this.m_ptControlSize = new ElvaRo.RenderingDefinitions.PointFloat(width, height);
             }
@@ -534,7 +534,7 @@ namespace ElvaRo.WinForms.Charting.Views
         {
             get
             {
-                return m_chart;
+                return m_Chart;
             }
         }
 
@@ -551,15 +551,15 @@ namespace ElvaRo.WinForms.Charting.Views
         {
             // Nothing is calculated until the chart is valid; MarginsRect and its center keep
             // their previous values until then.
-            if (!Common.FnIsChartValid(this.m_chart, false)) return;
+            if (!Common.FnIsChartValid(this.m_Chart, false)) return;
             
             if (this is ViewXY.ViewXY)
             {
                 // For ViewXY the graph rect also loses the XY padding on every side. Control
                 // 800x600, margins 80/30/30/60 and no padding give 690x510 at (80,30).
                 this.MarginsRect = new RectangleRD(this.m_margins.Left, this.m_margins.Top, ControlSize.X - m_margins.Right - this.m_margins.Left -
-                    m_chart.m_viewXY.m_iPaddingLeft - m_chart.m_viewXY.m_iPaddingRight,
-                    ControlSize.Y - m_margins.Bottom - this.m_margins.Top - m_chart.m_viewXY.m_iPaddingBottom - m_chart.m_viewXY.m_iPaddingTop);
+                    m_Chart.m_viewXY.m_iPaddingLeft - m_Chart.m_viewXY.m_iPaddingRight,
+                    ControlSize.Y - m_margins.Bottom - this.m_margins.Top - m_Chart.m_viewXY.m_iPaddingBottom - m_Chart.m_viewXY.m_iPaddingTop);
             } 
             else
             {
@@ -632,8 +632,8 @@ namespace ElvaRo.WinForms.Charting.Views
                 bool bTitleFound = false;
                 // The update counter is set to -1 while highlights change, and the saved value is
                 // put back afterwards.
-                int iUpdateCounter = this.m_chart.m_updateCounter;
-                this.m_chart.m_updateCounter = -1;
+                int iUpdateCounter = this.m_Chart.m_updateCounter;
+                this.m_Chart.m_updateCounter = -1;
                 legendBox.m_bItemsHighlighted = false;
 
                 while (interiorObjects.MoveNext())
@@ -673,7 +673,7 @@ namespace ElvaRo.WinForms.Charting.Views
                         legendBox.OnItemHighlightChanged(bIsHighlighted, item);
                 }
 
-                this.m_chart.m_updateCounter = iUpdateCounter;
+                this.m_Chart.m_updateCounter = iUpdateCounter;
 
                 if (bTitleFound)
                 {
@@ -726,7 +726,7 @@ namespace ElvaRo.WinForms.Charting.Views
         internal virtual bool HandleDeviceMove(UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, LightningChart chart)
         {
             // Events are ignored while the chart is in any state other than Normal.
-            if (Common.FnIsChartValid(this.m_chart, false) && this.m_chart.m_eChartState != LightningChart.ChartState.Normal)
+            if (Common.FnIsChartValid(this.m_Chart, false) && this.m_Chart.m_eChartState != LightningChart.ChartState.Normal)
                 return false;
 
             bool bDevicehandled = false;
@@ -742,11 +742,11 @@ namespace ElvaRo.WinForms.Charting.Views
             bool bRefreshAfterCursor;
 
             // Increment chart's update counter to block unnecessary rendering requests.
-            lock (this.m_chart.m_chartDataUpdateLock)
+            lock (this.m_Chart.m_chartDataUpdateLock)
             {
                 // The counter is raised for the whole dispatch and lowered after it under the same
                 // lock, so render requests made during dispatch can be held back.
-                this.m_chart.m_updateCounter++;
+                this.m_Chart.m_updateCounter++;
             }
 
             // Remove reference to user interactive object if it is not being interacted anymore.
@@ -797,9 +797,9 @@ namespace ElvaRo.WinForms.Charting.Views
                     }
                 }
 
-                if (this.m_chart.m_chartType == ChartType.XY && this.m_chart.m_viewXY.m_currentMouseInteraction == View2D.EMouseInteraction.ZoomingToRegion)
+                if (this.m_Chart.m_chartType == ChartType.XY && this.m_Chart.m_viewXY.m_currentMouseInteraction == View2D.EMouseInteraction.ZoomingToRegion)
                 {
-                    bOnSeriesUpdate |= this.m_chart.m_viewXY.m_bMouseHandledByInteractiveChart;
+                    bOnSeriesUpdate |= this.m_Chart.m_viewXY.m_bMouseHandledByInteractiveChart;
                 }
 
                 if (this.IsAssociatedDataCursorVisible(this.FetchAssociatedDataCursor()))
@@ -831,8 +831,8 @@ namespace ElvaRo.WinForms.Charting.Views
                             currentAnnotation.m_bSelected = false;
                         }
                         this.m_mouseOverUserInteractiveObject_Current = null;
-                        if (this.m_chart.m_chartType == ChartType.XY)
-                            bOnSeriesUpdate |= this.m_chart.m_viewXY.m_currentMouseInteraction == View2D.EMouseInteraction.PanningView && this.m_chart.m_viewXY.m_bMouseHandledByInteractiveChart;
+                        if (this.m_Chart.m_chartType == ChartType.XY)
+                            bOnSeriesUpdate |= this.m_Chart.m_viewXY.m_currentMouseInteraction == View2D.EMouseInteraction.PanningView && this.m_Chart.m_viewXY.m_bMouseHandledByInteractiveChart;
                     }
                 }
                 else
@@ -851,9 +851,9 @@ namespace ElvaRo.WinForms.Charting.Views
                     this.m_mouseOverUserInteractiveObject_Current = null;
                 }
 
-                if (this.m_chart.m_chartType == ChartType.XY)
+                if (this.m_Chart.m_chartType == ChartType.XY)
                 {
-                    ViewXY.ViewXY viewXY = this.m_chart.m_viewXY;
+                    ViewXY.ViewXY viewXY = this.m_Chart.m_viewXY;
                     if (viewXY.m_currentMouseInteraction == View2D.EMouseInteraction.ZoomFinishing)
                     {
                         bOnSeriesUpdate = viewXY.m_bMouseHandledByInteractiveChart;
@@ -941,9 +941,9 @@ namespace ElvaRo.WinForms.Charting.Views
                 }
             }
 
-            lock (this.m_chart.m_chartDataUpdateLock)
+            lock (this.m_Chart.m_chartDataUpdateLock)
             {
-                this.m_chart.m_updateCounter--;
+                this.m_Chart.m_updateCounter--;
             }
 
             if (bDevicehandled)
@@ -1047,14 +1047,14 @@ namespace ElvaRo.WinForms.Charting.Views
                 UpdateCursor(bDevicehandled, userInteractedMibNow);
             }
 
-            if (bOnSeriesUpdate && Common.FnIsChartValid(this.m_chart, false))
+            if (bOnSeriesUpdate && Common.FnIsChartValid(this.m_Chart, false))
             {
                 // A redraw is requested only when no render is pending or no update is in
                 // progress.
-                bOnSeriesUpdate = this.m_chart.m_iPendingRenderCount == 0 || !(this.m_chart.m_updateCounter > 0);
+                bOnSeriesUpdate = this.m_Chart.m_iPendingRenderCount == 0 || !(this.m_Chart.m_updateCounter > 0);
             }
 
-            if (bOnSeriesUpdate || (Common.FnIsChartValid(this.m_chart, false) && this.m_chart.m_bForceRefresh))
+            if (bOnSeriesUpdate || (Common.FnIsChartValid(this.m_Chart, false) && this.m_Chart.m_bForceRefresh))
             {
                 this.ChartDesignChanged(this, this, 0u, "");
             }
@@ -1169,7 +1169,7 @@ namespace ElvaRo.WinForms.Charting.Views
                 bool isZoomEnabled = viewXY.m_zoomPanOptions.m_mouseButtonActionLeft == UserInteractiveDeviceButtonAction.Zoom || viewXY.m_zoomPanOptions.m_mouseButtonActionRight == UserInteractiveDeviceButtonAction.Zoom;
 
                 bool bHandleCursor = false;
-                var renderingSize = this.m_chart.GetRenderingSize();
+                var renderingSize = this.m_Chart.GetRenderingSize();
                 if (viewXY.m_currentMouseInteraction == View2D.EMouseInteraction.ZoomingToRegion || (isZoomEnabled && currentMouseOverObject == null))
                 {
                     bHandleCursor = viewXY.zoomingOnProcess(renderingSize);
@@ -1249,9 +1249,9 @@ namespace ElvaRo.WinForms.Charting.Views
         internal virtual void SetChartCursor(System.Windows.Forms.Cursor cursor)
         {   
             // The cursor is changed only when it differs and internal cursor changes are allowed.
-            if (Common.FnIsChartValid(this.m_chart, false) && this.m_chart.Cursor != cursor && this.m_chart.m_chartOptions.m_bAllowInternalMouseCursorChange)
+            if (Common.FnIsChartValid(this.m_Chart, false) && this.m_Chart.Cursor != cursor && this.m_Chart.m_chartOptions.m_bAllowInternalMouseCursorChange)
             {
-                this.m_chart.Cursor = cursor;
+                this.m_Chart.Cursor = cursor;
             }
         }
 
@@ -1298,8 +1298,8 @@ namespace ElvaRo.WinForms.Charting.Views
                 // the saved cursor.
                 if (this.m_iCountOfOnMouseMoveCoordOnSameLocation >= 2)
                 {
-                    if (this.m_chart.m_cursorSave != null)
-                        SetChartCursor(this.m_chart.m_cursorSave);
+                    if (this.m_Chart.m_cursorSave != null)
+                        SetChartCursor(this.m_Chart.m_cursorSave);
                     bMouseIsNotMoving = true;
                 }
             }
@@ -1324,7 +1324,7 @@ namespace ElvaRo.WinForms.Charting.Views
                 if (HandleDeviceMoveAction(eventArguments, bIsOutsideGraphArea, legendBox.m_horizontalScrollBar))
                 {
                     if (legendBox.m_horizontalScrollBar.m_eOrientation == ScrollBarBase.EOrientation.Independent)
-                        this.m_chart.m_currentlyInteractingScrollBar = legendBox.m_horizontalScrollBar;
+                        this.m_Chart.m_currentlyInteractingScrollBar = legendBox.m_horizontalScrollBar;
                     return true;
                 }
             }
@@ -1334,7 +1334,7 @@ namespace ElvaRo.WinForms.Charting.Views
                 if (HandleDeviceMoveAction(eventArguments, bIsOutsideGraphArea, legendBox.m_verticalScrollBar))
                 {
                     if (legendBox.m_verticalScrollBar.m_eOrientation == ScrollBarBase.EOrientation.Independent)
-                        this.m_chart.m_currentlyInteractingScrollBar = legendBox.m_verticalScrollBar;
+                        this.m_Chart.m_currentlyInteractingScrollBar = legendBox.m_verticalScrollBar;
                     return true;
                 }
             }
@@ -1351,10 +1351,10 @@ namespace ElvaRo.WinForms.Charting.Views
         /// <returns>True if event's been handled; otherwise false.</returns>
         protected virtual bool HandleHorizontalScrollBarsDeviceMove(UserInteractiveDeviceEventArgs eventArguments, bool bIsOutsideGraphArea, UserInteractiveObject mibHandled)
         {
-            if (this.m_owner != null && this.m_chart.m_listHorizontalScrollBars != null)
+            if (this.m_owner != null && this.m_Chart.m_listHorizontalScrollBars != null)
             {
-                int nCount = this.m_chart.m_listHorizontalScrollBars.Count;
-                IList<HorizontalScrollBar> listHorizontalScrollBars = this.m_chart.m_listHorizontalScrollBars;
+                int nCount = this.m_Chart.m_listHorizontalScrollBars.Count;
+                IList<HorizontalScrollBar> listHorizontalScrollBars = this.m_Chart.m_listHorizontalScrollBars;
                 // Scroll bars are searched from last to first, so the last added one gets the
                 // event first.
                 for (int i = nCount - 1; 0 <= i; i--)
@@ -1367,7 +1367,7 @@ namespace ElvaRo.WinForms.Charting.Views
                     if (HandleDeviceMoveAction(eventArguments, bIsOutsideGraphArea, hscrollBar))
                     {
                         if (hscrollBar.m_eOrientation == ScrollBarBase.EOrientation.Independent)
-                            this.m_chart.m_currentlyInteractingScrollBar = hscrollBar;
+                            this.m_Chart.m_currentlyInteractingScrollBar = hscrollBar;
                         return true;
                     }
                 }
@@ -1385,10 +1385,10 @@ namespace ElvaRo.WinForms.Charting.Views
         /// <returns>True if event's been handled; otherwise false.</returns>
         protected virtual bool HandleVerticalScrollBarsDeviceMove(UserInteractiveDeviceEventArgs eventArguments, bool bIsOutsideGraphArea, UserInteractiveObject mibHandled)
         {
-            if (this.m_owner != null && this.m_chart.m_listVerticalScrollBars != null)
+            if (this.m_owner != null && this.m_Chart.m_listVerticalScrollBars != null)
             {
-                int nCount = this.m_chart.m_listVerticalScrollBars.Count;
-                IList<VerticalScrollBar> listVerticalScrollBars = this.m_chart.m_listVerticalScrollBars;
+                int nCount = this.m_Chart.m_listVerticalScrollBars.Count;
+                IList<VerticalScrollBar> listVerticalScrollBars = this.m_Chart.m_listVerticalScrollBars;
                 for (int i = nCount - 1; i >= 0; i--)
                 {
                     VerticalScrollBar vscrollBar = listVerticalScrollBars[i];
@@ -1399,7 +1399,7 @@ namespace ElvaRo.WinForms.Charting.Views
                     if (HandleDeviceMoveAction(eventArguments, bIsOutsideGraphArea, vscrollBar))
                     {
                         if (vscrollBar.m_eOrientation == ScrollBarBase.EOrientation.Independent)
-                            this.m_chart.m_currentlyInteractingScrollBar = vscrollBar;
+                            this.m_Chart.m_currentlyInteractingScrollBar = vscrollBar;
                         return true;
                     }
                 }
@@ -1543,7 +1543,7 @@ namespace ElvaRo.WinForms.Charting.Views
         protected virtual bool DeviceButtonDown(UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, LightningChart chart)
         {
             //  This is for mouse clicking feature
-            this.m_pnMouseDownCoord = Common.FnToPointInt(this.m_chart.m_ptLastMousePosition, RoundingMode.Round);
+            this.m_pnMouseDownCoord = Common.FnToPointInt(this.m_Chart.m_ptLastMousePosition, RoundingMode.Round);
             this.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.Item = null;
             return false;
         }
@@ -1563,10 +1563,10 @@ namespace ElvaRo.WinForms.Charting.Views
         /// <param name="exit">exit</param>
         protected void HandleHorizontalScrollBarsDeviceButtonUp(UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, bool bIsOutsideGraphArea, ref bool mousedObjectFirst, ref bool exit)
         {
-            if (this.m_owner != null && this.m_chart.m_listHorizontalScrollBars != null)
+            if (this.m_owner != null && this.m_Chart.m_listHorizontalScrollBars != null)
             {
-                int nCount = this.m_chart.m_listHorizontalScrollBars.Count;
-                IList<HorizontalScrollBar> listHorizontalScrollBars = this.m_chart.m_listHorizontalScrollBars;
+                int nCount = this.m_Chart.m_listHorizontalScrollBars.Count;
+                IList<HorizontalScrollBar> listHorizontalScrollBars = this.m_Chart.m_listHorizontalScrollBars;
                 for (int i = nCount - 1; 0 <= i; i--)
                 {
                     HorizontalScrollBar hscrollBar = listHorizontalScrollBars[i];
@@ -1575,7 +1575,7 @@ namespace ElvaRo.WinForms.Charting.Views
                 }
 
                 // Every scroll bar gets the button up, then the interacting scroll bar is cleared.
-                this.m_chart.m_currentlyInteractingScrollBar = null;
+                this.m_Chart.m_currentlyInteractingScrollBar = null;
             }
         }
 
@@ -1593,13 +1593,13 @@ namespace ElvaRo.WinForms.Charting.Views
             if (legendBox.m_horizontalScrollBar != null)
             {
                 HandleDeviceButtonUpAction(eventArguments, eventType, bIsOutsideGraphArea, ref mousedObjectFirst, ref exit, legendBox.m_horizontalScrollBar);
-                this.m_chart.m_currentlyInteractingScrollBar = null;
+                this.m_Chart.m_currentlyInteractingScrollBar = null;
             }
 
             if (legendBox.m_verticalScrollBar != null)
             {
                 HandleDeviceButtonUpAction(eventArguments, eventType, bIsOutsideGraphArea, ref mousedObjectFirst, ref exit, legendBox.m_verticalScrollBar);
-                this.m_chart.m_currentlyInteractingScrollBar = null;
+                this.m_Chart.m_currentlyInteractingScrollBar = null;
             }
         }
 
@@ -1613,10 +1613,10 @@ namespace ElvaRo.WinForms.Charting.Views
         /// <param name="exit">exit</param>
         protected void HandleVerticalScrollBarsDeviceButtonUp(UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, bool bIsOutsideGraphArea, ref bool mousedObjectFirst, ref bool exit)
         {
-            if (this.m_owner != null && this.m_chart.m_listVerticalScrollBars != null)
+            if (this.m_owner != null && this.m_Chart.m_listVerticalScrollBars != null)
             {
-                int nCount = this.m_chart.m_listVerticalScrollBars.Count;
-                IList<VerticalScrollBar> listVerticalScrollBars = this.m_chart.m_listVerticalScrollBars;
+                int nCount = this.m_Chart.m_listVerticalScrollBars.Count;
+                IList<VerticalScrollBar> listVerticalScrollBars = this.m_Chart.m_listVerticalScrollBars;
                 for (int i = nCount - 1; i >= 0; i--)
                 {
                     VerticalScrollBar vscrollBar = listVerticalScrollBars[i];
@@ -1624,7 +1624,7 @@ namespace ElvaRo.WinForms.Charting.Views
                     HandleDeviceButtonUpAction(eventArguments, eventType, bIsOutsideGraphArea, ref mousedObjectFirst, ref exit, vscrollBar);
                 }
 
-                this.m_chart.m_currentlyInteractingScrollBar = null;
+                this.m_Chart.m_currentlyInteractingScrollBar = null;
             }
         }
 
@@ -1645,10 +1645,10 @@ namespace ElvaRo.WinForms.Charting.Views
         /// <returns>True if event's been handled; otherwise false.</returns>
         protected bool HandleHorizontalScrollBarsDeviceButtonClicked(UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, bool bIsOutsideGraphArea)
         {
-            if (this.m_owner != null && this.m_chart.m_listHorizontalScrollBars != null)
+            if (this.m_owner != null && this.m_Chart.m_listHorizontalScrollBars != null)
             {
-                int nCount = this.m_chart.m_listHorizontalScrollBars.Count;
-                IList<HorizontalScrollBar> listHorizontalScrollBars = this.m_chart.m_listHorizontalScrollBars;
+                int nCount = this.m_Chart.m_listHorizontalScrollBars.Count;
+                IList<HorizontalScrollBar> listHorizontalScrollBars = this.m_Chart.m_listHorizontalScrollBars;
                 for (int i = nCount - 1; 0 <= i; i--)
                 {
                     HorizontalScrollBar hscrollBar = listHorizontalScrollBars[i];
@@ -1664,7 +1664,7 @@ namespace ElvaRo.WinForms.Charting.Views
                     }
                 }
 
-                this.m_chart.m_currentlyInteractingScrollBar = null;
+                this.m_Chart.m_currentlyInteractingScrollBar = null;
             }
 
             return false;
@@ -1683,7 +1683,7 @@ namespace ElvaRo.WinForms.Charting.Views
                 }
                 else
                 {
-                    this.m_chart.m_currentlyInteractingScrollBar = null;
+                    this.m_Chart.m_currentlyInteractingScrollBar = null;
                 }
             }
 
@@ -1703,7 +1703,7 @@ namespace ElvaRo.WinForms.Charting.Views
                 }
                 else
                 {
-                    this.m_chart.m_currentlyInteractingScrollBar = null;
+                    this.m_Chart.m_currentlyInteractingScrollBar = null;
                 }
             }
 
@@ -1722,10 +1722,10 @@ namespace ElvaRo.WinForms.Charting.Views
         /// <returns>True if event's been handled; otherwise false.</returns>
         protected bool HandleVerticalScrollBarsDeviceButtonClicked(UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, bool bIsOutsideGraphArea)
         {
-            if (this.m_owner != null && this.m_chart.m_listVerticalScrollBars != null)
+            if (this.m_owner != null && this.m_Chart.m_listVerticalScrollBars != null)
             {
-                int nCount = this.m_chart.m_listVerticalScrollBars.Count;
-                IList<VerticalScrollBar> listVerticalScrollBars = this.m_chart.m_listVerticalScrollBars;
+                int nCount = this.m_Chart.m_listVerticalScrollBars.Count;
+                IList<VerticalScrollBar> listVerticalScrollBars = this.m_Chart.m_listVerticalScrollBars;
                 for (int i = nCount - 1; 0 <= i; i--)
                 {
                     VerticalScrollBar vscrollBar = listVerticalScrollBars[i];
@@ -1741,7 +1741,7 @@ namespace ElvaRo.WinForms.Charting.Views
                     }
                 }
 
-                this.m_chart.m_currentlyInteractingScrollBar = null;
+                this.m_Chart.m_currentlyInteractingScrollBar = null;
             }
 
             return false;
@@ -1865,7 +1865,7 @@ namespace ElvaRo.WinForms.Charting.Views
                 if (HandleDeviceButtonDownAction(eventArguments, bIsOutsideGraphArea, legendBox.m_horizontalScrollBar))
                 {
                     if (legendBox.m_horizontalScrollBar.m_eOrientation == ScrollBarBase.EOrientation.Independent)
-                        this.m_chart.m_currentlyInteractingScrollBar = legendBox.m_horizontalScrollBar;
+                        this.m_Chart.m_currentlyInteractingScrollBar = legendBox.m_horizontalScrollBar;
                     return true;
                 }
             }
@@ -1875,7 +1875,7 @@ namespace ElvaRo.WinForms.Charting.Views
                 if (HandleDeviceButtonDownAction(eventArguments, bIsOutsideGraphArea, legendBox.m_verticalScrollBar))
                 {
                     if (legendBox.m_verticalScrollBar.m_eOrientation == ScrollBarBase.EOrientation.Independent)
-                        this.m_chart.m_currentlyInteractingScrollBar = legendBox.m_verticalScrollBar;
+                        this.m_Chart.m_currentlyInteractingScrollBar = legendBox.m_verticalScrollBar;
                     return true;
                 }
             }
@@ -1892,17 +1892,17 @@ namespace ElvaRo.WinForms.Charting.Views
         /// <returns>True if event's been handled; otherwise false.</returns>
         protected bool HandleHorizontalScrollBarsDeviceButtonDown(UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, bool bIsOutsideGraphArea)
         {
-            if (this.m_owner != null && this.m_chart.m_listHorizontalScrollBars != null)
+            if (this.m_owner != null && this.m_Chart.m_listHorizontalScrollBars != null)
             {
-                int nCount = this.m_chart.m_listHorizontalScrollBars.Count;
-                IList<HorizontalScrollBar> listHorizontalScrollBars = this.m_chart.m_listHorizontalScrollBars;
+                int nCount = this.m_Chart.m_listHorizontalScrollBars.Count;
+                IList<HorizontalScrollBar> listHorizontalScrollBars = this.m_Chart.m_listHorizontalScrollBars;
                 for (int i = nCount - 1; 0 <= i; i--)
                 {
                     HorizontalScrollBar hscrollBar = listHorizontalScrollBars[i];
                     if (HandleDeviceButtonDownAction(eventArguments, bIsOutsideGraphArea, hscrollBar))
                     {
                         if (hscrollBar.m_eOrientation == ScrollBarBase.EOrientation.Independent)
-                            this.m_chart.m_currentlyInteractingScrollBar = hscrollBar;
+                            this.m_Chart.m_currentlyInteractingScrollBar = hscrollBar;
                         return true;
                     }
                 }
@@ -1919,17 +1919,17 @@ namespace ElvaRo.WinForms.Charting.Views
         /// <returns>True if event's been handled; otherwise false.</returns>
         protected bool HandleVerticalScrollBarsDeviceButtonDown(UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, bool bIsOutsideGraphArea)
         {
-            if (this.m_owner != null && this.m_chart.m_listVerticalScrollBars != null)
+            if (this.m_owner != null && this.m_Chart.m_listVerticalScrollBars != null)
             {
-                int nCount = this.m_chart.m_listVerticalScrollBars.Count;
-                IList<VerticalScrollBar> listVerticalScrollBars = this.m_chart.m_listVerticalScrollBars;
+                int nCount = this.m_Chart.m_listVerticalScrollBars.Count;
+                IList<VerticalScrollBar> listVerticalScrollBars = this.m_Chart.m_listVerticalScrollBars;
                 for (int i = nCount - 1; i >= 0; i--)
                 {
                     VerticalScrollBar vscrollBar = listVerticalScrollBars[i];
                     if (HandleDeviceButtonDownAction(eventArguments, bIsOutsideGraphArea, vscrollBar))
                     {
                         if (vscrollBar.m_eOrientation == ScrollBarBase.EOrientation.Independent)
-                            this.m_chart.m_currentlyInteractingScrollBar = vscrollBar;
+                            this.m_Chart.m_currentlyInteractingScrollBar = vscrollBar;
                         return true;
                     }
                 }

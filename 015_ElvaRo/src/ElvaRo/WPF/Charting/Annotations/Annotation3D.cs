@@ -1,7 +1,6 @@
 namespace ElvaRo.WPF.Charting.Annotations
 {
     using ElvaRo.RenderingDefinitions;
-    using PointFloat = ElvaRo.WPF.Charting.PointFloat;
     using ElvaRo.WPF.Charting;
     using ElvaRo.WPF.Charting.Axes;
     using ElvaRo.WPF.Charting.Views.View3D;
@@ -371,7 +370,7 @@ namespace ElvaRo.WPF.Charting.Annotations
         /// The x, y and page index arguments are ignored. In axis-value mode with no owner this
         /// returns (0, 0).
         /// </summary>
-        internal override PointFloat GetTargetLocationScreenCoord(double x, double y, int iPageIndex = 0)
+        internal override PointFloat GetTargetCoordinate(double x, double y, int iPageIndex = 0)
         {
 
             if (m_targetCoordSystem == AnnotationTargetCoordinates.AxisValues)
@@ -400,7 +399,7 @@ namespace ElvaRo.WPF.Charting.Annotations
         /// m_pnLocationScreenCoords, so later screen-coordinate reads start from the last projected
         /// position.
         /// </summary>
-        internal override PointFloat GetLocationScreenCoord(double x, double y, int iPageIndex = 0)
+        internal override PointFloat GetLocationCoordinate(double x, double y, int iPageIndex = 0)
         {
             PointFloat pntLocationScreenCoord;
             pntLocationScreenCoord.X = 0;
@@ -440,7 +439,7 @@ namespace ElvaRo.WPF.Charting.Annotations
             {
                 // A relative location follows the target. The offset is added in screen pixels
                 // after the target is projected.
-                pntLocationScreenCoord = GetTargetLocationScreenCoord(-1, -1);
+                pntLocationScreenCoord = GetTargetCoordinate(-1, -1);
 
                 pntLocationScreenCoord.X += (float)m_pnLocationRelativeOffset.X;
                 pntLocationScreenCoord.Y += (float)m_pnLocationRelativeOffset.Y;
@@ -454,7 +453,7 @@ namespace ElvaRo.WPF.Charting.Annotations
         /// Handlers can change CancelRendering, and the value they leave is passed back to the
         /// caller through the ref parameter.
         /// </summary>
-        internal override void HandleLocationAxisValuesChangedByUser(ref bool cancelRendering)
+        internal override void RaiseLocationAxisValuesChangedByUserEvent(ref bool cancelRendering)
         {
             if (LocationAxisValuesChangedByUser != null)
             {

@@ -13,6 +13,8 @@ using ElvaRo.RenderingDefinitions;
 
 namespace ElvaRo.WPF.Charting.Annotations
 {
+	using PointFloat = ElvaRo.RenderingDefinitions.PointFloat;
+	using SizeFloat = ElvaRo.RenderingDefinitions.SizeFloat;
     /// <summary>
     /// Annotation base class for 3D views.
     /// </summary>
@@ -401,20 +403,20 @@ namespace ElvaRo.WPF.Charting.Annotations
             m_pnOldTargetAxisValues = new PointDoubleXYZ(null, 0.0, 0.0, 0.0);
         }
 
-        internal override PointFloat CalculateLocationScreenCoord(double dXValue, double dYValue, int iSeriesIndex = 0)
+        internal override PointFloat GetLocationCoordinate(double dXValue, double dYValue, int iSeriesIndex = 0)
         {
             PointFloat pnfValue = new PointFloat();
 
             return pnfValue;
         }
 
-        internal override PointFloat CalculateTargetScreenCoord(double dXValue, double dYValue, int iSeriesIndex = 0)
+        internal override PointFloat GetTargetCoordinate(double dXValue, double dYValue, int iSeriesIndex = 0)
         {
             PointFloat pn = new PointFloat();
             return pn;
         }
 
-        internal override SizeFloat CalculateSize(double dX, double dY, int iSeriesIndex = 0)
+        internal override SizeFloat GetSizeInScreenCoordinates(double dX, double dY, int iSeriesIndex = 0)
         {
             SizeFloat sz;
             sz.Width = 0;
@@ -470,7 +472,7 @@ namespace ElvaRo.WPF.Charting.Annotations
             return sz;
         }
 
-        internal override SizeFloat CalculateSize()
+        internal override SizeFloat GetSizeInScreenCoordinatesGDI()
         {
             SizeFloat sz;
             sz.Width = 0;
@@ -522,7 +524,7 @@ namespace ElvaRo.WPF.Charting.Annotations
             return sz;
         }
 
-        internal override void RaiseTargetChangedByUser(ref bool cancel)
+        internal override void RaiseTargetChangedByUserEvent(ref bool cancel)
         {
             // Handlers may set CancelRendering; the result is written back through cancel so the
             // caller can skip the redraw.
@@ -542,10 +544,10 @@ namespace ElvaRo.WPF.Charting.Annotations
             }
         }
 
-        internal override void RaiseLocationChangedByUser(ref bool cancel)
+        internal override void RaiseLocationAxisValuesChangedByUserEvent(ref bool cancel)
         {}
 
-        internal override void ResizeByUser( PointFloat pnfCenter, PointFloat[] pnfPolygon, SizeFloat sizeSelectedObject,
+        internal override void AdjustSizeAndLocation( PointFloat pnfCenter, PointFloat[] pnfPolygon, SizeFloat sizeSelectedObject,
             PointFloat pnfLocationAxisOrScreenCoords, PointFloat pnfMouseCollision,
             float left, float top, float right, float bot, bool bRebuildPolygon = true)
         {
@@ -628,7 +630,7 @@ namespace ElvaRo.WPF.Charting.Annotations
             {
                 // then calculate new value and pin it down to size in member variable
                 //	in order to avoid 'jumping'
-                SizeFloat szFloat = CalculateSize(-1, -1, 0);
+                SizeFloat szFloat = GetSizeInScreenCoordinates(-1, -1, 0);
                 m_sizeScreenCoords.m_dWidth = szFloat.Width;
                 m_sizeScreenCoords.m_dHeight = szFloat.Height;
 
@@ -662,7 +664,7 @@ namespace ElvaRo.WPF.Charting.Annotations
             m_pnLocationScreenCoords.m_dY = pnRenderLocationCoordOnMouseDown.Y + ydiff;
         }
 
-        internal override bool IsAutomaticSizing()
+        internal override bool IsAutoSized()
         {
             return Annotation3DSizing.Automatic == m_sizing;
         }

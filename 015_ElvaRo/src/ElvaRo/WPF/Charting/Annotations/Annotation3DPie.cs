@@ -10,6 +10,8 @@ using ElvaRo.RenderingDefinitions;
 
 namespace ElvaRo.WPF.Charting.Annotations
 {
+    using PointFloat = ElvaRo.RenderingDefinitions.PointFloat;
+    using SizeFloat = ElvaRo.RenderingDefinitions.SizeFloat;
     /// <summary>
     /// Annotation for 3DPie view.
     /// </summary>
@@ -52,7 +54,7 @@ namespace ElvaRo.WPF.Charting.Annotations
 
         #region Internal methods
 
-        internal override PointFloat CalculateTargetScreenCoord(double dXValue, double dYValue, int iSeriesIndex = 0)
+        internal override PointFloat GetTargetCoordinate(double dXValue, double dYValue, int iSeriesIndex = 0)
         {
             if (m_targetCoordSystem == AnnotationTargetCoordinates.AxisValues)
             {
@@ -69,7 +71,7 @@ namespace ElvaRo.WPF.Charting.Annotations
                 return new PointFloat((float)m_targetScreenCoord.m_dX, (float)m_targetScreenCoord.m_dY);
         }
 
-        internal override PointFloat CalculateLocationScreenCoord(double dXValue, double dYValue, int iSeriesIndex = 0)
+        internal override PointFloat GetLocationCoordinate(double dXValue, double dYValue, int iSeriesIndex = 0)
         {
             PointFloat pnfValue = new PointFloat();
 
@@ -82,7 +84,7 @@ namespace ElvaRo.WPF.Charting.Annotations
             {
                 // Relative location follows the target: the offset is added to the target's
                 // current screen position each time.
-                pnfValue = CalculateTargetScreenCoord(-1, -1);
+                pnfValue = GetTargetCoordinate(-1, -1);
                 pnfValue.X += (float)m_pnLocationRelativeOffset.X;
                 pnfValue.Y += (float)m_pnLocationRelativeOffset.Y;
             }

@@ -1,984 +1,723 @@
-// AnnotationBase: joined from 018_ElvaRoWPFChartingMVVM/src/Annotations/AnnotationBase.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 015 and 023 hold none.
-using ElvaRo.WPF.Charting.TypeConverters;
-using SharpDX;
-using System;
-using System.Windows;
-using System.Xml.Serialization;
-using ElvaRo.RenderingEngine;
-using LRD = ElvaRo.RenderingDefinitions;
-
+// AnnotationBase: joined from 016_ElvaRo/src/WPF/BindableCharting/Annotations/AnnotationBase.cs (016 holds the base in nine pieces;
+// 015 and 023 hold none).
+using ViewBase = ElvaRo.WPF.Charting.Views.ViewBase;
 namespace ElvaRo.WPF.Charting.Annotations
 {
+    // The engine-side point and size types, as the 016 pieces were written against them.
+    using PointFloat = ElvaRo.RenderingDefinitions.PointFloat;
+    using SizeFloat = ElvaRo.RenderingDefinitions.SizeFloat;
+    using System;
+    using System.Collections.Generic;
+    using System.ComponentModel;
+    using System.Windows;
+    using ElvaRo;
+    using ElvaRo.WPF.Charting.Views;
+    using ElvaRo.RenderingEngine;
+    using IDDContainer = ElvaRo.WPF.Charting.IDDContainer;
+    using ElvaRo.RenderingDefinitions;
+    using ElvaRo.WPF.Charting.TypeConverters;
+    using ElvaRo.WPF.Charting.Annotations;
+    using System.Windows.Controls;
+    using ElvaRo.RenderingEngines.Gdi;
+    using ElvaRo.Common.InternalExtensions;
+
     public abstract partial class AnnotationBase : DraggableObject, IDDContainer
     {
-        // Fields that this class reads and writes and that none of its files declared.
-        internal bool m_bMoveEvent;
+        [NonSerialized]
+        internal ViewBase m_ownerView;
+        [NonSerialized]
+        internal DrawData m_ddArrowLineDrawData0;
+        [NonSerialized]
+        internal DrawData m_ddArrowLineDrawData1;
+        [NonSerialized]
+        internal DrawData m_ddArrowBeginTip0;
+        [NonSerialized]
+        internal DrawData m_ddArrowBeginTip1;
+        [NonSerialized]
+        internal DrawData m_ddArrowEndTip0;
+        [NonSerialized]
+        internal DrawData m_ddArrowEndTip1;
+        [NonSerialized]
+        internal DrawData m_ddBorder0;
+        [NonSerialized]
+        internal DrawData m_ddBorder1;
+        [NonSerialized]
+        internal DrawData m_ddBorderFill0;
+        [NonSerialized]
+        internal DrawData m_ddBorderFill1;
+        [NonSerialized]
+        internal DrawData m_ddFillStencil0;
+        [NonSerialized]
+        internal DrawData m_ddFillStencil1;
+        [NonSerialized]
+        internal DrawData m_ddShadowFillStencil0;
+        [NonSerialized]
+        internal DrawData m_ddShadowFillStencil1;
+        [NonSerialized]
+        internal DrawData[] m_aSelectedStateResizeNibsDD0;
+        [NonSerialized]
+        internal DrawData[] m_aSelectedStateResizeNibsDD1;
+        [NonSerialized]
+        internal DrawData m_ddSelectedStateRotationNib0;
+        [NonSerialized]
+        internal DrawData m_ddSelectedStateRotationNib1;
+        [NonSerialized]
+        internal DrawData m_ddSelectedStateAnchorNib0;
+        [NonSerialized]
+        internal DrawData m_ddSelectedStateAnchorNib1;
+        [NonSerialized]
+        internal DrawData m_ddSelectedStateTargetNib0;
+        [NonSerialized]
+        internal DrawData m_ddSelectedStateTargetNib1;
 
         /// <summary>
-        /// Builds the fill triangles and optional border of a rectangle from corners ordered 0 top
-        /// left, 1 top right, 2 bottom left, 3 bottom right. Callout style adds a pointer toward
-        /// anfsi on the side the centre to target line crosses. Both outputs stay null when amtbt
-        /// or its amxhg is null.
+        /// One dirty flag per draw-data slot: index 0 pairs with the *0 fields and index 1 with the
+        /// *1 fields.
         /// </summary>
-        private void anfuv(SharpDX.Matrix transform, ElvaRo.RenderingDefinitions.PointFloat center, SharpDX.Vector2[] corners, out global::ElvaRo.RenderingEngine.DrawData fill, out global::ElvaRo.RenderingEngine.DrawData border)
-        {
-            fill = null;
-            border = null;
-            ElvaRo.RenderingDefinitions.PointFloat calloutStart = new ElvaRo.RenderingDefinitions.PointFloat();
-            ElvaRo.RenderingDefinitions.PointFloat calloutEnd = new ElvaRo.RenderingDefinitions.PointFloat();
-            bool onTop = false;
-            bool onBottom = false;
-            bool onLeft = false;
-            bool onRight = false;
-            bool found = false;
-            if (amtbt == null || amtbt.amxhg == null)
-            {
-                return;
-            }
-            //0--1
-            //|  |
-            //2--3
-            if (this.m_style == ElvaRo.WPF.Charting.Annotations.AnnotationStyle.Callout)
-            {
-                ElvaRo.RenderingDefinitions.PointFloat target = this.anfsi;
-                if (!found)
-                {
-                    ElvaRo.RenderingDefinitions.PointFloat[] topEdge = new ElvaRo.RenderingDefinitions.PointFloat[] {
-                        new ElvaRo.RenderingDefinitions.PointFloat(corners[0].X, corners[0].Y),
-                        new ElvaRo.RenderingDefinitions.PointFloat(corners[1].X, corners[1].Y)
-                    };
-                    // The first side accepted wins, in the order top, bottom, left, right. At most
-                    // one side flag is ever set.
-                    if (ElvaRo.WPF.Charting.Annotations.MathRoutines.amzag(center, target, topEdge))
-                    {
-                        calloutStart = topEdge[0];
-                        calloutEnd = topEdge[1];
-                        found = true;
-                        onTop = true;
-                    }
-                }
-                if (!found)
-                {
-                    ElvaRo.RenderingDefinitions.PointFloat[] bottomEdge = new ElvaRo.RenderingDefinitions.PointFloat[] {
-                        new ElvaRo.RenderingDefinitions.PointFloat(corners[2].X, corners[2].Y),
-                        new ElvaRo.RenderingDefinitions.PointFloat(corners[3].X, corners[3].Y)
-                    };
-                    if (ElvaRo.WPF.Charting.Annotations.MathRoutines.amzag(center, target, bottomEdge))
-                    {
-                        calloutStart = bottomEdge[0];
-                        calloutEnd = bottomEdge[1];
-                        found = true;
-                        onBottom = true;
-                    }
-                }
-                if (!found)
-                {
-                    ElvaRo.RenderingDefinitions.PointFloat[] leftEdge = new ElvaRo.RenderingDefinitions.PointFloat[] {
-                        new ElvaRo.RenderingDefinitions.PointFloat(corners[0].X, corners[0].Y),
-                        new ElvaRo.RenderingDefinitions.PointFloat(corners[2].X, corners[2].Y)
-                    };
-                    if (ElvaRo.WPF.Charting.Annotations.MathRoutines.amzag(center, target, leftEdge))
-                    {
-                        calloutStart = leftEdge[0];
-                        calloutEnd = leftEdge[1];
-                        found = true;
-                        onLeft = true;
-                    }
-                }
-                if (!found)
-                {
-                    ElvaRo.RenderingDefinitions.PointFloat[] rightEdge = new ElvaRo.RenderingDefinitions.PointFloat[] {
-                        new ElvaRo.RenderingDefinitions.PointFloat(corners[1].X, corners[1].Y),
-                        new ElvaRo.RenderingDefinitions.PointFloat(corners[3].X, corners[3].Y)
-                    };
-                    if (ElvaRo.WPF.Charting.Annotations.MathRoutines.amzag(center, target, rightEdge))
-                    {
-                        calloutStart = rightEdge[0];
-                        calloutEnd = rightEdge[1];
-                        found = true;
-                        onRight = true;
-                    }
-                }
-                if (onBottom | onLeft | onTop | onRight)
-                {
-                    // The pointer base covers half of the chosen side. It is the quarter to half
-                    // section or the half to three quarters section, whichever lies nearer the
-                    // target.
-                    ElvaRo.RenderingDefinitions.PointFloat quarter = ElvaRo.WPF.Charting.Annotations.ChartTools.amwsr(calloutStart, calloutEnd, 0.25f);
-                    ElvaRo.RenderingDefinitions.PointFloat half = ElvaRo.WPF.Charting.Annotations.ChartTools.amwsr(calloutStart, calloutEnd, 0.5f);
-                    ElvaRo.RenderingDefinitions.PointFloat threeQuarters = ElvaRo.WPF.Charting.Annotations.ChartTools.amwsr(calloutStart, calloutEnd, 0.75f);
-                    // Squared distances are enough to compare which point is nearer, so no square
-                    // root is needed.
-                    float quarterDistance = (anfsi.X - quarter.X) * (anfsi.X - quarter.X) + (anfsi.Y - quarter.Y) * (anfsi.Y - quarter.Y);
-                    float threeQuartersDistance = (anfsi.X - threeQuarters.X) * (anfsi.X - threeQuarters.X) + (anfsi.Y - threeQuarters.Y) * (anfsi.Y - threeQuarters.Y);
-                    if (quarterDistance < threeQuartersDistance)
-                    {
-                        calloutStart = quarter;
-                        calloutEnd = half;
-                    }
-                    else
-                    {
-                        calloutStart = half;
-                        calloutEnd = threeQuarters;
-                    }
-                }
-            }
-            int fillPointCount = 6; //base (4 square vertexes to 6 triangle vertexes)
-            // The pointer triangle is added only when a side was found. A Callout whose target
-            // hits no side is drawn as a plain rectangle.
-            if (this.m_style == ElvaRo.WPF.Charting.Annotations.AnnotationStyle.Callout & found)
-            {
-                fillPointCount += 3;
-            }
-            ElvaRo.RenderingDefinitions.PointFloat[] fillPoints = new ElvaRo.RenderingDefinitions.PointFloat[fillPointCount];
-            int fillIndex = 0;
-            fillPoints[fillIndex].X = corners[0].X;
-            fillPoints[fillIndex++].Y = corners[0].Y;
-            fillPoints[fillIndex].X = corners[3].X;
-            fillPoints[fillIndex++].Y = corners[3].Y;
-            fillPoints[fillIndex].X = corners[2].X;
-            fillPoints[fillIndex++].Y = corners[2].Y;
-            fillPoints[fillIndex].X = corners[0].X;
-            fillPoints[fillIndex++].Y = corners[0].Y;
-            fillPoints[fillIndex].X = corners[1].X;
-            fillPoints[fillIndex++].Y = corners[1].Y;
-            fillPoints[fillIndex].X = corners[3].X;
-            fillPoints[fillIndex++].Y = corners[3].Y;
-            // Vertex order differs by side so the pointer triangle keeps the same winding as the
-            // body triangles.
-            if (onBottom | onLeft)
-            {
-                fillPoints[fillIndex].X = calloutStart.X;
-                fillPoints[fillIndex++].Y = calloutStart.Y;
-                fillPoints[fillIndex].X = calloutEnd.X;
-                fillPoints[fillIndex++].Y = calloutEnd.Y;
-                fillPoints[fillIndex].X = anfsi.X;
-                fillPoints[fillIndex++].Y = anfsi.Y;
-            }
-            else if (onTop | onRight)
-            {
-                fillPoints[fillIndex].X = calloutStart.X;
-                fillPoints[fillIndex++].Y = calloutStart.Y;
-                fillPoints[fillIndex].X = anfsi.X;
-                fillPoints[fillIndex++].Y = anfsi.Y;
-                fillPoints[fillIndex].X = calloutEnd.X;
-                fillPoints[fillIndex++].Y = calloutEnd.Y;
-            }
-            global::ElvaRo.RenderingEngine.DrawData primitive = null;
-            amtbt.amxhg.amwcb(ref primitive, fillPoints, LRD.ColorRD.FromArgb(anfsy), false);
-            fill = primitive as global::ElvaRo.RenderingEngine.DrawData;
+        [NonSerialized]
+        internal bool[] m_aIsDrawDataDirty = new bool[2];
+        [NonSerialized]
+        internal List<DrawDataGdi> m_ddGDIArrowLineDrawData;
+        [NonSerialized]
+        internal List<DrawDataGdi> m_ddGDIArrowBeginTip;
+        [NonSerialized]
+        internal List<DrawDataGdi> m_ddGDIArrowEndTip;
+        [NonSerialized]
+        internal DrawDataGdi m_ddGDIBorder;
+        [NonSerialized]
+        internal DrawDataGdi m_ddGDIFillStencil;
+        [NonSerialized]
+        internal DrawDataGdi m_ddGDIShadowFillStencil;
 
-            if (this.m_bBorderVisible)
-            {
-                int borderPointCount = 5;  //last is closing point (rectangle)
-                if (this.m_style == ElvaRo.WPF.Charting.Annotations.AnnotationStyle.Callout & found)
-                {
-                    borderPointCount += 3;
-                }
-                ElvaRo.RenderingDefinitions.PointFloat[] borderPoints = new ElvaRo.RenderingDefinitions.PointFloat[borderPointCount];
-                int borderIndex = 0;
-                borderPoints[borderIndex].X = corners[0].X;
-                borderPoints[borderIndex++].Y = corners[0].Y;
-                // The outline runs clockwise 0, 1, 3, 2 and back to 0. The pointer is inserted on
-                // the side it belongs to.
-                if (onTop)
-                {
-                    borderPoints[borderIndex].X = calloutStart.X;
-                    borderPoints[borderIndex++].Y = calloutStart.Y;
-                    borderPoints[borderIndex].X = anfsi.X;
-                    borderPoints[borderIndex++].Y = anfsi.Y;
-                    borderPoints[borderIndex].X = calloutEnd.X;
-                    borderPoints[borderIndex++].Y = calloutEnd.Y;
-                }
-                borderPoints[borderIndex].X = corners[1].X;
-                borderPoints[borderIndex++].Y = corners[1].Y;
-                if (onRight)
-                {
-                    borderPoints[borderIndex].X = calloutStart.X;
-                    borderPoints[borderIndex++].Y = calloutStart.Y;
-                    borderPoints[borderIndex].X = anfsi.X;
-                    borderPoints[borderIndex++].Y = anfsi.Y;
-                    borderPoints[borderIndex].X = calloutEnd.X;
-                    borderPoints[borderIndex++].Y = calloutEnd.Y;
-                }
-                borderPoints[borderIndex].X = corners[3].X;
-                borderPoints[borderIndex++].Y = corners[3].Y;
-                if (onBottom)
-                {
-                    // Bottom and left are walked in reverse along the outline, so the pointer
-                    // points go end, target, start.
-                    borderPoints[borderIndex].X = calloutEnd.X;
-                    borderPoints[borderIndex++].Y = calloutEnd.Y;
-                    borderPoints[borderIndex].X = anfsi.X;
-                    borderPoints[borderIndex++].Y = anfsi.Y;
-                    borderPoints[borderIndex].X = calloutStart.X;
-                    borderPoints[borderIndex++].Y = calloutStart.Y;
-                }
-                borderPoints[borderIndex].X = corners[2].X;
-                borderPoints[borderIndex++].Y = corners[2].Y;
-                if (onLeft)
-                {
-                    borderPoints[borderIndex].X = calloutEnd.X;
-                    borderPoints[borderIndex++].Y = calloutEnd.Y;
-                    borderPoints[borderIndex].X = anfsi.X;
-                    borderPoints[borderIndex++].Y = anfsi.Y;
-                    borderPoints[borderIndex].X = calloutStart.X;
-                    borderPoints[borderIndex++].Y = calloutStart.Y;
-                }
-                //closing point
-                borderPoints[borderIndex].X = corners[0].X;
-                borderPoints[borderIndex++].Y = corners[0].Y;
-                border = amtbt.amxhg.amwbp(borderPoints, false, m_lineStyleBorder, true);
-            }
-        }
+
         /// <summary>
-        /// Builds the fill and border of a rounded rectangle. The corner radius is clamped to half
-        /// the width and to half the height. RoundedCallout style adds a pointer on a straight
-        /// edge, or replaces a whole corner arc with one. Both outputs stay null when amtbt or its
-        /// amxhg is null.
+        /// -1 means the mouse is over no resize nib; the value is reset to -1 after deserialization
+        /// as well.
         /// </summary>
-        private void anfuw(SharpDX.Matrix transform, ElvaRo.RenderingDefinitions.PointFloat center, SharpDX.Vector2[] corners, out global::ElvaRo.RenderingEngine.DrawData fill, out global::ElvaRo.RenderingEngine.DrawData border)
+        [NonSerialized]
+        internal int m_iMouseOverResizeNibIndex = -1;
+        [NonSerialized]
+        private int m_iMouseOverResizeNibIndexMouseDown = -1;
+        [NonSerialized]
+        private LineStyle m_lsFillBorder;
+        [NonSerialized]
+        internal List<BatchTextDrawItem> m_listBatchTexts = new List<BatchTextDrawItem>();
+        [NonSerialized]
+        private int m_ciStencilColor = ColorRD.FromArgb(100, ColorRD.Green).ToArgb();
+        [NonSerialized]
+        internal RectangleRD m_rectTextMeasured = RectangleRD.Empty;
+        [NonSerialized]
+        internal SelectedState m_eSelectedState;
+        [NonSerialized]
+        internal double m_dAngleOnRotateStart;
+        [NonSerialized]
+        internal MouseOverState m_eMouseOverState;
+
+        [NonSerialized]
+        internal SizeFloat m_renderSizeBoxMouseDown0;
+        [NonSerialized]
+        internal SizeFloat m_renderSizeBoxMouseDown1;
+        [NonSerialized]
+        internal PointFloat m_pnRenderLocationCoordOnMouseDown0;
+        [NonSerialized]
+        internal PointFloat m_pnRenderLocationCoordOnMouseDown1;
+        [NonSerialized]
+        internal PointFloat m_pnRenderBoxCenterMouseDown0;
+        [NonSerialized]
+        internal PointFloat m_pnRenderBoxCenterMouseDown1;
+        [NonSerialized]
+        internal PointFloat m_pnMouseDownCoord;
+        [NonSerialized]
+        internal PointFloat m_pnAnchorOnMouseDown;
+        [NonSerialized]
+        internal PointFloat m_pnTargetCoordOnMouseDown0;
+        [NonSerialized]
+        internal PointFloat m_pnTargetCoordOnMouseDown1;
+        [NonSerialized]
+        internal PointFloat m_pnTextLocation0;
+        [NonSerialized]
+        internal PointFloat m_pnTextLocation1;
+        [NonSerialized]
+        internal PointFloat m_pnTextAnchor0;
+        [NonSerialized]
+        internal PointFloat m_pnTextAnchor1;
+        [NonSerialized]
+        internal SizeFloat m_renderSizeBox0;
+        [NonSerialized]
+        internal SizeFloat m_renderSizeBox1;
+
+        [NonSerialized]
+        private DrawData m_ddArrowLineTemp;
+        [NonSerialized]
+        private DrawData m_ddArrowBeginTipTemp;
+        [NonSerialized]
+        private DrawData m_ddArrowEndTipTemp;
+        [NonSerialized]
+        internal RectangleRD m_rectBorder0;
+        [NonSerialized]
+        internal RectangleRD m_rectBorder1;
+        [NonSerialized]
+        internal RectangleRD m_rectBorderTemp;
+
+        [NonSerialized]
+        internal PointFloat m_pnRenderTargetCoord0;
+        [NonSerialized]
+        internal PointFloat m_pnRenderTargetCoord1;
+        [NonSerialized]
+        internal PointFloat m_pnRenderLocationCoord0;
+        [NonSerialized]
+        internal PointFloat m_pnRenderLocationCoord1;
+        [NonSerialized]
+        internal SizeFloat m_renderFillSize0;
+        [NonSerialized]
+        internal SizeFloat m_renderFillSize1;
+        [NonSerialized]
+        internal PointFloat m_pnRenderFillAnchor;
+        [NonSerialized]
+        internal PointFloat[] m_aRenderCorners0;
+        [NonSerialized]
+        internal PointFloat[] m_aRenderCorners1;
+        [NonSerialized]
+        internal PointFloat[] m_aMouseDownRenderCorners0;
+        [NonSerialized]
+        internal PointFloat[] m_aMouseDownRenderCorners1;
+        [NonSerialized]
+        internal RectangleRD m_rectMainBox0;
+        [NonSerialized]
+        internal RectangleRD m_rectMainBox1;
+        [NonSerialized]
+        internal PointFloat m_pnRenderBoxCenter0;
+        [NonSerialized]
+        internal PointFloat m_pnRenderBoxCenter1;
+
+        /// <summary>
+        /// Fields from here on without [NonSerialized] form the persisted state of the annotation;
+        /// the surrounding render and mouse fields are rebuilt after loading.
+        /// </summary>
+        internal AnnotationStyle m_style = AnnotationStyle.RectangleArrow;
+        internal AnnotationNibStyle m_nibStyle;
+        internal PointDoubleXY m_pnAnchor;
+        internal PointDoubleXY m_pnLocationScreenCoords;
+        internal CoordinateSystem m_locationCoordSystem;
+        internal AnnotationTargetCoordinates m_targetCoordSystem = AnnotationTargetCoordinates.AxisValues;
+        internal PointDoubleXY m_targetScreenCoord;
+        internal PointDoubleXY m_pnLocationRelativeOffset;
+        internal AnnotationTextStyle m_textStyle;
+        internal SizeDoubleXY m_sizeScreenCoords;
+        internal ArrowStyle m_arrowStyleBegin;
+        internal ArrowStyle m_arrowStyleEnd = ArrowStyle.Arrow;
+        internal double m_dArrowEndAspectRatio = 1.0;
+        /// <summary>
+        /// Not serialized, so it resets to 1.0 on load even when m_dArrowEndAspectRatio was saved
+        /// with another value.
+        /// </summary>
+        [NonSerialized]
+        internal double m_dArrowEndAspectRatioSquareRooted = 1.0;
+        internal Fill m_fill;
+        internal Shadow m_shadow;
+        internal LineStyle m_lineStyleBorder;
+        internal LineStyle m_lineStyleArrow;
+        internal bool m_bAllowRotateByMouse = true;
+        internal bool m_bAllowAnchorAdjustByMouse = true;
+        internal bool m_bAllowResizeByMouse = true;
+        internal bool m_bAllowTargetMoveByMouse = true;
+        internal bool m_bBorderVisible = true;
+        internal string m_strText = "Annotation";
+        internal int m_iAutoSizePadding = 12;
+        internal int m_iCornerRoundRadius = 10;
+        internal double m_dAngle;
+        internal bool m_bLayerGrouping;
+
+        [NonSerialized]
+        internal PointDoubleXY m_pnLocationAsAxisValueForGDI;
+        [NonSerialized]
+        internal PointDoubleXY m_pnTargetLocationAsAxisValueForGDI;
+        [NonSerialized]
+        internal PointFloat m_pnScreenLocationOnMouseDown;
+        [NonSerialized]
+        internal PointFloat m_pnRelativeOffsetOnMouseDown;
+        [NonSerialized]
+        internal double m_dAngleStart;
+        [NonSerialized]
+        internal double m_dOrigAngle;
+
+        internal Fill m_fillBorder;
+
+        /// <summary>
+        /// Cached text layout; SetAnnotationText clears the row strings and row count so the layout
+        /// is measured again.
+        /// </summary>
+        internal float[] m_fRowWidths;
+        internal float m_fRowHeight;
+        internal int m_iRowCount;
+        internal string[] m_sRowStrings;
+
+        /// <summary>
+        /// Guards Construct against a second run; it is serialized with the rest of the instance.
+        /// </summary>
+        private bool m_bConstructed;
+
+        #region Constructors
+
+        /// <summary>
+        /// Parameterless path with no owner view, so m_ownerView stays null until set elsewhere.
+        /// </summary>
+        internal AnnotationBase()
         {
-            fill = null;
-            border = null;
-            if (amtbt == null || amtbt.amxhg == null)
-            {
-                return;
-            }
-            // The radius is clamped so opposite arcs never overlap. Example: width 10 with radius
-            // 8 gives radius 5.
-            float radius = this.m_iCornerRoundRadius;
-            if (this.anfsd.Width < 2f * radius)
-            {
-                radius = this.anfsd.Width / 2f;
-            }
-            if (this.anfsd.Height < 2f * radius)
-            {
-                radius = this.anfsd.Height / 2f;
-            }
-            // Segment count grows with the square root of the radius, so larger corners get more
-            // arc segments. Example: radius 8 gives 4 + 2 * 4 = 12.
-            int segmentCount = 4 + 2 * (int)Math.Sqrt(2 * radius);
-            // Rounds up to the next multiple of four so every corner gets the same whole number of
-            // segments. A count that is already a multiple of four still gains four, so 12 becomes
-            // 16 and 14 becomes 16.
-            segmentCount = segmentCount + 4 - segmentCount % 4;
-            int segmentsPerCorner = segmentCount / 4;
-            Vector2 radiusVector = new Vector2(radius, 0);
-            Matrix rotation = Matrix.Identity;
-            Vector2[] circle = new Vector2[segmentCount];
-            for (int segment = 0; segment < segmentCount; segment++)
-            {
-                circle[segment] = Vector2.TransformCoordinate(radiusVector, rotation);
-                rotation = Matrix.RotationZ((segment + 1) * 2 * (float)Math.PI / segmentCount);
-            }
-            int arcLength = segmentsPerCorner + 1;
-            Vector2[] arcBottomRight = new Vector2[arcLength];
-            Array.Copy(circle, 0, arcBottomRight, 0, arcLength);
-            Vector2[] arcBottomLeft = new Vector2[arcLength];
-            Array.Copy(circle, segmentsPerCorner, arcBottomLeft, 0, arcLength);
-            Vector2[] arcTopLeft = new Vector2[arcLength];
-            Array.Copy(circle, 2 * segmentsPerCorner, arcTopLeft, 0, arcLength);
-            Vector2[] arcTopRight = new Vector2[arcLength];
-            // The top right arc would need one point past the end of the circle, so only arcLength
-            // - 1 points are copied from it.
-            Array.Copy(circle, 3 * segmentsPerCorner, arcTopRight, 0, arcLength - 1);
-            // The circle's first point closes the last arc, so the top right arc ends where the
-            // bottom right arc begins.
-            arcTopRight[segmentsPerCorner] = circle[0];
-
-            Vector2 leftTop = new Vector2();
-            leftTop.X = 0;
-            leftTop.Y = radius;
-            Vector2 leftBottom = new Vector2();
-            leftBottom.X = 0;
-            leftBottom.Y = this.anfsd.Height - radius;
-            Vector2 rightTop = new Vector2();
-            rightTop.X = this.anfsd.Width;
-            rightTop.Y = radius;
-            Vector2 rightBottom = new Vector2();
-            rightBottom.X = this.anfsd.Width;
-            rightBottom.Y = this.anfsd.Height - radius;
-            Vector2 topLeft = new Vector2();
-            topLeft.X = radius;
-            topLeft.Y = 0;
-            Vector2 centerTopLeft = new Vector2();
-            centerTopLeft.X = radius;
-            centerTopLeft.Y = radius;
-            Vector2 topRight = new Vector2();
-            topRight.X = this.anfsd.Width - radius;
-            topRight.Y = 0;
-            Vector2 centerTopRight = new Vector2();
-            centerTopRight.X = this.anfsd.Width - radius;
-            centerTopRight.Y = radius;
-            Vector2 centerBottomLeft = new Vector2();
-            centerBottomLeft.X = radius;
-            centerBottomLeft.Y = this.anfsd.Height - radius;
-            Vector2 bottomLeft = new Vector2();
-            bottomLeft.X = radius;
-            bottomLeft.Y = this.anfsd.Height;
-            Vector2 centerBottomRight = new Vector2();
-            centerBottomRight.X = this.anfsd.Width - radius;
-            centerBottomRight.Y = this.anfsd.Height - radius;
-            Vector2 bottomRight = new Vector2();
-            bottomRight.X = this.anfsd.Width - radius;
-            bottomRight.Y = this.anfsd.Height;
-
-            // Each arc is built around the origin, then moved to its corner centre in local units
-            // before the shared transform is applied.
-            Matrix cornerTransform = Matrix.Translation(radius, radius, 0) * transform;
-            Vector2.TransformCoordinate(arcTopLeft, ref cornerTransform, arcTopLeft);
-            cornerTransform = Matrix.Translation(radius, this.anfsd.Height - radius, 0) * transform;
-            Vector2.TransformCoordinate(arcBottomLeft, ref cornerTransform, arcBottomLeft);
-            cornerTransform = Matrix.Translation(this.anfsd.Width - radius, this.anfsd.Height - radius, 0) * transform;
-            Vector2.TransformCoordinate(arcBottomRight, ref cornerTransform, arcBottomRight);
-            cornerTransform = Matrix.Translation(this.anfsd.Width - radius, radius, 0) * transform;
-            Vector2.TransformCoordinate(arcTopRight, ref cornerTransform, arcTopRight);
-
-            leftTop = Vector2.TransformCoordinate(leftTop, transform);
-            leftBottom = Vector2.TransformCoordinate(leftBottom, transform);
-            rightTop = Vector2.TransformCoordinate(rightTop, transform);
-            rightBottom = Vector2.TransformCoordinate(rightBottom, transform);
-            topLeft = Vector2.TransformCoordinate(topLeft, transform);
-            centerTopLeft = Vector2.TransformCoordinate(centerTopLeft, transform);
-            topRight = Vector2.TransformCoordinate(topRight, transform);
-            centerTopRight = Vector2.TransformCoordinate(centerTopRight, transform);
-            centerBottomLeft = Vector2.TransformCoordinate(centerBottomLeft, transform);
-            bottomLeft = Vector2.TransformCoordinate(bottomLeft, transform);
-            centerBottomRight = Vector2.TransformCoordinate(centerBottomRight, transform);
-            bottomRight = Vector2.TransformCoordinate(bottomRight, transform);
-
-            ElvaRo.RenderingDefinitions.PointFloat calloutStart = new ElvaRo.RenderingDefinitions.PointFloat();
-            ElvaRo.RenderingDefinitions.PointFloat calloutEnd = new ElvaRo.RenderingDefinitions.PointFloat();
-            bool onTop = false;
-            bool onBottom = false;
-            bool onLeft = false;
-            bool onRight = false;
-            bool onTopLeft = false;
-            bool onTopRight = false;
-            bool onBottomLeft = false;
-            bool onBottomRight = false;
-            if (this.m_style == ElvaRo.WPF.Charting.Annotations.AnnotationStyle.RoundedCallout)
-            {
-                bool found = false;
-                ElvaRo.RenderingDefinitions.PointFloat target = this.anfsi;
-                if (!found)
-                {
-                    ElvaRo.RenderingDefinitions.PointFloat[] topEdge = new ElvaRo.RenderingDefinitions.PointFloat[] {
-                        new ElvaRo.RenderingDefinitions.PointFloat(topLeft.X, topLeft.Y),
-                        new ElvaRo.RenderingDefinitions.PointFloat(topRight.X, topRight.Y)
-                    };
-                    if (ElvaRo.WPF.Charting.Annotations.MathRoutines.amzag(center, target, topEdge))
-                    {
-                        calloutStart = topEdge[0];
-                        calloutEnd = topEdge[1];
-                        found = true;
-                        onTop = true;
-                    }
-                }
-
-                if (!found)
-                {
-                    ElvaRo.RenderingDefinitions.PointFloat[] bottomEdge = new ElvaRo.RenderingDefinitions.PointFloat[] {
-                        new ElvaRo.RenderingDefinitions.PointFloat(bottomLeft.X, bottomLeft.Y),
-                        new ElvaRo.RenderingDefinitions.PointFloat(bottomRight.X, bottomRight.Y)
-                    };
-                    if (ElvaRo.WPF.Charting.Annotations.MathRoutines.amzag(center, target, bottomEdge))
-                    {
-                        calloutStart = bottomEdge[0];
-                        calloutEnd = bottomEdge[1];
-                        found = true;
-                        onBottom = true;
-                    }
-                }
-                if (!found)
-                {
-                    ElvaRo.RenderingDefinitions.PointFloat[] leftEdge = new ElvaRo.RenderingDefinitions.PointFloat[] {
-                        new ElvaRo.RenderingDefinitions.PointFloat(leftTop.X, leftTop.Y),
-                        new ElvaRo.RenderingDefinitions.PointFloat(leftBottom.X, leftBottom.Y)
-                    };
-                    if (ElvaRo.WPF.Charting.Annotations.MathRoutines.amzag(center, target, leftEdge))
-                    {
-                        calloutStart = leftEdge[0];
-                        calloutEnd = leftEdge[1];
-                        found = true;
-                        onLeft = true;
-                    }
-                }
-                if (!found)
-                {
-                    ElvaRo.RenderingDefinitions.PointFloat[] rightEdge = new ElvaRo.RenderingDefinitions.PointFloat[] {
-                        new ElvaRo.RenderingDefinitions.PointFloat(rightTop.X, rightTop.Y),
-                        new ElvaRo.RenderingDefinitions.PointFloat(rightBottom.X, rightBottom.Y)
-                    };
-                    if (ElvaRo.WPF.Charting.Annotations.MathRoutines.amzag(center, target, rightEdge))
-                    {
-                        calloutStart = rightEdge[0];
-                        calloutEnd = rightEdge[1];
-                        found = true;
-                        onRight = true;
-                    }
-                }
-
-                // Corner arcs are tested only after all four straight edges have failed. Each test
-                // treats the arc's points as a polyline.
-                if (!found)
-                {
-                    ElvaRo.RenderingDefinitions.PointFloat[] topLeftArc = global::tasra.amzsc(arcTopLeft);
-                    if (ElvaRo.WPF.Charting.Annotations.MathRoutines.amzag(center, target, topLeftArc))
-                    {
-                        calloutStart = topLeftArc[0];
-                        calloutEnd = topLeftArc[arcLength - 1];
-                        found = true;
-                        onTopLeft = true;
-                    }
-                }
-
-                if (!found)
-                {
-                    ElvaRo.RenderingDefinitions.PointFloat[] bottomLeftArc = global::tasra.amzsc(arcBottomLeft);
-                    if (ElvaRo.WPF.Charting.Annotations.MathRoutines.amzag(center, target, bottomLeftArc))
-                    {
-                        calloutStart = bottomLeftArc[0];
-                        calloutEnd = bottomLeftArc[arcLength - 1];
-                        found = true;
-                        onBottomLeft = true;
-                    }
-                }
-
-                if (!found)
-                {
-                    ElvaRo.RenderingDefinitions.PointFloat[] topRightArc = global::tasra.amzsc(arcTopRight);
-                    if (ElvaRo.WPF.Charting.Annotations.MathRoutines.amzag(center, target, topRightArc))
-                    {
-                        calloutStart = topRightArc[0];
-                        calloutEnd = topRightArc[arcLength - 1];
-                        found = true;
-                        onTopRight = true;
-                    }
-                }
-
-                if (!found)
-                {
-                    ElvaRo.RenderingDefinitions.PointFloat[] bottomRightArc = global::tasra.amzsc(arcBottomRight);
-                    if (ElvaRo.WPF.Charting.Annotations.MathRoutines.amzag(center, target, bottomRightArc))
-                    {
-                        calloutStart = bottomRightArc[0];
-                        calloutEnd = bottomRightArc[arcLength - 1];
-                        found = true;
-                        onBottomRight = true;
-                    }
-                }
-            }
-
-            if (onBottom | onLeft | onTop | onRight)
-            {
-                // The pointer base covers half of the chosen straight edge, on whichever half lies
-                // nearer the target. Corner pointers skip this step and use the whole arc as the
-                // base.
-                ElvaRo.RenderingDefinitions.PointFloat quarter = ElvaRo.WPF.Charting.Annotations.ChartTools.amwsr(calloutStart, calloutEnd, 0.25f);
-                ElvaRo.RenderingDefinitions.PointFloat half = ElvaRo.WPF.Charting.Annotations.ChartTools.amwsr(calloutStart, calloutEnd, 0.5f);
-                ElvaRo.RenderingDefinitions.PointFloat threeQuarters = ElvaRo.WPF.Charting.Annotations.ChartTools.amwsr(calloutStart, calloutEnd, 0.75f);
-                float quarterDistance = (anfsi.X - quarter.X) * (anfsi.X - quarter.X) + (anfsi.Y - quarter.Y) * (anfsi.Y - quarter.Y);
-                float threeQuartersDistance = (anfsi.X - threeQuarters.X) * (anfsi.X - threeQuarters.X) + (anfsi.Y - threeQuarters.Y) * (anfsi.Y - threeQuarters.Y);
-                if (quarterDistance < threeQuartersDistance)
-                {
-                    calloutStart = quarter;
-                    calloutEnd = half;
-                }
-                else
-                {
-                    calloutStart = half;
-                    calloutEnd = threeQuarters;
-                }
-            }
-
-            int triangleCount = segmentCount + 6;
-            if (onBottomLeft | onBottomRight | onTopLeft | onTopRight)
-            {
-                // With a corner pointer, that corner's segmentsPerCorner triangles are replaced by
-                // two triangles: one from the arc ends to the corner centre and one for the
-                // pointer. The other three corners keep their segmentsPerCorner triangles each.
-                // The two strips and the middle block add six more.
-                triangleCount = (segmentCount * 3 / 4) + 2 + 6;
-            }
-            else if (onBottom | onLeft | onTop | onRight)
-            {
-                // An edge pointer keeps every arc triangle, the two strips and the middle block,
-                // and adds one triangle for the pointer.
-                triangleCount = segmentCount + 6 + 1;
-            }
-
-            ElvaRo.RenderingDefinitions.PointFloat[] fillPoints = null;
-            int fillPointCount = triangleCount * 3; //3 - triangle
-            fillPoints = new ElvaRo.RenderingDefinitions.PointFloat[fillPointCount];
-            int fillIndex = 0;
-            // A corner pointer replaces the arc fan with one triangle from the arc ends to the
-            // corner centre, plus the pointer triangle.
-            if (onTopLeft)
-            {
-                fillPoints[fillIndex].X = calloutStart.X;
-                fillPoints[fillIndex++].Y = calloutStart.Y;
-                fillPoints[fillIndex].X = calloutEnd.X;
-                fillPoints[fillIndex++].Y = calloutEnd.Y;
-                fillPoints[fillIndex].X = centerTopLeft.X;
-                fillPoints[fillIndex++].Y = centerTopLeft.Y;
-
-                fillPoints[fillIndex].X = calloutStart.X;
-                fillPoints[fillIndex++].Y = calloutStart.Y;
-                fillPoints[fillIndex].X = anfsi.X;
-                fillPoints[fillIndex++].Y = anfsi.Y;
-                fillPoints[fillIndex].X = calloutEnd.X;
-                fillPoints[fillIndex++].Y = calloutEnd.Y;
-            }
-            else
-            {
-                for (int segment = 0; segment < segmentsPerCorner; segment++)
-                {
-                    fillPoints[fillIndex].X = arcTopLeft[segment].X;
-                    fillPoints[fillIndex++].Y = arcTopLeft[segment].Y;
-                    fillPoints[fillIndex].X = arcTopLeft[segment + 1].X;
-                    fillPoints[fillIndex++].Y = arcTopLeft[segment + 1].Y;
-                    fillPoints[fillIndex].X = centerTopLeft.X;
-                    fillPoints[fillIndex++].Y = centerTopLeft.Y;
-                }
-            }
-            if (onBottomLeft)
-            {
-                fillPoints[fillIndex].X = calloutStart.X;
-                fillPoints[fillIndex++].Y = calloutStart.Y;
-                fillPoints[fillIndex].X = calloutEnd.X;
-                fillPoints[fillIndex++].Y = calloutEnd.Y;
-                fillPoints[fillIndex].X = centerBottomLeft.X;
-                fillPoints[fillIndex++].Y = centerBottomLeft.Y;
-
-                fillPoints[fillIndex].X = calloutStart.X;
-                fillPoints[fillIndex++].Y = calloutStart.Y;
-                fillPoints[fillIndex].X = anfsi.X;
-                fillPoints[fillIndex++].Y = anfsi.Y;
-                fillPoints[fillIndex].X = calloutEnd.X;
-                fillPoints[fillIndex++].Y = calloutEnd.Y;
-            }
-            else
-            {
-                for (int segment = 0; segment < segmentsPerCorner; segment++)
-                {
-                    fillPoints[fillIndex].X = arcBottomLeft[segment].X;
-                    fillPoints[fillIndex++].Y = arcBottomLeft[segment].Y;
-                    fillPoints[fillIndex].X = arcBottomLeft[segment + 1].X;
-                    fillPoints[fillIndex++].Y = arcBottomLeft[segment + 1].Y;
-                    fillPoints[fillIndex].X = centerBottomLeft.X;
-                    fillPoints[fillIndex++].Y = centerBottomLeft.Y;
-                }
-            }
-            if (onBottomRight)
-            {
-                fillPoints[fillIndex].X = calloutStart.X;
-                fillPoints[fillIndex++].Y = calloutStart.Y;
-                fillPoints[fillIndex].X = calloutEnd.X;
-                fillPoints[fillIndex++].Y = calloutEnd.Y;
-                fillPoints[fillIndex].X = centerBottomRight.X;
-                fillPoints[fillIndex++].Y = centerBottomRight.Y;
-
-                fillPoints[fillIndex].X = calloutStart.X;
-                fillPoints[fillIndex++].Y = calloutStart.Y;
-                fillPoints[fillIndex].X = anfsi.X;
-                fillPoints[fillIndex++].Y = anfsi.Y;
-                fillPoints[fillIndex].X = calloutEnd.X;
-                fillPoints[fillIndex++].Y = calloutEnd.Y;
-            }
-            else
-            {
-                for (int segment = 0; segment < segmentsPerCorner; segment++)
-                {
-                    fillPoints[fillIndex].X = arcBottomRight[segment].X;
-                    fillPoints[fillIndex++].Y = arcBottomRight[segment].Y;
-                    fillPoints[fillIndex].X = arcBottomRight[segment + 1].X;
-                    fillPoints[fillIndex++].Y = arcBottomRight[segment + 1].Y;
-                    fillPoints[fillIndex].X = centerBottomRight.X;
-                    fillPoints[fillIndex++].Y = centerBottomRight.Y;
-                }
-
-            }
-            if (onTopRight)
-            {
-                fillPoints[fillIndex].X = calloutStart.X;
-                fillPoints[fillIndex++].Y = calloutStart.Y;
-                fillPoints[fillIndex].X = calloutEnd.X;
-                fillPoints[fillIndex++].Y = calloutEnd.Y;
-                fillPoints[fillIndex].X = centerTopRight.X;
-                fillPoints[fillIndex++].Y = centerTopRight.Y;
-
-                fillPoints[fillIndex].X = calloutStart.X;
-                fillPoints[fillIndex++].Y = calloutStart.Y;
-                fillPoints[fillIndex].X = anfsi.X;
-                fillPoints[fillIndex++].Y = anfsi.Y;
-                fillPoints[fillIndex].X = calloutEnd.X;
-                fillPoints[fillIndex++].Y = calloutEnd.Y;
-            }
-            else
-            {
-                for (int segment = 0; segment < segmentsPerCorner; segment++)
-                {
-                    fillPoints[fillIndex].X = arcTopRight[segment].X;
-                    fillPoints[fillIndex++].Y = arcTopRight[segment].Y;
-                    fillPoints[fillIndex].X = arcTopRight[segment + 1].X;
-                    fillPoints[fillIndex++].Y = arcTopRight[segment + 1].Y;
-                    fillPoints[fillIndex].X = centerTopRight.X;
-                    fillPoints[fillIndex++].Y = centerTopRight.Y;
-                }
-            }
-
-            //top and bottom strips
-            fillPoints[fillIndex].X = topLeft.X;
-            fillPoints[fillIndex++].Y = topLeft.Y;
-            fillPoints[fillIndex].X = centerTopRight.X;
-            fillPoints[fillIndex++].Y = centerTopRight.Y;
-            fillPoints[fillIndex].X = centerTopLeft.X;
-            fillPoints[fillIndex++].Y = centerTopLeft.Y;
-
-            fillPoints[fillIndex].X = topLeft.X;
-            fillPoints[fillIndex++].Y = topLeft.Y;
-            fillPoints[fillIndex].X = topRight.X;
-            fillPoints[fillIndex++].Y = topRight.Y;
-            fillPoints[fillIndex].X = centerTopRight.X;
-            fillPoints[fillIndex++].Y = centerTopRight.Y;
-
-            fillPoints[fillIndex].X = centerBottomLeft.X;
-            fillPoints[fillIndex++].Y = centerBottomLeft.Y;
-            fillPoints[fillIndex].X = bottomRight.X;
-            fillPoints[fillIndex++].Y = bottomRight.Y;
-            fillPoints[fillIndex].X = bottomLeft.X;
-            fillPoints[fillIndex++].Y = bottomLeft.Y;
-
-            fillPoints[fillIndex].X = centerBottomLeft.X;
-            fillPoints[fillIndex++].Y = centerBottomLeft.Y;
-            fillPoints[fillIndex].X = centerBottomRight.X;
-            fillPoints[fillIndex++].Y = centerBottomRight.Y;
-            fillPoints[fillIndex].X = bottomRight.X;
-            fillPoints[fillIndex++].Y = bottomRight.Y;
-
-            //middle block
-            fillPoints[fillIndex].X = leftTop.X;
-            fillPoints[fillIndex++].Y = leftTop.Y;
-            fillPoints[fillIndex].X = rightBottom.X;
-            fillPoints[fillIndex++].Y = rightBottom.Y;
-            fillPoints[fillIndex].X = leftBottom.X;
-            fillPoints[fillIndex++].Y = leftBottom.Y;
-
-            fillPoints[fillIndex].X = leftTop.X;
-            fillPoints[fillIndex++].Y = leftTop.Y;
-            fillPoints[fillIndex].X = rightTop.X;
-            fillPoints[fillIndex++].Y = rightTop.Y;
-            fillPoints[fillIndex].X = rightBottom.X;
-            fillPoints[fillIndex++].Y = rightBottom.Y;
-
-            //edge callout
-            if (onTop)
-            {
-                fillPoints[fillIndex].X = calloutStart.X;
-                fillPoints[fillIndex++].Y = calloutStart.Y;
-                fillPoints[fillIndex].X = anfsi.X;
-                fillPoints[fillIndex++].Y = anfsi.Y;
-                fillPoints[fillIndex].X = calloutEnd.X;
-                fillPoints[fillIndex++].Y = calloutEnd.Y;
-            }
-            else if (onLeft)
-            {
-                fillPoints[fillIndex].X = calloutStart.X;
-                fillPoints[fillIndex++].Y = calloutStart.Y;
-                fillPoints[fillIndex].X = calloutEnd.X;
-                fillPoints[fillIndex++].Y = calloutEnd.Y;
-                fillPoints[fillIndex].X = anfsi.X;
-                fillPoints[fillIndex++].Y = anfsi.Y;
-            }
-            else if (onBottom)
-            {
-                fillPoints[fillIndex].X = calloutStart.X;
-                fillPoints[fillIndex++].Y = calloutStart.Y;
-                fillPoints[fillIndex].X = calloutEnd.X;
-                fillPoints[fillIndex++].Y = calloutEnd.Y;
-                fillPoints[fillIndex].X = anfsi.X;
-                fillPoints[fillIndex++].Y = anfsi.Y;
-            }
-            else if (onRight)
-            {
-                fillPoints[fillIndex].X = calloutStart.X;
-                fillPoints[fillIndex++].Y = calloutStart.Y;
-                fillPoints[fillIndex].X = anfsi.X;
-                fillPoints[fillIndex++].Y = anfsi.Y;
-                fillPoints[fillIndex].X = calloutEnd.X;
-                fillPoints[fillIndex++].Y = calloutEnd.Y;
-            }
-
-            // The array is trimmed to the points actually written, so the fill call only sees
-            // triangles that were filled in.
-            if (fillIndex != fillPointCount) System.Array.Resize(ref fillPoints, fillIndex);
-            global::ElvaRo.RenderingEngine.DrawData primitive = null;
-            amtbt.amxhg.amwcb(ref primitive, fillPoints, LRD.ColorRD.FromArgb(anfsy), false);
-            fill = primitive as global::ElvaRo.RenderingEngine.DrawData;
-
-            if (this.m_bBorderVisible)
-            {
-                // Without a pointer, the four arcs give 4 * (segmentsPerCorner + 1) points, which
-                // equals 8 + 4 * (segmentsPerCorner - 1). The last point closes the outline.
-                int borderPointCount = 8 + 4 * (segmentsPerCorner - 1) + 1; //closing point (rounded)
-                if (onBottomLeft | onBottomRight | onTopLeft | onTopRight)
-                {
-                    // With a corner pointer, three arcs of arcLength points remain. The pointer
-                    // adds three points and the closing point adds one.
-                    borderPointCount = 3 * (segmentsPerCorner + 1) + 3 + 1;
-                }
-                else if (onBottom | onLeft | onTop | onRight)
-                {
-                    // With an edge pointer, all four arcs of arcLength points are kept. The
-                    // pointer adds three points and the closing point adds one.
-                    borderPointCount = 4 * (segmentsPerCorner + 1) + 3 + 1;
-                }
-                ElvaRo.RenderingDefinitions.PointFloat[] borderPoints = new ElvaRo.RenderingDefinitions.PointFloat[borderPointCount];
-                int borderIndex = 0;
-                if (onTopLeft)
-                {
-                    borderPoints[borderIndex].X = calloutStart.X;
-                    borderPoints[borderIndex++].Y = calloutStart.Y;
-                    borderPoints[borderIndex].X = anfsi.X;
-                    borderPoints[borderIndex++].Y = anfsi.Y;
-                    borderPoints[borderIndex].X = calloutEnd.X;
-                    borderPoints[borderIndex++].Y = calloutEnd.Y;
-                }
-                else
-                {
-                    for (int point = 0; point < arcLength; point++)
-                    {
-                        borderPoints[borderIndex].X = arcTopLeft[point].X;
-                        borderPoints[borderIndex++].Y = arcTopLeft[point].Y;
-                    }
-                }
-                if (onTop)
-                {
-                    borderPoints[borderIndex].X = calloutStart.X;
-                    borderPoints[borderIndex++].Y = calloutStart.Y;
-                    borderPoints[borderIndex].X = anfsi.X;
-                    borderPoints[borderIndex++].Y = anfsi.Y;
-                    borderPoints[borderIndex].X = calloutEnd.X;
-                    borderPoints[borderIndex++].Y = calloutEnd.Y;
-                }
-                if (onTopRight)
-                {
-                    borderPoints[borderIndex].X = calloutStart.X;
-                    borderPoints[borderIndex++].Y = calloutStart.Y;
-                    borderPoints[borderIndex].X = anfsi.X;
-                    borderPoints[borderIndex++].Y = anfsi.Y;
-                    borderPoints[borderIndex].X = calloutEnd.X;
-                    borderPoints[borderIndex++].Y = calloutEnd.Y;
-                }
-                else
-                {
-                    for (int point = 0; point < arcLength; point++)
-                    {
-                        borderPoints[borderIndex].X = arcTopRight[point].X;
-                        borderPoints[borderIndex++].Y = arcTopRight[point].Y;
-                    }
-                }
-                if (onRight)
-                {
-                    borderPoints[borderIndex].X = calloutStart.X;
-                    borderPoints[borderIndex++].Y = calloutStart.Y;
-                    borderPoints[borderIndex].X = anfsi.X;
-                    borderPoints[borderIndex++].Y = anfsi.Y;
-                    borderPoints[borderIndex].X = calloutEnd.X;
-                    borderPoints[borderIndex++].Y = calloutEnd.Y;
-                }
-                if (onBottomRight)
-                {
-                    borderPoints[borderIndex].X = calloutStart.X;
-                    borderPoints[borderIndex++].Y = calloutStart.Y;
-                    borderPoints[borderIndex].X = anfsi.X;
-                    borderPoints[borderIndex++].Y = anfsi.Y;
-                    borderPoints[borderIndex].X = calloutEnd.X;
-                    borderPoints[borderIndex++].Y = calloutEnd.Y;
-                }
-                else
-                {
-                    for (int point = 0; point < arcLength; point++)
-                    {
-                        borderPoints[borderIndex].X = arcBottomRight[point].X;
-                        borderPoints[borderIndex++].Y = arcBottomRight[point].Y;
-                    }
-                }
-                if (onBottom)
-                {
-                    borderPoints[borderIndex].X = calloutEnd.X;
-                    borderPoints[borderIndex++].Y = calloutEnd.Y;
-                    borderPoints[borderIndex].X = anfsi.X;
-                    borderPoints[borderIndex++].Y = anfsi.Y;
-                    borderPoints[borderIndex].X = calloutStart.X;
-                    borderPoints[borderIndex++].Y = calloutStart.Y;
-                }
-                if (onBottomLeft)
-                {
-                    borderPoints[borderIndex].X = calloutStart.X;
-                    borderPoints[borderIndex++].Y = calloutStart.Y;
-                    borderPoints[borderIndex].X = anfsi.X;
-                    borderPoints[borderIndex++].Y = anfsi.Y;
-                    borderPoints[borderIndex].X = calloutEnd.X;
-                    borderPoints[borderIndex++].Y = calloutEnd.Y;
-                }
-                else
-                {
-                    for (int point = 0; point < arcLength; point++)
-                    {
-                        borderPoints[borderIndex].X = arcBottomLeft[point].X;
-                        borderPoints[borderIndex++].Y = arcBottomLeft[point].Y;
-                    }
-                }
-                if (onLeft)
-                {
-                    borderPoints[borderIndex].X = calloutEnd.X;
-                    borderPoints[borderIndex++].Y = calloutEnd.Y;
-                    borderPoints[borderIndex].X = anfsi.X;
-                    borderPoints[borderIndex++].Y = anfsi.Y;
-                    borderPoints[borderIndex].X = calloutStart.X;
-                    borderPoints[borderIndex++].Y = calloutStart.Y;
-                }
-                //closing point
-                borderPoints[borderIndex].X = borderPoints[0].X;
-                borderPoints[borderIndex++].Y = borderPoints[0].Y;
-                border = amtbt.amxhg.amwbp(borderPoints, false, m_lineStyleBorder, true);
-            }
+            this.Construct();
         }
 
         /// <summary>
-        /// Builds the fill and border of an ellipse filling anfsd. A unit circle of radius 0.5 is
-        /// scaled to width and height, then moved so its centre sits at half size. The fan uses the
-        /// center argument as its hub.
+        /// The owner is stored before Construct so the sub-objects it creates belong to an instance
+        /// that already knows its view.
         /// </summary>
-        private void anfux(SharpDX.Matrix transform, ElvaRo.RenderingDefinitions.PointFloat center, SharpDX.Vector2[] corners, out global::ElvaRo.RenderingEngine.DrawData fill, out global::ElvaRo.RenderingEngine.DrawData border)
+        public AnnotationBase(ViewBase owner)
+            : base(owner)
         {
-            fill = null;
-            border = null;
-            if (amtbt == null || amtbt.amxhg == null)
-            {
-                return;
-            }
+            m_ownerView = owner;
+            this.Construct();
+        }
 
-            double maxExtent = anfsd.Width;
-            if (anfsd.Height > maxExtent)
-            {
-                maxExtent = anfsd.Height;
-            }
-            // Segment count grows with the square root of the larger side. Example: a larger side
-            // of 50 gives 4 + 2 * 10 = 24.
-            int segmentCount = 4 + 2 * (int)System.Math.Sqrt(2 * maxExtent);
-            SharpDX.Vector2 radiusVector = new SharpDX.Vector2(0.5f, 0);
-            SharpDX.Matrix rotation = SharpDX.Matrix.Identity;
-            SharpDX.Vector2[] ellipse = new SharpDX.Vector2[segmentCount];
-            for (int segment = 0; segment < segmentCount; segment++)
-            {
-                ellipse[segment] = SharpDX.Vector2.TransformCoordinate(radiusVector, rotation);
-                rotation = SharpDX.Matrix.RotationZ((segment + 1) * 2 * (float)System.Math.PI / segmentCount);
-            }
-            SharpDX.Matrix scaling = SharpDX.Matrix.Scaling(anfsd.Width, anfsd.Height, 1);
-            SharpDX.Matrix translation = SharpDX.Matrix.Translation(anfsd.Width / 2.0f, anfsd.Height / 2.0f, 0);
-            // The matrices apply left to right: scale, then translate, then the caller's
-            // transform.
-            SharpDX.Matrix ellipseTransform = scaling * translation * transform;
-            SharpDX.Vector2.TransformCoordinate(ellipse, ref ellipseTransform, ellipse);
+        #endregion Constructors
 
-            int fillPointCount = segmentCount * 3;
-            ElvaRo.RenderingDefinitions.PointFloat[] fillPoints = new ElvaRo.RenderingDefinitions.PointFloat[fillPointCount];
-            int fillIndex = 0;
-            for (int segment = 0; segment < segmentCount; segment++)
-            {
-                // The last segment wraps back to point 0 to close the fan.
-                if (segment >= segmentCount - 1)
-                {
-                    fillPoints[fillIndex].X = ellipse[segment].X;
-                    fillPoints[fillIndex++].Y = ellipse[segment].Y;
-                    fillPoints[fillIndex].X = ellipse[0].X;
-                    fillPoints[fillIndex++].Y = ellipse[0].Y;
-                    fillPoints[fillIndex].X = center.X;
-                    fillPoints[fillIndex++].Y = center.Y;
-                }
-                else
-                {
-                    fillPoints[fillIndex].X = ellipse[segment].X;
-                    fillPoints[fillIndex++].Y = ellipse[segment].Y;
-                    fillPoints[fillIndex].X = ellipse[segment + 1].X;
-                    fillPoints[fillIndex++].Y = ellipse[segment + 1].Y;
-                    fillPoints[fillIndex].X = center.X;
-                    fillPoints[fillIndex++].Y = center.Y;
-                }
-            }
-            if (fillIndex != fillPointCount) System.Array.Resize(ref fillPoints, fillIndex);
-            global::ElvaRo.RenderingEngine.DrawData primitive = null;
-            amtbt.amxhg.amwcb(ref primitive, fillPoints, ElvaRo.RenderingDefinitions.ColorRD.FromArgb(anfsy), false);
-            fill = primitive as global::ElvaRo.RenderingEngine.DrawData;
+        #region Abstract members
 
-            if (this.m_bBorderVisible)
-            {
-                ElvaRo.RenderingDefinitions.PointFloat[] borderPoints = new ElvaRo.RenderingDefinitions.PointFloat[segmentCount + 1];
-                int borderIndex = 0;
-                for (int point = 0; point < segmentCount; point++)
-                {
-                    borderPoints[borderIndex].X = ellipse[point].X;
-                    borderPoints[borderIndex++].Y = ellipse[point].Y;
-                }
+        internal abstract PointFloat GetTargetCoordinate(double xAxisMin, double xAxisMax, int sweepPageIndex = 0);
 
-                borderPoints[borderIndex].X = ellipse[0].X;
-                borderPoints[borderIndex++].Y = ellipse[0].Y;
-                border = amtbt.amxhg.amwbp(borderPoints, false, m_lineStyleBorder, true);
-            }
+        internal abstract PointFloat GetLocationCoordinate(double xAxisMin, double xAxisMax, int sweepPageIndex = 0);
+
+        internal abstract SizeFloat GetSizeInScreenCoordinates(double xAxisMin, double xAxisMax, int sweepPageIndex = 0);
+
+        internal abstract SizeFloat GetSizeInScreenCoordinatesGDI();
+
+        internal abstract void RaiseLocationAxisValuesChangedByUserEvent(ref bool cancelRendering);
+
+        internal abstract void RaiseTargetChangedByUserEvent(ref bool cancelRendering);
+
+        internal abstract void AdjustSizeAndLocation(PointFloat pnRenderLocationCoordOnMouseDown, PointFloat[] mouseDownRenderCorners, SizeFloat originalSize, PointFloat centerPoint, PointFloat originalLocationCoord, float fDeltaUp, float fDeltaRight, float fDeltaDown, float fDeltaLeft, bool fireEvent = true);
+
+        internal abstract bool IsAutoSized();
+
+        #endregion Abstract members
+
+        private void Construct()
+        {
+            // Construct must run exactly once per instance; a second call would dispose and
+            // replace sub-objects that bindings may already hold, so it throws instead.
+            if (m_bConstructed)
+                throw new Exception("Calling construct method twice!");
+
+            // Each Create* call disposes any previous sub-object, creates a default one owned by
+            // this annotation and pushes it into the matching dependency property with
+            // SetCurrentValue, so the default can still be replaced by a binding or local value.
+            this.CreateSizeScreenCoords();
+            this.CreateLocationScreenCoords();
+            this.CreateAnchor();
+            this.CreateFill(255);
+            this.CreateLineStyleBorder();
+            this.CreateTextStyle();
+            this.CreateNibStyle();
+            this.CreateLineStyleArrow();
+            // These two assignments override the field initializers for both arrow ends before the
+            // values are pushed into their dependency properties below.
+            m_arrowStyleBegin = ArrowStyle.Circle;
+            m_arrowStyleEnd = ArrowStyle.Arrow;
+            this.CreateShadow();
+            this.m_bAllowSecondaryDragging = MultipleMouseMoveObjects.AnchorAndTarget;
+            m_pnTextLocation0 = new PointFloat();
+            // Slot 1 text location starts at float.MinValue rather than zero; the same value is
+            // restored in OnDeserialized, so keep the two in step.
+            m_pnTextLocation1 = new PointFloat(float.MinValue, float.MinValue);
+            m_pnTextAnchor0 = new PointFloat();
+            m_pnTextAnchor1 = new PointFloat();
+            // The border fill is built without an owner node and is not published through a
+            // dependency property, so it holds default white solid styling that users cannot set.
+            m_fillBorder = new Fill((IChartNode)null);
+            ChartTools.SetColorRD(ref m_fillBorder.m_color, ColorRD.White, ref m_fillBorder.m_colorUI);
+            m_fillBorder.m_enumStyle = RectFillStyle.ColorOnly;
+            m_fillBorder.m_enumGradientFillType = GradientFill.Solid;
+            this.CreateLocationRelativeOffset();
+            this.CreateTargetScreenCoordinates();
+            m_aRenderCorners0 = new PointFloat[4];
+            m_aRenderCorners1 = new PointFloat[4];
+            m_aMouseDownRenderCorners0 = new PointFloat[4];
+            m_aMouseDownRenderCorners1 = new PointFloat[4];
+            m_listBatchTexts = new List<BatchTextDrawItem>();
+            // Pushed after the fields are set so the dependency properties start from the same
+            // arrow styles as the fields.
+            SetCurrentValue(ArrowStyleBeginProperty, m_arrowStyleBegin);
+            SetCurrentValue(ArrowStyleEndProperty, m_arrowStyleEnd);
+            m_pnLocationAsAxisValueForGDI = new PointDoubleXY();
+            m_pnTargetLocationAsAxisValueForGDI = new PointDoubleXY();
+
+            m_bConstructed = true;
+        }
+
+
+
+        /// <summary>
+        /// Every [NonSerialized] field comes back as its type default after deserialization, so
+        /// this restores the values the field initializers and Construct would have set: -1 nib
+        /// indexes, non-null lists and four-element corner arrays.
+        /// </summary>
+        [System.Runtime.Serialization.OnDeserialized()]
+        protected void OnDeserialized(System.Runtime.Serialization.StreamingContext context)
+        {
+            m_pnLocationAsAxisValueForGDI = new PointDoubleXY();
+            // A freshly deserialized annotation starts with slot 0 marked dirty so its draw data
+            // is rebuilt before first use; slot 1 stays clean.
+            m_aIsDrawDataDirty = new bool[2] { true, false };
+            m_dArrowEndAspectRatioSquareRooted = 1.0;
+            m_eSelectedState = SelectedState.Idle;
+            m_iMouseOverResizeNibIndex = -1;
+            m_iMouseOverResizeNibIndexMouseDown = -1;
+            m_pnLocationAsAxisValueForGDI = new PointDoubleXY();
+            m_eMouseOverState = MouseOverState.None;
+            m_listBatchTexts = new List<BatchTextDrawItem>();
+            m_rectTextMeasured = RectangleRD.Empty;
+            m_pnTextLocation0 = new PointFloat();
+            // Slot 1 text location starts at float.MinValue, unlike slot 0, matching what
+            // Construct sets for a new instance.
+            m_pnTextLocation1 = new PointFloat(float.MinValue, float.MinValue);
+            m_pnTextAnchor0 = new PointFloat();
+            m_pnTextAnchor1 = new PointFloat();
+            m_aRenderCorners0 = new PointFloat[4];
+            m_aRenderCorners1 = new PointFloat[4];
+            m_aMouseDownRenderCorners0 = new PointFloat[4];
+            m_aMouseDownRenderCorners1 = new PointFloat[4];
+            m_ciStencilColor = ColorRD.FromArgb(100, ColorRD.Green).ToArgb();
+            m_pnLocationAsAxisValueForGDI = new PointDoubleXY();
+            m_pnTargetLocationAsAxisValueForGDI = new PointDoubleXY();
+
+        }
+
+        private void CreateSizeScreenCoords()
+        {
+            if (m_sizeScreenCoords != null)
+                m_sizeScreenCoords.Dispose();
+            // Default box size is 100 by 50 in screen coordinates.
+            m_sizeScreenCoords = new SizeDoubleXY(this, 100, 50);
+            SetCurrentValue(SizeScreenCoordsProperty, m_sizeScreenCoords);
+        }
+
+        private void CreateLocationScreenCoords()
+        {
+            if (m_pnLocationScreenCoords != null)
+                m_pnLocationScreenCoords.Dispose();
+
+            // Default location is (150, 50) in screen coordinates.
+            m_pnLocationScreenCoords = new PointDoubleXY(this, 150, 50);
+            SetCurrentValue(LocationScreenCoordsProperty, m_pnLocationScreenCoords);
+        }
+
+        private void CreateAnchor()
+        {
+            if (m_pnAnchor != null)
+                m_pnAnchor.Dispose();
+
+            // Anchor (0.5, 0.5) places the reference point in the middle of the box, assuming the
+            // anchor is a fraction of the box size.
+            m_pnAnchor = new PointDoubleXY(this, 0.5, 0.5);
+            SetCurrentValue(AnchorProperty, m_pnAnchor);
         }
 
         /// <summary>
-        /// Builds a triangle with its apex at corners 0 and 1 and a third point midway between
-        /// corners 2 and 3. Both outputs stay null when amtbt or its amxhg is null.
+        /// iFillAlpha is applied to both the main and the gradient colour; 255 gives an opaque
+        /// fill.
         /// </summary>
-        private void anfuy(SharpDX.Matrix transform, ElvaRo.RenderingDefinitions.PointFloat center, SharpDX.Vector2[] corners, out global::ElvaRo.RenderingEngine.DrawData fill, out global::ElvaRo.RenderingEngine.DrawData border)
+        private void CreateFill(int iFillAlpha)
         {
-            fill = null;
-            border = null;
-            if (amtbt == null || amtbt.amxhg == null)
-            {
-                return;
-            }
+            if (m_fill != null)
+                m_fill.Dispose();
 
-            ElvaRo.RenderingDefinitions.PointFloat[] triangle = new ElvaRo.RenderingDefinitions.PointFloat[3];
-            triangle[0].X = corners[0].X;
-            triangle[0].Y = corners[0].Y;
-            triangle[1].X = corners[1].X;
-            triangle[1].Y = corners[1].Y;
-            triangle[2].X = (corners[2].X + corners[3].X) / 2.0f;
-            triangle[2].Y = (corners[2].Y + corners[3].Y) / 2.0f;
+            m_fill = new Fill(this);
 
-            ElvaRo.RenderingDefinitions.PointFloat[] fillPoints = new ElvaRo.RenderingDefinitions.PointFloat[3];
-            fillPoints[0].X = triangle[0].X;
-            fillPoints[0].Y = triangle[0].Y;
-            fillPoints[1].X = triangle[1].X;
-            fillPoints[1].Y = triangle[1].Y;
-            fillPoints[2].X = triangle[2].X;
-            fillPoints[2].Y = triangle[2].Y;
+            // The UI colour and the rendering colour are set together so the two fields stay in
+            // agreement.
+            ChartTools.SetColor(ref m_fill.m_colorUI, ColorRD.FromArgb(iFillAlpha, 255, 255, 192).ToPlatColor(), ref m_fill.m_color);
 
-            global::ElvaRo.RenderingEngine.DrawData primitive = null;
-            amtbt.amxhg.amwcb(ref primitive, fillPoints, ElvaRo.RenderingDefinitions.ColorRD.FromArgb(anfsy), false);
-            fill = primitive as global::ElvaRo.RenderingEngine.DrawData;
+            ChartTools.SetColor(ref m_fill.m_colorGradientUI, ColorRD.FromArgb(iFillAlpha, 255, 128, 0).ToPlatColor(), ref m_fill.m_colorGradient);
+            m_fill.m_enumGradientFillType = GradientFill.Linear;
 
-            if (this.m_bBorderVisible)
-            {
-                ElvaRo.RenderingDefinitions.PointFloat[] borderPoints = new ElvaRo.RenderingDefinitions.PointFloat[4];
-                int borderIndex = 0;
-                for (int point = 0; point < 3; point++)
-                {
-                    borderPoints[borderIndex].X = triangle[point].X;
-                    borderPoints[borderIndex++].Y = triangle[point].Y;
-                }
-                // The first vertex is repeated so the outline closes.
-                borderPoints[borderIndex].X = triangle[0].X;
-                borderPoints[borderIndex++].Y = triangle[0].Y;
-                border = amtbt.amxhg.amwbp(borderPoints, false, m_lineStyleBorder, true);
-            }
+            // The fill's own dependency properties are refreshed from its fields so the bound
+            // values match the defaults.
+            m_fill.SetCurrentValue(Fill.ColorProperty, m_fill.m_colorUI);
+            m_fill.SetCurrentValue(Fill.GradientColorProperty, m_fill.m_colorGradientUI);
+            m_fill.SetCurrentValue(Fill.GradientFillProperty, m_fill.m_enumGradientFillType);
+            SetCurrentValue(AnnotationBase.FillProperty, m_fill);
         }
+
+        private void CreateLineStyleBorder()
+        {
+            if (m_lineStyleBorder != null)
+                m_lineStyleBorder.Dispose();
+
+            m_lineStyleBorder = new LineStyle(this);
+
+            ChartTools.SetColorRD(ref m_lineStyleBorder.m_color, DefaultColors.AnnotationBorder.ToColorRD(), ref m_lineStyleBorder.m_colorUI);
+            m_lineStyleBorder.m_dWidth = 2.0;
+            m_lineStyleBorder.m_enumAntiAliasing = LineAntialias.Normal;
+            m_lineStyleBorder.SetCurrentValue(LineStyle.ColorProperty, m_lineStyleBorder.m_colorUI);
+            m_lineStyleBorder.SetCurrentValue(LineStyle.WidthProperty, m_lineStyleBorder.m_dWidth);
+            m_lineStyleBorder.SetCurrentValue(LineStyle.AntiAliasingProperty, m_lineStyleBorder.m_enumAntiAliasing);
+            SetCurrentValue(AnnotationBase.BorderLineStyleProperty, m_lineStyleBorder);
+
+            // m_lsFillBorder is a 1-unit white line kept only in this class; it is [NonSerialized]
+            // and is only rebuilt when the border style is recreated here, so it stays null after
+            // deserialization until then.
+            if (m_lsFillBorder != null)
+                m_lsFillBorder.Dispose();
+
+            m_lsFillBorder = new LineStyle();
+            ChartTools.SetColorRD(ref m_lsFillBorder.m_color, ColorRD.White, ref m_lsFillBorder.m_colorUI);
+            m_lsFillBorder.m_dWidth = 1.0;
+        }
+
+        private void CreateTextStyle()
+        {
+            if (m_textStyle != null)
+                m_textStyle.Dispose();
+
+            m_textStyle = new AnnotationTextStyle(this, FontUsage.AnnotationBase);
+
+            // The text shadow is off by default for annotations; the field and its dependency
+            // property are both set so they agree.
+            m_textStyle.m_shadow.m_style = TextShadowStyle.Off;
+            m_textStyle.m_shadow.SetCurrentValue(TextShadow.StyleProperty, m_textStyle.m_shadow.m_style);
+            SetCurrentValue(TextStyleProperty, m_textStyle);
+        }
+
+        private void CreateNibStyle()
+        {
+            if (m_nibStyle != null)
+                m_nibStyle.Dispose();
+
+            m_nibStyle = new AnnotationNibStyle(this);
+            SetCurrentValue(NibStyleProperty, m_nibStyle);
+        }
+
+        private void CreateLineStyleArrow()
+        {
+            if (m_lineStyleArrow != null)
+                m_lineStyleArrow.Dispose();
+
+            m_lineStyleArrow = new LineStyle(this);
+
+            ChartTools.SetColorRD(ref m_lineStyleArrow.m_color, DefaultColors.AnnotationArrow.ToColorRD(), ref m_lineStyleArrow.m_colorUI);
+            m_lineStyleArrow.m_dWidth = 3.0;
+            m_lineStyleArrow.m_enumAntiAliasing = LineAntialias.Normal;
+            m_lineStyleArrow.SetCurrentValue(LineStyle.ColorProperty, m_lineStyleArrow.m_colorUI);
+            m_lineStyleArrow.SetCurrentValue(LineStyle.WidthProperty, m_lineStyleArrow.m_dWidth);
+
+            m_lineStyleArrow.SetCurrentValue(LineStyle.AntiAliasingProperty, m_lineStyleArrow.m_enumAntiAliasing);
+            SetCurrentValue(AnnotationBase.ArrowLineStyleProperty, m_lineStyleArrow);
+        }
+
+        private void CreateShadow()
+        {
+            if (m_shadow != null)
+                m_shadow.Dispose();
+
+            m_shadow = new Shadow(this);
+            // Default shadow is offset 3 right and 3 down; UpdateDPValues copies the raw offset
+            // fields into the offset's dependency properties.
+            m_shadow.m_offset.m_iX = 3;
+            m_shadow.m_offset.m_iY = 3;
+            m_shadow.m_offset.UpdateDPValues();
+            SetCurrentValue(ShadowProperty, m_shadow);
+        }
+
+        private void CreateLocationRelativeOffset()
+        {
+            if (m_pnLocationRelativeOffset != null)
+                m_pnLocationRelativeOffset.Dispose();
+
+            // Default relative offset (0, -60) puts the box 60 units from the target along the Y
+            // axis.
+            m_pnLocationRelativeOffset = new PointDoubleXY(this, 0, -60);
+            SetCurrentValue(LocationRelativeOffsetProperty, m_pnLocationRelativeOffset);
+        }
+
+        private void CreateTargetScreenCoordinates()
+        {
+            if (m_targetScreenCoord != null)
+                m_targetScreenCoord.Dispose();
+
+            m_targetScreenCoord = new PointDoubleXY(this, 0, 0);
+            SetCurrentValue(TargetScreenCoordsProperty, m_targetScreenCoord);
+        }
+
+        #region Methods
+
+        #region Setters
+
+        /// <summary>
+        /// The setters share one pattern: an old sub-object is disposed only when it is a different
+        /// instance, so assigning the same object again leaves it alive; the new value is re-owned
+        /// by this annotation; null is replaced by a freshly created default so the field is never
+        /// left null.
+        /// </summary>
+        private void SetNibStyle(AnnotationNibStyle nibStyle)
+        {
+            if (m_nibStyle != null && m_nibStyle != nibStyle)
+            {
+                m_nibStyle.Dispose();
+            }
+            m_nibStyle = nibStyle;
+            if (m_nibStyle != null)
+                m_nibStyle.SetNewParent(this);
+            else
+                CreateNibStyle();
+        }
+
+        private void SetAnchor(PointDoubleXY value)
+        {
+            if (m_pnAnchor != null && m_pnAnchor != value)
+                m_pnAnchor.Dispose();
+            m_pnAnchor = value;
+            if (m_pnAnchor != null)
+                m_pnAnchor.SetNewParent(this);
+            else
+                CreateAnchor();
+        }
+
+        private void SetLocationScreenCoords(PointDoubleXY value)
+        {
+            if (m_pnLocationScreenCoords != null && m_pnLocationScreenCoords != value)
+            {
+                m_pnLocationScreenCoords.Dispose();
+            }
+            m_pnLocationScreenCoords = value;
+            if (m_pnLocationScreenCoords != null)
+                m_pnLocationScreenCoords.SetNewParent(this);
+            else
+                CreateLocationScreenCoords();
+        }
+
+        private void SetTargetScreenCoord(PointDoubleXY value)
+        {
+            if (m_targetScreenCoord != null && m_targetScreenCoord != value)
+            {
+                m_targetScreenCoord.Dispose();
+            }
+            m_targetScreenCoord = value;
+            if (m_targetScreenCoord != null)
+                m_targetScreenCoord.SetNewParent(this);
+            else
+                CreateTargetScreenCoordinates();
+        }
+
+        private void SetLocationRelativeOffset(PointDoubleXY value)
+        {
+            if (m_pnLocationRelativeOffset != null && m_pnLocationRelativeOffset != value)
+            {
+                m_pnLocationRelativeOffset.Dispose();
+            }
+            m_pnLocationRelativeOffset = value;
+            if (m_pnLocationRelativeOffset != null)
+                m_pnLocationRelativeOffset.SetNewParent(this);
+            else
+                CreateLocationRelativeOffset();
+        }
+
+        private void SetTextStyle(AnnotationTextStyle value)
+        {
+            if (m_textStyle != null && m_textStyle != value)
+                m_textStyle.Dispose();
+            m_textStyle = value;
+            if (m_textStyle != null)
+                m_textStyle.SetNewParent(this);
+            else
+                this.CreateTextStyle();
+        }
+
+        private void SetSizeScreenCoords(SizeDoubleXY value)
+        {
+            if (m_sizeScreenCoords != null && m_sizeScreenCoords != value)
+            {
+                m_sizeScreenCoords.Dispose();
+            }
+            m_sizeScreenCoords = value;
+            if (m_sizeScreenCoords != null)
+                m_sizeScreenCoords.SetNewParent(this);
+            else
+                this.CreateSizeScreenCoords();
+        }
+
+        private void SetFill(Fill value)
+        {
+            if (m_fill != null && m_fill != value)
+                m_fill.Dispose();
+            m_fill = value;
+            if (m_fill != null)
+                m_fill.SetNewParent(this);
+            else
+                this.CreateFill(255);
+        }
+
+        private void SetShadow(Shadow value)
+        {
+            if (m_shadow != null && m_shadow != value)
+                m_shadow.Dispose();
+            m_shadow = value;
+            if (m_shadow != null)
+                m_shadow.SetNewParent(this);
+            else
+                CreateShadow();
+        }
+
+        private void SetBorderLineStyle(LineStyle value)
+        {
+            if (m_lineStyleBorder != null && m_lineStyleBorder != value)
+            {
+                m_lineStyleBorder.Dispose();
+            }
+            m_lineStyleBorder = value;
+            if (m_lineStyleBorder != null)
+                m_lineStyleBorder.SetNewParent(this);
+            else
+                CreateLineStyleBorder();
+        }
+
+        private void SetArrowLineStyle(LineStyle value)
+        {
+            if (m_lineStyleArrow != null && m_lineStyleArrow != value)
+                m_lineStyleArrow.Dispose();
+            m_lineStyleArrow = value;
+            if (m_lineStyleArrow != null)
+                m_lineStyleArrow.SetNewParent(this);
+            else
+                CreateLineStyleArrow();
+        }
+
+        #endregion Setters
+
+        /// <summary>
+        /// Changing the text drops the cached rows and the measured rectangle so the next render
+        /// measures the text again; a null or empty text is stored as given.
+        /// </summary>
+        private void SetAnnotationText(string value)
+        {
+            m_strText = value;
+            m_sRowStrings = null;
+            m_iRowCount = 0;
+            m_rectTextMeasured = RectangleRD.Empty;
+        }
+
+        #endregion Methods
+
+        #region ordering
+
+        /// <summary>
+        /// Gives opportunity to change the order
+        /// </summary>
+        public void ChangeOrder(OrderChangeAction action)
+        {
+            //parent property changed event
+            OnPropertyChanged(this, this, 8192u, action.ToString());
+        }
+
+        #endregion
 
     }
 }

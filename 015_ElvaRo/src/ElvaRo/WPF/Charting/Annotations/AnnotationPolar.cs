@@ -10,6 +10,8 @@ using ElvaRo.RenderingDefinitions;
 
 namespace ElvaRo.WPF.Charting.Annotations
 {
+    using PointFloat = ElvaRo.RenderingDefinitions.PointFloat;
+    using SizeFloat = ElvaRo.RenderingDefinitions.SizeFloat;
     /// <summary>
     /// Annotation for ViewPolar.
     /// </summary>
@@ -147,7 +149,7 @@ namespace ElvaRo.WPF.Charting.Annotations
             return b;
         }
 
-        internal override PointFloat CalculateTargetScreenCoordsInternal(double vw, double vh, int sweepPageIndex = 0)
+        internal override PointFloat GetTargetCoordinate(double vw, double vh, int sweepPageIndex = 0)
         {
             PointFloat vTargetCenterScreenCoord = new PointFloat();
             if (m_targetCoordSystem == AnnotationTargetCoordinates.AxisValues)
@@ -181,7 +183,7 @@ namespace ElvaRo.WPF.Charting.Annotations
             return vTargetCenterScreenCoord;
         }
 
-        internal override PointFloat CalculateLocationScreenCoordsInternal(double vw, double vh, int sweepPageIndex = 0)
+        internal override PointFloat GetLocationCoordinate(double vw, double vh, int sweepPageIndex = 0)
         {
             PointFloat vLocationCenterScreenCoord = new PointFloat(0, 0);
 
@@ -208,7 +210,7 @@ namespace ElvaRo.WPF.Charting.Annotations
             {
                 // -1 sizes are passed because only the axis-value path is used for the target
                 // here, and it ignores the view size.
-                PointFloat vTargetScreen = CalculateTargetScreenCoordsInternal(-1, -1);//NOTE: only AxisValues is supported, since for ViewPolar and ViewSmith that is only one supported
+                PointFloat vTargetScreen = GetTargetCoordinate(-1, -1);//NOTE: only AxisValues is supported, since for ViewPolar and ViewSmith that is only one supported
                 vLocationCenterScreenCoord.X = vTargetScreen.X;
                 vLocationCenterScreenCoord.Y = vTargetScreen.Y;
                 vLocationCenterScreenCoord.X += (float)m_pnLocationRelativeOffset.X;
@@ -373,7 +375,7 @@ namespace ElvaRo.WPF.Charting.Annotations
             m_pnTargetAxisValues = new PointPolar(0d, 10d, this);
         }
 
-        internal override void OnChanged(ref bool cancelRendering)
+        internal override void RaiseTargetChangedByUserEvent(ref bool cancelRendering)
         {
 
             if (TargetChangedByUser != null)
@@ -391,7 +393,7 @@ namespace ElvaRo.WPF.Charting.Annotations
             }
         }
 
-        internal override void LocationAxisValueChangedByUser(ref bool cancelRendering)
+        internal override void RaiseLocationAxisValuesChangedByUserEvent(ref bool cancelRendering)
         {
             if (LocationAxisValuesChangedByUser != null)
             {
@@ -406,7 +408,7 @@ namespace ElvaRo.WPF.Charting.Annotations
             }
         }
 
-        internal override bool ResizableByUser()
+        internal override bool IsAutoSized()
         {
             // Only automatically sized annotations offer resizing here.
             return m_sizing == AnnotationRoundSizing.Automatic;
@@ -420,7 +422,7 @@ namespace ElvaRo.WPF.Charting.Annotations
                 // On the first resize grab, the automatic size is frozen into screen-coordinate
                 // size and sizing switches to ScreenCoordinates, so the drag starts from the size
                 // currently shown.
-                SizeFloat vAnnotationSizeAxisValues = CalculateSizeInternalAxisValues(-1, -1);
+                SizeFloat vAnnotationSizeAxisValues = GetSizeInScreenCoordinates(-1, -1);
                 m_sizeScreenCoords.m_dWidth = vAnnotationSizeAxisValues.Width;
                 m_sizeScreenCoords.m_dHeight = vAnnotationSizeAxisValues.Height;
 

@@ -10,6 +10,8 @@ using ElvaRo.RenderingDefinitions;
 
 namespace ElvaRo.WPF.Charting.Annotations
 {
+    using PointFloat = ElvaRo.RenderingDefinitions.PointFloat;
+    using SizeFloat = ElvaRo.RenderingDefinitions.SizeFloat;
     /// <summary>
     /// Annotation for round views (ViewPolar and ViewSmith).
     /// </summary>
@@ -74,7 +76,7 @@ namespace ElvaRo.WPF.Charting.Annotations
             }
         }
 
-        internal override SizeFloat CalculateSizeInternalAxisValues(double w, double h, int sweepPageIndex = 0)
+        internal override SizeFloat GetSizeInScreenCoordinates(double w, double h, int sweepPageIndex = 0)
         {
 
             SizeFloat vAnnotationSizeAxisValues = new SizeFloat();
@@ -121,7 +123,7 @@ namespace ElvaRo.WPF.Charting.Annotations
             return vAnnotationSizeAxisValues;
         }
 
-        internal override SizeFloat CalculateSizeInternalAxisValues()
+        internal override SizeFloat GetSizeInScreenCoordinatesGDI()
         {
 
             SizeFloat vAnnotationSizeAxisValues = new SizeFloat();
@@ -164,7 +166,7 @@ namespace ElvaRo.WPF.Charting.Annotations
             return vAnnotationSizeAxisValues;
         }
 
-        internal override void OnAnnotationRenderedInternal(PointFloat coord, PointFloat[] pnAnchorAxisValues, SizeFloat sizeAxisValues, PointFloat renderOffsetBefore, PointFloat vRenderOffsetAfter, float AlignmentPadctTop, float AlignmentPadctRight, float AlignmentPadctBottom, float AlignmentPadctLeft, bool bLocationAxisValuesSupported = true)
+        internal override void AdjustSizeAndLocation(PointFloat coord, PointFloat[] pnAnchorAxisValues, SizeFloat sizeAxisValues, PointFloat renderOffsetBefore, PointFloat vRenderOffsetAfter, float AlignmentPadctTop, float AlignmentPadctRight, float AlignmentPadctBottom, float AlignmentPadctLeft, bool bLocationAxisValuesSupported = true)
         {
             double angleMin = 0.0;
             double angleMax = 0.0;

@@ -1,7 +1,6 @@
 namespace ElvaRo.WPF.Charting.Annotations
 {
     using ElvaRo.RenderingDefinitions;
-    using PointFloat = ElvaRo.WPF.Charting.PointFloat;
     using ElvaRo.WPF.Charting.Axes;
     using ElvaRo.WPF.Charting.Views.ViewRound;
     using ElvaRo.WPF.Charting.Views.ViewSmith;
@@ -85,7 +84,7 @@ namespace ElvaRo.WPF.Charting.Annotations
             return (flag | this.m_pnTargetAxisValues.SetNewParent(this));
         }
 
-        internal override PointFloat GetTargetRenderCoord(double width, double height, int sweepPageIndex = 0)
+        internal override PointFloat GetTargetCoordinate(double width, double height, int sweepPageIndex = 0)
         {
             PointFloat floatPoint = new PointFloat();
             if (this.m_targetCoordSystem == AnnotationTargetCoordinates.AxisValues)
@@ -103,7 +102,7 @@ namespace ElvaRo.WPF.Charting.Annotations
             return floatPoint;
         }
 
-        internal override PointFloat GetLocationRenderCoord(double width, double height, int sweepPageIndex = 0)
+        internal override PointFloat GetLocationCoordinate(double width, double height, int sweepPageIndex = 0)
         {
             PointFloat floatPoint = new PointFloat {
                 X = 0.0f,
@@ -127,7 +126,7 @@ namespace ElvaRo.WPF.Charting.Annotations
             }
             // Width and height of -1 and page 0 are passed since the target position here depends
             // on neither.
-            PointFloat floatPoint2 = this.GetTargetRenderCoord(-1.0, -1.0, 0);
+            PointFloat floatPoint2 = this.GetTargetCoordinate(-1.0, -1.0, 0);
             floatPoint.X = floatPoint2.X;
             floatPoint.Y = floatPoint2.Y;
             floatPoint.X += (float) this.m_pnLocationRelativeOffset.X;
@@ -247,7 +246,7 @@ namespace ElvaRo.WPF.Charting.Annotations
             this.m_pnTargetAxisValues = new PointSmith(0.2, 0.3, (IChartNode) this);
         }
 
-        internal override void RaiseTargetChangedByUser(ref bool cancelRendering)
+        internal override void RaiseTargetChangedByUserEvent(ref bool cancelRendering)
         {
             if (this.TargetChangedByUser != null)
             {
@@ -262,7 +261,7 @@ namespace ElvaRo.WPF.Charting.Annotations
             }
         }
 
-        internal override void RaiseLocationAxisValuesChangedByUser(ref bool cancelRendering)
+        internal override void RaiseLocationAxisValuesChangedByUserEvent(ref bool cancelRendering)
         {
             if (this.LocationAxisValuesChangedByUser != null)
             {
@@ -277,7 +276,7 @@ namespace ElvaRo.WPF.Charting.Annotations
             }
         }
 
-        internal override bool IsSizeAutomatic()
+        internal override bool IsAutoSized()
         {
             return this.m_sizing == AnnotationRoundSizing.Automatic;
         }

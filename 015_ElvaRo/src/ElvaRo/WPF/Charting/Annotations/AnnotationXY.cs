@@ -7,6 +7,8 @@ using System.Diagnostics;
 
 namespace ElvaRo.WPF.Charting.Annotations
 {
+	using PointFloat = ElvaRo.RenderingDefinitions.PointFloat;
+	using SizeFloat = ElvaRo.RenderingDefinitions.SizeFloat;
 	/// <summary>
 	/// An XY-view annotation. Location, target and size can each be given in screen pixels or in
 	/// axis values, and the axis-value holders are owned and disposed by this instance.
@@ -39,10 +41,10 @@ namespace ElvaRo.WPF.Charting.Annotations
 		internal float rbqva;
 
 		[NonSerialized]
-		internal tawdw rbqvb;
+		internal AxisRange rbqvb;
 
 		[NonSerialized]
-		internal tawdw rbqvc;
+		internal AxisRange rbqvc;
 
 		internal int m_iAssignYAxisIndex;
 
@@ -187,7 +189,7 @@ namespace ElvaRo.WPF.Charting.Annotations
 					m_bAllowRotateByMouse = false;
 					if (tawak.rbhtb(m_Chart, checkDisposed: false))
 					{
-						m_Chart.rbikp(MessageSeverity.Warning, MessageType.InvalidPropertySetting, this, tawgm.rbqwg(76033), "", useDispatcher: false);
+						m_Chart.OnChartMessage(MessageSeverity.Warning, MessageType.InvalidPropertySetting, this, tawgm.rbqwg(76033), "", useDispatcher: false);
 					}
 				}
 				OnPropertyChanged(this, this, 0u, "");
@@ -562,7 +564,7 @@ namespace ElvaRo.WPF.Charting.Annotations
 			}
 		}
 
-		internal override void rbrnt(PointFloat axisLocation, PointFloat[] corners, SizeFloat oldSize, PointFloat targetLocation, PointFloat screenLocation, float deltaTop, float deltaRight, float deltaBottom, float deltaLeft, bool raiseEvent = true)
+		internal override void AdjustSizeAndLocation(PointFloat axisLocation, PointFloat[] corners, SizeFloat oldSize, PointFloat targetLocation, PointFloat screenLocation, float deltaTop, float deltaRight, float deltaBottom, float deltaLeft, bool raiseEvent = true)
 		{
 			double angleMin = 0.0;
 			double angleMax = 0.0;
@@ -606,7 +608,7 @@ namespace ElvaRo.WPF.Charting.Annotations
 				{
 					float locationX = axisLocation.X + offset.X;
 					float locationY = axisLocation.Y + offset.Y;
-					m_axisX.rbqjt(MathRoutines.RoundToInt(locationX), out m_locationAxisValues.m_dX, true);
+					m_axisX.CoordToValuePx(MathRoutines.RoundToInt(locationX), out m_locationAxisValues.m_dX, true);
 					m_axisY.CoordToValue(locationY, out m_locationAxisValues.m_dY);
 				}
 				else if (m_locationCoordSystem == CoordinateSystem.RelativeCoordinatesToTarget)
@@ -634,19 +636,19 @@ namespace ElvaRo.WPF.Charting.Annotations
 				// Each bound is written only when its own edge moved and the conversion succeeded.
 				// Dragging one side never rewrites the opposite value through rounding, and a
 				// failed conversion leaves the old value in place.
-				if (deltaLeft != 0f && m_axisX.rbqjt((int)left, out var xMin))
+				if (deltaLeft != 0f && m_axisX.CoordToValuePx((int)left, out var xMin))
 				{
 					m_boundsAxisValues.m_dXMin = xMin;
 				}
-				if (deltaRight != 0f && m_axisX.rbqjt((int)right, out var xMax))
+				if (deltaRight != 0f && m_axisX.CoordToValuePx((int)right, out var xMax))
 				{
 					m_boundsAxisValues.m_dXMax = xMax;
 				}
-				if (deltaTop != 0f && m_axisY.rbqjt(top, out var yMax))
+				if (deltaTop != 0f && m_axisY.CoordToValueInternal(top, out var yMax))
 				{
 					m_boundsAxisValues.m_dYMax = yMax;
 				}
-				if (deltaBottom != 0f && m_axisY.rbqjt(bottom, out var yMin))
+				if (deltaBottom != 0f && m_axisY.CoordToValueInternal(bottom, out var yMin))
 				{
 					m_boundsAxisValues.m_dYMin = yMin;
 				}
@@ -676,17 +678,17 @@ namespace ElvaRo.WPF.Charting.Annotations
 			OnPropertyChanged(this, this, flags, "");
 		}
 
-		internal override PointFloat rbrnn(double minimum, double maximum, int sweepPageIndex = 0)
+		internal override PointFloat GetTargetCoordinate(double minimum, double maximum, int sweepPageIndex = 0)
 		{
 			PointFloat result = default(PointFloat);
 			if (m_targetCoordSystem == AnnotationTargetCoordinates.AxisValues)
 			{
-				if (m_axisX == null || m_axisY == null || m_axisX.rbqiu == null)
+				if (m_axisX == null || m_axisY == null || m_axisX.m_activePageSettings == null)
 				{
 					return result;
 				}
 				result.X = GetSegmentedXCoord(minimum, maximum, m_pnTargetAxisValues.m_dX, sweepPageIndex);
-				result.Y = m_axisY.rblxx(m_pnTargetAxisValues.m_dY);
+				result.Y = m_axisY.ValueToCoordPx(m_pnTargetAxisValues.m_dY);
 			}
 			else
 			{
@@ -699,12 +701,12 @@ namespace ElvaRo.WPF.Charting.Annotations
 		/// <summary>
 		/// Only automatic sizing reports that the size comes from the content.
 		/// </summary>
-		internal override bool rbrnu()
+		internal override bool IsAutoSized()
 		{
 			return m_sizing == AnnotationXYSizing.Automatic;
 		}
 
-		internal override PointFloat rbrno(double minimum, double maximum, int sweepPageIndex = 0)
+		internal override PointFloat GetLocationCoordinate(double minimum, double maximum, int sweepPageIndex = 0)
 		{
 			PointFloat location = default(PointFloat);
 			location.X = 0f;
@@ -715,24 +717,24 @@ namespace ElvaRo.WPF.Charting.Annotations
 			{
 				if (m_axisX != null && m_axisY != null)
 				{
-					double scale = m_axisX.rbqiu.rbkzp;
+					double scale = m_axisX.m_activePageSettings.XFactor;
 					double width = m_Chart.rbixd;
 					double left = m_Chart.rbjex;
 					double right = m_Chart.rbixd - m_Chart.rbjez;
-					double rangeStart = m_axisX.rbqav;
-					double rangeEnd = m_axisX.rbqav;
-					if (m_axisX.rbqiv != null)
+					double rangeStart = m_axisX.m_dLogMinimum;
+					double rangeEnd = m_axisX.m_dLogMinimum;
+					if (m_axisX.m_activeAxisRange != null)
 					{
-						width = m_axisX.rbqiv.rbkzt.Width;
-						left = m_axisX.rbqiv.rbkzt.Left;
-						right = m_axisX.rbqiv.rbkzt.Right;
-						rangeStart = m_axisX.rbqiv.rbkzq;
-						rangeEnd = m_axisX.rbqiv.rbkzr;
+						width = m_axisX.m_activeAxisRange.DrawRectangle.Width;
+						left = m_axisX.m_activeAxisRange.DrawRectangle.Left;
+						right = m_axisX.m_activeAxisRange.DrawRectangle.Right;
+						rangeStart = m_axisX.m_activeAxisRange.LogMinimum;
+						rangeEnd = m_axisX.m_activeAxisRange.LogMaximum;
 					}
-					float xMinCoord = (float)m_axisX.rbqjs(minimum, rangeStart, rangeEnd, m_boundsAxisValues.m_dXMin, scale, width, left, right);
-					float xMaxCoord = (float)m_axisX.rbqjs(minimum, rangeStart, rangeEnd, m_boundsAxisValues.m_dXMax, scale, width, left, right);
-					float yMaxCoord = (float)m_axisY.rblxx(m_boundsAxisValues.m_dYMax);
-					float yMinCoord = (float)m_axisY.rblxx(m_boundsAxisValues.m_dYMin);
+					float xMinCoord = (float)m_axisX.ValueToCoordInSegment(minimum, rangeStart, rangeEnd, m_boundsAxisValues.m_dXMin, scale, width, left, right);
+					float xMaxCoord = (float)m_axisX.ValueToCoordInSegment(minimum, rangeStart, rangeEnd, m_boundsAxisValues.m_dXMax, scale, width, left, right);
+					float yMaxCoord = (float)m_axisY.ValueToCoordPx(m_boundsAxisValues.m_dYMax);
+					float yMinCoord = (float)m_axisY.ValueToCoordPx(m_boundsAxisValues.m_dYMin);
 					// An edge counts as visible only when its X value lies within the range passed
 					// in.
 					if (minimum <= m_boundsAxisValues.m_dXMin && m_boundsAxisValues.m_dXMin <= maximum)
@@ -747,8 +749,8 @@ namespace ElvaRo.WPF.Charting.Annotations
 					}
 					if (m_axisY.m_bReversed)
 					{
-						yMaxCoord = m_axisY.rblxx(m_boundsAxisValues.m_dYMin);
-						yMinCoord = m_axisY.rblxx(m_boundsAxisValues.m_dYMax);
+						yMaxCoord = m_axisY.ValueToCoordPx(m_boundsAxisValues.m_dYMin);
+						yMinCoord = m_axisY.ValueToCoordPx(m_boundsAxisValues.m_dYMax);
 					}
 					// The location is the box centre. The anchor is not applied for value-bound
 					// sizing.
@@ -758,10 +760,10 @@ namespace ElvaRo.WPF.Charting.Annotations
 			}
 			else if (m_locationCoordSystem == CoordinateSystem.AxisValues)
 			{
-				if (m_axisX != null && m_axisY != null && m_axisX.rbqiu != null)
+				if (m_axisX != null && m_axisY != null && m_axisX.m_activePageSettings != null)
 				{
 					location.X = GetSegmentedXCoord(minimum, maximum, m_locationAxisValues.m_dX, sweepPageIndex);
-					location.Y = m_axisY.rblxx(m_locationAxisValues.m_dY);
+					location.Y = m_axisY.ValueToCoordPx(m_locationAxisValues.m_dY);
 					// A location outside the given X range is flagged not visible, while screen
 					// and relative placements are always flagged visible.
 					rbquy = minimum <= m_locationAxisValues.m_dX && m_locationAxisValues.m_dX <= maximum;
@@ -775,7 +777,7 @@ namespace ElvaRo.WPF.Charting.Annotations
 			}
 			else if (m_locationCoordSystem == CoordinateSystem.RelativeCoordinatesToTarget)
 			{
-				location = rbrnn(minimum, maximum, sweepPageIndex);
+				location = GetTargetCoordinate(minimum, maximum, sweepPageIndex);
 				// The target is captured before the offset is added, so keep-visible clamping can
 				// later turn the final location back into an offset from this target.
 				targetLocation = tawak.rbfms(location);
@@ -785,7 +787,7 @@ namespace ElvaRo.WPF.Charting.Annotations
 			}
 			if (m_bKeepVisible && tawak.rbhtb(m_Chart, checkDisposed: false) && m_Chart.m_viewXY != null)
 			{
-				SizeFloat size = rbrnq(minimum, maximum, sweepPageIndex);
+				SizeFloat size = GetSizeInScreenCoordinates(minimum, maximum, sweepPageIndex);
 				float left = (0f - size.Width) / 2f;
 				float top = (0f - size.Height) / 2f;
 				float right = left + size.Width;
@@ -879,37 +881,37 @@ namespace ElvaRo.WPF.Charting.Annotations
 
 		private float GetSegmentedXCoord(double minimum, double maximum, double value, int sweepPageIndex = 0)
 		{
-			tawdw segmentAfter = null;
-			tawdw segmentBefore = null;
+			AxisRange segmentAfter = null;
+			AxisRange segmentBefore = null;
 			int lastIndex = 0;
-			double scale = m_axisX.rbqiu.rbkzp;
+			double scale = m_axisX.m_activePageSettings.XFactor;
 			// A positive sweep page index selects the second list of segments. Zero or a negative
 			// index uses the first list.
-			lastIndex = ((sweepPageIndex <= 0) ? (m_axisX.rbqir.rbkze.Count - 1) : (m_axisX.rbqir.rbkzf.Count - 1));
-			ScaleBreak scaleBreak = m_axisX.rbqkh(value);
+			lastIndex = ((sweepPageIndex <= 0) ? (m_axisX.m_segments.ListVisibleRangePage0.Count - 1) : (m_axisX.m_segments.ListVisibleRangePage1.Count - 1));
+			ScaleBreak scaleBreak = m_axisX.FindScaleBreakAt(value);
 			// A value inside a scale break never maps through a segment directly. It snaps to the
 			// nearest segment edge only when the break overlaps the axis range, and otherwise
 			// yields NaN so that callers can hide the point.
-			bool breakInRange = scaleBreak?.rbqoz(m_axisX.m_dMinimum, m_axisX.m_dMaximum) ?? false;
+			bool breakInRange = scaleBreak?.__Fit(m_axisX.m_dMinimum, m_axisX.m_dMaximum) ?? false;
 			for (int i = 0; i <= lastIndex; i++)
 			{
-				tawdw segment = ((sweepPageIndex <= 0) ? m_axisX.rbqir.rbkze[i] : m_axisX.rbqir.rbkzf[i]);
+				AxisRange segment = ((sweepPageIndex <= 0) ? m_axisX.m_segments.ListVisibleRangePage0[i] : m_axisX.m_segments.ListVisibleRangePage1[i]);
 				// A value covered by a segment is mapped within that segment's screen span.
-				if (scaleBreak == null && segment.rbgqo <= value && value <= segment.rbgqp)
+				if (scaleBreak == null && segment.Minimum <= value && value <= segment.Maximum)
 				{
-					return (float)m_axisX.rbqjs(minimum, segment.rbkzq, segment.rbkzr, value, scale, segment.rbkzt.Width, segment.rbkzt.Left, segment.rbkzt.Right);
+					return (float)m_axisX.ValueToCoordInSegment(minimum, segment.LogMinimum, segment.LogMaximum, value, scale, segment.DrawRectangle.Width, segment.DrawRectangle.Left, segment.DrawRectangle.Right);
 				}
 				// The first segment starting at or after the value is searched from the front. The
 				// last segment ending at or before it is searched from the back with index
 				// lastIndex - i, so one pass finds both neighbours.
-				if (segmentAfter == null && value <= segment.rbgqo)
+				if (segmentAfter == null && value <= segment.Minimum)
 				{
 					segmentAfter = segment;
 				}
 				if (segmentBefore == null)
 				{
-					segment = ((sweepPageIndex <= 0) ? m_axisX.rbqir.rbkze[lastIndex - i] : m_axisX.rbqir.rbkzf[lastIndex - i]);
-					if (segment.rbgqp <= value)
+					segment = ((sweepPageIndex <= 0) ? m_axisX.m_segments.ListVisibleRangePage0[lastIndex - i] : m_axisX.m_segments.ListVisibleRangePage1[lastIndex - i]);
+					if (segment.Maximum <= value)
 					{
 						segmentBefore = segment;
 					}
@@ -922,16 +924,16 @@ namespace ElvaRo.WPF.Charting.Annotations
 			{
 				if (scaleBreak == null)
 				{
-					return (float)m_axisX.rbqjs(segmentAfter.rbgqo, segmentAfter.rbkzq, segmentAfter.rbkzr, value, scale, segmentAfter.rbkzt.Width, segmentAfter.rbkzt.Left, segmentAfter.rbkzt.Right);
+					return (float)m_axisX.ValueToCoordInSegment(segmentAfter.Minimum, segmentAfter.LogMinimum, segmentAfter.LogMaximum, value, scale, segmentAfter.DrawRectangle.Width, segmentAfter.DrawRectangle.Left, segmentAfter.DrawRectangle.Right);
 				}
 				if (breakInRange)
 				{
 					// On a reversed axis, the screen edge facing the break is the opposite side.
 					if (!m_axisX.m_bReversed)
 					{
-						return segmentAfter.rbkzt.Left;
+						return segmentAfter.DrawRectangle.Left;
 					}
-					return segmentAfter.rbkzt.Right;
+					return segmentAfter.DrawRectangle.Right;
 				}
 				return float.NaN;
 			}
@@ -939,22 +941,22 @@ namespace ElvaRo.WPF.Charting.Annotations
 			{
 				if (scaleBreak == null)
 				{
-					return (float)m_axisX.rbqjs(segmentBefore.rbgqo, segmentBefore.rbkzq, segmentBefore.rbkzr, value, scale, segmentBefore.rbkzt.Width, segmentBefore.rbkzt.Left, segmentBefore.rbkzt.Right);
+					return (float)m_axisX.ValueToCoordInSegment(segmentBefore.Minimum, segmentBefore.LogMinimum, segmentBefore.LogMaximum, value, scale, segmentBefore.DrawRectangle.Width, segmentBefore.DrawRectangle.Left, segmentBefore.DrawRectangle.Right);
 				}
 				if (breakInRange)
 				{
 					if (!m_axisX.m_bReversed)
 					{
-						return segmentBefore.rbkzt.Right;
+						return segmentBefore.DrawRectangle.Right;
 					}
-					return segmentBefore.rbkzt.Left;
+					return segmentBefore.DrawRectangle.Left;
 				}
 				return float.NaN;
 			}
 			return float.NaN;
 		}
 
-		internal override SizeFloat rbrnq(double minimum, double maximum, int sweepPageIndex = 0)
+		internal override SizeFloat GetSizeInScreenCoordinates(double minimum, double maximum, int sweepPageIndex = 0)
 		{
 			SizeFloat result = default(SizeFloat);
 			result.Width = 0f;
@@ -968,12 +970,12 @@ namespace ElvaRo.WPF.Charting.Annotations
 			case AnnotationXYSizing.AxisValuesBoundaries:
 				// The size is the absolute span between the bound coordinates, so reversed axes or
 				// swapped bounds still give a positive size.
-				result.Width = m_axisX.rblxx(m_boundsAxisValues.m_dXMax, minimum, maximum) - m_axisX.rblxx(m_boundsAxisValues.m_dXMin, minimum, maximum);
+				result.Width = m_axisX.ValueToCoordPx(m_boundsAxisValues.m_dXMax, minimum, maximum) - m_axisX.ValueToCoordPx(m_boundsAxisValues.m_dXMin, minimum, maximum);
 				if (result.Width < 0f)
 				{
 					result.Width = 0f - result.Width;
 				}
-				result.Height = m_axisY.rblxx(m_boundsAxisValues.m_dYMax) - m_axisY.rblxx(m_boundsAxisValues.m_dYMin);
+				result.Height = m_axisY.ValueToCoordPx(m_boundsAxisValues.m_dYMax) - m_axisY.ValueToCoordPx(m_boundsAxisValues.m_dYMin);
 				if (result.Height < 0f)
 				{
 					result.Height = 0f - result.Height;
@@ -1018,7 +1020,7 @@ namespace ElvaRo.WPF.Charting.Annotations
 		/// Same as the ranged size, but measured with the full axis mapping and the primary
 		/// renderer.
 		/// </summary>
-		internal override SizeFloat rbrnr()
+		internal override SizeFloat GetSizeInScreenCoordinatesGDI()
 		{
 			SizeFloat result = default(SizeFloat);
 			result.Width = 0f;
@@ -1070,7 +1072,7 @@ namespace ElvaRo.WPF.Charting.Annotations
 			return result;
 		}
 
-		internal bool rbqvg(int sweepPageIndex, int scrollMode, tawdw segment = null)
+		internal bool rbqvg(int sweepPageIndex, int scrollMode, AxisRange segment = null)
 		{
 			// Attaches to the view on demand. Returns false when there is no chart to take margins
 			// from.
@@ -1111,21 +1113,21 @@ namespace ElvaRo.WPF.Charting.Annotations
 				}
 				if (sweepPageIndex == 0)
 				{
-					left = m_axisX.rbqim.Left;
-					right = m_axisX.rbqim.Right;
+					left = m_axisX.m_rectPrimaryRange.Left;
+					right = m_axisX.m_rectPrimaryRange.Right;
 				}
 				else
 				{
-					left = m_axisX.rbqin.Left;
-					right = m_axisX.rbqin.Right;
+					left = m_axisX.m_rectSecondaryRange.Left;
+					right = m_axisX.m_rectSecondaryRange.Right;
 				}
 			}
 			else if (segment != null)
 			{
-				left = segment.rbkzt.Left;
-				top = segment.rbkzt.Top;
-				right = segment.rbkzt.Right;
-				bottom = segment.rbkzt.Bottom;
+				left = segment.DrawRectangle.Left;
+				top = segment.DrawRectangle.Top;
+				right = segment.DrawRectangle.Right;
+				bottom = segment.DrawRectangle.Bottom;
 			}
 			if (!m_bLimitInsideGraphMargins)
 			{
@@ -1144,13 +1146,13 @@ namespace ElvaRo.WPF.Charting.Annotations
 			double maximum = ((m_axisX != null) ? m_axisX.m_dMaximum : double.NegativeInfinity);
 			if (segment != null)
 			{
-				minimum = segment.rbgqo;
-				maximum = segment.rbgqp;
+				minimum = segment.Minimum;
+				maximum = segment.Maximum;
 			}
 			Vector2[] vertices = new Vector2[4];
 			PointFloat[] corners = new PointFloat[4];
-			PointFloat location = rbrno(minimum, maximum, sweepPageIndex);
-			SizeFloat size = rbrnq(minimum, maximum, sweepPageIndex);
+			PointFloat location = GetLocationCoordinate(minimum, maximum, sweepPageIndex);
+			SizeFloat size = GetSizeInScreenCoordinates(minimum, maximum, sweepPageIndex);
 			rbqtr(location, size, vertices, corners, out var _, out var _, out var _, out var _, out var _);
 			// Width and height add 1 so that the right and bottom pixel edges count as inside.
 			RectangleRD graphRect = new RectangleRD(left, top, right - left + 1f, bottom - top + 1f);
@@ -1172,7 +1174,7 @@ namespace ElvaRo.WPF.Charting.Annotations
 			// (a box larger than the area), and finally the line from the box to the target.
 			for (int i = 0; i < corners.Length; i++)
 			{
-				if (graphRect.rbgwp(corners[i]))
+				if (graphRect.Contains(corners[i]))
 				{
 					return true;
 				}
@@ -1218,7 +1220,7 @@ namespace ElvaRo.WPF.Charting.Annotations
 			RectangleRD cornerBounds = MathRoutines.rblfj(corners);
 			for (int l = 0; l < graphEdges.Length; l++)
 			{
-				if (cornerBounds.rbgwp(graphEdges[l]))
+				if (cornerBounds.Contains(graphEdges[l]))
 				{
 					return true;
 				}
@@ -1230,16 +1232,16 @@ namespace ElvaRo.WPF.Charting.Annotations
 			PointFloat target;
 			if (m_axisX != null)
 			{
-				target = rbrnn(minimum, maximum, sweepPageIndex);
+				target = GetTargetCoordinate(minimum, maximum, sweepPageIndex);
 			}
 			else
 			{
 				// Without an X axis, a placeholder 0 to 1 range is passed for the target mapping.
-				target = rbrnn(0.0, 1.0, sweepPageIndex);
+				target = GetTargetCoordinate(0.0, 1.0, sweepPageIndex);
 			}
 			if (m_bLimitInsideGraphMargins)
 			{
-				if (graphRect.rbgwp(target))
+				if (graphRect.Contains(target))
 				{
 					return true;
 				}
@@ -1250,7 +1252,7 @@ namespace ElvaRo.WPF.Charting.Annotations
 				graphRect.Y = 0f;
 				graphRect.Width = m_Chart.rbixd;
 				graphRect.Height = m_Chart.rbixc;
-				if (graphRect.rbgwp(target))
+				if (graphRect.Contains(target))
 				{
 					return true;
 				}
@@ -1284,7 +1286,7 @@ namespace ElvaRo.WPF.Charting.Annotations
 			// current measured size, so the drag has a size to work from.
 			if (m_sizing == AnnotationXYSizing.Automatic)
 			{
-				SizeFloat size = rbrnq(m_axisX.m_dMinimum, m_axisX.m_dMaximum);
+				SizeFloat size = GetSizeInScreenCoordinates(m_axisX.m_dMinimum, m_axisX.m_dMaximum);
 				m_sizeScreenCoords.m_dWidth = size.Width;
 				m_sizeScreenCoords.m_dHeight = size.Height;
 				m_sizing = AnnotationXYSizing.ScreenCoordinates;
@@ -1312,20 +1314,20 @@ namespace ElvaRo.WPF.Charting.Annotations
 				{
 					// Segmented axes are converted through their own routine. Otherwise a failed
 					// conversion leaves the previous X value.
-					if (m_axisX.rbqjq())
+					if (m_axisX.HasEnabledScaleBreaks())
 					{
 						m_locationAxisValues.m_dX = m_axisX.rbqkk((int)(pnRenderLocationCoordOnButtonDown.X + (x - rbqrb.X)));
 					}
 					else
 					{
-						m_axisX.rbqjt((int)(pnRenderLocationCoordOnButtonDown.X + (x - rbqrb.X)), out m_locationAxisValues.m_dX);
+						m_axisX.CoordToValuePx((int)(pnRenderLocationCoordOnButtonDown.X + (x - rbqrb.X)), out m_locationAxisValues.m_dX);
 					}
 				}
 				if (m_axisY != null)
 				{
 					// The position is the render location at button down plus the mouse movement
 					// since then, so the grab point inside the box does not jump to the cursor.
-					m_axisY.rbqjt(pnRenderLocationCoordOnButtonDown.Y + (y - rbqrb.Y), out m_locationAxisValues.m_dY);
+					m_axisY.CoordToValueInternal(pnRenderLocationCoordOnButtonDown.Y + (y - rbqrb.Y), out m_locationAxisValues.m_dY);
 				}
 			}
 		}
@@ -1340,11 +1342,11 @@ namespace ElvaRo.WPF.Charting.Annotations
 			{
 				// Subtracting the grab offset keeps the target under the same part of its handle.
 				// A failed conversion keeps the old value.
-				if (m_axisX != null && m_axisX.rbqjt((int)(x - vButtonDownFromTargetRenderCenter.X), out var value))
+				if (m_axisX != null && m_axisX.CoordToValuePx((int)(x - vButtonDownFromTargetRenderCenter.X), out var value))
 				{
 					m_pnTargetAxisValues.m_dX = value;
 				}
-				if (m_axisY != null && m_axisY.rbqjt(y - vButtonDownFromTargetRenderCenter.Y, out var value2))
+				if (m_axisY != null && m_axisY.CoordToValueInternal(y - vButtonDownFromTargetRenderCenter.Y, out var value2))
 				{
 					m_pnTargetAxisValues.m_dY = value2;
 				}
@@ -1371,11 +1373,11 @@ namespace ElvaRo.WPF.Charting.Annotations
 			{
 				offset = rbqqy;
 			}
-			if (m_axisX.rbqjt(rbkpr + (int)offset.X, out var value))
+			if (m_axisX.CoordToValuePx(rbkpr + (int)offset.X, out var value))
 			{
 				m_locationAxisValues.m_dX = value;
 			}
-			if (m_axisY.rbqjt(rbkps + offset.Y, out var value2))
+			if (m_axisY.CoordToValueInternal(rbkps + offset.Y, out var value2))
 			{
 				m_locationAxisValues.m_dY = value2;
 			}
@@ -1447,7 +1449,7 @@ namespace ElvaRo.WPF.Charting.Annotations
 			return changed;
 		}
 
-		internal override void rbrnp(ref bool cancelRendering)
+		internal override void RaiseLocationAxisValuesChangedByUserEvent(ref bool cancelRendering)
 		{
 			if (m_locationAxisValuesChangedByUser != null)
 			{
@@ -1461,7 +1463,7 @@ namespace ElvaRo.WPF.Charting.Annotations
 			}
 		}
 
-		internal override void rbrns(ref bool cancelRendering)
+		internal override void RaiseTargetChangedByUserEvent(ref bool cancelRendering)
 		{
 			if (m_targetChangedByUser != null)
 			{
@@ -1487,7 +1489,7 @@ namespace ElvaRo.WPF.Charting.Annotations
 			return "";
 		}
 
-		internal void rbmkd(tawdw segment, int sweepPageIndex, bool onPrimaryFactory = false)
+		internal void rbmkd(AxisRange segment, int sweepPageIndex, bool onPrimaryFactory = false)
 		{
 			if (!onPrimaryFactory)
 			{
@@ -1506,8 +1508,8 @@ namespace ElvaRo.WPF.Charting.Annotations
 			SizeFloat size = default(SizeFloat);
 			// Y screen coordinates are ordered so that the size stays positive regardless of axis
 			// direction.
-			float yMinCoord = m_axisY.rblxx(m_boundsAxisValues.m_dYMin);
-			float yMaxCoord = m_axisY.rblxx(m_boundsAxisValues.m_dYMax);
+			float yMinCoord = m_axisY.ValueToCoordPx(m_boundsAxisValues.m_dYMin);
+			float yMaxCoord = m_axisY.ValueToCoordPx(m_boundsAxisValues.m_dYMax);
 			if (yMaxCoord < yMinCoord)
 			{
 				float swap = yMaxCoord;
@@ -1515,13 +1517,13 @@ namespace ElvaRo.WPF.Charting.Annotations
 				yMinCoord = swap;
 			}
 			rbquy = false;
-			tawdw minSegment = null;
-			tawdw maxSegment = null;
-			ScaleBreak minBreak = m_axisX.rbqkh(m_boundsAxisValues.m_dXMin);
-			ScaleBreak maxBreak = m_axisX.rbqkh(m_boundsAxisValues.m_dXMax);
-			bool minBreakInRange = minBreak?.rbqoz(m_axisX.m_dMinimum, m_axisX.m_dMaximum) ?? false;
-			bool maxBreakInRange = maxBreak?.rbqoz(m_axisX.m_dMinimum, m_axisX.m_dMaximum) ?? false;
-			System.Collections.Generic.List<tawdw> segments = ((sweepPageIndex == 0) ? m_axisX.rbqir.rbkze : m_axisX.rbqir.rbkzf);
+			AxisRange minSegment = null;
+			AxisRange maxSegment = null;
+			ScaleBreak minBreak = m_axisX.FindScaleBreakAt(m_boundsAxisValues.m_dXMin);
+			ScaleBreak maxBreak = m_axisX.FindScaleBreakAt(m_boundsAxisValues.m_dXMax);
+			bool minBreakInRange = minBreak?.__Fit(m_axisX.m_dMinimum, m_axisX.m_dMaximum) ?? false;
+			bool maxBreakInRange = maxBreak?.__Fit(m_axisX.m_dMinimum, m_axisX.m_dMaximum) ?? false;
+			System.Collections.Generic.List<AxisRange> segments = ((sweepPageIndex == 0) ? m_axisX.m_segments.ListVisibleRangePage0 : m_axisX.m_segments.ListVisibleRangePage1);
 			// Segments are searched only for bounds outside scale breaks. The max bound is matched
 			// from the back and the min bound from the front, falling back to the nearest segment
 			// on the inner side.
@@ -1534,16 +1536,16 @@ namespace ElvaRo.WPF.Charting.Annotations
 					{
 						if (maxBreak == null)
 						{
-							tawdw candidate = segments[lastIndex - i];
-							if ((candidate.rbgqo <= m_boundsAxisValues.m_dXMax && m_boundsAxisValues.m_dXMax <= candidate.rbgqp) || (maxSegment == null && candidate.rbgqo < m_boundsAxisValues.m_dXMax))
+							AxisRange candidate = segments[lastIndex - i];
+							if ((candidate.Minimum <= m_boundsAxisValues.m_dXMax && m_boundsAxisValues.m_dXMax <= candidate.Maximum) || (maxSegment == null && candidate.Minimum < m_boundsAxisValues.m_dXMax))
 							{
 								maxSegment = candidate;
 							}
 						}
 						if (minBreak == null)
 						{
-							tawdw candidate2 = segments[i];
-							if ((candidate2.rbgqo <= m_boundsAxisValues.m_dXMin && m_boundsAxisValues.m_dXMin <= candidate2.rbgqp) || (minSegment == null && m_boundsAxisValues.m_dXMin < candidate2.rbgqp))
+							AxisRange candidate2 = segments[i];
+							if ((candidate2.Minimum <= m_boundsAxisValues.m_dXMin && m_boundsAxisValues.m_dXMin <= candidate2.Maximum) || (minSegment == null && m_boundsAxisValues.m_dXMin < candidate2.Maximum))
 							{
 								minSegment = candidate2;
 							}
@@ -1554,17 +1556,17 @@ namespace ElvaRo.WPF.Charting.Annotations
 			float xMinCoord = 0f;
 			if (minSegment != null)
 			{
-				xMinCoord = (float)m_axisX.rbqjs(minSegment.rbgqo, minSegment.rbkzq, minSegment.rbkzr, m_boundsAxisValues.m_dXMin, m_axisX.rbqiu.rbkzp, minSegment.rbkzt.Width, minSegment.rbkzt.Left, minSegment.rbkzt.Right);
+				xMinCoord = (float)m_axisX.ValueToCoordInSegment(minSegment.Minimum, minSegment.LogMinimum, minSegment.LogMaximum, m_boundsAxisValues.m_dXMin, m_axisX.m_activePageSettings.XFactor, minSegment.DrawRectangle.Width, minSegment.DrawRectangle.Left, minSegment.DrawRectangle.Right);
 			}
 			else if (minBreak == null)
 			{
 				if (maxSegment != null)
 				{
-					xMinCoord = (float)m_axisX.rbqjs(maxSegment.rbgqo, maxSegment.rbkzq, maxSegment.rbkzr, m_boundsAxisValues.m_dXMin, m_axisX.rbqiu.rbkzp, maxSegment.rbkzt.Width, maxSegment.rbkzt.Left, maxSegment.rbkzt.Right);
+					xMinCoord = (float)m_axisX.ValueToCoordInSegment(maxSegment.Minimum, maxSegment.LogMinimum, maxSegment.LogMaximum, m_boundsAxisValues.m_dXMin, m_axisX.m_activePageSettings.XFactor, maxSegment.DrawRectangle.Width, maxSegment.DrawRectangle.Left, maxSegment.DrawRectangle.Right);
 				}
 				else
 				{
-					xMinCoord = (float)m_axisX.rbqjs(segment.rbgqo, segment.rbkzq, segment.rbkzr, m_boundsAxisValues.m_dXMin, m_axisX.rbqiu.rbkzp, segment.rbkzt.Width, segment.rbkzt.Left, segment.rbkzt.Right);
+					xMinCoord = (float)m_axisX.ValueToCoordInSegment(segment.Minimum, segment.LogMinimum, segment.LogMaximum, m_boundsAxisValues.m_dXMin, m_axisX.m_activePageSettings.XFactor, segment.DrawRectangle.Width, segment.DrawRectangle.Left, segment.DrawRectangle.Right);
 				}
 			}
 			else
@@ -1584,17 +1586,17 @@ namespace ElvaRo.WPF.Charting.Annotations
 			float xMaxCoord = 0f;
 			if (maxSegment != null)
 			{
-				xMaxCoord = (float)m_axisX.rbqjs(maxSegment.rbgqo, maxSegment.rbkzq, maxSegment.rbkzr, m_boundsAxisValues.m_dXMax, m_axisX.rbqiu.rbkzp, maxSegment.rbkzt.Width, maxSegment.rbkzt.Left, maxSegment.rbkzt.Right);
+				xMaxCoord = (float)m_axisX.ValueToCoordInSegment(maxSegment.Minimum, maxSegment.LogMinimum, maxSegment.LogMaximum, m_boundsAxisValues.m_dXMax, m_axisX.m_activePageSettings.XFactor, maxSegment.DrawRectangle.Width, maxSegment.DrawRectangle.Left, maxSegment.DrawRectangle.Right);
 			}
 			else if (maxBreak == null)
 			{
 				if (minSegment != null)
 				{
-					xMaxCoord = (float)m_axisX.rbqjs(minSegment.rbgqo, minSegment.rbkzq, minSegment.rbkzr, m_boundsAxisValues.m_dXMax, m_axisX.rbqiu.rbkzp, minSegment.rbkzt.Width, minSegment.rbkzt.Left, minSegment.rbkzt.Right);
+					xMaxCoord = (float)m_axisX.ValueToCoordInSegment(minSegment.Minimum, minSegment.LogMinimum, minSegment.LogMaximum, m_boundsAxisValues.m_dXMax, m_axisX.m_activePageSettings.XFactor, minSegment.DrawRectangle.Width, minSegment.DrawRectangle.Left, minSegment.DrawRectangle.Right);
 				}
 				else
 				{
-					xMaxCoord = (float)m_axisX.rbqjs(segment.rbgqo, segment.rbkzq, segment.rbkzr, m_boundsAxisValues.m_dXMax, m_axisX.rbqiu.rbkzp, segment.rbkzt.Width, segment.rbkzt.Left, segment.rbkzt.Right);
+					xMaxCoord = (float)m_axisX.ValueToCoordInSegment(segment.Minimum, segment.LogMinimum, segment.LogMaximum, m_boundsAxisValues.m_dXMax, m_axisX.m_activePageSettings.XFactor, segment.DrawRectangle.Width, segment.DrawRectangle.Left, segment.DrawRectangle.Right);
 				}
 			}
 			else
@@ -1617,9 +1619,9 @@ namespace ElvaRo.WPF.Charting.Annotations
 				xMinCoord = swap2;
 			}
 			rbquy = !float.IsNaN(xMinCoord) && !float.IsNaN(xMaxCoord);
-			segmentMin = segment.rbgqo;
-			segmentMax = segment.rbgqp;
-			PointFloat target = rbrnn(segmentMin, segmentMax, sweepPageIndex);
+			segmentMin = segment.Minimum;
+			segmentMax = segment.Maximum;
+			PointFloat target = GetTargetCoordinate(segmentMin, segmentMax, sweepPageIndex);
 			bool targetVisible = rbqto();
 			// A box whose edges are hidden is still drawn when its visible target lies within this
 			// segment, so that the arrow keeps its callout.
@@ -1649,9 +1651,9 @@ namespace ElvaRo.WPF.Charting.Annotations
 			}
 		}
 
-		private bool IsInsideSegment(tawdw segment, PointFloat point)
+		private bool IsInsideSegment(AxisRange segment, PointFloat point)
 		{
-			return segment.rbkzt.Left <= point.X && point.X <= segment.rbkzt.Right && segment.rbkzt.Top <= point.Y && point.Y <= segment.rbkzt.Bottom;
+			return segment.DrawRectangle.Left <= point.X && point.X <= segment.DrawRectangle.Right && segment.DrawRectangle.Top <= point.Y && point.Y <= segment.DrawRectangle.Bottom;
 		}
 
 		/// <summary>
@@ -1663,11 +1665,11 @@ namespace ElvaRo.WPF.Charting.Annotations
 		{
 			float result = 0f;
 			double closest = double.MaxValue;
-			for (int i = 0; i < m_axisX.rbqir.rbkze.Count; i++)
+			for (int i = 0; i < m_axisX.m_segments.ListVisibleRangePage0.Count; i++)
 			{
 				double previousClosest = closest;
-				tawdw segment = m_axisX.rbqir.rbkze[i];
-				double distanceToStart = segment.rbgqo - value;
+				AxisRange segment = m_axisX.m_segments.ListVisibleRangePage0[i];
+				double distanceToStart = segment.Minimum - value;
 				if (distanceToStart < 0.0)
 				{
 					distanceToStart = 0.0 - distanceToStart;
@@ -1677,14 +1679,14 @@ namespace ElvaRo.WPF.Charting.Annotations
 					closest = distanceToStart;
 					if (m_axisX.m_bReversed)
 					{
-						result = segment.rbkzt.Right;
+						result = segment.DrawRectangle.Right;
 					}
 					else
 					{
-						result = segment.rbkzt.Left;
+						result = segment.DrawRectangle.Left;
 					}
 				}
-				double distanceToEnd = segment.rbgqp - value;
+				double distanceToEnd = segment.Maximum - value;
 				if (distanceToEnd < 0.0)
 				{
 					distanceToEnd = 0.0 - distanceToEnd;
@@ -1694,11 +1696,11 @@ namespace ElvaRo.WPF.Charting.Annotations
 					closest = distanceToEnd;
 					if (m_axisX.m_bReversed)
 					{
-						result = segment.rbkzt.Left;
+						result = segment.DrawRectangle.Left;
 					}
 					else
 					{
-						result = segment.rbkzt.Right;
+						result = segment.DrawRectangle.Right;
 					}
 				}
 				if (previousClosest < closest)
@@ -1709,11 +1711,11 @@ namespace ElvaRo.WPF.Charting.Annotations
 			return result;
 		}
 
-		internal override void rbrnx(double minimum, double maximum, int sweepPageIndex, out PointFloat target, out PointFloat location, out SizeFloat size, out SizeFloat drawSize, bool fromStoredValues = false)
+		internal override void CalculateCoordinatesAndSizes(double minimum, double maximum, int sweepPageIndex, out PointFloat target, out PointFloat location, out SizeFloat size, out SizeFloat drawSize, bool fromStoredValues = false)
 		{
-			target = rbrnn(minimum, maximum, sweepPageIndex);
-			location = rbrno(minimum, maximum, sweepPageIndex);
-			size = rbrnq(minimum, maximum, sweepPageIndex);
+			target = GetTargetCoordinate(minimum, maximum, sweepPageIndex);
+			location = GetLocationCoordinate(minimum, maximum, sweepPageIndex);
+			size = GetSizeInScreenCoordinates(minimum, maximum, sweepPageIndex);
 			drawSize = size;
 			if (m_axisX == null || m_axisY == null)
 			{
@@ -1726,36 +1728,36 @@ namespace ElvaRo.WPF.Charting.Annotations
 			{
 				if (m_locationCoordSystem == CoordinateSystem.ScreenCoordinates)
 				{
-					m_axisX.rbqjt((int)location.X, out var value);
-					m_axisY.rbqjt(location.Y, out var value2);
+					m_axisX.CoordToValuePx((int)location.X, out var value);
+					m_axisY.CoordToValueInternal(location.Y, out var value2);
 					rbqsj.X = value;
 					rbqsj.Y = value2;
 				}
 				if (m_targetCoordSystem == AnnotationTargetCoordinates.ScreenCoordinates)
 				{
-					m_axisX.rbqjt((int)target.X, out var value3);
+					m_axisX.CoordToValuePx((int)target.X, out var value3);
 					rbqsk.X = value3;
-					m_axisY.rbqjt(target.Y, out var value4);
+					m_axisY.CoordToValueInternal(target.Y, out var value4);
 					rbqsk.Y = value4;
 				}
 				return;
 			}
 			if (m_locationCoordSystem == CoordinateSystem.ScreenCoordinates)
 			{
-				location.X = m_axisX.rblxx(rbqsj.X);
-				location.Y = m_axisY.rblxx(rbqsj.Y);
+				location.X = m_axisX.ValueToCoordPx(rbqsj.X);
+				location.Y = m_axisY.ValueToCoordPx(rbqsj.Y);
 			}
 			else if (m_locationCoordSystem == CoordinateSystem.RelativeCoordinatesToTarget)
 			{
-				m_axisX.rbqjt((int)target.X, out var value5);
+				m_axisX.CoordToValuePx((int)target.X, out var value5);
 				rbqsk.X = value5;
-				m_axisY.rbqjt(target.Y, out var value6);
+				m_axisY.CoordToValueInternal(target.Y, out var value6);
 				rbqsk.Y = value6;
 			}
 			if (m_targetCoordSystem == AnnotationTargetCoordinates.ScreenCoordinates)
 			{
-				target.X = m_axisX.rblxx(rbqsk.X);
-				target.Y = m_axisY.rblxx(rbqsk.Y);
+				target.X = m_axisX.ValueToCoordPx(rbqsk.X);
+				target.Y = m_axisY.ValueToCoordPx(rbqsk.Y);
 			}
 		}
 	}

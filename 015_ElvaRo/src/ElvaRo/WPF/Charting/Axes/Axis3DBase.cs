@@ -176,14 +176,14 @@ namespace ElvaRo.WPF.Charting.Axes
             m_title.m_strTitleText = tawgm.rbqwg(54888);
             m_title.m_dAngle = 0.0f;
             ChartTools.SetColorAndUpdateColorRD(ref m_title.m_colorUI, DefaultColors.rbiqc, ref m_title.m_color);
-            ColorRD shadowColor = m_title.m_color.rbhbi(new ColorRD(200, 0, 0, 0), 50.0f);
-            ChartTools.SetColorAndUpdateColorRD(ref m_title.m_shadow.m_colorUI, tawak.rbhuy(shadowColor), ref m_title.m_shadow.m_color);
+            ColorRD shadowColor = m_title.m_color.CalculateGradient(new ColorRD(200, 0, 0, 0), 50.0f);
+            ChartTools.SetColorAndUpdateColorRD(ref m_title.m_shadow.m_colorUI, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(shadowColor), ref m_title.m_shadow.m_color);
             m_title.m_shadow.m_style = TextShadowStyle.Off;
             m_title.m_shadow.m_offset.m_iX = 1;
             m_title.m_shadow.m_offset.m_iY = 1;
             m_title.m_bVisible = true;
             m_title.m_alignment = AxisTitleAlignment3D.OutsideCenter;
-            m_title.m_fontRef = tawak.rbfbc(m_title.rbgjr, m_title);
+            m_title.m_fontRef = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatFont(m_title.rbgjr, m_title);
         }
 
         /// <summary>
@@ -235,7 +235,7 @@ namespace ElvaRo.WPF.Charting.Axes
 
             m_majorGrid.m_bVisible = true;
             this.m_majorGrid.m_enumPattern = LinePattern.Solid;
-            var gridColor = tawak.rbhuy(ColorRD.FromArgb(DefaultColors.rbiqb.A / 4, DefaultColors.rbiqb.R, DefaultColors.rbiqb.G, DefaultColors.rbiqb.B));
+            var gridColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(ColorRD.FromArgb(DefaultColors.rbiqb.A / 4, DefaultColors.rbiqb.R, DefaultColors.rbiqb.G, DefaultColors.rbiqb.B));
             ChartTools.SetColorAndUpdateColorRD(ref m_majorGrid.m_colorUI, gridColor, ref m_majorGrid.m_color);
         }
 
@@ -270,8 +270,8 @@ namespace ElvaRo.WPF.Charting.Axes
             tawak.rbhtc(this.m_drawDataBackgroundReverse);
             tawak.rbhtc(this.m_drawDataBackground2);
             tawak.rbhtc(this.m_drawDataBackground3);
-            global::ElvaRo.RenderingEngine.DrawData.rbiae(ref this.m_drawDataReversePath);
-            global::ElvaRo.RenderingEngine.DrawData.rbiae(ref this.m_drawDataPath);
+            global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref this.m_drawDataReversePath);
+            global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref this.m_drawDataPath);
 
             this.m_drawDataBackgroundReverse = null;
             this.m_drawDataBackground2 = null;

@@ -451,7 +451,7 @@ namespace ElvaRo.WPF.Charting.Axes
             var newValue = (bool)e.NewValue;
             if (axis.m_bDivisionReduction == newValue) return;
             axis.m_bDivisionReduction = newValue;
-            axis.InvalidateChart(0u, null);
+            axis.SetProperty(0u, null);
         }
         #endregion
 
@@ -499,7 +499,7 @@ namespace ElvaRo.WPF.Charting.Axes
                     i.SetNewParent(axis);
                 }
             }
-            axis.InvalidateChart(0u, null);
+            axis.SetProperty(0u, null);
         }
         #endregion
 
@@ -526,7 +526,7 @@ namespace ElvaRo.WPF.Charting.Axes
             if (axis.m_bCustomTicksEnabled == newValue) return;
             axis.m_bCustomTicksEnabled = newValue;
 
-            axis.InvalidateChart(0u, null);
+            axis.SetProperty(0u, null);
         }
         #endregion
 
@@ -553,7 +553,7 @@ namespace ElvaRo.WPF.Charting.Axes
         {
             (d as AxisBase).SetMinMaxFromDateTimeRange((string)e.NewValue);
             (d as AxisBase).m_strDateTimeRange = (d as AxisBase).GetDateTimeRangeFromMinMax();
-            (d as AxisBase).InvalidateChart(0u, null);
+            (d as AxisBase).SetProperty(0u, null);
         }
         #endregion
 
@@ -720,7 +720,7 @@ namespace ElvaRo.WPF.Charting.Axes
             {
                 flags |= 128u;
                 flags |= 131072u;
-                axis.InvalidateChart(flags, null);
+                axis.SetProperty(flags, null);
                 if (newValue > axis.m_dMinimum)
                 {
                     ((AxisX)axis).DropOldData();
@@ -730,13 +730,13 @@ namespace ElvaRo.WPF.Charting.Axes
             {
                 flags |= 128u;
                 flags |= 131072u;
-                axis.InvalidateChart(flags, null);
+                axis.SetProperty(flags, null);
             }
             else if (axis is Axis3DBase)
             {
                 flags |= 2048u;
                 flags |= 131072u;
-                axis.InvalidateChart(flags, null);
+                axis.SetProperty(flags, null);
             }
         }
         #endregion
@@ -823,7 +823,7 @@ namespace ElvaRo.WPF.Charting.Axes
             {
                 flags |= 128u;
                 flags |= 131072u;
-                axis.InvalidateChart(flags, null);
+                axis.SetProperty(flags, null);
                 // For AxisX, a changed maximum above the minimum also calls DropOldData.
                 if (newValue > axis.m_dMinimum)
                 {
@@ -834,13 +834,13 @@ namespace ElvaRo.WPF.Charting.Axes
             {
                 flags |= 128u;
                 flags |= 131072u;
-                axis.InvalidateChart(flags, null);
+                axis.SetProperty(flags, null);
             }
             else if (axis is Axis3DBase)
             {
                 flags |= 2048u;
                 flags |= 131072u;
-                axis.InvalidateChart(flags, null);
+                axis.SetProperty(flags, null);
             }
         }
         #endregion
@@ -870,7 +870,7 @@ namespace ElvaRo.WPF.Charting.Axes
                 return;
             }
             axis.m_dZeroLogClamp = newValue;
-            axis.InvalidateChart(0u, null);
+            axis.SetProperty(0u, null);
         }
         #endregion
 
@@ -936,11 +936,11 @@ namespace ElvaRo.WPF.Charting.Axes
             }
             if (axis is AxisXYBase)
             {
-                axis.InvalidateChart(131072u | 128u, null);
+                axis.SetProperty(131072u | 128u, null);
             }
             else if (axis is Axis3DBase)
             {
-                axis.InvalidateChart(131072u | 2048u, null);
+                axis.SetProperty(131072u | 2048u, null);
             }
         }
         #endregion
@@ -986,11 +986,11 @@ namespace ElvaRo.WPF.Charting.Axes
             }
             if (axis is AxisXYBase)
             {
-                axis.InvalidateChart(131072u | 128u, null);
+                axis.SetProperty(131072u | 128u, null);
             }
             else if (axis is Axis3DBase)
             {
-                axis.InvalidateChart(131072u | 2048u, null);
+                axis.SetProperty(131072u | 2048u, null);
             }
         }
         #endregion
@@ -1019,7 +1019,7 @@ namespace ElvaRo.WPF.Charting.Axes
                 return;
             }
             axis.m_bVisible = newValue;
-            axis.InvalidateChart(2u, null);
+            axis.SetProperty(2u, null);
         }
         #endregion
 
@@ -1050,7 +1050,7 @@ namespace ElvaRo.WPF.Charting.Axes
             axis.m_bAutoDivSpacing = newValue;
             axis.m_fValueLabelMaxSize = 0;
             axis.FreeDrawData();
-            axis.InvalidateChart(0u, null);
+            axis.SetProperty(0u, null);
         }
         #endregion
 
@@ -1081,7 +1081,7 @@ namespace ElvaRo.WPF.Charting.Axes
             axis.m_dAutoDivSpacePercent = newValue;
             axis.m_fValueLabelMaxSize = 0;
             axis.FreeDrawData();
-            axis.InvalidateChart(0u, null);
+            axis.SetProperty(0u, null);
         }
         #endregion
 
@@ -1112,7 +1112,7 @@ namespace ElvaRo.WPF.Charting.Axes
             axis.m_fValueLabelMaxSize = 0;
             axis.m_bAutoFormatLabels = newValue;
             axis.FreeDrawData();
-            axis.InvalidateChart(0u, null);
+            axis.SetProperty(0u, null);
         }
         #endregion
 
@@ -1141,7 +1141,7 @@ namespace ElvaRo.WPF.Charting.Axes
             }
 
             axis.SetAxisColor(newValue);
-            axis.InvalidateChart(0u, null);
+            axis.SetProperty(0u, null);
         }
 
         private void SetAxisColor(System.Windows.Media.Color color)
@@ -1176,7 +1176,7 @@ namespace ElvaRo.WPF.Charting.Axes
             }
             axis.m_dAxisThickness = newValue;
             axis.FreeDrawData();
-            axis.InvalidateChart(2u, null);
+            axis.SetProperty(2u, null);
         }
         #endregion
 
@@ -1192,7 +1192,7 @@ namespace ElvaRo.WPF.Charting.Axes
 
             axis.m_dLabelTickGap = newValue;
             axis.FreeDrawData();
-            axis.InvalidateChart(2u, null);
+            axis.SetProperty(2u, null);
         }
 
         internal static bool ValidateLabelTicksGap(object gap)
@@ -1232,7 +1232,7 @@ namespace ElvaRo.WPF.Charting.Axes
 
             axis.m_bLabelsVisible = newValue;
             axis.FreeDrawData();
-            axis.InvalidateChart(0u, null);
+            axis.SetProperty(0u, null);
         }
         #endregion
 
@@ -1248,7 +1248,7 @@ namespace ElvaRo.WPF.Charting.Axes
 
             axis.m_bEndPointLabelsVisible = newValue;
             axis.FreeDrawData();
-            axis.InvalidateChart(0u, null);
+            axis.SetProperty(0u, null);
         }
         #endregion
 
@@ -1264,7 +1264,7 @@ namespace ElvaRo.WPF.Charting.Axes
 
             axis.m_bPreferEndPointLabelsOverNearbyMajorTick = newValue;
             axis.FreeDrawData();
-            axis.InvalidateChart(0u, null);
+            axis.SetProperty(0u, null);
         }
         #endregion
 
@@ -1280,7 +1280,7 @@ namespace ElvaRo.WPF.Charting.Axes
 
             axis.m_iEndPointMajorTickThreshold = newValue;
             axis.FreeDrawData();
-            axis.InvalidateChart(0u, null);
+            axis.SetProperty(0u, null);
         }
         #endregion
 
@@ -1308,7 +1308,7 @@ namespace ElvaRo.WPF.Charting.Axes
                 return;
             }
             axis.SetMajorTickStyle(newValue);
-            axis.InvalidateChart(2u, null);
+            axis.SetProperty(2u, null);
         }
 
         private void SetMajorTickStyle(AxisTickStyle value)
@@ -1345,7 +1345,7 @@ namespace ElvaRo.WPF.Charting.Axes
                 return;
             }
             axis.SetMinorTickStyle(newValue);
-            axis.InvalidateChart(0u, null);
+            axis.SetProperty(0u, null);
         }
 
         private void SetMinorTickStyle(AxisTickStyle value)
@@ -1412,7 +1412,7 @@ namespace ElvaRo.WPF.Charting.Axes
                 axis.m_iGridDivCount = divCount;
                 axis.SetCurrentValue(MajorDivCountProperty, axis.m_iGridDivCount);
 
-                axis.InvalidateChart(0u, null);
+                axis.SetProperty(0u, null);
             }
             axis.FreeDrawData();
         }
@@ -1448,7 +1448,7 @@ namespace ElvaRo.WPF.Charting.Axes
             axis.SetCurrentValue(MajorDivProperty, axis.m_dMajorDivMagnitude);
 
             axis.FreeDrawData();
-            axis.InvalidateChart(0u, null);
+            axis.SetProperty(0u, null);
         }
         #endregion
 
@@ -1478,7 +1478,7 @@ namespace ElvaRo.WPF.Charting.Axes
 
             axis.m_iMinorDivCount = newValue;
             axis.FreeDrawData();
-            axis.InvalidateChart(0u, null);
+            axis.SetProperty(0u, null);
         }
         #endregion
 
@@ -1509,7 +1509,7 @@ namespace ElvaRo.WPF.Charting.Axes
             axis.m_fValueLabelMaxSize = 0;
             axis.m_valueType = newValue;
             axis.FreeDrawData();
-            axis.InvalidateChart(0u, null);
+            axis.SetProperty(0u, null);
         }
         #endregion
 
@@ -1539,7 +1539,7 @@ namespace ElvaRo.WPF.Charting.Axes
             axis.m_fValueLabelMaxSize = 0;
             axis.m_strLabelsNumberFormat = newValue;
             axis.FreeDrawData();
-            axis.InvalidateChart(0u, null);
+            axis.SetProperty(0u, null);
         }
         #endregion
 
@@ -1569,7 +1569,7 @@ namespace ElvaRo.WPF.Charting.Axes
 
             axis.m_fValueLabelMaxSize = 0;
             axis.m_strLabelsTimeFormat = newValue;
-            axis.InvalidateChart(0u, null);
+            axis.SetProperty(0u, null);
         }
         #endregion
 
@@ -1599,7 +1599,7 @@ namespace ElvaRo.WPF.Charting.Axes
 
             axis.m_iDateOriginDay = newValue;
             axis.UpdateDateOrigin();
-            axis.InvalidateChart(0u, null);
+            axis.SetProperty(0u, null);
         }
         #endregion
 
@@ -1628,7 +1628,7 @@ namespace ElvaRo.WPF.Charting.Axes
             }
             axis.m_iDateOriginMonths = newValue;
             axis.UpdateDateOrigin();
-            axis.InvalidateChart(0u, null);
+            axis.SetProperty(0u, null);
         }
         #endregion
 
@@ -1658,7 +1658,7 @@ namespace ElvaRo.WPF.Charting.Axes
 
             axis.m_iDateOriginYears = newValue;
             axis.UpdateDateOrigin();
-            axis.InvalidateChart(0u, null);
+            axis.SetProperty(0u, null);
         }
         #endregion
 
@@ -1696,7 +1696,7 @@ namespace ElvaRo.WPF.Charting.Axes
                 (axis as AxisXYBase).m_bMouseDragSnapToDiv = false;
                 (axis as AxisXYBase).SetCurrentValue(AxisXYBase.DragSnapToDivProperty, false);
             }
-            axis.InvalidateChart(0u, null);
+            axis.SetProperty(0u, null);
         }
         #endregion
 
@@ -1724,7 +1724,7 @@ namespace ElvaRo.WPF.Charting.Axes
                 return;
             }
             axis.SetMajorGrid(newValue);
-            axis.InvalidateChart(0u, null);
+            axis.SetProperty(0u, null);
         }
 
         private void SetMajorGrid(GridOptions value)
@@ -1763,7 +1763,7 @@ namespace ElvaRo.WPF.Charting.Axes
             }
 
             axis.SetMinorGrid(newValue);
-            axis.InvalidateChart(0u, null);
+            axis.SetProperty(0u, null);
         }
 
         private void SetMinorGrid(GridOptions value)
@@ -1828,7 +1828,7 @@ namespace ElvaRo.WPF.Charting.Axes
                 }
             }
 
-            axis.InvalidateChart(2u, null);
+            axis.SetProperty(2u, null);
         }
         #endregion
 
@@ -1858,7 +1858,7 @@ namespace ElvaRo.WPF.Charting.Axes
 
             axis.m_fValueLabelMaxSize = 0;
             axis.m_dLabelsAngle = newValue;
-            axis.InvalidateChart(0u, null);
+            axis.SetProperty(0u, null);
         }
         #endregion
 
@@ -1887,7 +1887,7 @@ namespace ElvaRo.WPF.Charting.Axes
             }
 
             axis.SetLabelsFontColor(newValue);
-            axis.InvalidateChart(0u, null);
+            axis.SetProperty(0u, null);
         }
         #endregion
 
@@ -1917,7 +1917,7 @@ namespace ElvaRo.WPF.Charting.Axes
 
             axis.m_fValueLabelMaxSize = 0;
             axis.m_logLabelsType = newValue;
-            axis.InvalidateChart(0u, null);
+            axis.SetProperty(0u, null);
         }
         #endregion
 
@@ -4274,7 +4274,7 @@ namespace ElvaRo.WPF.Charting.Axes
             else if (this is AxisY)
             {
                 AxisY y = (this as AxisY);
-                int coord = (int)y.ValueToCoordNonDPI(value);
+                int coord = (int)y.ValueToCoordPx(value);
                 float[] coordArray = new float[2] { coord, coord + 1 };
                 y.CoordsToValues(coordArray, out result);
             }

@@ -95,7 +95,7 @@ namespace ElvaRo.WPF.Charting.Axes
                     RectangleRD bounds = new RectangleRD();
                     global::ElvaRo.RenderingEngine.DrawData circle = null;
 
-                    m_Chart.m_rd.rbraj(rbqfj, 0, 2 * Math.PI, 0, 0, ((rbqfe - n * level) / 2),
+                    m_Chart.m_rd.MakeArcSectorDrawData(rbqfj, 0, 2 * Math.PI, 0, 0, ((rbqfe - n * level) / 2),
                         m_majorGrid.m_color, m_majorGrid.m_color, m_majorGrid.m_dLineWidth, false, tawak.rbhsc(m_majorGrid.Pattern), m_majorGrid.m_iPatternScale,
                         ref points, ref bounds, ref circle);
 
@@ -116,7 +116,7 @@ namespace ElvaRo.WPF.Charting.Axes
                                 RectangleRD minorBounds = new RectangleRD();
                                 global::ElvaRo.RenderingEngine.DrawData minorCircle = null;
 
-                                m_Chart.m_rd.rbraj(rbqfj, 0, 2 * Math.PI, 0, 0, r / 2,
+                                m_Chart.m_rd.MakeArcSectorDrawData(rbqfj, 0, 2 * Math.PI, 0, 0, r / 2,
                                     m_minorGrid.m_color, m_minorGrid.m_color, m_minorGrid.m_dLineWidth, false, tawak.rbhsc(m_minorGrid.Pattern), m_minorGrid.m_iPatternScale,
                                     ref minorPoints, ref minorBounds, ref minorCircle);
 
@@ -145,9 +145,9 @@ namespace ElvaRo.WPF.Charting.Axes
         {
             // The buffered shapes of earlier builds are released first. This holds even on the
             // early returns below, so a hidden or too small axis draws nothing stale.
-            global::ElvaRo.RenderingEngine.DrawData.rbiae(ref rbqfd);
-            global::ElvaRo.RenderingEngine.DrawData.rbiae(ref rbqed);
-            global::ElvaRo.RenderingEngine.DrawData.rbiae(ref rbqec);
+            global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref rbqfd);
+            global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref rbqed);
+            global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref rbqec);
 
             if (CheckIfInvalidRefAndComplain(m_Chart) || CheckIfInvalidRefAndComplain(m_View))
                 return;
@@ -350,10 +350,10 @@ namespace ElvaRo.WPF.Charting.Axes
                         labelBounds = tawak.rbhsb(labelBounds, labelPoint);
 
                         double angle = ElvaRo.WPF.Charting.Extensions.Extensions.RadToDeg(axisAngleRad) + m_dAmplitudeLabelsAngle;
-                        labelBounds = m_Chart.m_rd.rbrhu(labelBounds.Size, angle, new PointFloat(0.5f, 0.5f), labelPoint);
+                        labelBounds = m_Chart.m_rd.CalcRotatedRectBoundsRect(labelBounds.Size, angle, new PointFloat(0.5f, 0.5f), labelPoint);
 
                         //keep the label inside the content area
-                        if (!contentBounds.rbgwp(labelBounds))
+                        if (!contentBounds.Contains(labelBounds))
                         {
                             RectangleRD innerBounds = new RectangleRD(contentBounds.X + labelBounds.Width / 2, contentBounds.Y + labelBounds.Height / 2, contentBounds.Width - labelBounds.Width, contentBounds.Height - labelBounds.Height);
                             double distance = Math.Abs(axisPointX - rbqfj.X);
@@ -375,7 +375,7 @@ namespace ElvaRo.WPF.Charting.Axes
                         // Labels take their color from the major grid, so m_majorGrid must be
                         // non-null whenever labels are visible.
                         ColorRD labelColor = this.m_majorGrid.rbivk;
-                        var axLab = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(m_majorTickStyle, null, str, labelPoint.ToRenderingType(), tawak.rbhtx(labelFont), labelColor, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, angle, ref labelBounds);
+                        var axLab = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(m_majorTickStyle, null, str, labelPoint.ToRenderingType(), ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDSharedFont(labelFont), labelColor, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, angle, ref labelBounds);
                         rbqee.Add(axLab);
                     }
                 }
@@ -385,18 +385,18 @@ namespace ElvaRo.WPF.Charting.Axes
             #region ======= distribute bounds ========
 
             tawak.rbhtc(rbqfd);
-            rbqfd = m_Chart.m_rd.rbqyq(pointsAmplitude, true, (float)m_iAxisThickness, tavvz.rbgsl, 1, tavwa.rbfla, rbqbp.rbhbh(), tavwd.rbgtu, true, false, true);
+            rbqfd = m_Chart.m_rd.MakeLineDrawData(pointsAmplitude, true, (float)m_iAxisThickness, ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, ElvaRo.RenderingDefinitions.LineAntialias.None, rbqbp.rbhbh(), ElvaRo.RenderingDefinitions.LineJointMitering.Mitered, true, false, true);
 
             if (m_majorTickStyle != null && m_majorTickStyle.m_bVisible)
             {
                 tawak.rbhtc(rbqed);
-                rbqed = m_Chart.m_rd.rbqyq(pointsGrid, true, (float)m_majorTickStyle.TickMarkWidth, tavvz.rbgsl, 1, tavwa.rbfla, m_majorTickStyle.m_color.rbhbh(), tavwd.rbgtu, true, false, true);
+                rbqed = m_Chart.m_rd.MakeLineDrawData(pointsGrid, true, (float)m_majorTickStyle.TickMarkWidth, ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, ElvaRo.RenderingDefinitions.LineAntialias.None, m_majorTickStyle.m_color.rbhbh(), ElvaRo.RenderingDefinitions.LineJointMitering.Mitered, true, false, true);
             }
 
             if (m_minorTickStyle != null && m_minorTickStyle.m_bVisible)
             {
                 tawak.rbhtc(rbqec);
-                rbqec = m_Chart.m_rd.rbqyq(pointsMinor, true, (float)m_minorTickStyle.TickMarkWidth, tavvz.rbgsl, 1, tavwa.rbfla, m_minorTickStyle.m_color.rbhbh(), tavwd.rbgtu, true, false, true);
+                rbqec = m_Chart.m_rd.MakeLineDrawData(pointsMinor, true, (float)m_minorTickStyle.TickMarkWidth, ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, ElvaRo.RenderingDefinitions.LineAntialias.None, m_minorTickStyle.m_color.rbhbh(), ElvaRo.RenderingDefinitions.LineJointMitering.Mitered, true, false, true);
             }
             #endregion
 

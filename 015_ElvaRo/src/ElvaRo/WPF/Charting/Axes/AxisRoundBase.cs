@@ -70,7 +70,7 @@ namespace ElvaRo.WPF.Charting.Axes
             CreateUnits();
             CreateScaleNib();
             CreateGridOptionsAngular();
-            SetColor(global::tawak.rbhuy(this.m_axisColor));
+            SetColor(global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(this.m_axisColor));
         }
 
         private void SetColor(Color color)
@@ -123,7 +123,7 @@ namespace ElvaRo.WPF.Charting.Axes
             m_gridVisibilityOrder = s_defaultGridVisibilityOrder;
 
             // The label font is rebuilt from the serialized font reference.
-            m_labelsFont = global::tawak.rbhuz(m_labelsFontRef);
+            m_labelsFont = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(m_labelsFontRef);
 
         }
 
@@ -189,12 +189,12 @@ namespace ElvaRo.WPF.Charting.Axes
 
         internal virtual void FreeDrawData()
         {
-            global::ElvaRo.RenderingEngine.DrawData.rbiae(ref m_scaleNibGraphics);
-            global::ElvaRo.RenderingEngine.DrawData.rbiae(ref m_angularGridGraphics);
+            global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_scaleNibGraphics);
+            global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_angularGridGraphics);
             // rbhtc is passed the ticks graphics without ref, so the field is nulled explicitly
             // below.
             global::tawak.rbhtc(m_angularTicksGraphics);
-            global::ElvaRo.RenderingEngine.DrawData.rbiae(ref m_amplitudeAxisGraphics);
+            global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_amplitudeAxisGraphics);
 
             this.m_bUpdateMeshedGrid = true;
             this.m_bUpdateGraphicsData = true;
@@ -264,7 +264,7 @@ namespace ElvaRo.WPF.Charting.Axes
             ChartTools.SetColorAndUpdateColorRD(ref m_title.m_colorUI, DefaultColors.rbiqc, ref m_title.m_color);
             // The title colour is replaced by the default blended with a semi-transparent black at
             // a factor of 50.
-            var sd = global::tawak.rbhuy(m_title.m_color.rbhbi(ElvaRo.RenderingDefinitions.ColorRD.FromArgb(200, 0, 0, 0), 50.0));
+            var sd = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_title.m_color.CalculateGradient(ElvaRo.RenderingDefinitions.ColorRD.FromArgb(200, 0, 0, 0), 50.0));
             ChartTools.SetColorAndUpdateColorRD(ref m_title.m_colorUI, sd, ref m_title.m_color);
             m_title.m_shadow.m_style = TextShadowStyle.Off;
             m_title.m_shadow.m_offset.m_iX = 1;
@@ -312,7 +312,7 @@ namespace ElvaRo.WPF.Charting.Axes
             m_gridOptionsAngular = new GridOptionsAngular(this);
 
             // The angular grid uses the default colour at one third of its alpha.
-            Color tempColor = global::tawak.rbhuy(ElvaRo.RenderingDefinitions.ColorRD.FromArgb(DefaultColors.rbiqx.A / 3, DefaultColors.rbiqx.R, DefaultColors.rbiqx.G, DefaultColors.rbiqx.B));
+            Color tempColor = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(ElvaRo.RenderingDefinitions.ColorRD.FromArgb(DefaultColors.rbiqx.A / 3, DefaultColors.rbiqx.R, DefaultColors.rbiqx.G, DefaultColors.rbiqx.B));
             ChartTools.SetColorAndUpdateColorRD(ref m_gridOptionsAngular.m_colorUI, tempColor, ref m_gridOptionsAngular.m_color);
             m_gridOptionsAngular.m_enumPattern = LinePattern.Solid;
         }
@@ -835,7 +835,7 @@ namespace ElvaRo.WPF.Charting.Axes
 
                 m_labelsFontRef = value;
 
-                m_labelsFont = global::tawak.rbhuz(m_labelsFontRef);
+                m_labelsFont = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(m_labelsFontRef);
 
                 // If no usable font results, the default label font is recreated.
                 if (m_labelsFont == null)
@@ -1054,7 +1054,7 @@ namespace ElvaRo.WPF.Charting.Axes
                 var rectang = new RectangleRD();
                 var mot = (double)m_iAxisThickness;
 
-                this.m_Chart.m_rd.rbrak(this.m_centerPoint, 0, 2 * Math.PI, 0, 0, amDiamAxisBorderRadius + mot, this.m_axisColor, this.m_axisColor, m_iAxisThickness, ref tempPoints, ref rectang, ref this.m_amplitudeAxisGraphics);
+                this.m_Chart.m_rd.MakeCircleSectorDrawData(this.m_centerPoint, 0, 2 * Math.PI, 0, 0, amDiamAxisBorderRadius + mot, this.m_axisColor, this.m_axisColor, m_iAxisThickness, ref tempPoints, ref rectang, ref this.m_amplitudeAxisGraphics);
 
                 // The flag is cleared only when the circle is rebuilt. This draw path is skipped
                 // when the circle is hidden.
@@ -1556,7 +1556,7 @@ namespace ElvaRo.WPF.Charting.Axes
 
                         RectangleRD textsize = m_Chart.rbjbe(strNewLabel, font);
                         SizeFloat szMeasure = textsize.Size.ToChartType();
-                        RectangleRD axLabelTitleRect = m_Chart.m_rd.rbrhu(szMeasure, angle, new PointFloatRD(.5f, .5f), curPoint);
+                        RectangleRD axLabelTitleRect = m_Chart.m_rd.CalcRotatedRectBoundsRect(szMeasure, angle, new PointFloatRD(.5f, .5f), curPoint);
                         drawLabel = true;
                         double offset = radiusInner;
                         if (customAngle)
@@ -1582,12 +1582,12 @@ namespace ElvaRo.WPF.Charting.Axes
                             RectangleRD recView = global::tawak.rbhsa(vrect, outerTicksRadiusOffset);
 
                             // Check if the label rect is now in the view rect
-                            if (!recView.rbgwp(axLabelTitleRect))
+                            if (!recView.Contains(axLabelTitleRect))
                             {
                                 recView = new RectangleRD(recView.X + axLabelTitleRect.Width / 2f, recView.Y + axLabelTitleRect.Height / 2f,
                                                 recView.Width - axLabelTitleRect.Width, recView.Height - axLabelTitleRect.Height);
 
-                                if (!recView.rbgwp(curPoint))
+                                if (!recView.Contains(curPoint))
                                 {
                                     curPoint = global::tawak.rbhsu(global::tawak.rbhst(recView, m_centerPoint, curPoint), curPoint);
                                     // A pulled-back label is drawn only if it still lies outside
@@ -1603,7 +1603,7 @@ namespace ElvaRo.WPF.Charting.Axes
 
                         if (drawLabel == true)
                         {
-                            global::ElvaRo.RenderingDefinitions.BatchTextDrawItem tempLabel = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(this, null, strNewLabel, curPoint, global::tawak.rbhtx(font), lineColor, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, angle, ref textsize);
+                            global::ElvaRo.RenderingDefinitions.BatchTextDrawItem tempLabel = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(this, null, strNewLabel, curPoint, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDSharedFont(font), lineColor, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, angle, ref textsize);
                             m_angularLabels.Add(tempLabel);
                         }
                     }
@@ -1616,7 +1616,7 @@ namespace ElvaRo.WPF.Charting.Axes
             if (testStruct.TicksVisible)
             {
 
-                var tempbugsheetGrid = m_Chart.m_rd.rbqyq(gridLinesPoints, true, testStruct.TickWidth, tavvz.rbgsl, 1, tavwa.rbfla, testStruct.TickColor, tavwd.rbgtu, true, false, true);
+                var tempbugsheetGrid = m_Chart.m_rd.MakeLineDrawData(gridLinesPoints, true, testStruct.TickWidth, ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, ElvaRo.RenderingDefinitions.LineAntialias.None, testStruct.TickColor, ElvaRo.RenderingDefinitions.LineJointMitering.Mitered, true, false, true);
                 var tempbugsheetTick = tempbugsheetGrid;
                 if ((tempbugsheetTick == null) && (tempbugsheetGrid != null))
                     throw new ArgumentException(tawgm.rbqwg(53961));
@@ -1627,7 +1627,7 @@ namespace ElvaRo.WPF.Charting.Axes
 
             if (m_gridOptionsAngular != null && m_gridOptionsAngular.m_bVisible)
             {
-                m_angularGridGraphics = m_Chart.m_rd.rbqyq(outerTicks, true, (float)m_gridOptionsAngular.m_dLineWidth, global::tawak.rbhvb(m_gridOptionsAngular.m_enumPattern), m_gridOptionsAngular.m_iPatternScale, tavwa.rbfla, m_gridOptionsAngular.m_color.rbhbh(), tavwd.rbgtu, true, false, true);
+                m_angularGridGraphics = m_Chart.m_rd.MakeLineDrawData(outerTicks, true, (float)m_gridOptionsAngular.m_dLineWidth, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(m_gridOptionsAngular.m_enumPattern), m_gridOptionsAngular.m_iPatternScale, ElvaRo.RenderingDefinitions.LineAntialias.None, m_gridOptionsAngular.m_color.ToArgb(), ElvaRo.RenderingDefinitions.LineJointMitering.Mitered, true, false, true);
             }
 
             // The flag is cleared last. An early return, for example on an invalid view, leaves

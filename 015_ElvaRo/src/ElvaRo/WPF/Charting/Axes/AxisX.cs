@@ -21,7 +21,6 @@ namespace ElvaRo.WPF.Charting.Axes
     {
         // Fields that this class reads and writes and that none of its files declared.
         internal global::ElvaRo.RenderingDefinitions.RectangleRD rbqfh;
-        internal global::ElvaRo.RenderingDefinitions.RectangleRD rbqim;
         internal int rbqio;
         internal int rbqip;
         internal bool rbqiq;
@@ -32,7 +31,6 @@ namespace ElvaRo.WPF.Charting.Axes
         internal int rjwdr;
 
         // Fields that this class reads and writes and that none of its files declared.
-        internal bool m_bAllowMouseScaling;
         internal global::System.Windows.Input.Cursor m_cursorNibScaleDrag;
         internal int rbqar;
         internal string rbqay;
@@ -41,8 +39,6 @@ namespace ElvaRo.WPF.Charting.Axes
         internal double rbqbu;
         internal string rbqby;
         internal string rbqbz;
-        internal double rbqlo;
-        internal double rbqlp;
         internal string rbqls;
         internal string rbqlt;
         internal bool rbqma;
@@ -80,9 +76,9 @@ namespace ElvaRo.WPF.Charting.Axes
         [NonSerialized()]
         internal bool m_bScrolled;
         [NonSerialized()]
-        internal global::tawdv m_lastFormatInfo;
+        internal AxisPageSettings m_lastFormatInfo;
         [NonSerialized()]
-        internal global::tawdw m_primarySegment;
+        internal AxisRange m_primarySegment;
         /// <summary>
         /// Value offsets captured when panning first enters a scale break at the minimum or maximum
         /// edge. Later drag steps inside that break are measured from these.
@@ -137,11 +133,11 @@ namespace ElvaRo.WPF.Charting.Axes
         [NonSerialized()]
         internal int m_iHoverRange = -1;
         [NonSerialized()]
-        internal global::tawdu m_segments = new global::tawdu();
+        internal XAxisDrawingSettings m_segments = new XAxisDrawingSettings();
         [NonSerialized()]
         internal List<RectangleRD> m_listSegmentRects = new List<RectangleRD>();
         [NonSerialized()]
-        internal global::tawdu m_segmentsBackup = new global::tawdu();
+        internal XAxisDrawingSettings m_segmentsBackup = new XAxisDrawingSettings();
         [NonSerialized()]
         internal List<float> m_listLabelWidths = new List<float>();
         /// <summary>
@@ -230,19 +226,19 @@ namespace ElvaRo.WPF.Charting.Axes
             rbqay = m_strLabelsTimeFormat;
             if (!String.IsNullOrEmpty(m_strLabelsNumberFormat))
             {
-                m_segments.rbkzg.rbkzm = m_strLabelsNumberFormat;
+                m_segments.PageSettings0.TickTextFormat = m_strLabelsNumberFormat;
             }
             else
             {
-                m_segments.rbkzg.rbkzm = "";
+                m_segments.PageSettings0.TickTextFormat = "";
             }
             if (!String.IsNullOrEmpty(m_strLabelsTimeFormat))
             {
-                m_segments.rbkzg.rbkzn = m_strLabelsTimeFormat;
+                m_segments.PageSettings0.TimeFormat = m_strLabelsTimeFormat;
             }
             else
             {
-                m_segments.rbkzg.rbkzn = "";
+                m_segments.PageSettings0.TimeFormat = "";
             }
         }
         #endregion
@@ -361,14 +357,14 @@ namespace ElvaRo.WPF.Charting.Axes
             m_listDrawData3 = new List<global::ElvaRo.RenderingEngine.DrawData>();
             m_listDrawData4 = new List<global::ElvaRo.RenderingEngine.DrawData>();
             m_listLabelWidths = new List<float>();
-            m_segments = new global::tawdu();
+            m_segments = new XAxisDrawingSettings();
             m_listSegmentRects = new List<RectangleRD>();
             m_rectPrimaryRange = default(RectangleRD);
             m_rectSecondaryRange = default(RectangleRD);
             m_iLayoutState = -1;
             m_iHoverRange = -1;
             m_fCachedAxisSize = -1f;
-            m_segmentsBackup = new global::tawdu();
+            m_segmentsBackup = new XAxisDrawingSettings();
         }
         #endregion
 
@@ -454,18 +450,18 @@ namespace ElvaRo.WPF.Charting.Axes
         /// </summary>
         internal double[] GetAutoDivPositions(int graphWidth, out string format, double minimum, double maximum)
         {
-            global::tawdv formatInfo = m_segments.rbkzg;
+            AxisPageSettings formatInfo = m_segments.PageSettings0;
             if (m_bAutoDivSpacing)
             {
-                formatInfo.rbkzo = CalculateAutoDivSpacing(graphWidth, minimum, maximum);
+                formatInfo.MinStep = CalculateAutoDivSpacing(graphWidth, minimum, maximum);
             }
             else
             {
                 int divCount;
-                formatInfo.rbkzo = rbqdd(minimum, maximum, graphWidth, out divCount);
+                formatInfo.MinStep = rbqdd(minimum, maximum, graphWidth, out divCount);
             }
-            double[] positions = rbqdf(formatInfo.rbkzo, minimum, maximum, out format);
-            formatInfo.rbkzl = format;
+            double[] positions = rbqdf(formatInfo.MinStep, minimum, maximum, out format);
+            formatInfo.AutoLabelsFormat = format;
             return positions;
         }
 
@@ -671,14 +667,14 @@ namespace ElvaRo.WPF.Charting.Axes
         {
             base.FreeDrawData();
 
-            global::ElvaRo.RenderingEngine.DrawData.rbgkz(m_listDrawData2);
-            global::ElvaRo.RenderingEngine.DrawData.rbgkz(m_listDrawData4);
+            global::ElvaRo.RenderingEngine.DrawData.Dispose(m_listDrawData2);
+            global::ElvaRo.RenderingEngine.DrawData.Dispose(m_listDrawData4);
             global::tawak.rbhtc(m_drawData2);
             global::tawak.rbhtc(m_drawData4);
             global::tawak.rbhtc(m_drawData1);
             global::tawak.rbhtc(m_drawData3);
-            global::ElvaRo.RenderingEngine.DrawData.rbgkz(m_listDrawData1);
-            global::ElvaRo.RenderingEngine.DrawData.rbgkz(m_listDrawData3);
+            global::ElvaRo.RenderingEngine.DrawData.Dispose(m_listDrawData1);
+            global::ElvaRo.RenderingEngine.DrawData.Dispose(m_listDrawData3);
 
             if (m_title != null)
             {
@@ -695,10 +691,10 @@ namespace ElvaRo.WPF.Charting.Axes
                 m_units.FreeDrawData();
             }
 
-            global::ElvaRo.RenderingEngine.DrawData.rbgkz(m_drawData2);
-            global::ElvaRo.RenderingEngine.DrawData.rbgkz(m_drawData4);
-            global::ElvaRo.RenderingEngine.DrawData.rbgkz(m_drawData1);
-            global::ElvaRo.RenderingEngine.DrawData.rbgkz(m_drawData3);
+            global::ElvaRo.RenderingEngine.DrawData.Dispose(m_drawData2);
+            global::ElvaRo.RenderingEngine.DrawData.Dispose(m_drawData4);
+            global::ElvaRo.RenderingEngine.DrawData.Dispose(m_drawData1);
+            global::ElvaRo.RenderingEngine.DrawData.Dispose(m_drawData3);
 
             m_aMajorGrid = null;
 
@@ -871,18 +867,18 @@ namespace ElvaRo.WPF.Charting.Axes
                 return false;
             }
 
-            global::tawdw segment = null;
+            AxisRange segment = null;
             // When a scale break applies but no segment contains the coordinate, the value is NaN.
             // A coordinate inside a break gap has no value.
             if (FindSegmentAtCoord(xCoord, rangeIndex, out segment))
             {
                 if (segment != null)
                 {
-                    minimum = segment.rbgqo;
-                    maximum = segment.rbgqp;
-                    width = (double)(segment.rbkzt.Width - 1f);
-                    left = (int)segment.rbkzt.Left;
-                    right = (int)segment.rbkzt.Right + 1;
+                    minimum = segment.Minimum;
+                    maximum = segment.Maximum;
+                    width = (double)(segment.DrawRectangle.Width - 1f);
+                    left = (int)segment.DrawRectangle.Left;
+                    right = (int)segment.DrawRectangle.Right + 1;
                 }
                 else
                 {
@@ -909,8 +905,8 @@ namespace ElvaRo.WPF.Charting.Axes
             }
             else
             {
-                double logMin = rbqde(minimum);
-                double logMax = rbqde(maximum);
+                double logMin = LogClamp(minimum);
+                double logMax = LogClamp(maximum);
                 double logWidth = (double)(right - 1 - left);
                 if (m_bReversed)
                 {
@@ -945,7 +941,7 @@ namespace ElvaRo.WPF.Charting.Axes
         /// Returns true whenever enabled scale breaks overlap the chosen range, even if no segment
         /// was found. The caller then treats r == null as a hit inside a gap.
         /// </summary>
-        internal bool FindSegmentAtCoord(int xCoord, int baseScaleIndex, out global::tawdw r)
+        internal bool FindSegmentAtCoord(int xCoord, int baseScaleIndex, out AxisRange r)
         {
 
             bool hasDefinedScaleBreaks_ = false;
@@ -957,14 +953,14 @@ namespace ElvaRo.WPF.Charting.Axes
                 {
                     hasDefinedScaleBreaks_ = HasScaleBreaksInRange(baseScaleIndex);
 
-                    List<global::tawdw> scaleBreaks_ = null;
+                    List<AxisRange> scaleBreaks_ = null;
                     if (baseScaleIndex == 0)
                     {
-                        scaleBreaks_ = m_segments.rbkze;
+                        scaleBreaks_ = m_segments.ListVisibleRangePage0;
                     }
                     else
                     {
-                        scaleBreaks_ = m_segments.rbkzf;
+                        scaleBreaks_ = m_segments.ListVisibleRangePage1;
                     }
 
                     if (scaleBreaks_ != null)
@@ -975,13 +971,13 @@ namespace ElvaRo.WPF.Charting.Axes
                             // last one when reversed, the first one otherwise.
                             if (m_bReversed)
                             {
-                                if (xCoord < scaleBreaks_[scaleBreaks_.Count - 1].rbkzt.X)
+                                if (xCoord < scaleBreaks_[scaleBreaks_.Count - 1].DrawRectangle.X)
                                 {
                                     r = scaleBreaks_[scaleBreaks_.Count - 1];
                                     return true;
                                 }
 
-                                if (scaleBreaks_[0].rbkzt.Right < xCoord)
+                                if (scaleBreaks_[0].DrawRectangle.Right < xCoord)
                                 {
                                     r = scaleBreaks_[0];
                                     return true;
@@ -989,13 +985,13 @@ namespace ElvaRo.WPF.Charting.Axes
                             }
                             else
                             {
-                                if (xCoord < scaleBreaks_[0].rbkzt.X)
+                                if (xCoord < scaleBreaks_[0].DrawRectangle.X)
                                 {
                                     r = scaleBreaks_[0];
                                     return true;
                                 }
 
-                                if (scaleBreaks_[scaleBreaks_.Count - 1].rbkzt.Right < xCoord)
+                                if (scaleBreaks_[scaleBreaks_.Count - 1].DrawRectangle.Right < xCoord)
                                 {
                                     r = scaleBreaks_[scaleBreaks_.Count - 1];
                                     return true;
@@ -1004,10 +1000,10 @@ namespace ElvaRo.WPF.Charting.Axes
 
                             for (int i = 0; i < scaleBreaks_.Count; ++i)
                             {
-                                global::tawdw r_ = scaleBreaks_[i];
+                                AxisRange r_ = scaleBreaks_[i];
                                 // Each segment is widened by half a pixel on both sides, so
                                 // coordinates rounded at the edges still count as hits.
-                                if ((int)(r_.rbkzt.Left - 0.5f) <= xCoord && xCoord <= (int)(r_.rbkzt.Right + 0.5f))
+                                if ((int)(r_.DrawRectangle.Left - 0.5f) <= xCoord && xCoord <= (int)(r_.DrawRectangle.Right + 0.5f))
                                 {
                                     r = r_;
                                     return true;
@@ -1124,17 +1120,17 @@ namespace ElvaRo.WPF.Charting.Axes
                 {
                     for (int i = 0; i < count; i++)
                     {
-                        global::tawdw u = null;
+                        AxisRange u = null;
                         if (FindSegmentAtCoord(xCoords[i], scaleIndex, out u))
                         {
                             if (u != null)
                             {
-                                minimum = u.rbgqo;
-                                maximum = u.rbgqp;
+                                minimum = u.Minimum;
+                                maximum = u.Maximum;
                                 // The linear path uses the full segment width, but the logarithmic
                                 // path uses width - 1. The two can differ by one pixel.
-                                width = (double)u.rbkzt.Width;
-                                left = (int)u.rbkzt.Left;
+                                width = (double)u.DrawRectangle.Width;
+                                left = (int)u.DrawRectangle.Left;
                                 if (width != 0.0)
                                 {
                                     valuePerPixel = (maximum - minimum) / width;
@@ -1188,13 +1184,13 @@ namespace ElvaRo.WPF.Charting.Axes
             }
             else
             {
-                double logMin = rbqde(minimum);
-                double logMax = rbqde(maximum);
+                double logMin = LogClamp(minimum);
+                double logMax = LogClamp(maximum);
                 if (hasDefinedScaleBreaks_)
                 {
                     for (int l = 0; l < count; l++)
                     {
-                        global::tawdw u2 = null;
+                        AxisRange u2 = null;
                         // The width is reset on every iteration, so a point outside every segment
                         // uses the full plot width, not the last segment's width.
                         double logWidth = (double)(m_Chart.rbixd - 1 - m_Chart.m_viewXY.m_iMarginLeft - m_Chart.m_viewXY.m_iMarginRight);
@@ -1202,12 +1198,12 @@ namespace ElvaRo.WPF.Charting.Axes
                         {
                             if (u2 != null)
                             {
-                                minimum = u2.rbgqo;
-                                maximum = u2.rbgqp;
-                                logMin = rbqde(minimum);
-                                logMax = rbqde(maximum);
-                                left = (int)u2.rbkzt.Left;
-                                logWidth = (double)(u2.rbkzt.Width - 1f);
+                                minimum = u2.Minimum;
+                                maximum = u2.Maximum;
+                                logMin = LogClamp(minimum);
+                                logMax = LogClamp(maximum);
+                                left = (int)u2.DrawRectangle.Left;
+                                logWidth = (double)(u2.DrawRectangle.Width - 1f);
                                 if (m_bReversed)
                                 {
                                     double value = logMax - ((double)xCoords[l] - (double)left) * (logMax - logMin) / logWidth;
@@ -1284,7 +1280,7 @@ namespace ElvaRo.WPF.Charting.Axes
         /// minimum lands on the last drawable column.
         /// </summary>
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
-        internal int ValueToCoordInt(double value, bool getUnclampedCoord = false, global::tawdw fwdSearchInfo = null)
+        internal int ValueToCoordInt(double value, bool getUnclampedCoord = false, AxisRange fwdSearchInfo = null)
         {
             if (!m_bReversed)
             {
@@ -1297,7 +1293,7 @@ namespace ElvaRo.WPF.Charting.Axes
         /// Maps a value to device pixels. With scale breaks it uses the segment that contains the
         /// value, and a value inside a break gives NaN unless getUnclampedCoord is set.
         /// </summary>
-        internal float ValueToCoordPx(double value, bool getUnclampedCoord = false, global::tawdw fwdSearchInfo = null)
+        internal float ValueToCoordPx(double value, bool getUnclampedCoord = false, AxisRange fwdSearchInfo = null)
         {
             if (m_Chart == null || m_Chart.m_viewXY == null)
             {
@@ -1312,19 +1308,19 @@ namespace ElvaRo.WPF.Charting.Axes
                 // search. This helps when many values in a row fall into the same segment.
                 if (fwdSearchInfo != null)
                 {
-                    pixelsPerValue = m_segments.rbkzg.rbkzp;
-                    width = fwdSearchInfo.rbkzt.Width;
-                    return (float)ValueToCoordInSegment(fwdSearchInfo.rbgqo, fwdSearchInfo.rbkzq, fwdSearchInfo.rbkzr, value, pixelsPerValue, width, fwdSearchInfo.rbkzt.Left, fwdSearchInfo.rbkzt.Right);
+                    pixelsPerValue = m_segments.PageSettings0.XFactor;
+                    width = fwdSearchInfo.DrawRectangle.Width;
+                    return (float)ValueToCoordInSegment(fwdSearchInfo.Minimum, fwdSearchInfo.LogMinimum, fwdSearchInfo.LogMaximum, value, pixelsPerValue, width, fwdSearchInfo.DrawRectangle.Left, fwdSearchInfo.DrawRectangle.Right);
                 }
                 else
                 {
-                    foreach (global::tawdw scaleBreak in m_segments.rbkze)
+                    foreach (AxisRange scaleBreak in m_segments.ListVisibleRangePage0)
                     {
-                        if (scaleBreak.rbgqo <= value && value <= scaleBreak.rbgqp)
+                        if (scaleBreak.Minimum <= value && value <= scaleBreak.Maximum)
                         {
-                            pixelsPerValue = m_segments.rbkzg.rbkzp;
-                            width = scaleBreak.rbkzt.Width;
-                            return (float)ValueToCoordInSegment(scaleBreak.rbgqo, scaleBreak.rbkzq, scaleBreak.rbkzr, value, pixelsPerValue, width, scaleBreak.rbkzt.Left, scaleBreak.rbkzt.Right);
+                            pixelsPerValue = m_segments.PageSettings0.XFactor;
+                            width = scaleBreak.DrawRectangle.Width;
+                            return (float)ValueToCoordInSegment(scaleBreak.Minimum, scaleBreak.LogMinimum, scaleBreak.LogMaximum, value, pixelsPerValue, width, scaleBreak.DrawRectangle.Left, scaleBreak.DrawRectangle.Right);
                         }
                     }
 
@@ -1352,10 +1348,10 @@ namespace ElvaRo.WPF.Charting.Axes
                         {
                             int previousIndex = -1;
                             int index;
-                            for (index = 0; index < m_segments.rbkze.Count; index++)
+                            for (index = 0; index < m_segments.ListVisibleRangePage0.Count; index++)
                             {
-                                global::tawdw segment = m_segments.rbkze[index];
-                                if (0 <= segment.rbkzs && segment.rbkzs == scaleBreak2.rbqox)
+                                AxisRange segment = m_segments.ListVisibleRangePage0[index];
+                                if (0 <= segment.ScaleBreakIndex && segment.ScaleBreakIndex == scaleBreak2.m_iGapRenderingIndex)
                                 {
                                     previousIndex = index - 1;
                                     break;
@@ -1363,26 +1359,26 @@ namespace ElvaRo.WPF.Charting.Axes
                             }
                             if (0 <= previousIndex)
                             {
-                                global::tawdw previousSegment = m_segments.rbkze[previousIndex];
-                                ScaleBreak scaleBreak4 = m_listScaleBreaks[previousSegment.rbkzs];
+                                AxisRange previousSegment = m_segments.ListVisibleRangePage0[previousIndex];
+                                ScaleBreak scaleBreak4 = m_listScaleBreaks[previousSegment.ScaleBreakIndex];
                                 // This is the position inside the gap. For example, a break from
                                 // 10 to 20 with a 30 px gap puts the value 15 at 15 px past the
                                 // previous segment's edge.
-                                float offset = (float)((value - previousSegment.rbgqo) * scaleBreak4.m_dGap / (scaleBreak4.m_dEnd - scaleBreak4.m_dBegin));
+                                float offset = (float)((value - previousSegment.Minimum) * scaleBreak4.m_dGap / (scaleBreak4.m_dEnd - scaleBreak4.m_dBegin));
                                 if (m_bReversed)
                                 {
-                                    return (float)(previousSegment.rbkzt.Left - offset);
+                                    return (float)(previousSegment.DrawRectangle.Left - offset);
                                 }
-                                return (float)(previousSegment.rbkzt.Right + offset);
+                                return (float)(previousSegment.DrawRectangle.Right + offset);
                             }
-                            global::tawdw firstSegment = m_segments.rbkze[0];
+                            AxisRange firstSegment = m_segments.ListVisibleRangePage0[0];
                             if (m_bReversed)
                             {
-                                float offset1 = (float)((firstSegment.rbgqp - value) * scaleBreak2.m_dGap / (scaleBreak2.m_dEnd - scaleBreak2.m_dBegin));
-                                return (float)(firstSegment.rbkzt.Right + offset1);
+                                float offset1 = (float)((firstSegment.Maximum - value) * scaleBreak2.m_dGap / (scaleBreak2.m_dEnd - scaleBreak2.m_dBegin));
+                                return (float)(firstSegment.DrawRectangle.Right + offset1);
                             }
-                            float offset2 = (float)((firstSegment.rbgqo - value) * scaleBreak2.m_dGap / (scaleBreak2.m_dEnd - scaleBreak2.m_dBegin));
-                            return (float)(firstSegment.rbkzt.Left - offset2);
+                            float offset2 = (float)((firstSegment.Minimum - value) * scaleBreak2.m_dGap / (scaleBreak2.m_dEnd - scaleBreak2.m_dBegin));
+                            return (float)(firstSegment.DrawRectangle.Left - offset2);
                         }
                         return float.NaN;
                     }
@@ -1393,9 +1389,9 @@ namespace ElvaRo.WPF.Charting.Axes
             {
                 if (fwdSearchInfo != null)
                 {
-                    pixelsPerValue = m_segments.rbkzg.rbkzp;
-                    width = fwdSearchInfo.rbkzt.Width;
-                    return (float)ValueToCoordInSegment(fwdSearchInfo.rbgqo, fwdSearchInfo.rbkzq, fwdSearchInfo.rbkzr, value, pixelsPerValue, width, fwdSearchInfo.rbkzt.Left, fwdSearchInfo.rbkzt.Right);
+                    pixelsPerValue = m_segments.PageSettings0.XFactor;
+                    width = fwdSearchInfo.DrawRectangle.Width;
+                    return (float)ValueToCoordInSegment(fwdSearchInfo.Minimum, fwdSearchInfo.LogMinimum, fwdSearchInfo.LogMaximum, value, pixelsPerValue, width, fwdSearchInfo.DrawRectangle.Left, fwdSearchInfo.DrawRectangle.Right);
                 }
                 // A zero range leaves the pixels-per-value at 0, so every value maps to the left
                 // margin instead of dividing by zero.
@@ -1416,7 +1412,7 @@ namespace ElvaRo.WPF.Charting.Axes
         {
             if (m_scaleType == ScaleType.Logarithmic)
             {
-                double offset = (rbqde(value) - logMinimum) * width / (logMaximum - logMinimum);
+                double offset = (LogClamp(value) - logMinimum) * width / (logMaximum - logMinimum);
                 if (m_bReversed)
                 {
                     return right - offset - 1.0;
@@ -1483,9 +1479,9 @@ namespace ElvaRo.WPF.Charting.Axes
             }
             else
             {
-                double logMin = rbqde(minimum);
-                double logMax = rbqde(maximum);
-                float offset2 = (float)((rbqde(value) - logMin) * (float)(m_Chart.rbixd - 1 - m_Chart.m_viewXY.m_iMarginLeft - m_Chart.m_viewXY.m_iMarginRight) / (logMax - logMin));
+                double logMin = LogClamp(minimum);
+                double logMax = LogClamp(maximum);
+                float offset2 = (float)((LogClamp(value) - logMin) * (float)(m_Chart.rbixd - 1 - m_Chart.m_viewXY.m_iMarginLeft - m_Chart.m_viewXY.m_iMarginRight) / (logMax - logMin));
                 if (m_bReversed)
                 {
                     return m_Chart.rbixd - m_Chart.m_viewXY.m_iMarginRight - offset2 - 1f;
@@ -1521,16 +1517,16 @@ namespace ElvaRo.WPF.Charting.Axes
             {
                 if (is_break_scale)
                 {
-                    double pixelToValueScalar = m_segments.rbkzg.rbkzp;
+                    double pixelToValueScalar = m_segments.PageSettings0.XFactor;
                     for (int i = 0; i < count; i++)
                     {
                         double value = values[i];
-                        foreach (global::tawdw scaleBreak in m_segments.rbkze)
+                        foreach (AxisRange scaleBreak in m_segments.ListVisibleRangePage0)
                         {
-                            if (scaleBreak.rbgqo <= value && value <= scaleBreak.rbgqp)
+                            if (scaleBreak.Minimum <= value && value <= scaleBreak.Maximum)
                             {
-                                double segmentWidth = scaleBreak.rbkzt.Width;
-                                array[i] = (float)ValueToCoordInSegment(scaleBreak.rbgqo, scaleBreak.rbkzq, scaleBreak.rbkzr, value, pixelToValueScalar, segmentWidth, scaleBreak.rbkzt.Left, scaleBreak.rbkzt.Right);
+                                double segmentWidth = scaleBreak.DrawRectangle.Width;
+                                array[i] = (float)ValueToCoordInSegment(scaleBreak.Minimum, scaleBreak.LogMinimum, scaleBreak.LogMaximum, value, pixelToValueScalar, segmentWidth, scaleBreak.DrawRectangle.Left, scaleBreak.DrawRectangle.Right);
                                 if (!useDIP)
                                 {
                                     break;
@@ -1570,16 +1566,16 @@ namespace ElvaRo.WPF.Charting.Axes
             }
             else if (is_break_scale)
             {
-                double pixelToValueScalar2 = m_segments.rbkzg.rbkzp;
+                double pixelToValueScalar2 = m_segments.PageSettings0.XFactor;
                 for (int k = 0; k < count; k++)
                 {
                     double value2 = values[k];
-                    foreach (global::tawdw scaleBreak3 in m_segments.rbkze)
+                    foreach (AxisRange scaleBreak3 in m_segments.ListVisibleRangePage0)
                     {
-                        if (scaleBreak3.rbgqo <= value2 && value2 <= scaleBreak3.rbgqp)
+                        if (scaleBreak3.Minimum <= value2 && value2 <= scaleBreak3.Maximum)
                         {
-                            double segmentWidth2 = scaleBreak3.rbkzt.Width;
-                            array[k] = (float)ValueToCoordInSegment(scaleBreak3.rbgqo, scaleBreak3.rbkzq, scaleBreak3.rbkzr, value2, pixelToValueScalar2, segmentWidth2, scaleBreak3.rbkzt.Left, scaleBreak3.rbkzt.Right);
+                            double segmentWidth2 = scaleBreak3.DrawRectangle.Width;
+                            array[k] = (float)ValueToCoordInSegment(scaleBreak3.Minimum, scaleBreak3.LogMinimum, scaleBreak3.LogMaximum, value2, pixelToValueScalar2, segmentWidth2, scaleBreak3.DrawRectangle.Left, scaleBreak3.DrawRectangle.Right);
                             if (!useDIP)
                             {
                                 break;
@@ -1593,11 +1589,11 @@ namespace ElvaRo.WPF.Charting.Axes
             }
             else
             {
-                double logMin = rbqde(minimum);
-                double logMax = rbqde(maximum);
+                double logMin = LogClamp(minimum);
+                double logMax = LogClamp(maximum);
                 for (int l = 0; l < count; l++)
                 {
-                    float offset2 = (float)((rbqde(values[l]) - logMin) * (float)(m_Chart.rbixd - 1 - m_Chart.m_viewXY.m_iMarginLeft - m_Chart.m_viewXY.m_iMarginRight) / (logMax - logMin));
+                    float offset2 = (float)((LogClamp(values[l]) - logMin) * (float)(m_Chart.rbixd - 1 - m_Chart.m_viewXY.m_iMarginLeft - m_Chart.m_viewXY.m_iMarginRight) / (logMax - logMin));
                     if (m_bReversed)
                     {
                         array[l] = m_Chart.rbixd - m_Chart.m_viewXY.m_iMarginRight - offset2 - 1f;
@@ -2077,7 +2073,7 @@ namespace ElvaRo.WPF.Charting.Axes
                 for (int i = ((m_Chart.m_viewXY.m_listChartEventMarkers != null) ? m_Chart.m_viewXY.m_listChartEventMarkers.Count : 0) - 1; i >= 0; i--)
                 {
                     ChartEventMarker chartEventMarker = m_Chart.m_viewXY.m_listChartEventMarkers[i];
-                    if (ReferenceEquals(chartEventMarker.rbkqe, this) && chartEventMarker.m_dXValue < minimum)
+                    if (ReferenceEquals(chartEventMarker.m_axisX, this) && chartEventMarker.m_dXValue < minimum)
                     {
                         global::ElvaRo.Common.InternalExtensions.InternalExtensions.RemoveAndDispose<ChartEventMarker>(m_Chart.m_viewXY.m_listChartEventMarkers, i);
                     }
@@ -2480,20 +2476,20 @@ namespace ElvaRo.WPF.Charting.Axes
                         // use the number slot.
                         if (m_valueType == AxisValueType.Time || m_valueType == AxisValueType.DateTime)
                         {
-                            m_segments.rbkzg.rbkzn = format;
+                            m_segments.PageSettings0.TimeFormat = format;
                             rbqlt = format;
                         }
                         else
                         {
-                            m_segments.rbkzg.rbkzm = format;
+                            m_segments.PageSettings0.TickTextFormat = format;
                             rbqls = format;
                         }
-                        m_segments.rbkzg.rbkzo = divSpacing;
+                        m_segments.PageSettings0.MinStep = divSpacing;
                     }
                     else
                     {
-                        m_segments.rbkzg.rbkzn = m_strLabelsTimeFormat;
-                        m_segments.rbkzg.rbkzm = m_strLabelsNumberFormat;
+                        m_segments.PageSettings0.TimeFormat = m_strLabelsTimeFormat;
+                        m_segments.PageSettings0.TickTextFormat = m_strLabelsNumberFormat;
                         rbqlt = m_strLabelsTimeFormat;
                         rbqls = m_strLabelsNumberFormat;
                     }
@@ -2506,7 +2502,7 @@ namespace ElvaRo.WPF.Charting.Axes
                         for (int i = 0; i < count; i++)
                         {
                             double value = m_aMajorGrid[i];
-                            string label = rbqdp(value, m_segments.rbkzg.rbkzn, m_segments.rbkzg.rbkzm, out simpleFormat);
+                            string label = rbqdp(value, m_segments.PageSettings0.TimeFormat, m_segments.PageSettings0.TickTextFormat, out simpleFormat);
                             if (!string.IsNullOrEmpty(label))
                             {
                                 m_listLabelWidths.Add(MeasureLabel(label));
@@ -2516,12 +2512,12 @@ namespace ElvaRo.WPF.Charting.Axes
                         {
                             // Both end labels are formatted with the format for the minimum, so
                             // they match each other.
-                            string endLabel = rbqdp(minimum, m_segments.rbkzg.rbkzn, rbqdr(minimum), out simpleFormat);
+                            string endLabel = rbqdp(minimum, m_segments.PageSettings0.TimeFormat, rbqdr(minimum), out simpleFormat);
                             if (!string.IsNullOrEmpty(endLabel))
                             {
                                 m_listLabelWidths.Insert(0, MeasureLabel(endLabel));
                             }
-                            endLabel = rbqdp(maximum, m_segments.rbkzg.rbkzn, rbqdr(minimum), out simpleFormat);
+                            endLabel = rbqdp(maximum, m_segments.PageSettings0.TimeFormat, rbqdr(minimum), out simpleFormat);
                             if (!string.IsNullOrEmpty(endLabel))
                             {
                                 m_listLabelWidths.Add(MeasureLabel(endLabel));
@@ -2728,10 +2724,10 @@ namespace ElvaRo.WPF.Charting.Axes
         {
             bool isLogarithmic = m_scaleType == ScaleType.Logarithmic;
             double[] values = null;
-            global::tawdv formatInfo = m_segments.rbkzg;
+            AxisPageSettings formatInfo = m_segments.PageSettings0;
             if (m_bAutoDivSpacing && !isLogarithmic && !m_bCustomTicksEnabled)
             {
-                values = GetAutoDivPositions(graphWidth, out formatInfo.rbkzl, minimum, maximum);
+                values = GetAutoDivPositions(graphWidth, out formatInfo.AutoLabelsFormat, minimum, maximum);
             }
             else if (m_bCustomTicksEnabled && 0 < rbqbc.Count)
             {
@@ -2984,7 +2980,7 @@ namespace ElvaRo.WPF.Charting.Axes
                                 if (minimum <= tickValue && tickValue <= maximum)
                                 {
                                     tickValues[valueCount++] = tickValue;
-                                    colors[colorIndex] = ticks[i].m_color.rbhbh();
+                                    colors[colorIndex] = ticks[i].m_color.ToArgb();
                                     colors[colorIndex + 1] = colors[colorIndex];
                                     colorIndex += 2;
                                 }
@@ -3014,7 +3010,7 @@ namespace ElvaRo.WPF.Charting.Axes
                         {
                             if (gridTicks[j].m_style == CustomTickStyle.TickAndGrid || gridTicks[j].m_style == CustomTickStyle.Grid)
                             {
-                                colors[valueCount] = gridTicks[j].m_color.rbhbh();
+                                colors[valueCount] = gridTicks[j].m_color.ToArgb();
                                 tickValue = gridTicks[j].m_dValue;
                                 if (minimum <= tickValue && tickValue <= maximum)
                                 {
@@ -3044,11 +3040,11 @@ namespace ElvaRo.WPF.Charting.Axes
         {
             if (m_segments == null)
             {
-                m_segments = new global::tawdu();
+                m_segments = new XAxisDrawingSettings();
             }
             else
             {
-                m_segments.rbhak();
+                m_segments.Clear();
             }
             m_listSegmentRects.Clear();
             m_iLayoutState = -1;
@@ -3078,58 +3074,58 @@ namespace ElvaRo.WPF.Charting.Axes
                         rangeCount = 2;
                     }
                 }
-                m_segments.rbkze.Clear();
-                global::tawdw segment = new global::tawdw();
-                segment.rbgqo = m_dMinimum;
-                segment.rbgqp = m_dMaximum;
-                segment.rbkzt = new RectangleRD((float)marginLeft, (float)marginTop, (float)graphWidth, (float)graphHeight);
-                segment.rbkzq = rbqde(segment.rbgqo);
-                segment.rbkzr = rbqde(segment.rbgqp);
-                m_segments.rbkze.Add(segment);
-                m_listSegmentRects.Add(segment.rbkzt);
-                m_segments.rbkzg.rbkzm = rbqby;
-                m_segments.rbkzg.rbkzn = rbqbz;
+                m_segments.ListVisibleRangePage0.Clear();
+                AxisRange segment = new AxisRange();
+                segment.Minimum = m_dMinimum;
+                segment.Maximum = m_dMaximum;
+                segment.DrawRectangle = new RectangleRD((float)marginLeft, (float)marginTop, (float)graphWidth, (float)graphHeight);
+                segment.LogMinimum = LogClamp(segment.Minimum);
+                segment.LogMaximum = LogClamp(segment.Maximum);
+                m_segments.ListVisibleRangePage0.Add(segment);
+                m_listSegmentRects.Add(segment.DrawRectangle);
+                m_segments.PageSettings0.TickTextFormat = rbqby;
+                m_segments.PageSettings0.TimeFormat = rbqbz;
                 if (m_bAutoFormatLabels)
                 {
                     if (rbqcw())
                     {
-                        m_segments.rbkzg.rbkzl = rbqbz;
+                        m_segments.PageSettings0.AutoLabelsFormat = rbqbz;
                     }
                     else
                     {
-                        m_segments.rbkzg.rbkzl = rbqby;
+                        m_segments.PageSettings0.AutoLabelsFormat = rbqby;
                     }
                 }
                 if (m_aMajorGrid != null)
                 {
-                    segment.rbkzv = m_aMajorGrid;
+                    segment.MajorTicks = m_aMajorGrid;
                 }
                 else
                 {
-                    segment.rbkzv = GetMajorDivValues(m_dMinimum, m_dMaximum, (int)segment.rbkzt.Width, false);
+                    segment.MajorTicks = GetMajorDivValues(m_dMinimum, m_dMaximum, (int)segment.DrawRectangle.Width, false);
                 }
                 // The formats are read back because GetMajorDivValues can adjust them.
-                rbqby = m_segments.rbkzg.rbkzm;
-                rbqbz = m_segments.rbkzg.rbkzn;
-                m_segments.rbkzg.rbkzp = (width - 1 - marginLeft - marginRight) / range;
+                rbqby = m_segments.PageSettings0.TickTextFormat;
+                rbqbz = m_segments.PageSettings0.TimeFormat;
+                m_segments.PageSettings0.XFactor = (width - 1 - marginLeft - marginRight) / range;
                 if (rangeCount == 2)
                 {
-                    global::tawdw secondSegment = new global::tawdw();
-                    secondSegment.rbgqo = m_dMinimum + range;
-                    secondSegment.rbgqp = m_dMaximum + range;
-                    secondSegment.rbkzt = segment.rbkzt;
-                    secondSegment.rbkzq = rbqde(secondSegment.rbgqo);
-                    secondSegment.rbkzr = rbqde(secondSegment.rbgqp);
-                    secondSegment.rbkzu = true;
-                    m_segments.rbkzf.Add(secondSegment);
-                    m_listSegmentRects.Add(secondSegment.rbkzt);
-                    secondSegment.rbkzv = GetMajorDivValues(secondSegment.rbgqo, secondSegment.rbgqp, (int)secondSegment.rbkzt.Width, false);
+                    AxisRange secondSegment = new AxisRange();
+                    secondSegment.Minimum = m_dMinimum + range;
+                    secondSegment.Maximum = m_dMaximum + range;
+                    secondSegment.DrawRectangle = segment.DrawRectangle;
+                    secondSegment.LogMinimum = LogClamp(secondSegment.Minimum);
+                    secondSegment.LogMaximum = LogClamp(secondSegment.Maximum);
+                    secondSegment.IsLastItem = true;
+                    m_segments.ListVisibleRangePage1.Add(secondSegment);
+                    m_listSegmentRects.Add(secondSegment.DrawRectangle);
+                    secondSegment.MajorTicks = GetMajorDivValues(secondSegment.Minimum, secondSegment.Maximum, (int)secondSegment.DrawRectangle.Width, false);
                 }
                 else
                 {
-                    segment.rbkzu = true;
+                    segment.IsLastItem = true;
                 }
-                m_lastFormatInfo = m_segments.rbkzg;
+                m_lastFormatInfo = m_segments.PageSettings0;
                 m_primarySegment = segment;
                 return;
             }
@@ -3147,8 +3143,8 @@ namespace ElvaRo.WPF.Charting.Axes
             valueRange = range;
             totalGap = 0.0;
             // The merged breaks are copies, so they are disposed on every exit path.
-            m_segments.rbkze = CreateSegments(m_dMinimum, m_dMaximum, out scaleBreaks, out valueRange, out totalGap);
-            if (m_segments.rbkze == null || m_segments.rbkze.Count < 1)
+            m_segments.ListVisibleRangePage0 = CreateSegments(m_dMinimum, m_dMaximum, out scaleBreaks, out valueRange, out totalGap);
+            if (m_segments.ListVisibleRangePage0 == null || m_segments.ListVisibleRangePage0.Count < 1)
             {
                 if (scaleBreaks != null)
                 {
@@ -3160,14 +3156,14 @@ namespace ElvaRo.WPF.Charting.Axes
             // the full span and no segments are laid out.
             if (valueRange != 0.0)
             {
-                m_segments.rbkzg.rbkzp = (width - 1 - totalGap - marginLeft - marginRight) / valueRange;
+                m_segments.PageSettings0.XFactor = (width - 1 - totalGap - marginLeft - marginRight) / valueRange;
             }
             else
             {
                 valueRange = m_dMaximum - m_dMinimum;
                 if (valueRange != 0.0)
                 {
-                    m_segments.rbkzg.rbkzp = (width - 1 - marginLeft - marginRight) / valueRange;
+                    m_segments.PageSettings0.XFactor = (width - 1 - marginLeft - marginRight) / valueRange;
                 }
                 if (scaleBreaks != null)
                 {
@@ -3175,16 +3171,16 @@ namespace ElvaRo.WPF.Charting.Axes
                 }
                 return;
             }
-            if (scaleBreaks != null && m_segments.rbkze != null)
+            if (scaleBreaks != null && m_segments.ListVisibleRangePage0 != null)
             {
                 float leftGap = 0f;
                 float rightGap = 0f;
                 float gapsWidth = CalculateScaleBreakGaps(m_dMinimum, m_dMaximum, scaleBreaks, out leftGap, out rightGap);
-                m_segments.rbkzg.rbkzo = double.MinValue;
-                m_segments.rbkzg.rbkzp = 0.0;
+                m_segments.PageSettings0.MinStep = double.MinValue;
+                m_segments.PageSettings0.XFactor = 0.0;
                 if (valueRange != 0.0)
                 {
-                    m_segments.rbkzg.rbkzp = (width - 1 - gapsWidth - marginLeft - marginRight) / valueRange;
+                    m_segments.PageSettings0.XFactor = (width - 1 - gapsWidth - marginLeft - marginRight) / valueRange;
                 }
                 // The clipped gaps at each end shrink the drawable area before segments are
                 // placed.
@@ -3193,79 +3189,79 @@ namespace ElvaRo.WPF.Charting.Axes
                 float segmentHeight = height;
                 float segmentTop = 0f;
                 double segmentStart = m_dMinimum;
-                double logStart = rbqav = rbqde(m_dMinimum);
-                double logEnd = rbqau = rbqde(m_dMaximum);
+                double logStart = rbqav = LogClamp(m_dMinimum);
+                double logEnd = rbqau = LogClamp(m_dMaximum);
                 int firstIndex = 0;
-                LayoutFirstSegment(width, ref left, ref right, segmentHeight, segmentTop, ref segmentStart, ref logStart, logEnd, ref firstIndex, m_segments.rbkzg.rbkzp, m_segments.rbkze);
+                LayoutFirstSegment(width, ref left, ref right, segmentHeight, segmentTop, ref segmentStart, ref logStart, logEnd, ref firstIndex, m_segments.PageSettings0.XFactor, m_segments.ListVisibleRangePage0);
                 width = (int)(right - left);
-                LayoutRemainingSegments(ref width, ref left, ref right, segmentHeight, segmentTop, ref segmentStart, logStart, logEnd, firstIndex, m_segments.rbkzg.rbkzp, m_segments.rbkze);
-                global::tawdw widestSegment = null;
+                LayoutRemainingSegments(ref width, ref left, ref right, segmentHeight, segmentTop, ref segmentStart, logStart, logEnd, firstIndex, m_segments.PageSettings0.XFactor, m_segments.ListVisibleRangePage0);
+                AxisRange widestSegment = null;
                 if (!m_bCustomTicksEnabled)
                 {
-                    m_segments.rbkzg.rbkzo = double.MinValue;
-                    foreach (global::tawdw candidate in m_segments.rbkze)
+                    m_segments.PageSettings0.MinStep = double.MinValue;
+                    foreach (AxisRange candidate in m_segments.ListVisibleRangePage0)
                     {
                         // The widest segment is measured first, so its division values decide the
                         // shared format and the axis size.
-                        if (widestSegment == null || widestSegment.rbkzt.Width <= candidate.rbkzt.Width)
+                        if (widestSegment == null || widestSegment.DrawRectangle.Width <= candidate.DrawRectangle.Width)
                         {
                             widestSegment = candidate;
                         }
                     }
                     rbqar = -1;
-                    widestSegment.rbkzv = GetMajorDivValues(widestSegment.rbgqo, widestSegment.rbgqp, (int)widestSegment.rbkzt.Width, false);
+                    widestSegment.MajorTicks = GetMajorDivValues(widestSegment.Minimum, widestSegment.Maximum, (int)widestSegment.DrawRectangle.Width, false);
                     m_fCachedAxisSize = -1f;
                     rbqbs = -1f;
-                    MeasureAxisSize(m_Chart.m_viewXY.m_axisLayout, m_Chart.m_viewXY.m_listXAxes.IndexOf(this), widestSegment.rbgqo, widestSegment.rbgqp, m_Chart.rbjbe, (int)widestSegment.rbkzt.Width);
+                    MeasureAxisSize(m_Chart.m_viewXY.m_axisLayout, m_Chart.m_viewXY.m_listXAxes.IndexOf(this), widestSegment.Minimum, widestSegment.Maximum, m_Chart.rbjbe, (int)widestSegment.DrawRectangle.Width);
                 }
-                foreach (global::tawdw segment2 in m_segments.rbkze)
+                foreach (AxisRange segment2 in m_segments.ListVisibleRangePage0)
                 {
-                    m_listSegmentRects.Add(segment2.rbkzt);
+                    m_listSegmentRects.Add(segment2.DrawRectangle);
                     if (segment2 != widestSegment)
                     {
                         m_fCachedAxisSize = -1f;
                         rbqbs = -1f;
-                        MeasureAxisSize(m_Chart.m_viewXY.m_axisLayout, m_Chart.m_viewXY.m_listXAxes.IndexOf(this), segment2.rbgqo, segment2.rbgqp, m_Chart.rbjbe, (int)segment2.rbkzt.Width);
+                        MeasureAxisSize(m_Chart.m_viewXY.m_axisLayout, m_Chart.m_viewXY.m_listXAxes.IndexOf(this), segment2.Minimum, segment2.Maximum, m_Chart.rbjbe, (int)segment2.DrawRectangle.Width);
                         if (!m_bCustomTicksEnabled)
                         {
                             rbqar = -1;
-                            segment2.rbkzv = GetMajorDivValues(segment2.rbgqo, segment2.rbgqp, (int)segment2.rbkzt.Width, false);
+                            segment2.MajorTicks = GetMajorDivValues(segment2.Minimum, segment2.Maximum, (int)segment2.DrawRectangle.Width, false);
                         }
                         else
                         {
-                            segment2.rbkzv = null;
+                            segment2.MajorTicks = null;
                         }
                     }
                 }
             }
             else
             {
-                m_segments.rbkze.Clear();
-                global::tawdw singleSegment = new global::tawdw();
-                singleSegment.rbgqo = m_dMinimum;
-                singleSegment.rbgqp = m_dMaximum;
-                singleSegment.rbkzq = rbqde(singleSegment.rbgqo);
-                singleSegment.rbkzr = rbqde(singleSegment.rbgqp);
-                singleSegment.rbkzt = new RectangleRD((float)marginLeft, (float)marginTop, (float)graphWidth, (float)graphHeight);
-                m_listSegmentRects.Add(singleSegment.rbkzt);
+                m_segments.ListVisibleRangePage0.Clear();
+                AxisRange singleSegment = new AxisRange();
+                singleSegment.Minimum = m_dMinimum;
+                singleSegment.Maximum = m_dMaximum;
+                singleSegment.LogMinimum = LogClamp(singleSegment.Minimum);
+                singleSegment.LogMaximum = LogClamp(singleSegment.Maximum);
+                singleSegment.DrawRectangle = new RectangleRD((float)marginLeft, (float)marginTop, (float)graphWidth, (float)graphHeight);
+                m_listSegmentRects.Add(singleSegment.DrawRectangle);
                 rbqar = -1;
                 double[] divValues = GetMajorDivValues(m_dMinimum, m_dMaximum, graphWidth, false);
                 if (divValues != null && divValues.Length != 0)
                 {
-                    singleSegment.rbkzv = divValues;
+                    singleSegment.MajorTicks = divValues;
                 }
                 else
                 {
-                    singleSegment.rbkzv = null;
+                    singleSegment.MajorTicks = null;
                 }
                 m_fCachedAxisSize = -1f;
                 rbqbs = -1f;
                 string numberFormat = rbqby;
                 string timeFormat = rbqbz;
-                MeasureAxisSize(m_Chart.m_viewXY.m_axisLayout, m_Chart.m_viewXY.m_listXAxes.IndexOf(this), m_dMinimum, m_dMaximum, m_Chart.rbjbe, (int)singleSegment.rbkzt.Width);
+                MeasureAxisSize(m_Chart.m_viewXY.m_axisLayout, m_Chart.m_viewXY.m_listXAxes.IndexOf(this), m_dMinimum, m_dMaximum, m_Chart.rbjbe, (int)singleSegment.DrawRectangle.Width);
                 rbqby = numberFormat;
                 rbqbz = timeFormat;
-                m_segments.rbkze.Add(singleSegment);
+                m_segments.ListVisibleRangePage0.Add(singleSegment);
             }
             if (scaleBreaks != null)
             {
@@ -3277,14 +3273,14 @@ namespace ElvaRo.WPF.Charting.Axes
         /// Places the segments one after another. Each width is the span of its value times the
         /// shared pixels-per-value, and each break gap advances the position.
         /// </summary>
-        void LayoutRemainingSegments(ref int width, ref float left, ref float right, float height, float top, ref double segmentStart, double logStart, double logEnd, int firstIndex, double pixelsPerValue, List<global::tawdw> segments)
+        void LayoutRemainingSegments(ref int width, ref float left, ref float right, float height, float top, ref double segmentStart, double logStart, double logEnd, int firstIndex, double pixelsPerValue, List<AxisRange> segments)
         {
             for (int i = firstIndex; i < segments.Count; i++)
             {
                 RectangleRD rect = default(RectangleRD);
                 rect.Y = top;
                 rect.Height = height;
-                rect.Width = (float)Math.Floor((segments[i].rbgqp - segmentStart) * pixelsPerValue + 0.5);
+                rect.Width = (float)Math.Floor((segments[i].Maximum - segmentStart) * pixelsPerValue + 0.5);
                 if (m_bReversed)
                 {
                     rect.X = right - rect.Width;
@@ -3300,21 +3296,21 @@ namespace ElvaRo.WPF.Charting.Axes
                         rect.Width = right - rect.X;
                     }
                 }
-                segments[i].rbkzt = rect;
+                segments[i].DrawRectangle = rect;
                 // A segment with no following break ends the layout.
-                if (0 > segments[i].rbkzs)
+                if (0 > segments[i].ScaleBreakIndex)
                 {
                     break;
                 }
                 if (m_bReversed)
                 {
-                    right = right - (float)m_listScaleBreaks[segments[i].rbkzs].m_dGap;
+                    right = right - (float)m_listScaleBreaks[segments[i].ScaleBreakIndex].m_dGap;
                 }
                 else
                 {
-                    left = left + ((float)m_listScaleBreaks[segments[i].rbkzs].m_dGap + rect.Width);
+                    left = left + ((float)m_listScaleBreaks[segments[i].ScaleBreakIndex].m_dGap + rect.Width);
                 }
-                segmentStart = m_listScaleBreaks[segments[i].rbkzs].m_dEnd;
+                segmentStart = m_listScaleBreaks[segments[i].ScaleBreakIndex].m_dEnd;
                 width = (int)(right - left);
             }
         }
@@ -3323,11 +3319,11 @@ namespace ElvaRo.WPF.Charting.Axes
         /// Lays out a leading segment that starts after the view minimum, when that minimum falls
         /// inside a break. The remaining layout then starts at index 1.
         /// </summary>
-        void LayoutFirstSegment(int width, ref float left, ref float right, float height, float top, ref double segmentStart, ref double logStart, double logEnd, ref int firstIndex, double pixelsPerValue, List<global::tawdw> segments)
+        void LayoutFirstSegment(int width, ref float left, ref float right, float height, float top, ref double segmentStart, ref double logStart, double logEnd, ref int firstIndex, double pixelsPerValue, List<AxisRange> segments)
         {
-            if (segmentStart < segments[0].rbgqo)
+            if (segmentStart < segments[0].Minimum)
             {
-                ScaleBreak scaleBreak = FindScaleBreakAt(segments[0].rbgqo);
+                ScaleBreak scaleBreak = FindScaleBreakAt(segments[0].Minimum);
                 if (scaleBreak == null)
                 {
                     scaleBreak = FindScaleBreakAt(segmentStart);
@@ -3340,7 +3336,7 @@ namespace ElvaRo.WPF.Charting.Axes
                 RectangleRD rect = default(RectangleRD);
                 rect.Y = top;
                 rect.Height = height;
-                rect.Width = (float)((segments[0].rbgqp - segments[0].rbgqo) * pixelsPerValue);
+                rect.Width = (float)((segments[0].Maximum - segments[0].Minimum) * pixelsPerValue);
                 if (m_bReversed)
                 {
                     rect.X = right - rect.Width;
@@ -3351,19 +3347,19 @@ namespace ElvaRo.WPF.Charting.Axes
                     rect.X = left;
                     left = rect.Right;
                 }
-                segments[0].rbkzt = rect;
-                if (0 <= segments[0].rbkzs)
+                segments[0].DrawRectangle = rect;
+                if (0 <= segments[0].ScaleBreakIndex)
                 {
                     if (m_bReversed)
                     {
-                        right = right - (float)m_listScaleBreaks[segments[0].rbkzs].m_dGap;
+                        right = right - (float)m_listScaleBreaks[segments[0].ScaleBreakIndex].m_dGap;
                     }
                     else
                     {
-                        left = left + (float)m_listScaleBreaks[segments[0].rbkzs].m_dGap;
+                        left = left + (float)m_listScaleBreaks[segments[0].ScaleBreakIndex].m_dGap;
                     }
-                    segmentStart = m_listScaleBreaks[segments[0].rbkzs].m_dEnd;
-                    logStart = rbqde(segmentStart);
+                    segmentStart = m_listScaleBreaks[segments[0].ScaleBreakIndex].m_dEnd;
+                    logStart = LogClamp(segmentStart);
                     return;
                 }
                 segmentStart = m_dMaximum;
@@ -3384,8 +3380,8 @@ namespace ElvaRo.WPF.Charting.Axes
             {
                 bool clippedAtMinimum = false;
                 bool clippedAtMaximum = false;
-                float minimumGap = scaleBreaks[i].rbqpa(minimum, out clippedAtMinimum);
-                float maximumGap = scaleBreaks[i].rbqpb(maximum, out clippedAtMaximum);
+                float minimumGap = scaleBreaks[i].__GetBeginGap(minimum, out clippedAtMinimum);
+                float maximumGap = scaleBreaks[i].__GetEndGap(maximum, out clippedAtMaximum);
                 if (m_bReversed)
                 {
                     if (rightGap < minimumGap)
@@ -3420,23 +3416,23 @@ namespace ElvaRo.WPF.Charting.Axes
         /// Splits the minimum to maximum range at the merged breaks. The result is the list of
         /// segments, the value span they cover and the pixel width of the gaps between them.
         /// </summary>
-        List<global::tawdw> CreateSegments(double minimum, double maximum, out List<ScaleBreak> scaleBreaks, out double valueRange, out double gapsWidth)
+        List<AxisRange> CreateSegments(double minimum, double maximum, out List<ScaleBreak> scaleBreaks, out double valueRange, out double gapsWidth)
         {
             double breaksMinimum, breaksMaximum;
             scaleBreaks = MergeScaleBreaks(minimum, maximum, out breaksMinimum, out breaksMaximum, false);
             valueRange = 0.0;
             gapsWidth = 0.0;
-            List<global::tawdw> segments = new List<global::tawdw>();
+            List<AxisRange> segments = new List<AxisRange>();
             // When the breaks enclose the whole view, one segment with a zero gap is returned.
             if (breaksMinimum <= minimum && maximum <= breaksMaximum)
             {
                 valueRange = maximum - minimum;
-                global::tawdw wholeSegment = new global::tawdw();
-                wholeSegment.rbgqo = minimum;
-                wholeSegment.rbgqp = maximum;
-                wholeSegment.rbkzq = rbqde(wholeSegment.rbgqo);
-                wholeSegment.rbkzr = rbqde(wholeSegment.rbgqp);
-                wholeSegment.rbkzu = true;
+                AxisRange wholeSegment = new AxisRange();
+                wholeSegment.Minimum = minimum;
+                wholeSegment.Maximum = maximum;
+                wholeSegment.LogMinimum = LogClamp(wholeSegment.Minimum);
+                wholeSegment.LogMaximum = LogClamp(wholeSegment.Maximum);
+                wholeSegment.IsLastItem = true;
                 segments.Add(wholeSegment);
                 return segments;
             }
@@ -3445,14 +3441,14 @@ namespace ElvaRo.WPF.Charting.Axes
                 double segmentStart = minimum;
                 ScaleBreak scaleBreak = scaleBreaks[0];
                 double breakBegin = scaleBreak.m_dBegin;
-                global::tawdw segment = new global::tawdw();
+                AxisRange segment = new AxisRange();
                 if (segmentStart < breakBegin)
                 {
-                    segment.rbkzs = scaleBreak.rbqox;
-                    segment.rbgqo = segmentStart;
-                    segment.rbgqp = breakBegin;
-                    segment.rbkzq = rbqde(segment.rbgqo);
-                    segment.rbkzr = rbqde(segment.rbgqp);
+                    segment.ScaleBreakIndex = scaleBreak.m_iGapRenderingIndex;
+                    segment.Minimum = segmentStart;
+                    segment.Maximum = breakBegin;
+                    segment.LogMinimum = LogClamp(segment.Minimum);
+                    segment.LogMaximum = LogClamp(segment.Maximum);
                     valueRange = valueRange + (breakBegin - segmentStart);
                     if (scaleBreak.m_dEnd < maximum)
                     {
@@ -3463,13 +3459,13 @@ namespace ElvaRo.WPF.Charting.Axes
                         // A break that is cut off by the maximum adds only the visible fraction of
                         // its gap. For example, half of a 20 px gap that is half visible adds 10
                         // px.
-                        gapsWidth = gapsWidth + (maximum - scaleBreak.m_dBegin) / scaleBreak.rbqoy * scaleBreak.m_dGap;
+                        gapsWidth = gapsWidth + (maximum - scaleBreak.m_dBegin) / scaleBreak.m_dRange * scaleBreak.m_dGap;
                     }
                     segments.Add(segment);
                 }
                 else
                 {
-                    gapsWidth = gapsWidth + (scaleBreak.m_dEnd - minimum) / scaleBreak.rbqoy * scaleBreak.m_dGap;
+                    gapsWidth = gapsWidth + (scaleBreak.m_dEnd - minimum) / scaleBreak.m_dRange * scaleBreak.m_dGap;
                 }
                 segmentStart = scaleBreak.m_dEnd;
                 for (int i = 1; i < scaleBreaks.Count; i++)
@@ -3477,21 +3473,21 @@ namespace ElvaRo.WPF.Charting.Axes
                     scaleBreak = scaleBreaks[i];
                     breakBegin = scaleBreak.m_dBegin;
                     double breakEnd = scaleBreak.m_dEnd;
-                    segment = new global::tawdw();
-                    segment.rbkzs = scaleBreak.rbqox;
-                    segment.rbgqo = segmentStart;
-                    segment.rbkzq = rbqde(segment.rbgqo);
+                    segment = new AxisRange();
+                    segment.ScaleBreakIndex = scaleBreak.m_iGapRenderingIndex;
+                    segment.Minimum = segmentStart;
+                    segment.LogMinimum = LogClamp(segment.Minimum);
                     if (breakEnd <= maximum)
                     {
-                        segment.rbgqp = breakBegin;
-                        segment.rbkzr = rbqde(segment.rbgqp);
+                        segment.Maximum = breakBegin;
+                        segment.LogMaximum = LogClamp(segment.Maximum);
                         valueRange = valueRange + (breakBegin - segmentStart);
-                        gapsWidth = gapsWidth + m_listScaleBreaks[scaleBreak.rbqox].m_dGap;
+                        gapsWidth = gapsWidth + m_listScaleBreaks[scaleBreak.m_iGapRenderingIndex].m_dGap;
                     }
                     else
                     {
-                        segment.rbgqp = breakBegin;
-                        segment.rbkzr = rbqde(segment.rbgqp);
+                        segment.Maximum = breakBegin;
+                        segment.LogMaximum = LogClamp(segment.Maximum);
                         valueRange = valueRange + (breakBegin - segmentStart);
                         // The last break, cut by the maximum, adds only the visible part of its
                         // gap and ends the split.
@@ -3505,11 +3501,11 @@ namespace ElvaRo.WPF.Charting.Axes
                 }
                 if (segmentStart < maximum)
                 {
-                    segment = new global::tawdw();
-                    segment.rbgqo = segmentStart;
-                    segment.rbgqp = maximum;
-                    segment.rbkzq = rbqde(segment.rbgqo);
-                    segment.rbkzr = rbqde(segment.rbgqp);
+                    segment = new AxisRange();
+                    segment.Minimum = segmentStart;
+                    segment.Maximum = maximum;
+                    segment.LogMinimum = LogClamp(segment.Minimum);
+                    segment.LogMaximum = LogClamp(segment.Maximum);
                     valueRange = valueRange + (maximum - segmentStart);
                     segments.Add(segment);
                 }
@@ -3517,16 +3513,16 @@ namespace ElvaRo.WPF.Charting.Axes
             else
             {
                 valueRange = maximum - minimum;
-                global::tawdw fullSegment = new global::tawdw();
-                fullSegment.rbgqo = minimum;
-                fullSegment.rbgqp = maximum;
-                fullSegment.rbkzq = rbqde(fullSegment.rbgqo);
-                fullSegment.rbkzr = rbqde(fullSegment.rbgqp);
+                AxisRange fullSegment = new AxisRange();
+                fullSegment.Minimum = minimum;
+                fullSegment.Maximum = maximum;
+                fullSegment.LogMinimum = LogClamp(fullSegment.Minimum);
+                fullSegment.LogMaximum = LogClamp(fullSegment.Maximum);
                 segments.Add(fullSegment);
             }
             if (segments != null && 0 < segments.Count)
             {
-                segments[segments.Count - 1].rbkzu = true;
+                segments[segments.Count - 1].IsLastItem = true;
             }
             return segments;
         }
@@ -3595,12 +3591,12 @@ namespace ElvaRo.WPF.Charting.Axes
                         }
                         if (assignIndices)
                         {
-                            merged[j].rbqox = j;
+                            merged[j].m_iGapRenderingIndex = j;
                             foreach (ScaleBreak userBreak in m_listScaleBreaksFromUser)
                             {
-                                if (userBreak.rbqpc(merged[j]))
+                                if (userBreak.__IsSame(merged[j]))
                                 {
-                                    userBreak.rbqox = merged[j].rbqox;
+                                    userBreak.m_iGapRenderingIndex = merged[j].m_iGapRenderingIndex;
                                 }
                             }
                         }
@@ -3608,9 +3604,9 @@ namespace ElvaRo.WPF.Charting.Axes
                         {
                             foreach (ScaleBreak userBreak2 in m_listScaleBreaksFromUser)
                             {
-                                if (userBreak2.rbqpc(merged[j]))
+                                if (userBreak2.__IsSame(merged[j]))
                                 {
-                                    merged[j].rbqox = userBreak2.rbqox;
+                                    merged[j].m_iGapRenderingIndex = userBreak2.m_iGapRenderingIndex;
                                 }
                             }
                         }
@@ -3638,13 +3634,13 @@ namespace ElvaRo.WPF.Charting.Axes
                 if (!(scaleBreak.m_dGap <= 0.0) && !(scaleBreak.m_dEnd <= scaleBreak.m_dBegin) && scaleBreak.m_bEnabled)
                 {
                     bool clipped = false;
-                    float gap = scaleBreak.rbqpa(m_dMinimum, out clipped);
+                    float gap = scaleBreak.__GetBeginGap(m_dMinimum, out clipped);
                     if (0f < gap)
                     {
                         minimumBreak = scaleBreak;
                         minimumGap = gap;
                     }
-                    gap = scaleBreak.rbqpb(m_dMaximum, out clipped);
+                    gap = scaleBreak.__GetEndGap(m_dMaximum, out clipped);
                     if (0f < gap)
                     {
                         maximumBreak = scaleBreak;
@@ -3659,24 +3655,24 @@ namespace ElvaRo.WPF.Charting.Axes
             return gapsWidth + minimumGap + maximumGap;
         }
 
-        internal global::tawdw FindSegment(int x, int y, int rangeIndex = 0, bool horizontalOnly = false)
+        internal AxisRange FindSegment(int x, int y, int rangeIndex = 0, bool horizontalOnly = false)
         {
             if (m_segments != null)
             {
-                List<global::tawdw> segments = rangeIndex == 0 ? m_segments.rbkze : m_segments.rbkzf;
+                List<AxisRange> segments = rangeIndex == 0 ? m_segments.ListVisibleRangePage0 : m_segments.ListVisibleRangePage1;
                 if (segments != null)
                 {
-                    foreach (global::tawdw segment in segments)
+                    foreach (AxisRange segment in segments)
                     {
                         if (horizontalOnly)
                         {
-                            if (!(segment.rbkzt.X <= x) || !(x <= segment.rbkzt.Right))
+                            if (!(segment.DrawRectangle.X <= x) || !(x <= segment.DrawRectangle.Right))
                             {
                                 continue;
                             }
                             return segment;
                         }
-                        if (segment.rbkzt.rbgwp((float)x, (float)y))
+                        if (segment.DrawRectangle.rbgwp((float)x, (float)y))
                         {
                             return segment;
                         }
@@ -3706,20 +3702,20 @@ namespace ElvaRo.WPF.Charting.Axes
         /// <summary>
         /// Starting a pan clears the state for panning inside a break.
         /// </summary>
-        internal override void rblwf(ElvaRo.WPF.Charting.Views.ViewXY.ViewXY view, int x, int y)
+        internal override void StartPanning(ElvaRo.WPF.Charting.Views.ViewXY.ViewXY view, int x, int y)
         {
-            base.rblwf(view, x, y);
-            m_segments.rbkzh = false;
-            m_segments.rbkzi = false;
+            base.StartPanning(view, x, y);
+            m_segments.PanningOverMinGap = false;
+            m_segments.PanningOverMaxGap = false;
         }
 
         /// <summary>
         /// Computes the new limits while panning. Inside a break at either edge, mouse movement is
         /// scaled by the break's value per gap pixel, so the view crosses the gap at gap speed.
         /// </summary>
-        internal override void rbrnk(ElvaRo.WPF.Charting.Views.ViewXY.ViewXY view, int deltaX, ref int panStartX, int currentX, int currentY, ref double newMinimum, ref double newMaximum, double range)
+        internal override void PanLinear(ElvaRo.WPF.Charting.Views.ViewXY.ViewXY view, int deltaX, ref int panStartX, int currentX, int currentY, ref double newMinimum, ref double newMaximum, double range)
         {
-            base.rbrnk(view, deltaX, ref panStartX, currentX, currentY, ref newMinimum, ref newMaximum, range);
+            base.PanLinear(view, deltaX, ref panStartX, currentX, currentY, ref newMinimum, ref newMaximum, range);
             int delta = deltaX;
             double offset = 0.0;
             ScaleBreak minimumBreak = null;
@@ -3742,32 +3738,32 @@ namespace ElvaRo.WPF.Charting.Axes
                 {
                     // On first entering a break at the minimum, the offset is latched and the drag
                     // start is recorded, so later steps are measured from this point.
-                    if (!m_segments.rbkzh)
+                    if (!m_segments.PanningOverMinGap)
                     {
-                        m_segments.rbkzh = true;
-                        newMinimum = rbqlo + offset;
+                        m_segments.PanningOverMinGap = true;
+                        newMinimum = m_dPanStartMin + offset;
                         if (m_bMouseDragSnapToDiv)
                         {
                             newMinimum = ChartTools.RoundToNearestInterval(newMinimum, m_dMajorDivMagnitude);
                         }
                         newMaximum = newMinimum + (m_dMaximum - m_dMinimum);
-                        m_segments.rbkzj = currentX;
+                        m_segments.MouseXOnMinForPanStart = currentX;
                         m_dPanOffsetMinBreak = offset;
                         if (maximumBreak != null)
                         {
-                            m_segments.rbkzi = true;
-                            m_segments.rbkzk = currentX;
+                            m_segments.PanningOverMaxGap = true;
+                            m_segments.MouseXOnMaxForPanStart = currentX;
                             m_dPanOffsetMaxBreak = offset;
                         }
                         return;
                     }
-                    float movedInBreak = m_segments.rbkzj - currentX;
+                    float movedInBreak = m_segments.MouseXOnMinForPanStart - currentX;
                     if (m_bReversed)
                     {
                         movedInBreak = -movedInBreak;
                     }
-                    double breakOffset = m_dPanOffsetMinBreak + minimumBreak.rbqoy / minimumBreak.m_dGap * movedInBreak;
-                    newMinimum = rbqlo + breakOffset;
+                    double breakOffset = m_dPanOffsetMinBreak + minimumBreak.m_dRange / minimumBreak.m_dGap * movedInBreak;
+                    newMinimum = m_dPanStartMin + breakOffset;
                     newMinimum = ClampMinimumToBreak(newMinimum, minimumBreak, minimumGap);
                     if (m_bMouseDragSnapToDiv)
                     {
@@ -3776,29 +3772,29 @@ namespace ElvaRo.WPF.Charting.Axes
                     minimumHandled = true;
                     if (maximumBreak == null)
                     {
-                        newMaximum = rbqlp + offset;
+                        newMaximum = m_dPanStartMax + offset;
                         // Once the minimum has left the break, the pan base is reset to the
                         // current position, and normal panning continues from there.
                         if (minimumBreak.m_dEnd < newMinimum || newMaximum < minimumBreak.m_dBegin)
                         {
-                            rbqlo = newMinimum;
-                            rbqlp = newMaximum;
+                            m_dPanStartMin = newMinimum;
+                            m_dPanStartMax = newMaximum;
                             m_dPanOffsetMinBreak = offset;
                             view.m_pointPanStart.X = panStartX = currentX;
-                            m_segments.rbkzh = false;
+                            m_segments.PanningOverMinGap = false;
                         }
                         return;
                     }
                 }
-                else if (m_segments.rbkzh)
+                else if (m_segments.PanningOverMinGap)
                 {
                     newMinimum = m_dMinimum;
                     newMaximum = m_dMaximum;
-                    rbqlo = newMinimum;
-                    rbqlp = newMaximum;
+                    m_dPanStartMin = newMinimum;
+                    m_dPanStartMax = newMaximum;
                     m_dPanOffsetMinBreak = offset;
                     view.m_pointPanStart.X = panStartX = currentX;
-                    m_segments.rbkzh = false;
+                    m_segments.PanningOverMinGap = false;
                     if (maximumBreak == null)
                     {
                         return;
@@ -3806,29 +3802,29 @@ namespace ElvaRo.WPF.Charting.Axes
                 }
                 if (maximumBreak != null)
                 {
-                    if (!m_segments.rbkzi)
+                    if (!m_segments.PanningOverMaxGap)
                     {
-                        m_segments.rbkzi = true;
+                        m_segments.PanningOverMaxGap = true;
                         if (!minimumHandled)
                         {
-                            newMinimum = rbqlo + offset;
+                            newMinimum = m_dPanStartMin + offset;
                         }
                         newMaximum = newMinimum + (m_dMaximum - m_dMinimum);
                         if (m_bMouseDragSnapToDiv)
                         {
                             newMaximum = ChartTools.RoundToNearestInterval(newMaximum, m_dMajorDivMagnitude);
                         }
-                        m_segments.rbkzk = currentX;
+                        m_segments.MouseXOnMaxForPanStart = currentX;
                         m_dPanOffsetMaxBreak = offset;
                         return;
                     }
-                    float movedInBreak2 = m_segments.rbkzk - currentX;
+                    float movedInBreak2 = m_segments.MouseXOnMaxForPanStart - currentX;
                     if (m_bReversed)
                     {
                         movedInBreak2 = -movedInBreak2;
                     }
-                    double breakOffset2 = m_dPanOffsetMaxBreak + maximumBreak.rbqoy / maximumBreak.m_dGap * movedInBreak2;
-                    newMaximum = rbqlp + breakOffset2;
+                    double breakOffset2 = m_dPanOffsetMaxBreak + maximumBreak.m_dRange / maximumBreak.m_dGap * movedInBreak2;
+                    newMaximum = m_dPanStartMax + breakOffset2;
                     newMaximum = ClampMaximumToBreak(newMaximum, maximumBreak, maximumGap);
                     if (m_bMouseDragSnapToDiv)
                     {
@@ -3838,7 +3834,7 @@ namespace ElvaRo.WPF.Charting.Axes
                     {
                         if (!minimumHandled)
                         {
-                            newMinimum = rbqlo + offset;
+                            newMinimum = m_dPanStartMin + offset;
                         }
                         if (m_bMouseDragSnapToDiv)
                         {
@@ -3846,22 +3842,22 @@ namespace ElvaRo.WPF.Charting.Axes
                         }
                         if (maximumBreak.m_dEnd < newMaximum || newMaximum < maximumBreak.m_dBegin)
                         {
-                            rbqlo = newMinimum;
-                            rbqlp = newMaximum;
+                            m_dPanStartMin = newMinimum;
+                            m_dPanStartMax = newMaximum;
                             m_dPanOffsetMaxBreak = offset;
                             view.m_pointPanStart.X = panStartX = currentX;
-                            m_segments.rbkzi = false;
+                            m_segments.PanningOverMaxGap = false;
                         }
                         return;
                     }
                 }
-                else if (m_segments.rbkzi)
+                else if (m_segments.PanningOverMaxGap)
                 {
-                    rbqlo = m_dMinimum;
-                    rbqlp = m_dMaximum;
+                    m_dPanStartMin = m_dMinimum;
+                    m_dPanStartMax = m_dMaximum;
                     panStartX = currentX;
                     view.m_pointPanStart.X = currentX;
-                    m_segments.rbkzi = false;
+                    m_segments.PanningOverMaxGap = false;
                     if (minimumBreak == null)
                     {
                         return;
@@ -3875,9 +3871,9 @@ namespace ElvaRo.WPF.Charting.Axes
             }
             if (minimumBreak == null && maximumBreak == null)
             {
-                m_segments.rbkzh = false;
-                m_segments.rbkzi = false;
-                newMinimum = rbqlo + offset;
+                m_segments.PanningOverMinGap = false;
+                m_segments.PanningOverMaxGap = false;
+                newMinimum = m_dPanStartMin + offset;
                 if (m_bMouseDragSnapToDiv)
                 {
                     newMinimum = ChartTools.RoundToNearestInterval(newMinimum, m_dMajorDivMagnitude);
@@ -3960,24 +3956,24 @@ namespace ElvaRo.WPF.Charting.Axes
             int breakIndex = -1;
             if (graphLeft <= coord && coord <= graphRight)
             {
-                global::tawdw previousSegment = null;
-                for (int i = 0; i < m_segments.rbkze.Count; i++)
+                AxisRange previousSegment = null;
+                for (int i = 0; i < m_segments.ListVisibleRangePage0.Count; i++)
                 {
-                    global::tawdw segment = m_segments.rbkze[i];
-                    if (coord < segment.rbkzt.X)
+                    AxisRange segment = m_segments.ListVisibleRangePage0[i];
+                    if (coord < segment.DrawRectangle.X)
                     {
-                        breakIndex = segment.rbkzs - 1;
+                        breakIndex = segment.ScaleBreakIndex - 1;
                         break;
                     }
-                    if (segment.rbkzt.X <= coord && coord <= segment.rbkzt.Right)
+                    if (segment.DrawRectangle.X <= coord && coord <= segment.DrawRectangle.Right)
                     {
-                        return segment.rbgqo + (coord - segment.rbkzt.X) / m_segments.rbkzg.rbkzp;
+                        return segment.Minimum + (coord - segment.DrawRectangle.X) / m_segments.PageSettings0.XFactor;
                     }
-                    if (segment.rbkzt.Right < coord)
+                    if (segment.DrawRectangle.Right < coord)
                     {
-                        if (i == m_segments.rbkze.Count - 1 || i < m_segments.rbkze.Count - 1 && coord < m_segments.rbkze[i + 1].rbkzt.X)
+                        if (i == m_segments.ListVisibleRangePage0.Count - 1 || i < m_segments.ListVisibleRangePage0.Count - 1 && coord < m_segments.ListVisibleRangePage0[i + 1].DrawRectangle.X)
                         {
-                            breakIndex = segment.rbkzs;
+                            breakIndex = segment.ScaleBreakIndex;
                             previousSegment = segment;
                             break;
                         }
@@ -3992,21 +3988,21 @@ namespace ElvaRo.WPF.Charting.Axes
                 {
                     // Inside a gap, the value moves through the break's value span over the gap's
                     // pixel width.
-                    return hitBreak.m_dBegin + (coord - previousSegment.rbkzt.Right) * hitBreak.rbqoy / hitBreak.m_dGap;
+                    return hitBreak.m_dBegin + (coord - previousSegment.DrawRectangle.Right) * hitBreak.m_dRange / hitBreak.m_dGap;
                 }
-                return m_segments.rbkze[0].rbgqo - (m_segments.rbkze[0].rbkzt.X - coord) * hitBreak.rbqoy / hitBreak.m_dGap;
+                return m_segments.ListVisibleRangePage0[0].Minimum - (m_segments.ListVisibleRangePage0[0].DrawRectangle.X - coord) * hitBreak.m_dRange / hitBreak.m_dGap;
             }
-            double pixelsPerValue = m_segments.rbkzg.rbkzp;
-            global::tawdw edgeSegment = null;
+            double pixelsPerValue = m_segments.PageSettings0.XFactor;
+            AxisRange edgeSegment = null;
             if (coord < graphLeft)
             {
-                edgeSegment = m_segments.rbkze[0];
-                breakIndex = edgeSegment.rbkzs - 1;
+                edgeSegment = m_segments.ListVisibleRangePage0[0];
+                breakIndex = edgeSegment.ScaleBreakIndex - 1;
                 if (breakIndex < 0)
                 {
                     for (int j = m_listScaleBreaks.Count - 1; 0 <= j; j--)
                     {
-                        if (m_listScaleBreaks[j].m_dEnd <= edgeSegment.rbgqo)
+                        if (m_listScaleBreaks[j].m_dEnd <= edgeSegment.Minimum)
                         {
                             breakIndex = j;
                             break;
@@ -4014,12 +4010,12 @@ namespace ElvaRo.WPF.Charting.Axes
                     }
                     if (breakIndex < 0)
                     {
-                        return edgeSegment.rbgqo - (edgeSegment.rbkzt.X - coord) / pixelsPerValue;
+                        return edgeSegment.Minimum - (edgeSegment.DrawRectangle.X - coord) / pixelsPerValue;
                     }
                 }
                 ScaleBreak scaleBreak = m_listScaleBreaks[breakIndex];
-                double position = edgeSegment.rbkzt.X;
-                position -= (edgeSegment.rbgqo - scaleBreak.m_dEnd) * pixelsPerValue;
+                double position = edgeSegment.DrawRectangle.X;
+                position -= (edgeSegment.Minimum - scaleBreak.m_dEnd) * pixelsPerValue;
                 if (position <= coord)
                 {
                     return scaleBreak.m_dEnd + (coord - position) / pixelsPerValue;
@@ -4031,7 +4027,7 @@ namespace ElvaRo.WPF.Charting.Axes
                     position -= scaleBreak.m_dGap;
                     if (position <= coord)
                     {
-                        return scaleBreak.m_dBegin + (coord - position) * scaleBreak.rbqoy / scaleBreak.m_dGap;
+                        return scaleBreak.m_dBegin + (coord - position) * scaleBreak.m_dRange / scaleBreak.m_dGap;
                     }
                     breakIndex--;
                     position -= (scaleBreak.m_dBegin - m_listScaleBreaks[breakIndex].m_dEnd) * pixelsPerValue;
@@ -4044,18 +4040,18 @@ namespace ElvaRo.WPF.Charting.Axes
                 position -= scaleBreak.m_dGap;
                 if (position <= coord)
                 {
-                    return scaleBreak.m_dBegin + (coord - position) * scaleBreak.rbqoy / scaleBreak.m_dGap;
+                    return scaleBreak.m_dBegin + (coord - position) * scaleBreak.m_dRange / scaleBreak.m_dGap;
                 }
                 return scaleBreak.m_dBegin - (position - coord) / pixelsPerValue;
             }
-            edgeSegment = m_segments.rbkze[m_segments.rbkze.Count - 1];
-            breakIndex = edgeSegment.rbkzs;
+            edgeSegment = m_segments.ListVisibleRangePage0[m_segments.ListVisibleRangePage0.Count - 1];
+            breakIndex = edgeSegment.ScaleBreakIndex;
             if (breakIndex < 0)
             {
                 for (int k = 0; k < m_listScaleBreaks.Count; k++)
                 {
                     ScaleBreak candidate = m_listScaleBreaks[k];
-                    if (edgeSegment.rbgqp <= candidate.m_dBegin)
+                    if (edgeSegment.Maximum <= candidate.m_dBegin)
                     {
                         breakIndex = k;
                         break;
@@ -4064,14 +4060,14 @@ namespace ElvaRo.WPF.Charting.Axes
             }
             if (breakIndex < 0)
             {
-                return edgeSegment.rbgqp + (coord - edgeSegment.rbkzt.Right) / pixelsPerValue;
+                return edgeSegment.Maximum + (coord - edgeSegment.DrawRectangle.Right) / pixelsPerValue;
             }
             ScaleBreak nextBreak = m_listScaleBreaks[breakIndex];
-            double nextPosition = edgeSegment.rbkzt.Right;
-            nextPosition += (nextBreak.m_dBegin - edgeSegment.rbgqp) * pixelsPerValue;
+            double nextPosition = edgeSegment.DrawRectangle.Right;
+            nextPosition += (nextBreak.m_dBegin - edgeSegment.Maximum) * pixelsPerValue;
             if (coord < nextPosition)
             {
-                return edgeSegment.rbgqp + (coord - edgeSegment.rbkzt.Right) / pixelsPerValue;
+                return edgeSegment.Maximum + (coord - edgeSegment.DrawRectangle.Right) / pixelsPerValue;
             }
             // To the right of the plot, the walk goes forward through later breaks in the same
             // way.
@@ -4079,7 +4075,7 @@ namespace ElvaRo.WPF.Charting.Axes
             {
                 if (coord <= nextPosition + nextBreak.m_dGap)
                 {
-                    return nextBreak.m_dBegin + (coord - nextPosition) * nextBreak.rbqoy / nextBreak.m_dGap;
+                    return nextBreak.m_dBegin + (coord - nextPosition) * nextBreak.m_dRange / nextBreak.m_dGap;
                 }
                 nextPosition += nextBreak.m_dGap;
                 breakIndex++;
@@ -4092,7 +4088,7 @@ namespace ElvaRo.WPF.Charting.Axes
             }
             if (coord < nextPosition + nextBreak.m_dGap)
             {
-                return nextBreak.m_dBegin + (coord - nextPosition) * nextBreak.rbqoy / nextBreak.m_dGap;
+                return nextBreak.m_dBegin + (coord - nextPosition) * nextBreak.m_dRange / nextBreak.m_dGap;
             }
             nextPosition += nextBreak.m_dGap;
             return nextBreak.m_dEnd + (coord - nextPosition) / pixelsPerValue;
@@ -4106,26 +4102,26 @@ namespace ElvaRo.WPF.Charting.Axes
         {
             int graphLeft = m_Chart.rbixo + 1;
             int graphRight = m_Chart.rbixd - m_Chart.rbixp - 1;
-            double pixelsPerValue = m_segments.rbkzg.rbkzp;
+            double pixelsPerValue = m_segments.PageSettings0.XFactor;
             int breakIndex = -1;
             if (graphLeft <= coord && coord <= graphRight)
             {
                 ScaleBreak hitBreak = null;
-                for (int i = 0; i < m_segments.rbkze.Count; i++)
+                for (int i = 0; i < m_segments.ListVisibleRangePage0.Count; i++)
                 {
-                    global::tawdw segment = m_segments.rbkze[i];
-                    if (segment.rbkzt.X <= coord && coord <= segment.rbkzt.Right)
+                    AxisRange segment = m_segments.ListVisibleRangePage0[i];
+                    if (segment.DrawRectangle.X <= coord && coord <= segment.DrawRectangle.Right)
                     {
-                        return segment.rbgqo + (segment.rbkzt.Right - coord) / pixelsPerValue;
+                        return segment.Minimum + (segment.DrawRectangle.Right - coord) / pixelsPerValue;
                     }
-                    if (segment.rbkzt.Right < coord)
+                    if (segment.DrawRectangle.Right < coord)
                     {
-                        breakIndex = segment.rbkzs - 1;
+                        breakIndex = segment.ScaleBreakIndex - 1;
                         if (breakIndex < 0)
                         {
                             for (int j = m_listScaleBreaks.Count - 1; 0 <= j; j--)
                             {
-                                if (m_listScaleBreaks[j].m_dEnd <= segment.rbgqo)
+                                if (m_listScaleBreaks[j].m_dEnd <= segment.Minimum)
                                 {
                                     breakIndex = j;
                                     break;
@@ -4133,30 +4129,30 @@ namespace ElvaRo.WPF.Charting.Axes
                             }
                         }
                         hitBreak = m_listScaleBreaks[breakIndex];
-                        return hitBreak.m_dEnd - (coord - segment.rbkzt.Right) * hitBreak.rbqoy / hitBreak.m_dGap;
+                        return hitBreak.m_dEnd - (coord - segment.DrawRectangle.Right) * hitBreak.m_dRange / hitBreak.m_dGap;
                     }
                 }
-                global::tawdw lastSegment = m_segments.rbkze[m_segments.rbkze.Count - 1];
-                breakIndex = lastSegment.rbkzs;
+                AxisRange lastSegment = m_segments.ListVisibleRangePage0[m_segments.ListVisibleRangePage0.Count - 1];
+                breakIndex = lastSegment.ScaleBreakIndex;
                 if (breakIndex < 0)
                 {
-                    return lastSegment.rbgqp + (coord - lastSegment.rbkzt.X) / m_segments.rbkzg.rbkzp;
+                    return lastSegment.Maximum + (coord - lastSegment.DrawRectangle.X) / m_segments.PageSettings0.XFactor;
                 }
                 hitBreak = m_listScaleBreaks[breakIndex];
-                return hitBreak.m_dBegin + (lastSegment.rbkzt.Left - coord) * hitBreak.rbqoy / hitBreak.m_dGap;
+                return hitBreak.m_dBegin + (lastSegment.DrawRectangle.Left - coord) * hitBreak.m_dRange / hitBreak.m_dGap;
             }
-            global::tawdw edgeSegment = null;
+            AxisRange edgeSegment = null;
             if (coord < graphLeft)
             {
-                edgeSegment = m_segments.rbkze[m_segments.rbkze.Count - 1];
-                breakIndex = edgeSegment.rbkzs;
+                edgeSegment = m_segments.ListVisibleRangePage0[m_segments.ListVisibleRangePage0.Count - 1];
+                breakIndex = edgeSegment.ScaleBreakIndex;
                 ScaleBreak scaleBreak = null;
-                double position = edgeSegment.rbkzt.X;
+                double position = edgeSegment.DrawRectangle.X;
                 if (breakIndex < 0)
                 {
                     for (int k = 0; k < m_listScaleBreaks.Count; k++)
                     {
-                        if (edgeSegment.rbgqp <= m_listScaleBreaks[k].m_dBegin)
+                        if (edgeSegment.Maximum <= m_listScaleBreaks[k].m_dBegin)
                         {
                             breakIndex = k;
                             break;
@@ -4165,20 +4161,20 @@ namespace ElvaRo.WPF.Charting.Axes
                 }
                 if (breakIndex < 0)
                 {
-                    return edgeSegment.rbgqp + (edgeSegment.rbkzt.X - coord) / pixelsPerValue;
+                    return edgeSegment.Maximum + (edgeSegment.DrawRectangle.X - coord) / pixelsPerValue;
                 }
                 scaleBreak = m_listScaleBreaks[breakIndex];
-                position -= (scaleBreak.m_dBegin - edgeSegment.rbgqp) * pixelsPerValue;
+                position -= (scaleBreak.m_dBegin - edgeSegment.Maximum) * pixelsPerValue;
                 if (position <= coord)
                 {
-                    return edgeSegment.rbgqp + (edgeSegment.rbkzt.X - coord) / pixelsPerValue;
+                    return edgeSegment.Maximum + (edgeSegment.DrawRectangle.X - coord) / pixelsPerValue;
                 }
                 while (coord < position && breakIndex < m_listScaleBreaks.Count - 1)
                 {
                     position -= scaleBreak.m_dGap;
                     if (position <= coord)
                     {
-                        return scaleBreak.m_dEnd - (coord - position) * scaleBreak.rbqoy / scaleBreak.m_dGap;
+                        return scaleBreak.m_dEnd - (coord - position) * scaleBreak.m_dRange / scaleBreak.m_dGap;
                     }
                     breakIndex++;
                     position -= (m_listScaleBreaks[breakIndex].m_dBegin - scaleBreak.m_dEnd) * pixelsPerValue;
@@ -4191,21 +4187,21 @@ namespace ElvaRo.WPF.Charting.Axes
                 position -= scaleBreak.m_dGap;
                 if (position <= coord)
                 {
-                    return scaleBreak.m_dEnd - (coord - position) * scaleBreak.rbqoy / scaleBreak.m_dGap;
+                    return scaleBreak.m_dEnd - (coord - position) * scaleBreak.m_dRange / scaleBreak.m_dGap;
                 }
                 return scaleBreak.m_dEnd + (position - coord) / pixelsPerValue;
             }
-            edgeSegment = m_segments.rbkze[0];
+            edgeSegment = m_segments.ListVisibleRangePage0[0];
             breakIndex = -1;
-            if (0 <= edgeSegment.rbkzs)
+            if (0 <= edgeSegment.ScaleBreakIndex)
             {
-                breakIndex = edgeSegment.rbkzs - 1;
+                breakIndex = edgeSegment.ScaleBreakIndex - 1;
             }
             if (breakIndex < 0)
             {
                 for (int l = m_listScaleBreaks.Count - 1; 0 <= l; l--)
                 {
-                    if (m_listScaleBreaks[l].m_dEnd <= edgeSegment.rbgqo)
+                    if (m_listScaleBreaks[l].m_dEnd <= edgeSegment.Minimum)
                     {
                         breakIndex = l;
                         break;
@@ -4214,21 +4210,21 @@ namespace ElvaRo.WPF.Charting.Axes
             }
             if (breakIndex < 0)
             {
-                return edgeSegment.rbgqo - (coord - edgeSegment.rbkzt.Right) / pixelsPerValue;
+                return edgeSegment.Minimum - (coord - edgeSegment.DrawRectangle.Right) / pixelsPerValue;
             }
             ScaleBreak previousBreak = m_listScaleBreaks[breakIndex];
-            double previousPosition = edgeSegment.rbkzt.Right;
-            previousPosition += (edgeSegment.rbgqo - previousBreak.m_dEnd) * pixelsPerValue;
+            double previousPosition = edgeSegment.DrawRectangle.Right;
+            previousPosition += (edgeSegment.Minimum - previousBreak.m_dEnd) * pixelsPerValue;
             if (coord < previousPosition)
             {
-                return edgeSegment.rbgqo - (coord - edgeSegment.rbkzt.Right) / pixelsPerValue;
+                return edgeSegment.Minimum - (coord - edgeSegment.DrawRectangle.Right) / pixelsPerValue;
             }
             while (previousPosition < coord && 0 < breakIndex)
             {
                 previousPosition += previousBreak.m_dGap;
                 if (coord <= previousPosition)
                 {
-                    return previousBreak.m_dBegin + (previousPosition - coord) * previousBreak.rbqoy / previousBreak.m_dGap;
+                    return previousBreak.m_dBegin + (previousPosition - coord) * previousBreak.m_dRange / previousBreak.m_dGap;
                 }
                 breakIndex--;
                 previousPosition += (previousBreak.m_dBegin - m_listScaleBreaks[breakIndex].m_dEnd) * pixelsPerValue;
@@ -4241,7 +4237,7 @@ namespace ElvaRo.WPF.Charting.Axes
             previousPosition += previousBreak.m_dGap;
             if (coord < previousPosition)
             {
-                return previousBreak.m_dBegin + (previousPosition - coord) * previousBreak.rbqoy / previousBreak.m_dGap;
+                return previousBreak.m_dBegin + (previousPosition - coord) * previousBreak.m_dRange / previousBreak.m_dGap;
             }
             return previousBreak.m_dBegin - (coord - previousPosition) / pixelsPerValue;
         }
@@ -4255,9 +4251,9 @@ namespace ElvaRo.WPF.Charting.Axes
         {
             if (axis.HasScaleBreaksInRange(rangeIndex))
             {
-                foreach (global::tawdw segment in axis.m_segments.rbkze)
+                foreach (AxisRange segment in axis.m_segments.ListVisibleRangePage0)
                 {
-                    if (segment != axis.m_primarySegment && segment.rbgqo <= value && value <= segment.rbgqp)
+                    if (segment != axis.m_primarySegment && segment.Minimum <= value && value <= segment.Maximum)
                     {
                         return false;
                     }
@@ -4265,7 +4261,7 @@ namespace ElvaRo.WPF.Charting.Axes
             }
             if (requirePrimary)
             {
-                return axis.m_primarySegment.rbgqo <= value && value <= axis.m_primarySegment.rbgqp;
+                return axis.m_primarySegment.Minimum <= value && value <= axis.m_primarySegment.Maximum;
             }
             return true;
         }
@@ -4276,7 +4272,7 @@ namespace ElvaRo.WPF.Charting.Axes
         /// Fills m_listLabelWidths with the label widths. Custom tick texts are matched to values
         /// by exact equality.
         /// </summary>
-        internal void MeasureLabelWidths(double[] values, global::tawdv formatInfo)
+        internal void MeasureLabelWidths(double[] values, AxisPageSettings formatInfo)
         {
             m_listLabelWidths.Clear();
             if (m_bLabelsVisible && values != null && values.Length != 0)
@@ -4299,7 +4295,7 @@ namespace ElvaRo.WPF.Charting.Axes
                 for (int k = 0; k < values.Length; k++)
                 {
                     bool simpleFormat;
-                    string label = rbqdp(values[k], formatInfo.rbkzn, formatInfo.rbkzm, out simpleFormat);
+                    string label = rbqdp(values[k], formatInfo.TimeFormat, formatInfo.TickTextFormat, out simpleFormat);
                     m_listLabelWidths.Add(m_Chart.rbjbe.Invoke(label, rbqch).Width);
                 }
             }

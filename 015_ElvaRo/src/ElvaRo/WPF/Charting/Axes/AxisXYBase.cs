@@ -1,5 +1,5 @@
-// AxisXYBase: the base that AxisX and AxisY name; declared nowhere in the repository. It sits on
-// AxisBase and holds the members that the views reach through it.
+// AxisXYBase: the base that AxisX and AxisY name; declared nowhere in 015/023. It sits on AxisBase and
+// holds the members that the views reach through it, joined from 016's AxisXYBase where the callers use them.
 namespace ElvaRo.WPF.Charting.Axes
 {
     /// <summary>
@@ -27,10 +27,89 @@ namespace ElvaRo.WPF.Charting.Axes
             None
         }
 
+        /// <summary>
+        /// What the user interactive device is doing with the axis (as 016's AxisXYBase).
+        /// </summary>
+        internal enum AxisAction
+        {
+            Idle,
+            DraggingAxis,
+            DraggingMinNib,
+            DraggingMaxNib
+        }
+
+        /// <summary>
+        /// What part of the axis the user interactive device is over.
+        /// </summary>
+        internal enum OverlapState
+        {
+            NotOver,
+            RectLine,
+            NibMin,
+            NibMax
+        }
+
+        /// <summary>
+        /// Scaling that goes on after the device button is released.
+        /// </summary>
+        internal enum ScalingContinuationEnum
+        {
+            None
+        }
+
         internal DragDropState m_eDragDropState = DragDropState.Normal;
         internal MouseOverArea m_eMouseOverArea = MouseOverArea.None;
         internal bool m_bMouseDragSnapToDiv;
         internal bool m_bReversed;
+
+        // Interaction state that ViewXY keeps on each axis; joined from 016's AxisXYBase.
+        internal bool m_bAllowMouseScaling = true;
+        internal bool m_bAllowMouseScrolling = true;
+
+        /// <summary>
+        /// Zooming, panning and the zoom revert of ViewXY act on the axis while these are set.
+        /// </summary>
+        internal bool m_bZoomingEnabled = true;
+        internal bool m_bPanningEnabled = true;
+        internal bool m_bRevertEnabled = true;
+
+        /// <summary>
+        /// Series can be dropped on the axis from ChartManager's drag and drop.
+        /// </summary>
+        internal bool m_bAllowSeriesDragDrop;
+
+        internal AxisAction m_enumMouseActionState = AxisAction.Idle;
+        internal OverlapState m_eOverlapState = OverlapState.NotOver;
+        internal ScalingContinuationEnum m_scalingContinuation = ScalingContinuationEnum.None;
+
+        /// <summary>
+        /// Value that zooming with the mouse wheel keeps in place.
+        /// </summary>
+        internal double m_dZoomOrigin;
+
+        /// <summary>
+        /// Range when the pan started; a pan is measured from it.
+        /// </summary>
+        internal double m_dPanStartMin;
+        internal double m_dPanStartMax;
+
+        /// <summary>
+        /// Range that a zoom revert returns to.
+        /// </summary>
+        internal double m_dRangeRevertMinimum;
+        internal double m_dRangeRevertMaximum;
+
+        /// <summary>
+        /// The axis range (scale-break segment) that the chart is drawing now, set by the chart.
+        /// </summary>
+        [System.NonSerialized]
+        internal AxisRange m_activeAxisRange;
+
+        /// <summary>
+        /// Label format and scale of the sweep page that the chart is drawing now, set by the chart.
+        /// </summary>
+        [System.NonSerialized]
+        internal AxisPageSettings m_activePageSettings;
 
         protected AxisXYBase() { }
 
@@ -50,6 +129,32 @@ namespace ElvaRo.WPF.Charting.Axes
         protected virtual void CreateScaleNib()
         {
             m_scaleNib = new AxisDragNib(this);
+        }
+
+        /// <summary>
+        /// Stores the range where a pan starts.
+        /// </summary>
+        internal virtual void StartPanning(ElvaRo.WPF.Charting.Views.ViewXY.ViewXY view, int x, int y)
+        {
+            m_dPanStartMin = m_dMinimum;
+            m_dPanStartMax = m_dMaximum;
+            m_dBeforePanMin = m_dMinimum;
+            m_dBeforePanMax = m_dMaximum;
+        }
+
+        /// <summary>
+        /// Linear pan: the pixel shift since the pan started becomes a value shift of the start
+        /// range, and the span stays. The X axis adds the scale breaks to this.
+        /// </summary>
+        internal virtual void PanLinear(ElvaRo.WPF.Charting.Views.ViewXY.ViewXY view, int moveDelta, ref int panStartCoord, int currentCoord, int lengthPx, ref double newMinimum, ref double newMaximum, double range)
+        {
+            double deltaValue = view.rjsik(this, moveDelta, moveDelta, -1, range);
+            newMinimum = m_dPanStartMin + deltaValue;
+            if (m_bMouseDragSnapToDiv)
+            {
+                newMinimum = ChartTools.RoundToNearestInterval(newMinimum, m_dMajorDivMagnitude);
+            }
+            newMaximum = newMinimum + range;
         }
     }
 }

@@ -16,7 +16,6 @@ namespace ElvaRo.WPF.Charting.Axes
 	{
 		// Fields that this class reads and writes and that none of its files declared.
 		internal bool anfdy;
-		internal bool m_bAllowMouseScaling;
 		internal float m_fGraphSegTop;
 		internal int m_iDeltaY;
 		internal string m_strFormatLabels;
@@ -202,9 +201,9 @@ namespace ElvaRo.WPF.Charting.Axes
 		public static readonly global::System.Windows.DependencyProperty YAxisExplicitAutoPlacementSideProperty = global::System.Windows.DependencyProperty.Register(
 			""
 				+ "ExplicitAutoPlacementSide",
-			typeof(global::ElvaRo.WPF.Charting.Axes.YAxisExplicitAutoPlacementSide),
+			typeof(global::ElvaRo.WPF.Charting.YAxisExplicitAutoPlacementSide),
 			typeof(global::ElvaRo.WPF.Charting.Axes.AxisY),
-			new global::System.Windows.PropertyMetadata((global::ElvaRo.WPF.Charting.Axes.YAxisExplicitAutoPlacementSide)(global::ElvaRo.WPF.Charting.Axes.YAxisExplicitAutoPlacementSide.Left),
+			new global::System.Windows.PropertyMetadata((global::ElvaRo.WPF.Charting.YAxisExplicitAutoPlacementSide)(global::ElvaRo.WPF.Charting.YAxisExplicitAutoPlacementSide.Left),
 				new global::System.Windows.PropertyChangedCallback(
 					global::ElvaRo.WPF.Charting.Axes.AxisY.
 					OnExplicitAutoPlacementSideChanged)));
@@ -224,7 +223,7 @@ namespace ElvaRo.WPF.Charting.Axes
 		internal global::ElvaRo.WPF.Charting.Titles.AxisYTitle m_title = null;
 		internal global::ElvaRo.WPF.Charting.Titles.AxisYTitle m_units = null;
 		internal int m_iSegmentIndex = 0;
-		internal global::ElvaRo.WPF.Charting.Axes.YAxisExplicitAutoPlacementSide m_eExplicitAutoPlacementSide;
+		internal global::ElvaRo.WPF.Charting.YAxisExplicitAutoPlacementSide m_eExplicitAutoPlacementSide;
 		[global::System.NonSerialized]
 		internal global::ElvaRo.WPF.Charting.Views.ViewXY.ViewXY m_ownerView = null;
 		[global::System.NonSerialized]
@@ -264,7 +263,7 @@ namespace ElvaRo.WPF.Charting.Axes
 		/// GetMaxLabelsWidth fail.
 		/// </summary>
 		[global::System.NonSerialized]
-		private global::ElvaRo.WPF.Charting.AxisValueType m_cachedValueType = global::ElvaRo.WPF.Charting.AxisValueType.DateTime;
+		private global::ElvaRo.WPF.Charting.Axes.AxisValueType m_cachedValueType = global::ElvaRo.WPF.Charting.Axes.AxisValueType.DateTime;
 		[global::System.NonSerialized]
 		private double m_dCachedLabelsAngle = double.MaxValue;
 		[global::System.NonSerialized]
@@ -470,7 +469,7 @@ namespace ElvaRo.WPF.Charting.Axes
 			m_iCachedFontStyle = -1;
 			m_cachedFontWeight = global::taski.amsyx;
 
-			m_cachedValueType = global::ElvaRo.WPF.Charting.AxisValueType.DateTime;
+			m_cachedValueType = global::ElvaRo.WPF.Charting.Axes.AxisValueType.DateTime;
 			m_dCachedLabelsAngle = double.MaxValue;
 
 			m_units.m_colorUI = global::tasnc.amwjl(m_units.amvlw);
@@ -607,15 +606,15 @@ namespace ElvaRo.WPF.Charting.Axes
 			if (m_strCachedFontName == m_labelsFont.amvqn && m_iCachedFontStyle == m_labelsFont.amutt
 				&& m_fCachedFontSize == m_labelsFont.amswc && m_cachedFontWeight == m_labelsFont.amvqo
 				&& m_cachedValueType == m_valueType && m_dCachedLabelsAngle == m_dLabelsAngle
-				&& 0 < anexy)
+				&& 0 < m_fValueLabelMaxSize)
 			{
 				return m_iCachedLabelsWidth;
 			}
 			
 			// Can't calculate right now if this axis is not currently used.
-			if (amtbt == null) { return 20; }
-			if (amtbt.m_rd == null) { return 20; }
-			if (!force && amtbt.amxhg == null) { return 20; }
+			if (m_Chart == null) { return 20; }
+			if (m_Chart.m_rd == null) { return 20; }
+			if (!force && m_Chart.amxhg == null) { return 20; }
 			// Get str arr
 			string strFormatLower = "";
 			string strFormatUpper = "";
@@ -624,17 +623,17 @@ namespace ElvaRo.WPF.Charting.Axes
 			string strLabelsNumberFormat = global::tastd.anfys(95664);
 			string strLabelsTimeFormat = this.m_strLabelsTimeFormat;
 			string strLabelsCSharpFormat = this.m_strLabelsNumberFormat;
-			if (anexy < 0)
+			if (m_fValueLabelMaxSize < 0)
 			{
-				CalculateTickLabelsWidth(ref anexy, totalBreadth, amtbt.amxcp);
+				CalculateTickLabelsWidth(ref m_fValueLabelMaxSize, totalBreadth, m_Chart.amxcp);
 			}
 			double[] labelsWidthStrArr = GetTickValues(totalBreadth,
-				ref strLabelsNumberFormat, ref strLabelsTimeFormat, ref strLabelsCSharpFormat, amtbt.amxcp);
+				ref strLabelsNumberFormat, ref strLabelsTimeFormat, ref strLabelsCSharpFormat, m_Chart.amxcp);
 			if (labelsWidthStrArr != null && 0 < labelsWidthStrArr.Length)
 			{
 				double valueStart = labelsWidthStrArr[0];
 				double valueEnd = labelsWidthStrArr[labelsWidthStrArr.Length - 1];
-				if (m_valueType == global::ElvaRo.WPF.Charting.AxisValueType.Number)
+				if (m_valueType == global::ElvaRo.WPF.Charting.Axes.AxisValueType.Number)
 				{
 					if (m_bAutoFormatLabels)
 					{
@@ -651,8 +650,8 @@ namespace ElvaRo.WPF.Charting.Axes
 							FormatAxisValue(valueStart, strLabelsTimeFormat, strLabelsNumberFormat, true);
 					}
 				}
-				else if (m_valueType == global::ElvaRo.WPF.Charting.AxisValueType.Time
-					|| m_valueType == global::ElvaRo.WPF.Charting.AxisValueType.DateTime)
+				else if (m_valueType == global::ElvaRo.WPF.Charting.Axes.AxisValueType.Time
+					|| m_valueType == global::ElvaRo.WPF.Charting.Axes.AxisValueType.DateTime)
 				{
 					// For time labels only the first and last tick are measured. Values are
 					// seconds. A negative value is formatted from its absolute value with a
@@ -733,7 +732,7 @@ namespace ElvaRo.WPF.Charting.Axes
 					sampleString = strFormatLower;
 				}
 				float tmp = global::tasrb.amzsk(
-					amtbt.amxcp(sampleString, m_labelsFont), m_dLabelsAngle, direction);
+					m_Chart.amxcp(sampleString, m_labelsFont), m_dLabelsAngle, direction);
 				m_iCachedLabelsWidth = (int)System.Math.Ceiling((double)tmp);
 			}
 			else
@@ -836,7 +835,7 @@ namespace ElvaRo.WPF.Charting.Axes
 		internal bool CoordToValueInternal(float coordY, out double value)
 		{
 			// some error occured
-			if (m_ownerView == null || amtbt == null)
+			if (m_ownerView == null || m_Chart == null)
 			{
 				value = default;
 				return false;
@@ -919,15 +918,15 @@ namespace ElvaRo.WPF.Charting.Axes
 					// and anexm act as exponents in that base.
 					return topY
 						+ (float)(
-							((anezd(value) - anexn) * (workingHeight - 1))
-							/ (anexm - anexn));
+							((anezd(value) - m_dLogMinimum) * (workingHeight - 1))
+							/ (m_dLogMaximum - m_dLogMinimum));
 				}
 				else
 				{
 					return topY + workingHeight - 1
 						- (float)(
-							((anezd(value) - anexn) * (workingHeight - 1))
-							/ (anexm - anexn));
+							((anezd(value) - m_dLogMinimum) * (workingHeight - 1))
+							/ (m_dLogMaximum - m_dLogMinimum));
 				}
 			}
 		} // ValueToCoordInternal
@@ -987,8 +986,8 @@ namespace ElvaRo.WPF.Charting.Axes
 					{
 						result[i] = (topY
 							+ (float)(
-								((anezd(values[i]) - anexn) * (workingHeight - 1))
-								/ (anexm - anexn))) / useDpi;
+								((anezd(values[i]) - m_dLogMinimum) * (workingHeight - 1))
+								/ (m_dLogMaximum - m_dLogMinimum))) / useDpi;
 					}
 				}
 				else
@@ -997,8 +996,8 @@ namespace ElvaRo.WPF.Charting.Axes
 					{
 						result[i] = (topY + workingHeight - 1
 							- (float)(
-								((anezd(values[i]) - anexn) * (workingHeight - 1))
-								/ (anexm - anexn))) / useDpi;
+								((anezd(values[i]) - m_dLogMinimum) * (workingHeight - 1))
+								/ (m_dLogMaximum - m_dLogMinimum))) / useDpi;
 					}
 				}
 			}
@@ -1028,7 +1027,7 @@ namespace ElvaRo.WPF.Charting.Axes
 				int segmentCount = m_ownerView.m_axisLayout != null ?
 					m_ownerView.m_axisLayout.m_listYAxisSegments.Count : 0;
 				if (m_ownerView.m_axisLayout != null
-					&& m_ownerView.m_axisLayout.m_YAxesLayout == global::ElvaRo.WPF.Charting.Views.ViewXY.YAxesLayout.Segmented
+					&& m_ownerView.m_axisLayout.m_YAxesLayout == global::ElvaRo.WPF.Charting.YAxesLayout.Segmented
 					&& 0 < segmentCount)
 				{
 					int iSegmentIndex = m_iSegmentIndex;
@@ -1046,11 +1045,11 @@ namespace ElvaRo.WPF.Charting.Axes
 				}
 
 				// if not segmented get segment bounds info from the arrangement
-				global::ElvaRo.WPF.Charting.Views.ViewXY.GraphSegmentInfo info = m_ownerView.analv;
+				global::ElvaRo.WPF.Charting.GraphSegmentInfo info = m_ownerView.analv;
 				if (info == null) { return false; }
 				int index = 0;
 				if (m_ownerView.m_axisLayout != null
-					&& m_ownerView.m_axisLayout.m_YAxesLayout == global::ElvaRo.WPF.Charting.Views.ViewXY.YAxesLayout.Stacked)
+					&& m_ownerView.m_axisLayout.m_YAxesLayout == global::ElvaRo.WPF.Charting.YAxesLayout.Stacked)
 				{
 					// In stacked layout the axis's position in m_listYAxes selects its slice. An
 					// axis not in the list gets -1 and the call fails. Any other layout uses index
@@ -1100,9 +1099,9 @@ namespace ElvaRo.WPF.Charting.Axes
 
 			scaleChanged = false;
 
-			if (global::tasnc.amwhn(amtbt, false))
+			if (global::tasnc.amwhn(m_Chart, false))
 			{
-				amtbt.amwht();
+				m_Chart.amwht();
 			}
 
 			// The fit is bracketed by amwht and amwhu(true) only when amtbt passes the amwhn
@@ -1112,9 +1111,9 @@ namespace ElvaRo.WPF.Charting.Axes
 				out scaleChanged,
 				thorough, ignoreLogZeros, false, 0, 0);
 
-			if (global::tasnc.amwhn(amtbt, false))
+			if (global::tasnc.amwhn(m_Chart, false))
 			{
-				amtbt.amwhu(true);
+				m_Chart.amwhu(true);
 			}
 
 			#endregion
@@ -1143,9 +1142,9 @@ namespace ElvaRo.WPF.Charting.Axes
 
 			scaleChanged = false;
 
-			if (global::tasnc.amwhn(amtbt, false))
+			if (global::tasnc.amwhn(m_Chart, false))
 			{
-				amtbt.amwht();
+				m_Chart.amwht();
 			}
 
 			this.FitInternal(false,
@@ -1153,9 +1152,9 @@ namespace ElvaRo.WPF.Charting.Axes
 				out scaleChanged,
 				thorough, ignoreLogZeros, true, limitMinimum, limitMaximum);
 
-			if (global::tasnc.amwhn(amtbt, false))
+			if (global::tasnc.amwhn(m_Chart, false))
 			{
-				amtbt.amwhu(true);
+				m_Chart.amwhu(true);
 			}
 
 			#endregion
@@ -1183,16 +1182,16 @@ namespace ElvaRo.WPF.Charting.Axes
 
 			// A pixel margin needs the view's geometry, so without amtbt nothing is fitted and
 			// scaleChanged stays false.
-			if (amtbt == null) { return; }
+			if (m_Chart == null) { return; }
 
-			amtbt.amwht();
+			m_Chart.amwht();
 
 			this.FitInternal(true,
 				0, marginPixels,
 				out scaleChanged,
 				thorough, ignoreLogZeros, false, 0, 0);
 
-			amtbt.amwhu(true);
+			m_Chart.amwhu(true);
 
 			#endregion
 		} // Fit
@@ -1220,16 +1219,16 @@ namespace ElvaRo.WPF.Charting.Axes
 
 			scaleChanged = false;
 
-			if (amtbt == null) { return; }
+			if (m_Chart == null) { return; }
 
-			amtbt.amwht();
+			m_Chart.amwht();
 
 			this.FitInternal(true,
 				0, marginPixels,
 				out scaleChanged,
 				thorough, ignoreLogZeros, true, limitMinimum, limitMaximum);
 
-			amtbt.amwhu(true);
+			m_Chart.amwhu(true);
 
 			#endregion
 		} // Fit
@@ -1332,9 +1331,9 @@ namespace ElvaRo.WPF.Charting.Axes
 					// flag is therefore set before checking whether any bar is visible.
 					anyBarSeries = true;
 
-					if (amtbt.m_viewXY.m_listBarSeries != null)
+					if (m_Chart.m_viewXY.m_listBarSeries != null)
 					{
-						global::System.Collections.Generic.IList<global::ElvaRo.WPF.Charting.SeriesXY.BarSeries> tmp26 = amtbt.m_viewXY.m_listBarSeries;
+						global::System.Collections.Generic.IList<global::ElvaRo.WPF.Charting.SeriesXY.BarSeries> tmp26 = m_Chart.m_viewXY.m_listBarSeries;
 						foreach (global::ElvaRo.WPF.Charting.SeriesXY.BarSeries barSeries in tmp26 ?? global::tasph<global::ElvaRo.WPF.Charting.SeriesXY.BarSeries>.amsyy)
 						{
 							if (barSeries.m_bVisible)
@@ -1357,16 +1356,16 @@ namespace ElvaRo.WPF.Charting.Axes
 					int totalMinMargin = 0;
 					int totalMaxMargin = 0;
 
-					if (amtbt.m_viewXY.m_listXAxes != null)
+					if (m_Chart.m_viewXY.m_listXAxes != null)
 					{
 						// iterate through x-axes and calculate total margin
 
 						global::ElvaRo.WPF.Charting.Views.ViewXY.BarViewOptions bvo =
-							amtbt.m_viewXY.m_barViewOptions;
+							m_Chart.m_viewXY.m_barViewOptions;
 
 						using (global::System.Collections.Generic.IEnumerator<
 							global::ElvaRo.WPF.Charting.Axes.AxisX> enumerator
-							= amtbt.m_viewXY.m_listXAxes.GetEnumerator())
+							= m_Chart.m_viewXY.m_listXAxes.GetEnumerator())
 						{
 							while ((enumerator.MoveNext() == true))
 							{
@@ -1376,7 +1375,7 @@ namespace ElvaRo.WPF.Charting.Axes
 								// skip x-axes not having attached bar series.
 								bool found = false;
 								foreach (global::ElvaRo.WPF.Charting.SeriesXY.SeriesBaseXY sb in
-									amtbt.m_viewXY.GetSeriesOfAxisX(axisX))
+									m_Chart.m_viewXY.GetSeriesOfAxisX(axisX))
 								{
 									if (sb is global::ElvaRo.WPF.Charting.SeriesXY.BarSeries
 										&& sb.m_bVisible)
@@ -1437,9 +1436,9 @@ namespace ElvaRo.WPF.Charting.Axes
 								axisY.m_dMinimum = dMin;
 								axisY.m_dMaximum = dMax;
 
-								dMin -= amtbt.m_viewXY.anapi(axisY,
+								dMin -= m_Chart.m_viewXY.anapi(axisY,
 									0, totalMinMargin, -1, -1);
-								dMax += amtbt.m_viewXY.anapi(axisY,
+								dMax += m_Chart.m_viewXY.anapi(axisY,
 									0, totalMaxMargin, -1, -1);
 
 								axisY.Dispose();
@@ -1900,7 +1899,7 @@ namespace ElvaRo.WPF.Charting.Axes
 			// next layout remeasures.
 			ClearTickFormatCache();
 			m_bSegmentCacheValid = false;
-			anexy = -1;
+			m_fValueLabelMaxSize = -1;
 
 			base.FreeDrawData();
 
@@ -1983,7 +1982,7 @@ namespace ElvaRo.WPF.Charting.Axes
 		/// <returns>Y-coordinate values.</returns>
 		public float[] ValuesToCoords(double[] values, bool useDIP = true)
 		{
-			if (m_ownerView == null || amtbt == null)
+			if (m_ownerView == null || m_Chart == null)
 			{
 				return null;
 			}
@@ -2029,8 +2028,8 @@ namespace ElvaRo.WPF.Charting.Axes
 			}
 			else
 			{
-				double dCNUO = anexn;
-				double dCNUP = anexm;
+				double dCNUO = m_dLogMinimum;
+				double dCNUP = m_dLogMaximum;
 				double exponent = 1;
 				if (!m_bReversed)
 				{
@@ -2068,7 +2067,7 @@ namespace ElvaRo.WPF.Charting.Axes
 			double[] result = new double[size];
 			// amtbt is dereferenced only when useDIP is set. Coordinates are scaled into pixels
 			// before the mapping.
-			float pixelRate = useDIP ? amtbt.amxbv : 1;
+			float pixelRate = useDIP ? m_Chart.amxbv : 1;
 
 			if (m_scaleType == global::ElvaRo.WPF.Charting.ScaleType.Linear)
 			{
@@ -2098,8 +2097,8 @@ namespace ElvaRo.WPF.Charting.Axes
 			}
 			else
 			{
-				double dCNUO = anexn;
-				double dCNUP = anexm;
+				double dCNUO = m_dLogMinimum;
+				double dCNUP = m_dLogMaximum;
 				double exponent = 1;
 				if (!m_bReversed)
 				{
@@ -2182,12 +2181,12 @@ namespace ElvaRo.WPF.Charting.Axes
 			{
 				// anexy at 0 or below means the label width has not been measured since the last
 				// FreeDrawData.
-				if (anexy <= 0)
+				if (m_fValueLabelMaxSize <= 0)
 				{
 					// Calculate max label width for currently used format
-					CalculateTickLabelsWidth(ref anexy, segmentHeight, measureTextRect);
+					CalculateTickLabelsWidth(ref m_fValueLabelMaxSize, segmentHeight, measureTextRect);
 				}
-				maxLabelsWidth = anexy;
+				maxLabelsWidth = m_fValueLabelMaxSize;
 			}
 
 			#endregion
@@ -2444,7 +2443,7 @@ namespace ElvaRo.WPF.Charting.Axes
 					double tick = ticks[i];
 					// A custom label text from anezn takes precedence. Formatting is used only
 					// when it is empty.
-					string str = anezn(tick);
+					string str = DoFormatLabelValue(tick);
 
 					#endregion
 
@@ -2495,10 +2494,10 @@ namespace ElvaRo.WPF.Charting.Axes
 						&& !m_bPreferEndPointLabelsOverNearbyMajorTick)
 					{
 						// Find label for custom tick
-						strTmp = anezn(m_dMinimum);
+						strTmp = DoFormatLabelValue(m_dMinimum);
 						if (string.IsNullOrEmpty(strTmp))
 						{
-							string strFormatTmp = anezo(m_dMinimum);
+							string strFormatTmp = GetAxisEndPointLabelFormat(m_dMinimum);
 							strTmp = FormatAxisValue(m_dMinimum, strTimeFormat, strFormatTmp, true);
 						}
 
@@ -2525,10 +2524,10 @@ namespace ElvaRo.WPF.Charting.Axes
 						&& !m_bPreferEndPointLabelsOverNearbyMajorTick)
 					{
 						// Find label for custom tick
-						strTmp = anezn(m_dMaximum);
+						strTmp = DoFormatLabelValue(m_dMaximum);
 						if (string.IsNullOrEmpty(strTmp))
 						{
-							string strFormatTmp = anezo(m_dMaximum);
+							string strFormatTmp = GetAxisEndPointLabelFormat(m_dMaximum);
 							strTmp = FormatAxisValue(m_dMaximum, strTimeFormat, strFormatTmp, true);
 						}
 
@@ -2591,8 +2590,8 @@ namespace ElvaRo.WPF.Charting.Axes
 				result = GetAutoDivisionValues(labelsBreadth, out strCSharpFormat, measureTextRect);
 				if (m_bAutoFormatLabels)
 				{
-					if (m_valueType == global::ElvaRo.WPF.Charting.AxisValueType.Time
-						|| m_valueType == global::ElvaRo.WPF.Charting.AxisValueType.DateTime)
+					if (m_valueType == global::ElvaRo.WPF.Charting.Axes.AxisValueType.Time
+						|| m_valueType == global::ElvaRo.WPF.Charting.Axes.AxisValueType.DateTime)
 					{
 						strTimeFormat = strCSharpFormat;
 					}
@@ -2608,7 +2607,7 @@ namespace ElvaRo.WPF.Charting.Axes
 			{
 				#region Custom ticks or custom tick styles
 
-				global::ElvaRo.WPF.Charting.CustomAxisTickCollection customTicks =
+				global::ElvaRo.WPF.Charting.Axes.CustomAxisTickCollection customTicks =
 					this.m_listSortedCustomTicks;
 				int max = customTicks.Count;
 				double[] values = new double[max];
@@ -2638,12 +2637,12 @@ namespace ElvaRo.WPF.Charting.Axes
 
 				if (autoFormatLogIssue)
 				{
-					result = anezb();
+					result = CalculateMajorTicksLog();
 					if (m_bAutoFormatLabels)
 					{
-						strCSharpFormat = anezh();
-						if (m_valueType == global::ElvaRo.WPF.Charting.AxisValueType.Time
-							|| m_valueType == global::ElvaRo.WPF.Charting.AxisValueType.DateTime)
+						strCSharpFormat = CalculateAutolabelsFormatForLogAxis();
+						if (m_valueType == global::ElvaRo.WPF.Charting.Axes.AxisValueType.Time
+							|| m_valueType == global::ElvaRo.WPF.Charting.Axes.AxisValueType.DateTime)
 						{
 							strTimeFormat = strCSharpFormat;
 						}
@@ -2673,8 +2672,8 @@ namespace ElvaRo.WPF.Charting.Axes
 						CalculateAutolabelsFormat(
 							(m_dMaximum - m_dMinimum) / (divCount - 1),
 										 ref strCSharpFormat, ref valueLabelsNumber, double.NaN);
-						if (m_valueType == global::ElvaRo.WPF.Charting.AxisValueType.Time
-							|| m_valueType == global::ElvaRo.WPF.Charting.AxisValueType.DateTime)
+						if (m_valueType == global::ElvaRo.WPF.Charting.Axes.AxisValueType.Time
+							|| m_valueType == global::ElvaRo.WPF.Charting.Axes.AxisValueType.DateTime)
 						{
 							strTimeFormat = strCSharpFormat;
 						}
@@ -2867,7 +2866,7 @@ namespace ElvaRo.WPF.Charting.Axes
 					}
 
 					anexz = System.Math.Pow(m_dLogBase, dynamicVisualTicks);
-					aneya = System.Math.Pow(m_dLogBase, anexn + dValueMultiply);
+					aneya = System.Math.Pow(m_dLogBase, m_dLogMinimum + dValueMultiply);
 				}
 
 				// The new maximum must exceed the new minimum. If adding cdMinRange is lost to
@@ -2919,7 +2918,7 @@ namespace ElvaRo.WPF.Charting.Axes
 				{
 					#region CASE ticks
 
-					System.Collections.Generic.IList<global::ElvaRo.WPF.Charting.CustomAxisTick> customTicks = this.anexs;
+					System.Collections.Generic.IList<global::ElvaRo.WPF.Charting.Axes.CustomAxisTick> customTicks = this.anexs;
 					int max = customTicks.Count;
 					double[] values = new double[max];
 					lengths = new double[max];
@@ -2973,7 +2972,7 @@ namespace ElvaRo.WPF.Charting.Axes
 				{
 					#region CASE gridlines
 
-					global::ElvaRo.WPF.Charting.CustomAxisTickCollection customTicks =
+					global::ElvaRo.WPF.Charting.Axes.CustomAxisTickCollection customTicks =
 						this.m_listSortedCustomGrids;
 					int max = customTicks.Count;
 					double[] values = new double[max];
@@ -3213,11 +3212,11 @@ namespace ElvaRo.WPF.Charting.Axes
 
 		private void InitializeDefaults()
 		{
-			ChartTools.amypp(ref m_axisColorUI, DefaultColors.amyso, ref anexv);
+			ChartTools.amypp(ref m_axisColorUI, DefaultColors.amyso, ref m_axisColor);
 
 			// The value type becomes Number although the label cache starts at DateTime, so the
 			// first width query is always measured.
-			m_valueType = global::ElvaRo.WPF.Charting.AxisValueType.Number;
+			m_valueType = global::ElvaRo.WPF.Charting.Axes.AxisValueType.Number;
 
 			CreateMiniScale();
 
@@ -3400,8 +3399,8 @@ namespace ElvaRo.WPF.Charting.Axes
 		{
 			global::ElvaRo.WPF.Charting.Axes.AxisY axis =
 				(global::ElvaRo.WPF.Charting.Axes.AxisY)d;
-			global::ElvaRo.WPF.Charting.Axes.YAxisExplicitAutoPlacementSide eExplicitAutoPlacementSide =
-				(global::ElvaRo.WPF.Charting.Axes.YAxisExplicitAutoPlacementSide)e.NewValue;
+			global::ElvaRo.WPF.Charting.YAxisExplicitAutoPlacementSide eExplicitAutoPlacementSide =
+				(global::ElvaRo.WPF.Charting.YAxisExplicitAutoPlacementSide)e.NewValue;
 			if (axis.m_eExplicitAutoPlacementSide == eExplicitAutoPlacementSide)
 			{
 				return;
@@ -3609,14 +3608,14 @@ namespace ElvaRo.WPF.Charting.Axes
 		/// <summary>
 		/// Axis automatic location, when YAxisAutoPlacement is Explicit. This is a dependency property.
 		/// </summary>
-		[global::System.ComponentModel.DefaultValue(global::ElvaRo.WPF.Charting.Axes.YAxisExplicitAutoPlacementSide.Left)]
+		[global::System.ComponentModel.DefaultValue(global::ElvaRo.WPF.Charting.YAxisExplicitAutoPlacementSide.Left)]
 		[global::System.ComponentModel.Description(
 			"Axis automatic location, when YAxisAutoPlacement is Explicit. This is a dependency property.")]
-		public global::ElvaRo.WPF.Charting.Axes.YAxisExplicitAutoPlacementSide ExplicitAutoPlacementSide
+		public global::ElvaRo.WPF.Charting.YAxisExplicitAutoPlacementSide ExplicitAutoPlacementSide
 		{
 			get
 			{
-				return (global::ElvaRo.WPF.Charting.Axes.YAxisExplicitAutoPlacementSide)GetValue(YAxisExplicitAutoPlacementSideProperty);
+				return (global::ElvaRo.WPF.Charting.YAxisExplicitAutoPlacementSide)GetValue(YAxisExplicitAutoPlacementSideProperty);
 			}
 			set
 			{

@@ -638,7 +638,7 @@ namespace ElvaRo.WPF.Charting.ChartManager
         internal void OnSeriesDrop(LightningChart _chart, ElvaRo.WPF.Charting.Views.ViewBase _view, ElvaRo.WPF.Charting.SeriesXY.SeriesBaseXY _seriesUnderMouse)
         {
             if (m_seriesDragFinished != null)
-                m_seriesDragFinished(_seriesUnderMouse, _chart, _seriesUnderMouse.m_Chart, _seriesUnderMouse.rbkqf);
+                m_seriesDragFinished(_seriesUnderMouse, _chart, _seriesUnderMouse.m_Chart, _seriesUnderMouse.m_axisY);
         }
         #endregion
 

@@ -60,7 +60,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
 			m_labelBorderStyle.m_color1 = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(m_labelBorderStyle.m_color1UI);
 			m_labelBorderStyle.m_dWidth = 2;
 			m_labelFontRD = tawcn.rbibu(tawcm.rbiuj);
-			m_labelFont = tawak.rbfbc(m_labelFontRD, this);
+			m_labelFont = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatFont(m_labelFontRD, this);
 			m_labelFill = new Fill(this);
             m_labelFill.m_colorUI = DefaultColors.rbipm;
 			m_labelFill.m_color = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(m_labelFill.m_colorUI);
@@ -169,7 +169,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
 				m_labelFont.Dispose();
 			m_labelFont = font;
 			if (null != m_labelFont)
-				m_labelFontRD = tawak.rbhuz(m_labelFont);
+				m_labelFontRD = ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(m_labelFont);
 			else
 				m_labelFontRD = null;
 		}
@@ -225,7 +225,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
 			}
 			if (Shape.Bitmap == m_trackingPointStyle.m_enumShape)
 			{
-				if (m_trackingPointStyle.rbfbk < 0 || engine.rbfzx(m_trackingPointStyle.rbfbk))
+				if (m_trackingPointStyle.rbfbk < 0 || engine.IsTextureDisposed(m_trackingPointStyle.rbfbk))
 				{
 					tawak.rbhtc(m_trackingPointDrawData);
 					m_trackingPointDrawData = null;
@@ -242,8 +242,8 @@ namespace ElvaRo.WPF.Charting.DataCursor
 				}
 			}
 
-			var pointStyle = tawak.rbhub(m_trackingPointStyle);
-			engine.rbhmy(ref m_trackingPointDrawData, new PointFloat[] { point.ToChartType() }, pointStyle, false, false, null, PointColoringTarget.Off);
+			var pointStyle = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(m_trackingPointStyle);
+			engine.MakeShapeListDrawData(ref m_trackingPointDrawData, new PointFloat[] { point.ToChartType() }, pointStyle, false, false, null, PointColoringTarget.Off);
 		}
 
 
@@ -278,14 +278,14 @@ namespace ElvaRo.WPF.Charting.DataCursor
 				return;
 			ElvaRo.RenderingDefinitions.RectangleRD ChartRect = new ElvaRo.RenderingDefinitions.RectangleRD((float)m_Chart.rbjex, (float)m_Chart.rbjey, m_Chart.rbkeb, m_Chart.rbkec);
 			m_results.rbfkr();
-			if (!ChartRect.rbgwp(point))
+			if (!ChartRect.Contains(point))
 			{
 				m_bHasTrackedPoint = false;
 				return;
 			}
 			ElvaRo.RenderingDefinitions.PointFloat trackedPoint = FindTrackedPoint(engine, point, m_bSnapToNearestDataPoint);
 			m_bHasTrackedPoint = !float.IsNaN(trackedPoint.X);
-			if (m_bHasTrackedPoint && !ChartRect.rbgwp(trackedPoint))
+			if (m_bHasTrackedPoint && !ChartRect.Contains(trackedPoint))
 			{
 				m_bHasTrackedPoint = false;
                 return;
@@ -460,7 +460,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
 		internal virtual void DrawHaircross(ElvaRo.RenderingEngine.IRenderingEngine engine) { }
 		internal virtual void DrawTrackingPoint(ElvaRo.RenderingEngine.IRenderingEngine engine)
 		{
-			engine.rbhme(m_trackingPointDrawData);
+			engine.DrawWithDrawData(m_trackingPointDrawData);
 		}
 		/// <summary>
 		/// Draws only when the last UpdateTracking found a point inside the chart area. The result
@@ -522,7 +522,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
                 var origin = new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f);
 				// Line height comes from measuring a fixed sample string, so each text line
 				// advances by the same step whatever the text is.
-				var buf = engine.rbhne(tawgm.rbqwg(55958), m_results.rbpmt);
+				var buf = engine.MeasureString(tawgm.rbqwg(55958), m_results.rbpmt);
 				var singleHeight = buf.Height;
 
 				// Custom rows, when present, replace the column table entirely. Rendering returns
@@ -551,7 +551,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
 								Axes.AxisRoundBase.rbqfm(offset, ref colPos, combinedAngleRad);
 								colPos += resultPos;
                                 ElvaRo.RenderingDefinitions.ColorRD colorIndicatorColor = GetColorIndicatorColor(clickedNode);
-								engine.rbrbd(origin, colPos, csSize, colorIndicatorColor, colorIndicatorColor, tavvs.rbfla, combinedAngle, tavwe.rbfla, 0, colorIndicatorColor, colorIndicatorColor);
+								engine.DrawRotatedRectBordered(origin, colPos, csSize, colorIndicatorColor, colorIndicatorColor, ElvaRo.RenderingDefinitions.Direction.None, combinedAngle, ElvaRo.RenderingDefinitions.BorderType.None, 0, colorIndicatorColor, colorIndicatorColor);
 								start.Y += csSize.Height;
 							}
 							if (m_results.m_bUseSeriesTitleColor)
@@ -564,7 +564,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
 							{
 								if (!string.IsNullOrEmpty(rb))
 								{
-									var size = engine.rbhne(rb, m_results.rbpmt);
+									var size = engine.MeasureString(rb, m_results.rbpmt);
 									pos = start + new ElvaRo.RenderingDefinitions.PointFloat(size.Width / 2, singleHeight / 2);
 									Axes.AxisRoundBase.rbqfm(offset, ref pos, combinedAngleRad);
 									pos += resultPos;
@@ -611,7 +611,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
 						Axes.AxisRoundBase.rbqfm(offset, ref colPos, combinedAngleRad);
 						colPos += resultPos;
 						ElvaRo.RenderingDefinitions.ColorRD colorIndicatorColor = GetColorIndicatorColor(column.rbhwi);
-						engine.rbrbd(origin, colPos, indicatorSize, colorIndicatorColor, colorIndicatorColor, tavvs.rbfla, combinedAngle, tavwe.rbfla, 0, colorIndicatorColor, colorIndicatorColor);
+						engine.DrawRotatedRectBordered(origin, colPos, indicatorSize, colorIndicatorColor, colorIndicatorColor, ElvaRo.RenderingDefinitions.Direction.None, combinedAngle, ElvaRo.RenderingDefinitions.BorderType.None, 0, colorIndicatorColor, colorIndicatorColor);
 						start.Y += 2;
 					}
 					start.X = columnX;
@@ -622,7 +622,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
 					// The title bounding box is cleared after creation. The height is restored
 					// afterwards so the next row starts below the title's measured height.
 					var textData = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(this, null, column.rbhgm, pos, m_results.rbpms, columnFontColor, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, combinedAngle, ref colLoc);
-					textData.rbgxg = ElvaRo.RenderingDefinitions.RectangleRD.Empty;
+					textData.m_rectFTextMeasured = ElvaRo.RenderingDefinitions.RectangleRD.Empty;
 					engine.DrawRotatedString(textData);
 					colLoc.Height = titleHeight;
 					float titleBottom = colLoc.Bottom;
@@ -639,7 +639,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
 							start.Y += 2;
 							localOffset = start.X;
 							start.X = localOffset + 4;
-							var size = engine.rbhne(record.rbope, m_results.rbpmt);
+							var size = engine.MeasureString(record.rbope, m_results.rbpmt);
 							pos = start + new ElvaRo.RenderingDefinitions.PointFloat(size.Width / 2, size.Height / 2);
 							Axes.AxisRoundBase.rbqfm(offset, ref pos, combinedAngleRad);
 							pos += resultPos;
@@ -650,7 +650,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
 							start.X += maxVal;
 							for (int valueIndex = 0; valueIndex < record.Values.Count; valueIndex++)
 							{
-								size = engine.rbhne(record.Values[valueIndex], m_results.rbpmt);
+								size = engine.MeasureString(record.Values[valueIndex], m_results.rbpmt);
 								start.X += ResultTable.ValueOffset + 4;
 								pos = start + new ElvaRo.RenderingDefinitions.PointFloat(size.Width / 2, size.Height / 2);
 								Axes.AxisRoundBase.rbqfm(offset, ref pos, combinedAngleRad);
@@ -669,7 +669,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
 						Axes.AxisRoundBase.rbqfm(offset, ref lineEnd, combinedAngleRad);
 						lineStart += resultPos;
 						lineEnd += resultPos;
-						engine.rbrbe(new ElvaRo.RenderingDefinitions.PointFloat[] { lineStart, lineEnd }, (float)(brdThick / 2d), tavvz.rbgsl, 1, tavwa.rbfla, m_results.m_border.m_color1.Color, tavwd.rbgtu);
+						engine.DrawPolyLine(new ElvaRo.RenderingDefinitions.PointFloat[] { lineStart, lineEnd }, (float)(brdThick / 2d), ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, ElvaRo.RenderingDefinitions.LineAntialias.None, m_results.m_border.m_color1.Color, ElvaRo.RenderingDefinitions.LineJointMitering.Mitered);
 						// A horizontal separator goes under every column except the last.
 						if (1 < m_results.rbpmv.Count && columnIndex < m_results.rbpmv.Count - 1)
 						{
@@ -679,7 +679,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
 							Axes.AxisRoundBase.rbqfm(offset, ref lineEnd, combinedAngleRad);
 							lineStart += resultPos;
 							lineEnd += resultPos;
-							engine.rbrbe(new ElvaRo.RenderingDefinitions.PointFloat[] { lineStart, lineEnd }, (float)(brdThick / 2d), tavvz.rbgsl, 1, tavwa.rbfla, m_results.m_border.m_color1.Color, tavwd.rbgtu);
+							engine.DrawPolyLine(new ElvaRo.RenderingDefinitions.PointFloat[] { lineStart, lineEnd }, (float)(brdThick / 2d), ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, ElvaRo.RenderingDefinitions.LineAntialias.None, m_results.m_border.m_color1.Color, ElvaRo.RenderingDefinitions.LineJointMitering.Mitered);
 						}
 					}
 					else if (m_bShowColorIndicator)
@@ -744,7 +744,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
 		[OnDeserialized()]
 		private void OnDeserialized(StreamingContext context)
 		{
-			m_labelFontRD = tawak.rbhuz(m_labelFont);
+			m_labelFontRD = ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(m_labelFont);
 			m_bHasTrackedPoint = false;
 		}
 		#endregion

@@ -365,7 +365,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
 
 			SharpDX.Vector3 position = this.m_view.rbmtz(axisX, axisY, axisZ, this.rbpjl.rblcz);
 
-			tavxn rendParams = tawak.rbhub(this.m_trackingPointStyle);
+			tavxn rendParams = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(this.m_trackingPointStyle);
 			rendParams.color1 = ExtensionsClass.rbhbh(this.m_trackingPointStyle.m_material.m_diffuseColorUI);
 			engine.rbqzb(
 			  ref this.rbpiz,
@@ -386,8 +386,8 @@ namespace ElvaRo.WPF.Charting.DataCursor
 			// Set margins.
 			engine.SetMargins(this.m_view.m_iMarginLeft, this.m_view.m_iMarginTop, this.m_view.m_iMarginRight, this.m_view.m_iMarginBottom);
 
-			engine.rbhnr(tavuz.rbglh, tavvj.rbgqx);
-			engine.rbhnr(tavuz.rbglk, true);
+			engine.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.ZEnable, ElvaRo.RenderingDefinitions.ZBufferType.UseZBuffer);
+			engine.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.ZWriteEnable, true);
 
 			// Set viewport - default to window's client area basically.
 			RectangleRD viewport = this.m_view.rblof;
@@ -403,18 +403,18 @@ namespace ElvaRo.WPF.Charting.DataCursor
 			engine.EnableAntiAlias(true);
 
 			// Set normals mode to default state.
-			engine.rbhnr(tavuz.rbglp, Cull.None);
+			engine.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.CullMode, Cull.None);
 
 			if (useObjectsColor)
 			{
 				RDLight3DList lights = LightningChart.rbjqd(this.m_view);
-				engine.rbrbr(lights, this.m_view.m_camera.rbmlk);
+				engine.SetLighting(lights, this.m_view.m_camera.rbmlk);
 			}
 			this.m_Chart.rbjqi(!useObjectsColor);
 
-			engine.rbhnr(tavuz.rbglw, useObjectsColor);
-			engine.rbhnr(tavuz.rbehs, ColorRD.Black.Color);
-			engine.rbhnr(tavuz.rbgmu, useObjectsColor);
+			engine.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.SpecularEnable, useObjectsColor);
+			engine.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.rbehs, ColorRD.Black.Color);
+			engine.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.Lighting, useObjectsColor);
 		}
 
 		internal void rbpjv(IRenderingEngine engine)
@@ -499,12 +499,12 @@ namespace ElvaRo.WPF.Charting.DataCursor
 		/// </summary>
 		private void SetEffectParameters(IRenderingEngine engine, ColorRD color)
 		{
-			if (!engine.rbrdr())
+			if (!engine.CurrentEffectLoaded())
 			{
 				engine.CurrentEffectSet(engine.LoadEffect(EffectFlags.BasicEffect, new int[] { this.m_effectParameter1, this.m_effectParameter2, this.m_effectParameter3, 0 }));
 			}
 
-			if (engine.rbrdr())
+			if (engine.CurrentEffectLoaded())
 			{
 				engine.CurrentEffectSetTechnique("ObjectColor");
 				engine.CurrentEffectSetValue("View", this.m_view.m_camera.rbmls);
@@ -544,8 +544,8 @@ namespace ElvaRo.WPF.Charting.DataCursor
 				engine.CurrentEffectBeginPass(0);
 			}
 
-			engine.rbmko(material);
-			engine.rbhme(this.rbpiz);
+			engine.SetMaterial(material);
+			engine.DrawWithDrawData(this.rbpiz);
 
 			if (isShader)
 			{
@@ -854,7 +854,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
 
 				// The points go in pairs of line endpoints, so the list length is always a
 				// multiple of 4.
-				engine.rbqyy(ref this.rbpiy, points, true, (float)m_lineStyle.m_dWidth, tavwb.rbfjx, (tavvz)m_lineStyle.m_enumPattern, m_lineStyle.m_iPatternScale, (tavwa)m_lineStyle.m_enumAntiAliasing, (ColorRD)m_lineStyle.rbkpf, tavwd.rbgtu);
+				engine.rbqyy(ref this.rbpiy, points, true, (float)m_lineStyle.m_dWidth, ElvaRo.RenderingDefinitions.LineOptimization.rbfjx, (ElvaRo.RenderingDefinitions.LinePattern)m_lineStyle.m_enumPattern, m_lineStyle.m_iPatternScale, (ElvaRo.RenderingDefinitions.LineAntialias)m_lineStyle.m_enumAntiAliasing, (ColorRD)m_lineStyle.rbkpf, ElvaRo.RenderingDefinitions.LineJointMitering.Mitered);
 			}
 	}
 
@@ -887,58 +887,58 @@ namespace ElvaRo.WPF.Charting.DataCursor
 				case AxisXLocation3D.BottomFront:
 					{
 						SharpDX.Vector3 position = this.m_view.Point3DToCoordW(axisX, axisY, axisZ, cursorValue.X, min, min2);
-						this.rbpjl.rblcv[0] = tawak.rbhtv(this.m_view.MoveTowardsCamera(position, this.m_projectionDepth));
+						this.rbpjl.rblcv[0] = ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDPointFloat3D(this.m_view.MoveTowardsCamera(position, this.m_projectionDepth));
 
 						float indicatorMovement = (float)(m_bLabelIndicatorInside ? m_dAxisIndicatorLength : -m_dAxisIndicatorLength);
 						position.X += (float)(m_dAxisIndicatorWidth / 2.0);
 						position.Z += indicatorMovement;
-						this.rbpjl.rblcv[1] = tawak.rbhtv(this.m_view.MoveTowardsCamera(position, this.m_projectionDepth));
+						this.rbpjl.rblcv[1] = ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDPointFloat3D(this.m_view.MoveTowardsCamera(position, this.m_projectionDepth));
 						position.X -= (float)m_dAxisIndicatorWidth;
-						this.rbpjl.rblcv[2] = tawak.rbhtv(this.m_view.MoveTowardsCamera(position, this.m_projectionDepth));
+						this.rbpjl.rblcv[2] = ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDPointFloat3D(this.m_view.MoveTowardsCamera(position, this.m_projectionDepth));
 					}
 					break;
 				case AxisXLocation3D.TopFront:
 					{
 						SharpDX.Vector3 position = this.m_view.Point3DToCoordW(axisX, axisY, axisZ, cursorValue.X, max, min2);
-						this.rbpjl.rblcv[0] = tawak.rbhtv(this.m_view.MoveTowardsCamera(position, this.m_projectionDepth));
+						this.rbpjl.rblcv[0] = ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDPointFloat3D(this.m_view.MoveTowardsCamera(position, this.m_projectionDepth));
 
 						float indicatorMovement = (float)(m_bLabelIndicatorInside ? m_dAxisIndicatorLength : -m_dAxisIndicatorLength);
 						position.X += (float)(m_dAxisIndicatorWidth / 2.0);
 						position.Z += indicatorMovement;
-						this.rbpjl.rblcv[1] = tawak.rbhtv(this.m_view.MoveTowardsCamera(position, this.m_projectionDepth));
+						this.rbpjl.rblcv[1] = ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDPointFloat3D(this.m_view.MoveTowardsCamera(position, this.m_projectionDepth));
 						position.X -= (float)m_dAxisIndicatorWidth;
-						this.rbpjl.rblcv[2] = tawak.rbhtv(this.m_view.MoveTowardsCamera(position, this.m_projectionDepth));
+						this.rbpjl.rblcv[2] = ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDPointFloat3D(this.m_view.MoveTowardsCamera(position, this.m_projectionDepth));
 					}
 					break;
 				case AxisXLocation3D.BottomBack:
 					{
 						SharpDX.Vector3 position = this.m_view.Point3DToCoordW(axisX, axisY, axisZ, cursorValue.X, min, max2);
-						this.rbpjl.rblcv[0] = tawak.rbhtv(this.m_view.MoveTowardsCamera(position, this.m_projectionDepth));
+						this.rbpjl.rblcv[0] = ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDPointFloat3D(this.m_view.MoveTowardsCamera(position, this.m_projectionDepth));
 
 						float indicatorMovement = (float)(m_bLabelIndicatorInside ? -m_dAxisIndicatorLength : m_dAxisIndicatorLength);
 						position.X += (float)(m_dAxisIndicatorWidth / 2.0);
 						position.Z += indicatorMovement;
-						this.rbpjl.rblcv[1] = tawak.rbhtv(this.m_view.MoveTowardsCamera(position, this.m_projectionDepth));
+						this.rbpjl.rblcv[1] = ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDPointFloat3D(this.m_view.MoveTowardsCamera(position, this.m_projectionDepth));
 						position.X -= (float)m_dAxisIndicatorWidth;
-						this.rbpjl.rblcv[2] = tawak.rbhtv(this.m_view.MoveTowardsCamera(position, this.m_projectionDepth));
+						this.rbpjl.rblcv[2] = ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDPointFloat3D(this.m_view.MoveTowardsCamera(position, this.m_projectionDepth));
 					}
 					break;
 				case AxisXLocation3D.TopBack:
 					{
 						SharpDX.Vector3 position = this.m_view.Point3DToCoordW(axisX, axisY, axisZ, cursorValue.X, max, max2);
-						this.rbpjl.rblcv[0] = tawak.rbhtv(this.m_view.MoveTowardsCamera(position, this.m_projectionDepth));
+						this.rbpjl.rblcv[0] = ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDPointFloat3D(this.m_view.MoveTowardsCamera(position, this.m_projectionDepth));
 
 						float indicatorMovement = (float)(m_bLabelIndicatorInside ? -m_dAxisIndicatorLength : m_dAxisIndicatorLength);
 						position.X += (float)(m_dAxisIndicatorWidth / 2.0);
 						position.Z += indicatorMovement;
-						this.rbpjl.rblcv[1] = tawak.rbhtv(this.m_view.MoveTowardsCamera(position, this.m_projectionDepth));
+						this.rbpjl.rblcv[1] = ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDPointFloat3D(this.m_view.MoveTowardsCamera(position, this.m_projectionDepth));
 						position.X -= (float)m_dAxisIndicatorWidth;
-						this.rbpjl.rblcv[2] = tawak.rbhtv(this.m_view.MoveTowardsCamera(position, this.m_projectionDepth));
+						this.rbpjl.rblcv[2] = ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDPointFloat3D(this.m_view.MoveTowardsCamera(position, this.m_projectionDepth));
 					}
 					break;
 			}
 
-			engine.rbrag(ref this.rbpjl.rblco, this.rbpjl.rblcv, color.Color);
+			engine.MakeTriangleStripDrawData(ref this.rbpjl.rblco, this.rbpjl.rblcv, color.Color);
 		}
 		/// <summary>
 		/// This builds the same triangle for the Y axis, but the base spreads along Y. Vertex 2 is
@@ -967,12 +967,12 @@ namespace ElvaRo.WPF.Charting.DataCursor
 				case AxisYLocation3D.FrontLeft:
 					{
 						SharpDX.Vector3 position = this.m_view.Point3DToCoordW(axisX, axisY, axisZ, min, cursorValue.Y, min2);
-						this.rbpjl.rblcw[0] = tawak.rbhtv(this.m_view.MoveTowardsCamera(position, this.m_projectionDepth));
+						this.rbpjl.rblcw[0] = ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDPointFloat3D(this.m_view.MoveTowardsCamera(position, this.m_projectionDepth));
 
 						float indicatorMovement = (float)(m_bLabelIndicatorInside ? m_dAxisIndicatorLength : -m_dAxisIndicatorLength);
 						position.Y += (float)(m_dAxisIndicatorWidth / 2.0);
 						position.Z += indicatorMovement;
-						this.rbpjl.rblcw[1] = tawak.rbhtv(this.m_view.MoveTowardsCamera(position, this.m_projectionDepth));
+						this.rbpjl.rblcw[1] = ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDPointFloat3D(this.m_view.MoveTowardsCamera(position, this.m_projectionDepth));
 						this.rbpjl.rblcw[2].X = this.rbpjl.rblcw[0].X;
 						this.rbpjl.rblcw[2].Y = this.rbpjl.rblcw[0].Y - (float)(m_dAxisIndicatorWidth / 2.0);
 						this.rbpjl.rblcw[2].Z = this.rbpjl.rblcw[1].Z;
@@ -981,12 +981,12 @@ namespace ElvaRo.WPF.Charting.DataCursor
 				case AxisYLocation3D.FrontRight:
 					{
 						SharpDX.Vector3 position = this.m_view.Point3DToCoordW(axisX, axisY, axisZ, max, cursorValue.Y, min2);
-						this.rbpjl.rblcw[0] = tawak.rbhtv(this.m_view.MoveTowardsCamera(position, this.m_projectionDepth));
+						this.rbpjl.rblcw[0] = ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDPointFloat3D(this.m_view.MoveTowardsCamera(position, this.m_projectionDepth));
 
 						float indicatorMovement = (float)(m_bLabelIndicatorInside ? m_dAxisIndicatorLength : -m_dAxisIndicatorLength);
 						position.Y += (float)(m_dAxisIndicatorWidth / 2.0);
 						position.Z += indicatorMovement;
-						this.rbpjl.rblcw[1] = tawak.rbhtv(this.m_view.MoveTowardsCamera(position, this.m_projectionDepth));
+						this.rbpjl.rblcw[1] = ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDPointFloat3D(this.m_view.MoveTowardsCamera(position, this.m_projectionDepth));
 						this.rbpjl.rblcw[2].X = this.rbpjl.rblcw[0].X;
 						this.rbpjl.rblcw[2].Y = this.rbpjl.rblcw[0].Y - (float)(m_dAxisIndicatorWidth / 2.0);
 						this.rbpjl.rblcw[2].Z = this.rbpjl.rblcw[1].Z;
@@ -995,12 +995,12 @@ namespace ElvaRo.WPF.Charting.DataCursor
 				case AxisYLocation3D.BackLeft:
 					{
 						SharpDX.Vector3 position = this.m_view.Point3DToCoordW(axisX, axisY, axisZ, min, cursorValue.Y, max2);
-						this.rbpjl.rblcw[0] = tawak.rbhtv(this.m_view.MoveTowardsCamera(position, this.m_projectionDepth));
+						this.rbpjl.rblcw[0] = ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDPointFloat3D(this.m_view.MoveTowardsCamera(position, this.m_projectionDepth));
 
 						float indicatorMovement = (float)(m_bLabelIndicatorInside ? -m_dAxisIndicatorLength : m_dAxisIndicatorLength);
 						position.Y += (float)(m_dAxisIndicatorWidth / 2.0);
 						position.Z += indicatorMovement;
-						this.rbpjl.rblcw[1] = tawak.rbhtv(this.m_view.MoveTowardsCamera(position, this.m_projectionDepth));
+						this.rbpjl.rblcw[1] = ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDPointFloat3D(this.m_view.MoveTowardsCamera(position, this.m_projectionDepth));
 						this.rbpjl.rblcw[2].X = this.rbpjl.rblcw[0].X;
 						this.rbpjl.rblcw[2].Y = this.rbpjl.rblcw[0].Y - (float)(m_dAxisIndicatorWidth / 2.0);
 						this.rbpjl.rblcw[2].Z = this.rbpjl.rblcw[1].Z;
@@ -1009,12 +1009,12 @@ namespace ElvaRo.WPF.Charting.DataCursor
 				case AxisYLocation3D.BackRight:
 					{
 						SharpDX.Vector3 position = this.m_view.Point3DToCoordW(axisX, axisY, axisZ, max, cursorValue.Y, max2);
-						this.rbpjl.rblcw[0] = tawak.rbhtv(this.m_view.MoveTowardsCamera(position, this.m_projectionDepth));
+						this.rbpjl.rblcw[0] = ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDPointFloat3D(this.m_view.MoveTowardsCamera(position, this.m_projectionDepth));
 
 						float indicatorMovement = (float)(m_bLabelIndicatorInside ? -m_dAxisIndicatorLength : m_dAxisIndicatorLength);
 						position.Y += (float)(m_dAxisIndicatorWidth / 2.0);
 						position.Z += indicatorMovement;
-						this.rbpjl.rblcw[1] = tawak.rbhtv(this.m_view.MoveTowardsCamera(position, this.m_projectionDepth));
+						this.rbpjl.rblcw[1] = ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDPointFloat3D(this.m_view.MoveTowardsCamera(position, this.m_projectionDepth));
 						this.rbpjl.rblcw[2].X = this.rbpjl.rblcw[0].X;
 						this.rbpjl.rblcw[2].Y = this.rbpjl.rblcw[0].Y - (float)(m_dAxisIndicatorWidth / 2.0);
 						this.rbpjl.rblcw[2].Z = this.rbpjl.rblcw[1].Z;
@@ -1023,7 +1023,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
 			}
 
 
-			engine.rbrag(ref this.rbpjl.rblcp, this.rbpjl.rblcw, color.Color);
+			engine.MakeTriangleStripDrawData(ref this.rbpjl.rblcp, this.rbpjl.rblcw, color.Color);
 		}
 		/// <summary>
 		/// This builds the Z axis triangle, which sticks out along X and spreads along Z. On the
@@ -1051,58 +1051,58 @@ namespace ElvaRo.WPF.Charting.DataCursor
 				case AxisZLocation3D.BottomRight:
 					{
 						SharpDX.Vector3 position = this.m_view.Point3DToCoordW(axisX, axisY, axisZ, max, min2, cursorValue.Z);
-						this.rbpjl.rblde[0] = tawak.rbhtv(this.m_view.MoveTowardsCamera(position, this.m_projectionDepth));
+						this.rbpjl.rblde[0] = ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDPointFloat3D(this.m_view.MoveTowardsCamera(position, this.m_projectionDepth));
 
 						float indicatorMovement = (float)(m_bLabelIndicatorInside ? -m_dAxisIndicatorLength : m_dAxisIndicatorLength);
 						position.X += indicatorMovement;
 						position.Z -= (float)m_dAxisIndicatorWidth / 2f;
-						this.rbpjl.rblde[1] = tawak.rbhtv(this.m_view.MoveTowardsCamera(position, this.m_projectionDepth));
+						this.rbpjl.rblde[1] = ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDPointFloat3D(this.m_view.MoveTowardsCamera(position, this.m_projectionDepth));
 						position.Z += (float)m_dAxisIndicatorWidth;
-						this.rbpjl.rblde[2] = tawak.rbhtv(this.m_view.MoveTowardsCamera(position, this.m_projectionDepth));
+						this.rbpjl.rblde[2] = ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDPointFloat3D(this.m_view.MoveTowardsCamera(position, this.m_projectionDepth));
 					}
 					break;
 				case AxisZLocation3D.BottomLeft:
 					{
 						SharpDX.Vector3 position = this.m_view.Point3DToCoordW(axisX, axisY, axisZ, min, min2, cursorValue.Z);
-						this.rbpjl.rblde[0] = tawak.rbhtv(this.m_view.MoveTowardsCamera(position, this.m_projectionDepth));
+						this.rbpjl.rblde[0] = ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDPointFloat3D(this.m_view.MoveTowardsCamera(position, this.m_projectionDepth));
 
 						float indicatorMovement = (float)(m_bLabelIndicatorInside ? m_dAxisIndicatorLength : -m_dAxisIndicatorLength);
 						position.X += indicatorMovement;
 						position.Z -= (float)m_dAxisIndicatorWidth / 2f;
-						this.rbpjl.rblde[1] = tawak.rbhtv(this.m_view.MoveTowardsCamera(position, this.m_projectionDepth));
+						this.rbpjl.rblde[1] = ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDPointFloat3D(this.m_view.MoveTowardsCamera(position, this.m_projectionDepth));
 						position.Z += (float)m_dAxisIndicatorWidth;
-						this.rbpjl.rblde[2] = tawak.rbhtv(this.m_view.MoveTowardsCamera(position, this.m_projectionDepth));
+						this.rbpjl.rblde[2] = ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDPointFloat3D(this.m_view.MoveTowardsCamera(position, this.m_projectionDepth));
 					}
 					break;
 				case AxisZLocation3D.TopRight:
 					{
 						SharpDX.Vector3 position = this.m_view.Point3DToCoordW(axisX, axisY, axisZ, max, max2, cursorValue.Z);
-						this.rbpjl.rblde[0] = tawak.rbhtv(this.m_view.MoveTowardsCamera(position, this.m_projectionDepth));
+						this.rbpjl.rblde[0] = ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDPointFloat3D(this.m_view.MoveTowardsCamera(position, this.m_projectionDepth));
 
 						float indicatorMovement = (float)(m_bLabelIndicatorInside ? -m_dAxisIndicatorLength : m_dAxisIndicatorLength);
 						position.X += indicatorMovement;
 						position.Z -= (float)m_dAxisIndicatorWidth / 2f;
-						this.rbpjl.rblde[1] = tawak.rbhtv(this.m_view.MoveTowardsCamera(position, this.m_projectionDepth));
+						this.rbpjl.rblde[1] = ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDPointFloat3D(this.m_view.MoveTowardsCamera(position, this.m_projectionDepth));
 						position.Z += (float)m_dAxisIndicatorWidth;
-						this.rbpjl.rblde[2] = tawak.rbhtv(this.m_view.MoveTowardsCamera(position, this.m_projectionDepth));
+						this.rbpjl.rblde[2] = ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDPointFloat3D(this.m_view.MoveTowardsCamera(position, this.m_projectionDepth));
 					}
 					break;
 				case AxisZLocation3D.TopLeft:
 					{
 						SharpDX.Vector3 position = this.m_view.Point3DToCoordW(axisX, axisY, axisZ, min, max2, cursorValue.Z);
-						this.rbpjl.rblde[0] = tawak.rbhtv(this.m_view.MoveTowardsCamera(position, this.m_projectionDepth));
+						this.rbpjl.rblde[0] = ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDPointFloat3D(this.m_view.MoveTowardsCamera(position, this.m_projectionDepth));
 
 						float indicatorMovement = (float)(m_bLabelIndicatorInside ? m_dAxisIndicatorLength : -m_dAxisIndicatorLength);
 						position.X += indicatorMovement;
 						position.Z -= (float)m_dAxisIndicatorWidth / 2f;
-						this.rbpjl.rblde[1] = tawak.rbhtv(this.m_view.MoveTowardsCamera(position, this.m_projectionDepth));
+						this.rbpjl.rblde[1] = ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDPointFloat3D(this.m_view.MoveTowardsCamera(position, this.m_projectionDepth));
 						position.Z += (float)m_dAxisIndicatorWidth;
-						this.rbpjl.rblde[2] = tawak.rbhtv(this.m_view.MoveTowardsCamera(position, this.m_projectionDepth));
+						this.rbpjl.rblde[2] = ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDPointFloat3D(this.m_view.MoveTowardsCamera(position, this.m_projectionDepth));
 					}
 					break;
 			}
 
-			engine.rbrag(ref this.rbpjl.rbldb, this.rbpjl.rblde, color.Color);
+			engine.MakeTriangleStripDrawData(ref this.rbpjl.rbldb, this.rbpjl.rblde, color.Color);
 		}
 
 		#endregion
@@ -1182,7 +1182,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
 
 			text = axis.FormatAxisValue(value, labelFormat, labelFormat, true);
 
-			textRect = engine.rbhne(text, this.rbpix);
+			textRect = engine.MeasureString(text, this.rbpix);
 		}
 
 		private void UpdateLabelIndicators(IRenderingEngine engine, PointFloat screenPoint, PointDouble3D cursorValue, ChartNode node)
@@ -1243,11 +1243,11 @@ namespace ElvaRo.WPF.Charting.DataCursor
 			rbpju(engine, false);
 
 			if (m_configure.m_bXAxisArrowVisible)
-				engine.rbhme(this.rbpjl.rblco);
+				engine.DrawWithDrawData(this.rbpjl.rblco);
 			if (m_configure.m_bYAxisArrowVisible)
-				engine.rbhme(this.rbpjl.rblcp);
+				engine.DrawWithDrawData(this.rbpjl.rblcp);
 			if (m_configure.m_bZAxisArrowVisible)
-				engine.rbhme(this.rbpjl.rbldb);
+				engine.DrawWithDrawData(this.rbpjl.rbldb);
 
 			// Revert params to normal.
 			rbpjv(engine);
@@ -1259,7 +1259,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
 		{
 			rbpju(engine, false);
 			if (m_configure.m_bXAxisLineVisible || m_configure.m_bYAxisLineVisible || m_configure.m_bZAxisLineVisible)
-				engine.rbhme(this.rbpiy);
+				engine.DrawWithDrawData(this.rbpiy);
 			// Revert params to normal.
 			rbpjv(engine);
 		}

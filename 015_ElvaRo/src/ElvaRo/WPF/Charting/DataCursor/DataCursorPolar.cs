@@ -332,7 +332,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
             // Corners 0 and 3 are the left edge of the box in its unrotated frame. Together with
             // the rim point they form a triangle pointing from the label to the rim.
             Vector2[] corners = GetRotatedCorners(angleBoxSize, m_angleLabelRotation, m_angleLabelPosition);
-            engine.rbhnb(ref m_angleLabelArrow, new PointFloat[]
+            engine.MakeTriangleDrawData(ref m_angleLabelArrow, new PointFloat[]
             {
                 new PointFloat { X = corners[0].X, Y = corners[0].Y },
                 new PointFloat { X = corners[3].X, Y = corners[3].Y },
@@ -344,12 +344,12 @@ namespace ElvaRo.WPF.Charting.DataCursor
             double radius = GetDistance(axis.rbqfj, mousePosition);
             PointFloat[] circlePoints = null;
             RectangleRD circleBounds = default;
-            engine.rbraj(axis.rbqfj, 0.0, 2.0 * Math.PI, 0.0, 0.0, radius + 0.5, m_Configure.m_AmplitudeLineStyle.m_color, m_Configure.m_AmplitudeLineStyle.m_color, m_Configure.m_AmplitudeLineStyle.m_dWidth, false, tawak.rbhvb(m_Configure.m_AmplitudeLineStyle.m_enumPattern), m_Configure.m_AmplitudeLineStyle.m_iPatternScale, ref circlePoints, ref circleBounds, ref m_amplitudeCircle);
-            engine.rbqyq(tavwn.rbgun, ref m_angleLine, new PointFloat[]
+            engine.MakeArcSectorDrawData(axis.rbqfj, 0.0, 2.0 * Math.PI, 0.0, 0.0, radius + 0.5, m_Configure.m_AmplitudeLineStyle.m_color, m_Configure.m_AmplitudeLineStyle.m_color, m_Configure.m_AmplitudeLineStyle.m_dWidth, false, ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(m_Configure.m_AmplitudeLineStyle.m_enumPattern), m_Configure.m_AmplitudeLineStyle.m_iPatternScale, ref circlePoints, ref circleBounds, ref m_amplitudeCircle);
+            engine.MakeLineDrawData(ElvaRo.RenderingDefinitions.LineDrawDataType.Undefined, ref m_angleLine, new PointFloat[]
             {
                 new PointFloat(mousePosition.X, mousePosition.Y),
                 rimPoint
-            }, true, (float)m_Configure.m_AngleLineStyle.m_dWidth, tawak.rbhvb(m_Configure.m_AngleLineStyle.m_enumPattern), m_Configure.m_AngleLineStyle.m_iPatternScale, (tavwa)m_Configure.m_AngleLineStyle.m_enumAntiAliasing, m_Configure.m_AngleLineStyle.rbkpf, tavwd.rbgtu, false, false, true);
+            }, true, (float)m_Configure.m_AngleLineStyle.m_dWidth, ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(m_Configure.m_AngleLineStyle.m_enumPattern), m_Configure.m_AngleLineStyle.m_iPatternScale, (ElvaRo.RenderingDefinitions.LineAntialias)m_Configure.m_AngleLineStyle.m_enumAntiAliasing, m_Configure.m_AngleLineStyle.rbkpf, ElvaRo.RenderingDefinitions.LineJointMitering.Mitered, false, false, true);
         }
 
         internal override PointFloat FindTrackedPoint(IRenderingEngine engine, PointFloat mousePosition, bool refresh)
@@ -655,11 +655,11 @@ namespace ElvaRo.WPF.Charting.DataCursor
             {
                 if (m_Configure.m_bAmplitudeLineVisible)
                 {
-                    engine.rbhme(m_amplitudeCircle);
+                    engine.DrawWithDrawData(m_amplitudeCircle);
                 }
                 if (m_Configure.m_bAngleLineVisible)
                 {
-                    engine.rbhme(m_angleLine);
+                    engine.DrawWithDrawData(m_angleLine);
                 }
             }
 
@@ -668,10 +668,10 @@ namespace ElvaRo.WPF.Charting.DataCursor
                 if (m_Configure.m_bAngleLabelVisible)
                 {
                     var alignment = new PointFloat(0.5f, 0.5f);
-					engine.rbrbd(alignment, m_angleLabelPosition, m_angleLabelSize,
+					engine.DrawRotatedRectBordered(alignment, m_angleLabelPosition, m_angleLabelSize,
                         angleLabelBackground, angleLabelBackground,
-                        tavvs.rbgsj, m_angleLabelRotation,
-                        tavwe.rbgtw, 2f,
+                        ElvaRo.RenderingDefinitions.Direction.Horizontal, m_angleLabelRotation,
+                        ElvaRo.RenderingDefinitions.BorderType.Outer, 2f,
                         m_Configure.m_AngleLabelBorderColor,
                         m_Configure.m_AngleLabelBorderColor);
 
@@ -679,13 +679,13 @@ namespace ElvaRo.WPF.Charting.DataCursor
                     {
                         engine.DrawRotatedString(m_AngleText);
                     }
-                    engine.rbhme(m_angleLabelArrow);
+                    engine.DrawWithDrawData(m_angleLabelArrow);
 				}
 
 				if (m_Configure.m_bAmplitudeLabelVisible)
                 {
 					var alignment = new PointFloat(0.5f, 0.5f);
-					engine.rbrbd(alignment, m_amplitudeLabelPosition, m_amplitudeLabelSize, amplitudeLabelBackground, amplitudeLabelBackground, tavvs.rbgsj, m_amplitudeLabelRotation, tavwe.rbgtw, 2f, m_Configure.m_AmplitudeLabelBorderColor, m_Configure.m_AmplitudeLabelBorderColor);
+					engine.DrawRotatedRectBordered(alignment, m_amplitudeLabelPosition, m_amplitudeLabelSize, amplitudeLabelBackground, amplitudeLabelBackground, ElvaRo.RenderingDefinitions.Direction.Horizontal, m_amplitudeLabelRotation, ElvaRo.RenderingDefinitions.BorderType.Outer, 2f, m_Configure.m_AmplitudeLabelBorderColor, m_Configure.m_AmplitudeLabelBorderColor);
 					engine.DrawRotatedString(m_AmplitudeText);
 				}
             }

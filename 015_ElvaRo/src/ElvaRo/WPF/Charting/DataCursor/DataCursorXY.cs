@@ -491,7 +491,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
                 m_viewXY.m_xLabelReservedHeight = 0;
                 return;
             }
-            pdb.m_xLabelRect = engine.GetTextSize(pdb.m_sXLabel, labelFont);
+            pdb.m_xLabelRect = engine.MeasureString(pdb.m_sXLabel, labelFont);
             pdb.m_xLabelRect.X = cursorPoint.X;
 
             RectangleRD axisRectX = axisXRef.m_rectLabelFrame;
@@ -584,7 +584,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
             engine.CreateCache(ref pdb.xLabelFillCache, pdb.xFill, fillColor.Color);
 
             // y label
-            pdb.m_yLabelRect = engine.GetTextSize(pdb.m_sYLabel, labelFont);
+            pdb.m_yLabelRect = engine.MeasureString(pdb.m_sYLabel, labelFont);
             pdb.m_yLabelRect.Y = cursorPoint.Y;
 
             RectangleRD axisRectY = axisYRef.m_rectLabelFrame;
@@ -670,7 +670,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
         /// </summary>
         internal override void DrawCachedPrimitivesToEngine(IRenderingEngine engine)
         {
-            engine.WritePrimitive(m_haircrossCache);
+            engine.DrawWithDrawData(m_haircrossCache);
         }
 
         /// <summary>
@@ -686,12 +686,12 @@ namespace ElvaRo.WPF.Charting.DataCursor
                 axisXVisible = attachedSpline.m_axisX.m_bVisible;
                 axisYVisible = attachedSpline.m_axisY.m_bVisible;
             }
-            if (axisXVisible) engine.WritePrimitive(pdb.xLabelFillCache);
-            if (axisYVisible) engine.WritePrimitive(pdb.yLabelFillCache);
+            if (axisXVisible) engine.DrawWithDrawData(pdb.xLabelFillCache);
+            if (axisYVisible) engine.DrawWithDrawData(pdb.yLabelFillCache);
             if (axisXVisible) engine.DrawRotatedText(pdb.m_sXLabel, pdb.m_xLabelRect.Location, new PointFloat(0.5f, 0.5f), labelFont, pdb.m_yLabelColor, -90, ref pdb.m_xLabelRect);
             if (axisYVisible) engine.DrawText(pdb.m_sYLabel, pdb.m_yLabelRect.Location, labelFont, pdb.m_yLabelColor, StringAlignment.Near, StringAlignment.Center);
-            if (axisXVisible) engine.WritePrimitive(pdb.xLabelBorderCache);
-            if (axisYVisible) engine.WritePrimitive(pdb.yLabelBorderCache);
+            if (axisXVisible) engine.DrawWithDrawData(pdb.xLabelBorderCache);
+            if (axisYVisible) engine.DrawWithDrawData(pdb.yLabelBorderCache);
         }
 
         /// <summary>

@@ -169,7 +169,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
             }
             font = value;
             // The render font comes from the new value, so the two fields always change together.
-            renderFont = global::tawak.rbhuz(font);
+            renderFont = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(font);
         }
 
         /// <summary>
@@ -337,7 +337,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
                 return;
             }
             float dMaxRowLen = 0;
-            RectangleRD rectMeasure = engine.rbhne("|", m_dataRowRenderFont);
+            RectangleRD rectMeasure = engine.MeasureString("|", m_dataRowRenderFont);
             float dHeight = rectMeasure.Height;
             float dTotalHeight = 0;
             foreach (var row in m_textRows)
@@ -350,7 +350,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
                     string[] splitArray = row.Item2.Split(new string[] { System.Environment.NewLine, "\n\r", "\n", "\r" }, StringSplitOptions.None);
                     foreach (string split in splitArray)
                     {
-                        RectangleRD rect = engine.rbhne(split, m_dataRowRenderFont);
+                        RectangleRD rect = engine.MeasureString(split, m_dataRowRenderFont);
                         float width = rect.Width;
                         if (dMaxRowLen < width)
                         {
@@ -389,13 +389,13 @@ namespace ElvaRo.WPF.Charting.DataCursor
             float dMaxSecondColumnLen = float.MinValue;
             // Heights are measured on "|g" and rounded to whole units so that every line of a font
             // gets the same height, whatever characters it holds.
-            int rowHeight = MathRoutines.RoundToInt(engine.rbhne("|g", m_dataRowRenderFont).Height);
-            int rowHeight2 = MathRoutines.RoundToInt(engine.rbhne("|g", m_titleRenderFont).Height);
+            int rowHeight = MathRoutines.RoundToInt(engine.MeasureString("|g", m_dataRowRenderFont).Height);
+            int rowHeight2 = MathRoutines.RoundToInt(engine.MeasureString("|g", m_titleRenderFont).Height);
             float dTotalHeight = 0;
             for (int i = 0; i < m_groups.Count; i++)
             {
                 ResultGroup ResultMatrix = m_groups[i];
-                RectangleRD rect = engine.rbhne(ResultMatrix.Title, m_titleRenderFont);
+                RectangleRD rect = engine.MeasureString(ResultMatrix.Title, m_titleRenderFont);
                 rect.Height = rowHeight2;
                 m_groups[i].TitleRect = rect;
                 float width = rect.Width;
@@ -433,7 +433,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
                         string[] Chunk = TableRow.Title.Split(new string[] { System.Environment.NewLine, "\n\r", "\n", "\r" }, StringSplitOptions.None);
                         for (int i3 = 0; i3 < Chunk.Length; i3++)
                         {
-                            float _tempLen = engine.rbhne(Chunk[i3], m_dataRowRenderFont).Width;
+                            float _tempLen = engine.MeasureString(Chunk[i3], m_dataRowRenderFont).Width;
                             if (dThisMaxRowFirstColumn < _tempLen)
                             {
                                 dThisMaxRowFirstColumn = _tempLen;
@@ -448,7 +448,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
                                 // The value widths of a row are added together with a 4-unit gap
                                 // after each value. For example, values 30 and 20 wide give 58.
                                 // Null values take no space.
-                                MyMaxLen += engine.rbhne(TableRow.Values[i4], m_dataRowRenderFont).Width + 4;
+                                MyMaxLen += engine.MeasureString(TableRow.Values[i4], m_dataRowRenderFont).Width + 4;
                                 // The row's line count is the most lines found in its title or any
                                 // one value. For example, a title of 1 line with a value of 3
                                 // lines gives a row height of 3 * rowHeight.
@@ -540,9 +540,9 @@ namespace ElvaRo.WPF.Charting.DataCursor
             ChartTools.SetColorAndUpdateColorWPF(ref this.m_border.m_color2, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.rbiph), ref this.m_border.m_color2UI);
             m_padding = new System.Windows.Thickness(2);
             m_titleRenderFont = global::tawcn.rbibu(global::tawcm.rbiuk);
-            m_titleFont = global::tawak.rbfbc(m_titleRenderFont, this);
+            m_titleFont = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatFont(m_titleRenderFont, this);
             m_dataRowRenderFont = global::tawcn.rbibu(global::tawcm.rbiul);
-            m_dataRowFont = global::tawak.rbfbc(m_dataRowRenderFont, this);
+            m_dataRowFont = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatFont(m_dataRowRenderFont, this);
             m_groups = new List<ResultGroup>();
             ChartTools.SetColorAndUpdateColorWPF(ref this.m_textColor, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.rbipn), ref this.m_textColorUI);
             this.UpdateDefaults();
@@ -591,8 +591,8 @@ namespace ElvaRo.WPF.Charting.DataCursor
             // rebuilt here from the stored fonts and UI color. Results are lost across
             // serialization.
             m_groups = new List<ResultTable.ResultGroup>();
-            m_titleRenderFont = global::tawak.rbhuz(m_titleFont);
-            m_dataRowRenderFont = global::tawak.rbhuz(m_dataRowFont);
+            m_titleRenderFont = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(m_titleFont);
+            m_dataRowRenderFont = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(m_dataRowFont);
             m_textColor = (ColorRD)ExtensionsClass.ToCurrentPlat(m_textColorUI);
 
             UpdateDefaults();

@@ -43,7 +43,7 @@ namespace ElvaRo.WPF.Charting.EventMarkers
             {
                 this.m_iAssignXAxisIndex = -1;
             }
-            this.rbkqe = axisX;
+            this.m_axisX = axisX;
             // Clipping to the X range starts out equal to bindToXAxis. The ClipInsideXRange
             // property can change it later.
             this.m_bClipInsideXRange = bindToXAxis;
@@ -114,9 +114,9 @@ namespace ElvaRo.WPF.Charting.EventMarkers
                 // is returned.
                 if (tawak.rbhtb(this.m_Chart, false))
                 {
-                    if (this.rbkqe != null)
+                    if (this.m_axisX != null)
                     {
-                        return this.m_Chart.m_viewXY.m_listXAxes.IndexOf(this.rbkqe);
+                        return this.m_Chart.m_viewXY.m_listXAxes.IndexOf(this.m_axisX);
                     }
                 }
                 return this.m_iAssignXAxisIndex;
@@ -126,23 +126,23 @@ namespace ElvaRo.WPF.Charting.EventMarkers
             {
                 if (tawak.rbhtb(this.m_Chart, false))
                 {
-                    AxisX axisX = this.rbkqe;
+                    AxisX axisX = this.m_axisX;
                     // -1 clears the axis, and other values outside 0..Count-1 throw. OnPropertyChanged is only
                     // called when the axis object actually changes.
                     if (value == -1)
                     {
-                        this.rbkqe = null;
+                        this.m_axisX = null;
                     }
                     else if (value >= 0 && value < this.m_Chart.m_viewXY.m_listXAxes.Count)
                     {
-                        this.rbkqe = this.m_Chart.m_viewXY.m_listXAxes[value];
+                        this.m_axisX = this.m_Chart.m_viewXY.m_listXAxes[value];
                     }
                     else
                     {
                         throw new Exception(tawgm.rbqwg(55809));
                     }
                     this.m_iAssignXAxisIndex = value;
-                    if (this.rbkqe != axisX)
+                    if (this.m_axisX != axisX)
                     {
                         this.OnPropertyChanged(this, this, 0u, "");
                     }
@@ -300,7 +300,7 @@ namespace ElvaRo.WPF.Charting.EventMarkers
         {
             this.rbkpp = this.rbkpn;
             this.rbkpq = this.rbkpo;
-            AxisX axisX = this.rbkqe;
+            AxisX axisX = this.m_axisX;
             ViewXY viewXY = this.m_Chart.m_viewXY;
             if (axisX == null && viewXY.m_listXAxes != null)
             {
@@ -316,8 +316,8 @@ namespace ElvaRo.WPF.Charting.EventMarkers
         {
             if (tawak.rbhtb(this.m_Chart, false) && this.m_Chart.m_viewXY != null)
             {
-                AxisX axisX = this.rbkqe;
-                AxisY axisY = this.rbkqf;
+                AxisX axisX = this.m_axisX;
+                AxisY axisY = this.m_axisY;
                 ViewXY viewXY = this.m_Chart.m_viewXY;
                 // An unassigned axis, or a marker not bound to X, falls back to the first X-axis.
                 // The Y-axis falls back the same way. Nothing is stored when either axis is
@@ -348,7 +348,7 @@ namespace ElvaRo.WPF.Charting.EventMarkers
                             num = this.m_Chart.rbixc - this.m_Chart.m_viewXY.m_iMarginBottom;
                         }
                     }
-                    axisY.rbqjt(num, out double y2);
+                    axisY.CoordToValueInternal(num, out double y2);
                     this.rbkqc = new PointDouble2D(x2, y2);
                 }
             }
@@ -373,9 +373,9 @@ namespace ElvaRo.WPF.Charting.EventMarkers
                     this.m_offset.m_iX = this.m_iMouseX;
                     this.m_offset.m_iY = this.m_iMouseY;
                 }
-                else if (this.rbkqe != null)
+                else if (this.m_axisX != null)
                 {
-                    this.rbkqe.rbqjt(this.rbkpn + this.rbnat + this.rbkpr, out this.m_dXValue, this.m_bClipInsideGraph);
+                    this.m_axisX.CoordToValuePx(this.rbkpn + this.rbnat + this.rbkpr, out this.m_dXValue, this.m_bClipInsideGraph);
                 }
             }
             // Equals treats NaN to NaN as no change, so no event fires then.
@@ -403,9 +403,9 @@ namespace ElvaRo.WPF.Charting.EventMarkers
             bool result = base.SetNewParent(avwyh);
             // After base handling, the stored index becomes an axis only when bound to X, no axis
             // is held, and the index is in range.
-            if (this.rbkqe == null && this.m_bBindToXAxis && tawak.rbhtb(this.m_Chart, false) && this.m_Chart.m_viewXY != null && this.m_Chart.m_viewXY.m_listXAxes != null && this.m_iAssignXAxisIndex >= 0 && this.m_iAssignXAxisIndex < this.m_Chart.m_viewXY.m_listXAxes.Count)
+            if (this.m_axisX == null && this.m_bBindToXAxis && tawak.rbhtb(this.m_Chart, false) && this.m_Chart.m_viewXY != null && this.m_Chart.m_viewXY.m_listXAxes != null && this.m_iAssignXAxisIndex >= 0 && this.m_iAssignXAxisIndex < this.m_Chart.m_viewXY.m_listXAxes.Count)
             {
-                this.rbkqe = this.m_Chart.m_viewXY.m_listXAxes[this.m_iAssignXAxisIndex];
+                this.m_axisX = this.m_Chart.m_viewXY.m_listXAxes[this.m_iAssignXAxisIndex];
             }
             return result;
         }

@@ -135,7 +135,7 @@ namespace ElvaRo.WPF.Charting.EventMarkers
         /// </summary>
         internal virtual Shape rbrms()
         {
-            m_Chart.rbikp(MessageSeverity.Information, MessageType.MissingImplementation, this, tawgm.rbqwg(55745), new System.Diagnostics.StackTrace().ToString(), false);
+            m_Chart.OnChartMessage(MessageSeverity.Information, MessageType.MissingImplementation, this, tawgm.rbqwg(55745), new System.Diagnostics.StackTrace().ToString(), false);
             return Shape.Bitmap;
         }
 
@@ -216,7 +216,7 @@ namespace ElvaRo.WPF.Charting.EventMarkers
 			rbphv = ElvaRo.RenderingDefinitions.RectangleRD.Empty;
 			rbphw = ElvaRo.RenderingDefinitions.RectangleRD.Empty;
 			if (disposing)
-				global::ElvaRo.RenderingEngine.DrawData.rbiae(ref rbfid);
+				global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref rbfid);
 			else
 				if (rbfid != null)
 				rbfid.rbrfh();
@@ -227,7 +227,7 @@ namespace ElvaRo.WPF.Charting.EventMarkers
 			if (disposing && 0<= rbrpb)
 			{
 				int zIndex = rbrpb;
-				 tawak.rbhtj(m_Chart, ref zIndex);
+				 ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeTexture(m_Chart, ref zIndex);
 				rbrpb = zIndex;
 			}
 			if (m_label != null)
@@ -315,19 +315,19 @@ namespace ElvaRo.WPF.Charting.EventMarkers
         /// </summary>
         internal virtual bool rbrmt()
         {
-            m_Chart.rbikp(MessageSeverity.Information, MessageType.MissingImplementation, this, tawgm.rbqwg(55706), new System.Diagnostics.StackTrace().ToString(), false);
+            m_Chart.OnChartMessage(MessageSeverity.Information, MessageType.MissingImplementation, this, tawgm.rbqwg(55706), new System.Diagnostics.StackTrace().ToString(), false);
             return false;
         }
 
         internal virtual float rbrmu()
         {
-            m_Chart.rbikp(MessageSeverity.Information, MessageType.MissingImplementation, this, tawgm.rbqwg(55347), new System.Diagnostics.StackTrace().ToString(), false);
+            m_Chart.OnChartMessage(MessageSeverity.Information, MessageType.MissingImplementation, this, tawgm.rbqwg(55347), new System.Diagnostics.StackTrace().ToString(), false);
             return 0.0f;
         }
 
         internal virtual float rbrmv()
         {
-            m_Chart.rbikp(MessageSeverity.Information, MessageType.MissingImplementation, this, tawgm.rbqwg(55246), new System.Diagnostics.StackTrace().ToString(), false);
+            m_Chart.OnChartMessage(MessageSeverity.Information, MessageType.MissingImplementation, this, tawgm.rbqwg(55246), new System.Diagnostics.StackTrace().ToString(), false);
             return 0.0f;
         }
 

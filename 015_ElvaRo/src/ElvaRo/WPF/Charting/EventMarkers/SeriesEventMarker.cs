@@ -482,7 +482,7 @@ namespace ElvaRo.WPF.Charting.EventMarkers
 				GetMarkerPosition(out markerX, out markerY);
 
 				double interactionX;
-				m_axisX.CoordToValueInternal(markerX, out interactionX, m_bClipInsideGraph);
+				m_axisX.CoordToValuePx(markerX, out interactionX, m_bClipInsideGraph);
 				double interactionY;
 				m_axisY.CoordToValueInternal((float)markerY, out interactionY);
 				
@@ -828,7 +828,7 @@ namespace ElvaRo.WPF.Charting.EventMarkers
 				if (axisX != null && axisY != null)
 				{
 					double valueX;
-					axisX.CoordToValueInternal(x + m_PositionDragXOffset, out valueX, m_bClipInsideGraph);
+					axisX.CoordToValuePx(x + m_PositionDragXOffset, out valueX, m_bClipInsideGraph);
 					double valueY;
 					int markerPositionY = y + m_PositionDragYOffset;
 					// With clipping on, Y is clamped between the top and bottom plot margins
@@ -1169,7 +1169,7 @@ namespace ElvaRo.WPF.Charting.EventMarkers
 				// When not dragging, the last drag coordinates are resynced from the solved screen
 				// position, so the next drag starts from where the marker is drawn.
 				double _x;
-				axisX.CoordToValueInternal((int)aXCoord, out _x, m_bClipInsideGraph);
+				axisX.CoordToValuePx((int)aXCoord, out _x, m_bClipInsideGraph);
 				double _y;
 				this.m_axisY.CoordToValueInternal(aCoordTop, out _y);
 				m_markerLastDragCoordinates = new PointDouble2D(_x, _y);

@@ -486,7 +486,7 @@ internal class TitleTextItem : tawfg
         global::ElvaRo.RenderingDefinitions.SharedFont fontSettings = tawcn.rbibu(tawcm.rbisf);
         // The text is measured with the same font it is drawn with, so the stored size fits the
         // rendered title.
-        PointInt size = chart.MeasureText(s, tawak.rbfbc(fontSettings, null));
+        PointInt size = chart.MeasureText(s, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatFont(fontSettings, null));
         // The size object from the base is disposed before a new measured one replaces it.
         if (rbokn.m_size != null)
         {
@@ -550,7 +550,7 @@ internal class IndicatorTextItem : tawfg
         rbokn.m_textStyle.rbgjr = fontSettings;
         // The font reference is resolved from the settings just assigned, so the text is measured
         // below with the final font.
-        rbokn.m_textStyle.m_fontRef = tawak.rbfbc(rbokn.m_textStyle.rbgjr, null);
+        rbokn.m_textStyle.m_fontRef = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatFont(rbokn.m_textStyle.rbgjr, null);
 
         RectangleRD size = chart.rbjbe(rbokn.m_strText, rbokn.m_textStyle.rbgjr);
         rbokn.Size = new SizeDoubleXY(size.Width, size.Height);
@@ -573,6 +573,9 @@ internal class IndicatorTextItem : tawfg
     #endregion
 }
 
+// The matrix and regression helpers of the map overlays; a namespace keeps them from hiding SharpDX.Matrix.
+namespace ElvaRo.WPF.Charting.Maps
+{
 internal class Matrix
 {
     private double[][] m_values;
@@ -962,6 +965,7 @@ internal class QRDecomposition
         return new Matrix(elements).GetSubMatrix(0, n - 1, 0, nx - 1);
     }
 };
+}
 
 namespace ElvaRo.WPF.Charting.Maps
 {

@@ -174,7 +174,7 @@ namespace ElvaRo.WPF.Charting.Maps
             rboxo = null;
             tavxs.rbeju(rboxp);
             rboxp = null;
-            global::ElvaRo.RenderingEngine.DrawData.rbiae(ref rboxr);
+            global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref rboxr);
             if (m_fillArea != null)
                 m_fillArea.rbivg();
         }

@@ -218,7 +218,7 @@ namespace ElvaRo.WPF.Charting.Maps
             ClearStencil();
 
             //
-            LanneRen lanneRen = null;
+            LightningChart lanneRen = null;
             Map map = null;
 
             if (m_intensityStencil != null && m_intensityStencil.m_parentSeries != null && ChartHelper.IsChartValid(m_intensityStencil.m_parentSeries.m_lanneRen, false))

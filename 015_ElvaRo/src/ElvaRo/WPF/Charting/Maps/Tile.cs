@@ -1,5 +1,5 @@
 // Tile: joined from 018_ElvaRoWPFChartingMVVM/src/Maps/Tile.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 015 and 023 hold none.
-using LanneRen = ElvaRo.WPF.Charting.LanneRen;
+using LightningChart = ElvaRo.WPF.Charting.LightningChart;
 using ElvaRo.WPF.Charting.Axes;
 using ElvaRo.RenderingDefinitions;
 using CoreDouble = System.Double;
@@ -287,7 +287,7 @@ namespace ElvaRo.WPF.Charting.Maps
         {
             if (m_bitmapId >= 0)
             {
-                LanneRen rcOwner = m_tileLayer != null ? m_tileLayer.m_lanneRen : null;
+                LightningChart rcOwner = m_tileLayer != null ? m_tileLayer.m_lanneRen : null;
                 if (rcOwner != null)
                     ChartHelper.FreeBitmap(rcOwner, ref m_bitmapId);
             }
@@ -353,7 +353,7 @@ namespace ElvaRo.WPF.Charting.Maps
         }
 
         //{{IChartNodeInt
-        LanneRen
+        LightningChart
             IChartNodeInt.Chart
         {
             get

@@ -614,7 +614,7 @@ namespace ElvaRo.WPF.Charting.Maps
 			return false;
 		}
 
-		LanneRen IChartNodeInt.Chart
+		LightningChart IChartNodeInt.Chart
 		{
 			get
 			{

@@ -881,7 +881,7 @@ namespace ElvaRo.WPF.Charting.Maps
             // gives 4 fetchers.
             m_iActiveFetcherCount = Environment.ProcessorCount - 1;
 
-            int n = LanneRen.GetMaxTileFetcherCount();
+            int n = LightningChart.GetMaxTileFetcherCount();
             if (0 < n && n < m_iActiveFetcherCount)
                 m_iActiveFetcherCount = n;
             if (m_iActiveFetcherCount < 1)
@@ -1588,7 +1588,7 @@ namespace ElvaRo.WPF.Charting.Maps
                 }
 
                 RectangleRD rd = new RectangleRD();
-                LanneRen chart = m_map.OwnerView.Chart;
+                LightningChart chart = m_map.OwnerView.Chart;
                 int tileZoomLevel = m_iZoomLevel;
                 LayerType layerType = m_layerType;
 
@@ -2005,7 +2005,7 @@ namespace ElvaRo.WPF.Charting.Maps
         /// drawn to the metafile renderer for EMF exports (only while exporting) or to the export
         /// Graphics. It is always disposed afterwards.
         /// </summary>
-        private void DrawBitmap(RectangleRD rd, LanneRen chart, bool invertedX, bool invertedY, ImageBuffer imageBuffer)
+        private void DrawBitmap(RectangleRD rd, LightningChart chart, bool invertedX, bool invertedY, ImageBuffer imageBuffer)
         {
             if (chart != null && chart.ExportTarget != null && imageBuffer != null)
             {
@@ -2193,7 +2193,7 @@ namespace ElvaRo.WPF.Charting.Maps
             {
                 lock (m_map.OwnerView.Chart.StateLock)
                 {
-                    if (m_map.OwnerView.Chart.State == LanneRen.ChartState.Disposing)
+                    if (m_map.OwnerView.Chart.State == LightningChart.ChartState.Disposing)
                     {
                         lock (this.m_oIsInCPC)
                         {

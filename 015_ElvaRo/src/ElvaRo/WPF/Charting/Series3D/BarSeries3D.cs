@@ -62,9 +62,9 @@ namespace ElvaRo.WPF.Charting.Series3D
 		/// <param name="caller">Parent object.</param>
 		internal override void rbriy(ChartNode caller)
 		{
-			if (IsParentsDisposing && m_owner != null && m_owner.Chart != null && m_owner.Chart.m_view3D.m_listBarSeries3D != null) 
+			if (IsParentsDisposing && m_Parent != null && m_Parent.Chart != null && m_Parent.Chart.m_view3D.m_listBarSeries3D != null) 
 			{
-				m_owner.Chart.m_view3D.m_listBarSeries3D.Remove(caller as BarSeries3D);
+				m_Parent.Chart.m_view3D.m_listBarSeries3D.Remove(caller as BarSeries3D);
 			}
 		}
 
@@ -541,7 +541,7 @@ namespace ElvaRo.WPF.Charting.Series3D
 					// Each visible series gets an equal slice of the Z range and sits at the slice
 					// centre. Example: Z from 0 to 10 with 4 visible series gives a share of 2.5,
 					// so series index 1 sits at 0 + 1.25 + 2.5 = 3.75.
-					z = m_zAxis.m_dMinimum + seriesDepthShare / 2 + m_iSeriesIndex * seriesDepthShare;
+					z = m_axisZ.m_dMinimum + seriesDepthShare / 2 + m_iSeriesIndex * seriesDepthShare;
 					bottom = m_dBaseLevel;
 					break;
 				}
@@ -558,7 +558,7 @@ namespace ElvaRo.WPF.Charting.Series3D
 					double groupStart = value.m_group.m_dGroupIndex * view.m_dimensions.m_dWidth / seriesMaxValueCount;
 					groupWidth = groupPixels * xUnitsPerPixel;
 					barOffsetX = (groupSpacing / 2 + m_dBarWidth / 2 + value.m_dOffsetInGroup + value.m_iBarNumber * barSpacing) * xUnitsPerPixel;
-					x = m_xAxis.m_dMinimum + barOffsetX + groupStart * xUnitsPerPixel;
+					x = m_axisX.m_dMinimum + barOffsetX + groupStart * xUnitsPerPixel;
 					barWidth = (float)m_dBarWidth;
 					bottom = m_dBaseLevel;
 					break;
@@ -579,7 +579,7 @@ namespace ElvaRo.WPF.Charting.Series3D
 					barOffsetX = sideMarginsAxis + barAxisWidth / 2;
 					// In this mode the X position comes from the point index, not from the stored
 					// X value.
-					x = m_xAxis.m_dMinimum + barOffsetX + pointIndex * groupWidth + barStep * value.m_iBarNumber;
+					x = m_axisX.m_dMinimum + barOffsetX + pointIndex * groupWidth + barStep * value.m_iBarNumber;
 					barWidth = (float)barActualWidth;
 					bottom = m_dBaseLevel;
 					break;
@@ -636,7 +636,7 @@ namespace ElvaRo.WPF.Charting.Series3D
 
 			// Axes are resolved before the visibility check, so they are bound even for a hidden
 			// series.
-			if (m_xAxis == null || m_yAxis == null || m_zAxis == null)
+			if (m_axisX == null || m_axisY == null || m_axisZ == null)
 			{
 				UpdateAxes();
 			}
@@ -644,17 +644,17 @@ namespace ElvaRo.WPF.Charting.Series3D
 			if (!m_bVisible || m_aValues == null)
 				return;
 
-			View3D view = m_owner as View3D;
+			View3D view = m_Parent as View3D;
 			float unitSize = 1.0f;
 
 			if (m_shape == BarShape3D.Ellipsoid)
 			{
 				// The ellipsoid uses half the detail level for both sphere divisions; 60 gives 30
 				// by 30.
-				m_sphereShape = m_Chart.m_rd.CreateSharedSphereOnlyTriangles(unitSize / 2, m_iDetailLevel / 2, m_iDetailLevel / 2);
+				m_sphereShape = m_Chart.m_rd.CreateSphere(unitSize / 2, m_iDetailLevel / 2, m_iDetailLevel / 2);
 			}
 			
-			double xRange = m_xAxis.m_dMaximum - m_xAxis.m_dMinimum;
+			double xRange = m_axisX.m_dMaximum - m_axisX.m_dMinimum;
 			float barWidth = (float)m_dBarWidth;
 			float barDepth = (float)m_dBarDepth;
 
@@ -662,7 +662,7 @@ namespace ElvaRo.WPF.Charting.Series3D
 			double seriesMaxValueCount = view.m_barViewOptions.m_iBarSeriesMaxValueCount;
 			// These layout factors are computed once per pass and passed to every bar; the data
 			// cursor computes them the same way so its point matches the drawn bar.
-			double seriesDepthShare = (m_zAxis.m_dMaximum - m_zAxis.m_dMinimum) / seriesVisibleCount;
+			double seriesDepthShare = (m_axisZ.m_dMaximum - m_axisZ.m_dMinimum) / seriesVisibleCount;
 			double xUnitsPerPixel = xRange / view.m_dimensions.m_dWidth;
 			double barSpacing = view.m_barViewOptions.m_dBarSpacing;
 			
@@ -675,7 +675,7 @@ namespace ElvaRo.WPF.Charting.Series3D
 					case BarViewGrouping3D.Manhattan:
 					{
 						ShapeMergeItem bufferAll = new ShapeMergeItem(this, BarDrawItemType3D.Title);
-						Vector3 posAll0 = view.GetWorldCoord(m_xAxis.m_dMaximum, m_dBaseLevel, m_zAxis.m_dMinimum + seriesDepthShare / 2 + m_iSeriesIndex * seriesDepthShare, this);
+						Vector3 posAll0 = view.GetWorldCoord(m_axisX.m_dMaximum, m_dBaseLevel, m_axisZ.m_dMinimum + seriesDepthShare / 2 + m_iSeriesIndex * seriesDepthShare, this);
 						Vector3 posAll = new Vector3((float)(posAll0.X + m_title.m_worldOffset.X), (float)(posAll0.Y + m_title.m_worldOffset.Y), (float)(posAll0.Z + m_title.m_worldOffset.Z));
 						bufferAll.BoundingBox.Minimum = posAll;
 						bufferAll.BoundingBox.Maximum = posAll;
@@ -689,7 +689,7 @@ namespace ElvaRo.WPF.Charting.Series3D
 						ShapeMergeItem bufferAll = new ShapeMergeItem(this, BarDrawItemType3D.Title);
 						// The stacked title sits at the middle of the first value's stack segment,
 						// so the first stored value must be non-null here.
-						Vector3 posAll0 = view.GetWorldCoord(m_xAxis.m_dMinimum, m_dBaseLevel + m_aValues[0].m_dStackBase + m_aValues[0].Y / 2, m_zAxis.m_dMinimum, this);
+						Vector3 posAll0 = view.GetWorldCoord(m_axisX.m_dMinimum, m_dBaseLevel + m_aValues[0].m_dStackBase + m_aValues[0].Y / 2, m_axisZ.m_dMinimum, this);
 						Vector3 posAll = new Vector3((float)(posAll0.X + m_title.m_worldOffset.X), (float)(posAll0.Y + m_title.m_worldOffset.Y), (float)(posAll0.Z + m_title.m_worldOffset.Z));
 						bufferAll.BoundingBox.Minimum = posAll;
 						bufferAll.BoundingBox.Maximum = posAll;
@@ -704,7 +704,7 @@ namespace ElvaRo.WPF.Charting.Series3D
 						// the first value's group.
 						double pos2 = m_dBaseLevel + m_aValues[0].m_dStackBase * view.m_barViewOptions.m_dStackSum / m_aValues[0].m_group.m_dStackTotal;
 						pos2 += m_aValues[0].Y * view.m_barViewOptions.m_dStackSum / m_aValues[0].m_group.m_dStackTotal / 2;
-						Vector3 pos3 = view.GetWorldCoord(m_xAxis.m_dMinimum, pos2, m_zAxis.m_dMinimum, this);
+						Vector3 pos3 = view.GetWorldCoord(m_axisX.m_dMinimum, pos2, m_axisZ.m_dMinimum, this);
 						Vector3 pos4 = new Vector3((float)(pos3.X + m_title.m_worldOffset.X), (float)(pos3.Y + m_title.m_worldOffset.Y), (float)(pos3.Z + m_title.m_worldOffset.Z));
 						buffer.BoundingBox.Minimum = pos4;
 						buffer.BoundingBox.Maximum = pos4;
@@ -742,7 +742,7 @@ namespace ElvaRo.WPF.Charting.Series3D
 							ShapeMergeItem bufferAll = new ShapeMergeItem(this, BarDrawItemType3D.Title, i);
 							// Grouped titles sit under each bar on the Y axis minimum, at the
 							// front of the Z range.
-							Vector3 posAll0 = view.GetWorldCoord(x, m_yAxis.m_dMinimum, m_zAxis.m_dMinimum, this);
+							Vector3 posAll0 = view.GetWorldCoord(x, m_axisY.m_dMinimum, m_axisZ.m_dMinimum, this);
 							Vector3 posAll = new Vector3((float)(posAll0.X + m_title.m_worldOffset.X), (float)(posAll0.Y + m_title.m_worldOffset.Y), (float)(posAll0.Z + m_title.m_worldOffset.Z));
 							bufferAll.BoundingBox.Minimum = posAll;
 							bufferAll.BoundingBox.Maximum = posAll;
@@ -785,15 +785,15 @@ namespace ElvaRo.WPF.Charting.Series3D
 				{
 					// The ellipsoid is a unit sphere scaled to the bar size, so its centre is the
 					// midpoint between the bottom and top in world units.
-					double p0 = m_yAxis.ValueToWorldCoord(bottom, view.m_dimensions.m_dHeight);
-					double p1 = m_yAxis.ValueToWorldCoord(height + bottom, view.m_dimensions.m_dHeight);
+					double p0 = m_axisY.ValueToCoordinate(bottom, view.m_dimensions.m_dHeight);
+					double p1 = m_axisY.ValueToCoordinate(height + bottom, view.m_dimensions.m_dHeight);
 					float pY = (float)(p0 + (p1 - p0) / 2d);
-					float pX = m_xAxis.ValueToWorldCoord(x, view.m_dimensions.m_dWidth);
-					float pZ = m_zAxis.ValueToWorldCoord(z, view.m_dimensions.m_dDepth);
+					float pX = m_axisX.ValueToCoordinate(x, view.m_dimensions.m_dWidth);
+					float pZ = m_axisZ.ValueToCoordinate(z, view.m_dimensions.m_dDepth);
 					Vector3 center = new Vector3(pX, pY, pZ);
 					buffer.BoundingBox.Minimum = view.GetWorldCoord(x, bottom, z, this) - new Vector3(barWidth / 2f, 0f, barDepth / 2f);
 					buffer.BoundingBox.Maximum = view.GetWorldCoord(x, height + bottom, z, this) + new Vector3(barWidth / 2f, 0f, barDepth / 2f);
-					buffer.rawShape = m_Chart.m_rd.CreateSharedSphereOnlyTriangles(unitSize / 2, m_iDetailLevel / 2, m_iDetailLevel / 2);
+					buffer.rawShape = m_Chart.m_rd.CreateSphere(unitSize / 2, m_iDetailLevel / 2, m_iDetailLevel / 2);
 					m_Chart.m_rd.EditSubsetMaterialDiffuseColor(buffer.rawShape, RenderHelpers.ToColorRD(m_material.DiffuseColor));
 					float sizeY = (float)Math.Abs(p0 - p1);
 					// The scaling is stored into the shape itself, and the world matrix is then
@@ -815,11 +815,11 @@ namespace ElvaRo.WPF.Charting.Series3D
 					buffer.BoundingBox.Minimum = view.GetWorldCoord(x, bottom, z, this) - new Vector3(barWidth / 2f, 0f, barDepth / 2f);
 					buffer.BoundingBox.Maximum = view.GetWorldCoord(x, height + bottom, z, this) + new Vector3(barWidth / 2f, 0f, barDepth / 2f);
 
-					double p0 = m_yAxis.ValueToWorldCoord(bottom, view.m_dimensions.m_dHeight);
-					double p1 = m_yAxis.ValueToWorldCoord(height + bottom, view.m_dimensions.m_dHeight);
+					double p0 = m_axisY.ValueToCoordinate(bottom, view.m_dimensions.m_dHeight);
+					double p1 = m_axisY.ValueToCoordinate(height + bottom, view.m_dimensions.m_dHeight);
 					float pY = (float)(p0 + (p1 - p0) / 2d);
-					float pX = m_xAxis.ValueToWorldCoord(x, view.m_dimensions.m_dWidth);
-					float pZ = m_zAxis.ValueToWorldCoord(z, view.m_dimensions.m_dDepth);
+					float pX = m_axisX.ValueToCoordinate(x, view.m_dimensions.m_dWidth);
+					float pZ = m_axisZ.ValueToCoordinate(z, view.m_dimensions.m_dDepth);
 					Vector3 p = new Vector3(pX, pY, pZ);
 					buffer.rawModeLocalMatrix = Matrix.Translation(p);
 					buffer.rawModeWorldMatrix = Matrix.Identity;
@@ -859,9 +859,9 @@ namespace ElvaRo.WPF.Charting.Series3D
 
         private ShapeBufferSlim DrawSimpleBarValue(double height, double bottom, float width, float depth)
         {
-			View3D view = m_owner as View3D;
-			double p0 = m_yAxis.ValueToWorldCoord(bottom, view.m_dimensions.m_dHeight);
-			float yHeight = (float)(Math.Abs(m_yAxis.ValueToWorldCoord(height + bottom, view.m_dimensions.m_dHeight) - p0));
+			View3D view = m_Parent as View3D;
+			double p0 = m_axisY.ValueToCoordinate(bottom, view.m_dimensions.m_dHeight);
+			float yHeight = (float)(Math.Abs(m_axisY.ValueToCoordinate(height + bottom, view.m_dimensions.m_dHeight) - p0));
 		    // All shapes take their height as the absolute world distance between bottom and top,
 		    // so negative bars build upwards from their top end.
 		    return m_Chart.m_rd.CreateBoxOnlyTriangles(width, yHeight, depth, new Vector3(0f, 0f, 0f), m_material.DiffuseMaterial.m_physicalSize);
@@ -872,44 +872,44 @@ namespace ElvaRo.WPF.Charting.Series3D
 			// The corner size is a percentage of the width. Example: 25 percent of a width of 2
 			// gives 0.5.
 			float curvature = (float)m_dCornerPercentage * width / 100.0f;
-			View3D view = m_owner as View3D;
-			double p0 = m_yAxis.ValueToWorldCoord(bottom, view.m_dimensions.m_dHeight);
-			float yHeight = (float)(Math.Abs(m_yAxis.ValueToWorldCoord(height + bottom, view.m_dimensions.m_dHeight) - p0));
+			View3D view = m_Parent as View3D;
+			double p0 = m_axisY.ValueToCoordinate(bottom, view.m_dimensions.m_dHeight);
+			float yHeight = (float)(Math.Abs(m_axisY.ValueToCoordinate(height + bottom, view.m_dimensions.m_dHeight) - p0));
             return m_Chart.m_rd.CreateBeveledBoxOnlyTriangles(width, yHeight, depth, curvature, new Vector3(0f, 0f, 0f), m_material.DiffuseMaterial.m_physicalSize);
         }
 
 		private ShapeBufferSlim DrawCylinderBarValue(double height, double bottom, float width, float depth, int detailLevel)
 		{
-			View3D view = m_owner as View3D;
-			double p0 = m_yAxis.ValueToWorldCoord(bottom, view.m_dimensions.m_dHeight);
-			float yHeight = (float)(Math.Abs(m_yAxis.ValueToWorldCoord(height + bottom, view.m_dimensions.m_dHeight) - p0));
+			View3D view = m_Parent as View3D;
+			double p0 = m_axisY.ValueToCoordinate(bottom, view.m_dimensions.m_dHeight);
+			float yHeight = (float)(Math.Abs(m_axisY.ValueToCoordinate(height + bottom, view.m_dimensions.m_dHeight) - p0));
 			// The cylinder takes half the width as radius and ignores the depth argument.
 			return m_Chart.m_rd.CreateEllipticalCylinderOnlyTriangles(width / 2f, yHeight, detailLevel, new Vector3(0f, 0f, 0f), m_material.DiffuseMaterial.m_physicalSize);
 		}
 
 		private ShapeBufferSlim DrawConeBarValue(double height, double bottom, float width, float depth, int detailLevel, bool reversed)
 		{
-			View3D view = m_owner as View3D;
-			double p0 = m_yAxis.ValueToWorldCoord(bottom, view.m_dimensions.m_dHeight);
-			float yHeight = (float)(Math.Abs(m_yAxis.ValueToWorldCoord(height + bottom, view.m_dimensions.m_dHeight) - p0));
+			View3D view = m_Parent as View3D;
+			double p0 = m_axisY.ValueToCoordinate(bottom, view.m_dimensions.m_dHeight);
+			float yHeight = (float)(Math.Abs(m_axisY.ValueToCoordinate(height + bottom, view.m_dimensions.m_dHeight) - p0));
 			return m_Chart.m_rd.CreateEllipticalConeOnlyTriangles(width / 2f, yHeight, detailLevel, new Vector3(0f, 0f, 0f), m_material.DiffuseMaterial.m_physicalSize, reversed);
 		}
 
 		private ShapeBufferSlim DrawRoundedCylinderBarValue(double height, double bottom, float width, float depth, int detailLevel, int segmentCount)
 		{
 			// The segment count passed in is a quarter of the detail level; 60 gives 15.
-			View3D view = m_owner as View3D;
+			View3D view = m_Parent as View3D;
 			float curvature = (float)m_dCornerPercentage * width / 100.0f;
-			double p0 = m_yAxis.ValueToWorldCoord(bottom, view.m_dimensions.m_dHeight);
-			float yHeight = (float)(Math.Abs(m_yAxis.ValueToWorldCoord(height + bottom, view.m_dimensions.m_dHeight) - p0));
+			double p0 = m_axisY.ValueToCoordinate(bottom, view.m_dimensions.m_dHeight);
+			float yHeight = (float)(Math.Abs(m_axisY.ValueToCoordinate(height + bottom, view.m_dimensions.m_dHeight) - p0));
 			return m_Chart.m_rd.CreateRoundedCylinderOnlyTriangles(width / 2f, yHeight, curvature, detailLevel, segmentCount, new Vector3(0f, 0f, 0f), m_material.DiffuseMaterial.m_physicalSize);
 		}
 
 		private ShapeBufferSlim DrawPyramidBarValue(double height, double bottom, float width, float depth, bool reversed)
 		{
-			View3D view = m_owner as View3D;
-			double p0 = m_yAxis.ValueToWorldCoord(bottom, view.m_dimensions.m_dHeight);
-			float yHeight = (float)(Math.Abs(m_yAxis.ValueToWorldCoord(height + bottom, view.m_dimensions.m_dHeight) - p0));
+			View3D view = m_Parent as View3D;
+			double p0 = m_axisY.ValueToCoordinate(bottom, view.m_dimensions.m_dHeight);
+			float yHeight = (float)(Math.Abs(m_axisY.ValueToCoordinate(height + bottom, view.m_dimensions.m_dHeight) - p0));
 			return m_Chart.m_rd.CreateAntiAliasedPyramidOnlyTriangles(width, yHeight, depth, new Vector3(0f, 0f, 0f), m_material.DiffuseMaterial.m_physicalSize, reversed);
 		}
 
@@ -1102,13 +1102,13 @@ namespace ElvaRo.WPF.Charting.Series3D
 				origo = screenPosition;
 
 				asqDistance = distance * distance;
-				View3D view3d = m_owner as View3D;
+				View3D view3d = m_Parent as View3D;
 				
 				float barWidth = (float)m_dBarWidth;
 				double seriesVisibleCount = view3d.m_barViewOptions.m_iBarSeriesVisibleCount;
 				double seriesMaxValueCount = view3d.m_barViewOptions.m_iBarSeriesMaxValueCount;
-				double seriesDepthShare = (m_zAxis.m_dMaximum - m_zAxis.m_dMinimum) / seriesVisibleCount;
-				double xUnitsPerPixel = (m_xAxis.m_dMaximum - m_xAxis.m_dMinimum) / view3d.m_dimensions.m_dWidth;
+				double seriesDepthShare = (m_axisZ.m_dMaximum - m_axisZ.m_dMinimum) / seriesVisibleCount;
+				double xUnitsPerPixel = (m_axisX.m_dMaximum - m_axisX.m_dMinimum) / view3d.m_dimensions.m_dWidth;
 				double barSpacing = view3d.m_barViewOptions.m_dBarSpacing;
 
 				double groupSpacing = 0;

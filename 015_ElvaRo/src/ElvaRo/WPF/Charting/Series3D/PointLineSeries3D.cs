@@ -137,7 +137,7 @@ namespace ElvaRo.WPF.Charting.Series3D
 			set {
 				setPointStyle( value );
 				FreeDrawData();
-				NotifyParentOfPropertyChange(this, this, 0u, "");
+				OnPropertyChanged(this, this, 0u, "");
 			}
 		}
 
@@ -157,7 +157,7 @@ namespace ElvaRo.WPF.Charting.Series3D
 			{
 				m_bLineVisible = value;
 				FreeDrawData();
-				NotifyParentOfPropertyChange(this, this, 0u, "");
+				OnPropertyChanged(this, this, 0u, "");
 			}
 		}
 
@@ -175,7 +175,7 @@ namespace ElvaRo.WPF.Charting.Series3D
 			{
 				m_bPointsVisible = value;
 				FreeDrawData();
-				NotifyParentOfPropertyChange(this, this, 0u, "");
+				OnPropertyChanged(this, this, 0u, "");
 			}
 		}
 
@@ -199,7 +199,7 @@ namespace ElvaRo.WPF.Charting.Series3D
 				setLineStyle( value );
 				FreeDrawData();
 				ResetDrawAbility();
-				NotifyParentOfPropertyChange(this, this, 0u, "");
+				OnPropertyChanged(this, this, 0u, "");
 			}
 		}
 
@@ -214,7 +214,7 @@ namespace ElvaRo.WPF.Charting.Series3D
 			set
 			{
 				setSeriesTitle( value );
-				NotifyParentOfPropertyChange(this, this, 0u, "");
+				OnPropertyChanged(this, this, 0u, "");
 			}
 		}
 
@@ -232,7 +232,7 @@ namespace ElvaRo.WPF.Charting.Series3D
 			set
 			{
 				m_pointOptimization = value;
-				NotifyParentOfPropertyChange(this, this, 0u, "");
+				OnPropertyChanged(this, this, 0u, "");
 			}
 		}
 
@@ -257,7 +257,7 @@ namespace ElvaRo.WPF.Charting.Series3D
                     }
                     FreeDrawData();
                     m_recalc = true;
-					NotifyParentOfPropertyChange(this, this, 0u, "");
+					OnPropertyChanged(this, this, 0u, "");
 				}
 		}
 
@@ -280,7 +280,7 @@ namespace ElvaRo.WPF.Charting.Series3D
 				}
                 FreeDrawData();
                 m_recalc = true;
-				NotifyParentOfPropertyChange(this, this, 0u, "");
+				OnPropertyChanged(this, this, 0u, "");
 			}
 		}
 
@@ -304,7 +304,7 @@ namespace ElvaRo.WPF.Charting.Series3D
 				}
                 FreeDrawData();
                 m_recalc = true;
-				NotifyParentOfPropertyChange(this, this, 0u, "");
+				OnPropertyChanged(this, this, 0u, "");
 			}
 		}
 
@@ -320,11 +320,11 @@ namespace ElvaRo.WPF.Charting.Series3D
 				if (value != m_pointsType)
 				{
 					setPointsType(value);
-					NotifyParentOfPropertyChange(this, this, 32u, "");
+					OnPropertyChanged(this, this, 32u, "");
 					if (value == PointsType3D.CompactPoints && m_bIndividualPointColors)
 					{
 						// Warn user that the setting is not compatible
-						m_Chart.ShowMessage(MessageSeverity.Information, MessageType.InvalidPropertySetting, this, Localization.GetString("seriesPointType"), "", false, null);
+						m_Chart.OnChartMessage(MessageSeverity.Information, MessageType.InvalidPropertySetting, this, Localization.GetString("seriesPointType"), "", false, null);
 					}
 				}
 			}
@@ -353,12 +353,12 @@ namespace ElvaRo.WPF.Charting.Series3D
 			{
 				m_bIndividualPointColors = value;
                 FreeDrawData();
-                NotifyParentOfPropertyChange(this, this, 0u, "");
+                OnPropertyChanged(this, this, 0u, "");
 
 				if (value && m_pointsType == PointsType3D.CompactPoints)
 				{
 					// Warn user that the setting is not compatible
-					m_Chart.ShowMessage(MessageSeverity.Information, MessageType.InvalidPropertySetting, this, Localization.GetString("individualColorsNotCompatCompact"), "", false, null);
+					m_Chart.OnChartMessage(MessageSeverity.Information, MessageType.InvalidPropertySetting, this, Localization.GetString("individualColorsNotCompatCompact"), "", false, null);
 				}
 			}
 		}
@@ -374,7 +374,7 @@ namespace ElvaRo.WPF.Charting.Series3D
 			{
 				m_bIndividualPointSizes = value;
                 FreeDrawData();
-                NotifyParentOfPropertyChange(this, this, 0u, "");
+                OnPropertyChanged(this, this, 0u, "");
 			}
 		}
 
@@ -390,7 +390,7 @@ namespace ElvaRo.WPF.Charting.Series3D
 			{
                 m_bMultiColorLine = value;
                 FreeDrawData();
-                NotifyParentOfPropertyChange(this, this, 0u, "");
+                OnPropertyChanged(this, this, 0u, "");
 			}
 		}
 
@@ -404,7 +404,7 @@ namespace ElvaRo.WPF.Charting.Series3D
 			set
 			{
 				setDataBreaking(value);
-                NotifyParentOfPropertyChange(this, this, 0u, "");
+                OnPropertyChanged(this, this, 0u, "");
 			}
 		}
 
@@ -420,7 +420,7 @@ namespace ElvaRo.WPF.Charting.Series3D
 			{
 				m_bClosedLine = value;
 				FreeDrawData();
-				NotifyParentOfPropertyChange(this, this, 0u, "");
+				OnPropertyChanged(this, this, 0u, "");
             }
         }
         #endregion Public properties
@@ -620,7 +620,7 @@ namespace ElvaRo.WPF.Charting.Series3D
 			{
                 if (ChartHelpers.ShouldShowError(m_Chart, false))
             	{
-                    m_Chart.ShowMessage(MessageSeverity.Warning, MessageType.DataPointTypeMismatch, this, Localization.GetString("wrongSeriesPointType"), "", false, null);
+                    m_Chart.OnChartMessage(MessageSeverity.Warning, MessageType.DataPointTypeMismatch, this, Localization.GetString("wrongSeriesPointType"), "", false, null);
                 }
 				return m_ptsArrayLength;
 			}
@@ -657,7 +657,7 @@ namespace ElvaRo.WPF.Charting.Series3D
                         {
                             if (ChartHelpers.ShouldShowError(m_Chart, false))
                             {
-                                m_Chart.ShowMessage(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, Localization.GetString("allocationFailedError"), ex.StackTrace, false, ex);
+                                m_Chart.OnChartMessage(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, Localization.GetString("allocationFailedError"), ex.StackTrace, false, ex);
                             }
                     	    return m_ptsArrayLength;
                         }
@@ -681,7 +681,7 @@ namespace ElvaRo.WPF.Charting.Series3D
 
             if (invalidateChart)
             {
-                NotifyParentOfPropertyChange(this, this, 0u, "");
+                OnPropertyChanged(this, this, 0u, "");
             }
 			return m_ptsArrayLength;
 		}
@@ -692,7 +692,7 @@ namespace ElvaRo.WPF.Charting.Series3D
 			{
                 if (ChartHelpers.ShouldShowError(m_Chart, false))
     			{
-                    m_Chart.ShowMessage(MessageSeverity.Warning, MessageType.DataPointTypeMismatch, this, Localization.GetString("incorrectCompactPointType"), "", false, null);
+                    m_Chart.OnChartMessage(MessageSeverity.Warning, MessageType.DataPointTypeMismatch, this, Localization.GetString("incorrectCompactPointType"), "", false, null);
     			}
 				return m_cmptArrayLength;
 			}
@@ -725,7 +725,7 @@ namespace ElvaRo.WPF.Charting.Series3D
                         {
                             if (ChartHelpers.ShouldShowError(m_Chart, false))
                             {
-                                m_Chart.ShowMessage(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, Localization.GetString("compactAllocFail"), ex.StackTrace, false, ex);
+                                m_Chart.OnChartMessage(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, Localization.GetString("compactAllocFail"), ex.StackTrace, false, ex);
                             }
                     	    return m_cmptArrayLength;
                         }
@@ -743,7 +743,7 @@ namespace ElvaRo.WPF.Charting.Series3D
 
             if (invalidateChart)
 			{
-				NotifyParentOfPropertyChange(this, this, 0u, "");
+				OnPropertyChanged(this, this, 0u, "");
 			}
 			return m_cmptArrayLength;
 		}
@@ -754,7 +754,7 @@ namespace ElvaRo.WPF.Charting.Series3D
 			{
                 if (ChartHelpers.ShouldShowError(m_Chart, false))
     			{
-                    m_Chart.ShowMessage(MessageSeverity.Warning, MessageType.DataPointTypeMismatch, this, Localization.GetString("compactColoredPointsArray"), "", false, null);
+                    m_Chart.OnChartMessage(MessageSeverity.Warning, MessageType.DataPointTypeMismatch, this, Localization.GetString("compactColoredPointsArray"), "", false, null);
     			}
 				return m_cmpCrlArrayLength;
 			}
@@ -787,7 +787,7 @@ namespace ElvaRo.WPF.Charting.Series3D
                         {
                             if (ChartHelpers.ShouldShowError(m_Chart, false))
                             {
-                                m_Chart.ShowMessage(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, Localization.GetString("compactColAllocFail"), ex.StackTrace, false, ex);
+                                m_Chart.OnChartMessage(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, Localization.GetString("compactColAllocFail"), ex.StackTrace, false, ex);
                             }
                             return m_cmpCrlArrayLength;
                         }
@@ -806,7 +806,7 @@ namespace ElvaRo.WPF.Charting.Series3D
 
             if (invalidateChart)
 			{
-				NotifyParentOfPropertyChange(this, this, 0u, "");
+				OnPropertyChanged(this, this, 0u, "");
 			}
 			return m_cmpCrlArrayLength;
 		}
@@ -850,7 +850,7 @@ namespace ElvaRo.WPF.Charting.Series3D
                 m_trackedPointIndex = -1;
                 m_recalc = true;
             }
-			NotifyParentOfPropertyChange(this, this, 0u, "");
+			OnPropertyChanged(this, this, 0u, "");
 		}
         #endregion manipulating points
 		//	===========================================================================================================================================================================================
@@ -904,7 +904,7 @@ namespace ElvaRo.WPF.Charting.Series3D
 			}
 			m_bNeedsPreparing = false;
 			IRenderingEngine rd = m_Chart.m_rd;
-            Views.View3D.View3D vw = m_owner as Views.View3D.View3D;
+            Views.View3D.View3D vw = m_Parent as Views.View3D.View3D;
             bool isData = DataBreakingIsActive();
             
 			// copying and converting the pointlist to 3D world coordinates in one Lock statement. User may change the 
@@ -1286,9 +1286,9 @@ namespace ElvaRo.WPF.Charting.Series3D
 
         internal override void rbriy(ChartNode node)
         {
-            if (m_bAutoRemoveFromOwner && m_owner != null && m_owner.Chart != null && m_owner.Chart.m_view3D.m_listPointLineSeries3D != null)
+            if (m_bAutoRemoveFromOwner && m_Parent != null && m_Parent.Chart != null && m_Parent.Chart.m_view3D.m_listPointLineSeries3D != null)
             {
-                m_owner.Chart.m_view3D.m_listPointLineSeries3D.Remove((PointLineSeries3D)node);
+                m_Parent.Chart.m_view3D.m_listPointLineSeries3D.Remove((PointLineSeries3D)node);
             }
         }
 
@@ -1909,7 +1909,7 @@ namespace ElvaRo.WPF.Charting.Series3D
 			{
 				return PointDouble3D.Invalid;
 			}
-			Views.View3D.View3D view = m_owner as Views.View3D.View3D;
+			Views.View3D.View3D view = m_Parent as Views.View3D.View3D;
 			PointDouble3D result = PointDouble3D.Invalid;
 			bool recalc = m_recalc;
 
@@ -2216,7 +2216,7 @@ namespace ElvaRo.WPF.Charting.Series3D
             catch (System.Exception ex)
             {
                 bRes = false;
-                m_Chart.ShowMessage(MessageSeverity.Information, MessageType.LoadingFromFileFailed,
+                m_Chart.OnChartMessage(MessageSeverity.Information, MessageType.LoadingFromFileFailed,
                     this, Localization.GetString("csvLoadbeginning") + ex.ToString(), ex.StackTrace, false, ex);
             }
             // convert List<T> to T[], and fill the respective array with it

@@ -175,7 +175,7 @@ namespace ElvaRo.WPF.Charting.Series3D
         {
             get
             {
-                return rbiko as View3D;
+                return m_Parent as View3D;
             }
         }
 
@@ -285,12 +285,12 @@ namespace ElvaRo.WPF.Charting.Series3D
 
         internal void UpdateAxisReferences() 
         {
-            if (rbiko == null)
+            if (m_Parent == null)
             {
                 return;
             }
             
-            View3D owner = rbiko as View3D;
+            View3D owner = m_Parent as View3D;
             if (m_xAxisBinding == Axis3DBinding.Primary)
             {
                 m_axisX = owner.m_XAxisPrimary3D;
@@ -391,7 +391,7 @@ namespace ElvaRo.WPF.Charting.Series3D
         {
             m_xAxisBinding = axisBinding;
 
-            View3D objView = rbiko as View3D;
+            View3D objView = m_Parent as View3D;
             if (objView != null)
             {
                 if (m_xAxisBinding == Axis3DBinding.Primary)
@@ -409,7 +409,7 @@ namespace ElvaRo.WPF.Charting.Series3D
         {
             m_yAxisBinding = axisBinding;
 
-            View3D objView = rbiko as View3D;
+            View3D objView = m_Parent as View3D;
             if (objView != null)
             {
                 if (m_yAxisBinding == Axis3DBinding.Primary)
@@ -427,7 +427,7 @@ namespace ElvaRo.WPF.Charting.Series3D
         {
             m_zAxisBinding = axisBinding;
 
-            View3D objView = rbiko as View3D;
+            View3D objView = m_Parent as View3D;
             if (objView != null)
             {
                 if (m_zAxisBinding == Axis3DBinding.Primary)
@@ -448,7 +448,7 @@ namespace ElvaRo.WPF.Charting.Series3D
         /// </summary>
         public Axis3DBase GetXAxis()
         {
-            View3D v = rbiko as View3D;
+            View3D v = m_Parent as View3D;
             if (m_xAxisBinding == Axis3DBinding.Primary)
             {
                 return v.m_XAxisPrimary3D;
@@ -462,7 +462,7 @@ namespace ElvaRo.WPF.Charting.Series3D
 
         public Axis3DBase GetYAxis()
         {
-            View3D v = rbiko as View3D;
+            View3D v = m_Parent as View3D;
             if (m_yAxisBinding == Axis3DBinding.Primary)
             {
                 return v.m_YAxisPrimary3D;
@@ -476,7 +476,7 @@ namespace ElvaRo.WPF.Charting.Series3D
 
         public Axis3DBase GetZAxis()
         {
-            View3D v = rbiko as View3D;
+            View3D v = m_Parent as View3D;
             if (m_zAxisBinding == Axis3DBinding.Primary)
             {
                 return v.m_ZAxisPrimary3D;
@@ -521,7 +521,7 @@ namespace ElvaRo.WPF.Charting.Series3D
                 return false;
             }
 
-            if (rbiko == null || m_Chart == null || m_Chart.m_rd == null)
+            if (m_Parent == null || m_Chart == null || m_Chart.m_rd == null)
             {
                 return false;
             }

@@ -77,12 +77,12 @@ namespace ElvaRo.WPF.Charting.Series3D
 		#region Methods
 		#region Internal
 
-		override internal void RemoveFromListing(ChartNode nodeWhoCalls)
+		internal override void rbriy(ChartNode nodeWhoCalls)
 		{
 			// Find chart we belong to
-			if (isAttached && m_owner != null && m_owner.Chart != null)
+			if (isAttached && m_Parent != null && m_Parent.Chart != null)
 			{
-				View3D view = m_owner.Chart.m_view3D;
+				View3D view = m_Parent.Chart.m_view3D;
 
 				if (view.m_listSurfaceGridSeries3D != null)
 				{
@@ -142,7 +142,7 @@ namespace ElvaRo.WPF.Charting.Series3D
 			fixExtensionsOfXandZ();
 
 			m_bGridRangeChanged = true;
-			DataChanged(this, this, (uint)DataChangedEvent.RequiresDataProcess, "");
+			OnPropertyChanged(this, this, (uint)DataChangedEvent.RequiresDataProcess, "");
 		}
 
 
@@ -250,7 +250,7 @@ namespace ElvaRo.WPF.Charting.Series3D
 
 
 
-			View3D view = m_owner as View3D;
+			View3D view = m_Parent as View3D;
 			if (view == null || m_openGL == null)
 			{
 				System.Diagnostics.Debug.Assert(false);
@@ -422,7 +422,7 @@ namespace ElvaRo.WPF.Charting.Series3D
 			///			OpenGL modif.
 			///////////////////////////
 
-			View3D view = m_owner as View3D;
+			View3D view = m_Parent as View3D;
 			if (view == null || m_openGL == null || m_openGL.m_rd == null)
 			{
 				System.Diagnostics.Debug.Assert(false);
@@ -892,7 +892,7 @@ namespace ElvaRo.WPF.Charting.Series3D
 				// The lighting side changes the normals, so the data has to be reprocessed, not
 				// only redrawn.
 				m_bSurfaceLightedFromTop = ((value == LightedSurfaceSide.Top) ? true : false);
-				DataChanged(this, this, (uint)DataChangedEvent.RequiresDataProcess, "");
+				OnPropertyChanged(this, this, (uint)DataChangedEvent.RequiresDataProcess, "");
 			}
 		}
 
@@ -910,7 +910,7 @@ namespace ElvaRo.WPF.Charting.Series3D
 			{
 				m_dContourLineWidth = value;
 				contourLineSetting_changed();
-				DataChanged(this, this, (uint)DataChangedEvent.Appearance, "");
+				OnPropertyChanged(this, this, (uint)DataChangedEvent.Appearance, "");
 			}
 		}
 
@@ -928,7 +928,7 @@ namespace ElvaRo.WPF.Charting.Series3D
 			{
 				m_contourLineType = value;
 				contourLineSetting_changed();
-				DataChanged(this, this, (uint)DataChangedEvent.Appearance, "");
+				OnPropertyChanged(this, this, (uint)DataChangedEvent.Appearance, "");
 			}
 		}
 
@@ -942,7 +942,7 @@ namespace ElvaRo.WPF.Charting.Series3D
 			set
 			{
 				m_bDrawWireframeThrough = value;
-				DataChanged((object)this, this, (uint)DataChangedEvent.RequiresDataProcess, "");
+				OnPropertyChanged((object)this, this, (uint)DataChangedEvent.RequiresDataProcess, "");
 			}
 		}
 
@@ -959,7 +959,7 @@ namespace ElvaRo.WPF.Charting.Series3D
 			set
 			{
 				m_fillStyle = value;
-				DataChanged(this, this, (uint)0, "");
+				OnPropertyChanged(this, this, (uint)0, "");
 			}
 		}
 
@@ -976,7 +976,7 @@ namespace ElvaRo.WPF.Charting.Series3D
 			set
 			{
 				setBitmapFill(value);
-				DataChanged(this, this, (uint)0, "");
+				OnPropertyChanged(this, this, (uint)0, "");
 			}
 		}
 		/// <summary>
@@ -1056,7 +1056,7 @@ namespace ElvaRo.WPF.Charting.Series3D
 			set
 			{
 				m_wireframeType = value;
-				DataChanged(this, this, (uint)DataChangedEvent.Appearance, "");
+				OnPropertyChanged(this, this, (uint)DataChangedEvent.Appearance, "");
 			}
 		}
 
@@ -1069,7 +1069,7 @@ namespace ElvaRo.WPF.Charting.Series3D
 			set
 			{
 				m_bSmoothShading = value;
-				DataChanged(this, this, (uint)(DataChangedEvent.Appearance | DataChangedEvent.RequiresDataProcess), "");
+				OnPropertyChanged(this, this, (uint)(DataChangedEvent.Appearance | DataChangedEvent.RequiresDataProcess), "");
 			}
 		}
 
@@ -1085,7 +1085,7 @@ namespace ElvaRo.WPF.Charting.Series3D
 			{
 				fixExtensionsOfXandZ();
 				m_bGridRangeChanged = true;
-				DataChanged(this, this, (uint)DataChangedEvent.RequiresDataProcess, "");
+				OnPropertyChanged(this, this, (uint)DataChangedEvent.RequiresDataProcess, "");
 			}
 		}
 

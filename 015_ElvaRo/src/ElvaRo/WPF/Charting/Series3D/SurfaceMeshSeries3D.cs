@@ -124,12 +124,12 @@ namespace ElvaRo.WPF.Charting.Series3D
 
             return false;
         }
-        override internal void RemoveFromListing(ChartNode nodeWhoCalls)
+        internal override void rbriy(ChartNode nodeWhoCalls)
         {
             // Find chart we belong to
-			if (isAttached && m_owner != null && m_owner.Chart != null)
+			if (isAttached && m_Parent != null && m_Parent.Chart != null)
             {
-                View3D view = m_owner.Chart.m_view3D;
+                View3D view = m_Parent.Chart.m_view3D;
 
                 if (view.m_listSurfaceMeshSeries3D != null)
                 {
@@ -367,7 +367,7 @@ namespace ElvaRo.WPF.Charting.Series3D
 			set
 			{
 				m_bSurfaceLightedFromTop = ((value == LightedSurfaceSide.Top) ? true : false);
-				DataChanged(this, this, (uint)DataChangedEvent.RequiresDataProcess, "");
+				OnPropertyChanged(this, this, (uint)DataChangedEvent.RequiresDataProcess, "");
 			}
 		}
 
@@ -386,7 +386,7 @@ namespace ElvaRo.WPF.Charting.Series3D
 				m_dContourLineWidth = value;
 				// Unlike the grid series, the width change requests a data reprocess instead of an
 				// appearance update.
-				DataChanged(this, this, (uint)DataChangedEvent.RequiresDataProcess, "");
+				OnPropertyChanged(this, this, (uint)DataChangedEvent.RequiresDataProcess, "");
 			}
 		}
 
@@ -403,7 +403,7 @@ namespace ElvaRo.WPF.Charting.Series3D
 			set
 			{
 				m_contourLineType = value;
-				DataChanged(this, this, (uint)DataChangedEvent.Appearance, "");
+				OnPropertyChanged(this, this, (uint)DataChangedEvent.Appearance, "");
 			}
 		}
 
@@ -420,7 +420,7 @@ namespace ElvaRo.WPF.Charting.Series3D
 			set
 			{
 				m_wireframeType = value;
-				DataChanged(this, this, (uint)DataChangedEvent.Appearance, "");
+				OnPropertyChanged(this, this, (uint)DataChangedEvent.Appearance, "");
 			}
 		}
 
@@ -435,7 +435,7 @@ namespace ElvaRo.WPF.Charting.Series3D
 			set
 			{
 				m_bSmoothShading = value;
-				DataChanged(this, this, (uint)(DataChangedEvent.Appearance | DataChangedEvent.RequiresDataProcess), "");
+				OnPropertyChanged(this, this, (uint)(DataChangedEvent.Appearance | DataChangedEvent.RequiresDataProcess), "");
 			}
 		}
 
@@ -449,7 +449,7 @@ namespace ElvaRo.WPF.Charting.Series3D
 			set
 			{
 				m_bDrawWireframeThrough = value;
-				DataChanged((object)this, this, (uint)DataChangedEvent.RequiresDataProcess, "");
+				OnPropertyChanged((object)this, this, (uint)DataChangedEvent.RequiresDataProcess, "");
 			}
 		}
 
@@ -466,7 +466,7 @@ namespace ElvaRo.WPF.Charting.Series3D
 			set
 			{
 				m_fillStyle = value;
-				DataChanged(this, this, (uint)0, "");
+				OnPropertyChanged(this, this, (uint)0, "");
 			}
 		}
 
@@ -483,7 +483,7 @@ namespace ElvaRo.WPF.Charting.Series3D
 			set
 			{
 				setBitmapFill(value);
-				DataChanged(this, this, (uint)0, "");
+				OnPropertyChanged(this, this, (uint)0, "");
 			}
 		}
 

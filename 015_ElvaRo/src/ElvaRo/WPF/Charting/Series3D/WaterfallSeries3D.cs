@@ -93,7 +93,7 @@ namespace ElvaRo.WPF.Charting.Series3D
         /// Every wireframe style listed needs per-vertex colour streams; any other style builds
         /// without them.
         /// </summary>
-        internal override bool requireVertexColorStreams()
+        internal override bool surfaceHasWireframe()
         {
             if (this.m_wireframeStyle == WaterfallWireframeType.Wireframe ||
                 this.m_wireframeStyle == WaterfallWireframeType.WireframePalettedByY ||
@@ -118,7 +118,7 @@ namespace ElvaRo.WPF.Charting.Series3D
             }
         }
 
-        internal override bool requireVertexColorUsingWireframe()
+        internal override bool surepeHasWireframeDotSourcePointColored()
         {
             //should draw wireframes based on source point color?
             if (this.m_wireframeStyle == WaterfallWireframeType.WireframeSourcePointColored)
@@ -126,13 +126,13 @@ namespace ElvaRo.WPF.Charting.Series3D
             return false;
         }
 
-        internal override bool requireContourLines()
+        internal override bool isContourLinesOn()
         {
             return (this.m_contourLineStyle == WaterfallContourLineType.FastColorZones ||
                     this.m_contourLineStyle == WaterfallContourLineType.FastPalettedZones);
         }
 
-        internal override bool requireContourLinePalettedColoring()
+        internal override bool usesPaletteForContourLinesNonFast()
         {
             return (this.m_contourLineStyle == WaterfallContourLineType.FastPalettedZones);
         }
@@ -148,7 +148,7 @@ namespace ElvaRo.WPF.Charting.Series3D
 
             // The base helpers are rebuilt from the owning view only when one of the three is
             // missing.
-            if (rbmou == null || rbmov == null || rbmow == null)
+            if (m_axisX == null || m_axisY == null || m_axisZ == null)
                 this.SetNewParent(this.m_Chart.m_view3D);
 
             //create the triangle buffer for the waterfall chart.
@@ -217,7 +217,7 @@ namespace ElvaRo.WPF.Charting.Series3D
             // engine joins each row to the next one.
             this.m_Chart.m_rd.rbrch(ref this.rbofg, ref this.rbofn, ref this.rbofh,
                 (RenderingEngineBase.jjbmd)m_fillStyle, this.m_wireframeStyle,
-                this.requireVertexColorStreams(), this.requireVertexColorUsingWireframe(),
+                this.surfaceHasWireframe(), this.surepeHasWireframeDotSourcePointColored(),
                  m_lineStyleWireframe.m_color.ToInt(),
                 (float)m_lineStyleWireframe.m_dWidth, m_lineStyleWireframe.m_enumPattern,
                 m_lineStyleWireframe.m_iPatternScale, wireOffsetVec3,
@@ -234,7 +234,7 @@ namespace ElvaRo.WPF.Charting.Series3D
         /// <summary>
         /// Returns title object text content.
         /// </summary>
-        internal override string rbrkr()
+        internal override string GetTitle()
         {
             if (this.m_title == null)
             {
@@ -243,7 +243,7 @@ namespace ElvaRo.WPF.Charting.Series3D
             return this.m_title.m_strTitleText;
         }
 
-        internal override void rbrmp(int ix, int iz,
+        internal override void findSurfacePointCoordinates(int ix, int iz,
             out double curFlatX, out double curFlatY, out double curFlatZ,
             out double curLeadX, out double curLeadY, out double curLeadZ,
             out double nextFlatX, out double nextFlatY, out double nextFlatZ,

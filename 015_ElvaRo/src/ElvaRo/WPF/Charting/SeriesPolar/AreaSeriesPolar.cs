@@ -1,4 +1,5 @@
 using ElvaRo.RenderingDefinitions;
+using ElvaRo.Common.InternalExtensions;
 using ElvaRo.WPF.Charting.Axes;
 using ElvaRo.WPF.Charting.Views.ViewPolar;
 using System;
@@ -35,7 +36,7 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
 			base.Construct();
 			// Feeds the default render color back through SetFillColor, so that both color fields
 			// agree from construction onward.
-			SetFillColor(m_fillColor.rbhuy());
+			SetFillColor(m_fillColor.ToPlatColor());
 		}
 		/// <summary>
 		/// Keep m_fillColorUI and m_fillColor in step. Every color change goes through this method.
@@ -58,9 +59,9 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
 		}
 		internal override void rbriy(ChartNode node)
 		{
-			if (rbfhb && rbiko != null && rbiko.Chart != null && rbiko.Chart.m_viewPolar.m_listAreaSeriesPolar != null)
+			if (rbfhb && m_Parent != null && m_Parent.Chart != null && m_Parent.Chart.m_viewPolar.m_listAreaSeriesPolar != null)
 			{
-				rbiko.Chart.m_viewPolar.m_listAreaSeriesPolar.Remove((AreaSeriesPolar)node);
+				m_Parent.Chart.m_viewPolar.m_listAreaSeriesPolar.Remove((AreaSeriesPolar)node);
 			}
 		}
 		public override string ToString()

@@ -102,9 +102,9 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
 		}
 		internal override void rbriy(ChartNode node)
 		{
-			if (rbfhb && rbiko != null && rbiko.Chart != null && rbiko.Chart.m_viewPolar.m_listIntensityGridSeries != null)
+			if (rbfhb && m_Parent != null && m_Parent.Chart != null && m_Parent.Chart.m_viewPolar.m_listIntensityGridSeries != null)
 			{
-				rbiko.Chart.m_viewPolar.m_listIntensityGridSeries.Remove((IntensityGridSeriesPolar)node);
+				m_Parent.Chart.m_viewPolar.m_listIntensityGridSeries.Remove((IntensityGridSeriesPolar)node);
 			}
 		}
 		public bool GetMinMaxFromXRange(out double minAmplitude, out double maxAmplitude, double minAngle, double maxAngle)
@@ -229,7 +229,7 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
 				return new PointDouble3D(double.NaN, double.NaN, double.NaN);
 			}
 			PointDouble3D result = new PointDouble3D(double.NaN, double.NaN, double.NaN);
-			if (!(rbiko is ViewPolar))
+			if (!(m_Parent is ViewPolar))
 			{
 				return result;
 			}

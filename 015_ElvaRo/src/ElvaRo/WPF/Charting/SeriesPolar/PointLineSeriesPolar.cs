@@ -125,9 +125,9 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
 		}
 		internal override void rbriy(ChartNode node)
 		{
-			if (rbfhb && rbiko != null && rbiko.Chart != null && rbiko.Chart.m_viewPolar.m_listPolarLineSeries != null)
+			if (rbfhb && m_Parent != null && m_Parent.Chart != null && m_Parent.Chart.m_viewPolar.m_listPolarLineSeries != null)
 			{
-				rbiko.Chart.m_viewPolar.m_listPolarLineSeries.Remove((PointLineSeriesPolar)node);
+				m_Parent.Chart.m_viewPolar.m_listPolarLineSeries.Remove((PointLineSeriesPolar)node);
 			}
 		}
 		protected override void Dispose(bool disposing)

@@ -710,14 +710,14 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
 				if (this.m_bClipInsideGraph && dClippedRadiusMax != m_dOldRadiusMin)
 				{
 					RectangleRD boundingBoxOut = default(RectangleRD);
-					m_Chart.m_rd.CreateRectangle(m_pointOldCenter, dStart, dEnd, dCorrection0, dCorrection1, m_dOldRadiusMin, colSelectFill, colSelectFill, m_dOldRadiusMin - m_dOldRadiusMax, ref rdSector, ref boundingBoxOut, ref m_primitiveFill);
+					m_Chart.m_rd.MakeCircleSectorDrawData(m_pointOldCenter, dStart, dEnd, dCorrection0, dCorrection1, m_dOldRadiusMin, colSelectFill, colSelectFill, m_dOldRadiusMin - m_dOldRadiusMax, ref rdSector, ref boundingBoxOut, ref m_primitiveFill);
 
 					PointFloat[] rdSectorOut = null;
-					m_Chart.m_rd.CreateRectangle(m_pointOldCenter, dStart, dEnd, dCorrection0, dCorrection1, dClippedRadiusMax, colSelectFill, colSelectFill, dThickness, ref rdSectorOut, ref m_rectBoundingBox, ref m_primitiveFill);
+					m_Chart.m_rd.MakeCircleSectorDrawData(m_pointOldCenter, dStart, dEnd, dCorrection0, dCorrection1, dClippedRadiusMax, colSelectFill, colSelectFill, dThickness, ref rdSectorOut, ref m_rectBoundingBox, ref m_primitiveFill);
 				}
 				else
 				{
-					m_Chart.m_rd.CreateRectangle(m_pointOldCenter, dStart, dEnd, dCorrection0, dCorrection1, dClippedRadiusMax, colSelectFill, colSelectFill, dThickness, ref rdSector, ref m_rectBoundingBox, ref m_primitiveFill);
+					m_Chart.m_rd.MakeCircleSectorDrawData(m_pointOldCenter, dStart, dEnd, dCorrection0, dCorrection1, dClippedRadiusMax, colSelectFill, colSelectFill, dThickness, ref rdSector, ref m_rectBoundingBox, ref m_primitiveFill);
 				}
 			}
 
@@ -774,7 +774,7 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
 			set
 			{
 				m_edgeStyle = value;
-				ChangeDetected(this, this, 32u, "");
+				OnPropertyChanged(this, this, 32u, "");
 			}
 		}
 
@@ -798,7 +798,7 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
 						throw new Exception(SR.SR__InvalidPolarAxisIndex);
 
 					if (m_axisPolar != oldAxis)
-						ChangeDetected(this, this, 96u, "");
+						OnPropertyChanged(this, this, 96u, "");
 
 					// Stores -1 whenever the resolved axis is null, so the index and the axis stay
 					// consistent.
@@ -814,7 +814,7 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
 			set
 			{
 				PropertyReset_Title(value);
-				ChangeDetected(this, this, 0u, "");
+				OnPropertyChanged(this, this, 0u, "");
 			}
 		}
 
@@ -825,7 +825,7 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
 			set
 			{
 				PropertyReset_Fill(value);
-				ChangeDetected(this, this, 96u, "");
+				OnPropertyChanged(this, this, 96u, "");
 			}
 		}
 
@@ -836,7 +836,7 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
 			set
 			{
 				PropertyReset_BorderLineStyle(value);
-				ChangeDetected(this, this, 32u, "");
+				OnPropertyChanged(this, this, 32u, "");
 			}
 		}
 
@@ -850,7 +850,7 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
 				// radian values drive the geometry and the hit test.
 				m_dBeginAngleUI = value;
 				m_dBeginAngle = MathRoutines.DegreesAsRadians(value);
-				ChangeDetected(this, this, 32u, "");
+				OnPropertyChanged(this, this, 32u, "");
 			}
 		}
 
@@ -862,7 +862,7 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
 			{
 				m_dEndAngleUI = value;
 				m_dEndAngle = MathRoutines.DegreesAsRadians(value);
-				ChangeDetected(this, this, 32u, "");
+				OnPropertyChanged(this, this, 32u, "");
 			}
 		}
 
@@ -873,7 +873,7 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
 			set
 			{
 				m_dMinAmplitude = value;
-				ChangeDetected(this, this, 32u, "");
+				OnPropertyChanged(this, this, 32u, "");
 			}
 		}
 
@@ -884,7 +884,7 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
 			set
 			{
 				m_dMaxAmplitude = value;
-				ChangeDetected(this, this, 32u, "");
+				OnPropertyChanged(this, this, 32u, "");
 			}
 		}
 
@@ -895,7 +895,7 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
 			set
 			{
 				m_bIsBehind = value;
-				ChangeDetected(this, this, 0u, "");
+				OnPropertyChanged(this, this, 0u, "");
 			}
 		}
 
@@ -906,7 +906,7 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
 			set
 			{
 				m_bVisible = value;
-				ChangeDetected(this, this, 0u, "");
+				OnPropertyChanged(this, this, 0u, "");
 			}
 		}
 
@@ -917,7 +917,7 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
 			set
 			{
 				m_bShowInLegendBox = value;
-				ChangeDetected(this, this, 16u, "");
+				OnPropertyChanged(this, this, 16u, "");
 			}
 		}
 
@@ -928,7 +928,7 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
 			set
 			{
 				if (PropertyReset_ClipInsideGraph(value))
-					ChangeDetected(this, this, 0u, "");
+					OnPropertyChanged(this, this, 0u, "");
 			}
 		}
 
@@ -939,7 +939,7 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
 			set
 			{
 				if (PropertyReset_CenterClipping(value))
-					ChangeDetected(this, this, 0u, "");
+					OnPropertyChanged(this, this, 0u, "");
 			}
 		}
 
@@ -955,7 +955,7 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
 				m_iLegendBoxOrderIndex = value;
 				if (m_Chart != null)
 					m_Chart.m_viewPolar.m_legendBox.RefreshOrder();
-				ChangeDetected(this, this, 16u, "");
+				OnPropertyChanged(this, this, 16u, "");
 			}
 		}
 

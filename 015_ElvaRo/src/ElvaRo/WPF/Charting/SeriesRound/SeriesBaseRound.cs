@@ -93,7 +93,7 @@ namespace ElvaRo.WPF.Charting.SeriesRound
         /// Number of valid entries in the points array, which may be smaller than its length.
         /// </summary>
         [NonSerialized]
-        internal int rbflq;
+        internal int m_iPointCount;
         internal PolarColorStyle m_ColorStyle;
 
         #endregion
@@ -262,7 +262,7 @@ namespace ElvaRo.WPF.Charting.SeriesRound
                     series.m_PreCalculatedPF = new ElvaRo.RenderingDefinitions.PointFloat[series.m_aPoints.Length];
 
                 int i = 0;
-                while (i < rbflq)
+                while (i < m_iPointCount)
                 {
                     if (rbkqg != null)
                         series.m_PreCalculatedPF[i] = (rbkqg.ValueToCoord(series.m_aPoints[i], true)).rbhrr();
@@ -327,9 +327,9 @@ namespace ElvaRo.WPF.Charting.SeriesRound
 
             // Sets rbmdm so the next draw builds everything again.
             rbmdm = true;
-            global::ElvaRo.RenderingEngine.DrawData.rbiae(ref rboar);
-            global::ElvaRo.RenderingEngine.DrawData.rbiae(ref rboas);
-            global::ElvaRo.RenderingEngine.DrawData.rbiae(ref rboat);
+            global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref rboar);
+            global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref rboas);
+            global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref rboat);
             rbobv();
         }
 
@@ -372,11 +372,11 @@ namespace ElvaRo.WPF.Charting.SeriesRound
                         return false;
 
             // Markers are tested first, then lines, then area fill.
-            if (m_bPointsVisible && m_Chart.m_rd.rbrdl(rboat, x, y)) return true;
-            if (m_bLineVisible && m_Chart.m_rd.rbrdl(rboas, x, y)) return true;
+            if (m_bPointsVisible && m_Chart.m_rd.IsMouseOverDrawData(rboat, x, y)) return true;
+            if (m_bLineVisible && m_Chart.m_rd.IsMouseOverDrawData(rboas, x, y)) return true;
 
             if (this is AreaSeriesPolar)
-                if (m_Chart.m_rd.rbrdl(rboar, x, y)) return true;
+                if (m_Chart.m_rd.IsMouseOverDrawData(rboar, x, y)) return true;
 
             return false;
         }
@@ -390,7 +390,7 @@ namespace ElvaRo.WPF.Charting.SeriesRound
         internal override void OnPropertyChanged(object sender, object source, uint flags, string propertyName)
         {
 
-            if (rbiko != null)
+            if (m_Parent != null)
             {
                 if (source is PointShapeStyle)
                 {
@@ -429,7 +429,7 @@ namespace ElvaRo.WPF.Charting.SeriesRound
         /// </summary>
         internal override bool SetNewParent(IChartNodeInt parent)
         {
-            IChartNodeInt previousParent = rbiko;
+            IChartNodeInt previousParent = m_Parent;
             bool changed = base.SetNewParent(parent);
 
             if (m_lineStyle != null)
@@ -557,7 +557,7 @@ namespace ElvaRo.WPF.Charting.SeriesRound
         [Description("Point count stored in the Points array.")]
         public int PointCount
         {
-            get { return this.rbflq; }
+            get { return this.m_iPointCount; }
         }
         #endregion
 

@@ -20,10 +20,10 @@ namespace ElvaRo.WPF.Charting.SeriesSmith
         /// </summary>
         internal override void rbriy(ChartNode node)
         {
-            if (rbfhb && rbiko != null && rbiko.Chart != null)
+            if (rbfhb && m_Parent != null && m_Parent.Chart != null)
             {
-                if (rbiko.Chart.m_viewSmith.m_listSmithLineSeries != null)
-                    rbiko.Chart.m_viewSmith.m_listSmithLineSeries.Remove((PointLineSeriesSmith)node);
+                if (m_Parent.Chart.m_viewSmith.m_listSmithLineSeries != null)
+                    m_Parent.Chart.m_viewSmith.m_listSmithLineSeries.Remove((PointLineSeriesSmith)node);
             }
         }
 

@@ -2,6 +2,7 @@ using System;
 using System.ComponentModel;
 using System.ComponentModel.Design.Serialization;
 using ElvaRo.RenderingDefinitions;
+using ElvaRo.Common.InternalExtensions;
 using ElvaRo.WPF.Charting;
 using ElvaRo.WPF.Charting.Axes;
 using ElvaRo.WPF.Charting.DataCursor;
@@ -62,12 +63,12 @@ namespace ElvaRo.WPF.Charting.SeriesSmith
         /// </summary>
         internal override bool SetNewParent(IChartNodeInt parent)
         {
-            IChartNodeInt previousParent = rbiko;
+            IChartNodeInt previousParent = m_Parent;
             bool changed = base.SetNewParent(parent);
 
             // The base call may already have replaced rbiko, so the parent from before the call is
             // compared with the one after it.
-            if (previousParent != rbiko || rbkqh == null)
+            if (previousParent != m_Parent || rbkqh == null)
             {
                 // Without rbemg the series is not attached to a chart, and false is returned even
                 // if the base reported a change.
@@ -78,7 +79,7 @@ namespace ElvaRo.WPF.Charting.SeriesSmith
 
                 if (parent != null)
                 {
-                    ViewSmith view = (rbiko as ViewSmith);
+                    ViewSmith view = (m_Parent as ViewSmith);
                     if (view == null)
                     {
                         // A Smith series may only be placed under a ViewSmith; any other parent
@@ -110,11 +111,11 @@ namespace ElvaRo.WPF.Charting.SeriesSmith
                 fGridWidth = 2f;
 
             // The previous line and point draw data is released before new data is built.
-            global::ElvaRo.RenderingEngine.DrawData.rbiae(ref rboar);
-            global::ElvaRo.RenderingEngine.DrawData.rbiae(ref rboas);
-            global::ElvaRo.RenderingEngine.DrawData.rbiae(ref rboat);
+            global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref rboar);
+            global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref rboas);
+            global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref rboat);
 
-            int iCount = rbflq;
+            int iCount = m_iPointCount;
 
             PointFloat[] points = null;
 
@@ -128,10 +129,10 @@ namespace ElvaRo.WPF.Charting.SeriesSmith
 
             // The cache is reallocated only when the point count changes, so redraws with the same
             // count reuse it.
-            if (m_PreCalculatedPF == null || m_PreCalculatedPF.Length != rbflq)
-                m_PreCalculatedPF = new PointFloat[rbflq];
+            if (m_PreCalculatedPF == null || m_PreCalculatedPF.Length != m_iPointCount)
+                m_PreCalculatedPF = new PointFloat[m_iPointCount];
 
-            // Only the first rbflq entries are used; m_aPoints can be longer because AddPoints
+            // Only the first m_iPointCount entries are used; m_aPoints can be longer because AddPoints
             // grows it with spare room.
             while (iPointIndex < iCount)
             {
@@ -146,13 +147,13 @@ namespace ElvaRo.WPF.Charting.SeriesSmith
 
             // Create the title point
             if (m_title.m_bVisible)
-                rbmdo = new PointFloat(fTitlePointX / rbflq, fTitlePointY / rbflq);
+                rbmdo = new PointFloat(fTitlePointX / m_iPointCount, fTitlePointY / m_iPointCount);
 
             // Create lines
             if (m_bLineVisible)
-                rboas = m_Chart.m_rd.rbqyq(points, false, (float)m_lineStyle.m_dWidth + fGridWidth,
-                    m_lineStyle.m_enumPattern.rbhvb(), m_lineStyle.m_iPatternScale,
-                    (tavwa)m_lineStyle.m_enumAntiAliasing, m_lineStyle.m_color.rbhbh(), m_lineStyle.rbkpg, true, false, false);
+                rboas = m_Chart.m_rd.MakeLineDrawData(points, false, (float)m_lineStyle.m_dWidth + fGridWidth,
+                    m_lineStyle.m_enumPattern.ToRDLinePattern(), m_lineStyle.m_iPatternScale,
+                    (ElvaRo.RenderingDefinitions.LineAntialias)m_lineStyle.m_enumAntiAliasing, m_lineStyle.m_color.ToArgb(), m_lineStyle.rbkpg, true, false, false);
 
 
             //Create points
@@ -160,7 +161,7 @@ namespace ElvaRo.WPF.Charting.SeriesSmith
             {
                 // Bitmap markers get a new bitmap handle when none has been created yet or when
                 // rbfzx returns true for the current one.
-                if (m_pointStyle.m_enumShape == Shape.Bitmap && (m_pointStyle.rbfbk < 0 || m_Chart.m_rd.rbfzx(m_pointStyle.rbfbk)))
+                if (m_pointStyle.m_enumShape == Shape.Bitmap && (m_pointStyle.rbfbk < 0 || m_Chart.m_rd.IsTextureDisposed(m_pointStyle.rbfbk)))
                     m_pointStyle.rbfbk = m_Chart.m_rd.rbesd(m_pointStyle.rbikd, m_pointStyle.m_iBitmapAlphaLevel);
 
                 if (IsHighlighted())
@@ -183,13 +184,13 @@ namespace ElvaRo.WPF.Charting.SeriesSmith
                         m_pointStyle.m_color2.rbhbi(highlightColor,50).rbhbh(), m_pointStyle.m_color3.rbhbi(highlightColor,50).rbhbh(),
                         m_pointStyle.rbkqy.rbhbh(), (float)m_pointStyle.m_dBorderWidth, (float)m_pointStyle.m_dAngle, (float)m_pointStyle.m_dBodyThickness);
                     pointStyle.rbhar = (tavvv)m_pointStyle.m_enumGradientFill;
-                    pointStyle.rbhas = (tavvs)m_pointStyle.m_enumLinearGradientDirection;
+                    pointStyle.rbhas = (ElvaRo.RenderingDefinitions.Direction)m_pointStyle.m_enumLinearGradientDirection;
                     pointStyle.rbhao = m_pointStyle.rbfbk;
-                    pointStyle.rbhav = m_pointStyle.rbkqz.rbhbi(highlightColor, 50).rbhbh();
-                    m_Chart.m_rd.rbhmy(ref rboat, points, pointStyle, !this.m_bUserInteraction, false, null, PointColoringTarget.Off);
+                    pointStyle.rbhav = m_pointStyle.rbkqz.CalculateGradient(highlightColor, 50).rbhbh();
+                    m_Chart.m_rd.MakeShapeListDrawData(ref rboat, points, pointStyle, !this.m_bUserInteraction, false, null, PointColoringTarget.Off);
                 }
                 else
-                    m_Chart.m_rd.rbhmy(ref rboat, points, m_pointStyle.rbhub(), !this.m_bUserInteraction, false, null, PointColoringTarget.Off);
+                    m_Chart.m_rd.MakeShapeListDrawData(ref rboat, points, m_pointStyle.ToPointShapeData(), !this.m_bUserInteraction, false, null, PointColoringTarget.Off);
             }
             // Marks the drawing as up to date until points or styles change again.
             rbmdm = false;
@@ -215,7 +216,7 @@ namespace ElvaRo.WPF.Charting.SeriesSmith
                     this.m_aPoints = value;
                     // The lock keeps the array and count consistent for readers that hold the same
                     // lock.
-                    rbflq = this.m_aPoints.Length;
+                    m_iPointCount = this.m_aPoints.Length;
                 }
                 // Flag 32 asks the chart to rebuild the series data.
                 OnPropertyChanged(this, this, 32u, "");
@@ -243,11 +244,11 @@ namespace ElvaRo.WPF.Charting.SeriesSmith
 
                 // Check whether the array is met full -->
                 // expand the size of the array if necessary.
-                if (this.rbflq + points.Length > this.m_aPoints.Length)
+                if (this.m_iPointCount + points.Length > this.m_aPoints.Length)
                 {
                     // Grows to 1.5 times the needed size; for example 100 stored plus 20 new gives
                     // 6*120/4 = 180 slots, which leaves room for later appends.
-                    int iSizeNew = 6 * (this.rbflq + points.Length) / 4;
+                    int iSizeNew = 6 * (this.m_iPointCount + points.Length) / 4;
                     SmithSeriesPoint[] aTempPoints = null;
 
                     try
@@ -270,24 +271,24 @@ namespace ElvaRo.WPF.Charting.SeriesSmith
                         {
                             // Post an error message
                             if (m_Chart.rbhtb(false))
-                                m_Chart.rbikp(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this,
+                                m_Chart.OnChartMessage(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this,
                                     tawgm.rbqwg(65507), e.StackTrace, false, e);
 
                             // Nothing is added here; the caller sees the count unchanged.
-                            return this.rbflq;
+                            return this.m_iPointCount;
                         }
                     }
-                    // Only the used part is copied; the slots past rbflq hold default values.
-                    Array.Copy(this.m_aPoints, aTempPoints, this.rbflq);
+                    // Only the used part is copied; the slots past m_iPointCount hold default values.
+                    Array.Copy(this.m_aPoints, aTempPoints, this.m_iPointCount);
                     this.m_aPoints = aTempPoints;
 
                 }
 
                 // Copy the array.
-                Array.Copy(points, 0, this.m_aPoints, this.rbflq, points.Length);
+                Array.Copy(points, 0, this.m_aPoints, this.m_iPointCount, points.Length);
                 // The count is raised only after the copy, so the new points never count before
                 // they are present.
-                this.rbflq += points.Length;
+                this.m_iPointCount += points.Length;
             }
 
             // With false, appending leaves the chart as it is, so a batch of adds can be followed
@@ -296,7 +297,7 @@ namespace ElvaRo.WPF.Charting.SeriesSmith
                 OnPropertyChanged(this, this, 0u, "");
 
             // Read outside the lock, so another thread may have changed it in between.
-            return this.rbflq;
+            return this.m_iPointCount;
         }
 
 
@@ -311,7 +312,7 @@ namespace ElvaRo.WPF.Charting.SeriesSmith
             lock (this.m_lockDataPoints)
             {
                 m_aPoints = new SmithSeriesPoint[0];
-                rbflq = 0;
+                m_iPointCount = 0;
             }
             OnPropertyChanged(this, this, 32u, "");
         }
@@ -410,7 +411,7 @@ namespace ElvaRo.WPF.Charting.SeriesSmith
 
                     // Does not stop at the first hit, so the last marker in index order that
                     // contains the cursor wins.
-                    for (int index = 0; index < rbflq; index++)
+                    for (int index = 0; index < m_iPointCount; index++)
                     {
                         PointFloat pt2 = m_PreCalculatedPF[index];
 
@@ -444,7 +445,7 @@ namespace ElvaRo.WPF.Charting.SeriesSmith
                 {
                     // Takes the nearest vertex; ties with the earlier point go to the later
                     // segment because of the <= test.
-                    for (int index = 0; index < rbflq - 1; index++)
+                    for (int index = 0; index < m_iPointCount - 1; index++)
                     {
                         PointFloat pt2 = m_PreCalculatedPF[index];
                         PointFloat ptNext = m_PreCalculatedPF[index + 1];
@@ -477,7 +478,7 @@ namespace ElvaRo.WPF.Charting.SeriesSmith
                     // Without snapping, lines are tested only when no marker was hit.
                     if (!ptFoundFlag)
                     {
-                        for (int index = 0; index < rbflq - 1; index++)
+                        for (int index = 0; index < m_iPointCount - 1; index++)
                         {
                             PointFloat pt2 = m_PreCalculatedPF[index];
                             PointFloat ptNext = m_PreCalculatedPF[index + 1];

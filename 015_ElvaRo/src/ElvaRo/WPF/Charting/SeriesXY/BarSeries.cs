@@ -100,7 +100,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			// reported X of vertical bars, valueY drives the vertical case.
 			m_axisX.GetValueByPixel((int)point.X, out var valueX, false);
 			m_axisY.GetValueByPixel(point.Y, out var valueY);
-			var isHorizontal = (m_ownerView as Views.ViewXY.ViewXY).m_barViewOptions.m_orientation == BarsOrientation.Horizontal;
+			var isHorizontal = (m_Parent as Views.ViewXY.ViewXY).m_barViewOptions.m_orientation == BarsOrientation.Horizontal;
 			double bestValue = double.NaN;
 			// Squared pixel distance from the cursor to the nearest bar edge seen so far, shared
 			// by all bars so that only the single nearest edge wins.
@@ -480,9 +480,9 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 
 		internal override void rbriy(ChartNode obj)
 		{
-			if (m_bAttachedToViewer && m_ownerView != null && m_ownerView.Chart != null && m_ownerView.Chart.m_viewXY.m_listBarSeries != null)
+			if (m_bAttachedToViewer && m_Parent != null && m_Parent.Chart != null && m_Parent.Chart.m_viewXY.m_listBarSeries != null)
 			{
-				m_ownerView.Chart.m_viewXY.m_listBarSeries.Remove((BarSeries)obj);
+				m_Parent.Chart.m_viewXY.m_listBarSeries.Remove((BarSeries)obj);
 			}
         }        
 

@@ -65,7 +65,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             base.Construct();
             CreateTitle();
             nauat = 0;
-            natwq = 0;
+            m_iPointCount = 0;
             natja = ColorRD.Yellow;
             m_colorRef = gtawl.cwndq(natja);
         }
@@ -109,7 +109,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             {
                 if (dwjyf)
                 {
-                    throw new ObjectDisposedException(gtbbp.ljpln(12447), gtbbp.ljpln(12516));
+                    throw new ObjectDisposedException(tawgm.rbqwg(12447), tawgm.rbqwg(12516));
                 }
                 return m_dOffset;
             }
@@ -117,7 +117,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             {
                 if (dwjyf)
                 {
-                    throw new ObjectDisposedException(gtbbp.ljpln(12490), (gtbbp.ljpln(12346)));
+                    throw new ObjectDisposedException(tawgm.rbqwg(12490), (tawgm.rbqwg(12346)));
                 }
                 m_dOffset = value;
                 yyekb(this, this, 0u, "");
@@ -133,7 +133,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             {
                 if (dwjyf)
                 {
-                    throw new ObjectDisposedException(gtbbp.ljpln(12312), gtbbp.ljpln(12402));
+                    throw new ObjectDisposedException(tawgm.rbqwg(12312), tawgm.rbqwg(12402));
                 }
                 return m_listSeriesEventMarkers;
             }
@@ -141,7 +141,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             {
                 if (dwjyf)
                 {
-                    throw new ObjectDisposedException(gtbbp.ljpln(12383), gtbbp.ljpln(13216));
+                    throw new ObjectDisposedException(tawgm.rbqwg(12383), tawgm.rbqwg(13216));
                 }
                 // The outgoing markers are disposed before replacing the list. A null assignment
                 // is stored as an empty list, so the field is never left null.
@@ -177,7 +177,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             {
                 if (dwjyf)
                 {
-                    throw new ObjectDisposedException(gtbbp.ljpln(13303), gtbbp.ljpln(13248));
+                    throw new ObjectDisposedException(tawgm.rbqwg(13303), tawgm.rbqwg(13248));
                 }
                 return m_iScrollModePointsKeepLevel;
             }
@@ -185,7 +185,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             {
                 if (dwjyf)
                 {
-                    throw new ObjectDisposedException(gtbbp.ljpln(13076), gtbbp.ljpln(13060));
+                    throw new ObjectDisposedException(tawgm.rbqwg(13076), tawgm.rbqwg(13060));
                 }
                 // Clamps the keep level to 1..100.
                 ChartTools.whyoe<int>(1, 100, ref value, ref value);
@@ -212,7 +212,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         {
             if (dwjyf)
             {
-                throw new ObjectDisposedException(gtbbp.ljpln(10736), gtbbp.ljpln(10718));
+                throw new ObjectDisposedException(tawgm.rbqwg(10736), tawgm.rbqwg(10718));
             }
             naucg = true;
             base.InvalidateData();
@@ -227,9 +227,9 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         {
             if (dwjyf)
             {
-                throw new ObjectDisposedException(gtbbp.ljpln(10539), gtbbp.ljpln(10502));
+                throw new ObjectDisposedException(tawgm.rbqwg(10539), tawgm.rbqwg(10502));
             }
-            if (m_axisX == null || m_axisY == null || natwq < 1)
+            if (m_axisX == null || m_axisY == null || m_iPointCount < 1)
             {
                 return new LineSeriesCoordinateSolveResult { SolveStatus = LineSeriesSolveStatus.NoPointsFound };
             }
@@ -332,14 +332,14 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         {
             if (dwjyf)
             {
-                throw new ObjectDisposedException(gtbbp.ljpln(10294), gtbbp.ljpln(10278));
+                throw new ObjectDisposedException(tawgm.rbqwg(10294), tawgm.rbqwg(10278));
             }
             if (useDIP)
             {
                 y = (int)global::ElvaRo.WPF.BindableCharting.DpiHelper.DipToPx((float)y, false);
             }
             double dVal;
-            if (natiy != null && m_axisX != null && m_axisY != null && 0 < natwq)
+            if (natiy != null && m_axisX != null && m_axisY != null && 0 < m_iPointCount)
             {
                 if (m_axisX.CoordToValue(x, out dVal, false, useDIP))
                 {
@@ -353,14 +353,14 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                     {
                         return false;
                     }
-                    if (uwnwb(natwq - 1) + dCompensate < dVal)
+                    if (uwnwb(m_iPointCount - 1) + dCompensate < dVal)
                     {
                         return false;
                     }
                     int min;
                     int nextmin;
                     int result = uwnvu(dVal, out min, out nextmin);
-                    if (result < 0 || natwq <= result)
+                    if (result < 0 || m_iPointCount <= result)
                     {
                         return false;
                     }
@@ -405,7 +405,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                         result = nResult;
                         min = nauar;
                         nextmin = naucj[min];
-                        while (result + 1 < natwq)
+                        while (result + 1 < m_iPointCount)
                         {
                             uwnvk(result, ref min, ref nextmin, out var pt2);
                             PointFloat ptCoord2 = new PointFloat(m_axisX.ValueToCoord(pt2.X, useDIP), 
@@ -573,7 +573,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         internal virtual bool mjlpl(int index, ref int blockIndex, ref int blockStart, out double value)
         {
             value = 0;
-            if (natwq <= index)
+            if (m_iPointCount <= index)
             {
                 return false;
             }
@@ -607,7 +607,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             {
                 if (dwjyf)
                 {
-                    throw new ObjectDisposedException(gtbbp.ljpln(11479), gtbbp.ljpln(11467));
+                    throw new ObjectDisposedException(tawgm.rbqwg(11479), tawgm.rbqwg(11467));
                 }
                 return m_dLineWidth;
             }
@@ -615,7 +615,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             {
                 if (dwjyf)
                 {
-                    throw new ObjectDisposedException(gtbbp.ljpln(11307), (gtbbp.ljpln(11291)));
+                    throw new ObjectDisposedException(tawgm.rbqwg(11307), (tawgm.rbqwg(11291)));
                 }
                 // Widths below one pixel are raised to one.
                 if (value < 1)
@@ -639,7 +639,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             {
                 if (dwjyf)
                 {
-                    throw new ObjectDisposedException(gtbbp.ljpln(11387), gtbbp.ljpln(12278));
+                    throw new ObjectDisposedException(tawgm.rbqwg(11387), tawgm.rbqwg(12278));
                 }
                 return m_colorRef;
             }
@@ -647,7 +647,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             {
                 if (dwjyf)
                 {
-                    throw new ObjectDisposedException(gtbbp.ljpln(12246), gtbbp.ljpln(12230));
+                    throw new ObjectDisposedException(tawgm.rbqwg(12246), tawgm.rbqwg(12230));
                 }
                 m_colorRef = value;
                 natja = gtawl.cwndp(m_colorRef);
@@ -664,7 +664,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             {
                 if (dwjyf)
                 {
-                    throw new ObjectDisposedException(gtbbp.ljpln(12070), gtbbp.ljpln(12041));
+                    throw new ObjectDisposedException(tawgm.rbqwg(12070), tawgm.rbqwg(12041));
                 }
                 return m_title;
             }
@@ -672,7 +672,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             {
                 if (dwjyf)
                 {
-                    throw new ObjectDisposedException(gtbbp.ljpln(12137), gtbbp.ljpln(12479));
+                    throw new ObjectDisposedException(tawgm.rbqwg(12137), tawgm.rbqwg(12479));
                 }
                 inhvy(value);
                 yyekb(this, this, 0u, "");
@@ -699,7 +699,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         }
         internal override int GetPointCount()
         {
-            return natwq;
+            return m_iPointCount;
         }
         /// <summary>
         /// Index of the last filled block in the circular block list, wrapping past the capacity;
@@ -727,7 +727,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         internal bool inhwe(int index, out double yValue)
         {
             yValue = double.NaN;
-            if (index < natwq)
+            if (index < m_iPointCount)
             {
                 PointDouble2D pt = uqrxl(index);
                 yValue = pt.Y;
@@ -835,7 +835,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         }
         internal virtual double inhxa()
         {
-            return uwnwb(natwq - 1);
+            return uwnwb(m_iPointCount - 1);
         }
         internal virtual bool uwnvk(int index, out PointDouble2D point)
         {
@@ -844,9 +844,9 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             {
                 if (nauby)
                 {
-                    throw new Exception(gtbbp.ljpln(11172) + nauct);
+                    throw new Exception(tawgm.rbqwg(11172) + nauct);
                 }
-                if (natwq <= index)
+                if (m_iPointCount <= index)
                 {
                     return false;
                 }
@@ -861,12 +861,12 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         internal virtual int uwnvl(int blockIndex)
         {
-            throw new NotSupportedException(gtbbp.ljpln(11058));
+            throw new NotSupportedException(tawgm.rbqwg(11058));
         }
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         internal virtual double uwnvm(int blockIndex, int indexInBlock)
         {
-            throw new NotSupportedException(gtbbp.ljpln(11010));
+            throw new NotSupportedException(tawgm.rbqwg(11010));
         }
         /// <summary>
         /// Clip-space scale per X unit: the plot-to-view width ratio over the X range, doubled
@@ -894,7 +894,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         }
         internal virtual PointDouble2D uwnvp(int blockIndex, int indexInBlock)
         {
-            throw new NotSupportedException(gtbbp.ljpln(11114));
+            throw new NotSupportedException(tawgm.rbqwg(11114));
         }
         public virtual bool GetXMinMax(out double xMin, out double xMax)
         {
@@ -1128,7 +1128,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                     // restored.
                     if (1 <= nauci)
                     {
-                        if (nauci == natwq)
+                        if (nauci == m_iPointCount)
                         {
                             inhwk(minX);
                             return;
@@ -1266,7 +1266,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             {
                 if (nauby)
                 {
-                    throw new Exception(gtbbp.ljpln(10893) + nauct);
+                    throw new Exception(tawgm.rbqwg(10893) + nauct);
                 }
                 if (refreshLevel == 0)
                 {
@@ -1324,7 +1324,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 m_bGrabVisible = grabVisible;
                 naucg = true;
             }
-            if (m_bVisible && 0 < natwq)
+            if (m_bVisible && 0 < m_iPointCount)
             {
                 // If the requested maximum X lies at or before the oldest kept bin, the stored
                 // bins cannot cover the view and a rebuild is forced.
@@ -1385,7 +1385,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             {
                 bins[seriesIndex] = null;
                 renderData.npywh[seriesIndex] = (this is SampleDataBlockSeries);
-                renderData.npyvz[seriesIndex] = natwq;
+                renderData.npyvz[seriesIndex] = m_iPointCount;
                 renderData.npywi[seriesIndex] = grabVisible;
                 renderData.npywd[seriesIndex] = nauaw;
                 renderData.npywe[seriesIndex] = nauau;
@@ -1615,7 +1615,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         {
             if (dwjyf)
             {
-                throw new ObjectDisposedException(gtbbp.ljpln(11732), gtbbp.ljpln(11536));
+                throw new ObjectDisposedException(tawgm.rbqwg(11732), tawgm.rbqwg(11536));
             }
             nearestIndex = -1;
             nearestSampleXValue = 0;
@@ -1640,7 +1640,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         {
             if (dwjyf)
             {
-                throw new ObjectDisposedException(gtbbp.ljpln(11626), gtbbp.ljpln(11612));
+                throw new ObjectDisposedException(tawgm.rbqwg(11626), tawgm.rbqwg(11612));
             }
             inhxt();
             yyekb(this, this, 0u, "");
@@ -1656,10 +1656,10 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             {
                 if (nauby)
                 {
-                    throw new Exception(gtbbp.ljpln(11426));
+                    throw new Exception(tawgm.rbqwg(11426));
                 }
-                inhwl(gtbbp.ljpln(11495), true);
-                natwq = 0;
+                inhwl(tawgm.rbqwg(11495), true);
+                m_iPointCount = 0;
                 naubn = -1;
                 naubj = 0;
                 naubo = 0;
@@ -1673,13 +1673,13 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 nauat = 0;
                 nauas = 0;
                 nauck.Reset();
-                nauck.PointCount = natwq;
+                nauck.PointCount = m_iPointCount;
                 nauck.StatDataValid = false;
                 if (reset)
                 {
                     uwnvt();
                 }
-                inhwl(gtbbp.ljpln(11495), false);
+                inhwl(tawgm.rbqwg(11495), false);
             }
             naucn[0] = true;
             naucn[1] = true;
@@ -1687,7 +1687,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         }
         internal override long opkac()
         {
-            return natwq;
+            return m_iPointCount;
         }
         /// <summary>
         /// Maps the Y axis segment to clip space, where the viewport height spans 2 units. The
@@ -1744,9 +1744,9 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 // One extra sample on each side keeps the lines to off-screen neighbours drawn;
                 // the count is capped at the samples that remain.
                 nauaz = max - min + 2;
-                if (natwq <= min + nauaz - 1)
+                if (m_iPointCount <= min + nauaz - 1)
                 {
-                    nauaz = natwq - min;
+                    nauaz = m_iPointCount - min;
                 }
                 if (0 < nauaz)
                 {
@@ -1828,7 +1828,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             double level, double minX, double maxX, TriggeringEdge edge)
         {
             int nLastCA = naucj[blockIndex];
-            for (int i = startIndex + 1; i < natwq; i++)
+            for (int i = startIndex + 1; i < m_iPointCount; i++)
             {
                 double dX = uwnwb(i);
                 if (dX < minX)
@@ -1922,7 +1922,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         [System.NonSerialized]
         internal double nauca;
         [System.NonSerialized]
-        internal int natwq;
+        internal int m_iPointCount;
         [System.NonSerialized]
         internal double naucb = double.MinValue;
         [System.NonSerialized]
@@ -2103,7 +2103,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         PointDouble2D ElvaRo.WPF.Charting.DataCursor.IDataCursor<PointDouble2D>.rbrkj(PointFloat cursorPoint, ElvaRo.WPF.Charting.DataCursor.DataCursor cursor, out PointFloat snappedPoint, out float distance)
         {
             distance = float.MaxValue;
-            if (!m_bEnableCursorTracking || !m_bVisible || natwq < 1)
+            if (!m_bEnableCursorTracking || !m_bVisible || m_iPointCount < 1)
             {
                 snappedPoint = new PointFloat(float.NaN, float.NaN);
                 return new PointDouble2D(double.NaN, double.NaN);
@@ -2234,7 +2234,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 {
                     index = this.uwnvu(xValue, out blockIndex, out _);
                     if (index < 0) index = 0;
-                    lastIndex = this.natwq - 1;
+                    lastIndex = this.m_iPointCount - 1;
                 }
                 int blockStart = this.naucj[blockIndex];
                 PointDouble2D pair;

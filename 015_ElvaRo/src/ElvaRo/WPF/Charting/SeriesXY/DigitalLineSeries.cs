@@ -281,7 +281,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                     {
                         var oldValue = oldSample ? m_dDigitalHigh : m_dDigitalLow;
                         var newValue = newSample ? m_dDigitalHigh : m_dDigitalLow;
-                        if (edge == TriggeringEdge.Rising)
+                        if (edge == TriggeringEdge.Raising)
                         {
                             // A rising edge needs the previous level below the trigger and the
                             // current level at or above it. A falling edge needs the previous
@@ -318,15 +318,15 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             float graphWidth
             )
         {
-            int index1 = SeriesBaseXY.rbnyc(this, xMin, rbflq);
-            int index2 = SeriesBaseXY.rbnyc(this, xMax, rbflq);
+            int index1 = SeriesBaseXY.rbnyc(this, xMin, m_iPointCount);
+            int index2 = SeriesBaseXY.rbnyc(this, xMax, m_iPointCount);
 
             PointDouble2D point1;
             rbnsm(index1, out point1);
             PointDouble2D point2;
             rbnsm(index2, out point2);
-            float coord2 = m_axisX.rblxx(point2.X, false, (AxisSegment)null);
-            float coord1 = m_axisX.rblxx(point1.X, false, (AxisSegment)null);
+            float coord2 = m_axisX.ValueToCoordPx(point2.X, false, (AxisRange)null);
+            float coord1 = m_axisX.ValueToCoordPx(point1.X, false, (AxisRange)null);
             // Gives samples per horizontal pixel. The sign is dropped because reversed axes give
             // negative coordinate spans.
             double count = (index2 - index1) / (coord2 - coord1);
@@ -589,7 +589,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         /// <remarks>For internal use. This is a member of IDataReader</remarks>
         int IDataReader.getPointCount()
         {
-            return rbflq;
+            return m_iPointCount;
         }
         #endregion
 
@@ -950,19 +950,19 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 return;
             }
 
-            var centerCoord = (int)m_axisX.rblxx((xMin + xMax) / 2d, false, (AxisSegment)null);
-            AxisSegment gew;
-            if (!m_axisX.rbqjq() || !m_axisX.rbqjo(centerCoord, segmentIndex, out gew))
+            var centerCoord = (int)m_axisX.ValueToCoordPx((xMin + xMax) / 2d, false, (AxisRange)null);
+            AxisRange gew;
+            if (!m_axisX.HasEnabledScaleBreaks() || !m_axisX.rbqjo(centerCoord, segmentIndex, out gew))
             {
-                gew = m_axisX.rbqiv;
+                gew = m_axisX.m_activeAxisRange;
             }
 
-            var graphWidth = (int)gew.rbkzt.Width;
+            var graphWidth = (int)gew.DrawRectangle.Width;
 
             // Get unit difference between two adjacent pixel values in horizontal direction
             double[] tmpX;
-            m_axisX.CoordsToValues(new int[] { (int)m_axisX.rbqiv.rbkzt.Left, (int)m_axisX.rbqiv.rbkzt.Right }, out tmpX, false);
-            double pixelValueDifference = (tmpX[1] - tmpX[0]) / m_axisX.rbqiv.rbkzt.Width;
+            m_axisX.CoordsToValues(new int[] { (int)m_axisX.m_activeAxisRange.DrawRectangle.Left, (int)m_axisX.m_activeAxisRange.DrawRectangle.Right }, out tmpX, false);
+            double pixelValueDifference = (tmpX[1] - tmpX[0]) / m_axisX.m_activeAxisRange.DrawRectangle.Width;
             if (pixelValueDifference < 0)
             {
                 pixelValueDifference = -pixelValueDifference;
@@ -1225,13 +1225,13 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 }
             }
 
-            rbned = m_axisX.rbqiu.rbkzp;
+            rbned = m_axisX.m_activePageSettings.XFactor;
             if (m_axisX.m_bReversed) {
                 rbned = -rbned;
-                rbndt = m_axisX.rbqiv.rbkzt.Right;
+                rbndt = m_axisX.m_activeAxisRange.DrawRectangle.Right;
             }
             else {
-                rbndt = m_axisX.rbqiv.rbkzt.Left;
+                rbndt = m_axisX.m_activeAxisRange.DrawRectangle.Left;
             }
             m_axisY.GetGraphSegmentTopAndHeight(out float axisYGraphTop, out float axisYGraphHeight);
             // The Y scale is negative, so larger values go up on screen. A reversed Y axis flips
@@ -1404,7 +1404,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 y = (int)global::ElvaRo.WPF.BindableCharting.DpiHelper.DipToPx((float)y, false);
 
 
-            if (m_Chart != null && m_axisX != null && m_axisY != null && 0 < rbflq &&
+            if (m_Chart != null && m_axisX != null && m_axisY != null && 0 < m_iPointCount &&
                 m_axisX.CoordToValue(x, out double valueX, false, useDIP) &&
                 m_axisY.CoordToValue(y, out double valueY, false))
             {
@@ -1413,10 +1413,10 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 
                 // Get unit difference between two adjacent pixel values in horizontal direction
                 double[] tmpX;
-                m_axisX.CoordsToValues(new int[] { (int)m_axisX.rbqiv.rbkzt.Left, (int)m_axisX.rbqiv.rbkzt.Right }, out tmpX, false);
+                m_axisX.CoordsToValues(new int[] { (int)m_axisX.m_activeAxisRange.DrawRectangle.Left, (int)m_axisX.m_activeAxisRange.DrawRectangle.Right }, out tmpX, false);
                 // The hit tolerance is half of (line width + 2) pixels in X units. For example, a
                 // line width of 1 gives 1.5 pixels on each side.
-                double dHdelta = ((tmpX[1] - tmpX[0]) / m_axisX.rbqiv.rbkzt.Width) * (m_dLineWidth + 2) / 2;
+                double dHdelta = ((tmpX[1] - tmpX[0]) / m_axisX.m_activeAxisRange.DrawRectangle.Width) * (m_dLineWidth + 2) / 2;
                 if (dHdelta < 0) dHdelta = -dHdelta;
 
                 // Get unit difference between two adjacent pixel values in vertical direction
@@ -1562,10 +1562,10 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             }
             lock (rbnxl) {
                 // Search matching X from all stacks, because all might contain points near mouse
-                List<AxisSegment> stacks = m_axisX.rbqir.rbkzf;
-                AxisSegment usedStack = null;
+                List<AxisRange> stacks = m_axisX.m_segments.ListVisibleRangePage1;
+                AxisRange usedStack = null;
                 for (var stackIndex = 0; stackIndex < stacks.Count; stackIndex++) {
-                    if (stacks[stackIndex].rbkzt.Left <= x && x <= stacks[stackIndex].rbkzt.Right) {
+                    if (stacks[stackIndex].DrawRectangle.Left <= x && x <= stacks[stackIndex].DrawRectangle.Right) {
                         usedStack = stacks[stackIndex];
                         break;
                     }
@@ -1573,10 +1573,10 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 // if no match, try marginals
                 if (usedStack is null)
                 {
-                    stacks = m_axisX.rbqir.rbkze;
+                    stacks = m_axisX.m_segments.ListVisibleRangePage0;
                     for (var stackIndex = 0; stackIndex < stacks.Count; stackIndex++)
                     {
-                        if (stacks[stackIndex].rbkzt.Left <= x && x <= stacks[stackIndex].rbkzt.Right)
+                        if (stacks[stackIndex].DrawRectangle.Left <= x && x <= stacks[stackIndex].DrawRectangle.Right)
                         {
                             usedStack = stacks[stackIndex];
                             break;
@@ -1622,8 +1622,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                     }
                 }
                 else {
-                    float nearestX = m_axisX.rblxx(xy.X, false, (AxisSegment)null);
-                    float coordY = m_axisY.rblxx(xy.Y + m_dOffset);
+                    float nearestX = m_axisX.ValueToCoordPx(xy.X, false, (AxisRange)null);
+                    float coordY = m_axisY.ValueToCoordPx(xy.Y + m_dOffset);
                     return new DigitalLineSeriesCoordinateSolveResult() {
                         SolveStatus = LineSeriesSolveStatus.OK,
                         CoordBottom = coordY,
@@ -1727,7 +1727,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 NearestX = double.NaN
             };
             
-            if (m_axisX is null || rbflq < 1)
+            if (m_axisX is null || m_iPointCount < 1)
             {
                 return result;
             }
@@ -1833,7 +1833,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 coord = new PointFloat(float.NaN, float.NaN);
                 return new PointDouble2D(double.NaN, double.NaN);
             }             
-            var chart = rbiko as ViewXY;
+            var chart = m_Parent as ViewXY;
             m_axisY.GetGraphSegmentTopAndHeight(out float axisYGraphTop, out float axisYGraphHeight);
 
             RectangleRD axisRect = m_axisX.rbqkg((int)mx, (int)mouse.Y, axisSegmentNdx, true).rbkzt;
@@ -1876,7 +1876,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                     m_axisX.CoordToValuePx((int)(mx + 1f), out x1, false);
                 }
                 else {
-                    m_axisX.rbqjt((int)mx - 1, out x1, false);
+                    m_axisX.CoordToValuePx((int)mx - 1, out x1, false);
                 }
                 var stack = m_axisX.rbqkg((int)mx, (int)mouse.Y, axisSegmentNdx, false);
                 if (stack is null || m_nMMCount < 1) {
@@ -1911,7 +1911,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                     else {
                         double xm2;
                         m_axisX.CoordToValuePx((int)mx, out xm2, false);
-                        float leftCoord = m_axisX.rblxx(timeStampLeft, false, stack);
+                        float leftCoord = m_axisX.ValueToCoordPx(timeStampLeft, false, stack);
                         for (long sampleIndex = startSampleIndex + 1; sampleIndex <= lastSampleIndex; sampleIndex++)
                         {
                             if (!rbnsm(sampleIndex, ref startDataArrayIndex, ref startDataArrayIdx, out var pointRight, yCoord, false))
@@ -1920,12 +1920,12 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                             }
                             var timeStampRight = pointRight.X;
                             var dataPointRight = pointRight.Y;
-                            float rightCoord = m_axisX.rblxx(timeStampRight, false, stack);
+                            float rightCoord = m_axisX.ValueToCoordPx(timeStampRight, false, stack);
                             // The mouse lies between the left and right samples' coordinates, with
                             // the order swapped for a reversed axis.
                             if (reversedHorizontal ? rightCoord <= mx && mx <= leftCoord : leftCoord <= mx && mx <= rightCoord)
                             {
-                                var pixelPointLeft = new PointFloat(leftCoord, m_axisY.rblxx(dataPointLeft));
+                                var pixelPointLeft = new PointFloat(leftCoord, m_axisY.ValueToCoordPx(dataPointLeft));
                                 var pixelPointRight = new PointFloat(rightCoord, pixelPointLeft.Y);
                                 coord = rbnfe(pixelPointLeft, pixelPointRight, stack, axisRect, axisSegmentNdx, sampleIndex - 1, sampleIndex,
                                     mouse, ref closest, out closestV);
@@ -1982,7 +1982,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                     }
                 }
                 // Solve Y coordinate from found y value:
-                closestC.Y = m_axisY.rblxx(closestV.Y);
+                closestC.Y = m_axisY.ValueToCoordPx(closestV.Y);
             }
             coord = closestC;
             return closestV;       
@@ -2006,7 +2006,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 m_dSamplingFrequency = value;
                 // The X maximum follows from the first stamp, the count and the frequency. For
                 // example, 0 + (100-1)/50 gives 1.98.
-                rbnej.XMax = m_dFirstSampleTimeStamp + (rbflq - 1) / m_dSamplingFrequency;
+                rbnej.XMax = m_dFirstSampleTimeStamp + (m_iPointCount - 1) / m_dSamplingFrequency;
                 OnPropertyChanged(this, this, 32u, "");
             }
         }
@@ -2024,7 +2024,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             {
                 if (rbfhb) throw new ObjectDisposedException("Series is disposed.", c_szSeriesDisposedErrorMessage);
                 m_dFirstSampleTimeStamp = value;
-                rbnej.XMax = m_dFirstSampleTimeStamp + (rbflq - 1) / m_dSamplingFrequency;
+                rbnej.XMax = m_dFirstSampleTimeStamp + (m_iPointCount - 1) / m_dSamplingFrequency;
                 OnPropertyChanged(this, this, 32u, "");
             }
         }

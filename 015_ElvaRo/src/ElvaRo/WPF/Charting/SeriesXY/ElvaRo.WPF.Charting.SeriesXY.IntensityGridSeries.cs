@@ -71,9 +71,9 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         public IntensityGridSeries(Views.ViewXY.ViewXY owner, AxisX axisX, AxisY axisY)
             : base(owner)
         {
-            rbkqf = axisY;
-            rbkqe = axisX;
-            rbnxp(owner);
+            m_axisY = axisY;
+            m_axisX = axisX;
+            SetNewParent(owner);
             Construct();
         }
 
@@ -89,8 +89,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             // texture.
             if (freeAll)
             {
-                global::ElvaRo.RenderingEngine.DrawData.rbiae(ref rbnlu);
-                global::ElvaRo.RenderingEngine.DrawData.rbiae(ref rbnlv);
+                global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref rbnlu);
+                global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref rbnlv);
                 if (rbnlw != null)
                     rbnlw.Dispose();
                 if (rbnlw != null)
@@ -104,8 +104,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 
         internal override void rbriy(ChartNode node)
         {
-            if (rbfhb && rbiko != null && rbiko.Chart != null && rbiko.Chart.m_viewXY.m_listIntensityGridSeries != null)
-                rbiko.Chart.m_viewXY.m_listIntensityGridSeries.Remove((IntensityGridSeries)node);
+            if (rbfhb && m_Parent != null && m_Parent.Chart != null && m_Parent.Chart.m_viewXY.m_listIntensityGridSeries != null)
+                m_Parent.Chart.m_viewXY.m_listIntensityGridSeries.Remove((IntensityGridSeries)node);
         }
 
         [OnDeserialized]
@@ -187,9 +187,9 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 // when rbnlt was set by the PixelRendering setter.
                 rbnpa = -1;
                 if (drawIndex == 0)
-                    global::ElvaRo.RenderingEngine.DrawData.rbiae(ref rbnlu);
+                    global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref rbnlu);
                 else
-                    global::ElvaRo.RenderingEngine.DrawData.rbiae(ref rbnlv);
+                    global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref rbnlv);
                 if (rbnlt)
                     rbnmf();
                 base.rbmkd(positionX, positionY, drawIndex, offsetX, offsetY);
@@ -205,8 +205,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             // paths, and rbnpa is reset so any texture id is treated as gone.
             if (disposing)
             {
-                global::ElvaRo.RenderingEngine.DrawData.rbiae(ref rbnlu);
-                global::ElvaRo.RenderingEngine.DrawData.rbiae(ref rbnlv);
+                global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref rbnlu);
+                global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref rbnlv);
             }
             rbnlu = null;
             rbnlv = null;
@@ -273,7 +273,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                                 for (int row = 0; row < sizeY; ++row)
                                 {
                                     int offset = 4 * (row * sizeX + column);
-                                    *(int*)(pixelPtr + offset) = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(m_data[column, row].Color).rbhbh();
+                                    *(int*)(pixelPtr + offset) = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(m_data[column, row].Color).ToArgb();
                                 }
                             }
                         });
@@ -325,27 +325,27 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 rbnpa = textureId;
                 rbnpb = swapDimensions;
             }
-            if (rbkqe != null && rbkqf != null && (rbkqe.rbqiu != null && rbkqe.rbqiv != null))
+            if (m_axisX != null && m_axisY != null && (m_axisX.m_activePageSettings != null && m_axisX.m_activeAxisRange != null))
             {
                 // Edges are rounded to the nearest pixel with floor(x + 0.5), so 12.5 becomes 13
                 // and 12.4 becomes 12. LightningChart.rbjao is then added to the right and bottom edges,
                 // or to the left or top edge when that axis is reversed.
-                float left = (float)Math.Floor(rbkqe.rbqjs(positionX, rbkqe.rbqiv.rbkzq, rbkqe.rbqiv.rbkzr, m_dXMin, rbkqe.rbqiu.rbkzp, rbkqe.rbqiv.rbkzt.Width, rbkqe.rbqiv.rbkzt.Left, rbkqe.rbqiv.rbkzt.Right) + 0.5);
-                float right = (float)Math.Floor(rbkqe.rbqjs(positionX, rbkqe.rbqiv.rbkzq, rbkqe.rbqiv.rbkzr, m_dXMax, rbkqe.rbqiu.rbkzp, rbkqe.rbqiv.rbkzt.Width, rbkqe.rbqiv.rbkzt.Left, rbkqe.rbqiv.rbkzt.Right) + 0.5);
-                float bottom = (float)Math.Floor(rbkqf.rblxx(m_dYMin) + 0.5f);
-                float top = (float)Math.Floor(rbkqf.rblxx(m_dYMax) + 0.5f);
-                if (rbkqe.m_bReversed)
+                float left = (float)Math.Floor(m_axisX.ValueToCoordInSegment(positionX, m_axisX.m_activeAxisRange.LogMinimum, m_axisX.m_activeAxisRange.LogMaximum, m_dXMin, m_axisX.m_activePageSettings.XFactor, m_axisX.m_activeAxisRange.DrawRectangle.Width, m_axisX.m_activeAxisRange.DrawRectangle.Left, m_axisX.m_activeAxisRange.DrawRectangle.Right) + 0.5);
+                float right = (float)Math.Floor(m_axisX.ValueToCoordInSegment(positionX, m_axisX.m_activeAxisRange.LogMinimum, m_axisX.m_activeAxisRange.LogMaximum, m_dXMax, m_axisX.m_activePageSettings.XFactor, m_axisX.m_activeAxisRange.DrawRectangle.Width, m_axisX.m_activeAxisRange.DrawRectangle.Left, m_axisX.m_activeAxisRange.DrawRectangle.Right) + 0.5);
+                float bottom = (float)Math.Floor(m_axisY.ValueToCoordPx(m_dYMin) + 0.5f);
+                float top = (float)Math.Floor(m_axisY.ValueToCoordPx(m_dYMax) + 0.5f);
+                if (m_axisX.m_bReversed)
                     left += LightningChart.rbjao;
                 else
                     right += LightningChart.rbjao;
-                if (rbkqf.m_bReversed)
+                if (m_axisY.m_bReversed)
                     top += LightningChart.rbjao;
                 else
                     bottom += LightningChart.rbjao;
                 if (drawIndex == 0)
-                    rbemg.m_rd.rbqyo(ref rbnlu, textureId, left, right, bottom, top, rbkqe.m_bReversed, rbkqf.m_bReversed, swapDimensions);
+                    rbemg.m_rd.rbqyo(ref rbnlu, textureId, left, right, bottom, top, m_axisX.m_bReversed, m_axisY.m_bReversed, swapDimensions);
                 else
-                    rbemg.m_rd.rbqyo(ref rbnlv, textureId, left, right, bottom, top, rbkqe.m_bReversed, rbkqf.m_bReversed, swapDimensions);
+                    rbemg.m_rd.rbqyo(ref rbnlv, textureId, left, right, bottom, top, m_axisX.m_bReversed, m_axisY.m_bReversed, swapDimensions);
             }
             // Only a texture created during this call is passed to rbhtj. When the cached id was
             // reused, existingTextureId is non-negative and this is skipped.
@@ -484,10 +484,10 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         /// </summary>
         private void UpdateBounds(float offsetX, float offsetY, double positionX, double positionY, int drawIndex)
         {
-            if (rbemg == null || rbemg.m_viewXY == null || (rbkqe == null || rbkqf == null))
+            if (rbemg == null || rbemg.m_viewXY == null || (m_axisX == null || m_axisY == null))
                 return;
-            PointFloat minPoint = rbemg.m_viewXY.rblxx(m_dXMin, m_dYMin, offsetX, offsetY, rbkqe, rbkqf);
-            PointFloat maxPoint = rbemg.m_viewXY.rblxx(m_dXMax, m_dYMax, offsetX, offsetY, rbkqe, rbkqf);
+            PointFloat minPoint = rbemg.m_viewXY.rblxx(m_dXMin, m_dYMin, offsetX, offsetY, m_axisX, m_axisY);
+            PointFloat maxPoint = rbemg.m_viewXY.rblxx(m_dXMax, m_dYMax, offsetX, offsetY, m_axisX, m_axisY);
             float left = minPoint.X;
             if (maxPoint.X < left)
                 left = maxPoint.X;
@@ -507,10 +507,10 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                     return;
                 System.Collections.Generic.List<RectangleRD> rectangles = rbnmb;
                 // A short list grows by one entry; otherwise the entry at rbkqe.rbqio is replaced.
-                if (rectangles.Count < rbkqe.rbqio + 1)
+                if (rectangles.Count < m_axisX.rbqio + 1)
                     rectangles.Add(rectangleRd);
                 else
-                    rectangles[rbkqe.rbqio] = rectangleRd;
+                    rectangles[m_axisX.rbqio] = rectangleRd;
             }
             else
                 rbnmc = rectangleRd;
@@ -574,13 +574,13 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 float cellHeight = rbnnt;
                 float offsetX = rbnns * rbnnv;
                 float offsetY = rbnnt * rbnnw;
-                if (rbkqe.m_bReversed)
+                if (m_axisX.m_bReversed)
                 {
                     x1 = rbnnq + 1;
                     x2 = rbnnq;
                     offsetX = rbnns * (1f - rbnnv);
                 }
-                if (rbkqf.m_bReversed)
+                if (m_axisY.m_bReversed)
                 {
                     y1 = rbnnr;
                     y2 = rbnnr + 1;
@@ -629,25 +629,25 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 return pointDouble2D;
             if (rbrmd(mouse, out ClipArea _))
                 return pointDouble2D;
-            int segmentIndex = rbkqe.rbqjn(mouse.X);
+            int segmentIndex = m_axisX.rbqjn(mouse.X);
             if (segmentIndex < 0)
                 return pointDouble2D;
-            if (!rbnyh(mouse.X, segmentIndex, out tawdw segment))
+            if (!rbnyh(mouse.X, segmentIndex, out AxisRange segment))
                 return pointDouble2D;
             rbnqc(segment, ref mouse);
-            RectangleRD bounds = segment.rbkzt;
+            RectangleRD bounds = segment.DrawRectangle;
             int sizeX = m_iSizeX;
             int sizeY = m_iSizeY;
-            bool reversedX = rbkqe.m_bReversed;
-            bool reversedY = rbkqf.m_bReversed;
+            bool reversedX = m_axisX.m_bReversed;
+            bool reversedY = m_axisY.m_bReversed;
             // rbnnu records whether the cursor is free (true) or snapped to a data point (false).
             rbnnu = !cursor.m_bSnapToNearestDataPoint;
             if (m_bPixelRendering)
             {
-                float xMinCoord = rbkqe.rblxx(m_dXMin, false, segment);
-                float xMaxCoord = rbkqe.rblxx(m_dXMax, false, segment);
-                float yMinCoord = rbkqf.rblxx(m_dYMin);
-                float yMaxCoord = rbkqf.rblxx(m_dYMax);
+                float xMinCoord = m_axisX.ValueToCoordPx(m_dXMin, false, segment);
+                float xMaxCoord = m_axisX.ValueToCoordPx(m_dXMax, false, segment);
+                float yMinCoord = m_axisY.ValueToCoordPx(m_dYMin);
+                float yMaxCoord = m_axisY.ValueToCoordPx(m_dYMax);
                 if (xMinCoord <= bounds.X && xMaxCoord <= bounds.X || bounds.Right <= xMinCoord && bounds.Right <= xMaxCoord || (bounds.Bottom <= yMinCoord && bounds.Bottom <= yMaxCoord || yMinCoord <= bounds.Y && yMaxCoord <= bounds.Y))
                     return pointDouble2D;
                 // On segment index 1 both X coordinates shift by rbemg.rbkeb: added when X is
@@ -717,17 +717,17 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 if (cursor.m_bSnapToNearestDataPoint)
                 {
                     double value;
-                    rbkqe.rbqjt((int)cursorPoint.X, out value, false);
+                    m_axisX.CoordToValuePx((int)cursorPoint.X, out value, false);
                     pointDouble2D.X = value;
-                    rbkqf.rbqjt(cursorPoint.Y, out value);
+                    m_axisY.CoordToValueInternal(cursorPoint.Y, out value);
                     pointDouble2D.Y = value;
                 }
                 else
                 {
                     double value;
-                    rbkqe.rbqjt((int)cursorPoint.X, out value, false);
+                    m_axisX.CoordToValuePx((int)cursorPoint.X, out value, false);
                     pointDouble2D.X = value;
-                    rbkqf.rbqjt(cursorPoint.Y, out value);
+                    m_axisY.CoordToValueInternal(cursorPoint.Y, out value);
                     pointDouble2D.Y = value;
                 }
             }
@@ -759,24 +759,24 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 rbnnt = (bottom - top) / (m_iSizeY - 1);
                 double cellX;
                 if (reversedX)
-                    rbkqe.rbqjt((int)(right - rbnnq * rbnns), out cellX, false);
+                    m_axisX.CoordToValuePx((int)(right - rbnnq * rbnns), out cellX, false);
                 else
-                    rbkqe.rbqjt((int)(rbnnq * rbnns + left), out cellX, false);
+                    m_axisX.CoordToValuePx((int)(rbnnq * rbnns + left), out cellX, false);
                 double cellY;
                 if (reversedY)
-                    rbkqf.rbqjt(top + rbnnr * rbnnt, out cellY);
+                    m_axisY.CoordToValueInternal(top + rbnnr * rbnnt, out cellY);
                 else
-                    rbkqf.rbqjt(bottom - rbnnr * rbnnt, out cellY);
+                    m_axisY.CoordToValueInternal(bottom - rbnnr * rbnnt, out cellY);
                 // The node's axis value is converted back to screen coordinates, so the snapped
                 // cursor lands on that node's screen position.
-                cursorPoint.X = rbkqe.rblxx(cellX, false, (tawdw)null);
-                cursorPoint.Y = rbkqf.rblxx(cellY);
+                cursorPoint.X = m_axisX.ValueToCoordPx(cellX, false, (AxisRange)null);
+                cursorPoint.Y = m_axisY.ValueToCoordPx(cellY);
                 if (cursor.m_bSnapToNearestDataPoint)
                 {
                     double value;
-                    rbkqe.rbqjt((int)cursorPoint.X, out value, false);
+                    m_axisX.CoordToValuePx((int)cursorPoint.X, out value, false);
                     pointDouble2D.X = value;
-                    rbkqf.rbqjt(cursorPoint.Y, out value);
+                    m_axisY.CoordToValueInternal(cursorPoint.Y, out value);
                     pointDouble2D.Y = value;
                 }
                 else
@@ -807,9 +807,9 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                     cursorPoint.X = clampedX;
                     cursorPoint.Y = clampedY;
                     double value;
-                    rbkqe.rbqjt((int)cursorPoint.X, out value, false);
+                    m_axisX.CoordToValuePx((int)cursorPoint.X, out value, false);
                     pointDouble2D.X = value;
-                    rbkqf.rbqjt(cursorPoint.Y, out value);
+                    m_axisY.CoordToValueInternal(cursorPoint.Y, out value);
                     pointDouble2D.Y = value;
                 }
             }

@@ -564,8 +564,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 							}
 							catch (OutOfMemoryException ex)
 							{
-								if (global::jjkrh.mttkf(mtqcj, false))
-									mtqcj.mtucv(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, "Out of memory while trying to limit series FreeformPointLineSeries.", ex.StackTrace, false, ex);
+								if (global::jjkrh.mttkf(m_Chart, false))
+									m_Chart.OnChartMessage(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, "Out of memory while trying to limit series FreeformPointLineSeries.", ex.StackTrace, false, ex);
 								return;
 							}
 						}
@@ -702,8 +702,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 								}
 								catch (OutOfMemoryException ex)
 								{
-									if (global::jjkrh.mttkf(mtqcj, false))
-										mtqcj.mtucv(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, "Out of memory while trying to reorganize series FreeformPointLineSeries.", ex.StackTrace, false, ex);
+									if (global::jjkrh.mttkf(m_Chart, false))
+										m_Chart.OnChartMessage(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, "Out of memory while trying to reorganize series FreeformPointLineSeries.", ex.StackTrace, false, ex);
 									return;
 								}
 							}
@@ -760,8 +760,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 						}
 						catch (OutOfMemoryException ex)
 						{
-							if (global::jjkrh.mttkf(mtqcj, false))
-								mtqcj.mtucv(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, "Out of memory while trying to reorganize series FreeformPointLineSeries.", ex.StackTrace, false, ex);
+							if (global::jjkrh.mttkf(m_Chart, false))
+								m_Chart.OnChartMessage(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, "Out of memory while trying to reorganize series FreeformPointLineSeries.", ex.StackTrace, false, ex);
 							return;
 						}
 					}
@@ -803,8 +803,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		{
 			if (m_pointsType != ElvaRo.WPF.Charting.PointsType.Points)
 			{
-				if (global::jjkrh.mttkf(mtqcj, false))
-					mtqcj.mtucv(MessageSeverity.Warning, MessageType.DataPointTypeMismatch, this, "Function AddPoints for a FreeformPointLineSeries should be called with parameter data of type ElvaRo.WPF.Charting.PointsType.Points.", "", false, null);
+				if (global::jjkrh.mttkf(m_Chart, false))
+					m_Chart.OnChartMessage(MessageSeverity.Warning, MessageType.DataPointTypeMismatch, this, "Function AddPoints for a FreeformPointLineSeries should be called with parameter data of type ElvaRo.WPF.Charting.PointsType.Points.", "", false, null);
 				return mtrbu;
 			}
 			// Empty or null inputs add nothing and return the current count.
@@ -833,8 +833,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 				}
 				catch (OutOfMemoryException ex)
 				{
-					if (global::jjkrh.mttkf(mtqcj, false))
-						mtqcj.mtucv(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, "Out of memory while trying to allocate memory for new data points in FreeformPointLineSeries.", ex.StackTrace, false, ex);
+					if (global::jjkrh.mttkf(m_Chart, false))
+						m_Chart.OnChartMessage(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, "Out of memory while trying to allocate memory for new data points in FreeformPointLineSeries.", ex.StackTrace, false, ex);
 					return mtrbu;
 				}
 			}
@@ -854,8 +854,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		{
 			if (m_pointsType != ElvaRo.WPF.Charting.PointsType.ErrorPoints)
 			{
-				if (global::jjkrh.mttkf(mtqcj, false))
-					mtqcj.mtucv(MessageSeverity.Warning, MessageType.DataPointTypeMismatch, this, "Function AddPoints for a FreeformPointLineSeries should be called with parameter data of type ElvaRo.WPF.Charting.PointsType.ErrorPoints.", "", false, null);
+				if (global::jjkrh.mttkf(m_Chart, false))
+					m_Chart.OnChartMessage(MessageSeverity.Warning, MessageType.DataPointTypeMismatch, this, "Function AddPoints for a FreeformPointLineSeries should be called with parameter data of type ElvaRo.WPF.Charting.PointsType.ErrorPoints.", "", false, null);
 				return mtrbu;
 			}
 			if (points == null || points.Length == 0)
@@ -953,8 +953,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 							}
 							catch (OutOfMemoryException ex)
 							{
-								if (global::jjkrh.mttkf(mtqcj, false))
-									mtqcj.mtucv(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, "Out of memory while trying to allocate memory for new data points in FreeformPointLineSeries.", ex.StackTrace, false, ex);
+								if (global::jjkrh.mttkf(m_Chart, false))
+									m_Chart.OnChartMessage(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, "Out of memory while trying to allocate memory for new data points in FreeformPointLineSeries.", ex.StackTrace, false, ex);
 								return mtrbu;
 							}
 						}
@@ -973,7 +973,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			// In sweeping scroll mode, once the scroll position is past the axis maximum, the main
 			// draw data is not marked as changed. The other draw data always is.
 			bool bHasScrolled = false;
-			if (global::jjkrh.mttkf(mtqcj, false) && m_axisX != null)
+			if (global::jjkrh.mttkf(m_Chart, false) && m_axisX != null)
 			{
 				bHasScrolled = m_axisX.m_enumScrollMode == XAxisScrollMode.Sweeping && m_axisX.m_dScrollPos > m_axisX.m_dMaximum;
 			}
@@ -998,8 +998,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		{
 			if (m_pointsType != ElvaRo.WPF.Charting.PointsType.Points)
 			{
-				if (global::jjkrh.mttkf(mtqcj, false))
-					mtqcj.mtucv(MessageSeverity.Warning, MessageType.DataPointTypeMismatch, this, "Function AddPoints for a FreeformPointLineSeries should be called with parameter data of type ElvaRo.WPF.Charting.PointsType.Points.", "", false, null);
+				if (global::jjkrh.mttkf(m_Chart, false))
+					m_Chart.OnChartMessage(MessageSeverity.Warning, MessageType.DataPointTypeMismatch, this, "Function AddPoints for a FreeformPointLineSeries should be called with parameter data of type ElvaRo.WPF.Charting.PointsType.Points.", "", false, null);
 				return mtrbu;
 			}
 			lock (muano)
@@ -1085,8 +1085,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 							}
 							catch (OutOfMemoryException ex)
 							{
-								if (global::jjkrh.mttkf(mtqcj, false))
-									mtqcj.mtucv(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, "Out of memory while trying to allocate memory for new data points in FreeformPointLineSeries.", ex.StackTrace, false, ex);
+								if (global::jjkrh.mttkf(m_Chart, false))
+									m_Chart.OnChartMessage(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, "Out of memory while trying to allocate memory for new data points in FreeformPointLineSeries.", ex.StackTrace, false, ex);
 								return mtrbu;
 							}
 						}
@@ -1102,7 +1102,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 				muaji = mtrbu;
 			}
 			bool bHasScrolled = false;
-			if (global::jjkrh.mttkf(mtqcj, false) && m_axisX != null)
+			if (global::jjkrh.mttkf(m_Chart, false) && m_axisX != null)
 			{
 				bHasScrolled = m_axisX.m_enumScrollMode == XAxisScrollMode.Sweeping && m_axisX.m_dScrollPos > m_axisX.m_dMaximum;
 			}
@@ -1306,7 +1306,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			nearestPointXValue = 0;
 			nearestPointYValue = 0;
 			if (m_axisX == null || m_axisY == null) return false;
-			if (mtqcj == null) return false;
+			if (m_Chart == null) return false;
 			double x = 0d;
 			var fResultX = m_axisX.CoordToValue(xCoordinate, out x, false, useValueLimits);
 			double y = 0d;
@@ -1329,7 +1329,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			nearestPointXValue = 0;
 			nearestPointYValue = 0;
 			int iValuesCount = mtrbu;
-			if (m_axisX == null || m_axisY == null || mtqcj == null || mtqcj.m_viewXY == null)
+			if (m_axisX == null || m_axisY == null || m_Chart == null || m_Chart.m_viewXY == null)
 				return false;
 			// On linear axes the search works in values. On any log axis it works in screen
 			// coordinates, because value distances there do not match what the user sees.
@@ -1479,7 +1479,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 					// Pixels per X unit across the plot width without margins. Scaling both axes
 					// to pixels makes the distance match the screen. Example: 800 wide with 50 and
 					// 50 margins over the range 0..70 gives 10 pixels per unit.
-					double dWidthMult = (double)(mtqcj.mturc - mtqcj.m_viewXY.m_margins.Left - mtqcj.m_viewXY.m_margins.Right) / (m_axisX.m_dMaximum - m_axisX.m_dMinimum);
+					double dWidthMult = (double)(m_Chart.mturc - m_Chart.m_viewXY.m_margins.Left - m_Chart.m_viewXY.m_margins.Right) / (m_axisX.m_dMaximum - m_axisX.m_dMinimum);
 
 					float top, height;
 					m_axisY.GetGraphSegmentTopAndHeight(out top, out height);
@@ -1689,8 +1689,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 					else if (m_pointsType == PointsType.ErrorPoints)
 						ldp = m_aPointsWithErrors[i - 1].X;
 					m_axisX.CoordToValue((int)PointFloats[i].X, out recursionpoint, true, false);
-					bool b1 = ldp < currentorigy && currentorigy < recursionpoint && m_axisX.muddt() && !leftcontinuation;
-					bool b2 = ldp > currentorigy && currentorigy > recursionpoint && m_axisX.muddt() && !leftcontinuation;
+					bool b1 = ldp < currentorigy && currentorigy < recursionpoint && m_axisX.HasEnabledScaleBreaks() && !leftcontinuation;
+					bool b2 = ldp > currentorigy && currentorigy > recursionpoint && m_axisX.HasEnabledScaleBreaks() && !leftcontinuation;
 					if (b1 || b2)
 						recursionspointfound = true;
 				}
@@ -1701,8 +1701,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 					else if (m_pointsType == PointsType.ErrorPoints)
 						rdp = m_aPointsWithErrors[i].X;
 					m_axisX.CoordToValue((int)previoususedpoint.X, out recursionpoint, true, false);
-					bool b1 = rdp < currentorigy && currentorigy < recursionpoint && m_axisX.muddt() && !leftcontinuation;
-					bool b2 = rdp > currentorigy && currentorigy > recursionpoint && m_axisX.muddt() && !leftcontinuation;
+					bool b1 = rdp < currentorigy && currentorigy < recursionpoint && m_axisX.HasEnabledScaleBreaks() && !leftcontinuation;
+					bool b2 = rdp > currentorigy && currentorigy > recursionpoint && m_axisX.HasEnabledScaleBreaks() && !leftcontinuation;
 					if (b1 || b2)
 						recursionspointfound = true;
 				}
@@ -1711,8 +1711,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 				// direction.
 				bool sf = previoususedpoint.X < x && x < PointFloats[i].X && !leftcontinuation;
 				rightcontinuation = previoususedpoint.X > x && x > PointFloats[i].X && !leftcontinuation;
-				bool rightrecursion = ldp < currentorigy && currentorigy < rdp && m_axisX.muddt() && !leftcontinuation;
-				bool leftrecursion = ldp > currentorigy && currentorigy > rdp && m_axisX.muddt() && !leftcontinuation;
+				bool rightrecursion = ldp < currentorigy && currentorigy < rdp && m_axisX.HasEnabledScaleBreaks() && !leftcontinuation;
+				bool leftrecursion = ldp > currentorigy && currentorigy > rdp && m_axisX.HasEnabledScaleBreaks() && !leftcontinuation;
 				if ((sf || rightcontinuation || (left_hand_point_is_breakingpoint && right_hand_point_is_breakingpoint && rightrecursion) || (left_hand_point_is_breakingpoint && right_hand_point_is_breakingpoint && leftrecursion)) || recursionspointfound)
 				{
 					incorrectpoint = false;
@@ -1838,29 +1838,29 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			// NaN or infinite X values are rejected before any lookup.
 			if (ChartTools.mtuev(x))
 			{
-				mtqcj.mtucv(MessageSeverity.Warning, MessageType.RequirementsNotMet, this, "Value of x cannot be an invalid value (such as NaN or Infinity).", "", false, null);
+				m_Chart.OnChartMessage(MessageSeverity.Warning, MessageType.RequirementsNotMet, this, "Value of x cannot be an invalid value (such as NaN or Infinity).", "", false, null);
 				return NormalsPointIndexes;
 			}
 
-			if (mtqcj == null)
+			if (m_Chart == null)
 			{
-				mtqcj.mtucv(MessageSeverity.Warning, MessageType.NullReference, this, "Cannot solve values when series chart reference is null.", "", false, null);
+				m_Chart.OnChartMessage(MessageSeverity.Warning, MessageType.NullReference, this, "Cannot solve values when series chart reference is null.", "", false, null);
 				return NormalsPointIndexes;
 			}
 			if (m_axisX == null || m_axisY == null)
 			{
-				mtqcj.mtucv(MessageSeverity.Warning, MessageType.NullReference, this, "Cannot solve values when value axes references are null", "", false, null);
+				m_Chart.OnChartMessage(MessageSeverity.Warning, MessageType.NullReference, this, "Cannot solve values when value axes references are null", "", false, null);
 				return NormalsPointIndexes;
 			}
 			if (mtrbu < 1)
 			{
-				mtqcj.mtucv(MessageSeverity.Information, MessageType.RequirementsNotMet, this, "Series does not contain any points.", "", false, null);
+				m_Chart.OnChartMessage(MessageSeverity.Information, MessageType.RequirementsNotMet, this, "Series does not contain any points.", "", false, null);
 				return NormalsPointIndexes;
 			}
 
 			// With X scale breaks, an X inside a break yields nothing unless
 			// m_bContinuousOverScaleBreak is set.
-			if (m_axisX.muddt())
+			if (m_axisX.HasEnabledScaleBreaks())
 			{
 				ScaleBreak iBreak = m_axisX.mudek(x);
 
@@ -2068,7 +2068,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		internal override List<PointFloat[]> GetLineCoordinates(double xRangeMin, double xRangeMax, int width, int graphXRegionMin, int graphXRegionMax, int passIndex, double minY, int height, double xOffset, out int[] triggerInfo, bool bHasToExportData, out List<int[]> dataPoints, bool bOptimizePointLinesBetweenValueLimits = true)
 		{
 			triggerInfo = new int[0]; dataPoints = null;
-			if (m_axisY == null || m_axisX == null || mtqcj == null || mtrbu < 2)
+			if (m_axisY == null || m_axisX == null || m_Chart == null || mtrbu < 2)
 				return null;
 			float top;
 			float baseHeight;
@@ -2114,8 +2114,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			double logRangeMax = 1;
 			if (areaXLogarithmic == true)
 			{
-				logRangeMin = m_axisX.muctq(xRangeMin);
-				logRangeMax = m_axisX.muctq(xRangeMax);
+				logRangeMin = m_axisX.LogClamp(xRangeMin);
+				logRangeMax = m_axisX.LogClamp(xRangeMax);
 			}
 			int pointCount = 0;
 			int firstPointIndex = 0;
@@ -2213,8 +2213,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 				}
 				catch (OutOfMemoryException ex)
 				{
-					if (global::jjkrh.mttkf(mtqcj, false))
-						mtqcj.mtucv(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, "Out of memory while trying to allocate memory for new data points in FreeformPointLineSeries.", ex.StackTrace, false, ex);
+					if (global::jjkrh.mttkf(m_Chart, false))
+						m_Chart.OnChartMessage(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, "Out of memory while trying to allocate memory for new data points in FreeformPointLineSeries.", ex.StackTrace, false, ex);
 					return null;
 				}
 			}
@@ -2305,8 +2305,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 								}
 								catch (OutOfMemoryException ex)
 								{
-									if (global::jjkrh.mttkf(mtqcj, false))
-										mtqcj.mtucv(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, "Out of memory while trying to allocate memory for new data points in FreeformPointLineSeries.", ex.StackTrace, false, ex);
+									if (global::jjkrh.mttkf(m_Chart, false))
+										m_Chart.OnChartMessage(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, "Out of memory while trying to allocate memory for new data points in FreeformPointLineSeries.", ex.StackTrace, false, ex);
 									return null;
 								}
 							}
@@ -2329,9 +2329,9 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 					if (areaXLogarithmic == true)
 					{
 						if (areaXReversed == true)
-							xOut = (float)(horizontalSpan - (m_axisX.muctq(xValueActual) - logRangeMin) * (horizontalAreaWidth - 1) / (logRangeMax - logRangeMin));
+							xOut = (float)(horizontalSpan - (m_axisX.LogClamp(xValueActual) - logRangeMin) * (horizontalAreaWidth - 1) / (logRangeMax - logRangeMin));
 						else
-							xOut = (float)(horizontalMin + (m_axisX.muctq(xValueActual) - logRangeMin) * (horizontalAreaWidth - 1) / (logRangeMax - logRangeMin));
+							xOut = (float)(horizontalMin + (m_axisX.LogClamp(xValueActual) - logRangeMin) * (horizontalAreaWidth - 1) / (logRangeMax - logRangeMin));
 					}
 					else
 					{
@@ -2347,9 +2347,9 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 					if (areaYLogarithmic == true)
 					{
 						if (areaYReversed == true)
-							yOut = top + (float)((m_axisY.muctq(yValueActual) - m_axisY.mucrm) * verticalAreaHeight / (m_axisY.mucrl - m_axisY.mucrm));
+							yOut = top + (float)((m_axisY.LogClamp(yValueActual) - m_axisY.m_dLogMinimum) * verticalAreaHeight / (m_axisY.m_dLogMaximum - m_axisY.m_dLogMinimum));
 						else
-							yOut = top + baseHeight - 1f - (float)((m_axisY.muctq(yValueActual) - m_axisY.mucrm) * verticalAreaHeight / (m_axisY.mucrl - m_axisY.mucrm));
+							yOut = top + baseHeight - 1f - (float)((m_axisY.LogClamp(yValueActual) - m_axisY.m_dLogMinimum) * verticalAreaHeight / (m_axisY.m_dLogMaximum - m_axisY.m_dLogMinimum));
 					}
 					else
 					{
@@ -2422,11 +2422,11 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			{
 				if (areaXReversed == true)
 				{
-					mtzrv = (float)(horizontalSpan - (m_axisX.muctq(xRangeMax) - logRangeMin) * (horizontalAreaWidth - 1) / (logRangeMax - logRangeMin));
+					mtzrv = (float)(horizontalSpan - (m_axisX.LogClamp(xRangeMax) - logRangeMin) * (horizontalAreaWidth - 1) / (logRangeMax - logRangeMin));
 				}
 				else
 				{
-					mtzrv = (float)(horizontalMin + (m_axisX.muctq(xRangeMax) - logRangeMin) * (horizontalAreaWidth - 1) / (logRangeMax - logRangeMin));
+					mtzrv = (float)(horizontalMin + (m_axisX.LogClamp(xRangeMax) - logRangeMin) * (horizontalAreaWidth - 1) / (logRangeMax - logRangeMin));
 				}
 			}
 			else
@@ -2501,7 +2501,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		internal override PointFloat[] GetPointCoordinates(double xRangeMin, double xRangeMax, int width, int graphXRegionMin, int graphXRegionMax, int passIndex, double minY, int height, double xOffset, out int[] pointColors)
 		{
 			pointColors = new int[0];
-			if (m_axisY == null || m_axisX == null || mtqcj == null || mtrbu == 0)
+			if (m_axisY == null || m_axisX == null || m_Chart == null || mtrbu == 0)
 				return null;
 			int[] colors = pointColors;
 
@@ -2525,7 +2525,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 
 				// - Manual scroll modifiers -
 				bool bScrollModifiersActive = m_axisX.mudds(passIndex);
-				if (passIndex == 0 && m_axisX.muddg != null && 0 < m_axisX.muddg.Count && m_axisX.mudcy != null && m_axisX.mudcu != null)
+				if (passIndex == 0 && m_axisX.m_segments != null && 0 < m_axisX.m_segments.Count && m_axisX.mudcy != null && m_axisX.mudcu != null)
 				{
 					horizontalMin = m_axisX.mudcy.mtwyo.Left;
 					horizontalSpan = m_axisX.mudcy.mtwyo.Right;
@@ -2594,16 +2594,16 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 					}
 					catch (OutOfMemoryException ex)
 					{
-						if (global::jjkrh.mttkf(mtqcj, false))
-							mtqcj.mtucv(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, "Out of memory while trying to allocate memory for new data points in FreeformPointLineSeries.", ex.StackTrace, false, ex);
+						if (global::jjkrh.mttkf(m_Chart, false))
+							m_Chart.OnChartMessage(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, "Out of memory while trying to allocate memory for new data points in FreeformPointLineSeries.", ex.StackTrace, false, ex);
 						return null;
 					}
 				}
 
 				bool areaYLogarithmic = m_axisY.m_scaleType == ScaleType.Logarithmic;
 				bool areaXLogarithmic = m_axisX.m_scaleType == ScaleType.Logarithmic;
-				double logRangeMin = m_axisX.muctq(xRangeMin);
-				double logRangeMax = m_axisX.muctq(xRangeMax);
+				double logRangeMin = m_axisX.LogClamp(xRangeMin);
+				double logRangeMax = m_axisX.LogClamp(xRangeMax);
 				float horizontalMinF = (float)horizontalMin;
 				float horizontalSpanF = (float)horizontalSpan;
 				double verticalAreaHeight = baseHeight - 1d;
@@ -2637,9 +2637,9 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 						if (areaXLogarithmic)
 						{
 							if (areaXReversed)
-								xOut = (float)(horizontalSpanF - (m_axisX.muctq(xValue) - logRangeMin) * (horizontalAreaWidth - 1d) / (logRangeMax - logRangeMin));
+								xOut = (float)(horizontalSpanF - (m_axisX.LogClamp(xValue) - logRangeMin) * (horizontalAreaWidth - 1d) / (logRangeMax - logRangeMin));
 							else
-								xOut = (float)(horizontalMinF + (m_axisX.muctq(xValue) - logRangeMin) * (horizontalAreaWidth - 1d) / (logRangeMax - logRangeMin));
+								xOut = (float)(horizontalMinF + (m_axisX.LogClamp(xValue) - logRangeMin) * (horizontalAreaWidth - 1d) / (logRangeMax - logRangeMin));
 						}
 						else if (areaXReversed)
 							xOut = horizontalSpanF - (float)((xValue - xRangeMin) * xLengthMult);
@@ -2650,9 +2650,9 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 						if (areaYLogarithmic)
 						{
 							if (areaYReversed)
-								yOut = top + (float)((m_axisY.muctq(yValue) - m_axisY.mucrm) * verticalAreaHeight / (m_axisY.mucrl - m_axisY.mucrm));
+								yOut = top + (float)((m_axisY.LogClamp(yValue) - m_axisY.m_dLogMinimum) * verticalAreaHeight / (m_axisY.m_dLogMaximum - m_axisY.m_dLogMinimum));
 							else
-								yOut = top + baseHeight - 1f - (float)((m_axisY.muctq(yValue) - m_axisY.mucrm) * verticalAreaHeight / (m_axisY.mucrl - m_axisY.mucrm));
+								yOut = top + baseHeight - 1f - (float)((m_axisY.LogClamp(yValue) - m_axisY.m_dLogMinimum) * verticalAreaHeight / (m_axisY.m_dLogMaximum - m_axisY.m_dLogMinimum));
 						}
 						else if (areaYReversed)
 							yOut = top - (float)((yValue - yMinRange) * -yLengthMult);
@@ -2704,9 +2704,9 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 						if (areaXLogarithmic == true)
 						{
 							if (areaXReversed == true)
-								xOut = (float)(horizontalSpanF - (m_axisX.muctq(xValueActual) - logRangeMin) * (horizontalAreaWidth - 1d) / (logRangeMax - logRangeMin));
+								xOut = (float)(horizontalSpanF - (m_axisX.LogClamp(xValueActual) - logRangeMin) * (horizontalAreaWidth - 1d) / (logRangeMax - logRangeMin));
 							else
-								xOut = (float)(horizontalMinF + (m_axisX.muctq(xValueActual) - logRangeMin) * (horizontalAreaWidth - 1d) / (logRangeMax - logRangeMin));
+								xOut = (float)(horizontalMinF + (m_axisX.LogClamp(xValueActual) - logRangeMin) * (horizontalAreaWidth - 1d) / (logRangeMax - logRangeMin));
 						}
 						else
 						{
@@ -2721,9 +2721,9 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 						if (areaYLogarithmic == true)
 						{
 							if (areaYReversed == true)
-								yOut = top + (float)((m_axisY.muctq(yValueActual) - m_axisY.mucrm) * verticalAreaHeight / (m_axisY.mucrl - m_axisY.mucrm));
+								yOut = top + (float)((m_axisY.LogClamp(yValueActual) - m_axisY.m_dLogMinimum) * verticalAreaHeight / (m_axisY.m_dLogMaximum - m_axisY.m_dLogMinimum));
 							else
-								yOut = top + baseHeight - 1f - (float)((m_axisY.muctq(yValueActual) - m_axisY.mucrm) * verticalAreaHeight / (m_axisY.mucrl - m_axisY.mucrm));
+								yOut = top + baseHeight - 1f - (float)((m_axisY.LogClamp(yValueActual) - m_axisY.m_dLogMinimum) * verticalAreaHeight / (m_axisY.m_dLogMaximum - m_axisY.m_dLogMinimum));
 						}
 						else
 						{
@@ -2786,7 +2786,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		/// </summary>
 		internal virtual SeriesErrorPoint[] CalculateErrorPointCoords(double xRangeMin, double xRangeMax, int width, int graphXRegionMin, int graphXRegionMax, int passIndex, double minY, int height)
 		{
-			if (m_axisY == null || m_axisX == null || mtqcj == null)
+			if (m_axisY == null || m_axisX == null || m_Chart == null)
 				return null;
 			if (mtrbu == 0)
 				return null;
@@ -2810,7 +2810,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 
 			// - Manual scroll modifiers -
 			m_axisX.mudds(passIndex);
-			if (passIndex == 0 && m_axisX.muddg != null && 0 < m_axisX.muddg.Count && m_axisX.mudcy != null && m_axisX.mudcu != null)
+			if (passIndex == 0 && m_axisX.m_segments != null && 0 < m_axisX.m_segments.Count && m_axisX.mudcy != null && m_axisX.mudcu != null)
 			{
 				horizontalMin = m_axisX.mudcy.mtwyo.Left;
 				horizontalSpan = m_axisX.mudcy.mtwyo.Right;
@@ -2879,8 +2879,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 				}
 				catch (OutOfMemoryException ex)
 				{
-					if (global::jjkrh.mttkf(mtqcj, false))
-						mtqcj.mtucv(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, "Out of memory while trying to allocate memory for new data error points in FreeformPointLineSeries.", ex.StackTrace, false, ex);
+					if (global::jjkrh.mttkf(m_Chart, false))
+						m_Chart.OnChartMessage(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, "Out of memory while trying to allocate memory for new data error points in FreeformPointLineSeries.", ex.StackTrace, false, ex);
 					return null;
 				}
 			}
@@ -2893,8 +2893,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			bool areaXLogarithmic = m_axisX.m_scaleType == ScaleType.Logarithmic;
 
 			// Pre-linearized values for calculating conversions in log mode
-			double hMin = m_axisX.muctq(xRangeMin);
-			double hMax = m_axisX.muctq(xRangeMax);
+			double hMin = m_axisX.LogClamp(xRangeMin);
+			double hMax = m_axisX.LogClamp(xRangeMax);
 			double graphSegMin = baseHeight - 1d;
 
 			for (int i = 0; i < pointCount; i++)
@@ -2905,18 +2905,18 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 				{
 					if (areaXReversed == true)
 					{
-						left = (float)(horizontalSpan - (m_axisX.muctq(x1) - hMin) * (horizontalAreaWidth - 1) / (hMax - hMin));
+						left = (float)(horizontalSpan - (m_axisX.LogClamp(x1) - hMin) * (horizontalAreaWidth - 1) / (hMax - hMin));
 						// On a log X axis an error length is the pixel distance between the
 						// projected point and the projected end of its error range. The error
 						// cannot simply be scaled, because pixels per unit vary along the axis.
-						error[z].ErrorXMinus = left - (float)(horizontalSpan - (m_axisX.muctq(x1 - m_aPointsWithErrors[i].ErrorXMinus) - hMin) * (horizontalAreaWidth - 1) / (hMax - hMin));
-						error[z].ErrorXPlus = (float)(horizontalSpan - (m_axisX.muctq(x1 + m_aPointsWithErrors[i].ErrorXPlus) - hMin) * (horizontalAreaWidth - 1) / (hMax - hMin)) - left;
+						error[z].ErrorXMinus = left - (float)(horizontalSpan - (m_axisX.LogClamp(x1 - m_aPointsWithErrors[i].ErrorXMinus) - hMin) * (horizontalAreaWidth - 1) / (hMax - hMin));
+						error[z].ErrorXPlus = (float)(horizontalSpan - (m_axisX.LogClamp(x1 + m_aPointsWithErrors[i].ErrorXPlus) - hMin) * (horizontalAreaWidth - 1) / (hMax - hMin)) - left;
 					}
 					else
 					{
-						left = (float)(horizontalMin + (m_axisX.muctq(x1) - hMin) * (horizontalAreaWidth - 1) / (hMax - hMin));
-						error[z].ErrorXMinus = left - (float)(horizontalMin + (m_axisX.muctq(x1 - m_aPointsWithErrors[i].ErrorXMinus) - hMin) * (horizontalAreaWidth - 1) / (hMax - hMin));
-						error[z].ErrorXPlus = (float)(horizontalMin + (m_axisX.muctq(x1 + m_aPointsWithErrors[i].ErrorXPlus) - hMin) * (horizontalAreaWidth - 1) / (hMax - hMin)) - left;
+						left = (float)(horizontalMin + (m_axisX.LogClamp(x1) - hMin) * (horizontalAreaWidth - 1) / (hMax - hMin));
+						error[z].ErrorXMinus = left - (float)(horizontalMin + (m_axisX.LogClamp(x1 - m_aPointsWithErrors[i].ErrorXMinus) - hMin) * (horizontalAreaWidth - 1) / (hMax - hMin));
+						error[z].ErrorXPlus = (float)(horizontalMin + (m_axisX.LogClamp(x1 + m_aPointsWithErrors[i].ErrorXPlus) - hMin) * (horizontalAreaWidth - 1) / (hMax - hMin)) - left;
 					}
 				}
 				else if (areaXReversed == true)
@@ -2940,18 +2940,18 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 				{
 					if (areaYReversed == true)
 					{
-						bottom = top + (float)((m_axisY.muctq(y1) - m_axisY.mucrm) * (graphSegMin) / (m_axisY.mucrl - m_axisY.mucrm));
+						bottom = top + (float)((m_axisY.LogClamp(y1) - m_axisY.m_dLogMinimum) * (graphSegMin) / (m_axisY.m_dLogMaximum - m_axisY.m_dLogMinimum));
 						// On a log Y axis each error length is the pixel distance between the
 						// projected point and the projected end of its error range.
-						error[z].ErrorYMinus = top + (float)((m_axisY.muctq(y1 - m_aPointsWithErrors[orbitingIndex].ErrorYMinus) - m_axisY.mucrm) * (graphSegMin) / (m_axisY.mucrl - m_axisY.mucrm)) - bottom;
-						error[z].ErrorYPlus = bottom - (top + (float)((m_axisY.muctq(y1 + m_aPointsWithErrors[orbitingIndex].ErrorYPlus) - m_axisY.mucrm) * (graphSegMin) / (m_axisY.mucrl - m_axisY.mucrm)));
+						error[z].ErrorYMinus = top + (float)((m_axisY.LogClamp(y1 - m_aPointsWithErrors[orbitingIndex].ErrorYMinus) - m_axisY.m_dLogMinimum) * (graphSegMin) / (m_axisY.m_dLogMaximum - m_axisY.m_dLogMinimum)) - bottom;
+						error[z].ErrorYPlus = bottom - (top + (float)((m_axisY.LogClamp(y1 + m_aPointsWithErrors[orbitingIndex].ErrorYPlus) - m_axisY.m_dLogMinimum) * (graphSegMin) / (m_axisY.m_dLogMaximum - m_axisY.m_dLogMinimum)));
 
 					}
 					else
 					{
-						bottom = top + baseHeight - 1f - (float)((m_axisY.muctq(y1) - m_axisY.mucrm) * (graphSegMin) / (m_axisY.mucrl - m_axisY.mucrm));
-						error[z].ErrorYMinus = top + baseHeight - 1f - (float)((m_axisY.muctq(y1 - m_aPointsWithErrors[orbitingIndex].ErrorYMinus) - m_axisY.mucrm) * (graphSegMin) / (m_axisY.mucrl - m_axisY.mucrm)) - bottom;
-						error[z].ErrorYPlus = bottom - (top + baseHeight - 1f - (float)((m_axisY.muctq(y1 + m_aPointsWithErrors[orbitingIndex].ErrorYPlus) - m_axisY.mucrm) * (graphSegMin) / (m_axisY.mucrl - m_axisY.mucrm)));
+						bottom = top + baseHeight - 1f - (float)((m_axisY.LogClamp(y1) - m_axisY.m_dLogMinimum) * (graphSegMin) / (m_axisY.m_dLogMaximum - m_axisY.m_dLogMinimum));
+						error[z].ErrorYMinus = top + baseHeight - 1f - (float)((m_axisY.LogClamp(y1 - m_aPointsWithErrors[orbitingIndex].ErrorYMinus) - m_axisY.m_dLogMinimum) * (graphSegMin) / (m_axisY.m_dLogMaximum - m_axisY.m_dLogMinimum)) - bottom;
+						error[z].ErrorYPlus = bottom - (top + baseHeight - 1f - (float)((m_axisY.LogClamp(y1 + m_aPointsWithErrors[orbitingIndex].ErrorYPlus) - m_axisY.m_dLogMinimum) * (graphSegMin) / (m_axisY.m_dLogMaximum - m_axisY.m_dLogMinimum)));
 					}
 				}
 				else if (areaYReversed == true)

@@ -55,37 +55,37 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		internal List<tawdd<tavxe>> rbnjx = new List<tawdd<tavxe>>();
 
 		[NonSerialized]
-		internal List<tawdy> rbnjy = new List<tawdy>();
+		internal List<PagedDrawData> rbnjy = new List<PagedDrawData>();
 
 		[NonSerialized]
 		internal List<global::ElvaRo.RenderingEngine.DrawData> rbnjz = new List<global::ElvaRo.RenderingEngine.DrawData>();
 
 		[NonSerialized]
-		internal List<tawdy> rbnka = new List<tawdy>();
+		internal List<PagedDrawData> rbnka = new List<PagedDrawData>();
 
 		[NonSerialized]
 		internal List<global::ElvaRo.RenderingEngine.DrawData> rbnkb = new List<global::ElvaRo.RenderingEngine.DrawData>();
 
 		[NonSerialized]
-		internal List<tawdy> rbnkc = new List<tawdy>();
+		internal List<PagedDrawData> rbnkc = new List<PagedDrawData>();
 
 		[NonSerialized]
 		internal List<global::ElvaRo.RenderingEngine.DrawData> rbnkd = new List<global::ElvaRo.RenderingEngine.DrawData>();
 
 		[NonSerialized]
-		internal List<tawdy> rbnke = new List<tawdy>();
+		internal List<PagedDrawData> rbnke = new List<PagedDrawData>();
 
 		[NonSerialized]
 		internal List<global::ElvaRo.RenderingEngine.DrawData> rbnkf = new List<global::ElvaRo.RenderingEngine.DrawData>();
 
 		[NonSerialized]
-		internal List<tawdy> rbnkk = new List<tawdy>();
+		internal List<PagedDrawData> rbnkk = new List<PagedDrawData>();
 
 		[NonSerialized]
 		internal List<global::ElvaRo.RenderingEngine.DrawData> rbnkl = new List<global::ElvaRo.RenderingEngine.DrawData>();
 
 		[NonSerialized]
-		internal List<tawdy> rbnkm = new List<tawdy>();
+		internal List<PagedDrawData> rbnkm = new List<PagedDrawData>();
 
 		[NonSerialized]
 		internal List<global::ElvaRo.RenderingEngine.DrawData> rbnkn = new List<global::ElvaRo.RenderingEngine.DrawData>();
@@ -466,9 +466,9 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		/// </summary>
 		private void UpdateUIColors()
 		{
-			m_colorDeceedUI = tawak.rbhuy(rbnjv);
-			m_colorExceedUI = tawak.rbhuy(rbnju);
-			m_colorSimpleHighlightUI = tawak.rbhuy(rbnjt);
+			m_colorDeceedUI = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(rbnjv);
+			m_colorExceedUI = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(rbnju);
+			m_colorSimpleHighlightUI = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(rbnjt);
 		}
 
 		private void UpdateRenderColors()
@@ -522,7 +522,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 				m_title.m_fontRef.Dispose();
 			}
 			m_title.rbgjr = tawcn.rbibu(tawcm.rbitd);
-			m_title.m_fontRef = tawak.rbfbc(m_title.rbgjr, m_title);
+			m_title.m_fontRef = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatFont(m_title.rbgjr, m_title);
 			ChartTools.SetColorAndUpdateColorWPF(ref m_title.m_color, ColorRD.Black, ref m_title.m_colorUI);
 		}
 
@@ -563,7 +563,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		/// </summary>
 		internal void rbnle(ref float coordX, LineSeriesCoordinateSolveResult solveResult, bool interpolate, ref float coordLow, ref float coordHigh, double rangeMin, double rangeMax)
 		{
-			var pointCount = rbflq;
+			var pointCount = m_iPointCount;
 			if (interpolate)
 			{
 				var x1 = solveResult.NearestX;
@@ -594,13 +594,13 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 					if (previousIndex < pointCount - 1)
 					{
 						rbnld(previousIndex, out var xValue1, out var lowValue1, out var highValue1);
-						x1 = m_axisX.rblxx(xValue1, false, segment);
-						float low1 = m_axisY.rblxx(lowValue1);
-						float high1 = m_axisY.rblxx(highValue1);
+						x1 = m_axisX.ValueToCoordPx(xValue1, false, segment);
+						float low1 = m_axisY.ValueToCoordPx(lowValue1);
+						float high1 = m_axisY.ValueToCoordPx(highValue1);
 						rbnld(previousIndex + 1, out var xValue2, out var lowValue2, out var highValue2);
-						x2 = m_axisX.rblxx(xValue2, false, segment);
-						float low2 = m_axisY.rblxx(lowValue2);
-						float high2 = m_axisY.rblxx(highValue2);
+						x2 = m_axisX.ValueToCoordPx(xValue2, false, segment);
+						float low2 = m_axisY.ValueToCoordPx(lowValue2);
+						float high2 = m_axisY.ValueToCoordPx(highValue2);
 						float dx = x2 - x1;
 						float dy = low2 - low1;
 						coordLow = low1 + (coordX - x1) / dx * dy;
@@ -617,13 +617,13 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 				if (minIndex < pointCount - 1)
 				{
 					rbnld(minIndex, out var xValue3, out var lowValue3, out var highValue3);
-					x1 = m_axisX.rblxx(xValue3, false, segment);
-					float low3 = m_axisY.rblxx(lowValue3);
-					float high3 = m_axisY.rblxx(highValue3);
+					x1 = m_axisX.ValueToCoordPx(xValue3, false, segment);
+					float low3 = m_axisY.ValueToCoordPx(lowValue3);
+					float high3 = m_axisY.ValueToCoordPx(highValue3);
 					rbnld(minIndex + 1, out var xValue4, out var lowValue4, out var highValue4);
-					x2 = m_axisX.rblxx(xValue4, false, segment);
-					float low4 = m_axisY.rblxx(lowValue4);
-					float high4 = m_axisY.rblxx(highValue4);
+					x2 = m_axisX.ValueToCoordPx(xValue4, false, segment);
+					float low4 = m_axisY.ValueToCoordPx(lowValue4);
+					float high4 = m_axisY.ValueToCoordPx(highValue4);
 					float dx2 = x2 - x1;
 					float dy2 = low4 - low3;
 					coordLow = low3 + (coordX - x1) / dx2 * dy2;
@@ -693,10 +693,10 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		/// </summary>
 		public override void InvalidateData()
 		{
-			if (rbflq > 0)
+			if (m_iPointCount > 0)
 			{
 				m_stat.XMin = m_points[0].X;
-				m_stat.XMax = m_points[rbflq - 1].X;
+				m_stat.XMax = m_points[m_iPointCount - 1].X;
 			}
 			base.InvalidateData();
 		}
@@ -731,21 +731,21 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 
 		internal override void FreeDrawData(bool keepResources = false)
 		{
-			global::ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeAllAndClear<tawdy>(rbnkc);
-			global::ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeAllAndClear<tawdy>(rbnke);
+			global::ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeAllAndClear<PagedDrawData>(rbnkc);
+			global::ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeAllAndClear<PagedDrawData>(rbnke);
 			global::ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeAllAndClear<global::ElvaRo.RenderingEngine.DrawData>(rbnkd);
 			global::ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeAllAndClear<global::ElvaRo.RenderingEngine.DrawData>(rbnkf);
-			global::ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeAllAndClear<tawdy>(rbnug);
+			global::ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeAllAndClear<PagedDrawData>(rbnug);
 			global::ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeAllAndClear<global::ElvaRo.RenderingEngine.DrawData>(rbnuh);
-			global::ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeAllAndClear<tawdy>(rbnka);
+			global::ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeAllAndClear<PagedDrawData>(rbnka);
 			global::ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeAllAndClear<global::ElvaRo.RenderingEngine.DrawData>(rbnkb);
-			global::ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeAllAndClear<tawdy>(rbnjy);
+			global::ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeAllAndClear<PagedDrawData>(rbnjy);
 			global::ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeAllAndClear<global::ElvaRo.RenderingEngine.DrawData>(rbnjz);
-			global::ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeAllAndClear<tawdy>(rbnuk);
+			global::ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeAllAndClear<PagedDrawData>(rbnuk);
 			global::ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeAllAndClear<global::ElvaRo.RenderingEngine.DrawData>(rbnul);
-			global::ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeAllAndClear<tawdy>(rbnkm);
+			global::ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeAllAndClear<PagedDrawData>(rbnkm);
 			global::ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeAllAndClear<global::ElvaRo.RenderingEngine.DrawData>(rbnkn);
-			global::ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeAllAndClear<tawdy>(rbnkk);
+			global::ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeAllAndClear<PagedDrawData>(rbnkk);
 			global::ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeAllAndClear<global::ElvaRo.RenderingEngine.DrawData>(rbnkl);
 			if (rbnjw != null)
 			{
@@ -767,13 +767,13 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			{
 				m_fillLegendIcon.rbivg();
 			}
-			global::ElvaRo.RenderingEngine.DrawData.rbiae(ref rbnek);
-			global::ElvaRo.RenderingEngine.DrawData.rbiae(ref rbnki);
-			global::ElvaRo.RenderingEngine.DrawData.rbiae(ref rbnum);
-			global::ElvaRo.RenderingEngine.DrawData.rbiae(ref rbnkj);
-			global::ElvaRo.RenderingEngine.DrawData.rbgkz(rbnui);
-			global::ElvaRo.RenderingEngine.DrawData.rbgkz(rbnkp);
-			global::ElvaRo.RenderingEngine.DrawData.rbgkz(rbnko);
+			global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref rbnek);
+			global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref rbnki);
+			global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref rbnum);
+			global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref rbnkj);
+			global::ElvaRo.RenderingEngine.DrawData.Dispose(rbnui);
+			global::ElvaRo.RenderingEngine.DrawData.Dispose(rbnkp);
+			global::ElvaRo.RenderingEngine.DrawData.Dispose(rbnko);
 			// Renderer-held objects are released only while the chart and renderer exist.
 			// Otherwise any resource still held is reported.
 			if (tawak.rbhtb(m_Chart, false) && m_Chart.m_rd != null)
@@ -856,23 +856,23 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		{
 			if (m_fill != null && m_fill.m_bitmapFill != null && 0 <= m_fill.m_bitmapFill.rbfbk)
 			{
-				tawak.rbhtj(m_Chart, ref m_fill.m_bitmapFill.rbfbk);
+				ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeTexture(m_Chart, ref m_fill.m_bitmapFill.rbfbk);
 			}
 			if (m_fillReverse != null && m_fillReverse.m_bitmapFill != null && 0 <= m_fillReverse.m_bitmapFill.rbfbk)
 			{
-				tawak.rbhtj(m_Chart, ref m_fillReverse.m_bitmapFill.rbfbk);
+				ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeTexture(m_Chart, ref m_fillReverse.m_bitmapFill.rbfbk);
 			}
 			if (m_fillLegendIcon != null && m_fillLegendIcon.m_bitmapFill != null && 0 <= m_fillLegendIcon.m_bitmapFill.rbfbk)
 			{
-				tawak.rbhtj(m_Chart, ref m_fillLegendIcon.m_bitmapFill.rbfbk);
+				ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeTexture(m_Chart, ref m_fillLegendIcon.m_bitmapFill.rbfbk);
 			}
 		}
 
 		internal override void rbobv()
 		{
 			base.rbobv();
-			global::ElvaRo.RenderingEngine.DrawData.rbiae(ref rbnki);
-			global::ElvaRo.RenderingEngine.DrawData.rbiae(ref rbnkj);
+			global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref rbnki);
+			global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref rbnkj);
 		}
 
 		/// <summary>
@@ -883,12 +883,12 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		{
 			xMin = 0.0;
 			xMax = 0.0;
-			if (rbflq <= 0)
+			if (m_iPointCount <= 0)
 			{
 				return false;
 			}
 			xMin = m_points[0].X;
-			xMax = m_points[rbflq - 1].X;
+			xMax = m_points[m_iPointCount - 1].X;
 			return true;
 		}
 
@@ -906,7 +906,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			var min = double.MaxValue;
 			var max = double.MinValue;
 			var found = false;
-			for (var i = startIndex; i < rbflq; i++)
+			for (var i = startIndex; i < m_iPointCount; i++)
 			{
 				if (m_points[i].X > xRangeMax)
 				{
@@ -947,7 +947,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		{
 			colors = new int[0];
 			lowPoints = null;
-			if (m_axisY == null || m_axisX == null || m_Chart == null || rbflq < 1)
+			if (m_axisY == null || m_axisX == null || m_Chart == null || m_iPointCount < 1)
 			{
 				return null;
 			}
@@ -965,8 +965,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			var maximum = m_axisY.m_dMaximum;
 			var yLogarithmic = m_axisY.m_scaleType == ScaleType.Logarithmic;
 			var xLogarithmic = m_axisX.m_scaleType == ScaleType.Logarithmic;
-			var logMinX = m_axisX.rbqde(minX);
-			var logMaxX = m_axisX.rbqde(maxX);
+			var logMinX = m_axisX.LogClamp(minX);
+			var logMaxX = m_axisX.LogClamp(maxX);
 			double xScale = 1.0;
 			var yScale = 1.0;
 			if (maxX - minX != 0.0)
@@ -979,14 +979,14 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			}
 			// When segment 0 has its own layout data, that layout's bounds, scale and X range
 			// replace the values computed from the margins above.
-			if (segmentIndex == 0 && m_axisX.rbqiv != null && m_axisX.rbqir != null)
+			if (segmentIndex == 0 && m_axisX.m_activeAxisRange != null && m_axisX.m_segments != null)
 			{
-				left = m_axisX.rbqiv.rbkzt.Left;
-				right = m_axisX.rbqiv.rbkzt.Right;
-				xScale = m_axisX.rbqir.rbkzg.rbkzp;
-				graphWidth = m_axisX.rbqiv.rbkzt.Width;
-				minX = m_axisX.rbqiv.rbgqo;
-				maxX = m_axisX.rbqiv.rbgqp;
+				left = m_axisX.m_activeAxisRange.DrawRectangle.Left;
+				right = m_axisX.m_activeAxisRange.DrawRectangle.Right;
+				xScale = m_axisX.m_segments.PageSettings0.XFactor;
+				graphWidth = m_axisX.m_activeAxisRange.DrawRectangle.Width;
+				minX = m_axisX.m_activeAxisRange.Minimum;
+				maxX = m_axisX.m_activeAxisRange.Maximum;
 			}
 			var startIndex = -1;
 			PointFloat[] highPoints = null;
@@ -996,7 +996,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 				// Nothing is drawn when the newest point lies before both the view start and the
 				// caller's minimum X.
 				var startX = Math.Max(minX, minimumX);
-				if (m_points[rbflq - 1].X < startX)
+				if (m_points[m_iPointCount - 1].X < startX)
 				{
 					return null;
 				}
@@ -1027,7 +1027,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 				{
 					startIndex -= pointsBack;
 				}
-				if (m_axisX.rbqjp(segmentIndex))
+				if (m_axisX.HasScaleBreaksInRange(segmentIndex))
 				{
 					startIndex = SeekVisibleRangeStartPointIndex(minX, (0 < startIndex) ? startIndex - 1 : 0);
 				}
@@ -1043,8 +1043,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 				{
 					rbntt = startIndex;
 				}
-				m_stat.PointCount = rbflq;
-				if (startIndex <= rbflq - 1)
+				m_stat.PointCount = m_iPointCount;
+				if (startIndex <= m_iPointCount - 1)
 				{
 					m_stat.VisibleXMin = m_points[startIndex].X;
 				}
@@ -1057,7 +1057,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 				// The buffers are sized for every remaining point plus one. They are trimmed to
 				// the real count after the loop, because skipped break values and the early stop
 				// leave them only partly filled.
-				var capacity = rbflq - startIndex + 1;
+				var capacity = m_iPointCount - startIndex + 1;
 				highPoints = new PointFloat[capacity];
 				colors = new int[capacity];
 				if (isHighLow)
@@ -1067,7 +1067,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 				var count = 0;
 				var visibleYMin = double.MaxValue;
 				var visibleYMax = double.MinValue;
-				rbnvn(this, ref visibleYMin, ref visibleYMax, rbflq - 1);
+				rbnvn(this, ref visibleYMin, ref visibleYMax, m_iPointCount - 1);
 				var visiblePointCount = 0;
 				var stopped = false;
 				var xValue = 0.0;
@@ -1082,7 +1082,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 				var yRange = height - 1.0;
 				var dataBreaking = rbnvk();
 				var breakOnNaN = dataBreaking && m_dataBreaking.rbipe;
-				for (var i = startIndex; i < rbflq; i++)
+				for (var i = startIndex; i < m_iPointCount; i++)
 				{
 					visiblePointCount++;
 					float yHighCoord = 0f;
@@ -1111,11 +1111,11 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 					{
 						if (xReversed)
 						{
-							xCoord = right - (m_axisX.rbqde(m_points[i].X) - logMinX) * (graphWidth - 1.0) / (logMaxX - logMinX);
+							xCoord = right - (m_axisX.LogClamp(m_points[i].X) - logMinX) * (graphWidth - 1.0) / (logMaxX - logMinX);
 						}
 						else
 						{
-							xCoord = left + (m_axisX.rbqde(m_points[i].X) - logMinX) * (graphWidth - 1.0) / (logMaxX - logMinX);
+							xCoord = left + (m_axisX.LogClamp(m_points[i].X) - logMinX) * (graphWidth - 1.0) / (logMaxX - logMinX);
 						}
 					}
 					else if (xReversed)
@@ -1130,13 +1130,13 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 					{
 						if (yReversed)
 						{
-							yHighCoord = top + (float)((m_axisY.rbqde(yHigh) - m_axisY.rbqav) * yRange / (m_axisY.rbqau - m_axisY.rbqav));
-							yLowCoord = top + (float)((m_axisY.rbqde(yLow) - m_axisY.rbqav) * yRange / (m_axisY.rbqau - m_axisY.rbqav));
+							yHighCoord = top + (float)((m_axisY.rbqde(yHigh) - m_axisY.m_dLogMinimum) * yRange / (m_axisY.rbqau - m_axisY.m_dLogMinimum));
+							yLowCoord = top + (float)((m_axisY.rbqde(yLow) - m_axisY.m_dLogMinimum) * yRange / (m_axisY.rbqau - m_axisY.m_dLogMinimum));
 						}
 						else
 						{
-							yHighCoord = top + height - 1f - (float)((m_axisY.rbqde(yHigh) - m_axisY.rbqav) * yRange / (m_axisY.rbqau - m_axisY.rbqav));
-							yLowCoord = top + height - 1f - (float)((m_axisY.rbqde(yLow) - m_axisY.rbqav) * yRange / (m_axisY.rbqau - m_axisY.rbqav));
+							yHighCoord = top + height - 1f - (float)((m_axisY.rbqde(yHigh) - m_axisY.m_dLogMinimum) * yRange / (m_axisY.rbqau - m_axisY.m_dLogMinimum));
+							yLowCoord = top + height - 1f - (float)((m_axisY.rbqde(yLow) - m_axisY.m_dLogMinimum) * yRange / (m_axisY.rbqau - m_axisY.m_dLogMinimum));
 						}
 					}
 					else if (yReversed)
@@ -1208,11 +1208,11 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 					lastCoordX = (float)xCoord;
 				}
 				// The loop ran to the end, so the resume position becomes the last point.
-				if (rbflq > 0 && !stopped)
+				if (m_iPointCount > 0 && !stopped)
 				{
-					rbntv = m_points[rbflq - 1].X;
+					rbntv = m_points[m_iPointCount - 1].X;
 					rbnup = lastCoordX;
-					rbnty = rbflq - 1;
+					rbnty = m_iPointCount - 1;
 				}
 				m_stat.VisibleYMax = visibleYMax;
 				m_stat.VisibleYMin = visibleYMin;
@@ -1239,65 +1239,65 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			float max = float.MinValue;
 			float value;
 			List<global::ElvaRo.RenderingEngine.DrawData> list = new List<global::ElvaRo.RenderingEngine.DrawData>();
-			if (rbnkc != null && 0 < rbnkc.Count && rbnkc[0].rblaf != null)
+			if (rbnkc != null && 0 < rbnkc.Count && rbnkc[0].ListDrawData != null)
 			{
-				list.AddRange(rbnkc[0].rblaf);
+				list.AddRange(rbnkc[0].ListDrawData);
 			}
 			if (rbnkd != null)
 			{
 				list.AddRange(rbnkd);
 			}
-			if (rbnke != null && 0 < rbnke.Count && rbnke[0].rblaf != null)
+			if (rbnke != null && 0 < rbnke.Count && rbnke[0].ListDrawData != null)
 			{
-				list.AddRange(rbnke[0].rblaf);
+				list.AddRange(rbnke[0].ListDrawData);
 			}
 			if (rbnkf != null)
 			{
 				list.AddRange(rbnkf);
 			}
-			if (rbnjy != null && 0 < rbnjy.Count && rbnjy[0].rblaf != null)
+			if (rbnjy != null && 0 < rbnjy.Count && rbnjy[0].ListDrawData != null)
 			{
-				list.AddRange(rbnjy[0].rblaf);
+				list.AddRange(rbnjy[0].ListDrawData);
 			}
 			if (rbnjz != null)
 			{
 				list.AddRange(rbnjz);
 			}
-			if (rbnka != null && 0 < rbnka.Count && rbnka[0].rblaf != null)
+			if (rbnka != null && 0 < rbnka.Count && rbnka[0].ListDrawData != null)
 			{
-				list.AddRange(rbnka[0].rblaf);
+				list.AddRange(rbnka[0].ListDrawData);
 			}
 			if (rbnkb != null)
 			{
 				list.AddRange(rbnkb);
 			}
-			if (rbnkm != null && 0 < rbnkm.Count && rbnkm[0].rblaf != null)
+			if (rbnkm != null && 0 < rbnkm.Count && rbnkm[0].ListDrawData != null)
 			{
-				list.AddRange(rbnkm[0].rblaf);
+				list.AddRange(rbnkm[0].ListDrawData);
 			}
 			if (rbnkn != null)
 			{
 				list.AddRange(rbnkn);
 			}
-			if (rbnkk != null && 0 < rbnkk.Count && rbnkk[0].rblaf != null)
+			if (rbnkk != null && 0 < rbnkk.Count && rbnkk[0].ListDrawData != null)
 			{
-				list.AddRange(rbnkk[0].rblaf);
+				list.AddRange(rbnkk[0].ListDrawData);
 			}
 			if (rbnkl != null)
 			{
 				list.AddRange(rbnkl);
 			}
-			if (rbnug != null && 0 < rbnug.Count && rbnug[0].rblaf != null)
+			if (rbnug != null && 0 < rbnug.Count && rbnug[0].ListDrawData != null)
 			{
-				list.AddRange(rbnug[0].rblaf);
+				list.AddRange(rbnug[0].ListDrawData);
 			}
 			if (rbnuh != null)
 			{
 				list.AddRange(rbnuh);
 			}
-			if (rbnuk != null && 0 < rbnuk.Count && rbnuk[0].rblaf != null)
+			if (rbnuk != null && 0 < rbnuk.Count && rbnuk[0].ListDrawData != null)
 			{
-				list.AddRange(rbnuk[0].rblaf);
+				list.AddRange(rbnuk[0].ListDrawData);
 			}
 			if (rbnul != null)
 			{
@@ -1336,17 +1336,17 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		{
 			var result = 0;
 			var currentStart = currentRangeStartPointIndex;
-			if (rbflq == 0)
+			if (m_iPointCount == 0)
 			{
 				return -1;
 			}
-			if (m_points[rbflq - 1].X < startXValue)
+			if (m_points[m_iPointCount - 1].X < startXValue)
 			{
 				return -1;
 			}
 			var searchStart = 0;
 			var found = false;
-			if (currentStart < rbflq)
+			if (currentStart < m_iPointCount)
 			{
 				searchStart = currentStart;
 			}
@@ -1366,7 +1366,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			}
 			else
 			{
-				for (var i = searchStart; i < rbflq; i++)
+				for (var i = searchStart; i < m_iPointCount; i++)
 				{
 					if (startXValue <= m_points[i].X)
 					{
@@ -1442,16 +1442,16 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			{
 				for (var i = 0; i < rbnkc.Count; i++)
 				{
-					for (var j = 0; j < rbnkc[i].rblaf.Count; j++)
+					for (var j = 0; j < rbnkc[i].ListDrawData.Count; j++)
 					{
-						var item = rbnkc[i].rblaf[j];
+						var item = rbnkc[i].ListDrawData[j];
 						if (axisX.m_bReversed)
 						{
-							m_Chart.m_rd.rbrdc(item, coord);
+							m_Chart.m_rd.DeleteRenderingDataAfterX(item, coord);
 						}
 						else
 						{
-							m_Chart.m_rd.rbrdd(item, coord);
+							m_Chart.m_rd.DeleteRenderingDataBeforeX(item, coord);
 						}
 					}
 				}
@@ -1463,11 +1463,11 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 					var item = rbnkd[i];
 					if (axisX.m_bReversed)
 					{
-						m_Chart.m_rd.rbrdc(item, coord);
+						m_Chart.m_rd.DeleteRenderingDataAfterX(item, coord);
 					}
 					else
 					{
-						m_Chart.m_rd.rbrdd(item, coord);
+						m_Chart.m_rd.DeleteRenderingDataBeforeX(item, coord);
 					}
 				}
 			}
@@ -1475,16 +1475,16 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			{
 				for (var i = 0; i < rbnke.Count; i++)
 				{
-					for (var j = 0; j < rbnke[i].rblaf.Count; j++)
+					for (var j = 0; j < rbnke[i].ListDrawData.Count; j++)
 					{
-						var item = rbnke[i].rblaf[j];
+						var item = rbnke[i].ListDrawData[j];
 						if (axisX.m_bReversed)
 						{
-							m_Chart.m_rd.rbrdc(item, coord);
+							m_Chart.m_rd.DeleteRenderingDataAfterX(item, coord);
 						}
 						else
 						{
-							m_Chart.m_rd.rbrdd(item, coord);
+							m_Chart.m_rd.DeleteRenderingDataBeforeX(item, coord);
 						}
 					}
 				}
@@ -1496,11 +1496,11 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 					var item = rbnkf[i];
 					if (axisX.m_bReversed)
 					{
-						m_Chart.m_rd.rbrdc(item, coord);
+						m_Chart.m_rd.DeleteRenderingDataAfterX(item, coord);
 					}
 					else
 					{
-						m_Chart.m_rd.rbrdd(item, coord);
+						m_Chart.m_rd.DeleteRenderingDataBeforeX(item, coord);
 					}
 				}
 			}
@@ -1508,16 +1508,16 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			{
 				for (var i = 0; i < rbnjy.Count; i++)
 				{
-					for (var j = 0; j < rbnjy[i].rblaf.Count; j++)
+					for (var j = 0; j < rbnjy[i].ListDrawData.Count; j++)
 					{
-						var item = rbnjy[i].rblaf[j];
+						var item = rbnjy[i].ListDrawData[j];
 						if (axisX.m_bReversed)
 						{
-							m_Chart.m_rd.rbrdc(item, coord);
+							m_Chart.m_rd.DeleteRenderingDataAfterX(item, coord);
 						}
 						else
 						{
-							m_Chart.m_rd.rbrdd(item, coord);
+							m_Chart.m_rd.DeleteRenderingDataBeforeX(item, coord);
 						}
 					}
 				}
@@ -1529,11 +1529,11 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 					var item = rbnjz[i];
 					if (axisX.m_bReversed)
 					{
-						m_Chart.m_rd.rbrdc(item, coord);
+						m_Chart.m_rd.DeleteRenderingDataAfterX(item, coord);
 					}
 					else
 					{
-						m_Chart.m_rd.rbrdd(item, coord);
+						m_Chart.m_rd.DeleteRenderingDataBeforeX(item, coord);
 					}
 				}
 			}
@@ -1541,16 +1541,16 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			{
 				for (var i = 0; i < rbnka.Count; i++)
 				{
-					for (var j = 0; j < rbnka[i].rblaf.Count; j++)
+					for (var j = 0; j < rbnka[i].ListDrawData.Count; j++)
 					{
-						var item = rbnka[i].rblaf[j];
+						var item = rbnka[i].ListDrawData[j];
 						if (axisX.m_bReversed)
 						{
-							m_Chart.m_rd.rbrdc(item, coord);
+							m_Chart.m_rd.DeleteRenderingDataAfterX(item, coord);
 						}
 						else
 						{
-							m_Chart.m_rd.rbrdd(item, coord);
+							m_Chart.m_rd.DeleteRenderingDataBeforeX(item, coord);
 						}
 					}
 				}
@@ -1562,11 +1562,11 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 					var item = rbnkb[i];
 					if (axisX.m_bReversed)
 					{
-						m_Chart.m_rd.rbrdc(item, coord);
+						m_Chart.m_rd.DeleteRenderingDataAfterX(item, coord);
 					}
 					else
 					{
-						m_Chart.m_rd.rbrdd(item, coord);
+						m_Chart.m_rd.DeleteRenderingDataBeforeX(item, coord);
 					}
 				}
 			}
@@ -1574,16 +1574,16 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			{
 				for (var i = 0; i < rbnkm.Count; i++)
 				{
-					for (var j = 0; j < rbnkm[i].rblaf.Count; j++)
+					for (var j = 0; j < rbnkm[i].ListDrawData.Count; j++)
 					{
-						var item = rbnkm[i].rblaf[j];
+						var item = rbnkm[i].ListDrawData[j];
 						if (axisX.m_bReversed)
 						{
-							m_Chart.m_rd.rbrdc(item, coord);
+							m_Chart.m_rd.DeleteRenderingDataAfterX(item, coord);
 						}
 						else
 						{
-							m_Chart.m_rd.rbrdd(item, coord);
+							m_Chart.m_rd.DeleteRenderingDataBeforeX(item, coord);
 						}
 					}
 				}
@@ -1595,11 +1595,11 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 					var item = rbnkn[i];
 					if (axisX.m_bReversed)
 					{
-						m_Chart.m_rd.rbrdc(item, coord);
+						m_Chart.m_rd.DeleteRenderingDataAfterX(item, coord);
 					}
 					else
 					{
-						m_Chart.m_rd.rbrdd(item, coord);
+						m_Chart.m_rd.DeleteRenderingDataBeforeX(item, coord);
 					}
 				}
 			}
@@ -1607,16 +1607,16 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			{
 				for (var i = 0; i < rbnkk.Count; i++)
 				{
-					for (var j = 0; j < rbnkk[i].rblaf.Count; j++)
+					for (var j = 0; j < rbnkk[i].ListDrawData.Count; j++)
 					{
-						var item = rbnkk[i].rblaf[j];
+						var item = rbnkk[i].ListDrawData[j];
 						if (axisX.m_bReversed)
 						{
-							m_Chart.m_rd.rbrdc(item, coord);
+							m_Chart.m_rd.DeleteRenderingDataAfterX(item, coord);
 						}
 						else
 						{
-							m_Chart.m_rd.rbrdd(item, coord);
+							m_Chart.m_rd.DeleteRenderingDataBeforeX(item, coord);
 						}
 					}
 				}
@@ -1628,11 +1628,11 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 					var item = rbnkl[i];
 					if (axisX.m_bReversed)
 					{
-						m_Chart.m_rd.rbrdc(item, coord);
+						m_Chart.m_rd.DeleteRenderingDataAfterX(item, coord);
 					}
 					else
 					{
-						m_Chart.m_rd.rbrdd(item, coord);
+						m_Chart.m_rd.DeleteRenderingDataBeforeX(item, coord);
 					}
 				}
 			}
@@ -1640,16 +1640,16 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			{
 				for (var i = 0; i < rbnug.Count; i++)
 				{
-					for (var j = 0; j < rbnug[i].rblaf.Count; j++)
+					for (var j = 0; j < rbnug[i].ListDrawData.Count; j++)
 					{
-						var item = rbnug[i].rblaf[j];
+						var item = rbnug[i].ListDrawData[j];
 						if (axisX.m_bReversed)
 						{
-							m_Chart.m_rd.rbrdc(item, coord);
+							m_Chart.m_rd.DeleteRenderingDataAfterX(item, coord);
 						}
 						else
 						{
-							m_Chart.m_rd.rbrdd(item, coord);
+							m_Chart.m_rd.DeleteRenderingDataBeforeX(item, coord);
 						}
 					}
 				}
@@ -1661,11 +1661,11 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 					var item = rbnuh[i];
 					if (axisX.m_bReversed)
 					{
-						m_Chart.m_rd.rbrdc(item, coord);
+						m_Chart.m_rd.DeleteRenderingDataAfterX(item, coord);
 					}
 					else
 					{
-						m_Chart.m_rd.rbrdd(item, coord);
+						m_Chart.m_rd.DeleteRenderingDataBeforeX(item, coord);
 					}
 				}
 			}
@@ -1673,16 +1673,16 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			{
 				for (var i = 0; i < rbnuk.Count; i++)
 				{
-					for (var j = 0; j < rbnuk[i].rblaf.Count; j++)
+					for (var j = 0; j < rbnuk[i].ListDrawData.Count; j++)
 					{
-						var item = rbnuk[i].rblaf[j];
+						var item = rbnuk[i].ListDrawData[j];
 						if (axisX.m_bReversed)
 						{
-							m_Chart.m_rd.rbrdc(item, coord);
+							m_Chart.m_rd.DeleteRenderingDataAfterX(item, coord);
 						}
 						else
 						{
-							m_Chart.m_rd.rbrdd(item, coord);
+							m_Chart.m_rd.DeleteRenderingDataBeforeX(item, coord);
 						}
 					}
 				}
@@ -1694,11 +1694,11 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 					var item = rbnul[i];
 					if (axisX.m_bReversed)
 					{
-						m_Chart.m_rd.rbrdc(item, coord);
+						m_Chart.m_rd.DeleteRenderingDataAfterX(item, coord);
 					}
 					else
 					{
-						m_Chart.m_rd.rbrdd(item, coord);
+						m_Chart.m_rd.DeleteRenderingDataBeforeX(item, coord);
 					}
 				}
 			}
@@ -1745,7 +1745,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			result.CoordTop = 0f;
 			result.CoordBottom = 0f;
 			result.NearestX = 0f;
-			if (rbflq < 1)
+			if (m_iPointCount < 1)
 			{
 				result.SolveStatus = LineSeriesSolveStatus.NoPointsFound;
 				return result;
@@ -1950,14 +1950,14 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		public LineSeriesValueSolveResult SolveYValueAtXValue(double x)
 		{
 			LineSeriesValueSolveResult result = default(LineSeriesValueSolveResult);
-			if (rbflq < 1 || ChartTools.rbimf(x))
+			if (m_iPointCount < 1 || ChartTools.rbimf(x))
 			{
 				result.SolveStatus = LineSeriesSolveStatus.NoPointsFound;
 				return result;
 			}
 			result.SolveStatus = LineSeriesSolveStatus.OK;
 			var low = 0;
-			var high = rbflq - 1;
+			var high = m_iPointCount - 1;
 			double middleX = 0.0;
 			lock (rbnxl)
 			{
@@ -1993,7 +1993,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 								middle = high;
 							}
 						}
-						int lastIndex = rbflq - 1;
+						int lastIndex = m_iPointCount - 1;
 						var x1 = 0.0;
 						var yLow1 = 0.0;
 						var yHigh1 = 0.0;
@@ -2107,7 +2107,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 					result.YMin = m_points[i].YLow;
 				}
 			}
-			for (var i = index + 1; i < rbflq && m_points[i].X == xValue; i++)
+			for (var i = index + 1; i < m_iPointCount && m_points[i].X == xValue; i++)
 			{
 				if (result.YMax < m_points[i].YHigh)
 				{
@@ -2127,21 +2127,21 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		[OnDeserialized]
 		private void OnDeserializedRestore(StreamingContext context)
 		{
-			rbnkc = new List<tawdy>();
+			rbnkc = new List<PagedDrawData>();
 			rbnkd = new List<global::ElvaRo.RenderingEngine.DrawData>();
-			rbnke = new List<tawdy>();
+			rbnke = new List<PagedDrawData>();
 			rbnkf = new List<global::ElvaRo.RenderingEngine.DrawData>();
-			rbnug = new List<tawdy>();
+			rbnug = new List<PagedDrawData>();
 			rbnuh = new List<global::ElvaRo.RenderingEngine.DrawData>();
-			rbnka = new List<tawdy>();
+			rbnka = new List<PagedDrawData>();
 			rbnkb = new List<global::ElvaRo.RenderingEngine.DrawData>();
-			rbnjy = new List<tawdy>();
+			rbnjy = new List<PagedDrawData>();
 			rbnjz = new List<global::ElvaRo.RenderingEngine.DrawData>();
-			rbnuk = new List<tawdy>();
+			rbnuk = new List<PagedDrawData>();
 			rbnul = new List<global::ElvaRo.RenderingEngine.DrawData>();
-			rbnkm = new List<tawdy>();
+			rbnkm = new List<PagedDrawData>();
 			rbnkn = new List<global::ElvaRo.RenderingEngine.DrawData>();
-			rbnkk = new List<tawdy>();
+			rbnkk = new List<PagedDrawData>();
 			rbnkl = new List<global::ElvaRo.RenderingEngine.DrawData>();
 			rbnjw = new List<tawdd<tavxe>>();
 			rbnjx = new List<tawdd<tavxe>>();
@@ -2215,16 +2215,16 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			{
 				return false;
 			}
-			if (rbiko is ViewXY view && tawak.rbhtb(m_Chart, false) && (y < view.m_iMarginTop || m_Chart.rbixc - view.m_iMarginBottom < y || x < view.m_iMarginLeft || m_Chart.rbixd - view.m_iMarginRight < x))
+			if (m_Parent is ViewXY view && tawak.rbhtb(m_Chart, false) && (y < view.m_iMarginTop || m_Chart.rbixc - view.m_iMarginBottom < y || x < view.m_iMarginLeft || m_Chart.rbixd - view.m_iMarginRight < x))
 			{
 				return false;
 			}
 			var hitIndex = 0;
 			for (var i = 0; i < rbnkc.Count; i++)
 			{
-				for (var j = 0; j < rbnkc[i].rblaf.Count; j++)
+				for (var j = 0; j < rbnkc[i].ListDrawData.Count; j++)
 				{
-					if (rbnkc[i].rblae(x, y, m_Chart.m_rd, 1f, out hitIndex))
+					if (rbnkc[i].IsPointInsideTriangle(x, y, m_Chart.m_rd, 1f, out hitIndex))
 					{
 						return true;
 					}
@@ -2232,9 +2232,9 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			}
 			for (var i = 0; i < rbnke.Count; i++)
 			{
-				for (var j = 0; j < rbnke[i].rblaf.Count; j++)
+				for (var j = 0; j < rbnke[i].ListDrawData.Count; j++)
 				{
-					if (rbnke[i].rblae(x, y, m_Chart.m_rd, 1f, out hitIndex))
+					if (rbnke[i].IsPointInsideTriangle(x, y, m_Chart.m_rd, 1f, out hitIndex))
 					{
 						return true;
 					}
@@ -2243,7 +2243,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			for (var i = 0; i < rbnkd.Count; i++)
 			{
 				var item = rbnkd[i];
-				if (m_Chart.m_rd.rbrcz(item, x, y, 1f, out hitIndex))
+				if (m_Chart.m_rd.IsMouseOverTriangleDrawData(item, x, y, 1f, out hitIndex))
 				{
 					return true;
 				}
@@ -2251,14 +2251,14 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			for (var i = 0; i < rbnkf.Count; i++)
 			{
 				var item = rbnkf[i];
-				if (m_Chart.m_rd.rbrcz(item, x, y, 1f, out hitIndex))
+				if (m_Chart.m_rd.IsMouseOverTriangleDrawData(item, x, y, 1f, out hitIndex))
 				{
 					return true;
 				}
 			}
 			for (var i = 0; i < rbnka.Count; i++)
 			{
-				if (rbnka[i].rbkun(x, y, m_Chart.m_rd))
+				if (rbnka[i].IsPointInside(x, y, m_Chart.m_rd))
 				{
 					return true;
 				}
@@ -2266,14 +2266,14 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			for (var i = 0; i < rbnkb.Count; i++)
 			{
 				var item = rbnkb[i];
-				if (m_Chart.m_rd.rbrdl(item, x, y))
+				if (m_Chart.m_rd.IsMouseOverDrawData(item, x, y))
 				{
 					return true;
 				}
 			}
 			for (var i = 0; i < rbnjy.Count; i++)
 			{
-				if (rbnjy[i].rbkun(x, y, m_Chart.m_rd))
+				if (rbnjy[i].IsPointInside(x, y, m_Chart.m_rd))
 				{
 					return true;
 				}
@@ -2281,21 +2281,21 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			for (var i = 0; i < rbnjz.Count; i++)
 			{
 				var item = rbnjz[i];
-				if (m_Chart.m_rd.rbrdl(item, x, y))
+				if (m_Chart.m_rd.IsMouseOverDrawData(item, x, y))
 				{
 					return true;
 				}
 			}
 			for (var i = 0; i < rbnkk.Count; i++)
 			{
-				if (rbnkk[i].rblae(x, y, m_Chart.m_rd, 1f, out hitIndex))
+				if (rbnkk[i].IsPointInsideTriangle(x, y, m_Chart.m_rd, 1f, out hitIndex))
 				{
 					return true;
 				}
 			}
 			for (var i = 0; i < rbnkm.Count; i++)
 			{
-				if (rbnkm[i].rblae(x, y, m_Chart.m_rd, 1f, out hitIndex))
+				if (rbnkm[i].IsPointInsideTriangle(x, y, m_Chart.m_rd, 1f, out hitIndex))
 				{
 					return true;
 				}
@@ -2303,7 +2303,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			for (var i = 0; i < rbnkl.Count; i++)
 			{
 				var item = rbnkl[i];
-				if (m_Chart.m_rd.rbrcz(item, x, y, 1f, out hitIndex))
+				if (m_Chart.m_rd.IsMouseOverTriangleDrawData(item, x, y, 1f, out hitIndex))
 				{
 					return true;
 				}
@@ -2311,7 +2311,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			for (var i = 0; i < rbnkn.Count; i++)
 			{
 				var item = rbnkn[i];
-				if (m_Chart.m_rd.rbrcz(item, x, y, 1f, out hitIndex))
+				if (m_Chart.m_rd.IsMouseOverTriangleDrawData(item, x, y, 1f, out hitIndex))
 				{
 					return true;
 				}
@@ -2338,12 +2338,12 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		{
 			lock (rbnxl)
 			{
-				if (rbflq < 1 || m_points == null || xValue <= m_points[0].X)
+				if (m_iPointCount < 1 || m_points == null || xValue <= m_points[0].X)
 				{
 					return;
 				}
 				var low = 0;
-				var high = rbflq - 1;
+				var high = m_iPointCount - 1;
 				while (low != high)
 				{
 					// Binary search for the last point whose X is at or below xValue. Rounding the
@@ -2366,7 +2366,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 				// The new array is 1.5 times the remaining point count, leaving room for appends
 				// without reallocating. Example: 100 points with 40 removed leaves 60 points in an
 				// array of length 90. With no points left the length is 0.
-				var newLength = 6 * (rbflq - removeCount) / 4;
+				var newLength = 6 * (m_iPointCount - removeCount) / 4;
 				HighLowSeriesPoint[] array = null;
 				try
 				{
@@ -2386,19 +2386,19 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 					{
 						if (tawak.rbhtb(m_Chart, false))
 						{
-							m_Chart.rbikp(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, tawgm.rbqwg(46986), ex.StackTrace, false, ex);
+							m_Chart.OnChartMessage(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, tawgm.rbqwg(46986), ex.StackTrace, false, ex);
 						}
 						return;
 					}
 				}
-				Array.Copy(m_points, removeCount, array, 0, rbflq - removeCount);
+				Array.Copy(m_points, removeCount, array, 0, m_iPointCount - removeCount);
 				m_points = array;
-				rbflq -= removeCount;
-				m_stat.PointCount = rbflq;
-				if (rbflq > 0)
+				m_iPointCount -= removeCount;
+				m_stat.PointCount = m_iPointCount;
+				if (m_iPointCount > 0)
 				{
 					m_stat.XMin = m_points[0].X;
-					m_stat.XMax = m_points[rbflq - 1].X;
+					m_stat.XMax = m_points[m_iPointCount - 1].X;
 				}
 				rbrme();
 				// The stored indices refer to positions in m_points, so they shift down by the
@@ -2431,27 +2431,27 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			{
 				if (rbnkc.Count < 1)
 				{
-					rbnkc.Add(new tawdy(m_axisX.rbqiv));
+					rbnkc.Add(new PagedDrawData(m_axisX.m_activeAxisRange));
 				}
 				if (rbnke.Count < 1)
 				{
-					rbnke.Add(new tawdy(m_axisX.rbqiv));
+					rbnke.Add(new PagedDrawData(m_axisX.m_activeAxisRange));
 				}
 				if (m_bLineVisible && rbnka.Count < 1)
 				{
-					rbnka.Add(new tawdy(m_axisX.rbqiv));
+					rbnka.Add(new PagedDrawData(m_axisX.m_activeAxisRange));
 				}
 				if (m_bLineVisibleLow && rbnjy.Count < 1)
 				{
-					rbnjy.Add(new tawdy(m_axisX.rbqiv));
+					rbnjy.Add(new PagedDrawData(m_axisX.m_activeAxisRange));
 				}
 				if (m_bPointsVisibleHigh && rbnkm.Count < 1)
 				{
-					rbnkm.Add(new tawdy(m_axisX.rbqiv));
+					rbnkm.Add(new PagedDrawData(m_axisX.m_activeAxisRange));
 				}
 				if (m_bPointsVisibleLow && rbnkk.Count < 1)
 				{
-					rbnkk.Add(new tawdy(m_axisX.rbqiv));
+					rbnkk.Add(new PagedDrawData(m_axisX.m_activeAxisRange));
 				}
 				return 0;
 			}
@@ -2460,7 +2460,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			{
 				for (var i = 0; i < rbnkc.Count; i++)
 				{
-					if (rbnkc[i].rbgwp(m_axisX.rbqiv))
+					if (rbnkc[i].Contains(m_axisX.m_activeAxisRange))
 					{
 						index = i;
 						break;
@@ -2471,7 +2471,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			{
 				for (var i = 0; i < rbnke.Count; i++)
 				{
-					if (rbnke[i].rbgwp(m_axisX.rbqiv))
+					if (rbnke[i].Contains(m_axisX.m_activeAxisRange))
 					{
 						index = i;
 						break;
@@ -2482,7 +2482,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			{
 				for (var i = 0; i < rbnka.Count; i++)
 				{
-					if (rbnka[i].rbgwp(m_axisX.rbqiv))
+					if (rbnka[i].Contains(m_axisX.m_activeAxisRange))
 					{
 						index = i;
 						break;
@@ -2493,7 +2493,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			{
 				for (var i = 0; i < rbnjy.Count; i++)
 				{
-					if (rbnjy[i].rbgwp(m_axisX.rbqiv))
+					if (rbnjy[i].Contains(m_axisX.m_activeAxisRange))
 					{
 						index = i;
 						break;
@@ -2504,7 +2504,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			{
 				for (var i = 0; i < rbnkm.Count; i++)
 				{
-					if (rbnkm[i].rbgwp(m_axisX.rbqiv))
+					if (rbnkm[i].Contains(m_axisX.m_activeAxisRange))
 					{
 						index = i;
 						break;
@@ -2515,7 +2515,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			{
 				for (var i = 0; i < rbnkk.Count; i++)
 				{
-					if (rbnkk[i].rbgwp(m_axisX.rbqiv))
+					if (rbnkk[i].Contains(m_axisX.m_activeAxisRange))
 					{
 						index = i;
 						break;
@@ -2524,23 +2524,23 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			}
 			if (index < 0)
 			{
-				rbnkc.Add(new tawdy(m_axisX.rbqiv));
-				rbnke.Add(new tawdy(m_axisX.rbqiv));
+				rbnkc.Add(new PagedDrawData(m_axisX.m_activeAxisRange));
+				rbnke.Add(new PagedDrawData(m_axisX.m_activeAxisRange));
 				if (m_bLineVisible)
 				{
-					rbnka.Add(new tawdy(m_axisX.rbqiv));
+					rbnka.Add(new PagedDrawData(m_axisX.m_activeAxisRange));
 				}
 				if (m_bLineVisibleLow)
 				{
-					rbnjy.Add(new tawdy(m_axisX.rbqiv));
+					rbnjy.Add(new PagedDrawData(m_axisX.m_activeAxisRange));
 				}
 				if (m_bPointsVisibleHigh)
 				{
-					rbnkm.Add(new tawdy(m_axisX.rbqiv));
+					rbnkm.Add(new PagedDrawData(m_axisX.m_activeAxisRange));
 				}
 				if (m_bPointsVisibleLow)
 				{
-					rbnkk.Add(new tawdy(m_axisX.rbqiv));
+					rbnkk.Add(new PagedDrawData(m_axisX.m_activeAxisRange));
 				}
 			}
 			return rbnkc.Count - 1;
@@ -2669,7 +2669,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 				rbnxm = solveResult.MinIndex;
 				if (m_axisX.m_bReversed)
 				{
-					if (coordX < solveResult.NearestX && solveResult.MinIndex + solveResult.PointCount - 1 == rbflq - 1)
+					if (coordX < solveResult.NearestX && solveResult.MinIndex + solveResult.PointCount - 1 == m_iPointCount - 1)
 					{
 						return result;
 					}
@@ -2684,7 +2684,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 					{
 						return result;
 					}
-					if (solveResult.NearestX < coordX && solveResult.MinIndex + solveResult.PointCount - 1 == rbflq - 1)
+					if (solveResult.NearestX < coordX && solveResult.MinIndex + solveResult.PointCount - 1 == m_iPointCount - 1)
 					{
 						return result;
 					}
@@ -2709,8 +2709,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 				{
 					return result;
 				}
-				m_axisX.rbqjt((int)snappedPosition.X, out var xValue, false);
-				m_axisY.rbqjt(snappedPosition.Y, out var yValue);
+				m_axisX.CoordToValuePx((int)snappedPosition.X, out var xValue, false);
+				m_axisY.CoordToValueInternal(snappedPosition.Y, out var yValue);
 				result.X = xValue;
 				result.Y = yValue;
 			}
@@ -2727,8 +2727,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			lock (rbnxl)
 			{
 				m_points = new HighLowSeriesPoint[0];
-				rbflq = 0;
-				m_stat.PointCount = rbflq;
+				m_iPointCount = 0;
+				m_stat.PointCount = m_iPointCount;
 				m_stat.StatDataValid = false;
 			}
 			m_aHasPointsChangedSinceLastDrawdataUpdate[0] = true;

@@ -26,16 +26,6 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         : IntensitySeriesBase
         , IDataCursor<PointDouble2D>
     {
-        // Fields that this class reads and writes and that none of its files declared.
-        internal global::ElvaRo.WPF.Charting.Axes.AxisY m_axisY;
-
-        // Fields that this class reads and writes and that none of its files declared.
-        internal bool m_bColorInterpolation;
-        internal global::ElvaRo.RenderingDefinitions.ColorRD m_colorCursored;
-        internal double m_dCursoredValue;
-        internal int m_iCursoredCol;
-        internal int m_iCursoredRow;
-
         #region Public constructors
         /// <summary>
         /// Parameterless constructor for XAML and serialization; the axes and owner are left unset
@@ -49,11 +39,11 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         public IntensityMeshSeries(ViewXY owner, AxisX axisX, AxisY axisY)
             : base( owner)
         {
-            // Axes must be assigned before UpdateAxisIndexes, which resolves them against the
+            // Axes must be assigned before SetNewParent, which resolves their indexes against the
             // owner view.
             m_axisY = axisY;
             m_axisX = axisX;
-            UpdateAxisIndexes(owner);
+            SetNewParent(owner);
             Construct();
         }
         #endregion

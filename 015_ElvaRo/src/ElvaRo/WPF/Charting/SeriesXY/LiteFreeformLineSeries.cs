@@ -297,10 +297,10 @@ namespace ElvaRo.WPF.Charting.SeriesXY
           this.m_xyValueLimit.XMin = xMin;
           this.m_xyValueLimit.XMax = xMax;
           // The visible Y range is clamped to the current Y axis range before it is cached.
-          if (minY < this.m_yAxis.m_dMinimum)
-            minY = this.m_yAxis.m_dMinimum;
-          if (maxY > this.m_yAxis.m_dMaximum)
-            maxY = this.m_yAxis.m_dMaximum;
+          if (minY < this.m_axisY.m_dMinimum)
+            minY = this.m_axisY.m_dMinimum;
+          if (maxY > this.m_axisY.m_dMaximum)
+            maxY = this.m_axisY.m_dMaximum;
           this.m_xyValueLimit.VisibleYMin = minY;
           this.m_xyValueLimit.VisibleYMax = maxY;
           this.m_xyValueLimit.StatDataValid = true;
@@ -334,7 +334,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
       if (!this.IsCoordinateWithinLimits((int) x, this.m_iPointCount, (double[]) null, false))
         return solveResultList;
       double d;
-      this.m_xAxis.CoordToValueRaw((int) x, out d, false);
+      this.m_axisX.CoordToValueRaw((int) x, out d, false);
       if (double.IsNaN(d))
         return solveResultList;
       int pointBlockIndex = this.m_iRingBufferStart;
@@ -342,15 +342,15 @@ namespace ElvaRo.WPF.Charting.SeriesXY
       PointDouble2D coords1;
       if (!this.GetPointAt(0, ref pointBlockIndex, ref blockLengthAdd, out coords1))
         return solveResultList;
-      float prevX = this.m_xAxis.ValueToCoord(coords1.X, false, (AxisSegmentArea) null);
-      float prevY = this.m_yAxis.ValueToCoord(coords1.Y);
+      float prevX = this.m_axisX.ValueToCoord(coords1.X, false, (AxisSegmentArea) null);
+      float prevY = this.m_axisY.ValueToCoord(coords1.Y);
       for (int index = 1; index < this.m_iPointCount; ++index)
       {
         PointDouble2D coords2;
         if (this.GetPointAt(index, ref pointBlockIndex, ref blockLengthAdd, out coords2))
         {
-          float nextX = this.m_xAxis.ValueToCoord(coords2.X, false, (AxisSegmentArea) null);
-          float nextY = this.m_yAxis.ValueToCoord(coords2.Y);
+          float nextX = this.m_axisX.ValueToCoord(coords2.X, false, (AxisSegmentArea) null);
+          float nextY = this.m_axisY.ValueToCoord(coords2.Y);
           // Points are in drawing order, not sorted by X, so every segment that crosses the
           // vertical line gives one result. A freeform line can yield several.
           if (prevX <= x && x <= nextX || nextX <= x && x <= prevX)
@@ -481,38 +481,38 @@ namespace ElvaRo.WPF.Charting.SeriesXY
       if (useDIP)
         y = (int) global::ElvaRo.WPF.BindableCharting.DpiHelper.DipToPx((float) y, false);
       double xValue;
-      if (this.m_preCalc == null || this.m_xAxis == null || this.m_yAxis == null || !this.m_xAxis.CoordToValue(x, out xValue, false, useDIP) || this.m_iPointCount <= 1)
+      if (this.m_preCalc == null || this.m_axisX == null || this.m_axisY == null || !this.m_axisX.CoordToValue(x, out xValue, false, useDIP) || this.m_iPointCount <= 1)
         return false;
       if (useDIP)
         x = (int) global::ElvaRo.WPF.BindableCharting.DpiHelper.DipToPx((float) x, true);
       int pointBlockIndex = this.m_iRingBufferStart;
       int blockLengthAdd = 0;
       double yValue;
-      this.m_yAxis.CoordToValue(y, out yValue, useDIP);
+      this.m_axisY.CoordToValue(y, out yValue, useDIP);
       float graphTop;
       float graphHeight;
-      this.m_yAxis.GetGraphSegmentTopAndHeight(out graphTop, out graphHeight);
-      PointFloat position = this.m_Chart.m_viewXY.ValuesToCoord(xValue, yValue, graphTop, graphHeight, this.m_xAxis, this.m_yAxis).ToPixelPoint();
+      this.m_axisY.GetGraphSegmentTopAndHeight(out graphTop, out graphHeight);
+      PointFloat position = this.m_Chart.m_viewXY.ValuesToCoord(xValue, yValue, graphTop, graphHeight, this.m_axisX, this.m_axisY).ToPixelPoint();
       double xStart;
-      this.m_xAxis.CoordToValueRaw(0, out xStart, false);
+      this.m_axisX.CoordToValueRaw(0, out xStart, false);
       double xEnd;
       // The tolerance is line width plus 2 px, turned into axis units, so the cheap box test can
       // pass points the exact distance test then rejects.
-      this.m_xAxis.CoordToValueRaw((int) this.m_dLineWidth + 2, out xEnd, false);
+      this.m_axisX.CoordToValueRaw((int) this.m_dLineWidth + 2, out xEnd, false);
       double xTolerance = xEnd - xStart;
       if (xTolerance < 0.0)
         xTolerance = -xTolerance;
       double yStart;
-      this.m_yAxis.CoordToValueRaw(0.0f, out yStart);
+      this.m_axisY.CoordToValueRaw(0.0f, out yStart);
       double yEnd;
-      this.m_yAxis.CoordToValueRaw((float) ((int) this.m_dLineWidth + 2), out yEnd);
+      this.m_axisY.CoordToValueRaw((float) ((int) this.m_dLineWidth + 2), out yEnd);
       double yTolerance = yEnd - yStart;
       if (yTolerance < 0.0)
         yTolerance = -yTolerance;
       PointDouble2D coords1;
       if (!this.GetPointAt(0, ref pointBlockIndex, ref blockLengthAdd, out coords1))
         return false;
-      PointFloat lineStart = this.m_Chart.m_viewXY.ValuesToCoord(coords1.X, coords1.Y + this.m_dOffset, graphTop, graphHeight, this.m_xAxis, this.m_yAxis);
+      PointFloat lineStart = this.m_Chart.m_viewXY.ValuesToCoord(coords1.X, coords1.Y + this.m_dOffset, graphTop, graphHeight, this.m_axisX, this.m_axisY);
       bool lineStartValid = true;
       double x1 = coords1.X;
       double y1 = coords1.Y;
@@ -523,7 +523,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         // lineStart is recomputed only when the previous segment skipped the box test, so coords1
         // is the point before coords2.
         if (!lineStartValid)
-          lineStart = this.m_Chart.m_viewXY.ValuesToCoord(coords1.X, coords1.Y + this.m_dOffset, graphTop, graphHeight, this.m_xAxis, this.m_yAxis);
+          lineStart = this.m_Chart.m_viewXY.ValuesToCoord(coords1.X, coords1.Y + this.m_dOffset, graphTop, graphHeight, this.m_axisX, this.m_axisY);
         lineStartValid = false;
         double x2 = coords2.X;
         double y2 = coords2.Y;
@@ -537,7 +537,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             GlobalMethods.Swap<double>(ref y1, ref y2);
           if (y1 - yTolerance + this.m_dOffset <= yValue && yValue <= y2 + yTolerance + this.m_dOffset)
           {
-            PointFloat lineEnd = this.m_Chart.m_viewXY.ValuesToCoord(coords2.X, coords2.Y + this.m_dOffset, graphTop, graphHeight, this.m_xAxis, this.m_yAxis);
+            PointFloat lineEnd = this.m_Chart.m_viewXY.ValuesToCoord(coords2.X, coords2.Y + this.m_dOffset, graphTop, graphHeight, this.m_axisX, this.m_axisY);
             // A hit needs the pixel distance to the segment to be under half the line width.
             if (MathRoutines.PointDistanceFromLineSegment(lineStart.ToPixelPoint(), lineEnd.ToPixelPoint(), position) < this.m_dLineWidth / 2.0)
               return true;
@@ -601,7 +601,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         nearestCoord = new PointFloat(float.NaN, float.NaN);
         return new PointDouble2D(double.NaN, double.NaN);
       }
-      int segmentIndex = this.m_xAxis.GetSegmentIndex(cursorPoint.X);
+      int segmentIndex = this.m_axisX.GetSegmentIndex(cursorPoint.X);
       if (segmentIndex < 0)
       {
         nearestCoord = new PointFloat(float.NaN, float.NaN);
@@ -609,7 +609,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
       }
       float graphTop;
       float graphHeight;
-      this.m_yAxis.GetGraphSegmentTopAndHeight(out graphTop, out graphHeight);
+      this.m_axisY.GetGraphSegmentTopAndHeight(out graphTop, out graphHeight);
       bool limitY = this.m_eLimitYToSegment != LimitYToSegment.None || this.m_bLimitYToStackSegment;
       ViewXY view = this.m_owner as ViewXY;
       float nearest = float.MaxValue;
@@ -628,7 +628,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
           PointDouble2D coords;
           if (!this.GetPointAt(index, ref pointBlockIndex, ref blockLengthAdd, out coords))
             break;
-          PointFloat screenPoint = view.ValuesToCoord(coords.X, coords.Y, graphTop, graphHeight, this.m_xAxis, this.m_yAxis);
+          PointFloat screenPoint = view.ValuesToCoord(coords.X, coords.Y, graphTop, graphHeight, this.m_axisX, this.m_axisY);
           float distance = MathRoutines.Distance(screenPoint, cursorPoint);
           if (distance < nearest)
           {
@@ -641,7 +641,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
       }
       else
       {
-        AxisSegmentArea segmentArea = this.m_xAxis.GetSegmentArea((int) cursorPoint.X, (int) cursorPoint.Y, segmentIndex, false);
+        AxisSegmentArea segmentArea = this.m_axisX.GetSegmentArea((int) cursorPoint.X, (int) cursorPoint.Y, segmentIndex, false);
         if (segmentArea == null || this.m_iPointCount < 1)
         {
           nearestCoord = new PointFloat(float.NaN, float.NaN);

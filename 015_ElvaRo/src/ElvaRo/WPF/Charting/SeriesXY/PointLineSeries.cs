@@ -210,7 +210,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             }
             // The array and its used count are swapped under the transform lock, so a draw pass
             // never sees one without the other.
-            lock (li.m_lockAxisTransformValues)
+            lock (li.m_lockPointsChanged)
             {
                 li.m_pointsWithErrors = aPoints;
                 if (li.m_pointsWithErrors != null) li.m_iPointsArrayUsedSize = li.m_pointsWithErrors.Length;
@@ -247,7 +247,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             {
                 return;
             }
-            lock (li.m_lockAxisTransformValues)
+            lock (li.m_lockPointsChanged)
             {
                 li.m_points = aPoints;
                 if (li.m_points != null) li.m_iPointsArrayUsedSize = li.m_points.Length;
@@ -552,6 +552,14 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             return new PointLineSeries();
         }
 
+        /// <summary>
+        /// Reports a changed setting to the chart with the flag of what it requires.
+        /// </summary>
+        internal void SetRenderFlag(ChartNodeRenderFlag flag)
+        {
+            OnPropertyChanged(this, this, (uint)flag, "");
+        }
+
         #endregion // Properties
 
         #region Data management
@@ -571,10 +579,10 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         internal override void rbriy(ChartNode prop)
         {
             if (OwnerAlive
-                && m_owner.Chart != null
-                && m_owner.Chart.m_viewXY.m_listPointLineSeries != null)
+                && m_Parent.Chart != null
+                && m_Parent.Chart.m_viewXY.m_listPointLineSeries != null)
             {
-                m_owner.Chart.m_viewXY.m_listPointLineSeries.Remove((PointLineSeries)prop);
+                m_Parent.Chart.m_viewXY.m_listPointLineSeries.Remove((PointLineSeries)prop);
             }
         }
         protected override void Dispose(bool disposing)
@@ -629,7 +637,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         void SetPoints(SeriesPoint[] aPoints)
         {
             int iPtCount = (aPoints != null ? aPoints.Length : 0);
-            lock (m_lockAxisTransformValues)
+            lock (m_lockPointsChanged)
             {
                 this.m_points = aPoints;
                 m_bPointsCreatedByDesignerRandomizer = false;
@@ -691,7 +699,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             {
                 if (ChartNode.CCheck(m_Chart, false))
                 {
-                    m_Chart.RaiseMessage(MessageSeverity.Warning, MessageType.DataPointTypeMismatch, this,
+                    m_Chart.OnChartMessage(MessageSeverity.Warning, MessageType.DataPointTypeMismatch, this,
                         "Try assigning the type PointsType.Points before adding data points.",
                         "", false, null);
                 }
@@ -702,7 +710,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 return m_iPointsArrayUsedSize;
             }
             // Realloc array
-            lock (m_lockAxisTransformValues)
+            lock (m_lockPointsChanged)
             {
                 if (m_points == null || m_iPointsArrayUsedSize + points.Length > m_points.Length)
                 {
@@ -732,7 +740,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                         {
                             if (ChartNode.CCheck(m_Chart, false))
                             {
-                                m_Chart.RaiseMessage(
+                                m_Chart.OnChartMessage(
                                     MessageSeverity.RecoverableError,
                                     MessageType.MemoryAllocationError, this, "",
                                     ex.StackTrace, false, ex);
@@ -781,7 +789,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             CommitChangesToPoints();
             if (invalidateChart)
             {
-                InvalidateSeriesData(this, this, 0, "");
+                OnPropertyChanged(this, this, 0, "");
             }
             return m_iPointsArrayUsedSize;
         }
@@ -796,7 +804,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             {
                 if (ChartNode.CCheck(m_Chart, false))
                 {
-                    m_Chart.RaiseMessage(MessageSeverity.Warning, MessageType.DataPointTypeMismatch, this,
+                    m_Chart.OnChartMessage(MessageSeverity.Warning, MessageType.DataPointTypeMismatch, this,
                         "Try assigning the type PointsType.ErrorPoints before adding data points.",
                         "", false, null);
                 }
@@ -807,7 +815,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 return m_iPointsArrayUsedSize;
             }
             // Realloc array
-            lock (m_lockAxisTransformValues)
+            lock (m_lockPointsChanged)
             {
                 if (m_pointsWithErrors == null || m_iPointsArrayUsedSize + points.Length > m_pointsWithErrors.Length)
                 {
@@ -830,7 +838,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                         {
                             if (ChartNode.CCheck(m_Chart, false))
                             {
-                                m_Chart.RaiseMessage(
+                                m_Chart.OnChartMessage(
                                     MessageSeverity.RecoverableError,
                                     MessageType.MemoryAllocationError, this, "",
                                     ex.StackTrace, false, ex);
@@ -870,7 +878,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             CommitChangesToErrorPoints();
             if (invalidateChart)
             {
-                InvalidateSeriesData(this, this, 0, "");
+                OnPropertyChanged(this, this, 0, "");
             }
             return m_iPointsArrayUsedSize;
         }
@@ -886,7 +894,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             {
                 if (ChartNode.CCheck(m_Chart, false))
                 {
-                    m_Chart.RaiseMessage(MessageSeverity.Warning, MessageType.DataPointTypeMismatch, this,
+                    m_Chart.OnChartMessage(MessageSeverity.Warning, MessageType.DataPointTypeMismatch, this,
                         "To use this method, try changing PointsType to PointsType.Points.",
                         "", false, null);
                 }
@@ -919,7 +927,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 {
                     if (ChartNode.CCheck(m_Chart, false))
                     {
-                        m_Chart.RaiseMessage(
+                        m_Chart.OnChartMessage(
                             MessageSeverity.RecoverableError,
                             MessageType.MemoryAllocationError, this, "",
                             ex.StackTrace, false, ex);
@@ -940,7 +948,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         /// <returns>Array containing X axis values.</returns>
         public double[] GetXValues()
         {
-            lock (m_lockAxisTransformValues)
+            lock (m_lockPointsChanged)
             {
                 double[] values = new double[m_iPointsArrayUsedSize];
                 if (m_pointsType == PointsType.Points)
@@ -966,7 +974,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         /// <returns>Array containing Y axis values.</returns>
         public double[] GetYValues()
         {
-            lock (m_lockAxisTransformValues)
+            lock (m_lockPointsChanged)
             {
                 double[] values = new double[m_iPointsArrayUsedSize];
                 if (m_pointsType == PointsType.Points)
@@ -996,7 +1004,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             // Indices outside 0 to the used count minus 1 are ignored without an error.
             if (index < m_iPointsArrayUsedSize && index >= 0)
             {
-                lock (m_lockAxisTransformValues)
+                lock (m_lockPointsChanged)
                 {
                     m_points[index].X = xValue;
                 }
@@ -1006,7 +1014,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         public bool CheckDataPointsAreInAscendingOrder()
         {
             if (m_iPointsArrayUsedSize <= 1) return true;
-            lock (m_lockAxisTransformValues)
+            lock (m_lockPointsChanged)
             {
                 if (m_pointsType == PointsType.Points)
                 {
@@ -1040,7 +1048,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         {
             if (index < m_iPointsArrayUsedSize && index >= 0)
             {
-                lock (m_lockAxisTransformValues)
+                lock (m_lockPointsChanged)
                 {
                     m_points[index].Y = yValue;
                 }
@@ -1054,7 +1062,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         /// <param name="xValue">X-value to determine data point to be dropped.</param>
         public void DeletePointsBeforeX(double xValue)
         {
-            lock (m_lockAxisTransformValues)
+            lock (m_lockPointsChanged)
             {
                 int iDropLen = 0;
                 if (m_pointsType == PointsType.Points)
@@ -1081,7 +1089,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                         {
                             if (ChartNode.CCheck(m_Chart, false))
                             {
-                                m_Chart.RaiseMessage(
+                                m_Chart.OnChartMessage(
                                     MessageSeverity.RecoverableError,
                                     MessageType.MemoryAllocationError, this, "",
                                     ex.StackTrace, false, ex);
@@ -1123,7 +1131,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                         {
                             if (ChartNode.CCheck(m_Chart, false))
                             {
-                                m_Chart.RaiseMessage(
+                                m_Chart.OnChartMessage(
                                    MessageSeverity.RecoverableError,
                                    MessageType.MemoryAllocationError, this, "",
                                    ex.StackTrace, false, ex);
@@ -1261,7 +1269,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         }
         public override void Clear()
         {
-            lock (m_lockAxisTransformValues)
+            lock (m_lockPointsChanged)
             {
                 if (m_pointsType == PointsType.Points)
                 {
@@ -1287,7 +1295,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             m_iShowFromPointIndex_XMinIndexSecond = 0;
             base.Clear();
             CleanUpGeometryLists();
-            InvalidateSeriesData(this, this, 0, "");
+            OnPropertyChanged(this, this, 0, "");
         }
         /// <summary>
         /// Finds the first point index at or after startXValue. The search walks outward from the
@@ -1416,7 +1424,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         public bool SeekTriggerPos(out double trigPosX, double trigLevel, double seekStartX, double seekEndX, TriggeringEdge edge)
         {
             trigPosX = 0;
-            lock (m_lockAxisTransformValues)
+            lock (m_lockPointsChanged)
             {
                 for (int i = 1; i < m_iPointsArrayUsedSize; i++)
                 {
@@ -1441,7 +1449,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                     {
                         break;
                     }
-                    if (edge == TriggeringEdge.Rising)
+                    if (edge == TriggeringEdge.Raising)
                     {
                         // A rising edge needs the previous point strictly below the level and the
                         // current point at or above it. A value that sits exactly on the level
@@ -1700,7 +1708,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             int iUpper = m_iPointsArrayUsedSize - 1;
             double xVal = 0;
             int iCurrentIndex;
-            lock (m_lockAxisTransformValues)
+            lock (m_lockPointsChanged)
             {
                 while (true)
                 {
@@ -2474,8 +2482,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             bool bXLogScale = m_axisX.m_scaleType == ScaleType.Logarithmic;
             bool bYLogScale = m_axisY.m_scaleType == ScaleType.Logarithmic;
             bool bScaleBreaksActive = false;
-            double dXMinLog = m_axisX.GetLogValue(beginView);
-            double dXMaxLog = m_axisX.GetLogValue(endView);
+            double dXMinLog = m_axisX.LogClamp(beginView);
+            double dXMaxLog = m_axisX.LogClamp(endView);
             // The pixel span of the Y segment, minus one, so the axis maximum maps onto the top
             // pixel row.
             double dYPixelRange = fPoHe - 1.0;
@@ -2502,7 +2510,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             int iStartIndex = -1;
             PointFloat[] aPtFu = null;
             bool bColored = m_eColoringSource != PointColoringTarget.Off;
-            lock (m_lockAxisTransformValues)
+            lock (m_lockPointsChanged)
             {
                 double dLastX;
                 if (m_pointsType == PointsType.Points)
@@ -2759,11 +2767,11 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                     {
                         if (bAxisXReversed)
                         {
-                            fXCoord = (float)(dChartXPos_Max - (m_axisX.GetLogValue(dX) - dXMinLog) * (dChartWidth - 1.0) / (dXMaxLog - dXMinLog));
+                            fXCoord = (float)(dChartXPos_Max - (m_axisX.LogClamp(dX) - dXMinLog) * (dChartWidth - 1.0) / (dXMaxLog - dXMinLog));
                         }
                         else
                         {
-                            fXCoord = (float)(dChartXPos_Min + (m_axisX.GetLogValue(dX) - dXMinLog) * (dChartWidth - 1.0) / (dXMaxLog - dXMinLog));
+                            fXCoord = (float)(dChartXPos_Min + (m_axisX.LogClamp(dX) - dXMinLog) * (dChartWidth - 1.0) / (dXMaxLog - dXMinLog));
                         }
                     }
                     else if (bAxisXReversed)
@@ -2778,12 +2786,12 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                     {
                         if (bAxisYReversed)
                         {
-                            aPtFu[iCount].Y = (int)(fPoY + (float)((m_axisY.GetLogValue(dY) - m_axisY.m_dLogMinimum) * dYPixelRange / (m_axisY.m_dLogMaximum - m_axisY.m_dLogMinimum)));
+                            aPtFu[iCount].Y = (int)(fPoY + (float)((m_axisY.LogClamp(dY) - m_axisY.m_dLogMinimum) * dYPixelRange / (m_axisY.m_dLogMaximum - m_axisY.m_dLogMinimum)));
                         }
                         else
                         {
                             aPtFu[iCount].Y = (int)(fPoY + fPoHe - 1f -
-                                (float)((m_axisY.GetLogValue(dY) - m_axisY.m_dLogMinimum) * dYPixelRange / (m_axisY.m_dLogMaximum - m_axisY.m_dLogMinimum)));
+                                (float)((m_axisY.LogClamp(dY) - m_axisY.m_dLogMinimum) * dYPixelRange / (m_axisY.m_dLogMaximum - m_axisY.m_dLogMinimum)));
                         }
                     }
                     else if (bAxisYReversed)
@@ -2921,8 +2929,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             double dYMax = m_axisY.m_dMaximum;
             bool bYLogScale = m_axisY.m_scaleType == ScaleType.Logarithmic;
             bool bXLogScale = m_axisX.m_scaleType == ScaleType.Logarithmic;
-            double dXMinLog = m_axisX.GetLogValue(beginView);
-            double dXMaxLog = m_axisX.GetLogValue(endView);
+            double dXMinLog = m_axisX.LogClamp(beginView);
+            double dXMaxLog = m_axisX.LogClamp(endView);
             if (endView - beginView != 0)
             {
                 dXConversion = (totalWidth - 1 - marginLeft - marginRight) / (endView - beginView);
@@ -2943,7 +2951,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             int iStartIndex = -1;
             SeriesErrorPoint[] aResult = null;
             double dYPixelRange = fPoHe - 1.0;
-            lock (m_lockAxisTransformValues)
+            lock (m_lockPointsChanged)
             {
                 double dSeekFrom = beginView;
                 if (drawFromX > dSeekFrom)
@@ -3018,18 +3026,18 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                     {
                         if (bAxisXReversed)
                         {
-                            fXCoord = (float)(dChartXPos_Max - (m_axisX.GetLogValue(pt.X) - dXMinLog) * (dChartWidth - 1.0) / (dXMaxLog - dXMinLog));
+                            fXCoord = (float)(dChartXPos_Max - (m_axisX.LogClamp(pt.X) - dXMinLog) * (dChartWidth - 1.0) / (dXMaxLog - dXMinLog));
                             // On a log axis an error span does not scale linearly, so each bar end
                             // is projected on its own and the distance from the point is taken.
                             // This is why X - ErrorXMinus must stay positive.
-                            aResult[iCount].ErrorXMinus = fXCoord - (float)(dChartXPos_Max - (m_axisX.GetLogValue(pt.X - pt.ErrorXMinus) - dXMinLog) * (dChartWidth - 1.0) / (dXMaxLog - dXMinLog));
-                            aResult[iCount].ErrorXPlus = (float)(dChartXPos_Max - (m_axisX.GetLogValue(pt.X + pt.ErrorXPlus) - dXMinLog) * (dChartWidth - 1.0) / (dXMaxLog - dXMinLog)) - fXCoord;
+                            aResult[iCount].ErrorXMinus = fXCoord - (float)(dChartXPos_Max - (m_axisX.LogClamp(pt.X - pt.ErrorXMinus) - dXMinLog) * (dChartWidth - 1.0) / (dXMaxLog - dXMinLog));
+                            aResult[iCount].ErrorXPlus = (float)(dChartXPos_Max - (m_axisX.LogClamp(pt.X + pt.ErrorXPlus) - dXMinLog) * (dChartWidth - 1.0) / (dXMaxLog - dXMinLog)) - fXCoord;
                         }
                         else
                         {
-                            fXCoord = (float)(dChartXPos_Min + (m_axisX.GetLogValue(pt.X) - dXMinLog) * (dChartWidth - 1.0) / (dXMaxLog - dXMinLog));
-                            aResult[iCount].ErrorXMinus = fXCoord - (float)(dChartXPos_Min + (m_axisX.GetLogValue(pt.X - pt.ErrorXMinus) - dXMinLog) * (dChartWidth - 1.0) / (dXMaxLog - dXMinLog));
-                            aResult[iCount].ErrorXPlus = (float)(dChartXPos_Min + (m_axisX.GetLogValue(pt.X + pt.ErrorXPlus) - dXMinLog) * (dChartWidth - 1.0) / (dXMaxLog - dXMinLog)) - fXCoord;
+                            fXCoord = (float)(dChartXPos_Min + (m_axisX.LogClamp(pt.X) - dXMinLog) * (dChartWidth - 1.0) / (dXMaxLog - dXMinLog));
+                            aResult[iCount].ErrorXMinus = fXCoord - (float)(dChartXPos_Min + (m_axisX.LogClamp(pt.X - pt.ErrorXMinus) - dXMinLog) * (dChartWidth - 1.0) / (dXMaxLog - dXMinLog));
+                            aResult[iCount].ErrorXPlus = (float)(dChartXPos_Min + (m_axisX.LogClamp(pt.X + pt.ErrorXPlus) - dXMinLog) * (dChartWidth - 1.0) / (dXMaxLog - dXMinLog)) - fXCoord;
                         }
                     }
                     else if (bAxisXReversed)
@@ -3051,15 +3059,15 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                         double dLogRange = m_axisY.m_dLogMaximum - m_axisY.m_dLogMinimum;
                         if (bAxisYReversed)
                         {
-                            aResult[iCount].Y = fPoY + (float)((m_axisY.GetLogValue(dY) - m_axisY.m_dLogMinimum) * dYPixelRange / dLogRange);
-                            aResult[iCount].ErrorYMinus = fPoY + (float)((m_axisY.GetLogValue(dY - pt.ErrorYMinus) - m_axisY.m_dLogMinimum) * dYPixelRange / dLogRange) - aResult[iCount].Y;
-                            aResult[iCount].ErrorYPlus = aResult[iCount].Y - (fPoY + (float)((m_axisY.GetLogValue(dY + pt.ErrorYPlus) - m_axisY.m_dLogMinimum) * dYPixelRange / dLogRange));
+                            aResult[iCount].Y = fPoY + (float)((m_axisY.LogClamp(dY) - m_axisY.m_dLogMinimum) * dYPixelRange / dLogRange);
+                            aResult[iCount].ErrorYMinus = fPoY + (float)((m_axisY.LogClamp(dY - pt.ErrorYMinus) - m_axisY.m_dLogMinimum) * dYPixelRange / dLogRange) - aResult[iCount].Y;
+                            aResult[iCount].ErrorYPlus = aResult[iCount].Y - (fPoY + (float)((m_axisY.LogClamp(dY + pt.ErrorYPlus) - m_axisY.m_dLogMinimum) * dYPixelRange / dLogRange));
                         }
                         else
                         {
-                            aResult[iCount].Y = fPoY + fPoHe - 1f - (float)((m_axisY.GetLogValue(dY) - m_axisY.m_dLogMinimum) * dYPixelRange / dLogRange);
-                            aResult[iCount].ErrorYMinus = fPoY + fPoHe - 1f - (float)((m_axisY.GetLogValue(dY - pt.ErrorYMinus) - m_axisY.m_dLogMinimum) * dYPixelRange / dLogRange) - aResult[iCount].Y;
-                            aResult[iCount].ErrorYPlus = aResult[iCount].Y - (fPoY + fPoHe - 1f - (float)((m_axisY.GetLogValue(dY + pt.ErrorYPlus) - m_axisY.m_dLogMinimum) * dYPixelRange / dLogRange));
+                            aResult[iCount].Y = fPoY + fPoHe - 1f - (float)((m_axisY.LogClamp(dY) - m_axisY.m_dLogMinimum) * dYPixelRange / dLogRange);
+                            aResult[iCount].ErrorYMinus = fPoY + fPoHe - 1f - (float)((m_axisY.LogClamp(dY - pt.ErrorYMinus) - m_axisY.m_dLogMinimum) * dYPixelRange / dLogRange) - aResult[iCount].Y;
+                            aResult[iCount].ErrorYPlus = aResult[iCount].Y - (fPoY + fPoHe - 1f - (float)((m_axisY.LogClamp(dY + pt.ErrorYPlus) - m_axisY.m_dLogMinimum) * dYPixelRange / dLogRange));
                         }
                     }
                     else if (bAxisYReversed)

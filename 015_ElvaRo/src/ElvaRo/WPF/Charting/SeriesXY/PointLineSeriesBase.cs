@@ -239,7 +239,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			set
 			{
 				SetLineStyle(value);
-				Modified(this, this, (uint)ModifyFlags.Rebuild, "");
+				OnPropertyChanged(this, this, (uint)ModifyFlags.Rebuild, "");
 			}
 		}
 		///<Summary>
@@ -255,7 +255,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			set
 			{
 				m_bPointsVisible = value;
-				Modified(this, this, (uint)ModifyFlags.Draw, "");
+				OnPropertyChanged(this, this, (uint)ModifyFlags.Draw, "");
 			}
 		}
 		///<summary>
@@ -271,7 +271,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			set
 			{
 				SetPointStyle(value);
-				Modified(this, this, (uint)ModifyFlags.Draw, "");
+				OnPropertyChanged(this, this, (uint)ModifyFlags.Draw, "");
 			}
 		}
 		///<Summary>
@@ -287,7 +287,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			set
 			{
 				m_pointsOptimization = value;
-				Modified(this, this, (uint)ModifyFlags.Draw, "");
+				OnPropertyChanged(this, this, (uint)ModifyFlags.Draw, "");
 			}
 		}
 		///<Summary>
@@ -303,7 +303,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			set
 			{
 				m_bLineVisible = value;
-				Modified(this, this, (uint)ModifyFlags.Draw, "");
+				OnPropertyChanged(this, this, (uint)ModifyFlags.Draw, "");
 			}
 		}
 		///<Summary>
@@ -330,7 +330,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			set
 			{
 				SetTitle(value);
-				Modified(this, this, (uint)ModifyFlags.Misc, "");
+				OnPropertyChanged(this, this, (uint)ModifyFlags.Misc, "");
 			}
 		}
 		///<Summary>
@@ -365,7 +365,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 					m_listSeriesEventMarkers = new SeriesEventMarkerList();
 				}
 
-				Modified(this, this, (uint)ModifyFlags.Misc, "");
+				OnPropertyChanged(this, this, (uint)ModifyFlags.Misc, "");
 			}
 		}
 		///<summary>
@@ -381,7 +381,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			set
 			{
 				SetPalette(value);
-				Modified(this, this, (uint)ModifyFlags.Draw, "");
+				OnPropertyChanged(this, this, (uint)ModifyFlags.Draw, "");
 			}
 		}
 		///<summary>
@@ -397,7 +397,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			set
 			{
 				m_bUsePalette = value;
-				Modified(this, this, (uint)ModifyFlags.Misc, "");
+				OnPropertyChanged(this, this, (uint)ModifyFlags.Misc, "");
 			}
 		}
 		///<Summary>
@@ -413,7 +413,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			set
 			{
 				SetDataBreaking(value);
-				Modified(this, this, (uint)ModifyFlags.Misc, "");
+				OnPropertyChanged(this, this, (uint)ModifyFlags.Misc, "");
 			}
 		}
 		///<Summary>
@@ -536,13 +536,13 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 				if (m_lineStyle != null)
 					m_lineStyle.Dispose();
 
-				if (m_drawDataCacheKey != null && ChartUtils.IsUsable(owner, false) && owner.m_rd != null)
-					owner.m_rd.RemoveFromCache(ref m_drawDataCacheKey);
+				if (m_drawDataCacheKey != null && ChartUtils.IsUsable(m_Chart, false) && m_Chart.m_rd != null)
+					m_Chart.m_rd.RemoveFromCache(ref m_drawDataCacheKey);
 
 				if (m_pointStyle != null)
 					m_pointStyle.Dispose();
 
-				ChartUtils.ReleaseResource(owner, ref m_iRenderResourceId);
+				ChartUtils.ReleaseResource(m_Chart, ref m_iRenderResourceId);
 
 				if (m_title != null)
 					m_title.Dispose();
@@ -743,8 +743,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			m_bIncrementalDrawActive = false;
 			if (m_drawDataCacheKey != null)
 			{
-				if (ChartUtils.IsUsable(owner, false) && owner.m_rd != null)
-					owner.m_rd.RemoveFromCache(ref m_drawDataCacheKey);
+				if (ChartUtils.IsUsable(m_Chart, false) && m_Chart.m_rd != null)
+					m_Chart.m_rd.RemoveFromCache(ref m_drawDataCacheKey);
 				m_drawDataCacheKey = null;
 			}
 			if (m_listBlocksFirstSheet != null)
@@ -752,7 +752,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			if (m_listBlocksSecondSheet != null)
 				m_listBlocksSecondSheet.Clear();
 			if (m_iRenderResourceId >= 0)
-				ChartUtils.ReleaseResource(owner, ref m_iRenderResourceId);
+				ChartUtils.ReleaseResource(m_Chart, ref m_iRenderResourceId);
 
 			m_fAccumulatedShift = 0f;
 			m_stat.PointCount = m_iPointCount;
@@ -855,7 +855,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			nearestY = 0.0;
 			int pointCount = m_iPointCount;
 
-			if (m_axisX == null || m_axisY == null || owner == null || owner.m_viewXY == null)
+			if (m_axisX == null || m_axisY == null || m_Chart == null || m_Chart.m_viewXY == null)
 				return false;
 
 			if (m_axisX.m_scaleType == ScaleType.Linear && m_axisY.m_scaleType == ScaleType.Linear)
@@ -867,7 +867,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 
 				// Pixels per X unit: with plot width 800 and an axis range of 0..100 the factor is
 				// 8, so distances are compared in screen space and not in mixed value units.
-				double tmpHorzCoordCoef = (double)(owner.ControlWidth - owner.m_viewXY.m_margins.Left - owner.m_viewXY.m_margins.Right) / (m_axisX.m_dMaximum - m_axisX.m_dMinimum);
+				double tmpHorzCoordCoef = (double)(m_Chart.ControlWidth - m_Chart.m_viewXY.m_margins.Left - m_Chart.m_viewXY.m_margins.Right) / (m_axisX.m_dMaximum - m_axisX.m_dMinimum);
 				float vertSegmentTop, vertSegmentHeight;
 				m_axisY.GetGraphSegmentTopAndHeight(out vertSegmentTop, out vertSegmentHeight);
 				double tmpVertCoordCoef = (vertSegmentHeight) / (m_axisY.m_dMaximum - m_axisY.m_dMinimum);
@@ -957,7 +957,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		{
 			// Hit testing uses the hit areas recorded while drawing, so before the first draw
 			// nothing is hit.
-			if (owner == null || owner.m_rd == null)
+			if (m_Chart == null || m_Chart.m_rd == null)
 				return false;
 
 			if (useDIP)
@@ -970,13 +970,13 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			{
 				for (int ai = 0; ai < m_aLineAreas.Count; ai++)
 				{
-					if (m_aLineAreas[ai].InsideRect(x, y, owner.m_rd))
+					if (m_aLineAreas[ai].InsideRect(x, y, m_Chart.m_rd))
 						return true;
 				}
 				for (int ai = 0; ai < m_aLineAreaRects.Count; ai++)
 				{
 					global::ElvaRo.RenderingEngine.DrawData tmpRect = m_aLineAreaRects[ai];
-					if (owner.m_rd.IsHit(tmpRect, x, y))
+					if (m_Chart.m_rd.IsHit(tmpRect, x, y))
 						return true;
 				}
 			}
@@ -1005,13 +1005,13 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 				{
 					for (int ai = 0; ai < m_aPointAreas.Count; ai++)
 					{
-						if (m_aPointAreas[ai].InsideRect(x, y, owner.m_rd))
+						if (m_aPointAreas[ai].InsideRect(x, y, m_Chart.m_rd))
 							return true;
 					}
 					for (int ai = 0; ai < m_aPointAreaRects.Count; ai++)
 					{
 						global::ElvaRo.RenderingEngine.DrawData tmpRect = m_aPointAreaRects[ai];
-						if (owner.m_rd.IsHit(tmpRect, x, y))
+						if (m_Chart.m_rd.IsHit(tmpRect, x, y))
 							return true;
 					}
 				}
@@ -1047,7 +1047,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			else if (m_interactionState == UserInteractiveObject.InteractionState.Drag)
 			{
 				// The DragDrop cursor is left in place.
-				if (owner.Cursor != MouseCursors.DragDrop) // Check for DragDrop to not steal it from SeriesXY while editing-dragging (that is dragging edit markers)
+				if (m_Chart.Cursor != MouseCursors.DragDrop) // Check for DragDrop to not steal it from SeriesXY while editing-dragging (that is dragging edit markers)
 					SetChartCursor(MouseCursors.No);
 			}
 			else
@@ -1099,7 +1099,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 
 		protected virtual void ItemListChanged(object sender, ListChangedEventArgs e)
 		{
-			Modified(this, sender, (uint)ModifyFlags.Misc, "");
+			OnPropertyChanged(this, sender, (uint)ModifyFlags.Misc, "");
 		}
 
 		/// <summary>
@@ -1189,7 +1189,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 				int[] colorsT = new int[count];
 				PointFloat[] pointsT = new PointFloat[count];
 				float fDpiXFactor = 1, fDpiYFactor = 1;
-				if (owner != null)
+				if (m_Chart != null)
 				{
 					fDpiXFactor = global::ElvaRo.WPF.BindableCharting.DpiHelper.DpiXFactor;
 					fDpiYFactor = global::ElvaRo.WPF.BindableCharting.DpiHelper.DpiYFactor;
@@ -1565,7 +1565,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			public int[] DataIndices;
 			public int[] LineIndices;
 			public RectangleRD Area;
-			public AxisSegment Segment;
+			public AxisRange Segment;
 			public int SheetIndex;
 			public PointFloat BestPoint;
 			public int ValidPointCount;

@@ -91,19 +91,19 @@ namespace ElvaRo.WPF.Charting.SeriesXY
     internal PointDouble2D[] rbnwh;
 
     [NonSerialized]
-    internal List<tawdy> rbnwi = new List<tawdy>();
+    internal List<PagedDrawData> rbnwi = new List<PagedDrawData>();
 
     /// <summary>
     /// Border polyline strip. No fill.
     /// </summary>
     [NonSerialized]
-    internal List<tawdy> rbnwk = new List<tawdy>();
+    internal List<PagedDrawData> rbnwk = new List<PagedDrawData>();
 
     /// <summary>
     /// Highlight backing polyline strip. No fill.
     /// </summary>
     [NonSerialized]
-    internal List<tawdy> rbnwm = new List<tawdy>();
+    internal List<PagedDrawData> rbnwm = new List<PagedDrawData>();
 
     [NonSerialized]
     internal List<RectangleRD> rbnwo = new List<RectangleRD>();
@@ -127,7 +127,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
     internal RectangleRD rbnwp;
 
     [NonSerialized]
-    internal int rbflq = 0;
+    internal int m_iPointCount = 0;
 
     [NonSerialized]
     internal bool rbnwq = true;
@@ -182,9 +182,9 @@ namespace ElvaRo.WPF.Charting.SeriesXY
     /// <param name="node"></param>
     internal override void rbriy(ChartNode node)
     {
-      if (rbfhb && rbiko != null && rbiko.Chart != null && rbiko.Chart.m_viewXY.m_listPolygonSeries != null)
+      if (rbfhb && m_Parent != null && m_Parent.Chart != null && m_Parent.Chart.m_viewXY.m_listPolygonSeries != null)
       {
-        rbiko.Chart.m_viewXY.m_listPolygonSeries.Remove((PolygonSeries)node);
+        m_Parent.Chart.m_viewXY.m_listPolygonSeries.Remove((PolygonSeries)node);
       }
     }
     #endregion
@@ -239,10 +239,10 @@ namespace ElvaRo.WPF.Charting.SeriesXY
     /// </summary>
     public override void Clear()
     {
-      // The point count must be reset as well. rbmkd iterates up to rbflq, not up to the array
+      // The point count must be reset as well. rbmkd iterates up to m_iPointCount, not up to the array
       // length.
       m_aPoints = new PointDouble2D[0];
-      this.rbflq = 0;
+      this.m_iPointCount = 0;
 
       this.FreeDrawData(false);
     }
@@ -262,7 +262,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		CreateTitle();
 		rbnej.StatDataValid = false;
 
-		SetStartColor(tawak.rbhuy(rbnjt));
+		SetStartColor(ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(rbnjt));
 	}
 
 	void SetStartColor(System.Windows.Media.Color color)
@@ -429,9 +429,9 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		{
 			m_aPoints = points;
 			m_bPointsChanged = true;
-			rbflq = iNewPointCount;
+			m_iPointCount = iNewPointCount;
 			m_bPointsCreatedByDesignerRandomizer = false;
-			rbnej.PointCount = rbflq;
+			rbnej.PointCount = m_iPointCount;
 		}
 	}
 
@@ -448,7 +448,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		double xCoordSegmentStart, double xCoordSegmentEnd, int iGraphSegmentIndex, RectangleRD viewClientRect)
 	{
 		#region check if this series is visible on this circumstances
-		if (m_axisY == null || m_axisX == null || m_Chart == null || m_Chart.m_viewXY == null || rbflq < 1 || m_bVisible == false)
+		if (m_axisY == null || m_axisX == null || m_Chart == null || m_Chart.m_viewXY == null || m_iPointCount < 1 || m_bVisible == false)
 			return;
 
 		double yAxisMin = m_axisY.m_dMinimum;
@@ -463,7 +463,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			double pymin = Double.MaxValue;
 			double pymax = Double.MinValue;
 
-			int iPointCount = rbflq;
+			int iPointCount = m_iPointCount;
 			this.rbnej.PointCount = iPointCount;
 			#region create this series point value triangle - for highlight hit test
 			// The bounding box of all data points doubles as series statistics and as the rough
@@ -534,19 +534,19 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			if (this.m_bBorderVisible)
 			{
 				#region
-				int iDrawColor = this.m_lineStyle.m_color.rbhbh();
+				int iDrawColor = this.m_lineStyle.m_color.ToArgb();
 				if (this.m_mouseHighlight != ElvaRo.WPF.Charting.Highlight.None && this.rbkpi != 0)
 				{
 					if (this.m_mouseHighlight == ElvaRo.WPF.Charting.Highlight.Simple)
 					{
-						iDrawColor = this.m_lineStyle.m_color.rbhbi(global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.rbipu), 50).rbhbh();
+						iDrawColor = this.m_lineStyle.m_color.CalculateGradient(global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.rbipu), 50).rbhbh();
 					}
 					else
 					{
 						// Advanced highlight counts each highlighted series in the owner before
 						// blending with its highlight color.
 						m_Chart.rbixa++;
-						iDrawColor = this.m_lineStyle.m_color.rbhbi(m_Chart.rbiwi, 50).rbhbh();
+						iDrawColor = this.m_lineStyle.m_color.CalculateGradient(m_Chart.rbiwi, 50).rbhbh();
 					}
 				}
 
@@ -555,41 +555,41 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 				if (iGraphSegmentIndex == 0)	// main graph
 				{
 					#region
-					global::ElvaRo.RenderingEngine.DrawData strip = m_Chart.m_rd.rbqyq(this.rbnwt, false,
+					global::ElvaRo.RenderingEngine.DrawData strip = m_Chart.m_rd.MakeLineDrawData(this.rbnwt, false,
 						(float)this.m_lineStyle.m_dWidth,
-						tawak.rbhvb(this.m_lineStyle.m_enumPattern),
+						ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(this.m_lineStyle.m_enumPattern),
 						this.m_lineStyle.m_iPatternScale,
-						(tavwa)this.m_lineStyle.m_enumAntiAliasing,
+						(ElvaRo.RenderingDefinitions.LineAntialias)this.m_lineStyle.m_enumAntiAliasing,
 						iDrawColor,
 						this.m_lineStyle.rbkpg, true, false, false);
-					this.rbnwk[iWhichRect].rblad(strip);
+					this.rbnwk[iWhichRect].AddDrawData(strip);
 
 					// highlight strip: same shape as the border, 1 px wide
-					strip = m_Chart.m_rd.rbqyq(this.rbnwt, false,
+					strip = m_Chart.m_rd.MakeLineDrawData(this.rbnwt, false,
 						1f,
-						tavvz.rbgsl,
+						ElvaRo.RenderingDefinitions.LinePattern.Solid,
 						this.m_lineStyle.m_iPatternScale,
-						(tavwa)this.m_lineStyle.m_enumAntiAliasing,
+						(ElvaRo.RenderingDefinitions.LineAntialias)this.m_lineStyle.m_enumAntiAliasing,
 						iDrawColor,
 						this.m_lineStyle.rbkpg, true, false, false);
-					this.rbnwm[iWhichRect].rblad(strip);
+					this.rbnwm[iWhichRect].AddDrawData(strip);
 					#endregion
 				}
 				else
 				{
 					#region
-					this.rbnwl = m_Chart.m_rd.rbqyq(this.rbnwt, false,
+					this.rbnwl = m_Chart.m_rd.MakeLineDrawData(this.rbnwt, false,
 						(float)this.m_lineStyle.m_dWidth,
-						tawak.rbhvb(this.m_lineStyle.m_enumPattern),
+						ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(this.m_lineStyle.m_enumPattern),
 						this.m_lineStyle.m_iPatternScale,
-						(tavwa)this.m_lineStyle.m_enumAntiAliasing,
+						(ElvaRo.RenderingDefinitions.LineAntialias)this.m_lineStyle.m_enumAntiAliasing,
 						iDrawColor,
 						this.m_lineStyle.rbkpg, true, false, false);
-					this.rbnwn = m_Chart.m_rd.rbqyq(this.rbnwt, false,
+					this.rbnwn = m_Chart.m_rd.MakeLineDrawData(this.rbnwt, false,
 						1f,
-						tavvz.rbgsl,
+						ElvaRo.RenderingDefinitions.LinePattern.Solid,
 						this.m_lineStyle.m_iPatternScale,
-						(tavwa)this.m_lineStyle.m_enumAntiAliasing,
+						(ElvaRo.RenderingDefinitions.LineAntialias)this.m_lineStyle.m_enumAntiAliasing,
 						iDrawColor,
 						this.m_lineStyle.rbkpg, true, false, false);
 					#endregion
@@ -617,7 +617,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 																	Math.Abs(aDummy[1].X - aDummy[0].X),
 																	Math.Abs(aDummy[1].Y - aDummy[0].Y));
 				// The hit rectangle is limited to the view client area.
-				hitrect.rbgwu(viewClientRect);
+				hitrect.Intersect(viewClientRect);
 				this.rbnwo[iWhichRect] = hitrect;
 				#endregion
 			}
@@ -628,7 +628,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 										Math.Min(aDummy[0].Y, aDummy[1].Y),
 										Math.Abs(aDummy[1].X - aDummy[0].X),
 										Math.Abs(aDummy[1].Y - aDummy[0].Y));
-				rbnwp.rbgwu(viewClientRect);
+				rbnwp.Intersect(viewClientRect);
 				#endregion
 			}
 			#endregion
@@ -663,17 +663,17 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 				global::ElvaRo.RenderingEngine.DrawData fillShape = null;
 				// The fill winding depends on whether exactly one axis is reversed. XOR is used
 				// because reversing both axes keeps the original orientation.
-				m_Chart.m_rd.rbhnb(ref fillShape, this.rbnws,
+				m_Chart.m_rd.MakeTriangleDrawData(ref fillShape, this.rbnws,
 					ElvaRo.RenderingDefinitions.ColorRD.White, m_axisY.m_bReversed ^ m_axisX.m_bReversed);
 
-				this.rbnwi[iWhichRect].rblad(fillShape);
+				this.rbnwi[iWhichRect].AddDrawData(fillShape);
 				// The main graph returns here, so the segment fill below is only built for the
 				// other segment.
 				return;
 				#endregion
 			}
 
-			m_Chart.m_rd.rbhnb(ref this.rbnwj, this.rbnws,
+			m_Chart.m_rd.MakeTriangleDrawData(ref this.rbnwj, this.rbnws,
 				ElvaRo.RenderingDefinitions.ColorRD.White, m_axisY.m_bReversed ^ m_axisX.m_bReversed);
 			#endregion
 			// Series has been drawn
@@ -750,9 +750,9 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		}
 		else
 		{
-			global::ElvaRo.RenderingEngine.DrawData.rbiae(ref this.rbnwl);
-			global::ElvaRo.RenderingEngine.DrawData.rbiae(ref this.rbnwn);
-			global::ElvaRo.RenderingEngine.DrawData.rbiae(ref this.rbnwj);
+			global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref this.rbnwl);
+			global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref this.rbnwn);
+			global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref this.rbnwj);
 			this.rbnwp = RectangleRD.Empty;
 		}
 		if (this.m_fill != null)
@@ -765,8 +765,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 	{
 		base.rbobv();
 
-		global::ElvaRo.RenderingEngine.DrawData.rbiae(ref this.rbnga);
-		global::ElvaRo.RenderingEngine.DrawData.rbiae(ref this.rbnqw);
+		global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref this.rbnga);
+		global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref this.rbnqw);
 	}
 
 	/// <summary>
@@ -777,7 +777,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		// A negative bitmap handle means there is no fill image to pass to the engine.
 		if (0 <= this.m_fill.m_bitmapFill.rbfbk)
 		{
-			tawak.rbhtj(m_Chart, ref this.m_fill.m_bitmapFill.rbfbk);
+			ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeTexture(m_Chart, ref this.m_fill.m_bitmapFill.rbfbk);
 		}
 	}
 
@@ -903,10 +903,10 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		}
 
 		// Check if this polygon is limited to a single graph segment.
-		if (this.m_bLimitYToStackSegment && this.rbkqf != null)
+		if (this.m_bLimitYToStackSegment && this.m_axisY != null)
 		{
 			float yTopCoordDIP, heightCoordDIP;
-			this.rbkqf.GetGraphSegmentTopAndHeight(out yTopCoordDIP, out heightCoordDIP);
+			this.m_axisY.GetGraphSegmentTopAndHeight(out yTopCoordDIP, out heightCoordDIP);
 			if (y < yTopCoordDIP || yTopCoordDIP + heightCoordDIP < y)
 				return false;
 		}
@@ -937,22 +937,22 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		}
 
 		// Fill shapes are tested before borders. Either one counts as being over the polygon.
-		foreach (tawdy polyFill in this.rbnwi)
+		foreach (PagedDrawData polyFill in this.rbnwi)
 		{
-			if (polyFill.rbkun(x, y, this.m_Chart.m_rd))
+			if (polyFill.IsPointInside(x, y, this.m_Chart.m_rd))
 				return true;
 		}
 
-		if (this.m_Chart.m_rd.rbrdl(this.rbnwj, x, y))
+		if (this.m_Chart.m_rd.IsMouseOverDrawData(this.rbnwj, x, y))
 			return true;
 
-		foreach (tawdy polyStrip in this.rbnwk)
+		foreach (PagedDrawData polyStrip in this.rbnwk)
 		{
-			if (polyStrip.rbkun(x, y, this.m_Chart.m_rd))
+			if (polyStrip.IsPointInside(x, y, this.m_Chart.m_rd))
 				return true;
 		}
 
-		if (this.m_Chart.m_rd.rbrdl(this.rbnwl, x, y))
+		if (this.m_Chart.m_rd.IsMouseOverDrawData(this.rbnwl, x, y))
 			return true;
 
 		return false;
@@ -1419,7 +1419,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		{
 			for (int p = 0; p < rbnwi.Count; p++)
 			{
-				if (rbnwi[p].rbgwp(this.rbkqe.rbqiv))
+				if (rbnwi[p].Contains(this.m_axisX.m_activeAxisRange))
 				{
 					iCurrent = p;
 					break;
@@ -1431,7 +1431,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		{
 			for (int p = 0; p < rbnwk.Count; p++)
 			{
-				if (rbnwk[p].rbgwp(this.rbkqe.rbqiv))
+				if (rbnwk[p].Contains(this.m_axisX.m_activeAxisRange))
 				{
 					iCurrent = p;
 					break;
@@ -1443,7 +1443,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		{
 			for (int p = 0; p < rbnwm.Count; p++)
 			{
-				if (rbnwm[p].rbgwp(this.rbkqe.rbqiv))
+				if (rbnwm[p].Contains(this.m_axisX.m_activeAxisRange))
 				{
 					iCurrent = p;
 					break;
@@ -1454,9 +1454,9 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		// All four lists grow together here, which keeps the shared index valid.
 		if (iCurrent < 0)
 		{
-			rbnwi.Add(new tawdy(this.rbkqe.rbqiv));
-			rbnwm.Add(new tawdy(this.rbkqe.rbqiv));
-			rbnwk.Add(new tawdy(this.rbkqe.rbqiv));
+			rbnwi.Add(new PagedDrawData(this.m_axisX.m_activeAxisRange));
+			rbnwm.Add(new PagedDrawData(this.m_axisX.m_activeAxisRange));
+			rbnwk.Add(new PagedDrawData(this.m_axisX.m_activeAxisRange));
 			rbnwo.Add(new RectangleRD());
 			iCurrent = rbnwi.Count - 1;
 		}
@@ -1513,13 +1513,13 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		PointDouble2D value = new PointDouble2D(double.NaN, double.NaN);
 		nearestPosition = nearest;
 
-		if (rbnws == null || !m_bVisible || rbflq < 1)
+		if (rbnws == null || !m_bVisible || m_iPointCount < 1)
 		{
 			return value;
 		}
 
 		int iSegmentIndex = m_axisX.GetRangeIndexAt(position.X);
-		tawdw segment = m_axisX.FindSegment((int)position.X, 0, iSegmentIndex, true);
+		AxisRange segment = m_axisX.FindSegment((int)position.X, 0, iSegmentIndex, true);
 		if (segment == null)
 		{
 			return value;
@@ -1527,7 +1527,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 
 		float minDistance = float.MaxValue;
 		int iPointIndex = -1;
-		RectangleRD segmentRect = segment.rbkzt;
+		RectangleRD segmentRect = segment.DrawRectangle;
 		if (m_bLimitYToStackSegment)
 		{
 			float yTopCoordDIP, heightCoordDIP;
@@ -1545,7 +1545,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 				for (int i = 0; i < rbnwt.Length; i++)
 				{
 					PointFloat point = rbnwt[i];
-					if (!m_bLimitYToStackSegment || segmentRect.rbgwp(point))
+					if (!m_bLimitYToStackSegment || segmentRect.Contains(point))
 					{
 						float pointDistance = MathRoutines.rbleh(position, point);
 						if (pointDistance < minDistance)
@@ -1563,7 +1563,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		{
 			// Position is inside the polygon
 			double xValue;
-			m_axisX.rbqjt((int)position.X, out xValue, false);
+			m_axisX.CoordToValuePx((int)position.X, out xValue, false);
 			double yValue;
 			float yCoord = position.Y;
 			if (m_bLimitYToStackSegment)
@@ -1576,11 +1576,11 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 				{
 					yCoord = segmentRect.Bottom;
 				}
-				m_axisY.rbqjt(yCoord, out yValue);
+				m_axisY.CoordToValueInternal(yCoord, out yValue);
 			}
 			else
 			{
-				m_axisY.rbqjt(position.Y, out yValue);
+				m_axisY.CoordToValueInternal(position.Y, out yValue);
 			}
 			value.X = xValue;
 			value.Y = yValue;
@@ -1630,8 +1630,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			}
 			else
 			{
-				m_axisX.rbqjt((int)nearest.X, out xValue, false);
-				m_axisY.rbqjt(nearest.Y, out yValue);
+				m_axisX.CoordToValuePx((int)nearest.X, out xValue, false);
+				m_axisY.CoordToValueInternal(nearest.Y, out yValue);
 			}
 			value.X = xValue;
 			value.Y = yValue;

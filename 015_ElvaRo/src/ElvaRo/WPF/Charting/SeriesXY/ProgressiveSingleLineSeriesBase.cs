@@ -24,6 +24,14 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         // Fields that this class reads and writes and that none of its files declared.
         internal int m_iRealtimeMouseHitIndex;
 
+        // The cursor solver's segments, one list for each X axis (primary, secondary), and their count.
+        [NonSerialized]
+        internal List<LineSeriesLineSegment<LineSeriesAxisPoint>> m_lineSegments_XPrimary = new List<LineSeriesLineSegment<LineSeriesAxisPoint>>();
+        [NonSerialized]
+        internal List<LineSeriesLineSegment<LineSeriesAxisPoint>> m_lineSegments_XSecondary = new List<LineSeriesLineSegment<LineSeriesAxisPoint>>();
+        [NonSerialized]
+        internal int m_lfSegmentCount;
+
         #region Constructors
         /// <summary>
         /// Constructor for ProgressiveSingleLineSeriesBase.
@@ -69,7 +77,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             LineSeriesCoordinateSolveResult lineSeriesCoordinateSolveResult;
             // The owner view is read once into a local so that the null check and every later use
             // see the same view.
-            ViewXY owner = ownerViewXY;
+            ViewXY owner = OwnerView;
             if (owner == null)
             {
                 lineSeriesCoordinateSolveResult = new LineSeriesCoordinateSolveResult();
@@ -314,7 +322,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                                 // During scrolling a segment can still reach into a scale-break
                                 // range. A nearest point whose data X lies strictly inside a break
                                 // is dropped, so the next candidate segment can win instead.
-                                if (ownerViewXY.IsAxisInscrolling(axisIndex))
+                                if (OwnerView.IsAxisInscrolling(axisIndex))
                                 {
                                     // double.MinValue lies below any break start, so a series that
                                     // is neither a PointLineSeries nor a SampleDataSeries is never
@@ -340,7 +348,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                                     bool inside_scale_break = false;
                                     if (owner is PointLineSeries || owner is SampleDataSeries)
                                     {
-                                        foreach (ScaleBreak sb in ownerViewXY.m_aScaleBreaks)
+                                        foreach (ScaleBreak sb in OwnerView.m_aScaleBreaks)
                                         {
                                             // Both bounds are strict, so a point exactly on a
                                             // break edge is kept.
@@ -406,10 +414,10 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             //
             // Check validity of input.
             //
-            if (points == null || points.Length < 1 || ownerViewXY == null)
+            if (points == null || points.Length < 1 || OwnerView == null)
             {
                 return result;
-            }//End if (points == null || points.Length < 1 || ownerViewXY == null)
+            }//End if (points == null || points.Length < 1 || OwnerView == null)
 
 
             // One or two points are answered directly. The bisection below needs low and high to
@@ -477,10 +485,10 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                     //
                     // Look for NaN or Inf X-values: find the nearest valid one and continue!
                     //
-                    if (SkipInvalidPoints(x, points, ref low, ref high, ownerViewXY.m_bReversed))
+                    if (SkipInvalidPoints(x, points, ref low, ref high, OwnerView.m_bReversed))
                     {
                         continue;
-                    }//End if (SkipInvalidPoints(x, points, ref low, ref high, ownerViewXY.m_bReversed))
+                    }//End if (SkipInvalidPoints(x, points, ref low, ref high, OwnerView.m_bReversed))
                     else
                     {
                         // If no limit could be moved, the search falls back to the low end so that
@@ -490,7 +498,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                             middle = low;
                             current = points[middle];
                         }//End if (middle != low)
-                    }//End if (SkipInvalidPoints(x, points, ref low, ref high, ownerViewXY.m_bReversed)) else
+                    }//End if (SkipInvalidPoints(x, points, ref low, ref high, OwnerView.m_bReversed)) else
                 }//End if (ChartTools.IsNanOrInf(current.m_axisPoint))
 
                 // middle equals low only once high is at most low + 1. Both remaining candidates
@@ -532,26 +540,26 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                         distance = x - current.m_axisPoint;
                         // With a reversed axis, pixel X falls as the index rises, so each half of
                         // the range is swapped.
-                        if (ownerViewXY.m_bReversed)
+                        if (OwnerView.m_bReversed)
                         {
                             high = middle;
-                        }//End if (ownerViewXY.m_bReversed)
+                        }//End if (OwnerView.m_bReversed)
                         else
                         {
                             low = middle;
-                        }//End if (ownerViewXY.m_bReversed) else
+                        }//End if (OwnerView.m_bReversed) else
                     }//End if (current.m_axisPoint < x)
                     else if (x < current.m_axisPoint)
                     {
                         distance = current.m_axisPoint - x;
-                        if (ownerViewXY.m_bReversed)
+                        if (OwnerView.m_bReversed)
                         {
                             low = middle;
-                        }//End if (ownerViewXY.m_bReversed)
+                        }//End if (OwnerView.m_bReversed)
                         else
                         {
                             high = middle;
-                        }//End if (ownerViewXY.m_bReversed) else
+                        }//End if (OwnerView.m_bReversed) else
                     }//End if (x < current.m_axisPoint)
                     else
                     {
@@ -577,10 +585,10 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 }//End if (current.m_dataPointCount > 0)
                 else
                 {
-                    if (!SkipInvalidPoints(x, points, ref low, ref high, ownerViewXY.m_bReversed))
+                    if (!SkipInvalidPoints(x, points, ref low, ref high, OwnerView.m_bReversed))
                     {
                         break;
-                    }//End if (!SkipInvalidPoints(x, points, ref low, ref high, ownerViewXY.m_bReversed))
+                    }//End if (!SkipInvalidPoints(x, points, ref low, ref high, OwnerView.m_bReversed))
                 }//End if (...) else
             }//End for (;;)
 #pragma warning restore
@@ -715,8 +723,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                     {
                         float pixel_location_x = mouse_in_pixels.X;
                         // The Y-axis lookup result is used as the index that selects the X axis.
-                        int resultType = ownerViewXY.YAxisLookup(pixel_location_x);
-                        XAxisLookup xAxis = ownerViewXY.RecognizeAxis((int)pixel_location_x, (int)mouse_in_pixels.Y, resultType, true);
+                        int resultType = OwnerView.YAxisLookup(pixel_location_x);
+                        XAxisLookup xAxis = OwnerView.RecognizeAxis((int)pixel_location_x, (int)mouse_in_pixels.Y, resultType, true);
                         if (xAxis != null)
                         {
                             // Memorize the point index here.
@@ -739,8 +747,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 
                                     // The pixel X is truncated to an int before conversion, so the
                                     // X value is that of the whole pixel.
-                                    ownerViewXY.CoordToValue((int)pixel_location_x, out double result_x_axis, false);
-                                    this.m_yAxis.CoordToValue((float)valueAt_atCursorLoc, out var result_y_axis_val);
+                                    OwnerView.CoordToValue((int)pixel_location_x, out double result_x_axis, false);
+                                    this.m_axisY.CoordToValue((float)valueAt_atCursorLoc, out var result_y_axis_val);
                                     // Create result.
                                     PointDouble2D result_of_2dimensions = new PointDouble2D(result_x_axis, result_y_axis_val);
                                     this.m_lfLastCursorY_InAxisDataCoordinates = result_of_2dimensions.Y;
@@ -758,8 +766,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                                 //
                                 result_y_axis = new PointFloat(resolveResult.NearestX, cursorHitPoint.Y);
 
-                                ownerViewXY.CoordToValue((int)resolveResult.NearestX, out double result_x_axis, false);
-                                this.m_yAxis.CoordToValue(cursorHitPoint.Y, out var result_y_axis_val);
+                                OwnerView.CoordToValue((int)resolveResult.NearestX, out double result_x_axis, false);
+                                this.m_axisY.CoordToValue(cursorHitPoint.Y, out var result_y_axis_val);
                                 // Create result.
                                 PointDouble2D result_of_2dimensions = new PointDouble2D(result_x_axis, result_y_axis_val);
                                 this.m_lfLastCursorY_InAxisDataCoordinates = result_of_2dimensions.Y;

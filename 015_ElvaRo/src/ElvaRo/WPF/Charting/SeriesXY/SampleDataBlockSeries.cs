@@ -73,7 +73,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             // 4.995. Zero points give first minus one interval. A zero rate yields an infinite or
             // NaN XMax here, since nothing rejects it.
             sds.m_stat.XMax = sds.m_dFirstSampleTimeStamp + (sds.m_iActualPointCount - 1) / sds.m_dSamplingFrequency;
-            sds.InvalidateChart((int)ViewXYInvalidationFlags.DetailLevel);
+            sds.SetProperty((int)ViewXYInvalidationFlags.DetailLevel);
         }
 
         /// <summary>
@@ -92,7 +92,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             // XMax moves by the same offset as the first time stamp. Example: first 1, 100 points,
             // 10 Hz gives 1 + 99/10 = 10.9.
             sds.m_stat.XMax = sds.m_dFirstSampleTimeStamp + (sds.m_iActualPointCount - 1) / sds.m_dSamplingFrequency;
-            sds.InvalidateChart((int)ViewXYInvalidationFlags.DetailLevel);
+            sds.SetProperty((int)ViewXYInvalidationFlags.DetailLevel);
         }
 
         /// <summary>
@@ -114,7 +114,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             // SetCurrentValue keeps any binding on PointCount in place while publishing the new
             // count.
             sds.SetCurrentValue(PointCountProperty, sds.m_iActualPointCount);
-            sds.InvalidateChart((int)ViewXYInvalidationFlags.DetailLevel);
+            sds.SetProperty((int)ViewXYInvalidationFlags.DetailLevel);
         }
 
         /// <summary>
@@ -132,7 +132,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             sds.m_eLimitYToSegment = eSeg;
             // Only a redraw is requested with no flags, because the segment limit does not change
             // the sample data.
-            sds.InvalidateChart((int)0);
+            sds.SetProperty((int)0);
         }
         #endregion
 
@@ -1188,7 +1188,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             else   // CHANGE CALCULATION areas for logarithmic scaling
             {
                 float xValueInCoords = m_axisX.ValueToCoord(xValue, true);
-                float yValueInCoords = m_axisY.ValueToCoordNonDPI(yValue);
+                float yValueInCoords = m_axisY.ValueToCoordPx(yValue);
                 float dist;
 
                 float x;
@@ -1198,7 +1198,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 {
                     x = m_axisX.ValueToCoord(this.m_dFirstSampleTimeStamp + ((double)i / m_dSamplingFrequency), true);
                     y = GetSampleAtIndex(i);
-                    y = m_axisY.ValueToCoordNonDPI(y);
+                    y = m_axisY.ValueToCoordPx(y);
                     distanceX = x - xValueInCoords;
                     distanceY = y - yValueInCoords;
                     dist = distanceX * distanceX + distanceY * distanceY;

@@ -80,7 +80,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		{
 			get
 			{
-				return m_ownerView as ViewXY;
+				return m_Parent as ViewXY;
 			}
 		}
 
@@ -132,9 +132,9 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			{
 				// While attached, this reports the live position of the axis in the view. It is -1
 				// if the axis is no longer in the list.
-				if ( ObjectValidator.IsValid( owner, false ) && m_axisY != null )
+				if ( ObjectValidator.IsValid( m_Chart, false ) && m_axisY != null )
 				{
-					return owner.m_viewXY.m_listYAxes.IndexOf( m_axisY );
+					return m_Chart.m_viewXY.m_listYAxes.IndexOf( m_axisY );
 				}
 
 				return m_iAssignYAxisIndex ;
@@ -160,9 +160,9 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		{
 			get
 			{
-				if ( ObjectValidator.IsValid( owner, false ) && m_axisX != null )
+				if ( ObjectValidator.IsValid( m_Chart, false ) && m_axisX != null )
 				{
-					return owner.m_viewXY.m_listXAxes.IndexOf( m_axisX );
+					return m_Chart.m_viewXY.m_listXAxes.IndexOf( m_axisX );
 				}
 
 				return m_iAssignXAxisIndex ;
@@ -205,17 +205,17 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		{
 			get
 			{
-				if ( m_ownerView == null )
+				if ( m_Parent == null )
 				{
 					return null;
 				}
 
-                int iYAxisCount = owner.m_viewXY.YAxes.Count;
+                int iYAxisCount = m_Chart.m_viewXY.YAxes.Count;
                 String[] strYAxes = new String[iYAxisCount];
 
 				for ( int p = 0; p < iYAxisCount; p++ )
 				{
-                    strYAxes[p] = owner.m_viewXY.YAxes[p].m_title.m_strTitleText + " " + owner.m_viewXY.YAxes[p].m_units.m_strTitleText;
+                    strYAxes[p] = m_Chart.m_viewXY.YAxes[p].m_title.m_strTitleText + " " + m_Chart.m_viewXY.YAxes[p].m_units.m_strTitleText;
 				}
 
 				return strYAxes;
@@ -230,17 +230,17 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		{
 			get
 			{
-				if ( m_ownerView == null )
+				if ( m_Parent == null )
 				{
 					return null;
 				}
 
-                int iXAxisCount = owner.m_viewXY.XAxes.Count;
+                int iXAxisCount = m_Chart.m_viewXY.XAxes.Count;
                 String[] strXAxes = new String[iXAxisCount];
 
 				for ( int p = 0; p < iXAxisCount; p++ )
 				{
-                    strXAxes[p] = owner.m_viewXY.XAxes[p].m_title.m_strTitleText + " " + owner.m_viewXY.XAxes[p].m_units.m_strTitleText;
+                    strXAxes[p] = m_Chart.m_viewXY.XAxes[p].m_title.m_strTitleText + " " + m_Chart.m_viewXY.XAxes[p].m_units.m_strTitleText;
 				}
 
 				return strXAxes;
@@ -511,7 +511,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 
 		private bool AssignHighlightingToProperYAxis( int index )
 		{
-			if ( ObjectValidator.IsValid( owner, false ) )
+			if ( ObjectValidator.IsValid( m_Chart, false ) )
 			{
 				AxisY	oldAxis = m_axisY;
 
@@ -521,9 +521,9 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 				{
 					m_axisY = null;
 				}
-				else if ( owner.m_viewXY != null && owner.m_viewXY.m_listYAxes != null && index >= 0 && index < owner.m_viewXY.m_listYAxes.Count )
+				else if ( m_Chart.m_viewXY != null && m_Chart.m_viewXY.m_listYAxes != null && index >= 0 && index < m_Chart.m_viewXY.m_listYAxes.Count )
 				{
-					m_axisY = owner.m_viewXY.m_listYAxes[index];
+					m_axisY = m_Chart.m_viewXY.m_listYAxes[index];
 				}
 
 				m_iAssignYAxisIndex = index;
@@ -540,7 +540,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 
 		private bool AssignHighlightingToProperXAxis( int index )
 		{
-			if ( ObjectValidator.IsValid( owner, false ) )
+			if ( ObjectValidator.IsValid( m_Chart, false ) )
 			{
 				AxisX	oldAxis = m_axisX;
 
@@ -550,11 +550,11 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 				}
 				else if ( index >= 0 )
 				{
-					int	axisCount = ( owner.m_viewXY != null && owner.m_viewXY.m_listXAxes != null ) ? owner.m_viewXY.m_listXAxes.Count : 0;
+					int	axisCount = ( m_Chart.m_viewXY != null && m_Chart.m_viewXY.m_listXAxes != null ) ? m_Chart.m_viewXY.m_listXAxes.Count : 0;
 
 					if ( index < axisCount )
 					{
-						m_axisX = owner.m_viewXY.m_listXAxes[index];
+						m_axisX = m_Chart.m_viewXY.m_listXAxes[index];
 					}
 				}
 
@@ -761,8 +761,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		internal void CalcX1X2Y1Y2( PointDouble2D pnt1, PointDouble2D pnt2, bool continuousOverScaleBreak, out float dX, out float dY, 
 			out float x1, out float x2, out float y1, out float y2, References.XAxisReference coord = null )
 		{
-			x1 = m_axisX.GetPixelFromValue( pnt1.X, continuousOverScaleBreak, coord );
-			x2 = m_axisX.GetPixelFromValue( pnt2.X, continuousOverScaleBreak, coord );
+			x1 = m_axisX.ValueToCoordPx( pnt1.X, continuousOverScaleBreak, coord );
+			x2 = m_axisX.ValueToCoordPx( pnt2.X, continuousOverScaleBreak, coord );
 			y1 = m_axisY.GetPixelFromValue( pnt1.Y );
 			y2 = m_axisY.GetPixelFromValue( pnt2.Y );
 
@@ -1015,7 +1015,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		/// </summary>
 		public override bool IsPositionOver( int	x, int	y, bool useDIP = false )
 		{
-			if ( this.m_axisX == null || this.m_axisY == null || owner == null || owner.m_rd == null )
+			if ( this.m_axisX == null || this.m_axisY == null || m_Chart == null || m_Chart.m_rd == null )
 				return false;
 
 			if ( useDIP )
@@ -1031,14 +1031,14 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 					return	false;
 			}
 
-			ViewXY	view = m_ownerView as ViewXY;
+			ViewXY	view = m_Parent as ViewXY;
 
-			if ( view != null && ObjectValidator.IsValid( owner, false ) )
+			if ( view != null && ObjectValidator.IsValid( m_Chart, false ) )
 			{
 				if ( y < view.m_iMarginTop || 
-					owner.ClientHeight - view.m_iMarginBottom < y ||
+					m_Chart.ClientHeight - view.m_iMarginBottom < y ||
 					x < view.m_iMarginLeft || 
-					owner.ClientWidth - view.m_iMarginRight < x )
+					m_Chart.ClientWidth - view.m_iMarginRight < x )
 					return	false;
 			}
 
@@ -1151,7 +1151,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		private bool UpdateAssignedXAxisIndex( AxisX axis, ref int index )
 		{
 			int		oldIndex = index;
-			ViewXY	view = m_ownerView as ViewXY;
+			ViewXY	view = m_Parent as ViewXY;
 
 			if ( view != null )
 			{
@@ -1165,7 +1165,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		private bool UpdateAssignedYAxisIndex( AxisY axis, ref int index )
 		{
 			int		oldIndex = index;
-			ViewXY	view = m_ownerView as ViewXY;
+			ViewXY	view = m_Parent as ViewXY;
 
 			if ( view != null )
 			{
@@ -1182,7 +1182,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		/// </summary>
 		internal override void OnPropertyChanged( object sender, object changedObject, uint flags, string propertyName )
 		{
-			if ( m_ownerView != null )
+			if ( m_Parent != null )
 			{
 				if ( changedObject is PointShapeStyle && sender is PointShapeStyle )
 				{
@@ -2147,12 +2147,12 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		/// </summary>
 		internal bool	CanHighlight( ViewBase view )
 		{
-			if ( m_ownerView != null && view != null && m_ownerView != view )
+			if ( m_Parent != null && view != null && m_Parent != view )
 			{
 				throw new ChartException( this, MessageType.InvalidOwnerViewForItem, "The series assigned to another view.", true );
 			}
 
-			return	m_ownerView != null && m_ownerView == view && ObjectValidator.IsValid( owner, false ) && m_axisX != null && m_axisY != null;
+			return	m_Parent != null && m_Parent == view && ObjectValidator.IsValid( m_Chart, false ) && m_axisX != null && m_axisY != null;
 		}
 
 		/// <summary>
@@ -2209,24 +2209,24 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		/// </summary>
 		internal bool	CoordOfPointIsInRange( float mouseX, int pointCount, DataBreakingOptions databreak, bool repeatPointCount = false )
 		{
-			if ( owner == null )
+			if ( m_Chart == null )
 				return	false;
 
 			if ( !repeatPointCount && ChartTools.IsNaN( mouseX ) )
 			{
-				owner.DispatchError( MessageSeverity.Warning, MessageType.RequirementsNotMet, this, "The points must not include NaN.", "", false, null );
+				m_Chart.DispatchError( MessageSeverity.Warning, MessageType.RequirementsNotMet, this, "The points must not include NaN.", "", false, null );
 				return	false;
 			}
 
 			if ( m_axisX == null || m_axisY == null )
 			{
-				owner.DispatchError( MessageSeverity.Warning, MessageType.NullReference, this, "The data does not add because the X axis or Y axis is not valid.", "", false, null );
+				m_Chart.DispatchError( MessageSeverity.Warning, MessageType.NullReference, this, "The data does not add because the X axis or Y axis is not valid.", "", false, null );
 				return	false;
 			}
 
 			if ( pointCount < 1 )
 			{
-				owner.DispatchError( MessageSeverity.Information, MessageType.RequirementsNotMet, this, "The point count of the data should be upper than 0.", "", false, null );
+				m_Chart.DispatchError( MessageSeverity.Information, MessageType.RequirementsNotMet, this, "The point count of the data should be upper than 0.", "", false, null );
 				return	false;
 			}
 

@@ -64,7 +64,7 @@ namespace ElvaRo.WPF.Charting.Titles
 
 			// This is the same shadow colour derivation as the X title: black with alpha 200,
 			// passed through amvqe with 90.
-			ChartTools.amypp(ref m_shadow.m_colorUI, tasnc.amwjl(amvlw.amvqe(RenderingDefinitions.ColorRD.FromArgb(200, 0, 0, 0), 90)), ref m_shadow.amvlw);
+			ChartTools.amypp(ref m_shadow.m_colorUI, tasnc.amwjl(m_color.amvqe(RenderingDefinitions.ColorRD.FromArgb(200, 0, 0, 0), 90)), ref m_shadow.m_color);
 			m_shadow.m_style = TextShadowStyle.DropShadow;
 			m_shadow.m_offset.m_iX = 1;
 			m_shadow.m_offset.m_iY = 1;

@@ -46,7 +46,7 @@ namespace ElvaRo.WPF.Charting.Titles
 		private void InitializeDefaults()
 		{
 			// amypq fills amvlw and m_colorUI; the colour property below is pushed from amvlw.
-			ChartTools.amypq(ref amvlw, ColorRD.White, ref m_colorUI);
+			ChartTools.amypq(ref m_color, ColorRD.White, ref m_colorUI);
 
 			// The default angle is 90, the same as the Y-axis title.
 			m_dAngle = 90;
@@ -55,7 +55,7 @@ namespace ElvaRo.WPF.Charting.Titles
 			// is null.
 			CreateOffset();
 
-			base.SetCurrentValue(TitleBase.ColorProperty, tasnc.amwjl(amvlw));
+			base.SetCurrentValue(TitleBase.ColorProperty, tasnc.amwjl(m_color));
 			base.SetCurrentValue(AngleProperty, m_dAngle);
 		}
 

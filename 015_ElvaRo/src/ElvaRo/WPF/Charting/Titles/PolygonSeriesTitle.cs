@@ -124,7 +124,7 @@ namespace ElvaRo.WPF.Charting.Titles
         [System.Runtime.Serialization.OnDeserialized]
         protected void OnDeserialized(StreamingContext context)
         {
-            amvlw = tasnc.amwga(m_colorUI);
+            m_color = tasnc.amwga(m_colorUI);
             amuxw = tasnc.amwjm(m_fontRef);
         }
         #endregion --- [Serialization] ---
@@ -138,7 +138,7 @@ namespace ElvaRo.WPF.Charting.Titles
             m_bVisible = false;
             m_strTitleText = tastd.anfys(57239);
             m_dAngle = 0;
-            ChartTools.amypq(ref amvlw, ColorRD.Red, ref m_colorUI);
+            ChartTools.amypq(ref m_color, ColorRD.Red, ref m_colorUI);
             CreateOfList();
 
             // Set DP values after the base has been created
@@ -190,7 +190,7 @@ namespace ElvaRo.WPF.Charting.Titles
             base.CreateShadow();
             // The shadow color is black at alpha 200 out of 255, about 78 percent opaque. The
             // offset is set to 1 on both X and Y.
-            ChartTools.amypq(ref m_shadow.amvlw, ColorRD.FromArgb(200, ColorRD.Black), ref m_shadow.m_colorUI);
+            ChartTools.amypq(ref m_shadow.m_color, ColorRD.FromArgb(200, ColorRD.Black), ref m_shadow.m_colorUI);
             m_shadow.m_style = TextShadowStyle.DropShadow;
             m_shadow.m_offset.m_iX = 1;
             m_shadow.m_offset.m_iY = 1;
@@ -334,14 +334,14 @@ namespace ElvaRo.WPF.Charting.Titles
 
                 // The centre is computed in float and truncated toward zero. For example, X 10 and
                 // Width 31 give 10 + 15.5 = 25.5, which is stored as 25.
-                amzbv = (int)(anbzg.X + anbzg.Width / 2f);
-                amzbw = (int)(anbzg.Y + anbzg.Height / 2f);
+                amzbv = (int)(m_rectDraw.X + m_rectDraw.Width / 2f);
+                amzbw = (int)(m_rectDraw.Y + m_rectDraw.Height / 2f);
                 amzbx = amzbv;
                 amzby = amzbw;
 
                 // Recomputes the same centre with the same truncation, so the drag position and
                 // amzbv/amzbw agree.
-                SetItemDragPosition((int)(anbzg.X + anbzg.Width / 2f), (int)(anbzg.Y + anbzg.Height / 2f), false);
+                SetItemDragPosition((int)(m_rectDraw.X + m_rectDraw.Width / 2f), (int)(m_rectDraw.Y + m_rectDraw.Height / 2f), false);
             }
             else
             {

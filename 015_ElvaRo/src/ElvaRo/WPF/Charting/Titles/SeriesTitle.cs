@@ -62,7 +62,7 @@ namespace ElvaRo.WPF.Charting.Titles
         {
             // amvlw is rebuilt from the deserialized m_colorUI, matching how both are set together
             // in InitializeMembers.
-            amvlw = m_colorUI.amwga();
+            m_color = m_colorUI.amwga();
         }
         private void InitializeMembers()
         {
@@ -71,7 +71,7 @@ namespace ElvaRo.WPF.Charting.Titles
             m_strTitleText = "New Title";
             m_dAngle = 0;
             // amvlw and m_colorUI are both set here by reference from the same red color.
-            ChartTools.amypq(ref amvlw, ColorRD.Red, ref m_colorUI);
+            ChartTools.amypq(ref m_color, ColorRD.Red, ref m_colorUI);
             m_enumHorizAlign = AlignmentHorizontal.Left;
             m_enumVertAlign = AlignmentVertical.Center;
             CreateOffset();
@@ -81,7 +81,7 @@ namespace ElvaRo.WPF.Charting.Titles
             SetCurrentValue(VisibleProperty, m_bVisible);
             SetCurrentValue(TextProperty, m_strTitleText);
             SetCurrentValue(AngleProperty, m_dAngle);
-            SetCurrentValue(ColorProperty, amvlw.amwjl());
+            SetCurrentValue(ColorProperty, m_color.amwjl());
             SetCurrentValue(HorizontalAlignProperty, m_enumHorizAlign);
             SetCurrentValue(VerticalAlignProperty, m_enumVertAlign);
         }
@@ -117,7 +117,7 @@ namespace ElvaRo.WPF.Charting.Titles
             base.CreateShadow();
             // The shadow is semi-transparent black, with alpha 200 out of 255.
             ChartTools.amypq(
-                ref m_shadow.amvlw,
+                ref m_shadow.m_color,
                 ColorRD.FromArgb(200, ColorRD.Black),
                 ref m_shadow.m_colorUI);
             m_shadow.m_style = TextShadowStyle.DropShadow;
@@ -126,7 +126,7 @@ namespace ElvaRo.WPF.Charting.Titles
             m_shadow.m_offset.m_iY = 1;
             // Each field set above is mirrored into its dependency property so that the property
             // getters report the same values.
-            m_shadow.SetCurrentValue(TextShadow.DropColorProperty, m_shadow.amvlw.amwjl());
+            m_shadow.SetCurrentValue(TextShadow.DropColorProperty, m_shadow.m_color.amwjl());
             m_shadow.SetCurrentValue(TextShadow.StyleProperty, m_shadow.m_style);
             m_shadow.m_offset.SetCurrentValue(PointIntXY.XProperty, m_shadow.m_offset.m_iX);
             m_shadow.m_offset.SetCurrentValue(PointIntXY.YProperty, m_shadow.m_offset.m_iY);
@@ -190,9 +190,9 @@ namespace ElvaRo.WPF.Charting.Titles
                         {
                             series.amzcp.CoordToValue(amzbv, out x2, false, false);
                         }
-                        else if (amtbt.amwhn(false) && amtbt.m_viewXY != null && amtbt.m_viewXY.m_listXAxes != null && amtbt.m_viewXY.m_listXAxes.Count > 0)
+                        else if (m_Chart.amwhn(false) && m_Chart.m_viewXY != null && m_Chart.m_viewXY.m_listXAxes != null && m_Chart.m_viewXY.m_listXAxes.Count > 0)
                         {
-                            amtbt.m_viewXY.m_listXAxes[0].CoordToValue(amzbv, out x2, false, false);
+                            m_Chart.m_viewXY.m_listXAxes[0].CoordToValue(amzbv, out x2, false, false);
                         }
                         // The same fallback applies to Y: the series axis first, then the view's
                         // first Y axis, otherwise 0.
@@ -200,9 +200,9 @@ namespace ElvaRo.WPF.Charting.Titles
                         {
                             series.amzcq.CoordToValue(amzbw, out y2, false);
                         }
-                        else if (amtbt.amwhn(false) && amtbt.m_viewXY != null && amtbt.m_viewXY.m_listYAxes != null && amtbt.m_viewXY.m_listYAxes.Count > 0)
+                        else if (m_Chart.amwhn(false) && m_Chart.m_viewXY != null && m_Chart.m_viewXY.m_listYAxes != null && m_Chart.m_viewXY.m_listYAxes.Count > 0)
                         {
-                            amtbt.m_viewXY.m_listYAxes[0].CoordToValue(amzbw, out y2, false);
+                            m_Chart.m_viewXY.m_listYAxes[0].CoordToValue(amzbw, out y2, false);
                         }
                         anbyp = new PointDouble(x2, y2);
                     }
@@ -236,17 +236,17 @@ namespace ElvaRo.WPF.Charting.Titles
                     // cannot be found leaves its value at 0.
                     series.amzcp.CoordToValue(x, out x2, false, false);
                 }
-                else if (amtbt.amwhn(false) && amtbt.m_viewXY != null && amtbt.m_viewXY.m_listXAxes != null && amtbt.m_viewXY.m_listXAxes.Count > 0)
+                else if (m_Chart.amwhn(false) && m_Chart.m_viewXY != null && m_Chart.m_viewXY.m_listXAxes != null && m_Chart.m_viewXY.m_listXAxes.Count > 0)
                 {
-                    amtbt.m_viewXY.m_listXAxes[0].CoordToValue(x, out x2, false, false);
+                    m_Chart.m_viewXY.m_listXAxes[0].CoordToValue(x, out x2, false, false);
                 }
                 if (series.amzcq != null)
                 {
                     series.amzcq.CoordToValue(y, out y2, false);
                 }
-                else if (amtbt.amwhn(false) && amtbt.m_viewXY != null && amtbt.m_viewXY.m_listYAxes != null && amtbt.m_viewXY.m_listYAxes.Count > 0)
+                else if (m_Chart.amwhn(false) && m_Chart.m_viewXY != null && m_Chart.m_viewXY.m_listYAxes != null && m_Chart.m_viewXY.m_listYAxes.Count > 0)
                 {
-                    amtbt.m_viewXY.m_listYAxes[0].CoordToValue(y, out y2, false);
+                    m_Chart.m_viewXY.m_listYAxes[0].CoordToValue(y, out y2, false);
                 }
                 amzcn = new PointDouble2D(x2, y2);
             }

@@ -1,3 +1,4 @@
+using ElvaRo.Common.InternalExtensions;
 using System;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.RenderingEngine;
@@ -495,7 +496,7 @@ public class LegendBoxBase : DraggableObject
   void CreateSeriesTitleFont()
     {
       m_fontSeriesTitle = global::tawcn.rbibu(global::tawcm.rbitq);
-    m_fontSeriesTitleRef = global::tawak.rbfbc(m_fontSeriesTitle, this);
+    m_fontSeriesTitleRef = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatFont(m_fontSeriesTitle, this);
     }
   #endregion
 
@@ -538,7 +539,7 @@ public class LegendBoxBase : DraggableObject
   void CreateValueLabelFont()
   {
     m_fontValueText = global::tawcn.rbibu(global::tawcm.rbits);
-    m_fontValueTextRef = global::tawak.rbfbc(m_fontValueText, this);
+    m_fontValueTextRef = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatFont(m_fontValueText, this);
   }
   #endregion
 
@@ -581,7 +582,7 @@ public class LegendBoxBase : DraggableObject
   void CreateUnitsFont()
     {
       m_fontUnitsText = global::tawcn.rbibu(global::tawcm.rbitr);
-      m_fontUnitsTextRef = global::tawak.rbfbc(m_fontUnitsText, this);
+      m_fontUnitsTextRef = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatFont(m_fontUnitsText, this);
     }
   #endregion
 
@@ -721,9 +722,9 @@ public class LegendBoxBase : DraggableObject
     byte r= color.R, g= color.G, b= color.B;
 
     if (r != 255 && g != 255 && b != 255)
-      return color.rbhbi(ColorRD.White, 50);
+      return color.CalculateGradient(ColorRD.White, 50);
     else
-      return color.rbhbi(ColorRD.Black, 50);
+      return color.CalculateGradient(ColorRD.Black, 50);
     }
   #endregion
 
@@ -1077,13 +1078,13 @@ public class LegendBoxBase : DraggableObject
 
     // The UI colors are derived from the render colors once all defaults are set, so both forms
     // start equal.
-    m_colorHighlightSeriesTitleUI= global::tawak.rbhuy(m_colorHighlightSeriesTitle);
-    m_colorBorderUI= global::tawak.rbhuy(m_colorBorder);
-    m_colorCheckBoxUI= global::tawak.rbhuy(m_colorCheckBox);
-    m_colorCheckMarkUI= global::tawak.rbhuy(m_colorCheckMark);
-    m_colorSeriesTitleUI= global::tawak.rbhuy(m_colorSeriesTitle);
-    m_colorSeriesValueUI= global::tawak.rbhuy(m_colorSeriesValue);
-    m_colorUnitsUI= global::tawak.rbhuy(m_colorUnits);
+    m_colorHighlightSeriesTitleUI= global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_colorHighlightSeriesTitle);
+    m_colorBorderUI= global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_colorBorder);
+    m_colorCheckBoxUI= global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_colorCheckBox);
+    m_colorCheckMarkUI= global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_colorCheckMark);
+    m_colorSeriesTitleUI= global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_colorSeriesTitle);
+    m_colorSeriesValueUI= global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_colorSeriesValue);
+    m_colorUnitsUI= global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_colorUnits);
     }
 
   #endregion
@@ -1103,7 +1104,7 @@ public class LegendBoxBase : DraggableObject
       fontRef.SetNewParent(this);
 
     // The render font data is rebuilt from the new font each time, including when it is null.
-    fontData = global::tawak.rbhuz(fontRef);
+    fontData = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(fontRef);
     }
   #endregion
 
@@ -1260,9 +1261,9 @@ void SetShadow(Shadow shadow) {
       {
       // Sizing cursors are shown only in states where a resize is possible or in progress;
       // otherwise the default cursor is set.
-      if (rbkpi == InteractionState.IdleOver || rbkpi == InteractionState.Resize
-        || rbkpi == InteractionState.Selecting || rbkpi == InteractionState.Release
-        || rbkpi == InteractionState.Selected)
+      if (m_interactionState == InteractionState.IdleOver || m_interactionState == InteractionState.Resize
+        || m_interactionState == InteractionState.Selecting || m_interactionState == InteractionState.Release
+        || m_interactionState == InteractionState.Selected)
         {
         switch (m_resizeBorder)
           {
@@ -1510,9 +1511,9 @@ internal void SetRenderedRect(int x, int y, int width, int height) {
   [System.Runtime.Serialization.OnDeserialized]
 private void OnLegendBoxDeserialized(System.Runtime.Serialization.StreamingContext context) {
 
-	m_fontSeriesTitle  = global::tawak.rbhuz(m_fontSeriesTitleRef);
-	m_fontValueText    = global::tawak.rbhuz(m_fontValueTextRef);
-	m_fontUnitsText  = global::tawak.rbhuz(m_fontUnitsTextRef);
+	m_fontSeriesTitle  = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(m_fontSeriesTitleRef);
+	m_fontValueText    = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(m_fontValueTextRef);
+	m_fontUnitsText  = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(m_fontUnitsTextRef);
 
   m_resizeBorder= LegendBoxBase.ResizeBorder.None;
 	m_iIconWidth= 20;
@@ -1614,8 +1615,8 @@ internal bool IsOverHorizontalScrollBar(int x, int y) {
     bool	changed	= false;
     // Border hit-testing runs only while the pointer is idle over the box or a selection is in
     // progress; Resize is handled separately below.
-    if (rbkpi == InteractionState.IdleOver || rbkpi == InteractionState.Selecting
-      || rbkpi == InteractionState.Release || rbkpi == InteractionState.Selected)
+    if (m_interactionState == InteractionState.IdleOver || m_interactionState == InteractionState.Selecting
+      || m_interactionState == InteractionState.Release || m_interactionState == InteractionState.Selected)
     {
     	ResizeBorder	border = ResizeBorder.None;
 
@@ -1695,7 +1696,7 @@ internal bool IsOverHorizontalScrollBar(int x, int y) {
     	// cursor once the pointer leaves the border band.
     	m_resizeBorder = border;
     }
-    else if (rbkpi == InteractionState.Resize)
+    else if (m_interactionState == InteractionState.Resize)
     {
     	int	mouseX;
     	int	mouseY;
@@ -1763,7 +1764,7 @@ internal bool IsOverHorizontalScrollBar(int x, int y) {
     {
       // Dragging moves the box, so scroll bar geometry must be rebuilt as well; any other state
       // clears the resize border.
-      if (rbkpi== InteractionState.Drag) changed = true;
+      if (m_interactionState== InteractionState.Drag) changed = true;
    	  m_resizeBorder = ResizeBorder.None;
     }
 
@@ -1793,7 +1794,7 @@ internal bool IsOverHorizontalScrollBar(int x, int y) {
     {
     // Title highlighting updates only when enabled and the pointer is idle over the box or it is
     // selected, so it stays off during drag and resize.
-    return m_bHighlightSeriesWhenMouseOverTitle && (rbkpi== InteractionState.IdleOver || rbkpi== InteractionState.Selected);
+    return m_bHighlightSeriesWhenMouseOverTitle && (m_interactionState== InteractionState.IdleOver || m_interactionState== InteractionState.Selected);
     }
   #endregion
 
@@ -1929,9 +1930,9 @@ internal bool IsOverHorizontalScrollBar(int x, int y) {
         hsb.m_buttonOptions.m_buttonShape.m_color2 = color1;
       }
 
-      renderEngine.rbhmy(ref hsb.rbksd, 
+      renderEngine.MakeShapeListDrawData(ref hsb.rbksd, 
         new PointFloat[] { new PointFloat(x + iButtonW / 2.0f, yButton + iButtonH / 2.0f) }, 
-        hsb.m_buttonOptions.m_buttonShape.rbhub(), 
+        hsb.m_buttonOptions.m_buttonShape.ToPointShapeData(), 
         false, 
         false, 
         null,
@@ -1946,9 +1947,9 @@ internal bool IsOverHorizontalScrollBar(int x, int y) {
         hsb.m_buttonOptions.m_buttonShape.m_color2 = color1;
       }
 
-      renderEngine.rbhmy(ref hsb.rbkse,
+      renderEngine.MakeShapeListDrawData(ref hsb.rbkse,
         new PointFloat[] { new PointFloat(x + width - iButtonW / 2.0f, yButton + iButtonH / 2.0f) },
-        hsb.m_buttonOptions.m_buttonShape.rbhub(),
+        hsb.m_buttonOptions.m_buttonShape.ToPointShapeData(),
         false, 
         false, 
         null,
@@ -1976,13 +1977,13 @@ internal bool IsOverHorizontalScrollBar(int x, int y) {
 
       if (hsb.m_buttonOptions.m_symbol.m_enumShape == Shape.Bitmap)
         {
-        if (hsb.m_buttonOptions.m_symbol.rbfbk < 0 || renderEngine.rbfzx(hsb.m_buttonOptions.m_symbol.rbfbk))
+        if (hsb.m_buttonOptions.m_symbol.rbfbk < 0 || renderEngine.IsTextureDisposed(hsb.m_buttonOptions.m_symbol.rbfbk))
             hsb.m_buttonOptions.m_symbol.rbfbk = renderEngine.CreateTexture(hsb.m_buttonOptions.m_symbol.rbikd, hsb.m_buttonOptions.m_symbol.m_iBitmapAlphaLevel);
         }
 
-      renderEngine.rbhmy(ref hsb.rbksf,
+      renderEngine.MakeShapeListDrawData(ref hsb.rbksf,
         new PointFloat[] { new PointFloat(x + iButtonW / 2.0f + o, yButton + iButtonH / 2.0f + q) }, 
-        hsb.m_buttonOptions.m_symbol.rbhub(), 
+        hsb.m_buttonOptions.m_symbol.ToPointShapeData(), 
         false, 
         false,
         null,
@@ -1998,9 +1999,9 @@ internal bool IsOverHorizontalScrollBar(int x, int y) {
         q= 1;
         }
 
-      renderEngine.rbhmy(ref hsb.rbksg,
+      renderEngine.MakeShapeListDrawData(ref hsb.rbksg,
         new PointFloat[] { new PointFloat(x + width - iButtonW / 2.0f + o, yButton + iButtonH / 2.0f + q) }, 
-        hsb.m_buttonOptions.m_symbol.rbhub(), 
+        hsb.m_buttonOptions.m_symbol.ToPointShapeData(), 
         false, 
         false, 
         null,
@@ -2012,7 +2013,7 @@ internal bool IsOverHorizontalScrollBar(int x, int y) {
     {
       ColorRD color1= hsb.m_scrollThumbOptions.m_buttonShape.m_color1;
       ColorRD color2= hsb.m_scrollThumbOptions.m_buttonShape.m_color2;
-      bool h= hsb.rbksc == ScrollBarBase.uarmg.rbktu || (hsb.rbkpi == InteractionState.Selecting && hsb.rbksb == ScrollBarBase.uarmf.rbktq);
+      bool h= hsb.rbksc == ScrollBarBase.uarmg.rbktu || (hsb.m_interactionState == InteractionState.Selecting && hsb.rbksb == ScrollBarBase.uarmf.rbktq);
 
       if (h)
         {
@@ -2020,9 +2021,9 @@ internal bool IsOverHorizontalScrollBar(int x, int y) {
         hsb.m_scrollThumbOptions.m_buttonShape.m_color2= color1;
         }
 
-      renderEngine.rbhmy(ref hsb.rbksh, 
+      renderEngine.MakeShapeListDrawData(ref hsb.rbksh, 
         new PointFloat[] { new PointFloat(offsetX + length / 2, offsetY + bY1 / 2) }, 
-        hsb.m_scrollThumbOptions.m_buttonShape.rbhub(),
+        hsb.m_scrollThumbOptions.m_buttonShape.ToPointShapeData(),
         false, 
         false, 
         null,
@@ -2052,12 +2053,12 @@ internal bool IsOverHorizontalScrollBar(int x, int y) {
     // disable marker sorting
     if (ovalButtons)
       renderEngine.EnableAntiAlias(true);
-    renderEngine.rbhme(hsb.rbksd);
-    renderEngine.rbhme(hsb.rbkse);
+    renderEngine.DrawWithDrawData(hsb.rbksd);
+    renderEngine.DrawWithDrawData(hsb.rbkse);
     if (!ovalButtons)
       renderEngine.EnableAntiAlias(true);
-    renderEngine.rbhme(hsb.rbksf);
-    renderEngine.rbhme(hsb.rbksg);
+    renderEngine.DrawWithDrawData(hsb.rbksf);
+    renderEngine.DrawWithDrawData(hsb.rbksg);
     renderEngine.EnableAntiAlias(false);
 
     if (drawThumb)
@@ -2067,7 +2068,7 @@ internal bool IsOverHorizontalScrollBar(int x, int y) {
         renderEngine.EnableAntiAlias(true);
         }
 
-      renderEngine.rbhme(hsb.rbksh);
+      renderEngine.DrawWithDrawData(hsb.rbksh);
 
       if (hsb.m_scrollThumbOptions.m_style == ScrollButtonStyle.Oval)
         {
@@ -2181,16 +2182,16 @@ internal bool IsOverHorizontalScrollBar(int x, int y) {
           borderOffset  = (float)m_verticalScrollBar.m_border.m_dWidth;
       }
 
-      global::ElvaRo.RenderingEngine.DrawData.rbgkz(m_verticalScrollBar.rbksi);
+      global::ElvaRo.RenderingEngine.DrawData.Dispose(m_verticalScrollBar.rbksi);
 
       m_verticalScrollBar.rbksi = renderEngine.rbrid(
         new RectangleRD(x - outerOffset, y - outerOffset, (float)(width + 2 * borderOffset + m_verticalScrollBar.m_lineStyle.m_dWidth), (float)(height + 2 * borderOffset + m_verticalScrollBar.m_lineStyle.m_dWidth)),
         true,
         (float)m_verticalScrollBar.m_lineStyle.m_dWidth,
-        global::tawak.rbhvb(m_verticalScrollBar.m_lineStyle.m_enumPattern),
+        global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(m_verticalScrollBar.m_lineStyle.m_enumPattern),
         m_verticalScrollBar.m_lineStyle.m_iPatternScale,
-        (global::tavwa)m_verticalScrollBar.m_lineStyle.m_enumAntiAliasing,
-        m_verticalScrollBar.m_lineStyle.m_color.rbhbh(),
+        (global::ElvaRo.RenderingDefinitions.LineAntialias)m_verticalScrollBar.m_lineStyle.m_enumAntiAliasing,
+        m_verticalScrollBar.m_lineStyle.m_color.ToArgb(),
         m_verticalScrollBar.m_lineStyle.rbkpg);
       }
 
@@ -2207,9 +2208,9 @@ internal bool IsOverHorizontalScrollBar(int x, int y) {
         m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_color2 = color1;
       }
 
-      renderEngine.rbhmy(ref m_verticalScrollBar.rbksd, 
+      renderEngine.MakeShapeListDrawData(ref m_verticalScrollBar.rbksd, 
         new PointFloat[] { new PointFloat( x + width / 2.0f, y + iButtonH / 2.0f) }, 
-        m_verticalScrollBar.m_buttonOptions.m_buttonShape.rbhub(),
+        m_verticalScrollBar.m_buttonOptions.m_buttonShape.ToPointShapeData(),
         false, 
         false, 
         null,
@@ -2224,9 +2225,9 @@ internal bool IsOverHorizontalScrollBar(int x, int y) {
         m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_color2 = color1;
       }
 
-      renderEngine.rbhmy(ref m_verticalScrollBar.rbkse, 
+      renderEngine.MakeShapeListDrawData(ref m_verticalScrollBar.rbkse, 
         new PointFloat[] { new PointFloat(x + width / 2.0f, offsetY + iButtonH / 2.0f) }, 
-        m_verticalScrollBar.m_buttonOptions.m_buttonShape.rbhub(),
+        m_verticalScrollBar.m_buttonOptions.m_buttonShape.ToPointShapeData(),
         false, 
         false, 
         null,
@@ -2251,13 +2252,13 @@ internal bool IsOverHorizontalScrollBar(int x, int y) {
 
       if (m_verticalScrollBar.m_buttonOptions.m_symbol.m_enumShape == Shape.Bitmap)
         {
-        if (m_verticalScrollBar.m_buttonOptions.m_symbol.rbfbk < 0 || renderEngine.rbfzx(m_verticalScrollBar.m_buttonOptions.m_symbol.rbfbk))
+        if (m_verticalScrollBar.m_buttonOptions.m_symbol.rbfbk < 0 || renderEngine.IsTextureDisposed(m_verticalScrollBar.m_buttonOptions.m_symbol.rbfbk))
             m_verticalScrollBar.m_buttonOptions.m_symbol.rbfbk = renderEngine.CreateTexture(m_verticalScrollBar.m_buttonOptions.m_symbol.rbikd, m_verticalScrollBar.m_buttonOptions.m_symbol.m_iBitmapAlphaLevel);
         }
 
-      renderEngine.rbhmy(ref m_verticalScrollBar.rbksf, 
+      renderEngine.MakeShapeListDrawData(ref m_verticalScrollBar.rbksf, 
         new PointFloat[1] { new PointFloat(x + width / 2.0f + dx, y + iButtonH / 2.0f + dy) }, 
-        m_verticalScrollBar.m_buttonOptions.m_symbol.rbhub(), 
+        m_verticalScrollBar.m_buttonOptions.m_symbol.ToPointShapeData(), 
         false, 
         false, 
         null,
@@ -2273,9 +2274,9 @@ internal bool IsOverHorizontalScrollBar(int x, int y) {
         dy= 1;
         }
 
-      renderEngine.rbhmy(ref m_verticalScrollBar.rbksg, 
+      renderEngine.MakeShapeListDrawData(ref m_verticalScrollBar.rbksg, 
         new PointFloat[] { new PointFloat(x + width / 2.0f + dx, offsetY + iButtonH / 2.0f + dy) }, 
-        m_verticalScrollBar.m_buttonOptions.m_symbol.rbhub(), 
+        m_verticalScrollBar.m_buttonOptions.m_symbol.ToPointShapeData(), 
         false, 
         false, 
         null,
@@ -2287,7 +2288,7 @@ internal bool IsOverHorizontalScrollBar(int x, int y) {
     {
       ColorRD color1= m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color1;
       ColorRD color2= m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color2;
-      bool h= m_verticalScrollBar.rbksc == ScrollBarBase.uarmg.rbktu || (m_verticalScrollBar.rbkpi == InteractionState.Selecting && m_verticalScrollBar.rbksb == ScrollBarBase.uarmf.rbktq);
+      bool h= m_verticalScrollBar.rbksc == ScrollBarBase.uarmg.rbktu || (m_verticalScrollBar.m_interactionState == InteractionState.Selecting && m_verticalScrollBar.rbksb == ScrollBarBase.uarmf.rbktq);
 
       if (h)
         {
@@ -2295,9 +2296,9 @@ internal bool IsOverHorizontalScrollBar(int x, int y) {
         m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color2= color1;
         }
 
-      renderEngine.rbhmy(ref m_verticalScrollBar.rbksh, 
+      renderEngine.MakeShapeListDrawData(ref m_verticalScrollBar.rbksh, 
         new PointFloat[] { new PointFloat(offsetX + width / 2.0f, yThumb + thumbLength / 2) }, 
-        m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.rbhub(), 
+        m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.ToPointShapeData(), 
         false, 
         false, 
         null,
@@ -2311,7 +2312,7 @@ internal bool IsOverHorizontalScrollBar(int x, int y) {
       }
 
     if (m_verticalScrollBar.rbksa)
-      renderEngine.rbhme(m_verticalScrollBar.rbksi);
+      renderEngine.DrawWithDrawData(m_verticalScrollBar.rbksi);
 
     // background
     var rotationOrigin= new PointFloat(.5f, .5f);
@@ -2332,12 +2333,12 @@ internal bool IsOverHorizontalScrollBar(int x, int y) {
     // disable marker sorting
     if (ovalButtons)
       renderEngine.EnableAntiAlias(true);
-    renderEngine.rbhme(m_verticalScrollBar.rbksd);
-    renderEngine.rbhme(m_verticalScrollBar.rbkse);
+    renderEngine.DrawWithDrawData(m_verticalScrollBar.rbksd);
+    renderEngine.DrawWithDrawData(m_verticalScrollBar.rbkse);
     if (!ovalButtons)
       renderEngine.EnableAntiAlias(true);
-    renderEngine.rbhme(m_verticalScrollBar.rbksf);
-    renderEngine.rbhme(m_verticalScrollBar.rbksg);
+    renderEngine.DrawWithDrawData(m_verticalScrollBar.rbksf);
+    renderEngine.DrawWithDrawData(m_verticalScrollBar.rbksg);
     renderEngine.EnableAntiAlias(false);
 
     if (drawThumb)
@@ -2347,7 +2348,7 @@ internal bool IsOverHorizontalScrollBar(int x, int y) {
         renderEngine.EnableAntiAlias(true);
         }
 
-      renderEngine.rbhme(m_verticalScrollBar.rbksh);
+      renderEngine.DrawWithDrawData(m_verticalScrollBar.rbksh);
 
       if (m_verticalScrollBar.m_scrollThumbOptions.m_style == ScrollButtonStyle.Oval)
         {

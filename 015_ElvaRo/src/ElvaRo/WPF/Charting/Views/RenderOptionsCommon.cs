@@ -136,7 +136,7 @@ namespace ElvaRo.WPF.Charting.Views
 				}
 				// QLAA is switched only on DirectX 11 and only while a 2D view is active, so the
 				// 3D setting cannot overwrite it.
-				if (m_Chart.ActiveView is View2D && m_Chart.m_rd != null && m_Chart.m_rd.GetDirectXVersion() == 11)
+				if (m_Chart.ActiveView is View2D && m_Chart.m_rd != null && m_Chart.m_rd.GetDirectX() == 11)
 				{
 					(m_Chart.m_rd as RendererDX11).QLAA = m_LineAAType2D == LineAntiAliasingType.QLAA;
 					m_Chart.RequestUpdate();
@@ -156,7 +156,7 @@ namespace ElvaRo.WPF.Charting.Views
 				}
 				// The mirror of the 2D case: the 3D line type drives QLAA only when the active
 				// view is not a View2D.
-				if (!(m_Chart.ActiveView is View2D) && m_Chart.m_rd != null && m_Chart.m_rd.GetDirectXVersion() == 11)
+				if (!(m_Chart.ActiveView is View2D) && m_Chart.m_rd != null && m_Chart.m_rd.GetDirectX() == 11)
 				{
 					(m_Chart.m_rd as RendererDX11).QLAA = m_LineAAType3D == LineAntiAliasingType.QLAA;
 					m_Chart.RequestUpdate();
@@ -355,7 +355,7 @@ namespace ElvaRo.WPF.Charting.Views
 						requireDeviceRebuild = true;
 					else if (m_Chart.m_rd.GetAntiAliasLevel() != m_uiAntiAliasLevel)
 						requireDeviceRebuild = true;
-					else if ((int)m_Chart.m_rd.GetFontsQuality() != (int)m_fontsQuality)
+					else if ((int)m_Chart.m_rd.FontsQuality() != (int)m_fontsQuality)
 						requireDeviceRebuild = true;
 					else if (m_bForceDeviceCreateOnResize != dx11SharedDeviceEnabled)
 						requireDeviceRebuild = true;
@@ -369,7 +369,7 @@ namespace ElvaRo.WPF.Charting.Views
 					{
 						#region Apply New Settings
 						// Check settings that does not require device re-construct...
-						if (m_Chart.m_rd.GetVSync() != m_bVSync)
+						if (m_Chart.m_rd.VSync() != m_bVSync)
 						{
 							m_Chart.m_rd.SetVSync(m_bVSync);
 							if (!requireDeviceRebuild)

@@ -197,11 +197,11 @@ namespace ElvaRo.WPF.Charting.Views
 
         internal void RecalculateScrollBars()
         {
-            foreach (HorizontalScrollBar horizontalScrollBar in h_oOwnerChart.HorizontalScrollBars)
+            foreach (HorizontalScrollBar horizontalScrollBar in m_Chart.HorizontalScrollBars)
             {
                 horizontalScrollBar.UpdateSize();
             }
-            foreach (VerticalScrollBar verticalScrollBar in h_oOwnerChart.VerticalScrollBars)
+            foreach (VerticalScrollBar verticalScrollBar in m_Chart.VerticalScrollBars)
             {
                 verticalScrollBar.UpdateSize();
             }
@@ -275,7 +275,7 @@ namespace ElvaRo.WPF.Charting.Views
 
             // When no engine is given, the ring is built as an explicit triangle list of 8
             // triangles, two per side. This primitive is created and disposed within this call.
-            if (h_oOwnerChart != null && h_oOwnerChart.m_renderingDevice != null)
+            if (m_Chart != null && m_Chart.m_renderingDevice != null)
             {
                 TrianglePrimitive triangles = null;
                 PointFloat[] trianglePoints = new PointFloat[]
@@ -289,8 +289,8 @@ namespace ElvaRo.WPF.Charting.Views
                     new PointFloat(innerLeft, innerBottom), new PointFloat(left, bottom), new PointFloat(innerLeft, innerTop),
                     new PointFloat(left, bottom), new PointFloat(left, top), new PointFloat(innerLeft, innerTop)
                 };
-                h_oOwnerChart.m_renderingDevice.CreateTriangleList(ref triangles, trianglePoints, m_tbMarginBorder.m_Color.ToColorRD(), true);
-                h_oOwnerChart.m_renderingDevice.Render(triangles as global::ElvaRo.RenderingEngine.DrawData, false);
+                m_Chart.m_renderingDevice.CreateTriangleList(ref triangles, trianglePoints, m_tbMarginBorder.m_Color.ToColorRD(), true);
+                m_Chart.m_renderingDevice.Render(triangles as global::ElvaRo.RenderingEngine.DrawData, false);
                 triangles.Dispose();
             }
         }
@@ -329,7 +329,7 @@ namespace ElvaRo.WPF.Charting.Views
         [Browsable(false)]
         public LightningChart OwnerChart
         {
-            get { return h_oOwnerChart; }
+            get { return m_Chart; }
         }
 
         internal PointFloat m_pfViewArea
@@ -368,7 +368,7 @@ namespace ElvaRo.WPF.Charting.Views
         /// </summary>
         internal virtual bool HandleDeviceEvent(UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, LightningChart chart)
         {
-            if (DrawingEngine.IsValid(h_oOwnerChart, false) && h_oOwnerChart.m_eState != LightningChart.ChartState.Active)
+            if (DrawingEngine.IsValid(m_Chart, false) && m_Chart.m_eState != LightningChart.ChartState.Active)
             {
                 return false;
             }
@@ -379,32 +379,32 @@ namespace ElvaRo.WPF.Charting.Views
                 return same;
             }
             bool bMouseOnChanged = NeedsRefreshOnDeviceEvent();
-            m_mibMouseOnPrevious = mibMouseOn.mibItem;
+            m_mibMouseOnPrevious = mibMouseOn.Item;
             // The animation request counter is raised for the whole dispatch and lowered again
             // before the refresh decision. The lock is the same render lock that the chart uses.
-            lock (h_oOwnerChart.m_objRenderLock)
+            lock (m_Chart.m_objRenderLock)
             {
-                h_oOwnerChart.m_iAnimationRequestCounter++;
+                m_Chart.m_iAnimationRequestCounter++;
             }
             // On a move, the item under the pointer is released unless it is in an ongoing drag,
             // resize, rotate or selecting state. This keeps a dragged item captured while the
             // pointer leaves it.
-            if (mibMouseOn.mibItem != null && eventType == UserInteractiveDeviceEventType.Moved)
+            if (mibMouseOn.Item != null && eventType == UserInteractiveDeviceEventType.Moved)
             {
-                UserInteractiveObject oMib = mibMouseOn.mibItem as UserInteractiveObject;
+                UserInteractiveObject oMib = mibMouseOn.Item as UserInteractiveObject;
                 if (oMib != null)
                 {
-                    if (oMib.m_eInteractionState != UserInteractiveObject.InteractionState.Drag &&
-                        oMib.m_eInteractionState != UserInteractiveObject.InteractionState.Resize &&
-                        oMib.m_eInteractionState != UserInteractiveObject.InteractionState.Rotate &&
-                        oMib.m_eInteractionState != UserInteractiveObject.InteractionState.Selecting &&
-                        oMib.m_eInteractionState != UserInteractiveObject.InteractionState.ContextMenuSelecting &&
-                        oMib.m_eInteractionState != UserInteractiveObject.InteractionState.OtherUserInteractiveDeviceButtonSelecting)
-                        mibMouseOn.mibItem = null;
+                    if (oMib.m_interactionState != UserInteractiveObject.InteractionState.Drag &&
+                        oMib.m_interactionState != UserInteractiveObject.InteractionState.Resize &&
+                        oMib.m_interactionState != UserInteractiveObject.InteractionState.Rotate &&
+                        oMib.m_interactionState != UserInteractiveObject.InteractionState.Selecting &&
+                        oMib.m_interactionState != UserInteractiveObject.InteractionState.ContextMenuSelecting &&
+                        oMib.m_interactionState != UserInteractiveObject.InteractionState.OtherUserInteractiveDeviceButtonSelecting)
+                        mibMouseOn.Item = null;
                 }
                 else
                 {
-                    mibMouseOn.mibItem = null;
+                    mibMouseOn.Item = null;
                 }
             }
 
@@ -421,10 +421,10 @@ namespace ElvaRo.WPF.Charting.Views
                 if (UserInteractiveDeviceMoved(eventArguments, eventType, chart))
                 {
                     same = true;
-                    if (mibMouseOn.mibItem is UserInteractiveObject)
+                    if (mibMouseOn.Item is UserInteractiveObject)
                     {
-                        UserInteractiveObject oMib = mibMouseOn.mibItem as UserInteractiveObject;
-                        if (oMib.m_eInteractionState == UserInteractiveObject.InteractionState.Idle)
+                        UserInteractiveObject oMib = mibMouseOn.Item as UserInteractiveObject;
+                        if (oMib.m_interactionState == UserInteractiveObject.InteractionState.Idle)
                         {
                             m_mibMouseOnPrevious = null;
                         }
@@ -435,10 +435,10 @@ namespace ElvaRo.WPF.Charting.Views
                         }
                     }
                 }
-                if (h_oOwnerChart.m_chartType == ActiveView.ViewXY &&
-                    h_oOwnerChart.m_viewXY.m_eZoomPanState == View2D.ZoomPanState.Active)
+                if (m_Chart.m_chartType == ActiveView.ViewXY &&
+                    m_Chart.m_viewXY.m_eZoomPanState == View2D.ZoomPanState.Active)
                 {
-                    bMouseOnChanged |= h_oOwnerChart.m_viewXY.m_bZoomPanChanged;
+                    bMouseOnChanged |= m_Chart.m_viewXY.m_bZoomPanChanged;
                 }
                 if (HandleDataCursor(GetActiveDataCursor()))
                 {
@@ -455,7 +455,7 @@ namespace ElvaRo.WPF.Charting.Views
                 // For button, click and wheel events, the hover item is cleared first so the
                 // handlers must find the hit item again. m_mibSelectedPrevious keeps the selection
                 // from before the click.
-                mibMouseOn.mibItem = null;
+                mibMouseOn.Item = null;
                 m_mibSelectedPrevious = m_mibSelected;
 
                 if (DeviceButtonDown(eventArguments, eventType, chart))
@@ -463,7 +463,7 @@ namespace ElvaRo.WPF.Charting.Views
                     same = true;
                     // If the press hit nothing, the current selection is deselected. Annotations
                     // also lose their move flag.
-                    if (mibMouseOn.mibItem == null)
+                    if (mibMouseOn.Item == null)
                     {
                         // "Unselect" if user didn't click any object
                         SetInteractiveObjectToIdle(m_mibSelected);
@@ -472,10 +472,10 @@ namespace ElvaRo.WPF.Charting.Views
                             (m_mibSelected as AnnotationBase).m_bMoveEvent = false;
                         }
                         m_mibSelected = null;
-                        if (h_oOwnerChart.m_chartType == ActiveView.ViewXY)
+                        if (m_Chart.m_chartType == ActiveView.ViewXY)
                         {
-                            bMouseOnChanged |= h_oOwnerChart.m_viewXY.m_eZoomPanState == View2D.ZoomPanState.ButtonDown &&
-                                               h_oOwnerChart.m_viewXY.m_bZoomPanChanged;
+                            bMouseOnChanged |= m_Chart.m_viewXY.m_eZoomPanState == View2D.ZoomPanState.ButtonDown &&
+                                               m_Chart.m_viewXY.m_bZoomPanChanged;
                         }
                     }
                 }
@@ -486,7 +486,7 @@ namespace ElvaRo.WPF.Charting.Views
             }
             else if (eventType == UserInteractiveDeviceEventType.ButtonUp)
             {
-                mibMouseOn.mibItem = null;
+                mibMouseOn.Item = null;
                 if (DeviceButtonUp(eventArguments, eventType, chart))
                 {
                     same = true;
@@ -495,9 +495,9 @@ namespace ElvaRo.WPF.Charting.Views
                 {
                     m_mibSelected = null;
                 }
-                if (h_oOwnerChart.m_chartType == ActiveView.ViewXY)
+                if (m_Chart.m_chartType == ActiveView.ViewXY)
                 {
-                    ViewXY.ViewXY viewXY = h_oOwnerChart.m_viewXY;
+                    ViewXY.ViewXY viewXY = m_Chart.m_viewXY;
                     // After a zoom rectangle, a refresh happens only if the zoom actually changed
                     // something. bIsOutsideGraphArea follows the same flag, so a rectangle that
                     // changed nothing causes no redraw later. The zoom/pan state is reset on every
@@ -510,20 +510,20 @@ namespace ElvaRo.WPF.Charting.Views
                     viewXY.m_eZoomPanState = View2D.ZoomPanState.None;
                 }
                 DeviceButtonUpDoSomething();
-                if (mibMouseOn.mibItem is UserInteractiveObject)
+                if (mibMouseOn.Item is UserInteractiveObject)
                 {
-                    UserInteractiveObject oMib = mibMouseOn.mibItem as UserInteractiveObject;
-                    if (oMib.m_eInteractionState == UserInteractiveObject.InteractionState.Idle)
+                    UserInteractiveObject oMib = mibMouseOn.Item as UserInteractiveObject;
+                    if (oMib.m_interactionState == UserInteractiveObject.InteractionState.Idle)
                     {
                         FreeDrawDataIfSeriesOrRoundItem(oMib);
                     }
                 }
                 // The previously hovered item also has its draw data freed if it became idle, so
                 // its highlight is not left cached.
-                if (m_mibMouseOnPrevious != mibMouseOn.mibItem && m_mibMouseOnPrevious is UserInteractiveObject)
+                if (m_mibMouseOnPrevious != mibMouseOn.Item && m_mibMouseOnPrevious is UserInteractiveObject)
                 {
                     UserInteractiveObject oMib = m_mibMouseOnPrevious as UserInteractiveObject;
-                    if (oMib.m_eInteractionState == UserInteractiveObject.InteractionState.Idle)
+                    if (oMib.m_interactionState == UserInteractiveObject.InteractionState.Idle)
                     {
                         FreeDrawDataIfSeriesOrRoundItem(oMib);
                     }
@@ -531,13 +531,13 @@ namespace ElvaRo.WPF.Charting.Views
             }
             else if (eventType == UserInteractiveDeviceEventType.ButtonClicked)
             {
-                mibMouseOn.mibItem = null;
+                mibMouseOn.Item = null;
                 m_mibSelectedPrevious = m_mibSelected;
 
                 if (DeviceButtonClicked(eventArguments, eventType, chart))
                 {
-                    if (m_mibSelected != mibMouseOn.mibItem)
-                        m_mibSelected = mibMouseOn.mibItem as UserInteractiveObject;
+                    if (m_mibSelected != mibMouseOn.Item)
+                        m_mibSelected = mibMouseOn.Item as UserInteractiveObject;
 
                     if (m_mibSelected != null)
                         m_mibSelected.m_eviMouseEventArgs = eventArguments;
@@ -552,12 +552,12 @@ namespace ElvaRo.WPF.Charting.Views
             }
             else if (eventType == UserInteractiveDeviceEventType.ButtonDoubleClicked)
             {
-                mibMouseOn.mibItem = null;
+                mibMouseOn.Item = null;
                 m_mibSelectedPrevious = m_mibSelected;
 
                 if (DeviceButtonDoubleClicked(eventArguments, eventType, chart))
                 {
-                    m_mibSelected = mibMouseOn.mibItem as UserInteractiveObject;
+                    m_mibSelected = mibMouseOn.Item as UserInteractiveObject;
 
                     if (m_mibSelected != null)
                         m_mibSelected.m_eviMouseEventArgs = eventArguments;
@@ -571,7 +571,7 @@ namespace ElvaRo.WPF.Charting.Views
             }
             else if (eventType == UserInteractiveDeviceEventType.WheelScrolled)
             {
-                mibMouseOn.mibItem = null;
+                mibMouseOn.Item = null;
                 if (WheelScrolled(eventArguments, chart))
                 {
                     same = true;
@@ -579,9 +579,9 @@ namespace ElvaRo.WPF.Charting.Views
                 }
             }
 
-            lock (h_oOwnerChart.m_objRenderLock)
+            lock (m_Chart.m_objRenderLock)
             {
-                h_oOwnerChart.m_iAnimationRequestCounter--;
+                m_Chart.m_iAnimationRequestCounter--;
             }
 
             // A legend box that claims the event (scrolling or polygon ownership) ends processing
@@ -589,21 +589,21 @@ namespace ElvaRo.WPF.Charting.Views
             // something visible changed.
             if (same)
             {
-                if (HandleLegend(mibMouseOn.mibItem, eventType, eventArguments))
+                if (HandleLegend(mibMouseOn.Item, eventType, eventArguments))
                 {
                     if (bMouseOnChanged || eventType != UserInteractiveDeviceEventType.Moved)
                     {
                         OnInvalidateRequest(this,this,0,"");
                     }
-                    if (mibMouseOn.mibItem is LegendBoxBase)
+                    if (mibMouseOn.Item is LegendBoxBase)
                     {
-                        LegendBoxBase lb = mibMouseOn.mibItem as LegendBoxBase;
+                        LegendBoxBase lb = mibMouseOn.Item as LegendBoxBase;
                         eventArguments.Handled = lb.m_bMouseEventHandled;
                     }
                     return true;
                 }
 
-                mibMouseOnNew = mibMouseOn.mibItem as UserInteractiveObject;
+                mibMouseOnNew = mibMouseOn.Item as UserInteractiveObject;
                 if (mibMouseOnNew != null)
                 {
                     // When hover moves from one item to another, the old item is forced idle and
@@ -615,7 +615,7 @@ namespace ElvaRo.WPF.Charting.Views
                         {
                             bMouseOnChanged |= mibMouseOnOld.m_bVisualChangedWhenSelectedOrOtherWay;
 
-                            if (mibMouseOnOld.m_eInteractionState != UserInteractiveObject.InteractionState.Idle)
+                            if (mibMouseOnOld.m_interactionState != UserInteractiveObject.InteractionState.Idle)
                             {
                                 SetInteractiveObjectToIdle(mibMouseOnOld);
                                 mibMouseOnOld.m_eSavedInteractionState = UserInteractiveObject.InteractionState.IdleOver;
@@ -630,8 +630,8 @@ namespace ElvaRo.WPF.Charting.Views
                     if (!mibMouseOnNew.AfterInteractionChangeDoSomethings() && mibMouseOnNew is AnnotationBase)
                     {
                         AnnotationBase annotation = mibMouseOnNew as AnnotationBase;
-                        if (annotation != null && (annotation.m_eInteractionState == UserInteractiveObject.InteractionState.Resize ||
-                                                   annotation.m_eInteractionState == UserInteractiveObject.InteractionState.Rotate))
+                        if (annotation != null && (annotation.m_interactionState == UserInteractiveObject.InteractionState.Resize ||
+                                                   annotation.m_interactionState == UserInteractiveObject.InteractionState.Rotate))
                         {
                             if (eventType == UserInteractiveDeviceEventType.ButtonDown)
                             {
@@ -646,9 +646,9 @@ namespace ElvaRo.WPF.Charting.Views
                         FreeDrawDataIfSeriesOrRoundItem(mibMouseOnNew);
                     }
                 }
-                else if (mibMouseOn.mibItem is MapItem)
+                else if (mibMouseOn.Item is MapItem)
                 {
-                    bMouseOnChanged |= mibMouseOn.mibItem != m_mibMouseOnPrevious;
+                    bMouseOnChanged |= mibMouseOn.Item != m_mibMouseOnPrevious;
                 }
                 else
                 {
@@ -675,7 +675,7 @@ namespace ElvaRo.WPF.Charting.Views
                         return true;
                     }
                     bMouseOnChanged = true;
-                    if (eventType == UserInteractiveDeviceEventType.Moved && mibMouseOnOld.m_eInteractionState != UserInteractiveObject.InteractionState.Drag)
+                    if (eventType == UserInteractiveDeviceEventType.Moved && mibMouseOnOld.m_interactionState != UserInteractiveObject.InteractionState.Drag)
                     {
                         SetInteractiveObjectToIdle(mibMouseOnOld);
                     }
@@ -696,12 +696,12 @@ namespace ElvaRo.WPF.Charting.Views
             }
             // A pending redraw is suppressed while BeginUpdate is active and animation requests
             // are still outstanding. It goes ahead when either counter allows it.
-            if ( bMouseOnChanged && DrawingEngine.IsValid(h_oOwnerChart, false) ) {
-                bMouseOnChanged = h_oOwnerChart.m_iUpdateCount == 0 ||
-                                h_oOwnerChart.m_iAnimationRequestCounter <= 0;
+            if ( bMouseOnChanged && DrawingEngine.IsValid(m_Chart, false) ) {
+                bMouseOnChanged = m_Chart.m_iUpdateCount == 0 ||
+                                m_Chart.m_iAnimationRequestCounter <= 0;
             }
 
-            if (bMouseOnChanged || (DrawingEngine.IsValid(h_oOwnerChart, false) && h_oOwnerChart.m_bAnimationOn))
+            if (bMouseOnChanged || (DrawingEngine.IsValid(m_Chart, false) && m_Chart.m_bAnimationOn))
             {
                 OnInvalidateRequest(this,this,0,"");
             }
@@ -759,8 +759,8 @@ namespace ElvaRo.WPF.Charting.Views
                         {
                             SetChartCursor(MouseCursors.DragDrop);
                         }
-                        else if (m_mibSelected.m_eInteractionState == UserInteractiveObject.InteractionState.Drag ||
-                                 m_mibSelected.m_eInteractionState == UserInteractiveObject.InteractionState.Selecting)
+                        else if (m_mibSelected.m_interactionState == UserInteractiveObject.InteractionState.Drag ||
+                                 m_mibSelected.m_interactionState == UserInteractiveObject.InteractionState.Selecting)
                         {
                             SetChartCursor(MouseCursors.No);
                         }
@@ -778,8 +778,8 @@ namespace ElvaRo.WPF.Charting.Views
                         {
                             SetChartCursor(MouseCursors.DragDrop);
                         }
-                        else if (m_mibSelected.m_eInteractionState == UserInteractiveObject.InteractionState.Drag ||
-                                 m_mibSelected.m_eInteractionState == UserInteractiveObject.InteractionState.Selecting)
+                        else if (m_mibSelected.m_interactionState == UserInteractiveObject.InteractionState.Drag ||
+                                 m_mibSelected.m_interactionState == UserInteractiveObject.InteractionState.Selecting)
                         {
                             SetChartCursor(MouseCursors.No);
                         }
@@ -800,7 +800,7 @@ namespace ElvaRo.WPF.Charting.Views
             }
             else if (m_mibSelected != null)
             {
-                if (m_mibSelected.m_eInteractionState == UserInteractiveObject.InteractionState.Idle)
+                if (m_mibSelected.m_interactionState == UserInteractiveObject.InteractionState.Idle)
                     SetChartCursor(MouseCursors.Default);
                 else
                 {
@@ -874,7 +874,7 @@ namespace ElvaRo.WPF.Charting.Views
         /// </summary>
         internal virtual void SetChartCursor(Cursor eCursors)
         {
-            if (DrawingEngine.IsValid(h_oOwnerChart, false) &&
+            if (DrawingEngine.IsValid(m_Chart, false) &&
                 OwnerChart.Cursor != eCursors &&
                 OwnerChart.m_chartOptions.m_bAllowInternalMouseCursorChange)
                 OwnerChart.Cursor = eCursors;
@@ -1007,7 +1007,7 @@ namespace ElvaRo.WPF.Charting.Views
         protected virtual bool DeviceButtonDown(UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, LightningChart chart)
         {
             m_pnMouseDownCoord = DrawingEngine.GetPosition(OwnerChart.m_drawingObject, RelativeTo.ViewPortArea);
-            mibMouseOn.mibItem = null;
+            mibMouseOn.Item = null;
             return false;
         }
         protected virtual bool DeviceButtonUp(UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, LightningChart chart)
@@ -1083,9 +1083,9 @@ namespace ElvaRo.WPF.Charting.Views
                         if (horizontalScrollBar.m_bUserInteraction)
                         {
                             horizontalScrollBar.DeviceButtonEvent(eventArguments, eventType, DeviceButtons.AllButtons, true, bIsOutsideGraphArea, false);
-                            if (horizontalScrollBar.m_eInteractionState != UserInteractiveObject.InteractionState.Idle)
+                            if (horizontalScrollBar.m_interactionState != UserInteractiveObject.InteractionState.Idle)
                             {
-                                mibMouseOn.mibItem = horizontalScrollBar;
+                                mibMouseOn.Item = horizontalScrollBar;
                                 return true;
                             }
                         }
@@ -1103,9 +1103,9 @@ namespace ElvaRo.WPF.Charting.Views
             if (legendBox.m_horizontalScrollBar != null && legendBox.m_horizontalScrollBar.m_bUserInteraction)
             {
                 legendBox.m_horizontalScrollBar.DeviceButtonEvent(eventArguments, eventType, DeviceButtons.AllButtons, true, bIsOutsideGraphArea, false);
-                if (legendBox.m_horizontalScrollBar.m_eInteractionState != UserInteractiveObject.InteractionState.Idle)
+                if (legendBox.m_horizontalScrollBar.m_interactionState != UserInteractiveObject.InteractionState.Idle)
                 {
-                    mibMouseOn.mibItem = legendBox.m_horizontalScrollBar;
+                    mibMouseOn.Item = legendBox.m_horizontalScrollBar;
                     mouseButtonDown = true;
                 }
                 else
@@ -1121,9 +1121,9 @@ namespace ElvaRo.WPF.Charting.Views
                 if (legendBox.m_verticalScrollBar.m_bUserInteraction)
                 {
                     legendBox.m_verticalScrollBar.DeviceButtonEvent(eventArguments, eventType, DeviceButtons.AllButtons, true, bIsOutsideGraphArea, false);
-                    if (legendBox.m_verticalScrollBar.m_eInteractionState != UserInteractiveObject.InteractionState.Idle)
+                    if (legendBox.m_verticalScrollBar.m_interactionState != UserInteractiveObject.InteractionState.Idle)
                     {
-                        mibMouseOn.mibItem = legendBox.m_verticalScrollBar;
+                        mibMouseOn.Item = legendBox.m_verticalScrollBar;
                         mouseButtonDown = true;
                     }
                 }
@@ -1150,9 +1150,9 @@ namespace ElvaRo.WPF.Charting.Views
                         if (verticalScrollBar.m_bUserInteraction)
                         {
                             verticalScrollBar.DeviceButtonEvent(eventArguments, eventType, DeviceButtons.AllButtons, true, bIsOutsideGraphArea, false);
-                            if (verticalScrollBar.m_eInteractionState != UserInteractiveObject.InteractionState.Idle)
+                            if (verticalScrollBar.m_interactionState != UserInteractiveObject.InteractionState.Idle)
                             {
-                                mibMouseOn.mibItem = verticalScrollBar;
+                                mibMouseOn.Item = verticalScrollBar;
                                 return true;
                             }
                         }
@@ -1185,38 +1185,38 @@ namespace ElvaRo.WPF.Charting.Views
                 bIsOutsideGraphArea = false;
             }
             item.DeviceButtonEvent(eventArguments, UserInteractiveDeviceEventType.Moved, DeviceButtons.AllButtons, true, bIsOutsideGraphArea, false);
-            if (item.m_eInteractionState == UserInteractiveObject.InteractionState.IdleOver ||
-                item.m_eInteractionState == UserInteractiveObject.InteractionState.Drag ||
-                item.m_eInteractionState == UserInteractiveObject.InteractionState.Resize ||
-                item.m_eInteractionState == UserInteractiveObject.InteractionState.Rotate ||
-                item.m_eInteractionState == UserInteractiveObject.InteractionState.Selecting ||
-                item.m_eInteractionState == UserInteractiveObject.InteractionState.ContextMenuSelecting ||
-                item.m_eInteractionState == UserInteractiveObject.InteractionState.OtherUserInteractiveDeviceButtonSelecting ||
-                item.m_eInteractionState ==
+            if (item.m_interactionState == UserInteractiveObject.InteractionState.IdleOver ||
+                item.m_interactionState == UserInteractiveObject.InteractionState.Drag ||
+                item.m_interactionState == UserInteractiveObject.InteractionState.Resize ||
+                item.m_interactionState == UserInteractiveObject.InteractionState.Rotate ||
+                item.m_interactionState == UserInteractiveObject.InteractionState.Selecting ||
+                item.m_interactionState == UserInteractiveObject.InteractionState.ContextMenuSelecting ||
+                item.m_interactionState == UserInteractiveObject.InteractionState.OtherUserInteractiveDeviceButtonSelecting ||
+                item.m_interactionState ==
                 UserInteractiveObject.InteractionState.Selected)
             {
                 handledMouseDevice = true;
-                if (mibMouseOn.mibItem == null)
-                    mibMouseOn.mibItem = item;
+                if (mibMouseOn.Item == null)
+                    mibMouseOn.Item = item;
             }
-            else if (item.m_eInteractionState == UserInteractiveObject.InteractionState.IdleOver ||
-                     item.m_eInteractionState == UserInteractiveObject.InteractionState.Release)
+            else if (item.m_interactionState == UserInteractiveObject.InteractionState.IdleOver ||
+                     item.m_interactionState == UserInteractiveObject.InteractionState.Release)
             {
-                if (mibMouseOn.mibItem == null)
-                    mibMouseOn.mibItem = item;
+                if (mibMouseOn.Item == null)
+                    mibMouseOn.Item = item;
                 handledMouseDevice = true;
             }
-            else if (item.m_eInteractionState == UserInteractiveObject.InteractionState.Idle)
+            else if (item.m_interactionState == UserInteractiveObject.InteractionState.Idle)
             {
-                if (mibMouseOn.mibItem == item)
+                if (mibMouseOn.Item == item)
                 {
                     if (item is AnnotationBase)
                     {
                         if (!(item as AnnotationBase).m_bMoveEvent)
-                            mibMouseOn.mibItem = null;
+                            mibMouseOn.Item = null;
                     }
                     else
-                        mibMouseOn.mibItem = null;
+                        mibMouseOn.Item = null;
                 }
             }
             return handledMouseDevice;
@@ -1234,10 +1234,10 @@ namespace ElvaRo.WPF.Charting.Views
             // The first item that leaves idle on a press becomes the hover item and the selection.
             // A band whose Y axis is hit first may take over from an earlier item. A different
             // previous selection is set to idle.
-            if (item.m_eInteractionState != UserInteractiveObject.InteractionState.Idle &&
-                (mibMouseOn.mibItem == null || (item is SeriesXY.Band && (item as SeriesXY.Band).m_bOverYAxisFirst)))
+            if (item.m_interactionState != UserInteractiveObject.InteractionState.Idle &&
+                (mibMouseOn.Item == null || (item is SeriesXY.Band && (item as SeriesXY.Band).m_bOverYAxisFirst)))
             {
-                mibMouseOn.mibItem = item;
+                mibMouseOn.Item = item;
                 if (m_mibSelected != item)
                 {
                     SetInteractiveObjectToIdle(m_mibSelected);
@@ -1328,7 +1328,7 @@ namespace ElvaRo.WPF.Charting.Views
             // bExit becomes true if this item was the hover item or if it consumed the release.
             // interactedObjectFirst lets only the first consuming item keep its state, and later
             // ones are set to idle.
-            bExit = bExit || (mibMouseOn.mibItem == item);
+            bExit = bExit || (mibMouseOn.Item == item);
             if (item.DeviceButtonEvent(eventArguments, eventType, DeviceButtons.AllButtons, false, bIsOutsideGraphArea, false))
             {
                 if (!interactedObjectFirst)
@@ -1337,8 +1337,8 @@ namespace ElvaRo.WPF.Charting.Views
                 }
                 interactedObjectFirst = false;
                 bExit = true;
-                if (this.mibMouseOn.mibItem == null)
-                    this.mibMouseOn.mibItem = item;
+                if (this.mibMouseOn.Item == null)
+                    this.mibMouseOn.Item = item;
             }
         }
         /// <summary>
@@ -1349,10 +1349,10 @@ namespace ElvaRo.WPF.Charting.Views
             if (mib == null)
                 return;
 
-            if (mib.m_eInteractionState != UserInteractiveObject.InteractionState.Idle)
+            if (mib.m_interactionState != UserInteractiveObject.InteractionState.Idle)
             {
-                mib.m_eSavedInteractionState = mib.m_eInteractionState;
-                mib.m_eInteractionState = UserInteractiveObject.InteractionState.Idle;
+                mib.m_eSavedInteractionState = mib.m_interactionState;
+                mib.m_interactionState = UserInteractiveObject.InteractionState.Idle;
             }
             mib.m_bVisualChangedWhenSelectedOrOtherWay = true;
 
@@ -1385,12 +1385,12 @@ namespace ElvaRo.WPF.Charting.Views
         /// </summary>
         internal virtual void ResetUserInteraction()
         {
-            if (mibMouseOn != null && mibMouseOn.mibItem is UserInteractiveObject)
+            if (mibMouseOn != null && mibMouseOn.Item is UserInteractiveObject)
             {
-                UserInteractiveObject item = mibMouseOn.mibItem as UserInteractiveObject;
+                UserInteractiveObject item = mibMouseOn.Item as UserInteractiveObject;
                 SetInteractiveObjectToIdle(item);
                 item.AfterInteractionChangeDoSomethings();
-                mibMouseOn.mibItem = null;
+                mibMouseOn.Item = null;
             }
             m_pnLastMouseMove = new PointInt(int.MinValue, int.MinValue);
             SetInteractiveObjectToIdle(m_mibMouseOnPrevious as UserInteractiveObject);
@@ -1570,6 +1570,37 @@ namespace ElvaRo.WPF.Charting.Views
 
         }
 
+        // Per-view release steps that the chart runs on each view (joined from 016 ViewBase); the
+        // views override the ones they hold data for.
+        internal virtual void CreateDataCursor()
+        {
+            throw new NotImplementedException("DataCursor not implemented for this view.");
+        }
+
+        internal virtual void FreeDataCursorDrawData(bool engineChanged)
+        {
+        }
+
+        internal virtual void FreeAllLegendBoxIconData()
+        {
+        }
+
+        internal virtual void PendingFreeLegendBoxIconData()
+        {
+        }
+
+        internal virtual void FreeAxesDrawData()
+        {
+        }
+
+        internal virtual void FreeAllSeriesDrawData(bool engineChanged = false)
+        {
+        }
+
+        internal virtual void ResetZoomPanState()
+        {
+        }
+
         internal virtual void FreeAllCachedValues()
         {
             m_cachedValues |= CachedValueFlags.All;
@@ -1659,7 +1690,7 @@ namespace ElvaRo.WPF.Charting.Views
                     m_iMarginRight - m_iMarginLeft, m_iMarginBottom - m_iMarginTop);
 
                 m_margins = new Thickness(m_iMarginLeft, m_iMarginTop, m_iMarginRight, m_iMarginBottom);
-                if (DrawingEngine.IsValid(h_oOwnerChart, false))
+                if (DrawingEngine.IsValid(m_Chart, false))
                 {
                     OwnerChart.RedrawGridAndData();
                     // The minimum height divides the vertical margins by the X factor and the

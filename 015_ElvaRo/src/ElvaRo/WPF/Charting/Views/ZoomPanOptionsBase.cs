@@ -236,7 +236,7 @@ namespace ElvaRo.WPF.Charting.Views
 		private void SetButtonAction(UserInteractiveDeviceButtonAction action, ref UserInteractiveDeviceButtonAction storeAction)
 		{
 			// Check sweeping mode.
-			ViewXY.ViewXY viewXY = this.m_owner as ViewXY.ViewXY;
+			ViewXY.ViewXY viewXY = this.m_Parent as ViewXY.ViewXY;
 			// The sweeping check runs only when the owner is a ViewXY, the chart is available and
 			// the X axis list exists. Otherwise the action is stored without any check.
 			if (viewXY != null && NodeTools.IsChartAvailable(this.m_Chart, false) && viewXY.m_listXAxes != null)

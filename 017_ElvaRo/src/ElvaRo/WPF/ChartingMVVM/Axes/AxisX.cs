@@ -2037,7 +2037,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 					{
 						BlockSeriesBase blockSeriesBase = series as BlockSeriesBase;
 						PointDouble2D value;
-						if (blockSeriesBase.muahq(0, out value) && mtqcj.m_viewXY.m_bDropOldSeriesData && value.m_X < m_dMinimum - (m_dMaximum - m_dMinimum) * ((double)blockSeriesBase.m_iScrollModePointsKeepLevel / 10.0))
+						if (blockSeriesBase.TryGetPoint(0, out value) && mtqcj.m_viewXY.m_bDropOldSeriesData && value.m_X < m_dMinimum - (m_dMaximum - m_dMinimum) * ((double)blockSeriesBase.m_iScrollModePointsKeepLevel / 10.0))
 						{
 							flag = true;
 							flag2 = true;

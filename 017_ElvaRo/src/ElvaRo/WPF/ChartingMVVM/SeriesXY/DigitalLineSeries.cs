@@ -13,6 +13,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
     using PIDV_DigitalLineSeriesDrawType = global::jjknj;
     using StringTable = global::jjkxj;
     using HighlightUtils = global::jjkrh;
+    using PointDouble2D = ElvaRo.WPF.ChartingMVVM.PointDouble2D;
 
     /// <summary>
     /// Provides a DigitalLineSeries class.
@@ -248,7 +249,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 int indexInDataArray;
                 // The seek starts at the bit nearest seekStartX. A negative index means nothing to
                 // seek.
-                Int64 globalDataIndex = muaho(seekStartX, out dataArrayIndex, out indexInDataArray);
+                Int64 globalDataIndex = FindBlockForX(seekStartX, out dataArrayIndex, out indexInDataArray);
 
                 if (globalDataIndex < 0)
                 {
@@ -359,14 +360,14 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         /// Returns how many data indices one pixel spans between startX and walkX, made positive.
         /// mtzrb keeps its integer part, with a floor of 1.
         /// </summary>
-        internal override double muejc(double startX, double walkX, float walkXPixels)
+        internal override double ComputeRenderStartX(double startX, double walkX, float walkXPixels)
         {
             int startPointIndex = SeriesBaseXY.muaof(this, startX, mtrbu);
             int walkPointIndex = SeriesBaseXY.muaof(this, walkX, mtrbu);
 
             PointDouble2D startp, walkp;
-            this.muahq(startPointIndex, out startp);
-            this.muahq(walkPointIndex, out walkp);
+            this.TryGetPoint(startPointIndex, out startp);
+            this.TryGetPoint(walkPointIndex, out walkp);
 
             float dpixels = mtwmv.mtyav(walkp.m_X, false);
             float startPixels = mtwmv.mtyav(startp.m_X, false);
@@ -414,7 +415,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         /// <param name="bufIndex">index of the buffer</param>
         /// <returns>number of bits on the buffer</returns>
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
-        internal Int64 muahl(int bufIndex)
+        internal Int64 GetBlockLength(int bufIndex)
         {
             if (mtzsp[bufIndex] == null)
                 return 0;
@@ -438,12 +439,12 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         }
 
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
-        internal override double mueiq(int arrayIndex, int sampleIndex)
+        internal override double GetBlockY(int arrayIndex, int sampleIndex)
         {
             return mtzsp[arrayIndex][sampleIndex];
         }
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
-        internal PointDouble2D muahm(int arrayIndex, int sampleIndex, Int64 globalBitIndex)
+        internal PointDouble2D GetBlockPoint(int arrayIndex, int sampleIndex, Int64 globalBitIndex)
         {
             // Only the global bit index modulo 32 selects the bit inside the addressed word. The
             // long shift keeps bit 31 from becoming a sign bit.
@@ -452,7 +453,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         }
 
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
-        internal override int muejk(uint[] arr)
+        internal override int GetBlockDataPointCount(uint[] arr)
         {
             return arr == null ? 0 : arr.Length;
         }
@@ -478,9 +479,9 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             return muein(index).m_X;
         }
 
-        internal override void mueiv(double isMinX, double isMaxX, int segIndex)
+        internal override void PrepareForRendering(double isMinX, double isMaxX, int segIndex)
         {
-            base.mueiv(isMinX, isMaxX, segIndex);
+            base.PrepareForRendering(isMinX, isMaxX, segIndex);
 
             if (IsHighlighted() == true)
             {
@@ -525,7 +526,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         /// first sample, or an empty series, gives 0 at the first array. X past the end gives the
         /// last bit. The out bufferIndex is only set in those two cases and stays 0 otherwise.
         /// </summary>
-        internal Int64 muaho(double xValue, out int dataIndex, out int bufferIndex)
+        internal Int64 FindBlockForX(double xValue, out int dataIndex, out int bufferIndex)
         {
             bufferIndex = 0;
             // xValue before 1st sample
@@ -584,7 +585,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         double IDataReader.getX(int sampleIndex)
         {
             PointDouble2D point;
-            if (muahq(sampleIndex, out point))
+            if (TryGetPoint(sampleIndex, out point))
                 return point.m_X;
             return (double.NaN);
         }
@@ -602,12 +603,12 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             return mtrbu;
         }
 
-        internal override float mueir(float totalXPixels, double totalXRangeAbs, float finalXStepPixels)
+        internal override float uwnvn(float totalXPixels, double totalXRangeAbs, float finalXStepPixels)
         {
             return (2.0f / finalXStepPixels);
         }
 
-        internal override float mueis(float totalXRangeAbsPixels, float stepXPixels, float stepXPixelsParamBG, double min, double summPreviousSpacesXValue, double totalXRange, float yOffset)
+        internal override float CalculateDeviceX(float totalXRangeAbsPixels, float stepXPixels, float stepXPixelsParamBG, double min, double summPreviousSpacesXValue, double totalXRange, float yOffset)
         {
             return -1 + (float)(2.0 * ((stepXPixelsParamBG / totalXRangeAbsPixels)
                             + ((min - summPreviousSpacesXValue) / totalXRange) * stepXPixels));
@@ -635,7 +636,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
             int dataIndex, bufferIndex;
             // A negative start index is reset to the first sample.
-            Int64 minSampleIndex = muaho(xRangeMin, out dataIndex, out bufferIndex);
+            Int64 minSampleIndex = FindBlockForX(xRangeMin, out dataIndex, out bufferIndex);
 
             if (minSampleIndex < 0)
             {
@@ -651,7 +652,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
             int maxDataIndex;
             int maxBufferIndex;
-            Int64 maxSampleIndex = muaho(xRangeMax, out maxDataIndex, out maxBufferIndex);
+            Int64 maxSampleIndex = FindBlockForX(xRangeMax, out maxDataIndex, out maxBufferIndex);
             curDataIndex = dataIndex;
             curTotalBits = mtzro[curDataIndex] * 32;
 
@@ -695,7 +696,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 return false;
 
             int i = dataArrayIndex;
-            Int64 length = muahl(i);
+            Int64 length = GetBlockLength(i);
             while (length > 0)
             {
                 if (index < (totalBitsPreceding + length))
@@ -718,7 +719,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 if (i >= mtzpv)
                     i = 0;
 
-                length = muahl(i);
+                length = GetBlockLength(i);
             }
 
             return (false);
@@ -735,7 +736,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         /// <param name="clampYtoAxis">clip the samples that are outside the current Y-axis range</param>
         /// <param name="searchBackwards">search through the data arrays in backward direction</param>
         /// <returns>true if the sample with given index was found, false otherwise</returns>
-        internal bool muahq(Int64 globalBitIndex, ref int dataArrayIndex, ref int globalSampleIndex, out PointDouble2D point, bool clampYtoAxis, bool searchBackwards = false)
+        internal bool TryGetPoint(Int64 globalBitIndex, ref int dataArrayIndex, ref int globalSampleIndex, out PointDouble2D point, bool clampYtoAxis, bool searchBackwards = false)
         {
             point = new PointDouble2D(double.NaN, double.NaN);
 
@@ -747,13 +748,13 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 // globalDataIndex is the global word index. For example, bit 70 is in word 2.
                 int globalDataIndex = (int)(globalBitIndex / 32);
                 int tempIndex = dataArrayIndex;
-                Int64 len = muahl(tempIndex);
+                Int64 len = GetBlockLength(tempIndex);
                 while (len > 0)
                 {
                     if (globalDataIndex < (globalSampleIndex + (len / 32)))
                     {
                         dataArrayIndex = tempIndex;
-                        point = muahm(tempIndex, globalDataIndex - globalSampleIndex, globalBitIndex);
+                        point = GetBlockPoint(tempIndex, globalDataIndex - globalSampleIndex, globalBitIndex);
                         if (clampYtoAxis)
                         {
                             if (point.m_Y < mtwmw.m_dMinimum)
@@ -773,7 +774,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                     if (tempIndex >= mtzpv)
                         tempIndex = 0;
 
-                    len = muahl(tempIndex);
+                    len = GetBlockLength(tempIndex);
                 }
             }
             else
@@ -783,7 +784,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
                 int globalDataIndex = (int)(globalBitIndex / 32);
                 int tempIndex = dataArrayIndex;
-                Int64 len = muahl(tempIndex);
+                Int64 len = GetBlockLength(tempIndex);
                 while (len > 0)
                 {
                     if (globalDataIndex < (globalSampleIndex + (len / 32)))
@@ -791,7 +792,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                         dataArrayIndex = tempIndex;
                         if (0 <= globalDataIndex - globalSampleIndex)
                         {
-                            point = muahm(tempIndex, globalDataIndex - globalSampleIndex, globalBitIndex);
+                            point = GetBlockPoint(tempIndex, globalDataIndex - globalSampleIndex, globalBitIndex);
                             if (clampYtoAxis)
                             {
                                 if (point.m_Y < mtwmw.m_dMinimum)
@@ -812,7 +813,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                     if (tempIndex < 0)
                         tempIndex = mtzpx - 1;
 
-                    len = muahl(tempIndex);
+                    len = GetBlockLength(tempIndex);
                 }
             }
             return (false);
@@ -833,11 +834,11 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             if (lastDataArrayIndex < dataArrayIndex)
             {
 
-                if (mtzro[0] * 32L <= index && index <= mtzro[lastDataArrayIndex] * 32L + muahl(lastDataArrayIndex) - 1)
+                if (mtzro[0] * 32L <= index && index <= mtzro[lastDataArrayIndex] * 32L + GetBlockLength(lastDataArrayIndex) - 1)
                 {
                     dataArrayIndex = 0;
                 }
-                else if (mtzro[dataArrayIndex] * 32L <= index && index <= mtzro[mtzpv - 1] * 32L + muahl(mtzpv - 1) - 1)
+                else if (mtzro[dataArrayIndex] * 32L <= index && index <= mtzro[mtzpv - 1] * 32L + GetBlockLength(mtzpv - 1) - 1)
                 {
                     lastDataArrayIndex = mtzpv - 1;
                 }
@@ -1511,7 +1512,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             }
         }
 
-        internal override PointDouble2D muahm(int arrayIndex, int sampleIndex)
+        internal override PointDouble2D GetBlockPoint(int arrayIndex, int sampleIndex)
         {
             // Represents the whole word by one point at the data array's first X. Any set bit
             // gives DigitalHigh.
@@ -1525,7 +1526,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             int dataArrayIndex = mtzpw;
             int precedingSamples = mtzro[dataArrayIndex];
             PointDouble2D point;
-            if (muahq(index, ref dataArrayIndex, ref precedingSamples, out point, false, false))
+            if (TryGetPoint(index, ref dataArrayIndex, ref precedingSamples, out point, false, false))
                 return point;
             return base.muein(index);
         }
@@ -1592,17 +1593,17 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
                 int curDataIndex = mtzpw;
                 int curBufIndex = 0;
-                Int64 globalIndex = muaho(minx, out curDataIndex, out curBufIndex);
+                Int64 globalIndex = FindBlockForX(minx, out curDataIndex, out curBufIndex);
                 int curDataBufIndex = mtzro[curDataIndex];
                 bool clampYtoAxis = m_eLimitYToSegment == LimitYToSegment.Clip ? true : false || m_bLimitYToStackSegment;
 
                 PointDouble2D point;
-                if (muahq(globalIndex, ref curDataIndex, ref curDataBufIndex, out point, clampYtoAxis, false) == false)
+                if (TryGetPoint(globalIndex, ref curDataIndex, ref curDataBufIndex, out point, clampYtoAxis, false) == false)
                     return new DigitalLineSeriesCoordinateSolveResult { SolveStatus = LineSeriesSolveStatus.NoPointsFound };
 
                 // With no next sample the result is a single point at the found sample.
                 PointDouble2D point2;
-                if (muahq(globalIndex + 1, ref curDataIndex, ref curDataBufIndex, out point2, clampYtoAxis, false) == false)
+                if (TryGetPoint(globalIndex + 1, ref curDataIndex, ref curDataBufIndex, out point2, clampYtoAxis, false) == false)
                 {
                     // One point only.
                     float minpos = mtwmv.mtyav(point.m_X, false);
@@ -1745,11 +1746,11 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 int curDataIndex;
                 int curBufIndex;
 
-                Int64 minSampleIndex = muaho(x, out curDataIndex, out curBufIndex);
+                Int64 minSampleIndex = FindBlockForX(x, out curDataIndex, out curBufIndex);
                 int precedingSamples = mtzro[curDataIndex];
 
                 PointDouble2D point;
-                if (muahq(minSampleIndex, ref curDataIndex, ref precedingSamples, out point, clampYtoAxis, false) == false)
+                if (TryGetPoint(minSampleIndex, ref curDataIndex, ref precedingSamples, out point, clampYtoAxis, false) == false)
                     return solveResult;
 
                 // The two samples that bracket X are compared, and the nearer one is returned.
@@ -1766,7 +1767,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
                 // Next point.
                 PointDouble2D point2;
-                if (minSampleIndex + 1 < muagt && muahq(minSampleIndex + 1, ref curDataIndex, ref precedingSamples, out point2, clampYtoAxis, false))
+                if (minSampleIndex + 1 < muagt && TryGetPoint(minSampleIndex + 1, ref curDataIndex, ref precedingSamples, out point2, clampYtoAxis, false))
                 {
                     if (double.IsNaN(point2.m_X))
                     {
@@ -1807,7 +1808,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
         #region DataCursor
 
-        PointDouble2D ElvaRo.WPF.ChartingMVVM.DataCursor.IDataCursor<PointDouble2D>.findNearestSourcePoint(PointFloat pointPixels, ElvaRo.WPF.ChartingMVVM.DataCursor.DataCursor cursor, out PointFloat outPointPixels, out float distance)
+        PointDouble2D ElvaRo.WPF.ChartingMVVM.DataCursor.IDataCursor<PointDouble2D>.findNearestSourcePoint(ElvaRo.WPF.ChartingMVVM.PointFloat pointPixels, ElvaRo.WPF.ChartingMVVM.DataCursor.DataCursor cursor, out ElvaRo.WPF.ChartingMVVM.PointFloat outPointPixels, out float distance)
         {
             distance = float.MaxValue;
             if (m_bEnableCursorTracking == false || m_bVisible == false || muagt < 1)
@@ -1851,7 +1852,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 for (int i = 0; ; i++)
                 {
                     PointDouble2D dataPoint;
-                    if (muahq(i, ref dataArrayIndex, ref precedingSamples, out dataPoint, clampYtoStackedSegments, false) == false)
+                    if (TryGetPoint(i, ref dataArrayIndex, ref precedingSamples, out dataPoint, clampYtoStackedSegments, false) == false)
                         break;
 
                     PointFloat pixels = view.mtyav(dataPoint.m_X, dataPoint.m_Y, viewTop, viewHeight, mtwmv, mtwmw);
@@ -1887,12 +1888,12 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
                 int dataArrayIndex;
                 int bufferIndex;
-                Int64 startIndex = muaho(xvalue, out dataArrayIndex, out bufferIndex);
+                Int64 startIndex = FindBlockForX(xvalue, out dataArrayIndex, out bufferIndex);
                 int precedingSamples = mtzro[dataArrayIndex];
                 Int64 lastIndex = muagt - 1;
 
                 PointDouble2D samplePoint;
-                if (muahq(startIndex, ref dataArrayIndex, ref precedingSamples, out samplePoint, clampYtoStackedSegments, false) == true)
+                if (TryGetPoint(startIndex, ref dataArrayIndex, ref precedingSamples, out samplePoint, clampYtoStackedSegments, false) == true)
                 {
                     double lastValX = samplePoint.m_X;
                     double lastValY = samplePoint.m_Y;
@@ -1919,7 +1920,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                         float lastPixels = mtwmv.mtyav(lastValX, false, yVis);
                         for (Int64 i = startIndex + 1; i <= lastIndex; i++)
                         {
-                            if (muahq(i, ref dataArrayIndex, ref precedingSamples, out samplePoint, clampYtoStackedSegments, false) == false)
+                            if (TryGetPoint(i, ref dataArrayIndex, ref precedingSamples, out samplePoint, clampYtoStackedSegments, false) == false)
                                 break;
 
                             double currentValX = samplePoint.m_X;

@@ -162,7 +162,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         PointDouble2D result;
         // An index beyond the stored samples makes muahq fail, which surfaces here as
         // IndexOutOfRangeException.
-        if (this.muahq(index, out result))
+        if (this.TryGetPoint(index, out result))
         {
           return result;
         }
@@ -194,7 +194,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         }
 
         Int32 blockIndex;
-        var startIndex = this.muaho(seekStartX, out blockIndex, out _);
+        var startIndex = this.FindBlockForX(seekStartX, out blockIndex, out _);
         // No start index is found, so trigPosX is set to 0 and false is returned.
         if (startIndex < 0)
         {
@@ -253,13 +253,13 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
           return result;
         }
 
-        var index = this.muaho(x, out var blockIndex, out var indexInBlock);
+        var index = this.FindBlockForX(x, out var blockIndex, out var indexInBlock);
         if (index < 0)
         {
           return result;
         }
 
-        var point = this.muahm(blockIndex, indexInBlock);
+        var point = this.GetBlockPoint(blockIndex, indexInBlock);
         if (point.m_X == x)
         {
           result.SolveStatus = LineSeriesSolveStatus.OK;
@@ -318,13 +318,13 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
     #region Internal
 
-    internal override float mueir(float canvasWidth, Double valueRange, float canvasHeight)
+    internal override float uwnvn(float canvasWidth, Double valueRange, float canvasHeight)
     {
       // Clip space spans 2 units vertically, so one pixel equals 2 / canvasHeight.
       return 2f / canvasHeight;
     }
 
-    internal override float mueis(float canvasWidth, float scaleFactor, float offset, double value, double minValue, Double valueRange, float pixelSize)
+    internal override float CalculateDeviceX(float canvasWidth, float scaleFactor, float offset, double value, double minValue, Double valueRange, float pixelSize)
     {
       // Maps a value to clip space -1..1. Example: offset 0 and scale 1 give -1 at minValue and +1
       // at minValue + valueRange.
@@ -345,13 +345,13 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
     /// <param name="startX">Start x value.</param>
     /// <param name="endX">End x value.</param>
     /// <param name="canvasWidth">Canvas width in pixels.</param>
-    internal override Double muejc(Double startX, Double endX, float canvasWidth)
+    internal override Double ComputeRenderStartX(Double startX, Double endX, float canvasWidth)
     {
       var startIndex = SeriesBaseXY.muaof(this, startX, this.mtrbu);
       var endIndex = SeriesBaseXY.muaof(this, endX, this.mtrbu);
       if (endIndex == startIndex)
       {
-        return base.muejc(startX, endX, canvasWidth);
+        return base.ComputeRenderStartX(startX, endX, canvasWidth);
       }
 
       if (0 < startIndex)
@@ -374,9 +374,9 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
       }
 
       PointDouble2D startPoint;
-      this.muahq(startIndex, out startPoint);
+      this.TryGetPoint(startIndex, out startPoint);
       PointDouble2D endPoint;
-      this.muahq(endIndex, out endPoint);
+      this.TryGetPoint(endIndex, out endPoint);
       float endCoord = this.mtwmv.mtyav(endPoint.m_X, false, null);
       float startCoord = this.mtwmv.mtyav(startPoint.m_X, false, null);
       // Example: 1000 samples spanning 250 pixels gives 4 points per pixel. The value is negative
@@ -414,9 +414,9 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
       return array[array.GetLength(0) - 1, 0];
     }
 
-    internal override void mueiv(Double rangeMin, Double rangeMax, Int32 count)
+    internal override void PrepareForRendering(Double rangeMin, Double rangeMax, Int32 count)
     {
-      base.mueiv(rangeMin, rangeMax, count);
+      base.PrepareForRendering(rangeMin, rangeMax, count);
       _ = this.mtsnw;
       if (this.IsHighlighted())
       {
@@ -431,20 +431,20 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
     }
 
     [MethodImpl(MethodImplOptions.AggressiveInlining)]
-    internal override Int32 muahl(Int32 blockIndex)
+    internal override Int32 GetBlockLength(Int32 blockIndex)
     {
       // A null block counts as 0 rows, which is what stops the ring walk in muahq.
       return this.mtzsp[blockIndex]?.GetLength(0) ?? 0;
     }
 
     [MethodImpl(MethodImplOptions.AggressiveInlining)]
-    internal override Double mueiq(Int32 blockIndex, Int32 index)
+    internal override Double GetBlockY(Int32 blockIndex, Int32 index)
     {
       return this.mtzsp[blockIndex][index, 1];
     }
 
     [MethodImpl(MethodImplOptions.AggressiveInlining)]
-    internal override PointDouble2D muahm(Int32 blockIndex, Int32 index)
+    internal override PointDouble2D GetBlockPoint(Int32 blockIndex, Int32 index)
     {
       return new PointDouble2D(this.mtzsp[blockIndex][index, 0], this.mtzsp[blockIndex][index, 1]);
     }
@@ -492,7 +492,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
     /// at or below x, then the row inside it, and returns the global index as mtzro[block] plus the
     /// row. Rows must be sorted by ascending x across the ring, starting at block mtzpw.
     /// </summary>
-    internal override Int32 muaho(Double x, out Int32 blockIndex, out Int32 indexInBlock)
+    internal override Int32 FindBlockForX(Double x, out Int32 blockIndex, out Int32 indexInBlock)
     {
       indexInBlock = 0;
       // A null first block or an x at or before the first sample both resolve to global index 0 in
@@ -550,7 +550,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
     }
 
     [MethodImpl(MethodImplOptions.AggressiveInlining)]
-    internal override Int32 muejk(Double[,] block)
+    internal override Int32 GetBlockDataPointCount(Double[,] block)
     {
       if (block == null)
       {
@@ -562,13 +562,13 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
     internal override Int32 muejm(Double x)
     {
-      return this.muaho(x, out _, out _);
+      return this.FindBlockForX(x, out _, out _);
     }
 
     double IDataReader.getX(Int32 index)
     {
       PointDouble2D result;
-      if (this.muahq(index, out result))
+      if (this.TryGetPoint(index, out result))
       {
         return result.m_X;
       }
@@ -593,7 +593,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
     internal override Int32 mueji()
     {
-      var count = this.muahl(this.mtzpw);
+      var count = this.GetBlockLength(this.mtzpw);
       // When mtzrm is set, the counters mtzqj and mtzqi are shifted down by the row count of the
       // first block.
       if (this.mtzrm)
@@ -614,7 +614,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
     }
 
     [MethodImpl(MethodImplOptions.AggressiveInlining)]
-    internal override bool mueiy(Double endX, ref Int32 index, ref Int32 segmentIndex, ref Boolean dataEnded, Int32 startIndex, Int32 lastSegmentIndex, ref Double yMax, ref Double yMin, ref Int32 yMaxIndex, ref Int32 yMinIndex)
+    internal override bool uwnvr(Double endX, ref Int32 index, ref Int32 segmentIndex, ref Boolean dataEnded, Int32 startIndex, Int32 lastSegmentIndex, ref Double yMax, ref Double yMin, ref Int32 yMaxIndex, ref Int32 yMinIndex)
     {
       // X value covered by one pixel of the plot area; the absolute value keeps column stepping
       // positive on a reversed axis.
@@ -698,7 +698,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
       {
         var found = false;
         PointDouble2D point = default;
-        while (this.muahq(index, ref this.mtzqf, ref this.mtzqg, out point))
+        while (this.TryGetPoint(index, ref this.mtzqf, ref this.mtzqg, out point))
         {
           var y = point.m_Y;
           if (yMax < y)
@@ -814,7 +814,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
       // If no sample in the range qualifies, yMin stays double.MaxValue and yMax stays
       // double.MinValue, yet true is still returned. Callers must check for that.
-      var startIndex = this.muaho(xRangeMin, out var blockIndex, out var indexInBlock);
+      var startIndex = this.FindBlockForX(xRangeMin, out var blockIndex, out var indexInBlock);
       if (startIndex < 0)
       {
         startIndex = 0;
@@ -824,7 +824,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
       var min = double.MaxValue;
       var max = double.MinValue;
-      var endIndex = this.muaho(xRangeMax, out _, out _);
+      var endIndex = this.FindBlockForX(xRangeMax, out _, out _);
       var blockStartIndex = this.mtzro[blockIndex] + indexInBlock;
       for (var index = startIndex; index <= endIndex; index++)
       {
@@ -875,7 +875,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
     /// global index of that block's first row. A null or empty block (count 0) ends the walk with
     /// false and a NaN point.
     /// </summary>
-    internal override Boolean muahq(Int32 index, ref Int32 blockIndex, ref Int32 blockStartIndex, out PointDouble2D point)
+    internal override Boolean TryGetPoint(Int32 index, ref Int32 blockIndex, ref Int32 blockStartIndex, out PointDouble2D point)
     {
       point = new PointDouble2D(double.NaN, double.NaN);
       if (this.mtrbu <= index)
@@ -884,13 +884,13 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
       }
 
       var block = blockIndex;
-      var count = this.muahl(block);
+      var count = this.GetBlockLength(block);
       while (0 < count)
       {
         if (index < blockStartIndex + count)
         {
           blockIndex = block;
-          point = this.muahm(block, index - blockStartIndex);
+          point = this.GetBlockPoint(block, index - blockStartIndex);
           return true;
         }
 
@@ -898,7 +898,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         ++block;
         if (this.mtzpv <= block)
           block = 0;
-        count = this.muahl(block);
+        count = this.GetBlockLength(block);
       }
 
       return false;

@@ -1151,7 +1151,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                     // id by reference, and the returned value is stored back into the slot.
                     if (0 <= iD3D11Texture)
                     {
-                        InternalExtensions.DisposeTexture(m_chart, ref iD3D11Texture);
+                        InternalExtensions.DisposeTexture(m_Chart, ref iD3D11Texture);
                     }
 
                     m_textures[index] = iD3D11Texture;
@@ -1175,9 +1175,9 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 RecalculateTransformMatrix();
                 m_bIsDrawDataDirty = false;
             }
-            if (InternalExtensions.IsValidRef(m_chart, false) && m_chart.m_rd != null)
+            if (InternalExtensions.IsValidRef(m_Chart, false) && m_Chart.m_rd != null)
             {
-                var rd = m_chart.m_rd;
+                var rd = m_Chart.m_rd;
                 if (m_mesh == null)
                 {
                     // Raw stream bytes take precedence over vertex arrays, so every Create
@@ -1208,9 +1208,9 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 // where no engine or mesh existed when they were passed.
                 if (m_bRenderFill && m_bFillColorsRequiresUpdate && m_aLastUpdateFillColors != null && m_aLastUpdateFillColors.Length > 0)
                 {
-                    if (m_chart != null && m_chart.m_rd != null)
+                    if (m_Chart != null && m_Chart.m_rd != null)
                     {
-                        m_chart.m_rd.UpdateMeshColors(m_mesh, m_aLastUpdateFillColors);
+                        m_Chart.m_rd.UpdateMeshColors(m_mesh, m_aLastUpdateFillColors);
                     }
 
                     m_bFillColorsRequiresUpdate = false;
@@ -1369,9 +1369,9 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             {
                 return;
             }
-            if (m_chart != null && m_chart.m_rd != null && m_mesh != null)
+            if (m_Chart != null && m_Chart.m_rd != null && m_mesh != null)
             {
-                m_chart.m_rd.UpdateMeshBitmap(m_mesh, m_bitmapData);
+                m_Chart.m_rd.UpdateMeshBitmap(m_mesh, m_bitmapData);
             }
 
             m_bIsDrawDataDirty = true;
@@ -1385,9 +1385,9 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         {
             // Colors are applied at once only when an engine and a mesh exist. Otherwise they are
             // deferred to RebuildDrawData.
-            if (m_chart != null && m_chart.m_rd != null && m_mesh != null)
+            if (m_Chart != null && m_Chart.m_rd != null && m_mesh != null)
             {
-                m_chart.m_rd.UpdateMeshColors(m_mesh, colors);
+                m_Chart.m_rd.UpdateMeshColors(m_mesh, colors);
             }
             else
             {
@@ -1439,20 +1439,20 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
         internal void CreateWireframeData()
         {
-            if (m_chart == null || m_chart.m_rd == null)
+            if (m_Chart == null || m_Chart.m_rd == null)
                 return;
             if (m_meshWireframe == null)
             {
                 // The wireframe is a separate clone of the fill mesh, so it can be recolored
                 // without touching the fill colors. A fresh clone always needs coloring, which is
                 // why the flag is forced.
-                m_meshWireframe = (EngineMesh)m_chart.m_rd.CloneMesh(m_mesh);
+                m_meshWireframe = (EngineMesh)m_Chart.m_rd.CloneMesh(m_mesh);
                 m_bWireframeRequiresUpdate = true;
             }
             if (m_bWireframeRequiresUpdate)
             {
                 if (m_wireframeColoring == WireframeColoring.Array)
-                    m_chart.m_rd.UpdateMeshColors(m_meshWireframe, m_aLastUpdateWireframeColors);
+                    m_Chart.m_rd.UpdateMeshColors(m_meshWireframe, m_aLastUpdateWireframeColors);
                 else if (m_wireframeColoring == WireframeColoring.Single)
                     UpdateWireframeWithSingleColor();
                 m_bWireframeRequiresUpdate = false;
@@ -1461,14 +1461,14 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
         internal void UpdateWireframeWithSingleColor()
         {
-            if (m_chart == null || m_chart.m_rd == null)
+            if (m_Chart == null || m_Chart.m_rd == null)
                 return;
             // Skips recoloring when the existing clone already has the current color.
             if (m_meshWireframe != null && !m_bWireframeRequiresUpdate)
                 return;
             if (m_meshWireframe == null)
-                m_meshWireframe = (EngineMesh)m_chart.m_rd.CloneMesh(m_mesh);
-            m_chart.m_rd.ChangeVerticeColors3D(m_meshWireframe, m_colorWireframe);
+                m_meshWireframe = (EngineMesh)m_Chart.m_rd.CloneMesh(m_mesh);
+            m_Chart.m_rd.ChangeVerticeColors3D(m_meshWireframe, m_colorWireframe);
             m_bWireframeRequiresUpdate = false;
         }
 
@@ -1478,7 +1478,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             // are resolved from the owner first.
             if (m_xAxis == null || m_yAxis == null || m_zAxis == null)
                 UpdateAxesFromOwner();
-            if (m_rotation == null || m_position == null || m_owner == null || m_xAxis == null || m_yAxis == null || m_zAxis == null || m_chart == null || m_chart.m_rd == null)
+            if (m_rotation == null || m_position == null || m_owner == null || m_xAxis == null || m_yAxis == null || m_zAxis == null || m_Chart == null || m_Chart.m_rd == null)
                 return;
             var rotationYawPitchRoll = SharpDX.Matrix.RotationYawPitchRoll((float)(System.Math.PI * m_rotation.m_dY / 180.0), (float)(System.Math.PI * m_rotation.m_dX / 180.0), (float)(System.Math.PI * m_rotation.m_dZ / 180.0));
             View3D owner = m_owner as View3D;
@@ -1523,7 +1523,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
             // The ray starts at the camera and passes through the pointer position of the active
             // 3D view.
-            var pickRay = m_chart.m_activeView3D.ConvertScreenCoordToRayFromCameraLocation(refPos.ToVector2());
+            var pickRay = m_Chart.m_activeView3D.ConvertScreenCoordToRayFromCameraLocation(refPos.ToVector2());
 
             var r = this.IsPositionOver(
                 (int)refPos.X,
@@ -1571,7 +1571,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             {
                 if (m_interactionState == InteractionState.IdleOver || m_interactionState == InteractionState.Selected)
                 {
-                    if (m_bTrackMouseTriangle && TriangleTraced != null && m_chart.IsValidRef(false))
+                    if (m_bTrackMouseTriangle && TriangleTraced != null && m_Chart.IsValidRef(false))
                     {
                         var e = new MeshModelTriangleTracedEventArgs();
                         e.MeshModel = this;
@@ -1607,7 +1607,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                             m_yAxis.World3DCoordToValue(p.Y),
                             m_zAxis.World3DCoordToValue(p.Z));
 
-                        m_chart.RaiseEvent(TriangleTraced, this, e);
+                        m_Chart.RaiseEvent(TriangleTraced, this, e);
                     }
                 }
             }
@@ -1655,7 +1655,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             SharpDX.Vector3.TransformCoordinate(ref org, ref inverse, out org);
             var pickRay2 = new SharpDX.Ray(org, dir);
             float hitDistance = 0f;
-            if (m_chart.m_rd.IsMouseOverEngineMesh(m_mesh, x, y, pickRay2, out hitDistance, out m_mouseOverMesh))
+            if (m_Chart.m_rd.IsMouseOverEngineMesh(m_mesh, x, y, pickRay2, out hitDistance, out m_mouseOverMesh))
             {
                 distance = hitDistance;
                 // A highlighted model looks different while hovered, so its draw data has to be

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Runtime.Serialization;
+using MessageSeverity = ElvaRo.WPF.BindableCharting.MessageSeverity;
 
 namespace ElvaRo.WinForms.Charting.Views.View3D
 {   
@@ -369,7 +370,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
         public virtual void FreeDrawData()
         {
-            LightningChart lc = m_chart;
+            LightningChart lc = m_Chart;
             Model3D.DisposeModel3D(ref m_model);
             m_bDirty = true;
             // A material id of -1 means no texture material is allocated. The delete call takes
@@ -383,7 +384,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         internal void CreateGraphics()
         {            
             View3D view = m_owner as View3D;
-            if (view == null || view.m_chart == null || view.m_chart.m_rd==null)
+            if (view == null || view.m_Chart == null || view.m_Chart.m_rd==null)
                 return;
 
             // The axis cache is non-serialized and is empty after deserialization or before an
@@ -396,7 +397,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             // The old model is released before the upload fills m_model by ref, so a rebuild never
             // leaves the previous geometry allocated.
             Model3D.DisposeModel3D(ref m_model);
-            view.m_chart.m_rd.UploadTestAsset_ColoredRectangle(
+            view.m_Chart.m_rd.UploadTestAsset_ColoredRectangle(
                                                             m_size.m_dWidth,
                                                             m_size.m_dHeight,
                                                             m_rectangleFill.m_iImageAlpha,
@@ -477,9 +478,9 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
         internal void UpdatePositionBounds()
         {
-            if (m_model == null || m_chart == null || m_chart.m_rd==null)
+            if (m_model == null || m_Chart == null || m_Chart.m_rd==null)
                 return;
-            m_chart.m_rd.UpdateModel_Bounds(m_model, ref m_matWorld, ref m_3dsModelPositionsWorld, ref m_3dsModelFacesNormals);
+            m_Chart.m_rd.UpdateModel_Bounds(m_model, ref m_matWorld, ref m_3dsModelPositionsWorld, ref m_3dsModelFacesNormals);
             return;
         }
 
@@ -540,13 +541,13 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         {
             // Hit testing is off when user interaction is disabled or no picking resources exist.
             // DIP coordinates from mouse events are converted to pixels before the ray is built.
-            if( m_chart == null || !m_bUserInteraction || m_chart.pickFXRes == null)
+            if( m_Chart == null || !m_bUserInteraction || m_Chart.pickFXRes == null)
                 return false;
 
             if(useDIP)
                 ConvertMouseCoordinates(ref x,ref y);
 
-            SharpDX.Ray pickRay = m_chart.pickFXRes.GetPickingRay(new SharpDX.Vector2(x, y));
+            SharpDX.Ray pickRay = m_Chart.pickFXRes.GetPickingRay(new SharpDX.Vector2(x, y));
             float distance = 0.0f;
             return IsPositionOver(x, y, pickRay, out distance);
         }
@@ -561,7 +562,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             if (!m_bUserInteraction)
                 return false;
             SharpDX.Vector3 pos;
-            return Graphics3D.CheckForMouseAndView(m_chart, false) && m_chart.m_rd != null && m_chart.m_rd.FindNearestIntersectionPos_Test(m_model, x, y, pickRay, m_3dsModelPositionsWorld, m_3dsModelFacesNormals, out distance, out pos, true);
+            return Graphics3D.CheckForMouseAndView(m_Chart, false) && m_Chart.m_rd != null && m_Chart.m_rd.FindNearestIntersectionPos_Test(m_model, x, y, pickRay, m_3dsModelPositionsWorld, m_3dsModelFacesNormals, out distance, out pos, true);
         }
 
         /// <summary>Helper method for handling mouse events, should be called only by the class implementing the interactions.</summary>
@@ -580,13 +581,13 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 return false;
             }
 
-            if (m_owner == null || m_chart == null || m_chart.m_rd == null)
+            if (m_owner == null || m_Chart == null || m_Chart.m_rd == null)
                 return false;
 
             m_lastMouseEventArgs = mouseEvent;
             m_lastMouseEvent = eventType;
 
-            ElvaRo.RenderingDefinitions.Double2 mp = m_chart.LastMousePosition;
+            ElvaRo.RenderingDefinitions.Double2 mp = m_Chart.LastMousePosition;
             int x = (int)mp.X;
             int y = (int)mp.Y;
 
@@ -761,9 +762,9 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             m_image = pValue;
             // A new image invalidates the uploaded texture, so the texture material is freed
             // before the bits change. Setting the image to null keeps the previous bits and size.
-            if (m_chart != null && 0 <= m_idMaterialID)
+            if (m_Chart != null && 0 <= m_idMaterialID)
             {
-                Graphics3D.DeleteTextureMaterial(m_chart, ref m_idMaterialID);
+                Graphics3D.DeleteTextureMaterial(m_Chart, ref m_idMaterialID);
             }
             if (m_image != null)
             {
@@ -783,9 +784,9 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 // Alpha is baked into the uploaded texture material, so a change must delete it to
                 // force a new upload. The notification is sent only when the value actually
                 // changes.
-                if (m_chart != null && 0 <= m_idMaterialID)
+                if (m_Chart != null && 0 <= m_idMaterialID)
                 {
-                    Graphics3D.DeleteTextureMaterial(m_chart, ref m_idMaterialID);
+                    Graphics3D.DeleteTextureMaterial(m_Chart, ref m_idMaterialID);
                 }
                 m_bDirty = true;
                 ExecPropertyChanged(this, this, 0, "");
@@ -795,9 +796,9 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         
         internal void FreeDrawData()
         {
-            if (m_chart != null && 0 <= m_idMaterialID)
+            if (m_Chart != null && 0 <= m_idMaterialID)
             {
-                Graphics3D.DeleteTextureMaterial(m_chart, ref m_idMaterialID);
+                Graphics3D.DeleteTextureMaterial(m_Chart, ref m_idMaterialID);
             }
         }
 

@@ -440,7 +440,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D {
 
             base.HandleMarginsChanged();
 
-            if ( m_chart != null ) {
+            if ( m_Chart != null ) {
 
                 this.SetControlSize();
             }

@@ -799,7 +799,7 @@ using SCG = System.Collections.Generic;
         this.kpbty = true;
         if (this.natub != null)
         {
-          this.natiy.ibiic(this.natub, new object[] {this.m_camera, this, this.natiw});
+          this.m_Chart.ibiic(this.natub, new object[] {this.m_camera, this, this.natiw});
         }
       }
 
@@ -810,7 +810,7 @@ using SCG = System.Collections.Generic;
         if (this.natuc != null)
         {
           // The natuc handler receives width, height and depth followed by the view and natiw.
-          this.natiy.ibiic(this.natuc,
+          this.m_Chart.ibiic(this.natuc,
             new object[] {this.m_dimensions.m_dWidth, this.m_dimensions.m_dHeight, this.m_dimensions.m_dDepth, this, this.natiw});
         }
       }
@@ -1116,13 +1116,13 @@ using SCG = System.Collections.Generic;
     {
       // The rest of the test works in device pixels. The margin check assumes lmtct and lmtcs are
       // on the same scale as the margins.
-      PointInt coordCI = global::gtawl.cwncf(new Double2(coord.X, coord.Y), global::gtaww.rcjfg);
+      PointInt coordCI = ChartExtensions.ToPointInt(new Double2(coord.X, coord.Y), global::gtaww.rcjfg);
       int x = coordCI.X;
       int y = coordCI.Y;
 
       // Can't compare directly to 3D model rectangle because rotated 3D model is often larger.
-      if (this.m_iMarginLeft > x || x > this.natiy.lmtct - this.m_iMarginRight 
-                                 || this.m_iMarginTop > y || y > this.natiy.lmtcs - this.m_iMarginBottom)
+      if (this.m_iMarginLeft > x || x > this.m_Chart.lmtct - this.m_iMarginRight 
+                                 || this.m_iMarginTop > y || y > this.m_Chart.lmtcs - this.m_iMarginBottom)
       {
         return false;
       }else

@@ -20,13 +20,13 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
         public VolumeModel(LightningChart chart)
         {
-            this.m_chart = chart;
+            this.m_Chart = chart;
             Construct();
         }
 
         public VolumeModel(LightningChart chart, string folderPath)
         {
-            this.m_chart = chart;
+            this.m_Chart = chart;
 
             Construct();
 
@@ -55,7 +55,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         /// <param name="amountOfSlices"></param>
         public VolumeModel(LightningChart chart, string filePath, int amountOfSlices)
         {
-            this.m_chart = chart;
+            this.m_Chart = chart;
 
             Construct();
 
@@ -66,7 +66,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         /// <param name="imgs"></param>
         public VolumeModel(LightningChart chart, System.Windows.Media.Imaging.BitmapFrame[] imgs)
         {
-            this.m_chart = chart;
+            this.m_Chart = chart;
 
             Construct();
 
@@ -78,7 +78,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         /// <param name="amountOfSlices"></param>
         public VolumeModel(LightningChart chart, System.Windows.Media.Imaging.BitmapFrame img, int amountOfSlices)
         {
-            this.m_chart = chart;
+            this.m_Chart = chart;
 
             Construct();
 
@@ -92,7 +92,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         /// <param name="slicesAmount"></param>
         public VolumeModel(LightningChart chart, byte[] data, int width, int height, int slicesAmount)
         {
-            this.m_chart = chart;
+            this.m_Chart = chart;
 
             Construct();
 
@@ -137,9 +137,9 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 this.m_modelMatrixOutOfDate = true;
 
                 // Without a chart, the data waits until something else triggers a redraw.
-                if (this.m_chart != null)
+                if (this.m_Chart != null)
                 {
-                    this.m_chart.InvalidateVisual();
+                    this.m_Chart.InvalidateVisual();
                 }
             }
             else
@@ -163,17 +163,17 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             }
             catch (OutOfMemoryException e)
             {
-                this.m_chart.HandleMessage(MessageSeverity.Warning, MessageType.VolumeModelError, this, 
+                this.m_Chart.HandleMessage(MessageSeverity.Warning, MessageType.VolumeModelError, this, 
                     "Not enough memory to execute this action.", "", false, e);
             }
             catch (System.IO.FileNotFoundException e)
             {
-                this.m_chart.HandleMessage(MessageSeverity.Warning, MessageType.VolumeModelNotFound, this, 
+                this.m_Chart.HandleMessage(MessageSeverity.Warning, MessageType.VolumeModelNotFound, this, 
                     "Failed to find file", "", false, e);
             }
             catch (System.IO.DirectoryNotFoundException e)
             {
-                this.m_chart.HandleMessage(MessageSeverity.Warning, MessageType.VolumeModelNotFound, this, 
+                this.m_Chart.HandleMessage(MessageSeverity.Warning, MessageType.VolumeModelNotFound, this, 
                     "Failed to find file", "", false, e);
             }
         }
@@ -222,22 +222,22 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             }
             catch (OutOfMemoryException e)
             {
-                this.m_chart.HandleMessage(MessageSeverity.Warning, MessageType.VolumeModelError, this,
+                this.m_Chart.HandleMessage(MessageSeverity.Warning, MessageType.VolumeModelError, this,
                     "Not enough memory to execute this action.", e.StackTrace, false, e);
             }
             catch (System.IO.FileNotFoundException e)
             {
-                this.m_chart.HandleMessage(MessageSeverity.Warning, MessageType.VolumeModelNotFound, this,
+                this.m_Chart.HandleMessage(MessageSeverity.Warning, MessageType.VolumeModelNotFound, this,
                     "Failed to find folder.", e.StackTrace, false, e);
             }
             catch (System.IO.DirectoryNotFoundException e)
             {
-                this.m_chart.HandleMessage(MessageSeverity.Warning, MessageType.VolumeModelNotFound, this,
+                this.m_Chart.HandleMessage(MessageSeverity.Warning, MessageType.VolumeModelNotFound, this,
                     "Failed to find folder.", e.StackTrace, false, e);
             }
             catch (Exception e)
             {
-                this.m_chart.HandleMessage(MessageSeverity.Warning, MessageType.VolumeModelError, this,
+                this.m_Chart.HandleMessage(MessageSeverity.Warning, MessageType.VolumeModelError, this,
                     e.Message, e.StackTrace, false, e);
             }
         }
@@ -245,7 +245,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         /// <param name="chart"></param>
         public void SetChart(LightningChart chart)
         {
-            this.m_chart = chart;
+            this.m_Chart = chart;
         }
 
         /// <summary>
@@ -1240,7 +1240,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         /// </summary>
         internal void ProcessChartResize()
         {
-            if (ChartTools.ChartCheck(m_chart, false) && m_chart.m_renderEngine != null)
+            if (ChartTools.ChartCheck(m_Chart, false) && m_Chart.m_renderEngine != null)
             {
                 // Dispose volume, so that array is recreated on new size
                 DisposeVolume();
@@ -1309,7 +1309,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         /// </summary>
         internal void HandleImageData()
         {
-            if (m_chart.m_renderEngine != null && m_imgData != null)
+            if (m_Chart.m_renderEngine != null && m_imgData != null)
             {
                 try
                 {
@@ -1317,13 +1317,13 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                     // Otherwise only the cheaper settings updates below run.
                     if (m_imgOutOfDate)
                     {
-                        int maxXYSize = m_chart.m_renderEngine.System3DLimits_Max_XY_Size;
+                        int maxXYSize = m_Chart.m_renderEngine.System3DLimits_Max_XY_Size;
                         // A slice wider or taller than the engine's limit is reported as a warning
                         // and not uploaded. For example, with a limit of 2048, a 4096x512 slice
                         // map fails this check.
                         if (maxXYSize < m_width || maxXYSize < m_height)
                         {
-                            m_chart.HandleMessage(MessageSeverity.Warning, MessageType.VolumeModelError, this,
+                            m_Chart.HandleMessage(MessageSeverity.Warning, MessageType.VolumeModelError, this,
                                 "Volume model supports max square size " + maxXYSize.ToString() + ", but slice size is [" + m_width + "," + m_height + "], visualization broken.", "", false, null);
                         }
                         else
@@ -1332,11 +1332,11 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                             // is a new one created.
                             if (m_shader != null)
                             {
-                                m_chart.m_renderEngine.UpdateDirectX11AppBufferPerVolumeModel(m_shader, m_imgData, m_width, m_height, m_amountOfSlices);
+                                m_Chart.m_renderEngine.UpdateDirectX11AppBufferPerVolumeModel(m_shader, m_imgData, m_width, m_height, m_amountOfSlices);
                             }
                             else
                             {
-                                m_shader = m_chart.m_renderEngine.CreateDirectX11AppBufferPerVolumeModel(m_imgData, m_width, m_height, m_amountOfSlices);
+                                m_shader = m_Chart.m_renderEngine.CreateDirectX11AppBufferPerVolumeModel(m_imgData, m_width, m_height, m_amountOfSlices);
                             }
                         }
                         // This flag is cleared even after the size warning, so the warning appears
@@ -1348,7 +1348,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                     // current.
                     if (m_shader == null)
                     {
-                        m_shader = m_chart.m_renderEngine.CreateDirectX11AppBufferPerVolumeModel(m_imgData, m_width, m_height, m_amountOfSlices);
+                        m_shader = m_Chart.m_renderEngine.CreateDirectX11AppBufferPerVolumeModel(m_imgData, m_width, m_height, m_amountOfSlices);
                     }
 
                     // If creation returned null, there is nothing to configure, and the model
@@ -1359,7 +1359,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                     }
                     // Sampling-rate settings go to the engine as raw fields, so
                     // m_samplingRateOptions and its range must not be null here.
-                    m_chart.m_renderEngine.UpdateDirectX11AppBufferPerVolumeModelRenderSettings(
+                    m_Chart.m_renderEngine.UpdateDirectX11AppBufferPerVolumeModelRenderSettings(
                         m_shader,
                         m_samplingRateOptions.m_enabled,
                         m_samplingRateOptions.m_manualSamplingRate,
@@ -1368,17 +1368,17 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                         m_samplingRateOptions.m_samplingRateRange.m_max,
                         m_samplingRateOptions.m_inerthness);
 
-                    m_chart.m_renderEngine.UpdateDirectX11AppBufferPerVolumeModelBrightness(
+                    m_Chart.m_renderEngine.UpdateDirectX11AppBufferPerVolumeModelBrightness(
                         m_shader,
                         (float)m_brightness.m_dR,
                         (float)m_brightness.m_dG,
                         (float)m_brightness.m_dB);
 
-                    m_chart.m_renderEngine.UpdateDirectX11AppBufferPerVolumeModelRayFunction(
+                    m_Chart.m_renderEngine.UpdateDirectX11AppBufferPerVolumeModelRayFunction(
                         m_shader,
                         m_rayFunction);
 
-                    m_chart.m_renderEngine.UpdateDirectX11AppBufferPerVolumeModelDarkness(
+                    m_Chart.m_renderEngine.UpdateDirectX11AppBufferPerVolumeModelDarkness(
                         m_shader,
                         (float)m_darkness.m_dR,
                         (float)m_darkness.m_dG,
@@ -1386,7 +1386,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
                     // Slice range and thresholds are narrowed from double to float per channel, in
                     // the order min XYZ/RGB then max XYZ/RGB.
-                    m_chart.m_renderEngine.UpdateDirectX11AppBufferPerVolumeModelSliceRange(
+                    m_Chart.m_renderEngine.UpdateDirectX11AppBufferPerVolumeModelSliceRange(
                         m_shader,
                         (float)m_sliceRange.m_min.m_dX,
                         (float)m_sliceRange.m_min.m_dY,
@@ -1394,7 +1394,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                         (float)m_sliceRange.m_max.m_dX,
                         (float)m_sliceRange.m_max.m_dY,
                         (float)m_sliceRange.m_max.m_dZ);
-                    m_chart.m_renderEngine.UpdateDirectX11AppBufferPerVolumeModelThreshold(
+                    m_Chart.m_renderEngine.UpdateDirectX11AppBufferPerVolumeModelThreshold(
                         m_shader,
                         (float)m_threshold.m_min.m_dR,
                         (float)m_threshold.m_min.m_dG,
@@ -1404,7 +1404,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                         (float)m_threshold.m_max.m_dB);
                     // The clip range is always sent. The trailing flag decides whether the engine
                     // applies it.
-                    m_chart.m_renderEngine.UpdateDirectX11AppBufferPerVolumeModelClipRange(
+                    m_Chart.m_renderEngine.UpdateDirectX11AppBufferPerVolumeModelClipRange(
                         m_shader,
                         (float)this.m_ColorRangeToClip.m_min.m_dR,
                         (float)this.m_ColorRangeToClip.m_min.m_dG,
@@ -1414,13 +1414,13 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                         (float)this.m_ColorRangeToClip.m_max.m_dB, 
                         this.m_ClipColorRange
                         );
-                    m_chart.m_renderEngine.UpdateDirectX11AppBufferPerVolumeModelOpacity(
+                    m_Chart.m_renderEngine.UpdateDirectX11AppBufferPerVolumeModelOpacity(
                         m_shader, 
                         (float)this.m_opacity);
-                    m_chart.m_renderEngine.UpdateDirectX11AppBufferPerVolumeModelSmoothness(
+                    m_Chart.m_renderEngine.UpdateDirectX11AppBufferPerVolumeModelSmoothness(
                         m_shader,
                         (float)this.m_smoothness);
-                    m_chart.m_renderEngine.UpdateDirectX11AppBufferPerVolumeModelEmptySpaceSkip(
+                    m_Chart.m_renderEngine.UpdateDirectX11AppBufferPerVolumeModelEmptySpaceSkip(
                         m_shader,
                         this.m_emptySpaceSkipping);
                 }
@@ -1428,7 +1428,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 {
                     // Any failure while uploading is reported as recoverable, so the chart keeps
                     // rendering. The model matrix below is still updated after a failure.
-                    m_chart.HandleMessage(MessageSeverity.RecoverableError, MessageType.VolumeModelError, this, "Cannot render volumes", e.StackTrace, false, e);
+                    m_Chart.HandleMessage(MessageSeverity.RecoverableError, MessageType.VolumeModelError, this, "Cannot render volumes", e.StackTrace, false, e);
                 }
 
                 // The matrix needs the View3D owner for axis offsets. Without an owner,
@@ -1455,7 +1455,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
             // Ignore if important parts needed to generate matrix are not yet initialized
             // This should not happen, but added for security
-            if (m_rotation == null || m_position == null || owner == null || m_XAxisFinal == null || m_YAxisFinal == null || m_ZAxisFinal == null || m_chart == null || m_chart.m_renderEngine == null)
+            if (m_rotation == null || m_position == null || owner == null || m_XAxisFinal == null || m_YAxisFinal == null || m_ZAxisFinal == null || m_Chart == null || m_Chart.m_renderEngine == null)
             {
                 return;
             }
@@ -1539,7 +1539,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
             // The engine tests the shader's volume data, so picking reflects the rendered voxels,
             // not just the bounding box.
-            if (m_chart.m_renderEngine.CheckIfRayHit3DVolume(m_shader, x, y, transformedRay, null, null, out distanceInt, true))
+            if (m_Chart.m_renderEngine.CheckIfRayHit3DVolume(m_shader, x, y, transformedRay, null, null, out distanceInt, true))
             {
                 distance = distanceInt;
                 return true;

@@ -366,7 +366,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
 		{
 			if (m_CameraViewChangedHandler != null)
 			{
-				m_chart.InvokeEventHandler(m_CameraViewChangedHandler, new object[] { m_camera, this, m_CurrentDevice });
+				m_Chart.InvokeEventHandler(m_CameraViewChangedHandler, new object[] { m_camera, this, m_CurrentDevice });
 			}
 		}
 
@@ -377,7 +377,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
 		{
 			if (m_DimensionsChangedHandler != null)
 			{
-				m_chart.InvokeEventHandler(m_DimensionsChangedHandler, new object[] { m_dimensions.m_dWidth, m_dimensions.m_dHeight, m_dimensions.m_dDepth, this, m_CurrentDevice });
+				m_Chart.InvokeEventHandler(m_DimensionsChangedHandler, new object[] { m_dimensions.m_dWidth, m_dimensions.m_dHeight, m_dimensions.m_dDepth, this, m_CurrentDevice });
 			}
 		}
 		#endregion
@@ -815,8 +815,8 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
 				// Base handling comes first; if it consumes the move, the method returns true
 				// without any of this routing.
 				bool isOverMarginArea = !m_bUserInteractiveDeviceIsOverGraph;
-				int mouseX = (int)m_chart.m_ptUserInteractiveDevice.X;
-				int mouseY = (int)m_chart.m_ptUserInteractiveDevice.Y;
+				int mouseX = (int)m_Chart.m_ptUserInteractiveDevice.X;
+				int mouseY = (int)m_Chart.m_ptUserInteractiveDevice.Y;
 
 				#region Checking if mouse position hasn't changed
 				// A move to the same pixel is ignored, so hover and drag state is not
@@ -858,7 +858,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
 				#region Evaluate ViewPie3D native user interactions
 				// Each later candidate skips the already-tried primary object, so it is not sent
 				// the move twice.
-				if (m_chart.m_title.m_bVisible && m_chart.m_title.m_bUserInteraction && (object)m_chart.m_title != (object)userInteractionObject && HandleDeviceMoveAction(eventArguments, isOverMarginArea, m_chart.m_title))
+				if (m_Chart.m_title.m_bVisible && m_Chart.m_title.m_bUserInteraction && (object)m_Chart.m_title != (object)userInteractionObject && HandleDeviceMoveAction(eventArguments, isOverMarginArea, m_Chart.m_title))
 				{
 					return true;
 				}
@@ -959,13 +959,13 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
 			base.DeviceButtonDown(eventArguments, eventType, chart);
 
 			bool isOverMarginArea = !m_bUserInteractiveDeviceIsOverGraph;
-			int mouseX = (int)m_chart.m_ptUserInteractiveDevice.X;
-			int mouseY = (int)m_chart.m_ptUserInteractiveDevice.Y;
+			int mouseX = (int)m_Chart.m_ptUserInteractiveDevice.X;
+			int mouseY = (int)m_Chart.m_ptUserInteractiveDevice.Y;
 
 			#region ViewPie3D - native user interactions
-			if (m_chart.m_title != null && m_chart.m_title.m_bVisible && m_chart.m_title.m_bUserInteraction && m_chart.m_title.m_bAllowDragging)
+			if (m_Chart.m_title != null && m_Chart.m_title.m_bVisible && m_Chart.m_title.m_bUserInteraction && m_Chart.m_title.m_bAllowDragging)
 			{
-				if (HandleDeviceButtonDownAction(eventArguments, isOverMarginArea, m_chart.m_title))
+				if (HandleDeviceButtonDownAction(eventArguments, isOverMarginArea, m_Chart.m_title))
 				{
 					return true;
 				}
@@ -1088,16 +1088,16 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
 			base.DeviceButtonClicked(eventArguments, eventType, chart);
 
 			bool isOverMarginArea = !m_bUserInteractiveDeviceIsOverGraph;
-			int mouseX = (int)m_chart.m_ptUserInteractiveDevice.X;
-			int mouseY = (int)m_chart.m_ptUserInteractiveDevice.Y;
+			int mouseX = (int)m_Chart.m_ptUserInteractiveDevice.X;
+			int mouseY = (int)m_Chart.m_ptUserInteractiveDevice.Y;
 
 			#region ViewPie3D - native user interactions
-			if (m_chart.m_title.m_bVisible && m_chart.m_title.m_bUserInteraction)
+			if (m_Chart.m_title.m_bVisible && m_Chart.m_title.m_bUserInteraction)
 			{
-				m_chart.m_title.SendUserInteractiveDeviceEvent(eventArguments, eventType, UserInteractiveDataRangeAxis.None, true, isOverMarginArea, false);
-				if (m_chart.m_title.m_enumInteractionState != UserInteractiveObject.InteractionState.Idle)
+				m_Chart.m_title.SendUserInteractiveDeviceEvent(eventArguments, eventType, UserInteractiveDataRangeAxis.None, true, isOverMarginArea, false);
+				if (m_Chart.m_title.m_enumInteractionState != UserInteractiveObject.InteractionState.Idle)
 				{
-					m_UserInteractiveObjectInfo.m_UserInteractiveObject = m_chart.m_title;
+					m_UserInteractiveObjectInfo.m_UserInteractiveObject = m_Chart.m_title;
 					return true;
 				}
 			}
@@ -1213,13 +1213,13 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
 			bool isOverMarginArea = !m_bUserInteractiveDeviceIsOverGraph;
 			bool moveCoordIdle = true;
 			bool buttonUp = false;
-			int mouseX = (int)m_chart.m_ptUserInteractiveDevice.X;
-			int mouseY = (int)m_chart.m_ptUserInteractiveDevice.Y;
+			int mouseX = (int)m_Chart.m_ptUserInteractiveDevice.X;
+			int mouseY = (int)m_Chart.m_ptUserInteractiveDevice.Y;
 
 			#region ViewPie3D - native user interactions
-			if (m_chart.m_title.m_bVisible && m_chart.m_title.m_bUserInteraction)
+			if (m_Chart.m_title.m_bVisible && m_Chart.m_title.m_bUserInteraction)
 			{
-				HandleDeviceButtonUpAction(eventArguments, eventType, isOverMarginArea, ref moveCoordIdle, ref buttonUp, m_chart.m_title);
+				HandleDeviceButtonUpAction(eventArguments, eventType, isOverMarginArea, ref moveCoordIdle, ref buttonUp, m_Chart.m_title);
 			}
 			#endregion
 
@@ -1401,8 +1401,8 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
 			base.ResetUserInteractiveBooleanMembers();
 
 			// This resets state on the chart's pie view, which is not necessarily this instance.
-			m_chart.m_viewPie3D.m_enum3DUserInteractiveDeviceButtonAction = UserInteractiveDeviceButtonAction3D.None;
-			m_chart.m_viewPie3D.m_bIsZoomRotating = false;
+			m_Chart.m_viewPie3D.m_enum3DUserInteractiveDeviceButtonAction = UserInteractiveDeviceButtonAction3D.None;
+			m_Chart.m_viewPie3D.m_bIsZoomRotating = false;
 		}
 
 		/// <summary>

@@ -14,6 +14,7 @@ using System.ComponentModel;
 using System.Runtime.Serialization;
 using System.Windows.Forms;
 using RDPointFloat = ElvaRo.RenderingDefinitions.PointFloat;
+using MessageSeverity = ElvaRo.WPF.BindableCharting.MessageSeverity;
 
 namespace ElvaRo.WinForms.Charting.Views.ViewRound
 {

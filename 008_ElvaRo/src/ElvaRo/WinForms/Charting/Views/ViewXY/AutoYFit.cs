@@ -10,6 +10,7 @@ using System.Collections.Generic;
 using ElvaRo.WinForms.Charting;
 using ElvaRo.WinForms.Charting.Views.ViewXY;
 using ElvaRo.WinForms.Charting.SeriesXY;
+using MessageSeverity = ElvaRo.WPF.BindableCharting.MessageSeverity;
 
 namespace ElvaRo.WinForms.Charting.Views.ViewXY
 {

@@ -72,14 +72,14 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 					&& 
 					this.m_zoomPanOptions.m_autoYFit.m_bEnabled
 					&&
-					m_base.ErrorOccuredCheckSkipMany(false))
+					m_Chart.ErrorOccuredCheckSkipMany(false))
 				{
 					// The paint recursion counter is raised under the draw lock for the whole Y
 					// fit loop and lowered again afterwards. An exception inside
 					// SetInternalMinMaxLimits would leave it raised.
-					lock(this.m_base.m_objectLockerDraw)
+					lock(this.m_Chart.m_objectLockerDraw)
 					{
-						this.m_base.m_recursiveCounterOfControlPaintEvent++;
+						this.m_Chart.m_recursiveCounterOfControlPaintEvent++;
 					}
 					
 					if(this.m_listYAxes != null)
@@ -106,9 +106,9 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 						}
 					}
 					
-					lock(this.m_base.m_objectLockerDraw)
+					lock(this.m_Chart.m_objectLockerDraw)
 					{
-						this.m_base.m_recursiveCounterOfControlPaintEvent--;
+						this.m_Chart.m_recursiveCounterOfControlPaintEvent--;
 					}
 				}
 
@@ -122,9 +122,9 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 					FreeSegmentedYAxisSpaceAssignments();
 					this.CreateInitialSegmentedYAxisSpaceAssignments(false);
 				}
-				if(m_base.ErrorOccuredCheckSkipMany(false))
+				if(m_Chart.ErrorOccuredCheckSkipMany(false))
 				{
-					m_base.m_cachedLayout = null;
+					m_Chart.m_cachedLayout = null;
 				}
 			}
 
@@ -247,9 +247,9 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 				{
 					this.FreeSegmentedYAxisSpaceAssignments();
 					this.CreateInitialSegmentedYAxisSpaceAssignments(false);
-					if(m_base.ErrorOccuredCheckSkipMany(false))
+					if(m_Chart.ErrorOccuredCheckSkipMany(false))
 					{
-						m_base.m_cachedLayout = null;
+						m_Chart.m_cachedLayout = null;
 					}
 				}
 			}
@@ -291,9 +291,9 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 					// Unlike a Y axis change, an X axis change only frees the segment assignments
 					// and does not rebuild them.
 					this.FreeSegmentedYAxisSpaceAssignments();
-					if(m_base.ErrorOccuredCheckSkipMany(false))
+					if(m_Chart.ErrorOccuredCheckSkipMany(false))
 					{
-						m_base.m_cachedLayout = null;
+						m_Chart.m_cachedLayout = null;
 					}
 				}
 			}
@@ -353,9 +353,9 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                 if (m_axisLayout != null && m_axisLayout.m_bAutoAdjustMargins)
 				{
 					this.FreeSegmentedYAxisSpaceAssignments();
-					if(m_base.ErrorOccuredCheckSkipMany(false))
+					if(m_Chart.ErrorOccuredCheckSkipMany(false))
 					{
-						m_base.m_cachedLayout = null;
+						m_Chart.m_cachedLayout = null;
 					}
 				}
                 else
@@ -380,17 +380,17 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 						natqp = true;
 					}
 				}
-				if(m_base.ErrorOccuredCheckSkipMany(false))
+				if(m_Chart.ErrorOccuredCheckSkipMany(false))
 				{
-					m_base.m_cachedLayout = null;
+					m_Chart.m_cachedLayout = null;
 				}
 			}
 
 			if(sender == (object)m_fillGraph)
 			{
-                if(m_base.ErrorOccuredCheckSkipMany(false))
+                if(m_Chart.ErrorOccuredCheckSkipMany(false))
                 {
-                    m_base.m_needsFillGraphReCalc = true;
+                    m_Chart.m_needsFillGraphReCalc = true;
                 }
 			}
 
@@ -445,9 +445,9 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                 && natqj != m_axisLayout.m_listYAxisSegments.Count)
 			{
                 natqj = m_axisLayout.m_listYAxisSegments.Count;
-                if (m_base.ErrorOccuredCheckSkipMany(false))
+                if (m_Chart.ErrorOccuredCheckSkipMany(false))
 				{
-                    m_base.RefreshFromVolatileDrawData(false);
+                    m_Chart.RefreshFromVolatileDrawData(false);
 				}
 			}
 
@@ -455,10 +455,10 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 				(childParamID & (UInt32)ChangeNotifyParam.FULLREDRAW) 
 				== 
 				(UInt32)ChangeNotifyParam.FULLREDRAW
-                && m_base.ErrorOccuredCheckSkipMany(false)
+                && m_Chart.ErrorOccuredCheckSkipMany(false)
                 )
 			{
-				m_base.m_needsFillGraphReCalc = true;
+				m_Chart.m_needsFillGraphReCalc = true;
 			}
 
 			// The parent is notified last, with this view as sender, after all local caches have

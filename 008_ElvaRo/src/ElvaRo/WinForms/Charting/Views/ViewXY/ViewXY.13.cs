@@ -20,7 +20,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 
             // The z-index ordering is used only when a chart is attached and its XY view has
             // m_bApplyZIndex set. Otherwise the fixed order by kind in the else branch applies.
-            if (m_chart != null && m_chart.m_viewXY.m_bApplyZIndex)
+            if (m_Chart != null && m_Chart.m_viewXY.m_bApplyZIndex)
             {
                 // Polygons, bands, constant lines, line collections and stock sticks are split by
                 // the sign of m_zIndex. Negative indices go near the start of the list and

@@ -172,8 +172,8 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                 m_iPreviousTimerRoundXAxisCount = iXAxesFieldCount;
                 forceUpdate = true;
 
-                if (m_chart != null) { 
-                 m_chart.InvalidateHitTest();
+                if (m_Chart != null) { 
+                 m_Chart.InvalidateHitTest();
                 }
             }
 
@@ -433,12 +433,12 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             // The synchronization counter is only changed under the chart's lock. The lock is held
             // just around the increment and the decrement, not during the range restore in
             // between.
-            object obj = m_chart.m_synchronizingObject;
+            object obj = m_Chart.m_synchronizingObject;
             bool lockWasTaken = false;
             try
             {
                 Monitor.Enter(obj, ref lockWasTaken);
-                ++m_chart.m_iSynchronizationEnabled;
+                ++m_Chart.m_iSynchronizationEnabled;
             }
             finally
             {
@@ -466,13 +466,13 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                 ResetMouseCoordTipLineDistance();
             }
 
-            obj = m_chart.m_synchronizingObject;
+            obj = m_Chart.m_synchronizingObject;
             lockWasTaken = false;
             
             try
             {
                 Monitor.Enter(obj, ref lockWasTaken);
-                --m_chart.m_iSynchronizationEnabled;
+                --m_Chart.m_iSynchronizationEnabled;
             }
             finally
             {
@@ -766,9 +766,9 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             base.InvalidateAllGpuData();
 
             // A negative recreate counter means there is no map GPU data to refresh.
-            if ( m_chart != null && m_map != null && 0 <= m_map.m_iMapDataRecreateCounter)
+            if ( m_Chart != null && m_map != null && 0 <= m_map.m_iMapDataRecreateCounter)
             {
-                GpuHelpers.RefreshAsCounterAndCheckIfNeedsRelease(  m_chart, ref m_map.m_iMapDataRecreateCounter);
+                GpuHelpers.RefreshAsCounterAndCheckIfNeedsRelease(  m_Chart, ref m_map.m_iMapDataRecreateCounter);
             }
 
             if (m_listIntensityGridSeries != null && 0 < m_listIntensityGridSeries.Count)
@@ -1006,8 +1006,8 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
         {
             // Without a chart there are no measured margins or available height. Inserting into
             // this view is tried once, and the method gives up if the chart is still unset.
-            if (m_chart == null){  ChangeParentChartNode(this); }
-            if (m_chart == null) { return false; }
+            if (m_Chart == null){  ChangeParentChartNode(this); }
+            if (m_Chart == null) { return false; }
 
             // Layered is the default when there is no axis layout object. Segmented layout is
             // handed over to the layout object entirely.
@@ -1028,11 +1028,11 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             int iYAxesCount = m_listYAxes.Count - 1;
             // With auto-sized margins, the measured arrays must exist before they are read below.
             // Until the margins have been measured, layout is skipped and false is returned.
-            if (iYAxesCount < 0 || (m_bAutoSizeMargins && m_chart.m_measuredMargins.m_arrayMeasuredPreLeft == null)) { return false; }
+            if (iYAxesCount < 0 || (m_bAutoSizeMargins && m_Chart.m_measuredMargins.m_arrayMeasuredPreLeft == null)) { return false; }
 
             // The height is clamped to at least 1, so the division and the layered lengths never
             // work from zero or a negative value.
-            float fComponentHeight = m_chart.m_fAvailableHeight - m_iMarginTop - m_iMarginBottom;
+            float fComponentHeight = m_Chart.m_fAvailableHeight - m_iMarginTop - m_iMarginBottom;
             if (fComponentHeight < 1) { fComponentHeight = 1; }
             float fComponentHeightOrg = fComponentHeight;
             int iCurYAxisTop = m_iMarginTop;
@@ -1044,9 +1044,9 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                 // of the measured margins is used for all of them.
                 if (m_bAutoSizeMargins)
                 {
-                    fComponentHeight -= m_chart.m_measuredMargins.m_arrayMeasuredPreLeft[0];
-                    fComponentHeight -= m_chart.m_measuredMargins.m_arrayMeasuredPostLeft[0];
-                    iCurYAxisTop += (int)m_chart.m_measuredMargins.m_arrayMeasuredPreLeft[0];
+                    fComponentHeight -= m_Chart.m_measuredMargins.m_arrayMeasuredPreLeft[0];
+                    fComponentHeight -= m_Chart.m_measuredMargins.m_arrayMeasuredPostLeft[0];
+                    iCurYAxisTop += (int)m_Chart.m_measuredMargins.m_arrayMeasuredPreLeft[0];
                 }
 
                 for (int i = 0; i < m_listYAxes.Count; i++)
@@ -1071,8 +1071,8 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                 {
                     for (int i = 0; i <= iYAxesCount; i++)
                     {
-                        fComponentHeight -= m_chart.m_measuredMargins.m_arrayMeasuredPreLeft[i];
-                        fComponentHeight -= m_chart.m_measuredMargins.m_arrayMeasuredPostLeft[i];
+                        fComponentHeight -= m_Chart.m_measuredMargins.m_arrayMeasuredPreLeft[i];
+                        fComponentHeight -= m_Chart.m_measuredMargins.m_arrayMeasuredPostLeft[i];
                     }
                 }
                 fComponentHeight /= m_listYAxes.Count;
@@ -1103,7 +1103,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                 {
                     if (m_bAutoSizeMargins)
                     {
-                        iCurYAxisTop += (int)m_chart.m_measuredMargins.m_arrayMeasuredPreLeft[i];
+                        iCurYAxisTop += (int)m_Chart.m_measuredMargins.m_arrayMeasuredPreLeft[i];
                     }
 
                     // This catches up the fractions lost by cutting lengths to whole pixels. When
@@ -1133,17 +1133,17 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                     fAccumulate += fAxisLength + iSegmentsGap;
                     if (m_bAutoSizeMargins)
                     {
-                        iCurYAxisTop += (int)m_chart.m_measuredMargins.m_arrayMeasuredPostLeft[i];
+                        iCurYAxisTop += (int)m_Chart.m_measuredMargins.m_arrayMeasuredPostLeft[i];
                     }
                 }
                 // 'iCurYAxisTop' tells height info that is left for the last Y axis. Next lines of code try to handle that.
                 if (m_bAutoSizeMargins)
                 {
-                    iCurYAxisTop += (int)m_chart.m_measuredMargins.m_arrayMeasuredPreLeft[iYAxesCount];
+                    iCurYAxisTop += (int)m_Chart.m_measuredMargins.m_arrayMeasuredPreLeft[iYAxesCount];
                 }
                 // The last Y axis gets whatever height is left down to the bottom margin, not the
                 // averaged height. Any leftover from whole-pixel cutting therefore ends up here.
-                float fComponentHeightTemp = m_chart.m_fAvailableHeight - m_iMarginBottom - iCurYAxisTop;
+                float fComponentHeightTemp = m_Chart.m_fAvailableHeight - m_iMarginBottom - iCurYAxisTop;
                 if (fComponentHeightTemp < 0) { fComponentHeightTemp = 0; }
                 bUpdate |= (m_listYAxes[iYAxesCount].m_position != iCurYAxisTop);
                 bUpdate |= (m_listYAxes[iYAxesCount].m_length != fComponentHeightTemp);
@@ -1158,7 +1158,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                     // This subtraction also runs when nothing changed, so the stored length is cut
                     // on every call with auto-sized margins. The clamp below keeps it from going
                     // negative.
-                    m_listYAxes[iYAxesCount].m_length -= (int)m_chart.m_measuredMargins.m_arrayMeasuredPostLeft[iYAxesCount];
+                    m_listYAxes[iYAxesCount].m_length -= (int)m_Chart.m_measuredMargins.m_arrayMeasuredPostLeft[iYAxesCount];
                 }
             }
 

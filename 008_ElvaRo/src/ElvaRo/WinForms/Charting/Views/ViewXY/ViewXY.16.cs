@@ -843,7 +843,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY {
                         // The per-side padding fields take the AutoPadding values only for a
                         // NORMAL chart whose axis layout auto-adjusts margins. In every other case
                         // they are zero, while AutoPadding itself still keeps the clamped value.
-                        if (natiy.m_chartType == ChartType.NORMAL && natiy.m_viewXY.m_axisLayout.m_bAutoAdjustMargins) {
+                        if (m_Chart.m_chartType == ChartType.NORMAL && m_Chart.m_viewXY.m_axisLayout.m_bAutoAdjustMargins) {
                             m_iPaddingLeft = m_Padding.Left;
                             m_iPaddingRight = m_Padding.Right;
                             m_iPaddingTop = m_Padding.Top;
@@ -858,7 +858,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY {
 
                         // These steps run only when the stored padding really changed, after both
                         // the AutoPadding value and the per-side fields have been updated.
-                        natiy.ibigv();
+                        m_Chart.ibigv();
                         HandlePaddingChange();
                         ExecPropertyChanged(this, this, 1024u, "");
                     }

@@ -5,6 +5,7 @@ using System.Drawing;
 using global::System.Linq;
 using System.Runtime.Serialization;
 using global::System.Runtime.CompilerServices;
+using MessageSeverity = ElvaRo.WPF.BindableCharting.MessageSeverity;
 namespace ElvaRo.WinForms.Charting.Views.ViewXY
 {
 /// <summary>XY graph view. Allows super-fast data visualization in XY graph.</summary>
@@ -384,8 +385,8 @@ public partial class ViewXY : View2D
       break;
      case RectangleZoomMode.Horizontal:
      case RectangleZoomMode.Vertical:
-      if (natiy != null)
-       natiy.ibikr(MessageSeverity.Information, MessageType.InvalidPropertySetting, this, "Rectangle zoom in only one direction doesn't change the aspect ratio.", null, false, null);
+      if (m_Chart != null)
+       m_Chart.ibikr(MessageSeverity.Information, MessageType.InvalidPropertySetting, this, "Rectangle zoom in only one direction doesn't change the aspect ratio.", null, false, null);
       break;
     }
    }
@@ -568,7 +569,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
   {
    // Rebuilds the non-serialized companion value from the deserialized category color, keeping the
    // two consistent.
-   natnl = global::gtawl.cwndp(m_colorCategoryUI);
+   natnl = ChartExtensions.ColorToRD(m_colorCategoryUI);
   }
   public LegendBoxRound() : this(null) {}
   public LegendBoxRound(IChartNode owner) : base(owner) 
@@ -579,7 +580,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
   {
    // Initializes the category color from the default and fills its companion field in the same
    // step.
-   ChartTools.whyoj(ref m_colorCategoryUI, DefaultColors.LegendBoxCategory, ref natnl);
+   ChartTools.AssignColorUI(ref m_colorCategoryUI, DefaultColors.LegendBoxCategory, ref natnl);
   }
   protected override void Dispose(bool disposing)
   {

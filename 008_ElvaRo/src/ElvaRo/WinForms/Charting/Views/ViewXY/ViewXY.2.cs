@@ -30,7 +30,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 
             // With the z-index option on, each kind is first sorted by its own m_iZOrder. The
             // combined list is sorted once more before it is returned.
-            if ( m_chart != null && m_chart.m_viewXY.m_bApplyZIndex )
+            if ( m_Chart != null && m_Chart.m_viewXY.m_bApplyZIndex )
             {
                 if ( m_listSampleDataSeries != null)
                 {
@@ -116,7 +116,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                 
             }
             // Return as a list.
-            if ( m_chart != null && m_chart.m_viewXY.m_bApplyZIndex ) return seriesList.OrderBy( s => s.m_iZOrder ).ToList();
+            if ( m_Chart != null && m_Chart.m_viewXY.m_bApplyZIndex ) return seriesList.OrderBy( s => s.m_iZOrder ).ToList();
             
             // Without the z-index option, series keep their insertion order within each kind. The
             // kinds follow the fixed order of the branch below.
@@ -136,7 +136,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 
             // Area series are included because the list type is HighLowSeriesBase. Each kind is
             // sorted only within itself, and the two kinds are not merged by z-order.
-            if ( m_chart != null && m_chart.m_viewXY.m_bApplyZIndex )
+            if ( m_Chart != null && m_Chart.m_viewXY.m_bApplyZIndex )
             {
                 if ( m_listHighLowSeries != null)
                 {
@@ -220,13 +220,13 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
         {
             // Without a chart there is no DPI factor, so the position is tested unscaled, as if
             // the factor were 1.
-            if (m_chart != null) 
+            if (m_Chart != null) 
             {
                 // Input arrives in DIPs and is scaled to device pixels before the hit test. The
                 // cast truncates toward zero, so with a factor of 1.5 an x of 101 gives 151.5,
                 // which becomes 151.
-                x = (int)(x * m_chart.m_dpiFactorX);
-                y = (int)(y * m_chart.m_dpiFactorY);
+                x = (int)(x * m_Chart.m_dpiFactorX);
+                y = (int)(y * m_Chart.m_dpiFactorY);
             } 
 
             // The hit test takes doubles, but the scaled values have already been truncated to
@@ -277,7 +277,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             // Get2DDataSeries, sorting here happens only within each kind. The result is never
             // re-sorted as a whole, so a low m_iZOrder in a later kind still comes after every
             // series of earlier kinds.
-            if ( m_chart != null && m_chart.m_viewXY != null && m_chart.m_viewXY.m_bApplyZIndex )
+            if ( m_Chart != null && m_Chart.m_viewXY != null && m_Chart.m_viewXY.m_bApplyZIndex )
             {
                 //----------------------------------------------------------------------------
                 // FREEFORM POINT LINE SERIES

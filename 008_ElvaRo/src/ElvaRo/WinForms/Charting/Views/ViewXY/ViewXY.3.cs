@@ -65,9 +65,9 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             }
             else
             {
-                if (CoordUtil.IsCoordOverGraph(oLightningChart, false))
+                if (CoordUtil.IsCoordOverGraph(m_Chart, false))
                 {
-                    if (oLightningChart.Cursor == MouseCursors.ZoomX || oLightningChart.Cursor == MouseCursors.ZoomY || oLightningChart.Cursor == MouseCursors.ZoomXY)
+                    if (m_Chart.Cursor == MouseCursors.ZoomX || m_Chart.Cursor == MouseCursors.ZoomY || m_Chart.Cursor == MouseCursors.ZoomXY)
                     {
                         this.SetChartCursor(MouseCursors.Default);
                     }
@@ -108,7 +108,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
         /// </summary>
         internal void CheckMouseConditionsBeforeMotion(InputEventArgs eventArguments, ModifierKeyFlags ModifierKeys, InputEventType eventType)
         {
-            if (m_chart == null)
+            if (m_Chart == null)
             {
                 return;
             }
@@ -136,21 +136,21 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
         /// </summary>
         protected override bool PositionOverGraph(CoordXY coord)
         {
-            if (oLightningChart == null)
+            if (m_Chart == null)
             {
                 return false;
             }
             
             return ((coord.X >= this.m_iMarginLeft &&
-                        coord.X <= oLightningChart.ActualWidth - this.m_iMarginRight) &&
+                        coord.X <= m_Chart.ActualWidth - this.m_iMarginRight) &&
                        (   coord.Y >= this.m_iMarginTop &&
-                           coord.Y <= oLightningChart.ActualHeight - this.m_iMarginBottom));
+                           coord.Y <= m_Chart.ActualHeight - this.m_iMarginBottom));
         }
         #region Device Button handling
 
         protected override bool DeviceButtonClicked(UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, LightningChart chart)
         {
-            if (oLightningChart == null)
+            if (m_Chart == null)
             {
                 return false;
             }
@@ -161,7 +161,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             // receives this inverted value as its over-graph argument, except the front annotation
             // pass.
             bool bOverGraph = !m_bUserInteractiveDeviceIsOverGraph;
-            Double2 coordOriginal = oLightningChart.MouseGraphCoord;
+            Double2 coordOriginal = m_Chart.MouseGraphCoord;
             // Casting to int truncates toward zero, so 12.7 becomes 12 and -0.5 becomes 0.
             int x = (int) coordOriginal.X;
             int y = (int) coordOriginal.Y;
@@ -181,12 +181,12 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             }
             //Title
 
-            if (oLightningChart.m_title != null && oLightningChart.m_title.m_bVisible && oLightningChart.m_title.m_bUserInteraction)
+            if (m_Chart.m_title != null && m_Chart.m_title.m_bVisible && m_Chart.m_title.m_bUserInteraction)
             {
-                oLightningChart.m_title.HandleEvent(eventArguments, eventType, TranslationState.TranslatedEvents, true, bOverGraph, false);
-                if (oLightningChart.m_title.InteractionStatus != UserInteractiveObject.InteractionState.Idle)
+                m_Chart.m_title.HandleEvent(eventArguments, eventType, TranslationState.TranslatedEvents, true, bOverGraph, false);
+                if (m_Chart.m_title.InteractionStatus != UserInteractiveObject.InteractionState.Idle)
                 {
-                    m_shortcut.Target = oLightningChart.m_title;
+                    m_shortcut.Target = m_Chart.m_title;
                     return true;
                 }
             }
@@ -217,12 +217,12 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             // In this front pass the annotations get the event with the over-graph argument false.
             // Their result is ignored, so they never stop dispatch or take the shortcut. The pass
             // is skipped entirely while zooming.
-            int numAnnotations = oLightningChart.m_listAnnotations2D.Count;
+            int numAnnotations = m_Chart.m_listAnnotations2D.Count;
             if (m_eMouseManipulationState != MouseManipulationState.Zooming && 0 < numAnnotations)
             {
                 for (int i = numAnnotations - 1; 0 <= i; i--)
                 {
-                    AnnotationXY annotation = oLightningChart.m_listAnnotations2D[i];
+                    AnnotationXY annotation = m_Chart.m_listAnnotations2D[i];
                     if (annotation.m_bVisible && !annotation.m_bBehind && !annotation.m_bRenderBehindAxes)
                     {
                         annotation.HandleEvent(eventArguments, eventType, TranslationState.TranslatedEvents,
@@ -233,15 +233,15 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             // User interaction is switched on only for the duration of this call. Afterwards the
             // drag flag and move operation are reset, so the annotation under the mouse never
             // stays in a drag between events. This annotation does not become the shortcut target.
-            if (m_eMouseManipulationState != MouseManipulationState.Zooming && oLightningChart.m_oMouseOverAnnotation != null)
+            if (m_eMouseManipulationState != MouseManipulationState.Zooming && m_Chart.m_oMouseOverAnnotation != null)
             {
-                AnnotationXY oAnn = oLightningChart.m_oMouseOverAnnotation;
+                AnnotationXY oAnn = m_Chart.m_oMouseOverAnnotation;
                 oAnn.m_bUserInteraction = true;
                 oAnn.HandleEvent(eventArguments, eventType, TranslationState.TranslatedEvents, true, bOverGraph,
                         false);
                 if (oAnn.InteractionStatus != UserInteractiveObject.InteractionState.Idle)
                 {
-                    oLightningChart.OnAnnotationInteracted(oAnn, eventArguments);
+                    m_Chart.OnAnnotationInteracted(oAnn, eventArguments);
                 }
                 oAnn.m_bUserInteraction = false;
                 oAnn.m_bIsDraggedFromUserMove = false;
@@ -379,7 +379,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 
             for (int i = numAnnotations - 1; i >= 0; i--)
             {
-                AnnotationXY annotation = oLightningChart.m_listAnnotations2D[i];
+                AnnotationXY annotation = m_Chart.m_listAnnotations2D[i];
                 // The XOR selects annotations with exactly one of m_bBehind and
                 // m_bRenderBehindAxes set. Annotations with neither flag were handled in the front
                 // pass. Annotations with both flags are handled only after the axes, series and
@@ -696,11 +696,11 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 
                 // The count is read again because handlers run since the first read may have
                 // changed the annotation list.
-                numAnnotations = oLightningChart.m_listAnnotations2D.Count;
+                numAnnotations = m_Chart.m_listAnnotations2D.Count;
 
                 for (int i = numAnnotations - 1; i >= 0; i--)
                 {
-                    AnnotationXY annotation = oLightningChart.m_listAnnotations2D[i];
+                    AnnotationXY annotation = m_Chart.m_listAnnotations2D[i];
                     // These are annotations with both behind flags set, so they get the event only
                     // after everything else has passed on it.
                     if (annotation.m_bVisible && annotation.m_bBehind && annotation.m_bRenderBehindAxes)

@@ -24,7 +24,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
         /// </summary>
         protected override bool DeviceButtonUp(UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, LightningChart chart)
         {
-            if (m_chart == null)
+            if (m_Chart == null)
             {
                 return false;
             }
@@ -39,9 +39,9 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             bool bHandled = false;
 
             // main title
-            if (m_interactionMode != InteractionMode.RubberBandZoom && m_chart.m_title != null && m_chart.m_title.m_bVisible && m_chart.m_title.m_bUserInteraction)
+            if (m_interactionMode != InteractionMode.RubberBandZoom && m_Chart.m_title != null && m_Chart.m_title.m_bVisible && m_Chart.m_title.m_bUserInteraction)
             {
-                HandleDeviceButtonUpAction(eventArguments, eventType, bNotOverGraph, ref bAllow, ref bHandled, m_chart.m_title);
+                HandleDeviceButtonUpAction(eventArguments, eventType, bNotOverGraph, ref bAllow, ref bHandled, m_Chart.m_title);
             }
 
             // Scroll bar device button up
@@ -52,7 +52,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             
             // Truncated to whole pixels. For example, 120.8 becomes 120. Legend, clamp and zoom
             // code all use these ints.
-            Double2 v2d_MousePosition = m_chart.m_devicePosition;
+            Double2 v2d_MousePosition = m_Chart.m_devicePosition;
             int iMouseX = (int)v2d_MousePosition.X;
             int iMouseY = (int)v2d_MousePosition.Y;
 
@@ -84,7 +84,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             #region annotations
 
             // The count is read once and reused by all three annotation passes.
-            int iNoChartsAnnotations = m_chart.m_collectionAnnotationsXY.Count;
+            int iNoChartsAnnotations = m_Chart.m_collectionAnnotationsXY.Count;
             if (m_interactionMode == InteractionMode.UserInteraction)
             {
                 if (iNoChartsAnnotations > 0)
@@ -320,11 +320,11 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                                     InvalidateRenderSeries();
                                     // Set to idle before the designer is notified.
                                     natqa.m_interactionState = UserInteractiveObject.InteractionState.Idle;
-                                    (m_chart as IChartNodeInt).ChartDesignerPropertyNotify(this, natqa, 1, string.Empty);
+                                    (m_Chart as IChartNodeInt).ChartDesignerPropertyNotify(this, natqa, 1, string.Empty);
                                 }
-                                if (m_chart.m_chartManager != null)
+                                if (m_Chart.m_chartManager != null)
                                 {
-                                    m_chart.m_chartManager.NotifySeriesAssignYAxis(m_chart, this, natqa);
+                                    m_Chart.m_chartManager.NotifySeriesAssignYAxis(m_Chart, this, natqa);
                                 }
                                 natqa.m_interactionState = UserInteractiveObject.InteractionState.Idle;
                                 // Draw data is freed and the reference cleared, so the next
@@ -348,9 +348,9 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                     }
 
                     // send a message about dis-assigning the y axis
-                    if (m_chart.m_chartManager != null)
+                    if (m_Chart.m_chartManager != null)
                     {
-                        m_chart.m_chartManager.NotifySeriesDeAssignYAxis(m_chart, this, natqa, new PointFloatXY(iMouseX, iMouseY));
+                        m_Chart.m_chartManager.NotifySeriesDeAssignYAxis(m_Chart, this, natqa, new PointFloatXY(iMouseX, iMouseY));
                         natqa = null;
                     }
 
@@ -516,7 +516,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             {
                 for (int i = iNoChartsAnnotations - 1; 0 <= i; i--)
                 {
-                    AnnotationXY annotationXY = m_chart.m_collectionAnnotationsXY[i];
+                    AnnotationXY annotationXY = m_Chart.m_collectionAnnotationsXY[i];
                     if (annotationXY.m_bVisible && annotationXY.m_bBehind == bBehind && annotationXY.m_bRenderBehindAxes == bRenderBehindAxes)
                     {
                         HandleDeviceButtonUpAction(eventArguments, eventType, bNotOverGraph, ref bAllow, ref bHandled, annotationXY);

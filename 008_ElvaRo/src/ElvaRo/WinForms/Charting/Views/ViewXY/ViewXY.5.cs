@@ -23,7 +23,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
         protected override bool DeviceButtonDown(UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, ElvaRo.WinForms.Charting.LightningChart chart)
         {
             // No view means nothing can be hit-tested; false reports the press as unhandled.
-            if(m_chartView == null)
+            if(m_Chart == null)
             {
                 return false;
             }
@@ -42,7 +42,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             #region Title UserInteraction
             // Objects are offered the press in a fixed order, and the first handler returning true
             // ends the search. The chart title goes first, and only when visible and interactive.
-            if (m_chartView.m_title != null && m_chartView.m_title.m_bVisible && m_chartView.m_title.m_bUserInteraction && HandleDeviceButtonDownAction(eventArguments, bUserInteractiveDeviceIsOverGraphNow, m_chartView.m_title))
+            if (m_Chart.m_title != null && m_Chart.m_title.m_bVisible && m_Chart.m_title.m_bUserInteraction && HandleDeviceButtonDownAction(eventArguments, bUserInteractiveDeviceIsOverGraphNow, m_Chart.m_title))
             {
                 return true;
             }
@@ -62,7 +62,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 
             // Coordinates are truncated toward zero. For example, 120.7 becomes 120 and -0.5
             // becomes 0.
-            RD.Double2 vNow = m_chartView.m_vctMouseCoordinates;
+            RD.Double2 vNow = m_Chart.m_vctMouseCoordinates;
             int x = (int)vNow.X;
             int y = (int)vNow.Y;
 
@@ -91,7 +91,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 
             // m_listAnnotationXY is read without a null check, so it must exist once m_chartView
             // does.
-            int numAnnotations = m_chartView.m_listAnnotationXY.Count;
+            int numAnnotations = m_Chart.m_listAnnotationXY.Count;
             
             #region first annotations
             // Annotations are skipped entirely while a zoom is in progress. This pass takes only
@@ -100,7 +100,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             {
                 for (int i = numAnnotations - 1; 0 <= i; --i)
                 {
-                    ElvaRo.WinForms.Charting.Annotations.AnnotationXY annotation = m_chartView.m_listAnnotationXY[i];
+                    ElvaRo.WinForms.Charting.Annotations.AnnotationXY annotation = m_Chart.m_listAnnotationXY[i];
                     if (annotation.m_bVisible && !annotation.m_bBehind && !annotation.m_bRenderBehindAxes)
                     {
                         if (HandleDeviceButtonDownAction(eventArguments, bUserInteractiveDeviceIsOverGraphNow, annotation))
@@ -237,7 +237,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             {
                 for (int i = numAnnotations - 1; 0 <= i; --i)
                 {
-                    ElvaRo.WinForms.Charting.Annotations.AnnotationXY annotation = m_chartView.m_listAnnotationXY[i];
+                    ElvaRo.WinForms.Charting.Annotations.AnnotationXY annotation = m_Chart.m_listAnnotationXY[i];
                     // Exclusive or: only annotations with exactly one of m_bBehind and
                     // m_bRenderBehindAxes set are tested here. With the earlier pass (neither set)
                     // and the pass after the series (both set), each visible annotation is tested
@@ -392,9 +392,9 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 
                     // Synchronization starts for every hit series in the Selecting state,
                     // including one that the pass below sets back to Idle.
-                    if (seriesItem.m_interactionState == UserInteractiveObject.InteractionState.Selecting && m_chartView.m_chartManager != null)
+                    if (seriesItem.m_interactionState == UserInteractiveObject.InteractionState.Selecting && m_Chart.m_chartManager != null)
                     {
-                        m_chartView.m_chartManager.OnSelectedObjectStartSynchronization(m_chartView, this, seriesItem);
+                        m_Chart.m_chartManager.OnSelectedObjectStartSynchronization(m_Chart, this, seriesItem);
                     }
 
                     if (seriesItem != currentSelectedSeries && seriesItem != currentSelectedSeriesBand)
@@ -465,7 +465,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             {
                 for (int i = numAnnotations - 1; 0 <= i; --i)
                 {
-                    ElvaRo.WinForms.Charting.Annotations.AnnotationXY annotation = m_chartView.m_listAnnotationXY[i];
+                    ElvaRo.WinForms.Charting.Annotations.AnnotationXY annotation = m_Chart.m_listAnnotationXY[i];
                     // Last annotation pass takes the ones with both m_bBehind and
                     // m_bRenderBehindAxes set, so they get the press only after series, axes and
                     // behind cursors have declined it.
@@ -489,8 +489,8 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             bool bRightMB = eventArguments.IsButtonPressed(UserInteractiveDeviceButton.Secondary);
             // Shift and Ctrl only count when enabled in the zoom and pan options. Otherwise the
             // press goes on to the button-action checks.
-            bool bShift = m_zoomPanOptions.m_bShiftEnabled && (m_chartView.GetModifierKeys() & KeyModifiers.Shift) != 0;
-            bool bCtrl = m_zoomPanOptions.m_bCtrlEnabled && (m_chartView.GetModifierKeys() & KeyModifiers.Control) != 0;
+            bool bShift = m_zoomPanOptions.m_bShiftEnabled && (m_Chart.GetModifierKeys() & KeyModifiers.Shift) != 0;
+            bool bCtrl = m_zoomPanOptions.m_bCtrlEnabled && (m_Chart.GetModifierKeys() & KeyModifiers.Control) != 0;
             // Runs for every press that reaches this point, before map, zoom and pan handling.
             HandleChartCursorInInteractiveObjects(eventArguments);
 
@@ -515,8 +515,8 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                 // Margin bounds are strict here and for pan, but inclusive for the zoom rectangle
                 // below. With m_iMarginLeft 40, x = 40 is rejected here but accepted there.
                 if (
-                    x > this.m_iMarginLeft && x < m_chartView.Width - this.m_iMarginRight
-                    && y > this.m_iMarginTop && y < m_chartView.Height - this.m_iMarginBottom)
+                    x > this.m_iMarginLeft && x < m_Chart.Width - this.m_iMarginRight
+                    && y > this.m_iMarginTop && y < m_Chart.Height - this.m_iMarginBottom)
                 {
                     bool bZoomX = false;
                     bool bZoomY = false;
@@ -559,14 +559,14 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                 || (m_zoomPanOptions.m_mouseButtonActionRight == UserInteractiveDeviceButtonAction.Zoom && bRightMB))
             {
                 m_struct.m_chartObjectXY = null;
-                if (x >= this.m_iMarginLeft && x < m_chartView.Width - this.m_iMarginRight
-                    && y >= this.m_iMarginTop && y < m_chartView.Height - this.m_iMarginBottom)
+                if (x >= this.m_iMarginLeft && x < m_Chart.Width - this.m_iMarginRight
+                    && y >= this.m_iMarginTop && y < m_Chart.Height - this.m_iMarginBottom)
                 {
                     bool bSetCrossAndenableZoom = true;
                     #region Annotations new interaction check
-                    if (m_chartView.m_annotationPanConnectMouseUp != null)
+                    if (m_Chart.m_annotationPanConnectMouseUp != null)
                     {
-                        ElvaRo.WinForms.Charting.Annotations.AnnotationXY current = m_chartView.m_annotationPanConnectMouseUp;
+                        ElvaRo.WinForms.Charting.Annotations.AnnotationXY current = m_Chart.m_annotationPanConnectMouseUp;
 
                         // The pending annotation is briefly made interactive so its handler
                         // accepts the press. Its interaction, ongoing flag and redraw stage are
@@ -606,8 +606,8 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             {
                 m_struct.m_chartObjectXY = null;
                 if (
-                    x > this.m_iMarginLeft && x < m_chartView.Width - this.m_iMarginRight
-                    && y > this.m_iMarginTop && y < m_chartView.Height - this.m_iMarginBottom)
+                    x > this.m_iMarginLeft && x < m_Chart.Width - this.m_iMarginRight
+                    && y > this.m_iMarginTop && y < m_Chart.Height - this.m_iMarginBottom)
                 {
                     // Set before the map call below, which is handed this start point.
                     m_pointPanStart = new PointInt(x, y);
@@ -646,16 +646,16 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
         {
             // Without a view, only the drag or zoom start position is skipped. The axes still
             // receive the coordinates.
-            if (m_chartView != null)
+            if (m_Chart != null)
             {
                 if (zoomStart)
                 {
-                    m_chartView.m_iZoomStartAxisPosX = viewCoordinateX;
-                    m_chartView.m_iZoomStartAxisPosY = viewCoordinateY;
+                    m_Chart.m_iZoomStartAxisPosX = viewCoordinateX;
+                    m_Chart.m_iZoomStartAxisPosY = viewCoordinateY;
                 }
                 else
                 {
-                    m_chartView.m_pntReported_MouseDragStartPos = new RD.Double2(viewCoordinateX, viewCoordinateY);
+                    m_Chart.m_pntReported_MouseDragStartPos = new RD.Double2(viewCoordinateX, viewCoordinateY);
                 }
             }
 

@@ -17,7 +17,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
         /// </summary>
         protected override bool UserInteractiveDeviceMoved(UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, LightningChart chart)
         {
-            if (m_chart == null || m_chart.m_rd == null) return false;
+            if (m_Chart == null || m_Chart.m_rd == null) return false;
             base.UserInteractiveDeviceMoved(eventArguments, eventType, chart);
 
             // This is read after the base handler has run, so it reflects any change the base
@@ -25,7 +25,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             // some passes hand them false instead.
             bool bCursorIsOverPreviousObject = !m_bUserInteractiveDeviceIsOverGraph;
 
-            RenderingDefinitions.Double2 pnActualCoord = m_chart.m_mousePosition;
+            RenderingDefinitions.Double2 pnActualCoord = m_Chart.m_mousePosition;
             // The cast truncates toward zero, for example 12.7 becomes 12. Sub-pixel moves inside
             // one pixel are then dropped by the same-coordinate check.
             int iMouseX = (int) pnActualCoord.X;
@@ -37,7 +37,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             // is not handled twice. The series pass may also set it to the first series hit.
             UserInteractiveObject objectToDiscard = null;
 
-            int iAnnoList = m_chart.m_annotations.Count;
+            int iAnnoList = m_Chart.m_annotations.Count;
 
             // Overlay elements are hit-tested only when no zoom or pan is in progress. During
             // RectangleZoom or Pan the call goes straight to those blocks.
@@ -75,9 +75,9 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                                 // When a chart manager exists and a series is being dragged, the
                                 // manager takes the drag. The map and axis label handlers are then
                                 // skipped.
-                                if (m_chart.m_chartManager != null && natqa != null)
+                                if (m_Chart.m_chartManager != null && natqa != null)
                                 {
-                                    m_chart.m_chartManager.HandleSeriesDrag (m_chart, this, series, new PointInt (iMouseX, iMouseY));
+                                    m_Chart.m_chartManager.HandleSeriesDrag (m_Chart, this, series, new PointInt (iMouseX, iMouseY));
                                     return true;
                                 }
 
@@ -141,7 +141,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 
                 for (int i = iAnnoList - 1; 0 <= i; i--)  // reverse list order, latest added are in front
                 {
-                    ElvaRo.WinForms.Charting.Annotations.AnnotationXY annotationXY = m_chart.m_annotations[i];
+                    ElvaRo.WinForms.Charting.Annotations.AnnotationXY annotationXY = m_Chart.m_annotations[i];
 
                     // && binds tighter than ||. An annotation is taken when it is visible and has
                     // neither behind flag, or when it is the current mouse-over source whatever
@@ -154,9 +154,9 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 
                 // The title is skipped when it was already processed in the active-interaction
                 // step.
-                if(m_chart.m_title != null && m_chart.m_title.m_bVisible && m_chart.m_title.m_bUserInteraction && (object)objectToDiscard != (object)m_chart.m_title )
+                if(m_Chart.m_title != null && m_Chart.m_title.m_bVisible && m_Chart.m_title.m_bUserInteraction && (object)objectToDiscard != (object)m_Chart.m_title )
                 { 
-                    if( HandleDeviceMoveAction(eventArguments, bCursorIsOverPreviousObject, m_chart.m_title) )                
+                    if( HandleDeviceMoveAction(eventArguments, bCursorIsOverPreviousObject, m_Chart.m_title) )                
                         return true;                            
                 }                                
 
@@ -186,9 +186,9 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                     }
                 }
 
-                if (m_chart.m_extraInfoBoxAnnotation != null)
+                if (m_Chart.m_extraInfoBoxAnnotation != null)
                 {
-                    ElvaRo.WinForms.Charting.Annotations.AnnotationXY extraAnno = m_chart.m_extraInfoBoxAnnotation;
+                    ElvaRo.WinForms.Charting.Annotations.AnnotationXY extraAnno = m_Chart.m_extraInfoBoxAnnotation;
 
                     // User interaction is enabled on the extra info box only for this test. It is
                     // switched off again, and its pointer hidden, on both outcomes. On a miss the
@@ -238,7 +238,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 
                 for (int i = iAnnoList - 1; 0 <= i; i--)  // reverse list order, latest added are in front
                 {
-                    ElvaRo.WinForms.Charting.Annotations.AnnotationXY annotationXY = m_chart.m_annotations[i];
+                    ElvaRo.WinForms.Charting.Annotations.AnnotationXY annotationXY = m_Chart.m_annotations[i];
 
                     // Exactly one of m_bBehind and m_bRenderBehindAxes is set here. Both false is
                     // handled in the front pass and both true in the pass after the series. Each
@@ -637,12 +637,12 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                         new RenderingDefinitions.PointFloat(iX2, iY2), new RenderingDefinitions.PointFloat(iX1, iY2),
                         new RenderingDefinitions.PointFloat(iX1, iY1) };
 
-                    m_chart.m_rd.CreateOrUpdateLines(ref m_dxo2D, line1, true, (float)m_zoomPanOptions.m_zoomOutRectLine.m_dWidth,
+                    m_Chart.m_rd.CreateOrUpdateLines(ref m_dxo2D, line1, true, (float)m_zoomPanOptions.m_zoomOutRectLine.m_dWidth,
                                     ConvertHelpers.LineRenderType(m_zoomPanOptions.m_zoomOutRectLine.m_enumPattern), m_zoomPanOptions.m_zoomOutRectLine.m_iPatternScale,
                                     (AntiAliasingModeRD)m_zoomPanOptions.m_zoomOutRectLine.m_enumAntiAliasing, m_zoomPanOptions.m_zoomOutRectLine.m_line.ToArgb(),
                                     m_zoomPanOptions.m_zoomOutRectLine.m_lineDasheArray, true, false, true);
 
-                    m_chart.m_rd.CreateOrUpdateLines(ref m_plineTracker, line2, false, (float)m_zoomPanOptions.m_zoomOutRectLine.m_dWidth,
+                    m_Chart.m_rd.CreateOrUpdateLines(ref m_plineTracker, line2, false, (float)m_zoomPanOptions.m_zoomOutRectLine.m_dWidth,
                                     ConvertHelpers.LineRenderType(m_zoomPanOptions.m_zoomOutRectLine.m_enumPattern), m_zoomPanOptions.m_zoomOutRectLine.m_iPatternScale,
                                     (AntiAliasingModeRD)m_zoomPanOptions.m_zoomOutRectLine.m_enumAntiAliasing, m_zoomPanOptions.m_zoomOutRectLine.m_line.ToArgb(),
                                     m_zoomPanOptions.m_zoomOutRectLine.m_lineDasheArray, true, false, true);
@@ -674,13 +674,13 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                         m_plineTracker.Dispose();
                     }
 
-                    m_plineTracker = m_chart.m_rd.CreateRectangleLines(m_recTracker, false, (float)m_zoomPanOptions.m_zoomRectLine.m_dWidth,
+                    m_plineTracker = m_Chart.m_rd.CreateRectangleLines(m_recTracker, false, (float)m_zoomPanOptions.m_zoomRectLine.m_dWidth,
                                     ConvertHelpers.LineRenderType(m_zoomPanOptions.m_zoomRectLine.m_enumPattern),
                                     m_zoomPanOptions.m_zoomRectLine.m_iPatternScale, (AntiAliasingModeRD)m_zoomPanOptions.m_zoomRectLine.m_enumAntiAliasing,
                                     m_zoomPanOptions.m_zoomRectLine.m_line.ToArgb(), m_zoomPanOptions.m_zoomRectLine.m_lineDasheArray);
                 }
 
-                ((IChartNodeInt)m_chart).InvokeChanged(this, this, 0u, "");
+                ((IChartNodeInt)m_Chart).InvokeChanged(this, this, 0u, "");
                 return true;
             }
 
@@ -876,7 +876,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 
             for (int i = iAnnoList - 1; 0 <= i; i--)  // reverse list order, latest added are in front
             {
-                ElvaRo.WinForms.Charting.Annotations.AnnotationXY annotationXY = m_chart.m_annotations[i];
+                ElvaRo.WinForms.Charting.Annotations.AnnotationXY annotationXY = m_Chart.m_annotations[i];
 
                 // Annotations with both flags set sit behind everything and are tested only here,
                 // after series and cursors.

@@ -192,7 +192,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 					{
 						if (rectangleZoomLimitInsideGraph)
 						{
-							ChartTools.whyoe(m_iMarginLeft - 1, natiy.lmtct - m_iMarginRight - 1, ref num, ref num2);
+							ChartTools.whyoe(m_iMarginLeft - 1, m_Chart.lmtct - m_iMarginRight - 1, ref num, ref num2);
 						}
 					}
 					else
@@ -205,15 +205,15 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 					// Horizontal zoom always covers the whole plot height inside the margins;
 					// Vertical below always covers the whole width.
 					num3 = m_iMarginTop + 1;
-					num4 = natiy.lmtcs - m_iMarginBottom - 1;
+					num4 = m_Chart.lmtcs - m_iMarginBottom - 1;
 					if (rectangleZoomLimitInsideGraph)
 					{
-						ChartTools.whyoe(m_iMarginLeft - 1, natiy.lmtct - m_iMarginRight - 1, ref num, ref num2);
+						ChartTools.whyoe(m_iMarginLeft - 1, m_Chart.lmtct - m_iMarginRight - 1, ref num, ref num2);
 					}
 					break;
 				case RectangleZoomMode.Vertical:
 					num = m_iMarginLeft - 1;
-					num2 = natiy.lmtct - m_iMarginRight - 1;
+					num2 = m_Chart.lmtct - m_iMarginRight - 1;
 					FitZoomRectangleVertically(rectangleZoomLimitInsideGraph, ref num3, ref num4);
 					break;
 				case RectangleZoomMode.AboutXYZoomOrigin:
@@ -242,7 +242,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 							num4 = startY;
 							num3 = num4 - num6;
 						}
-						ChartTools.whyoe(m_iMarginLeft - 1, natiy.lmtct - m_iMarginRight - 1, ref num, ref num2);
+						ChartTools.whyoe(m_iMarginLeft - 1, m_Chart.lmtct - m_iMarginRight - 1, ref num, ref num2);
 					}
 					FitZoomRectangleVertically(rectangleZoomLimitInsideGraph, ref num3, ref num4);
 					break;
@@ -266,7 +266,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 				// 20 and bottom margin 30 give top 21 and height 348.
 				nihqn(num, num3, num2, num4, out var minX, out var maxX, out var minY, out var maxY, false, out var axisXReadOnly, out var axisYReadOnly);
 				float segmentTop2 = m_iMarginTop + 1;
-				float num7 = natiy.lmtcs - m_iMarginBottom - m_iMarginTop - 2;
+				float num7 = m_Chart.lmtcs - m_iMarginBottom - m_iMarginTop - 2;
 				if (axisYReadOnly != null)
 				{
 					axisYReadOnly.GetGraphSegmentTopAndHeight(out segmentTop2, out num7);
@@ -295,7 +295,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 			{
 				if (rectPlus)
 				{
-					ChartTools.whyoe(m_iMarginTop + 1, natiy.lmtcs - m_iMarginBottom - 1, ref posTop, ref posBottom);
+					ChartTools.whyoe(m_iMarginTop + 1, m_Chart.lmtcs - m_iMarginBottom - 1, ref posTop, ref posBottom);
 				}
 			}
 			else
@@ -412,8 +412,8 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 		{
 			if (m_zoomPanOptions != null && m_zoomPanOptions.m_aspectRatio != null && m_zoomPanOptions.m_aspectRatio.m_aspectRatio != ViewAspectRatio.Off)
 			{
-				double num = natiy.lmtct - m_iMarginLeft - m_iMarginRight - 2;
-				double num2 = natiy.lmtcs - m_iMarginTop - m_iMarginBottom - 2;
+				double num = m_Chart.lmtct - m_iMarginLeft - m_iMarginRight - 2;
+				double num2 = m_Chart.lmtcs - m_iMarginTop - m_iMarginBottom - 2;
 				// Both indexes must lie within the axis lists.
 				AxisX axis = m_listXAxes[m_zoomPanOptions.m_aspectRatio.m_iXAxisIndex];
 				AxisY axis2 = m_listYAxes[m_zoomPanOptions.m_aspectRatio.m_iYAxisIndex];
@@ -490,9 +490,9 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 						posOnDeviceYNew = posOnDeviceY - num9;
 						posOnDeviceY2New = posOnDeviceY + num9;
 					}
-					if (natiy.lmtct - m_iMarginRight - 1 < posOnDeviceX2New)
+					if (m_Chart.lmtct - m_iMarginRight - 1 < posOnDeviceX2New)
 					{
-						posOnDeviceX2New = natiy.lmtct - m_iMarginRight - 1;
+						posOnDeviceX2New = m_Chart.lmtct - m_iMarginRight - 1;
 						int num10 = posOnDeviceX2New - posOnDeviceX;
 						posOnDeviceXNew = posOnDeviceX - num10;
 						int num11 = (int)((double)num10 / num3);
@@ -508,9 +508,9 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 						posOnDeviceXNew = posOnDeviceX - num13;
 						posOnDeviceX2New = posOnDeviceX + num13;
 					}
-					if (natiy.lmtcs - m_iMarginBottom - 1 < posOnDeviceY2New)
+					if (m_Chart.lmtcs - m_iMarginBottom - 1 < posOnDeviceY2New)
 					{
-						posOnDeviceY2New = natiy.lmtcs - m_iMarginBottom - 1;
+						posOnDeviceY2New = m_Chart.lmtcs - m_iMarginBottom - 1;
 						int num14 = posOnDeviceY2New - posOnDeviceY;
 						posOnDeviceYNew = posOnDeviceY - num14;
 						int num15 = (int)((double)num14 * num3);
@@ -562,9 +562,9 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 						num4 = posOnDeviceX2New - posOnDeviceXNew;
 					}
 				}
-				if (natiy.lmtct - m_iMarginRight - 1 < posOnDeviceX2New)
+				if (m_Chart.lmtct - m_iMarginRight - 1 < posOnDeviceX2New)
 				{
-					posOnDeviceX2New = natiy.lmtct - m_iMarginRight - 1;
+					posOnDeviceX2New = m_Chart.lmtct - m_iMarginRight - 1;
 					posOnDeviceXNew = posOnDeviceX;
 					num4 = posOnDeviceX2New - posOnDeviceXNew;
 					if (posOnDeviceY2 < posOnDeviceY)
@@ -579,9 +579,9 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 					}
 					num5 = posOnDeviceY2New - posOnDeviceYNew;
 				}
-				if (natiy.lmtcs - m_iMarginBottom - 1 < posOnDeviceY2New)
+				if (m_Chart.lmtcs - m_iMarginBottom - 1 < posOnDeviceY2New)
 				{
-					posOnDeviceY2New = natiy.lmtcs - m_iMarginBottom - 1;
+					posOnDeviceY2New = m_Chart.lmtcs - m_iMarginBottom - 1;
 					if (posOnDeviceY < posOnDeviceY2)
 					{
 						posOnDeviceYNew = posOnDeviceY;
@@ -613,9 +613,9 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 		{
 			bool result = false;
 			int segmentTop = m_iMarginTop + 1;
-			int num = natiy.lmtcs - m_iMarginBottom - 1;
+			int num = m_Chart.lmtcs - m_iMarginBottom - 1;
 			int segmentBottom = m_iMarginLeft + 1;
-			int num2 = natiy.lmtct - m_iMarginRight - 1;
+			int num2 = m_Chart.lmtct - m_iMarginRight - 1;
 			AxisY axisY = null;
 			if (m_zoomPanOptions.m_rectangleZoomMode == RectangleZoomMode.HorizontalAndVertical)
 			{
@@ -629,7 +629,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 				ChartTools.whyob(startX, stopX, out minX, out maxX);
 				result = stopX <= startX;
 				minY = m_iMarginTop;
-				maxY = natiy.lmtcs - m_iMarginBottom - 1;
+				maxY = m_Chart.lmtcs - m_iMarginBottom - 1;
 			}
 			else if (m_zoomPanOptions.m_rectangleZoomMode == RectangleZoomMode.Vertical)
 			{
@@ -642,7 +642,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 					maxY = minY;
 				}
 				minX = m_iMarginLeft;
-				maxX = natiy.lmtct - m_iMarginRight - 1;
+				maxX = m_Chart.lmtct - m_iMarginRight - 1;
 			}
 			else if (m_zoomPanOptions.m_rectangleZoomMode == RectangleZoomMode.AboutXYZoomOrigin)
 			{
@@ -840,8 +840,8 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 				pos2 = m_iMarginTop + 1;
 				over_top = true;
 			}
-			int num = natiy.lmtct - m_iMarginRight;
-			int num2 = natiy.lmtcs - m_iMarginBottom;
+			int num = m_Chart.lmtct - m_iMarginRight;
+			int num2 = m_Chart.lmtcs - m_iMarginBottom;
 			if (num - 1 < pos)
 			{
 				pos = num - 1;
@@ -898,7 +898,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 		/// </summary>
 		private bool HandleYAxesUserInteraction(UserInteractiveDeviceEventArgs deviceState, UserInteractiveDeviceEventType eventType, bool tracking)
 		{
-			if (natiy == null)
+			if (m_Chart == null)
 			{
 				return false;
 			}
@@ -954,19 +954,19 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 			}
 			else if (flag3)
 			{
-				Double2 lmtfd = natiy.lmtfd;
+				Double2 lmtfd = m_Chart.lmtfd;
 				int num = (int)lmtfd.X;
 				int num2 = (int)lmtfd.Y;
 				if (natom.asmbq is ConstantLine)
 				{
-					if (natiy.IsPositionOver(num, num2))
+					if (m_Chart.IsPositionOver(num, num2))
 					{
 						SetChartCursor(MouseCursors.HSplit);
 					}
 				}
 				else if (natom.asmbq is Band)
 				{
-					if (natiy.IsPositionOver(num, num2))
+					if (m_Chart.IsPositionOver(num, num2))
 					{
 						(natom.asmbq as Band).SetProperCursor();
 					}
@@ -976,7 +976,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 					UserInteractiveObject userInteractiveObject = natom.asmbq as UserInteractiveObject;
 					// The No cursor is set only during a drag and only when it is not already
 					// shown; a series gets it only if its dragging is disabled.
-					if (userInteractiveObject.natjo == UserInteractiveObject.InteractionState.Drag && natiy.Cursor != MouseCursors.No)
+					if (userInteractiveObject.natjo == UserInteractiveObject.InteractionState.Drag && m_Chart.Cursor != MouseCursors.No)
 					{
 						if (userInteractiveObject is SeriesBaseXY)
 						{

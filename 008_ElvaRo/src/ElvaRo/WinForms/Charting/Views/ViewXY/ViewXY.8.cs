@@ -18,7 +18,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 
         private bool HandleXAxesInteraction(UserInteractiveDeviceEventArgs eventArgs, UserInteractiveDeviceEventType eventType, bool flag)
         {
-            if (natiy == null)
+            if (m_Chart == null)
                 return false;
 
             // Returns true when any X axis has left the Normal state or a dragged series may drop
@@ -73,7 +73,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             }
             else if (dropDenied)
             {
-                Double2 position = natiy.lmtfd;
+                Double2 position = m_Chart.lmtfd;
                 int x = (int)position.X;
                 int y = (int)position.Y;
 
@@ -81,12 +81,12 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                 {
                     // The constant-line and band cursors are set only while natiy reports the
                     // position as over it.
-                    if (natiy.IsPositionOver(x, y))
+                    if (m_Chart.IsPositionOver(x, y))
                         this.SetChartCursor(MouseCursors.HSplit);
                 }
                 else if (natom.asmbq is Band)
                 {
-                    if (natiy.IsPositionOver(x, y))
+                    if (m_Chart.IsPositionOver(x, y))
                         ((Band)natom.asmbq).SetProperCursor();
                 }
                 else
@@ -117,7 +117,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
         /// <param name="chart">The chart.</param>
         public override bool WheelScrolled(UserInteractiveDeviceEventArgs eventArguments, LightningChart chart)
         {
-            if (natiy == null)
+            if (m_Chart == null)
                 return false;
 
             if (m_zoomPanOptions == null)
@@ -125,8 +125,8 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 
             // The cursor point is stored in natiy.lmtfd first; the view-wide zoom below reads it
             // back from there.
-            PointInt mousePoint = global::gtawl.cwncf(natiy.ibijy(eventArguments, false), global::gtaww.rcjfg);
-            natiy.lmtfd = new Double2(mousePoint.X, mousePoint.Y);
+            PointInt mousePoint = ChartExtensions.ToPointInt(m_Chart.ibijy(eventArguments, false), global::gtaww.rcjfg);
+            m_Chart.lmtfd = new Double2(mousePoint.X, mousePoint.Y);
 
             if (m_zoomPanOptions.m_mouseWheelAction != AxisWheelAction.Disabled)
             {
@@ -262,15 +262,15 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             // No axis handled the wheel => default action: zooming
             base.WheelScrolled(eventArguments, chart);
 
-            ElvaRo.Common.InternalEnums.ModKeys modifiers = natiy.ibilk();
+            ElvaRo.Common.InternalEnums.ModKeys modifiers = m_Chart.ibilk();
             nihoq(modifiers);
             bool aspect_ratio_locked = m_zoomPanOptions.m_aspectRatio.m_aspectRatio != GraphViewTwoDimen.AspectRatioValue.Free;
-            bool constrained_modifier_pressed = (m_zoomPanOptions.m_bShiftEnabled) && ((natiy.ibilk() & ElvaRo.Common.InternalEnums.ModKeys.Shift) != 0);
-            bool unconstrained_modifier_pressed = (m_zoomPanOptions.m_bCtrlEnabled) && ((natiy.ibilk() & ElvaRo.Common.InternalEnums.ModKeys.Control) != 0);
+            bool constrained_modifier_pressed = (m_zoomPanOptions.m_bShiftEnabled) && ((m_Chart.ibilk() & ElvaRo.Common.InternalEnums.ModKeys.Shift) != 0);
+            bool unconstrained_modifier_pressed = (m_zoomPanOptions.m_bCtrlEnabled) && ((m_Chart.ibilk() & ElvaRo.Common.InternalEnums.ModKeys.Control) != 0);
 
             // The view-wide wheel zoom runs only when natiy.lmtdo is null and Delta is non-zero.
             if ((m_zoomPanOptions.m_mouseWheelZooming != WheelZooming.Disabled) &&
-                    (natiy.lmtdo == null) &&
+                    (m_Chart.lmtdo == null) &&
                     (eventArguments.Delta != 0))
             {
                 bool wheel_zooming_xaxis = (aspect_ratio_locked == false) && ((m_zoomPanOptions.m_mouseWheelZooming == WheelZooming.Horizontal) ||
@@ -290,7 +290,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                     wheel_zooming_yaxis = false;
                 }
 
-                PointInt mouse_point = global::gtawl.cwncf(natiy.lmtfd, global::gtaww.rcjfg);
+                PointInt mouse_point = ChartExtensions.ToPointInt(m_Chart.lmtfd, global::gtaww.rcjfg);
 
                 // A locked aspect ratio overrides both m_mouseWheelZooming and the modifiers, so X
                 // and Y always scale together.
@@ -384,9 +384,9 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                     // integer division truncating toward zero. With natiy.lmtct 1000 and margins
                     // 50 and 50 that is 898 / 100, an offset of 8 pixels. When natiy.lmtct minus
                     // both margins is below 102, the offset is 0.
-                    int offset = sgn * (natiy.lmtct - m_iMarginLeft - m_iMarginRight - 2) / 100;
+                    int offset = sgn * (m_Chart.lmtct - m_iMarginLeft - m_iMarginRight - 2) / 100;
                     double newMin = myaxis.xqrod(m_iMarginLeft + offset);
-                    double newMax = myaxis.xqrod(natiy.lmtct - m_iMarginRight + offset);
+                    double newMax = myaxis.xqrod(m_Chart.lmtct - m_iMarginRight + offset);
 
                     axis.SetRange(newMin, newMax);
                     axis.nnmey(oldMin, oldMax);
@@ -447,9 +447,9 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             {
                 if (double.IsNaN(valueAtMouse) == false)
                 {
-                    int graph_size_pixels = natiy.lmtct - m_iMarginRight - m_iMarginLeft;
+                    int graph_size_pixels = m_Chart.lmtct - m_iMarginRight - m_iMarginLeft;
                     int pixels_from_left = x - m_iMarginLeft;
-                    int pixels_from_right = natiy.lmtct - m_iMarginRight - x;
+                    int pixels_from_right = m_Chart.lmtct - m_iMarginRight - x;
 
                     if (axis.xqrnb(0))
                     {
@@ -498,7 +498,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                 if (double.IsNaN(valueAtMouse) == false)
                 {
                     int pixels_from_left = x - m_iMarginLeft;
-                    int pixels_from_right = natiy.lmtct - m_iMarginRight - x;
+                    int pixels_from_right = m_Chart.lmtct - m_iMarginRight - x;
 
                     // Log scale also zooms in pixel space: it scales the distances from x to each
                     // margin and converts the new ends back to values.
@@ -574,7 +574,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
         /// </summary>
         private bool HitTestMapItems(UserInteractiveDeviceEventArgs eventArgs)
         {
-            if ((natiy == null) || (m_map == null))
+            if ((m_Chart == null) || (m_map == null))
                 return false;
 
             // The hover item is captured and cleared before any check. Every early return
@@ -583,7 +583,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             MapItem previousItem = m_map.nauqh;
             m_map.nauqh = null;
 
-            Double2 position = natiy.lmtfd;
+            Double2 position = m_Chart.lmtfd;
             int x = (int)position.X;
             int y = (int)position.Y;
 
@@ -591,9 +591,9 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                 return false;
 
             // Bounds are inclusive, so a point exactly on a margin edge still counts as inside.
-            if ((x < m_iMarginLeft) || (x > natiy.lmtct - m_iMarginRight))
+            if ((x < m_iMarginLeft) || (x > m_Chart.lmtct - m_iMarginRight))
                 return false;
-            if ((y < m_iMarginTop) || (y > natiy.lmtcs - m_iMarginBottom))
+            if ((y < m_iMarginTop) || (y > m_Chart.lmtcs - m_iMarginBottom))
                 return false;
 
             if ((m_map.m_mapType != MapType.Map3D) && (natrm != null))
@@ -621,7 +621,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                                         {
                                             // A hit counts only when the layer has an entry in
                                             // naupq.
-                                            if ((natiy.m_rd.xwzfa(line.naupl[partIndex], fx, fy)) && (m_map.naupq[layer] != null))
+                                            if ((m_Chart.m_rd.IsMouseOverDrawData(line.naupl[partIndex], fx, fy)) && (m_map.naupq[layer] != null))
                                             {
                                                 m_map.nauqh = line;
                                                 m_map.m_iMouseOverMapItemLayer = layer;
@@ -699,7 +699,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                                                 if ((rect.Left <= fx) && (fx <= rect.Right) &&
                                                     (rect.Top <= fy) && (fy <= rect.Bottom))
                                                 {
-                                                    if ((natiy.m_rd.xwzfa(region.naurm, fx, fy)) && (m_map.naupq[layer] != null))
+                                                    if ((m_Chart.m_rd.IsMouseOverDrawData(region.naurm, fx, fy)) && (m_map.naupq[layer] != null))
                                                     {
                                                         m_map.nauqh = region;
                                                         m_map.m_iMouseOverMapItemLayer = layer;
@@ -831,7 +831,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                 return;
 
             // Check if within graph area
-            if (IsPositionOverGraphArea((int)(x / natiy.lmtfy), (int)(y / natiy.lmtfy)) == false)
+            if (IsPositionOverGraphArea((int)(x / m_Chart.lmtfy), (int)(y / m_Chart.lmtfy)) == false)
                 return;
             
             // Unlike Pan, touch panning skips nihoy, so piket is set and replaced at once. The

@@ -71,7 +71,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             // this test the touch pixels are divided by the DPI scale.
             if (this.natqg == null && this.natqf == null)
             {
-                if (!this.IsPositionOverGraphArea((int)(firstTouch.X / m_chart.m_miDPIWidth), (int)(firstTouch.Y / m_chart.m_miDPIHeight)) || !this.IsPositionOverGraphArea((int)(secondTouch.X / m_chart.m_miDPIWidth), (int)(secondTouch.Y / m_chart.m_miDPIHeight)))
+                if (!this.IsPositionOverGraphArea((int)(firstTouch.X / m_Chart.m_miDPIWidth), (int)(firstTouch.Y / m_Chart.m_miDPIHeight)) || !this.IsPositionOverGraphArea((int)(secondTouch.X / m_Chart.m_miDPIWidth), (int)(secondTouch.Y / m_Chart.m_miDPIHeight)))
                 {
                     return;
                 }
@@ -89,9 +89,9 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             var dir = this.m_zoomPanOptions.m_multiTouchZoomDirection;
             // This increment is paired with the decrement at the end of the method. No return lies
             // between the two, so keep it that way.
-            lock (m_chart.m_lockGraph)
+            lock (m_Chart.m_lockGraph)
             {
-                m_chart.isInRenderCounter++;
+                m_Chart.isInRenderCounter++;
             }
 
             // Clear the cancel flag so that a cancel from an earlier step does not suppress this
@@ -356,9 +356,9 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                 TriggerZoomedXY();
             }
 
-            lock (m_chart.m_lockGraph)
+            lock (m_Chart.m_lockGraph)
             {
-                m_chart.isInRenderCounter--;
+                m_Chart.isInRenderCounter--;
             }
         }
 
@@ -654,8 +654,8 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 
 
             // Drawable size inside the margins, less 2 pixels.
-            double graphWidth = (double)m_chart.MaxX - m_iMarginLeft - m_iMarginRight - 2;
-            double graphHeight = (double)m_chart.MaxY - m_iMarginTop - m_iMarginBottom - 2;
+            double graphWidth = (double)m_Chart.MaxX - m_iMarginLeft - m_iMarginRight - 2;
+            double graphHeight = (double)m_Chart.MaxY - m_iMarginTop - m_iMarginBottom - 2;
 
             double graphAspect = graphWidth / graphHeight;
             double newWidth = (double)width - xMin;
@@ -812,14 +812,14 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                     yMin = m_iMarginTop + 1;
                     height = yMin + (int)newHeight;
                 }
-                if ((m_chart.MaxX - m_iMarginRight - 1) < width)
+                if ((m_Chart.MaxX - m_iMarginRight - 1) < width)
                 {
-                    width = m_chart.MaxX - m_iMarginRight - 1;
+                    width = m_Chart.MaxX - m_iMarginRight - 1;
                     xMin = width - (int)newWidth;
                 }
-                if ((m_chart.MaxY - m_iMarginBottom - 1) < height)
+                if ((m_Chart.MaxY - m_iMarginBottom - 1) < height)
                 {
-                    height = m_chart.MaxY - m_iMarginBottom - 1;
+                    height = m_Chart.MaxY - m_iMarginBottom - 1;
                     yMin = height - (int)newHeight;
                 }
             }
@@ -855,13 +855,13 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
         [Description("Zooms in by factor.")]
         public void ZoomByFactor(PointInt zoomCenterCoord, double zoomFactor, bool zoomX, bool zoomY, bool UseDIP = true)
         {
-            if (LicenseResControl.CheckLicense(m_chart, false)) m_chart.GetSoftwareLicense();
+            if (LicenseResControl.CheckLicense(m_Chart, false)) m_Chart.GetSoftwareLicense();
             // Converts DIP to device pixels. With a scale of 1.5, (100, 40) becomes (150, 60), and
             // fractions are truncated.
             if (UseDIP)
             {
-                zoomCenterCoord.X = (int)(zoomCenterCoord.X * m_chart.m_miDPIWidth);
-                zoomCenterCoord.Y = (int)(zoomCenterCoord.Y * m_chart.m_miDPIHeight);
+                zoomCenterCoord.X = (int)(zoomCenterCoord.X * m_Chart.m_miDPIWidth);
+                zoomCenterCoord.Y = (int)(zoomCenterCoord.Y * m_Chart.m_miDPIHeight);
             }
             zoomAboutGivenPoint(zoomCenterCoord, zoomFactor, zoomX, zoomY, false, false);
             // After the zoom the cursor returns to its default state and the chart is rendered.

@@ -15,14 +15,14 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 		internal void PanViewInroll(int deltaX, int deltaY, List<AxisX> axesX, List<AxisY> axesY, bool bOnlyRange = false)
 		{
 			// Returns before the depth counter is raised, so leaving here cannot unbalance it.
-			if (m_chart == null) return;
+			if (m_Chart == null) return;
 
-			lock (m_chart.m_propertyModifierLockObject)
+			lock (m_Chart.m_propertyModifierLockObject)
 			{
 				// Counts nested pan and zoom operations. It is raised here and lowered at the end
 				// under the same lock, and nothing in between returns early, so the count stays
 				// balanced unless something in between throws.
-				m_chart.m_iPanningDepththisCount++;
+				m_Chart.m_iPanningDepththisCount++;
 			}
 
 			bool bPanX = m_zoomPanOptions.m_panDirection == PanDirection.Both || m_zoomPanOptions.m_panDirection == PanDirection.Horizontal;
@@ -50,29 +50,29 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 								// In range-only mode the running pixel shift is kept in
 								// m_iAlternativeDimensionTotal. It is passed by ref and written
 								// back, so the next call continues from the shift built up so far.
-								int iShiftTotalByAlternativeDimension = (int)m_chart.m_iAlternativeDimensionTotal;
+								int iShiftTotalByAlternativeDimension = (int)m_Chart.m_iAlternativeDimensionTotal;
 
-								axisX.GetPan(this, deltaX, ref iShiftTotalByAlternativeDimension, (int)m_chart.m_iAlternativeDimension, (int)m_chart.m_iAlternativeDimension,
+								axisX.GetPan(this, deltaX, ref iShiftTotalByAlternativeDimension, (int)m_Chart.m_iAlternativeDimension, (int)m_Chart.m_iAlternativeDimension,
 									ref rtMinValue, ref rtMaxValue, rtMinMaxRange);
 
-								m_chart.m_iAlternativeDimensionTotal = iShiftTotalByAlternativeDimension;
+								m_Chart.m_iAlternativeDimensionTotal = iShiftTotalByAlternativeDimension;
 							}
 							else
 							{
 								// Otherwise the running shift is carried in the X part of the
 								// mouse-down coordinate. It is written back below with Y left as
 								// it was.
-								Double2 mouseCoord = m_chart.m_pntMouseDownCoord;
+								Double2 mouseCoord = m_Chart.m_pntMouseDownCoord;
 
 								int iShiftTotalByX = (int)mouseCoord.X;
-								Double2 alternativeDimension = m_chart.m_alternativeDimensionRange;
+								Double2 alternativeDimension = m_Chart.m_alternativeDimensionRange;
 								int iAlternativeDimension = (int)alternativeDimension.X;
 								int iAlternativeDimensionHeight = (int)alternativeDimension.Y;
 
 								axisX.GetPan(this, deltaX, ref iShiftTotalByX, iAlternativeDimension, iAlternativeDimensionHeight,
 									ref rtMinValue, ref rtMaxValue, rtMinMaxRange);
 
-								m_chart.m_pntMouseDownCoord = new Double2(iShiftTotalByX, mouseCoord.Y);
+								m_Chart.m_pntMouseDownCoord = new Double2(iShiftTotalByX, mouseCoord.Y);
 							}
 						}
 						else
@@ -116,7 +116,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 							{
 								rtMinValue = axisX.m_dZeroLogClamp;
 								float fRefreshPosition = axisX.ValueToCoord(rtMinValue, true);
-								int plotWidth = m_chart.m_iCanvasWidth - m_iMarginRight - m_iMarginLeft;
+								int plotWidth = m_Chart.m_iCanvasWidth - m_iMarginRight - m_iMarginLeft;
 								axisX.CoordToValue((int)(fRefreshPosition + plotWidth), out rtMaxValue, false, true);
 
 								// m_bLogSafeChange is set only when the axis already sits at the
@@ -190,7 +190,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 									rtMinValue = axisY.m_dZeroLogClamp;
 									float fRefreshPosition = axisY.ValueToCoord(rtMinValue);
 
-									int plotHeight = m_chart.m_iCanvasHeight - m_iMarginBottom - m_iMarginTop;
+									int plotHeight = m_Chart.m_iCanvasHeight - m_iMarginBottom - m_iMarginTop;
 									// On a reversed axis values grow downward, so the maximum lies
 									// one plot height below the clamped minimum rather than above
 									// it.
@@ -240,9 +240,9 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 				m_autoLabelLocator.m_bUseSeriesTitleLocationsFromForm = bIsUsingTitleLoc;
 			}
 
-			lock (m_chart.m_propertyModifierLockObject)
+			lock (m_Chart.m_propertyModifierLockObject)
 			{
-				m_chart.m_iPanningDepththisCount--;
+				m_Chart.m_iPanningDepththisCount--;
 			}
 		}
 
@@ -358,9 +358,9 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 
 		internal void ZoomInrollIfNotCancelled(int mouseUpX, int mouseUpY, int mouseDownX, int mouseDownY, bool leftSideDrag, bool rightSideDrag, bool bottomDrag, bool topDrag)
 		{
-			lock (m_chart.m_propertyModifierLockObject)
+			lock (m_Chart.m_propertyModifierLockObject)
 			{
-				m_chart.m_iPanningDepththisCount++;
+				m_Chart.m_iPanningDepththisCount++;
 			}
 
 			// Holding Escape when the drag ends drops the zoom, but the depth counter is still
@@ -370,9 +370,9 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 				ZoomInroll(mouseUpX, mouseUpY, mouseDownX, mouseDownY, leftSideDrag, rightSideDrag, bottomDrag, topDrag);
 			}
 
-			lock (m_chart.m_propertyModifierLockObject)
+			lock (m_Chart.m_propertyModifierLockObject)
 			{
-				m_chart.m_iPanningDepththisCount--;
+				m_Chart.m_iPanningDepththisCount--;
 			}
 		}
 
@@ -398,7 +398,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 			// below.
 			FreeZoomDrawData();
 
-			if (m_chart == null || m_zoomPanOptions == null || m_zoomPanOptions.m_rectangleZoomingThreshold == null) return;
+			if (m_Chart == null || m_zoomPanOptions == null || m_zoomPanOptions.m_rectangleZoomingThreshold == null) return;
 
 			UpdateZoomRanges(mouseUpX, mouseUpY, mouseDownX, mouseDownY);
 			if (natqq.m_eShiftState == ShiftStates.RMBDragging)
@@ -427,8 +427,8 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 						bool bYaxizZoomEnabled = false;
 						// With no enabled modifier held, both directions zoom. Shift limits the
 						// zoom to X and Ctrl to Y. With both held, both directions zoom.
-						bool bModifierShiftEnabled = m_zoomPanOptions.m_bShiftEnabled && (m_chart.GetModifierKeys() & KeyModifiers.Shift) != 0;
-						bool bModifierControlEnabled = m_zoomPanOptions.m_bCtrlEnabled && (m_chart.GetModifierKeys() & KeyModifiers.Control) != 0;
+						bool bModifierShiftEnabled = m_zoomPanOptions.m_bShiftEnabled && (m_Chart.GetModifierKeys() & KeyModifiers.Shift) != 0;
+						bool bModifierControlEnabled = m_zoomPanOptions.m_bCtrlEnabled && (m_Chart.GetModifierKeys() & KeyModifiers.Control) != 0;
 						if (!bModifierShiftEnabled && !bModifierControlEnabled)
 						{
 							bXaxizZoomEnabled = true;
@@ -443,7 +443,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 							bYaxizZoomEnabled = true;
 						}
 
-						m_chart.GetPacketScreenshotIfCollectionIsactive();
+						m_Chart.GetPacketScreenshotIfCollectionIsactive();
 						// Uses the reciprocal of the zoom factor, so a factor of 2 zooms out by
 						// 0.5 about the mouse-down point.
 						ZoomOutAtPoint(m_pnMouseDownCoord, 1 / m_zoomPanOptions.m_dZoomFactor, bXaxizZoomEnabled, bYaxizZoomEnabled, false, false);
@@ -500,7 +500,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 								}
 							}
 						}
-						m_chart.GetPacketScreenshotIfCollectionIsactive();
+						m_Chart.GetPacketScreenshotIfCollectionIsactive();
 						ZoomAccordingToSelection(revertXAxes, revertYAxes, true, false);
 						// When natqv is set after ZoomAccordingToSelection, ranges are not applied
 						// here and no range-change event is raised.
@@ -738,7 +738,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 					}
 					if (bXAxesZoomed | bYAxesZoomed)
 					{
-						m_chart.GetPacketScreenshotIfCollectionIsactive();
+						m_Chart.GetPacketScreenshotIfCollectionIsactive();
 						ZoomAccordingToSelection(m_listXAxes, m_listYAxes, true, false);
 
 						if (!natqv)
@@ -766,7 +766,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 							RaiseRangesChangedIfExistsXY();
 						}
 
-						m_chart.FinishPackageChanges(true);
+						m_Chart.FinishPackageChanges(true);
 						return;
 					}
 				}
@@ -873,7 +873,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 							}
 						}
 					}
-					m_chart.GetPacketScreenshotIfCollectionIsactive();
+					m_Chart.GetPacketScreenshotIfCollectionIsactive();
 					ZoomAccordingToSelection(m_listXAxes, m_listYAxes, true, false);
 					if (!natqv)
 					{
@@ -888,7 +888,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 						RaiseRangesChangedIfExistsXY();
 					}
 
-					m_chart.FinishPackageChanges(true);
+					m_Chart.FinishPackageChanges(true);
 				}
 			}
 		}
@@ -1061,24 +1061,24 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 
 		private void FinishPackageChanges()
 		{
-			if (!ChartGuard.IsUsable(m_chart, false))
+			if (!ChartGuard.IsUsable(m_Chart, false))
 				return;
 
 			// When natqw is set, the chart finishes the package itself and nothing else happens
 			// here.
 			if (natqw)
 			{
-				m_chart.FinishPackageChanges(true);
+				m_Chart.FinishPackageChanges(true);
 				return;
 			}
 
 			// Otherwise the depth counter is lowered here, and a pending chart refresh is marked
 			// done.
-			m_chart.m_iPanningDepththisCount--;
+			m_Chart.m_iPanningDepththisCount--;
 
-			if (m_chart.m_eRefreshState == LightningChart.RefreshState.Pending)
+			if (m_Chart.m_eRefreshState == LightningChart.RefreshState.Pending)
 			{
-				m_chart.m_eRefreshState = LightningChart.RefreshState.Done;
+				m_Chart.m_eRefreshState = LightningChart.RefreshState.Done;
 			}
 		}
 	}

@@ -123,7 +123,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                 // back.
                 if (0 <= this.m_resourceIndex)
                 {
-                    global::tawak.rbhtj(this.m_Chart, ref this.m_resourceIndex);
+                    global::ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeTexture(this.m_Chart, ref this.m_resourceIndex);
                 }
             }
 
@@ -148,7 +148,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             // reuse a resource built from the previous image.
             if (0 <= this.m_resourceIndex)
             {
-                global::tawak.rbhtj(this.m_Chart, ref this.m_resourceIndex);
+                global::ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeTexture(this.m_Chart, ref this.m_resourceIndex);
             }
 
             if (this.m_image != null)
@@ -166,7 +166,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                 this.m_iImageAlpha = alpha;
                 // Alpha is baked into the cached resource, so an alpha change has to drop it as
                 // well as notify.
-                global::tawak.rbhtj(this.m_Chart, ref this.m_resourceIndex);
+                global::ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeTexture(this.m_Chart, ref this.m_resourceIndex);
                 this.OnPropertyChanged(this, this, 0, "");
             }
         }
@@ -198,7 +198,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             // released.
             if (this.m_Chart != null && 0 <= this.m_resourceIndex)
             {
-                global::tawak.rbhtj(this.m_Chart, ref this.m_resourceIndex);
+                global::ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeTexture(this.m_Chart, ref this.m_resourceIndex);
             }
         }
 

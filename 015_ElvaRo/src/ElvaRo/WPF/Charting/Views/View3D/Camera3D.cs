@@ -1239,7 +1239,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             {
                 // Without a View3DBase owner this returns before the combined matrices are
                 // refreshed.
-                if (!(this.Owner is View3DBase))
+                if (!(this.m_Parent is View3DBase))
                 {
                     return;
                 }

@@ -246,7 +246,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             bool b = (bool)e.NewValue;
             if (m.m_bVisible == b) return;
             m.m_bVisible = b;
-            m.InvalidateChart();
+            m.SetProperty();
         }
 
         internal static void FillChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -255,7 +255,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             bool b = (bool)e.NewValue;
             if (m.m_bRenderFill == b) return;
             m.m_bRenderFill = b;
-            m.InvalidateChart();
+            m.SetProperty();
         }
 
         internal static void WireframeChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -264,7 +264,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             bool b = (bool)e.NewValue;
             if (m.m_bRenderWireframe == b) return;
             m.m_bRenderWireframe = b;
-            m.InvalidateChart();
+            m.SetProperty();
         }
 
         internal static void WireframeLineColorChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -278,7 +278,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             m.m_bWireframeRequiresUpdate = true;
             m.m_wireframeColoring = WireframeColoring.Single;
             m.UpdateWireframeWithSingleColor();
-            m.InvalidateChart();
+            m.SetProperty();
         }
 
         internal static void CullChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -287,7 +287,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             Cull c = (Cull)e.NewValue;
             if (m.m_cull == c) return;
             m.m_cull = c;
-            m.InvalidateChart();
+            m.SetProperty();
         }
 
         /// <summary>
@@ -315,7 +315,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             ShadeMode s = (ShadeMode)e.NewValue;
             if (m.m_shadeMode == s) return;
             m.m_shadeMode = s;
-            m.InvalidateChart();
+            m.SetProperty();
         }
 
         /// <summary>
@@ -776,9 +776,9 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             m_xAxisBinding = value;
             // Without an owner only the binding is stored. The axes are resolved later in
             // UpdateAxesFromOwner, once SetSubNodeOwners runs.
-            if (m_owner == null)
+            if (m_Parent == null)
                 return;
-            View3D o = m_owner as View3D;
+            View3D o = m_Parent as View3D;
             // Any value other than Primary selects the secondary axis.
             if (m_xAxisBinding == Axis3DBinding.Primary)
                 m_xAxis = o.m_XAxisPrimary3D;
@@ -794,9 +794,9 @@ namespace ElvaRo.WPF.Charting.Views.View3D
         private void SetYAxisBinding(Axis3DBinding value)
         {
             m_yAxisBinding = value;
-            if (m_owner == null)
+            if (m_Parent == null)
                 return;
-            View3D o = m_owner as View3D;
+            View3D o = m_Parent as View3D;
             if (m_yAxisBinding == Axis3DBinding.Primary)
                 m_yAxis = o.m_YAxisPrimary3D;
             else
@@ -813,9 +813,9 @@ namespace ElvaRo.WPF.Charting.Views.View3D
         private void SetZAxisBinding(Axis3DBinding value)
         {
             m_zAxisBinding = value;
-            if (m_owner == null)
+            if (m_Parent == null)
                 return;
-            View3D o = m_owner as View3D;
+            View3D o = m_Parent as View3D;
             if (m_zAxisBinding == Axis3DBinding.Primary)
                 m_zAxis = o.m_ZAxisPrimary3D;
             else
@@ -1175,7 +1175,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 
         internal void RebuildDrawData()
         {
-            if (m_owner != null)
+            if (m_Parent != null)
             {
                 // The transform is recalculated before the mesh is touched, so picking and
                 // GeometryConstructed use the current size, rotation and position.
@@ -1485,13 +1485,13 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             // are resolved from the owner first.
             if (m_xAxis == null || m_yAxis == null || m_zAxis == null)
                 UpdateAxesFromOwner();
-            if (m_rotation == null || m_position == null || m_owner == null || m_xAxis == null || m_yAxis == null || m_zAxis == null || m_Chart == null || m_Chart.m_rd == null)
+            if (m_rotation == null || m_position == null || m_Parent == null || m_xAxis == null || m_yAxis == null || m_zAxis == null || m_Chart == null || m_Chart.m_rd == null)
                 return;
             var rotationYawPitchRoll = SharpDX.Matrix.RotationYawPitchRoll((float)(System.Math.PI * m_rotation.m_dY / 180.0), (float)(System.Math.PI * m_rotation.m_dX / 180.0), (float)(System.Math.PI * m_rotation.m_dZ / 180.0));
-            View3D owner = m_owner as View3D;
-            var num1 = (float)m_xAxis.ValueToCoordW(m_position.X, owner.m_dimensions.m_dWidth);
-            var num2 = (float)m_yAxis.ValueToCoordW(m_position.Y, owner.m_dimensions.m_dHeight);
-            var num3 = (float)m_zAxis.ValueToCoordW(m_position.Z, owner.m_dimensions.m_dDepth);
+            View3D owner = m_Parent as View3D;
+            var num1 = (float)m_xAxis.ValueToCoordinate(m_position.X, owner.m_dimensions.m_dWidth);
+            var num2 = (float)m_yAxis.ValueToCoordinate(m_position.Y, owner.m_dimensions.m_dHeight);
+            var num3 = (float)m_zAxis.ValueToCoordinate(m_position.Z, owner.m_dimensions.m_dDepth);
             var scale = SharpDX.Matrix.Scaling((float)m_size.m_dWidth, (float)m_size.m_dHeight, (float)m_size.m_dDepth);
             // This matrix places the axis position through ValueToCoordW and the view dimensions.
             // It is the matrix that IsPositionOver inverts for picking.
@@ -1500,9 +1500,9 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 
         private void UpdateAxesFromOwner()
         {
-            if (m_owner == null)
+            if (m_Parent == null)
                 return;
-            View3D view3d = m_owner as View3D;
+            View3D view3d = m_Parent as View3D;
             if (m_xAxisBinding == Axis3DBinding.Primary)
                 m_xAxis = view3d.m_XAxisPrimary3D;
             else
@@ -1526,7 +1526,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             if (!m_bVisible || !m_bEnableCursorTracking)
                 return PointDouble3D.NaN;
 
-            _ = m_owner;
+            _ = m_Parent;
 
             // The ray starts at the camera and passes through the pointer position of the active
             // 3D view.
@@ -1688,10 +1688,10 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                 var rotationYawPitchRoll = SharpDX.Matrix.RotationYawPitchRoll((float)(System.Math.PI * m_rotation.m_dY / 180.0),
                     (float)(System.Math.PI * m_rotation.m_dX / 180.0),
                     (float)(System.Math.PI * m_rotation.m_dZ / 180.0));
-                var view3D = m_owner as View3D;
-                var vector3 = new SharpDX.Vector3((float)m_xAxis.ValueToCoordW(m_position.m_dX, view3D.m_dimensions.m_dWidth),
-                    (float)m_yAxis.ValueToCoordW(m_position.m_dY, view3D.m_dimensions.m_dHeight),
-                    (float)m_zAxis.ValueToCoordW(m_position.m_dZ, view3D.m_dimensions.m_dDepth));
+                var view3D = m_Parent as View3D;
+                var vector3 = new SharpDX.Vector3((float)m_xAxis.ValueToCoordinate(m_position.m_dX, view3D.m_dimensions.m_dWidth),
+                    (float)m_yAxis.ValueToCoordinate(m_position.m_dY, view3D.m_dimensions.m_dHeight),
+                    (float)m_zAxis.ValueToCoordinate(m_position.m_dZ, view3D.m_dimensions.m_dDepth));
                 var m = SharpDX.Matrix.Scaling((float)m_size.m_dWidth, (float)m_size.m_dHeight, (float)m_size.m_dDepth) * rotationYawPitchRoll;
                 for (var index = 0; index < engineMesh.Vertices.Count; index++)
                 {

@@ -247,11 +247,11 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 			m_xAxisBinding = value;
 			// Without an owner only the binding is stored, and the axis references are resolved
 			// later in InternalSetOwner.
-			if (m_ownerAsChartNode == null)
+			if (m_Parent == null)
 			{
 				return;
 			}
-			View3D view3D = m_ownerAsChartNode as View3D;
+			View3D view3D = m_Parent as View3D;
 			if (m_xAxisBinding == Axis3DBinding.Primary)
 			{
 				m_axisXUsed = view3D.m_XAxisPrimary3D;
@@ -279,11 +279,11 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 		private void InternalSetYAxisBinding(Axis3DBinding value)
 		{
 			m_yAxisBinding = value;
-			if (m_ownerAsChartNode == null)
+			if (m_Parent == null)
 			{
 				return;
 			}
-			View3D view3D = m_ownerAsChartNode as View3D;
+			View3D view3D = m_Parent as View3D;
 			if (m_yAxisBinding == Axis3DBinding.Primary)
 			{
 				m_axisYUsed = view3D.m_YAxisPrimary3D;
@@ -296,12 +296,12 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 
 		internal override void rbriy(ChartNode objOwner)
 		{
-			if (m_bRegistered && (m_ownerAsChartNode != null) && m_ownerAsChartNode.Chart != null)
+			if (m_bRegistered && (m_Parent != null) && m_Parent.Chart != null)
 			{
-				if (m_ownerAsChartNode.Chart.m_view3D.m_listPolygons != null)
+				if (m_Parent.Chart.m_view3D.m_listPolygons != null)
 				{
 					// Unregistering removes this polygon from the view's polygon list.
-					m_ownerAsChartNode.Chart.m_view3D.m_listPolygons.Remove((Polygon3D)objOwner);
+					m_Parent.Chart.m_view3D.m_listPolygons.Remove((Polygon3D)objOwner);
 				}
 			}
 		}
@@ -323,11 +323,11 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 		private void InternalSetZAxisBinding(Axis3DBinding value)
 		{
 			m_zAxisBinding = value;
-			if (m_ownerAsChartNode == null)
+			if (m_Parent == null)
 			{
 				return;
 			}
-			View3D view3D = m_ownerAsChartNode as View3D;
+			View3D view3D = m_Parent as View3D;
 			if (m_zAxisBinding == Axis3DBinding.Primary)
 			{
 				m_axisZUsed = view3D.m_ZAxisPrimary3D;
@@ -484,8 +484,8 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 		/// </summary>
 		internal void OptimizeTriangleProjection()
 		{
-			View3D view3DOwner = m_ownerAsChartNode as View3D;
-			if (view3DOwner == null || view3DOwner.m_ownerEngine == null || view3DOwner.m_ownerEngine.m_rd == null)
+			View3D view3DOwner = m_Parent as View3D;
+			if (view3DOwner == null || view3DOwner.m_Chart == null || view3DOwner.m_Chart.m_rd == null)
 			{
 				return;
 			}
@@ -516,8 +516,8 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 			float YTranslateValue = m_shiftBoxToLocalForAxis.m_fY;
 			// Heights are made local by subtracting the Y shift, since the series matrix
 			// translates the mesh back by the same shift.
-			float YBase = m_axisYUsed.ValueToCoord(m_dYMin, view3DOwner.m_dimensions.m_dHeight) - YTranslateValue;
-			float YHigh = m_axisYUsed.ValueToCoord(m_dYMax, view3DOwner.m_dimensions.m_dHeight) - YTranslateValue;
+			float YBase = m_axisYUsed.ValueToCoordinate(m_dYMin, view3DOwner.m_dimensions.m_dHeight) - YTranslateValue;
+			float YHigh = m_axisYUsed.ValueToCoordinate(m_dYMax, view3DOwner.m_dimensions.m_dHeight) - YTranslateValue;
 
 			for (int iTriNum = 0; iTriNum < iTriangles; iTriNum++)
 			{
@@ -693,7 +693,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 
 			if (m_viewOwnerAccessor == null)
 			{
-				m_viewOwnerAccessor = m_ownerAsChartNode as View3D;
+				m_viewOwnerAccessor = m_Parent as View3D;
 			}
 			if (m_viewOwnerAccessor != null && m_viewOwnerAccessor.m_camera != null)
 			{
@@ -710,7 +710,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 			lightningParams.m_shininess = (float)m_material.SpecularPower;
 
 			//get normals from raw points to prevent dimension corruption on 3D display
-			m_drawableObjID = m_ownerEngine.m_rd.DefinePolygonAndGetNormals(aPlaneRawPoints, iLightningMode, lightningParams, out m_drawableObjIDForNormalSearch);
+			m_drawableObjID = m_Chart.m_rd.DefinePolygonAndGetNormals(aPlaneRawPoints, iLightningMode, lightningParams, out m_drawableObjIDForNormalSearch);
 
 			// This flag is set only when the transparency mode orders triangles.
 			m_bTransparencyDefinition = (m_transparencyRenderMode == TransparencyRenderMode.OrderingTriangles);
@@ -781,12 +781,12 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 				m_arcfcp_XBounds[i].m_Z = xa[i].Z - fCenterZ;
 			}
 
-			float fMaxY = m_axisYUsed.ValueToCoord((m_dYMin + m_dYMax) / 2, view3DOwner.m_dimensions.m_dHeight);
+			float fMaxY = m_axisYUsed.ValueToCoordinate((m_dYMin + m_dYMax) / 2, view3DOwner.m_dimensions.m_dHeight);
 
 			//Supply shiftBoxToLocalForAxis				
 			//create box from data set
-			float fYBase = m_axisYUsed.ValueToCoord(m_dYMin, view3DOwner.m_dimensions.m_dHeight);
-			float fYHigh = m_axisYUsed.ValueToCoord(m_dYMax, view3DOwner.m_dimensions.m_dHeight);
+			float fYBase = m_axisYUsed.ValueToCoordinate(m_dYMin, view3DOwner.m_dimensions.m_dHeight);
+			float fYHigh = m_axisYUsed.ValueToCoordinate(m_dYMax, view3DOwner.m_dimensions.m_dHeight);
 			// The Y shift is the midpoint between the base and top coordinates, so the prism is
 			// centered vertically, and rotation pivots about the center of the box.
 			fMaxY = (fYBase + fYHigh) / 2;
@@ -806,7 +806,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 		/// </summary>
 		internal void AppendBoundingCollectionBoxPoints<T>(ref T xyz) where T : System.Collections.Generic.IList<Vector3>
 		{
-			View3D objView = m_ownerAsChartNode as View3D;
+			View3D objView = m_Parent as View3D;
 			if (objView != null)
 			{
 				//Get haft of bounding box size (relation to Base)
@@ -815,8 +815,8 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 
 				if (m_arcfcp_XBounds != null)
 				{
-					float YBase = m_axisYUsed.ValueToCoord(m_dYMin, objView.m_dimensions.m_dHeight);
-					float YHigh = m_axisYUsed.ValueToCoord(m_dYMax, objView.m_dimensions.m_dHeight);
+					float YBase = m_axisYUsed.ValueToCoordinate(m_dYMin, objView.m_dimensions.m_dHeight);
+					float YHigh = m_axisYUsed.ValueToCoordinate(m_dYMax, objView.m_dimensions.m_dHeight);
 					for (int i = 0; i < m_arcfcp_XBounds.Length; ++i)
 					{
 						// Shift values are added back here to report world positions, two per
@@ -885,11 +885,11 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 
 		private void UpdateUsedAxisReferences()
 		{
-			if (m_ownerAsChartNode == null)
+			if (m_Parent == null)
 			{
 				return;
 			}
-			View3D view3D = m_ownerAsChartNode as View3D;
+			View3D view3D = m_Parent as View3D;
 			if (m_xAxisBinding == Axis3DBinding.Primary)
 			{
 				m_axisXUsed = view3D.m_XAxisPrimary3D;
@@ -918,11 +918,11 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 
 		internal void UpdateXBoundsMax()
 		{
-			if (m_drawableObjID == null || m_ownerEngine == null || m_ownerEngine.m_rd == null)
+			if (m_drawableObjID == null || m_Chart == null || m_Chart.m_rd == null)
 			{
 				return;
 			}
-			m_ownerEngine.m_rd.UpdateObjectBounds(m_drawableObjID, ref m_matrixFinalSeries, ref m_XBoundsMax, ref m_XBoundsMin);
+			m_Chart.m_rd.UpdateObjectBounds(m_drawableObjID, ref m_matrixFinalSeries, ref m_XBoundsMax, ref m_XBoundsMin);
 		}
 
 		internal override void OnPropertyChanged(object sender, object source, uint updateFlags, string propertyName)
@@ -957,16 +957,16 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 
 		public override bool IsPositionOver(int x, int y, bool useDIP = false)
 		{
-			if (m_ownerEngine == null || !m_bUserInteraction)
+			if (m_Chart == null || !m_bUserInteraction)
 				return false;
 
 			if (useDIP)
 				ConvertDIP(ref x, ref y);
 
-			if (m_ownerEngine.m_pickingEvent == null)
+			if (m_Chart.m_pickingEvent == null)
 				return false;
 
-			var ray = m_ownerEngine.m_pickingEvent.MouseRay(new Vector2(x, y));
+			var ray = m_Chart.m_pickingEvent.MouseRay(new Vector2(x, y));
 
 			float dummy = 0f;
 			Vector3 dummyV;
@@ -986,9 +986,9 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 			if (!m_bUserInteraction && !m_bEnableCursorTracking)
 				return false;
 
-			return EngineUtils.IsEngineAvailable(m_ownerEngine, false)
-				&& m_ownerEngine.m_rd != null
-				&& m_ownerEngine.m_rd.rdPickPointNormalSearch(
+			return EngineUtils.IsEngineAvailable(m_Chart, false)
+				&& m_Chart.m_rd != null
+				&& m_Chart.m_rd.rdPickPointNormalSearch(
 					m_drawableObjID, x, y, ray, m_XBoundsMax, m_XBoundsMin, out pickDistanceSq, out worldPoint, false);
 		}
 
@@ -1000,8 +1000,8 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 			if (m_iDataPointCount < 1 || !m_bVisible || !m_bEnableCursorTracking)
 				return PointDouble3D.nan;
 
-			var view3D = m_ownerAsChartNode as View3D;
-			var ray = m_ownerEngine.m_pickingEvent.MouseRay(EngineUtils.ToVector2(point));
+			var view3D = m_Parent as View3D;
+			var ray = m_Chart.m_pickingEvent.MouseRay(EngineUtils.ToVector2(point));
 
 			float pickDistanceSq;
 			Vector3 worldPoint;
@@ -1027,7 +1027,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 				return false;
 			}
 
-			if (m_ownerAsChartNode == null || m_ownerEngine == null || m_ownerEngine.m_rd == null)
+			if (m_Parent == null || m_Chart == null || m_Chart.m_rd == null)
 			{
 				return false;
 			}
@@ -1035,7 +1035,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 			m_eventArgs = eventArgs;
 			m_userInteractiveDeviceEventType = eventType;
 
-			Double2 mouseLocation = m_ownerEngine.m_ptMouseLocation;
+			Double2 mouseLocation = m_Chart.m_ptMouseLocation;
 
 			int iMouseX = (int)mouseLocation.X;
 			int iMouseY = (int)mouseLocation.Y;

@@ -179,9 +179,9 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 		{
 			// Removes the sender from the view's rectangle list only while the whole owner chain
 			// exists, so disposal during teardown needs no checks by the caller.
-			if (WpfAllocated && null != owner && null != owner.Chart && null != owner.Chart.m_view3D.m_listRectangles)
+			if (WpfAllocated && null != m_Parent && null != m_Parent.Chart && null != m_Parent.Chart.m_view3D.m_listRectangles)
 			{
-				owner.Chart.m_view3D.m_listRectangles.Remove((Rectangle3D)sender);
+				m_Parent.Chart.m_view3D.m_listRectangles.Remove((Rectangle3D)sender);
 			}
 		}
 		
@@ -223,11 +223,11 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 		void SetXAxisBinding(Axis3DBinding value)
 		{
 			m_xAxisBinding = value;
-			if (null == owner)
+			if (null == m_Parent)
 			{
 				return;
 			}
-			var view = owner as View3D;
+			var view = m_Parent as View3D;
 			if (m_xAxisBinding == Axis3DBinding.Primary)
 			{
 				m_XAxis = view.m_XAxisPrimary3D;
@@ -241,11 +241,11 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 		void SetYAxisBinding(Axis3DBinding value)
 		{
 			m_yAxisBinding = value;
-			if (null == owner)
+			if (null == m_Parent)
 			{
 				return;
 			}
-			var view = owner as View3D;
+			var view = m_Parent as View3D;
 			if (m_yAxisBinding == Axis3DBinding.Primary)
 			{
 				m_YAxis = view.m_YAxisPrimary3D;
@@ -259,11 +259,11 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 		void SetZAxisBinding(Axis3DBinding value)
 		{
 			m_zAxisBinding = value;
-			if (null == owner)
+			if (null == m_Parent)
 			{
 				return;
 			}
-			var view = owner as View3D;
+			var view = m_Parent as View3D;
 			if (m_zAxisBinding == Axis3DBinding.Primary)
 			{
 				m_ZAxis = view.m_ZAxisPrimary3D;
@@ -280,8 +280,8 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 		/// </summary>
 		public virtual void FreeDrawData()
 		{
-			var view = owner as View3D;
-			if (null == view || null == view.m_chart3D || view.m_chart3D.m_rd == null)
+			var view = m_Parent as View3D;
+			if (null == view || null == view.m_Chart || view.m_Chart.m_rd == null)
 			{
 				return;
 			}
@@ -290,14 +290,14 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 			// An image id of -1 means no renderer image exists for the fill.
 			if (0 <= m_rectangleFill.m_imageId)
 			{
-				InternalChartTools.DestroyImage(m_chart3D, ref m_rectangleFill.m_imageId);
+				InternalChartTools.DestroyImage(m_Chart, ref m_rectangleFill.m_imageId);
 			}
 		}
 		
 		internal void CreateDrawData()
 		{
-			var view = owner as View3D;
-			if (null == view || null == view.m_chart3D || view.m_chart3D.m_rd == null)
+			var view = m_Parent as View3D;
+			if (null == view || null == view.m_Chart || view.m_Chart.m_rd == null)
 			{
 				return;
 			}
@@ -313,7 +313,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 			
 			// Any layout other than Stretch is drawn as Tile. The renderer may create or replace
 			// the fill's image id through the ref argument.
-			view.m_chart3D.m_rd.CreateRectangle(m_size.m_dWidth, m_size.m_dHeight, m_rectangleFill.m_iImageAlpha, m_rectangleFill.m_bUseImage, m_rectangleFill.m_enumLayout == FillLayout.Stretch ? ImageFlowStyleFlags.Stretch : ImageFlowStyleFlags.Tile, m_rectangleFill.m_iImageWidth, m_rectangleFill.m_iImageHeight, m_rectangleFill.m_image4Byte, m_rectangleFill.m_iTileCountWidth, m_rectangleFill.m_iTileCountHeight, m_rectangleFill.m_material.m_material3DID, view.m_camera.m_eFillDirection, ref m_rectangleFill.m_imageId, ref m_pointLineSeriesID);
+			view.m_Chart.m_rd.CreateRectangle(m_size.m_dWidth, m_size.m_dHeight, m_rectangleFill.m_iImageAlpha, m_rectangleFill.m_bUseImage, m_rectangleFill.m_enumLayout == FillLayout.Stretch ? ImageFlowStyleFlags.Stretch : ImageFlowStyleFlags.Tile, m_rectangleFill.m_iImageWidth, m_rectangleFill.m_iImageHeight, m_rectangleFill.m_image4Byte, m_rectangleFill.m_iTileCountWidth, m_rectangleFill.m_iTileCountHeight, m_rectangleFill.m_material.m_material3DID, view.m_camera.m_eFillDirection, ref m_rectangleFill.m_imageId, ref m_pointLineSeriesID);
 			// Materials are evaluated per frame only in ordering-triangles mode, matching the mode
 			// in effect at creation time.
 			m_transparencyRenderShouldEvaluateMaterials = m_transparencyRenderMode == TransparencyRenderMode.OrderingTriangles;
@@ -326,9 +326,9 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 			// Rotation is given in degrees: Y is yaw, X is pitch, Z is roll. For example, Y = 90
 			// gives a yaw of π/2.
 			Matrix rotationMatrix = Matrix.RotationYawPitchRoll((float)(Math.PI * m_rotation.m_dY / 180), (float)(Math.PI * m_rotation.m_dX / 180), (float)(Math.PI * m_rotation.m_dZ / 180));
-			var x = m_XAxis.ValueToModelFactor(m_center.m_dX, view3D.m_dimensions.m_dWidth);
-			var y = m_YAxis.ValueToModelFactor(m_center.m_dY, view3D.m_dimensions.m_dHeight);
-			var z = m_ZAxis.ValueToModelFactor(m_center.m_dZ, view3D.m_dimensions.m_dDepth);
+			var x = m_XAxis.ValueToCoordinate(m_center.m_dX, view3D.m_dimensions.m_dWidth);
+			var y = m_YAxis.ValueToCoordinate(m_center.m_dY, view3D.m_dimensions.m_dHeight);
+			var z = m_ZAxis.ValueToCoordinate(m_center.m_dZ, view3D.m_dimensions.m_dDepth);
 			var translateMatrix = Matrix.Translation(x, y, z);
 			// Unit scaling: the rectangle's size is baked into the renderer geometry, not into the
 			// world matrix.
@@ -346,11 +346,11 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 		/// </summary>
 		void UpdateBinding()
 		{
-			if (null == owner)
+			if (null == m_Parent)
 			{
 				return;
 			}
-			var view = owner as View3D;
+			var view = m_Parent as View3D;
 			if (m_xAxisBinding == Axis3DBinding.Primary)
 			{
 				m_XAxis = view.m_XAxisPrimary3D;
@@ -390,12 +390,12 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 		{
 			// Before CreateDrawData has run there is no renderer handle, so the previous box is
 			// kept.
-			if (m_pointLineSeriesID == null || null == m_chart3D || m_chart3D.m_rd == null)
+			if (m_pointLineSeriesID == null || null == m_Chart || m_Chart.m_rd == null)
 			{
 				return;
 			}
 			
-			m_chart3D.m_rd.RectangleGet3DBbox(m_pointLineSeriesID, ref worldMatrix, ref bboxMinimum, ref bboxMaximum);
+			m_Chart.m_rd.RectangleGet3DBbox(m_pointLineSeriesID, ref worldMatrix, ref bboxMinimum, ref bboxMaximum);
 		}
 		
 		internal override void OnPropertyChanged(object sender, object value, uint type, string errorInfo)
@@ -445,7 +445,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 		/// </summary>
 		public override bool IsPositionOver(int x, int y, bool useDIP=false)
 		{
-			if (null == m_chart3D || !m_bUserInteraction || null == m_chart3D.view3D)
+			if (null == m_Chart || !m_bUserInteraction || null == m_Chart.view3D)
 			{
 				return false;
 			}
@@ -455,7 +455,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 				UserInteractiveObject.ConvertDIPsToPixels(ref x, ref y);
 			}
 			
-			var ray = m_chart3D.view3D.RayAt(new Vector2(x, y));
+			var ray = m_Chart.view3D.RayAt(new Vector2(x, y));
 			float tmp = 0;
 			return IsPositionOver(x, y, ray, out tmp);
 		}
@@ -476,7 +476,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 			}
 			Vector3 position;
 			
-			var r = InternalChartTools.Create3DTransformMatrixFor2DObjects(m_chart3D, false) && m_chart3D.m_rd != null && m_chart3D.m_rd.RectangleIsOver(m_pointLineSeriesID, x, y, ray, bboxMinimum, bboxMaximum, out distance, out position, true);
+			var r = InternalChartTools.Create3DTransformMatrixFor2DObjects(m_Chart, false) && m_Chart.m_rd != null && m_Chart.m_rd.RectangleIsOver(m_pointLineSeriesID, x, y, ray, bboxMinimum, bboxMaximum, out distance, out position, true);
 			return r;
 		}
 		
@@ -491,13 +491,13 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 				m_interactionState = UserInteractiveObject.InteractionState.Idle;
 				return false;
 			}
-			if (null == owner || null == m_chart3D || m_chart3D.m_rd == null)
+			if (null == m_Parent || null == m_Chart || m_Chart.m_rd == null)
 			{
 				return false;
 			}
 			m_deviceEventArgs = args;
 			m_userInteractiveDeviceEventType = deviceEventType;
-			Double2 r = m_chart3D.CurrentMouseLocation;
+			Double2 r = m_Chart.CurrentMouseLocation;
 			int x = (int)r.X;
 			int y = (int)r.Y;
 			m_stateChanged = false;
@@ -552,7 +552,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 		/// </summary>
 		internal void GetCoordinates<T>(ref T resultPoints) where T : System.Collections.Generic.IList<SharpDX.Vector3>
 		{
-			if (!(owner is View3D))
+			if (!(m_Parent is View3D))
 			{
 				return;
 			}
@@ -568,10 +568,10 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 			pointBottomRight = Vector3.TransformCoordinate(pointBottomRight, rotationMatrix);
 			pointTopRight = Vector3.TransformCoordinate(pointTopRight, rotationMatrix);
 			pointTopLeft = Vector3.TransformCoordinate(pointTopLeft, rotationMatrix);
-			var view = owner as View3D;
+			var view = m_Parent as View3D;
 			// Same translation as RefreshData; the axes must already be bound before this is
 			// called.
-			var translateVector = new Vector3(m_XAxis.ValueToModelFactor(m_center.m_dX, view.m_dimensions.m_dWidth), m_YAxis.ValueToModelFactor(m_center.m_dY, view.m_dimensions.m_dHeight), m_ZAxis.ValueToModelFactor(m_center.m_dZ, view.m_dimensions.m_dDepth));
+			var translateVector = new Vector3(m_XAxis.ValueToCoordinate(m_center.m_dX, view.m_dimensions.m_dWidth), m_YAxis.ValueToCoordinate(m_center.m_dY, view.m_dimensions.m_dHeight), m_ZAxis.ValueToCoordinate(m_center.m_dZ, view.m_dimensions.m_dDepth));
 			resultPoints.Add(pointBottomLeft + translateVector);
 			resultPoints.Add(pointBottomRight + translateVector);
 			resultPoints.Add(pointTopRight + translateVector);

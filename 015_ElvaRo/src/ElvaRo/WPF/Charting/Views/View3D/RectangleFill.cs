@@ -58,7 +58,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 			{
 				if (m_imageId >= 0)
 				{
-					InternalChartTools.DestroyImage(m_chart3D, ref m_imageId);
+					InternalChartTools.DestroyImage(m_Chart, ref m_imageId);
 				}
 				if (null != m_material)
 				{
@@ -109,7 +109,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 			// be recreated.
 			if (m_imageId >= 0)
 			{
-				InternalChartTools.DestroyImage(m_chart3D, ref m_imageId);
+				InternalChartTools.DestroyImage(m_Chart, ref m_imageId);
 			}
 			// A null image keeps the old unpacked pixels and dimensions.
 			if (null != m_image)
@@ -130,7 +130,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 				m_iImageAlpha = value;
 				if (m_imageId >= 0)
 				{
-					InternalChartTools.DestroyImage(m_chart3D, ref m_imageId);
+					InternalChartTools.DestroyImage(m_Chart, ref m_imageId);
 				}
 				shouldUpdate = true;
 				BaseObject_PropertyChanged(this, this, 0, "");
@@ -139,9 +139,9 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 		
 		internal void DestroyImage()
 		{
-			if (null != m_chart3D && m_imageId >= 0)
+			if (null != m_Chart && m_imageId >= 0)
 			{
-				InternalChartTools.DestroyImage(m_chart3D, ref m_imageId);
+				InternalChartTools.DestroyImage(m_Chart, ref m_imageId);
 			}
 		}
 		
@@ -154,9 +154,9 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 		{
 			// The pending rebuild flag is passed up to the owning rectangle, then cleared. Without
 			// an owner both the change and the flag are held back.
-			if (null != owner)
+			if (null != m_Parent)
 			{
-				(owner as Rectangle3D).shouldUpdate |= shouldUpdate;
+				(m_Parent as Rectangle3D).shouldUpdate |= shouldUpdate;
 				base.OnPropertyChanged(this, value, type, errorInfo);
 				shouldUpdate = false;
 			}

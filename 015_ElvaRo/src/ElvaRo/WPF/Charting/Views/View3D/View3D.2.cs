@@ -632,14 +632,14 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                     {
                         surfaceGridSeries3D.SetAxes(this);
                     }
-                    if (surfaceGridSeries3D.m_xAxis == null || surfaceGridSeries3D.m_yAxis == null || surfaceGridSeries3D.m_zAxis == null)
+                    if (surfaceGridSeries3D.m_axisX == null || surfaceGridSeries3D.m_axisY == null || surfaceGridSeries3D.m_axisZ == null)
                     {
                         surfaceGridSeries3D.ResetMemoizers();
                     }
 
                     // A series is added once even if the same axis object is used for more than
                     // one of its dimensions, because the conditions are joined with OR.
-                    if (surfaceGridSeries3D.m_xAxis == axis || surfaceGridSeries3D.m_yAxis == axis || surfaceGridSeries3D.m_zAxis == axis)
+                    if (surfaceGridSeries3D.m_axisX == axis || surfaceGridSeries3D.m_axisY == axis || surfaceGridSeries3D.m_axisZ == axis)
                     {
                         series.Add(surfaceGridSeries3D);
                     }
@@ -654,12 +654,12 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                     {
                         surfaceMeshSeries3D.SetAxes(this);
                     }
-                    if (surfaceMeshSeries3D.m_xAxis == null || surfaceMeshSeries3D.m_yAxis == null || surfaceMeshSeries3D.m_zAxis == null)
+                    if (surfaceMeshSeries3D.m_axisX == null || surfaceMeshSeries3D.m_axisY == null || surfaceMeshSeries3D.m_axisZ == null)
                     {
                         surfaceMeshSeries3D.ResetMemoizers();
                     }
 
-                    if (surfaceMeshSeries3D.m_xAxis == axis || surfaceMeshSeries3D.m_yAxis == axis || surfaceMeshSeries3D.m_zAxis == axis)
+                    if (surfaceMeshSeries3D.m_axisX == axis || surfaceMeshSeries3D.m_axisY == axis || surfaceMeshSeries3D.m_axisZ == axis)
                     {
                         series.Add(surfaceMeshSeries3D);
                     }
@@ -674,12 +674,12 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                     {
                         waterfallSeries3D.SetAxes(this);
                     }
-                    if (waterfallSeries3D.m_xAxis == null || waterfallSeries3D.m_yAxis == null || waterfallSeries3D.m_zAxis == null)
+                    if (waterfallSeries3D.m_axisX == null || waterfallSeries3D.m_axisY == null || waterfallSeries3D.m_axisZ == null)
                     {
                         waterfallSeries3D.ResetMemoizers();
                     }
 
-                    if (waterfallSeries3D.m_xAxis == axis || waterfallSeries3D.m_yAxis == axis || waterfallSeries3D.m_zAxis == axis)
+                    if (waterfallSeries3D.m_axisX == axis || waterfallSeries3D.m_axisY == axis || waterfallSeries3D.m_axisZ == axis)
                     {
                         series.Add(waterfallSeries3D);
                     }
@@ -694,12 +694,12 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                     {
                         pointLineSeries3D.SetAxes(this);
                     }
-                    if (pointLineSeries3D.m_xAxis == null || pointLineSeries3D.m_yAxis == null || pointLineSeries3D.m_zAxis == null)
+                    if (pointLineSeries3D.m_axisX == null || pointLineSeries3D.m_axisY == null || pointLineSeries3D.m_axisZ == null)
                     {
                         pointLineSeries3D.ResetMemoizers();
                     }
 
-                    if (pointLineSeries3D.m_xAxis == axis || pointLineSeries3D.m_yAxis == axis || pointLineSeries3D.m_zAxis == axis)
+                    if (pointLineSeries3D.m_axisX == axis || pointLineSeries3D.m_axisY == axis || pointLineSeries3D.m_axisZ == axis)
                     {
                         series.Add(pointLineSeries3D);
                     }
@@ -714,12 +714,12 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                     {
                         barSeries3D.SetAxes(this);
                     }
-                    if (barSeries3D.m_xAxis == null || barSeries3D.m_yAxis == null || barSeries3D.m_zAxis == null)
+                    if (barSeries3D.m_axisX == null || barSeries3D.m_axisY == null || barSeries3D.m_axisZ == null)
                     {
                         barSeries3D.ResetMemoizers();
                     }
 
-                    if (barSeries3D.m_xAxis == axis || barSeries3D.m_yAxis == axis || barSeries3D.m_zAxis == axis)
+                    if (barSeries3D.m_axisX == axis || barSeries3D.m_axisY == axis || barSeries3D.m_axisZ == axis)
                     {
                         series.Add(barSeries3D);
                     }
@@ -736,12 +736,12 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             {
                 if (series != null)
                 {
-                    if (series.m_xAxis == null || series.m_yAxis == null || series.m_zAxis == null)
+                    if (series.m_axisX == null || series.m_axisY == null || series.m_axisZ == null)
                     {
                         series.SetAxes(this);
                     }
 
-                    if (series.m_xAxis == axis || series.m_yAxis == axis || series.m_zAxis == axis)
+                    if (series.m_axisX == axis || series.m_axisY == axis || series.m_axisZ == axis)
                     {
                         series.FreeDrawData();
                     }
@@ -761,12 +761,12 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             {
                 if (ann != null)
                 {
-                    if (ann.m_xAxis == null || ann.m_yAxis == null || ann.m_zAxis == null)
+                    if (ann.m_axisX == null || ann.m_axisY == null || ann.m_zAxis == null)
                     {
                         ann.SetAxes(this);
                     }
 
-                    if (ann.m_xAxis == axis || ann.m_yAxis == axis || ann.m_zAxis == axis)
+                    if (ann.m_axisX == axis || ann.m_axisY == axis || ann.m_zAxis == axis)
                     {
                         ann.FreeDrawData(FreeDrawDataMode.MemoryOnly);
                     }
@@ -788,31 +788,31 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             // If any axis is unset, the memoizers are reset first. The second check covers the
             // case where an axis is still unset after the reset; the result is then the zero
             // vector, not an exception.
-            if (series.m_xAxis == null || series.m_yAxis == null || series.m_zAxis == null)
+            if (series.m_axisX == null || series.m_axisY == null || series.m_axisZ == null)
             {
                 series.ResetMemoizers();
             }
-            if (series.m_xAxis == null || series.m_yAxis == null || series.m_zAxis == null)
+            if (series.m_axisX == null || series.m_axisY == null || series.m_axisZ == null)
             {
                 return new Vector3(0, 0, 0);
             }
 
-            return Point3DToCoordW(valueOfX, valueOfY, valueOfZ, series.m_xAxis, series.m_yAxis, series.m_zAxis);
+            return Point3DToCoordW(valueOfX, valueOfY, valueOfZ, series.m_axisX, series.m_axisY, series.m_axisZ);
         }
 
         public PointDouble3D ConvertSeriesValueTo3DWorldCoord(SeriesBase3D series, double x, double y, double z)
         {
             // The axes are used right after the reset, so this path relies on the reset leaving
             // all three axes set.
-            if (series.m_xAxis == null || series.m_yAxis == null || series.m_zAxis == null)
+            if (series.m_axisX == null || series.m_axisY == null || series.m_axisZ == null)
             {
                 series.ResetMemoizers();
             }
 
             return new PointDouble3D(
-                series.m_xAxis.ConvertValueToPosition(x, m_dimensions.m_dWidth),
-                series.m_yAxis.ConvertValueToPosition(y, m_dimensions.m_dHeight),
-                series.m_zAxis.ConvertValueToPosition(z, m_dimensions.m_dDepth)
+                series.m_axisX.ValueToCoordinate(x, m_dimensions.m_dWidth),
+                series.m_axisY.ValueToCoordinate(y, m_dimensions.m_dHeight),
+                series.m_axisZ.ValueToCoordinate(z, m_dimensions.m_dDepth)
                 );
 
         }
@@ -878,14 +878,14 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             int count = points.Length;
 
             // get axes
-            if (series.m_xAxis == null || series.m_yAxis == null || series.m_zAxis == null)
+            if (series.m_axisX == null || series.m_axisY == null || series.m_axisZ == null)
             {
                 series.ResetMemoizers();
             }
             memoization.m_resultData = new CoordXYZ[count];
-            memoization.m_xAxis = (AxisX3D)series.m_xAxis;
-            memoization.m_yAxis = (AxisY3D)series.m_yAxis;
-            memoization.m_zAxis = (AxisZ3D)series.m_zAxis;
+            memoization.m_xAxis = (AxisX3D)series.m_axisX;
+            memoization.m_yAxis = (AxisY3D)series.m_axisY;
+            memoization.m_zAxis = (AxisZ3D)series.m_axisZ;
 
             // get bounds
             memoization.m_fBoundX1 = m_dimensions.m_dWidth;

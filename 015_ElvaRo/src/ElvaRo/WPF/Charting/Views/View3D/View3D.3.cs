@@ -24,13 +24,13 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 		public PointDouble3D Convert3DWorldCoordToSeriesValue(SeriesBase3D series, double x, double y, double z)
 		{
 			//If analyses are null, poll them.
-			if (series.m_analysisXValue == null || series.m_analysisYValue == null || series.m_analysisZValue == null)
+			if (series.m_axisX == null || series.m_axisY == null || series.m_axisZ == null)
 			{
 				series.PollAnalyses();
 			}
-			return new PointDouble3D(series.m_analysisXValue.GetAxisValue(x, m_dimensions.m_dWidth),
-				series.m_analysisYValue.GetAxisValue(y, m_dimensions.m_dHeight),
-				series.m_analysisZValue.GetAxisValue(z, m_dimensions.m_dDepth));
+			return new PointDouble3D(series.m_axisX.CoordinateToValue(x, m_dimensions.m_dWidth),
+				series.m_axisY.CoordinateToValue(y, m_dimensions.m_dHeight),
+				series.m_axisZ.CoordinateToValue(z, m_dimensions.m_dDepth));
 		}
 
 		internal PointDouble3D Convert3DWorldCoordToSeriesValue(AxisX3D axisX, AxisY3D axisY, AxisZ3D axisZ, SharpDX.Vector3 point)
@@ -50,7 +50,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 		{
 			// The range is measured as the world span of a value interval centred on zero, which
 			// is only valid on a linear axis, so logarithmic axes are rejected.
-			if (series.m_analysisXValue.m_scaleType == ScaleType.Logarithmic || series.m_analysisYValue.m_scaleType == ScaleType.Logarithmic || series.m_analysisZValue.m_scaleType == ScaleType.Logarithmic)
+			if (series.m_axisX.m_scaleType == ScaleType.Logarithmic || series.m_axisY.m_scaleType == ScaleType.Logarithmic || series.m_axisZ.m_scaleType == ScaleType.Logarithmic)
 			{
 				throw new Exception("This function does not work with logarithmic scales.");
 			}
@@ -80,7 +80,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 		public PointInt ConvertSeriesValueToScreenCoord(SeriesBase3D series, double x, double y, double z)
 		{
 			//If analyses are null, poll them.
-			if (series.m_analysisXValue == null || series.m_analysisYValue == null || series.m_analysisZValue == null)
+			if (series.m_axisX == null || series.m_axisY == null || series.m_axisZ == null)
 			{
 				series.PollAnalyses();
 			}
@@ -90,9 +90,9 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 			float viewHeight = chartArea.Height;
 
 			SharpDX.Vector3 point3DScaled = SharpDX.Vector3.TransformCoordinate(new SharpDX.Vector3(
-				series.m_analysisXValue.GetScreenCoord(x, m_dimensions.m_dWidth),
-				series.m_analysisYValue.GetScreenCoord(y, m_dimensions.m_dHeight),
-				series.m_analysisZValue.GetScreenCoord(z, m_dimensions.m_dDepth)), m_camera.m_world);
+				series.m_axisX.GetScreenCoord(x, m_dimensions.m_dWidth),
+				series.m_axisY.GetScreenCoord(y, m_dimensions.m_dHeight),
+				series.m_axisZ.GetScreenCoord(z, m_dimensions.m_dDepth)), m_camera.m_world);
 
 			//Convert the scaled coordinates to screen coordinates.
 			return new PointInt(MathRoutines.RoundToInt((viewWidth / 2) * point3DScaled.X + viewWidth / 2 + m_iMarginLeft), MathRoutines.RoundToInt(viewHeight / 2 + m_iMarginTop - point3DScaled.Y * viewHeight / 2));
@@ -183,9 +183,9 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 			generic.viewLeft = chartArea.Left;
 			generic.viewTop = chartArea.Top;
 
-			generic.XAxis = (AxisX3D)series.m_analysisXValue;
-			AxisY3D YAxis = (AxisY3D)series.m_analysisYValue;
-			generic.ZAxis = (AxisZ3D)series.m_analysisZValue;
+			generic.XAxis = (AxisX3D)series.m_axisX;
+			AxisY3D YAxis = (AxisY3D)series.m_axisY;
+			generic.ZAxis = (AxisZ3D)series.m_axisZ;
 
 			generic.viewWidth3D = m_dimensions.m_dWidth;
 			generic.viewHeight3D = m_dimensions.m_dHeight;
@@ -364,14 +364,14 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 			GenericObject4 generic = new GenericObject4();
 			generic.pnts = pnts;
 			// Without an owner chart no heights are computed, and null is returned.
-			if (m_ownerChart == null)
+			if (m_Chart == null)
 				return null;
 
 
 			generic.xLength = generic.pnts.GetLength(0);
 			generic.zLength = generic.pnts.GetLength(1);
 
-			generic.yAxis = (AxisY3D)surface.m_analysisYValue;
+			generic.yAxis = (AxisY3D)surface.m_axisY;
 
 			generic.viewHeight3D = m_dimensions.m_dHeight;
 			generic.yMin = generic.yAxis.m_dMinimum;
@@ -417,18 +417,18 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 			GenericObject5 generic = new GenericObject5();
 			generic.pnts = pnts;
 			// Without an owner chart, null is returned before the series axes are polled.
-			if (m_ownerChart == null)
+			if (m_Chart == null)
 				return null;
 
 			//If analyses are null, poll them.
-			if (surface.m_analysisXValue == null || surface.m_analysisYValue == null || surface.m_analysisZValue == null)
+			if (surface.m_axisX == null || surface.m_axisY == null || surface.m_axisZ == null)
 			{
 				surface.PollAnalyses();
 			}
 
-			generic.xAxis = surface.m_analysisXValue;
-			generic.yAxis = surface.m_analysisYValue;
-			generic.zAxis = surface.m_analysisZValue;
+			generic.xAxis = surface.m_axisX;
+			generic.yAxis = surface.m_axisY;
+			generic.zAxis = surface.m_axisZ;
 
 
 			generic.xAxisScale = 0;
@@ -787,7 +787,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 
 				if (rbmkj != null)
 				{
-					EventHelper.RaiseEvent(rbmkj, new object[] { m_camera, this, m_ownerChart });
+					EventHelper.RaiseEvent(rbmkj, new object[] { m_camera, this, m_Chart });
 				}
 			}
 
@@ -800,7 +800,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 
 				if (rbmkk != null)
 				{
-					EventHelper.RaiseEvent(rbmkk, new object[] { m_dimensions.m_dWidth, m_dimensions.m_dHeight, m_dimensions.m_dDepth, this, m_ownerChart });
+					EventHelper.RaiseEvent(rbmkk, new object[] { m_dimensions.m_dWidth, m_dimensions.m_dHeight, m_dimensions.m_dDepth, this, m_Chart });
 				}
 			}
 

@@ -175,16 +175,16 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 		/// </summary>
 		protected override bool HandleDeviceButtonDownAction(UserInteractiveDeviceEventArgs eventArguments, bool bIsOutsideGraphArea, UserInteractiveObject item)
         {
-            // Each branch captures the item as the active object (rblol.rbgkq) only when the press
+            // Each branch captures the item as the active object (mibMouseOn.Item) only when the press
             // moved it out of Idle and no other object already holds the capture. That way the
             // first object to react owns the drag. Any previously tracked object in rblon is idled
             // so that two objects are never left in a pressed state.
             if (item is Axis3DBase)
             {
                 (item as Axis3DBase).rbmps(eventArguments, UserInteractiveDeviceEventType.ButtonDown, rbmot, tawar.rbhvq);
-                if (item.rbkpi != UserInteractiveObject.InteractionState.Idle && rblol.rbgkq == null)
+                if (item.m_interactionState != UserInteractiveObject.InteractionState.Idle && mibMouseOn.Item == null)
                 {
-                    rblol.rbgkq = item;
+                    mibMouseOn.Item = item;
                     if (rblon != item)
                         SetInteractiveObjectToIdle(rblon);
 
@@ -196,9 +196,9 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             else if (item is Rectangle3D)
             {
                 (item as Rectangle3D).rbmps(eventArguments, UserInteractiveDeviceEventType.ButtonDown, rbmot, tawar.rbhvq);
-                if (item.rbkpi != UserInteractiveObject.InteractionState.Idle && rblol.rbgkq == null)
+                if (item.m_interactionState != UserInteractiveObject.InteractionState.Idle && mibMouseOn.Item == null)
                 {
-                    rblol.rbgkq = item;
+                    mibMouseOn.Item = item;
                     if (rblon != item)
                         SetInteractiveObjectToIdle(rblon);
 
@@ -210,9 +210,9 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             else if (item is Polygon3D)
             {
                 (item as Polygon3D).rbmps(eventArguments, UserInteractiveDeviceEventType.ButtonDown, rbmot, tawar.rbhvq);
-                if (item.rbkpi != UserInteractiveObject.InteractionState.Idle && rblol.rbgkq == null)
+                if (item.m_interactionState != UserInteractiveObject.InteractionState.Idle && mibMouseOn.Item == null)
                 {
-                    rblol.rbgkq = item;
+                    mibMouseOn.Item = item;
                     if (rblon != item)
                         SetInteractiveObjectToIdle(rblon);
 
@@ -243,7 +243,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 			{
 				rbmki.Clear();
 			}
-			Double2 rbizo = base.rbemg.rbizo;
+			Double2 rbizo = base.m_Chart.rbizo;
 			int x = (int)rbizo.X; // mouse x position
 			int y = (int)rbizo.Y; // mouse y position
 			float distance = 0f;
@@ -388,7 +388,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 
 			bool bIsOutsideGraphArea = m_bUserInteractiveDeviceIsOverGraph == false;
 
-			Double2 rbizo = base.rbemg.rbizo;
+			Double2 rbizo = base.m_Chart.rbizo;
 			int x = (int)rbizo.X;
 			int y = (int)rbizo.Y;
 			// The pick ray is rebuilt from the current pointer position before anything else runs.
@@ -401,14 +401,14 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 
 			// object currently being interacted with
 			UserInteractiveObject activeObject = null;
-			if (rblol.rbgkq is UserInteractiveObject)
+			if (mibMouseOn.Item is UserInteractiveObject)
 			{
-				UserInteractiveObject interactiveObject = (rblol.rbgkq as UserInteractiveObject);
+				UserInteractiveObject interactiveObject = (mibMouseOn.Item as UserInteractiveObject);
 				// An object that is still mid-interaction (not Idle, IdleOver or Release) keeps
 				// receiving moves even when the pointer has left it. If it stops handling them,
 				// the capture is released. An object that has already returned to Idle also gives
 				// up the capture.
-				if ((interactiveObject.rbkpi != UserInteractiveObject.InteractionState.IdleOver) && (interactiveObject.rbkpi != UserInteractiveObject.InteractionState.Idle) && (interactiveObject.rbkpi != UserInteractiveObject.InteractionState.Release))
+				if ((interactiveObject.m_interactionState != UserInteractiveObject.InteractionState.IdleOver) && (interactiveObject.m_interactionState != UserInteractiveObject.InteractionState.Idle) && (interactiveObject.m_interactionState != UserInteractiveObject.InteractionState.Release))
 				{
 					activeObject = interactiveObject; // item handled again
 					bool flag = false;
@@ -429,17 +429,17 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 					if (flag)
 						return true;
 
-					rblol.rbgkq = null;
+					mibMouseOn.Item = null;
 				}
-				else if (interactiveObject.rbkpi == UserInteractiveObject.InteractionState.Idle)
+				else if (interactiveObject.m_interactionState == UserInteractiveObject.InteractionState.Idle)
 				{
-					rblol.rbgkq = null;
+					mibMouseOn.Item = null;
 				}
 			}
 
 			// Title
-			if ((base.rbemg.m_title.m_bVisible) && (base.rbemg.m_title.m_bUserInteraction) && (activeObject != base.rbemg.m_title) &&
-				(HandleDeviceMoveAction(eventArguments, bIsOutsideGraphArea, base.rbemg.m_title)))
+			if ((base.m_Chart.m_title.m_bVisible) && (base.m_Chart.m_title.m_bUserInteraction) && (activeObject != base.m_Chart.m_title) &&
+				(HandleDeviceMoveAction(eventArguments, bIsOutsideGraphArea, base.m_Chart.m_title)))
 			{
 				return true;
 			}
@@ -516,11 +516,11 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 
 						if (bUpdated)
 						{
-							m_legendBox3D.rbkpj = m_legendBox3D.rbkpi;
+							m_legendBox3D.rbkpj = m_legendBox3D.m_interactionState;
 							m_legendBox3D.rbljn = true;
 
-							if (rblol.rbgkq == null)
-								rblol.rbgkq = m_legendBox3D;
+							if (mibMouseOn.Item == null)
+								mibMouseOn.Item = m_legendBox3D;
 
 							m_legendBox3D.rbkpk = true;
 
@@ -531,7 +531,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 					// When the pointer has left the legend and the legend is idle, the highlight
 					// on every series is cleared once and the flag is then dropped, so this loop
 					// does not run again on every move.
-					if (m_legendBox3D.rbljn && m_legendBox3D.rbkpi == UserInteractiveObject.InteractionState.Idle)
+					if (m_legendBox3D.rbljn && m_legendBox3D.m_interactionState == UserInteractiveObject.InteractionState.Idle)
 					{
 						foreach (SeriesBase3D item4 in allSeries)
 						{
@@ -763,7 +763,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 			// stay with it.
 			if (m_zoomPanOptions.m_mouseWheelAction != AxisWheelAction.None)
 			{
-				Double2 pos = base.rbemg.rbizo;
+				Double2 pos = base.m_Chart.rbizo;
 				int x = (int)pos.X;
 				int y = (int)pos.Y;
 				rbmot = CreatePickRay(new Vector2(x, y));
@@ -780,7 +780,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 						if (m_zoomPanOptions.m_mouseWheelAction == AxisWheelAction.Pan)
 						{
 							PanAxisByWheel(flag, axis3D);
-							rblol.rbgkq = axis3D;
+							mibMouseOn.Item = axis3D;
 							return true;
 						}
 						if (m_zoomPanOptions.m_mouseWheelAction == AxisWheelAction.PanAll)
@@ -803,13 +803,13 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 								PanAxisByWheel(flag, m_ZAxisPrimary3D);
 								PanAxisByWheel(flag, m_ZAxisSecondary3D);
 							}
-							rblol.rbgkq = axis3D;
+							mibMouseOn.Item = axis3D;
 							return true;
 						}
 						if (m_zoomPanOptions.m_mouseWheelAction == AxisWheelAction.Zoom)
 						{
 							rbmuu(flag, axis3D, axis3D.rbqaf(rbmot));
-							rblol.rbgkq = axis3D;
+							mibMouseOn.Item = axis3D;
 							return true;
 						}
 						if (m_zoomPanOptions.m_mouseWheelAction == AxisWheelAction.ZoomAll)
@@ -830,7 +830,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 								rbmuu(flag, m_ZAxisPrimary3D, mousePos);
 								rbmuu(flag, m_ZAxisSecondary3D, mousePos);
 							}
-							rblol.rbgkq = axis3D;
+							mibMouseOn.Item = axis3D;
 							return true;
 						}
 					}
@@ -848,7 +848,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 			if (!rbmxr && rblon != null)
 			{
 				UserInteractiveObject item = rblon;
-				bool flag2 = item.rbkpi != UserInteractiveObject.InteractionState.IdleOver && item.rbkpi != UserInteractiveObject.InteractionState.Idle;
+				bool flag2 = item.m_interactionState != UserInteractiveObject.InteractionState.IdleOver && item.m_interactionState != UserInteractiveObject.InteractionState.Idle;
 				if (item is Annotation3D)
 				{
 					flag2 = (flag2 || (item as Annotation3D).rbkpl);
@@ -856,11 +856,11 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 				if (flag2)
 				{
 					item.rbrjg(eventArguments, UserInteractiveDeviceEventType.WheelScrolled, tawar.rbhvq, false, bIsOutsideGraphArea, false);
-					if (item.rbkpi != UserInteractiveObject.InteractionState.Idle)
+					if (item.m_interactionState != UserInteractiveObject.InteractionState.Idle)
 					{
-						if (rblol.rbgkq == null)
+						if (mibMouseOn.Item == null)
 						{
-							rblol.rbgkq = item;
+							mibMouseOn.Item = item;
 						}
 						return true;
 					}
@@ -888,16 +888,16 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 			// The counter rbjbh is raised under the rbizw lock around SetRange and rbqdo and
 			// lowered afterwards. The two changes must stay paired, otherwise the counter is left
 			// raised.
-			lock (base.rbemg.rbizw)
+			lock (base.m_Chart.rbizw)
 			{
-				base.rbemg.rbjbh++;
+				base.m_Chart.rbjbh++;
 			}
 			axis.SetRange(new_min, new_min + range);
 			// rbqdo receives the range as it was before the pan.
 			axis.rbqdo(current_min, current_max);
-			lock (base.rbemg.rbizw)
+			lock (base.m_Chart.rbizw)
 			{
-				base.rbemg.rbjbh--;
+				base.m_Chart.rbjbh--;
 			}
 		}
 	}

@@ -62,7 +62,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                 double dRangeHalfSize = (zoomIn ? dRangeSize / dZoomFactor : dRangeSize * dZoomFactor) ;
 
                 // FIND VALUE AT COORDINATE
-                double dVal = axis.ValueAtPosition(position, dLength);
+                double dVal = axis.CoordinateToValue(position, dLength);
                 // Calculate parts
                 if (axis.m_bReversed == false)
                 {
@@ -99,8 +99,8 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                 double newRangeMax = newRangeMin + newRangeLength;
 
                 // Convert values
-                dNMin = axis.ValueAtPosition(newRangeMin, dLength);
-                dNMax = axis.ValueAtPosition(newRangeMax, dLength);
+                dNMin = axis.CoordinateToValue(newRangeMin, dLength);
+                dNMax = axis.CoordinateToValue(newRangeMax, dLength);
 
                 if (axis.m_bReversed)
                 {
@@ -141,7 +141,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             rbmrb = new List<WallBase>();
             rbmrc = new List<WallBase>();
 
-            rbmrn = global::tavwl.rbfla;
+            rbmrn = global::ElvaRo.RenderingDefinitions.ZoomBoxStyle.None;
             rbmro = new Vector3();
             rbmrp = new Vector3();
             rbmrs = UserInteractiveDeviceButtonAction3D.None;
@@ -438,7 +438,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 
         internal override void PanCamera( Vector3 delta, int x, int y )
         {
-            rbmrn = global::tavwl.rbfla;
+            rbmrn = global::ElvaRo.RenderingDefinitions.ZoomBoxStyle.None;
 
             switch( rbmxn )
             {
@@ -654,17 +654,17 @@ namespace ElvaRo.WPF.Charting.Views.View3D
         /// </summary>
         internal override void rbrkn( int x, int y )
         {
-            rbmrn = global::tavwl.rbfla;
+            rbmrn = global::ElvaRo.RenderingDefinitions.ZoomBoxStyle.None;
 
             // A leftward drag draws nothing when right-to-left zooming is off.
-            if( x < m_pnMouseDownCoord.X && m_zoomPanOptions.m_rightToLeftZoomAction == RightToLeftZoomAction3D.None )
+            if( x < m_pnMouseDownCoord.X && m_zoomPanOptions.m_rightToLeftZoomAction == RightToLeftZoomAction3D.Off )
                 return;
 
             float pXHalf = (float)( m_dimensions.m_dWidth / 2.0 );
             float pYHalf = (float)( m_dimensions.m_dHeight / 2.0 );
             float pZHalf = (float)( m_dimensions.m_dDepth / 2.0 );
 
-            tavwk pZP = tavwk.rbgui;
+            ElvaRo.RenderingDefinitions.Plane3D pZP = ElvaRo.RenderingDefinitions.Plane3D.rbgui;
 
             // Both the horizontal and the vertical movement must reach the threshold. A drag that
             // falls short in either direction draws nothing. Example: with a threshold of 10, 10,
@@ -720,7 +720,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             }
             else if( rbmxn == UserInteractiveDeviceButtonAction3D.ZoomXZ )
             {
-                pZP = tavwk.rbguj;
+                pZP = ElvaRo.RenderingDefinitions.Plane3D.rbguj;
 
                 Vector3 rSP;
                 if( IntersectXZPlane( ref rbmot, out rSP ) )
@@ -757,7 +757,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             }
             else if( rbmxn == UserInteractiveDeviceButtonAction3D.ZoomYZ )
             {
-                pZP = tavwk.rbguk;
+                pZP = ElvaRo.RenderingDefinitions.Plane3D.rbguk;
 
                 Vector3 rSP;
                 if( IntersectYZPlane( ref rbmot, out rSP ) )
@@ -800,9 +800,9 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                 Vector3 rSP;
 
                 if( rbmrs == UserInteractiveDeviceButtonAction3D.ZoomXZ && IntersectXZPlane( ref rbmot, out rSP ) )
-                    pZP = tavwk.rbguj;
+                    pZP = ElvaRo.RenderingDefinitions.Plane3D.rbguj;
                 else if( rbmrs == UserInteractiveDeviceButtonAction3D.ZoomXY && IntersectXYPlane( ref rbmot, out rSP ) )
-                    pZP = tavwk.rbgui;
+                    pZP = ElvaRo.RenderingDefinitions.Plane3D.rbgui;
                 else
                     return;
 
@@ -834,9 +834,9 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                 Vector3 rSP;
 
                 if( rbmrs == UserInteractiveDeviceButtonAction3D.ZoomXY && IntersectXYPlane( ref rbmot, out rSP ) )
-                    pZP = tavwk.rbgui;
+                    pZP = ElvaRo.RenderingDefinitions.Plane3D.rbgui;
                 else if( rbmrs == UserInteractiveDeviceButtonAction3D.ZoomYZ && IntersectYZPlane( ref rbmot, out rSP ) )
-                    pZP = tavwk.rbguk;
+                    pZP = ElvaRo.RenderingDefinitions.Plane3D.rbguk;
                 else
                     return;
 
@@ -867,9 +867,9 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                 Vector3 rSP;
 
                 if( rbmrs == UserInteractiveDeviceButtonAction3D.ZoomXZ && IntersectXZPlane( ref rbmot, out rSP ) )
-                    pZP = tavwk.rbguj;
+                    pZP = ElvaRo.RenderingDefinitions.Plane3D.rbguj;
                 else if( rbmrs == UserInteractiveDeviceButtonAction3D.ZoomYZ && IntersectYZPlane( ref rbmot, out rSP ) )
-                    pZP = tavwk.rbguk;
+                    pZP = ElvaRo.RenderingDefinitions.Plane3D.rbguk;
                 else
                     return;
 
@@ -898,26 +898,26 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             // A leftward drag counts as zoom out only when the option is ZoomOut. Every other drag
             // is drawn as zoom in, with the zoom-in edge line style.
             if (x < m_pnMouseDownCoord.X && m_zoomPanOptions.m_rightToLeftZoomAction == RightToLeftZoomAction3D.ZoomOut)
-                rbmrn = tavwl.rbgum;
+                rbmrn = ElvaRo.RenderingDefinitions.ZoomBoxStyle.Out;
             else
-                rbmrn = tavwl.rbgul;
+                rbmrn = ElvaRo.RenderingDefinitions.ZoomBoxStyle.In;
             // DRAW THE RECTANGLE
-            if ( rbmrn == tavwl.rbgul )
+            if ( rbmrn == ElvaRo.RenderingDefinitions.ZoomBoxStyle.In )
             {
-                m_Chart.m_rd.rbqzr(ref rbmrl, ref rbmrm, rbmrn,
+                m_Chart.m_rd.Create3DBoxTube(ref rbmrl, ref rbmrm, rbmrn,
                                  m_zoomPanOptions.m_bDrawFrontCrossWhenZoomingOut,
                                  rbmro, rbmrp,
-                                 (m_zoomPanOptions.rbnac.rbhbh()), (tavvz)m_zoomPanOptions.m_lineStyleEdgeZoomIn.m_enumPattern, m_zoomPanOptions.m_lineStyleEdgeZoomIn.m_iPatternScale,
-                                 (tavwa)m_zoomPanOptions.m_lineStyleEdgeZoomIn.m_enumAntiAliasing, m_zoomPanOptions.m_lineStyleEdgeZoomIn.rbkpf,
+                                 (m_zoomPanOptions.rbnac.rbhbh()), (ElvaRo.RenderingDefinitions.LinePattern)m_zoomPanOptions.m_lineStyleEdgeZoomIn.m_enumPattern, m_zoomPanOptions.m_lineStyleEdgeZoomIn.m_iPatternScale,
+                                 (ElvaRo.RenderingDefinitions.LineAntialias)m_zoomPanOptions.m_lineStyleEdgeZoomIn.m_enumAntiAliasing, m_zoomPanOptions.m_lineStyleEdgeZoomIn.rbkpf,
                                  pZP );
             }
             else
             {
-                m_Chart.m_rd.rbqzr( ref rbmrl, ref rbmrm, rbmrn,
+                m_Chart.m_rd.Create3DBoxTube( ref rbmrl, ref rbmrm, rbmrn,
                                  m_zoomPanOptions.m_bDrawFrontCrossWhenZoomingOut,
                                  rbmro, rbmrp,
-                                 (m_zoomPanOptions.rbnac.rbhbh()), (tavvz)m_zoomPanOptions.m_lineStyleEdgeZoomOut.m_enumPattern, m_zoomPanOptions.m_lineStyleEdgeZoomOut.m_iPatternScale,
-                                 (tavwa)m_zoomPanOptions.m_lineStyleEdgeZoomOut.m_enumAntiAliasing, m_zoomPanOptions.m_lineStyleEdgeZoomOut.rbkpf,
+                                 (m_zoomPanOptions.rbnac.rbhbh()), (ElvaRo.RenderingDefinitions.LinePattern)m_zoomPanOptions.m_lineStyleEdgeZoomOut.m_enumPattern, m_zoomPanOptions.m_lineStyleEdgeZoomOut.m_iPatternScale,
+                                 (ElvaRo.RenderingDefinitions.LineAntialias)m_zoomPanOptions.m_lineStyleEdgeZoomOut.m_enumAntiAliasing, m_zoomPanOptions.m_lineStyleEdgeZoomOut.rbkpf,
                                  pZP );
             }
         }

@@ -8,7 +8,7 @@ using ElvaRo.WPF.Charting.Series3D;
 using ElvaRo.WPF.Charting.Titles;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.RenderingEngine;
-using LanneRen = ElvaRo.WPF.Charting.LightningChart;
+using LightningChart = ElvaRo.WPF.Charting.LightningChart;
 
 namespace ElvaRo.WPF.Charting.Views.View3D
 {
@@ -99,10 +99,10 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             {
                 foreach (MeshModel mesh in m_listMeshModels)
                 {
-                    if (mesh.rbmox != null)
+                    if (mesh.m_mesh != null)
                     {
                         // Assumes that a non-null rbmox always has a non-null rbgjc.
-                        mesh.rbmox.rbgjc.rbibq();
+                        mesh.m_mesh.rbgjc.rbibq();
                     }
                 }
             }
@@ -131,23 +131,23 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 
             // rbrbs runs before any state is set, so the rbhnr settings below are applied on top
             // of its result.
-            renderingEngine.rbrbs();
+            renderingEngine.DisableLights();
 
-            renderingEngine.rbhnr(tavuz.rbglp, tavvb.rbfla);
-            renderingEngine.rbmko(rbmxs);
+            renderingEngine.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.CullMode, ElvaRo.RenderingDefinitions.Cull.None);
+            renderingEngine.SetMaterial(rbmxs);
 
             renderingEngine.EnableAntiAlias(true);
 
-            renderingEngine.rbhnr(tavuz.rbgpc, tavvh.rbgql);
-            renderingEngine.rbhnr(tavuz.rbgnu, tavvh.rbgql);
+            renderingEngine.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.BlendOperationAlpha, ElvaRo.RenderingDefinitions.BlendOperation.Add);
+            renderingEngine.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.BlendOperation, ElvaRo.RenderingDefinitions.BlendOperation.Add);
 
-            renderingEngine.rbhnr(tavuz.rbgpb, tavvf.rbgeh);
-            renderingEngine.rbhnr(tavuz.rbglo, tavvf.rbgeh);
-            renderingEngine.rbhnr(tavuz.rbgpa, tavvf.rbgeg);
-            renderingEngine.rbhnr(tavuz.rbgln, tavvf.rbgeg);
+            renderingEngine.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.DestinationBlendAlpha, tavvf.rbgeh);
+            renderingEngine.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.DestinationBlend, tavvf.rbgeh);
+            renderingEngine.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.SourceBlendAlpha, tavvf.rbgeg);
+            renderingEngine.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.SourceBlend, tavvf.rbgeg);
 
-            renderingEngine.rbhnr(tavuz.rbglw, false);
-            renderingEngine.rbhnr(tavuz.rbgmu, false);
+            renderingEngine.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.SpecularEnable, false);
+            renderingEngine.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.Lighting, false);
 
             // The rbjqi flag is set only for the duration of the rbmrz render call. If rbriu
             // throws, the flag stays true.
@@ -231,15 +231,15 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                 vecs[3], vecs[7]
             };
 
-            return m_Chart.m_rd.rbqyx(
+            return m_Chart.m_rd.MakeLineDrawData3D(
                 wallVertices,
                 true, 1f,
-                tavwb.rbfjx,
-                tavvz.rbgsl,
+                ElvaRo.RenderingDefinitions.LineOptimization.rbfjx,
+                ElvaRo.RenderingDefinitions.LinePattern.Solid,
                 1,
-                tavwa.rbejn,
+                ElvaRo.RenderingDefinitions.LineAntialias.Normal,
                 borderColor,
-                tavwd.rbgtt);
+                ElvaRo.RenderingDefinitions.LineJointMitering.Rounded);
         }
 
         /// <summary>
@@ -405,10 +405,10 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 
             if (listSeries.Count > 0)
             {
-                if (rbmuv())
+                if (UpdateViewItemCount())
                 {
                     rbrjq();
-                    // The rbrjq and rbrjr calls run only when rbmuv() returns true, and they run
+                    // The rbrjq and rbrjr calls run only when UpdateViewItemCount() returns true, and they run
                     // before any entry is measured.
                     rbrjr();
                 }

@@ -906,7 +906,7 @@ Vector3 _mouseDownPointWorld = new Vector3();
         [NonSerialized]
         internal global::ElvaRo.RenderingEngine.DrawData m_invertedMatrix;
         [NonSerialized]
-        internal tavwl m_viewPortConversion = null;
+        internal ElvaRo.RenderingDefinitions.ZoomBoxStyle m_viewPortConversion = null;
 
         [NonSerialized]
         Plane _panXZplane = new Plane();

@@ -193,7 +193,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 
         /// <summary>Constructor.</summary>
         /// <param name="owner">Instance of owner object.</param>
-        public View3DBase(LanneRen owner)
+        public View3DBase(LightningChart owner)
             : base(owner)
         {
             Init();
@@ -458,7 +458,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             }
             else
             {
-                tVector3f.X = xAxis.ValueToCoordW(x, m_dimensions.m_dWidth);
+                tVector3f.X = xAxis.ValueToCoordinate(x, m_dimensions.m_dWidth);
             }
             
             if (yAxis.m_scaleType == ScaleType.Linear)
@@ -473,7 +473,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             }
             else
             {
-                tVector3f.Y = yAxis.ValueToCoordW(y, m_dimensions.m_dHeight);
+                tVector3f.Y = yAxis.ValueToCoordinate(y, m_dimensions.m_dHeight);
             }
             
             if (zAxis.m_scaleType == ScaleType.Linear)
@@ -488,7 +488,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             }
             else
             {
-                tVector3f.Z = zAxis.ValueToCoordW(z, m_dimensions.m_dDepth);
+                tVector3f.Z = zAxis.ValueToCoordinate(z, m_dimensions.m_dDepth);
             }
 
             return tVector3f;
@@ -526,7 +526,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                 }
                 else
                 {
-                    result[pointIndex].X = xAxis.ValueToCoordW(points[pointIndex].X, m_dimensions.m_dWidth);
+                    result[pointIndex].X = xAxis.ValueToCoordinate(points[pointIndex].X, m_dimensions.m_dWidth);
                 }
                 //Y
                 if (yAxis.m_scaleType == ScaleType.Linear)
@@ -538,7 +538,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                 }
                 else
                 {
-                    result[pointIndex].Y = yAxis.ValueToCoordW(points[pointIndex].Y, m_dimensions.m_dHeight);
+                    result[pointIndex].Y = yAxis.ValueToCoordinate(points[pointIndex].Y, m_dimensions.m_dHeight);
                 }
                 //Z
                 if (zAxis.m_scaleType == ScaleType.Linear)
@@ -550,7 +550,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                 }
                 else
                 {
-                    result[pointIndex].Z = zAxis.ValueToCoordW(points[pointIndex].Z, m_dimensions.m_dDepth);
+                    result[pointIndex].Z = zAxis.ValueToCoordinate(points[pointIndex].Z, m_dimensions.m_dDepth);
                 }
             });
 
@@ -562,9 +562,9 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             if (series == null)
                 return null; //Series not added to chart --> can't calculate
 
-            Axis3DBase xAxis = series.m_xAxis;
-            Axis3DBase yAxis = series.m_yAxis;
-            Axis3DBase zAxis = series.m_zAxis;
+            Axis3DBase xAxis = series.m_axisX;
+            Axis3DBase yAxis = series.m_axisY;
+            Axis3DBase zAxis = series.m_axisZ;
 
             bool bIsDataBreaking = series.IsDataBreakingEnabled();
             bool bIsDataBreakingModeNan = false;
@@ -668,7 +668,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                         }
                         else
                         {
-                            result[iVoroinoiI].X = xAxis.ValueToCoordW(dTempX, m_dimensions.m_dWidth);
+                            result[iVoroinoiI].X = xAxis.ValueToCoordinate(dTempX, m_dimensions.m_dWidth);
                         }
                         //Y
                         if (yAxis.m_scaleType == ScaleType.Linear)
@@ -680,7 +680,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                         }
                         else
                         {
-                            result[iVoroinoiI].Y = yAxis.ValueToCoordW(dTempY, m_dimensions.m_dHeight);
+                            result[iVoroinoiI].Y = yAxis.ValueToCoordinate(dTempY, m_dimensions.m_dHeight);
                         }
                         //Z
                         if (zAxis.m_scaleType == ScaleType.Linear)
@@ -692,7 +692,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                         }
                         else
                         {
-                            result[iVoroinoiI].Z = zAxis.ValueToCoordW(dTempZ, m_dimensions.m_dDepth);
+                            result[iVoroinoiI].Z = zAxis.ValueToCoordinate(dTempZ, m_dimensions.m_dDepth);
                         }
 
                         result[iVoroinoiI].Index = pointIndex;
@@ -765,7 +765,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                 }
                 else
                 {
-                    result[pointIndex].X = xAxis.ValueToCoordW(dTempX, m_dimensions.m_dWidth);
+                    result[pointIndex].X = xAxis.ValueToCoordinate(dTempX, m_dimensions.m_dWidth);
                 }
                 //Y
                 if (yAxis.m_scaleType == ScaleType.Linear)
@@ -777,7 +777,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                 }
                 else
                 {
-                    result[pointIndex].Y = yAxis.ValueToCoordW(dTempY, m_dimensions.m_dHeight);
+                    result[pointIndex].Y = yAxis.ValueToCoordinate(dTempY, m_dimensions.m_dHeight);
                 }
                 //Z
                 if (zAxis.m_scaleType == ScaleType.Linear)
@@ -789,7 +789,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                 }
                 else
                 {
-                    result[pointIndex].Z = zAxis.ValueToCoordW(dTempZ, m_dimensions.m_dDepth);
+                    result[pointIndex].Z = zAxis.ValueToCoordinate(dTempZ, m_dimensions.m_dDepth);
                 }
 
                 result[pointIndex].Index = pointIndex;
@@ -1232,7 +1232,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
         #region User Interface Event Handlers
 
         /// <summary>Mouse wheel scrolled handler.</summary>
-        public override bool WheelScrolled(UserInteractiveDeviceEventArgs eventArguments, LanneRen chart)
+        public override bool WheelScrolled(UserInteractiveDeviceEventArgs eventArguments, LightningChart chart)
         {
             if (ChartReference == null) //Invalid chart ref
                 return false;
@@ -1645,7 +1645,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                 if (anno.m_bShown)
                 {
                     // Only a shown annotation that is hovered or selected is moved in Z.
-                    if (anno.CurrentState == UserInteractiveObject.InteractionState.IdleOver || anno.CurrentState == UserInteractiveObject.InteractionState.Selected)
+                    if (anno.m_interactionState == UserInteractiveObject.InteractionState.IdleOver || anno.m_interactionState == UserInteractiveObject.InteractionState.Selected)
                     {
                         anno.AdjustSelectedAnnotationTargetZ(zChange);
                         ChildPropertyChanged(anno, anno, 0, "");
@@ -1766,7 +1766,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
         /// <summary>
         /// Device button double clicked handler.
         /// </summary>
-        protected override bool DeviceButtonDoubleClicked(UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, LanneRen chart)
+        protected override bool DeviceButtonDoubleClicked(UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, LightningChart chart)
         {
             if (chart == null)
                 return false;
@@ -1788,7 +1788,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
         /// <summary>
         /// Device moved handler.
         /// </summary>
-        protected override bool UserInteractiveDeviceMoved(UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, LanneRen chart)
+        protected override bool UserInteractiveDeviceMoved(UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, LightningChart chart)
         {
             base.UserInteractiveDeviceMoved(eventArguments, eventType, chart);
             Double2 devicePosition = OwnerChart.DevicePosition;
@@ -1932,18 +1932,18 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 
             // Dragging, resizing or rotating marks the object as moved by the user. Any listed
             // state, or an always-handled object, counts as handled.
-            if (interactiveObject.CurrentState == UserInteractiveObject.InteractionState.IdleOver
-                || interactiveObject.CurrentState == UserInteractiveObject.InteractionState.Drag
-                || interactiveObject.CurrentState == UserInteractiveObject.InteractionState.Resize
-                || interactiveObject.CurrentState == UserInteractiveObject.InteractionState.Rotate
-                || interactiveObject.CurrentState == UserInteractiveObject.InteractionState.Selecting
-                || interactiveObject.CurrentState == UserInteractiveObject.InteractionState.ContextMenuSelecting
-                || interactiveObject.CurrentState == UserInteractiveObject.InteractionState.OtherUserInteractiveDeviceButtonSelecting
-                || interactiveObject.CurrentState == UserInteractiveObject.InteractionState.Selected)
+            if (interactiveObject.m_interactionState == UserInteractiveObject.InteractionState.IdleOver
+                || interactiveObject.m_interactionState == UserInteractiveObject.InteractionState.Drag
+                || interactiveObject.m_interactionState == UserInteractiveObject.InteractionState.Resize
+                || interactiveObject.m_interactionState == UserInteractiveObject.InteractionState.Rotate
+                || interactiveObject.m_interactionState == UserInteractiveObject.InteractionState.Selecting
+                || interactiveObject.m_interactionState == UserInteractiveObject.InteractionState.ContextMenuSelecting
+                || interactiveObject.m_interactionState == UserInteractiveObject.InteractionState.OtherUserInteractiveDeviceButtonSelecting
+                || interactiveObject.m_interactionState == UserInteractiveObject.InteractionState.Selected)
             {
-                if (interactiveObject.CurrentState == UserInteractiveObject.InteractionState.Drag
-                    || interactiveObject.CurrentState == UserInteractiveObject.InteractionState.Resize
-                    || interactiveObject.CurrentState == UserInteractiveObject.InteractionState.Rotate)
+                if (interactiveObject.m_interactionState == UserInteractiveObject.InteractionState.Drag
+                    || interactiveObject.m_interactionState == UserInteractiveObject.InteractionState.Resize
+                    || interactiveObject.m_interactionState == UserInteractiveObject.InteractionState.Rotate)
                 {
                     interactiveObject.m_bMovedByUser = true;
                 }

@@ -247,7 +247,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 
         protected override bool DeviceButtonUp(UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, LightningChart chart)
         {
-            if (m_owner == null)
+            if (m_Parent == null)
             {
                 return false;
             }
@@ -604,7 +604,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             // view and its owner.
             if (rbmkj != null)
             {
-                m_Chart.FireGraphicsEvent(rbmkj, new object[] { m_camera, this, m_owner });
+                m_Chart.FireGraphicsEvent(rbmkj, new object[] { m_camera, this, m_Parent });
             }
         }
 
@@ -614,7 +614,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             {
                 // The frame's width, height and depth are passed as separate arguments, followed
                 // by the view and its owner.
-                m_Chart.FireGraphicsEvent(rbmkk, new object[] { m_dimensions.m_dWidth, m_dimensions.m_dHeight, m_dimensions.m_dDepth, this, m_owner });
+                m_Chart.FireGraphicsEvent(rbmkk, new object[] { m_dimensions.m_dWidth, m_dimensions.m_dHeight, m_dimensions.m_dDepth, this, m_Parent });
             }
         }
 
@@ -626,7 +626,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
         {
             // Without an owner or a chart there is nothing to hit test, so the press is not
             // handled.
-            if (m_owner == null || chart == null)
+            if (m_Parent == null || chart == null)
             {
                 return false;
             }

@@ -185,9 +185,9 @@ public class PieSlice : HighlightingItemBase, ILegendBoxObjectContainer
     internal override void rbriy(ChartNode node)
     {
         // Removal from the view's slice list happens only once this slice is disposed.
-        if (IsDisposed && Owner != null && Owner.Chart != null && Owner.Chart.m_viewPie3D.m_listPieItems != null)
+        if (IsDisposed && m_Parent != null && m_Parent.Chart != null && m_Parent.Chart.m_viewPie3D.m_listPieItems != null)
         {
-            Owner.Chart.m_viewPie3D.m_listPieItems.Remove((PieSlice)node);
+            m_Parent.Chart.m_viewPie3D.m_listPieItems.Remove((PieSlice)node);
         }
     }
 
@@ -324,7 +324,7 @@ public class PieSlice : HighlightingItemBase, ILegendBoxObjectContainer
                 {
                     // Cross-section samples grow with rounding; 0.5 gives 0.5 * 4 + 2 = 4.
                     int pieArcTotalSamplingPoints2 = (int)(roundingRadius * 4f) + 2;
-                    m_drawData.m_mesh = Engine.m_rd.MakePieSegment(innerRadius, height, roundingRadius, pieArcTotalSamplingPoints, pieArcTotalSamplingPoints2, pieAngleStart, pieAngleEnd, new Vector3(0f, 0f, 0f), m_color, out m_drawData.m_vecCenter, out m_drawData.m_vecBoundsMin, out m_drawData.m_vecBoundsMax);
+                    m_drawData.m_mesh = m_Chart.m_rd.MakePieSegment(innerRadius, height, roundingRadius, pieArcTotalSamplingPoints, pieArcTotalSamplingPoints2, pieAngleStart, pieAngleEnd, new Vector3(0f, 0f, 0f), m_color, out m_drawData.m_vecCenter, out m_drawData.m_vecBoundsMin, out m_drawData.m_vecBoundsMax);
                     break;
                 }
             case PieStyle3D.Donut:
@@ -332,7 +332,7 @@ public class PieSlice : HighlightingItemBase, ILegendBoxObjectContainer
                     // Make sure we don't fill the inside black hole.
                     roundingRadius = Math.Min(roundingRadius, donutSpacing);
                     int pieArcTotalSamplingPoints2 = (int)(roundingRadius * 4f) + 2;
-                    m_drawData.m_mesh = Engine.m_rd.MakeDonutPieSegment(innerRadius, donutRadius, height, roundingRadius, pieArcTotalSamplingPoints, pieArcTotalSamplingPoints2, pieAngleStart, pieAngleEnd, new Vector3(0f, 0f, 0f), m_color, out m_drawData.m_vecCenter, out m_drawData.m_vecBoundsMin, out m_drawData.m_vecBoundsMax);
+                    m_drawData.m_mesh = m_Chart.m_rd.MakeDonutPieSegment(innerRadius, donutRadius, height, roundingRadius, pieArcTotalSamplingPoints, pieArcTotalSamplingPoints2, pieAngleStart, pieAngleEnd, new Vector3(0f, 0f, 0f), m_color, out m_drawData.m_vecCenter, out m_drawData.m_vecBoundsMin, out m_drawData.m_vecBoundsMax);
                     break;
                 }
         }
@@ -361,7 +361,7 @@ public class PieSlice : HighlightingItemBase, ILegendBoxObjectContainer
     /// <exclude />
     public override bool IsPositionOver(int x, int y, bool useDIP = false)
     {
-        if (this.Engine == null || this.Engine.DeviceConverter == null)
+        if (this.m_Chart == null || this.m_Chart.DeviceConverter == null)
         {
             return false;
         }
@@ -374,7 +374,7 @@ public class PieSlice : HighlightingItemBase, ILegendBoxObjectContainer
         }
 
         // Coordinates are in pixels at this point, since the DIP case has been converted above.
-        Ray sliceRay = this.Engine.DeviceConverter.GetMousePickingRay(new Vector2(x, y));
+        Ray sliceRay = this.m_Chart.DeviceConverter.GetMousePickingRay(new Vector2(x, y));
 
         return IsPositionOver(x, y, sliceRay, out mouseCollisionDistance);
     }
@@ -389,13 +389,13 @@ public class PieSlice : HighlightingItemBase, ILegendBoxObjectContainer
         distanceToMouse = -1;
         m_fMouseCollisionDistance = distanceToMouse;
 
-        if (!m_bUserInteraction || Engine == null || Engine.m_rd == null)
+        if (!m_bUserInteraction || m_Chart == null || m_Chart.m_rd == null)
         {
             return false;
         }
 
         float distance;
-        distance = Engine.m_rd.FindClosestIntersection(m_bExplode, m_vecFocalCenter, m_drawData.m_mesh, ref ray, m_pie3d.m_camera.focalPoint, out m_outlinePoint, out m_fMouseCollisionDistance);
+        distance = m_Chart.m_rd.FindClosestIntersection(m_bExplode, m_vecFocalCenter, m_drawData.m_mesh, ref ray, m_pie3d.m_camera.focalPoint, out m_outlinePoint, out m_fMouseCollisionDistance);
         // float.MaxValue from the intersection means no hit.
         if (distance < float.MaxValue)
         {

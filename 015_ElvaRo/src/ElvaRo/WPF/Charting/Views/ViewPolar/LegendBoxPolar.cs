@@ -43,7 +43,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
         {
             // The category font is serialized but its companion field is not, so the companion is
             // rebuilt from the restored font.
-            rblru = global::tawak.rbhuz(m_fontCategoryRef);
+            rblru = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(m_fontCategoryRef);
             rbmiq = tawgm.rbqwg(44320);
             rbmir = tawgm.rbqwg(44113);
             rbmis = tawgm.rbqwg(44100);
@@ -191,7 +191,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
         private void CreateDefaultCategoryFont()
         {
             rblru = global::tawcn.rbibu(global::tawcm.rbitu);
-            m_fontCategoryRef = global::tawak.rbfbc(rblru, this);
+            m_fontCategoryRef = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatFont(rblru, this);
         }
     }
 }

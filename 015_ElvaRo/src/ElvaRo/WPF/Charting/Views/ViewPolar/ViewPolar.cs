@@ -58,12 +58,12 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
       // The axes and the data cursor are created before the base construction runs, because the
       // base may rely on them being present.
       CreateAxes();
-      InitializeDataCursorPolar();
+      CreateDataCursor();
 
       base.Construct();
     }
 
-    internal override void InitializeDataCursorPolar()
+    internal override void CreateDataCursor()
     {
       m_dataCursor = new DataCursor.DataCursorPolar(this);
     }
@@ -516,7 +516,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
 
     public override bool WheelScrolled(UserInteractiveDeviceEventArgs eventArguments, LightningChart chart)
     {
-      if (m_owner == null)
+      if (m_Parent == null)
         return false;
 
       if (m_zoomPanOptions.m_axisMouseWheelAction != AxisWheelAction.None)
@@ -875,7 +875,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
 
     internal LegendBoxViewLayout CalcLegendBoxLayout(float legendBoxScaleSize, global::ElvaRo.WPF.Charting.LightningChart.MeasureTextHandler graphics)
     {
-      LightningChart lc = m_owner as LightningChart;
+      LightningChart lc = m_Parent as LightningChart;
       if (lc == null)
         return null;
 

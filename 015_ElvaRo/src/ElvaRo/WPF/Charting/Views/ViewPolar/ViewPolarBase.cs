@@ -341,9 +341,9 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
 
                         // The first sector not reported Outside becomes rbgkq and stops the
                         // search.
-                        if (mousedObj.rbkpi != MouseHitResult.Outside)
+                        if (mousedObj.m_interactionState != MouseHitResult.Outside)
                         {
-                            rblol.rbgkq = mousedObj;
+                            mibMouseOn.Item = mousedObj;
                             return true;
                         }
                     }
@@ -375,9 +375,9 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
         /// Reports a change when the area, line or sector list count differs from the last call,
         /// and stores the new count so the same difference is reported once.
         /// </summary>
-        internal override bool rbmuv()
+        internal override bool UpdateViewItemCount()
         {
-            bool bChanged = base.rbmuv();
+            bool bChanged = base.UpdateViewItemCount();
             if (m_listAreaSeriesPolar != null && m_iPreviousAreaSeriesCount != m_listAreaSeriesPolar.Count) { bChanged = true; m_iPreviousAreaSeriesCount = m_listAreaSeriesPolar.Count; }
             if (m_listPolarLineSeries != null && m_iPreviousPointLineSeriesCount != m_listPolarLineSeries.Count) { bChanged = true; m_iPreviousPointLineSeriesCount = m_listPolarLineSeries.Count; }
             if (m_listSectors != null && m_iPreviousSectorCount != m_listSectors.Count) { bChanged = true; m_iPreviousSectorCount = m_listSectors.Count; }
@@ -388,7 +388,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
         /// <summary>
         /// Returns null when there is no marker list, so callers must check for it.
         /// </summary>
-        internal override IEnumerator<RoundEventMarkerBase> rbrkf(bool backToFront = false)
+        internal override IEnumerator<RoundEventMarkerBase> GetEventMarkerEnumerator(bool backToFront = false)
         {
             if (this.m_listEventMarkers != null)
             {
@@ -401,7 +401,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
         /// Always returns a collection. It is empty when there are no annotations, and backToFront
         /// is applied only to the non-empty case.
         /// </summary>
-        internal override PrioritizedShapes<AnnotationRound> rbrkd(bool backToFront = false)
+        internal override PrioritizedShapes<AnnotationRound> GetAnnotations(bool backToFront = false)
         {
             PrioritizedShapes<AnnotationRound> ps;
             if (this.m_listAnnotations != null)
@@ -416,7 +416,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
             return ps;
         }
 
-        internal override List<RoundItemBase> mueht()
+        internal override List<RoundItemBase> GetChildsList()
         {
             return new List<RoundItemBase>(GetRoundItems().ToArray());
         }
@@ -531,7 +531,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
         /// is the squared distance, or NaN with a NaN point when no point qualifies (empty series
         /// or all points clipped).
         /// </summary>
-        internal override PointFloat rbrka(PointFloat from, SeriesBaseRound series, out double distance)
+        internal override PointFloat GetNearestDataPointCoord(PointFloat from, SeriesBaseRound series, out double distance)
         {
             double distTemp = double.NaN;
             double distMin = double.NaN;
@@ -569,7 +569,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
         /// Returns the index of the nearest point and its angle and amplitude. It returns -1 with
         /// NaN outputs when no point qualifies. distance is the squared screen distance.
         /// </summary>
-        internal override int rbrkb(PointFloat from, SeriesBaseRound series, out double distance, out double angle, out double amplitude)
+        internal override int GetNearestDataPointIdxCoord(PointFloat from, SeriesBaseRound series, out double distance, out double angle, out double amplitude)
         {
             SeriesBasePolar sbp = series as SeriesBasePolar;
             if (sbp == null) throw new ArgumentException("Series is not properly defined! It must be APointLineSeriesPolar");
@@ -608,7 +608,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
         /// <summary>
         /// Enumerates line, area, sector and intensity-grid items in that list order.
         /// </summary>
-        internal override IEnumerator muehr()
+        internal override IEnumerator GetLegedBoxObjectContainersIterator()
         {
             return new ALStaticFrontToBackEnumerator(new IList[] { m_listPolarLineSeries, m_listAreaSeriesPolar, m_listSectors, m_listIntensityGridSeries }, false);
         }
@@ -665,7 +665,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
 
 
         #endregion
-        internal override ZoomPanOptionsRound muehv()
+        internal override ZoomPanOptionsRound GetZoomPanOptions()
         {
             return m_zoomPanOptions;
         }

@@ -139,21 +139,21 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 
 		protected abstract RectangleXYF GetDataBounds();
 
-		internal abstract RD_DX::PointFloat muehp(RD_DX::PointFloat point, SeriesBaseRound series, out double distance);
+		internal abstract RD_DX::PointFloat GetNearestDataPointCoord(RD_DX::PointFloat point, SeriesBaseRound series, out double distance);
 
-		internal abstract int muehq(RD_DX::PointFloat point, SeriesBaseRound series, out double distance, out double firstValue, out double secondValue);
+		internal abstract int GetNearestDataPointIdxCoord(RD_DX::PointFloat point, SeriesBaseRound series, out double distance, out double firstValue, out double secondValue);
 
-		internal abstract IEnumerator muehr();
+		internal abstract IEnumerator GetLegedBoxObjectContainersIterator();
 
-		internal abstract jjktp<ElvaRo.WPF.Charting.Annotations.AnnotationRound> muehs(bool interactive=false);
+		internal abstract jjktp<ElvaRo.WPF.Charting.Annotations.AnnotationRound> GetAnnotations(bool interactive=false);
 
-		internal abstract List<RoundItemBase> mueht();
+		internal abstract List<RoundItemBase> GetChildsList();
 
-		internal abstract IEnumerator<ElvaRo.WPF.Charting.EventMarkers.RoundEventMarkerBase> muehu(bool interactive=false);
+		internal abstract IEnumerator<ElvaRo.WPF.Charting.EventMarkers.RoundEventMarkerBase> GetEventMarkerEnumerator(bool interactive=false);
 
 		protected abstract double CalcRadius(double zoomFactor);
 
-		internal abstract ZoomPanOptionsRound muehv();
+		internal abstract ZoomPanOptionsRound GetZoomPanOptions();
 
 		/// <summary>
 		/// This runs once per instance and throws if it is called again. The steps run in order.
@@ -167,9 +167,9 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 			{
 				throw new Exception("Constructed many time...");
 			}
-			if (this.mtqcj!=null)
+			if (this.m_Chart!=null)
 			{
-				this.mtqcj.RenderingEngineChanged+=new LightningChart.RenderingEngineChangedHandler(this.OnRenderingEngineChanged);
+				this.m_Chart.RenderingEngineChanged+=new LightningChart.RenderingEngineChangedHandler(this.OnRenderingEngineChanged);
 			}
 			this.m_pucZoomCenter=new PointUnitCircle(0d, 0d, (IChartNode)this);
 			// This keeps the same default as the metadata override in the static constructor.
@@ -177,9 +177,9 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 			this.CreateGraphFill();
 			this.CreateLegendBox();
 			this.CreateZoomPanOptions();
-			if (this.mtqcj!=null)
+			if (this.m_Chart!=null)
 			{
-				this.mtwrs(this.mtqcj.mturc, this.mtqcj.mturb);
+				this.mtwrs(this.m_Chart.mturc, this.m_Chart.mturb);
 			}
 			else
 			{
@@ -240,7 +240,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 				this.m_fillGraph.Dispose();
 			}
 			this.m_fillGraph=new Fill((IChartNode)this);
-			ChartTools.mtufp(ref this.m_fillGraph.m_colorUI, DefaultColors.mtukk, ref this.m_fillGraph.mtsnw);
+			ChartTools.mtufp(ref this.m_fillGraph.m_colorUI, DefaultColors.mtukk, ref this.m_fillGraph.m_color);
 			ChartTools.mtufp(ref this.m_fillGraph.m_colorGradientUI, DefaultColors.mtukl, ref this.m_fillGraph.mtuot);
 			this.m_fillGraph.m_enumGradientFillType=GradientFill.Radial;
 			this.m_fillGraph.SetCurrentValue(Fill.ColorProperty, this.m_fillGraph.m_colorUI);
@@ -260,13 +260,13 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 			if (disposing)
 			{
 				this.FreeDrawData();
-				if (jjkrh.mttkf(this.mtqcj, false))
+				if (jjkrh.mttkf(this.m_Chart, false))
 				{
-					this.mtqcj.RenderingEngineChanged-=new LightningChart.RenderingEngineChangedHandler(this.OnRenderingEngineChanged);
+					this.m_Chart.RenderingEngineChanged-=new LightningChart.RenderingEngineChangedHandler(this.OnRenderingEngineChanged);
 				}
 				// Only non-interactive enumeration (false) is used here, so every annotation is
 				// disposed, not just the interactive ones.
-				foreach (object annotation in this.muehs(false))
+				foreach (object annotation in this.GetAnnotations(false))
 				{
 					ElvaRo.WPF.Charting.Annotations.AnnotationRound annotationRound=(ElvaRo.WPF.Charting.Annotations.AnnotationRound)annotation;
 					annotationRound.Dispose();
@@ -334,7 +334,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 		}
 		public virtual void FreeMarkersDrawData(bool creatingDeviceOrDisposing=false)
 		{
-			IEnumerator<ElvaRo.WPF.Charting.EventMarkers.RoundEventMarkerBase> enumerator=this.muehu(false);
+			IEnumerator<ElvaRo.WPF.Charting.EventMarkers.RoundEventMarkerBase> enumerator=this.GetEventMarkerEnumerator(false);
 			if (enumerator != null)
 			{
 				while (enumerator.MoveNext())
@@ -350,7 +350,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 		/// </summary>
 		internal void mtybf(jjkru freeMode=jjkru.mttnt)
 		{
-			jjktp<ElvaRo.WPF.Charting.Annotations.AnnotationRound> annotations=this.muehs(false);
+			jjktp<ElvaRo.WPF.Charting.Annotations.AnnotationRound> annotations=this.GetAnnotations(false);
 			if (annotations != null)
 			{
 				foreach (object annotation in annotations)
@@ -362,7 +362,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 
 		internal override void mtveg(bool creatingDeviceOrDisposing=false)
 		{
-			foreach (RoundItemBase b in this.mueht())
+			foreach (RoundItemBase b in this.GetChildsList())
 			{
 				b.FreeDrawData(creatingDeviceOrDisposing);
 			}
@@ -371,7 +371,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 		internal override void muehg()
 		{
 			base.muehg();
-			foreach (RoundItemBase b in this.mueht())
+			foreach (RoundItemBase b in this.GetChildsList())
 			{
 				b.muatd();
 			}
@@ -379,7 +379,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 
 		protected override void FreeZoomDrawData()
 		{
-			ZoomPanOptionsRound zoomPanOptions=this.muehv();
+			ZoomPanOptionsRound zoomPanOptions=this.GetZoomPanOptions();
 			if (zoomPanOptions!=null)
 			{
 				if (zoomPanOptions.ZoomOutRectFill!=null)
@@ -404,22 +404,22 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 		{
 			// This is true only when moving from no chart to a chart. Only then are the size and
 			// zoom reset, so reparenting between charts keeps the current zoom.
-			bool firstAttach=(parent==null ? false : this.mtqcj==null);
-			if (jjkrh.mttkf(this.mtqcj, false))
+			bool firstAttach=(parent==null ? false : this.m_Chart==null);
+			if (jjkrh.mttkf(this.m_Chart, false))
 			{
-				this.mtqcj.RenderingEngineChanged-=new LightningChart.RenderingEngineChangedHandler(this.OnRenderingEngineChanged);
+				this.m_Chart.RenderingEngineChanged-=new LightningChart.RenderingEngineChangedHandler(this.OnRenderingEngineChanged);
 			}
 			bool changed=base.SetNewParent(parent);
-			if (jjkrh.mttkf(this.mtqcj, false))
+			if (jjkrh.mttkf(this.m_Chart, false))
 			{
-				this.mtqcj.RenderingEngineChanged+=new LightningChart.RenderingEngineChangedHandler(this.OnRenderingEngineChanged);
+				this.m_Chart.RenderingEngineChanged+=new LightningChart.RenderingEngineChangedHandler(this.OnRenderingEngineChanged);
 				if (firstAttach)
 				{
-					this.mtwrs(this.mtqcj.mturc, this.mtqcj.mturb);
+					this.mtwrs(this.m_Chart.mturc, this.m_Chart.mturb);
 					this.ResetZoom(true);
 				}
 			}
-			IEnumerator<ElvaRo.WPF.Charting.EventMarkers.RoundEventMarkerBase> enumerator=this.muehu(false);
+			IEnumerator<ElvaRo.WPF.Charting.EventMarkers.RoundEventMarkerBase> enumerator=this.GetEventMarkerEnumerator(false);
 			if (enumerator != null)
 			{
 				while (enumerator.MoveNext())
@@ -431,7 +431,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 					changed|=enumerator.Current.SetNewParent(this);
 				}
 			}
-			jjktp<ElvaRo.WPF.Charting.Annotations.AnnotationRound> annotations=this.muehs(false);
+			jjktp<ElvaRo.WPF.Charting.Annotations.AnnotationRound> annotations=this.GetAnnotations(false);
 			if (annotations != null)
 			{
 				foreach (ElvaRo.WPF.Charting.Annotations.AnnotationRound annotationRound in annotations)
@@ -447,7 +447,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 			{
 				changed|=this.m_legendBox.SetNewParent(this);
 			}
-			List<RoundItemBase> roundItemBases=this.mueht();
+			List<RoundItemBase> roundItemBases=this.GetChildsList();
 			int count=roundItemBases.Count;
 			// When the number of round items has changed since the last attach, all item draw data
 			// is freed. The legend is refreshed when it is visible. The count is then remembered,
@@ -633,14 +633,14 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 		/// </summary>
 		internal void mtyad(int startX, int startY, int stopX, int stopY)
 		{
-			lock (this.mtqcj.mtutv)
+			lock (this.m_Chart.mtutv)
 			{
-				this.mtqcj.mtuvg++;
+				this.m_Chart.mtuvg++;
 			}
 			this.Zoom(startX, startY, stopX, stopY);
-			lock (this.mtqcj.mtutv)
+			lock (this.m_Chart.mtutv)
 			{
-				this.mtqcj.mtuvg--;
+				this.m_Chart.mtuvg--;
 			}
 		}
 
@@ -651,7 +651,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 		/// </summary>
 		internal void mtyau(PointInt coord, double factor)
 		{
-			if (this.mtqcj==null)
+			if (this.m_Chart==null)
 			{
 				return;
 			}
@@ -681,22 +681,22 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 		{
 			if (this.m_pucZoomCenter!=center || factor!=this.m_dZoomScale)
 			{
-				lock (this.mtqcj.mtutv)
+				lock (this.m_Chart.mtutv)
 				{
-					this.mtqcj.mtuvg++;
+					this.m_Chart.mtuvg++;
 				}
 				if (this.SetZoomCenter(center, true) | this.SetZoomScale(this.m_dZoomScale * factor, true))
 				{
 					this.HandleViewChanged();
 				}
-				lock (this.mtqcj.mtutv)
+				lock (this.m_Chart.mtutv)
 				{
-					this.mtqcj.mtuvg--;
+					this.m_Chart.mtuvg--;
 				}
 			}
-			if (this.mtqcj.mtuvg==0 && this.m_bViewDirty)
+			if (this.m_Chart.mtuvg==0 && this.m_bViewDirty)
 			{
-				this.mtqcj.mtvci();
+				this.m_Chart.mtvci();
 			}
 		}
 
@@ -706,7 +706,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 		/// </summary>
 		internal void mtyjn(PointInt coord, double zoomScale)
 		{
-			if (this.mtqcj==null)
+			if (this.m_Chart==null)
 			{
 				return;
 			}
@@ -726,22 +726,22 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 		{
 			if (this.m_pucZoomCenter!=center || zoomScale!=this.m_dZoomScale)
 			{
-				lock (this.mtqcj.mtutv)
+				lock (this.m_Chart.mtutv)
 				{
-					this.mtqcj.mtuvg++;
+					this.m_Chart.mtuvg++;
 				}
 				if (this.SetZoomCenter(center, true) | this.SetZoomScale(zoomScale, true))
 				{
 					this.HandleViewChanged();
 				}
-				lock (this.mtqcj.mtutv)
+				lock (this.m_Chart.mtutv)
 				{
-					this.mtqcj.mtuvg--;
+					this.m_Chart.mtuvg--;
 				}
 			}
-			if (this.mtqcj.mtuvg==0 && this.m_bViewDirty)
+			if (this.m_Chart.mtuvg==0 && this.m_bViewDirty)
 			{
-				this.mtqcj.mtvci();
+				this.m_Chart.mtvci();
 			}
 		}
 
@@ -758,18 +758,18 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 			RD_DX::PointFloat rectSize=jjkrh.mttjm(rect);
 			RD_DX::PointFloat center=jjkrh.mttiy(rect) + jjkrh.mttiy(this.mtxnc) / graphSize * rectSize + jjkrh.mttjm(this.mtxnc) / graphSize * rectSize / 2f;
 			PointUnitCircle pointUnitCircle=this.mtyjr(center, false);
-			this.mtqcj.mttkl();
+			this.m_Chart.mttkl();
 			// The | operator is used so that both the center and the scale are applied, even when
 			// the center does not change.
 			bool changed=this.SetZoomCenter(pointUnitCircle, true) | this.SetZoomScale((float)System.Math.Abs(graphSize.X * this.m_dZoomScale / rect.Width), true);
-			this.mtqcj.mttkm(true);
+			this.m_Chart.mttkm(true);
 			if (changed)
 			{
 				this.HandleViewChanged();
 			}
-			if (this.mtqcj.mtuvg==0 && this.m_bViewDirty)
+			if (this.m_Chart.mtuvg==0 && this.m_bViewDirty)
 			{
-				this.mtqcj.mtvci();
+				this.m_Chart.mtvci();
 			}
 		}
 
@@ -788,7 +788,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 		/// </summary>
 		private bool ResetZoom(bool silent=false)
 		{
-			if (this.mtqcj==null)
+			if (this.m_Chart==null)
 			{
 				return false;
 			}
@@ -835,25 +835,25 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 		/// </summary>
 		public void CoordsToUCValue(ref PointFloat screenCoords, bool useDip=true)
 		{
-			if (this.mtqcj==null)
+			if (this.m_Chart==null)
 			{
 				throw new ArgumentException("LightningChart has not engine yet");
 			}
 			RD_DX::PointFloat center=this.mtykg;
 			double num=(double)this.mtyiw;
-			screenCoords.X=(float)(((double)screenCoords.X * (useDip ? this.mtqcj.mtuui : (double)1) - (double)center.X) / num);
-			screenCoords.Y=(float)(((double)screenCoords.Y * (useDip ? this.mtqcj.mtuuj : (double)1) - (double)center.Y) / (double)(-num));
+			screenCoords.X=(float)(((double)screenCoords.X * (useDip ? this.m_Chart.mtuui : (double)1) - (double)center.X) / num);
+			screenCoords.Y=(float)(((double)screenCoords.Y * (useDip ? this.m_Chart.mtuuj : (double)1) - (double)center.Y) / (double)(-num));
 		}
 		internal void mtyjr(ref RD_DX::PointFloat coords, bool useDip=true)
 		{
-			if (this.mtqcj==null)
+			if (this.m_Chart==null)
 			{
 				throw new ArgumentException("LightningChart has not engine yet");
 			}
 			RD_DX::PointFloat center=this.mtykg;
 			double num=(double)this.mtyiw;
-			coords.X=(float)(((double)coords.X * (useDip ? this.mtqcj.mtuui : (double)1) - (double)center.X) / num);
-			coords.Y=(float)(((double)coords.Y * (useDip ? this.mtqcj.mtuuj : (double)1) - (double)center.Y) / (double)(-num));
+			coords.X=(float)(((double)coords.X * (useDip ? this.m_Chart.mtuui : (double)1) - (double)center.X) / num);
+			coords.Y=(float)(((double)coords.Y * (useDip ? this.m_Chart.mtuuj : (double)1) - (double)center.Y) / (double)(-num));
 		}
 
 		public PointUnitCircle CoordsToUCValue(PointFloat screenCoords, bool useDip=true)
@@ -877,16 +877,16 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 		{
 			RD_DX::PointFloat center=this.mtykg;
 			double num=(double)this.mtyiw;
-			coords.X=(float)((double)coords.X * num / (useDip ? this.mtqcj.mtuui : (double)1) + (double)center.X);
-			coords.Y=(float)(-(double)coords.Y * num / (useDip ? this.mtqcj.mtuuj : (double)1) + (double)center.Y);
+			coords.X=(float)((double)coords.X * num / (useDip ? this.m_Chart.mtuui : (double)1) + (double)center.X);
+			coords.Y=(float)(-(double)coords.Y * num / (useDip ? this.m_Chart.mtuuj : (double)1) + (double)center.Y);
 		}
 
 		internal void mtyjs(ref RD_DX::PointFloat coords, bool useDip=true)
 		{
 			RD_DX::PointFloat center=this.mtykg;
 			double num=(double)this.mtyiw;
-			coords.X=(float)((double)coords.X * num / (useDip ? this.mtqcj.mtuui : (double)1) + (double)center.X);
-			coords.Y=(float)(-(double)coords.Y * num / (useDip ? this.mtqcj.mtuuj : (double)1) + (double)center.Y);
+			coords.X=(float)((double)coords.X * num / (useDip ? this.m_Chart.mtuui : (double)1) + (double)center.X);
+			coords.Y=(float)(-(double)coords.Y * num / (useDip ? this.m_Chart.mtuuj : (double)1) + (double)center.Y);
 		}
 
 		public PointFloat UCValueToCoord(PointFloat ucValue, bool useDip=true)
@@ -939,7 +939,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 				if ((flags & 128) == 128)
 				{
 					(sender as AxisRoundBase).FreeDrawData();
-					foreach (ElvaRo.WPF.Charting.Annotations.AnnotationRound annotationRound in this.muehs(false))
+					foreach (ElvaRo.WPF.Charting.Annotations.AnnotationRound annotationRound in this.GetAnnotations(false))
 					{
 						if (annotationRound.mtwmx!=sender && annotationRound.mtwmy!=sender)
 						{
@@ -947,7 +947,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 						}
 						annotationRound.FreeDrawData(jjkru.mtrbe);
 					}
-					foreach (SeriesBaseRound series in this.mueht())
+					foreach (SeriesBaseRound series in this.GetChildsList())
 					{
 						// For Smith series the second axis reference is also checked, so a series
 						// bound to the changed axis through either of its two axes is rebuilt.
@@ -993,12 +993,12 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 			}
 			if ((flags & 16) == 16 || (flags & 64) == 64)
 			{
-				foreach (RoundItemBase roundItemBase1 in this.mueht())
+				foreach (RoundItemBase roundItemBase1 in this.GetChildsList())
 				{
 					roundItemBase1.muatd();
 				}
 			}
-			if (this.mtzeg())
+			if (this.UpdateViewItemCount())
 			{
 				this.muehf();
 			}
@@ -1041,7 +1041,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 		/// </summary>
 		protected override bool PositionOverGraph(CoordXY coord)
 		{
-			if (this.mtucu==null)
+			if (this.m_Chart==null)
 			{
 				return true;
 			}
@@ -1058,13 +1058,13 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 		/// </summary>
 		protected override bool DeviceButtonDown(UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, LightningChart chart)
 		{
-			if (this.mtqcj==null)
+			if (this.m_Chart==null)
 			{
 				return false;
 			}
 			base.DeviceButtonDown(eventArguments, eventType, chart);
 			bool outsideGraph=!this.m_bUserInteractiveDeviceIsOverGraph;
-			if (this.mtqcj.m_title!=null && this.mtqcj.m_title.m_bVisible && this.mtqcj.m_title.m_bUserInteraction && this.HandleDeviceButtonDownAction(eventArguments, outsideGraph, this.mtqcj.m_title))
+			if (this.m_Chart.m_title!=null && this.m_Chart.m_title.m_bVisible && this.m_Chart.m_title.m_bUserInteraction && this.HandleDeviceButtonDownAction(eventArguments, outsideGraph, this.m_Chart.m_title))
 			{
 				return true;
 			}
@@ -1076,14 +1076,14 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 			{
 				return true;
 			}
-			RD_DX::Double2 position=this.mtqcj.mtutn;
+			RD_DX::Double2 position=this.m_Chart.mtutn;
 			int x=(int)position.X;
 			int y=(int)position.Y;
 			if (this.m_legendBox!=null && this.m_legendBox.m_bVisible && this.m_legendBox.m_bUserInteraction)
 			{
 				if (x >= this.m_legendBox.mtxfx.X && x <= this.m_legendBox.mtxfx.Right && y >= this.m_legendBox.mtxfx.Y && y <= this.m_legendBox.mtxfx.Bottom)
 				{
-					List<RoundItemBase> roundItemBases=this.mueht();
+					List<RoundItemBase> roundItemBases=this.GetChildsList();
 					this.m_legendBox.mtxgb=null;
 					this.m_legendBox.mtxgc=null;
 					if (this.m_legendBox.m_bShowCheckboxes)
@@ -1118,7 +1118,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 					return true;
 				}
 			}
-			foreach (ElvaRo.WPF.Charting.Annotations.AnnotationRound annotationRound in this.muehs(true))
+			foreach (ElvaRo.WPF.Charting.Annotations.AnnotationRound annotationRound in this.GetAnnotations(true))
 			{
 				if (!this.HandleDeviceButtonDownAction(eventArguments, outsideGraph, annotationRound))
 				{
@@ -1149,7 +1149,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 					return true;
 				}
 			}
-			IEnumerator<ElvaRo.WPF.Charting.EventMarkers.RoundEventMarkerBase> enumerator=this.muehu(true);
+			IEnumerator<ElvaRo.WPF.Charting.EventMarkers.RoundEventMarkerBase> enumerator=this.GetEventMarkerEnumerator(true);
 			while (enumerator.MoveNext())
 			{
 				if (!this.HandleDeviceButtonDownAction(eventArguments, outsideGraph, enumerator.Current))
@@ -1177,21 +1177,21 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 			bool primaryPressed=eventArguments.IsButtonPressed(UserInteractiveDeviceButton.Primary);
 			bool tertiaryPressed=eventArguments.IsButtonPressed(UserInteractiveDeviceButton.Tertiary);
 			bool secondaryPressed=eventArguments.IsButtonPressed(UserInteractiveDeviceButton.Secondary);
-			ZoomPanOptionsRound zoomPanOptions=this.muehv();
+			ZoomPanOptionsRound zoomPanOptions=this.GetZoomPanOptions();
 			// A rectangle zoom starts when the pressed button is one mapped to Zoom in the zoom
 			// and pan options.
 			if ((zoomPanOptions.m_mouseButtonActionLeft==UserInteractiveDeviceButtonAction.Zoom & primaryPressed || zoomPanOptions.m_mouseButtonActionMiddle==UserInteractiveDeviceButtonAction.Zoom & tertiaryPressed ? true : zoomPanOptions.m_mouseButtonActionRight==UserInteractiveDeviceButtonAction.Zoom & secondaryPressed))
 			{
-				this.mtxni.mtsbb=null;
+				this.mibMouseOn.Item=null;
 				bool startZoom=true;
 				// When the chart has this annotation, it is made interactive only for the hit
 				// test. If it takes the press, no zoom rectangle starts. Its interaction flags are
 				// then switched off again either way.
-				if (this.mtqcj.mtuyv!=null)
+				if (this.m_Chart.mtuyv!=null)
 				{
-					ElvaRo.WPF.Charting.Annotations.AnnotationXY annotationXY=this.mtqcj.mtuyv;
+					ElvaRo.WPF.Charting.Annotations.AnnotationXY annotationXY=this.m_Chart.mtuyv;
 					annotationXY.m_bUserInteraction=true;
-					if (this.HandleDeviceButtonDownAction(eventArguments, outsideGraph, this.mtqcj.mtuyv))
+					if (this.HandleDeviceButtonDownAction(eventArguments, outsideGraph, this.m_Chart.mtuyv))
 					{
 						startZoom=false;
 					}
@@ -1203,7 +1203,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 				{
 					this.m_ptZoomStart=new PointInt(x, y);
 					this.SetChartCursor(MouseCursors.Cross);
-					this.mtxmr=View2D.ngahh.mtxmt;
+					this.ZoomPanStateInternal=View2D.ZoomPanState.RectangleZooming;
 				}
 				this.mtxmk=RD_DX::RectangleRD.Empty;
 				this.mtxml=RD_DX::RectangleRD.Empty;
@@ -1211,15 +1211,15 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 			}
 			if ((zoomPanOptions.m_mouseButtonActionLeft==UserInteractiveDeviceButtonAction.Pan & primaryPressed || zoomPanOptions.m_mouseButtonActionMiddle==UserInteractiveDeviceButtonAction.Pan & tertiaryPressed ? true : zoomPanOptions.m_mouseButtonActionRight==UserInteractiveDeviceButtonAction.Pan & secondaryPressed))
 			{
-				this.mtxni.mtsbb=null;
+				this.mibMouseOn.Item=null;
 				this.mtyiy=new RD_DX::PointFloat((float)x, (float)y);
 				// The pan start center is captured only when the chart's debug zoom key is not
 				// active. With that key active, panning keeps the previous start center.
-				if (this.mtqcj.mtvhu()!=LightningChart.m_KeyDebugZoom)
+				if (this.m_Chart.mtvhu()!=LightningChart.m_KeyDebugZoom)
 				{
 					this.mtyiz=this.m_ptCenter;
 				}
-				this.mtxmr=View2D.ngahh.mtxmx;
+				this.ZoomPanStateInternal=View2D.ZoomPanState.Panning;
 				return true;
 			}
 			return false;
@@ -1236,7 +1236,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 		/// </summary>
 		protected override bool DeviceButtonUp(UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, LightningChart chart)
 		{
-			if (this.mtucu==null)
+			if (this.m_Chart==null)
 			{
 				return false;
 			}
@@ -1244,13 +1244,13 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 			bool outsideGraph=!this.m_bUserInteractiveDeviceIsOverGraph;
 			bool objectFirst=true;
 			bool handled=false;
-			if (this.mtqcj.m_title.m_bVisible && this.mtqcj.m_title.m_bUserInteraction)
+			if (this.m_Chart.m_title.m_bVisible && this.m_Chart.m_title.m_bUserInteraction)
 			{
-				this.HandleDeviceButtonUpAction(eventArguments, eventType, outsideGraph, ref objectFirst, ref handled, this.mtqcj.m_title);
+				this.HandleDeviceButtonUpAction(eventArguments, eventType, outsideGraph, ref objectFirst, ref handled, this.m_Chart.m_title);
 			}
 			this.HandleHorizontalScrollBarsDeviceButtonUp(eventArguments, eventType, outsideGraph, ref objectFirst, ref handled);
 			this.HandleVerticalScrollBarsDeviceButtonUp(eventArguments, eventType, outsideGraph, ref objectFirst, ref handled);
-			RD_DX::Double2 position=this.mtqcj.mtutn;
+			RD_DX::Double2 position=this.m_Chart.mtutn;
 			int x=(int)position.X;
 			int y=(int)position.Y;
 			if (this.m_legendBox!=null && this.m_legendBox.m_bVisible)
@@ -1259,7 +1259,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 				this.m_legendBox.mtxgc=null;
 				if (this.m_legendBox.m_bShowCheckboxes)
 				{
-					foreach (RoundItemBase roundItemBase in this.mueht())
+					foreach (RoundItemBase roundItemBase in this.GetChildsList())
 					{
 						if (!((LegendBoxObject)roundItemBase).mtxkn(x, y, this.m_legendBox, this))
 						{
@@ -1278,7 +1278,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 				}
 				else if (!this.m_legendBox.m_bMoveFromSeriesTitle)
 				{
-					foreach (RoundItemBase roundItemBase1 in this.mueht())
+					foreach (RoundItemBase roundItemBase1 in this.GetChildsList())
 					{
 						if (!((LegendBoxObject)roundItemBase1).mtxko(x, y, this.m_legendBox, this))
 						{
@@ -1290,7 +1290,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 				this.HandleDeviceButtonUpOnLegendBoxScrollBars(this.m_legendBox, eventArguments, eventType, outsideGraph, ref objectFirst, ref handled);
 				this.HandleDeviceButtonUpAction(eventArguments, eventType, outsideGraph, ref objectFirst, ref handled, this.m_legendBox);
 			}
-			foreach (ElvaRo.WPF.Charting.Annotations.AnnotationRound annotationRound in this.muehs(true))
+			foreach (ElvaRo.WPF.Charting.Annotations.AnnotationRound annotationRound in this.GetAnnotations(true))
 			{
 				this.HandleDeviceButtonUpAction(eventArguments, eventType, outsideGraph, ref objectFirst, ref handled, annotationRound);
 			}
@@ -1313,7 +1313,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 					}
 				}
 			}
-			IEnumerator<ElvaRo.WPF.Charting.EventMarkers.RoundEventMarkerBase> enumerator=this.muehu(true);
+			IEnumerator<ElvaRo.WPF.Charting.EventMarkers.RoundEventMarkerBase> enumerator=this.GetEventMarkerEnumerator(true);
 			while (enumerator.MoveNext())
 			{
 				this.HandleDeviceButtonUpAction(eventArguments, eventType, outsideGraph, ref objectFirst, ref handled, enumerator.Current);
@@ -1322,28 +1322,28 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 			this.DeviceButtonUpCheck(View2D.ObjectType.Sectors, eventArguments, eventType, outsideGraph, ref objectFirst, ref handled, true);
 			this.DeviceButtonUpCheck(View2D.ObjectType.Series, eventArguments, eventType, outsideGraph, ref objectFirst, ref handled, true);
 			this.DeviceButtonUpCheck(View2D.ObjectType.Sectors, eventArguments, eventType, outsideGraph, ref objectFirst, ref handled, false);
-			if (this.mtxmr==View2D.ngahh.mttov)
+			if (this.ZoomPanStateInternal==View2D.ZoomPanState.None)
 			{
 				this.m_bPanning=false;
 			}
-			else if (this.mtxmr==View2D.ngahh.mtxmt)
+			else if (this.ZoomPanStateInternal==View2D.ZoomPanState.RectangleZooming)
 			{
-				ZoomPanOptionsRound zoomPanOptions=this.muehv();
+				ZoomPanOptionsRound zoomPanOptions=this.GetZoomPanOptions();
 				// A zoom in progress finishes here using the press point and the release point.
 				// Zoom then applies its own threshold and direction rules.
 				if (zoomPanOptions.m_mouseButtonActionLeft==UserInteractiveDeviceButtonAction.Zoom || zoomPanOptions.m_mouseButtonActionMiddle==UserInteractiveDeviceButtonAction.Zoom || zoomPanOptions.m_mouseButtonActionRight==UserInteractiveDeviceButtonAction.Zoom)
 				{
 					this.mtyad(this.m_ptZoomStart.X, this.m_ptZoomStart.Y, x, y);
-					ViewBase.SetInteractiveObjectToIdle(this.mtxni.mtsbb as UserInteractiveObject);
+					ViewBase.SetInteractiveObjectToIdle(this.mibMouseOn.Item as UserInteractiveObject);
 					handled=true;
 				}
 				this.mtxmk=RD_DX::RectangleRD.Empty;
 				this.mtxml=RD_DX::RectangleRD.Empty;
-				this.mtxmr=View2D.ngahh.mttov;
+				this.ZoomPanStateInternal=View2D.ZoomPanState.None;
 			}
-			else if (this.mtxmr==View2D.ngahh.mtxmx)
+			else if (this.ZoomPanStateInternal==View2D.ZoomPanState.Panning)
 			{
-				this.mtxmr=View2D.ngahh.mttov;
+				this.ZoomPanStateInternal=View2D.ZoomPanState.None;
 			}
 			return handled;
 		}
@@ -1355,14 +1355,14 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 		/// </summary>
 		public override bool WheelScrolled(UserInteractiveDeviceEventArgs eventArguments, LightningChart chart)
 		{
-			ZoomPanOptionsRound zoomPanOptions=this.muehv();
-			if (this.mtqcj==null || zoomPanOptions==null)
+			ZoomPanOptionsRound zoomPanOptions=this.GetZoomPanOptions();
+			if (this.m_Chart==null || zoomPanOptions==null)
 			{
 				return false;
 			}
 			base.WheelScrolled(eventArguments, chart);
 			double zoomFactor=zoomPanOptions.m_dZoomFactor;
-			if (zoomPanOptions.m_mouseWheelZooming && this.mtqcj.mturx==null && eventArguments.Delta!=0)
+			if (zoomPanOptions.m_mouseWheelZooming && this.m_Chart.mturx==null && eventArguments.Delta!=0)
 			{
 				PointInt position=jjkrh.mttld(new RD_DX::Double2(eventArguments.Position.X, eventArguments.Position.Y), jjkrs.mtrvz);
 				if (eventArguments.Delta > 0)
@@ -1373,10 +1373,10 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 						factorIn=8;
 					}
 					this.mtyau(position, factorIn);
-					this.mtxmr=View2D.ngahh.mttov;
+					this.ZoomPanStateInternal=View2D.ZoomPanState.None;
 					// After a wheel zoom, every polar series on the chart's polar view is told to
 					// update. Other round series are skipped.
-					foreach (RoundItemBase roundItemBase in this.mtqcj.m_viewPolar.mtyon())
+					foreach (RoundItemBase roundItemBase in this.m_Chart.m_viewPolar.mtyon())
 					{
 						ElvaRo.WPF.Charting.SeriesPolar.SeriesBasePolar seriesBasePolar=roundItemBase as ElvaRo.WPF.Charting.SeriesPolar.SeriesBasePolar;
 						if (seriesBasePolar==null)
@@ -1395,8 +1395,8 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 						factorOut=0.2;
 					}
 					this.mtyau(position, factorOut);
-					this.mtxmr=View2D.ngahh.mttov;
-					foreach (RoundItemBase roundItemBase1 in this.mtqcj.m_viewPolar.mtyon())
+					this.ZoomPanStateInternal=View2D.ZoomPanState.None;
+					foreach (RoundItemBase roundItemBase1 in this.m_Chart.m_viewPolar.mtyon())
 					{
 						ElvaRo.WPF.Charting.SeriesPolar.SeriesBasePolar seriesBasePolar1=roundItemBase1 as ElvaRo.WPF.Charting.SeriesPolar.SeriesBasePolar;
 						if (seriesBasePolar1==null)
@@ -1425,9 +1425,9 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 		{
 			if (item is AxisPolarBase)
 			{
-				bExit = bExit | this.mtxni.mtsbb==item;
+				bExit = bExit | this.mibMouseOn.Item==item;
 				AxisPolarBase axisPolarBase=item as AxisPolarBase;
-				if (axisPolarBase.muegv(eventArguments, eventType, jjkro.mttmw, false, bIsOutsideGraphArea, false) && axisPolarBase.m_mouseOverState!=UserInteractiveObject.mbsgg.mteuj)
+				if (axisPolarBase.muegv(eventArguments, eventType, jjkro.mttmw, false, bIsOutsideGraphArea, false) && axisPolarBase.m_mouseOverState!=UserInteractiveObject.InteractionState.Idle)
 				{
 					if (!bMousedObjectFirst)
 					{
@@ -1435,9 +1435,9 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 					}
 					bMousedObjectFirst=false;
 					bExit=true;
-					if (this.mtxni.mtsbb==null)
+					if (this.mibMouseOn.Item==null)
 					{
-						this.mtxni.mtsbb=item;
+						this.mibMouseOn.Item=item;
 						return;
 					}
 				}
@@ -1455,21 +1455,21 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 		protected override bool DeviceButtonClicked(UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, LightningChart chart)
 		{
 			this.UserDeviceCheckStarting();
-			if (this.mtqcj==null)
+			if (this.m_Chart==null)
 			{
 				return false;
 			}
 			base.DeviceButtonClicked(eventArguments, eventType, chart);
 			bool outsideGraph=!this.m_bUserInteractiveDeviceIsOverGraph;
-			RD_DX::Double2 position=this.mtqcj.mtutn;
+			RD_DX::Double2 position=this.m_Chart.mtutn;
 			int x=(int)position.X;
 			int y=(int)position.Y;
-			if (this.mtqcj.m_title!=null && this.mtqcj.m_title.m_bVisible && this.mtqcj.m_title.m_bUserInteraction)
+			if (this.m_Chart.m_title!=null && this.m_Chart.m_title.m_bVisible && this.m_Chart.m_title.m_bUserInteraction)
 			{
-				this.mtqcj.m_title.muegv(eventArguments, eventType, jjkro.mttmw, true, outsideGraph, false);
-				if (this.mtqcj.m_title.mtwlw!=0)
+				this.m_Chart.m_title.muegv(eventArguments, eventType, jjkro.mttmw, true, outsideGraph, false);
+				if (this.m_Chart.m_title.mtwlw!=0)
 				{
-					this.mtxni.mtsbb=this.mtqcj.m_title;
+					this.mibMouseOn.Item=this.m_Chart.m_title;
 					return true;
 				}
 			}
@@ -1487,7 +1487,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 				{
 					this.m_legendBox.mtxgb=null;
 					this.m_legendBox.mtxgc=null;
-					IEnumerator enumerator=this.muehr();
+					IEnumerator enumerator=this.GetLegedBoxObjectContainersIterator();
 					if (this.m_legendBox.m_bShowCheckboxes)
 					{
 						while (enumerator.MoveNext())
@@ -1515,24 +1515,24 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 					return true;
 				}
 				this.m_legendBox.muegv(eventArguments, eventType, jjkro.mttmw, false, !this.m_bUserInteractiveDeviceIsOverGraph, false);
-				if (this.m_legendBox.mtwlw!=0)
+				if (this.m_legendBox.m_interactionState!=0)
 				{
-					this.mtxni.mtsbb=this.m_legendBox;
+					this.mibMouseOn.Item=this.m_legendBox;
 					return true;
 				}
 			}
-			foreach (ElvaRo.WPF.Charting.Annotations.AnnotationRound annotationRound in this.muehs(true))
+			foreach (ElvaRo.WPF.Charting.Annotations.AnnotationRound annotationRound in this.GetAnnotations(true))
 			{
 				annotationRound.muegv(eventArguments, eventType, jjkro.mttmw, false, outsideGraph, false);
-				if (annotationRound.mtwlw!=0)
+				if (annotationRound.m_interactionState!=0)
 				{
-					this.mtxni.mtsbb=annotationRound;
+					this.mibMouseOn.Item=annotationRound;
 					// Selecting an annotation deselects every other selected annotation. When at
 					// least one was deselected, a change notification is raised once for the view.
 					if (annotationRound.mtwlz)
 					{
 						bool deselected=false;
-						foreach (ElvaRo.WPF.Charting.Annotations.AnnotationRound other in this.muehs(false))
+						foreach (ElvaRo.WPF.Charting.Annotations.AnnotationRound other in this.GetAnnotations(false))
 						{
 							if (other==annotationRound || !other.mtwlz)
 							{
@@ -1561,11 +1561,11 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 					}
 					ElvaRo.WPF.Charting.Titles.TitleBase titleBase=this.mtyjg[i].mtsob as ElvaRo.WPF.Charting.Titles.TitleBase;
 					titleBase.muegv(eventArguments, eventType, jjkro.mttmw, false, outsideGraph, false);
-					if (titleBase.mtwlw==0)
+					if (titleBase.m_interactionState==0)
 					{
 						continue;
 					}
-					this.mtxni.mtsbb=titleBase;
+					this.mibMouseOn.Item=titleBase;
 					return true;
 				}
 			}
@@ -1580,23 +1580,23 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 					}
 					ElvaRo.WPF.Charting.Titles.TitleBase titleBase1=this.mtyjh[j].mtsoc as ElvaRo.WPF.Charting.Titles.TitleBase;
 					titleBase1.muegv(eventArguments, eventType, jjkro.mttmw, false, outsideGraph, false);
-					if (titleBase1.mtwlw==0)
+					if (titleBase1.m_interactionState==0)
 					{
 						continue;
 					}
-					this.mtxni.mtsbb=titleBase1;
+					this.mibMouseOn.Item=titleBase1;
 					return true;
 				}
 			}
-			IEnumerator<ElvaRo.WPF.Charting.EventMarkers.RoundEventMarkerBase> markers=this.muehu(true);
+			IEnumerator<ElvaRo.WPF.Charting.EventMarkers.RoundEventMarkerBase> markers=this.GetEventMarkerEnumerator(true);
 			while (markers.MoveNext())
 			{
 				markers.Current.muegv(eventArguments, eventType, jjkro.mttmw, false, outsideGraph, false);
-				if (markers.Current.mtwlw==0)
+				if (markers.Current.m_interactionState==0)
 				{
 					continue;
 				}
-				this.mtxni.mtsbb=markers.Current;
+				this.mibMouseOn.Item=markers.Current;
 				return true;
 			}
 			if (this.DeviceButtonClickCheck(View2D.ObjectType.Axis, eventArguments, eventType, outsideGraph, true))
@@ -1636,13 +1636,13 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 		protected override bool UserInteractiveDeviceMoved(UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, LightningChart chart)
 		{
 			this.UserDeviceCheckStarting();
-			if (this.mtucu==null)
+			if (this.m_Chart==null)
 			{
 				return false;
 			}
 			base.UserInteractiveDeviceMoved(eventArguments, eventType, chart);
 			bool outsideGraph=!this.m_bUserInteractiveDeviceIsOverGraph;
-			RD_DX::Double2 position=this.mtqcj.mtutn;
+			RD_DX::Double2 position=this.m_Chart.mtutn;
 			int x=(int)position.X;
 			int y=(int)position.Y;
 			if (this.MoveOnSameCoordinate(x, y))
@@ -1650,29 +1650,29 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 				return false;
 			}
 			UserInteractiveObject handledObject=null;
-			if (this.mtxmr==View2D.ngahh.mttov)
+			if (this.ZoomPanStateInternal==View2D.ZoomPanState.None)
 			{
-				if (this.mtxni.mtsbb is UserInteractiveObject)
+				if (this.mibMouseOn.Item is UserInteractiveObject)
 				{
-					UserInteractiveObject activeObject=this.mtxni.mtsbb as UserInteractiveObject;
+					UserInteractiveObject activeObject=this.mibMouseOn.Item as UserInteractiveObject;
 					// The active object keeps the move only while it is in a state other than
 					// idle-over, zero or release. If it declines the move, it stops being the
 					// active object.
-					if (activeObject.mtwlw!=UserInteractiveObject.InteractionState.IdleOver && activeObject.mtwlw!=0 && activeObject.mtwlw!=UserInteractiveObject.InteractionState.Release)
+					if (activeObject.m_interactionState!=UserInteractiveObject.InteractionState.IdleOver && activeObject.m_interactionState!=0 && activeObject.m_interactionState!=UserInteractiveObject.InteractionState.Release)
 					{
 						handledObject=activeObject;
 						if (this.HandleDeviceMoveAction(eventArguments, outsideGraph, activeObject))
 						{
 							return true;
 						}
-						this.mtxni.mtsbb=null;
+						this.mibMouseOn.Item=null;
 					}
-					else if (activeObject.mtwlw==0)
+					else if (activeObject.m_interactionState==0)
 					{
-						this.mtxni.mtsbb=null;
+						this.mibMouseOn.Item=null;
 					}
 				}
-				if (this.mtqcj.m_title.m_bVisible && this.mtqcj.m_title.m_bUserInteraction && this.mtqcj.m_title!=handledObject && this.HandleDeviceMoveAction(eventArguments, outsideGraph, this.mtqcj.m_title))
+				if (this.m_Chart.m_title.m_bVisible && this.m_Chart.m_title.m_bUserInteraction && this.m_Chart.m_title!=handledObject && this.HandleDeviceMoveAction(eventArguments, outsideGraph, this.m_Chart.m_title))
 				{
 					return true;
 				}
@@ -1697,7 +1697,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 						if (this.m_legendBox.LegendBoxTitleStateUpdateEnabled())
 						{
 							bool itemFound=false;
-							IEnumerator enumerator=this.muehr();
+							IEnumerator enumerator=this.GetLegedBoxObjectContainersIterator();
 							this.m_legendBox.mtxgn=false;
 							while (enumerator.MoveNext())
 							{
@@ -1732,11 +1732,11 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 							}
 							if (itemFound)
 							{
-								this.m_legendBox.mtwlx=this.m_legendBox.mtwlw;
+								this.m_legendBox.mtwlx=this.m_legendBox.m_interactionState;
 								this.m_legendBox.mtxgn=true;
-								if (this.mtxni.mtsbb==null)
+								if (this.mibMouseOn.Item==null)
 								{
-									this.mtxni.mtsbb=this.m_legendBox;
+									this.mibMouseOn.Item=this.m_legendBox;
 								}
 								this.m_legendBox.mtwly=true;
 								return true;
@@ -1744,9 +1744,9 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 						}
 						// When the legend was highlighting but its own state is now zero, all item
 						// highlights are cleared once and the flag is reset.
-						if (this.m_legendBox.mtxgn && this.m_legendBox.mtwlw==0)
+						if (this.m_legendBox.mtxgn && this.m_legendBox.m_interactionState==0)
 						{
-							IEnumerator enumerator1=this.muehr();
+							IEnumerator enumerator1=this.GetLegedBoxObjectContainersIterator();
 							while (enumerator1.MoveNext())
 							{
 								IHighlightingItemInt highlightingItem1=enumerator1.Current as HighlightingItemBase;
@@ -1780,7 +1780,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 						}
 					}
 				}
-				foreach (ElvaRo.WPF.Charting.Annotations.AnnotationRound annotationRound in this.muehs(true))
+				foreach (ElvaRo.WPF.Charting.Annotations.AnnotationRound annotationRound in this.GetAnnotations(true))
 				{
 					if (!annotationRound.m_bVisible || annotationRound==handledObject || !this.HandleDeviceMoveAction(eventArguments, outsideGraph, annotationRound))
 					{
@@ -1814,7 +1814,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 					}
 					return true;
 				}
-				IEnumerator<ElvaRo.WPF.Charting.EventMarkers.RoundEventMarkerBase> markers=this.muehu(true);
+				IEnumerator<ElvaRo.WPF.Charting.EventMarkers.RoundEventMarkerBase> markers=this.GetEventMarkerEnumerator(true);
 				while (markers.MoveNext())
 				{
 					if (markers.Current==handledObject || !this.HandleDeviceMoveAction(eventArguments, outsideGraph, markers.Current))
@@ -1840,7 +1840,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 					return true;
 				}
 			}
-			if (this.mtxmr==View2D.ngahh.mtxmt)
+			if (this.ZoomPanStateInternal==View2D.ZoomPanState.RectangleZooming)
 			{
 				this.m_ptZoomEnd=new PointInt(x, y);
 				this.FreeZoomDrawData();
@@ -1861,7 +1861,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 					return true;
 				}
 				bool rightToLeft=this.m_ptZoomStart.X > this.m_ptZoomEnd.X;
-				ZoomPanOptionsRound zoomPanOptions=this.muehv();
+				ZoomPanOptionsRound zoomPanOptions=this.GetZoomPanOptions();
 				// A right-to-left drag that does not zoom into the rectangle is drawn as a frame
 				// with a diagonal cross, using the zoom-out line style. Any other drag is drawn as
 				// a plain rectangle using the zoom line style.
@@ -1870,8 +1870,8 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 					RD_DX::PointFloat[] crossPoints=new RD_DX::PointFloat[] { new RD_DX::PointFloat(left, top), new RD_DX::PointFloat(right, bottom), new RD_DX::PointFloat(right, top), new RD_DX::PointFloat(left, bottom) };
 					RD_DX::PointFloat[] framePoints=new RD_DX::PointFloat[] { new RD_DX::PointFloat(left, top), new RD_DX::PointFloat(right, top), new RD_DX::PointFloat(right, bottom), new RD_DX::PointFloat(left, bottom), new RD_DX::PointFloat(left, top) };
 					this.FreeZoomDrawData();
-					this.mtxmn=this.mtqcj.m_rd.mudwd(crossPoints, true, (float)zoomPanOptions.m_zoomOutRectLine.m_dWidth, jjkrh.mttmf(zoomPanOptions.m_zoomOutRectLine.m_enumPattern), zoomPanOptions.m_zoomOutRectLine.m_iPatternScale, (jjkmx)zoomPanOptions.m_zoomOutRectLine.m_enumAntiAliasing, zoomPanOptions.m_zoomOutRectLine.mtsnw.mtssf(), zoomPanOptions.m_zoomOutRectLine.mtwja, true, false, true);
-					this.mtxmm=this.mtqcj.m_rd.mudwd(framePoints, false, (float)zoomPanOptions.m_zoomOutRectLine.m_dWidth, jjkrh.mttmf(zoomPanOptions.m_zoomOutRectLine.m_enumPattern), zoomPanOptions.m_zoomOutRectLine.m_iPatternScale, (jjkmx)zoomPanOptions.m_zoomOutRectLine.m_enumAntiAliasing, zoomPanOptions.m_zoomOutRectLine.mtsnw.mtssf(), zoomPanOptions.m_zoomOutRectLine.mtwja, true, false, true);
+					this.mtxmn=this.m_Chart.m_rd.mudwd(crossPoints, true, (float)zoomPanOptions.m_zoomOutRectLine.m_dWidth, jjkrh.mttmf(zoomPanOptions.m_zoomOutRectLine.m_enumPattern), zoomPanOptions.m_zoomOutRectLine.m_iPatternScale, (jjkmx)zoomPanOptions.m_zoomOutRectLine.m_enumAntiAliasing, zoomPanOptions.m_zoomOutRectLine.m_color.mtssf(), zoomPanOptions.m_zoomOutRectLine.mtwja, true, false, true);
+					this.mtxmm=this.m_Chart.m_rd.mudwd(framePoints, false, (float)zoomPanOptions.m_zoomOutRectLine.m_dWidth, jjkrh.mttmf(zoomPanOptions.m_zoomOutRectLine.m_enumPattern), zoomPanOptions.m_zoomOutRectLine.m_iPatternScale, (jjkmx)zoomPanOptions.m_zoomOutRectLine.m_enumAntiAliasing, zoomPanOptions.m_zoomOutRectLine.m_color.mtssf(), zoomPanOptions.m_zoomOutRectLine.mtwja, true, false, true);
 					this.mtxmk=RD_DX::RectangleRD.Empty;
 					this.mtxml=new RD_DX::RectangleRD(framePoints[0].X, System.Math.Min(crossPoints[0].Y, crossPoints[1].Y), crossPoints[1].X - crossPoints[0].X, System.Math.Abs(crossPoints[1].Y - crossPoints[0].Y));
 				}
@@ -1880,18 +1880,18 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 					global::ElvaRo.RenderingEngine.DrawData.mtsbk(this.mtxmm);
 					this.mtxmk=new RD_DX::RectangleRD(left, top, right - left, bottom - top);
 					this.mtxml=RD_DX::RectangleRD.Empty;
-					this.mtxmm=this.mtqcj.m_rd.muefp(this.mtxmk, false, (float)zoomPanOptions.m_zoomRectLine.m_dWidth, jjkrh.mttmf(zoomPanOptions.m_zoomRectLine.m_enumPattern), zoomPanOptions.m_zoomRectLine.m_iPatternScale, (jjkmx)zoomPanOptions.m_zoomRectLine.m_enumAntiAliasing, zoomPanOptions.m_zoomRectLine.mtsnw.mtssf(), zoomPanOptions.m_zoomRectLine.mtwja);
+					this.mtxmm=this.m_Chart.m_rd.muefp(this.mtxmk, false, (float)zoomPanOptions.m_zoomRectLine.m_dWidth, jjkrh.mttmf(zoomPanOptions.m_zoomRectLine.m_enumPattern), zoomPanOptions.m_zoomRectLine.m_iPatternScale, (jjkmx)zoomPanOptions.m_zoomRectLine.m_enumAntiAliasing, zoomPanOptions.m_zoomRectLine.m_color.mtssf(), zoomPanOptions.m_zoomRectLine.mtwja);
 				}
-				((IChartNodeInt)this.mtqcj).muegl(this, this, 0u, "");
+				((IChartNodeInt)this.m_Chart).muegl(this, this, 0u, "");
 				return true;
 			}
 			// The pan starts only after the cursor has moved at least the pan threshold on either
 			// axis. After that, m_bPanning keeps it going even for small moves. The new center is
 			// the pan start center plus the cursor offset, converted to unit-circle values.
-			if (this.mtxmr==View2D.ngahh.mtxmx)
+			if (this.ZoomPanStateInternal==View2D.ZoomPanState.Panning)
 			{
 				RD_DX::PointFloat pointFloat=new RD_DX::PointFloat((float)x, (float)y) - this.mtyiy;
-				if (this.m_bPanning || System.Math.Abs(pointFloat.X) >= this.muehv().m_iMousePanThreshold || System.Math.Abs(pointFloat.Y) >= this.muehv().m_iMousePanThreshold)
+				if (this.m_bPanning || System.Math.Abs(pointFloat.X) >= this.GetZoomPanOptions().m_iMousePanThreshold || System.Math.Abs(pointFloat.Y) >= this.GetZoomPanOptions().m_iMousePanThreshold)
 				{
 					this.m_bPanning=true;
 					this.SetZoomCenter(this.CoordToZoomCenter(this.mtyiz + pointFloat), true);
@@ -1993,7 +1993,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 		private void NormalizeZoomRectangle(ref RectangleXYF rect)
 		{
 			this.FixAspectRatio(ref rect, false);
-			if (!this.muehv().m_bRectangleZoomAboutOrigin)
+			if (!this.GetZoomPanOptions().m_bRectangleZoomAboutOrigin)
 			{
 				if (rect.Width < 0)
 				{
@@ -2051,7 +2051,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 			}
 		}
 
-		internal virtual bool mtzeg()
+		internal virtual bool UpdateViewItemCount()
 		{
 			return false;
 		}
@@ -2059,12 +2059,12 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 		internal void mtxnt(UserInteractiveObject item)
 		{
 			bool cursorSet=false;
-			if (this.mtxmr==View2D.ngahh.mtxmt)
+			if (this.ZoomPanStateInternal==View2D.ZoomPanState.RectangleZooming)
 			{
 				this.SetChartCursor(MouseCursors.Cross);
 				cursorSet=true;
 			}
-			if (!cursorSet && this.mtxmr==View2D.ngahh.mtxmx && this.m_bPanning)
+			if (!cursorSet && this.ZoomPanStateInternal==View2D.ZoomPanState.Panning && this.m_bPanning)
 			{
 				this.SetChartCursor(MouseCursors.Pan);
 				cursorSet=true;
@@ -2080,10 +2080,10 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 		/// distance means that nothing has been found yet. The winning series is stored in
 		/// seriesFound, and nearestPoint is left unchanged when no series qualifies.
 		/// </summary>
-		internal virtual bool muehp(RD_DX::PointFloat point, ref RD_DX::PointFloat nearestPoint)
+		internal virtual bool GetNearestDataPointCoord(RD_DX::PointFloat point, ref RD_DX::PointFloat nearestPoint)
 		{
 			RD_DX::PointFloat pointFloat;
-			List<RoundItemBase> roundItemBases=this.mueht();
+			List<RoundItemBase> roundItemBases=this.GetChildsList();
 			RD_DX::PointFloat bestPoint=new RD_DX::PointFloat(float.NaN, float.NaN);
 			double distance=double.NaN;
 			double bestDistance=double.NaN;
@@ -2094,7 +2094,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 				{
 					continue;
 				}
-				pointFloat=this.muehp(point, series, out distance);
+				pointFloat=this.GetNearestDataPointCoord(point, series, out distance);
 				if (double.IsNaN(bestDistance) || distance < bestDistance)
 				{
 					bestDistance=distance;
@@ -2144,7 +2144,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 			}
 			// The angle range 0 to 2π makes a full circle. When the inner and outer radii are
 			// equal, the shape is a filled disc rather than a ring.
-			this.mtqcj.m_rd.mudxx(this.m_ptCenter, 0, 6.283185307179586, 0, 0, outerRadius, RD_DX::ColorRD.White, RD_DX::ColorRD.White, innerRadius, ref pointFloatArray, ref rectangleRD, ref mask);
+			this.m_Chart.m_rd.mudxx(this.m_ptCenter, 0, 6.283185307179586, 0, 0, outerRadius, RD_DX::ColorRD.White, RD_DX::ColorRD.White, innerRadius, ref pointFloatArray, ref rectangleRD, ref mask);
 			this.m_contentMask=mask;
 			this.m_bContentMaskDirty=false;
 			return this.m_contentMask;
@@ -2156,11 +2156,11 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 		/// </summary>
 		internal RD_DX::RectangleRD mtyjz()
 		{
-			if (this.mtqcj==null || this.mtqcj.m_rd==null)
+			if (this.m_Chart==null || this.m_Chart.m_rd==null)
 			{
 				return RD_DX::RectangleRD.Empty;
 			}
-			ElvaRo.RenderingEngine.IRenderingEngine renderingEngine = this.mtqcj.m_rd;
+			ElvaRo.RenderingEngine.IRenderingEngine renderingEngine = this.m_Chart.m_rd;
 			RD_DX::RectangleRD previousClip = renderingEngine.mttdu();
 			RD_DX::RectangleRD rectangleRD = this.mtxnc;
 			renderingEngine.mttdv(rectangleRD);
@@ -2169,11 +2169,11 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 
 		internal void mtyjz(RD_DX::RectangleRD clip)
 		{
-			if (this.mtqcj==null || this.mtqcj.m_rd==null)
+			if (this.m_Chart==null || this.m_Chart.m_rd==null)
 			{
 				return;
 			}
-			this.mtqcj.m_rd.mttdv(clip);
+			this.m_Chart.m_rd.mttdv(clip);
 		}
 
 		public override string ToString()
@@ -2190,7 +2190,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 			diameter=0;
 			centerX=0;
 			centerY=0;
-			if (this.mtqcj==null)
+			if (this.m_Chart==null)
 			{
 				return false;
 			}
@@ -2224,8 +2224,8 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 			{
 				return;
 			}
-			ZoomPanOptionsRound zoomPanOptions=this.muehv();
-			if (this.mtqcj==null || zoomPanOptions==null || zoomPanOptions.m_rectangleZoomingThreshold==null)
+			ZoomPanOptionsRound zoomPanOptions=this.GetZoomPanOptions();
+			if (this.m_Chart==null || zoomPanOptions==null || zoomPanOptions.m_rectangleZoomingThreshold==null)
 			{
 				return;
 			}
@@ -2263,17 +2263,17 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 						}
 						if (restore)
 						{
-							lock (this.mtqcj.mtutv)
+							lock (this.m_Chart.mtutv)
 							{
-								this.mtqcj.mtuvg++;
+								this.m_Chart.mtuvg++;
 							}
 							if (this.SetZoomCenter(state.Center, false) | this.SetZoomScale((double)state.Scale, true))
 							{
 								this.HandleViewChanged();
 							}
-							lock (this.mtqcj.mtutv)
+							lock (this.m_Chart.mtutv)
 							{
-								this.mtqcj.mtuvg--;
+								this.m_Chart.mtuvg--;
 							}
 						}
 					}
@@ -2481,7 +2481,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 		{
 			this.mtyiz=this.m_ptCenter;
 			this.m_bPanning=false;
-			this.mtxmr=View2D.ngahh.mtxmx;
+			this.ZoomPanStateInternal=View2D.ZoomPanState.Panning;
 		}
 
 		/// <summary>
@@ -2490,7 +2490,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 		/// </summary>
 		internal void mtykc(float deltaX, float deltaY)
 		{
-			if (this.m_bPanning || System.Math.Abs(deltaX) >= this.muehv().m_iMousePanThreshold || System.Math.Abs(deltaY) >= this.muehv().m_iMousePanThreshold)
+			if (this.m_bPanning || System.Math.Abs(deltaX) >= this.GetZoomPanOptions().m_iMousePanThreshold || System.Math.Abs(deltaY) >= this.GetZoomPanOptions().m_iMousePanThreshold)
 			{
 				this.m_bPanning=true;
 				RD_DX::PointFloat pointFloat=new RD_DX::PointFloat(deltaX, deltaY);

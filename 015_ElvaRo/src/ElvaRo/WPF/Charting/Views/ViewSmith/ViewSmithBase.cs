@@ -139,7 +139,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewSmith
       return items;
     }
 
-    internal override IEnumerator<EventMarkers.RoundEventMarkerBase> muehu(bool reverse = false)
+    internal override IEnumerator<EventMarkers.RoundEventMarkerBase> GetEventMarkerEnumerator(bool reverse = false)
     {
       if (this.m_listEventMarkers == null)
         return null;
@@ -147,7 +147,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewSmith
       return new ReverseEnumeratorGeneric<EventMarkers.SmithEventMarker>(this.m_listEventMarkers, reverse);
     }
 
-    internal override ReadOnlyEnumeratorGeneric<ElvaRo.WPF.Charting.Annotations.AnnotationRound> muehs(bool reverse = false)
+    internal override ReadOnlyEnumeratorGeneric<ElvaRo.WPF.Charting.Annotations.AnnotationRound> GetAnnotations(bool reverse = false)
     {
       ReadOnlyEnumeratorGeneric<ElvaRo.WPF.Charting.Annotations.AnnotationRound> enumerator;
       if (this.m_listAnnotations != null)
@@ -372,12 +372,12 @@ namespace ElvaRo.WPF.Charting.Views.ViewSmith
 
     #endregion Nearest point search
 
-    internal override System.Collections.IEnumerator muehr()
+    internal override System.Collections.IEnumerator GetLegedBoxObjectContainersIterator()
     {
       return new ReadOnlyEnumeratorMulti(new System.Collections.IList[] { this.m_listSmithLineSeries }, false);
     }
 
-    internal override ViewRound.ZoomPanOptionsRound muehv()
+    internal override ViewRound.ZoomPanOptionsRound GetZoomPanOptions()
     {
       return this.m_zoomPanOptions;
     }

@@ -825,7 +825,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 
         internal void UpdateRelatedLocations(LabelLocatorItem item)
         {
-            if (m_owner != null && item != null)
+            if (m_Parent != null && item != null)
             {
                 item.m_arrRelatedLocation = null;
                 lock (item)
@@ -2108,15 +2108,15 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                     GetTitleInfo(ri, out title, out lockedTitleBase, out offset);
                     if (!lockedTitleBase)
                     {
-                        if (title.m_owner is SeriesBaseXY)
+                        if (title.m_Parent is SeriesBaseXY)
                         {
-                            SeriesBaseXY sbxy = title.m_owner as SeriesBaseXY;
+                            SeriesBaseXY sbxy = title.m_Parent as SeriesBaseXY;
                             usedAxisX = sbxy.m_axisX;
                             usedAxisY = sbxy.m_axisY;
                         }
-                        else if (title.m_owner is LineCollection)
+                        else if (title.m_Parent is LineCollection)
                         {
-                            LineCollection lc = title.m_owner as LineCollection;
+                            LineCollection lc = title.m_Parent as LineCollection;
                             usedAxisX = lc.m_axisX;
                             usedAxisY = lc.m_axisY;
                         }
@@ -2231,25 +2231,25 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                     GetTitleInfo(ri, out title, out lockedTitleBase, out offset);
                     if (!lockedTitleBase)
                     {
-                        if (title.m_owner is SeriesBaseXY)
+                        if (title.m_Parent is SeriesBaseXY)
                         {
-                            SeriesBaseXY sbxy = title.m_owner as SeriesBaseXY;
+                            SeriesBaseXY sbxy = title.m_Parent as SeriesBaseXY;
                             usedAxisX = sbxy.m_axisX;
                             usedAxisY = sbxy.m_axisY;
                         }
-                        else if (title.m_owner is LineCollection)
+                        else if (title.m_Parent is LineCollection)
                         {
-                            LineCollection lc = title.m_owner as LineCollection;
+                            LineCollection lc = title.m_Parent as LineCollection;
                             usedAxisX = lc.m_axisX;
                             usedAxisY = lc.m_axisY;
                         }
-                        else if (title.m_owner is AxisY)
+                        else if (title.m_Parent is AxisY)
                         {
-                            usedAxisY = title.m_owner as AxisY;
+                            usedAxisY = title.m_Parent as AxisY;
                         }
-                        else if (title.m_owner is AxisX)
+                        else if (title.m_Parent is AxisX)
                         {
-                            usedAxisX = title.m_owner as AxisX;
+                            usedAxisX = title.m_Parent as AxisX;
                         }
                         else
                         {

@@ -1,0 +1,12 @@
+// SunstealerEventArgs: the arguments of a tile that is ready to be written to the cache, declared
+// in no part. Written from its handler in TileCacheWriter.cs (OnReadyToLoad): the tile.
+using System;
+
+namespace ElvaRo.WinForms.Charting.Maps
+{
+	internal class SunstealerEventArgs : EventArgs
+	{
+		/// <summary>The tile to write.</summary>
+		internal Tile Tile;
+	}
+}

@@ -1,0 +1,15 @@
+// TileDataReadyHandlerArgs: the arguments of Tile.TileDataReady, declared in no part. Written from
+// its sender in Tile.cs: the tile whose data is ready and whether its bitmap must be rebuilt.
+using System;
+
+namespace ElvaRo.WinForms.Charting.Maps
+{
+	public class TileDataReadyHandlerArgs : EventArgs
+	{
+		/// <summary>True when the tile's bitmap must be rebuilt.</summary>
+		internal bool m_bInvalidateBitmap;
+
+		/// <summary>The tile whose data is ready.</summary>
+		internal Tile m_tcMap;
+	}
+}

@@ -1,0 +1,16 @@
+// TileLoadEventArgs: the arguments of a finished tile download, declared in no part. Written from
+// its handler in TileCacheWorker.cs (t_LoadComplete): the loaded tile, and whether it is saved to
+// the disk cache (the handler clears it when the layer caches no images).
+using System;
+
+namespace ElvaRo.WinForms.Charting.Maps
+{
+	internal class TileLoadEventArgs : EventArgs
+	{
+		/// <summary>The loaded tile.</summary>
+		internal Tile m_tile;
+
+		/// <summary>True when the tile is saved to the disk cache.</summary>
+		internal bool m_bSaveToCache = true;
+	}
+}

@@ -1,0 +1,22 @@
+// AnnotationTargetCoordinates: joined from 018_ElvaRoWPFChartingMVVM/src/AnnotationTargetCoordinates.cs (015 and 023 hold no copy; their annotations use it).
+using System.ComponentModel;
+
+namespace ElvaRo.WPF.Charting
+{
+	/// <summary>
+	/// Annotation target coordinate system.
+	/// </summary>
+	public enum AnnotationTargetCoordinates
+	{
+		/// <summary>
+		/// Use screen coordinates.
+		/// </summary>
+		[DescriptionAttribute("Use screen coordinates.")]
+		ScreenCoordinates,
+		/// <summary>
+		/// Use axis values.
+		/// </summary>
+		[DescriptionAttribute("Use axis values.")]
+		AxisValues
+	}
+}

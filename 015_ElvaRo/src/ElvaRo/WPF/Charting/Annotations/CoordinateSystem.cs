@@ -1,0 +1,28 @@
+// CoordinateSystem: joined from 018_ElvaRoWPFChartingMVVM/src/CoordinateSystem.cs (015 and 023 hold no copy; their annotations use it).
+using System.ComponentModel;
+
+namespace ElvaRo.WPF.Charting
+{
+	/// <summary>
+	/// Coordinate system selector.
+	/// </summary>
+	[DescriptionAttribute("Coordinate system selector.")]
+	public enum CoordinateSystem
+	{
+		/// <summary>
+		/// Use screen coordinates.
+		/// </summary>
+		[DescriptionAttribute("Use screen coordinates.")]
+		ScreenCoordinates = 0,
+		/// <summary>
+		/// Use relative screen coordinates to target.
+		/// </summary>
+		[DescriptionAttribute("Use relative screen coordinates to target.")]
+		RelativeCoordinatesToTarget,
+		/// <summary>
+		/// Use axis values.
+		/// </summary>
+		[DescriptionAttribute("Use axis values.")]
+		AxisValues
+	}
+}

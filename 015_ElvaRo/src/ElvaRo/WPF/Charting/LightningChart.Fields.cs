@@ -1,0 +1,72 @@
+using ElvaRo.RenderingEngine;
+using ElvaRo.WPF.Charting.Views;
+using ElvaRo.WPF.Charting.Views.View3D;
+
+namespace ElvaRo.WPF.Charting
+{
+	// Fields of the chart that its files read and write and that none of them declares. The plain
+	// names are those of 016 BindableCharting's chart class (LightningChart.Fields.cs, LanneRen.12.cs,
+	// LightningChart.Node.cs, LanneRen.cs, LanneRenBack.cs), with the same initial values.
+	public sealed partial class LightningChart
+	{
+		internal RenderOptionsCommon m_renderOptions;
+		internal ChartOptions m_chartOptions;
+		internal Fill m_fillBackground;
+		internal ActiveView m_chartType;
+		internal IRenderingEngine m_OrgEngine;
+		internal bool m_bDisposed;
+		internal bool m_bDisposing;
+		internal int m_iClientSizeH = 0;
+		internal int m_iClientSizeW = 0;
+		private SharpDX.Matrix m_mtxIdentity = SharpDX.Matrix.Identity;
+		internal ScrollBarBase m_activeScrollBar;
+
+		// The 3D view being drawn (m_view3D or m_viewPie3D), set when the active view binds its renderers.
+		internal View3DBase rbiwc;
+
+		// Graph margins: left and top beside the declared right and bottom (rbjez, rbjfa).
+		internal int rbjex;
+		internal int rbjey;
+
+		// The text measurer that layout code hands on (016's m_measureString).
+		internal MeasureTextHandler rbjbe;
+
+		// The XY legend box layout calculator (016's m_legendBoxLayoutCalculator, created with the chart).
+		internal taweo rbjct = new taweo();
+
+		// Stencil clear colour (016's m_colorStencilClear) and the blink highlight colour (016's
+		// m_colorBlinkGradient) with its counter, which the blink colouring advances.
+		internal ElvaRo.RenderingDefinitions.ColorRD rbjad = new ElvaRo.RenderingDefinitions.ColorRD(0, 0, 0, 0);
+		internal ElvaRo.RenderingDefinitions.ColorRD rbiwi;
+		internal int rbixa;
+
+		// The visible Y axes, collected anew in list order for each layout.
+		internal System.Collections.Generic.List<Axes.AxisY> rbjfn = new System.Collections.Generic.List<Axes.AxisY>();
+
+		// Left edge of the graph area, set from the left margin (rbjex).
+		internal int rbixo;
+
+		// Stencil of the graph area that series clip to.
+		internal DrawData rbjem;
+
+		/// <summary>
+		/// Points the text measurer at the active engine, or at the GDI engine when one is given; with
+		/// neither, the measurer is cleared (016 BindableCharting's UpdateEngineDelegates).
+		/// </summary>
+		internal void rbjid(tawae gdi)
+		{
+			if (gdi == null && m_rd != null)
+			{
+				rbjbe = new MeasureTextHandler(m_rd.MeasureString);
+			}
+			else if (gdi != null)
+			{
+				rbjbe = new MeasureTextHandler(gdi.rbhne);
+			}
+			else
+			{
+				rbjbe = null;
+			}
+		}
+	}
+}

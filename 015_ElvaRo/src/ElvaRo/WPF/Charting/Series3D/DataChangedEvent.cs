@@ -1,0 +1,20 @@
+// DataChangedEvent: declared nowhere in the repository. Written from its callers, the property setters of
+// SurfaceGridSeries3D and SurfaceMeshSeries3D; the values are the change flags that WaterfallSeries3D's
+// setters pass for the same kinds of change (lighting and geometry 0x20, wireframe and contour styles 0x40).
+using System;
+
+namespace ElvaRo.WPF.Charting.Series3D
+{
+    /// <summary>
+    /// Kinds of change that a 3D surface setting makes, as flags for OnPropertyChanged.
+    /// </summary>
+    [Flags]
+    internal enum DataChangedEvent : uint
+    {
+        /// <summary>The surface geometry must be processed again.</summary>
+        RequiresDataProcess = 0x20,
+
+        /// <summary>Only the look (wireframe, contours, fill) changes.</summary>
+        Appearance = 0x40
+    }
+}

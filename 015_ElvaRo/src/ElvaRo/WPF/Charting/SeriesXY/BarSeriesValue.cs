@@ -1,0 +1,26 @@
+// BarSeriesValue: joined from 016_ElvaRo/src/WPF/BindableCharting/SeriesXY/BarSeriesValue.cs (the 016_ElvaRo flavour's copy); 015 and 023 hold none.
+using System;
+using System.ComponentModel;
+
+namespace ElvaRo.WPF.Charting.SeriesXY
+{
+    /// <summary>
+    /// One bar of a bar series: its location on the category axis, its value and its label text.
+    /// </summary>
+    [Serializable]
+    [Description("Bar series value: location, value and label text.")]
+    public struct BarSeriesValue
+    {
+        /// <summary>Location on the category axis.</summary>
+        [Description("Location on the category axis.")]
+        public double Location;
+
+        /// <summary>Value of the bar.</summary>
+        [Description("Value of the bar.")]
+        public double Value;
+
+        /// <summary>Label text of the bar.</summary>
+        [Description("Label text of the bar.")]
+        public string Text;
+    }
+}

@@ -1,0 +1,181 @@
+// IntensitySeriesBase: joined from 016_ElvaRo/src/WPF/BindableCharting/SeriesXY/IntensitySeriesBase.cs (the 016_ElvaRo flavour's copy,
+// written there from the intensity series and their callers); 015 and 023 hold none.
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Windows;
+
+using ElvaRo.RenderingDefinitions;
+using ElvaRo.RenderingEngine;
+using ElvaRo.WPF.Charting.Axes;
+using ElvaRo.WPF.Charting.Titles;
+using ElvaRo.WPF.Charting.Views.ViewXY;
+
+namespace ElvaRo.WPF.Charting.SeriesXY
+{
+	/// <summary>
+	/// Base class of the intensity series (grid and mesh): their data, palette, fill, wireframe,
+	/// contour and stencil settings, and the draw data that the chart renders for them.
+	/// </summary>
+	[Serializable]
+	[Description("Base class of the intensity series.")]
+	public abstract class IntensitySeriesBase : SeriesBaseXY
+	{
+		#region Dependency properties
+
+		/// <summary>
+		/// Value-range palette. This is a dependency property.
+		/// </summary>
+		public static readonly DependencyProperty ValueRangePaletteProperty =
+			DependencyProperty.Register("ValueRangePalette", typeof(ValueRangePalette), typeof(IntensitySeriesBase), new PropertyMetadata(null, ValueRangePaletteChanged));
+
+		/// <summary>
+		/// Gets or sets the value-range palette. This is a dependency property.
+		/// </summary>
+		public ValueRangePalette ValueRangePalette
+		{
+			get => (ValueRangePalette)GetValue(ValueRangePaletteProperty);
+			set => SetValue(ValueRangePaletteProperty, value);
+		}
+
+		internal static void ValueRangePaletteChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+		{
+			var series = (IntensitySeriesBase)d;
+			var newValue = (ValueRangePalette)e.NewValue;
+			if (series.m_palette == newValue || newValue == null)
+				return;
+			series.m_palette = newValue;
+			series.m_palette.SetNewParent(series);
+			series.OnPropertyChanged(series, series, 0, "");
+		}
+
+		#endregion
+
+		#region Settings
+
+		internal SeriesTitle m_title;
+		internal ValueRangePalette m_palette;
+		internal IntensityFillStyle m_fillStyle = IntensityFillStyle.Paletted;
+		internal SurfaceWireframeType m_wireframeType = SurfaceWireframeType.None;
+		internal LineStyle m_lineStyleWireframe;
+		internal ContourLineTypeXY m_contourLineType = ContourLineTypeXY.None;
+		internal LineStyle m_contourLineStyle;
+		internal double m_dFastContourZoneRange = 5;
+		internal bool m_bUseCrossTriangulating;
+		internal IntensitySeriesStencil m_intensitySeriesStencil;
+		internal string m_strUnitsText = "Units";
+		internal string m_strLegendBoxValuesFormat = "0.0";
+		internal AxisValueType m_valueType = AxisValueType.Number;
+
+		#endregion
+
+		#region Data
+
+		/// <summary>
+		/// Data points, indexed [column, row].
+		/// </summary>
+		internal IntensityPoint[,] m_data;
+		internal int m_iSizeX;
+		internal int m_iSizeY;
+
+		#endregion
+
+		#region Cursor and rendering state
+
+		[NonSerialized]
+		internal PointFloat[][] m_renderingPoints;
+		internal int m_iCursoredCol = -1;
+		internal int m_iCursoredRow = -1;
+		internal double m_dCursoredValue;
+		internal ColorRD m_colorCursored;
+		internal bool m_bColorInterpolation;
+		internal bool m_intensityGridIsTooBig;
+		internal bool[] m_aHasPointsChangedSinceLastDrawdataUpdate = new bool[] { true, true };
+
+		#endregion
+
+		/// <summary>
+		/// Constructor.
+		/// </summary>
+		protected IntensitySeriesBase()
+			: base()
+		{
+		}
+
+		/// <summary>
+		/// Constructor.
+		/// </summary>
+		/// <param name="owner">The ViewXY object that owns the series.</param>
+		protected IntensitySeriesBase(ViewXY owner)
+			: base(owner)
+		{
+		}
+
+		protected override void Construct()
+		{
+			base.Construct();
+			m_palette = new ValueRangePalette(this);
+			m_lineStyleWireframe = new LineStyle(this);
+			m_contourLineStyle = new LineStyle(this);
+			m_intensitySeriesStencil = new IntensitySeriesStencil(this);
+		}
+
+		protected override void CreateTitle()
+		{
+			base.CreateTitle();
+			if (m_title != null)
+				m_title.Dispose();
+			m_title = new SeriesTitle(this);
+		}
+
+		/// <summary>
+		/// Clears the intensity data.
+		/// </summary>
+		public override void Clear()
+		{
+			m_data = null;
+			FreeDrawData(false);
+		}
+
+		/// <summary>
+		/// Gets the X, Y and value ranges of the data; false when the series holds no data.
+		/// </summary>
+		public virtual bool GetMinimumsAndMaximums(out double minX, out double maxX, out double minY, out double maxY,
+			out double minValue, out double maxValue)
+		{
+			minX = maxX = minY = maxY = minValue = maxValue = 0;
+			return false;
+		}
+
+		/// <summary>
+		/// Rebuilds the draw data of the sweep page for the X range and the Y axis segment.
+		/// </summary>
+		internal virtual void rbmkd(double xAxisMin, double xAxisMax, int sweepPageIndex, float graphSegmentTop, float graphSegmentHeight)
+		{
+		}
+
+		/// <summary>
+		/// A reference point may lie between the segments of stacked Y axes: limits its Y
+		/// coordinate to the segment of the series' own Y axis.
+		/// </summary>
+		internal void GetGrapAreaAndLimitPosOnYStackSegmentIfNecessary(AxisRange axisRange, ref PointFloat refPos)
+		{
+			float segmentTop, segmentHeight;
+			if (m_axisY == null || !m_axisY.GetGraphSegmentTopAndHeight(out segmentTop, out segmentHeight))
+				return;
+			if (refPos.Y < segmentTop)
+				refPos.Y = segmentTop;
+			else if (refPos.Y > segmentTop + segmentHeight)
+				refPos.Y = segmentTop + segmentHeight;
+		}
+
+		/// <summary>
+		/// Rebuilds the draw data of the additive and subtractive stencil areas.
+		/// </summary>
+		internal void InvalidateStencil()
+		{
+			if (m_intensitySeriesStencil != null)
+				m_intensitySeriesStencil.Invalidate();
+		}
+	}
+}

@@ -1,0 +1,79 @@
+// The chart's own fields that its pieces set and read and none declares (m_rd, the views, the title,
+// the render options...), and the chart's IChartNodeInt side: the chart is the root node of its
+// tree, so it is its own Chart and Parent, and amxpc is the change handler that every node's change
+// reaches last. Written after the WinForms twin (011_ElvaRoWinFormsCharting/src/LanneRen.5.cs), with
+// this flavour's names; amxhg is the chart's GDI renderer (018 GdiRenderer, the twin of 016's
+// RenderDeviceGDIPlus that 016's chart keeps in m_rdGDI).
+using ElvaRo.RenderingEngine;
+using ElvaRo.WPF.ChartingMVVM.Titles;
+using ElvaRo.WPF.ChartingMVVM.Views;
+using ElvaRo.WPF.ChartingMVVM.Views.View3D;
+using ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D;
+using ElvaRo.WPF.ChartingMVVM.Views.ViewPolar;
+using ElvaRo.WPF.ChartingMVVM.Views.ViewSmith;
+using ElvaRo.WPF.ChartingMVVM.Views.ViewXY;
+
+namespace ElvaRo.WPF.ChartingMVVM
+{
+    public sealed partial class LightningChart
+    {
+        internal IRenderingEngine m_rd;
+        internal IRenderingEngine m_OrgEngine;
+        internal GdiRenderer amxhg;
+        internal ViewBase m_activeView;
+        internal ActiveView m_chartType;
+        internal ViewXY m_viewXY;
+        internal View3D m_view3D;
+        internal ViewPolar m_viewPolar;
+        internal ViewSmith m_viewSmith;
+        internal ViewPie3D m_viewPie3D;
+        internal ChartTitle m_title;
+        internal Fill m_fillBackground;
+        internal RenderOptionsCommon m_renderOptions;
+        internal ChartOptions m_chartOptions;
+        internal int m_iMarginLeft;
+        internal int m_iMarginTop;
+        internal int m_iMarginRight;
+        internal int m_iMarginBottom;
+        internal bool m_bDisposing;
+        internal bool m_bDisposed;
+
+        IChartNodeInt IChartNodeInt.Parent => this;
+
+        LightningChart IChartNodeInt.Chart => this;
+
+        /// <summary>
+        /// The chart has no owner to change.
+        /// </summary>
+        bool IChartNodeInt.IsCallFromChild(IChartNodeInt chartObject)
+        {
+            return false;
+        }
+
+        void IChartNodeInt.OnChartObjectPropertyChanged(object sender, object e, uint eventNumber, string ownerMessageInfo)
+        {
+            amxpc(sender, e, eventNumber, ownerMessageInfo);
+        }
+
+        /// <summary>
+        /// A change of the chart or of one of its nodes: a title change lays the title out again, a
+        /// background change checks the font quality, bit 1024 releases the draw data (bitmaps and
+        /// other non-redrawable assets stay), and the chart repaints unless bit 32768 is set.
+        /// </summary>
+        internal void amxpc(object sender, object changedItem, uint eventNumber, string ownerMessageInfo)
+        {
+            if (m_bDisposing || m_bDisposed)
+                return;
+            if (sender is ChartTitle)
+                InvalidateTitleLayout();
+            else if (changedItem != null && changedItem == (object)m_fillBackground)
+                HighqualityFontConflictCheck();
+
+            if ((eventNumber & 1024u) == 1024u)
+                ReleaseAssets(false);
+
+            if ((eventNumber & 32768u) != 32768u)
+                requestUpdate();
+        }
+    }
+}
