@@ -1145,11 +1145,11 @@ internal static class ConversionExtensions
 			wrnwu = shapeStyle.m_bAntialiasing,
 			wrnxg = (float)shapeStyle.m_dBodyThickness,
 			wrnxc = (float)shapeStyle.m_dBorderWidth,
-			wrnwx = shapeStyle.natir.ToArgb(),
-			wrnwy = shapeStyle.natis.ToArgb(),
-			wrnwz = shapeStyle.natkv.ToArgb(),
-			wrnxf = shapeStyle.natkw.ToArgb(),
-			wrnxd = shapeStyle.natku.ToArgb(),
+			wrnwx = shapeStyle.m_color1.ToArgb(),
+			wrnwy = shapeStyle.m_color2.ToArgb(),
+			wrnwz = shapeStyle.m_color3.ToArgb(),
+			wrnxf = shapeStyle.m_colorBitmapImageTint.ToArgb(),
+			wrnxd = shapeStyle.m_colorBorder.ToArgb(),
 			wrnxb = (tcwsx)shapeStyle.m_enumLinearGradientDirection,
 			wrnxa = (GradientFillPoint)shapeStyle.m_enumGradientFill,
 			wrnww = (float)shapeStyle.m_dHeight,
@@ -1159,10 +1159,10 @@ internal static class ConversionExtensions
 		};
 		// When the style asks for the image size and an image index is set (a negative index means
 		// none), the image dimensions replace the configured width and height.
-		if (shapeStyle.m_bUseImageSize && style.wrnwt >= 0)
+		if (shapeStyle.m_bUseImageSize && style.textureID >= 0)
 		{
-			style.wrnwv = shapeStyle.natkx;
-			style.wrnww = shapeStyle.natky;
+			style.width = shapeStyle.natkx;
+			style.height = shapeStyle.natky;
 		}
 		return style;
 	}
@@ -1179,16 +1179,16 @@ internal static class ConversionExtensions
 		{
 			style = pointStyle.m_shape2D.ToRenderPointStyle();
 		}
-		style.wrnxl = pointStyle.m_iDetailLevel;
-		style.wrnxj = (gtarq)pointStyle.m_shape;
-		style.wrnxi = (gtarx)pointStyle.m_shapeType;
+		style.DetailLevel = pointStyle.m_iDetailLevel;
+		style.Shape3D = (gtarq)pointStyle.m_shape;
+		style.ShapeType = (gtarx)pointStyle.m_shapeType;
 		if (pointStyle.m_size != null)
 		{
-			style.wrnxk = new SizeFloat3D((float)pointStyle.m_size.m_dWidth, (float)pointStyle.m_size.m_dHeight, (float)pointStyle.m_size.m_dDepth);
+			style.Size3D = new SizeFloat3D((float)pointStyle.m_size.m_dWidth, (float)pointStyle.m_size.m_dHeight, (float)pointStyle.m_size.m_dDepth);
 		}
-		style.wrnxm = pointStyle.m_rotation.m_dX;
-		style.wrnxn = pointStyle.m_rotation.m_dY;
-		style.wrnxo = pointStyle.m_rotation.m_dZ;
+		style.RotateX = pointStyle.m_rotation.m_dX;
+		style.RotateY = pointStyle.m_rotation.m_dY;
+		style.RotateZ = pointStyle.m_rotation.m_dZ;
 		return style;
 	}
 
@@ -1199,16 +1199,16 @@ internal static class ConversionExtensions
 	internal static ElvaRo.RenderingDefinitions.PointShapeData BasicStyle3DToRenderStyle(this PointStyleBasic3D pointStyle)
 	{
 		ElvaRo.RenderingDefinitions.PointShapeData style = default(ElvaRo.RenderingDefinitions.PointShapeData);
-		style.wrnxl = pointStyle.m_iDetailLevel;
-		style.wrnxj = (gtarq)pointStyle.m_shape;
-		style.wrnxi = gtarx.ssmaj;
+		style.DetailLevel = pointStyle.m_iDetailLevel;
+		style.Shape3D = (gtarq)pointStyle.m_shape;
+		style.ShapeType = gtarx.ssmaj;
 		if (pointStyle.m_size != null)
 		{
-			style.wrnxk = new SizeFloat3D((float)pointStyle.m_size.m_dWidth, (float)pointStyle.m_size.m_dHeight, (float)pointStyle.m_size.m_dDepth);
+			style.Size3D = new SizeFloat3D((float)pointStyle.m_size.m_dWidth, (float)pointStyle.m_size.m_dHeight, (float)pointStyle.m_size.m_dDepth);
 		}
-		style.wrnxm = pointStyle.m_rotation.m_dX;
-		style.wrnxn = pointStyle.m_rotation.m_dY;
-		style.wrnxo = pointStyle.m_rotation.m_dZ;
+		style.RotateX = pointStyle.m_rotation.m_dX;
+		style.RotateY = pointStyle.m_rotation.m_dY;
+		style.RotateZ = pointStyle.m_rotation.m_dZ;
 		return style;
 	}
 
@@ -1350,15 +1350,15 @@ internal static class ConversionExtensions
 		shapeData.m_bitmapImage = shapeStyle.nvjek;
 		shapeData.m_iBitmapAlphaLevel = shapeStyle.m_iBitmapAlphaLevel;
 		shapeData.qmgvf = shapeStyle.m_bUseImageSize;
-		shapeData.qmguo = shapeStyle.natir;
+		shapeData.qmguo = shapeStyle.m_color1;
 		shapeData.qmgur = shapeStyle.m_color1UI;
-		shapeData.qmgup = shapeStyle.natis;
+		shapeData.qmgup = shapeStyle.m_color2;
 		shapeData.qmgus = shapeStyle.m_color2UI;
-		shapeData.qmguq = shapeStyle.natkv;
+		shapeData.qmguq = shapeStyle.m_color3;
 		shapeData.qmgut = shapeStyle.m_color3UI;
-		shapeData.qmgvd = shapeStyle.natkw;
+		shapeData.qmgvd = shapeStyle.m_colorBitmapImageTint;
 		shapeData.qmgve = shapeStyle.m_colorBitmapImageTintUI;
-		shapeData.qmguy = shapeStyle.natku;
+		shapeData.qmguy = shapeStyle.m_colorBorder;
 		shapeData.qmguz = shapeStyle.m_colorBorderUI;
 		shapeData.qmguw = shapeStyle.m_enumGradientFill;
 		shapeData.qmguv = shapeStyle.m_enumLinearGradientDirection;

@@ -416,11 +416,11 @@ internal class LegendBoxXYLayout
 		margin = legendBox.m_iBorderWidth + 5;
 		// Dragging a box switches it to manual placement so that the auto-positioning does not
 		// pull it back.
-		if (legendBox.natjo == UserInteractiveObject.InteractionState.Drag)
+		if (legendBox.m_eInteraction == UserInteractiveObject.InteractionState.Drag)
 		{
 			legendBox.wugeu(LegendBoxPosition.Manual);
 		}
-		else if (legendBox.m_bAllowMouseResize && legendBox.natjo == UserInteractiveObject.InteractionState.Resize && legendBox.m_bAutoSize)
+		else if (legendBox.m_bAllowMouseResize && legendBox.m_eInteraction == UserInteractiveObject.InteractionState.Resize && legendBox.m_bAutoSize)
 		{
 			legendBox.m_bAutoSize = false;
 			legendBox.xychf();
@@ -624,7 +624,7 @@ internal class LegendBoxXYLayout
 		}
 		else if (legendBox.nvjfy)
 		{
-			if (legendBox.natjo == UserInteractiveObject.InteractionState.Drag)
+			if (legendBox.m_eInteraction == UserInteractiveObject.InteractionState.Drag)
 			{
 				// While dragging, the position is the drag origin plus the pointer offset.
 				// Relative fractions against the plot extent and the edge flags are stored so the
@@ -2255,11 +2255,11 @@ internal class LegendBoxXYLayout
 	/// </summary>
 	internal static void UpdateChartLegendBox(LightningChart chart, LegendBoxBase legendBox, int columns, int columnWidth, int rows, int rowHeight, out int x, out int y, out int width, out int height, int margin)
 	{
-		if (legendBox.natjo == UserInteractiveObject.InteractionState.Drag)
+		if (legendBox.m_eInteraction == UserInteractiveObject.InteractionState.Drag)
 		{
 			legendBox.wugeu(LegendBoxPosition.Manual);
 		}
-		else if (legendBox.m_bAllowMouseResize && legendBox.natjo == UserInteractiveObject.InteractionState.Resize && legendBox.m_bAutoSize)
+		else if (legendBox.m_bAllowMouseResize && legendBox.m_eInteraction == UserInteractiveObject.InteractionState.Resize && legendBox.m_bAutoSize)
 		{
 			legendBox.m_bAutoSize = false;
 			legendBox.xychf();
@@ -2380,10 +2380,10 @@ internal class LegendBoxXYLayout
 		}
 		else if (legendBox.nvjfy)
 		{
-			if (legendBox.natjo == UserInteractiveObject.InteractionState.Drag)
+			if (legendBox.m_eInteraction == UserInteractiveObject.InteractionState.Drag)
 			{
 				PointInt dragPosition = new PointInt(legendBox.natkb + legendBox.natkd, legendBox.natkc + legendBox.natke);
-				if (legendBox.natjo == UserInteractiveObject.InteractionState.Drag)
+				if (legendBox.m_eInteraction == UserInteractiveObject.InteractionState.Drag)
 				{
 					chart.lmtcq++;
 				}

@@ -108,6 +108,18 @@ namespace ElvaRo.WinForms.Charting
 			base.Dispose( disposing );
 		}
 
+		/// <summary>
+		/// Disposes the palette and clears the reference.
+		/// </summary>
+		internal static void Release( ref ValueRangePalette palette )
+		{
+			if( palette != null )
+			{
+				palette.Dispose();
+				palette = null;
+			}
+		}
+
 		private void Init()
 		{
 			InitDefaultSteps();

@@ -30,7 +30,7 @@ internal class tawae : IDisposable
     private static uint[] rbhlx = new uint[] { 0u, 1u, 2u, 0u, 3u, 0u, 4u, 0u, 5u, 0u, 6u, 0u, 1u };
     [NonSerialized]
     private RectangleRD rbhlp;
-    private tawau rbhkf;
+    private ElvaRo.Common.InternalEnums.Destination rbhkf;
     private bool rbhlo = true;
     internal bool rbhlq = true;
     internal bool rbhlr;
@@ -77,7 +77,7 @@ internal class tawae : IDisposable
             // A graphics surface handed in from outside (rbhwb) is never disposed here, and
             // neither is one whose rbhlo flag was cleared. Only surfaces this instance created are
             // released.
-            if (rbhlj != null && rbhkf != tawau.rbhwb && rbhlo)
+            if (rbhlj != null && rbhkf != ElvaRo.Common.InternalEnums.Destination.Print && rbhlo)
             {
                 rbhlj.Dispose();
             }
@@ -144,7 +144,7 @@ internal class tawae : IDisposable
         rbhlo = true;
         switch (rbhkf)
         {
-            case tawau.rbhwd:
+            case ElvaRo.Common.InternalEnums.Destination.FileImage:
                 if (rbhln != null)
                 {
                     if (rbhkn != null)
@@ -160,9 +160,9 @@ internal class tawae : IDisposable
                 // A file-based output mode needs a target path, so a null path throws before any
                 // bitmap is allocated.
                 throw new Exception("Internal error: path is null.");
-            case tawau.rbhwc:
+            case ElvaRo.Common.InternalEnums.Destination.ClipboardEMF:
                 throw new NotImplementedException("GdipCairoSupport.dll is required for cairo support");
-            case tawau.rbhwe:
+            case ElvaRo.Common.InternalEnums.Destination.FileEMF:
                 if (rbhln != null)
                 {
                     if (rbhkn != null)
@@ -190,7 +190,7 @@ internal class tawae : IDisposable
                     return;
                 }
                 throw new Exception("Internal error.");
-            case tawau.rbhwf:
+            case ElvaRo.Common.InternalEnums.Destination.FileSVG:
                 if (rbhln != null)
                 {
                     // Vector text export draws through a tavyw built at the chart size and leaves
@@ -200,7 +200,7 @@ internal class tawae : IDisposable
                     return;
                 }
                 throw new Exception("Internal error.");
-            case tawau.rbhwa:
+            case ElvaRo.Common.InternalEnums.Destination.Form:
                 // On-screen mode draws into the bitmap owned by the View2D. This branch does
                 // nothing unless the chart's view is a View2D.
                 if (rbhli.rbemg.rbiwd != null && rbhli.rbemg.rbiwd is View2D)
@@ -226,7 +226,7 @@ internal class tawae : IDisposable
                     return;
                 }
                 break;
-            case tawau.rbhwb:
+            case ElvaRo.Common.InternalEnums.Destination.Print:
                 // An external Graphics belongs to the caller. rbhlo is cleared so neither rbhmd,
                 // rbgbz nor Dispose will dispose it.
                 rbhlj = rbhli.rbemg.rbiwr;
@@ -247,16 +247,16 @@ internal class tawae : IDisposable
     {
         // The default mode value and an external surface are both left alone. Only a Graphics this
         // instance created is disposed here.
-        if (rbhlj != null && rbhkf != tawau.rbhwb && rbhkf != default(tawau) && rbhlo)
+        if (rbhlj != null && rbhkf != ElvaRo.Common.InternalEnums.Destination.Print && rbhkf != default(ElvaRo.Common.InternalEnums.Destination) && rbhlo)
         {
             rbhlj.Dispose();
             rbhlj = null;
         }
         switch (rbhkf)
         {
-            case tawau.rbhwc:
+            case ElvaRo.Common.InternalEnums.Destination.ClipboardEMF:
                 throw new NotImplementedException(tawgm.rbqwg(25424));
-            case tawau.rbhwf:
+            case ElvaRo.Common.InternalEnums.Destination.FileSVG:
                 {
                     // The exported text is taken before the file is created. After the write,
                     // rbhlk is cleared, so another export needs a fresh rbhmd call.
@@ -267,7 +267,7 @@ internal class tawae : IDisposable
                     rbhlk = null;
                     break;
                 }
-            case tawau.rbhwe:
+            case ElvaRo.Common.InternalEnums.Destination.FileEMF:
                 // The metafile is disposed before its reference device context is released, so the
                 // recording is closed and flushed to rbhln first.
                 if (rbhlm != null)
@@ -282,7 +282,7 @@ internal class tawae : IDisposable
                     rbhll = null;
                 }
                 break;
-            case tawau.rbhwd:
+            case ElvaRo.Common.InternalEnums.Destination.FileImage:
                 // The image format comes from a substring match on the path, not on the exact
                 // extension. Any path that contains none of these tokens is saved as PNG.
                 if (rbhln.Contains(".jpg") || rbhln.Contains(".jpeg"))
@@ -547,8 +547,8 @@ internal class tawae : IDisposable
             {
                 // The two targets never both apply. Vector export mode always uses rbhlk, even if
                 // a Graphics happens to be present.
-                bool toGraphics = rbhlj != null && !(rbhkf == tawau.rbhwf);
-                bool toSvg = rbhlk != null && rbhkf == tawau.rbhwf;
+                bool toGraphics = rbhlj != null && !(rbhkf == ElvaRo.Common.InternalEnums.Destination.FileSVG);
+                bool toSvg = rbhlk != null && rbhkf == ElvaRo.Common.InternalEnums.Destination.FileSVG;
                 int count = primitive.rbhkh.Count;
 
                 // Draws a run of points gathered so far as one polyline and clears it. A run of
@@ -1503,19 +1503,19 @@ internal class tawae : IDisposable
         float offsetY = 0f;
         // rbgfn shifts by −max and rbgfo by −min. Any other alignment value keeps the text centred
         // on the position.
-        if (horizontalAlignment == global::ElvaRo.RenderingDefinitions.Alignment.rbgfn)
+        if (horizontalAlignment == global::ElvaRo.RenderingDefinitions.Alignment.Near)
         {
             offsetX = -maxX;
         }
-        else if (horizontalAlignment == global::ElvaRo.RenderingDefinitions.Alignment.rbgfo)
+        else if (horizontalAlignment == global::ElvaRo.RenderingDefinitions.Alignment.Far)
         {
             offsetX = -minX;
         }
-        if (verticalAlignment == global::ElvaRo.RenderingDefinitions.Alignment.rbgfn)
+        if (verticalAlignment == global::ElvaRo.RenderingDefinitions.Alignment.Near)
         {
             offsetY = -maxY;
         }
-        else if (verticalAlignment == global::ElvaRo.RenderingDefinitions.Alignment.rbgfo)
+        else if (verticalAlignment == global::ElvaRo.RenderingDefinitions.Alignment.Far)
         {
             offsetY = -minY;
         }
@@ -1528,7 +1528,7 @@ internal class tawae : IDisposable
         // 12-point size with ascent 1854 of em 2048 gives 10 + 2 = 12.
         int ascent = (int)(size * cellAscent / emHeight) + 2;
         int descent = (int)(size * cellDescent / emHeight) + 2;
-        if (rbhkf == tawau.rbhwf)
+        if (rbhkf == ElvaRo.Common.InternalEnums.Destination.FileSVG)
         {
             PointF point = new PointF(0f, descent);
             Matrix savedMatrix = rbhlk.rbhdj;
@@ -1606,7 +1606,7 @@ internal class tawae : IDisposable
             ElvaRo.WPF.Charting.MathRoutines.RoundToInt(-anchor.Y * height));
         Brush textBrush = new SolidBrush(ElvaRo.Common.InternalExtensions.InternalExtensions.ToWinFormsColor(color));
         global::ElvaRo.RenderingDefinitions.SharedFont drawingFont = ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDSharedFont(font);
-        if (rbhkf == tawau.rbhwf)
+        if (rbhkf == ElvaRo.Common.InternalEnums.Destination.FileSVG)
         {
             Matrix savedMatrix = rbhlk.rbhdj;
             using (Font gdiFont = ElvaRo.Common.InternalExtensions.InternalExtensions.ToSystemDrawingFont(drawingFont))
@@ -1827,7 +1827,7 @@ internal class tawae : IDisposable
         }
         // The rotation and translation are applied to the target's current transform and put back
         // afterwards, so the vertices stay relative to the centre.
-        if (rbhkf == tawau.rbhwf)
+        if (rbhkf == ElvaRo.Common.InternalEnums.Destination.FileSVG)
         {
             Matrix savedMatrix = rbhlk.rbhdj;
             rbhlk.rbrgi((float)(-angle));
@@ -1907,7 +1907,7 @@ internal class tawae : IDisposable
                 ElvaRo.RenderingDefinitions.PointFloat[] borderTriangles = tawcb.rberg(
                     origin, width, height, angle,
                     firstFillColor.ToArgb(), borderWidth, out outline);
-                tavwy[] fillVertices = tawcb.rberh(new ElvaRo.RenderingDefinitions.PointFloat[]
+                ElvaRo.RenderingDefinitions.PointFloatColored[] fillVertices = tawcb.rberh(new ElvaRo.RenderingDefinitions.PointFloat[]
                 {
                     new ElvaRo.RenderingDefinitions.PointFloat(0f, 0f)
                 }, (float)shapeStyle.rblag, (float)shapeStyle.rblah, (float)shapeStyle.m_dAngle,
@@ -1923,8 +1923,8 @@ internal class tawae : IDisposable
                 {
                     for (int j = 0; j < fillVertices.Length; j++)
                     {
-                        vertices[vertexIndex].X = fillVertices[j].rbejo + points[i].X;
-                        vertices[vertexIndex].Y = fillVertices[j].rbejp + points[i].Y;
+                        vertices[vertexIndex].X = fillVertices[j].X + points[i].X;
+                        vertices[vertexIndex].Y = fillVertices[j].Y + points[i].Y;
                         vertexColors[vertexIndex] = fillColors[i];
                         vertexIndex++;
                     }
@@ -2192,7 +2192,7 @@ internal class tawae : IDisposable
             {
                 primitive.rbhkm = new SolidBrush(ElvaRo.Common.InternalExtensions.InternalExtensions.ToWinFormsColor((ColorRD)fillColors));
             }
-            tavwy[] shapeVertices = null;
+            ElvaRo.RenderingDefinitions.PointFloatColored[] shapeVertices = null;
             int pointCount = points.Length;
             ElvaRo.RenderingDefinitions.PointFloat[] shapePoints = new ElvaRo.RenderingDefinitions.PointFloat[pointCount];
             for (int i = 0; i < pointCount; i++)
@@ -2200,25 +2200,25 @@ internal class tawae : IDisposable
                 shapePoints[i].X = points[i].X;
                 shapePoints[i].Y = points[i].Y;
             }
-            tavuv color1 = (tavuv)shapeStyle.m_color1.rbhbh();
-            tavuv color2 = (tavuv)shapeStyle.m_color2.rbhbh();
-            tavuv color3 = (tavuv)shapeStyle.m_color3.rbhbh();
-            tavuv borderColor = (tavuv)shapeStyle.rbkqy.rbhbh();
+            ElvaRo.RenderingDefinitions.ArgbColorArray color1 = (ElvaRo.RenderingDefinitions.ArgbColorArray)shapeStyle.m_color1.rbhbh();
+            ElvaRo.RenderingDefinitions.ArgbColorArray color2 = (ElvaRo.RenderingDefinitions.ArgbColorArray)shapeStyle.m_color2.rbhbh();
+            ElvaRo.RenderingDefinitions.ArgbColorArray color3 = (ElvaRo.RenderingDefinitions.ArgbColorArray)shapeStyle.m_color3.rbhbh();
+            ElvaRo.RenderingDefinitions.ArgbColorArray borderColor = (ElvaRo.RenderingDefinitions.ArgbColorArray)shapeStyle.rbkqy.rbhbh();
             if (usePointColors)
             {
                 switch (coloringTarget)
                 {
                     case ElvaRo.WPF.Charting.PointColoringTarget.Color1:
-                        color1 = (tavuv)pointColors;
+                        color1 = (ElvaRo.RenderingDefinitions.ArgbColorArray)pointColors;
                         break;
                     case ElvaRo.WPF.Charting.PointColoringTarget.Color2:
-                        color2 = (tavuv)pointColors;
+                        color2 = (ElvaRo.RenderingDefinitions.ArgbColorArray)pointColors;
                         break;
                     case ElvaRo.WPF.Charting.PointColoringTarget.Color3:
-                        color3 = (tavuv)pointColors;
+                        color3 = (ElvaRo.RenderingDefinitions.ArgbColorArray)pointColors;
                         break;
                     case ElvaRo.WPF.Charting.PointColoringTarget.BorderColor:
-                        borderColor = (tavuv)pointColors;
+                        borderColor = (ElvaRo.RenderingDefinitions.ArgbColorArray)pointColors;
                         break;
                 }
             }
@@ -2331,8 +2331,8 @@ internal class tawae : IDisposable
                 ColorRD[] vertexColors = new ColorRD[vertexCount];
                 for (int i = 0; i < vertexCount; i++)
                 {
-                    vertices[i].X = shapeVertices[i].rbejo;
-                    vertices[i].Y = shapeVertices[i].rbejp;
+                    vertices[i].X = shapeVertices[i].X;
+                    vertices[i].Y = shapeVertices[i].Y;
                     vertexColors[i] = ColorRD.FromArgb(shapeVertices[i].Color);
                 }
                 primitive.rbhks(vertices, vertexColors);
@@ -2345,30 +2345,30 @@ internal class tawae : IDisposable
     /// Hexagon: the fill and border triangles are built once around the origin, then copied to each
     /// point with its colours.
     /// </summary>
-    private void rbetg(ElvaRo.RenderingDefinitions.PointFloat[] points, tavuv color1, tavuv color2,
-        tavuv borderColor, tawdz shapeStyle, tawab primitive, bool usePointColors)
+    private void rbetg(ElvaRo.RenderingDefinitions.PointFloat[] points, ElvaRo.RenderingDefinitions.ArgbColorArray color1, ElvaRo.RenderingDefinitions.ArgbColorArray color2,
+        ElvaRo.RenderingDefinitions.ArgbColorArray borderColor, tawdz shapeStyle, tawab primitive, bool usePointColors)
     {
         primitive.rbhkk = tawab.hsgym.rbgtf;
         uint[] fillIndices;
-        tavwy[] borderVertices;
+        ElvaRo.RenderingDefinitions.PointFloatColored[] borderVertices;
         uint[] borderIndices;
         // Colour indices 1 and 2 are placeholders in the template. rbeti swaps them for each
         // point's actual colours.
-        tavwy[] fillVertices = rbeqz(
+        ElvaRo.RenderingDefinitions.PointFloatColored[] fillVertices = rbeqz(
             new ElvaRo.RenderingDefinitions.PointFloat(0f, 0f), (float)shapeStyle.rblag, (float)shapeStyle.rblah,
             (float)shapeStyle.m_dAngle, 1, 2, (float)shapeStyle.rblan, 0, (tavvv)shapeStyle.rblam,
             (ElvaRo.RenderingDefinitions.Direction)shapeStyle.rblal, out fillIndices, out borderVertices, out borderIndices);
-        tavwy[] fillTriangles = rbeth(fillVertices, fillIndices);
-        tavwy[] borderTriangles = rbeth(borderVertices, borderIndices);
-        tavwy[] templateTriangles = new tavwy[fillTriangles.Length + borderTriangles.Length];
+        ElvaRo.RenderingDefinitions.PointFloatColored[] fillTriangles = rbeth(fillVertices, fillIndices);
+        ElvaRo.RenderingDefinitions.PointFloatColored[] borderTriangles = rbeth(borderVertices, borderIndices);
+        ElvaRo.RenderingDefinitions.PointFloatColored[] templateTriangles = new ElvaRo.RenderingDefinitions.PointFloatColored[fillTriangles.Length + borderTriangles.Length];
         Array.Copy(fillTriangles, 0, templateTriangles, 0, fillTriangles.Length);
         Array.Copy(borderTriangles, 0, templateTriangles, fillTriangles.Length, borderTriangles.Length);
-        tavwy[] vertices = rbeti(points, color1, color2, borderColor, null, templateTriangles);
+        ElvaRo.RenderingDefinitions.PointFloatColored[] vertices = rbeti(points, color1, color2, borderColor, null, templateTriangles);
         ElvaRo.RenderingDefinitions.PointFloat[] vertexPoints = new ElvaRo.RenderingDefinitions.PointFloat[vertices.Length];
         ColorRD[] vertexColors = new ColorRD[vertices.Length];
         for (int i = 0; i < vertices.Length; i++)
         {
-            vertexPoints[i] = new ElvaRo.RenderingDefinitions.PointFloat(vertices[i].rbejo, vertices[i].rbejp);
+            vertexPoints[i] = new ElvaRo.RenderingDefinitions.PointFloat(vertices[i].X, vertices[i].Y);
             vertexColors[i] = (ColorRD)vertices[i].Color;
         }
         primitive.rbhks(vertexPoints, vertexColors);
@@ -2378,15 +2378,15 @@ internal class tawae : IDisposable
     /// Expands a triangle strip into a triangle list. Triangles with a repeated index are dropped,
     /// and every odd step swaps two vertices so all triangles keep the same winding.
     /// </summary>
-    private tavwy[] rbeth(tavwy[] vertices, uint[] index)
+    private ElvaRo.RenderingDefinitions.PointFloatColored[] rbeth(ElvaRo.RenderingDefinitions.PointFloatColored[] vertices, uint[] index)
     {
         if (vertices == null || index == null)
         {
-            return Array.Empty<tavwy>();
+            return Array.Empty<ElvaRo.RenderingDefinitions.PointFloatColored>();
         }
         // Capacity assumes every strip step becomes a triangle. Duplicate indices make the list
         // shorter than this.
-        List<tavwy> triangles = new List<tavwy>((index.Length - 2) * 3);
+        List<ElvaRo.RenderingDefinitions.PointFloatColored> triangles = new List<ElvaRo.RenderingDefinitions.PointFloatColored>((index.Length - 2) * 3);
         for (int i = 2; i < index.Length; i++)
         {
             int first = (int)index[i - 2];
@@ -2398,15 +2398,15 @@ internal class tawae : IDisposable
             }
             if (i % 2 == 0)
             {
-                triangles.Add(new tavwy(vertices[first].rbejo, vertices[first].rbejp, vertices[first].Color));
-                triangles.Add(new tavwy(vertices[second].rbejo, vertices[second].rbejp, vertices[second].Color));
+                triangles.Add(new ElvaRo.RenderingDefinitions.PointFloatColored(vertices[first].X, vertices[first].Y, vertices[first].Color));
+                triangles.Add(new ElvaRo.RenderingDefinitions.PointFloatColored(vertices[second].X, vertices[second].Y, vertices[second].Color));
             }
             else
             {
-                triangles.Add(new tavwy(vertices[second].rbejo, vertices[second].rbejp, vertices[second].Color));
-                triangles.Add(new tavwy(vertices[first].rbejo, vertices[first].rbejp, vertices[first].Color));
+                triangles.Add(new ElvaRo.RenderingDefinitions.PointFloatColored(vertices[second].X, vertices[second].Y, vertices[second].Color));
+                triangles.Add(new ElvaRo.RenderingDefinitions.PointFloatColored(vertices[first].X, vertices[first].Y, vertices[first].Color));
             }
-            triangles.Add(new tavwy(vertices[third].rbejo, vertices[third].rbejp, vertices[third].Color));
+            triangles.Add(new ElvaRo.RenderingDefinitions.PointFloatColored(vertices[third].X, vertices[third].Y, vertices[third].Color));
         }
         return triangles.ToArray();
     }
@@ -2416,10 +2416,10 @@ internal class tawae : IDisposable
     /// colour, 1 becomes color1, 2 becomes color2, and any other value becomes the first point's
     /// color1.
     /// </summary>
-    private tavwy[] rbeti(ElvaRo.RenderingDefinitions.PointFloat[] points, tavuv color1, tavuv color2, tavuv borderColor, tavwy[] borderTemplate,
-        tavwy[] shapeTemplate)
+    private ElvaRo.RenderingDefinitions.PointFloatColored[] rbeti(ElvaRo.RenderingDefinitions.PointFloat[] points, ElvaRo.RenderingDefinitions.ArgbColorArray color1, ElvaRo.RenderingDefinitions.ArgbColorArray color2, ElvaRo.RenderingDefinitions.ArgbColorArray borderColor, ElvaRo.RenderingDefinitions.PointFloatColored[] borderTemplate,
+        ElvaRo.RenderingDefinitions.PointFloatColored[] shapeTemplate)
     {
-        tavwy[] vertices = new tavwy[points.Length * ((borderTemplate != null ? borderTemplate.Length : 0) + shapeTemplate.Length)];
+        ElvaRo.RenderingDefinitions.PointFloatColored[] vertices = new ElvaRo.RenderingDefinitions.PointFloatColored[points.Length * ((borderTemplate != null ? borderTemplate.Length : 0) + shapeTemplate.Length)];
         int offset = 0;
         for (int i = 0; i < points.Length; i++)
         {
@@ -2429,8 +2429,8 @@ internal class tawae : IDisposable
                 borderTemplate.CopyTo(vertices, offset);
                 for (int j = offset; j < offset + borderTemplate.Length; j++)
                 {
-                    vertices[j].rbejo += points[i].X;
-                    vertices[j].rbejp += points[i].Y;
+                    vertices[j].X += points[i].X;
+                    vertices[j].Y += points[i].Y;
                     vertices[j].Color = pointBorderColor;
                 }
                 offset += borderTemplate.Length;
@@ -2441,8 +2441,8 @@ internal class tawae : IDisposable
             int firstColor1 = color1[0];
             for (int k = offset; k < offset + shapeTemplate.Length; k++)
             {
-                vertices[k].rbejo += points[i].X;
-                vertices[k].rbejp += points[i].Y;
+                vertices[k].X += points[i].X;
+                vertices[k].Y += points[i].Y;
                 switch (vertices[k].Color)
                 {
                     case 0:
@@ -2468,8 +2468,8 @@ internal class tawae : IDisposable
     /// Builds a hexagon with vertices at half width on the horizontal axis and at quarter width
     /// above and below. It returns null fill vertices when the fill colour index is 0.
     /// </summary>
-    private tavwy[] rbeqz(ElvaRo.RenderingDefinitions.PointFloat center, float width, float height, float angle, int centerColorIndex, int edgeColorIndex,
-        float borderWidth, int borderColor, tavvv fillStyle, ElvaRo.RenderingDefinitions.Direction gradientDirection, out uint[] fillIndices, out tavwy[] borderVertices, out uint[] borderIndices)
+    private ElvaRo.RenderingDefinitions.PointFloatColored[] rbeqz(ElvaRo.RenderingDefinitions.PointFloat center, float width, float height, float angle, int centerColorIndex, int edgeColorIndex,
+        float borderWidth, int borderColor, tavvv fillStyle, ElvaRo.RenderingDefinitions.Direction gradientDirection, out uint[] fillIndices, out ElvaRo.RenderingDefinitions.PointFloatColored[] borderVertices, out uint[] borderIndices)
     {
         float halfWidth = width / 2f;
         float quarterWidth = width / 4f;
@@ -2486,11 +2486,11 @@ internal class tawae : IDisposable
         ElvaRo.RenderingEngine.RenderingEngineBase.rbibt(fillStyle, gradientDirection, centerColor, centerColor, ref centerColor,
             ref leftColor, ref secondColor, ref rightColor, ref fourthColor,
             ref upperLeftColor, ref upperRightColor, ref lowerRightColor, ref lowerLeftColor);
-        tavwy[] fillVertices = centerColorIndex != 0 ? new tavwy[]
+        ElvaRo.RenderingDefinitions.PointFloatColored[] fillVertices = centerColorIndex != 0 ? new ElvaRo.RenderingDefinitions.PointFloatColored[]
         {
-            new tavwy(0f, 0f, centerColor), new tavwy(halfWidth, 0f, rightColor), new tavwy(quarterWidth, -halfHeight, upperRightColor),
-            new tavwy(-quarterWidth, -halfHeight, upperLeftColor), new tavwy(-halfWidth, 0f, leftColor),
-            new tavwy(-quarterWidth, halfHeight, lowerLeftColor), new tavwy(quarterWidth, halfHeight, lowerRightColor)
+            new ElvaRo.RenderingDefinitions.PointFloatColored(0f, 0f, centerColor), new ElvaRo.RenderingDefinitions.PointFloatColored(halfWidth, 0f, rightColor), new ElvaRo.RenderingDefinitions.PointFloatColored(quarterWidth, -halfHeight, upperRightColor),
+            new ElvaRo.RenderingDefinitions.PointFloatColored(-quarterWidth, -halfHeight, upperLeftColor), new ElvaRo.RenderingDefinitions.PointFloatColored(-halfWidth, 0f, leftColor),
+            new ElvaRo.RenderingDefinitions.PointFloatColored(-quarterWidth, halfHeight, lowerLeftColor), new ElvaRo.RenderingDefinitions.PointFloatColored(quarterWidth, halfHeight, lowerRightColor)
         } : null;
         fillIndices = null;
         borderVertices = null;
@@ -2507,21 +2507,21 @@ internal class tawae : IDisposable
             ElvaRo.RenderingDefinitions.PointFloat cornerOffset;
             ElvaRo.RenderingDefinitions.PointFloat sideOffset;
             ElvaRo.RenderingEngine.RenderingEngineBase.rbifl(width, height, borderWidth, halfWidth, quarterWidth, halfHeight, quarterHeight, out cornerOffset, out sideOffset);
-            borderVertices = new tavwy[]
+            borderVertices = new ElvaRo.RenderingDefinitions.PointFloatColored[]
             {
-                new tavwy(sideOffset.X, 0f, borderColor), new tavwy(halfWidth, 0f, borderColor), new tavwy(quarterWidth, -halfHeight, borderColor),
-                new tavwy(cornerOffset.X, cornerOffset.Y, borderColor), new tavwy(-quarterWidth, -halfHeight, borderColor),
-                new tavwy(-cornerOffset.X, cornerOffset.Y, borderColor), new tavwy(-halfWidth, 0f, borderColor),
-                new tavwy(-sideOffset.X, 0f, borderColor), new tavwy(-quarterWidth, halfHeight, borderColor),
-                new tavwy(-cornerOffset.X, -cornerOffset.Y, borderColor), new tavwy(quarterWidth, halfHeight, borderColor),
-                new tavwy(cornerOffset.X, -cornerOffset.Y, borderColor)
+                new ElvaRo.RenderingDefinitions.PointFloatColored(sideOffset.X, 0f, borderColor), new ElvaRo.RenderingDefinitions.PointFloatColored(halfWidth, 0f, borderColor), new ElvaRo.RenderingDefinitions.PointFloatColored(quarterWidth, -halfHeight, borderColor),
+                new ElvaRo.RenderingDefinitions.PointFloatColored(cornerOffset.X, cornerOffset.Y, borderColor), new ElvaRo.RenderingDefinitions.PointFloatColored(-quarterWidth, -halfHeight, borderColor),
+                new ElvaRo.RenderingDefinitions.PointFloatColored(-cornerOffset.X, cornerOffset.Y, borderColor), new ElvaRo.RenderingDefinitions.PointFloatColored(-halfWidth, 0f, borderColor),
+                new ElvaRo.RenderingDefinitions.PointFloatColored(-sideOffset.X, 0f, borderColor), new ElvaRo.RenderingDefinitions.PointFloatColored(-quarterWidth, halfHeight, borderColor),
+                new ElvaRo.RenderingDefinitions.PointFloatColored(-cornerOffset.X, -cornerOffset.Y, borderColor), new ElvaRo.RenderingDefinitions.PointFloatColored(quarterWidth, halfHeight, borderColor),
+                new ElvaRo.RenderingDefinitions.PointFloatColored(cornerOffset.X, -cornerOffset.Y, borderColor)
             };
             borderIndices = ElvaRo.RenderingEngine.RenderingEngineBase.m_aBorderIndex;
         }
-        ElvaRo.RenderingEngine.RenderingEngineBase.rbifn<tavwy>(fillVertices, center, angle);
+        ElvaRo.RenderingEngine.RenderingEngineBase.rbifn<ElvaRo.RenderingDefinitions.PointFloatColored>(fillVertices, center, angle);
         if (borderVertices != null)
         {
-            ElvaRo.RenderingEngine.RenderingEngineBase.rbifn<tavwy>(borderVertices, center, angle);
+            ElvaRo.RenderingEngine.RenderingEngineBase.rbifn<ElvaRo.RenderingDefinitions.PointFloatColored>(borderVertices, center, angle);
         }
         return fillVertices;
     }
@@ -2530,7 +2530,7 @@ internal class tawae : IDisposable
     /// Spreads colours over vertices. With 12 vertices and 3 points, vertices 0–3 take colour 0,
     /// 4–7 colour 1, and 8–11 colour 2.
     /// </summary>
-    private void rbetj(ref tawab primitive, int count, tavuv colors)
+    private void rbetj(ref tawab primitive, int count, ElvaRo.RenderingDefinitions.ArgbColorArray colors)
     {
         int vertexCount = primitive.rbhkh.Count;
         int verticesPerPoint = vertexCount / count;
@@ -3329,7 +3329,7 @@ internal class tawae : IDisposable
         {
             return;
         }
-        if (rbhli.rbhkf == tawau.rbhwf && !rbemg.rbizt)
+        if (rbhli.rbhkf == ElvaRo.Common.InternalEnums.Destination.FileSVG && !rbemg.rbizt)
         {
             return;
         }
@@ -3349,7 +3349,7 @@ internal class tawae : IDisposable
                     float drawHeight = Math.Min(imageHeight, height);
                     float drawX = -anchor.X * drawWidth + margin;
                     float drawY = -anchor.Y * drawHeight + margin;
-                    if (rbhkf == tawau.rbhwf)
+                    if (rbhkf == ElvaRo.Common.InternalEnums.Destination.FileSVG)
                     {
                         Matrix savedMatrix = rbhlk.rbhdj;
                         float offsetX = rbhlk.rbhdj.OffsetX;
@@ -3397,7 +3397,7 @@ internal class tawae : IDisposable
                     float drawHeight = Math.Min(imageHeight, height);
                     float drawX = -anchor.X * drawWidth + margin;
                     float drawY = -anchor.Y * drawHeight + margin;
-                    if (rbhkf == tawau.rbhwf)
+                    if (rbhkf == ElvaRo.Common.InternalEnums.Destination.FileSVG)
                     {
                         Matrix savedMatrix = rbhlk.rbhdj;
                         float offsetX = rbhlk.rbhdj.OffsetX;
@@ -3463,7 +3463,7 @@ internal class tawae : IDisposable
                             imageWidth += 1f;
                             imageHeight += 1f;
                         }
-                        if (rbhkf == tawau.rbhwf)
+                        if (rbhkf == ElvaRo.Common.InternalEnums.Destination.FileSVG)
                         {
                             Matrix savedMatrix = rbhlk.rbhdj;
                             float offsetX = rbhlk.rbhdj.OffsetX;
@@ -3510,7 +3510,7 @@ internal class tawae : IDisposable
                     RectangleF sourceRect = new RectangleF(sourceLeft * imageWidth, sourceTop * imageHeight,
                         (sourceRight - sourceLeft) * imageWidth, (sourceBottom - sourceTop) * imageHeight);
                     Image image = ElvaRo.WPF.Charting.ConversionRoutines.rbioq(bitmapFill.rbijy);
-                    if (rbhkf == tawau.rbhwf)
+                    if (rbhkf == ElvaRo.Common.InternalEnums.Destination.FileSVG)
                     {
                         Matrix savedMatrix = rbhlk.rbhdj;
                         float offsetX = rbhlk.rbhdj.OffsetX;

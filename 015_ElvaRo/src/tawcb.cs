@@ -145,11 +145,11 @@ internal class tawcb
 	/// width, height, angle and borderWidth are not read here, because the vertices already carry
 	/// the shape.
 	/// </summary>
-	public static tavwy[] rberh(ElvaRo.RenderingDefinitions.PointFloat[] points, float width, float height, float angle, int centerColor, int edgeColor, float borderWidth, tavvv fillStyle, SharpDX.Vector2[] vertices)
+	public static ElvaRo.RenderingDefinitions.PointFloatColored[] rberh(ElvaRo.RenderingDefinitions.PointFloat[] points, float width, float height, float angle, int centerColor, int edgeColor, float borderWidth, tavvv fillStyle, SharpDX.Vector2[] vertices)
 	{
 		int num = points.Length;
 		int num2 = vertices.Length;
-		tavwy[] array = new tavwy[num * num2 * 3];
+		ElvaRo.RenderingDefinitions.PointFloatColored[] array = new ElvaRo.RenderingDefinitions.PointFloatColored[num * num2 * 3];
 		int num3 = centerColor;
 		int num4 = edgeColor;
 		// With this fill style the edge takes the center color, so the marker is filled with one
@@ -164,12 +164,12 @@ internal class tawcb
 			for (int j = 0; j < num2; j++)
 			{
 				ElvaRo.RenderingDefinitions.PointFloat pointFloat = points[i];
-				array[num5].rbejo = pointFloat.X;
-				array[num5].rbejp = pointFloat.Y;
+				array[num5].X = pointFloat.X;
+				array[num5].Y = pointFloat.Y;
 				array[num5].Color = num3;
 				num5++;
-				array[num5].rbejo = pointFloat.X + vertices[j].X;
-				array[num5].rbejp = pointFloat.Y + vertices[j].Y;
+				array[num5].X = pointFloat.X + vertices[j].X;
+				array[num5].Y = pointFloat.Y + vertices[j].Y;
 				array[num5].Color = num4;
 				num5++;
 				int num6 = j + 1;
@@ -177,8 +177,8 @@ internal class tawcb
 				{
 					num6 = 0;
 				}
-				array[num5].rbejo = pointFloat.X + vertices[num6].X;
-				array[num5].rbejp = pointFloat.Y + vertices[num6].Y;
+				array[num5].X = pointFloat.X + vertices[num6].X;
+				array[num5].Y = pointFloat.Y + vertices[num6].Y;
 				array[num5].Color = num4;
 				num5++;
 			}
@@ -186,24 +186,24 @@ internal class tawcb
 		return array;
 	}
 
-	public static tavwy[] rberi(ElvaRo.RenderingDefinitions.PointFloat[] points, float width, float height, float angle, tavuv centerColors, tavuv edgeColors, tavuv borderColors, float borderWidth, tavvv fillStyle)
+	public static ElvaRo.RenderingDefinitions.PointFloatColored[] rberi(ElvaRo.RenderingDefinitions.PointFloat[] points, float width, float height, float angle, ElvaRo.RenderingDefinitions.ArgbColorArray centerColors, ElvaRo.RenderingDefinitions.ArgbColorArray edgeColors, ElvaRo.RenderingDefinitions.ArgbColorArray borderColors, float borderWidth, tavvv fillStyle)
 	{
 		// This is the half thickness of the plus arms, so each arm is 3 units wide whatever the
 		// width and height are.
 		float num = 1.5f;
 		float num2 = height / 2f;
 		float num3 = width / 2f;
-		tavuv colors = centerColors;
-		tavuv colors2 = edgeColors;
+		ElvaRo.RenderingDefinitions.ArgbColorArray colors = centerColors;
+		ElvaRo.RenderingDefinitions.ArgbColorArray colors2 = edgeColors;
 		if (fillStyle == tavvv.rbgtj)
 		{
 			colors2 = colors;
 		}
 		bool flag = borderWidth > 0f;
-		tavuv colors3 = borderColors;
+		ElvaRo.RenderingDefinitions.ArgbColorArray colors3 = borderColors;
 		float num4 = borderWidth;
 		int num5 = points.Length;
-		tavwy[] array = null;
+		ElvaRo.RenderingDefinitions.PointFloatColored[] array = null;
 		int num6 = 12;
 		SharpDX.Vector2[] array2 = new SharpDX.Vector2[num6];
 		// The 12 vertices trace the outline of the plus, starting in the upper left corner and
@@ -285,7 +285,7 @@ internal class tawcb
 		}
 		// Each point gets 12 fan triangles. With a border it also gets 12 edge quads, and each
 		// quad is 2 triangles of 3 vertices, which must equal the 72 entries in array4.
-		array = new tavwy[num11 + num12 * 3];
+		array = new ElvaRo.RenderingDefinitions.PointFloatColored[num11 + num12 * 3];
 		int num13 = 0;
 		for (int k = 0; k < num5; k++)
 		{
@@ -372,8 +372,8 @@ internal class tawcb
 				int num14 = array4.Length;
 				for (int l = 0; l < num14; l++)
 				{
-					array[num13].rbejo = points[k].X + array4[l].X;
-					array[num13].rbejp = points[k].Y + array4[l].Y;
+					array[num13].X = points[k].X + array4[l].X;
+					array[num13].Y = points[k].Y + array4[l].Y;
 					// The border is written before the fill for each point, so the fill triangles
 					// come later in the buffer.
 					array[num13].Color = colors3[k];
@@ -382,12 +382,12 @@ internal class tawcb
 			}
 			for (int n = 0; n < num6; n++)
 			{
-				array[num13].rbejo = points[k].X;
-				array[num13].rbejp = points[k].Y;
+				array[num13].X = points[k].X;
+				array[num13].Y = points[k].Y;
 				array[num13].Color = colors[k];
 				num13++;
-				array[num13].rbejo = points[k].X + array2[n].X;
-				array[num13].rbejp = points[k].Y + array2[n].Y;
+				array[num13].X = points[k].X + array2[n].X;
+				array[num13].Y = points[k].Y + array2[n].Y;
 				array[num13].Color = colors2[k];
 				num13++;
 				int num15 = n + 1;
@@ -395,8 +395,8 @@ internal class tawcb
 				{
 					num15 = 0;
 				}
-				array[num13].rbejo = points[k].X + array2[num15].X;
-				array[num13].rbejp = points[k].Y + array2[num15].Y;
+				array[num13].X = points[k].X + array2[num15].X;
+				array[num13].Y = points[k].Y + array2[num15].Y;
 				array[num13].Color = colors2[k];
 				num13++;
 			}
@@ -404,19 +404,19 @@ internal class tawcb
 		return array;
 	}
 
-	public static tavwy[] rberf(ElvaRo.RenderingDefinitions.PointFloat[] points, float width, float height, float angle, tavuv centerColors, tavuv edgeColors, tavuv borderColors, float borderWidth, tavvv fillStyle)
+	public static ElvaRo.RenderingDefinitions.PointFloatColored[] rberf(ElvaRo.RenderingDefinitions.PointFloat[] points, float width, float height, float angle, ElvaRo.RenderingDefinitions.ArgbColorArray centerColors, ElvaRo.RenderingDefinitions.ArgbColorArray edgeColors, ElvaRo.RenderingDefinitions.ArgbColorArray borderColors, float borderWidth, tavvv fillStyle)
 	{
-		tavuv colors = centerColors;
-		tavuv colors2 = edgeColors;
+		ElvaRo.RenderingDefinitions.ArgbColorArray colors = centerColors;
+		ElvaRo.RenderingDefinitions.ArgbColorArray colors2 = edgeColors;
 		if (fillStyle == tavvv.rbgtj)
 		{
 			colors2 = colors;
 		}
-		tavuv colors3 = borderColors;
+		ElvaRo.RenderingDefinitions.ArgbColorArray colors3 = borderColors;
 		int num = points.Length;
 		int num2 = 4;
 		int num3 = 3;
-		tavwy[] array = null;
+		ElvaRo.RenderingDefinitions.PointFloatColored[] array = null;
 		// The border is turned into a relative scale of the half height, so it thickens both axes
 		// in proportion. Height 20 and border 2 give 0.2, which means 20% more.
 		float num4 = borderWidth / height * 2f;
@@ -473,7 +473,7 @@ internal class tawcb
 		{
 			num7 += num * num2 * 2 * 3;
 		}
-		array = new tavwy[num7];
+		array = new ElvaRo.RenderingDefinitions.PointFloatColored[num7];
 		int num8 = 0;
 		for (int k = 0; k < num; k++)
 		{
@@ -486,28 +486,28 @@ internal class tawcb
 				int num10 = 0;
 				for (int l = 0; l < num2; l++)
 				{
-					array[num8].rbejo = points[k].X + array4[num10].X;
-					array[num8].rbejp = points[k].Y + array4[num10].Y;
+					array[num8].X = points[k].X + array4[num10].X;
+					array[num8].Y = points[k].Y + array4[num10].Y;
 					array[num8].Color = colors3[k];
 					num8++;
-					array[num8].rbejo = points[k].X + array4[num10 + 1].X;
-					array[num8].rbejp = points[k].Y + array4[num10 + 1].Y;
+					array[num8].X = points[k].X + array4[num10 + 1].X;
+					array[num8].Y = points[k].Y + array4[num10 + 1].Y;
 					array[num8].Color = colors3[k];
 					num8++;
-					array[num8].rbejo = points[k].X + array3[num9 + 1].X;
-					array[num8].rbejp = points[k].Y + array3[num9 + 1].Y;
+					array[num8].X = points[k].X + array3[num9 + 1].X;
+					array[num8].Y = points[k].Y + array3[num9 + 1].Y;
 					array[num8].Color = colors3[k];
 					num8++;
-					array[num8].rbejo = points[k].X + array4[num10].X;
-					array[num8].rbejp = points[k].Y + array4[num10].Y;
+					array[num8].X = points[k].X + array4[num10].X;
+					array[num8].Y = points[k].Y + array4[num10].Y;
 					array[num8].Color = colors3[k];
 					num8++;
-					array[num8].rbejo = points[k].X + array3[num9 + 1].X;
-					array[num8].rbejp = points[k].Y + array3[num9 + 1].Y;
+					array[num8].X = points[k].X + array3[num9 + 1].X;
+					array[num8].Y = points[k].Y + array3[num9 + 1].Y;
 					array[num8].Color = colors3[k];
 					num8++;
-					array[num8].rbejo = points[k].X + array3[num9].X;
-					array[num8].rbejp = points[k].Y + array3[num9].Y;
+					array[num8].X = points[k].X + array3[num9].X;
+					array[num8].Y = points[k].Y + array3[num9].Y;
 					array[num8].Color = colors3[k];
 					num8++;
 					num10 += 2;
@@ -516,16 +516,16 @@ internal class tawcb
 			}
 			for (int n = 0; n < num2; n++)
 			{
-				array[num8].rbejo = points[k].X + array3[n * num3].X;
-				array[num8].rbejp = points[k].Y + array3[n * num3].Y;
+				array[num8].X = points[k].X + array3[n * num3].X;
+				array[num8].Y = points[k].Y + array3[n * num3].Y;
 				array[num8].Color = colors[k];
 				num8++;
-				array[num8].rbejo = points[k].X + array3[n * num3 + 1].X;
-				array[num8].rbejp = points[k].Y + array3[n * num3 + 1].Y;
+				array[num8].X = points[k].X + array3[n * num3 + 1].X;
+				array[num8].Y = points[k].Y + array3[n * num3 + 1].Y;
 				array[num8].Color = colors2[k];
 				num8++;
-				array[num8].rbejo = points[k].X + array3[n * num3 + 2].X;
-				array[num8].rbejp = points[k].Y + array3[n * num3 + 2].Y;
+				array[num8].X = points[k].X + array3[n * num3 + 2].X;
+				array[num8].Y = points[k].Y + array3[n * num3 + 2].Y;
 				array[num8].Color = colors2[k];
 				num8++;
 			}
@@ -538,7 +538,7 @@ internal class tawcb
 	/// rectangle flag that is half the height tall and attached to the right side of the pole top.
 	/// There are always 4 triangles; a border adds 14 and a symbol adds 2.
 	/// </summary>
-	public static tavwy[] rbidp(ElvaRo.RenderingDefinitions.PointFloat[] points, float width, float height, float angle, tavuv flagColors, tavuv poleColors, tavuv symbolColors, tavuv borderColors, float borderWidth, float poleWidth, tavvw symbol, tavvv fillStyle)
+	public static ElvaRo.RenderingDefinitions.PointFloatColored[] rbidp(ElvaRo.RenderingDefinitions.PointFloat[] points, float width, float height, float angle, ElvaRo.RenderingDefinitions.ArgbColorArray flagColors, ElvaRo.RenderingDefinitions.ArgbColorArray poleColors, ElvaRo.RenderingDefinitions.ArgbColorArray symbolColors, ElvaRo.RenderingDefinitions.ArgbColorArray borderColors, float borderWidth, float poleWidth, tavvw symbol, tavvv fillStyle)
 	{
 		float num22 = poleWidth;
 		int num23 = 4;
@@ -629,12 +629,12 @@ internal class tawcb
 			vector12 = new SharpDX.Vector2(8f * num8, -3f * num8) + v9;
 			vector9 = new SharpDX.Vector2(-2f * num8, 11f * num8) + v9;
 		}
-		tavuv colors = flagColors;
-		tavuv colors2 = poleColors;
-		tavuv colors3 = symbolColors;
-		tavuv colors4 = borderColors;
+		ElvaRo.RenderingDefinitions.ArgbColorArray colors = flagColors;
+		ElvaRo.RenderingDefinitions.ArgbColorArray colors2 = poleColors;
+		ElvaRo.RenderingDefinitions.ArgbColorArray colors3 = symbolColors;
+		ElvaRo.RenderingDefinitions.ArgbColorArray colors4 = borderColors;
 		int num9 = points.Length;
-		tavwy[] array = new tavwy[num9 * num23 * 3];
+		ElvaRo.RenderingDefinitions.PointFloatColored[] array = new ElvaRo.RenderingDefinitions.PointFloatColored[num9 * num23 * 3];
 		// Rotation is skipped when the angle is zero. When it is not zero, every vertex that is
 		// used has to be rotated here, including the border and symbol vertices, which are rotated
 		// only when they exist.
@@ -731,8 +731,8 @@ internal class tawcb
 				for (int j = 0; j < num10; j++)
 				{
 					array[num11].Color = colors4[i];
-					array[num11].rbejo = pointFloat2.X + array2[j].X;
-					array[num11].rbejp = pointFloat2.Y + array2[j].Y;
+					array[num11].X = pointFloat2.X + array2[j].X;
+					array[num11].Y = pointFloat2.Y + array2[j].Y;
 					num11++;
 				}
 			}
@@ -742,45 +742,45 @@ internal class tawcb
 			{
 				array[num11 + k].Color = colors[i];
 			}
-			array[num11].rbejo = pointFloat2.X + vector14.X;
-			array[num11].rbejp = pointFloat2.Y + vector14.Y;
+			array[num11].X = pointFloat2.X + vector14.X;
+			array[num11].Y = pointFloat2.Y + vector14.Y;
 			num11++;
-			array[num11].rbejo = pointFloat2.X + vector15.X;
-			array[num11].rbejp = pointFloat2.Y + vector15.Y;
+			array[num11].X = pointFloat2.X + vector15.X;
+			array[num11].Y = pointFloat2.Y + vector15.Y;
 			num11++;
-			array[num11].rbejo = pointFloat2.X + vector16.X;
-			array[num11].rbejp = pointFloat2.Y + vector16.Y;
+			array[num11].X = pointFloat2.X + vector16.X;
+			array[num11].Y = pointFloat2.Y + vector16.Y;
 			num11++;
-			array[num11].rbejo = pointFloat2.X + vector16.X;
-			array[num11].rbejp = pointFloat2.Y + vector16.Y;
+			array[num11].X = pointFloat2.X + vector16.X;
+			array[num11].Y = pointFloat2.Y + vector16.Y;
 			num11++;
-			array[num11].rbejo = pointFloat2.X + v2.X;
-			array[num11].rbejp = pointFloat2.Y + v2.Y;
+			array[num11].X = pointFloat2.X + v2.X;
+			array[num11].Y = pointFloat2.Y + v2.Y;
 			num11++;
-			array[num11].rbejo = pointFloat2.X + vector14.X;
-			array[num11].rbejp = pointFloat2.Y + vector14.Y;
+			array[num11].X = pointFloat2.X + vector14.X;
+			array[num11].Y = pointFloat2.Y + vector14.Y;
 			num11++;
 			for (int l = 0; l < 6; l++)
 			{
 				array[num11 + l].Color = colors2[i];
 			}
-			array[num11].rbejo = pointFloat2.X + vector6.X;
-			array[num11].rbejp = pointFloat2.Y + vector6.Y;
+			array[num11].X = pointFloat2.X + vector6.X;
+			array[num11].Y = pointFloat2.Y + vector6.Y;
 			num11++;
-			array[num11].rbejo = pointFloat2.X + vector7.X;
-			array[num11].rbejp = pointFloat2.Y + vector7.Y;
+			array[num11].X = pointFloat2.X + vector7.X;
+			array[num11].Y = pointFloat2.Y + vector7.Y;
 			num11++;
-			array[num11].rbejo = pointFloat2.X + vector10.X;
-			array[num11].rbejp = pointFloat2.Y + vector10.Y;
+			array[num11].X = pointFloat2.X + vector10.X;
+			array[num11].Y = pointFloat2.Y + vector10.Y;
 			num11++;
-			array[num11].rbejo = pointFloat2.X + vector10.X;
-			array[num11].rbejp = pointFloat2.Y + vector10.Y;
+			array[num11].X = pointFloat2.X + vector10.X;
+			array[num11].Y = pointFloat2.Y + vector10.Y;
 			num11++;
-			array[num11].rbejo = pointFloat2.X + vector11.X;
-			array[num11].rbejp = pointFloat2.Y + vector11.Y;
+			array[num11].X = pointFloat2.X + vector11.X;
+			array[num11].Y = pointFloat2.Y + vector11.Y;
 			num11++;
-			array[num11].rbejo = pointFloat2.X + vector6.X;
-			array[num11].rbejp = pointFloat2.Y + vector6.Y;
+			array[num11].X = pointFloat2.X + vector6.X;
+			array[num11].Y = pointFloat2.Y + vector6.Y;
 			num11++;
 			if (flag)
 			{
@@ -788,23 +788,23 @@ internal class tawcb
 				{
 					array[num11 + n].Color = colors3[i];
 				}
-				array[num11].rbejo = pointFloat2.X + vector3.X;
-				array[num11].rbejp = pointFloat2.Y + vector3.Y;
+				array[num11].X = pointFloat2.X + vector3.X;
+				array[num11].Y = pointFloat2.Y + vector3.Y;
 				num11++;
-				array[num11].rbejo = pointFloat2.X + vector4.X;
-				array[num11].rbejp = pointFloat2.Y + vector4.Y;
+				array[num11].X = pointFloat2.X + vector4.X;
+				array[num11].Y = pointFloat2.Y + vector4.Y;
 				num11++;
-				array[num11].rbejo = pointFloat2.X + vector5.X;
-				array[num11].rbejp = pointFloat2.Y + vector5.Y;
+				array[num11].X = pointFloat2.X + vector5.X;
+				array[num11].Y = pointFloat2.Y + vector5.Y;
 				num11++;
-				array[num11].rbejo = pointFloat2.X + vector8.X;
-				array[num11].rbejp = pointFloat2.Y + vector8.Y;
+				array[num11].X = pointFloat2.X + vector8.X;
+				array[num11].Y = pointFloat2.Y + vector8.Y;
 				num11++;
-				array[num11].rbejo = pointFloat2.X + vector12.X;
-				array[num11].rbejp = pointFloat2.Y + vector12.Y;
+				array[num11].X = pointFloat2.X + vector12.X;
+				array[num11].Y = pointFloat2.Y + vector12.Y;
 				num11++;
-				array[num11].rbejo = pointFloat2.X + vector9.X;
-				array[num11].rbejp = pointFloat2.Y + vector9.Y;
+				array[num11].X = pointFloat2.X + vector9.X;
+				array[num11].Y = pointFloat2.Y + vector9.Y;
 				num11++;
 			}
 		}

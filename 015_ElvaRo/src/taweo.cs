@@ -640,7 +640,7 @@ internal class taweo
                 ElvaRo.WPF.Charting.PointInt position = rbllw(legendBoxXY.m_position, view, 0, 0, 0, legendBoxXY.m_shadow, legendBoxXY.rblrr.rbkwp, legendBoxXY.rblrr.rbkwq, chartWidth, chartHeight);
                 x = position.X;
                 y = position.Y;
-                ElvaRo.WPF.Charting.LightningChart chart = view.rbiko as ElvaRo.WPF.Charting.LightningChart;
+                ElvaRo.WPF.Charting.LightningChart chart = view.m_Parent as ElvaRo.WPF.Charting.LightningChart;
                 if (((object)chart) != null && ((object)chart.m_title) != null && chart.m_title.m_bVisible)
                 {
                     // Top-docked boxes move down by the title height when the title alignment
@@ -687,10 +687,10 @@ internal class taweo
         }
         else
         {
-            ElvaRo.WPF.Charting.PointInt position = rbllw(legendBoxXY.m_position, legendBoxXY.rbiko as ElvaRo.WPF.Charting.Views.ViewBase, 0, 0, 0, legendBoxXY.m_shadow, legendBoxXY.rblrr.rbkwp, legendBoxXY.rblrr.rbkwq, chartWidth, chartHeight);
+            ElvaRo.WPF.Charting.PointInt position = rbllw(legendBoxXY.m_position, legendBoxXY.m_Parent as ElvaRo.WPF.Charting.Views.ViewBase, 0, 0, 0, legendBoxXY.m_shadow, legendBoxXY.rblrr.rbkwp, legendBoxXY.rblrr.rbkwq, chartWidth, chartHeight);
             x = position.X;
             y = position.Y;
-            ElvaRo.WPF.Charting.LightningChart chart = view.rbiko as ElvaRo.WPF.Charting.LightningChart;
+            ElvaRo.WPF.Charting.LightningChart chart = view.m_Parent as ElvaRo.WPF.Charting.LightningChart;
             if (((object)chart) != null && ((object)chart.m_title) != null && chart.m_title.m_bVisible)
             {
                 if ((legendBoxXY.m_position == ElvaRo.WPF.Charting.LegendBoxPosition.TopLeft || legendBoxXY.m_position == ElvaRo.WPF.Charting.LegendBoxPosition.TopCenter || legendBoxXY.m_position == ElvaRo.WPF.Charting.LegendBoxPosition.TopRight) && 0 <= (int)chart.m_title.m_enumAlign && (int)chart.m_title.m_enumAlign <= 4)
@@ -726,7 +726,7 @@ internal class taweo
             axisY = ((view.m_listYAxes != null) ? view.m_listYAxes[0] : null);
         }
         axisX.CoordToValuePx(x, out double xValue, false);
-        axisY.CoordToValueInternal((float)y, out double yValue);
+        axisY.CoordToValueNonDPI((float)y, out double yValue);
         // The top-left corner is also stored in axis values.
         legendBoxXY.rbkqc = new ElvaRo.WPF.Charting.PointDouble2D(xValue, yValue);
 
@@ -960,7 +960,7 @@ internal class taweo
             foreach (ElvaRo.WPF.Charting.SeriesXY.SeriesBaseXY series in seriesList)
             {
                 // Series that give no legend text, or that belong to another box, take no cell.
-                if (!series.rbrjy(out itemText) || series.m_iLegendBoxIndex != state.LegendBoxIndex)
+                if (!series.GetXAxisUnitScaleExtension(out itemText) || series.m_iLegendBoxIndex != state.LegendBoxIndex)
                 {
                     continue;
                 }
@@ -1095,7 +1095,7 @@ internal class taweo
             _ = legendBox.m_legendBoxIntensityScale.m_iScaleSizeDim2;
             foreach (ElvaRo.WPF.Charting.SeriesXY.SeriesBaseXY series in seriesList)
             {
-                if (!series.rbrjy(out itemText) || series.m_iLegendBoxIndex != state.LegendBoxIndex)
+                if (!series.GetXAxisUnitScaleExtension(out itemText) || series.m_iLegendBoxIndex != state.LegendBoxIndex)
                 {
                     continue;
                 }
@@ -2387,7 +2387,7 @@ internal class taweo
             }
             else
             {
-                ElvaRo.WPF.Charting.Views.ViewBase viewBase = legendBox.rbiko as ElvaRo.WPF.Charting.Views.ViewBase;
+                ElvaRo.WPF.Charting.Views.ViewBase viewBase = legendBox.m_Parent as ElvaRo.WPF.Charting.Views.ViewBase;
                 if (viewBase.m_bAutoSizeMargins)
                 {
                     int marginWidth = width + 8;
@@ -2396,7 +2396,7 @@ internal class taweo
                     // position is computed, so the position uses the new margin.
                     viewBase.AssignNewTopMargin(marginWidth, marginHeight, legendBox);
                 }
-                ElvaRo.WPF.Charting.PointInt position = rbllw(legendBox.m_position, legendBox.rbiko as ElvaRo.WPF.Charting.Views.ViewBase, legendBox.m_offset.m_iX, legendBox.m_offset.m_iY, 0, legendBox.m_shadow, width, height, chart.rbixd, chart.rbixc);
+                ElvaRo.WPF.Charting.PointInt position = rbllw(legendBox.m_position, legendBox.m_Parent as ElvaRo.WPF.Charting.Views.ViewBase, legendBox.m_offset.m_iX, legendBox.m_offset.m_iY, 0, legendBox.m_shadow, width, height, chart.rbixd, chart.rbixc);
                 x = position.X;
                 y = position.Y;
             }
@@ -2425,14 +2425,14 @@ internal class taweo
         }
         else
         {
-            ElvaRo.WPF.Charting.Views.ViewBase viewBase = legendBox.rbiko as ElvaRo.WPF.Charting.Views.ViewBase;
+            ElvaRo.WPF.Charting.Views.ViewBase viewBase = legendBox.m_Parent as ElvaRo.WPF.Charting.Views.ViewBase;
             if (viewBase.m_bAutoSizeMargins)
             {
                 int marginWidth = width + 8;
                 int marginHeight = height + 8;
                 viewBase.AssignNewTopMargin(marginWidth, marginHeight, legendBox);
             }
-            ElvaRo.WPF.Charting.PointInt position = rbllw(legendBox.m_position, legendBox.rbiko as ElvaRo.WPF.Charting.Views.ViewBase, legendBox.m_offset.m_iX, legendBox.m_offset.m_iY, 0, legendBox.m_shadow, width, height, chart.rbixd, chart.rbixc);
+            ElvaRo.WPF.Charting.PointInt position = rbllw(legendBox.m_position, legendBox.m_Parent as ElvaRo.WPF.Charting.Views.ViewBase, legendBox.m_offset.m_iX, legendBox.m_offset.m_iY, 0, legendBox.m_shadow, width, height, chart.rbixd, chart.rbixc);
             x = position.X;
             y = position.Y;
         }

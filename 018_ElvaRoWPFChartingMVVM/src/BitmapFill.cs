@@ -126,7 +126,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			// Ids below zero mean no resource exists, so nothing is freed.
 			if (0 <= m_iResourceId)
 			{
-				tasnc.amwhv(amtbt, ref m_iResourceId);
+				tasnc.amwhv(m_chart, ref m_iResourceId);
 			}
 		} // FreeResources
 		#endregion
@@ -146,7 +146,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				// changes; the next render creates a new one.
 				if (0 <= m_iResourceId)
 				{
-					tasnc.amwhv(amtbt, ref m_iResourceId);
+					tasnc.amwhv(m_chart, ref m_iResourceId);
 				}
 
 				m_image = value;
@@ -190,13 +190,13 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 				// The resource is released only while amtbt is set; without it the id is left as
 				// it stands.
-				if (null != amtbt)
+				if (null != m_chart)
 				{
 					if (0 <= m_iResourceId)
 					{
 						// Alpha is part of the built resource, so a change forces it to be
 						// rebuilt; only the tint and the layout keep the resource.
-						tasnc.amwhv(amtbt, ref m_iResourceId);
+						tasnc.amwhv(m_chart, ref m_iResourceId);
 					}
 				}
 			}

@@ -57,7 +57,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             else if (sender is ChartNode)
             {
 
-                chart = (sender as ChartNode).amtbt;
+                chart = (sender as ChartNode).m_chart;
 
             }
             if (chart != null)

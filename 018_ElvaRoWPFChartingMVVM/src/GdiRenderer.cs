@@ -52,7 +52,7 @@ internal class GdiRenderer : IDisposable
   /// </summary>
   private static readonly bool[] TriangleBorderIsOuter = { true, false, false, true, true, false, true, false, false, true, false, true, false, false, true, false, true, true };
 
-  private tasmt m_settings;
+  private ChartItemBinding m_settings;
   internal Graphics m_graphics;
   internal taslp m_vectorWriter;
   private Graphics m_referenceGraphics;
@@ -61,7 +61,7 @@ internal class GdiRenderer : IDisposable
   private string m_outputPath;
   [NonSerialized]
   private RectangleRD m_clipRect;
-  private tasnm m_targetType;
+  private ElvaRo.Common.InternalEnums.Destination m_targetType;
   internal bool m_pending;
   private LightningChart m_chart;
   private string m_tempFilePath;
@@ -76,7 +76,7 @@ internal class GdiRenderer : IDisposable
   [NonSerialized]
   private GraphicsPath m_excludeClipPath = new GraphicsPath(FillMode.Winding);
 
-  public GdiRenderer(tasmt settings, LightningChart chart)
+  public GdiRenderer(ChartItemBinding settings, LightningChart chart)
   {
     m_settings = settings;
     m_chart = chart;
@@ -96,7 +96,7 @@ internal class GdiRenderer : IDisposable
     {
       // A borrowed Graphics, whether the amwko target or one not owned, is never disposed here
       // because the caller owns it.
-      if (m_graphics != null && m_targetType != tasnm.amwko && m_ownsGraphics)
+      if (m_graphics != null && m_targetType != ElvaRo.Common.InternalEnums.Destination.Print && m_ownsGraphics)
       {
         m_graphics.Dispose();
       }
@@ -157,34 +157,34 @@ internal class GdiRenderer : IDisposable
       m_bitmap = null;
     }
 
-    m_targetType = m_settings.amvzh;
-    m_outputPath = m_settings.amvzi;
+    m_targetType = m_settings.Item;
+    m_outputPath = m_settings.Text;
     // Restored in the default branch, so an unknown target type keeps the earlier ownership state.
     bool ownedBefore = m_ownsGraphics;
     m_ownsGraphics = true;
 
     switch (m_targetType)
     {
-      case tasnm.amwkq:
+      case ElvaRo.Common.InternalEnums.Destination.FileImage:
         if (m_outputPath == null)
         {
           throw new Exception(tastd.anfys(15879));
         }
 
-        m_bitmap = new Bitmap(m_settings.amtbt.amwza, m_settings.amtbt.amwyz);
+        m_bitmap = new Bitmap(m_settings.Chart.m_iClientSizeW, m_settings.Chart.m_iClientSizeH);
         m_graphics = Graphics.FromImage(m_bitmap);
         return;
 
-      case tasnm.amwkp:
+      case ElvaRo.Common.InternalEnums.Destination.ClipboardEMF:
         throw new NotSupportedException(tastd.anfys(15906));
 
-      case tasnm.amwkr:
+      case ElvaRo.Common.InternalEnums.Destination.FileEMF:
         if (m_outputPath == null)
         {
           throw new Exception(tastd.anfys(16308));
         }
 
-        m_bitmap = new Bitmap(m_settings.amtbt.amwza, m_settings.amtbt.amwyz);
+        m_bitmap = new Bitmap(m_settings.Chart.m_iClientSizeW, m_settings.Chart.m_iClientSizeH);
         if (m_referenceGraphics != null)
         {
           m_referenceGraphics.ReleaseHdc();
@@ -203,13 +203,13 @@ internal class GdiRenderer : IDisposable
         m_graphics = Graphics.FromImage(m_metafile);
         return;
 
-      case tasnm.amwkt:
+      case ElvaRo.Common.InternalEnums.Destination.FileWMF:
         if (m_outputPath == null)
         {
           throw new Exception(tastd.anfys(16294));
         }
 
-        m_bitmap = new Bitmap(m_settings.amtbt.amwza, m_settings.amtbt.amwyz);
+        m_bitmap = new Bitmap(m_settings.Chart.m_iClientSizeW, m_settings.Chart.m_iClientSizeH);
         if (m_referenceGraphics != null)
         {
           m_referenceGraphics.ReleaseHdc();
@@ -229,17 +229,17 @@ internal class GdiRenderer : IDisposable
         m_graphics = Graphics.FromImage(m_metafile);
         return;
 
-      case tasnm.amwks:
+      case ElvaRo.Common.InternalEnums.Destination.FileSVG:
         if (m_outputPath == null)
         {
           throw new Exception(tastd.anfys(16336));
         }
 
-        m_vectorWriter = new taslp(m_chart.amwza, m_chart.amwyz);
+        m_vectorWriter = new taslp(m_chart.m_iClientSizeW, m_chart.m_iClientSizeH);
         return;
 
-      case tasnm.amwkn:
-        if (m_settings.amtbt.amwya is View2D view)
+      case ElvaRo.Common.InternalEnums.Destination.Form:
+        if (m_settings.Chart.m_activeView is View2D view)
         {
           // Creating or replacing the form bitmap must not change the view's resizing flag, so the
           // flag is saved and then put back.
@@ -247,8 +247,8 @@ internal class GdiRenderer : IDisposable
           // The form bitmap is reused while its size matches, and replaced only when the size
           // differs.
           if (view.m_bitmapForm == null
-            || view.m_bitmapForm.Width != m_settings.amtbt.amwza
-            || view.m_bitmapForm.Height != m_settings.amtbt.amwyz)
+            || view.m_bitmapForm.Width != m_settings.Chart.m_iClientSizeW
+            || view.m_bitmapForm.Height != m_settings.Chart.m_iClientSizeH)
           {
             if (view.m_bitmapForm != null)
             {
@@ -256,7 +256,7 @@ internal class GdiRenderer : IDisposable
               view.m_bitmapForm = null;
             }
 
-            view.m_bitmapForm = new Bitmap(m_settings.amtbt.amwza, m_settings.amtbt.amwyz);
+            view.m_bitmapForm = new Bitmap(m_settings.Chart.m_iClientSizeW, m_settings.Chart.m_iClientSizeH);
           }
 
           m_graphics = Graphics.FromImage(view.m_bitmapForm);
@@ -266,8 +266,8 @@ internal class GdiRenderer : IDisposable
 
         break;
 
-      case tasnm.amwko:
-        m_graphics = m_settings.amtbt.amwyo;
+      case ElvaRo.Common.InternalEnums.Destination.Print:
+        m_graphics = m_settings.Chart.m_destinationGraphicsPrintGDI;
         m_ownsGraphics = false;
         return;
 
@@ -282,8 +282,8 @@ internal class GdiRenderer : IDisposable
     // Graphics must be disposed before the metafile or bitmap is finalised, so that all pending
     // records are flushed.
     if (m_graphics != null
-      && m_targetType != tasnm.amwko
-      && m_targetType != default(tasnm)
+      && m_targetType != ElvaRo.Common.InternalEnums.Destination.Print
+      && m_targetType != default(ElvaRo.Common.InternalEnums.Destination)
       && m_ownsGraphics)
     {
       m_graphics.Dispose();
@@ -292,10 +292,10 @@ internal class GdiRenderer : IDisposable
 
     switch (m_targetType)
     {
-      case tasnm.amwkp:
+      case ElvaRo.Common.InternalEnums.Destination.ClipboardEMF:
         throw new NotSupportedException(tastd.anfys(16373));
 
-      case tasnm.amwks:
+      case ElvaRo.Common.InternalEnums.Destination.FileSVG:
         {
           string content = m_vectorWriter.amvsq();
           using (StreamWriter writer = File.CreateText(m_outputPath))
@@ -307,7 +307,7 @@ internal class GdiRenderer : IDisposable
           return;
         }
 
-      case tasnm.amwkr:
+      case ElvaRo.Common.InternalEnums.Destination.FileEMF:
         if (m_metafile != null)
         {
           // For this target the metafile is disposed before the reference DC is released, which is
@@ -325,7 +325,7 @@ internal class GdiRenderer : IDisposable
 
         return;
 
-      case tasnm.amwkt:
+      case ElvaRo.Common.InternalEnums.Destination.FileWMF:
         if (m_referenceGraphics != null)
         {
           m_referenceGraphics.ReleaseHdc();
@@ -340,11 +340,11 @@ internal class GdiRenderer : IDisposable
         }
 
         // By this point the temporary metafile is closed, so it can be converted and then deleted.
-        tasms.amvzc(m_settings.amtbt.Handle, m_tempFilePath, m_outputPath);
+        tasms.amvzc(m_settings.Chart.Handle, m_tempFilePath, m_outputPath);
         ChartTools.amyoy(m_tempFilePath);
         return;
 
-      case tasnm.amwkq:
+      case ElvaRo.Common.InternalEnums.Destination.FileImage:
         // The image format is chosen by substring match on the output path. Anything unmatched is
         // saved as PNG.
         if (m_outputPath.Contains(tastd.anfys(16197)) || m_outputPath.Contains(tastd.anfys(16194)))
@@ -373,9 +373,9 @@ internal class GdiRenderer : IDisposable
     }
   }
 
-  internal void DrawPrimitives(List<tasmu> primitives)
+  internal void DrawPrimitives(List<RenderPrimitive> primitives)
   {
-    foreach (tasmu primitive in primitives)
+    foreach (RenderPrimitive primitive in primitives)
     {
       DrawPrimitive(primitive, true);
     }
@@ -386,15 +386,15 @@ internal class GdiRenderer : IDisposable
     AddToPath(m_includeClipPath, rect);
   }
 
-  internal void AddClipRegion(List<tasmu> regions)
+  internal void AddClipRegion(List<RenderPrimitive> regions)
   {
-    foreach (tasmu region in regions)
+    foreach (RenderPrimitive region in regions)
     {
       AddToPath(m_includeClipPath, region);
     }
   }
 
-  internal void SetClipRegion(tasmu region)
+  internal void SetClipRegion(RenderPrimitive region)
   {
     AddClipRegion(region);
   }
@@ -404,7 +404,7 @@ internal class GdiRenderer : IDisposable
     AddClipRegion(rect);
   }
 
-  internal void AddClipRegion(tasmu region)
+  internal void AddClipRegion(RenderPrimitive region)
   {
     if (region == null)
     {
@@ -460,7 +460,7 @@ internal class GdiRenderer : IDisposable
     }
   }
 
-  internal void AddExcludedRegion(tasmu region)
+  internal void AddExcludedRegion(RenderPrimitive region)
   {
     if (region == null)
     {
@@ -491,24 +491,24 @@ internal class GdiRenderer : IDisposable
     path.AddRectangle(bounds);
   }
 
-  private static void AddToPath(GraphicsPath path, tasmu region)
+  private static void AddToPath(GraphicsPath path, RenderPrimitive region)
   {
     if (region == null)
     {
       return;
     }
 
-    int count = region.amvzj.Count;
-    switch (region.amvzm)
+    int count = region.Points.Count;
+    switch (region.Kind)
     {
-      case tasmu.sitfw.amwac:
+      case RenderPrimitive.PrimitiveKind.amwac:
         // Polygons with fewer than three vertices add nothing to the clip path.
         if (3 <= count)
         {
-          PointF[] polygon = new PointF[region.amvzj.Count];
+          PointF[] polygon = new PointF[region.Points.Count];
           for (int i = 0; i < polygon.Length; i++)
           {
-            polygon[i] = new PointF(region.amvzj[i].X, region.amvzj[i].Y);
+            polygon[i] = new PointF(region.Points[i].X, region.Points[i].Y);
           }
 
           path.AddPolygon(polygon);
@@ -516,21 +516,21 @@ internal class GdiRenderer : IDisposable
 
         break;
 
-      case tasmu.sitfw.amwab:
+      case RenderPrimitive.PrimitiveKind.amwab:
         // Points are read in pairs as opposite corners and normalised to a min/max rectangle,
         // whatever order the corners come in.
         for (int i = 0; i < count; i += 2)
         {
           float minX, maxX, minY, maxY;
-          if (region.amvzj[i + 1].X < region.amvzj[i].X)
+          if (region.Points[i + 1].X < region.Points[i].X)
           {
-            minX = region.amvzj[i + 1].X;
-            maxX = region.amvzj[i].X;
+            minX = region.Points[i + 1].X;
+            maxX = region.Points[i].X;
           }
           else
           {
-            minX = region.amvzj[i].X;
-            maxX = region.amvzj[i + 1].X;
+            minX = region.Points[i].X;
+            maxX = region.Points[i + 1].X;
           }
 
           if (minX < MinCoordinate)
@@ -543,15 +543,15 @@ internal class GdiRenderer : IDisposable
             maxX = MaxCoordinate;
           }
 
-          if (region.amvzj[i + 1].Y < region.amvzj[i].Y)
+          if (region.Points[i + 1].Y < region.Points[i].Y)
           {
-            minY = region.amvzj[i + 1].Y;
-            maxY = region.amvzj[i].Y;
+            minY = region.Points[i + 1].Y;
+            maxY = region.Points[i].Y;
           }
           else
           {
-            minY = region.amvzj[i].Y;
-            maxY = region.amvzj[i + 1].Y;
+            minY = region.Points[i].Y;
+            maxY = region.Points[i + 1].Y;
           }
 
           if (minY < MinCoordinate)
@@ -569,7 +569,7 @@ internal class GdiRenderer : IDisposable
 
         break;
 
-      case tasmu.sitfw.amvjl:
+      case RenderPrimitive.PrimitiveKind.amvjl:
         {
           PointF[] triangle = new PointF[3];
           int index = 0;
@@ -577,7 +577,7 @@ internal class GdiRenderer : IDisposable
           {
             for (int corner = 0; corner < 3; corner++)
             {
-              triangle[corner] = new PointF(region.amvzj[index].X, region.amvzj[index].Y);
+              triangle[corner] = new PointF(region.Points[index].X, region.Points[index].Y);
               index++;
             }
 
@@ -592,19 +592,19 @@ internal class GdiRenderer : IDisposable
     }
   }
 
-  internal void DrawPrimitive(tasmu primitive, bool dispose = true)
+  internal void DrawPrimitive(RenderPrimitive primitive, bool dispose = true)
   {
     try
     {
-      if (primitive != null && 0 < primitive.amvzj.Count)
+      if (primitive != null && 0 < primitive.Points.Count)
       {
-        bool useGraphics = m_graphics != null && m_targetType != tasnm.amwks;
-        bool useWriter = m_vectorWriter != null && m_targetType == tasnm.amwks;
-        int count = primitive.amvzj.Count;
+        bool useGraphics = m_graphics != null && m_targetType != ElvaRo.Common.InternalEnums.Destination.FileSVG;
+        bool useWriter = m_vectorWriter != null && m_targetType == ElvaRo.Common.InternalEnums.Destination.FileSVG;
+        int count = primitive.Points.Count;
 
-        switch (primitive.amvzm)
+        switch (primitive.Kind)
         {
-          case tasmu.sitfw.amszr:
+          case RenderPrimitive.PrimitiveKind.amszr:
             for (int i = 0; i < count; i++)
             {
               if (useGraphics)
@@ -616,24 +616,24 @@ internal class GdiRenderer : IDisposable
                 float offsetX = saved.OffsetX;
                 float offsetY = saved.OffsetY;
                 m_graphics.Transform = new Matrix();
-                m_graphics.RotateTransform(-primitive.amvzq);
-                m_graphics.TranslateTransform(primitive.amvzj[i].X + offsetX, primitive.amvzj[i].Y + offsetY, MatrixOrder.Append);
+                m_graphics.RotateTransform(-primitive.Thickness);
+                m_graphics.TranslateTransform(primitive.Points[i].X + offsetX, primitive.Points[i].Y + offsetY, MatrixOrder.Append);
                 // The image is drawn centred on the origin, so it rotates about its midpoint
                 // before being moved to the point.
-                m_graphics.DrawImage(primitive.amvzp, -primitive.amvzr / 2f, -primitive.amvzs / 2f, primitive.amvzr, primitive.amvzs);
+                m_graphics.DrawImage(primitive.Picture, -primitive.ScaleX / 2f, -primitive.ScaleY / 2f, primitive.ScaleX, primitive.ScaleY);
                 m_graphics.Transform = saved;
               }
               else if (useWriter)
               {
-                Bitmap image = (Bitmap)primitive.amvzp;
+                Bitmap image = (Bitmap)primitive.Picture;
                 Matrix saved = m_vectorWriter.amvsf;
                 float offsetX = saved.OffsetX;
                 float offsetY = saved.OffsetY;
                 m_vectorWriter.amvsf = new Matrix();
-                m_vectorWriter.angir(-primitive.amvzq);
+                m_vectorWriter.angir(-primitive.Thickness);
                 m_vectorWriter.angip(
-                  primitive.amvzj[i].X + offsetX - image.Width / 2,
-                  primitive.amvzj[i].Y + offsetY - image.Height / 2,
+                  primitive.Points[i].X + offsetX - image.Width / 2,
+                  primitive.Points[i].Y + offsetY - image.Height / 2,
                   MatrixOrder.Append);
                 m_vectorWriter.amvwe(image);
                 m_vectorWriter.amvsf = saved;
@@ -642,12 +642,12 @@ internal class GdiRenderer : IDisposable
 
             break;
 
-          case tasmu.sitfw.amvji:
+          case RenderPrimitive.PrimitiveKind.amvji:
             {
               // Per-point colours are used only when there is exactly one colour per point.
               // Otherwise the shared brush fills every ellipse.
-              bool perPointColors = primitive.amvzk.Count == primitive.amvzj.Count;
-              Brush brush = primitive.amvzo;
+              bool perPointColors = primitive.Colors.Count == primitive.Points.Count;
+              Brush brush = primitive.FillBrush;
               SolidBrush pointBrush = new SolidBrush(Color.Red);
               if (perPointColors)
               {
@@ -658,68 +658,68 @@ internal class GdiRenderer : IDisposable
               {
                 if (perPointColors)
                 {
-                  pointBrush.Color = tasnc.amwjk(primitive.amvzk[i]);
+                  pointBrush.Color = tasnc.amwjk(primitive.Colors[i]);
                 }
 
-                float x = primitive.amvzj[i].X - primitive.amvzr / 2f;
-                float y = primitive.amvzj[i].Y - primitive.amvzs / 2f;
+                float x = primitive.Points[i].X - primitive.ScaleX / 2f;
+                float y = primitive.Points[i].Y - primitive.ScaleY / 2f;
                 if (useGraphics)
                 {
-                  m_graphics.FillEllipse(brush, x, y, primitive.amvzr, primitive.amvzs);
+                  m_graphics.FillEllipse(brush, x, y, primitive.ScaleX, primitive.ScaleY);
                 }
                 else if (useWriter)
                 {
-                  m_vectorWriter.angjh(brush, x, y, primitive.amvzr, primitive.amvzs);
+                  m_vectorWriter.angjh(brush, x, y, primitive.ScaleX, primitive.ScaleY);
                 }
               }
 
               break;
             }
 
-          case tasmu.sitfw.amwaa:
+          case RenderPrimitive.PrimitiveKind.amwaa:
             {
-              SolidBrush pointBrush = new SolidBrush(tasnc.amwjk(primitive.amvzk[0]));
+              SolidBrush pointBrush = new SolidBrush(tasnc.amwjk(primitive.Colors[0]));
               for (int i = 0; i < count; i++)
               {
-                pointBrush.Color = tasnc.amwjk(primitive.amvzk[i]);
-                float x = primitive.amvzj[i].X - primitive.amvzr / 2f;
-                float y = primitive.amvzj[i].Y - primitive.amvzs / 2f;
+                pointBrush.Color = tasnc.amwjk(primitive.Colors[i]);
+                float x = primitive.Points[i].X - primitive.ScaleX / 2f;
+                float y = primitive.Points[i].Y - primitive.ScaleY / 2f;
                 if (useGraphics)
                 {
-                  m_graphics.FillEllipse(pointBrush, x, y, primitive.amvzr, primitive.amvzs);
+                  m_graphics.FillEllipse(pointBrush, x, y, primitive.ScaleX, primitive.ScaleY);
                 }
                 else if (useWriter)
                 {
-                  m_vectorWriter.angjh(pointBrush, x, y, primitive.amvzr, primitive.amvzs);
+                  m_vectorWriter.angjh(pointBrush, x, y, primitive.ScaleX, primitive.ScaleY);
                 }
               }
 
               break;
             }
 
-          case tasmu.sitfw.amvzz:
+          case RenderPrimitive.PrimitiveKind.amvzz:
             {
               // colorStep is the number of colours per point and is 0 when there are fewer colours
               // than points. In that case every segment uses colour 0.
-              int colorStep = primitive.amvzl.Count / count;
-              PointFloat[] points = primitive.amvzj.ToArray();
+              int colorStep = primitive.SecondaryColors.Count / count;
+              PointFloat[] points = primitive.Points.ToArray();
               int pointCount = points.Length;
               // Points are consumed in pairs, one segment per pair. A pair is skipped when its
               // start index has no matching colour entry.
               for (int i = 0; i < pointCount; i += 2)
               {
-                if (i < primitive.amvzl.Count)
+                if (i < primitive.SecondaryColors.Count)
                 {
-                  primitive.amvzn.Color = tasnc.amwjk(primitive.amvzl[i * colorStep]);
+                  primitive.StrokePen.Color = tasnc.amwjk(primitive.SecondaryColors[i * colorStep]);
                   PointF start = new PointF(points[i].X, points[i].Y);
                   PointF end = new PointF(points[i + 1].X, points[i + 1].Y);
                   if (useGraphics)
                   {
-                    m_graphics.DrawLine(primitive.amvzn, start, end);
+                    m_graphics.DrawLine(primitive.StrokePen, start, end);
                   }
                   else if (useWriter)
                   {
-                    m_vectorWriter.amxun(primitive.amvzn, start, end);
+                    m_vectorWriter.amxun(primitive.StrokePen, start, end);
                   }
                 }
               }
@@ -727,39 +727,39 @@ internal class GdiRenderer : IDisposable
               break;
             }
 
-          case tasmu.sitfw.amvjj:
+          case RenderPrimitive.PrimitiveKind.amvjj:
             {
-              bool hasColors = primitive.amvzk.Count > 0;
+              bool hasColors = primitive.Colors.Count > 0;
               // Points are taken as start/end pairs, so an odd trailing point would be read past
               // the end. The colour is looked up at each segment's start index.
               for (int i = 0; i < count; i += 2)
               {
                 if (hasColors)
                 {
-                  primitive.amvzn.Color = tasnc.amwjk(primitive.amvzk[i]);
+                  primitive.StrokePen.Color = tasnc.amwjk(primitive.Colors[i]);
                 }
 
-                PointF start = new PointF(primitive.amvzj[i].X, primitive.amvzj[i].Y);
-                PointF end = new PointF(primitive.amvzj[i + 1].X, primitive.amvzj[i + 1].Y);
+                PointF start = new PointF(primitive.Points[i].X, primitive.Points[i].Y);
+                PointF end = new PointF(primitive.Points[i + 1].X, primitive.Points[i + 1].Y);
                 if (useGraphics)
                 {
-                  m_graphics.DrawLine(primitive.amvzn, start, end);
+                  m_graphics.DrawLine(primitive.StrokePen, start, end);
                 }
                 else if (useWriter)
                 {
-                  m_vectorWriter.amxun(primitive.amvzn, start, end);
+                  m_vectorWriter.amxun(primitive.StrokePen, start, end);
                 }
               }
 
               break;
             }
 
-          case tasmu.sitfw.amvjk:
+          case RenderPrimitive.PrimitiveKind.amvjk:
             // Polylines with more than 8000 points are split into chunks before drawing. A
             // single-point strip draws nothing.
             if (8000 < count)
             {
-              PointFloat[] points = primitive.amvzj.ToArray();
+              PointFloat[] points = primitive.Points.ToArray();
               int pointCount = points.Length;
               // Chunks advance by 7999 but hold up to 8000 points, so each chunk repeats the
               // previous chunk's last point and the polyline stays joined. For example, 20000
@@ -768,9 +768,9 @@ internal class GdiRenderer : IDisposable
               for (int start = 0; start < pointCount; start += 7999)
               {
                 int chunkLength = 8000;
-                if (primitive.amvzj.Count - start < 8000)
+                if (primitive.Points.Count - start < 8000)
                 {
-                  chunkLength = primitive.amvzj.Count - start;
+                  chunkLength = primitive.Points.Count - start;
                 }
 
                 PointF[] chunk = new PointF[chunkLength];
@@ -782,11 +782,11 @@ internal class GdiRenderer : IDisposable
 
                 if (useGraphics)
                 {
-                  m_graphics.DrawLines(primitive.amvzn, chunk);
+                  m_graphics.DrawLines(primitive.StrokePen, chunk);
                 }
                 else if (useWriter)
                 {
-                  m_vectorWriter.angiu(primitive.amvzn, chunk);
+                  m_vectorWriter.angiu(primitive.StrokePen, chunk);
                 }
               }
             }
@@ -795,37 +795,37 @@ internal class GdiRenderer : IDisposable
               PointF[] line = new PointF[count];
               for (int i = 0; i < line.Length; i++)
               {
-                line[i].X = primitive.amvzj[i].X;
-                line[i].Y = primitive.amvzj[i].Y;
+                line[i].X = primitive.Points[i].X;
+                line[i].Y = primitive.Points[i].Y;
               }
 
               if (useGraphics)
               {
-                m_graphics.DrawLines(primitive.amvzn, line);
+                m_graphics.DrawLines(primitive.StrokePen, line);
               }
               else if (useWriter)
               {
-                m_vectorWriter.angiu(primitive.amvzn, line);
+                m_vectorWriter.angiu(primitive.StrokePen, line);
               }
             }
 
             break;
 
-          case tasmu.sitfw.amwab:
+          case RenderPrimitive.PrimitiveKind.amwab:
             for (int i = 0; i < count; i += 2)
             {
               // The rectangle is anchored at the first point and uses absolute sizes, so the first
               // point of each pair is treated as the top-left corner.
-              float width = Math.Abs(primitive.amvzj[i + 1].X - primitive.amvzj[i].X);
-              float height = Math.Abs(primitive.amvzj[i + 1].Y - primitive.amvzj[i].Y);
+              float width = Math.Abs(primitive.Points[i + 1].X - primitive.Points[i].X);
+              float height = Math.Abs(primitive.Points[i + 1].Y - primitive.Points[i].Y);
               // This comparison is false only for NaN or infinite sizes, which skips rectangles
               // that cannot be drawn.
               if (width <= float.MaxValue && height <= float.MaxValue)
               {
-                RectangleF rect = new RectangleF(primitive.amvzj[i].X, primitive.amvzj[i].Y, width, height);
-                if (0 < primitive.amvzk.Count)
+                RectangleF rect = new RectangleF(primitive.Points[i].X, primitive.Points[i].Y, width, height);
+                if (0 < primitive.Colors.Count)
                 {
-                  Brush rectBrush = new SolidBrush(tasnc.amwjk(primitive.amvzk[i]));
+                  Brush rectBrush = new SolidBrush(tasnc.amwjk(primitive.Colors[i]));
                   if (useGraphics)
                   {
                     m_graphics.FillRectangle(rectBrush, rect);
@@ -837,18 +837,18 @@ internal class GdiRenderer : IDisposable
                 }
                 else if (useGraphics)
                 {
-                  m_graphics.FillRectangle(primitive.amvzo, rect);
+                  m_graphics.FillRectangle(primitive.FillBrush, rect);
                 }
                 else if (useWriter)
                 {
-                  m_vectorWriter.angje(primitive.amvzo, rect);
+                  m_vectorWriter.angje(primitive.FillBrush, rect);
                 }
               }
             }
 
             break;
 
-          case tasmu.sitfw.amvjl:
+          case RenderPrimitive.PrimitiveKind.amvjl:
             {
               PointF[] triangle = new PointF[3];
               int index = 0;
@@ -858,13 +858,13 @@ internal class GdiRenderer : IDisposable
               {
                 for (int corner = 0; corner < 3; corner++)
                 {
-                  triangle[corner] = new PointF(primitive.amvzj[index].X, primitive.amvzj[index].Y);
+                  triangle[corner] = new PointF(primitive.Points[index].X, primitive.Points[index].Y);
                   index++;
                 }
 
-                if (0 < primitive.amvzk.Count)
+                if (0 < primitive.Colors.Count)
                 {
-                  SolidBrush triangleBrush = new SolidBrush(tasnc.amwjk(primitive.amvzk[index - 1]));
+                  SolidBrush triangleBrush = new SolidBrush(tasnc.amwjk(primitive.Colors[index - 1]));
                   if (useGraphics)
                   {
                     m_graphics.FillPolygon(triangleBrush, triangle);
@@ -876,49 +876,49 @@ internal class GdiRenderer : IDisposable
                 }
                 else if (useGraphics)
                 {
-                  m_graphics.FillPolygon(primitive.amvzo, triangle);
+                  m_graphics.FillPolygon(primitive.FillBrush, triangle);
                 }
                 else if (useWriter)
                 {
-                  m_vectorWriter.angjg(primitive.amvzo, triangle);
+                  m_vectorWriter.angjg(primitive.FillBrush, triangle);
                 }
               }
 
               break;
             }
 
-          case tasmu.sitfw.amwac:
+          case RenderPrimitive.PrimitiveKind.amwac:
             if (useGraphics)
             {
-              m_graphics.FillPolygon(primitive.amvzo, tasnc.amwid<PointF>(primitive.amvzj));
+              m_graphics.FillPolygon(primitive.FillBrush, tasnc.amwid<PointF>(primitive.Points));
             }
             else if (useWriter)
             {
-              m_vectorWriter.angjg(primitive.amvzo, tasnc.amwid<PointF>(primitive.amvzj));
+              m_vectorWriter.angjg(primitive.FillBrush, tasnc.amwid<PointF>(primitive.Points));
             }
 
             break;
 
-          case tasmu.sitfw.amwad:
+          case RenderPrimitive.PrimitiveKind.amwad:
             {
               // Each polygon has amvzt vertices. Any trailing vertices that do not fill a whole
               // polygon are ignored.
-              int polygonCount = primitive.amvzj.Count / primitive.amvzt;
+              int polygonCount = primitive.Points.Count / primitive.Index;
               int start = 0;
-              PointF[] polygon = new PointF[primitive.amvzt];
-              PointF[] allPoints = tasnc.amwid<PointF>(primitive.amvzj);
+              PointF[] polygon = new PointF[primitive.Index];
+              PointF[] allPoints = tasnc.amwid<PointF>(primitive.Points);
               SolidBrush polygonBrush = null;
               Color brushColor = Color.Black;
               for (int i = 0; i < polygonCount; i++)
               {
-                Array.Copy(allPoints, start, polygon, 0, primitive.amvzt);
-                if (0 < primitive.amvzk.Count)
+                Array.Copy(allPoints, start, polygon, 0, primitive.Index);
+                if (0 < primitive.Colors.Count)
                 {
                   // A new brush is created only when the colour changes between consecutive
                   // polygons.
-                  if (polygonBrush == null || brushColor != tasnc.amwjk(primitive.amvzk[start]))
+                  if (polygonBrush == null || brushColor != tasnc.amwjk(primitive.Colors[start]))
                   {
-                    brushColor = tasnc.amwjk(primitive.amvzk[start]);
+                    brushColor = tasnc.amwjk(primitive.Colors[start]);
                     polygonBrush = new SolidBrush(brushColor);
                   }
 
@@ -933,14 +933,14 @@ internal class GdiRenderer : IDisposable
                 }
                 else if (useGraphics)
                 {
-                  m_graphics.FillPolygon(primitive.amvzo, polygon);
+                  m_graphics.FillPolygon(primitive.FillBrush, polygon);
                 }
                 else if (useWriter)
                 {
-                  m_vectorWriter.angjg(primitive.amvzo, polygon);
+                  m_vectorWriter.angjg(primitive.FillBrush, polygon);
                 }
 
-                start += primitive.amvzt;
+                start += primitive.Index;
               }
 
               break;
@@ -970,25 +970,25 @@ internal class GdiRenderer : IDisposable
     }
   }
 
-  public static void DisposePrimitive(tasmu primitive)
+  public static void DisposePrimitive(RenderPrimitive primitive)
   {
     if (primitive != null)
     {
-      if (primitive.amvzo != null)
+      if (primitive.FillBrush != null)
       {
-        primitive.amvzo.Dispose();
-        primitive.amvzo = null;
+        primitive.FillBrush.Dispose();
+        primitive.FillBrush = null;
       }
 
-      if (primitive.amvzn != null)
+      if (primitive.StrokePen != null)
       {
-        primitive.amvzn.Dispose();
-        primitive.amvzn = null;
+        primitive.StrokePen.Dispose();
+        primitive.StrokePen = null;
       }
     }
   }
 
-  public void ReleasePrimitive(tasmu primitive)
+  public void ReleasePrimitive(RenderPrimitive primitive)
   {
     DisposePrimitive(primitive);
   }
@@ -1057,43 +1057,43 @@ internal class GdiRenderer : IDisposable
     }
   }
 
-  public tasmu CreateLine(PointFloat[] points, bool asStrip, LineStyle style, bool roundCaps)
+  public RenderPrimitive CreateLine(PointFloat[] points, bool asStrip, LineStyle style, bool roundCaps)
   {
     if (points == null || points.Length < 2)
     {
       return null;
     }
 
-    tasmu line = new tasmu(asStrip ? tasmu.sitfw.amvjk : tasmu.sitfw.amvjl);
-    line.amvzn = new Pen(tasnc.amwjk(style.amvlw));
-    line.amvzn.Width = (float)style.m_dWidth;
-    line.amvzn.DashStyle = DashStyle.Custom;
-    ApplyCaps(line.amvzn, roundCaps);
-    ApplyLinePattern(line.amvzn, style.m_enumPattern, (float)style.m_dWidth, style.m_iPatternScale);
+    RenderPrimitive line = new RenderPrimitive(asStrip ? RenderPrimitive.PrimitiveKind.amvjk : RenderPrimitive.PrimitiveKind.amvjl);
+    line.StrokePen = new Pen(tasnc.amwjk(style.amvlw));
+    line.StrokePen.Width = (float)style.m_dWidth;
+    line.StrokePen.DashStyle = DashStyle.Custom;
+    ApplyCaps(line.StrokePen, roundCaps);
+    ApplyLinePattern(line.StrokePen, style.m_enumPattern, (float)style.m_dWidth, style.m_iPatternScale);
 
-    line.amvzu(points);
+    line.AddPoints(points);
     return line;
   }
 
-  public tasmu CreateLine(PointFloat[] points, bool asStrip, float width, global::ElvaRo.RenderingDefinitions.LinePattern pattern, int patternScale, global::ElvaRo.RenderingDefinitions.LineAntialias capStyle, int argb, global::ElvaRo.RenderingDefinitions.LineJointMitering joinStyle, bool smoothCaps, bool roundCaps)
+  public RenderPrimitive CreateLine(PointFloat[] points, bool asStrip, float width, global::ElvaRo.RenderingDefinitions.LinePattern pattern, int patternScale, global::ElvaRo.RenderingDefinitions.LineAntialias capStyle, int argb, global::ElvaRo.RenderingDefinitions.LineJointMitering joinStyle, bool smoothCaps, bool roundCaps)
   {
     if (points == null || points.Length < 2)
     {
       return null;
     }
 
-    tasmu line = new tasmu(asStrip ? tasmu.sitfw.amvjk : tasmu.sitfw.amvjl);
-    line.amvzn = new Pen(Color.FromArgb(argb));
-    line.amvzn.Width = width;
-    line.amvzn.DashStyle = DashStyle.Custom;
-    ApplyCaps(line.amvzn, roundCaps);
-    ApplyLinePattern(line.amvzn, pattern, width, patternScale);
+    RenderPrimitive line = new RenderPrimitive(asStrip ? RenderPrimitive.PrimitiveKind.amvjk : RenderPrimitive.PrimitiveKind.amvjl);
+    line.StrokePen = new Pen(Color.FromArgb(argb));
+    line.StrokePen.Width = width;
+    line.StrokePen.DashStyle = DashStyle.Custom;
+    ApplyCaps(line.StrokePen, roundCaps);
+    ApplyLinePattern(line.StrokePen, pattern, width, patternScale);
 
-    line.amvzu(points);
+    line.AddPoints(points);
     return line;
   }
 
-  internal void CreateLine(PointFloat[] points, bool asStrip, float width, global::ElvaRo.RenderingDefinitions.LinePattern pattern, int patternScale, global::ElvaRo.RenderingDefinitions.LineAntialias capStyle, int argb, global::ElvaRo.RenderingDefinitions.LineJointMitering joinStyle, bool smoothCaps, bool roundCaps, int[] colors, ref tasmu line)
+  internal void CreateLine(PointFloat[] points, bool asStrip, float width, global::ElvaRo.RenderingDefinitions.LinePattern pattern, int patternScale, global::ElvaRo.RenderingDefinitions.LineAntialias capStyle, int argb, global::ElvaRo.RenderingDefinitions.LineJointMitering joinStyle, bool smoothCaps, bool roundCaps, int[] colors, ref RenderPrimitive line)
   {
     if (points == null || points.Length < 2)
     {
@@ -1102,57 +1102,57 @@ internal class GdiRenderer : IDisposable
 
     // The pen of the newly created primitive is configured directly. No colour is set here,
     // because colours come per segment from amvzl.
-    line = new tasmu(asStrip ? tasmu.sitfw.amvjk : tasmu.sitfw.amvjl);
-    line.amvzn.Width = width;
-    line.amvzn.DashStyle = DashStyle.Custom;
-    ApplyCaps(line.amvzn, smoothCaps);
-    ApplyLinePattern(line.amvzn, pattern, width, patternScale);
+    line = new RenderPrimitive(asStrip ? RenderPrimitive.PrimitiveKind.amvjk : RenderPrimitive.PrimitiveKind.amvjl);
+    line.StrokePen.Width = width;
+    line.StrokePen.DashStyle = DashStyle.Custom;
+    ApplyCaps(line.StrokePen, smoothCaps);
+    ApplyLinePattern(line.StrokePen, pattern, width, patternScale);
 
     int colorCount = colors.Length;
     // The primitive type is switched to per-segment coloured lines, whichever of asStrip was
     // requested.
-    line.amvzm = tasmu.sitfw.amvzz;
-    line.amvzl = new List<ColorRD>(colorCount);
+    line.Kind = RenderPrimitive.PrimitiveKind.amvzz;
+    line.SecondaryColors = new List<ColorRD>(colorCount);
     for (int i = 0; i < colorCount; i++)
     {
-      line.amvzl.Add(ColorRD.FromArgb(colors[i]));
+      line.SecondaryColors.Add(ColorRD.FromArgb(colors[i]));
     }
 
-    line.amvzu((IList<PointFloat>)points, (IList<ColorRD>)line.amvzl);
+    line.AddPoints((IList<PointFloat>)points, (IList<ColorRD>)line.SecondaryColors);
   }
 
-  internal tasmu CreateColoredLine(PointFloat[] points, bool asStrip, LineStyle style, bool roundCaps, int[] colors)
+  internal RenderPrimitive CreateColoredLine(PointFloat[] points, bool asStrip, LineStyle style, bool roundCaps, int[] colors)
   {
     if (points == null || points.Length < 2)
     {
       return null;
     }
 
-    tasmu line = new tasmu(asStrip ? tasmu.sitfw.amvjk : tasmu.sitfw.amvjl);
-    line.amvzn.Width = (float)style.m_dWidth;
-    line.amvzn.DashStyle = DashStyle.Custom;
-    ApplyCaps(line.amvzn, roundCaps);
-    ApplyLinePattern(line.amvzn, style.m_enumPattern, (float)style.m_dWidth, style.m_iPatternScale);
+    RenderPrimitive line = new RenderPrimitive(asStrip ? RenderPrimitive.PrimitiveKind.amvjk : RenderPrimitive.PrimitiveKind.amvjl);
+    line.StrokePen.Width = (float)style.m_dWidth;
+    line.StrokePen.DashStyle = DashStyle.Custom;
+    ApplyCaps(line.StrokePen, roundCaps);
+    ApplyLinePattern(line.StrokePen, style.m_enumPattern, (float)style.m_dWidth, style.m_iPatternScale);
 
     if (colors != null && colors.Length != 0)
     {
       int colorCount = colors.Length;
-      line.amvzm = tasmu.sitfw.amvzz;
-      line.amvzl = new List<ColorRD>(colorCount);
+      line.Kind = RenderPrimitive.PrimitiveKind.amvzz;
+      line.SecondaryColors = new List<ColorRD>(colorCount);
       for (int i = 0; i < colorCount; i++)
       {
-        line.amvzl.Add(ColorRD.FromArgb(colors[i]));
+        line.SecondaryColors.Add(ColorRD.FromArgb(colors[i]));
       }
     }
     else
     {
-      line.amvzn = new Pen(tasnc.amwjk(style.amvlw));
+      line.StrokePen = new Pen(tasnc.amwjk(style.amvlw));
     }
 
     // Returns null when no colour array was supplied, even though a plain pen was created.
-    if (line.amvzl != null)
+    if (line.SecondaryColors != null)
     {
-      line.amvzu((IList<PointFloat>)points, (IList<ColorRD>)line.amvzl);
+      line.AddPoints((IList<PointFloat>)points, (IList<ColorRD>)line.SecondaryColors);
       return line;
     }
 
@@ -1177,15 +1177,15 @@ internal class GdiRenderer : IDisposable
     result = CreateRectangle(rect, angle, color1, color2, 0d);
   }
 
-  internal tasmu CreateRectangle(RectangleRD rect, double angle, ColorRD color1, ColorRD color2, double gradientAngle)
+  internal RenderPrimitive CreateRectangle(RectangleRD rect, double angle, ColorRD color1, ColorRD color2, double gradientAngle)
   {
     if (rect.Width <= 0f || rect.Height <= 0f)
     {
       return null;
     }
 
-    tasmu fill = new tasmu(tasmu.sitfw.amwac);
-    fill.amvzn = null;
+    RenderPrimitive fill = new RenderPrimitive(RenderPrimitive.PrimitiveKind.amwac);
+    fill.StrokePen = null;
     angle %= 360d;
     PointFloat[] corners;
 
@@ -1194,7 +1194,7 @@ internal class GdiRenderer : IDisposable
     if (angle % 360d == 0d)
     {
       corners = new PointFloat[2];
-      fill.amvzm = tasmu.sitfw.amwab;
+      fill.Kind = RenderPrimitive.PrimitiveKind.amwab;
       corners[0] = new PointFloat(rect.X, rect.Y);
       corners[1] = new PointFloat(rect.Right, rect.Bottom);
       if (color1 != color2)
@@ -1209,11 +1209,11 @@ internal class GdiRenderer : IDisposable
         blend.Colors = new Color[] { tasnc.amwjk(color1), tasnc.amwjk(color2) };
         blend.Positions = new float[] { 0f, 1f };
         gradient.InterpolationColors = blend;
-        fill.amvzo = gradient;
+        fill.FillBrush = gradient;
       }
       else
       {
-        fill.amvzo = new SolidBrush(tasnc.amwjk(color1));
+        fill.FillBrush = new SolidBrush(tasnc.amwjk(color1));
       }
     }
     else
@@ -1254,19 +1254,19 @@ internal class GdiRenderer : IDisposable
         blend.Colors = new Color[] { tasnc.amwjk(color1), tasnc.amwjk(color2) };
         blend.Positions = new float[] { 0f, 1f };
         gradient.InterpolationColors = blend;
-        fill.amvzo = gradient;
+        fill.FillBrush = gradient;
       }
       else
       {
-        fill.amvzo = new SolidBrush(tasnc.amwjk(color1));
+        fill.FillBrush = new SolidBrush(tasnc.amwjk(color1));
       }
     }
 
-    fill.amvzu(corners);
+    fill.AddPoints(corners);
     return fill;
   }
 
-  internal tasmu CreateRectangle(PointFloat origin, PointFloat position, float width, float height, float angle, ColorRD color1, ColorRD color2)
+  internal RenderPrimitive CreateRectangle(PointFloat origin, PointFloat position, float width, float height, float angle, ColorRD color1, ColorRD color2)
   {
     // origin is a fraction of the size. With (0.5, 0.5) the rectangle is centred on position. For
     // example, origin.X 0 with width 10 shifts it 5 right.
@@ -1350,7 +1350,7 @@ internal class GdiRenderer : IDisposable
       }
 
       global::ElvaRo.RenderingDefinitions.SharedFont font = text.amuxw;
-      if (m_targetType == tasnm.amwks)
+      if (m_targetType == ElvaRo.Common.InternalEnums.Destination.FileSVG)
       {
         Matrix saved = m_vectorWriter.amvsf;
         m_vectorWriter.angin();
@@ -1558,7 +1558,7 @@ internal class GdiRenderer : IDisposable
       return result;
     }
 
-    if (m_targetType == tasnm.amwks)
+    if (m_targetType == ElvaRo.Common.InternalEnums.Destination.FileSVG)
     {
       Matrix saved = m_vectorWriter.amvsf;
       m_vectorWriter.angir((float)(-angle));
@@ -1584,12 +1584,12 @@ internal class GdiRenderer : IDisposable
     return new PointFloat[] { new PointFloat(rect.Left, rect.Top), new PointFloat(rect.Right, rect.Bottom) };
   }
 
-  internal tasmu CreatePoints(PointFloat[] points, global::ElvaRo.WPF.ChartingMVVM.MarkerSymbolData style, PointColoringTarget coloringTarget = PointColoringTarget.Off, int[] pointColors = null)
+  internal RenderPrimitive CreatePoints(PointFloat[] points, global::ElvaRo.WPF.ChartingMVVM.MarkerSymbolData style, PointColoringTarget coloringTarget = PointColoringTarget.Off, int[] pointColors = null)
   {
-    tasmu shapes = new tasmu(tasmu.sitfw.amvji);
-    shapes.amvzo = new SolidBrush(tasnc.amwjk(style.amyme));
-    tashn<ColorRD> fillColors = (tashn<ColorRD>)style.amyme;
-    tashn<ColorRD> borderColors = (tashn<ColorRD>)style.amzdr;
+    RenderPrimitive shapes = new RenderPrimitive(RenderPrimitive.PrimitiveKind.amvji);
+    shapes.FillBrush = new SolidBrush(tasnc.amwjk(style.m_color1));
+    tashn<ColorRD> fillColors = (tashn<ColorRD>)style.m_color1;
+    tashn<ColorRD> borderColors = (tashn<ColorRD>)style.m_colorBorder;
     bool hollowShape = false;
     bool usePointColors = coloringTarget != default(PointColoringTarget) && pointColors != null && pointColors.Length != 0;
 
@@ -1607,18 +1607,18 @@ internal class GdiRenderer : IDisposable
       }
     }
 
-    if (style.amzpa == Shape.Circle)
+    if (style.m_enumShape == Shape.Circle)
     {
-      float borderWidth = (float)style.amzoy;
+      float borderWidth = (float)style.m_dBorderWidth;
       if (borderWidth <= 0f)
       {
-        shapes.amvzr = (float)style.amzor;
-        shapes.amvzs = (float)style.amzos;
-        shapes.amvzu(points, (ColorRD[])fillColors);
+        shapes.ScaleX = (float)style.m_dWidth;
+        shapes.ScaleY = (float)style.m_dHeight;
+        shapes.AddPoints(points, (ColorRD[])fillColors);
       }
       else
       {
-        shapes.amvzm = tasmu.sitfw.amvjl;
+        shapes.Kind = RenderPrimitive.PrimitiveKind.amvjl;
         int pointCount = points.Length;
         PointFloat[] centers = new PointFloat[pointCount];
         for (int i = 0; i < pointCount; i++)
@@ -1628,7 +1628,7 @@ internal class GdiRenderer : IDisposable
 
         ColorRD firstColor = fillColors[0];
         SharpDX.Vector2[] outline;
-        PointFloat[] borderVertices = tasou.amtgh(centers, (float)style.amzor, (float)style.amzos, (float)style.amvlz, firstColor.amvqd(), borderWidth, out outline);
+        PointFloat[] borderVertices = tasou.amtgh(centers, (float)style.m_dWidth, (float)style.m_dHeight, (float)style.m_dAngle, firstColor.amvqd(), borderWidth, out outline);
         int vertexCount = borderVertices.Length;
         PointFloat[] triangle = new PointFloat[3];
         // Each marker produces the same number of triangles, so a marker index is triangle index ÷
@@ -1648,10 +1648,10 @@ internal class GdiRenderer : IDisposable
             triangle[k].Y = borderVertices[t * 3 + k].Y;
           }
 
-          shapes.amvzu(triangle, triangleColors);
+          shapes.AddPoints(triangle, triangleColors);
         }
 
-        tasjr[] fillVertices = tasou.amtgi(centers, (float)style.amzor, (float)style.amzos, (float)style.amvlz, style.amyme.amvqd(), style.amymf.amvqd(), borderWidth, (tasio)style.amzox, outline);
+        tasjr[] fillVertices = tasou.amtgi(centers, (float)style.m_dWidth, (float)style.m_dHeight, (float)style.m_dAngle, style.m_color1.amvqd(), style.m_color2.amvqd(), borderWidth, (tasio)style.m_enumGradientFill, outline);
         int fillCount = fillVertices.Length;
         trianglesPerPoint = fillCount / pointCount / 3;
         for (int t = 0; t < fillCount / 3; t++)
@@ -1667,19 +1667,19 @@ internal class GdiRenderer : IDisposable
             triangle[k].Y = fillVertices[t * 3 + k].amsza;
           }
 
-          shapes.amvzu(triangle, triangleColors);
+          shapes.AddPoints(triangle, triangleColors);
         }
       }
     }
-    else if (style.amzpa == Shape.Rectangle)
+    else if (style.m_enumShape == Shape.Rectangle)
     {
-      if (style.amvlz % 360d == 0d)
+      if (style.m_dAngle % 360d == 0d)
       {
-        shapes.amvzm = tasmu.sitfw.amwab;
+        shapes.Kind = RenderPrimitive.PrimitiveKind.amwab;
         int pointCount = points.Length;
-        float halfWidth = (float)(style.amzor / 2d);
-        float halfHeight = (float)(style.amzos / 2d);
-        int border = (int)style.amzoy;
+        float halfWidth = (float)(style.m_dWidth / 2d);
+        float halfHeight = (float)(style.m_dHeight / 2d);
+        int border = (int)style.m_dBorderWidth;
         for (int i = 0; i < pointCount; i++)
         {
           int left = (int)(points[i].X - halfWidth - border);
@@ -1693,7 +1693,7 @@ internal class GdiRenderer : IDisposable
           int outerHeight = bottom - top;
           RectangleRD rect = new RectangleRD(left + border, top + border, right - left - border * 2, bottom - top - border * 2);
           ColorRD[] cornerColors = new ColorRD[] { fillColors[i], fillColors[i] };
-          shapes.amvzu(RectangleCorners(rect), cornerColors);
+          shapes.AddPoints(RectangleCorners(rect), cornerColors);
           // Four border strips: top and bottom span the full width, while the right and left
           // strips sit between them so that the corners do not overlap.
           if (0 < border)
@@ -1705,36 +1705,36 @@ internal class GdiRenderer : IDisposable
             rect.Y = top;
             rect.Width = outerWidth;
             rect.Height = border;
-            shapes.amvzu(RectangleCorners(rect), cornerColors);
+            shapes.AddPoints(RectangleCorners(rect), cornerColors);
 
             rect.X = right - border;
             rect.Y = top + border;
             rect.Width = border;
             rect.Height = outerHeight - border * 2;
-            shapes.amvzu(RectangleCorners(rect), cornerColors);
+            shapes.AddPoints(RectangleCorners(rect), cornerColors);
 
             rect.X = left;
             rect.Y = bottom - border;
             rect.Width = outerWidth;
             rect.Height = border;
-            shapes.amvzu(RectangleCorners(rect), cornerColors);
+            shapes.AddPoints(RectangleCorners(rect), cornerColors);
 
             rect.X = left;
             rect.Y = top + border;
             rect.Width = border;
             rect.Height = outerHeight - border * 2f;
-            shapes.amvzu(RectangleCorners(rect), cornerColors);
+            shapes.AddPoints(RectangleCorners(rect), cornerColors);
           }
         }
       }
       else
       {
-        shapes.amvzm = tasmu.sitfw.amwad;
+        shapes.Kind = RenderPrimitive.PrimitiveKind.amwad;
         int pointCount = points.Length;
-        float halfWidth = (float)(style.amzor / 2d);
-        float halfHeight = (float)(style.amzos / 2d);
-        float border = (float)style.amzoy;
-        double angle = MathRoutines.DegreesAsRadians(-style.amvlz);
+        float halfWidth = (float)(style.m_dWidth / 2d);
+        float halfHeight = (float)(style.m_dHeight / 2d);
+        float border = (float)style.m_dBorderWidth;
+        double angle = MathRoutines.DegreesAsRadians(-style.m_dAngle);
         ChartPointFloat[] offsets = new ChartPointFloat[]
         {
           MathRoutines.Rotate(new ChartPointFloat(-halfWidth, -halfHeight), angle),
@@ -1754,7 +1754,7 @@ internal class GdiRenderer : IDisposable
         PointFloat[] borderQuads = new PointFloat[16];
         ColorRD[] borderQuadColors = new ColorRD[16];
         ColorRD[] fillQuadColors = new ColorRD[4];
-        shapes.amvzt = 4;
+        shapes.Index = 4;
         PointFloat[] quad = new PointFloat[4];
         for (int i = 0; i < pointCount; i++)
         {
@@ -1777,11 +1777,11 @@ internal class GdiRenderer : IDisposable
 
           if (border <= 0f)
           {
-            shapes.amvzu(quad);
+            shapes.AddPoints(quad);
           }
           else
           {
-            shapes.amvzu(quad, fillQuadColors);
+            shapes.AddPoints(quad, fillQuadColors);
             for (int k = 0; k < 16; k++)
             {
               int corner = RotatedRectangleBorderCorners[k];
@@ -1789,20 +1789,20 @@ internal class GdiRenderer : IDisposable
               borderQuads[k].Y = points[i].Y + offsets[corner].Y;
             }
 
-            shapes.amvzu(borderQuads, borderQuadColors);
+            shapes.AddPoints(borderQuads, borderQuadColors);
           }
         }
       }
     }
-    else if (style.amzpa == Shape.Triangle)
+    else if (style.m_enumShape == Shape.Triangle)
     {
-      shapes.amvzm = tasmu.sitfw.amvjl;
+      shapes.Kind = RenderPrimitive.PrimitiveKind.amvjl;
       int pointCount = points.Length;
-      if (style.amzoy <= 0d)
+      if (style.m_dBorderWidth <= 0d)
       {
-        float halfWidth = (float)(style.amzor / 2d);
-        float halfHeight = (float)(style.amzos / 2d);
-        double angle = MathRoutines.DegreesAsRadians(-style.amvlz);
+        float halfWidth = (float)(style.m_dWidth / 2d);
+        float halfHeight = (float)(style.m_dHeight / 2d);
+        double angle = MathRoutines.DegreesAsRadians(-style.m_dAngle);
         ChartPointFloat leftCorner = MathRoutines.Rotate(new ChartPointFloat(-halfWidth, halfHeight), angle);
         ChartPointFloat apex = MathRoutines.Rotate(new ChartPointFloat(0f, -halfHeight), angle);
         ChartPointFloat rightCorner = MathRoutines.Rotate(new ChartPointFloat(halfWidth, halfHeight), angle);
@@ -1815,18 +1815,18 @@ internal class GdiRenderer : IDisposable
             new PointFloat(points[i].X + rightCorner.X, points[i].Y + rightCorner.Y)
           };
           ColorRD[] triangleColors = new ColorRD[] { fillColors[i], fillColors[i], fillColors[i] };
-          shapes.amvzu(triangle, triangleColors);
+          shapes.AddPoints(triangle, triangleColors);
         }
       }
       else
       {
         int cornerCount = 3;
         SharpDX.Vector2 up = new SharpDX.Vector2(0f, -1f);
-        float border = (float)style.amzoy;
+        float border = (float)style.m_dBorderWidth;
         float scale = 0.63661975f;
-        SharpDX.Matrix outerScaling = SharpDX.Matrix.Scaling((float)((style.amzor + border * 2f) * scale), (float)((style.amzos + border * 2f) * scale), 0f);
-        SharpDX.Matrix innerScaling = SharpDX.Matrix.Scaling((float)(style.amzor * scale), (float)(style.amzos * scale), 0f);
-        SharpDX.Matrix rotation = SharpDX.Matrix.RotationZ((float)(-style.amvlz * Math.PI / 180d));
+        SharpDX.Matrix outerScaling = SharpDX.Matrix.Scaling((float)((style.m_dWidth + border * 2f) * scale), (float)((style.m_dHeight + border * 2f) * scale), 0f);
+        SharpDX.Matrix innerScaling = SharpDX.Matrix.Scaling((float)(style.m_dWidth * scale), (float)(style.m_dHeight * scale), 0f);
+        SharpDX.Matrix rotation = SharpDX.Matrix.RotationZ((float)(-style.m_dAngle * Math.PI / 180d));
         SharpDX.Vector2[] outerCorners = new SharpDX.Vector2[cornerCount];
         SharpDX.Vector2[] innerCorners = new SharpDX.Vector2[cornerCount];
         for (int k = 0; k < cornerCount; k++)
@@ -1863,11 +1863,11 @@ internal class GdiRenderer : IDisposable
 
           if (border <= 0f)
           {
-            shapes.amvzu(triangle);
+            shapes.AddPoints(triangle);
           }
           else
           {
-            shapes.amvzu(triangle, fillTriangleColors);
+            shapes.AddPoints(triangle, fillTriangleColors);
             for (int k = 0; k < 18; k++)
             {
               SharpDX.Vector2 corner = TriangleBorderIsOuter[k]
@@ -1877,7 +1877,7 @@ internal class GdiRenderer : IDisposable
               borderTriangles[k].Y = points[i].Y + corner.Y;
             }
 
-            shapes.amvzu(borderTriangles, borderTriangleColors);
+            shapes.AddPoints(borderTriangles, borderTriangleColors);
           }
         }
       }
@@ -1886,7 +1886,7 @@ internal class GdiRenderer : IDisposable
     {
       if (!fillColors.amuyw)
       {
-        shapes.amvzo = new SolidBrush(tasnc.amwjk((ColorRD)fillColors));
+        shapes.FillBrush = new SolidBrush(tasnc.amwjk((ColorRD)fillColors));
       }
 
       tasjr[] vertices = null;
@@ -1897,81 +1897,81 @@ internal class GdiRenderer : IDisposable
         centers[i] = new PointFloat(points[i].X, points[i].Y);
       }
 
-      tasho color1 = (tasho)style.amyme.amvqd();
-      tasho color2 = (tasho)style.amymf.amvqd();
-      tasho color3 = (tasho)style.amzds.amvqd();
-      tasho borderColor = (tasho)style.amzdr.amvqd();
+      global::ElvaRo.RenderingDefinitions.ArgbColorArray color1 = (global::ElvaRo.RenderingDefinitions.ArgbColorArray)style.m_color1.amvqd();
+      global::ElvaRo.RenderingDefinitions.ArgbColorArray color2 = (global::ElvaRo.RenderingDefinitions.ArgbColorArray)style.m_color2.amvqd();
+      global::ElvaRo.RenderingDefinitions.ArgbColorArray color3 = (global::ElvaRo.RenderingDefinitions.ArgbColorArray)style.m_color3.amvqd();
+      global::ElvaRo.RenderingDefinitions.ArgbColorArray borderColor = (global::ElvaRo.RenderingDefinitions.ArgbColorArray)style.m_colorBorder.amvqd();
       if (usePointColors)
       {
         switch (coloringTarget)
         {
           case PointColoringTarget.Color1:
-            color1 = (tasho)pointColors;
+            color1 = (global::ElvaRo.RenderingDefinitions.ArgbColorArray)pointColors;
             break;
           case PointColoringTarget.Color2:
-            color2 = (tasho)pointColors;
+            color2 = (global::ElvaRo.RenderingDefinitions.ArgbColorArray)pointColors;
             break;
           case PointColoringTarget.Color3:
-            color3 = (tasho)pointColors;
+            color3 = (global::ElvaRo.RenderingDefinitions.ArgbColorArray)pointColors;
             break;
           case PointColoringTarget.BorderColor:
-            borderColor = (tasho)pointColors;
+            borderColor = (global::ElvaRo.RenderingDefinitions.ArgbColorArray)pointColors;
             break;
           default:
             break;
         }
       }
 
-      if (style.amzpa == Shape.Cross)
+      if (style.m_enumShape == Shape.Cross)
       {
-        vertices = tasou.amtgj(centers, (float)style.amzor, (float)style.amzos, (float)style.amvlz, color1, color2, borderColor, (float)style.amzoy, (tasio)style.amzox);
+        vertices = tasou.amtgj(centers, (float)style.m_dWidth, (float)style.m_dHeight, (float)style.m_dAngle, color1, color2, borderColor, (float)style.m_dBorderWidth, (tasio)style.m_enumGradientFill);
       }
-      else if (style.amzpa == Shape.CrossAim)
+      else if (style.m_enumShape == Shape.CrossAim)
       {
-        vertices = tasou.amtgg(centers, (float)style.amzor, (float)style.amzos, (float)style.amvlz, color1, color2, borderColor, (float)style.amzoy, (tasio)style.amzox);
+        vertices = tasou.amtgg(centers, (float)style.m_dWidth, (float)style.m_dHeight, (float)style.m_dAngle, color1, color2, borderColor, (float)style.m_dBorderWidth, (tasio)style.m_enumGradientFill);
       }
-      else if (style.amzpa == Shape.Flag || style.amzpa == Shape.FlagLightning)
+      else if (style.m_enumShape == Shape.Flag || style.m_enumShape == Shape.FlagLightning)
       {
-        vertices = tasou.amwrx(centers, (float)style.amzor, (float)style.amzos, (float)style.amvlz, color1, color2, color3, borderColor, (float)style.amzoy, (float)style.amzpg, (tasip)style.amzpa, (tasio)style.amzox);
+        vertices = tasou.amwrx(centers, (float)style.m_dWidth, (float)style.m_dHeight, (float)style.m_dAngle, color1, color2, color3, borderColor, (float)style.m_dBorderWidth, (float)style.amzpg, (tasip)style.m_enumShape, (tasio)style.m_enumGradientFill);
       }
-      else if (style.amzpa == default(Shape))
+      else if (style.m_enumShape == default(Shape))
       {
         CreateHollowDefaultShape(points, style, shapes);
         hollowShape = true;
       }
-      else if (style.amzpa == Shape.HollowBasic)
+      else if (style.m_enumShape == Shape.HollowBasic)
       {
         CreateHollowBasic(points, style, shapes);
         hollowShape = true;
       }
-      else if (style.amzpa == Shape.HollowHarmonic)
+      else if (style.m_enumShape == Shape.HollowHarmonic)
       {
         CreateHollowHarmonic(points, style, shapes);
         hollowShape = true;
       }
-      else if (style.amzpa == Shape.HollowActiveSideband)
+      else if (style.m_enumShape == Shape.HollowActiveSideband)
       {
         CreateHollowActiveSideband(points, style, shapes);
         hollowShape = true;
       }
-      else if (style.amzpa == Shape.HollowSideband)
+      else if (style.m_enumShape == Shape.HollowSideband)
       {
         CreateHollowSideband(points, style, shapes);
         hollowShape = true;
       }
-      else if (style.amzpa == Shape.HollowTailedActive)
+      else if (style.m_enumShape == Shape.HollowTailedActive)
       {
         CreateHollowTailedActive(points, style, shapes);
         hollowShape = true;
       }
-      else if (style.amzpa == Shape.HollowTailed)
+      else if (style.m_enumShape == Shape.HollowTailed)
       {
         CreateHollowTailed(points, style, shapes);
         hollowShape = true;
       }
-      else if (style.amzpa == Shape.Bitmap)
+      else if (style.m_enumShape == Shape.Bitmap)
       {
-        if (style.amzpb == null)
+        if (style.m_bitmapImage == null)
         {
           if (m_chart != null)
           {
@@ -1981,25 +1981,25 @@ internal class GdiRenderer : IDisposable
           return shapes;
         }
 
-        shapes.amvzm = tasmu.sitfw.amszr;
-        shapes.amvzp = ChartTools.ConvertImageToFormat32bppArgb(tasnc.amwji(style.amzpb));
-        shapes.amvzq = (float)style.amvlz;
-        shapes.amvzr = (float)style.amzor;
-        shapes.amvzs = (float)style.amzos;
-        shapes.amvzu(points);
+        shapes.Kind = RenderPrimitive.PrimitiveKind.amszr;
+        shapes.Picture = ChartTools.ConvertImageToFormat32bppArgb(tasnc.amwji(style.m_bitmapImage));
+        shapes.Thickness = (float)style.m_dAngle;
+        shapes.ScaleX = (float)style.m_dWidth;
+        shapes.ScaleY = (float)style.m_dHeight;
+        shapes.AddPoints(points);
       }
       else
       {
-        shapes.amvzm = tasmu.sitfw.amvji;
-        shapes.amvzr = (float)style.amzor;
-        shapes.amvzs = (float)style.amzos;
+        shapes.Kind = RenderPrimitive.PrimitiveKind.amvji;
+        shapes.ScaleX = (float)style.m_dWidth;
+        shapes.ScaleY = (float)style.m_dHeight;
         if (fillColors.amuyw)
         {
-          shapes.amvzu(points, (ColorRD[])fillColors);
+          shapes.AddPoints(points, (ColorRD[])fillColors);
         }
         else
         {
-          shapes.amvzu(points);
+          shapes.AddPoints(points);
         }
 
         return shapes;
@@ -2014,7 +2014,7 @@ internal class GdiRenderer : IDisposable
 
       if (vertices != null)
       {
-        shapes.amvzm = tasmu.sitfw.amvjl;
+        shapes.Kind = RenderPrimitive.PrimitiveKind.amvjl;
         int vertexCount = vertices.Length;
         PointFloat[] positions = new PointFloat[vertexCount];
         ColorRD[] colors = new ColorRD[vertexCount];
@@ -2025,16 +2025,16 @@ internal class GdiRenderer : IDisposable
           colors[i] = ColorRD.FromArgb(vertices[i].amsyu);
         }
 
-        shapes.amvzu(positions, colors);
+        shapes.AddPoints(positions, colors);
       }
     }
 
     return shapes;
   }
 
-  private void ApplyPointColors(ref tasmu shapes, int pointCount, tasho colors)
+  private void ApplyPointColors(ref RenderPrimitive shapes, int pointCount, global::ElvaRo.RenderingDefinitions.ArgbColorArray colors)
   {
-    int vertexCount = shapes.amvzj.Count;
+    int vertexCount = shapes.Points.Count;
     // Assumes that every point produced the same number of vertices. For example, 30 vertices for
     // 10 points means each colour covers 3 vertices.
     int verticesPerPoint = vertexCount / pointCount;
@@ -2044,16 +2044,16 @@ internal class GdiRenderer : IDisposable
       vertexColors.Add(ColorRD.FromArgb(colors[i / verticesPerPoint]));
     }
 
-    shapes.amvzk = vertexColors;
+    shapes.Colors = vertexColors;
   }
 
-  internal tasmu CreateRectangles(RectangleRD[] rects, ColorRD fillColor, ColorRD gradientColor, tasil gradient, float borderWidth, ColorRD borderColor)
+  internal RenderPrimitive CreateRectangles(RectangleRD[] rects, ColorRD fillColor, ColorRD gradientColor, tasil gradient, float borderWidth, ColorRD borderColor)
   {
-    tasmu result = new tasmu(tasmu.sitfw.amwab);
-    result.amvzo = new SolidBrush(tasnc.amwjk(fillColor));
+    RenderPrimitive result = new RenderPrimitive(RenderPrimitive.PrimitiveKind.amwab);
+    result.FillBrush = new SolidBrush(tasnc.amwjk(fillColor));
     for (int i = 0; i < rects.Length; i++)
     {
-      result.amvzu(RectangleCorners(rects[i]));
+      result.AddPoints(RectangleCorners(rects[i]));
     }
 
     return result;
@@ -2071,7 +2071,7 @@ internal class GdiRenderer : IDisposable
       MathRoutines.RoundToInt(-origin.Y * height));
     Brush brush = new SolidBrush(tasnc.amwjk(color));
 
-    if (m_targetType == tasnm.amwks)
+    if (m_targetType == ElvaRo.Common.InternalEnums.Destination.FileSVG)
     {
       Matrix saved = m_vectorWriter.amvsf;
       m_vectorWriter.angir((float)(-angle));
@@ -2103,16 +2103,16 @@ internal class GdiRenderer : IDisposable
     m_graphics.Transform = savedTransform;
   }
 
-  internal List<tasmu> CreateHighLowFill(global::ElvaRo.RenderingDefinitions.DrawColumnForArea[] bars, float width, float height, bool swap, bool useWhite, ColorRD upColor, ColorRD downColor, out List<tasmu> downFills)
+  internal List<RenderPrimitive> CreateHighLowFill(global::ElvaRo.RenderingDefinitions.DrawColumnForArea[] bars, float width, float height, bool swap, bool useWhite, ColorRD upColor, ColorRD downColor, out List<RenderPrimitive> downFills)
   {
-    downFills = new List<tasmu>();
+    downFills = new List<RenderPrimitive>();
     if (bars.Length < 1)
     {
       return null;
     }
 
-    List<tasmu> upList = new List<tasmu>((bars.Length - 1) * 2);
-    List<tasmu> downList = new List<tasmu>((bars.Length - 1) * 2);
+    List<RenderPrimitive> upList = new List<RenderPrimitive>((bars.Length - 1) * 2);
+    List<RenderPrimitive> downList = new List<RenderPrimitive>((bars.Length - 1) * 2);
     PointFloat[] quad = new PointFloat[6];
     PointFloat[] triangle = new PointFloat[3];
     PointFloat p1, p2, p3, p4, crossing;
@@ -2353,21 +2353,21 @@ internal class GdiRenderer : IDisposable
 
   internal void CreateTriangles(ref global::ElvaRo.RenderingEngine.DrawData result, PointFloat[] points, ColorRD color, bool closed)
   {
-    tasmu triangles = new tasmu(tasmu.sitfw.amvjl);
-    triangles.amvzo = new SolidBrush(tasnc.amwjk(color));
-    triangles.amvzn = null;
-    triangles.amvzu(points);
+    RenderPrimitive triangles = new RenderPrimitive(RenderPrimitive.PrimitiveKind.amvjl);
+    triangles.FillBrush = new SolidBrush(tasnc.amwjk(color));
+    triangles.StrokePen = null;
+    triangles.AddPoints(points);
     result = triangles;
   }
 
-  internal tasmu CreateTriangles(PointFloat[] points, ColorRD color, bool closed)
+  internal RenderPrimitive CreateTriangles(PointFloat[] points, ColorRD color, bool closed)
   {
     global::ElvaRo.RenderingEngine.DrawData result = null;
     CreateTriangles(ref result, points, color, closed);
-    return result as tasmu;
+    return result as RenderPrimitive;
   }
 
-  internal List<tasmu> CreateWickLines(global::ElvaRo.RenderingDefinitions.DrawColumnForArea[] bars, bool drawUp, bool drawDown, LineStyle upStyle, LineStyle downStyle)
+  internal List<RenderPrimitive> CreateWickLines(global::ElvaRo.RenderingDefinitions.DrawColumnForArea[] bars, bool drawUp, bool drawDown, LineStyle upStyle, LineStyle downStyle)
   {
     if (!drawUp && !drawDown)
     {
@@ -2427,7 +2427,7 @@ internal class GdiRenderer : IDisposable
       }
     }
 
-    List<tasmu> lines = new List<tasmu>();
+    List<RenderPrimitive> lines = new List<RenderPrimitive>();
     if (upPoints != null)
     {
       // The result always has two entries, up then down. null stands for a side that is not drawn.
@@ -2537,20 +2537,20 @@ internal class GdiRenderer : IDisposable
 
   internal void DrawPointShape(global::ElvaRo.WPF.ChartingMVVM.MarkerSymbolData style, int x, int y)
   {
-    if (style.amzpa == Shape.Bitmap)
+    if (style.m_enumShape == Shape.Bitmap)
     {
       Matrix saved = m_graphics.Transform;
       float offsetX = m_graphics.Transform.OffsetX;
       float offsetY = m_graphics.Transform.OffsetY;
       m_graphics.Transform = new Matrix();
-      m_graphics.RotateTransform((float)(-style.amvlz));
+      m_graphics.RotateTransform((float)(-style.m_dAngle));
       m_graphics.TranslateTransform(x + offsetX, y + offsetY, MatrixOrder.Append);
-      m_graphics.DrawImage(tasnz.amwnc(style.amzpb), 0, 0, style.amzdu, style.amzdv);
+      m_graphics.DrawImage(tasnz.amwnc(style.m_bitmapImage), 0, 0, style.amzdu, style.amzdv);
       m_graphics.Transform = saved;
       return;
     }
 
-    tasmu shape = CreatePoints(new PointFloat[] { new PointFloat(x, y) }, style, PointColoringTarget.Off, null);
+    RenderPrimitive shape = CreatePoints(new PointFloat[] { new PointFloat(x, y) }, style, PointColoringTarget.Off, null);
     DrawPrimitive(shape, true);
   }
 
@@ -2558,21 +2558,21 @@ internal class GdiRenderer : IDisposable
   {
     global::ElvaRo.WPF.ChartingMVVM.MarkerSymbolData marker = new global::ElvaRo.WPF.ChartingMVVM.MarkerSymbolData();
     marker.amzpf = false;
-    marker.amzpb = null;
+    marker.m_bitmapImage = null;
     marker.amzpc = 255;
     marker.amzpe = false;
-    marker.amyme = color;
-    marker.amymf = color;
-    marker.amzds = color;
-    marker.amzdr = color;
-    marker.amzox = GradientFillPoint.Solid;
+    marker.m_color1 = color;
+    marker.m_color2 = color;
+    marker.m_color3 = color;
+    marker.m_colorBorder = color;
+    marker.m_enumGradientFill = GradientFillPoint.Solid;
     marker.amzow = Direction.None;
-    marker.amzpa = shape;
-    marker.amvlz = angle;
+    marker.m_enumShape = shape;
+    marker.m_dAngle = angle;
     marker.amzpg = 1d;
-    marker.amzoy = 0d;
-    marker.amzos = height;
-    marker.amzor = width;
+    marker.m_dBorderWidth = 0d;
+    marker.m_dHeight = height;
+    marker.m_dWidth = width;
     return marker;
   }
 
@@ -2587,7 +2587,7 @@ internal class GdiRenderer : IDisposable
     return result;
   }
 
-  internal void CreateArrowLine(PointFloat[] points, LineStyle style, ArrowStyle startArrow, ArrowStyle endArrow, out List<tasmu> lines, out List<tasmu> startShapes, out List<tasmu> endShapes)
+  internal void CreateArrowLine(PointFloat[] points, LineStyle style, ArrowStyle startArrow, ArrowStyle endArrow, out List<RenderPrimitive> lines, out List<RenderPrimitive> startShapes, out List<RenderPrimitive> endShapes)
   {
     lines = null;
     startShapes = null;
@@ -2627,7 +2627,7 @@ internal class GdiRenderer : IDisposable
           new PointF(-arrowWidth / 2f, arrowLength)
         };
         transform.TransformPoints(head);
-        startShapes = new List<tasmu>();
+        startShapes = new List<RenderPrimitive>();
         startShapes.Add(CreateTriangles(ToPointFloats(head), color, false));
         if (startArrow == ArrowStyle.Caliper)
         {
@@ -2639,13 +2639,13 @@ internal class GdiRenderer : IDisposable
     else if (startArrow == ArrowStyle.Circle)
     {
       global::ElvaRo.WPF.ChartingMVVM.MarkerSymbolData circle = CreateSolidMarker(style.amvlw, Shape.Circle, 0d, style.m_dWidth * 3d, style.m_dWidth * 3d);
-      startShapes = new List<tasmu>();
+      startShapes = new List<RenderPrimitive>();
       startShapes.Add(CreatePoints(new PointFloat[] { points[0] }, circle, PointColoringTarget.Off, null));
     }
     else if (startArrow == ArrowStyle.Square)
     {
       global::ElvaRo.WPF.ChartingMVVM.MarkerSymbolData square = CreateSolidMarker(style.amvlw, Shape.Rectangle, 0d, style.m_dWidth * 3d, style.m_dWidth * 3d);
-      startShapes = new List<tasmu>();
+      startShapes = new List<RenderPrimitive>();
       startShapes.Add(CreatePoints(new PointFloat[] { points[0] }, square, PointColoringTarget.Off, null));
     }
 
@@ -2670,7 +2670,7 @@ internal class GdiRenderer : IDisposable
           new PointF(-arrowWidth / 2f, arrowLength)
         };
         transform.TransformPoints(head);
-        endShapes = new List<tasmu>();
+        endShapes = new List<RenderPrimitive>();
         endShapes.Add(CreateTriangles(ToPointFloats(head), color, false));
         if (endArrow == ArrowStyle.Caliper)
         {
@@ -2682,13 +2682,13 @@ internal class GdiRenderer : IDisposable
     else if (endArrow == ArrowStyle.Circle)
     {
       global::ElvaRo.WPF.ChartingMVVM.MarkerSymbolData circle = new global::ElvaRo.WPF.ChartingMVVM.MarkerSymbolData(style.amvlw, GradientFillPoint.Solid, Shape.Circle, style.m_dWidth * 3d, style.m_dWidth * 3d);
-      endShapes = new List<tasmu>();
+      endShapes = new List<RenderPrimitive>();
       endShapes.Add(CreatePoints(new PointFloat[] { points[count - 1] }, circle, PointColoringTarget.Off, null));
     }
     else if (endArrow == ArrowStyle.Square)
     {
       global::ElvaRo.WPF.ChartingMVVM.MarkerSymbolData square = new global::ElvaRo.WPF.ChartingMVVM.MarkerSymbolData(style.amvlw, GradientFillPoint.Solid, Shape.Rectangle, style.m_dWidth * 3d, style.m_dWidth * 3d);
-      endShapes = new List<tasmu>();
+      endShapes = new List<RenderPrimitive>();
       endShapes.Add(CreatePoints(new PointFloat[] { points[count - 1] }, square, PointColoringTarget.Off, null));
     }
 
@@ -2697,7 +2697,7 @@ internal class GdiRenderer : IDisposable
     points[0].Y = lineStart.Y;
     points[count - 1].X = lineEnd.X;
     points[count - 1].Y = lineEnd.Y;
-    lines = new List<tasmu>();
+    lines = new List<RenderPrimitive>();
     lines.Add(CreateLine(points, false, style, true));
   }
 
@@ -2708,7 +2708,7 @@ internal class GdiRenderer : IDisposable
       return;
     }
 
-    if (m_settings.amvzh == tasnm.amwks && !m_chart.amxbe)
+    if (m_settings.Item == ElvaRo.Common.InternalEnums.Destination.FileSVG && !m_chart.m_bAllowBitmapSaveOnSVG)
     {
       return;
     }
@@ -2731,7 +2731,7 @@ internal class GdiRenderer : IDisposable
           float drawHeight = Math.Min(imageHeight, areaHeight);
           float x = -origin.X * drawWidth + margin;
           float y = -origin.Y * drawHeight + margin;
-          if (m_targetType == tasnm.amwks)
+          if (m_targetType == ElvaRo.Common.InternalEnums.Destination.FileSVG)
           {
             Matrix saved = m_vectorWriter.amvsf;
             float offsetX = m_vectorWriter.amvsf.OffsetX;
@@ -2761,7 +2761,7 @@ internal class GdiRenderer : IDisposable
           float drawHeight = Math.Min(imageHeight, areaHeight);
           float x = -origin.X * drawWidth + margin;
           float y = -origin.Y * drawHeight + margin;
-          if (m_targetType == tasnm.amwks)
+          if (m_targetType == ElvaRo.Common.InternalEnums.Destination.FileSVG)
           {
             Matrix saved = m_vectorWriter.amvsf;
             float offsetX = m_vectorWriter.amvsf.OffsetX;
@@ -2850,7 +2850,7 @@ internal class GdiRenderer : IDisposable
               imageHeight++;
             }
 
-            if (m_targetType == tasnm.amwks)
+            if (m_targetType == ElvaRo.Common.InternalEnums.Destination.FileSVG)
             {
               Matrix saved = m_vectorWriter.amvsf;
               float offsetX = m_vectorWriter.amvsf.OffsetX;
@@ -2900,7 +2900,7 @@ internal class GdiRenderer : IDisposable
           RectangleF source = new RectangleF(left * imageWidth, top * imageHeight, (right - left) * imageWidth, (bottom - top) * imageHeight);
           Image image = ConversionRoutines.amyrs(fill.m_image);
           RectangleF destination = new RectangleF(x, y, areaWidth, areaHeight);
-          if (m_targetType == tasnm.amwks)
+          if (m_targetType == ElvaRo.Common.InternalEnums.Destination.FileSVG)
           {
             Matrix saved = m_vectorWriter.amvsf;
             float offsetX = m_vectorWriter.amvsf.OffsetX;
@@ -2987,12 +2987,12 @@ internal class GdiRenderer : IDisposable
     right = 1f - horizontalCut;
   }
 
-  internal tasmu CreatePointRectangles(PointFloat[] points, PointShapeStyle style, int[] colors)
+  internal RenderPrimitive CreatePointRectangles(PointFloat[] points, PointShapeStyle style, int[] colors)
   {
     PointFloat[] vertices = null;
     int pointCount = points.Length;
     int cornerCount = 4;
-    tasmu result = new tasmu(tasmu.sitfw.amvjl);
+    RenderPrimitive result = new RenderPrimitive(RenderPrimitive.PrimitiveKind.amvjl);
     PointFloat[] corners = new PointFloat[cornerCount];
     float halfWidth = (float)(style.m_dWidth / 2d);
     float halfHeight = (float)(style.m_dHeight / 2d);
@@ -3055,64 +3055,64 @@ internal class GdiRenderer : IDisposable
       }
     }
 
-    result.amvzu(vertices);
+    result.AddPoints(vertices);
     return result;
   }
 
-  internal tasmu CreateColoredPoints(PointFloat[] points, ColorRD[] colors)
+  internal RenderPrimitive CreateColoredPoints(PointFloat[] points, ColorRD[] colors)
   {
-    tasmu result = new tasmu(tasmu.sitfw.amwaa);
+    RenderPrimitive result = new RenderPrimitive(RenderPrimitive.PrimitiveKind.amwaa);
     if (points != null)
     {
-      result.amvzu(points, colors);
+      result.AddPoints(points, colors);
     }
 
     return result;
   }
 
-  internal tasmu CreateSampleLine(int length, PointFloat[] points, LineStyle style)
+  internal RenderPrimitive CreateSampleLine(int length, PointFloat[] points, LineStyle style)
   {
     if (points == null || points.Length < 2)
     {
       return null;
     }
 
-    tasmu line = new tasmu(tasmu.sitfw.amvjk);
-    line.amvzn = new Pen(tasnc.amwjk(style.amvlw));
-    line.amvzn.Width = 2f;
-    line.amvzn.DashStyle = DashStyle.Custom;
-    line.amvzn.EndCap = LineCap.Flat;
-    line.amvzn.StartCap = LineCap.Flat;
-    line.amvzn.LineJoin = LineJoin.MiterClipped;
+    RenderPrimitive line = new RenderPrimitive(RenderPrimitive.PrimitiveKind.amvjk);
+    line.StrokePen = new Pen(tasnc.amwjk(style.amvlw));
+    line.StrokePen.Width = 2f;
+    line.StrokePen.DashStyle = DashStyle.Custom;
+    line.StrokePen.EndCap = LineCap.Flat;
+    line.StrokePen.StartCap = LineCap.Flat;
+    line.StrokePen.LineJoin = LineJoin.MiterClipped;
     int dash;
     switch (style.m_enumPattern)
     {
       case LinePattern.Solid:
-        line.amvzn.DashStyle = DashStyle.Solid;
+        line.StrokePen.DashStyle = DashStyle.Solid;
         break;
       case LinePattern.Dash:
         // Dash lengths are derived from the sample length. For example, length 60 with the Dash
         // pattern gives 60 ÷ 3 ÷ 2 = 10.
-        dash = (int)Math.Round(length / 3d / line.amvzn.Width);
-        line.amvzn.DashPattern = new float[] { dash, dash };
+        dash = (int)Math.Round(length / 3d / line.StrokePen.Width);
+        line.StrokePen.DashPattern = new float[] { dash, dash };
         break;
       case LinePattern.DashDot:
-        dash = (int)Math.Round(length / 2.4 / line.amvzn.Width);
-        line.amvzn.DashPattern = new float[] { dash, dash, 2f / line.amvzn.Width, dash };
+        dash = (int)Math.Round(length / 2.4 / line.StrokePen.Width);
+        line.StrokePen.DashPattern = new float[] { dash, dash, 2f / line.StrokePen.Width, dash };
         break;
       case LinePattern.Dot:
-        dash = (int)Math.Round(length / 5d / line.amvzn.Width);
-        line.amvzn.DashPattern = new float[] { dash, dash };
+        dash = (int)Math.Round(length / 5d / line.StrokePen.Width);
+        line.StrokePen.DashPattern = new float[] { dash, dash };
         break;
       case LinePattern.SmallDot:
-        dash = (int)Math.Round(length / 7d / line.amvzn.Width);
-        line.amvzn.DashPattern = new float[] { dash, dash };
+        dash = (int)Math.Round(length / 7d / line.StrokePen.Width);
+        line.StrokePen.DashPattern = new float[] { dash, dash };
         break;
       default:
         break;
     }
 
-    line.amvzu(points);
+    line.AddPoints(points);
     return line;
   }
 
@@ -3146,16 +3146,16 @@ internal class GdiRenderer : IDisposable
       return;
     }
 
-    AddToPath(m_excludeClipPath, region as tasmu);
+    AddToPath(m_excludeClipPath, region as RenderPrimitive);
   }
 
   internal void SetCulling(global::ElvaRo.RenderingDefinitions.RenderState state, Cull cull)
   {
   }
 
-  internal void DrawClippedSeries(global::ElvaRo.RenderingEngine.DrawData primitive, tasjz data, bool clipFirst, int seriesIndex)
+  internal void DrawClippedSeries(global::ElvaRo.RenderingEngine.DrawData primitive, global::ElvaRo.RenderingDefinitions.MultiSeriesCommonProperties data, bool clipFirst, int seriesIndex)
   {
-    tasmv seriesLines = primitive as tasmv;
+    SeriesArrayPrimitive seriesLines = primitive as SeriesArrayPrimitive;
     if (seriesLines == null)
     {
       return;
@@ -3182,8 +3182,8 @@ internal class GdiRenderer : IDisposable
       if (data.amvnf != null && data.amvnf[i] != null)
       {
         ResetClipPaths(data.amvnk);
-        SetClipRegion(data.amvnj as tasmu);
-        AddExcludedRegion(data.amvnf[i] as tasmu);
+        SetClipRegion(data.amvnj as RenderPrimitive);
+        AddExcludedRegion(data.amvnf[i] as RenderPrimitive);
         ApplyClipPaths();
       }
 
@@ -3192,11 +3192,11 @@ internal class GdiRenderer : IDisposable
         SetClipRect(clip);
       }
 
-      DrawPrimitive(seriesLines.amwai[i], true);
+      DrawPrimitive(seriesLines.SubPrimitives[i], true);
     }
   }
 
-  internal void DrawBarSeries(List<double[,]> values, List<ColorRD> colors, List<double[]> transforms, List<tasjf[]> barKinds, List<RectangleRD> clips, List<global::ElvaRo.RenderingEngine.DrawData> excludeRegions, ColorRD backgroundColor, global::ElvaRo.RenderingEngine.DrawData includeRegion, ref global::ElvaRo.RenderingEngine.DrawData cache, bool clipFirst, int seriesIndex)
+  internal void DrawBarSeries(List<double[,]> values, List<ColorRD> colors, List<double[]> transforms, List<global::ElvaRo.RenderingDefinitions.RectType[]> barKinds, List<RectangleRD> clips, List<global::ElvaRo.RenderingEngine.DrawData> excludeRegions, ColorRD backgroundColor, global::ElvaRo.RenderingEngine.DrawData includeRegion, ref global::ElvaRo.RenderingEngine.DrawData cache, bool clipFirst, int seriesIndex)
   {
     if (values == null || values.Count < 1)
     {
@@ -3244,7 +3244,7 @@ internal class GdiRenderer : IDisposable
         float xStart, xEnd, yEnd, yStart;
         switch (barKinds[series][index])
         {
-          case tasjf.amveb:
+          case global::ElvaRo.RenderingDefinitions.RectType.amveb:
             xStart = (float)((x1 - minX) * scaleX + offsetX);
             xEnd = (float)((x2 - minX) * scaleX + offsetX);
             if (0d < scaleY)
@@ -3260,7 +3260,7 @@ internal class GdiRenderer : IDisposable
 
             break;
 
-          case tasjf.amved:
+          case global::ElvaRo.RenderingDefinitions.RectType.amved:
             xStart = (float)((x1 - minX) * scaleX + offsetX);
             xEnd = (float)((x2 - minX) * scaleX + offsetX);
             if (0d < scaleY)
@@ -3276,7 +3276,7 @@ internal class GdiRenderer : IDisposable
 
             break;
 
-          case tasjf.amvjh:
+          case global::ElvaRo.RenderingDefinitions.RectType.amvjh:
           default:
             yStart = (float)(offsetY + (y1 - minY) * scaleY);
             yEnd = (float)(offsetY + (y2 - minY) * scaleY);
@@ -3335,8 +3335,8 @@ internal class GdiRenderer : IDisposable
         if (excludeRegions[series] != null)
         {
           ResetClipPaths();
-          SetClipRegion(includeRegion as tasmu);
-          AddExcludedRegion(excludeRegions[series] as tasmu);
+          SetClipRegion(includeRegion as RenderPrimitive);
+          AddExcludedRegion(excludeRegions[series] as RenderPrimitive);
           ApplyClipPaths();
         }
 
@@ -3350,9 +3350,9 @@ internal class GdiRenderer : IDisposable
     }
   }
 
-  internal void BuildSampledSeries(ref global::ElvaRo.RenderingEngine.DrawData primitive, double[][,] pointData, float[][][] sampleBlocks, double[][][,] pointBlocks, tasjz data, tasqv layout)
+  internal void BuildSampledSeries(ref global::ElvaRo.RenderingEngine.DrawData primitive, double[][,] pointData, float[][][] sampleBlocks, double[][][,] pointBlocks, global::ElvaRo.RenderingDefinitions.MultiSeriesCommonProperties data, tasqv layout)
   {
-    tasmv seriesLines = primitive as tasmv;
+    SeriesArrayPrimitive seriesLines = primitive as SeriesArrayPrimitive;
     if (seriesLines == null)
     {
       if (primitive != null)
@@ -3360,7 +3360,7 @@ internal class GdiRenderer : IDisposable
         primitive.Dispose();
       }
 
-      seriesLines = new tasmv(pointData, sampleBlocks, pointBlocks, data);
+      seriesLines = new SeriesArrayPrimitive(pointData, sampleBlocks, pointBlocks, data);
       primitive = seriesLines;
     }
     else
@@ -3376,7 +3376,7 @@ internal class GdiRenderer : IDisposable
 
     for (int series = 0; series < seriesCount; series++)
     {
-      tasmu line = new tasmu(tasmu.sitfw.amvjk);
+      RenderPrimitive line = new RenderPrimitive(RenderPrimitive.PrimitiveKind.amvjk);
       if (sampleBlocks[series] != null)
       {
         ChartPointFloat[] samples = new ChartPointFloat[data.amvmv[series]];
@@ -3459,29 +3459,29 @@ internal class GdiRenderer : IDisposable
     }
   }
 
-  private void AssignSeriesLine(tasjz data, tasqv layout, tasmv seriesLines, int seriesCount, int series, tasmu line, ChartPointFloat[] points)
+  private void AssignSeriesLine(global::ElvaRo.RenderingDefinitions.MultiSeriesCommonProperties data, tasqv layout, SeriesArrayPrimitive seriesLines, int seriesCount, int series, RenderPrimitive line, ChartPointFloat[] points)
   {
     float segmentTop = layout.amzqr[series];
     float segmentHeight = layout.amzqs[series];
     PointFloat[] screenPoints = m_chart.m_viewXY.anapd(points, segmentTop, segmentHeight, layout.amzqt[series], layout.amzqu[series], layout.amysn[series], layout.amyso[series]);
     ClampToSegment(layout, series, segmentTop, segmentHeight, screenPoints);
-    line.amvzu(screenPoints);
-    line.amvzn = new Pen(Color.FromArgb(data.amsyu[series].Color), (float)data.amszk[series]);
-    line.amvzn.LineJoin = LineJoin.Round;
-    seriesLines.amwai[series] = line;
+    line.AddPoints(screenPoints);
+    line.StrokePen = new Pen(Color.FromArgb(data.amsyu[series].Color), (float)data.amszk[series]);
+    line.StrokePen.LineJoin = LineJoin.Round;
+    seriesLines.SubPrimitives[series] = line;
   }
 
-  private void AssignSeriesLine(tasjz data, tasqv layout, tasmv seriesLines, int seriesCount, int series, tasmu line, PointDouble2D[] points)
+  private void AssignSeriesLine(global::ElvaRo.RenderingDefinitions.MultiSeriesCommonProperties data, tasqv layout, SeriesArrayPrimitive seriesLines, int seriesCount, int series, RenderPrimitive line, PointDouble2D[] points)
   {
     float segmentTop = layout.amzqr[series];
     float segmentHeight = layout.amzqs[series];
     PointFloat[] screenPoints = new PointFloat[points.Length];
     m_chart.m_viewXY.anapf(0, points, segmentTop, segmentHeight, layout.amzqt[series], layout.amzqu[series], layout.amysn[series], layout.amyso[series], ref screenPoints);
     ClampToSegment(layout, series, segmentTop, segmentHeight, screenPoints);
-    line.amvzu(screenPoints);
-    line.amvzn = new Pen(Color.FromArgb(data.amsyu[series].Color), (float)data.amszk[series]);
-    line.amvzn.LineJoin = LineJoin.Round;
-    seriesLines.amwai[series] = line;
+    line.AddPoints(screenPoints);
+    line.StrokePen = new Pen(Color.FromArgb(data.amsyu[series].Color), (float)data.amszk[series]);
+    line.StrokePen.LineJoin = LineJoin.Round;
+    seriesLines.SubPrimitives[series] = line;
   }
 
   private static void ClampToSegment(tasqv layout, int series, float segmentTop, float segmentHeight, PointFloat[] screenPoints)
@@ -3506,74 +3506,74 @@ internal class GdiRenderer : IDisposable
     }
   }
 
-  private static void PrepareHollowShape(global::ElvaRo.WPF.ChartingMVVM.MarkerSymbolData style, tasmu shapes)
+  private static void PrepareHollowShape(global::ElvaRo.WPF.ChartingMVVM.MarkerSymbolData style, RenderPrimitive shapes)
   {
-    shapes.amvzo = new SolidBrush(tasnc.amwjk(style.amyme));
-    shapes.amvzn = new Pen(tasnc.amwjk(style.amyme));
-    shapes.amvzm = tasmu.sitfw.amvjj;
+    shapes.FillBrush = new SolidBrush(tasnc.amwjk(style.m_color1));
+    shapes.StrokePen = new Pen(tasnc.amwjk(style.m_color1));
+    shapes.Kind = RenderPrimitive.PrimitiveKind.amvjj;
   }
 
-  private static void CreateHollowSideband(PointFloat[] points, global::ElvaRo.WPF.ChartingMVVM.MarkerSymbolData style, tasmu shapes)
+  private static void CreateHollowSideband(PointFloat[] points, global::ElvaRo.WPF.ChartingMVVM.MarkerSymbolData style, RenderPrimitive shapes)
   {
     PrepareHollowShape(style, shapes);
     SharpDX.Vector2[] vertices;
     bool[] visible;
-    ElvaRo.RenderingEngine.RenderingEngineBase.amwtc((float)style.amzor, (float)style.amzos, (float)style.amvlz, out vertices, out visible);
-    shapes.amvzu(OffsetShapeVertices(points, vertices, visible));
+    ElvaRo.RenderingEngine.RenderingEngineBase.amwtc((float)style.m_dWidth, (float)style.m_dHeight, (float)style.m_dAngle, out vertices, out visible);
+    shapes.AddPoints(OffsetShapeVertices(points, vertices, visible));
   }
 
-  private static void CreateHollowActiveSideband(PointFloat[] points, global::ElvaRo.WPF.ChartingMVVM.MarkerSymbolData style, tasmu shapes)
+  private static void CreateHollowActiveSideband(PointFloat[] points, global::ElvaRo.WPF.ChartingMVVM.MarkerSymbolData style, RenderPrimitive shapes)
   {
     PrepareHollowShape(style, shapes);
     SharpDX.Vector2[] vertices;
     bool[] visible;
-    ElvaRo.RenderingEngine.RenderingEngineBase.amwtd((float)style.amzor, (float)style.amzos, (float)style.amvlz, out vertices, out visible);
-    shapes.amvzu(OffsetShapeVertices(points, vertices, visible));
+    ElvaRo.RenderingEngine.RenderingEngineBase.amwtd((float)style.m_dWidth, (float)style.m_dHeight, (float)style.m_dAngle, out vertices, out visible);
+    shapes.AddPoints(OffsetShapeVertices(points, vertices, visible));
   }
 
-  private static void CreateHollowHarmonic(PointFloat[] points, global::ElvaRo.WPF.ChartingMVVM.MarkerSymbolData style, tasmu shapes)
+  private static void CreateHollowHarmonic(PointFloat[] points, global::ElvaRo.WPF.ChartingMVVM.MarkerSymbolData style, RenderPrimitive shapes)
   {
     PrepareHollowShape(style, shapes);
     SharpDX.Vector2[] vertices;
     bool[] visible;
-    ElvaRo.RenderingEngine.RenderingEngineBase.amwtb((float)style.amzor, (float)style.amzos, (float)style.amvlz, out vertices, out visible);
-    shapes.amvzu(OffsetShapeVertices(points, vertices, visible));
+    ElvaRo.RenderingEngine.RenderingEngineBase.amwtb((float)style.m_dWidth, (float)style.m_dHeight, (float)style.m_dAngle, out vertices, out visible);
+    shapes.AddPoints(OffsetShapeVertices(points, vertices, visible));
   }
 
-  private static void CreateHollowBasic(PointFloat[] points, global::ElvaRo.WPF.ChartingMVVM.MarkerSymbolData style, tasmu shapes)
+  private static void CreateHollowBasic(PointFloat[] points, global::ElvaRo.WPF.ChartingMVVM.MarkerSymbolData style, RenderPrimitive shapes)
   {
     PrepareHollowShape(style, shapes);
     SharpDX.Vector2[] vertices;
     bool[] visible;
-    ElvaRo.RenderingEngine.RenderingEngineBase.amwsx((float)style.amzor, (float)style.amzos, (float)style.amvlz, out vertices, out visible);
-    shapes.amvzu(OffsetShapeVertices(points, vertices, visible));
+    ElvaRo.RenderingEngine.RenderingEngineBase.amwsx((float)style.m_dWidth, (float)style.m_dHeight, (float)style.m_dAngle, out vertices, out visible);
+    shapes.AddPoints(OffsetShapeVertices(points, vertices, visible));
   }
 
-  private static void CreateHollowTailed(PointFloat[] points, global::ElvaRo.WPF.ChartingMVVM.MarkerSymbolData style, tasmu shapes)
+  private static void CreateHollowTailed(PointFloat[] points, global::ElvaRo.WPF.ChartingMVVM.MarkerSymbolData style, RenderPrimitive shapes)
   {
     PrepareHollowShape(style, shapes);
     SharpDX.Vector2[] vertices;
     bool[] visible;
-    ElvaRo.RenderingEngine.RenderingEngineBase.amwsz((float)style.amzor, (float)style.amzos, (float)style.amvlz, out vertices, out visible);
-    shapes.amvzu(OffsetShapeVertices(points, vertices, visible));
+    ElvaRo.RenderingEngine.RenderingEngineBase.amwsz((float)style.m_dWidth, (float)style.m_dHeight, (float)style.m_dAngle, out vertices, out visible);
+    shapes.AddPoints(OffsetShapeVertices(points, vertices, visible));
   }
 
-  private static void CreateHollowTailedActive(PointFloat[] points, global::ElvaRo.WPF.ChartingMVVM.MarkerSymbolData style, tasmu shapes)
+  private static void CreateHollowTailedActive(PointFloat[] points, global::ElvaRo.WPF.ChartingMVVM.MarkerSymbolData style, RenderPrimitive shapes)
   {
     PrepareHollowShape(style, shapes);
     SharpDX.Vector2[] vertices;
     bool[] visible;
-    ElvaRo.RenderingEngine.RenderingEngineBase.amwta((float)style.amzor, (float)style.amzos, (float)style.amvlz, out vertices, out visible);
-    shapes.amvzu(OffsetShapeVertices(points, vertices, visible));
+    ElvaRo.RenderingEngine.RenderingEngineBase.amwta((float)style.m_dWidth, (float)style.m_dHeight, (float)style.m_dAngle, out vertices, out visible);
+    shapes.AddPoints(OffsetShapeVertices(points, vertices, visible));
   }
 
-  private static void CreateHollowDefaultShape(PointFloat[] points, global::ElvaRo.WPF.ChartingMVVM.MarkerSymbolData style, tasmu shapes)
+  private static void CreateHollowDefaultShape(PointFloat[] points, global::ElvaRo.WPF.ChartingMVVM.MarkerSymbolData style, RenderPrimitive shapes)
   {
     PrepareHollowShape(style, shapes);
     SharpDX.Vector2[] vertices;
     bool[] visible;
-    ElvaRo.RenderingEngine.RenderingEngineBase.amwsy((float)style.amzor, (float)style.amzos, (float)style.amvlz, out vertices, out visible);
-    shapes.amvzu(OffsetShapeVertices(points, vertices, visible));
+    ElvaRo.RenderingEngine.RenderingEngineBase.amwsy((float)style.m_dWidth, (float)style.m_dHeight, (float)style.m_dAngle, out vertices, out visible);
+    shapes.AddPoints(OffsetShapeVertices(points, vertices, visible));
   }
 
   private static PointFloat[] OffsetShapeVertices(PointFloat[] points, SharpDX.Vector2[] vertices, bool[] visible)

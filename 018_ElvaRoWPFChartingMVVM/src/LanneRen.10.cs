@@ -443,7 +443,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             get
             {
                 // Total height minus two margins. For example, 600 - 40 - 20 gives 540.
-                return amwza - amxgg - amxgi;
+                return m_iClientSizeW - amxgg - amxgi;
             }
         }
 
@@ -455,7 +455,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             get
             {
                 // Total width minus two margins, computed the same way as the height.
-                return amwyz - amxgh - amxgj;
+                return m_iClientSizeH - amxgh - amxgj;
             }
         }
 

@@ -99,7 +99,7 @@ namespace ElvaRo.WPF.ChartingMVVM
       {
         foreach (PointLineSeries3D series in this.m_view3D.m_listPointLineSeries3D)
         {
-          if (series.amynb == null || series.amtbt == null)
+          if (series.amynb == null || series.m_chart == null)
           {
             series.anglb(this.m_view3D);
           }
@@ -465,15 +465,15 @@ namespace ElvaRo.WPF.ChartingMVVM
       // margins. For example, a length of 40 with a left margin of 20 gives x = 70.
       global::SharpDX.Vector2 vectorWin =
         new global::SharpDX.Vector2(arrowLength + margin + this.m_view3D.m_iMarginLeft,
-          this.amwyz - arrowLength - margin - this.m_view3D.m_iMarginBottom);
+          this.m_iClientSizeH - arrowLength - margin - this.m_view3D.m_iMarginBottom);
       global::SharpDX.Vector3 vectorWin1 = new global::SharpDX.Vector3(vectorWin.X, vectorWin.Y, 0f);
       global::SharpDX.Vector3 vectorWin2 = new global::SharpDX.Vector3(vectorWin.X, vectorWin.Y, 1f);
       // SharpDX Unproject takes amwza and amwyz as the viewport width and height. Depths 0 and 1
       // give the near and far points of the pick ray through the origin pixel.
       global::SharpDX.Vector3 nearWorld =
-        global::SharpDX.Vector3.Unproject(vectorWin1, 0, 0, this.amwza, this.amwyz, 0, 1.0f, this.m_view3D.m_camera.anbdv);
+        global::SharpDX.Vector3.Unproject(vectorWin1, 0, 0, this.m_iClientSizeW, this.m_iClientSizeH, 0, 1.0f, this.m_view3D.m_camera.anbdv);
       global::SharpDX.Vector3 farWorld =
-        global::SharpDX.Vector3.Unproject(vectorWin2, 0, 0, this.amwza, this.amwyz, 0, 1.0f,
+        global::SharpDX.Vector3.Unproject(vectorWin2, 0, 0, this.m_iClientSizeW, this.m_iClientSizeH, 0, 1.0f,
           this.m_view3D.m_camera.anbdv) -
         nearWorld;
       farWorld.Normalize();

@@ -278,7 +278,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         {
             // amxff is updated only when amwya is a ViewRoundBase; otherwise it keeps its previous
             // value.
-            if (!(amwya is ViewRoundBase))
+            if (!(m_activeView is ViewRoundBase))
             {
                 return;
             }

@@ -712,14 +712,14 @@ namespace ElvaRo.WPF.ChartingMVVM
 							axis.rectFQuantityOld.X = MathRoutines.RoundToInt(axis.AxisValueToPixel(scrollingPos, false, null));
 							axis.rectFQuantityOld.Y = m_viewXY.QuantityRectangle.Y;
 							axis.rectFQuantityOld.Height = m_viewXY.QuantityRectangle.Height;
-							axis.rectFQuantityOld.Width = amwza - m_viewXY.m_iMarginRight - axis.rectFQuantityOld.X;
+							axis.rectFQuantityOld.Width = m_iClientSizeW - m_viewXY.m_iMarginRight - axis.rectFQuantityOld.X;
 							if (axis.rectFQuantityOld.Width > 0f)
 							{
 								m_rd.SetClipRectangle(axis.rectFQuantityOld);
 								RenderSeriesForAxisX(axis, axis.m_dMinimum, axis.m_dMaximum, 0, scrollingPos, sweepPart, redraw);
 								axis.rectFQuantityOld.Y = 0;
-								axis.rectFQuantityOld.Height = amwyz;
-								axis.rectFQuantityOld.Width = amwza - axis.rectFQuantityOld.X;
+								axis.rectFQuantityOld.Height = m_iClientSizeH;
+								axis.rectFQuantityOld.Width = m_iClientSizeW - axis.rectFQuantityOld.X;
 								m_rd.SetClipRect(RectangleRD.Empty);
 							}
 							var quantityRectangle = m_viewXY.QuantityRectangle;
@@ -729,13 +729,13 @@ namespace ElvaRo.WPF.ChartingMVVM
 							// Pixel where the new data ends, found by wrapping the scroll position
 							// back by one range.
 							int newDataEnd = MathRoutines.RoundToInt(axis.AxisValueToPixel(axis.m_dScrollPos - range, false, null));
-							int gapWidth = MathRoutines.RoundToInt((amwza - m_viewXY.m_iMarginLeft - m_viewXY.m_iMarginRight) * axis.m_dSweepingGapPercents / 100.0);
+							int gapWidth = MathRoutines.RoundToInt((m_iClientSizeW - m_viewXY.m_iMarginLeft - m_viewXY.m_iMarginRight) * axis.m_dSweepingGapPercents / 100.0);
 							// If the new data plus the pixel gap would run past the right plot
 							// edge, the new clip rectangle's start moves right by the overflow so
 							// the gap stays visible.
-							if ((newDataEnd + gapWidth) > (amwza - m_viewXY.m_iMarginRight))
+							if ((newDataEnd + gapWidth) > (m_iClientSizeW - m_viewXY.m_iMarginRight))
 							{
-								axis.rectFQuantityNew.X += newDataEnd + gapWidth - (amwza - m_viewXY.m_iMarginRight);
+								axis.rectFQuantityNew.X += newDataEnd + gapWidth - (m_iClientSizeW - m_viewXY.m_iMarginRight);
 							}
 							// A non-positive width skips drawing the new part.
 							axis.rectFQuantityNew.Width = newDataEnd - axis.rectFQuantityNew.X;
@@ -743,7 +743,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 							{
 								m_rd.SetClipRectangle(axis.rectFQuantityNew);
 								RenderSeriesForAxisX(axis, axis.m_dMinimum + range, axis.m_dMaximum + range, 1, axis.m_dMinimum + range, sweepPart, redraw);
-								axis.rectFQuantityNew.Height = amwyz;
+								axis.rectFQuantityNew.Height = m_iClientSizeH;
 								m_rd.SetClipRect(RectangleRD.Empty);
 							}
 						}
@@ -791,7 +791,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			{
 				return;
 			}
-			if ((amwza == 0) || (amwyz == 0))
+			if ((m_iClientSizeW == 0) || (m_iClientSizeH == 0))
 			{
 				return;
 			}
@@ -800,7 +800,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			// nothing is drawn on this call.
 			if ((0 <= map.m_iBackBufferIndex))
 			{
-				if (this.m_rd.DrawBackBuffer(map.m_iBackBufferIndex, 0, 0, amwza, amwyz, ref targetRectangle))
+				if (this.m_rd.DrawBackBuffer(map.m_iBackBufferIndex, 0, 0, m_iClientSizeW, m_iClientSizeH, ref targetRectangle))
 				{
 					this.RenderHighlightedArea(map);
 					return;
@@ -808,7 +808,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				RenderRoutines.DisposeBackBuffer(this, ref map.m_iBackBufferIndex);
 				return;
 			}
-			map.m_iBackBufferIndex = this.m_rd.CreateBackBuffer(amwza, amwyz);
+			map.m_iBackBufferIndex = this.m_rd.CreateBackBuffer(m_iClientSizeW, m_iClientSizeH);
 			// The current render target is saved so it can be restored after the layers are drawn
 			// into the buffer.
 			int previousRenderTarget = this.m_rd.GetRenderTarget();
@@ -833,7 +833,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			// Queued drawing is flushed before switching targets so it lands in the buffer.
 			m_rd.Flush(false);
 			m_rd.SetRenderTarget(0, ref previousRenderTarget, true);
-			if (m_rd.DrawBackBuffer(map.m_iBackBufferIndex, 0, 0, amwza, amwyz, ref targetRectangle))
+			if (m_rd.DrawBackBuffer(map.m_iBackBufferIndex, 0, 0, m_iClientSizeW, m_iClientSizeH, ref targetRectangle))
 			{
 				RenderHighlightedArea(map);
 				return;

@@ -30,7 +30,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             {
                 if ((m_viewXY.m_listYAxes == null ? 0 : m_viewXY.m_listYAxes.Count) <= 0) return;
                 // A plot area with negative height draws nothing.
-                if (amwyz - m_viewXY.m_iMarginBottom - m_viewXY.m_iMarginTop < 0) return;
+                if (m_iClientSizeH - m_viewXY.m_iMarginBottom - m_viewXY.m_iMarginTop < 0) return;
 
                 //For Axis Grid Strips
                 if (bUpdateAxisGrid) this.amxfy.Clear();
@@ -140,7 +140,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             // m_dPositionInPercents is a fraction of the plot width between
                             // margins. For example, margins of 50 and 30 in an 830-wide area with
                             // 40% give x = 50 + 300 = 350, before m_iPositionOffset is added.
-                            x = m_viewXY.m_iMarginLeft + MathRoutines.RoundToInt(axisState.amykj.m_dPositionInPercents / 100 * (amwza - m_viewXY.m_iMarginRight - m_viewXY.m_iMarginLeft));
+                            x = m_viewXY.m_iMarginLeft + MathRoutines.RoundToInt(axisState.amykj.m_dPositionInPercents / 100 * (m_iClientSizeW - m_viewXY.m_iMarginRight - m_viewXY.m_iMarginLeft));
                             x += axisState.amykj.m_iPositionOffset;
                         }
                         else
@@ -515,7 +515,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             // axisArea spans the plot horizontally over this axis's segment, and
                             // it is used as the clip for strips and grid lines.
                             RectangleRD axisArea = new RectangleRD((float)amxgg, fMainTop,
-                                (float)(amwza - amxgg - (amxgi)), fMainHeight);
+                                (float)(m_iClientSizeW - amxgg - (amxgi)), fMainHeight);
                             axisArea.amvlm(m_viewXY.analy);
                             if (bUpdateAxisGrid)
                             {
@@ -585,7 +585,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                                             RectangleRD rrd;
                                                             rrd = new RectangleRD();
                                                             rrd.X = amxgg;
-                                                            rrd.Width = (amwza - amxgi - amxgg);
+                                                            rrd.Width = (m_iClientSizeW - amxgi - amxgg);
                                                             rrd.Height = Math.Abs(yRectangleStartValue - yRectangleEndValue);
                                                             rrd.Y = Math.Min(yRectangleStartValue, yRectangleEndValue);
                                                             this.amxfy.Add(rrd);
@@ -635,7 +635,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                             rect = new RectangleRD();
                                             rect.X = amxgg;
                                             rect.Y = amxgh;
-                                            rect.Width = (amwza - amxgi - amxgg);
+                                            rect.Width = (m_iClientSizeW - amxgi - amxgg);
                                             int i = foundTwo; //which one to draw.
                                             // Clearing here leaves only this axis's strips in
                                             // amxfy, even when earlier axes in this call added
@@ -730,7 +730,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                             int[] dashStyles = axisState.amykj.anfod(
                                                 skippedPoints, customDashStyles, bCustomGridLineFlags,
                                                 m_viewXY,
-                                                amwyz, amwza, axisState.amykj.m_majorGrid);
+                                                m_iClientSizeH, m_iClientSizeW, axisState.amykj.m_majorGrid);
                                             //For custom ticks, the dash styles of each line are set here. Code flow is little weird so that the whole list is processed before, so that if there is lots of gridlines, it won t skip dashstyles.
                                             this.m_rd.MakeLineDrawData(tasjg.amvjg, ref axisState.amykj.amzso,
                                                 amxzy(skippedPoints, false, axisState.amykj.m_majorGrid), true, 1,

@@ -286,11 +286,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // amwza minus the right margin is the right edge of the plot area. Center uses the
                 // midpoint between the margins minus half the scale width. An alignment matching
                 // no branch leaves 0.
-                scaleX = (m_viewXY.m_iMarginLeft + amwza - m_viewXY.m_iMarginRight) / 2 + yAxis.m_miniScale.m_offset.m_iX - scaleWidth / 2;
+                scaleX = (m_viewXY.m_iMarginLeft + m_iClientSizeW - m_viewXY.m_iMarginRight) / 2 + yAxis.m_miniScale.m_offset.m_iX - scaleWidth / 2;
             }
             else if (yAxis.m_miniScale.m_enumHorizAlign == AlignmentHorizontal.Right)
             {
-                scaleX = amwza - m_viewXY.m_iMarginRight + yAxis.m_miniScale.m_offset.m_iX - scaleWidth;
+                scaleX = m_iClientSizeW - m_viewXY.m_iMarginRight + yAxis.m_miniScale.m_offset.m_iX - scaleWidth;
             }
 
             if (yAxis.m_miniScale.m_enumVertAlign == AlignmentVertical.Top)
@@ -630,7 +630,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 PointFloat[] points = new PointFloat[pointCount];
                 float left = m_viewXY.m_iMarginLeft;
                 float x;
-                float spacing = (float)(amwza - m_viewXY.m_iMarginRight - m_viewXY.m_iMarginLeft) / (float)(lineCount - 1);
+                float spacing = (float)(m_iClientSizeW - m_viewXY.m_iMarginRight - m_viewXY.m_iMarginLeft) / (float)(lineCount - 1);
                 for (int i = 0; i < pointCount; i += 2)
                 {
                     x = left + spacing * i / 2;
@@ -685,7 +685,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 PointFloat[] points = new PointFloat[pointCount];
                 float left = m_viewXY.m_iMarginLeft;
                 float x;
-                float spacing = (float)(amwza - m_viewXY.m_iMarginRight - m_viewXY.m_iMarginLeft) /
+                float spacing = (float)(m_iClientSizeW - m_viewXY.m_iMarginRight - m_viewXY.m_iMarginLeft) /
                               (float)(lineCount - 1);
                 for (int i = 0; i < pointCount; i += 2)
                 {
@@ -800,7 +800,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         // window's values. For example, min 0, max 100, gap 10 % and scroll
                         // position 95 give 95 - 100 + 10 = 5.
                         double gapStart = xAxis.m_dScrollPos - range + gap;
-                        int gapWidth = MathRoutines.RoundToInt((amwza - m_viewXY.m_iMarginLeft - m_viewXY.m_iMarginRight) * xAxis.m_dSweepingGapPercents / 100);
+                        int gapWidth = MathRoutines.RoundToInt((m_iClientSizeW - m_viewXY.m_iMarginLeft - m_viewXY.m_iMarginRight) * xAxis.m_dSweepingGapPercents / 100);
 
                         RectangleF rctdata = m_viewXY.analx;
 
@@ -812,7 +812,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         else
                         {
                             xAxis.anfhx.X = MathRoutines.RoundToInt(xAxis.anapc(gapStart, false, null));
-                            xAxis.anfhx.Width = amwza - m_viewXY.m_iMarginRight - xAxis.anfhx.X + 1;
+                            xAxis.anfhx.Width = m_iClientSizeW - m_viewXY.m_iMarginRight - xAxis.anfhx.X + 1;
                         }
 
                         // A non-positive width means nothing of the older sweep is visible, so the
@@ -820,7 +820,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         if (xAxis.anfhx.Width > 0)
                         {
                             xAxis.anfhx.Y = 0;
-                            xAxis.anfhx.Height = amwyz;
+                            xAxis.anfhx.Height = m_iClientSizeH;
                             List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> lst = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
 
                             m_rd.SetClipRect(xAxis.anfhx);
@@ -853,7 +853,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 }
                                 else
                                 {
-                                    xAxis.anfhx.Width = amwza - x;
+                                    xAxis.anfhx.Width = m_iClientSizeW - x;
                                 }
                                 m_rd.SetClipRect(xAxis.anfhx);
                                 m_rd.DrawRotatedStringBatch(lst, false);
@@ -891,9 +891,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                         else
                         {
                             int gapEnd = MathRoutines.RoundToInt(xAxis.anapc(xAxis.m_dScrollPos - range, false, null));
-                            if (gapEnd + gapWidth > amwza - m_viewXY.m_iMarginRight)
+                            if (gapEnd + gapWidth > m_iClientSizeW - m_viewXY.m_iMarginRight)
                             {
-                                xAxis.anfhy.Width = amwza - gapWidth - m_viewXY.m_iMarginLeft - m_viewXY.m_iMarginRight;
+                                xAxis.anfhy.Width = m_iClientSizeW - gapWidth - m_viewXY.m_iMarginLeft - m_viewXY.m_iMarginRight;
                                 gapClipped = true;
                             }
                             else
@@ -908,7 +908,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> lst = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
 
                             xAxis.anfhy.Y = 0;
-                            xAxis.anfhy.Height = amwyz;
+                            xAxis.anfhy.Height = m_iClientSizeH;
                             xAxis.anfia = 0;
 
                             m_rd.SetClipRect(xAxis.anfhy);
@@ -939,7 +939,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 {
                                     if (!gapClipped)
                                     {
-                                        xAxis.anfhy.Width = amwza - x;
+                                        xAxis.anfhy.Width = m_iClientSizeW - x;
                                     }
                                 }
                                 else

@@ -363,7 +363,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 					{
 						clearMode = 2;
 					}
-					List<PointFloat[]> lineSegments = series.angof( xMin, xMax, amwza, m_viewXY.m_iMarginLeft, m_viewXY.m_iMarginRight, dataIndex, position, clearMode, shiftRemainder, trackIndices, out pointIndices, true );
+					List<PointFloat[]> lineSegments = series.angof( xMin, xMax, m_iClientSizeW, m_viewXY.m_iMarginLeft, m_viewXY.m_iMarginRight, dataIndex, position, clearMode, shiftRemainder, trackIndices, out pointIndices, true );
 
 					// Update all
 					segmentsChanged = ( lastSegmentCount != series.ancdb || series is FreeformPointLineSeries );
@@ -755,7 +755,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 						// Secondary points use clear mode 3, where lines and error bars use 2.
 						clearMode = 3;
 					}
-					PointFloat[] points = series.ancka( xMin, xMax, amwza, m_viewXY.m_iMarginLeft, m_viewXY.m_iMarginRight, dataIndex, position, clearMode, shiftRemainder, out var pointColors );
+					PointFloat[] points = series.ancka( xMin, xMax, m_iClientSizeW, m_viewXY.m_iMarginLeft, m_viewXY.m_iMarginRight, dataIndex, position, clearMode, shiftRemainder, out var pointColors );
 
 					// Re-read after ancka, which may change it.
 					lineIndex = series.anckg();

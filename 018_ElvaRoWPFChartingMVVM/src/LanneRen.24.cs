@@ -143,7 +143,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                 List<ElvaRo.WPF.ChartingMVVM.SeriesXY.HighLowSeriesBase.DataVariablesHighLow> listDataPointsScreenCoordsSimple = series.mComputeHighLowMinMaxRenderingPoints_Simple(
                     dXMin, dXMax,
-                    amwza, m_viewXY.m_iMarginLeft, m_viewXY.m_iMarginRight,
+                    m_iClientSizeW, m_viewXY.m_iMarginLeft, m_viewXY.m_iMarginRight,
                     iDataSet, dScale,
                     iSubGroupYAxisIndex, fExtensionTrace);
 
@@ -451,7 +451,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                         PointFloat[] renderPointsCoords = series.mComputePointsForSimpleRendering(
                             dXMin, dXMax,
-                            amwza, m_viewXY.m_iMarginLeft, m_viewXY.m_iMarginRight,
+                            m_iClientSizeW, m_viewXY.m_iMarginLeft, m_viewXY.m_iMarginRight,
                             iDataSet, dScale,
                             iRenderingPass,
                             out renderPointsLow,
@@ -899,14 +899,14 @@ namespace ElvaRo.WPF.ChartingMVVM
 
             // A new-trace texture whose size no longer matches amwza by amwyz is released here and
             // recreated below at the current size.
-            if (0 <= layer.m_iNewTraceTexture && !m_rd.IsTextureLost(layer.m_iNewTraceTexture) && !m_rd.IsTextureSizeMatching(layer.m_iNewTraceTexture, amwza, amwyz))
+            if (0 <= layer.m_iNewTraceTexture && !m_rd.IsTextureLost(layer.m_iNewTraceTexture) && !m_rd.IsTextureSizeMatching(layer.m_iNewTraceTexture, m_iClientSizeW, m_iClientSizeH))
             {
                 ChartUtils.ReleaseTexture(this, ref layer.m_iNewTraceTexture);
             }
 
             if (layer.m_iNewTraceTexture == -1 || m_rd.IsTextureLost(layer.m_iNewTraceTexture))
             {
-                layer.m_iNewTraceTexture = m_rd.CreateRenderTargetTexture(amwza, amwyz);
+                layer.m_iNewTraceTexture = m_rd.CreateRenderTargetTexture(m_iClientSizeW, m_iClientSizeH);
             }
 
             if (layer.m_iDefaultRenderTarget == -1 || m_rd.IsTextureLost(layer.m_iDefaultRenderTarget))
@@ -943,8 +943,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     ElvaRo.WPF.ChartingMVVM.Views.ViewXY.PersistentSeriesRenderingIntensityLayer intensityLayer = (ElvaRo.WPF.ChartingMVVM.Views.ViewXY.PersistentSeriesRenderingIntensityLayer)layer;
 
-                    int iWidth = amwza;
-                    int iHeight = amwyz;
+                    int iWidth = m_iClientSizeW;
+                    int iHeight = m_iClientSizeH;
 
                     if (intensityLayer.m_bUseBeginSceneEndScene)
                     {
@@ -953,14 +953,14 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                     // Resizes the encode target the same way as the new-trace texture in the begin
                     // call.
-                    if (0 <= intensityLayer.m_iRenderTargetTexture && !m_rd.IsTextureLost(intensityLayer.m_iRenderTargetTexture) && !m_rd.IsTextureSizeMatching(intensityLayer.m_iRenderTargetTexture, amwza, amwyz))
+                    if (0 <= intensityLayer.m_iRenderTargetTexture && !m_rd.IsTextureLost(intensityLayer.m_iRenderTargetTexture) && !m_rd.IsTextureSizeMatching(intensityLayer.m_iRenderTargetTexture, m_iClientSizeW, m_iClientSizeH))
                     {
                         ChartUtils.ReleaseTexture(this, ref intensityLayer.m_iRenderTargetTexture);
                     }
 
                     if (intensityLayer.m_iRenderTargetTexture < 0 || m_rd.IsTextureLost(intensityLayer.m_iRenderTargetTexture))
                     {
-                        intensityLayer.m_iRenderTargetTexture = m_rd.CreateRenderTargetTexture(amwza, amwyz);
+                        intensityLayer.m_iRenderTargetTexture = m_rd.CreateRenderTargetTexture(m_iClientSizeW, m_iClientSizeH);
                     }
 
                     if (intensityLayer.m_bUseEncodeEffect)

@@ -120,16 +120,16 @@ namespace ElvaRo.WPF.ChartingMVVM
 							fY = m_viewXY.m_iMarginTop;
 							break;
 						case ChartEventMarkerVerticalPosition.GraphCenter:
-							fY = (amwyz - m_viewXY.m_iMarginBottom + m_viewXY.m_iMarginTop) / 2f;
+							fY = (m_iClientSizeH - m_viewXY.m_iMarginBottom + m_viewXY.m_iMarginTop) / 2f;
 							break;
 						case ChartEventMarkerVerticalPosition.GraphBottom:
-							fY = (amwyz - m_viewXY.m_iMarginBottom);
+							fY = (m_iClientSizeH - m_viewXY.m_iMarginBottom);
 							break;
 						case ChartEventMarkerVerticalPosition.Bottom:
-							fY = amwyz;
+							fY = m_iClientSizeH;
 							break;
 						default:
-							fY = (amwyz - m_viewXY.m_iMarginBottom + m_viewXY.m_iMarginTop) / 2f;
+							fY = (m_iClientSizeH - m_viewXY.m_iMarginBottom + m_viewXY.m_iMarginTop) / 2f;
 							break;
 					}
 
@@ -337,9 +337,9 @@ namespace ElvaRo.WPF.ChartingMVVM
 			if (liSoVi.Count > 0)
 			{
 				RectangleRD rectAtmGraphRect = m_rd.GetClipRect();
-				int iNewHeight = (amwza - amxgg - amxgi);
+				int iNewHeight = (m_iClientSizeW - amxgg - amxgi);
 				float fNewTop = amxgg;
-				float fNewHeight = (amwza - amxgi);
+				float fNewHeight = (m_iClientSizeW - amxgi);
 
 				ElvaRo.WPF.ChartingMVVM.Axes.AxisX axisX = null;
 				double dStartValue = 0.0;
@@ -464,20 +464,20 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 			m_rd.EnableAntiAlias(pointShapeStyle.amzpf);
 
-			Shape pst = pointShapeStyle.amzpa;
+			Shape pst = pointShapeStyle.m_enumShape;
 
 			// The shape is culled only by its horizontal extent. With amzor 10 and a left margin
 			// of 40, x=36 is kept and x=34 is dropped. The hit rectangle and label below are still
 			// computed.
-			if (!clipToGraphWidth || ((x + (double)pointShapeStyle.amzor / 2) >= m_viewXY.m_iMarginLeft && (x - (double)pointShapeStyle.amzor / 2) <= amwza - m_viewXY.m_iMarginRight))
+			if (!clipToGraphWidth || ((x + (double)pointShapeStyle.m_dWidth / 2) >= m_viewXY.m_iMarginLeft && (x - (double)pointShapeStyle.m_dWidth / 2) <= m_iClientSizeW - m_viewXY.m_iMarginRight))
 			{
 				if (pst == Shape.Bitmap)
 				{
 					if (marker.angrg < 0 || m_rd.IsTextureDisposed(marker.angrg))
 					{
-						if (pointShapeStyle.amzpb != null)
+						if (pointShapeStyle.m_bitmapImage != null)
 						{
-							marker.angrg = m_rd.CreateTexture(pointShapeStyle.amzpb, pointShapeStyle.amzpc);
+							marker.angrg = m_rd.CreateTexture(pointShapeStyle.m_bitmapImage, pointShapeStyle.amzpc);
 						}
 					}
 
@@ -492,10 +492,10 @@ namespace ElvaRo.WPF.ChartingMVVM
 				// built with the plain colors.
 				if (marker.IsHighlighted())
 				{
-					ColorRD colorTempFinner = pointShapeStyle.amyme;
-					ColorRD colorTempOutliner = pointShapeStyle.amymf;
-					ColorRD colorTempLabelTextHalo = pointShapeStyle.amzds;
-					ColorRD colorTempLabelTextColor = pointShapeStyle.amzdr;
+					ColorRD colorTempFinner = pointShapeStyle.m_color1;
+					ColorRD colorTempOutliner = pointShapeStyle.m_color2;
+					ColorRD colorTempLabelTextHalo = pointShapeStyle.m_color3;
+					ColorRD colorTempLabelTextColor = pointShapeStyle.m_colorBorder;
 					ColorRD colorTempLabelTextColorGraphAndToBottom = pointShapeStyle.amzdt;
 
 					ColorRD colorToAddTempFinner = global::tasnc.amwga(DefaultColors.amysl);
@@ -507,10 +507,10 @@ namespace ElvaRo.WPF.ChartingMVVM
 						colorToAddTempFinner = amwyf;
 					}
 
-					pointShapeStyle.amyme = pointShapeStyle.amyme.amvqe(colorToAddTempFinner, 50);
-					pointShapeStyle.amymf = pointShapeStyle.amymf.amvqe(colorToAddTempFinner, 50);
-					pointShapeStyle.amzds = pointShapeStyle.amzds.amvqe(colorToAddTempFinner, 50);
-					pointShapeStyle.amzdr = pointShapeStyle.amzdr.amvqe(colorToAddTempFinner, 50);
+					pointShapeStyle.m_color1 = pointShapeStyle.m_color1.amvqe(colorToAddTempFinner, 50);
+					pointShapeStyle.m_color2 = pointShapeStyle.m_color2.amvqe(colorToAddTempFinner, 50);
+					pointShapeStyle.m_color3 = pointShapeStyle.m_color3.amvqe(colorToAddTempFinner, 50);
+					pointShapeStyle.m_colorBorder = pointShapeStyle.m_colorBorder.amvqe(colorToAddTempFinner, 50);
 					pointShapeStyle.amzdt = pointShapeStyle.amzdt.amvqe(colorToAddTempFinner, 50);
 
 					global::taskg shapeParams = global::tasnc.amwio(pointShapeStyle, (global::tasip)pst, marker.angrg);
@@ -536,10 +536,10 @@ namespace ElvaRo.WPF.ChartingMVVM
 						m_rd.DrawWithDrawData(marker.amtxb);
 					}
 
-					pointShapeStyle.amyme = colorTempFinner;
-					pointShapeStyle.amymf = colorTempOutliner;
-					pointShapeStyle.amzds = colorTempLabelTextHalo;
-					pointShapeStyle.amzdr = colorTempLabelTextColor;
+					pointShapeStyle.m_color1 = colorTempFinner;
+					pointShapeStyle.m_color2 = colorTempOutliner;
+					pointShapeStyle.m_color3 = colorTempLabelTextHalo;
+					pointShapeStyle.m_colorBorder = colorTempLabelTextColor;
 					pointShapeStyle.amzdt = colorTempLabelTextColorGraphAndToBottom;
 					shapeParams.amvpk = colorTempFinner.amvqd();
 					shapeParams.amvpl = colorTempOutliner.amvqd();
@@ -609,23 +609,23 @@ namespace ElvaRo.WPF.ChartingMVVM
 			// The hit rectangle is amzor by amzos, grown by amzoy on every side. With amzor 20,
 			// amzos 10, amzoy 2 and x=100, y=50, it is (88, 43, 24, 14). For flags, a point size
 			// of 4 shifts it by (+12, -5), giving (100, 38).
-			int iRectFromDX_Y = -(int)(pointShapeStyle.amzos / 2);
-			int iRectFromDX_X = (int)((pointShapeStyle.amzor / 2) + (fPointSize / 2));
-			float fSpread = (float)pointShapeStyle.amzoy;
+			int iRectFromDX_Y = -(int)(pointShapeStyle.m_dHeight / 2);
+			int iRectFromDX_X = (int)((pointShapeStyle.m_dWidth / 2) + (fPointSize / 2));
+			float fSpread = (float)pointShapeStyle.m_dBorderWidth;
 			RectangleRD rectForSArcLightningMarkerTemp;
 			if (pst == Shape.Flag || pst == Shape.FlagLightning)
 			{
-				rectForSArcLightningMarkerTemp = new RectangleRD((float)(x + iRectFromDX_X - (pointShapeStyle.amzor / 2) - fSpread),
-								(float)(y + iRectFromDX_Y - (pointShapeStyle.amzos / 2) - fSpread),
-								(float)(pointShapeStyle.amzor + (2.0f * fSpread)),
-								(float)(pointShapeStyle.amzos + (2.0f * fSpread)));
+				rectForSArcLightningMarkerTemp = new RectangleRD((float)(x + iRectFromDX_X - (pointShapeStyle.m_dWidth / 2) - fSpread),
+								(float)(y + iRectFromDX_Y - (pointShapeStyle.m_dHeight / 2) - fSpread),
+								(float)(pointShapeStyle.m_dWidth + (2.0f * fSpread)),
+								(float)(pointShapeStyle.m_dHeight + (2.0f * fSpread)));
 			}
 			else
 			{
-				rectForSArcLightningMarkerTemp = new RectangleRD((float)(x - (pointShapeStyle.amzor / 2) - fSpread),
-								(float)(y - (pointShapeStyle.amzos / 2) - fSpread),
-								(float)(pointShapeStyle.amzor + (2.0f * fSpread)),
-								(float)(pointShapeStyle.amzos + (2.0f * fSpread)));
+				rectForSArcLightningMarkerTemp = new RectangleRD((float)(x - (pointShapeStyle.m_dWidth / 2) - fSpread),
+								(float)(y - (pointShapeStyle.m_dHeight / 2) - fSpread),
+								(float)(pointShapeStyle.m_dWidth + (2.0f * fSpread)),
+								(float)(pointShapeStyle.m_dHeight + (2.0f * fSpread)));
 			}
 
 			if (renderIndex == 1)
@@ -665,7 +665,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				if (marker.m_label.m_enumVertAlign == AlignmentVertical.Bottom)
 				{
 					eHA = Alignment.Far;
-					fY = (int)((y + (pointShapeStyle.amzos / 2)) + iDistance);
+					fY = (int)((y + (pointShapeStyle.m_dHeight / 2)) + iDistance);
 				}
 				else if (marker.m_label.m_enumVertAlign == AlignmentVertical.Center)
 				{
@@ -674,13 +674,13 @@ namespace ElvaRo.WPF.ChartingMVVM
 				else if (marker.m_label.m_enumVertAlign == AlignmentVertical.Top)
 				{
 					eHA = Alignment.Near;
-					fY = (int)((y - (pointShapeStyle.amzos / 2)) - iDistance);
+					fY = (int)((y - (pointShapeStyle.m_dHeight / 2)) - iDistance);
 				}
 
 				if (marker.m_label.m_enumHorizAlign == AlignmentHorizontal.Left)
 				{
 					eVA = Alignment.Near;
-					fX = (int)((x - (pointShapeStyle.amzor / 2)) - iDistance);
+					fX = (int)((x - (pointShapeStyle.m_dWidth / 2)) - iDistance);
 				}
 				else if (marker.m_label.m_enumHorizAlign == AlignmentHorizontal.Center)
 				{
@@ -689,7 +689,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				else if (marker.m_label.m_enumHorizAlign == AlignmentHorizontal.Right)
 				{
 					eVA = Alignment.Far;
-					fX = (int)((x + (pointShapeStyle.amzor / 2)) + iDistance);
+					fX = (int)((x + (pointShapeStyle.m_dWidth / 2)) + iDistance);
 				}
 
 				if (pst == Shape.Flag || pst == Shape.FlagLightning)
@@ -697,8 +697,8 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 					// These are the same offsets as the flag hit rectangle above, so the label
 					// moves with the flag.
-					iRectFromDX_Y = -(int)(pointShapeStyle.amzos / 2);
-					iRectFromDX_X = (int)((pointShapeStyle.amzor / 2) + (fPointSize / 2));
+					iRectFromDX_Y = -(int)(pointShapeStyle.m_dHeight / 2);
+					iRectFromDX_X = (int)((pointShapeStyle.m_dWidth / 2) + (fPointSize / 2));
 
 					fY += iRectFromDX_Y;
 					fX += iRectFromDX_X;
@@ -780,7 +780,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			RectangleRD rectAtmGraphRect = m_rd.GetClipRect();
 			// This starts one pixel right of amxgg and is two pixels narrower. When the X axis has
 			// anfig, its X range replaces this one. Top and height come from amxrb.
-			RectangleRD newGraphRect = new RectangleRD((float)(amxgg + 1), fTop, (float)(amwza - amxgg - amxgi - 2), fHeight);
+			RectangleRD newGraphRect = new RectangleRD((float)(amxgg + 1), fTop, (float)(m_iClientSizeW - amxgg - amxgi - 2), fHeight);
 			if (marker.amzcp != null && marker.amzcp.anfig != null)
 			{
 				newGraphRect.X = marker.amzcp.anfig.amzod.Left;

@@ -343,7 +343,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // The line runs from the left margin to amwza minus the right margin.
                     RectangleRD rect = new RectangleRD(this.m_viewXY.m_iMarginLeft,
 					                                      yInnerCoordinate,
-					                                      (float)this.amwza - this.m_viewXY.m_iMarginLeft - this.m_viewXY.m_iMarginRight,
+					                                      (float)this.m_iClientSizeW - this.m_viewXY.m_iMarginLeft - this.m_viewXY.m_iMarginRight,
 					                                      fLineInnerWidth);
 
                     ColorRD rgbColor;
@@ -402,7 +402,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                     RectangleRD rect = new RectangleRD(this.m_viewXY.m_iMarginLeft,
                                                           yCoordinate,
-                                                          (float)this.amwza - this.m_viewXY.m_iMarginLeft - this.m_viewXY.m_iMarginRight,
+                                                          (float)this.m_iClientSizeW - this.m_viewXY.m_iMarginLeft - this.m_viewXY.m_iMarginRight,
                                                           fLineWidth);
 
                     ColorRD rgbColor;
@@ -607,7 +607,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// negative values never do.
         /// </summary>
         public bool IsPositionOver(int x, int y) {
-            return x >= 0 && x <= this.amwza && y >= 0 && y <= this.amwyz;
+            return x >= 0 && x <= this.m_iClientSizeW && y >= 0 && y <= this.m_iClientSizeH;
         }
         #endregion
     }

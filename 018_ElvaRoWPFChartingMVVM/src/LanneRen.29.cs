@@ -110,7 +110,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         // Current sweeping gap position
                         double dGapPos = axisX.m_dScrollPos - dInterval + dSweepingGap;
                         // view allignment
-                        int iAlign = MathRoutines.RoundToInt((amwza - m_viewXY.m_iMarginLeft - m_viewXY.m_iMarginRight) * axisX.m_dSweepingGapPercents / 100.0);
+                        int iAlign = MathRoutines.RoundToInt((m_iClientSizeW - m_viewXY.m_iMarginLeft - m_viewXY.m_iMarginRight) * axisX.m_dSweepingGapPercents / 100.0);
                         // The gap position is the scroll position minus one interval plus the gap.
                         // With minimum 0, maximum 100, scroll position 130 and a 10-unit gap, it
                         // is 130 − 100 + 10 = 40. The pixel gap width above is the plot width
@@ -131,14 +131,14 @@ namespace ElvaRo.WPF.ChartingMVVM
                             // In normal mode, the first part starts at the gap position and runs
                             // to the right plot edge. The +1 includes the last pixel.
                             axisX.m_rectViewMeasures.X = MathRoutines.RoundToInt(axisX.Transform(dGapPos, false, null));
-                            axisX.m_rectViewMeasures.Width = amwza - m_viewXY.m_iMarginRight - axisX.m_rectViewMeasures.X + 1;
+                            axisX.m_rectViewMeasures.Width = m_iClientSizeW - m_viewXY.m_iMarginRight - axisX.m_rectViewMeasures.X + 1;
                         }
                         // A part of zero or negative width is off-screen and is not drawn.
                         if (axisX.m_rectViewMeasures.Width > 0.0)
                         {
                             // Update rectangle (height + y)
                             axisX.m_rectViewMeasures.Y = 0;
-                            axisX.m_rectViewMeasures.Height = amwyz;
+                            axisX.m_rectViewMeasures.Height = m_iClientSizeH;
                             // Lower area background image
                             List<Graphics3DEntity> secondGraphics = new List<Graphics3DEntity>();
 
@@ -164,7 +164,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 }
                                 else
                                 {
-                                    axisX.m_rectViewMeasures.Width = amwza - iOriginalX;
+                                    axisX.m_rectViewMeasures.Width = m_iClientSizeW - iOriginalX;
                                 }
                                 // Make sure that Direct2D->Direct3D stretching will not cut-off lines
                                 amxhg.SetClipRect(axisX.m_rectViewMeasures);
@@ -204,9 +204,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                             // The same clamp applies in the non-reversed layout. When it fires,
                             // the part width is the plot width minus the gap, and X keeps its
                             // previous value.
-                            if (iLocation + iAlign > amwza - m_viewXY.m_iMarginRight)
+                            if (iLocation + iAlign > m_iClientSizeW - m_viewXY.m_iMarginRight)
                             {
-                                axisX.m_rectViewMeasures2.Width = amwza - iAlign - m_viewXY.m_iMarginLeft - m_viewXY.m_iMarginRight;
+                                axisX.m_rectViewMeasures2.Width = m_iClientSizeW - iAlign - m_viewXY.m_iMarginLeft - m_viewXY.m_iMarginRight;
                                 bSecondGraphicsLeftIsValid = true;
                             }
                             else
@@ -221,7 +221,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             List<Graphics3DEntity> graphics3DEntitySecond = new List<Graphics3DEntity>();
                             // Update rectangle (height + y)
                             axisX.m_rectViewMeasures2.Y = 0;
-                            axisX.m_rectViewMeasures2.Height = amwyz;
+                            axisX.m_rectViewMeasures2.Height = m_iClientSizeH;
                             // This second part is drawn as view part 1 with the axis range moved
                             // by one interval. Its values therefore line up with the first part
                             // across the gap.
@@ -242,7 +242,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     // The second part is widened into the margin only when it was
                                     // not clamped against the gap. Otherwise the widened scissors
                                     // could cover the gap.
-                                    if (!bSecondGraphicsLeftIsValid) axisX.m_rectViewMeasures2.Width = amwza - iOriginalX;
+                                    if (!bSecondGraphicsLeftIsValid) axisX.m_rectViewMeasures2.Width = m_iClientSizeW - iOriginalX;
                                 }
                                 else
                                 {
@@ -590,7 +590,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                                         // The hair line spans the plot width between the
                                                         // margins. A 1000 px control with margins 50 and 30
                                                         // gives X 50 and width 920.
-                                                        RectangleRD hairRect = new RectangleRD(m_viewXY.m_iMarginLeft, currSeriesHaircrossCoord, amwza - m_viewXY.m_iMarginLeft - m_viewXY.m_iMarginRight, hairCrossWidthCurr);
+                                                        RectangleRD hairRect = new RectangleRD(m_viewXY.m_iMarginLeft, currSeriesHaircrossCoord, m_iClientSizeW - m_viewXY.m_iMarginLeft - m_viewXY.m_iMarginRight, hairCrossWidthCurr);
                                                         amxhg.FillRectangle(hairRect, hairCrossColorCurr);
                                                     }
                                                     else
@@ -615,7 +615,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                                             else
                                                                 currSeriesHaircrossCoord = lineSeriesSolveResult.CoordTop - hairCrossWidthCurr / 2; // Point positioned at pixel center
                                                         }
-                                                        RectangleRD hairRect = new RectangleRD(m_viewXY.m_iMarginLeft, currSeriesHaircrossCoord, amwza - m_viewXY.m_iMarginLeft - m_viewXY.m_iMarginRight, hairCrossWidthCurr);
+                                                        RectangleRD hairRect = new RectangleRD(m_viewXY.m_iMarginLeft, currSeriesHaircrossCoord, m_iClientSizeW - m_viewXY.m_iMarginLeft - m_viewXY.m_iMarginRight, hairCrossWidthCurr);
                                                         amxhg.FillRectangle(hairRect, hairCrossColorCurr);
                                                         if (bEnableCrosshairCentering)
                                                         {
@@ -667,7 +667,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         // Cursors
 
                         // Draw line
-                        int cursorTop = 0, cursorHeight = amwyz;
+                        int cursorTop = 0, cursorHeight = m_iClientSizeH;
                         // A full-height cursor runs from 0 over the whole control height.
                         // Otherwise it is limited to the plot area, starting at the top margin.
                         if (!cursor.m_bFullHeight)

@@ -77,16 +77,16 @@ namespace ElvaRo.WPF.ChartingMVVM
                         case ChartEventMarkerVerticalPosition.GraphCenter:
                             // This is the midpoint between the top margin and amwyz minus the
                             // bottom margin. For example, (600 - 50 + 30) / 2 = 290.
-                            YCoord = (float)(amwyz - m_viewXY.m_iMarginBottom + m_viewXY.m_iMarginTop) / 2;
+                            YCoord = (float)(m_iClientSizeH - m_viewXY.m_iMarginBottom + m_viewXY.m_iMarginTop) / 2;
                             break;
                         case ChartEventMarkerVerticalPosition.GraphBottom:
-                            YCoord = (float)(amwyz - m_viewXY.m_iMarginBottom);
+                            YCoord = (float)(m_iClientSizeH - m_viewXY.m_iMarginBottom);
                             break;
                         case ChartEventMarkerVerticalPosition.Bottom:
-                            YCoord = (float)(amwyz);
+                            YCoord = (float)(m_iClientSizeH);
                             break;
                         default:
-                            YCoord = (float)(amwyz - m_viewXY.m_iMarginBottom + m_viewXY.m_iMarginTop) / 2;
+                            YCoord = (float)(m_iClientSizeH - m_viewXY.m_iMarginBottom + m_viewXY.m_iMarginTop) / 2;
                             break;
                     }
 
@@ -186,7 +186,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             // margins, with half the point width as tolerance. For example, with a width of 10 and
             // m_iMarginLeft of 40, X must be at least 35. The hit rectangle and label below are
             // still built.
-            if (!bClipInside || (X + pointShapeStyle.m_iPointWidth / 2 >= m_viewXY.m_iMarginLeft && X - pointShapeStyle.m_iPointWidth / 2 <= amwza - m_viewXY.m_iMarginRight))
+            if (!bClipInside || (X + pointShapeStyle.m_iPointWidth / 2 >= m_viewXY.m_iMarginLeft && X - pointShapeStyle.m_iPointWidth / 2 <= m_iClientSizeW - m_viewXY.m_iMarginRight))
             {
                 int x = MathRoutines.RoundToInt(X);
                 if (pointShapeStyle.m_iPointShape == Shape.Bitmap && pointShapeStyle.m_bitmap != null)
@@ -397,7 +397,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                 // This area is inset one pixel from amxgg on the left and amxgi on the right. For
                 // example, with amwza 800, amxgg 60 and amxgi 40, it gives X = 61 and width 698.
-                RectangleRD NewMarkerLineArea = new RectangleRD(amxgg + 1, lowestPoint, amwza - amxgg - amxgi - 2, lineLength);
+                RectangleRD NewMarkerLineArea = new RectangleRD(amxgg + 1, lowestPoint, m_iClientSizeW - amxgg - amxgi - 2, lineLength);
                 // When the X axis has a selected time-stamp label, the line is clipped to that
                 // label's horizontal span only.
                 if (markerEvent.m_axisX != null && markerEvent.m_axisX.m_selectedTimeStampLabel != null)
@@ -488,7 +488,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 series.m_dPanValue = viewPortXMin;
                 int legendValFontSize = series.m_iValueLabelDisappearFontSize;
                 series.m_iValueLabelDisappearFontSize = -1;
-                StockSeriesPointCoordinates[] pPoints = series.m_iPointsStock(viewPortXMin, viewPortXMax, amwza, m_viewXY.m_iMarginLeft, m_viewXY.m_iMarginRight, 0, viewPortXMin, 0, 0);
+                StockSeriesPointCoordinates[] pPoints = series.m_iPointsStock(viewPortXMin, viewPortXMax, m_iClientSizeW, m_viewXY.m_iMarginLeft, m_viewXY.m_iMarginRight, 0, viewPortXMin, 0, 0);
                 series.m_dPanValue = tempPan;
                 series.m_iValueLabelDisappearFontSize = legendValFontSize;
 

@@ -31,7 +31,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 					return;
 				}
 				// Negative plot height after margins stops rendering; zero still proceeds.
-				if (amwyz - m_viewXY.m_iMarginBottom - m_viewXY.m_iMarginTop < 0)
+				if (m_iClientSizeH - m_viewXY.m_iMarginBottom - m_viewXY.m_iMarginTop < 0)
 				{
 					return;
 				}
@@ -133,7 +133,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 								// margins. Example: left margin 50, right 30, width 580, 25 %
 								// gives 50 + round(0.25 × 500) = 175, then m_iPositionOffset is
 								// added.
-								axisX = m_viewXY.m_iMarginLeft + MathRoutines.RoundToInt(axisContext.amykj.m_dPositionInPercents / 100.0 * (amwza - m_viewXY.m_iMarginRight - m_viewXY.m_iMarginLeft)) + axisContext.amykj.m_iPositionOffset;
+								axisX = m_viewXY.m_iMarginLeft + MathRoutines.RoundToInt(axisContext.amykj.m_dPositionInPercents / 100.0 * (m_iClientSizeW - m_viewXY.m_iMarginRight - m_viewXY.m_iMarginLeft)) + axisContext.amykj.m_iPositionOffset;
 							}
 							else
 							{
@@ -442,7 +442,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 								}
 								graphTop = 0f;
 								axisContext.amykj.GetGraphSegmentTopAndHeight(out graphTop, out segmentHeight);
-								graphRect = new global::ElvaRo.RenderingDefinitions.RectangleRD(amxgg, graphTop, amwza - amxgg - amxgi, segmentHeight);
+								graphRect = new global::ElvaRo.RenderingDefinitions.RectangleRD(amxgg, graphTop, m_iClientSizeW - amxgg - amxgi, segmentHeight);
 								graphRect.amvlm(m_viewXY.analy);
 								tickPointCount = tickPoints.Length;
 								if (drawGrid)
@@ -500,7 +500,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 																global::ElvaRo.RenderingDefinitions.RectangleRD stripRect;
 																stripRect = default;
 																stripRect.X = amxgg;
-																stripRect.Width = amwza - amxgi - amxgg;
+																stripRect.Width = m_iClientSizeW - amxgi - amxgg;
 																stripRect.Height = global::System.Math.Abs(stripStart - stripEnd);
 																stripRect.Y = global::System.Math.Min(stripStart, stripEnd);
 																amxfy.Add(stripRect);
@@ -541,7 +541,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 												global::ElvaRo.RenderingDefinitions.RectangleRD strip = global::ElvaRo.RenderingDefinitions.RectangleRD.Empty;
 												strip.X = amxgg;
 												strip.Y = amxgh;
-												strip.Width = amwza - amxgi - amxgg;
+												strip.Width = m_iClientSizeW - amxgi - amxgg;
 												int stripIndex = startIndex;
 												amxfy.Clear();
 												int pointCount = tickPoints.Length;
@@ -618,7 +618,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 											int[] gridStyles = null;
 											// Custom ticks choose a grid style per tick through
 											// anfod.
-											gridStyles = axisContext.amykj.anfod(tickPoints, customTickStyles, customTickFlags, m_viewXY, amwyz, amwza, axisContext.amykj.m_majorGrid);
+											gridStyles = axisContext.amykj.anfod(tickPoints, customTickStyles, customTickFlags, m_viewXY, m_iClientSizeH, m_iClientSizeW, axisContext.amykj.m_majorGrid);
 											majorGridShape = amxhg.CreateColoredLine(amycm(clippedTickPoints, false), true, majorGridStyle, false, gridStyles);
 										}
 										else

@@ -223,7 +223,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             // The x and y shift values are reused below as a temporary view size, and the
             // rendering mode is kept so line 306 can hand it back to amuop.
             PointInt yShifts = m_rd.angfk( iRenderingMode );
-			int p_nSrc_height = m_rd.CreateRenderTargetTexture( amwza, amwyz );
+			int p_nSrc_height = m_rd.CreateRenderTargetTexture( m_iClientSizeW, m_iClientSizeH );
             bool bDoingGL = ( m_rd is global::tashf );
             if ( bDoingGL )
 			{
@@ -243,13 +243,13 @@ namespace ElvaRo.WPF.ChartingMVVM
 				Intensity.FreeDrawData( false );
 
 			// Change current view size variable to correspond images drawn here.
-			int iPrevSize_X = amwza;
-			int iPrevSize_Y = amwyz;
+			int iPrevSize_X = m_iClientSizeW;
+			int iPrevSize_Y = m_iClientSizeH;
             // Until line 302 restores them, amwza and amwyz hold the shift values, so anything
             // drawn or measured in between uses that size. Lines 302 and 303 must keep running
             // after the image is drawn.
-            amwza = yShifts.X;
-            amwyz = yShifts.Y;
+            m_iClientSizeW = yShifts.X;
+            m_iClientSizeH = yShifts.Y;
 
 			int i_size = arrIntensitySeries.Count;
 			Highlight[] arrHighlight = new Highlight[ i_size ];
@@ -295,8 +295,8 @@ namespace ElvaRo.WPF.ChartingMVVM
 			// The destination rectangle uses the temporary size, while the source rectangle below
 			// uses the saved size. For example, with amwza 800 and left and right margins of 50
 			// and 20, X is 51 and Width is 800 - 50 - 20 - 2 = 728.
-			rdArea.Width = ( float )( amwza - m_viewXY.m_iMarginLeft - m_viewXY.m_iMarginRight - 2 );
-			rdArea.Height = ( float )( amwyz - m_viewXY.m_iMarginTop - m_viewXY.m_iMarginBottom - 2 );
+			rdArea.Width = ( float )( m_iClientSizeW - m_viewXY.m_iMarginLeft - m_viewXY.m_iMarginRight - 2 );
+			rdArea.Height = ( float )( m_iClientSizeH - m_viewXY.m_iMarginTop - m_viewXY.m_iMarginBottom - 2 );
 
 			// m_graphMargin area
 			RectangleRD rdMarginArea = new RectangleRD();
@@ -306,7 +306,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			rdMarginArea.Height = ( float )( iPrevSize_Y - m_viewXY.m_iMarginTop - m_viewXY.m_iMarginBottom - 2 );
 
             // Adjust the drawing positions
-			if( amxhf.amvzh == global::tasnm.amwko )
+			if( amxhf.Item == ElvaRo.Common.InternalEnums.Destination.Print )
 			{
 				// In this mode both rectangles start one pixel further out and are two pixels
 				// wider and taller, for example X 49 and Width 800 - 70 + 1 = 731 for the
@@ -314,8 +314,8 @@ namespace ElvaRo.WPF.ChartingMVVM
 				rdArea = new RectangleRD();
 				rdArea.X = ( float )( m_viewXY.m_iMarginLeft - 1 );
 				rdArea.Y = ( float )( m_viewXY.m_iMarginTop - 1 );
-				rdArea.Width = ( float )( amwza - m_viewXY.m_iMarginLeft - m_viewXY.m_iMarginRight +1 );
-				rdArea.Height = ( float )( amwyz - m_viewXY.m_iMarginTop - m_viewXY.m_iMarginBottom + 1);
+				rdArea.Width = ( float )( m_iClientSizeW - m_viewXY.m_iMarginLeft - m_viewXY.m_iMarginRight +1 );
+				rdArea.Height = ( float )( m_iClientSizeH - m_viewXY.m_iMarginTop - m_viewXY.m_iMarginBottom + 1);
 
 				rdMarginArea = new RectangleRD();
 				rdMarginArea.X = ( float )( m_viewXY.m_iMarginLeft - 1 );
@@ -323,7 +323,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				rdMarginArea.Width = ( float )( iPrevSize_X - m_viewXY.m_iMarginLeft - m_viewXY.m_iMarginRight );
 				rdMarginArea.Height = ( float )( iPrevSize_Y - m_viewXY.m_iMarginTop - m_viewXY.m_iMarginBottom );
 			}
-            if( amxhf.amvzh == global::tasnm.amwks )
+            if( amxhf.Item == ElvaRo.Common.InternalEnums.Destination.FileSVG )
             {
                 amxhg.m_vectorWriter.amvwe( bmpTemp, global::tasnc.amwjd( rdMarginArea ), global::tasnc.amwjd( rdArea ) );
             }
@@ -334,8 +334,8 @@ namespace ElvaRo.WPF.ChartingMVVM
 			
 			bmpTemp.Dispose();
 
-			amwza = iPrevSize_X;
-			amwyz = iPrevSize_Y;
+			m_iClientSizeW = iPrevSize_X;
+			m_iClientSizeH = iPrevSize_Y;
 
 			// Reset saved x,y shifts
 			m_rd.SetRenderTarget( 0, ref iRenderingMode, bDoingGL );
@@ -508,26 +508,26 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     {
                                         // Bottom gaps are measured from the full height amwyz
                                         // upward, for example 400 - 30 / 2 = 385 when anbzh is 30.
-                                        fGap = amwyz - m_title.anbzh/2f;
+                                        fGap = m_iClientSizeH - m_title.anbzh/2f;
                                         bBreak = true;
                                         break;
                                     }
                                 }
                             }
                             if(!bBreak)
-                                fGap = amwyz - fMarginBottom / 2 + iXAxisMargin;
+                                fGap = m_iClientSizeH - fMarginBottom / 2 + iXAxisMargin;
                         }
                         else
-                            fGap = amwyz - fMarginBottom / 2 + iXAxisMargin;
+                            fGap = m_iClientSizeH - fMarginBottom / 2 + iXAxisMargin;
                     }
 					else
-						fGap = amwyz - fMarginBottom / 2 + iXAxisMargin;
+						fGap = m_iClientSizeH - fMarginBottom / 2 + iXAxisMargin;
 				}
 				else
-					fGap = amwyz - m_title.amvlr.Height / 2;
+					fGap = m_iClientSizeH - m_title.amvlr.Height / 2;
 			}
 			else
-				fGap = amwyz / 2f;
+				fGap = m_iClientSizeH / 2f;
 
 			float fTemp = 0;
 			float fBorderWidth = 0;
@@ -562,33 +562,33 @@ namespace ElvaRo.WPF.ChartingMVVM
 				case ChartTitleAlignment.TopCenter:
 					// For example, with amwza 800 and an X offset of 0 the title is centered at
 					// 400.
-					fTemp = amwza / 2f + m_title.m_offset.m_iX;
+					fTemp = m_iClientSizeW / 2f + m_title.m_offset.m_iX;
 					fGap += fBorderWidth + m_title.m_offset.m_iY + ( m_title.m_border.m_style == BorderType.Outer ? fBorderWidth : 0 );
 					oTitleSize.amzkf = Alignment.Center;
 					break;
 
 				case ChartTitleAlignment.BottomCenter:
-					fTemp = amwza / 2f + m_title.m_offset.m_iX;
+					fTemp = m_iClientSizeW / 2f + m_title.m_offset.m_iX;
 					fGap += m_title.m_offset.m_iY - ( m_title.m_border.m_style == BorderType.Outer ? fBorderWidth : 0 );
 					oTitleSize.amzkf = Alignment.Center;
 					break;
 				case ChartTitleAlignment.TopRightMargin:
-					fTemp = amwza - fMarginRight + m_title.m_offset.m_iX - ( m_title.m_border.m_style == BorderType.Outer ? fBorderWidth : 0 );
+					fTemp = m_iClientSizeW - fMarginRight + m_title.m_offset.m_iX - ( m_title.m_border.m_style == BorderType.Outer ? fBorderWidth : 0 );
 					fGap += fBorderWidth + m_title.m_offset.m_iY + ( m_title.m_border.m_style == BorderType.Outer ? fBorderWidth : 0 );
 					oTitleSize.amzkf = Alignment.Near;
 					break;
 				case ChartTitleAlignment.BottomRightMargin:
-					fTemp = amwza - fMarginRight + m_title.m_offset.m_iX - ( m_title.m_border.m_style == BorderType.Outer ? fBorderWidth : 0 );
+					fTemp = m_iClientSizeW - fMarginRight + m_title.m_offset.m_iX - ( m_title.m_border.m_style == BorderType.Outer ? fBorderWidth : 0 );
 					fGap += m_title.m_offset.m_iY - ( m_title.m_border.m_style == BorderType.Outer ? fBorderWidth : 0 );
 					oTitleSize.amzkf = Alignment.Near;
 					break;
 				case ChartTitleAlignment.TopRight:
-					fTemp = amwza + m_title.m_offset.m_iX - ( m_title.m_border.m_style == BorderType.Outer ? fBorderWidth : 0 );
+					fTemp = m_iClientSizeW + m_title.m_offset.m_iX - ( m_title.m_border.m_style == BorderType.Outer ? fBorderWidth : 0 );
 					fGap += fBorderWidth + m_title.m_offset.m_iY + ( m_title.m_border.m_style == BorderType.Outer ? fBorderWidth : 0 );
 					oTitleSize.amzkf = Alignment.Near;
 					break;
 				case ChartTitleAlignment.BottomRight:
-					fTemp = amwza + m_title.m_offset.m_iX - ( m_title.m_border.m_style == BorderType.Outer ? fBorderWidth : 0 );
+					fTemp = m_iClientSizeW + m_title.m_offset.m_iX - ( m_title.m_border.m_style == BorderType.Outer ? fBorderWidth : 0 );
 					fGap += m_title.m_offset.m_iY - ( m_title.m_border.m_style == BorderType.Outer ? fBorderWidth : 0 );
 					oTitleSize.amzkf = Alignment.Near;
 					break;
@@ -598,7 +598,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 					oTitleSize.amzkf = Alignment.Far;
 					break;
 				case ChartTitleAlignment.RightCenter:
-					fTemp = amwza + m_title.m_offset.m_iX - ( m_title.m_border.m_style == BorderType.Outer ? fBorderWidth : 0 );
+					fTemp = m_iClientSizeW + m_title.m_offset.m_iX - ( m_title.m_border.m_style == BorderType.Outer ? fBorderWidth : 0 );
 					fGap += m_title.m_offset.m_iY;
 					oTitleSize.amzkf = Alignment.Near;
 					break;
@@ -610,8 +610,8 @@ namespace ElvaRo.WPF.ChartingMVVM
 			if( fGap < fInTemp )
 				fGap = fInTemp;
 
-			if( amwyz - fInTemp < fGap )
-				fGap = amwyz - fInTemp;
+			if( m_iClientSizeH - fInTemp < fGap )
+				fGap = m_iClientSizeH - fInTemp;
 
 			// Both coordinates are truncated toward zero by the int cast, so 12.9 becomes 12.
 			oTitleSize.amwkk.X = ( int )fTemp;

@@ -84,7 +84,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             // offered.
             if (this.amwyb)
             {
-                return new Size((double)this.amwza, (double)this.amwyz);
+                return new Size((double)this.m_iClientSizeW, (double)this.m_iClientSizeH);
             }
             return base.MeasureOverride(availableSize);
         }

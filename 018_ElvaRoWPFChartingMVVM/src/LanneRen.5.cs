@@ -276,7 +276,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 bool bQLAAOn;
                                 // Whether the view is 2D or 3D decides which line antialiasing
                                 // setting turns QLAA on.
-                                if (this.amwya is View2D)
+                                if (this.m_activeView is View2D)
                                     bQLAAOn = this.m_renderOptions.m_LineAAType2D == LineAntiAliasingType.QLAA;
                                 else
                                     bQLAAOn = this.m_renderOptions.m_LineAAType3D == LineAntiAliasingType.QLAA;
@@ -421,8 +421,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                     renderRefreshAllNew();
                 }
 
-                if (amwya is View2D)
-                    (amwya as View2D).m_bLastRenderGDI = false;
+                if (m_activeView is View2D)
+                    (m_activeView as View2D).m_bLastRenderGDI = false;
 
                 // This return sits inside the try, so the assignment of amxbm and hostElementAdd
                 // after the catch are skipped on the retry path. The same happens for the closing
@@ -793,8 +793,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                 amxbk = true;
                 amwyn = nephroid;
 
-                string oldm_resizeMessage = amwzu;
-                amwzu = memo;
+                string oldm_resizeMessage = m_strDestinationGDIFilename;
+                m_strDestinationGDIFilename = memo;
 
                 m_bTriggerGDIRender = true;
                 // m_bTriggerGDIRender is set just before this render call.
@@ -803,7 +803,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 amxbk = false;
                 amxbg = s0;
                 amxcr = s1;
-                amwzu = oldm_resizeMessage;
+                m_strDestinationGDIFilename = oldm_resizeMessage;
             }
         }
 

@@ -74,60 +74,60 @@ namespace ElvaRo.WPF.ChartingMVVM
             // Defaults from DefaultColors come first. The SkyBlue and LightGray branches overwrite
             // them, and any other theme value reaching this point keeps them unchanged.
             ElvaRo.RenderingDefinitions.ColorRD[] colorSet = ColorConversions.ConvertArray<ElvaRo.RenderingDefinitions.ColorRD>(DefaultColors.SeriesColors);
-            ElvaRo.RenderingDefinitions.ColorRD backgroundColor = ColorConversions.ToColorRD(DefaultColors.Background);
-            ElvaRo.RenderingDefinitions.ColorRD background2Color = ColorConversions.ToColorRD(DefaultColors.BackgroundGradient);
-            ElvaRo.RenderingDefinitions.ColorRD graphFillColor = ColorConversions.ToColorRD(DefaultColors.GraphFill);
-            ElvaRo.RenderingDefinitions.ColorRD graphFillGradientColor = ColorConversions.ToColorRD(DefaultColors.GraphFillGradient);
-            ElvaRo.RenderingDefinitions.ColorRD titleColor = ColorConversions.ToColorRD(DefaultColors.Title);
-            ElvaRo.RenderingDefinitions.ColorRD borderColor = ColorConversions.ToColorRD(DefaultColors.MarginBorder);
-            ElvaRo.RenderingDefinitions.ColorRD axisTitleColor = ColorConversions.ToColorRD(DefaultColors.AxisTitle);
-            ElvaRo.RenderingDefinitions.ColorRD axisColor = ColorConversions.ToColorRD(DefaultColors.AxisLine);
-            ElvaRo.RenderingDefinitions.ColorRD roundAxisColor = ColorConversions.ToColorRD(DefaultColors.AxisRound);
-            ElvaRo.RenderingDefinitions.ColorRD axis3DColor = ColorConversions.ToColorRD(DefaultColors.Axis3D);
-            ElvaRo.RenderingDefinitions.ColorRD scaleNibColor = ColorConversions.ToColorRD(DefaultColors.ScaleNib);
-            ElvaRo.RenderingDefinitions.ColorRD scaleNib3DColor = ColorConversions.ToColorRD(DefaultColors.ScaleNib3D);
-            ElvaRo.RenderingDefinitions.ColorRD majorTickColor = ColorConversions.ToColorRD(DefaultColors.MajorTick);
-            ElvaRo.RenderingDefinitions.ColorRD majorTick3DColor = ColorConversions.ToColorRD(DefaultColors.MajorTick3D);
-            ElvaRo.RenderingDefinitions.ColorRD axisLabelsColor = ColorConversions.ToColorRD(DefaultColors.AxisLabels);
-            ElvaRo.RenderingDefinitions.ColorRD annotationBorderColor = ColorConversions.ToColorRD(DefaultColors.AnnotationBorder);
-            ElvaRo.RenderingDefinitions.ColorRD annotationArrowColor = ColorConversions.ToColorRD(DefaultColors.AnnotationArrow);
-            ElvaRo.RenderingDefinitions.ColorRD annotationFillColor = ColorConversions.ToColorRD(DefaultColors.AnnotationFill);
-            ElvaRo.RenderingDefinitions.ColorRD annotationFillGradientColor = ColorConversions.ToColorRD(DefaultColors.AnnotationFillGradient);
-            ElvaRo.RenderingDefinitions.ColorRD annotationTextColor = ColorConversions.ToColorRD(DefaultColors.AnnotationText);
-            ElvaRo.RenderingDefinitions.ColorRD legendBoxFillColor = ColorConversions.ToColorRD(DefaultColors.LegendBoxFill);
-            ElvaRo.RenderingDefinitions.ColorRD legendBoxFillGradientColor = ColorConversions.ToColorRD(DefaultColors.LegendBoxFillGradient);
-            ElvaRo.RenderingDefinitions.ColorRD legendBoxBorderColor = ColorConversions.ToColorRD(DefaultColors.LegendBoxBorder);
-            ElvaRo.RenderingDefinitions.ColorRD legendBoxCategoryColor = ColorConversions.ToColorRD(DefaultColors.LegendBoxCategory);
-            ElvaRo.RenderingDefinitions.ColorRD legendBoxSeriesTitleColor = ColorConversions.ToColorRD(DefaultColors.LegendBoxSeriesTitle);
-            ElvaRo.RenderingDefinitions.ColorRD legendBoxCheckBoxColor = ColorConversions.ToColorRD(DefaultColors.LegendBoxCheckBox);
-            ElvaRo.RenderingDefinitions.ColorRD legendBoxCheckMarkColor = ColorConversions.ToColorRD(DefaultColors.LegendBoxCheckMark);
-            ElvaRo.RenderingDefinitions.ColorRD legendBoxShadowColor = ColorConversions.ToColorRD(DefaultColors.LegendBoxShadow);
-            ElvaRo.RenderingDefinitions.ColorRD legendBoxValueLabelColor = ColorConversions.ToColorRD(DefaultColors.LegendBoxValueLabel);
-            ElvaRo.RenderingDefinitions.ColorRD legendBoxUnitsColor = ColorConversions.ToColorRD(DefaultColors.LegendBoxValueLabel);
-            ElvaRo.RenderingDefinitions.ColorRD cursorColor = ColorConversions.ToColorRD(DefaultColors.Cursor);
-            ElvaRo.RenderingDefinitions.ColorRD zoomRectLineColor = ColorConversions.ToColorRD(DefaultColors.ZoomRectLine);
+            ElvaRo.RenderingDefinitions.ColorRD backgroundColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.Background);
+            ElvaRo.RenderingDefinitions.ColorRD background2Color = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.BackgroundGradient);
+            ElvaRo.RenderingDefinitions.ColorRD graphFillColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.GraphFill);
+            ElvaRo.RenderingDefinitions.ColorRD graphFillGradientColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.GraphFillGradient);
+            ElvaRo.RenderingDefinitions.ColorRD titleColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.Title);
+            ElvaRo.RenderingDefinitions.ColorRD borderColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.MarginBorder);
+            ElvaRo.RenderingDefinitions.ColorRD axisTitleColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.AxisTitle);
+            ElvaRo.RenderingDefinitions.ColorRD axisColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.AxisLine);
+            ElvaRo.RenderingDefinitions.ColorRD roundAxisColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.AxisRound);
+            ElvaRo.RenderingDefinitions.ColorRD axis3DColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.Axis3D);
+            ElvaRo.RenderingDefinitions.ColorRD scaleNibColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.ScaleNib);
+            ElvaRo.RenderingDefinitions.ColorRD scaleNib3DColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.ScaleNib3D);
+            ElvaRo.RenderingDefinitions.ColorRD majorTickColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.MajorTick);
+            ElvaRo.RenderingDefinitions.ColorRD majorTick3DColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.MajorTick3D);
+            ElvaRo.RenderingDefinitions.ColorRD axisLabelsColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.AxisLabels);
+            ElvaRo.RenderingDefinitions.ColorRD annotationBorderColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.AnnotationBorder);
+            ElvaRo.RenderingDefinitions.ColorRD annotationArrowColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.AnnotationArrow);
+            ElvaRo.RenderingDefinitions.ColorRD annotationFillColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.AnnotationFill);
+            ElvaRo.RenderingDefinitions.ColorRD annotationFillGradientColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.AnnotationFillGradient);
+            ElvaRo.RenderingDefinitions.ColorRD annotationTextColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.AnnotationText);
+            ElvaRo.RenderingDefinitions.ColorRD legendBoxFillColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.LegendBoxFill);
+            ElvaRo.RenderingDefinitions.ColorRD legendBoxFillGradientColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.LegendBoxFillGradient);
+            ElvaRo.RenderingDefinitions.ColorRD legendBoxBorderColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.LegendBoxBorder);
+            ElvaRo.RenderingDefinitions.ColorRD legendBoxCategoryColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.LegendBoxCategory);
+            ElvaRo.RenderingDefinitions.ColorRD legendBoxSeriesTitleColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.LegendBoxSeriesTitle);
+            ElvaRo.RenderingDefinitions.ColorRD legendBoxCheckBoxColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.LegendBoxCheckBox);
+            ElvaRo.RenderingDefinitions.ColorRD legendBoxCheckMarkColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.LegendBoxCheckMark);
+            ElvaRo.RenderingDefinitions.ColorRD legendBoxShadowColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.LegendBoxShadow);
+            ElvaRo.RenderingDefinitions.ColorRD legendBoxValueLabelColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.LegendBoxValueLabel);
+            ElvaRo.RenderingDefinitions.ColorRD legendBoxUnitsColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.LegendBoxValueLabel);
+            ElvaRo.RenderingDefinitions.ColorRD cursorColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.Cursor);
+            ElvaRo.RenderingDefinitions.ColorRD zoomRectLineColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.ZoomRectLine);
             // The zoom-out rectangle starts with the same line and fill defaults as the zoom
             // rectangle, and both light palettes also give the two identical values.
-            ElvaRo.RenderingDefinitions.ColorRD zoomOutRectLineColor = ColorConversions.ToColorRD(DefaultColors.ZoomRectLine);
-            ElvaRo.RenderingDefinitions.ColorRD zoomRectFillColor = ColorConversions.ToColorRD(DefaultColors.ZoomRectFill);
-            ElvaRo.RenderingDefinitions.ColorRD zoomOutRectFillColor = ColorConversions.ToColorRD(DefaultColors.ZoomRectFill);
+            ElvaRo.RenderingDefinitions.ColorRD zoomOutRectLineColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.ZoomRectLine);
+            ElvaRo.RenderingDefinitions.ColorRD zoomRectFillColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.ZoomRectFill);
+            ElvaRo.RenderingDefinitions.ColorRD zoomOutRectFillColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.ZoomRectFill);
             // Read only when makeSeriesTransparent is true, which only the SkyBlue and LightGray
             // branches set.
             ElvaRo.RenderingDefinitions.ColorRD seriesBlendColor = ElvaRo.RenderingDefinitions.ColorRD.White;
-            ElvaRo.RenderingDefinitions.ColorRD scrollBarBackgroundColor = ColorConversions.ToColorRD(DefaultColors.ScrollBarBackground);
-            ElvaRo.RenderingDefinitions.ColorRD scrollBarBackgroundGradientColor = ColorConversions.ToColorRD(DefaultColors.ScrollBarBackgroundGradient);
-            ElvaRo.RenderingDefinitions.ColorRD scrollBarBorderColor1 = ColorConversions.ToColorRD(DefaultColors.ScrollBarBorder1);
-            ElvaRo.RenderingDefinitions.ColorRD scrollBarBorderColor2 = ColorConversions.ToColorRD(DefaultColors.ScrollBarBorder2);
-            ElvaRo.RenderingDefinitions.ColorRD scrollBarButtonBorderColor = ColorConversions.ToColorRD(DefaultColors.ScrollBarButtonBorder);
-            ElvaRo.RenderingDefinitions.ColorRD scrollBarButtonColor1 = ColorConversions.ToColorRD(DefaultColors.ScrollBarButton1);
-            ElvaRo.RenderingDefinitions.ColorRD scrollBarButtonColor2 = ColorConversions.ToColorRD(DefaultColors.ScrollBarButton2);
-            ElvaRo.RenderingDefinitions.ColorRD scrollBarSymbolBorderColor = ColorConversions.ToColorRD(DefaultColors.ScrollBarSymbolBorder);
-            ElvaRo.RenderingDefinitions.ColorRD scrollBarSymbolColor1 = ColorConversions.ToColorRD(DefaultColors.ScrollBarSymbol1);
-            ElvaRo.RenderingDefinitions.ColorRD scrollBarSymbolColor2 = ColorConversions.ToColorRD(DefaultColors.ScrollBarSymbol2);
-            ElvaRo.RenderingDefinitions.ColorRD scrollBarThumbBorderColor = ColorConversions.ToColorRD(DefaultColors.ScrollBarThumbBorder);
-            ElvaRo.RenderingDefinitions.ColorRD scrollBarThumbColor1 = ColorConversions.ToColorRD(DefaultColors.ScrollBarThumb1);
-            ElvaRo.RenderingDefinitions.ColorRD scrollBarThumbColor2 = ColorConversions.ToColorRD(DefaultColors.ScrollBarThumb2);
-            ElvaRo.RenderingDefinitions.ColorRD dataCursorTextColor = ColorConversions.ToColorRD(DefaultColors.DataCursorText);
+            ElvaRo.RenderingDefinitions.ColorRD scrollBarBackgroundColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.ScrollBarBackground);
+            ElvaRo.RenderingDefinitions.ColorRD scrollBarBackgroundGradientColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.ScrollBarBackgroundGradient);
+            ElvaRo.RenderingDefinitions.ColorRD scrollBarBorderColor1 = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.ScrollBarBorder1);
+            ElvaRo.RenderingDefinitions.ColorRD scrollBarBorderColor2 = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.ScrollBarBorder2);
+            ElvaRo.RenderingDefinitions.ColorRD scrollBarButtonBorderColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.ScrollBarButtonBorder);
+            ElvaRo.RenderingDefinitions.ColorRD scrollBarButtonColor1 = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.ScrollBarButton1);
+            ElvaRo.RenderingDefinitions.ColorRD scrollBarButtonColor2 = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.ScrollBarButton2);
+            ElvaRo.RenderingDefinitions.ColorRD scrollBarSymbolBorderColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.ScrollBarSymbolBorder);
+            ElvaRo.RenderingDefinitions.ColorRD scrollBarSymbolColor1 = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.ScrollBarSymbol1);
+            ElvaRo.RenderingDefinitions.ColorRD scrollBarSymbolColor2 = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.ScrollBarSymbol2);
+            ElvaRo.RenderingDefinitions.ColorRD scrollBarThumbBorderColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.ScrollBarThumbBorder);
+            ElvaRo.RenderingDefinitions.ColorRD scrollBarThumbColor1 = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.ScrollBarThumb1);
+            ElvaRo.RenderingDefinitions.ColorRD scrollBarThumbColor2 = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.ScrollBarThumb2);
+            ElvaRo.RenderingDefinitions.ColorRD dataCursorTextColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.DataCursorText);
             // Used only for the polar area series fill. It is the same for every non-preset theme.
             int areaSeriesAlpha = 160;
             // False by default, so seriesBlendColor has no effect unless one of the two light
@@ -275,11 +275,11 @@ namespace ElvaRo.WPF.ChartingMVVM
             ElvaRo.RenderingDefinitions.ColorRD minorGrid3DColor = ElvaRo.RenderingDefinitions.ColorRD.FromArgb(minorTick3DColor.A / 4, minorTick3DColor.R, minorTick3DColor.G, minorTick3DColor.B);
 
             //Title
-            m_title.SetCurrentValue(TitleBase.ColorProperty, ColorConversions.ToMediaColor(titleColor));
+            m_title.SetCurrentValue(TitleBase.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(titleColor));
 
             //Background
-            m_fillBackground.SetCurrentValue(Fill.ColorProperty, ColorConversions.ToMediaColor(backgroundColor));
-            m_fillBackground.SetCurrentValue(Fill.GradientColorProperty, ColorConversions.ToMediaColor(background2Color));
+            m_fillBackground.SetCurrentValue(Fill.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(backgroundColor));
+            m_fillBackground.SetCurrentValue(Fill.GradientColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(background2Color));
 
             //2D
             if (m_viewXY != null)
@@ -292,25 +292,25 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     // The graph fill is optional on the view. When it is absent the view keeps
                     // whatever it draws without it.
-                    view2D.m_fillGraph.SetCurrentValue(Fill.ColorProperty, ColorConversions.ToMediaColor(graphFillColor));
-                    view2D.m_fillGraph.SetCurrentValue(Fill.GradientColorProperty, ColorConversions.ToMediaColor(graphFillGradientColor));
+                    view2D.m_fillGraph.SetCurrentValue(Fill.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(graphFillColor));
+                    view2D.m_fillGraph.SetCurrentValue(Fill.GradientColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(graphFillGradientColor));
                 }
 
                 //2D- Margin
-                view2D.m_tbMarginBorder.SetCurrentValue(ThinBorder.ColorProperty, ColorConversions.ToMediaColor(borderColor));
+                view2D.m_tbMarginBorder.SetCurrentValue(ThinBorder.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(borderColor));
                 //ZoomOut panel colors
                 if (view2D.m_zoomPanOptions != null)
                 {
                     // Each zoom rectangle part is checked separately, because any of the four can
                     // be missing.
                     if (view2D.m_zoomPanOptions.m_zoomRectLine != null)
-                        view2D.m_zoomPanOptions.m_zoomRectLine.SetCurrentValue(LineStyle.ColorProperty, ColorConversions.ToMediaColor(zoomRectLineColor));
+                        view2D.m_zoomPanOptions.m_zoomRectLine.SetCurrentValue(LineStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(zoomRectLineColor));
                     if (view2D.m_zoomPanOptions.m_zoomOutRectLine != null)
-                        view2D.m_zoomPanOptions.m_zoomOutRectLine.SetCurrentValue(LineStyle.ColorProperty, ColorConversions.ToMediaColor(zoomOutRectLineColor));
+                        view2D.m_zoomPanOptions.m_zoomOutRectLine.SetCurrentValue(LineStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(zoomOutRectLineColor));
                     if (view2D.m_zoomPanOptions.m_zoomRectFill != null)
-                        view2D.m_zoomPanOptions.m_zoomRectFill.SetCurrentValue(Fill.ColorProperty, ColorConversions.ToMediaColor(zoomRectFillColor));
+                        view2D.m_zoomPanOptions.m_zoomRectFill.SetCurrentValue(Fill.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(zoomRectFillColor));
                     if (view2D.m_zoomPanOptions.m_zoomOutRectFill != null)
-                        view2D.m_zoomPanOptions.m_zoomOutRectFill.SetCurrentValue(Fill.ColorProperty, ColorConversions.ToMediaColor(zoomOutRectFillColor));
+                        view2D.m_zoomPanOptions.m_zoomOutRectFill.SetCurrentValue(Fill.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(zoomOutRectFillColor));
                 }
 
                 //2D- X-Axis
@@ -321,19 +321,19 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // separate values.
                     foreach (AxisX axisX in lStaX)
                     {
-                        axisX.m_title.SetCurrentValue(TitleBase.ColorProperty, ColorConversions.ToMediaColor(axisTitleColor));
+                        axisX.m_title.SetCurrentValue(TitleBase.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(axisTitleColor));
 
-                        axisX.m_majorTickStyle.SetCurrentValue(AxisTickStyle.ColorProperty, ColorConversions.ToMediaColor(majorTickColor));
-                        axisX.m_minorTickStyle.SetCurrentValue(AxisTickStyle.ColorProperty, ColorConversions.ToMediaColor(minorTickColor));
+                        axisX.m_majorTickStyle.SetCurrentValue(AxisTickStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(majorTickColor));
+                        axisX.m_minorTickStyle.SetCurrentValue(AxisTickStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(minorTickColor));
 
-                        axisX.m_majorGrid.SetCurrentValue(GridOptions.ColorProperty, ColorConversions.ToMediaColor(majorGridColor));
-                        axisX.m_minorGrid.SetCurrentValue(GridOptions.ColorProperty, ColorConversions.ToMediaColor(minorGridColor));
+                        axisX.m_majorGrid.SetCurrentValue(GridOptions.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(majorGridColor));
+                        axisX.m_minorGrid.SetCurrentValue(GridOptions.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(minorGridColor));
 
-                        axisX.SetCurrentValue(AxisBase.LabelsColorProperty, ColorConversions.ToMediaColor(axisLabelsColor));
-                        axisX.SetCurrentValue(AxisBase.AxisColorProperty, ColorConversions.ToMediaColor(axisColor));
+                        axisX.SetCurrentValue(AxisBase.LabelsColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(axisLabelsColor));
+                        axisX.SetCurrentValue(AxisBase.AxisColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(axisColor));
 
                         // The scale nib gets its own colour, distinct from the axis line colour.
-                        axisX.m_scaleNib.SetCurrentValue(AxisDragNib.ColorProperty, ColorConversions.ToMediaColor(scaleNibColor));
+                        axisX.m_scaleNib.SetCurrentValue(AxisDragNib.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(scaleNibColor));
                     }
                 }
 
@@ -343,18 +343,18 @@ namespace ElvaRo.WPF.ChartingMVVM
                     System.Collections.Generic.IList<AxisY> lStaY = view2D.m_listYAxes ?? Array.Empty<AxisY>();
                     foreach (AxisY axisY in lStaY)
                     {
-                        axisY.m_title.SetCurrentValue(TitleBase.ColorProperty, ColorConversions.ToMediaColor(axisTitleColor));
+                        axisY.m_title.SetCurrentValue(TitleBase.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(axisTitleColor));
 
-                        axisY.m_majorTickStyle.SetCurrentValue(AxisTickStyle.ColorProperty, ColorConversions.ToMediaColor(majorTickColor));
-                        axisY.m_minorTickStyle.SetCurrentValue(AxisTickStyle.ColorProperty, ColorConversions.ToMediaColor(minorTickColor));
+                        axisY.m_majorTickStyle.SetCurrentValue(AxisTickStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(majorTickColor));
+                        axisY.m_minorTickStyle.SetCurrentValue(AxisTickStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(minorTickColor));
 
-                        axisY.m_majorGrid.SetCurrentValue(GridOptions.ColorProperty, ColorConversions.ToMediaColor(majorGridColor));
-                        axisY.m_minorGrid.SetCurrentValue(GridOptions.ColorProperty, ColorConversions.ToMediaColor(minorGridColor));
+                        axisY.m_majorGrid.SetCurrentValue(GridOptions.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(majorGridColor));
+                        axisY.m_minorGrid.SetCurrentValue(GridOptions.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(minorGridColor));
 
-                        axisY.SetCurrentValue(AxisBase.LabelsColorProperty, ColorConversions.ToMediaColor(axisLabelsColor));
-                        axisY.SetCurrentValue(AxisBase.AxisColorProperty, ColorConversions.ToMediaColor(axisColor));
+                        axisY.SetCurrentValue(AxisBase.LabelsColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(axisLabelsColor));
+                        axisY.SetCurrentValue(AxisBase.AxisColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(axisColor));
 
-                        axisY.m_scaleNib.SetCurrentValue(AxisDragNib.ColorProperty, ColorConversions.ToMediaColor(scaleNibColor));
+                        axisY.m_scaleNib.SetCurrentValue(AxisDragNib.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(scaleNibColor));
                     }
                 }
 
@@ -367,9 +367,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // and pie annotations.
                     foreach (AnnotationXY annotationXY in lstAnnotations)
                     {
-                        annotationXY.m_lineStyleBorder.SetCurrentValue(LineStyle.ColorProperty, ColorConversions.ToMediaColor(annotationBorderColor));
-                        annotationXY.m_lineStyleArrow.SetCurrentValue(LineStyle.ColorProperty, ColorConversions.ToMediaColor(annotationArrowColor));
-                        annotationXY.m_fill.SetCurrentValue(Fill.ColorProperty, ColorConversions.ToMediaColor(annotationFillColor));
+                        annotationXY.m_lineStyleBorder.SetCurrentValue(LineStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(annotationBorderColor));
+                        annotationXY.m_lineStyleArrow.SetCurrentValue(LineStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(annotationArrowColor));
+                        annotationXY.m_fill.SetCurrentValue(Fill.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(annotationFillColor));
                     }
                 }
 
@@ -385,9 +385,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // makeSeriesTransparent does not touch alpha here. It only selects whether the
                     // palette colour is first blended with seriesBlendColor at 50.
                     if (makeSeriesTransparent)
-                        sliA.m_lineStyle.SetCurrentValue(LineStyle.ColorProperty, ColorConversions.ToMediaColor(colorSet[iColor % colorSet.Length].BlendWith(seriesBlendColor, 50)));
+                        sliA.m_lineStyle.SetCurrentValue(LineStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(colorSet[iColor % colorSet.Length].BlendWith(seriesBlendColor, 50)));
                     else
-                        sliA.m_lineStyle.SetCurrentValue(LineStyle.ColorProperty, ColorConversions.ToMediaColor(colorSet[iColor % colorSet.Length]));
+                        sliA.m_lineStyle.SetCurrentValue(LineStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(colorSet[iColor % colorSet.Length]));
                     // Advances even when the blend path is taken, so palette positions stay
                     // aligned with series order.
                     iColor += 1;
@@ -400,9 +400,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                 foreach (SampleDataBlockSeries sigA in view2D.m_listSampleDataBlockSeries)
                 {
                     if (makeSeriesTransparent)
-                        sigA.SetCurrentValue(BlockSeriesBase.ColorProperty, ColorConversions.ToMediaColor(colorSet[iColor % colorSet.Length].BlendWith(seriesBlendColor, 50)));
+                        sigA.SetCurrentValue(BlockSeriesBase.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(colorSet[iColor % colorSet.Length].BlendWith(seriesBlendColor, 50)));
                     else
-                        sigA.SetCurrentValue(BlockSeriesBase.ColorProperty, ColorConversions.ToMediaColor(colorSet[iColor % colorSet.Length]));
+                        sigA.SetCurrentValue(BlockSeriesBase.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(colorSet[iColor % colorSet.Length]));
                     iColor += 1;
                 }
 
@@ -411,9 +411,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                 foreach (ElvaRo.WPF.ChartingMVVM.SeriesXY.LineCollection sliA in view2D.GetAllLineCollectionSeries())
                 {
                     if (makeSeriesTransparent)
-                        sliA.m_lineStyle.SetCurrentValue(LineStyle.ColorProperty, ColorConversions.ToMediaColor(colorSet[iColor % colorSet.Length].BlendWith(seriesBlendColor, 50)));
+                        sliA.m_lineStyle.SetCurrentValue(LineStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(colorSet[iColor % colorSet.Length].BlendWith(seriesBlendColor, 50)));
                     else
-                        sliA.m_lineStyle.SetCurrentValue(LineStyle.ColorProperty, ColorConversions.ToMediaColor(colorSet[iColor % colorSet.Length]));
+                        sliA.m_lineStyle.SetCurrentValue(LineStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(colorSet[iColor % colorSet.Length]));
                     iColor += 1;
                 }
 
@@ -422,15 +422,15 @@ namespace ElvaRo.WPF.ChartingMVVM
                 foreach (ElvaRo.WPF.ChartingMVVM.SeriesXY.HighLowSeriesBase srsA in view2D.GetAllHighLowSeries())
                 {
                     if (makeSeriesTransparent)
-                        srsA.m_lineStyle.SetCurrentValue(LineStyle.ColorProperty, ColorConversions.ToMediaColor(colorSet[iColor % colorSet.Length].BlendWith(seriesBlendColor, 50)));
+                        srsA.m_lineStyle.SetCurrentValue(LineStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(colorSet[iColor % colorSet.Length].BlendWith(seriesBlendColor, 50)));
                     else
-                        srsA.m_lineStyle.SetCurrentValue(LineStyle.ColorProperty, ColorConversions.ToMediaColor(colorSet[iColor % colorSet.Length]));
+                        srsA.m_lineStyle.SetCurrentValue(LineStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(colorSet[iColor % colorSet.Length]));
                     // The high-low fill comes from the line style's RenderColor, not from the
                     // palette. It is blended with black at 20 for the main colour and with white
                     // at 40 for the gradient. Because of this, it has to follow the line colour
                     // assignment above.
-                    srsA.m_fill.SetCurrentValue(Fill.ColorProperty, ColorConversions.ToMediaColor(srsA.m_lineStyle.RenderColor.BlendWith(ElvaRo.RenderingDefinitions.ColorRD.Black, 20)));
-                    srsA.m_fill.SetCurrentValue(Fill.GradientColorProperty, ColorConversions.ToMediaColor(srsA.m_lineStyle.RenderColor.BlendWith(ElvaRo.RenderingDefinitions.ColorRD.White, 40)));
+                    srsA.m_fill.SetCurrentValue(Fill.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(srsA.m_lineStyle.RenderColor.BlendWith(ElvaRo.RenderingDefinitions.ColorRD.Black, 20)));
+                    srsA.m_fill.SetCurrentValue(Fill.GradientColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(srsA.m_lineStyle.RenderColor.BlendWith(ElvaRo.RenderingDefinitions.ColorRD.White, 40)));
                     iColor += 1;
                 }
 
@@ -449,13 +449,13 @@ namespace ElvaRo.WPF.ChartingMVVM
                             // as the high-low fill, applied after the optional series blend. The
                             // blends are chained, so the 50 blend with seriesBlendColor is applied
                             // first.
-                            sraA.m_fill.SetCurrentValue(Fill.ColorProperty, ColorConversions.ToMediaColor(colorSet[iColor % colorSet.Length].BlendWith(seriesBlendColor, 50).BlendWith(ElvaRo.RenderingDefinitions.ColorRD.Black, 20)));
-                            sraA.m_fill.SetCurrentValue(Fill.GradientColorProperty, ColorConversions.ToMediaColor(colorSet[iColor % colorSet.Length].BlendWith(seriesBlendColor, 50).BlendWith(ElvaRo.RenderingDefinitions.ColorRD.White, 40)));
+                            sraA.m_fill.SetCurrentValue(Fill.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(colorSet[iColor % colorSet.Length].BlendWith(seriesBlendColor, 50).BlendWith(ElvaRo.RenderingDefinitions.ColorRD.Black, 20)));
+                            sraA.m_fill.SetCurrentValue(Fill.GradientColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(colorSet[iColor % colorSet.Length].BlendWith(seriesBlendColor, 50).BlendWith(ElvaRo.RenderingDefinitions.ColorRD.White, 40)));
                         }
                         else
                         {
-                            sraA.m_fill.SetCurrentValue(Fill.ColorProperty, ColorConversions.ToMediaColor(colorSet[iColor % colorSet.Length].BlendWith(ElvaRo.RenderingDefinitions.ColorRD.Black, 20)));
-                            sraA.m_fill.SetCurrentValue(Fill.GradientColorProperty, ColorConversions.ToMediaColor(colorSet[iColor % colorSet.Length].BlendWith(ElvaRo.RenderingDefinitions.ColorRD.White, 40)));
+                            sraA.m_fill.SetCurrentValue(Fill.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(colorSet[iColor % colorSet.Length].BlendWith(ElvaRo.RenderingDefinitions.ColorRD.Black, 20)));
+                            sraA.m_fill.SetCurrentValue(Fill.GradientColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(colorSet[iColor % colorSet.Length].BlendWith(ElvaRo.RenderingDefinitions.ColorRD.White, 40)));
                         }
                         iColor += 1;
                     }
@@ -468,9 +468,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // Constant lines are always blended with black at 20, whichever branch runs.
                     // This keeps them darker than the matching line series colour.
                     if (makeSeriesTransparent)
-                        sqcA.m_lineStyle.SetCurrentValue(LineStyle.ColorProperty, ColorConversions.ToMediaColor(colorSet[iColor % colorSet.Length].BlendWith(seriesBlendColor, 50).BlendWith(ElvaRo.RenderingDefinitions.ColorRD.Black, 20)));
+                        sqcA.m_lineStyle.SetCurrentValue(LineStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(colorSet[iColor % colorSet.Length].BlendWith(seriesBlendColor, 50).BlendWith(ElvaRo.RenderingDefinitions.ColorRD.Black, 20)));
                     else
-                        sqcA.m_lineStyle.SetCurrentValue(LineStyle.ColorProperty, ColorConversions.ToMediaColor(colorSet[iColor % colorSet.Length].BlendWith(ElvaRo.RenderingDefinitions.ColorRD.Black, 20)));
+                        sqcA.m_lineStyle.SetCurrentValue(LineStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(colorSet[iColor % colorSet.Length].BlendWith(ElvaRo.RenderingDefinitions.ColorRD.Black, 20)));
                     iColor += 1;
                 }
 
@@ -481,7 +481,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     foreach (LineSeriesCursor cvaA in lscAs)
                     {
                         // Every cursor gets the single cursorColor, not a palette entry.
-                        cvaA.m_lineStyle.SetCurrentValue(LineStyle.ColorProperty, ColorConversions.ToMediaColor(cursorColor));
+                        cvaA.m_lineStyle.SetCurrentValue(LineStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(cursorColor));
                     }
                 }
 
@@ -495,16 +495,16 @@ namespace ElvaRo.WPF.ChartingMVVM
                         // an error.
                         if (csfA != null)
                         {
-                            csfA.m_fill.SetCurrentValue(Fill.ColorProperty, ColorConversions.ToMediaColor(legendBoxFillColor));
-                            csfA.m_fill.SetCurrentValue(Fill.GradientColorProperty, ColorConversions.ToMediaColor(legendBoxFillGradientColor));
-                            csfA.SetCurrentValue(LegendBoxBase.BorderColorProperty, ColorConversions.ToMediaColor(legendBoxBorderColor));
-                            csfA.SetCurrentValue(LegendBoxXY.CategoryColorProperty, ColorConversions.ToMediaColor(legendBoxCategoryColor));
-                            csfA.SetCurrentValue(LegendBoxBase.SeriesTitleColorProperty, ColorConversions.ToMediaColor(legendBoxSeriesTitleColor));
-                            csfA.SetCurrentValue(LegendBoxBase.CheckBoxColorProperty, ColorConversions.ToMediaColor(legendBoxCheckBoxColor));
-                            csfA.SetCurrentValue(LegendBoxBase.CheckMarkColorProperty, ColorConversions.ToMediaColor(legendBoxCheckMarkColor));
-                            csfA.m_shadow.SetCurrentValue(Shadow.ColorProperty, ColorConversions.ToMediaColor(legendBoxShadowColor));
-                            csfA.SetCurrentValue(LegendBoxBase.ValueLabelColorProperty, ColorConversions.ToMediaColor(legendBoxValueLabelColor));
-                            csfA.SetCurrentValue(LegendBoxBase.UnitsColorProperty, ColorConversions.ToMediaColor(legendBoxUnitsColor));
+                            csfA.m_fill.SetCurrentValue(Fill.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(legendBoxFillColor));
+                            csfA.m_fill.SetCurrentValue(Fill.GradientColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(legendBoxFillGradientColor));
+                            csfA.SetCurrentValue(LegendBoxBase.BorderColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(legendBoxBorderColor));
+                            csfA.SetCurrentValue(LegendBoxXY.CategoryColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(legendBoxCategoryColor));
+                            csfA.SetCurrentValue(LegendBoxBase.SeriesTitleColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(legendBoxSeriesTitleColor));
+                            csfA.SetCurrentValue(LegendBoxBase.CheckBoxColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(legendBoxCheckBoxColor));
+                            csfA.SetCurrentValue(LegendBoxBase.CheckMarkColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(legendBoxCheckMarkColor));
+                            csfA.m_shadow.SetCurrentValue(Shadow.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(legendBoxShadowColor));
+                            csfA.SetCurrentValue(LegendBoxBase.ValueLabelColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(legendBoxValueLabelColor));
+                            csfA.SetCurrentValue(LegendBoxBase.UnitsColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(legendBoxUnitsColor));
                         }
                     }
                 }
@@ -515,7 +515,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // The data cursor text is recoloured only once its result panel exists. Before
                     // that, nothing is set.
                     if (view2D.m_dataCursor.m_results != null)
-                        view2D.m_dataCursor.m_results.SetTextColor(ColorConversions.ToMediaColor(dataCursorTextColor));
+                        view2D.m_dataCursor.m_results.SetTextColor(ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(dataCursorTextColor));
                 }
             }
 
@@ -532,36 +532,36 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     // 3D axes use axis3DColor and scaleNib3DColor, but share axisTitleColor and
                     // axisLabelsColor with the 2D axes.
-                    axis3D.SetCurrentValue(AxisBase.AxisColorProperty, ColorConversions.ToMediaColor(axis3DColor));
-                    axis3D.m_title.SetCurrentValue(TitleBase.ColorProperty, ColorConversions.ToMediaColor(axisTitleColor));
-                    axis3D.m_majorTickStyle.SetCurrentValue(AxisTickStyle.ColorProperty, ColorConversions.ToMediaColor(majorTick3DColor));
-                    axis3D.m_minorTickStyle.SetCurrentValue(AxisTickStyle.ColorProperty, ColorConversions.ToMediaColor(minorTick3DColor));
-                    axis3D.m_majorGrid.SetCurrentValue(GridOptions.ColorProperty, ColorConversions.ToMediaColor(majorGrid3DColor));
-                    axis3D.m_minorGrid.SetCurrentValue(GridOptions.ColorProperty, ColorConversions.ToMediaColor(minorGrid3DColor));
-                    axis3D.SetCurrentValue(AxisBase.LabelsColorProperty, ColorConversions.ToMediaColor(axisLabelsColor));
-                    axis3D.m_axisDragNib.SetCurrentValue(AxisDragNib3D.ColorProperty, ColorConversions.ToMediaColor(scaleNib3DColor));
+                    axis3D.SetCurrentValue(AxisBase.AxisColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(axis3DColor));
+                    axis3D.m_title.SetCurrentValue(TitleBase.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(axisTitleColor));
+                    axis3D.m_majorTickStyle.SetCurrentValue(AxisTickStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(majorTick3DColor));
+                    axis3D.m_minorTickStyle.SetCurrentValue(AxisTickStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(minorTick3DColor));
+                    axis3D.m_majorGrid.SetCurrentValue(GridOptions.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(majorGrid3DColor));
+                    axis3D.m_minorGrid.SetCurrentValue(GridOptions.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(minorGrid3DColor));
+                    axis3D.SetCurrentValue(AxisBase.LabelsColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(axisLabelsColor));
+                    axis3D.m_axisDragNib.SetCurrentValue(AxisDragNib3D.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(scaleNib3DColor));
                 }
                 //3D- Annotations
                 foreach (Annotation3D annotation3D in view3D.m_listAnnotations)
                 {
-                    annotation3D.m_lineStyleBorder.SetCurrentValue(LineStyle.ColorProperty, ColorConversions.ToMediaColor(annotationBorderColor));
-                    annotation3D.m_lineStyleArrow.SetCurrentValue(LineStyle.ColorProperty, ColorConversions.ToMediaColor(annotationArrowColor));
-                    annotation3D.m_fill.SetCurrentValue(Fill.ColorProperty, ColorConversions.ToMediaColor(annotationFillColor));
-                    annotation3D.m_fill.SetCurrentValue(Fill.GradientColorProperty, ColorConversions.ToMediaColor(annotationFillGradientColor));
-                    annotation3D.m_textStyle.SetCurrentValue(AnnotationTextStyle.ColorProperty, ColorConversions.ToMediaColor(annotationTextColor));
+                    annotation3D.m_lineStyleBorder.SetCurrentValue(LineStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(annotationBorderColor));
+                    annotation3D.m_lineStyleArrow.SetCurrentValue(LineStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(annotationArrowColor));
+                    annotation3D.m_fill.SetCurrentValue(Fill.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(annotationFillColor));
+                    annotation3D.m_fill.SetCurrentValue(Fill.GradientColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(annotationFillGradientColor));
+                    annotation3D.m_textStyle.SetCurrentValue(AnnotationTextStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(annotationTextColor));
                 }
 
                 //3D- LegendBox3D
-                view3D.m_legendBox3D.m_fill.SetCurrentValue(Fill.ColorProperty, ColorConversions.ToMediaColor(legendBoxFillColor));
-                view3D.m_legendBox3D.m_fill.SetCurrentValue(Fill.GradientColorProperty, ColorConversions.ToMediaColor(legendBoxFillGradientColor));
-                view3D.m_legendBox3D.SetCurrentValue(LegendBoxBase.BorderColorProperty, ColorConversions.ToMediaColor(legendBoxBorderColor));
-                view3D.m_legendBox3D.SetCurrentValue(LegendBox3D.CategoryColorProperty, ColorConversions.ToMediaColor(legendBoxCategoryColor));
-                view3D.m_legendBox3D.SetCurrentValue(LegendBoxBase.SeriesTitleColorProperty, ColorConversions.ToMediaColor(legendBoxSeriesTitleColor));
-                view3D.m_legendBox3D.SetCurrentValue(LegendBoxBase.CheckBoxColorProperty, ColorConversions.ToMediaColor(legendBoxCheckBoxColor));
-                view3D.m_legendBox3D.SetCurrentValue(LegendBoxBase.CheckMarkColorProperty, ColorConversions.ToMediaColor(legendBoxCheckMarkColor));
-                view3D.m_legendBox3D.m_shadow.SetCurrentValue(Shadow.ColorProperty, ColorConversions.ToMediaColor(legendBoxShadowColor));
-                view3D.m_legendBox3D.SetCurrentValue(LegendBoxBase.ValueLabelColorProperty, ColorConversions.ToMediaColor(legendBoxValueLabelColor));
-                view3D.m_legendBox3D.SetCurrentValue(LegendBoxBase.UnitsColorProperty, ColorConversions.ToMediaColor(legendBoxUnitsColor));
+                view3D.m_legendBox3D.m_fill.SetCurrentValue(Fill.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(legendBoxFillColor));
+                view3D.m_legendBox3D.m_fill.SetCurrentValue(Fill.GradientColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(legendBoxFillGradientColor));
+                view3D.m_legendBox3D.SetCurrentValue(LegendBoxBase.BorderColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(legendBoxBorderColor));
+                view3D.m_legendBox3D.SetCurrentValue(LegendBox3D.CategoryColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(legendBoxCategoryColor));
+                view3D.m_legendBox3D.SetCurrentValue(LegendBoxBase.SeriesTitleColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(legendBoxSeriesTitleColor));
+                view3D.m_legendBox3D.SetCurrentValue(LegendBoxBase.CheckBoxColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(legendBoxCheckBoxColor));
+                view3D.m_legendBox3D.SetCurrentValue(LegendBoxBase.CheckMarkColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(legendBoxCheckMarkColor));
+                view3D.m_legendBox3D.m_shadow.SetCurrentValue(Shadow.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(legendBoxShadowColor));
+                view3D.m_legendBox3D.SetCurrentValue(LegendBoxBase.ValueLabelColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(legendBoxValueLabelColor));
+                view3D.m_legendBox3D.SetCurrentValue(LegendBoxBase.UnitsColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(legendBoxUnitsColor));
             }
 
             //Rounds
@@ -580,8 +580,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                 //ViewPolar- Graph background
                 if (viewPolar.m_fillGraph != null)
                 {
-                    viewPolar.m_fillGraph.SetCurrentValue(Fill.ColorProperty, ColorConversions.ToMediaColor(graphFillColor));
-                    viewPolar.m_fillGraph.SetCurrentValue(Fill.GradientColorProperty, ColorConversions.ToMediaColor(graphFillGradientColor));
+                    viewPolar.m_fillGraph.SetCurrentValue(Fill.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(graphFillColor));
+                    viewPolar.m_fillGraph.SetCurrentValue(Fill.GradientColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(graphFillGradientColor));
                 }
                 //ViewPolar- ZoomPanOptionsRound
                 ZoomPanOptionsRound zoomPanOptionsRoundPolar = viewPolar.GetZoomPanOptions();
@@ -590,44 +590,44 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // Unlike the 2D zoom options, the four round zoom members are used without
                     // null checks. They must be present whenever GetZoomPanOptions returns an
                     // object.
-                    zoomPanOptionsRoundPolar.m_zoomRectLine.SetCurrentValue(LineStyle.ColorProperty, ColorConversions.ToMediaColor(zoomRectLineColor));
-                    zoomPanOptionsRoundPolar.m_zoomOutRectLine.SetCurrentValue(LineStyle.ColorProperty, ColorConversions.ToMediaColor(zoomOutRectLineColor));
-                    zoomPanOptionsRoundPolar.m_zoomRectFill.SetCurrentValue(Fill.ColorProperty, ColorConversions.ToMediaColor(zoomRectFillColor));
-                    zoomPanOptionsRoundPolar.m_zoomOutRectFill.SetCurrentValue(Fill.ColorProperty, ColorConversions.ToMediaColor(zoomOutRectFillColor));
+                    zoomPanOptionsRoundPolar.m_zoomRectLine.SetCurrentValue(LineStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(zoomRectLineColor));
+                    zoomPanOptionsRoundPolar.m_zoomOutRectLine.SetCurrentValue(LineStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(zoomOutRectLineColor));
+                    zoomPanOptionsRoundPolar.m_zoomRectFill.SetCurrentValue(Fill.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(zoomRectFillColor));
+                    zoomPanOptionsRoundPolar.m_zoomOutRectFill.SetCurrentValue(Fill.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(zoomOutRectFillColor));
                 }
                 #region //Polar- Annotations
                 foreach (AnnotationPolar annotationPolar in viewPolar.m_listAnnotations)
                 {
-                    annotationPolar.m_lineStyleBorder.SetCurrentValue(LineStyle.ColorProperty, ColorConversions.ToMediaColor(annotationBorderColor));
-                    annotationPolar.m_lineStyleArrow.SetCurrentValue(LineStyle.ColorProperty, ColorConversions.ToMediaColor(annotationArrowColor));
-                    annotationPolar.m_fill.SetCurrentValue(Fill.ColorProperty, ColorConversions.ToMediaColor(annotationFillColor));
-                    annotationPolar.m_fill.SetCurrentValue(Fill.GradientColorProperty, ColorConversions.ToMediaColor(annotationFillGradientColor));
-                    annotationPolar.m_textStyle.SetCurrentValue(AnnotationTextStyle.ColorProperty, ColorConversions.ToMediaColor(annotationTextColor));
+                    annotationPolar.m_lineStyleBorder.SetCurrentValue(LineStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(annotationBorderColor));
+                    annotationPolar.m_lineStyleArrow.SetCurrentValue(LineStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(annotationArrowColor));
+                    annotationPolar.m_fill.SetCurrentValue(Fill.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(annotationFillColor));
+                    annotationPolar.m_fill.SetCurrentValue(Fill.GradientColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(annotationFillGradientColor));
+                    annotationPolar.m_textStyle.SetCurrentValue(AnnotationTextStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(annotationTextColor));
                 }
                 #endregion
                 #region //Polar- Angular & Radial Axes
                 foreach (AxisPolar axisPolar in viewPolar.Axes)
                 {
-                    axisPolar.SetCurrentValue(AxisRoundBase.AxisColorProperty, ColorConversions.ToMediaColor(roundAxisColor));
-                    axisPolar.m_gridOptionsAngular.SetCurrentValue(GridOptionsRound.LabelsColorProperty, ColorConversions.ToMediaColor(axisLabelsColor));
+                    axisPolar.SetCurrentValue(AxisRoundBase.AxisColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(roundAxisColor));
+                    axisPolar.m_gridOptionsAngular.SetCurrentValue(GridOptionsRound.LabelsColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(axisLabelsColor));
                     // roundGridColor is passed with alpha argument majorGridAlpha (80).
-                    axisPolar.m_gridOptionsAngular.SetCurrentValue(GridOptions.ColorProperty, ColorConversions.ToMediaColor(ColorWithAlpha(roundGridColor, majorGridAlpha)));
+                    axisPolar.m_gridOptionsAngular.SetCurrentValue(GridOptions.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(ColorWithAlpha(roundGridColor, majorGridAlpha)));
                     // The polar axis title uses the axis colour. The units text uses
                     // axisTitleColor.
-                    axisPolar.m_title.SetCurrentValue(TitleBase.ColorProperty, ColorConversions.ToMediaColor(roundAxisColor));
+                    axisPolar.m_title.SetCurrentValue(TitleBase.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(roundAxisColor));
                     // The scale nib is the axis colour blended with white at 30, so it stands out
                     // slightly from the axis line.
-                    axisPolar.m_scaleNib.SetCurrentValue(AxisDragNib.ColorProperty, ColorConversions.ToMediaColor(roundAxisColor.BlendWith(ElvaRo.RenderingDefinitions.ColorRD.White, 30)));
-                    axisPolar.m_units.SetCurrentValue(TitleBase.ColorProperty, ColorConversions.ToMediaColor(axisTitleColor));
-                    axisPolar.m_majorTickStyle.SetCurrentValue(AxisTickStyle.ColorProperty, ColorConversions.ToMediaColor(ColorWithAlpha(roundGridColor, majorTickAlpha)));
-                    axisPolar.m_minorTickStyle.SetCurrentValue(AxisTickStyle.ColorProperty, ColorConversions.ToMediaColor(ColorWithAlpha(roundGridColor, minorTickAlpha)));
+                    axisPolar.m_scaleNib.SetCurrentValue(AxisDragNib.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(roundAxisColor.BlendWith(ElvaRo.RenderingDefinitions.ColorRD.White, 30)));
+                    axisPolar.m_units.SetCurrentValue(TitleBase.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(axisTitleColor));
+                    axisPolar.m_majorTickStyle.SetCurrentValue(AxisTickStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(ColorWithAlpha(roundGridColor, majorTickAlpha)));
+                    axisPolar.m_minorTickStyle.SetCurrentValue(AxisTickStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(ColorWithAlpha(roundGridColor, minorTickAlpha)));
                     // The grid label colours on the polar major and minor grids use
                     // roundAxisColor, not axisLabelsColor. Only the angular grid labels use
                     // axisLabelsColor.
-                    axisPolar.m_majorGrid.SetCurrentValue(GridOptionsRound.LabelsColorProperty, ColorConversions.ToMediaColor(roundAxisColor));
-                    axisPolar.m_minorGrid.SetCurrentValue(GridOptionsRound.LabelsColorProperty, ColorConversions.ToMediaColor(roundAxisColor));
-                    axisPolar.m_majorGrid.SetCurrentValue(GridOptions.ColorProperty, ColorConversions.ToMediaColor(ColorWithAlpha(roundGridColor, majorGridAlpha)));
-                    axisPolar.m_minorGrid.SetCurrentValue(GridOptions.ColorProperty, ColorConversions.ToMediaColor(ColorWithAlpha(roundGridColor, minorGridAlpha)));
+                    axisPolar.m_majorGrid.SetCurrentValue(GridOptionsRound.LabelsColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(roundAxisColor));
+                    axisPolar.m_minorGrid.SetCurrentValue(GridOptionsRound.LabelsColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(roundAxisColor));
+                    axisPolar.m_majorGrid.SetCurrentValue(GridOptions.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(ColorWithAlpha(roundGridColor, majorGridAlpha)));
+                    axisPolar.m_minorGrid.SetCurrentValue(GridOptions.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(ColorWithAlpha(roundGridColor, minorGridAlpha)));
                 }
                 #endregion
                 //Polar- Point Series
@@ -635,9 +635,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                 foreach (ElvaRo.WPF.ChartingMVVM.SeriesPolar.PointLineSeriesPolar sliA in viewPolar.PointLineSeries)
                 {
                     if (makeSeriesTransparent)
-                        sliA.m_lineStyle.SetCurrentValue(LineStyle.ColorProperty, ColorConversions.ToMediaColor(colorSet[iColor % colorSet.Length].BlendWith(seriesBlendColor, 50)));
+                        sliA.m_lineStyle.SetCurrentValue(LineStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(colorSet[iColor % colorSet.Length].BlendWith(seriesBlendColor, 50)));
                     else
-                        sliA.m_lineStyle.SetCurrentValue(LineStyle.ColorProperty, ColorConversions.ToMediaColor(colorSet[iColor % colorSet.Length]));
+                        sliA.m_lineStyle.SetCurrentValue(LineStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(colorSet[iColor % colorSet.Length]));
                     iColor += 1;
                 }
                 //Polar- Area Series Polar
@@ -653,21 +653,21 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // MediaColorWithAlpha and ToCurrentPlat convert it for FillColorProperty. The
                     // other assignments go through ColorConversions.ToMediaColor instead.
                     listAreaSeriesPolar[i].SetCurrentValue(AreaSeriesPolar.FillColorProperty, ExtensionsClass.ToCurrentPlat(MediaColorWithAlpha((System.Windows.Media.Color)areaColor, areaSeriesAlpha)));
-                    listAreaSeriesPolar[i].m_lineStyle.SetCurrentValue(LineStyle.ColorProperty, ColorConversions.ToMediaColor(areaColor.BlendWith(ElvaRo.RenderingDefinitions.ColorRD.White, 30)));
+                    listAreaSeriesPolar[i].m_lineStyle.SetCurrentValue(LineStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(areaColor.BlendWith(ElvaRo.RenderingDefinitions.ColorRD.White, 30)));
                 }
                 //Polar- LegendBoxPolar
                 if (viewPolar.m_legendBox != null)
                 {
                     // The polar legend box gets fill, border, category, title, check and shadow
                     // colours. Its value label and units colours are not set here.
-                    viewPolar.m_legendBox.m_fill.SetCurrentValue(Fill.ColorProperty, ColorConversions.ToMediaColor(legendBoxFillColor));
-                    viewPolar.m_legendBox.m_fill.SetCurrentValue(Fill.GradientColorProperty, ColorConversions.ToMediaColor(legendBoxFillGradientColor));
-                    viewPolar.m_legendBox.SetCurrentValue(LegendBoxBase.BorderColorProperty, ColorConversions.ToMediaColor(legendBoxBorderColor));
-                    viewPolar.m_legendBox.SetCurrentValue(LegendBoxPolar.CategoryColorProperty, ColorConversions.ToMediaColor(legendBoxCategoryColor));
-                    viewPolar.m_legendBox.SetCurrentValue(LegendBoxBase.SeriesTitleColorProperty, ColorConversions.ToMediaColor(legendBoxSeriesTitleColor));
-                    viewPolar.m_legendBox.SetCurrentValue(LegendBoxBase.CheckBoxColorProperty, ColorConversions.ToMediaColor(legendBoxCheckBoxColor));
-                    viewPolar.m_legendBox.SetCurrentValue(LegendBoxBase.CheckMarkColorProperty, ColorConversions.ToMediaColor(legendBoxCheckMarkColor));
-                    viewPolar.m_legendBox.m_shadow.SetCurrentValue(Shadow.ColorProperty, ColorConversions.ToMediaColor(legendBoxShadowColor));
+                    viewPolar.m_legendBox.m_fill.SetCurrentValue(Fill.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(legendBoxFillColor));
+                    viewPolar.m_legendBox.m_fill.SetCurrentValue(Fill.GradientColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(legendBoxFillGradientColor));
+                    viewPolar.m_legendBox.SetCurrentValue(LegendBoxBase.BorderColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(legendBoxBorderColor));
+                    viewPolar.m_legendBox.SetCurrentValue(LegendBoxPolar.CategoryColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(legendBoxCategoryColor));
+                    viewPolar.m_legendBox.SetCurrentValue(LegendBoxBase.SeriesTitleColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(legendBoxSeriesTitleColor));
+                    viewPolar.m_legendBox.SetCurrentValue(LegendBoxBase.CheckBoxColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(legendBoxCheckBoxColor));
+                    viewPolar.m_legendBox.SetCurrentValue(LegendBoxBase.CheckMarkColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(legendBoxCheckMarkColor));
+                    viewPolar.m_legendBox.m_shadow.SetCurrentValue(Shadow.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(legendBoxShadowColor));
                 }
             }
 
@@ -678,43 +678,43 @@ namespace ElvaRo.WPF.ChartingMVVM
                 //ViewSmith- Graph background
                 if (viewSmith.m_fillGraph != null)
                 {
-                    viewSmith.m_fillGraph.SetCurrentValue(Fill.ColorProperty, ColorConversions.ToMediaColor(graphFillColor));
-                    viewSmith.m_fillGraph.SetCurrentValue(Fill.GradientColorProperty, ColorConversions.ToMediaColor(graphFillGradientColor));
+                    viewSmith.m_fillGraph.SetCurrentValue(Fill.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(graphFillColor));
+                    viewSmith.m_fillGraph.SetCurrentValue(Fill.GradientColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(graphFillGradientColor));
                 }
                 //ViewSmith- ZoomPanOptionsRound
                 ZoomPanOptionsRound zoomPanOptionsRoundPolar = viewSmith.GetZoomPanOptions();
                 if (zoomPanOptionsRoundPolar != null)
                 {
-                    zoomPanOptionsRoundPolar.m_zoomRectLine.SetCurrentValue(LineStyle.ColorProperty, ColorConversions.ToMediaColor(zoomRectLineColor));
-                    zoomPanOptionsRoundPolar.m_zoomOutRectLine.SetCurrentValue(LineStyle.ColorProperty, ColorConversions.ToMediaColor(zoomOutRectLineColor));
-                    zoomPanOptionsRoundPolar.m_zoomRectFill.SetCurrentValue(Fill.ColorProperty, ColorConversions.ToMediaColor(zoomRectFillColor));
-                    zoomPanOptionsRoundPolar.m_zoomOutRectFill.SetCurrentValue(Fill.ColorProperty, ColorConversions.ToMediaColor(zoomOutRectFillColor));
+                    zoomPanOptionsRoundPolar.m_zoomRectLine.SetCurrentValue(LineStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(zoomRectLineColor));
+                    zoomPanOptionsRoundPolar.m_zoomOutRectLine.SetCurrentValue(LineStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(zoomOutRectLineColor));
+                    zoomPanOptionsRoundPolar.m_zoomRectFill.SetCurrentValue(Fill.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(zoomRectFillColor));
+                    zoomPanOptionsRoundPolar.m_zoomOutRectFill.SetCurrentValue(Fill.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(zoomOutRectFillColor));
                 }
                 #region //Smith- Axis
                 // The Smith axis is dereferenced without a check and must exist whenever
                 // m_viewSmith does. The real, imaginary and angular grids all use alpha argument
                 // majorGridAlpha (80), and their labels use smithLabelsColor.
-                viewSmith.m_Axis.m_GridOptionsReal.SetCurrentValue(GridOptions.ColorProperty, ColorConversions.ToMediaColor(ColorWithAlpha(roundGridColor, majorGridAlpha)));
-                viewSmith.m_Axis.m_gridOptionsAngular.SetCurrentValue(GridOptions.ColorProperty, ColorConversions.ToMediaColor(ColorWithAlpha(roundGridColor, majorGridAlpha)));
-                viewSmith.m_Axis.m_gridOptionsAngular.SetCurrentValue(GridOptionsRound.LabelsColorProperty, ColorConversions.ToMediaColor(smithLabelsColor));
-                viewSmith.m_Axis.m_AngularTickStyle.SetCurrentValue(AxisTickStyle.ColorProperty, ColorConversions.ToMediaColor(ColorWithAlpha(roundGridColor, majorTickAlpha)));
-                viewSmith.m_Axis.m_GridOptionsReal.SetCurrentValue(GridOptionsRound.LabelsColorProperty, ColorConversions.ToMediaColor(smithLabelsColor));
-                viewSmith.m_Axis.m_GridOptionsImg.SetCurrentValue(GridOptionsRound.LabelsColorProperty, ColorConversions.ToMediaColor(smithLabelsColor));
-                viewSmith.m_Axis.m_GridOptionsImg.SetCurrentValue(GridOptions.ColorProperty, ColorConversions.ToMediaColor(ColorWithAlpha(roundGridColor, majorGridAlpha)));
+                viewSmith.m_Axis.m_GridOptionsReal.SetCurrentValue(GridOptions.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(ColorWithAlpha(roundGridColor, majorGridAlpha)));
+                viewSmith.m_Axis.m_gridOptionsAngular.SetCurrentValue(GridOptions.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(ColorWithAlpha(roundGridColor, majorGridAlpha)));
+                viewSmith.m_Axis.m_gridOptionsAngular.SetCurrentValue(GridOptionsRound.LabelsColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(smithLabelsColor));
+                viewSmith.m_Axis.m_AngularTickStyle.SetCurrentValue(AxisTickStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(ColorWithAlpha(roundGridColor, majorTickAlpha)));
+                viewSmith.m_Axis.m_GridOptionsReal.SetCurrentValue(GridOptionsRound.LabelsColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(smithLabelsColor));
+                viewSmith.m_Axis.m_GridOptionsImg.SetCurrentValue(GridOptionsRound.LabelsColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(smithLabelsColor));
+                viewSmith.m_Axis.m_GridOptionsImg.SetCurrentValue(GridOptions.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(ColorWithAlpha(roundGridColor, majorGridAlpha)));
                 // Both the units text and the axis line use smithAxisColor, which is the same
                 // value as roundAxisColor.
-                viewSmith.m_Axis.m_units.SetCurrentValue(TitleBase.ColorProperty, ColorConversions.ToMediaColor(smithAxisColor));
-                viewSmith.m_Axis.SetCurrentValue(AxisRoundBase.AxisColorProperty, ColorConversions.ToMediaColor(smithAxisColor));
+                viewSmith.m_Axis.m_units.SetCurrentValue(TitleBase.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(smithAxisColor));
+                viewSmith.m_Axis.SetCurrentValue(AxisRoundBase.AxisColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(smithAxisColor));
                 #endregion
                 #region //Smith- Annotations
                 // m_viewSmith is the same object as viewSmith here.
                 foreach (AnnotationSmith annotationSmith in m_viewSmith.m_listAnnotations)
                 {
-                    annotationSmith.m_lineStyleBorder.SetCurrentValue(LineStyle.ColorProperty, ColorConversions.ToMediaColor(annotationBorderColor));
-                    annotationSmith.m_lineStyleArrow.SetCurrentValue(LineStyle.ColorProperty, ColorConversions.ToMediaColor(annotationArrowColor));
-                    annotationSmith.m_fill.SetCurrentValue(Fill.ColorProperty, ColorConversions.ToMediaColor(annotationFillColor));
-                    annotationSmith.m_fill.SetCurrentValue(Fill.GradientColorProperty, ColorConversions.ToMediaColor(annotationFillGradientColor));
-                    annotationSmith.m_textStyle.SetCurrentValue(AnnotationTextStyle.ColorProperty, ColorConversions.ToMediaColor(annotationTextColor));
+                    annotationSmith.m_lineStyleBorder.SetCurrentValue(LineStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(annotationBorderColor));
+                    annotationSmith.m_lineStyleArrow.SetCurrentValue(LineStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(annotationArrowColor));
+                    annotationSmith.m_fill.SetCurrentValue(Fill.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(annotationFillColor));
+                    annotationSmith.m_fill.SetCurrentValue(Fill.GradientColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(annotationFillGradientColor));
+                    annotationSmith.m_textStyle.SetCurrentValue(AnnotationTextStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(annotationTextColor));
                 }
                 #endregion
                 #region //Smith- LegendBoxSmith
@@ -722,13 +722,13 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     // The Smith legend box sets no category, value label or units colour. Those
                     // keep their previous values.
-                    viewSmith.m_legendBox.m_fill.SetCurrentValue(Fill.ColorProperty, ColorConversions.ToMediaColor(legendBoxFillColor));
-                    viewSmith.m_legendBox.m_fill.SetCurrentValue(Fill.GradientColorProperty, ColorConversions.ToMediaColor(legendBoxFillGradientColor));
-                    viewSmith.m_legendBox.SetCurrentValue(LegendBoxBase.BorderColorProperty, ColorConversions.ToMediaColor(legendBoxBorderColor));
-                    viewSmith.m_legendBox.SetCurrentValue(LegendBoxBase.SeriesTitleColorProperty, ColorConversions.ToMediaColor(legendBoxSeriesTitleColor));
-                    viewSmith.m_legendBox.SetCurrentValue(LegendBoxBase.CheckBoxColorProperty, ColorConversions.ToMediaColor(legendBoxCheckBoxColor));
-                    viewSmith.m_legendBox.SetCurrentValue(LegendBoxBase.CheckMarkColorProperty, ColorConversions.ToMediaColor(legendBoxCheckMarkColor));
-                    viewSmith.m_legendBox.m_shadow.SetCurrentValue(Shadow.ColorProperty, ColorConversions.ToMediaColor(legendBoxShadowColor));
+                    viewSmith.m_legendBox.m_fill.SetCurrentValue(Fill.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(legendBoxFillColor));
+                    viewSmith.m_legendBox.m_fill.SetCurrentValue(Fill.GradientColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(legendBoxFillGradientColor));
+                    viewSmith.m_legendBox.SetCurrentValue(LegendBoxBase.BorderColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(legendBoxBorderColor));
+                    viewSmith.m_legendBox.SetCurrentValue(LegendBoxBase.SeriesTitleColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(legendBoxSeriesTitleColor));
+                    viewSmith.m_legendBox.SetCurrentValue(LegendBoxBase.CheckBoxColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(legendBoxCheckBoxColor));
+                    viewSmith.m_legendBox.SetCurrentValue(LegendBoxBase.CheckMarkColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(legendBoxCheckMarkColor));
+                    viewSmith.m_legendBox.m_shadow.SetCurrentValue(Shadow.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(legendBoxShadowColor));
                 }
                 #endregion
             }
@@ -743,11 +743,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                     System.Collections.Generic.IList<Annotation3DPie> lAs = viewPie3D.m_listAnnotations ?? Array.Empty<Annotation3DPie>();
                     foreach (Annotation3DPie annotation in lAs)
                     {
-                        annotation.m_lineStyleBorder.SetCurrentValue(LineStyle.ColorProperty, ColorConversions.ToMediaColor(annotationBorderColor));
-                        annotation.m_lineStyleArrow.SetCurrentValue(LineStyle.ColorProperty, ColorConversions.ToMediaColor(annotationArrowColor));
-                        annotation.m_fill.SetCurrentValue(Fill.ColorProperty, ColorConversions.ToMediaColor(annotationFillColor));
-                        annotation.m_fill.SetCurrentValue(Fill.GradientColorProperty, ColorConversions.ToMediaColor(annotationFillGradientColor));
-                        annotation.m_textStyle.SetCurrentValue(AnnotationTextStyle.ColorProperty, ColorConversions.ToMediaColor(annotationTextColor));
+                        annotation.m_lineStyleBorder.SetCurrentValue(LineStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(annotationBorderColor));
+                        annotation.m_lineStyleArrow.SetCurrentValue(LineStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(annotationArrowColor));
+                        annotation.m_fill.SetCurrentValue(Fill.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(annotationFillColor));
+                        annotation.m_fill.SetCurrentValue(Fill.GradientColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(annotationFillGradientColor));
+                        annotation.m_textStyle.SetCurrentValue(AnnotationTextStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(annotationTextColor));
                     }
                 }
                 #endregion
@@ -761,9 +761,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                     foreach (PieSlice pieItem in lsP)
                     {
                         if (makeSeriesTransparent)
-                            pieItem.SetCurrentValue(PieSlice.ColorProperty, ColorConversions.ToMediaColor(colorSet[iColor % colorSet.Length].BlendWith(seriesBlendColor, 50)));
+                            pieItem.SetCurrentValue(PieSlice.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(colorSet[iColor % colorSet.Length].BlendWith(seriesBlendColor, 50)));
                         else
-                            pieItem.SetCurrentValue(PieSlice.ColorProperty, ColorConversions.ToMediaColor(colorSet[iColor % colorSet.Length]));
+                            pieItem.SetCurrentValue(PieSlice.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(colorSet[iColor % colorSet.Length]));
                         iColor += 1;
                     }
                 }
@@ -771,15 +771,15 @@ namespace ElvaRo.WPF.ChartingMVVM
                 #region //ViewPie3D- LegendBox3DPie
                 if (viewPie3D.m_legendBox3DPie != null)
                 {
-                    viewPie3D.m_legendBox3DPie.m_fill.SetCurrentValue(Fill.ColorProperty, ColorConversions.ToMediaColor(legendBoxFillColor));
-                    viewPie3D.m_legendBox3DPie.m_fill.SetCurrentValue(Fill.GradientColorProperty, ColorConversions.ToMediaColor(legendBoxFillGradientColor));
-                    viewPie3D.m_legendBox3DPie.SetCurrentValue(LegendBoxBase.BorderColorProperty, ColorConversions.ToMediaColor(legendBoxBorderColor));
-                    viewPie3D.m_legendBox3DPie.SetCurrentValue(LegendBoxBase.SeriesTitleColorProperty, ColorConversions.ToMediaColor(legendBoxSeriesTitleColor));
-                    viewPie3D.m_legendBox3DPie.SetCurrentValue(LegendBoxBase.CheckBoxColorProperty, ColorConversions.ToMediaColor(legendBoxCheckBoxColor));
-                    viewPie3D.m_legendBox3DPie.SetCurrentValue(LegendBoxBase.CheckMarkColorProperty, ColorConversions.ToMediaColor(legendBoxCheckMarkColor));
-                    viewPie3D.m_legendBox3DPie.m_shadow.SetCurrentValue(Shadow.ColorProperty, ColorConversions.ToMediaColor(legendBoxShadowColor));
-                    viewPie3D.m_legendBox3DPie.SetCurrentValue(LegendBoxBase.ValueLabelColorProperty, ColorConversions.ToMediaColor(legendBoxValueLabelColor));
-                    viewPie3D.m_legendBox3DPie.SetCurrentValue(LegendBoxBase.UnitsColorProperty, ColorConversions.ToMediaColor(legendBoxUnitsColor));
+                    viewPie3D.m_legendBox3DPie.m_fill.SetCurrentValue(Fill.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(legendBoxFillColor));
+                    viewPie3D.m_legendBox3DPie.m_fill.SetCurrentValue(Fill.GradientColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(legendBoxFillGradientColor));
+                    viewPie3D.m_legendBox3DPie.SetCurrentValue(LegendBoxBase.BorderColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(legendBoxBorderColor));
+                    viewPie3D.m_legendBox3DPie.SetCurrentValue(LegendBoxBase.SeriesTitleColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(legendBoxSeriesTitleColor));
+                    viewPie3D.m_legendBox3DPie.SetCurrentValue(LegendBoxBase.CheckBoxColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(legendBoxCheckBoxColor));
+                    viewPie3D.m_legendBox3DPie.SetCurrentValue(LegendBoxBase.CheckMarkColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(legendBoxCheckMarkColor));
+                    viewPie3D.m_legendBox3DPie.m_shadow.SetCurrentValue(Shadow.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(legendBoxShadowColor));
+                    viewPie3D.m_legendBox3DPie.SetCurrentValue(LegendBoxBase.ValueLabelColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(legendBoxValueLabelColor));
+                    viewPie3D.m_legendBox3DPie.SetCurrentValue(LegendBoxBase.UnitsColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(legendBoxUnitsColor));
                 }
                 #endregion
             }
@@ -787,38 +787,38 @@ namespace ElvaRo.WPF.ChartingMVVM
 
             foreach (HorizontalScrollBar sbr in m_listHorizontalScrollBars)
             {
-                sbr.m_backgroundFill.SetCurrentValue(Fill.ColorProperty, ColorConversions.ToMediaColor(scrollBarBackgroundColor));
-                sbr.m_backgroundFill.SetCurrentValue(Fill.GradientColorProperty, ColorConversions.ToMediaColor(scrollBarBackgroundGradientColor));
-                sbr.m_border.SetCurrentValue(Border.Color1Property, ColorConversions.ToMediaColor(scrollBarBorderColor1));
-                sbr.m_border.SetCurrentValue(Border.Color2Property, ColorConversions.ToMediaColor(scrollBarBorderColor2));
+                sbr.m_backgroundFill.SetCurrentValue(Fill.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(scrollBarBackgroundColor));
+                sbr.m_backgroundFill.SetCurrentValue(Fill.GradientColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(scrollBarBackgroundGradientColor));
+                sbr.m_border.SetCurrentValue(Border.Color1Property, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(scrollBarBorderColor1));
+                sbr.m_border.SetCurrentValue(Border.Color2Property, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(scrollBarBorderColor2));
                 // The button shape, the symbol drawn on it and the scroll thumb each have a border
                 // colour and two fill colours. Vertical bars below receive exactly the same values
                 // as horizontal ones.
-                sbr.m_buttonOptions.m_buttonShape.SetCurrentValue(PointShapeStyleBase<Shape>.BorderColorProperty, ColorConversions.ToMediaColor(scrollBarButtonBorderColor));
-                sbr.m_buttonOptions.m_buttonShape.SetCurrentValue(PointShapeStyleBase<Shape>.Color1Property, ColorConversions.ToMediaColor(scrollBarButtonColor1));
-                sbr.m_buttonOptions.m_buttonShape.SetCurrentValue(PointShapeStyleBase<Shape>.Color2Property, ColorConversions.ToMediaColor(scrollBarButtonColor2));
-                sbr.m_buttonOptions.m_symbol.SetCurrentValue(PointShapeStyleBase<Shape>.Color1Property, ColorConversions.ToMediaColor(scrollBarSymbolColor1));
-                sbr.m_buttonOptions.m_symbol.SetCurrentValue(PointShapeStyleBase<Shape>.Color2Property, ColorConversions.ToMediaColor(scrollBarSymbolColor2));
-                sbr.m_buttonOptions.m_symbol.SetCurrentValue(PointShapeStyleBase<Shape>.BorderColorProperty, ColorConversions.ToMediaColor(scrollBarSymbolBorderColor));
-                sbr.m_scrollThumbOptions.m_buttonShape.SetCurrentValue(PointShapeStyleBase<Shape>.BorderColorProperty, ColorConversions.ToMediaColor(scrollBarThumbBorderColor));
-                sbr.m_scrollThumbOptions.m_buttonShape.SetCurrentValue(PointShapeStyleBase<Shape>.Color1Property, ColorConversions.ToMediaColor(scrollBarThumbColor1));
-                sbr.m_scrollThumbOptions.m_buttonShape.SetCurrentValue(PointShapeStyleBase<Shape>.Color2Property, ColorConversions.ToMediaColor(scrollBarThumbColor2));
+                sbr.m_buttonOptions.m_buttonShape.SetCurrentValue(PointShapeStyleBase<Shape>.BorderColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(scrollBarButtonBorderColor));
+                sbr.m_buttonOptions.m_buttonShape.SetCurrentValue(PointShapeStyleBase<Shape>.Color1Property, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(scrollBarButtonColor1));
+                sbr.m_buttonOptions.m_buttonShape.SetCurrentValue(PointShapeStyleBase<Shape>.Color2Property, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(scrollBarButtonColor2));
+                sbr.m_buttonOptions.m_symbol.SetCurrentValue(PointShapeStyleBase<Shape>.Color1Property, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(scrollBarSymbolColor1));
+                sbr.m_buttonOptions.m_symbol.SetCurrentValue(PointShapeStyleBase<Shape>.Color2Property, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(scrollBarSymbolColor2));
+                sbr.m_buttonOptions.m_symbol.SetCurrentValue(PointShapeStyleBase<Shape>.BorderColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(scrollBarSymbolBorderColor));
+                sbr.m_scrollThumbOptions.m_buttonShape.SetCurrentValue(PointShapeStyleBase<Shape>.BorderColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(scrollBarThumbBorderColor));
+                sbr.m_scrollThumbOptions.m_buttonShape.SetCurrentValue(PointShapeStyleBase<Shape>.Color1Property, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(scrollBarThumbColor1));
+                sbr.m_scrollThumbOptions.m_buttonShape.SetCurrentValue(PointShapeStyleBase<Shape>.Color2Property, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(scrollBarThumbColor2));
             }
             foreach (VerticalScrollBar sbr in m_listVerticalScrollBars)
             {
-                sbr.m_backgroundFill.SetCurrentValue(Fill.ColorProperty, ColorConversions.ToMediaColor(scrollBarBackgroundColor));
-                sbr.m_backgroundFill.SetCurrentValue(Fill.GradientColorProperty, ColorConversions.ToMediaColor(scrollBarBackgroundGradientColor));
-                sbr.m_border.SetCurrentValue(Border.Color1Property, ColorConversions.ToMediaColor(scrollBarBorderColor1));
-                sbr.m_border.SetCurrentValue(Border.Color2Property, ColorConversions.ToMediaColor(scrollBarBorderColor2));
-                sbr.m_buttonOptions.m_buttonShape.SetCurrentValue(PointShapeStyleBase<Shape>.BorderColorProperty, ColorConversions.ToMediaColor(scrollBarButtonBorderColor));
-                sbr.m_buttonOptions.m_buttonShape.SetCurrentValue(PointShapeStyleBase<Shape>.Color1Property, ColorConversions.ToMediaColor(scrollBarButtonColor1));
-                sbr.m_buttonOptions.m_buttonShape.SetCurrentValue(PointShapeStyleBase<Shape>.Color2Property, ColorConversions.ToMediaColor(scrollBarButtonColor2));
-                sbr.m_buttonOptions.m_symbol.SetCurrentValue(PointShapeStyleBase<Shape>.Color1Property, ColorConversions.ToMediaColor(scrollBarSymbolColor1));
-                sbr.m_buttonOptions.m_symbol.SetCurrentValue(PointShapeStyleBase<Shape>.Color2Property, ColorConversions.ToMediaColor(scrollBarSymbolColor2));
-                sbr.m_buttonOptions.m_symbol.SetCurrentValue(PointShapeStyleBase<Shape>.BorderColorProperty, ColorConversions.ToMediaColor(scrollBarSymbolBorderColor));
-                sbr.m_scrollThumbOptions.m_buttonShape.SetCurrentValue(PointShapeStyleBase<Shape>.BorderColorProperty, ColorConversions.ToMediaColor(scrollBarThumbBorderColor));
-                sbr.m_scrollThumbOptions.m_buttonShape.SetCurrentValue(PointShapeStyleBase<Shape>.Color1Property, ColorConversions.ToMediaColor(scrollBarThumbColor1));
-                sbr.m_scrollThumbOptions.m_buttonShape.SetCurrentValue(PointShapeStyleBase<Shape>.Color2Property, ColorConversions.ToMediaColor(scrollBarThumbColor2));
+                sbr.m_backgroundFill.SetCurrentValue(Fill.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(scrollBarBackgroundColor));
+                sbr.m_backgroundFill.SetCurrentValue(Fill.GradientColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(scrollBarBackgroundGradientColor));
+                sbr.m_border.SetCurrentValue(Border.Color1Property, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(scrollBarBorderColor1));
+                sbr.m_border.SetCurrentValue(Border.Color2Property, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(scrollBarBorderColor2));
+                sbr.m_buttonOptions.m_buttonShape.SetCurrentValue(PointShapeStyleBase<Shape>.BorderColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(scrollBarButtonBorderColor));
+                sbr.m_buttonOptions.m_buttonShape.SetCurrentValue(PointShapeStyleBase<Shape>.Color1Property, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(scrollBarButtonColor1));
+                sbr.m_buttonOptions.m_buttonShape.SetCurrentValue(PointShapeStyleBase<Shape>.Color2Property, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(scrollBarButtonColor2));
+                sbr.m_buttonOptions.m_symbol.SetCurrentValue(PointShapeStyleBase<Shape>.Color1Property, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(scrollBarSymbolColor1));
+                sbr.m_buttonOptions.m_symbol.SetCurrentValue(PointShapeStyleBase<Shape>.Color2Property, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(scrollBarSymbolColor2));
+                sbr.m_buttonOptions.m_symbol.SetCurrentValue(PointShapeStyleBase<Shape>.BorderColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(scrollBarSymbolBorderColor));
+                sbr.m_scrollThumbOptions.m_buttonShape.SetCurrentValue(PointShapeStyleBase<Shape>.BorderColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(scrollBarThumbBorderColor));
+                sbr.m_scrollThumbOptions.m_buttonShape.SetCurrentValue(PointShapeStyleBase<Shape>.Color1Property, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(scrollBarThumbColor1));
+                sbr.m_scrollThumbOptions.m_buttonShape.SetCurrentValue(PointShapeStyleBase<Shape>.Color2Property, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(scrollBarThumbColor2));
             }
         }
         #endregion

@@ -485,7 +485,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             int groupWidth = -1;
             // With a segment, reversed index layouts start from the segment's right edge, but
             // non-reversed layouts still start from the left margin.
-            int rightEdge = amwza - m_viewXY.m_iMarginRight;
+            int rightEdge = m_iClientSizeW - m_viewXY.m_iMarginRight;
             if (segment != null)
             {
                 rightEdge = (int)segment.amzod.Right;
@@ -519,7 +519,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // Integer division drops the remainder. For example, with amwza 1000, margins
                     // 50/50 and 4 groups, the width is 225 and the centers are 162, 387, 612 and
                     // 837.
-                    groupWidth = (amwza - m_viewXY.m_iMarginLeft - m_viewXY.m_iMarginRight) / groupCount;
+                    groupWidth = (m_iClientSizeW - m_viewXY.m_iMarginLeft - m_viewXY.m_iMarginRight) / groupCount;
                     for (int index = 0; index < groupCount; index++)
                     {
                         if (xAxis.m_bReversed)
@@ -541,7 +541,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // groupWidth + 1 pixels plus the group distance. For example, with amwza 1000,
                     // margins 50/50, distance 10, side margins 20 and 4 groups, the width is 830 /
                     // 4 - 1 = 206. The centers are then 173, 390, 607 and 824.
-                    groupWidth = (amwza - m_viewXY.m_iMarginLeft - m_viewXY.m_iMarginRight - m_viewXY.m_barViewOptions.m_iIndexGroupingFitGroupDistance * (groupCount - 1) - m_viewXY.m_barViewOptions.m_iIndexGroupFitSideMargins * 2) / groupCount - 1;
+                    groupWidth = (m_iClientSizeW - m_viewXY.m_iMarginLeft - m_viewXY.m_iMarginRight - m_viewXY.m_barViewOptions.m_iIndexGroupingFitGroupDistance * (groupCount - 1) - m_viewXY.m_barViewOptions.m_iIndexGroupFitSideMargins * 2) / groupCount - 1;
                     int position = m_viewXY.m_iMarginLeft + m_viewXY.m_barViewOptions.m_iIndexGroupFitSideMargins;
                     if (xAxis.m_bReversed)
                     {

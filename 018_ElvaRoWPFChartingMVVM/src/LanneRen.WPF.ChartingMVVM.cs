@@ -117,8 +117,8 @@ namespace ElvaRo.WPF.ChartingMVVM
         {
             // The usable area is the full size minus two offsets on each axis; screenPoint must be
             // relative to that area.
-            float width = this.amwza - this.amxgg - this.amxgi;
-            float height = this.amwyz - this.amxgh - this.amxgj;
+            float width = this.m_iClientSizeW - this.amxgg - this.amxgi;
+            float height = this.m_iClientSizeH - this.amxgh - this.amxgj;
             // normalized device coordinates
             float scaleX = projection[0, 0];
             float scaleY = projection[1, 1];
@@ -482,7 +482,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         private void ResetRenderStates()
         {
             // Full-size target without transparency approximation, plus default effect states.
-            m_rd.PrepareRenderWithBlendOIT(new RectangleRD(0, 0, amwza, amwyz), false);
+            m_rd.PrepareRenderWithBlendOIT(new RectangleRD(0, 0, m_iClientSizeW, m_iClientSizeH), false);
             m_rd.SetRenderState(EffectParams.AA, false);
             m_rd.SetRenderState(EffectParams.IsSeriesRendeing, true);
             m_rd.SetRenderState(EffectParams.CameraStatus, CameraStatusMode.ParallelExceptAxisPrimitives);
@@ -495,7 +495,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
         private void SetSeriesRenderTarget(ChartNode node)
         {
-            RectangleRD bounds = new RectangleRD(0, 0, amwza, amwyz);
+            RectangleRD bounds = new RectangleRD(0, 0, m_iClientSizeW, m_iClientSizeH);
             bool transparencyApproximation = false;
 
             if (node is SeriesBase3D)

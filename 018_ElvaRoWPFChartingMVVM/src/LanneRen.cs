@@ -680,8 +680,8 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// </summary>
         public object GetActiveUserInteractiveDeviceOverObject()
         {
-            if (amwya != null)
-                return amwya.ActiveDeviceOverObject;
+            if (m_activeView != null)
+                return m_activeView.ActiveDeviceOverObject;
             return null;
         }
 

@@ -382,7 +382,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // Reciprocal of the control size in pixels. For example, 800 × 600 gives (0.00125,
                 // 0.001667). Because the ints are cast to float first, a zero size gives Infinity
                 // instead of throwing.
-                this.m_rd.CurrentEffectSetValue(RenderingEngineBase.ShaderVariables.amst, new SharpDX.Vector2(1f / (float)this.amwza, 1f / (float)this.amwyz));
+                this.m_rd.CurrentEffectSetValue(RenderingEngineBase.ShaderVariables.amst, new SharpDX.Vector2(1f / (float)this.m_iClientSizeW, 1f / (float)this.m_iClientSizeH));
                 // A non-highlighted series sends a fully transparent amvaf. The caller has already
                 // set material.amwvw to all-zero in that case.
                 if (series.IsHighlighted())
@@ -500,7 +500,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         {
                             this.m_rd.SetRenderState(ElvaRo.RenderingEngine.RenderingEngineBase.DrawingSettings.amvab, Extensions.amwih(ShadeMode.Gouraud));
                         }
-                        this.m_rd.SetViewPort(new RectangleRD(0.0f, 0.0f, (float)this.amwza, (float)this.amwyz));
+                        this.m_rd.SetViewPort(new RectangleRD(0.0f, 0.0f, (float)this.m_iClientSizeW, (float)this.m_iClientSizeH));
                         this.m_view3D.anady();
                         this.m_rd.SetViewAndProjectionMatrix(this.m_view3D.m_camera.anbdv);
                         this.amxtc(new PointFloat(vector2.X, vector2.Y), barSeries.m_valueLabelStyle);
@@ -519,7 +519,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         {
                             this.m_rd.SetRenderState(ElvaRo.RenderingEngine.RenderingEngineBase.DrawingSettings.amvab, Extensions.amwih(ShadeMode.Gouraud));
                         }
-                        this.m_rd.SetViewPort(new RectangleRD(0.0f, 0.0f, (float)this.amwza, (float)this.amwyz));
+                        this.m_rd.SetViewPort(new RectangleRD(0.0f, 0.0f, (float)this.m_iClientSizeW, (float)this.m_iClientSizeH));
                         this.m_view3D.anady();
                         this.m_rd.SetViewAndProjectionMatrix(this.m_view3D.m_camera.anbdv);
                         this.amxtc(new PointFloat(vector2.X, vector2.Y), item.anbcu);

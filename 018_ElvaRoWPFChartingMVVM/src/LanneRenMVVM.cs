@@ -185,14 +185,14 @@ namespace ElvaRo.WPF.ChartingMVVM
                                             // Midpoint between the left and right margins.
                                             // Example: left margin 40, amwza 640 and right margin
                                             // 20 give (40 + 620) / 2 = 330.
-                                            titleX = (m_viewXY.m_iMarginLeft + amwza - m_viewXY.m_iMarginRight) / 2;
+                                            titleX = (m_viewXY.m_iMarginLeft + m_iClientSizeW - m_viewXY.m_iMarginRight) / 2;
                                             horizAlignment = Alignment.Center;
                                         }
                                         else // Right.
                                         {
                                             // Mirror of the left case: one pixel inside the right
                                             // margin, minus the width of an outer border.
-                                            titleX = amwza - m_viewXY.m_iMarginRight - 1;
+                                            titleX = m_iClientSizeW - m_viewXY.m_iMarginRight - 1;
                                             if (bBorderStyleOuter) titleX -= borderWidth;
                                             horizAlignment = Alignment.Near;
                                         }
@@ -318,12 +318,12 @@ namespace ElvaRo.WPF.ChartingMVVM
                                         }
                                         else if (seriesTitleBase.m_enumHorizAlign == AlignmentHorizontal.Center)
                                         {
-                                            titleX = (m_viewXY.m_iMarginLeft + amwza - m_viewXY.m_iMarginRight) / 2;
+                                            titleX = (m_viewXY.m_iMarginLeft + m_iClientSizeW - m_viewXY.m_iMarginRight) / 2;
                                             horizAlignment = Alignment.Center;
                                         }
                                         else
                                         {
-                                            titleX = amwza - m_viewXY.m_iMarginRight - 1;
+                                            titleX = m_iClientSizeW - m_viewXY.m_iMarginRight - 1;
                                             if (seriesTitleBase.m_border.m_style == BorderType.Outer)
                                                 titleX -= (float)seriesTitleBase.m_border.m_dWidth;
                                             horizAlignment = Alignment.Near;
@@ -734,7 +734,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         // and bottom margins. Example: amwyz 480, top margin 30 and bottom margin
                         // 50 give height 400.
                         top = m_viewXY.m_iMarginTop;
-                        height = amwyz - top - m_viewXY.m_iMarginBottom;
+                        height = m_iClientSizeH - top - m_viewXY.m_iMarginBottom;
                         if (referenceSeries.amzcq != null)
                         {
                             referenceSeries.amzcq.GetGraphSegmentTopAndHeight(out top, out height);

@@ -190,14 +190,14 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     }
                                     else if (seriesTitle.m_enumHorizAlign == AlignmentHorizontal.Center)
                                     {
-                                        posX = (m_viewXY.m_iMarginLeft + amwza - m_viewXY.m_iMarginRight) / 2;
+                                        posX = (m_viewXY.m_iMarginLeft + m_iClientSizeW - m_viewXY.m_iMarginRight) / 2;
                                         horizAlign = Alignment.Center;
                                     }
                                     else
                                     {
                                         // This mirrors the left case: one pixel inside the right
                                         // margin, less the width of an outer border.
-                                        posX = amwza - m_viewXY.m_iMarginRight - 1;
+                                        posX = m_iClientSizeW - m_viewXY.m_iMarginRight - 1;
                                         if (outerBorder)
                                         {
                                             posX -= borderWidth;
@@ -342,12 +342,12 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     }
                                     else if (lineTitle.m_enumHorizAlign == AlignmentHorizontal.Center)
                                     {
-                                        posX = (m_viewXY.m_iMarginLeft + amwza - m_viewXY.m_iMarginRight) / 2;
+                                        posX = (m_viewXY.m_iMarginLeft + m_iClientSizeW - m_viewXY.m_iMarginRight) / 2;
                                         horizAlign = Alignment.Center;
                                     }
                                     else
                                     {
-                                        posX = amwza - m_viewXY.m_iMarginRight - 1;
+                                        posX = m_iClientSizeW - m_viewXY.m_iMarginRight - 1;
                                         if (outerBorder)
                                         {
                                             posX -= borderWidth;
@@ -712,7 +712,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         // bottom margins. With amwyz 600, a top margin of 30 and a bottom margin
                         // of 50, this gives top 30 and height 520.
                         float top = m_viewXY.m_iMarginTop;
-                        float height = amwyz - top - m_viewXY.m_iMarginBottom;
+                        float height = m_iClientSizeH - top - m_viewXY.m_iMarginBottom;
                         if (owner.amzcq != null)
                         {
                             owner.amzcq.GetGraphSegmentTopAndHeight(out top, out height);

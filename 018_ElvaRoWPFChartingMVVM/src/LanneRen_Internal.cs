@@ -312,8 +312,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                 amxgf.m_sizeScreenCoords = new SizeDoubleXY(amxgf, (double)(recTextBounds.Width + 5), (double)(recTextBounds.Height + 5));
                 // Example: with amwza 800, m_iMarginRight 10 and a 100 pixel wide box, the
                 // coordinate is 800 - 10 - 50 - 5 = 735.
-                float fPixelCoordLeft = (float)(amwza - m_viewXY.m_iMarginRight - amxgf.m_sizeScreenCoords.m_dWidth / 2 - 5);
-                float fPixelCoordBottom = (float)(amwyz - m_viewXY.m_iMarginBottom - (recTextBounds.Height) / 2 - 5);
+                float fPixelCoordLeft = (float)(m_iClientSizeW - m_viewXY.m_iMarginRight - amxgf.m_sizeScreenCoords.m_dWidth / 2 - 5);
+                float fPixelCoordBottom = (float)(m_iClientSizeH - m_viewXY.m_iMarginBottom - (recTextBounds.Height) / 2 - 5);
                 amxgf.m_pnLocationScreenCoords = new PointDoubleXY(amxgf, (double)fPixelCoordLeft, (double)fPixelCoordBottom);
 
                 // The screen position is marked as calculated because it is set directly here.
@@ -663,8 +663,8 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                 float fMarginX = -amwzs.Left;
                 float fMarginY = -amwzs.Top;
-                float width = amwza;
-                float height = amwyz;
+                float width = m_iClientSizeW;
+                float height = m_iClientSizeH;
 
                 // When printing, the band size comes from the paper, with width and height swapped
                 // for landscape, and the origin is offset by amwzs. On screen the chart margins
@@ -690,9 +690,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // reaching 1 pixel into the plot edge. Without page settings the top band starts
                 // at the top margin, so with m_iMarginTop 40 it covers only y 40..41.
                 RectangleRD rectangleTop = new RectangleRD(fMarginX, fMarginY, width, -fMarginY + (float)m_viewXY.m_iMarginTop + (float)1);
-                RectangleRD rectangleBottom = new RectangleRD(fMarginX, (float)(amwyz - m_viewXY.m_iMarginBottom - 1), width, height + fMarginY - (float)m_viewXY.m_iMarginBottom + (float)1);
+                RectangleRD rectangleBottom = new RectangleRD(fMarginX, (float)(m_iClientSizeH - m_viewXY.m_iMarginBottom - 1), width, height + fMarginY - (float)m_viewXY.m_iMarginBottom + (float)1);
                 RectangleRD rectangleLeft = new RectangleRD(fMarginX, fMarginY, -fMarginX + (float)m_viewXY.m_iMarginLeft + (float)1, height);
-                RectangleRD rectangleRight = new RectangleRD((float)(amwza - m_viewXY.m_iMarginRight - 1), fMarginY, width + fMarginX - (float)m_viewXY.m_iMarginRight + (float)1, height);
+                RectangleRD rectangleRight = new RectangleRD((float)(m_iClientSizeW - m_viewXY.m_iMarginRight - 1), fMarginY, width + fMarginX - (float)m_viewXY.m_iMarginRight + (float)1, height);
                 List<GraphicElement> listOut = new List<GraphicElement>();
 
                 listOut.Add(amxhg.MakeRectangle(rectangleTop, 0, ColorRD.White, ColorRD.White, 0));

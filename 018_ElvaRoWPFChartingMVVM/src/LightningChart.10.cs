@@ -21,11 +21,11 @@ namespace ElvaRo.WPF.ChartingMVVM
 		{
 			// Only round views have round legend entries. Other views return without drawing
 			// anything.
-			if (!(amwya is ViewRoundBase))
+			if (!(m_activeView is ViewRoundBase))
 			{
 				return;
 			}
-			ViewRoundBase viewRoundBase = amwya as ViewRoundBase;
+			ViewRoundBase viewRoundBase = m_activeView as ViewRoundBase;
 
 			// === ROUND ONLY, icon  ===
 			if (viewRoundBase.m_legendBox.m_bShowIcons)

@@ -200,11 +200,11 @@ namespace ElvaRo.WPF.ChartingMVVM
             }
 
             //Apply scale breaks before margins.
-            this.m_viewXY.anaqd(amwza - amxgg - amxgi, this.amxcp);
-            this.m_viewXY.anaqe(amwza - amxgg - amxgi, this.amxcp);
+            this.m_viewXY.anaqd(m_iClientSizeW - amxgg - amxgi, this.amxcp);
+            this.m_viewXY.anaqe(m_iClientSizeW - amxgg - amxgi, this.amxcp);
 
             //Try to fit x labels into fixed margin
-            amxed.amzym(this.m_viewXY, this.amxcp, amwza, amwyz, 5, amxbu);
+            amxed.amzym(this.m_viewXY, this.amxcp, m_iClientSizeW, m_iClientSizeH, 5, amxbu);
 
             {//Get the segmentation first so that axis LabelIndex m_iGridSegmentIndex properties can be set.
                 this.m_viewXY.analv = this.m_viewXY.GetGraphSegmentInfo();
@@ -247,7 +247,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 }
             }
 
-            this.m_viewXY.anaqe(amwza - amxgg - amxgi, this.amxcp);
+            this.m_viewXY.anaqe(m_iClientSizeW - amxgg - amxgi, this.amxcp);
 
             this.m_viewXY.anaqc();
 
@@ -267,7 +267,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                 this.m_viewXY.analx = this.m_viewXY.anabg();
 
-                if (this.m_viewXY.m_axisLayout.m_bAutoAdjustMargins == false && 1 < amwza && 1 < amwyz)
+                if (this.m_viewXY.m_axisLayout.m_bAutoAdjustMargins == false && 1 < m_iClientSizeW && 1 < m_iClientSizeH)
                 {
                     amxpa(ElvaRo.WPF.ChartingMVVM.MessageSeverity.Information, ElvaRo.WPF.ChartingMVVM.MessageType.InvalidPropertySetting, this, "Margins cannot be adjusted to a positive chart background area.");
                 }
@@ -369,7 +369,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             {
                 foreach (AxisX x in this.m_viewXY.m_listXAxes)
                 {
-                    x.anfjl(amwza, amwyz, amxgg, amxgh, amxgi, amxgj);
+                    x.anfjl(m_iClientSizeW, m_iClientSizeH, amxgg, amxgh, amxgi, amxgj);
                     if (x.anfic.amznn != null && 0 < x.anfic.amznn.Count)
                     {
                         newDataOk = true;
@@ -402,7 +402,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             amxvw();
                         }
 
-                        this.m_viewXY.m_map.andvn(amwza, amwyz);
+                        this.m_viewXY.m_map.andvn(m_iClientSizeW, m_iClientSizeH);
 
 
                         amxvo(false);
@@ -756,7 +756,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     double p = x.m_dScrollPos - n + o;
                     x.anfhx.X = MathRoutines.RoundToInt(x.anapc(p));
                     x.anfhx.Y = this.m_viewXY.analy.Y; x.anfhx.Height = this.m_viewXY.analy.Height;
-                    x.anfhx.Width = amwza - this.m_viewXY.m_iMarginRight - x.anfhx.X - 1;
+                    x.anfhx.Width = m_iClientSizeW - this.m_viewXY.m_iMarginRight - x.anfhx.X - 1;
                     //Clamp to chart area.
                     if (x.m_bReversed == true)
                     {
@@ -781,7 +781,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // The gap in pixels, taken from the width between the left and right margins.
                     // With amwza 1000, margins 60 and 40 and a 20 percent gap, iGap is
                     // RoundToInt(900 * 20 / 100) = 180.
-                    int iGap = MathRoutines.RoundToInt((amwza - this.m_viewXY.m_iMarginLeft - this.m_viewXY.m_iMarginRight) * x.m_dSweepingGapPercents / 100);
+                    int iGap = MathRoutines.RoundToInt((m_iClientSizeW - this.m_viewXY.m_iMarginLeft - this.m_viewXY.m_iMarginRight) * x.m_dSweepingGapPercents / 100);
 
                     if (x.m_bReversed == true)
                     {
@@ -806,9 +806,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                         // left edge moves right by the overflow so that the gap stays free. With
                         // amwza 1000, right margin 40, n2 900 and iGap 180, the edge moves right
                         // by 900 + 180 - 960 = 120.
-                        if (n2 + iGap > amwza - this.m_viewXY.m_iMarginRight)
+                        if (n2 + iGap > m_iClientSizeW - this.m_viewXY.m_iMarginRight)
                         {
-                            x.anfhy.X += n2 + iGap - (amwza - this.m_viewXY.m_iMarginRight);
+                            x.anfhy.X += n2 + iGap - (m_iClientSizeW - this.m_viewXY.m_iMarginRight);
                         }
 
                         x.anfhy.Width = n2 - x.anfhy.X;
@@ -850,7 +850,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                     // After the first part is drawn, its rectangle is reset to the full height
                     // from 0 to amwyz.
-                    x.anfhx.Y = 0; x.anfhx.Height = amwyz;
+                    x.anfhx.Y = 0; x.anfhx.Height = m_iClientSizeH;
 
                     this.m_rd.SetClipRect(RectangleRD.Empty);//Be sure to disable clipping
 
@@ -883,7 +883,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         this.amxva(1, 2, _bGroupRendered, _bLayeredAxesLayout, i, x, x.anfic.amzno);
                     }
 
-                    x.anfhy.Height = amwyz;
+                    x.anfhy.Height = m_iClientSizeH;
 
                     this.m_rd.SetClipRect(RectangleRD.Empty);//Be sure to disable clipping
                 }

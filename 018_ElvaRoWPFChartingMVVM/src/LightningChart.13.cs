@@ -440,8 +440,8 @@ namespace ElvaRo.WPF.ChartingMVVM {
 
             // InvalidateStencil calls can change amwza and amwyz, so both are saved here and
             // restored after the calls.
-            int savedCounterA = amwza;
-            int savedCounterB = amwyz;
+            int savedCounterA = m_iClientSizeW;
+            int savedCounterB = m_iClientSizeH;
             if (m_viewXY.m_listIntensityGridSeries != null && m_viewXY.m_listIntensityGridSeries.Count > 0)
             {
                 for (int count = m_viewXY.m_listIntensityGridSeries.Count, k = 0; k < count; k++)
@@ -452,8 +452,8 @@ namespace ElvaRo.WPF.ChartingMVVM {
                 for (int count = m_viewXY.m_listIntensityMeshSeries.Count, k = 0; k < count; k++)
                     m_viewXY.m_listIntensityMeshSeries[k].InvalidateStencil();
             }
-            amwza = savedCounterA;
-            amwyz = savedCounterB;
+            m_iClientSizeW = savedCounterA;
+            m_iClientSizeH = savedCounterB;
         }
 
         private Line[] TestLines(int iMapIndex, Map map, AxisY axisYS, float top, float height,

@@ -135,7 +135,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         // intermediate result has been written.
                         restoreArtBufferId = m_rd.GetRenderTarget();
 
-                        if (m_rd.TextureSizeMatch(psril.anajz, this.amwza, this.amwyz) == false)
+                        if (m_rd.TextureSizeMatch(psril.anajz, this.m_iClientSizeW, this.m_iClientSizeH) == false)
                         {
                             Utils.amwhv(this, ref psril.anajz);
 
@@ -144,7 +144,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         // (-1) or amuoj reports it for replacement.
                         if (psril.anajz == -1 || m_rd.IsTextureDisposed(psril.anajz))
                         {
-                            psril.anajz = m_rd.CreateRenderTargetTexture(this.amwza, this.amwyz);
+                            psril.anajz = m_rd.CreateRenderTargetTexture(this.m_iClientSizeW, this.m_iClientSizeH);
                         }
 
                         //clear intensity result buffer
@@ -180,8 +180,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // When amxck is 9, the draw rectangle is one pixel smaller in each direction.
                     // Example: amwza 800 gives x 799.
                     int correctionFactor = (amxck == 9) ? 1 : 0;
-                    int x = this.amwza - correctionFactor;
-                    int y = this.amwyz - correctionFactor;
+                    int x = this.m_iClientSizeW - correctionFactor;
+                    int y = this.m_iClientSizeH - correctionFactor;
 
                     m_rd.DrawTexture(textureId, 0, 0, x, y);
 
@@ -206,8 +206,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                     m_rd.CurrentEffectSetTechnique("f2");
                     // The steps are the size of one pixel in texture coordinates. Example: amwza
                     // 1000 gives x_step 0.001.
-                    m_rd.CurrentEffectSetValue("x_step", 1.0f / (float)this.amwza);
-                    m_rd.CurrentEffectSetValue("y_step", 1.0f / (float)this.amwyz);
+                    m_rd.CurrentEffectSetValue("x_step", 1.0f / (float)this.m_iClientSizeW);
+                    m_rd.CurrentEffectSetValue("y_step", 1.0f / (float)this.m_iClientSizeH);
                     m_rd.CurrentEffectCommitChanges();
 
                     m_rd.CurrentEffectBegin();
@@ -227,8 +227,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                 if (intResultNeedsMSAA || useDecode == false)
                 {
                     int correctionFactor = (amxck == 9) ? 1 : 0;
-                    int x = this.amwza - correctionFactor;
-                    int y = this.amwyz - correctionFactor;
+                    int x = this.m_iClientSizeW - correctionFactor;
+                    int y = this.m_iClientSizeH - correctionFactor;
 
                     m_rd.DrawTexture(nextTextureId, 0, 0, x, y);
                 }
@@ -352,11 +352,11 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                         if (plSerie != null)
                         {
-                            ser_points = plSerie.angog(xMin, xMax, amwza, m_viewXY.m_iMarginLeft, m_viewXY.m_iMarginRight, axisIndex, origin, option);
+                            ser_points = plSerie.angog(xMin, xMax, m_iClientSizeW, m_viewXY.m_iMarginLeft, m_viewXY.m_iMarginRight, axisIndex, origin, option);
                         }
                         else
                         {
-                            ser_points = fplSerie.angog(xMin, xMax, amwza, m_viewXY.m_iMarginLeft, m_viewXY.m_iMarginRight, axisIndex, origin, option);
+                            ser_points = fplSerie.angog(xMin, xMax, m_iClientSizeW, m_viewXY.m_iMarginLeft, m_viewXY.m_iMarginRight, axisIndex, origin, option);
                         }
 
                         // A null result from angog counts as zero points, so no bars are added.
@@ -852,7 +852,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 }
 
                 double yvalYZeroPos = 0;
-                StockSeriesPointCoordinates[] coordinates = series.ancka(xMin, xMax, this.amwza, m_viewXY.m_iMarginLeft, m_viewXY.m_iMarginRight, axisIndex, origin, axisStatsIndex, yvalYZeroPos);
+                StockSeriesPointCoordinates[] coordinates = series.ancka(xMin, xMax, this.m_iClientSizeW, m_viewXY.m_iMarginLeft, m_viewXY.m_iMarginRight, axisIndex, origin, axisStatsIndex, yvalYZeroPos);
 
                 double originPositionForFix = 0;
                 if (axisIndex == 0)

@@ -295,7 +295,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 					}
 					// Centres the band on the rounded line Y. For example, lineY=100 with width 3
 					// gives Y=(int)98.5=98 and height 3.
-					line.anbzg = ((areaIndex != 0) ? new RectangleRD(amwzj, (int)((float)lineY - line.m_lineStyle.m_dWidth / 2.0), amwza - amwzj - amwzk, (int)line.m_lineStyle.m_dWidth) : new RectangleRD(amwzj, (int)((float)lineY - line.m_lineStyle.m_dWidth / 2.0), amwza - amwzj - amwzk, (int)line.m_lineStyle.m_dWidth));
+					line.anbzg = ((areaIndex != 0) ? new RectangleRD(amwzj, (int)((float)lineY - line.m_lineStyle.m_dWidth / 2.0), m_iClientSizeW - amwzj - amwzk, (int)line.m_lineStyle.m_dWidth) : new RectangleRD(amwzj, (int)((float)lineY - line.m_lineStyle.m_dWidth / 2.0), m_iClientSizeW - amwzj - amwzk, (int)line.m_lineStyle.m_dWidth));
 					if (line.IsHighlighted())
 					{
 						ColorRD highlightColor = tasnc.amwga(DefaultColors.amysl);
@@ -318,7 +318,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 						line.ancek = m_rd.MakeLineDrawData(new PointFloat[2]
 						{
 							new PointFloat(amxgg, lineY),
-							new PointFloat(amwza - amxgi, lineY)
+							new PointFloat(m_iClientSizeW - amxgi, lineY)
 						}, bContinuous: false, (float)((double)extraWidth + line.m_lineStyle.m_dWidth), line.m_lineStyle.m_enumPattern, line.m_lineStyle.m_iPatternScale, line.m_lineStyle.m_enumAntiAliasing, line.m_lineStyle.amvlw.amvqe(highlightColor, 50.0).amvqd(), line.m_lineStyle.amyyx, true, false);
 					}
 					else
@@ -327,7 +327,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 						line.ancek = m_rd.MakeLineDrawData(new PointFloat[2]
 						{
 							new PointFloat(amxgg, lineY),
-							new PointFloat(amwza - amxgi, lineY)
+							new PointFloat(m_iClientSizeW - amxgi, lineY)
 						}, bContinuous: false, (float)line.m_lineStyle.m_dWidth, line.m_lineStyle.m_enumPattern, line.m_lineStyle.m_iPatternScale, line.m_lineStyle.m_enumAntiAliasing, line.m_lineStyle.amvlw.amvqd(), line.m_lineStyle.amyyx, true, false);
 					}
 				}

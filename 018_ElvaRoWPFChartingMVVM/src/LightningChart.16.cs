@@ -33,7 +33,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
       // Width and margins are saved here and written back, together with the view margins, on
       // every exit, including both throw paths.
-      int iWidthBackup = amwza;
+      int iWidthBackup = m_iClientSizeW;
       int iMarginLeftBackup = amxgg;
       int iMarginRightBackup = amxgi;
       StackedYInfo stackedInfo = null;
@@ -84,7 +84,7 @@ namespace ElvaRo.WPF.ChartingMVVM
               {
                 // Restore before throwing so a failed pass leaves width and margins as they were
                 // on entry.
-                amwza = iWidthBackup;
+                m_iClientSizeW = iWidthBackup;
                 amxgg = iMarginLeftBackup;
                 amxgi = iMarginRightBackup;
                 m_viewXY.m_iMarginLeft = amxgg;
@@ -112,7 +112,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                     !(m_viewXY.anapz((SeriesBaseXY)oBand)))
                 {
-                  amwza = iWidthBackup;
+                  m_iClientSizeW = iWidthBackup;
                   amxgg = iMarginLeftBackup;
                   amxgi = iMarginRightBackup;
                   m_viewXY.m_iMarginLeft = amxgg;
@@ -339,7 +339,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                       // One pixel is left free on each side. With amwza 800, amwzj 60 and amwzk
                       // 20, this gives X 61 and width 718.
-                      oBand.anbzu = new RectangleRD((float)(amwzj + 1), topY, (float)(amwza - amwzk - amwzj - 2), fHeight);
+                      oBand.anbzu = new RectangleRD((float)(amwzj + 1), topY, (float)(m_iClientSizeW - amwzk - amwzj - 2), fHeight);
 
                       //update band title position value if auto placement is on
                       if (m_viewXY.m_autoLabelLocator.m_bEnableSeriesTitleAutoPlacement == true && oBand.m_title.m_bAutoPlacement == true)
@@ -498,10 +498,10 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                       double dMaxValue = miscParameters.amznz;
 
-                      int nPlotWidth = amwza - amxgg - amxgi;
+                      int nPlotWidth = m_iClientSizeW - amxgg - amxgi;
 
                       float fMoveBegin = amxgg;
-                      float fMoveEnd = amwza - amxgi;
+                      float fMoveEnd = m_iClientSizeW - amxgi;
 
                       // Inside a stack the mapping uses the stack's span. fMoveEnd is the smaller
                       // of the margin end and the stack right + 0.5, truncated: with margin end
@@ -540,7 +540,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                       }
 
                       // The band lies fully left of the left margin or right of the right margin.
-                      if (pixelRight < m_viewXY.m_iMarginLeft || amwza - m_viewXY.m_iMarginRight < pixelLeft)
+                      if (pixelRight < m_viewXY.m_iMarginLeft || m_iClientSizeW - m_viewXY.m_iMarginRight < pixelLeft)
                       {
                         m_viewXY.m_autoLabelLocator.anafp(oBand.m_title);
 
@@ -719,7 +719,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         }
       }
 
-      amwza = iWidthBackup;
+      m_iClientSizeW = iWidthBackup;
       amxgg = iMarginLeftBackup;
       amxgi = iMarginRightBackup;
 

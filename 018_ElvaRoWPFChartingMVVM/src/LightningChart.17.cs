@@ -84,7 +84,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             }
 
             // Rectangle region with chart client area width and height.
-            RectangleRD areaXGraphMargins = new RectangleRD(0f, 0f, amwza, amwyz);
+            RectangleRD areaXGraphMargins = new RectangleRD(0f, 0f, m_iClientSizeW, m_iClientSizeH);
             RectangleRD areaGraphMargin = areaXGraphMargins;
             global::ElvaRo.RenderingEngine.DrawData rgnBase = null;
 
@@ -371,10 +371,10 @@ namespace ElvaRo.WPF.ChartingMVVM
             System.Collections.Generic.List<RectangleRD> listRegions = new System.Collections.Generic.List<RectangleRD>(10);
             if (annotation.m_bLimitInsideGraphMargins) {
                 // Create helper area rectangles from ChartXY margins: screen space pixel dimensions.
-                RectangleRD areaLeft = new RectangleRD(0, 0, m_viewXY.analy.Left, amwyz);
+                RectangleRD areaLeft = new RectangleRD(0, 0, m_viewXY.analy.Left, m_iClientSizeH);
                 RectangleRD areaTop = new RectangleRD(m_viewXY.analy.Left, 0, m_viewXY.analy.Width, m_viewXY.analy.Top);
-                RectangleRD areaRight = new RectangleRD(m_viewXY.analy.Right, 0, amwza - m_viewXY.analy.Right, areaLeft.Height);
-                RectangleRD areaBottom = new RectangleRD(0, m_viewXY.analy.Bottom, areaTop.Width, amwyz - m_viewXY.analy.Bottom);
+                RectangleRD areaRight = new RectangleRD(m_viewXY.analy.Right, 0, m_iClientSizeW - m_viewXY.analy.Right, areaLeft.Height);
+                RectangleRD areaBottom = new RectangleRD(0, m_viewXY.analy.Bottom, areaTop.Width, m_iClientSizeH - m_viewXY.analy.Bottom);
                 listRegions.AddRange(new RectangleRD[] { areaLeft, areaTop, areaRight, areaBottom }
                 );
             }
@@ -385,7 +385,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // no sweep rectangles.
                 if (iSideIndex == 0 && iPassIndex == 1) {
                     areaXGraphMargins.X = 0;
-                    areaXGraphMargins.Width = amwza;
+                    areaXGraphMargins.Width = m_iClientSizeW;
                 } else if (annotation.m_bClipWhenXAxisSweeping) {
                     // Left
                     if (annotation.amzcp.anfhx.Width <= 0) {
@@ -422,30 +422,30 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 areaXGraphMargins.Width = annotation.amzcp.anfhy.Left; // From left to the break starting point.
                             } else { // Not breaked
                                 // When there is no break, the whole client area is used.
-                                areaXGraphMargins = new RectangleRD(0, 0, amwza, amwyz);
+                                areaXGraphMargins = new RectangleRD(0, 0, m_iClientSizeW, m_iClientSizeH);
                             }
                         } else { // Right to Left.
                             if (0 < annotation.amzcp.anfhx.Width && 0 < annotation.amzcp.anfhy.Width) {
                                 areaXGraphMargins.X = annotation.amzcp.anfhy.Right; // From break to the right.
                                 // For example, a client width of 800 and anfhy.Right of 300 give X
                                 // = 300 and width = 500.
-                                areaXGraphMargins.Width = amwza - areaXGraphMargins.X;
+                                areaXGraphMargins.Width = m_iClientSizeW - areaXGraphMargins.X;
 
                             } else { // Not breaked
-                                areaXGraphMargins = new RectangleRD(0, 0, amwza, amwyz);
+                                areaXGraphMargins = new RectangleRD(0, 0, m_iClientSizeW, m_iClientSizeH);
                             }
                         }
                     } else {
                         if (bReversed) { // Left to Right.
                             areaXGraphMargins.X = annotation.amzcp.anfhy.Right; // From break to the right.
-                            areaXGraphMargins.Width = amwza - areaXGraphMargins.X;
+                            areaXGraphMargins.Width = m_iClientSizeW - areaXGraphMargins.X;
                         } else {// Right to Left.
                             areaXGraphMargins.X = 0; // From left to the break starting point.
                             areaXGraphMargins.Width = annotation.amzcp.anfhy.Right; // From left to the break starting point.
                         }
                     }
                     areaXGraphMargins.Y = 0;
-                    areaXGraphMargins.Height = amwyz;
+                    areaXGraphMargins.Height = m_iClientSizeH;
                     areaGraphMargin = areaXGraphMargins;
                 }
             }
@@ -461,8 +461,8 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                 // Add Viewport clip.
                 if (bClipRegion) {
-                    listRegions.Add(new RectangleRD(0, 0, pasting.amzod.X, amwyz));
-                    listRegions.Add(new RectangleRD(pasting.amzod.Right, 0, amwza, amwyz));
+                    listRegions.Add(new RectangleRD(0, 0, pasting.amzod.X, m_iClientSizeH));
+                    listRegions.Add(new RectangleRD(pasting.amzod.Right, 0, m_iClientSizeW, m_iClientSizeH));
                 }
             }
 

@@ -62,7 +62,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
             else
             {
                 segmentTop = m_viewXY.m_iMarginTop;
-                segmentHeight = amwyz - segmentTop - m_viewXY.m_iMarginBottom;
+                segmentHeight = m_iClientSizeH - segmentTop - m_viewXY.m_iMarginBottom;
             }
         }
 
@@ -83,14 +83,14 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
             area = band.m_segmentYValues;
 
             if (band.m_title.m_bLimitInsideGraphMargins)
-                area.Intersect(new RectangleRD(0f, amxgh, amwza, amwyz - amxgj - amxgh));
+                area.Intersect(new RectangleRD(0f, amxgh, m_iClientSizeW, m_iClientSizeH - amxgj - amxgh));
             if (band.m_bLimitYToStackSegment)
             {
                 // The stack segment bounds are fetched here only if the earlier lookup left the -1
                 // marker.
                 if (segmentHeight == -1f && axisY != null)
                     axisY.GetGraphSegmentTopAndHeight(out segmentTop, out segmentHeight);
-                area.Intersect(new RectangleRD(0f, segmentTop, amwza, segmentHeight));
+                area.Intersect(new RectangleRD(0f, segmentTop, m_iClientSizeW, segmentHeight));
             }
         }
 
@@ -157,7 +157,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
                         // Keeps the title between the top and bottom graph margins, inset by the
                         // border offset.
                         if (y < amxgh + borderOffset) y = MathRoutines.RoundToInt(amxgh + borderOffset);
-                        if (amwyz - amxgj - borderOffset < y) y = MathRoutines.RoundToInt(amwyz - amxgj - borderOffset);
+                        if (m_iClientSizeH - amxgj - borderOffset < y) y = MathRoutines.RoundToInt(m_iClientSizeH - amxgj - borderOffset);
                     }
                 }
                 else
@@ -195,7 +195,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
                         // Unlike the Top case, this clamp to the graph margins leaves out the
                         // border offset.
                         if (y < amxgh) y = amxgh;
-                        if (amwyz - amxgj < y) y = amwyz - amxgj;
+                        if (m_iClientSizeH - amxgj < y) y = m_iClientSizeH - amxgj;
                     }
                 }
                 else
@@ -274,7 +274,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
             }
             else if (band.m_enumBinding == AxisBinding.XAxis1)
             {
-                m_rd.SetClipRect(new RectangleRD(segmentBounds.X, 0, segmentBounds.Width, amwyz));
+                m_rd.SetClipRect(new RectangleRD(segmentBounds.X, 0, segmentBounds.Width, m_iClientSizeH));
             }
             else
             {

@@ -117,7 +117,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                 axisY.m_rectListSectionForStackBreak = listSectionsForBreak;
 
-                int iSectionBottom = amwyz - m_viewXY.m_iMarginBottom;
+                int iSectionBottom = m_iClientSizeH - m_viewXY.m_iMarginBottom;
                 int iSectionTop = PrepareValuePositionsOfStackSpace(axisY, iIndexOfSectionWithZeroValue, listSectionsForBreak, iSectionBottom);
 
                 ApplyValueStackSegments(axisX, axisY, iIndexOfSectionWithZeroValue, fValueOfXZero, listSectionsForBreak, iSectionTop, yAxesSpace);
@@ -721,7 +721,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                             // The horizontal label limits are the view margins, or the Y axes
                             // space rectangle when one is given.
-                            float fLabelXCroodMax = amwza;
+                            float fLabelXCroodMax = m_iClientSizeW;
                             float fLabelXCroodMin = m_viewXY.m_iMarginLeft;
                             if(yAxesSpace != null)
                             {

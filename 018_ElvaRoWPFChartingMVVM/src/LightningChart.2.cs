@@ -478,7 +478,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     foreach (VerticalScrollBar s in this.m_listVerticalScrollBars)
                         this.HideChild(s);
                 }
-                this.AssignMouseMove(this.amwya);
+                this.AssignMouseMove(this.m_activeView);
             }
             this.m_rd.ZoomRectEnabled = false;
             if (this.m_chartOptions.m_bShowDebugData)

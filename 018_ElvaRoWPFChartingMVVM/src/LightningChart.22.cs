@@ -293,7 +293,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 										// The horizontal line spans the plot width between the
 										// left and right margins.
-										RectangleRD m_cursorRect = new RectangleRD(m_viewXY.m_iMarginLeft, fCoordYMin, (Single)(amwza - m_viewXY.m_iMarginLeft - m_viewXY.m_iMarginRight), fWidth);
+										RectangleRD m_cursorRect = new RectangleRD(m_viewXY.m_iMarginLeft, fCoordYMin, (Single)(m_iClientSizeW - m_viewXY.m_iMarginLeft - m_viewXY.m_iMarginRight), fWidth);
 
 										m_rd.DrawRect(m_cursorRect, colr);
 									}
@@ -322,7 +322,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 												fCoordYMin = coordinateResult.CoordTop - fWidth / 2;
 											}
 										}
-										RectangleRD m_cursorRect = new RectangleRD(m_viewXY.m_iMarginLeft, fCoordYMin, (Single)(amwza - m_viewXY.m_iMarginLeft - m_viewXY.m_iMarginRight), fWidth);
+										RectangleRD m_cursorRect = new RectangleRD(m_viewXY.m_iMarginLeft, fCoordYMin, (Single)(m_iClientSizeW - m_viewXY.m_iMarginLeft - m_viewXY.m_iMarginRight), fWidth);
 
 										m_rd.DrawRect(m_cursorRect, colr);
 
@@ -397,7 +397,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 					// A full-height cursor starts at 0 with height amwyz. Otherwise it covers the
 					// plot area from the top margin.
 					int nY = 0;
-					int nH = amwyz;
+					int nH = m_iClientSizeH;
 					if (cur.m_bFullHeight == false)
 					{
 						nY = m_viewXY.m_iMarginTop;

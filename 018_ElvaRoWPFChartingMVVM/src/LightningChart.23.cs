@@ -59,7 +59,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             // This flag sets the order of state changes for every draw below. When amxhf.amvzh is
             // not tasnm.amwks, the clip rectangle is set before the mask is pushed; otherwise it
             // is set after the mask.
-            bool clipBeforeMask = !(amxhf.amvzh == global::tasnm.amwks);
+            bool clipBeforeMask = !(amxhf.Item == ElvaRo.Common.InternalEnums.Destination.FileSVG);
             foreach (ElvaRo.WPF.ChartingMVVM.SeriesXY.PointLineSeriesBase series in lineSeries)
             {
                 // Skipped when hidden, when either axis index is negative, or when ancsv is set.
@@ -214,7 +214,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                         extraPoints = 1;
                                     }
                                     System.Collections.Generic.List<int[]> segmentIndices = null;
-                                    System.Collections.Generic.List<ElvaRo.RenderingDefinitions.PointFloat[]> polylines = series.angof(minX, maxX, amwza, m_viewXY.m_iMarginLeft, m_viewXY.m_iMarginRight, pass, passStart, extraPoints, 0d, false, out segmentIndices, true);
+                                    System.Collections.Generic.List<ElvaRo.RenderingDefinitions.PointFloat[]> polylines = series.angof(minX, maxX, m_iClientSizeW, m_viewXY.m_iMarginLeft, m_viewXY.m_iMarginRight, pass, passStart, extraPoints, 0d, false, out segmentIndices, true);
                                     // continue goes straight to the next series. Points, event
                                     // markers, mask release and the VisibleXMin update of this
                                     // series are then skipped for this pass.
@@ -312,7 +312,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     int[] pointIndices = null;
                                     // Points are always extracted as pass 0 with minX as the pass
                                     // start and one extra point, whatever pass this call is for.
-                                    ElvaRo.RenderingDefinitions.PointFloat[] pointCoords = series.ancka(minX, maxX, amwza, m_viewXY.m_iMarginLeft, m_viewXY.m_iMarginRight, 0, minX, 1, (double)series.anctg, out pointIndices);
+                                    ElvaRo.RenderingDefinitions.PointFloat[] pointCoords = series.ancka(minX, maxX, m_iClientSizeW, m_viewXY.m_iMarginLeft, m_viewXY.m_iMarginRight, 0, minX, 1, (double)series.anctg, out pointIndices);
                                     // Same clip and mask order as for the lines, so points get the
                                     // same clip and mask.
                                     if (clipBeforeMask)
@@ -385,14 +385,14 @@ namespace ElvaRo.WPF.ChartingMVVM
             // amwcm is switched from the value amwcl reports and reset to false at the end.
             amxhg.SetMultisampling(!amxhg.UsesDirectX());
             // Width between the margins, for example 1000 - 60 - 20 = 920.
-            int graphWidth = amwza - amxgg - amxgi;
+            int graphWidth = m_iClientSizeW - amxgg - amxgi;
             bool reversed = axisX.m_bReversed;
             int seriesCount = blockSeries.Count;
             // The shared batch container is reused across calls and rebuilt only when the series
             // count changes. Its per-series slots are overwritten below.
             if (amxhc == null || amxhc.amvmz.GetLength(0) != seriesCount)
             {
-                amxhc = new global::tasjz(seriesCount);
+                amxhc = new global::ElvaRo.RenderingDefinitions.MultiSeriesCommonProperties(seriesCount);
             }
             ElvaRo.RenderingDefinitions.ColorRD[] colors = new ElvaRo.RenderingDefinitions.ColorRD[seriesCount];
             float[][] floatRows = new float[seriesCount][];
@@ -420,7 +420,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 segmentInfo.amzqt[index] = minX;
                 segmentInfo.amzqu[index] = maxX;
             }
-            clipBeforeMask = !(amxhf.amvzh == global::tasnm.amwks);
+            clipBeforeMask = !(amxhf.Item == ElvaRo.Common.InternalEnums.Destination.FileSVG);
             batch = null;
             // The batch is built once from all series data before any series is drawn.
             amxhg.BuildSampledSeries(ref batch, valueGrids, floatRowSets, valueGridSets, amxhc, segmentInfo);
@@ -612,7 +612,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             pointLineSeries.ancrk = 0;
                             pointLineSeries.ancrm = -1;
                             pointLineSeries.ancrl = minX;
-                            errorPoints = pointLineSeries.angog(minX, maxX, amwza, m_viewXY.m_iMarginLeft, m_viewXY.m_iMarginRight, pass, passStart, passOption);
+                            errorPoints = pointLineSeries.angog(minX, maxX, m_iClientSizeW, m_viewXY.m_iMarginLeft, m_viewXY.m_iMarginRight, pass, passStart, passOption);
                             pointLineSeries.ancrk = savedStartOffset;
                             pointLineSeries.ancrm = savedStartIndex;
                             pointLineSeries.ancrl = savedStartX;
@@ -621,7 +621,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         {
                             int savedFreeformIndex = freeformSeries.ancgd;
                             freeformSeries.ancgd = 0;
-                            errorPoints = freeformSeries.angog(minX, maxX, amwza, m_viewXY.m_iMarginLeft, m_viewXY.m_iMarginRight, pass, passStart, passOption);
+                            errorPoints = freeformSeries.angog(minX, maxX, m_iClientSizeW, m_viewXY.m_iMarginLeft, m_viewXY.m_iMarginRight, pass, passStart, passOption);
                             freeformSeries.ancgd = savedFreeformIndex;
                         }
                         pointCount = 0;
@@ -820,9 +820,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // The current clip is read before the loop, since the loop switches between it and
                 // an empty rectangle.
                 ElvaRo.RenderingDefinitions.RectangleRD graphClip = amxhg.GetClipRect();
-                int graphWidth = amwza - amxgg - amxgi;
+                int graphWidth = m_iClientSizeW - amxgg - amxgi;
                 float left = amxgg;
-                float right = amwza - amxgi;
+                float right = m_iClientSizeW - amxgi;
                 ElvaRo.WPF.ChartingMVVM.Axes.AxisX axisX = null;
                 double axisMin = 0d;
                 double axisMax = 0d;

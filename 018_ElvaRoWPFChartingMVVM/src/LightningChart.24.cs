@@ -94,7 +94,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 List<global::ElvaRo.RenderingEngine.DrawData> highLines = new List<global::ElvaRo.RenderingEngine.DrawData>();
                 List<global::ElvaRo.RenderingEngine.DrawData> lowPoints = new List<global::ElvaRo.RenderingEngine.DrawData>();
                 List<global::ElvaRo.RenderingEngine.DrawData> highPoints = new List<global::ElvaRo.RenderingEngine.DrawData>();
-                List<HighLowSeriesBase.enrvr> segments = series.ancjy(minimum, maximum, amwza, m_viewXY.m_iMarginLeft, m_viewXY.m_iMarginRight, 0, offset, 1, 0d);
+                List<HighLowSeriesBase.enrvr> segments = series.ancjy(minimum, maximum, m_iClientSizeW, m_viewXY.m_iMarginLeft, m_viewXY.m_iMarginRight, 0, offset, 1, 0d);
                 for (int segmentIndex = 0; segmentIndex < segments.Count; segmentIndex++)
                 {
                     global::ElvaRo.RenderingDefinitions.DrawColumnForArea[] points = segments[segmentIndex].anckp;
@@ -125,7 +125,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     {
                         ElvaRo.RenderingDefinitions.PointFloat[] lowPositions = null;
                         int[] colorIndices = null;
-                        ElvaRo.RenderingDefinitions.PointFloat[] highPositions = series.ancka(minimum, maximum, amwza, m_viewXY.m_iMarginLeft, m_viewXY.m_iMarginRight, 0, minimum, 1, out lowPositions, 0d, out colorIndices);
+                        ElvaRo.RenderingDefinitions.PointFloat[] highPositions = series.ancka(minimum, maximum, m_iClientSizeW, m_viewXY.m_iMarginLeft, m_viewXY.m_iMarginRight, 0, minimum, 1, out lowPositions, 0d, out colorIndices);
                         if (highPositions != null)
                         {
                             // An AreaSeries never gets low markers, even when low points are
@@ -189,7 +189,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // This flag sets the step order. When it is true, the clip is applied before the
                 // mask and FillHighLowLimits paints through it. When it is false, the clip is
                 // applied after the mask and the fills are redrawn in plain colour.
-                bool clipBeforeMask = amxhf.amvzh != global::tasnm.amwks;
+                bool clipBeforeMask = amxhf.Item != ElvaRo.Common.InternalEnums.Destination.FileSVG;
                 if (0 < fills.Count)
                 {
                     if (!limitFill)
@@ -222,7 +222,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             amxhg.SetClipRect(clipRect);
                             foreach (global::ElvaRo.RenderingEngine.DrawData fill in fills)
                             {
-                                fill.amvzo = new System.Drawing.SolidBrush(global::tasnc.amwjk(series.m_fill.amvlw));
+                                fill.FillBrush = new System.Drawing.SolidBrush(global::tasnc.amwjk(series.m_fill.amvlw));
                             }
                             amxhg.DrawPrimitives(fills);
                         }
@@ -262,7 +262,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             amxhg.SetClipRect(clipRect);
                             foreach (global::ElvaRo.RenderingEngine.DrawData reverseFill in reverseFills)
                             {
-                                reverseFill.amvzo = new System.Drawing.SolidBrush(global::tasnc.amwjk(series.m_fillReverse.amvlw));
+                                reverseFill.FillBrush = new System.Drawing.SolidBrush(global::tasnc.amwjk(series.m_fillReverse.amvlw));
                             }
                             amxhg.DrawPrimitives(reverseFills);
                         }
@@ -281,7 +281,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // next.
                 if (mask != null)
                 {
-                    global::ElvaRo.RenderingEngine.DrawData maskArea = amxhg.CreateRectangle(new ElvaRo.RenderingDefinitions.RectangleRD(0f, 0f, amwza, amwyz), 0d, ElvaRo.RenderingDefinitions.ColorRD.White, ElvaRo.RenderingDefinitions.ColorRD.White, 0d);
+                    global::ElvaRo.RenderingEngine.DrawData maskArea = amxhg.CreateRectangle(new ElvaRo.RenderingDefinitions.RectangleRD(0f, 0f, m_iClientSizeW, m_iClientSizeH), 0d, ElvaRo.RenderingDefinitions.ColorRD.White, ElvaRo.RenderingDefinitions.ColorRD.White, 0d);
                     amxhg.ResetClipPaths();
                     amxhg.AddClipRegion(maskArea);
                     amxhg.AddExcludedRegion(mask);
@@ -317,7 +317,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             // The clip is reset to the whole control so drawing after this method is not confined
             // to the last series' clipRect.
             amxhg.RestoreClipRect();
-            amxhg.SetClipRect(new ElvaRo.RenderingDefinitions.RectangleRD(0f, 0f, amwza, amwyz));
+            amxhg.SetClipRect(new ElvaRo.RenderingDefinitions.RectangleRD(0f, 0f, m_iClientSizeW, m_iClientSizeH));
         }
 
         /// <summary>

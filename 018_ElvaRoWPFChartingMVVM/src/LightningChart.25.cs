@@ -39,12 +39,12 @@ namespace ElvaRo.WPF.ChartingMVVM
             }
 
             // Runs once per call, before any Y axis is processed.
-            amxhg.CreateRectangle(new RectangleRD(0f, 0f, amwza, amwyz), 0.0, ColorRD.White, ColorRD.White, 0.0);
+            amxhg.CreateRectangle(new RectangleRD(0f, 0f, m_iClientSizeW, m_iClientSizeH), 0.0, ColorRD.White, ColorRD.White, 0.0);
             int yAxisCount = ((m_viewXY.m_listYAxes != null) ? m_viewXY.m_listYAxes.Count : 0);
             // Sets the order of clipping. When true, the clip rectangle is set before the clip
             // mask is applied; otherwise the mask goes first and the rectangle after it. Shadows
             // and bars both follow this rule.
-            bool clipFirst = amxhf.amvzh != tasnm.amwks;
+            bool clipFirst = amxhf.Item != ElvaRo.Common.InternalEnums.Destination.FileSVG;
             for (int i = 0; i < yAxisCount; i++)
             {
                 AxisY axisY = m_viewXY.m_listYAxes[i];
@@ -109,7 +109,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 List<taspz> barGroups = new List<taspz>();
                 int groupCount = amxqj(seriesOnAxis, maxValueCount, ref barGroups);
                 axisY.anfmy = barGroups;
-                int bottomY = amwyz - m_viewXY.m_iMarginBottom;
+                int bottomY = m_iClientSizeH - m_viewXY.m_iMarginBottom;
                 int columnWidth = amxqi(axisY, groupCount, barGroups, bottomY);
                 amxqh(xAxis, axisY, groupCount, zeroCoord, barGroups, columnWidth, viewport);
                 // Reset for every Y axis, so after the loop these hold the first and last group of
@@ -566,7 +566,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             RectangleRD labelRect = new RectangleRD(labelCenter.X - series.m_labelStyle.amvlr.Width / 2f, labelCenter.Y - series.m_labelStyle.amvlr.Height / 2f, series.m_labelStyle.amvlr.Width, series.m_labelStyle.amvlr.Height);
                             // Horizontal limits are the left margin and amwza, or the viewport's
                             // amzod bounds when a viewport is given.
-                            float rightLimit = amwza;
+                            float rightLimit = m_iClientSizeW;
                             float leftLimit = m_viewXY.m_iMarginLeft;
                             if (viewport != null)
                             {

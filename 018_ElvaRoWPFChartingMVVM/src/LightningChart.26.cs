@@ -36,7 +36,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             // This decides whether the rectangle clip is set before or after the series clip
             // geometry is pushed. The same ordering is repeated in the shadow pass and the bar
             // pass.
-            bool clipFirst = amxhf.amvzh != global::tasnm.amwks;
+            bool clipFirst = amxhf.Item != ElvaRo.Common.InternalEnums.Destination.FileSVG;
             for (int yIndex = 0; yIndex < yAxisCount; ++yIndex)
             {
                 ElvaRo.WPF.ChartingMVVM.Axes.AxisY yAxis = m_viewXY.m_listYAxes[yIndex];
@@ -541,7 +541,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             // graphBottom.
                             ElvaRo.RenderingDefinitions.PointFloat labelCenter = amxqe(labelText, amxcp);
                             ElvaRo.RenderingDefinitions.RectangleRD labelRect = new ElvaRo.RenderingDefinitions.RectangleRD(labelCenter.X - valueTextRect.Width / 2, labelCenter.Y - valueTextRect.Height / 2, valueTextRect.Width, valueTextRect.Height);
-                            if (!(labelRect.Right < graphLeft || graphRight < labelRect.Left || labelRect.Bottom < 0 || amwyz < labelRect.Top))
+                            if (!(labelRect.Right < graphLeft || graphRight < labelRect.Left || labelRect.Bottom < 0 || m_iClientSizeH < labelRect.Top))
                             {
                                 if (deferLabel)
                                 {

@@ -78,9 +78,9 @@ namespace ElvaRo.WPF.ChartingMVVM {
 									if (partIndex == 0) {
 										// Example: lineY 200 and width 3 give top (int)198.5 = 198
 										// and height 3. A width below 1 gives height 0.
-										line.anbzg = new ElvaRo.RenderingDefinitions.RectangleRD(amwzj, (int) (lineY - line.m_lineStyle.m_dWidth / 2d), amwza - amwzj - amwzk, (int) line.m_lineStyle.m_dWidth);
+										line.anbzg = new ElvaRo.RenderingDefinitions.RectangleRD(amwzj, (int) (lineY - line.m_lineStyle.m_dWidth / 2d), m_iClientSizeW - amwzj - amwzk, (int) line.m_lineStyle.m_dWidth);
 									} else {
-										line.anbzg = new ElvaRo.RenderingDefinitions.RectangleRD(amwzj, (int) (lineY - line.m_lineStyle.m_dWidth / 2d), amwza - amwzj - amwzk, (int) line.m_lineStyle.m_dWidth);
+										line.anbzg = new ElvaRo.RenderingDefinitions.RectangleRD(amwzj, (int) (lineY - line.m_lineStyle.m_dWidth / 2d), m_iClientSizeW - amwzj - amwzk, (int) line.m_lineStyle.m_dWidth);
 									}
 									// A highlighted line is drawn 2 px wider, in its own colour
 									// blended with the highlight colour at 50. Blink uses amwyf
@@ -101,10 +101,10 @@ namespace ElvaRo.WPF.ChartingMVVM {
 										// The path always spans from amxgg to amwza - amxgi. Only
 										// the clip rectangle built from left and right limits its
 										// visible horizontal extent.
-										path = amxhg.CreateLine(new ElvaRo.RenderingDefinitions.PointFloat[]{new ElvaRo.RenderingDefinitions.PointFloat(amxgg, lineY), new ElvaRo.RenderingDefinitions.PointFloat(amwza - amxgi, lineY)}, false, (float) (line.m_lineStyle.m_dWidth + extraWidth), (global::ElvaRo.RenderingDefinitions.LinePattern) line.m_lineStyle.m_enumPattern, line.m_lineStyle.m_iPatternScale, (global::ElvaRo.RenderingDefinitions.LineAntialias) line.m_lineStyle.m_enumAntiAliasing, line.m_lineStyle.amvlw.amvqe(highlightColor, 50).amvqd(), line.m_lineStyle.amyyx, true, false);
+										path = amxhg.CreateLine(new ElvaRo.RenderingDefinitions.PointFloat[]{new ElvaRo.RenderingDefinitions.PointFloat(amxgg, lineY), new ElvaRo.RenderingDefinitions.PointFloat(m_iClientSizeW - amxgi, lineY)}, false, (float) (line.m_lineStyle.m_dWidth + extraWidth), (global::ElvaRo.RenderingDefinitions.LinePattern) line.m_lineStyle.m_enumPattern, line.m_lineStyle.m_iPatternScale, (global::ElvaRo.RenderingDefinitions.LineAntialias) line.m_lineStyle.m_enumAntiAliasing, line.m_lineStyle.amvlw.amvqe(highlightColor, 50).amvqd(), line.m_lineStyle.amyyx, true, false);
 									} else {
 										line.amyys = false;
-										path = amxhg.CreateLine(new ElvaRo.RenderingDefinitions.PointFloat[]{new ElvaRo.RenderingDefinitions.PointFloat(amxgg, lineY), new ElvaRo.RenderingDefinitions.PointFloat(amwza - amxgi, lineY)}, false, (float) line.m_lineStyle.m_dWidth, (global::ElvaRo.RenderingDefinitions.LinePattern) line.m_lineStyle.m_enumPattern, line.m_lineStyle.m_iPatternScale, (global::ElvaRo.RenderingDefinitions.LineAntialias) line.m_lineStyle.m_enumAntiAliasing, line.m_lineStyle.amvlw.amvqd(), line.m_lineStyle.amyyx, true, false);
+										path = amxhg.CreateLine(new ElvaRo.RenderingDefinitions.PointFloat[]{new ElvaRo.RenderingDefinitions.PointFloat(amxgg, lineY), new ElvaRo.RenderingDefinitions.PointFloat(m_iClientSizeW - amxgi, lineY)}, false, (float) line.m_lineStyle.m_dWidth, (global::ElvaRo.RenderingDefinitions.LinePattern) line.m_lineStyle.m_enumPattern, line.m_lineStyle.m_iPatternScale, (global::ElvaRo.RenderingDefinitions.LineAntialias) line.m_lineStyle.m_enumAntiAliasing, line.m_lineStyle.amvlw.amvqd(), line.m_lineStyle.amyyx, true, false);
 									}
 									ElvaRo.RenderingDefinitions.RectangleRD lineRect = graphArea;
 									lineRect.X = left;
@@ -233,7 +233,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 								// clipFirst decides whether the clip rectangle is set before or
 								// after the mask block. When amxhf.amvzh equals tasnm.amwks it is
 								// set after.
-								bool clipFirst = !(amxhf.amvzh == tasnm.amwks);
+								bool clipFirst = !(amxhf.Item == ElvaRo.Common.InternalEnums.Destination.FileSVG);
 								// Each band starts from an Empty clip, so the previous band's clip
 								// does not carry over.
 								amxhg.SetClipRect(ElvaRo.RenderingDefinitions.RectangleRD.Empty);
@@ -283,12 +283,12 @@ namespace ElvaRo.WPF.ChartingMVVM {
 											}
 										} else {
 											left = amwzj - borderMargin;
-											right = amwza - amwzk - amwzj + 2 * borderMargin;
+											right = m_iClientSizeW - amwzk - amwzj + 2 * borderMargin;
 										}
 										band.ancaa = false;
 										// The rectangle is inset 1 px on each side horizontally.
 										// Its height counts both edge rows.
-										band.anbzu = new ElvaRo.RenderingDefinitions.RectangleRD(amwzj + 1, bandTop, amwza - amwzk - amwzj - 2, bandBottom - bandTop + 1);
+										band.anbzu = new ElvaRo.RenderingDefinitions.RectangleRD(amwzj + 1, bandTop, m_iClientSizeW - amwzk - amwzj - 2, bandBottom - bandTop + 1);
 
 										if (m_viewXY.m_autoLabelLocator.m_bEnableSeriesTitleAutoPlacement && band.m_title.m_bAutoPlacement) {
 											band.anbzu.amvlm(m_viewXY.analy);
@@ -311,7 +311,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 											global::ElvaRo.RenderingEngine.DrawData mask = amyce(band, minimum, maximum, segmentTop, segmentHeight);
 											// The mask area covers the whole control, from (0,0)
 											// to amwza by amwyz.
-											global::ElvaRo.RenderingEngine.DrawData maskArea = amxhg.CreateRectangle(new ElvaRo.RenderingDefinitions.RectangleRD(0f, 0f, amwza, amwyz), 0d, ElvaRo.RenderingDefinitions.ColorRD.White, ElvaRo.RenderingDefinitions.ColorRD.White, 0d);
+											global::ElvaRo.RenderingEngine.DrawData maskArea = amxhg.CreateRectangle(new ElvaRo.RenderingDefinitions.RectangleRD(0f, 0f, m_iClientSizeW, m_iClientSizeH), 0d, ElvaRo.RenderingDefinitions.ColorRD.White, ElvaRo.RenderingDefinitions.ColorRD.White, 0d);
 											amxhg.ResetClipPaths();
 											amxhg.AddClipRegion(maskArea);
 											amxhg.AddExcludedRegion(mask);
@@ -346,8 +346,8 @@ namespace ElvaRo.WPF.ChartingMVVM {
 											axisScale = xAxis.anfic.amznq;
 										}
 										double scaleValue = axisScale.amznz;
-										int widthPixels = amwza - amxgg - amxgi;
-										float leftX = amxgg, rightX = amwza - amxgi;
+										int widthPixels = m_iClientSizeW - amxgg - amxgi;
+										float leftX = amxgg, rightX = m_iClientSizeW - amxgi;
 										if (section != null) {
 											leftX = (int) section.amzod.Left;
 											// The right edge is held to the section. Example:
@@ -370,7 +370,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 										// A band wholly left of the left margin or right of the
 										// right margin is skipped. Its title still goes to anafp,
 										// and its fill colours are restored.
-										if (bandRight < m_viewXY.m_iMarginLeft || amwza - m_viewXY.m_iMarginRight < bandLeft) {
+										if (bandRight < m_viewXY.m_iMarginLeft || m_iClientSizeW - m_viewXY.m_iMarginRight < bandLeft) {
 											m_viewXY.m_autoLabelLocator.anafp(band.m_title);
 											band.m_fill.amvlw = fillColor;
 											band.m_fill.amyxs = gradientColor;
@@ -406,7 +406,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 										bool hasMask = band.ancwk != null;
 										if (hasMask) {
 											global::ElvaRo.RenderingEngine.DrawData mask = amyce(band, minimum, maximum, m_viewXY.analy.Top, m_viewXY.analy.Height);
-											global::ElvaRo.RenderingEngine.DrawData maskArea = amxhg.CreateRectangle(new ElvaRo.RenderingDefinitions.RectangleRD(0f, 0f, amwza, amwyz), 0d, ElvaRo.RenderingDefinitions.ColorRD.White, ElvaRo.RenderingDefinitions.ColorRD.White, 0d);
+											global::ElvaRo.RenderingEngine.DrawData maskArea = amxhg.CreateRectangle(new ElvaRo.RenderingDefinitions.RectangleRD(0f, 0f, m_iClientSizeW, m_iClientSizeH), 0d, ElvaRo.RenderingDefinitions.ColorRD.White, ElvaRo.RenderingDefinitions.ColorRD.White, 0d);
 											amxhg.ResetClipPaths();
 											amxhg.AddClipRegion(maskArea);
 											amxhg.AddExcludedRegion(mask);
@@ -486,7 +486,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 				// break in this part, and m_bClipOnScaleBreak set.
 				clipOnScaleBreak = xAxis.anfiy(partIndex) && annotation.m_bClipOnScaleBreak && partIndex == 0 && annotation.amzcp.m_enumScrollMode == XAxisScrollMode.None;
 			}
-			ElvaRo.RenderingDefinitions.RectangleRD clipRect = new ElvaRo.RenderingDefinitions.RectangleRD(0, 0, amwza, amwyz);
+			ElvaRo.RenderingDefinitions.RectangleRD clipRect = new ElvaRo.RenderingDefinitions.RectangleRD(0, 0, m_iClientSizeW, m_iClientSizeH);
 			ElvaRo.RenderingDefinitions.RectangleRD fillClipRect = clipRect;
 			global::ElvaRo.RenderingEngine.DrawData clipGeometry = null;
 			ElvaRo.RenderingDefinitions.PointFloat anchor, textOrigin;

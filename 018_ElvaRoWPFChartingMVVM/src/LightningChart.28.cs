@@ -281,7 +281,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             {
                 // Without the margin limit, an X-bound title may run the full height of the
                 // control within the band's horizontal extent.
-                amxhg.SetClipRect(new ElvaRo.RenderingDefinitions.RectangleRD(bounds.X, 0, bounds.Width, this.amwyz));
+                amxhg.SetClipRect(new ElvaRo.RenderingDefinitions.RectangleRD(bounds.X, 0, bounds.Width, this.m_iClientSizeH));
 
             }
             else

@@ -255,12 +255,12 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // Midpoint between the left margin and amwza less the right margin. Example:
                 // m_iMarginLeft 60, amwza 800 and m_iMarginRight 40 give (60 + 800 - 40) / 2 =
                 // 410.
-                titleXPos = (m_viewXY.m_iMarginLeft + this.amwza - m_viewXY.m_iMarginRight) / 2;
+                titleXPos = (m_viewXY.m_iMarginLeft + this.m_iClientSizeW - m_viewXY.m_iMarginRight) / 2;
                 titleHAlign = Alignment.Center;
             }
             else if (title.m_enumHorizAlign == XAxisTitleAlignmentHorizontal.Right)
             {
-                titleXPos = (this.amwza - m_viewXY.m_iMarginRight - 1);
+                titleXPos = (this.m_iClientSizeW - m_viewXY.m_iMarginRight - 1);
                 titleHAlign = Alignment.Near;
                 // Border belongs to real title object so
                 // need to adjust shadow position.
@@ -464,7 +464,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     {
                         // Draw only if the series is visible in clip area
 
-                        bool bClipCropping = !(this.amxhf.amvzh == tasnm.amwks);
+                        bool bClipCropping = !(this.amxhf.Item == ElvaRo.Common.InternalEnums.Destination.FileSVG);
 
                         // bClipCropping decides whether the series rectangle becomes the clip
                         // before the clip-area geometry is applied or only after it.
@@ -480,7 +480,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                             // geom0 covers the whole amwza by amwyz area; geom1 holds the clip
                             // bands.
-                            global::ElvaRo.RenderingEngine.DrawData geom0 = this.amxhg.CreateRectangle(new RectangleRD(0, 0, this.amwza, this.amwyz), 0, ColorRD.White,
+                            global::ElvaRo.RenderingEngine.DrawData geom0 = this.amxhg.CreateRectangle(new RectangleRD(0, 0, this.m_iClientSizeW, this.m_iClientSizeH), 0, ColorRD.White,
                                 ColorRD.White, 0);
 
                             this.amxhg.ResetClipPaths();
@@ -500,8 +500,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                         if (ser.ancvp != null && 0 < ser.ancvp.Length)
                         {
                             global::ElvaRo.RenderingEngine.DrawData geom = new global::ElvaRo.RenderingEngine.DrawData(global::ElvaRo.RenderingEngine.DrawData.sitfw.amwac);
-                            geom.amvzu(ser.ancvp);
-                            geom.amvzo = new System.Drawing.SolidBrush(tasnc.amwjk(ser.m_fill.amvlw));
+                            geom.AddPoints(ser.ancvp);
+                            geom.FillBrush = new System.Drawing.SolidBrush(tasnc.amwjk(ser.m_fill.amvlw));
                             this.amxhg.DrawPrimitive(geom, true);
                             // The border is drawn after the fill, so it stays on top of it.
                             if (ser.m_bBorderVisible)
@@ -833,8 +833,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                 }
             }
 
-            geom1.amvzj = new List<ElvaRo.RenderingDefinitions.PointFloat>(allArea);
-            geom1.amvzo = new System.Drawing.SolidBrush(System.Drawing.Color.White);
+            geom1.Points = new List<ElvaRo.RenderingDefinitions.PointFloat>(allArea);
+            geom1.FillBrush = new System.Drawing.SolidBrush(System.Drawing.Color.White);
 
             return geom1;
         }
@@ -985,7 +985,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 yLayout = m_viewXY.m_axisLayout.m_YAxesLayout;
             }
 
-            bool bClipCropping = !(amxhf.amvzh == tasnm.amwks);
+            bool bClipCropping = !(amxhf.Item == ElvaRo.Common.InternalEnums.Destination.FileSVG);
             // The clip starts at amxhk and is replaced per collection by axisRect. It is not
             // restored at the end.
             this.amxhg.SetClipRect(this.amxhk);
@@ -1168,8 +1168,8 @@ namespace ElvaRo.WPF.ChartingMVVM
             global::ElvaRo.RenderingEngine.DrawData tgeom = new global::ElvaRo.RenderingEngine.DrawData(global::ElvaRo.RenderingEngine.DrawData.sitfw.amwac);
 
             ElvaRo.RenderingDefinitions.PointFloat[] inside = this.ClipPointsToGraph(points);
-            tgeom.amvzu(inside);
-            tgeom.amvzo = new System.Drawing.SolidBrush(tasnc.amwjk(fill.amvlw));
+            tgeom.AddPoints(inside);
+            tgeom.FillBrush = new System.Drawing.SolidBrush(tasnc.amwjk(fill.amvlw));
         
             return tgeom;
         }
@@ -1189,8 +1189,8 @@ namespace ElvaRo.WPF.ChartingMVVM
             // as inside.
             var totalLeft = m_viewXY.m_iMarginLeft;
             var totalTop = m_viewXY.m_iMarginTop;
-            var totalRight = this.amwza - m_viewXY.m_iMarginRight;
-            var totalBottom = this.amwyz - m_viewXY.m_iMarginBottom;
+            var totalRight = this.m_iClientSizeW - m_viewXY.m_iMarginRight;
+            var totalBottom = this.m_iClientSizeH - m_viewXY.m_iMarginBottom;
 
             bool firstMatch = true;
             // The last point is never a run start; it only enters as a run end.

@@ -121,7 +121,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     }
                 }
                 //Check the license in use  
-                global::tasnm licenseToUse;
+                ElvaRo.Common.InternalEnums.Destination licenseToUse;
                 int status;
                 if (!amxkb(out status))
                 {
@@ -192,7 +192,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // GDI rendering always uses license kind amwkn, whatever amwyn holds.
                 if (bWillUseGDIRendering)
                 {
-                    licenseToUse = global::tasnm.amwkn;
+                    licenseToUse = ElvaRo.Common.InternalEnums.Destination.Form;
                 }
                 // The default clear colour is black; a background fill overrides it.
                 m_iColorRenderDeviceClear = ElvaRo.RenderingDefinitions.ColorRD.Black.amvqd();
@@ -203,19 +203,19 @@ namespace ElvaRo.WPF.ChartingMVVM
                 if (bWillUseGDIRendering || m_bTriggerGDIRender)
                 {
                     //Test rendering is licensed
-                    if (amxdj.Status > 0 && status <= 2 && amwya != null)
+                    if (amxdj.Status > 0 && status <= 2 && m_activeView != null)
                     {
-                        if (amwya.amtbt == null)
+                        if (m_activeView.m_chart == null)
                         {
-                            amwya.anglb(this);
+                            m_activeView.anglb(this);
                         }
 
                         if (amwyd && amxot(amwzb, amwzc) == false)
                         {
                             break;
                         }
-                        amwzb = amwza;
-                        amwzc = amwyz;
+                        amwzb = m_iClientSizeW;
+                        amwzc = m_iClientSizeH;
                         amwib(true);
 
                         // An XY view on the GDI path is drawn entirely by amyaf and always ends
@@ -236,7 +236,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 break;
                             }
 
-                            if (licenseToUse == global::tasnm.amwko)
+                            if (licenseToUse == ElvaRo.Common.InternalEnums.Destination.Print)
                             {
                                 amxkw();
                                 amxkv();
@@ -244,9 +244,9 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                             // amxhf is rebuilt only when the license kind or amwzu changes;
                             // otherwise it is reused across passes.
-                            if (amxhf == null || amxhf.amvzh != licenseToUse || amxhf.amvzi != amwzu)
+                            if (amxhf == null || amxhf.Item != licenseToUse || amxhf.Text != m_strDestinationGDIFilename)
                             {
-                                amxhf = new global::tasmt(this, licenseToUse, amwzu);
+                                amxhf = new ChartItemBinding(this, licenseToUse, m_strDestinationGDIFilename);
                             }
                             try
                             {
@@ -263,7 +263,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     if ((ex as ChartException).ExceptionInfo.ChartMessageInfo.MessageType == MessageType.CancelSVGRendering)
                                     {
                                         amxpc(this, this, 0, "");
-                                        ChartTools.amyoy(amwzu);
+                                        ChartTools.amyoy(m_strDestinationGDIFilename);
                                         lock (amxbh)
                                         {
                                             amxbg = dcndy.amyga;
@@ -287,7 +287,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 // amxkx is called only on the license kind for which amxkw and
                                 // amxkv were called above. The GDI trigger is cleared whether or
                                 // not amyaf threw.
-                                if (licenseToUse == global::tasnm.amwko)
+                                if (licenseToUse == ElvaRo.Common.InternalEnums.Destination.Print)
                                 {
                                     amxkx();
                                 }
@@ -298,11 +298,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                             amwyx = 0;
                             break;
                         }
-                        else if (amwya is ElvaRo.WPF.ChartingMVVM.Views.ViewRound.ViewRoundBase) //View without 3D acceleration
+                        else if (m_activeView is ElvaRo.WPF.ChartingMVVM.Views.ViewRound.ViewRoundBase) //View without 3D acceleration
                         {
                             // Round views take the GDI engine but then continue into the device
                             // path below. amxca records that m_reGDI was prepared in this pass.
-                            if (licenseToUse == global::tasnm.amwko)
+                            if (licenseToUse == ElvaRo.Common.InternalEnums.Destination.Print)
                             {
                                 amxkw();
                                 amxkv();
@@ -311,16 +311,16 @@ namespace ElvaRo.WPF.ChartingMVVM
                             // its license kind.
                             if (m_reGDI == null)
                             {
-                                m_reGDI = new ElvaRo.RenderingEngines.Gdi.RenderingEngineGDI(this, licenseToUse, amwzu);
+                                m_reGDI = new ElvaRo.RenderingEngines.Gdi.RenderingEngineGDI(this, licenseToUse, m_strDestinationGDIFilename);
                                 global::tasjn rendererDevice = amxqy();
                                 m_reGDI.amwbd(this, rendererDevice);
                                 // Inside this branch amwya is always a ViewRoundBase, so this
                                 // assignment is always false.
-                                m_reGDI.AllowClipOptimization = !(amwya is ElvaRo.WPF.ChartingMVVM.Views.ViewRound.ViewRoundBase);
+                                m_reGDI.AllowClipOptimization = !(m_activeView is ElvaRo.WPF.ChartingMVVM.Views.ViewRound.ViewRoundBase);
                             }
                             else
                             {
-                                m_reGDI.fileName = amwzu;
+                                m_reGDI.fileName = m_strDestinationGDIFilename;
                                 m_reGDI.amwes = licenseToUse;
                             }
                             m_reGDI.amwet = m_iColorRenderDeviceClear;
@@ -503,13 +503,13 @@ namespace ElvaRo.WPF.ChartingMVVM
                     }
                     // A size of 1 pixel or less is recomputed once from ActualWidth and
                     // ActualHeight. If it is still that small, the pass ends.
-                    if (amwza <= 1 || amwyz <= 1)
+                    if (m_iClientSizeW <= 1 || m_iClientSizeH <= 1)
                     {
                         // The int casts truncate ActualWidth and ActualHeight before they are
                         // scaled.
                         UpdateRenderSize((int)base.ActualWidth, (int)base.ActualHeight);
                     }
-                    if (amwza <= 1 || amwyz <= 1)
+                    if (m_iClientSizeW <= 1 || m_iClientSizeH <= 1)
                     {
                         amwyx = 0;
                         lock (amxbh)
@@ -521,8 +521,8 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                     // amwzb and amwzc hold the size last rendered; amxot compares against them on
                     // later passes.
-                    amwzb = amwza;
-                    amwzc = amwyz;
+                    amwzb = m_iClientSizeW;
+                    amwzc = m_iClientSizeH;
 
                     // *** Pre-processing for automatic map tile fetching
                     if (m_chartType == ActiveView.ViewXY)
@@ -541,7 +541,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                             m_viewXY.m_map.andta |= amxvn();
 
                                             // *** Map fetcher scans the map content: ***
-                                            bool bJustStarted = m_viewXY.m_map.andvn(amwza, amwyz);
+                                            bool bJustStarted = m_viewXY.m_map.andvn(m_iClientSizeW, m_iClientSizeH);
                                             // While amxbk is set and the map fetcher reports
                                             // andwi, the frame is skipped. If the fetcher was
                                             // already running, the frame is drawn but marked
@@ -570,10 +570,10 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // point. Later size changes do not recreate it here.
                     if (amxfw == null)
                     {
-                        m_rd.MakeRectangle(new ElvaRo.RenderingDefinitions.RectangleRD(0, 0, amwza, amwyz), 0.0d, ElvaRo.RenderingDefinitions.ColorRD.White, ElvaRo.RenderingDefinitions.ColorRD.White, ref amxfw);
+                        m_rd.MakeRectangle(new ElvaRo.RenderingDefinitions.RectangleRD(0, 0, m_iClientSizeW, m_iClientSizeH), 0.0d, ElvaRo.RenderingDefinitions.ColorRD.White, ElvaRo.RenderingDefinitions.ColorRD.White, ref amxfw);
                     }
 
-                    amxov(amwza, amwyz);
+                    amxov(m_iClientSizeW, m_iClientSizeH);
 
                     if (amxew != null)
                     {
@@ -599,7 +599,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                     if (m_rd.IsReadyForDrawing()) //Rendering context exists for chart?
                     {
-                        m_rd.BeginRenderWPF(amwza, amwyz);
+                        m_rd.BeginRenderWPF(m_iClientSizeW, m_iClientSizeH);
                     }
                     else
                     {
@@ -817,8 +817,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                             new ElvaRo.RenderingDefinitions.RectangleRD(
                             amxgg,
                             amxgh,
-                            amwza - amxgg - amxgi,
-                            amwyz - amxgh - amxgj));
+                            m_iClientSizeW - amxgg - amxgi,
+                            m_iClientSizeH - amxgh - amxgj));
                         m_rd.EnableAntiAlias(false);
                         m_rd.DisableStencil(); // clear to black before overlay
                         //Draw the missing licence rendering bar
@@ -1086,7 +1086,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         {
                             // With amygt set, amxnm writes the file only for license kind amwkr.
                             // bFileFound then reports whether the file exists.
-                            if (amwyn == global::tasnm.amwkr)
+                            if (amwyn == ElvaRo.Common.InternalEnums.Destination.FileEMF)
                             {
                                 amxnm(amxeq.amygu);
                             }
@@ -1266,8 +1266,8 @@ namespace ElvaRo.WPF.ChartingMVVM
         internal void UpdateRenderSize(double width, double height)
         {
             amxku();
-            amwza = (int)((double)(width) * amxbu); // This screen metrics scaling step is what we want.
-            amwyz = (int)((double)(height) * amxbv);
+            m_iClientSizeW = (int)((double)(width) * amxbu); // This screen metrics scaling step is what we want.
+            m_iClientSizeH = (int)((double)(height) * amxbv);
         }
         #endregion
     }

@@ -111,7 +111,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			{
 			  	// This is a fraction of the height above the bottom margin. With height 600,
 			  	// bottom margin 50 and amzcf 0.5, the value is 275.
-			  	float positionY = (amwyz - m_viewXY.m_iMarginBottom) * title.amzcf;
+			  	float positionY = (m_iClientSizeH - m_viewXY.m_iMarginBottom) * title.amzcf;
             	AxisX axisX = null;
 				if (m_viewXY.m_listXAxes != null && m_viewXY.m_listXAxes.Count > 0)
 				{
@@ -165,7 +165,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				{
 					// The same fraction is measured inside the right margin, starting where that
 					// margin begins.
-					position = new PointFloat(amwza - m_viewXY.m_iMarginRight 
+					position = new PointFloat(m_iClientSizeW - m_viewXY.m_iMarginRight 
 					                        + title.amzcb * m_viewXY.m_iMarginRight - title.amvlr.Width / 2, 
 					                        positionY);
 				}
@@ -217,12 +217,12 @@ namespace ElvaRo.WPF.ChartingMVVM
 			if (vertical)
 			{
 				start = m_viewXY.m_iMarginTop;
-				end = amwyz - m_viewXY.m_iMarginBottom;
+				end = m_iClientSizeH - m_viewXY.m_iMarginBottom;
 			}
 			else
 			{
 				start = m_viewXY.m_iMarginLeft;
-				end = amwza - m_viewXY.m_iMarginRight;
+				end = m_iClientSizeW - m_viewXY.m_iMarginRight;
 			}
 			int lineCount = count / 2;
 			PointFloat[] result = null;
@@ -300,12 +300,12 @@ namespace ElvaRo.WPF.ChartingMVVM
 					}
 					else if (axisY.m_miniScale.m_enumHorizAlign == AlignmentHorizontal.Center)
 					{
-						scaleX = (m_viewXY.m_iMarginLeft+ amwza - m_viewXY.m_iMarginRight) / 2 
+						scaleX = (m_viewXY.m_iMarginLeft+ m_iClientSizeW - m_viewXY.m_iMarginRight) / 2 
 						    + axisY.m_miniScale.m_offset.X - scaleWidth / 2;
 					}
 					else if (axisY.m_miniScale.m_enumHorizAlign == AlignmentHorizontal.Right)
 					{
-						scaleX = amwza - m_viewXY.m_iMarginRight + axisY.m_miniScale.m_offset.X - scaleWidth;
+						scaleX = m_iClientSizeW - m_viewXY.m_iMarginRight + axisY.m_miniScale.m_offset.X - scaleWidth;
 					}
 					scaleX += offsetX;
 				}
@@ -618,7 +618,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 		private void DrawGraphBorder()
 		{
 		    LineStyle lineStyle = new LineStyle(null);
-		    lineStyle.amvlw = amwya.m_tbMarginBorder.anaba;
+		    lineStyle.amvlw = m_activeView.m_tbMarginBorder.anaba;
 			lineStyle.m_dWidth = 1; 
 			lineStyle.m_enumPattern = LinePattern.Solid;
 			lineStyle.m_enumAntiAliasing = LineAntialias.None;
@@ -651,14 +651,14 @@ namespace ElvaRo.WPF.ChartingMVVM
 		{
 			if (m_fillBackground != null)
 			{
-				RectangleRD chartRect = new RectangleRD(0, 0, amwza, amwyz); 
+				RectangleRD chartRect = new RectangleRD(0, 0, m_iClientSizeW, m_iClientSizeH); 
 				// The fill starts one pixel before the origin. For a width of 800 it covers -1
 				// through 800.
 				RectangleRD fillRect = new RectangleRD(-1, -1, (int)(chartRect.Width + 1), (int)(chartRect.Height + 1));
 				RectangleRD savedGraphRect = new RectangleRD(m_viewXY.analy.X, m_viewXY.analy.Y, m_viewXY.analy.Width, m_viewXY.analy.Height);
 				// In amwko mode the transform is reset, so amwzs is filled untransformed, and the
 				// transform is put back afterwards.
-				if (amwyn == tasnm.amwko)
+				if (amwyn == ElvaRo.Common.InternalEnums.Destination.Print)
 				{
 					System.Drawing.Drawing2D.Matrix transform = amxhg.m_graphics.Transform;
 					amxhg.m_graphics.ResetTransform();

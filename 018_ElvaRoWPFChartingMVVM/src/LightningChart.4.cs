@@ -181,7 +181,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         internal bool RaiseEvent(Delegate eventDelegate, object[] arguments)
         {
             // Returns false and raises nothing when there is no delegate or amwya is null.
-            if (eventDelegate == null || amwya == null)
+            if (eventDelegate == null || m_activeView == null)
             {
                 return false;
             }
@@ -265,8 +265,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                 amxaf = new global::tasrx();
             }
             amxaf.andmj.m_strText = str;
-            amxaf.andmj.m_pnLocation.m_dX = amwza / 2.0;
-            amxaf.andmj.m_pnLocation.m_dY = amwyz / 2.0;
+            amxaf.andmj.m_pnLocation.m_dX = m_iClientSizeW / 2.0;
+            amxaf.andmj.m_pnLocation.m_dY = m_iClientSizeH / 2.0;
             amxww(amxaf.andmj);
         }
 
@@ -279,8 +279,8 @@ namespace ElvaRo.WPF.ChartingMVVM
             {
                 amxac = new global::tasrw(this);
             }
-            amxac.andmj.m_pnLocation.m_dX = amwza / 2.0;
-            amxac.andmj.m_pnLocation.m_dY = amwyz / 2.0;
+            amxac.andmj.m_pnLocation.m_dX = m_iClientSizeW / 2.0;
+            amxac.andmj.m_pnLocation.m_dY = m_iClientSizeH / 2.0;
             if (amxpv())
             {
                 amxac.andmj.m_fill.Bitmap.amyls /= 2;
@@ -302,8 +302,8 @@ namespace ElvaRo.WPF.ChartingMVVM
             // The watermark's center sits half its size plus 10 in from the right and bottom
             // margins. Example: amwza 800, right margin 20, width 100 gives 800 - 20 - 50 - 10 =
             // 720 before PxToDip and the DPI factor.
-            amxao.andmj.m_pnLocation.m_dX = DpiHelper.DpiXFactor * DpiHelper.PxToDip(amwza - amwya.m_iMarginRight - amxao.andmj.m_size.m_dWidth / 2.0 - 10.0, true);
-            amxao.andmj.m_pnLocation.m_dY = DpiHelper.DpiYFactor * DpiHelper.PxToDip(amwyz - amwya.m_iMarginBottom - amxao.andmj.m_size.m_dHeight / 2.0 - 10.0, true);
+            amxao.andmj.m_pnLocation.m_dX = DpiHelper.DpiXFactor * DpiHelper.PxToDip(m_iClientSizeW - m_activeView.m_iMarginRight - amxao.andmj.m_size.m_dWidth / 2.0 - 10.0, true);
+            amxao.andmj.m_pnLocation.m_dY = DpiHelper.DpiYFactor * DpiHelper.PxToDip(m_iClientSizeH - m_activeView.m_iMarginBottom - amxao.andmj.m_size.m_dHeight / 2.0 - 10.0, true);
 
             amxww(amxao.andmj);
         }
@@ -317,8 +317,8 @@ namespace ElvaRo.WPF.ChartingMVVM
             {
                 amxad = new global::tasrv(this);
             }
-            amxad.andmj.m_pnLocation.m_dX = amwza / 2.0;
-            amxad.andmj.m_pnLocation.m_dY = amwyz / 2.0;
+            amxad.andmj.m_pnLocation.m_dX = m_iClientSizeW / 2.0;
+            amxad.andmj.m_pnLocation.m_dY = m_iClientSizeH / 2.0;
             amxww(amxad.andmj);
         }
         /// <summary>
@@ -333,8 +333,8 @@ namespace ElvaRo.WPF.ChartingMVVM
             // Placing the center half the size in from the far edges puts the box in the
             // bottom-right corner. Example: an 800 x 600 canvas with a 200 x 40 box gives a center
             // of (700, 580).
-            amxae.andmj.m_pnLocation.m_dX = amwza - amxae.andmj.m_size.m_dWidth / 2.0;
-            amxae.andmj.m_pnLocation.m_dY = amwyz - amxae.andmj.m_size.m_dHeight / 2.0;
+            amxae.andmj.m_pnLocation.m_dX = m_iClientSizeW - amxae.andmj.m_size.m_dWidth / 2.0;
+            amxae.andmj.m_pnLocation.m_dY = m_iClientSizeH - amxae.andmj.m_size.m_dHeight / 2.0;
             amxww(amxae.andmj);
         }
 
@@ -359,7 +359,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 amxau = "";
                 if (m_chartOptions.m_ShowHints == HintsVisible.Always || (m_chartOptions.m_ShowHints == HintsVisible.DesignTime && amxpv()))
                 {
-                    if (amwya is ElvaRo.WPF.ChartingMVVM.Views.ViewPolar.ViewPolar)
+                    if (m_activeView is ElvaRo.WPF.ChartingMVVM.Views.ViewPolar.ViewPolar)
                     {
                         if (m_viewPolar == null)
                         {
@@ -367,14 +367,14 @@ namespace ElvaRo.WPF.ChartingMVVM
                         }
                         else
                         {
-                            ElvaRo.WPF.ChartingMVVM.Views.ViewPolar.ViewPolar viewPolarLocal = amwya as ElvaRo.WPF.ChartingMVVM.Views.ViewPolar.ViewPolar;
+                            ElvaRo.WPF.ChartingMVVM.Views.ViewPolar.ViewPolar viewPolarLocal = m_activeView as ElvaRo.WPF.ChartingMVVM.Views.ViewPolar.ViewPolar;
                             if ((viewPolarLocal.m_listAxesPolar != null ? viewPolarLocal.m_listAxesPolar.Count : 0) == 0)
                             {
                                 amxau = "ViewPolar has been created with default initial values. \r\nYou should setup the view using public API \r\nusing Data, AxesPolar and Series Public classes.";
                             }
                         }
                     }
-                    else if (amwya is ElvaRo.WPF.ChartingMVVM.Views.ViewXY.ViewXY)
+                    else if (m_activeView is ElvaRo.WPF.ChartingMVVM.Views.ViewXY.ViewXY)
                     {
                         if (m_viewXY == null)
                         {
@@ -382,7 +382,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         }
                         else
                         {
-                            ElvaRo.WPF.ChartingMVVM.Views.ViewXY.ViewXY viewXYLocal = amwya as ElvaRo.WPF.ChartingMVVM.Views.ViewXY.ViewXY;
+                            ElvaRo.WPF.ChartingMVVM.Views.ViewXY.ViewXY viewXYLocal = m_activeView as ElvaRo.WPF.ChartingMVVM.Views.ViewXY.ViewXY;
                             bool bXaxesUndefined = (viewXYLocal.m_listXAxes != null ? viewXYLocal.m_listXAxes.Count : 0) == 0;
                             bool bYaxesUndefined = (viewXYLocal.m_listYAxes != null ? viewXYLocal.m_listYAxes.Count : 0) == 0;
                             if (bXaxesUndefined || bYaxesUndefined)
@@ -432,7 +432,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             PointFloat location;
             if (amxac == null)
             {
-                location = new PointFloat(amwza / 2f, amwyz / 2f);
+                location = new PointFloat(m_iClientSizeW / 2f, m_iClientSizeH / 2f);
             }
             else
             {
@@ -528,7 +528,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     text5 += " CustomText=";
                 }
                 text5 += "\t";
-                s = amxax + text + str3 + str4 + str6 + text5 + text2 + str + str2 + arg2 + text2 + text3 + text4 + "\t" + str5 + text2 + amwya.m_DebugString;
+                s = amxax + text + str3 + str4 + str6 + text5 + text2 + str + str2 + arg2 + text2 + text3 + text4 + "\t" + str5 + text2 + m_activeView.m_DebugString;
             }
             // The text is drawn at (2, 0) in light green with alpha 220.
             PointFloat location = new PointFloat(2f, 0f);
@@ -547,8 +547,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                 amxaf = new global::tasrx();
             }
             amxaf.andmj.m_strText = str;
-            amxaf.andmj.m_pnLocation.m_dX = amwza / 2.0;
-            amxaf.andmj.m_pnLocation.m_dY = amwyz / 2.0;
+            amxaf.andmj.m_pnLocation.m_dX = m_iClientSizeW / 2.0;
+            amxaf.andmj.m_pnLocation.m_dY = m_iClientSizeH / 2.0;
             amyds(amxaf.andmj);
         }
 
@@ -562,8 +562,8 @@ namespace ElvaRo.WPF.ChartingMVVM
             {
                 amxac = new global::tasrw(this);
             }
-            amxac.andmj.m_pnLocation.m_dX = amwza / 2.0;
-            amxac.andmj.m_pnLocation.m_dY = amwyz / 2.0;
+            amxac.andmj.m_pnLocation.m_dX = m_iClientSizeW / 2.0;
+            amxac.andmj.m_pnLocation.m_dY = m_iClientSizeH / 2.0;
             amyds(amxac.andmj);
         }
 
@@ -576,8 +576,8 @@ namespace ElvaRo.WPF.ChartingMVVM
             {
                 amxad = new global::tasrv(this);
             }
-            amxad.andmj.m_pnLocation.m_dX = amwza / 2.0;
-            amxad.andmj.m_pnLocation.m_dY = amwyz / 2.0;
+            amxad.andmj.m_pnLocation.m_dX = m_iClientSizeW / 2.0;
+            amxad.andmj.m_pnLocation.m_dY = m_iClientSizeH / 2.0;
             amyds(amxad.andmj);
         }
         /// <summary>
@@ -591,8 +591,8 @@ namespace ElvaRo.WPF.ChartingMVVM
             }
             // Unlike RenderWatermark, this centers the watermark. It shares the cached amxao, so
             // its text comes from whichever call created it first.
-            amxao.andmj.m_pnLocation.m_dX = amwza / 2.0;
-            amxao.andmj.m_pnLocation.m_dY = amwyz / 2.0;
+            amxao.andmj.m_pnLocation.m_dX = m_iClientSizeW / 2.0;
+            amxao.andmj.m_pnLocation.m_dY = m_iClientSizeH / 2.0;
             amyds(amxao.andmj);
         }
 
@@ -605,8 +605,8 @@ namespace ElvaRo.WPF.ChartingMVVM
             {
                 amxae = new global::tasrz(this);
             }
-            amxae.andmj.m_pnLocation.m_dX = amwza - amxae.andmj.m_size.m_dWidth / 2.0;
-            amxae.andmj.m_pnLocation.m_dY = amwyz - amxae.andmj.m_size.m_dHeight / 2.0;
+            amxae.andmj.m_pnLocation.m_dX = m_iClientSizeW - amxae.andmj.m_size.m_dWidth / 2.0;
+            amxae.andmj.m_pnLocation.m_dY = m_iClientSizeH - amxae.andmj.m_size.m_dHeight / 2.0;
             amyds(amxae.andmj);
         }
 
@@ -617,7 +617,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         {
             get
             {
-                return new RectangleRD(0f, 0f, (float)amwza, (float)amwyz);
+                return new RectangleRD(0f, 0f, (float)m_iClientSizeW, (float)m_iClientSizeH);
             }
         }
 
@@ -631,7 +631,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // The rectangle starts one unit before the top-left corner and is one unit larger
                 // each way, so it still reaches the far edges. Example: width 800 covers x from -1
                 // to 800.
-                var boundsForBackgroundFill = new RectangleRD(-1f, -1f, (float)(amwza + 1), (float)(amwyz + 1));
+                var boundsForBackgroundFill = new RectangleRD(-1f, -1f, (float)(m_iClientSizeW + 1), (float)(m_iClientSizeH + 1));
 
                 amxwp(boundsForBackgroundFill, m_fillBackground, false, RectangleRD.Empty);
             }

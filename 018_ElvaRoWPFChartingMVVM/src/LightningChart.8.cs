@@ -509,7 +509,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
     this.m_rd.DisableLights();
     if (flag)
       this.m_rd.InitializeXYDraw();
-    this.m_rd.SetViewPort(new ElvaRo.RenderingDefinitions.RectangleRD(0.0f, 0.0f, (float) this.amwza, (float) this.amwyz));
+    this.m_rd.SetViewPort(new ElvaRo.RenderingDefinitions.RectangleRD(0.0f, 0.0f, (float) this.m_iClientSizeW, (float) this.m_iClientSizeH));
     this.m_viewPie3D.anady();
     this.m_rd.SetViewAndProjectionMatrix(this.m_viewPie3D.m_camera.anbdv);
     for (int index = 0; index < sliceCount; ++index)

@@ -778,7 +778,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
             // The circle clip is set up only when PtInPolygon, given the center and radius against
             // the (0,0)-(amwza,amwyz) rectangle, returns false.
-            bool clipGraphCircle = !MathRoutines.PtInPolygon(new PointFloat[] { new PointFloat(0, 0), new PointFloat(amwza, 0), new PointFloat(amwza, amwyz), new PointFloat(0, amwyz) }, graphCenter, graphDiameter / 2.0f);
+            bool clipGraphCircle = !MathRoutines.PtInPolygon(new PointFloat[] { new PointFloat(0, 0), new PointFloat(m_iClientSizeW, 0), new PointFloat(m_iClientSizeW, m_iClientSizeH), new PointFloat(0, m_iClientSizeH) }, graphCenter, graphDiameter / 2.0f);
 
             if (clipGraphCircle)
             {

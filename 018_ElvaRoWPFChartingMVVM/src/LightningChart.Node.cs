@@ -35,6 +35,11 @@ namespace ElvaRo.WPF.ChartingMVVM
         internal int m_iMarginTop;
         internal int m_iMarginRight;
         internal int m_iMarginBottom;
+        internal int m_iClientSizeW;
+        internal int m_iClientSizeH;
+        internal System.Drawing.Graphics m_destinationGraphicsPrintGDI;
+        internal bool m_bAllowBitmapSaveOnSVG;
+        internal string m_strDestinationGDIFilename;
         internal bool m_bDisposing;
         internal bool m_bDisposed;
 

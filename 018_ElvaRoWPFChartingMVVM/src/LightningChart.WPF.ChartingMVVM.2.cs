@@ -64,8 +64,8 @@ namespace ElvaRo.WPF.ChartingMVVM
             else
             {
                 //Draw as overlay
-                var theirSampleWidth = amwza;
-                var theirSampleHeight = amwyz;
+                var theirSampleWidth = m_iClientSizeW;
+                var theirSampleHeight = m_iClientSizeH;
                 int destSamplext = m_rd.GetRenderTarget();
                 //Don't try to release textures if they are retained
                 if (0 <= amwzw && (!m_rd.TextureSizeMatch(amwzw, theirSampleWidth, theirSampleHeight)))

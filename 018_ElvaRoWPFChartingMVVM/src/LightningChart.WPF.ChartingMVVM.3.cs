@@ -72,18 +72,18 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
 			amxhg.SetClipRect(m_viewXY.analy);
 			// The amxvw call may change amwza and amwyz. They are saved here and restored
 			// afterwards, and analx and analv are recomputed from the restored size.
-			int savedWidth = amwza;
-			int savedHeight = amwyz;
-			amwzb = amwza;
-			amwzc = amwyz;
+			int savedWidth = m_iClientSizeW;
+			int savedHeight = m_iClientSizeH;
+			amwzb = m_iClientSizeW;
+			amwzc = m_iClientSizeH;
 			m_viewXY.analx = m_viewXY.anabg();
 			m_viewXY.analv = m_viewXY.GetGraphSegmentInfo();
 			amxfm = true;
 			amxvw();
-			amwza = savedWidth;
-			amwyz = savedHeight;
-			amwzb = amwza;
-			amwzc = amwyz;
+			m_iClientSizeW = savedWidth;
+			m_iClientSizeH = savedHeight;
+			amwzb = m_iClientSizeW;
+			amwzc = m_iClientSizeH;
 			m_viewXY.analx = m_viewXY.anabg();
 			m_viewXY.analv = m_viewXY.GetGraphSegmentInfo();
 		}
@@ -118,14 +118,14 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
 					axis.anfhx.X = MathRoutines.RoundToInt(axis.ValueToCoord(sweepStart, bCheckVertical: true));
 					axis.anfhx.Y = m_viewXY.analy.Y;
 					axis.anfhx.Height = m_viewXY.analy.Height;
-					axis.anfhx.Width = amwza - m_viewXY.m_iMarginRight - axis.anfhx.X - 1f;
+					axis.anfhx.Width = m_iClientSizeW - m_viewXY.m_iMarginRight - axis.anfhx.X - 1f;
 					if (axis.anfhx.Width > 0f)
 					{
 						amxhg.SetClipRect(axis.anfhx);
 						amydt(axis, axis.m_dMinimum, axis.m_dMaximum, 0, sweepStart, sweepPart, renderOption);
 						axis.anfhx.Y = 0f;
-						axis.anfhx.Height = amwyz;
-						axis.anfhx.Width = amwza - axis.anfhx.X;
+						axis.anfhx.Height = m_iClientSizeH;
+						axis.anfhx.Width = m_iClientSizeW - axis.anfhx.X;
 						amxhg.SetClipRect(amxhk);
 					}
 					ElvaRo.RenderingDefinitions.RectangleRD graphArea = m_viewXY.analy;
@@ -136,10 +136,10 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
 					// that pixel plus the gap would pass the right margin, the left edge moves
 					// right by the overflow so the gap stays clear.
 					int sweepCoord = MathRoutines.RoundToInt(axis.ValueToCoord(axis.m_dScrollPos - range, bCheckVertical: true));
-					int gapPixels = MathRoutines.RoundToInt((amwza - m_viewXY.m_iMarginLeft - m_viewXY.m_iMarginRight) * axis.m_dSweepingGapPercents / 100.0);
-					if (sweepCoord + gapPixels > amwza - m_viewXY.m_iMarginRight)
+					int gapPixels = MathRoutines.RoundToInt((m_iClientSizeW - m_viewXY.m_iMarginLeft - m_viewXY.m_iMarginRight) * axis.m_dSweepingGapPercents / 100.0);
+					if (sweepCoord + gapPixels > m_iClientSizeW - m_viewXY.m_iMarginRight)
 					{
-						axis.anfhy.X += sweepCoord + gapPixels - (amwza - m_viewXY.m_iMarginRight);
+						axis.anfhy.X += sweepCoord + gapPixels - (m_iClientSizeW - m_viewXY.m_iMarginRight);
 					}
 					axis.anfhy.Width = sweepCoord - axis.anfhy.X;
 					if (axis.anfhy.Width > 0f)
@@ -148,7 +148,7 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
 						// Values are shifted up by one range to draw the previous sweep into the
 						// older region.
 						amydt(axis, axis.m_dMinimum + range, axis.m_dMaximum + range, 1, axis.m_dMinimum + range, sweepPart, renderOption);
-						axis.anfhy.Height = amwyz;
+						axis.anfhy.Height = m_iClientSizeH;
 						amxhg.SetClipRect(amxhk);
 					}
 				}

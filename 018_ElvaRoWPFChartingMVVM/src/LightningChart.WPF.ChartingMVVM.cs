@@ -125,8 +125,8 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
 		if (m_viewXY.m_autoLabelLocator.m_bEnableSeriesTitleAutoPlacement && 0 < m_viewXY.m_autoLabelLocator.anaef.Count)
 		{
 			// amwyn is switched to amwkn only while locations are computed, then restored.
-			global::tasnm previousState = amwyn;
-			amwyn = global::tasnm.amwkn;
+			ElvaRo.Common.InternalEnums.Destination previousState = amwyn;
+			amwyn = ElvaRo.Common.InternalEnums.Destination.Form;
 			m_viewXY.m_autoLabelLocator.m_bXAxisScrolling = xAxisScrolling;
 			m_viewXY.m_autoLabelLocator.CalculateLocations();
 			amwyn = previousState;
@@ -153,7 +153,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
 		float height = (float)label.m_size.Height;
 		RectangleRD previousClip = RectangleRD.Empty;
 		// Without an XY view, the graph area is the whole chart of amwza by amwyz.
-		RectangleRD graphArea = new RectangleRD(0f, 0f, amwza, amwyz);
+		RectangleRD graphArea = new RectangleRD(0f, 0f, m_iClientSizeW, m_iClientSizeH);
 		if (m_viewXY != null)
 		{
 			graphArea = m_viewXY.analx;
@@ -412,7 +412,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
 								// amwyz.
 								if (legend.m_bVisible && 5 <= (int)legend.m_position && (int)legend.m_position <= 7)
 								{
-									titleY = amwyz - m_title.anbzh / 2f;
+									titleY = m_iClientSizeH - m_title.anbzh / 2f;
 									legendFound = true;
 									break;
 								}
@@ -422,28 +422,28 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
 						{
 							// A bottom margin of 60, an axis space of 20 and an amwyz of 400 give
 							// 390.
-							titleY = (float)amwyz - marginBottom / 2f + (float)axisSpace;
+							titleY = (float)m_iClientSizeH - marginBottom / 2f + (float)axisSpace;
 						}
 					}
 					else
 					{
-						titleY = (float)amwyz - marginBottom / 2f + (float)axisSpace;
+						titleY = (float)m_iClientSizeH - marginBottom / 2f + (float)axisSpace;
 					}
 				}
 				else
 				{
-					titleY = (float)amwyz - marginBottom / 2f + (float)axisSpace;
+					titleY = (float)m_iClientSizeH - marginBottom / 2f + (float)axisSpace;
 				}
 			}
 			else
 			{
-				titleY = (float)amwyz - m_title.amvlr.Height / 2f;
+				titleY = (float)m_iClientSizeH - m_title.amvlr.Height / 2f;
 			}
 		}
 		else
 		{
 			// LeftCenter, RightCenter and any other value centre the title vertically.
-			titleY = (float)amwyz / 2f;
+			titleY = (float)m_iClientSizeH / 2f;
 		}
 		float titleX = 0f;
 		float borderWidth = 0f;
@@ -479,32 +479,32 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
 			placement.amzkf = Alignment.Far;
 			break;
 		case ChartTitleAlignment.TopCenter:
-			titleX = (float)amwza / 2f + (float)m_title.m_offset.m_iX;
+			titleX = (float)m_iClientSizeW / 2f + (float)m_title.m_offset.m_iX;
 			titleY += borderWidth + (float)m_title.m_offset.m_iY + ((style == BorderType.Outer) ? borderWidth : 0f);
 			placement.amzkf = Alignment.Center;
 			break;
 		case ChartTitleAlignment.BottomCenter:
-			titleX = (float)amwza / 2f + (float)m_title.m_offset.m_iX;
+			titleX = (float)m_iClientSizeW / 2f + (float)m_title.m_offset.m_iX;
 			titleY += (float)m_title.m_offset.m_iY - ((style == BorderType.Outer) ? borderWidth : 0f);
 			placement.amzkf = Alignment.Center;
 			break;
 		case ChartTitleAlignment.TopRightMargin:
-			titleX = (float)amwza - marginRight + (float)m_title.m_offset.m_iX - ((style == BorderType.Outer) ? borderWidth : 0f);
+			titleX = (float)m_iClientSizeW - marginRight + (float)m_title.m_offset.m_iX - ((style == BorderType.Outer) ? borderWidth : 0f);
 			titleY += borderWidth + (float)m_title.m_offset.m_iY + ((style == BorderType.Outer) ? borderWidth : 0f);
 			placement.amzkf = Alignment.Near;
 			break;
 		case ChartTitleAlignment.BottomRightMargin:
-			titleX = (float)amwza - marginRight + (float)m_title.m_offset.m_iX - ((style == BorderType.Outer) ? borderWidth : 0f);
+			titleX = (float)m_iClientSizeW - marginRight + (float)m_title.m_offset.m_iX - ((style == BorderType.Outer) ? borderWidth : 0f);
 			titleY += (float)m_title.m_offset.m_iY - ((style == BorderType.Outer) ? borderWidth : 0f);
 			placement.amzkf = Alignment.Near;
 			break;
 		case ChartTitleAlignment.TopRight:
-			titleX = (float)amwza + (float)m_title.m_offset.m_iX - ((style == BorderType.Outer) ? borderWidth : 0f);
+			titleX = (float)m_iClientSizeW + (float)m_title.m_offset.m_iX - ((style == BorderType.Outer) ? borderWidth : 0f);
 			titleY += borderWidth + (float)m_title.m_offset.m_iY + ((style == BorderType.Outer) ? borderWidth : 0f);
 			placement.amzkf = Alignment.Near;
 			break;
 		case ChartTitleAlignment.BottomRight:
-			titleX = (float)amwza + (float)m_title.m_offset.m_iX - ((style == BorderType.Outer) ? borderWidth : 0f);
+			titleX = (float)m_iClientSizeW + (float)m_title.m_offset.m_iX - ((style == BorderType.Outer) ? borderWidth : 0f);
 			titleY += (float)m_title.m_offset.m_iY - ((style == BorderType.Outer) ? borderWidth : 0f);
 			placement.amzkf = Alignment.Near;
 			break;
@@ -514,7 +514,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
 			placement.amzkf = Alignment.Far;
 			break;
 		case ChartTitleAlignment.RightCenter:
-			titleX = (float)amwza + (float)m_title.m_offset.m_iX - ((style == BorderType.Outer) ? borderWidth : 0f);
+			titleX = (float)m_iClientSizeW + (float)m_title.m_offset.m_iX - ((style == BorderType.Outer) ? borderWidth : 0f);
 			titleY += (float)m_title.m_offset.m_iY;
 			placement.amzkf = Alignment.Near;
 			break;
@@ -526,9 +526,9 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
 		{
 			titleY = halfTitleHeight;
 		}
-		if ((float)amwyz - halfTitleHeight < titleY)
+		if ((float)m_iClientSizeH - halfTitleHeight < titleY)
 		{
-			titleY = (float)amwyz - halfTitleHeight;
+			titleY = (float)m_iClientSizeH - halfTitleHeight;
 		}
 		// The final position is truncated to whole pixels.
 		placement.amwkk.X = (int)titleX;

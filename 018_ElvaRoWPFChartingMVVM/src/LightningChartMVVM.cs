@@ -30,12 +30,12 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 		private void amxkv()
 		{
-			amwza = (int)amwzs.Width;
-			amwyz = (int)amwzs.Height;
+			m_iClientSizeW = (int)amwzs.Width;
+			m_iClientSizeH = (int)amwzs.Height;
 			// amwzb/amwzc take the new size too, so the size-change check in amxkx sees no change
 			// right after this call.
-			amwzb = amwza;
-			amwzc = amwyz;
+			amwzb = m_iClientSizeW;
+			amwzc = m_iClientSizeH;
 			amxou();
 		}
 
@@ -43,16 +43,16 @@ namespace ElvaRo.WPF.ChartingMVVM
 		{
 			// The plot rectangle is the size minus the margins. For example, width 800 with left
 			// 60 and right 20 gives X 60 and width 720.
-			amwyw = new RectangleRD(m_viewXY.m_iMarginLeft, m_viewXY.m_iMarginTop, amwza - m_viewXY.m_iMarginLeft - m_viewXY.m_iMarginRight, amwyz - m_viewXY.m_iMarginTop - m_viewXY.m_iMarginBottom);
+			amwyw = new RectangleRD(m_viewXY.m_iMarginLeft, m_viewXY.m_iMarginTop, m_iClientSizeW - m_viewXY.m_iMarginLeft - m_viewXY.m_iMarginRight, m_iClientSizeH - m_viewXY.m_iMarginTop - m_viewXY.m_iMarginBottom);
 		}
 
 		private void amxkx()
 		{
 			// This is OR-ed in, so a pending amwyd is never cleared here. It turns true when the
 			// size differs from the last recorded size, and then the record is updated.
-			amwyd |= amwzb != amwza || amwzc != amwyz;
-			amwzb = amwza;
-			amwzc = amwyz;
+			amwyd |= amwzb != m_iClientSizeW || amwzc != m_iClientSizeH;
+			amwzb = m_iClientSizeW;
+			amwzc = m_iClientSizeH;
 			m_viewXY.m_iMarginLeft = (int)amwyw.Left;
 			m_viewXY.m_iMarginTop = (int)amwyw.Top;
 			m_viewXY.m_iMarginRight = (int)amwyw.Right;
@@ -450,7 +450,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 					}
 					// A right-margin-centre box is anchored to amwza - 1. rightStart is lowered so
 					// that amzld fits before that edge.
-					rightEnd = amwza - 1;
+					rightEnd = m_iClientSizeW - 1;
 					if (rightEnd - legendBox.anahs.amzld < rightStart)
 					{
 						rightStart = rightEnd - legendBox.anahs.amzld;

@@ -646,7 +646,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             {
                 // In the first half of the cycle (phase 0 to 50), the blend factor phase * 2 runs
                 // from 0 to 100. For example, phase 25 gives 50, halfway toward the second colour.
-                m_colorPointShapeOutline = ColorConversions.ToColorRD(DefaultColors.ColorPointShapeOutlineCn).InterColor(ColorConversions.ToColorRD(DefaultColors.ColorPointShapeOutlineDisCn), dTimeInMillisecs * 2);
+                m_colorPointShapeOutline = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.ColorPointShapeOutlineCn).InterColor(ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.ColorPointShapeOutlineDisCn), dTimeInMillisecs * 2);
                 m_colorFillLight = ColorRD.Black.InterColor(ColorRD.White, dTimeInMillisecs * 2);
                 m_colorFillDark = ColorRD.Black.InterColor(ColorRD.White, dTimeInMillisecs * 2);
                 m_colorMarkBackShadeHigh = ColorRD.Black.InterColor(ColorRD.White, dTimeInMillisecs * 2);
@@ -657,7 +657,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             {
                 // In the second half, (phase - 50) * 2 again runs from 0 to 100 and blends back
                 // the other way. For example, phase 75 gives 50.
-                m_colorPointShapeOutline = ColorConversions.ToColorRD(DefaultColors.ColorPointShapeOutlineDisCn).InterColor(ColorConversions.ToColorRD(DefaultColors.ColorPointShapeOutlineCn), (dTimeInMillisecs - 50) * 2);
+                m_colorPointShapeOutline = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.ColorPointShapeOutlineDisCn).InterColor(ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.ColorPointShapeOutlineCn), (dTimeInMillisecs - 50) * 2);
                 m_colorFillLight = ColorRD.White.InterColor(ColorRD.Black, (dTimeInMillisecs - 50) * 2);
                 m_colorFillDark = ColorRD.White.InterColor(ColorRD.Black, (dTimeInMillisecs - 50) * 2);
 

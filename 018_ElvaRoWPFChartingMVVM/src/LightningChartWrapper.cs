@@ -764,7 +764,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         // against 0 and amwyz. A label fully outside gets no fill, border or text,
                         // and is not deferred.
                         if (r.Right < renderRectLeft || renderRectRight < r.Left ||
-                            r.Bottom < 0 || amwyz < r.Top)
+                            r.Bottom < 0 || m_iClientSizeH < r.Top)
                         {
                             // Skip one that's completely overlapping
                         }

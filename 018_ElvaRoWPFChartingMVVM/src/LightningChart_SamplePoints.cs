@@ -33,7 +33,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             // The clip rectangle saved here is restored on the last line of the method. Every path
             // through the method must reach that line.
             ElvaRo.RenderingDefinitions.RectangleRD rectangle = this.m_rd.GetClipRect();
-            RectangleRD rect = new RectangleRD((float)this.amwzj, 0f, (float)(this.amwza - this.amwzj - this.amwzk - 2), (float)this.amwyz);
+            RectangleRD rect = new RectangleRD((float)this.amwzj, 0f, (float)(this.m_iClientSizeW - this.amwzj - this.amwzk - 2), (float)this.m_iClientSizeH);
             this.m_rd.SetClipRect(rect);
             // With no args, the gap runs from the plot edge to the pixel position of the break's
             // end value. With args, it is placed beside args.amzod.
@@ -202,7 +202,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             {
                 // Example: 602 available pixels and labelMaxHeight 20 give fitCount 30. With
                 // iMajTick 75 the interval is 75 / 30 + 1 = 3.
-                int fitCount = (this.amwza - this.amxgg - this.amxgi + 2) / labelMaxHeight;
+                int fitCount = (this.m_iClientSizeW - this.amxgg - this.amxgi + 2) / labelMaxHeight;
                 // At least one label must be assumed to fit.
                 if (fitCount < 1)
                 {
@@ -263,14 +263,14 @@ namespace ElvaRo.WPF.ChartingMVVM
             }
             else if (title.m_enumHorizAlign == XAxisTitleAlignmentHorizontal.Center)
             {
-                x = (this.m_viewXY.m_iMarginLeft + this.amwza - this.m_viewXY.m_iMarginRight) / 2;
+                x = (this.m_viewXY.m_iMarginLeft + this.m_iClientSizeW - this.m_viewXY.m_iMarginRight) / 2;
                 horizontal = Alignment.Center;
             }
             else
             {
                 if (title.m_enumHorizAlign == XAxisTitleAlignmentHorizontal.Right)
                 {
-                    x = this.amwza - this.m_viewXY.m_iMarginRight - 1;
+                    x = this.m_iClientSizeW - this.m_viewXY.m_iMarginRight - 1;
                     horizontal = Alignment.Near;
                     if (includeBorder && title.m_border != null && title.m_border.m_style == BorderType.Outer)
                     {
@@ -430,7 +430,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     top = axisY.anapc((double)title.amzcn.Y);
                 }
-                title.amzcf = top / (float)(this.amwyz - this.m_viewXY.m_iMarginBottom);
+                title.amzcf = top / (float)(this.m_iClientSizeH - this.m_viewXY.m_iMarginBottom);
                 if (axisX == null && this.m_viewXY.m_listXAxes != null && 0 < this.m_viewXY.m_listXAxes.Count)
                 {
                     axisX = this.m_viewXY.m_listXAxes[0];
@@ -445,14 +445,14 @@ namespace ElvaRo.WPF.ChartingMVVM
                     title.amzcc = true;
                     pointFloat = new PointFloat(title.amzcb * (float)this.m_viewXY.m_iMarginLeft - title.amvlr.Width / 2f, top);
                 }
-                else if ((float)(this.amwza - this.m_viewXY.m_iMarginRight) < left)
+                else if ((float)(this.m_iClientSizeW - this.m_viewXY.m_iMarginRight) < left)
                 {
                     // Example: amwza 800, right margin 100 and left 750 give offset 50 and amzcb
                     // 0.5, so x = 750 - half the title width.
-                    float offset = left - (float)this.amwza + (float)this.m_viewXY.m_iMarginRight;
+                    float offset = left - (float)this.m_iClientSizeW + (float)this.m_viewXY.m_iMarginRight;
                     title.amzcb = offset / (float)this.m_viewXY.m_iMarginRight;
                     title.amzcd = true;
-                    pointFloat = new PointFloat((float)this.amwza - (float)this.m_viewXY.m_iMarginRight + title.amzcb * (float)this.m_viewXY.m_iMarginRight - title.amvlr.Width / 2f, top);
+                    pointFloat = new PointFloat((float)this.m_iClientSizeW - (float)this.m_viewXY.m_iMarginRight + title.amzcb * (float)this.m_viewXY.m_iMarginRight - title.amvlr.Width / 2f, top);
                 }
                 else if (boundToSeries)
                 {

@@ -340,7 +340,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         {
             // Nothing is produced until amwza and amwyz are both positive, because the span ends
             // are derived from them.
-            if (lineDrawpoints == null || amwza <= 0 || amwyz <= 0)
+            if (lineDrawpoints == null || m_iClientSizeW <= 0 || m_iClientSizeH <= 0)
             {
                 return null;
             }
@@ -354,12 +354,12 @@ namespace ElvaRo.WPF.ChartingMVVM
             if (isY)
             {
                 startPos = m_viewXY.m_iMarginTop;
-                endPos = amwyz - m_viewXY.m_iMarginBottom;
+                endPos = m_iClientSizeH - m_viewXY.m_iMarginBottom;
             }
             else
             {
                 startPos = m_viewXY.m_iMarginLeft;
-                endPos = amwza - m_viewXY.m_iMarginRight;
+                endPos = m_iClientSizeW - m_viewXY.m_iMarginRight;
             }
 
             int ticksOnTheLine = 1;
@@ -468,7 +468,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// </summary>
         private bool IsOutSideXMargins(float xPos)
         {
-            return xPos < m_viewXY.m_iMarginLeft || xPos > amwza - m_viewXY.m_iMarginRight;
+            return xPos < m_viewXY.m_iMarginLeft || xPos > m_iClientSizeW - m_viewXY.m_iMarginRight;
         }
         #endregion
     }

@@ -529,12 +529,12 @@ namespace ElvaRo.WPF.ChartingMVVM
             {
                 if(0 <= m_iBitmapResourceIndex)
                 {
-                    amtbt.amwhv(ref m_iBitmapResourceIndex);
+                    m_chart.amwhv(ref m_iBitmapResourceIndex);
                 }
 
                 if(0 <= m_iBitmapResourceIndex2)
                 {
-                    amtbt.amwhv(ref m_iBitmapResourceIndex2);
+                    m_chart.amwhv(ref m_iBitmapResourceIndex2);
                 }
             }
         }
@@ -937,7 +937,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             // new alpha. The second slot is left as is.
             if(0 <= _this.m_iBitmapResourceIndex)
             {
-                _this.amtbt.amwhv(ref _this.m_iBitmapResourceIndex);
+                _this.m_chart.amwhv(ref _this.m_iBitmapResourceIndex);
             }
 
             _this.amxoy();

@@ -84,7 +84,7 @@ internal abstract class UiSettingsDependentNode : ChartNode, tasow, IDDContainer
 
 	protected virtual void OnUiSettingsChanged()
 	{
-		if (amtbt != null)
-			amtbt.amxoy(0u);
+		if (m_chart != null)
+			m_chart.amxoy(0u);
 	}
 }

@@ -82,9 +82,9 @@ internal class ClipboardMetafileHelper
 }
 internal class ChartItemBinding
 {
-	internal tasnm Item; internal LightningChart Chart; internal string Text;
-	public ChartItemBinding(LightningChart chart, tasnm item) { Item = item; Chart = chart; }
-	public ChartItemBinding(LightningChart chart, tasnm item, string text) { Item = item; Chart = chart; Text = text; }
+	internal ElvaRo.Common.InternalEnums.Destination Item; internal LightningChart Chart; internal string Text;
+	public ChartItemBinding(LightningChart chart, ElvaRo.Common.InternalEnums.Destination item) { Item = item; Chart = chart; }
+	public ChartItemBinding(LightningChart chart, ElvaRo.Common.InternalEnums.Destination item, string text) { Item = item; Chart = chart; Text = text; }
 }
 internal class RenderPrimitive : global::ElvaRo.RenderingEngine.DrawData
 {
@@ -107,7 +107,7 @@ internal class RenderPrimitive : global::ElvaRo.RenderingEngine.DrawData
 	/// Deep copy: lists are copied and the pen, brush and picture are cloned, so disposing the copy
 	/// leaves the source usable.
 	/// </summary>
-	public override global::ElvaRo.RenderingEngine.DrawData amuck()
+	public override global::ElvaRo.RenderingEngine.DrawData Copy()
 	{
 		RenderPrimitive copy = new RenderPrimitive(Kind);
 		copy.Points.AddRange(Points);
@@ -128,7 +128,7 @@ internal class RenderPrimitive : global::ElvaRo.RenderingEngine.DrawData
 		{
 			// Brush and pen are disposed only on the disposing path; the picture is not disposed
 			// here.
-			tasmx.amwbn(this);
+			GdiRenderer.DisposePrimitive(this);
 			if (FillBrush != null) { FillBrush.Dispose(); FillBrush = null; }
 		if (StrokePen != null) { StrokePen.Dispose(); StrokePen = null; }
 	}
@@ -230,17 +230,17 @@ internal class SeriesArrayPrimitive : RenderPrimitive
 	internal double[][,] XyData; 
 	internal float[][][] RfData; 
 	internal double[][][,] XyrData;
-	internal tasjz Group;
+	internal global::ElvaRo.RenderingDefinitions.MultiSeriesCommonProperties Group;
 	internal RenderPrimitive[] SubPrimitives;
 
-	public SeriesArrayPrimitive(double[][,] array_XY, float[][][] array_RF, double[][][,] array_XYR, tasjz group)
+	public SeriesArrayPrimitive(double[][,] array_XY, float[][][] array_RF, double[][][,] array_XYR, global::ElvaRo.RenderingDefinitions.MultiSeriesCommonProperties group)
 		: base(PrimitiveKind.SeriesData)
 	{
 		// The arrays are stored by reference, not copied, so later changes by the caller show up
 		// in this primitive.
 		this.SetData(array_XY, array_RF, array_XYR, group);
 	}
-	public void SetData(double[][,] xyData, float[][][] rfData, double[][][,] xyrData, tasjz group)
+	public void SetData(double[][,] xyData, float[][][] rfData, double[][][,] xyrData, global::ElvaRo.RenderingDefinitions.MultiSeriesCommonProperties group)
 	{
 		XyData = xyData;
 		RfData = rfData;

@@ -56,18 +56,18 @@ namespace ElvaRo.WPF.Charting
 		{
 			if (disposing)
 			{
-				rjokw();
+				DisposeTexture();
 			}
 			rjqpe = null;
 			rjlth = -1;
 			base.Dispose(disposing);
 		}
 
-		internal void rjokw()
+		internal void DisposeTexture()
 		{
 			// Frees the chart-side resource only when a handle is held.
 			if (0 <= rjlth)
-				rjleg.rjokw(ref rjlth);
+				ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeTexture(m_Chart, ref rjlth);
 		}
 
 		private void SetImage(BitmapFrame image)
@@ -77,7 +77,7 @@ namespace ElvaRo.WPF.Charting
 				// The old image's chart resource is released before the image is swapped, so a
 				// stale texture is not reused.
 				if (0 <= rjlth)
-					rjleg.rjokw(ref rjlth);
+					ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeTexture(m_Chart, ref rjlth);
 				rjqpe = image;
 				if (rjqpe != null) 
 				{
@@ -108,8 +108,8 @@ namespace ElvaRo.WPF.Charting
 			if (alpha != m_iImageAlpha)
 			{
 				m_iImageAlpha = alpha;
-				if (rjleg != null && 0 <= rjlth)
-					rjleg.rjokw(ref rjlth);
+				if (m_Chart != null && 0 <= rjlth)
+					ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeTexture(m_Chart, ref rjlth);
 			}
 		}
 
@@ -140,7 +140,7 @@ namespace ElvaRo.WPF.Charting
 			set
 			{
 				SetImage(value);
-				rjxjx(this, this, 0, "");
+				OnPropertyChanged(this, this, 0, "");
 			}
 		}
 		[DescriptionAttribute("Image tint color.")]
@@ -153,7 +153,7 @@ namespace ElvaRo.WPF.Charting
 			set
 			{
 				SetTintColor(value);
-				rjxjx(this, this, 0, "");
+				OnPropertyChanged(this, this, 0, "");
 			}
 		}
 		/// <summary>
@@ -169,7 +169,7 @@ namespace ElvaRo.WPF.Charting
 			set
 			{
 				SetAlpha(value);
-				rjxjx(this, this, 0, "");
+				OnPropertyChanged(this, this, 0, "");
 			}
 		}
 		[DescriptionAttribute("Fill layout.")]
@@ -182,7 +182,7 @@ namespace ElvaRo.WPF.Charting
 			set
 			{
 				SetLayout(value);
-				rjxjx(this, this, 0, "");
+				OnPropertyChanged(this, this, 0, "");
 			}
 		}
 

@@ -77,7 +77,7 @@ namespace ElvaRo.WPF.Charting
 			set
 			{
 				SetColor1(value);
-				rjxjx(this, this, 0, "");
+				OnPropertyChanged(this, this, 0, "");
 			}
 		}
 		[DescriptionAttribute("Secondary color.")]
@@ -90,7 +90,7 @@ namespace ElvaRo.WPF.Charting
 			set
 			{
 				SetColor2(value);
-				rjxjx(this, this, 0, "");
+				OnPropertyChanged(this, this, 0, "");
 			}
 		}
 		[DescriptionAttribute("Border style.")]
@@ -103,7 +103,7 @@ namespace ElvaRo.WPF.Charting
 			set
 			{
 				m_style = value;
-				rjxjx(this, this, 0, "");
+				OnPropertyChanged(this, this, 0, "");
 			}
 		}
 		[DescriptionAttribute("Border width.")]
@@ -120,7 +120,7 @@ namespace ElvaRo.WPF.Charting
 					m_dWidth = 0;
 				else
 					m_dWidth = value;
-				rjxjx(this, this, 0, "");
+				OnPropertyChanged(this, this, 0, "");
 			}
 		}
 

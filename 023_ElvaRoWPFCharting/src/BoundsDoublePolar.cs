@@ -52,31 +52,31 @@ m_dRadiusMin =
 rMin;
 m_dAngleMax = MathRoutines.DegreesAsRadians(aMax);
 m_dRadiusMax = rMax;
-rjxjx(this, this, 0, "");
+OnPropertyChanged(this, this, 0, "");
 } [DescriptionAttribute("Angle minimum value")] public double AngleMin { get { return m_dAngleMinUI; }
 // Both the degree and radian forms are updated together so the getter and rendering stay
 // consistent.
 set { m_dAngleMinUI
 = value;
 m_dAngleMin = MathRoutines.DegreesAsRadians(value);
-rjxjx(this, this, 0, "");
+OnPropertyChanged(this, this, 0, "");
 } }
 [DescriptionAttribute("Angle maximum value")]
 public double
 AngleMax { get { return m_dAngleMaxUI; }
 set { m_dAngleMaxUI = value; m_dAngleMax
 = MathRoutines.DegreesAsRadians(value);
-rjxjx(this, this, 0, "");
+OnPropertyChanged(this, this, 0, "");
 }
 } [DescriptionAttribute("Radius minimum value")]
 public double RadiusMin { get { return m_dRadiusMin; } set
 { m_dRadiusMin = value;
-rjxjx(this, this, 0, "");
+OnPropertyChanged(this, this, 0, "");
 }
 } [DescriptionAttribute("Radius maximum value")]
 public double
 RadiusMax { get { return m_dRadiusMax; }
-set { m_dRadiusMax = value; rjxjx(this, this, 0, "");
+set { m_dRadiusMax = value; OnPropertyChanged(this, this, 0, "");
 } } public
 override string ToString() { return ""; }
 }

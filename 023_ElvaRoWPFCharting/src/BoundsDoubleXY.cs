@@ -28,20 +28,20 @@ protected override void Dispose(bool disposing) { base.Dispose(disposing); }
 public void SetValues(double xMin, double xMax, double yMin, double yMax) { m_dXMin = xMin;
 m_dXMax = xMax; m_dYMin = yMin;
 m_dYMax = yMax;
-rjxjx(this, this, 0, "");
+OnPropertyChanged(this, this, 0, "");
 } [DescriptionAttribute("X minimum value")] public double XMin { get { return m_dXMin; } set { m_dXMin = value;
-rjxjx(this, this, 0, "");
+OnPropertyChanged(this, this, 0, "");
 } } [DescriptionAttribute("X maximum value")]
 public double XMax { get { return
-m_dXMax; } set { m_dXMax = value; rjxjx(this, this, 0, "");
+m_dXMax; } set { m_dXMax = value; OnPropertyChanged(this, this, 0, "");
 } } [DescriptionAttribute("Y minimum value")]
 public
 double YMin { get { return m_dYMin; }
-set { m_dYMin = value; rjxjx(this, this, 0, "");
+set { m_dYMin = value; OnPropertyChanged(this, this, 0, "");
 } }
 [DescriptionAttribute("Y maximum value")] public double YMax { get { return m_dYMax; } set
 { m_dYMax = value;
-rjxjx(this, this, 0, "");
+OnPropertyChanged(this, this, 0, "");
 }
 } public override string
 ToString() { return ""; }

@@ -20,7 +20,13 @@ namespace ElvaRo.WPF.Charting
         public enum AxisValueType
         {
             Number = 1,
-            DateTime = 2
+            DateTime = 2,
+            // The 016/018 copies also hold these (their numbering differs: Time = 2 there).
+            Time = 3,
+            MapCoordsDegrees = 4,
+            MapCoordsDegNESW = 5,
+            MapCoordsDegMinSecNESW = 6,
+            MapCoordsDegPadMinSecNESW = 7
         }
     }
 

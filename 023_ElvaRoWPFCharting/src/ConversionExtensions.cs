@@ -145,6 +145,12 @@ namespace ElvaRo.WPF.Charting
         {
             return (ElvaRo.RenderingDefinitions.LineAntialias)(int)value;
         }
+        // The core's engine takes the point colouring target as ElvaRo.WPF.BindableCharting's enum
+        // (same members, same order).
+        internal static ElvaRo.WPF.BindableCharting.PointColoringTarget ToRenderingType(this PointColoringTarget value)
+        {
+            return (ElvaRo.WPF.BindableCharting.PointColoringTarget)(int)value;
+        }
         internal static Color ToColor(this int value)
         {
             // The int is read as packed ARGB, alpha in the top byte.

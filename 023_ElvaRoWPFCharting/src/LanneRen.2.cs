@@ -528,10 +528,10 @@ namespace ElvaRo.WPF.Charting
                     {
                         // The previous clip is saved and restored, so the legend clip does not
                         // leak into whatever is painted next.
-                        RectangleRD _rdClippBef = m_rd.GetClippRD();
-                        m_rd.SetClippRD(_rectangle);
+                        RectangleRD _rdClippBef = m_rd.GetClipRect();
+                        m_rd.SetClipRect(_rectangle);
                         m_rd.DrawItems(_items2Draw, false);
-                        m_rd.SetClippRD(_rdClippBef);
+                        m_rd.SetClipRect(_rdClippBef);
                     }
                 }
                 else if ((_legendBox.m_layout == LegendBoxLayout.Vertical) ||
@@ -703,15 +703,15 @@ namespace ElvaRo.WPF.Charting
                         = getLegendBoxPosAndDimRD(_legendBox, false);
                     if (_rectangle.Height > 0 && _rectangle.Width > 0)
                     {
-                        RectangleRD _rdClippBef = m_rd.GetClippRD();
-                        m_rd.SetClippRD(_rectangle);
+                        RectangleRD _rdClippBef = m_rd.GetClipRect();
+                        m_rd.SetClipRect(_rectangle);
                         m_rd.DrawItems(_items2Draw, false);
-                        m_rd.SetClippRD(_rdClippBef);
+                        m_rd.SetClipRect(_rdClippBef);
                     }
                 }
             }
             // Clipping is always cleared at the end, whichever layout ran or if no items existed.
-            m_rd.SetClippRD(RectangleRD.Empty);
+            m_rd.SetClipRect(RectangleRD.Empty);
         }
 
         private void paintZoomRectanglesRound(

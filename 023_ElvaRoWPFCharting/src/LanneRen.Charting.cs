@@ -92,7 +92,7 @@ namespace ElvaRo.WPF.Charting {
                // Intensity layers are not tied to an axis, so they are appended after all axis
                // groups. They are not filtered by legend box index, so every box grouped by Y axis
                // lists them.
-               foreach (ElvaRo.WPF.Charting.Views.ViewXY.PersistentSeriesRenderingLayerBase persistentlayer in m_viewXY.rjsfc) {
+               foreach (ElvaRo.WPF.Charting.Views.ViewXY.PersistentSeriesRenderingLayerBase persistentlayer in m_viewXY.m_listPersistentRenderingLayers) {
                   if (persistentlayer is ElvaRo.WPF.Charting.Views.ViewXY.PersistentSeriesRenderingIntensityLayer) {
                      ElvaRo.WPF.Charting.Views.ViewXY.PersistentSeriesRenderingIntensityLayer intensityLayer = persistentlayer as
                      ElvaRo.WPF.Charting.Views.ViewXY.PersistentSeriesRenderingIntensityLayer;
@@ -115,7 +115,7 @@ namespace ElvaRo.WPF.Charting {
                }
                // As in the Y axis grouping, intensity layers are listed here in every box,
                // whatever the legend box index.
-               foreach (ElvaRo.WPF.Charting.Views.ViewXY.PersistentSeriesRenderingLayerBase persistentlayer in m_viewXY.rjsfc) {
+               foreach (ElvaRo.WPF.Charting.Views.ViewXY.PersistentSeriesRenderingLayerBase persistentlayer in m_viewXY.m_listPersistentRenderingLayers) {
                   if (persistentlayer is ElvaRo.WPF.Charting.Views.ViewXY.PersistentSeriesRenderingIntensityLayer) {
                      ElvaRo.WPF.Charting.Views.ViewXY.PersistentSeriesRenderingIntensityLayer intensityLayer = persistentlayer as
                      ElvaRo.WPF.Charting.Views.ViewXY.PersistentSeriesRenderingIntensityLayer;
@@ -672,7 +672,7 @@ namespace ElvaRo.WPF.Charting {
             rows.Add(new global::xtpbg(global::xtpes.rjwxm(91907), ElvaRo.RenderingDefinitions.RectangleRD.Empty, true));
          // Intensity layers are not filtered by legend box index, so every box grouped by type
          // lists them.
-         foreach (WPF.Charting.Views.ViewXY.PersistentSeriesRenderingLayerBase persistentlayer in m_viewXY.rjsfc) {
+         foreach (WPF.Charting.Views.ViewXY.PersistentSeriesRenderingLayerBase persistentlayer in m_viewXY.m_listPersistentRenderingLayers) {
             if (persistentlayer is WPF.Charting.Views.ViewXY.PersistentSeriesRenderingIntensityLayer) {
                WPF.Charting.Views.ViewXY.PersistentSeriesRenderingIntensityLayer intensityLayer = persistentlayer as
                WPF.Charting.Views.ViewXY.PersistentSeriesRenderingIntensityLayer;

@@ -838,7 +838,7 @@ namespace ElvaRo.WPF.Charting
                 if (this.m_viewXY != null)
                 {
                     this.rjpbi = true;
-                    this.m_viewXY.rjoob();
+                    this.m_viewXY.BeginResize();
                 }
 
                 this.NotifyActiveViewResized();
@@ -898,19 +898,19 @@ namespace ElvaRo.WPF.Charting
             if (this.m_viewXY != null)
             {
                 this.m_viewXY.rjqzw(freeAll ? xtozc.rjonv : xtozc.rjxog);
-                this.m_viewXY.rjsil();
-                this.m_viewXY.rjxku();
-                this.m_viewXY.rjxkv();
-                this.m_viewXY.rjpow();
-                this.m_viewXY.rjssk();
+                this.m_viewXY.FreeStaticXGridDrawData();
+                this.m_viewXY.FreeAllLegendBoxIconData();
+                this.m_viewXY.PendingFreeLegendBoxIconData();
+                this.m_viewXY.FreeAxesDrawData();
+                this.m_viewXY.FreeAllBitmapFillTextures();
                 if (this.m_viewXY.m_map != null)
                 {
                     this.m_viewXY.m_map.rjqzw(true);
                 }
                 this.rjpiq = true;
-                if (this.m_viewXY.rjsfc != null)
+                if (this.m_viewXY.m_listPersistentRenderingLayers != null)
                 {
-                    IList<PersistentSeriesRenderingLayerBase> list = this.m_viewXY.rjsfc;
+                    IList<PersistentSeriesRenderingLayerBase> list = this.m_viewXY.m_listPersistentRenderingLayers;
                     foreach (PersistentSeriesRenderingLayerBase persistentSeriesRenderingLayerBase in list ?? global::xtpat<PersistentSeriesRenderingLayerBase>.Value)
                     {
                         persistentSeriesRenderingLayerBase.rjxla();
@@ -920,20 +920,20 @@ namespace ElvaRo.WPF.Charting
             if (this.m_viewPolar != null)
             {
                 ((ViewRoundBase)this.m_viewPolar).rjqzw(freeAll ? xtozc.rjonv : xtozc.rjxog);
-                this.m_viewPolar.rjxku();
-                this.m_viewPolar.rjxkv();
+                this.m_viewPolar.FreeAllLegendBoxIconData();
+                this.m_viewPolar.PendingFreeLegendBoxIconData();
             }
             if (this.m_viewSmith != null)
             {
                 this.m_viewSmith.rjqzw(freeAll ? xtozc.rjonv : xtozc.rjxog);
-                this.m_viewSmith.rjxku();
-                this.m_viewSmith.rjxkv();
+                this.m_viewSmith.FreeAllLegendBoxIconData();
+                this.m_viewSmith.PendingFreeLegendBoxIconData();
             }
             if (m_viewPie3D != null)
             {
                 this.m_viewPie3D.rjqzw(freeAll ? xtozc.rjonv : xtozc.rjxog);
-                this.m_viewPie3D.rjxku();
-                this.m_viewPie3D.rjxkv();
+                this.m_viewPie3D.FreeAllLegendBoxIconData();
+                this.m_viewPie3D.PendingFreeLegendBoxIconData();
             }
             this.rjpox();
             this.rjprx();

@@ -312,7 +312,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
                 ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref navef);
             }
 
-            navef = view3D.nvjeq.m_rd.xwzgk(crosshairPoints, true, (float)m_lineStyleTargetCrosshair.m_dWidth, gtasb.oxkbg, (LinePattern)m_lineStyleTargetCrosshair.m_enumPattern, m_lineStyleTargetCrosshair.m_iPatternScale, (tcwtf)m_lineStyleTargetCrosshair.m_enumAntiAliasing, m_lineStyleTargetCrosshair.natja, m_lineStyleTargetCrosshair.natjn);
+            navef = view3D.m_Chart.m_rd.xwzgk(crosshairPoints, true, (float)m_lineStyleTargetCrosshair.m_dWidth, gtasb.oxkbg, (LinePattern)m_lineStyleTargetCrosshair.m_enumPattern, m_lineStyleTargetCrosshair.m_iPatternScale, (tcwtf)m_lineStyleTargetCrosshair.m_enumAntiAliasing, m_lineStyleTargetCrosshair.natja, m_lineStyleTargetCrosshair.natjn);
         }
 
         /// <summary>
@@ -331,7 +331,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
                 var targetX = natwa.udaui(m_pnTargetAxisValues.m_dX, view3D.m_dimensions.m_dWidth);
                 var targetY = natwb.udaui(m_pnTargetAxisValues.m_dY, view3D.m_dimensions.m_dHeight);
                 var targetZ = natwc.udaui(m_pnTargetAxisValues.m_dZ, view3D.m_dimensions.m_dDepth);
-                SharpDX.Vector2 screenPoint = view3D.ysdat(new SharpDX.Vector3(targetX, targetY, targetZ), false);
+                SharpDX.Vector2 screenPoint = view3D.Convert3DWorldCoordToScreenCoord(new SharpDX.Vector3(targetX, targetY, targetZ), false);
                 return (new PointFloat(screenPoint.X, screenPoint.Y));
             }
 
@@ -362,7 +362,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
                     var x = natwa.udaui(m_locationAxisValues.X, view3DBase.m_dimensions.m_dWidth);
                     var y = natwb.udaui(m_locationAxisValues.Y, view3DBase.m_dimensions.m_dHeight);
                     var z = natwc.udaui(m_locationAxisValues.Z, view3DBase.m_dimensions.m_dDepth);
-                    SharpDX.Vector2 screenPoint = view3DBase.ysdat(new SharpDX.Vector3(x, y, z), false);
+                    SharpDX.Vector2 screenPoint = view3DBase.Convert3DWorldCoordToScreenCoord(new SharpDX.Vector3(x, y, z), false);
                     m_pnLocationScreenCoords.m_dX = screenPoint.X;
                     m_pnLocationScreenCoords.m_dY = screenPoint.Y;
                     return (new PointFloat(screenPoint.X, screenPoint.Y));

@@ -17,6 +17,8 @@ namespace ElvaRo.WinForms.Charting.Axes
 	[Serializable, TypeConverterAttribute(typeof(GeneralTypeConverter)), Description("Axis drag nib represents a dragging area on the end of X or Y axis.")]
 	public class AxisDragNib : ChartNode
 	{
+		// Draw state that the chart reads under 008's names; 016's copy of this class names it as in the comments.
+		[NonSerialized] internal ElvaRo.RenderingDefinitions.ColorRD natja; // m_color
 		public AxisDragNib() : this(null as IChartNode)
 		{ }
 
@@ -159,6 +161,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 	[Serializable, TypeConverterAttribute(typeof(GeneralTypeConverter)), Description("Axis drag nib represents a dragging area on the both ends of axis.")]
 	public class AxisDragNib3D : ChartNode
 	{
+		// Draw state that the chart reads under 008's names; 016's copy of this class names it as in the comments.
 		public AxisDragNib3D() : this(null as Axis3DBase)
 		{ }
 		/// <summary>

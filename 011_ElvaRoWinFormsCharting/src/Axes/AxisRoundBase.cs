@@ -284,8 +284,8 @@ namespace ElvaRo.WinForms.Charting.Axes
 			// Render colours are rebuilt from the serialized UI colours, since the render forms
 			// are not kept.
 			DoSetAxisColor(m_axisColorUI);
-			m_units.natja = tcwxo.cwndp(m_units.m_colorUI);
-			m_title.natja = tcwxo.cwndp(m_title.m_colorUI);
+			m_units.m_color = tcwxo.cwndp(m_units.m_colorUI);
+			m_title.m_color = tcwxo.cwndp(m_title.m_colorUI);
 			m_gridVisibilityOrder = s_gridVisibilityOrderDefault;
 			m_labelsFont=tcwxo.cwndj(m_labelsFontRef);
 		}
@@ -357,11 +357,11 @@ namespace ElvaRo.WinForms.Charting.Axes
 		}
 		internal override bool ChangeParentChartNode(IChartNodeInt owner)
 		{
-			LightningChart chartBefore = nvjeq;
+			LightningChart chartBefore = m_Chart;
 			bool bChanged = base.ChangeParentChartNode(owner);
 			// Buffers made for one chart's renderer are marked for rebuild when the axis moves to
 			// another chart.
-			bool bChartChanged = chartBefore != nvjeq;
+			bool bChartChanged = chartBefore != m_Chart;
 			if (owner != null)
 			{
 				ViewRoundBase view = owner as ViewRoundBase;
@@ -458,10 +458,10 @@ namespace ElvaRo.WinForms.Charting.Axes
 			m_title = new ElvaRo.WinForms.Charting.Titles.RoundAxisTitle(this, tcwyr.hjswb);
 			m_title.m_strTitleText = "Axis";
 			m_title.m_dAngle = 0;
-			ChartTools.cyjff(ref m_title.m_colorUI, DefaultColors.AxisTitle, ref m_title.natja);
+			ChartTools.cyjff(ref m_title.m_colorUI, DefaultColors.AxisTitle, ref m_title.m_color);
 			// The title colour is derived from the default title colour with a dark tint applied.
-			Color cl=tcwxo.hqdsy(m_title.natja.vhurk(ColorRD.FromArgb(200, 0, 0, 0), 50));
-			ChartTools.cyjff(ref m_title.m_colorUI,cl, ref m_title.natja);
+			Color cl=tcwxo.hqdsy(m_title.m_color.vhurk(ColorRD.FromArgb(200, 0, 0, 0), 50));
+			ChartTools.cyjff(ref m_title.m_colorUI,cl, ref m_title.m_color);
 			m_title.m_shadow.m_style = TextShadowStyle.Off;
 			m_title.m_shadow.m_offset.m_iX = 1;
 			m_title.m_shadow.m_offset.m_iY = 1;
@@ -477,7 +477,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 			m_units = new ElvaRo.WinForms.Charting.Titles.RoundAxisTitle(this, tcwyr.hjswi);
 			m_units.m_strTitleText = "Units";
 			m_units.m_dAngle = 90;
-			ChartTools.AssignColor(ref m_units.natja, tcwxo.cwndp(DefaultColors.PolarAxisUnits), ref m_units.m_colorUI);
+			ChartTools.AssignColor(ref m_units.m_color, tcwxo.cwndp(DefaultColors.PolarAxisUnits), ref m_units.m_colorUI);
 			m_units.m_shadow.m_style = TextShadowStyle.Off;
 			m_units.m_iRadialOffsetPercentage = 100;
 			m_units.m_iRadialOffsetPixels = 25;
@@ -508,7 +508,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 			m_gridOptionsAngular = new GridOptionsAngular(this);
 			// The default grid colour is the major tick colour at one third of its alpha.
 			Color cl = tcwxo.hqdsy(ColorRD.FromArgb(DefaultColors.AxisMajorDivTick.A/3, DefaultColors.AxisMajorDivTick.R, DefaultColors.AxisMajorDivTick.G, DefaultColors.AxisMajorDivTick.B));
-			ChartTools.cyjff(ref m_gridOptionsAngular.m_colorUI, cl, ref m_gridOptionsAngular.natja);
+			ChartTools.cyjff(ref m_gridOptionsAngular.m_colorUI, cl, ref m_gridOptionsAngular.m_color);
 			m_gridOptionsAngular.m_enumPattern = LinePattern.Solid;
 		}
 		#endregion
@@ -716,7 +716,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 			// The margin and the axis thickness are removed on both sides of the diameter. With a
 			// size of 400, margin 5 and thickness 4, the result is 382.
 			dSize -= (m_iMarginOuter + m_iAxisThickness) * 2f;
-			if (nvjeq == null)
+			if (m_Chart == null)
 			{
 				return dSize;
 			}
@@ -724,9 +724,9 @@ namespace ElvaRo.WinForms.Charting.Axes
 			// measured yet, and OnDeserialized resets it to force a new measurement.
 			if (m_rectLabelMeasure.Height == 0f)
 			{
-				if (m_labelsFont != null && nvjeq.m_rd != null && nvjeq.oapfv != null)
+				if (m_labelsFont != null && m_Chart.m_rd != null && m_Chart.oapfv != null)
 				{
-					m_rectLabelMeasure = nvjeq.oapfv(tcxcn.ljpln(50070), m_labelsFont);
+					m_rectLabelMeasure = m_Chart.oapfv(tcxcn.ljpln(50070), m_labelsFont);
 				}
 				else
 				{
@@ -771,7 +771,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 
 		internal void UpdateLabelHeight()
 		{
-			m_iLabelHeight = (int)nvjeq.oapfv(tcxcn.ljpln(50068), m_labelsFont).Height;
+			m_iLabelHeight = (int)m_Chart.oapfv(tcxcn.ljpln(50068), m_labelsFont).Height;
 		}
 
         internal void PosAngularTicks(bool forceAngle = false)
@@ -789,7 +789,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                 double r = m_iAxisThickness;
                 // The circle is drawn at half the diameter plus the axis thickness, which puts it
                 // beyond the grid radius.
-                nvjeq.m_rd.mcrln(m_ptCenter, 0, Math.PI * 2, 0, 0, sizeX + r, m_axisColor, m_axisColor, m_iAxisThickness, ref points, ref boundingBox, ref m_circleBuffer);
+                m_Chart.m_rd.mcrln(m_ptCenter, 0, Math.PI * 2, 0, 0, sizeX + r, m_axisColor, m_axisColor, m_iAxisThickness, ref points, ref boundingBox, ref m_circleBuffer);
                 m_bAngularCircleDirty = false;
             }
         }
@@ -1228,9 +1228,9 @@ namespace ElvaRo.WinForms.Charting.Axes
 				{
 					CreateLabelsFont();
 				}
-				if (nvjep != null && nvjeq.oapfv != null)
+				if (nvjep != null && m_Chart.oapfv != null)
 				{
-					m_iLabelHeight = (int) nvjeq.oapfv(ElvaRo.WinForms.Charting.Axes.AxisRoundBase.csLabelsTestString, m_labelsFont).Height;
+					m_iLabelHeight = (int) m_Chart.oapfv(ElvaRo.WinForms.Charting.Axes.AxisRoundBase.csLabelsTestString, m_labelsFont).Height;
 				}
 				ExecPropertyChanged(this, this, 0x00000400, "");
 			}
@@ -1270,7 +1270,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 			double circumference = 1;
 
 			SharedFont labelsFont = m_labelsFont;
-			RectangleRD textRect = nvjeq.oapfv(tcxcn.ljpln(50063), labelsFont);
+			RectangleRD textRect = m_Chart.oapfv(tcxcn.ljpln(50063), labelsFont);
 			m_rectLabelMeasure = textRect;
 
 			if (m_tickMarkLocation == RoundGridTickmarkLocation.Inside)
@@ -1511,12 +1511,12 @@ namespace ElvaRo.WinForms.Charting.Axes
 							
 						}
 
-						RectangleRD textRectSingle = nvjeq.oapfv(strLabel, labelsFont);
+						RectangleRD textRectSingle = m_Chart.oapfv(strLabel, labelsFont);
 						ElvaRo.RenderingDefinitions.SizeFloat textSize = textRectSingle.Size;
 						// These bounds are taken around pt while pt is still at its default value,
 						// before the label position is set. Only their size matters for the clamp
 						// test.
-						RectangleRD textBounds = nvjeq.m_rd.mcrgb(textSize, dAngleTextDegrees, new PointFloatRD(0.5f, 0.5f), pt);
+						RectangleRD textBounds = m_Chart.m_rd.mcrgb(textSize, dAngleTextDegrees, new PointFloatRD(0.5f, 0.5f), pt);
 						bTmp = true;
 
 						double	dDistanceFromAxisCenter = dDiam3X;
@@ -1575,7 +1575,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 			}
 			if (render.TicksVisible)
 			{
-				ElvaRo.RenderingEngine.DrawData _1 = nvjeq.m_rd.mcrmc(ptfBuffForCircle, true, render.TickLineWidth, LinePattern.Solid, 1, tcwtf.bvras, render.TickColor, gtasd.nkutr, true, false);
+				ElvaRo.RenderingEngine.DrawData _1 = m_Chart.m_rd.mcrmc(ptfBuffForCircle, true, render.TickLineWidth, LinePattern.Solid, 1, tcwtf.bvras, render.TickColor, gtasd.nkutr, true, false);
 				ElvaRo.RenderingEngine.DrawData pHandleBackup = _1;
 				if (pHandleBackup == null && _1 != null)
 				{
@@ -1585,12 +1585,12 @@ namespace ElvaRo.WinForms.Charting.Axes
 			}
 			if (m_gridOptionsAngular != null && m_gridOptionsAngular.m_bVisible)
 			{
-				m_gridLinesBuffer = nvjeq.m_rd.mcrmc(ptfBuffForTicks, true,
+				m_gridLinesBuffer = m_Chart.m_rd.mcrmc(ptfBuffForTicks, true,
 					(float)m_gridOptionsAngular.m_dLineWidth,
 					(LinePattern)m_gridOptionsAngular.m_enumPattern,
 					m_gridOptionsAngular.m_iPatternScale,
 					tcwtf.bvras,
-					m_gridOptionsAngular.natja.ToArgb(),
+					m_gridOptionsAngular.m_color.ToArgb(),
 					gtasd.nkutr, true, false);
 			}
 			// The grid is marked clean even when neither ticks nor grid were built, so nothing is

@@ -73,11 +73,19 @@ namespace ElvaRo.WinForms.Charting.Axes
         internal float m_extraOffset;
         [NonSerialized]
         internal List<ScaleBreak> m_listScaleBreaks;
+        internal List<ScaleBreak> navcc { get { return m_listScaleBreaks; } set { m_listScaleBreaks = value; } }
         [NonSerialized]
         internal int m_layerIndex;
         // The chart sets the area being drawn under the name navbn and reads the measure info as navbq.
         internal int navbn { get { return m_layerIndex; } set { m_layerIndex = value; } }
         internal TextMeasureInfo navbq { get { return m_measureInfo; } }
+        // The area being drawn (navbn of the measured areas; the main area when navbn is out of
+        // range), which the series read as m_currentSegmentRect and m_currentSegment.
+        internal Lcal m_currentSegmentRect
+        {
+            get { return (0 <= navbn && m_measureInfo != null && navbn < m_measureInfo.vumsz.Count) ? m_measureInfo.vumsz[navbn] : m_mainArea; }
+        }
+        internal Lcal m_currentSegment { get { return m_currentSegmentRect; } }
         #endregion
         #region >--- Serializable variables ---
 
@@ -259,7 +267,7 @@ namespace ElvaRo.WinForms.Charting.Axes
             m_units.m_strTitleText = Strings.ljpln(50923);
             m_units.m_dAngle = 0.0;
             m_units.m_bVisible = false;
-            ChartTools.cyjff(ref m_units.m_colorUI, DefaultColors.AxisUnits, ref m_units.natja);
+            ChartTools.cyjff(ref m_units.m_colorUI, DefaultColors.AxisUnits, ref m_units.m_color);
             m_units.m_shadow.m_style = TextShadowStyle.Off;
             m_units.m_enumVertAlign = XAxisTitleAlignmentVertical.Bottom;
             m_units.m_enumHorizAlign = XAxisTitleAlignmentHorizontal.Right;            
@@ -528,11 +536,11 @@ namespace ElvaRo.WinForms.Charting.Axes
             }
             // With no chart owner or renderer there is nothing to measure with, so a fixed 20 px
             // height is returned.
-            if (nvjeq == null)
+            if (m_Chart == null)
             {
                 return 20;
             }
-            if (nvjeq.m_rd == null)
+            if (m_Chart.m_rd == null)
             {
                 return 20;
             }
@@ -541,11 +549,11 @@ namespace ElvaRo.WinForms.Charting.Axes
             // Both branches make the same call; the DIP choice has no effect here.
             if (useDip)
             {
-                bounds = nvjeq.oapfv.Invoke(text, nvksc);
+                bounds = m_Chart.oapfv.Invoke(text, nvksc);
             }
             else
             {
-                bounds = nvjeq.oapfv.Invoke(text, nvksc);
+                bounds = m_Chart.oapfv.Invoke(text, nvksc);
             }
             return (int)Math.Ceiling((double)tcxam.hqdak(bounds, m_dLabelsAngle, direction));
         }
@@ -556,11 +564,11 @@ namespace ElvaRo.WinForms.Charting.Axes
         /// </summary>
         internal int GetAreaIndexOfCoord(int coord)
         {
-            if (nvjeq == null || nvjeq.m_viewXY == null)
+            if (m_Chart == null || m_Chart.m_viewXY == null)
             {
                 return -1;
             }
-            if (coord < nvjeq.m_viewXY.m_iMarginLeft || coord > nvjeq.lmtct - nvjeq.m_viewXY.m_iMarginRight)
+            if (coord < m_Chart.m_viewXY.m_iMarginLeft || coord > m_Chart.lmtct - m_Chart.m_viewXY.m_iMarginRight)
             {
                 return -1;
             }
@@ -581,6 +589,13 @@ namespace ElvaRo.WinForms.Charting.Axes
         /// Same as GetAreaIndexOfCoord without the margin check, for float coordinates already
         /// known to be inside the graph.
         /// </summary>
+        // 008's chart and series call these methods by other names.
+        internal float xqrne(double xValue, bool byScale = false, Lcal scaleBreakAxisValueLcal = null) { return ValueToCoordF(xValue, byScale, scaleBreakAxisValueLcal); }
+        internal float xqrng(double xValue, double minVal, double maxVal) { return ValueToCoordNoXRL(xValue, minVal, maxVal); }
+        internal bool xqrnh(int xCoord, out double xValue, bool rangeValidation) { return CoordToValuePx(xCoord, out xValue, rangeValidation); }
+        internal int xqrmz(float coord) { return GetAreaIndexOfCoordF(coord); }
+        internal Lcal xqrnz(int screenX, int screenY, int axisValueType = 0, bool scaleBreakOnly = false) { return GetWhichAxisAreaContainThisPoint(screenX, screenY, axisValueType, scaleBreakOnly); }
+
         internal int GetAreaIndexOfCoordF(float coord)
         {
             if (coord >= m_mainAreaRect.X && coord <= m_mainAreaRect.Right)
@@ -602,7 +617,7 @@ namespace ElvaRo.WinForms.Charting.Axes
         public bool CoordToValue(int xCoord, out double xValue, bool rangeValidation, bool UseDIP = true)
         {
             xValue = 0D;
-            if (nvjeq == null || nvjeq.m_viewXY == null)
+            if (m_Chart == null || m_Chart.m_viewXY == null)
             {
                 return false;
             }
@@ -610,10 +625,10 @@ namespace ElvaRo.WinForms.Charting.Axes
             {
                 // DIP coordinates are scaled to device pixels first, because all stored geometry
                 // is in pixels.
-                xCoord = (int)(xCoord * nvjeq.oapfa);
+                xCoord = (int)(xCoord * m_Chart.oapfa);
             }
-            int areaLeft = nvjeq.m_viewXY.m_iMarginLeft;
-            int areaRight = nvjeq.lmtct - nvjeq.m_viewXY.m_iMarginRight;
+            int areaLeft = m_Chart.m_viewXY.m_iMarginLeft;
+            int areaRight = m_Chart.lmtct - m_Chart.m_viewXY.m_iMarginRight;
             if (rangeValidation)
             {
                 // Out-of-range coordinates still get the nearest end value before false is
@@ -842,16 +857,16 @@ namespace ElvaRo.WinForms.Charting.Axes
         public bool CoordsToValues(int[] xCoords, out double[] xValues, bool UseDIP = true)
         {
             xValues = null;
-            if (nvjeq == null || nvjeq.m_viewXY == null || xCoords == null)
+            if (m_Chart == null || m_Chart.m_viewXY == null || xCoords == null)
             {
                 return false;
             }
 
-            if (nvjeq.oapfa != 1.0f && UseDIP)
+            if (m_Chart.oapfa != 1.0f && UseDIP)
             {
                 xCoords = (int[])xCoords.Clone();
                 int pCount = xCoords.Length;
-                var DIP = nvjeq.oapfa;
+                var DIP = m_Chart.oapfa;
 
                 Parallel.For(0, pCount, new ParallelOptions { MaxDegreeOfParallelism = Environment.ProcessorCount }, i =>
                 {
@@ -874,13 +889,13 @@ namespace ElvaRo.WinForms.Charting.Axes
             double xMin = m_dMinimum;
             bool brokenAxis = IsBrokenScale(0);
             int indexMask = 0;
-            int originX = nvjeq.m_viewXY.m_iMarginLeft;
+            int originX = m_Chart.m_viewXY.m_iMarginLeft;
 
             if (m_scaleType == ElvaRo.WinForms.Charting.ScaleType.Linear)
             {
                 double valuePerPixel = 0.0;
                 // Same scale as the single conversion: the drawable width minus one pixel.
-                double xInterval = (nvjeq.lmtct - 1 - nvjeq.m_viewXY.m_iMarginLeft - nvjeq.m_viewXY.m_iMarginRight);
+                double xInterval = (m_Chart.lmtct - 1 - m_Chart.m_viewXY.m_iMarginLeft - m_Chart.m_viewXY.m_iMarginRight);
                 if (xInterval != 0.0)
                 {
                     valuePerPixel = (xMax - xMin) / xInterval;
@@ -936,11 +951,11 @@ namespace ElvaRo.WinForms.Charting.Axes
                             // used.
                             if (m_bReversed)
                             {
-                                xValues[index] = m_dMaximum - (xCoords[index] - nvjeq.m_viewXY.m_iMarginLeft) * constantValueMultiplier;
+                                xValues[index] = m_dMaximum - (xCoords[index] - m_Chart.m_viewXY.m_iMarginLeft) * constantValueMultiplier;
                             }
                             else
                             {
-                                xValues[index] = m_dMinimum + (xCoords[index] - nvjeq.m_viewXY.m_iMarginLeft) * constantValueMultiplier;
+                                xValues[index] = m_dMinimum + (xCoords[index] - m_Chart.m_viewXY.m_iMarginLeft) * constantValueMultiplier;
                             }
                         }
                     }
@@ -972,7 +987,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                         Lcal lcalScaleBreakBeginNL = null;
                         // The width is reset for each point so a previous segment's width does not
                         // carry into the next point.
-                        double xInterval = nvjeq.lmtct - 1 - nvjeq.m_viewXY.m_iMarginLeft - nvjeq.m_viewXY.m_iMarginRight;
+                        double xInterval = m_Chart.lmtct - 1 - m_Chart.m_viewXY.m_iMarginLeft - m_Chart.m_viewXY.m_iMarginRight;
                         if (ConvertScreenToAxisValue(xCoords[index], indexMask, out lcalScaleBreakBeginNL))
                         {
                             if (lcalScaleBreakBeginNL != null)
@@ -1027,12 +1042,12 @@ namespace ElvaRo.WinForms.Charting.Axes
                 else
                 {
                     // without broken scales
-                    double xInterval = nvjeq.lmtct - 1 - nvjeq.m_viewXY.m_iMarginLeft - nvjeq.m_viewXY.m_iMarginRight;
+                    double xInterval = m_Chart.lmtct - 1 - m_Chart.m_viewXY.m_iMarginLeft - m_Chart.m_viewXY.m_iMarginRight;
                     if (m_bReversed)
                     {
                         for (int index = 0; index < valuesCount; index++)
                         {
-                            double exponent = logMax - (xCoords[index] - (double)nvjeq.m_viewXY.m_iMarginLeft) * (logMax - logMin) / xInterval;
+                            double exponent = logMax - (xCoords[index] - (double)m_Chart.m_viewXY.m_iMarginLeft) * (logMax - logMin) / xInterval;
                             xValues[index] = Math.Pow(m_dLogBase, exponent);
                         }
                     }
@@ -1040,7 +1055,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                     {
                         for (int index = 0; index < valuesCount; index++)
                         {
-                            double exponent = logMin + (xCoords[index] - (double)nvjeq.m_viewXY.m_iMarginLeft) * (logMax - logMin) / xInterval;
+                            double exponent = logMin + (xCoords[index] - (double)m_Chart.m_viewXY.m_iMarginLeft) * (logMax - logMin) / xInterval;
                             xValues[index] = Math.Pow(m_dLogBase, exponent);
                         }
                     }
@@ -1067,13 +1082,13 @@ namespace ElvaRo.WinForms.Charting.Axes
         /// <exclude/>
         internal float ValueToCoordF(double xValue, bool byScale = false, Lcal scaleBreakAxisValueLcal = null)
         {
-            if (nvjeq == null || nvjeq.m_viewXY == null)
+            if (m_Chart == null || m_Chart.m_viewXY == null)
             {
                 return 0f;
             }
 
             double pixelsPerValue = 0.0;
-            double interval = nvjeq.lmtct - 1 - nvjeq.m_viewXY.m_iMarginLeft - nvjeq.m_viewXY.m_iMarginRight;
+            double interval = m_Chart.lmtct - 1 - m_Chart.m_viewXY.m_iMarginLeft - m_Chart.m_viewXY.m_iMarginRight;
             if (IsBrokenScale(0))
             {
                 if (scaleBreakAxisValueLcal != null)
@@ -1168,7 +1183,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                 }
             }
 
-            return (float)ValueToCoordConversion(m_dMinimum, nvkrd, nvkrc, xValue, pixelsPerValue, interval, nvjeq.m_viewXY.m_iMarginLeft, nvjeq.lmtct - nvjeq.m_viewXY.m_iMarginRight);
+            return (float)ValueToCoordConversion(m_dMinimum, nvkrd, nvkrc, xValue, pixelsPerValue, interval, m_Chart.m_viewXY.m_iMarginLeft, m_Chart.lmtct - m_Chart.m_viewXY.m_iMarginRight);
         }
 
         /// <summary>
@@ -1224,14 +1239,14 @@ namespace ElvaRo.WinForms.Charting.Axes
                 double range = maxVal - minVal;
                 if (range != 0.0)
                 {
-                    pixelsPerValue = (nvjeq.lmtct - 1 - nvjeq.m_viewXY.m_iMarginLeft - nvjeq.m_viewXY.m_iMarginRight) / range;
+                    pixelsPerValue = (m_Chart.lmtct - 1 - m_Chart.m_viewXY.m_iMarginLeft - m_Chart.m_viewXY.m_iMarginRight) / range;
                 }
                 float offset = (float)((xValue - minVal) * pixelsPerValue);
                 if (m_bReversed)
                 {
-                    return nvjeq.lmtct - nvjeq.m_viewXY.m_iMarginRight - offset - 1f;
+                    return m_Chart.lmtct - m_Chart.m_viewXY.m_iMarginRight - offset - 1f;
                 }
-                return nvjeq.m_viewXY.m_iMarginLeft + offset;
+                return m_Chart.m_viewXY.m_iMarginLeft + offset;
             }
             else
             {
@@ -1239,12 +1254,12 @@ namespace ElvaRo.WinForms.Charting.Axes
                 double logMax = nnmeo(maxVal);
                 // Logarithmic offsets use the fraction of exponents across the drawable width
                 // minus one pixel.
-                float offset = (float)((nnmeo(xValue) - logMin) * (float)(nvjeq.lmtct - 1 - nvjeq.m_viewXY.m_iMarginLeft - nvjeq.m_viewXY.m_iMarginRight) / (logMax - logMin));
+                float offset = (float)((nnmeo(xValue) - logMin) * (float)(m_Chart.lmtct - 1 - m_Chart.m_viewXY.m_iMarginLeft - m_Chart.m_viewXY.m_iMarginRight) / (logMax - logMin));
                 if (m_bReversed)
                 {
-                    return nvjeq.lmtct - nvjeq.m_viewXY.m_iMarginRight - offset - 1f;
+                    return m_Chart.lmtct - m_Chart.m_viewXY.m_iMarginRight - offset - 1f;
                 }
-                return nvjeq.m_viewXY.m_iMarginLeft + offset;
+                return m_Chart.m_viewXY.m_iMarginLeft + offset;
             }
         }
 
@@ -1265,7 +1280,7 @@ namespace ElvaRo.WinForms.Charting.Axes
         /// </summary>
         internal float[] GetXCoordinatesOfValues(double[] xValues, double minVal, double maxVal, bool UseDIP)
         {
-            if (nvjeq == null || xValues == null)
+            if (m_Chart == null || xValues == null)
             {
                 return null;
             }
@@ -1294,7 +1309,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                                 }
                                 else
                                 {
-                                    coords[i] /= nvjeq.oapfa;
+                                    coords[i] /= m_Chart.oapfa;
                                     break;
                                 }
                             }
@@ -1310,22 +1325,22 @@ namespace ElvaRo.WinForms.Charting.Axes
                     double range = maxVal - minVal;
                     if (range != 0.0)
                     {
-                        pixelsPerValue = (nvjeq.lmtct - 1 - nvjeq.m_viewXY.m_iMarginLeft - nvjeq.m_viewXY.m_iMarginRight) / range;
+                        pixelsPerValue = (m_Chart.lmtct - 1 - m_Chart.m_viewXY.m_iMarginLeft - m_Chart.m_viewXY.m_iMarginRight) / range;
                     }
                     for (int j = 0; j < length; j++)
                     {
                         float value = (float)((xValues[j] - minVal) * pixelsPerValue);
                         if (m_bReversed)
                         {
-                            coords[j] = nvjeq.lmtct - nvjeq.m_viewXY.m_iMarginRight - value - 1f;
+                            coords[j] = m_Chart.lmtct - m_Chart.m_viewXY.m_iMarginRight - value - 1f;
                         }
                         else
                         {
-                            coords[j] = nvjeq.m_viewXY.m_iMarginLeft + value;
+                            coords[j] = m_Chart.m_viewXY.m_iMarginLeft + value;
                         }
                         if (UseDIP)
                         {
-                            coords[j] /= nvjeq.oapfa;
+                            coords[j] /= m_Chart.oapfa;
                         }
                     }
                 }
@@ -1350,7 +1365,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                                 }
                                 else
                                 {
-                                    coords[k] /= nvjeq.oapfa;
+                                    coords[k] /= m_Chart.oapfa;
                                     break;
                                 }
                             }
@@ -1364,18 +1379,18 @@ namespace ElvaRo.WinForms.Charting.Axes
                     double logMax = nnmeo(maxVal);
                     for (int l = 0; l < length; l++)
                     {
-                        float offset = (float)((nnmeo(xValues[l]) - logMin) * (float)(nvjeq.lmtct - 1 - nvjeq.m_viewXY.m_iMarginLeft - nvjeq.m_viewXY.m_iMarginRight) / (logMax - logMin));
+                        float offset = (float)((nnmeo(xValues[l]) - logMin) * (float)(m_Chart.lmtct - 1 - m_Chart.m_viewXY.m_iMarginLeft - m_Chart.m_viewXY.m_iMarginRight) / (logMax - logMin));
                         if (m_bReversed)
                         {
-                            coords[l] = nvjeq.lmtct - nvjeq.m_viewXY.m_iMarginRight - offset - 1f;
+                            coords[l] = m_Chart.lmtct - m_Chart.m_viewXY.m_iMarginRight - offset - 1f;
                         }
                         else
                         {
-                            coords[l] = nvjeq.m_viewXY.m_iMarginLeft + offset;
+                            coords[l] = m_Chart.m_viewXY.m_iMarginLeft + offset;
                         }
                         if (UseDIP)
                         {
-                            coords[l] /= nvjeq.oapfa;
+                            coords[l] /= m_Chart.oapfa;
                         }
                     }
                 }
@@ -1392,7 +1407,7 @@ namespace ElvaRo.WinForms.Charting.Axes
             scaleChanged = false;
             double oldMaximum = m_dMaximum;
             double oldMinimum = m_dMinimum;
-            IList<SeriesBaseXY> seriesOfAxisX = nvjeq.m_viewXY.GetSeriesOfAxisX(this);
+            IList<SeriesBaseXY> seriesOfAxisX = m_Chart.m_viewXY.GetSeriesOfAxisX(this);
             int seriesCount = seriesOfAxisX.Count;
             // Each parallel worker writes only its own slot, so the per-series extrema need no
             // locking.
@@ -1458,7 +1473,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                         int valueCount = barSeries.m_aValues.Length;
                         // For vertical bars X is the bar location; the lock keeps the shared bar
                         // min and max consistent.
-                        if (nvjeq.m_viewXY.m_barViewOptions.m_orientation == BarsOrientation.Vertical)
+                        if (m_Chart.m_viewXY.m_barViewOptions.m_orientation == BarsOrientation.Vertical)
                         {
                             for (int k = 0; k < valueCount; k++)
                             {
@@ -1590,20 +1605,20 @@ namespace ElvaRo.WinForms.Charting.Axes
 
             if (hasBars)
             {
-                BarViewOptions barOptions = nvjeq.m_viewXY.m_barViewOptions;
+                BarViewOptions barOptions = m_Chart.m_viewXY.m_barViewOptions;
                 // Grouping by location widens the range on both sides by the pixel extent of the
                 // widest bar group, turned into axis units through a temporary axis.
-                if (nvjeq.m_viewXY.m_barViewOptions.m_enumGrouping == BarsGrouping.ByLocation && barOptions.m_orientation == BarsOrientation.Vertical)
+                if (m_Chart.m_viewXY.m_barViewOptions.m_enumGrouping == BarsGrouping.ByLocation && barOptions.m_orientation == BarsOrientation.Vertical)
                 {
                     int leftExtent = 0;
                     int rightExtent = 0;
-                    if (nvjeq.m_viewXY.m_listYAxes != null)
+                    if (m_Chart.m_viewXY.m_listYAxes != null)
                     {
-                        IList<AxisY> yAxes = nvjeq.m_viewXY.m_listYAxes;
+                        IList<AxisY> yAxes = m_Chart.m_viewXY.m_listYAxes;
                         foreach (AxisY axis in yAxes ?? Empty<AxisY>.Instance)
                         {
                             bool hasBarsetsInYaxis = false;
-                            foreach (SeriesBaseXY serie in nvjeq.m_viewXY.GetSeriesOfAxisY(axis))
+                            foreach (SeriesBaseXY serie in m_Chart.m_viewXY.GetSeriesOfAxisY(axis))
                             {
                                 if (serie is BarSeries && serie.m_bVisible)
                                 {
@@ -1651,8 +1666,8 @@ namespace ElvaRo.WinForms.Charting.Axes
                                 AxisX axisX = new AxisX(null);
                                 axisX.m_dMinimum = barMin;
                                 axisX.m_dMaximum = barMax;
-                                barMin -= nvjeq.m_viewXY.GetDistance(axisX, leftExtent, 0, -1, -1.0);
-                                barMax += nvjeq.m_viewXY.GetDistance(axisX, rightExtent, 0, -1, -1.0);
+                                barMin -= m_Chart.m_viewXY.GetDistance(axisX, leftExtent, 0, -1, -1.0);
+                                barMax += m_Chart.m_viewXY.GetDistance(axisX, rightExtent, 0, -1, -1.0);
                                 axisX.Dispose();
                             }
                         }
@@ -1806,34 +1821,34 @@ namespace ElvaRo.WinForms.Charting.Axes
         /// </summary>
         internal void DropOldData()
         {
-            if (nvjeq == null)
+            if (m_Chart == null)
             {
                 return;
             }
-            IList<SeriesBaseXY> seriesOfAxisX = nvjeq.m_viewXY.GetSeriesOfAxisX(this);
+            IList<SeriesBaseXY> seriesOfAxisX = m_Chart.m_viewXY.GetSeriesOfAxisX(this);
             double minValue = m_dMinimum;
             DropOldSeriesData(seriesOfAxisX, minValue);
 
-            if (nvjeq.m_viewXY.m_bDropOldEventMarkers)
+            if (m_Chart.m_viewXY.m_bDropOldEventMarkers)
             {
                 // Walks backwards so RemoveAt does not skip the item that moves into the freed
                 // slot.
-                for (int index = ((nvjeq.m_viewXY.m_listChartEventMarkers != null) ? nvjeq.m_viewXY.m_listChartEventMarkers.Count : 0) - 1; index >= 0; index--)
+                for (int index = ((m_Chart.m_viewXY.m_listChartEventMarkers != null) ? m_Chart.m_viewXY.m_listChartEventMarkers.Count : 0) - 1; index >= 0; index--)
                 {
-                    ChartEventMarker chartEventMarker = nvjeq.m_viewXY.m_listChartEventMarkers[index];
+                    ChartEventMarker chartEventMarker = m_Chart.m_viewXY.m_listChartEventMarkers[index];
                     if (chartEventMarker.natkp == this && chartEventMarker.m_dXValue < minValue)
                     {
-                        nvjeq.m_viewXY.m_listChartEventMarkers[index].Dispose();
-                        nvjeq.m_viewXY.m_listChartEventMarkers.RemoveAt(index);
+                        m_Chart.m_viewXY.m_listChartEventMarkers[index].Dispose();
+                        m_Chart.m_viewXY.m_listChartEventMarkers.RemoveAt(index);
                     }
                 }
             }
-            if (nvjeq.m_viewXY.m_listBarSeries != null)
+            if (m_Chart.m_viewXY.m_listBarSeries != null)
             {
-                IList<BarSeries> listBarSeries = nvjeq.m_viewXY.m_listBarSeries;
+                IList<BarSeries> listBarSeries = m_Chart.m_viewXY.m_listBarSeries;
                 foreach (BarSeries barSeries in listBarSeries ?? Empty<BarSeries>.Instance)
                 {
-                    if (nvjeq.m_viewXY.m_bDropOldSeriesData && nvjeq.m_viewXY.m_barViewOptions.m_enumGrouping == BarsGrouping.ByLocation)
+                    if (m_Chart.m_viewXY.m_bDropOldSeriesData && m_Chart.m_viewXY.m_barViewOptions.m_enumGrouping == BarsGrouping.ByLocation)
                     {
                         bool drop = true;
                         // In scrolling mode bars are dropped only once the first bar is more than
@@ -1875,10 +1890,10 @@ namespace ElvaRo.WinForms.Charting.Axes
             }
             // A point is taken as off-screen once its coordinate is half a control width past the
             // left edge, or 1.5 widths for a reversed axis.
-            float limitCoord = -(float)nvjeq.lmtct / 2f;
+            float limitCoord = -(float)m_Chart.lmtct / 2f;
             if (m_bReversed)
             {
-                limitCoord = 1.5f * nvjeq.lmtct;
+                limitCoord = 1.5f * m_Chart.lmtct;
             }
 
             // Series are processed in parallel; each call changes only its own series.
@@ -1897,7 +1912,7 @@ namespace ElvaRo.WinForms.Charting.Axes
             {
                 dropData = false;
                 shiftData = false;
-                if (nvjeq.m_viewXY.m_bDropOldSeriesData)
+                if (m_Chart.m_viewXY.m_bDropOldSeriesData)
                 {
                     if (series is PointLineSeries)
                     {
@@ -1934,7 +1949,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                     {
                         BlockSeriesBase blockSeriesBase = series as BlockSeriesBase;
                         PointDouble2D firstPoint;
-                        if (blockSeriesBase.uwnvk(0, out firstPoint) && nvjeq.m_viewXY.m_bDropOldSeriesData && firstPoint.X < m_dMinimum - (m_dMaximum - m_dMinimum) * (blockSeriesBase.m_iScrollModePointsKeepLevel / 10.0))
+                        if (blockSeriesBase.uwnvk(0, out firstPoint) && m_Chart.m_viewXY.m_bDropOldSeriesData && firstPoint.X < m_dMinimum - (m_dMaximum - m_dMinimum) * (blockSeriesBase.m_iScrollModePointsKeepLevel / 10.0))
                         {
                             dropData = true;
                             shiftData = true;
@@ -1961,7 +1976,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                 }
                 // When dropping is off, series far off-screen are still shifted so their
                 // coordinates stay within range.
-                if (!shiftData && !nvjeq.m_viewXY.m_bDropOldSeriesData)
+                if (!shiftData && !m_Chart.m_viewXY.m_bDropOldSeriesData)
                 {
                     float firstCoord = 0f;
                     bool hasFirstCoord = false;
@@ -2068,7 +2083,7 @@ namespace ElvaRo.WinForms.Charting.Axes
             }
             if (dropData)
             {
-                if (nvjeq.m_viewXY.m_bDropOldSeriesData)
+                if (m_Chart.m_viewXY.m_bDropOldSeriesData)
                 {
                     if (series is PointLineSeries)
                     {
@@ -2126,7 +2141,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                         stockSeries2.dlkml(firstX, minValue);
                     }
                 }
-                if (nvjeq.m_viewXY.m_bDropOldEventMarkers)
+                if (m_Chart.m_viewXY.m_bDropOldEventMarkers)
                 {
                     IList<SeriesEventMarker> list = null;
                     if (series is Band)
@@ -2464,7 +2479,7 @@ namespace ElvaRo.WinForms.Charting.Axes
             double[] result = null;
             // The label font height is refreshed first because the automatic spacing is based on
             // it.
-            nvkqz = CalculateLabelFontHeightPlusMargins(nvjeq.lmtik);
+            nvkqz = CalculateLabelFontHeightPlusMargins(m_Chart.lmtik);
             TextMeasureInfo.MeasGroupFormatInfo measGroupFormatInfo = null;
             if (groupIndex == 0)
             {
@@ -2625,13 +2640,13 @@ namespace ElvaRo.WinForms.Charting.Axes
                     zoomLength = 1.0;
                 }
                 double newRange = range * (panLength / zoomLength);
-                double widthPx = nvjeq.lmtct - viewXY.m_iMarginRight - viewXY.m_iMarginLeft - 2.0;
+                double widthPx = m_Chart.lmtct - viewXY.m_iMarginRight - viewXY.m_iMarginLeft - 2.0;
                 if (m_scaleType == ElvaRo.WinForms.Charting.ScaleType.Linear)
                 {
                     double pixelsPerValue = widthPx / newRange;
                     if (m_bReversed)
                     {
-                        double rightEdge = nvjeq.lmtct - viewXY.m_iMarginRight - 1.0;
+                        double rightEdge = m_Chart.lmtct - viewXY.m_iMarginRight - 1.0;
                         if (nvkvg)
                         {
                             m_dZoomTo = (panCurrentPoint.X - rightEdge + pixelsPerValue * nvkvi) / pixelsPerValue;
@@ -2660,7 +2675,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                     double logMin;
                     if (m_bReversed)
                     {
-                        double rightEdge = nvjeq.lmtct - viewXY.m_iMarginRight - 1.0;
+                        double rightEdge = m_Chart.lmtct - viewXY.m_iMarginRight - 1.0;
                         if (nvkvg)
                         {
                             logMin = newRange * (panCurrentPoint.X - rightEdge + widthPx * Math.Log(nvkvi, m_dLogBase) / newRange) / widthPx;
@@ -2939,7 +2954,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                 m_measureInfo.vumtb.wpasc = m_strLabelsNumberFormat;
                 m_measureInfo.vumtb.wpasd = m_strLabelsTimeFormat;
                 area.oqoiv = GetDivLabelValuesByDivSpacing(m_dMinimum, m_dMaximum, 0, (int)area.oqoit.Width);
-                GetClientSize(nvjeq.m_viewXY.m_axisLayout, nvjeq.m_viewXY.m_listXAxes.IndexOf(this), area.oqoio, area.oqoip, nvjeq.oapfv, (int)area.oqoit.Width, true);
+                GetClientSize(m_Chart.m_viewXY.m_axisLayout, m_Chart.m_viewXY.m_listXAxes.IndexOf(this), area.oqoio, area.oqoip, m_Chart.oapfv, (int)area.oqoit.Width, true);
                 // The pixel scale uses the width minus one pixel, like the value-to-coordinate
                 // conversions.
                 m_measureInfo.vumtb.wpasf = (width - 1 - marginLeft - marginRight) / range;
@@ -2957,7 +2972,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                     splitArea.oqoiv = GetDivLabelValuesByDivSpacing(splitArea.oqoio, splitArea.oqoip, 1, (int)splitArea.oqoit.Width);
                     m_clientSize = -1f;
                     m_fCachedExtent = -1f;
-                    GetClientSize(nvjeq.m_viewXY.m_axisLayout, nvjeq.m_viewXY.m_listXAxes.IndexOf(this), area.oqoio, area.oqoip, nvjeq.oapfv, (int)area.oqoit.Width, false);
+                    GetClientSize(m_Chart.m_viewXY.m_axisLayout, m_Chart.m_viewXY.m_listXAxes.IndexOf(this), area.oqoio, area.oqoip, m_Chart.oapfv, (int)area.oqoit.Width, false);
                     m_measureInfo.vumtc.wpasc = m_measureInfo.vumtb.wpasc;
                     m_measureInfo.vumtc.wpasd = m_measureInfo.vumtb.wpasd;
                     m_measureInfo.vumtc.wpasf = m_measureInfo.vumtb.wpasf;
@@ -3054,7 +3069,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                     widestArea.oqoiv = GetDivLabelValuesByDivSpacing(widestArea.oqoio, widestArea.oqoip, 0, (int)widestArea.oqoit.Width);
                     m_clientSize = -1f;
                     m_fCachedExtent = -1f;
-                    GetClientSize(nvjeq.m_viewXY.m_axisLayout, nvjeq.m_viewXY.m_listXAxes.IndexOf(this), widestArea.oqoio, widestArea.oqoip, nvjeq.oapfv, (int)widestArea.oqoit.Width, true);
+                    GetClientSize(m_Chart.m_viewXY.m_axisLayout, m_Chart.m_viewXY.m_listXAxes.IndexOf(this), widestArea.oqoio, widestArea.oqoip, m_Chart.oapfv, (int)widestArea.oqoit.Width, true);
                 }
                 foreach (Lcal otherArea in m_measureInfo.vumsz)
                 {
@@ -3063,7 +3078,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                     {
                         m_clientSize = -1f;
                         m_fCachedExtent = -1f;
-                        GetClientSize(nvjeq.m_viewXY.m_axisLayout, nvjeq.m_viewXY.m_listXAxes.IndexOf(this), otherArea.oqoio, otherArea.oqoip, nvjeq.oapfv, (int)otherArea.oqoit.Width, false);
+                        GetClientSize(m_Chart.m_viewXY.m_axisLayout, m_Chart.m_viewXY.m_listXAxes.IndexOf(this), otherArea.oqoio, otherArea.oqoip, m_Chart.oapfv, (int)otherArea.oqoit.Width, false);
                         if (!m_bCustomTicksEnabled)
                         {
                             otherArea.oqoiv = GetDivLabelValuesByDivSpacing(otherArea.oqoio, otherArea.oqoip, 0, (int)otherArea.oqoit.Width);
@@ -3097,7 +3112,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                 }
                 m_clientSize = -1f;
                 m_fCachedExtent = -1f;
-                GetClientSize(nvjeq.m_viewXY.m_axisLayout, nvjeq.m_viewXY.m_listXAxes.IndexOf(this), m_dMinimum, m_dMaximum, nvjeq.oapfv, (int)singleArea.oqoit.Width, true);
+                GetClientSize(m_Chart.m_viewXY.m_axisLayout, m_Chart.m_viewXY.m_listXAxes.IndexOf(this), m_dMinimum, m_dMaximum, m_Chart.oapfv, (int)singleArea.oqoit.Width, true);
                 m_measureInfo.vumsz.Add(singleArea);
             }
             if (extraScaleBreaks != null)
@@ -3558,7 +3573,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                 GetAreasForYLabelsAndXTicksForBrokenAxis(m_dMinimum, m_dMaximum, out extraScaleBreaks, out visibleRange, out gapsTotal);
                 ExtensionsClass.DisposeAllAndClear(extraScaleBreaks);
                 // The value per pixel excludes the break gaps from the width.
-                nvkuv = view.GetDistance(this, 100, 100, (int)(nvjeq.ylcyv - gaps), visibleRange) / 100.0;
+                nvkuv = view.GetDistance(this, 100, 100, (int)(m_Chart.ylcyv - gaps), visibleRange) / 100.0;
                 deltaValue = nvkuv * delta;
                 bool beginAdjusted = false;
                 if (beginBreak != null)
@@ -3691,7 +3706,7 @@ namespace ElvaRo.WinForms.Charting.Axes
             }
             else
             {
-                nvkuv = view.GetDistance(this, 100, 100, nvjeq.lmtct - 1 - nvjeq.lmtkp - nvjeq.lmtkr, -1.0) / 100.0;
+                nvkuv = view.GetDistance(this, 100, 100, m_Chart.lmtct - 1 - m_Chart.lmtkp - m_Chart.lmtkr, -1.0) / 100.0;
                 deltaValue = nvkuv * delta;
             }
             if (beginBreak == null && endBreak == null)
@@ -3770,8 +3785,8 @@ namespace ElvaRo.WinForms.Charting.Axes
         /// </summary>
         internal double CoordToBeginAxisValue2(int coord)
         {
-            int areaStart = nvjeq.lmtde + 1;
-            int areaEnd = nvjeq.lmtct - nvjeq.oapcs - 1;
+            int areaStart = m_Chart.lmtde + 1;
+            int areaEnd = m_Chart.lmtct - m_Chart.oapcs - 1;
             int idx = -1;     
             if (areaStart <= coord && coord <= areaEnd)
             {
@@ -3911,8 +3926,8 @@ namespace ElvaRo.WinForms.Charting.Axes
         /// </summary>
         internal double CoordToEndAxisValue(int coord)
         {
-            int areaStart = nvjeq.lmtde + 1;
-            int areaEnd = nvjeq.lmtct - nvjeq.oapcs - 1;
+            int areaStart = m_Chart.lmtde + 1;
+            int areaEnd = m_Chart.lmtct - m_Chart.oapcs - 1;
             double pixelsPerValue = m_measureInfo.vumtb.wpasf;
             int idx = -1;
             if (areaStart <= coord && coord <= areaEnd)

@@ -27,6 +27,9 @@ internal class Lcal
 	/// <summary>The area's rectangle on screen.</summary>
 	internal RectangleRD oqoit;
 
+	/// <summary>The series read the area's rectangle as m_rectBounds.</summary>
+	internal RectangleRD m_rectBounds { get { return oqoit; } }
+
 	/// <summary>Division label values of the area; null when none are computed.</summary>
 	internal double[] oqoiv;
 

@@ -11,6 +11,7 @@ using ElvaRo.RenderingEngine;
 using SharpDX;
 using IRenderingObject = ElvaRo.RenderingEngine.DrawData;
 using FontRD = ElvaRo.RenderingDefinitions.SharedFont;
+using DataCursorData = global::gtaze;
 
 namespace ElvaRo.WinForms.Charting.DataCursor
 {
@@ -170,7 +171,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
             if (bDisposing)
             {
                 if (mData != null)
-                    mData.Release();
+                    mData.sqkmk();
                 if (m_Configure != null)
                     m_Configure.Dispose();
 
@@ -208,7 +209,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
         {
             // Any missing input frees all four rendering objects and nulls them, so Draw and
             // FreeDrawData never touch stale objects.
-            if (!m_bShowSmithAxisIndicator || mData.m_series == null || m_Configure == null)
+            if (!m_bShowSmithAxisIndicator || mData.dnoel == null || m_Configure == null)
             {
                 RenderUtils.FreeRObject(m_pPointCursorBackground);
                 RenderUtils.FreeRObject(m_poindicator_TEST);
@@ -225,42 +226,42 @@ namespace ElvaRo.WinForms.Charting.DataCursor
             // The point colour is chosen from the series colour style: the amplitude palette reads
             // Y, the angle palette reads X, and the value palette reads Z. With any other style
             // the previous colour is kept.
-            if (((SeriesBaseSmith)mData.m_series).ColorStyle == PolarColorStyle.PalettedByAmplitude)
+            if (((SeriesBaseSmith)mData.dnoel).ColorStyle == PolarColorStyle.PalettedByAmplitude)
             {
-                ((SeriesBaseSmith)mData.m_series).ValueRangePalette.GetColorByValue(mData.m_pointSmith.Y, out Color c);
+                ((SeriesBaseSmith)mData.dnoel).ValueRangePalette.GetColorByValue(mData.dnofa.Y, out Color c);
                 m_cPointColor = (ColorRD)c;
             }
-            else if (((SeriesBaseSmith)mData.m_series).ColorStyle == PolarColorStyle.Single)
+            else if (((SeriesBaseSmith)mData.dnoel).ColorStyle == PolarColorStyle.Single)
             {
-                m_cPointColor = RenderUtils.ToColorRD(((SeriesBaseSmith)mData.m_series).LineStyle.Color);
+                m_cPointColor = RenderUtils.ToColorRD(((SeriesBaseSmith)mData.dnoel).LineStyle.Color);
             }
-            else if (((SeriesBaseSmith)mData.m_series).ColorStyle == PolarColorStyle.PalettedByAngle)
+            else if (((SeriesBaseSmith)mData.dnoel).ColorStyle == PolarColorStyle.PalettedByAngle)
             {
-                ((SeriesBaseSmith)mData.m_series).ValueRangePalette.GetColorByValue(mData.m_pointSmith.X, out Color c);
+                ((SeriesBaseSmith)mData.dnoel).ValueRangePalette.GetColorByValue(mData.dnofa.X, out Color c);
                 m_cPointColor = (ColorRD)c;
             }
-            else if (((SeriesBaseSmith)mData.m_series).ColorStyle == PolarColorStyle.PalettedByValue)
+            else if (((SeriesBaseSmith)mData.dnoel).ColorStyle == PolarColorStyle.PalettedByValue)
             {
-                ((SeriesBaseSmith)mData.m_series).ValueRangePalette.GetColorByValue(mData.m_pointSmith.Z, out Color c);
+                ((SeriesBaseSmith)mData.dnoel).ValueRangePalette.GetColorByValue(mData.dnofa.Z, out Color c);
                 m_cPointColor = (ColorRD)c;
             }
-            axis = ((SeriesBaseSmith)mData.m_series).Axis;
+            axis = ((SeriesBaseSmith)mData.dnoel).Axis;
 
-            double rRadialSpan = ((SeriesBaseSmith)(mData.m_series)).Axis.m_fSpan / 2.0;
+            double rRadialSpan = ((SeriesBaseSmith)(mData.dnoel)).Axis.m_fSpan / 2.0;
 
             double real;
             double img;
             // Z of -1 means no point index was recorded, so the label values come straight from
             // the stored X and Y. Otherwise Z is cast to an index into the series Points.
-            if (mData.m_pointSmith.Z == -1)
+            if (mData.dnofa.Z == -1)
             {
-                real = mData.m_pointSmith.X;
-                img = mData.m_pointSmith.Y;
+                real = mData.dnofa.X;
+                img = mData.dnofa.Y;
             }
             else
             {
-                real = ((PointLineSeriesSmith)mData.m_series).Points[(int)mData.m_pointSmith.Z].m_Real;
-                img = ((PointLineSeriesSmith)mData.m_series).Points[(int)mData.m_pointSmith.Z].m_Img;
+                real = ((PointLineSeriesSmith)mData.dnoel).Points[(int)mData.dnofa.Z].m_Real;
+                img = ((PointLineSeriesSmith)mData.dnoel).Points[(int)mData.dnofa.Z].m_Img;
             }
 
             string realLabelText = "";
@@ -284,7 +285,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
             if (mRealLabelCoord.IsNaN)
                 return;
 
-            PointSmith pointSmith = ((SeriesBaseSmith)mData.m_series).Axis.CoordToValue(new PointFloat(axis.m_plotViewPortRD.X, axis.m_plotViewPortRD.Y), false);
+            PointSmith pointSmith = ((SeriesBaseSmith)mData.dnoel).Axis.CoordToValue(new PointFloat(axis.m_plotViewPortRD.X, axis.m_plotViewPortRD.Y), false);
 
             axis.m_bDiamAxisLineVisible = true;
 
@@ -320,7 +321,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
             // The imaginary label point pairs img with the real value found far to the right of
             // the chart edge. The offset of 400 pixels plus half the label width pushes it toward
             // the outer boundary.
-            var pt2 = new PointSmith(((SeriesBaseSmith)mData.m_series).Axis.CoordToValue(new PointFloat((float)(axis.m_plotViewPortRD.X + rRadialSpan + 400 + m_imgLabelSize.Width / 2.0f), axis.m_plotViewPortRD.Y), false).RealValue, img, null);
+            var pt2 = new PointSmith(((SeriesBaseSmith)mData.dnoel).Axis.CoordToValue(new PointFloat((float)(axis.m_plotViewPortRD.X + rRadialSpan + 400 + m_imgLabelSize.Width / 2.0f), axis.m_plotViewPortRD.Y), false).RealValue, img, null);
 
             mImgLabelCoord = axis.ValueToCoord(pt2, false).CoordToFloat();
             var mImgLabelCoord_2 = axis.ValueToCoord(pt2, false).CoordToFloat();
@@ -404,7 +405,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
             PointFloat ptTracking = new PointFloat(float.NaN, float.NaN);
             // Reset so that a search that finds no point leaves the series null, and the axis
             // indicator hides itself.
-            mData.m_series = null;
+            mData.dnoel = null;
 
             PointDouble3D selectedValue = new PointDouble3D(double.NaN, double.NaN, double.NaN);
 
@@ -442,18 +443,18 @@ namespace ElvaRo.WinForms.Charting.DataCursor
 
                     selectedValue = foundPointValues;
                     rInterlacedSeries.Add(dataCursor);
-                    mData.m_pointSmith.X = selectedValue.X;
-                    mData.m_pointSmith.Y = selectedValue.Y;
+                    mData.dnofa.X = selectedValue.X;
+                    mData.dnofa.Y = selectedValue.Y;
 
                     if (!float.IsNaN(foundPointIndex))
-                        mData.m_pointSmith.Z = foundPointIndex;
+                        mData.dnofa.Z = foundPointIndex;
                     else
-                        mData.m_pointSmith.Z = -1;
+                        mData.dnofa.Z = -1;
 
 
-                    mData.m_pointSmith.Tag = foundPointValues.Tag;
+                    mData.dnofa.Tag = foundPointValues.Tag;
 
-                    mData.m_series = dataCursor as PointLineSeriesSmith;
+                    mData.dnoel = dataCursor as PointLineSeriesSmith;
                 }
                 else
                 {
@@ -464,18 +465,18 @@ namespace ElvaRo.WinForms.Charting.DataCursor
                             rInterlacedSeries.Add(dataCursor);
                             minDistance = foundPointDistance;
                             ptTracking = foundPointCoordinates;
-                            mData.m_pointSmith.X = foundPointValues.X;
-                            mData.m_pointSmith.Y = foundPointValues.Y;
+                            mData.dnofa.X = foundPointValues.X;
+                            mData.dnofa.Y = foundPointValues.Y;
                             if (!float.IsNaN(foundPointIndex))
                             {
-                                mData.m_pointSmith.Z = foundPointIndex;
+                                mData.dnofa.Z = foundPointIndex;
                             }
                             else
                             {
-                                mData.m_pointSmith.Z = -1;
+                                mData.dnofa.Z = -1;
                             }
-                            mData.m_pointSmith.Tag = foundPointValues.Tag;
-                            mData.m_series = dataCursor as PointLineSeriesSmith;
+                            mData.dnofa.Tag = foundPointValues.Tag;
+                            mData.dnoel = dataCursor as PointLineSeriesSmith;
 
                         }
                         else
@@ -499,18 +500,18 @@ namespace ElvaRo.WinForms.Charting.DataCursor
 
                                 minDistance = foundPointDistance;
                                 ptTracking = foundPointCoordinates;
-                                mData.m_pointSmith.X = foundPointValues.X;
-                                mData.m_pointSmith.Y = foundPointValues.Y;
+                                mData.dnofa.X = foundPointValues.X;
+                                mData.dnofa.Y = foundPointValues.Y;
                                 if (!float.IsNaN(foundPointIndex))
                                 {
-                                    mData.m_pointSmith.Z = foundPointIndex;
+                                    mData.dnofa.Z = foundPointIndex;
                                 }
                                 else
                                 {
-                                    mData.m_pointSmith.Z = -1;
+                                    mData.dnofa.Z = -1;
                                 }
-                                mData.m_pointSmith.Tag = foundPointValues.Tag;
-                                mData.m_series = dataCursor as PointLineSeriesSmith;
+                                mData.dnofa.Tag = foundPointValues.Tag;
+                                mData.dnoel = dataCursor as PointLineSeriesSmith;
                             }
                         }
                 }
@@ -550,18 +551,18 @@ namespace ElvaRo.WinForms.Charting.DataCursor
                 {
                     // The values are formatted with the current culture, unlike the axis labels,
                     // which use the invariant culture.
-                    resultList.Add(mData.m_pointSmith.X.ToString());
+                    resultList.Add(mData.dnofa.X.ToString());
                     WriteResults(series, title, "Re(z)", resultList);
                     resultList.Clear();
-                    resultList.Add(mData.m_pointSmith.Y.ToString());
+                    resultList.Add(mData.dnofa.Y.ToString());
                     WriteResults(series, title, "Img(z)", resultList);
                 }
                 else
                 {
-                    resultList.Add(m_Chart.ViewSmith.m_Axis.AbsToNorm(mData.m_pointSmith.X).ToString());
+                    resultList.Add(m_Chart.ViewSmith.m_Axis.AbsToNorm(mData.dnofa.X).ToString());
                     WriteResults(series, title, "Re(z)", resultList);
                     resultList.Clear();
-                    resultList.Add(m_Chart.ViewSmith.m_Axis.AbsToNorm(mData.m_pointSmith.Y).ToString());
+                    resultList.Add(m_Chart.ViewSmith.m_Axis.AbsToNorm(mData.dnofa.Y).ToString());
                     WriteResults(series, title, "Img(z)", resultList);
                 }
 
@@ -629,7 +630,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
             base.Draw(engine);
 
             //Axis indicator
-            if (m_bShowSmithAxisIndicator && mData.m_series != null)
+            if (m_bShowSmithAxisIndicator && mData.dnoel != null)
             {
                 ColorRD realBackground;
                 if (m_Configure.m_bRealLabelDynamicColor)
@@ -719,8 +720,8 @@ namespace ElvaRo.WinForms.Charting.DataCursor
         public PointDouble3D GetImgAndReal()
         {
             // Z holds the point index, or -1 when no index was recorded.
-            return new PointDouble3D(mData.m_pointSmith.X, mData.m_pointSmith.Y,
-                mData.m_pointSmith.Z, mData.m_pointSmith.Tag);
+            return new PointDouble3D(mData.dnofa.X, mData.dnofa.Y,
+                mData.dnofa.Z, mData.dnofa.Tag);
         }
 
         #region Properties

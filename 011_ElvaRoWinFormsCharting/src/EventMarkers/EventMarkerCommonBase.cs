@@ -130,11 +130,13 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
         /// the bitmap; the base keeps no texture, so reads give -1 and writes are ignored.
         /// </summary>
         internal virtual int srxsa { get { return -1; } set { } }
+        /// <summary>The marker's owner (its parent node), as the markers name it.</summary>
+        internal IChartNodeInt nvjep { get { return m_Parent; } }
         /// <summary>
         /// Fallback used when a derived class does not override: reports an informational error and
         /// returns a bitmap shape.
         /// </summary>
-        internal virtual Shape GetShapeShape() { nvjeq.OnError(MessageSeverity.Information, MessageType.MissingImplementation, this, tcxcn.ljpln(53328), new StackTrace().ToString()); return Shape.Bitmap; }
+        internal virtual Shape GetShapeShape() { m_Chart.OnError(MessageSeverity.Information, MessageType.MissingImplementation, this, tcxcn.ljpln(53328), new StackTrace().ToString()); return Shape.Bitmap; }
 
         /// <summary>
         /// Backing index; the round marker override stores it on the symbol instead, so this field
@@ -156,7 +158,7 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
             // Create object.
             m_label = new EventMarkerTitle(this, tcwyr.hjswa);
             // Defaults the label colour to white and keeps the paired colour field in step.
-            ChartTools.Check(ref m_label.m_colorUI, System.Drawing.Color.White, ref m_label.natja);
+            ChartTools.Check(ref m_label.m_colorUI, System.Drawing.Color.White, ref m_label.m_color);
             m_label.m_enumHorizAlign = AlignmentHorizontal.Right;
             m_label.m_enumVertAlign = AlignmentVertical.Bottom;
             m_label.m_shadow.m_style = TextShadowStyle.Off;
@@ -219,7 +221,7 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
             if (onDispose && 0 <= Index)
             {
                 int tmpIndex = Index;
-                tcwxo.hqdqd(nvjeq, ref tmpIndex);
+                tcwxo.hqdqd(m_Chart, ref tmpIndex);
                 Index = tmpIndex;
             }
 
@@ -301,7 +303,7 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
         {
             m_valueRect = new RectangleRD();
             m_amplitudeRect = new RectangleRD();
-            m_label.natja = tcwxo.cwndp(m_label.m_colorUI);
+            m_label.m_color = tcwxo.cwndp(m_label.m_colorUI);
         }
         #endregion
 
@@ -311,9 +313,9 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
         /// Fallbacks used when a derived class does not override: each reports an informational
         /// error and returns false or zero.
         /// </summary>
-        internal virtual bool IsUseAmplitudeForScaling() { nvjeq.OnError(MessageSeverity.Information, MessageType.MissingImplementation, this, tcxcn.ljpln(53415), new StackTrace().ToString()); return false; }
-        internal virtual float GetShapeWidth() { nvjeq.OnError(MessageSeverity.Information, MessageType.MissingImplementation, this, tcxcn.ljpln(53482), new StackTrace().ToString()); return 0.0f; }
-        internal virtual float GetShapeHeight() { nvjeq.OnError(MessageSeverity.Information, MessageType.MissingImplementation, this, tcxcn.ljpln(53561), new StackTrace().ToString()); return 0.0f; }
+        internal virtual bool IsUseAmplitudeForScaling() { m_Chart.OnError(MessageSeverity.Information, MessageType.MissingImplementation, this, tcxcn.ljpln(53415), new StackTrace().ToString()); return false; }
+        internal virtual float GetShapeWidth() { m_Chart.OnError(MessageSeverity.Information, MessageType.MissingImplementation, this, tcxcn.ljpln(53482), new StackTrace().ToString()); return 0.0f; }
+        internal virtual float GetShapeHeight() { m_Chart.OnError(MessageSeverity.Information, MessageType.MissingImplementation, this, tcxcn.ljpln(53561), new StackTrace().ToString()); return 0.0f; }
 
         /// <summary>Checks if the given position is over the value or amplitude area of the marker.</summary>
         public override bool IsPositionOver(int x, int y, bool useDIP = false)

@@ -88,16 +88,16 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
         {
             bool result = base.ChangeParentChartNode(parent);
 
-            if (tcwxo.ErrorOccuredCheckSkipMany(nvjeq, false))
+            if (tcwxo.ErrorOccuredCheckSkipMany(m_Chart, false))
             {
                 // Update axis reference if needed
-                if (nvjeq.m_viewPolar.m_listAxesPolar.Count > 0)
+                if (m_Chart.m_viewPolar.m_listAxesPolar.Count > 0)
                 {
                     // An index that is out of range falls back to the first axis, so an axis is
                     // always reassigned when any axis exists.
-                    if (nvjeq.m_viewPolar.m_listAxesPolar.Count <= this.m_iAssignPolarAxisIndex)
+                    if (m_Chart.m_viewPolar.m_listAxesPolar.Count <= this.m_iAssignPolarAxisIndex)
                         this.m_iAssignPolarAxisIndex = 0;
-                    natkr = nvjeq.m_viewPolar.m_listAxesPolar[m_iAssignPolarAxisIndex];
+                    natkr = m_Chart.m_viewPolar.m_listAxesPolar[m_iAssignPolarAxisIndex];
                 }
             }
 
@@ -137,7 +137,7 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
                         {
                             // reset AxisPolar
                             this.m_iAssignPolarAxisIndex = series.m_iAssignPolarAxisIndex;
-                            natkr = series.natkr;
+                            natkr = series.m_axisPolar;
 
                             double outPhase;
                             // Snapping happens only when the selected series is alive and allows

@@ -23,6 +23,13 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
 	[Description("Event marker that can be attached to a series.")]
 	public class SeriesEventMarker : EventMarkerCommonBase<SeriesMarkerPointShapeStyle>
     {
+        // The X and Y axes of the owning series (copied when the marker is made or dragged), and the
+        // symbol data that UniformData builds; declared nowhere.
+        [NonSerialized] internal ElvaRo.WinForms.Charting.Axes.AxisX natkp;
+        [NonSerialized] internal ElvaRo.WinForms.Charting.Axes.AxisY nvjga;
+        [NonSerialized] internal ElvaRo.WinForms.Charting.MarkerSymbolData nvkmv;
+		// Draw state that the chart reads under 008's names; 016's copy of this class names it as in the comments.
+		[NonSerialized] internal int sqdeb; // m_iDrawCenterCursorX
 		#region Fields (19) 
 
         /// <summary>
@@ -193,15 +200,15 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
                 nvkmv.m_bitmapImage = m_symbol.nvjek;
                 nvkmv.m_iBitmapAlphaLevel = m_symbol.m_iBitmapAlphaLevel;
                 nvkmv.qmgvf = m_symbol.m_bUseImageSize;
-                nvkmv.qmguo = m_symbol.natir;
+                nvkmv.qmguo = m_symbol.m_color1;
                 nvkmv.qmgur = m_symbol.m_color1UI;
-                nvkmv.qmgup = m_symbol.natis;
+                nvkmv.qmgup = m_symbol.m_color2;
                 nvkmv.qmgus = m_symbol.m_color2UI;
-                nvkmv.qmguq = m_symbol.natkv;
+                nvkmv.qmguq = m_symbol.m_color3;
                 nvkmv.qmgut = m_symbol.m_color3UI;
-                nvkmv.qmgvd = m_symbol.natkw;
+                nvkmv.qmgvd = m_symbol.m_colorBitmapImageTint;
                 nvkmv.qmgve = m_symbol.m_colorBitmapImageTintUI;
-                nvkmv.qmguy = m_symbol.natku;
+                nvkmv.qmguy = m_symbol.m_colorBorder;
                 nvkmv.qmguz = m_symbol.m_colorBorderUI;
                 nvkmv.qmguw = m_symbol.m_enumGradientFill;
                 nvkmv.qmguv = m_symbol.m_enumLinearGradientDirection;
@@ -334,9 +341,9 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
 
 			#region Create symbol
 			m_symbol = new SeriesMarkerPointShapeStyle(this);					
-			ChartTools.cyjff(ref m_symbol.m_color1UI, Color.Red,    ref m_symbol.natir);
-			ChartTools.cyjff(ref m_symbol.m_color2UI, Color.Black,  ref m_symbol.natis);
-			ChartTools.cyjff(ref m_symbol.m_color3UI, Color.Yellow, ref m_symbol.natkv);
+			ChartTools.cyjff(ref m_symbol.m_color1UI, Color.Red,    ref m_symbol.m_color1);
+			ChartTools.cyjff(ref m_symbol.m_color2UI, Color.Black,  ref m_symbol.m_color2);
+			ChartTools.cyjff(ref m_symbol.m_color3UI, Color.Yellow, ref m_symbol.m_color3);
 			m_symbol.m_enumLinearGradientDirection = Direction.Right;
 			m_symbol.m_enumShape = SeriesMarkerPointShape.Rectangle;
 			m_symbol.m_dHeight = 10;
@@ -422,9 +429,9 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
                         return true;
                     }
                 }
-                if (tcwxo.ErrorOccuredCheckSkipMany(nvjeq, false) && (nvjeq.m_rd != null))
+                if (tcwxo.ErrorOccuredCheckSkipMany(m_Chart, false) && (m_Chart.m_rd != null))
                 {
-                    return nvjeq.m_rd.xwzfa(sqddz, x, y);
+                    return m_Chart.m_rd.xwzfa(sqddz, x, y);
                 }
             }
             return false;
@@ -462,7 +469,7 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
             // When a hollow Y-axis marker first goes from selecting into dragging, the stored
             // pixel offsets are reset. The marker then follows the mouse exactly instead of
             // keeping the grab offset. The X offset is only reset when X is free (AtXValue).
-            if (nvjfg == InteractionState.Selecting && natjo == InteractionState.Drag
+            if (nvjfg == InteractionState.Selecting && m_eInteraction == InteractionState.Drag
                 && rspvp())
             {
                 if (m_enumHorizPosition == SeriesEventMarkerHorizontalPosition.AtXValue)
@@ -472,7 +479,7 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
                 nvjtt = 0;
             }
 
-            if (natjo == InteractionState.Drag)
+            if (m_eInteraction == InteractionState.Drag)
             {
                 int x, y;
                 rspvt(out x, out y);
@@ -508,7 +515,7 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
 
                 if (xAndYAxes == null)
                 {
-                    natjr = natjr || nvjfg != natjo;
+                    natjr = natjr || nvjfg != m_eInteraction;
 
                     return result;
                 }
@@ -534,14 +541,14 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
                     // A handler may cancel rendering, but an ongoing drag always redraws so the
                     // marker keeps following the mouse.
                     natjr = natjr || !bCancelRendering;
-                    if (natjo == InteractionState.Drag)
+                    if (m_eInteraction == InteractionState.Drag)
                     {
                         natjr = true;
                     }
                 }
                 else
                 {
-                    natjr = natjr || nvjfg != natjo;
+                    natjr = natjr || nvjfg != m_eInteraction;
                 }
             }
 
@@ -681,7 +688,7 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
 			// starts from the marker's own values.
 			if(nvjfy)//interactive
 			{
-				if (!ChartTools.whynn(nvjfx.X) && !ChartTools.whynn(nvjfx.Y))
+				if (!ChartTools.IsNaN(nvjfx.X) && !ChartTools.IsNaN(nvjfx.Y))
 				{
 					x = (int)series.natkp.xqrng(nvjfx.X, xMin, xMax);
 					y = (int)series.nvjga.ValueToCoord(nvjfx.Y, false);
@@ -731,7 +738,7 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
 
             if (nvjfy)//interactive
             {
-                if (!ChartTools.whynn(nvjfx.X) && !ChartTools.whynn(nvjfx.Y))
+                if (!ChartTools.IsNaN(nvjfx.X) && !ChartTools.IsNaN(nvjfx.Y))
                 {
                     x = (int)series.natkp.xqrng(nvjfx.X, xMin, xMax);
                     y = (int)series.nvjga.ValueToCoord(nvjfx.Y, false);
@@ -786,7 +793,7 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
         /// </summary>
         protected override void SetItemDragPosition(int x, int y, bool FinalPosition)
         {
-            if(tcwxo.ErrorOccuredCheckSkipMany(nvjeq, false) && nvjeq.m_viewXY != null)
+            if(tcwxo.ErrorOccuredCheckSkipMany(m_Chart, false) && m_Chart.m_viewXY != null)
             {
 
                 //for Y vertical series drag - stay at vertical range
@@ -825,13 +832,13 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
                     // cannot take the marker above or below the graph area.
                     if (m_bClipInsideGraph)
                     {
-                        if (yTemp < nvjeq.m_viewXY.m_iMarginTop)
+                        if (yTemp < m_Chart.m_viewXY.m_iMarginTop)
                         {
-                            yTemp = nvjeq.m_viewXY.m_iMarginTop;
+                            yTemp = m_Chart.m_viewXY.m_iMarginTop;
                         }
-                        else if (nvjeq.lmtcs - nvjeq.m_viewXY.m_iMarginBottom < yTemp)
+                        else if (m_Chart.lmtcs - m_Chart.m_viewXY.m_iMarginBottom < yTemp)
                         {
-                            yTemp = nvjeq.lmtcs - nvjeq.m_viewXY.m_iMarginBottom;
+                            yTemp = m_Chart.lmtcs - m_Chart.m_viewXY.m_iMarginBottom;
                         }
                     }
                     yAxis.umqdy(yTemp, out yTempValue);
@@ -876,7 +883,7 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
 
             // A marker without a usable X is not drawn. A missing Y only matters when the Y is
             // taken from YValue; tracking and fixed positions do not need it.
-            if (ChartTools.whynn(m_dXValue) || m_enumVertPosition == SeriesEventMarkerVerticalPosition.AtYValue && ChartTools.whynn(m_dYValue))
+            if (ChartTools.IsNaN(m_dXValue) || m_enumVertPosition == SeriesEventMarkerVerticalPosition.AtYValue && ChartTools.IsNaN(m_dYValue))
             {
                 return false;
             }
@@ -1009,12 +1016,12 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
                 }
                 else
                 {
-                    coordX = (float)xAxis.xqrnf(xMin, rangeStart, rangeEnd, m_dXValue, sweepPosition, sweepPageIndex, graphLeft, graphRight);
+                    coordX = (float)xAxis.LogClamp(xMin, rangeStart, rangeEnd, m_dXValue, sweepPosition, sweepPageIndex, graphLeft, graphRight);
                 }
             }
             else//not snap to points
             {
-                coordX = (float)xAxis.xqrnf(xMin, rangeStart, rangeEnd, m_dXValue, sweepPosition, sweepPageIndex, graphLeft, graphRight);
+                coordX = (float)xAxis.LogClamp(xMin, rangeStart, rangeEnd, m_dXValue, sweepPosition, sweepPageIndex, graphLeft, graphRight);
             }
 
 			bool isTrackable = xySeries is ITrackable;
@@ -1278,9 +1285,9 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
                 if (nvjep != null && !(nvjep is ITrackable) && !(nvjep is FreeformPointLineSeries)
 				    && value == SeriesEventMarkerVerticalPosition.SnapToPoints)
                 {
-					if(tcwxo.ErrorOccuredCheckSkipMany(nvjeq, false))
+					if(tcwxo.ErrorOccuredCheckSkipMany(m_Chart, false))
 					{
-                        nvjeq.qbtwo(MessageSeverity.Information, MessageType.InvalidPropertySetting, this,
+                        m_Chart.qbtwo(MessageSeverity.Information, MessageType.InvalidPropertySetting, this,
                             tcxcn.ljpln(53975));
 					}
                     return;

@@ -261,12 +261,12 @@ namespace ElvaRo.WinForms.Charting.Maps
 			// even when the file failed.
 			if (this.m_handlerMapChanged != null)
             {
-                if (global::tcwxo.ErrorOccuredCheckSkipMany(this.nvjeq, false))
+                if (global::tcwxo.ErrorOccuredCheckSkipMany(this.m_Chart, false))
                 {
                     MapChangedEventArgs map_changedEventArgs = new MapChangedEventArgs();
                     map_changedEventArgs.NewMapName = this.m_strFileName;
                     map_changedEventArgs.OldMapName = strFN;
-                    _ = this.nvjeq.RuntimeInvoke(this.m_handlerMapChanged, new object[] { this, map_changedEventArgs });
+                    _ = this.m_Chart.RuntimeInvoke(this.m_handlerMapChanged, new object[] { this, map_changedEventArgs });
                 }
             }
         }
@@ -1121,12 +1121,12 @@ namespace ElvaRo.WinForms.Charting.Maps
 				// The old name is captured before the change, so MapChanged reports both names.
 				if (this.m_handlerMapChanged != null)
 				{
-                    if (global::tcwxo.ErrorOccuredCheckSkipMany(this.nvjeq, false))
+                    if (global::tcwxo.ErrorOccuredCheckSkipMany(this.m_Chart, false))
                     {
                         MapChangedEventArgs map_changedEventArgs = new MapChangedEventArgs();
                         map_changedEventArgs.NewMapName = this.m_strFileName;
                         map_changedEventArgs.OldMapName = strMapname;
-                        _ = this.nvjeq.RuntimeInvoke(this.m_handlerMapChanged, new object[] { this, map_changedEventArgs });
+                        _ = this.m_Chart.RuntimeInvoke(this.m_handlerMapChanged, new object[] { this, map_changedEventArgs });
                     }
                 }
             }
@@ -1180,12 +1180,12 @@ namespace ElvaRo.WinForms.Charting.Maps
 			this.natpu = this.nvjep as ViewXY;
 			// Fitting needs a ViewXY owner with zoom options and a chart at least 2 pixels wide.
 			// Otherwise the call is only marked with m_bChartHasFaultySize and nothing changes.
-			if (this.natpu == null || this.nvjeq == null || this.natpu.m_zoomPanOptions == null || this.nvjeq.lmtct < 2)
+			if (this.natpu == null || this.m_Chart == null || this.natpu.m_zoomPanOptions == null || this.m_Chart.lmtct < 2)
 			{
 				this.m_bChartHasFaultySize = true;
 				return;
 			}
-			else if (this.nvjeq.lmtct == 1000 && this.firstime)
+			else if (this.m_Chart.lmtct == 1000 && this.firstime)
 			{
 				this.firstime = false;
 				this.m_bChartHasFaultySize = true;
@@ -1205,8 +1205,8 @@ namespace ElvaRo.WinForms.Charting.Maps
 
 				// The plot area is the chart size minus the view margins. A zero plot height makes
 				// the ratio infinite, which the size check above does not rule out.
-				double viewWidth = this.nvjeq.lmtct - this.natpu.m_iMarginLeft - this.natpu.m_iMarginRight;
-				double viewHeight = this.nvjeq.lmtcs - this.natpu.m_iMarginTop - this.natpu.m_iMarginBottom;
+				double viewWidth = this.m_Chart.lmtct - this.natpu.m_iMarginLeft - this.natpu.m_iMarginRight;
+				double viewHeight = this.m_Chart.lmtcs - this.natpu.m_iMarginTop - this.natpu.m_iMarginBottom;
 
 				double viewAspectRatio = viewWidth / viewHeight;
 
@@ -1241,12 +1241,12 @@ namespace ElvaRo.WinForms.Charting.Maps
 			}
 			// The range changes are bracketed by the owner's begin and end update calls, so both
 			// axes change in one redraw.
-			this.nvjeq.GetPacketScreenshotIfCollectionIsactive();
+			this.m_Chart.GetPacketScreenshotIfCollectionIsactive();
 			this.natwa.SetRange(xMin, xMax);
 			this.natwb.SetRange(yMin, yMax);
 			// This flag is set after every fit that changes the axes.
 			this.nvkjh = true;
-			this.nvjeq.qbtrp(true);
+			this.m_Chart.qbtrp(true);
 		}
 		/// <summary>
 		/// Divides the aspect ratio by the cosine of the latitude, clamped to ±89 degrees so the
@@ -1510,13 +1510,13 @@ namespace ElvaRo.WinForms.Charting.Maps
 				// passes. Without handlers, the error is swallowed.
 				if (this.m_handlerLoadError != null)
 				{
-					if (global::tcwxo.ErrorOccuredCheckSkipMany(this.nvjeq, false))
+					if (global::tcwxo.ErrorOccuredCheckSkipMany(this.m_Chart, false))
 					{
 						LoadErrorEventArgs args = new LoadErrorEventArgs();
 						args.Description = longError;
 						args.MapName = strFileName;
 						args.ShortError = shortError;
-						_ = this.nvjeq.RuntimeInvoke(this.m_handlerLoadError, new object[] { this, args });
+						_ = this.m_Chart.RuntimeInvoke(this.m_handlerLoadError, new object[] { this, args });
 					}
 				}
 			}
@@ -1600,7 +1600,7 @@ namespace ElvaRo.WinForms.Charting.Maps
             bool bDispose = this.nvkjm;
             if (0 <= this.naupo)
             {
-                global::tcwxo.hqdqd(this.nvjeq, ref this.naupo);
+                global::tcwxo.hqdqd(this.m_Chart, ref this.naupo);
             }
             global::tcwxo.hqdqq(this.naupq);
             global::tcwxo.hqdqq(this.m_listTileLayers);
@@ -1620,7 +1620,7 @@ namespace ElvaRo.WinForms.Charting.Maps
             // handle -1 means none.
             if (bDispose)
             {
-                RenderingEngineBase re = this.nvjeq != null && this.nvjeq.m_rd is RenderingEngineBase ? (RenderingEngineBase)this.nvjeq.m_rd : null;
+                RenderingEngineBase re = this.m_Chart != null && this.m_Chart.m_rd is RenderingEngineBase ? (RenderingEngineBase)this.m_Chart.m_rd : null;
                 foreach (MapBackground mb in this.m_listBackground)
                 {
                     if (re != null)
@@ -1635,9 +1635,9 @@ namespace ElvaRo.WinForms.Charting.Maps
             this.sqrzz();
 
             this.naupz = true;
-            if (this.nvjeq != null)
+            if (this.m_Chart != null)
             {
-                this.nvjeq.oapit = true;
+                this.m_Chart.oapit = true;
             }
         }
         #endregion
@@ -1868,9 +1868,9 @@ namespace ElvaRo.WinForms.Charting.Maps
 
 				// The render resource handle is released only when one was taken (index 0 or more)
 				// and an owner exists.
-				if (this.naupo >= 0 && this.nvjeq != null)
+				if (this.naupo >= 0 && this.m_Chart != null)
 				{
-					global::tcwxo.hqdqd(this.nvjeq, ref this.naupo);
+					global::tcwxo.hqdqd(this.m_Chart, ref this.naupo);
 				}
 			}
 			#region Nullify
@@ -2310,7 +2310,7 @@ namespace ElvaRo.WinForms.Charting.Maps
             // The shadow colors are semi-transparent white (alpha 60 and 200) so road labels stay
             // readable over dark lines.
             ChartTools.AssignColor(
-                ref this.m_roadOptions.m_itemNameTextStyle.m_shadow.natja,
+                ref this.m_roadOptions.m_itemNameTextStyle.m_shadow.m_color,
                 ColorRD.FromArgb(60, 255, 255, 255),
                 ref this.m_roadOptions.m_itemNameTextStyle.m_shadow.m_colorUI);
             ChartTools.AssignColor(
@@ -2347,36 +2347,36 @@ namespace ElvaRo.WinForms.Charting.Maps
         internal void sqryz(MapItem mapItem, int layer)
         {
             this.natpu = this.nvjep as ViewXY;
-            if (this.m_handlerOverOnMapItem != null && global::tcwxo.ErrorOccuredCheckSkipMany(this.nvjeq, false))
+            if (this.m_handlerOverOnMapItem != null && global::tcwxo.ErrorOccuredCheckSkipMany(this.m_Chart, false))
             {
                 MapItemActionEventArgs a = new MapItemActionEventArgs();
                 a.Layer = layer;
                 a.MapItem = mapItem;
-                _ = this.nvjeq.RuntimeInvoke(this.m_handlerOverOnMapItem, new object[] { this, a });
+                _ = this.m_Chart.RuntimeInvoke(this.m_handlerOverOnMapItem, new object[] { this, a });
             }
         }
 
         internal void sqrza(MapItem mapItem, int layer)
         {
             this.natpu = this.nvjep as ViewXY;
-            if (this.m_handlerOverOffMapItem != null && global::tcwxo.ErrorOccuredCheckSkipMany(this.nvjeq, false))
+            if (this.m_handlerOverOffMapItem != null && global::tcwxo.ErrorOccuredCheckSkipMany(this.m_Chart, false))
             {
                 MapItemActionEventArgs a = new MapItemActionEventArgs();
                 a.Layer = layer;
                 a.MapItem = mapItem;
-                _ = this.nvjeq.RuntimeInvoke(this.m_handlerOverOffMapItem, new object[] { this, a });
+                _ = this.m_Chart.RuntimeInvoke(this.m_handlerOverOffMapItem, new object[] { this, a });
             }
         }
 
         internal void sqrzb(MapItem mapItem, int layer)
         {
             this.natpu = this.nvjep as ViewXY;
-            if (this.m_handlerButtonDownOnMapItem != null && global::tcwxo.ErrorOccuredCheckSkipMany(this.nvjeq, false))
+            if (this.m_handlerButtonDownOnMapItem != null && global::tcwxo.ErrorOccuredCheckSkipMany(this.m_Chart, false))
             {
                 MapItemActionEventArgs a = new MapItemActionEventArgs();
                 a.Layer = layer;
                 a.MapItem = mapItem;
-                _ = this.nvjeq.RuntimeInvoke(this.m_handlerButtonDownOnMapItem, new object[] { this, a });
+                _ = this.m_Chart.RuntimeInvoke(this.m_handlerButtonDownOnMapItem, new object[] { this, a });
             }
         }
         #endregion
@@ -2611,12 +2611,12 @@ namespace ElvaRo.WinForms.Charting.Maps
             if (streamOut.Length < 1)
             {
                 streamOut.Dispose();
-                if (global::tcwxo.ErrorOccuredCheckSkipMany(this.nvjeq, false))
+                if (global::tcwxo.ErrorOccuredCheckSkipMany(this.m_Chart, false))
                 {
-                    this.nvjeq.GetPacketScreenshotIfCollectionIsactive();
+                    this.m_Chart.GetPacketScreenshotIfCollectionIsactive();
                     this.naupq[targetLayerIndex] = null;
-                    this.nvjeq.oapit = true;
-                    this.nvjeq.qbtrp(true);
+                    this.m_Chart.oapit = true;
+                    this.m_Chart.qbtrp(true);
                 }
                 else
                 {
@@ -2643,12 +2643,12 @@ namespace ElvaRo.WinForms.Charting.Maps
         /// </summary>
         private void ClearLayer(int layerIndex)
         {
-            if (global::tcwxo.ErrorOccuredCheckSkipMany(this.nvjeq, false))
+            if (global::tcwxo.ErrorOccuredCheckSkipMany(this.m_Chart, false))
             {
-                this.nvjeq.GetPacketScreenshotIfCollectionIsactive();
+                this.m_Chart.GetPacketScreenshotIfCollectionIsactive();
                 this.naupq[layerIndex] = null;
-                this.nvjeq.oapit = true;
-                this.nvjeq.qbtrp(true);
+                this.m_Chart.oapit = true;
+                this.m_Chart.qbtrp(true);
             }
             else
             {
@@ -2753,12 +2753,12 @@ namespace ElvaRo.WinForms.Charting.Maps
 
                     // When the owner check passes, the swap happens inside the owner's update
                     // bracket and forces a redraw.
-                    if (global::tcwxo.ErrorOccuredCheckSkipMany(this.nvjeq, false))
+                    if (global::tcwxo.ErrorOccuredCheckSkipMany(this.m_Chart, false))
                     {
-                        this.nvjeq.GetPacketScreenshotIfCollectionIsactive();
+                        this.m_Chart.GetPacketScreenshotIfCollectionIsactive();
                         this.naupq = newLayers;
-                        this.nvjeq.oapit = true;
-                        this.nvjeq.qbtrp(true);
+                        this.m_Chart.oapit = true;
+                        this.m_Chart.qbtrp(true);
                     }
                     else
                     {
@@ -2850,12 +2850,12 @@ namespace ElvaRo.WinForms.Charting.Maps
 
                     newLayer.m_iPriority = a;
 
-                    if (global::tcwxo.ErrorOccuredCheckSkipMany(this.nvjeq, false))
+                    if (global::tcwxo.ErrorOccuredCheckSkipMany(this.m_Chart, false))
                     {
-                        this.nvjeq.GetPacketScreenshotIfCollectionIsactive();
+                        this.m_Chart.GetPacketScreenshotIfCollectionIsactive();
                         this.naupq[a] = newLayer;
-                        this.nvjeq.oapit = true;
-                        this.nvjeq.qbtrp(true);
+                        this.m_Chart.oapit = true;
+                        this.m_Chart.qbtrp(true);
                     }
                     else
                     {
@@ -3473,7 +3473,7 @@ namespace ElvaRo.WinForms.Charting.Maps
         {
             if (this.m_aBackgroundSnapshot == null && 0 < this.m_listBackground.Count)
             {
-                this.nvjeq.oapit = true;
+                this.m_Chart.oapit = true;
                 this.naupz = true;
 
                 this.m_aBackgroundSnapshot = new MapBackground[this.m_listBackground.Count];
@@ -3486,7 +3486,7 @@ namespace ElvaRo.WinForms.Charting.Maps
 
             if (this.m_aBackgroundSnapshot == null || this.m_aBackgroundSnapshot.Length != this.m_listBackground.Count)
             {
-                this.nvjeq.oapit = true;
+                this.m_Chart.oapit = true;
                 this.naupz = true;
 
                 this.m_aBackgroundSnapshot = new MapBackground[this.m_listBackground.Count];
@@ -3508,7 +3508,7 @@ namespace ElvaRo.WinForms.Charting.Maps
                 if (this.m_aBackgroundSnapshot[i] != this.m_listBackground[i])
                 {
                     this.m_aBackgroundSnapshot[i] = this.m_listBackground[i];
-                    this.nvjeq.oapit = true;
+                    this.m_Chart.oapit = true;
                     this.naupz = true;
                     changed = true;
                     break;

@@ -156,9 +156,9 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                         }
                         catch (System.OutOfMemoryException e)
                         {
-                            if (nvjeq != null)
+                            if (m_Chart != null)
                             {
-                                nvjeq.qbtwo(MessageSeverity.RecoverableError,
+                                m_Chart.qbtwo(MessageSeverity.RecoverableError,
                                     MessageType.MemoryAllocationError, this,
                                     "Out of memory while copying Points arrays: ", e.StackTrace, false, e);
                             }
@@ -186,7 +186,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 }
 
                 bool scrollCorrect = false;
-                if (nvjeq != null && natkp != null)
+                if (m_Chart != null && natkp != null)
                 {
                     scrollCorrect = natkp.m_enumScrollMode == XAxisScrollMode.Sweeping
                                && natkp.m_dScrollPos > natkp.m_dMaximum;

@@ -447,7 +447,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
             // The event is reported as unhandled when the pointer is neither interacting with nor
             // hovering over the line.
-            if (m_interactionState == UserInteractiveObject.InteractionState.IdleOut && m_hoverState == UserInteractiveObject.InteractionState.IdleOut)
+            if (m_eInteraction == UserInteractiveObject.InteractionState.IdleOut && m_hoverState == UserInteractiveObject.InteractionState.IdleOut)
             {
                 return false;
             }
@@ -455,13 +455,13 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             // A drag starts only when the mouse has moved more than 5 pixels, measured as
             // Manhattan distance, since the button went down. This keeps plain clicks from moving
             // the line.
-            if (m_bMouseMove && m_interactionState == UserInteractiveObject.InteractionState.Selecting && eventType == UserInteractiveDeviceEventType.Moved && 5 < Math.Abs(m_iMouseDownX - m_iMouseX) + Math.Abs(m_iMouseDownY - m_iMouseY))
+            if (m_bMouseMove && m_eInteraction == UserInteractiveObject.InteractionState.Selecting && eventType == UserInteractiveDeviceEventType.Moved && 5 < Math.Abs(m_iMouseDownX - m_iMouseX) + Math.Abs(m_iMouseDownY - m_iMouseY))
             {
-                m_interactionState = UserInteractiveObject.InteractionState.Drag;
+                m_eInteraction = UserInteractiveObject.InteractionState.Drag;
                 this.SetItemDragStartPosition();
                 bResult = true;
             }
-            if (m_interactionState == UserInteractiveObject.InteractionState.Drag)
+            if (m_eInteraction == UserInteractiveObject.InteractionState.Drag)
             {
                 bResult = true;
                 // Try to set new value.
@@ -490,14 +490,14 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                     {
                         SetChartCursor(MouseCursors.Default);
                     }
-                    m_interactionState = UserInteractiveObject.InteractionState.IdleOver;
+                    m_eInteraction = UserInteractiveObject.InteractionState.IdleOver;
 
                     bResult = true;
                 }
                 else if (m_hoverState != UserInteractiveObject.InteractionState.IdleOut && eventType == UserInteractiveDeviceEventType.ButtonUp)
                 {
                     // Released over.
-                    m_interactionState = UserInteractiveObject.InteractionState.Release;
+                    m_eInteraction = UserInteractiveObject.InteractionState.Release;
                     bResult = true;
                 }
             }
@@ -522,7 +522,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
             // The split cursor appears only when the line can be moved and the pointer is
             // interacting with it.
-            if (m_bUserInteraction && m_bMouseMove && m_interactionState != UserInteractiveObject.InteractionState.IdleOut)
+            if (m_bUserInteraction && m_bMouseMove && m_eInteraction != UserInteractiveObject.InteractionState.IdleOut)
             {
                 cursor = MouseCursors.HSplit;
             }

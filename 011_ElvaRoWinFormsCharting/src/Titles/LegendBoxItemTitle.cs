@@ -80,7 +80,7 @@ namespace ElvaRo.WinForms.Charting.Titles
 
 			nvjtw.m_fontRef = ChartTools.cwndl(nvjet, nvjtw);
 
-			ChartTools.AssignColor(ref nvjtw.natja, natja, ref nvjtw.m_colorUI);
+			ChartTools.AssignColor(ref nvjtw.m_color, natja, ref nvjtw.m_colorUI);
 		}
 
 		protected virtual void CreateFont()
@@ -162,7 +162,7 @@ namespace ElvaRo.WinForms.Charting.Titles
 			set
 			{
 				SetColor(value); 
-				nvjtw.natja = natja; //extra copies, yes but saves some time when drawing                
+				nvjtw.m_color = natja; //extra copies, yes but saves some time when drawing                
 				ExecPropertyChanged(this, this, 0, "");
 			}
 		}

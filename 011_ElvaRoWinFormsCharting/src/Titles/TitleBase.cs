@@ -11,6 +11,7 @@ using ElvaRo.WinForms.Charting.Titles;
 using ElvaRo.WinForms.Charting.Views;
 using ElvaRo.WinForms.Charting.Views.ViewXY;
 using ElvaRo.WinForms.Charting.TypeConverters;
+using FontRD = ElvaRo.RenderingDefinitions.SharedFont;
 
 namespace ElvaRo.WinForms.Charting.Titles
 {

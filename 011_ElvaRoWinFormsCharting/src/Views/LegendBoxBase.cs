@@ -351,23 +351,23 @@ namespace ElvaRo.WinForms.Charting.Views
             m_horizontalScrollBar = new HorizontalScrollBar();
             m_horizontalScrollBar.m_size.Height = 8;
             m_horizontalScrollBar.m_border.m_style = BorderType.Outer;
-            ChartTools.AssignColor(ref m_horizontalScrollBar.m_border.natir, natku,
+            ChartTools.AssignColor(ref m_horizontalScrollBar.m_border.m_color1, natku,
             ref m_horizontalScrollBar.m_border.m_color1UI);
-            ChartTools.AssignColor(ref m_horizontalScrollBar.m_border.natis, natku,
+            ChartTools.AssignColor(ref m_horizontalScrollBar.m_border.m_color2, natku,
             ref m_horizontalScrollBar.m_border.m_color2UI);
             m_horizontalScrollBar.m_border.m_dWidth = 1;
             m_horizontalScrollBar.m_buttonOptions.m_buttonShape.m_dBorderWidth = 0;
             m_horizontalScrollBar.m_buttonOptions.m_buttonShape.m_enumGradientFill
             = GradientFillPoint.Solid;
             ChartTools.AssignColor(
-                ref m_horizontalScrollBar.m_buttonOptions.m_buttonShape.natir, natku,
+                ref m_horizontalScrollBar.m_buttonOptions.m_buttonShape.m_color1, natku,
                 ref m_horizontalScrollBar.m_buttonOptions.m_buttonShape.m_color1UI);
             m_horizontalScrollBar.m_buttonOptions.m_symbol.m_dWidth = 6;
             m_horizontalScrollBar.m_buttonOptions.m_symbol.m_dHeight = 6;
             m_horizontalScrollBar.m_buttonOptions.m_symbol.m_enumGradientFill
             = GradientFillPoint.Solid;
             ChartTools.AssignColor(
-                ref m_horizontalScrollBar.m_buttonOptions.m_symbol.natir, m_fill.m_colorGradient,
+                ref m_horizontalScrollBar.m_buttonOptions.m_symbol.m_color1, m_fill.m_colorGradient,
                 ref m_horizontalScrollBar.m_buttonOptions.m_symbol.m_color1UI);
             m_horizontalScrollBar.m_scrollThumbOptions.m_bAutoSize = false;
             m_horizontalScrollBar.m_scrollThumbOptions.m_buttonShape.m_dBorderWidth
@@ -375,7 +375,7 @@ namespace ElvaRo.WinForms.Charting.Views
             m_horizontalScrollBar.m_scrollThumbOptions.m_buttonShape.m_enumGradientFill
             = GradientFillPoint.Solid;
             ChartTools.AssignColor(
-                ref m_horizontalScrollBar.m_scrollThumbOptions.m_buttonShape.natir,
+                ref m_horizontalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color1,
                 natku, ref
                 m_horizontalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color1UI);
             m_horizontalScrollBar.m_scrollThumbOptions.m_dHeight = 6;
@@ -395,23 +395,23 @@ namespace ElvaRo.WinForms.Charting.Views
             m_verticalScrollBar = new VerticalScrollBar();
             m_verticalScrollBar.m_size.Width = 8;
             m_verticalScrollBar.m_border.m_style = BorderType.Outer;
-            ChartTools.AssignColor(ref m_verticalScrollBar.m_border.natir, natku, ref
+            ChartTools.AssignColor(ref m_verticalScrollBar.m_border.m_color1, natku, ref
             m_verticalScrollBar.m_border.m_color1UI);
-            ChartTools.AssignColor(ref m_verticalScrollBar.m_border.natis, natku, ref
+            ChartTools.AssignColor(ref m_verticalScrollBar.m_border.m_color2, natku, ref
             m_verticalScrollBar.m_border.m_color2UI);
             m_verticalScrollBar.m_border.m_dWidth = 1;
             m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_dBorderWidth = 0;
             m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_enumGradientFill =
             GradientFillPoint.Solid;
             ChartTools.AssignColor(
-                ref m_verticalScrollBar.m_buttonOptions.m_buttonShape.natir, natku,
+                ref m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_color1, natku,
                 ref m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_color1UI);
             m_verticalScrollBar.m_buttonOptions.m_symbol.m_dWidth = 6;
             m_verticalScrollBar.m_buttonOptions.m_symbol.m_dHeight = 6;
             m_verticalScrollBar.m_buttonOptions.m_symbol.m_enumGradientFill =
             GradientFillPoint.Solid;
             ChartTools.AssignColor(
-                ref m_verticalScrollBar.m_buttonOptions.m_symbol.natir, m_fill.m_colorGradient,
+                ref m_verticalScrollBar.m_buttonOptions.m_symbol.m_color1, m_fill.m_colorGradient,
                 ref m_verticalScrollBar.m_buttonOptions.m_symbol.m_color1UI);
             m_verticalScrollBar.m_scrollThumbOptions.m_bAutoSize = false;
             m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.m_dBorderWidth =
@@ -419,7 +419,7 @@ namespace ElvaRo.WinForms.Charting.Views
             m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.m_enumGradientFill =
             GradientFillPoint.Solid;
             ChartTools.AssignColor(
-                ref m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.natir,
+                ref m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color1,
                 natku, ref
                 m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color1UI);
             m_verticalScrollBar.m_scrollThumbOptions.m_dHeight = 6;
@@ -455,45 +455,45 @@ namespace ElvaRo.WinForms.Charting.Views
         {
             if (m_horizontalScrollBar != null)
             {
-                ChartTools.AssignColor(ref m_horizontalScrollBar.m_border.natir, natku, ref
+                ChartTools.AssignColor(ref m_horizontalScrollBar.m_border.m_color1, natku, ref
                 m_horizontalScrollBar.m_border.m_color1UI);
-                ChartTools.AssignColor(ref m_horizontalScrollBar.m_border.natis, natku, ref
+                ChartTools.AssignColor(ref m_horizontalScrollBar.m_border.m_color2, natku, ref
                 m_horizontalScrollBar.m_border.m_color2UI);
                 ChartTools.AssignColor(
                     ref
-                    m_horizontalScrollBar.m_buttonOptions.m_buttonShape.natir,
+                    m_horizontalScrollBar.m_buttonOptions.m_buttonShape.m_color1,
                     natku,
                     ref
                     m_horizontalScrollBar.m_buttonOptions.m_buttonShape.m_color1UI);
                 ChartTools.AssignColor(
-                    ref m_horizontalScrollBar.m_buttonOptions.m_symbol.natir,
+                    ref m_horizontalScrollBar.m_buttonOptions.m_symbol.m_color1,
                     m_fill.m_colorGradient,
                     ref
                     m_horizontalScrollBar.m_buttonOptions.m_symbol.m_color1UI);
                 ChartTools.AssignColor(
                     ref
-                    m_horizontalScrollBar.m_scrollThumbOptions.m_buttonShape.natir,
+                    m_horizontalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color1,
                     natku,
                     ref
                     m_horizontalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color1UI);
             }
             if (m_verticalScrollBar != null)
             {
-                ChartTools.AssignColor(ref m_verticalScrollBar.m_border.natir, natku, ref
+                ChartTools.AssignColor(ref m_verticalScrollBar.m_border.m_color1, natku, ref
                 m_verticalScrollBar.m_border.m_color1UI);
-                ChartTools.AssignColor(ref m_verticalScrollBar.m_border.natis, natku, ref
+                ChartTools.AssignColor(ref m_verticalScrollBar.m_border.m_color2, natku, ref
                 m_verticalScrollBar.m_border.m_color2UI);
-                ChartTools.AssignColor(ref m_verticalScrollBar.m_buttonOptions.m_buttonShape.natir,
+                ChartTools.AssignColor(ref m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_color1,
                 natku,
                 ref m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_color1UI);
                 ChartTools.AssignColor(
-                    ref m_verticalScrollBar.m_buttonOptions.m_symbol.natir,
+                    ref m_verticalScrollBar.m_buttonOptions.m_symbol.m_color1,
                     m_fill.m_colorGradient,
                     ref
                     m_verticalScrollBar.m_buttonOptions.m_symbol.m_color1UI);
                 ChartTools.AssignColor(
                     ref
-                    m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.natir,
+                    m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color1,
                     natku,
                     ref
                     m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color1UI);
@@ -698,9 +698,9 @@ namespace ElvaRo.WinForms.Charting.Views
             }
             // Resize cursors show only in these states. During a drag or other states the cursor
             // is reset to Default.
-            if (natjo == InteractionState.IdleOver || natjo == InteractionState.Resize ||
-            natjo == InteractionState.Selecting || natjo == InteractionState.Release ||
-            natjo == InteractionState.Selected)
+            if (m_eInteraction == InteractionState.IdleOver || m_eInteraction == InteractionState.Resize ||
+            m_eInteraction == InteractionState.Selecting || m_eInteraction == InteractionState.Release ||
+            m_eInteraction == InteractionState.Selected)
             {
                 switch (nvjif)
                 {
@@ -1200,7 +1200,7 @@ namespace ElvaRo.WinForms.Charting.Views
             args.Series = nvjhw as UserInteractiveObject;
             // The returned value comes from the owner's dispatch of the handler list, which may be
             // null when no one has subscribed.
-            return nvjeq.RuntimeInvoke(m_checkBoxStateChanged, new object[] { this, args });
+            return m_Chart.RuntimeInvoke(m_checkBoxStateChanged, new object[] { this, args });
         }
 
         internal bool xychq(UserInteractiveDeviceEventType eventType)
@@ -1216,19 +1216,19 @@ namespace ElvaRo.WinForms.Charting.Views
             args.Series = nvjhx as UserInteractiveObject;
             if (eventType == UserInteractiveDeviceEventType.ButtonDown)
             {
-                return nvjeq.RuntimeInvoke(m_seriesTitleMouseDown, new object[] { this, args });
+                return m_Chart.RuntimeInvoke(m_seriesTitleMouseDown, new object[] { this, args });
             }
             else if (eventType == UserInteractiveDeviceEventType.ButtonClicked)
             {
-                return nvjeq.RuntimeInvoke(m_seriesTitleMouseClick, new object[] { this, args });
+                return m_Chart.RuntimeInvoke(m_seriesTitleMouseClick, new object[] { this, args });
             }
             else if (eventType == UserInteractiveDeviceEventType.ButtonUp)
             {
-                return nvjeq.RuntimeInvoke(m_seriesTitleMouseUp, new object[] { this, args });
+                return m_Chart.RuntimeInvoke(m_seriesTitleMouseUp, new object[] { this, args });
             }
             else if (eventType == UserInteractiveDeviceEventType.ButtonDoubleClicked)
             {
-                return nvjeq.RuntimeInvoke(m_seriesTitleMouseDoubleClick, new object[] { this, args });
+                return m_Chart.RuntimeInvoke(m_seriesTitleMouseDoubleClick, new object[] { this, args });
             }
             // Event types not mapped above are ignored and return false.
             return false;
@@ -1291,13 +1291,13 @@ namespace ElvaRo.WinForms.Charting.Views
             dAxisY = y;
             // The flag set here makes later property changes take the position from Offset again.
             nvjfy = true;
-            if (global::tcwxo.ErrorOccuredCheckSkipMany(nvjeq, false))
+            if (global::tcwxo.ErrorOccuredCheckSkipMany(m_Chart, false))
             {
                 AxisX axisX = natkp;
                 AxisY axisY = nvjga;
-                if (nvjeq.m_chartType == ActiveView.ViewXY)
+                if (m_Chart.m_chartType == ActiveView.ViewXY)
                 {
-                    ViewXY.ViewXY viewXY = nvjeq.m_viewXY;
+                    ViewXY.ViewXY viewXY = m_Chart.m_viewXY;
                     if (axisX == null)
                     {
                         // Only a null list is guarded. An empty axis list would throw here.
@@ -1308,12 +1308,12 @@ namespace ElvaRo.WinForms.Charting.Views
                         axisY = viewXY.m_listYAxes != null ? viewXY.m_listYAxes[0] : null;
                     }
                 }
-                else if (nvjeq.m_chartType == ActiveView.ViewPolar)
+                else if (m_Chart.m_chartType == ActiveView.ViewPolar)
                 {
                     AxisPolar axisPolar = natkr;
                     if (axisPolar == null)
                     {
-                        axisPolar = nvjeq.m_viewPolar.m_listAxesPolar[0];
+                        axisPolar = m_Chart.m_viewPolar.m_listAxesPolar[0];
                     }
                     axisPolar.bdgig(x, y, axisPolar.nvksv / 2, out dAxisX, out dAxisY, false);
                 }
@@ -1393,8 +1393,8 @@ namespace ElvaRo.WinForms.Charting.Views
                     // what the bars hold now. This needs both scroll bars to exist whenever
                     // AutoSize is off.
                     if (m_fill.m_colorGradient !=
-                    m_horizontalScrollBar.m_buttonOptions.m_symbol.natir || natku
-                    != m_horizontalScrollBar.m_border.natir)
+                    m_horizontalScrollBar.m_buttonOptions.m_symbol.m_color1 || natku
+                    != m_horizontalScrollBar.m_border.m_color1)
                     {
                         xychh();
                     }
@@ -1473,8 +1473,8 @@ namespace ElvaRo.WinForms.Charting.Views
             bool changed = false;
             // Edge detection runs only in these states and is skipped while resizing, so the edge
             // picked at press time stays fixed for the whole resize.
-            if (natjo == InteractionState.IdleOver || natjo == InteractionState.Selecting ||
-            natjo == InteractionState.Release || natjo == InteractionState.Selected)
+            if (m_eInteraction == InteractionState.IdleOver || m_eInteraction == InteractionState.Selecting ||
+            m_eInteraction == InteractionState.Release || m_eInteraction == InteractionState.Selected)
             {
                 pegdv edge = pegdv.None;
                 if (m_bAllowMouseResize)
@@ -1484,9 +1484,9 @@ namespace ElvaRo.WinForms.Charting.Views
                     if (m_iBorderWidth > 0)
                     {
                         int mouseX = 0, mouseY = 0;
-                        if (nvjeq != null)
+                        if (m_Chart != null)
                         {
-                            ElvaRo.RenderingDefinitions.Double2 position = nvjeq.oapef;
+                            ElvaRo.RenderingDefinitions.Double2 position = m_Chart.oapef;
                             mouseX = (int)position.X;
                             mouseY = (int)position.Y;
                         }
@@ -1567,9 +1567,9 @@ namespace ElvaRo.WinForms.Charting.Views
                 // back to None and SetProperCursor falls back to the base cursor.
                 nvjif = edge;
             }
-            else if (natjo == InteractionState.Resize)
+            else if (m_eInteraction == InteractionState.Resize)
             {
-                ElvaRo.RenderingDefinitions.Double2 position = nvjeq.oapef;
+                ElvaRo.RenderingDefinitions.Double2 position = m_Chart.oapef;
                 int mouseX = (int)position.X;
                 int mouseY = (int)position.Y;
                 // Deltas are from the previous event, not from the press, so each step adds only
@@ -1635,7 +1635,7 @@ namespace ElvaRo.WinForms.Charting.Views
             {
                 // A drag counts as a change so both scroll bars are refreshed below while the box
                 // moves.
-                if (natjo == InteractionState.Drag)
+                if (m_eInteraction == InteractionState.Drag)
                 {
                     changed = true;
                 }
@@ -1670,8 +1670,8 @@ namespace ElvaRo.WinForms.Charting.Views
         /// </summary>
         protected internal virtual bool LegendBoxTitleStateUpdateEnabled()
         {
-            return m_bHighlightSeriesWhenMouseOverTitle && (natjo ==
-            InteractionState.IdleOver || natjo == InteractionState.Selected);
+            return m_bHighlightSeriesWhenMouseOverTitle && (m_eInteraction ==
+            InteractionState.IdleOver || m_eInteraction == InteractionState.Selected);
         }
 
         /// <summary>
@@ -1773,34 +1773,34 @@ namespace ElvaRo.WinForms.Charting.Views
             // the drawn button and then put back, so the shared style is unchanged.
             if (scrollBar.natlf == null || scrollBar.natlg == null)
             {
-                ElvaRo.RenderingDefinitions.ColorRD color1 = scrollBar.m_buttonOptions.m_buttonShape.natir;
-                ElvaRo.RenderingDefinitions.ColorRD color2 = scrollBar.m_buttonOptions.m_buttonShape.natis;
+                ElvaRo.RenderingDefinitions.ColorRD color1 = scrollBar.m_buttonOptions.m_buttonShape.m_color1;
+                ElvaRo.RenderingDefinitions.ColorRD color2 = scrollBar.m_buttonOptions.m_buttonShape.m_color2;
                 if (scrollBar.natle == ScrollBarBase.xapax.dtpgo && scrollBar.natld ==
                 ScrollBarBase.xapaw.qamdn)
                 {
-                    scrollBar.m_buttonOptions.m_buttonShape.natir = color2;
-                    scrollBar.m_buttonOptions.m_buttonShape.natis = color1;
+                    scrollBar.m_buttonOptions.m_buttonShape.m_color1 = color2;
+                    scrollBar.m_buttonOptions.m_buttonShape.m_color2 = color1;
                 }
                 engine.MakeShapeListDrawData(ref scrollBar.natlf, new[]
                 {
                 new ElvaRo.RenderingDefinitions.PointFloat(left + buttonWidth / 2f, buttonY + buttonHeight / 2f)
                 }, global::tcwxo.cwnch(scrollBar.m_buttonOptions.m_buttonShape), false, false,
                 null, PointColoringTarget.Off);
-                scrollBar.m_buttonOptions.m_buttonShape.natir = color1;
-                scrollBar.m_buttonOptions.m_buttonShape.natis = color2;
+                scrollBar.m_buttonOptions.m_buttonShape.m_color1 = color1;
+                scrollBar.m_buttonOptions.m_buttonShape.m_color2 = color2;
                 if (scrollBar.natle == ScrollBarBase.xapax.xlacr && scrollBar.natld ==
                 ScrollBarBase.xapaw.cahmx)
                 {
-                    scrollBar.m_buttonOptions.m_buttonShape.natir = color2;
-                    scrollBar.m_buttonOptions.m_buttonShape.natis = color1;
+                    scrollBar.m_buttonOptions.m_buttonShape.m_color1 = color2;
+                    scrollBar.m_buttonOptions.m_buttonShape.m_color2 = color1;
                 }
                 engine.MakeShapeListDrawData(ref scrollBar.natlg, new[]
                 {
                 new ElvaRo.RenderingDefinitions.PointFloat((float)left + (float)width - buttonWidth / 2f, buttonY + buttonHeight / 2f)
                 }, global::tcwxo.cwnch(scrollBar.m_buttonOptions.m_buttonShape), false, false,
                 null, PointColoringTarget.Off);
-                scrollBar.m_buttonOptions.m_buttonShape.natir = color1;
-                scrollBar.m_buttonOptions.m_buttonShape.natis = color2;
+                scrollBar.m_buttonOptions.m_buttonShape.m_color1 = color1;
+                scrollBar.m_buttonOptions.m_buttonShape.m_color2 = color2;
             }
             if (scrollBar.natlh == null || scrollBar.natli == null)
             {
@@ -1846,15 +1846,15 @@ namespace ElvaRo.WinForms.Charting.Views
             }
             if (scrollBar.natlj == null)
             {
-                ElvaRo.RenderingDefinitions.ColorRD thumbColor1 = scrollBar.m_scrollThumbOptions.m_buttonShape.natir;
-                ElvaRo.RenderingDefinitions.ColorRD thumbColor2 = scrollBar.m_scrollThumbOptions.m_buttonShape.natis;
+                ElvaRo.RenderingDefinitions.ColorRD thumbColor1 = scrollBar.m_scrollThumbOptions.m_buttonShape.m_color1;
+                ElvaRo.RenderingDefinitions.ColorRD thumbColor2 = scrollBar.m_scrollThumbOptions.m_buttonShape.m_color2;
                 bool thumbPressed = scrollBar.natle == ScrollBarBase.xapax.dtpgq ||
-                (scrollBar.natjo == InteractionState.Selecting &&
+                (scrollBar.m_eInteraction == InteractionState.Selecting &&
                 scrollBar.natld == ScrollBarBase.xapaw.qamdp);
                 if (thumbPressed)
                 {
-                    scrollBar.m_scrollThumbOptions.m_buttonShape.natir = thumbColor2;
-                    scrollBar.m_scrollThumbOptions.m_buttonShape.natis = thumbColor1;
+                    scrollBar.m_scrollThumbOptions.m_buttonShape.m_color1 = thumbColor2;
+                    scrollBar.m_scrollThumbOptions.m_buttonShape.m_color2 = thumbColor1;
                 }
                 engine.MakeShapeListDrawData(ref scrollBar.natlj, new[]
                 {
@@ -1863,15 +1863,15 @@ namespace ElvaRo.WinForms.Charting.Views
                 null, PointColoringTarget.Off);
                 if (thumbPressed)
                 {
-                    scrollBar.m_scrollThumbOptions.m_buttonShape.natir = thumbColor1;
-                    scrollBar.m_scrollThumbOptions.m_buttonShape.natis = thumbColor2;
+                    scrollBar.m_scrollThumbOptions.m_buttonShape.m_color1 = thumbColor1;
+                    scrollBar.m_scrollThumbOptions.m_buttonShape.m_color2 = thumbColor2;
                 }
             }
             center = new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f);
             rect = new ElvaRo.RenderingDefinitions.RectangleRD(left, top, width, height);
-            nvjeq.qbuej(rect, center, scrollBar.m_backgroundFill, false,
+            m_Chart.qbuej(rect, center, scrollBar.m_backgroundFill, false,
             ElvaRo.RenderingDefinitions.RectangleRD.Empty, 0, scrollBar.m_border.m_style,
-            (float)scrollBar.m_border.m_dWidth, scrollBar.m_border.natir, scrollBar.m_border.natis, false);
+            (float)scrollBar.m_border.m_dWidth, scrollBar.m_border.m_color1, scrollBar.m_border.m_color2, false);
             oval = false;
             if (scrollBar.m_buttonOptions.m_style == ScrollButtonStyle.Oval)
             {
@@ -2011,37 +2011,37 @@ namespace ElvaRo.WinForms.Charting.Views
                         borderOffset = (float)m_verticalScrollBar.m_border.m_dWidth;
                     }
                     ElvaRo.RenderingEngine.DrawData.Dispose(m_verticalScrollBar.natlk);
-                    m_verticalScrollBar.natlk = engine.qodke(new ElvaRo.RenderingDefinitions.RectangleRD(left - halfLine, top - halfLine, (float)(width + 2.0 * borderOffset + m_verticalScrollBar.m_lineStyle.m_dWidth), (float)(height + 2.0 * borderOffset + m_verticalScrollBar.m_lineStyle.m_dWidth)), true, (float)m_verticalScrollBar.m_lineStyle.m_dWidth, (global::LinePattern)m_verticalScrollBar.m_lineStyle.m_enumPattern, m_verticalScrollBar.m_lineStyle.m_iPatternScale, (global::tcwtf)m_verticalScrollBar.m_lineStyle.m_enumAntiAliasing, m_verticalScrollBar.m_lineStyle.natja.ToArgb(), m_verticalScrollBar.m_lineStyle.natjn);
+                    m_verticalScrollBar.natlk = engine.qodke(new ElvaRo.RenderingDefinitions.RectangleRD(left - halfLine, top - halfLine, (float)(width + 2.0 * borderOffset + m_verticalScrollBar.m_lineStyle.m_dWidth), (float)(height + 2.0 * borderOffset + m_verticalScrollBar.m_lineStyle.m_dWidth)), true, (float)m_verticalScrollBar.m_lineStyle.m_dWidth, (ElvaRo.RenderingDefinitions.LinePattern)m_verticalScrollBar.m_lineStyle.m_enumPattern, m_verticalScrollBar.m_lineStyle.m_iPatternScale, (global::tcwtf)m_verticalScrollBar.m_lineStyle.m_enumAntiAliasing, m_verticalScrollBar.m_lineStyle.natja.ToArgb(), m_verticalScrollBar.m_lineStyle.natjn);
                 }
             }
             if (m_verticalScrollBar.natlf == null || m_verticalScrollBar.natlg == null)
             {
-                ElvaRo.RenderingDefinitions.ColorRD color1 = m_verticalScrollBar.m_buttonOptions.m_buttonShape.natir;
-                ElvaRo.RenderingDefinitions.ColorRD color2 = m_verticalScrollBar.m_buttonOptions.m_buttonShape.natis;
+                ElvaRo.RenderingDefinitions.ColorRD color1 = m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_color1;
+                ElvaRo.RenderingDefinitions.ColorRD color2 = m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_color2;
                 if (m_verticalScrollBar.natle == ScrollBarBase.xapax.dtpgo && m_verticalScrollBar.natld ==
                 ScrollBarBase.xapaw.qamdn)
                 {
-                    m_verticalScrollBar.m_buttonOptions.m_buttonShape.natir = color2;
-                    m_verticalScrollBar.m_buttonOptions.m_buttonShape.natis = color1;
+                    m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_color1 = color2;
+                    m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_color2 = color1;
                 }
                 engine.MakeShapeListDrawData(ref m_verticalScrollBar.natlf, new[]
                 {
                 new ElvaRo.RenderingDefinitions.PointFloat(left + width / 2f, topButtonY + buttonHeight / 2f)
                 }, global::tcwxo.cwnch(m_verticalScrollBar.m_buttonOptions.m_buttonShape), false, false, null, PointColoringTarget.Off);
-                m_verticalScrollBar.m_buttonOptions.m_buttonShape.natir = color1;
-                m_verticalScrollBar.m_buttonOptions.m_buttonShape.natis = color2;
+                m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_color1 = color1;
+                m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_color2 = color2;
                 if (m_verticalScrollBar.natle == ScrollBarBase.xapax.xlacr && m_verticalScrollBar.natld ==
                 ScrollBarBase.xapaw.cahmx)
                 {
-                    m_verticalScrollBar.m_buttonOptions.m_buttonShape.natir = color2;
-                    m_verticalScrollBar.m_buttonOptions.m_buttonShape.natis = color1;
+                    m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_color1 = color2;
+                    m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_color2 = color1;
                 }
                 engine.MakeShapeListDrawData(ref m_verticalScrollBar.natlg, new[]
                 {
                 new ElvaRo.RenderingDefinitions.PointFloat(left + width / 2f, bottomButtonY + buttonHeight / 2f)
                 }, global::tcwxo.cwnch(m_verticalScrollBar.m_buttonOptions.m_buttonShape), false, false, null, PointColoringTarget.Off);
-                m_verticalScrollBar.m_buttonOptions.m_buttonShape.natir = color1;
-                m_verticalScrollBar.m_buttonOptions.m_buttonShape.natis = color2;
+                m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_color1 = color1;
+                m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_color2 = color2;
             }
             if (m_verticalScrollBar.natlh == null || m_verticalScrollBar.natli == null)
             {
@@ -2080,13 +2080,13 @@ namespace ElvaRo.WinForms.Charting.Views
             }
             if (m_verticalScrollBar.natlj == null)
             {
-                ElvaRo.RenderingDefinitions.ColorRD thumbColor1 = m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.natir;
-                ElvaRo.RenderingDefinitions.ColorRD thumbColor2 = m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.natis;
-                bool thumbPressed = m_verticalScrollBar.natle == ScrollBarBase.xapax.dtpgq || m_verticalScrollBar.natjo == InteractionState.Selecting && m_verticalScrollBar.natld == ScrollBarBase.xapaw.qamdp;
+                ElvaRo.RenderingDefinitions.ColorRD thumbColor1 = m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color1;
+                ElvaRo.RenderingDefinitions.ColorRD thumbColor2 = m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color2;
+                bool thumbPressed = m_verticalScrollBar.natle == ScrollBarBase.xapax.dtpgq || m_verticalScrollBar.m_eInteraction == InteractionState.Selecting && m_verticalScrollBar.natld == ScrollBarBase.xapaw.qamdp;
                 if (thumbPressed)
                 {
-                    m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.natir = thumbColor2;
-                    m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.natis = thumbColor1;
+                    m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color1 = thumbColor2;
+                    m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color2 = thumbColor1;
                 }
                 engine.MakeShapeListDrawData(ref m_verticalScrollBar.natlj, new[]
                 {
@@ -2094,8 +2094,8 @@ namespace ElvaRo.WinForms.Charting.Views
                 }, global::tcwxo.cwnch(m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape), false, false, null, PointColoringTarget.Off);
                 if (thumbPressed)
                 {
-                    m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.natir = thumbColor1;
-                    m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.natis = thumbColor2;
+                    m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color1 = thumbColor1;
+                    m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color2 = thumbColor2;
                 }
             }
             if (m_verticalScrollBar.natlc)
@@ -2104,7 +2104,7 @@ namespace ElvaRo.WinForms.Charting.Views
             }
             center = new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f);
             rect = new ElvaRo.RenderingDefinitions.RectangleRD(left, top, width, height);
-            nvjeq.qbuej(rect, center, m_verticalScrollBar.m_backgroundFill, false, ElvaRo.RenderingDefinitions.RectangleRD.Empty, 0, m_verticalScrollBar.m_border.m_style, (float)m_verticalScrollBar.m_border.m_dWidth, m_verticalScrollBar.m_border.natir, m_verticalScrollBar.m_border.natis, false);
+            m_Chart.qbuej(rect, center, m_verticalScrollBar.m_backgroundFill, false, ElvaRo.RenderingDefinitions.RectangleRD.Empty, 0, m_verticalScrollBar.m_border.m_style, (float)m_verticalScrollBar.m_border.m_dWidth, m_verticalScrollBar.m_border.m_color1, m_verticalScrollBar.m_border.m_color2, false);
             oval = false;
             if (m_verticalScrollBar.m_buttonOptions.m_style == ScrollButtonStyle.Oval)
             {

@@ -447,7 +447,7 @@ namespace ElvaRo.WinForms.Charting.Views
 			{
 				// The check runs only when the owner is a ViewXY on a valid, constructed chart
 				// with an X-axis list; in any other case the value is always accepted.
-				if(ValidCheck.IsValidAndConstructed(this.Chart, false) && viewXY.m_listXAxes != null) 
+				if(ValidCheck.IsValidAndConstructed(this.m_Chart, false) && viewXY.m_listXAxes != null) 
 				{
 					if(value == UserInteractiveDeviceButtonAction.Zoom) 
 					{
@@ -467,7 +467,7 @@ namespace ElvaRo.WinForms.Charting.Views
 						{
 							// Do not accept.
 							value = target;
-							this.Chart.RaiseMessage(MessageSeverity.Warning, MessageType.InvalidPropertySetting, this, Resources.PTFW149, "", true, null);
+							this.m_Chart.RaiseMessage(MessageSeverity.Warning, MessageType.InvalidPropertySetting, this, Resources.PTFW149, "", true, null);
 						}
 					}
 				}

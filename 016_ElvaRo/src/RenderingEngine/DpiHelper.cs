@@ -28,5 +28,25 @@ namespace ElvaRo.WPF.BindableCharting
         {
             get { return DpiFactorEffective.Y; }
         }
+
+        public static float DipToPx(float dip, bool useXDirection)
+        {
+            return dip * (useXDirection ? DpiXFactor : DpiYFactor);
+        }
+
+        public static double DipToPx(double dip, bool useXDirection)
+        {
+            return dip * (useXDirection ? DpiXFactor : DpiYFactor);
+        }
+
+        public static float PxToDip(float px, bool useXDirection)
+        {
+            return px / (useXDirection ? DpiXFactor : DpiYFactor);
+        }
+
+        public static double PxToDip(double px, bool useXDirection)
+        {
+            return px / (useXDirection ? DpiXFactor : DpiYFactor);
+        }
     }
 }

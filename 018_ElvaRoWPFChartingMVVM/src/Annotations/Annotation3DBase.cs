@@ -317,7 +317,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
         {
             SizeFloat ret = new SizeFloat { Width = 0, Height = 0 };
             // Without amtbt, the size is 0 x 0 in every sizing mode.
-            if (amtbt == null)
+            if (m_chart == null)
             {
                 return ret;
             }
@@ -334,9 +334,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 {
                     // The measured text size is cached in amvlr and measured only while it is
                     // empty. Text is measured only when it is visible and amtbt.m_rd exists.
-                    if( m_textStyle.m_bVisible && amvlr.IsEmpty && amtbt.m_rd != null )
+                    if( m_textStyle.m_bVisible && amvlr.IsEmpty && m_chart.m_rd != null )
                     {
-                        amvlr = amtbt.amxcp( m_strText, m_textStyle.amuxw );
+                        amvlr = m_chart.amxcp( m_strText, m_textStyle.amuxw );
                     }
                     if ( m_style == AnnotationStyle.Triangle || m_style == AnnotationStyle.TriangleArrow )
                     {
@@ -385,9 +385,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 {
                     // Same sizing as angpv, except that amtbt must not be null here, and text is
                     // measured even when the text style is hidden.
-                    if( amvlr.IsEmpty && amtbt.m_rd != null )
+                    if( amvlr.IsEmpty && m_chart.m_rd != null )
                     {
-                        amvlr = amtbt.amxcp( m_strText, m_textStyle.amuxw );
+                        amvlr = m_chart.amxcp( m_strText, m_textStyle.amuxw );
                     }
                     if( m_style == AnnotationStyle.Triangle || m_style == AnnotationStyle.TriangleArrow )
                     {

@@ -322,15 +322,15 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
         }
         internal bool ancwt(int axisIndex)
         {
-            if (tasnc.amwhn(amtbt, false) == false)
+            if (tasnc.amwhn(m_chart, false) == false)
             {
                 amzcq = null;
                 m_iAssignYAxisIndex = axisIndex;
                 return false;
             }
             AxisY prevAxisYAssigned = amzcq;
-            int nYCount = amtbt.m_viewXY.m_listYAxes != null ? amtbt.m_viewXY.m_listYAxes.Count : 0;
-            if (axisIndex >= 0 && axisIndex < nYCount) amzcq = amtbt.m_viewXY.m_listYAxes[axisIndex];
+            int nYCount = m_chart.m_viewXY.m_listYAxes != null ? m_chart.m_viewXY.m_listYAxes.Count : 0;
+            if (axisIndex >= 0 && axisIndex < nYCount) amzcq = m_chart.m_viewXY.m_listYAxes[axisIndex];
             else amzcq = null;
             m_iAssignYAxisIndex = axisIndex;
             if (amzcq != prevAxisYAssigned)
@@ -339,14 +339,14 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
         }
         internal bool ancwu(int axisIndex)
         {
-            if (tasnc.amwhn(amtbt, false) == false)
+            if (tasnc.amwhn(m_chart, false) == false)
             {
                 m_iAssignXAxisIndex = axisIndex;
                 return false;
             }
             AxisX prev = amzcp;
             if (axisIndex == -1) amzcp = null;
-            else if (axisIndex >= 0 && axisIndex < (amtbt.m_viewXY.m_listXAxes != null ? amtbt.m_viewXY.m_listXAxes.Count : 0)) amzcp = amtbt.m_viewXY.m_listXAxes[axisIndex];
+            else if (axisIndex >= 0 && axisIndex < (m_chart.m_viewXY.m_listXAxes != null ? m_chart.m_viewXY.m_listXAxes.Count : 0)) amzcp = m_chart.m_viewXY.m_listXAxes[axisIndex];
             else amzcp = null;
             m_iAssignXAxisIndex = axisIndex;
             if (amzcp != prev)
@@ -560,9 +560,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 if (amzcp != null && amzcq != null)
                 {
                     double d10 = amzcp.anfif.amznz;
-                    double d1 = amtbt.amwza;
-                    double d2 = amtbt.amxgg;
-                    double d3 = amtbt.amwza - amtbt.amxgi;
+                    double d1 = m_chart.m_iClientSizeW;
+                    double d2 = m_chart.amxgg;
+                    double d3 = m_chart.m_iClientSizeW - m_chart.amxgi;
                     double d4 = amzcp.anexn;
                     double d5 = amzcp.anexn;
                     // When the X axis has a display block, its pixel span and value span replace
@@ -631,7 +631,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
 
             // KeepVisible pushes the rotated bounding box back inside the graph margins, with a 1
             // pixel gap from each margin.
-            if (m_bKeepVisible && tasnc.amwhn(amtbt, false) && amtbt.m_viewXY != null)
+            if (m_bKeepVisible && tasnc.amwhn(m_chart, false) && m_chart.m_viewXY != null)
             {
                 SizeFloat size = angpv(minimum, maximum, sweepPageIndex);
                 float x0 = -size.Width / 2, y0 = -size.Height / 2,
@@ -691,14 +691,14 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
 
                 // The checks run right after left and bottom after top, so a box wider or taller
                 // than the graph ends up aligned to the right or bottom margin.
-                if (x00 < amtbt.m_viewXY.m_iMarginLeft)
-                    tmp.X = amtbt.m_viewXY.m_iMarginLeft + width / 2 + 1 + ax;
-                if (amtbt.amwza - amtbt.m_viewXY.m_iMarginRight < x11)
-                    tmp.X = amtbt.amwza - amtbt.m_viewXY.m_iMarginRight - width / 2 - 1 + ax;
-                if (y00 < amtbt.m_viewXY.m_iMarginTop)
-                    tmp.Y = amtbt.m_viewXY.m_iMarginTop + height / 2 + 1 + ay;
-                if (amtbt.amwyz - amtbt.m_viewXY.m_iMarginBottom < y11)
-                    tmp.Y = amtbt.amwyz - amtbt.m_viewXY.m_iMarginBottom - height / 2 - 1 + ay;
+                if (x00 < m_chart.m_viewXY.m_iMarginLeft)
+                    tmp.X = m_chart.m_viewXY.m_iMarginLeft + width / 2 + 1 + ax;
+                if (m_chart.m_iClientSizeW - m_chart.m_viewXY.m_iMarginRight < x11)
+                    tmp.X = m_chart.m_iClientSizeW - m_chart.m_viewXY.m_iMarginRight - width / 2 - 1 + ax;
+                if (y00 < m_chart.m_viewXY.m_iMarginTop)
+                    tmp.Y = m_chart.m_viewXY.m_iMarginTop + height / 2 + 1 + ay;
+                if (m_chart.m_iClientSizeH - m_chart.m_viewXY.m_iMarginBottom < y11)
+                    tmp.Y = m_chart.m_iClientSizeH - m_chart.m_viewXY.m_iMarginBottom - height / 2 - 1 + ay;
 
                 // In target-relative mode the clamped position is written back as a new offset, so
                 // the annotation stays where it was clamped on the next pass.
@@ -821,7 +821,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 case AnnotationXYSizing.Automatic:
                     // The text is measured only once, when the bounds are still empty and a
                     // renderer exists.
-                    if (m_textStyle.m_bVisible && amvlr.IsEmpty && amtbt.m_rd != null)
+                    if (m_textStyle.m_bVisible && amvlr.IsEmpty && m_chart.m_rd != null)
                     {
                         anfuj(false);
                     }
@@ -878,7 +878,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             }
             else if (m_sizing == AnnotationXYSizing.Automatic)
             {
-                if (amvlr.IsEmpty && amtbt.amxhg != null)
+                if (amvlr.IsEmpty && m_chart.amxhg != null)
                 {
                     anfuj(true);
                 }
@@ -912,17 +912,17 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
         {
             if (anakm == null)
             {
-                if (amtbt != null) anglb(amtbt.m_viewXY);
+                if (m_chart != null) anglb(m_chart.m_viewXY);
                 else return false;
                 if (anakm == null)
-                    anakm = amtbt.m_viewXY;
+                    anakm = m_chart.m_viewXY;
             }
             if (amzcp == null)
-                anglb(amtbt.ViewXY);
+                anglb(m_chart.ViewXY);
             if (anakm == null)
                 return false;
             float a = anakm.m_iMarginLeft, b = anakm.m_iMarginTop,
-                c = amtbt.amwza - anakm.m_iMarginRight, d = amtbt.amwyz - anakm.m_iMarginBottom;
+                c = m_chart.m_iClientSizeW - anakm.m_iMarginRight, d = m_chart.m_iClientSizeH - anakm.m_iMarginBottom;
             if (clipMode == 2)
             {
                 if (amzcp == null)
@@ -950,9 +950,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             {
                 if (!m_bClipWhenXAxisSweeping || clipMode < 2)
                 {
-                    a = 0; c = amtbt.amwza;
+                    a = 0; c = m_chart.m_iClientSizeW;
                 }
-                b = 0; d = amtbt.amwyz;
+                b = 0; d = m_chart.m_iClientSizeH;
             }
             // Without an X axis both limits are negative infinity.
             double p = amzcp != null ? amzcp.m_dMinimum : double.NegativeInfinity,
@@ -1032,8 +1032,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             }
             else
             {
-                e.X = 0; e.Y = 0; e.Width = amtbt.amwza;
-                e.Height = amtbt.amwyz;
+                e.X = 0; e.Y = 0; e.Width = m_chart.m_iClientSizeW;
+                e.Height = m_chart.m_iClientSizeH;
                 if (e.amvlj(apn2))
                     return true;
                 avs[0].X = e.X; avs[0].Y = e.Y;
@@ -1178,9 +1178,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             {
                 AssignYAxisIndex = m_iAssignYAxisIndex;
             }
-            else if (tasnc.amwhn(amtbt, false) && amtbt.m_viewXY != null
-                && amtbt.m_viewXY.m_listYAxes != null
-                && amtbt.m_viewXY.m_listYAxes.IndexOf(amzcq) < 0)
+            else if (tasnc.amwhn(m_chart, false) && m_chart.m_viewXY != null
+                && m_chart.m_viewXY.m_listYAxes != null
+                && m_chart.m_viewXY.m_listYAxes.IndexOf(amzcq) < 0)
                 AssignYAxisIndex = -1;
 
             if (amzcp == null)
@@ -1188,13 +1188,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 AssignXAxisIndex = m_iAssignXAxisIndex;
                 // The stored index is used without a range check, so it must be smaller than the
                 // number of X axes.
-                if (m_iAssignXAxisIndex >= 0 && amzcp == null && tasnc.amwhn(amtbt, false) && amtbt.m_viewXY != null)
-                    if (amtbt.m_viewXY.m_listXAxes != null)
-                        amzcp = amtbt.m_viewXY.m_listXAxes[m_iAssignXAxisIndex];
+                if (m_iAssignXAxisIndex >= 0 && amzcp == null && tasnc.amwhn(m_chart, false) && m_chart.m_viewXY != null)
+                    if (m_chart.m_viewXY.m_listXAxes != null)
+                        amzcp = m_chart.m_viewXY.m_listXAxes[m_iAssignXAxisIndex];
             }
-            else if (tasnc.amwhn(amtbt, false) && amtbt.m_viewXY != null
-                && amtbt.m_viewXY.m_listXAxes != null
-                && amtbt.m_viewXY.m_listXAxes.IndexOf(amzcp) < 0)
+            else if (tasnc.amwhn(m_chart, false) && m_chart.m_viewXY != null
+                && m_chart.m_viewXY.m_listXAxes != null
+                && m_chart.m_viewXY.m_listXAxes.IndexOf(amzcp) < 0)
                 AssignXAxisIndex = -1;
 
             return visiBle;
@@ -1245,10 +1245,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
         {
             if (!useSecondaryRenderer)
             {
-                if (amtbt == null || amtbt.m_rd == null)
+                if (m_chart == null || m_chart.m_rd == null)
                     return;
             }
-            else if (amtbt == null || amtbt.amxhg == null)
+            else if (m_chart == null || m_chart.amxhg == null)
                 return;
 
             float yTop = amzcq.anapc(m_boundsAxisValues.m_dYMin);
@@ -1733,9 +1733,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
         {
             AnnotationXY agf = (AnnotationXY)d;
             int whi = (int)value;
-            if (tasnc.amwhn(agf.amtbt, false) && agf.amtbt.m_viewXY != null && whi >= 0)
+            if (tasnc.amwhn(agf.m_chart, false) && agf.m_chart.m_viewXY != null && whi >= 0)
             {
-                int max = agf.amtbt.m_viewXY.m_listXAxes != null ? agf.amtbt.m_viewXY.m_listXAxes.Count - 1 : -1;
+                int max = agf.m_chart.m_viewXY.m_listXAxes != null ? agf.m_chart.m_viewXY.m_listXAxes.Count - 1 : -1;
                 if (max < whi)
                     return max;
             }

@@ -593,9 +593,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			}
 			
 			// Can't calculate right now if this axis is not currently used.
-			if (amtbt == null) { return 20; }
-			if (amtbt.m_rd == null) { return 20; }
-			if (!force && amtbt.amxhg == null) { return 20; }
+			if (m_chart == null) { return 20; }
+			if (m_chart.m_rd == null) { return 20; }
+			if (!force && m_chart.amxhg == null) { return 20; }
 			// Get str arr
 			string strFormatLower = "";
 			string strFormatUpper = "";
@@ -606,10 +606,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			string strLabelsCSharpFormat = this.m_strLabelsNumberFormat;
 			if (anexy < 0)
 			{
-				CalculateTickLabelsWidth(ref anexy, totalBreadth, amtbt.amxcp);
+				CalculateTickLabelsWidth(ref anexy, totalBreadth, m_chart.amxcp);
 			}
 			double[] labelsWidthStrArr = GetTickValues(totalBreadth,
-				ref strLabelsNumberFormat, ref strLabelsTimeFormat, ref strLabelsCSharpFormat, amtbt.amxcp);
+				ref strLabelsNumberFormat, ref strLabelsTimeFormat, ref strLabelsCSharpFormat, m_chart.amxcp);
 			if (labelsWidthStrArr != null && 0 < labelsWidthStrArr.Length)
 			{
 				double valueStart = labelsWidthStrArr[0];
@@ -713,7 +713,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 					sampleString = strFormatLower;
 				}
 				float tmp = global::tasrb.amzsk(
-					amtbt.amxcp(sampleString, m_labelsFont), m_dLabelsAngle, direction);
+					m_chart.amxcp(sampleString, m_labelsFont), m_dLabelsAngle, direction);
 				m_iCachedLabelsWidth = (int)System.Math.Ceiling((double)tmp);
 			}
 			else
@@ -816,7 +816,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 		internal bool CoordToValueInternal(float coordY, out double value)
 		{
 			// some error occured
-			if (m_ownerView == null || amtbt == null)
+			if (m_ownerView == null || m_chart == null)
 			{
 				value = default;
 				return false;
@@ -1080,9 +1080,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 
 			scaleChanged = false;
 
-			if (global::tasnc.amwhn(amtbt, false))
+			if (global::tasnc.amwhn(m_chart, false))
 			{
-				amtbt.amwht();
+				m_chart.amwht();
 			}
 
 			// The fit is bracketed by amwht and amwhu(true) only when amtbt passes the amwhn
@@ -1092,9 +1092,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				out scaleChanged,
 				thorough, ignoreLogZeros, false, 0, 0);
 
-			if (global::tasnc.amwhn(amtbt, false))
+			if (global::tasnc.amwhn(m_chart, false))
 			{
-				amtbt.amwhu(true);
+				m_chart.amwhu(true);
 			}
 
 			#endregion
@@ -1123,9 +1123,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 
 			scaleChanged = false;
 
-			if (global::tasnc.amwhn(amtbt, false))
+			if (global::tasnc.amwhn(m_chart, false))
 			{
-				amtbt.amwht();
+				m_chart.amwht();
 			}
 
 			this.FitInternal(false,
@@ -1133,9 +1133,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				out scaleChanged,
 				thorough, ignoreLogZeros, true, limitMinimum, limitMaximum);
 
-			if (global::tasnc.amwhn(amtbt, false))
+			if (global::tasnc.amwhn(m_chart, false))
 			{
-				amtbt.amwhu(true);
+				m_chart.amwhu(true);
 			}
 
 			#endregion
@@ -1163,16 +1163,16 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 
 			// A pixel margin needs the view's geometry, so without amtbt nothing is fitted and
 			// scaleChanged stays false.
-			if (amtbt == null) { return; }
+			if (m_chart == null) { return; }
 
-			amtbt.amwht();
+			m_chart.amwht();
 
 			this.FitInternal(true,
 				0, marginPixels,
 				out scaleChanged,
 				thorough, ignoreLogZeros, false, 0, 0);
 
-			amtbt.amwhu(true);
+			m_chart.amwhu(true);
 
 			#endregion
 		} // Fit
@@ -1200,16 +1200,16 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 
 			scaleChanged = false;
 
-			if (amtbt == null) { return; }
+			if (m_chart == null) { return; }
 
-			amtbt.amwht();
+			m_chart.amwht();
 
 			this.FitInternal(true,
 				0, marginPixels,
 				out scaleChanged,
 				thorough, ignoreLogZeros, true, limitMinimum, limitMaximum);
 
-			amtbt.amwhu(true);
+			m_chart.amwhu(true);
 
 			#endregion
 		} // Fit
@@ -1312,9 +1312,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 					// flag is therefore set before checking whether any bar is visible.
 					anyBarSeries = true;
 
-					if (amtbt.m_viewXY.m_listBarSeries != null)
+					if (m_chart.m_viewXY.m_listBarSeries != null)
 					{
-						global::System.Collections.Generic.IList<global::ElvaRo.WPF.ChartingMVVM.SeriesXY.BarSeries> tmp26 = amtbt.m_viewXY.m_listBarSeries;
+						global::System.Collections.Generic.IList<global::ElvaRo.WPF.ChartingMVVM.SeriesXY.BarSeries> tmp26 = m_chart.m_viewXY.m_listBarSeries;
 						foreach (global::ElvaRo.WPF.ChartingMVVM.SeriesXY.BarSeries barSeries in tmp26 ?? global::tasph<global::ElvaRo.WPF.ChartingMVVM.SeriesXY.BarSeries>.amsyy)
 						{
 							if (barSeries.m_bVisible)
@@ -1337,16 +1337,16 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 					int totalMinMargin = 0;
 					int totalMaxMargin = 0;
 
-					if (amtbt.m_viewXY.m_listXAxes != null)
+					if (m_chart.m_viewXY.m_listXAxes != null)
 					{
 						// iterate through x-axes and calculate total margin
 
 						global::ElvaRo.WPF.ChartingMVVM.Views.ViewXY.BarViewOptions bvo =
-							amtbt.m_viewXY.m_barViewOptions;
+							m_chart.m_viewXY.m_barViewOptions;
 
 						using (global::System.Collections.Generic.IEnumerator<
 							global::ElvaRo.WPF.ChartingMVVM.Axes.AxisX> enumerator
-							= amtbt.m_viewXY.m_listXAxes.GetEnumerator())
+							= m_chart.m_viewXY.m_listXAxes.GetEnumerator())
 						{
 							while ((enumerator.MoveNext() == true))
 							{
@@ -1356,7 +1356,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 								// skip x-axes not having attached bar series.
 								bool found = false;
 								foreach (global::ElvaRo.WPF.ChartingMVVM.SeriesXY.SeriesBaseXY sb in
-									amtbt.m_viewXY.GetSeriesOfAxisX(axisX))
+									m_chart.m_viewXY.GetSeriesOfAxisX(axisX))
 								{
 									if (sb is global::ElvaRo.WPF.ChartingMVVM.SeriesXY.BarSeries
 										&& sb.m_bVisible)
@@ -1417,9 +1417,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 								axisY.m_dMinimum = dMin;
 								axisY.m_dMaximum = dMax;
 
-								dMin -= amtbt.m_viewXY.anapi(axisY,
+								dMin -= m_chart.m_viewXY.anapi(axisY,
 									0, totalMinMargin, -1, -1);
-								dMax += amtbt.m_viewXY.anapi(axisY,
+								dMax += m_chart.m_viewXY.anapi(axisY,
 									0, totalMaxMargin, -1, -1);
 
 								axisY.Dispose();
@@ -1963,7 +1963,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 		/// <returns>Y-coordinate values.</returns>
 		public float[] ValuesToCoords(double[] values, bool useDIP = true)
 		{
-			if (m_ownerView == null || amtbt == null)
+			if (m_ownerView == null || m_chart == null)
 			{
 				return null;
 			}
@@ -2048,7 +2048,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			double[] result = new double[size];
 			// amtbt is dereferenced only when useDIP is set. Coordinates are scaled into pixels
 			// before the mapping.
-			float pixelRate = useDIP ? amtbt.amxbv : 1;
+			float pixelRate = useDIP ? m_chart.amxbv : 1;
 
 			if (m_scaleType == global::ElvaRo.WPF.ChartingMVVM.ScaleType.Linear)
 			{

@@ -372,7 +372,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor {
         /// the rectangle. Overrides signal "no value" by returning NaN in X.
         /// </summary>
         internal virtual void TrackPosition(IRenderingEngine engine, PointFloat point) {
-            var rectangleRD = new RectangleRD((float)amtbt.amxgg, (float)amtbt.amxgh, amtbt.amyfo, amtbt.amyfp);
+            var rectangleRD = new RectangleRD((float)m_chart.amxgg, (float)m_chart.amxgh, m_chart.amyfo, m_chart.amyfp);
             m_results.anerp();
             if(!rectangleRD.amvlj(point)) {
                 m_bTrackingValid = false;
@@ -396,8 +396,8 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor {
 
             // The right and bottom bounds sit 2 px inside. The left and top bounds are tested 1 px
             // inside below. Example: amwza 800 and amxgi 20 give aRight 778.
-            float aRight = amtbt.amwza - amtbt.amxgi - 2;
-            float aBottom = amtbt.amwyz - amtbt.amxgj - 2;
+            float aRight = m_chart.m_iClientSizeW - m_chart.amxgi - 2;
+            float aBottom = m_chart.m_iClientSizeH - m_chart.amxgj - 2;
 
             // Allocated once and reused. Every entry is overwritten on each call, so nothing
             // carries over between calls.
@@ -469,7 +469,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor {
                 for(int k = 0; k < aMatrix.Length; k++) {
                     // Comparisons are strict, so a point exactly on a bound fails. The loop stops
                     // at the first miss, so kPoint reaches 4 only if every point is inside.
-                    if(amtbt.amxgg + 1 < aMatrix[k].X && aMatrix[k].X < aRight && amtbt.amxgh + 1 < aMatrix[k].Y && aMatrix[k].Y < aBottom) {
+                    if(m_chart.amxgg + 1 < aMatrix[k].X && aMatrix[k].X < aRight && m_chart.amxgh + 1 < aMatrix[k].Y && aMatrix[k].Y < aBottom) {
                         kPoint++;
                     } else
                         break;
@@ -560,10 +560,10 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor {
                 // argument.
                 if(engine is ElvaRo.RenderingEngines.Gdi.RenderingEngineGDI) {
 
-                    amtbt.amyco(rendPos, rotationOrigin, m_results.m_backGround, false, RectangleRD.Empty, aRotationAngle,
+                    m_chart.amyco(rendPos, rotationOrigin, m_results.m_backGround, false, RectangleRD.Empty, aRotationAngle,
                         m_results.m_border.m_style, w, m_results.m_border.amyme, m_results.m_border.amymf);
                 } else {
-                    amtbt.amxwq(rendPos, rotationOrigin, m_results.m_backGround, false, RectangleRD.Empty, aRotationAngle,
+                    m_chart.amxwq(rendPos, rotationOrigin, m_results.m_backGround, false, RectangleRD.Empty, aRotationAngle,
                         m_results.m_border.m_style, w, m_results.m_border.amyme, m_results.m_border.amymf, false);
                 }
 

@@ -454,7 +454,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
 
             // amtbt and the two render states depend on the same flag, so the full and partial
             // setups differ only through these and the floor step.
-            amtbt.amxrs(!fullSetup);
+            m_chart.amxrs(!fullSetup);
             engine.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.amvao, fullSetup);
             engine.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.amsxb, ColorRD.Black.Color);
             engine.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.amvbn, fullSetup);
@@ -578,13 +578,13 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
                 engine.CurrentEffectSetValue(global::tastd.anfys(33062), (float)(-m_view.m_dimensions.m_dWidth / 2.0));
                 engine.CurrentEffectSetValue(global::tastd.anfys(33059), (float)(-m_view.m_dimensions.m_dHeight / 2.0));
                 engine.CurrentEffectSetValue(global::tastd.anfys(33066), (float)(-m_view.m_dimensions.m_dDepth / 2.0));
-                engine.CurrentEffectSetValue(global::tastd.anfys(33111), amtbt.amxez ? 1 : 0);
+                engine.CurrentEffectSetValue(global::tastd.anfys(33111), m_chart.amxez ? 1 : 0);
                 // Passed as reciprocals of the two values from amtbt. Example: 1024 gives about
                 // 0.000977.
-                engine.CurrentEffectSetValue<SharpDX.Vector2>(global::tastd.anfys(33114), new SharpDX.Vector2(1f / amtbt.amwza, 1f / amtbt.amwyz));
+                engine.CurrentEffectSetValue<SharpDX.Vector2>(global::tastd.anfys(33114), new SharpDX.Vector2(1f / m_chart.m_iClientSizeW, 1f / m_chart.m_iClientSizeH));
                 engine.CurrentEffectSetValue<SharpDX.Mathematics.Interop.RawColor4>(global::tastd.anfys(33095), new SharpDX.Mathematics.Interop.RawColor4(0f, 0f, 0f, 0f));
                 engine.CurrentEffectCommitChanges();
-                amtbt.amxrr(m_view);
+                m_chart.amxrr(m_view);
             }
         }
 

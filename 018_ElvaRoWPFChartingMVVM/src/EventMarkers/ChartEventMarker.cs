@@ -155,7 +155,7 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
          m_lDragStartMouseXpos = m_lMouseXpos;
          m_lDragStartMouseYpos = m_lMouseYpos;
          Axes.AxisX axisX = m_axisOfMarkerX;
-         Views.ViewXY.ViewXY viewXY = base.amtbt.m_viewXY;
+         Views.ViewXY.ViewXY viewXY = base.m_chart.m_viewXY;
          if(axisX == null && viewXY.m_listXAxes != null)
          {
             Axes.AxisX axis = viewXY.m_listXAxes[0];
@@ -168,12 +168,12 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
       /// <exclude />
       protected override void SetItemDragPosition(int x, int y, bool FinalPosition)
       {
-         if(tasnc.amwhn(base.amtbt, false))
+         if(tasnc.amwhn(base.m_chart, false))
          {
-            if(base.amtbt.m_viewXY == null) return;
+            if(base.m_chart.m_viewXY == null) return;
             var axisX = m_axisOfMarkerX;
             var axisY = m_axisOfMarkerY;
-            Views.ViewXY.ViewXY viewXY = base.amtbt.m_viewXY;
+            Views.ViewXY.ViewXY viewXY = base.m_chart.m_viewXY;
             // An unbound marker, or one with no axis, maps the mouse with the first X axis. The
             // same fallback applies to Y below.
             if(axisX == null || !m_bBindToXAxis)
@@ -197,13 +197,13 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
                   // becomes 370.
                   if(m_bClipInsideGraph)
                   {
-                     if(ytemp < base.amtbt.m_viewXY.m_iMarginTop)
+                     if(ytemp < base.m_chart.m_viewXY.m_iMarginTop)
                      {
-                        ytemp = (double)base.amtbt.m_viewXY.m_iMarginTop;
+                        ytemp = (double)base.m_chart.m_viewXY.m_iMarginTop;
                      }
-                     else if((double)base.amtbt.amwyz - base.amtbt.m_viewXY.m_iMarginBottom < ytemp)
+                     else if((double)base.m_chart.m_iClientSizeH - base.m_chart.m_viewXY.m_iMarginBottom < ytemp)
                      {
-                        ytemp = (double)base.amtbt.amwyz - base.amtbt.m_viewXY.m_iMarginBottom;
+                        ytemp = (double)base.m_chart.m_iClientSizeH - base.m_chart.m_viewXY.m_iMarginBottom;
                      }
                   }
                   axisY.mouseToValue((float)ytemp, out dDummyY);
@@ -273,9 +273,9 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
          bool bRet = base.anglb(oParent);
          // A marker that only has a stored index is matched to its axis once it is attached to a
          // chart with a view, but only when the index is inside the axis list.
-         if(m_axisOfMarkerX == null && m_bBindToXAxis && tasnc.amwhn(base.amtbt, false) && base.amtbt.m_viewXY != null && base.amtbt.m_viewXY.m_listXAxes != null && m_iAssignXAxisIndex >= 0 && m_iAssignXAxisIndex < base.amtbt.m_viewXY.m_listXAxes.Count)
+         if(m_axisOfMarkerX == null && m_bBindToXAxis && tasnc.amwhn(base.m_chart, false) && base.m_chart.m_viewXY != null && base.m_chart.m_viewXY.m_listXAxes != null && m_iAssignXAxisIndex >= 0 && m_iAssignXAxisIndex < base.m_chart.m_viewXY.m_listXAxes.Count)
          {
-            m_axisOfMarkerX = base.amtbt.m_viewXY.m_listXAxes[m_iAssignXAxisIndex];
+            m_axisOfMarkerX = base.m_chart.m_viewXY.m_listXAxes[m_iAssignXAxisIndex];
          }
          return bRet;
       }
@@ -465,16 +465,16 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
       {
          ChartEventMarker attr = (ChartEventMarker)obj;
          int i = (int)args.NewValue;
-         if(tasnc.amwhn(attr.amtbt, false))
+         if(tasnc.amwhn(attr.m_chart, false))
          {
             Axes.AxisX axisOld = attr.m_axisOfMarkerX;
             if(i == -1)
             {
                attr.m_axisOfMarkerX = null;
             }
-            else if(i >= 0 && i < (attr.amtbt.m_viewXY.m_listXAxes == null ? 0 : attr.amtbt.m_viewXY.m_listXAxes.Count))
+            else if(i >= 0 && i < (attr.m_chart.m_viewXY.m_listXAxes == null ? 0 : attr.m_chart.m_viewXY.m_listXAxes.Count))
             {
-               attr.m_axisOfMarkerX = attr.amtbt.m_viewXY.m_listXAxes[i];
+               attr.m_axisOfMarkerX = attr.m_chart.m_viewXY.m_listXAxes[i];
             }
             else
             {
@@ -511,7 +511,7 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
          if(attr.m_dXValue != dXNew)
          {
             attr.m_dXValue = dXNew;
-            if(attr.PositionChanged != null && attr.amtbt != null && attr.PositionChanged != null)
+            if(attr.PositionChanged != null && attr.m_chart != null && attr.PositionChanged != null)
             {
                PositionChangedChartEventMarkerEventArgs ev_args = new PositionChangedChartEventMarkerEventArgs();
                ev_args.X = attr.m_dXValue;

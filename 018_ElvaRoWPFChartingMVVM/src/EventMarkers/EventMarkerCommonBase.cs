@@ -211,7 +211,7 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
 
 		internal virtual Shape angox()
 		{
-			amtbt.amxpa(MessageSeverity.Information, MessageType.MissingImplementation, this, global::tastd.anfys(34505), new StackTrace().ToString());
+			m_chart.amxpa(MessageSeverity.Information, MessageType.MissingImplementation, this, global::tastd.anfys(34505), new StackTrace().ToString());
 			return Shape.Bitmap;
 		}
 
@@ -324,7 +324,7 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
 				if (0 <= angrg)
 				{
 					int index = angrg;
-					tasnc.amwhv(amtbt, ref index);
+					tasnc.amwhv(m_chart, ref index);
 					angrg = index;
 				}
 			}
@@ -410,19 +410,19 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
 
 		internal virtual bool angoy()
 		{
-			amtbt.amxpa(MessageSeverity.Information, MessageType.MissingImplementation, this, global::tastd.anfys(34308), new StackTrace().ToString());
+			m_chart.amxpa(MessageSeverity.Information, MessageType.MissingImplementation, this, global::tastd.anfys(34308), new StackTrace().ToString());
 			return false;
 		}
 
 		internal virtual float angoz()
 		{
-			amtbt.amxpa(MessageSeverity.Information, MessageType.MissingImplementation, this, global::tastd.anfys(34397), new StackTrace().ToString());
+			m_chart.amxpa(MessageSeverity.Information, MessageType.MissingImplementation, this, global::tastd.anfys(34397), new StackTrace().ToString());
 			return 0f;
 		}
 
 		internal virtual float angpa()
 		{
-			amtbt.amxpa(MessageSeverity.Information, MessageType.MissingImplementation, this, global::tastd.anfys(34701), new StackTrace().ToString());
+			m_chart.amxpa(MessageSeverity.Information, MessageType.MissingImplementation, this, global::tastd.anfys(34701), new StackTrace().ToString());
 			return 0f;
 		}
 

@@ -190,29 +190,29 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
         }
 
         aneko.amzpf = m_symbol.m_bAntialiasing;
-        aneko.amzpb = m_symbol.amylu;
+        aneko.m_bitmapImage = m_symbol.amylu;
         aneko.amzpc = m_symbol.m_iBitmapAlphaLevel;
         aneko.amzpe = m_symbol.m_bUseImageSize;
-        aneko.amyme = m_symbol.amyme;
+        aneko.m_color1 = m_symbol.amyme;
         aneko.amzot = m_symbol.m_color1UI;
-        aneko.amymf = m_symbol.amymf;
+        aneko.m_color2 = m_symbol.amymf;
         aneko.amzou = m_symbol.m_color2UI;
-        aneko.amzds = m_symbol.amzds;
+        aneko.m_color3 = m_symbol.amzds;
         aneko.amzov = m_symbol.m_color3UI;
         aneko.amzdt = m_symbol.amzdt;
         aneko.amzpd = m_symbol.m_colorBitmapImageTintUI;
-        aneko.amzdr = m_symbol.amzdr;
+        aneko.m_colorBorder = m_symbol.amzdr;
         aneko.amzoz = m_symbol.m_colorBorderUI;
-        aneko.amzox = m_symbol.m_enumGradientFill;
+        aneko.m_enumGradientFill = m_symbol.m_enumGradientFill;
         aneko.amzow = m_symbol.m_enumLinearGradientDirection;
-        aneko.amvlz = m_symbol.m_dAngle;
+        aneko.m_dAngle = m_symbol.m_dAngle;
         aneko.amzpg = m_symbol.m_dBodyThickness;
-        aneko.amzoy = m_symbol.m_dBorderWidth;
-        aneko.amzos = m_symbol.m_dHeight;
-        aneko.amzor = m_symbol.m_dWidth;
+        aneko.m_dBorderWidth = m_symbol.m_dBorderWidth;
+        aneko.m_dHeight = m_symbol.m_dHeight;
+        aneko.m_dWidth = m_symbol.m_dWidth;
         aneko.amzdu = m_symbol.amzdu;
         aneko.amzdv = m_symbol.amzdv;
-        aneko.amzpa = angox();
+        aneko.m_enumShape = angox();
         return aneko;
       }
     }
@@ -414,11 +414,11 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
         }
 
         // Symbol?
-        if (tasnc.amwhn(amtbt, false))
+        if (tasnc.amwhn(m_chart, false))
         {
-          if (amtbt.m_rd != null)
+          if (m_chart.m_rd != null)
           {
-            return amtbt.m_rd.IsMouseOverDrawData(anele, x, y);
+            return m_chart.m_rd.IsMouseOverDrawData(anele, x, y);
           }
         }
       }
@@ -780,9 +780,9 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
     /// </summary>
     protected override void SetItemDragPosition(int x, int y, bool FinalPosition)
     {
-      if (tasnc.amwhn(amtbt, false))
+      if (tasnc.amwhn(m_chart, false))
       {
-        if (amtbt.m_viewXY != null)
+        if (m_chart.m_viewXY != null)
         {
           AxisX xAxis = amzcp;
           AxisY yAxis = amzcq;
@@ -821,15 +821,15 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
             int newpos_y = y + anbyo;
             if (m_bClipInsideGraph)
             {
-              if (newpos_y < (int)amtbt.m_viewXY.m_iMarginTop)
+              if (newpos_y < (int)m_chart.m_viewXY.m_iMarginTop)
               {
-                newpos_y = (int)amtbt.m_viewXY.m_iMarginTop;
+                newpos_y = (int)m_chart.m_viewXY.m_iMarginTop;
               }
               else
               {
-                if (amtbt.amwyz - amtbt.m_viewXY.m_iMarginBottom < newpos_y)
+                if (m_chart.m_iClientSizeH - m_chart.m_viewXY.m_iMarginBottom < newpos_y)
                 {
-                  newpos_y = (int)(amtbt.amwyz - amtbt.m_viewXY.m_iMarginBottom);
+                  newpos_y = (int)(m_chart.m_iClientSizeH - m_chart.m_viewXY.m_iMarginBottom);
                 }
               }
             }
@@ -962,7 +962,7 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
           // half reaches 101, so the marker is still drawn.
           if (m_bClipInsideGraph && !((xAxis.m_enumScrollMode == XAxisScrollMode.Scrolling
             && graphLeft <= markerX && markerX < graphRight)
-            || (graphLeft <= markerX + angrf.amzor / 2 && markerX - angrf.amzor / 2 <= graphRight)))
+            || (graphLeft <= markerX + angrf.m_dWidth / 2 && markerX - angrf.m_dWidth / 2 <= graphRight)))
           {
             return false;
           }
@@ -1201,9 +1201,9 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
           && !(marker.amynb is ElvaRo.WPF.ChartingMVVM.SeriesXY.FreeformPointLineSeries)
           && val == SeriesEventMarkerVerticalPosition.TrackSeries)
         {
-          if (tasnc.amwhn(marker.amtbt, false))
+          if (tasnc.amwhn(marker.m_chart, false))
           {
-            marker.amtbt.amxpa(MessageSeverity.Warning, MessageType.InvalidPropertySetting, marker,
+            marker.m_chart.amxpa(MessageSeverity.Warning, MessageType.InvalidPropertySetting, marker,
               tastd.anfys(35088), "", true, null);
           }
         }
@@ -1281,7 +1281,7 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
       // false, the flags stay 0.
       uint iRenderingOptimizationFlags = 0;
       bool bCancelRendering = false;
-      if ((marker.PositionChanged != null) && (marker.amtbt != null))
+      if ((marker.PositionChanged != null) && (marker.m_chart != null))
       {
         var args = new PositionChangedSeriesEventMarkerEventArgs();
         args.CancelRendering = bCancelRendering;
@@ -1316,7 +1316,7 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
       // changes only. A value set again to the same number raises no event and triggers no redraw.
       uint iRenderingOptimizationFlags = 0;
       bool bCancelRendering = false;
-      if ((marker.PositionChanged != null) && (marker.amtbt != null))
+      if ((marker.PositionChanged != null) && (marker.m_chart != null))
       {
         var args = new PositionChangedSeriesEventMarkerEventArgs();
         args.CancelRendering = bCancelRendering;

@@ -599,9 +599,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
                         }
                         catch (OutOfMemoryException ex)
                         {
-                            if (global::tasnc.amwhn(amtbt, false))
+                            if (global::tasnc.amwhn(m_chart, false))
                             {
-                                amtbt.amxpa(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, "Not enough memory for problem resolving. Change: MaxDataPointsX value.", ex.StackTrace, false, ex);
+                                m_chart.amxpa(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, "Not enough memory for problem resolving. Change: MaxDataPointsX value.", ex.StackTrace, false, ex);
                             }
                             return m_iActualPointCount;
                         }
@@ -878,7 +878,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
         /// </summary>
         internal void anbbk()
         {
-            if (amtbt == null || amtbt.m_rd == null)
+            if (m_chart == null || m_chart.m_rd == null)
             {
                 return;
             }
@@ -903,7 +903,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
             {
                 // For ellipsoids a shared unit sphere mesh is made at half the detail level per
                 // direction; each bar below also builds its own.
-                anbil = amtbt.m_rd.CreateSphere(num / 2f, m_iDetailLevel / 2, m_iDetailLevel / 2);
+                anbil = m_chart.m_rd.CreateSphere(num / 2f, m_iDetailLevel / 2, m_iDetailLevel / 2);
             }
             double num2 = anbii.m_dMaximum - anbii.m_dMinimum;
             float num4 = (float)m_dBarWidth;
@@ -1024,13 +1024,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
                             SharpDX.Vector3 vector7 = new SharpDX.Vector3(x1, num14, z1);
                             barDrawData3D.anbcx.Minimum = view3D.anboq(x, baseY, z, this) - new SharpDX.Vector3(num4 / 2f, 0f, num5 / 2f);
                             barDrawData3D.anbcx.Maximum = view3D.anboq(x, y + baseY, z, this) + new SharpDX.Vector3(num4 / 2f, 0f, num5 / 2f);
-                            barDrawData3D.anbap = amtbt.m_rd.CreateSphere(num / 2f, m_iDetailLevel / 2, m_iDetailLevel / 2);
-                            amtbt.m_rd.ChangeVerticeColors3D(barDrawData3D.anbap, global::tasnc.amwga(m_material.DiffuseColor));
+                            barDrawData3D.anbap = m_chart.m_rd.CreateSphere(num / 2f, m_iDetailLevel / 2, m_iDetailLevel / 2);
+                            m_chart.m_rd.ChangeVerticeColors3D(barDrawData3D.anbap, global::tasnc.amwga(m_material.DiffuseColor));
                             // The scale is applied to the mesh itself, and the stored scale matrix
                             // is then reset to identity so it is not applied a second time.
                             float num15 = (float)Math.Abs(num17 - num16);
                             barDrawData3D.anbcw = SharpDX.Matrix.Scaling(num4, num15, num5);
-                            amtbt.m_rd.Transform3DDrawDataPositions(barDrawData3D.anbap, ref barDrawData3D.anbcw);
+                            m_chart.m_rd.Transform3DDrawDataPositions(barDrawData3D.anbap, ref barDrawData3D.anbcw);
                             barDrawData3D.anbcv = SharpDX.Matrix.Translation(vector7);
                             barDrawData3D.anbcw = SharpDX.Matrix.Identity;
                             break;
@@ -1087,7 +1087,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
             // Mesh height is the distance between the axis-mapped base and top, so bars below the
             // base level get a positive height too.
             float num3 = (float)Math.Abs(num2 - num);
-            return amtbt.m_rd.MakeBoxDrawData3D(width, num3, depth, new SharpDX.Vector3(0f, 0f, 0f), m_material.anbah.amvok);
+            return m_chart.m_rd.MakeBoxDrawData3D(width, num3, depth, new SharpDX.Vector3(0f, 0f, 0f), m_material.anbah.amvok);
         }
 
         private global::ElvaRo.RenderingEngine.DrawData CreateBeveledBar(double yValue, double baseLevel, float width, float depth)
@@ -1098,7 +1098,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
             double num = anbij.anewg(baseLevel, view3D.m_dimensions.m_dHeight);
             double num2 = anbij.anewg(yValue + baseLevel, view3D.m_dimensions.m_dHeight);
             float num3 = (float)Math.Abs(num2 - num);
-            return amtbt.m_rd.MakeBeveledBoxDrawData3D(width, num3, depth, bevel, new SharpDX.Vector3(0f, 0f, 0f), m_material.anbah.amvok);
+            return m_chart.m_rd.MakeBeveledBoxDrawData3D(width, num3, depth, bevel, new SharpDX.Vector3(0f, 0f, 0f), m_material.anbah.amvok);
         }
 
         private global::ElvaRo.RenderingEngine.DrawData CreateCylinderBar(double yValue, double baseLevel, float width, float depth, int detailLevel)
@@ -1108,7 +1108,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
             double num2 = anbij.anewg(yValue + baseLevel, view3D.m_dimensions.m_dHeight);
             float num3 = (float)Math.Abs(num2 - num);
             // Round shapes use half the width as radius; the depth argument is not used for them.
-            return amtbt.m_rd.MakeCylinderDrawData3D(width / 2f, num3, detailLevel, new SharpDX.Vector3(0f, 0f, 0f), m_material.anbah.amvok);
+            return m_chart.m_rd.MakeCylinderDrawData3D(width / 2f, num3, detailLevel, new SharpDX.Vector3(0f, 0f, 0f), m_material.anbah.amvok);
         }
 
         private global::ElvaRo.RenderingEngine.DrawData CreateConeBar(double yValue, double baseLevel, float width, float depth, int detailLevel, bool reversed = false)
@@ -1117,7 +1117,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
             double num = anbij.anewg(baseLevel, view3D.m_dimensions.m_dHeight);
             double num2 = anbij.anewg(yValue + baseLevel, view3D.m_dimensions.m_dHeight);
             float num3 = (float)Math.Abs(num2 - num);
-            return amtbt.m_rd.MakeConeDrawData3D(width / 2f, num3, detailLevel, new SharpDX.Vector3(0f, 0f, 0f), m_material.anbah.amvok, reversed);
+            return m_chart.m_rd.MakeConeDrawData3D(width / 2f, num3, detailLevel, new SharpDX.Vector3(0f, 0f, 0f), m_material.anbah.amvok, reversed);
         }
 
         private global::ElvaRo.RenderingEngine.DrawData CreateRoundedCylinderBar(double yValue, double baseLevel, float width, float depth, int detailLevel, int cornerDetailLevel)
@@ -1127,7 +1127,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
             double num2 = anbij.anewg(baseLevel, view3D.m_dimensions.m_dHeight);
             double num3 = anbij.anewg(yValue + baseLevel, view3D.m_dimensions.m_dHeight);
             float num4 = (float)Math.Abs(num3 - num2);
-            return amtbt.m_rd.MakeRoundedCylinderDrawData3D(width / 2f, num4, num, detailLevel, cornerDetailLevel, new SharpDX.Vector3(0f, 0f, 0f), m_material.anbah.amvok);
+            return m_chart.m_rd.MakeRoundedCylinderDrawData3D(width / 2f, num4, num, detailLevel, cornerDetailLevel, new SharpDX.Vector3(0f, 0f, 0f), m_material.anbah.amvok);
         }
 
         private global::ElvaRo.RenderingEngine.DrawData CreatePyramidBar(double yValue, double baseLevel, float width, float depth, bool reversed = false)
@@ -1136,7 +1136,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
             double num = anbij.anewg(baseLevel, view3D.m_dimensions.m_dHeight);
             double num2 = anbij.anewg(yValue + baseLevel, view3D.m_dimensions.m_dHeight);
             float num3 = (float)Math.Abs(num2 - num);
-            return amtbt.m_rd.MakePyramidDrawData3D(width, num3, depth, new SharpDX.Vector3(0f, 0f, 0f), m_material.anbah.amvok, reversed);
+            return m_chart.m_rd.MakePyramidDrawData3D(width, num3, depth, new SharpDX.Vector3(0f, 0f, 0f), m_material.anbah.amvok, reversed);
         }
 
         /// <summary>
@@ -1275,7 +1275,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
             {
                 return PointDouble3D.NaN;
             }
-            SharpDX.Ray ray = amtbt.amwxz.anbty(new SharpDX.Vector2(location.X, location.Y));
+            SharpDX.Ray ray = m_chart.amwxz.anbty(new SharpDX.Vector2(location.X, location.Y));
             // Hit testing is forced on for the cursor search even when user interaction is off,
             // and the old setting is restored on both paths.
             bool userInteraction = m_bUserInteraction;

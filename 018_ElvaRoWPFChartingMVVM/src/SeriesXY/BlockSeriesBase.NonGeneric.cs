@@ -678,7 +678,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         }
         internal double m_dOffset;
 
-        internal override bool GetXAxisUnitScaleExtension(out string titleText)
+        internal override bool IsTitleShownInLegendBox(out string titleText)
         {
             if (m_title == null)
             {
@@ -691,7 +691,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             }
             return m_bShowInLegendBox;
         }
-        internal override SeriesTitle GetLegendBoxText()
+        internal override SeriesTitle GetTitle()
         {
             return m_title;
         }
@@ -1478,7 +1478,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         /// <summary>
         /// Allocates the start-index table at the initial block capacity.
         /// </summary>
-        internal virtual void uwnvt()
+        internal virtual void CreateBlockStorage()
         {
             nauaq = ciSampleBlocksInitCount;
             naucj = new int[nauaq];
@@ -1675,7 +1675,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 nauck.StatDataValid = false;
                 if (reset)
                 {
-                    uwnvt();
+                    CreateBlockStorage();
                 }
                 inhwl(gtbbp.ljpln(11495), false);
             }

@@ -812,7 +812,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         /// Gets legend text and whether the series is shown in the legend.
         /// </summary>
         /// <returns></returns>
-        internal override bool GetSeriesLegendData(out string text)
+        internal override bool IsTitleShownInLegendBox(out string text)
         {
             text = m_title.m_strTitleText;
             return m_bShowInLegendBox;
@@ -831,7 +831,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         /// Gets series title used in legend.
         /// </summary>
         /// <returns>Series title.</returns>
-        internal override SeriesTitle GetLegendSeriesTitle()
+        internal override SeriesTitle GetTitle()
         {
             return m_title;
         }

@@ -334,7 +334,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             int                         iSizeY)
         {
             // Nothing is written while the series has no owner.
-            if (amtbt == null)
+            if (m_chart == null)
             {
                 return;
             }
@@ -509,7 +509,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         
         private void UpdateDataArea(float fSizeX, float fSizeY, double minX, double maxX, int viewi)
         {
-            if (amtbt == null || amtbt.m_viewXY == null)
+            if (m_chart == null || m_chart.m_viewXY == null)
             {
                 return;
             }
@@ -518,8 +518,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 return;
 
             // Calculate min and max X
-            PointFloat                  ptStart = amtbt.m_viewXY.anapc(m_dXMin, m_dYMin, fSizeX, fSizeY, amzcp, amzcq);
-            PointFloat                  ptEnd   = amtbt.m_viewXY.anapc(m_dXMax, m_dYMax, fSizeX, fSizeY, amzcp, amzcq);
+            PointFloat                  ptStart = m_chart.m_viewXY.anapc(m_dXMin, m_dYMin, fSizeX, fSizeY, amzcp, amzcq);
+            PointFloat                  ptEnd   = m_chart.m_viewXY.anapc(m_dXMax, m_dYMax, fSizeX, fSizeY, amzcp, amzcq);
             float minTempX = ptStart.X;
             if (ptEnd.X < minTempX) minTempX = ptEnd.X;
             float maxTempX = ptStart.X;
@@ -797,7 +797,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 // the same way before mapping the cursor to a cell.
                 if (iViewIndex == 1)
                 {
-                    float               shift = amtbt.amyfo;
+                    float               shift = m_chart.amyfo;
                     if (revX)
                     {
                         left += shift;

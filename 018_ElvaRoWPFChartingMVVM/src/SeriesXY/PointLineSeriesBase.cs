@@ -559,7 +559,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 		#endregion
 
 		///<inheritdoc/>
-		internal override bool GetLegendTitle(out string title)
+		internal override bool IsTitleShownInLegendBox(out string title)
 		{
 			if (m_title == null)
 			{
@@ -578,7 +578,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 		}
 
 		///<inheritdoc/>
-		internal override SeriesTitle GetLegendBoxText()
+		internal override SeriesTitle GetTitle()
 		{
 			return m_title;
 		}

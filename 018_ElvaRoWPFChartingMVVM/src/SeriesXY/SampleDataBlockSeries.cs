@@ -318,7 +318,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         }
 
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
-        internal override int GetBlockLength(float[] data)
+        internal override int GetBlockDataPointCount(float[] data)
         {
             // A null block counts as zero samples, so adding null is harmless for length
             // accounting.
@@ -327,9 +327,9 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             return data.Length;
         }
                 
-        internal override void CreateEmptyDataArray()
+        internal override void CreateBlockStorage()
         {
-            base.CreateEmptyDataArray();
+            base.CreateBlockStorage();
             // One slot per block of capacity; slots stay null until data is added.
             m_aaSamples = new float[m_iBlockCapacity][];
         }
@@ -630,8 +630,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         public void DeleteSamplesBeforeX(double xValue, bool compactMemory = true)
         {
             // Converts x to a whole sample count first. The base then drops blocks and updates the
-            // first time stamp through UpdatePropertiesAfterDeletingBeforeX.
-            DeleteDataBeforeX(xValue, CalculatePointsToDelete(xValue), compactMemory);
+            // first time stamp through OnDataRemoved.
+            DeleteDataBeforeX(xValue, FindLastBlockIndex(xValue), compactMemory);
         }
 
         /// <summary>
@@ -782,12 +782,12 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 return firstX > Single.MinValue;
         }
 
-        internal override void UpdateStatXMax()
+        internal override void OnXrangeUpdated()
         {
             m_stat.XMax = m_dFirstSampleTimeStamp + (m_iActualPointCount - 1) / m_dSamplingFrequency;
         }
 
-        internal override int CalculatePointsToDelete(double xValue)
+        internal override int FindLastBlockIndex(double xValue)
         {
             // Zero when the cut lies at or before the first sample or the series is empty.
             // Example: first 2, 10 Hz, x 2.55 gives 5 points.
@@ -805,9 +805,9 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         /// </summary>
         /// <param name="newAllDataStartBlock">-</param>
         /// <param name="reducedSampleCount">-</param>
-        internal override void UpdatePropertiesAfterDeletingBeforeX(int newAllDataStartBlock, int reducedSampleCount)
+        internal override void OnDataRemoved(int newAllDataStartBlock, int reducedSampleCount)
         {
-            base.UpdatePropertiesAfterDeletingBeforeX(newAllDataStartBlock, reducedSampleCount);
+            base.OnDataRemoved(newAllDataStartBlock, reducedSampleCount);
             // The time stamp advances by exactly the dropped samples, keeping x of the remaining
             // samples unchanged. Example: 50 dropped at 25 Hz adds 2.0.
             m_dFirstSampleTimeStamp += reducedSampleCount / m_dSamplingFrequency;

@@ -333,7 +333,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 		}
 
 		[MethodImpl(MethodImplOptions.AggressiveInlining)]
-		internal override int GetBlockDataLength(double[,] data)
+		internal override int GetBlockDataPointCount(double[,] data)
 		{
 			if (data == null)
 			{

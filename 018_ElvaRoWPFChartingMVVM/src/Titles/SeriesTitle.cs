@@ -181,9 +181,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
                         {
                             series.amzcp.CoordToValue(amzbv, out x2, false, false);
                         }
-                        else if (amtbt.amwhn(false) && amtbt.m_viewXY != null && amtbt.m_viewXY.m_listXAxes != null && amtbt.m_viewXY.m_listXAxes.Count > 0)
+                        else if (m_chart.amwhn(false) && m_chart.m_viewXY != null && m_chart.m_viewXY.m_listXAxes != null && m_chart.m_viewXY.m_listXAxes.Count > 0)
                         {
-                            amtbt.m_viewXY.m_listXAxes[0].CoordToValue(amzbv, out x2, false, false);
+                            m_chart.m_viewXY.m_listXAxes[0].CoordToValue(amzbv, out x2, false, false);
                         }
                         // The same fallback applies to Y: the series axis first, then the view's
                         // first Y axis, otherwise 0.
@@ -191,9 +191,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
                         {
                             series.amzcq.CoordToValue(amzbw, out y2, false);
                         }
-                        else if (amtbt.amwhn(false) && amtbt.m_viewXY != null && amtbt.m_viewXY.m_listYAxes != null && amtbt.m_viewXY.m_listYAxes.Count > 0)
+                        else if (m_chart.amwhn(false) && m_chart.m_viewXY != null && m_chart.m_viewXY.m_listYAxes != null && m_chart.m_viewXY.m_listYAxes.Count > 0)
                         {
-                            amtbt.m_viewXY.m_listYAxes[0].CoordToValue(amzbw, out y2, false);
+                            m_chart.m_viewXY.m_listYAxes[0].CoordToValue(amzbw, out y2, false);
                         }
                         anbyp = new PointDouble(x2, y2);
                     }
@@ -227,17 +227,17 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
                     // cannot be found leaves its value at 0.
                     series.amzcp.CoordToValue(x, out x2, false, false);
                 }
-                else if (amtbt.amwhn(false) && amtbt.m_viewXY != null && amtbt.m_viewXY.m_listXAxes != null && amtbt.m_viewXY.m_listXAxes.Count > 0)
+                else if (m_chart.amwhn(false) && m_chart.m_viewXY != null && m_chart.m_viewXY.m_listXAxes != null && m_chart.m_viewXY.m_listXAxes.Count > 0)
                 {
-                    amtbt.m_viewXY.m_listXAxes[0].CoordToValue(x, out x2, false, false);
+                    m_chart.m_viewXY.m_listXAxes[0].CoordToValue(x, out x2, false, false);
                 }
                 if (series.amzcq != null)
                 {
                     series.amzcq.CoordToValue(y, out y2, false);
                 }
-                else if (amtbt.amwhn(false) && amtbt.m_viewXY != null && amtbt.m_viewXY.m_listYAxes != null && amtbt.m_viewXY.m_listYAxes.Count > 0)
+                else if (m_chart.amwhn(false) && m_chart.m_viewXY != null && m_chart.m_viewXY.m_listYAxes != null && m_chart.m_viewXY.m_listYAxes.Count > 0)
                 {
-                    amtbt.m_viewXY.m_listYAxes[0].CoordToValue(y, out y2, false);
+                    m_chart.m_viewXY.m_listYAxes[0].CoordToValue(y, out y2, false);
                 }
                 amzcn = new PointDouble2D(x2, y2);
             }

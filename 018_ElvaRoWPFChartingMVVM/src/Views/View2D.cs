@@ -209,16 +209,16 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
 			{
 				// Without a usable amtbt only the origin is known, so the rectangle keeps zero
 				// size.
-				if ( tasnc.amwhn( amtbt, false ) )
+				if ( tasnc.amwhn( m_chart, false ) )
 				{
 					// Margins are divided by the scale factors for DIPs, e.g. a left margin of 60
 					// with factor 1.5 gives X = 40. Values are truncated to whole units.
-					rect.X = (int)( m_iMarginLeft / amtbt.amxbu );
-					rect.Y = (int)( m_iMarginTop / amtbt.amxbv );
+					rect.X = (int)( m_iMarginLeft / m_chart.amxbu );
+					rect.Y = (int)( m_iMarginTop / m_chart.amxbv );
                     // Size is the client extent minus both margins, clamped at zero when the
                     // margins exceed it.
-                    rect.Height =  Math.Max( (int)((amtbt.amwzc - m_iMarginTop - m_iMarginBottom) / amtbt.amxbv), 0 );
-					rect.Width =  Math.Max( (int)((amtbt.amwzb - m_iMarginLeft - m_iMarginRight) / amtbt.amxbu), 0 );                    
+                    rect.Height =  Math.Max( (int)((m_chart.amwzc - m_iMarginTop - m_iMarginBottom) / m_chart.amxbv), 0 );
+					rect.Width =  Math.Max( (int)((m_chart.amwzb - m_iMarginLeft - m_iMarginRight) / m_chart.amxbu), 0 );                    
 				}
 				else
 				{
@@ -230,10 +230,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
 			{
 				rect.X = m_iMarginLeft;
 				rect.Y = m_iMarginTop;
-				if ( tasnc.amwhn( amtbt, false ) )
+				if ( tasnc.amwhn( m_chart, false ) )
 				{
-                    rect.Height =  Math.Max( amtbt.amwzc - m_iMarginTop - m_iMarginBottom, 0 );
-					rect.Width =  Math.Max( amtbt.amwzb - m_iMarginLeft - m_iMarginRight, 0 );                    
+                    rect.Height =  Math.Max( m_chart.amwzc - m_iMarginTop - m_iMarginBottom, 0 );
+					rect.Width =  Math.Max( m_chart.amwzb - m_iMarginLeft - m_iMarginRight, 0 );                    
 				}
 			}
 			return rect;
@@ -248,10 +248,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
 
 			rc.X = m_iMarginLeft;
 			rc.Y = m_iMarginTop;
-			if ( tasnc.amwhn( amtbt, false ) )
+			if ( tasnc.amwhn( m_chart, false ) )
 			{
-                rc.Height =  Math.Max( amtbt.amwzc - m_iMarginTop - m_iMarginBottom, 0 );
-				rc.Width =  Math.Max( amtbt.amwzb - m_iMarginLeft - m_iMarginRight, 0 );                
+                rc.Height =  Math.Max( m_chart.amwzc - m_iMarginTop - m_iMarginBottom, 0 );
+				rc.Width =  Math.Max( m_chart.amwzb - m_iMarginLeft - m_iMarginRight, 0 );                
 			}
 
 			return rc;

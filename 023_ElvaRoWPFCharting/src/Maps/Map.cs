@@ -326,7 +326,7 @@ namespace ElvaRo.WPF.Charting.Maps
 			// The enum name serves as the file name, so the map file must be named after the enum
 			// member.
 			m_strFileName = m_mapType.ToString();
-			m_ownerView = rjqpt as ViewXY;
+			m_ownerView = m_Parent as ViewXY;
 			// Loading happens only when the map is hosted by a ViewXY with zoom options and both
 			// axes resolved. Otherwise it is deferred, and only m_bNeedsUpdate is set.
 			if(m_ownerView != null && m_ownerView.m_zoomPanOptions != null && m_mapType != MapType.Off && m_axisY != null && m_axisX != null)
@@ -338,15 +338,15 @@ namespace ElvaRo.WPF.Charting.Maps
 				LoadMap(true);
 			}
 			m_bNeedsUpdate = true;
-			rjxjx(this, this, 1024u, "");
+			OnPropertyChanged(this, this, 1024u, "");
 
 			// MapChanged is raised through rjleg.rjppa even when the name did not change.
-			if(m_mapChanged != null && rjleg.rjoko(false))
+			if(m_mapChanged != null && m_Chart.rjoko(false))
 			{
 				MapChangedEventArgs args = new MapChangedEventArgs();
 				args.NewMapName = m_strFileName;
 				args.OldMapName = oldName;
-				rjleg.rjppa(m_mapChanged, this, args);
+				m_Chart.rjppa(m_mapChanged, this, args);
 			}
 		}
 
@@ -407,7 +407,7 @@ namespace ElvaRo.WPF.Charting.Maps
 			UpdateMapTypeFromFileName();
 			m_dMaxLatitude = 90; m_dMinLatitude = -90; m_dMinLongitude = -180; m_dMaxLongitude = 180;
 			m_dViewMinLatitude = -90; m_dViewMaxLatitude = 90; m_dViewMinLongitude = -180; m_dViewMaxLongitude = 180;
-			m_ownerView = rjqpt as ViewXY;
+			m_ownerView = m_Parent as ViewXY;
 			if(m_ownerView != null && m_ownerView.m_zoomPanOptions != null && m_mapType != MapType.Off && m_axisY != null && m_axisX != null)
 			{
 				m_axisX.m_bAllowMouseScaling = (m_ownerView.m_zoomPanOptions.m_aspectRatio.m_aspectRatio == ViewAspectRatio.Off);
@@ -508,7 +508,7 @@ namespace ElvaRo.WPF.Charting.Maps
 		/// </summary>
 		void SetYAxisIndex(int index)
 		{
-			m_ownerView = rjqpt as ViewXY;
+			m_ownerView = m_Parent as ViewXY;
 			if(m_ownerView != null && m_ownerView.m_listYAxes != null && 0 < m_ownerView.m_listYAxes.Count)
 			{
 				// An out-of-range index falls back to axis 0 instead of failing. With no Y axes at
@@ -525,7 +525,7 @@ namespace ElvaRo.WPF.Charting.Maps
 		/// </summary>
 		void SetXAxisIndex(int index)
 		{
-			m_ownerView = rjqpt as ViewXY;
+			m_ownerView = m_Parent as ViewXY;
 			if(m_ownerView != null && m_ownerView.m_listXAxes != null && 0 < m_ownerView.m_listXAxes.Count)
 			{
 				// An out-of-range index falls back to axis 0. With no X axes, the stored index and
@@ -554,7 +554,7 @@ namespace ElvaRo.WPF.Charting.Maps
 
 			// Axis mouse scaling is set up here before Initialize. Initialize itself does not
 			// touch the axes.
-			m_ownerView = rjqpt as ViewXY;
+			m_ownerView = m_Parent as ViewXY;
 			if (m_ownerView != null && m_ownerView.m_zoomPanOptions != null && m_mapType != MapType.Off && m_axisY != null && m_axisX != null) 
 			{
 				m_axisX.m_bAllowMouseScaling = (m_ownerView.m_zoomPanOptions.m_aspectRatio.m_aspectRatio == ViewAspectRatio.Off);
@@ -600,8 +600,8 @@ namespace ElvaRo.WPF.Charting.Maps
 
 			m_landOptions = new RegionOptions(this);
 			m_landOptions.m_fill.m_enumGradientFillType = GradientFill.Linear;
-			ChartTools.rjqsc(ref m_landOptions.m_fill.m_color, ColorLandFill1, ref m_landOptions.m_fill.m_colorUI);
-			ChartTools.rjqsc(ref m_landOptions.m_fill.rjqzu, ColorLandFill2, ref m_landOptions.m_fill.m_colorGradientUI);
+			ChartTools.SetColorAndUpdateColorWPF(ref m_landOptions.m_fill.m_color, ColorLandFill1, ref m_landOptions.m_fill.m_colorUI);
+			ChartTools.SetColorAndUpdateColorWPF(ref m_landOptions.m_fill.rjqzu, ColorLandFill2, ref m_landOptions.m_fill.m_colorGradientUI);
 
 			// The old font is disposed before the new one is created from the text style, so only
 			// one font per style is held.
@@ -610,7 +610,7 @@ namespace ElvaRo.WPF.Charting.Maps
 			m_landOptions.m_itemNameTextStyle.rjnbb = global::xtpas.rjotf(global::xtpar.rjqyt);
 			m_landOptions.m_itemNameTextStyle.m_fontRef = m_landOptions.m_itemNameTextStyle.rjnbb.rjlsz(m_landOptions.m_itemNameTextStyle);
 
-			ChartTools.rjqsc(ref m_landOptions.m_lineStyle.m_color, ColorBorder, ref m_landOptions.m_lineStyle.m_colorUI);
+			ChartTools.SetColorAndUpdateColorWPF(ref m_landOptions.m_lineStyle.m_color, ColorBorder, ref m_landOptions.m_lineStyle.m_colorUI);
 			m_landOptions.m_lineStyle.m_enumAntiAliasing = LineAntialias.Normal;
 			m_landOptions.m_lineStyle.m_dWidth = 1.8;
 		}
@@ -624,8 +624,8 @@ namespace ElvaRo.WPF.Charting.Maps
 
 			m_lakeOptions = new RegionOptions(this);
 			m_lakeOptions.m_fill.m_enumGradientFillType = GradientFill.Radial;
-			ChartTools.rjqsc(ref m_lakeOptions.m_fill.m_color, ColorLakeFill1, ref m_lakeOptions.m_fill.m_colorUI);
-			ChartTools.rjqsc(ref m_lakeOptions.m_fill.rjqzu, ColorLakeFill2, ref m_lakeOptions.m_fill.m_colorGradientUI);
+			ChartTools.SetColorAndUpdateColorWPF(ref m_lakeOptions.m_fill.m_color, ColorLakeFill1, ref m_lakeOptions.m_fill.m_colorUI);
+			ChartTools.SetColorAndUpdateColorWPF(ref m_lakeOptions.m_fill.rjqzu, ColorLakeFill2, ref m_lakeOptions.m_fill.m_colorGradientUI);
 
 			if(m_lakeOptions.m_itemNameTextStyle.m_fontRef != null)
 				m_lakeOptions.m_itemNameTextStyle.m_fontRef.Dispose();
@@ -635,7 +635,7 @@ namespace ElvaRo.WPF.Charting.Maps
 			// Lake outlines are hidden by default, and their line color matches the second fill
 			// color.
 			m_lakeOptions.m_bShowLine = false;
-			ChartTools.rjqsc(ref m_lakeOptions.m_lineStyle.m_color, ColorLakeFill2, ref m_lakeOptions.m_lineStyle.m_colorUI);
+			ChartTools.SetColorAndUpdateColorWPF(ref m_lakeOptions.m_lineStyle.m_color, ColorLakeFill2, ref m_lakeOptions.m_lineStyle.m_colorUI);
 		}
 
 		/// <summary>
@@ -646,7 +646,7 @@ namespace ElvaRo.WPF.Charting.Maps
 			if(m_riverOptions != null) m_riverOptions.Dispose();
 
 			m_riverOptions = new LineOptions(this);
-			ChartTools.rjqsc(ref m_riverOptions.m_lineStyle.m_color, ColorRiver, ref m_riverOptions.m_lineStyle.m_colorUI);
+			ChartTools.SetColorAndUpdateColorWPF(ref m_riverOptions.m_lineStyle.m_color, ColorRiver, ref m_riverOptions.m_lineStyle.m_colorUI);
 			m_riverOptions.m_lineStyle.m_enumAntiAliasing = LineAntialias.Normal;
 
 			if(m_riverOptions.m_itemNameTextStyle.m_fontRef != null)
@@ -663,7 +663,7 @@ namespace ElvaRo.WPF.Charting.Maps
 			if(m_roadOptions != null) m_roadOptions.Dispose();
 
 			m_roadOptions = new LineOptions(this);
-			ChartTools.rjqsc(ref m_roadOptions.m_lineStyle.m_color, ColorRoad, ref m_roadOptions.m_lineStyle.m_colorUI);
+			ChartTools.SetColorAndUpdateColorWPF(ref m_roadOptions.m_lineStyle.m_color, ColorRoad, ref m_roadOptions.m_lineStyle.m_colorUI);
 			m_roadOptions.m_lineStyle.m_enumAntiAliasing = LineAntialias.Normal;
 
 			if(m_roadOptions.m_itemNameTextStyle.m_fontRef != null)
@@ -672,8 +672,8 @@ namespace ElvaRo.WPF.Charting.Maps
 			m_roadOptions.m_itemNameTextStyle.m_fontRef = m_roadOptions.m_itemNameTextStyle.rjnbb.rjlsz(m_roadOptions.m_itemNameTextStyle);
 
 			// Road labels get a light, semi-transparent shadow and a stronger contrast color.
-			ChartTools.rjqsc(ref m_roadOptions.m_itemNameTextStyle.m_shadow.m_color, ElvaRo.RenderingDefinitions.ColorRD.FromArgb(60, 255, 255, 255), ref m_roadOptions.m_itemNameTextStyle.m_shadow.m_colorUI);
-			ChartTools.rjqsc(ref m_roadOptions.m_itemNameTextStyle.m_shadow.rjrrf, ElvaRo.RenderingDefinitions.ColorRD.FromArgb(200, 255, 255, 255), ref m_roadOptions.m_itemNameTextStyle.m_shadow.m_contrastColorUI);
+			ChartTools.SetColorAndUpdateColorWPF(ref m_roadOptions.m_itemNameTextStyle.m_shadow.m_color, ElvaRo.RenderingDefinitions.ColorRD.FromArgb(60, 255, 255, 255), ref m_roadOptions.m_itemNameTextStyle.m_shadow.m_colorUI);
+			ChartTools.SetColorAndUpdateColorWPF(ref m_roadOptions.m_itemNameTextStyle.m_shadow.rjrrf, ElvaRo.RenderingDefinitions.ColorRD.FromArgb(200, 255, 255, 255), ref m_roadOptions.m_itemNameTextStyle.m_shadow.m_contrastColorUI);
 		}
 
 		/// <summary>
@@ -689,9 +689,9 @@ namespace ElvaRo.WPF.Charting.Maps
 			m_otherOptions.m_itemNameTextStyle.rjnbb = global::xtpas.rjotf(global::xtpar.rjqyx);
 			m_otherOptions.m_itemNameTextStyle.m_fontRef = m_otherOptions.m_itemNameTextStyle.rjnbb.rjlsz(m_otherOptions.m_itemNameTextStyle);
 			m_otherOptions.m_fill.m_enumGradientFillType = GradientFill.Radial;
-			ChartTools.rjqsc(ref m_otherOptions.m_fill.m_color, ColorOthersRegion1, ref m_otherOptions.m_fill.m_colorUI);
-			ChartTools.rjqsc(ref m_otherOptions.m_fill.rjqzu, ColorOthersRegion2, ref m_otherOptions.m_fill.m_colorGradientUI);
-			ChartTools.rjqsc(ref m_otherOptions.m_lineStyle.m_color, ColorOthersRegion2, ref m_otherOptions.m_lineStyle.m_colorUI);
+			ChartTools.SetColorAndUpdateColorWPF(ref m_otherOptions.m_fill.m_color, ColorOthersRegion1, ref m_otherOptions.m_fill.m_colorUI);
+			ChartTools.SetColorAndUpdateColorWPF(ref m_otherOptions.m_fill.rjqzu, ColorOthersRegion2, ref m_otherOptions.m_fill.m_colorGradientUI);
+			ChartTools.SetColorAndUpdateColorWPF(ref m_otherOptions.m_lineStyle.m_color, ColorOthersRegion2, ref m_otherOptions.m_lineStyle.m_colorUI);
 		}
 		 
 		#endregion
@@ -707,13 +707,13 @@ namespace ElvaRo.WPF.Charting.Maps
 		{
 			// All three item events follow the same path: they are raised only with handlers
 			// attached and rjoko(false) true, and the layer index is passed through unchanged.
-			m_ownerView = rjqpt as ViewXY;
-			if(m_overOnMapItem != null && rjleg.rjoko(false))
+			m_ownerView = m_Parent as ViewXY;
+			if(m_overOnMapItem != null && m_Chart.rjoko(false))
 			{
 				MapItemActionEventArgs args = new MapItemActionEventArgs();
 				args.Layer = layer;
 				args.MapItem = mapItem;
-				rjleg.rjppa(m_overOnMapItem, this, args);
+				m_Chart.rjppa(m_overOnMapItem, this, args);
 			}
 		}
 
@@ -722,13 +722,13 @@ namespace ElvaRo.WPF.Charting.Maps
 		/// </summary>
 		internal void OnOverOffMapItem(MapItem mapItem, int layer)
 		{
-			m_ownerView = rjqpt as ViewXY;
-			if(m_overOffMapItem != null && rjleg.rjoko(false))
+			m_ownerView = m_Parent as ViewXY;
+			if(m_overOffMapItem != null && m_Chart.rjoko(false))
 			{
 				MapItemActionEventArgs args = new MapItemActionEventArgs();
 				args.Layer = layer;
 				args.MapItem = mapItem;
-				rjleg.rjppa(m_overOffMapItem, this, args);
+				m_Chart.rjppa(m_overOffMapItem, this, args);
 			}
 		}
 
@@ -737,13 +737,13 @@ namespace ElvaRo.WPF.Charting.Maps
 		/// </summary>
 		internal void OnButtonDownOnMapItem(MapItem mapItem, int layer)
 		{
-			m_ownerView = rjqpt as ViewXY;
-			if(m_buttonDownOnMapItem != null && rjleg.rjoko(false))
+			m_ownerView = m_Parent as ViewXY;
+			if(m_buttonDownOnMapItem != null && m_Chart.rjoko(false))
 			{
 				MapItemActionEventArgs args = new MapItemActionEventArgs();
 				args.Layer = layer;
 				args.MapItem = mapItem;
-				rjleg.rjppa(m_buttonDownOnMapItem, this, args);
+				m_Chart.rjppa(m_buttonDownOnMapItem, this, args);
 			}
 		}
 
@@ -763,7 +763,7 @@ namespace ElvaRo.WPF.Charting.Maps
 		/// </summary>
 		public void Fit()
 		{
-			m_ownerView = rjqpt as ViewXY;
+			m_ownerView = m_Parent as ViewXY;
 			// This fit goes through the owner view's zoom-to-fit. Without an owning ViewXY nothing
 			// happens.
 			if(m_ownerView != null) m_ownerView.ZoomToFit();
@@ -774,13 +774,13 @@ namespace ElvaRo.WPF.Charting.Maps
 		/// </summary>
 		public void Fit(double xMin, double yMin, double xMax, double yMax)
 		{
-			m_ownerView = rjqpt as ViewXY;
-			if(m_ownerView == null || rjleg == null || m_ownerView.m_zoomPanOptions == null || rjleg.rjpce < 2)
+			m_ownerView = m_Parent as ViewXY;
+			if(m_ownerView == null || m_Chart == null || m_ownerView.m_zoomPanOptions == null || m_Chart.rjpce < 2)
 			{
 				m_bChartHasFaultySize = true;
 				return;
 			}
-			else if(rjleg.rjpce == 1000 && firstime)
+			else if(m_Chart.rjpce == 1000 && firstime)
 			{
 				firstime = false;
 				m_bChartHasFaultySize = true;
@@ -800,8 +800,8 @@ namespace ElvaRo.WPF.Charting.Maps
 
 				// Plot area is the chart size minus the view margins. For example, 900 x 500 with
 				// margins 50, 50, 30, 70 gives 800 x 400, so ratio = 2.
-				double graphWidth = rjleg.rjpce - m_ownerView.m_iMarginLeft - m_ownerView.m_iMarginRight;
-				double graphHeight = rjleg.rjpcd - m_ownerView.m_iMarginTop - m_ownerView.m_iMarginBottom;
+				double graphWidth = m_Chart.rjpce - m_ownerView.m_iMarginLeft - m_ownerView.m_iMarginRight;
+				double graphHeight = m_Chart.rjpcd - m_ownerView.m_iMarginTop - m_ownerView.m_iMarginBottom;
 				double ratio = graphWidth / graphHeight;
 
 				// Manual mode multiplies the pixel ratio by the user's width/height factor.
@@ -826,12 +826,12 @@ namespace ElvaRo.WPF.Charting.Maps
 			}
 			// Both axis ranges are set between rjoku and rjokv. m_bRangeChanged marks the range as
 			// coming from fitting.
-			rjleg.rjoku();
+			m_Chart.rjoku();
 
 			m_axisX.SetRange(xMin, xMax); m_axisY.SetRange(yMin, yMax);
 
 			m_bRangeChanged = true;
-			rjleg.rjokv(true);
+			m_Chart.rjokv(true);
 		}
 
 		/// <summary>
@@ -862,7 +862,7 @@ namespace ElvaRo.WPF.Charting.Maps
 			m_axisX.m_dMaximum += deltaX; m_axisX.m_dMinimum += deltaX;
 			m_axisY.m_dMaximum += deltaY; m_axisY.m_dMinimum += deltaY;
 
-			rjxjx(this, this, 1024u, "");
+			OnPropertyChanged(this, this, 1024u, "");
 		}
 
 		/// <summary>
@@ -878,7 +878,7 @@ namespace ElvaRo.WPF.Charting.Maps
 			m_axisX.m_dMaximum += deltaX; m_axisX.m_dMinimum += deltaX;
 			m_axisY.m_dMaximum += deltaY; m_axisY.m_dMinimum += deltaY;
 
-			rjxjx(this, this, 1024u, "");
+			OnPropertyChanged(this, this, 1024u, "");
 		}
 
 		/// <summary>
@@ -1038,13 +1038,13 @@ namespace ElvaRo.WPF.Charting.Maps
 			
 			// LoadError is raised through rjleg.rjppa, and only if handlers exist and rjoko(false)
 			// allows it.
-			if(m_loadError != null && rjleg.rjoko(false))
+			if(m_loadError != null && m_Chart.rjoko(false))
 			{
 				LoadErrorEventArgs args = new LoadErrorEventArgs();
 				args.Description = description;
 				args.MapName = mapFile;
 				args.ShortError = shortError;
-				rjleg.rjppa(m_loadError, this, args);
+				m_Chart.rjppa(m_loadError, this, args);
 			}
 			return;
 		}
@@ -1247,12 +1247,12 @@ namespace ElvaRo.WPF.Charting.Maps
 				convertedMap.Dispose();
 				// An empty replacement clears the slot between rjoku and rjokv, the same way
 				// ClearLayer does.
-				if(rjleg.rjoko(false))
+				if(m_Chart.rjoko(false))
 				{
-					rjleg.rjoku();
+					m_Chart.rjoku();
 					m_aLayers[targetLayerIndex] = null;
-					rjleg.rjpiq = true;
-					rjleg.rjokv(true);
+					m_Chart.rjpiq = true;
+					m_Chart.rjokv(true);
 				}
 				else m_aLayers[targetLayerIndex] = null;
 				return MapConverter.ConversionResult.SHPFileEmpty;
@@ -1277,12 +1277,12 @@ namespace ElvaRo.WPF.Charting.Maps
 		{
 			// Slot clearing goes between rjoku and rjokv and sets rjpiq whenever rjoko(false)
 			// allows it. Otherwise the slot is set directly.
-			if(rjleg.rjoko(false))
+			if(m_Chart.rjoko(false))
 			{
-				rjleg.rjoku();
+				m_Chart.rjoku();
 				m_aLayers[layerIndex] = null;
-				rjleg.rjpiq = true;
-				rjleg.rjokv(true);
+				m_Chart.rjpiq = true;
+				m_Chart.rjokv(true);
 			}
 			else m_aLayers[layerIndex] = null;
 		}
@@ -1366,12 +1366,12 @@ namespace ElvaRo.WPF.Charting.Maps
 					
 					// The layer array is swapped between rjoku and rjokv, and rjpiq is set,
 					// whenever rjoko(false) allows it. Otherwise the array is assigned directly.
-					if(rjleg.rjoko(false))
+					if(m_Chart.rjoko(false))
 					{
-						rjleg.rjoku();
+						m_Chart.rjoku();
 						m_aLayers = newLayers;
-						rjleg.rjpiq = true;
-						rjleg.rjokv(true);
+						m_Chart.rjpiq = true;
+						m_Chart.rjokv(true);
 					}
 					else m_aLayers = newLayers;
 					// An import that produced a layer with no items still inserts it but reports
@@ -1439,12 +1439,12 @@ namespace ElvaRo.WPF.Charting.Maps
 					// their order.
 					layer.m_iPriority = layerIndex;
 
-					if(rjleg.rjoko(false))
+					if(m_Chart.rjoko(false))
 					{
-						rjleg.rjoku();
+						m_Chart.rjoku();
 						m_aLayers[layerIndex] = layer;
-						rjleg.rjpiq = true;
-						rjleg.rjokv(true);
+						m_Chart.rjpiq = true;
+						m_Chart.rjokv(true);
 					}
 					else m_aLayers[layerIndex] = layer;
 					if(layer.m_aMapItems == null || layer.m_aMapItems.Length < 1)
@@ -1855,8 +1855,8 @@ namespace ElvaRo.WPF.Charting.Maps
 
 				// The registered window procedure is removed through rjleg, which resets the index
 				// to -1.
-				if(m_iWindowProcIndex >= 0 && rjleg != null)
-					rjleg.rjokw(ref m_iWindowProcIndex);
+				if(m_iWindowProcIndex >= 0 && m_Chart != null)
+					m_Chart.rjokw(ref m_iWindowProcIndex);
 			}
 			m_lakeOptions = null;
 			m_landOptions = null;
@@ -1897,7 +1897,7 @@ namespace ElvaRo.WPF.Charting.Maps
 		{
 			bool closeStreams=m_bCloseStreams;
             if (0 <= m_iWindowProcIndex)
-                rjleg.rjokw(ref m_iWindowProcIndex);
+                m_Chart.rjokw(ref m_iWindowProcIndex);
             global::xtoyp.rjolc<MapLayer>(m_aLayers);
 			global::xtoyp.rjolc<TileLayer>(m_listTileLayers);
 			if (m_landOptions != null) m_landOptions.rjqzw();
@@ -1907,7 +1907,7 @@ namespace ElvaRo.WPF.Charting.Maps
 			// reset to -1, only when streams are being closed.
 			if(	closeStreams)
 			{
-				ElvaRo.RenderingEngine.RenderingEngineBase renderer = (rjleg != null && rjleg.m_rd is ElvaRo.RenderingEngine.RenderingEngineBase) ? rjleg.m_rd as ElvaRo.RenderingEngine.RenderingEngineBase : null;
+				ElvaRo.RenderingEngine.RenderingEngineBase renderer = (m_Chart != null && m_Chart.m_rd is ElvaRo.RenderingEngine.RenderingEngineBase) ? m_Chart.m_rd as ElvaRo.RenderingEngine.RenderingEngineBase : null;
 				foreach(MapBackground mbg in m_listBackground)
 				{
 					if(renderer != null)
@@ -1919,7 +1919,7 @@ namespace ElvaRo.WPF.Charting.Maps
 			// City names are marked for a delayed refresh rather than rebuilt at once.
 			InvalidateCityNames();
 			m_bNeedsUpdate = true;
-			if(rjleg != null) rjleg.rjpiq = true;
+			if(m_Chart != null) m_Chart.rjpiq = true;
 		}
 
 		 /// <summary>
@@ -2220,14 +2220,14 @@ namespace ElvaRo.WPF.Charting.Maps
 		/// </summary>
 		internal void UpdateBackgroundList()
 		{
-			if(rjleg == null) return;
+			if(m_Chart == null) return;
 			
 			// The background list is compared with a snapshot. A first fill, a count change or any
 			// replaced entry sets rjpiq and m_bNeedsUpdate and refreshes the snapshot. Changes
 			// made inside an entry are not seen here.
 			if(m_aBackgroundsCache == null && 0 < m_listBackground.Count)
 			{
-				rjleg.rjpiq = true;
+				m_Chart.rjpiq = true;
 				m_bNeedsUpdate = true;
 
 				m_aBackgroundsCache = new MapBackground[m_listBackground.Count];
@@ -2236,7 +2236,7 @@ namespace ElvaRo.WPF.Charting.Maps
 			}
 			else if(m_aBackgroundsCache == null || m_aBackgroundsCache.Length != m_listBackground.Count)
 			{
-				rjleg.rjpiq = true;
+				m_Chart.rjpiq = true;
 				m_bNeedsUpdate = true;
 
 				m_aBackgroundsCache = new MapBackground[m_listBackground.Count];
@@ -2253,7 +2253,7 @@ namespace ElvaRo.WPF.Charting.Maps
 					if(m_aBackgroundsCache[index] != m_listBackground[index])
 					{
 						m_aBackgroundsCache[index] = m_listBackground[index];
-						rjleg.rjpiq = true;
+						m_Chart.rjpiq = true;
 						m_bNeedsUpdate = true;
 						changed = true;
 						break;
@@ -2287,7 +2287,7 @@ namespace ElvaRo.WPF.Charting.Maps
 			bool changed = base.SetNewParent(owner);
 			if(changed)
 			{
-				m_ownerView = rjqpt as ViewXY;
+				m_ownerView = m_Parent as ViewXY;
 				// m_ownerView is dereferenced right after the cast, so the owner passed in must be
 				// a ViewXY.
 				if(m_ownerView.m_listYAxes != null && 0 < m_ownerView.m_listYAxes.Count)
@@ -2738,7 +2738,7 @@ namespace ElvaRo.WPF.Charting.Maps
 						if(background != null) background.SetNewParent(this);
 				}
 				else m_listBackground = new MapBackgroundList();
-				rjxjx(this, this, 16384u, "");
+				OnPropertyChanged(this, this, 16384u, "");
 			}
 		}
 
@@ -2759,7 +2759,7 @@ namespace ElvaRo.WPF.Charting.Maps
 						if(tileLayer != null) tileLayer.SetNewParent(this);
 				}
 				else m_listTileLayers = new TileLayerList();
-				rjxjx(this, this, 0, "");
+				OnPropertyChanged(this, this, 0, "");
 			}
 		}
 
@@ -2773,7 +2773,7 @@ namespace ElvaRo.WPF.Charting.Maps
 			set
 			{
 				m_strTileDiskCacheFolder = value;
-				rjxjx(this, this, 0, "");
+				OnPropertyChanged(this, this, 0, "");
 			}
 		}
 
@@ -2799,7 +2799,7 @@ namespace ElvaRo.WPF.Charting.Maps
 					m_strPath = m_strPath.Substring(0, m_strPath.Length - 1);
 				m_bNeedsUpdate = true;
 				RefreshMapList();
-				rjxjx(this, this, 1024u, "");
+				OnPropertyChanged(this, this, 1024u, "");
 			}
 		}
 
@@ -2832,7 +2832,7 @@ namespace ElvaRo.WPF.Charting.Maps
 			set
 			{
 				m_drawOptimization = value;
-				rjxjx(this, this, 16384u, "");
+				OnPropertyChanged(this, this, 16384u, "");
 			}
 		}
 
@@ -2854,14 +2854,14 @@ namespace ElvaRo.WPF.Charting.Maps
 				string oldName = m_strFileName;
 
 				SetFileName(value);
-				rjxjx(this, this, 1024u, "");
+				OnPropertyChanged(this, this, 1024u, "");
 
-				if(m_mapChanged != null && rjleg.rjoko(false))
+				if(m_mapChanged != null && m_Chart.rjoko(false))
 				{
 					MapChangedEventArgs args = new MapChangedEventArgs();
 					args.NewMapName = m_strFileName;
 					args.OldMapName = oldName;
-					rjleg.rjppa(m_mapChanged, this, args);
+					m_Chart.rjppa(m_mapChanged, this, args);
 				}
 			}
 		}
@@ -2875,7 +2875,7 @@ namespace ElvaRo.WPF.Charting.Maps
 			set
 			{
 				SetCityOptions(value);
-				rjxjx(this, this, 16384u, "");
+				OnPropertyChanged(this, this, 16384u, "");
 			}
 		}
 		/// <summary>
@@ -2888,7 +2888,7 @@ namespace ElvaRo.WPF.Charting.Maps
 			set
 			{
 				SetLandOptions(value);
-				rjxjx(this, this, 16384u, "");
+				OnPropertyChanged(this, this, 16384u, "");
 			}
 		}
 		/// <summary>
@@ -2901,7 +2901,7 @@ namespace ElvaRo.WPF.Charting.Maps
 			set
 			{
 				SetLakeOptions(value);
-				rjxjx(this, this, 16384u, "");
+				OnPropertyChanged(this, this, 16384u, "");
 			}
 		}
 		/// <summary>
@@ -2914,7 +2914,7 @@ namespace ElvaRo.WPF.Charting.Maps
 			set
 			{
 				SetRiverOptions(value);
-				rjxjx(this, this, 16384u, "");
+				OnPropertyChanged(this, this, 16384u, "");
 			}
 		}
 		/// <summary>
@@ -2927,7 +2927,7 @@ namespace ElvaRo.WPF.Charting.Maps
 			set
 			{
 				SetRoadOptions(value);
-				rjxjx(this, this, 16384u, "");
+				OnPropertyChanged(this, this, 16384u, "");
 			}
 		}
 		/// <summary>
@@ -2940,7 +2940,7 @@ namespace ElvaRo.WPF.Charting.Maps
 			set
 			{
 				SetOtherOptions(value);
-				rjxjx(this, this, 16384u, "");
+				OnPropertyChanged(this, this, 16384u, "");
 			}
 		}
 
@@ -2954,7 +2954,7 @@ namespace ElvaRo.WPF.Charting.Maps
 			set
 			{
 				m_mouseOverHighLight = value;
-				rjxjx(this, this, 0, "");
+				OnPropertyChanged(this, this, 0, "");
 			}
 		}
 
@@ -2971,7 +2971,7 @@ namespace ElvaRo.WPF.Charting.Maps
 				// Turning interaction off also drops the hovered item, so it is no longer
 				// highlighted.
 				if(!m_bMouseInteraction) m_mouseOverItem = null;
-				rjxjx(this, this, 0, "");
+				OnPropertyChanged(this, this, 0, "");
 			}
 		}
 		/// <summary>
@@ -2987,7 +2987,7 @@ namespace ElvaRo.WPF.Charting.Maps
 			set
 			{
 				m_colorSimpleHighlight = value.ToColorRD();
-				rjxjx(this, this, 16384u, "");
+				OnPropertyChanged(this, this, 16384u, "");
 			}
 		}
 
@@ -3000,7 +3000,7 @@ namespace ElvaRo.WPF.Charting.Maps
 		public bool OverlapLabels
 		{
 			get { return m_bOverlapLabels; }
-			set { m_bOverlapLabels = value; rjxjx(this, this, 16384u, ""); }
+			set { m_bOverlapLabels = value; OnPropertyChanged(this, this, 16384u, ""); }
 		}
 
 		/// <summary>
@@ -3023,7 +3023,7 @@ namespace ElvaRo.WPF.Charting.Maps
 			set
 			{
 				SetYAxisIndex(value);
-				rjxjx(this, this, 16384u, "");
+				OnPropertyChanged(this, this, 16384u, "");
 			}
 		}
 		/// <summary>
@@ -3036,7 +3036,7 @@ namespace ElvaRo.WPF.Charting.Maps
 			set
 			{
 				SetXAxisIndex(value);
-				rjxjx(this, this, 16384u, "");
+				OnPropertyChanged(this, this, 16384u, "");
 			}
 		}
 
@@ -3056,7 +3056,7 @@ namespace ElvaRo.WPF.Charting.Maps
 				// applies.
 				if(value < -1) value = -1;
 				else if(m_aLayers != null && m_aLayers.Length <= value) value = m_aLayers.Length - 1;
-				m_iRenderIntensitySeriesBeforeLayerIndex = value; m_bNeedsUpdate = true; rjxjx(this, this, 16384u, "");
+				m_iRenderIntensitySeriesBeforeLayerIndex = value; m_bNeedsUpdate = true; OnPropertyChanged(this, this, 16384u, "");
 			}
 		}
 

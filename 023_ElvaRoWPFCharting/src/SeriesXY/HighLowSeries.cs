@@ -307,7 +307,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                         }
                         catch (OutOfMemoryException ex)
                         {
-                            m_ownerChart.ReportMessage(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, "HighLow.AddValues: Out of memory", ex.StackTrace, false, ex);
+                            m_Chart.ReportMessage(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, "HighLow.AddValues: Out of memory", ex.StackTrace, false, ex);
                         }
                     }
                     
@@ -333,10 +333,10 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 bool scopeBufferClear = false;
                 // The scroll-mode check runs only when the owner chart is valid and a scroll-mode
                 // source is set. Otherwise the scope buffer is flagged as changed.
-                if (RenderTools.IsChartValid(m_ownerChart, false) && m_iView2dXYScrollMode != null)
+                if (RenderTools.IsChartValid(m_Chart, false) && m_axisX != null)
                 {
-                    scopeBufferClear = m_iView2dXYScrollMode.m_enumScrollMode == XAxisScrollMode.Sweeping
-                                        && m_iView2dXYScrollMode.m_dScrollPos > m_iView2dXYScrollMode.m_dMaximum;
+                    scopeBufferClear = m_axisX.m_enumScrollMode == XAxisScrollMode.Sweeping
+                                        && m_axisX.m_dScrollPos > m_axisX.m_dMaximum;
                 }
 
                 m_aHasPointsChangedSinceLastDrawdataUpdate[(int)SeriesPointsFor.SCOPE] = !scopeBufferClear;
@@ -345,7 +345,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             }
             // The invalidation is raised after the lock is released, so the append and the
             // statistics update stay under the lock while event handlers run outside it.
-            OwnerChartInvalidate(this, this, ChartNode.PropagateOwnerEventType.AddData, "");
+            OnPropertyChanged(this, this, (uint)ModifyFlags.Rebuild, "");
         }
 
         #endregion AddValues (methods)
@@ -438,7 +438,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			set	
 			{
 			    AcceptProperty_FillReverse(value);
-			    OwnerChartInvalidate(this, this, ChartNode.PropagateOwnerEventType.ApplyStyle, "");
+			    OnPropertyChanged(this, this, (uint)ModifyFlags.Draw, "");
 			}
 		}
         
@@ -455,7 +455,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 // The high edge line style is applied through CopyStyle, with the base style
                 // factory passed in.
                 ChartNode.CopyStyle<LineStyle>(ref m_lineStyle, value, this, CreateBaseLineStyle);
-                OwnerChartInvalidate(this, this, ChartNode.PropagateOwnerEventType.ApplyStyle, "");
+                OnPropertyChanged(this, this, (uint)ModifyFlags.Draw, "");
             }
 		}
 
@@ -469,7 +469,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             set
             {
                 AcceptProperty_LineStyle(value);
-                OwnerChartInvalidate(this, this, ChartNode.PropagateOwnerEventType.ApplyStyle, "");
+                OnPropertyChanged(this, this, (uint)ModifyFlags.Draw, "");
             }
         }
 
@@ -483,7 +483,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             set
             {
                 AcceptProperty_PointStyle(value);
-                OwnerChartInvalidate(this, this, ChartNode.PropagateOwnerEventType.ApplyStyle, "");
+                OnPropertyChanged(this, this, (uint)ModifyFlags.Draw, "");
             }
         }
 
@@ -497,7 +497,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             set
             {
                 AcceptProperty_PointStyleHigh(value);
-                OwnerChartInvalidate(this, this, ChartNode.PropagateOwnerEventType.ApplyStyle, "");
+                OnPropertyChanged(this, this, (uint)ModifyFlags.Draw, "");
             }
         }
 
@@ -509,7 +509,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		{
 			// High-edge line visibility shares the base class line-visible flag.
 			get {return m_bLineVisible; }
-			set	{ m_bLineVisible = value; OwnerChartInvalidate(this, this, ChartNode.PropagateOwnerEventType.ApplyStyle, "");}
+			set	{ m_bLineVisible = value; OnPropertyChanged(this, this, (uint)ModifyFlags.Draw, "");}
 		}
 
         /// <summary>
@@ -519,7 +519,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         public bool LineVisibleLow
         {
             get { return m_bLineVisibleLow; }
-            set { m_bLineVisibleLow = value; OwnerChartInvalidate(this, this, ChartNode.PropagateOwnerEventType.ApplyStyle, "");}
+            set { m_bLineVisibleLow = value; OnPropertyChanged(this, this, (uint)ModifyFlags.Draw, "");}
         }
 
         /// <summary>
@@ -532,7 +532,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             set
             {
                 m_bPointsVisibleLow = value;
-                OwnerChartInvalidate(this, this, ChartNode.PropagateOwnerEventType.ApplyStyle, "");
+                OnPropertyChanged(this, this, (uint)ModifyFlags.Draw, "");
             }
         }
 
@@ -546,7 +546,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             set
             {
                 m_bPointsVisibleHigh = value;
-                OwnerChartInvalidate(this, this, ChartNode.PropagateOwnerEventType.ApplyStyle, "");
+                OnPropertyChanged(this, this, (uint)ModifyFlags.Draw, "");
             }
         }
 
@@ -575,7 +575,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 // placed after the old ones.
                 m_iPointCount = 0;
                 AddValues(value, false);
-                OwnerChartInvalidate(this, this, ChartNode.PropagateOwnerEventType.ApplyStyle, "");
+                OnPropertyChanged(this, this, (uint)ModifyFlags.Draw, "");
             }
         }
         #endregion

@@ -96,23 +96,23 @@ namespace ElvaRo.WPF.Charting.SeriesXY
     internal override bool SetNewParent(IChartNodeInt owner)
     {
       bool result = base.SetNewParent(owner);
-      // The base call sets m_ownerNode, so the owner cast must come after it; the cast yields null
+      // The base call sets m_Parent, so the owner cast must come after it; the cast yields null
       // when the owner node is not an IntensitySeriesBase.
-      this.m_owner = (object)this.m_ownerNode as IntensitySeriesBase;
+      this.m_owner = (object)this.m_Parent as IntensitySeriesBase;
       if (this.m_listAdditiveStencilData != null)
       {
         for (int i = 0, j = this.m_listAdditiveStencilData.Count; i < j; i++)
         {
           // Each area is re-parented to this stencil, and the result is true if the base or any
           // area reports a change.
-          result |= this.m_listAdditiveStencilData[i].OwnerAdded(this);
+          result |= this.m_listAdditiveStencilData[i].SetNewParent(this);
         }
       }
       if (this.m_listSubtractiveStencilData != null)
       {
         for (int i = 0, j = this.m_listSubtractiveStencilData.Count; i < j; i++)
         {
-          result |= this.m_listSubtractiveStencilData[i].OwnerAdded(this);
+          result |= this.m_listSubtractiveStencilData[i].SetNewParent(this);
         }
       }
       return result;
@@ -166,10 +166,10 @@ namespace ElvaRo.WPF.Charting.SeriesXY
           {
             // Every area in the assigned list gets this stencil as owner before the chart is told
             // of the change.
-            area.OwnerAdded(this);
+            area.SetNewParent(this);
           }
         }
-        this.Changed(this, this, 0, "");
+        this.OnPropertyChanged(this, this, 0, "");
       }
     }
 
@@ -190,10 +190,10 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         {
           foreach (StencilArea area in this.m_listSubtractiveStencilData)
           {
-            area.OwnerAdded(this);
+            area.SetNewParent(this);
           }
         }
-        this.Changed(this, this, 0, "");
+        this.OnPropertyChanged(this, this, 0, "");
       }
     }
     #endregion

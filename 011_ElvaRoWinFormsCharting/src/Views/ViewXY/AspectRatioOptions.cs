@@ -101,15 +101,15 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 			if(!this.m_bUpdatedAspectRatioByPropertySetter 
 				&& this.m_aspectRatio == ViewAspectRatio.Off
 				&& viewXY != null
-				&& ValidCheck.IsValidAndConstructed(this.Chart, false)
-				&& 0 < this.Chart.LayoutWidth
-				&& 0 < this.Chart.LayoutHeight
+				&& ValidCheck.IsValidAndConstructed(this.m_Chart, false)
+				&& 0 < this.m_Chart.LayoutWidth
+				&& 0 < this.m_Chart.LayoutHeight
 				) 
 			{
 				// The ratio is panel width/height multiplied by the X range over the Y range. For
 				// example, an 800x400 panel with an X range of 10 and a Y range of 5 gives 2 * 10
 				// / 5 = 4.
-				double dPanelW_H = (double)this.Chart.LayoutWidth / (double)this.Chart.LayoutHeight;
+				double dPanelW_H = (double)this.m_Chart.LayoutWidth / (double)this.m_Chart.LayoutHeight;
 				int iXAxesCnt = viewXY.m_listXAxes != null ? viewXY.m_listXAxes.Count : 0;
 				int iYAxesCnt = viewXY.m_listYAxes != null ? viewXY.m_listYAxes.Count : 0;
 				// Both indexes must lie within their axis lists; when they do not, the stored
@@ -168,14 +168,14 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 				this.m_bUpdatedAspectRatioByPropertySetter = false;
 				uiReturn = 0;
 			}
-			else if(_viewXY != null && _viewXY.m_axisLayout != null && ValidCheck.IsValidAndConstructed(_viewXY.Chart, false)) 
+			else if(_viewXY != null && _viewXY.m_axisLayout != null && ValidCheck.IsValidAndConstructed(_viewXY.m_Chart, false)) 
 			{
 				// Stacked and Segmented Y layouts reject aspect ratio; the mode reverts to Off
 				// with a warning, while the change flag stays as computed.
 				if(_viewXY.m_axisLayout.m_YAxesLayout == YAxesLayout.Stacked || _viewXY.m_axisLayout.m_YAxesLayout == YAxesLayout.Segmented) 
 				{
 					// Not valid situation, therefore warn user and put back value off.
-					_viewXY.Chart.RaiseMessage(MessageSeverity.Warning, MessageType.InvalidPropertySetting, this, Resources.PTFW150 + value.ToString() + Resources.FOR + YAxesLayout.Stacked.ToString() + Resources.COMMA + YAxesLayout.Segmented.ToString() + Resources.COMMA + Resources.PTFW93, "", false, null);
+					_viewXY.m_Chart.RaiseMessage(MessageSeverity.Warning, MessageType.InvalidPropertySetting, this, Resources.PTFW150 + value.ToString() + Resources.FOR + YAxesLayout.Stacked.ToString() + Resources.COMMA + YAxesLayout.Segmented.ToString() + Resources.COMMA + Resources.PTFW93, "", false, null);
 					this.m_aspectRatio = ViewAspectRatio.Off;
 				}
 				else 
@@ -332,11 +332,11 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 				// index is clamped to 0 before the chart is ready.
 				int iIndexMax = 0;
 				// Support checking.
-				if(ValidCheck.IsValidAndConstructed(this.Chart, false))
+				if(ValidCheck.IsValidAndConstructed(this.m_Chart, false))
 				{
-					if(this.Chart.m_viewXY != null)
+					if(this.m_Chart.m_viewXY != null)
 					{
-						iIndexMax = this.Chart.m_viewXY.m_listXAxes.Count - 1;
+						iIndexMax = this.m_Chart.m_viewXY.m_listXAxes.Count - 1;
 					}
 				}
 				if(iIndexMax < this.m_iXAxisIndex)
@@ -370,11 +370,11 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 				// last Y axis; when there is no valid view the maximum is 0.
 				int iIndexMax = 0;
 				// Support checking.
-				if(ValidCheck.IsValidAndConstructed(this.Chart, false))
+				if(ValidCheck.IsValidAndConstructed(this.m_Chart, false))
 				{
-					if(this.Chart.m_viewXY != null)
+					if(this.m_Chart.m_viewXY != null)
 					{
-						iIndexMax = this.Chart.m_viewXY.m_listYAxes.Count - 1;
+						iIndexMax = this.m_Chart.m_viewXY.m_listYAxes.Count - 1;
 					}
 				}
 				if(iIndexMax < this.m_iYAxisIndex)

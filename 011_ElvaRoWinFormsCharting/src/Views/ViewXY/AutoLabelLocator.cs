@@ -340,7 +340,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 		/// </summary>
 		public void CalculateLocations()
 		{
-			if (parentIChartNodeInterface == null || parentIChartNodeInterface.m_viewXY == null)
+			if (m_Chart == null || m_Chart.m_viewXY == null)
 				return;
 
             lock (m_seriesTitleLocations)
@@ -349,7 +349,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                 // recalculated for the new destination.
                 if (m_bRecalculate == false &&
                         m_prevGDIDestination == DirectXDestination.Screen && 
-                            parentIChartNodeInterface.m_xdDestination != DirectXDestination.Screen)
+                            m_Chart.m_xdDestination != DirectXDestination.Screen)
                 {
                     m_bRecalculate = true;
                 }
@@ -379,7 +379,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                         // stay where it is.
                         bool recalculate = (m_bXAxisScrolling ||
                                             (m_prevGDIDestination == DirectXDestination.Screen) &&
-                                                parentIChartNodeInterface.m_xdDestination != DirectXDestination.Screen);
+                                                m_Chart.m_xdDestination != DirectXDestination.Screen);
 
                         if (!recalculate)
                         {
@@ -435,7 +435,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 
                 // The destination is remembered so the next call can tell when output leaves the
                 // screen.
-                m_prevGDIDestination = parentIChartNodeInterface.m_xdDestination;
+                m_prevGDIDestination = m_Chart.m_xdDestination;
             }
 		}
 
@@ -507,11 +507,11 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 		/// </summary>
 		private void CalculateMaxLengthPoint()
 		{
-			if (m_bUseSeriesTitleLocationsFromForm && parentIChartNodeInterface.m_xdDestination == DirectXDestination.Screen)
+			if (m_bUseSeriesTitleLocationsFromForm && m_Chart.m_xdDestination == DirectXDestination.Screen)
 			{
 				// If first anchor location has data, then all other anchor locations should
 				// have data too.
-				if (parentIChartNodeInterface.m_bTriggerGDIRender || parentIChartNodeInterface.m_renderOptions.m_renderOptionsViewXY.m_bGDIRendering)
+				if (m_Chart.m_bTriggerGDIRender || m_Chart.m_renderOptions.m_renderOptionsViewXY.m_bGDIRendering)
 				{
 					// A valid first anchor means the anchors came from an earlier GDI render. The
 					// current order is kept so the titles stay where they were shown.
@@ -989,17 +989,17 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 					float height = stl.m_titleBorderedFilled.Size.Height;
 					RectangleRD rect = new RectangleRD(stl.m_pfLocationCandidates[i].X - width / 2f, stl.m_pfLocationCandidates[i].Y - height / 2f, width, height);
 
-					if (parentIChartNodeInterface.m_dxRenderer != null)
+					if (m_Chart.m_dxRenderer != null)
 					{
-						ParametrizedDXChart chart = parentIChartNodeInterface.m_dxRenderer.CreateRectangle(rect, 0d, color, color, 0d);
-						parentIChartNodeInterface.m_dxRenderer.Draw(chart, true);
+						ParametrizedDXChart chart = m_Chart.m_dxRenderer.CreateRectangle(rect, 0d, color, color, 0d);
+						m_Chart.m_dxRenderer.Draw(chart, true);
 						ParametrizedGDIChart.DisposeObject(chart);
 					}
 					else
 					{
 						ParametrizedGDIChart parametrizedGDIChart = null;
-						parentIChartNodeInterface.m_rd.CreateGDIRectangle(rect, 0d, color, color, ref parametrizedGDIChart);
-						parentIChartNodeInterface.m_rd.DrawGDI(parametrizedGDIChart);
+						m_Chart.m_rd.CreateGDIRectangle(rect, 0d, color, color, ref parametrizedGDIChart);
+						m_Chart.m_rd.DrawGDI(parametrizedGDIChart);
 						ParametrizedGDIChart.DisposeObject(parametrizedGDIChart);
 					}
 				}
@@ -1228,9 +1228,9 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 			int titleWidth = (int)stl.m_titleBorderedFilled.Size.Width;
 			int titleHeight = (int)stl.m_titleBorderedFilled.Size.Height;
 
-			int maxX = parentIChartNodeInterface.m_iSurfaceWidth - parentIChartNodeInterface.m_viewXY.m_iMarginRight - titleWidth / 2;
-			int minY = parentIChartNodeInterface.m_viewXY.m_iMarginTop + titleHeight;
-			int maxY = parentIChartNodeInterface.m_iSurfaceHeight - parentIChartNodeInterface.m_viewXY.m_iMarginBottom - titleHeight;
+			int maxX = m_Chart.m_iSurfaceWidth - m_Chart.m_viewXY.m_iMarginRight - titleWidth / 2;
+			int minY = m_Chart.m_viewXY.m_iMarginTop + titleHeight;
+			int maxY = m_Chart.m_iSurfaceHeight - m_Chart.m_viewXY.m_iMarginBottom - titleHeight;
 
 			// roomAbove needs the line's top below the top margin plus one title height. roomBelow
 			// needs its bottom above the bottom margin plus one title height.
@@ -1243,7 +1243,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 			{
 				// Candidates are placed one title width apart along the line, from the left margin
 				// up to maxX.
-				for (int x = parentIChartNodeInterface.m_viewXY.m_iMarginLeft + titleWidth / 2; x < maxX; x += titleWidth)
+				for (int x = m_Chart.m_viewXY.m_iMarginLeft + titleWidth / 2; x < maxX; x += titleWidth)
 				{
 					candidates.Add(new PointFloat(x, yAbove));
 				}
@@ -1251,7 +1251,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 
 			if (roomBelow)
 			{
-				for (int x = parentIChartNodeInterface.m_viewXY.m_iMarginLeft + titleWidth / 2; x < maxX; x += titleWidth)
+				for (int x = m_Chart.m_viewXY.m_iMarginLeft + titleWidth / 2; x < maxX; x += titleWidth)
 				{
 					candidates.Add(new PointFloat(x, yBelow));
 				}
@@ -1269,10 +1269,10 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 			List<PointFloat> candidates = new List<PointFloat>((int)m_uMaxLocationCandidates);
 			float titleWidth = stl.m_titleBorderedFilled.Size.Width;
 			float titleHeight = stl.m_titleBorderedFilled.Size.Height;
-			float minX = parentIChartNodeInterface.m_viewXY.m_iMarginLeft;
-			float maxX = parentIChartNodeInterface.m_iSurfaceWidth - parentIChartNodeInterface.m_viewXY.m_iMarginRight - titleWidth;
-			float minY = parentIChartNodeInterface.m_viewXY.m_iMarginTop;
-			float maxY = parentIChartNodeInterface.m_iSurfaceHeight - parentIChartNodeInterface.m_viewXY.m_iMarginBottom - titleHeight;
+			float minX = m_Chart.m_viewXY.m_iMarginLeft;
+			float maxX = m_Chart.m_iSurfaceWidth - m_Chart.m_viewXY.m_iMarginRight - titleWidth;
+			float minY = m_Chart.m_viewXY.m_iMarginTop;
+			float maxY = m_Chart.m_iSurfaceHeight - m_Chart.m_viewXY.m_iMarginBottom - titleHeight;
 			PointFloat corner = new PointFloat();
 			RectangleRD graphRect = polygonSeries.m_xAxis.m_segmentInfo.m_rect;
 
@@ -1335,15 +1335,15 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 				RectangleRD rect = barSeries.m_renderData.m_listRects[i];
 				float centerX = (rect.Left + rect.Right) / 2f;
 				// Bars whose centre is outside the horizontal graph area give no candidates.
-				if (centerX < parentIChartNodeInterface.m_viewXY.m_iMarginLeft || parentIChartNodeInterface.m_iSurfaceWidth - parentIChartNodeInterface.m_viewXY.m_iMarginRight < centerX)
+				if (centerX < m_Chart.m_viewXY.m_iMarginLeft || m_Chart.m_iSurfaceWidth - m_Chart.m_viewXY.m_iMarginRight < centerX)
 					continue;
 
 				// Titles are stacked upward from the bar's bottom, one title height at a time,
 				// until the top is passed by a full title height.
 				for (float y = rect.Bottom + titleHeight / 2f; rect.Top - titleHeight < y; y -= titleHeight)
 				{
-					if (y < parentIChartNodeInterface.m_viewXY.m_iMarginTop + titleHeight / 2f
-						|| parentIChartNodeInterface.m_iSurfaceHeight - parentIChartNodeInterface.m_viewXY.m_iMarginBottom - titleHeight / 2f < y)
+					if (y < m_Chart.m_viewXY.m_iMarginTop + titleHeight / 2f
+						|| m_Chart.m_iSurfaceHeight - m_Chart.m_viewXY.m_iMarginBottom - titleHeight / 2f < y)
 						continue;
 
 					candidates.Add(new PointFloat(centerX, y));
@@ -1374,10 +1374,10 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 
 			float titleHeight = stl.m_titleBorderedFilled.Size.Height;
 			float titleWidth = stl.m_titleBorderedFilled.Size.Width;
-			float MarginLeft = parentIChartNodeInterface.m_viewXY.m_iMarginLeft + titleWidth/2;
-			float MarginRight = parentIChartNodeInterface.m_iSurfaceWidth - parentIChartNodeInterface.m_viewXY.m_iMarginRight - titleWidth/2;
-			float MarginTop = parentIChartNodeInterface.m_viewXY.m_iMarginTop + titleHeight/2;
-			float MarginBottom = parentIChartNodeInterface.m_iSurfaceHeight - parentIChartNodeInterface.m_viewXY.m_iMarginBottom - titleHeight/2;
+			float MarginLeft = m_Chart.m_viewXY.m_iMarginLeft + titleWidth/2;
+			float MarginRight = m_Chart.m_iSurfaceWidth - m_Chart.m_viewXY.m_iMarginRight - titleWidth/2;
+			float MarginTop = m_Chart.m_viewXY.m_iMarginTop + titleHeight/2;
+			float MarginBottom = m_Chart.m_iSurfaceHeight - m_Chart.m_viewXY.m_iMarginBottom - titleHeight/2;
 
             if (pointLine3D != null && 0 < pointLine3D.Length)
             {
@@ -1414,10 +1414,10 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                         float currX = pointLine3D[i].X;
                         float currY = pointLine3D[i].Y;
 
-                        if (parentIChartNodeInterface.m_viewXY.m_iMarginLeft < currX && currX  < parentIChartNodeInterface.m_iSurfaceWidth -
-                            parentIChartNodeInterface.m_viewXY.m_iMarginRight -
-                            titleWidth && parentIChartNodeInterface.m_viewXY.m_iMarginTop + titleHeight < currY &&
-                            currY < parentIChartNodeInterface.m_iSurfaceHeight - parentIChartNodeInterface.m_viewXY.m_iMarginBottom - titleHeight)
+                        if (m_Chart.m_viewXY.m_iMarginLeft < currX && currX  < m_Chart.m_iSurfaceWidth -
+                            m_Chart.m_viewXY.m_iMarginRight -
+                            titleWidth && m_Chart.m_viewXY.m_iMarginTop + titleHeight < currY &&
+                            currY < m_Chart.m_iSurfaceHeight - m_Chart.m_viewXY.m_iMarginBottom - titleHeight)
                         {
                             m_pfTmp.Add(new PointFloat(currX, currY));
                             break;
@@ -1456,10 +1456,10 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 
 			float titleHeight = stl.m_titleBorderedFilled.Size.Height;
 			float titleWidth = stl.m_titleBorderedFilled.Size.Width;
-			float MarginLeft = parentIChartNodeInterface.m_viewXY.m_iMarginLeft + titleWidth / 2;
-			float MarginRight = parentIChartNodeInterface.m_iSurfaceWidth - parentIChartNodeInterface.m_viewXY.m_iMarginRight - titleWidth / 2;
-			float MarginTop = parentIChartNodeInterface.m_viewXY.m_iMarginTop + titleHeight / 2;
-			float MarginBottom = parentIChartNodeInterface.m_iSurfaceHeight - parentIChartNodeInterface.m_viewXY.m_iMarginBottom - titleHeight / 2;
+			float MarginLeft = m_Chart.m_viewXY.m_iMarginLeft + titleWidth / 2;
+			float MarginRight = m_Chart.m_iSurfaceWidth - m_Chart.m_viewXY.m_iMarginRight - titleWidth / 2;
+			float MarginTop = m_Chart.m_viewXY.m_iMarginTop + titleHeight / 2;
+			float MarginBottom = m_Chart.m_iSurfaceHeight - m_Chart.m_viewXY.m_iMarginBottom - titleHeight / 2;
 
 			if (pointLine3D != null && 0 < pointLine3D.Length)
 			{
@@ -1492,10 +1492,10 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 						float currX = pointLine3D[i].X;
 						float currY = pointLine3D[i].Y;
 
-						if (parentIChartNodeInterface.m_viewXY.m_iMarginLeft < currX && currX < parentIChartNodeInterface.m_iSurfaceWidth -
-							parentIChartNodeInterface.m_viewXY.m_iMarginRight -
-							titleWidth && parentIChartNodeInterface.m_viewXY.m_iMarginTop + titleHeight < currY &&
-							currY < parentIChartNodeInterface.m_iSurfaceHeight - parentIChartNodeInterface.m_viewXY.m_iMarginBottom - titleHeight)
+						if (m_Chart.m_viewXY.m_iMarginLeft < currX && currX < m_Chart.m_iSurfaceWidth -
+							m_Chart.m_viewXY.m_iMarginRight -
+							titleWidth && m_Chart.m_viewXY.m_iMarginTop + titleHeight < currY &&
+							currY < m_Chart.m_iSurfaceHeight - m_Chart.m_viewXY.m_iMarginBottom - titleHeight)
 						{
 							m_pfTmp.Add(new PointFloat(currX, currY));
 							break;
@@ -1585,7 +1585,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 		/// </summary>
 		private PointFloat[] CalculateSeriesPoints(SeriesBaseXY series)
 		{
-			if (parentIChartNodeInterface == null || parentIChartNodeInterface.m_viewXY == null || parentIChartNodeInterface.m_viewXY.m_listYAxes == null
+			if (m_Chart == null || m_Chart.m_viewXY == null || m_Chart.m_viewXY.m_listYAxes == null
 				|| series.m_xAxis == null || series.m_yAxis == null)
 			{
 				return null;
@@ -1610,12 +1610,12 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 				float graphTop, graphHeight;
 				lineCollection.m_yAxis.GetGraphSegmentTopAndHeight(out graphTop, out graphHeight);
 				PointFloat[] coords = null;
-				parentIChartNodeInterface.m_viewXY.ConvertValuesToCoords(0, values, graphTop, graphHeight, lineCollection.m_xAxis.m_dMinimum, lineCollection.m_xAxis.m_dMaximum, lineCollection.m_xAxis, lineCollection.m_yAxis, ref coords);
+				m_Chart.m_viewXY.ConvertValuesToCoords(0, values, graphTop, graphHeight, lineCollection.m_xAxis.m_dMinimum, lineCollection.m_xAxis.m_dMaximum, lineCollection.m_xAxis, lineCollection.m_yAxis, ref coords);
 				return coords;
 			}
 
 			// Series bound to a Y axis that is not in the view give no geometry.
-			if (parentIChartNodeInterface.m_viewXY.m_listYAxes.IndexOf(series.m_yAxis) < 0)
+			if (m_Chart.m_viewXY.m_listYAxes.IndexOf(series.m_yAxis) < 0)
 			{
 				return null;
 			}
@@ -1672,8 +1672,8 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 			{
 				PointFloat[] secondaryPoints = null;
 				int[] indices = null;
-				points = (seriesBase as HighLowSeriesBase).GetHighLowCoords(seriesBase.m_xAxis.m_dMinimum, seriesBase.m_xAxis.m_dMaximum, parentIChartNodeInterface.m_iSurfaceWidth,
-					parentIChartNodeInterface.m_viewXY.m_iMarginLeft, parentIChartNodeInterface.m_viewXY.m_iMarginRight, 0, seriesBase.m_xAxis.m_dMinimum, 1, out secondaryPoints, 0d, out indices);
+				points = (seriesBase as HighLowSeriesBase).GetHighLowCoords(seriesBase.m_xAxis.m_dMinimum, seriesBase.m_xAxis.m_dMaximum, m_Chart.m_iSurfaceWidth,
+					m_Chart.m_viewXY.m_iMarginLeft, m_Chart.m_viewXY.m_iMarginRight, 0, seriesBase.m_xAxis.m_dMinimum, 1, out secondaryPoints, 0d, out indices);
 
 				if (secondaryPoints != null)
 				{
@@ -1688,8 +1688,8 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 			else
 			{
 				List<int[]> indices = null;
-				List<PointFloat[]> lines = seriesBase.GetLineCoords(seriesBase.m_xAxis.m_dMinimum, seriesBase.m_xAxis.m_dMaximum, parentIChartNodeInterface.m_iSurfaceWidth,
-					parentIChartNodeInterface.m_viewXY.m_iMarginLeft, parentIChartNodeInterface.m_viewXY.m_iMarginRight, 0, seriesBase.m_xAxis.m_dMinimum, 1,
+				List<PointFloat[]> lines = seriesBase.GetLineCoords(seriesBase.m_xAxis.m_dMinimum, seriesBase.m_xAxis.m_dMaximum, m_Chart.m_iSurfaceWidth,
+					m_Chart.m_viewXY.m_iMarginLeft, m_Chart.m_viewXY.m_iMarginRight, 0, seriesBase.m_xAxis.m_dMinimum, 1,
 					(double)seriesBase.m_fLineWidthFactor, false, out indices, false);
 
 				List<PointFloat> allPoints = new List<PointFloat>();
@@ -2075,16 +2075,16 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 		{
 			// True when any part of the rectangle is inside the graph area. It does not require
 			// the whole rectangle to be inside.
-			if( check.Right < parentIChartNodeInterface.m_viewXY.m_iMarginLeft )
+			if( check.Right < m_Chart.m_viewXY.m_iMarginLeft )
 				return false;
 
-			if( check.Bottom < parentIChartNodeInterface.m_viewXY.m_iMarginTop )
+			if( check.Bottom < m_Chart.m_viewXY.m_iMarginTop )
 				return false;
 
-			if( parentIChartNodeInterface.m_iSurfaceHeight - parentIChartNodeInterface.m_viewXY.m_iMarginBottom < check.Top )
+			if( m_Chart.m_iSurfaceHeight - m_Chart.m_viewXY.m_iMarginBottom < check.Top )
 				return false;
 
-			if( parentIChartNodeInterface.m_iSurfaceWidth - parentIChartNodeInterface.m_viewXY.m_iMarginRight < check.Left )
+			if( m_Chart.m_iSurfaceWidth - m_Chart.m_viewXY.m_iMarginRight < check.Left )
 				return false;			
 
 			return true;
@@ -2092,16 +2092,16 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 
 		private bool IsWithinRectangle( PointFloat check )
 		{
-			if( check.X < parentIChartNodeInterface.m_viewXY.m_iMarginLeft )
+			if( check.X < m_Chart.m_viewXY.m_iMarginLeft )
 				return false;
 
-			if( check.Y < parentIChartNodeInterface.m_viewXY.m_iMarginTop )
+			if( check.Y < m_Chart.m_viewXY.m_iMarginTop )
 				return false;
 
-			if( parentIChartNodeInterface.m_iSurfaceHeight - parentIChartNodeInterface.m_viewXY.m_iMarginBottom < check.Y )
+			if( m_Chart.m_iSurfaceHeight - m_Chart.m_viewXY.m_iMarginBottom < check.Y )
 				return false;
 
-			if( parentIChartNodeInterface.m_iSurfaceWidth - parentIChartNodeInterface.m_viewXY.m_iMarginRight < check.X )
+			if( m_Chart.m_iSurfaceWidth - m_Chart.m_viewXY.m_iMarginRight < check.X )
 				return false;			
 
 			return true;
@@ -2175,7 +2175,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 
 			// A change of output destination always counts as not placeable, so the candidates are
 			// rebuilt.
-			if (parentIChartNodeInterface.m_xdDestination != m_prevGDIDestination)
+			if (m_Chart.m_xdDestination != m_prevGDIDestination)
                 return false;
 
             RectangleRD r = ConvertToRD(stl);
@@ -2236,7 +2236,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
         /// </summary>
         internal void HandleRendering()
         {
-            if (parentIChartNodeInterface == null || parentIChartNodeInterface.m_viewXY == null || parentIChartNodeInterface.m_rd == null)
+            if (m_Chart == null || m_Chart.m_viewXY == null || m_Chart.m_rd == null)
                 return;
 
             List<RenderProperty> listRenderItemForRute = new List<RenderProperty>(m_iCountListItems);
@@ -2245,14 +2245,14 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 
             AxisX iAxis = null;
             AxisY jAxis = null;
-            if (parentIChartNodeInterface.m_viewXY.m_listXAxes != null && 0 < parentIChartNodeInterface.m_viewXY.m_listXAxes.Count)
+            if (m_Chart.m_viewXY.m_listXAxes != null && 0 < m_Chart.m_viewXY.m_listXAxes.Count)
             {
-                iAxis = parentIChartNodeInterface.m_viewXY.m_listXAxes[0];
+                iAxis = m_Chart.m_viewXY.m_listXAxes[0];
             }
 
-            if (parentIChartNodeInterface.m_viewXY.m_listYAxes != null && 0 < parentIChartNodeInterface.m_viewXY.m_listYAxes.Count)
+            if (m_Chart.m_viewXY.m_listYAxes != null && 0 < m_Chart.m_viewXY.m_listYAxes.Count)
             {
-                jAxis = parentIChartNodeInterface.m_viewXY.m_listYAxes[0];
+                jAxis = m_Chart.m_viewXY.m_listYAxes[0];
             }
 
 
@@ -2368,24 +2368,24 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                     bft.m_rectAdjusted = bft.m_rect_UL;
 
 
-                    if (parentIChartNodeInterface.m_viewXY.m_focusedItem.m_item == (object)bft)
+                    if (m_Chart.m_viewXY.m_focusedItem.m_item == (object)bft)
                     {
-                        rt.AlignmentPoint = parentIChartNodeInterface.FromAutoTitlePosition(bft);
+                        rt.AlignmentPoint = m_Chart.FromAutoTitlePosition(bft);
                     }
 
                     if (bft.m_fill != null && bft.m_fill.m_enumStyle != FillStyle.NoFill)
                     {
-                        parentIChartNodeInterface.RenderRectangleGDI(  r, new PointFloat(0.5f, 0.5f),
+                        m_Chart.RenderRectangleGDI(  r, new PointFloat(0.5f, 0.5f),
                                                                                 bft.m_fill, true,
-                                                                                parentIChartNodeInterface.m_viewXY.m_dTransformationContainerAngle,
+                                                                                m_Chart.m_viewXY.m_dTransformationContainerAngle,
                                                                                 bft.m_dAngle, bft.m_border.m_style,
                                                                                 (float)bft.m_border.m_dWidth, bft.m_border.m_koord, bft.m_border.m_color2, false);
                     }
                 }
             }
 
-            parentIChartNodeInterface.m_rd.DrawGDIs(listRenderItemForRute, false);
-            parentIChartNodeInterface.m_viewXY.m_listRenderItems.AddRange(listRenderItemForRute);
+            m_Chart.m_rd.DrawGDIs(listRenderItemForRute, false);
+            m_Chart.m_viewXY.m_listRenderItems.AddRange(listRenderItemForRute);
 
             listRenderItemForRute.DisposeAllAndClear();
         }
@@ -2402,14 +2402,14 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 
             AxisX iAxis = null;
             AxisY jAxis = null;
-            if (parentIChartNodeInterface.m_viewXY.m_listXAxes != null && 0 < parentIChartNodeInterface.m_viewXY.m_listXAxes.Count)
+            if (m_Chart.m_viewXY.m_listXAxes != null && 0 < m_Chart.m_viewXY.m_listXAxes.Count)
             {
-                iAxis = parentIChartNodeInterface.m_viewXY.m_listXAxes[0];
+                iAxis = m_Chart.m_viewXY.m_listXAxes[0];
             }
 
-            if (parentIChartNodeInterface.m_viewXY.m_listYAxes != null && 0 < parentIChartNodeInterface.m_viewXY.m_listYAxes.Count)
+            if (m_Chart.m_viewXY.m_listYAxes != null && 0 < m_Chart.m_viewXY.m_listYAxes.Count)
             {
-                jAxis = parentIChartNodeInterface.m_viewXY.m_listYAxes[0];
+                jAxis = m_Chart.m_viewXY.m_listYAxes[0];
             }
 
 
@@ -2506,15 +2506,15 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 
                     if (bft.m_fill != null && bft.m_fill.m_enumStyle != FillStyle.NoFill)
                     {
-                        parentIChartNodeInterface.RenderRectangle(r, new PointFloat(0.5f, 0.5f), bft.m_fill, true,
-                                                                            parentIChartNodeInterface.m_viewXY.m_dTransformationContainerAngle,
+                        m_Chart.RenderRectangle(r, new PointFloat(0.5f, 0.5f), bft.m_fill, true,
+                                                                            m_Chart.m_viewXY.m_dTransformationContainerAngle,
                                                                             bft.m_dAngle, bft.m_border.m_style,
                                                                             (float)bft.m_border.m_dWidth, bft.m_border.m_koord, bft.m_border.m_color2);
                     }
                 }
             }
 
-            parentIChartNodeInterface.m_dxRenderer.DrawRenderProperties(listRenderItemForRute);
+            m_Chart.m_dxRenderer.DrawRenderProperties(listRenderItemForRute);
 
             listRenderItemForRute.DisposeAllAndClear();
         }

@@ -1,5 +1,6 @@
 // Joined from 018_ElvaRoWPFChartingMVVM/src/BitmapFill.cs (this flavour holds no copy), adapted to ElvaRo.WPF.BindableCharting.
 using System;
+using ElvaRo.Common.InternalExtensions;
 using System.ComponentModel;
 using System.Linq;
 using System.Runtime.Serialization;
@@ -22,22 +23,22 @@ namespace ElvaRo.WPF.BindableCharting
 		/// <summary>Identifies the <see cref="Image"/> dependency property.</summary>
 		/// <returns>The identifier for the <see cref="Image"/> dependency property.</returns>
 		public static readonly DependencyProperty ImageProperty = DependencyProperty.Register(
-				tastd.anfys(12928), typeof(BitmapFrame), typeof(BitmapFill), new PropertyMetadata(null, ImageChangedCallback));
+				StringTable.Get(12928), typeof(BitmapFrame), typeof(BitmapFill), new PropertyMetadata(null, ImageChangedCallback));
 
 		/// <summary>Identifies the <see cref="ImageTintColor"/> dependency property.</summary>
 		/// <returns>The identifier for the <see cref="ImageTintColor"/> dependency property.</returns>
 		public static readonly DependencyProperty ImageTintColorProperty = DependencyProperty.Register(
-				tastd.anfys(12990), typeof(Color), typeof(BitmapFill), new PropertyMetadata(Colors.White, ImageTintColorChangedCallback));
+				StringTable.Get(12990), typeof(Color), typeof(BitmapFill), new PropertyMetadata(Colors.White, ImageTintColorChangedCallback));
 
 		/// <summary>Identifies the <see cref="ImageAlpha"/> dependency property.</summary>
 		/// <returns>The identifier for the <see cref="ImageAlpha"/> dependency property.</returns>
 		public static readonly DependencyProperty ImageAlphaProperty = DependencyProperty.Register(
-				tastd.anfys(12973), typeof(int), typeof(BitmapFill), new PropertyMetadata(255, ImageAlphaChangedCallback));
+				StringTable.Get(12973), typeof(int), typeof(BitmapFill), new PropertyMetadata(255, ImageAlphaChangedCallback));
 
 		/// <summary>Identifies the <see cref="Layout"/> dependency property.</summary>
 		/// <returns>The identifier for the <see cref="Layout"/> dependency property.</returns>
 		public static readonly DependencyProperty ImageFillLayoutProperty = DependencyProperty.Register(
-				tastd.anfys(13008), typeof(BitmapFillLayout), typeof(BitmapFill), new PropertyMetadata(BitmapFillLayout.Center, LayoutChangedCallback));
+				StringTable.Get(13008), typeof(BitmapFillLayout), typeof(BitmapFill), new PropertyMetadata(BitmapFillLayout.Center, LayoutChangedCallback));
 		#endregion
 
 		#region Internal dependency properties - for fast access via public properties
@@ -68,14 +69,14 @@ namespace ElvaRo.WPF.BindableCharting
 
 		/// <summary>RD resource ID. -1 if no resource created.</summary>
 		[NonSerialized]
-		internal int m_iResourceId = -1;
+		internal int m_texture = -1;
 
 		[NonSerialized]
 		private bool m_bColorRuleActive;
 
-		/// <summary>Converted source of <see cref="BitmapFill.m_image"/>, default <see langword="null" />.</summary>
+		/// <summary>Converted source of <see cref="BitmapFill.m_image"/> for the engine, default <see langword="null" />.</summary>
 		[NonSerialized]
-		internal tasjl m_imageSource;
+		internal IBitmapData m_bitmapData;
 		#endregion
 
 		#region Constructors
@@ -95,7 +96,7 @@ namespace ElvaRo.WPF.BindableCharting
 		{
 			// The UI colour is derived from the render colour, which starts as white, so both
 			// default to white.
-			m_imageTintColorUI = tasnc.amwjl(m_imageTintColor);
+			m_imageTintColorUI = m_imageTintColor.ToPlatColor();
 
 			// Pushing the field values into the properties makes the properties match the fields
 			// from the start.
@@ -109,25 +110,25 @@ namespace ElvaRo.WPF.BindableCharting
 		{
 			if (disposing)
 			{
-				FreeResources();
+				DisposeTexture();
 			}
 
 			// The image and id are cleared even when not disposing, so a later FreeResources call
 			// does nothing.
 			m_image = null;
 
-			m_iResourceId = -1;
+			m_texture = -1;
 
 			base.Dispose(disposing);
 		} // Dispose
 
 		/// <summary>Invokes DefRes to free the resources.</summary>
-		internal void FreeResources()
+		internal void DisposeTexture()
 		{
 			// Ids below zero mean no resource exists, so nothing is freed.
-			if (0 <= m_iResourceId)
+			if (0 <= m_texture)
 			{
-				tasnc.amwhv(amtbt, ref m_iResourceId);
+				m_chart.DisposeTexture(ref m_texture);
 			}
 		} // FreeResources
 		#endregion
@@ -145,9 +146,9 @@ namespace ElvaRo.WPF.BindableCharting
 			{
 				// The resource was built from the old picture, so it is released before the field
 				// changes; the next render creates a new one.
-				if (0 <= m_iResourceId)
+				if (0 <= m_texture)
 				{
-					tasnc.amwhv(amtbt, ref m_iResourceId);
+					m_chart.DisposeTexture(ref m_texture);
 				}
 
 				m_image = value;
@@ -155,11 +156,11 @@ namespace ElvaRo.WPF.BindableCharting
 
 				if (m_image != null)
 				{
-					m_imageSource = ChartTools.amypx(m_image);
+					m_bitmapData = ChartTools.Make32BitBitmapData(m_image);
 
 					// Width and height are truncated to whole pixels by the casts, so a 100.7 x
 					// 50.2 source gives 100 x 50.
-					var size = m_imageSource.angif();
+					var size = m_bitmapData.GetSize();
 					m_iImageWidth = (int)size.Width;
 					m_iImageHeight = (int)size.Height;
 				}
@@ -168,7 +169,7 @@ namespace ElvaRo.WPF.BindableCharting
 					// With no picture the size reads as 0 x 0 and the converted source is cleared.
 					m_iImageWidth = 0;
 					m_iImageHeight = 0;
-					m_imageSource = null;
+					m_bitmapData = null;
 				}
 			}
 		} // OnImageChanged
@@ -179,7 +180,7 @@ namespace ElvaRo.WPF.BindableCharting
 		private void OnImageTintColorChanged(Color value)
 		{
 			m_imageTintColorUI = value;
-			m_imageTintColor = tasnc.amwga(m_imageTintColorUI);
+			m_imageTintColor = m_imageTintColorUI.ToColorRD();
 		} // OnImageTintColorChanged
 
 		/// <summary>Called when image alpha property is changed.</summary>
@@ -189,15 +190,15 @@ namespace ElvaRo.WPF.BindableCharting
 			{
 				m_iImageAlpha = value;
 
-				// The resource is released only while amtbt is set; without it the id is left as
+				// The resource is released only while m_chart is set; without it the id is left as
 				// it stands.
-				if (null != amtbt)
+				if (null != m_chart)
 				{
-					if (0 <= m_iResourceId)
+					if (0 <= m_texture)
 					{
 						// Alpha is part of the built resource, so a change forces it to be
 						// rebuilt; only the tint and the layout keep the resource.
-						tasnc.amwhv(amtbt, ref m_iResourceId);
+						m_chart.DisposeTexture(ref m_texture);
 					}
 				}
 			}
@@ -222,7 +223,7 @@ namespace ElvaRo.WPF.BindableCharting
 		protected void OnDeserialized(StreamingContext context)
 		{
 			//Clear render resources
-			m_iResourceId = -1;
+			m_texture = -1;
 
 			// The render tint is NonSerialized, so it is rebuilt from the serialized UI colour.
 			OnImageTintColorChanged(m_imageTintColorUI);
@@ -243,7 +244,7 @@ namespace ElvaRo.WPF.BindableCharting
 			}
 
 			// The copy gets the owner of the source, so both copies sit under the same parent.
-			BitmapFill o = new BitmapFill(source.amynb as IChartNode);
+			BitmapFill o = new BitmapFill(source.m_owner as IChartNode);
 
 			o.m_enumLayout = source.m_enumLayout;
 
@@ -258,7 +259,7 @@ namespace ElvaRo.WPF.BindableCharting
 			if (shareResources)
 			{
 				o.m_image = source.m_image;
-				o.m_iResourceId = source.m_iResourceId;
+				o.m_texture = source.m_texture;
 			}
 			else
 			{
@@ -302,7 +303,7 @@ namespace ElvaRo.WPF.BindableCharting
 			try
 			{
 				p.OnImageChanged(newVal);
-				p.amxoy(0u, null);
+				p.InvalidateChart(0u, null);
 			}
 			catch(Exception)
 			{
@@ -325,7 +326,7 @@ namespace ElvaRo.WPF.BindableCharting
 			}
 
 			p.OnImageTintColorChanged(newVal);
-			p.amxoy(0u, null);
+			p.InvalidateChart(0u, null);
 		} // ImageTintColorChangedCallback
 
 		internal static void ImageAlphaChangedCallback(DependencyObject sender, DependencyPropertyChangedEventArgs e)
@@ -339,7 +340,7 @@ namespace ElvaRo.WPF.BindableCharting
 			}
 
 			p.OnImageAlphaChanged(newVal);
-			p.amxoy(0u, null);
+			p.InvalidateChart(0u, null);
 		} // ImageAlphaChangedCallback
 
 		internal static void LayoutChangedCallback(DependencyObject sender, DependencyPropertyChangedEventArgs e)
@@ -353,7 +354,7 @@ namespace ElvaRo.WPF.BindableCharting
 			}
 
 			p.OnLayoutChanged(newVal);
-			p.amxoy(0u, null);
+			p.InvalidateChart(0u, null);
 		} // LayoutChangedCallback
 		#endregion
 		#endregion

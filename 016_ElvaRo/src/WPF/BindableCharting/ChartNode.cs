@@ -384,6 +384,14 @@ namespace ElvaRo.WPF.BindableCharting
         }
         #endregion
 
+        /// <summary>
+        /// Invalidation without dirty flags (the form that most property setters call).
+        /// </summary>
+        internal void InvalidateChart()
+        {
+            InvalidateChart(0, null);
+        }
+
         //Proper invalidation w/dirty flags
         internal virtual void InvalidateChart(uint flags, string param = null)
         {

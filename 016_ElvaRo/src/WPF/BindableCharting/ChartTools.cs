@@ -443,5 +443,13 @@ namespace ElvaRo.WPF.BindableCharting
         }
 
         #endregion
+
+        /// <summary>
+        /// The image as 32-bit bitmap data, the form that the engine makes textures from.
+        /// </summary>
+        internal static IBitmapData Make32BitBitmapData(System.Windows.Media.Imaging.BitmapFrame image)
+        {
+            return new ElvaRo.RenderingEngine.BitmapDataWpf(image, true);
+        }
     }
 }

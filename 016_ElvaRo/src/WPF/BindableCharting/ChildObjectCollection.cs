@@ -174,6 +174,19 @@ namespace ElvaRo.WPF.BindableCharting
         /// </summary>
         internal void CopyItems(ChildObjectCollection<T> destination, int length) { for (int i = 0; i < length; i++) { destination[i] = this[i]; } }
         internal int Length { get { return Count; } }
+        /// <summary>
+        /// Disposes the items that are disposable and empties the collection.
+        /// </summary>
+        internal void DisposeAllAndClear()
+        {
+            foreach (T item in this)
+            {
+                IDisposable disposable = item as IDisposable;
+                if (disposable != null)
+                    disposable.Dispose();
+            }
+            Clear();
+        }
         protected static void SetSubNodeOwners(IList items, ChartNode owner)
         {
             // Only the first item decides whether the list holds chart nodes; an empty non-null

@@ -35,6 +35,17 @@ namespace ElvaRo.WPF.BindableCharting
 		}
 
 		/// <summary>
+		/// The colors in the rendering form, one for one (the theme code hands them to the engine).
+		/// </summary>
+		internal static ElvaRo.RenderingDefinitions.ColorRD[] ToArray(this Color[] colors)
+		{
+			ElvaRo.RenderingDefinitions.ColorRD[] result = new ElvaRo.RenderingDefinitions.ColorRD[colors.Length];
+			for (int i = 0; i < colors.Length; i++)
+				result[i] = ElvaRo.RenderingDefinitions.ColorRD.FromArgb(colors[i].A, colors[i].R, colors[i].G, colors[i].B);
+			return result;
+		}
+
+		/// <summary>
 		/// The color in this platform's form: a WPF color stays as it is.
 		/// </summary>
 		internal static Color ToCurrentPlat(this Color color)

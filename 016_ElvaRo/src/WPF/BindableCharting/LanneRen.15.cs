@@ -8,6 +8,7 @@ using ElvaRo.WPF.BindableCharting.SeriesXY;
 using static System.Math;
 using ElvaRo.Common.InternalExtensions;
 using ElvaRo.Common.InternalEnums;
+using InternalEnums = ElvaRo.Common.InternalEnums;
 
 namespace ElvaRo.WPF.BindableCharting
 {

@@ -21,6 +21,7 @@ using ElvaRo.Licensing;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.RenderingEngine;
 using ElvaRo.RenderingEngines.Gdi;
+using InternalEnums = ElvaRo.Common.InternalEnums;
 
 namespace ElvaRo.WPF.BindableCharting
 {

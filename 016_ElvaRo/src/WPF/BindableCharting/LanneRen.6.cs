@@ -18,6 +18,7 @@ using System.Windows.Input;
 using System.Windows.Interop;
 using System.Windows.Media.Media3D;
 using System.Windows.Threading;
+using InternalEnums = ElvaRo.Common.InternalEnums;
 namespace ElvaRo.WPF.BindableCharting
 {
 	public sealed partial class LightningChart : ContentControl, IWeakEventListener, IChartNode, IChartNodeInt, IDisposable

@@ -16,6 +16,7 @@ using ElvaRo.WPF.BindableCharting.SeriesXY;
 using ElvaRo.WPF.BindableCharting.Views.ViewPolar;
 using ElvaRo.WPF.BindableCharting.Views.ViewXY;
 using ElvaRo.WPF.BindableCharting.Views.ViewSmith;
+using InternalEnums = ElvaRo.Common.InternalEnums;
 #endregion
 
 namespace ElvaRo.WPF.BindableCharting

@@ -17,6 +17,7 @@ using Color4F = System.Drawing.Color;
 using Rectangle4F = ElvaRo.RenderingDefinitions.RectangleRD;
 using ElvaRo.WPF.BindableCharting.Series3D;
 using ElvaRo.WPF.BindableCharting.Views.View3D;
+using InternalEnums = ElvaRo.Common.InternalEnums;
 
 namespace ElvaRo.WPF.BindableCharting
 {

@@ -15,6 +15,7 @@ using System.Windows;
 using System.Windows.Controls;
 using ElvaRo.WPF.BindableCharting.Axes;
 using Microsoft.Win32;
+using InternalEnums = ElvaRo.Common.InternalEnums;
 
 namespace ElvaRo.WPF.BindableCharting
 {

@@ -7,6 +7,7 @@ using ElvaRo.WPF.BindableCharting.Axes;
 using ElvaRo.WPF.BindableCharting.Annotations;
 using ElvaRo.WPF.BindableCharting.Views.ViewXY;
 using ElvaRo.RenderingDefinitions;
+using InternalEnums = ElvaRo.Common.InternalEnums;
 
 namespace ElvaRo.WPF.BindableCharting
 {

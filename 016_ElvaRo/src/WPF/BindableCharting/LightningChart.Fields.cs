@@ -4,6 +4,7 @@
 using System.Diagnostics;
 using System.Threading;
 using ElvaRo.RenderingDefinitions;
+using InternalEnums = ElvaRo.Common.InternalEnums;
 using ElvaRo.RenderingEngines.Gdi;
 using ElvaRo.WPF.BindableCharting.Nags;
 
@@ -163,10 +164,19 @@ namespace ElvaRo.WPF.BindableCharting
         internal RectangleRD m_rectForVectorPrint;
         internal System.Collections.Generic.List<Annotations.AnnotationXY> m_listDrawedAnnotations = new System.Collections.Generic.List<Annotations.AnnotationXY>();
         internal ElvaRo.RenderingEngine.IRenderingEngine m_OrgEngine;
-        internal ChartManager m_chartManager;
+        internal ChartManager.ChartManager m_chartManager;
         internal System.Drawing.Graphics m_destinationGraphicsPrintGDI;
         internal PointFloat[] m_aCurrentPoints;
         internal PointFloat[] m_aLastPoints;
         internal PointFloat[] m_aLastZoomPoints;
+        /// <summary> Event calls made after the frame is drawn, when RaiseEventsAfterDraw is on. </summary>
+        internal System.Collections.Generic.Queue<DelegateListEntry> m_qDelegateEventsAfterDraw = new System.Collections.Generic.Queue<DelegateListEntry>();
+        /// <summary> Where the GDI engine draws: screen, print or a vector file. </summary>
+        internal InternalEnums.Destination m_destinationGDI;
+        /// <summary> The empty rectangle that turns the GDI clip off. </summary>
+        internal static readonly RectangleRD GDIRectFEmpty = RectangleRD.Empty;
+        internal delegate void ImageDrawnHandler();
+        /// <summary> Raised when a captured frame has been drawn; the save, copy and print paths take the image then. </summary>
+        internal event ImageDrawnHandler ImageDrawnOnChart;
     }
 }

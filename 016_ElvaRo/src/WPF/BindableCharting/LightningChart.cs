@@ -35,6 +35,7 @@ using Visibility = System.Windows.Visibility;
 using Path = System.IO.Path;
 using PixelFormat = System.Windows.Media.PixelFormat;
 using SolidBrush = System.Windows.Media.SolidColorBrush;
+using InternalEnums = ElvaRo.Common.InternalEnums;
 
 namespace ElvaRo.WPF.BindableCharting
 {

@@ -16,6 +16,7 @@ using ElvaRo.WPF.BindableCharting.Axes;
 using ElvaRo.WPF.BindableCharting.OverlayElements;
 using ElvaRo.WPF.BindableCharting.Annotations;
 using ElvaRo.WPF.BindableCharting.Titles;
+using InternalEnums = ElvaRo.Common.InternalEnums;
 
 namespace ElvaRo.WPF.BindableCharting
 {

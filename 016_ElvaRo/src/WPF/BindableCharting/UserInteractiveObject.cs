@@ -301,6 +301,14 @@ namespace ElvaRo.WPF.BindableCharting
         }
 
         /// <summary>
+        /// The form that the views call without the resizing-margin flag: the cursor is not in a resizing margin.
+        /// </summary>
+        internal bool InteractiveDeviceStateChanged(UserInteractiveDeviceEventArgs eventArgs, UserInteractiveDeviceEventType eventType, PositionOverStatus overStatus, bool dontAllowCursorChange, bool isOutsideGraphArea)
+        {
+            return InteractiveDeviceStateChanged(eventArgs, eventType, overStatus, dontAllowCursorChange, isOutsideGraphArea, false);
+        }
+
+        /// <summary>
         /// Indicates if anything in this UI object was changed after device state change.
         /// Essentially this method works a "finite state machine".
         /// Now (as of 2010/07/01) implements Mouse devices, but easy to support others as well.

@@ -318,9 +318,9 @@ namespace ElvaRo.WPF.BindableCharting
         /// </summary>
         static private void UpdateParentFonts(WpfFont x)
         {
-            if (x.Parent is Titles.TitleBase)
+            if (((IChartNodeInt)x).Parent is Titles.TitleBase)
             {
-                Titles.TitleBase title = x.Parent as ElvaRo.WPF.BindableCharting.Titles.TitleBase;
+                Titles.TitleBase title = ((IChartNodeInt)x).Parent as ElvaRo.WPF.BindableCharting.Titles.TitleBase;
                 title.m_fontXREx = RenderFontHelper.CreateRenderFont(title.m_fontRef);
                 // -1 marks the height as unknown so it is measured again.
                 title.m_fHeight = -1f;  // undefined
@@ -328,9 +328,9 @@ namespace ElvaRo.WPF.BindableCharting
                 // An empty rectangle forces the title bounds to be laid out again.
                 title.m_rect = RenderingDefinitions.RectangleRD.Empty;
 
-                if (title.Parent is SeriesXY.BarSeries)
+                if (((IChartNodeInt)title).Parent is SeriesXY.BarSeries)
                 {
-                    SeriesXY.BarSeries barseries = title.Parent as SeriesXY.BarSeries;
+                    SeriesXY.BarSeries barseries = ((IChartNodeInt)title).Parent as SeriesXY.BarSeries;
                     if (barseries.m_aValues != null)
                     {
                         var iLength = barseries.m_aValues.Length;
@@ -345,30 +345,30 @@ namespace ElvaRo.WPF.BindableCharting
                 }
                 else if (title is Titles.ChartTitle)
                 {
-                    if ((title as Titles.ChartTitle).Parent is LightningChart)
+                    if (((IChartNodeInt)(title as Titles.ChartTitle)).Parent is LightningChart)
                     {
-                        LightningChart chart = (title as Titles.ChartTitle).Parent as LightningChart;
+                        LightningChart chart = ((IChartNodeInt)(title as Titles.ChartTitle)).Parent as LightningChart;
                         // Dropping the cached bitmap makes the axes, titles and ticks render again
                         // with the new font.
                         chart.m_spBitmapAxesTitlesTicks = null;
                     }
                 }
             }
-            else if (x.Parent is Axes.AxisBase)
+            else if (((IChartNodeInt)x).Parent is Axes.AxisBase)
             {
-                Axes.AxisBase axis = x.Parent as ElvaRo.WPF.BindableCharting.Axes.AxisBase;
+                Axes.AxisBase axis = ((IChartNodeInt)x).Parent as ElvaRo.WPF.BindableCharting.Axes.AxisBase;
                 axis.m_labelsFont = RenderFontHelper.CreateRenderFont(axis.m_labelsFontRef);
                 // -1 marks the scale height as unknown so it is measured again.
                 axis.m_fHeightScale = -1f;
             }
-            else if (x.Parent is Axes.AxisPolarBase)
+            else if (((IChartNodeInt)x).Parent is Axes.AxisPolarBase)
             {
-                Axes.AxisPolarBase axis = x.Parent as ElvaRo.WPF.BindableCharting.Axes.AxisPolarBase;
+                Axes.AxisPolarBase axis = ((IChartNodeInt)x).Parent as ElvaRo.WPF.BindableCharting.Axes.AxisPolarBase;
                 axis.m_labelsFont = RenderFontHelper.CreateRenderFont(axis.m_labelsFontRef);
 
-                if (axis.Parent is Views.ViewPolar.ViewPolar)
+                if (((IChartNodeInt)axis).Parent is Views.ViewPolar.ViewPolar)
                 {
-                    Views.ViewPolar.ViewPolar polargraph = axis.Parent as ElvaRo.WPF.BindableCharting.Views.ViewPolar.ViewPolar;
+                    Views.ViewPolar.ViewPolar polargraph = ((IChartNodeInt)axis).Parent as ElvaRo.WPF.BindableCharting.Views.ViewPolar.ViewPolar;
                     // Runs in this order: layout, resize, static redraw, then invalidation from
                     // the tooltip and cursor stage.
                     polargraph.CalculateLayout();
@@ -377,57 +377,57 @@ namespace ElvaRo.WPF.BindableCharting
                     polargraph.InvalidateVisual(RenderingStage.stage4_tooltips_and_cursors);
                 }
             }
-            else if (x.Parent is Annotations.AnnotationTextStyle)
+            else if (((IChartNodeInt)x).Parent is Annotations.AnnotationTextStyle)
             {
-                Annotations.AnnotationTextStyle textstyle = x.Parent as ElvaRo.WPF.BindableCharting.Annotations.AnnotationTextStyle;
+                Annotations.AnnotationTextStyle textstyle = ((IChartNodeInt)x).Parent as ElvaRo.WPF.BindableCharting.Annotations.AnnotationTextStyle;
                 textstyle.m_fontXREx = RenderFontHelper.CreateRenderFont(textstyle.m_fontRef);
                 // The annotation's cached draw data is freed so its text is measured and drawn
                 // again.
-                if (textstyle.Parent is Annotations.AnnotationBase)
+                if (((IChartNodeInt)textstyle).Parent is Annotations.AnnotationBase)
                 {
-                    (textstyle.Parent as ElvaRo.WPF.BindableCharting.Annotations.AnnotationBase).FreeDrawData(RenderingStage.stage7_slowest);
+                    (((IChartNodeInt)textstyle).Parent as ElvaRo.WPF.BindableCharting.Annotations.AnnotationBase).FreeDrawData(RenderingStage.stage7_slowest);
                 }
             }
-            else if (x.Parent is Views.LegendBoxBase)
+            else if (((IChartNodeInt)x).Parent is Views.LegendBoxBase)
             {
-                Views.LegendBoxBase legend = x.Parent as ElvaRo.WPF.BindableCharting.Views.LegendBoxBase;
+                Views.LegendBoxBase legend = ((IChartNodeInt)x).Parent as ElvaRo.WPF.BindableCharting.Views.LegendBoxBase;
 
                 // The legend cannot tell which of its fonts changed, so every legend font is
                 // rebuilt.
                 legend.m_fontSeriesTitle = RenderFontHelper.CreateRenderFont(legend.m_fontSeriesTitleRef);
                 legend.m_fontUnitsText = RenderFontHelper.CreateRenderFont(legend.m_fontUnitsTextRef);
                 legend.m_fontValueText = RenderFontHelper.CreateRenderFont(legend.m_fontValueTextRef);
-                if (x.Parent is Views.ViewXY.LegendBoxXY)
+                if (((IChartNodeInt)x).Parent is Views.ViewXY.LegendBoxXY)
                 {
-                    Views.ViewXY.LegendBoxXY legend2D = x.Parent as Views.ViewXY.LegendBoxXY;
+                    Views.ViewXY.LegendBoxXY legend2D = ((IChartNodeInt)x).Parent as Views.ViewXY.LegendBoxXY;
                     legend2D.m_fontCategory = RenderFontHelper.CreateRenderFont(legend2D.m_fontCategoryRef);
                 }
-                else if (x.Parent is Views.View3D.LegendBox3D)
+                else if (((IChartNodeInt)x).Parent is Views.View3D.LegendBox3D)
                 {
-                    Views.View3D.LegendBox3D legend3D = x.Parent as Views.View3D.LegendBox3D;
+                    Views.View3D.LegendBox3D legend3D = ((IChartNodeInt)x).Parent as Views.View3D.LegendBox3D;
                     legend3D.m_fontCategory = RenderFontHelper.CreateRenderFont(legend3D.m_fontCategoryRef);
                 }
-                else if (x.Parent is Views.ViewPolar.LegendBoxPolar)
+                else if (((IChartNodeInt)x).Parent is Views.ViewPolar.LegendBoxPolar)
                 {
-                    Views.ViewPolar.LegendBoxPolar legendPolar = x.Parent as Views.ViewPolar.LegendBoxPolar;
+                    Views.ViewPolar.LegendBoxPolar legendPolar = ((IChartNodeInt)x).Parent as Views.ViewPolar.LegendBoxPolar;
                     legendPolar.m_fontCategory = RenderFontHelper.CreateRenderFont(legendPolar.m_fontCategoryRef);
                 }
 
-                if (legend.Parent is Views.ViewBase)
+                if (((IChartNodeInt)legend).Parent is Views.ViewBase)
                 {
-                    (legend.Parent as Views.ViewBase).OnResize();
+                    (((IChartNodeInt)legend).Parent as Views.ViewBase).OnResize();
                 }
             }
-            else if (x.Parent is DataCursor.ResultTable)
+            else if (((IChartNodeInt)x).Parent is DataCursor.ResultTable)
             {
-                DataCursor.ResultTable table = x.Parent as ElvaRo.WPF.BindableCharting.DataCursor.ResultTable;
+                DataCursor.ResultTable table = ((IChartNodeInt)x).Parent as ElvaRo.WPF.BindableCharting.DataCursor.ResultTable;
                 // Both table fonts are rebuilt because the table cannot tell which one changed.
                 table.m_titleFont33 = RenderFontHelper.CreateRenderFont(table.m_titleFont);
                 table.m_dataRowFont33 = RenderFontHelper.CreateRenderFont(table.m_dataRowFont);
             }
-            else if (x.Parent is DataCursor.DataCursor)
+            else if (((IChartNodeInt)x).Parent is DataCursor.DataCursor)
             {
-                DataCursor.DataCursor cursor = x.Parent as ElvaRo.WPF.BindableCharting.DataCursor.DataCursor;
+                DataCursor.DataCursor cursor = ((IChartNodeInt)x).Parent as ElvaRo.WPF.BindableCharting.DataCursor.DataCursor;
                 cursor.m_labelFont33 = RenderFontHelper.CreateRenderFont(cursor.m_labelFont);
             }
         }

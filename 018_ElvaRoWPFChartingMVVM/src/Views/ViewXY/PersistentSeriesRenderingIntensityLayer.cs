@@ -148,7 +148,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 			m_palette = value;
 			if (m_palette != null)
 			{
-                m_palette.HandleAssignment(this);
+                m_palette.anglb(this);
 			}
             else
             {
@@ -319,7 +319,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 				CreateTitleItem();
 				return;
 			}
-			m_titleItem.HandleAssignment(this);
+			m_titleItem.anglb(this);
 		}
 		#endregion
 
@@ -534,7 +534,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             m_palette.m_listSteps.Add(new PaletteStep(m_palette, ColorRD.FromArgb(255, 255, 255, 0).ToWpfColor(), 60.0));
             m_palette.m_listSteps.Add(new PaletteStep(m_palette, ColorRD.FromArgb(255, 255, 0, 0).ToWpfColor(), 100.0));
             SetCurrentValue(ValueRangePaletteProperty, m_palette);
-            m_palette.HandleAssignment(this);
+            m_palette.anglb(this);
 		}
 		private void CreateTitleItem()
 		{
@@ -564,7 +564,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
         /// Returns false in every case. Its only job is to make sure a title item exists after the
         /// layer is assigned.
         /// </summary>
-        internal override bool HandleAssignment(IChartNodeInt newOwner)
+        internal override bool anglb(IChartNodeInt newOwner)
         {
             if(null == m_titleItem)
             {

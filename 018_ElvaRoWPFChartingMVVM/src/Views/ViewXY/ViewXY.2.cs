@@ -133,12 +133,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 SetChartCursor(MouseCursors.ZoomY);
                 pointerSetToZoom = true;
             }
-            else if (tasnc.amwhn(amtbt, false))
+            else if (tasnc.amwhn(m_chart, false))
             {
                 // With no modifier, only a zoom pointer is reset to Default. Any other pointer is
                 // left as it is.
-                if (amtbt.Cursor == MouseCursors.ZoomX || amtbt.Cursor == MouseCursors.ZoomY ||
-                    amtbt.Cursor == MouseCursors.ZoomXY)
+                if (m_chart.Cursor == MouseCursors.ZoomX || m_chart.Cursor == MouseCursors.ZoomY ||
+                    m_chart.Cursor == MouseCursors.ZoomXY)
                 {
                     SetChartCursor(MouseCursors.Default);
                 }
@@ -189,12 +189,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 
         protected override bool PositionOverGraph(CoordXY coord)
         {
-            if (amtbt == null) return false;
+            if (m_chart == null) return false;
             // Bounds are inclusive: with amwza 800 and left and right margins of 50 and 30, X
             // counts from 50 through 770.
-            return (coord.X >= m_iMarginLeft && coord.X <= amtbt.amwza -
+            return (coord.X >= m_iMarginLeft && coord.X <= m_chart.m_iClientSizeW -
                 m_iMarginRight && coord.Y >= m_iMarginTop && coord.Y <=
-                amtbt.amwyz - m_iMarginBottom);
+                m_chart.m_iClientSizeH - m_iMarginBottom);
         }
 
         /// <summary>
@@ -207,7 +207,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
         /// </summary>
         protected override bool DeviceButtonClicked(UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, LightningChart chart)
         {
-            if (amtbt == null)
+            if (m_chart == null)
                 return false;
 
             // The base handler runs first; its return value does not affect the result.
@@ -216,7 +216,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             bool anyScrollbarInvolved = false;
             bool mouseCursorOverGraph = !m_bUserInteractiveDeviceIsOverGraph;
 
-            ElvaRo.RenderingDefinitions.Double2 xyPosition = amtbt.amxaz;
+            ElvaRo.RenderingDefinitions.Double2 xyPosition = m_chart.amxaz;
 
             // The cast truncates toward zero, so 12.7 becomes 12 for the hit tests below.
             int mousePositionX_pixels = (int)xyPosition.X;
@@ -238,12 +238,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             }
 
             // Tested only when the title is visible and has user interaction on.
-            if (amtbt.m_title != null && amtbt.m_title.m_bVisible && amtbt.m_title.m_bUserInteraction)
+            if (m_chart.m_title != null && m_chart.m_title.m_bVisible && m_chart.m_title.m_bUserInteraction)
             {
-                amtbt.m_title.anglq(eventArguments, eventType, global::ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, true, mouseCursorOverGraph, false);
-                if (amtbt.m_title.amzbq != UserInteractiveObject.InteractionState.Idle)
+                m_chart.m_title.anglq(eventArguments, eventType, global::ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, true, mouseCursorOverGraph, false);
+                if (m_chart.m_title.amzbq != UserInteractiveObject.InteractionState.Idle)
                 {
-                    anaby.amuyx = amtbt.m_title;
+                    anaby.amuyx = m_chart.m_title;
                     return true;
                 }
             }
@@ -328,12 +328,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             // Annotations with neither m_bBehind nor m_bRenderBehindAxes receive the event here,
             // but their state is not checked, so processing always continues past this loop. The
             // loop is skipped when anabi is trkou.anabk.
-            int annotationCount = amtbt.amxfu.Count;
+            int annotationCount = m_chart.amxfu.Count;
             if (anabi != trkou.anabk && annotationCount > 0)
             {
                 for (int i = annotationCount - 1; 0 <= i; i--)
                 {
-                    AnnotationXY annotation = amtbt.amxfu[i];
+                    AnnotationXY annotation = m_chart.amxfu[i];
                     if (annotation.m_bVisible && !annotation.m_bBehind && !annotation.m_bRenderBehindAxes)
                     {
                         annotation.anglq(eventArguments, eventType, global::ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, false, false, false);
@@ -341,9 +341,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 }
             }
 
-            if (anabi != trkou.anabk && amtbt.amxgf != null)
+            if (anabi != trkou.anabk && m_chart.amxgf != null)
             {
-                AnnotationXY annotationDragTarget = amtbt.amxgf;
+                AnnotationXY annotationDragTarget = m_chart.amxgf;
 
                 // User interaction is switched on only for this one call, then cleared along with
                 // amzbt and anfrk, so the drag target never keeps interaction enabled afterwards.
@@ -352,7 +352,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 annotationDragTarget.anglq(eventArguments, eventType, global::ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, true, mouseCursorOverGraph, false);
                 if (annotationDragTarget.amzbq != UserInteractiveObject.InteractionState.Idle)
                 {
-                    amtbt.amxvq(annotationDragTarget, eventArguments);
+                    m_chart.amxvq(annotationDragTarget, eventArguments);
                 }
 
                 annotationDragTarget.m_bUserInteraction = false;
@@ -504,7 +504,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 
             for (int i = annotationCount - 1; i >= 0; i--)
             {
-                AnnotationXY annotation = amtbt.amxfu[i];
+                AnnotationXY annotation = m_chart.amxfu[i];
                 // Exactly one of the two flags is set. Annotations with both flags set are tested
                 // only after axes and behind cursors.
                 if (annotation.m_bVisible && annotation.m_bBehind ^ annotation.m_bRenderBehindAxes)
@@ -771,10 +771,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 return true;
 
 
-            annotationCount = amtbt.amxfu.Count;
+            annotationCount = m_chart.amxfu.Count;
             for (int i = annotationCount - 1; i >= 0; i--)
             {
-                AnnotationXY annotation = amtbt.amxfu[i];
+                AnnotationXY annotation = m_chart.amxfu[i];
                 // Both flags set: these annotations lose to every other element above.
                 if (annotation.m_bVisible && annotation.m_bBehind && annotation.m_bRenderBehindAxes)
                 {

@@ -16,7 +16,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
         /// </summary>
         private bool HandleXAxesMouseInteraction(UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, bool interactionEnabled)
         {
-            if (amtbt == null)
+            if (m_chart == null)
             {
                 return false;
             }
@@ -77,19 +77,19 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 // dropDenied only comes from a dragged series, but anaby.amuyx may have been
                 // replaced by an axis in the loop. The cursor is therefore chosen by what it holds
                 // now. Nothing here sets redraw.
-                Double2 position = amtbt.amxaz;
+                Double2 position = m_chart.amxaz;
                 int x = (int)position.X;
                 int y = (int)position.Y;
                 if (anaby.amuyx is ConstantLine)
                 {
-                    if (amtbt.IsPositionOver(x, y))
+                    if (m_chart.IsPositionOver(x, y))
                     {
                         SetChartCursor(MouseCursors.HSplit);
                     }
                 }
                 else if (anaby.amuyx is Band)
                 {
-                    if (amtbt.IsPositionOver(x, y))
+                    if (m_chart.IsPositionOver(x, y))
                     {
                         ((anaby.amuyx as Band)).SetProperCursor();
                     }
@@ -126,14 +126,14 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
         /// </returns>
         public override bool WheelScrolled(UserInteractiveDeviceEventArgs eventArguments, LightningChart chart)
         {
-            if (amtbt == null || m_zoomPanOptions == null)
+            if (m_chart == null || m_zoomPanOptions == null)
             {
                 return false;
             }
-            PointInt position = global::tasnc.amwim(amtbt.amxoj(eventArguments, false), global::tasnn.amutx);
+            PointInt position = global::tasnc.amwim(m_chart.amxoj(eventArguments, false), global::tasnn.amutx);
             // The converted pointer position is kept in amtbt.amxaz. The zoom center below reads
             // it from there, so it must be stored first.
-            amtbt.amxaz = new Double2(position.X, position.Y);
+            m_chart.amxaz = new Double2(position.X, position.Y);
             // Wheel action over axes.
             if (m_zoomPanOptions.m_mouseWheelAction != AxisWheelAction.None)
             {
@@ -255,14 +255,14 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             // Rest handled by base class:
             base.WheelScrolled(eventArguments, chart);
             // Zoom shift/ctrl.
-            global::tasnk modifierKeys = amtbt.amxpp();
+            global::tasnk modifierKeys = m_chart.amxpp();
             anane(modifierKeys);
             bool aspectRatioLocked = m_zoomPanOptions.m_aspectRatio.m_aspectRatio != AspectRatios.Off;
             // Modifier keys pressed with mouse wheel.
-            bool shiftPressed = m_zoomPanOptions.m_bShiftEnabled && (amtbt.amxpp() & global::tasnk.amwkg) != 0;
-            bool ctrlPressed = m_zoomPanOptions.m_bCtrlEnabled && (amtbt.amxpp() & global::tasnk.amwkf) != 0;
+            bool shiftPressed = m_zoomPanOptions.m_bShiftEnabled && (m_chart.amxpp() & global::tasnk.amwkg) != 0;
+            bool ctrlPressed = m_zoomPanOptions.m_bCtrlEnabled && (m_chart.amxpp() & global::tasnk.amwkf) != 0;
             // Any wheel zooming enabled.
-            if (m_zoomPanOptions.m_mouseWheelZooming != WheelZooming.None && amtbt.amwzt == null && eventArguments.Delta != 0)
+            if (m_zoomPanOptions.m_mouseWheelZooming != WheelZooming.None && m_chart.amwzt == null && eventArguments.Delta != 0)
             {
                 // Ctrl alone limits zooming to vertical and Shift alone to horizontal. Both or
                 // neither leave the choice to m_mouseWheelZooming. Each key counts only if its
@@ -279,7 +279,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 {
                     zoomVertical = false;
                 }
-                PointInt zoomCenter = global::tasnc.amwim(amtbt.amxaz, global::tasnn.amutx);
+                PointInt zoomCenter = global::tasnc.amwim(m_chart.amxaz, global::tasnn.amutx);
                 // A locked aspect ratio overrides the modifier keys and the zoom setting, so both
                 // directions always zoom together.
                 if (aspectRatioLocked)
@@ -373,12 +373,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 if (axisX != null && axisX.anfiz())
                 {
                     // Horizontal axis.
-                    int shift = (direction * (amtbt.amwza - m_iMarginLeft - m_iMarginRight - 2) / 100);
+                    int shift = (direction * (m_chart.m_iClientSizeW - m_iMarginLeft - m_iMarginRight - 2) / 100);
                     // The shift is 1% of the plot width in pixels, truncated. Example: amwza 1000
                     // with margins 60 and 40 gives 898 / 100 = 8 px. The new limits are the values
                     // at the margin pixels moved by that shift.
                     double minimum = axisX.anfjw(m_iMarginLeft + shift);
-                    double maximum = axisX.anfjw(amtbt.amwza - m_iMarginRight + shift);
+                    double maximum = axisX.anfjw(m_chart.m_iClientSizeW - m_iMarginRight + shift);
                     axis.SetRange(minimum, maximum);
                 }
                 else
@@ -441,9 +441,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 {
                     // A NaN value at the pointer means no zoom. m_dZoomFactor is used as a plain
                     // ratio here, not scaled by the wheel delta, so a factor of 1 changes nothing.
-                    int width = amtbt.amwza - m_iMarginRight - m_iMarginLeft;
+                    int width = m_chart.m_iClientSizeW - m_iMarginRight - m_iMarginLeft;
                     int leftDistance = position - m_iMarginLeft;
-                    int rightDistance = amtbt.amwza - m_iMarginRight - position;
+                    int rightDistance = m_chart.m_iClientSizeW - m_iMarginRight - position;
                     if (axis.anfiy(0))
                     {
                         // Horizontal.
@@ -494,7 +494,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             {
                 // Log axis.
                 int leftDistance = position - m_iMarginLeft;
-                int rightDistance = amtbt.amwza - m_iMarginRight - position;
+                int rightDistance = m_chart.m_iClientSizeW - m_iMarginRight - position;
                 double factor = deltaPositive ? 1d / zoomFactor : zoomFactor;
                 // Log axis: the pixel distances from the pointer are scaled and truncated to whole
                 // pixels. The values at those pixels become the limits, swapped on a reversed
@@ -580,7 +580,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
         /// </returns>
         private bool HandleMapMouseMove(UserInteractiveDeviceEventArgs eventArguments)
         {
-            if (amtbt == null || m_map == null)
+            if (m_chart == null || m_map == null)
             {
                 return false;
             }
@@ -589,7 +589,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             // leaves no hovered item without asking for a redraw.
             m_map.andth = null;
             // Get position.
-            Double2 position = amtbt.amxaz;
+            Double2 position = m_chart.amxaz;
             int x = (int)position.X;
             int y = (int)position.Y;
             // Map mouse interaction.
@@ -599,9 +599,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             }
             // Check if position is over the whole graph area.
             if (x < m_iMarginLeft ||
-                x > amtbt.amwza - m_iMarginRight ||
+                x > m_chart.m_iClientSizeW - m_iMarginRight ||
                 y < m_iMarginTop ||
-                y > amtbt.amwyz - m_iMarginBottom)
+                y > m_chart.m_iClientSizeH - m_iMarginBottom)
             {
                 return false;
             }
@@ -632,7 +632,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                                         for (int segmentCount = line.anbap.Length, segment = 0; segment < segmentCount; segment++)
                                         {
                                             // Check for each line segment individually because segments can be overlapping.
-                                            if (amtbt.m_rd.IsMouseOverDrawData(line.anbap[segment], fx, fy))
+                                            if (m_chart.m_rd.IsMouseOverDrawData(line.anbap[segment], fx, fy))
                                             {
                                                 // A hit on a layer whose entry in m_map.andsr is
                                                 // null is ignored, and the search goes on.
@@ -707,7 +707,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                                                 RectangleRD rect = region.andzo[rectIndex];
                                                 if (rect.Left <= fx && fx <= rect.Right && rect.Top <= fy && fy <= rect.Bottom)
                                                 {
-                                                    if (amtbt.m_rd.IsMouseOverDrawData(region.andzm, fx, fy))
+                                                    if (m_chart.m_rd.IsMouseOverDrawData(region.andzm, fx, fy))
                                                     {
                                                         if (m_map.andsr[layer] != null)
                                                         {
@@ -828,7 +828,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             // The touch position is divided by amtbt.amxbu before the graph-area test, while
             // deltaX and deltaY are passed on as given. A touch outside the graph area pans
             // nothing.
-            if (!IsPositionOverGraphArea((int)(x / amtbt.amxbu), (int)(y / amtbt.amxbu)))
+            if (!IsPositionOverGraphArea((int)(x / m_chart.amxbu), (int)(y / m_chart.amxbu)))
             {
                 return;
             }

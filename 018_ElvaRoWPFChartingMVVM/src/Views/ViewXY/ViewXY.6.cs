@@ -18,13 +18,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
         internal void PanAxesByPixels(int panX, int panY, List<AxisX> xAxes, List<AxisY> yAxes, bool useDirectAdjust = false) {
             // With no render host there are no pixel extents to pan against, so the call is a
             // no-op and the counter below is never touched.
-            if (this.amtbt == null) {
+            if (this.m_chart == null) {
                 return;
             }
 			// Every increment here is paired with the decrement at the end of the method under the
 			// same lock; an early return between them would leave the counter raised.
-			lock(this.amtbt.amxbh) {
-                this.amtbt.amxcr += 1;
+			lock(this.m_chart.amxbh) {
+                this.m_chart.amxcr += 1;
             }
                 // Despite its name this flag is true for Horizontal or Both, so it gates only
                 // X-axis panning.
@@ -55,22 +55,22 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                             // into the next.
                             if (useDirectAdjust)
                             {
-                                int widthadjust = (int)this.amtbt.amxdc;
-                                x_axis.angpp(this, panX, ref widthadjust, (int)this.amtbt.amxde, (int)this.amtbt.amxde, ref min, ref max, range_dXAxis);
-                                this.amtbt.amxdc = widthadjust;
+                                int widthadjust = (int)this.m_chart.amxdc;
+                                x_axis.angpp(this, panX, ref widthadjust, (int)this.m_chart.amxde, (int)this.m_chart.amxde, ref min, ref max, range_dXAxis);
+                                this.m_chart.amxdc = widthadjust;
                             }
                             else
                             {
                                 // The stored adjustment is a Double2 in pixels; only its X part is
                                 // updated here and Y is written back unchanged.
-                                Double2 panAdjust = this.amtbt.amxay;
+                                Double2 panAdjust = this.m_chart.amxay;
                                 // Pan adjust is in pixel.
                                 int widthadjust = (int)panAdjust.X;
-                                Double2 centerapt = this.amtbt.amxaz;
+                                Double2 centerapt = this.m_chart.amxaz;
                                 int graphinnerrightpixel = (int)centerapt.X;
                                 int topapt = (int)centerapt.Y;
                                 x_axis.angpp(this, panX, ref widthadjust, graphinnerrightpixel, topapt, ref min, ref max, range_dXAxis);
-                                this.amtbt.amxay = new Double2(widthadjust, panAdjust.Y);
+                                this.m_chart.amxay = new Double2(widthadjust, panAdjust.Y);
                             }
                         }
                         else
@@ -114,7 +114,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                                 float coordzero = x_axis.ValueToCoord(min, true);
                                 // Plot width is the render width minus both side margins; for
                                 // example 800 - 40 - 20 gives 740 pixels.
-                                int graphWidth = this.amtbt.amwza - this.m_iMarginRight - this.m_iMarginLeft;
+                                int graphWidth = this.m_chart.m_iClientSizeW - this.m_iMarginRight - this.m_iMarginLeft;
                                 x_axis.CoordToValue((int)(coordzero + graphWidth), out max, false, true);
                                 if (x_axis.m_dMinimum <= x_axis.m_dZeroLogClamp)
                                     x_axis.aneyg = true;
@@ -194,7 +194,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                                 float yy = y_axis.anapc(min);
                                 // Plot height is the render height minus the top and bottom
                                 // margins.
-                                int graphHeight = this.amtbt.amwyz - this.m_iMarginBottom - this.m_iMarginTop;
+                                int graphHeight = this.m_chart.m_iClientSizeH - this.m_iMarginBottom - this.m_iMarginTop;
                                 // On a reversed axis higher values lie further down the screen, so
                                 // the pinned maximum is found one plot height below the clamp
                                 // coordinate rather than above it.
@@ -244,8 +244,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 m_autoLabelLocator.m_bUseSeriesTitleLocationsFromForm = useseriestitlelocation;
             }
                 // Releases the counter taken at the start of the method.
-                lock(this.amtbt.amxbh) {
-                this.amtbt.amxcr -= 1;
+                lock(this.m_chart.amxbh) {
+                this.m_chart.amxcr -= 1;
             }
         }
 
@@ -352,16 +352,16 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
         #region Zoom
         internal void ZoomByMouse(int startX, int startY, int stopX, int stopY, bool clippedLeft, bool clippedRight, bool clippedTop, bool clippedBottom) {
 			// Same counter pairing as in panning; ZoomRectangle runs inside it.
-			lock(this.amtbt.amxbh) {
-                this.amtbt.amxcr += 1;
+			lock(this.m_chart.amxbh) {
+                this.m_chart.amxcr += 1;
             }
             // Holding Escape when the mouse is released aborts the zoom while still releasing the
             // counter.
             if(Keyboard.IsKeyDown(Key.Escape) == false) {
                 ZoomRectangle(startX, startY, stopX, stopY, clippedLeft, clippedRight, clippedTop, clippedBottom);
             }
-                lock(this.amtbt.amxbh) {
-                this.amtbt.amxcr -= 1;
+                lock(this.m_chart.amxbh) {
+                this.m_chart.amxcr -= 1;
             }
         }
 
@@ -392,7 +392,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             // Zoom draw data is freed before any early return, so the rubber-band rectangle never
             // stays on screen.
             FreeZoomDrawData();
-            if(this.amtbt == null || m_zoomPanOptions == null || m_zoomPanOptions.m_rectangleZoomingThreshold == null)
+            if(this.m_chart == null || m_zoomPanOptions == null || m_zoomPanOptions.m_rectangleZoomingThreshold == null)
                 return;
             // The drag coordinates are stored here; the rectangle values read later come from this
             // stored state, not from the parameters.
@@ -433,8 +433,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                     // Shift and Ctrl count only when enabled in the options; with neither held
                     // both directions zoom out, Shift limits it to the horizontal axes, Ctrl to
                     // the vertical ones.
-                    bool shiftDown = m_zoomPanOptions.m_bShiftEnabled && (this.amtbt.amxpp() & tasnk.amwkg) != 0;
-                    bool ctrlDown = m_zoomPanOptions.m_bCtrlEnabled && (this.amtbt.amxpp() & tasnk.amwkf) != 0;
+                    bool shiftDown = m_zoomPanOptions.m_bShiftEnabled && (this.m_chart.amxpp() & tasnk.amwkg) != 0;
+                    bool ctrlDown = m_zoomPanOptions.m_bCtrlEnabled && (this.m_chart.amxpp() & tasnk.amwkf) != 0;
                     if (!shiftDown && !ctrlDown)
                     {
                         left = true;
@@ -448,7 +448,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                     {
                         bottom = true;
                     }
-                    this.amtbt.amwht();
+                    this.m_chart.amwht();
                     // Zoom out uses the reciprocal of the zoom factor about the mouse-down point;
                     // for example a factor of 2 gives 0.5.
                     this.anapb(m_pnMouseDownCoord, 1 / m_zoomPanOptions.m_dZoomFactor, left, bottom, false, false);
@@ -501,7 +501,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                             }
                         }
                     }
-                    this.amtbt.amwht();
+                    this.m_chart.amwht();
                     // The zoom event is raised before ranges are applied, so a handler can cancel
                     // through the flag checked next.
                     this.anaoy(ListRevertedXAxes, ListRevertedYAxes, true, false);
@@ -741,7 +741,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 
                                         //Quick zoom axis stuff
                                         //Cached attributes should get new ranges, like Grid
-                                        this.amtbt.amwht();
+                                        this.m_chart.amwht();
                                         this.anaoy(this.m_listXAxes, this.m_listYAxes, true, false);
                                         //Do not proceed if fire ZoomedEvent returns true
                                         if (anals == false)
@@ -769,7 +769,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                                         }
                                         // The view is refreshed even when a handler cancels the
                                         // zoom.
-                                        this.amtbt.amwhu(true);
+                                        this.m_chart.amwhu(true);
                                         return;
                                     }
                         }
@@ -868,7 +868,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                                         }
                                     }
 
-                            this.amtbt.amwht();
+                            this.m_chart.amwht();
                             this.anaoy(this.m_listXAxes, this.m_listYAxes, true, false);
                             //Do not proceed if fire ZoomedEvent returns true
                             if (anals == false)
@@ -881,7 +881,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                                 this.anaoz();
                             }
                             //Refresh view/viewport only
-                            this.amtbt.amwhu(true);
+                            this.m_chart.amwhu(true);
                         }
             }
         }

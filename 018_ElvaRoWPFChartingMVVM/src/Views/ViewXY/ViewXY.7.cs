@@ -30,7 +30,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             // One pixel is taken off the right and bottom extents so that the far edge is the last
             // drawable pixel, not the first pixel past it.
             const int TEMP = 1;
-            if (amtbt == null)
+            if (m_chart == null)
             {
                 return;
             }
@@ -39,8 +39,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             anaot(m_listXAxes != null ? new List<AxisX>(m_listXAxes) : null, m_listYAxes != null ? new List<AxisY>(m_listYAxes) : null);
             // The bounds are strict, so a point on a margin line does nothing. The busy counter is
             // not touched and no redraw is requested.
-            if (point.X > m_iMarginLeft && point.X < amtbt.amwza - m_iMarginRight &&
-                point.Y > m_iMarginTop && point.Y < amtbt.amwyz - m_iMarginBottom)
+            if (point.X > m_iMarginLeft && point.X < m_chart.m_iClientSizeW - m_iMarginRight &&
+                point.Y > m_iMarginTop && point.Y < m_chart.m_iClientSizeH - m_iMarginBottom)
             {
                 // The factor is clamped before any division. Zero or a negative factor would
                 // divide by zero or flip the range. At 0.001 a single step can widen the range by
@@ -52,9 +52,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 bool bRecalc = true;
                 // The counter is raised under the lock and lowered at the end. Nested zoom calls
                 // therefore trigger amxke only once, when the outermost call finishes.
-                lock (amtbt.amxbh)
+                lock (m_chart.amxbh)
                 {
-                    amtbt.amxcr++;
+                    m_chart.amxcr++;
                 }
                 // Each enabled X axis gets new anexz/aneya values. m_dMinimum/m_dMaximum stay
                 // unchanged until the recalculation below.
@@ -82,9 +82,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                                         // Example: amwza 800, amwzj 50, amwzk 30, point.X 410.
                                         // Then totalAllWidth = 720, widthAllLeft = 360 and
                                         // widthAllRight = 800-30-410-1 = 359.
-                                        int totalAllWidth = amtbt.amwza - amtbt.amwzj - amtbt.amwzk;
-                                        int widthAllLeft = point.X - amtbt.amwzj;
-                                        int widthAllRight = amtbt.amwza - amtbt.amwzk - point.X - TEMP;
+                                        int totalAllWidth = m_chart.m_iClientSizeW - m_chart.amwzj - m_chart.amwzk;
+                                        int widthAllLeft = point.X - m_chart.amwzj;
+                                        int widthAllRight = m_chart.m_iClientSizeW - m_chart.amwzk - point.X - TEMP;
 
                                         if (axisX.anfiz())
                                         {
@@ -149,8 +149,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                                     // The log case zooms in pixel space, where a log axis is
                                     // linear, so the cursor's value stays under the cursor. No
                                     // TEMP pixel is subtracted here.
-                                    int widthAllLeft = point.X - amtbt.amwzj;
-                                    int widthAllRight = amtbt.amwza - amtbt.amwzk - point.X;
+                                    int widthAllLeft = point.X - m_chart.amwzj;
+                                    int widthAllRight = m_chart.m_iClientSizeW - m_chart.amwzk - point.X;
                                     double currentRangeLeft = 1.0 / zoomFactor * widthAllLeft;
                                     double currentRangeRight = 1.0 / zoomFactor * widthAllRight;
 
@@ -186,7 +186,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                     // All Y axes are zoomed together only when the m_bAltEnabled option is off or
                     // the tasnk.amwke bit of amxpp() is clear. Otherwise, only the segment under
                     // the cursor is zoomed.
-                    if ((m_zoomPanOptions.m_bAltEnabled && (amtbt.amxpp() & tasnk.amwke) != 0) == false)
+                    if ((m_zoomPanOptions.m_bAltEnabled && (m_chart.amxpp() & tasnk.amwke) != 0) == false)
                     {
                         if (m_axisLayout.m_YAxesLayout == YAxesLayout.Stacked || m_axisLayout.m_YAxesLayout == YAxesLayout.Segmented)
                         {
@@ -346,16 +346,16 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 
                     anabi = trkou.anabl;
                 }
-                lock (amtbt.amxbh)
+                lock (m_chart.amxbh)
                 {
-                    amtbt.amxcr--;
+                    m_chart.amxcr--;
                 }
 
                 // amxke runs only when the counter is back at zero, so it runs once per outermost
                 // zoom.
-                if (amtbt.amxcr == 0)
+                if (m_chart.amxcr == 0)
                 {
-                    amtbt.amxke();
+                    m_chart.amxke();
                 }
             }
         }
@@ -374,7 +374,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
         /// </summary>
         internal PointFloat anapc(double x, double y, float top, float height, AxisX axisX, AxisY axisY)
         {
-            if (amtbt == null)
+            if (m_chart == null)
             {
                 return new PointFloat(float.NaN, float.NaN);
             }
@@ -422,7 +422,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
         /// </summary>
         internal PointFloat[] anapd(PointFloat[] points, float top, float height, double minX, double maxX, AxisX axisX, AxisY axisY)
         {
-            if (points == null || amtbt == null)
+            if (points == null || m_chart == null)
             {
                 return new PointFloat[] { };
             }
@@ -436,7 +436,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 {
                     // The usable width is amwza minus the margins minus one pixel, so maxX lands
                     // on the last pixel column.
-                    fxScale = (amtbt.amwza - 1 - m_iMarginLeft - m_iMarginRight) / (maxX - minX); //Left To Right
+                    fxScale = (m_chart.m_iClientSizeW - 1 - m_iMarginLeft - m_iMarginRight) / (maxX - minX); //Left To Right
                 }
                 if (axisY.m_dMaximum - axisY.m_dMinimum != 0)
                 {
@@ -448,7 +448,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 // values grow leftwards.
                 if (axisX.m_bReversed)
                 {
-                    startPointX = (float)amtbt.amwza - (float)m_iMarginRight;
+                    startPointX = (float)m_chart.m_iClientSizeW - (float)m_iMarginRight;
                     fxScale = -fxScale;
                 }
                 if (axisY.m_bReversed)
@@ -473,14 +473,14 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 {
                     if (maxX - minX != 0)
                     {
-                        fxScale = (amtbt.amwza - 1 - m_iMarginLeft - m_iMarginRight) / (maxX - minX);
+                        fxScale = (m_chart.m_iClientSizeW - 1 - m_iMarginLeft - m_iMarginRight) / (maxX - minX);
                     }
 
                     if (axisX.m_bReversed)
                     {
                         for (int i = 0; i < Length; ++i)
                         {
-                            pointsConv[i].X = (float)amtbt.amwza - (float)m_iMarginRight - (float)((points[i].X - minX) * fxScale);
+                            pointsConv[i].X = (float)m_chart.m_iClientSizeW - (float)m_iMarginRight - (float)((points[i].X - minX) * fxScale);
                         }
                     }
                     else
@@ -504,7 +504,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                         for (int i = 0; i < Length; ++i)
                         {
                             val = points[i].X;
-                            pointsConv[i].X = (float)amtbt.amwza - (float)m_iMarginRight - (float)((axisX.anezd(val) - dbX) * (float)(amtbt.amwza - 1 - m_iMarginLeft - m_iMarginRight) / dbWidth);
+                            pointsConv[i].X = (float)m_chart.m_iClientSizeW - (float)m_iMarginRight - (float)((axisX.anezd(val) - dbX) * (float)(m_chart.m_iClientSizeW - 1 - m_iMarginLeft - m_iMarginRight) / dbWidth);
                         }
                     }
                     else
@@ -512,7 +512,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                         for (int i = 0; i < Length; ++i)
                         {
                             val = points[i].X;
-                            pointsConv[i].X = (float)m_iMarginLeft + (float)((axisX.anezd(val) - dbX) * (float)(amtbt.amwza - 1 - m_iMarginLeft - m_iMarginRight) / dbWidth);
+                            pointsConv[i].X = (float)m_iMarginLeft + (float)((axisX.anezd(val) - dbX) * (float)(m_chart.m_iClientSizeW - 1 - m_iMarginLeft - m_iMarginRight) / dbWidth);
                         }
                     }
                 }
@@ -585,7 +585,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             rowState.anasj = height;
 
             // With no points or a null amtbt, pixels is set to null, not left as it was.
-            if (points == null || amtbt == null)
+            if (points == null || m_chart == null)
             {
                 pixels = null;
                 return;
@@ -612,7 +612,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 
                 if (rightEdge - rowState.amyjl != 0)
                 {
-                    rowState.amyjn = (amtbt.amwza - 1 - m_iMarginLeft - m_iMarginRight) / (rightEdge - rowState.amyjl);
+                    rowState.amyjn = (m_chart.m_iClientSizeW - 1 - m_iMarginLeft - m_iMarginRight) / (rightEdge - rowState.amyjl);
                 }
 
                 if (axisY.m_dMaximum - axisY.m_dMinimum != 0)
@@ -623,7 +623,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 }
 
                 float startPointX = m_iMarginLeft;
-                float endPointX = amtbt.amwza - m_iMarginRight;
+                float endPointX = m_chart.m_iClientSizeW - m_iMarginRight;
                 // For segment 0, when anfig and anfic are set, the X start, end, scale and left
                 // value are taken from them, not from the margins.
                 if (segmentIndex == 0 && axisX.anfig != null && axisX.anfic != null) // First segment
@@ -669,13 +669,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 logState.anasu = axisX.anezd(rowState.amyjl);
                 double dbRightEdgeLog = axisX.anezd(rightEdge);
                 logState.anasw = dbRightEdgeLog - logState.anasu;
-                logState.anasv = amtbt.amwza - 1 - m_iMarginLeft - m_iMarginRight;
+                logState.anasv = m_chart.m_iClientSizeW - 1 - m_iMarginLeft - m_iMarginRight;
 
                 if (axisX.m_bReversed)
                 {
                     luxvv reversedState = new luxvv();
                     reversedState.amtll = logState;
-                    reversedState.anasy = amtbt.amwza - m_iMarginRight;
+                    reversedState.anasy = m_chart.m_iClientSizeW - m_iMarginRight;
                     Parallel.For(0, nCountY, tasei.amsvv, reversedState.anasz);
                 }
                 else // Left orientation
@@ -690,7 +690,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 
                 if (rightEdge - rowState.amyjl != 0)
                 {
-                    rowState.amyjn = (amtbt.amwza - 1 - m_iMarginLeft - m_iMarginRight) / (rightEdge - rowState.amyjl);
+                    rowState.amyjn = (m_chart.m_iClientSizeW - 1 - m_iMarginLeft - m_iMarginRight) / (rightEdge - rowState.amyjl);
                 }
                 if (axisY.m_dMaximum - axisY.m_dMinimum != 0)
                 {
@@ -698,7 +698,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 }
                 // anasy holds the right pixel edge used by the reversed row pass. For segment 0 it
                 // comes from anfig.
-                mixedState.anasy = amtbt.amwza - m_iMarginRight;
+                mixedState.anasy = m_chart.m_iClientSizeW - m_iMarginRight;
                 if (segmentIndex == 0 && axisX.anfig != null && axisX.anfic != null) // First segment
                 {
                     mixedState.anasy = axisX.anfig.amzod.Right;
@@ -753,7 +753,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
         /// </summary>
         internal void anapf(int index, PointDouble2D[] points, float top, float height, double minX, double maxX, AxisX axisX, AxisY axisY, ref PointFloat[] pointsConv)
         {
-            if (points == null || amtbt == null)
+            if (points == null || m_chart == null)
             {
                 pointsConv = null;
                 return;
@@ -782,7 +782,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             else
             {
                 startPointX = m_iMarginLeft;
-                endPointX = amtbt.amwza - m_iMarginRight - 1;
+                endPointX = m_chart.m_iClientSizeW - m_iMarginRight - 1;
             }
 
             // A scale from anfif takes precedence over the one computed from minX and maxX.
@@ -792,7 +792,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             }
             else if (value != 0)
             {
-                dbXScale = (amtbt.amwza - 1 - m_iMarginLeft - m_iMarginRight) / value; //Left To Right
+                dbXScale = (m_chart.m_iClientSizeW - 1 - m_iMarginLeft - m_iMarginRight) / value; //Left To Right
             }
 
             float fStartPointXX = startPointX;
@@ -844,7 +844,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
         /// </summary>
         internal PointFloat[] anapg(PointDouble2D[] points, float top, float height, double minX, double maxX, AxisX axisX, AxisY axisY)
         {
-            if (points == null || amtbt == null)
+            if (points == null || m_chart == null)
             {
                 return null;
             }
@@ -859,7 +859,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             double value = maxX - minX;
             if (value != 0)
             {
-                dbXScale = (amtbt.amwza - 1 - m_iMarginLeft - m_iMarginRight) / value; //Left To Right
+                dbXScale = (m_chart.m_iClientSizeW - 1 - m_iMarginLeft - m_iMarginRight) / value; //Left To Right
             }
 
             value = axisY.m_dMaximum - axisY.m_dMinimum;
@@ -872,7 +872,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             float startPointY = top + height - 1;
             if (axisX.m_bReversed)
             {
-                startPointX = amtbt.amwza - m_iMarginRight;
+                startPointX = m_chart.m_iClientSizeW - m_iMarginRight;
                 dbXScale = -dbXScale;
             }
             if (axisY.m_bReversed)
@@ -912,7 +912,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             }
             else
             {
-                dbXLength = amtbt.amwza - 1 - m_iMarginLeft - m_iMarginRight;
+                dbXLength = m_chart.m_iClientSizeW - 1 - m_iMarginLeft - m_iMarginRight;
             }
 
             double dbx = axisX.anezd(minX);
@@ -999,7 +999,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             else if (axis is AxisX)
             {
                 // X axis
-                if (amtbt == null)
+                if (m_chart == null)
                 {
                     return 0.0;
                 }
@@ -1015,7 +1015,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 }
                 else
                 {
-                    value = amtbt.amwza - 1 - m_iMarginLeft - m_iMarginRight;
+                    value = m_chart.m_iClientSizeW - 1 - m_iMarginLeft - m_iMarginRight;
                 }
                 if (value != 0)
                 {

@@ -80,13 +80,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 				{
 					// Auto Y fit runs only when flag bit 8 is set, fitting is enabled and
 					// amwhn(false) holds; otherwise the AutoYFit change does nothing here.
-					if ((flags & 8U) == 8U && m_zoomPanOptions.m_autoYFit.m_bEnabled && amtbt.amwhn(false))
+					if ((flags & 8U) == 8U && m_zoomPanOptions.m_autoYFit.m_bEnabled && m_chart.amwhn(false))
 					{
 						// The counter is raised before the fit and lowered after it, always under
 						// the same lock as amxbh. If anfnx throws, the decrement is skipped and
 						// the counter stays raised.
-						lock (amtbt.amxbh)
-							amtbt.amxcr++;
+						lock (m_chart.amxbh)
+							m_chart.amxcr++;
 
 						foreach (AxisY axisY in m_listYAxes ?? Enumerable.Empty<AxisY>())
 						{
@@ -98,8 +98,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 							}
 						}
 
-						lock (amtbt.amxbh)
-							amtbt.amxcr--;
+						lock (m_chart.amxbh)
+							m_chart.amxcr--;
 					}
 				}
 				else if (child is YAxisSegment)
@@ -112,8 +112,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 						amxmd(false);
 					}
 
-					if (amtbt.amwhn(false))
-						amtbt.amxab = null;
+					if (m_chart.amwhn(false))
+						m_chart.amxab = null;
 				}
 			}
 			// Flag bit 16 adds amwkx to anabw with OR, so flags set earlier are kept.
@@ -194,8 +194,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 						// axis branch calls only amxmc.
 						amxmc();
 						amxmd(false);
-						if (amtbt.amwhn(false))
-							amtbt.amxab = null;
+						if (m_chart.amwhn(false))
+							m_chart.amxab = null;
 					}
 				}
 				else if (owner is AxisX)
@@ -217,8 +217,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 					if (m_axisLayout is object && m_axisLayout.m_bAutoAdjustMargins)
 					{
 						amxmc();
-						if (amtbt.amwhn(false))
-							amtbt.amxab = null;
+						if (m_chart.amwhn(false))
+							m_chart.amxab = null;
 					}
 				}
 				else if (owner is BarViewOptions)
@@ -254,8 +254,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 				if (m_axisLayout is object && m_axisLayout.m_bAutoAdjustMargins)
 				{
 					amxmc();
-					if (amtbt.amwhn(false))
-						amtbt.amxab = null;
+					if (m_chart.amwhn(false))
+						m_chart.amxab = null;
 				}
 				else
 					((AxisBase)child).FreeDrawData();
@@ -267,12 +267,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 				if (m_axisLayout is object && m_axisLayout.m_bAutoAdjustMargins)
 					amxmd(false);
 
-				if (amtbt.amwhn(false))
-					amtbt.amxab = null;
+				if (m_chart.amwhn(false))
+					m_chart.amxab = null;
 			}
 
-			if (owner == m_fillGraph && amtbt.amwhn(false))
-				amtbt.amxfm = true;
+			if (owner == m_fillGraph && m_chart.amwhn(false))
+				m_chart.amxfm = true;
 
 			if (m_autoLabelLocator is object && m_autoLabelLocator.m_bEnableSeriesTitleAutoPlacement)
 			{
@@ -313,11 +313,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 			{
 				anali = m_axisLayout.m_listYAxisSegments.Count;
 
-				if (amtbt.amwhn(false)) amtbt.amwib(false);
+				if (m_chart.amwhn(false)) m_chart.amwib(false);
 			}
 
-			if ((flags & 16384U) == 16384U && amtbt.amwhn(false))
-				amtbt.amxfm = true;
+			if ((flags & 16384U) == 16384U && m_chart.amwhn(false))
+				m_chart.amxfm = true;
 
 			// The base class is called with this view as owner, not the original owner.
 			base.angla(this, child, flags, propertyName);
@@ -586,7 +586,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 				m_iPreviousTimerRoundXAxisCount = xAxisCount;
 				avGotChanges = true;
 
-				if (amtbt is object) amtbt.amxmo();
+				if (m_chart is object) m_chart.amxmo();
 			}
 
 			IList<SeriesBaseXY> allSeries = GetAll2DSeries();

@@ -181,8 +181,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                     // Runs only when axes were actually attached, so it always sees the new
                     // collection.
                     view.amxmc();
-                    if (view.amtbt != null)
-                        view.amtbt.amxmo();
+                    if (view.m_chart != null)
+                        view.m_chart.amxmo();
                 }
                 // These run even when the new collection is null, so they must tolerate a view
                 // with no Y axes.
@@ -220,8 +220,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                     }
 
                     view.amxmc();
-                    if (view.amtbt != null)
-                        view.amtbt.amxmo();
+                    if (view.m_chart != null)
+                        view.m_chart.amxmo();
                 }
                 view.anapy();
 

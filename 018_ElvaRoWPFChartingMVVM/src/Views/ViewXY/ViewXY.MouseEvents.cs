@@ -28,7 +28,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
         {
             // With no owner object there is nothing to hit-test against, so the press is left
             // unhandled before the base handler runs.
-            if (amtbt == null)
+            if (m_chart == null)
                 return false;
 
             base.DeviceButtonDown(eventArguments, eventType, chart);
@@ -41,11 +41,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 
             #region Title ///////////////////////////////////////////////////
             // handle title click
-            if (amtbt.m_title != null && amtbt.m_title.m_bVisible
-                && amtbt.m_title.m_bUserInteraction)
+            if (m_chart.m_title != null && m_chart.m_title.m_bVisible
+                && m_chart.m_title.m_bUserInteraction)
             {
                 if (HandleDeviceButtonDownAction(eventArguments, bUnderInDeviceControl,
-                    amtbt.m_title))
+                    m_chart.m_title))
                     return true;
             }
             #endregion
@@ -63,7 +63,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 return true;
 
             // device location
-            Double2 devicePoint = amtbt.amxaz;
+            Double2 devicePoint = m_chart.amxaz;
             // Hit tests below use integer pixels; the cast truncates toward zero, so 12.7 becomes
             // 12.
             int devicePointX = (int)devicePoint.X;
@@ -137,7 +137,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             #endregion // LegendBoxes
 
             // annotations on top
-            int annotationsInBackCount = amtbt.amxfu.Count;
+            int annotationsInBackCount = m_chart.amxfu.Count;
             // These annotation passes are skipped while the state already equals trkou.anabk, the
             // value set when a zoom starts below.
             if (anabi != trkou.anabk &&
@@ -147,7 +147,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 // first.
                 for (int i2 = annotationsInBackCount - 1; 0 <= i2; i2--)
                 {
-                    AnnotationXY annotationXY = amtbt.amxfu[i2];
+                    AnnotationXY annotationXY = m_chart.amxfu[i2];
                     // This first pass takes only annotations that are neither behind nor behind
                     // axes. Annotations with exactly one of the two flags are tried after the axis
                     // titles, and those with both only after series and behind cursors.
@@ -316,7 +316,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 // handle down-to-up
                 for (int i = annotationsInBackCount - 1; 0 <= i; i--)
                 {
-                    AnnotationXY annotation = amtbt.amxfu[i];
+                    AnnotationXY annotation = m_chart.amxfu[i];
                     // The XOR means exactly one of the two flags is set. Since && binds tighter
                     // than ^, this reads as visible && (behind ^ behindAxes), which holds because
                     // the XOR result is combined first.
@@ -485,8 +485,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 
                         // if handled series is in special state "Selecting" ==> set it selected internally
                         if (series.amzbq == UserInteractiveObject.InteractionState.Selecting &&
-                            amtbt.m_chartManager != null)
-                            amtbt.m_chartManager.aneuu(amtbt, this, series);
+                            m_chart.m_chartManager != null)
+                            m_chart.m_chartManager.aneuu(m_chart, this, series);
 
                         // register it
                         if (series != handledSeries && series != handledBand)
@@ -555,7 +555,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 // handle down-to-up
                 for (int i = annotationsInBackCount - 1; 0 <= i; i--)
                 {
-                    AnnotationXY annotationXY = amtbt.amxfu[i];
+                    AnnotationXY annotationXY = m_chart.amxfu[i];
                     // The last annotation pass takes only those that are both behind and behind
                     // axes.
                     if (annotationXY.m_bVisible && annotationXY.m_bBehind && annotationXY.m_bRenderBehindAxes &&
@@ -575,11 +575,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             bool bRightDown = eventArguments.IsButtonPressed(UserInteractiveDeviceButton.Secondary);
             // shift button down is legal and shift button down
             bool bShift = m_zoomPanOptions.m_bShiftEnabled &&
-                (amtbt.amxpp() &
+                (m_chart.amxpp() &
                  tasnk.amwkg) != 0;
             // ctrl button down is legal and ctrl button down
             bool bControl = m_zoomPanOptions.m_bCtrlEnabled &&
-                (amtbt.amxpp() & tasnk.amwkf) != 0;
+                (m_chart.amxpp() & tasnk.amwkf) != 0;
 
             // Runs before the map and zoom checks whatever button is down.
             anaoe(eventArguments);
@@ -602,9 +602,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 // Strict bounds, so a press right on a margin edge does not zoom. The plain zoom
                 // check below uses >= for the left and top edges.
                 if (devicePointX > m_iMarginLeft &&
-                    devicePointX < amtbt.amwza - m_iMarginRight &&
+                    devicePointX < m_chart.m_iClientSizeW - m_iMarginRight &&
                     devicePointY > m_iMarginTop &&
-                    devicePointY < amtbt.amwyz - m_iMarginBottom)
+                    devicePointY < m_chart.m_iClientSizeH - m_iMarginBottom)
                 {
                     bool bZoomAxisX = false;
                     bool bZoomAxisY = false;
@@ -656,19 +656,19 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 #region Zoom/////////////////////////////////////////////
                 // should do zoom (within view area)
                 if (devicePointX >= m_iMarginLeft &&
-                    devicePointX < amtbt.amwza - m_iMarginRight &&
+                    devicePointX < m_chart.m_iClientSizeW - m_iMarginRight &&
                     devicePointY >= m_iMarginTop &&
-                    devicePointY < amtbt.amwyz - m_iMarginBottom)
+                    devicePointY < m_chart.m_iClientSizeH - m_iMarginBottom)
                 {
                     // go ahead with zoom unless the annotation takes the action (initially, flag is true)
                     bool doDefaultZoom = true;
 
                     // if mouse over annotation, issue default operation about it
-                    if (amtbt.amxgf != null)
+                    if (m_chart.amxgf != null)
                     {
                         // An annotation under the device gets a chance to take the press before a
                         // zoom rectangle starts.
-                        AnnotationXY annotation = amtbt.amxgf;
+                        AnnotationXY annotation = m_chart.amxgf;
                         // Interaction is turned on only for this one call and then off again, so
                         // the annotation can take this press even when interaction was off. It is
                         // left off after the call, whatever it was before.
@@ -712,8 +712,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 
                 #region Pan//////////////////////////////////////////////
                 // is pan request within drawing (view) area
-                if (devicePointX > m_iMarginLeft && devicePointX < amtbt.amwza - m_iMarginRight &&
-                    devicePointY > m_iMarginTop && devicePointY < amtbt.amwyz - m_iMarginBottom)
+                if (devicePointX > m_iMarginLeft && devicePointX < m_chart.m_iClientSizeW - m_iMarginRight &&
+                    devicePointY > m_iMarginTop && devicePointY < m_chart.m_iClientSizeH - m_iMarginBottom)
                 {
                     // pan button pressed
                     m_pointPanStart = new PointInt(devicePointX, devicePointY);
@@ -746,16 +746,16 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
         /// </summary>
         internal void SetPanStartReference(int iX, int iY, bool bStoreSeparately = false)
         {
-            if (amtbt != null)
+            if (m_chart != null)
             {
                 if (bStoreSeparately)
                 {
-                    amtbt.amxdc = iX;
-                    amtbt.amxdd = iY;
+                    m_chart.amxdc = iX;
+                    m_chart.amxdd = iY;
                 }
                 else
                 {
-                    amtbt.amxay = new Double2(iX, iY);
+                    m_chart.amxay = new Double2(iX, iY);
                 }
             }
 

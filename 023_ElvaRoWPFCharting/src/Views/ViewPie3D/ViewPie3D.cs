@@ -236,7 +236,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPie3D
 			set
 			{
 				m_enumPieStyle = value;
-				rjxjx(this, this, 1024u, "");
+				OnPropertyChanged(this, this, 1024u, "");
 			}
 		}
 
@@ -248,7 +248,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPie3D
 		{
 			get => m_dExplodePercent;
 			// Negative values are clamped to 0; there is no upper limit.
-			set { m_dExplodePercent = value < 0 ? 0 : value; rjxjx(this, this, 1024u, ""); }
+			set { m_dExplodePercent = value < 0 ? 0 : value; OnPropertyChanged(this, this, 1024u, ""); }
 		}
 
 		/// <summary>
@@ -261,7 +261,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPie3D
 			set
 			{
 				// Clamped to the range 0 to 100.
-				m_dDonutInnerPercent = value < 0 ? 0 : 100 < value ? 100 : value; rjxjx(this, this, 1024u, "");
+				m_dDonutInnerPercent = value < 0 ? 0 : 100 < value ? 100 : value; OnPropertyChanged(this, this, 1024u, "");
 			}
 		}
 
@@ -294,7 +294,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPie3D
 				}
 
 				CalculateValueSum();
-				rjxjx(this, this, 1024u, "");
+				OnPropertyChanged(this, this, 1024u, "");
 			}
 		}
 
@@ -308,7 +308,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPie3D
 			set
 			{
 				m_dimensions.m_dHeight = value < 0 ? 0 : value;
-				rjxjx(this, this, 1024u, "");
+				OnPropertyChanged(this, this, 1024u, "");
 			}
 		}
 
@@ -319,7 +319,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPie3D
 		public PieTitleStyle TitlesStyle
 		{
 			get => m_titlesStyle;
-			set { m_titlesStyle = value; rjxjx(this, this, 0u, ""); }
+			set { m_titlesStyle = value; OnPropertyChanged(this, this, 0u, ""); }
 		}
 
 		/// <summary>
@@ -329,7 +329,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPie3D
 		public string TitlesNumberFormat
 		{
 			get => m_strTitlesNumberFormat;
-			set { m_strTitlesNumberFormat = value; rjxjx(this, this, 0u, ""); }
+			set { m_strTitlesNumberFormat = value; OnPropertyChanged(this, this, 0u, ""); }
 		}
 
 		/// <summary>
@@ -339,7 +339,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPie3D
 		public double Rounding
 		{
 			get => m_dRoundingPercentage;
-			set { m_dRoundingPercentage = value < 0 ? 0 : 100 < value ? 100 : value; rjxjx(this, this, 1024u, ""); }
+			set { m_dRoundingPercentage = value < 0 ? 0 : 100 < value ? 100 : value; OnPropertyChanged(this, this, 1024u, ""); }
 		}
 
 		/// <summary>
@@ -349,7 +349,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPie3D
 		public double StartAngle
 		{
 			get => m_dStartAngle;
-			set { m_dStartAngle = value; rjxjx(this, this, 1024u, ""); }
+			set { m_dStartAngle = value; OnPropertyChanged(this, this, 1024u, ""); }
 		}
 
 		/// <summary>
@@ -363,7 +363,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPie3D
 			{
 				m_lightingScheme = value;
 				SetPredefinedLightingScheme(m_lightingScheme);
-				rjxjx(this, this, 1024u, "");
+				OnPropertyChanged(this, this, 1024u, "");
 			}
 		}
 
@@ -395,7 +395,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPie3D
 					m_listAnnotations = new Annotation3DPieList();
 				}
 
-				rjxjx(this, 0, 0u, "");
+				OnPropertyChanged(this, 0, 0u, "");
 			}
 		}
 
@@ -406,7 +406,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPie3D
 		public MaterialPie3D Material
 		{
 			get => m_material;
-			set { SetMaterial(value); rjxjx(this, this, 1024u, ""); }
+			set { SetMaterial(value); OnPropertyChanged(this, this, 1024u, ""); }
 		}
 
 		/// <summary>
@@ -416,7 +416,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPie3D
 		public LegendBoxPie3D LegendBox3DPie
 		{
 			get => m_legendBox3DPie;
-			set { SetLegendBox(value); rjxjx(this, this, 1024u, ""); }
+			set { SetLegendBox(value); OnPropertyChanged(this, this, 1024u, ""); }
 		}
 
 		/// <summary>
@@ -426,7 +426,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPie3D
 		public ZoomPanOptionsPie3D ZoomPanOptions
 		{
 			get => m_zoomPanOptions;
-			set { SetZoomPanOptions(value); rjxjx(this, this, 0u, ""); }
+			set { SetZoomPanOptions(value); OnPropertyChanged(this, this, 0u, ""); }
 		}
 		#endregion
 
@@ -551,7 +551,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPie3D
 			LightningChart chart
 		)
 		{
-			if (rjqpt == null)
+			if (m_Parent == null)
 			{
 				return false;
 			}
@@ -694,7 +694,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPie3D
 
 					if (stateIsUpdated)
 					{
-						m_legendBox3DPie.rjrdb = m_legendBox3DPie.m_interactionState;
+						m_legendBox3DPie.m_enumPrevState = m_legendBox3DPie.m_interactionState;
 						m_legendBox3DPie.rjruo = true;
 						if (mibMouseOn.Item == null)
 						{
@@ -828,7 +828,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPie3D
 
 		protected override bool DeviceButtonDown(UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, LightningChart chart)
 		{
-			if (rjqpt == null)
+			if (m_Parent == null)
 			{
 				return false;
 			}
@@ -1098,7 +1098,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPie3D
 						}
 						if (bOtherSelected)
 						{
-							rjxjx(this, this, 0u, "");
+							OnPropertyChanged(this, this, 0u, "");
 						}
 					}
 					return true;
@@ -1146,7 +1146,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPie3D
 
 		protected override bool DeviceButtonUp(UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, LightningChart chart)
 		{
-			if (rjqpt == null)
+			if (m_Parent == null)
 			{
 				return false;
 			}
@@ -1485,7 +1485,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPie3D
 			m_dimensions.m_dDepth = size;
 
 			m_dimensions.m_dHeight *= dWidthToHeight;
-			rjxjx(this, this, 1024u, "");
+			OnPropertyChanged(this, this, 1024u, "");
 		}
 
 		internal override ZoomPanOptions3DBase GetZoomPanOptions()
@@ -1726,7 +1726,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPie3D
 		{
 			if (m_cameraViewChanged != null)
 			{
-				m_Chart.rjppa(m_cameraViewChanged, new object[] { this.m_camera, this, rjqpt });
+				m_Chart.RaiseEvent(m_cameraViewChanged, new object[] { this.m_camera, this, m_Parent });
 			}
 		}
 
@@ -1734,7 +1734,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPie3D
 		{
 			if (m_dimensionsChanged != null)
 			{
-				m_Chart.rjppa(m_dimensionsChanged, new object[] { m_dimensions.m_dWidth, m_dimensions.m_dHeight, m_dimensions.m_dDepth, this, rjqpt });
+				m_Chart.RaiseEvent(m_dimensionsChanged, new object[] { m_dimensions.m_dWidth, m_dimensions.m_dHeight, m_dimensions.m_dDepth, this, m_Parent });
 			}
 		}
 
@@ -1758,7 +1758,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPie3D
 				{
 					if (annotation.m_fill != null && annotation.m_fill.m_bitmapFill != null)
 					{
-						annotation.m_fill.m_bitmapFill.rjokw();
+						annotation.m_fill.m_bitmapFill.DisposeTexture();
 					}
 				}
 			}
@@ -1774,7 +1774,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPie3D
 
 		internal FindShare CalculateLegendBoxLayout(float scale, LightningChart.FontDescriptor font)
 		{
-			LightningChart chart = rjqpt as LightningChart;
+			LightningChart chart = m_Parent as LightningChart;
 			if (chart == null)
 			{
 				return null;

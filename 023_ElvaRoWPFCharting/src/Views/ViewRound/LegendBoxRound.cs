@@ -265,7 +265,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 				}
 				this.m_position = value;
 				// Flag 16 is passed with the change. The other setters shown here pass 0 or 32.
-				this.NotifyChanged(this, this, 16U, "");
+				this.OnPropertyChanged(this, this, 16U, "");
 			}
 		}
 	}

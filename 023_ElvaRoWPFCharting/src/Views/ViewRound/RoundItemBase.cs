@@ -314,7 +314,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 			set
 			{
 				this.m_bVisible = value;
-				this.NotifyChanged(this, this, 0U, "");
+				this.OnPropertyChanged(this, this, 0U, "");
 			}
 		}
 
@@ -338,7 +338,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 				{
 					// Notification, with flag 32, is raised only when the clip state really
 					// changed.
-					this.NotifyChanged(this, this, 32U, "");
+					this.OnPropertyChanged(this, this, 32U, "");
 				}
 			}
 		}
@@ -359,7 +359,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 			set
 			{
 				this.m_bEnableCursorTracking = value;
-				this.NotifyChanged(this, this, 0U, "");
+				this.OnPropertyChanged(this, this, 0U, "");
 			}
 		}
 		#endregion

@@ -67,11 +67,11 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 			set
 			{
 				m_ppZoomPadding=value;
-				if(rjqpt is ViewBase)
+				if(m_Parent is ViewBase)
 				{
-					(rjqpt as ViewBase).rjrzi();
+					(m_Parent as ViewBase).rjrzi();
 				}
-				rjxjx(this,this,0U,null);
+				OnPropertyChanged(this,this,0U,null);
 			}
 		}
 		

@@ -21,7 +21,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 			// The change mask from SetAspectRatio is passed on, so a change to Off notifies with
 			// 0.
 			set { uint uiChanges = SetAspectRatio(value);
-				rjxjx(this, this, uiChanges, "");
+				OnPropertyChanged(this, this, uiChanges, "");
 			}
 		}
 
@@ -33,7 +33,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 		{
 			get { return m_dManualAspectRatioWH; }
 			set { uint uiChanges = SetManualAspectRatio(value);
-				rjxjx(this, this, uiChanges, "");
+				OnPropertyChanged(this, this, uiChanges, "");
 			}
 		}
 
@@ -68,7 +68,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 					m_iXAxisIndex = iMax;
 				}
 
-				rjxjx(this, this, 0u, "");
+				OnPropertyChanged(this, this, 0u, "");
 			}
 		}
 
@@ -101,7 +101,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 					m_iYAxisIndex = iMax;
 				}
 
-				rjxjx(this, this, 0u, "");
+				OnPropertyChanged(this, this, 0u, "");
 			}
 		}
 

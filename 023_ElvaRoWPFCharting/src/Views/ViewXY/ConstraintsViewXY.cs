@@ -390,12 +390,12 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 return false;
             }
 
-            if ( m_legend == null )
+            if ( m_Chart == null )
             {
                 this.SetLegend( view );
             }
 
-            Legend leg = m_legend;
+            Legend leg = m_Chart;
 
             if ( leg == null ) return false;
 
@@ -575,11 +575,11 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
         /// </summary>
         void SetAutoAdjustMargins(bool bValue)
         {
-            if (Tools.Valid(m_legend))
+            if (Tools.Valid(m_Chart))
             {
                 if (m_bAutoAdjustMargins != bValue)
                 {
-                    m_legend.SetLayoutRecalculationNeeded(false);
+                    m_Chart.SetLayoutRecalculationNeeded(false);
                 }
             }
 
@@ -653,12 +653,12 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 // not Disabled. In that case a warning is logged and the value reverts to Layered.
                 if (m_YAxesLayout == YAxesLayout.Stacked || m_YAxesLayout == YAxesLayout.Segmented)
                 {
-                    if (Tools.Valid(m_legend) && m_legend.m_viewXY != null && m_legend.m_viewXY.m_zoomPanOptions != null && m_legend.m_viewXY.m_zoomPanOptions.m_aspectRatio != null)
+                    if (Tools.Valid(m_Chart) && m_Chart.m_viewXY != null && m_Chart.m_viewXY.m_zoomPanOptions != null && m_Chart.m_viewXY.m_zoomPanOptions.m_aspectRatio != null)
                     {
-                        if (m_legend.m_viewXY.m_zoomPanOptions.m_aspectRatio.m_aspectRatio != AspectRatio.Disabled)
+                        if (m_Chart.m_viewXY.m_zoomPanOptions.m_aspectRatio.m_aspectRatio != AspectRatio.Disabled)
                         {
-                            m_legend.DebugMessage(MessageSeverity.Warning, MessageType.InvalidPropertySetting, this,
-                                 "Setting Y axes layout to stacked or segmented does not work with defined aspect ratio (" + m_legend.m_viewXY.m_zoomPanOptions.m_aspectRatio.m_aspectRatio.ToString() + "). Using Layered layout instead (default).",
+                            m_Chart.DebugMessage(MessageSeverity.Warning, MessageType.InvalidPropertySetting, this,
+                                 "Setting Y axes layout to stacked or segmented does not work with defined aspect ratio (" + m_Chart.m_viewXY.m_zoomPanOptions.m_aspectRatio.m_aspectRatio.ToString() + "). Using Layered layout instead (default).",
                                  "", false, null);
                             // The early return skips the axis refresh and the property-change
                             // notification, because the layout has reverted to its default.
@@ -670,10 +670,10 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 
                 // The axis layout and visibility are refreshed and the axes rearranged right away,
                 // before change listeners are notified.
-                if (Tools.Valid(m_legend) && m_legend.m_viewXY != null)
+                if (Tools.Valid(m_Chart) && m_Chart.m_viewXY != null)
                 {
-                    m_legend.m_viewXY.RefreshAxisLayoutAndAxisVisibilityForced();
-                    m_legend.m_viewXY.DoLogicArrangeAxes(false);
+                    m_Chart.m_viewXY.RefreshAxisLayoutAndAxisVisibilityForced();
+                    m_Chart.m_viewXY.DoLogicArrangeAxes(false);
                 }
                 OnPropertyChanged(this, this, 0u, "");
             }
@@ -699,10 +699,10 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 
                 // The gap feeds the segment layout at 375 and 412, so the axes are rearranged at
                 // once.
-                if (Tools.Valid(m_legend) && m_legend.m_viewXY != null)
+                if (Tools.Valid(m_Chart) && m_Chart.m_viewXY != null)
                 {
-                    m_legend.m_viewXY.DoLogicArrangeAxes(false);
-                    m_legend.m_viewXY.RefreshAxisLayoutAndAxisVisibilityForced();
+                    m_Chart.m_viewXY.DoLogicArrangeAxes(false);
+                    m_Chart.m_viewXY.RefreshAxisLayoutAndAxisVisibilityForced();
                 }
                 OnPropertyChanged(this, this, 0u, "");
             }
@@ -754,9 +754,9 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             {
                 m_iYGridAxisIndex = value;
 
-                if (Tools.Valid(m_legend) && m_legend.m_viewXY != null)
+                if (Tools.Valid(m_Chart) && m_Chart.m_viewXY != null)
                 {
-                    m_legend.m_viewXY.RefreshAxisLayoutAndAxisVisibilityForced();
+                    m_Chart.m_viewXY.RefreshAxisLayoutAndAxisVisibilityForced();
                 }
                 OnPropertyChanged(this, this, 0u, "");
             }
@@ -776,9 +776,9 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             {
                 m_iXGridAxisIndex = value;
 
-                if (Tools.Valid(m_legend) && m_legend.m_viewXY != null)
+                if (Tools.Valid(m_Chart) && m_Chart.m_viewXY != null)
                 {
-                    m_legend.m_viewXY.RefreshAxisLayoutAndAxisVisibilityForced();
+                    m_Chart.m_viewXY.RefreshAxisLayoutAndAxisVisibilityForced();
                 }
                 OnPropertyChanged(this, this, 0u, "");
             }
@@ -798,9 +798,9 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             {
                 m_axisGridStrips = value;
 
-                if (Tools.Valid(m_legend) && m_legend.m_viewXY != null)
+                if (Tools.Valid(m_Chart) && m_Chart.m_viewXY != null)
                 {
-                    m_legend.m_viewXY.RefreshAxisLayoutAndAxisVisibilityForced();
+                    m_Chart.m_viewXY.RefreshAxisLayoutAndAxisVisibilityForced();
                 }
                 OnPropertyChanged(this, this, 0u, "");
             }

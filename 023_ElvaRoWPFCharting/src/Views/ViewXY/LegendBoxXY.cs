@@ -123,7 +123,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 				// The flag is cleared only when the box was in Manual position before this change.
 				if (m_position == LegendBoxPosition.Manual) rjrdv = false;
 				m_position = (LegendBoxPosition)value;
-				rjxjx(this, this, 16U);
+				OnPropertyChanged(this, this, 16U);
 			}
 		}
 		#endregion
@@ -148,7 +148,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 			set 
 			{ 
 				m_enumCategorization = value;
-				rjxjx(this, this, 16U);
+				OnPropertyChanged(this, this, 16U);
 			}
 		}
 		#endregion
@@ -225,7 +225,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 				// call disposes and replaces the reference that was just assigned.
 				if (m_fontCategory == null)
 					CreateCategoryFont();
-				rjxjx(this, this, 16U);
+				OnPropertyChanged(this, this, 16U);
 			}
 		}
 		#endregion
@@ -244,7 +244,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 				// The UI color and the render color are updated together so that they stay in
 				// sync.
 				ChartTools.SetColorAndUpdateColorRD(ref m_colorCategoryUI, value, ref m_colorCategory);
-				rjxjx(this, this, 0);
+				OnPropertyChanged(this, this, 0);
 			}
 		}
 		#endregion
@@ -261,7 +261,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 			set 
 			{
 				SetIntensityScales(value);
-				rjxjx(this, this, 0U);
+				OnPropertyChanged(this, this, 0U);
 			}
 		}
 		#endregion
@@ -326,7 +326,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             get { return m_alignmentInSegmentGap; }
 			// A notification is sent only on a real change. Position and Categorization notify on
 			// every set.
-			set { if (value != m_alignmentInSegmentGap) { m_alignmentInSegmentGap = value; rjxjx(this, this, 0U); } }
+			set { if (value != m_alignmentInSegmentGap) { m_alignmentInSegmentGap = value; OnPropertyChanged(this, this, 0U); } }
 		}
 		#endregion
 
@@ -339,7 +339,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 		public AlignmentInVerticalMargin AlignmentInVerticalMargin
 		{
 			get { return m_alignmentInVerticalMargin; }
-			set { if (value != m_alignmentInVerticalMargin) { m_alignmentInVerticalMargin = value; rjxjx(this, this, 0U); } }
+			set { if (value != m_alignmentInVerticalMargin) { m_alignmentInVerticalMargin = value; OnPropertyChanged(this, this, 0U); } }
 		}
 		#endregion
 
@@ -358,7 +358,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 				if (m_iSegmentIndex != value)
 				{
 					m_iSegmentIndex = value;
-					rjxjx(this, this, 1048576U);
+					OnPropertyChanged(this, this, 1048576U);
 				}
 			}
 		}

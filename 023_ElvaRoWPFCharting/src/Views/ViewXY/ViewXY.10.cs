@@ -71,7 +71,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
         internal bool rjseu;
         internal bool rjsev;
         internal bool rjsew;
-        internal global::ElvaRo.WPF.Charting.GraphSegmentInfo rjsex;
+        internal global::ElvaRo.WPF.Charting.GraphSegmentInfo m_drawRoundGsdi;
         internal global::System.Collections.Generic.Stack<global::System.Collections.Generic.List<global::ElvaRo.WPF.Charting.RangeChangeInfo>> rjsey;
         internal bool rjsfg;
         internal global::ElvaRo.WPF.Charting.Views.ViewXY.ViewXY.BeforeZoomingEventHandler rjsfm;
@@ -212,9 +212,9 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                     int indexSegment = -1;
                     // An existing segment reference takes precedence over the stored index. If the
                     // reference is still in the list, the index is re-synced to its position.
-                    if (null != axisY.rjwhf)
+                    if (null != axisY.m_segment)
                     {
-                        indexSegment = listSegments.IndexOf(axisY.rjwhf);
+                        indexSegment = listSegments.IndexOf(axisY.m_segment);
                         if (0 <= indexSegment)
                         {
                             if (axisY.m_iSegmentIndex == indexSegment)
@@ -231,7 +231,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                         {
                             // A reference to a segment no longer in the list is dropped, and the
                             // stored index is then tried instead.
-                            axisY.rjwhf = null;
+                            axisY.m_segment = null;
                         }
                     }
 
@@ -239,7 +239,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                     // otherwise the axis stays unassigned.
                     if (0 <= axisY.m_iSegmentIndex && axisY.m_iSegmentIndex < iCountSegments)
                     {
-                        axisY.rjwhf = listSegments[axisY.m_iSegmentIndex];
+                        axisY.m_segment = listSegments[axisY.m_iSegmentIndex];
                         indexSegment = axisY.m_iSegmentIndex;
                     }
 
@@ -620,10 +620,10 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 {
                     if (null != this.m_listYAxes[i])
                     {
-                        bDoUpdate |= this.m_listYAxes[i].rjwhw != curY;
-                        bDoUpdate |= this.m_listYAxes[i].rjwhv != hRemaining;
-                        this.m_listYAxes[i].rjwhw = curY;
-                        this.m_listYAxes[i].rjwhv = hRemaining;
+                        bDoUpdate |= this.m_listYAxes[i].m_fCachedTop != curY;
+                        bDoUpdate |= this.m_listYAxes[i].m_fCachedHeight != hRemaining;
+                        this.m_listYAxes[i].m_fCachedTop = curY;
+                        this.m_listYAxes[i].m_fCachedHeight = hRemaining;
                         this.m_listYAxes[i].rjwhu = true;
                     }
                 }
@@ -684,14 +684,14 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                         hRemaining = heightFloor;
                     }
 
-                    bDoUpdate |= this.m_listYAxes[i].rjwhw != curY;
-                    bDoUpdate |= this.m_listYAxes[i].rjwhv != hRemaining;
+                    bDoUpdate |= this.m_listYAxes[i].m_fCachedTop != curY;
+                    bDoUpdate |= this.m_listYAxes[i].m_fCachedHeight != hRemaining;
                     // bDoUpdate accumulates across iterations, so once one axis changes, every
                     // later axis is rewritten too.
                     if (bDoUpdate)
                     {
-                        this.m_listYAxes[i].rjwhw = curY;
-                        this.m_listYAxes[i].rjwhv = hRemaining;
+                        this.m_listYAxes[i].m_fCachedTop = curY;
+                        this.m_listYAxes[i].m_fCachedHeight = hRemaining;
                     }
 
                     curY += (int)hRemaining + gap;
@@ -716,12 +716,12 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                     hCurrent = 0;
                 }
 
-                bDoUpdate |= this.m_listYAxes[iCountAxesY].rjwhw != curY;
-                bDoUpdate |= this.m_listYAxes[iCountAxesY].rjwhv != hCurrent;
+                bDoUpdate |= this.m_listYAxes[iCountAxesY].m_fCachedTop != curY;
+                bDoUpdate |= this.m_listYAxes[iCountAxesY].m_fCachedHeight != hCurrent;
                 if (bDoUpdate)
                 {
-                    this.m_listYAxes[iCountAxesY].rjwhw = curY;
-                    this.m_listYAxes[iCountAxesY].rjwhv = hCurrent;
+                    this.m_listYAxes[iCountAxesY].m_fCachedTop = curY;
+                    this.m_listYAxes[iCountAxesY].m_fCachedHeight = hCurrent;
                     this.m_listYAxes[iCountAxesY].rjwhu = true;
                 }
 
@@ -729,15 +729,15 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 // been assigned.
                 if (this.m_bAutoSpaceLegendBoxes)
                 {
-                    this.m_listYAxes[iCountAxesY].rjwhv -= (int)this.m_Chart.rjphh.rjrwk[iCountAxesY];
+                    this.m_listYAxes[iCountAxesY].m_fCachedHeight -= (int)this.m_Chart.rjphh.rjrwk[iCountAxesY];
                 }
             }
 
             // Both layouts end by clamping the last axis's height to zero or more and flagging it,
             // even when nothing else changed.
-            if (this.m_listYAxes[iCountAxesY].rjwhv < 0)
+            if (this.m_listYAxes[iCountAxesY].m_fCachedHeight < 0)
             {
-                this.m_listYAxes[iCountAxesY].rjwhv = 0;
+                this.m_listYAxes[iCountAxesY].m_fCachedHeight = 0;
             }
 
             this.m_listYAxes[iCountAxesY].rjwhu = true;

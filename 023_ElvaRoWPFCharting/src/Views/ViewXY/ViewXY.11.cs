@@ -138,7 +138,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 			get { return m_barViewOptions; }
 			set
 			{
-				SetBarViewOptions(value);
+				Set_BarViewOptions(value);
 			}
 		}
 
@@ -154,8 +154,8 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 			get { return m_tbMarginBorder as ThinBorderXY; }
 			set
 			{
-				this.SetBorder(value);
-				this.NotifyChanged(this, this, 0, "");
+				this.Set_MarginBorder(value);
+				this.OnPropertyChanged(this, this, 0, "");
 			}
 		}
 
@@ -190,9 +190,9 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 				}
 				else
 				{
-					this.CreateDefaultXAxis();
+					this.initAxisX();
 				}
-				this.NotifyChanged(this, this, 0, "");
+				this.OnPropertyChanged(this, this, 0, "");
 			}
 		}
 
@@ -225,9 +225,9 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 				}
 				else
 				{
-					this.CreateDefaultYAxis();
+					this.initAxisY();
 				}
-				this.NotifyChanged(this, this, 0, "");
+				this.OnPropertyChanged(this, this, 0, "");
 			}
 		}
 
@@ -241,7 +241,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 			get { return this.m_zoomPanOptions; }
 			set
 			{
-				this.SetZoomPanOptions(value);
+				this.Set_ZoomPanOptions(value);
 			}
 		}
 
@@ -273,7 +273,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 				{
 					this.m_listAnnotations = new AnnotationXYList();
 				}
-				this.NotifyChanged(this, this, 0, "");
+				this.OnPropertyChanged(this, this, 0, "");
 			}
 		}
 		/// <summary>
@@ -286,8 +286,8 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 			get {return this.m_axisLayout;}
 			set
 			{
-				this.SetAxisLayout(value);
-				this.NotifyChanged(this, this, 0, "");
+				this.Set_AxisLayout(value);
+				this.OnPropertyChanged(this, this, 0, "");
 			}
 		}
 
@@ -351,7 +351,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 				{
 					this.m_listPointLineSeries = new PointLineSeriesList();
 				}
-				this.NotifyChanged(this, this, 0, "");
+				this.OnPropertyChanged(this, this, 0, "");
 			}
 		}
 
@@ -381,7 +381,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 				{
 					this.m_listFreeformPointLineSeries = new FreeformPointLineSeriesList();
 				}
-				this.NotifyChanged(this, this, 0, "");
+				this.OnPropertyChanged(this, this, 0, "");
 			}
 		}
 
@@ -411,7 +411,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 				{
 					this.m_listSampleDataSeries = new SampleDataSeriesList();
 				}
-				this.NotifyChanged(this, this, 0, "");
+				this.OnPropertyChanged(this, this, 0, "");
 			}
 		}
 
@@ -441,7 +441,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 				{
 					this.m_listSampleDataBlockSeries = new SampleDataBlockSeriesList();
 				}
-				this.NotifyChanged(this, this, 0, "");
+				this.OnPropertyChanged(this, this, 0, "");
 			}
 		}
 
@@ -471,7 +471,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 				{
 					this.m_listLiteLineSeries = new LiteLineSeriesList();
 				}
-				this.NotifyChanged(this, this, 0, "");
+				this.OnPropertyChanged(this, this, 0, "");
 			}
 		}
 
@@ -501,7 +501,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 				{
 					this.m_listLiteFreeformLineSeries = new LiteFreeformLineSeriesList();
 				}
-				this.NotifyChanged(this, this, 0, "");
+				this.OnPropertyChanged(this, this, 0, "");
 			}
 		}
 
@@ -531,7 +531,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 				{
 					this.m_listDigitalLineSeries = new DigitalLineSeriesList();
 				}
-				this.NotifyChanged(this, this, 0, "");
+				this.OnPropertyChanged(this, this, 0, "");
 			}
 		}
 
@@ -561,7 +561,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 				{
 					this.m_listStockStickSeries = new StockSeriesList();
 				}
-				this.NotifyChanged(this, this, 0, "");
+				this.OnPropertyChanged(this, this, 0, "");
 			}
 		}
 
@@ -591,7 +591,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 				{
 					this.m_listLineCollections = new LineCollectionList();
 				}
-				this.NotifyChanged(this, this, 0, "");
+				this.OnPropertyChanged(this, this, 0, "");
 			}
 		}
 
@@ -621,7 +621,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 				{
 					this.m_listIntensityGridSeries = new IntensityGridSeriesList();
 				}
-				this.NotifyChanged(this, this, 0, "");
+				this.OnPropertyChanged(this, this, 0, "");
 			}
 		}
 
@@ -651,7 +651,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 				{
 					this.m_listIntensityMeshSeries = new IntensityMeshSeriesList();
 				}
-				this.NotifyChanged(this, this, 0, "");
+				this.OnPropertyChanged(this, this, 0, "");
 			}
 		}
 
@@ -681,7 +681,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 				{
 					this.m_listHighLowSeries = new HighLowSeriesList();
 				}
-				this.NotifyChanged(this, this, 0, "");
+				this.OnPropertyChanged(this, this, 0, "");
 			}
 		}
 
@@ -711,7 +711,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 				{
 					this.m_listAreaSeries = new AreaSeriesList();
 				}
-				this.NotifyChanged(this, this, 0, "");
+				this.OnPropertyChanged(this, this, 0, "");
 			}
 		}
 
@@ -741,7 +741,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 				{
 					this.m_listConstantLineSeries = new ConstantLineList();
 				}
-				this.NotifyChanged(this, this, 0, "");
+				this.OnPropertyChanged(this, this, 0, "");
 			}
 		}
 
@@ -771,7 +771,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 				{
 					this.m_listBands = new BandList();
 				}
-				this.NotifyChanged(this, this, 0, "");
+				this.OnPropertyChanged(this, this, 0, "");
 			}
 		}
 
@@ -801,7 +801,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 				{
 					this.m_listBarSeries = new BarSeriesList();
 				}
-				this.NotifyChanged(this, this, 0, "");
+				this.OnPropertyChanged(this, this, 0, "");
 			}
 		}
 
@@ -831,7 +831,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 				{
 					this.m_listPolygonSeries = new PolygonSeriesList();
 				}
-				this.NotifyChanged(this, this, 0, "");
+				this.OnPropertyChanged(this, this, 0, "");
 			}
 		}
 
@@ -861,7 +861,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 				{
 					this.m_listCursors = new LineSeriesCursorList();
 				}
-				this.NotifyChanged(this, this, 0, "");
+				this.OnPropertyChanged(this, this, 0, "");
 			}
 		}
 
@@ -891,7 +891,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 				{
 					this.m_listChartEventMarkers = new ChartEventMarkerList();
 				}
-				this.NotifyChanged(this, this, 0, "");
+				this.OnPropertyChanged(this, this, 0, "");
 			}
 		}
 
@@ -940,7 +940,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 					this.m_map = new Map((IChartNode)this, this.m_listXAxes[iAxisXIndex], this.m_listYAxes[iAxisYIndex]);
 				}
 
-				this.NotifyChanged(this, this, 0, "");
+				this.OnPropertyChanged(this, this, 0, "");
 			}
 		}
 
@@ -954,8 +954,8 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 			get { return this.m_autoLabelLocator; }
 			set
 			{
-				this.SetTitlesAutoPlacement(value);
-				this.NotifyChanged(this, this, 0, "");
+				this.Set_AutoLabelLocator(value);
+				this.OnPropertyChanged(this, this, 0, "");
 			}
 		}
 
@@ -985,7 +985,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 				{
 					this.m_listLegendBoxes = new LegendBoxXYList();
 				}
-				this.NotifyChanged(this, this, 0, "");
+				this.OnPropertyChanged(this, this, 0, "");
 			}
 		}
 
@@ -1015,7 +1015,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 				{
 					this.m_listImageLayers = new ImageLayerList();
 				}
-				this.NotifyChanged(this, this, 0, "");
+				this.OnPropertyChanged(this, this, 0, "");
 			}
 		}
 
@@ -1034,7 +1034,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 				if (this.m_bAutoSpaceLegendBoxes != value)
 				{
 					this.m_bAutoSpaceLegendBoxes = value;
-					this.NotifyChanged(this, this, 1024u, "");
+					this.OnPropertyChanged(this, this, 1024u, "");
 				}
 			}
 		}
@@ -1054,7 +1054,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 				if (value != m_bUseMultithreadingForBlockSeries)
 				{
 					this.m_bUseMultithreadingForBlockSeries = value;
-					this.NotifyChanged(this, this, 0, "");
+					this.OnPropertyChanged(this, this, 0, "");
 				}
 			}
 		}
@@ -1071,7 +1071,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 			set
 			{
 				this.SetDataCursor(value);
-				this.NotifyChanged(this, this, 0, "");
+				this.OnPropertyChanged(this, this, 0, "");
 			}
 		}
 		#endregion
@@ -1083,8 +1083,8 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 		/// </summary>
 		private void ResetDragRectangle()
 		{
-			this.rjsep.MinX = this.rjsep.MinY = this.rjsep.MaxX = this.rjsep.MaxY = 0;
-			this.rjsep.State = DragState.None;
+			this.m_zoomingInfo.MinX = this.m_zoomingInfo.MinY = this.m_zoomingInfo.MaxX = this.m_zoomingInfo.MaxY = 0;
+			this.m_zoomingInfo.State = DragState.None;
 		}
 
 		/// <summary>
@@ -1402,7 +1402,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 				// No range check is applied, and NotifyChanged runs even when the value is
 				// unchanged.
 				this.m_dHeight = value;
-				this.NotifyChanged(this, this, 0, "");
+				this.OnPropertyChanged(this, this, 0, "");
 			}
 		}
 	

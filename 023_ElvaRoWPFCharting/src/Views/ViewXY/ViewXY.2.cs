@@ -1,3 +1,4 @@
+using ElvaRo.Common.InternalEnums;
 using System;
 using System.Collections.Generic;
 using ElvaRo.RenderingDefinitions;
@@ -110,7 +111,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
         /// <param name="wheelState">Wheel state.</param>
         internal void UpdateWheelZoomCursor(xtozd eventArgs, xtoyx modifiers, xtoyu wheelState)
         {
-            if (rjqpt == null)   // Safety
+            if (m_Parent == null)   // Safety
             {
                 // Do nothing
                 return;
@@ -180,7 +181,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 UserInteractiveObject uiO = mibMouseOn.Item as UserInteractiveObject;
                 if (uiO != null)
                 {
-                    uiO.rjxkk(eventArguments, eventType, xtoyw.rjona, false, bFirstInteraction, false);
+                    uiO.rjxkk(eventArguments, eventType, PositionOverStatus.Unknown, false, bFirstInteraction, false);
                     if (uiO.m_interactionState != UserInteractiveObject.InteractionState.Idle)
                     {
                         return true;
@@ -191,7 +192,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             // 2. Handle title click
             if (m_Chart.m_title != null && m_Chart.m_title.m_bVisible && m_Chart.m_title.m_bUserInteraction)
             {
-                m_Chart.m_title.rjxkk(eventArguments, eventType, xtoyw.rjona, true, bFirstInteraction, false);
+                m_Chart.m_title.rjxkk(eventArguments, eventType, PositionOverStatus.Unknown, true, bFirstInteraction, false);
                 if (m_Chart.m_title.rjrda != UserInteractiveObject.InteractionState.Idle)
                 {
                     mibMouseOn.Item = m_Chart.m_title;
@@ -256,7 +257,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                         return true;
                     }
 
-                    ls.InteractiveDeviceStateChanged(eventArguments, eventType, xtoyw.rjona, true, bFirstInteraction, false);
+                    ls.InteractiveDeviceStateChanged(eventArguments, eventType, PositionOverStatus.Unknown, true, bFirstInteraction, false);
                     if (ls.m_interactionState != UserInteractiveObject.InteractionState.Idle)
                     {
                         mibMouseOn.Item = ls;
@@ -284,7 +285,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                         if (ac.m_bVisible && !ac.m_bBehind && !ac.m_bRenderBehindAxes)
                         {
                             // The result is ignored, so a hit here never stops dispatch.
-                            ac.InteractiveDeviceStateChanged(eventArguments, eventType, xtoyw.rjona, false, false, false);
+                            ac.InteractiveDeviceStateChanged(eventArguments, eventType, PositionOverStatus.Unknown, false, false, false);
                         }
                     }
                 }
@@ -300,7 +301,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                     // to false rather than its prior value, and rjrdd and rjwky are reset, on
                     // every event.
                     acH.m_bUserInteraction = true;
-                    acH.InteractiveDeviceStateChanged(eventArguments, eventType, xtoyw.rjona, true, bFirstInteraction, false);
+                    acH.InteractiveDeviceStateChanged(eventArguments, eventType, PositionOverStatus.Unknown, true, bFirstInteraction, false);
                     if (acH.m_interactionState != UserInteractiveObject.InteractionState.Idle)
                     {
                         m_Chart.rjpyw(acH, eventArguments);
@@ -313,17 +314,17 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 
             // 3. Titles
             // 3.1 Titles 
-            int iTitleCount = rjrze.Count;
+            int iTitleCount = m_listGraphSurfaces.Count;
             if (iTitleCount > 0)
             {
                 // Titles are tested from the highest index down, and the first non-Idle title ends
                 // dispatch.
                 for (int ti = iTitleCount - 1; 0 <= ti; ti--)
                 {
-                    if (rjrze[ti].rjnoy != null)
+                    if (m_listGraphSurfaces[ti].m_titleRelated != null)
                     {
-                        Charting.Titles.TitleBase ut = rjrze[ti].rjnoy as Charting.Titles.TitleBase;
-                        ut.InteractiveDeviceStateChanged(eventArguments, eventType, xtoyw.rjona, false, bFirstInteraction, false);
+                        Charting.Titles.TitleBase ut = m_listGraphSurfaces[ti].m_titleRelated as Charting.Titles.TitleBase;
+                        ut.InteractiveDeviceStateChanged(eventArguments, eventType, PositionOverStatus.Unknown, false, bFirstInteraction, false);
                         if (ut.m_interactionState != UserInteractiveObject.InteractionState.Idle)
                         {
                             mibMouseOn.Item = ut;
@@ -334,15 +335,15 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             }
 
             // 3.2 Titles - TOP
-            int iTitleTopCount = rjseq.Count;
+            int iTitleTopCount = m_listPolygonSeriesTitles.Count;
             if (iTitleTopCount > 0)
             {
                 for (int ti = iTitleTopCount - 1; 0 <= ti; ti--)
                 {
-                    if (rjseq[ti].rjnoy != null)
+                    if (m_listPolygonSeriesTitles[ti].m_titleRelated != null)
                     {
-                        Charting.Titles.TitleBase ut = rjseq[ti].rjnoy as Charting.Titles.TitleBase;
-                        ut.InteractiveDeviceStateChanged(eventArguments, eventType, xtoyw.rjona, false, bFirstInteraction, false);
+                        Charting.Titles.TitleBase ut = m_listPolygonSeriesTitles[ti].m_titleRelated as Charting.Titles.TitleBase;
+                        ut.InteractiveDeviceStateChanged(eventArguments, eventType, PositionOverStatus.Unknown, false, bFirstInteraction, false);
                         if (ut.m_interactionState != UserInteractiveObject.InteractionState.Idle)
                         {
                             mibMouseOn.Item = ut;
@@ -353,15 +354,15 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             }
 
             // 3.3 Titles - BOTTOM
-            int iTitleBottomCount = rjset.Count;
+            int iTitleBottomCount = m_listBandTitles.Count;
             if (iTitleBottomCount > 0)
             {
                 for (int ti = iTitleBottomCount - 1; 0 <= ti; ti--)
                 {
-                    if (rjset[ti].rjnoy != null)
+                    if (m_listBandTitles[ti].m_titleRelated != null)
                     {
-                        Charting.Titles.TitleBase ut = rjset[ti].rjnoy as Charting.Titles.TitleBase;
-                        ut.InteractiveDeviceStateChanged(eventArguments, eventType, xtoyw.rjona, false, bFirstInteraction, false);
+                        Charting.Titles.TitleBase ut = m_listBandTitles[ti].m_titleRelated as Charting.Titles.TitleBase;
+                        ut.InteractiveDeviceStateChanged(eventArguments, eventType, PositionOverStatus.Unknown, false, bFirstInteraction, false);
                         if (ut.m_interactionState != UserInteractiveObject.InteractionState.Idle)
                         {
                             mibMouseOn.Item = ut;
@@ -382,7 +383,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                     Charting.Titles.TitleBase axisTitle = m_listYAxes[ai].m_title;
                     if (axisTitle.m_bVisible && axisTitle.m_bUserInteraction)
                     {
-                        axisTitle.InteractiveDeviceStateChanged(eventArguments, eventType, xtoyw.rjona, false, bFirstInteraction, false);
+                        axisTitle.InteractiveDeviceStateChanged(eventArguments, eventType, PositionOverStatus.Unknown, false, bFirstInteraction, false);
                         if (axisTitle.m_interactionState != UserInteractiveObject.InteractionState.Idle)
                         {
                             mibMouseOn.Item = axisTitle;
@@ -398,7 +399,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                     Charting.Titles.TitleBase axisUnits = m_listYAxes[ai].m_units;
                     if (axisUnits.m_bVisible && axisUnits.m_bUserInteraction)
                     {
-                        axisUnits.InteractiveDeviceStateChanged(eventArguments, eventType, xtoyw.rjona, false, bFirstInteraction, false);
+                        axisUnits.InteractiveDeviceStateChanged(eventArguments, eventType, PositionOverStatus.Unknown, false, bFirstInteraction, false);
                         if (axisUnits.m_interactionState != UserInteractiveObject.InteractionState.Idle)
                         {
                             mibMouseOn.Item = axisUnits;
@@ -419,7 +420,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                         Charting.Titles.TitleBase axisTitle = m_listXAxes[ai].m_title;
                         if (axisTitle.m_bVisible && axisTitle.m_bUserInteraction)
                         {
-                            axisTitle.InteractiveDeviceStateChanged(eventArguments, eventType, xtoyw.rjona, false, bFirstInteraction, false);
+                            axisTitle.InteractiveDeviceStateChanged(eventArguments, eventType, PositionOverStatus.Unknown, false, bFirstInteraction, false);
                             if (axisTitle.m_interactionState != UserInteractiveObject.InteractionState.Idle)
                             {
                                 mibMouseOn.Item = axisTitle;
@@ -435,7 +436,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                         Charting.Titles.TitleBase axisUnits = m_listXAxes[ai].m_units;
                         if (axisUnits.m_bVisible && axisUnits.m_bUserInteraction)
                         {
-                            axisUnits.InteractiveDeviceStateChanged(eventArguments, eventType, xtoyw.rjona, false, bFirstInteraction, false);
+                            axisUnits.InteractiveDeviceStateChanged(eventArguments, eventType, PositionOverStatus.Unknown, false, bFirstInteraction, false);
                             if (axisUnits.m_interactionState != UserInteractiveObject.InteractionState.Idle)
                             {
                                 mibMouseOn.Item = axisUnits;
@@ -454,7 +455,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 // set, so no annotation is also handled by pass 2.1 or pass 7.
                 if (ac.m_bVisible && ac.m_bBehind ^ ac.m_bRenderBehindAxes)
                 {
-                    ac.InteractiveDeviceStateChanged(eventArguments, eventType, xtoyw.rjona, false, bFirstInteraction, false);
+                    ac.InteractiveDeviceStateChanged(eventArguments, eventType, PositionOverStatus.Unknown, false, bFirstInteraction, false);
                     if (ac.m_interactionState != UserInteractiveObject.InteractionState.Idle)
                     {
                         mibMouseOn.Item = ac;
@@ -477,7 +478,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                             if (hasChanged)
                             {
                                 // re-render highlight
-                                rjxjx(this, this, 0u, "");
+                                OnPropertyChanged(this, this, 0u, "");
                             }
                         }
                         return true;
@@ -505,7 +506,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                     {
                         csrH = cs;
                     }
-                    cs.InteractiveDeviceStateChanged(eventArguments, eventType, xtoyw.rjona, false, bFirstInteraction, false);
+                    cs.InteractiveDeviceStateChanged(eventArguments, eventType, PositionOverStatus.Unknown, false, bFirstInteraction, false);
                     if (cs.m_interactionState != UserInteractiveObject.InteractionState.Idle)
                     {
                         mibMouseOn.Item = cs;
@@ -533,7 +534,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             {
                 ChartEventMarker em = m_listChartEventMarkers[bi];
                 // The handler's return value is added to bHandled.
-                bHandled |= em.InteractiveDeviceStateChanged(eventArguments, eventType, xtoyw.rjona, false, bFirstInteraction, false);
+                bHandled |= em.InteractiveDeviceStateChanged(eventArguments, eventType, PositionOverStatus.Unknown, false, bFirstInteraction, false);
                 if (em.m_interactionState != UserInteractiveObject.InteractionState.Idle)
                 {
                     // A marker without rjrdq is forced back to Idle, yet the event still counts as
@@ -565,7 +566,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 // check after 5.2.
                 if (em.m_label != null && em.m_label.m_bVisible)
                 {
-                    em.m_label.InteractiveDeviceStateChanged(eventArguments, eventType, xtoyw.rjona, false, bFirstInteraction, false);
+                    em.m_label.InteractiveDeviceStateChanged(eventArguments, eventType, PositionOverStatus.Unknown, false, bFirstInteraction, false);
                     if (em.m_label.m_interactionState != UserInteractiveObject.InteractionState.Idle)
                     {
                         if (!em.m_label.rjrdq)
@@ -612,7 +613,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                         SeriesEventMarker em = listSEM[bi];
                         if (em.m_bVisible)
                         {
-                            em.InteractiveDeviceStateChanged(eventArguments, eventType, xtoyw.rjona, false, bFirstInteraction, false);
+                            em.InteractiveDeviceStateChanged(eventArguments, eventType, PositionOverStatus.Unknown, false, bFirstInteraction, false);
                             if (em.m_interactionState != UserInteractiveObject.InteractionState.Idle)
                             {
                                 if (!em.m_bClipInsideGraph)
@@ -636,7 +637,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                             }
                             else if (em.m_label != null && em.m_label.m_bVisible)
                             {
-                                em.m_label.InteractiveDeviceStateChanged(eventArguments, eventType, xtoyw.rjona, false, bFirstInteraction, false);
+                                em.m_label.InteractiveDeviceStateChanged(eventArguments, eventType, PositionOverStatus.Unknown, false, bFirstInteraction, false);
                                 if (em.m_label.m_interactionState != UserInteractiveObject.InteractionState.Idle)
                                 {
                                     if (!em.m_label.rjrdq)
@@ -672,7 +673,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 AxisXYBase ax = axes[ai];
                 if (ax != null && ax.m_bVisible)
                 {
-                    ax.rjxkk(eventArguments, eventType, xtoyw.rjona, true, bFirstInteraction, false);
+                    ax.rjxkk(eventArguments, eventType, PositionOverStatus.Unknown, true, bFirstInteraction, false);
                     // All visible axes receive the event. The last axis not in rjsnf state becomes
                     // the stored object.
                     if (ax.rjwfv != AxisXYBase.mmaib.rjsnf)
@@ -703,7 +704,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                     {
                         csrH = cs;
                     }
-                    cs.InteractiveDeviceStateChanged(eventArguments, eventType, xtoyw.rjona, false, bFirstInteraction, false);
+                    cs.InteractiveDeviceStateChanged(eventArguments, eventType, PositionOverStatus.Unknown, false, bFirstInteraction, false);
                     if (cs.m_interactionState != UserInteractiveObject.InteractionState.Idle)
                     {
                         mibMouseOn.Item = cs;
@@ -733,7 +734,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 AnnotationXY ac = m_Chart.rjpiy[ia];
                 if (ac.m_bVisible && ac.m_bBehind && ac.m_bRenderBehindAxes)
                 {
-                    ac.InteractiveDeviceStateChanged(eventArguments, eventType, xtoyw.rjona, false, bFirstInteraction, false);
+                    ac.InteractiveDeviceStateChanged(eventArguments, eventType, PositionOverStatus.Unknown, false, bFirstInteraction, false);
                     if (ac.m_interactionState != UserInteractiveObject.InteractionState.Idle)
                     {
                         mibMouseOn.Item = ac;
@@ -756,7 +757,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                             if (hasChanged)
                             {
                                 // re-render highlight
-                                rjxjx(this, this, 0u, "");
+                                OnPropertyChanged(this, this, 0u, "");
                             }
                         }
                         return true;
@@ -796,7 +797,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             for (int i = 0; i < seriesList.Count; i++)
             {
                 SeriesBaseXY seriesBaseXY2 = seriesList[i];
-                seriesBaseXY2.rjxkk(eventArguments, eventType, xtoyw.rjona, true, firstInteraction, false);
+                seriesBaseXY2.rjxkk(eventArguments, eventType, PositionOverStatus.Unknown, true, firstInteraction, false);
                 if (seriesBaseXY2.m_interactionState != 0)
                 {
                     result = true;

@@ -1,3 +1,4 @@
+using ElvaRo.Common.InternalEnums;
 using System.Collections.Generic;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.WPF.Charting.Annotations;
@@ -133,27 +134,27 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY {
 			#region AXES OTHER TITLES
 
 			// the titles are checked here to respect the layering order
-			int countTitles = rjrze.Count;
+			int countTitles = m_listGraphSurfaces.Count;
 			if(ZoomPanStateInternal != ZoomPanState.RectangleZooming && 0 < countTitles) {
 				for(int i = countTitles -1; 0 <=i; i--) { // must be like this to respect layering order
-					if(rjrze[i].rjnoy != null) {
-						HandleDeviceButtonUpAction(eventArguments, eventType, bWasOutOfRange, ref canSelect, ref ret, rjrze[i].rjnoy as TitleBase);
+					if(m_listGraphSurfaces[i].m_titleRelated != null) {
+						HandleDeviceButtonUpAction(eventArguments, eventType, bWasOutOfRange, ref canSelect, ref ret, m_listGraphSurfaces[i].m_titleRelated as TitleBase);
 					}
 				}
 			}
-			int _2bottomTitles = rjseq.Count;
+			int _2bottomTitles = m_listPolygonSeriesTitles.Count;
 			if(ZoomPanStateInternal != ZoomPanState.RectangleZooming && 0 < _2bottomTitles) {
 				for(int i = _2bottomTitles - 1; 0 <= i; i--) { // must be like this to respect layering order
-					if(rjseq[i].rjnoy != null) {
-						HandleDeviceButtonUpAction(eventArguments, eventType, bWasOutOfRange, ref canSelect, ref ret, rjseq[i].rjnoy as TitleBase);
+					if(m_listPolygonSeriesTitles[i].m_titleRelated != null) {
+						HandleDeviceButtonUpAction(eventArguments, eventType, bWasOutOfRange, ref canSelect, ref ret, m_listPolygonSeriesTitles[i].m_titleRelated as TitleBase);
 					}
 				}
 			}
-			int rightTitles = rjset.Count;
+			int rightTitles = m_listBandTitles.Count;
 			if(ZoomPanStateInternal != ZoomPanState.RectangleZooming && 0 < rightTitles) {
 				for(int i = rightTitles - 1; 0 <= i; i--) { // must be like this to respect layering order
-					if(rjset[i].rjnoy != null) {
-						HandleDeviceButtonUpAction(eventArguments, eventType, bWasOutOfRange, ref canSelect, ref ret, rjset[i].rjnoy as TitleBase);
+					if(m_listBandTitles[i].m_titleRelated != null) {
+						HandleDeviceButtonUpAction(eventArguments, eventType, bWasOutOfRange, ref canSelect, ref ret, m_listBandTitles[i].m_titleRelated as TitleBase);
 					}
 				}
 			}
@@ -229,11 +230,11 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY {
 				}
 				#endregion
 
-				// A series that forbids dragging is dropped from rjseb before the axes, so the
+				// A series that forbids dragging is dropped from m_seriesDragged before the axes, so the
 				// axis loop runs in its normal, non-drop form.
-				if(rjseb != null)
-					if(rjseb.m_bDisableDragging)
-						rjseb = null;
+				if(m_seriesDragged != null)
+					if(m_seriesDragged.m_bDisableDragging)
+						m_seriesDragged = null;
 				#region point-line series PRE AXES
 
 				List<SeriesBaseXY> pointLineSeries = rjsiu();
@@ -242,7 +243,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY {
 				List<AxisXYBase> axes = new List<AxisXYBase>(20);
 				axes.AddRange(m_listYAxes);
 				axes.AddRange(m_listXAxes);
-				if(rjseb == null) {
+				if(m_seriesDragged == null) {
 					for (int i = 0; i < axes.Count; i++) {
 						AxisXYBase axis = axes[i];
 						if(axis == null || !axis.m_bVisible)
@@ -250,7 +251,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY {
 						// ret becomes true when the axis already held in mibMouseOn.Item is visited,
 						// even if rjxkk reports nothing.
 						ret |= mibMouseOn.Item == axis;
-						bool tmp = axis.rjxkk(eventArguments, eventType, xtoyw.rjona, true, bWasOutOfRange, false);
+						bool tmp = axis.rjxkk(eventArguments, eventType, PositionOverStatus.Unknown, true, bWasOutOfRange, false);
 						if (tmp) {
 							// Only the first axis that reports a hit while canSelect is true
 							// becomes mibMouseOn.Item; later hits are set idle instead.
@@ -286,25 +287,25 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY {
 					for(int i = 0; i < axes.Count; i++) {
 						AxisXYBase axis = axes[i];
 						if(axis != null) {
-							axis.rjxkk(eventArguments, eventType, xtoyw.rjona, true, bWasOutOfRange, false);
+							axis.rjxkk(eventArguments, eventType, PositionOverStatus.Unknown, true, bWasOutOfRange, false);
 							// The drop completes on the first axis, Y before X, whose rjwfv is
 							// kerfj.rjwgy and that allows series drag-drop. Returning here means
 							// later axes never get rjxkk.
 							if(axis.m_eDragDropState == AxisXYBase.DragDropState.SeriesOver && axis.m_bAllowSeriesDragDrop) {
-								// FreeAllLegendBoxIconData and the rjxjx notification run only when the target index
+								// FreeAllLegendBoxIconData and the OnPropertyChanged notification run only when the target index
 								// differs; the manager call and the reset below run even when it
 								// is unchanged.
-								if(rjseb.m_iAssignYAxisIndex != i) {
-									rjseb.AssignYAxisIndex = i;
+								if(m_seriesDragged.m_iAssignYAxisIndex != i) {
+									m_seriesDragged.AssignYAxisIndex = i;
 									FreeAllLegendBoxIconData();
-									rjseb.rjrda = UserInteractiveObject.InteractionState.Idle;
-									((IChartNodeInt)m_Chart).rjxjx(this, rjseb, 1u, "");
+									m_seriesDragged.m_interactionState = UserInteractiveObject.InteractionState.Idle;
+									((IChartNodeInt)m_Chart).OnPropertyChanged(this, m_seriesDragged, 1u, "");
 								}
 								if(m_Chart.m_chartManager != null)
-									m_Chart.m_chartManager.rjvts(m_Chart, this, rjseb);
-								rjseb.rjrda = UserInteractiveObject.InteractionState.Idle;
-								rjseb.FreeDrawData(false);
-								rjseb = null;
+									m_Chart.m_chartManager.rjvts(m_Chart, this, m_seriesDragged);
+								m_seriesDragged.m_interactionState = UserInteractiveObject.InteractionState.Idle;
+								m_seriesDragged.FreeDrawData(false);
+								m_seriesDragged = null;
 								mibMouseOn.Item = axis;
 								HandleAnnotationsDeviceButtonUp(eventArguments, eventType, bWasOutOfRange, ref canSelect, ref ret, countAnnotation, true, true);
 								return true;// for sure
@@ -318,9 +319,9 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY {
 					// assign new graph...
 					if(m_Chart.m_chartManager != null) {
 						// No axis took the dropped series, so the manager gets it with the release
-						// point; without a manager rjseb stays set.
-						m_Chart.m_chartManager.rjvtq(m_Chart, this, rjseb, new PointFloatXY((float)mouseX, (float)mouseY));
-						rjseb = null;
+						// point; without a manager m_seriesDragged stays set.
+						m_Chart.m_chartManager.rjvtq(m_Chart, this, m_seriesDragged, new PointFloatXY((float)mouseX, (float)mouseY));
+						m_seriesDragged = null;
 					}
 
 					#region chart event markers
@@ -340,16 +341,16 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY {
 								}
 							}
 						}
-						if(rjseb != null) {
-							HandleDeviceButtonUpAction(eventArguments, eventType, bWasOutOfRange, ref canSelect, ref ret, rjseb);
+						if(m_seriesDragged != null) {
+							HandleDeviceButtonUpAction(eventArguments, eventType, bWasOutOfRange, ref canSelect, ref ret, m_seriesDragged);
 							// The dragged series becomes the selected object, and whatever was
 							// selected before is set idle.
-							if(mibMouseOn.Item != null && mibMouseOn.Item != rjseb) {
+							if(mibMouseOn.Item != null && mibMouseOn.Item != m_seriesDragged) {
 								SetInteractiveObjectToIdle(mibMouseOn.Item as UserInteractiveObject);
-								rjseb.rjrdb = UserInteractiveObject.InteractionState.Selected;
-								rjseb.rjrda = UserInteractiveObject.InteractionState.Release;
+								m_seriesDragged.m_enumPrevState = UserInteractiveObject.InteractionState.Selected;
+								m_seriesDragged.m_interactionState = UserInteractiveObject.InteractionState.Release;
 							}
-							mibMouseOn.Item = rjseb;
+							mibMouseOn.Item = m_seriesDragged;
 						}
 						else
 							HandleSeriesDeviceButtonClicked(eventArguments, eventType, bWasOutOfRange, ref canSelect, pointLineSeries);
@@ -409,7 +410,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY {
 				rjrye = RectangleRD.Empty;
 				rjryf = RectangleRD.Empty;
 				ZoomPanStateInternal = ZoomPanState.None;
-				rjsep.rjsjv();
+				m_zoomingInfo.Reset();
 			}
 			#endregion
 			else if(ZoomPanStateInternal == ZoomPanState.Panning) {

@@ -1,3 +1,4 @@
+using ElvaRo.Common.InternalEnums;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -30,12 +31,12 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 }
                 limitInsideGraph = m_zoomPanOptions.m_bRectangleZoomLimitInsideGraph;
             }
-            // This block runs only while rjsep.rjsjt is false, and it sets the flag. The start
+            // This block runs only while m_zoomingInfo.StartPositionSet is false, and it sets the flag. The start
             // point and the zoom axes are therefore chosen once and reused by later calls until
             // the flag is cleared.
-            if (m_listXAxes != null && m_listYAxes != null && !rjsep.rjsjt)
+            if (m_listXAxes != null && m_listYAxes != null && !m_zoomingInfo.StartPositionSet)
             {
-				rjsep.rjsjv(); rjsep.rjsjt = true;
+				m_zoomingInfo.Reset(); m_zoomingInfo.StartPositionSet = true;
                 AxisY zoomYAxis = null;
                 // In the Layered layout, the first zoom-enabled Y axis is taken wherever the
                 // pointer is. In other layouts, the first zoom-enabled axis whose segment contains
@@ -60,33 +61,33 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                     }
                 }
                 AxisX zoomXAxis = GetZoomingXAxis();
-				rjsep.rjsjp.X=startX; rjsep.rjsjp.Y=startY; rjsep.rjqun=zoomXAxis; rjsep.rjsjr=zoomYAxis;
+				m_zoomingInfo.ZoomStart.X=startX; m_zoomingInfo.ZoomStart.Y=startY; m_zoomingInfo.XAxis=zoomXAxis; m_zoomingInfo.StartingYAxis=zoomYAxis;
             }
-			rjsep.rjsju();
+			m_zoomingInfo.ClearMinMaxValues();
             // A zero-length drag gives rjopa in every mode. In AboutXYZoomOrigin, the state
             // depends on whether the two points lie on opposite sides of the X zoom origin.
-            if (zoomMode == RectangleZoomMode.AboutXYZoomOrigin && rjsep.rjqun != null)
+            if (zoomMode == RectangleZoomMode.AboutXYZoomOrigin && m_zoomingInfo.XAxis != null)
             {
                 if (startX == currentX && startY == currentY)
                 {
-					rjsep.rjsjs=urvsf.rjopa;
+					m_zoomingInfo.ZoomState=ZoomState.Idle;
                 }
                 else
                 {
-                    AxisX originXAxis = rjsep.rjqun;
+                    AxisX originXAxis = m_zoomingInfo.XAxis;
                     float originCoord = originXAxis.rjsie(originXAxis.m_dZoomOrigin, false, null);
-                    bool startBeforeOrigin = rjsep.rjsjp.X < originCoord;
-                    // rjsep.rjsjq still holds the point stored on the previous call at this step.
+                    bool startBeforeOrigin = m_zoomingInfo.ZoomStart.X < originCoord;
+                    // m_zoomingInfo.ZoomCurrent still holds the point stored on the previous call at this step.
                     // It is set to the current point only after the state is chosen, so this side
                     // test uses the previous current point.
-                    bool endBeforeOrigin = rjsep.rjsjq.X < originCoord;
+                    bool endBeforeOrigin = m_zoomingInfo.ZoomCurrent.X < originCoord;
                     if (startBeforeOrigin != endBeforeOrigin)
                     {
-						rjsep.rjsjs=urvsf.rjsjl;
+						m_zoomingInfo.ZoomState=ZoomState.ZoomingIn;
                     }
                     else
                     {
-						rjsep.rjsjs=urvsf.rjsjm;
+						m_zoomingInfo.ZoomState=ZoomState.ZoomingOut;
                     }
                 }
             }
@@ -94,63 +95,63 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             {
                 if (startY < currentY)
                 {
-					rjsep.rjsjs=urvsf.rjsjl;
+					m_zoomingInfo.ZoomState=ZoomState.ZoomingIn;
                 }
                 else if (currentY < startY)
                 {
-					rjsep.rjsjs=urvsf.rjsjm;
+					m_zoomingInfo.ZoomState=ZoomState.ZoomingOut;
                 }
                 else
                 {
-					rjsep.rjsjs=urvsf.rjopa;
+					m_zoomingInfo.ZoomState=ZoomState.Idle;
                 }
             }
             else if (zoomMode == RectangleZoomMode.AboutYAxisZoomOrigin)
             {
                 if (startX == currentX && startY == currentY)
                 {
-					rjsep.rjsjs=urvsf.rjopa;
+					m_zoomingInfo.ZoomState=ZoomState.Idle;
                 }
                 else
                 {
                     // Without a zoom Y axis, the origin coordinate falls back to startY.
                     int originY = startY;
-                    AxisY originYAxis = rjsep.rjsjr;
+                    AxisY originYAxis = m_zoomingInfo.StartingYAxis;
                     if (originYAxis != null)
                     {
                         originY = (int)originYAxis.rjsie(originYAxis.m_dZoomOrigin);
                     }
                     if (currentX < startX && originY < currentY)
                     {
-						rjsep.rjsjs=urvsf.rjsjl;
+						m_zoomingInfo.ZoomState=ZoomState.ZoomingIn;
                     }
                     else
                     {
-						rjsep.rjsjs=urvsf.rjsjm;
+						m_zoomingInfo.ZoomState=ZoomState.ZoomingOut;
                     }
                 }
             }
             else if (startX < currentX)
             {
-				rjsep.rjsjs=urvsf.rjsjl;
+				m_zoomingInfo.ZoomState=ZoomState.ZoomingIn;
             }
             else if (currentX < startX)
             {
-				rjsep.rjsjs=urvsf.rjsjm;
+				m_zoomingInfo.ZoomState=ZoomState.ZoomingOut;
             }
             else
             {
-				rjsep.rjsjs=urvsf.rjopa;
+				m_zoomingInfo.ZoomState=ZoomState.Idle;
             }
-            ChartTools.rjqru<int>(startX, currentX, out rjsep.rjriv, out rjsep.rjriw);
-            ChartTools.rjqru<int>(startY, currentY, out rjsep.rjsjn, out rjsep.rjsjo);
-            int minX = rjsep.rjriv;
-            int maxX = rjsep.rjriw;
-            int minY = rjsep.rjsjn;
-            int maxY = rjsep.rjsjo;
-			rjsep.rjsjq.X=currentX;
-			rjsep.rjsjq.Y=currentY;
-            // Every cancel path returns before the final store, so the rjsep bounds keep the raw
+            ChartTools.rjqru<int>(startX, currentX, out m_zoomingInfo.MinX, out m_zoomingInfo.MaxX);
+            ChartTools.rjqru<int>(startY, currentY, out m_zoomingInfo.MinY, out m_zoomingInfo.MaxY);
+            int minX = m_zoomingInfo.MinX;
+            int maxX = m_zoomingInfo.MaxX;
+            int minY = m_zoomingInfo.MinY;
+            int maxY = m_zoomingInfo.MaxY;
+			m_zoomingInfo.ZoomCurrent.X=currentX;
+			m_zoomingInfo.ZoomCurrent.Y=currentY;
+            // Every cancel path returns before the final store, so the m_zoomingInfo bounds keep the raw
             // values written just above rather than clamped ones.
             Action cancelZoom = rjsjk;
             // Modes that need an axis cancel when the axis picked for the drag is null. Rectangle
@@ -162,21 +163,21 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 case RectangleZoomMode.AboutXAxisZoomOrigin:
                 case RectangleZoomMode.AboutYAxisZoomOrigin:
                 case RectangleZoomMode.AboutXYZoomOrigin:
-                    if (rjsep.rjqun == null || rjsep.rjsjr == null)
+                    if (m_zoomingInfo.XAxis == null || m_zoomingInfo.StartingYAxis == null)
                     {
                         cancelZoom.Invoke();
                         return;
                     }
                     break;
                 case RectangleZoomMode.Horizontal:
-                    if (rjsep.rjqun == null)
+                    if (m_zoomingInfo.XAxis == null)
                     {
                         cancelZoom.Invoke();
                         return;
                     }
                     break;
                 case RectangleZoomMode.Vertical:
-                    if (rjsep.rjsjr == null)
+                    if (m_zoomingInfo.StartingYAxis == null)
                     {
                         cancelZoom.Invoke();
                         return;
@@ -287,12 +288,12 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                     }
                 }
             }
-			rjsep.rjriv=minX; rjsep.rjsjn=minY; rjsep.rjriw=maxX; rjsep.rjsjo=maxY;
+			m_zoomingInfo.MinX=minX; m_zoomingInfo.MinY=minY; m_zoomingInfo.MaxX=maxX; m_zoomingInfo.MaxY=maxY;
         }
         /// <summary>
         /// In the Layered layout, the rectangle is clamped to the full graph height only when
         /// limiting is on. In other layouts it is always clamped to the zoom Y axis segment,
-        /// whatever the limit option. rjsep.rjsjr is non-null here because every mode that calls
+        /// whatever the limit option. m_zoomingInfo.StartingYAxis is non-null here because every mode that calls
         /// this cancels without a Y axis.
         /// </summary>
         private void ClampZoomRectangleVertically(bool limitInsideGraph, ref int top, ref int bottom)
@@ -306,7 +307,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 return;
             }
             float segmentTop, segmentHeight;
-            rjsep.rjsjr.GetGraphSegmentTopAndHeight(out segmentTop, out segmentHeight);
+            m_zoomingInfo.StartingYAxis.GetGraphSegmentTopAndHeight(out segmentTop, out segmentHeight);
             ChartTools.rjqrx<int>((int)segmentTop, (int)(segmentTop + segmentHeight), ref top, ref bottom);
         }
         /// <summary>
@@ -316,7 +317,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
         /// </summary>
         private bool CalculateZoomOriginRangeX(int x, bool limitInsideGraph, out int left, out int right)
         {
-            AxisX axis = rjsep.rjqun;
+            AxisX axis = m_zoomingInfo.XAxis;
             if (axis == null)
             {
                 left = right = 0;
@@ -351,13 +352,13 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
         }
         /// <summary>
         /// There is no null check here. Callers reach it only in modes that have already cancelled
-        /// when rjsep.rjsjr is null.
+        /// when m_zoomingInfo.StartingYAxis is null.
         /// </summary>
         private bool CalculateZoomOriginRangeY(int y, bool limitInsideGraph, out int top, out int bottom)
         {
-            AxisY axis = rjsep.rjsjr;
+            AxisY axis = m_zoomingInfo.StartingYAxis;
             double value;
-            axis.CoordToValueInternal((float)y, out value);
+            axis.CoordToValueNonDPI((float)y, out value);
             double halfSpan = value - axis.m_dZoomOrigin;
             if (halfSpan < 0)
             {
@@ -911,9 +912,9 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             if (series != band && series != rjrzb)
             {
                 SetInteractiveObjectToIdle(series);
-                if (series.rjrdb != UserInteractiveObject.InteractionState.Idle)
+                if (series.m_enumPrevState != UserInteractiveObject.InteractionState.Idle)
                 {
-                    series.rjrdb = state;
+                    series.m_enumPrevState = state;
                 }
             }
         }
@@ -935,7 +936,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 // An axis is skipped only when it is rjrzb and still in Normal state.
                 if (!object.ReferenceEquals(rjrzb, axis) || axis.m_interactionState != UserInteractiveObject.InteractionState.Idle)
                 {
-                    axis.rjxkk(args, eventType, xtoyw.rjona, true, flag, false);
+                    axis.rjxkk(args, eventType, PositionOverStatus.Unknown, true, flag, false);
                     
                     //XY graph custom cursors
                     if (mibMouseOn.Item is ElvaRo.WPF.Charting.SeriesXY.SeriesBaseXY)
@@ -1003,7 +1004,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                         (mibMouseOn.Item as ElvaRo.WPF.Charting.SeriesXY.Band).SetProperCursor();
                     }
                 }
-                else if (mibMouseOn.Item is UserInteractiveObject && (mibMouseOn.Item as UserInteractiveObject).rjrda == UserInteractiveObject.InteractionState.Drag && m_Chart.Cursor != MouseCursors.No)
+                else if (mibMouseOn.Item is UserInteractiveObject && (mibMouseOn.Item as UserInteractiveObject).m_interactionState == UserInteractiveObject.InteractionState.Drag && m_Chart.Cursor != MouseCursors.No)
                 {
                     // A dragged series gets the No cursor only when its dragging is disabled; any
                     // other dragged object always gets it. Nothing changes when the cursor is

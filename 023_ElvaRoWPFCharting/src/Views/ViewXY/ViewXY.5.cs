@@ -47,9 +47,9 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 {
                     axisX.MouseMoved(eventArguments, eventType, MouseOverDirection.Default, true, calculate, false);
 
-                    if (m_interactions.FmouseOverObject is SeriesBaseXY)
+                    if (mibMouseOn.Item is SeriesBaseXY)
                     {
-                        SeriesBaseXY series = m_interactions.FmouseOverObject as SeriesBaseXY;
+                        SeriesBaseXY series = mibMouseOn.Item as SeriesBaseXY;
                         if (series.FstateMouseOver == UserInteractiveObject.InteractionState.Drag)
                         {
                             // Series is being dragged over the axis.
@@ -62,7 +62,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 
                     if (axisX.FstateMouseOver != UserInteractiveObject.InteractionState.Inactive)
                     {
-                        m_interactions.FmouseOverObject = axisX;
+                        mibMouseOn.Item = axisX;
                         MouseOverUpdated = true;
                         if (axisX.FmouseOverPart != AxisMouseOverPart.None || axisX.FstateMouseOver == UserInteractiveObject.InteractionState.Drag)
                         {
@@ -86,23 +86,23 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 int px = (int)mousePosition.X;
                 int py = (int)mousePosition.Y;
 
-                if (m_interactions.FmouseOverObject is ConstantLine)
+                if (mibMouseOn.Item is ConstantLine)
                 {
                     if (m_Chart.IsPositionOver(px, py))
                     {
                         SetChartCursor(MouseCursors.HSplit); // = NS Resize
                     }
                 }
-                else if (m_interactions.FmouseOverObject is Band)
+                else if (mibMouseOn.Item is Band)
                 {
                     if (m_Chart.IsPositionOver(px, py))
                     {
-                        (m_interactions.FmouseOverObject as Band).SetProperCursor();
+                        (mibMouseOn.Item as Band).SetProperCursor();
                     }
                 }
                 else
                 {
-                    UserInteractiveObject draggedObject = m_interactions.FmouseOverObject as UserInteractiveObject;
+                    UserInteractiveObject draggedObject = mibMouseOn.Item as UserInteractiveObject;
                     if (draggedObject != null && draggedObject.FstateMouseOver == UserInteractiveObject.InteractionState.Drag)
                     {
                         if (draggedObject is SeriesBaseXY)
@@ -177,7 +177,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                                 continue;
 
                             PanAxis(up, axisY);
-                            m_interactions.FmouseOverObject = axisY;
+                            mibMouseOn.Item = axisY;
 
                             if (panning)
                                 return true;
@@ -189,7 +189,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                                 axisY.GetGraphSegmentTopAndHeight(out float graphSegmentTop, out float graphSegmentHeight);
                                 double mouseValue = axisY.CoordToValue(my, graphSegmentTop, graphSegmentHeight);
                                 ZoomAxis(up, axisY, my, mouseValue, graphSegmentTop, graphSegmentHeight);
-                                m_interactions.FmouseOverObject = axisY;
+                                mibMouseOn.Item = axisY;
 
                                 // If mouse was over, return after the first axis zoomed, so that 
                                 // as many as zooming / panning actions as there are axes won't be performed.
@@ -220,7 +220,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                                 continue;
 
                             PanAxis(up, axisX);
-                            m_interactions.FmouseOverObject = axisX;
+                            mibMouseOn.Item = axisX;
 
                             if (panning)
                                 return true;
@@ -230,7 +230,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                             if (zooming && axisX.IsPositionOver(mx, my) || !zooming && xMouseOver)
                             {
                                 ZoomAxis(up, axisX, mx);
-                                m_interactions.FmouseOverObject = axisX;
+                                mibMouseOn.Item = axisX;
 
                                 if (zooming)
                                     return true;
@@ -554,24 +554,24 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 || my < m_iMarginTop || my > m_Chart.m_height - m_iMarginBottom)
                 return false;
 
-            if (map.m_mapType != Map.MapType.Off && rjsfj != null)
+            if (map.m_mapType != Map.MapType.Off && m_aaDrawMapAreas != null)
             {
                 float x = mx;
                 float y = my;
 
-                for (int i = 0; i < rjsfj.Length; i++)
+                for (int i = 0; i < m_aaDrawMapAreas.Length; i++)
                 {
-                    if (rjsfj[i] != null || rjsfk[i] != null)
+                    if (m_aaDrawMapAreas[i] != null || m_aaLines[i] != null)
                     {
-                        if (rjsfk[i] != null)
+                        if (m_aaLines[i] != null)
                         {
-                            int cnt = rjsfk[i].Length;
+                            int cnt = m_aaLines[i].Length;
 
                             for (int j = 0; j < cnt; j++)
                             {
-                                if (rjsfk[i][j] != null)
+                                if (m_aaLines[i][j] != null)
                                 {
-                                    Line l = rjsfk[i][j];
+                                    Line l = m_aaLines[i][j];
 
                                     if (l.m_lineData != null)
                                     {
@@ -622,7 +622,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                                                 }
                                                 map.m_fillSet = fill;
                                                 map.m_lineSet = outline;
-                                                m_interactions.FmouseOverObject = l;
+                                                mibMouseOn.Item = l;
                                                 return true;
                                             }
                                         }
@@ -630,13 +630,13 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                                 }
                             }
                         }
-                        if (rjsfj[i] != null)
+                        if (m_aaDrawMapAreas[i] != null)
                         {
-                            int cnt = rjsfj[i].Length;
+                            int cnt = m_aaDrawMapAreas[i].Length;
 
                             for (int j = 0; j < cnt; j++)
                             {
-                                if (rjsfj[i][j] is Region region && region.DrawMinX <= x && x <= region.DrawMaxX && region.DrawMinY <= y && y <= region.DrawMaxY)
+                                if (m_aaDrawMapAreas[i][j] is Region region && region.DrawMinX <= x && x <= region.DrawMaxX && region.DrawMinY <= y && y <= region.DrawMaxY)
                                 {
                                     if (region.m_regionBoundaryData != null)
                                     {
@@ -683,7 +683,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                                                     }
                                                     map.m_fillSet = fill;
                                                     map.m_lineSet = outline;
-                                                    m_interactions.FmouseOverObject = region;
+                                                    mibMouseOn.Item = region;
                                                     return true;
                                                 }                                            
                                             }
@@ -698,7 +698,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 
             if (previousMouseOverShape != map.m_mouseOverMapItem)
             {
-                m_interactions.FmouseOverObject = map.m_mouseOverMapItem;
+                mibMouseOn.Item = map.m_mouseOverMapItem;
                 return true;
             }
 
@@ -839,7 +839,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 SetMouseMarginLimits(mouseLimitWidth, mouseLimitHeight, useMarginLimit);
             }
 
-            if (rjseh == null && rjseg == null)
+            if (m_zoomedXAxis == null && m_zoomedYAxis == null)
             {
                 foreach (AxisX axisX in m_listXAxes ?? new())
                 {
@@ -878,27 +878,27 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             }
             else
             {
-                if (rjseh != null)
+                if (m_zoomedXAxis != null)
                 {
                     if (useMarginLimit)
                     {
-                         rjseh.FpanStartRangeMinDD = rjseh.m_dMinimum;
-                         rjseh.FpanStartRangeMaxDD = rjseh.m_dMaximum;
-                         rjseh.FstartMouseX_DD = mouseLimitWidth;
-                         rjseh.FstartMouseY_DD = mouseLimitHeight;
+                         m_zoomedXAxis.FpanStartRangeMinDD = m_zoomedXAxis.m_dMinimum;
+                         m_zoomedXAxis.FpanStartRangeMaxDD = m_zoomedXAxis.m_dMaximum;
+                         m_zoomedXAxis.FstartMouseX_DD = mouseLimitWidth;
+                         m_zoomedXAxis.FstartMouseY_DD = mouseLimitHeight;
                     }
-                    pAxesX.Add(rjseh);
+                    pAxesX.Add(m_zoomedXAxis);
                 }
-                if (rjseg != null)
+                if (m_zoomedYAxis != null)
                 {
                     if (useMarginLimit)
                     {
-                         rjseg.FpanStartRangeMinDD = rjseg.m_dMinimum;
-                         rjseg.FpanStartRangeMaxDD = rjseg.m_dMaximum;
-                         rjseg.FstartMouseX_DD = mouseLimitWidth;
-                         rjseg.FstartMouseY_DD = mouseLimitHeight;
+                         m_zoomedYAxis.FpanStartRangeMinDD = m_zoomedYAxis.m_dMinimum;
+                         m_zoomedYAxis.FpanStartRangeMaxDD = m_zoomedYAxis.m_dMaximum;
+                         m_zoomedYAxis.FstartMouseX_DD = mouseLimitWidth;
+                         m_zoomedYAxis.FstartMouseY_DD = mouseLimitHeight;
                     }
-                    pAxesY.Add(rjseg);
+                    pAxesY.Add(m_zoomedYAxis);
                 }
             }
         }

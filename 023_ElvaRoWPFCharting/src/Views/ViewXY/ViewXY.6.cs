@@ -153,22 +153,22 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 						{
 							float top, height;
 							axisY.GetGraphSegmentTopAndHeight(out top, out height);
-							float posMinimum = axisY.LogScaleValueToCoord(axisY.m_dMinimum, top, height);
-							float posMaximum = axisY.LogScaleValueToCoord(axisY.m_dPanStartMax, top, height);
+							float posMinimum = axisY.ValueToCoord(axisY.m_dMinimum, top, height);
+							float posMaximum = axisY.ValueToCoord(axisY.m_dPanStartMax, top, height);
 
 							// The pixel delta is subtracted for Y because screen Y grows downwards
 							// while values grow upwards; dragging down by 10 pixels raises the
 							// range.
-							double newMinimum = axisY.LogScaleCoordToValue(posMinimum - iY, top, height);
-							double newMaximum = axisY.LogScaleCoordToValue(posMaximum - iY, top, height);
+							double newMinimum = axisY.CoordToValue(posMinimum - iY, top, height);
+							double newMaximum = axisY.CoordToValue(posMaximum - iY, top, height);
 
 							// Retry with the last valid offset if the result is infinite.
 							if (double.IsInfinity(newMaximum) || double.IsInfinity(newMinimum))
 							{
 								// Unlike the X branch, there is no second fallback, so an infinite
 								// result from the remembered offset is passed on as is.
-								newMinimum = axisY.LogScaleCoordToValue(((int)posMinimum) - axisY.rjwgg, top, height);
-								newMaximum = axisY.LogScaleCoordToValue(((int)posMaximum) - axisY.rjwgg, top, height);
+								newMinimum = axisY.CoordToValue(((int)posMinimum) - axisY.rjwgg, top, height);
+								newMaximum = axisY.CoordToValue(((int)posMaximum) - axisY.rjwgg, top, height);
 							}
 							else
 								axisY.rjwgg = iY;
@@ -183,9 +183,9 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 								// the plot height above the clamp's coordinate, and on a reversed
 								// axis below it.
 								if (axisY.m_bReversed)
-									newMaximum = axisY.LogScaleCoordToValue(minPos + maxPos, top, height);
+									newMaximum = axisY.CoordToValue(minPos + maxPos, top, height);
 								else
-									newMaximum = axisY.LogScaleCoordToValue(minPos - maxPos, top, height);
+									newMaximum = axisY.CoordToValue(minPos - maxPos, top, height);
 
 								if (axisY.m_dMinimum <= axisY.m_dZeroLogClamp)
 								{
@@ -435,7 +435,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 			// Gets graph segment.
 			GetGraphSegment(iCoordX, iCoordY, iDeltaX, iDeltaY);
 
-			if (rjsep.m_wnMouseActionMode == MouseActionMode.RectangleZoomOut)
+			if (m_zoomingInfo.m_wnMouseActionMode == MouseActionMode.RectangleZoomOut)
 			{
 				if (this.m_zoomPanOptions.m_rightToLeftZoomAction != RightToLeftZoomActionXY.NoAction)
 				{
@@ -455,7 +455,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 					{
 						// The RectangleZoomIn option turns a reverse drag into a normal rectangle
 						// zoom and then falls through to the rectangle zoom code below.
-						this.rjsep.m_wnMouseActionMode = MouseActionMode.RectangleZoom;
+						this.m_zoomingInfo.m_wnMouseActionMode = MouseActionMode.RectangleZoom;
 					}
 					else if (this.m_zoomPanOptions.m_rightToLeftZoomAction == RightToLeftZoomActionXY.ZoomOut)
 					{
@@ -480,7 +480,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 						{
 							bZoomOutY = true;
 						}
-						m_Chart.rjoku();
+						m_Chart.BeginUpdate();
 
 						// The inverse of the zoom factor is passed so the same factor that zooms
 						// in also zooms out; with a factor of 2 the value is 0.5.
@@ -530,7 +530,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 								}
 							}
 						}
-						m_Chart.rjoku();
+						m_Chart.BeginUpdate();
 						this.ZoomTo(xAxes, yAxes, true, false);
 
 						if (!rjseu)
@@ -543,19 +543,19 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 					}
 
 					// Every reverse-drag action except RectangleZoomIn ends here.
-					if (rjsep.m_wnMouseActionMode != MouseActionMode.RectangleZoom)
+					if (m_zoomingInfo.m_wnMouseActionMode != MouseActionMode.RectangleZoom)
 						return;
 				}
 			}
-			if (this.rjsep.m_wnMouseActionMode == MouseActionMode.RectangleZoom)
+			if (this.m_zoomingInfo.m_wnMouseActionMode == MouseActionMode.RectangleZoom)
 			{
 				RectangleZoomMode rectZoomMode = this.m_zoomPanOptions.m_rectangleZoomMode;
 
-				int gsl = this.rjsep.m_pnGraphSegmentLowerRightCoord;
-				int gsr = this.rjsep.m_pnGraphSegmentLowerRightCoordY;
+				int gsl = this.m_zoomingInfo.m_pnGraphSegmentLowerRightCoord;
+				int gsr = this.m_zoomingInfo.m_pnGraphSegmentLowerRightCoordY;
 
-				int gsll = this.rjsep.m_pnGraphSegmentUpperLeftCoord;
-				int gslr = this.rjsep.m_pnGraphSegmentUpperLeftCoordY;
+				int gsll = this.m_zoomingInfo.m_pnGraphSegmentUpperLeftCoord;
+				int gslr = this.m_zoomingInfo.m_pnGraphSegmentUpperLeftCoordY;
 
 				// A drag narrower than the threshold on either axis is taken as a click and
 				// ignored, so a tiny rectangle cannot zoom to a nearly empty range.
@@ -618,7 +618,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 							break;
 					}
 					// With layered Y axes every Y axis zooms to the rectangle; otherwise the axis
-					// under the drag, rjsep.m_y, leads and the others follow the rules below.
+					// under the drag, m_zoomingInfo.StartingYAxis, leads and the others follow the rules below.
 					if (yLayout != YAxesLayout.Layered)
 					{
 						if (rectZoomMode == RectangleZoomMode.Vertical ||
@@ -630,7 +630,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 							double minNew = double.NaN, maxNew = double.NaN;
 							string strTitle = null;
 							int iSegmentInd = 0;
-							AxisY axisY = this.rjsep.m_y;
+							AxisY axisY = this.m_zoomingInfo.StartingYAxis;
 							if (axisY != null)
 							{
 								iSegmentInd = axisY.m_iSegmentIndex;
@@ -724,16 +724,16 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 									if (axisY.m_bReversed)
 									{
 										if (!bMinY)
-											axisY.CoordToValueInternal((float)(System.Math.Min(gsr, gslr)), out minNew);
+											axisY.CoordToValueNonDPI((float)(System.Math.Min(gsr, gslr)), out minNew);
 										if (!bMaxY)
-											axisY.CoordToValueInternal((float)(System.Math.Max(gsr, gslr)), out maxNew);
+											axisY.CoordToValueNonDPI((float)(System.Math.Max(gsr, gslr)), out maxNew);
 									}
 									else
 									{
 										if (!bMinY)
-											axisY.CoordToValueInternal((float)(System.Math.Max(gsr, gslr)), out minNew);
+											axisY.CoordToValueNonDPI((float)(System.Math.Max(gsr, gslr)), out minNew);
 										if (!bMaxY)
-											axisY.CoordToValueInternal((float)(System.Math.Min(gsr, gslr)), out maxNew);
+											axisY.CoordToValueNonDPI((float)(System.Math.Min(gsr, gslr)), out maxNew);
 									}
 								}
 								ChartTools.SortMinMaxValues<double>(minNew, maxNew, out axisY.m_dBeforeZoomMin, out axisY.m_dBeforeZoomMax);
@@ -745,7 +745,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 					if (bIsXZoomed || bIsYZoomed)
 					{
 						// Take changes in use
-						m_Chart.rjoku();
+						m_Chart.BeginUpdate();
 
 						// Rasterize view on next time Invalidate occurs.
 						this.ZoomTo(this.m_listXAxes, this.m_listYAxes, true, false);
@@ -827,8 +827,8 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 
 					if (axisY.m_bZoomingEnabled)
 					{
-						axisY.CoordToValueInternal((float)gsr, out minYNew);
-						axisY.CoordToValueInternal((float)gslr, out maxYNew);
+						axisY.CoordToValueNonDPI((float)gsr, out minYNew);
+						axisY.CoordToValueNonDPI((float)gslr, out maxYNew);
 
 						if (minYNew < maxYNew)
 						{
@@ -883,7 +883,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 					}
 
 					// Take changes in use
-					m_Chart.rjoku();
+					m_Chart.BeginUpdate();
 
 					// Rasterize view on next time Invalidate occurs.
 					this.ZoomTo(this.m_listXAxes, this.m_listYAxes, true, false);

@@ -105,18 +105,18 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             // If zoom operation is triggered by fingers, try to get zoom originating axes.
             if (!rjsei && !rjsej)
             {
-                getZoomOriginatingAxes(startPoint1, endPoint1, ref rjseg, ref rjseh);
+                getZoomOriginatingAxes(startPoint1, endPoint1, ref m_zoomedYAxis, ref m_zoomedXAxis);
             }
             // Zooming areas.
             List<AxisX> zoomXAxes = new List<AxisX>((m_listXAxes != null) ? m_listXAxes.Count : 0);
             List<AxisY> zoomYAxes = new List<AxisY>(m_listYAxes.Count);
             // A gesture over one x axis zooms only that axis and no y axes. The reverse holds for
             // a y axis. With neither, every zoom-enabled axis is a candidate.
-            if (rjseh != null)
+            if (m_zoomedXAxis != null)
             {
-                zoomXAxes.Add(rjseh);
+                zoomXAxes.Add(m_zoomedXAxis);
             }
-            else if (rjseg == null)
+            else if (m_zoomedYAxis == null)
             {
                 foreach (AxisX a in m_listXAxes ?? Enumerable.Empty<AxisX>())
                 {
@@ -126,11 +126,11 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                     }
                 }
             }
-            if (rjseg != null)
+            if (m_zoomedYAxis != null)
             {
-                zoomYAxes.Add(rjseg);
+                zoomYAxes.Add(m_zoomedYAxis);
             }
-            else if (rjseh == null)
+            else if (m_zoomedXAxis == null)
             {
                 foreach (AxisY a in m_listYAxes ?? Enumerable.Empty<AxisY>())
                 {
@@ -142,7 +142,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             }
 
             // If multi axis not detected, fail
-            if (rjseh == null && rjseg == null)
+            if (m_zoomedXAxis == null && m_zoomedYAxis == null)
             {
                 if (!IsPositionOverGraphArea((int)(startPoint1.X / m_Chart.m_fScaleFactorX), (int)(startPoint1.Y / m_Chart.m_fScaleFactorY)) ||
                     !IsPositionOverGraphArea((int)(endPoint1.X / m_Chart.m_fScaleFactorX), (int)(endPoint1.Y / m_Chart.m_fScaleFactorY)))
@@ -692,12 +692,12 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                     // When the zoom rectangle is hidden, the drag end is mirrored about the x zoom
                     // origin so the origin stays centered: origin at 300 and end at 340 give right
                     // 340, half-width 40, left 260.
-                    if (rectCenterX < rjsep.ZoomRectEnd.X)
-                        rectRight = (int)rjsep.ZoomRectEnd.X;
+                    if (rectCenterX < m_zoomingInfo.ZoomCurrent.X)
+                        rectRight = (int)m_zoomingInfo.ZoomCurrent.X;
                     else
                         rectRight = (int)rectCenterX;
 
-                    int centerDifX = (int)(rectCenterX - rjsep.ZoomRectEnd.X);
+                    int centerDifX = (int)(rectCenterX - m_zoomingInfo.ZoomCurrent.X);
                     if (centerDifX < 0) // Only positives and zero
                         centerDifX = -centerDifX;
                     rectLeft = rectRight - 2 * centerDifX;
@@ -710,12 +710,12 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 
                     // Same mirroring vertically: origin at 200 and end at 150 give bottom 200,
                     // half-height 50, top 100.
-                    if (rectCenterY < rjsep.ZoomRectEnd.Y)
-                        rectBottom = (int)rjsep.ZoomRectEnd.Y;
+                    if (rectCenterY < m_zoomingInfo.ZoomCurrent.Y)
+                        rectBottom = (int)m_zoomingInfo.ZoomCurrent.Y;
                     else
                         rectBottom = (int)rectCenterY;
 
-                    int centerDifY = (int)(rjsep.ZoomRectEnd.Y - rectCenterY);
+                    int centerDifY = (int)(m_zoomingInfo.ZoomCurrent.Y - rectCenterY);
                     if (centerDifY < 0) // Only positives and zero
                         centerDifY = -centerDifY;
 
@@ -762,25 +762,25 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 case RectangleZoomMode.Vertical:
                 case RectangleZoomMode.HorizontalAndVertical:
                     // If user drags to direction right, expand area to right 
-                    if (rjsep.ZoomRectStart.X < rjsep.ZoomRectEnd.X)
+                    if (m_zoomingInfo.ZoomStart.X < m_zoomingInfo.ZoomCurrent.X)
                     {
-                        rectLeft = (int)rjsep.ZoomRectStart.X;
+                        rectLeft = (int)m_zoomingInfo.ZoomStart.X;
                         rectRight = rectLeft + (int)rectWidth;
                     }
                     else // User drags to left, expand area to left
                     {
-                        rectRight = (int)rjsep.ZoomRectStart.X;
+                        rectRight = (int)m_zoomingInfo.ZoomStart.X;
                         rectLeft = rectRight - (int)rectWidth;
                     }
 
-                    if (rjsep.ZoomRectStart.Y < rjsep.ZoomRectEnd.Y)
+                    if (m_zoomingInfo.ZoomStart.Y < m_zoomingInfo.ZoomCurrent.Y)
                     {
-                        rectTop = (int)rjsep.ZoomRectStart.Y;
+                        rectTop = (int)m_zoomingInfo.ZoomStart.Y;
                         rectBottom = rectTop + (int)rectHeight;
                     }
                     else
                     {
-                        rectBottom = (int)rjsep.ZoomRectStart.Y;
+                        rectBottom = (int)m_zoomingInfo.ZoomStart.Y;
                         rectTop = rectBottom - (int)rectHeight;
                     }
                     break;
@@ -791,14 +791,14 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                     rectLeft = (int)(xAxis.GetSegmentPixelPosition(xAxis.m_dZoomOrigin, false) - rectWidth / 2);
                     rectRight = rectLeft + (int)rectWidth;
 
-                    if (rjsep.ZoomRectEnd.Y < rjsep.ZoomRectStart.Y)
+                    if (m_zoomingInfo.ZoomCurrent.Y < m_zoomingInfo.ZoomStart.Y)
                     {
-                        rectBottom = (int)rjsep.ZoomRectStart.Y;
+                        rectBottom = (int)m_zoomingInfo.ZoomStart.Y;
                         rectTop = rectBottom - (int)rectHeight;
                     }
                     else
                     {
-                        rectTop = (int)rjsep.ZoomRectStart.Y;
+                        rectTop = (int)m_zoomingInfo.ZoomStart.Y;
                         rectBottom = rectTop + (int)rectHeight;
                     }
                     break;
@@ -809,14 +809,14 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                     rectTop = (int)(yAxis.GetSegmentPixelPosition(yAxis.m_dZoomOrigin) - rectHeight / 2);
                     rectBottom = rectTop + (int)rectHeight;                    
 
-                    if (rjsep.ZoomRectEnd.X < rjsep.ZoomRectStart.X)
+                    if (m_zoomingInfo.ZoomCurrent.X < m_zoomingInfo.ZoomStart.X)
                     {
-                        rectRight = (int)rjsep.ZoomRectStart.X;
+                        rectRight = (int)m_zoomingInfo.ZoomStart.X;
                         rectLeft = rectRight - (int)rectWidth;
                     }
                     else
                     {
-                        rectLeft = (int)rjsep.ZoomRectStart.X;
+                        rectLeft = (int)m_zoomingInfo.ZoomStart.X;
                         rectRight = rectLeft + (int)rectWidth;
                     }
                     break;
@@ -867,8 +867,8 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
         protected override void HandleMarginsChanged()
         {
             base.HandleMarginsChanged();
-            rjsex = GetGraphSegmentInfo();
-            rjsez = GetGraphSurfaceHitTestRect();
+            m_drawRoundGsdi = GetGraphSegmentInfo();
+            m_drawRoundGraphRect = GetGraphSurfaceHitTestRect();
         }
 
         #endregion

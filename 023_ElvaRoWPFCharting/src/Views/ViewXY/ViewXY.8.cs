@@ -88,8 +88,8 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 gsi.SegmentBottoms = new float[gsi.SegmentCount];
                 for (int ax = 0; ax < gsi.SegmentCount; ax++)
                 {
-                    gsi.SegmentTops[ax] = m_listYAxes[ax].rjwhw;
-                    gsi.SegmentBottoms[ax] = gsi.SegmentTops[ax] + m_listYAxes[ax].rjwhv;
+                    gsi.SegmentTops[ax] = m_listYAxes[ax].m_fCachedTop;
+                    gsi.SegmentBottoms[ax] = gsi.SegmentTops[ax] + m_listYAxes[ax].m_fCachedHeight;
                 }
             }
             else if ((layout == YAxesLayout.Segmented && axisCount <= 1) || (layout == YAxesLayout.Stacked && numOfYAxes <= 1d))
@@ -102,9 +102,9 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 }
                 else
                 {
-                    gsi.SegmentTops = new float[] { m_listYAxes[0].rjwhw };
+                    gsi.SegmentTops = new float[] { m_listYAxes[0].m_fCachedTop };
                 }
-                gsi.SegmentBottoms = new float[] { gsi.FirstSegmentTop + m_listYAxes[0].rjwhv };
+                gsi.SegmentBottoms = new float[] { gsi.FirstSegmentTop + m_listYAxes[0].m_fCachedHeight };
             }
             else if (layout == YAxesLayout.Stacked)
             {
@@ -136,8 +136,8 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 int lastAx = gsi.SegmentCount - 1;
                 for (int ax = 0; ax <= lastAx; ax++)
                 {
-                    gsi.SegmentTops[ax] = m_listYAxes[ax].rjwhw;
-                    gsi.SegmentBottoms[ax] = gsi.SegmentTops[ax] + m_listYAxes[ax].rjwhv;
+                    gsi.SegmentTops[ax] = m_listYAxes[ax].m_fCachedTop;
+                    gsi.SegmentBottoms[ax] = gsi.SegmentTops[ax] + m_listYAxes[ax].m_fCachedHeight;
                 }
             }
             else if (layout == YAxesLayout.Segmented)
@@ -173,7 +173,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 
             // Every exit after this call reaches chart.rjokv(true). Keep that pairing when adding
             // new return paths.
-            m_Chart.rjoku();
+            m_Chart.BeginUpdate();
 
             FreeAllSeriesDrawData(false);
             // An active map fits to its own bounds and takes precedence over both the aspect-ratio
@@ -539,10 +539,10 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             }
             // Items are disposed and the lists are cleared but kept, so they can be refilled.
             // Disposing twice is avoided by the Clear.
-            if (rjses != null) foreach (xtovi s in rjses) s.Dispose();
-            if (rjser != null) foreach (xtovi s in rjser) s.Dispose();
-            if (rjses != null) rjses.Clear();
-            if (rjser != null) rjser.Clear();
+            if (m_listMousedXAxisTitles != null) foreach (xtovi s in m_listMousedXAxisTitles) s.Dispose();
+            if (m_listMousedYAxisTitles != null) foreach (xtovi s in m_listMousedYAxisTitles) s.Dispose();
+            if (m_listMousedXAxisTitles != null) m_listMousedXAxisTitles.Clear();
+            if (m_listMousedYAxisTitles != null) m_listMousedYAxisTitles.Clear();
             if (m_Chart != null)
             {
                 m_Chart.rjpiq = true;
@@ -691,7 +691,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             }
             if (disposing)
             {
-                rjsex = null;
+                m_drawRoundGsdi = null;
                 if (m_listBands != null)
                 {
                     m_listBands.DisposeAllAndClear();
@@ -782,9 +782,9 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 }
                 // Map items are released through the map before the map itself is disposed, so the
                 // map must still be alive at this point.
-                if (m_map != null && rjsfj != null)
+                if (m_map != null && m_aaDrawMapAreas != null)
                 {
-                    foreach (MapItem[] lcolor in rjsfj)
+                    foreach (MapItem[] lcolor in m_aaDrawMapAreas)
                     {
                         if (lcolor != null)
                         {
@@ -794,7 +794,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                             }
                         }
                     }
-                    rjsfj = null;
+                    m_aaDrawMapAreas = null;
                 }
                 if (m_map != null)
                 {
@@ -817,9 +817,9 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 {
                     m_barViewOptions.Dispose();
                 }
-                if (rjset != null)
+                if (m_listBandTitles != null)
                 {
-                    rjset.DisposeAllAndClear();
+                    m_listBandTitles.DisposeAllAndClear();
                 }
                 if (m_listChartEventMarkers != null)
                 {
@@ -829,21 +829,21 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 {
                     m_listCursors.DisposeAllAndClear();
                 }
-                if (rjses != null)
+                if (m_listMousedXAxisTitles != null)
                 {
-                    rjses.DisposeAllAndClear();
+                    m_listMousedXAxisTitles.DisposeAllAndClear();
                 }
-                if (rjser != null)
+                if (m_listMousedYAxisTitles != null)
                 {
-                    rjser.DisposeAllAndClear();
+                    m_listMousedYAxisTitles.DisposeAllAndClear();
                 }
-                if (rjseq != null)
+                if (m_listPolygonSeriesTitles != null)
                 {
-                    rjseq.DisposeAllAndClear();
+                    m_listPolygonSeriesTitles.DisposeAllAndClear();
                 }
-                if (rjrze != null)
+                if (m_listGraphSurfaces != null)
                 {
-                    rjrze.DisposeAllAndClear();
+                    m_listGraphSurfaces.DisposeAllAndClear();
                 }
                 if (rjsel != null)
                 {
@@ -873,21 +873,21 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             // These references are dropped in both cases, so a disposed view holds none of these
             // objects.
             this.rjsjj(disposing);
-            rjset = null;
-            rjses = null;
-            rjser = null;
-            rjseq = null;
+            m_listBandTitles = null;
+            m_listMousedXAxisTitles = null;
+            m_listMousedYAxisTitles = null;
+            m_listPolygonSeriesTitles = null;
             m_autoLabelLocator = null;
             m_axisLayout = null;
             m_barViewOptions = null;
-            rjseb = null;
-            rjseh = null;
-            rjseg = null;
+            m_seriesDragged = null;
+            m_zoomedXAxis = null;
+            m_zoomedYAxis = null;
             m_listLegendBoxes = null;
             m_map = null;
             m_zoomPanOptions = null;
-            rjsep = null;
-            rjrze = null;
+            m_zoomingInfo = null;
+            m_listGraphSurfaces = null;
             rjsel = null;
             rjsem = null;
             rjsen = null;
@@ -914,12 +914,12 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
         {
             // Deserialization does not restore these working collections, so they are rebuilt here
             // before the view is used.
-            rjseq = new List<xtovi>(50);
-            rjser = new List<xtovi>(50);
-            rjses = new List<xtovi>(50);
-            rjset = new List<xtovi>(50);
+            m_listPolygonSeriesTitles = new List<xtovi>(50);
+            m_listMousedYAxisTitles = new List<xtovi>(50);
+            m_listMousedXAxisTitles = new List<xtovi>(50);
+            m_listBandTitles = new List<xtovi>(50);
             rjsev = true;
-            rjsep = new urvsg();
+            m_zoomingInfo = new ZoomingInfo();
             rjsey = new Stack<List<RangeChangeInfo>>(10);
         }
         #endregion Internal or Protected Members

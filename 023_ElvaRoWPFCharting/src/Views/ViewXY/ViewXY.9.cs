@@ -394,7 +394,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 
 		internal void FillSegmentSpans()
 		{
-			rjsex = GetGraphSegmentInfo();
+			m_drawRoundGsdi = GetGraphSegmentInfo();
 		}
 
 		internal int rjsit()
@@ -881,8 +881,8 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 			}
 
 			// Force refresh the whole contents.
-			this.rjsex = GetGraphSegmentInfo();
-			this.rjsez = this.rjryj();
+			this.m_drawRoundGsdi = GetGraphSegmentInfo();
+			this.m_drawRoundGraphRect = this.rjryj();
 
 			InvalidateCachedMargins();
 			this.ResetAxisBarOffsets();
@@ -917,42 +917,42 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 		/// <summary>
 		/// Disposes and replaces each buffer list; a null list is simply created.
 		/// </summary>
-		internal void rjsix()
+		internal void CreateDrawItemLists()
 		{
-			if (this.rjset != null)
+			if (this.m_listBandTitles != null)
 			{
-				this.rjset.DisposeAllAndClear();
+				this.m_listBandTitles.DisposeAllAndClear();
 			}
 
-			this.rjset = new List<rjlca>();
+			this.m_listBandTitles = new List<ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
 
-			if (this.rjses != null)
+			if (this.m_listMousedXAxisTitles != null)
 			{
-				this.rjses.DisposeAllAndClear();
+				this.m_listMousedXAxisTitles.DisposeAllAndClear();
 			}
 
-			this.rjses = new List<rjlca>();
+			this.m_listMousedXAxisTitles = new List<ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
 
-			if (this.rjser != null)
+			if (this.m_listMousedYAxisTitles != null)
 			{
-				this.rjser.DisposeAllAndClear();
+				this.m_listMousedYAxisTitles.DisposeAllAndClear();
 			}
 
-			this.rjser = new List<rjlca>();
+			this.m_listMousedYAxisTitles = new List<ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
 
-			if (this.rjseq != null)
+			if (this.m_listPolygonSeriesTitles != null)
 			{
-				this.rjseq.DisposeAllAndClear();
+				this.m_listPolygonSeriesTitles.DisposeAllAndClear();
 			}
 
-			this.rjseq = new List<rjlca>();
+			this.m_listPolygonSeriesTitles = new List<ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
 
-			if (this.rjrze != null)
+			if (this.m_listGraphSurfaces != null)
 			{
-				this.rjrze.DisposeAllAndClear();
+				this.m_listGraphSurfaces.DisposeAllAndClear();
 			}
 
-			this.rjrze = new List<rjlca>();
+			this.m_listGraphSurfaces = new List<ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
 		}
 
 		/// <summary>

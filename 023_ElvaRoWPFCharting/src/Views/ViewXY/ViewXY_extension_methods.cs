@@ -233,11 +233,11 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                     {
                         // Only the Y axes in the segment that contains the cursor are zoomed, and
                         // they zoom about the cursor value.
-                        for (int i = 0; i < rjsex.SegmentCount; ++i)
+                        for (int i = 0; i < m_drawRoundGsdi.SegmentCount; ++i)
                         {
-                            float top = rjsex.SegmentTops[i];
-                            float height = rjsex.SegmentBottoms[i] - top;
-                            if (zoomOutCoord.Y >= top && zoomOutCoord.Y <= rjsex.SegmentBottoms[i])
+                            float top = m_drawRoundGsdi.SegmentTops[i];
+                            float height = m_drawRoundGsdi.SegmentBottoms[i] - top;
+                            if (zoomOutCoord.Y >= top && zoomOutCoord.Y <= m_drawRoundGsdi.SegmentBottoms[i])
                             {
                                 IList<AxisY> yAxes = GetYAxesInSegment(i);
                                 foreach (AxisY yAx in yAxes ?? Enumerable.Empty<AxisY>())
@@ -655,11 +655,11 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 
             float left = 0;
             float right = 0;
-            if (xAxis.rjwdi != null)
+            if (xAxis.m_activeAxisRange != null)
             {
-                left = xAxis.rjwdi.rjrnk.Left;
+                left = xAxis.m_activeAxisRange.rjrnk.Left;
                 // One is subtracted so right is the last pixel inside the rectangle.
-                right = xAxis.rjwdi.rjrnk.Right - 1;
+                right = xAxis.m_activeAxisRange.rjrnk.Right - 1;
             }
             else
             {
@@ -701,8 +701,8 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             // In by-segment mode the limits are replaced after the scale has already been fixed.
             if (xAxis.rjweb())
             {
-                xMin = xAxis.rjwdi.rjnij;
-                xMax = xAxis.rjwdi.rjnik;
+                xMin = xAxis.m_activeAxisRange.rjnij;
+                xMax = xAxis.m_activeAxisRange.rjnik;
             }
 
             if ((xAxis.m_scaleType == ScaleType.Linear) && (yAxis.m_scaleType == ScaleType.Linear))
@@ -781,9 +781,9 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
         private void rjsij(PointDouble2D[] point, float yHeight, double xMin, double xMax, AxisX xAxis, AxisY yAxis, PointFloat[] output, double xDiff, double yDiff, float xLeft, float yTop, bool round = true)
         {
             float segWidth = 0;
-            if (xAxis.rjwdi != null)
+            if (xAxis.m_activeAxisRange != null)
             {
-                segWidth = xAxis.rjwdi.rjrnk.Width;
+                segWidth = xAxis.m_activeAxisRange.rjrnk.Width;
             }
             else
             {

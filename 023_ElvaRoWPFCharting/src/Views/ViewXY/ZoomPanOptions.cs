@@ -371,7 +371,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 				this.SetAspectRatioOptions(value);
 				// Unlike the AutoYFit setter, this one raises a change notification after the new
 				// options are attached.
-				this.NotifyChanged(this, this, 0U, "");
+				this.OnPropertyChanged(this, this, 0U, "");
 			}
 		}
 

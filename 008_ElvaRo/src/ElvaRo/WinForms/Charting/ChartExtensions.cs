@@ -1029,11 +1029,11 @@ namespace ElvaRo.WinForms.Charting
                 wrnwu = style.m_bAntialiasing,
                 wrnxg = (float)style.m_dBodyThickness,
                 wrnxc = (float)style.m_dBorderWidth,
-                wrnwx = style.natir.ToArgb(),
-                wrnwy = style.natis.ToArgb(),
-                wrnwz = style.natkv.ToArgb(),
-                wrnxf = style.natkw.ToArgb(),
-                wrnxd = style.natku.ToArgb(),
+                wrnwx = style.m_color1.ToArgb(),
+                wrnwy = style.m_color2.ToArgb(),
+                wrnwz = style.m_color3.ToArgb(),
+                wrnxf = style.m_colorBitmapImageTint.ToArgb(),
+                wrnxd = style.m_colorBorder.ToArgb(),
                 wrnxb = (Direction)style.m_enumLinearGradientDirection,
                 wrnxa = (GradientFillPoint)style.m_enumGradientFill,
                 wrnww = (float)style.m_dHeight,
@@ -1043,10 +1043,10 @@ namespace ElvaRo.WinForms.Charting
                 };
             // The image's own size replaces the configured width and height only when
             // size-from-image is requested and a non-negative image index is present.
-            if(style.m_bUseImageSize && 0 <= settings.wrnwt)
+            if(style.m_bUseImageSize && 0 <= settings.textureID)
                 {
-                settings.wrnwv = style.natkx;
-                settings.wrnww = style.natky;
+                settings.width = style.natkx;
+                settings.height = style.natky;
                 }
             return settings;
             }
@@ -1057,27 +1057,27 @@ namespace ElvaRo.WinForms.Charting
             // When a 2D shape is present, its settings form the base; the 3D fields below are then
             // overwritten on top of them.
             if(style.m_shape2D != null) { settings = style.m_shape2D.ToShapeSettings(); }
-            settings.wrnxl = style.m_iDetailLevel;
-            settings.wrnxj = (gtarq)style.m_shape;
-            settings.wrnxi = (gtarx)style.m_shapeType;
-            if(style.m_size != null) { settings.wrnxk = new SizeFloat3D((float)style.m_size.m_dWidth, (float)style.m_size.m_dHeight, (float)style.m_size.m_dDepth); }
-            settings.wrnxm = style.m_rotation.m_dX;
-            settings.wrnxn = style.m_rotation.m_dY;
-            settings.wrnxo = style.m_rotation.m_dZ;
+            settings.DetailLevel = style.m_iDetailLevel;
+            settings.Shape3D = (gtarq)style.m_shape;
+            settings.ShapeType = (gtarx)style.m_shapeType;
+            if(style.m_size != null) { settings.Size3D = new SizeFloat3D((float)style.m_size.m_dWidth, (float)style.m_size.m_dHeight, (float)style.m_size.m_dDepth); }
+            settings.RotateX = style.m_rotation.m_dX;
+            settings.RotateY = style.m_rotation.m_dY;
+            settings.RotateZ = style.m_rotation.m_dZ;
             return settings;
             }
 
         internal static PointShapeData BasicToShapeSettings3D(this Views.View3D.PointStyleBasic3D style)
             {
             PointShapeData settings = new PointShapeData();
-            settings.wrnxl = style.m_iDetailLevel;
-            settings.wrnxj = (gtarq)style.m_shape;
+            settings.DetailLevel = style.m_iDetailLevel;
+            settings.Shape3D = (gtarq)style.m_shape;
             // The basic style always uses the single shape type ybbxz.
-            settings.wrnxi = gtarx.ybbxz;
-            if(style.m_size != null) { settings.wrnxk = new SizeFloat3D((float)style.m_size.m_dWidth, (float)style.m_size.m_dHeight, (float)style.m_size.m_dDepth); }
-            settings.wrnxm = style.m_rotation.m_dX;
-            settings.wrnxn = style.m_rotation.m_dY;
-            settings.wrnxo = style.m_rotation.m_dZ;
+            settings.ShapeType = gtarx.ybbxz;
+            if(style.m_size != null) { settings.Size3D = new SizeFloat3D((float)style.m_size.m_dWidth, (float)style.m_size.m_dHeight, (float)style.m_size.m_dDepth); }
+            settings.RotateX = style.m_rotation.m_dX;
+            settings.RotateY = style.m_rotation.m_dY;
+            settings.RotateZ = style.m_rotation.m_dZ;
             return settings;
             }
 
@@ -1089,10 +1089,10 @@ namespace ElvaRo.WinForms.Charting
                 wrnwu = style.m_bAntialiasing,
                 wrnxg = (float)style.m_dBodyThickness,
                 wrnxc = (float)style.m_dBorderWidth,
-                wrnwx = style.ifikk.ToArgb(),
+                wrnwx = style.m_color1.ToArgb(),
                 wrnwy = style.m_color2.ToArgb(),
                 wrnwz = style.m_color3.ToArgb(),
-                wrnxf = style.ifikz.ToArgb(),
+                wrnxf = style.m_colorBitmapImageTint.ToArgb(),
                 wrnxd = style.m_colorBorder.ToArgb(),
                 wrnxb = (Direction)style.m_enumLinearGradientDirection,
                 wrnxa = (GradientFillPoint)style.m_enumGradientFill,
@@ -1207,15 +1207,15 @@ namespace ElvaRo.WinForms.Charting
             data.m_bitmapImage = style.natiq;
             data.m_iBitmapAlphaLevel = style.m_iBitmapAlphaLevel;
             data.m_bUseImageSize = style.m_bUseImageSize;
-            data.ifikk = style.natir;
+            data.m_color1 = style.m_color1;
             data.ifikn = style.m_color1UI;
-            data.m_color2 = style.natis;
+            data.m_color2 = style.m_color2;
             data.ifiko = style.m_color2UI;
-            data.m_color3 = style.natkv;
+            data.m_color3 = style.m_color3;
             data.ifikp = style.m_color3UI;
-            data.ifikz = style.natkw;
+            data.m_colorBitmapImageTint = style.m_colorBitmapImageTint;
             data.ifila = style.m_colorBitmapImageTintUI;
-            data.m_colorBorder = style.natku;
+            data.m_colorBorder = style.m_colorBorder;
             data.ifikv = style.m_colorBorderUI;
             data.m_enumGradientFill = style.m_enumGradientFill;
             data.m_enumLinearGradientDirection = style.m_enumLinearGradientDirection;

@@ -13,7 +13,7 @@ namespace ElvaRo.WinForms.Charting
     [Serializable]
     [TypeConverter(typeof(ExpandableObjectConverter))]
     [Description("Chart base node")]
-    public partial class ChartNode : IChartNode, IDisposable, IChartNodeInt
+    public partial class ChartNode : System.Windows.Freezable, IChartNode, IDisposable, IChartNodeInt
     {
 
         /// <summary>
@@ -465,5 +465,13 @@ namespace ElvaRo.WinForms.Charting
             return true;
         }
         #endregion Private Utility functions
+
+        /// <summary>
+        /// Freezable: a clone starts as a plain node.
+        /// </summary>
+        protected override System.Windows.Freezable CreateInstanceCore()
+        {
+            return new ChartNode();
+        }
     }
 }

@@ -23,14 +23,14 @@ namespace ElvaRo.WinForms.Charting
 			if (m_view3D.natxj != null)
 			{
 				RDLight3DList lightList = LightningChart.CreateLightList(m_view3D);
-				m_rd.SetLighting(lightList, m_view3D.m_camera.natug);
-				m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.View, m_view3D.m_camera.natue);
-				m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.Projection, m_view3D.m_camera.natuh);
+				m_rd.SetLighting(lightList, m_view3D.m_camera.relativeViewPos);
+				m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.View, m_view3D.m_camera.matView);
+				m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.Projection, m_view3D.m_camera.matProjection);
 				m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.World, SharpDX.Matrix.Identity);
 				m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.SpecularEnable, true);
-				m_rd.SetRenderState<gtarb>(ElvaRo.RenderingDefinitions.RenderState.CullMode, gtarb.dlhnm);
-				RenderingEngineBase.pogrb material = default(RenderingEngineBase.pogrb);
-				material.cwyhl = this.m_view3D.m_zoomPanOptions.natzj;
+				m_rd.SetRenderState<ElvaRo.RenderingDefinitions.Cull>(ElvaRo.RenderingDefinitions.RenderState.CullMode, ElvaRo.RenderingDefinitions.Cull.None);
+				RenderingEngineBase.Material material = default(RenderingEngineBase.Material);
+				material.m_diffuseColor = this.m_view3D.m_zoomPanOptions.natzj;
 				this.m_rd.SetMaterial(material);
 				// The fill is drawn only when its colour has some opacity. The outline geometry is
 				// drawn in either case.
@@ -43,7 +43,7 @@ namespace ElvaRo.WinForms.Charting
 				this.m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.kexxd, ColorRD.Black.ToArgb());
 				this.m_rd.SetMaterial(this.m_view3D.natyp);
 				this.m_rd.DisableAuxDepthStencilSurface();
-				this.m_rd.SetRenderState<gtarb>(ElvaRo.RenderingDefinitions.RenderState.CullMode, gtarb.dlhno);
+				this.m_rd.SetRenderState<ElvaRo.RenderingDefinitions.Cull>(ElvaRo.RenderingDefinitions.RenderState.CullMode, ElvaRo.RenderingDefinitions.Cull.Counterclockwise);
 			}
 		}
 
@@ -61,7 +61,7 @@ namespace ElvaRo.WinForms.Charting
 				default(SharpDX.Vector3),
 				direction * length
 			};
-			DrawData line = this.m_rd.MakeLineDrawData3D(points, true, 1f, gtasb.gnode, LinePattern.Solid, 1, LineAntialias.bvras, color, gtasd.nkutr);
+			DrawData line = this.m_rd.MakeLineDrawData3D(points, true, 1f, gtasb.gnode, LinePattern.Solid, 1, LineAntialias.None, color, gtasd.nkutr);
 			this.m_rd.DrawWithDrawData(line);
 			// The line buffer is created and released on every call, so nothing is kept between
 			// frames.
@@ -110,11 +110,11 @@ namespace ElvaRo.WinForms.Charting
 				return;
 			}
 			RDLight3DList lightList = LightningChart.CreateLightList(this.m_view3D);
-			this.m_rd.SetLighting(lightList, this.m_view3D.m_camera.natug);
-			this.m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.View, this.m_view3D.m_camera.natue);
-			this.m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.Projection, this.m_view3D.m_camera.natuh);
+			this.m_rd.SetLighting(lightList, this.m_view3D.m_camera.relativeViewPos);
+			this.m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.View, this.m_view3D.m_camera.matView);
+			this.m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.Projection, this.m_view3D.m_camera.matProjection);
 			this.m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.SpecularEnable, true);
-			this.m_rd.SetRenderState<gtarb>(ElvaRo.RenderingDefinitions.RenderState.CullMode, gtarb.dlhnm);
+			this.m_rd.SetRenderState<ElvaRo.RenderingDefinitions.Cull>(ElvaRo.RenderingDefinitions.RenderState.CullMode, ElvaRo.RenderingDefinitions.Cull.None);
 			this.m_rd.SetSamplerState(0, RenderingDefinitions.SamplerState.AddressU, TextureAddress.Wrap);
 			this.m_rd.SetSamplerState(0, RenderingDefinitions.SamplerState.AddressV, TextureAddress.Wrap);
 			this.m_rd.SetSamplerState(0, RenderingDefinitions.SamplerState.AddressW, TextureAddress.Wrap);
@@ -142,7 +142,7 @@ namespace ElvaRo.WinForms.Charting
 				if (rectangle.m_bIgnoreDepth != ignoreDepth)
 				{
 					ignoreDepth = rectangle.m_bIgnoreDepth;
-					m_rd.SetRenderState<ZBufferType>(ElvaRo.RenderingDefinitions.RenderState.ZEnable, ignoreDepth ? ZBufferType.Disabled : ZBufferType.Enabled);
+					m_rd.SetRenderState<ZBufferType>(ElvaRo.RenderingDefinitions.RenderState.ZEnable, ignoreDepth ? ZBufferType.DontUseZBuffer : ZBufferType.UseZBuffer);
 					if (m_rd.CurrentEffectLoaded())
 					{
 						m_rd.CurrentEffectCommitChanges();
@@ -157,9 +157,9 @@ namespace ElvaRo.WinForms.Charting
 				if (rectangleFill.m_bUseImage)
 				{
 					m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.AlphaBlendEnable, true);
-					m_rd.SetRenderState<gtarf>(ElvaRo.RenderingDefinitions.RenderState.kexzk, gtarf.xwmwv);
-					m_rd.SetRenderState<gtarf>(ElvaRo.RenderingDefinitions.RenderState.kexzl, gtarf.xwmww);
-					m_rd.SetRenderState<gtarh>(ElvaRo.RenderingDefinitions.RenderState.kexzm, gtarh.kmmkt);
+					m_rd.SetRenderState<ElvaRo.RenderingDefinitions.BlendOption>(ElvaRo.RenderingDefinitions.RenderState.kexzk, ElvaRo.RenderingDefinitions.BlendOption.SourceAlpha);
+					m_rd.SetRenderState<ElvaRo.RenderingDefinitions.BlendOption>(ElvaRo.RenderingDefinitions.RenderState.kexzl, ElvaRo.RenderingDefinitions.BlendOption.InverseSourceAlpha);
+					m_rd.SetRenderState<ElvaRo.RenderingDefinitions.BlendOperation>(ElvaRo.RenderingDefinitions.RenderState.kexzm, ElvaRo.RenderingDefinitions.BlendOperation.Add);
 					m_rd.SetSamplerState(0, RenderingDefinitions.SamplerState.MinFilter, RenderingDefinitions.TextureFilter.Linear);
 					m_rd.SetSamplerState(0, RenderingDefinitions.SamplerState.MagFilter, RenderingDefinitions.TextureFilter.Linear);
 					// A texture is created when none exists yet (a negative handle) or when the
@@ -178,8 +178,8 @@ namespace ElvaRo.WinForms.Charting
 				}
 				if (rectangle.IsHighlighted())
 				{
-					RenderingEngineBase.pogrb material = rectangleFill.m_material.natti;
-					ColorRD highlightColor = material.cwyhm;
+					RenderingEngineBase.Material material = rectangleFill.m_material.m_3DMaterial;
+					ColorRD highlightColor = material.m_emissiveColor;
 					if (rectangle.m_mouseHighlight == Highlight.Blink)
 					{
 						lmtcq++;
@@ -189,32 +189,32 @@ namespace ElvaRo.WinForms.Charting
 					{
 						highlightColor = ChartExtensions.ColorToRD(DefaultColors.SimpleHighlightGradient);
 					}
-					RenderingEngineBase.pogrb value = default(RenderingEngineBase.pogrb);
-					value.cwyhk = material.cwyhk;
-					value.cwyhl = material.cwyhl;
-					value.cwyhm = value.cwyhm.ivhfx(highlightColor, 50.0);
-					value.cwyhn = material.cwyhn;
-					value.cwyho = material.cwyho;
+					RenderingEngineBase.Material value = default(RenderingEngineBase.Material);
+					value.m_ambientColor = material.m_ambientColor;
+					value.m_diffuseColor = material.m_diffuseColor;
+					value.m_emissiveColor = value.m_emissiveColor.ivhfx(highlightColor, 50.0);
+					value.m_fSpecularPower = material.m_fSpecularPower;
+					value.m_specularColor = material.m_specularColor;
 					// An image alpha below 255 overrides the diffuse alpha, so a textured
 					// rectangle blends by its image setting even when highlighted.
 					if (alpha < 255)
 					{
-						value.cwyhl = ColorRD.FromArgb(alpha, value.cwyhl);
+						value.m_diffuseColor = ColorRD.FromArgb(alpha, value.m_diffuseColor);
 					}
 					m_rd.SetMaterial(value);
 				}
 				else
 				{
-					ColorRD diffuseColor = rectangleFill.m_material.natti.cwyhl;
+					ColorRD diffuseColor = rectangleFill.m_material.m_3DMaterial.cwyhl;
 					if (alpha < 255)
 					{
 						// The alpha is forced into the shared material only for this draw call.
 						// The original diffuse colour is saved before and written back after, so
 						// the stored material keeps its own alpha.
-						rectangleFill.m_material.natti.cwyhl = ColorRD.FromArgb(alpha, rectangleFill.m_material.natti.cwyhl);
+						rectangleFill.m_material.m_3DMaterial.cwyhl = ColorRD.FromArgb(alpha, rectangleFill.m_material.m_3DMaterial.cwyhl);
 					}
-					m_rd.SetMaterial(rectangleFill.m_material.natti);
-					rectangleFill.m_material.natti.cwyhl = diffuseColor;
+					m_rd.SetMaterial(rectangleFill.m_material.m_3DMaterial);
+					rectangleFill.m_material.m_3DMaterial.cwyhl = diffuseColor;
 				}
 				m_rd.DrawWith3DDrawData(rectangle.natpf);
 				// Filtering is put back to None after each textured rectangle, so the next
@@ -242,7 +242,7 @@ namespace ElvaRo.WinForms.Charting
 			m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.kexxd, ColorRD.Black.ToArgb());
 			m_rd.SetMaterial(m_view3D.natyp);
 			m_rd.DisableAuxDepthStencilSurface();
-			m_rd.SetRenderState<gtarb>(ElvaRo.RenderingDefinitions.RenderState.CullMode, gtarb.dlhno);
+			m_rd.SetRenderState<ElvaRo.RenderingDefinitions.Cull>(ElvaRo.RenderingDefinitions.RenderState.CullMode, ElvaRo.RenderingDefinitions.Cull.Counterclockwise);
 		}
 
 		/// <summary>
@@ -286,7 +286,7 @@ namespace ElvaRo.WinForms.Charting
 				{
 					if (polygon3D.m_bVisible)
 					{
-						if (polygon3D.m_material.natti.cwyhl.A < 255)
+						if (polygon3D.m_material.m_3DMaterial.cwyhl.A < 255)
 						{
 							transparentPolygons.Add(polygon3D);
 						}
@@ -302,9 +302,9 @@ namespace ElvaRo.WinForms.Charting
 				return;
 			}
 			RDLight3DList lightList = LightningChart.CreateLightList(this.m_view3D);
-			this.m_rd.SetLighting(lightList, this.m_view3D.m_camera.natug);
-			this.m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.View, this.m_view3D.m_camera.natue);
-			this.m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.Projection, this.m_view3D.m_camera.natuh);
+			this.m_rd.SetLighting(lightList, this.m_view3D.m_camera.relativeViewPos);
+			this.m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.View, this.m_view3D.m_camera.matView);
+			this.m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.Projection, this.m_view3D.m_camera.matProjection);
 			this.m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.SpecularEnable, true);
 			this.m_rd.SetSamplerState(0, RenderingDefinitions.SamplerState.AddressU, TextureAddress.Wrap);
 			this.m_rd.SetSamplerState(0, RenderingDefinitions.SamplerState.AddressV, TextureAddress.Wrap);
@@ -344,8 +344,8 @@ namespace ElvaRo.WinForms.Charting
 							m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.World, polygon3D.natwi);
 							if (polygon3D.IsHighlighted())
 							{
-								RenderingEngineBase.pogrb material = polygon3D.m_material.natti;
-								ColorRD highlightColor = material.cwyhm;
+								RenderingEngineBase.Material material = polygon3D.m_material.m_3DMaterial;
+								ColorRD highlightColor = material.m_emissiveColor;
 								if (polygon3D.m_mouseHighlight == Highlight.Blink)
 								{
 									lmtcq++;
@@ -355,29 +355,29 @@ namespace ElvaRo.WinForms.Charting
 								{
 									highlightColor = ChartExtensions.ColorToRD(DefaultColors.SimpleHighlightGradient);
 								}
-								RenderingEngineBase.pogrb value = default(RenderingEngineBase.pogrb);
-								value.cwyhk = material.cwyhk;
-								value.cwyhl = material.cwyhl;
-								value.cwyhm = value.cwyhm.ivhfx(highlightColor, 50.0);
-								value.cwyhn = material.cwyhn;
-								value.cwyho = material.cwyho;
+								RenderingEngineBase.Material value = default(RenderingEngineBase.Material);
+								value.m_ambientColor = material.m_ambientColor;
+								value.m_diffuseColor = material.m_diffuseColor;
+								value.m_emissiveColor = value.m_emissiveColor.ivhfx(highlightColor, 50.0);
+								value.m_fSpecularPower = material.m_fSpecularPower;
+								value.m_specularColor = material.m_specularColor;
 								m_rd.SetMaterial(value);
 							}
 							else
 							{
-								m_rd.SetMaterial(polygon3D.m_material.natti);
+								m_rd.SetMaterial(polygon3D.m_material.m_3DMaterial);
 							}
 							// The second buffer is drawn before the main geometry, each with its
 							// own mode on the same state key. The mode is left at dlhno
 							// afterwards.
 							if (polygon3D.natwp != null)
 							{
-								m_rd.SetRenderState<gtarb>(ElvaRo.RenderingDefinitions.RenderState.CullMode, gtarb.dlhnn);
+								m_rd.SetRenderState<ElvaRo.RenderingDefinitions.Cull>(ElvaRo.RenderingDefinitions.RenderState.CullMode, ElvaRo.RenderingDefinitions.Cull.Clockwise);
 								m_rd.DrawWith3DDrawData(polygon3D.natwp);
 							}
 							if (polygon3D.natpf != null)
 							{
-								m_rd.SetRenderState<gtarb>(ElvaRo.RenderingDefinitions.RenderState.CullMode, gtarb.dlhno);
+								m_rd.SetRenderState<ElvaRo.RenderingDefinitions.Cull>(ElvaRo.RenderingDefinitions.RenderState.CullMode, ElvaRo.RenderingDefinitions.Cull.Counterclockwise);
 								m_rd.DrawWith3DDrawData(polygon3D.natpf);
 							}
 							ibion(stateChanged);
@@ -404,8 +404,8 @@ namespace ElvaRo.WinForms.Charting
 			float z2 = second.natwc.cakwa(second.natwt.Z, this.m_view3D.m_dimensions.m_dDepth);
 			SharpDX.Vector3 firstPosition = new SharpDX.Vector3(x, y, z);
 			SharpDX.Vector3 secondPosition = new SharpDX.Vector3(x2, y2, z2);
-			float firstDistance = SharpDX.Vector3.Distance(this.m_view3D.m_camera.natug, firstPosition);
-			float secondDistance = SharpDX.Vector3.Distance(this.m_view3D.m_camera.natug, secondPosition);
+			float firstDistance = SharpDX.Vector3.Distance(this.m_view3D.m_camera.relativeViewPos, firstPosition);
+			float secondDistance = SharpDX.Vector3.Distance(this.m_view3D.m_camera.relativeViewPos, secondPosition);
 			if (firstDistance < secondDistance)
 			{
 				return 1;
@@ -419,16 +419,16 @@ namespace ElvaRo.WinForms.Charting
 
 		private int CompareRectanglesByDistance(Rectangle3D first, Rectangle3D second)
 		{
-			float x = first.natwa.cakwa(first.m_center.X, this.m_view3D.m_dimensions.m_dWidth);
-			float y = first.natwb.cakwa(first.m_center.Y, this.m_view3D.m_dimensions.m_dHeight);
-			float z = first.natwc.cakwa(first.m_center.Z, this.m_view3D.m_dimensions.m_dDepth);
-			float x2 = second.natwa.cakwa(second.m_center.X, this.m_view3D.m_dimensions.m_dWidth);
-			float y2 = second.natwb.cakwa(second.m_center.Y, this.m_view3D.m_dimensions.m_dHeight);
-			float z2 = second.natwc.cakwa(second.m_center.Z, this.m_view3D.m_dimensions.m_dDepth);
+			float x = first.m_xAxis.cakwa(first.m_center.X, this.m_view3D.m_dimensions.m_dWidth);
+			float y = first.m_yAxis.cakwa(first.m_center.Y, this.m_view3D.m_dimensions.m_dHeight);
+			float z = first.m_zAxis.cakwa(first.m_center.Z, this.m_view3D.m_dimensions.m_dDepth);
+			float x2 = second.m_xAxis.cakwa(second.m_center.X, this.m_view3D.m_dimensions.m_dWidth);
+			float y2 = second.m_yAxis.cakwa(second.m_center.Y, this.m_view3D.m_dimensions.m_dHeight);
+			float z2 = second.m_zAxis.cakwa(second.m_center.Z, this.m_view3D.m_dimensions.m_dDepth);
 			SharpDX.Vector3 firstPosition = new SharpDX.Vector3(x, y, z);
 			SharpDX.Vector3 secondPosition = new SharpDX.Vector3(x2, y2, z2);
-			float firstDistance = SharpDX.Vector3.Distance(this.m_view3D.m_camera.natug, firstPosition);
-			float secondDistance = SharpDX.Vector3.Distance(this.m_view3D.m_camera.natug, secondPosition);
+			float firstDistance = SharpDX.Vector3.Distance(this.m_view3D.m_camera.relativeViewPos, firstPosition);
+			float secondDistance = SharpDX.Vector3.Distance(this.m_view3D.m_camera.relativeViewPos, secondPosition);
 			if (firstDistance < secondDistance)
 			{
 				return 1;
@@ -462,7 +462,7 @@ namespace ElvaRo.WinForms.Charting
 							SharpDX.Vector3 location = new SharpDX.Vector3((float)light3D.m_location.X, (float)light3D.m_location.Y, (float)light3D.m_location.Z);
 							if (light3D.m_bLocationFromCamera)
 							{
-								location = view.m_camera.natug;
+								location = view.m_camera.relativeViewPos;
 							}
 							// The direction runs from the light position (or the camera when
 							// bLocationFromCamera is set) to the target. It is normalized, so
@@ -479,7 +479,7 @@ namespace ElvaRo.WinForms.Charting
 							SharpDX.Vector3 value = new SharpDX.Vector3((float)light3D.m_location.m_dX, (float)light3D.m_location.m_dY, (float)light3D.m_location.m_dZ);
 							if (light3D.m_bLocationFromCamera)
 							{
-								value = view.m_camera.natug;
+								value = view.m_camera.relativeViewPos;
 							}
 							m_rd.CurrentEffectSetValue(global::gtbbp.ljpln(83059) + pointCount.ToString() + global::gtbbp.ljpln(82992), value);
 							m_rd.CurrentEffectSetValue<SharpDX.Mathematics.Interop.RawColor4>(global::gtbbp.ljpln(83047) + pointCount.ToString() + global::gtbbp.ljpln(82992), gtatt.asgdw(light3D.natvb));
@@ -546,9 +546,9 @@ namespace ElvaRo.WinForms.Charting
 				this.lmtbs.natyd = this.m_rd.MakeBoxDrawData3D(2f, 2f, 2f, new SharpDX.Vector3((float)this.lmtbs.m_camera.m_target.m_dX, (float)this.lmtbs.m_camera.m_target.m_dY, (float)this.lmtbs.m_camera.m_target.m_dZ), ColorRD.Red);
 			}
 			RDLight3DList lightList = LightningChart.CreateLightList(this.lmtbs);
-			this.m_rd.SetLighting(lightList, this.lmtbs.m_camera.natug);
-			this.m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.View, this.lmtbs.m_camera.natue);
-			this.m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.Projection, this.lmtbs.m_camera.natuh);
+			this.m_rd.SetLighting(lightList, this.lmtbs.m_camera.relativeViewPos);
+			this.m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.View, this.lmtbs.m_camera.matView);
+			this.m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.Projection, this.lmtbs.m_camera.matProjection);
 			this.m_rd.DrawWith3DDrawData(this.lmtbs.natyd);
 			this.m_rd.DisableAuxDepthStencilSurface();
 			this.lmtbs.natyd.Dispose();
@@ -570,7 +570,7 @@ namespace ElvaRo.WinForms.Charting
 				return;
 			}
 			RDLight3DList lightList = LightningChart.CreateLightList(this.m_view3D);
-			this.m_rd.SetLighting(lightList, this.m_view3D.m_camera.natug);
+			this.m_rd.SetLighting(lightList, this.m_view3D.m_camera.relativeViewPos);
 			this.m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.SpecularEnable, true);
 			foreach (WallBase wallBase in this.m_view3D.natwz)
 			{
@@ -672,7 +672,7 @@ namespace ElvaRo.WinForms.Charting
 				}
 				// A selected annotation, or one with the crosshair forced on, has its cached
 				// crosshair cleared so it is rebuilt for this frame.
-				if (annotation3DBase.natjo == UserInteractiveObject.InteractionState.Selected || annotation3DBase.m_eTargetCrosshair == TargetCrossHair.On)
+				if (annotation3DBase.m_eInteraction == UserInteractiveObject.InteractionState.Selected || annotation3DBase.m_eTargetCrosshair == TargetCrossHair.On)
 				{
 					annotation3DBase.navef = null;
 				}
@@ -687,7 +687,7 @@ namespace ElvaRo.WinForms.Charting
 					{
 						annotation3DBase.wpahl();
 					}
-					if (annotation3DBase.m_eTargetCrosshair == TargetCrossHair.On || (annotation3DBase.m_eTargetCrosshair == TargetCrossHair.Auto && ((annotation3DBase.natjs && annotation3DBase.natjo == UserInteractiveObject.InteractionState.IdleOver) || annotation3DBase.natjo == UserInteractiveObject.InteractionState.Drag || annotation3DBase.natjo == UserInteractiveObject.InteractionState.Selected || annotation3DBase.natjo == UserInteractiveObject.InteractionState.Release)))
+					if (annotation3DBase.m_eTargetCrosshair == TargetCrossHair.On || (annotation3DBase.m_eTargetCrosshair == TargetCrossHair.Auto && ((annotation3DBase.natjs && annotation3DBase.m_eInteraction == UserInteractiveObject.InteractionState.IdleOver) || annotation3DBase.m_eInteraction == UserInteractiveObject.InteractionState.Drag || annotation3DBase.m_eInteraction == UserInteractiveObject.InteractionState.Selected || annotation3DBase.m_eInteraction == UserInteractiveObject.InteractionState.Release)))
 					{
 						// The crosshair is drawn inside the view's own rectangle, then the
 						// viewport and camera projection are restored for the annotation drawing
@@ -695,14 +695,14 @@ namespace ElvaRo.WinForms.Charting
 						RectangleRD viewRectangle = view.natog;
 						view.ysdal();
 						this.m_rd.PrepareFor3D(false);
-						this.m_rd.qodnp(view.m_camera.natuo);
+						this.m_rd.qodnp(view.m_camera.matViewProjection);
 						this.m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.World, SharpDX.Matrix.Identity);
 						this.m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.ZEnable, true);
 						this.m_rd.SetViewPort(viewRectangle);
 						this.m_rd.DrawWithDrawData(annotation3DBase.navef);
 						this.m_rd.SetViewPort(viewport);
 						view.ysdal();
-						this.m_rd.qodnp(view.m_camera.natuo);
+						this.m_rd.qodnp(view.m_camera.matViewProjection);
 						this.m_rd.EndRenderWPF();
 					}
 				}

@@ -54,7 +54,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                 // The light list is fetched even when lighting is suppressed, because the thin
                 // wireframe path below may still use it.
                 RDLight3DList light3DList = ibios(m_view3D);
-                RenderingEngineBase.pogrb material = series.m_material.natti;
+                RenderingEngineBase.Material material = series.m_material.m_3DMaterial;
                 bool highlighted = series.IsHighlighted();
                 if (highlighted)
                 {
@@ -74,7 +74,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                     }
                     // Only the diffuse colour is tinted for highlighting. Ambient and specular
                     // stay as the material has them.
-                    material.cwyhm = material.cwyhm.ivhfx(color, 50.0);
+                    material.m_emissiveColor = material.m_emissiveColor.ivhfx(color, 50.0);
                 }
                 else
                 {
@@ -87,10 +87,10 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                 m_rd.SetMaterial(m_view3D.natyp);
                 if (directX11)
                 {
-                    m_rd.CurrentEffectSetValue("AmbientColor", gtatt.asgdw(material.cwyhl));
-                    m_rd.CurrentEffectSetValue("DiffuseColor", gtatt.asgdw(material.cwyhm));
-                    m_rd.CurrentEffectSetValue("SpecularColor", gtatt.asgdw(material.cwyho));
-                    m_rd.CurrentEffectSetValue("SpecularExponent", material.cwyhn);
+                    m_rd.CurrentEffectSetValue("AmbientColor", gtatt.asgdw(material.m_diffuseColor));
+                    m_rd.CurrentEffectSetValue("DiffuseColor", gtatt.asgdw(material.m_emissiveColor));
+                    m_rd.CurrentEffectSetValue("SpecularColor", gtatt.asgdw(material.m_specularColor));
+                    m_rd.CurrentEffectSetValue("SpecularExponent", material.m_fSpecularPower);
                     // These centre the surface on the origin. For example, width 200 gives an
                     // xOffset of -100, and height and depth follow the same rule.
                     m_rd.CurrentEffectSetValue("xOffset", (float)(-m_view3D.m_dimensions.m_dWidth / 2.0));
@@ -114,11 +114,11 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                 // With suppressed lighting, a null list is passed in place of the scene lights.
                 if (!series.m_bSuppressLighting)
                 {
-                    m_rd.SetLighting(light3DList, m_view3D.m_camera.natug);
+                    m_rd.SetLighting(light3DList, m_view3D.m_camera.relativeViewPos);
                 }
                 else
                 {
-                    m_rd.SetLighting(null, m_view3D.m_camera.natug);
+                    m_rd.SetLighting(null, m_view3D.m_camera.relativeViewPos);
                 }
                 m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.SpecularEnable, val: true);
                 bool switchBlendParamsToDefault = false;
@@ -172,9 +172,9 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                             m_rd.SetMaterial(material);
                             // All three address modes are set the same way for sampler slot 0,
                             // which the bitmap texture uses.
-                            m_rd.SetSamplerState(0, SamplerState.AddressU, TextureAddress.uoavw);
-                            m_rd.SetSamplerState(0, SamplerState.AddressV, TextureAddress.uoavw);
-                            m_rd.SetSamplerState(0, SamplerState.AddressW, TextureAddress.uoavw);
+                            m_rd.SetSamplerState(0, SamplerState.AddressU, TextureAddress.Wrap);
+                            m_rd.SetSamplerState(0, SamplerState.AddressV, TextureAddress.Wrap);
+                            m_rd.SetSamplerState(0, SamplerState.AddressW, TextureAddress.Wrap);
                             // Antialiasing selects linear filtering. Without it, filtering is
                             // None, so texels show unsmoothed.
                             if (bitmapFill.m_bAntialias)
@@ -464,14 +464,14 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                             // Both camera matrices must be in place before any wire or contour
                             // draw. Every draw path sets them again rather than relying on an
                             // earlier pass.
-                            m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.View, m_view3D.m_camera.natue);
-                            m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.Projection, m_view3D.m_camera.natuh);
+                            m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.View, m_view3D.m_camera.matView);
+                            m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.Projection, m_view3D.m_camera.matProjection);
                             m_rd.CurrentEffectCommitChanges();
                             // techf is set only around this draw and replaced by techg straight
                             // after, so nauov never leaves techf active for later passes.
                             if (series.nauov)
                             {
-                                m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.ZEnable, ZBufferType.techf);
+                                m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.ZEnable, ZBufferType.UseZBuffer);
                             }
                             ibiqn(series.m_lineStyleWireframe.m_enumLineOptimization == LineOptimization.NormalWithShading);
                             m_rd.CurrentEffectBegin();
@@ -495,11 +495,11 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                     }
                     else
                     {
-                        m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.View, m_view3D.m_camera.natue);
-                        m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.Projection, m_view3D.m_camera.natuh);
+                        m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.View, m_view3D.m_camera.matView);
+                        m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.Projection, m_view3D.m_camera.matProjection);
                         if (series.nauov)
                         {
-                            m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.ZEnable, ZBufferType.techf);
+                            m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.ZEnable, ZBufferType.UseZBuffer);
                         }
                         ibiqn(series.m_lineStyleWireframe.m_enumLineOptimization == LineOptimization.NormalWithShading);
                         ibipu(series);
@@ -529,12 +529,12 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                             m_rd.CurrentEffectSetValue("OptionsSCeFC", 20);
                             m_rd.CurrentEffectSetValue("CalculateSurfaceNormalsOption", 2);
                             m_rd.CurrentEffectSetValue("WireThickness", (float)series.m_lineStyleWireframe.m_dWidth);
-                            m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.View, m_view3D.m_camera.natue);
-                            m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.Projection, m_view3D.m_camera.natuh);
+                            m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.View, m_view3D.m_camera.matView);
+                            m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.Projection, m_view3D.m_camera.matProjection);
                             m_rd.CurrentEffectCommitChanges();
                             if (series.nauov)
                             {
-                                m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.ZEnable, ZBufferType.techf);
+                                m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.ZEnable, ZBufferType.UseZBuffer);
                             }
                             ibiqn(series.m_lineStyleWireframe.m_enumLineOptimization == LineOptimization.NormalWithShading);
                             m_rd.CurrentEffectBegin();
@@ -562,13 +562,13 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                         // is suppressed. The fill passes may have run with other settings.
                         if (!series.m_bSuppressLighting)
                         {
-                            m_rd.SetLighting(light3DList, m_view3D.m_camera.natug);
+                            m_rd.SetLighting(light3DList, m_view3D.m_camera.relativeViewPos);
                         }
-                        m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.View, m_view3D.m_camera.natue);
-                        m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.Projection, m_view3D.m_camera.natuh);
+                        m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.View, m_view3D.m_camera.matView);
+                        m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.Projection, m_view3D.m_camera.matProjection);
                         if (series.nauov)
                         {
-                            m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.ZEnable, ZBufferType.techf);
+                            m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.ZEnable, ZBufferType.UseZBuffer);
                         }
                         ibiqn(series.m_lineStyleWireframe.m_enumLineOptimization == LineOptimization.NormalWithShading);
                         ibipu(series);
@@ -623,11 +623,11 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                             }
                         }
                         ibipr(series);
-                        m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.View, m_view3D.m_camera.natue);
-                        m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.Projection, m_view3D.m_camera.natuh);
+                        m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.View, m_view3D.m_camera.matView);
+                        m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.Projection, m_view3D.m_camera.matProjection);
                         if (series.nauov)
                         {
-                            m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.ZEnable, ZBufferType.techf);
+                            m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.ZEnable, ZBufferType.UseZBuffer);
                         }
                         ibiqn(series.m_lineStyleWireframe.m_enumLineOptimization == LineOptimization.NormalWithShading);
                         m_rd.CurrentEffectCommitChanges();
@@ -704,11 +704,11 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                             }
                         }
                         ibipr(series);
-                        m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.View, m_view3D.m_camera.natue);
-                        m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.Projection, m_view3D.m_camera.natuh);
+                        m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.View, m_view3D.m_camera.matView);
+                        m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.Projection, m_view3D.m_camera.matProjection);
                         if (series.nauov)
                         {
-                            m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.ZEnable, ZBufferType.techf);
+                            m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.ZEnable, ZBufferType.UseZBuffer);
                         }
                         ibiqn(series.m_lineStyleWireframe.m_enumLineOptimization == LineOptimization.NormalWithShading);
                         m_rd.CurrentEffectCommitChanges();
@@ -755,8 +755,8 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                 // contour flags is on.
                 if (series.nauoj != null && (showContours || paletteContours || coloredContours))
                 {
-                    m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.View, m_view3D.m_camera.natue);
-                    m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.Projection, m_view3D.m_camera.natuh);
+                    m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.View, m_view3D.m_camera.matView);
+                    m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.Projection, m_view3D.m_camera.matProjection);
                     // Contour lines are drawn with ibiqn false, and the flag is set again before
                     // the next series.
                     ibiqn(val: false);
@@ -820,7 +820,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                 {
                     // The title's world offset is projected to screen space and truncated to whole
                     // pixels.
-                    SharpDX.Vector2 vector = m_view3D.ysdat(new SharpDX.Vector3((float)series.m_title.m_worldOffset.X, (float)series.m_title.m_worldOffset.Y, (float)series.m_title.m_worldOffset.Z), false);
+                    SharpDX.Vector2 vector = m_view3D.Convert3DWorldCoordToScreenCoord(new SharpDX.Vector3((float)series.m_title.m_worldOffset.X, (float)series.m_title.m_worldOffset.Y, (float)series.m_title.m_worldOffset.Z), false);
                     PointInt pointInt = new PointInt((int)vector.X, (int)vector.Y);
                     // natzp caches the measured title size. It is measured only when empty, for
                     // example after the rebuild above cleared it.

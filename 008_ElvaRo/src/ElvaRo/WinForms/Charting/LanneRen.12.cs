@@ -35,12 +35,12 @@ namespace ElvaRo.WinForms.Charting
 					series.m_title.natzp = ElvaRo.RenderingDefinitions.RectangleRD.Empty;
 				}
 
-				m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.View, m_view3D.m_camera.natue);
-				m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.Projection, m_view3D.m_camera.natuh);
+				m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.View, m_view3D.m_camera.matView);
+				m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.Projection, m_view3D.m_camera.matProjection);
 				m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.World, m_mtxIdentity);
 				m_rd.SetMaterial(m_view3D.natyp);
 				m_rd.SetRenderState<ZBufferType>(ElvaRo.RenderingDefinitions.RenderState.ZEnable, ZBufferType.UseZBuffer);
-				m_rd.SetRenderState<gtarb>(ElvaRo.RenderingDefinitions.RenderState.CullMode, gtarb.dlhno);
+				m_rd.SetRenderState<ElvaRo.RenderingDefinitions.Cull>(ElvaRo.RenderingDefinitions.RenderState.CullMode, ElvaRo.RenderingDefinitions.Cull.Counterclockwise);
 				ibiox(false);
 
 				ElvaRo.RenderingDefinitions.ColorRD selectionColor;
@@ -56,7 +56,7 @@ namespace ElvaRo.WinForms.Charting
 					}
 
 					bool bSharedMesh2D = series.m_pointStyle.m_shapeType == ShapeType.Shape2D && series.m_pointStyle.m_shape2D != null;
-					var pc_material = series.m_material.natti;
+					var pc_material = series.m_material.m_3DMaterial;
 					// Kept before cwyhm is blended or cleared. The 3D branch writes it back after
 					// the draw.
 					ElvaRo.RenderingDefinitions.ColorRD origPointColor = pc_material.cwyhm;
@@ -129,14 +129,14 @@ namespace ElvaRo.WinForms.Charting
 								m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.MagFilter, ElvaRo.RenderingDefinitions.TextureFilter.None);
 							}
 						}
-						m_rd.SetRenderState<gtarb>(ElvaRo.RenderingDefinitions.RenderState.CullMode, gtarb.dlhnm);
+						m_rd.SetRenderState<ElvaRo.RenderingDefinitions.Cull>(ElvaRo.RenderingDefinitions.RenderState.CullMode, ElvaRo.RenderingDefinitions.Cull.None);
 					}
 					else //3D
 					{
-						m_rd.SetLighting(ibios(m_view3D), m_view3D.m_camera.natug);
+						m_rd.SetLighting(ibios(m_view3D), m_view3D.m_camera.relativeViewPos);
 						m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.AlphaBlendEnable, series.naunj);
 						m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.World, m_mtxIdentity);
-						m_rd.SetRenderState<gtarb>(ElvaRo.RenderingDefinitions.RenderState.CullMode, gtarb.dlhno);
+						m_rd.SetRenderState<ElvaRo.RenderingDefinitions.Cull>(ElvaRo.RenderingDefinitions.RenderState.CullMode, ElvaRo.RenderingDefinitions.Cull.Counterclockwise);
 					}
 
 					// The kexwd state is on only for 3D point shapes.
@@ -165,7 +165,7 @@ namespace ElvaRo.WinForms.Charting
 					}
 
 					if (bSharedMesh2D)
-						m_rd.SetRenderState<gtarb>(ElvaRo.RenderingDefinitions.RenderState.CullMode, gtarb.dlhno);
+						m_rd.SetRenderState<ElvaRo.RenderingDefinitions.Cull>(ElvaRo.RenderingDefinitions.RenderState.CullMode, ElvaRo.RenderingDefinitions.Cull.Counterclockwise);
 					else
 					{
 						pc_material.cwyhm = origPointColor;
@@ -205,13 +205,13 @@ namespace ElvaRo.WinForms.Charting
 
 					m_rd.EnableAntiAlias(series.m_lineStyle.m_enumAntiAliasing == LineAntialias.Normal);
 
-					var pc_material = new ElvaRo.RenderingEngine.RenderingEngineBase.pogrb
+					var pc_material = new ElvaRo.RenderingEngine.RenderingEngineBase.Material
 					{
-						cwyhk = series.m_material.natti.cwyhk,
+						cwyhk = series.m_material.m_3DMaterial.cwyhk,
 						cwyhl = selectionColor,
-						cwyho = series.m_material.natti.cwyho,
-						cwyhm = series.m_material.natti.cwyhm,
-						cwyhn = series.m_material.natti.cwyhn,
+						cwyho = series.m_material.m_3DMaterial.cwyho,
+						cwyhm = series.m_material.m_3DMaterial.cwyhm,
+						cwyhn = series.m_material.m_3DMaterial.cwyhn,
 					};
 
 					bool shading = series.m_lineStyle.m_enumLineOptimization == LineOptimization.NormalWithShading;
@@ -254,14 +254,14 @@ namespace ElvaRo.WinForms.Charting
 								// types cwyhl keeps its last value, which starts as selectionColor
 								// (natja when nothing is selected).
 								if (isSelected)
-									pc_material.cwyhl = selectionColor;
+									pc_material.m_diffuseColor = selectionColor;
 								else if (series.m_pointsType == PointsType3D.Points)
-									pc_material.cwyhl = ChartExtensions.ColorToRD(series.m_points[pointIndex].Color);
+									pc_material.m_diffuseColor = ChartExtensions.ColorToRD(series.m_points[pointIndex].Color);
 								else if (series.m_pointsType == PointsType3D.CompactPointsColor)
-									pc_material.cwyhl = ElvaRo.RenderingDefinitions.ColorRD.FromArgb(series.m_pointsCompactColored[pointIndex].Color);
+									pc_material.m_diffuseColor = ElvaRo.RenderingDefinitions.ColorRD.FromArgb(series.m_pointsCompactColored[pointIndex].Color);
 
 								m_rd.SetMaterial(m_view3D.natyp);
-								m_rd.ChangeVerticeColors3D(series.nauns, pc_material.cwyhl);
+								m_rd.ChangeVerticeColors3D(series.nauns, pc_material.m_diffuseColor);
 
 								m_rd.DrawMesh(series.nauns);
 							}
@@ -304,16 +304,16 @@ namespace ElvaRo.WinForms.Charting
 				{
 					// The title is anchored at its world offset projected to the screen and
 					// truncated to whole pixels.
-					var tpos = m_view3D.ysdat(new SharpDX.Vector3((float)series.m_title.m_worldOffset.X, (float)series.m_title.m_worldOffset.Y, (float)series.m_title.m_worldOffset.Z), false);
+					var tpos = m_view3D.Convert3DWorldCoordToScreenCoord(new SharpDX.Vector3((float)series.m_title.m_worldOffset.X, (float)series.m_title.m_worldOffset.Y, (float)series.m_title.m_worldOffset.Z), false);
 					var pi = new ElvaRo.RenderingDefinitions.PointInt((int)tpos.X, (int)tpos.Y);
 
 					if (series.m_title.natzp.IsEmpty)
 					{
-						series.m_title.natzp = lmtgt(series.m_title.m_strTitleText, series.m_title.natjb);
+						series.m_title.natzp = lmtgt(series.m_title.m_strTitleText, series.m_title.m_font);
 					}
 
 					var title_geom = new BatchTextDrawItem(series.m_title, series.m_title, series.m_title.m_strTitleText,
-						new ElvaRo.RenderingDefinitions.PointFloat(pi.X, pi.Y), series.m_title.natjb, series.m_title.natja,
+						new ElvaRo.RenderingDefinitions.PointFloat(pi.X, pi.Y), series.m_title.m_font, series.m_title.m_color,
 						ElvaRo.RenderingDefinitions.Alignment.Center, ElvaRo.RenderingDefinitions.Alignment.Center, series.m_title.m_dAngle, ref series.m_title.natzp, false);
 
 					// Shadow geometries are added before the title, so they come first in the
@@ -331,14 +331,14 @@ namespace ElvaRo.WinForms.Charting
 						(float)series.m_title.natzp.Width, (float)series.m_title.natzp.Height);
 					ibivo(quad_rect, new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f), series.m_title.m_fill,
 						false, ElvaRo.RenderingDefinitions.RectangleRD.Empty, series.m_title.m_dAngle,
-						series.m_title.m_border.m_style, (float)series.m_title.m_border.m_dWidth, series.m_title.m_border.natir, series.m_title.m_border.natis, false, false);
+						series.m_title.m_border.m_style, (float)series.m_title.m_border.m_dWidth, series.m_title.m_border.m_color1, series.m_title.m_border.m_color2, false, false);
 				}
 				m_rd.DisableAuxDepthStencilSurface();
 			} //VISIBLE SERIES
 		}
 
 		//PointLineSeries3D
-		internal void SetPointLineSeries3DShaderParameters(ElvaRo.WinForms.Charting.Series3D.PointLineSeries3D series, int effectParam, int directionalLightCount, int pointLightCount, ElvaRo.RenderingEngine.RenderingEngineBase.pogrb pc_mat)
+		internal void SetPointLineSeries3DShaderParameters(ElvaRo.WinForms.Charting.Series3D.PointLineSeries3D series, int effectParam, int directionalLightCount, int pointLightCount, ElvaRo.RenderingEngine.RenderingEngineBase.Material pc_mat)
 		{
 			// If the effect still cannot be created, every parameter below is skipped.
 			if (!m_rd.CurrentEffectLoaded())
@@ -351,8 +351,8 @@ namespace ElvaRo.WinForms.Charting
 				var is2D = series.m_pointStyle.m_shapeType == ShapeType.Shape2D;
 
 				m_rd.CurrentEffectSetTechnique(gtbbp.ljpln(84328));
-				m_rd.CurrentEffectSetValue(gtbbp.ljpln(84308), m_view3D.m_camera.natuo);
-				m_rd.CurrentEffectSetValue(gtbbp.ljpln(84296), m_view3D.m_camera.natug);
+				m_rd.CurrentEffectSetValue(gtbbp.ljpln(84308), m_view3D.m_camera.matViewProjection);
+				m_rd.CurrentEffectSetValue(gtbbp.ljpln(84296), m_view3D.m_camera.relativeViewPos);
 
 				if (is2D)
 				{
@@ -373,7 +373,7 @@ namespace ElvaRo.WinForms.Charting
 					m_rd.CurrentEffectSetValue(gtbbp.ljpln(84148), 0);
 					m_rd.CurrentEffectSetValue(gtbbp.ljpln(84128), 0);
 					m_rd.CurrentEffectSetValue<RawColor4>(gtbbp.ljpln(84127), new RawColor4(1.0f, 1.0f, 1.0f, 1.0f));
-					m_rd.CurrentEffectSetValue<RawColor4>(gtbbp.ljpln(84104), gtatt.asgdw(pc_mat.cwyho));
+					m_rd.CurrentEffectSetValue<RawColor4>(gtbbp.ljpln(84104), gtatt.asgdw(pc_mat.m_specularColor));
 				}
 
 				// Negative half extents, for example a width of 100 gives -50.
@@ -386,7 +386,7 @@ namespace ElvaRo.WinForms.Charting
 				m_rd.CurrentEffectSetValue<SharpDX.Vector2>(gtbbp.ljpln(84176), new SharpDX.Vector2(1.0f / lmtct, 1.0f / lmtcs));
 				//selection color
 				if (series.IsHighlighted())
-					m_rd.CurrentEffectSetValue<RawColor4>(gtbbp.ljpln(84181), gtatt.asgdw(pc_mat.cwyhm));
+					m_rd.CurrentEffectSetValue<RawColor4>(gtbbp.ljpln(84181), gtatt.asgdw(pc_mat.m_emissiveColor));
 				else
 					m_rd.CurrentEffectSetValue<RawColor4>(gtbbp.ljpln(84181), new RawColor4(0, 0, 0, 0));
 
@@ -426,7 +426,7 @@ namespace ElvaRo.WinForms.Charting
 			foreach (var item in allBars)
 			{
 				// Each bar's dpxlt must be computed from the camera before the sort uses it.
-				item.yxqnp(m_view3D.m_camera.natug);
+				item.yxqnp(m_view3D.m_camera.relativeViewPos);
 			}
 
 			System.Comparison<gtazw> mySC;
@@ -434,9 +434,9 @@ namespace ElvaRo.WinForms.Charting
 			allBars.Sort(mySC);
 
 			var lightList = ibios(m_view3D);
-			m_rd.SetLighting(lightList, m_view3D.m_camera.natug);
-			m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.View, m_view3D.m_camera.natue);
-			m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.Projection, m_view3D.m_camera.natuh);
+			m_rd.SetLighting(lightList, m_view3D.m_camera.relativeViewPos);
+			m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.View, m_view3D.m_camera.matView);
+			m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.Projection, m_view3D.m_camera.matProjection);
 
 			m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.SpecularEnable, true);
 
@@ -456,7 +456,7 @@ namespace ElvaRo.WinForms.Charting
 
 				if (item.dpxlq != null)
 				{
-					m_rd.qodnp(m_view3D.m_camera.natuo);
+					m_rd.qodnp(m_view3D.m_camera.matViewProjection);
 
 					var pmat = series.m_material.natti;
 
@@ -498,7 +498,7 @@ namespace ElvaRo.WinForms.Charting
 				if (item.dpxlm != null)
 				{
 					m_view3D.ysdal();
-					var coord3d = m_view3D.ysdat(item.dpxlr.Maximum, false);
+					var coord3d = m_view3D.Convert3DWorldCoordToScreenCoord(item.dpxlr.Maximum, false);
 					// The shared value-label style takes each bar's text in turn, so afterwards it
 					// holds the last labelled bar's text.
 					series.m_valueLabelStyle.m_strTitleText = item.dpxlm;
@@ -513,20 +513,20 @@ namespace ElvaRo.WinForms.Charting
 
 					m_view3D.ysdal();
 
-					m_rd.qodnp(m_view3D.m_camera.natuo);
+					m_rd.qodnp(m_view3D.m_camera.matViewProjection);
 					ibiqd(new PointFloat(coord3d.X, coord3d.Y), series.m_valueLabelStyle);
 
 					if (m_view3D.m_bUseFlatShading)
 						m_rd.SetRenderState<ElvaRo.RenderingDefinitions.ShadeMode>(ElvaRo.RenderingDefinitions.RenderState.ShadeMode, ChartExtensions.ToShading(ShadeMode.Flat));
 
 					m_view3D.ysdal();
-					m_rd.qodnp(m_view3D.m_camera.natuo);
+					m_rd.qodnp(m_view3D.m_camera.matViewProjection);
 				}
 
 				if (item.dpxln != null && item.dpxln.m_bVisible)
 				{
 					m_view3D.ysdal();
-					var coord3d = m_view3D.ysdat(item.dpxlr.Maximum, false);
+					var coord3d = m_view3D.Convert3DWorldCoordToScreenCoord(item.dpxlr.Maximum, false);
 
 					if (m_view3D.m_bUseFlatShading)
 						m_rd.SetRenderState<ElvaRo.RenderingDefinitions.ShadeMode>(ElvaRo.RenderingDefinitions.RenderState.ShadeMode, ChartExtensions.ToShading(ShadeMode.Gouraud));
@@ -534,14 +534,14 @@ namespace ElvaRo.WinForms.Charting
 					m_rd.SetViewPort(new ElvaRo.RenderingDefinitions.RectangleRD(0, 0, (float)lmtct, (float)lmtcs));
 
 					m_view3D.ysdal();
-					m_rd.qodnp(m_view3D.m_camera.natuo);
+					m_rd.qodnp(m_view3D.m_camera.matViewProjection);
 					ibiqd(new PointFloat(coord3d.X, coord3d.Y), item.dpxln);
 
 					if (m_view3D.m_bUseFlatShading)
 						m_rd.SetRenderState<ElvaRo.RenderingDefinitions.ShadeMode>(ElvaRo.RenderingDefinitions.RenderState.ShadeMode, ChartExtensions.ToShading(ShadeMode.Flat));
 
 					m_view3D.ysdal();
-					m_rd.qodnp(m_view3D.m_camera.natuo);
+					m_rd.qodnp(m_view3D.m_camera.matViewProjection);
 				}
 			}
 
@@ -606,9 +606,9 @@ namespace ElvaRo.WinForms.Charting
 					m_rd.CurrentEffectSet(null);
 				}
 
-				m_rd.SetLighting(lightList, m_view3D.m_camera.natug);
-				m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.View, m_view3D.m_camera.natue);
-				m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.Projection, m_view3D.m_camera.natuh);
+				m_rd.SetLighting(lightList, m_view3D.m_camera.relativeViewPos);
+				m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.View, m_view3D.m_camera.matView);
+				m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.Projection, m_view3D.m_camera.matProjection);
 
 				m_rd.SetRenderState<ZBufferType>(ElvaRo.RenderingDefinitions.RenderState.ZEnable, ZBufferType.UseZBuffer);
 
@@ -684,8 +684,8 @@ namespace ElvaRo.WinForms.Charting
 									m_rd.CurrentEffectSetValue(gtbbp.ljpln(84066), 1f);
 									m_rd.CurrentEffectSetValue<RawColor4>(gtbbp.ljpln(84068), gtatt.asgdw(fillColorL));
 									m_rd.CurrentEffectSetValue<RawColor4>(gtbbp.ljpln(84049), gtatt.asgdw(fillColorO));
-									m_rd.CurrentEffectSetValue(gtbbp.ljpln(84035), m_view3D.m_camera.natuo);
-									m_rd.CurrentEffectSetValue(gtbbp.ljpln(84919), m_view3D.m_camera.natug);
+									m_rd.CurrentEffectSetValue(gtbbp.ljpln(84035), m_view3D.m_camera.matViewProjection);
+									m_rd.CurrentEffectSetValue(gtbbp.ljpln(84919), m_view3D.m_camera.relativeViewPos);
 									m_rd.CurrentEffectSetValue(gtbbp.ljpln(84899), (float)-m_view3D.m_dimensions.m_dWidth / 2.0f);
 									m_rd.CurrentEffectSetValue(gtbbp.ljpln(84900), (float)-m_view3D.m_dimensions.m_dHeight / 2.0f);
 									m_rd.CurrentEffectSetValue(gtbbp.ljpln(84905), (float)-m_view3D.m_dimensions.m_dDepth / 2.0f);
@@ -711,7 +711,7 @@ namespace ElvaRo.WinForms.Charting
 						//render the mesh
 						if (item.natwd != null)
 						{
-							m_rd.DrawEngineMesh(item.natwd, item.natwe, item.m_bRenderFill, item.m_bRenderWireframe, (gtarb)item.m_cull, ChartExtensions.ToShading(item.m_shadeMode), highlightMaterialColor);
+							m_rd.DrawEngineMesh(item.natwd, item.natwe, item.m_bRenderFill, item.m_bRenderWireframe, (ElvaRo.RenderingDefinitions.Cull)item.m_cull, ChartExtensions.ToShading(item.m_shadeMode), highlightMaterialColor);
 							if (!fillColorM.IsEmpty)
 								item.natwd.Material.iljyg.cwyhm = fillColorM;
 						}
@@ -725,7 +725,7 @@ namespace ElvaRo.WinForms.Charting
 				ibioj();
 				m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.World, m_mtxIdentity);
 				m_rd.SetRenderState<ElvaRo.RenderingDefinitions.ShadeMode>(ElvaRo.RenderingDefinitions.RenderState.ShadeMode, ChartExtensions.ToShading(ShadeMode.Gouraud));
-				m_rd.SetRenderState<gtarb>(ElvaRo.RenderingDefinitions.RenderState.CullMode, gtarb.dlhnm);
+				m_rd.SetRenderState<ElvaRo.RenderingDefinitions.Cull>(ElvaRo.RenderingDefinitions.RenderState.CullMode, ElvaRo.RenderingDefinitions.Cull.None);
 				m_rd.SetMaterial(m_view3D.natyp);
 				m_rd.CurrentEffectSet(null);
 			}

@@ -17,14 +17,14 @@ namespace ElvaRo.WinForms.Charting
     {
         #region Private 3D-Engine functions
 
-        private RenderingEngine.RenderingEngineBase.pogrb ibiqc(RenderingEngine.RenderingEngineBase.pogrb material,
+        private RenderingEngine.RenderingEngineBase.Material ibiqc(RenderingEngine.RenderingEngineBase.Material material,
             MeshModel model)
         {
             // Only the model currently under the mouse, with highlighting turned on, gets a new
             // material; every other model reuses the one passed in.
             if (m_view3D.natom.asmbq == model && model.m_mouseHighlight != Highlight.None)
             {
-                var highlightColor = material.cwyhm;
+                var highlightColor = material.m_emissiveColor;
                 if (model.m_mouseHighlight == Highlight.Blink)
                 {
                     // Advances on every highlighted draw while blinking, so the counter moves once
@@ -37,14 +37,14 @@ namespace ElvaRo.WinForms.Charting
                     highlightColor = ChartExtensions.ColorToRD(DefaultColors.SimpleHighlightGradient);
                 }
 
-                var highlighted = new RenderingEngine.RenderingEngineBase.pogrb();
-                highlighted.cwyhk = material.cwyhk;
-                highlighted.cwyhl = material.cwyhl;
+                var highlighted = new RenderingEngine.RenderingEngineBase.Material();
+                highlighted.m_ambientColor = material.m_ambientColor;
+                highlighted.m_diffuseColor = material.m_diffuseColor;
                 // The blend starts from the new material's own default value for this slot, not
                 // from the source material's; only the other slots are copied from the source.
-                highlighted.cwyhm = highlighted.cwyhm.ivhfx(highlightColor, 50d);
-                highlighted.cwyhn = material.cwyhn;
-                highlighted.cwyho = material.cwyho;
+                highlighted.m_emissiveColor = highlighted.m_emissiveColor.ivhfx(highlightColor, 50d);
+                highlighted.m_fSpecularPower = material.m_fSpecularPower;
+                highlighted.m_specularColor = material.m_specularColor;
                 return highlighted;
             }
 
@@ -58,7 +58,7 @@ namespace ElvaRo.WinForms.Charting
             if (title.natzp == RectangleRD.Empty)
             {
                 title.natzp =
-                    lmtgt.Invoke(title.m_strTitleText, title.natjb);
+                    lmtgt.Invoke(title.m_strTitleText, title.m_font);
             }
 
             var texts = new List<BatchTextDrawItem>();
@@ -68,8 +68,8 @@ namespace ElvaRo.WinForms.Charting
             // copy.
             BatchTextDrawItem text = new BatchTextDrawItem(title, title,
                 title.m_strTitleText, textPosition,
-                title.natjb,
-                title.natja, ElvaRo.RenderingDefinitions.Alignment.Center, ElvaRo.RenderingDefinitions.Alignment.Center,
+                title.m_font,
+                title.m_color, ElvaRo.RenderingDefinitions.Alignment.Center, ElvaRo.RenderingDefinitions.Alignment.Center,
                 title.m_dAngle, ref title.natzp, false);
 
             if (title == lmtbs.natom.asmbq &&
@@ -93,10 +93,10 @@ namespace ElvaRo.WinForms.Charting
 
             // The stored bounds are truncated to whole pixels. For example, X 10.8 becomes 10, and
             // width 40.9 becomes 40.
-            title.natzv.X = (int) bounds.Location.X;
-            title.natzv.Y = (int) bounds.Location.Y;
-            title.natzv.Width = (int) bounds.Size.Width;
-            title.natzv.Height = (int) bounds.Size.Height;
+            title.m_rectDraw.X = (int) bounds.Location.X;
+            title.m_rectDraw.Y = (int) bounds.Location.Y;
+            title.m_rectDraw.Width = (int) bounds.Size.Width;
+            title.m_rectDraw.Height = (int) bounds.Size.Height;
 
             if (m_rd.GetDirectX() == 11)
             {
@@ -105,13 +105,13 @@ namespace ElvaRo.WinForms.Charting
 
             // The fill and border are drawn with this state switched off. Line 105 switches it
             // back on, so the two calls must stay paired.
-            m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.ZEnable, ZBufferType.techf);
+            m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.ZEnable, ZBufferType.UseZBuffer);
 
             ibivo(bounds, new PointFloat(0.5f, 0.5f),
                 title.m_fill, false, RectangleRD.Empty,
                 title.m_dAngle, title.m_border.m_style,
                 (float) title.m_border.m_dWidth,
-                title.m_border.natir, title.m_border.natis, false, false);
+                title.m_border.m_color1, title.m_border.m_color2, false, false);
 
             m_rd.DrawRotatedStringBatch(texts, false);
 
@@ -937,7 +937,7 @@ namespace ElvaRo.WinForms.Charting
 
                         ILegendBoxItem item = items[itemIndex];
                         ColorRD m_titleFontColor = legendBox.m_bUseSeriesTitlesColors
-                            ? item.Title.natja
+                            ? item.Title.m_color
                             : legendBox.natmj;
                         ibiqz(legendBox, legendBox.natnr, left, top, fontHeight, scrollX,
                             scrollY, column, row,

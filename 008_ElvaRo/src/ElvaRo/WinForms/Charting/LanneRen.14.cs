@@ -402,8 +402,8 @@ namespace ElvaRo.WinForms.Charting
                 // overlap. Only a trailing run of colliding labels is removed.
                 for (int b = textLabels.Count - 2; 0 <= b; b--)
                 {
-                    RectangleRD rcliRect = textLabels[b].osovb;
-                    if (!rc2.cqfdc(rcliRect))
+                    RectangleRD rcliRect = textLabels[b].m_rectFTextMeasured;
+                    if (!rc2.IntersectsWith(rcliRect))
                     {
                         break;
                     }
@@ -445,7 +445,7 @@ namespace ElvaRo.WinForms.Charting
                     RectangleRD rectClipping = m_rd.GetClipRect();
                     // The horizontal edges extend half a border width past the vertical ones, so
                     // the corners are filled where the thick strokes meet.
-                    global::ElvaRo.RenderingEngine.DrawData tri = m_rd.MakeLineDrawData(new[] { new PointFloat(xborder1 - fltToneWidth / 2.0f, yborder1), new PointFloat(xborder2 + fltToneWidth / 2.0f, yborder1), new PointFloat(xborder2, yborder1), new PointFloat(xborder2, yborder2), new PointFloat(xborder1 - fltToneWidth / 2.0f, yborder2), new PointFloat(xborder2 + fltToneWidth / 2.0f, yborder2), new PointFloat(xborder1, yborder2), new PointFloat(xborder1, yborder1) }, true, fltToneWidth, global::LinePattern.Solid, 1, global::LineAntialias.bvras, csurf.natnu.ToArgb(), global::gtasd.nkutr, true, false, true);
+                    global::ElvaRo.RenderingEngine.DrawData tri = m_rd.MakeLineDrawData(new[] { new PointFloat(xborder1 - fltToneWidth / 2.0f, yborder1), new PointFloat(xborder2 + fltToneWidth / 2.0f, yborder1), new PointFloat(xborder2, yborder1), new PointFloat(xborder2, yborder2), new PointFloat(xborder1 - fltToneWidth / 2.0f, yborder2), new PointFloat(xborder2 + fltToneWidth / 2.0f, yborder2), new PointFloat(xborder1, yborder2), new PointFloat(xborder1, yborder1) }, true, fltToneWidth, ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, ElvaRo.RenderingDefinitions.LineAntialias.None, csurf.natnu.ToArgb(), global::gtasd.nkutr, true, false, true);
                     m_rd.SetClipRect(rc);
                     m_rd.DrawWithDrawData(tri);
                     // The border mesh is released right after drawing, and the saved clip is
@@ -457,7 +457,7 @@ namespace ElvaRo.WinForms.Charting
                 else
                 {
                     RectangleRD rectClipping = lmtlq.dyckz();
-                    global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi tri = lmtlq.dycko(new[] { new PointFloat(xborder1 - fltToneWidth / 2.0f, yborder1), new PointFloat(xborder2 + fltToneWidth / 2.0f, yborder1), new PointFloat(xborder2, yborder1), new PointFloat(xborder2, yborder2), new PointFloat(xborder1 - fltToneWidth / 2.0f, yborder2), new PointFloat(xborder2 + fltToneWidth / 2.0f, yborder2), new PointFloat(xborder1, yborder2), new PointFloat(xborder1, yborder1) }, true, fltToneWidth, global::LinePattern.Solid, 1, global::LineAntialias.bvras, csurf.natnu.ToArgb(), global::gtasd.nkutr, true, false);
+                    global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi tri = lmtlq.dycko(new[] { new PointFloat(xborder1 - fltToneWidth / 2.0f, yborder1), new PointFloat(xborder2 + fltToneWidth / 2.0f, yborder1), new PointFloat(xborder2, yborder1), new PointFloat(xborder2, yborder2), new PointFloat(xborder1 - fltToneWidth / 2.0f, yborder2), new PointFloat(xborder2 + fltToneWidth / 2.0f, yborder2), new PointFloat(xborder1, yborder2), new PointFloat(xborder1, yborder1) }, true, fltToneWidth, ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, ElvaRo.RenderingDefinitions.LineAntialias.None, csurf.natnu.ToArgb(), global::gtasd.nkutr, true, false);
                     lmtlq.dycla(rc);
                     lmtlq.dyckj(tri, true);
                     global::ElvaRo.RenderingEngine.DrawData.Dispose(tri);

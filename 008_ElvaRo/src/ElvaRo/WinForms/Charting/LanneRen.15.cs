@@ -137,7 +137,7 @@ namespace ElvaRo.WinForms.Charting
             // returns false.
             foreach (gtayc i in textItems)
             {
-                if (i.vfljj.cqfdc(innerBoxRect))
+                if (i.vfljj.IntersectsWith(innerBoxRect))
                     return true;
             }
             return false;

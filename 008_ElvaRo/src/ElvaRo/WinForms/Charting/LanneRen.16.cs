@@ -44,7 +44,7 @@ namespace ElvaRo.WinForms.Charting {
 			// the fill again and the colour would drift.
 			ColorRD eclNormalBrush = legendBox.m_fill.m_color; //store current normal brush color.
 			ColorRD eclNormalBrush2 = legendBox.m_fill.m_colorGradient; //store current normal brush color.
-			if(Highlight.Off != legendBox.natjo)
+			if(Highlight.Off != legendBox.m_eInteraction)
 			{
 				//to overwrite current normal brush color
 				//if highlighting is enabled.
@@ -441,9 +441,9 @@ namespace ElvaRo.WinForms.Charting {
 			}
 			RectangleRD rd = RectangleRD.Empty;
 			m_rd.SetClipRect(rd);
-			m_rd.SetRenderState<global::ZBufferType>(ElvaRo.RenderingDefinitions.RenderState.ZEnable, global::ZBufferType.techf);
+			m_rd.SetRenderState<ElvaRo.RenderingDefinitions.ZBufferType>(ElvaRo.RenderingDefinitions.RenderState.ZEnable, ElvaRo.RenderingDefinitions.ZBufferType.UseZBuffer);
 			this.ibiis();
-			m_rd.SetRenderState<global::ZBufferType>(ElvaRo.RenderingDefinitions.RenderState.ZEnable, global::ZBufferType.UseZBuffer);
+			m_rd.SetRenderState<ElvaRo.RenderingDefinitions.ZBufferType>(ElvaRo.RenderingDefinitions.RenderState.ZEnable, ElvaRo.RenderingDefinitions.ZBufferType.UseZBuffer);
 			// The legend item count must be known before the legend box is set up and the axes
 			// rectangle is laid out, because both use it for sizing.
 			int aLegendItemCount = this.ibihg();
@@ -475,7 +475,7 @@ namespace ElvaRo.WinForms.Charting {
 			m_rd.SetClipRect(rdlegend);
 			this.m_viewPie3D.ysdal();
 			m_rd.PrepareFor3D(false);
-			m_rd.qodnp(m_viewPie3D.m_camera.natuo);
+			m_rd.qodnp(m_viewPie3D.m_camera.matViewProjection);
 			m_rd.EnableAntiAlias(true);
 			// Slices are drawn before the legend, so the legend ends up on top.
 			this.DrawPieSlices();
@@ -505,15 +505,15 @@ namespace ElvaRo.WinForms.Charting {
 		private void DrawPieSlices()
 		{
 			//>Set-up light values as array
-			m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.View, m_viewPie3D.m_camera.natue);
-			m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.Projection, m_viewPie3D.m_camera.natuh);
+			m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.View, m_viewPie3D.m_camera.matView);
+			m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.Projection, m_viewPie3D.m_camera.matProjection);
 
 			bool bAntiAliasingBeforeDrawing = 11 == this.m_rd.GetDirectX();
 
 			if(m_viewPie3D.wsnvr())
 				m_viewPie3D.wsnvp();
 			this.m_viewPie3D.wsnvn();
-			int aLength = this.m_viewPie3D.nattw;
+			int aLength = this.m_viewPie3D.m_iPieItemCount;
 			// When there are no items or the total is not positive, drawing stops early. This also
 			// prevents the division by the total below.
 			if(1 > aLength || 0 >= this.m_viewPie3D.nattx)
@@ -576,7 +576,7 @@ namespace ElvaRo.WinForms.Charting {
 							iHeight, fdPieDepth);
 
 					//Update camera metrics.
-					slice.natts.dmnsj(m_viewPie3D.m_camera.natug);
+					slice.natts.dmnsj(m_viewPie3D.m_camera.relativeViewPos);
 
 					slices.Add(slice.natts);
 
@@ -593,7 +593,7 @@ namespace ElvaRo.WinForms.Charting {
 			#endregion
 			
 			lights = ibios(this.m_viewPie3D);
-			m_rd.SetLighting(lights, m_viewPie3D.m_camera.natug);
+			m_rd.SetLighting(lights, m_viewPie3D.m_camera.relativeViewPos);
 
 			m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.SpecularEnable, true);
 
@@ -619,10 +619,10 @@ namespace ElvaRo.WinForms.Charting {
 				}
 				m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.World, matExplodeTranslation);
 
-				RenderingEngineBase.pogrb shape = m_viewPie3D.m_material.natti;
+				RenderingEngineBase.Material shape = m_viewPie3D.m_material.natti;
 				// The material colour is saved and restored after each slice, so a highlight tint
 				// never carries over to the next slice.
-				ColorRD belandPirayaPurple = shape.cwyhm;
+				ColorRD belandPirayaPurple = shape.m_emissiveColor;
 				if(part.IsHighlighted())
 				{
 					part.natjj = (Highlight.Off != part.m_mouseHighlight);
@@ -634,7 +634,7 @@ namespace ElvaRo.WinForms.Charting {
 					}
 					// A highlighted slice is blended 50 percent toward the highlight colour, or
 					// toward the blink colour when blinking is on.
-					shape.cwyhm = shape.cwyhm.ivhfx(dunce, 50);
+					shape.m_emissiveColor = shape.m_emissiveColor.ivhfx(dunce, 50);
 				}
 				else
 				{
@@ -643,7 +643,7 @@ namespace ElvaRo.WinForms.Charting {
 
 				m_rd.SetMaterial(shape);
 				m_rd.DrawWith3DDrawData(slice.lfyyk);
-				shape.cwyhm = belandPirayaPurple;
+				shape.m_emissiveColor = belandPirayaPurple;
 			}
 
 			// Dismiss lighting transformations.
@@ -663,7 +663,7 @@ namespace ElvaRo.WinForms.Charting {
 
 			this.m_viewPie3D.ysdal();
 			//Reset world matrix
-			m_rd.qodnp(m_viewPie3D.m_camera.natuo);
+			m_rd.qodnp(m_viewPie3D.m_camera.matViewProjection);
 
 			// Percentages & titles of each sector.
 			for(int i = 0; i < aLength; i++)
@@ -701,7 +701,7 @@ namespace ElvaRo.WinForms.Charting {
 					this.m_viewPie3D.ysdal();
 
 					//Visible Titles
-					SharpDX.Vector2 mapped = this.lmtbs.ysdat(dockPosition, false);
+					SharpDX.Vector2 mapped = this.lmtbs.Convert3DWorldCoordToScreenCoord(dockPosition, false);
 					PointFloat ptTitleLocation =
 						new PointFloat(mapped.X, mapped.Y);
 
@@ -732,7 +732,7 @@ namespace ElvaRo.WinForms.Charting {
 			} // for(int i = 0; i < aLength; i++ )
 
 			this.m_viewPie3D.ysdal();
-			m_rd.qodnp(m_viewPie3D.m_camera.natuo);
+			m_rd.qodnp(m_viewPie3D.m_camera.matViewProjection);
 		}
 
 		/// <summary>
@@ -742,14 +742,14 @@ namespace ElvaRo.WinForms.Charting {
 		{
 			// for camera view direction.
 			float fdot1 = SharpDX.Vector3.Dot(first.lfyym,
-				m_viewPie3D.m_camera.natug);
+				m_viewPie3D.m_camera.relativeViewPos);
 			float fdot2 = SharpDX.Vector3.Dot(second.lfyym,
-				this.m_viewPie3D.m_camera.natug);
+				this.m_viewPie3D.m_camera.relativeViewPos);
 			float fdot3 = SharpDX.Vector3.Dot(first.lfyyn,
-				this.m_viewPie3D.m_camera.natug);
+				this.m_viewPie3D.m_camera.relativeViewPos);
 			float fdot4 = SharpDX.Vector3.Dot(
 				second.lfyyn,
-				this.m_viewPie3D.m_camera.natug);
+				this.m_viewPie3D.m_camera.relativeViewPos);
 
 			// Each slice counts how many of its two vectors point along the camera direction,
 			// giving 0, 1 or 2. A lower count sorts first.
@@ -906,7 +906,7 @@ namespace ElvaRo.WinForms.Charting {
 				return;
 			}
 
-			this.lmtjo = this.m_viewPolar.niqsd;
+			this.lmtjo = this.m_viewPolar.Diameter;
 		}
 
 		/// <summary>

@@ -53,7 +53,7 @@ namespace ElvaRo.WinForms.Charting
 						// measured yet.
 						if (axPolar.m_title.natzp == ElvaRo.RenderingDefinitions.RectangleRD.Empty)
 						{
-							axPolar.m_title.natzp = this.lmtgt(axPolar.m_title.m_strTitleText, axPolar.m_title.natjb);
+							axPolar.m_title.natzp = this.lmtgt(axPolar.m_title.m_strTitleText, axPolar.m_title.m_font);
 						}
 						ElvaRo.RenderingEngine.ICoreText titleText = this.ibisn(view, axPolar, axPolar.m_title, centerPoint, axPolar.navaf, dAmplitudeAngleRad, axPolar.m_innerCircleRadiusPercentage, ref listTexts);
 						view.natsv.AddRange(listTexts);
@@ -61,7 +61,7 @@ namespace ElvaRo.WinForms.Charting
 						ElvaRo.RenderingDefinitions.RectangleRD rectTitle = new RectangleRD(titlePos.X - axPolar.m_title.natzp.Width / 2, titlePos.Y - axPolar.m_title.natzp.Height / 2, axPolar.m_title.natzp.Width, axPolar.m_title.natzp.Height);
 						// The stored hit rectangle is truncated to whole pixels, so 10.7 becomes
 						// 10.
-						axPolar.m_title.natzv = new ElvaRo.RenderingDefinitions.RectangleRD(((int)rectTitle.Left), ((int)rectTitle.Top), ((int)rectTitle.Width), ((int)rectTitle.Height));
+						axPolar.m_title.m_rectDraw = new ElvaRo.RenderingDefinitions.RectangleRD(((int)rectTitle.Left), ((int)rectTitle.Top), ((int)rectTitle.Width), ((int)rectTitle.Height));
 						double dTitleAngle = axPolar.m_title.m_dAngle;
 						// On a reversed axis the title tilt is mirrored so it keeps the same look
 						// against the rotated axis.
@@ -69,26 +69,26 @@ namespace ElvaRo.WinForms.Charting
 						{
 							dTitleAngle = -axPolar.m_title.m_dAngle;
 						}
-						this.ibivo(rectTitle, new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f), axPolar.m_title.m_fill, false, ElvaRo.RenderingDefinitions.RectangleRD.Empty, ElvaRo.WinForms.Charting.Extensions.Extensions.RadToDeg(dAmplitudeAngleRad) + dTitleAngle, axPolar.m_title.m_border.m_style, (float)axPolar.m_title.m_border.m_dWidth, axPolar.m_title.m_border.natir, axPolar.m_title.m_border.natis, false, false);
+						this.ibivo(rectTitle, new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f), axPolar.m_title.m_fill, false, ElvaRo.RenderingDefinitions.RectangleRD.Empty, ElvaRo.WinForms.Charting.Extensions.Extensions.RadToDeg(dAmplitudeAngleRad) + dTitleAngle, axPolar.m_title.m_border.m_style, (float)axPolar.m_title.m_border.m_dWidth, axPolar.m_title.m_border.m_color1, axPolar.m_title.m_border.m_color2, false, false);
 						axPolar.m_title.m_dDrawAngle = dTitleAngle;
 					}
 					if (axPolar.m_units != null && axPolar.m_units.m_bVisible)
 					{
 						if (axPolar.m_units.natzp == ElvaRo.RenderingDefinitions.RectangleRD.Empty)
 						{
-							axPolar.m_units.natzp = this.lmtgt(axPolar.m_units.m_strTitleText, axPolar.m_units.natjb);
+							axPolar.m_units.natzp = this.lmtgt(axPolar.m_units.m_strTitleText, axPolar.m_units.m_font);
 						}
 						ElvaRo.RenderingEngine.ICoreText unitsText = this.ibisn(view, axPolar, axPolar.m_units, centerPoint, axPolar.navaf, dAngularAngleRad, axPolar.m_innerCircleRadiusPercentage, ref listTexts);
 						view.natsv.AddRange(listTexts);
 						ElvaRo.RenderingDefinitions.PointFloat unitsPos = this.ibimb(unitsText, this.lmtgt);
 						ElvaRo.RenderingDefinitions.RectangleRD rectUnits = new RectangleRD(unitsPos.X - axPolar.m_units.natzp.Width / 2, unitsPos.Y - axPolar.m_units.natzp.Height / 2, axPolar.m_units.natzp.Width, axPolar.m_units.natzp.Height);
-						axPolar.m_units.natzv = new ElvaRo.RenderingDefinitions.RectangleRD(((int)rectUnits.Left), ((int)rectUnits.Top), ((int)rectUnits.Width), ((int)rectUnits.Height));
+						axPolar.m_units.m_rectDraw = new ElvaRo.RenderingDefinitions.RectangleRD(((int)rectUnits.Left), ((int)rectUnits.Top), ((int)rectUnits.Width), ((int)rectUnits.Height));
 						double dUnitsAngle = axPolar.m_units.m_dAngle;
 						if (axPolar.m_bReversed)
 						{
 							dUnitsAngle = -axPolar.m_units.m_dAngle;
 						}
-						this.ibivo(rectUnits, new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f), axPolar.m_units.m_fill, false, ElvaRo.RenderingDefinitions.RectangleRD.Empty, ElvaRo.WinForms.Charting.Extensions.Extensions.RadToDeg(dAngularAngleRad) + dUnitsAngle, axPolar.m_units.m_border.m_style, (float)axPolar.m_units.m_border.m_dWidth, axPolar.m_units.m_border.natir, axPolar.m_units.m_border.natis, false, false);
+						this.ibivo(rectUnits, new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f), axPolar.m_units.m_fill, false, ElvaRo.RenderingDefinitions.RectangleRD.Empty, ElvaRo.WinForms.Charting.Extensions.Extensions.RadToDeg(dAngularAngleRad) + dUnitsAngle, axPolar.m_units.m_border.m_style, (float)axPolar.m_units.m_border.m_dWidth, axPolar.m_units.m_border.m_color1, axPolar.m_units.m_border.m_color2, false, false);
 						axPolar.m_units.m_dDrawAngle = dUnitsAngle;
 					}
 					// The handle geometry is refreshed only when some form of mouse interaction is
@@ -123,24 +123,24 @@ namespace ElvaRo.WinForms.Charting
 						if (axPolar.m_bUserInteraction && axPolar.m_mouseHighlight != Highlight.None &&
 							(
 							axPolar.nauzv == ElvaRo.WinForms.Charting.Axes.AxisRoundBase.ldoah.ksrvu ||
-							(axPolar.m_mouseOverState == ElvaRo.WinForms.Charting.Axes.AxisRoundBase.ldoai.mqdyn && axPolar.nauzv == ElvaRo.WinForms.Charting.Axes.AxisRoundBase.ldoah.uqdye && axPolar.m_bAllowMouseScrolling)
+							(axPolar.m_mouseOverState == ElvaRo.WinForms.Charting.Axes.AxisRoundBase.MouseOverState.mqdyn && axPolar.nauzv == ElvaRo.WinForms.Charting.Axes.AxisRoundBase.ldoah.uqdye && axPolar.m_bAllowMouseScrolling)
 							))
 						{
 							if (axPolar.m_mouseHighlight == Highlight.Simple)
 							{
-								color = axPolar.nauyt.ivhfx(ElvaRo.RenderingDefinitions.ColorRD.White, 50);
+								color = axPolar.m_axisColor.ivhfx(ElvaRo.RenderingDefinitions.ColorRD.White, 50);
 							}
 							else
 							{
 								this.lmtcq++;
-								color = axPolar.nauyt.ivhfx(this.lmtby, 50);
+								color = axPolar.m_axisColor.ivhfx(this.lmtby, 50);
 							}
 						}
 						else
 						{
-							color = axPolar.nauyt.ivhfx(ElvaRo.RenderingDefinitions.ColorRD.Black, 50);
+							color = axPolar.m_axisColor.ivhfx(ElvaRo.RenderingDefinitions.ColorRD.Black, 50);
 						}
-						this.m_rd.DrawRotatedRectBordered(origin, location, size, color, color, ElvaRo.RenderingDefinitions.RectangleShape4.Rectangle, axPolar.AmplitudeAxisRenderedAngle, ElvaRo.RenderingDefinitions.WindowRD2.None, 0, axPolar.nauyt, axPolar.nauyt);
+						this.m_rd.DrawRotatedRectBordered(origin, location, size, color, color, ElvaRo.RenderingDefinitions.RectangleShape4.Rectangle, axPolar.AmplitudeAxisRenderedAngle, ElvaRo.RenderingDefinitions.WindowRD2.None, 0, axPolar.m_axisColor, axPolar.m_axisColor);
 						if (axPolar.m_bAllowMouseScaling)
 						{
 							// Scale nib for angle range
@@ -153,7 +153,7 @@ namespace ElvaRo.WinForms.Charting
 							if (axPolar.m_bUserInteraction &&
 								(
 								axPolar.nauzv == ElvaRo.WinForms.Charting.Axes.AxisRoundBase.ldoah.ksrvw ||
-								(axPolar.m_mouseOverState == ElvaRo.WinForms.Charting.Axes.AxisRoundBase.ldoai.mqdyp && axPolar.nauzv == ElvaRo.WinForms.Charting.Axes.AxisRoundBase.ldoah.uqdye)))
+								(axPolar.m_mouseOverState == ElvaRo.WinForms.Charting.Axes.AxisRoundBase.MouseOverState.mqdyp && axPolar.nauzv == ElvaRo.WinForms.Charting.Axes.AxisRoundBase.ldoah.uqdye)))
 							{
 								color = axPolar.m_scaleNib.natja.ivhfx(ElvaRo.RenderingDefinitions.ColorRD.White, 50);
 							}
@@ -169,7 +169,7 @@ namespace ElvaRo.WinForms.Charting
 							if (axPolar.m_bUserInteraction &&
 								(
 								axPolar.nauzv == ElvaRo.WinForms.Charting.Axes.AxisRoundBase.ldoah.ksrvx ||
-								(axPolar.m_mouseOverState == ElvaRo.WinForms.Charting.Axes.AxisRoundBase.ldoai.mqdyq && axPolar.nauzv == ElvaRo.WinForms.Charting.Axes.AxisRoundBase.ldoah.uqdye)))
+								(axPolar.m_mouseOverState == ElvaRo.WinForms.Charting.Axes.AxisRoundBase.MouseOverState.mqdyq && axPolar.nauzv == ElvaRo.WinForms.Charting.Axes.AxisRoundBase.ldoah.uqdye)))
 							{
 								color = axPolar.m_scaleNib.natja.ivhfx(ElvaRo.RenderingDefinitions.ColorRD.White, 50);
 							}
@@ -227,7 +227,7 @@ namespace ElvaRo.WinForms.Charting
 					{
 						item.ChangeParentChartNode(this.m_viewPolar);
 					}
-					if (!item.m_bVisible || item.natkr != axPolar)
+					if (!item.m_bVisible || item.m_axisPolar != axPolar)
 					{
 						continue;
 					}
@@ -408,7 +408,7 @@ namespace ElvaRo.WinForms.Charting
 					double dAmplitudeMin, dAmplitudeMax;
 					item.GetMinMaxFromAngleRange(out dAmplitudeMin, out dAmplitudeMax, double.MinValue, double.MaxValue);
 					double pointCenterX, pointCenterY;
-					axPolar.tjbps(out pointCenterX, out pointCenterY);
+					axPolar.GetValueToCoordConversionValues(out pointCenterX, out pointCenterY);
 					// Each clause only restricts one clipping mode and direction; any other
 					// CenterClipping value passes all four. With InnerCircle and a normal axis,
 					// the item is skipped when its largest amplitude is below the axis minimum;
@@ -536,7 +536,7 @@ namespace ElvaRo.WinForms.Charting
 
 					// A sector with a non-zero natjo becomes the active item only when no other
 					// item has that role yet.
-					if (sector.natjo != 0)
+					if (sector.m_eInteraction != 0)
 					{
 						if (this.m_viewPolar.natom.asmbq == null)
 						{
@@ -633,21 +633,21 @@ namespace ElvaRo.WinForms.Charting
 					// Title rendering
 					ElvaRo.WinForms.Charting.Titles.PolarSectorTitle title = sector.m_title;
 					double pointCenterX, pointCenterY;
-					axPolar.tjbps(out pointCenterX, out pointCenterY);
+					axPolar.GetValueToCoordConversionValues(out pointCenterX, out pointCenterY);
 					float pointRadialBeginX;
 					float pointRadialBeginY;
 					float pointRadialEndX;
 					float pointRadialEndY;
 					//Calculate minimum and maximum radial point from sector start and end angle
-					axPolar.tjbpt(0, sector.m_dMinAmplitude, pointCenterX, pointCenterY, out pointRadialBeginX, out pointRadialBeginY, false);
-					axPolar.tjbpt(0, sector.m_dMaxAmplitude, pointCenterX, pointCenterY, out pointRadialEndX, out pointRadialEndY, false);
+					axPolar.ValueToCoord(0, sector.m_dMinAmplitude, pointCenterX, pointCenterY, out pointRadialBeginX, out pointRadialBeginY, false);
+					axPolar.ValueToCoord(0, sector.m_dMaxAmplitude, pointCenterX, pointCenterY, out pointRadialEndX, out pointRadialEndY, false);
 					// The title is hidden when it is clipped to the graph and the mapped start
 					// point, or on a reversed axis the end point, gives a value above 1.0, and
 					// when the amplitude range falls outside the axis under the same center
 					// clipping rules as series.
 					if (title.m_bVisible
-						&& (!sector.ClipInsideGraph || axPolar.m_bAmplitudeReversed || !(axPolar.m_ViewBase.ixkxi(new PointFloat(pointRadialBeginX, pointRadialBeginY), false).goyvj().euoci() > 1.0))
-						&& (!sector.ClipInsideGraph || !axPolar.m_bAmplitudeReversed || !(axPolar.m_ViewBase.ixkxi(new PointFloat(pointRadialEndX, pointRadialEndY), false).goyvj().euoci() > 1.0))
+						&& (!sector.ClipInsideGraph || axPolar.m_bAmplitudeReversed || !(axPolar.m_ViewBase.CoordsToUCValue(new PointFloat(pointRadialBeginX, pointRadialBeginY), false).goyvj().euoci() > 1.0))
+						&& (!sector.ClipInsideGraph || !axPolar.m_bAmplitudeReversed || !(axPolar.m_ViewBase.CoordsToUCValue(new PointFloat(pointRadialEndX, pointRadialEndY), false).goyvj().euoci() > 1.0))
 						&& (sector.CenterClipping != CenterClipping.InnerCircle || axPolar.m_bAmplitudeReversed || !(sector.m_dMaxAmplitude < axPolar.m_dMinAmplitude))
 						&& (sector.CenterClipping != CenterClipping.InnerCircle || !axPolar.m_bAmplitudeReversed || !(sector.m_dMinAmplitude > axPolar.m_dMaxAmplitude))
 						&& (sector.CenterClipping != CenterClipping.Center || axPolar.m_bAmplitudeReversed || !(sector.m_dMaxAmplitude < axPolar.navaf / 2.0 / -pointCenterY + axPolar.m_dMaxAmplitude))
@@ -657,7 +657,7 @@ namespace ElvaRo.WinForms.Charting
 						// whole.
 						List<ElvaRo.RenderingEngine.ICoreText> listTexts = this.m_viewPolar.natsw;
 
-						ElvaRo.WinForms.Charting.Fonts.FontProperies titleFont = title.natjb;
+						ElvaRo.WinForms.Charting.Fonts.FontProperies titleFont = title.m_font;
 						
 						if (title.natzp == ElvaRo.RenderingDefinitions.RectangleRD.Empty)
 						{
@@ -670,7 +670,7 @@ namespace ElvaRo.WinForms.Charting
 						{
 							sector.naumr = axPolar.yqngu(title);
 						}
-						ElvaRo.RenderingEngine.ICoreText textHandle1 = new ElvaRo.WinForms.Charting.Titles.CoreText(sector, title, title.m_strTitleText, sector.naumr, titleFont, title.natja, ElvaRo.RenderingDefinitions.PointFloat.Empty, ElvaRo.RenderingDefinitions.PointFloat.Empty, title.m_dAngle, ref title.natzp, false);
+						ElvaRo.RenderingEngine.ICoreText textHandle1 = new ElvaRo.WinForms.Charting.Titles.CoreText(sector, title, title.m_strTitleText, sector.naumr, titleFont, title.m_color, ElvaRo.RenderingDefinitions.PointFloat.Empty, ElvaRo.RenderingDefinitions.PointFloat.Empty, title.m_dAngle, ref title.natzp, false);
 
 						if (this.m_viewPolar.natom.asmbq == title && title.m_mouseHighlight != Highlight.None)
 						{
@@ -680,8 +680,8 @@ namespace ElvaRo.WinForms.Charting
 						listTexts.Add(textHandle1);
 						ElvaRo.RenderingDefinitions.PointFloat titlePos = this.ibimb(textHandle1, this.lmtgt);
 						ElvaRo.RenderingDefinitions.RectangleRD rectTitle = new RectangleRD(titlePos.X - title.natzp.Width / 2f, titlePos.Y - title.natzp.Height / 2f, title.natzp.Width, title.natzp.Height);
-						title.natzv = new ElvaRo.RenderingDefinitions.RectangleRD((int)rectTitle.Left, (int)rectTitle.Top, (int)rectTitle.Width, (int)rectTitle.Height);
-						this.ibivo(rectTitle, new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f), title.m_fill, false, ElvaRo.RenderingDefinitions.RectangleRD.Empty, title.m_dAngle, title.m_border.m_style, (float)title.m_border.m_dWidth, title.m_border.natir, title.m_border.natis, false, false);
+						title.m_rectDraw = new ElvaRo.RenderingDefinitions.RectangleRD((int)rectTitle.Left, (int)rectTitle.Top, (int)rectTitle.Width, (int)rectTitle.Height);
+						this.ibivo(rectTitle, new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f), title.m_fill, false, ElvaRo.RenderingDefinitions.RectangleRD.Empty, title.m_dAngle, title.m_border.m_style, (float)title.m_border.m_dWidth, title.m_border.m_color1, title.m_border.m_color2, false, false);
 						// Draw all titles I have generated
 						this.m_rd.DrawRotatedStringBatch(listTexts, false);
 					}
@@ -740,16 +740,16 @@ namespace ElvaRo.WinForms.Charting
 			{
 				ElvaRo.RenderingDefinitions.PointFloat pointText;
 				double pointCenterX, pointCenterY;
-				axPolar.tjbps(out pointCenterX, out pointCenterY);
+				axPolar.GetValueToCoordConversionValues(out pointCenterX, out pointCenterY);
 				float pointEventMarkerX, pointEventMarkerY;
-				axPolar.tjbpt(ElvaRo.WinForms.Charting.Extensions.Extensions.RadToDeg(marker.oqqvo), marker.m_dAmplitude, pointCenterX, pointCenterY, out pointEventMarkerX, out pointEventMarkerY, false);
+				axPolar.ValueToCoord(ElvaRo.WinForms.Charting.Extensions.Extensions.RadToDeg(marker.oqqvo), marker.m_dAmplitude, pointCenterX, pointCenterY, out pointEventMarkerX, out pointEventMarkerY, false);
 				pointText.X = pointEventMarkerX;
 				pointText.Y = pointEventMarkerY;
 				// The offset is added after mapping to screen; the graph clip test uses the offset
 				// point, the amplitude tests the raw amplitude.
 				ElvaRo.RenderingDefinitions.PointFloat offExtra = ElvaRo.WinForms.Charting.Extensions.Extensions.cwnao(marker.m_offset);
 				ElvaRo.RenderingDefinitions.PointFloat pointEvent = pointText + offExtra;
-				if ((!marker.ClipInsideGraph || !(axPolar.m_ViewBase.ixkxi(pointEvent, false).goyvj().euoci() > 1.0)) && (marker.m_CenterClipping != CenterClipping.InnerCircle || axPolar.m_bAmplitudeReversed || !(marker.m_dAmplitude < axPolar.m_dMinAmplitude)) && (marker.m_CenterClipping != CenterClipping.InnerCircle || !axPolar.m_bAmplitudeReversed || !(marker.m_dAmplitude > axPolar.m_dMaxAmplitude)) && (marker.m_CenterClipping != CenterClipping.Center || axPolar.m_bAmplitudeReversed || !(marker.m_dAmplitude < axPolar.navaf / 2.0 / -pointCenterY + axPolar.m_dMaxAmplitude)) && (marker.m_CenterClipping != CenterClipping.Center || !axPolar.m_bAmplitudeReversed || !(marker.m_dAmplitude > axPolar.navaf / 2.0 / pointCenterY + axPolar.m_dMinAmplitude)))
+				if ((!marker.ClipInsideGraph || !(axPolar.m_ViewBase.CoordsToUCValue(pointEvent, false).goyvj().euoci() > 1.0)) && (marker.m_CenterClipping != CenterClipping.InnerCircle || axPolar.m_bAmplitudeReversed || !(marker.m_dAmplitude < axPolar.m_dMinAmplitude)) && (marker.m_CenterClipping != CenterClipping.InnerCircle || !axPolar.m_bAmplitudeReversed || !(marker.m_dAmplitude > axPolar.m_dMaxAmplitude)) && (marker.m_CenterClipping != CenterClipping.Center || axPolar.m_bAmplitudeReversed || !(marker.m_dAmplitude < axPolar.navaf / 2.0 / -pointCenterY + axPolar.m_dMaxAmplitude)) && (marker.m_CenterClipping != CenterClipping.Center || !axPolar.m_bAmplitudeReversed || !(marker.m_dAmplitude > axPolar.navaf / 2.0 / pointCenterY + axPolar.m_dMinAmplitude)))
 				{
 					this.ibiyt<PointShapeStyle>(pointEvent.X, pointEvent.Y, marker, 0, ref listTexts, false, true, null);
 					// The drawn position is stored in whole pixels.

@@ -201,7 +201,7 @@ namespace ElvaRo.WinForms.Charting
 					ibitc(lmtlf, axisLayout);
 				}
 			}
-			m_viewXY.m_autoLabelLocator.wuetk();
+			m_viewXY.m_autoLabelLocator.ClearNonMovableItems();
 			// The data area is clipped for the background, grid and series drawing. The clip is
 			// reset to empty after the series pass.
 			m_rd.SetClipRect(m_viewXY.natrc);
@@ -266,14 +266,14 @@ namespace ElvaRo.WinForms.Charting
 					continue;
 				}
 				// Free draw data if blinking is ongoing.
-				if (series.natjo != 0 || series.IsHighlighted())
+				if (series.m_eInteraction != 0 || series.IsHighlighted())
 				{
 					series.FreeDrawData(false);
 				}
 			}
 			foreach (HighLowSeriesBase series in highLowSeriesList)
 			{
-				if ((series.m_mouseHighlight != Highlight.Blink || series.natjo == 0) && !series.IsHighlighted())
+				if ((series.m_mouseHighlight != Highlight.Blink || series.m_eInteraction == 0) && !series.IsHighlighted())
 				{
 					continue;
 				}
@@ -622,7 +622,7 @@ namespace ElvaRo.WinForms.Charting
 
 			if (m_title != null && m_title.m_bVisible && !m_title.natko && m_title.natzw.Width < 0f)
 			{
-				m_title.natzw = AxisBase.nnmff(m_title.m_strTitleText, m_title.natjb, m_title.m_dAngle, lmtgt);
+				m_title.natzw = AxisBase.CalculateSizeOfString(m_title.m_strTitleText, m_title.m_font, m_title.m_dAngle, lmtgt);
 			}
 			bool axesCountChanged = false;
 			int yAxisCount = ((m_viewXY.m_listYAxes == null) ? 0 : m_viewXY.m_listYAxes.Count);

@@ -100,8 +100,8 @@ namespace ElvaRo.WinForms.Charting
 
             lmtgw = new CustomMessageOptions();
             lmtgw.ChangeParentChartNode(this);
-            lmthw = ibihc;
-            CustomWeakEventAggregator.Subscribe(lmthw);
+            Background = ibihc;
+            CustomWeakEventAggregator.Subscribe(Background);
 
             lmtfw = DpiHelper.yhukm();
             lmtft = (Environment.OSVersion.Version.Major == 5 && (Environment.OSVersion.Version.Minor == 1 || Environment.OSVersion.Version.Minor == 2));
@@ -119,7 +119,7 @@ namespace ElvaRo.WinForms.Charting
 
             Options = new ChartOptions();
 
-            ibinr();
+            InitializeComponent();
 
             if (settings != null && settings.ChartMessageDelegate != null)
                 this.ChartMessage += settings.ChartMessageDelegate;
@@ -261,7 +261,7 @@ namespace ElvaRo.WinForms.Charting
                     if (axis.natiw != m_viewXY)
                         axis.ChangeParentChartNode(m_viewXY);
                     if (axis.m_bVisible && axis.m_scalingContinuation != ElvaRo.WinForms.Charting.Scaling.ScalingContinuation.None)
-                        axis.hadfm();
+                        axis.ScaleContinuation();
                 }
             }
 
@@ -272,7 +272,7 @@ namespace ElvaRo.WinForms.Charting
                     if (axis.natiw != m_viewXY)
                         axis.ChangeParentChartNode(m_viewXY);
                     if (axis.m_bVisible && axis.m_scalingContinuation != ElvaRo.WinForms.Charting.Scaling.ScalingContinuation.None)
-                        axis.hadfm();
+                        axis.ScaleContinuation();
                 }
             }
         }
@@ -402,7 +402,7 @@ namespace ElvaRo.WinForms.Charting
         public string RTK(string sProvider)
         {
             int testBitness = -1;
-            ibigx(out testBitness);
+            CheckLicense(out testBitness);
             // Only proceeds when ibigx reports 0. Any other value returns an empty string, and a
             // failed request returns a fixed string instead of throwing.
             if (testBitness != 0)
@@ -451,12 +451,12 @@ namespace ElvaRo.WinForms.Charting
             else
                 return Parent.Handle;      
         }
-        internal void ibige(ElvaRo.RenderingEngine.RenderingEngineBase.pogqz message)
+        internal void ibige(ElvaRo.RenderingEngine.RenderingEngineBase.EngineMessageInfo message)
 		{  
 			// map MessageType code to severity and type
 			MessageSeverity eSeverity = MessageSeverity.Information;
 			MessageType eType = MessageType.Unknown;
-			switch(message.gfthl)
+			switch(message.MessageType)
 			{
 				case EngineMessageType.RenderDeviceIsLost:
 					eSeverity = MessageSeverity.Warning;
@@ -532,11 +532,11 @@ namespace ElvaRo.WinForms.Charting
 					break;
 			}
 
-			ibikr(eSeverity, eType, message.gfthp, message.gfthn, "", false);
+			ibikr(eSeverity, eType, message.Source, message.Details, "", false);
 
             // A front-buffer change forces a full repaint and skips the generic recovery in ibiib.
             // The state changes only when the engine's xwzeg result matches the event.
-            if (message.gfthl == EngineMessageType.FrontBufferAvailable)
+            if (message.MessageType == EngineMessageType.FrontBufferAvailable)
 			{
 				if (m_rd.xwzeg())
 					lmtfr = dgjsz.phltk;
@@ -545,7 +545,7 @@ namespace ElvaRo.WinForms.Charting
 
                 return;
             }
-			else if (message.gfthl == EngineMessageType.FrontBufferNotAvailable)
+			else if (message.MessageType == EngineMessageType.FrontBufferNotAvailable)
 			{
                 if (!m_rd.xwzeg())
 				{
@@ -557,16 +557,16 @@ namespace ElvaRo.WinForms.Charting
                 this.FullRepaint();
 				return;
 			}
-            else if (message.gfthl == EngineMessageType.MultisamplingQualityLevels)
+            else if (message.MessageType == EngineMessageType.MultisamplingQualityLevels)
             {
                 this.FullRepaint();
 
                 return;
             }
-            else if (message.gfthl != EngineMessageType.D3DImageInitFailed &&
-				message.gfthl != EngineMessageType.OK &&
-				message.gfthl != EngineMessageType.ImagePresentationTimeout &&
-				message.gfthl != EngineMessageType.ShaderLoadingFailed)
+            else if (message.MessageType != EngineMessageType.D3DImageInitFailed &&
+				message.MessageType != EngineMessageType.OK &&
+				message.MessageType != EngineMessageType.ImagePresentationTimeout &&
+				message.MessageType != EngineMessageType.ShaderLoadingFailed)
 			{
 				ibiib();
 			}
@@ -665,7 +665,7 @@ namespace ElvaRo.WinForms.Charting
 			{
 				try
 				{
-					m_viewXY.nihsk();
+					m_viewXY.Initialize();
 					m_viewXY.ChangeParentChartNode(this);
 					ibikl();
 				}
@@ -684,7 +684,7 @@ namespace ElvaRo.WinForms.Charting
 			{
 				try
 				{
-					m_viewPolar.nihsk();
+					m_viewPolar.Initialize();
 					m_viewPolar.ChangeParentChartNode(this);
 					ibikl();
 				}
@@ -703,7 +703,7 @@ namespace ElvaRo.WinForms.Charting
 			{
 				try
 				{
-					m_viewSmith.nihsk();
+					m_viewSmith.Initialize();
 					m_viewSmith.ChangeParentChartNode(this);
 					ibikl();
 				}

@@ -52,9 +52,9 @@ namespace ElvaRo.WinForms.Charting
 			}
 			RectangleRD clippingBounds = xAxis.navbu.oqoit;
 			if (iType == 0) {
-				clippingBounds.cqfdg(xAxis.navbl);
+				clippingBounds.Intersect(xAxis.navbl);
 			} else {
-				clippingBounds.cqfdg(xAxis.navbm);
+				clippingBounds.Intersect(xAxis.navbm);
 			}
 			YAxesLayout yAxesLayout = YAxesLayout.Layered;
 			if (m_viewXY.m_axisLayout != null) {
@@ -72,14 +72,14 @@ namespace ElvaRo.WinForms.Charting
 				Parallel.For(0, count, SM.DefaultParallelOptions, delegate(int i) {
 					DigitalLineSeries digitalLineSeries = m_viewXY.m_listDigitalLineSeries[i];
 					if (digitalLineSeries.m_bVisible && digitalLineSeries.m_iAssignXAxisIndex >= 0 && digitalLineSeries.m_iAssignYAxisIndex >= 0 && digitalLineSeries.natkq != null && digitalLineSeries.natkp != null && digitalLineSeries.natkp == xAxis) {
-						digitalLineSeries.dijyg(minimum, maximum, iType, iIndex);
+						digitalLineSeries.RefreshRenderingData(minimum, maximum, iType, iIndex);
 					}
 				});
 			} else {
 				for (int j = 0; j < count; j++) {
 					DigitalLineSeries digitalLineSeries = m_viewXY.m_listDigitalLineSeries[j];
 					if (digitalLineSeries.m_bVisible && digitalLineSeries.m_iAssignXAxisIndex >= 0 && digitalLineSeries.m_iAssignYAxisIndex >= 0 && digitalLineSeries.natkq != null && digitalLineSeries.natkp != null && digitalLineSeries.natkp == xAxis) {
-						digitalLineSeries.dijyg(minimum, maximum, iType, iIndex);
+						digitalLineSeries.RefreshRenderingData(minimum, maximum, iType, iIndex);
 					}
 				}
 			}
@@ -117,7 +117,7 @@ namespace ElvaRo.WinForms.Charting
 				// The segment is fetched by navbn before this range check, so navbn must already
 				// be a valid segment index.
 				if (0 <= xAxis.navbn && xAxis.navbn < segmentCount) {
-					segmentBounds.cqfdg(clippingBounds);
+					segmentBounds.Intersect(clippingBounds);
 				}
 				yAxis.GetGraphSegmentTopAndHeight(out var fTop, out var fHeight);
 				RectangleRD seriesBounds = ibitq(xAxis, iType, clippingBounds, yAxesLayout, series, segment, segmentCount, fTop, fHeight);
@@ -156,7 +156,7 @@ namespace ElvaRo.WinForms.Charting
 						}
 						// The clip area was already handed to the renderer above, so the local
 						// reference is released right after use.
-						DrawData.cfdum(ref clipArea);
+						DrawData.DisposeAndNull(ref clipArea);
 					}
 				} else {
 					series.naukf = null;
@@ -215,7 +215,7 @@ namespace ElvaRo.WinForms.Charting
 					if (bSecondary) {
 						ibjam(minimum, maximum, series, iType);
 					} else {
-						ibiys(minimum, maximum, series, iType, iIndex);
+						DrawSeriesEventMarkers(minimum, maximum, series, iType, iIndex);
 					}
 					// Clearing after each flush makes every per-series draw call see exactly one
 					// entry in each list.
@@ -328,7 +328,7 @@ namespace ElvaRo.WinForms.Charting
 				annotationXY.navgu.Clear();
 				// Only annotations that produced non-empty bounds are counted as drawn; lmtkd
 				// collects each such annotation once across calls.
-				if (ibiyh(minimum, maximum, iType, iIndex, rtBounds, annotationXY, segment) != RectangleRD.Empty) {
+				if (DrawAnnotation(minimum, maximum, iType, iIndex, rtBounds, annotationXY, segment) != RectangleRD.Empty) {
 					if (annotationXY.m_bLayerGrouping) {
 						lmtkm.AddRange(annotationXY.navgu);
 					}

@@ -62,7 +62,7 @@ namespace ElvaRo.WinForms.Charting {
             if ((((layout != null) & autoMargins) && (m_title != null)) && (m_title.m_bVisible && !m_title.natko)) {
                 // A negative height means the title size hasn't been measured yet.
                 if (m_title.natzw.Height < 0f) {
-                    m_title.natzw = ElvaRo.WinForms.Charting.Axes.AxisBase.nnmff(m_title.m_strTitleText, m_title.natjb, m_title.m_dAngle, lmtgt);
+                    m_title.natzw = ElvaRo.WinForms.Charting.Axes.AxisBase.CalculateSizeOfString(m_title.m_strTitleText, m_title.m_font, m_title.m_dAngle, lmtgt);
                 }
                 if ((0 <= ((int)(m_title.m_enumAlign))) && (((int)(m_title.m_enumAlign)) <= 4)) {
                     graphTop = m_title.natzw.Height + 4f;
@@ -162,7 +162,7 @@ namespace ElvaRo.WinForms.Charting {
 
                 if (((m_title != null) && m_title.m_bVisible) && !m_title.natko) {
                     if (m_title.natzw.Width <= 0f) {
-                        m_title.natzw = ElvaRo.WinForms.Charting.Axes.AxisBase.nnmff(m_title.m_strTitleText, m_title.natjb, m_title.m_dAngle, lmtgt);
+                        m_title.natzw = ElvaRo.WinForms.Charting.Axes.AxisBase.CalculateSizeOfString(m_title.m_strTitleText, m_title.m_font, m_title.m_dAngle, lmtgt);
                     }
                     titleHeight = m_title.natzw.Height;
                     if ((0 <= ((int)(m_title.m_enumAlign))) && (((int)(m_title.m_enumAlign)) <= 4) && (m_title.m_strTitleText.Length > 0)) {
@@ -204,17 +204,17 @@ namespace ElvaRo.WinForms.Charting {
                 for (int i = 0; i < axisCount; i++) {
                     Axes.AxisY yAxis = chartView.m_listYAxes[i];
                     if (yAxis.m_bVisible) {
-                        string timeFormat = yAxis.m_bAutoFormatLabels ? ElvaRo.WinForms.Charting.Axes.AxisBase.nnmeu(yAxis.m_dMaximum - yAxis.m_dMinimum) : yAxis.m_strLabelsTimeFormat;
+                        string timeFormat = yAxis.m_bAutoFormatLabels ? ElvaRo.WinForms.Charting.Axes.AxisBase.GetTimeFormatByVisibleRange(yAxis.m_dMaximum - yAxis.m_dMinimum) : yAxis.m_strLabelsTimeFormat;
                         bool labelFlag;
-                        string strBeyondMaxValues = yAxis.nnmez(yAxis.m_dMaximum, timeFormat, yAxis.m_strLabelsNumberFormat, out labelFlag);
-                        string strBehindMinValues = yAxis.nnmez(yAxis.m_dMinimum, timeFormat, yAxis.m_strLabelsNumberFormat, out labelFlag);
+                        string strBeyondMaxValues = yAxis.DoFormatLabelValue(yAxis.m_dMaximum, timeFormat, yAxis.m_strLabelsNumberFormat, out labelFlag);
+                        string strBehindMinValues = yAxis.DoFormatLabelValue(yAxis.m_dMinimum, timeFormat, yAxis.m_strLabelsNumberFormat, out labelFlag);
                         SharedFont labelFont = yAxis.nauzl;
                         if (yAxis.m_bReversed) {
-                            labelsTop = Math.Max(labelsTop, ElvaRo.WinForms.Charting.Axes.AxisBase.nnmff(strBehindMinValues, labelFont, yAxis.m_dLabelsAngle, lmtgt).Height);
-                            labelsBottom = Math.Max(labelsBottom, ElvaRo.WinForms.Charting.Axes.AxisBase.nnmff(strBeyondMaxValues, labelFont, yAxis.m_dLabelsAngle, lmtgt).Height);
+                            labelsTop = Math.Max(labelsTop, ElvaRo.WinForms.Charting.Axes.AxisBase.CalculateSizeOfString(strBehindMinValues, labelFont, yAxis.m_dLabelsAngle, lmtgt).Height);
+                            labelsBottom = Math.Max(labelsBottom, ElvaRo.WinForms.Charting.Axes.AxisBase.CalculateSizeOfString(strBeyondMaxValues, labelFont, yAxis.m_dLabelsAngle, lmtgt).Height);
                         } else {
-                            labelsTop = Math.Max(labelsTop, ElvaRo.WinForms.Charting.Axes.AxisBase.nnmff(strBeyondMaxValues, labelFont, yAxis.m_dLabelsAngle, lmtgt).Height);
-                            labelsBottom = Math.Max(labelsBottom, ElvaRo.WinForms.Charting.Axes.AxisBase.nnmff(strBehindMinValues, labelFont, yAxis.m_dLabelsAngle, lmtgt).Height);
+                            labelsTop = Math.Max(labelsTop, ElvaRo.WinForms.Charting.Axes.AxisBase.CalculateSizeOfString(strBeyondMaxValues, labelFont, yAxis.m_dLabelsAngle, lmtgt).Height);
+                            labelsBottom = Math.Max(labelsBottom, ElvaRo.WinForms.Charting.Axes.AxisBase.CalculateSizeOfString(strBehindMinValues, labelFont, yAxis.m_dLabelsAngle, lmtgt).Height);
                         }
                     }
                 }
@@ -602,7 +602,7 @@ namespace ElvaRo.WinForms.Charting {
                 if (((autoMargins && (m_title != null)) && ((m_title.m_bVisible && (m_title.m_enumAlign == ChartTitleAlignment.LeftCenter)) || ((m_title.m_bVisible && (m_title.m_enumAlign == ChartTitleAlignment.RightCenter)))))) {
                     float titleWidth = 0f;
                     if (((m_title != null) && m_title.m_bVisible) && !m_title.natko) {
-                        m_title.natzw.Width = ChartTools.whyow(m_title.m_strTitleText, m_title.natjb, m_title.m_dAngle, lmtgt);
+                        m_title.natzw.Width = ChartTools.whyow(m_title.m_strTitleText, m_title.m_font, m_title.m_dAngle, lmtgt);
                     }
                     titleWidth = m_title.natzw.Width;
                     if (m_title.m_enumAlign == ChartTitleAlignment.LeftCenter) {
@@ -688,7 +688,7 @@ namespace ElvaRo.WinForms.Charting {
                 axis.GetGraphSegmentTopAndHeight(out currentGraphSegmentTop, out currentGraphSegmentHeight);
                 int segmentInfo;
                 double valueAtSegmentBottom = axis.faoyx(currentGraphSegmentHeight, out segmentInfo, lmtgt);
-                axis.nnmeq(valueAtSegmentBottom, ref text, ref dMaxAsNum, double.NaN);
+                axis.CalculateAutolabelsFormat(valueAtSegmentBottom, ref text, ref dMaxAsNum, double.NaN);
                 axis.navdw = axis.nauzc;
                 return;
             }

@@ -176,8 +176,8 @@ namespace ElvaRo.WinForms.Charting
             {
                 // Defaults are only placeholders; they are written back only when the state store
                 // succeeded.
-                TextureAddress uStored = TextureAddress.Clamped;
-                TextureAddress vStored = TextureAddress.Clamped;
+                TextureAddress uStored = TextureAddress.Clamp;
+                TextureAddress vStored = TextureAddress.Clamp;
                 Boolean bReState = false;
                 if (m_rd.StateStore())
                 { // Store last states of U and V to restore them later after drawing is ready
@@ -189,7 +189,7 @@ namespace ElvaRo.WinForms.Charting
                 m_rd.SetSamplerState(0, SamplerState.AddressU, TextureAddress.Border);
                 m_rd.SetSamplerState(0, SamplerState.AddressV, TextureAddress.Border);
 
-                m_rd.SetViewport(m_viewXY.m_rectangleGraph);
+                m_rd.SetViewPort(m_viewXY.m_rectangleGraph);
                 m_rd.SetPS(m_rd.GetRDObject(EffectFlags.BlurEffect, null));
                 m_rd.SetTechnique((UInt32)System.ConsoleColor.Cyan);
                 // Render each layer
@@ -420,7 +420,7 @@ namespace ElvaRo.WinForms.Charting
                 m_viewXY.listTextDetails.Clear(); // Refresh title list
 
             if ((m_viewXY.m_listPolygonSeries != null ? m_viewXY.m_listPolygonSeries.Count : 0) < 1) return;
-            m_rd.SetViewport(rdGraphClient);
+            m_rd.SetViewPort(rdGraphClient);
 
             Boolean bBVC = m_rd.DepthTestIsOn();
             RectangleRD rdTempClient = new RectangleRD(rdGraphClient.X, rdGraphClient.Y, rdGraphClient.Width, rdGraphClient.Height);
@@ -500,8 +500,8 @@ namespace ElvaRo.WinForms.Charting
                                 }
                             }
                             
-                            m_rd.SetViewport(rdTempClient);
-                            m_rd.SetAntialiasing(psCur.m_bAntialias);
+                            m_rd.SetViewPort(rdTempClient);
+                            m_rd.EnableAntiAlias(psCur.m_bAntialias);
 
                             // Highlight
                             Boolean bIsHighlighted = false;
@@ -625,7 +625,7 @@ namespace ElvaRo.WinForms.Charting
                                 }
                                 if (prEdges != null)
                                 {
-                                    m_rd.SetAntialiasing((Int32)psCur.m_lineStyle.m_enumAntiAliasing != 0);
+                                    m_rd.EnableAntiAlias((Int32)psCur.m_lineStyle.m_enumAntiAliasing != 0);
                                         m_rd.DrawPrimitiveRD(prEdges);
                                 }
 
@@ -757,7 +757,7 @@ namespace ElvaRo.WinForms.Charting
             }
             // The saved depth-test state is passed to SetAntialiasing, so the restored
             // antialiasing depends on the depth test.
-            m_rd.SetAntialiasing(bBVC);
+            m_rd.EnableAntiAlias(bBVC);
         }
 
 
@@ -794,10 +794,10 @@ namespace ElvaRo.WinForms.Charting
                 rdLim.Y = fTop;
                 rdLim.Width = rdTempClient.Width;
                 rdLim.Height = fHeight;
-                m_rd.SetViewport(rdLim);
+                m_rd.SetViewPort(rdLim);
             }
             else
-                m_rd.SetViewport(rdTempClient);
+                m_rd.SetViewPort(rdTempClient);
             // Main shape
             DrawShape(rdArea, new PointFloat(0.5f, 0.5f), ts.m_fill, false, rdTempClient, ts.m_dAngle, ts.m_border.m_style, (float)ts.m_border.m_dWidth, ts.m_border.m_styleColor, ts.m_border.m_shadowColor, false, false);
 
@@ -837,7 +837,7 @@ namespace ElvaRo.WinForms.Charting
             objs.Add(tdtmp);
             m_rd.DrawText(objs, false);
             if (ps.m_bLimitYToStackSegment)
-                m_rd.SetViewport(oldLoc);
+                m_rd.SetViewPort(oldLoc);
             // All drawn texts, shadows included, are handed to the locator for overlap testing.
             m_viewXY.m_autoLabelLocator.Test_2DText(objs);
         }

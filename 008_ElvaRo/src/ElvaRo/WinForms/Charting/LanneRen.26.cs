@@ -38,7 +38,7 @@ namespace ElvaRo.WinForms.Charting
                 }
                 RectangleRD rectangleRD = m_rd.GetClipRect();
                 m_rd.SetClipRect(RectangleRD.Empty);
-                m_title.natzv = RectangleRD.Empty;
+                m_title.m_rectDraw = RectangleRD.Empty;
                 // The view's natom must exist before natom.asmbq is read below.
                 if (view.natom == null)
                 {
@@ -51,22 +51,22 @@ namespace ElvaRo.WinForms.Charting
                     this.lmtdw = this.ibivx(view, this.lmtgt, false);
                 }
                 List<BatchTextDrawItem> list = new List<BatchTextDrawItem>();
-                SharedFont     font = this.m_title.natjb;
+                SharedFont     font = this.m_title.m_font;
                 // The measured title size is cached in natzp and only measured when it is still
                 // empty.
                 if (m_title.natzp == RectangleRD.Empty)
                 {
                     m_title.natzp = this.lmtgt.Invoke(this.m_title.m_strTitleText, font);
                 }
-                BatchTextDrawItem titleText = new BatchTextDrawItem(m_title, (IChartNodeInt)this.m_title, this.m_title.m_strTitleText, lmtdw.xqvox, font, m_title.natja, (ElvaRo.RenderingDefinitions.Alignment) lmtdw.xqvow, (ElvaRo.RenderingDefinitions.Alignment) lmtdw.xqvov, m_title.m_dAngle, ref m_title.natzp, false);
+                BatchTextDrawItem titleText = new BatchTextDrawItem(m_title, (IChartNodeInt)this.m_title, this.m_title.m_strTitleText, lmtdw.xqvox, font, m_title.m_color, (ElvaRo.RenderingDefinitions.Alignment) lmtdw.xqvow, (ElvaRo.RenderingDefinitions.Alignment) lmtdw.xqvov, m_title.m_dAngle, ref m_title.natzp, false);
                 PointFloat pointFloat = ibimb( titleText, lmtgt );
                 // Centres the title box on the placed point. For example, a point of (200, 30) and
                 // a size of 80 x 20 give the box (160, 20, 80, 20).
                 RectangleRD rectangleRD2 = new RectangleRD( pointFloat.X - m_title.natzp.Width / 2f, pointFloat.Y - m_title.natzp.Height / 2f + 0f, m_title.natzp.Width, m_title.natzp.Height );
                 // natzv keeps the same box with every component truncated to whole pixels. The
                 // fill is drawn with the unrounded box.
-                m_title.natzv = new RectangleRD( (float)(int)rectangleRD2.Location.X, (float)(int)rectangleRD2.Location.Y, (float)(int)rectangleRD2.Size.Width, (float)(int)rectangleRD2.Size.Height );
-                this.ibivo(rectangleRD2, new PointFloat(0.5f, 0.5f), m_title.m_fill, false, RectangleRD.Empty, m_title.m_dAngle, m_title.m_border.m_style, (float) m_title.m_border.m_dWidth, this.m_title.m_border.natir, this.m_title.m_border.natis, false, false);
+                m_title.m_rectDraw = new RectangleRD( (float)(int)rectangleRD2.Location.X, (float)(int)rectangleRD2.Location.Y, (float)(int)rectangleRD2.Size.Width, (float)(int)rectangleRD2.Size.Height );
+                this.ibivo(rectangleRD2, new PointFloat(0.5f, 0.5f), m_title.m_fill, false, RectangleRD.Empty, m_title.m_dAngle, m_title.m_border.m_style, (float) m_title.m_border.m_dWidth, this.m_title.m_border.m_color1, this.m_title.m_border.m_color2, false, false);
                 // Shadow items are added to the list before the title text, so the text is drawn
                 // after them and on top.
                 list.AddRange( m_title.m_shadow.pchmz( titleText ) );
@@ -95,8 +95,8 @@ namespace ElvaRo.WinForms.Charting
                     {
                         // Converts the title position plus half the rounded box size into axis
                         // values and stores them in natkn.
-                        axisX.xqrnh((int)(this.lmtdw.xqvox.X + this.m_title.natzv.Width / 2f), out double xValue, false);
-                        axisY.faoyy(this.lmtdw.xqvox.Y + this.m_title.natzv.Height / 2f, out double yValue);
+                        axisX.xqrnh((int)(this.lmtdw.xqvox.X + this.m_title.m_rectDraw.Width / 2f), out double xValue, false);
+                        axisY.faoyy(this.lmtdw.xqvox.Y + this.m_title.m_rectDraw.Height / 2f, out double yValue);
                         m_title.natkn = new PointDouble2D(xValue, yValue);
                     }
                 }
@@ -121,13 +121,13 @@ namespace ElvaRo.WinForms.Charting
         /// </summary>
         internal ColorRD ibivs(BorderedFilledTitle title)
         {
-            int num = title.natja.R;
-            int num2 = title.natja.G;
-            int num3 = title.natja.B;
+            int num = title.m_color.R;
+            int num2 = title.m_color.G;
+            int num3 = title.m_color.B;
             if (title.m_mouseHighlight == Highlight.Blink)
             {
                 this.lmtcq++;
-                return title.natja.ivhfx( lmtby, 50.0 );
+                return title.m_color.ivhfx( lmtby, 50.0 );
             }
             // Near-grey means each pair of channels differs by less than 5.
             if (Math.Abs(num - num2) < 5 && Math.Abs(num - num3) < 5 && Math.Abs(num - LightningChart.SWP_HIDEWINDOW) < LightningChart.WM_ENABLE)
@@ -135,7 +135,7 @@ namespace ElvaRo.WinForms.Charting
                 return ColorRD.White;
             }
             // For example, (A, 200, 50, 10) becomes (A, 55, 205, 245).
-            return ColorRD.FromArgb( (int) title.natja.A, 255 - num, 255 - num2, 255 - num3 );
+            return ColorRD.FromArgb( (int) title.m_color.A, 255 - num, 255 - num2, 255 - num3 );
         }
         /// <summary>
         /// Re-places series titles, only when auto placement is on and there is at least one entry
@@ -173,11 +173,11 @@ namespace ElvaRo.WinForms.Charting
                 // measured text. m_size is overwritten with this size on every draw.
                 if (label.m_strText != "")
                 {
-                    rectangleRD = this.lmtgt.Invoke(label.m_strText, label.m_textStyle.natjb);
+                    rectangleRD = this.lmtgt.Invoke(label.m_strText, label.m_textStyle.m_font);
                 }
                 else
                 {
-                    rectangleRD = new RectangleRD( 0f, 0f, (float)label.m_fill.Bitmap.natim, (float)label.m_fill.Bitmap.natin );
+                    rectangleRD = new RectangleRD( 0f, 0f, (float)label.m_fill.Bitmap.m_iImageWidth, (float)label.m_fill.Bitmap.m_iImageHeight );
                 }
                 label.m_size.Width = (double)rectangleRD.Width;
                 float num = (float)label.m_size.Width;
@@ -213,7 +213,7 @@ namespace ElvaRo.WinForms.Charting
                 }
                 // lmtem keeps the label box, centred on m_pnLocation, after the draw.
                 this.lmtem = new RectangleRD( (float)(label.m_pnLocation.m_dX - (double)(num / 2f)), (float)(label.m_pnLocation.m_dY - (double)(num2 / 2f)), num, num2 );
-                this.ibivo(lmtem, anchor, label.m_fill, label.m_bLimitInsideGraphMargins, rectangleRD3, label.m_dAngle, label.m_border.m_style, (float) label.m_border.m_dWidth, label.m_border.natir, label.m_border.natis, false, false);
+                this.ibivo(lmtem, anchor, label.m_fill, label.m_bLimitInsideGraphMargins, rectangleRD3, label.m_dAngle, label.m_border.m_style, (float) label.m_border.m_dWidth, label.m_border.m_color1, label.m_border.m_color2, false, false);
                 PointFloat pointFloat = default(PointFloat);
                 PointFloat textAnchor = default(PointFloat);
                 gtazh.eekcj( new SizeFloat( (float) label.m_size.m_dWidth, (float) label.m_size.m_dHeight ), new PointFloat( (float)label.m_pnLocation.m_dX, (float)label.m_pnLocation.m_dY ), anchor, label.m_textStyle.m_enumHorizAlign, label.m_textStyle.m_enumVertAlign, label.m_dAngle, label.m_textStyle.m_iDistance, out pointFloat, out textAnchor );
@@ -230,7 +230,7 @@ namespace ElvaRo.WinForms.Charting
                         // with the margin rectangle already set, rather than replacing it.
                         if (label.m_bLimitInsideGraphMargins)
                         {
-                            m_rd.SetClipRect(RectangleRD.cqfde( m_rd.GetClipRect(), rectangleRD5 ));
+                            m_rd.SetClipRect(RectangleRD.Intersect( m_rd.GetClipRect(), rectangleRD5 ));
                         }
                         else
                         {
@@ -238,13 +238,13 @@ namespace ElvaRo.WinForms.Charting
                         }
                     }
                     RectangleRD rectangleRD6 = default(RectangleRD);
-                    SharedFont font = label.m_textStyle.natjb;
+                    SharedFont font = label.m_textStyle.m_font;
                     // The text origin adds the text-style offset. A drop shadow also adds its own
                     // offset on top of that.
                     if (label.m_textStyle.m_shadow.m_style == TextShadowStyle.DropShadow)
                     {
                         PointFloat pointFloat3 = new PointFloat( pointFloat.X + (float)label.m_textStyle.m_offset.m_iX + (float)label.m_textStyle.m_shadow.m_offset.m_iX, pointFloat.Y + (float)label.m_textStyle.m_offset.m_iY + (float)label.m_textStyle.m_shadow.m_offset.m_iY );
-                        m_rd.DrawRotatedString(label.m_strText, pointFloat3, pointFloat2, font, label.m_textStyle.m_shadow.natja, label.m_textStyle.m_dAngle + label.m_dAngle, ref rectangleRD6);
+                        m_rd.DrawRotatedString(label.m_strText, pointFloat3, pointFloat2, font, label.m_textStyle.m_shadow.m_color, label.m_textStyle.m_dAngle + label.m_dAngle, ref rectangleRD6);
                     }
                     else if (label.m_textStyle.m_shadow.m_style == TextShadowStyle.HighContrast)
                     {
@@ -276,12 +276,12 @@ namespace ElvaRo.WinForms.Charting
                         for (int i = 0; i < 8; i++)
                         {
                             PointFloat pointFloat4 = new PointFloat( pointFloat.X + (float)label.m_textStyle.m_offset.m_iX + (float)array[i], pointFloat.Y + (float)label.m_textStyle.m_offset.m_iY + (float)array2[i] );
-                            m_rd.DrawRotatedString(label.m_strText, pointFloat4, pointFloat2, font, label.m_textStyle.m_shadow.natlw, label.m_textStyle.m_dAngle + label.m_dAngle, ref rectangleRD6);
+                            m_rd.DrawRotatedString(label.m_strText, pointFloat4, pointFloat2, font, label.m_textStyle.m_shadow.m_contrastColor, label.m_textStyle.m_dAngle + label.m_dAngle, ref rectangleRD6);
                         }
                     }
                     // The main text is drawn last so that it covers its shadow. Its angle is the
                     // text angle plus the label angle.
-                    m_rd.DrawRotatedString(label.m_strText, new PointFloat( pointFloat.X + (float)label.m_textStyle.m_offset.m_iX, pointFloat.Y + (float)label.m_textStyle.m_offset.m_iY ), pointFloat2, font, label.m_textStyle.natja, label.m_textStyle.m_dAngle + label.m_dAngle, ref rectangleRD6);
+                    m_rd.DrawRotatedString(label.m_strText, new PointFloat( pointFloat.X + (float)label.m_textStyle.m_offset.m_iX, pointFloat.Y + (float)label.m_textStyle.m_offset.m_iY ), pointFloat2, font, label.m_textStyle.m_color, label.m_textStyle.m_dAngle + label.m_dAngle, ref rectangleRD6);
                 }
                 if (label.m_bLimitInsideGraphMargins | flag)
                 {
@@ -384,7 +384,7 @@ namespace ElvaRo.WinForms.Charting
                 num3 = (float) viewPolar.m_iMarginRight;
             }
             float y = 0f;
-            SharedFont font = m_title.natjb;
+            SharedFont font = m_title.m_font;
             // A zero height counts as not measured, so the title is measured again.
             if (m_title.natzp == RectangleRD.Empty || m_title.natzp.Height == 0f)
             {

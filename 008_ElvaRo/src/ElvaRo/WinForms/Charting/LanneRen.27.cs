@@ -484,7 +484,7 @@ namespace ElvaRo.WinForms.Charting
                 string labelText = axis.FormatAxisValue(first, format, valueText, true);
                 // bounds is passed by reference to the label constructor.
                 BatchTextDrawItem label = new BatchTextDrawItem(axis.m_majorTickStyle, title, labelText, location, textPosition, color, backColor, borderColor, axis.m_dLabelsAngle, ref bounds, false);
-                ElvaRo.RenderingDefinitions.RectangleRD labelRect = label.osovb;
+                ElvaRo.RenderingDefinitions.RectangleRD labelRect = label.m_rectFTextMeasured;
                 // When the label has no stored rectangle, it is measured from its text.
                 if (labelRect.IsEmpty)
                 {
@@ -499,7 +499,7 @@ namespace ElvaRo.WinForms.Charting
                 // Check if end point label overlaps an existing label
                 foreach (BatchTextDrawItem existing in labels)
                 {
-                    ElvaRo.RenderingDefinitions.RectangleRD existingRect = existing.osovb;
+                    ElvaRo.RenderingDefinitions.RectangleRD existingRect = existing.m_rectFTextMeasured;
                     if (existingRect.IsEmpty)
                     {
                         // An existing label with no stored rectangle is measured from its text,
@@ -508,7 +508,7 @@ namespace ElvaRo.WinForms.Charting
                     }
                     existingRect.X = existing.m_pnLocation.X - existingRect.Width / 2f;
                     existingRect.Y = existing.m_pnLocation.Y;
-                    if (labelRect.cqfdc(existingRect))
+                    if (labelRect.IntersectsWith(existingRect))
                     {
                         overlapping = true;
                         break;

@@ -159,7 +159,7 @@ namespace ElvaRo.WinForms.Charting
 					this.m_rd.DrawWithDrawData(line);
 					this.m_rd.SetClipRect(lineClip);
 				}
-				DrawData.cfdum(ref line);
+				DrawData.DisposeAndNull(ref line);
 			}
 			else if (scaleBreak.m_style != AxisRangeGapStyle.None)
 			{
@@ -316,11 +316,11 @@ namespace ElvaRo.WinForms.Charting
 				}
 				// The title's centre, not its left edge, is converted back to axis values and
 				// stored in natkn. Missing axes fall back to the first axis of the view.
-				axisX.xqrnh((int)(pointFloat.X + title.natzv.Width / 2f), out double dValue, false);
+				axisX.xqrnh((int)(pointFloat.X + title.m_rectDraw.Width / 2f), out double dValue, false);
 				axisY.faoyy(pointFloat.Y, out double dValue2);
 				title.natkn = new PointDouble2D(dValue, dValue2);
 			}
-			BatchTextDrawItem textItem = new BatchTextDrawItem(title, title, title.m_strTitleText, pointFloat, title.natjb, title.natja, (ElvaRo.RenderingDefinitions.Alignment)horizAlign, (ElvaRo.RenderingDefinitions.Alignment)align, title.m_dAngle, ref title.natzp, false);
+			BatchTextDrawItem textItem = new BatchTextDrawItem(title, title, title.m_strTitleText, pointFloat, title.m_font, title.m_color, (ElvaRo.RenderingDefinitions.Alignment)horizAlign, (ElvaRo.RenderingDefinitions.Alignment)align, title.m_dAngle, ref title.natzp, false);
 			if ((object)title == this.m_viewXY.natom.asmbq && title.m_mouseHighlight != TitleMouseHighlightMode.None)
 			{
 				textItem.m_color = this.ibivs(title);
@@ -381,7 +381,7 @@ namespace ElvaRo.WinForms.Charting
 				}
 				else
 				{
-					title.natzp = this.lmtgt(title.m_strTitleText, title.natjb);
+					title.natzp = this.lmtgt(title.m_strTitleText, title.m_font);
 					pointFloat = this.ibjbl(title, ref align, ref alignment);
 				}
 			}
@@ -401,7 +401,7 @@ namespace ElvaRo.WinForms.Charting
 				axisY.faoyy(pointFloat.Y, out double dValue2);
 				title.natkn = new PointDouble2D(dValue, dValue2);
 			}
-			BatchTextDrawItem textItem = new BatchTextDrawItem(axis, title, title.m_strTitleText, pointFloat, title.natjb, title.natja, (ElvaRo.RenderingDefinitions.Alignment)alignment, (ElvaRo.RenderingDefinitions.Alignment)align, title.m_dAngle, ref title.natzp, false);
+			BatchTextDrawItem textItem = new BatchTextDrawItem(axis, title, title.m_strTitleText, pointFloat, title.m_font, title.m_color, (ElvaRo.RenderingDefinitions.Alignment)alignment, (ElvaRo.RenderingDefinitions.Alignment)align, title.m_dAngle, ref title.natzp, false);
 			// Data-positioned titles are also collected in positionedItems. The others carry their
 			// measured size in osovb.
 			if (useDataPosition)
@@ -410,7 +410,7 @@ namespace ElvaRo.WinForms.Charting
 			}
 			else
 			{
-				textItem.osovb = this.lmtgt(title.m_strTitleText, title.natjb);
+				textItem.m_rectFTextMeasured = this.lmtgt(title.m_strTitleText, title.m_font);
 			}
 			items.AddRange(title.m_shadow.pchmz(textItem));
 			items.Add(textItem);
@@ -422,7 +422,7 @@ namespace ElvaRo.WinForms.Charting
 			vertAlign = Alignment.Center;
 			// Default location, used unchanged when ChartTools.whynn(natkn.m_X) returns true.
 			PointFloat result = new PointFloat(title.natkb + title.natkd, title.natkc + title.natke);
-			if (!ChartTools.whynn(title.natkn.m_X))
+			if (!ChartTools.IsNaN(title.natkn.m_X))
 			{
 				AxisX axisX = title.natkp;
 				AxisY axisY = title.natkq;

@@ -149,7 +149,7 @@ namespace ElvaRo.WinForms.Charting {
 									if (( oYAxesLayout == YAxesLayout.Stacked ) ||
 										( oYAxesLayout == YAxesLayout.Segmented )) {
 										oLocalGraphArea = new ElvaRo.RenderingDefinitions.RectangleRD(oGraphArea.Left, fTop, oGraphArea.Width, fBottom);
-										oLocalGraphArea.cqfdg(oGraphArea);
+										oLocalGraphArea.Intersect(oGraphArea);
 									}
 								}
 								this.m_rd.SetClipRect(oLocalGraphArea);
@@ -157,7 +157,7 @@ namespace ElvaRo.WinForms.Charting {
 
 								// Paired with the call after the series loop, which runs even when
 								// no series was drawn.
-								this.m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.CullMode, global::gtarb.dlhnm);
+								this.m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.CullMode, ElvaRo.RenderingDefinitions.Cull.None);
 
 								// The stencil is invalidated before the masks are applied, so
 								// masks drawn from it below reflect the rebuild.
@@ -530,7 +530,7 @@ namespace ElvaRo.WinForms.Charting {
 											ElvaRo.RenderingDefinitions.RectangleRD oRect = intensityGridSeries.naugz[i1].osovb;
 											oClippingRegion = m_rd.MakeRectangleRotatedDrawData(oRect, intensityGridSeries.naugz[i1].m_dAngle, ElvaRo.RenderingDefinitions.ColorRD.White);
 											m_rd.ClearDataFromStencil(oClippingRegion);
-											global::ElvaRo.RenderingEngine.DrawData.cfdum(ref oClippingRegion);
+											global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref oClippingRegion);
 										}
 										foreach (global::ElvaRo.RenderingEngine.DrawData cList in intensityGridSeries.naugf[iIndx].paodn) {
 											this.m_rd.DrawWithDrawData(cList);
@@ -591,7 +591,7 @@ namespace ElvaRo.WinForms.Charting {
 										m_rd.ClearDataFromStencil(oClippingRegion);
 										global::ElvaRo.RenderingEngine.DrawData.Dispose(oClippingRegion);
 									}
-									global::ElvaRo.RenderingEngine.DrawData.cfdum(ref oClippingRegion);
+									global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref oClippingRegion);
 									foreach (global::ElvaRo.RenderingEngine.DrawData cList in intensityGridSeries.naugg) {
 										this.m_rd.DrawWithDrawData(cList);
 									}
@@ -640,7 +640,7 @@ namespace ElvaRo.WinForms.Charting {
 				}
 			}
 			// Restores the state set before each series was drawn.
-			m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.CullMode, global::gtarb.dlhno);
+			m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.CullMode, ElvaRo.RenderingDefinitions.Cull.Counterclockwise);
 		}
 
 		/// <summary>
@@ -747,21 +747,21 @@ namespace ElvaRo.WinForms.Charting {
 					if (bPixelRendering) {
 						if (series is ElvaRo.WinForms.Charting.SeriesXY.IntensityGridSeries) {
 							ElvaRo.WinForms.Charting.SeriesXY.IntensityGridSeries cIntensityGridSeries = (ElvaRo.WinForms.Charting.SeriesXY.IntensityGridSeries)series;
-							global::TextureAddress oAddressU_old = global::TextureAddress.Wrap;
-							global::TextureAddress oAddressV_old = global::TextureAddress.Wrap;
+							ElvaRo.RenderingDefinitions.TextureAddress oAddressU_old = ElvaRo.RenderingDefinitions.TextureAddress.Wrap;
+							ElvaRo.RenderingDefinitions.TextureAddress oAddressV_old = ElvaRo.RenderingDefinitions.TextureAddress.Wrap;
 							int iBorderColor_old = 0;
 							// Previous sampler states are read only when xwzjd() allows it.
 							// Otherwise they are restored to uoavv and border color 0.
 							if (this.m_rd.SupportGettingSamplerState()) {
-								oAddressU_old = (global::TextureAddress)this.m_rd.GetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.AddressU);
-								oAddressV_old = (global::TextureAddress)this.m_rd.GetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.AddressV);
+								oAddressU_old = (ElvaRo.RenderingDefinitions.TextureAddress)this.m_rd.GetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.AddressU);
+								oAddressV_old = (ElvaRo.RenderingDefinitions.TextureAddress)this.m_rd.GetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.AddressV);
 								iBorderColor_old = this.m_rd.GetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.BorderColor);
 							}
 							// Both address modes and the border color of sampler 0 are changed
 							// only for the shading draw and restored right after it. Other draws
 							// that use sampler 0 keep their own settings.
-							this.m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.AddressU, global::TextureAddress.uoavy);
-							this.m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.AddressV, global::TextureAddress.uoavy);
+							this.m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.AddressU, ElvaRo.RenderingDefinitions.TextureAddress.Clamp);
+							this.m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.AddressV, ElvaRo.RenderingDefinitions.TextureAddress.Clamp);
 							this.m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.BorderColor, 0);
 							this.m_rd.DrawWithDrawData(cIntensityGridSeries.naufc); // Draw shading
 
@@ -800,16 +800,16 @@ namespace ElvaRo.WinForms.Charting {
 					if (bPixelRendering) { // shading
 						if (series is ElvaRo.WinForms.Charting.SeriesXY.IntensityGridSeries) {
 							ElvaRo.WinForms.Charting.SeriesXY.IntensityGridSeries cIntensityGridSeries = (ElvaRo.WinForms.Charting.SeriesXY.IntensityGridSeries)series;
-							global::TextureAddress oAddressU_old = global::TextureAddress.Wrap;
-							global::TextureAddress oAddressV_old = global::TextureAddress.Wrap;
+							ElvaRo.RenderingDefinitions.TextureAddress oAddressU_old = ElvaRo.RenderingDefinitions.TextureAddress.Wrap;
+							ElvaRo.RenderingDefinitions.TextureAddress oAddressV_old = ElvaRo.RenderingDefinitions.TextureAddress.Wrap;
 							int iBorderColor_old = 0;
 							if (this.m_rd.SupportGettingSamplerState()) {
-								oAddressU_old = (global::TextureAddress)this.m_rd.GetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.AddressU);
-								oAddressV_old = (global::TextureAddress)this.m_rd.GetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.AddressV);
+								oAddressU_old = (ElvaRo.RenderingDefinitions.TextureAddress)this.m_rd.GetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.AddressU);
+								oAddressV_old = (ElvaRo.RenderingDefinitions.TextureAddress)this.m_rd.GetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.AddressV);
 								iBorderColor_old = this.m_rd.GetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.BorderColor);
 							}
-							this.m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.AddressU, global::TextureAddress.uoavy);
-							this.m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.AddressV, global::TextureAddress.uoavy);
+							this.m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.AddressU, ElvaRo.RenderingDefinitions.TextureAddress.Clamp);
+							this.m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.AddressV, ElvaRo.RenderingDefinitions.TextureAddress.Clamp);
 							this.m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.BorderColor, 0);
 							this.m_rd.DrawWithDrawData(cIntensityGridSeries.naufd); // Draw shading
 
@@ -864,7 +864,7 @@ namespace ElvaRo.WinForms.Charting {
 			foreach (ElvaRo.WinForms.Charting.SeriesXY.PointLineSeriesBase sLineSeries in listLineSeries) {
 				// && binds tighter than ||: a series that is hidden, or fails mdmei(), is still
 				// passed on when it has visible event markers.
-				if (sLineSeries.m_bVisible && sLineSeries.mdmei() || HasVisibleEventMarkers(sLineSeries)) {
+				if (sLineSeries.m_bVisible && sLineSeries.HasPoints() || HasVisibleEventMarkers(sLineSeries)) {
 					listValidLineSeries.Add(sLineSeries);
 				}
 

@@ -162,7 +162,7 @@ namespace ElvaRo.WinForms.Charting
             int state;
             // lmteh records the tick when ibigx first fails. It is not reset on later failures, so
             // the 4000 ms grace below is measured from the first failure in a run of failures.
-            if (ibigx(out state))
+            if (CheckLicense(out state))
             {
                 lmtef = false;
             }
@@ -513,7 +513,7 @@ namespace ElvaRo.WinForms.Charting
                 // state as it is and skips the frame.
                 if (lmtfr == dgjsz.phltl)
                 {
-                    ChartTools.whynp(WM_ENABLE);
+                    ChartTools.Sleep(WM_ENABLE);
                     if (m_rd != null)
                     {
                         if (m_rd.GetDeviceState().Code != 0)
@@ -533,7 +533,7 @@ namespace ElvaRo.WinForms.Charting
                     {
                         ibifo(ref lmtdt, new global::gtaxt(ibilj), 500, true);
                     }
-                    if (!ChartTools.whyos(lmtdt))
+                    if (!ChartTools.IsTimerEnabled(lmtdt))
                     {
                         lmtdt.Start();
                     }
@@ -592,7 +592,7 @@ namespace ElvaRo.WinForms.Charting
                         {
                             if (sleepSomeMore)
                             {
-                                ChartTools.whynp(iSleepTime);
+                                ChartTools.Sleep(iSleepTime);
                             }
                         }
                         else
@@ -685,7 +685,7 @@ namespace ElvaRo.WinForms.Charting
                     return true;
                 }
                 // With a working device the recovery poll timer is no longer needed.
-                if (ChartTools.whyos(lmtdt))
+                if (ChartTools.IsTimerEnabled(lmtdt))
                 {
                     lmtdt.Stop();
                 }
@@ -1003,7 +1003,7 @@ namespace ElvaRo.WinForms.Charting
                 lmten.Restart();
                 // Present is suppressed while lmtcr or m_bTweakPresentsDisabled is set. The kind
                 // it returns drives the recovery switch below.
-                global::EnumEndDrawingFrameResult kind = m_rd.EndDrawingFrame(lmtcr || m_bTweakPresentsDisabled, false);
+                ElvaRo.RenderingDefinitions.EnumEndDrawingFrameResult kind = m_rd.EndDrawingFrame(lmtcr || m_bTweakPresentsDisabled, false);
                 lmten.Stop();
                 lmter = lmten.ElapsedTicks;
                 lmten.Restart();
@@ -1011,7 +1011,7 @@ namespace ElvaRo.WinForms.Charting
                 // Second 3D pass, run only after a clean first present. The view area is the
                 // client size less the lmtkp, lmtkq, lmtkr and lmtks margins. Example: width 800
                 // with margins 10 and 20 gives 770.
-                if (lmtcr && m_chartType == ElvaRo.WinForms.Charting.ActiveView.View3D && kind == default(global::EnumEndDrawingFrameResult))
+                if (lmtcr && m_chartType == ElvaRo.WinForms.Charting.ActiveView.View3D && kind == default(ElvaRo.RenderingDefinitions.EnumEndDrawingFrameResult))
                 {
                     m_rd.StartDrawingFrame(true);
                     m_rd.EnableAntiAlias(1u < m_renderOptions.m_uiAntiAliasLevel);
@@ -1038,26 +1038,26 @@ namespace ElvaRo.WinForms.Charting
                 // frame without a reset. Any unknown result throws into the catch below.
                 switch (kind) 
                 {
-                case default(global::EnumEndDrawingFrameResult):
+                case default(ElvaRo.RenderingDefinitions.EnumEndDrawingFrameResult):
                     break;
-                case global::EnumEndDrawingFrameResult.xmqnf:
+                case ElvaRo.RenderingDefinitions.EnumEndDrawingFrameResult.xmqnf:
                     lmtfr = dgjsz.phltm;
                     ibiib();
                     break;
-                case global::EnumEndDrawingFrameResult.xmqnh:
+                case ElvaRo.RenderingDefinitions.EnumEndDrawingFrameResult.xmqnh:
                     ibiib();
                     break;
-                case global::EnumEndDrawingFrameResult.xmqnk:
+                case ElvaRo.RenderingDefinitions.EnumEndDrawingFrameResult.xmqnk:
                     ibiib();
                     break;
-                case global::EnumEndDrawingFrameResult.xmqng:
+                case ElvaRo.RenderingDefinitions.EnumEndDrawingFrameResult.xmqng:
                     lmtfr = dgjsz.phltj;
                     ibiib();
                     break;
-                case global::EnumEndDrawingFrameResult.xmqni:
+                case ElvaRo.RenderingDefinitions.EnumEndDrawingFrameResult.xmqni:
                     lmtfr = dgjsz.phltl;
                     break;
-                case global::EnumEndDrawingFrameResult.xmqnl:
+                case ElvaRo.RenderingDefinitions.EnumEndDrawingFrameResult.xmqnl:
                     if (m_rd == null)
                     {
                         lmtfr = dgjsz.phltj;
@@ -1227,7 +1227,7 @@ namespace ElvaRo.WinForms.Charting
                 lmtfm.Exit();
             }
 
-            ibiic(lmtjd, new object[] { this, new AfterRenderingEventArgs()
+            ibiic(AfterRendering, new object[] { this, new AfterRenderingEventArgs()
                         {
                             Chart = this
                         } });

@@ -40,7 +40,7 @@ namespace ElvaRo.WinForms.Charting
             {
                 // This reads as (visible and mdmei()) or ibiwy(series). ChangeParentChartNode runs on every
                 // series, including those not drawn.
-                if (series.m_bVisible && series.mdmei() || ibiwy(series))
+                if (series.m_bVisible && series.HasPoints() || ibiwy(series))
                 {
                     seriesToDraw.Add(series);
                 }
@@ -323,7 +323,7 @@ namespace ElvaRo.WinForms.Charting
                 if (series.m_bLimitYToStackSegment && (yAxesLayout == YAxesLayout.Stacked || yAxesLayout == YAxesLayout.Segmented))
                 {
                     RectangleRD segmentRect = (m_viewXY.Border.m_RenderBehindSeries ? new RectangleRD(axisX.navbq.yxkhn[axisX.navbn].oqoit.X, segmentTop, axisX.navbq.yxkhn[axisX.navbn].oqoit.Width, segmentHeight) : new RectangleRD(m_viewXY.natrc.Left, segmentTop, m_viewXY.natrc.Width, segmentHeight));
-                    segmentRect.cqfdg(areaRect);
+                    segmentRect.Intersect(areaRect);
                     clipRect = segmentRect;
                 }
                 // Only area 0 is narrowed to the current x-axis segment navbn. An out-of-range
@@ -348,7 +348,7 @@ namespace ElvaRo.WinForms.Charting
                                 segmentBounds.X -= gap;
                             }
                         }
-                        segmentBounds.cqfdg(clipRect);
+                        segmentBounds.Intersect(clipRect);
                         clipRect = segmentBounds;
                     }
                 }
@@ -368,7 +368,7 @@ namespace ElvaRo.WinForms.Charting
                     DrawData clipGeometry = ibitv(series, xMin, xMax, segmentTop, segmentHeight);
                     m_rd.ClearDataFromStencil(clipGeometry);
                     // The clip geometry is released by ref right after it is applied.
-                    DrawData.cfdum(ref clipGeometry);
+                    DrawData.DisposeAndNull(ref clipGeometry);
                 }
                 else
                 {
@@ -443,18 +443,18 @@ namespace ElvaRo.WinForms.Charting
                 {
                     // A non-negative naujb selects the sprite path. naujc records the sprite's
                     // origin.
-                    if (0 <= series.naujb)
+                    if (0 <= series.m_iPointsResourceId)
                     {
-                        RectangleRD spriteRect = ((areaIndex != 0) ? RectangleRD.cqfde(axisX.navbm, m_viewXY.natrc) : RectangleRD.cqfde(axisX.navbl, m_viewXY.natrc));
+                        RectangleRD spriteRect = ((areaIndex != 0) ? RectangleRD.Intersect(axisX.navbm, m_viewXY.natrc) : RectangleRD.Intersect(axisX.navbl, m_viewXY.natrc));
                         series.naujc = new PointFloat(spriteRect.X, spriteRect.Y);
-                        lmtfh = !m_rd.IsTextureDisposed(series.naujb);
+                        lmtfh = !m_rd.IsTextureDisposed(series.m_iPointsResourceId);
                         if (lmtgo == 9)
                         {
-                            m_rd.DrawTexture(series.naujb, (int)spriteRect.Left, (int)spriteRect.Top, (int)spriteRect.Width, (int)spriteRect.Height);
+                            m_rd.DrawTexture(series.m_iPointsResourceId, (int)spriteRect.Left, (int)spriteRect.Top, (int)spriteRect.Width, (int)spriteRect.Height);
                         }
                         else
                         {
-                            m_rd.DrawTexture(series.naujb, (int)spriteRect.Left, (int)spriteRect.Top, (int)spriteRect.Width + 1, (int)spriteRect.Height + 1);
+                            m_rd.DrawTexture(series.m_iPointsResourceId, (int)spriteRect.Left, (int)spriteRect.Top, (int)spriteRect.Width + 1, (int)spriteRect.Height + 1);
                         }
                     }
                     else
@@ -475,7 +475,7 @@ namespace ElvaRo.WinForms.Charting
                 }
                 // This runs for every series that got this far, even when both its line and its
                 // points are hidden.
-                ibiys(xMin, xMax, series, areaIndex, layer);
+                DrawSeriesEventMarkers(xMin, xMax, series, areaIndex, layer);
                 if (series.m_aClipAreas != null)
                 {
                     m_rd.DisableLights();

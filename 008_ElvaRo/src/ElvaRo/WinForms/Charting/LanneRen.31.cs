@@ -68,7 +68,7 @@ namespace ElvaRo.WinForms.Charting
 							this.m_rd.StartDrawingFrame(false);
 						}
 						this.m_rd.Clear(layer.natpw, 0f, 0);
-						this.m_rd.CurrentEffectSetTexture(gtbbp.ljpln(86543), persistentSeriesRenderingIntensityLayer.natip);
+						this.m_rd.CurrentEffectSetTexture(gtbbp.ljpln(86543), persistentSeriesRenderingIntensityLayer.m_texture);
 						this.m_rd.CurrentEffectSetTexture(gtbbp.ljpln(86648), persistentSeriesRenderingIntensityLayer.natpr);
 						this.m_rd.CurrentEffectSetTechnique(gtbbp.ljpln(86634));
 						this.m_rd.CurrentEffectSetValue(gtbbp.ljpln(86592), (float)persistentSeriesRenderingIntensityLayer.m_dHistoryIntensityFactor);
@@ -111,11 +111,11 @@ namespace ElvaRo.WinForms.Charting
 					// 800×600 target is drawn as 799×599.
 					if (this.lmtgo == 9)
 					{
-						this.m_rd.DrawTexture(layer.natip, 0, 0, x_RenderingTargetWidth - 1, y_RenderingTargetHeight - 1);
+						this.m_rd.DrawTexture(layer.m_texture, 0, 0, x_RenderingTargetWidth - 1, y_RenderingTargetHeight - 1);
 					}
 					else
 					{
-						this.m_rd.DrawTexture(layer.natip, 0, 0, x_RenderingTargetWidth, y_RenderingTargetHeight);
+						this.m_rd.DrawTexture(layer.m_texture, 0, 0, x_RenderingTargetWidth, y_RenderingTargetHeight);
 					}
 					if (persistentSeriesRenderingIntensityLayer.m_bUseEncodeEffect)
 					{
@@ -130,8 +130,8 @@ namespace ElvaRo.WinForms.Charting
 					// natip into it with the effect. After the swap, the next call passes this
 					// call's natps as natip and reuses the old natip as natps, so the two
 					// alternate on every call.
-					int previousTarget = persistentSeriesRenderingIntensityLayer.natip;
-					persistentSeriesRenderingIntensityLayer.natip = persistentSeriesRenderingIntensityLayer.natps;
+					int previousTarget = persistentSeriesRenderingIntensityLayer.m_texture;
+					persistentSeriesRenderingIntensityLayer.m_texture = persistentSeriesRenderingIntensityLayer.natps;
 					persistentSeriesRenderingIntensityLayer.natps = previousTarget;
 				}
 				else if (this.lmtgo == 9)
@@ -234,7 +234,7 @@ namespace ElvaRo.WinForms.Charting
 				}
 				int width = layer.m_iWidth;
 				int height = layer.m_iHeight;
-				int target = layer.natip;
+				int target = layer.m_texture;
 				bool loadedFromStream = false;
 				if (this.lmtbu && layer.natpv != null)
 				{
@@ -474,7 +474,7 @@ namespace ElvaRo.WinForms.Charting
 									xColor = errorBarSettings.natoz.ivhfx(ChartExtensions.ColorToRD(DefaultColors.SimpleHighlightGradient), 50.0);
 								}
 							}
-							xErrorGeometries.Add(this.m_rd.MakeLineDrawData(xPoints, true, (float)errorBarSettings.m_iXThickness, LinePattern.Solid, 1, LineAntialias.bvras, xColor.ToArgb(), gtasd.nkutq, false, false, true));
+							xErrorGeometries.Add(this.m_rd.MakeLineDrawData(xPoints, true, (float)errorBarSettings.m_iXThickness, LinePattern.Solid, 1, LineAntialias.None, xColor.ToArgb(), gtasd.nkutq, false, false, true));
 						}
 						if (errorBarSettings.m_bShowYError && errorPoints != null && 0 < pointCount)
 						{
@@ -522,7 +522,7 @@ namespace ElvaRo.WinForms.Charting
 							{
 								series.natjj = false;
 							}
-							yErrorGeometries.Add(this.m_rd.MakeLineDrawData(yPoints, true, (float)errorBarSettings.m_iYThickness, LinePattern.Solid, 1, LineAntialias.bvras, yColor.ToArgb(), gtasd.nkutq, false, false, true));
+							yErrorGeometries.Add(this.m_rd.MakeLineDrawData(yPoints, true, (float)errorBarSettings.m_iYThickness, LinePattern.Solid, 1, LineAntialias.None, yColor.ToArgb(), gtasd.nkutq, false, false, true));
 						}
 					}
 				}
@@ -686,7 +686,7 @@ namespace ElvaRo.WinForms.Charting
 					if (pass == 0 && useSubRect && 0 <= axisX.navbn && axisX.navbn < axisX.navbq.yxkhn.Count)
 					{
 						RectangleRD subRect = axisX.navbq.yxkhn[axisX.navbn].oqoit;
-						subRect.cqfdg(seriesRect);
+						subRect.Intersect(seriesRect);
 						seriesRect = subRect;
 					}
 					if (this.m_viewXY.m_listYAxes != null)
@@ -698,7 +698,7 @@ namespace ElvaRo.WinForms.Charting
 					if (stockSeries3.m_bLimitYToStackSegment && (yAxesLayout == YAxesLayout.Stacked || yAxesLayout == YAxesLayout.Segmented))
 					{
 						clipRect = new RectangleRD(seriesRect.Left, top, seriesRect.Width, height);
-						clipRect.cqfdg(seriesRect);
+						clipRect.Intersect(seriesRect);
 						this.m_rd.SetClipRect(clipRect);
 					}
 					else
@@ -727,7 +727,7 @@ namespace ElvaRo.WinForms.Charting
 					// ibiys gets clipRect, which stays the full graph rectangle unless the series
 					// is limited to its stack segment. The sub-rectangle applies only to ibiya.
 					this.m_rd.SetClipRect(clipRect);
-					this.ibiys(minimum, maximum, stockSeries3, pass, mode);
+					this.DrawSeriesEventMarkers(minimum, maximum, stockSeries3, pass, mode);
 				}
 			}
 			this.m_rd.SetClipRect(graphRect);

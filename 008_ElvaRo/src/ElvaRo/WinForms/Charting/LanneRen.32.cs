@@ -248,7 +248,7 @@ namespace ElvaRo.WinForms.Charting
 							if (YAxesLayout.Stacked == ey || YAxesLayout.Segmented == ey)
 							{
 								RectangleRD tmpRect = new RectangleRD(dxsxx.Left, SingleSegmentStart, dxsxx.Width, SingleSegmentHeight);
-								tmpRect.cqfdg(dxsxx);
+								tmpRect.Intersect(dxsxx);
 
 								m_rd.SetClipRect(tmpRect);
 								if (AreaClipHolder)
@@ -384,7 +384,7 @@ namespace ElvaRo.WinForms.Charting
 						// saved here and written back once the bars are drawn.
 						ColorRD OriginalColor1 = serie.m_fill.m_color;
 						ColorRD OriginalColor2 = serie.m_fill.m_colorGradient;
-						ColorRD OriginalBitmapColor = serie.m_fill.m_bitmapFill.natil;
+						ColorRD OriginalBitmapColor = serie.m_fill.m_bitmapFill.m_imageTintColor;
 
 						double OriginalGradientDirection = serie.m_fill.m_dGradientDirection;
 						GradientFill OriginalDirectionType = serie.m_fill.m_enumGradientFillType;
@@ -445,7 +445,7 @@ namespace ElvaRo.WinForms.Charting
 							if (YAxesLayout.Stacked == ey || YAxesLayout.Segmented == ey)
 							{
 								RectangleRD tmpRect = new RectangleRD(dxsxx.Left, SingleSegmentStart, dxsxx.Width, SingleSegmentHeight);
-								tmpRect.cqfdg(dxsxx);
+								tmpRect.Intersect(dxsxx);
 
 								m_rd.SetClipRect(tmpRect);
 
@@ -533,7 +533,7 @@ namespace ElvaRo.WinForms.Charting
 							if (null != serie.m_aValues[ivalues_iter].Text && 0 < serie.m_aValues[ivalues_iter].Text.Length)
 							{
 
-								SharedFont MeasureFont = serie.m_labelStyle.natjb;
+								SharedFont MeasureFont = serie.m_labelStyle.m_font;
 								// The measured label size is cached on the value and measured
 								// again only when the cache is empty or the font key has changed.
 								if (serie.m_aValues[ivalues_iter].uuoqx == RectangleRD.Empty
@@ -791,7 +791,7 @@ namespace ElvaRo.WinForms.Charting
 								List<BatchTextDrawItem> GradientTextList = new List<BatchTextDrawItem>();
 								RectangleRD ModifiedMeasuredRectangle = serie.m_aValues[ivalues_iter].uuoqx;
 								BatchTextDrawItem TextPrimitive = new BatchTextDrawItem(serie, null,
-									serie.m_aValues[ivalues_iter].Text, new PointFloat(X_ToDraw, Y_ToDraw), MeasureFont, serie.m_labelStyle.natja,
+									serie.m_aValues[ivalues_iter].Text, new PointFloat(X_ToDraw, Y_ToDraw), MeasureFont, serie.m_labelStyle.m_color,
 									(ElvaRo.RenderingDefinitions.Alignment)horizontal_alignment, (ElvaRo.RenderingDefinitions.Alignment)vertical_alignment,
 									serie.m_labelStyle.m_dAngle, ref ModifiedMeasuredRectangle, false);
 								// The label is centred on the flipped point. It is drawn only if
@@ -835,8 +835,8 @@ namespace ElvaRo.WinForms.Charting
 										}
 
 										ibivo(DrawRect, new PointFloat(0.5f, 0.5f), serie.m_labelStyle.m_fill, !serie.m_labelStyle.m_bOutside, m_viewXY.natrc, serie.m_labelStyle.m_dAngle,
-										serie.m_labelStyle.m_border.m_style, (float)serie.m_labelStyle.m_border.m_dWidth, serie.m_labelStyle.m_border.natir,
-										serie.m_labelStyle.m_border.natis, false, false);
+										serie.m_labelStyle.m_border.m_style, (float)serie.m_labelStyle.m_border.m_dWidth, serie.m_labelStyle.m_border.m_color1,
+										serie.m_labelStyle.m_border.m_color2, false, false);
 									}
 
 									if (serie.m_labelStyle.m_shadow != null)
@@ -857,7 +857,7 @@ namespace ElvaRo.WinForms.Charting
 											if (YAxesLayout.Stacked == ey || YAxesLayout.Segmented == ey)
 											{
 												RectangleRD tmpRect = new RectangleRD(dxsxx.Left, SingleSegmentStart, dxsxx.Width, SingleSegmentHeight);
-												tmpRect.cqfdg(dxsxx);
+												tmpRect.Intersect(dxsxx);
 
 												m_rd.SetClipRect(tmpRect);
 											}
@@ -951,7 +951,7 @@ namespace ElvaRo.WinForms.Charting
 
 						ibivo(rect, new PointFloat(0.5f, 0.5f), serie.m_labelStyle.m_fill, !serie.m_labelStyle.m_bOutside, m_viewXY.natrc, serie.m_labelStyle.m_dAngle,
 						serie.m_labelStyle.m_border.m_style, (float)serie.m_labelStyle.m_border.m_dWidth,
-						serie.m_labelStyle.m_border.natir, serie.m_labelStyle.m_border.natis,
+						serie.m_labelStyle.m_border.m_color1, serie.m_labelStyle.m_border.m_color2,
 							AreaClipHolder, false);
 
 
@@ -963,7 +963,7 @@ namespace ElvaRo.WinForms.Charting
 							if (YAxesLayout.Stacked == ey || YAxesLayout.Segmented == ey)
 							{
 								RectangleRD tmpRect = new RectangleRD(dxsxx.Left, SingleSegmentStart, dxsxx.Width, SingleSegmentHeight);
-								tmpRect.cqfdg(dxsxx);
+								tmpRect.Intersect(dxsxx);
 
 								m_rd.SetClipRect(tmpRect);
 							}

@@ -198,8 +198,8 @@ namespace ElvaRo.WinForms.Charting
                         // The clip rectangle in force before the shadows is saved and put back
                         // after they are drawn, so shadow clipping does not carry over into the
                         // bar pass.
-                        RectangleRD rd_clipArea_shadow = m_rd.GetClipRectangle();
-                        m_rd.SetClipRectangle(paneR_inner);
+                        RectangleRD rd_clipArea_shadow = m_rd.GetClipRect();
+                        m_rd.SetClipRect(paneR_inner);
 
                         // Copy shadows
                         RectangleRD[] shadowRect = new RectangleRD[iBarCount];
@@ -253,7 +253,7 @@ namespace ElvaRo.WinForms.Charting
                             {
                                 RectangleRD temp = new RectangleRD(paneR_inner.Left, ftop_y, paneR_inner.Width, fHeightAxis);
                                 temp.IntersectWith(paneR_inner);
-                                m_rd.SetClipRectangle(temp);
+                                m_rd.SetClipRect(temp);
 
                                 // The white batch only marks where drawing may show through the
                                 // clip mask. It is disposed right after being applied.
@@ -270,7 +270,7 @@ namespace ElvaRo.WinForms.Charting
                             }
                             else
                             {
-                                m_rd.SetClipRectangle(paneR_inner);
+                                m_rd.SetClipRect(paneR_inner);
 
                                 if (bQualityChanged)
                                 {
@@ -286,7 +286,7 @@ namespace ElvaRo.WinForms.Charting
                         }
                         else
                         {
-                            m_rd.SetClipRectangle(paneR_inner);
+                            m_rd.SetClipRect(paneR_inner);
 
                             if (bQualityChanged)
                             {
@@ -300,7 +300,7 @@ namespace ElvaRo.WinForms.Charting
                             }
                         }
                         m_rd.DrawRectangleBatch(agent.ShadowData);
-                        m_rd.SetClipRectangle(rd_clipArea_shadow);
+                        m_rd.SetClipRect(rd_clipArea_shadow);
                     }
                     else
                     {
@@ -355,7 +355,7 @@ namespace ElvaRo.WinForms.Charting
 
                     // This is the clip rectangle in force before this series. It is put back after
                     // the series' labels.
-                    RectangleRD rd_clipArea_currBarseries = m_rd.GetClipRectangle();
+                    RectangleRD rd_clipArea_currBarseries = m_rd.GetClipRect();
                     // Highlight state is read once per series and stored on it, so all fills in
                     // this pass agree.
                     Boolean bSeriesHighlighted = agent.IsHighlighted();
@@ -456,7 +456,7 @@ namespace ElvaRo.WinForms.Charting
                         // Bars are clipped to the pane by default. A segment clip replaces this
                         // only for series limited to their stack segment in a Stacked or Segmented
                         // layout.
-                        m_rd.SetClipRectangle(paneR_inner);
+                        m_rd.SetClipRect(paneR_inner);
 
                         if (agent.m_bLimitYToStackSegment)
                         {
@@ -464,7 +464,7 @@ namespace ElvaRo.WinForms.Charting
                             {
                                 RectangleRD temp = new RectangleRD(paneR_inner.Left, ftop_y, paneR_inner.Width, fHeightAxis);
                                 temp.IntersectWith(paneR_inner);
-                                m_rd.SetClipRectangle(temp);
+                                m_rd.SetClipRect(temp);
 
                                 // Before the bars are drawn the mask is cleared and rebuilt from
                                 // the bar rectangles themselves, including the border width, and
@@ -484,7 +484,7 @@ namespace ElvaRo.WinForms.Charting
                             }
                             else
                             {
-                                m_rd.SetClipRectangle(paneR_inner);
+                                m_rd.SetClipRect(paneR_inner);
 
                                 if (bQualityChanged)
                                 {
@@ -502,7 +502,7 @@ namespace ElvaRo.WinForms.Charting
                         }
                         else
                         {
-                            m_rd.SetClipRectangle(paneR_inner);
+                            m_rd.SetClipRect(paneR_inner);
 
                             if (bQualityChanged)
                             {
@@ -818,12 +818,12 @@ namespace ElvaRo.WinForms.Charting
                             // checked.
                             if (bYAreaInGraphRectangle)
                             {
-                                oldClipRectBeforeLabels = m_rd.GetClipRectangle();
-                                m_rd.SetClipRectangle(RectangleRD.Empty);
+                                oldClipRectBeforeLabels = m_rd.GetClipRect();
+                                m_rd.SetClipRect(RectangleRD.Empty);
                             }
                             else
                             {
-                                m_rd.SetClipRectangle(paneR_inner);
+                                m_rd.SetClipRect(paneR_inner);
                             }
 
                             List<TextPointer> listLabelTextLines = new List<TextPointer>();
@@ -918,16 +918,16 @@ namespace ElvaRo.WinForms.Charting
                                             // pane.
                                             RectangleRD temp = new RectangleRD(paneR_inner.Left, ftop_y, paneR_inner.Width, fHeightAxis);
                                             temp.IntersectWith(textDrawBox);
-                                            m_rd.SetClipRectangle(temp);
+                                            m_rd.SetClipRect(temp);
                                         }
                                         else
                                         {
-                                            m_rd.SetClipRectangle(paneR_inner);
+                                            m_rd.SetClipRect(paneR_inner);
                                         }
                                     }
                                     else
                                     {
-                                        m_rd.SetClipRectangle(paneR_inner);
+                                        m_rd.SetClipRect(paneR_inner);
                                     }
 
                                     this.DrawLabelBackground(textDrawBox, new PointFloat(0.5f, 0.5f), agent.m_labelStyle.m_fill, !agent.m_labelStyle.m_bOutside,
@@ -963,16 +963,16 @@ namespace ElvaRo.WinForms.Charting
                                         {
                                             RectangleRD temp = new RectangleRD(paneR_inner.Left, ftop_y, paneR_inner.Width, fHeightAxis);
                                             temp.IntersectWith(paneR_inner);
-                                            m_rd.SetClipRectangle(temp);
+                                            m_rd.SetClipRect(temp);
                                         }
                                         else
                                         {
-                                            m_rd.SetClipRectangle(paneR_inner);
+                                            m_rd.SetClipRect(paneR_inner);
                                         }
                                     }
                                     else
                                     {
-                                        m_rd.SetClipRectangle(paneR_inner);
+                                        m_rd.SetClipRect(paneR_inner);
                                     }
 
                                     m_rd.DrawTexts(listLabelTextLines, false);
@@ -984,14 +984,14 @@ namespace ElvaRo.WinForms.Charting
                             {
                                 // The clip saved for a segment-anchored label is restored before
                                 // the next bar is handled.
-                                m_rd.SetClipRectangle(oldClipRectBeforeLabels);
+                                m_rd.SetClipRect(oldClipRectBeforeLabels);
                             }
                         } // if label visible
                     } // for i
 
                     // The clip rectangle saved before this series is restored, so the next series
                     // starts from the same state.
-                    m_rd.SetClipRectangle(rd_clipArea_currBarseries);
+                    m_rd.SetClipRect(rd_clipArea_currBarseries);
                 } // for
 
                 // draw bar series labels
@@ -1017,16 +1017,16 @@ namespace ElvaRo.WinForms.Charting
                             {
                                 RectangleRD temp = new RectangleRD(paneR_inner.Left, ftop_y, paneR_inner.Width, fHeightAxis);
                                 temp.IntersectWith(drr);
-                                m_rd.SetClipRectangle(temp);
+                                m_rd.SetClipRect(temp);
                             }
                             else
                             {
-                                m_rd.SetClipRectangle(drr);
+                                m_rd.SetClipRect(drr);
                             }
                         }
                         else
                         {
-                            m_rd.SetClipRectangle(drr);
+                            m_rd.SetClipRect(drr);
                         }
 
                         this.DrawLabelBackground(drr, new PointFloat(0.5f, 0.5f), ds.m_labelStyle.m_fill, !ds.m_labelStyle.m_bOutside,
@@ -1043,23 +1043,23 @@ namespace ElvaRo.WinForms.Charting
                             {
                                 RectangleRD temp = new RectangleRD(paneR_inner.Left, ftop_y, paneR_inner.Width, fHeightAxis);
                                 temp.IntersectWith(paneR_inner);
-                                m_rd.SetClipRectangle(temp);
+                                m_rd.SetClipRect(temp);
                             }
                             else
                             {
-                                m_rd.SetClipRectangle(paneR_inner);
+                                m_rd.SetClipRect(paneR_inner);
                             }
                         }
                         else
                         {
-                            m_rd.SetClipRectangle(paneR_inner);
+                            m_rd.SetClipRect(paneR_inner);
                         }
 
                         m_rd.DrawTexts(ldd, false);
 
                         if (bRestoreClip)
                         {
-                            m_rd.SetClipRectangle(rdycf);
+                            m_rd.SetClipRect(rdycf);
                         }
                     }
                 }

@@ -582,7 +582,7 @@ namespace ElvaRo.WinForms.Charting
 			int top = (int)m_viewXY.natrb.Top;
 			int right = (int)m_viewXY.natrb.Right;
 			int bottom = (int)m_viewXY.natrb.Bottom;
-			ColorRD highlightColor = series.naudu;
+			ColorRD highlightColor = series.m_colorSimpleHighlight;
 			bool highlighted = series.IsHighlighted();
 			if (highlighted)
 			{
@@ -594,7 +594,7 @@ namespace ElvaRo.WinForms.Charting
 					highlightColor = lmtbz;
 				}
 				else
-					highlightColor = series.naudu;
+					highlightColor = series.m_colorSimpleHighlight;
 			}
 
 			// The highlight state seen in this pass is stored on the series.

@@ -61,7 +61,7 @@ namespace ElvaRo.WinForms.Charting
 					solveCoord = cursorCoord;
 
 					/// A cursor inside a scale break is moved to the nearer edge of the break
-					if (ChartTools.whyno(cursorCoord) == true
+					if (ChartTools.IsNaN(cursorCoord) == true
 						&& cursor.natkp.xqrnb(segmentIndex) == true)
 					{ 
 						var scaleBreak = cursor.natkp.xqroa(cursor.m_dXValue);
@@ -76,7 +76,7 @@ namespace ElvaRo.WinForms.Charting
 
 					// Skipping here also skips the natph.Clear below, so this cursor keeps the
 					// hover areas from its previous pass.
-					if (ChartTools.whyno(cursorCoord))
+					if (ChartTools.IsNaN(cursorCoord))
 						continue;
 
 					if (cursor.m_enumStyle == CursorStyle.HairCrossTracking || cursor.m_enumStyle == CursorStyle.PointTracking || cursor.m_bSnapToPoints == true)
@@ -391,28 +391,28 @@ namespace ElvaRo.WinForms.Charting
 
 							// The cursor's own point style is lightened for drawing and must be
 							// restored afterwards. The border is forced to Gray while highlighted.
-							var savedFillColor = cursor.m_pointStyle.natir;
-							var savedGradientColor = cursor.m_pointStyle.natis;
-							var savedColor3 = cursor.m_pointStyle.natkv;
-							var savedColor4 = cursor.m_pointStyle.natku;
-							var savedBorderColor = cursor.m_pointStyle.natkw;
+							var savedFillColor = cursor.m_pointStyle.m_color1;
+							var savedGradientColor = cursor.m_pointStyle.m_color2;
+							var savedColor3 = cursor.m_pointStyle.m_color3;
+							var savedColor4 = cursor.m_pointStyle.m_colorBorder;
+							var savedBorderColor = cursor.m_pointStyle.m_colorBitmapImageTint;
 
-							cursor.m_pointStyle.natir = cursor.m_pointStyle.natir.ivhfx(ElvaRo.RenderingDefinitions.ColorRD.FromArgb(cursor.m_pointStyle.natir.A, RenderingDefinitions.ColorRD.White), 50);
-							cursor.m_pointStyle.natis = cursor.m_pointStyle.natis.ivhfx(ElvaRo.RenderingDefinitions.ColorRD.FromArgb(cursor.m_pointStyle.natis.A, RenderingDefinitions.ColorRD.White), 50);
-							cursor.m_pointStyle.natkv = cursor.m_pointStyle.natkv.ivhfx(ElvaRo.RenderingDefinitions.ColorRD.FromArgb(cursor.m_pointStyle.natkv.A, RenderingDefinitions.ColorRD.White), 50);
-							cursor.m_pointStyle.natku = cursor.m_pointStyle.natku.ivhfx(ElvaRo.RenderingDefinitions.ColorRD.FromArgb(cursor.m_pointStyle.natku.A, RenderingDefinitions.ColorRD.White), 50);
-							cursor.m_pointStyle.natkw = RenderingDefinitions.ColorRD.Gray;
+							cursor.m_pointStyle.m_color1 = cursor.m_pointStyle.m_color1.CalculateGradient(ElvaRo.RenderingDefinitions.ColorRD.FromArgb(cursor.m_pointStyle.m_color1.A, RenderingDefinitions.ColorRD.White), 50);
+							cursor.m_pointStyle.m_color2 = cursor.m_pointStyle.m_color2.CalculateGradient(ElvaRo.RenderingDefinitions.ColorRD.FromArgb(cursor.m_pointStyle.m_color2.A, RenderingDefinitions.ColorRD.White), 50);
+							cursor.m_pointStyle.m_color3 = cursor.m_pointStyle.m_color3.CalculateGradient(ElvaRo.RenderingDefinitions.ColorRD.FromArgb(cursor.m_pointStyle.m_color3.A, RenderingDefinitions.ColorRD.White), 50);
+							cursor.m_pointStyle.m_colorBorder = cursor.m_pointStyle.m_colorBorder.CalculateGradient(ElvaRo.RenderingDefinitions.ColorRD.FromArgb(cursor.m_pointStyle.m_colorBorder.A, RenderingDefinitions.ColorRD.White), 50);
+							cursor.m_pointStyle.m_colorBitmapImageTint = RenderingDefinitions.ColorRD.Gray;
 
 							foreach (var trackPoint in trackPoints)
 							{
 								this.lmtlq.dyclr(ChartExtensions.ToShapeStyleData(cursor.m_pointStyle), trackPoint.X, trackPoint.Y);
 							}
 
-							cursor.m_pointStyle.natir = savedFillColor;
-							cursor.m_pointStyle.natis = savedGradientColor;
-							cursor.m_pointStyle.natkv = savedColor3;
-							cursor.m_pointStyle.natku = savedColor4;
-							cursor.m_pointStyle.natkw = savedBorderColor;
+							cursor.m_pointStyle.m_color1 = savedFillColor;
+							cursor.m_pointStyle.m_color2 = savedGradientColor;
+							cursor.m_pointStyle.m_color3 = savedColor3;
+							cursor.m_pointStyle.m_colorBorder = savedColor4;
+							cursor.m_pointStyle.m_colorBitmapImageTint = savedBorderColor;
 
 							this.lmtlq.dycla(pointClip);
 						}
@@ -495,7 +495,7 @@ namespace ElvaRo.WinForms.Charting
 			var graphClippedLabels = new System.Collections.Generic.List<BatchTextDrawItem>();
 			var savedClip = this.lmtlq.dyckz();
 			// graphClip is built from natrc and the clip current on entry.
-			var graphClip = ElvaRo.RenderingDefinitions.RectangleRD.cqfde(this.m_viewXY.natrc, savedClip);
+			var graphClip = ElvaRo.RenderingDefinitions.RectangleRD.Intersect(this.m_viewXY.natrc, savedClip);
 
 			///
 			/// Event markers
@@ -643,7 +643,7 @@ namespace ElvaRo.WinForms.Charting
 			int layer, ref System.Collections.Generic.List<BatchTextDrawItem> labels, bool clipToXRange) where T : ElvaRo.WinForms.Charting.ChartNode
 		{
 			// Returning here leaves the marker's hover rectangle and label untouched.
-			if (ChartTools.whyno(x) || ChartTools.whyno(y))
+			if (ChartTools.IsNaN(x) || ChartTools.IsNaN(y))
 				return;
 
 			var symbol = marker.srxrz;
@@ -659,7 +659,7 @@ namespace ElvaRo.WinForms.Charting
 					var bitmapFill = new BitmapFill((IChartNode)null);
 					bitmapFill.natiq = symbol.m_bitmapImage;
 					bitmapFill.m_enumLayout = BitmapFillLayout.Stretch;
-					bitmapFill.natil = RenderingDefinitions.ColorRD.White;
+					bitmapFill.m_imageTintColor = RenderingDefinitions.ColorRD.White;
 					// The bitmap is stretched to the symbol size around its centre, and the
 					// temporary fill is disposed afterwards.
 					this.lmtlq.dyclt(new RenderingDefinitions.PointFloat(0.5f, 0.5f),
@@ -668,7 +668,7 @@ namespace ElvaRo.WinForms.Charting
 						bitmapFill, (float)symbol.m_dAngle, 0f);
 					bitmapFill.Dispose();
 				}
-				else if (marker.natjo != ElvaRo.WinForms.Charting.LightningChart.DrawDataMultiSeriesGdi.cmgoz)
+				else if (marker.m_eInteraction != ElvaRo.WinForms.Charting.LightningChart.DrawDataMultiSeriesGdi.cmgoz)
 				{
 					// Symbol colors are mixed 50% with the highlight color for drawing, and
 					// restored once the series marker part is drawn too.
@@ -797,15 +797,15 @@ namespace ElvaRo.WinForms.Charting
 
 				var labelRender = new BatchTextDrawItem(marker, null, marker.m_label.m_strTitleText,
 					new ElvaRo.RenderingDefinitions.PointFloat(labelX, labelY),
-					marker.m_label.natjb,
-					marker.m_label.natja,
+					marker.m_label.m_font,
+					marker.m_label.m_color,
 					(ElvaRo.RenderingDefinitions.Alignment)horizAlign,
 					(ElvaRo.RenderingDefinitions.Alignment)vertAlign,
 					marker.m_label.m_dAngle,
 					ref marker.m_label.natzp, false);
 				// osovb is measured with the label's own font. natzp is re-measured at 90% size
 				// and used for the background rectangle.
-				labelRender.osovb = this.lmtgt(marker.m_label.m_strTitleText, marker.m_label.natjb);
+				labelRender.m_rectFTextMeasured = this.lmtgt(marker.m_label.m_strTitleText, marker.m_label.m_font);
 
 				if (marker.m_label.m_shadow != null)
 				{
@@ -814,7 +814,7 @@ namespace ElvaRo.WinForms.Charting
 
 				labels.Add(labelRender);
 
-				var measureFont = new SharedFont(marker.m_label.natjb, marker.m_label.natjb.Size * 0.9f);
+				var measureFont = new SharedFont(marker.m_label.m_font, marker.m_label.m_font.Size * 0.9f);
 				marker.m_label.natzp = this.lmtgt(marker.m_label.m_strTitleText, measureFont);
 
 				var labelCenter = ibimb(labelRender, this.lmtgt);
@@ -830,8 +830,8 @@ namespace ElvaRo.WinForms.Charting
 					marker.m_label.m_dAngle, 
 					ChartExtensions.ToBorderKind(marker.m_label.m_border.m_style),
 					(float)marker.m_label.m_border.m_dWidth,
-					marker.m_label.m_border.natir,
-					marker.m_label.m_border.natis);
+					marker.m_label.m_border.m_color1,
+					marker.m_label.m_border.m_color2);
 			}
 		}
 		#endregion

@@ -39,13 +39,13 @@ namespace ElvaRo.WinForms.Charting
                 // the per-point colored call, which fills path by ref.
                 if( colorIndices != null && colorIndices.Length == 1 )
                 {
-                    path = this.lmtlq.dycko( points, true, 1.0f, LinePattern.Solid, 1, LineAntialias.bvras, colorIndices[ 0 ], gtasd.nkutr, false, false );
+                    path = this.lmtlq.dycko( points, true, 1.0f, LinePattern.Solid, 1, LineAntialias.None, colorIndices[ 0 ], gtasd.nkutr, false, false );
                 }
                 else
                 {
                     // This branch indexes colorIndices[0] directly, so colorIndices must be
                     // non-null and non-empty whenever it is not exactly one element long.
-                    this.lmtlq.dyckp( points, true, 1.0f, LinePattern.Solid, 1, LineAntialias.bvras, colorIndices[ 0 ], gtasd.nkutr, false, false, colorIndices, ref path );
+                    this.lmtlq.dyckp( points, true, 1.0f, LinePattern.Solid, 1, LineAntialias.None, colorIndices[ 0 ], gtasd.nkutr, false, false, colorIndices, ref path );
                 }
 			    // The current clip is saved here and put back after the path is drawn, so later
 			    // drawing is not limited to this marker's band.
@@ -171,7 +171,7 @@ namespace ElvaRo.WinForms.Charting
                             ElvaRo.RenderingDefinitions.RectangleRD esclip = axisX.navbq.yxkhn[ axisX.navbn ].oqoit;
                             // cqfdg is used here to combine the segment with the secondary clip,
                             // and the result replaces the clip.
-                            esclip.cqfdg( eqclip );
+                            esclip.Intersect( eqclip );
                             eqclip = esclip;
                         }
 
@@ -211,7 +211,7 @@ namespace ElvaRo.WinForms.Charting
                                 if ( ( neYAxesLayout == YAxesLayout.Stacked ) || ( neYAxesLayout == YAxesLayout.Segmented ) )
                                 {
                                     flclip = new ElvaRo.RenderingDefinitions.RectangleRD( eqclip.Left, maSegmentTop, eqclip.Width, maSegmentHeight );
-                                    flclip.cqfdg( eqclip );
+                                    flclip.Intersect( eqclip );
                                     eqclip = flclip;
                                 }
                             }
@@ -271,14 +271,14 @@ namespace ElvaRo.WinForms.Charting
                                     fillBody.m_colorGradient = rgndCoordinates[ tick ].CloseAboveOpen ? originalBrushUp : originalBrushDown;
                                     if ( neSeries.m_style == StockStyle.CandleStick )
                                     {
-										ibjbo(pc.Range, pfBody, fillBody, false, m_viewXY.natrc, 0d, ChartExtensions.ToBorderKind(neSeries.m_border.m_style), (float)neSeries.m_border.m_dWidth, neSeries.m_border.natir, neSeries.m_border.natis);
+										ibjbo(pc.Range, pfBody, fillBody, false, m_viewXY.natrc, 0d, ChartExtensions.ToBorderKind(neSeries.m_border.m_style), (float)neSeries.m_border.m_dWidth, neSeries.m_border.m_color1, neSeries.m_border.m_color2);
                                     }
                                     else
                                     {
                                         // The optimized candlestick draws its body with a fixed
                                         // border style and zero width, whatever the series border
                                         // settings are.
-                                        ibjbo(pc.Range, pfBody, fillBody, false, m_viewXY.natrc, 0d, BorderType.bvpmd, 0f, neSeries.m_border.natir, neSeries.m_border.natis);
+                                        ibjbo(pc.Range, pfBody, fillBody, false, m_viewXY.natrc, 0d, BorderType.bvpmd, 0f, neSeries.m_border.m_color1, neSeries.m_border.m_color2);
                                     }
                                     fillBody.m_color = fillBodyColor;
                                     fillBody.m_colorGradient = fillBodyBrushColor;
@@ -399,7 +399,7 @@ namespace ElvaRo.WinForms.Charting
                                     // The segment band spans the full view width horizontally; it
                                     // is then cut to the current clip so it never grows larger.
                                     segmentArea = new ElvaRo.RenderingDefinitions.RectangleRD( this.m_viewXY.natrc.Left, maSegmentTop, this.m_viewXY.natrc.Width, maSegmentHeight );
-                                    segmentArea.cqfdg( secondaryClipArea );
+                                    segmentArea.Intersect( secondaryClipArea );
                                     secondaryClipArea = segmentArea;
                                 }
                             }
@@ -427,7 +427,7 @@ namespace ElvaRo.WinForms.Charting
                                         }
                                     }
 
-                                    axisSegmentArea.cqfdg( secondaryClipArea );
+                                    axisSegmentArea.Intersect( secondaryClipArea );
                                     secondaryClipArea = axisSegmentArea;
                                 }
                             }
@@ -504,7 +504,7 @@ namespace ElvaRo.WinForms.Charting
 								series.nauci = -1;
 								series.nauiy = minimum;
 								// Needed to generate processed & sorted Y-data.
-								series.mdmcy();
+								series.IsDataBreakingEnabled();
 								int dataIndexOffset = 0;
 								if ( drawIndex == 0 )
 								{
@@ -590,7 +590,7 @@ namespace ElvaRo.WinForms.Charting
 										if(isNanEtc != null)
 										{
 											bool intoNonClearPath = false;
-											this.lmtlq.dyckp(intoNonClearPath ? newClusterSource : gtazh.eekcq(newClusterSource), false, (float)series.m_lineStyle.m_dWidth, ChartExtensions.ToLineDash(series.m_lineStyle.m_enumPattern), series.m_lineStyle.m_iPatternScale, LineAntialias.bvrat, series.m_lineStyle.natjm, gtasd.nkutq, false, false, intoNonClearPath ? isNanEtc : gtazh.eekct(isNanEtc), ref neNewWLPath);
+											this.lmtlq.dyckp(intoNonClearPath ? newClusterSource : gtazh.eekcq(newClusterSource), false, (float)series.m_lineStyle.m_dWidth, ChartExtensions.ToLineDash(series.m_lineStyle.m_enumPattern), series.m_lineStyle.m_iPatternScale, LineAntialias.Normal, series.m_lineStyle.natjm, gtasd.nkutq, false, false, intoNonClearPath ? isNanEtc : gtazh.eekct(isNanEtc), ref neNewWLPath);
 										}
 										else
 										{
@@ -822,7 +822,7 @@ namespace ElvaRo.WinForms.Charting
 							int tickCount = axisX.navbq.yxkhn.Count;
 							if ( ( axisX.navbn >= 0 ) && ( axisX.navbn < tickCount ) )
 							{
-								neSecondaryClipRegion.cqfdg( neDefaultClip );
+								neSecondaryClipRegion.Intersect( neDefaultClip );
 							}
 							// Initial clip value is X-axis tick area.
 							ElvaRo.RenderingDefinitions.RectangleRD flclip = neDefaultClip;
@@ -851,7 +851,7 @@ namespace ElvaRo.WinForms.Charting
                                             eqclipShell = new ElvaRo.RenderingDefinitions.RectangleRD(axisSegment.oqoit.X, maSegmentTop, axisSegment.oqoit.Width, maSegmentHeight);
                                         }
 
-                                        eqclipShell.cqfdg( neDefaultClip );
+                                        eqclipShell.Intersect( neDefaultClip );
 										flclip = eqclipShell;
 									}
 								}
@@ -861,7 +861,7 @@ namespace ElvaRo.WinForms.Charting
 									if ( ( axisX.navbn >= 0 ) && ( axisX.navbn < tickCount ) )
 									{
 										ElvaRo.RenderingDefinitions.RectangleRD eqclipShell = axisSegment.oqoit;
-										eqclipShell.cqfdg( flclip );
+										eqclipShell.Intersect( flclip );
 										flclip = eqclipShell;
 									}
 								}
@@ -906,8 +906,8 @@ namespace ElvaRo.WinForms.Charting
 									hlSegmentYMin = ser.natkq.m_dMinimum;
 									hlSegmentYMax = ser.natkq.m_dMaximum;
 								}
-								this.lmtll.npyvw[neIndex, 0] = hlSegmentYMin;
-								this.lmtll.npyvw[neIndex, 1] = hlSegmentYMax;
+								this.lmtll.YAxisMinMax[neIndex, 0] = hlSegmentYMin;
+								this.lmtll.YAxisMinMax[neIndex, 1] = hlSegmentYMax;
 
 								float neGPUBlockLineWidth = (float)ser.m_dLineWidth;
 								if ( ser.IsHighlighted() )
@@ -926,7 +926,7 @@ namespace ElvaRo.WinForms.Charting
 									this.lmtll.ClipAreas[ neIndex ] = neClippingRegion;
 									// In the deferred case the clip and region for each series are
 									// stored so the final single render call can apply them.
-									this.lmtll.npywo = this.lmtke;
+									this.lmtll.Fill = this.lmtke;
 									this.lmtll.npywp = this.lmtfs;
 								}
 

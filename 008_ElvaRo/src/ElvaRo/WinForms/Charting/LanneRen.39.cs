@@ -231,7 +231,7 @@ namespace ElvaRo.WinForms.Charting
                 {
                     if (series is ProgressiveSingleLineSeriesBase)
                     {
-                        valueResolver = new LightningChart.dgjti((series as ProgressiveSingleLineSeriesBase).qglmd);
+                        valueResolver = new LightningChart.dgjti((series as ProgressiveSingleLineSeriesBase).SolveYCoordAtXCoord);
                     }
                 }
                 // Only point-line and block series set fillGraphOnly; stock series keep false.
@@ -492,7 +492,7 @@ namespace ElvaRo.WinForms.Charting
                     if (highLowSeriesBase.m_bLimitYToStackSegment && (yaxesLayout == YAxesLayout.Stacked || yaxesLayout == YAxesLayout.Segmented))
                     {
                         RectangleRD rectangle = new RectangleRD(graphArea.Left, segmentTop, graphArea.Width, segmentHeight);
-                        rectangle.cqfdg(graphArea);
+                        rectangle.Intersect(graphArea);
                         clipRect = rectangle;
                     }
                     // On segment 0 with a valid scale-break segment, this clip replaces the
@@ -512,7 +512,7 @@ namespace ElvaRo.WinForms.Charting
                                 rectangle2.X -= scaleBreakGap;
                             }
                         }
-                        rectangle2.cqfdg(graphArea);
+                        rectangle2.Intersect(graphArea);
                         clipRect = rectangle2;
                     }
                     Geometry clipGeometry = null;
@@ -672,7 +672,7 @@ namespace ElvaRo.WinForms.Charting
             int bottom = (int)this.m_viewXY.natrb.Bottom;
             // The color stays naudu unless the series is blinking, in which case lmtbz is used and
             // lmtcq is incremented.
-            ColorRD highlightColor = series.naudu;
+            ColorRD highlightColor = series.m_colorSimpleHighlight;
             bool highlighted = series.IsHighlighted();
             if (highlighted)
             {
@@ -683,7 +683,7 @@ namespace ElvaRo.WinForms.Charting
                 }
                 else
                 {
-                    highlightColor = series.naudu;
+                    highlightColor = series.m_colorSimpleHighlight;
                 }
             }
             float limitTop = (graphSegmentTop < graphSegmentHeight) ? graphSegmentTop : graphSegmentHeight;

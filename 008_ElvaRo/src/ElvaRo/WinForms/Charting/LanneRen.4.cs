@@ -694,12 +694,12 @@ namespace ElvaRo.WinForms.Charting
 
             if (series is BarSeries3D)
             {
-                return (series as BarSeries3D).m_title.natja;
+                return (series as BarSeries3D).m_title.m_color;
             }
 
             if (series is PointLineSeries3D)
             {
-                return (series as PointLineSeries3D).m_title.natja;
+                return (series as PointLineSeries3D).m_title.m_color;
             }
 
             if (series is SurfaceSeries3DBase)
@@ -763,14 +763,14 @@ namespace ElvaRo.WinForms.Charting
                 {
                     m_viewXY.pjpjq();
                     m_viewXY.wsnvx(reinitResources);
-                    m_viewXY.nihqy(renderResult);
+                    m_viewXY.FreeDrawData(renderResult);
                     if (m_viewXY.m_listChartEventMarkers != null)
                     {
                         foreach (ChartEventMarker evtMark in m_viewXY.m_listChartEventMarkers)
                         {
                             if (reinitResources)
                             {
-                                global::ElvaRo.RenderingEngine.DrawData.cfdum(ref evtMark.natpf);
+                                global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref evtMark.natpf);
                             }
                             else
                             {
@@ -809,24 +809,24 @@ namespace ElvaRo.WinForms.Charting
                 }
                 if (m_cachedBrush1 != null)
                 {
-                    global::ElvaRo.RenderingEngine.DrawData.cfdum(ref m_cachedBrush1);
+                    global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_cachedBrush1);
                 }
                 if (m_cachedBrush2 != null)
                 {
-                    global::ElvaRo.RenderingEngine.DrawData.cfdum(ref m_cachedBrush2);
+                    global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_cachedBrush2);
                 }
             }
 
             // Background fill and resource are freed even when no rendering engine exists.
             if (m_fillBackground != null)
             {
-                global::ElvaRo.RenderingEngine.DrawData.cfdum(ref m_fillBackground.natjf);
-                global::ElvaRo.RenderingEngine.DrawData.cfdum(ref m_fillBackground.natjh);
+                global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_fillBackground.natjf);
+                global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_fillBackground.natjh);
             }
 
             if (m_backgroundResource != null)
             {
-                global::ElvaRo.RenderingEngine.DrawData.cfdum(ref m_backgroundResource);
+                global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_backgroundResource);
             }
 
         }
@@ -841,7 +841,7 @@ namespace ElvaRo.WinForms.Charting
             if (m_bDisposed) return;
             if (m_bDisposing) return;
 
-            if (ChartTools.whyos(m_Dispatcher))
+            if (ChartTools.IsTimerEnabled(m_Dispatcher))
             {
                 return;
             }
@@ -957,7 +957,7 @@ namespace ElvaRo.WinForms.Charting
             points[1].Y = 200f;
             points[2].X = 202;
             points[2].Y = 202;
-            m_rd.DrawPolyLine(points, 1f, global::LinePattern.Solid, 1, global::LineAntialias.bvras, global::ElvaRo.RenderingDefinitions.ColorRD.Black.ToArgb(), global::gtasd.nkutq);
+            m_rd.DrawPolyLine(points, 1f, ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, ElvaRo.RenderingDefinitions.LineAntialias.None, global::ElvaRo.RenderingDefinitions.ColorRD.Black.ToArgb(), global::gtasd.nkutq);
         }
 
         void AddPointValueTipToCollection(string strText)

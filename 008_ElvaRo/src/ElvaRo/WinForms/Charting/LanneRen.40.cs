@@ -171,7 +171,7 @@ namespace ElvaRo.WinForms.Charting
                         if (series.m_bLimitYToStackSegment && yAxesLayout == YAxesLayout.Stacked)
                         {
                             RectangleRD segmentRect = new RectangleRD(graphArea.Left, segmentTop, graphArea.Width, segmentHeight);
-                            segmentRect.cqfdg(graphArea);
+                            segmentRect.Intersect(graphArea);
                             shadowClip = segmentRect;
                         }
                         else
@@ -262,7 +262,7 @@ namespace ElvaRo.WinForms.Charting
                         int fillCount = series.nauan.fbhiz.Count;
                         ColorRD color1 = series.m_fill.m_color;
                         ColorRD color2 = series.m_fill.m_colorGradient;
-                        ColorRD backColor = series.m_fill.m_bitmapFill.natil;
+                        ColorRD backColor = series.m_fill.m_bitmapFill.m_imageTintColor;
                         GradientFill gradientFillType = series.m_fill.m_enumGradientFillType;
                         if (highlighted)
                         {
@@ -294,7 +294,7 @@ namespace ElvaRo.WinForms.Charting
                         if (series.m_bLimitYToStackSegment && (yAxesLayout == YAxesLayout.Stacked || yAxesLayout == YAxesLayout.Segmented))
                         {
                             RectangleRD segmentRect = new RectangleRD(graphArea.Left, segmentTop, graphArea.Width, segmentHeight);
-                            segmentRect.cqfdg(graphArea);
+                            segmentRect.Intersect(graphArea);
                             seriesClip = segmentRect;
                         }
                         else
@@ -561,13 +561,13 @@ namespace ElvaRo.WinForms.Charting
                         List<BatchTextDrawItem> textItems = new List<BatchTextDrawItem>();
                         // The label font is natjb with hhwhs scaled by 0.9. For example, 10
                         // becomes 9.
-                        SharedFont labelFont = new SharedFont(series.m_labelStyle.natjb, series.m_labelStyle.natjb.Size * 0.9f);
+                        SharedFont labelFont = new SharedFont(series.m_labelStyle.m_font, series.m_labelStyle.m_font.Size * 0.9f);
                         // natzp is replaced by the measured text size for the bounds computation.
                         // It is put back after the label is queued or drawn.
                         RectangleRD savedBoundingRect = series.m_labelStyle.natzp;
                         series.m_labelStyle.natzp = lmtgt(series.m_aValues[labelIndex].Text, labelFont);
-                        BatchTextDrawItem textItem = new BatchTextDrawItem(series, null, series.m_aValues[labelIndex].Text, new PointFloat(labelX, labelY), labelFont, series.m_labelStyle.natja, (ElvaRo.RenderingDefinitions.Alignment)horizontalAlign, (ElvaRo.RenderingDefinitions.Alignment)verticalAlign, series.m_labelStyle.m_dAngle, ref series.m_labelStyle.natzp, false);
-                        textItem.osovb = lmtgt(series.m_aValues[labelIndex].Text, labelFont);
+                        BatchTextDrawItem textItem = new BatchTextDrawItem(series, null, series.m_aValues[labelIndex].Text, new PointFloat(labelX, labelY), labelFont, series.m_labelStyle.m_color, (ElvaRo.RenderingDefinitions.Alignment)horizontalAlign, (ElvaRo.RenderingDefinitions.Alignment)verticalAlign, series.m_labelStyle.m_dAngle, ref series.m_labelStyle.natzp, false);
+                        textItem.m_rectFTextMeasured = lmtgt(series.m_aValues[labelIndex].Text, labelFont);
                         PointFloat labelCenter = ibimb(textItem, lmtgt);
                         // The bounds are natzp's size centred on the point that ibimb returns.
                         RectangleRD labelBounds = new RectangleRD(labelCenter.X - series.m_labelStyle.natzp.Width / 2f, labelCenter.Y - series.m_labelStyle.natzp.Height / 2f, series.m_labelStyle.natzp.Width, series.m_labelStyle.natzp.Height);
@@ -603,7 +603,7 @@ namespace ElvaRo.WinForms.Charting
                                 if (series.m_bLimitYToStackSegment && (yAxesLayout == YAxesLayout.Stacked || yAxesLayout == YAxesLayout.Segmented))
                                 {
                                     RectangleRD segmentRect = new RectangleRD(graphArea.Left, segmentTop, graphArea.Width, segmentHeight);
-                                    segmentRect.cqfdg(labelBounds);
+                                    segmentRect.Intersect(labelBounds);
                                     lmtlq.dycla(segmentRect);
                                 }
                                 else
@@ -611,7 +611,7 @@ namespace ElvaRo.WinForms.Charting
                                     lmtlq.dycla(labelBounds);
                                 }
 
-                                ibjbo(labelBounds, new PointFloat(0.5f, 0.5f), series.m_labelStyle.m_fill, !series.m_labelStyle.m_bOutside, m_viewXY.natrc, series.m_labelStyle.m_dAngle, ChartExtensions.ToBorderKind(series.m_labelStyle.m_border.m_style), (float)series.m_labelStyle.m_border.m_dWidth, series.m_labelStyle.m_border.natir, series.m_labelStyle.m_border.natis);
+                                ibjbo(labelBounds, new PointFloat(0.5f, 0.5f), series.m_labelStyle.m_fill, !series.m_labelStyle.m_bOutside, m_viewXY.natrc, series.m_labelStyle.m_dAngle, ChartExtensions.ToBorderKind(series.m_labelStyle.m_border.m_style), (float)series.m_labelStyle.m_border.m_dWidth, series.m_labelStyle.m_border.m_color1, series.m_labelStyle.m_border.m_color2);
                             }
 
                             // Shadow text items are queued before the main text so the main text
@@ -631,7 +631,7 @@ namespace ElvaRo.WinForms.Charting
                                 if (series.m_bLimitYToStackSegment && (yAxesLayout == YAxesLayout.Stacked || yAxesLayout == YAxesLayout.Segmented))
                                 {
                                     RectangleRD segmentRect = new RectangleRD(graphArea.Left, segmentTop, graphArea.Width, segmentHeight);
-                                    segmentRect.cqfdg(graphArea);
+                                    segmentRect.Intersect(graphArea);
                                     lmtlq.dycla(segmentRect);
                                 }
                                 else
@@ -683,7 +683,7 @@ namespace ElvaRo.WinForms.Charting
                     if (series.m_bLimitYToStackSegment && (yAxesLayout == YAxesLayout.Stacked || yAxesLayout == YAxesLayout.Segmented))
                     {
                         RectangleRD segmentRect = new RectangleRD(graphArea.Left, segmentTop, graphArea.Width, segmentHeight);
-                        segmentRect.cqfdg(labelBounds);
+                        segmentRect.Intersect(labelBounds);
                         lmtlq.dycla(segmentRect);
                     }
                     else
@@ -691,11 +691,11 @@ namespace ElvaRo.WinForms.Charting
                         lmtlq.dycla(labelBounds);
                     }
 
-                    ibjbo(labelBounds, new PointFloat(0.5f, 0.5f), series.m_labelStyle.m_fill, !series.m_labelStyle.m_bOutside, m_viewXY.natrc, series.m_labelStyle.m_dAngle, ChartExtensions.ToBorderKind(series.m_labelStyle.m_border.m_style), (float)series.m_labelStyle.m_border.m_dWidth, series.m_labelStyle.m_border.natir, series.m_labelStyle.m_border.natis);
+                    ibjbo(labelBounds, new PointFloat(0.5f, 0.5f), series.m_labelStyle.m_fill, !series.m_labelStyle.m_bOutside, m_viewXY.natrc, series.m_labelStyle.m_dAngle, ChartExtensions.ToBorderKind(series.m_labelStyle.m_border.m_style), (float)series.m_labelStyle.m_border.m_dWidth, series.m_labelStyle.m_border.m_color1, series.m_labelStyle.m_border.m_color2);
                     if (series.m_bLimitYToStackSegment && (yAxesLayout == YAxesLayout.Stacked || yAxesLayout == YAxesLayout.Segmented))
                     {
                         RectangleRD segmentRect = new RectangleRD(graphArea.Left, segmentTop, graphArea.Width, segmentHeight);
-                        segmentRect.cqfdg(graphArea);
+                        segmentRect.Intersect(graphArea);
                         lmtlq.dycla(segmentRect);
                     }
                     else

@@ -135,7 +135,7 @@ namespace ElvaRo.WinForms.Charting
                                 // The value is converted to a screen Y inside the line's own Y
                                 // segment, so stacked or segmented Y axes place it in the right
                                 // band.
-                                dexy_value = (float)MathRoutines.npnxn(deya_constantLine.natkq.faoza(
+                                dexy_value = (float)MathRoutines.RoundToInt(deya_constantLine.natkq.faoza(
                                     deya_constantLine.m_dValue,
                                     deub_graphSegmentTop,
                                     dewm_graphSegmentHeight));
@@ -275,7 +275,7 @@ namespace ElvaRo.WinForms.Charting
                                                             dewm_graphSegmentHeight);
                                         // The segment band is limited to the graph margins so a
                                         // band reaching past them cannot widen the clip.
-                                        yAxisSegment.cqfdg(deob_graphMargins);
+                                        yAxisSegment.Intersect(deob_graphMargins);
                                         clipRect = yAxisSegment;
                                     }
                                     else {
@@ -382,10 +382,10 @@ namespace ElvaRo.WinForms.Charting
                         barSize.Width,
                         barSize.Height);
                     if (dely_annotation.natkp != null) {
-                        if (delv_coordSystem == 0 && !MathRoutines.npnyv(barRectangle, dely_annotation.m_dAngle, dely_annotation.natkp.navbl, 0)) {
+                        if (delv_coordSystem == 0 && !MathRoutines.RectangleIntersect(barRectangle, dely_annotation.m_dAngle, dely_annotation.natkp.navbl, 0)) {
                             return RectangleRD.Empty;
                         }
-                        if (delv_coordSystem == 1 && !MathRoutines.npnyv(barRectangle, dely_annotation.m_dAngle, dely_annotation.natkp.navbm, 0)) {
+                        if (delv_coordSystem == 1 && !MathRoutines.RectangleIntersect(barRectangle, dely_annotation.m_dAngle, dely_annotation.natkp.navbm, 0)) {
                             return RectangleRD.Empty;
                         }
                     }
@@ -617,7 +617,7 @@ namespace ElvaRo.WinForms.Charting
 
             RectangleRD retVal = clipArea;
             if (dely_annotation.m_bLimitInsideGraphMargins) {
-                retVal = RectangleRD.cqfde(retVal, m_viewXY.natrc);
+                retVal = RectangleRD.Intersect(retVal, m_viewXY.natrc);
             }
 
             return retVal;
@@ -821,7 +821,7 @@ namespace ElvaRo.WinForms.Charting
                                 ElvaRo.RenderingDefinitions.EnumTextRenderingReason.valueMarker,
                                 ElvaRo.RenderingDefinitions.EnumTextRenderingReason.valueMarker,
                                 tb,
-                                deld_annotation.m_textStyle.m_shadow.natja,
+                                deld_annotation.m_textStyle.m_shadow.m_color,
                                 deld_annotation.m_dAngle,
                                 ref rect);
                             }
@@ -865,7 +865,7 @@ namespace ElvaRo.WinForms.Charting
                                     ElvaRo.RenderingDefinitions.EnumTextRenderingReason.valueMarker,
                                     ElvaRo.RenderingDefinitions.EnumTextRenderingReason.valueMarker,
                                     tb,
-                                    deld_annotation.m_textStyle.m_shadow.natlw,
+                                    deld_annotation.m_textStyle.m_shadow.m_contrastColor,
                                     deld_annotation.m_dAngle,
                                     ref rect);
                                 }

@@ -31,7 +31,7 @@ namespace ElvaRo.WinForms.Charting
             if (!label.m_bVisible)
                 return;
 
-            RectangleRD LabelSize = MeasureText(label.m_strText, label.m_textStyle.natjb);
+            RectangleRD LabelSize = MeasureText(label.m_strText, label.m_textStyle.m_font);
 
             float X = label.m_pnLocation.X;
             float Y = label.m_pnLocation.Y;
@@ -134,7 +134,7 @@ namespace ElvaRo.WinForms.Charting
                     PointFloat pStart = new PointFloat(pnStartposRot.X + label.m_textStyle.m_offset.m_iX + label.m_textStyle.m_shadow.m_offset.m_iX,
                                                        pnStartposRot.Y + label.m_textStyle.m_offset.m_iY + label.m_textStyle.m_shadow.m_offset.m_iY);
 
-                    lmtlq.dyckx(label.m_strText, pStart, pointAnchorRot, label.m_textStyle.natjb, 
+                    lmtlq.dyckx(label.m_strText, pStart, pointAnchorRot, label.m_textStyle.m_font, 
                                         label.m_textStyle.m_shadow.m_pnColor, label.m_textStyle.m_dAngle + label.m_dAngle,
                                         ref rClipping);
                 }
@@ -154,7 +154,7 @@ namespace ElvaRo.WinForms.Charting
                         PointFloat pStart = new PointFloat(pnStartposRot.X + label.m_textStyle.m_offset.m_iX + iOffsetX[i],
                                                            pnStartposRot.Y + label.m_textStyle.m_offset.m_iY + iOffsetY[i]);
 
-                        lmtlq.dyckx(label.m_strText, pStart, pointAnchorRot, label.m_textStyle.natjb,
+                        lmtlq.dyckx(label.m_strText, pStart, pointAnchorRot, label.m_textStyle.m_font,
                                         label.m_textStyle.m_shadow.m_pnColorFar, label.m_textStyle.m_dAngle + label.m_dAngle,
                                         ref rClipping);
                     }
@@ -163,7 +163,7 @@ namespace ElvaRo.WinForms.Charting
                 // The main text is drawn last, over the shadow or outline. Its bounds are stored
                 // in the text style rectangle for later use.
                 lmtlq.dyckx(label.m_strText, new PointFloat(pnStartposRot.X + label.m_textStyle.m_offset.m_iX, pnStartposRot.Y + label.m_textStyle.m_offset.m_iY),
-                                pointAnchorRot, label.m_textStyle.natjb, label.m_textStyle.m_pnColor, label.m_textStyle.m_dAngle + label.m_dAngle, ref label.m_textStyle.m_RectangleRD);
+                                pointAnchorRot, label.m_textStyle.m_font, label.m_textStyle.m_pnColor, label.m_textStyle.m_dAngle + label.m_dAngle, ref label.m_textStyle.m_RectangleRD);
             }
 
             // Either flag may have changed the clip, so restore the clip saved above. When only
@@ -261,7 +261,7 @@ namespace ElvaRo.WinForms.Charting
                 _intSeries.natkq.navdt = false; //add! highlight of point won't be removed otherwise
             }
 
-            global::ElvaRo.RenderingEngine.DrawData.cfdum(ref lmtke);
+            global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref lmtke);
 
             ibiwu(axisX, dX, dY, iIntensityPoint, dIntensity, iIValueIndex, bDrawIntensityMarker, true);
 
@@ -380,7 +380,7 @@ namespace ElvaRo.WinForms.Charting
             // zero height.
             if (m_title.m_RectangleRD == RectangleRD.Empty || m_title.m_RectangleRD.Height == 0)
             {
-                m_title.m_RectangleRD = MeasureText(m_title.m_strTitleText, m_title.natjb);
+                m_title.m_RectangleRD = MeasureText(m_title.m_strTitleText, m_title.m_font);
             }
 
             var titleHeight = (Int32)m_title.m_RectangleRD.Height;

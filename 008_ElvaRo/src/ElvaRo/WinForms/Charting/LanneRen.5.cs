@@ -348,7 +348,7 @@ namespace ElvaRo.WinForms.Charting
 					ColorRD.Transparent, true, false);
 
 				// && binds tighter than ||, so natjk alone is enough to draw the highlight.
-				if (annotation.natjo != Interactable.No && annotation.natjs ||
+				if (annotation.m_eInteraction != Interactable.No && annotation.natjs ||
 					annotation.natjk)
 				{
 					if (annotation.m_mouseHighlight == Highlight.Blink ||
@@ -683,7 +683,7 @@ namespace ElvaRo.WinForms.Charting
 			{
 				long remaining = intervalMs - lmtiq.ElapsedMilliseconds;
 				if (0 < remaining)
-					ChartTools.whynp((int)remaining);
+					ChartTools.Sleep((int)remaining);
 			}
 		}
 
@@ -732,7 +732,7 @@ namespace ElvaRo.WinForms.Charting
 			lmtfo = true;
 			// The timer is stopped for the export. timerWasRunning tells ibiiy whether to start it
 			// again.
-			if (ChartTools.whyos(lmtbp))
+			if (ChartTools.IsTimerEnabled(lmtbp))
 			{
 				timerWasRunning = true;
 				lmtbp.Stop();
@@ -799,7 +799,7 @@ namespace ElvaRo.WinForms.Charting
 		private void ibijb(out ChartUpdateTypes updateType)
 		{
 			int renderState;
-			ibigx(out renderState);
+			CheckLicense(out renderState);
 			int status = lmthp != null ? lmthp.Status : 0;
 			updateType = ChartUpdateTypes.Sync;
 			long delay = 0;

@@ -444,7 +444,7 @@ namespace ElvaRo.WinForms.Charting
             #endregion
 
             //Change models' colors
-            m_title.natja = title;
+            m_title.m_color = title;
             // The chart title and outer background are set for every theme, even when no view is
             // present.
             m_fillBackground.m_color = chartBackground;
@@ -493,30 +493,30 @@ namespace ElvaRo.WinForms.Charting
                 if (model.m_listXAxes != null)
                     foreach (AxisX axisX in model.m_listXAxes)
                     {
-                        ChartTools.AssignColor(ref axisX.m_title.natja, axisTitle, ref axisX.m_title.m_colorUI);
+                        ChartTools.AssignColor(ref axisX.m_title.m_color, axisTitle, ref axisX.m_title.m_colorUI);
                         // Major ticks use the full tick color, minor ticks the 50% shade, major
                         // grid the 25% shade and minor grid the one-eighth shade.
                         ChartTools.AssignColor(ref axisX.m_majorTickStyle.natja, axisTick2D, ref axisX.m_majorTickStyle.m_colorUI);
                         ChartTools.AssignColor(ref axisX.m_minorTickStyle.natja, axisTick2D50, ref axisX.m_minorTickStyle.m_colorUI);
-                        ChartTools.AssignColor(ref axisX.m_majorGrid.natja, axisTick2D25, ref axisX.m_majorGrid.m_colorUI);
-                        ChartTools.AssignColor(ref axisX.m_minorGrid.natja, axisTick2D12, ref axisX.m_minorGrid.m_colorUI);
-                        ChartTools.AssignColor(ref axisX.nauyu, axisLabels, ref axisX.m_labelsFontColorUI);
-                        ChartTools.AssignColor(ref axisX.nauyt, xAxis, ref axisX.m_axisColorUI);
+                        ChartTools.AssignColor(ref axisX.m_majorGrid.m_color, axisTick2D25, ref axisX.m_majorGrid.m_colorUI);
+                        ChartTools.AssignColor(ref axisX.m_minorGrid.m_color, axisTick2D12, ref axisX.m_minorGrid.m_colorUI);
+                        ChartTools.AssignColor(ref axisX.m_labelsFontColor, axisLabels, ref axisX.m_labelsFontColorUI);
+                        ChartTools.AssignColor(ref axisX.m_axisColor, xAxis, ref axisX.m_axisColorUI);
                         ChartTools.AssignColor(ref axisX.m_scaleNib.natja, axisNib, ref axisX.m_scaleNib.m_colorUI);
                     }
 
                 if (model.m_listYAxes != null)
                     foreach (AxisY tmpAxis in model.m_listYAxes)
                     {
-                        ChartTools.AssignColor(ref tmpAxis.m_title.natja, axisTitle, ref tmpAxis.m_title.m_colorUI);
+                        ChartTools.AssignColor(ref tmpAxis.m_title.m_color, axisTitle, ref tmpAxis.m_title.m_colorUI);
                         ChartTools.AssignColor(ref tmpAxis.m_majorTickStyle.natja, axisTick2D, ref tmpAxis.m_majorTickStyle.m_colorUI);
                         ChartTools.AssignColor(ref tmpAxis.m_minorTickStyle.natja, axisTick2D50, ref tmpAxis.m_minorTickStyle.m_colorUI);
-                        ChartTools.AssignColor(ref tmpAxis.m_majorGrid.natja, axisTick2D25, ref tmpAxis.m_majorGrid.m_colorUI);
-                        ChartTools.AssignColor(ref tmpAxis.m_minorGrid.natja, axisTick2D12, ref tmpAxis.m_minorGrid.m_colorUI);
-                        ChartTools.AssignColor(ref tmpAxis.nauyu, axisLabels, ref tmpAxis.m_labelsFontColorUI);
+                        ChartTools.AssignColor(ref tmpAxis.m_majorGrid.m_color, axisTick2D25, ref tmpAxis.m_majorGrid.m_colorUI);
+                        ChartTools.AssignColor(ref tmpAxis.m_minorGrid.m_color, axisTick2D12, ref tmpAxis.m_minorGrid.m_colorUI);
+                        ChartTools.AssignColor(ref tmpAxis.m_labelsFontColor, axisLabels, ref tmpAxis.m_labelsFontColorUI);
                         // Y axes take the xAxis color for their axis line. zAxis is used only by
                         // the 3D axes.
-                        ChartTools.AssignColor(ref tmpAxis.nauyt, xAxis, ref tmpAxis.m_axisColorUI);
+                        ChartTools.AssignColor(ref tmpAxis.m_axisColor, xAxis, ref tmpAxis.m_axisColorUI);
                         ChartTools.AssignColor(ref tmpAxis.m_scaleNib.natja, axisNib, ref tmpAxis.m_scaleNib.m_colorUI);
                     }
 
@@ -618,8 +618,8 @@ namespace ElvaRo.WinForms.Charting
                             // Bar fills darken the palette color with Black at 20 and lighten the
                             // gradient with White at 40. In dark mode the dataCursorTableBorder
                             // blend is applied first.
-                            ChartTools.AssignColor(ref tmpSerie.m_fill.m_color, DefaultSeriesColors[index % DefaultSeriesColors.Length].CalculateGradient(dataCursorTableBorder, 50.0).ivhfx(ColorRD.Black, 20.0), ref tmpSerie.m_fill.m_colorUI);
-                            ChartTools.AssignColor(ref tmpSerie.m_fill.m_colorGradient, DefaultSeriesColors[index % DefaultSeriesColors.Length].CalculateGradient(dataCursorTableBorder, 50.0).ivhfx(ColorRD.White, 40.0), ref tmpSerie.m_fill.m_colorGradientUI);
+                            ChartTools.AssignColor(ref tmpSerie.m_fill.m_color, DefaultSeriesColors[index % DefaultSeriesColors.Length].CalculateGradient(dataCursorTableBorder, 50.0).CalculateGradient(ColorRD.Black, 20.0), ref tmpSerie.m_fill.m_colorUI);
+                            ChartTools.AssignColor(ref tmpSerie.m_fill.m_colorGradient, DefaultSeriesColors[index % DefaultSeriesColors.Length].CalculateGradient(dataCursorTableBorder, 50.0).CalculateGradient(ColorRD.White, 40.0), ref tmpSerie.m_fill.m_colorGradientUI);
                         }
                         else
                         {
@@ -639,7 +639,7 @@ namespace ElvaRo.WinForms.Charting
                 {
                     if (bDarkMode)
                     {
-                        ChartTools.AssignColor(ref constantLine.m_lineStyle.natja, DefaultSeriesColors[index % DefaultSeriesColors.Length].CalculateGradient(dataCursorTableBorder, 50.0).ivhfx(ColorRD.Black, 20.0), ref constantLine.m_lineStyle.m_colorUI);
+                        ChartTools.AssignColor(ref constantLine.m_lineStyle.natja, DefaultSeriesColors[index % DefaultSeriesColors.Length].CalculateGradient(dataCursorTableBorder, 50.0).CalculateGradient(ColorRD.Black, 20.0), ref constantLine.m_lineStyle.m_colorUI);
                     }
                     else
                     {
@@ -685,7 +685,7 @@ namespace ElvaRo.WinForms.Charting
                 //Data Cursor
                 if ((model.m_dataCursor != null) && (model.m_dataCursor.m_results != null))
                 {
-                    model.m_dataCursor.m_results.kjjga(ChartExtensions.ToColor(dataCursorResults));
+                    model.m_dataCursor.m_results.SetTextColor(ChartExtensions.ToColor(dataCursorResults));
                 }
             }
 
@@ -702,13 +702,13 @@ namespace ElvaRo.WinForms.Charting
                 // tick shades for its ticks and grids.
                 foreach (var tmpAxis in model.GetAxes())
                 {
-                    ChartTools.AssignColorUI(ref tmpAxis.m_axisColorUI, ChartExtensions.ToColor(zAxis), ref tmpAxis.nauyt);
-                    ChartTools.AssignColorUI(ref tmpAxis.m_title.m_colorUI, ChartExtensions.ToColor(axisTitle), ref tmpAxis.m_title.natja);
+                    ChartTools.AssignColorUI(ref tmpAxis.m_axisColorUI, ChartExtensions.ToColor(zAxis), ref tmpAxis.m_axisColor);
+                    ChartTools.AssignColorUI(ref tmpAxis.m_title.m_colorUI, ChartExtensions.ToColor(axisTitle), ref tmpAxis.m_title.m_color);
                     ChartTools.AssignColorUI(ref tmpAxis.m_majorTickStyle.m_colorUI, ChartExtensions.ToColor(axisTick3D), ref tmpAxis.m_majorTickStyle.natja);
                     ChartTools.AssignColorUI(ref tmpAxis.m_minorTickStyle.m_colorUI, ChartExtensions.ToColor(axisTick3D50), ref tmpAxis.m_minorTickStyle.natja);
-                    ChartTools.AssignColorUI(ref tmpAxis.m_majorGrid.m_colorUI, ChartExtensions.ToColor(axisTick3D25), ref tmpAxis.m_majorGrid.natja);
-                    ChartTools.AssignColorUI(ref tmpAxis.m_minorGrid.m_colorUI, ChartExtensions.ToColor(axisTick3D12), ref tmpAxis.m_minorGrid.natja);
-                    ChartTools.AssignColorUI(ref tmpAxis.m_labelsFontColorUI, ChartExtensions.ToColor(axisLabels), ref tmpAxis.nauyu);
+                    ChartTools.AssignColorUI(ref tmpAxis.m_majorGrid.m_colorUI, ChartExtensions.ToColor(axisTick3D25), ref tmpAxis.m_majorGrid.m_color);
+                    ChartTools.AssignColorUI(ref tmpAxis.m_minorGrid.m_colorUI, ChartExtensions.ToColor(axisTick3D12), ref tmpAxis.m_minorGrid.m_color);
+                    ChartTools.AssignColorUI(ref tmpAxis.m_labelsFontColorUI, ChartExtensions.ToColor(axisLabels), ref tmpAxis.m_labelsFontColor);
                     ChartTools.AssignColorUI(ref tmpAxis.m_axisDragNib.m_colorUI, ChartExtensions.ToColor(axisNib3D), ref tmpAxis.m_axisDragNib.natja);
                 }
 
@@ -800,13 +800,13 @@ namespace ElvaRo.WinForms.Charting
                 //Polar axis
                 foreach (AxisPolar axis in model.Axes)
                 {
-                    ChartTools.AssignColor(ref axis.nauyt, axisSerieColor, ref axis.m_axisColorUI);
-                    ChartTools.AssignColor(ref axis.m_units.natja, axisSerieColor, ref axis.m_units.m_colorUI);
+                    ChartTools.AssignColor(ref axis.m_axisColor, axisSerieColor, ref axis.m_axisColorUI);
+                    ChartTools.AssignColor(ref axis.m_units.m_color, axisSerieColor, ref axis.m_units.m_colorUI);
 
                     // Angular grid
-                    ChartTools.AssignColor(ref axis.m_gridOptionsAngular.natja, (ColorRD)SetColorAlpha((Color)gridAngular, gridAngularAlpha2), ref axis.m_gridOptionsAngular.m_colorUI);
+                    ChartTools.AssignColor(ref axis.m_gridOptionsAngular.m_color, (ColorRD)SetColorAlpha((Color)gridAngular, gridAngularAlpha2), ref axis.m_gridOptionsAngular.m_colorUI);
                     ChartTools.AssignColor(ref axis.m_gridOptionsAngular.natji, axisLabelsColor, ref axis.m_gridOptionsAngular.m_colLabelColorUI);
-                    ChartTools.AssignColor(ref axis.m_title.natja, axisTitle, ref axis.m_title.m_colorUI);
+                    ChartTools.AssignColor(ref axis.m_title.m_color, axisTitle, ref axis.m_title.m_colorUI);
                     // The scale nib is the axis color with White at 30 rather than the axisNib
                     // value used by the XY axes.
                     ChartTools.AssignColor(ref axis.m_scaleNib.natja, axisSerieColor.CalculateGradient(ColorRD.White, 30.0), ref axis.m_scaleNib.m_colorUI);
@@ -816,8 +816,8 @@ namespace ElvaRo.WinForms.Charting
                     // then passed through SetColorAlpha with the fixed polar alpha values above.
                     ChartTools.AssignColor(ref axis.m_majorTickStyle.natja, (ColorRD)SetColorAlpha((Color)axisTick2D, gridAngularAlpha), ref axis.m_majorTickStyle.m_colorUI);
                     ChartTools.AssignColor(ref axis.m_minorTickStyle.natja, (ColorRD)SetColorAlpha((Color)axisTick2D50, gridAngularAlpha2), ref axis.m_minorTickStyle.m_colorUI);
-                    ChartTools.AssignColor(ref axis.m_majorGrid.natja, (ColorRD)SetColorAlpha((Color)axisTick2D25, gridAngularAlpha2), ref axis.m_majorGrid.m_colorUI);
-                    ChartTools.AssignColor(ref axis.m_minorGrid.natja, (ColorRD)SetColorAlpha((Color)axisTick2D12, gridAngularAlpha4), ref axis.m_minorGrid.m_colorUI);
+                    ChartTools.AssignColor(ref axis.m_majorGrid.m_color, (ColorRD)SetColorAlpha((Color)axisTick2D25, gridAngularAlpha2), ref axis.m_majorGrid.m_colorUI);
+                    ChartTools.AssignColor(ref axis.m_minorGrid.m_color, (ColorRD)SetColorAlpha((Color)axisTick2D12, gridAngularAlpha4), ref axis.m_minorGrid.m_colorUI);
                 }
 
                 //Line beries
@@ -899,8 +899,8 @@ namespace ElvaRo.WinForms.Charting
                 }
 
                 //Axis
-                ChartTools.AssignColor(ref model.m_Axis.m_GridOptionsReal.natja, (ColorRD)SetColorAlpha((Color)gridAngular, gridAngularAlpha2), ref model.m_Axis.m_GridOptionsReal.m_colorUI);
-                ChartTools.AssignColor(ref model.m_Axis.m_gridOptionsAngular.natja, (ColorRD)SetColorAlpha((Color)gridAngular, gridAngularAlpha2), ref model.m_Axis.m_gridOptionsAngular.m_colorUI);
+                ChartTools.AssignColor(ref model.m_Axis.m_GridOptionsReal.m_color, (ColorRD)SetColorAlpha((Color)gridAngular, gridAngularAlpha2), ref model.m_Axis.m_GridOptionsReal.m_colorUI);
+                ChartTools.AssignColor(ref model.m_Axis.m_gridOptionsAngular.m_color, (ColorRD)SetColorAlpha((Color)gridAngular, gridAngularAlpha2), ref model.m_Axis.m_gridOptionsAngular.m_colorUI);
 
                 ChartTools.AssignColor(ref model.m_Axis.m_gridOptionsAngular.natji, axisLabelsColor, ref model.m_Axis.m_gridOptionsAngular.m_colLabelColorUI);
                 // Angular ticks use the full 160 alpha, while the real, angular and imaginary
@@ -908,9 +908,9 @@ namespace ElvaRo.WinForms.Charting
                 ChartTools.AssignColor(ref model.m_Axis.m_AngularTickStyle.natja, (ColorRD)SetColorAlpha((Color)gridAngular, gridAngularAlpha), ref model.m_Axis.m_AngularTickStyle.m_colorUI);
                 ChartTools.AssignColor(ref model.m_Axis.m_GridOptionsReal.natji, axisLabelsColor, ref model.m_Axis.m_GridOptionsReal.m_colLabelColorUI);
                 ChartTools.AssignColor(ref model.m_Axis.m_GridOptionsImg.natji, axisLabelsColor, ref model.m_Axis.m_GridOptionsImg.m_colLabelColorUI);
-                ChartTools.AssignColor(ref model.m_Axis.m_GridOptionsImg.natja, (ColorRD)SetColorAlpha((Color)gridAngular, gridAngularAlpha2), ref model.m_Axis.m_GridOptionsImg.m_colorUI);
-                ChartTools.AssignColor(ref model.m_Axis.nauyt, axisSerieColor, ref model.m_Axis.m_axisColorUI);
-                ChartTools.AssignColor(ref model.m_Axis.m_units.natja, axisSerieColor, ref model.m_Axis.m_units.m_colorUI);
+                ChartTools.AssignColor(ref model.m_Axis.m_GridOptionsImg.m_color, (ColorRD)SetColorAlpha((Color)gridAngular, gridAngularAlpha2), ref model.m_Axis.m_GridOptionsImg.m_colorUI);
+                ChartTools.AssignColor(ref model.m_Axis.m_axisColor, axisSerieColor, ref model.m_Axis.m_axisColorUI);
+                ChartTools.AssignColor(ref model.m_Axis.m_units.m_color, axisSerieColor, ref model.m_Axis.m_units.m_colorUI);
 
                 //Annotations
                 foreach (AnnotationSmith annotationXY in model.m_listAnnotations)
@@ -991,17 +991,17 @@ namespace ElvaRo.WinForms.Charting
             {
                 ChartTools.AssignColor(ref model.m_backgroundFill.m_color, sbBgBackgroundFill, ref model.m_backgroundFill.m_colorUI);
                 ChartTools.AssignColor(ref model.m_backgroundFill.m_colorGradient, sbBgBackgroundFillGradient, ref model.m_backgroundFill.m_colorGradientUI);
-                ChartTools.AssignColor(ref model.m_border.natir, sbBgColor1, ref model.m_border.m_color1UI);
-                ChartTools.AssignColor(ref model.m_border.natis, sbBgColor2, ref model.m_border.m_color2UI);
-                ChartTools.AssignColor(ref model.m_buttonOptions.m_buttonShape.natku, sbBoBorderColor, ref model.m_buttonOptions.m_buttonShape.m_colorBorderUI);
-                ChartTools.AssignColor(ref model.m_buttonOptions.m_buttonShape.natir, sbBoColor1, ref model.m_buttonOptions.m_buttonShape.m_color1UI);
-                ChartTools.AssignColor(ref model.m_buttonOptions.m_buttonShape.natis, sbBoColor2, ref model.m_buttonOptions.m_buttonShape.m_color2UI);
-                ChartTools.AssignColor(ref model.m_buttonOptions.m_symbol.natir, sbBoiColor1, ref model.m_buttonOptions.m_symbol.m_color1UI);
-                ChartTools.AssignColor(ref model.m_buttonOptions.m_symbol.natis, sbBoiColor2, ref model.m_buttonOptions.m_symbol.m_color2UI);
-                ChartTools.AssignColor(ref model.m_buttonOptions.m_symbol.natku, sbBoiBorderColor, ref model.m_buttonOptions.m_symbol.m_colorBorderUI);
-                ChartTools.AssignColor(ref model.m_scrollThumbOptions.m_buttonShape.natku, sbSoBorderColor, ref model.m_scrollThumbOptions.m_buttonShape.m_colorBorderUI);
-                ChartTools.AssignColor(ref model.m_scrollThumbOptions.m_buttonShape.natir, sbSoColor1, ref model.m_scrollThumbOptions.m_buttonShape.m_color1UI);
-                ChartTools.AssignColor(ref model.m_scrollThumbOptions.m_buttonShape.natis, sbSoColor2, ref model.m_scrollThumbOptions.m_buttonShape.m_color2UI);
+                ChartTools.AssignColor(ref model.m_border.m_color1, sbBgColor1, ref model.m_border.m_color1UI);
+                ChartTools.AssignColor(ref model.m_border.m_color2, sbBgColor2, ref model.m_border.m_color2UI);
+                ChartTools.AssignColor(ref model.m_buttonOptions.m_buttonShape.m_colorBorder, sbBoBorderColor, ref model.m_buttonOptions.m_buttonShape.m_colorBorderUI);
+                ChartTools.AssignColor(ref model.m_buttonOptions.m_buttonShape.m_color1, sbBoColor1, ref model.m_buttonOptions.m_buttonShape.m_color1UI);
+                ChartTools.AssignColor(ref model.m_buttonOptions.m_buttonShape.m_color2, sbBoColor2, ref model.m_buttonOptions.m_buttonShape.m_color2UI);
+                ChartTools.AssignColor(ref model.m_buttonOptions.m_symbol.m_color1, sbBoiColor1, ref model.m_buttonOptions.m_symbol.m_color1UI);
+                ChartTools.AssignColor(ref model.m_buttonOptions.m_symbol.m_color2, sbBoiColor2, ref model.m_buttonOptions.m_symbol.m_color2UI);
+                ChartTools.AssignColor(ref model.m_buttonOptions.m_symbol.m_colorBorder, sbBoiBorderColor, ref model.m_buttonOptions.m_symbol.m_colorBorderUI);
+                ChartTools.AssignColor(ref model.m_scrollThumbOptions.m_buttonShape.m_colorBorder, sbSoBorderColor, ref model.m_scrollThumbOptions.m_buttonShape.m_colorBorderUI);
+                ChartTools.AssignColor(ref model.m_scrollThumbOptions.m_buttonShape.m_color1, sbSoColor1, ref model.m_scrollThumbOptions.m_buttonShape.m_color1UI);
+                ChartTools.AssignColor(ref model.m_scrollThumbOptions.m_buttonShape.m_color2, sbSoColor2, ref model.m_scrollThumbOptions.m_buttonShape.m_color2UI);
             }
 
             // The vertical bars use exactly the same colors as the horizontal bars above.
@@ -1009,17 +1009,17 @@ namespace ElvaRo.WinForms.Charting
             {
                 ChartTools.AssignColor(ref model.m_backgroundFill.m_color, sbBgBackgroundFill, ref model.m_backgroundFill.m_colorUI);
                 ChartTools.AssignColor(ref model.m_backgroundFill.m_colorGradient, sbBgBackgroundFillGradient, ref model.m_backgroundFill.m_colorGradientUI);
-                ChartTools.AssignColor(ref model.m_border.natir, sbBgColor1, ref model.m_border.m_color1UI);
-                ChartTools.AssignColor(ref model.m_border.natis, sbBgColor2, ref model.m_border.m_color2UI);
-                ChartTools.AssignColor(ref model.m_buttonOptions.m_buttonShape.natku, sbBoBorderColor, ref model.m_buttonOptions.m_buttonShape.m_colorBorderUI);
-                ChartTools.AssignColor(ref model.m_buttonOptions.m_buttonShape.natir, sbBoColor1, ref model.m_buttonOptions.m_buttonShape.m_color1UI);
-                ChartTools.AssignColor(ref model.m_buttonOptions.m_buttonShape.natis, sbBoColor2, ref model.m_buttonOptions.m_buttonShape.m_color2UI);
-                ChartTools.AssignColor(ref model.m_buttonOptions.m_symbol.natir, sbBoiColor1, ref model.m_buttonOptions.m_symbol.m_color1UI);
-                ChartTools.AssignColor(ref model.m_buttonOptions.m_symbol.natis, sbBoiColor2, ref model.m_buttonOptions.m_symbol.m_color2UI);
-                ChartTools.AssignColor(ref model.m_buttonOptions.m_symbol.natku, sbBoiBorderColor, ref model.m_buttonOptions.m_symbol.m_colorBorderUI);
-                ChartTools.AssignColor(ref model.m_scrollThumbOptions.m_buttonShape.natku, sbSoBorderColor, ref model.m_scrollThumbOptions.m_buttonShape.m_colorBorderUI);
-                ChartTools.AssignColor(ref model.m_scrollThumbOptions.m_buttonShape.natir, sbSoColor1, ref model.m_scrollThumbOptions.m_buttonShape.m_color1UI);
-                ChartTools.AssignColor(ref model.m_scrollThumbOptions.m_buttonShape.natis, sbSoColor2, ref model.m_scrollThumbOptions.m_buttonShape.m_color2UI);
+                ChartTools.AssignColor(ref model.m_border.m_color1, sbBgColor1, ref model.m_border.m_color1UI);
+                ChartTools.AssignColor(ref model.m_border.m_color2, sbBgColor2, ref model.m_border.m_color2UI);
+                ChartTools.AssignColor(ref model.m_buttonOptions.m_buttonShape.m_colorBorder, sbBoBorderColor, ref model.m_buttonOptions.m_buttonShape.m_colorBorderUI);
+                ChartTools.AssignColor(ref model.m_buttonOptions.m_buttonShape.m_color1, sbBoColor1, ref model.m_buttonOptions.m_buttonShape.m_color1UI);
+                ChartTools.AssignColor(ref model.m_buttonOptions.m_buttonShape.m_color2, sbBoColor2, ref model.m_buttonOptions.m_buttonShape.m_color2UI);
+                ChartTools.AssignColor(ref model.m_buttonOptions.m_symbol.m_color1, sbBoiColor1, ref model.m_buttonOptions.m_symbol.m_color1UI);
+                ChartTools.AssignColor(ref model.m_buttonOptions.m_symbol.m_color2, sbBoiColor2, ref model.m_buttonOptions.m_symbol.m_color2UI);
+                ChartTools.AssignColor(ref model.m_buttonOptions.m_symbol.m_colorBorder, sbBoiBorderColor, ref model.m_buttonOptions.m_symbol.m_colorBorderUI);
+                ChartTools.AssignColor(ref model.m_scrollThumbOptions.m_buttonShape.m_colorBorder, sbSoBorderColor, ref model.m_scrollThumbOptions.m_buttonShape.m_colorBorderUI);
+                ChartTools.AssignColor(ref model.m_scrollThumbOptions.m_buttonShape.m_color1, sbSoColor1, ref model.m_scrollThumbOptions.m_buttonShape.m_color1UI);
+                ChartTools.AssignColor(ref model.m_scrollThumbOptions.m_buttonShape.m_color2, sbSoColor2, ref model.m_scrollThumbOptions.m_buttonShape.m_color2UI);
             }
 
             // The theme is recorded only after every view and scroll bar has been recolored. The

@@ -19,61 +19,61 @@ namespace ElvaRo.WinForms.Charting
         /// </summary>
         internal void ibima(View3D view, Color ambientColor, Color diffuseColor, Color emissiveColor, Color specularColor, float specularPower, Color gridColorA, Color gridColorB)
         {
-            ChartTools.AssignColorUI(ref view.m_wallBack.m_material.m_ambientColorUI, ambientColor, ref view.m_wallBack.m_material.natti.cwyhk);
-            ChartTools.AssignColorUI(ref view.m_wallBack.m_material.m_diffuseColorUI, diffuseColor, ref view.m_wallBack.m_material.natti.cwyhl);
-            ChartTools.AssignColorUI(ref view.m_wallBack.m_material.m_emissiveColorUI, emissiveColor, ref view.m_wallBack.m_material.natti.cwyhm);
-            ChartTools.AssignColorUI(ref view.m_wallBack.m_material.m_specularColorUI, specularColor, ref view.m_wallBack.m_material.natti.cwyho);
+            ChartTools.AssignColorUI(ref view.m_wallBack.m_material.m_ambientColorUI, ambientColor, ref view.m_wallBack.m_material.m_3DMaterial.cwyhk);
+            ChartTools.AssignColorUI(ref view.m_wallBack.m_material.m_diffuseColorUI, diffuseColor, ref view.m_wallBack.m_material.m_3DMaterial.cwyhl);
+            ChartTools.AssignColorUI(ref view.m_wallBack.m_material.m_emissiveColorUI, emissiveColor, ref view.m_wallBack.m_material.m_3DMaterial.cwyhm);
+            ChartTools.AssignColorUI(ref view.m_wallBack.m_material.m_specularColorUI, specularColor, ref view.m_wallBack.m_material.m_3DMaterial.cwyho);
             // Specular power goes into both fields in one chained assignment, matching the colour
             // pairs.
-            view.m_wallBack.m_material.m_dSpecularPowerUI = view.m_wallBack.m_material.natti.cwyhn = specularPower;
+            view.m_wallBack.m_material.m_dSpecularPowerUI = view.m_wallBack.m_material.m_3DMaterial.cwyhn = specularPower;
 
             // Back and front take gridColorA as Dim2 and gridColorB as Dim1.
             ChartTools.AssignColorUI(ref view.m_wallBack.m_colorWallGridDim2UI, gridColorA, ref view.m_wallBack.natzi);
             ChartTools.AssignColorUI(ref view.m_wallBack.m_colorWallGridDim1UI, gridColorB, ref view.m_wallBack.natzh);
 
-            ChartTools.AssignColorUI(ref view.m_wallFront.m_material.m_ambientColorUI, ambientColor, ref view.m_wallFront.m_material.natti.cwyhk);
-            ChartTools.AssignColorUI(ref view.m_wallFront.m_material.m_diffuseColorUI, diffuseColor, ref view.m_wallFront.m_material.natti.cwyhl);
-            ChartTools.AssignColorUI(ref view.m_wallFront.m_material.m_emissiveColorUI, emissiveColor, ref view.m_wallFront.m_material.natti.cwyhm);
-            ChartTools.AssignColorUI(ref view.m_wallFront.m_material.m_specularColorUI, specularColor, ref view.m_wallFront.m_material.natti.cwyho);
-            view.m_wallFront.m_material.m_dSpecularPowerUI = view.m_wallFront.m_material.natti.cwyhn = specularPower;
+            ChartTools.AssignColorUI(ref view.m_wallFront.m_material.m_ambientColorUI, ambientColor, ref view.m_wallFront.m_material.m_3DMaterial.cwyhk);
+            ChartTools.AssignColorUI(ref view.m_wallFront.m_material.m_diffuseColorUI, diffuseColor, ref view.m_wallFront.m_material.m_3DMaterial.cwyhl);
+            ChartTools.AssignColorUI(ref view.m_wallFront.m_material.m_emissiveColorUI, emissiveColor, ref view.m_wallFront.m_material.m_3DMaterial.cwyhm);
+            ChartTools.AssignColorUI(ref view.m_wallFront.m_material.m_specularColorUI, specularColor, ref view.m_wallFront.m_material.m_3DMaterial.cwyho);
+            view.m_wallFront.m_material.m_dSpecularPowerUI = view.m_wallFront.m_material.m_3DMaterial.cwyhn = specularPower;
 
             ChartTools.AssignColorUI(ref view.m_wallFront.m_colorWallGridDim2UI, gridColorA, ref view.m_wallFront.natzi);
             ChartTools.AssignColorUI(ref view.m_wallFront.m_colorWallGridDim1UI, gridColorB, ref view.m_wallFront.natzh);
 
-            ChartTools.AssignColorUI(ref view.m_wallLeft.m_material.m_ambientColorUI, ambientColor, ref view.m_wallLeft.m_material.natti.cwyhk);
-            ChartTools.AssignColorUI(ref view.m_wallLeft.m_material.m_diffuseColorUI, diffuseColor, ref view.m_wallLeft.m_material.natti.cwyhl);
-            ChartTools.AssignColorUI(ref view.m_wallLeft.m_material.m_emissiveColorUI, emissiveColor, ref view.m_wallLeft.m_material.natti.cwyhm);
-            ChartTools.AssignColorUI(ref view.m_wallLeft.m_material.m_specularColorUI, specularColor, ref view.m_wallLeft.m_material.natti.cwyho);
-            view.m_wallLeft.m_material.m_dSpecularPowerUI = view.m_wallLeft.m_material.natti.cwyhn = specularPower;
+            ChartTools.AssignColorUI(ref view.m_wallLeft.m_material.m_ambientColorUI, ambientColor, ref view.m_wallLeft.m_material.m_3DMaterial.cwyhk);
+            ChartTools.AssignColorUI(ref view.m_wallLeft.m_material.m_diffuseColorUI, diffuseColor, ref view.m_wallLeft.m_material.m_3DMaterial.cwyhl);
+            ChartTools.AssignColorUI(ref view.m_wallLeft.m_material.m_emissiveColorUI, emissiveColor, ref view.m_wallLeft.m_material.m_3DMaterial.cwyhm);
+            ChartTools.AssignColorUI(ref view.m_wallLeft.m_material.m_specularColorUI, specularColor, ref view.m_wallLeft.m_material.m_3DMaterial.cwyho);
+            view.m_wallLeft.m_material.m_dSpecularPowerUI = view.m_wallLeft.m_material.m_3DMaterial.cwyhn = specularPower;
 
             // Left, right, top and bottom take the grid colours the other way round from back and
             // front.
             ChartTools.AssignColorUI(ref view.m_wallLeft.m_colorWallGridDim2UI, gridColorB, ref view.m_wallLeft.natzi);
             ChartTools.AssignColorUI(ref view.m_wallLeft.m_colorWallGridDim1UI, gridColorA, ref view.m_wallLeft.natzh);
 
-            ChartTools.AssignColorUI(ref view.m_wallRight.m_material.m_ambientColorUI, ambientColor, ref view.m_wallRight.m_material.natti.cwyhk);
-            ChartTools.AssignColorUI(ref view.m_wallRight.m_material.m_diffuseColorUI, diffuseColor, ref view.m_wallRight.m_material.natti.cwyhl);
-            ChartTools.AssignColorUI(ref view.m_wallRight.m_material.m_emissiveColorUI, emissiveColor, ref view.m_wallRight.m_material.natti.cwyhm);
-            ChartTools.AssignColorUI(ref view.m_wallRight.m_material.m_specularColorUI, specularColor, ref view.m_wallRight.m_material.natti.cwyho);
-            view.m_wallRight.m_material.m_dSpecularPowerUI = view.m_wallRight.m_material.natti.cwyhn = specularPower;
+            ChartTools.AssignColorUI(ref view.m_wallRight.m_material.m_ambientColorUI, ambientColor, ref view.m_wallRight.m_material.m_3DMaterial.cwyhk);
+            ChartTools.AssignColorUI(ref view.m_wallRight.m_material.m_diffuseColorUI, diffuseColor, ref view.m_wallRight.m_material.m_3DMaterial.cwyhl);
+            ChartTools.AssignColorUI(ref view.m_wallRight.m_material.m_emissiveColorUI, emissiveColor, ref view.m_wallRight.m_material.m_3DMaterial.cwyhm);
+            ChartTools.AssignColorUI(ref view.m_wallRight.m_material.m_specularColorUI, specularColor, ref view.m_wallRight.m_material.m_3DMaterial.cwyho);
+            view.m_wallRight.m_material.m_dSpecularPowerUI = view.m_wallRight.m_material.m_3DMaterial.cwyhn = specularPower;
 
             ChartTools.AssignColorUI(ref view.m_wallRight.m_colorWallGridDim2UI, gridColorB, ref view.m_wallRight.natzi);
             ChartTools.AssignColorUI(ref view.m_wallRight.m_colorWallGridDim1UI, gridColorA, ref view.m_wallRight.natzh);
 
-            ChartTools.AssignColorUI(ref view.m_wallTop.m_material.m_ambientColorUI, ambientColor, ref view.m_wallTop.m_material.natti.cwyhk);
-            ChartTools.AssignColorUI(ref view.m_wallTop.m_material.m_diffuseColorUI, diffuseColor, ref view.m_wallTop.m_material.natti.cwyhl);
-            ChartTools.AssignColorUI(ref view.m_wallTop.m_material.m_emissiveColorUI, emissiveColor, ref view.m_wallTop.m_material.natti.cwyhm);
-            ChartTools.AssignColorUI(ref view.m_wallTop.m_material.m_specularColorUI, specularColor, ref view.m_wallTop.m_material.natti.cwyho);
-            view.m_wallTop.m_material.m_dSpecularPowerUI = view.m_wallTop.m_material.natti.cwyhn = specularPower;
+            ChartTools.AssignColorUI(ref view.m_wallTop.m_material.m_ambientColorUI, ambientColor, ref view.m_wallTop.m_material.m_3DMaterial.cwyhk);
+            ChartTools.AssignColorUI(ref view.m_wallTop.m_material.m_diffuseColorUI, diffuseColor, ref view.m_wallTop.m_material.m_3DMaterial.cwyhl);
+            ChartTools.AssignColorUI(ref view.m_wallTop.m_material.m_emissiveColorUI, emissiveColor, ref view.m_wallTop.m_material.m_3DMaterial.cwyhm);
+            ChartTools.AssignColorUI(ref view.m_wallTop.m_material.m_specularColorUI, specularColor, ref view.m_wallTop.m_material.m_3DMaterial.cwyho);
+            view.m_wallTop.m_material.m_dSpecularPowerUI = view.m_wallTop.m_material.m_3DMaterial.cwyhn = specularPower;
 
             ChartTools.AssignColorUI(ref view.m_wallTop.m_colorWallGridDim2UI, gridColorB, ref view.m_wallTop.natzi);
             ChartTools.AssignColorUI(ref view.m_wallTop.m_colorWallGridDim1UI, gridColorA, ref view.m_wallTop.natzh);
 
-            ChartTools.AssignColorUI(ref view.m_wallBottom.m_material.m_ambientColorUI, ambientColor, ref view.m_wallBottom.m_material.natti.cwyhk);
-            ChartTools.AssignColorUI(ref view.m_wallBottom.m_material.m_diffuseColorUI, diffuseColor, ref view.m_wallBottom.m_material.natti.cwyhl);
-            ChartTools.AssignColorUI(ref view.m_wallBottom.m_material.m_emissiveColorUI, emissiveColor, ref view.m_wallBottom.m_material.natti.cwyhm);
-            ChartTools.AssignColorUI(ref view.m_wallBottom.m_material.m_specularColorUI, specularColor, ref view.m_wallBottom.m_material.natti.cwyho);
-            view.m_wallBottom.m_material.m_dSpecularPowerUI = view.m_wallBottom.m_material.natti.cwyhn = specularPower;
+            ChartTools.AssignColorUI(ref view.m_wallBottom.m_material.m_ambientColorUI, ambientColor, ref view.m_wallBottom.m_material.m_3DMaterial.cwyhk);
+            ChartTools.AssignColorUI(ref view.m_wallBottom.m_material.m_diffuseColorUI, diffuseColor, ref view.m_wallBottom.m_material.m_3DMaterial.cwyhl);
+            ChartTools.AssignColorUI(ref view.m_wallBottom.m_material.m_emissiveColorUI, emissiveColor, ref view.m_wallBottom.m_material.m_3DMaterial.cwyhm);
+            ChartTools.AssignColorUI(ref view.m_wallBottom.m_material.m_specularColorUI, specularColor, ref view.m_wallBottom.m_material.m_3DMaterial.cwyho);
+            view.m_wallBottom.m_material.m_dSpecularPowerUI = view.m_wallBottom.m_material.m_3DMaterial.cwyhn = specularPower;
 
             ChartTools.AssignColorUI(ref view.m_wallBottom.m_colorWallGridDim2UI, gridColorB, ref view.m_wallBottom.natzi);
             ChartTools.AssignColorUI(ref view.m_wallBottom.m_colorWallGridDim1UI, gridColorA, ref view.m_wallBottom.natzh);
@@ -82,9 +82,9 @@ namespace ElvaRo.WinForms.Charting
         internal RenderingDefinitions.PointFloat ibimb(BatchTextDrawItem label, dgjsu measureText)
         {
             // The text is measured only while the stored rectangle is empty.
-            if (label.osovb == RenderingDefinitions.RectangleRD.Empty)
+            if (label.m_rectFTextMeasured == RenderingDefinitions.RectangleRD.Empty)
             {
-                label.osovb = measureText(label.m_strText, label.m_font);
+                label.m_rectFTextMeasured = measureText(label.m_strText, label.m_font);
             }
 
             RenderingDefinitions.PointFloat position;
@@ -98,25 +98,25 @@ namespace ElvaRo.WinForms.Charting
 
                 if (label.m_enumHorizontalAlign == ElvaRo.RenderingDefinitions.Alignment.Near)
                 {
-                    position.X -= label.osovb.Width / 2;
+                    position.X -= label.m_rectFTextMeasured.Width / 2;
                 }
                 else if (label.m_enumHorizontalAlign == ElvaRo.RenderingDefinitions.Alignment.Far)
                 {
-                    position.X += label.osovb.Width / 2;
+                    position.X += label.m_rectFTextMeasured.Width / 2;
                 }
                 if (label.m_enumVerticalAlign == ElvaRo.RenderingDefinitions.Alignment.Near)
                 {
-                    position.Y -= label.osovb.Height / 2;
+                    position.Y -= label.m_rectFTextMeasured.Height / 2;
                 }
                 else if (label.m_enumVerticalAlign == ElvaRo.RenderingDefinitions.Alignment.Far)
                 {
-                    position.Y += label.osovb.Height / 2;
+                    position.Y += label.m_rectFTextMeasured.Height / 2;
                 }
                 return position;
             }
 
-            float width = label.osovb.Width;
-            float height = label.osovb.Height;
+            float width = label.m_rectFTextMeasured.Width;
+            float height = label.m_rectFTextMeasured.Height;
 
             // Degrees are negated and converted to radians. The box corners below are built around
             // the origin, so they turn about the label centre.
@@ -265,7 +265,7 @@ namespace ElvaRo.WinForms.Charting
         {
             // On a normal axis the stack starts one pixel below baseY; a reversed axis takes that
             // pixel back.
-            float stackEdge = (float)MathRoutines.npnxn(baseY + 1.0f);
+            float stackEdge = (float)MathRoutines.RoundToInt(baseY + 1.0f);
             if (axisY.m_bReversed)
             {
                 stackEdge--;
@@ -320,8 +320,8 @@ namespace ElvaRo.WinForms.Charting
                 if (!axisY.m_bReversed)
                 {
                     float bottom = stackEdge;
-                    top = (float)MathRoutines.npnxn(axisY.faoza(scaledSum, rangeStart, rangeEnd) + 0.5f);
-                    height = (float)MathRoutines.npnxn(bottom - top + 1);
+                    top = (float)MathRoutines.RoundToInt(axisY.faoza(scaledSum, rangeStart, rangeEnd) + 0.5f);
+                    height = (float)MathRoutines.RoundToInt(bottom - top + 1);
 
                     if (!(0 <= bottom && (0 <= top && bottom <= this.lmtcs)))
                     {
@@ -345,7 +345,7 @@ namespace ElvaRo.WinForms.Charting
                 else
                 {
                     top = stackEdge;
-                    float bottom = (float)MathRoutines.npnxn(axisY.faoza(scaledSum, rangeStart, rangeEnd));
+                    float bottom = (float)MathRoutines.RoundToInt(axisY.faoza(scaledSum, rangeStart, rangeEnd));
                     height = bottom - top;
                     if (!(0 <= top && bottom <= this.lmtcs))
                     {
@@ -390,8 +390,8 @@ namespace ElvaRo.WinForms.Charting
         /// </summary>
         private void ibimf(Axes.AxisX axisX, float rangeStart, float rangeEnd, AxisY axisY, int groupWidth, float baseY, BarGroup group)
         {
-            float positiveEdge = (float)MathRoutines.npnxn(baseY);
-            float negativeEdge = (float)MathRoutines.npnxn(baseY);
+            float positiveEdge = (float)MathRoutines.RoundToInt(baseY);
+            float negativeEdge = (float)MathRoutines.RoundToInt(baseY);
             double positiveSum = 0;
             double negativeSum = 0;
             for (int i = 0; i < group.Series.Count; i++)
@@ -429,7 +429,7 @@ namespace ElvaRo.WinForms.Charting
                     if (!axisY.m_bReversed)
                     {
                         top = negativeEdge;
-                        height = (float)MathRoutines.npnxn(sumY - top + 1);
+                        height = (float)MathRoutines.RoundToInt(sumY - top + 1);
                         float bottom = sumY;
                         if (!(0 <= top && bottom <= this.lmtcs))
                         {
@@ -451,8 +451,8 @@ namespace ElvaRo.WinForms.Charting
                     }
                     else
                     {
-                        top = (float)MathRoutines.npnxn(sumY);
-                        height = (float)MathRoutines.npnxn(negativeEdge - top + 1);
+                        top = (float)MathRoutines.RoundToInt(sumY);
+                        height = (float)MathRoutines.RoundToInt(negativeEdge - top + 1);
                         float bottom = negativeEdge;
                         if (0 <= top && bottom <= this.lmtcs)
                         {
@@ -482,7 +482,7 @@ namespace ElvaRo.WinForms.Charting
                     if (!axisY.m_bReversed)
                     {
                         top = sumY - 0.5f;
-                        height = (float)MathRoutines.npnxn(positiveEdge - top + 1);
+                        height = (float)MathRoutines.RoundToInt(positiveEdge - top + 1);
 
                         if (0 <= top && positiveEdge <= this.lmtcs)
                         {
@@ -506,7 +506,7 @@ namespace ElvaRo.WinForms.Charting
                     else
                     {
                         top = positiveEdge;
-                        height = (float)MathRoutines.npnxn(axisY.faoza(positiveSum, rangeStart, rangeEnd) - top + 1);
+                        height = (float)MathRoutines.RoundToInt(axisY.faoza(positiveSum, rangeStart, rangeEnd) - top + 1);
                         float bottom = top + height;
 
                         if (!(0 <= top && bottom <= this.lmtcs))
@@ -711,7 +711,7 @@ namespace ElvaRo.WinForms.Charting
                     double axisValue = axisX.navbq.yxkhp.vuomg;
                     for (int i = 0; i < groupCount; i++)
                     {
-                        groups[i].FirstIndex = MathRoutines.RoundToInt(axisX.xqrnf(area.oqoio, axisX.nnmeo(area.oqoio), axisX.nnmeo(area.oqoip), groups[i].Position, axisValue, area.oqoit.Width, area.oqoit.Left, area.oqoit.Right));
+                        groups[i].FirstIndex = MathRoutines.RoundToInt(axisX.LogClamp(area.oqoio, axisX.nnmeo(area.oqoio), axisX.nnmeo(area.oqoip), groups[i].Position, axisValue, area.oqoit.Width, area.oqoit.Left, area.oqoit.Right));
                     }
                 }
                 else

@@ -116,7 +116,7 @@ namespace ElvaRo.WinForms.Charting
 
                         if (axisSegment is not null)
                         {
-                            bar_y = (float)axisX.xqrnf(amin_value, axisSegment.oqoiq, axisSegment.oqoir, bar_y_value, axisX.navbt.vuomg, axisSegment.oqoit.Width, axisSegment.oqoit.Left, axisSegment.oqoit.Right);
+                            bar_y = (float)axisX.LogClamp(amin_value, axisSegment.oqoiq, axisSegment.oqoir, bar_y_value, axisX.navbt.vuomg, axisSegment.oqoit.Width, axisSegment.oqoit.Left, axisSegment.oqoit.Right);
                         }
                         else
                             bar_y = axisX.xqrne(bar_y_value, false);

@@ -131,7 +131,7 @@ namespace ElvaRo.WinForms.Charting
 
 		private List<WallBase> GetVisibleWallsSorted( List<WallBase> walls, float reserved)
 		{
-			SharpDX.Vector3 np = m_view3D.m_camera.natug;
+			SharpDX.Vector3 np = m_view3D.m_camera.relativeViewPos;
 			// natza is written through ref here and read by CompareWallDistance, so this pass must
 			// run before the sort.
 			foreach (WallBase wallBase in walls)
@@ -172,7 +172,7 @@ namespace ElvaRo.WinForms.Charting
 
 		private void RenderVolumeModels()
 		{
-			List<VolumeModel> list = m_view3D.dgndd();
+			List<VolumeModel> list = m_view3D.GetAllVolumeModels();
 			int modelCount = 0;
 			bool rebuilt = false;
 			foreach (VolumeModel volumeModel in list)
@@ -192,7 +192,7 @@ namespace ElvaRo.WinForms.Charting
 					if (volumeModel.natsc || volumeModel.natyu == null)
 					{
 						rebuilt = true;
-						volumeModel.spple();
+						volumeModel.Darkness();
 					}
 					if (volumeModel.natyu != null)
 					{
@@ -205,15 +205,15 @@ namespace ElvaRo.WinForms.Charting
 			if (modelCount > 0)
 			{
 				bool viewChanged = rebuilt;
-				m_rd.SetLighting(ibios(m_view3D), m_view3D.m_camera.natug);
-				m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.View, m_view3D.m_camera.natue);
-				m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.Projection, m_view3D.m_camera.natuh);
+				m_rd.SetLighting(ibios(m_view3D), m_view3D.m_camera.relativeViewPos);
+				m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.View, m_view3D.m_camera.matView);
+				m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.Projection, m_view3D.m_camera.matProjection);
 				// The matrices are cached, so xwzdm sees a change only when the camera moved or a
 				// model was rebuilt.
-				if (m_view3D.m_camera.natue != m_oldView || m_view3D.m_camera.natuh != m_oldProjection)
+				if (m_view3D.m_camera.matView != m_oldView || m_view3D.m_camera.matProjection != m_oldProjection)
 				{
-					m_oldView = m_view3D.m_camera.natue;
-					m_oldProjection = m_view3D.m_camera.natuh;
+					m_oldView = m_view3D.m_camera.matView;
+					m_oldProjection = m_view3D.m_camera.matProjection;
 					viewChanged = true;
 				}
 				foreach (VolumeModel volumeModel2 in list)
@@ -248,7 +248,7 @@ namespace ElvaRo.WinForms.Charting
 				{
 					wall.ymfrl();
 				}
-				m_rd.SetMaterial(wall.m_material.natti);
+				m_rd.SetMaterial(wall.m_material.m_3DMaterial);
 				m_rd.DrawWith3DDrawData(wall.natyv);
 			}
 		}
@@ -361,13 +361,13 @@ namespace ElvaRo.WinForms.Charting
 			renderItems = new List<BatchTextDrawItem>();
 			RDLight3DList lights = ibios(m_view3D);
 			m_rd.SetRenderState<ZBufferType>(ElvaRo.RenderingDefinitions.RenderState.ZEnable, ZBufferType.UseZBuffer);
-			m_rd.SetRenderState<gtarh>(ElvaRo.RenderingDefinitions.RenderState.BlendOperation, gtarh.kmmkt);
+			m_rd.SetRenderState<ElvaRo.RenderingDefinitions.BlendOperation>(ElvaRo.RenderingDefinitions.RenderState.BlendOperation, ElvaRo.RenderingDefinitions.BlendOperation.Add);
 
             List<BarSeries3D> list2;
             foreach (SeriesBase3D series3DBase in list)
             {
                 series3DBase.ChangeParentChartNode(m_view3D);
-                m_rd.SetLighting(lights, m_view3D.m_camera.natug);
+                m_rd.SetLighting(lights, m_view3D.m_camera.relativeViewPos);
                 m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.AlphaBlendEnable, true);
                 if (series3DBase is PointLineSeries3D)
                 {
@@ -375,7 +375,7 @@ namespace ElvaRo.WinForms.Charting
                     m_rd.CurrentEffectSet(null);
                     if (lmtji)
                     {
-                        m_rd.SetRenderState<gtarb>(ElvaRo.RenderingDefinitions.RenderState.CullMode, gtarb.dlhnm);
+                        m_rd.SetRenderState<ElvaRo.RenderingDefinitions.Cull>(ElvaRo.RenderingDefinitions.RenderState.CullMode, ElvaRo.RenderingDefinitions.Cull.None);
                     }
                     m_rd.SetRenderState<ZBufferType>(ElvaRo.RenderingDefinitions.RenderState.ZEnable, ZBufferType.UseZBuffer);
                     ibiox(false);
@@ -384,7 +384,7 @@ namespace ElvaRo.WinForms.Charting
                     renderItems.AddRange(list3);
                     if (lmtji)
                     {
-                        m_rd.SetRenderState<gtarb>(ElvaRo.RenderingDefinitions.RenderState.CullMode, gtarb.dlhno);
+                        m_rd.SetRenderState<ElvaRo.RenderingDefinitions.Cull>(ElvaRo.RenderingDefinitions.RenderState.CullMode, ElvaRo.RenderingDefinitions.Cull.Counterclockwise);
                     }
                 }
                 else if (series3DBase is SurfaceSeries3DBase)
@@ -397,8 +397,8 @@ namespace ElvaRo.WinForms.Charting
                         if (m_rd.CurrentEffectLoaded())
                         {
                             m_rd.CurrentEffectSetTechnique(global::gtbbp.ljpln(83688));
-                            m_rd.CurrentEffectSetValue(global::gtbbp.ljpln(83668), m_view3D.m_camera.natuo);
-                            m_rd.CurrentEffectSetValue(global::gtbbp.ljpln(83656), m_view3D.m_camera.natug);
+                            m_rd.CurrentEffectSetValue(global::gtbbp.ljpln(83668), m_view3D.m_camera.matViewProjection);
+                            m_rd.CurrentEffectSetValue(global::gtbbp.ljpln(83656), m_view3D.m_camera.relativeViewPos);
                             m_rd.CurrentEffectSetValue(global::gtbbp.ljpln(83508), 0);
                             // Sends negative half dimensions; for example, a width of 200 sends
                             // -100.
@@ -411,20 +411,20 @@ namespace ElvaRo.WinForms.Charting
                         }
                     }
                     List<BatchTextDrawItem> list4 = new List<BatchTextDrawItem>();
-                    m_rd.SetRenderState<gtarb>(ElvaRo.RenderingDefinitions.RenderState.CullMode, gtarb.dlhnm);
+                    m_rd.SetRenderState<ElvaRo.RenderingDefinitions.Cull>(ElvaRo.RenderingDefinitions.RenderState.CullMode, ElvaRo.RenderingDefinitions.Cull.None);
                     // If there is still no effect, a ShaderModel3NotSupported message is raised
                     // and lights, view and projection are set directly.
                     if (!m_rd.CurrentEffectLoaded())
                     {
                         ibikr( MessageSeverity.Information, MessageType.ShaderModel3NotSupported, this, global::gtbbp.ljpln(83486), "", false, null);
-                        m_rd.SetLighting(lights, m_view3D.m_camera.natug);
-                        m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.View, m_view3D.m_camera.natue);
-                        m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.Projection, m_view3D.m_camera.natuh);
+                        m_rd.SetLighting(lights, m_view3D.m_camera.relativeViewPos);
+                        m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.View, m_view3D.m_camera.matView);
+                        m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.Projection, m_view3D.m_camera.matProjection);
                     }
                     SurfaceSeries3DBase surfaceSeries = series3DBase as SurfaceSeries3DBase;
                     if (surfaceSeries.m_bDisableZTest)
                     {
-                        m_rd.SetRenderState<ZBufferType>(ElvaRo.RenderingDefinitions.RenderState.ZEnable, ZBufferType.techf);
+                        m_rd.SetRenderState<ZBufferType>(ElvaRo.RenderingDefinitions.RenderState.ZEnable, ZBufferType.UseZBuffer);
                     }
                     else
                     {
@@ -432,7 +432,7 @@ namespace ElvaRo.WinForms.Charting
                     }
                     ibiox(surfaceSeries.m_bSuppressLighting);
                     ibipv(surfaceSeries, out list4);
-                    m_rd.SetRenderState<gtarb>(ElvaRo.RenderingDefinitions.RenderState.CullMode, gtarb.dlhno);
+                    m_rd.SetRenderState<ElvaRo.RenderingDefinitions.Cull>(ElvaRo.RenderingDefinitions.RenderState.CullMode, ElvaRo.RenderingDefinitions.Cull.Counterclockwise);
                     renderItems.AddRange(list4);
                 }
                 // Restores defaults after every series so each one starts from the same state.
@@ -446,13 +446,13 @@ namespace ElvaRo.WinForms.Charting
             {
                 if (lmtji)
                 {
-                    m_rd.SetRenderState<gtarb>(ElvaRo.RenderingDefinitions.RenderState.CullMode, gtarb.dlhnm);
+                    m_rd.SetRenderState<ElvaRo.RenderingDefinitions.Cull>(ElvaRo.RenderingDefinitions.RenderState.CullMode, ElvaRo.RenderingDefinitions.Cull.None);
                 }
                 ibiqf(list2);
                 ibipy(list2);
                 if (lmtji)
                 {
-                    m_rd.SetRenderState<gtarb>(ElvaRo.RenderingDefinitions.RenderState.CullMode, gtarb.dlhno);
+                    m_rd.SetRenderState<ElvaRo.RenderingDefinitions.Cull>(ElvaRo.RenderingDefinitions.RenderState.CullMode, ElvaRo.RenderingDefinitions.Cull.Counterclockwise);
                 }
             }
         }
@@ -463,12 +463,12 @@ namespace ElvaRo.WinForms.Charting
 			m_rd.PrepareRenderWithBlendOIT(new ElvaRo.RenderingDefinitions.RectangleRD( 0f,  0f, lmtct, lmtcs ),false);
 			m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.kexzj, false);
 			m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.AlphaBlendEnable, true);
-			m_rd.SetRenderState<gtarh>(ElvaRo.RenderingDefinitions.RenderState.BlendOperation, gtarh.kmmkt);
-			m_rd.SetRenderState<gtarh>(ElvaRo.RenderingDefinitions.RenderState.kexzm, gtarh.kmmkt);
-			m_rd.SetRenderState<gtarf>(ElvaRo.RenderingDefinitions.RenderState.SourceBlend, gtarf.xwmwv);
-			m_rd.SetRenderState<gtarf>(ElvaRo.RenderingDefinitions.RenderState.kexzk, gtarf.xwmws);
-			m_rd.SetRenderState<gtarf>(ElvaRo.RenderingDefinitions.RenderState.kexzl, gtarf.xwmww);
-			m_rd.SetRenderState<gtarf>(ElvaRo.RenderingDefinitions.RenderState.DestinationBlend, gtarf.xwmww);
+			m_rd.SetRenderState<ElvaRo.RenderingDefinitions.BlendOperation>(ElvaRo.RenderingDefinitions.RenderState.BlendOperation, ElvaRo.RenderingDefinitions.BlendOperation.Add);
+			m_rd.SetRenderState<ElvaRo.RenderingDefinitions.BlendOperation>(ElvaRo.RenderingDefinitions.RenderState.kexzm, ElvaRo.RenderingDefinitions.BlendOperation.Add);
+			m_rd.SetRenderState<ElvaRo.RenderingDefinitions.BlendOption>(ElvaRo.RenderingDefinitions.RenderState.SourceBlend, ElvaRo.RenderingDefinitions.BlendOption.SourceAlpha);
+			m_rd.SetRenderState<ElvaRo.RenderingDefinitions.BlendOption>(ElvaRo.RenderingDefinitions.RenderState.kexzk, ElvaRo.RenderingDefinitions.BlendOption.One);
+			m_rd.SetRenderState<ElvaRo.RenderingDefinitions.BlendOption>(ElvaRo.RenderingDefinitions.RenderState.kexzl, ElvaRo.RenderingDefinitions.BlendOption.InverseSourceAlpha);
+			m_rd.SetRenderState<ElvaRo.RenderingDefinitions.BlendOption>(ElvaRo.RenderingDefinitions.RenderState.DestinationBlend, ElvaRo.RenderingDefinitions.BlendOption.InverseSourceAlpha);
 		}
 
 		private void SetTransparencyRenderTarget( TransparencyRenderItem item)

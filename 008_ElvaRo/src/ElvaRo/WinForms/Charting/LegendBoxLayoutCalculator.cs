@@ -382,11 +382,11 @@ namespace ElvaRo.WinForms.Charting
 			// Dragging switches the box to Manual, so it stops snapping back to its docked
 			// position. Starting a mouse resize turns off auto-size and drops the span layouts, so
 			// the size the user sets is not recalculated away.
-			if (legendBox.natjo == UserInteractiveObject.InteractionState.Drag)
+			if (legendBox.m_eInteraction == UserInteractiveObject.InteractionState.Drag)
 			{
 				legendBox.wugeu(LegendBoxPosition.Manual);
 			}
-			else if (legendBox.m_bAllowMouseResize && legendBox.natjo == UserInteractiveObject.InteractionState.Resize && legendBox.m_bAutoSize)
+			else if (legendBox.m_bAllowMouseResize && legendBox.m_eInteraction == UserInteractiveObject.InteractionState.Resize && legendBox.m_bAutoSize)
 			{
 				legendBox.m_bAutoSize = false;
 				legendBox.xychf();
@@ -881,9 +881,9 @@ namespace ElvaRo.WinForms.Charting
 					{
 						titleOffset = (int)title.natzw.Height;
 					}
-					else if (0f < title.natzv.Height)
+					else if (0f < title.m_rectDraw.Height)
 					{
-						titleOffset = (int)title.natzv.Height;
+						titleOffset = (int)title.m_rectDraw.Height;
 					}
 				}
 				else if (legendBox.xycif() && 7 <= (int)title.m_enumAlign && (int)title.m_enumAlign <= 11)
@@ -892,9 +892,9 @@ namespace ElvaRo.WinForms.Charting
 					{
 						titleOffset = (int)title.natzw.Height;
 					}
-					else if (0f < title.natzv.Height)
+					else if (0f < title.m_rectDraw.Height)
 					{
-						titleOffset = (int)title.natzv.Height;
+						titleOffset = (int)title.m_rectDraw.Height;
 					}
 				}
 			}
@@ -1298,7 +1298,7 @@ namespace ElvaRo.WinForms.Charting
 				{
 					AxisBase axis = (item as SurfaceSeries3DBase).natwb;
 					bool formatted;
-					text = axis.nnmez(value, axis.m_strLabelsTimeFormat, axis.m_strLabelsNumberFormat, out formatted);
+					text = axis.DoFormatLabelValue(value, axis.m_strLabelsTimeFormat, axis.m_strLabelsNumberFormat, out formatted);
 				}
 				else
 				{
@@ -1377,11 +1377,11 @@ namespace ElvaRo.WinForms.Charting
 
 			bool scaleByDpi = legendBox.bmtbz();
 
-			if (legendBox.natjo == UserInteractiveObject.InteractionState.Drag)
+			if (legendBox.m_eInteraction == UserInteractiveObject.InteractionState.Drag)
 			{
 				legendBox.wugeu(LegendBoxPosition.Manual);
 			}
-			else if (legendBox.m_bAllowMouseResize && legendBox.natjo == UserInteractiveObject.InteractionState.Resize && legendBox.m_bAutoSize)
+			else if (legendBox.m_bAllowMouseResize && legendBox.m_eInteraction == UserInteractiveObject.InteractionState.Resize && legendBox.m_bAutoSize)
 			{
 				legendBox.m_bAutoSize = false;
 				legendBox.xychf();
@@ -1416,12 +1416,12 @@ namespace ElvaRo.WinForms.Charting
 			}
 			else if (legendBox.natko)
 			{
-				if (legendBox.natjo == UserInteractiveObject.InteractionState.Drag)
+				if (legendBox.m_eInteraction == UserInteractiveObject.InteractionState.Drag)
 				{
 					// While dragging, the box goes to the drag anchor plus the mouse delta, and
 					// lmtcq is incremented on each pass.
 					PointInt dragPosition = new PointInt(legendBox.natkb + legendBox.natkd, legendBox.natkc + legendBox.natke);
-					if (legendBox.natjo == UserInteractiveObject.InteractionState.Drag)
+					if (legendBox.m_eInteraction == UserInteractiveObject.InteractionState.Drag)
 					{
 						chart.lmtcq++;
 					}

@@ -103,11 +103,11 @@ namespace ElvaRo.WinForms.Charting
                                     {
                                         rectDef = new RectangleRD( rectDef_OriginalArea.Left, fTop,
                                                                     rectDef_OriginalArea.Width, fHeight );
-                                        rectDef.cqfdg( rectDef_OriginalArea );
+                                        rectDef.Intersect( rectDef_OriginalArea );
                                     }
                                 }
 
-                                m_rd.SetViewport( rectDef );
+                                m_rd.SetViewPort( rectDef );
 
                                 #region Mouse Highlight
                                 if ( lineCollection.IsHighlighted() )
@@ -279,7 +279,7 @@ namespace ElvaRo.WinForms.Charting
             lmtjz.DisposeAllAndClear( );
             lmtka.Clear( );
             lmtkb.DisposeAllAndClear( );
-            lmtkc.Clear( );
+            m_listMapItemTitles.Clear( );
 #endregion
             int iCount1 = m_viewXY.m_listXAxes != null ? m_viewXY.m_listXAxes.Count : 0;
             int iCount2 = m_viewXY.m_listYAxes != null ? m_viewXY.m_listYAxes.Count : 0;
@@ -482,7 +482,7 @@ namespace ElvaRo.WinForms.Charting
                                     // Marker positions are truncated to whole pixels.
                                     listOfCities[ categoryIndex ].Add(new PointFloat((int) x, (int) y));
 
-                                    this.lmtkc.Add(title);
+                                    this.m_listMapItemTitles.Add(title);
                                 }
                             }
                         }
@@ -861,7 +861,7 @@ namespace ElvaRo.WinForms.Charting
                                                                      (float)lineFormatting.m_dWidth,
                                                                      global::gtawl.ToLinePattern( lineFormatting.m_enumPattern ),
                                                                      lineFormatting.m_iPatternScale,
-                                                                     (global::LineAntialias)lineFormatting.m_enumAntiAliasing,
+                                                                     (ElvaRo.RenderingDefinitions.LineAntialias)lineFormatting.m_enumAntiAliasing,
                                                                      lineFormatting.m_color.ToArgb(),
                                                                      lineFormatting.m_rawId,
                                                                      true,

@@ -271,7 +271,7 @@ namespace ElvaRo.WinForms.Charting
         {
             // The hovered region (nauqh) is filled even when the layer fill is hidden, so it can
             // still show the highlight. Nothing is filled without naurm.
-            if ((fillVisible || ((map.nauqh != null) && ((object)region == (object)map.nauqh))) && (region.naurm != null))
+            if ((fillVisible || ((map.nauqh != null) && ((object)region == (object)map.nauqh))) && (region.m_ddDrawDataAreaCombined != null))
             {
                 //Fill and line are colored differentl for different layer types
                 Fill layerFill = null;
@@ -296,8 +296,8 @@ namespace ElvaRo.WinForms.Charting
 
                 m_rd.EnableAntiAlias(antiAlias);
                 m_rd.ClearStencil(lmtfs, 0);
-                region.naurm.MarkVertexDataDirty();
-                m_rd.DrawDataAsStencil(region.naurm);
+                region.m_ddDrawDataAreaCombined.MarkVertexDataDirty();
+                m_rd.DrawDataAsStencil(region.m_ddDrawDataAreaCombined);
                 if ((region.naurl != null) && (0 < region.naurl.Length))
                 {
                     // naurl flags which naurk entries are passed on, so naurk must be at least as
@@ -515,8 +515,8 @@ namespace ElvaRo.WinForms.Charting
                 // pass, kept in nauql and nauqm, are drawn again.
                 if (lmtjv)
                 {
-                    map.nauql = new System.Collections.Generic.List<global::BatchTextDrawItem>(a);
-                    map.nauqm = new System.Collections.Generic.List<global::BatchTextDrawItem>(a * 8);
+                    map.nauql = new System.Collections.Generic.List<ElvaRo.RenderingDefinitions.BatchTextDrawItem>(a);
+                    map.nauqm = new System.Collections.Generic.List<ElvaRo.RenderingDefinitions.BatchTextDrawItem>(a * 8);
 
                     System.Collections.Generic.List<ElvaRo.RenderingDefinitions.RectangleRD> lstRectsLabelsProcessed = new System.Collections.Generic.List<ElvaRo.RenderingDefinitions.RectangleRD>(a);
                     System.Collections.Generic.List<double> lstRectsLabelsProcessed_angles = new System.Collections.Generic.List<double>(a);
@@ -528,7 +528,7 @@ namespace ElvaRo.WinForms.Charting
                     // parallel and must each hold at least a entries.
                     for (int t0 = 0; t0 < a; t0++)
                     {
-                        global::BatchTextDrawItem task = lmtjw[t0];
+                        ElvaRo.RenderingDefinitions.BatchTextDrawItem task = lmtjw[t0];
                         ElvaRo.RenderingDefinitions.RectangleRD rect2 = lmtjx[t0];
                         double dAngle = lmtjy[t0];
 
@@ -538,7 +538,7 @@ namespace ElvaRo.WinForms.Charting
                             ElvaRo.RenderingDefinitions.RectangleRD rectToComparetoRotated = lstRectsLabelsProcessed[t2];
                             double angleComparedRad = lstRectsLabelsProcessed_angles[t2];
 
-                            if (MathRoutines.npnyv(rectToComparetoRotated, angleComparedRad, rect2, dAngle))
+                            if (MathRoutines.RectangleIntersect(rectToComparetoRotated, angleComparedRad, rect2, dAngle))
                             {
                                 overlap = true;
                                 break;
@@ -573,12 +573,12 @@ namespace ElvaRo.WinForms.Charting
             else
             {
                 //Add all labels to the one list!!!
-                System.Collections.Generic.List<global::BatchTextDrawItem> labelTasks2 = new System.Collections.Generic.List<global::BatchTextDrawItem>(a * 8);
+                System.Collections.Generic.List<ElvaRo.RenderingDefinitions.BatchTextDrawItem> labelTasks2 = new System.Collections.Generic.List<ElvaRo.RenderingDefinitions.BatchTextDrawItem>(a * 8);
                 // When overlapping is allowed, every label and its outline are drawn, without
                 // caching.
                 for (int t0 = 0; t0 < a; t0++)
                 {
-                    global::BatchTextDrawItem task = lmtjw[t0];
+                    ElvaRo.RenderingDefinitions.BatchTextDrawItem task = lmtjw[t0];
                     labelTasks2.AddRange(lmtjz[t0].pchmz(task));
                 }
                 if (0 < labelTasks2.Count)
@@ -708,7 +708,7 @@ namespace ElvaRo.WinForms.Charting
                     }
 
                     // lmtfh keeps the result of the bitmap draw.
-                    lmtfh = m_rd.DrawRotatedTexturedRect(pixelRect, rect, fill.m_bitmapFill.natip, (global::gtasc)fill.m_bitmapFill.m_enumLayout, fill.m_bitmapFill.natim, fill.m_bitmapFill.natin, fill.m_bitmapFill.natil, 0d, 0f);
+                    lmtfh = m_rd.DrawRotatedTexturedRect(pixelRect, rect, fill.m_bitmapFill.natip, (global::gtasc)fill.m_bitmapFill.m_enumLayout, fill.m_bitmapFill.m_iImageWidth, fill.m_bitmapFill.m_iImageHeight, fill.m_bitmapFill.m_imageTintColor, 0d, 0f);
 
                     if (m_renderOptions.m_uiAntiAliasLevel != 0)
                     {

@@ -58,7 +58,7 @@ namespace ElvaRo.WinForms.Charting
 			// values.
 			if (state.pwndr.m_bCustomTicksEnabled && state.pwndr.nauyi)
 			{
-				state.pwndr.nnmev();
+				state.pwndr.UpdateSortedCustomAxisTickList();
 			}
 			if (state.pwndr.m_bCustomTicksEnabled)
 			{
@@ -218,7 +218,7 @@ namespace ElvaRo.WinForms.Charting
 				var labelState = new dgjtn();
 				labelState.txyvy = new RenderingDefinitions.PointFloat();
 				labelState.txyvz = state.pwndr.nauzl;
-				labelState.txywa = state.pwndr.nauyu;
+				labelState.txywa = state.pwndr.m_labelsFontColor;
 				labelState.txywb = RenderingDefinitions.RectangleRD.Empty;
 				labelState.txyvw = 0;
 				labelState.txyvx = 0;
@@ -241,7 +241,7 @@ namespace ElvaRo.WinForms.Charting
 					{
 						string format = "";
 						var factor = 1d;
-						state.pwndr.nnmeq(state.pwndr.nauyq, ref format, ref factor, double.NaN);
+						state.pwndr.CalculateAutolabelsFormat(state.pwndr.nauyq, ref format, ref factor, double.NaN);
 						state.pwndz = format;
 					}
 				}
@@ -249,7 +249,7 @@ namespace ElvaRo.WinForms.Charting
 				{
 					string format = "";
 					var factor = 1d;
-					state.pwndr.nnmeq(state.pwndr.nauyq, ref format, ref factor, double.NaN);
+					state.pwndr.CalculateAutolabelsFormat(state.pwndr.nauyq, ref format, ref factor, double.NaN);
 					labelFormat = format;
 				}
 				// labelStep is the stride between labelled ticks when custom ticks are off. For
@@ -288,8 +288,8 @@ namespace ElvaRo.WinForms.Charting
 				for (var tickIndex = 0; tickIndex < tickCount; tickIndex++)
 				{
 					var tickValue = tickValues[tickIndex];
-					labelState.txyvt = (float)state.pwndr.xqrnf(state.pwnds, state.pwndr.nnmeo(state.pwnds), state.pwndr.nnmeo(state.pwndt), tickValue, labelState.txyvu, state.pwndu, state.pwndv, state.pwndw);
-					labelState.txyvv = (int)MathRoutines.npnxn(labelState.txyvt);
+					labelState.txyvt = (float)state.pwndr.LogClamp(state.pwnds, state.pwndr.nnmeo(state.pwnds), state.pwndr.nnmeo(state.pwndt), tickValue, labelState.txyvu, state.pwndu, state.pwndv, state.pwndw);
+					labelState.txyvv = (int)MathRoutines.RoundToInt(labelState.txyvt);
 					majorTickPoints[pointIndex].X = labelState.txyvv;
 					majorTickPoints[pointIndex].Y = majorTickStart;
 					majorTickPoints[pointIndex + 1].X = labelState.txyvv;
@@ -309,7 +309,7 @@ namespace ElvaRo.WinForms.Charting
 					if (state.pwndx && state.pwndr.m_bLabelsVisible && state.pwnds <= tickValue && tickValue <= state.pwndt)
 					{
 						labelCount++;
-						state.pwndy = state.pwndr.nnmez(tickValue, state.pwndz, labelFormat, out var valueFormatted);
+						state.pwndy = state.pwndr.DoFormatLabelValue(tickValue, state.pwndz, labelFormat, out var valueFormatted);
 						if (!string.IsNullOrEmpty(state.pwndy))
 						{
 							// The label width is estimated from the character count using a
@@ -489,12 +489,12 @@ namespace ElvaRo.WinForms.Charting
 								for (var customTickIndex = 0; customTickIndex < customTickCount; customTickIndex++)
 								{
 									var startTick = state.pwndr.nauyg[customTickIndex];
-									var startX = MathRoutines.RoundToInt((float)state.pwndr.xqrnf(state.pwnds, state.pwndr.nnmeo(state.pwnds), state.pwndr.nnmeo(state.pwndt), startTick.m_dValue, labelState.txyvu, state.pwndu, state.pwndv, state.pwndw));
+									var startX = MathRoutines.RoundToInt((float)state.pwndr.LogClamp(state.pwnds, state.pwndr.nnmeo(state.pwnds), state.pwndr.nnmeo(state.pwndt), startTick.m_dValue, labelState.txyvu, state.pwndu, state.pwndv, state.pwndw));
 									customTickIndex++;
 									if (customTickIndex < customTickCount)
 									{
 										var endTick = state.pwndr.nauyg[customTickIndex];
-										var endX = MathRoutines.RoundToInt((float)state.pwndr.xqrnf(state.pwnds, state.pwndr.nnmeo(state.pwnds), state.pwndr.nnmeo(state.pwndt), endTick.m_dValue, labelState.txyvu, state.pwndu, state.pwndv, state.pwndw));
+										var endX = MathRoutines.RoundToInt((float)state.pwndr.LogClamp(state.pwnds, state.pwndr.nnmeo(state.pwnds), state.pwndr.nnmeo(state.pwndt), endTick.m_dValue, labelState.txyvu, state.pwndu, state.pwndv, state.pwndw));
 										var stripStart = 0f;
 										var stripEnd = 0f;
 										var addStrip = false;
@@ -507,12 +507,12 @@ namespace ElvaRo.WinForms.Charting
 										else if (ChartExtensions.ContainsValue(tickValues, startTick.m_dValue) && !ChartExtensions.ContainsValue(tickValues, endTick.m_dValue))
 										{
 											stripStart = startX;
-											stripEnd = MathRoutines.RoundToInt((float)state.pwndr.xqrnf(state.pwnds, state.pwndr.nnmeo(state.pwnds), state.pwndr.nnmeo(state.pwndt), state.pwndr.m_dMaximum, labelState.txyvu, state.pwndu, state.pwndv, state.pwndw));
+											stripEnd = MathRoutines.RoundToInt((float)state.pwndr.LogClamp(state.pwnds, state.pwndr.nnmeo(state.pwnds), state.pwndr.nnmeo(state.pwndt), state.pwndr.m_dMaximum, labelState.txyvu, state.pwndu, state.pwndv, state.pwndw));
 											addStrip = true;
 										}
 										else if (!ChartExtensions.ContainsValue(tickValues, startTick.m_dValue) && ChartExtensions.ContainsValue(tickValues, endTick.m_dValue))
 										{
-											stripStart = MathRoutines.RoundToInt((float)state.pwndr.xqrnf(state.pwnds, state.pwndr.nnmeo(state.pwnds), state.pwndr.nnmeo(state.pwndt), state.pwndr.m_dMinimum, labelState.txyvu, state.pwndu, state.pwndv, state.pwndw));
+											stripStart = MathRoutines.RoundToInt((float)state.pwndr.LogClamp(state.pwnds, state.pwndr.nnmeo(state.pwnds), state.pwndr.nnmeo(state.pwndt), state.pwndr.m_dMinimum, labelState.txyvu, state.pwndu, state.pwndv, state.pwndw));
 											stripEnd = endX;
 											addStrip = true;
 										}
@@ -536,7 +536,7 @@ namespace ElvaRo.WinForms.Charting
 							// navcs anchors which strips are shaded so the pattern does not swap
 							// while scrolling. It is seeded from the first non-zero tick value
 							// that the whyn check does not reject.
-							while ((ChartTools.whynn(state.pwndr.navcs) || state.pwndr.navcs == 0d)
+							while ((ChartTools.IsNaN(state.pwndr.navcs) || state.pwndr.navcs == 0d)
 								&& valueIndex < valueCount)
 							{
 								state.pwndr.navcs = tickValues[valueIndex++];
@@ -643,7 +643,7 @@ namespace ElvaRo.WinForms.Charting
 								{
 									m_rd.MakeLineDrawData(ref state.pwndr.navbf, ibiyz(minorGridPoints, true, state.pwndr.m_minorGrid),
 										true, 1f, ChartExtensions.ToLineDashAlt(state.pwndr.m_minorGrid.m_enumPattern), state.pwndr.m_minorGrid.m_iPatternScale,
-										LineAntialias.bvras, state.pwndr.m_minorGrid.natja.ToArgb(),
+										LineAntialias.None, state.pwndr.m_minorGrid.m_color.ToArgb(),
 										gtasd.nkutq, true, false, true);
 								}
 								if (segment != null)
@@ -657,8 +657,8 @@ namespace ElvaRo.WinForms.Charting
 							else
 							{
 								var gridShape = lmtlq.dycko(ibiyz(minorGridPoints, true, state.pwndr.m_minorGrid),
-									true, 1f, ChartExtensions.ToLineDash(state.pwndr.m_minorGrid.m_enumPattern), state.pwndr.m_minorGrid.m_iPatternScale, LineAntialias.bvras,
-									state.pwndr.m_minorGrid.natja.ToArgb(), gtasd.nkutq, true, false);
+									true, 1f, ChartExtensions.ToLineDash(state.pwndr.m_minorGrid.m_enumPattern), state.pwndr.m_minorGrid.m_iPatternScale, LineAntialias.None,
+									state.pwndr.m_minorGrid.m_color.ToArgb(), gtasd.nkutq, true, false);
 								if (segment != null)
 								{
 									var clipShape = lmtlq.dyckt(segment.oqoit, 0d, RenderingDefinitions.ColorRD.White, RenderingDefinitions.ColorRD.White, 0d);
@@ -677,15 +677,15 @@ namespace ElvaRo.WinForms.Charting
 								if (state.pwndr.navbh == null)
 								{
 									m_rd.MakeLineDrawData(ref state.pwndr.navbh, ibiyz(minorGridPoints, true, state.pwndr.m_minorGrid), true, 1f, ChartExtensions.ToLineDashAlt(state.pwndr.m_minorGrid.m_enumPattern), state.pwndr.m_minorGrid.m_iPatternScale,
-										LineAntialias.bvras, state.pwndr.m_minorGrid.natja.ToArgb(), gtasd.nkutq, true, false, true);
+										LineAntialias.None, state.pwndr.m_minorGrid.m_color.ToArgb(), gtasd.nkutq, true, false, true);
 								}
 								m_rd.DrawWithDrawData(state.pwndr.navbh);
 							}
 							else
 							{
 								var gridShape = lmtlq.dycko(ibiyz(minorGridPoints, true, state.pwndr.m_minorGrid),
-									true, 1f, ChartExtensions.ToLineDash(state.pwndr.m_minorGrid.m_enumPattern), state.pwndr.m_minorGrid.m_iPatternScale, LineAntialias.bvras,
-									state.pwndr.m_minorGrid.natja.ToArgb(), gtasd.nkutq, true, false);
+									true, 1f, ChartExtensions.ToLineDash(state.pwndr.m_minorGrid.m_enumPattern), state.pwndr.m_minorGrid.m_iPatternScale, LineAntialias.None,
+									state.pwndr.m_minorGrid.m_color.ToArgb(), gtasd.nkutq, true, false);
 								lmtlq.dyckj(gridShape, true);
 								gridShape.Dispose();
 							}
@@ -713,7 +713,7 @@ namespace ElvaRo.WinForms.Charting
 							{
 								if (state.pwndr.navbg == null)
 								{
-									var gridColor = state.pwndr.m_majorGrid.natja.ToArgb();
+									var gridColor = state.pwndr.m_majorGrid.m_color.ToArgb();
 									if (state.pwndr.m_bCustomTicksEnabled)
 									{
 										int[] lineColors = null;
@@ -727,14 +727,14 @@ namespace ElvaRo.WinForms.Charting
 										}
 										m_rd.MakeLineDrawData(ref state.pwndr.navbg,
 											ibiyz(majorGridPoints, true, state.pwndr.m_majorGrid), true, 1f, ChartExtensions.ToLineDashAlt(state.pwndr.m_majorGrid.m_enumPattern), state.pwndr.m_majorGrid.m_iPatternScale,
-											LineAntialias.bvras,
+											LineAntialias.None,
 											gridColor, gtasd.nkutq, true, false, lineColors, true);
 									}
 									else
 									{
 										m_rd.MakeLineDrawData(ref state.pwndr.navbg,
 											ibiyz(majorGridPoints, true, state.pwndr.m_majorGrid), true, 1f, ChartExtensions.ToLineDashAlt(state.pwndr.m_majorGrid.m_enumPattern), state.pwndr.m_majorGrid.m_iPatternScale,
-											LineAntialias.bvras,
+											LineAntialias.None,
 											gridColor, gtasd.nkutq, true, false, true);
 									}
 								}
@@ -754,7 +754,7 @@ namespace ElvaRo.WinForms.Charting
 							{
 								var gridLineStyle = new LineStyle(null);
 								gridLineStyle.m_enumAntiAliasing = LineAntialias.None;
-								gridLineStyle.natja = state.pwndr.m_majorGrid.natja;
+								gridLineStyle.natja = state.pwndr.m_majorGrid.m_color;
 								gridLineStyle.m_enumPattern = state.pwndr.m_majorGrid.m_enumPattern;
 								gridLineStyle.m_iPatternScale = state.pwndr.m_majorGrid.m_iPatternScale;
 								gridLineStyle.m_dWidth = 1d;
@@ -791,8 +791,8 @@ namespace ElvaRo.WinForms.Charting
 								if (state.pwndr.navbi == null)
 								{
 									m_rd.MakeLineDrawData(ref state.pwndr.navbi, ibiyz(majorGridPoints, true, state.pwndr.m_majorGrid),
-										true, 1f, ChartExtensions.ToLineDashAlt(state.pwndr.m_majorGrid.m_enumPattern), state.pwndr.m_majorGrid.m_iPatternScale, LineAntialias.bvras,
-										state.pwndr.m_majorGrid.natja.ToArgb(), gtasd.nkutq, true, false, true);
+										true, 1f, ChartExtensions.ToLineDashAlt(state.pwndr.m_majorGrid.m_enumPattern), state.pwndr.m_majorGrid.m_iPatternScale, LineAntialias.None,
+										state.pwndr.m_majorGrid.m_color.ToArgb(), gtasd.nkutq, true, false, true);
 								}
 								if (segment != null)
 								{
@@ -809,8 +809,8 @@ namespace ElvaRo.WinForms.Charting
 							else
 							{
 								var gridShape = lmtlq.dycko(ibiyz(majorGridPoints, true, state.pwndr.m_majorGrid),
-									true, 1f, ChartExtensions.ToLineDashAlt(state.pwndr.m_majorGrid.m_enumPattern), state.pwndr.m_majorGrid.m_iPatternScale, LineAntialias.bvras,
-									state.pwndr.m_majorGrid.natja.ToArgb(), gtasd.nkutq, true, false);
+									true, 1f, ChartExtensions.ToLineDashAlt(state.pwndr.m_majorGrid.m_enumPattern), state.pwndr.m_majorGrid.m_iPatternScale, LineAntialias.None,
+									state.pwndr.m_majorGrid.m_color.ToArgb(), gtasd.nkutq, true, false);
 								if (segment != null)
 								{
 									DrawData clipShape = null;
@@ -880,11 +880,11 @@ namespace ElvaRo.WinForms.Charting
 				state.pwndr.navah = axisRect;
 				if (hardwareRendering)
 				{
-					m_rd.DrawRect(axisRect, state.pwndr.nauyt);
+					m_rd.DrawRect(axisRect, state.pwndr.m_axisColor);
 				}
 				else
 				{
-					lmtlq.dyclb(axisRect, state.pwndr.nauyt);
+					lmtlq.dyclb(axisRect, state.pwndr.m_axisColor);
 				}
 				if (((state.pwndr.nauxu == Axes.AxisXYBase.AxisAction.DraggingAxis || state.pwndr.navcg == Axes.AxisXYBase.OverlapState.RectLine) && state.pwndr.m_bAllowMouseScrolling) && highlightEnabled)
 				{
@@ -893,7 +893,7 @@ namespace ElvaRo.WinForms.Charting
 						if (hardwareRendering)
 						{
 							m_rd.DrawRect(new RenderingDefinitions.RectangleRD(axisRect.X + 1, axisRect.Y + 1, axisRect.Width - 2, axisRect.Height - 2),
-								state.pwndr.nauyt.ivhfx(RenderingDefinitions.ColorRD.White, 50d));
+								state.pwndr.m_axisColor.ivhfx(RenderingDefinitions.ColorRD.White, 50d));
 						}
 					}
 					else if (state.pwndr.m_mouseHighlight == Highlight.Blink)
@@ -902,7 +902,7 @@ namespace ElvaRo.WinForms.Charting
 						{
 							lmtcq++;
 							m_rd.DrawRect(new RenderingDefinitions.RectangleRD(axisRect.X + 1, axisRect.Y + 1, axisRect.Width - 2, axisRect.Height - 2),
-								state.pwndr.nauyt.ivhfx(lmtby, 50d));
+								state.pwndr.m_axisColor.ivhfx(lmtby, 50d));
 						}
 					}
 				}
@@ -935,7 +935,7 @@ namespace ElvaRo.WinForms.Charting
 							{
 								DrawData.Dispose(minorTickCache[axisIndex]);
 							}
-							minorTickCache[axisIndex] = m_rd.MakeLineDrawData(points, true, 1f, LinePattern.Solid, 1, LineAntialias.bvras,
+							minorTickCache[axisIndex] = m_rd.MakeLineDrawData(points, true, 1f, LinePattern.Solid, 1, LineAntialias.None,
 								state.pwndr.m_minorTickStyle.natja.ToArgb(), gtasd.nkutq, true, false, true);
 						}
 						m_rd.DrawWithDrawData(minorTickCache[axisIndex]);
@@ -943,7 +943,7 @@ namespace ElvaRo.WinForms.Charting
 					else
 					{
 						var points = ibiwd(minorTickPoints, state.pwndv, state.pwndw);
-						var shape = lmtlq.dycko(points, true, 1f, LinePattern.Solid, 1, LineAntialias.bvras,
+						var shape = lmtlq.dycko(points, true, 1f, LinePattern.Solid, 1, LineAntialias.None,
 							state.pwndr.m_minorTickStyle.natja.ToArgb(), gtasd.nkutq, true, false);
 						lmtlq.dyckj(shape, true);
 						if (shape != null)
@@ -977,12 +977,12 @@ namespace ElvaRo.WinForms.Charting
 							{
 								// Custom-coloured major ticks are built into a temporary shape
 								// that is released after drawing, not stored in the cache.
-								m_rd.MakeLineDrawData(ref customTickShape, points, true, 1f, LinePattern.Solid, 1, LineAntialias.bvras, 0, gtasd.nkutq, true, false,
+								m_rd.MakeLineDrawData(ref customTickShape, points, true, 1f, LinePattern.Solid, 1, LineAntialias.None, 0, gtasd.nkutq, true, false,
 									tickColors, true);
 							}
 							else
 							{
-								majorTickCache[axisIndex] = m_rd.MakeLineDrawData(points, true, 1f, LinePattern.Solid, 1, LineAntialias.bvras,
+								majorTickCache[axisIndex] = m_rd.MakeLineDrawData(points, true, 1f, LinePattern.Solid, 1, LineAntialias.None,
 									state.pwndr.m_majorTickStyle.natja.ToArgb(), gtasd.nkutq, true, false, true);
 							}
 						}
@@ -1009,12 +1009,12 @@ namespace ElvaRo.WinForms.Charting
 						var points = ibiwd(majorTickPoints, lmtkp, lmtct - lmtkr);
 						if (state.pwndr.m_bCustomTicksEnabled)
 						{
-							lmtlq.dyckp(points, true, 1f, LinePattern.Solid, 1, LineAntialias.bvras, 0, gtasd.nkutq, true, false, tickColors,
+							lmtlq.dyckp(points, true, 1f, LinePattern.Solid, 1, LineAntialias.None, 0, gtasd.nkutq, true, false, tickColors,
 								ref tickShape);
 						}
 						else
 						{
-							tickShape = lmtlq.dycko(points, true, 1f, LinePattern.Solid, 1, LineAntialias.bvras,
+							tickShape = lmtlq.dycko(points, true, 1f, LinePattern.Solid, 1, LineAntialias.None,
 								state.pwndr.m_majorTickStyle.natja.ToArgb(), gtasd.nkutq, true, false);
 						}
 						lmtlq.dyckj(tickShape, true);
@@ -1161,7 +1161,7 @@ namespace ElvaRo.WinForms.Charting
 				}
 				if (state.pwndr.m_title != null && state.pwndr.m_title.m_bVisible)
 				{
-					state.pwndr.m_title.natzv = RenderingDefinitions.RectangleRD.Empty;
+					state.pwndr.m_title.m_rectDraw = RenderingDefinitions.RectangleRD.Empty;
 					var savedDistance = state.pwndr.m_title.m_iDistanceFromAxis;
 					if (autoPlaceTitles)
 					{
@@ -1215,7 +1215,7 @@ namespace ElvaRo.WinForms.Charting
 					// Empty.
 					if (state.pwndr.m_title.natzp == RenderingDefinitions.RectangleRD.Empty)
 					{
-						state.pwndr.m_title.natzp = lmtgt(state.pwndr.m_title.m_strTitleText, state.pwndr.m_title.natjb);
+						state.pwndr.m_title.natzp = lmtgt(state.pwndr.m_title.m_strTitleText, state.pwndr.m_title.m_font);
 					}
 					BatchTextDrawItem titleItem;
 					titleItem = ibiwp(state.pwndr, state.pwndr.m_title, titleY, ref titleItems, hardwareRendering, false);
@@ -1232,24 +1232,24 @@ namespace ElvaRo.WinForms.Charting
 					var titleCenter = ibimb(titleItem, lmtgt);
 					var titleRect = new RenderingDefinitions.RectangleRD(titleCenter.X - state.pwndr.m_title.natzp.Width / 2, titleCenter.Y - state.pwndr.m_title.natzp.Height / 2, state.pwndr.m_title.natzp.Width, state.pwndr.m_title.natzp.Height);
 					// The title's hit rectangle is stored in whole pixels.
-					state.pwndr.m_title.natzv = new RenderingDefinitions.RectangleRD((int)titleRect.Left, (int)titleRect.Top, (int)titleRect.Width, (int)titleRect.Height);
+					state.pwndr.m_title.m_rectDraw = new RenderingDefinitions.RectangleRD((int)titleRect.Left, (int)titleRect.Top, (int)titleRect.Width, (int)titleRect.Height);
 
 					if (hardwareRendering)
 					{
 						ibivo(titleRect, new RenderingDefinitions.PointFloat(0.5f, 0.5f), state.pwndr.m_title.m_fill, false,
 							RenderingDefinitions.RectangleRD.Empty, state.pwndr.m_title.m_dAngle, state.pwndr.m_title.m_border.m_style,
-							(float)state.pwndr.m_title.m_border.m_dWidth, state.pwndr.m_title.m_border.natir, state.pwndr.m_title.m_border.natis, false, false);
+							(float)state.pwndr.m_title.m_border.m_dWidth, state.pwndr.m_title.m_border.m_color1, state.pwndr.m_title.m_border.m_color2, false, false);
 					}
 					else
 					{
 						ibjbo(titleRect, new RenderingDefinitions.PointFloat(0.5f, 0.5f), state.pwndr.m_title.m_fill, false,
 							RenderingDefinitions.RectangleRD.Empty, state.pwndr.m_title.m_dAngle, ChartExtensions.ToBorderKind(state.pwndr.m_title.m_border.m_style),
-							(float)state.pwndr.m_title.m_border.m_dWidth, state.pwndr.m_title.m_border.natir, state.pwndr.m_title.m_border.natis);
+							(float)state.pwndr.m_title.m_border.m_dWidth, state.pwndr.m_title.m_border.m_color1, state.pwndr.m_title.m_border.m_color2);
 					}
 				}
 				if (state.pwndr.m_units != null && state.pwndr.m_units.m_bVisible)
 				{
-					state.pwndr.m_units.natzv = RenderingDefinitions.RectangleRD.Empty;
+					state.pwndr.m_units.m_rectDraw = RenderingDefinitions.RectangleRD.Empty;
 					titleY = axisY;
 					var savedDistance = state.pwndr.m_units.m_iDistanceFromAxis;
 					if (autoPlaceTitles)
@@ -1274,7 +1274,7 @@ namespace ElvaRo.WinForms.Charting
 					}
 					if (state.pwndr.m_units.natzp == RenderingDefinitions.RectangleRD.Empty)
 					{
-						state.pwndr.m_units.natzp = lmtgt(state.pwndr.m_units.m_strTitleText, state.pwndr.m_units.natjb);
+						state.pwndr.m_units.natzp = lmtgt(state.pwndr.m_units.m_strTitleText, state.pwndr.m_units.m_font);
 					}
 					BatchTextDrawItem unitsItem;
 					unitsItem = ibiwp(state.pwndr, state.pwndr.m_units, titleY, ref titleItems, hardwareRendering, true);
@@ -1293,20 +1293,20 @@ namespace ElvaRo.WinForms.Charting
 					var unitsRect = new RenderingDefinitions.RectangleRD(unitsCenter.X - state.pwndr.m_units.natzp.Width / 2, unitsCenter.Y -
 						state.pwndr.m_units.natzp.Height / 2, state.pwndr.m_units.natzp.Width, state.pwndr.m_units.natzp.Height);
 
-					state.pwndr.m_units.natzv = new RenderingDefinitions.RectangleRD((int)unitsRect.Left, (int)unitsRect.Top, (int)unitsRect.Width, (int)unitsRect.Height);
+					state.pwndr.m_units.m_rectDraw = new RenderingDefinitions.RectangleRD((int)unitsRect.Left, (int)unitsRect.Top, (int)unitsRect.Width, (int)unitsRect.Height);
 					if (hardwareRendering)
 					{
 						ibivo(unitsRect, new RenderingDefinitions.PointFloat(0.5f, 0.5f), state.pwndr.m_units.m_fill,
 							false, RenderingDefinitions.RectangleRD.Empty, state.pwndr.m_units.m_dAngle,
 							state.pwndr.m_units.m_border.m_style, (float)state.pwndr.m_units.m_border.m_dWidth,
-							state.pwndr.m_units.m_border.natir, state.pwndr.m_units.m_border.natis, false, false);
+							state.pwndr.m_units.m_border.m_color1, state.pwndr.m_units.m_border.m_color2, false, false);
 					}
 					else
 					{
 						ibjbo(unitsRect, new RenderingDefinitions.PointFloat(0.5f, 0.5f), state.pwndr.m_units.m_fill,
 							false, RenderingDefinitions.RectangleRD.Empty, state.pwndr.m_units.m_dAngle,
 							ChartExtensions.ToBorderKind(state.pwndr.m_units.m_border.m_style), (float)state.pwndr.m_units.m_border.m_dWidth,
-							state.pwndr.m_units.m_border.natir, state.pwndr.m_units.m_border.natis);
+							state.pwndr.m_units.m_border.m_color1, state.pwndr.m_units.m_border.m_color2);
 					}
 				}
 			}

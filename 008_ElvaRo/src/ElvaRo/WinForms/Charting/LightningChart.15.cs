@@ -285,7 +285,7 @@ namespace ElvaRo.WinForms.Charting
             {
                 // cfdum clears the working block, so stale geometry from an earlier frame is never
                 // appended.
-                DrawData.cfdum(ref series.nauis);
+                DrawData.DisposeAndNull(ref series.nauis);
                 bool shiftOnly = false;
 
                 lastX = series.nauiy;
@@ -296,7 +296,7 @@ namespace ElvaRo.WinForms.Charting
                 // nauci value -2 also counts as having earlier data, so new line pieces join onto
                 // the previous segment.
                 bool connectToPrevious = (previousIndex > 0 || series.nauci == -2);
-                bool redrawWhenFlagged = series.mdmcy();
+                bool redrawWhenFlagged = series.IsDataBreakingEnabled();
 
                 bool splitSegments = series.mdmcw() && (series is FreeformPointLineSeries || series is PointLineSeries || series is SampleDataSeries);
 
@@ -350,10 +350,10 @@ namespace ElvaRo.WinForms.Charting
                                     if (series.nauiq != null &&
                                         0 < series.nauiq.Count &&
                                         0 < series.nauiq[bufferIndex].paodn.Count)
-                                        DrawData.cfdum(ref series.nauis);
+                                        DrawData.DisposeAndNull(ref series.nauis);
                                 }
                                 else if (series.nauir != null && 0 < series.nauir.Count)
-                                    DrawData.cfdum(ref series.nauis);
+                                    DrawData.DisposeAndNull(ref series.nauis);
 
                                 if (points != null && 1 < points.Length)
                                 {
@@ -703,7 +703,7 @@ namespace ElvaRo.WinForms.Charting
                                     series.m_pointStyle.natip = this.m_rd.CreateTexture(series.m_pointStyle.natiq, series.m_pointStyle.m_iBitmapAlphaLevel);
                             }
 
-                            DrawData.cfdum(ref series.nauit);
+                            DrawData.DisposeAndNull(ref series.nauit);
                             // LotsOfPixels is drawn as plain pixels except on a scrolling axis,
                             // where it uses the bitmap path below.
                             bool asPixels = series.m_pointsOptimization == PointsRenderOptimization.Pixels || (series.m_pointsOptimization == PointsRenderOptimization.LotsOfPixels && xAxis.m_enumScrollMode != XAxisScrollMode.Scrolling);
@@ -722,9 +722,9 @@ namespace ElvaRo.WinForms.Charting
                                 {
                                     highlightColor = ChartExtensions.ColorToRD(DefaultColors.SimpleHighlightGradient);
                                 }
-                                ColorRD fillColor = series.m_pointStyle.natir.ivhfx(highlightColor, 50);
-                                ColorRD borderColor = series.m_pointStyle.natis.ivhfx(highlightColor, 50);
-                                ColorRD secondFillColor = series.m_pointStyle.natkv.ivhfx(highlightColor, 50);
+                                ColorRD fillColor = series.m_pointStyle.m_color1.CalculateGradient(highlightColor, 50);
+                                ColorRD borderColor = series.m_pointStyle.m_color2.CalculateGradient(highlightColor, 50);
+                                ColorRD secondFillColor = series.m_pointStyle.m_color3.CalculateGradient(highlightColor, 50);
 
                                 if (coloringTarget != PointColoringTarget.Off)
                                 {
@@ -745,9 +745,9 @@ namespace ElvaRo.WinForms.Charting
                                 }
 
                                 PointShapeData pointStyleData = ChartExtensions.ToShapeSettings(series.m_pointStyle);
-                                pointStyleData.wrnwx = fillColor.ToArgb();
-                                pointStyleData.wrnwy = borderColor.ToArgb();
-                                pointStyleData.wrnwz = secondFillColor.ToArgb();
+                                pointStyleData.color1 = fillColor.ToArgb();
+                                pointStyleData.color2 = borderColor.ToArgb();
+                                pointStyleData.color3 = secondFillColor.ToArgb();
                                 this.m_rd.MakeShapeListDrawData(ref series.nauit, pointsToDraw, pointStyleData, !series.m_bUserInteraction, asPixels, pointColors, coloringTarget);
 
                             }
@@ -760,12 +760,12 @@ namespace ElvaRo.WinForms.Charting
                                     if (side == 0)
                                     {
                                         //left
-                                        area = RectangleRD.cqfde(xAxis.navbl, this.m_viewXY.natrc);
+                                        area = RectangleRD.Intersect(xAxis.navbl, this.m_viewXY.natrc);
                                     }
                                     else
                                     {
                                         //bottom
-                                        area = RectangleRD.cqfde(xAxis.navbm, this.m_viewXY.natrc);
+                                        area = RectangleRD.Intersect(xAxis.navbm, this.m_viewXY.natrc);
                                     }
                                     // The area is grown by one pixel in each direction so points
                                     // on the far edge fall inside the bitmap.
@@ -775,8 +775,8 @@ namespace ElvaRo.WinForms.Charting
 
                                     // The previous bitmap is released first so each redraw does
                                     // not leak a texture.
-                                    ChartExtensions.ReleaseRendererObject(this, ref series.naujb);
-                                    series.naujb = this.m_rd.CreateTexture(series.nauji, series.m_pointStyle.natir, area);
+                                    ChartExtensions.ReleaseRendererObject(this, ref series.m_iPointsResourceId);
+                                    series.m_iPointsResourceId = this.m_rd.CreateTexture(series.nauji, series.m_pointStyle.m_color1, area);
                                     series.naujj = (int)area.Width;
                                 }
                                 else
@@ -832,7 +832,7 @@ namespace ElvaRo.WinForms.Charting
                 if (pointsUpdated || shift > 0)
                 {
                     // Vector point blocks are merged only when naujb is negative.
-                    if (0 > series.naujb)
+                    if (0 > series.m_iPointsResourceId)
                     {
                         if (side == 0)
                         {

@@ -136,7 +136,7 @@ namespace ElvaRo.WinForms.Charting
                                 if (yAxesLayout == YAxesLayout.Stacked || yAxesLayout == YAxesLayout.Segmented)
                                 {
                                     RectangleRD seriesUnitSegmentRect = new RectangleRD(graphRect.Left, segmentTop, graphRect.Width, segmentHeight);
-                                    seriesUnitSegmentRect.cqfdg(graphRect);
+                                    seriesUnitSegmentRect.Intersect(graphRect);
                                     clipRect = seriesUnitSegmentRect;
                                 }
                             }
@@ -169,7 +169,7 @@ namespace ElvaRo.WinForms.Charting
                                         // The interval rectangle is intersected with the graph
                                         // area; e.g. an interval 0.6 px wide after intersection
                                         // aborts drawing.
-                                        rect.cqfdg(graphRect);
+                                        rect.Intersect(graphRect);
                                         if (rect.Width < 1)
                                         {
                                             // A scale-break interval narrower than one pixel ends
@@ -749,7 +749,7 @@ namespace ElvaRo.WinForms.Charting
                             }
                             // Runs for every drawn series after its fills, lines and points, in
                             // both passes.
-                            ibiys(rangeMin, rangeMax, series, drawPass, sweepCount);
+                            DrawSeriesEventMarkers(rangeMin, rangeMax, series, drawPass, sweepCount);
                         }
                     }
                 }

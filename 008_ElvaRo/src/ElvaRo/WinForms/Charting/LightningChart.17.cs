@@ -145,7 +145,7 @@ namespace ElvaRo.WinForms.Charting
                 // True when atnta moved the maximum index. That forces a rebuild even when no
                 // point was marked as changed.
                 boFifoShift = (iMaximumIndex != series.nauci);
-                bool boHeadPointChanged = series.mdmcy();
+                bool boHeadPointChanged = series.IsDataBreakingEnabled();
                 if (xaxisObj.navbp)
                 {
                     if (dXMin != double.MinValue)
@@ -270,7 +270,7 @@ namespace ElvaRo.WinForms.Charting
                                         else
                                         {
                                             // lineseries mode ignore
-                                            lpolyHighlights = m_rd.MakeLineDrawData(aquadDrawProgress, false, boLineVisible, false, 1f, LinePattern.Solid, 1, LineAntialias.bvras, gtasd.nkutr, 0, (float)lsHighlight.m_dWidth, ChartExtensions.ToLineDash(lsHighlight.m_enumPattern), lsHighlight.m_iPatternScale, (LineAntialias)lsHighlight.m_enumAntiAliasing, lsHighlight.natjn, lsHighlight.natja.ToArgb(), iStatTickStorageIndex);
+                                            lpolyHighlights = m_rd.MakeLineDrawData(aquadDrawProgress, false, boLineVisible, false, 1f, LinePattern.Solid, 1, LineAntialias.None, gtasd.nkutr, 0, (float)lsHighlight.m_dWidth, ChartExtensions.ToLineDash(lsHighlight.m_enumPattern), lsHighlight.m_iPatternScale, (LineAntialias)lsHighlight.m_enumAntiAliasing, lsHighlight.natjn, lsHighlight.natja.ToArgb(), iStatTickStorageIndex);
                                         }
                                         // The temporary styles have no parent node and are
                                         // disposed here once xwzge has built the polylines from
@@ -320,7 +320,7 @@ namespace ElvaRo.WinForms.Charting
                                         else
                                         {
                                             // lineseries mode ignore
-                                            lpolyLoadings = m_rd.MakeLineDrawData(aquadDrawProgress, false, boLineVisible, false, 1f, LinePattern.Solid, 1, LineAntialias.bvras, gtasd.nkutr, 0, (float)series.m_lineStyle.m_dWidth, ChartExtensions.ToLineDash(series.m_lineStyle.m_enumPattern), series.m_lineStyle.m_iPatternScale, (LineAntialias)series.m_lineStyle.m_enumAntiAliasing, series.m_lineStyle.natjn, series.m_lineStyle.natja.ToArgb(), iStatTickStorageIndex);
+                                            lpolyLoadings = m_rd.MakeLineDrawData(aquadDrawProgress, false, boLineVisible, false, 1f, LinePattern.Solid, 1, LineAntialias.None, gtasd.nkutr, 0, (float)series.m_lineStyle.m_dWidth, ChartExtensions.ToLineDash(series.m_lineStyle.m_enumPattern), series.m_lineStyle.m_iPatternScale, (LineAntialias)series.m_lineStyle.m_enumAntiAliasing, series.m_lineStyle.natjn, series.m_lineStyle.natja.ToArgb(), iStatTickStorageIndex);
                                         }
                                         if (drawDataIndex == 0)
                                         {
@@ -457,7 +457,7 @@ namespace ElvaRo.WinForms.Charting
                                         // The highlight marker is 2 larger in width and height.
                                         // Its fill colours are blended 50 with the highlight
                                         // colour, and its border colour and geometry are kept.
-                                        highlightStyleHigh = new PointShapeStyle(null, pstyleHigh.m_enumShape, ChartExtensions.ToColor(pstyleHigh.natir.ivhfx((ColorRD)highlightColor, 50d)), ChartExtensions.ToColor(pstyleHigh.natis.ivhfx((ColorRD)highlightColor, 50d)), ChartExtensions.ToColor(pstyleHigh.natkv.ivhfx((ColorRD)highlightColor, 50d)), pstyleHigh.BorderColor, pstyleHigh.m_dWidth + 2d, pstyleHigh.m_dHeight + 2d, pstyleHigh.m_dBorderWidth, pstyleHigh.m_dAngle, pstyleHigh.m_dBodyThickness, pstyleHigh.m_enumGradientFill, pstyleHigh.m_enumLinearGradientDirection, null);
+                                        highlightStyleHigh = new PointShapeStyle(null, pstyleHigh.m_enumShape, ChartExtensions.ToColor(pstyleHigh.m_color1.CalculateGradient((ColorRD)highlightColor, 50d)), ChartExtensions.ToColor(pstyleHigh.m_color2.CalculateGradient((ColorRD)highlightColor, 50d)), ChartExtensions.ToColor(pstyleHigh.m_color3.CalculateGradient((ColorRD)highlightColor, 50d)), pstyleHigh.BorderColor, pstyleHigh.m_dWidth + 2d, pstyleHigh.m_dHeight + 2d, pstyleHigh.m_dBorderWidth, pstyleHigh.m_dAngle, pstyleHigh.m_dBodyThickness, pstyleHigh.m_enumGradientFill, pstyleHigh.m_enumLinearGradientDirection, null);
                                         // lsouc and lsoud both refer to pointsMeta, so the colour
                                         // updates below change pointsMeta in place. lsouc is set
                                         // only when a high style exists, and otherwise stays null
@@ -491,13 +491,13 @@ namespace ElvaRo.WinForms.Charting
                                         highlightStyleHigh.natkx = pstyleHigh.natkx;
                                         highlightStyleHigh.natky = pstyleHigh.natky;
                                         highlightStyleHigh.natip = ((PointShapeStyle)pstyleHigh).natip;
-                                        highlightStyleHigh.natkw = pstyleHigh.natkw.ivhfx((ColorRD)highlightColor, 50d);
+                                        highlightStyleHigh.m_colorBitmapImageTint = pstyleHigh.m_colorBitmapImageTint.CalculateGradient((ColorRD)highlightColor, 50d);
                                     }
                                     pointColors.lsoud = pointsMeta;
                                     PointShapeStyle highlightStyleLow = null;
                                     if (pstyleLow != null)
                                     {
-                                        highlightStyleLow = new PointShapeStyle(null, pstyleLow.m_enumShape, ChartExtensions.ToColor(pstyleLow.natir.ivhfx((ColorRD)highlightColor, 50d)), ChartExtensions.ToColor(pstyleLow.natis.ivhfx((ColorRD)highlightColor, 50d)), ChartExtensions.ToColor(pstyleLow.natkv.ivhfx((ColorRD)highlightColor, 50d)), pstyleLow.BorderColor, (float)(pstyleLow.m_dWidth + 2d), (float)(pstyleLow.m_dHeight + 2d), (float)pstyleLow.m_dBorderWidth, (float)pstyleLow.m_dAngle, (float)pstyleLow.m_dBodyThickness, pstyleLow.m_enumGradientFill, pstyleLow.m_enumLinearGradientDirection, null);
+                                        highlightStyleLow = new PointShapeStyle(null, pstyleLow.m_enumShape, ChartExtensions.ToColor(pstyleLow.m_color1.CalculateGradient((ColorRD)highlightColor, 50d)), ChartExtensions.ToColor(pstyleLow.m_color2.CalculateGradient((ColorRD)highlightColor, 50d)), ChartExtensions.ToColor(pstyleLow.m_color3.CalculateGradient((ColorRD)highlightColor, 50d)), pstyleLow.BorderColor, (float)(pstyleLow.m_dWidth + 2d), (float)(pstyleLow.m_dHeight + 2d), (float)pstyleLow.m_dBorderWidth, (float)pstyleLow.m_dAngle, (float)pstyleLow.m_dBodyThickness, pstyleLow.m_enumGradientFill, pstyleLow.m_enumLinearGradientDirection, null);
                                         if (enumPointColoringType != PointColoringTarget.Off)
                                         {
                                             dgjtu lowColorUpdater = new dgjtu();
@@ -520,7 +520,7 @@ namespace ElvaRo.WinForms.Charting
                                         highlightStyleLow.natkx = pstyleLow.natkx;
                                         highlightStyleLow.natky = pstyleLow.natky;
                                         highlightStyleLow.natip = ((PointShapeStyle)pstyleLow).natip;
-                                        highlightStyleLow.natkw = pstyleLow.natkw.ivhfx((ColorRD)highlightColor, 50d);
+                                        highlightStyleLow.m_colorBitmapImageTint = pstyleLow.m_colorBitmapImageTint.CalculateGradient((ColorRD)highlightColor, 50d);
                                     }
                                     if (drawDataIndex == 0)
                                     {
@@ -675,7 +675,7 @@ namespace ElvaRo.WinForms.Charting
         /// </summary>
         internal void BeginPersistentSeriesLayerRendering(PersistentSeriesRenderingLayer layer)
         {
-            if ((layer.natip < 0 || m_rd.IsTextureDisposed(layer.natip)))
+            if ((layer.m_texture < 0 || m_rd.IsTextureDisposed(layer.m_texture)))
             {
                 layer.jiaec();
             }
@@ -686,7 +686,7 @@ namespace ElvaRo.WinForms.Charting
                 {
                     layer.natpx = m_rd.GetRenderTarget();
                 }
-                m_rd.SetRenderTarget(0, ref layer.natip, false);
+                m_rd.SetRenderTarget(0, ref layer.m_texture, false);
                 // With lmtgo 9 xwziy(false) is called, and the old texture copies end one pixel
                 // short in each axis.
                 if (lmtgo == 9)
@@ -799,7 +799,7 @@ namespace ElvaRo.WinForms.Charting
         /// </summary>
         internal void BeginPersistentIntensityLayerRendering(PersistentSeriesRenderingIntensityLayer layer)
         {
-            if ((layer.natip < 0 || m_rd.IsTextureDisposed(layer.natip)))
+            if ((layer.m_texture < 0 || m_rd.IsTextureDisposed(layer.m_texture)))
             {
                 // natpt is false only while Clear runs on a layer whose handle fails the check.
                 layer.natpt = false;

@@ -221,7 +221,7 @@ public sealed partial class LightningChart : UserControl
 			if (yAxesLayout == YAxesLayout.Stacked || yAxesLayout == YAxesLayout.Segmented)
 			{
 				RectangleRD segmentRect = new RectangleRD(clipRect.Left, topGraphCoord, clipRect.Width, graphHeight);
-				clipRect.cqfdg(segmentRect);
+				clipRect.Intersect(segmentRect);
 				m_rd.SetClipRect(segmentRect);
 			}
 			else
@@ -287,7 +287,7 @@ public sealed partial class LightningChart : UserControl
 					ColorRD savedGradientColor = fill.m_colorGradient;
 					fill.m_color = (point.CloseAboveOpen ? series.naulf : series.naulh);
 					fill.m_colorGradient = (point.CloseAboveOpen ? series.naulg : series.nauli);
-					ibivo(point.Range, origo, fill, left: true, clipRect, 0.0, series.m_border.Style, (float)series.m_border.m_dWidth, series.m_border.natir, series.m_border.natis, series.m_aClipAreas != null, shadow: false);
+					ibivo(point.Range, origo, fill, left: true, clipRect, 0.0, series.m_border.Style, (float)series.m_border.m_dWidth, series.m_border.m_color1, series.m_border.m_color2, series.m_aClipAreas != null, shadow: false);
 					fill.m_color = savedColor;
 					fill.m_colorGradient = savedGradientColor;
 				}
@@ -371,7 +371,7 @@ public sealed partial class LightningChart : UserControl
 				{
 					series.natjj = false;
 				}
-				ibivo(range, barOrigo, barFill, left: true, clipRect, 0.0, series.m_border.Style, (float)series.m_border.m_dWidth, series.m_border.natir, series.m_border.natis, series.m_aClipAreas != null, shadow: false);
+				ibivo(range, barOrigo, barFill, left: true, clipRect, 0.0, series.m_border.Style, (float)series.m_border.m_dWidth, series.m_border.m_color1, series.m_border.m_color2, series.m_aClipAreas != null, shadow: false);
 				barFill.m_color = savedBarColor;
 				barFill.m_colorGradient = savedBarGradientColor;
 			}
@@ -434,7 +434,7 @@ public sealed partial class LightningChart : UserControl
 			}
 			// A change in highlight state disposes the cached geometry, so the line is rebuilt
 			// with the new width and colour.
-			if (((int)line.natjo != 0 && line.m_mouseHighlight != Highlight.None) || line.natjo != line.natjq || line.IsHighlighted())
+			if (((int)line.m_eInteraction != 0 && line.m_mouseHighlight != Highlight.None) || line.m_eInteraction != line.natjq || line.IsHighlighted())
 			{
 				DrawData.cfdum(ref line.naucv);
 			}
@@ -455,7 +455,7 @@ public sealed partial class LightningChart : UserControl
 				{
 					DrawData.cfdum(ref line.naucv);
 				}
-				lineY = (float)MathRoutines.npnxn(axisY.faoza(line.m_dValue, segmentTop, segmentHeight));
+				lineY = (float)MathRoutines.RoundToInt(axisY.faoza(line.m_dValue, segmentTop, segmentHeight));
 				// With a scale break, the line is drawn only up to the break edge plus the gap.
 				// nauah remembers the edge reached, and while nauag is false the next segment
 				// continues from it. For example, a break Right of 400 and a gap of 10 give right
@@ -535,7 +535,7 @@ public sealed partial class LightningChart : UserControl
 				if (yAxesLayout == YAxesLayout.Stacked || yAxesLayout == YAxesLayout.Segmented)
 				{
 					RectangleRD segmentClip = new RectangleRD(lineClip.Left, segmentTop, lineClip.Width, segmentHeight);
-					segmentClip.cqfdg(clipRect);
+					segmentClip.Intersect(clipRect);
 					m_rd.SetClipRect(segmentClip);
 				}
 				else
@@ -677,7 +677,7 @@ public sealed partial class LightningChart : UserControl
 					if (yAxesLayout == YAxesLayout.Stacked || yAxesLayout == YAxesLayout.Segmented)
 					{
 						RectangleRD segmentBounds = new RectangleRD(m_viewXY.natrc.Left, segmentTop, m_viewXY.natrc.Width, segmentHeight);
-						segmentBounds.cqfdg(bounds);
+						segmentBounds.Intersect(bounds);
 						drawBounds = segmentBounds;
 					}
 					else
@@ -691,7 +691,7 @@ public sealed partial class LightningChart : UserControl
 				}
 				ColorRD savedColor = band.m_fill.m_color;
 				ColorRD savedGradientColor = band.m_fill.m_colorGradient;
-				ColorRD savedBitmapColor = band.m_fill.m_bitmapFill.natil;
+				ColorRD savedBitmapColor = band.m_fill.m_bitmapFill.m_imageTintColor;
 				if (band.IsHighlighted())
 				{
 					band.natjj = true;
@@ -699,14 +699,14 @@ public sealed partial class LightningChart : UserControl
 					{
 						band.m_fill.m_color = band.m_fill.m_color.CalculateGradient(lmtby, 40.0);
 						band.m_fill.m_colorGradient = band.m_fill.m_colorGradient.CalculateGradient(lmtby, 40.0);
-						band.m_fill.m_bitmapFill.natil = band.m_fill.m_bitmapFill.natil.ivhfx(lmtby, 40.0);
+						band.m_fill.m_bitmapFill.m_imageTintColor = band.m_fill.m_bitmapFill.m_imageTintColor.ivhfx(lmtby, 40.0);
 						lmtcq++;
 					}
 					else
 					{
 						band.m_fill.m_color = band.m_fill.m_color.CalculateGradient(ChartExtensions.ColorToRD(DefaultColors.SimpleHighlightGradient), 40.0);
 						band.m_fill.m_colorGradient = band.m_fill.m_colorGradient.CalculateGradient(ChartExtensions.ColorToRD(DefaultColors.SimpleHighlightGradient), 40.0);
-						band.m_fill.m_bitmapFill.natil = band.m_fill.m_bitmapFill.natil.ivhfx(ChartExtensions.ColorToRD(DefaultColors.SimpleHighlightGradient), 40.0);
+						band.m_fill.m_bitmapFill.m_imageTintColor = band.m_fill.m_bitmapFill.m_imageTintColor.ivhfx(ChartExtensions.ColorToRD(DefaultColors.SimpleHighlightGradient), 40.0);
 					}
 				}
 				else
@@ -732,7 +732,7 @@ public sealed partial class LightningChart : UserControl
 				{
 					band.m_fill.m_color = savedColor;
 					band.m_fill.m_colorGradient = savedGradientColor;
-					band.m_fill.m_bitmapFill.natil = savedBitmapColor;
+					band.m_fill.m_bitmapFill.m_imageTintColor = savedBitmapColor;
 				}
 			}
 		}

@@ -44,7 +44,7 @@ namespace ElvaRo.WinForms.Charting
 			List<BatchTextDrawItem> fastItems = new List<BatchTextDrawItem>(9);
 
 			RectangleRD originalVP = m_rd.GetClipRect();
-			RectangleRD extendedVP = ElvaRo.RenderingDefinitions.RectangleRD.cqfde(m_viewXY.natrc, originalVP);
+			RectangleRD extendedVP = ElvaRo.RenderingDefinitions.RectangleRD.Intersect(m_viewXY.natrc, originalVP);
 
 			if (m_viewXY.m_listChartEventMarkers != null)
 			{
@@ -256,7 +256,7 @@ namespace ElvaRo.WinForms.Charting
 				else if (series is ElvaRo.WinForms.Charting.SeriesXY.ProgressiveSingleLineSeriesBase)
 				{
 					ElvaRo.WinForms.Charting.SeriesXY.ProgressiveSingleLineSeriesBase buffer2 = series as ElvaRo.WinForms.Charting.SeriesXY.ProgressiveSingleLineSeriesBase;
-					ratioValue = new LightningChart.dgjti(buffer2.qglmd);
+					ratioValue = new LightningChart.dgjti(buffer2.SolveYCoordAtXCoord);
 				}
 				
 				useIndexRange = buffer.nauco;
@@ -390,7 +390,7 @@ namespace ElvaRo.WinForms.Charting
 		/// <param name="items">label item list to be added to</param>
 		private void RenderMarkerShape<f>(float x, float y, ElvaRo.WinForms.Charting.EventMarkers.EventMarkerCommonBase<f> marker, int renderPass, ref List<BatchTextDrawItem> items, bool clipToGraph, bool labelFlag, global::Lcal segment = null) where f: ChartNode
 		{
-			if (ChartTools.whyno(x) || ChartTools.whyno(y))
+			if (ChartTools.IsNaN(x) || ChartTools.IsNaN(y))
 				return;
 
 			// Prepare shape and render it.
@@ -562,7 +562,7 @@ namespace ElvaRo.WinForms.Charting
 				// otherwise keeps its previous value.
 				if (segment != null & clipInsideXRange == true)
 				{
-					if (bounds.cqfdc(segment.oqoit))
+					if (bounds.IntersectsWith(segment.oqoit))
 						marker.nauto = bounds;
 				}
 				else
@@ -627,8 +627,8 @@ namespace ElvaRo.WinForms.Charting
 					null,
 					marker.m_label.m_strTitleText,
 					new ElvaRo.RenderingDefinitions.PointFloat(labelX, labelY),
-					marker.m_label.natjb,
-					marker.m_label.natja,
+					marker.m_label.m_font,
+					marker.m_label.m_color,
 					(ElvaRo.RenderingDefinitions.Alignment)horizAlignment,
 					(ElvaRo.RenderingDefinitions.Alignment)vertAlignment,
 					marker.m_label.m_dAngle,
@@ -645,10 +645,10 @@ namespace ElvaRo.WinForms.Charting
 				// The label size is measured only while the cached rectangle is still empty.
 				if (marker.m_label.natzp == ElvaRo.RenderingDefinitions.RectangleRD.Empty)
 				{
-					marker.m_label.natzp = lmtgt(marker.m_label.m_strTitleText, marker.m_label.natjb);
+					marker.m_label.natzp = lmtgt(marker.m_label.m_strTitleText, marker.m_label.m_font);
 				}
 
-				labelItem.osovb = marker.m_label.natzp;
+				labelItem.m_rectFTextMeasured = marker.m_label.natzp;
 
 				var pointVals = ibimb(labelItem, lmtgt);
 
@@ -664,15 +664,15 @@ namespace ElvaRo.WinForms.Charting
 					marker.m_label.m_dAngle,
 					marker.m_label.m_border.m_style,
 					(float)marker.m_label.m_border.m_dWidth,
-					marker.m_label.m_border.natir,
-					marker.m_label.m_border.natis,
+					marker.m_label.m_border.m_color1,
+					marker.m_label.m_border.m_color2,
 					labelFlag, false
 				);
 
-				marker.m_label.natzv.X = (int)rekt.X;
-				marker.m_label.natzv.Y = (int)rekt.Y;
-				marker.m_label.natzv.Width = (int)rekt.Width;
-				marker.m_label.natzv.Height = (int)rekt.Height;
+				marker.m_label.m_rectDraw.X = (int)rekt.X;
+				marker.m_label.m_rectDraw.Y = (int)rekt.Y;
+				marker.m_label.m_rectDraw.Width = (int)rekt.Width;
+				marker.m_label.m_rectDraw.Height = (int)rekt.Height;
 
 			}
 		}
@@ -691,11 +691,11 @@ namespace ElvaRo.WinForms.Charting
 				// array.
 				if (indices != null && indices.Length == 1)
 				{
-					m_rd.MakeLineDrawData(ref marker.sqddz, hLinVertices, true, 1.0f, LinePattern.Solid, 1, LineAntialias.bvras, indices[0], gtasd.nkutr, false, false, true);
+					m_rd.MakeLineDrawData(ref marker.sqddz, hLinVertices, true, 1.0f, LinePattern.Solid, 1, LineAntialias.None, indices[0], gtasd.nkutr, false, false, true);
 				}
 				else
 				{
-					m_rd.MakeLineDrawData(ref marker.sqddz, hLinVertices, true, 1.0f, LinePattern.Solid, 1, LineAntialias.bvras, 0, gtasd.nkutr, false, false, indices, true);
+					m_rd.MakeLineDrawData(ref marker.sqddz, hLinVertices, true, 1.0f, LinePattern.Solid, 1, LineAntialias.None, 0, gtasd.nkutr, false, false, indices, true);
 				}
 
 
@@ -809,7 +809,7 @@ namespace ElvaRo.WinForms.Charting
 					if (axx != null)
 					{
 						// Positions are rounded to whole pixels.
-						float x = MathRoutines.RoundToInt((float)axx.xqrnf(position, 0, 0, minorStep, minimum, maximum, originalStart, originalEnd));
+						float x = MathRoutines.RoundToInt((float)axx.LogClamp(position, 0, 0, minorStep, minimum, maximum, originalStart, originalEnd));
 						points[count].X = x;
 						points[count].Y = lineStart;
 						points[count + 1].X = x;
@@ -839,7 +839,7 @@ namespace ElvaRo.WinForms.Charting
 				double minorStep = start - step * i;
 				if (axx != null)
 				{
-					float x = MathRoutines.RoundToInt((float)axx.xqrnf(position, 0, 0, minorStep, minimum, maximum, originalStart, originalEnd));
+					float x = MathRoutines.RoundToInt((float)axx.LogClamp(position, 0, 0, minorStep, minimum, maximum, originalStart, originalEnd));
 					// Keep only ticks inside the range, flipping the test when the axis is
 					// reversed.
 					if (rangeStart <= x && reversed == false || reversed && x <= rangeStart)
@@ -873,7 +873,7 @@ namespace ElvaRo.WinForms.Charting
 				double minorStep = last + step * i;
 				if (axx != null)
 				{
-					float x = MathRoutines.RoundToInt((float)axx.xqrnf(position, 0, 0, minorStep, minimum, maximum, originalStart, originalEnd));
+					float x = MathRoutines.RoundToInt((float)axx.LogClamp(position, 0, 0, minorStep, minimum, maximum, originalStart, originalEnd));
 					if (x <= rangeEnd && reversed == false || rangeEnd <= x && reversed)
 					{
 						points[count].X = x;

@@ -448,7 +448,7 @@ namespace ElvaRo.WinForms.Charting
 
             // Antialiasing is switched off for the whole pass. The point markers below re-enable
             // it only temporarily, according to each point style.
-            m_rd.SetAntialiasing(false);
+            m_rd.EnableAntiAlias(false);
 
             // Iterates in reverse list order, so cursors earlier in the list are drawn last and
             // end up on top.
@@ -944,24 +944,24 @@ namespace ElvaRo.WinForms.Charting
                             RectangleRD recArea = m_rd.GetRenderRange();
                             m_rd.ApplyClipRect(m_viewXY.natrb);
 
-                            ColorRD org = cursor.m_pointStyle.natir;
-                            ColorRD orgIn = cursor.m_pointStyle.natis;
-                            ColorRD orgInEdge = cursor.m_pointStyle.natkv;
-                            ColorRD orgOut = cursor.m_pointStyle.natku;
-                            ColorRD orgOutEdge = cursor.m_pointStyle.natkw;
+                            ColorRD org = cursor.m_pointStyle.m_color1;
+                            ColorRD orgIn = cursor.m_pointStyle.m_color2;
+                            ColorRD orgInEdge = cursor.m_pointStyle.m_color3;
+                            ColorRD orgOut = cursor.m_pointStyle.m_colorBorder;
+                            ColorRD orgOutEdge = cursor.m_pointStyle.m_colorBitmapImageTint;
 
                             // Brightens the marker colours and sets the outer edge colour to gray
                             // for the highlighted draw. The original colours are saved above and
                             // restored after drawing, so the stored style does not change.
-                            cursor.m_pointStyle.natir = cursor.m_pointStyle.natir.InterpolateColors(ColorRD.FromArgb(cursor.m_pointStyle.natir.A, ColorRD.White), 50);
-                            cursor.m_pointStyle.natis = cursor.m_pointStyle.natis.InterpolateColors(ColorRD.FromArgb(cursor.m_pointStyle.natis.A, ColorRD.White), 50);
-                            cursor.m_pointStyle.natkv = cursor.m_pointStyle.natkv.InterpolateColors(ColorRD.FromArgb(cursor.m_pointStyle.natkv.A, ColorRD.White), 50);
-                            cursor.m_pointStyle.natku = cursor.m_pointStyle.natku.InterpolateColors(ColorRD.FromArgb(cursor.m_pointStyle.natku.A, ColorRD.White), 50);
-                            cursor.m_pointStyle.natkw = ColorRD.Gray;
+                            cursor.m_pointStyle.m_color1 = cursor.m_pointStyle.m_color1.InterpolateColors(ColorRD.FromArgb(cursor.m_pointStyle.m_color1.A, ColorRD.White), 50);
+                            cursor.m_pointStyle.m_color2 = cursor.m_pointStyle.m_color2.InterpolateColors(ColorRD.FromArgb(cursor.m_pointStyle.m_color2.A, ColorRD.White), 50);
+                            cursor.m_pointStyle.m_color3 = cursor.m_pointStyle.m_color3.InterpolateColors(ColorRD.FromArgb(cursor.m_pointStyle.m_color3.A, ColorRD.White), 50);
+                            cursor.m_pointStyle.m_colorBorder = cursor.m_pointStyle.m_colorBorder.InterpolateColors(ColorRD.FromArgb(cursor.m_pointStyle.m_colorBorder.A, ColorRD.White), 50);
+                            cursor.m_pointStyle.m_colorBitmapImageTint = ColorRD.Gray;
                             bool tmAntialias = m_rd.IsAntialiasingApplied();
                             if (tmAntialias != cursor.m_pointStyle.m_bAntialiasing)
                             {
-                                m_rd.SetAntialiasing(cursor.m_pointStyle.m_bAntialiasing);
+                                m_rd.EnableAntiAlias(cursor.m_pointStyle.m_bAntialiasing);
                             }
                             GraphicsPath tmGraphics = null;
                             ReferencePointConfiguration config = RenderingConversions.CreateConfiguration(cursor.m_pointStyle);
@@ -981,13 +981,13 @@ namespace ElvaRo.WinForms.Charting
                             // pass-wide setting intact for the next cursor.
                             if (tmAntialias != cursor.m_pointStyle.m_bAntialiasing)
                             {
-                                m_rd.SetAntialiasing(tmAntialias);
+                                m_rd.EnableAntiAlias(tmAntialias);
                             }
-                            cursor.m_pointStyle.natir = org;
-                            cursor.m_pointStyle.natis = orgIn;
-                            cursor.m_pointStyle.natkv = orgInEdge;
-                            cursor.m_pointStyle.natku = orgOut;
-                            cursor.m_pointStyle.natkw = orgOutEdge;
+                            cursor.m_pointStyle.m_color1 = org;
+                            cursor.m_pointStyle.m_color2 = orgIn;
+                            cursor.m_pointStyle.m_color3 = orgInEdge;
+                            cursor.m_pointStyle.m_colorBorder = orgOut;
+                            cursor.m_pointStyle.m_colorBitmapImageTint = orgOutEdge;
                             m_rd.ApplyClipRect(recArea);
                         }
                     }
@@ -1006,7 +1006,7 @@ namespace ElvaRo.WinForms.Charting
                             bool tmAntialias = m_rd.IsAntialiasingApplied();
                             if (tmAntialias != cursor.m_pointStyle.m_bAntialiasing)
                             {
-                                m_rd.SetAntialiasing(cursor.m_pointStyle.m_bAntialiasing);
+                                m_rd.EnableAntiAlias(cursor.m_pointStyle.m_bAntialiasing);
                             }
                             GraphicsPath tmGraphics = null;
                             ReferencePointConfiguration config = RenderingConversions.CreateConfiguration(cursor.m_pointStyle);
@@ -1021,7 +1021,7 @@ namespace ElvaRo.WinForms.Charting
                             GraphicsPath.Release(tmGraphics);
                             if (tmAntialias != cursor.m_pointStyle.m_bAntialiasing)
                             {
-                                m_rd.SetAntialiasing(tmAntialias);
+                                m_rd.EnableAntiAlias(tmAntialias);
                             }
                             m_rd.ApplyClipRect(recArea);
                         }

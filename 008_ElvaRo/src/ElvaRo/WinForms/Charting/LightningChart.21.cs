@@ -254,9 +254,9 @@ namespace ElvaRo.WinForms.Charting
                 ElvaRo.RenderingDefinitions.RectangleRD prevTextRect = m_title.natzp;
                 // natzp temporarily holds the measured size of the title text. Its previous value
                 // is put back once the title is drawn.
-                m_title.natzp = lmtgt.Invoke(m_title.m_strTitleText, m_title.natjb);
-                BatchTextDrawItem titleText = new BatchTextDrawItem(m_title, m_title, m_title.m_strTitleText, lmtdw.xqvox, m_title.natjb, m_title.natja, (ElvaRo.RenderingDefinitions.Alignment)lmtdw.xqvow, (ElvaRo.RenderingDefinitions.Alignment)lmtdw.xqvov, m_title.m_dAngle, ref m_title.natzp, false);
-                titleText.osovb = m_title.natzp;
+                m_title.natzp = lmtgt.Invoke(m_title.m_strTitleText, m_title.m_font);
+                BatchTextDrawItem titleText = new BatchTextDrawItem(m_title, m_title, m_title.m_strTitleText, lmtdw.xqvox, m_title.m_font, m_title.m_color, (ElvaRo.RenderingDefinitions.Alignment)lmtdw.xqvow, (ElvaRo.RenderingDefinitions.Alignment)lmtdw.xqvov, m_title.m_dAngle, ref m_title.natzp, false);
+                titleText.m_rectFTextMeasured = m_title.natzp;
                 ElvaRo.RenderingDefinitions.PointFloat titleCenter = ibimb(titleText, lmtgt);
                 // The title rectangle is the measured size centred on the computed title centre.
                 ElvaRo.RenderingDefinitions.RectangleRD titleRect = new ElvaRo.RenderingDefinitions.RectangleRD(titleCenter.X - m_title.natzp.Width / 2F, titleCenter.Y - m_title.natzp.Height / 2F, m_title.natzp.Width, m_title.natzp.Height);
@@ -269,8 +269,8 @@ namespace ElvaRo.WinForms.Charting
                               m_title.m_dAngle,
                               ChartExtensions.ToBorderKind(m_title.m_border.m_style),
                               (float)m_title.m_border.m_dWidth,
-                              m_title.m_border.natir,
-                              m_title.m_border.natis);
+                              m_title.m_border.m_color1,
+                              m_title.m_border.m_color2);
 
 
                 // Shadow items come before the title text in the list, so they are drawn beneath

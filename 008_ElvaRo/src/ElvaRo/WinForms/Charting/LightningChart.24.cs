@@ -32,7 +32,7 @@ namespace ElvaRo.WinForms.Charting
 		{
 			alignmentX = Alignment.Center;
 			ElvaRo.RenderingDefinitions.PointFloat result = new ElvaRo.RenderingDefinitions.PointFloat(title.natkb + title.natkd, title.natkc + title.natke);
-			if (!ChartTools.whynn(title.natkn.m_X))
+			if (!ChartTools.IsNaN(title.natkn.m_X))
 			{
 				// The fallback Y is a fraction of the plot's bottom edge. With a height of 400, a
 				// bottom margin of 50 and natkj of 0.5, it gives 175.
@@ -121,7 +121,7 @@ namespace ElvaRo.WinForms.Charting
 			{
 				alignmentY = Alignment.Far;
 			}
-			if (title.natjo == UserInteractiveObject.InteractionState.Drag)
+			if (title.m_eInteraction == UserInteractiveObject.InteractionState.Drag)
 			{
 				this.lmtcq++;
 			}
@@ -211,7 +211,7 @@ namespace ElvaRo.WinForms.Charting
 			}
 			int x = 0;
 			float y = 0f;
-			if (ChartTools.whynn(axis.m_miniScale.natpp))
+			if (ChartTools.IsNaN(axis.m_miniScale.natpp))
 			{
 				if (axis.m_miniScale.m_enumHorizAlign == AlignmentHorizontal.Left)
 				{
@@ -245,7 +245,7 @@ namespace ElvaRo.WinForms.Charting
 			{
 				x = (int)xAxis.xqrne(axis.m_miniScale.natpp, false, null);
 			}
-			if (ChartTools.whynn(axis.m_miniScale.natpq))
+			if (ChartTools.IsNaN(axis.m_miniScale.natpq))
 			{
 				if (axis.m_miniScale.m_enumVertAlign == AlignmentVertical.Top)
 				{
@@ -339,17 +339,17 @@ namespace ElvaRo.WinForms.Charting
 								}
 							}
 						}
-						SharedFont font = axis.m_miniScale.m_labelY.natjb;
-						BatchTextDrawItem item = new BatchTextDrawItem(axis.m_miniScale.m_labelY, null, text, new ElvaRo.RenderingDefinitions.PointFloat((float)labelX, labelY), font, axis.m_miniScale.m_labelY.natja, (ElvaRo.RenderingDefinitions.Alignment)horizontalAlignment, (ElvaRo.RenderingDefinitions.Alignment)verticalAlignment, axis.m_miniScale.m_labelY.m_dAngle, ref axis.m_miniScale.m_labelY.natzp, false);
+						SharedFont font = axis.m_miniScale.m_labelY.m_font;
+						BatchTextDrawItem item = new BatchTextDrawItem(axis.m_miniScale.m_labelY, null, text, new ElvaRo.RenderingDefinitions.PointFloat((float)labelX, labelY), font, axis.m_miniScale.m_labelY.m_color, (ElvaRo.RenderingDefinitions.Alignment)horizontalAlignment, (ElvaRo.RenderingDefinitions.Alignment)verticalAlignment, axis.m_miniScale.m_labelY.m_dAngle, ref axis.m_miniScale.m_labelY.natzp, false);
 						textItems.AddRange((IEnumerable<BatchTextDrawItem>)axis.m_miniScale.m_labelY.m_shadow.pchmz(item));
 						textItems.Add(item);
 						// The label size is measured again after the text item is built, and the
 						// background box below uses this new size, centred on the point the item
 						// resolves to.
-						axis.m_miniScale.m_labelY.natzp = this.lmtgt.Invoke(text, axis.m_miniScale.m_labelY.natjb);
+						axis.m_miniScale.m_labelY.natzp = this.lmtgt.Invoke(text, axis.m_miniScale.m_labelY.m_font);
 						ElvaRo.RenderingDefinitions.PointFloat center = this.ibimb(item, this.lmtgt);
 						ElvaRo.RenderingDefinitions.RectangleRD labelRect = new ElvaRo.RenderingDefinitions.RectangleRD(center.X - axis.m_miniScale.m_labelY.natzp.Width / 2f, center.Y - axis.m_miniScale.m_labelY.natzp.Height / 2f, axis.m_miniScale.m_labelY.natzp.Width, axis.m_miniScale.m_labelY.natzp.Height);
-						this.RenderRectangle(labelRect, new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f), axis.m_miniScale.m_labelY.m_fill, false, ElvaRo.RenderingDefinitions.RectangleRD.Empty, axis.m_miniScale.m_labelY.m_dAngle, ChartExtensions.ToBorderKind(axis.m_miniScale.m_labelY.m_border.m_style), (float)axis.m_miniScale.m_labelY.m_border.m_dWidth, axis.m_miniScale.m_labelY.m_border.natir, axis.m_miniScale.m_labelY.m_border.natis);
+						this.RenderRectangle(labelRect, new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f), axis.m_miniScale.m_labelY.m_fill, false, ElvaRo.RenderingDefinitions.RectangleRD.Empty, axis.m_miniScale.m_labelY.m_dAngle, ChartExtensions.ToBorderKind(axis.m_miniScale.m_labelY.m_border.m_style), (float)axis.m_miniScale.m_labelY.m_border.m_dWidth, axis.m_miniScale.m_labelY.m_border.m_color1, axis.m_miniScale.m_labelY.m_border.m_color2);
 					}
 				}
 			}
@@ -423,14 +423,14 @@ namespace ElvaRo.WinForms.Charting
 								}
 							}
 						}
-						SharedFont font = axis.m_miniScale.m_labelX.natjb;
-						BatchTextDrawItem item = new BatchTextDrawItem(axis.m_miniScale.m_labelX, null, text, new ElvaRo.RenderingDefinitions.PointFloat((float)labelX, labelY), font, axis.m_miniScale.m_labelX.natja, (ElvaRo.RenderingDefinitions.Alignment)horizontalAlignment, (ElvaRo.RenderingDefinitions.Alignment)verticalAlignment, axis.m_miniScale.m_labelX.m_dAngle, ref axis.m_miniScale.m_labelX.natzp, false);
+						SharedFont font = axis.m_miniScale.m_labelX.m_font;
+						BatchTextDrawItem item = new BatchTextDrawItem(axis.m_miniScale.m_labelX, null, text, new ElvaRo.RenderingDefinitions.PointFloat((float)labelX, labelY), font, axis.m_miniScale.m_labelX.m_color, (ElvaRo.RenderingDefinitions.Alignment)horizontalAlignment, (ElvaRo.RenderingDefinitions.Alignment)verticalAlignment, axis.m_miniScale.m_labelX.m_dAngle, ref axis.m_miniScale.m_labelX.natzp, false);
 						textItems.AddRange((IEnumerable<BatchTextDrawItem>)axis.m_miniScale.m_labelX.m_shadow.pchmz(item));
 						textItems.Add(item);
-						axis.m_miniScale.m_labelX.natzp = this.lmtlq.dyclq(text, axis.m_miniScale.m_labelX.natjb);
+						axis.m_miniScale.m_labelX.natzp = this.lmtlq.dyclq(text, axis.m_miniScale.m_labelX.m_font);
 						ElvaRo.RenderingDefinitions.PointFloat center = this.ibimb(item, this.lmtgt);
 						ElvaRo.RenderingDefinitions.RectangleRD labelRect = new ElvaRo.RenderingDefinitions.RectangleRD(center.X - axis.m_miniScale.m_labelX.natzp.Width / 2f, center.Y - axis.m_miniScale.m_labelX.natzp.Height / 2f, axis.m_miniScale.m_labelX.natzp.Width, axis.m_miniScale.m_labelX.natzp.Height);
-						this.RenderRectangle(labelRect, new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f), axis.m_miniScale.m_labelX.m_fill, false, ElvaRo.RenderingDefinitions.RectangleRD.Empty, axis.m_miniScale.m_labelX.m_dAngle, ChartExtensions.ToBorderKind(axis.m_miniScale.m_labelX.m_border.m_style), (float)axis.m_miniScale.m_labelX.m_border.m_dWidth, axis.m_miniScale.m_labelX.m_border.natir, axis.m_miniScale.m_labelX.m_border.natis);
+						this.RenderRectangle(labelRect, new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f), axis.m_miniScale.m_labelX.m_fill, false, ElvaRo.RenderingDefinitions.RectangleRD.Empty, axis.m_miniScale.m_labelX.m_dAngle, ChartExtensions.ToBorderKind(axis.m_miniScale.m_labelX.m_border.m_style), (float)axis.m_miniScale.m_labelX.m_border.m_dWidth, axis.m_miniScale.m_labelX.m_border.m_color1, axis.m_miniScale.m_labelX.m_border.m_color2);
 					}
 				}
 			}

@@ -332,7 +332,7 @@ namespace ElvaRo.WinForms.Charting
                         overlapsPrevious = false;
                     }
                     bool ignored;
-                    labels.bjjuz = this.fgvra.nnmez(value, this.fgvrb, this.fgvra.nnmfb(value), out ignored);
+                    labels.bjjuz = this.fgvra.DoFormatLabelValue(value, this.fgvrb, this.fgvra.nnmfb(value), out ignored);
                     if (!string.IsNullOrEmpty(labels.bjjuz))
                     {
                         // Uses dsjjl unless the axis has a major tick style, in which case that
@@ -417,12 +417,12 @@ namespace ElvaRo.WinForms.Charting
             {
                 // Maps the value to a pixel position between pwndv and pwndw. It is kept as a
                 // float in txyvt and rounded into txyvv.
-                this.txyvt = (float) state.pwndr.xqrnf(state.pwnds, state.pwndr.nnmeo(state.pwnds), state.pwndr.nnmeo(state.pwndt), value, this.txyvu, state.pwndu, state.pwndv, state.pwndw);
+                this.txyvt = (float) state.pwndr.LogClamp(state.pwnds, state.pwndr.nnmeo(state.pwnds), state.pwndr.nnmeo(state.pwndt), value, this.txyvu, state.pwndu, state.pwndv, state.pwndw);
                 this.txyvv = MathRoutines.RoundToInt((float) this.txyvt);
                 if (state.pwndx && state.pwndr.m_bLabelsVisible)
                 {
                     bool ignored;
-                    state.pwndy = state.pwndr.nnmez(value, state.pwndz, state.pwndr.nnmfb(value), out ignored);
+                    state.pwndy = state.pwndr.DoFormatLabelValue(value, state.pwndz, state.pwndr.nnmfb(value), out ignored);
                     if (!string.IsNullOrEmpty(state.pwndy))
                     {
                         // Estimated width is text length * txyvx / txyvw. For example, 6
@@ -741,7 +741,7 @@ namespace ElvaRo.WinForms.Charting
                 // has both axis references set, and is bound to this X axis.
                 if (((series.m_bVisible && (series.m_iAssignXAxisIndex >= 0)) && ((series.m_iAssignYAxisIndex >= 0) && (series.natkq != null))) && ((series.natkp != null) && (series.natkp == this.myjkj)))
                 {
-                    series.dijyg(this.myjkk, this.myjkl, this.myjkm, this.myjkn);
+                    series.RefreshRenderingData(this.myjkk, this.myjkl, this.myjkm, this.myjkn);
                 }
             }
         }

@@ -129,24 +129,24 @@ namespace ElvaRo.WinForms.Charting
 					scrollBar.m_lineStyle.natjn);
 			}
 			if((scrollBar.natlf == null) || (scrollBar.natlg == null)) {
-				ColorRD lrgbButtonColor1 = scrollBar.m_buttonOptions.m_buttonShape.natir;
-				ColorRD lrgbButtonColor2 = scrollBar.m_buttonOptions.m_buttonShape.natis;
+				ColorRD lrgbButtonColor1 = scrollBar.m_buttonOptions.m_buttonShape.m_color1;
+				ColorRD lrgbButtonColor2 = scrollBar.m_buttonOptions.m_buttonShape.m_color2;
 				if(scrollBar.natle == ScrollBarBase.xapax.dtpgo && scrollBar.natld == ScrollBarBase.xapaw.qamdn) {
 					// The button shape is shared by both buttons, so its two colors are swapped
 					// only for this draw and restored before the second button is built.
-					scrollBar.m_buttonOptions.m_buttonShape.natir = lrgbButtonColor2;
-					scrollBar.m_buttonOptions.m_buttonShape.natis = lrgbButtonColor1;
+					scrollBar.m_buttonOptions.m_buttonShape.m_color1 = lrgbButtonColor2;
+					scrollBar.m_buttonOptions.m_buttonShape.m_color2 = lrgbButtonColor1;
 				}
 				m_rd.MakeShapeListDrawData(ref scrollBar.natlf, new ElvaRo.RenderingDefinitions.PointFloat[] { new ElvaRo.RenderingDefinitions.PointFloat(iX + lbtnWidth / 2f, iButtonY + lbtnHeight / 2f)}, ChartExtensions.ToShapeSettings(scrollBar.m_buttonOptions.m_buttonShape), false, false, null, PointColoringTarget.Off);
-				scrollBar.m_buttonOptions.m_buttonShape.natir = lrgbButtonColor1;
-				scrollBar.m_buttonOptions.m_buttonShape.natis = lrgbButtonColor2;				
+				scrollBar.m_buttonOptions.m_buttonShape.m_color1 = lrgbButtonColor1;
+				scrollBar.m_buttonOptions.m_buttonShape.m_color2 = lrgbButtonColor2;				
 				if(scrollBar.natle == ScrollBarBase.xapax.dtpgp && scrollBar.natld == ScrollBarBase.xapaw.qamdo) {
-					scrollBar.m_buttonOptions.m_buttonShape.natir = lrgbButtonColor2;
-					scrollBar.m_buttonOptions.m_buttonShape.natis = lrgbButtonColor1;
+					scrollBar.m_buttonOptions.m_buttonShape.m_color1 = lrgbButtonColor2;
+					scrollBar.m_buttonOptions.m_buttonShape.m_color2 = lrgbButtonColor1;
 				}
 				m_rd.MakeShapeListDrawData(ref scrollBar.natlg, new ElvaRo.RenderingDefinitions.PointFloat[] { new ElvaRo.RenderingDefinitions.PointFloat(iX + lockowidth - lbtnWidth / 2f, iButtonY + lbtnHeight / 2f)}, ChartExtensions.ToShapeSettings(scrollBar.m_buttonOptions.m_buttonShape), false, false, null, PointColoringTarget.Off);
-				scrollBar.m_buttonOptions.m_buttonShape.natir = lrgbButtonColor1;
-				scrollBar.m_buttonOptions.m_buttonShape.natis = lrgbButtonColor2;
+				scrollBar.m_buttonOptions.m_buttonShape.m_color1 = lrgbButtonColor1;
+				scrollBar.m_buttonOptions.m_buttonShape.m_color2 = lrgbButtonColor2;
 								
 			}
 			if((scrollBar.natlh == null) || (scrollBar.natli == null)) {
@@ -177,19 +177,19 @@ namespace ElvaRo.WinForms.Charting
 				m_rd.MakeShapeListDrawData(ref scrollBar.natli, new ElvaRo.RenderingDefinitions.PointFloat[] { new ElvaRo.RenderingDefinitions.PointFloat(iX + lockowidth - lbtnWidth / 2f + offsetX, iButtonY + lbtnHeight / 2f + offsetY)}, ChartExtensions.ToShapeSettings(scrollBar.m_buttonOptions.m_symbol), false, false, null, PointColoringTarget.Off);
 			}
 			if(scrollBar.natlj == null) {
-				ColorRD lrgbButtonColor1 = scrollBar.m_scrollThumbOptions.m_buttonShape.natir;
-				ColorRD lrgbButtonColor2 = scrollBar.m_scrollThumbOptions.m_buttonShape.natis;
-				bool highlightThumb = ((scrollBar.natle == ScrollBarBase.xapax.dtpgq) || (scrollBar.natjo == UserInteractiveObject.InteractionState.Selecting && scrollBar.natld == ScrollBarBase.xapaw.qamdp));
+				ColorRD lrgbButtonColor1 = scrollBar.m_scrollThumbOptions.m_buttonShape.m_color1;
+				ColorRD lrgbButtonColor2 = scrollBar.m_scrollThumbOptions.m_buttonShape.m_color2;
+				bool highlightThumb = ((scrollBar.natle == ScrollBarBase.xapax.dtpgq) || (scrollBar.m_eInteraction == UserInteractiveObject.InteractionState.Selecting && scrollBar.natld == ScrollBarBase.xapaw.qamdp));
 				if(highlightThumb) {
-					scrollBar.m_scrollThumbOptions.m_buttonShape.natir = lrgbButtonColor2;
-					scrollBar.m_scrollThumbOptions.m_buttonShape.natis = lrgbButtonColor1;
+					scrollBar.m_scrollThumbOptions.m_buttonShape.m_color1 = lrgbButtonColor2;
+					scrollBar.m_scrollThumbOptions.m_buttonShape.m_color2 = lrgbButtonColor1;
 				}
 				// The thumb center uses the drawn length including the 10 px minimum, with integer
 				// halving.
 				m_rd.MakeShapeListDrawData(ref scrollBar.natlj, new ElvaRo.RenderingDefinitions.PointFloat[] { new ElvaRo.RenderingDefinitions.PointFloat(iThumbX + iMinThumbWidth / 2, iThumbY + iThumbHeight / 2)}, ChartExtensions.ToShapeSettings(scrollBar.m_scrollThumbOptions.m_buttonShape), false, false, null, PointColoringTarget.Off);
 				if(highlightThumb) {
-					scrollBar.m_scrollThumbOptions.m_buttonShape.natir = lrgbButtonColor1;
-					scrollBar.m_scrollThumbOptions.m_buttonShape.natis = lrgbButtonColor2;
+					scrollBar.m_scrollThumbOptions.m_buttonShape.m_color1 = lrgbButtonColor1;
+					scrollBar.m_scrollThumbOptions.m_buttonShape.m_color2 = lrgbButtonColor2;
 				}				
 			}
 			if(scrollBar.natlc)
@@ -200,8 +200,8 @@ namespace ElvaRo.WinForms.Charting
 			ibivo(rectScrollbar, lptOrg, scrollBar.m_backgroundFill, false, 
 				ElvaRo.RenderingDefinitions.RectangleRD.Empty, 0, scrollBar.m_border.m_style, 
 				(float)scrollBar.m_border.m_dWidth, 
-				scrollBar.m_border.natir,
-				scrollBar.m_border.natis, false, false);
+				scrollBar.m_border.m_color1,
+				scrollBar.m_border.m_color2, false, false);
 			bool ltIndependentButtonsEnabled = false;
 			if(scrollBar.m_buttonOptions.m_style == ScrollButtonStyle.Oval)
 				ltIndependentButtonsEnabled = true;
@@ -331,22 +331,22 @@ namespace ElvaRo.WinForms.Charting
 					scrollBar.m_lineStyle.natjn);
 			}
 			if((scrollBar.natlf == null) || (scrollBar.natlg == null)) {
-				ColorRD lrgbButtonColor1 = scrollBar.m_buttonOptions.m_buttonShape.natir;
-				ColorRD lrgbButtonColor2 = scrollBar.m_buttonOptions.m_buttonShape.natis;	
+				ColorRD lrgbButtonColor1 = scrollBar.m_buttonOptions.m_buttonShape.m_color1;
+				ColorRD lrgbButtonColor2 = scrollBar.m_buttonOptions.m_buttonShape.m_color2;	
 				if(scrollBar.natle == ScrollBarBase.xapax.dtpgo && scrollBar.natld == ScrollBarBase.xapaw.qamdn) {
-					scrollBar.m_buttonOptions.m_buttonShape.natir = lrgbButtonColor2;
-					scrollBar.m_buttonOptions.m_buttonShape.natis = lrgbButtonColor1;
+					scrollBar.m_buttonOptions.m_buttonShape.m_color1 = lrgbButtonColor2;
+					scrollBar.m_buttonOptions.m_buttonShape.m_color2 = lrgbButtonColor1;
 				}
 				m_rd.MakeShapeListDrawData(ref scrollBar.natlf, new ElvaRo.RenderingDefinitions.PointFloat[] { new ElvaRo.RenderingDefinitions.PointFloat(iX + lockowidth / 2f, iButtonH1 + lbtnHeight / 2f)}, ChartExtensions.ToShapeSettings(scrollBar.m_buttonOptions.m_buttonShape), false, false, null, PointColoringTarget.Off);
-				scrollBar.m_buttonOptions.m_buttonShape.natir = lrgbButtonColor1;
-				scrollBar.m_buttonOptions.m_buttonShape.natis = lrgbButtonColor2;				
+				scrollBar.m_buttonOptions.m_buttonShape.m_color1 = lrgbButtonColor1;
+				scrollBar.m_buttonOptions.m_buttonShape.m_color2 = lrgbButtonColor2;				
 				if(scrollBar.natle == ScrollBarBase.xapax.dtpgp && scrollBar.natld == ScrollBarBase.xapaw.qamdo) {
-					scrollBar.m_buttonOptions.m_buttonShape.natir = lrgbButtonColor2;
-					scrollBar.m_buttonOptions.m_buttonShape.natis = lrgbButtonColor1;
+					scrollBar.m_buttonOptions.m_buttonShape.m_color1 = lrgbButtonColor2;
+					scrollBar.m_buttonOptions.m_buttonShape.m_color2 = lrgbButtonColor1;
 				}
 				m_rd.MakeShapeListDrawData(ref scrollBar.natlg, new ElvaRo.RenderingDefinitions.PointFloat[] { new ElvaRo.RenderingDefinitions.PointFloat(iX + lockowidth / 2f, iButtonH2 + lbtnHeight / 2f)}, ChartExtensions.ToShapeSettings(scrollBar.m_buttonOptions.m_buttonShape), false, false, null, PointColoringTarget.Off);
-				scrollBar.m_buttonOptions.m_buttonShape.natir = lrgbButtonColor1;
-				scrollBar.m_buttonOptions.m_buttonShape.natis = lrgbButtonColor2;
+				scrollBar.m_buttonOptions.m_buttonShape.m_color1 = lrgbButtonColor1;
+				scrollBar.m_buttonOptions.m_buttonShape.m_color2 = lrgbButtonColor2;
 			}
 			if((scrollBar.natlh == null) || (scrollBar.natli == null)) {
 				float symbolAngle = (float)scrollBar.m_buttonOptions.m_symbol.m_dAngle;
@@ -371,18 +371,18 @@ namespace ElvaRo.WinForms.Charting
 				m_rd.MakeShapeListDrawData(ref scrollBar.natli, new ElvaRo.RenderingDefinitions.PointFloat[] { new ElvaRo.RenderingDefinitions.PointFloat(iX + lockowidth / 2f + offsetX, iButtonH2 + lbtnHeight / 2f + offsetY)}, ChartExtensions.ToShapeSettings(scrollBar.m_buttonOptions.m_symbol), false, false, null, PointColoringTarget.Off);
 			}
 			if(scrollBar.natlj == null) {
-				ColorRD lrgbButtonColor1 = scrollBar.m_scrollThumbOptions.m_buttonShape.natir;
-				ColorRD lrgbButtonColor2 = scrollBar.m_scrollThumbOptions.m_buttonShape.natis;
-				bool highlightThumb = ((scrollBar.natle == ScrollBarBase.xapax.dtpgq) || (scrollBar.natjo == UserInteractiveObject.InteractionState.Selecting && scrollBar.natld == ScrollBarBase.xapaw.qamdp));
+				ColorRD lrgbButtonColor1 = scrollBar.m_scrollThumbOptions.m_buttonShape.m_color1;
+				ColorRD lrgbButtonColor2 = scrollBar.m_scrollThumbOptions.m_buttonShape.m_color2;
+				bool highlightThumb = ((scrollBar.natle == ScrollBarBase.xapax.dtpgq) || (scrollBar.m_eInteraction == UserInteractiveObject.InteractionState.Selecting && scrollBar.natld == ScrollBarBase.xapaw.qamdp));
 				if(highlightThumb) {
-					scrollBar.m_scrollThumbOptions.m_buttonShape.natir = lrgbButtonColor2;
-					scrollBar.m_scrollThumbOptions.m_buttonShape.natis = lrgbButtonColor1;
+					scrollBar.m_scrollThumbOptions.m_buttonShape.m_color1 = lrgbButtonColor2;
+					scrollBar.m_scrollThumbOptions.m_buttonShape.m_color2 = lrgbButtonColor1;
 				}
 				// The thumb is centered on the bar's axis whatever its own width is.
 				m_rd.MakeShapeListDrawData(ref scrollBar.natlj, new ElvaRo.RenderingDefinitions.PointFloat[] { new ElvaRo.RenderingDefinitions.PointFloat(iThumbX + lockowidth / 2f, iThumbY + iThumbHeight / 2)}, ChartExtensions.ToShapeSettings(scrollBar.m_scrollThumbOptions.m_buttonShape), false, false, null, PointColoringTarget.Off);
 				if(highlightThumb) {
-					scrollBar.m_scrollThumbOptions.m_buttonShape.natir = lrgbButtonColor1;
-					scrollBar.m_scrollThumbOptions.m_buttonShape.natis = lrgbButtonColor2;
+					scrollBar.m_scrollThumbOptions.m_buttonShape.m_color1 = lrgbButtonColor1;
+					scrollBar.m_scrollThumbOptions.m_buttonShape.m_color2 = lrgbButtonColor2;
 				}				
 			}
 			if(scrollBar.natlc)
@@ -392,8 +392,8 @@ namespace ElvaRo.WinForms.Charting
 			ibivo(rectScrollbar, lptOrg, scrollBar.m_backgroundFill, false, 
 				ElvaRo.RenderingDefinitions.RectangleRD.Empty, 0, scrollBar.m_border.m_style, 
 				(float)scrollBar.m_border.m_dWidth, 
-				scrollBar.m_border.natir,
-				scrollBar.m_border.natis, false, false);
+				scrollBar.m_border.m_color1,
+				scrollBar.m_border.m_color2, false, false);
 			bool ltIndependentButtonsEnabled = false;
 			if(scrollBar.m_buttonOptions.m_style == ScrollButtonStyle.Oval)
 				ltIndependentButtonsEnabled = true;
@@ -522,7 +522,7 @@ namespace ElvaRo.WinForms.Charting
 					item.m_customMessages.Add(string.Format("{0}" + Environment.NewLine + "{2}" + Environment.NewLine + "{4}" + Environment.NewLine + "{6}", gtazj.ekhtl<MessageType>(type), Environment.NewLine, details, Environment.NewLine, source, Environment.NewLine, DateTime.Now));
 					// The 10000 ms timer is created and started only when ChartTools.whyos returns
 					// false for it. Each tick then removes one message per view.
-					if (!ChartTools.whyos(m_SetChartMessageAsCustomMessageTimer))
+					if (!ChartTools.IsTimerEnabled(m_SetChartMessageAsCustomMessageTimer))
 					{
 						ibifo(ref m_SetChartMessageAsCustomMessageTimer, CustomMessageTimer_Tick, 10000, false);
 						m_SetChartMessageAsCustomMessageTimer.Start();

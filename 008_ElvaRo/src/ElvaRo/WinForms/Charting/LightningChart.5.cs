@@ -971,7 +971,7 @@ namespace ElvaRo.WinForms.Charting
 
 		private bool VerifySeriesBelongsToAndOptionallySetUpCachedAxesIfNeeded(PointLineSeries3D series)
 		{
-			if (series == null || series.Chart != this)
+			if (series == null || series.m_Chart != this)
 			{
 				return false;
 			}
@@ -986,7 +986,7 @@ namespace ElvaRo.WinForms.Charting
 		}
 		private bool VerifyModelBelongsToAndOptionallySetUpCachedAxesIfNeeded(MeshModel meshModel)
 		{
-			if (meshModel == null || meshModel.Chart != this)
+			if (meshModel == null || meshModel.m_Chart != this)
 			{
 				return false;
 			}

@@ -16,19 +16,19 @@ namespace ElvaRo.WinForms.Charting
         private void ibipe(out System.Collections.Generic.List<BatchTextDrawItem> dxsxw)
         {
             m_rd.DisableAuxDepthStencilSurface();
-            m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.View, lmtbs.m_camera.natue);
-            m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.Projection, lmtbs.m_camera.natuh);
+            m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.View, lmtbs.m_camera.matView);
+            m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.Projection, lmtbs.m_camera.matProjection);
             // The same setting is switched to dlhno at the end of the method, so everything
             // between runs with dlhnm.
-            m_rd.SetRenderState<global::gtarb>(ElvaRo.RenderingDefinitions.RenderState.CullMode, global::gtarb.dlhnm);
+            m_rd.SetRenderState<ElvaRo.RenderingDefinitions.Cull>(ElvaRo.RenderingDefinitions.RenderState.CullMode, ElvaRo.RenderingDefinitions.Cull.None);
             m_rd.SetMaterial(lmtbs.natyp);
-            System.Collections.Generic.List<global::BatchTextDrawItem> list1, list2, list3, list4;
-            System.Collections.Generic.List<global::BatchTextDrawItem> textLists, crosshairTextLists;
-            global::BatchTextDrawItem slAxis, slCrosshair;
-            list1 = new System.Collections.Generic.List<global::BatchTextDrawItem>();
-            list2 = new System.Collections.Generic.List<global::BatchTextDrawItem>();
-            list3 = new System.Collections.Generic.List<global::BatchTextDrawItem>();
-            list4 = new System.Collections.Generic.List<global::BatchTextDrawItem>();
+            System.Collections.Generic.List<ElvaRo.RenderingDefinitions.BatchTextDrawItem> list1, list2, list3, list4;
+            System.Collections.Generic.List<ElvaRo.RenderingDefinitions.BatchTextDrawItem> textLists, crosshairTextLists;
+            ElvaRo.RenderingDefinitions.BatchTextDrawItem slAxis, slCrosshair;
+            list1 = new System.Collections.Generic.List<ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
+            list2 = new System.Collections.Generic.List<ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
+            list3 = new System.Collections.Generic.List<ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
+            list4 = new System.Collections.Generic.List<ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
             slAxis = null;
             textLists = null;
             slCrosshair = null;
@@ -147,7 +147,7 @@ namespace ElvaRo.WinForms.Charting
 
             dxsxw = list1;
 
-            m_rd.SetRenderState<global::gtarb>(ElvaRo.RenderingDefinitions.RenderState.CullMode, global::gtarb.dlhno);
+            m_rd.SetRenderState<ElvaRo.RenderingDefinitions.Cull>(ElvaRo.RenderingDefinitions.RenderState.CullMode, ElvaRo.RenderingDefinitions.Cull.Counterclockwise);
         }
 	}
 }

@@ -94,7 +94,7 @@ namespace ElvaRo.WinForms.Charting
 
                 // Colour 1 is the axis colour. Colours 2 and 3 both start from the drag nib colour
                 // and only differ once a highlight below recolours one of them.
-                int lAxisColor1 = axis.nauyt.ToArgb();
+                int lAxisColor1 = axis.m_axisColor.ToArgb();
                 int lAxisColor2 = axis.m_axisDragNib.natja.ToArgb();
                 int lAxisColor3 = axis.m_axisDragNib.natja.ToArgb();
                 // Six segments are passed to xwzen together with the three colours and the
@@ -1191,7 +1191,7 @@ namespace ElvaRo.WinForms.Charting
                 // draw axis line.
                 m_rd.Update3DAxisPosition(ref lrftAxisDrawing, ref lArrayIndex, ref lAxisCorner1,
                     ref lAxisCorner2, ref lAxisCorner3, ref lAxisCorner4,
-                    ref lmtbs.m_camera.natug, lbDrawFlag);
+                    ref lmtbs.m_camera.relativeViewPos, lbDrawFlag);
 
                 // SharpDX BoundingBox takes the minimum and then the maximum, so this box is only
                 // meaningful when corner 1 is componentwise below corner 4.
@@ -1209,7 +1209,7 @@ namespace ElvaRo.WinForms.Charting
                     m_rd.Update3DAxisNibPosition(ref lRDclrAxisDrawing, ref lArrayIndex,
                    ref lHandleCorner1, ref lHandleCorner2,
                    ref lHandleCorner3, ref lHandleCorner4,
-                   ref lmtbs.m_camera.natug, lbDrawFlag);
+                   ref lmtbs.m_camera.relativeViewPos, lbDrawFlag);
 
                     // On a reversed axis the two boxes swap, so nauxi and nauxj keep following the
                     // same axis ends rather than the same pieces of geometry.
@@ -1236,7 +1236,7 @@ namespace ElvaRo.WinForms.Charting
                     m_rd.Update3DAxisNibPosition(ref lRDrtfRectangle, ref lArrayIndex,
                    ref lRectCorner1, ref lRectCorner2,
                    ref lRectCorner3, ref lRectCorner4,
-                   ref lmtbs.m_camera.natug, lbDrawFlag);
+                   ref lmtbs.m_camera.relativeViewPos, lbDrawFlag);
                 }
 
                 // Half the view dimensions, taken from m_view3D rather than lmtbs.
@@ -1348,8 +1348,8 @@ namespace ElvaRo.WinForms.Charting
                 string lstrFormat = axis.m_strLabelsNumberFormat;
                 // Screen positions of the axis ends. Their distance drives division spacing and
                 // label size fitting.
-                SharpDX.Vector2 lRDpntAxisStartCorner = lmtbs.ysdat(lAxisCorner1, false);
-                SharpDX.Vector2 lRDpntAxisEndCorner = lmtbs.ysdat(lAxisCorner2, false);
+                SharpDX.Vector2 lRDpntAxisStartCorner = lmtbs.Convert3DWorldCoordToScreenCoord(lAxisCorner1, false);
+                SharpDX.Vector2 lRDpntAxisEndCorner = lmtbs.Convert3DWorldCoordToScreenCoord(lAxisCorner2, false);
 
                 String lstrTimeFormat = axis.m_strLabelsTimeFormat;
 
@@ -1404,7 +1404,7 @@ namespace ElvaRo.WinForms.Charting
                         // read.
                         if (axis.nauyi == true)
                         {
-                            axis.nnmev();
+                            axis.UpdateSortedCustomAxisTickList();
                         }
 
                         IList<CustomAxisTick> lheTick = axis.nauye;
@@ -1451,12 +1451,12 @@ namespace ElvaRo.WinForms.Charting
                     }
                     else if (lbScaleTypeLogarithmic)
                     {
-                        axis.nauya = axis.nnmem();
+                        axis.nauya = axis.CalculateMajorTicksLog();
                     }
                     else
                     {
                         // The division count depends on the pixel length of the axis on screen.
-                        axis.nauya = axis.nnmel(axis.m_dMinimum,
+                        axis.nauya = axis.CalculateMajorTicks(axis.m_dMinimum,
                             axis.m_dMaximum, (int)v.Length());
 
                         lintLength = axis.nauya.Length;
@@ -1477,7 +1477,7 @@ namespace ElvaRo.WinForms.Charting
 
                             double tempval = 0d;
 
-                            axis.nnmeq((axis.m_dMaximum - axis.m_dMinimum) /
+                            axis.CalculateAutolabelsFormat((axis.m_dMaximum - axis.m_dMinimum) /
                                 (lintDivsLength - 1), ref lstrAutoPrecision,
                                 ref tempval, double.NaN);
 
@@ -1544,7 +1544,7 @@ namespace ElvaRo.WinForms.Charting
 
                     m_view3D.ysdal();
 
-                    m_rd.qodnp(m_view3D.m_camera.natuo);
+                    m_rd.qodnp(m_view3D.m_camera.matViewProjection);
                 }
 
                 for (int linti = 0; linti < lAxisCoordinateCount; linti++)
@@ -1585,7 +1585,7 @@ namespace ElvaRo.WinForms.Charting
                             if (lheTick == null || lheintvisibleline < 1)
                             {
                                 if (axis.nauyi == true)
-                                { axis.nnmev(); }
+                                { axis.UpdateSortedCustomAxisTickList(); }
 
                                 lheTick = axis.nauye;
 
@@ -1707,19 +1707,19 @@ namespace ElvaRo.WinForms.Charting
                             {
                                 bpnt1 = One + btrans1;
 
-                                pnt1 = ChartExtensions.Vector2ToPointRD(lmtbs.ysdat(Two, false));
+                                pnt1 = ChartExtensions.Vector2ToPointRD(lmtbs.Convert3DWorldCoordToScreenCoord(Two, false));
                             }
                             else
                             {
                                 bpnt1 = Two + btrans1;
 
-                                pnt1 = ChartExtensions.Vector2ToPointRD(lmtbs.ysdat(One, false));
+                                pnt1 = ChartExtensions.Vector2ToPointRD(lmtbs.Convert3DWorldCoordToScreenCoord(One, false));
                             }
 
-                            bpnt2 = lmtbs.ysdat(bpnt1, false);
+                            bpnt2 = lmtbs.Convert3DWorldCoordToScreenCoord(bpnt1, false);
 
                             // The nullify output is ignored.
-                            string lstrCurrLabel = axis.nnmez(ldbDivPos,
+                            string lstrCurrLabel = axis.DoFormatLabelValue(ldbDivPos,
                               lstrTimeFormat, lstrFormat,
                               out bool nullify);
 
@@ -1732,8 +1732,8 @@ namespace ElvaRo.WinForms.Charting
                             // the angle in radians.
                             PointFloat labelcenter = ibiqm(pnt2, pnt1, Sizeii, larratan);
 
-                            axis.nauwz.Add(new global::BatchTextDrawItem(axis, null, lstrCurrLabel,
-                                labelcenter, lfntLabelsFont, axis.nauyu, ElvaRo.RenderingDefinitions.Alignment.Center,
+                            axis.nauwz.Add(new ElvaRo.RenderingDefinitions.BatchTextDrawItem(axis, null, lstrCurrLabel,
+                                labelcenter, lfntLabelsFont, axis.m_labelsFontColor, ElvaRo.RenderingDefinitions.Alignment.Center,
                                 ElvaRo.RenderingDefinitions.Alignment.Center, axis.m_dLabelsAngle, ref Size, false));
                         }
                     }
@@ -1745,7 +1745,7 @@ namespace ElvaRo.WinForms.Charting
 
                     m_view3D.ysdal();
 
-                    m_rd.qodnp(m_view3D.m_camera.natuo);
+                    m_rd.qodnp(m_view3D.m_camera.matViewProjection);
                 }
 
                 // For custom ticks, when xwzee() returns 11, nauwx is replaced by a buffer built
@@ -1764,8 +1764,8 @@ namespace ElvaRo.WinForms.Charting
                     }
 
                     global::ElvaRo.RenderingEngine.DrawData tmppix = m_rd.MakeLineDrawData3D(ldrfDivPositionsLvl3, true,
-                            1f, global::gtasb.gnode, global::LinePattern.Solid,
-                            1, global::LineAntialias.bvrat,
+                            1f, global::gtasb.gnode, ElvaRo.RenderingDefinitions.LinePattern.Solid,
+                            1, ElvaRo.RenderingDefinitions.LineAntialias.Normal,
                             tmppixcolors, global::gtasd.nkutr);
 
                     ChartExtensions.SafeDispose(axis.nauwx);
@@ -1835,8 +1835,8 @@ namespace ElvaRo.WinForms.Charting
                     SharpDX.Vector3 lfirstpoint = lAxisStartCornerLight + laxistitletrans;
                     SharpDX.Vector3 lsecondpoint = lAxisEndCornerLight + laxistitletrans;
 
-                    SharpDX.Vector2 lfirstpointref = lmtbs.ysdat(lfirstpoint, false);
-                    SharpDX.Vector2 lsecondpointref = lmtbs.ysdat(lsecondpoint, false);
+                    SharpDX.Vector2 lfirstpointref = lmtbs.Convert3DWorldCoordToScreenCoord(lfirstpoint, false);
+                    SharpDX.Vector2 lsecondpointref = lmtbs.Convert3DWorldCoordToScreenCoord(lsecondpoint, false);
 
                     // The npnys result is converted to degrees and negated, then the title's own
                     // angle is added. Example: π/2 from npnys and a title angle of 10 give -80.
@@ -1883,13 +1883,13 @@ namespace ElvaRo.WinForms.Charting
                     // be remeasured.
                     if (axis.m_title.natzp == RectangleRD.Empty)
                     {
-                        axis.m_title.natzp = lmtgt.Invoke(axis.m_title.m_strTitleText, axis.m_title.natjb);
+                        axis.m_title.natzp = lmtgt.Invoke(axis.m_title.m_strTitleText, axis.m_title.m_font);
                     }
 
-                    SharpDX.Vector2 center = lmtbs.ysdat(lAxisTitleStartCorner, false);
+                    SharpDX.Vector2 center = lmtbs.Convert3DWorldCoordToScreenCoord(lAxisTitleStartCorner, false);
                     PointFloat lcenter = new PointFloat(center.X, center.Y);
-                    axis.nauxc = new global::BatchTextDrawItem(axis.m_title, axis.m_title, axis.m_title.m_strTitleText,
-                      lcenter, axis.m_title.natjb, axis.m_title.natja, ElvaRo.RenderingDefinitions.Alignment.Center,
+                    axis.nauxc = new ElvaRo.RenderingDefinitions.BatchTextDrawItem(axis.m_title, axis.m_title, axis.m_title.m_strTitleText,
+                      lcenter, axis.m_title.m_font, axis.m_title.m_color, ElvaRo.RenderingDefinitions.Alignment.Center,
                       ElvaRo.RenderingDefinitions.Alignment.Center, angle, ref axis.m_title.natzp, false);
 
                     axis.m_title.natzl = angle;
@@ -1897,17 +1897,17 @@ namespace ElvaRo.WinForms.Charting
                     // natzv is the integer rectangle centred on the projected anchor. Example:
                     // centre (200, 150) with size 80 x 20 gives (160, 140, 80, 20). The int cast
                     // truncates toward zero.
-                    axis.m_title.natzv.X = (int)(lcenter.X - axis.m_title.natzp.Width / 2.0f);
+                    axis.m_title.m_rectDraw.X = (int)(lcenter.X - axis.m_title.natzp.Width / 2.0f);
 
-                    axis.m_title.natzv.Y = (int)(lcenter.Y - axis.m_title.natzp.Height / 2.0f);
+                    axis.m_title.m_rectDraw.Y = (int)(lcenter.Y - axis.m_title.natzp.Height / 2.0f);
 
-                    axis.m_title.natzv.Width = (int)axis.m_title.natzp.Width;
+                    axis.m_title.m_rectDraw.Width = (int)axis.m_title.natzp.Width;
 
-                    axis.m_title.natzv.Height = (int)axis.m_title.natzp.Height;
+                    axis.m_title.m_rectDraw.Height = (int)axis.m_title.natzp.Height;
 
                     // Shadow entries are generated from the title label and kept with it until the
                     // next rebuild.
-                    axis.nauxe = new List<global::BatchTextDrawItem>();
+                    axis.nauxe = new List<ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
 
                     axis.nauxe.AddRange(axis.m_title.m_shadow.pchmz(axis.nauxc));
                 }
@@ -1918,8 +1918,8 @@ namespace ElvaRo.WinForms.Charting
                     SharpDX.Vector3 lfirstpoint = lAxisStartCornerLight + ldistanceunitstoaxisshift;
                     SharpDX.Vector3 lsecondpoint = lAxisEndCornerLight + ldistanceunitstoaxisshift;
 
-                    SharpDX.Vector2 lfirstpointref = lmtbs.ysdat(lfirstpoint, false);
-                    SharpDX.Vector2 lsecondpointref = lmtbs.ysdat(lsecondpoint, false);
+                    SharpDX.Vector2 lfirstpointref = lmtbs.Convert3DWorldCoordToScreenCoord(lfirstpoint, false);
+                    SharpDX.Vector2 lsecondpointref = lmtbs.Convert3DWorldCoordToScreenCoord(lsecondpoint, false);
 
                     double angle = (-180 * MathRoutines.CalcAngleOfLineVectorFloat(new PointFloat(lfirstpointref.X, lfirstpointref.Y),
                      new PointFloat(lsecondpointref.X, lsecondpointref.Y)) / Math.PI) + axis.m_units.m_dAngle;
@@ -1956,15 +1956,15 @@ namespace ElvaRo.WinForms.Charting
                     // Same one-time size measurement and caching as for the title.
                     if (axis.m_units.natzp == RectangleRD.Empty)
                     {
-                        axis.m_units.natzp = lmtgt.Invoke(axis.m_units.m_strTitleText, axis.m_units.natjb);
+                        axis.m_units.natzp = lmtgt.Invoke(axis.m_units.m_strTitleText, axis.m_units.m_font);
                     }
 
-                    SharpDX.Vector2 center = lmtbs.ysdat(lAxisUnitsStartCorner, false);
+                    SharpDX.Vector2 center = lmtbs.Convert3DWorldCoordToScreenCoord(lAxisUnitsStartCorner, false);
                     PointFloat lcenter = new PointFloat(center.X, center.Y);
-                    axis.nauxd = new global::BatchTextDrawItem(axis.m_units, axis.m_units, axis.m_units.m_strTitleText,
-                      lcenter, axis.m_units.natjb, axis.m_units.natja, ElvaRo.RenderingDefinitions.Alignment.Center,
+                    axis.nauxd = new ElvaRo.RenderingDefinitions.BatchTextDrawItem(axis.m_units, axis.m_units, axis.m_units.m_strTitleText,
+                      lcenter, axis.m_units.m_font, axis.m_units.m_color, ElvaRo.RenderingDefinitions.Alignment.Center,
                       ElvaRo.RenderingDefinitions.Alignment.Center, angle, ref axis.m_units.natzp, false);
-                    axis.nauxf = new List<global::BatchTextDrawItem>();
+                    axis.nauxf = new List<ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
 
                     axis.nauxf.AddRange(axis.m_units.m_shadow.pchmz(axis.nauxd));
                 }
@@ -2007,7 +2007,7 @@ namespace ElvaRo.WinForms.Charting
                     }
                     else
                     {
-                        axis.nauxc.m_color = axis.m_title.natja;
+                        axis.nauxc.m_color = axis.m_title.m_color;
                     }
                 }
             }
@@ -2016,12 +2016,12 @@ namespace ElvaRo.WinForms.Charting
             // Render state for the axis geometry. ibiqn(false) here is paired with ibiqn(true)
             // after the title and units boxes.
             m_rd.EnableAntiAlias(true);
-            m_rd.SetRenderState<global::gtarh>(ElvaRo.RenderingDefinitions.RenderState.kexzm, global::gtarh.kmmkt);
-            m_rd.SetRenderState<global::gtarh>(ElvaRo.RenderingDefinitions.RenderState.BlendOperation, global::gtarh.kmmkt);
-            m_rd.SetRenderState<global::gtarf>(ElvaRo.RenderingDefinitions.RenderState.kexzl, global::gtarf.xwmww);
-            m_rd.SetRenderState<global::gtarf>(ElvaRo.RenderingDefinitions.RenderState.DestinationBlend, global::gtarf.xwmww);
-            m_rd.SetRenderState<global::gtarf>(ElvaRo.RenderingDefinitions.RenderState.kexzk, global::gtarf.xwmwv);
-            m_rd.SetRenderState<global::gtarf>(ElvaRo.RenderingDefinitions.RenderState.SourceBlend, global::gtarf.xwmwv);
+            m_rd.SetRenderState<ElvaRo.RenderingDefinitions.BlendOperation>(ElvaRo.RenderingDefinitions.RenderState.kexzm, ElvaRo.RenderingDefinitions.BlendOperation.Add);
+            m_rd.SetRenderState<ElvaRo.RenderingDefinitions.BlendOperation>(ElvaRo.RenderingDefinitions.RenderState.BlendOperation, ElvaRo.RenderingDefinitions.BlendOperation.Add);
+            m_rd.SetRenderState<ElvaRo.RenderingDefinitions.BlendOption>(ElvaRo.RenderingDefinitions.RenderState.kexzl, ElvaRo.RenderingDefinitions.BlendOption.InverseSourceAlpha);
+            m_rd.SetRenderState<ElvaRo.RenderingDefinitions.BlendOption>(ElvaRo.RenderingDefinitions.RenderState.DestinationBlend, ElvaRo.RenderingDefinitions.BlendOption.InverseSourceAlpha);
+            m_rd.SetRenderState<ElvaRo.RenderingDefinitions.BlendOption>(ElvaRo.RenderingDefinitions.RenderState.kexzk, ElvaRo.RenderingDefinitions.BlendOption.SourceAlpha);
+            m_rd.SetRenderState<ElvaRo.RenderingDefinitions.BlendOption>(ElvaRo.RenderingDefinitions.RenderState.SourceBlend, ElvaRo.RenderingDefinitions.BlendOption.SourceAlpha);
             ibiqn(false);
 
             // The axis line is always drawn. Handles and minor ticks use the same conditions under
@@ -2040,10 +2040,10 @@ namespace ElvaRo.WinForms.Charting
             { m_rd.DrawWith3DDrawData(axis.nauwx); }
 
             // The states are switched again before the title and units boxes.
-            m_rd.SetRenderState<global::gtarf>(ElvaRo.RenderingDefinitions.RenderState.kexzl, global::gtarf.xwmww);
-            m_rd.SetRenderState<global::gtarf>(ElvaRo.RenderingDefinitions.RenderState.DestinationBlend, global::gtarf.xwmwr);
-            m_rd.SetRenderState<global::gtarf>(ElvaRo.RenderingDefinitions.RenderState.kexzk, global::gtarf.xwmws);
-            m_rd.SetRenderState<global::gtarf>(ElvaRo.RenderingDefinitions.RenderState.SourceBlend, global::gtarf.xwmws);
+            m_rd.SetRenderState<ElvaRo.RenderingDefinitions.BlendOption>(ElvaRo.RenderingDefinitions.RenderState.kexzl, ElvaRo.RenderingDefinitions.BlendOption.InverseSourceAlpha);
+            m_rd.SetRenderState<ElvaRo.RenderingDefinitions.BlendOption>(ElvaRo.RenderingDefinitions.RenderState.DestinationBlend, ElvaRo.RenderingDefinitions.BlendOption.Zero);
+            m_rd.SetRenderState<ElvaRo.RenderingDefinitions.BlendOption>(ElvaRo.RenderingDefinitions.RenderState.kexzk, ElvaRo.RenderingDefinitions.BlendOption.One);
+            m_rd.SetRenderState<ElvaRo.RenderingDefinitions.BlendOption>(ElvaRo.RenderingDefinitions.RenderState.SourceBlend, ElvaRo.RenderingDefinitions.BlendOption.One);
 
             // Tracks whether any box was drawn, so xwzal runs at most once and the states below
             // are restored only when needed.
@@ -2063,8 +2063,8 @@ namespace ElvaRo.WinForms.Charting
 
                 ibivo(h, new PointFloat(0.5f, 0.5f), axis.m_title.m_fill, false,
                     RectangleRD.Empty, axis.nauxc.m_dAngle, axis.m_title.m_border.m_style,
-                    (float)axis.m_title.m_border.m_dWidth, axis.m_title.m_border.natir,
-                    axis.m_title.m_border.natis, false, false);
+                    (float)axis.m_title.m_border.m_dWidth, axis.m_title.m_border.m_color1,
+                    axis.m_title.m_border.m_color2, false, false);
             }
 
             if (axis.nauxd != null && axis.m_units != null)
@@ -2081,16 +2081,16 @@ namespace ElvaRo.WinForms.Charting
 
                 ibivo(h, new PointFloat(0.5f, 0.5f), axis.m_units.m_fill, false,
                     RectangleRD.Empty, axis.nauxd.m_dAngle, axis.m_units.m_border.m_style,
-                    (float)axis.m_units.m_border.m_dWidth, axis.m_units.m_border.natir,
-                    axis.m_units.m_border.natis, false, false);
+                    (float)axis.m_units.m_border.m_dWidth, axis.m_units.m_border.m_color1,
+                    axis.m_units.m_border.m_color2, false, false);
             }
 
             // Restores state only when a title or units box was drawn.
             if (lbReturn1)
             {
-                m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.View, m_view3D.m_camera.natue);
-                m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.Projection, m_view3D.m_camera.natuh);
-                m_rd.SetRenderState<global::ZBufferType>(ElvaRo.RenderingDefinitions.RenderState.ZEnable, global::ZBufferType.UseZBuffer);
+                m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.View, m_view3D.m_camera.matView);
+                m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.Projection, m_view3D.m_camera.matProjection);
+                m_rd.SetRenderState<ElvaRo.RenderingDefinitions.ZBufferType>(ElvaRo.RenderingDefinitions.RenderState.ZEnable, ElvaRo.RenderingDefinitions.ZBufferType.UseZBuffer);
                 m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.ZWriteEnable, true);
             }
 

@@ -221,5 +221,20 @@ namespace ElvaRo.WinForms.Charting
 		internal Views.ViewPolar.ViewPolar m_viewPolar;
 		internal Views.ViewSmith.ViewSmith m_viewSmith;
 		internal Views.ViewXY.ViewXY m_viewXY;
+		internal ElvaRo.RenderingEngine.IRenderingEngine m_reGDI;
+		internal byte[] _featureNumbers;
+		internal float lmtde;
+		internal ElvaRo.RenderingDefinitions.Double2 lmtfd;
+		internal ScrollBarBase m_currentlyInteractingScrollBar;
+		internal int m_updateCounter;
+		internal int lmtdf;
+		internal int lmtds;
+		internal double lmtcx;
+		internal ElvaRo.RenderingDefinitions.RectangleRD lmtlo;
+		internal int m_iChartHeightPx;
+		internal int m_iChartWidthPx;
+		internal int m_iIndendedNextTick;
+		internal bool isPrinting;
+		internal ElvaRo.RenderingDefinitions.Double2 m_d2MousePosition;
 	}
 }

@@ -133,9 +133,9 @@ namespace ElvaRo.WinForms.Charting
                 {
                     return false;
                 }
-                xAxis = model.natwa;
-                yAxis = model.natwb;
-                zAxis = model.natwc;
+                xAxis = model.m_xAxis;
+                yAxis = model.m_yAxis;
+                zAxis = model.m_zAxis;
             }
 
             double width = m_view3D.m_dimensions.m_dWidth;
@@ -279,7 +279,7 @@ namespace ElvaRo.WinForms.Charting
                 m_rd.DrawRotatedStringBatch(lmtjm, false);
             }
             m_rd.DrawRotatedStringBatch(lmtjn, false);
-            ExtensionsClass.DisposeAllAndClear<global::BatchTextDrawItem>(lmtjm);
+            ExtensionsClass.DisposeAllAndClear<ElvaRo.RenderingDefinitions.BatchTextDrawItem>(lmtjm);
 
             m_view3D.ysdal();
             m_rd.SetClipRect(ElvaRo.RenderingDefinitions.RectangleRD.Empty);
@@ -349,14 +349,14 @@ namespace ElvaRo.WinForms.Charting
             m_view3D.myxne(m_title, m_view3D.m_legendBox3D, ref lmtkp, ref lmtkq, ref lmtkr, ref lmtks);
             lmtil.twwik(this, m_view3D.m_legendBox3D, legendOffset);
 
-            m_rd.SetRenderState<global::ZBufferType>(ElvaRo.RenderingDefinitions.RenderState.ZEnable, global::ZBufferType.techf);
+            m_rd.SetRenderState<ElvaRo.RenderingDefinitions.ZBufferType>(ElvaRo.RenderingDefinitions.RenderState.ZEnable, ElvaRo.RenderingDefinitions.ZBufferType.UseZBuffer);
             m_rd.SetRenderState<ElvaRo.RenderingDefinitions.ShadeMode>(ElvaRo.RenderingDefinitions.RenderState.ShadeMode, ChartExtensions.ToShading(ShadeMode.Gouraud));
 
             ElvaRo.RenderingDefinitions.RectangleRD previousViewport = ElvaRo.RenderingDefinitions.RectangleRD.Empty;
             m_rd.SetClipRect(previousViewport);
             ibiis();
             m_rd.qodov(m_view3D.m_iMarginLeft, m_view3D.m_iMarginTop, m_view3D.m_iMarginRight, m_view3D.m_iMarginBottom);
-            m_rd.SetRenderState<global::ZBufferType>(ElvaRo.RenderingDefinitions.RenderState.ZEnable, global::ZBufferType.UseZBuffer);
+            m_rd.SetRenderState<ElvaRo.RenderingDefinitions.ZBufferType>(ElvaRo.RenderingDefinitions.RenderState.ZEnable, ElvaRo.RenderingDefinitions.ZBufferType.UseZBuffer);
 
             ElvaRo.RenderingDefinitions.RectangleRD viewRect = m_view3D.natog;
             previousViewport = m_rd.SetViewPort(viewRect);
@@ -365,7 +365,7 @@ namespace ElvaRo.WinForms.Charting
 
             m_view3D.m_camera.kaymj();
             m_rd.PrepareFor3D(m_view3D.m_bUseFlatShading);
-            m_rd.qodnp(m_view3D.m_camera.natuo);
+            m_rd.qodnp(m_view3D.m_camera.matViewProjection);
             m_rd.EnableAntiAlias(true);
 
             int surfaceGridCount = m_view3D.m_listSurfaceGridSeries3D != null ? m_view3D.m_listSurfaceGridSeries3D.Count : 0;
@@ -456,8 +456,8 @@ namespace ElvaRo.WinForms.Charting
                 if (m_rd.CurrentEffectLoaded())
                 {
                     m_rd.CurrentEffectSetTechnique(global::gtbbp.ljpln(83294));
-                    m_rd.CurrentEffectSetValue(global::gtbbp.ljpln(83274), m_view3D.m_camera.natuo);
-                    m_rd.CurrentEffectSetValue(global::gtbbp.ljpln(83134), m_view3D.m_camera.natug);
+                    m_rd.CurrentEffectSetValue(global::gtbbp.ljpln(83274), m_view3D.m_camera.matViewProjection);
+                    m_rd.CurrentEffectSetValue(global::gtbbp.ljpln(83134), m_view3D.m_camera.relativeViewPos);
                     m_rd.CurrentEffectSetValue(global::gtbbp.ljpln(83114), 0);
                     m_rd.CurrentEffectSetValue(global::gtbbp.ljpln(83094), (float)(-m_view3D.m_dimensions.m_dWidth / 2d));
                     m_rd.CurrentEffectSetValue(global::gtbbp.ljpln(83099), (float)(-m_view3D.m_dimensions.m_dHeight / 2d));
@@ -472,25 +472,25 @@ namespace ElvaRo.WinForms.Charting
                 m_rd.CurrentEffectSet(null);
             }
 
-            m_rd.SetRenderState<global::gtarh>(ElvaRo.RenderingDefinitions.RenderState.BlendOperation, global::gtarh.kmmkt);
-            m_rd.SetRenderState<global::gtarh>(ElvaRo.RenderingDefinitions.RenderState.kexzm, global::gtarh.kmmkt);
-            m_rd.SetRenderState<global::gtarf>(ElvaRo.RenderingDefinitions.RenderState.SourceBlend, global::gtarf.xwmws);
-            m_rd.SetRenderState<global::gtarf>(ElvaRo.RenderingDefinitions.RenderState.kexzk, global::gtarf.xwmws);
-            m_rd.SetRenderState<global::gtarf>(ElvaRo.RenderingDefinitions.RenderState.DestinationBlend, global::gtarf.xwmww);
-            m_rd.SetRenderState<global::gtarf>(ElvaRo.RenderingDefinitions.RenderState.kexzl, global::gtarf.xwmww);
+            m_rd.SetRenderState<ElvaRo.RenderingDefinitions.BlendOperation>(ElvaRo.RenderingDefinitions.RenderState.BlendOperation, ElvaRo.RenderingDefinitions.BlendOperation.Add);
+            m_rd.SetRenderState<ElvaRo.RenderingDefinitions.BlendOperation>(ElvaRo.RenderingDefinitions.RenderState.kexzm, ElvaRo.RenderingDefinitions.BlendOperation.Add);
+            m_rd.SetRenderState<ElvaRo.RenderingDefinitions.BlendOption>(ElvaRo.RenderingDefinitions.RenderState.SourceBlend, ElvaRo.RenderingDefinitions.BlendOption.One);
+            m_rd.SetRenderState<ElvaRo.RenderingDefinitions.BlendOption>(ElvaRo.RenderingDefinitions.RenderState.kexzk, ElvaRo.RenderingDefinitions.BlendOption.One);
+            m_rd.SetRenderState<ElvaRo.RenderingDefinitions.BlendOption>(ElvaRo.RenderingDefinitions.RenderState.DestinationBlend, ElvaRo.RenderingDefinitions.BlendOption.InverseSourceAlpha);
+            m_rd.SetRenderState<ElvaRo.RenderingDefinitions.BlendOption>(ElvaRo.RenderingDefinitions.RenderState.kexzl, ElvaRo.RenderingDefinitions.BlendOption.InverseSourceAlpha);
             m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.AlphaBlendEnable, true);
-            m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.View, m_view3D.m_camera.natue);
-            m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.Projection, m_view3D.m_camera.natuh);
+            m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.View, m_view3D.m_camera.matView);
+            m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.Projection, m_view3D.m_camera.matProjection);
 
             ibipb();
 
-            List<global::BatchTextDrawItem> overlayPrimitives;
+            List<ElvaRo.RenderingDefinitions.BatchTextDrawItem> overlayPrimitives;
             ibipe(out overlayPrimitives);
 
-            m_rd.SetRenderState<global::gtarf>(ElvaRo.RenderingDefinitions.RenderState.SourceBlend, global::gtarf.xwmwv);
-            m_rd.SetRenderState<global::gtarf>(ElvaRo.RenderingDefinitions.RenderState.DestinationBlend, global::gtarf.xwmww);
+            m_rd.SetRenderState<ElvaRo.RenderingDefinitions.BlendOption>(ElvaRo.RenderingDefinitions.RenderState.SourceBlend, ElvaRo.RenderingDefinitions.BlendOption.SourceAlpha);
+            m_rd.SetRenderState<ElvaRo.RenderingDefinitions.BlendOption>(ElvaRo.RenderingDefinitions.RenderState.DestinationBlend, ElvaRo.RenderingDefinitions.BlendOption.InverseSourceAlpha);
 
-            if (m_view3D.kpbty)
+            if (m_view3D.m_bSortingDirty)
             {
                 UpdateWallOrdering3D();
             }
@@ -512,17 +512,17 @@ namespace ElvaRo.WinForms.Charting
                 m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.ClipPlaneEnable, 0);
             }
 
-            List<global::BatchTextDrawItem> seriesPrimitives = null;
+            List<ElvaRo.RenderingDefinitions.BatchTextDrawItem> seriesPrimitives = null;
             m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.Lighting, true);
             ibipt();
 
             if (_featureNumbers[3] > 0)
             {
                 ibiqa(MeshModelRenderingOrder.BeforeSeries);
-                seriesPrimitives = new List<global::BatchTextDrawItem>();
+                seriesPrimitives = new List<ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
                 ibips(out seriesPrimitives, maxPaletteSteps, directionalLightCount, pointLightCount);
                 ibiqa(MeshModelRenderingOrder.AfterSeries);
-                m_rd.SetRenderState<global::ZBufferType>(ElvaRo.RenderingDefinitions.RenderState.ZEnable, global::ZBufferType.UseZBuffer);
+                m_rd.SetRenderState<ElvaRo.RenderingDefinitions.ZBufferType>(ElvaRo.RenderingDefinitions.RenderState.ZEnable, ElvaRo.RenderingDefinitions.ZBufferType.UseZBuffer);
             }
 
             if (m_rd.CurrentEffectLoaded())
@@ -536,7 +536,7 @@ namespace ElvaRo.WinForms.Charting
             m_rd.SetViewPort(viewRect);
             m_rd.SetClipRect(viewRect);
             m_view3D.ysdal();
-            m_rd.qodnp(m_view3D.m_camera.natuo);
+            m_rd.qodnp(m_view3D.m_camera.matViewProjection);
 
             if (_featureNumbers[3] > 0)
             {
@@ -560,7 +560,7 @@ namespace ElvaRo.WinForms.Charting
                 ibiop();
             }
 
-            m_rd.SetRenderState<global::ZBufferType>(ElvaRo.RenderingDefinitions.RenderState.ZEnable, global::ZBufferType.techf);
+            m_rd.SetRenderState<ElvaRo.RenderingDefinitions.ZBufferType>(ElvaRo.RenderingDefinitions.RenderState.ZEnable, ElvaRo.RenderingDefinitions.ZBufferType.UseZBuffer);
             m_rd.SetViewPort(previousViewport);
             m_rd.SetClipRect(ElvaRo.RenderingDefinitions.RectangleRD.Empty);
 
@@ -572,7 +572,7 @@ namespace ElvaRo.WinForms.Charting
             m_rd.SetViewPort(viewRect);
             m_rd.SetClipRect(viewRect);
             m_view3D.ysdal();
-            m_rd.SetRenderState<global::gtarb>(ElvaRo.RenderingDefinitions.RenderState.CullMode, global::gtarb.dlhno);
+            m_rd.SetRenderState<ElvaRo.RenderingDefinitions.Cull>(ElvaRo.RenderingDefinitions.RenderState.CullMode, ElvaRo.RenderingDefinitions.Cull.Counterclockwise);
 
             if (_featureNumbers[16] > 0)
             {
@@ -622,7 +622,7 @@ namespace ElvaRo.WinForms.Charting
             SharpDX.Vector3[] corners = ibioy();
             for (int index = 0; index < corners.Length; index++)
             {
-                float distanceSq = SharpDX.Vector3.DistanceSquared(corners[index], m_view3D.m_camera.natug);
+                float distanceSq = SharpDX.Vector3.DistanceSquared(corners[index], m_view3D.m_camera.relativeViewPos);
                 if (distanceSq < m_view3D.m_fSeriesBoundingBoxClosestDistanceSq)
                 {
                     m_view3D.m_fSeriesBoundingBoxClosestDistanceSq = distanceSq;
@@ -638,7 +638,7 @@ namespace ElvaRo.WinForms.Charting
             AddVisibleWall3D(walls, m_view3D.m_wallRight);
 
             m_view3D.natwz = ibipl(walls, m_view3D.m_fSeriesBoundingBoxClosestDistanceSq);
-            m_view3D.kpbty = false;
+            m_view3D.m_bSortingDirty = false;
         }
 
         /// <summary>
@@ -684,7 +684,7 @@ namespace ElvaRo.WinForms.Charting
                         {
                             if (primitive != null)
                             {
-                                m_rd.Order3DTriangles(primitive, m_view3D.m_camera.natug);
+                                m_rd.Order3DTriangles(primitive, m_view3D.m_camera.relativeViewPos);
                             }
                         }
                         item.natwy = false;
@@ -720,12 +720,12 @@ namespace ElvaRo.WinForms.Charting
         /// </summary>
         private void RenderOrientationArrows3D()
         {
-            m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.View, m_view3D.m_camera.natue);
-            SharpDX.Matrix savedView = m_view3D.m_camera.natuh;
-            m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.Projection, m_view3D.m_camera.natui);
+            m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.View, m_view3D.m_camera.matView);
+            SharpDX.Matrix savedView = m_view3D.m_camera.matProjection;
+            m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.Projection, m_view3D.m_camera.matProjectionLegacyOrthographic);
 
-            SharpDX.Matrix savedViewProjection = m_view3D.m_camera.natuo;
-            m_view3D.m_camera.natuo = m_view3D.m_camera.natuj;
+            SharpDX.Matrix savedViewProjection = m_view3D.m_camera.matViewProjection;
+            m_view3D.m_camera.matViewProjection = m_view3D.m_camera.matViewForLegacyOrthographic;
 
             float arrowLength = (float)m_view3D.m_orientationArrowsOptions.m_dArrowLength;
             float unit = 10f;
@@ -743,13 +743,13 @@ namespace ElvaRo.WinForms.Charting
             // A ray is cast from the near plane (depth 0) to the far plane (depth 1) through that
             // pixel. The origin is placed 100 world units along it, so it always lies in front of
             // the camera.
-            SharpDX.Vector3 nearWorld = SharpDX.Vector3.Unproject(nearPoint, 0f, 0f, lmtct, lmtcs, 0f, 1f, m_view3D.m_camera.natuo);
-            SharpDX.Vector3 direction = SharpDX.Vector3.Unproject(farPoint, 0f, 0f, lmtct, lmtcs, 0f, 1f, m_view3D.m_camera.natuo) - nearWorld;
+            SharpDX.Vector3 nearWorld = SharpDX.Vector3.Unproject(nearPoint, 0f, 0f, lmtct, lmtcs, 0f, 1f, m_view3D.m_camera.matViewProjection);
+            SharpDX.Vector3 direction = SharpDX.Vector3.Unproject(farPoint, 0f, 0f, lmtct, lmtcs, 0f, 1f, m_view3D.m_camera.matViewProjection) - nearWorld;
             direction.Normalize();
             SharpDX.Vector3 origin = nearWorld + direction * 100f;
 
             ElvaRo.RenderingDefinitions.RDLight3DList lights = ibios(lmtbs);
-            m_rd.SetLighting(lights, lmtbs.m_camera.natug);
+            m_rd.SetLighting(lights, lmtbs.m_camera.relativeViewPos);
             ibiqn(false);
             m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.ZEnable, true);
 
@@ -780,9 +780,9 @@ namespace ElvaRo.WinForms.Charting
             SharpDX.Vector3[] yLine = new SharpDX.Vector3[] { origin, origin + new SharpDX.Vector3(0f, worldLength, 0f) };
             SharpDX.Vector3[] zLine = new SharpDX.Vector3[] { origin, origin + new SharpDX.Vector3(0f, 0f, worldLength) };
 
-            global::ElvaRo.RenderingEngine.DrawData xShaft = m_rd.MakeLineDrawData3D(xLine, true, worldWidth, global::gtasb.gnodf, global::LinePattern.Solid, 1, global::LineAntialias.bvras, m_view3D.m_orientationArrowsOptions.natwl, global::gtasd.nkutr);
-            global::ElvaRo.RenderingEngine.DrawData yShaft = m_rd.MakeLineDrawData3D(yLine, true, worldWidth, global::gtasb.gnodf, global::LinePattern.Solid, 1, global::LineAntialias.bvras, m_view3D.m_orientationArrowsOptions.natwm, global::gtasd.nkutr);
-            global::ElvaRo.RenderingEngine.DrawData zShaft = m_rd.MakeLineDrawData3D(zLine, true, worldWidth, global::gtasb.gnodf, global::LinePattern.Solid, 1, global::LineAntialias.bvras, m_view3D.m_orientationArrowsOptions.natwn, global::gtasd.nkutr);
+            global::ElvaRo.RenderingEngine.DrawData xShaft = m_rd.MakeLineDrawData3D(xLine, true, worldWidth, global::gtasb.gnodf, ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, ElvaRo.RenderingDefinitions.LineAntialias.None, m_view3D.m_orientationArrowsOptions.natwl, global::gtasd.nkutr);
+            global::ElvaRo.RenderingEngine.DrawData yShaft = m_rd.MakeLineDrawData3D(yLine, true, worldWidth, global::gtasb.gnodf, ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, ElvaRo.RenderingDefinitions.LineAntialias.None, m_view3D.m_orientationArrowsOptions.natwm, global::gtasd.nkutr);
+            global::ElvaRo.RenderingEngine.DrawData zShaft = m_rd.MakeLineDrawData3D(zLine, true, worldWidth, global::gtasb.gnodf, ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, ElvaRo.RenderingDefinitions.LineAntialias.None, m_view3D.m_orientationArrowsOptions.natwn, global::gtasd.nkutr);
 
             // Heads are three times the shaft width in radius and one fifth of the shaft length,
             // so they scale with the arrows.
@@ -810,18 +810,18 @@ namespace ElvaRo.WinForms.Charting
 
             // Primitives are rebuilt every frame and released right after drawing, so none outlive
             // this call.
-            global::ElvaRo.RenderingEngine.DrawData.cfdum(ref xShaft);
-            global::ElvaRo.RenderingEngine.DrawData.cfdum(ref yShaft);
-            global::ElvaRo.RenderingEngine.DrawData.cfdum(ref zShaft);
-            global::ElvaRo.RenderingEngine.DrawData.cfdum(ref xHead);
-            global::ElvaRo.RenderingEngine.DrawData.cfdum(ref yHead);
-            global::ElvaRo.RenderingEngine.DrawData.cfdum(ref zHead);
+            global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref xShaft);
+            global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref yShaft);
+            global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref zShaft);
+            global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref xHead);
+            global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref yHead);
+            global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref zHead);
 
             m_rd.DisableAuxDepthStencilSurface();
             // Restores the chart view and view-projection saved above. Later passes depend on
             // them.
             m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.Projection, savedView);
-            m_view3D.m_camera.natuo = savedViewProjection;
+            m_view3D.m_camera.matViewProjection = savedViewProjection;
             m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.ZEnable, false);
         }
     }

@@ -199,10 +199,10 @@ namespace ElvaRo.WinForms.Charting {
                                 // annotation's layer.
                                 if (annotation.m_bLayerGrouping) {
                                     BatchTextDrawItem shadowText = new BatchTextDrawItem(annotation, null, text, shadowPoint, textFormat, annotation.m_textStyle.natja, ElvaRo.RenderingDefinitions.Alignment.Center, ElvaRo.RenderingDefinitions.Alignment.Center, annotation.m_dAngle, ref shadowRect, false);
-                                    shadowText.osove = textOrigin;
+                                    shadowText.m_pnAnchor = textOrigin;
                                     annotation.navgu.Add(shadowText);
                                 } else {
-                                    m_rd.DrawRotatedString(text, shadowPoint, textOrigin, textFormat, annotation.m_textStyle.m_shadow.natja, annotation.m_dAngle, ref shadowRect);
+                                    m_rd.DrawRotatedString(text, shadowPoint, textOrigin, textFormat, annotation.m_textStyle.m_shadow.m_color, annotation.m_dAngle, ref shadowRect);
                                 }
                             } else if (annotation.m_textStyle.m_shadow.m_style == TextShadowStyle.HighContrast) {
                                 // The two tables pair up into the eight neighbours one pixel away,
@@ -231,10 +231,10 @@ namespace ElvaRo.WinForms.Charting {
                                     PointFloat contrastPoint = new PointFloat(rowPoint.X + offsetsX[j], rowPoint.Y + offsetsY[j]);
                                     if (annotation.m_bLayerGrouping) {
                                         BatchTextDrawItem contrastText = new BatchTextDrawItem(annotation, null, text, contrastPoint, textFormat, annotation.m_textStyle.natja, ElvaRo.RenderingDefinitions.Alignment.Center, ElvaRo.RenderingDefinitions.Alignment.Center, annotation.m_dAngle, ref contrastRect, false);
-                                        contrastText.osove = textOrigin;
+                                        contrastText.m_pnAnchor = textOrigin;
                                         annotation.navgu.Add(contrastText);
                                     } else {
-                                        m_rd.DrawRotatedString(text, contrastPoint, textOrigin, textFormat, annotation.m_textStyle.m_shadow.natlw, annotation.m_dAngle, ref contrastRect);
+                                        m_rd.DrawRotatedString(text, contrastPoint, textOrigin, textFormat, annotation.m_textStyle.m_shadow.m_contrastColor, annotation.m_dAngle, ref contrastRect);
                                     }
                                 }
                             }
@@ -272,7 +272,7 @@ namespace ElvaRo.WinForms.Charting {
 
                     if (annotation.m_bLayerGrouping) {
                         BatchTextDrawItem rowText = new BatchTextDrawItem(annotation, null, text2, point, textFormat, annotation.m_textStyle.natja, ElvaRo.RenderingDefinitions.Alignment.Center, ElvaRo.RenderingDefinitions.Alignment.Center, annotation.m_dAngle, ref rect, false);
-                        rowText.osove = textOrigin;
+                        rowText.m_pnAnchor = textOrigin;
                         annotation.navgu.Add(rowText);
                     } else {
                         m_rd.DrawRotatedString(text2, point, textOrigin, textFormat, annotation.m_textStyle.natja, annotation.m_dAngle, ref rect);
@@ -355,7 +355,7 @@ namespace ElvaRo.WinForms.Charting {
             } else {
                 rect = band.nauaa;
                 if (band.m_title.m_bLimitInsideGraphMargins) {
-                    rect.cqfdg(new RectangleRD(0f, (float)this.lmtkq, (float)this.lmtct, (float)((float)(this.lmtcs - this.lmtks) - (float)this.lmtkq)));
+                    rect.Intersect(new RectangleRD(0f, (float)this.lmtkq, (float)this.lmtct, (float)((float)(this.lmtcs - this.lmtks) - (float)this.lmtkq)));
                 }
 
                 if (band.m_bLimitYToStackSegment) {
@@ -363,7 +363,7 @@ namespace ElvaRo.WinForms.Charting {
                         yAxis.GetGraphSegmentTopAndHeight(out segmentTop, out segmentHeight);
                     }
 
-                    rect.cqfdg(new RectangleRD(0f, segmentTop, (float)this.lmtct, segmentHeight));
+                    rect.Intersect(new RectangleRD(0f, segmentTop, (float)this.lmtct, segmentHeight));
                 }
             }
 
@@ -463,7 +463,7 @@ namespace ElvaRo.WinForms.Charting {
             titleX += m_title.m_offset.m_iX;
             titleY += m_title.m_offset.m_iY;
             PointFloat point = new PointFloat(titleX, titleY);
-            SharedFont textStyle = m_title.natjb;
+            SharedFont textStyle = m_title.m_font;
             // The text size is measured only once, then cached; an empty rect means it still has
             // to be measured.
             if (m_title.natzp == RectangleRD.Empty) {
@@ -479,7 +479,7 @@ namespace ElvaRo.WinForms.Charting {
             }
 
             List<BatchTextDrawItem> texts = new List<BatchTextDrawItem>();
-            BatchTextDrawItem titleText = new BatchTextDrawItem(band, m_title, m_title.m_strTitleText, point, textStyle, m_title.natja, (ElvaRo.RenderingDefinitions.Alignment)horizAlign, (ElvaRo.RenderingDefinitions.Alignment)vertAlign, m_title.m_dAngle, ref m_title.natzp, false);
+            BatchTextDrawItem titleText = new BatchTextDrawItem(band, m_title, m_title.m_strTitleText, point, textStyle, m_title.m_color, (ElvaRo.RenderingDefinitions.Alignment)horizAlign, (ElvaRo.RenderingDefinitions.Alignment)vertAlign, m_title.m_dAngle, ref m_title.natzp, false);
             if (object.ReferenceEquals(m_title, this.m_viewXY.natom.asmbq) && m_title.m_mouseHighlight != 0) {
                 titleText.m_color = this.ibivs(m_title);
             }
@@ -488,8 +488,8 @@ namespace ElvaRo.WinForms.Charting {
             RectangleRD titleRect = new RectangleRD(center.X - m_title.natzp.Width / 2f, center.Y - m_title.natzp.Height / 2f, m_title.natzp.Width, m_title.natzp.Height);
             // Coordinates are truncated to whole pixels for the stored title rect, which serves as
             // hit and layout area.
-            m_title.natzv = new RectangleRD((float)(int)titleRect.Location.X, (float)(int)titleRect.Location.Y, (float)(int)titleRect.Size.Width, (float)(int)titleRect.Size.Height);
-            m_title.natzx = m_title.natzv;
+            m_title.m_rectDraw = new RectangleRD((float)(int)titleRect.Location.X, (float)(int)titleRect.Location.Y, (float)(int)titleRect.Size.Width, (float)(int)titleRect.Size.Height);
+            m_title.natzx = m_title.m_rectDraw;
             // When auto placement is on, the auto label locator only takes the title here and
             // draws it later, so no shadows or fill are drawn in this call.
             if (autoPlace && !m_title.natko) {
@@ -505,7 +505,7 @@ namespace ElvaRo.WinForms.Charting {
                 texts.AddRange(shadowTexts);
                 texts.Add(titleText);
                 if (bDraw) {
-                    this.ibivo(titleRect, new PointFloat(0.5f, 0.5f), m_title.m_fill, m_title.m_bLimitInsideGraphMargins, this.m_viewXY.natrc, m_title.m_dAngle, m_title.m_border.m_style, (float)m_title.m_border.m_dWidth, m_title.m_border.natir, m_title.m_border.natis, false, false);
+                    this.ibivo(titleRect, new PointFloat(0.5f, 0.5f), m_title.m_fill, m_title.m_bLimitInsideGraphMargins, this.m_viewXY.natrc, m_title.m_dAngle, m_title.m_border.m_style, (float)m_title.m_border.m_dWidth, m_title.m_border.m_color1, m_title.m_border.m_color2, false, false);
                     // The renderer clip is saved and set back after drawing, so the title's own
                     // clip does not affect later drawing.
                     RectangleRD previousClip = this.m_rd.GetClipRect();
@@ -528,7 +528,7 @@ namespace ElvaRo.WinForms.Charting {
                     this.m_viewXY.natqu.AddRange(texts);
                     this.m_rd.SetClipRect(previousClip);
                 } else {
-                    this.ibjbo(titleRect, new PointFloat(0.5f, 0.5f), m_title.m_fill, m_title.m_bLimitInsideGraphMargins, this.m_viewXY.natrc, m_title.m_dAngle, ChartExtensions.ToBorderKind(m_title.m_border.m_style), (float)m_title.m_border.m_dWidth, m_title.m_border.natir, m_title.m_border.natis);
+                    this.ibjbo(titleRect, new PointFloat(0.5f, 0.5f), m_title.m_fill, m_title.m_bLimitInsideGraphMargins, this.m_viewXY.natrc, m_title.m_dAngle, ChartExtensions.ToBorderKind(m_title.m_border.m_style), (float)m_title.m_border.m_dWidth, m_title.m_border.m_color1, m_title.m_border.m_color2);
                     RectangleRD previousClip2 = this.lmtlq.dyckz();
                     if (m_title.m_bLimitInsideGraphMargins) {
                         RectangleRD graphArea2 = this.m_viewXY.natrb;

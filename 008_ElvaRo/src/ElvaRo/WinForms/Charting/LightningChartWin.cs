@@ -35,8 +35,8 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
 			bandBottom = axisY.faoza(band.m_dValueBegin, top, height);
 		}
 		// Snapping happens before clamping, so the limits below compare snapped pixel values.
-		bandTop = MathRoutines.npnxn(bandTop);
-		bandBottom = MathRoutines.npnxn(bandBottom);
+		bandTop = MathRoutines.RoundToInt(bandTop);
+		bandBottom = MathRoutines.RoundToInt(bandBottom);
 		// Keeps far off-screen values finite in pixel space. The top is never above -lmtcs, so a
 		// huge value cannot grow the rectangle without bound.
 		if (bandTop < -lmtcs)
@@ -159,7 +159,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
 		// Keeps the unclipped vertical extent. Clipping against the graph area may change only X;
 		// Y and Height are restored from this copy.
 		RectangleRD fullBandRect = bandRect;
-		RectangleRD.cqfde(bandRect, m_viewXY.natrc);
+		RectangleRD.Intersect(bandRect, m_viewXY.natrc);
 		bandRect.Y = fullBandRect.Y;
 		bandRect.Height = fullBandRect.Height;
 		// Widens the rectangle by the border width on both sides so the border is drawn outside
@@ -198,7 +198,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
 					// yet.
 					if (band.m_title.natzp.Height < 1f)
 					{
-						band.m_title.natzp = lmtgt(band.m_title.m_strTitleText, band.m_title.natjb);
+						band.m_title.natzp = lmtgt(band.m_title.m_strTitleText, band.m_title.m_font);
 					}
 					if (regionRects[0].Height < band.m_title.natzp.Height * 2f)
 					{
@@ -241,11 +241,11 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
 		}
 		if (renderDirect)
 		{
-			ibiyk(rects, fills, 0.0, borderWidth, band.natku, hasClipAreas, band.m_borderType);
+			ibiyk(rects, fills, 0.0, borderWidth, band.m_colorBorder, hasClipAreas, band.m_borderType);
 		}
 		else
 		{
-			ibjav(rects, fills, 0, borderWidth, band.natku, false, band.m_borderType);
+			ibjav(rects, fills, 0, borderWidth, band.m_colorBorder, false, band.m_borderType);
 		}
 		if (band.m_title.m_bVisible)
 		{
@@ -309,16 +309,16 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
 		float bandLeft;
 		if (axisX.m_bReversed ^ (band.m_dValueEnd < band.m_dValueBegin))
 		{
-			bandLeft = (float)axisX.xqrnf(minimum, axisX.nnmeo(minimum), axisX.nnmeo(maximum), band.m_dValueEnd, axisScale, width, left, right);
-			bandRight = (float)axisX.xqrnf(minimum, axisX.nnmeo(minimum), axisX.nnmeo(maximum), band.m_dValueBegin, axisScale, width, left, right);
+			bandLeft = (float)axisX.LogClamp(minimum, axisX.nnmeo(minimum), axisX.nnmeo(maximum), band.m_dValueEnd, axisScale, width, left, right);
+			bandRight = (float)axisX.LogClamp(minimum, axisX.nnmeo(minimum), axisX.nnmeo(maximum), band.m_dValueBegin, axisScale, width, left, right);
 		}
 		else
 		{
-			bandLeft = (float)axisX.xqrnf(minimum, axisX.nnmeo(minimum), axisX.nnmeo(maximum), band.m_dValueBegin, axisScale, width, left, right);
-			bandRight = (float)axisX.xqrnf(minimum, axisX.nnmeo(minimum), axisX.nnmeo(maximum), band.m_dValueEnd, axisScale, width, left, right);
+			bandLeft = (float)axisX.LogClamp(minimum, axisX.nnmeo(minimum), axisX.nnmeo(maximum), band.m_dValueBegin, axisScale, width, left, right);
+			bandRight = (float)axisX.LogClamp(minimum, axisX.nnmeo(minimum), axisX.nnmeo(maximum), band.m_dValueEnd, axisScale, width, left, right);
 		}
-		bandLeft = MathRoutines.npnxn(bandLeft);
-		bandRight = MathRoutines.npnxn(bandRight);
+		bandLeft = MathRoutines.RoundToInt(bandLeft);
+		bandRight = MathRoutines.RoundToInt(bandRight);
 		// The left edge is kept at or above -1, so a value far to the left cannot push the width
 		// to extreme numbers.
 		if (bandLeft < -1f)
@@ -355,7 +355,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
 		RectangleRD bandRect = new RectangleRD(bandLeft, top - borderWidth, bandRight - bandLeft + 1f, height + borderWidth * 2f);
 		if (m_viewXY.m_autoLabelLocator.m_bEnableSeriesTitleAutoPlacement && band.m_title.m_bAutoPlacement)
 		{
-			bandRect.cqfdg(clipRect);
+			bandRect.Intersect(clipRect);
 		}
 		if (bandRect.Width <= 0f || bandRect.Height <= 0f)
 		{
@@ -380,7 +380,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
 				{
 					if (band.m_title.natzp.Width < 1f)
 					{
-						band.m_title.natzp = lmtgt(band.m_title.m_strTitleText, band.m_title.natjb);
+						band.m_title.natzp = lmtgt(band.m_title.m_strTitleText, band.m_title.m_font);
 					}
 					// The vertical band widens its clip region by the title height, which suits a
 					// title drawn rotated along the band. The 4-pixel margin goes only to the
@@ -424,11 +424,11 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
 		}
 		if (renderDirect)
 		{
-			ibiyk(rects, fills, 0.0, (float)band.m_dBorderWidth, band.natku, hasClipAreas, band.m_borderType);
+			ibiyk(rects, fills, 0.0, (float)band.m_dBorderWidth, band.m_colorBorder, hasClipAreas, band.m_borderType);
 		}
 		else
 		{
-			ibjav(rects, fills, 0, (float)band.m_dBorderWidth, band.natku, false, band.m_borderType);
+			ibjav(rects, fills, 0, (float)band.m_dBorderWidth, band.m_colorBorder, false, band.m_borderType);
 		}
 		// Widening for an outer border is done after drawing, so it affects only the recorded
 		// hit/title rectangles and not the fill.
@@ -440,7 +440,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
 		// The title is placed against the unclipped rectangle, while the per-pass list stores the
 		// clipped one.
 		RectangleRD titleRect = bandRect;
-		bandRect.cqfdg(clipRect);
+		bandRect.Intersect(clipRect);
 		if (pass == 0)
 		{
 			band.natzy.Add(bandRect);
@@ -554,11 +554,11 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
 				RectangleRD annotationRect = new RectangleRD(pointFloat.X - sizeFloat.Width / 2f, pointFloat.Y - sizeFloat.Height / 2f, sizeFloat.Width, sizeFloat.Height);
 				if (annotation.natkp != null)
 				{
-					if (pass == 0 && !MathRoutines.npnyv(annotationRect, annotation.m_dAngle, annotation.natkp.navbl, 0.0))
+					if (pass == 0 && !MathRoutines.RectangleIntersect(annotationRect, annotation.m_dAngle, annotation.natkp.navbl, 0.0))
 					{
 						return RectangleRD.Empty;
 					}
-					if (pass == 1 && !MathRoutines.npnyv(annotationRect, annotation.m_dAngle, annotation.natkp.navbm, 0.0))
+					if (pass == 1 && !MathRoutines.RectangleIntersect(annotationRect, annotation.m_dAngle, annotation.natkp.navbm, 0.0))
 					{
 						return RectangleRD.Empty;
 					}
@@ -765,10 +765,10 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
 						{
 							m_fill.m_bitmapFill.natip = m_rd.CreateTexture(m_fill.m_bitmapFill.natiq, m_fill.m_bitmapFill.m_iImageAlpha);
 						}
-						lmtfh = m_rd.DrawRotatedTexturedRect(pixelAlignedRect, bitmapRect, m_fill.m_bitmapFill.natip, (gtasc)m_fill.m_bitmapFill.m_enumLayout, m_fill.m_bitmapFill.natim, m_fill.m_bitmapFill.natin, m_fill.m_bitmapFill.natil, annotation.m_dAngle, 0f);
+						lmtfh = m_rd.DrawRotatedTexturedRect(pixelAlignedRect, bitmapRect, m_fill.m_bitmapFill.natip, (gtasc)m_fill.m_bitmapFill.m_enumLayout, m_fill.m_bitmapFill.m_iImageWidth, m_fill.m_bitmapFill.m_iImageHeight, m_fill.m_bitmapFill.m_imageTintColor, annotation.m_dAngle, 0f);
 					}
 					m_fill.m_enumStyle = enumStyle;
-					if ((annotation.natjo != gtaxf.jhawe && annotation.natjs) || annotation.natjk)
+					if ((annotation.m_eInteraction != gtaxf.jhawe && annotation.natjs) || annotation.natjk)
 					{
 						if (annotation.m_mouseHighlight == Highlight.Blink || annotation.m_mouseHighlight == Highlight.Simple)
 						{

@@ -102,27 +102,27 @@ namespace ElvaRo.WinForms.Charting
         /// </summary>
         internal BatchTextDrawItem[] CreateShadowStackItems(BatchTextDrawItem item)
         {
-            global::BatchTextDrawItem[] stackItems;
+            ElvaRo.RenderingDefinitions.BatchTextDrawItem[] stackItems;
             if (m_style == TextShadowStyle.DropShadow)
             {
-                stackItems = new global::BatchTextDrawItem[1];
-                stackItems[0] = new global::BatchTextDrawItem(item, item.osovd as TitleBase, item.m_strText, new PointFloat(item.m_pnLocation.X + m_offset.m_iX, item.m_pnLocation.Y + m_offset.m_iY), item.m_font, m_color, item.m_enumHorizontalAlign, item.m_enumVerticalAlign, item.m_dAngle, ref item.osovb, false);
+                stackItems = new ElvaRo.RenderingDefinitions.BatchTextDrawItem[1];
+                stackItems[0] = new ElvaRo.RenderingDefinitions.BatchTextDrawItem(item, item.m_titleRelated as TitleBase, item.m_strText, new PointFloat(item.m_pnLocation.X + m_offset.m_iX, item.m_pnLocation.Y + m_offset.m_iY), item.m_font, m_color, item.m_enumHorizontalAlign, item.m_enumVerticalAlign, item.m_dAngle, ref item.m_rectFTextMeasured, false);
             }
             else if (m_style == TextShadowStyle.HighContrast)
             {
-                stackItems = new global::BatchTextDrawItem[8];
-                stackItems[0] = new global::BatchTextDrawItem(item, item.osovd as TitleBase, item.m_strText, new PointFloat(item.m_pnLocation.X + 1, item.m_pnLocation.Y + 1), item.m_font, m_contrastColor, item.m_enumHorizontalAlign, item.m_enumVerticalAlign, item.m_dAngle, ref item.osovb, false);
-                stackItems[1] = new global::BatchTextDrawItem(item, item.osovd as TitleBase, item.m_strText, new PointFloat(item.m_pnLocation.X - 1, item.m_pnLocation.Y + 1), item.m_font, m_contrastColor, item.m_enumHorizontalAlign, item.m_enumVerticalAlign, item.m_dAngle, ref item.osovb, false);
-                stackItems[2] = new global::BatchTextDrawItem(item, item.osovd as TitleBase, item.m_strText, new PointFloat(item.m_pnLocation.X + 1, item.m_pnLocation.Y - 1), item.m_font, m_contrastColor, item.m_enumHorizontalAlign, item.m_enumVerticalAlign, item.m_dAngle, ref item.osovb, false);
-                stackItems[3] = new global::BatchTextDrawItem(item, item.osovd as TitleBase, item.m_strText, new PointFloat(item.m_pnLocation.X - 1, item.m_pnLocation.Y - 1), item.m_font, m_contrastColor, item.m_enumHorizontalAlign, item.m_enumVerticalAlign, item.m_dAngle, ref item.osovb, false);
-                stackItems[4] = new global::BatchTextDrawItem(item, item.osovd as TitleBase, item.m_strText, new PointFloat(item.m_pnLocation.X + 1, item.m_pnLocation.Y), item.m_font, m_contrastColor, item.m_enumHorizontalAlign, item.m_enumVerticalAlign, item.m_dAngle, ref item.osovb, false);
-                stackItems[5] = new global::BatchTextDrawItem(item, item.osovd as TitleBase, item.m_strText, new PointFloat(item.m_pnLocation.X - 1, item.m_pnLocation.Y), item.m_font, m_contrastColor, item.m_enumHorizontalAlign, item.m_enumVerticalAlign, item.m_dAngle, ref item.osovb, false);
-                stackItems[6] = new global::BatchTextDrawItem(item, item.osovd as TitleBase, item.m_strText, new PointFloat(item.m_pnLocation.X, item.m_pnLocation.Y + 1), item.m_font, m_contrastColor, item.m_enumHorizontalAlign, item.m_enumVerticalAlign, item.m_dAngle, ref item.osovb, false);
-                stackItems[7] = new global::BatchTextDrawItem(item, item.osovd as TitleBase, item.m_strText, new PointFloat(item.m_pnLocation.X, item.m_pnLocation.Y - 1), item.m_font, m_contrastColor, item.m_enumHorizontalAlign, item.m_enumVerticalAlign, item.m_dAngle, ref item.osovb, false);
+                stackItems = new ElvaRo.RenderingDefinitions.BatchTextDrawItem[8];
+                stackItems[0] = new ElvaRo.RenderingDefinitions.BatchTextDrawItem(item, item.m_titleRelated as TitleBase, item.m_strText, new PointFloat(item.m_pnLocation.X + 1, item.m_pnLocation.Y + 1), item.m_font, m_contrastColor, item.m_enumHorizontalAlign, item.m_enumVerticalAlign, item.m_dAngle, ref item.m_rectFTextMeasured, false);
+                stackItems[1] = new ElvaRo.RenderingDefinitions.BatchTextDrawItem(item, item.m_titleRelated as TitleBase, item.m_strText, new PointFloat(item.m_pnLocation.X - 1, item.m_pnLocation.Y + 1), item.m_font, m_contrastColor, item.m_enumHorizontalAlign, item.m_enumVerticalAlign, item.m_dAngle, ref item.m_rectFTextMeasured, false);
+                stackItems[2] = new ElvaRo.RenderingDefinitions.BatchTextDrawItem(item, item.m_titleRelated as TitleBase, item.m_strText, new PointFloat(item.m_pnLocation.X + 1, item.m_pnLocation.Y - 1), item.m_font, m_contrastColor, item.m_enumHorizontalAlign, item.m_enumVerticalAlign, item.m_dAngle, ref item.m_rectFTextMeasured, false);
+                stackItems[3] = new ElvaRo.RenderingDefinitions.BatchTextDrawItem(item, item.m_titleRelated as TitleBase, item.m_strText, new PointFloat(item.m_pnLocation.X - 1, item.m_pnLocation.Y - 1), item.m_font, m_contrastColor, item.m_enumHorizontalAlign, item.m_enumVerticalAlign, item.m_dAngle, ref item.m_rectFTextMeasured, false);
+                stackItems[4] = new ElvaRo.RenderingDefinitions.BatchTextDrawItem(item, item.m_titleRelated as TitleBase, item.m_strText, new PointFloat(item.m_pnLocation.X + 1, item.m_pnLocation.Y), item.m_font, m_contrastColor, item.m_enumHorizontalAlign, item.m_enumVerticalAlign, item.m_dAngle, ref item.m_rectFTextMeasured, false);
+                stackItems[5] = new ElvaRo.RenderingDefinitions.BatchTextDrawItem(item, item.m_titleRelated as TitleBase, item.m_strText, new PointFloat(item.m_pnLocation.X - 1, item.m_pnLocation.Y), item.m_font, m_contrastColor, item.m_enumHorizontalAlign, item.m_enumVerticalAlign, item.m_dAngle, ref item.m_rectFTextMeasured, false);
+                stackItems[6] = new ElvaRo.RenderingDefinitions.BatchTextDrawItem(item, item.m_titleRelated as TitleBase, item.m_strText, new PointFloat(item.m_pnLocation.X, item.m_pnLocation.Y + 1), item.m_font, m_contrastColor, item.m_enumHorizontalAlign, item.m_enumVerticalAlign, item.m_dAngle, ref item.m_rectFTextMeasured, false);
+                stackItems[7] = new ElvaRo.RenderingDefinitions.BatchTextDrawItem(item, item.m_titleRelated as TitleBase, item.m_strText, new PointFloat(item.m_pnLocation.X, item.m_pnLocation.Y - 1), item.m_font, m_contrastColor, item.m_enumHorizontalAlign, item.m_enumVerticalAlign, item.m_dAngle, ref item.m_rectFTextMeasured, false);
             }
             else
             {
-                stackItems = new global::BatchTextDrawItem[0];
+                stackItems = new ElvaRo.RenderingDefinitions.BatchTextDrawItem[0];
             }
             return stackItems;
         }

@@ -1729,7 +1729,7 @@ namespace ElvaRo.WinForms.Charting
 			}
 			foreach (BatchTextDrawItem label in labels)
 			{
-				this.dyckw(label.m_strText, label.m_pnLocation, label.osove, label.m_enumHorizontalAlign, label.m_enumVerticalAlign, label.m_font, label.m_color, label.m_dAngle, ref label.osovb);
+				this.dyckw(label.m_strText, label.m_pnLocation, label.m_pnAnchor, label.m_enumHorizontalAlign, label.m_enumVerticalAlign, label.m_font, label.m_color, label.m_dAngle, ref label.m_rectFTextMeasured);
 			}
 		}
 
@@ -2180,8 +2180,8 @@ namespace ElvaRo.WinForms.Charting
 		internal DrawDataGdi dycld(PointFloatRD[] points, MarkerSymbolData shape, PointColoringTarget coloringTarget = PointColoringTarget.Off, int[] argbColors = null)
 		{
 			DrawDataGdi geometry = new DrawDataGdi(DrawDataGdi.DDType.Points);
-			geometry.m_brush = new SolidBrush(ChartExtensions.ToDrawingColor(shape.ifikk));
-			gtaqu<ColorRD> fillColors = (gtaqu<ColorRD>)shape.ifikk;
+			geometry.m_brush = new SolidBrush(ChartExtensions.ToDrawingColor(shape.m_color1));
+			gtaqu<ColorRD> fillColors = (gtaqu<ColorRD>)shape.m_color1;
 			gtaqu<ColorRD> borderColors = (gtaqu<ColorRD>)shape.m_colorBorder;
 			bool isHollowShape = false;
 			// Per-point colours apply only when a target is chosen and there is at least one
@@ -2228,7 +2228,7 @@ namespace ElvaRo.WinForms.Charting
 					PointFloatColored[] borderVertices = Tools.euyjs(new PointFloatRD[]
 					{
 						new PointFloatRD(0f, 0f)
-					}, (float)shape.m_dWidth, (float)shape.m_dHeight, (float)shape.m_dAngle, shape.ifikk.ToArgb(), shape.m_color2.ToArgb(), borderWidth, (GradientFillPoint)shape.m_enumGradientFill, outline.Values);
+					}, (float)shape.m_dWidth, (float)shape.m_dHeight, (float)shape.m_dAngle, shape.m_color1.ToArgb(), shape.m_color2.ToArgb(), borderWidth, (GradientFillPoint)shape.m_enumGradientFill, outline.Values);
 					// Each point gets a full copy of the border and fill template, border first,
 					// so the fill is drawn on top of the border.
 					PointFloatRD[] vertices = new PointFloatRD[(fillVertices.Length + borderVertices.Length) * points.Length];
@@ -2580,7 +2580,7 @@ namespace ElvaRo.WinForms.Charting
 					shapePoints[i].X = points[i].X;
 					shapePoints[i].Y = points[i].Y;
 				}
-				ArgbColorArray color1 = (ArgbColorArray)shape.ifikk.ToArgb();
+				ArgbColorArray color1 = (ArgbColorArray)shape.m_color1.ToArgb();
 				ArgbColorArray color2 = (ArgbColorArray)shape.m_color2.ToArgb();
 				ArgbColorArray color3 = (ArgbColorArray)shape.m_color3.ToArgb();
 				ArgbColorArray borderColor = (ArgbColorArray)shape.m_colorBorder.ToArgb();
@@ -3529,7 +3529,7 @@ namespace ElvaRo.WinForms.Charting
 						caliper.m_bitmapImage = null;
 						caliper.m_iBitmapAlphaLevel = byte.MaxValue;
 						caliper.m_bUseImageSize = false;
-						caliper.ifikk = lineStyle.natja;
+						caliper.m_color1 = lineStyle.natja;
 						caliper.m_color2 = lineStyle.natja;
 						caliper.m_color3 = lineStyle.natja;
 						caliper.m_colorBorder = lineStyle.natja;
@@ -3555,7 +3555,7 @@ namespace ElvaRo.WinForms.Charting
 				circle.m_bitmapImage = null;
 				circle.m_iBitmapAlphaLevel = byte.MaxValue;
 				circle.m_bUseImageSize = false;
-				circle.ifikk = lineStyle.natja;
+				circle.m_color1 = lineStyle.natja;
 				circle.m_color2 = lineStyle.natja;
 				circle.m_color3 = lineStyle.natja;
 				circle.m_colorBorder = lineStyle.natja;
@@ -3580,7 +3580,7 @@ namespace ElvaRo.WinForms.Charting
 				square.m_bitmapImage = null;
 				square.m_iBitmapAlphaLevel = byte.MaxValue;
 				square.m_bUseImageSize = false;
-				square.ifikk = lineStyle.natja;
+				square.m_color1 = lineStyle.natja;
 				square.m_color2 = lineStyle.natja;
 				square.m_color3 = lineStyle.natja;
 				square.m_colorBorder = lineStyle.natja;
@@ -3646,7 +3646,7 @@ namespace ElvaRo.WinForms.Charting
 						caliper.m_bitmapImage = null;
 						caliper.m_iBitmapAlphaLevel = byte.MaxValue;
 						caliper.m_bUseImageSize = false;
-						caliper.ifikk = lineStyle.natja;
+						caliper.m_color1 = lineStyle.natja;
 						caliper.m_color2 = lineStyle.natja;
 						caliper.m_color3 = lineStyle.natja;
 						caliper.m_colorBorder = lineStyle.natja;
@@ -3995,7 +3995,7 @@ namespace ElvaRo.WinForms.Charting
 			}
 			// Solid or linear fills use two triangles per point; other gradients use four
 			// triangles fanned from the centre so each corner can carry its own colour.
-			if (style.m_enumGradientFill == GradientFillPoint.Linear || style.m_enumGradientFill == default(GradientFillPoint) || style.natir == style.natis)
+			if (style.m_enumGradientFill == GradientFillPoint.Linear || style.m_enumGradientFill == default(GradientFillPoint) || style.m_color1 == style.m_color2)
 			{
 				float x1 = corners[3].X;
 				float x2 = corners[0].X;
@@ -4200,7 +4200,7 @@ namespace ElvaRo.WinForms.Charting
 				if (layout.ClipAreas != null && layout.ClipAreas[i] != null)
 				{
 					this.dycmc(layout.npywp);
-					this.dycka(layout.npywo as DrawDataGdi);
+					this.dycka(layout.Fill as DrawDataGdi);
 					this.dyckf(layout.ClipAreas[i] as DrawDataGdi);
 					this.dycke();
 				}
@@ -4553,8 +4553,8 @@ namespace ElvaRo.WinForms.Charting
 
 		private static void SetHollowSidebandShape(PointFloatRD[] points, MarkerSymbolData shape, DrawDataGdi geometry)
 		{
-			geometry.m_brush = new SolidBrush(ChartExtensions.ToDrawingColor(shape.ifikk));
-			geometry.m_pen = new Pen(ChartExtensions.ToDrawingColor(shape.ifikk));
+			geometry.m_brush = new SolidBrush(ChartExtensions.ToDrawingColor(shape.m_color1));
+			geometry.m_pen = new Pen(ChartExtensions.ToDrawingColor(shape.m_color1));
 			geometry.m_ddType = DrawDataGdi.DDType.LineList;
 			SharpDX.Vector2[] outline;
 			bool[] visible;
@@ -4565,8 +4565,8 @@ namespace ElvaRo.WinForms.Charting
 
 		private static void SetHollowActiveSidebandShape(PointFloatRD[] points, MarkerSymbolData shape, DrawDataGdi geometry)
 		{
-			geometry.m_brush = new SolidBrush(ChartExtensions.ToDrawingColor(shape.ifikk));
-			geometry.m_pen = new Pen(ChartExtensions.ToDrawingColor(shape.ifikk));
+			geometry.m_brush = new SolidBrush(ChartExtensions.ToDrawingColor(shape.m_color1));
+			geometry.m_pen = new Pen(ChartExtensions.ToDrawingColor(shape.m_color1));
 			geometry.m_ddType = DrawDataGdi.DDType.LineList;
 			SharpDX.Vector2[] outline;
 			bool[] visible;
@@ -4577,8 +4577,8 @@ namespace ElvaRo.WinForms.Charting
 
 		private void SetHollowHarmonicShape(PointFloatRD[] points, MarkerSymbolData shape, DrawDataGdi geometry)
 		{
-			geometry.m_brush = new SolidBrush(ChartExtensions.ToDrawingColor(shape.ifikk));
-			geometry.m_pen = new Pen(ChartExtensions.ToDrawingColor(shape.ifikk));
+			geometry.m_brush = new SolidBrush(ChartExtensions.ToDrawingColor(shape.m_color1));
+			geometry.m_pen = new Pen(ChartExtensions.ToDrawingColor(shape.m_color1));
 			geometry.m_ddType = DrawDataGdi.DDType.LineList;
 			SharpDX.Vector2[] outline;
 			bool[] visible;
@@ -4589,8 +4589,8 @@ namespace ElvaRo.WinForms.Charting
 
 		private static void SetHollowBasicShape(PointFloatRD[] points, MarkerSymbolData shape, DrawDataGdi geometry)
 		{
-			geometry.m_brush = new SolidBrush(ChartExtensions.ToDrawingColor(shape.ifikk));
-			geometry.m_pen = new Pen(ChartExtensions.ToDrawingColor(shape.ifikk));
+			geometry.m_brush = new SolidBrush(ChartExtensions.ToDrawingColor(shape.m_color1));
+			geometry.m_pen = new Pen(ChartExtensions.ToDrawingColor(shape.m_color1));
 			geometry.m_ddType = DrawDataGdi.DDType.LineList;
 			SharpDX.Vector2[] outline;
 			bool[] visible;
@@ -4601,8 +4601,8 @@ namespace ElvaRo.WinForms.Charting
 
 		private static void SetHollowTailedShape(PointFloatRD[] points, MarkerSymbolData shape, DrawDataGdi geometry)
 		{
-			geometry.m_brush = new SolidBrush(ChartExtensions.ToDrawingColor(shape.ifikk));
-			geometry.m_pen = new Pen(ChartExtensions.ToDrawingColor(shape.ifikk));
+			geometry.m_brush = new SolidBrush(ChartExtensions.ToDrawingColor(shape.m_color1));
+			geometry.m_pen = new Pen(ChartExtensions.ToDrawingColor(shape.m_color1));
 			geometry.m_ddType = DrawDataGdi.DDType.LineList;
 			SharpDX.Vector2[] outline;
 			bool[] visible;
@@ -4613,8 +4613,8 @@ namespace ElvaRo.WinForms.Charting
 
 		private static void SetHollowTailedActiveShape(PointFloatRD[] points, MarkerSymbolData shape, DrawDataGdi geometry)
 		{
-			geometry.m_brush = new SolidBrush(ChartExtensions.ToDrawingColor(shape.ifikk));
-			geometry.m_pen = new Pen(ChartExtensions.ToDrawingColor(shape.ifikk));
+			geometry.m_brush = new SolidBrush(ChartExtensions.ToDrawingColor(shape.m_color1));
+			geometry.m_pen = new Pen(ChartExtensions.ToDrawingColor(shape.m_color1));
 			geometry.m_ddType = DrawDataGdi.DDType.LineList;
 			SharpDX.Vector2[] outline;
 			bool[] visible;
@@ -4625,8 +4625,8 @@ namespace ElvaRo.WinForms.Charting
 
 		private static void SetHollowBasicActiveShape(PointFloatRD[] points, MarkerSymbolData shape, DrawDataGdi geometry)
 		{
-			geometry.m_brush = new SolidBrush(ChartExtensions.ToDrawingColor(shape.ifikk));
-			geometry.m_pen = new Pen(ChartExtensions.ToDrawingColor(shape.ifikk));
+			geometry.m_brush = new SolidBrush(ChartExtensions.ToDrawingColor(shape.m_color1));
+			geometry.m_pen = new Pen(ChartExtensions.ToDrawingColor(shape.m_color1));
 			geometry.m_ddType = DrawDataGdi.DDType.LineList;
 			SharpDX.Vector2[] outline;
 			bool[] visible;

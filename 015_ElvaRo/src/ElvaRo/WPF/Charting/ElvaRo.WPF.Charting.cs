@@ -209,7 +209,7 @@ namespace ElvaRo.WPF.Charting
 							entryIndex++;
 						}
 					}
-					global::ElvaRo.RenderingDefinitions.RectangleRD clipRect = rbjze(legendBox, avwyv: false);
+					global::ElvaRo.RenderingDefinitions.RectangleRD clipRect = GetLegendContentRectangle(legendBox, avwyv: false);
 					// The texts are drawn only when the clip area has positive size. With a
 					// zero-width or zero-height legend area the gathered texts are dropped.
 					if (clipRect.Height > 0f && clipRect.Width > 0f)
@@ -248,7 +248,7 @@ namespace ElvaRo.WPF.Charting
 							entryIndex++;
 						}
 					}
-					global::ElvaRo.RenderingDefinitions.RectangleRD clipRect = rbjze(legendBox, avwyv: false);
+					global::ElvaRo.RenderingDefinitions.RectangleRD clipRect = GetLegendContentRectangle(legendBox, avwyv: false);
 					if (clipRect.Height > 0f && clipRect.Width > 0f)
 					{
 						global::ElvaRo.RenderingDefinitions.RectangleRD previousClip = m_rd.GetClipRect();
@@ -324,7 +324,7 @@ namespace ElvaRo.WPF.Charting
 				{
 					rbjzb(ref text, font, rbjbe, ref textRect, textX);
 				}
-				texts.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(slice.m_title, slice.m_title, text, new global::ElvaRo.RenderingDefinitions.PointFloat(textX, textY + textSize.Y / 2f), font, color, global::ElvaRo.RenderingDefinitions.Alignment.rbgfo, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, 0.0, ref textBounds));
+				texts.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(slice.m_title, slice.m_title, text, new global::ElvaRo.RenderingDefinitions.PointFloat(textX, textY + textSize.Y / 2f), font, color, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Center, 0.0, ref textBounds));
 				slice.rbmdn.rblml = textRect;
 				// The text is anchored at its vertical centre, so the stored rectangle moves up by
 				// half its height. For example, textY 40 and height 16 give top 32.
@@ -352,7 +352,7 @@ namespace ElvaRo.WPF.Charting
 			}
 			// Anti-aliasing is on only for levels above 1; levels 0 and 1 both turn it off.
 			m_rd.EnableAntiAlias(1u < m_renderOptions.m_uiAntiAliasLevel);
-			if (m_viewPolar.rbmuv())
+			if (m_viewPolar.UpdateViewItemCount())
 			{
 				m_viewPolar.rbrjq();
 			}
@@ -396,7 +396,7 @@ namespace ElvaRo.WPF.Charting
 			}
 			catch (global::System.Exception ex)
 			{
-				rbikp(MessageSeverity.Warning, MessageType.DrawingOfImageFailed, this, ex.ToString(), ex.StackTrace, bIsException: false, ex);
+				OnChartMessage(MessageSeverity.Warning, MessageType.DrawingOfImageFailed, this, ex.ToString(), ex.StackTrace, bIsException: false, ex);
 			}
 			// This runs whether or not drawing failed, so anti-aliasing never stays on for the
 			// next drawing pass.
@@ -547,7 +547,7 @@ namespace ElvaRo.WPF.Charting
 					{
 						titleAngle = 0.0 - axis.m_title.m_dAngle;
 					}
-					rbjvw(titleRect, new global::ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f), axis.m_title.m_fill, bGradientRotation: false, global::ElvaRo.RenderingDefinitions.RectangleRD.Empty, titleAngle + Extensions.Extensions.RadToDeg(dAmplitudeAxisRenderedAngleRad), axis.m_title.m_border.m_style, (float)axis.m_title.m_border.m_dWidth, axis.m_title.m_border.m_color1, axis.m_title.m_border.m_color2, bOscillate: false);
+					FillShape(titleRect, new global::ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f), axis.m_title.m_fill, bGradientRotation: false, global::ElvaRo.RenderingDefinitions.RectangleRD.Empty, titleAngle + Extensions.Extensions.RadToDeg(dAmplitudeAxisRenderedAngleRad), axis.m_title.m_border.m_style, (float)axis.m_title.m_border.m_dWidth, axis.m_title.m_border.m_color1, axis.m_title.m_border.m_color2, bOscillate: false);
 					axis.m_title.m_dDrawAngle = titleAngle;
 				}
 				if (axis.m_units != null && axis.m_units.m_bVisible)
@@ -568,7 +568,7 @@ namespace ElvaRo.WPF.Charting
 					{
 						unitsAngle = 0.0 - axis.m_units.m_dAngle;
 					}
-					rbjvw(unitsRect, new global::ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f), axis.m_units.m_fill, bGradientRotation: false, global::ElvaRo.RenderingDefinitions.RectangleRD.Empty, unitsAngle + Extensions.Extensions.RadToDeg(dAngularAxisRenderedAngleRad), axis.m_units.m_border.m_style, (float)axis.m_units.m_border.m_dWidth, axis.m_units.m_border.m_color1, axis.m_units.m_border.m_color2, bOscillate: false);
+					FillShape(unitsRect, new global::ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f), axis.m_units.m_fill, bGradientRotation: false, global::ElvaRo.RenderingDefinitions.RectangleRD.Empty, unitsAngle + Extensions.Extensions.RadToDeg(dAngularAxisRenderedAngleRad), axis.m_units.m_border.m_style, (float)axis.m_units.m_border.m_dWidth, axis.m_units.m_border.m_color1, axis.m_units.m_border.m_color2, bOscillate: false);
 					axis.m_units.m_dDrawAngle = unitsAngle;
 				}
 				if (axis.rbqex || axis.m_bAllowMouseScaling)
@@ -603,31 +603,31 @@ namespace ElvaRo.WPF.Charting
 						{
 							if (axis.m_mouseHighlight == Highlight.Simple)
 							{
-								axisColor = axis.rbqbp.rbhbi(global::ElvaRo.RenderingDefinitions.ColorRD.White, 50.0);
+								axisColor = axis.m_axisColor.rbhbi(global::ElvaRo.RenderingDefinitions.ColorRD.White, 50.0);
 							}
 							else
 							{
 								rbixa++;
-								axisColor = axis.rbqbp.rbhbi(rbiwi, 50.0);
+								axisColor = axis.m_axisColor.rbhbi(rbiwi, 50.0);
 							}
 						}
 						else
 						{
-							axisColor = axis.rbqbp.rbhbi(global::ElvaRo.RenderingDefinitions.ColorRD.Black, 50.0);
+							axisColor = axis.m_axisColor.rbhbi(global::ElvaRo.RenderingDefinitions.ColorRD.Black, 50.0);
 						}
 					}
 					else
 					{
-						axisColor = axis.rbqbp.rbhbi(global::ElvaRo.RenderingDefinitions.ColorRD.Black, 50.0);
+						axisColor = axis.m_axisColor.rbhbi(global::ElvaRo.RenderingDefinitions.ColorRD.Black, 50.0);
 					}
-					m_rd.DrawRotatedRectBordered(origin, amplitudeAxisThicknessPadding, amplitudeAxisThicknessSize, axisColor, axisColor, ElvaRo.RenderingDefinitions.Direction.None, axis.AmplitudeAxisRenderedAngle, ElvaRo.RenderingDefinitions.BorderType.Outer, 0f, axis.rbqbp, axis.rbqbp);
+					m_rd.DrawRotatedRectBordered(origin, amplitudeAxisThicknessPadding, amplitudeAxisThicknessSize, axisColor, axisColor, ElvaRo.RenderingDefinitions.Direction.None, axis.AmplitudeAxisRenderedAngle, ElvaRo.RenderingDefinitions.BorderType.Outer, 0f, axis.m_axisColor, axis.m_axisColor);
 					// Two scale nibs are drawn at rbqfh and rbqfi with the same m_dAngleScaleNib
 					// angle. Each one takes the White argument only for its own mouse state.
 					if (axis.m_bAllowMouseScaling)
 					{
 						origin = new global::ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f);
-						amplitudeAxisThicknessPadding = new global::ElvaRo.RenderingDefinitions.PointFloat(axis.rbqfh.Left, axis.rbqfh.Top);
-						amplitudeAxisThicknessSize = new global::ElvaRo.RenderingDefinitions.SizeFloat(axis.rbqfh.Size.Width, axis.rbqfh.Size.Height);
+						amplitudeAxisThicknessPadding = new global::ElvaRo.RenderingDefinitions.PointFloat(axis.m_scaleNibRect1.Left, axis.m_scaleNibRect1.Top);
+						amplitudeAxisThicknessSize = new global::ElvaRo.RenderingDefinitions.SizeFloat(axis.m_scaleNibRect1.Size.Width, axis.m_scaleNibRect1.Size.Height);
 						if (axis.m_bUserInteraction)
 						{
 							if (axis.rbldj == global::ElvaRo.WPF.Charting.Axes.AxisRoundBase.ifbvz.rbqgg || (axis.m_mouseOverState == global::ElvaRo.WPF.Charting.Axes.AxisRoundBase.ifbwa.rbqgj && axis.rbldj == global::ElvaRo.WPF.Charting.Axes.AxisRoundBase.ifbvz.rblde))
@@ -644,7 +644,7 @@ namespace ElvaRo.WPF.Charting
 							axisColor = axis.m_scaleNib.m_color.rbhbi(global::ElvaRo.RenderingDefinitions.ColorRD.Black, 50.0);
 						}
 						m_rd.DrawRotatedRectBordered(origin, amplitudeAxisThicknessPadding, amplitudeAxisThicknessSize, axisColor, axisColor, ElvaRo.RenderingDefinitions.Direction.None, axis.m_dAngleScaleNib, ElvaRo.RenderingDefinitions.BorderType.Outer, 1f, axis.m_scaleNib.m_color, axis.m_scaleNib.m_color);
-						amplitudeAxisThicknessPadding = new global::ElvaRo.RenderingDefinitions.PointFloat(axis.rbqfi.Left, axis.rbqfi.Top);
+						amplitudeAxisThicknessPadding = new global::ElvaRo.RenderingDefinitions.PointFloat(axis.m_scaleNibRect2.Left, axis.m_scaleNibRect2.Top);
 						if (axis.m_bUserInteraction)
 						{
 							if (axis.rbldj == global::ElvaRo.WPF.Charting.Axes.AxisRoundBase.ifbvz.rbqgh || (axis.m_mouseOverState == global::ElvaRo.WPF.Charting.Axes.AxisRoundBase.ifbwa.rbqgk && axis.rbldj == global::ElvaRo.WPF.Charting.Axes.AxisRoundBase.ifbvz.rblde))
@@ -660,7 +660,7 @@ namespace ElvaRo.WPF.Charting
 						{
 							axisColor = axis.m_scaleNib.m_color.rbhbi(global::ElvaRo.RenderingDefinitions.ColorRD.Black, 50.0);
 						}
-						amplitudeAxisThicknessSize = new global::ElvaRo.RenderingDefinitions.SizeFloat(axis.rbqfi.Size.Width, axis.rbqfi.Size.Height);
+						amplitudeAxisThicknessSize = new global::ElvaRo.RenderingDefinitions.SizeFloat(axis.m_scaleNibRect2.Size.Width, axis.m_scaleNibRect2.Size.Height);
 						m_rd.DrawRotatedRectBordered(origin, amplitudeAxisThicknessPadding, amplitudeAxisThicknessSize, axisColor, axisColor, ElvaRo.RenderingDefinitions.Direction.None, axis.m_dAngleScaleNib, ElvaRo.RenderingDefinitions.BorderType.Outer, 1f, axis.m_scaleNib.m_color, axis.m_scaleNib.m_color);
 					}
 				}

@@ -3,6 +3,7 @@
 // Fill: joined from 008_ElvaRo/src/ElvaRo/WinForms/Charting/Fill.cs (the 008_ElvaRo flavour's copy); 015 and 023 hold none.
 using System;
 using System.Drawing;
+using Color = System.Windows.Media.Color;
 using System.ComponentModel;
 using ElvaRo.RenderingDefinitions;
 using System.Runtime.Serialization;

@@ -49,10 +49,10 @@ namespace ElvaRo.WPF.Charting
         {
             // Only acts when rbfhb is set and the owning chart and its horizontal scroll bar list
             // all exist; otherwise detaching leaves every list unchanged.
-            if( rbfhb && rbiko != null && rbiko.Chart != null && rbiko.Chart.m_listHorizontalScrollBars != null )
+            if( rbfhb && m_Parent != null && m_Parent.Chart != null && m_Parent.Chart.m_listHorizontalScrollBars != null )
             {
                 // The cast throws if a node other than a HorizontalScrollBar is passed in.
-                rbiko.Chart.m_listHorizontalScrollBars.Remove( ( HorizontalScrollBar ) node );
+                m_Parent.Chart.m_listHorizontalScrollBars.Remove( ( HorizontalScrollBar ) node );
             }
         }
 

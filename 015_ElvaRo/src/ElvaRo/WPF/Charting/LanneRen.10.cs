@@ -156,7 +156,7 @@ class LightningChart : ContentControl, IWeakEventListener, IChartNode, IChartNod
 					TruncTextIfRequired(ref sText, font, rbjbe, ref rcTextRectangle, iX);
 				}
 				vecTextCache.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(legendBox, null, sText, new ElvaRo.RenderingDefinitions.PointFloat(iX, iY + rcFontExtent.Y / 2), font, color,
-					global::ElvaRo.RenderingDefinitions.Alignment.rbgfo, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, 0, ref captionChange));
+					global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Center, 0, ref captionChange));
 				src.rbmdn.m_captionRectangle = new RectangleRD((int)rcTextRectangle.X, (int)rcTextRectangle.Y - rcFontExtent.Height / 2, (int)rcTextRectangle.Width, (int)rcTextRectangle.Height);
 			}
 			else
@@ -375,7 +375,7 @@ class LightningChart : ContentControl, IWeakEventListener, IChartNode, IChartNod
 						m.rbivg();
 					}
 
-					if (m.rbiko != m_view3D)
+					if (m.m_Parent != m_view3D)
 						m.SetNewParent(m_view3D);
 
 					// Rebuilding geometry counts as a state change so the render step below is
@@ -435,7 +435,7 @@ class LightningChart : ContentControl, IWeakEventListener, IChartNode, IChartNod
 			if (!m_wall.m_bVisible)
 				return;
 
-			if (m_wall.rbiko == null)
+			if (m_wall.m_Parent == null)
 				m_wall.SetNewParent(m_view3D);
 
 			if (m_wall.m_bGeometryModified)
@@ -455,7 +455,7 @@ class LightningChart : ContentControl, IWeakEventListener, IChartNode, IChartNod
 			if (!m_wall.m_bVisible)
 				return;
 
-			if (m_wall.rbiko == null)
+			if (m_wall.m_Parent == null)
 				m_wall.SetNewParent(m_view3D);
 
 			if (m_wall.m_bGeometryModified)
@@ -616,7 +616,7 @@ class LightningChart : ContentControl, IWeakEventListener, IChartNode, IChartNod
 					// and camera matrices are set instead.
 					if (!m_rd.CurrentEffectLoaded())
 					{
-						rbikp(MessageSeverity.Information, MessageType.ShaderModel3NotSupported, this,
+						OnChartMessage(MessageSeverity.Information, MessageType.ShaderModel3NotSupported, this,
 							"Shader support required is not available to render series effect", string.Empty, false, null);
 						m_rd.SetLighting(l, m_view3D.m_camera.rbmlk);
 						m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.View, m_view3D.m_camera.rbmli);

@@ -803,14 +803,14 @@ namespace ElvaRo.WPF.Charting
 					{
 						series.m_title.rbgwz = rbjbe(series.m_title.m_strTitleText, series.m_title.rbgjr);
 					}
-					global::ElvaRo.RenderingDefinitions.BatchTextDrawItem titleLabel = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(series.m_title, series.m_title, series.m_title.m_strTitleText, new ElvaRo.RenderingDefinitions.PointFloat(titlePoint.X, titlePoint.Y), series.m_title.rbgjr, series.m_title.m_color, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, series.m_title.m_dAngle, ref series.m_title.rbgwz);
+					global::ElvaRo.RenderingDefinitions.BatchTextDrawItem titleLabel = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(series.m_title, series.m_title, series.m_title.m_strTitleText, new ElvaRo.RenderingDefinitions.PointFloat(titlePoint.X, titlePoint.Y), series.m_title.rbgjr, series.m_title.m_color, global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Center, series.m_title.m_dAngle, ref series.m_title.rbgwz);
 					// Shadow labels go into the list ahead of the title label.
 					titleLabels.AddRange(series.m_title.m_shadow.rblgf(titleLabel));
 					titleLabels.Add(titleLabel);
 					// Centres the title rectangle on the projected point. Example: point (300,
 					// 200) and size 80x20 give (260, 190, 80, 20).
 					ElvaRo.RenderingDefinitions.RectangleRD vRect = new ElvaRo.RenderingDefinitions.RectangleRD((float)titlePoint.X - (float)series.m_title.rbgwz.Width / 2f, (float)titlePoint.Y - (float)series.m_title.rbgwz.Height / 2f, series.m_title.rbgwz.Width, series.m_title.rbgwz.Height);
-					rbjvw(vRect, new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f), series.m_title.m_fill, false, ElvaRo.RenderingDefinitions.RectangleRD.Empty, series.m_title.m_dAngle, series.m_title.m_border.m_style, (float)series.m_title.m_border.m_dWidth, series.m_title.m_border.m_color1, series.m_title.m_border.m_color2, false);
+					FillShape(vRect, new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f), series.m_title.m_fill, false, ElvaRo.RenderingDefinitions.RectangleRD.Empty, series.m_title.m_dAngle, series.m_title.m_border.m_style, (float)series.m_title.m_border.m_dWidth, series.m_title.m_border.m_color1, series.m_title.m_border.m_color2, false);
 				}
 			}
 			// Runs for hidden series too, so this value is always 0 when the method returns.

@@ -185,7 +185,7 @@ namespace ElvaRo.WPF.Charting {
                     bool effectenabled = false;
                     RenderingDefinitions.ColorRD highlightColor = series.m_lineStyle.m_color;
 
-                    if (series == m_view3D.rblol.rbgkq || series.IsHighlighted()) {
+                    if (series == m_view3D.mibMouseOn.Item || series.IsHighlighted()) {
                         // enable highlight style
                         if (series.m_mouseHighlight == Highlight.Blink) {
                             rbixa++;
@@ -308,7 +308,7 @@ namespace ElvaRo.WPF.Charting {
 
                     global::ElvaRo.RenderingDefinitions.BatchTextDrawItem drawinfo = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(series.m_title, series.m_title, series.m_title.m_strTitleText,
                         new ElvaRo.RenderingDefinitions.PointFloat(screenpos.X, screenpos.Y), series.m_title.rbgjr, series.m_title.m_color,
-                        global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, series.m_title.m_dAngle,
+                        global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Center, series.m_title.m_dAngle,
                         ref series.m_title.rbgwz);
 
                     // first, all drop shadow, then the actual object
@@ -326,7 +326,7 @@ namespace ElvaRo.WPF.Charting {
                                 series.m_title.rbgwz.Height);
                     // The title rectangle is centered on the projected point. For example, an 80
                     // by 20 title at (200, 100) gives the rectangle (160, 90, 80, 20).
-                    rbjvw(corners, new PointFloat(0.5f, 0.5f),
+                    FillShape(corners, new PointFloat(0.5f, 0.5f),
                         series.m_title.m_fill, false,
                         RectangleRD.Empty, series.m_title.m_dAngle, series.m_title.m_border.m_style, (float)series.m_title.m_border.m_dWidth,
                         series.m_title.m_border.m_color1, series.m_title.m_border.m_color2, false);
@@ -397,7 +397,7 @@ namespace ElvaRo.WPF.Charting {
         private void rbjro(List<ElvaRo.WPF.Charting.Series3D.BarSeries3D> barSeriesList) {
             // Without a 3D view, a recoverable error is reported and nothing is drawn.
             if (m_view3D == null) {
-                rbikp(MessageSeverity.RecoverableError, MessageType.NullReference, m_rd, global::tawgm.rbqwg(53732), null, false, null);
+                OnChartMessage(MessageSeverity.RecoverableError, MessageType.NullReference, m_rd, global::tawgm.rbqwg(53732), null, false, null);
                 return;
             }
             // Bars from all visible series go into one list and are sorted together, so bars of

@@ -347,7 +347,7 @@ namespace ElvaRo.WPF.Charting
                 {
                     if (zoomOptions.m_zoomRectFill.m_enumStyle != ChartFillStyle.NoColor)
                     {
-                        this.rbjvv(view.rblno, zoomOptions.m_zoomRectFill, false, RectangleRD.Empty);
+                        this.FillShape(view.rblno, zoomOptions.m_zoomRectFill, false, RectangleRD.Empty);
                     }
                     // The outline is drawn even when the fill style is NoColor.
                     this.m_rd.DrawWithDrawData(view.rblnq);
@@ -356,7 +356,7 @@ namespace ElvaRo.WPF.Charting
                 {
                     if (zoomOptions.m_zoomOutRectFill.m_enumStyle != ChartFillStyle.NoColor)
                     {
-                        this.rbjvv(view.rblnp, zoomOptions.m_zoomOutRectFill, false, RectangleRD.Empty);
+                        this.FillShape(view.rblnp, zoomOptions.m_zoomOutRectFill, false, RectangleRD.Empty);
                     }
                     // The zoom-out rectangle gets a second outline, rblnr, on top of rblnq.
                     this.m_rd.DrawWithDrawData(view.rblnq);
@@ -382,7 +382,7 @@ namespace ElvaRo.WPF.Charting
                 // The fill rectangle is the circle's bounding square, for example center (200,
                 // 150) and diameter 100 give (150, 100, 100, 100).
                 RectangleRD bounds = new RectangleRD(center.X - (diameter / 2f), center.Y - (diameter / 2f), diameter, diameter);
-                this.rbjvv(bounds, view.m_fillGraph, false, view.rblof);
+                this.FillShape(bounds, view.m_fillGraph, false, view.rblof);
                 if (clip)
                 {
                     // Pops the circular clip pushed above; it must pair with rbjsj or later
@@ -398,8 +398,8 @@ namespace ElvaRo.WPF.Charting
         /// </summary>
         private global::ElvaRo.RenderingDefinitions.BatchTextDrawItem CreateRoundAxisTitle(ElvaRo.WPF.Charting.Views.ViewRound.ViewRoundBase view, ElvaRo.WPF.Charting.Axes.AxisRoundBase axis, ElvaRo.WPF.Charting.Titles.RoundAxisTitle title, PointFloat center, double diameter, double angle, double innerRadiusPercent, ref List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> texts)
         {
-            global::ElvaRo.RenderingDefinitions.Alignment alignFirst = global::ElvaRo.RenderingDefinitions.Alignment.rbgsk;
-            global::ElvaRo.RenderingDefinitions.Alignment alignSecond = global::ElvaRo.RenderingDefinitions.Alignment.rbgsk;
+            global::ElvaRo.RenderingDefinitions.Alignment alignFirst = global::ElvaRo.RenderingDefinitions.Alignment.Center;
+            global::ElvaRo.RenderingDefinitions.Alignment alignSecond = global::ElvaRo.RenderingDefinitions.Alignment.Center;
             float x = center.X;
             float y = center.Y;
             int offset = 0;
@@ -427,7 +427,7 @@ namespace ElvaRo.WPF.Charting
             x += innerRadius + radialOffset;
             double angleDeg = angle;
             PointFloat position = new PointFloat(x, y);
-            ElvaRo.WPF.Charting.Axes.AxisRoundBase.rbqfm(center, ref position, angleDeg);
+            ElvaRo.WPF.Charting.Axes.AxisRoundBase.RotatePoint(center, ref position, angleDeg);
             // The rotation above used angle as radians; from here the text angle is in degrees.
             angleDeg = MathRoutines.RadiansAsDegrees(angleDeg);
             if (axis.m_bReversed)
@@ -460,7 +460,7 @@ namespace ElvaRo.WPF.Charting
             global::ElvaRo.RenderingDefinitions.BatchTextDrawItem text = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(title, title, title.m_strTitleText, location.ToRenderingType(), title.rbgjr, title.m_color, alignSecond, alignFirst, angleDeg, ref title.rbgwz);
             // Highlight color applies only while this title is the object under the mouse and has
             // a highlight effect.
-            if (view.rblol.rbgkq == (object)title && title.m_mouseHighlight != MouseOverEffect.NoEffect)
+            if (view.mibMouseOn.Item == (object)title && title.m_mouseHighlight != MouseOverEffect.NoEffect)
             {
                 text.m_color = this.rbjwa(title);
             }

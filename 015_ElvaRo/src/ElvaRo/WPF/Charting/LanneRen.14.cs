@@ -66,7 +66,7 @@ namespace ElvaRo.WPF.Charting
         		        ElvaRo.RenderingDefinitions.RectangleRD areaRect = new ElvaRo.RenderingDefinitions.RectangleRD(iconX, iconY - iconHeight / 2, iconWidth, iconHeight);
                         // The box is clipped to the legend area; nothing is drawn when it falls
                         // fully outside.
-                        if (rbjzd(legendBox, ref areaRect, false))
+                        if (ClipToLegendContent(legendBox, ref areaRect, false))
                         {
                             // The current viewport is saved and restored around each icon so later
                             // drawing is not confined to the icon box.
@@ -86,7 +86,7 @@ namespace ElvaRo.WPF.Charting
         		            roundSeries.rbnek = m_rd.MakeLegendIconLineDrawData(iconWidth, new ElvaRo.RenderingDefinitions.PointFloat[]{new ElvaRo.RenderingDefinitions.PointFloat(iconX, iconY), new ElvaRo.RenderingDefinitions.PointFloat(iconX + iconWidth, iconY)}, false, (float)roundSeries.m_lineStyle.m_dWidth, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(roundSeries.m_lineStyle.m_enumPattern), (global::ElvaRo.RenderingDefinitions.LineAntialias)roundSeries.m_lineStyle.m_enumAntiAliasing, roundSeries.m_lineStyle.m_color.ToArgb(), global::ElvaRo.RenderingDefinitions.LineJointMitering.Mitered, true, false);
         		        }
         		        ElvaRo.RenderingDefinitions.RectangleRD lineRect = new ElvaRo.RenderingDefinitions.RectangleRD(iconX, iconY - iconHeight / 2, iconWidth, iconHeight);
-        		        if (rbjzd(legendBox, ref lineRect, false))
+        		        if (ClipToLegendContent(legendBox, ref lineRect, false))
                         {
         		            ElvaRo.RenderingDefinitions.RectangleRD renderingViewport = m_rd.GetClipRect();
         		            m_rd.SetClipRect(lineRect);
@@ -114,12 +114,12 @@ namespace ElvaRo.WPF.Charting
         		            // itself keeps its own marker size.
         		            roundSeries.m_pointStyle.m_dWidth = 2d * iconWidth / 3d;
         		            roundSeries.m_pointStyle.m_dHeight = 2d * iconHeight / 3d;
-        		            m_rd.MakeShapeListDrawData(ref roundSeries.rbnum, new ElvaRo.RenderingDefinitions.PointFloat[]{new ElvaRo.RenderingDefinitions.PointFloat(iconX + iconWidth / 2, iconY)}, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(roundSeries.m_pointStyle), !roundSeries.m_bUserInteraction, false, null, PointColoringTarget.Off);
+        		            m_rd.MakeShapeListDrawData(ref roundSeries.rbnum, new ElvaRo.RenderingDefinitions.PointFloat[]{new ElvaRo.RenderingDefinitions.PointFloat(iconX + iconWidth / 2, iconY)}, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(roundSeries.m_pointStyle), !roundSeries.m_bUserInteraction, false, null, PointColoringTarget.Off.ToRenderingType());
         		            roundSeries.m_pointStyle.m_dWidth = pointWidth;
         		            roundSeries.m_pointStyle.m_dHeight = pointHeight;
         		        }
         		        pointRect = new ElvaRo.RenderingDefinitions.RectangleRD(iconX, iconY - iconHeight / 2, iconWidth, iconHeight);
-        		        if (rbjzd(legendBox, ref pointRect, false))
+        		        if (ClipToLegendContent(legendBox, ref pointRect, false))
                         {
         		            ElvaRo.RenderingDefinitions.RectangleRD renderingViewport = m_rd.GetClipRect();
         		            m_rd.SetClipRect(pointRect);
@@ -153,7 +153,7 @@ namespace ElvaRo.WPF.Charting
                         }
                     }
                     ElvaRo.RenderingDefinitions.RectangleRD sectorRect = new ElvaRo.RenderingDefinitions.RectangleRD(iconX, iconY - iconHeight / 2, iconWidth, iconHeight);
-                    if (rbjzd(legendBox, ref sectorRect, false))
+                    if (ClipToLegendContent(legendBox, ref sectorRect, false))
                     {
                         // The sector fill is inset by 3 pixels on each side, so a 30 wide icon
                         // draws a 24 wide fill, while the clip box stays the full icon rectangle.
@@ -181,7 +181,7 @@ namespace ElvaRo.WPF.Charting
             }
             textSize = rbjbe.Invoke(itemName, font);
             textRect = new ElvaRo.RenderingDefinitions.RectangleRD(textX, textY, textSize.Width, textSize.Height);
-            if (rbjzd(legendBox, ref textRect, false))
+            if (ClipToLegendContent(legendBox, ref textRect, false))
             {
                 // Text wider than the space left after clipping is shortened to fit.
                 if (textRect.Width < textSize.Width)
@@ -199,7 +199,7 @@ namespace ElvaRo.WPF.Charting
                 {
                     (series as Sector).rbmdn.rblml = new ElvaRo.RenderingDefinitions.RectangleRD((int)textRect.X, (int)textRect.Y - textSize.Height / 2f, (int)textRect.Width, (int)textRect.Height);
                 }
-                allElements.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(legendBox, null, itemName, new ElvaRo.RenderingDefinitions.PointFloat(textX, textY + textSize.Y / 2f), font, color, global::ElvaRo.RenderingDefinitions.Alignment.rbgfo, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, 0d, ref textRect));
+                allElements.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(legendBox, null, itemName, new ElvaRo.RenderingDefinitions.PointFloat(textX, textY + textSize.Y / 2f), font, color, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Center, 0d, ref textRect));
         	}
         	else if (series is SeriesBaseRound)
             {
@@ -223,7 +223,7 @@ namespace ElvaRo.WPF.Charting
         		    (series as Sector).rbmdn.rblmk = new ElvaRo.RenderingDefinitions.RectangleRD(checkBoxX, checkBoxY, checkBoxSize, checkBoxSize);
         		}
         		ElvaRo.RenderingDefinitions.RectangleRD position = new ElvaRo.RenderingDefinitions.RectangleRD(checkBoxX, checkBoxY, checkBoxSize, checkBoxSize);
-        		if (rbjzd(legendBox, ref position, false))
+        		if (ClipToLegendContent(legendBox, ref position, false))
                 {
         		    ElvaRo.RenderingDefinitions.RectangleRD renderingViewport = m_rd.GetClipRect();
         		    m_rd.SetClipRect(position);
@@ -252,8 +252,8 @@ namespace ElvaRo.WPF.Charting
         	    roundSeriesTitle.rbgwz = rbjbe.Invoke(roundSeriesTitle.m_strTitleText, roundSeriesTitle.rbgjr);
         	}
         	ElvaRo.RenderingDefinitions.PointFloat position = new ElvaRo.RenderingDefinitions.PointFloat(point.X + roundSeriesTitle.m_pointOffset.m_iX, point.Y + roundSeriesTitle.m_pointOffset.m_iY);
-        	global::ElvaRo.RenderingDefinitions.Alignment alignHorizontal = global::ElvaRo.RenderingDefinitions.Alignment.rbgsk;
-        	global::ElvaRo.RenderingDefinitions.Alignment alignVertical = global::ElvaRo.RenderingDefinitions.Alignment.rbgsk;
+        	global::ElvaRo.RenderingDefinitions.Alignment alignHorizontal = global::ElvaRo.RenderingDefinitions.Alignment.Center;
+        	global::ElvaRo.RenderingDefinitions.Alignment alignVertical = global::ElvaRo.RenderingDefinitions.Alignment.Center;
         	// When the flag is set the axis supplies the title position and the item anchor plus
         	// offset is ignored.
         	if (roundSeriesTitle.rbkqd)
@@ -261,7 +261,7 @@ namespace ElvaRo.WPF.Charting
         	    position = axis.rbrnh(roundSeriesTitle);
         	}
         	global::ElvaRo.RenderingDefinitions.BatchTextDrawItem titleElement = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(roundSeriesTitle, roundSeriesTitle, roundSeriesTitle.m_strTitleText, position, roundSeriesTitle.rbgjr, roundSeriesTitle.m_color, alignHorizontal, alignVertical, roundSeriesTitle.m_dAngle, ref roundSeriesTitle.rbgwz);
-        	if (view.rblol.rbgkq == roundSeriesTitle && roundSeriesTitle.m_mouseHighlight != 0)
+        	if (view.mibMouseOn.Item == roundSeriesTitle && roundSeriesTitle.m_mouseHighlight != 0)
             {
         	    titleElement.m_color = rbjwa(roundSeriesTitle);
         	}
@@ -273,7 +273,7 @@ namespace ElvaRo.WPF.Charting
         	ElvaRo.RenderingDefinitions.RectangleRD rCenter = new ElvaRo.RenderingDefinitions.RectangleRD(center.X - roundSeriesTitle.rbgwz.Width / 2f, center.Y - roundSeriesTitle.rbgwz.Height / 2f, roundSeriesTitle.rbgwz.Width, roundSeriesTitle.rbgwz.Height);
         	// The title box is stored as whole pixels, truncated toward zero.
         	roundSeriesTitle.rbnbe = new ElvaRo.RenderingDefinitions.RectangleRD((int)rCenter.Left, (int)rCenter.Top, (int)rCenter.Width, (int)rCenter.Height);
-        	rbjvw(rCenter, new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f), roundSeriesTitle.m_fill, false, ElvaRo.RenderingDefinitions.RectangleRD.Empty, roundSeriesTitle.m_dAngle, roundSeriesTitle.m_border.m_style, (float)roundSeriesTitle.m_border.m_dWidth, roundSeriesTitle.m_border.m_color1, roundSeriesTitle.m_border.m_color2, false);
+        	FillShape(rCenter, new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f), roundSeriesTitle.m_fill, false, ElvaRo.RenderingDefinitions.RectangleRD.Empty, roundSeriesTitle.m_dAngle, roundSeriesTitle.m_border.m_style, (float)roundSeriesTitle.m_border.m_dWidth, roundSeriesTitle.m_border.m_color1, roundSeriesTitle.m_border.m_color2, false);
         	view.rbmee.AddRange(seriesTitleElements);
         	m_rd.DrawRotatedStringBatch(seriesTitleElements, false);
         }
@@ -312,7 +312,7 @@ namespace ElvaRo.WPF.Charting
             // Antialiasing is on only when the level is above 1, and it is switched off after the
             // try block even if drawing failed.
             m_rd.EnableAntiAlias(1u < m_renderOptions.m_uiAntiAliasLevel);
-            if (m_viewSmith.rbmuv())
+            if (m_viewSmith.UpdateViewItemCount())
             {
                 m_viewSmith.rbrjq();
             }
@@ -360,7 +360,7 @@ namespace ElvaRo.WPF.Charting
             }
             catch (Exception e)
             {
-                rbikp(MessageSeverity.Warning, MessageType.DrawingOfImageFailed, this, e.ToString(), e.StackTrace, false, e);
+                OnChartMessage(MessageSeverity.Warning, MessageType.DrawingOfImageFailed, this, e.ToString(), e.StackTrace, false, e);
             }
             m_rd.EnableAntiAlias(false);
 
@@ -505,7 +505,7 @@ namespace ElvaRo.WPF.Charting
                 // The angle is stored in degrees, so the radian axis angle is converted before it
                 // is added.
                 titleAngle += MathRoutines.RadiansAsDegrees(angle);
-                rbjvw(titleRect, new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f), axis.m_title.m_fill, false, ElvaRo.RenderingDefinitions.RectangleRD.Empty, titleAngle, axis.m_title.m_border.m_style, (float)axis.m_title.m_border.m_dWidth, axis.m_title.m_border.m_color1, axis.m_title.m_border.m_color2, false);
+                FillShape(titleRect, new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f), axis.m_title.m_fill, false, ElvaRo.RenderingDefinitions.RectangleRD.Empty, titleAngle, axis.m_title.m_border.m_style, (float)axis.m_title.m_border.m_dWidth, axis.m_title.m_border.m_color1, axis.m_title.m_border.m_color2, false);
                 axis.m_title.m_dDrawAngle = titleAngle;
             }
             if (axis.m_units != null && axis.m_units.m_bVisible)
@@ -522,7 +522,7 @@ namespace ElvaRo.WPF.Charting
                 ElvaRo.RenderingDefinitions.RectangleRD unitsRect = new ElvaRo.RenderingDefinitions.RectangleRD(unitsPosition.X - axis.m_units.rbgwz.Width / 2f, unitsPosition.Y - axis.m_units.rbgwz.Height / 2f, axis.m_units.rbgwz.Width, axis.m_units.rbgwz.Height);
                 axis.m_units.rbnbe = new ElvaRo.RenderingDefinitions.RectangleRD((int)unitsRect.Left, (int)unitsRect.Top, (int)unitsRect.Width, (int)unitsRect.Height);
                 Double unitsAngle = axis.m_units.m_dAngle + MathRoutines.RadiansAsDegrees(angle);
-                rbjvw(unitsRect, new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f), axis.m_units.m_fill, false, ElvaRo.RenderingDefinitions.RectangleRD.Empty, unitsAngle, axis.m_units.m_border.m_style, (float)axis.m_units.m_border.m_dWidth, axis.m_units.m_border.m_color1, axis.m_units.m_border.m_color2, false);
+                FillShape(unitsRect, new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f), axis.m_units.m_fill, false, ElvaRo.RenderingDefinitions.RectangleRD.Empty, unitsAngle, axis.m_units.m_border.m_style, (float)axis.m_units.m_border.m_dWidth, axis.m_units.m_border.m_color1, axis.m_units.m_border.m_color2, false);
                 axis.m_units.m_dDrawAngle = unitsAngle;
             }
             if (axis.rbqex)
@@ -539,32 +539,32 @@ namespace ElvaRo.WPF.Charting
                 ElvaRo.RenderingDefinitions.PointFloat origin = new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f);
                 ElvaRo.RenderingDefinitions.PointFloat position = new ElvaRo.RenderingDefinitions.PointFloat(axis.rbqfg.X, axis.rbqfg.Y);
                 ElvaRo.RenderingDefinitions.SizeFloat size = new ElvaRo.RenderingDefinitions.SizeFloat(axis.rbqfg.Width, axis.rbqfg.Height);
-                ElvaRo.RenderingDefinitions.ColorRD nibColor = axis.rbqbp;
+                ElvaRo.RenderingDefinitions.ColorRD nibColor = axis.m_axisColor;
                 // The amplitude handle is lightened by 50 percent toward white when hovered or
                 // being dragged with highlighting on, and darkened toward black otherwise.
                 if (axis.m_bUserInteraction && axis.m_mouseHighlight != 0 && (axis.rbldj == AxisRoundBase.ifbvz.rbqge || axis.m_mouseOverState == AxisRoundBase.ifbwa.rbqah && axis.rbldj == 0 && axis.m_bAllowMouseScaling))
                 {
                     if (axis.m_mouseHighlight == Highlight.Simple)
                     {
-                        nibColor = axis.rbqbp.rbhbi(ElvaRo.RenderingDefinitions.ColorRD.White, 50d);
+                        nibColor = axis.m_axisColor.rbhbi(ElvaRo.RenderingDefinitions.ColorRD.White, 50d);
                     }
                     else if (axis.m_mouseHighlight == Highlight.Blink)
                     {
                         // Each blink frame advances the counter that drives the blinking colour.
                         rbixa++;
-                        nibColor = axis.rbqbp.rbhbi(rbiwi, 50d);
+                        nibColor = axis.m_axisColor.rbhbi(rbiwi, 50d);
                     }
                 }
                 else
                 {
-                    nibColor = axis.rbqbp.rbhbi(ElvaRo.RenderingDefinitions.ColorRD.Black, 50d);
+                    nibColor = axis.m_axisColor.rbhbi(ElvaRo.RenderingDefinitions.ColorRD.Black, 50d);
                 }
-                m_rd.DrawRotatedRectBordered(origin, position, size, nibColor, nibColor, global::ElvaRo.RenderingDefinitions.Direction.None, axis.AmplitudeAxisRenderedAngle, global::ElvaRo.RenderingDefinitions.BorderType.Outer, 0f, axis.rbqbp, axis.rbqbp);
+                m_rd.DrawRotatedRectBordered(origin, position, size, nibColor, nibColor, global::ElvaRo.RenderingDefinitions.Direction.None, axis.AmplitudeAxisRenderedAngle, global::ElvaRo.RenderingDefinitions.BorderType.Outer, 0f, axis.m_axisColor, axis.m_axisColor);
                 // The scale handle is drawn only when mouse scaling is allowed, and only when the
                 // diameter axis line is visible.
                 if (axis.m_bAllowMouseScaling)
                 {
-                    position = new ElvaRo.RenderingDefinitions.PointFloat(axis.rbqfi.Left, axis.rbqfi.Top);
+                    position = new ElvaRo.RenderingDefinitions.PointFloat(axis.m_scaleNibRect2.Left, axis.m_scaleNibRect2.Top);
                     origin = new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f);
                     if (axis.m_bUserInteraction && (axis.rbldj == AxisRoundBase.ifbvz.rbqgh || axis.m_mouseOverState == AxisRoundBase.ifbwa.rbqgk && axis.rbldj == 0))
                     {
@@ -574,7 +574,7 @@ namespace ElvaRo.WPF.Charting
                     {
                         nibColor = axis.m_scaleNib.m_color.rbhbi(ElvaRo.RenderingDefinitions.ColorRD.Black, 50d);
                     }
-                    size = new ElvaRo.RenderingDefinitions.SizeFloat(axis.rbqfi.Size.Width, axis.rbqfi.Size.Height);
+                    size = new ElvaRo.RenderingDefinitions.SizeFloat(axis.m_scaleNibRect2.Size.Width, axis.m_scaleNibRect2.Size.Height);
                     m_rd.DrawRotatedRectBordered(origin, position, size, nibColor, nibColor, global::ElvaRo.RenderingDefinitions.Direction.None, axis.m_dAngleScaleNib, global::ElvaRo.RenderingDefinitions.BorderType.Outer, 1f, axis.m_scaleNib.m_color, axis.m_scaleNib.m_color);
                 }
             }

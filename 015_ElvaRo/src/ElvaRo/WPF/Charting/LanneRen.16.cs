@@ -249,11 +249,11 @@ namespace ElvaRo.WPF.Charting
       var yAxisRenderingInfo = aa_EventData.m_activeAxisRange.DrawRectangle;
       if (aa_iDir == 0)
       {
-        yAxisRenderingInfo.rbgwu(aa_EventData.m_rectPrimaryRange);
+        yAxisRenderingInfo.Intersect(aa_EventData.m_rectPrimaryRange);
       }
       else
       {
-        yAxisRenderingInfo.rbgwu(aa_EventData.m_rectSecondaryRange);
+        yAxisRenderingInfo.Intersect(aa_EventData.m_rectSecondaryRange);
       }
 
       var yAxesLayout = YAxesLayout.Layered;
@@ -515,11 +515,11 @@ namespace ElvaRo.WPF.Charting
       var yAxisRenderingInfo = aa_EventData.m_activeAxisRange.DrawRectangle;
       if (aa_iDir == 0)
       {
-        yAxisRenderingInfo.rbgwu(aa_EventData.m_rectPrimaryRange);
+        yAxisRenderingInfo.Intersect(aa_EventData.m_rectPrimaryRange);
       }
       else
       {
-        yAxisRenderingInfo.rbgwu(aa_EventData.m_rectSecondaryRange);
+        yAxisRenderingInfo.Intersect(aa_EventData.m_rectSecondaryRange);
       }
 
       var yAxesLayout = YAxesLayout.Layered;
@@ -595,7 +595,7 @@ namespace ElvaRo.WPF.Charting
       List<global::ElvaRo.RenderingEngine.DrawData> pg_Geos = new List<global::ElvaRo.RenderingEngine.DrawData>(bb_Count);
       // Rasterizing applies only to selection, when the selection renderer's mode is not the given
       // one; it decides whether the clip is set before or after the clip-area step.
-      bool rasterize = aa_IsSelection && (rbjfw.rbhkf != tawau.rbhwf);
+      bool rasterize = aa_IsSelection && (rbjfw.rbhkf != ElvaRo.Common.InternalEnums.Destination.FileSVG);
       // The position counter counts every series in drawing order, including skipped ones, and is
       // passed to the immediate draw calls.
       int si = -1;
@@ -880,12 +880,12 @@ namespace ElvaRo.WPF.Charting
         }
         if (annotationXY.m_bVisible && ReferenceEquals(annotationXY.m_axisX, xAxis) && annotationXY.m_bBehind == behind && annotationXY.m_bRenderBehindAxes == renderBehindAxes)
         {
-          annotationXY.rbqsb.Clear();
+          annotationXY.m_listBatchTexts.Clear();
           if (rbjyl(yMinView, yMaxView, dir, phase, renderRect, annotationXY, rangeInfo) != RectangleRD.Empty)
           {
             if (annotationXY.m_bLayerGrouping)
             {
-              this.rbjeu.AddRange(annotationXY.rbqsb);
+              this.rbjeu.AddRange(annotationXY.m_listBatchTexts);
             }
             if (!this.rbjel.Contains(annotationXY))
             {

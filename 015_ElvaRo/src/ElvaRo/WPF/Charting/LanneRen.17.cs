@@ -83,7 +83,7 @@ namespace ElvaRo.WPF.Charting
 
                                 bool isAreaTitle = false;
 
-                                tawat placement = tawat.rbhvv;
+                                ElvaRo.WPF.Charting.TitlePlacement placement = ElvaRo.WPF.Charting.TitlePlacement.Undefined;
 
                                 if (series is PointLineSeriesBase       || 
                                     series is BarSeries                 || 
@@ -171,7 +171,7 @@ namespace ElvaRo.WPF.Charting
                                         //Determine placement to series that uses graph area
                                         if (seriesTitle.rbkqd)
                                         {
-                                            placement = tawat.rbhvw;
+                                            placement = ElvaRo.WPF.Charting.TitlePlacement.UserPositioned;
                                         }
                                         else if (this.m_viewXY.m_autoLabelLocator.m_bEnableSeriesTitleAutoPlacement)
                                         {
@@ -179,25 +179,25 @@ namespace ElvaRo.WPF.Charting
                                             {
                                                 if (seriesTitle.m_bLockAutoPosition)
                                                 {
-                                                    placement = tawat.rbhvy;
+                                                    placement = ElvaRo.WPF.Charting.TitlePlacement.AutoLocked;
                                                 }
                                                 else
                                                 {
-                                                    placement = tawat.rbhvz;
+                                                    placement = ElvaRo.WPF.Charting.TitlePlacement.Auto;
                                                 }
                                             }
                                             else
                                             {
-                                                placement = tawat.rbhvx;
+                                                placement = ElvaRo.WPF.Charting.TitlePlacement.Aligned;
                                             }
                                         }
                                         else
                                         {
-                                            placement = tawat.rbhvx;
+                                            placement = ElvaRo.WPF.Charting.TitlePlacement.Aligned;
                                         }
 
 
-                                        if (placement == tawat.rbhvx)
+                                        if (placement == ElvaRo.WPF.Charting.TitlePlacement.Aligned)
                                         {
                                             bool outerBorder = seriesTitle.m_border.m_style == BorderType.Outer;
                                             float borderWidth = (float)seriesTitle.m_border.m_dWidth;
@@ -296,7 +296,7 @@ namespace ElvaRo.WPF.Charting
                                     // they are only measured and may be registered with the
                                     // locator, and they are never added to a draw list here.
                                     isAreaTitle = true;
-                                    placement = tawat.rbhvv;
+                                    placement = ElvaRo.WPF.Charting.TitlePlacement.Undefined;
                                     PolygonSeriesTitle polygonTitle = (series as PolygonSeries).m_title;
                                     if (!polygonTitle.m_bVisible)
                                     {
@@ -307,7 +307,7 @@ namespace ElvaRo.WPF.Charting
 
                                     if (polygonTitle.rbkqd)
                                     {
-                                        placement = tawat.rbhvw;
+                                        placement = ElvaRo.WPF.Charting.TitlePlacement.UserPositioned;
                                     }
                                     else if (this.m_viewXY.m_autoLabelLocator.m_bEnableSeriesTitleAutoPlacement)
                                     {
@@ -315,21 +315,21 @@ namespace ElvaRo.WPF.Charting
                                         {
                                             if (polygonTitle.m_bLockAutoPosition)
                                             {
-                                                placement = tawat.rbhvy;
+                                                placement = ElvaRo.WPF.Charting.TitlePlacement.AutoLocked;
                                             }
                                             else
                                             {
-                                                placement = tawat.rbhvz;
+                                                placement = ElvaRo.WPF.Charting.TitlePlacement.Auto;
                                             }
                                         }
                                         else
                                         {
-                                            placement = tawat.rbhvx;
+                                            placement = ElvaRo.WPF.Charting.TitlePlacement.Aligned;
                                         }
                                     }
                                     else
                                     {
-                                        placement = tawat.rbhvx;
+                                        placement = ElvaRo.WPF.Charting.TitlePlacement.Aligned;
                                     }
                                 }
                                 else if (series is ConstantLine)
@@ -361,7 +361,7 @@ namespace ElvaRo.WPF.Charting
                                     //Determine placement to series that uses graph area
                                     if (constantLineTitle.rbkqd)
                                     {
-                                        placement = tawat.rbhvw;
+                                        placement = ElvaRo.WPF.Charting.TitlePlacement.UserPositioned;
                                     }
                                     else if (this.m_viewXY.m_autoLabelLocator.m_bEnableSeriesTitleAutoPlacement)
                                     {
@@ -369,25 +369,25 @@ namespace ElvaRo.WPF.Charting
                                         {
                                             if (constantLineTitle.m_bLockAutoPosition)
                                             {
-                                                placement = tawat.rbhvy;
+                                                placement = ElvaRo.WPF.Charting.TitlePlacement.AutoLocked;
                                             }
                                             else
                                             {
-                                                placement = tawat.rbhvz;
+                                                placement = ElvaRo.WPF.Charting.TitlePlacement.Auto;
                                             }
                                         }
                                         else
                                         {
-                                            placement = tawat.rbhvx;
+                                            placement = ElvaRo.WPF.Charting.TitlePlacement.Aligned;
                                         }
                                     }
                                     else
                                     {
-                                        placement = tawat.rbhvx;
+                                        placement = ElvaRo.WPF.Charting.TitlePlacement.Aligned;
                                     }
 
 
-                                    if (placement == tawat.rbhvx)
+                                    if (placement == ElvaRo.WPF.Charting.TitlePlacement.Aligned)
                                     {
                                         if (constantLineTitle.m_enumHorizAlign == AlignmentHorizontal.Left)
                                         {
@@ -498,7 +498,7 @@ namespace ElvaRo.WPF.Charting
                                     //Determine placement to series that uses graph area
                                     if (bandTitle.rbkqd)
                                     {
-                                        placement = tawat.rbhvw;
+                                        placement = ElvaRo.WPF.Charting.TitlePlacement.UserPositioned;
                                     }
                                     else if (this.m_viewXY.m_autoLabelLocator.m_bEnableSeriesTitleAutoPlacement)
                                     {
@@ -506,21 +506,21 @@ namespace ElvaRo.WPF.Charting
                                         {
                                             if (bandTitle.m_bLockAutoPosition)
                                             {
-                                                placement = tawat.rbhvy;
+                                                placement = ElvaRo.WPF.Charting.TitlePlacement.AutoLocked;
                                             }
                                             else
                                             {
-                                                placement = tawat.rbhvz;
+                                                placement = ElvaRo.WPF.Charting.TitlePlacement.Auto;
                                             }
                                         }
                                         else
                                         {
-                                            placement = tawat.rbhvx;
+                                            placement = ElvaRo.WPF.Charting.TitlePlacement.Aligned;
                                         }
                                     }
                                     else
                                     {
-                                        placement = tawat.rbhvx;
+                                        placement = ElvaRo.WPF.Charting.TitlePlacement.Aligned;
                                     }
                                 }
 
@@ -531,7 +531,7 @@ namespace ElvaRo.WPF.Charting
                                     // A title with placement rbhvw is handed back to the locator
                                     // before its position is requested below. The owning series is
                                     // registered again for the types the locator accepts.
-                                    if (placement == tawat.rbhvw && this.m_viewXY.m_autoLabelLocator.m_bEnableSeriesTitleAutoPlacement == true)
+                                    if (placement == ElvaRo.WPF.Charting.TitlePlacement.UserPositioned && this.m_viewXY.m_autoLabelLocator.m_bEnableSeriesTitleAutoPlacement == true)
                                     {
                                         this.m_viewXY.m_autoLabelLocator.rblrf(title);
 
@@ -564,14 +564,14 @@ namespace ElvaRo.WPF.Charting
                                         title.rbnbe = title.rbnbg;
                                     }
 
-                                    if (placement == tawat.rbhvw)
+                                    if (placement == ElvaRo.WPF.Charting.TitlePlacement.UserPositioned)
                                     {
                                         // rbjwx may overwrite both alignments through `ref`. The
                                         // values passed in are whatever the previous series left,
                                         // so it must set them itself.
                                         titlePosition = rbjwx(title, ref alignVertical, ref alignHorizontal);
                                     }
-                                    else if (placement == tawat.rbhvy)
+                                    else if (placement == ElvaRo.WPF.Charting.TitlePlacement.AutoLocked)
                                     {//Get Location from series
                                         // This places the title at the series' stored data
                                         // location, converted through its own X and Y axes. The
@@ -603,7 +603,7 @@ namespace ElvaRo.WPF.Charting
                                     // Only fixed and locked placements are drawn directly.
                                     // Auto-placed (rbhvz) titles are left to the locator, and area
                                     // titles are drawn elsewhere.
-                                    if (!isAreaTitle && placement != tawat.rbhvz)
+                                    if (!isAreaTitle && placement != ElvaRo.WPF.Charting.TitlePlacement.Auto)
                                     {
                                         m_rd.GetClipRect();
                                         // The clip for segment-limited series is the plot's full
@@ -613,17 +613,17 @@ namespace ElvaRo.WPF.Charting
                                         {
                                             // The stack-segment case always forces clipping to the
                                             // segment, whatever limitInsideMargins says.
-                                            rbjvw(titleRect, new PointFloat(0.5f, 0.5f), title.m_fill, true, segmentClip, title.m_dAngle, title.m_border.m_style, (float)title.m_border.m_dWidth, title.m_border.m_color1, title.m_border.m_color2, false);
+                                            FillShape(titleRect, new PointFloat(0.5f, 0.5f), title.m_fill, true, segmentClip, title.m_dAngle, title.m_border.m_style, (float)title.m_border.m_dWidth, title.m_border.m_color1, title.m_border.m_color2, false);
                                         }
                                         else
                                         {
-                                            rbjvw(titleRect, new PointFloat(0.5f, 0.5f), title.m_fill, limitInsideMargins, this.m_viewXY.rblup, title.m_dAngle, title.m_border.m_style, (float)title.m_border.m_dWidth, title.m_border.m_color1, title.m_border.m_color2, false);
+                                            FillShape(titleRect, new PointFloat(0.5f, 0.5f), title.m_fill, limitInsideMargins, this.m_viewXY.rblup, title.m_dAngle, title.m_border.m_style, (float)title.m_border.m_dWidth, title.m_border.m_color1, title.m_border.m_color2, false);
                                         }
 
                                         // The highlight colour is applied only to the title
                                         // currently held by rblol and only when highlighting is
                                         // enabled. Other titles keep their own colour.
-                                        if(title == this.m_viewXY.rblol.rbgkq && title.m_mouseHighlight != SeriesTitleMouseHighlight.None)
+                                        if(title == this.m_viewXY.mibMouseOn.Item && title.m_mouseHighlight != SeriesTitleMouseHighlight.None)
                                         {
                                             titleObject.m_color = rbjwa(title);
                                         }
@@ -678,7 +678,7 @@ namespace ElvaRo.WPF.Charting
                                             seriesTitle = (series as BlockSeriesBase).m_title;
                                         }
 
-                                        if (placement == tawat.rbhvz || placement == tawat.rbhvy)
+                                        if (placement == ElvaRo.WPF.Charting.TitlePlacement.Auto || placement == ElvaRo.WPF.Charting.TitlePlacement.AutoLocked)
                                         {
                                             // The auto-placement item is created once per title
                                             // and then reused. On later passes only its display
@@ -688,7 +688,7 @@ namespace ElvaRo.WPF.Charting
                                             {
                                                 // titleBounds is passed by `ref`, so the new item
                                                 // works from this pass's measured rectangle.
-                                                seriesTitle.rbnay = new tawew(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(series, seriesTitle, seriesTitle.m_strTitleText, new ElvaRo.RenderingDefinitions.PointFloat(), titleFont, seriesTitle.m_color, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, seriesTitle.m_dAngle, ref titleBounds));
+                                                seriesTitle.rbnay = new tawew(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(series, seriesTitle, seriesTitle.m_strTitleText, new ElvaRo.RenderingDefinitions.PointFloat(), titleFont, seriesTitle.m_color, global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Center, seriesTitle.m_dAngle, ref titleBounds));
                                             }
                                             else
                                             {
@@ -720,11 +720,11 @@ namespace ElvaRo.WPF.Charting
 
                                         SeriesTitle constantLineTitle = (series as ConstantLine).m_title;
 
-                                        if (placement == tawat.rbhvz || placement == tawat.rbhvy)
+                                        if (placement == ElvaRo.WPF.Charting.TitlePlacement.Auto || placement == ElvaRo.WPF.Charting.TitlePlacement.AutoLocked)
                                         {
                                             if (constantLineTitle.rbnay == null)
                                             {
-                                                constantLineTitle.rbnay = new tawew(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(series, constantLineTitle, constantLineTitle.m_strTitleText, new ElvaRo.RenderingDefinitions.PointFloat(), titleFont, constantLineTitle.m_color, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, constantLineTitle.m_dAngle, ref titleBounds));
+                                                constantLineTitle.rbnay = new tawew(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(series, constantLineTitle, constantLineTitle.m_strTitleText, new ElvaRo.RenderingDefinitions.PointFloat(), titleFont, constantLineTitle.m_color, global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Center, constantLineTitle.m_dAngle, ref titleBounds));
                                             }
                                             else
                                             {
@@ -750,7 +750,7 @@ namespace ElvaRo.WPF.Charting
                                     // Auto-placed titles go only to the locator. Every other drawn
                                     // title is registered with the locator as fixed and added to
                                     // rblop, which is cleared at line 39.
-                                    if (placement == tawat.rbhvz)
+                                    if (placement == ElvaRo.WPF.Charting.TitlePlacement.Auto)
                                     {
                                         if (autoPlacedItem != null)
                                         {
@@ -833,7 +833,7 @@ namespace ElvaRo.WPF.Charting
                 {
                     // The series is recovered from the title object's owner. If it is not a
                     // SeriesBaseXY, the title is not drawn at all, but it is still disposed below.
-                    SeriesBaseXY titleSeries = (renderObject.m_titleRelated as SeriesTitle).rbiko as SeriesBaseXY;
+                    SeriesBaseXY titleSeries = (renderObject.m_titleRelated as SeriesTitle).m_Parent as SeriesBaseXY;
                     if (titleSeries != null)
                     {
                         float top = this.m_viewXY.m_iMarginTop;

@@ -46,14 +46,14 @@ namespace ElvaRo.WPF.Charting
                 }
                 // The later checks read view.rblol.rbgkq, so rblol must exist before the placement
                 // test below.
-                if (view.rblol == null)
+                if (view.mibMouseOn == null)
                 {
                     view.rbhmd();
                 }
                 // Placement is recalculated when no bounds are cached, or when this title is the
                 // one referenced by view.rblol.rbgkq. In every other case the cached bounds are
                 // reused.
-                if (rbiyg == null || (view != null && m_title == view.rblol.rbgkq))
+                if (rbiyg == null || (view != null && m_title == view.mibMouseOn.Item))
                 {
                     this.rbiyg = this.rbjwd(view, rbjbe);
                 }
@@ -89,7 +89,7 @@ namespace ElvaRo.WPF.Charting
                 // The fill and border are drawn before the text commands are rendered, so the text
                 // stays on top. The pivot (0.5, 0.5) rotates the box around its centre by the
                 // title angle.
-                rbjvw(rectangleRD, 
+                FillShape(rectangleRD, 
                     new RenderingDefinitions.PointFloat(0.5f, 0.5f),
                     m_title.m_fill, false, ElvaRo.RenderingDefinitions.RectangleRD.Empty, m_title.m_dAngle,
                     m_title.m_border.m_style, (float)m_title.m_border.m_dWidth, m_title.m_border.m_color1, m_title.m_border.m_color2, false);
@@ -101,7 +101,7 @@ namespace ElvaRo.WPF.Charting
 
                 // The highlight colour is applied after the shadow commands were built from
                 // titleCommand, so the shadows keep the normal colour.
-                if (view != null && m_title == view.rblol.rbgkq && m_title.m_mouseHighlight != Highlight.None)
+                if (view != null && m_title == view.mibMouseOn.Item && m_title.m_mouseHighlight != Highlight.None)
                 {
                    titleCommand.m_color = rbjwa(m_title);
                 }
@@ -135,7 +135,7 @@ namespace ElvaRo.WPF.Charting
                          // The screen point used here is the title origin shifted by half the
                          // stored title size, which is the centre of the title in pixels.
                          axisX.CoordToValuePx((int)(rbiyg.rbhvx.X + (m_title.rbnbe.Width / 2f)), out userX, false);
-                         axisY.CoordToValueInternal((rbiyg.rbhvx.Y + (m_title.rbnbe.Height / 2f)), out userY);
+                         axisY.CoordToValueNonDPI((rbiyg.rbhvx.Y + (m_title.rbnbe.Height / 2f)), out userY);
                         m_title.rbkqc = new PointDouble2D(userX, userY);
                     }
                 }
@@ -292,7 +292,7 @@ namespace ElvaRo.WPF.Charting
                       this.rbiyw = new RenderingDefinitions.RectangleRD(
                 (float)(label.m_pnLocation.m_dX - width / 2d), (float)(label.m_pnLocation.m_dY - height / 2d), width, height);
   
-                      rbjvw(this.rbiyw
+                      FillShape(this.rbiyw
                           , anchor,
                           label.m_fill, label.m_bLimitInsideGraphMargins, rdClippingArea,
                           label.m_dAngle, label.m_border.m_style, (float)label.m_border.m_dWidth, label.m_border.m_color1,
@@ -453,7 +453,7 @@ namespace ElvaRo.WPF.Charting
                                 // above the graph. The loop breaks after that axis.
                                 if (axisX.m_bVisible && (axisX.m_dPositionInPercents == 0.0))
                                 {
-                                    TextStyleRD labelStyle = axisX.rbqch;
+                                    TextStyleRD labelStyle = axisX.m_labelsFont;
                                     // The label height is taken from measuring a fixed sample
                                     // string in the axis label style, not the real labels.
                                     RenderingDefinitions.RectangleRD labelRect = measureText(StringTable.rbqwg(81392), labelStyle);
@@ -544,7 +544,7 @@ namespace ElvaRo.WPF.Charting
                                 // percent. Here ticks and labels on the far side count.
                                 if (axisX2.m_bVisible && (axisX2.m_dPositionInPercents == 100.0))
                                 {
-                                    TextStyleRD labelStyle2 = axisX2.rbqch;
+                                    TextStyleRD labelStyle2 = axisX2.m_labelsFont;
                                     RenderingDefinitions.RectangleRD labelRect2 = measureText(StringTable.rbqwg(81392), labelStyle2);
                                     int labelHeight2 = (int)labelRect2.Height;
                                     axisSpace += (int)axisX2.m_dAxisThickness;

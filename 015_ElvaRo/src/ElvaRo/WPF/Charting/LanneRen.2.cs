@@ -80,7 +80,7 @@ namespace ElvaRo.WPF.Charting
             {
                 if (!rbjce)
                 {
-                    rbikp(MessageSeverity.Warning, MessageType.InvalidPropertySetting, this, ("If background opacity is 0 Graph Rendering Quality must be set to Fast. Otherwise crash risk exists."), "", false, null);
+                    OnChartMessage(MessageSeverity.Warning, MessageType.InvalidPropertySetting, this, ("If background opacity is 0 Graph Rendering Quality must be set to Fast. Otherwise crash risk exists."), "", false, null);
                     rbjce = true;
                 }
             }
@@ -207,14 +207,14 @@ namespace ElvaRo.WPF.Charting
                         // Enlarge radius
                         w = (float)(w * Math.Sqrt(2) + 1);
                         h = (float)(h * Math.Sqrt(2) + 1);
-                        m_rd.MakeEllipseSectorDrawData(cWhiteFill, 0, Math.PI * 2, MathRoutines.DegreesAsRadians(angle), w, h, fill.m_color, fill.rbive, m, ref fill.rbivf);
+                        m_rd.MakeEllipseSectorDrawData(cWhiteFill, 0, Math.PI * 2, MathRoutines.DegreesAsRadians(angle), w, h, fill.m_color, fill.m_colorGradient, m, ref fill.rbivf);
                     }
                     else
                     {
                         // For this case, circle in the middle
                         PointFloat[] tmp = null;
                         RectangleRD tmp2 = new RectangleRD();
-                        m_rd.MakeCircleSectorDrawData(cWhiteFill, 0, Math.PI * 2, 0, 0, m / 2, fill.m_color, fill.rbive, m / 2 + 1, ref tmp, ref tmp2, ref fill.rbivf);
+                        m_rd.MakeCircleSectorDrawData(cWhiteFill, 0, Math.PI * 2, 0, 0, m / 2, fill.m_color, fill.m_colorGradient, m / 2 + 1, ref tmp, ref tmp2, ref fill.rbivf);
                     }
                 }
                 // The white fill is built into fill.rbivf before the main brush goes into
@@ -309,11 +309,11 @@ namespace ElvaRo.WPF.Charting
                         }
                         if (fill.m_enumGradientFillType == GradientFill.Cylindrical)
                         {
-                            m_rd.MakeCylinder(new PointFloat(center.X, center.Y), center2, a, b, (float)r, fill.rbive, fill.m_color, fill.rbive, ref fill.rbivd);
+                            m_rd.MakeCylinder(new PointFloat(center.X, center.Y), center2, a, b, (float)r, fill.m_colorGradient, fill.m_color, fill.m_colorGradient, ref fill.rbivd);
                         }
                         else if (fill.m_enumGradientFillType == GradientFill.Linear)
                         {
-                            m_rd.MakeRectangle(new PointFloat(center.X, center.Y), center2, a, b, (float)r, fill.m_color, fill.rbive, ref fill.rbivd);
+                            m_rd.MakeRectangle(new PointFloat(center.X, center.Y), center2, a, b, (float)r, fill.m_color, fill.m_colorGradient, ref fill.rbivd);
                         }
                         else
                         {
@@ -332,14 +332,14 @@ namespace ElvaRo.WPF.Charting
                                 // Enlarge radius
                                 w = (int)(w * Math.Sqrt(2) + 1);
                                 h = (int)(h * Math.Sqrt(2) + 1);
-                                m_rd.MakeEllipseSectorDrawData(center2, 0, Math.PI * 2, MathRoutines.DegreesAsRadians(angle), w, h, fill.m_color, fill.rbive, m2, ref fill.rbivd);
+                                m_rd.MakeEllipseSectorDrawData(center2, 0, Math.PI * 2, MathRoutines.DegreesAsRadians(angle), w, h, fill.m_color, fill.m_colorGradient, m2, ref fill.rbivd);
                             }
                             else
                             {
                                 // For this case, circle in the middle
                                 PointFloat[] tmp = null;
                                 RectangleRD tmp2 = new RectangleRD();
-                                m_rd.MakeCircleSectorDrawData(center2, 0, Math.PI * 2, 0, 0, m2 / 2, fill.m_color, fill.rbive, m2 / 2 + 1, ref tmp, ref tmp2, ref fill.rbivd);
+                                m_rd.MakeCircleSectorDrawData(center2, 0, Math.PI * 2, 0, 0, m2 / 2, fill.m_color, fill.m_colorGradient, m2 / 2 + 1, ref tmp, ref tmp2, ref fill.rbivd);
                             }
                         }
                     }
@@ -396,14 +396,14 @@ namespace ElvaRo.WPF.Charting
                         // Enlarge radius
                         w = (float)(w * Math.Sqrt(2) + 1);
                         h = (float)(h * Math.Sqrt(2) + 1);
-                        m_rd.MakeEllipseSectorDrawData(cWhiteFill, 0, Math.PI * 2, MathRoutines.DegreesAsRadians(angle), w, h, fill.m_color, fill.rbive, m, ref fill.rbivf);
+                        m_rd.MakeEllipseSectorDrawData(cWhiteFill, 0, Math.PI * 2, MathRoutines.DegreesAsRadians(angle), w, h, fill.m_color, fill.m_colorGradient, m, ref fill.rbivf);
                     }
                     else
                     {
                         // For this case, circle in the middle
                         PointFloat[] helper30 = null;
                         RectangleRD helper31 = new RectangleRD();
-                        m_rd.MakeCircleSectorDrawData(cWhiteFill, 0, Math.PI * 2, 0, 0, m / 2, fill.m_color, fill.rbive, m / 2 + 1, ref helper30, ref helper31, ref fill.rbivf);
+                        m_rd.MakeCircleSectorDrawData(cWhiteFill, 0, Math.PI * 2, 0, 0, m / 2, fill.m_color, fill.m_colorGradient, m / 2 + 1, ref helper30, ref helper31, ref fill.rbivf);
                     }
                 }
                 m_rd.ClearStencil(rbjad, 0);
@@ -481,11 +481,11 @@ namespace ElvaRo.WPF.Charting
                         PointFloat centerHelp = new PointFloat(0.5f, 0.5f);
                         if (fill.m_enumGradientFillType == GradientFill.Cylindrical)
                         {
-                            m_rd.MakeCylinder(centerHelp, center2, w2, h2, (float)r, fill.rbive, fill.m_color, fill.rbive, ref fill.rbivd);
+                            m_rd.MakeCylinder(centerHelp, center2, w2, h2, (float)r, fill.m_colorGradient, fill.m_color, fill.m_colorGradient, ref fill.rbivd);
                         }
                         else if (fill.m_enumGradientFillType == GradientFill.Linear)
                         {
-                            m_rd.MakeRectangle(centerHelp, center2, w2, h2, (float)r, fill.m_color, fill.rbive, ref fill.rbivd);
+                            m_rd.MakeRectangle(centerHelp, center2, w2, h2, (float)r, fill.m_color, fill.m_colorGradient, ref fill.rbivd);
                         }
                         else
                         {
@@ -501,14 +501,14 @@ namespace ElvaRo.WPF.Charting
                                 // Enlarge radius
                                 a = (int)(a * Math.Sqrt(2) + 1);
                                 b = (int)(b * Math.Sqrt(2) + 1);
-                                m_rd.MakeEllipseSectorDrawData(center2, 0, Math.PI * 2, MathRoutines.DegreesAsRadians(angle), a, b, fill.m_color, fill.rbive, m2, ref fill.rbivd);
+                                m_rd.MakeEllipseSectorDrawData(center2, 0, Math.PI * 2, MathRoutines.DegreesAsRadians(angle), a, b, fill.m_color, fill.m_colorGradient, m2, ref fill.rbivd);
                             }
                             else
                             {
                                 // For this case, circle in the middle
                                 PointFloat[] helper37 = null;
                                 RectangleRD helper38 = new RectangleRD();
-                                m_rd.MakeCircleSectorDrawData(center2, 0, Math.PI * 2, 0, 0, m2 / 2, fill.m_color, fill.rbive, m2 / 2 + 1, ref helper37, ref helper38, ref fill.rbivd);
+                                m_rd.MakeCircleSectorDrawData(center2, 0, Math.PI * 2, 0, 0, m2 / 2, fill.m_color, fill.m_colorGradient, m2 / 2 + 1, ref helper37, ref helper38, ref fill.rbivd);
                             }
                         }
                     }

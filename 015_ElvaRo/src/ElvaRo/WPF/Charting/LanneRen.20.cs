@@ -114,7 +114,7 @@ namespace ElvaRo.WPF.Charting {
             } else if (xAxis.rbqiq) {
                 if (xAxis.m_enumScrollMode == XAxisScrollMode.Scrolling) {
                     shift = xAxis.ValueToCoordPx(series.rbntw, false, null) - xAxis.ValueToCoordPx(maximum, false, null);
-                    shift = rbjxz(series, shift);
+                    shift = CorrectMarkerSizeNoVsync(series, shift);
                 }
                 shiftOnly = true;
             }
@@ -234,12 +234,12 @@ namespace ElvaRo.WPF.Charting {
                         // after drawing.
                         Fill fill = point.CloseAboveOpen ? series.m_fillUp : series.m_fillDown;
                         ElvaRo.RenderingDefinitions.ColorRD oldColor = fill.m_color;
-                        ElvaRo.RenderingDefinitions.ColorRD oldGradientColor = fill.rbive;
+                        ElvaRo.RenderingDefinitions.ColorRD oldGradientColor = fill.m_colorGradient;
                         fill.m_color = point.CloseAboveOpen ? series.rbnzj : series.rbnzl;
-                        fill.rbive = point.CloseAboveOpen ? series.rbnzk : series.rbnzm;
-                        rbjvw(point.Range, origin, fill, true, graphArea, 0, series.m_border.Style, (float)series.m_border.m_dWidth, series.m_border.m_color1, series.m_border.m_color2, series.m_aClipAreas != null);
+                        fill.m_colorGradient = point.CloseAboveOpen ? series.rbnzk : series.rbnzm;
+                        FillShape(point.Range, origin, fill, true, graphArea, 0, series.m_border.Style, (float)series.m_border.m_dWidth, series.m_border.m_color1, series.m_border.m_color2, series.m_aClipAreas != null);
                         fill.m_color = oldColor;
-                        fill.rbive = oldGradientColor;
+                        fill.m_colorGradient = oldGradientColor;
                     }
                     return;
                 } else if (series.m_style == StockStyle.OptimizedCandleStick) {
@@ -260,7 +260,7 @@ namespace ElvaRo.WPF.Charting {
                     ElvaRo.RenderingDefinitions.PointFloat origin = new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f);
                     Fill fill = point.CloseAboveOpen ? series.m_fillUp : series.m_fillDown;
                     ElvaRo.RenderingDefinitions.ColorRD oldColor = fill.m_color;
-                    ElvaRo.RenderingDefinitions.ColorRD oldGradientColor = fill.rbive;
+                    ElvaRo.RenderingDefinitions.ColorRD oldGradientColor = fill.m_colorGradient;
                     ElvaRo.RenderingDefinitions.RectangleRD bodyRect = coordinates[index].Range;
                     // Each body is re-centred on its original range with a per-point width. For
                     // example, a range with X=10 and Width=8 and a width value of 4 becomes X=12
@@ -270,10 +270,10 @@ namespace ElvaRo.WPF.Charting {
                     bodyRect.Width = series.rbnzt[index];
                     if (point.CloseAboveOpen) {
                         fill.m_color = ElvaRo.RenderingDefinitions.ColorRD.FromArgb(series.rbnzw[index]);
-                        fill.rbive = ElvaRo.RenderingDefinitions.ColorRD.FromArgb(series.rbnzx[index]);
+                        fill.m_colorGradient = ElvaRo.RenderingDefinitions.ColorRD.FromArgb(series.rbnzx[index]);
                     } else {
                         fill.m_color = ElvaRo.RenderingDefinitions.ColorRD.FromArgb(series.rbnzy[index]);
-                        fill.rbive = ElvaRo.RenderingDefinitions.ColorRD.FromArgb(series.rbnzz[index]);
+                        fill.m_colorGradient = ElvaRo.RenderingDefinitions.ColorRD.FromArgb(series.rbnzz[index]);
                     }
                     // Highlighting blends the per-point colour 50% toward the blink or default
                     // highlight colour. The blink path also advances the blink counter so the
@@ -283,16 +283,16 @@ namespace ElvaRo.WPF.Charting {
                             series.rbivr = true;
                             rbixa++;
                             fill.m_color = fill.m_color.CalculateGradient(rbiwi, 50);
-                            fill.rbive = fill.rbive.rbhbi(rbiwi, 50);
+                            fill.m_colorGradient = fill.m_colorGradient.CalculateGradient(rbiwi, 50);
                         } else {
                             series.rbivr = true;
                             fill.m_color = fill.m_color.CalculateGradient(DefaultColors.rbipu.ToColorRD(), 50);
-                            fill.rbive = fill.rbive.rbhbi(DefaultColors.rbipu.ToColorRD(), 50);
+                            fill.m_colorGradient = fill.m_colorGradient.CalculateGradient(DefaultColors.rbipu.ToColorRD(), 50);
                         }
                     } else series.rbivr = false;
-                    rbjvw(bodyRect, origin, fill, true, graphArea, 0, series.m_border.Style, (float)series.m_border.m_dWidth, series.m_border.m_color1, series.m_border.m_color2, series.m_aClipAreas != null);
+                    FillShape(bodyRect, origin, fill, true, graphArea, 0, series.m_border.Style, (float)series.m_border.m_dWidth, series.m_border.m_color1, series.m_border.m_color2, series.m_aClipAreas != null);
                     fill.m_color = oldColor;
-                    fill.rbive = oldGradientColor;
+                    fill.m_colorGradient = oldGradientColor;
                 }
             }
         }
@@ -358,7 +358,7 @@ namespace ElvaRo.WPF.Charting {
                                 // change during scrolling.
                                 if (line.rbnfn == null | scrolling) {
                                     if (line.rbnfn != null) global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref line.rbnfn);
-                                    y = (float)MathRoutines.rblfn(yAxis.ValueToCoordInternal(line.m_dValue, segmentTop, segmentHeight));
+                                    y = (float)MathRoutines.rblfn(yAxis.ValueToCoord(line.m_dValue, segmentTop, segmentHeight));
                                     if (xAxis.m_activeAxisRange != null) {
                                         if (scrolling) {
                                             if (reversed) {
@@ -399,13 +399,13 @@ namespace ElvaRo.WPF.Charting {
                                         line.rbnfn = m_rd.MakeLineDrawData(new PointFloat[] {
                                             new PointFloat(rbjex, y),
                                             new PointFloat(rbixd - rbjez, y)
-                                        }, false, (float)(line.m_lineStyle.m_dWidth + extraWidth), line.m_lineStyle.m_enumPattern.ToRDLinePattern(), line.m_lineStyle.m_iPatternScale, (global::ElvaRo.RenderingDefinitions.LineAntialias)line.m_lineStyle.m_enumAntiAliasing, line.m_lineStyle.m_color.CalculateGradient(highlightColor, 50).rbhbh(), line.m_lineStyle.rbkpg, true, false, true);
+                                        }, false, (float)(line.m_lineStyle.m_dWidth + extraWidth), line.m_lineStyle.m_enumPattern.ToRDLinePattern(), line.m_lineStyle.m_iPatternScale, (global::ElvaRo.RenderingDefinitions.LineAntialias)line.m_lineStyle.m_enumAntiAliasing, line.m_lineStyle.m_color.CalculateGradient(highlightColor, 50).ToArgb(), line.m_lineStyle.m_dashStyle, true, false, true);
                                     } else {
                                         line.rbivr = false;
                                         line.rbnfn = m_rd.MakeLineDrawData(new PointFloat[] {
                                             new PointFloat(rbjex, y),
                                             new PointFloat(rbixd - rbjez, y)
-                                        }, false, (float)line.m_lineStyle.m_dWidth, line.m_lineStyle.m_enumPattern.ToRDLinePattern(), line.m_lineStyle.m_iPatternScale, (global::ElvaRo.RenderingDefinitions.LineAntialias)line.m_lineStyle.m_enumAntiAliasing, line.m_lineStyle.m_color.ToArgb(), line.m_lineStyle.rbkpg, true, false, true);
+                                        }, false, (float)line.m_lineStyle.m_dWidth, line.m_lineStyle.m_enumPattern.ToRDLinePattern(), line.m_lineStyle.m_iPatternScale, (global::ElvaRo.RenderingDefinitions.LineAntialias)line.m_lineStyle.m_enumAntiAliasing, line.m_lineStyle.m_color.ToArgb(), line.m_lineStyle.m_dashStyle, true, false, true);
                                     }
                                 }
                                 // The clip rectangle keeps the graph's vertical extent but uses
@@ -489,7 +489,7 @@ namespace ElvaRo.WPF.Charting {
             if ((object)m_viewXY.m_axisLayout != null) layout = m_viewXY.m_axisLayout.m_YAxesLayout;
             // An offscreen clip target is used only when clipping is off and the target exists in
             // a usable state.
-            bool useClipTarget = !clipBands && null != rbjfw && !(rbjfw.rbhkf == global::tawau.rbhwf);
+            bool useClipTarget = !clipBands && null != rbjfw && !(rbjfw.rbhkf == global::ElvaRo.Common.InternalEnums.Destination.FileSVG);
             if (m_viewXY.m_listBands != null) {
                 foreach (ElvaRo.WPF.Charting.SeriesXY.Band band in (m_viewXY.m_bApplyZIndex ? m_viewXY.m_listBands.OrderBy(item => item.m_iZIndex).ToList() : m_viewXY.m_listBands)) {
                     if (band.m_bVisible) {
@@ -552,7 +552,7 @@ namespace ElvaRo.WPF.Charting {
                                     // blend is undone after drawing. This restore is tied to the
                                     // highlight flag set just below.
                                     ElvaRo.RenderingDefinitions.ColorRD oldColor = band.m_fill.m_color;
-                                    ElvaRo.RenderingDefinitions.ColorRD oldGradientColor = band.m_fill.rbive;
+                                    ElvaRo.RenderingDefinitions.ColorRD oldGradientColor = band.m_fill.m_colorGradient;
                                     ElvaRo.RenderingDefinitions.ColorRD oldBitmapTint = band.m_fill.m_bitmapFill.rbijz;
                                     if (band.IsHighlighted()) {
                                         band.rbivr = true;
@@ -560,12 +560,12 @@ namespace ElvaRo.WPF.Charting {
                                             // Bands blend 40% toward the highlight colour, which
                                             // is lighter than the 50% used for candles and lines.
                                             band.m_fill.m_color = band.m_fill.m_color.CalculateGradient(rbiwi, 40);
-                                            band.m_fill.rbive = band.m_fill.rbive.rbhbi(rbiwi, 40);
+                                            band.m_fill.m_colorGradient = band.m_fill.m_colorGradient.CalculateGradient(rbiwi, 40);
                                             band.m_fill.m_bitmapFill.rbijz = band.m_fill.m_bitmapFill.rbijz.CalculateGradient(rbiwi, 40);
                                             rbixa++;
                                         } else {
                                             band.m_fill.m_color = band.m_fill.m_color.CalculateGradient(DefaultColors.rbipu.ToColorRD(), 40);
-                                            band.m_fill.rbive = band.m_fill.rbive.rbhbi(DefaultColors.rbipu.ToColorRD(), 40);
+                                            band.m_fill.m_colorGradient = band.m_fill.m_colorGradient.CalculateGradient(DefaultColors.rbipu.ToColorRD(), 40);
                                             band.m_fill.m_bitmapFill.rbijz = band.m_fill.m_bitmapFill.rbijz.CalculateGradient(DefaultColors.rbipu.ToColorRD(), 40);
                                         }
                                     } else band.rbivr = false;
@@ -576,7 +576,7 @@ namespace ElvaRo.WPF.Charting {
                                     else rbjyi(band, clipBands, xAxis, layer, minimum, maximum, viewportIndex, clipArea, scale, useClipTarget, clipRect);
                                     if (band.rbivr) {
                                         band.m_fill.m_color = oldColor;
-                                        band.m_fill.rbive = oldGradientColor;
+                                        band.m_fill.m_colorGradient = oldGradientColor;
                                         band.m_fill.m_bitmapFill.rbijz = oldBitmapTint;
                                     }
                                 }

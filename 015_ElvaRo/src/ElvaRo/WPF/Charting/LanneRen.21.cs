@@ -167,7 +167,7 @@ namespace ElvaRo.WPF.Charting {
                             // Rotation is applied only when the angle is not a whole turn, so 0°
                             // and 360° skip it.
                             if (annotation.m_dAngle % 360d != 0d) {
-                                ElvaRo.WPF.Charting.Axes.AxisRoundBase.rbqfm(origin, ref rowPosition, (double)angleRadians);
+                                ElvaRo.WPF.Charting.Axes.AxisRoundBase.RotatePoint(origin, ref rowPosition, (double)angleRadians);
                             }
                             if (annotation.m_textStyle.m_shadow.m_style != TextShadowStyle.Off) {
                                 TextShadow shadow = annotation.m_textStyle.m_shadow;
@@ -180,9 +180,9 @@ namespace ElvaRo.WPF.Charting {
                                         // In layer grouping the queued shadow item carries the
                                         // text colour, while direct drawing uses the shadow
                                         // colour.
-                                        textItem = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(annotation, null, rowText, shadowPosition, font, annotation.m_textStyle.m_color, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, annotation.m_dAngle, ref shadowRect);
+                                        textItem = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(annotation, null, rowText, shadowPosition, font, annotation.m_textStyle.m_color, global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Center, annotation.m_dAngle, ref shadowRect);
                                         textItem.m_pnAnchor = center;
-                                        annotation.rbqsb.Add(textItem);
+                                        annotation.m_listBatchTexts.Add(textItem);
                                     } else {
                                         m_rd.DrawRotatedString(rowText, shadowPosition, center, font, annotation.m_textStyle.m_shadow.m_color, annotation.m_dAngle, ref shadowRect);
                                     }
@@ -199,9 +199,9 @@ namespace ElvaRo.WPF.Charting {
                                             // In layer grouping the outline items carry the text
                                             // colour, while direct drawing uses the shadow's rblgd
                                             // colour.
-                                            textItem = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(annotation, null, rowText, contrastPosition, font, annotation.m_textStyle.m_color, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, annotation.m_dAngle, ref contrastRect);
+                                            textItem = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(annotation, null, rowText, contrastPosition, font, annotation.m_textStyle.m_color, global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Center, annotation.m_dAngle, ref contrastRect);
                                             textItem.m_pnAnchor = center;
-                                            annotation.rbqsb.Add(textItem);
+                                            annotation.m_listBatchTexts.Add(textItem);
                                         } else {
                                             m_rd.DrawRotatedString(rowText, contrastPosition, center, font, annotation.m_textStyle.m_shadow.rblgd, annotation.m_dAngle, ref contrastRect);
                                         }
@@ -233,12 +233,12 @@ namespace ElvaRo.WPF.Charting {
                     rowY += rowRect.Height;
                     if (!string.IsNullOrWhiteSpace(rowText)) {
                         if (annotation.m_dAngle % 360d != 0d) {
-                            ElvaRo.WPF.Charting.Axes.AxisRoundBase.rbqfm(origin, ref rowPosition, (double)angleRadians);
+                            ElvaRo.WPF.Charting.Axes.AxisRoundBase.RotatePoint(origin, ref rowPosition, (double)angleRadians);
                         }
                         if (annotation.m_bLayerGrouping) {
-                            textItem = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(annotation, null, rowText, rowPosition, font, annotation.m_textStyle.m_color, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, annotation.m_dAngle, ref rowRect);
+                            textItem = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(annotation, null, rowText, rowPosition, font, annotation.m_textStyle.m_color, global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Center, annotation.m_dAngle, ref rowRect);
                             textItem.m_pnAnchor = center;
-                            annotation.rbqsb.Add(textItem);
+                            annotation.m_listBatchTexts.Add(textItem);
                         } else {
                             m_rd.DrawRotatedString(rowText, rowPosition, center, font, annotation.m_textStyle.m_color, annotation.m_dAngle, ref rowRect);
                         }
@@ -267,7 +267,7 @@ namespace ElvaRo.WPF.Charting {
                     Fill fill = fills[index];
                     ElvaRo.RenderingDefinitions.PointFloat center = new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f);
                     // Direct drawing is requested only when the fill is not layered.
-                    rbjvw(rect, center, fill, !layered, clip, angle, BorderType.Inner, borderWidth, borderColor, borderColor, layered);
+                    FillShape(rect, center, fill, !layered, clip, angle, BorderType.Inner, borderWidth, borderColor, borderColor, layered);
                 }
             }
         }
@@ -386,8 +386,8 @@ namespace ElvaRo.WPF.Charting {
                         y = boundsTop;
                     }
                 } else if (band.m_enumBinding == AxisBinding.YAxis) {
-                    int beginY = MathRoutines.RoundToInt(band.m_axisY.ValueToCoordPx(band.m_dValueBegin));
-                    int endY = MathRoutines.RoundToInt(band.m_axisY.ValueToCoordPx(band.m_dValueEnd));
+                    int beginY = MathRoutines.RoundToInt(band.m_axisY.ValueToCoordNonDPI(band.m_dValueBegin));
+                    int endY = MathRoutines.RoundToInt(band.m_axisY.ValueToCoordNonDPI(band.m_dValueEnd));
                     // On a Y axis the smaller screen Y of the band's two values is the upper edge,
                     // whichever value is larger.
                     y = System.Math.Min(beginY, endY);
@@ -424,8 +424,8 @@ namespace ElvaRo.WPF.Charting {
                             y = boundsBottom;
                         }
                     } else if (band.m_enumBinding == AxisBinding.YAxis) {
-                        int beginY = MathRoutines.RoundToInt(band.m_axisY.ValueToCoordPx(band.m_dValueBegin));
-                        int endY = MathRoutines.RoundToInt(band.m_axisY.ValueToCoordPx(band.m_dValueEnd));
+                        int beginY = MathRoutines.RoundToInt(band.m_axisY.ValueToCoordNonDPI(band.m_dValueBegin));
+                        int endY = MathRoutines.RoundToInt(band.m_axisY.ValueToCoordNonDPI(band.m_dValueEnd));
                         // The larger screen Y is the band's lower edge.
                         y = System.Math.Max(beginY, endY);
                         if (band.m_title.m_bLimitInsideGraphMargins) {
@@ -462,7 +462,7 @@ namespace ElvaRo.WPF.Charting {
             items = new System.Collections.Generic.List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
             textItem = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(band, title, title.m_strTitleText, position, font, title.m_color, (global::ElvaRo.RenderingDefinitions.Alignment)horizAlign, (global::ElvaRo.RenderingDefinitions.Alignment)vertAlign, title.m_dAngle, ref title.rbgwz);
             // Only the title currently highlighted by the mouse gets the highlight colour.
-            if (title == m_viewXY.rblol.rbgkq && title.m_mouseHighlight != MouseOverHighlight.None) {
+            if (title == m_viewXY.mibMouseOn.Item && title.m_mouseHighlight != MouseOverHighlight.None) {
                 textItem.m_color = rbjwa(title);
             }
             textCenter = rbjol(textItem, rbjbe);
@@ -485,7 +485,7 @@ namespace ElvaRo.WPF.Charting {
                 items.AddRange(title.m_shadow.rblgf(textItem));
                 items.Add(textItem);
                 if (useRenderDevice) {
-                    rbjvw(titleRect, new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f), title.m_fill, title.m_bLimitInsideGraphMargins, m_viewXY.rblup, title.m_dAngle, title.m_border.m_style, (float)title.m_border.m_dWidth, title.m_border.m_color1, title.m_border.m_color2, false);
+                    FillShape(titleRect, new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f), title.m_fill, title.m_bLimitInsideGraphMargins, m_viewXY.rblup, title.m_dAngle, title.m_border.m_style, (float)title.m_border.m_dWidth, title.m_border.m_color1, title.m_border.m_color2, false);
                     // The current clip is saved so it can be restored once the title has been
                     // drawn.
                     ElvaRo.RenderingDefinitions.RectangleRD previousClip = m_rd.GetClipRect();
@@ -533,11 +533,11 @@ namespace ElvaRo.WPF.Charting {
         /// <summary>
         /// Orders items by rbkvf, smallest first.
         /// </summary>
-        private static int CompareAscending(global::tawdf first, global::tawdf second) {
-            if (first.rbkvf < second.rbkvf) {
+        private static int CompareAscending(global::BarGroup first, global::BarGroup second) {
+            if (first.Location < second.Location) {
                 return -1;
             }
-            if (first.rbkvf == second.rbkvf) {
+            if (first.Location == second.Location) {
                 return 0;
             }
             return 1;
@@ -545,11 +545,11 @@ namespace ElvaRo.WPF.Charting {
         /// <summary>
         /// Orders items by rbkvf, largest first.
         /// </summary>
-        private static int CompareDescending(global::tawdf first, global::tawdf second) {
-            if (first.rbkvf > second.rbkvf) {
+        private static int CompareDescending(global::BarGroup first, global::BarGroup second) {
+            if (first.Location > second.Location) {
                 return -1;
             }
-            if (first.rbkvf == second.rbkvf) {
+            if (first.Location == second.Location) {
                 return 0;
             }
             return 1;

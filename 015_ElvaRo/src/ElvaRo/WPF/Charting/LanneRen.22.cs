@@ -52,7 +52,7 @@ namespace ElvaRo.WPF.Charting
 				int iMaxSamples = 0;
 				// Position of value 0 within this axis's part of the stacked graph, used as the
 				// stack baseline.
-				float stackBaselinePos = axisYSecondary.ValueToCoordInternal(0d, fStackingGraphPartTop, fStackingGraphPartHeight);
+				float stackBaselinePos = axisYSecondary.ValueToCoord(0d, fStackingGraphPartTop, fStackingGraphPartHeight);
 				Boolean bReversed = false;
 
 				var barSeriesCount = m_viewXY.m_listBarSeries != null ? m_viewXY.m_listBarSeries.Count : 0;
@@ -101,14 +101,14 @@ namespace ElvaRo.WPF.Charting
 					}
 				}
 
-				List<global::tawdf> barSeries_new_rectangles = new List<global::tawdf>();
+				List<global::BarGroup> barSeries_new_rectangles = new List<global::BarGroup>();
 				// iMaxSamples is the length of the longest value array among the collected series,
 				// 0 when none were collected.
 				int iEffectiveBarSeriesCount = rbjow(listBarSeriesInAxisPair, iMaxSamples, ref barSeries_new_rectangles, dSegmentMinimum, dSegmentMaximum);
 
 				// Both are set to null first, so the axis holds null when no bars are laid out.
-				axisYSecondary.rbqik = null;
-				axisYSecondary.rbqil = null;
+				axisYSecondary.m_barGroupDataFirst = null;
+				axisYSecondary.m_barGroupDataLast = null;
 				if (0 < iEffectiveBarSeriesCount)
 				{
 					axisYSecondary.rbqmx = barSeries_new_rectangles;
@@ -116,8 +116,8 @@ namespace ElvaRo.WPF.Charting
 					rbjon(axisXSecondary, fStackingGraphPartTop, fStackingGraphPartHeight, axisYSecondary, bars_visible, iEffectiveBarSeriesCount, stackBaselinePos, barSeries_new_rectangles);
 					// The first and last laid-out rectangles are kept on the axis. The list is not
 					// empty here because the count above is positive.
-					axisYSecondary.rbqik = barSeries_new_rectangles[0];
-					axisYSecondary.rbqil = barSeries_new_rectangles[barSeries_new_rectangles.Count - 1];
+					axisYSecondary.m_barGroupDataFirst = barSeries_new_rectangles[0];
+					axisYSecondary.m_barGroupDataLast = barSeries_new_rectangles[barSeries_new_rectangles.Count - 1];
 				}
 
 				// Render bars. Render shadows first. 
@@ -729,8 +729,8 @@ namespace ElvaRo.WPF.Charting
 								// uses that centre.
 								renderDataValueLabel.m_pnLocation.X = valueLabelRect.X + valueLabelRect.Width / 2;
 								renderDataValueLabel.m_pnLocation.Y = valueLabelRect.Y + valueLabelRect.Height / 2;
-								renderDataValueLabel.m_enumHorizontalAlign = global::ElvaRo.RenderingDefinitions.Alignment.rbgsk;
-								renderDataValueLabel.m_enumVerticalAlign = global::ElvaRo.RenderingDefinitions.Alignment.rbgsk;
+								renderDataValueLabel.m_enumHorizontalAlign = global::ElvaRo.RenderingDefinitions.Alignment.Center;
+								renderDataValueLabel.m_enumVerticalAlign = global::ElvaRo.RenderingDefinitions.Alignment.Center;
 
 								if (stackingTest)
 								{
@@ -751,7 +751,7 @@ namespace ElvaRo.WPF.Charting
 										}
 									}
 
-									rbjvw(
+									FillShape(
 										valueLabelRect,
 										new PointFloat(0.5f, 0.5f),
 										barSeries.m_labelStyle.m_fill,
@@ -857,7 +857,7 @@ namespace ElvaRo.WPF.Charting
 						// rg is released after being passed to rbhnq, before the label is drawn.
 						global::ElvaRo.RenderingEngine.DrawData.Dispose(rg);
 
-						rbjvw(
+						FillShape(
 							valueLabelRect,
 							new PointFloat(0.5f, 0.5f),
 							barSeriesForLabels.m_labelStyle.m_fill,

@@ -46,7 +46,7 @@ namespace ElvaRo.WPF.Charting
                                 false, (float)pointLineSeries.m_lineStyle.m_dWidth, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(pointLineSeries.m_lineStyle.m_enumPattern), (global::ElvaRo.RenderingDefinitions.LineAntialias)pointLineSeries.m_lineStyle.m_enumAntiAliasing,
                                  pointLineSeries.m_lineStyle.m_color.ToArgb(), global::ElvaRo.RenderingDefinitions.LineJointMitering.Mitered, true, false);                        
                         }
-                        RectangleRD lineClip = rbjze(legendBox, false);
+                        RectangleRD lineClip = GetLegendContentRectangle(legendBox, false);
                         if (lineClip.Width > 0 && lineClip.Height > 0)
                         {
                             // Each cached icon is drawn inside the legend clip, and the caller's
@@ -133,7 +133,7 @@ namespace ElvaRo.WPF.Charting
                             pointLineSeries.m_pointStyle.m_dHeight = savedHeight;
                             pointLineSeries.m_pointStyle.m_dBorderWidth = savedBorderWidth;
                         }
-                        RectangleRD pointClip = rbjze(legendBox, false);
+                        RectangleRD pointClip = GetLegendContentRectangle(legendBox, false);
                         if (pointClip.Width > 0 && pointClip.Height > 0)
                         {
                             RectangleRD previousClip = m_rd.GetClipRect();
@@ -161,7 +161,7 @@ namespace ElvaRo.WPF.Charting
                                 false, (float)blockSeries.m_dLineWidth, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, global::ElvaRo.RenderingDefinitions.LineAntialias.Normal, blockSeries.m_color.rbhbh(), global::ElvaRo.RenderingDefinitions.LineJointMitering.Mitered, 
                                 true, false);
                         }
-                        RectangleRD blockClip = rbjze(legendBox, false);
+                        RectangleRD blockClip = GetLegendContentRectangle(legendBox, false);
                         if (blockClip.Width > 0 && blockClip.Height > 0)
                         {
                             RectangleRD previousClip = m_rd.GetClipRect();
@@ -179,17 +179,17 @@ namespace ElvaRo.WPF.Charting
                         // The collection's drawing direction is set to rbgtu while the horizontal
                         // icon line is built, then restored so the series itself still uses its
                         // own direction.
-                        global::ElvaRo.RenderingDefinitions.LineJointMitering savedDirection = lineCollection.m_lineStyle.rbkpg;
-                        lineCollection.m_lineStyle.rbkpg = global::ElvaRo.RenderingDefinitions.LineJointMitering.Mitered;                        
+                        global::ElvaRo.RenderingDefinitions.LineJointMitering savedDirection = lineCollection.m_lineStyle.m_dashStyle;
+                        lineCollection.m_lineStyle.m_dashStyle = global::ElvaRo.RenderingDefinitions.LineJointMitering.Mitered;                        
                         global::ElvaRo.RenderingEngine.DrawData.Dispose(lineCollection.rbnga);
 
                         lineCollection.rbnga = m_rd.MakeLegendIconLineDrawData((int)iconWidth, new PointFloat[] { new PointFloat((float)iconX, (float)iconY), new PointFloat((float)(iconX + iconWidth), (float)iconY) },
                             false, (float)lineCollection.m_lineStyle.m_dWidth, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(lineCollection.m_lineStyle.m_enumPattern), (global::ElvaRo.RenderingDefinitions.LineAntialias)lineCollection.m_lineStyle.m_enumAntiAliasing,
-                            lineCollection.m_lineStyle.m_color.ToArgb(), lineCollection.m_lineStyle.rbkpg, true, false);
+                            lineCollection.m_lineStyle.m_color.ToArgb(), lineCollection.m_lineStyle.m_dashStyle, true, false);
 
-                        lineCollection.m_lineStyle.rbkpg = savedDirection;                        
+                        lineCollection.m_lineStyle.m_dashStyle = savedDirection;                        
                     }
-                    RectangleRD collectionClip = rbjze(legendBox, false);
+                    RectangleRD collectionClip = GetLegendContentRectangle(legendBox, false);
                     if (collectionClip.Width > 0 && collectionClip.Height > 0)
                     {
                         RectangleRD previousClip = m_rd.GetClipRect();
@@ -203,23 +203,23 @@ namespace ElvaRo.WPF.Charting
                     ConstantLine constantLine = series as ConstantLine;
                     if (constantLine.rbnek == null || legendBox.rbkqd || recreate)
                     {
-                        global::ElvaRo.RenderingDefinitions.LineJointMitering savedDirection = constantLine.m_lineStyle.rbkpg;
+                        global::ElvaRo.RenderingDefinitions.LineJointMitering savedDirection = constantLine.m_lineStyle.m_dashStyle;
                         float savedWidth = (float)constantLine.m_lineStyle.m_dWidth;
                         // Constant lines are drawn a quarter of the icon height thick, for example
                         // 4 pixels for a 16-pixel icon. The real width and direction are restored
                         // after the build.
                         constantLine.m_lineStyle.m_dWidth = iconHeight / 4;
-                        constantLine.m_lineStyle.rbkpg = global::ElvaRo.RenderingDefinitions.LineJointMitering.Mitered;                        
+                        constantLine.m_lineStyle.m_dashStyle = global::ElvaRo.RenderingDefinitions.LineJointMitering.Mitered;                        
                         global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref constantLine.rbnek);
 
                         constantLine.rbnek = m_rd.MakeLegendIconLineDrawData(iconWidth, new PointFloat[] { new PointFloat((float)iconX, (float)iconY), new PointFloat((float)(iconX + iconWidth), (float)iconY) },
                             false, (float)constantLine.m_lineStyle.m_dWidth, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(constantLine.m_lineStyle.m_enumPattern), (global::ElvaRo.RenderingDefinitions.LineAntialias)constantLine.m_lineStyle.m_enumAntiAliasing,
-                            constantLine.m_lineStyle.m_color.ToArgb(), constantLine.m_lineStyle.rbkpg, true, false);
+                            constantLine.m_lineStyle.m_color.ToArgb(), constantLine.m_lineStyle.m_dashStyle, true, false);
 
-                        constantLine.m_lineStyle.rbkpg = savedDirection;
+                        constantLine.m_lineStyle.m_dashStyle = savedDirection;
                         constantLine.m_lineStyle.m_dWidth = savedWidth;
                     }
-                    RectangleRD constantLineClip = rbjze(legendBox, false);
+                    RectangleRD constantLineClip = GetLegendContentRectangle(legendBox, false);
                     if (constantLineClip.Width > 0 && constantLineClip.Height > 0)
                     {
                         RectangleRD previousClip = m_rd.GetClipRect();
@@ -247,7 +247,7 @@ namespace ElvaRo.WPF.Charting
                         barSeries.m_fillLegendIcon.m_bitmapSmoothingFilter = barSeries.m_fill.m_bitmapSmoothingFilter;
                         barSeries.m_fillLegendIcon.m_color = barSeries.m_fill.m_color;
 
-                        barSeries.m_fillLegendIcon.rbive = barSeries.m_fill.rbive;
+                        barSeries.m_fillLegendIcon.m_colorGradient = barSeries.m_fill.m_colorGradient;
                         barSeries.m_fillLegendIcon.m_dGradientDirection = barSeries.m_fill.m_dGradientDirection;
                         barSeries.m_fillLegendIcon.m_enumGradientFillType = barSeries.m_fill.m_enumGradientFillType;
 
@@ -260,7 +260,7 @@ namespace ElvaRo.WPF.Charting
                     }
 
                     RectangleRD iconRect = new RectangleRD(iconX, iconY - iconHeight / 2, iconWidth, iconHeight);
-                    if (rbjzd(legendBox, ref iconRect, false))
+                    if (ClipToLegendContent(legendBox, ref iconRect, false))
                     {
                         FillShape(new RectangleRD(iconX + 3, checkBoxY, iconWidth - 6, checkBoxSize), barSeries.m_fillLegendIcon, true, iconRect);
 
@@ -269,7 +269,7 @@ namespace ElvaRo.WPF.Charting
                         if (m_viewXY.BarViewOptions.Orientation == BarsOrientation.Vertical)
                         {
                             RectangleRD previousClip = m_rd.GetClipRect();
-                            RectangleRD legendClip = rbjze(legendBox, false);
+                            RectangleRD legendClip = GetLegendContentRectangle(legendBox, false);
                             m_rd.SetClipRect(legendClip);
                             m_rd.DrawRect(new RectangleRD(iconX, checkBoxY + checkBoxSize - 2, iconWidth, 2), ColorRD.Black);
                             m_rd.SetClipRect(previousClip);
@@ -277,7 +277,7 @@ namespace ElvaRo.WPF.Charting
                         else
                         {
                             RectangleRD previousClip = m_rd.GetClipRect();
-                            RectangleRD legendClip = rbjze(legendBox, false);
+                            RectangleRD legendClip = GetLegendContentRectangle(legendBox, false);
                             m_rd.SetClipRect(legendClip);
                             m_rd.DrawRect(new RectangleRD(iconX + 1, checkBoxY - (iconWidth - checkBoxSize) / 2, 2, iconWidth), ColorRD.Black);
                             m_rd.SetClipRect(previousClip);
@@ -299,7 +299,7 @@ namespace ElvaRo.WPF.Charting
                     }
 
                     RectangleRD iconRect = new RectangleRD(iconX, iconY - iconHeight / 2, iconWidth, iconHeight);
-                    if (rbjzd(legendBox, ref iconRect, false))
+                    if (ClipToLegendContent(legendBox, ref iconRect, false))
                     {
                         FillShape(new RectangleRD(iconX + 3, checkBoxY, iconWidth - 6, checkBoxSize), band.m_fillLegendIcon, true, iconRect);
                     }
@@ -325,7 +325,7 @@ namespace ElvaRo.WPF.Charting
                     }
 
                     RectangleRD iconRect = new RectangleRD(iconX, iconY - iconHeight / 2, iconWidth, iconHeight);
-                    if (rbjzd(legendBox, ref iconRect, false))
+                    if (ClipToLegendContent(legendBox, ref iconRect, false))
                     {
                         // Two candles share the icon width, each about half of it less a 2-pixel
                         // gap. For example, a 30-pixel icon gives two bodies 14 pixels wide.
@@ -333,18 +333,18 @@ namespace ElvaRo.WPF.Charting
                         if ((StockStyle.CandleStick == stockSeries.m_style) || (stockSeries.m_style == StockStyle.OptimizedCandleStick))
                         {
                             RectangleRD stickRect = new RectangleRD(iconX + iconWidth / 4 - stockSeries.m_iStickWidth / 2 - 1, checkBoxY - 2, stockSeries.m_iStickWidth, iconHeight - 1);
-                            if (rbjzd(legendBox, ref stickRect, false))
+                            if (ClipToLegendContent(legendBox, ref stickRect, false))
                             {
                                 m_rd.DrawRect(stickRect, stockSeries.rbnyq);
                             }
-                            rbjvv(new RectangleRD(iconX, iconY - iconHeight / 3 - 1, bodyWidth, 3 * iconHeight / 4), stockSeries.rbnyu, true, iconRect);
+                            FillShape(new RectangleRD(iconX, iconY - iconHeight / 3 - 1, bodyWidth, 3 * iconHeight / 4), stockSeries.rbnyu, true, iconRect);
 
                             stickRect = new RectangleRD(iconX + iconWidth - iconWidth / 4 - stockSeries.m_iStickWidth / 2 - 1, checkBoxY - 2, stockSeries.m_iStickWidth, iconHeight - 1);
-                            if (rbjzd(legendBox, ref stickRect, false))
+                            if (ClipToLegendContent(legendBox, ref stickRect, false))
                             {
                                 m_rd.DrawRect(stickRect, stockSeries.rbnyr);
                             }
-                            rbjvv(new RectangleRD(iconX + iconWidth / 2, iconY - iconHeight / 3 - 1, bodyWidth, 3 * iconHeight / 4), stockSeries.rbnyv, true, iconRect);
+                            FillShape(new RectangleRD(iconX + iconWidth / 2, iconY - iconHeight / 3 - 1, bodyWidth, 3 * iconHeight / 4), stockSeries.rbnyv, true, iconRect);
                         }
                         else
                         {
@@ -353,7 +353,7 @@ namespace ElvaRo.WPF.Charting
                             // after it is drawn.
                             int stickX = iconX + iconWidth / 4 - 2;
                             RectangleRD stickRect = new RectangleRD(stickX, checkBoxY - 2, 2, iconHeight - 1);
-                            if (rbjzd(legendBox, ref stickRect, false))
+                            if (ClipToLegendContent(legendBox, ref stickRect, false))
                             {
                                 m_rd.DrawRect(stickRect, stockSeries.rbnyq);
                             }
@@ -368,7 +368,7 @@ namespace ElvaRo.WPF.Charting
 
                             stickX = iconX + iconWidth - iconWidth / 4 - 2;
                             stickRect = new RectangleRD(stickX, checkBoxY - 2, 2, iconHeight - 1);
-                            if (rbjzd(legendBox, ref stickRect, false))
+                            if (ClipToLegendContent(legendBox, ref stickRect, false))
                             {
                                 m_rd.DrawRect(stickRect, stockSeries.rbnyr);
                             }
@@ -399,7 +399,7 @@ namespace ElvaRo.WPF.Charting
                     // edges are not cut off.
                     RectangleRD iconRect = new RectangleRD(left, top, iconWidth + 2, iconHeight + 2);
 
-                    if (rbjzd(legendBox, ref iconRect, false))
+                    if (ClipToLegendContent(legendBox, ref iconRect, false))
                     {
                         RectangleRD previousClip = m_rd.GetClipRect();
                         m_rd.SetClipRect(iconRect);
@@ -427,7 +427,7 @@ namespace ElvaRo.WPF.Charting
                             // 100, and one at the bottom gives 0. Without the float conversion,
                             // the integer division would round down to 0.
                             double percent = percentScale * ((bottom - areaPoints[i].Y) / iconHeight);
-                            areaColors[i] = highLowSeries.m_fill.m_color.CalculateGradient(highLowSeries.m_fill.rbive, percent);
+                            areaColors[i] = highLowSeries.m_fill.m_color.CalculateGradient(highLowSeries.m_fill.m_colorGradient, percent);
                         }
                         bool previousAntiAliasing = m_rd.AntiAliasActive();
                         m_rd.EnableAntiAlias(true);
@@ -444,8 +444,8 @@ namespace ElvaRo.WPF.Charting
                         {
                             if (highLowSeries.rbnki == null || legendBox.rbkqd || recreate)
                             {
-                                global::ElvaRo.RenderingDefinitions.LineJointMitering savedDirection = highLowSeries.m_lineStyleLow.rbkpg;
-                                highLowSeries.m_lineStyleLow.rbkpg = global::ElvaRo.RenderingDefinitions.LineJointMitering.Mitered;
+                                global::ElvaRo.RenderingDefinitions.LineJointMitering savedDirection = highLowSeries.m_lineStyleLow.m_dashStyle;
+                                highLowSeries.m_lineStyleLow.m_dashStyle = global::ElvaRo.RenderingDefinitions.LineJointMitering.Mitered;
                                 float savedWidth = (float)highLowSeries.m_lineStyleLow.m_dWidth;
                                 if (savedWidth > 2)
                                 {
@@ -454,8 +454,8 @@ namespace ElvaRo.WPF.Charting
                                 global::ElvaRo.RenderingEngine.DrawData.Dispose(highLowSeries.rbnki);
                                 highLowSeries.rbnki = m_rd.MakeLineDrawData(new PointFloat[] { new PointFloat(left, bottom), new PointFloat(centerX, lowerQuarter), new PointFloat(right, lowerQuarter) }, false, (float)highLowSeries.m_lineStyleLow.m_dWidth,
                                     global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(highLowSeries.m_lineStyleLow.m_enumPattern), highLowSeries.m_lineStyleLow.m_iPatternScale, (global::ElvaRo.RenderingDefinitions.LineAntialias)highLowSeries.m_lineStyleLow.m_enumAntiAliasing,
-                                    highLowSeries.m_lineStyleLow.m_color.ToArgb(), highLowSeries.m_lineStyleLow.rbkpg, true, false, true);                                    
-                                highLowSeries.m_lineStyleLow.rbkpg = savedDirection;
+                                    highLowSeries.m_lineStyleLow.m_color.ToArgb(), highLowSeries.m_lineStyleLow.m_dashStyle, true, false, true);                                    
+                                highLowSeries.m_lineStyleLow.m_dashStyle = savedDirection;
                                 highLowSeries.m_lineStyleLow.m_dWidth = savedWidth;
                             }
                             m_rd.DrawWithDrawData(highLowSeries.rbnki);
@@ -464,18 +464,18 @@ namespace ElvaRo.WPF.Charting
                         {
                             if (highLowSeries.rbnek == null || legendBox.rbkqd || recreate)
                             {
-                                global::ElvaRo.RenderingDefinitions.LineJointMitering savedDirection = highLowSeries.m_lineStyle.rbkpg;
+                                global::ElvaRo.RenderingDefinitions.LineJointMitering savedDirection = highLowSeries.m_lineStyle.m_dashStyle;
                                 float savedWidth = (float)highLowSeries.m_lineStyle.m_dWidth;
                                 if (2 < savedWidth)
                                 {
                                     highLowSeries.m_lineStyle.m_dWidth = 2;
                                 }
-                                highLowSeries.m_lineStyle.rbkpg = global::ElvaRo.RenderingDefinitions.LineJointMitering.Mitered;
+                                highLowSeries.m_lineStyle.m_dashStyle = global::ElvaRo.RenderingDefinitions.LineJointMitering.Mitered;
                                 global::ElvaRo.RenderingEngine.DrawData.Dispose(highLowSeries.rbnek);
                                 highLowSeries.rbnek = m_rd.MakeLineDrawData(new PointFloat[] { new PointFloat(left, upperQuarter), new PointFloat(centerX, top), new PointFloat(right, centerY) }, false, (float)highLowSeries.m_lineStyle.m_dWidth,
                                     global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(highLowSeries.m_lineStyle.m_enumPattern), highLowSeries.m_lineStyle.m_iPatternScale, (global::ElvaRo.RenderingDefinitions.LineAntialias)highLowSeries.m_lineStyle.m_enumAntiAliasing,
-                                    highLowSeries.m_lineStyle.m_color.ToArgb(), highLowSeries.m_lineStyle.rbkpg, true, false, true);                                    
-                                highLowSeries.m_lineStyle.rbkpg = savedDirection;
+                                    highLowSeries.m_lineStyle.m_color.ToArgb(), highLowSeries.m_lineStyle.m_dashStyle, true, false, true);                                    
+                                highLowSeries.m_lineStyle.m_dashStyle = savedDirection;
                                 highLowSeries.m_lineStyle.m_dWidth = savedWidth;
                             }
                             m_rd.DrawWithDrawData(highLowSeries.rbnek);
@@ -538,7 +538,7 @@ namespace ElvaRo.WPF.Charting
                                 // the high marker sits half the icon height above it.
                                 m_rd.MakeShapeListDrawData(ref highLowSeries.rbnkj, new PointFloat[] { new PointFloat(pointX + iconWidth / 2, pointY + iconHeight / 2) },
                                     global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(highLowSeries.m_pointStyleLow),
-                                true, false, null, PointColoringTarget.Off);                                    
+                                true, false, null, PointColoringTarget.Off.ToRenderingType());                                    
                                 highLowSeries.m_pointStyleLow.m_dWidth = savedWidth;
                                 highLowSeries.m_pointStyleLow.m_dHeight = savedHeight;
                                 highLowSeries.m_pointStyleLow.m_dBorderWidth = savedBorderWidth;
@@ -622,7 +622,7 @@ namespace ElvaRo.WPF.Charting
 
                     RectangleRD iconRect = new RectangleRD(left, top, iconWidth + 2, iconHeight + 2);
 
-                    if (rbjzd(legendBox, ref iconRect, false))
+                    if (ClipToLegendContent(legendBox, ref iconRect, false))
                     {
                         RectangleRD previousClip = m_rd.GetClipRect();
                         m_rd.SetClipRect(iconRect);
@@ -635,7 +635,7 @@ namespace ElvaRo.WPF.Charting
                         {
                             const float percentScale = 100f;
                             double percent = percentScale * ((bottom - areaPoints[i].Y) / iconHeight);
-                            areaColors[i] = polygonSeries.m_fill.m_color.CalculateGradient(polygonSeries.m_fill.rbive, percent);
+                            areaColors[i] = polygonSeries.m_fill.m_color.CalculateGradient(polygonSeries.m_fill.m_colorGradient, percent);
                         }
                         bool previousAntiAliasing = m_rd.AntiAliasActive();
                         m_rd.EnableAntiAlias(true);
@@ -655,8 +655,8 @@ namespace ElvaRo.WPF.Charting
                             {
                                 global::ElvaRo.RenderingEngine.DrawData.Dispose(polygonSeries.rbnqw);
                                 {
-                                    global::ElvaRo.RenderingDefinitions.LineJointMitering savedDirection = polygonSeries.m_lineStyle.rbkpg;
-                                    polygonSeries.m_lineStyle.rbkpg = global::ElvaRo.RenderingDefinitions.LineJointMitering.Mitered;
+                                    global::ElvaRo.RenderingDefinitions.LineJointMitering savedDirection = polygonSeries.m_lineStyle.m_dashStyle;
+                                    polygonSeries.m_lineStyle.m_dashStyle = global::ElvaRo.RenderingDefinitions.LineJointMitering.Mitered;
                                     float savedWidth = (float)polygonSeries.m_lineStyle.m_dWidth;
                                     if (savedWidth > 2)
                                     {
@@ -664,8 +664,8 @@ namespace ElvaRo.WPF.Charting
                                     }
                                     polygonSeries.rbnqw = m_rd.MakeLineDrawData(new PointFloat[] { new PointFloat(left, bottom), new PointFloat(left, upperQuarter), new PointFloat(centerX, top), new PointFloat(right, centerY), new PointFloat(right, lowerQuarter), new PointFloat(centerX, bottom), new PointFloat(left, bottom) }, false, (float)polygonSeries.m_lineStyle.m_dWidth,
                                         global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(polygonSeries.m_lineStyle.m_enumPattern), polygonSeries.m_lineStyle.m_iPatternScale, (global::ElvaRo.RenderingDefinitions.LineAntialias)polygonSeries.m_lineStyle.m_enumAntiAliasing,
-                                        polygonSeries.m_lineStyle.m_color.ToArgb(), polygonSeries.m_lineStyle.rbkpg, true, false, true);                                    
-                                    polygonSeries.m_lineStyle.rbkpg = savedDirection;
+                                        polygonSeries.m_lineStyle.m_color.ToArgb(), polygonSeries.m_lineStyle.m_dashStyle, true, false, true);                                    
+                                    polygonSeries.m_lineStyle.m_dashStyle = savedDirection;
                                     polygonSeries.m_lineStyle.m_dWidth = savedWidth;
                                 }
                             }
@@ -697,7 +697,7 @@ namespace ElvaRo.WPF.Charting
                     }
 
                     RectangleRD iconRect = new RectangleRD((float)iconX, (float)(iconY - iconHeight / 2), (float)(iconWidth + 2), (float)(iconHeight + 2));
-                    if (rbjzd(legendBox, ref iconRect, false))
+                    if (ClipToLegendContent(legendBox, ref iconRect, false))
                     {
                         RectangleRD previousClip = m_rd.GetClipRect();
                         m_rd.SetClipRect(iconRect);                        
@@ -726,15 +726,15 @@ namespace ElvaRo.WPF.Charting
 
             RectangleRD titleSize = rbjbe(title, titleFont);
             RectangleRD titleRect = new RectangleRD(titleX, titleY, titleSize.Width, titleSize.Height);
-            if (rbjzd(legendBox, ref titleRect, false))
+            if (ClipToLegendContent(legendBox, ref titleRect, false))
             {
                 // A title clipped narrower than its measured width is shortened to fit.
                 if (titleRect.Width < titleSize.Width)
                 {
                     rbjzb(ref title, titleFont, rbjbe, ref titleRect, titleX);
                 }
-                items.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(legendBox, null, title, new ElvaRo.RenderingDefinitions.PointFloat(titleX, titleY + titleSize.Y / 2), titleFont, color, global::ElvaRo.RenderingDefinitions.Alignment.rbgfo,
-                    global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, 0, ref itemBounds));
+                items.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(legendBox, null, title, new ElvaRo.RenderingDefinitions.PointFloat(titleX, titleY + titleSize.Y / 2), titleFont, color, global::ElvaRo.RenderingDefinitions.Alignment.Far,
+                    global::ElvaRo.RenderingDefinitions.Alignment.Center, 0, ref itemBounds));
 
                 // The stored hit rectangle is shifted up by half the title height because the
                 // title is anchored at its vertical centre.
@@ -749,7 +749,7 @@ namespace ElvaRo.WPF.Charting
             if (showCheckBox)
             {
                 RectangleRD checkBoxRect = new RectangleRD(checkBoxX, checkBoxY, checkBoxSize, checkBoxSize);
-                if (rbjzd(legendBox, ref checkBoxRect, false))
+                if (ClipToLegendContent(legendBox, ref checkBoxRect, false))
                 {
                     RectangleRD previousClip = m_rd.GetClipRect();
                     m_rd.SetClipRect(checkBoxRect);                    

@@ -31,15 +31,15 @@ namespace ElvaRo.WPF.Charting
 
 			this.rbjfx.rbhmv(this.m_viewXY.rblup);
 
-			int len = map.rborv.Length;
+			int len = map.m_aLayers.Length;
 
 			List<int> priorities = new List<int>(len);
 			for (int i = 0; i < len; ++i)
 			{
 				// assert that this layer is not null..
-				if (map.rborv[i] != null)
+				if (map.m_aLayers[i] != null)
 				{
-					priorities.Add(map.rborv[i].m_iPriority);
+					priorities.Add(map.m_aLayers[i].m_iPriority);
 				}
 			}
 			//
@@ -63,12 +63,12 @@ namespace ElvaRo.WPF.Charting
 					}
 				}
 				priorities.Clear();
-				for (int i = 0; i < map.rborv.Length; ++i)
+				for (int i = 0; i < map.m_aLayers.Length; ++i)
 				{
 					// assert that this layer is not null..
-					if (map.rborv[i] != null)
+					if (map.m_aLayers[i] != null)
 					{
-						int current = map.rborv[i].m_iPriority;
+						int current = map.m_aLayers[i].m_iPriority;
 						if (current == min)
 						{
 							indexes[j--] = i;
@@ -88,10 +88,10 @@ namespace ElvaRo.WPF.Charting
 				int fillLayer = indexes[i];
 
 				// assert that this layer is not null..
-				if (map.rborv[fillLayer] != null && map.rborv[fillLayer].m_bVisible)
+				if (map.m_aLayers[fillLayer] != null && map.m_aLayers[fillLayer].m_bVisible)
 				{
 
-					MapLayer mapLayer = map.rborv[fillLayer];
+					MapLayer mapLayer = map.m_aLayers[fillLayer];
 					bool fillVisible = false, lineVisible = false;
 					LineStyle lineStyle = null;
 
@@ -175,8 +175,8 @@ namespace ElvaRo.WPF.Charting
 								// gives 10.
 								if (lineLayer.m_bAutoAdjustLineWidth)
 								{
-									double xdiff = map.rbmov.m_dMaximum - map.rbmov.m_dMinimum;
-									double ydiff = map.rbmou.m_dMaximum - map.rbmou.m_dMinimum;
+									double xdiff = map.m_axisY.m_dMaximum - map.m_axisY.m_dMinimum;
+									double ydiff = map.m_axisX.m_dMaximum - map.m_axisX.m_dMinimum;
 									double dist = ydiff;
 									if (dist < xdiff)
 									{
@@ -206,12 +206,12 @@ namespace ElvaRo.WPF.Charting
 								// style keep their width.
 								lineStyle.m_dWidth = mw;
 								float top = 0, height = 0;
-								map.rbmov.GetGraphSegmentTopAndHeight(out top, out height);
+								map.m_axisY.GetGraphSegmentTopAndHeight(out top, out height);
 								int j5 = line.rboro.Length;
 								for (int k = 0; k < j5; ++k)
 								{
 									PointFloat[] pointFloats = this.m_viewXY.rblxy(line.rboro[k], top,
-										height, map.rbmou.m_dMinimum, map.rbmou.m_dMaximum, map.rbmou, map.rbmov);
+										height, map.m_axisX.m_dMinimum, map.m_axisX.m_dMaximum, map.m_axisX, map.m_axisY);
 									rbjfx.rbhme(rbjfx.rbhmo(pointFloats.ToRenderingType(), false, lineStyle, true), true);
 								}
 								lineStyle.m_dWidth = orgw;
@@ -233,7 +233,7 @@ namespace ElvaRo.WPF.Charting
 			this.rbjfx.rbhmv(this.m_viewXY.rblup);
 			
 			float top = 0, height = 0;
-			map.rbmov.GetGraphSegmentTopAndHeight(out top, out height);
+			map.m_axisY.GetGraphSegmentTopAndHeight(out top, out height);
 			
 			//
 			// Area painting 
@@ -329,7 +329,7 @@ namespace ElvaRo.WPF.Charting
 				for (int iFill = 0; iFill < count; ++iFill)
 				{
 					element = this.rbkbm(region.rboxs[iFill].ToRenderingType(), fill2);
-					if (rbjfw.rbhkf == tawau.rbhwf)
+					if (rbjfw.rbhkf == ElvaRo.Common.InternalEnums.Destination.FileSVG)
 					{
 						fillSurface.Add(element);
 					}
@@ -346,7 +346,7 @@ namespace ElvaRo.WPF.Charting
 				}
 				// In the rbhwf mode, each shape is filled with a solid brush in the region's own
 				// fill color; the fill chosen from the layer options is not applied there.
-				if (rbjfw.rbhkf == tawau.rbhwf)
+				if (rbjfw.rbhkf == ElvaRo.Common.InternalEnums.Destination.FileSVG)
 				{
 					this.rbjfx.rbhmi();
 					System.Drawing.Brush gdiBrush = new System.Drawing.SolidBrush(ElvaRo.Common.InternalExtensions.InternalExtensions.ToWinFormsColor(region.m_fillArea.m_color));
@@ -418,7 +418,7 @@ namespace ElvaRo.WPF.Charting
 					return;
 				}
 			}
-			if (map.rbmou == axis)
+			if (map.m_axisX == axis)
 			{
 				this.rbkaf(map);
 			}
@@ -555,23 +555,23 @@ namespace ElvaRo.WPF.Charting
 			bool flag = false;
 			// If layers are missing, one rebuild through rbjvd is tried before giving up; flag
 			// keeps the rebuild from running a second time further down.
-			if (map.rborv == null)
+			if (map.m_aLayers == null)
 			{
 				this.rbjed = true;
 				flag = true;
 				this.rbjvd();
 			}
-			if (map.rborv == null)
+			if (map.m_aLayers == null)
 			{
 				this.rbjed = true;
 				return;
 			}
-			if (map.rbmou == null)
+			if (map.m_axisX == null)
 			{
 				this.rbjed = true;
 				return;
 			}
-			if (map.rbmov == null)
+			if (map.m_axisY == null)
 			{
 				this.rbjed = true;
 				return;
@@ -585,7 +585,7 @@ namespace ElvaRo.WPF.Charting
 			// Layers before this position in the drawing order are drawn under the axes and
 			// series; the remaining layers are drawn after them.
 			int layerIndex = map.m_iRenderIntensitySeriesBeforeLayerIndex;
-			bool flag2 = map.m_mapType != Map.MapType.World && map.rborv != null;
+			bool flag2 = map.m_mapType != Map.MapType.World && map.m_aLayers != null;
 			if (flag2)
 			{
 				rbjfx.rbhmv(this.m_viewXY.rblup);
@@ -701,7 +701,7 @@ namespace ElvaRo.WPF.Charting
 			rbjfx.rbhmv(this.m_viewXY.rblup);
 			rbjed = true;
 			this.rbjvd();
-			this.rbkac(map, layerIndex, map.rborv.Length - 1);
+			this.rbkac(map, layerIndex, map.m_aLayers.Length - 1);
 		}
 
 

@@ -62,7 +62,7 @@ namespace ElvaRo.WPF.Charting
 							}
 							// Default placement for series types matched by no branch below. The
 							// final block then sees a null title and does nothing.
-							tawat placement = tawat.rbhvv;
+							ElvaRo.WPF.Charting.TitlePlacement placement = ElvaRo.WPF.Charting.TitlePlacement.Undefined;
 							if (seriesBaseXY is SeriesXY.PointLineSeriesBase || seriesBaseXY is SeriesXY.BarSeries || seriesBaseXY is SeriesXY.StockSeries || seriesBaseXY is SeriesXY.IntensitySeriesBase || seriesBaseXY is SeriesXY.LineCollection || seriesBaseXY is SeriesXY.BlockSeriesBase)
 							{
 								Titles.SeriesTitle seriesTitle = null;
@@ -135,28 +135,28 @@ namespace ElvaRo.WPF.Charting
 								// off.
 								if (seriesTitle.rbkqd)
 								{
-									placement = tawat.rbhvw;
+									placement = ElvaRo.WPF.Charting.TitlePlacement.UserPositioned;
 								}
 								else if (this.m_viewXY.m_autoLabelLocator.m_bEnableSeriesTitleAutoPlacement)
 								{
 									if (!seriesTitle.m_bAutoPlacement)
 									{
-										placement = tawat.rbhvx;
+										placement = ElvaRo.WPF.Charting.TitlePlacement.Aligned;
 									}
 									else if (seriesTitle.m_bLockAutoPosition)
 									{
-										placement = tawat.rbhvy;
+										placement = ElvaRo.WPF.Charting.TitlePlacement.AutoLocked;
 									}
 									else
 									{
-										placement = tawat.rbhvz;
+										placement = ElvaRo.WPF.Charting.TitlePlacement.Auto;
 									}
 								}
 								else
 								{
-									placement = tawat.rbhvx;
+									placement = ElvaRo.WPF.Charting.TitlePlacement.Aligned;
 								}
-								if (placement == tawat.rbhvx)
+								if (placement == ElvaRo.WPF.Charting.TitlePlacement.Aligned)
 								{
 									// An outer border is drawn outside the text box, so its width
 									// is added on the inward side to keep the border inside the
@@ -247,7 +247,7 @@ namespace ElvaRo.WPF.Charting
 							else if (seriesBaseXY is SeriesXY.PolygonSeries)
 							{
 								skipRendering = true;
-								placement = tawat.rbhvv;
+								placement = ElvaRo.WPF.Charting.TitlePlacement.Undefined;
 								Titles.PolygonSeriesTitle polygonTitle = (seriesBaseXY as SeriesXY.PolygonSeries).m_title;
 								if (!polygonTitle.m_bVisible)
 								{
@@ -256,26 +256,26 @@ namespace ElvaRo.WPF.Charting
 								borderedFilledTitle = polygonTitle;
 								if (polygonTitle.rbkqd)
 								{
-									placement = tawat.rbhvw;
+									placement = ElvaRo.WPF.Charting.TitlePlacement.UserPositioned;
 								}
 								else if (this.m_viewXY.m_autoLabelLocator.m_bEnableSeriesTitleAutoPlacement)
 								{
 									if (!polygonTitle.m_bAutoPlacement)
 									{
-										placement = tawat.rbhvx;
+										placement = ElvaRo.WPF.Charting.TitlePlacement.Aligned;
 									}
 									else if (polygonTitle.m_bLockAutoPosition)
 									{
-										placement = tawat.rbhvy;
+										placement = ElvaRo.WPF.Charting.TitlePlacement.AutoLocked;
 									}
 									else
 									{
-										placement = tawat.rbhvz;
+										placement = ElvaRo.WPF.Charting.TitlePlacement.Auto;
 									}
 								}
 								else
 								{
-									placement = tawat.rbhvx;
+									placement = ElvaRo.WPF.Charting.TitlePlacement.Aligned;
 								}
 							}
 							else if (seriesBaseXY is SeriesXY.ConstantLine)
@@ -302,28 +302,28 @@ namespace ElvaRo.WPF.Charting
 								limitInsideMargins = lineTitle.m_bLimitInsideGraphMargins;
 								if (lineTitle.rbkqd)
 								{
-									placement = tawat.rbhvw;
+									placement = ElvaRo.WPF.Charting.TitlePlacement.UserPositioned;
 								}
 								else if (this.m_viewXY.m_autoLabelLocator.m_bEnableSeriesTitleAutoPlacement)
 								{
 									if (!lineTitle.m_bAutoPlacement)
 									{
-										placement = tawat.rbhvx;
+										placement = ElvaRo.WPF.Charting.TitlePlacement.Aligned;
 									}
 									else if (lineTitle.m_bLockAutoPosition)
 									{
-										placement = tawat.rbhvy;
+										placement = ElvaRo.WPF.Charting.TitlePlacement.AutoLocked;
 									}
 									else
 									{
-										placement = tawat.rbhvz;
+										placement = ElvaRo.WPF.Charting.TitlePlacement.Auto;
 									}
 								}
 								else
 								{
-									placement = tawat.rbhvx;
+									placement = ElvaRo.WPF.Charting.TitlePlacement.Aligned;
 								}
-								if (placement == tawat.rbhvx)
+								if (placement == ElvaRo.WPF.Charting.TitlePlacement.Aligned)
 								{
 									if (lineTitle.m_enumHorizAlign == AlignmentHorizontal.Left)
 									{
@@ -416,33 +416,33 @@ namespace ElvaRo.WPF.Charting
 								borderedFilledTitle = bandTitle;
 								if (bandTitle.rbkqd)
 								{
-									placement = tawat.rbhvw;
+									placement = ElvaRo.WPF.Charting.TitlePlacement.UserPositioned;
 								}
 								else if (this.m_viewXY.m_autoLabelLocator.m_bEnableSeriesTitleAutoPlacement)
 								{
 									if (!bandTitle.m_bAutoPlacement)
 									{
-										placement = tawat.rbhvx;
+										placement = ElvaRo.WPF.Charting.TitlePlacement.Aligned;
 									}
 									else if (bandTitle.m_bLockAutoPosition)
 									{
-										placement = tawat.rbhvy;
+										placement = ElvaRo.WPF.Charting.TitlePlacement.AutoLocked;
 									}
 									else
 									{
-										placement = tawat.rbhvz;
+										placement = ElvaRo.WPF.Charting.TitlePlacement.Auto;
 									}
 								}
 								else
 								{
-									placement = tawat.rbhvx;
+									placement = ElvaRo.WPF.Charting.TitlePlacement.Aligned;
 								}
 							}
 							if (borderedFilledTitle != null && borderedFilledTitle.m_bVisible)
 							{
 								// A title with rbkqd set is registered again and its series is
 								// handed to the locator again before the position is resolved.
-								if (placement == tawat.rbhvw && this.m_viewXY.m_autoLabelLocator.m_bEnableSeriesTitleAutoPlacement)
+								if (placement == ElvaRo.WPF.Charting.TitlePlacement.UserPositioned && this.m_viewXY.m_autoLabelLocator.m_bEnableSeriesTitleAutoPlacement)
 								{
 									this.m_viewXY.m_autoLabelLocator.rblrf(borderedFilledTitle);
 									if (seriesBaseXY is SeriesXY.PointLineSeriesBase)
@@ -464,12 +464,12 @@ namespace ElvaRo.WPF.Charting
 								global::ElvaRo.RenderingDefinitions.SharedFont titleFont = new global::ElvaRo.RenderingDefinitions.SharedFont(borderedFilledTitle.rbgjr, borderedFilledTitle.rbgjr.rbegt * 0.9f);
 								RectangleRD savedExtent = borderedFilledTitle.rbgwz;
 								borderedFilledTitle.rbgwz = this.rbjbe(borderedFilledTitle.m_strTitleText, titleFont);
-								if (placement == tawat.rbhvw)
+								if (placement == ElvaRo.WPF.Charting.TitlePlacement.UserPositioned)
 								{
 									pointFloat = this.rbkbp(borderedFilledTitle, ref vertAlignment, ref horizAlignment);
 									new PointFloat(pointFloat.X + (float)borderedFilledTitle.m_shadow.m_offset.m_iX, pointFloat.Y + (float)borderedFilledTitle.m_shadow.m_offset.m_iY);
 								}
-								else if (placement == tawat.rbhvy)
+								else if (placement == ElvaRo.WPF.Charting.TitlePlacement.AutoLocked)
 								{
 									// A locked automatic position is stored in axis values and
 									// converted to pixels on each draw, so it follows zooming and
@@ -491,7 +491,7 @@ namespace ElvaRo.WPF.Charting
 								RectangleRD savedClip = new RectangleRD();
 								// Free automatic titles (rbhvz) aren't drawn here. They go to the
 								// locator to be placed.
-								if (!skipRendering && placement != tawat.rbhvz)
+								if (!skipRendering && placement != ElvaRo.WPF.Charting.TitlePlacement.Auto)
 								{
 									savedClip = this.rbjfx.rbhmu();
 									if (seriesBaseXY.m_bLimitYToStackSegment)
@@ -502,10 +502,10 @@ namespace ElvaRo.WPF.Charting
 										// with its own clip.
 										this.rbjfx.rbhmv(new RectangleRD(savedClip.X, segmentTop, savedClip.Width, segmentHeight));
 									}
-									this.rbkbs(titleBounds, new PointFloat(0.5f, 0.5f), borderedFilledTitle.m_fill, limitInsideMargins, this.m_viewXY.rblup, borderedFilledTitle.m_dAngle, borderedFilledTitle.m_border.m_style, (float)borderedFilledTitle.m_border.m_dWidth, borderedFilledTitle.m_border.m_color1, borderedFilledTitle.m_border.m_color2);
+									this.RenderBorderedFill(titleBounds, new PointFloat(0.5f, 0.5f), borderedFilledTitle.m_fill, limitInsideMargins, this.m_viewXY.rblup, borderedFilledTitle.m_dAngle, borderedFilledTitle.m_border.m_style, (float)borderedFilledTitle.m_border.m_dWidth, borderedFilledTitle.m_border.m_color1, borderedFilledTitle.m_border.m_color2);
 									// The highlight colour changes only the text that is queued,
 									// never the background already drawn.
-									if (borderedFilledTitle == this.m_viewXY.rblol.rbgkq && borderedFilledTitle.m_mouseHighlight != MouseHighlightType.Off)
+									if (borderedFilledTitle == this.m_viewXY.mibMouseOn.Item && borderedFilledTitle.m_mouseHighlight != MouseHighlightType.Off)
 									{
 										titleRect.m_color = this.rbjwa(borderedFilledTitle);
 									}
@@ -557,11 +557,11 @@ namespace ElvaRo.WPF.Charting
 									// Layout entries are reused between frames. Reuse refreshes
 									// only the text, font, colour and angle; the entry's geometry
 									// keeps the bounds from when it was first built.
-									if (placement == tawat.rbhvz || placement == tawat.rbhvy)
+									if (placement == ElvaRo.WPF.Charting.TitlePlacement.Auto || placement == ElvaRo.WPF.Charting.TitlePlacement.AutoLocked)
 									{
 										if (autoTitle.rbnay == null)
 										{
-											autoTitle.rbnay = new tawew(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(seriesBaseXY, autoTitle, autoTitle.m_strTitleText, new ElvaRo.RenderingDefinitions.PointFloat(), titleFont, autoTitle.m_color, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, autoTitle.m_dAngle, ref boundsRect));
+											autoTitle.rbnay = new tawew(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(seriesBaseXY, autoTitle, autoTitle.m_strTitleText, new ElvaRo.RenderingDefinitions.PointFloat(), titleFont, autoTitle.m_color, global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Center, autoTitle.m_dAngle, ref boundsRect));
 										}
 										else
 										{
@@ -587,11 +587,11 @@ namespace ElvaRo.WPF.Charting
 								else if (seriesBaseXY is SeriesXY.ConstantLine)
 								{
 									Titles.SeriesTitle constantLineTitle = (seriesBaseXY as SeriesXY.ConstantLine).m_title;
-									if (placement == tawat.rbhvz || placement == tawat.rbhvy)
+									if (placement == ElvaRo.WPF.Charting.TitlePlacement.Auto || placement == ElvaRo.WPF.Charting.TitlePlacement.AutoLocked)
 									{
 										if (constantLineTitle.rbnay == null)
 										{
-											constantLineTitle.rbnay = new tawew(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(seriesBaseXY, constantLineTitle, constantLineTitle.m_strTitleText, new ElvaRo.RenderingDefinitions.PointFloat(), titleFont, constantLineTitle.m_color, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, constantLineTitle.m_dAngle, ref boundsRect));
+											constantLineTitle.rbnay = new tawew(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(seriesBaseXY, constantLineTitle, constantLineTitle.m_strTitleText, new ElvaRo.RenderingDefinitions.PointFloat(), titleFont, constantLineTitle.m_color, global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Center, constantLineTitle.m_dAngle, ref boundsRect));
 										}
 										else
 										{
@@ -613,7 +613,7 @@ namespace ElvaRo.WPF.Charting
 								// Free titles go to the locator as entries it may move. Drawn
 								// titles are passed in as fixed rectangles for other labels to
 								// avoid.
-								if (placement == tawat.rbhvz)
+								if (placement == ElvaRo.WPF.Charting.TitlePlacement.Auto)
 								{
 									if (treeEdge != null)
 									{

@@ -220,8 +220,8 @@ namespace ElvaRo.WPF.Charting
                             ColorRD color1Save = stockSeries.rbnyr;
                             ColorRD bodyUpColorSave = stockSeries.m_fillUp.m_color;
                             ColorRD bodyDownColorSave = stockSeries.m_fillDown.m_color;
-                            ColorRD uniformBodyColorUpSave = stockSeries.m_fillUp.rbive;
-                            ColorRD uniformBodyColorDownSave = stockSeries.m_fillDown.rbive;
+                            ColorRD uniformBodyColorUpSave = stockSeries.m_fillUp.m_colorGradient;
+                            ColorRD uniformBodyColorDownSave = stockSeries.m_fillDown.m_colorGradient;
                             LineStyle m_lineStyleStockStick = new LineStyle(null);
 
                             // Limiting to the stack segment only has an effect in the Stacked or
@@ -294,30 +294,30 @@ namespace ElvaRo.WPF.Charting
                                     PointFloat adjPoint = new PointFloat(0.5f, 0.5f);
                                     Fill BodyFill = stockPointTemp.CloseAboveOpen ? stockSeries.m_fillUp : stockSeries.m_fillDown;
                                     ColorRD BodyBackColorSave = BodyFill.m_color;
-                                    ColorRD BodyColorSave = BodyFill.rbive;
+                                    ColorRD BodyColorSave = BodyFill.m_colorGradient;
                                     // The body fill is recoloured from the saved up/down colors,
                                     // drawn, and then restored to its prior values. The Fill
                                     // objects are shared series state, so they must not be left
                                     // changed.
                                     BodyFill.m_color =( stockPointTemp.CloseAboveOpen ? bodyUpColorSave : bodyDownColorSave);
-                                    BodyFill.rbive = ( stockPointTemp.CloseAboveOpen ? uniformBodyColorUpSave : uniformBodyColorDownSave);
+                                    BodyFill.m_colorGradient = ( stockPointTemp.CloseAboveOpen ? uniformBodyColorUpSave : uniformBodyColorDownSave);
                                     // A plain CandleStick draws the series border.
                                     // OptimizedCandleStick passes BorderType.None with a zero
                                     // width, skipping the border.
                                     if ( stockSeries.m_style == StockStyle.CandleStick )
                                     {
-                                        rbkbs(stockPointTemp.Range, adjPoint, BodyFill, false, m_viewXY.rblup,0.0, 
+                                        RenderBorderedFill(stockPointTemp.Range, adjPoint, BodyFill, false, m_viewXY.rblup,0.0, 
                                             stockSeries.m_border.m_style, (float)stockSeries.m_border.m_dWidth, 
                                             stockSeries.m_border.m_color1, stockSeries.m_border.m_color2);
                                         
                                     }
                                     else
                                     {
-                                        rbkbs( stockPointTemp.Range, adjPoint, BodyFill, false, m_viewXY.rblup,0.0, 
+                                        RenderBorderedFill( stockPointTemp.Range, adjPoint, BodyFill, false, m_viewXY.rblup,0.0, 
                                             BorderType.None, 0.0f, stockSeries.m_border.m_color1, stockSeries.m_border.m_color2 );
                                     }
                                     BodyFill.m_color = BodyBackColorSave;
-                                    BodyFill.rbive = BodyColorSave;
+                                    BodyFill.m_colorGradient = BodyColorSave;
                                     #endregion
                                 }
                                 else if (stockPointTemp.CloseAboveOpen)
@@ -521,7 +521,7 @@ namespace ElvaRo.WPF.Charting
                                             flagShowErrorBars = freeformSeries.m_errorBarSettings.m_bShowXError ||
                                                 freeformSeries.m_errorBarSettings.m_bShowYError;
                                         }
-                                        if (flagShowErrorBars && pointLineSeriesBase.rbflq > 0)
+                                        if (flagShowErrorBars && pointLineSeriesBase.m_iPointCount > 0)
                                         {
                                             List<SceneRenderPointFiguresData> pointFiguresData = CreateErrorBarPrimitives(pointLineSeriesBase, minimum, maximum, 0, minimum, 0);
                                             if (flagOptimalRendering)
@@ -550,7 +550,7 @@ namespace ElvaRo.WPF.Charting
                                         }
                                         #endregion
 
-                                        if (pointLineSeriesBase.m_bLineVisible && pointLineSeriesBase.rbflq > 0)
+                                        if (pointLineSeriesBase.m_bLineVisible && pointLineSeriesBase.m_iPointCount > 0)
                                         {
                                             bool m_bAxisIsVertical = axisX.HasScaleBreaksInRange(renderPass);
                                             double dLineStartXSave = pointLineSeriesBase.rbnuo;
@@ -672,7 +672,7 @@ namespace ElvaRo.WPF.Charting
                                         // above.
                                         rbjfx.rbhmk();
 
-                                        if (pointLineSeriesBase.m_bPointsVisible && pointLineSeriesBase.rbflq > 0)
+                                        if (pointLineSeriesBase.m_bPointsVisible && pointLineSeriesBase.m_iPointCount > 0)
                                         {
                                             double dLineStartXSave = pointLineSeriesBase.rbntv;
                                             int iLineStartPointsIndexSave = pointLineSeriesBase.rbnty;

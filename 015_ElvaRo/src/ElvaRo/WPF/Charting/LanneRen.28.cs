@@ -540,7 +540,7 @@ namespace ElvaRo.WPF.Charting
                             // full-area fill through FillHighLowArea, or the fill primitives
                             // themselves redrawn with a solid brush. The order of the clip setting
                             // calls differs between the two ways.
-                            bool directXPlotSupportRenderingBug = !(this.rbjfw.rbhkf == tawau.rbhwf);
+                            bool directXPlotSupportRenderingBug = !(this.rbjfw.rbhkf == ElvaRo.Common.InternalEnums.Destination.FileSVG);
                             if (0 < fillPrimitives.Count)
                             {
                                 if (!hasLimits)

@@ -43,7 +43,7 @@ namespace ElvaRo.WPF.Charting
             // This decides the order of two steps: setting the clip rectangle, and pushing the
             // clip-area layer. When true, the rectangle is set before the layer is pushed;
             // otherwise it is set after.
-            bool clipFirst = rbjfw.rbhkf != tawau.rbhwf;
+            bool clipFirst = rbjfw.rbhkf != ElvaRo.Common.InternalEnums.Destination.FileSVG;
             // Each Y axis is handled on its own. Series, data points, shadows, bars and labels are
             // all gathered and drawn inside this axis's segment before the next axis starts.
             for (int yAxisIndex = 0; yAxisIndex < yAxisCount; yAxisIndex++)
@@ -54,7 +54,7 @@ namespace ElvaRo.WPF.Charting
                 int maxValueCount = 0;
                 // This is the pixel position of value 0 within this axis's segment. It is computed
                 // once per axis and passed on to lay out the bars.
-                float zeroLevel = axisY.ValueToCoordInternal(0d, segmentTop, segmentHeight);
+                float zeroLevel = axisY.ValueToCoord(0d, segmentTop, segmentHeight);
                 {
                     bool noValues = false;
                     int barSeriesCount = ((m_viewXY.m_listBarSeries != null) ?
@@ -105,14 +105,14 @@ namespace ElvaRo.WPF.Charting
                         }
                     }
                 }
-                List<tawdf> dataPoints = new List<tawdf>();
+                List<BarGroup> dataPoints = new List<BarGroup>();
                 // rbjow fills dataPoints from the collected series within minimum and maximum, and
                 // returns how many points it produced.
                 int pointCount = rbjow(seriesList, maxValueCount, ref dataPoints, minimum, maximum);
                 // Both ends are cleared on every pass. An axis that ends with no points then holds
                 // null rather than the previous frame's first and last points.
-                axisY.rbqik = null;
-                axisY.rbqil = null;
+                axisY.m_barGroupDataFirst = null;
+                axisY.m_barGroupDataLast = null;
                 // With zero points, no layout is done and rbqmx keeps whatever it held before.
                 if (0 < pointCount)
                 {
@@ -120,8 +120,8 @@ namespace ElvaRo.WPF.Charting
                     int startIndex = rbjor(axisX, pointCount, dataPoints, range);
                     rbjon(axisX, segmentTop, segmentHeight, axisY, startIndex, pointCount, zeroLevel, dataPoints);
                     // rbqik and rbqil get the first and last entries of dataPoints after layout.
-                    axisY.rbqik = dataPoints[0];
-                    axisY.rbqil = dataPoints[dataPoints.Count - 1];
+                    axisY.m_barGroupDataFirst = dataPoints[0];
+                    axisY.m_barGroupDataLast = dataPoints[dataPoints.Count - 1];
                 }
                 float top = rectGraph.Top;
                 float bottom = rectGraph.Bottom;
@@ -324,7 +324,7 @@ namespace ElvaRo.WPF.Charting
                             // gradient type are captured here, before any highlight changes. The
                             // restore step further down puts the colours back from these values.
                             ColorRD fillColorOriginal = seriesBar.m_fill.m_color;
-                            ColorRD gradientColor2_original = seriesBar.m_fill.rbive;
+                            ColorRD gradientColor2_original = seriesBar.m_fill.m_colorGradient;
                             ColorRD textureColor = seriesBar.m_fill.m_bitmapFill.rbijz;
                             double gradientDirectionOriginal = seriesBar.m_fill.m_dGradientDirection;
                             GradientFill gradientFillTypeOriginal = seriesBar.m_fill.m_enumGradientFillType;
@@ -475,7 +475,7 @@ namespace ElvaRo.WPF.Charting
                             if (highlighted)
                             {
                                 seriesBar.m_fill.m_color = fillColorOriginal;
-                                seriesBar.m_fill.rbive = gradientColor2_original;
+                                seriesBar.m_fill.m_colorGradient = gradientColor2_original;
                                 for (int fillIndex = 0; fillIndex < fillCount; fillIndex++)
                                 {
                                     seriesBar.rbncd.rbkzy[fillIndex].m_color = fillColorOriginal;
@@ -816,7 +816,7 @@ namespace ElvaRo.WPF.Charting
                                     }
                                     // The label background and border are drawn before the text,
                                     // so the text lands on top.
-                                    rbkbs(ore1Positional,
+                                    RenderBorderedFill(ore1Positional,
                                         new PointFloat(0.5f, 0.5f),
                                         seriesBar.m_labelStyle.m_fill,
                                         seriesBar.m_labelStyle.m_bOutside == false,
@@ -932,7 +932,7 @@ namespace ElvaRo.WPF.Charting
                             rbjfx.rbhmv(ore1Positional);
                         }
                         global::ElvaRo.RenderingEngine.DrawData.Dispose(clipGeometry);
-                        rbkbs(ore1Positional,
+                        RenderBorderedFill(ore1Positional,
                             new PointFloat(0.5f, 0.5f),
                             seriesDeferred.m_labelStyle.m_fill,
                             seriesDeferred.m_labelStyle.m_bOutside == false,

@@ -116,7 +116,7 @@ namespace ElvaRo.WPF.Charting
                                 .Where(s => s.m_iLegendBoxIndex == index)
                                 .OrderBy(s => s.m_iAssignYAxisIndex))
                             {
-                                if (series.rbrjy(out text))
+                                if (series.GetXAxisUnitScaleExtension(out text))
                                 {
                                     texts.Add(new tawda(text, RectangleRD.Empty, false));
                                     items.Add(series);
@@ -148,7 +148,7 @@ namespace ElvaRo.WPF.Charting
                     foreach (SeriesBaseXY series in legendBox.rblrr.rbkxs
                         .OrderBy(s => s.Index))
                     {
-                        if (series.rbrjy(out text))
+                        if (series.GetXAxisUnitScaleExtension(out text))
                         {
                             texts.Add(new tawda(text, RectangleRD.Empty, false));
                             items.Add(series);
@@ -216,7 +216,7 @@ namespace ElvaRo.WPF.Charting
                                     // series and intensity layers. Other item types keep the
                                     // general color.
                                     if (item is SeriesBaseXY)
-                                        color = (item as SeriesBaseXY).rbrkp();
+                                        color = (item as SeriesBaseXY).GetLegendBoxColor();
                                     else if (item is PersistentSeriesRenderingIntensityLayer)
                                         color = (item as PersistentSeriesRenderingIntensityLayer).m_titleItem.m_color;
                                 }
@@ -313,7 +313,7 @@ namespace ElvaRo.WPF.Charting
                                 {
                                     if (titleRect.Width < textSize.Width)
                                         rbjzb(ref titleText, legendBox.rblrr.rbkxi, rbjbe, ref titleRect, titleX);
-                                    global::ElvaRo.RenderingDefinitions.BatchTextDrawItem titleItem = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(legendBox, null, titleText, new ElvaRo.RenderingDefinitions.PointFloat(titleX, titleY), legendBox.rblrr.rbkxi, legendBox.rblrq, global::ElvaRo.RenderingDefinitions.Alignment.rbgfo, global::ElvaRo.RenderingDefinitions.Alignment.rbgfo, 0.0, ref texts[textIndex].rbgwz);
+                                    global::ElvaRo.RenderingDefinitions.BatchTextDrawItem titleItem = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(legendBox, null, titleText, new ElvaRo.RenderingDefinitions.PointFloat(titleX, titleY), legendBox.rblrr.rbkxi, legendBox.rblrq, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Far, 0.0, ref texts[textIndex].rbgwz);
                                     // The measured size is stored on the item even when the text
                                     // was shortened.
                                     titleItem.m_rectFTextMeasured = textSize;
@@ -329,7 +329,7 @@ namespace ElvaRo.WPF.Charting
 
                                 // Get series text item color
                                 if (legendBox.m_bUseSeriesTitlesColors && item is SeriesBaseXY)
-                                    color = (item as SeriesBaseXY).rbrkp();
+                                    color = (item as SeriesBaseXY).GetLegendBoxColor();
                                 int textX, textY;
                                 int checkBoxX, checkBoxY, iconX, iconY, scaleX, scaleY;
                                 this.rbjjj(legendBox, boxX, boxY, border,

@@ -81,7 +81,7 @@ namespace ElvaRo.WPF.Charting
                         lineSize.Width, lineSize.Height);
                     // A line the legend box rejects is not added at all. A line whose rectangle
                     // was narrowed is shortened by rbjzb to fit.
-                    if (rbjzd(legendBox, ref lineRect, false))
+                    if (ClipToLegendContent(legendBox, ref lineRect, false))
                     {
                         if (lineRect.Width < lineSize.Width)
                         {
@@ -91,7 +91,7 @@ namespace ElvaRo.WPF.Charting
                         textEntries.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(surfaces, null, line,
                             new ElvaRo.RenderingDefinitions.PointFloat(left + titleOffset.X,
                             top + (lineIndex + firstRow) * lineHeight + titleOffset.Y),
-                            titleFont, titleColor, global::ElvaRo.RenderingDefinitions.Alignment.rbgfo, global::ElvaRo.RenderingDefinitions.Alignment.rbgfo, 0.0,
+                            titleFont, titleColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Far, 0.0,
                             ref textItems[lineIndex].rbgwz));
                         boundsHeight += lineHeight;
                         lineBounds = rbjbe(line, titleFont);
@@ -121,7 +121,7 @@ namespace ElvaRo.WPF.Charting
                     textItems.Add(new tawda(line, RectangleRD.Empty, false));
                     textEntries.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(surfaces, null, line,
                         new ElvaRo.RenderingDefinitions.PointFloat(left + (lineIndex + firstRow) * lineHeight + titleOffset.X - lineHeight / 2, top + titleOffset.Y),
-                        titleFont, titleColor, global::ElvaRo.RenderingDefinitions.Alignment.rbgfo, global::ElvaRo.RenderingDefinitions.Alignment.rbgfn, 90.0,
+                        titleFont, titleColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Near, 90.0,
                         ref textItems[lineIndex].rbgwz));
                     RectangleRD lineSize = rbjbe(line, titleFont);
                     boundsWidth += (int)lineSize.Height;
@@ -175,7 +175,7 @@ namespace ElvaRo.WPF.Charting
                         textItems.Add(new tawda(unitsLine, RectangleRD.Empty, false));
                         global::ElvaRo.RenderingDefinitions.BatchTextDrawItem entry = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(surfaces, null, unitsLine,
                                     new ElvaRo.RenderingDefinitions.PointFloat(left + unitsX, top + unitsY),
-                                    unitsFont, legendBox.rbliw, global::ElvaRo.RenderingDefinitions.Alignment.rbgfo, global::ElvaRo.RenderingDefinitions.Alignment.rbgfo, 0.0,
+                                    unitsFont, legendBox.rbliw, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Far, 0.0,
                                     ref textItems[textItems.Count - 1].rbgwz);
                         entry.m_rectFTextMeasured = rbjbe(unitsLine, unitsFont);
                         textEntries.Add(entry);
@@ -249,7 +249,7 @@ namespace ElvaRo.WPF.Charting
                     RectangleRD lineSize = rbjbe(line, titleFont);
                     RectangleRD lineRect = new RectangleRD((float)boundsX, (float)boundsY,
                         lineSize.Width, lineSize.Height);
-                    if (rbjzd(legendBox, ref lineRect, false))
+                    if (ClipToLegendContent(legendBox, ref lineRect, false))
                     {
                         if (lineRect.Width < lineSize.Width)
                         {
@@ -263,8 +263,8 @@ namespace ElvaRo.WPF.Charting
                             new ElvaRo.RenderingDefinitions.PointFloat(left + titleOffset.X,
                             top + (lineIndex + firstRow) * lineHeight + titleOffset.Y),
                             titleFont, titleColor,
-                            global::ElvaRo.RenderingDefinitions.Alignment.rbgfo,
-                            global::ElvaRo.RenderingDefinitions.Alignment.rbgfo, 0.0,
+                            global::ElvaRo.RenderingDefinitions.Alignment.Far,
+                            global::ElvaRo.RenderingDefinitions.Alignment.Far, 0.0,
                             ref textItems[lineIndex].rbgwz));
                         boundsHeight += lineHeight;
                         if (boundsWidth < lineWidth)
@@ -286,8 +286,8 @@ namespace ElvaRo.WPF.Charting
                         new ElvaRo.RenderingDefinitions.PointFloat(left + (lineIndex + firstRow) * lineHeight + titleOffset.X,
                         top + titleOffset.Y),
                         titleFont, titleColor,
-                        global::ElvaRo.RenderingDefinitions.Alignment.rbgfo,
-                        global::ElvaRo.RenderingDefinitions.Alignment.rbgfn, 90.0, ref textItems[lineIndex].rbgwz));
+                        global::ElvaRo.RenderingDefinitions.Alignment.Far,
+                        global::ElvaRo.RenderingDefinitions.Alignment.Near, 90.0, ref textItems[lineIndex].rbgwz));
                     RectangleRD lineSize = rbjbe(line, titleFont);
                     boundsWidth += (int)lineSize.Height;
                     int lineWidth = (int)lineSize.Width;
@@ -317,7 +317,7 @@ namespace ElvaRo.WPF.Charting
                         textItems.Add(new tawda(unitsLine, RectangleRD.Empty, false));
                         global::ElvaRo.RenderingDefinitions.BatchTextDrawItem entry = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(surfaces, null, unitsLine,
                                     new ElvaRo.RenderingDefinitions.PointFloat(left + unitsX, top + unitsY), unitsFont,
-                                    legendBox.rbliw, global::ElvaRo.RenderingDefinitions.Alignment.rbgfo, global::ElvaRo.RenderingDefinitions.Alignment.rbgfo, 0.0,
+                                    legendBox.rbliw, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Far, 0.0,
                                     ref textItems[textItems.Count - 1].rbgwz);
                         entry.m_rectFTextMeasured = rbjbe(unitsLine, unitsFont);
                         textEntries.Add(entry);
@@ -440,7 +440,7 @@ namespace ElvaRo.WPF.Charting
             float gridHeight = (float)gridSize.Height;
             segmentFill = GetSurfaceFill(fillStyle, palette, steps, fillColor, 0, true, false);
             RectangleRD clipRect = segmentRect;
-            if (rbjzd(legendBox, ref clipRect, true))
+            if (ClipToLegendContent(legendBox, ref clipRect, true))
             {
                 // The view rectangle is narrowed to the clipped band only while it is filled, then
                 // restored. Later drawing relies on the original value.
@@ -475,7 +475,7 @@ namespace ElvaRo.WPF.Charting
                 textItems.Add(new tawda(labelText, labelRect, false));
                 global::ElvaRo.RenderingDefinitions.BatchTextDrawItem entry = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(surfaces, null, labelText, new ElvaRo.RenderingDefinitions.PointFloat(labelX, labelY),
                     labelFont, labelColor,
-                    global::ElvaRo.RenderingDefinitions.Alignment.rbgfo, global::ElvaRo.RenderingDefinitions.Alignment.rbgfo, 0.0, ref textItems[textItems.Count - 1].rbgwz);
+                    global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Far, 0.0, ref textItems[textItems.Count - 1].rbgwz);
                 entry.m_rectFTextMeasured = rbjbe(labelText, labelFont);
                 textEntries.Add(entry);
             }
@@ -544,7 +544,7 @@ namespace ElvaRo.WPF.Charting
                 }
                 segmentFill = GetSurfaceFill(fillStyle, palette, steps, fillColor, stepIndex, true, false);
                 clipRect = segmentRect;
-                if (rbjzd(legendBox, ref clipRect, true))
+                if (ClipToLegendContent(legendBox, ref clipRect, true))
                 {
                     RectangleRD savedRect = m_viewXY.rblup;
                     m_viewXY.rblup = new RectangleRD((int)clipRect.X,
@@ -587,7 +587,7 @@ namespace ElvaRo.WPF.Charting
                         global::ElvaRo.RenderingDefinitions.BatchTextDrawItem entry = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(surfaces, null, labelText,
                             new ElvaRo.RenderingDefinitions.PointFloat(labelX, labelY),
                             labelFont, labelColor,
-                            global::ElvaRo.RenderingDefinitions.Alignment.rbgfo, global::ElvaRo.RenderingDefinitions.Alignment.rbgfo,
+                            global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Far,
                             0.0, ref textItems[textItems.Count - 1].rbgwz);
                         entry.m_rectFTextMeasured = rbjbe(labelText, labelFont);
                         textEntries.Add(entry);
@@ -608,7 +608,7 @@ namespace ElvaRo.WPF.Charting
                             textItems.Add(new tawda(labelText, labelRect, false));
                             global::ElvaRo.RenderingDefinitions.BatchTextDrawItem entry = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(surfaces, null, labelText,
                                 new ElvaRo.RenderingDefinitions.PointFloat(labelX, labelY), labelFont, labelColor,
-                                global::ElvaRo.RenderingDefinitions.Alignment.rbgfo, global::ElvaRo.RenderingDefinitions.Alignment.rbgfo, 0.0,
+                                global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Far, 0.0,
                                 ref textItems[textItems.Count - 1].rbgwz);
                             entry.m_rectFTextMeasured = rbjbe(labelText, labelFont);
                             textEntries.Add(entry);
@@ -629,14 +629,14 @@ namespace ElvaRo.WPF.Charting
                     new ElvaRo.RenderingDefinitions.PointFloat(segmentX - labelRect.Width / 2, top +
                     offsetY + labelSpacing + scaleThickness + doubleBorder),
                     labelFont, labelColor,
-                    global::ElvaRo.RenderingDefinitions.Alignment.rbgfo, global::ElvaRo.RenderingDefinitions.Alignment.rbgfo, 0.0, ref textItems[textItems.Count - 1].rbgwz);
+                    global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Far, 0.0, ref textItems[textItems.Count - 1].rbgwz);
                 lastEntry.m_rectFTextMeasured = rbjbe(labelText, labelFont);
                 textEntries.Add(lastEntry);
             }
             // Separators are drawn only after all bands, so they lie on top of the fills. Their
             // fills are disposed right after drawing.
             segmentRect = new RectangleRD(scaleX, scaleY, scaleLength, scaleThickness);
-            if (rbjzd(legendBox, ref segmentRect, true))
+            if (ClipToLegendContent(legendBox, ref segmentRect, true))
             {
                 RectangleRD savedClip = rbjfx.rbhmu();
                 rbjfx.rbhmv(segmentRect);
@@ -656,13 +656,13 @@ namespace ElvaRo.WPF.Charting
             float borderRight = segmentX + borderWidth / 2;
             float borderBottom = scaleY + scaleThickness + borderWidth / 2;
             clipRect = new RectangleRD(scaleX - borderWidth, scaleY - borderWidth, scaleLength + borderWidth * 2, scaleThickness + borderWidth * 2);
-            if (rbjzd(legendBox, ref clipRect, true))
+            if (ClipToLegendContent(legendBox, ref clipRect, true))
             {
                 borderLine.m_color = surfaces.rblms;
                 borderLine.m_dWidth = borderWidth;
                 borderLine.m_enumPattern = LinePattern.Solid;
                 borderLine.m_enumAntiAliasing = LineAntialias.None;
-                borderLine.rbkpg = ElvaRo.RenderingDefinitions.LineJointMitering.Mitered;
+                borderLine.m_dashStyle = ElvaRo.RenderingDefinitions.LineJointMitering.Mitered;
                 RectangleRD savedClip = rbjfx.rbhmu();
                 rbjfx.rbhmv(clipRect);
                 // The top and bottom segments are extended by another half width at both ends so

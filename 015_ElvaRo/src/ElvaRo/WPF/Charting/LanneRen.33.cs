@@ -43,10 +43,10 @@ namespace ElvaRo.WPF.Charting
                     {
                         // The series' rbkpg value is saved here and put back right after the path
                         // is built, so the series keeps its own setting for normal plotting.
-                        var tempLineStyle = pls.m_lineStyle.rbkpg;
+                        var tempLineStyle = pls.m_lineStyle.m_dashStyle;
 
                         // Temporarily disable anti-aliasing BECAUSE there are problems with LineJoin and odd line width, when line is horizontal
-                        pls.m_lineStyle.rbkpg = ElvaRo.RenderingDefinitions.LineJointMitering.Mitered;
+                        pls.m_lineStyle.m_dashStyle = ElvaRo.RenderingDefinitions.LineJointMitering.Mitered;
 
                         // Allocate path template representing legend item line
                         var aLineLegendItemPath = rbjfx.rbhnl(iIconWidth, new[]
@@ -56,7 +56,7 @@ namespace ElvaRo.WPF.Charting
                         }.ToRenderingType(),
                             pls.m_lineStyle);
 
-                        pls.m_lineStyle.rbkpg = tempLineStyle;
+                        pls.m_lineStyle.m_dashStyle = tempLineStyle;
 
                         // And render icon if valid
                         var legendValidationScaleRect = GetLegendContentRectangle(lgnBox, true);
@@ -157,7 +157,7 @@ namespace ElvaRo.WPF.Charting
                         style.Pattern = LinePattern.Solid;
                         style.Color = (System.Windows.Media.Color)block.m_color;
                         style.AntiAliasing = LineAntialias.Normal;
-                        style.rbkpg = ElvaRo.RenderingDefinitions.LineJointMitering.Mitered;
+                        style.m_dashStyle = ElvaRo.RenderingDefinitions.LineJointMitering.Mitered;
                         var icon = rbjfx.rbhnl(iIconWidth, new[]
                         {
                             new PointFloat(iIconX,               iIconY),
@@ -179,9 +179,9 @@ namespace ElvaRo.WPF.Charting
                 else if (series is ElvaRo.WPF.Charting.SeriesXY.LineCollection)
                 {
                     var iLines = series as ElvaRo.WPF.Charting.SeriesXY.LineCollection;
-                    var tempLineStyle = iLines.m_lineStyle.rbkpg;
+                    var tempLineStyle = iLines.m_lineStyle.m_dashStyle;
                     // Temporarily disable anti-aliasing BECAUSE there are problems with LineJoin and odd line width, when line is horizontal
-                    iLines.m_lineStyle.rbkpg = ElvaRo.RenderingDefinitions.LineJointMitering.Mitered;
+                    iLines.m_lineStyle.m_dashStyle = ElvaRo.RenderingDefinitions.LineJointMitering.Mitered;
 
                     // Allocate path template representing legend item line
                     var aLinesLegendItemPath = rbjfx.rbhnl(iIconWidth, new[]
@@ -200,15 +200,15 @@ namespace ElvaRo.WPF.Charting
                         rbjfx.rbhme(aLinesLegendItemPath, true);
                         rbjfx.rbhmv(tempScale);
                     }
-                    iLines.m_lineStyle.rbkpg = tempLineStyle;
+                    iLines.m_lineStyle.m_dashStyle = tempLineStyle;
                 }
                 else if (series is ElvaRo.WPF.Charting.SeriesXY.ConstantLine)
                 {
                     var iLines = series as ElvaRo.WPF.Charting.SeriesXY.ConstantLine;
-                    var tempLineStyle = iLines.m_lineStyle.rbkpg;
+                    var tempLineStyle = iLines.m_lineStyle.m_dashStyle;
 
                     // Temporarily disable anti-aliasing BECAUSE there are problems with LineJoin and odd line width, when line is horizontal
-                    iLines.m_lineStyle.rbkpg = ElvaRo.RenderingDefinitions.LineJointMitering.Mitered;
+                    iLines.m_lineStyle.m_dashStyle = ElvaRo.RenderingDefinitions.LineJointMitering.Mitered;
                     float tempLineWidth = (float)iLines.m_lineStyle.m_dWidth;
                     // The icon line is a quarter of the icon height, using integer division: 16
                     // gives 4, and 3 gives 0.
@@ -222,7 +222,7 @@ namespace ElvaRo.WPF.Charting
                         iLines.m_lineStyle);
                     // Both the anti-aliasing setting and the width go back to the series before
                     // the icon is drawn.
-                    iLines.m_lineStyle.rbkpg = tempLineStyle;
+                    iLines.m_lineStyle.m_dashStyle = tempLineStyle;
                     iLines.m_lineStyle.m_dWidth = tempLineWidth;
                     // And render icon if valid
                     var legendValidationScaleRect = GetLegendContentRectangle(lgnBox, true);
@@ -254,7 +254,7 @@ namespace ElvaRo.WPF.Charting
                     var area = new RectangleRD(iIconX, iIconY - iIconHeight / 2, iIconWidth, iIconHeight);
                     // rbjzd may shrink the area through ref. When it returns false, nothing is
                     // drawn and rblup is left untouched.
-                    if (rbjzd(lgnBox, ref area, true))
+                    if (ClipToLegendContent(lgnBox, ref area, true))
                     {
                         m_viewXY.rblup = new RectangleRD((int)area.X, (int)area.Y, (int)area.Width, (int)area.Height);
 
@@ -308,7 +308,7 @@ namespace ElvaRo.WPF.Charting
                     }
                     var area = new RectangleRD(iIconX, iIconY - iIconHeight / 2, iIconWidth, iIconHeight);
 
-                    if (rbjzd(lgnBox, ref area, true))
+                    if (ClipToLegendContent(lgnBox, ref area, true))
                     {
                         var tmparea = new RectangleRD(m_viewXY.rblup.Location.X, m_viewXY.rblup.Location.Y, m_viewXY.rblup.Width, m_viewXY.rblup.Height);
                         m_viewXY.rblup = new RectangleRD((int)area.X, (int)area.Y, (int)area.Width, (int)area.Height);
@@ -341,7 +341,7 @@ namespace ElvaRo.WPF.Charting
                         }
                     }
                     var area = new RectangleRD(iIconX, iIconY - iIconHeight / 2, iIconWidth, iIconHeight);
-                    if (rbjzd(lgnBox, ref area, true))
+                    if (ClipToLegendContent(lgnBox, ref area, true))
                     {
                         var tmparea = new RectangleRD(m_viewXY.rblup.Location.X, m_viewXY.rblup.Location.Y, m_viewXY.rblup.Width, m_viewXY.rblup.Height);
                         m_viewXY.rblup = new RectangleRD((int)area.X, (int)area.Y, (int)area.Width, (int)area.Height);
@@ -429,7 +429,7 @@ namespace ElvaRo.WPF.Charting
                     // The area is 2 px larger than the icon so the outlines at the right and
                     // bottom edges are not cut off.
                     var area = new RectangleRD(x1, y1, iIconWidth + 2, iIconHeight + 2);
-                    if (rbjzd(lgnBox, ref area, true))
+                    if (ClipToLegendContent(lgnBox, ref area, true))
                     {
                         var tmparea = new RectangleRD(m_viewXY.rblup.Location.X, m_viewXY.rblup.Location.Y, m_viewXY.rblup.Width, m_viewXY.rblup.Height);
                         m_viewXY.rblup = new RectangleRD((int)area.X, (int)area.Y, (int)area.Width, (int)area.Height);
@@ -467,8 +467,8 @@ namespace ElvaRo.WPF.Charting
 
                         if (iHighLow.m_bLineVisibleLow && series is ElvaRo.WPF.Charting.SeriesXY.HighLowSeries)
                         {
-                            var tempLineStyle = iHighLow.m_lineStyleLow.rbkpg;
-                            iHighLow.m_lineStyleLow.rbkpg = ElvaRo.RenderingDefinitions.LineJointMitering.Mitered; // Disable antialiasing - seems to help preventing artifacts
+                            var tempLineStyle = iHighLow.m_lineStyleLow.m_dashStyle;
+                            iHighLow.m_lineStyleLow.m_dashStyle = ElvaRo.RenderingDefinitions.LineJointMitering.Mitered; // Disable antialiasing - seems to help preventing artifacts
 
                             var tempLineWidth = (float)iHighLow.m_lineStyleLow.m_dWidth;
                             // Lines wider than 2 are capped at 2 in the icon. The original width
@@ -482,25 +482,25 @@ namespace ElvaRo.WPF.Charting
                          }.ToRenderingType(), false, iHighLow.m_lineStyleLow, false);
 
 
-                            iHighLow.m_lineStyleLow.rbkpg = tempLineStyle;
+                            iHighLow.m_lineStyleLow.m_dashStyle = tempLineStyle;
                             iHighLow.m_lineStyleLow.m_dWidth = tempLineWidth;
                             rbjfx.rbhme(lLowPath, true);
                         }
                         if (iHighLow.m_bLineVisible)
                         {
-                            var tempLineStyle = iHighLow.m_lineStyle.rbkpg;
+                            var tempLineStyle = iHighLow.m_lineStyle.m_dashStyle;
                             var tempLineWidth = (float)iHighLow.m_lineStyle.m_dWidth;
                             if (tempLineWidth > 2)
                             {
                                 iHighLow.m_lineStyle.m_dWidth = 2;
                             }
-                            iHighLow.m_lineStyle.rbkpg = ElvaRo.RenderingDefinitions.LineJointMitering.Mitered; // Disable antialiasing - seems to help preventing artifacts
+                            iHighLow.m_lineStyle.m_dashStyle = ElvaRo.RenderingDefinitions.LineJointMitering.Mitered; // Disable antialiasing - seems to help preventing artifacts
 
                             var lPath = rbjfx.rbhmo(
                                     new[]{new PointFloat(x1,y2),new PointFloat(x2,y1),new PointFloat(x3,y3),
                         }.ToRenderingType(), false, iHighLow.m_lineStyle, false);
 
-                            iHighLow.m_lineStyle.rbkpg = tempLineStyle;
+                            iHighLow.m_lineStyle.m_dashStyle = tempLineStyle;
                             iHighLow.m_lineStyle.m_dWidth = tempLineWidth;
                             rbjfx.rbhme(lPath, true);
                         }
@@ -621,7 +621,7 @@ namespace ElvaRo.WPF.Charting
                     y4 = y1 + iIconHeight;
                     int y5 = y4 - iIconHeight / 4;
                     var area = new RectangleRD(x1, y1, iIconWidth + 2, iIconHeight + 2);
-                    if (rbjzd(lgnBox, ref area, true))
+                    if (ClipToLegendContent(lgnBox, ref area, true))
                     {
                         var tmparea = new RectangleRD(m_viewXY.rblup.Location.X, m_viewXY.rblup.Location.Y, m_viewXY.rblup.Width, m_viewXY.rblup.Height);
                         m_viewXY.rblup = new RectangleRD((int)area.X, (int)area.Y, (int)area.Width, (int)area.Height);
@@ -639,8 +639,8 @@ namespace ElvaRo.WPF.Charting
                         rbjfx.rbhme(fill, true);
                         if (iPolygon.m_bBorderVisible)
                         {
-                            var tempLineStyle = iPolygon.m_lineStyle.rbkpg;
-                            iPolygon.m_lineStyle.rbkpg = ElvaRo.RenderingDefinitions.LineJointMitering.Mitered; // Disable antialiasing - seems to help preventing artifacts
+                            var tempLineStyle = iPolygon.m_lineStyle.m_dashStyle;
+                            iPolygon.m_lineStyle.m_dashStyle = ElvaRo.RenderingDefinitions.LineJointMitering.Mitered; // Disable antialiasing - seems to help preventing artifacts
 
                             var tempLineWidth = (float)iPolygon.m_lineStyle.m_dWidth;
                             if (tempLineWidth > 2)
@@ -652,7 +652,7 @@ namespace ElvaRo.WPF.Charting
                         new PointFloat(x1,y4)
                          }.ToRenderingType(), false, iPolygon.m_lineStyle, false);
 
-                            iPolygon.m_lineStyle.rbkpg = tempLineStyle;
+                            iPolygon.m_lineStyle.m_dashStyle = tempLineStyle;
                             iPolygon.m_lineStyle.m_dWidth = tempLineWidth;
                             rbjfx.rbhme(lBorderPath, true);
                         }
@@ -664,7 +664,7 @@ namespace ElvaRo.WPF.Charting
             // the text through ref to fit.
             var labelTextSize = MeasureStringMethod(legendItemText, font);
             var labelRect = new RectangleRD(iTextX, iTextY, labelTextSize.Width, labelTextSize.Height);
-            if (rbjzd(lgnBox, ref labelRect, false))
+            if (ClipToLegendContent(lgnBox, ref labelRect, false))
             {
                 if (labelRect.Width < labelTextSize.Width)
                 {
@@ -685,7 +685,7 @@ namespace ElvaRo.WPF.Charting
             {
                 // The check box is a square whose side is the item height.
                 var checkBoxRect = new RectangleRD(iCheckBoxX, iItemY, iItemHeight, iItemHeight);
-                if (rbjzd(lgnBox, ref checkBoxRect, true))
+                if (ClipToLegendContent(lgnBox, ref checkBoxRect, true))
                 {
                     var tempScale = rbjfx.rbhmu();
                     rbjfx.rbhmv(checkBoxRect);

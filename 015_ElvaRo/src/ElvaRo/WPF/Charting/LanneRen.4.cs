@@ -154,7 +154,7 @@ namespace ElvaRo.WPF.Charting
             var rect = rectangleRd1;
             // Drawing is clipped to the part of the band inside the legend box; a band fully
             // outside is skipped, but the cursor still advances.
-            if (rbjzd(legendBox, ref rect, false))
+            if (ClipToLegendContent(legendBox, ref rect, false))
             {
                 rbjjo(fillStyle, rectangleRd1, fill, rect);
                 // Saves the current clip, narrows it to the band for the contour overlay, then
@@ -181,7 +181,7 @@ namespace ElvaRo.WPF.Charting
                 fill.m_enumStyle = RectFillStyle.ColorOnly;
                 var rectangleRd2 = new RectangleRd(rectangleRd1.X, rectangleRd1.Y, rectangleRd1.Width,
                     rectangleRd1.Height);
-                if (rbjzd(legendBox, ref rectangleRd2, false))
+                if (ClipToLegendContent(legendBox, ref rectangleRd2, false))
                     FillShape(rectangleRd1, fill, true, rectangleRd2);
                 if (reversed)
                     num4 += num2;
@@ -207,7 +207,7 @@ namespace ElvaRo.WPF.Charting
                 {
                     labels.Add(new SeriesLabel(input, textRect, false));
                     labelItems.Add(new RectLabelLinear(scale, null, input, new ElvaRo.RenderingDefinitions.PointFloat(num14, num15), labelFont,
-                            labelColor, global::ElvaRo.RenderingDefinitions.Alignment.rbgfo, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, 0.0,
+                            labelColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Center, 0.0,
                             ref labels[labels.Count - 1].rbgwz));
                 }
             }
@@ -253,7 +253,7 @@ namespace ElvaRo.WPF.Charting
                 m_viewXY.rblup = new RectangleRd((float)(int)rectangleRd1.X, (float)(int)rectangleRd1.Y, (float)(int)rectangleRd1.Width,
                     (float)(int)rectangleRd1.Height);
                 var rectangleRd2 = rectangleRd1;
-                if (rbjzd(legendBox, ref rectangleRd2, false))
+                if (ClipToLegendContent(legendBox, ref rectangleRd2, false))
                 {
                     rbjjo(fillStyle, rectangleRd1, fill, rectangleRd2);
                     var rectangleRd3 = m_rd.GetClipRect();
@@ -277,7 +277,7 @@ namespace ElvaRo.WPF.Charting
                     fill.m_enumGradientFillType = GradientFill.Solid;
                     var rectangleRd3 = new RectangleRd(rectangleRd1.X, rectangleRd1.Y, rectangleRd1.Width,
                         rectangleRd1.Height);
-                    if (rbjzd(legendBox, ref rectangleRd3, false))
+                    if (ClipToLegendContent(legendBox, ref rectangleRd3, false))
                         FillShape(rectangleRd1, fill, true, rectangleRd3);
                 }
 
@@ -299,7 +299,7 @@ namespace ElvaRo.WPF.Charting
                     {
                         labels.Add(new SeriesLabel(input, textRect, false));
                         labelItems.Add(new RectLabelLinear(scale, null, input, new ElvaRo.RenderingDefinitions.PointFloat(num14, num15), labelFont,
-                                labelColor, global::ElvaRo.RenderingDefinitions.Alignment.rbgfo, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, 0.0,
+                                labelColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Center, 0.0,
                                 ref labels[labels.Count - 1].rbgwz));
                     }
                 }
@@ -315,7 +315,7 @@ namespace ElvaRo.WPF.Charting
                     {
                         labels.Add(new SeriesLabel(input, textRect, false));
                         labelItems.Add(new RectLabelLinear(scale, null, input, new ElvaRo.RenderingDefinitions.PointFloat(num14, num15), labelFont,
-                                labelColor, global::ElvaRo.RenderingDefinitions.Alignment.rbgfo, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, 0.0,
+                                labelColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Center, 0.0,
                                 ref labels[labels.Count - 1].rbgwz));
                     }
                 }
@@ -336,7 +336,7 @@ namespace ElvaRo.WPF.Charting
                 fill.m_enumGradientFillType = GradientFill.Solid;
                 var rectangleRd3 = new RectangleRd(rectangleRd1.X, rectangleRd1.Y, rectangleRd1.Width,
                     rectangleRd1.Height);
-                if (rbjzd(legendBox, ref rectangleRd3, false))
+                if (ClipToLegendContent(legendBox, ref rectangleRd3, false))
                     FillShape(rectangleRd1, fill, true, rectangleRd3);
             }
 
@@ -370,7 +370,7 @@ namespace ElvaRo.WPF.Charting
                 // in the overlap tests of labels placed after it.
                 labels.Add(new SeriesLabel(input, RectangleRd.Empty, false));
                 labelItems.Add(new RectLabelLinear(scale, null, input, new ElvaRo.RenderingDefinitions.PointFloat(num14, num15), labelFont,
-                        labelColor, global::ElvaRo.RenderingDefinitions.Alignment.rbgfo, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, 0.0,
+                        labelColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Center, 0.0,
                         ref labels[labels.Count - 1].rbgwz));
             }
 
@@ -382,7 +382,7 @@ namespace ElvaRo.WPF.Charting
             var num24 = num12 + iBorderWidth / 2f;
             rectangleRd1 = new RectangleRd(num22, num21, num23 - num22 + 1f, num24 - num21 + 1f);
             var rect1 = rectangleRd1;
-            if (!rbjzd(legendBox, ref rect1, false))
+            if (!ClipToLegendContent(legendBox, ref rect1, false))
                 return;
             var rectangleRd5 = m_rd.GetClipRect();
             m_rd.SetClipRect(rect1);
@@ -434,7 +434,7 @@ namespace ElvaRo.WPF.Charting
                 {
                     var segmentRect = new RectangleRd(x, rect.Y, num1, rect.Height);
                     fill.m_color = ColorSpectrumArray[index];
-                    fill.rbive = ColorSpectrumArray[index + 1];
+                    fill.m_colorGradient = ColorSpectrumArray[index + 1];
                     FillShape(segmentRect, fill, true, clipRect);
                     x += num1;
                 }
@@ -459,7 +459,7 @@ namespace ElvaRo.WPF.Charting
                 {
                     var segmentRect = new RectangleRd(rect.X, num2, rect.Width, num1);
                     fill.m_color = ColorSpectrumArray[index + 1];
-                    fill.rbive = ColorSpectrumArray[index];
+                    fill.m_colorGradient = ColorSpectrumArray[index];
                     FillShape(segmentRect, fill, true, clipRect);
                     num2 += num1;
                 }

@@ -277,7 +277,7 @@ namespace ElvaRo.WPF.Charting
 			// background colors as its base and gradient.
 			m_title.m_color = axisColor;
 			m_fillBackground.m_color = backgroundColor;
-			m_fillBackground.rbive = backgroundColor2;
+			m_fillBackground.m_colorGradient = backgroundColor2;
 			// Each view is themed only when it exists. A missing view is skipped without error.
 			if (m_viewXY != null)
 			{
@@ -287,7 +287,7 @@ namespace ElvaRo.WPF.Charting
 					// rbimz gets the field and its matching UI field by ref, so both can be
 					// updated in one call.
 					ChartTools.SetColorAndUpdateColorWPF(ref viewXY1.m_fillGraph.m_color, titleColor, ref viewXY1.m_fillGraph.m_colorUI);
-					ChartTools.SetColorAndUpdateColorWPF(ref viewXY1.m_fillGraph.rbive, borderColor, ref viewXY1.m_fillGraph.m_colorGradientUI);
+					ChartTools.SetColorAndUpdateColorWPF(ref viewXY1.m_fillGraph.m_colorGradient, borderColor, ref viewXY1.m_fillGraph.m_colorGradientUI);
 				}
 				// The margin border always exists here; it is not null-checked like the fill and
 				// zoom options.
@@ -324,7 +324,7 @@ namespace ElvaRo.WPF.Charting
 						ChartTools.SetColorAndUpdateColorWPF(ref item.m_majorGrid.m_color, cartesianMajorGridColor, ref item.m_majorGrid.m_colorUI);
 						ChartTools.SetColorAndUpdateColorWPF(ref item.m_minorGrid.m_color, cartesianMinorGridColor, ref item.m_minorGrid.m_colorUI);
 						ChartTools.SetColorAndUpdateColorWPF(ref item.rbqbq, annotationArrowColor, ref item.m_labelsFontColorUI);
-						ChartTools.SetColorAndUpdateColorWPF(ref item.rbqbp, majorGridColor, ref item.m_axisColorUI);
+						ChartTools.SetColorAndUpdateColorWPF(ref item.m_axisColor, majorGridColor, ref item.m_axisColorUI);
 						ChartTools.SetColorAndUpdateColorWPF(ref item.m_scaleNib.m_color, polarMajorGridColor, ref item.m_scaleNib.m_colorUI);
 					}
 				}
@@ -338,7 +338,7 @@ namespace ElvaRo.WPF.Charting
 						ChartTools.SetColorAndUpdateColorWPF(ref item.m_majorGrid.m_color, cartesianMajorGridColor, ref item.m_majorGrid.m_colorUI);
 						ChartTools.SetColorAndUpdateColorWPF(ref item.m_minorGrid.m_color, cartesianMinorGridColor, ref item.m_minorGrid.m_colorUI);
 						ChartTools.SetColorAndUpdateColorWPF(ref item.rbqbq, annotationArrowColor, ref item.m_labelsFontColorUI);
-						ChartTools.SetColorAndUpdateColorWPF(ref item.rbqbp, majorGridColor, ref item.m_axisColorUI);
+						ChartTools.SetColorAndUpdateColorWPF(ref item.m_axisColor, majorGridColor, ref item.m_axisColorUI);
 						ChartTools.SetColorAndUpdateColorWPF(ref item.m_scaleNib.m_color, polarMajorGridColor, ref item.m_scaleNib.m_colorUI);
 					}
 				}
@@ -349,7 +349,7 @@ namespace ElvaRo.WPF.Charting
 						ChartTools.SetColorAndUpdateColorWPF(ref item.m_lineStyleBorder.m_color, annotationColorBack1, ref item.m_lineStyleBorder.m_colorUI);
 						ChartTools.SetColorAndUpdateColorWPF(ref item.m_lineStyleArrow.m_color, annotationColorBack2, ref item.m_lineStyleArrow.m_colorUI);
 						ChartTools.SetColorAndUpdateColorWPF(ref item.m_fill.m_color, annotationColorBack, ref item.m_fill.m_colorUI);
-						ChartTools.SetColorAndUpdateColorWPF(ref item.m_fill.rbive, annotationTextColor, ref item.m_fill.m_colorGradientUI);
+						ChartTools.SetColorAndUpdateColorWPF(ref item.m_fill.m_colorGradient, annotationTextColor, ref item.m_fill.m_colorGradientUI);
 						// Annotation text takes legendBoxBackgroundColor. In LightGray that is
 						// Black, in SkyBlue it is White.
 						ChartTools.SetColorAndUpdateColorWPF(ref item.m_textStyle.m_color, legendBoxBackgroundColor, ref item.m_textStyle.m_colorUI);
@@ -416,7 +416,7 @@ namespace ElvaRo.WPF.Charting
 						item.m_lineStyle.SetColor((Color)custom[i % custom.Length]);
 					}
 					ChartTools.SetColorAndUpdateColorWPF(ref item.m_fill.m_color, item.m_lineStyle.m_color.CalculateGradient(ElvaRo.RenderingDefinitions.ColorRD.Black, 20), ref item.m_fill.m_colorUI);
-					ChartTools.SetColorAndUpdateColorWPF(ref item.m_fill.rbive, item.m_lineStyle.m_color.CalculateGradient(ElvaRo.RenderingDefinitions.ColorRD.White, 40), ref item.m_fill.m_colorGradientUI);
+					ChartTools.SetColorAndUpdateColorWPF(ref item.m_fill.m_colorGradient, item.m_lineStyle.m_color.CalculateGradient(ElvaRo.RenderingDefinitions.ColorRD.White, 40), ref item.m_fill.m_colorGradientUI);
 					i++;
 				}
 				i = 0;
@@ -429,13 +429,13 @@ namespace ElvaRo.WPF.Charting
 							// Bars get no line color. The palette color, blended 50 first when
 							// useLowOpacityLines is set, is blended 20 with Black for the fill and
 							// 40 with White for the gradient.
-							ChartTools.SetColorAndUpdateColorWPF(ref item.m_fill.m_color, custom[i % custom.Length].CalculateGradient(buttonSymbolColor, 50).rbhbi(ElvaRo.RenderingDefinitions.ColorRD.Black, 20), ref item.m_fill.m_colorUI);
-							ChartTools.SetColorAndUpdateColorWPF(ref item.m_fill.rbive, custom[i % custom.Length].CalculateGradient(buttonSymbolColor, 50).rbhbi(ElvaRo.RenderingDefinitions.ColorRD.White, 40), ref item.m_fill.m_colorGradientUI);
+							ChartTools.SetColorAndUpdateColorWPF(ref item.m_fill.m_color, custom[i % custom.Length].CalculateGradient(buttonSymbolColor, 50).CalculateGradient(ElvaRo.RenderingDefinitions.ColorRD.Black, 20), ref item.m_fill.m_colorUI);
+							ChartTools.SetColorAndUpdateColorWPF(ref item.m_fill.m_colorGradient, custom[i % custom.Length].CalculateGradient(buttonSymbolColor, 50).CalculateGradient(ElvaRo.RenderingDefinitions.ColorRD.White, 40), ref item.m_fill.m_colorGradientUI);
 						}
 						else
 						{
 							ChartTools.SetColorAndUpdateColorWPF(ref item.m_fill.m_color, custom[i % custom.Length].CalculateGradient(ElvaRo.RenderingDefinitions.ColorRD.Black, 20), ref item.m_fill.m_colorUI);
-							ChartTools.SetColorAndUpdateColorWPF(ref item.m_fill.rbive, custom[i % custom.Length].CalculateGradient(ElvaRo.RenderingDefinitions.ColorRD.White, 40), ref item.m_fill.m_colorGradientUI);
+							ChartTools.SetColorAndUpdateColorWPF(ref item.m_fill.m_colorGradient, custom[i % custom.Length].CalculateGradient(ElvaRo.RenderingDefinitions.ColorRD.White, 40), ref item.m_fill.m_colorGradientUI);
 						}
 						i++;
 					}
@@ -445,7 +445,7 @@ namespace ElvaRo.WPF.Charting
 				{
 					if (useLowOpacityLines)
 					{
-						ChartTools.SetColorAndUpdateColorWPF(ref item.m_lineStyle.m_color, custom[i % custom.Length].CalculateGradient(buttonSymbolColor, 50).rbhbi(ElvaRo.RenderingDefinitions.ColorRD.Black, 20), ref item.m_lineStyle.m_colorUI);
+						ChartTools.SetColorAndUpdateColorWPF(ref item.m_lineStyle.m_color, custom[i % custom.Length].CalculateGradient(buttonSymbolColor, 50).CalculateGradient(ElvaRo.RenderingDefinitions.ColorRD.Black, 20), ref item.m_lineStyle.m_colorUI);
 					}
 					else
 					{
@@ -474,7 +474,7 @@ namespace ElvaRo.WPF.Charting
 							// check-mark, shadow, series value and unit text use a plain (Color)
 							// cast instead.
 							ChartTools.SetColorAndUpdateColorRD(ref item.m_fill.m_colorUI, legendBoxBackgroundColor2.ToPlatColor(), ref item.m_fill.m_color);
-							ChartTools.SetColorAndUpdateColorRD(ref item.m_fill.m_colorGradientUI, legendBoxTitleColor.ToPlatColor(), ref item.m_fill.rbive);
+							ChartTools.SetColorAndUpdateColorRD(ref item.m_fill.m_colorGradientUI, legendBoxTitleColor.ToPlatColor(), ref item.m_fill.m_colorGradient);
 							ChartTools.SetColorAndUpdateColorRD(ref item.m_colorBorderUI, legendBoxBorderColor.ToPlatColor(), ref item.rbkqy);
 							ChartTools.SetColorAndUpdateColorRD(ref item.m_colorCategoryUI, legendBoxCategoryColor.ToPlatColor(), ref item.rblrq);
 							ChartTools.SetColorAndUpdateColorRD(ref item.m_colorSeriesTitleUI, legendBoxShadowColor.ToPlatColor(), ref item.rbliu);
@@ -506,7 +506,7 @@ namespace ElvaRo.WPF.Charting
 					// 3D axes use SetColor with the UI field first. Ticks and grids take the
 					// annotation-line-based colors, not the polar-axis-based colors used for the
 					// XY axes.
-					ChartTools.SetColorAndUpdateColorRD(ref item.m_axisColorUI, polarTickColor.ToPlatColor(), ref item.rbqbp);
+					ChartTools.SetColorAndUpdateColorRD(ref item.m_axisColorUI, polarTickColor.ToPlatColor(), ref item.m_axisColor);
 					ChartTools.SetColorAndUpdateColorRD(ref item.m_title.m_colorUI, borderColor2.ToPlatColor(), ref item.m_title.m_color);
 					ChartTools.SetColorAndUpdateColorRD(ref item.m_majorTickStyle.m_colorUI, annotationLineColor.ToPlatColor(), ref item.m_majorTickStyle.m_color);
 					ChartTools.SetColorAndUpdateColorRD(ref item.m_minorTickStyle.m_colorUI, polarAnnularTickColor.ToPlatColor(), ref item.m_minorTickStyle.m_color);
@@ -522,11 +522,11 @@ namespace ElvaRo.WPF.Charting
 					ChartTools.SetColorAndUpdateColorWPF(ref item.m_lineStyleBorder.m_color, annotationColorBack1, ref item.m_lineStyleBorder.m_colorUI);
 					ChartTools.SetColorAndUpdateColorWPF(ref item.m_lineStyleArrow.m_color, annotationColorBack2, ref item.m_lineStyleArrow.m_colorUI);
 					ChartTools.SetColorAndUpdateColorWPF(ref item.m_fill.m_color, annotationColorBack, ref item.m_fill.m_colorUI);
-					ChartTools.SetColorAndUpdateColorWPF(ref item.m_fill.rbive, annotationTextColor, ref item.m_fill.m_colorGradientUI);
+					ChartTools.SetColorAndUpdateColorWPF(ref item.m_fill.m_colorGradient, annotationTextColor, ref item.m_fill.m_colorGradientUI);
 					ChartTools.SetColorAndUpdateColorWPF(ref item.m_textStyle.m_color, legendBoxBackgroundColor, ref item.m_textStyle.m_colorUI);
 				}
 				ChartTools.SetColorAndUpdateColorWPF(ref view3D1.m_legendBox3D.m_fill.m_color, legendBoxBackgroundColor2, ref view3D1.m_legendBox3D.m_fill.m_colorUI);
-				ChartTools.SetColorAndUpdateColorWPF(ref view3D1.m_legendBox3D.m_fill.rbive, legendBoxTitleColor, ref view3D1.m_legendBox3D.m_fill.m_colorGradientUI);
+				ChartTools.SetColorAndUpdateColorWPF(ref view3D1.m_legendBox3D.m_fill.m_colorGradient, legendBoxTitleColor, ref view3D1.m_legendBox3D.m_fill.m_colorGradientUI);
 				ChartTools.SetColorAndUpdateColorWPF(ref view3D1.m_legendBox3D.rbkqy, legendBoxBorderColor, ref view3D1.m_legendBox3D.m_colorBorderUI);
 				ChartTools.SetColorAndUpdateColorWPF(ref view3D1.m_legendBox3D.rblrq, legendBoxCategoryColor, ref view3D1.m_legendBox3D.m_colorCategoryUI);
 				ChartTools.SetColorAndUpdateColorWPF(ref view3D1.m_legendBox3D.rbliu, legendBoxShadowColor, ref view3D1.m_legendBox3D.m_colorSeriesTitleUI);
@@ -557,7 +557,7 @@ namespace ElvaRo.WPF.Charting
 				if (viewPolar1.m_fillGraph != null)
 				{
 					ChartTools.SetColorAndUpdateColorWPF(ref viewPolar1.m_fillGraph.m_color, titleColor, ref viewPolar1.m_fillGraph.m_colorUI);
-					ChartTools.SetColorAndUpdateColorWPF(ref viewPolar1.m_fillGraph.rbive, borderColor, ref viewPolar1.m_fillGraph.m_colorGradientUI);
+					ChartTools.SetColorAndUpdateColorWPF(ref viewPolar1.m_fillGraph.m_colorGradient, borderColor, ref viewPolar1.m_fillGraph.m_colorGradientUI);
 				}
 				// The polar and Smith views get their zoom options through rbrkg, and those may be
 				// null. The zoom-out entries are themed as well as the zoom ones.
@@ -586,12 +586,12 @@ namespace ElvaRo.WPF.Charting
 					ChartTools.SetColorAndUpdateColorWPF(ref item.m_lineStyleBorder.m_color, annotationColorBack1, ref item.m_lineStyleBorder.m_colorUI);
 					ChartTools.SetColorAndUpdateColorWPF(ref item.m_lineStyleArrow.m_color, annotationColorBack2, ref item.m_lineStyleArrow.m_colorUI);
 					ChartTools.SetColorAndUpdateColorWPF(ref item.m_fill.m_color, annotationColorBack, ref item.m_fill.m_colorUI);
-					ChartTools.SetColorAndUpdateColorWPF(ref item.m_fill.rbive, annotationTextColor, ref item.m_fill.m_colorGradientUI);
+					ChartTools.SetColorAndUpdateColorWPF(ref item.m_fill.m_colorGradient, annotationTextColor, ref item.m_fill.m_colorGradientUI);
 					ChartTools.SetColorAndUpdateColorWPF(ref item.m_textStyle.m_color, legendBoxBackgroundColor, ref item.m_textStyle.m_colorUI);
 				}
 				foreach (ElvaRo.WPF.Charting.Axes.AxisPolar item in viewPolar1.Axes)
 				{
-					ChartTools.SetColorAndUpdateColorWPF(ref item.rbqbp, polarAxisTextColor, ref item.m_axisColorUI);
+					ChartTools.SetColorAndUpdateColorWPF(ref item.m_axisColor, polarAxisTextColor, ref item.m_axisColorUI);
 					ChartTools.SetColorAndUpdateColorWPF(ref item.m_units.m_color, polarAxisTextColor, ref item.m_units.m_colorUI);
 					// Angular grid lines are polarAxisTextColor passed through rbiox with num3.
 					// Angular labels use annotationArrowColor.
@@ -638,7 +638,7 @@ namespace ElvaRo.WPF.Charting
 				if (viewPolar1.m_legendBox != null)
 				{
 					ChartTools.SetColorAndUpdateColorWPF(ref viewPolar1.m_legendBox.m_fill.m_color, legendBoxBackgroundColor2, ref viewPolar1.m_legendBox.m_fill.m_colorUI);
-					ChartTools.SetColorAndUpdateColorWPF(ref viewPolar1.m_legendBox.m_fill.rbive, legendBoxTitleColor, ref viewPolar1.m_legendBox.m_fill.m_colorGradientUI);
+					ChartTools.SetColorAndUpdateColorWPF(ref viewPolar1.m_legendBox.m_fill.m_colorGradient, legendBoxTitleColor, ref viewPolar1.m_legendBox.m_fill.m_colorGradientUI);
 					ChartTools.SetColorAndUpdateColorWPF(ref viewPolar1.m_legendBox.rbkqy, legendBoxBorderColor, ref viewPolar1.m_legendBox.m_colorBorderUI);
 					ChartTools.SetColorAndUpdateColorWPF(ref viewPolar1.m_legendBox.rblrq, legendBoxCategoryColor, ref viewPolar1.m_legendBox.m_colorCategoryUI);
 					ChartTools.SetColorAndUpdateColorWPF(ref viewPolar1.m_legendBox.rbliu, legendBoxShadowColor, ref viewPolar1.m_legendBox.m_colorSeriesTitleUI);
@@ -653,7 +653,7 @@ namespace ElvaRo.WPF.Charting
 				if (viewSmith1.m_fillGraph != null)
 				{
 					ChartTools.SetColorAndUpdateColorWPF(ref viewSmith1.m_fillGraph.m_color, titleColor, ref viewSmith1.m_fillGraph.m_colorUI);
-					ChartTools.SetColorAndUpdateColorWPF(ref viewSmith1.m_fillGraph.rbive, borderColor, ref viewSmith1.m_fillGraph.m_colorGradientUI);
+					ChartTools.SetColorAndUpdateColorWPF(ref viewSmith1.m_fillGraph.m_colorGradient, borderColor, ref viewSmith1.m_fillGraph.m_colorGradientUI);
 				}
 				ElvaRo.WPF.Charting.Views.ViewRound.ZoomPanOptionsRound zoomPanOptions = viewSmith1.rbrkg();
 				if (zoomPanOptions != null)
@@ -684,7 +684,7 @@ namespace ElvaRo.WPF.Charting
 				ChartTools.SetColorAndUpdateColorWPF(ref viewSmith1.m_Axis.m_GridOptionsReal.rbivk, axisTextColorUI, ref viewSmith1.m_Axis.m_GridOptionsReal.m_colLabelColorUI);
 				ChartTools.SetColorAndUpdateColorWPF(ref viewSmith1.m_Axis.m_GridOptionsImg.rbivk, axisTextColorUI, ref viewSmith1.m_Axis.m_GridOptionsImg.m_colLabelColorUI);
 				ChartTools.SetColorAndUpdateColorWPF(ref viewSmith1.m_Axis.m_GridOptionsImg.m_color, (ElvaRo.RenderingDefinitions.ColorRD)ColorWithAlpha((Color)annotationArrowColorUI2, num3), ref viewSmith1.m_Axis.m_GridOptionsImg.m_colorUI);
-				ChartTools.SetColorAndUpdateColorWPF(ref viewSmith1.m_Axis.rbqbp, annotationArrowColorUI, ref viewSmith1.m_Axis.m_axisColorUI);
+				ChartTools.SetColorAndUpdateColorWPF(ref viewSmith1.m_Axis.m_axisColor, annotationArrowColorUI, ref viewSmith1.m_Axis.m_axisColorUI);
 				ChartTools.SetColorAndUpdateColorWPF(ref viewSmith1.m_Axis.m_units.m_color, annotationArrowColorUI, ref viewSmith1.m_Axis.m_units.m_colorUI);
 
 				// This loop reads m_viewSmith directly; inside this block it is the same object as
@@ -694,13 +694,13 @@ namespace ElvaRo.WPF.Charting
 					ChartTools.SetColorAndUpdateColorWPF(ref item.m_lineStyleBorder.m_color, annotationColorBack1, ref item.m_lineStyleBorder.m_colorUI);
 					ChartTools.SetColorAndUpdateColorWPF(ref item.m_lineStyleArrow.m_color, annotationColorBack2, ref item.m_lineStyleArrow.m_colorUI);
 					ChartTools.SetColorAndUpdateColorWPF(ref item.m_fill.m_color, annotationColorBack, ref item.m_fill.m_colorUI);
-					ChartTools.SetColorAndUpdateColorWPF(ref item.m_fill.rbive, annotationTextColor, ref item.m_fill.m_colorGradientUI);
+					ChartTools.SetColorAndUpdateColorWPF(ref item.m_fill.m_colorGradient, annotationTextColor, ref item.m_fill.m_colorGradientUI);
 					ChartTools.SetColorAndUpdateColorWPF(ref item.m_textStyle.m_color, legendBoxBackgroundColor, ref item.m_textStyle.m_colorUI);
 				}
 				if (viewSmith1.m_legendBox != null)
 				{
 					ChartTools.SetColorAndUpdateColorWPF(ref viewSmith1.m_legendBox.m_fill.m_color, legendBoxBackgroundColor2, ref viewSmith1.m_legendBox.m_fill.m_colorUI);
-					ChartTools.SetColorAndUpdateColorWPF(ref viewSmith1.m_legendBox.m_fill.rbive, legendBoxTitleColor, ref viewSmith1.m_legendBox.m_fill.m_colorGradientUI);
+					ChartTools.SetColorAndUpdateColorWPF(ref viewSmith1.m_legendBox.m_fill.m_colorGradient, legendBoxTitleColor, ref viewSmith1.m_legendBox.m_fill.m_colorGradientUI);
 					ChartTools.SetColorAndUpdateColorWPF(ref viewSmith1.m_legendBox.rbkqy, legendBoxBorderColor, ref viewSmith1.m_legendBox.m_colorBorderUI);
 					ChartTools.SetColorAndUpdateColorWPF(ref viewSmith1.m_legendBox.rblrq, legendBoxCategoryColor, ref viewSmith1.m_legendBox.m_colorCategoryUI);
 					ChartTools.SetColorAndUpdateColorWPF(ref viewSmith1.m_legendBox.rbliu, legendBoxShadowColor, ref viewSmith1.m_legendBox.m_colorSeriesTitleUI);
@@ -719,7 +719,7 @@ namespace ElvaRo.WPF.Charting
 						ChartTools.SetColorAndUpdateColorWPF(ref item.m_lineStyleBorder.m_color, annotationColorBack1, ref item.m_lineStyleBorder.m_colorUI);
 						ChartTools.SetColorAndUpdateColorWPF(ref item.m_lineStyleArrow.m_color, annotationColorBack2, ref item.m_lineStyleArrow.m_colorUI);
 						ChartTools.SetColorAndUpdateColorWPF(ref item.m_fill.m_color, annotationColorBack, ref item.m_fill.m_colorUI);
-						ChartTools.SetColorAndUpdateColorWPF(ref item.m_fill.rbive, annotationTextColor, ref item.m_fill.m_colorGradientUI);
+						ChartTools.SetColorAndUpdateColorWPF(ref item.m_fill.m_colorGradient, annotationTextColor, ref item.m_fill.m_colorGradientUI);
 						ChartTools.SetColorAndUpdateColorWPF(ref item.m_textStyle.m_color, legendBoxBackgroundColor, ref item.m_textStyle.m_colorUI);
 					}
 				}
@@ -745,7 +745,7 @@ namespace ElvaRo.WPF.Charting
 				if (viewPie3D1.m_legendBox3DPie != null)
 				{
 					ChartTools.SetColorAndUpdateColorWPF(ref viewPie3D1.m_legendBox3DPie.m_fill.m_color, legendBoxBackgroundColor2, ref viewPie3D1.m_legendBox3DPie.m_fill.m_colorUI);
-					ChartTools.SetColorAndUpdateColorWPF(ref viewPie3D1.m_legendBox3DPie.m_fill.rbive, legendBoxTitleColor, ref viewPie3D1.m_legendBox3DPie.m_fill.m_colorGradientUI);
+					ChartTools.SetColorAndUpdateColorWPF(ref viewPie3D1.m_legendBox3DPie.m_fill.m_colorGradient, legendBoxTitleColor, ref viewPie3D1.m_legendBox3DPie.m_fill.m_colorGradientUI);
 					// The category color is not set on the pie legend box.
 					ChartTools.SetColorAndUpdateColorWPF(ref viewPie3D1.m_legendBox3DPie.rbkqy, legendBoxBorderColor, ref viewPie3D1.m_legendBox3DPie.m_colorBorderUI);
 					ChartTools.SetColorAndUpdateColorWPF(ref viewPie3D1.m_legendBox3DPie.rbliu, legendBoxShadowColor, ref viewPie3D1.m_legendBox3DPie.m_colorSeriesTitleUI);
@@ -763,7 +763,7 @@ namespace ElvaRo.WPF.Charting
 			foreach (HorizontalScrollBar item in m_listHorizontalScrollBars)
 			{
 				ChartTools.SetColorAndUpdateColorWPF(ref item.m_backgroundFill.m_color, scrollButtonSymbol, ref item.m_backgroundFill.m_colorUI);
-				ChartTools.SetColorAndUpdateColorWPF(ref item.m_backgroundFill.rbive, scrollBarButtonBorder, ref item.m_backgroundFill.m_colorGradientUI);
+				ChartTools.SetColorAndUpdateColorWPF(ref item.m_backgroundFill.m_colorGradient, scrollBarButtonBorder, ref item.m_backgroundFill.m_colorGradientUI);
 				ChartTools.SetColorAndUpdateColorWPF(ref item.m_border.m_color1, scrollBarButtonBackground, ref item.m_border.m_color1UI);
 				ChartTools.SetColorAndUpdateColorWPF(ref item.m_border.m_color2, scrollBarButtonBackground2, ref item.m_border.m_color2UI);
 				ChartTools.SetColorAndUpdateColorWPF(ref item.m_buttonOptions.m_buttonShape.rbkqy, scrollBarThumbBorder, ref item.m_buttonOptions.m_buttonShape.m_colorBorderUI);
@@ -780,7 +780,7 @@ namespace ElvaRo.WPF.Charting
 			foreach (VerticalScrollBar item in m_listVerticalScrollBars)
 			{
 				ChartTools.SetColorAndUpdateColorWPF(ref item.m_backgroundFill.m_color, scrollButtonSymbol, ref item.m_backgroundFill.m_colorUI);
-				ChartTools.SetColorAndUpdateColorWPF(ref item.m_backgroundFill.rbive, scrollBarButtonBorder, ref item.m_backgroundFill.m_colorGradientUI);
+				ChartTools.SetColorAndUpdateColorWPF(ref item.m_backgroundFill.m_colorGradient, scrollBarButtonBorder, ref item.m_backgroundFill.m_colorGradientUI);
 				ChartTools.SetColorAndUpdateColorWPF(ref item.m_border.m_color1, scrollBarButtonBackground, ref item.m_border.m_color1UI);
 				ChartTools.SetColorAndUpdateColorWPF(ref item.m_border.m_color2, scrollBarButtonBackground2, ref item.m_border.m_color2UI);
 				ChartTools.SetColorAndUpdateColorWPF(ref item.m_buttonOptions.m_buttonShape.rbkqy, scrollBarThumbBorder, ref item.m_buttonOptions.m_buttonShape.m_colorBorderUI);

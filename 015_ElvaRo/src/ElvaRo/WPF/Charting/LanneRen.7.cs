@@ -107,14 +107,14 @@ namespace ElvaRo.WPF.Charting {
             ColorRD colorDataCursorResultTableFirstColumnFill = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(theme.LegendFillColor);
             // Only the legend gradient end is darkened by GradientStrength. The other legend
             // shades use fixed blend amounts, so they do not follow that setting.
-            ColorRD colorDataCursorResultTableFirstColumnFillGrad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(theme.LegendFillGradientColor).BlendWith(ColorRD.Black, theme.GradientStrength);
-            ColorRD colorDataCursorResultTableSecondColumnFill = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(theme.LegendFillColor).BlendWith(ColorRD.White, 80);
-            ColorRD colorDataCursorResultTableSecondColumnFillGrad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(theme.LegendFillColor).BlendWith(ColorRD.White, 40);
-            ColorRD colorDataCursorResultTableSecondColumnCheckBoxFill = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(theme.LegendFillColor).BlendWith(ColorRD.Black, 100);
+            ColorRD colorDataCursorResultTableFirstColumnFillGrad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(theme.LegendFillGradientColor).CalculateGradient(ColorRD.Black, theme.GradientStrength);
+            ColorRD colorDataCursorResultTableSecondColumnFill = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(theme.LegendFillColor).CalculateGradient(ColorRD.White, 80);
+            ColorRD colorDataCursorResultTableSecondColumnFillGrad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(theme.LegendFillColor).CalculateGradient(ColorRD.White, 40);
+            ColorRD colorDataCursorResultTableSecondColumnCheckBoxFill = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(theme.LegendFillColor).CalculateGradient(ColorRD.Black, 100);
             ColorRD colorDataCursorResultTableSecondColumnCheckBoxCHeckMarkFill = ColorRD.White;
-            ColorRD colorDataCursorResultTableThirdColumnFill = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(theme.LegendFillColor).BlendWith(ColorRD.White, 40);
-            ColorRD colorDataCursorResultTableThirdColumnFillGrad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(theme.LegendFillColor).BlendWith(ColorRD.White, 60);
-            ColorRD colorDataCursorResultTableFourthColumnFill = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(theme.LegendFillColor).BlendWith(ColorRD.White, 80);
+            ColorRD colorDataCursorResultTableThirdColumnFill = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(theme.LegendFillColor).CalculateGradient(ColorRD.White, 40);
+            ColorRD colorDataCursorResultTableThirdColumnFillGrad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(theme.LegendFillColor).CalculateGradient(ColorRD.White, 60);
+            ColorRD colorDataCursorResultTableFourthColumnFill = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(theme.LegendFillColor).CalculateGradient(ColorRD.White, 80);
 
             m_title.m_color = chartTitleColor;
             // A non-zero background image choice loads the image and sets its layout and fill
@@ -129,7 +129,7 @@ namespace ElvaRo.WPF.Charting {
                 m_fillBackground.m_bitmapFill.Image = null;
             }
             m_fillBackground.m_color = backColor;
-            m_fillBackground.m_fillColorGradient = bgClrGrad;
+            m_fillBackground.m_colorGradient = bgClrGrad;
             // The outer background gradient angle is fixed at 45 for every theme.
             m_fillBackground.m_dGradientDirection = 45;
             // Each view section runs only when that view exists, so a chart that shows only one
@@ -140,7 +140,7 @@ namespace ElvaRo.WPF.Charting {
                     // AssignColor takes the render field first and its UI mirror last, so both
                     // copies are written together.
                     ChartTools.SetColorAndUpdateColorWPF(ref viewXY.m_fillGraph.m_color, colorViewBackgroundColor, ref viewXY.m_fillGraph.m_colorUI);
-                    ChartTools.SetColorAndUpdateColorWPF(ref viewXY.m_fillGraph.m_fillColorGradient, colorViewBackgroundGradientColor, ref viewXY.m_fillGraph.m_colorGradientUI);
+                    ChartTools.SetColorAndUpdateColorWPF(ref viewXY.m_fillGraph.m_colorGradient, colorViewBackgroundGradientColor, ref viewXY.m_fillGraph.m_colorGradientUI);
                 }
                 ChartTools.SetColorAndUpdateColorWPF(ref viewXY.m_tbMarginBorder.m_Color, colorViewBorderColor, ref viewXY.m_tbMarginBorder.m_ColorUI);
                 if (viewXY.m_zoomPanOptions != null) {
@@ -201,20 +201,20 @@ namespace ElvaRo.WPF.Charting {
                     // toward the theme gradient colour by GradientStrength, so markers stand apart
                     // from their line.
                     allLineSeries[i].m_lineStyle.SetColor((Color) alphad[i]);
-                    ChartTools.SetColorAndUpdateColorWPF(ref allLineSeries[i].m_pointStyle.m_color1, alphad[i].BlendWith(col2Gradient, grStrength), ref allLineSeries[i].m_pointStyle.m_color1UI);
+                    ChartTools.SetColorAndUpdateColorWPF(ref allLineSeries[i].m_pointStyle.m_color1, alphad[i].CalculateGradient(col2Gradient, grStrength), ref allLineSeries[i].m_pointStyle.m_color1UI);
                     // Only freeform point-line series carry error bars and per-series event
                     // markers. Other point-line series receive just the line, palette and point
                     // colours.
                     if (allLineSeries[i] is FreeformPointLineSeries) {
-                        ChartTools.SetColorAndUpdateColorWPF(ref (allLineSeries[i] as FreeformPointLineSeries).m_errorBarSettings.m_colorX, alphad[i].BlendWith(ColorRD.White, grStrength), ref (allLineSeries[i] as FreeformPointLineSeries).m_errorBarSettings.m_colorXUI);
-                        ChartTools.SetColorAndUpdateColorWPF(ref (allLineSeries[i] as FreeformPointLineSeries).m_errorBarSettings.m_colorY, alphad[i].BlendWith(ColorRD.White, grStrength), ref (allLineSeries[i] as FreeformPointLineSeries).m_errorBarSettings.m_colorYUI);
-                        ChartTools.SetColorAndUpdateColorWPF(ref allLineSeries[i].m_pointStyle.m_color1, alphad[i].BlendWith(col2Gradient, grStrength), ref allLineSeries[i].m_pointStyle.m_color1UI);
+                        ChartTools.SetColorAndUpdateColorWPF(ref (allLineSeries[i] as FreeformPointLineSeries).m_errorBarSettings.m_colorX, alphad[i].CalculateGradient(ColorRD.White, grStrength), ref (allLineSeries[i] as FreeformPointLineSeries).m_errorBarSettings.m_colorXUI);
+                        ChartTools.SetColorAndUpdateColorWPF(ref (allLineSeries[i] as FreeformPointLineSeries).m_errorBarSettings.m_colorY, alphad[i].CalculateGradient(ColorRD.White, grStrength), ref (allLineSeries[i] as FreeformPointLineSeries).m_errorBarSettings.m_colorYUI);
+                        ChartTools.SetColorAndUpdateColorWPF(ref allLineSeries[i].m_pointStyle.m_color1, alphad[i].CalculateGradient(col2Gradient, grStrength), ref allLineSeries[i].m_pointStyle.m_color1UI);
                         for (int j = 0; j < allLineSeries[i].m_listSeriesEventMarkers.Count; j++) {
                             // Event marker symbols are filled at alpha 180 over the marker colour,
                             // while their borders stay at full colour, so the border outlines the
                             // fill.
-                            ChartTools.SetColorAndUpdateColorWPF(ref allLineSeries[i].m_listSeriesEventMarkers[j].m_symbol.m_color1, (ColorRD)ColorWithAlpha((Color)alphad[i].BlendWith(col2Gradient, grStrength), 180), ref allLineSeries[i].m_listSeriesEventMarkers[j].m_symbol.m_color1UI);
-                            ChartTools.SetColorAndUpdateColorWPF(ref allLineSeries[i].m_listSeriesEventMarkers[j].m_symbol.m_colorBorder, alphad[i].BlendWith(col2Gradient, grStrength), ref allLineSeries[i].m_listSeriesEventMarkers[j].m_symbol.m_colorBorderUI);
+                            ChartTools.SetColorAndUpdateColorWPF(ref allLineSeries[i].m_listSeriesEventMarkers[j].m_symbol.m_color1, (ColorRD)ColorWithAlpha((Color)alphad[i].CalculateGradient(col2Gradient, grStrength), 180), ref allLineSeries[i].m_listSeriesEventMarkers[j].m_symbol.m_color1UI);
+                            ChartTools.SetColorAndUpdateColorWPF(ref allLineSeries[i].m_listSeriesEventMarkers[j].m_symbol.m_colorBorder, alphad[i].CalculateGradient(col2Gradient, grStrength), ref allLineSeries[i].m_listSeriesEventMarkers[j].m_symbol.m_colorBorderUI);
                         }
                     }
                 }
@@ -242,7 +242,7 @@ namespace ElvaRo.WPF.Charting {
                     // Polygon fills use the theme AlphaLevel on both the base and the gradient
                     // colours. The gradient end is the base colour blended toward the theme
                     // gradient colour.
-                    ChartTools.SetColorAndUpdateColorWPF(ref listPolygonSeries[i].m_fill.m_fillColorGradient, (ColorRD)ColorWithAlpha((Color)alphad[i].BlendWith(col2Gradient, grStrength), alpha), ref listPolygonSeries[i].m_fill.m_colorGradientUI);
+                    ChartTools.SetColorAndUpdateColorWPF(ref listPolygonSeries[i].m_fill.m_colorGradient, (ColorRD)ColorWithAlpha((Color)alphad[i].CalculateGradient(col2Gradient, grStrength), alpha), ref listPolygonSeries[i].m_fill.m_colorGradientUI);
                     ChartTools.SetColorAndUpdateColorWPF(ref listPolygonSeries[i].m_fill.m_color, (ColorRD)ColorWithAlpha((Color)alphad[i], alpha), ref listPolygonSeries[i].m_fill.m_colorUI);
                 }
                 if (theme.UseMultiColorPalette) {
@@ -301,7 +301,7 @@ namespace ElvaRo.WPF.Charting {
                 for (int i = 0; i < bands.Count; i++) {
                     // Bands take a blended colour at whatever alpha the generated colour has, not
                     // the theme AlphaLevel that polygons and area fills use.
-                    ChartTools.SetColorAndUpdateColorWPF(ref bands[i].m_fill.m_color, alphad[i].BlendWith(col2Gradient, grStrength), ref bands[i].m_fill.m_colorUI);
+                    ChartTools.SetColorAndUpdateColorWPF(ref bands[i].m_fill.m_color, alphad[i].CalculateGradient(col2Gradient, grStrength), ref bands[i].m_fill.m_colorUI);
                 }
                 
                 IList<HighLowSeriesBase> allHighLowSeries = viewXY.GetAllHighLowSeries();
@@ -322,19 +322,19 @@ namespace ElvaRo.WPF.Charting {
                     // Only area series have a separate high-point style; it is tinted toward
                     // white.
                     if (allHighLowSeries[i] is AreaSeries) {
-                        ChartTools.SetColorAndUpdateColorWPF(ref (allHighLowSeries[i] as AreaSeries).m_pointStyleHigh.m_color1, alphad[i].BlendWith(ColorRD.White, grStrength), ref (allHighLowSeries[i] as AreaSeries).m_pointStyleHigh.m_color1UI);
+                        ChartTools.SetColorAndUpdateColorWPF(ref (allHighLowSeries[i] as AreaSeries).m_pointStyleHigh.m_color1, alphad[i].CalculateGradient(ColorRD.White, grStrength), ref (allHighLowSeries[i] as AreaSeries).m_pointStyleHigh.m_color1UI);
                     }
                     // High-low fills run from a black-blended base to a white-blended gradient
                     // end, both at AlphaLevel, so GradientStrength sets how strongly the fill
                     // shades.
-                    ChartTools.SetColorAndUpdateColorWPF(ref allHighLowSeries[i].m_fill.m_color, (ColorRD)ColorWithAlpha((Color)alphad[i].BlendWith(ColorRD.Black, grStrength), alpha), ref allHighLowSeries[i].m_fill.m_colorUI);
-                    ChartTools.SetColorAndUpdateColorWPF(ref allHighLowSeries[i].m_fill.m_fillColorGradient, (ColorRD)ColorWithAlpha((Color)alphad[i].BlendWith(ColorRD.White, grStrength), alpha), ref allHighLowSeries[i].m_fill.m_colorGradientUI);
+                    ChartTools.SetColorAndUpdateColorWPF(ref allHighLowSeries[i].m_fill.m_color, (ColorRD)ColorWithAlpha((Color)alphad[i].CalculateGradient(ColorRD.Black, grStrength), alpha), ref allHighLowSeries[i].m_fill.m_colorUI);
+                    ChartTools.SetColorAndUpdateColorWPF(ref allHighLowSeries[i].m_fill.m_colorGradient, (ColorRD)ColorWithAlpha((Color)alphad[i].CalculateGradient(ColorRD.White, grStrength), alpha), ref allHighLowSeries[i].m_fill.m_colorGradientUI);
                     // HighLowSeries also has a reverse fill and a low line. These use the inverted
                     // colours of the forward ones, so the two sides of the band stay
                     // distinguishable with one generated colour per series.
                     if (allHighLowSeries[i] is HighLowSeries) {
-                        ChartTools.SetColorAndUpdateColorWPF(ref allHighLowSeries[i].m_fillReverse.m_color, (ColorRD) ColorWithAlpha(Invert((Color) alphad[i].BlendWith(ColorRD.Black, grStrength)), alpha), ref allHighLowSeries[i].m_fillReverse.m_colorUI);
-                        ChartTools.SetColorAndUpdateColorWPF(ref allHighLowSeries[i].m_fillReverse.m_fillColorGradient, (ColorRD) ColorWithAlpha(Invert((Color) alphad[i].BlendWith(ColorRD.White, grStrength)), alpha), ref allHighLowSeries[i].m_fillReverse.m_colorGradientUI);
+                        ChartTools.SetColorAndUpdateColorWPF(ref allHighLowSeries[i].m_fillReverse.m_color, (ColorRD) ColorWithAlpha(Invert((Color) alphad[i].CalculateGradient(ColorRD.Black, grStrength)), alpha), ref allHighLowSeries[i].m_fillReverse.m_colorUI);
+                        ChartTools.SetColorAndUpdateColorWPF(ref allHighLowSeries[i].m_fillReverse.m_colorGradient, (ColorRD) ColorWithAlpha(Invert((Color) alphad[i].CalculateGradient(ColorRD.White, grStrength)), alpha), ref allHighLowSeries[i].m_fillReverse.m_colorGradientUI);
                         allHighLowSeries[i].m_lineStyleLow.SetColor(Invert((Color) alphad[i]));
                     }
                 }
@@ -347,8 +347,8 @@ namespace ElvaRo.WPF.Charting {
                     for (int i = 0; i < viewXY.m_listBarSeries.Count; i++) {
                         // Bar fills use the same black-to-white blend pair as high-low fills, but
                         // at full opacity.
-                        ChartTools.SetColorAndUpdateColorWPF(ref viewXY.m_listBarSeries[i].m_fill.m_color, alphad[i].BlendWith(ColorRD.Black, grStrength), ref viewXY.m_listBarSeries[i].m_fill.m_colorUI);
-                        ChartTools.SetColorAndUpdateColorWPF(ref viewXY.m_listBarSeries[i].m_fill.m_fillColorGradient, alphad[i].BlendWith(ColorRD.White, grStrength), ref viewXY.m_listBarSeries[i].m_fill.m_colorGradientUI);
+                        ChartTools.SetColorAndUpdateColorWPF(ref viewXY.m_listBarSeries[i].m_fill.m_color, alphad[i].CalculateGradient(ColorRD.Black, grStrength), ref viewXY.m_listBarSeries[i].m_fill.m_colorUI);
+                        ChartTools.SetColorAndUpdateColorWPF(ref viewXY.m_listBarSeries[i].m_fill.m_colorGradient, alphad[i].CalculateGradient(ColorRD.White, grStrength), ref viewXY.m_listBarSeries[i].m_fill.m_colorGradientUI);
                     }
                 }
                 if (viewXY.m_listConstantLineSeries != null) {
@@ -358,7 +358,7 @@ namespace ElvaRo.WPF.Charting {
                         alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreateHueColors(theme, viewXY.m_listConstantLineSeries.Count, rect));
                     }
                     for (int i = 0; i < viewXY.m_listConstantLineSeries.Count; i++) {
-                        ChartTools.SetColorAndUpdateColorWPF(ref viewXY.m_listConstantLineSeries[i].m_lineStyle.m_color, alphad[i].BlendWith(ColorRD.Black, grStrength), ref viewXY.m_listConstantLineSeries[i].m_lineStyle.m_colorUI);
+                        ChartTools.SetColorAndUpdateColorWPF(ref viewXY.m_listConstantLineSeries[i].m_lineStyle.m_color, alphad[i].CalculateGradient(ColorRD.Black, grStrength), ref viewXY.m_listConstantLineSeries[i].m_lineStyle.m_colorUI);
                     }
                 }
                 if (viewXY.m_listCursors != null) {
@@ -399,7 +399,7 @@ namespace ElvaRo.WPF.Charting {
                             // give the border, category, shadow, value, units and check box
                             // shades. The check mark is always pure white.
                             ChartTools.SetColorAndUpdateColorRD(ref viewXY.m_listLegendBoxes[i].m_fill.m_colorUI, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToMediaColor(colorDataCursorResultTableFirstColumnFill), ref viewXY.m_listLegendBoxes[i].m_fill.m_color);
-                            ChartTools.SetColorAndUpdateColorRD(ref viewXY.m_listLegendBoxes[i].m_fill.m_colorGradientUI, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToMediaColor(colorDataCursorResultTableFirstColumnFillGrad), ref viewXY.m_listLegendBoxes[i].m_fill.m_fillColorGradient);
+                            ChartTools.SetColorAndUpdateColorRD(ref viewXY.m_listLegendBoxes[i].m_fill.m_colorGradientUI, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToMediaColor(colorDataCursorResultTableFirstColumnFillGrad), ref viewXY.m_listLegendBoxes[i].m_fill.m_colorGradient);
                             ChartTools.SetColorAndUpdateColorRD(ref viewXY.m_listLegendBoxes[i].m_colorBorderUI, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToMediaColor(colorDataCursorResultTableSecondColumnFill), ref viewXY.m_listLegendBoxes[i].m_colorBorder);
                             ChartTools.SetColorAndUpdateColorRD(ref viewXY.m_listLegendBoxes[i].m_colorCategoryUI, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToMediaColor(colorDataCursorResultTableSecondColumnFillGrad), ref viewXY.m_listLegendBoxes[i].m_colorCategory);
                             ChartTools.SetColorAndUpdateColorRD(ref viewXY.m_listLegendBoxes[i].m_colorSeriesTitleUI, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToMediaColor(legendTextColor), ref viewXY.m_listLegendBoxes[i].m_colorSeriesTitle);
@@ -428,7 +428,7 @@ namespace ElvaRo.WPF.Charting {
                             ref annotation.m_lineStyleArrow.m_colorUI);
                         ChartTools.SetColorAndUpdateColorWPF(ref annotation.m_fill.m_color, colorAnnotationBorderColor,
                             ref annotation.m_fill.m_colorUI);
-                        ChartTools.SetColorAndUpdateColorWPF(ref annotation.m_fill.m_fillColorGradient, colorAnnotationBackgroundColor,
+                        ChartTools.SetColorAndUpdateColorWPF(ref annotation.m_fill.m_colorGradient, colorAnnotationBackgroundColor,
                             ref annotation.m_fill.m_colorGradientUI);
                         ChartTools.SetColorAndUpdateColorWPF(ref annotation.m_textStyle.m_color, colorAnnotationTextColor,
                             ref annotation.m_textStyle.m_colorUI);
@@ -452,13 +452,13 @@ namespace ElvaRo.WPF.Charting {
                         // label colours, so when the two are equal they get the label colour
                         // itself.
                         if (theme.MultiColorAxis) {
-                            axisLabelsColor2 = alphad[i].BlendWith(zoomRect, 50);
+                            axisLabelsColor2 = alphad[i].CalculateGradient(zoomRect, 50);
                             // Skipping this assignment when ForceLabelsWhite is set keeps the
                             // white title colour chosen at the start of the method.
                             if (!theme.ForceLabelsWhite) {
                                 axisTitleColor2 = axisLabelsColor2;
                             }
-                            axisColor = axisTitleColor2.BlendWith(axisLabelsColor2, 50);
+                            axisColor = axisTitleColor2.CalculateGradient(axisLabelsColor2, 50);
                         }
                        
                         // The labels font gets the title colour and the title gets the label
@@ -467,7 +467,7 @@ namespace ElvaRo.WPF.Charting {
                         ChartTools.SetColorAndUpdateColorWPF(ref viewXY.m_listXAxes[i].m_labelsFontColor, axisTitleColor2, ref viewXY.m_listXAxes[i].m_labelsFontColorUI);
                         ChartTools.SetColorAndUpdateColorWPF(ref viewXY.m_listXAxes[i].m_title.m_color, axisLabelsColor2, ref viewXY.m_listXAxes[i].m_title.m_colorUI);
                         ChartTools.SetColorAndUpdateColorWPF(ref viewXY.m_listXAxes[i].m_axisColor, axisLabelsColor2, ref viewXY.m_listXAxes[i].m_axisColorUI);
-                        ChartTools.SetColorAndUpdateColorWPF(ref viewXY.m_listXAxes[i].m_scaleNib.m_color, axisLabelsColor2.BlendWith(ColorRD.White, 30), ref viewXY.m_listXAxes[i].m_scaleNib.m_colorUI);
+                        ChartTools.SetColorAndUpdateColorWPF(ref viewXY.m_listXAxes[i].m_scaleNib.m_color, axisLabelsColor2.CalculateGradient(ColorRD.White, 30), ref viewXY.m_listXAxes[i].m_scaleNib.m_colorUI);
                         ChartTools.SetColorAndUpdateColorWPF(ref viewXY.m_listXAxes[i].m_majorTickStyle.m_color, ((ColorRD)ColorWithAlpha((Color)axisColor, alphaMajorTicks)), ref viewXY.m_listXAxes[i].m_majorTickStyle.m_colorUI);
                         ChartTools.SetColorAndUpdateColorWPF(ref viewXY.m_listXAxes[i].m_minorTickStyle.m_color, ((ColorRD)ColorWithAlpha((Color)axisColor, alphaMinorTicks)), ref viewXY.m_listXAxes[i].m_minorTickStyle.m_colorUI);
                         ChartTools.SetColorAndUpdateColorWPF(ref viewXY.m_listXAxes[i].m_majorGrid.m_color, ((ColorRD)ColorWithAlpha((Color)axisColor, alphaMajorGrid)), ref viewXY.m_listXAxes[i].m_majorGrid.m_colorUI);
@@ -485,16 +485,16 @@ namespace ElvaRo.WPF.Charting {
                         ColorRD axisTitleColor2 = axisTitleColor0;
                         ColorRD axisColor = col1;
                         if (theme.MultiColorAxis) {
-                            axisLabelsColor2 = alphad[i].BlendWith(zoomRect, 50);
+                            axisLabelsColor2 = alphad[i].CalculateGradient(zoomRect, 50);
                             if (!theme.ForceLabelsWhite) {
                                 axisTitleColor2 = axisLabelsColor2;
                             }
-                            axisColor = axisTitleColor2.BlendWith(axisLabelsColor2, 50);
+                            axisColor = axisTitleColor2.CalculateGradient(axisLabelsColor2, 50);
                         }
                         ChartTools.SetColorAndUpdateColorWPF(ref viewXY.m_listYAxes[i].m_labelsFontColor, axisTitleColor2, ref viewXY.m_listYAxes[i].m_labelsFontColorUI);
                         ChartTools.SetColorAndUpdateColorWPF(ref viewXY.m_listYAxes[i].m_title.m_color, axisLabelsColor2, ref viewXY.m_listYAxes[i].m_title.m_colorUI);
                         ChartTools.SetColorAndUpdateColorWPF(ref viewXY.m_listYAxes[i].m_axisColor, axisLabelsColor2, ref viewXY.m_listYAxes[i].m_axisColorUI);
-                        ChartTools.SetColorAndUpdateColorWPF(ref viewXY.m_listYAxes[i].m_scaleNib.m_color, axisLabelsColor2.BlendWith(ColorRD.White, 30), ref viewXY.m_listYAxes[i].m_scaleNib.m_colorUI);
+                        ChartTools.SetColorAndUpdateColorWPF(ref viewXY.m_listYAxes[i].m_scaleNib.m_color, axisLabelsColor2.CalculateGradient(ColorRD.White, 30), ref viewXY.m_listYAxes[i].m_scaleNib.m_colorUI);
                         ChartTools.SetColorAndUpdateColorWPF(ref viewXY.m_listYAxes[i].m_majorTickStyle.m_color, ((ColorRD)ColorWithAlpha((Color)axisColor, alphaMajorTicks)), ref viewXY.m_listYAxes[i].m_majorTickStyle.m_colorUI);
                         ChartTools.SetColorAndUpdateColorWPF(ref viewXY.m_listYAxes[i].m_minorTickStyle.m_color, ((ColorRD)ColorWithAlpha((Color)axisColor, alphaMinorTicks)), ref viewXY.m_listYAxes[i].m_minorTickStyle.m_colorUI);
                         ChartTools.SetColorAndUpdateColorWPF(ref viewXY.m_listYAxes[i].m_majorGrid.m_color, ((ColorRD)ColorWithAlpha((Color)axisColor, alphaMajorGrid)), ref viewXY.m_listYAxes[i].m_majorGrid.m_colorUI);
@@ -517,11 +517,11 @@ namespace ElvaRo.WPF.Charting {
                     ColorRD axisTitleColor2 = axisTitleColor0;
                     ColorRD axisColor = col1;
                     if (theme.MultiColorAxis) {
-                        axisLabelsColor2 = alphad[i].BlendWith(zoomRect, 50);
+                        axisLabelsColor2 = alphad[i].CalculateGradient(zoomRect, 50);
                         if (!theme.ForceLabelsWhite) {
                             axisTitleColor2 = axisLabelsColor2;
                         }
-                        axisColor = axisTitleColor2.BlendWith(axisLabelsColor2, 50);
+                        axisColor = axisTitleColor2.CalculateGradient(axisLabelsColor2, 50);
                     }
                     // 3D axes apply the same label, title, tick and grid rules as the XY axes.
                     // Tick and grid colours are passed as media colours with the shared alphas.
@@ -536,7 +536,7 @@ namespace ElvaRo.WPF.Charting {
                     ChartTools.SetColorAndUpdateColorRD(ref axes[i].m_labelsFontColorUI, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToMediaColor(axisTitleColor2),
                         ref axes[i].m_labelsFontColor);
                     ChartTools.SetColorAndUpdateColorRD(ref axes[i].m_axisDragNib.m_colorUI,
-                        global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToMediaColor(axisLabelsColor2.BlendWith(ColorRD.White, 30)), ref axes[i].m_axisDragNib.m_color);
+                        global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToMediaColor(axisLabelsColor2.CalculateGradient(ColorRD.White, 30)), ref axes[i].m_axisDragNib.m_color);
                     ChartTools.SetColorAndUpdateColorRD(ref axes[i].m_majorGrid.m_colorUI,
                         ColorWithAlpha((Color)axisColor, alphaMajorGrid), ref axes[i].m_majorGrid.m_color);
                     ChartTools.SetColorAndUpdateColorRD(ref axes[i].m_minorGrid.m_colorUI,
@@ -642,7 +642,7 @@ namespace ElvaRo.WPF.Charting {
                         ref annotations3D[i].m_lineStyleArrow.m_colorUI);
                     ChartTools.SetColorAndUpdateColorWPF(ref annotations3D[i].m_fill.m_color, colorAnnotationBorderColor,
                         ref annotations3D[i].m_fill.m_colorUI);
-                    ChartTools.SetColorAndUpdateColorWPF(ref annotations3D[i].m_fill.m_fillColorGradient, colorAnnotationBackgroundColor,
+                    ChartTools.SetColorAndUpdateColorWPF(ref annotations3D[i].m_fill.m_colorGradient, colorAnnotationBackgroundColor,
                         ref annotations3D[i].m_fill.m_colorGradientUI);
                     ChartTools.SetColorAndUpdateColorWPF(ref annotations3D[i].m_textStyle.m_color, colorAnnotationTextColor,
                         ref annotations3D[i].m_textStyle.m_colorUI);
@@ -652,7 +652,7 @@ namespace ElvaRo.WPF.Charting {
                 // legend boxes, which are checked for null first.
                 ChartTools.SetColorAndUpdateColorWPF(ref view3D.m_legendBox3D.m_fill.m_color, colorDataCursorResultTableFirstColumnFill,
                     ref view3D.m_legendBox3D.m_fill.m_colorUI);
-                ChartTools.SetColorAndUpdateColorWPF(ref view3D.m_legendBox3D.m_fill.m_fillColorGradient,
+                ChartTools.SetColorAndUpdateColorWPF(ref view3D.m_legendBox3D.m_fill.m_colorGradient,
                     colorDataCursorResultTableFirstColumnFillGrad, ref view3D.m_legendBox3D.m_fill.m_colorGradientUI);
                 ChartTools.SetColorAndUpdateColorWPF(ref view3D.m_legendBox3D.m_colorBorder, colorDataCursorResultTableSecondColumnFill,
                     ref view3D.m_legendBox3D.m_colorBorderUI);
@@ -679,7 +679,7 @@ namespace ElvaRo.WPF.Charting {
                 if (viewPolar.m_fillGraph != null) {
                     ChartTools.SetColorAndUpdateColorWPF(ref viewPolar.m_fillGraph.m_color, colorViewBackgroundColor,
                         ref viewPolar.m_fillGraph.m_colorUI);
-                    ChartTools.SetColorAndUpdateColorWPF(ref viewPolar.m_fillGraph.m_fillColorGradient, colorViewBackgroundGradientColor,
+                    ChartTools.SetColorAndUpdateColorWPF(ref viewPolar.m_fillGraph.m_colorGradient, colorViewBackgroundGradientColor,
                         ref viewPolar.m_fillGraph.m_colorGradientUI);
                 }
                 // Polar and Smith zoom options come from a getter and may be null. Each rectangle
@@ -724,7 +724,7 @@ namespace ElvaRo.WPF.Charting {
                         (ColorRD)ColorWithAlpha((Color)alphad[i], alpha),
                         ref listAreaSeriesPolar[i].m_fillColorUI);
                     ChartTools.SetColorAndUpdateColorWPF(ref listAreaSeriesPolar[i].m_lineStyle.m_color,
-                        alphad[i].BlendWith(ColorRD.White, grStrength),
+                        alphad[i].CalculateGradient(ColorRD.White, grStrength),
                         ref listAreaSeriesPolar[i].m_lineStyle.m_colorUI);
                 }
                 if (theme.UseMultiColorPalette) {
@@ -736,7 +736,7 @@ namespace ElvaRo.WPF.Charting {
                     ChartTools.SetColorAndUpdateColorWPF(ref listPolarLineSeries[i].m_lineStyle.m_color, alphad[i],
                         ref listPolarLineSeries[i].m_lineStyle.m_colorUI);
                     ChartTools.SetColorAndUpdateColorWPF(ref listPolarLineSeries[i].m_pointStyle.m_color1,
-                        alphad[i].BlendWith(ColorRD.White, grStrength),
+                        alphad[i].CalculateGradient(ColorRD.White, grStrength),
                         ref listPolarLineSeries[i].m_pointStyle.m_color1UI);
                     ValueRangePalette valueRangePalette10 = new ValueRangePalette();
                     valueRangePalette10.m_listSteps.Clear();
@@ -789,7 +789,7 @@ namespace ElvaRo.WPF.Charting {
                         colorViewMinorGrid, ref viewPolar.m_listAnnotations[i].m_lineStyleArrow.m_colorUI);
                     ChartTools.SetColorAndUpdateColorWPF(ref viewPolar.m_listAnnotations[i].m_fill.m_color,
                         colorAnnotationBorderColor, ref viewPolar.m_listAnnotations[i].m_fill.m_colorUI);
-                    ChartTools.SetColorAndUpdateColorWPF(ref viewPolar.m_listAnnotations[i].m_fill.m_fillColorGradient,
+                    ChartTools.SetColorAndUpdateColorWPF(ref viewPolar.m_listAnnotations[i].m_fill.m_colorGradient,
                         colorAnnotationBackgroundColor,
                         ref viewPolar.m_listAnnotations[i].m_fill.m_colorGradientUI);
                     ChartTools.SetColorAndUpdateColorWPF(ref viewPolar.m_listAnnotations[i].m_textStyle.m_color,
@@ -807,11 +807,11 @@ namespace ElvaRo.WPF.Charting {
                     ColorRD axisTitleColor2 = axisTitleColor0;
                     ColorRD axisColor = col1;
                     if (theme.MultiColorAxis) {
-                        axisLabelsColor2 = alphad[i].BlendWith(zoomRect, 50);
+                        axisLabelsColor2 = alphad[i].CalculateGradient(zoomRect, 50);
                         if (!theme.ForceLabelsWhite) {
                             axisTitleColor2 = axisLabelsColor2;
                         }
-                        axisColor = axisTitleColor2.BlendWith(axisLabelsColor2, 50);
+                        axisColor = axisTitleColor2.CalculateGradient(axisLabelsColor2, 50);
                     }
 
                     ChartTools.SetColorAndUpdateColorWPF(ref viewPolar.Axes[i].m_axisColor, axisLabelsColor2,
@@ -829,7 +829,7 @@ namespace ElvaRo.WPF.Charting {
                     ChartTools.SetColorAndUpdateColorWPF(ref viewPolar.Axes[i].m_title.m_color, axisLabelsColor2,
                         ref viewPolar.Axes[i].m_title.m_colorUI);
                     ChartTools.SetColorAndUpdateColorWPF(ref viewPolar.Axes[i].m_scaleNib.m_color,
-                        axisLabelsColor2.BlendWith(ColorRD.White, 30),
+                        axisLabelsColor2.CalculateGradient(ColorRD.White, 30),
                         ref viewPolar.Axes[i].m_scaleNib.m_colorUI);
                     
                     ChartTools.SetColorAndUpdateColorWPF(ref viewPolar.Axes[i].m_majorGrid.m_labelsColor, axisTitleColor2,
@@ -852,7 +852,7 @@ namespace ElvaRo.WPF.Charting {
                 if (viewPolar.m_legendBox != null) {
                     ChartTools.SetColorAndUpdateColorWPF(ref viewPolar.m_legendBox.m_fill.m_color, colorDataCursorResultTableFirstColumnFill,
                         ref viewPolar.m_legendBox.m_fill.m_colorUI);
-                    ChartTools.SetColorAndUpdateColorWPF(ref viewPolar.m_legendBox.m_fill.m_fillColorGradient,
+                    ChartTools.SetColorAndUpdateColorWPF(ref viewPolar.m_legendBox.m_fill.m_colorGradient,
                         colorDataCursorResultTableFirstColumnFillGrad,
                         ref viewPolar.m_legendBox.m_fill.m_colorGradientUI);
                     ChartTools.SetColorAndUpdateColorWPF(ref viewPolar.m_legendBox.m_colorBorder,
@@ -884,7 +884,7 @@ namespace ElvaRo.WPF.Charting {
                 if (viewSmith.m_fillGraph != null) {
                     ChartTools.SetColorAndUpdateColorWPF(ref viewSmith.m_fillGraph.m_color, colorViewBackgroundColor,
                         ref viewSmith.m_fillGraph.m_colorUI);
-                    ChartTools.SetColorAndUpdateColorWPF(ref viewSmith.m_fillGraph.m_fillColorGradient, colorViewBackgroundGradientColor,
+                    ChartTools.SetColorAndUpdateColorWPF(ref viewSmith.m_fillGraph.m_colorGradient, colorViewBackgroundGradientColor,
                         ref viewSmith.m_fillGraph.m_colorGradientUI);
                 }
                 ZoomPanOptionsRound zoomPanOptionsRound = viewSmith.GetZoomPanOptions();
@@ -913,7 +913,7 @@ namespace ElvaRo.WPF.Charting {
                         colorViewMinorGrid, ref viewSmith.m_listAnnotations[i].m_lineStyleArrow.m_colorUI);
                     ChartTools.SetColorAndUpdateColorWPF(ref viewSmith.m_listAnnotations[i].m_fill.m_color,
                         colorAnnotationBorderColor, ref viewSmith.m_listAnnotations[i].m_fill.m_colorUI);
-                    ChartTools.SetColorAndUpdateColorWPF(ref viewSmith.m_listAnnotations[i].m_fill.m_fillColorGradient,
+                    ChartTools.SetColorAndUpdateColorWPF(ref viewSmith.m_listAnnotations[i].m_fill.m_colorGradient,
                         colorAnnotationBackgroundColor,
                         ref viewSmith.m_listAnnotations[i].m_fill.m_colorGradientUI);
                     ChartTools.SetColorAndUpdateColorWPF(ref viewSmith.m_listAnnotations[i].m_textStyle.m_color,
@@ -935,7 +935,7 @@ namespace ElvaRo.WPF.Charting {
                         // Smith point markers use a fixed 20 blend toward white instead of
                         // GradientStrength.
                         ChartTools.SetColorAndUpdateColorWPF(ref seriesBaseRound.m_pointStyle.m_color1,
-                            alphad[i].BlendWith(ColorRD.White, 20),
+                            alphad[i].CalculateGradient(ColorRD.White, 20),
                             ref seriesBaseRound.m_pointStyle.m_color1UI);
                     }
                 }
@@ -960,11 +960,11 @@ namespace ElvaRo.WPF.Charting {
                 ColorRD axisTitleColor2 = axisTitleColor0;
                 ColorRD axisColor = col1;
                 if (theme.MultiColorAxis) {
-                    axisLabelsColor2 = alphad[0].BlendWith(zoomRect, 50);
+                    axisLabelsColor2 = alphad[0].CalculateGradient(zoomRect, 50);
                     if (!theme.ForceLabelsWhite) {
                         axisTitleColor2 = axisLabelsColor2;
                     }
-                    axisColor = axisTitleColor2.BlendWith(axisLabelsColor2, 50);
+                    axisColor = axisTitleColor2.CalculateGradient(axisLabelsColor2, 50);
                 }
                 // The Smith real, imaginary and angular grids all take the major grid alpha. The
                 // angular ticks take the major tick alpha.
@@ -991,7 +991,7 @@ namespace ElvaRo.WPF.Charting {
                 if (viewSmith.m_legendBox != null) {
                     ChartTools.SetColorAndUpdateColorWPF(ref viewSmith.m_legendBox.m_fill.m_color, colorDataCursorResultTableFirstColumnFill,
                         ref viewSmith.m_legendBox.m_fill.m_colorUI);
-                    ChartTools.SetColorAndUpdateColorWPF(ref viewSmith.m_legendBox.m_fill.m_fillColorGradient,
+                    ChartTools.SetColorAndUpdateColorWPF(ref viewSmith.m_legendBox.m_fill.m_colorGradient,
                         colorDataCursorResultTableFirstColumnFillGrad,
                         ref viewSmith.m_legendBox.m_fill.m_colorGradientUI);
                     ChartTools.SetColorAndUpdateColorWPF(ref viewSmith.m_legendBox.m_colorBorder,
@@ -1028,7 +1028,7 @@ namespace ElvaRo.WPF.Charting {
                             ref annotation.m_lineStyleArrow.m_colorUI);
                         ChartTools.SetColorAndUpdateColorWPF(ref annotation.m_fill.m_color, colorAnnotationBorderColor,
                             ref annotation.m_fill.m_colorUI);
-                        ChartTools.SetColorAndUpdateColorWPF(ref annotation.m_fill.m_fillColorGradient, colorAnnotationBackgroundColor,
+                        ChartTools.SetColorAndUpdateColorWPF(ref annotation.m_fill.m_colorGradient, colorAnnotationBackgroundColor,
                             ref annotation.m_fill.m_colorGradientUI);
                         ChartTools.SetColorAndUpdateColorWPF(ref annotation.m_textStyle.m_color, colorAnnotationTextColor,
                             ref annotation.m_textStyle.m_colorUI);
@@ -1051,7 +1051,7 @@ namespace ElvaRo.WPF.Charting {
                     ChartTools.SetColorAndUpdateColorWPF(ref viewPie.m_legendBox3DPie.m_fill.m_color,
                         colorDataCursorResultTableFirstColumnFill,
                         ref viewPie.m_legendBox3DPie.m_fill.m_colorUI);
-                    ChartTools.SetColorAndUpdateColorWPF(ref viewPie.m_legendBox3DPie.m_fill.m_fillColorGradient,
+                    ChartTools.SetColorAndUpdateColorWPF(ref viewPie.m_legendBox3DPie.m_fill.m_colorGradient,
                         colorDataCursorResultTableFirstColumnFillGrad,
                         ref viewPie.m_legendBox3DPie.m_fill.m_colorGradientUI);
                     ChartTools.SetColorAndUpdateColorWPF(ref viewPie.m_legendBox3DPie.m_colorBorder,
@@ -1080,7 +1080,7 @@ namespace ElvaRo.WPF.Charting {
             foreach (HorizontalScrollBar horizontalScrollBar in m_listHorizontalScrollBars) {
                 ChartTools.SetColorAndUpdateColorWPF(ref horizontalScrollBar.m_backgroundFill.m_color, allAxisBorderColor,
                     ref horizontalScrollBar.m_backgroundFill.m_colorUI);
-                ChartTools.SetColorAndUpdateColorWPF(ref horizontalScrollBar.m_backgroundFill.m_fillColorGradient,
+                ChartTools.SetColorAndUpdateColorWPF(ref horizontalScrollBar.m_backgroundFill.m_colorGradient,
                     tickFillColors0, ref horizontalScrollBar.m_backgroundFill.m_colorGradientUI);
                 ChartTools.SetColorAndUpdateColorWPF(ref horizontalScrollBar.m_border.m_color1, tickLineColors0,
                     ref horizontalScrollBar.m_border.m_color1UI);
@@ -1114,7 +1114,7 @@ namespace ElvaRo.WPF.Charting {
             foreach (VerticalScrollBar verticalScrollBar in m_listVerticalScrollBars) {
                 ChartTools.SetColorAndUpdateColorWPF(ref verticalScrollBar.m_backgroundFill.m_color, allAxisBorderColor,
                     ref verticalScrollBar.m_backgroundFill.m_colorUI);
-                ChartTools.SetColorAndUpdateColorWPF(ref verticalScrollBar.m_backgroundFill.m_fillColorGradient,
+                ChartTools.SetColorAndUpdateColorWPF(ref verticalScrollBar.m_backgroundFill.m_colorGradient,
                     tickFillColors0, ref verticalScrollBar.m_backgroundFill.m_colorGradientUI);
                 ChartTools.SetColorAndUpdateColorWPF(ref verticalScrollBar.m_border.m_color1, tickLineColors0,
                     ref verticalScrollBar.m_border.m_color1UI);

@@ -659,7 +659,7 @@ namespace ElvaRo.WPF.Charting
             }
             else
             {
-                rbikp(MessageSeverity.Warning, MessageType.DrawingOfImageFailed, viewport, "Failed to find 3D view to which annotation belongs to.", null, false, null);
+                OnChartMessage(MessageSeverity.Warning, MessageType.DrawingOfImageFailed, viewport, "Failed to find 3D view to which annotation belongs to.", null, false, null);
 
                 return;
             }

@@ -428,7 +428,7 @@ namespace ElvaRo.WPF.Charting
                             {
                                 new ElvaRo.RenderingDefinitions.PointFloat(lineX, lineSeriesCursor.rblsb.Top), 
                                 new ElvaRo.RenderingDefinitions.PointFloat(lineX, lineSeriesCursor.rblsb.Bottom)
-                            }, true, (float)lineSeriesCursor.m_lineStyle.m_dWidth, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(lineSeriesCursor.m_lineStyle.m_enumPattern), lineSeriesCursor.m_lineStyle.m_iPatternScale, (global::ElvaRo.RenderingDefinitions.LineAntialias)lineSeriesCursor.m_lineStyle.m_enumAntiAliasing, lineColor.ToArgb(), lineSeriesCursor.m_lineStyle.rbkpg, false, false, true);
+                            }, true, (float)lineSeriesCursor.m_lineStyle.m_dWidth, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(lineSeriesCursor.m_lineStyle.m_enumPattern), lineSeriesCursor.m_lineStyle.m_iPatternScale, (global::ElvaRo.RenderingDefinitions.LineAntialias)lineSeriesCursor.m_lineStyle.m_enumAntiAliasing, lineColor.ToArgb(), lineSeriesCursor.m_lineStyle.m_dashStyle, false, false, true);
                             this.m_rd.DrawWithDrawData(lineSeriesCursor.rbfid);
                             if (lineSeriesCursor.m_enumStyle == CursorStyle.PointTracking)
                             {
@@ -491,7 +491,7 @@ namespace ElvaRo.WPF.Charting
                             {
                                 new ElvaRo.RenderingDefinitions.PointFloat(lineX, lineSeriesCursor.rblsb.Top), 
                                 new ElvaRo.RenderingDefinitions.PointFloat(lineX, lineSeriesCursor.rblsb.Bottom)
-                            }, true, (float)lineSeriesCursor.m_lineStyle.m_dWidth, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(lineSeriesCursor.m_lineStyle.m_enumPattern), lineSeriesCursor.m_lineStyle.m_iPatternScale, (global::ElvaRo.RenderingDefinitions.LineAntialias)lineSeriesCursor.m_lineStyle.m_enumAntiAliasing, lineSeriesCursor.m_lineStyle.m_color.ToArgb(), lineSeriesCursor.m_lineStyle.rbkpg, false, false, true);
+                            }, true, (float)lineSeriesCursor.m_lineStyle.m_dWidth, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(lineSeriesCursor.m_lineStyle.m_enumPattern), lineSeriesCursor.m_lineStyle.m_iPatternScale, (global::ElvaRo.RenderingDefinitions.LineAntialias)lineSeriesCursor.m_lineStyle.m_enumAntiAliasing, lineSeriesCursor.m_lineStyle.m_color.ToArgb(), lineSeriesCursor.m_lineStyle.m_dashStyle, false, false, true);
                             this.m_rd.DrawWithDrawData(lineSeriesCursor.rbfid);
                             if (lineSeriesCursor.m_enumStyle == CursorStyle.PointTracking)
                             {
@@ -607,7 +607,7 @@ namespace ElvaRo.WPF.Charting
                                     // Top and bottom are equal here, because a digital level is a
                                     // single Y value and the series offset is added before
                                     // conversion.
-                                    digitalLineSeriesCoordinateSolveResult.CoordTop = (digitalLineSeriesCoordinateSolveResult.CoordBottom = digitalLineSeries.m_axisY.ValueToCoordPx(digitalValueResult.YMin + digitalLineSeries.m_dOffset));
+                                    digitalLineSeriesCoordinateSolveResult.CoordTop = (digitalLineSeriesCoordinateSolveResult.CoordBottom = digitalLineSeries.m_axisY.ValueToCoordNonDPI(digitalValueResult.YMin + digitalLineSeries.m_dOffset));
                                     digitalLineSeriesCoordinateSolveResult.NearestX = axisX.ValueToCoordPx(point.X, minimum, maximum);
                                 }
                             }
@@ -616,7 +616,7 @@ namespace ElvaRo.WPF.Charting
                                 PointDouble2D previousPoint;
                                 if (digitalLineSeries.rbnsm(digitalLineSeriesCoordinateSolveResult.MinIndex, ref iLowProgressiveSide, ref progressiveIndex, out previousPoint, limitY, false))
                                 {
-                                    digitalLineSeriesCoordinateSolveResult.CoordTop = (digitalLineSeriesCoordinateSolveResult.CoordBottom = digitalLineSeries.m_axisY.ValueToCoordPx(previousPoint.Y + digitalLineSeries.m_dOffset));
+                                    digitalLineSeriesCoordinateSolveResult.CoordTop = (digitalLineSeriesCoordinateSolveResult.CoordBottom = digitalLineSeries.m_axisY.ValueToCoordNonDPI(previousPoint.Y + digitalLineSeries.m_dOffset));
                                     digitalLineSeriesCoordinateSolveResult.NearestX = axisX.ValueToCoordPx(previousPoint.X, minimum, maximum);
                                 }
                             }
@@ -647,14 +647,14 @@ namespace ElvaRo.WPF.Charting
                             {
                                 PointDouble2D point;
                                 series.uwnvk(lineSeriesCoordinateSolveResult.MinIndex, out point);
-                                lineSeriesCoordinateSolveResult.CoordTop = (lineSeriesCoordinateSolveResult.CoordBottom = series.m_axisY.ValueToCoordPx(valueResult.YMin + series.m_dOffset));
+                                lineSeriesCoordinateSolveResult.CoordTop = (lineSeriesCoordinateSolveResult.CoordBottom = series.m_axisY.ValueToCoordNonDPI(valueResult.YMin + series.m_dOffset));
                                 lineSeriesCoordinateSolveResult.NearestX = axisX.ValueToCoordPx(point.X, minimum, maximum);
                             }
                             else
                             {
                                 PointDouble2D previousPoint;
                                 series.uwnvk(lineSeriesCoordinateSolveResult.MinIndex, out previousPoint);
-                                lineSeriesCoordinateSolveResult.CoordTop = (lineSeriesCoordinateSolveResult.CoordBottom = series.m_axisY.ValueToCoordPx(previousPoint.Y + series.m_dOffset));
+                                lineSeriesCoordinateSolveResult.CoordTop = (lineSeriesCoordinateSolveResult.CoordBottom = series.m_axisY.ValueToCoordNonDPI(previousPoint.Y + series.m_dOffset));
                                 lineSeriesCoordinateSolveResult.NearestX = axisX.ValueToCoordPx(previousPoint.X, minimum, maximum);
                             }
                             lineSeriesCoordinateSolveResult.SolveStatus = LineSeriesSolveStatus.OK;

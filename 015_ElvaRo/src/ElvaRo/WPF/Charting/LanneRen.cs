@@ -44,7 +44,7 @@ namespace ElvaRo.WPF.Charting
             // the lock.
             if (m_bDisposed || m_bDisposing)
             {
-                HandleChartMessage(MessageSeverity.Warning, MessageType.DisposedObjectAction, this, "RNDistatus", new global::System.Diagnostics.StackTrace().ToString(), false, null);
+                OnChartMessage(MessageSeverity.Warning, MessageType.DisposedObjectAction, this, "RNDistatus", new global::System.Diagnostics.StackTrace().ToString(), false, null);
             }
             else
             {
@@ -127,7 +127,7 @@ namespace ElvaRo.WPF.Charting
                     lock (m_licenseLock)
                     {
                         iIdentifyResult = WM_PAINT;
-                        HandleChartMessage(MessageSeverity.Warning, MessageType.LicensingError, "LC1lic", String.Format("LC1lic2 {0}", m_iLicenseCode), "", false, null);
+                        OnChartMessage(MessageSeverity.Warning, MessageType.LicensingError, "LC1lic", String.Format("LC1lic2 {0}", m_iLicenseCode), "", false, null);
                     }
                 }
                 else
@@ -141,7 +141,7 @@ namespace ElvaRo.WPF.Charting
                 lock (m_licenseLock)
                 {
                     iIdentifyResult = WM_PAINT;
-                    HandleChartMessage(MessageSeverity.RecoverableError, MessageType.LicensingError, "LC1lic", String.Format("LC1lic3 {0}", m_iLicenseCode), "", false, null);
+                    OnChartMessage(MessageSeverity.RecoverableError, MessageType.LicensingError, "LC1lic", String.Format("LC1lic3 {0}", m_iLicenseCode), "", false, null);
                 }
             }
             if (m_hasIdentifyLicenseFailedPermanently)
@@ -151,7 +151,7 @@ namespace ElvaRo.WPF.Charting
                     lock (m_licenseLock)
                     {
                         iIdentifyResult = WM_PAINT;
-                        HandleChartMessage(MessageSeverity.Warning, MessageType.LicensingError, "LC1lic", String.Format("LC1lic2 {0}", m_iLicenseCode), "", false, null);
+                        OnChartMessage(MessageSeverity.Warning, MessageType.LicensingError, "LC1lic", String.Format("LC1lic2 {0}", m_iLicenseCode), "", false, null);
                     }
                 }
                 // A FeatureNumberTraderPro result is cleared to 0 during the first 4000 ms after
@@ -756,28 +756,28 @@ namespace ElvaRo.WPF.Charting
                     if (m_rd != null && !m_rd.IsValidDevice())
                         RecreateRenderDevice();
                     else
-                        HandleChartMessage(MessageSeverity.RecoverableError, MessageType.NullReference, ex.Source, ex.Message, ex.StackTrace, false, ex);
+                        OnChartMessage(MessageSeverity.RecoverableError, MessageType.NullReference, ex.Source, ex.Message, ex.StackTrace, false, ex);
                 }
                 else if (ex is SharpDX.SharpDXException)
                 {
                     SharpDX.SharpDXException ex2 = (ex as SharpDX.SharpDXException);
                     SharpDX.CompilationException ex3 = (ex as SharpDX.CompilationException);
                     if (ex3 != null)
-                        HandleChartMessage(MessageSeverity.RecoverableError, MessageType.ShaderLoadingFailed, ex3.Source, ex3.Message, ex.StackTrace, false, ex);
+                        OnChartMessage(MessageSeverity.RecoverableError, MessageType.ShaderLoadingFailed, ex3.Source, ex3.Message, ex.StackTrace, false, ex);
                     else if (ex2 != null && ex2.ResultCode == SharpDX.Result.OutOfMemory)
-                        HandleChartMessage(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, ex2.Source, ex2.Message, ex.StackTrace, false, ex2);
+                        OnChartMessage(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, ex2.Source, ex2.Message, ex.StackTrace, false, ex2);
                     else
-                        HandleChartMessage(MessageSeverity.RecoverableError, MessageType.EngineReinitialization, ex.Source, "I co, ty nam zrobisz: " + ex.Message, ex.StackTrace, false, ex);
+                        OnChartMessage(MessageSeverity.RecoverableError, MessageType.EngineReinitialization, ex.Source, "I co, ty nam zrobisz: " + ex.Message, ex.StackTrace, false, ex);
                     RecreateRenderDevice();
                 }
                 else if (ex is RenderDeviceException)
                 {
-                    HandleChartMessage(MessageSeverity.RecoverableError, MessageType.EngineReinitialization, ex.Source, "I co, ty nam zrobisz: " + ex.Message, ex.StackTrace, false, ex);
+                    OnChartMessage(MessageSeverity.RecoverableError, MessageType.EngineReinitialization, ex.Source, "I co, ty nam zrobisz: " + ex.Message, ex.StackTrace, false, ex);
                     RecreateRenderDevice();
                 }
                 else
                 {
-                    HandleChartMessage(MessageSeverity.RecoverableError, MessageType.Unknown, ex.Source, ex.Message, ex.StackTrace, false, ex);
+                    OnChartMessage(MessageSeverity.RecoverableError, MessageType.Unknown, ex.Source, ex.Message, ex.StackTrace, false, ex);
                 }
             }
 
@@ -795,7 +795,7 @@ namespace ElvaRo.WPF.Charting
                     // marker. Otherwise a SharpDXException always recreates the device, and other
                     // exceptions recreate it unless recreation is already pending.
                     bool use1 = (m_lastMessageType == MessageType.D3DImageInitFailed);
-                    HandleChartMessage(MessageSeverity.RecoverableError, MessageType.Unknown, ex1.Source, ex1.Message, ex1.StackTrace, false, ex1);
+                    OnChartMessage(MessageSeverity.RecoverableError, MessageType.Unknown, ex1.Source, ex1.Message, ex1.StackTrace, false, ex1);
                     if (use1)
                         m_lastMessageType = MessageType.Unknown;
                     else if (ex1 is SharpDX.SharpDXException)
@@ -842,7 +842,7 @@ namespace ElvaRo.WPF.Charting
                         }
                         else
                         {
-                            HandleChartMessage(MessageSeverity.Warning, MessageType.EventSystemError, this, "LCEVD1", "", false, null);
+                            OnChartMessage(MessageSeverity.Warning, MessageType.EventSystemError, this, "LCEVD1", "", false, null);
                         }
                     }
 

@@ -77,7 +77,7 @@ namespace ElvaRo.WPF.Charting
                         // closer. This relies on X growing with the index: for a cursor at 5.2 and
                         // points at 4, 5, 6 the distances go 1.2, 0.2, 0.8, so the scan stops at 6
                         // and keeps 5.
-                        for (int index = lineResult.MinIndex + 1; index < pointLineSeries.rbflq; index++)
+                        for (int index = lineResult.MinIndex + 1; index < pointLineSeries.m_iPointCount; index++)
                         {
                             double dist = pointLineSeries.m_pointsType == PointsType.Points ? Math.Abs(pointLineSeries.m_points[index].X - cursor.m_dXValue) : Math.Abs(pointLineSeries.m_pointsWithErrors[index].X - cursor.m_dXValue);
                             // The comparison is strict, so when two points are equally close the
@@ -101,12 +101,12 @@ namespace ElvaRo.WPF.Charting
                     lineResult.MinIndex = nearestIndex;
                     if (pointLineSeries.m_pointsType == PointsType.Points)
                     {
-                        top = bottom = pointLineSeries.m_axisY.ValueToCoordPx(pointLineSeries.m_points[nearestIndex].Y);
+                        top = bottom = pointLineSeries.m_axisY.ValueToCoordNonDPI(pointLineSeries.m_points[nearestIndex].Y);
                         lineResult.NearestX = (int)pointLineSeries.m_axisX.ValueToCoordPx(pointLineSeries.m_points[nearestIndex].X, false, null);
                     }
                     else
                     {
-                        top = bottom = pointLineSeries.m_axisY.ValueToCoordPx(pointLineSeries.m_pointsWithErrors[nearestIndex].Y);
+                        top = bottom = pointLineSeries.m_axisY.ValueToCoordNonDPI(pointLineSeries.m_pointsWithErrors[nearestIndex].Y);
                         lineResult.NearestX = (int)pointLineSeries.m_axisX.ValueToCoordPx(pointLineSeries.m_pointsWithErrors[nearestIndex].X, false, null);
                     }
                     // The coordinates are overwritten only when the scan moved to another point.
@@ -139,7 +139,7 @@ namespace ElvaRo.WPF.Charting
                     int sampleIndex = (int)((cursor.m_dXValue - sampleSeries.m_dFirstSampleTimeStamp) * sampleSeries.m_dSamplingFrequency + 0.5);
                     // Nothing is recomputed when the solve already landed on this sample. In that
                     // case the nearest-value outputs are never updated for sample data series.
-                    if (lineResult.MinIndex != sampleIndex && 0 <= sampleIndex && sampleIndex < sampleSeries.rbflq)
+                    if (lineResult.MinIndex != sampleIndex && 0 <= sampleIndex && sampleIndex < sampleSeries.m_iPointCount)
                     {
                         // The pixel X is derived from the sample index and not from the cursor, so
                         // the mark sits exactly on the sample: time = index / frequency + first
@@ -202,7 +202,7 @@ namespace ElvaRo.WPF.Charting
                     int blockIndex = (int)((cursor.m_dXValue - blockSeries.m_dFirstSampleTimeStamp) * blockSeries.m_dSamplingFrequency);
                     // Only blockIndex is checked against the count; blockIndex + 1 can be chosen
                     // even when it equals the count.
-                    if (0 <= blockIndex && blockIndex < blockSeries.rbflq)
+                    if (0 <= blockIndex && blockIndex < blockSeries.m_iPointCount)
                     {
                         float coordAtIndex = (float)Math.Round(axisX.ValueToCoordPx(blockIndex / blockSeries.m_dSamplingFrequency + blockSeries.m_dFirstSampleTimeStamp, axisMin, axisMax));
                         float coordAtNext = (float)Math.Round(axisX.ValueToCoordPx((blockIndex + 1) / blockSeries.m_dSamplingFrequency + blockSeries.m_dFirstSampleTimeStamp, axisMin, axisMax));
@@ -252,7 +252,7 @@ namespace ElvaRo.WPF.Charting
                     }
                     // GetPointAtIndex returns a point even for an index out of range, so this
                     // check guards the coordinate and nearest-value updates.
-                    if (0 <= pointIndex && pointIndex < liteSeries.rbflq)
+                    if (0 <= pointIndex && pointIndex < liteSeries.m_iPointCount)
                     {
                         if (lineResult.SolveStatus != LineSeriesSolveStatus.OK)
                         {
@@ -642,7 +642,7 @@ namespace ElvaRo.WPF.Charting
                 m_renderOptions.UpdateType = updateType;
             }
             rbjif();
-            tawau previousRenderType = rbiwq;
+            ElvaRo.Common.InternalEnums.Destination previousRenderType = rbiwq;
             // The unscaled sizes are saved before they are divided for DPI, so that the finally
             // block can restore them.
             rbixh = rbixd;
@@ -650,7 +650,7 @@ namespace ElvaRo.WPF.Charting
             // Only the rbhwf render kind is scaled down, and only when the X DPI factor is not 1.
             // Sizes are then worked in device-independent units; for example, 1920 pixels at 1.5
             // gives 1280.
-            bool scaleDpi = renderTarget.rbhkf == tawau.rbhwf && global::ElvaRo.WPF.BindableCharting.DpiHelper.DpiXFactor != 1f;
+            bool scaleDpi = renderTarget.rbhkf == ElvaRo.Common.InternalEnums.Destination.FileSVG && global::ElvaRo.WPF.BindableCharting.DpiHelper.DpiXFactor != 1f;
             if (scaleDpi)
             {
                 rbixd = (int)(rbixd / global::ElvaRo.WPF.BindableCharting.DpiHelper.DpiXFactor);
@@ -688,7 +688,7 @@ namespace ElvaRo.WPF.Charting
                 rbiwh = true;
                 // For rbhwb the drawing is offset by rbixx. Other kinds clear the clip and the
                 // target and reset the transform.
-                if (rbiwq == tawau.rbhwb)
+                if (rbiwq == ElvaRo.Common.InternalEnums.Destination.Print)
                 {
                     if (rbjfx.rbhlj != null)
                     {
@@ -736,7 +736,7 @@ namespace ElvaRo.WPF.Charting
                     m_viewXY.rbluo = m_viewXY.rblnt();
                     if (!axisLayout.m_bAutoAdjustMargins && 1 < rbixd && 1 < rbixc)
                     {
-                        rbikp(MessageSeverity.Information, MessageType.InvalidPropertySetting, this, tawgm.rbqwg(78499), "", false, null);
+                        OnChartMessage(MessageSeverity.Information, MessageType.InvalidPropertySetting, this, tawgm.rbqwg(78499), "", false, null);
                     }
                     rbjtu();
                     return;
@@ -774,7 +774,7 @@ namespace ElvaRo.WPF.Charting
                 // The transform is saved here because the map drawing below may change it, and it
                 // is restored after the map.
                 System.Drawing.Drawing2D.Matrix transform = null;
-                if (rbjfw.rbhkf == tawau.rbhwf)
+                if (rbjfw.rbhkf == ElvaRo.Common.InternalEnums.Destination.FileSVG)
                 {
                     transform = rbjfx.rbhlk.rbhdj;
                 }
@@ -826,7 +826,7 @@ namespace ElvaRo.WPF.Charting
                     rbjuv(false);
                     rbjed = true;
                 }
-                if (rbjfw.rbhkf == tawau.rbhwf)
+                if (rbjfw.rbhkf == ElvaRo.Common.InternalEnums.Destination.FileSVG)
                 {
                     rbjfx.rbhlk.rbhdj = transform;
                 }
@@ -935,7 +935,7 @@ namespace ElvaRo.WPF.Charting
                     }
                 }
                 rbjfx.rbhmu();
-                if (rbiwq == tawau.rbhwb)
+                if (rbiwq == ElvaRo.Common.InternalEnums.Destination.Print)
                 {
                     m_viewXY.rbluo = savedGraphArea;
                     if (rbiwd.m_tbMarginBorder.rbrjm())

@@ -108,7 +108,7 @@ namespace ElvaRo.WPF.Charting
                 {
                     // Depending on rbjfw.rbhkf, the graph area clip is set either before or after
                     // the clip-area mask.
-                    bool setClipFirst = (rbjfw.rbhkf != global::tawau.rbhwf);
+                    bool setClipFirst = (rbjfw.rbhkf != global::ElvaRo.Common.InternalEnums.Destination.FileSVG);
                     if (setClipFirst)
                     {
                         rbjfx.rbhmv(graphArea);
@@ -488,7 +488,7 @@ namespace ElvaRo.WPF.Charting
             {
                 yAxesLayout = m_viewXY.m_axisLayout.m_YAxesLayout;
             }
-            bool setClipFirst = (rbjfw.rbhkf != global::tawau.rbhwf);
+            bool setClipFirst = (rbjfw.rbhkf != global::ElvaRo.Common.InternalEnums.Destination.FileSVG);
             // The base clip rbjgb is set once before the loop. Per collection, the clip is then
             // set to that collection's graph area.
             rbjfx.rbhmv(rbjgb);
@@ -852,7 +852,7 @@ namespace ElvaRo.WPF.Charting
             {
                 // For any other setting, the title follows the Y value m_dAlignToValue, converted
                 // to pixels.
-                posY = axisY.ValueToCoordPx(title.m_dAlignToValue);
+                posY = axisY.ValueToCoordNonDPI(title.m_dAlignToValue);
                 vertAlign = Alignment.Center;
             }
             Alignment horizAlign;

@@ -98,7 +98,7 @@ namespace ElvaRo.WPF.Charting
 			ElvaRo.RenderingDefinitions.RectangleRD rectangleRD = new ElvaRo.RenderingDefinitions.RectangleRD((float)x, (float)y, (float)width, (float)height);
 			bool flag5 = false;
 			ElvaRo.RenderingDefinitions.RectangleRD empty = ElvaRo.RenderingDefinitions.RectangleRD.Empty;
-			this.rbjvw(rectangleRD, point, fill, true, empty, 0.0, BorderType.Inner, borderWidth, borderColor, borderColor, flag5);
+			this.FillShape(rectangleRD, point, fill, true, empty, 0.0, BorderType.Inner, borderWidth, borderColor, borderColor, flag5);
 			// boxRect always receives the clamped size. A caller that passed a smaller width or
 			// height gets back the minimum.
 			boxRect = new ElvaRo.RenderingDefinitions.RectangleRD((float)x, (float)y, (float)width, (float)height);
@@ -623,7 +623,7 @@ namespace ElvaRo.WPF.Charting
 						{
 							point = new ElvaRo.RenderingDefinitions.PointFloat((float)this.rbiyh.rbokn.m_pnLocation.m_dX, (float)(this.rbiyh.rbokn.m_pnLocation.m_dY + this.rbiyh.rbokn.Size.Height / 2.0));
 						}
-						this.m_rd.DrawString(this.rbizj, point, this.rbizk, this.rbizl, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, global::ElvaRo.RenderingDefinitions.Alignment.rbgfo);
+						this.m_rd.DrawString(this.rbizj, point, this.rbizk, this.rbizl, global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Far);
 					}
 				}
 			}
@@ -749,7 +749,7 @@ namespace ElvaRo.WPF.Charting
 				// alpha 220.
 				ElvaRo.RenderingDefinitions.PointFloat point = new ElvaRo.RenderingDefinitions.PointFloat(2f, 0f);
 				ElvaRo.RenderingDefinitions.ColorRD fontColourRD = ElvaRo.RenderingDefinitions.ColorRD.FromArgb(220, ElvaRo.RenderingDefinitions.ColorRD.LightGreen);
-				this.m_rd.DrawString(text, point, this.rbizi, fontColourRD, global::ElvaRo.RenderingDefinitions.Alignment.rbgfo, global::ElvaRo.RenderingDefinitions.Alignment.rbgfo);
+				this.m_rd.DrawString(text, point, this.rbizi, fontColourRD, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Far);
 			}
 		}
 
@@ -830,7 +830,7 @@ namespace ElvaRo.WPF.Charting
 				// The rectangle reaches one pixel past every edge, from -1 to width+1, so no
 				// unpainted seam remains at the borders.
 				ElvaRo.RenderingDefinitions.RectangleRD rectangle = new ElvaRo.RenderingDefinitions.RectangleRD(-1f, -1f, (float)(this.rbixd + 1), (float)(this.rbixc + 1));
-				this.rbjvv(rectangle, this.m_fillBackground, false, ElvaRo.RenderingDefinitions.RectangleRD.Empty);
+				this.FillShape(rectangle, this.m_fillBackground, false, ElvaRo.RenderingDefinitions.RectangleRD.Empty);
 			}
 		}
 
@@ -881,7 +881,7 @@ namespace ElvaRo.WPF.Charting
 					Fill fill = new Fill(null);
 					fill.m_color = annotation.m_shadow.m_color;
 					fill.m_enumGradientFillType = GradientFill.Solid;
-					this.rbjvw(rectangleRD, annotation.rbqru, fill, false, ElvaRo.RenderingDefinitions.RectangleRD.Empty, annotation.m_dAngle, BorderType.None, 0f, ElvaRo.RenderingDefinitions.ColorRD.Transparent, ElvaRo.RenderingDefinitions.ColorRD.Transparent, true);
+					this.FillShape(rectangleRD, annotation.rbqru, fill, false, ElvaRo.RenderingDefinitions.RectangleRD.Empty, annotation.m_dAngle, BorderType.None, 0f, ElvaRo.RenderingDefinitions.ColorRD.Transparent, ElvaRo.RenderingDefinitions.ColorRD.Transparent, true);
 					this.m_rd.DisableStencil();
 					this.m_rd.EnableAntiAlias(false);
 					fill.Dispose();
@@ -954,7 +954,7 @@ namespace ElvaRo.WPF.Charting
 					this.m_rd.EnableAntiAlias(false);
 				}
 				ElvaRo.RenderingDefinitions.RectangleRD rectangleRD2 = new ElvaRo.RenderingDefinitions.RectangleRD(point.X - size.Width / 2f, point.Y - size.Height / 2f, size.Width, size.Height);
-				this.rbjvw(rectangleRD2, annotation.rbqru, annotation.m_fill, false, ElvaRo.RenderingDefinitions.RectangleRD.Empty, annotation.m_dAngle, BorderType.None, 0f, ElvaRo.RenderingDefinitions.ColorRD.Transparent, ElvaRo.RenderingDefinitions.ColorRD.Transparent, true);
+				this.FillShape(rectangleRD2, annotation.rbqru, annotation.m_fill, false, ElvaRo.RenderingDefinitions.RectangleRD.Empty, annotation.m_dAngle, BorderType.None, 0f, ElvaRo.RenderingDefinitions.ColorRD.Transparent, ElvaRo.RenderingDefinitions.ColorRD.Transparent, true);
 				// The highlight is drawn when rbkpi is non-zero together with rbkpl, or when rbivs
 				// holds. It overlays the body with the highlight colour at alpha 100.
 				bool flag16 = (int)annotation.rbkpi != 0 && annotation.rbkpl || annotation.rbivs;
@@ -983,7 +983,7 @@ namespace ElvaRo.WPF.Charting
 						fill2.m_color = ElvaRo.RenderingDefinitions.ColorRD.FromArgb(100, color);
 						fill2.m_enumStyle = RectFillStyle.ColorOnly;
 						fill2.m_enumGradientFillType = GradientFill.Solid;
-						this.rbjvw(rectangleRD2, annotation.rbqru, fill2, false, ElvaRo.RenderingDefinitions.RectangleRD.Empty, annotation.m_dAngle, BorderType.None, 0f, ElvaRo.RenderingDefinitions.ColorRD.Transparent, ElvaRo.RenderingDefinitions.ColorRD.Transparent, true);
+						this.FillShape(rectangleRD2, annotation.rbqru, fill2, false, ElvaRo.RenderingDefinitions.RectangleRD.Empty, annotation.m_dAngle, BorderType.None, 0f, ElvaRo.RenderingDefinitions.ColorRD.Transparent, ElvaRo.RenderingDefinitions.ColorRD.Transparent, true);
 						fill2.Dispose();
 						fill2 = null;
 					}
@@ -1012,12 +1012,12 @@ namespace ElvaRo.WPF.Charting
 			{
 				// rbqsb is cleared before rbjyn runs, so labels from an earlier draw do not pile
 				// up.
-				annotation.rbqsb.Clear();
+				annotation.m_listBatchTexts.Clear();
 				this.RenderAnnotationText(annotation, point2, point3);
 				bool m_bLayerGrouping = annotation.m_bLayerGrouping;
 				if (m_bLayerGrouping)
 				{
-					groupedLabels.AddRange(annotation.rbqsb);
+					groupedLabels.AddRange(annotation.m_listBatchTexts);
 				}
 			}
 			// Handles are drawn when rbkpl holds or rbqqu is not rbqus. The value 50 is the
@@ -1085,7 +1085,7 @@ namespace ElvaRo.WPF.Charting
 					rectangle = annotation.rbqrm;
 				}
 				annotation.m_fillBorder.m_color = annotation.m_lineStyleBorder.m_color;
-				this.rbjvw(rectangle, new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f), annotation.m_fillBorder, false, ElvaRo.RenderingDefinitions.RectangleRD.Empty, 0.0, BorderType.None, 0f, ElvaRo.RenderingDefinitions.ColorRD.Transparent, ElvaRo.RenderingDefinitions.ColorRD.Transparent, true);
+				this.FillShape(rectangle, new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f), annotation.m_fillBorder, false, ElvaRo.RenderingDefinitions.RectangleRD.Empty, 0.0, BorderType.None, 0f, ElvaRo.RenderingDefinitions.ColorRD.Transparent, ElvaRo.RenderingDefinitions.ColorRD.Transparent, true);
 				this.m_rd.DisableStencil();
 			}
 		}

@@ -47,9 +47,9 @@ namespace ElvaRo.WPF.Charting
 
 				bool is_axis_locked = false;
 
-				if (title.rbiko is SeriesBaseXY)
+				if (title.m_Parent is SeriesBaseXY)
 				{
-					SeriesBaseXY sb = title.rbiko as SeriesBaseXY;
+					SeriesBaseXY sb = title.m_Parent as SeriesBaseXY;
 					// get x axis
 					if (sb.m_axisX != null)
 					{
@@ -65,7 +65,7 @@ namespace ElvaRo.WPF.Charting
 					//get y axis
 					if (sb.m_axisY != null)
 					{
-						axisXPos = sb.m_axisY.ValueToCoordPx(title.rbkqc.m_Y);
+						axisXPos = sb.m_axisY.ValueToCoordNonDPI(title.rbkqc.m_Y);
 					}
 					else
 					{
@@ -100,7 +100,7 @@ namespace ElvaRo.WPF.Charting
 				{
                     if(this.m_viewXY.m_listYAxes != null && m_viewXY.m_listYAxes.Count > 0)
 					{
-                        axisXPos = m_viewXY.m_listYAxes[0].ValueToCoordPx(title.rbkqc.m_Y);
+                        axisXPos = m_viewXY.m_listYAxes[0].ValueToCoordNonDPI(title.rbkqc.m_Y);
 					}
 					alignment = new PointFloat(axis.ValueToCoordPx(title.rbkqc.m_X, false,null) - title.rbgwz.Width / 2f, axisXPos);
 
@@ -206,7 +206,7 @@ namespace ElvaRo.WPF.Charting
 			// The mini scale length in pixels is the pixel distance between value 0 and the chosen
 			// step value. The sign depends on the axis direction, so it is made positive below.
 			int scaleWidth = (int)(axisX.ValueToCoordPx(axisY.m_miniScale.rblsm) - axisX.ValueToCoordPx(0.0));
-			int scaleHeight = (int)(axisY.ValueToCoordPx(axisY.m_miniScale.rblsn) - axisY.ValueToCoordPx(0.0));
+			int scaleHeight = (int)(axisY.ValueToCoordNonDPI(axisY.m_miniScale.rblsn) - axisY.ValueToCoordNonDPI(0.0));
 			if (scaleWidth < 0)
 			{
 				scaleWidth = -scaleWidth;
@@ -269,14 +269,14 @@ namespace ElvaRo.WPF.Charting
 				}
 				else
 				{
-					scaleY = axisY.ValueToCoordPx(axisY.m_miniScale.rblsr);
+					scaleY = axisY.ValueToCoordNonDPI(axisY.m_miniScale.rblsr);
 				}
 				scaleX += offsetX;
 				scaleY += offsetY;
 			}
 			else
 			{
-				scaleY = axisY.ValueToCoordPx(axisY.m_miniScale.rblsr);
+				scaleY = axisY.ValueToCoordNonDPI(axisY.m_miniScale.rblsr);
 			}
 			int lineWidth = 1;
 			int tickGap = 2;
@@ -539,7 +539,7 @@ namespace ElvaRo.WPF.Charting
 			borderPen.m_dWidth = m_viewXY.m_tbMarginBorder.m_iWidth;
 			borderPen.m_enumPattern = LinePattern.Solid;
 			borderPen.m_enumAntiAliasing = LineAntialias.None;
-			borderPen.rbkpg = SmartCloneFlags.Full;
+			borderPen.m_dashStyle = SmartCloneFlags.Full;
 			
 			// The border lines are drawn along their centre lines, so each edge moves half the
 			// width inward to keep the whole stroke inside rbluo. For example, a width of 3 moves
@@ -679,16 +679,16 @@ namespace ElvaRo.WPF.Charting
 				{
 					// The ToColor gradient type passes the main colour twice, which gives a solid
 					// fill. Any other type blends from m_color to rbive.
-					brush = this.rbjfx.rbhmq(rect, angle, fill.m_color, (fill.m_enumGradientFillType == GradientFillType.ToColor) ? fill.m_color : fill.rbive, gradientAngle);
+					brush = this.rbjfx.rbhmq(rect, angle, fill.m_color, (fill.m_enumGradientFillType == GradientFillType.ToColor) ? fill.m_color : fill.m_colorGradient, gradientAngle);
 				}
 				else
 				{
-					brush = this.rbjfx.rbhmq(center, position, width, height, (float)angle, fill.m_color, (fill.m_enumGradientFillType == GradientFillType.ToColor) ? fill.m_color : fill.rbive);
+					brush = this.rbjfx.rbhmq(center, position, width, height, (float)angle, fill.m_color, (fill.m_enumGradientFillType == GradientFillType.ToColor) ? fill.m_color : fill.m_colorGradient);
 				}
 			}
 			else
 			{
-				brush = this.rbjfx.rbhmq(rect, 0.0,fill.m_color,(fill.m_enumGradientFillType==GradientFillType.ToColor)? fill.m_color : fill.rbive, gradientAngle);
+				brush = this.rbjfx.rbhmq(rect, 0.0,fill.m_color,(fill.m_enumGradientFillType==GradientFillType.ToColor)? fill.m_color : fill.m_colorGradient, gradientAngle);
 			}
 			this.rbjfx.rbhme(brush, true);
 		}

@@ -26,8 +26,8 @@ namespace ElvaRo.WPF.Charting
         {
             SeriesBaseRound hoveredSeries = null;
             // Only round series count as hovered. Any other hovered object leaves this null.
-            if (this.m_viewSmith.rblol.rbgkq is SeriesBaseRound)
-                hoveredSeries = (SeriesBaseRound) this.m_viewSmith.rblol.rbgkq;
+            if (this.m_viewSmith.mibMouseOn.Item is SeriesBaseRound)
+                hoveredSeries = (SeriesBaseRound) this.m_viewSmith.mibMouseOn.Item;
             AxisSmith axis = this.m_viewSmith.Axis;
             // When the axis is hidden, its stored shapes are emptied, so the axis draw pass that
             // follows has nothing to draw for it.
@@ -599,13 +599,13 @@ namespace ElvaRo.WPF.Charting
                             if (this.m_viewXY.rblno != RectangleRD.Empty)
                             {
                                 if (this.m_viewXY.m_zoomPanOptions.m_zoomRectFill.m_enumStyle != RectFillStyle.NoFill)
-                                    this.rbjvv(this.m_viewXY.rblno, this.m_viewXY.m_zoomPanOptions.m_zoomRectFill, true, this.m_viewXY.rbluo);
+                                    this.FillShape(this.m_viewXY.rblno, this.m_viewXY.m_zoomPanOptions.m_zoomRectFill, true, this.m_viewXY.rbluo);
                                 this.m_rd.DrawWithDrawData(this.m_viewXY.rblnq);
                             }
                             if (this.m_viewXY.rblnp != RectangleRD.Empty && this.m_viewXY.m_zoomPanOptions.m_rightToLeftZoomAction != ZoomOutActionX.None)
                             {
                                 if (this.m_viewXY.m_zoomPanOptions.m_zoomOutRectFill.m_enumStyle != RectFillStyle.NoFill)
-                                    this.rbjvv(this.m_viewXY.rblnp, this.m_viewXY.m_zoomPanOptions.m_zoomOutRectFill, true, this.m_viewXY.rbluo);
+                                    this.FillShape(this.m_viewXY.rblnp, this.m_viewXY.m_zoomPanOptions.m_zoomOutRectFill, true, this.m_viewXY.rbluo);
                                 this.m_rd.DrawWithDrawData(this.m_viewXY.rblnq);
                                 this.m_rd.DrawWithDrawData(this.m_viewXY.rblnr);
                             }
@@ -614,7 +614,7 @@ namespace ElvaRo.WPF.Charting
                         // The map's redraw flags are cleared only when the renderer check passes
                         // and every map resource checked here exists. Otherwise the redraw carries
                         // over to the next frame.
-                        if (this.m_rd != null && this.m_rd.IsValidDevice() && this.m_viewXY != null && this.m_viewXY.m_listYAxes != null && this.m_viewXY.m_listXAxes != null && this.m_viewXY.m_map != null && this.m_viewXY.m_map.rbmou != null && this.m_viewXY.m_map.rbmov != null && this.m_viewXY.m_map.rborv != null)
+                        if (this.m_rd != null && this.m_rd.IsValidDevice() && this.m_viewXY != null && this.m_viewXY.m_listYAxes != null && this.m_viewXY.m_listXAxes != null && this.m_viewXY.m_map != null && this.m_viewXY.m_map.m_axisX != null && this.m_viewXY.m_map.m_axisY != null && this.m_viewXY.m_map.m_aLayers != null)
                         {
                             this.rbjed = false;
                             this.m_viewXY.m_map.rbose = false;

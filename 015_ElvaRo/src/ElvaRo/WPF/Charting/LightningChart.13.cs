@@ -29,7 +29,7 @@ namespace ElvaRo.WPF.Charting
 			// order. The sorted copy is a new list and the stored list is left unchanged.
 			foreach (global::ElvaRo.WPF.Charting.SeriesXY.PolygonSeries series in ((!this.m_viewXY.m_bApplyZIndex) ? this.m_viewXY.m_listPolygonSeries : global::System.Linq.Enumerable.ToList<global::ElvaRo.WPF.Charting.SeriesXY.PolygonSeries>(global::System.Linq.Enumerable.OrderBy<global::ElvaRo.WPF.Charting.SeriesXY.PolygonSeries, int>(this.m_viewXY.m_listPolygonSeries, (global::ElvaRo.WPF.Charting.SeriesXY.PolygonSeries sr) => sr.m_iZIndex))))
 			{
-				if (series.rbflq != 0 && series.m_iAssignXAxisIndex >= 0 && series.m_iAssignYAxisIndex >= 0)
+				if (series.m_iPointCount != 0 && series.m_iAssignXAxisIndex >= 0 && series.m_iAssignYAxisIndex >= 0)
 				{
 					if (!series.AssignHighlightingToProperAxis(this.m_viewXY))
 					{
@@ -142,13 +142,13 @@ namespace ElvaRo.WPF.Charting
 										{
 											if (0 <= index)
 											{
-												if (series.rbnwi != null && series.rbnwi.Count > 0 && series.rbnwi[index].rblaf.Count > 0)
+												if (series.rbnwi != null && series.rbnwi.Count > 0 && series.rbnwi[index].ListDrawData.Count > 0)
 												{
-													this.m_rd.DrawDataAsStencil(series.rbnwi[index].rblaf[0]);
+													this.m_rd.DrawDataAsStencil(series.rbnwi[index].ListDrawData[0]);
 												}
-												if (series.rbnwm != null && series.rbnwm.Count > 0 && series.rbnwm[index].rblaf.Count > 0)
+												if (series.rbnwm != null && series.rbnwm.Count > 0 && series.rbnwm[index].ListDrawData.Count > 0)
 												{
-													this.m_rd.DrawDataAsStencil(series.rbnwm[index].rblaf[0]);
+													this.m_rd.DrawDataAsStencil(series.rbnwm[index].ListDrawData[0]);
 												}
 												if (clipGeometry != null)
 												{
@@ -160,7 +160,7 @@ namespace ElvaRo.WPF.Charting
 												this.FillShape(series.rbnwo[index], series.m_fill, false, graphArea);
 												if (highlighted)
 												{
-													this.rbjvv(series.rbnwo[index], this.rbiwy, false, graphArea);
+													this.FillShape(series.rbnwo[index], this.rbiwy, false, graphArea);
 												}
 											}
 										}
@@ -175,7 +175,7 @@ namespace ElvaRo.WPF.Charting
 											this.FillShape(series.rbnwp, series.m_fill, false, graphArea);
 											if (highlighted)
 											{
-												this.rbjvv(series.rbnwp, this.rbiwy, false, graphArea);
+												this.FillShape(series.rbnwp, this.rbiwy, false, graphArea);
 											}
 										}
 										// The clip geometry is released through rbiae with the
@@ -186,9 +186,9 @@ namespace ElvaRo.WPF.Charting
 										// before the fill.
 										series.rbivr = highlighted;
 										global::ElvaRo.RenderingEngine.DrawData lineGeometry = null;
-										if (mode == 0 && series.rbnwk != null && series.rbnwk.Count > 0 && series.rbnwk[index].rblaf.Count > 0)
+										if (mode == 0 && series.rbnwk != null && series.rbnwk.Count > 0 && series.rbnwk[index].ListDrawData.Count > 0)
 										{
-											lineGeometry = series.rbnwk[index].rblaf[0];
+											lineGeometry = series.rbnwk[index].ListDrawData[0];
 										}
 										else if (mode == 1 && series.rbnwl != null)
 										{
@@ -410,7 +410,7 @@ namespace ElvaRo.WPF.Charting
 			{
 				this.m_rd.SetClipRect(graphArea);
 			}
-			this.rbjvw(titleRect, new global::ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f), title.m_fill, false, graphArea, title.m_dAngle, title.m_border.m_style, (float)title.m_border.m_dWidth, title.m_border.m_color1, title.m_border.m_color2, false);
+			this.FillShape(titleRect, new global::ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f), title.m_fill, false, graphArea, title.m_dAngle, title.m_border.m_style, (float)title.m_border.m_dWidth, title.m_border.m_color1, title.m_border.m_color2, false);
 			if (title.m_shadow.m_style == global::ElvaRo.WPF.Charting.TextShadowStyle.DropShadow)
 			{
 				global::ElvaRo.RenderingDefinitions.PointFloat shadowPosition = new global::ElvaRo.RenderingDefinitions.PointFloat(x + (float)title.m_shadow.m_offset.m_iX, y + (float)title.m_shadow.m_offset.m_iY);
@@ -453,7 +453,7 @@ namespace ElvaRo.WPF.Charting
 			}
 			// The highlight colour is used only when the mouse is over this title and the title
 			// has highlighting enabled.
-			if (this.m_viewXY.rblol.rbgkq == title && title.m_mouseHighlight != global::ElvaRo.WPF.Charting.Highlight.None)
+			if (this.m_viewXY.mibMouseOn.Item == title && title.m_mouseHighlight != global::ElvaRo.WPF.Charting.Highlight.None)
 			{
 				label.m_color = this.rbjwa(title);
 			}
@@ -567,14 +567,14 @@ namespace ElvaRo.WPF.Charting
 									global::ElvaRo.RenderingEngine.DrawData lines = null;
 									if (mode == 0 && collection.rbnqr != null)
 									{
-										foreach (global::tawdy segment in collection.rbnqr)
+										foreach (global::ElvaRo.WPF.Charting.PagedDrawData segment in collection.rbnqr)
 										{
 											// In segmented drawing, only the first cached segment
 											// matching the axis value rbqiv is drawn. Otherwise
 											// the first segment is taken.
-											if (!segmented || segment.rbgwp(collection.m_axisX.m_activeAxisRange))
+											if (!segmented || segment.Contains(collection.m_axisX.m_activeAxisRange))
 											{
-												lines = segment.rblaf[0];
+												lines = segment.ListDrawData[0];
 												break;
 											}
 										}

@@ -69,9 +69,9 @@ namespace ElvaRo.WPF.Charting
                 return;
             }
 
-            map.rbmou = (m_viewXY.m_listXAxes != null) ? m_viewXY.m_listXAxes[map.m_iXAxisIndex] : null;
-            map.rbmov = (m_viewXY.m_listYAxes != null) ? m_viewXY.m_listYAxes[map.m_iYAxisIndex] : null;
-            AxisY axY = map.rbmov;
+            map.m_axisX = (m_viewXY.m_listXAxes != null) ? m_viewXY.m_listXAxes[map.m_iXAxisIndex] : null;
+            map.m_axisY = (m_viewXY.m_listYAxes != null) ? m_viewXY.m_listYAxes[map.m_iYAxisIndex] : null;
+            AxisY axY = map.m_axisY;
             float y0, height;
             axY.GetGraphSegmentTopAndHeight(out y0, out height);
             if (m_viewXY.rblnu != View2D.fifsw.rbloa)
@@ -85,12 +85,12 @@ namespace ElvaRo.WPF.Charting
 
             // X bounds are stored maximum first, unlike Y; the assignments cross on purpose as
             // they stand.
-            map.rborx = map.rbmou.m_dMaximum;
-            map.rborw = map.rbmou.m_dMinimum;
+            map.rborx = map.m_axisX.m_dMaximum;
+            map.rborw = map.m_axisX.m_dMinimum;
             map.rbory = axY.m_dMinimum;
             map.rborz = axY.m_dMaximum;
 
-            AxisX axX = map.rbmou;
+            AxisX axX = map.m_axisX;
             double min_longitude_abs = axX.m_dMinimum;
             double max_longitude_abs = axX.m_dMaximum;
             double min_latitude_abs = axY.m_dMinimum;
@@ -123,7 +123,7 @@ namespace ElvaRo.WPF.Charting
                     continue;
                 }
 
-                if (!map.rborv[k].m_bVisible)
+                if (!map.m_aLayers[k].m_bVisible)
                 {
                     continue;
                 }
@@ -206,7 +206,7 @@ namespace ElvaRo.WPF.Charting
                                 !(num4 < m_viewXY.rblup.Top) && !(m_viewXY.rblup.Bottom < num4))
                             {
                                 global::ElvaRo.RenderingDefinitions.SharedFont shadow = mapItemTitle.rbgjr;
-                                global::ElvaRo.RenderingDefinitions.BatchTextDrawItem viewNodeText = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(city2, mapItemTitle, city2.m_strName, new ElvaRo.RenderingDefinitions.PointFloat(num3, num4), shadow, mapItemTitle.m_color, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, mapItemTitle.m_dAngle, ref city2.rbkue);
+                                global::ElvaRo.RenderingDefinitions.BatchTextDrawItem viewNodeText = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(city2, mapItemTitle, city2.m_strName, new ElvaRo.RenderingDefinitions.PointFloat(num3, num4), shadow, mapItemTitle.m_color, global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Center, mapItemTitle.m_dAngle, ref city2.rbkue);
                                 // The label size is measured once per city and cached; the shadow
                                 // widens it by the offset for a drop shadow or by 2 pixels for
                                 // high contrast.
@@ -261,7 +261,7 @@ namespace ElvaRo.WPF.Charting
                         global::ElvaRo.RenderingEngine.DrawData shapeCity = null;
                         m_rd.MakeShapeListDrawData(ref shapeCity, lists_points[i].ToArray(),
                             ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(style),
-                            !m_viewXY.m_map.m_bMouseInteraction, false, null, PointColoringTarget.Off);
+                            !m_viewXY.m_map.m_bMouseInteraction, false, null, PointColoringTarget.Off.ToRenderingType());
                         rbjej.Add(shapeCity);
                     }
                 }
@@ -295,13 +295,13 @@ namespace ElvaRo.WPF.Charting
         /// </summary>
         private Line[] rbjve(int layerIndex, Map map, AxisY axisY, float y0, float height, double min_longitude_abs, double max_longitude_abs, double min_latitude_abs, double max_latitude_abs, List<Line> filledLines, ref bool valid)
         {
-            if (filledLines == null || filledLines.Count == 0 || map.rborv[layerIndex] is PointLayer)
+            if (filledLines == null || filledLines.Count == 0 || map.m_aLayers[layerIndex] is PointLayer)
             {
                 return null;
             }
-            LineLayer layer = map.rborv[layerIndex] as LineLayer;
-            RegionLayer layer2 = map.rborv[layerIndex] as RegionLayer;
-            AxisX axisX = map.rbmou;
+            LineLayer layer = map.m_aLayers[layerIndex] as LineLayer;
+            RegionLayer layer2 = map.m_aLayers[layerIndex] as RegionLayer;
+            AxisX axisX = map.m_axisX;
             ViewAspectRatio aspectRatio = this.m_viewXY.m_zoomPanOptions.m_aspectRatio.m_aspectRatio;
             // layer is taken as a LineLayer here even though region layers are also handled below.
             if (layer.m_lineDrawStyle == Map.DrawStyle.Off)
@@ -405,7 +405,7 @@ namespace ElvaRo.WPF.Charting
                             labelAngle = MathRoutines.RadiansAsDegrees(Math.Atan(Math.Tan(MathRoutines.DegreesAsRadians(labelAngle)) * ratio));
                             // With a reversed Y axis the label is mirrored vertically by negating
                             // the sine.
-                            if (map.rbmov.m_bReversed)
+                            if (map.m_axisY.m_bReversed)
                             {
                                 double d = MathRoutines.DegreesAsRadians(labelAngle);
                                 double x = Math.Cos(d);
@@ -413,7 +413,7 @@ namespace ElvaRo.WPF.Charting
                             }
                         }
 
-                        global::ElvaRo.RenderingDefinitions.BatchTextDrawItem viewNodeText = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(line, null, line.m_strName, nodeAbsPosition.ToRenderingType(), itemText, black, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, labelAngle, ref line.rbkue);
+                        global::ElvaRo.RenderingDefinitions.BatchTextDrawItem viewNodeText = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(line, null, line.m_strName, nodeAbsPosition.ToRenderingType(), itemText, black, global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Center, labelAngle, ref line.rbkue);
                         // Once any line in the layer needs a new label measurement, valid stays
                         // true and every later label in the layer is remeasured too.
                         valid |= line.rboll;
@@ -538,7 +538,7 @@ namespace ElvaRo.WPF.Charting
                     for (int k = 0; k < num9; k++)
                     {
                         line.rbmjj[k] = this.m_rd.MakeLineDrawData(list[k], false, (float)style.m_dWidth, ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(style.m_enumPattern), 
-                            style.m_iPatternScale, (ElvaRo.RenderingDefinitions.LineAntialias)style.m_enumAntiAliasing, style.m_color.ToArgb(), style.rbkpg, true, false, false);
+                            style.m_iPatternScale, (ElvaRo.RenderingDefinitions.LineAntialias)style.m_enumAntiAliasing, style.m_color.ToArgb(), style.m_dashStyle, true, false, false);
                     }
 
                     // Restores the saved width so the next line, and later passes, scale from the

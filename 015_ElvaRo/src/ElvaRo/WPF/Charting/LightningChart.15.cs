@@ -24,10 +24,10 @@ namespace ElvaRo.WPF.Charting
             global::System.Single minY = global::System.Single.MaxValue;
             global::System.Single maxX = global::System.Single.MinValue;
             global::System.Single maxY = global::System.Single.MinValue;
-            global::ElvaRo.WPF.Charting.Maps.MapLayer layer = map.rborv[iLayerIndex];
-            global::ElvaRo.WPF.Charting.Axes.AxisX axisX = map.rbmou;
+            global::ElvaRo.WPF.Charting.Maps.MapLayer layer = map.m_aLayers[iLayerIndex];
+            global::ElvaRo.WPF.Charting.Axes.AxisX axisX = map.m_axisX;
             global::ElvaRo.WPF.Charting.ViewAspectRatio aspectRatio = global::ElvaRo.WPF.Charting.ViewAspectRatio.Off;
-            if ((map.rbiko != null) && (map.rbltd.m_zoomPanOptions != null))
+            if ((map.m_Parent != null) && (map.rbltd.m_zoomPanOptions != null))
             {
                 aspectRatio = map.rbltd.m_zoomPanOptions.m_aspectRatio.m_aspectRatio;
             }
@@ -93,8 +93,8 @@ namespace ElvaRo.WPF.Charting
             if (bShowTitle)
             {
                 global::ElvaRo.RenderingDefinitions.PointFloat[] centerPoints = new global::ElvaRo.RenderingDefinitions.PointFloat[1] { global::tawak.rbfms(region.rbobi) };
-                global::ElvaRo.RenderingDefinitions.PointFloat titlePosition = m_viewXY.rblxy(centerPoints, renderDimensionX, renderDimensionY, dX1, dX2, map.rbmou, axisY)[0];
-                global::ElvaRo.RenderingDefinitions.BatchTextDrawItem titleItem = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(region, null, region.m_strName, titlePosition, titleFont, titleColor, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, titleAngle, ref region.rbkue);
+                global::ElvaRo.RenderingDefinitions.PointFloat titlePosition = m_viewXY.rblxy(centerPoints, renderDimensionX, renderDimensionY, dX1, dX2, map.m_axisX, axisY)[0];
+                global::ElvaRo.RenderingDefinitions.BatchTextDrawItem titleItem = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(region, null, region.m_strName, titlePosition, titleFont, titleColor, global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Center, titleAngle, ref region.rbkue);
                 // A title flagged by its region forces a new measurement even when the caller
                 // passed false. The flag is passed back through the ref parameter, so later
                 // regions are measured again as well.
@@ -164,7 +164,7 @@ namespace ElvaRo.WPF.Charting
                                 // bChanges without adding a renderable.
                                 if (region.rboxo == null)
                                 {
-                                    screenPoints = m_viewXY.rblxy(linePoints, renderDimensionX, renderDimensionY, dX1, dX2, map.rbmou, axisY);
+                                    screenPoints = m_viewXY.rblxy(linePoints, renderDimensionX, renderDimensionY, dX1, dX2, map.m_axisX, axisY);
                                     // The bounds are taken after the renderer adjusts the points,
                                     // so they match what is drawn.
                                     screenPoints = m_rd.RemoveSubsequentDuplicatePoints(screenPoints);
@@ -196,7 +196,7 @@ namespace ElvaRo.WPF.Charting
                                 {
                                     if (screenPoints != null)
                                     {
-                                        lineRenderables.Add(m_rd.MakeLineDrawData(screenPoints, false, (global::System.Single)lineStyle.m_dWidth, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(lineStyle.m_enumPattern), lineStyle.m_iPatternScale, (global::ElvaRo.RenderingDefinitions.LineAntialias)lineStyle.m_enumAntiAliasing, lineStyle.m_color.ToArgb(), lineStyle.rbkpg, true, false, false));
+                                        lineRenderables.Add(m_rd.MakeLineDrawData(screenPoints, false, (global::System.Single)lineStyle.m_dWidth, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(lineStyle.m_enumPattern), lineStyle.m_iPatternScale, (global::ElvaRo.RenderingDefinitions.LineAntialias)lineStyle.m_enumAntiAliasing, lineStyle.m_color.ToArgb(), lineStyle.m_dashStyle, true, false, false));
                                         region.rboxs.Add(screenPoints.ToChartType());
                                     }
                                     bChanges |= true;
@@ -590,7 +590,7 @@ namespace ElvaRo.WPF.Charting
             {
                 m_color = lineStyle.m_color,
                 m_enumAntiAliasing = lineStyle.m_enumAntiAliasing,
-                rbkpg = lineStyle.rbkpg,
+                m_dashStyle = lineStyle.m_dashStyle,
                 m_enumPattern = lineStyle.m_enumPattern,
                 m_dWidth = lineStyle.m_dWidth,
                 m_iPatternScale = lineStyle.m_iPatternScale
@@ -635,29 +635,29 @@ namespace ElvaRo.WPF.Charting
                 return;
             }
             // The layers are loaded once on demand. The second check covers a load that fails.
-            if (map.rborv == null)
+            if (map.m_aLayers == null)
             {
                 rbjed = true;
                 rbjvd();
             }
-            if (map.rborv == null)
+            if (map.m_aLayers == null)
             {
                 rbjed = true;
                 return;
             }
-            if (map.rbmou == null)
+            if (map.m_axisX == null)
             {
                 rbjed = true;
                 return;
             }
-            if (map.rbmov == null)
+            if (map.m_axisY == null)
             {
                 rbjed = true;
                 return;
             }
             // The flag chosen here depends only on the Y axis reversal. In rbjvl the X axis
             // reversal is combined in as well.
-            if (map.rbmov.m_bReversed)
+            if (map.m_axisY.m_bReversed)
             {
                 m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.CullMode, global::ElvaRo.RenderingDefinitions.Cull.None);
             }
@@ -670,7 +670,7 @@ namespace ElvaRo.WPF.Charting
             if (map.m_drawOptimization == global::ElvaRo.WPF.Charting.Maps.Map.RenderingOptimization.CombinedLayers)
             {
                 m_rd.SetClipRect(m_viewXY.rbluo);
-                rbjvn(map, 0, map.rborv.Length - 1);
+                rbjvn(map, 0, map.m_aLayers.Length - 1);
             }
             else
             {
@@ -717,22 +717,22 @@ namespace ElvaRo.WPF.Charting
             {
                 return;
             }
-            if (map.rborv == null)
+            if (map.m_aLayers == null)
             {
                 rbjed = true;
                 rbjvd();
             }
-            if (map.rborv == null)
+            if (map.m_aLayers == null)
             {
                 rbjed = true;
                 return;
             }
-            if (map.rbmou == null)
+            if (map.m_axisX == null)
             {
                 rbjed = true;
                 return;
             }
-            if (map.rbmov == null)
+            if (map.m_axisY == null)
             {
                 rbjed = true;
                 return;
@@ -740,11 +740,11 @@ namespace ElvaRo.WPF.Charting
             // Layers below this index are drawn before the X axes' content, and the rest after it.
             // A value of 0 puts every layer after the content.
             var splitLayerIndex = map.m_iRenderIntensitySeriesBeforeLayerIndex;
-            var flag = map.m_mapType != global::ElvaRo.WPF.Charting.Maps.Map.MapType.None && map.rborv != null;
+            var flag = map.m_mapType != global::ElvaRo.WPF.Charting.Maps.Map.MapType.None && map.m_aLayers != null;
             if (flag)
             {
                 m_rd.SetClipRect(m_viewXY.rblup);
-                if (map.rbmov.m_bReversed ^ map.rbmou.m_bReversed)
+                if (map.m_axisY.m_bReversed ^ map.m_axisX.m_bReversed)
                 {
                     m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.CullMode, global::ElvaRo.RenderingDefinitions.Cull.None);
                 }
@@ -832,7 +832,7 @@ namespace ElvaRo.WPF.Charting
             if (flag)
             {
                 m_rd.SetClipRect(m_viewXY.rblup);
-                if (map.rbmov.m_bReversed ^ map.rbmou.m_bReversed)
+                if (map.m_axisY.m_bReversed ^ map.m_axisX.m_bReversed)
                 {
                     m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.CullMode, global::ElvaRo.RenderingDefinitions.Cull.None);
                 }
@@ -840,7 +840,7 @@ namespace ElvaRo.WPF.Charting
                 {
                     m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.CullMode, global::ElvaRo.RenderingDefinitions.Cull.Counterclockwise);
                 }
-                rbjvp(map, splitLayerIndex, map.rborv.Length - 1);
+                rbjvp(map, splitLayerIndex, map.m_aLayers.Length - 1);
                 rbjvo(map);
             }
         }
@@ -866,7 +866,7 @@ namespace ElvaRo.WPF.Charting
             // The visible items are prepared first, and the highlight is drawn last so it appears
             // on top of the layers.
             rbjvq(map);
-            rbjvp(map, 0, map.rborv.Length - 1);
+            rbjvp(map, 0, map.m_aLayers.Length - 1);
             rbjvo(map);
         }
 

@@ -495,7 +495,7 @@ namespace ElvaRo.WPF.Charting
                     }
                     existingRect.X = existing.m_pnLocation.X - existingRect.Width / 2f;
                     existingRect.Y = existing.m_pnLocation.Y;
-                    if (labelRect.rbgws(existingRect))
+                    if (labelRect.IntersectsWith(existingRect))
                     {
                         overlaps = true;
                         break;

@@ -62,7 +62,7 @@ namespace ElvaRo.WPF.Charting
                     if (freeDrawData)
                     {
                         visibleSeries.FreeDrawData(false);
-                        visibleSeries.rbobv();
+                        visibleSeries.FreeDrawData();
                     }
 
                     anyVisible = true;

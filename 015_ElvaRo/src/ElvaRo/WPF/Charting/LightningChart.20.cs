@@ -97,7 +97,7 @@ namespace ElvaRo.WPF.Charting
             // A scrolling axis forces a full rebuild when fewer points are shown than available,
             // or when the last drawn xMax differs from the requested one. flag3 also makes every
             // sample list be re-emitted below.
-            if ((series.rbneh < series.rbflq - 1 && axisX.rbqiq) || (series.rbntw != xMax && axisX.rbqiq))
+            if ((series.rbneh < series.m_iPointCount - 1 && axisX.rbqiq) || (series.rbntw != xMax && axisX.rbqiq))
             {
                 flag = true;
                 flag3 = true;
@@ -112,7 +112,7 @@ namespace ElvaRo.WPF.Charting
                 int num3 = 1;
                 // Both this branch and the default give 1. Only segment 1 with no stored fill data
                 // switches to 2.
-                if (segmentIndex == 0 && series.rbnkc[segment].rblaf.Count == 0 && !series.m_bContinuousOverScaleBreak)
+                if (segmentIndex == 0 && series.rbnkc[segment].ListDrawData.Count == 0 && !series.m_bContinuousOverScaleBreak)
                 {
                     num3 = 1;
                 }
@@ -167,8 +167,8 @@ namespace ElvaRo.WPF.Charting
                                 this.m_rd.rbhna(ref series.rbnkp, samples, series.rbnkr, series.rbnkq, bReversed, (series.rbnkw || series.rbnkx), series.m_fill.m_color, series.m_fillReverse.m_color, ref series.rbnko);
                                 if (segmentIndex == 0)
                                 {
-                                    series.rbnkc[segment].rblad(series.rbnkp);
-                                    series.rbnke[segment].rblad(series.rbnko);
+                                    series.rbnkc[segment].AddDrawData(series.rbnkp);
+                                    series.rbnke[segment].AddDrawData(series.rbnko);
                                 }
                                 else
                                 {
@@ -202,7 +202,7 @@ namespace ElvaRo.WPF.Charting
                                         lineStyle.m_dWidth = series.m_lineStyle.m_dWidth + 2.0;
                                         lineStyle.m_enumPattern = series.m_lineStyle.m_enumPattern;
                                         lineStyle.m_iPatternScale = series.m_lineStyle.m_iPatternScale;
-                                        lineStyle.rbkpg = series.m_lineStyle.rbkpg;
+                                        lineStyle.m_dashStyle = series.m_lineStyle.m_dashStyle;
                                         lineStyle.m_enumAntiAliasing = series.m_lineStyle.m_enumAntiAliasing;
                                         LineStyle lineStyle2 = null;
                                         if (series.m_lineStyleLow != null)
@@ -211,7 +211,7 @@ namespace ElvaRo.WPF.Charting
                                             lineStyle2.m_dWidth = series.m_lineStyleLow.m_dWidth + 2.0;
                                             lineStyle2.m_enumPattern = series.m_lineStyleLow.m_enumPattern;
                                             lineStyle2.m_iPatternScale = series.m_lineStyleLow.m_iPatternScale;
-                                            lineStyle2.rbkpg = series.m_lineStyleLow.rbkpg;
+                                            lineStyle2.m_dashStyle = series.m_lineStyleLow.m_dashStyle;
                                             lineStyle2.m_enumAntiAliasing = series.m_lineStyleLow.m_enumAntiAliasing;
                                         }
                                         if (series.m_mouseHighlight == Highlight.Blink)
@@ -237,14 +237,14 @@ namespace ElvaRo.WPF.Charting
                                         List<global::ElvaRo.RenderingEngine.DrawData> list2 = null;
                                         if (lineStyle2 != null)
                                         {
-                                            list2 = this.m_rd.MakeLineDrawData(samples, m_bLineVisibleLow, m_bLineVisible, flag7, (float)lineStyle2.m_dWidth, ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(lineStyle2.m_enumPattern), lineStyle2.m_iPatternScale, (global::ElvaRo.RenderingDefinitions.LineAntialias)lineStyle2.m_enumAntiAliasing, lineStyle2.rbkpg, lineStyle2.m_color.ToArgb(), (float)lineStyle.m_dWidth, ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(lineStyle.m_enumPattern), lineStyle.m_iPatternScale, (global::ElvaRo.RenderingDefinitions.LineAntialias)lineStyle.m_enumAntiAliasing, lineStyle.rbkpg, lineStyle.m_color.ToArgb(), flag8);
+                                            list2 = this.m_rd.MakeLineDrawData(samples, m_bLineVisibleLow, m_bLineVisible, flag7, (float)lineStyle2.m_dWidth, ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(lineStyle2.m_enumPattern), lineStyle2.m_iPatternScale, (global::ElvaRo.RenderingDefinitions.LineAntialias)lineStyle2.m_enumAntiAliasing, lineStyle2.m_dashStyle, lineStyle2.m_color.ToArgb(), (float)lineStyle.m_dWidth, ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(lineStyle.m_enumPattern), lineStyle.m_iPatternScale, (global::ElvaRo.RenderingDefinitions.LineAntialias)lineStyle.m_enumAntiAliasing, lineStyle.m_dashStyle, lineStyle.m_color.ToArgb(), flag8);
                                         }
                                         else
                                         {
                                             // Without a low line style, the low line is disabled
                                             // and filler style values are passed in its place.
                                             // Only the high line parameters matter here.
-                                            list2 = this.m_rd.MakeLineDrawData(samples, false, m_bLineVisible, flag7, 1f, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, global::ElvaRo.RenderingDefinitions.LineAntialias.None, global::ElvaRo.RenderingDefinitions.LineJointMitering.Mitered, 0, (float)lineStyle.m_dWidth, ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(lineStyle.m_enumPattern), lineStyle.m_iPatternScale, (global::ElvaRo.RenderingDefinitions.LineAntialias)lineStyle.m_enumAntiAliasing, lineStyle.rbkpg, lineStyle.m_color.ToArgb(), flag8);
+                                            list2 = this.m_rd.MakeLineDrawData(samples, false, m_bLineVisible, flag7, 1f, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, global::ElvaRo.RenderingDefinitions.LineAntialias.None, global::ElvaRo.RenderingDefinitions.LineJointMitering.Mitered, 0, (float)lineStyle.m_dWidth, ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(lineStyle.m_enumPattern), lineStyle.m_iPatternScale, (global::ElvaRo.RenderingDefinitions.LineAntialias)lineStyle.m_enumAntiAliasing, lineStyle.m_dashStyle, lineStyle.m_color.ToArgb(), flag8);
                                         }
                                         // The temporary highlight styles are needed only for this
                                         // rbqyq call and are disposed right after.
@@ -263,11 +263,11 @@ namespace ElvaRo.WPF.Charting
                                             // are skipped, so an empty side adds nothing.
                                             if (list2[0] != null)
                                             {
-                                                series.rbnjy[segment].rblad(list2[0]);
+                                                series.rbnjy[segment].AddDrawData(list2[0]);
                                             }
                                             if (list2[1] != null)
                                             {
-                                                series.rbnka[segment].rblad(list2[1]);
+                                                series.rbnka[segment].AddDrawData(list2[1]);
                                             }
                                         }
                                         else
@@ -288,21 +288,21 @@ namespace ElvaRo.WPF.Charting
                                         List<global::ElvaRo.RenderingEngine.DrawData> list3 = null;
                                         if (series.m_lineStyleLow != null)
                                         {
-                                            list3 = this.m_rd.MakeLineDrawData(samples, m_bLineVisibleLow, m_bLineVisible, flag7, (float)series.m_lineStyleLow.m_dWidth, ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(series.m_lineStyleLow.m_enumPattern), series.m_lineStyleLow.m_iPatternScale, (global::ElvaRo.RenderingDefinitions.LineAntialias)series.m_lineStyleLow.m_enumAntiAliasing, series.m_lineStyleLow.rbkpg, series.m_lineStyleLow.m_color.ToArgb(), (float)series.m_lineStyle.m_dWidth, ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(series.m_lineStyle.m_enumPattern), series.m_lineStyle.m_iPatternScale, (global::ElvaRo.RenderingDefinitions.LineAntialias)series.m_lineStyle.m_enumAntiAliasing, series.m_lineStyle.rbkpg, series.m_lineStyle.m_color.ToArgb(), flag8);
+                                            list3 = this.m_rd.MakeLineDrawData(samples, m_bLineVisibleLow, m_bLineVisible, flag7, (float)series.m_lineStyleLow.m_dWidth, ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(series.m_lineStyleLow.m_enumPattern), series.m_lineStyleLow.m_iPatternScale, (global::ElvaRo.RenderingDefinitions.LineAntialias)series.m_lineStyleLow.m_enumAntiAliasing, series.m_lineStyleLow.m_dashStyle, series.m_lineStyleLow.m_color.ToArgb(), (float)series.m_lineStyle.m_dWidth, ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(series.m_lineStyle.m_enumPattern), series.m_lineStyle.m_iPatternScale, (global::ElvaRo.RenderingDefinitions.LineAntialias)series.m_lineStyle.m_enumAntiAliasing, series.m_lineStyle.m_dashStyle, series.m_lineStyle.m_color.ToArgb(), flag8);
                                         }
                                         else
                                         {
-                                            list3 = this.m_rd.MakeLineDrawData(samples, false, m_bLineVisible, flag7, 1f, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, global::ElvaRo.RenderingDefinitions.LineAntialias.None, global::ElvaRo.RenderingDefinitions.LineJointMitering.Mitered, 0, (float)series.m_lineStyle.m_dWidth, ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(series.m_lineStyle.m_enumPattern), series.m_lineStyle.m_iPatternScale, (global::ElvaRo.RenderingDefinitions.LineAntialias)series.m_lineStyle.m_enumAntiAliasing, series.m_lineStyle.rbkpg, series.m_lineStyle.m_color.ToArgb(), flag8);
+                                            list3 = this.m_rd.MakeLineDrawData(samples, false, m_bLineVisible, flag7, 1f, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, global::ElvaRo.RenderingDefinitions.LineAntialias.None, global::ElvaRo.RenderingDefinitions.LineJointMitering.Mitered, 0, (float)series.m_lineStyle.m_dWidth, ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(series.m_lineStyle.m_enumPattern), series.m_lineStyle.m_iPatternScale, (global::ElvaRo.RenderingDefinitions.LineAntialias)series.m_lineStyle.m_enumAntiAliasing, series.m_lineStyle.m_dashStyle, series.m_lineStyle.m_color.ToArgb(), flag8);
                                         }
                                         if (segmentIndex == 0)
                                         {
                                             if (list3[0] != null)
                                             {
-                                                series.rbnjy[segment].rblad(list3[0]);
+                                                series.rbnjy[segment].AddDrawData(list3[0]);
                                             }
                                             if (list3[1] != null)
                                             {
-                                                series.rbnka[segment].rblad(list3[1]);
+                                                series.rbnka[segment].AddDrawData(list3[1]);
                                             }
                                         }
                                         else
@@ -403,7 +403,7 @@ namespace ElvaRo.WPF.Charting
                                     if (series.m_mouseHighlight == Highlight.Blink)
                                     {
                                         this.rbixa++;
-                                        highlightColor = this.rbiwi.rbhbh();
+                                        highlightColor = this.rbiwi.ToArgb();
                                     }
                                     PointShapeStyle pointShapeStyle3 = null;
                                     highlightColors.rbkmk = null;
@@ -486,13 +486,13 @@ namespace ElvaRo.WPF.Charting
                                         {
                                             global::ElvaRo.RenderingEngine.DrawData value = null;
                                             this.m_rd.MakeShapeListDrawData(ref value, array6, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(pointShapeStyle4), !series.m_bUserInteraction, false, highlightColors.rbkmk, pointColoringTarget);
-                                            series.rbnkk[segment].rblad(value);
+                                            series.rbnkk[segment].AddDrawData(value);
                                         }
                                         if (pointShapeStyle3 != null)
                                         {
                                             global::ElvaRo.RenderingEngine.DrawData value2 = null;
                                             this.m_rd.MakeShapeListDrawData(ref value2, array, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(pointShapeStyle3), !series.m_bUserInteraction, false, highlightColors.rbkml, pointColoringTarget);
-                                            series.rbnkm[segment].rblad(value2);
+                                            series.rbnkm[segment].AddDrawData(value2);
                                         }
                                     }
                                     else
@@ -531,14 +531,14 @@ namespace ElvaRo.WPF.Charting
                                         if (pointShapeStyle != null)
                                         {
                                             global::ElvaRo.RenderingEngine.DrawData value5 = null;
-                                            this.m_rd.MakeShapeListDrawData(ref value5, array6, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(pointShapeStyle), !series.m_bUserInteraction, false, array8, pointColoringTarget);
-                                            series.rbnkk[segment].rblad(value5);
+                                            this.m_rd.MakeShapeListDrawData(ref value5, array6, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(pointShapeStyle), !series.m_bUserInteraction, false, array8, pointColoringTarget.ToRenderingType());
+                                            series.rbnkk[segment].AddDrawData(value5);
                                         }
                                         if (pointShapeStyle2 != null)
                                         {
                                             global::ElvaRo.RenderingEngine.DrawData value6 = null;
-                                            this.m_rd.MakeShapeListDrawData(ref value6, array, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(pointShapeStyle2), !series.m_bUserInteraction, false, array8, pointColoringTarget);
-                                            series.rbnkm[segment].rblad(value6);
+                                            this.m_rd.MakeShapeListDrawData(ref value6, array, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(pointShapeStyle2), !series.m_bUserInteraction, false, array8, pointColoringTarget.ToRenderingType());
+                                            series.rbnkm[segment].AddDrawData(value6);
                                         }
                                     }
                                     else
@@ -546,13 +546,13 @@ namespace ElvaRo.WPF.Charting
                                         if (pointShapeStyle != null)
                                         {
                                             global::ElvaRo.RenderingEngine.DrawData value7 = null;
-                                            this.m_rd.MakeShapeListDrawData(ref value7, array6, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(pointShapeStyle), !series.m_bUserInteraction, false, array8, pointColoringTarget);
+                                            this.m_rd.MakeShapeListDrawData(ref value7, array6, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(pointShapeStyle), !series.m_bUserInteraction, false, array8, pointColoringTarget.ToRenderingType());
                                             series.rbnkl.Add(value7);
                                         }
                                         if (pointShapeStyle2 != null)
                                         {
                                             global::ElvaRo.RenderingEngine.DrawData value8 = null;
-                                            this.m_rd.MakeShapeListDrawData(ref value8, array, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(pointShapeStyle2), !series.m_bUserInteraction, false, array8, pointColoringTarget);
+                                            this.m_rd.MakeShapeListDrawData(ref value8, array, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(pointShapeStyle2), !series.m_bUserInteraction, false, array8, pointColoringTarget.ToRenderingType());
                                             series.rbnkn.Add(value8);
                                         }
                                     }

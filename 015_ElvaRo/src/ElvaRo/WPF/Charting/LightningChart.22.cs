@@ -96,7 +96,7 @@ namespace ElvaRo.WPF.Charting
                         }
                     }
                 }
-                List<tawdf> groups = new List<tawdf>();
+                List<BarGroup> groups = new List<BarGroup>();
                 int groupCount = rbjov(series, maxValueCount, ref groups);
                 // Both group references are cleared first and are set only when groups exist. With
                 // no bar groups they stay null.
@@ -281,7 +281,7 @@ namespace ElvaRo.WPF.Charting
                         }
                         int fillCount = series3.rbncd.rbkzy.Count;
                         ColorRD mColor = series3.m_fill.m_color;
-                        ColorRD gradientColor = series3.m_fill.rbive;
+                        ColorRD gradientColor = series3.m_fill.m_colorGradient;
                         GradientFill m_enumGradientFillType = series3.m_fill.m_enumGradientFillType;
 
                         // Blink tints with rbiwi and advances rbixa on every draw while
@@ -359,7 +359,7 @@ namespace ElvaRo.WPF.Charting
                         if (barHighlighted)
                         {
                             series3.m_fill.m_color = mColor;
-                            series3.m_fill.rbive = gradientColor;
+                            series3.m_fill.m_colorGradient = gradientColor;
                             for (int n = 0; n < fillCount; n++)
                             {
                                 series3.rbncd.rbkzy[n].m_color = mColor;
@@ -647,7 +647,7 @@ namespace ElvaRo.WPF.Charting
                                 }
                                 // The background goes before the text. The fill flag is the
                                 // inverse of m_bOutside.
-                                rbjvw(labelRect, new PointFloat(0.5f, 0.5f), series3.m_labelStyle.m_fill, !series3.m_labelStyle.m_bOutside, m_viewXY.rblup, series3.m_labelStyle.m_dAngle, series3.m_labelStyle.m_border.m_style, (float)series3.m_labelStyle.m_border.m_dWidth, series3.m_labelStyle.m_border.m_color1, series3.m_labelStyle.m_border.m_color2);
+                                FillShape(labelRect, new PointFloat(0.5f, 0.5f), series3.m_labelStyle.m_fill, !series3.m_labelStyle.m_bOutside, m_viewXY.rblup, series3.m_labelStyle.m_dAngle, series3.m_labelStyle.m_border.m_style, (float)series3.m_labelStyle.m_border.m_dWidth, series3.m_labelStyle.m_border.m_color1, series3.m_labelStyle.m_border.m_color2);
                             }
                             // Shadow copies are added ahead of the text, so the text is drawn on
                             // top of them.
@@ -705,7 +705,7 @@ namespace ElvaRo.WPF.Charting
                         {
                             m_rd.SetClipRect(deferredRect);
                         }
-                        rbjvw(deferredRect, new PointFloat(0.5f, 0.5f), barSeries.m_labelStyle.m_fill, !barSeries.m_labelStyle.m_bOutside, m_viewXY.rblup, barSeries.m_labelStyle.m_dAngle, barSeries.m_labelStyle.m_border.m_style, (float)barSeries.m_labelStyle.m_border.m_dWidth, barSeries.m_labelStyle.m_border.m_color1, barSeries.m_labelStyle.m_border.m_color2);
+                        FillShape(deferredRect, new PointFloat(0.5f, 0.5f), barSeries.m_labelStyle.m_fill, !barSeries.m_labelStyle.m_bOutside, m_viewXY.rblup, barSeries.m_labelStyle.m_dAngle, barSeries.m_labelStyle.m_border.m_style, (float)barSeries.m_labelStyle.m_border.m_dWidth, barSeries.m_labelStyle.m_border.m_color1, barSeries.m_labelStyle.m_border.m_color2);
                         if (barSeries.m_bLimitYToStackSegment && (stackingLayout == YAxesLayout.Stacked || stackingLayout == YAxesLayout.Segmented))
                         {
                             RectangleRD segmentRect = new RectangleRD(graphRect.Left, segmentTop, graphRect.Width, height);

@@ -78,7 +78,7 @@ namespace ElvaRo.WPF.Charting
 							if (markerXAxis == null) { markerXAxis = (m_viewXY.m_listXAxes != null) ? m_viewXY.m_listXAxes[0] : null; }
 							if (markerYAxis == null) { markerYAxis = (m_viewXY.m_listYAxes != null) ? m_viewXY.m_listYAxes[0] : null; }
 							markerXAxis.CoordToValuePx((int) markerX + item.rbnat, out xValue, item.m_bClipInsideGraph);
-							markerYAxis.CoordToValueInternal(markerY, out yValue);
+							markerYAxis.CoordToValueNonDPI(markerY, out yValue);
 							item.rbkqc = new PointDouble2D(xValue, yValue);
 						}
 						// The offset is applied after the data-value round trip, so rbkqc holds
@@ -274,8 +274,8 @@ namespace ElvaRo.WPF.Charting
 				m_rd.SetClipRect(originalClip);
 				// Problems found while placing markers are reported once per call, not once per
 				// marker.
-				if (invalidResolverData) { rbikp(MessageSeverity.Information, MessageType.InvalidSeriesResolverDataWithSeriesEventMarker, this, tawgm.rbqwg(79027), "", false, null); }
-				if (notTrackable) { rbikp(MessageSeverity.Information, MessageType.SeriesIsNotTrackable, this, tawgm.rbqwg(78720), "", false, null); }
+				if (invalidResolverData) { OnChartMessage(MessageSeverity.Information, MessageType.InvalidSeriesResolverDataWithSeriesEventMarker, this, tawgm.rbqwg(79027), "", false, null); }
+				if (notTrackable) { OnChartMessage(MessageSeverity.Information, MessageType.SeriesIsNotTrackable, this, tawgm.rbqwg(78720), "", false, null); }
 			}
 		}
 
@@ -460,7 +460,7 @@ namespace ElvaRo.WPF.Charting
 				// alignment. It is used for the label fill and border, and its integer copy in
 				// rbnbe is kept on the label.
 				ElvaRo.RenderingDefinitions.RectangleRD labelRect = new ElvaRo.RenderingDefinitions.RectangleRD(labelCenter.X - marker.m_label.rbgwz.Width / 2f, labelCenter.Y - marker.m_label.rbgwz.Height / 2f, (float) marker.m_label.rbgwz.Width, (float) marker.m_label.rbgwz.Height);
-				rbjvw(labelRect, new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f), marker.m_label.m_fill, false, ElvaRo.RenderingDefinitions.RectangleRD.Empty, marker.m_label.m_dAngle, marker.m_label.m_border.m_style, (float) marker.m_label.m_border.m_dWidth, marker.m_label.m_border.m_color1, marker.m_label.m_border.m_color2, labelOption);
+				FillShape(labelRect, new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f), marker.m_label.m_fill, false, ElvaRo.RenderingDefinitions.RectangleRD.Empty, marker.m_label.m_dAngle, marker.m_label.m_border.m_style, (float) marker.m_label.m_border.m_dWidth, marker.m_label.m_border.m_color1, marker.m_label.m_border.m_color2, labelOption);
 				marker.m_label.rbnbe.X = (int) labelRect.X;
 				marker.m_label.rbnbe.Y = (int) labelRect.Y;
 				marker.m_label.rbnbe.Width = (int) labelRect.Width;

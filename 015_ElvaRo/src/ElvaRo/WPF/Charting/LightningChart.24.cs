@@ -106,7 +106,7 @@ namespace ElvaRo.WPF.Charting
                             {
                                 // A series is listed only when rbrjy returns true, and its title
                                 // text comes from that call.
-                                if (series.rbrjy(out text))
+                                if (series.GetXAxisUnitScaleExtension(out text))
                                 {
                                     titles.Add(new global::tawda(text, ElvaRo.RenderingDefinitions.RectangleRD.Empty, false));
                                     items.Add(series);
@@ -139,7 +139,7 @@ namespace ElvaRo.WPF.Charting
                                                     orderby sxy.m_iLegendBoxRowIndex
                                                     select sxy)
                     {
-                        if (series.rbrjy(out text))
+                        if (series.GetXAxisUnitScaleExtension(out text))
                         {
                             titles.Add(new global::tawda(text, ElvaRo.RenderingDefinitions.RectangleRD.Empty, false));
                             items.Add(series);
@@ -199,7 +199,7 @@ namespace ElvaRo.WPF.Charting
                                 {
                                     if (obj is SeriesBaseXY)
                                     {
-                                        colorRD = (obj as SeriesBaseXY).rbrkp();
+                                        colorRD = (obj as SeriesBaseXY).GetLegendBoxColor();
                                     }
                                     else if (obj is PersistentSeriesRenderingIntensityLayer)
                                     {
@@ -278,7 +278,7 @@ namespace ElvaRo.WPF.Charting
                             // default colour even when series title colours are enabled.
                             if (legendBoxXY.m_bUseSeriesTitlesColors && (obj is SeriesBaseXY))
                             {
-                                colorRD = (obj as SeriesBaseXY).rbrkp();
+                                colorRD = (obj as SeriesBaseXY).GetLegendBoxColor();
                             }
                             // This call receives onlyIntensitySeries where the row-wise path
                             // passes hasIntensitySeries.

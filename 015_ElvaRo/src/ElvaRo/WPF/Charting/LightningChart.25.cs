@@ -84,7 +84,7 @@ namespace ElvaRo.WPF.Charting
 						}
 						else
 						{
-							System.Single y = MathRoutines.RoundToInt(axisY.ValueToCoordPx(value));
+							System.Single y = MathRoutines.RoundToInt(axisY.ValueToCoordNonDPI(value));
 							points[i].X = lineStart;
 							points[i].Y = y;
 							points[i + 1].X = lineEnd;
@@ -124,7 +124,7 @@ namespace ElvaRo.WPF.Charting
 					}
 					else
 					{
-						System.Single y = MathRoutines.RoundToInt(axisY.ValueToCoordPx(value));
+						System.Single y = MathRoutines.RoundToInt(axisY.ValueToCoordNonDPI(value));
 						// On Y the pixel direction runs opposite to the value direction, so lines
 						// below the first major must satisfy y <= plotMax, not y >= plotMin.
 						if ((y <= plotMax && !reversed)
@@ -162,7 +162,7 @@ namespace ElvaRo.WPF.Charting
 					}
 					else
 					{
-						System.Single y = MathRoutines.RoundToInt(axisY.ValueToCoordPx(value));
+						System.Single y = MathRoutines.RoundToInt(axisY.ValueToCoordNonDPI(value));
 						if ((y >= plotMin && !reversed)
 						  || (y <= plotMin && reversed))
 						{
@@ -254,7 +254,7 @@ namespace ElvaRo.WPF.Charting
 				{
 					for (System.Int32 n = 0; n < minorDivCount; n++)
 					{
-						y = axisY.ValueToCoordInternal(h, plotStart, plotEnd - plotStart);
+						y = axisY.ValueToCoord(h, plotStart, plotEnd - plotStart);
 						if (plotStart <= y && y <= plotEnd)
 						{
 							// Add new tick to it...
@@ -297,7 +297,7 @@ namespace ElvaRo.WPF.Charting
 				}
 				else
 				{
-					y = axisY.ValueToCoordInternal(value, plotStart, plotEnd - plotStart);
+					y = axisY.ValueToCoord(value, plotStart, plotEnd - plotStart);
 					if (plotStart <= y && y <= plotEnd)
 					{
 						points[j].X = lineStart;
@@ -337,7 +337,7 @@ namespace ElvaRo.WPF.Charting
 				}
 				else
 				{
-					y = axisY.ValueToCoordInternal(value, plotStart, plotEnd - plotStart);
+					y = axisY.ValueToCoord(value, plotStart, plotEnd - plotStart);
 					if (plotStart <= y && y <= plotEnd)
 					{
 						points[j].X = lineStart;

@@ -653,7 +653,7 @@ namespace ElvaRo.WPF.Charting
 		/// </summary>
 		/// <param name="graphics">New graphics.</param>
 		/// <param name="notify">Send the notification before switching.</param>
-		private void rbjzw(global::tawau graphics, bool notify)
+		private void rbjzw(global::ElvaRo.Common.InternalEnums.Destination graphics, bool notify)
 		{
 			if (notify == true)
 			{
@@ -710,13 +710,13 @@ namespace ElvaRo.WPF.Charting
 				if (annotation != null) annotation.SetNewParent(this.m_viewXY);
                 if (annotation.m_bVisible == true && annotation.m_axisX == axis && annotation.m_bBehind == behind && annotation.m_bRenderBehindAxes == behindAxes)
                 {
-					annotation.rbqsb.Clear();
+					annotation.m_listBatchTexts.Clear();
 
 					// Only annotations that use layer grouping and actually drew something add
 					// their items to the shared list.
 					if (this.rbkbb(min, max, part, partCount, area, annotation, segment) != ElvaRo.RenderingDefinitions.RectangleRD.Empty && (annotation.m_bLayerGrouping == true))
 					{
-						listBackAndFore.AddRange(annotation.rbqsb);
+						listBackAndFore.AddRange(annotation.m_listBatchTexts);
 					}
 				}
 			}
@@ -775,7 +775,7 @@ namespace ElvaRo.WPF.Charting
                 System.Drawing.Drawing2D.Matrix oldTransform;
                 // Which kind of transform is saved depends on the active graphics type, and the
                 // same type decides how it is restored.
-                if (this.rbjfw.rbhkf == global::tawau.rbhwf)
+                if (this.rbjfw.rbhkf == global::ElvaRo.Common.InternalEnums.Destination.FileSVG)
                 {
                     oldTransform = this.rbjfx.rbhlk.rbhdj;
                 }
@@ -786,9 +786,9 @@ namespace ElvaRo.WPF.Charting
 
                 // The transform is reset, except for the rbhwb graphics type, so the tiles are
                 // drawn without the chart's current transform.
-                if (this.rbjfw.rbhkf != global::tawau.rbhwb)
+                if (this.rbjfw.rbhkf != global::ElvaRo.Common.InternalEnums.Destination.Print)
                 {
-                    if (this.rbjfw.rbhkf == global::tawau.rbhwf)
+                    if (this.rbjfw.rbhkf == global::ElvaRo.Common.InternalEnums.Destination.FileSVG)
                     {
                         this.rbjfx.rbhlk.rbrge();
                     }
@@ -807,7 +807,7 @@ namespace ElvaRo.WPF.Charting
 				}
 
                 // Restore transform.
-                if (this.rbjfw.rbhkf == global::tawau.rbhwf)
+                if (this.rbjfw.rbhkf == global::ElvaRo.Common.InternalEnums.Destination.FileSVG)
                 {
                     this.rbjfx.rbhlk.rbhdj = oldTransform;
                 }
@@ -833,7 +833,7 @@ namespace ElvaRo.WPF.Charting
 			ElvaRo.WPF.Charting.Maps.Map map = this.m_viewXY.m_map;
 
 			// Checking map not even initialized
-			if (map.rborv == null)
+			if (map.m_aLayers == null)
 			{
 				return;
 			}
@@ -844,7 +844,7 @@ namespace ElvaRo.WPF.Charting
 			// Render the chart and its objects.
 			this.rbjfx.rbhmv(this.m_viewXY.rblup);
 			// The map is drawn over the whole index range of rborv, clipped to the graph area.
-			this.rbkac(map, 0, map.rborv.Length - 1);
+			this.rbkac(map, 0, map.m_aLayers.Length - 1);
 
 			// Draw map scale renderable.
 			this.rbkaf(map);
@@ -857,7 +857,7 @@ namespace ElvaRo.WPF.Charting
 		private void rbkab(ElvaRo.WPF.Charting.Maps.Map map)
 		{
 			#region drawing background of map
-			ElvaRo.WPF.Charting.Axes.AxisX axis = map.rbmou;
+			ElvaRo.WPF.Charting.Axes.AxisX axis = map.m_axisX;
 			// The count is read once before the loop, so the loop runs over the items present when
 			// it started.
 			for (int i = map.m_listBackground.Count, j = 0; j < i; j ++)
@@ -869,8 +869,8 @@ namespace ElvaRo.WPF.Charting
 					{
 						float xMin = axis.ValueToCoord(mb.m_dLongitudeMin, true);
 						float xMax = axis.ValueToCoord(mb.m_dLongitudeMax, true);
-						float yMin = map.rbmov.rblxx(mb.m_dLatitudeMin);
-						float yMax = map.rbmov.rblxx(mb.m_dLatitudeMax);
+						float yMin = map.m_axisY.rblxx(mb.m_dLatitudeMin);
+						float yMax = map.m_axisY.rblxx(mb.m_dLatitudeMax);
 
 						// The values are swapped so that yMin is the larger screen coordinate.
 						// This keeps the height below positive whichever way the latitude axis is

@@ -386,7 +386,7 @@ namespace ElvaRo.WPF.Charting
 								LineStyle lineStyle = new LineStyle(null);
 								lineStyle.m_color = lineColor;
 								lineStyle.m_enumAntiAliasing= lineSeriesCursor.m_lineStyle.m_enumAntiAliasing;
-								lineStyle.rbkpg = lineSeriesCursor.m_lineStyle.rbkpg;
+								lineStyle.m_dashStyle = lineSeriesCursor.m_lineStyle.m_dashStyle;
 								lineStyle.m_enumPattern = lineSeriesCursor.m_lineStyle.m_enumPattern;
 								lineStyle.m_dWidth = lineSeriesCursor.m_lineStyle.m_dWidth;
 								lineStyle.m_iPatternScale = lineSeriesCursor.m_lineStyle.m_iPatternScale;
@@ -554,7 +554,7 @@ namespace ElvaRo.WPF.Charting
 						// offset, which is subtracted there because it is added back just below.
 						if (chartEventMarker.rbkqd)
 						{
-							if (this.rbiwq == global::tawau.rbhwb)
+							if (this.rbiwq == global::ElvaRo.Common.InternalEnums.Destination.Print)
 							{
 								ElvaRo.WPF.Charting.Axes.AxisY axisY = chartEventMarker.m_axisY;
 								if (axisY == null)
@@ -562,7 +562,7 @@ namespace ElvaRo.WPF.Charting
 									axisY = this.m_viewXY.m_listYAxes[0];
 								}
 								markerX = xAxis.ValueToCoord(chartEventMarker.rbkqc.m_X, true);
-								markerY = axisY.ValueToCoordPx(chartEventMarker.rbkqc.m_Y);
+								markerY = axisY.ValueToCoordNonDPI(chartEventMarker.rbkqc.m_Y);
 							}
 							else
 							{
@@ -577,7 +577,7 @@ namespace ElvaRo.WPF.Charting
 								ElvaRo.WPF.Charting.Axes.AxisY axisY2 = chartEventMarker.m_axisY;
 								if (axisY2 != null)
 								{
-									markerY = axisY2.ValueToCoordPx(chartEventMarker.rbkqc.m_Y);
+									markerY = axisY2.ValueToCoordNonDPI(chartEventMarker.rbkqc.m_Y);
 								}
 								else
 								{

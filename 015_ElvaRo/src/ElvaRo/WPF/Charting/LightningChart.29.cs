@@ -127,7 +127,7 @@ namespace ElvaRo.WPF.Charting
             // Each band is drawn only if its rectangle stays non-empty after clipping to the
             // legend box. The clipped, pixel-aligned rectangle is stored on the view before
             // filling.
-            if (rbjzd(legendBox, ref clipRect, true))
+            if (ClipToLegendContent(legendBox, ref clipRect, true))
             {
                 RectangleRD pixelRect = new RectangleRD((float)(int)clipRect.X, (float)(int)clipRect.Y, (float)(int)clipRect.Width, (float)(int)clipRect.Height);
                 m_viewXY.rblup = pixelRect;
@@ -158,7 +158,7 @@ namespace ElvaRo.WPF.Charting
                 fill.m_enumGradientFillType = GradientFill.Solid;
                 fill.m_enumStyle = RectFillStyle.ColorOnly;
                 RectangleRD separatorClip = new RectangleRD(stepRect.X, stepRect.Y, stepRect.Width, stepRect.Height);
-                if (rbjzd(legendBox, ref separatorClip, true))
+                if (ClipToLegendContent(legendBox, ref separatorClip, true))
                 {
                     RectangleRD previousRect = m_viewXY.rblup;
                     m_viewXY.rblup = new RectangleRD((float)(int)separatorClip.X, (float)(int)separatorClip.Y, (float)(int)separatorClip.Width, (float)(int)separatorClip.Height);
@@ -191,7 +191,7 @@ namespace ElvaRo.WPF.Charting
                 // The label is passed a reference into the rectangle list entry, so it shares that
                 // entry's state. The entry must be added first, and the list must not be reordered
                 // afterwards.
-                labels.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(surfaces, null, label, new ElvaRo.RenderingDefinitions.PointFloat(labelX, labelY), labelFont, labelColor, global::ElvaRo.RenderingDefinitions.Alignment.rbgfo, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, 0.0, ref labelRects[labelRects.Count - 1].rbgwz));
+                labels.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(surfaces, null, label, new ElvaRo.RenderingDefinitions.PointFloat(labelX, labelY), labelFont, labelColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Center, 0.0, ref labelRects[labelRects.Count - 1].rbgwz));
             }
             for (int i = 1; i < stepCount; i++)
             {
@@ -236,7 +236,7 @@ namespace ElvaRo.WPF.Charting
                 }
                 fill = GetSurfaceFill(fillStyle, palette, steps, baseColor, i, false, drawDownwards);
                 RectangleRD stepClip = stepRect;
-                if (rbjzd(legendBox, ref stepClip, true))
+                if (ClipToLegendContent(legendBox, ref stepClip, true))
                 {
                     RectangleRD stepPixelRect = new RectangleRD((float)(int)stepClip.X, (float)(int)stepClip.Y, (float)(int)stepClip.Width, (float)(int)stepClip.Height);
                     m_viewXY.rblup = stepPixelRect;
@@ -262,7 +262,7 @@ namespace ElvaRo.WPF.Charting
                     fill.m_enumStyle = RectFillStyle.ColorOnly;
                     fill.m_enumGradientFillType = GradientFill.Solid;
                     stepClip = new RectangleRD(stepRect.X, stepRect.Y, stepRect.Width, stepRect.Height);
-                    if (rbjzd(legendBox, ref stepClip, true))
+                    if (ClipToLegendContent(legendBox, ref stepClip, true))
                     {
                         RectangleRD stepPreviousRect = m_viewXY.rblup;
                         m_viewXY.rblup = new RectangleRD((float)(int)stepClip.X, (float)(int)stepClip.Y, (float)(int)stepClip.Width, (float)(int)stepClip.Height);
@@ -291,7 +291,7 @@ namespace ElvaRo.WPF.Charting
                     if (steps[i - 1].m_bShowLegendLabel)
                     {
                         labelRects.Add(new tawda(label, labelBounds, false));
-                        global::ElvaRo.RenderingDefinitions.BatchTextDrawItem stepLabel = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(surfaces, null, label, new ElvaRo.RenderingDefinitions.PointFloat(labelX, labelY), labelFont, labelColor, global::ElvaRo.RenderingDefinitions.Alignment.rbgfo, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, 0.0, ref labelRects[labelRects.Count - 1].rbgwz);
+                        global::ElvaRo.RenderingDefinitions.BatchTextDrawItem stepLabel = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(surfaces, null, label, new ElvaRo.RenderingDefinitions.PointFloat(labelX, labelY), labelFont, labelColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Center, 0.0, ref labelRects[labelRects.Count - 1].rbgwz);
                         stepLabel.m_rectFTextMeasured = rbjbe(label, labelFont);
                         labels.Add(stepLabel);
                     }
@@ -316,7 +316,7 @@ namespace ElvaRo.WPF.Charting
                     }, lastLabelBounds))
                     {
                         labelRects.Add(new tawda(label, labelBounds, false));
-                        global::ElvaRo.RenderingDefinitions.BatchTextDrawItem stepLabel = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(surfaces, null, label, new ElvaRo.RenderingDefinitions.PointFloat(labelX, labelY), labelFont, labelColor, global::ElvaRo.RenderingDefinitions.Alignment.rbgfo, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, 0.0, ref labelRects[labelRects.Count - 1].rbgwz);
+                        global::ElvaRo.RenderingDefinitions.BatchTextDrawItem stepLabel = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(surfaces, null, label, new ElvaRo.RenderingDefinitions.PointFloat(labelX, labelY), labelFont, labelColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Center, 0.0, ref labelRects[labelRects.Count - 1].rbgwz);
                         stepLabel.m_rectFTextMeasured = rbjbe(label, labelFont);
                         labels.Add(stepLabel);
                     }
@@ -346,7 +346,7 @@ namespace ElvaRo.WPF.Charting
                 // The maximum label is always added, with an empty rectangle, so it never blocks
                 // the overlap test.
                 labelRects.Add(new tawda(label, RectangleRD.Empty, false));
-                global::ElvaRo.RenderingDefinitions.BatchTextDrawItem maxLabel = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(surfaces, null, label, new ElvaRo.RenderingDefinitions.PointFloat(labelX, labelY), labelFont, labelColor, global::ElvaRo.RenderingDefinitions.Alignment.rbgfo, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, 0.0, ref labelRects[labelRects.Count - 1].rbgwz);
+                global::ElvaRo.RenderingDefinitions.BatchTextDrawItem maxLabel = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(surfaces, null, label, new ElvaRo.RenderingDefinitions.PointFloat(labelX, labelY), labelFont, labelColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Center, 0.0, ref labelRects[labelRects.Count - 1].rbgwz);
                 maxLabel.m_rectFTextMeasured = rbjbe(label, labelFont);
                 labels.Add(maxLabel);
             }
@@ -357,14 +357,14 @@ namespace ElvaRo.WPF.Charting
             float frameRight = scaleLeft + scaleWidth + frameWidth / 2f;
             float frameBottom = scaleBottom + frameWidth / 2f;
             RectangleRD frameRect = new RectangleRD(frameLeft, frameTop, frameRight - frameLeft + 1f, frameBottom - frameTop + 1f);
-            if (rbjzd(legendBox, ref frameRect, true))
+            if (ClipToLegendContent(legendBox, ref frameRect, true))
             {
                 LineStyle lineStyle = new LineStyle((IChartNode)null);
                 lineStyle.m_color = surfaces.rblms;
                 lineStyle.m_dWidth = frameWidth;
                 lineStyle.m_enumPattern = LinePattern.Solid;
                 lineStyle.m_enumAntiAliasing = LineAntialias.None;
-                lineStyle.rbkpg = ElvaRo.RenderingDefinitions.LineJointMitering.Mitered;
+                lineStyle.m_dashStyle = ElvaRo.RenderingDefinitions.LineJointMitering.Mitered;
                 RectangleRD previousFrameClip = rbjfx.rbhmu();
                 rbjfx.rbhmv(frameRect);
                 // The horizontal edges extend by half the border width on each side so the corners
@@ -470,7 +470,7 @@ namespace ElvaRo.WPF.Charting
                 (series as SeriesBaseXY).rbmdn.rblmk = new RectangleRD(checkboxX, checkboxY, legendBox.rbljo, legendBox.rbljo);
             }
             RectangleRD checkboxRect = new RectangleRD(checkboxX, checkboxY, legendBox.rbljo, legendBox.rbljo);
-            if (rbjzd(legendBox, ref checkboxRect, true))
+            if (ClipToLegendContent(legendBox, ref checkboxRect, true))
             {
                 RectangleRD previousClip = rbjfx.rbhmu();
                 rbjfx.rbhmv(checkboxRect);
@@ -484,7 +484,7 @@ namespace ElvaRo.WPF.Charting
             LineStyle lineStyle = new LineStyle((IChartNode)null);
             lineStyle.m_color = wireframeStyle.m_color;
             lineStyle.m_enumPattern = wireframeStyle.m_enumPattern;
-            lineStyle.rbkpg = ElvaRo.RenderingDefinitions.LineJointMitering.Mitered;
+            lineStyle.m_dashStyle = ElvaRo.RenderingDefinitions.LineJointMitering.Mitered;
             lineStyle.m_dWidth = wireframeStyle.m_dWidth;
             // Colour by Y takes the band's own step colour. The index is bounds-checked so an
             // out-of-range step keeps the style colour.
@@ -523,7 +523,7 @@ namespace ElvaRo.WPF.Charting
             LineStyle lineStyle = new LineStyle((IChartNode)null);
             lineStyle.m_color = wireframeStyle.m_color;
             lineStyle.m_enumPattern = wireframeStyle.m_enumPattern;
-            lineStyle.rbkpg = ElvaRo.RenderingDefinitions.LineJointMitering.Mitered;
+            lineStyle.m_dashStyle = ElvaRo.RenderingDefinitions.LineJointMitering.Mitered;
             lineStyle.m_dWidth = wireframeStyle.m_dWidth;
             // Unlike the surface overload, this one indexes the step list without a bounds check,
             // so stepIndex must be valid.
@@ -576,7 +576,7 @@ namespace ElvaRo.WPF.Charting
                 LineStyle lineStyle = new LineStyle((IChartNode)null);
                 lineStyle.m_color = startColor.CalculateGradient(endColor, percent);
                 lineStyle.m_enumAntiAliasing = wireframeStyle.m_enumAntiAliasing;
-                lineStyle.rbkpg = wireframeStyle.rbkpg;
+                lineStyle.m_dashStyle = wireframeStyle.m_dashStyle;
                 lineStyle.m_enumPattern = wireframeStyle.m_enumPattern;
                 lineStyle.m_dWidth = wireframeStyle.m_dWidth;
                 lineStyle.m_iPatternScale = wireframeStyle.m_iPatternScale;
@@ -608,7 +608,7 @@ namespace ElvaRo.WPF.Charting
                     LineStyle segmentStyle = new LineStyle((IChartNode)null);
                     segmentStyle.m_color = startColor.CalculateGradient(endColor, percent);
                     segmentStyle.m_enumAntiAliasing = wireframeStyle.m_enumAntiAliasing;
-                    segmentStyle.rbkpg = wireframeStyle.rbkpg;
+                    segmentStyle.m_dashStyle = wireframeStyle.m_dashStyle;
                     segmentStyle.m_enumPattern = wireframeStyle.m_enumPattern;
                     segmentStyle.m_dWidth = wireframeStyle.m_dWidth;
                     segmentStyle.m_iPatternScale = wireframeStyle.m_iPatternScale;
@@ -677,7 +677,7 @@ namespace ElvaRo.WPF.Charting
                         LineStyle segmentStyle = new LineStyle((IChartNode)null);
                         segmentStyle.m_color = previousColor.CalculateGradient(color, percent);
                         segmentStyle.m_enumAntiAliasing = lineStyle.m_enumAntiAliasing;
-                        segmentStyle.rbkpg = lineStyle.rbkpg;
+                        segmentStyle.m_dashStyle = lineStyle.m_dashStyle;
                         segmentStyle.m_enumPattern = lineStyle.m_enumPattern;
                         segmentStyle.m_dWidth = lineStyle.m_dWidth;
                         segmentStyle.m_iPatternScale = lineStyle.m_iPatternScale;
@@ -701,7 +701,7 @@ namespace ElvaRo.WPF.Charting
             {
                 LineStyle rowStyle = new LineStyle((IChartNode)null);
                 rowStyle.m_enumAntiAliasing = lineStyle.m_enumAntiAliasing;
-                rowStyle.rbkpg = lineStyle.rbkpg;
+                rowStyle.m_dashStyle = lineStyle.m_dashStyle;
                 rowStyle.m_enumPattern = lineStyle.m_enumPattern;
                 rowStyle.m_dWidth = lineStyle.m_dWidth;
                 rowStyle.m_iPatternScale = lineStyle.m_iPatternScale;
@@ -738,7 +738,7 @@ namespace ElvaRo.WPF.Charting
                 {
                     RectangleRD segmentRect = new RectangleRD(segmentX, rect.Y, segmentWidth, rect.Height);
                     fill.m_color = ColorSpectrumArray[i];
-                    fill.rbive = ColorSpectrumArray[i + 1];
+                    fill.m_colorGradient = ColorSpectrumArray[i + 1];
                     RenderFill(segmentRect, fill, true);
                     segmentX += segmentWidth;
                 }

@@ -47,7 +47,7 @@ namespace ElvaRo.WPF.Charting
 			LineStyle ls = new LineStyle(null);
 			ls.m_color = i_lineStyle.m_color;
 			ls.m_enumPattern = i_lineStyle.m_enumPattern;
-			ls.rbkpg = Axes.tags.rbgtu;
+			ls.m_dashStyle = Axes.tags.rbgtu;
 			ls.m_dWidth = i_lineStyle.m_dWidth;
 			// The bounds check lets a palette step at or past the end of the list leave the line
 			// colour as given, so WireframePalettedByY then falls back to the caller's colour.
@@ -115,7 +115,7 @@ namespace ElvaRo.WPF.Charting
 			LineStyle ls = new LineStyle(null);
 			ls.m_color = i_lineStyle.m_color;
 			ls.m_enumPattern = i_lineStyle.m_enumPattern;
-			ls.rbkpg = Axes.tags.rbgtu;
+			ls.m_dashStyle = Axes.tags.rbgtu;
 			ls.m_dWidth = i_lineStyle.m_dWidth;
 			List<global::ElvaRo.RenderingEngine.DrawData>
 			wireframeEntity = null;
@@ -323,8 +323,8 @@ namespace ElvaRo.WPF.Charting
 				Types.rbhvb(i_lineStyle.m_enumPattern),
 				i_lineStyle.m_iPatternScale,
 				(TranslucencyTmp)i_lineStyle.m_enumAntiAliasing,
-				color1.CalculateGradient(color2, colorIndex).rbhbh(),
-				i_lineStyle.rbkpg,
+				color1.CalculateGradient(color2, colorIndex).ToArgb(),
+				i_lineStyle.m_dashStyle,
 				true, false, true));
 			}
 
@@ -356,8 +356,8 @@ namespace ElvaRo.WPF.Charting
 					Types.rbhvb(i_lineStyle.m_enumPattern),
 					i_lineStyle.m_iPatternScale,
 					(TranslucencyTmp)i_lineStyle.m_enumAntiAliasing,
-					color1.CalculateGradient(color2, colorIndex).rbhbh(),
-					i_lineStyle.rbkpg,
+					color1.CalculateGradient(color2, colorIndex).ToArgb(),
+					i_lineStyle.m_dashStyle,
 					true, false, true));
 				}
 			}
@@ -416,8 +416,8 @@ namespace ElvaRo.WPF.Charting
 				Types.rbhvb(i_lineStyle.m_enumPattern),
 				i_lineStyle.m_iPatternScale,
 				(TranslucencyTmp)i_lineStyle.m_enumAntiAliasing,
-				color1.CalculateGradient(color2, colorIndex).rbhbh(),
-				i_lineStyle.rbkpg,
+				color1.CalculateGradient(color2, colorIndex).ToArgb(),
+				i_lineStyle.m_dashStyle,
 				true, false, true));
 			}
 
@@ -445,8 +445,8 @@ namespace ElvaRo.WPF.Charting
 					Types.rbhvb(i_lineStyle.m_enumPattern),
 					i_lineStyle.m_iPatternScale,
 					(TranslucencyTmp)i_lineStyle.m_enumAntiAliasing,
-					color1.CalculateGradient(color2, colorIndex).rbhbh(),
-					i_lineStyle.rbkpg,
+					color1.CalculateGradient(color2, colorIndex).ToArgb(),
+					i_lineStyle.m_dashStyle,
 					true, false, true));
 				}
 			}
@@ -818,8 +818,8 @@ namespace ElvaRo.WPF.Charting
 							Types.rbhvb(i_lineStyle.m_enumPattern),
 							i_lineStyle.m_iPatternScale,
 							(TranslucencyTmp)i_lineStyle.m_enumAntiAliasing,
-							color2.CalculateGradient(color1, colorIndex).rbhbh(),
-							i_lineStyle.rbkpg,
+							color2.CalculateGradient(color1, colorIndex).ToArgb(),
+							i_lineStyle.m_dashStyle,
 							true, false, true));
 						step++;
 					}
@@ -835,7 +835,7 @@ namespace ElvaRo.WPF.Charting
 						i_lineStyle.m_iPatternScale,
 						(TranslucencyTmp)i_lineStyle.m_enumAntiAliasing,
 						i_lineStyle.m_color.ToArgb(),
-						i_lineStyle.rbkpg,
+						i_lineStyle.m_dashStyle,
 						true, false, true));
 				}
 			}
@@ -858,8 +858,8 @@ namespace ElvaRo.WPF.Charting
 						Types.rbhvb(i_lineStyle.m_enumPattern),
 						i_lineStyle.m_iPatternScale,
 						(TranslucencyTmp)i_lineStyle.m_enumAntiAliasing,
-						color2.CalculateGradient(color1, colorIndex).rbhbh(),
-						i_lineStyle.rbkpg,
+						color2.CalculateGradient(color1, colorIndex).ToArgb(),
+						i_lineStyle.m_dashStyle,
 						true, false, true));
 					step++;
 				}
@@ -871,7 +871,7 @@ namespace ElvaRo.WPF.Charting
 						i_lineStyle.m_iPatternScale,
 						(TranslucencyTmp)i_lineStyle.m_enumAntiAliasing,
 						i_lineStyle.m_color.ToArgb(),
-						i_lineStyle.rbkpg,
+						i_lineStyle.m_dashStyle,
 						true, false, true));
 				}
 			}
@@ -954,8 +954,8 @@ namespace ElvaRo.WPF.Charting
 							Types.rbhvb(i_lineStyle.m_enumPattern),
 							i_lineStyle.m_iPatternScale,
 							(TranslucencyTmp)i_lineStyle.m_enumAntiAliasing,
-							color2.CalculateGradient(color1, colorIndex).rbhbh(),
-							i_lineStyle.rbkpg,
+							color2.CalculateGradient(color1, colorIndex).ToArgb(),
+							i_lineStyle.m_dashStyle,
 							true, false, true));
 						step++;
 					}
@@ -971,7 +971,7 @@ namespace ElvaRo.WPF.Charting
 						i_lineStyle.m_iPatternScale,
 						(TranslucencyTmp)i_lineStyle.m_enumAntiAliasing,
 						i_lineStyle.m_color.ToArgb(),
-						i_lineStyle.rbkpg,
+						i_lineStyle.m_dashStyle,
 						true, false, true));
 				}
 			}
@@ -994,8 +994,8 @@ namespace ElvaRo.WPF.Charting
 						Types.rbhvb(i_lineStyle.m_enumPattern),
 						i_lineStyle.m_iPatternScale,
 						(TranslucencyTmp)i_lineStyle.m_enumAntiAliasing,
-						color2.CalculateGradient(color1, colorIndex).rbhbh(),
-						i_lineStyle.rbkpg,
+						color2.CalculateGradient(color1, colorIndex).ToArgb(),
+						i_lineStyle.m_dashStyle,
 						true, false, true));
 					step++;
 				}
@@ -1007,7 +1007,7 @@ namespace ElvaRo.WPF.Charting
 						i_lineStyle.m_iPatternScale,
 						(TranslucencyTmp)i_lineStyle.m_enumAntiAliasing,
 						i_lineStyle.m_color.ToArgb(),
-						i_lineStyle.rbkpg,
+						i_lineStyle.m_dashStyle,
 						true, false, true));
 				}
 			}
@@ -1089,7 +1089,7 @@ namespace ElvaRo.WPF.Charting
 		{
 			// Uses the is/as pattern, so a null model matches no branch.
 			if (i_model is SeriesXY.SeriesBaseXY)
-				return (i_model as SeriesXY.SeriesBaseXY).rbrkp();
+				return (i_model as SeriesXY.SeriesBaseXY).GetLegendBoxColor();
 			else if (i_model is Series3D.BarSeries3D)
 				return (i_model as Series3D.BarSeries3D).m_title.m_color;
 			else if (i_model is Series3D.PointLineSeries3D)
@@ -1113,7 +1113,7 @@ namespace ElvaRo.WPF.Charting
 			RenderingDefinitions.ColorRD oldFillColor =
 				i_legendBox.m_fill.m_color;
 			RenderingDefinitions.ColorRD oldGradient =
-				i_legendBox.m_fill.rbive;
+				i_legendBox.m_fill.m_colorGradient;
 
 			// Mouse highlight blink or simple.
 			if (i_legendBox.rbkpi != ChartComponentType.None)
@@ -1130,7 +1130,7 @@ namespace ElvaRo.WPF.Charting
 					// Both the fill colour and the gradient colour are changed, so a gradient fill
 					// highlights as a whole.
 					i_legendBox.m_fill.m_color = LegendBoxBase.GetContrastColor(i_legendBox.m_fill.m_color);
-					i_legendBox.m_fill.rbive = LegendBoxBase.rblkf(i_legendBox.m_fill.rbive);
+					i_legendBox.m_fill.m_colorGradient = LegendBoxBase.rblkf(i_legendBox.m_fill.m_colorGradient);
 				}
 			}
 
@@ -1161,7 +1161,7 @@ namespace ElvaRo.WPF.Charting
 			// Puts back the colours saved before the highlight, so the change does not last beyond
 			// this draw.
 			i_legendBox.m_fill.m_color = oldFillColor;
-			i_legendBox.m_fill.rbive = oldGradient;
+			i_legendBox.m_fill.m_colorGradient = oldGradient;
 
 			if (is_DefferredModeSeries)
 			{

@@ -87,20 +87,20 @@ namespace ElvaRo.WPF.Charting
                 );
                 // rbgfn shifts back by half the size and rbgfo forward by half. Any other value
                 // leaves that coordinate at rbgxd.
-                if (circularString.m_enumHorizontalAlign == global::ElvaRo.RenderingDefinitions.Alignment.rbgfn)
+                if (circularString.m_enumHorizontalAlign == global::ElvaRo.RenderingDefinitions.Alignment.Near)
                 {
                     subtractlocationPF.X -= circularString.m_rectFTextMeasured.Width / 2;
                 }
-                else if (circularString.m_enumHorizontalAlign == global::ElvaRo.RenderingDefinitions.Alignment.rbgfo)
+                else if (circularString.m_enumHorizontalAlign == global::ElvaRo.RenderingDefinitions.Alignment.Far)
                 {
                     subtractlocationPF.X += circularString.m_rectFTextMeasured.Width / 2;
                 }
 
-                if (circularString.m_enumVerticalAlign == global::ElvaRo.RenderingDefinitions.Alignment.rbgfn)
+                if (circularString.m_enumVerticalAlign == global::ElvaRo.RenderingDefinitions.Alignment.Near)
                 {
                     subtractlocationPF.Y -= circularString.m_rectFTextMeasured.Height / 2;
                 }
-                else if (circularString.m_enumVerticalAlign == global::ElvaRo.RenderingDefinitions.Alignment.rbgfo)
+                else if (circularString.m_enumVerticalAlign == global::ElvaRo.RenderingDefinitions.Alignment.Far)
                 {
                     subtractlocationPF.Y += circularString.m_rectFTextMeasured.Height / 2;
                 }
@@ -167,20 +167,20 @@ namespace ElvaRo.WPF.Charting
                 // minimum edge does. Example: a 40x10 box at 90 degrees rotates to corners at x ±5
                 // and y ±20, so rbgfn on both axes gives an offset of (-5, -20). At angle 0 this
                 // gives the same result as the unrotated branch.
-                if (circularString.m_enumHorizontalAlign == global::ElvaRo.RenderingDefinitions.Alignment.rbgfn)
+                if (circularString.m_enumHorizontalAlign == global::ElvaRo.RenderingDefinitions.Alignment.Near)
                 {
                     x = -maxX;
                 }
-                else if (circularString.m_enumHorizontalAlign == global::ElvaRo.RenderingDefinitions.Alignment.rbgfo)
+                else if (circularString.m_enumHorizontalAlign == global::ElvaRo.RenderingDefinitions.Alignment.Far)
                 {
                     x = -minX;
                 }
 
-                if (circularString.m_enumVerticalAlign == global::ElvaRo.RenderingDefinitions.Alignment.rbgfn)
+                if (circularString.m_enumVerticalAlign == global::ElvaRo.RenderingDefinitions.Alignment.Near)
                 {
                     y = -maxY;
                 }
-                else if (circularString.m_enumVerticalAlign == global::ElvaRo.RenderingDefinitions.Alignment.rbgfo)
+                else if (circularString.m_enumVerticalAlign == global::ElvaRo.RenderingDefinitions.Alignment.Far)
                 {
                     y = -minY;
                 }
@@ -237,7 +237,7 @@ namespace ElvaRo.WPF.Charting
                seriesCount,
             float
                baseLevelPos,
-            List<tawdf>
+            List<BarGroup>
                barGroups
 
         )
@@ -300,7 +300,7 @@ namespace ElvaRo.WPF.Charting
                barWidth,
             float
                baseLevelPos,
-            tawdf
+            BarGroup
                bars
         )
         {
@@ -377,7 +377,7 @@ namespace ElvaRo.WPF.Charting
                 if (yAxis.m_bReversed == false)
                 {
                     float yc = y;
-                    y2 = (float)MathRoutines.rblfn(yAxis.ValueToCoordInternal(prevValue, areaLength, startPos) + 0.5f);
+                    y2 = (float)MathRoutines.rblfn(yAxis.ValueToCoord(prevValue, areaLength, startPos) + 0.5f);
                     // The +1 covers both end pixels, so adjacent segments share one row.
                     height = (float)MathRoutines.rblfn(yc - y2 + 1);
 
@@ -405,7 +405,7 @@ namespace ElvaRo.WPF.Charting
                 else
                 {
                     y2 = y;
-                    float y3 = (float)MathRoutines.rblfn(yAxis.ValueToCoordInternal(prevValue, areaLength, startPos));
+                    float y3 = (float)MathRoutines.rblfn(yAxis.ValueToCoord(prevValue, areaLength, startPos));
                     height = y3 - y2;
 
                     if (0 <= y2 && y3 <= rbixc)
@@ -467,7 +467,7 @@ namespace ElvaRo.WPF.Charting
                barWidth,
             float
                baseLevelPos,
-            tawdf
+            BarGroup
                bars
         )
         {
@@ -523,7 +523,7 @@ namespace ElvaRo.WPF.Charting
 
                     float y;
                     float height;
-                    float y2 = yAxis.ValueToCoordInternal(prevValue, areaLength, startPos);
+                    float y2 = yAxis.ValueToCoord(prevValue, areaLength, startPos);
                     if (yAxis.m_bReversed == false)
                     {
                         y = left;
@@ -587,7 +587,7 @@ namespace ElvaRo.WPF.Charting
 
                     float y;
                     float height;
-                    float y2b = yAxis.ValueToCoordInternal(sum, areaLength, startPos);
+                    float y2b = yAxis.ValueToCoord(sum, areaLength, startPos);
                     if (!yAxis.m_bReversed)
                     {
                         y = y2b - 0.5f;
@@ -697,7 +697,7 @@ namespace ElvaRo.WPF.Charting
                barWidth,
             float
                baseLevelPos,
-            tawdf
+            BarGroup
                bars,
             BarsGrouping
                mode
@@ -738,7 +738,7 @@ namespace ElvaRo.WPF.Charting
             float bottom = baseLevelPos;
             if (m_viewXY.m_barViewOptions.m_bBaseLevelKeepAxisAtMinimum == true)
             {
-                bottom = yAxis.ValueToCoordInternal(yAxis.m_dMinimum, areaLength, startPos);
+                bottom = yAxis.ValueToCoord(yAxis.m_dMinimum, areaLength, startPos);
             }
 
             for (int i = 0; i < groupCount; i++)
@@ -764,7 +764,7 @@ namespace ElvaRo.WPF.Charting
                 //calculate height of this bar
                 double barValue = bars.rbkvg[i].Value + bars.rbkvi[i].m_dBaseLevel;
                 // barValue adds the base level to the value, and rbkzx records this sum.
-                float y = yAxis.ValueToCoordInternal(barValue, areaLength, startPos);
+                float y = yAxis.ValueToCoord(barValue, areaLength, startPos);
 
                 // limit height of the bar within range
                 y = MathRoutines.rbgpn<float>(y, -50f, rbixc + 50);
@@ -863,7 +863,7 @@ namespace ElvaRo.WPF.Charting
                xAxis,
             int
                groupCount,
-            List<tawdf>
+            List<BarGroup>
                barGroups,
             AxisRange
                segment = null
@@ -881,7 +881,7 @@ namespace ElvaRo.WPF.Charting
 
             if (m_viewXY.m_barViewOptions.m_enumGrouping == BarsGrouping.ByLocation)
             {
-                Comparison<tawdf> comp = rbjyq;
+                Comparison<BarGroup> comp = rbjyq;
                 // Sorts barGroups in place. The caller's list order changes, and any index into it
                 // afterwards refers to the sorted order.
                 barGroups.Sort(comp);
@@ -898,7 +898,7 @@ namespace ElvaRo.WPF.Charting
                             xAxis.LogClamp(segment.Minimum),
                             xAxis.LogClamp(segment.Maximum),
 
-                            barGroups[seriesIndex].rbkvf,
+                            barGroups[seriesIndex].Location,
                             wanted,
                             segment.DrawRectangle.Width,
                             segment.DrawRectangle.Left,
@@ -910,7 +910,7 @@ namespace ElvaRo.WPF.Charting
                 {
                     for (int seriesIndex = 0; seriesIndex < groupCount; seriesIndex++)
                     {
-                        barGroups[seriesIndex].rbkvj = MathRoutines.RoundToInt(xAxis.ValueToCoordPx(barGroups[seriesIndex].rbkvf, false, null));
+                        barGroups[seriesIndex].rbkvj = MathRoutines.RoundToInt(xAxis.ValueToCoordPx(barGroups[seriesIndex].Location, false, null));
                     }
                 }
 

@@ -343,7 +343,7 @@ namespace ElvaRo.WPF.Charting
 				for (int i = 0; i < yTicks.Length; i++)
 				{
 					retVal[counter].X = x - ticksPts;
-					retVal[counter].Y = MathRoutines.RoundToInt(axisY.ValueToCoordInternal(yTicks[i], graphTop, graphHeight));
+					retVal[counter].Y = MathRoutines.RoundToInt(axisY.ValueToCoord(yTicks[i], graphTop, graphHeight));
 					counter++;
 
 					retVal[counter].X = x + ticksPts;
@@ -887,14 +887,14 @@ namespace ElvaRo.WPF.Charting
 			}
 
 			// A cursor with no owner is bound to this chart before it is updated.
-			if (cursor.rbiko == null)
+			if (cursor.m_Parent == null)
 			{
-				cursor.rbiko = this;
+				cursor.m_Parent = this;
 			}
 
-			cursor.SetNewParent(cursor.rbiko);
+			cursor.SetNewParent(cursor.m_Parent);
 			cursor.rbrlg(this.m_rd, pMouse);
-			cursor.rbngi(this.m_rd);
+			cursor.Render(this.m_rd);
 		}
 		#endregion Data cursor
 

@@ -35,7 +35,7 @@ namespace ElvaRo.WPF.Charting
             // a debug message and returns with every output still null.
             if (m_view3D == null)
             {
-                RaiseMessage(MessageSeverity.Debug, MessageType.NullReference, m_view3D, "View3D was null when GenerateAxisMesh3D was called", null, false, null);
+                OnChartMessage(MessageSeverity.Debug, MessageType.NullReference, m_view3D, "View3D was null when GenerateAxisMesh3D was called", null, false, null);
                 return;
             }
 

@@ -248,7 +248,7 @@ namespace ElvaRo.WPF.Charting
                           // m_bUseSeriesTitlesColors is set.
                           if(legendBox3D.m_bUseSeriesTitlesColors && objInLegend is SeriesBase3D)
                           {
-                             landmarkColor = (objInLegend as SeriesBase3D).GetTitleColor();
+                             landmarkColor = (objInLegend as SeriesBase3D).GetDefaultColor();
                           }
                           int actualWidth, actualHeight, viewWidthCrsSpan, viewWidthRowAdd, curViewColumnCorrectOffset, curViewRowCorrectOffset, paletteColumnOffset, paletteRowOffset;
                           PrepareLegendBox3DView(legendBox3D,
@@ -401,7 +401,7 @@ namespace ElvaRo.WPF.Charting
                           // test.
                           if(legendBox3D.m_bUseSeriesTitlesColors)
                           {
-                             legendBoxTextColor = series3DInView[legendIndex].GetTitleColor();
+                             legendBoxTextColor = series3DInView[legendIndex].GetDefaultColor();
                           }
                           int actualWidth, actualHeight, viewWidthCrsSpan, viewWidthRowAdd, curViewColumnCorrectOffset, curViewRowCorrectOffset, paletteColumnOffset, paletteRowOffset;
                           PrepareLegendBox3DViewHorizontal(legendBox3D,

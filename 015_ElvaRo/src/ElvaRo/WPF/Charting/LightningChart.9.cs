@@ -32,8 +32,8 @@ namespace ElvaRo.WPF.Charting
 
             List<RoundItemBase> items = this.m_viewPolar.rbmiz();
             RoundItemBase mouseOverItem = null;
-            if (m_viewPolar.rblol.rbgkq is RoundItemBase)
-                mouseOverItem = (RoundItemBase)m_viewPolar.rblol.rbgkq;
+            if (m_viewPolar.mibMouseOn.Item is RoundItemBase)
+                mouseOverItem = (RoundItemBase)m_viewPolar.mibMouseOn.Item;
             for (int axisIndex = 0; axisIndex < this.m_viewPolar.m_listAxesPolar.Count; axisIndex++)
             {
                 AxisPolar axis = this.m_viewPolar.m_listAxesPolar[axisIndex];
@@ -314,9 +314,9 @@ namespace ElvaRo.WPF.Charting
                             bool highlighted = false;
                             // The first sector that takes pointer input becomes the mouse-over
                             // object only if nothing else has claimed it this frame.
-                            if (sector.rbkpi != PointerMode.None && this.m_viewPolar.rblol.rbgkq == null)
+                            if (sector.rbkpi != PointerMode.None && this.m_viewPolar.mibMouseOn.Item == null)
                             {
-                                this.m_viewPolar.rblol.rbgkq = sector;
+                                this.m_viewPolar.mibMouseOn.Item = sector;
                             }
 
                             if (sector.IsHighlighted())
@@ -365,11 +365,11 @@ namespace ElvaRo.WPF.Charting
                                     this.m_rd.DrawDataAsStencil(sector.rbobt);
                                     RectangleRD rect = new RectangleRD((float)(int)sector.rbobq.X, (float)(int)sector.rbobq.Y, (float)(int)sector.rbobq.Width, (float)(int)sector.rbobq.Height);
 
-                                    rbjvv(sector.rbobq, sector.m_fill, false, rect);
+                                    FillShape(sector.rbobq, sector.m_fill, false, rect);
                                     // The highlight fill is drawn again on top of the normal fill,
                                     // so the highlight shows over gradients and bitmaps.
                                     if (sector.IsHighlighted())
-                                        rbjvv(sector.rbobq, rbiwx, false, rect);
+                                        FillShape(sector.rbobq, rbiwx, false, rect);
 
                                     this.m_rd.DisableStencil();
                                 }
@@ -429,9 +429,9 @@ namespace ElvaRo.WPF.Charting
                                     sector.rbobr = axis.rbrnh(title);
 
 
-                                global::ElvaRo.RenderingDefinitions.BatchTextDrawItem titleText = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(sector, title, title.m_strTitleText, sector.rbobr, font, title.m_color, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, title.m_dAngle, ref title.rbgwz);
+                                global::ElvaRo.RenderingDefinitions.BatchTextDrawItem titleText = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(sector, title, title.m_strTitleText, sector.rbobr, font, title.m_color, global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Center, title.m_dAngle, ref title.rbgwz);
 
-                                if (this.m_viewPolar.rblol.rbgkq == title && title.m_mouseHighlight != Highlight.None)
+                                if (this.m_viewPolar.mibMouseOn.Item == title && title.m_mouseHighlight != Highlight.None)
                                     titleText.m_color = rbjwa(title);
 
                                 // Shadow texts are added before the title text so they are drawn
@@ -447,7 +447,7 @@ namespace ElvaRo.WPF.Charting
                                 // The stored title bounds are truncated to whole pixels, centered
                                 // on the computed position.
                                 title.rbnbe = new RectangleRD((float)(int)titleRect.Left, (float)(int)titleRect.Top, (float)(int)titleRect.Width, (float)(int)titleRect.Height);
-                                rbjvw(titleRect, new PointFloat(0.5f, 0.5f), title.m_fill, false, RectangleRD.Empty, title.m_dAngle, title.m_border.m_style, (float)title.m_border.m_dWidth, title.m_border.m_color1, title.m_border.m_color2, false);
+                                FillShape(titleRect, new PointFloat(0.5f, 0.5f), title.m_fill, false, RectangleRD.Empty, title.m_dAngle, title.m_border.m_style, (float)title.m_border.m_dWidth, title.m_border.m_color1, title.m_border.m_color2, false);
 
                                 this.m_rd.DrawRotatedStringBatch(saTextForRender, false);
                             }

@@ -139,7 +139,7 @@ namespace ElvaRo.WPF.Charting
             // the range has scrolled or swept.
             if (series.m_bLineVisible && visibleXMax != series.rbntw ||
                 series.m_bPointsVisible && visibleXMax != series.rbntx ||
-                hasErrorBars && pointLineSeries != null && visibleXMax != pointLineSeries.rbntb && series.rbneh < series.rbflq - 1 && xAxis.rbqiq)
+                hasErrorBars && pointLineSeries != null && visibleXMax != pointLineSeries.rbntb && series.rbneh < series.m_iPointCount - 1 && xAxis.rbqiq)
             {
                 if (xAxis.m_enumScrollMode == XAxisScrollMode.Scrolling)
                 {
@@ -150,8 +150,8 @@ namespace ElvaRo.WPF.Charting
                         rebuildPrimary = true;
                         series.rbneo = false;
                     }
-                    else if (series.rbneh < series.rbflq - 1 && series.m_bLineVisible ||
-                        series.rbnty < series.rbflq - 1 && series.m_bPointsVisible)
+                    else if (series.rbneh < series.m_iPointCount - 1 && series.m_bLineVisible ||
+                        series.rbnty < series.m_iPointCount - 1 && series.m_bPointsVisible)
                     {
                         if (!wasRebuildRequested)
                         {
@@ -374,7 +374,7 @@ namespace ElvaRo.WPF.Charting
                             shift = xAxis.ValueToCoordPx(lastValue) - previousLineOffset;
                             if (series.m_bScrollModeShiftPixelRounding)
                             {
-                                shift = rbjxz(series, shift);
+                                shift = CorrectMarkerSizeNoVsync(series, shift);
                             }
                         }
                     }
@@ -504,7 +504,7 @@ namespace ElvaRo.WPF.Charting
                                             // Blink highlighting advances a counter that is shared
                                             // with point highlighting.
                                             rbixa++;
-                                            lineColor = series.m_lineStyle.m_color.CalculateGradient(rbiwi, 50).rbhbh();
+                                            lineColor = series.m_lineStyle.m_color.CalculateGradient(rbiwi, 50).ToArgb();
                                             lineWidth = (float)(series.m_lineStyle.m_dWidth + 2.0);
                                             series.rbivr = true;
                                         }
@@ -542,7 +542,7 @@ namespace ElvaRo.WPF.Charting
                                     // rbqyq returns the format it used. A format that differs from
                                     // a non-default existing one marks the series so the next pass
                                     // frees and rebuilds all draw data.
-                                    if (m_rd.MakeLineDrawData(previousFormat, ref series.rbnui, directPoints ? points : global::taweh.rblgn(points), specialLine, lineWidth, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(series.m_lineStyle.m_enumPattern), series.m_lineStyle.m_iPatternScale, (global::ElvaRo.RenderingDefinitions.LineAntialias)series.m_lineStyle.m_enumAntiAliasing, lineColor, series.m_lineStyle.rbkpg, !directPoints, continueLine, directPoints ? breaks : global::taweh.rblgq(breaks), series is global::ElvaRo.WPF.Charting.SeriesXY.FreeformPointLineSeries) != previousFormat && previousFormat != default(global::ElvaRo.RenderingDefinitions.LineDrawDataType))
+                                    if (m_rd.MakeLineDrawData(previousFormat, ref series.rbnui, directPoints ? points : global::taweh.rblgn(points), specialLine, lineWidth, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(series.m_lineStyle.m_enumPattern), series.m_lineStyle.m_iPatternScale, (global::ElvaRo.RenderingDefinitions.LineAntialias)series.m_lineStyle.m_enumAntiAliasing, lineColor, series.m_lineStyle.m_dashStyle, !directPoints, continueLine, directPoints ? breaks : global::taweh.rblgq(breaks), series is global::ElvaRo.WPF.Charting.SeriesXY.FreeformPointLineSeries) != previousFormat && previousFormat != default(global::ElvaRo.RenderingDefinitions.LineDrawDataType))
                                     {
                                         series.rbikn = true;
                                     }
@@ -603,7 +603,7 @@ namespace ElvaRo.WPF.Charting
                             shift = xAxis.ValueToCoordPx(previousXMin) - xAxis.ValueToCoordPx(visibleXMin);
                             if (series.m_bScrollModeShiftPixelRounding)
                             {
-                                shift = rbjxz(series, shift);
+                                shift = CorrectMarkerSizeNoVsync(series, shift);
                             }
                         }
                         shifted = true;
@@ -623,7 +623,7 @@ namespace ElvaRo.WPF.Charting
                     series.rbnuq = pixelOffset;
                     if (series.m_bScrollModeShiftPixelRounding)
                     {
-                        shift = rbjxz(series, shift);
+                        shift = CorrectMarkerSizeNoVsync(series, shift);
                     }
                     series.rbnep += shift;
 
@@ -650,7 +650,7 @@ namespace ElvaRo.WPF.Charting
                             }
                             else
                             {
-                                if (series.m_lineStyle.rbkpg == global::ElvaRo.RenderingDefinitions.LineJointMitering.Mitered && series.m_lineStyle.m_dWidth > 1.0)
+                                if (series.m_lineStyle.m_dashStyle == global::ElvaRo.RenderingDefinitions.LineJointMitering.Mitered && series.m_lineStyle.m_dWidth > 1.0)
                                 {
                                     // Wide lines of this style skip the flag when data breaking is
                                     // on, so breaks stay separate.
@@ -788,7 +788,7 @@ namespace ElvaRo.WPF.Charting
                             shift = xAxis.ValueToCoordPx(lastValue) - previousPointOffset;
                             if (series.m_bScrollModeShiftPixelRounding)
                             {
-                                shift = rbjxz(series, shift);
+                                shift = CorrectMarkerSizeNoVsync(series, shift);
                             }
                         }
 
@@ -920,7 +920,7 @@ namespace ElvaRo.WPF.Charting
                             series.rbnup += shift;
                             if (series.m_bScrollModeShiftPixelRounding)
                             {
-                                shift = rbjxz(series, shift);
+                                shift = CorrectMarkerSizeNoVsync(series, shift);
                             }
                             pointsShifted = true;
                         }
@@ -938,7 +938,7 @@ namespace ElvaRo.WPF.Charting
                     {
                         series.rbnuq = pixelOffset;
                     }
-                    shift = rbjxz(series, shift);
+                    shift = CorrectMarkerSizeNoVsync(series, shift);
                 }
 
                 // Point geometry is merged only while rbnur is negative, that is, when no

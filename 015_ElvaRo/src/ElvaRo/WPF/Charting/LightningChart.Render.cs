@@ -33,7 +33,7 @@ namespace ElvaRo.WPF.Charting
 		/// </summary>
 		RenderingEngineBase.jjbmh GetHighlightedMaterial(RenderingEngineBase.jjbmh idrMaterial, MeshModel m)
 		{
-			if (this.m_view3D.rblol.rbgkq == m && m.m_mouseHighlight != Highlight.OFF)
+			if (this.m_view3D.mibMouseOn.Item == m && m.m_mouseHighlight != Highlight.OFF)
 			{
 				ColorRD colorNew = idrMaterial.rbihq;
 				if (m.m_mouseHighlight == Highlight.Blink)
@@ -79,7 +79,7 @@ namespace ElvaRo.WPF.Charting
 			RenderingEngineBase.jkwrj lc = new RenderingEngineBase.jkwrj(title, title, title.m_strTitleText, p, 
 				title.rbgjr, title.m_color, LabelAlignment.Center, LabelAlignment.Center, title.m_dAngle, ref title.rbgwz);
 
-			if (title == rbiwc.rblol.rbgkq && title.m_mouseHighlight != Highlight.OFF)
+			if (title == rbiwc.mibMouseOn.Item && title.m_mouseHighlight != Highlight.OFF)
 			{
 				lc.m_color = this.rbjwa(title);
 			}
@@ -104,7 +104,7 @@ namespace ElvaRo.WPF.Charting
 			m_rd.SetRenderState(RDE.TransformType, TransformType.Normal2D);
 
 
-			this.rbjvw(rect, new RenderingDefinitions.PointFloat(0.5f, 0.5f), title.m_fill, false, RectangleRD.Empty,
+			this.FillShape(rect, new RenderingDefinitions.PointFloat(0.5f, 0.5f), title.m_fill, false, RectangleRD.Empty,
 				title.m_dAngle, title.m_border.m_style, (float)title.m_border.m_dWidth,
 				title.m_border.m_color1, title.m_border.m_color2, false);
 			m_rd.DrawRotatedStringBatch(rtd, false);
@@ -680,7 +680,7 @@ namespace ElvaRo.WPF.Charting
 		{
 			if (m_rd == null || m_viewPie3D == null)
 			{
-				rbikp(MessageSeverity.RecoverableError, MessageType.NullReference, m_rd, "Errors while rendering pie chart", null, false, null);
+				OnChartMessage(MessageSeverity.RecoverableError, MessageType.NullReference, m_rd, "Errors while rendering pie chart", null, false, null);
 				return;
 			}
 

@@ -219,12 +219,12 @@ namespace ElvaRo.WPF.Charting
         /// </summary>
         private void DrawMapBackgroundLayers(Map map)
         {
-            if (map == null || map.m_xAxisLongitude == null || map.m_yAxisLatitude == null || map.m_listBackground == null || map.m_listBackground.Count < 1)
+            if (map == null || map.m_axisX == null || map.m_axisY == null || map.m_listBackground == null || map.m_listBackground.Count < 1)
             {
                 return;
             }
 
-            AxisX xAxis = map.m_xAxisLongitude;
+            AxisX xAxis = map.m_axisX;
 
             int count = map.m_listBackground.Count;
             for (int i = 0; i < count; i++)
@@ -256,8 +256,8 @@ namespace ElvaRo.WPF.Charting
                 float maxX = xAxis.ValueToCoordPx(background.m_dLongitudeMax, false, null);
 
                 // Latitude (y-axis) position from map view position
-                float minY = map.m_yAxisLatitude.GetLocationFromMapAxisLocation(background.m_dLatitudeMin);
-                float maxY = map.m_yAxisLatitude.GetLocationFromMapAxisLocation(background.m_dLatitudeMax);
+                float minY = map.m_axisY.GetLocationFromMapAxisLocation(background.m_dLatitudeMin);
+                float maxY = map.m_axisY.GetLocationFromMapAxisLocation(background.m_dLatitudeMax);
 
                 // Change the longitude value order to prevent image mirrored
                 if (maxX < minX)
@@ -290,7 +290,7 @@ namespace ElvaRo.WPF.Charting
                 }
 
                 rbizs = !m_rd.IsTextureDisposed(background.BitmapIndex);
-                m_rd.DrawBitmap(background.BitmapIndex, (int)rect.Left, (int)rect.Top, (int)rect.Width, (int)rect.Height, map.m_xAxisLongitude.m_bReversed, map.m_yAxisLatitude.m_bReversed);
+                m_rd.DrawBitmap(background.BitmapIndex, (int)rect.Left, (int)rect.Top, (int)rect.Width, (int)rect.Height, map.m_axisX.m_bReversed, map.m_axisY.m_bReversed);
             }
         }
 
@@ -527,7 +527,7 @@ namespace ElvaRo.WPF.Charting
                         return;
                     }
                 }
-                if (map.m_xAxisLongitude == axis)
+                if (map.m_axisX == axis)
                 {
                     DrawMapOverlaps(map);
                 }
@@ -675,8 +675,8 @@ namespace ElvaRo.WPF.Charting
             // previous area afterwards, so callers keep their own area.
             if (aa)
             {
-                area = m_rd.GetDepthTestArea();
-                m_rd.SetDepthTestArea(AAArea);
+                area = m_rd.GetClipRect();
+                m_rd.SetClipRect(AAArea);
             }
 
             if (fill.m_enumStyle != RectFillStyle.ColorOverBitmap)
@@ -686,7 +686,7 @@ namespace ElvaRo.WPF.Charting
 
             if (aa) // Restore depth test area from antialiased fill
             {
-                m_rd.SetDepthTestArea(area);
+                m_rd.SetClipRect(area);
             }
 
             if (fill.m_enumStyle == RectFillStyle.Bitmap || fill.m_enumStyle == RectFillStyle.ColorOverBitmap)
@@ -695,8 +695,8 @@ namespace ElvaRo.WPF.Charting
 
                 if (aa)
                 {
-                    gradFill = m_rd.GetDepthTestArea();
-                    m_rd.SetDepthTestArea(AAArea);
+                    gradFill = m_rd.GetClipRect();
+                    m_rd.SetClipRect(AAArea);
                 }
 
                 if (fill.m_bitmapFill.BitmapIndex < 0 || m_rd.IsTextureDisposed(fill.m_bitmapFill.BitmapIndex))
@@ -724,7 +724,7 @@ namespace ElvaRo.WPF.Charting
 
                 if (aa) // Restore depth test area from AA graph fill
                 {
-                    m_rd.SetDepthTestArea(gradFill);
+                    m_rd.SetClipRect(gradFill);
                 }
             }
 
@@ -766,8 +766,8 @@ namespace ElvaRo.WPF.Charting
 
             if (aa) // Save depth test area for AA
             {
-                area = m_rd.GetDepthTestArea();
-                m_rd.SetDepthTestArea(AAArea);
+                area = m_rd.GetClipRect();
+                m_rd.SetClipRect(AAArea);
             }
 
             RectangleRD ReferenceShape = shape;
@@ -810,7 +810,7 @@ namespace ElvaRo.WPF.Charting
 
             if (aa) // Restore depth test area from antialiased fill
             {
-                m_rd.SetDepthTestArea(area);
+                m_rd.SetClipRect(area);
             }
 
             if (fill.m_enumStyle == RectFillStyle.Bitmap || fill.m_enumStyle == RectFillStyle.ColorOverBitmap)
@@ -821,8 +821,8 @@ namespace ElvaRo.WPF.Charting
 
                     if (aa)
                     {
-                        gradFill = m_rd.GetDepthTestArea();
-                        m_rd.SetDepthTestArea(AAArea);
+                        gradFill = m_rd.GetClipRect();
+                        m_rd.SetClipRect(AAArea);
                     }
 
                     if (fill.m_bitmapFill.BitmapIndex < 0 || m_rd.IsTextureDisposed(fill.m_bitmapFill.BitmapIndex))
@@ -887,7 +887,7 @@ namespace ElvaRo.WPF.Charting
 
                     if (aa) // Restore depth test area
                     {
-                        m_rd.SetDepthTestArea(gradFill);
+                        m_rd.SetClipRect(gradFill);
                     }
                 }
             }

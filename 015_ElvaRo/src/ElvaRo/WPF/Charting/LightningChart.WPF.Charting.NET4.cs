@@ -147,7 +147,7 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
                                     this.rbjex, lineY), new ElvaRo.RenderingDefinitions.PointFloat (this.rbixd - this.rbjez, lineY)
                                     }
                                     , false, (float)(constantLine.m_lineStyle.m_dWidth + extraWidth), ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(constantLine.m_lineStyle.m_enumPattern), constantLine.m_lineStyle.m_iPatternScale, (ElvaRo.RenderingDefinitions.LineAntialias)constantLine.m_lineStyle.m_enumAntiAliasing
-                                    , constantLine.m_lineStyle.m_color.CalculateGradient(highlightColor, 50d).rbhbh(), constantLine.m_lineStyle.rbkpg
+                                    , constantLine.m_lineStyle.m_color.CalculateGradient(highlightColor, 50d).ToArgb(), constantLine.m_lineStyle.m_dashStyle
                                     , true, false);
                             }
                             else {
@@ -156,7 +156,7 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
                                     this.rbjex, lineY), new ElvaRo.RenderingDefinitions.PointFloat (this.rbixd - this.rbjez, lineY)
                                     }
                                     , false, (float)constantLine.m_lineStyle.m_dWidth, ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(constantLine.m_lineStyle.m_enumPattern), constantLine.m_lineStyle.m_iPatternScale, (ElvaRo.RenderingDefinitions.LineAntialias)constantLine.m_lineStyle.m_enumAntiAliasing
-                                    , constantLine.m_lineStyle.m_color.ToArgb(), constantLine.m_lineStyle.rbkpg, true, false);
+                                    , constantLine.m_lineStyle.m_color.ToArgb(), constantLine.m_lineStyle.m_dashStyle, true, false);
                             }
 
                             clipRect = graphArea;
@@ -301,7 +301,7 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
                 }
             }
             if (!limitedToAxis) {
-                clipRegion = this.rbjym(pass, stage, annotation, segment, clipOnScaleBreak, ref textArea, ref backgroundArea, false);
+                clipRegion = this.CreateAnnotationClipMask(pass, stage, annotation, segment, clipOnScaleBreak, ref textArea, ref backgroundArea, false);
             }
 
             ElvaRo.RenderingDefinitions.PointFloat center;
@@ -557,7 +557,7 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
                     // Rows are rotated around the truncated location, not the block centre. Angles
                     // that are whole multiples of 360 skip the rotation.
                     if ((annotation.m_dAngle % 360d) != 0) {
-                        ElvaRo.WPF.Charting.Axes.AxisRoundBase.rbqfm(location, ref rowPosition, angle);
+                        ElvaRo.WPF.Charting.Axes.AxisRoundBase.RotatePoint(location, ref rowPosition, angle);
                     }
                     TextShadow textShadow = annotation.m_textStyle.m_shadow;
                     if (annotation.m_textStyle.m_shadow.m_style == TextShadowStyle.DropShadow) {
@@ -565,13 +565,13 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
                         ElvaRo.RenderingDefinitions.RectangleRD shadowRect = new ElvaRo.RenderingDefinitions.RectangleRD(rowRect.Location, rowRect.Size);
                         if (annotation.m_bLayerGrouping) {
                             textItem = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(annotation, null, rowText, shadowPosition, 
-                            font, annotation.m_textStyle.m_color, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, annotation.m_dAngle, ref shadowRect);
+                            font, annotation.m_textStyle.m_color, global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Center, annotation.m_dAngle, ref shadowRect);
                             textItem.m_pnAnchor = textZoomCenter;
-                            annotation.rbqsb.Add(textItem);
+                            annotation.m_listBatchTexts.Add(textItem);
                         }
                         else {
                             this.rbjfx.rbhms(rowText, shadowPosition, textZoomCenter, 
-                            global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, font, annotation.m_textStyle.m_shadow.m_color, annotation.m_dAngle, ref shadowRect);
+                            global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Center, font, annotation.m_textStyle.m_shadow.m_color, annotation.m_dAngle, ref shadowRect);
                         }
                     }
                     else if (annotation.m_textStyle.m_shadow.m_style == TextShadowStyle.HighContrast) {
@@ -586,13 +586,13 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
                                 // In grouped mode, the contrast copies are queued with the text
                                 // colour rather than the contrast colour.
                                 textItem = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(annotation, null, rowText, contrastPosition, 
-                                font, annotation.m_textStyle.m_color, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, annotation.m_dAngle, ref contrastRect);
+                                font, annotation.m_textStyle.m_color, global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Center, annotation.m_dAngle, ref contrastRect);
                                 textItem.m_pnAnchor = textZoomCenter;
-                                annotation.rbqsb.Add(textItem);
+                                annotation.m_listBatchTexts.Add(textItem);
                             }
                             else {
                                 this.rbjfx.rbhms(rowText, contrastPosition, textZoomCenter, 
-                                global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, font, annotation.m_textStyle.m_shadow.rblgd, annotation.m_dAngle, ref contrastRect);
+                                global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Center, font, annotation.m_textStyle.m_shadow.rblgd, annotation.m_dAngle, ref contrastRect);
                             }
                         }
                     }
@@ -621,16 +621,16 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
                 // Empty and whitespace rows take up height but draw nothing.
                 if (!string.IsNullOrWhiteSpace(rowText)) {
                     if ((annotation.m_dAngle % 360d) != 0) {
-                        ElvaRo.WPF.Charting.Axes.AxisRoundBase.rbqfm(location, ref rowPosition, angle);
+                        ElvaRo.WPF.Charting.Axes.AxisRoundBase.RotatePoint(location, ref rowPosition, angle);
                     }
                     if (annotation.m_bLayerGrouping) {
                         textItem = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(annotation, null, rowText, rowPosition, font, 
-                        annotation.m_textStyle.m_color, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, annotation.m_dAngle, ref rowRect);
+                        annotation.m_textStyle.m_color, global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Center, annotation.m_dAngle, ref rowRect);
                         textItem.m_pnAnchor = textZoomCenter;
-                        annotation.rbqsb.Add(textItem);
+                        annotation.m_listBatchTexts.Add(textItem);
                     }
                     else {
-                        this.rbjfx.rbhms(rowText, rowPosition, textZoomCenter, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, font, annotation.m_textStyle.m_color, annotation.m_dAngle, ref rowRect);
+                        this.rbjfx.rbhms(rowText, rowPosition, textZoomCenter, global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Center, font, annotation.m_textStyle.m_color, annotation.m_dAngle, ref rowRect);
                     }
                 }
             }
@@ -731,7 +731,7 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
                 }
                 lineY += lineSpacing;
             }
-            tawab linesPath = this.rbjfx.rbhmo(linePoints, true, (float)scaleBreak.m_lineStyle.m_dWidth, ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(scaleBreak.m_lineStyle.m_enumPattern), scaleBreak.m_lineStyle.m_iPatternScale, (ElvaRo.RenderingDefinitions.LineAntialias)scaleBreak.m_lineStyle.m_enumAntiAliasing, scaleBreak.m_lineStyle.rbkpf, scaleBreak.m_lineStyle.rbkpg, false, false);
+            tawab linesPath = this.rbjfx.rbhmo(linePoints, true, (float)scaleBreak.m_lineStyle.m_dWidth, ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(scaleBreak.m_lineStyle.m_enumPattern), scaleBreak.m_lineStyle.m_iPatternScale, (ElvaRo.RenderingDefinitions.LineAntialias)scaleBreak.m_lineStyle.m_enumAntiAliasing, scaleBreak.m_lineStyle.rbkpf, scaleBreak.m_lineStyle.m_dashStyle, false, false);
             // The clip is limited to the graph area. If the gap lies fully outside it, nothing is
             // drawn.
             if (m_viewXY.rbluo.Right < gapRight) {

@@ -95,7 +95,7 @@ namespace ElvaRo.WPF.Charting
 				// Check and update rendering data.
 				foreach (ElvaRo.WPF.Charting.Series3D.PointLineSeries3D series3D in m_view3D.m_listPointLineSeries3D)
 				{
-					if (series3D.rbiko == null || series3D.m_Chart == null)
+					if (series3D.m_Parent == null || series3D.m_Chart == null)
 					series3D.SetNewParent(m_view3D);
 					if (series3D.m_pointsType == PointsType3D.CompactPointsColor)
 					{

@@ -143,7 +143,7 @@ namespace ElvaRo.WPF.Charting
    for (int i = 0; i < n; i++)
    {
     string i2 = i.ToString();
-    float maxValF = axisY.ValueToCoordPx(palette.rblhf[i].m_dMaxValue);
+    float maxValF = axisY.ValueToCoordNonDPI(palette.rblhf[i].m_dMaxValue);
     // Each step i gets its own maximum-value parameter and its own colour parameter, and both
     // names are built from the step index. The step count is written last.
     string paramName = global_tawgm.rbqwg(80816) + i2 + global_tawgm.rbqwg(80724);
@@ -481,10 +481,10 @@ namespace ElvaRo.WPF.Charting
    if (pPalette.rblhf.Count < 1) return;// There must be atleast one entry. Either gradient palette's default entry, single entry, or gradient steps min and max entry.
    SetPaletteStepParameters(axisY, pPalette, false);
    this.m_rd.CurrentEffectSetValue(global_tawgm.rbqwg(80540), (int)orient);
-   this.m_rd.CurrentEffectSetValue(global_tawgm.rbqwg(80512), axisY.ValueToCoordPx(pPalette.m_dMinValue));
+   this.m_rd.CurrentEffectSetValue(global_tawgm.rbqwg(80512), axisY.ValueToCoordNonDPI(pPalette.m_dMinValue));
    // The top of the range is the last entry's maximum, so entries must be in ascending order for
    // the range to come out right.
-   this.m_rd.CurrentEffectSetValue(global_tawgm.rbqwg(80574), axisY.ValueToCoordPx(pPalette.rblhf[pPalette.rblhf.Count - 1].m_dMaxValue));
+   this.m_rd.CurrentEffectSetValue(global_tawgm.rbqwg(80574), axisY.ValueToCoordNonDPI(pPalette.rblhf[pPalette.rblhf.Count - 1].m_dMaxValue));
    this.m_rd.CurrentEffectCommitChanges();
   }
  }

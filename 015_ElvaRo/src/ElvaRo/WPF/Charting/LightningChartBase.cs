@@ -29,13 +29,13 @@ namespace ElvaRo.WPF.Charting
             // on a reversed axis map begin to the top.
             if (yAxis.m_bReversed ^ band.m_dValueEnd < band.m_dValueBegin)
             {
-                top = yAxis.ValueToCoordInternal(band.m_dValueBegin, segTop, segHeight);
-                bottom = yAxis.ValueToCoordInternal(band.m_dValueEnd, segTop, segHeight);
+                top = yAxis.ValueToCoord(band.m_dValueBegin, segTop, segHeight);
+                bottom = yAxis.ValueToCoord(band.m_dValueEnd, segTop, segHeight);
             }
             else
             {
-                top = yAxis.ValueToCoordInternal(band.m_dValueEnd, segTop, segHeight);
-                bottom = yAxis.ValueToCoordInternal(band.m_dValueBegin, segTop, segHeight);
+                top = yAxis.ValueToCoord(band.m_dValueEnd, segTop, segHeight);
+                bottom = yAxis.ValueToCoord(band.m_dValueBegin, segTop, segHeight);
             }
             // The clamps keep the band near the rbixc range. A band wholly beyond rbixc is pinned
             // there with top = rbixc and bottom = rbixc + 1, so it stays at least one pixel tall.
@@ -640,12 +640,12 @@ namespace ElvaRo.WPF.Charting
                 }
                 else
                 {
-                    fillClip = rbjym(partIndex, drawPass, annotation, segment, clipOnBreak, ref drawArea, ref arrowArea, true);
+                    fillClip = CreateAnnotationClipMask(partIndex, drawPass, annotation, segment, clipOnBreak, ref drawArea, ref arrowArea, true);
                 }
             }
             else
             {
-                fillClip = rbjym(partIndex, drawPass, annotation, segment, clipOnBreak, ref drawArea, ref arrowArea, true);
+                fillClip = CreateAnnotationClipMask(partIndex, drawPass, annotation, segment, clipOnBreak, ref drawArea, ref arrowArea, true);
             }
 
             ElvaRo.RenderingDefinitions.PointFloat center;
@@ -733,7 +733,7 @@ namespace ElvaRo.WPF.Charting
                 fill.m_color = annotation.m_shadow.m_color;
                 fill.m_enumGradientFillType = ElvaRo.WPF.Charting.GradientFill.Solid;
 
-                rbjvw(shadowRect, annotation.rbqru, fill, false, ElvaRo.RenderingDefinitions.RectangleRD.Empty, annotation.m_dAngle, ElvaRo.WPF.Charting.BorderType.None, 0, ElvaRo.RenderingDefinitions.ColorRD.Transparent, ElvaRo.RenderingDefinitions.ColorRD.Transparent, true);
+                FillShape(shadowRect, annotation.rbqru, fill, false, ElvaRo.RenderingDefinitions.RectangleRD.Empty, annotation.m_dAngle, ElvaRo.WPF.Charting.BorderType.None, 0, ElvaRo.RenderingDefinitions.ColorRD.Transparent, ElvaRo.RenderingDefinitions.ColorRD.Transparent, true);
 
                 m_rd.DisableStencil();
                 m_rd.EnableAntiAlias(false);
@@ -847,7 +847,7 @@ namespace ElvaRo.WPF.Charting
                         }
 
                         m_rd.ClearDataFromStencil(fillClip);
-                        rbjvw(fillRect, annotation.rbqru, annotationFill, true, drawArea, annotation.m_dAngle, ElvaRo.WPF.Charting.BorderType.None, 0, ElvaRo.RenderingDefinitions.ColorRD.Transparent, ElvaRo.RenderingDefinitions.ColorRD.Transparent, true);
+                        FillShape(fillRect, annotation.rbqru, annotationFill, true, drawArea, annotation.m_dAngle, ElvaRo.WPF.Charting.BorderType.None, 0, ElvaRo.RenderingDefinitions.ColorRD.Transparent, ElvaRo.RenderingDefinitions.ColorRD.Transparent, true);
 
                         if (centeredBitmap == true)
                         {
@@ -899,7 +899,7 @@ namespace ElvaRo.WPF.Charting
                             highlightFill.m_enumStyle = RectFillStyle.ColorOnly;
                             highlightFill.m_enumGradientFillType = GradientFill.Solid;
 
-                            rbjvw(fillRect, annotation.rbqru, highlightFill, true, drawArea, annotation.m_dAngle, ElvaRo.WPF.Charting.BorderType.None, 0f, ElvaRo.RenderingDefinitions.ColorRD.Transparent, ElvaRo.RenderingDefinitions.ColorRD.Transparent, true);
+                            FillShape(fillRect, annotation.rbqru, highlightFill, true, drawArea, annotation.m_dAngle, ElvaRo.WPF.Charting.BorderType.None, 0f, ElvaRo.RenderingDefinitions.ColorRD.Transparent, ElvaRo.RenderingDefinitions.ColorRD.Transparent, true);
 
                             highlightFill.Dispose();
                         }

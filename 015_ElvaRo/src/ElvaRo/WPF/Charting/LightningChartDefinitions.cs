@@ -100,8 +100,8 @@ namespace ElvaRo.WPF.Charting
             }
 
             state.rbklf = rbjtp();
-            axis.rbqlj.X = rbjex;
-            axis.rbqlj.Width = state.rbklf;
+            axis.m_rectAxisActiveArea.X = rbjex;
+            axis.m_rectAxisActiveArea.Width = state.rbklf;
             if (axis.m_bLabelsVisible)
             {
                 // The label height is computed only while rbqbs is not positive. A positive value
@@ -110,14 +110,14 @@ namespace ElvaRo.WPF.Charting
                 {
                     axis.rbqjw(axisLayout, axisIndex, state.rbkld, state.rbkle, rbjbe, state.rbklf);
                 }
-                axis.rbqlj.Height = (int)(axis.m_dAxisThickness + 2d * axis.m_dLabelTickGap + axis.rbqbs);
+                axis.m_rectAxisActiveArea.Height = (int)(axis.m_dAxisThickness + 2d * axis.m_dLabelTickGap + axis.rbqbs);
             }
             else
             {
-                axis.rbqlj.Height = (int)(axis.m_dAxisThickness + axis.m_dLabelTickGap);
+                axis.m_rectAxisActiveArea.Height = (int)(axis.m_dAxisThickness + axis.m_dLabelTickGap);
             }
-            axis.rbqlj.Height = Math.Max(axis.rbqlj.Height, (float)majorTickLength);
-            axis.rbqlj.Height = Math.Max(axis.rbqlj.Height, (float)minorTickLength);
+            axis.m_rectAxisActiveArea.Height = Math.Max(axis.m_rectAxisActiveArea.Height, (float)majorTickLength);
+            axis.m_rectAxisActiveArea.Height = Math.Max(axis.m_rectAxisActiveArea.Height, (float)minorTickLength);
 
             float majorTickTop = axisY + alignmentOffset;
             if (axis.m_majorTickStyle != null)
@@ -128,25 +128,25 @@ namespace ElvaRo.WPF.Charting
                     // offset 0, thickness 4 gives a top of 198 and a bottom of 206. The integer
                     // halving truncates, so a length of 7 rises 3 px.
                     majorTickTop = axisY - majorTickLength / 2 + alignmentOffset + (int)(axis.m_dAxisThickness / 2d);
-                    axis.rbqlj.Y = (int)majorTickTop;
+                    axis.m_rectAxisActiveArea.Y = (int)majorTickTop;
                 }
                 else if (axis.m_majorTickStyle.m_enumAlignment == Alignment.Near)
                 {
                     // Near ticks end at the bar's lower edge and extend upward, so the bounding
                     // box sits above axisY.
                     majorTickTop = axisY - majorTickLength + alignmentOffset + (int)axis.m_dAxisThickness;
-                    axis.rbqlj.Y = (int)axisY - axis.rbqlj.Height;
+                    axis.m_rectAxisActiveArea.Y = (int)axisY - axis.m_rectAxisActiveArea.Height;
                 }
                 else
                 {
-                    axis.rbqlj.Y = (int)majorTickTop;
+                    axis.m_rectAxisActiveArea.Y = (int)majorTickTop;
                 }
             }
             else
             {
                 // With no major style, majorTickLength is still 0, so majorTickTop keeps the value
                 // just stored in rbqlj.Y.
-                axis.rbqlj.Y = (int)majorTickTop;
+                axis.m_rectAxisActiveArea.Y = (int)majorTickTop;
                 majorTickTop = axisY - majorTickLength + alignmentOffset;
             }
             float majorTickBottom = majorTickTop + majorTickLength;
@@ -222,7 +222,7 @@ namespace ElvaRo.WPF.Charting
             {
                 LightningChart.dkamg labelState = new LightningChart.dkamg();
                 labelState.rbkls = default(PointFloat);
-                labelState.rbklt = axis.rbqch;
+                labelState.rbklt = axis.m_labelsFont;
                 labelState.rbklu = axis.rbqbq;
                 labelState.rbklv = RectangleRD.Empty;
                 labelState.rbklq = 0;
@@ -403,7 +403,7 @@ namespace ElvaRo.WPF.Charting
                                     labelState.rbkls.Y = MathRoutines.RoundToInt(state.rbklm);
                                     if (axis.m_bLabelsVisible)
                                     {
-                                        labels.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(axis.m_majorTickStyle, axis.m_title, state.rbklj, labelState.rbkls, labelState.rbklt, labelState.rbklu, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, (global::ElvaRo.RenderingDefinitions.Alignment)axis.m_enumLabelsPos, axis.m_dLabelsAngle, ref labelState.rbklv));
+                                        labels.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(axis.m_majorTickStyle, axis.m_title, state.rbklj, labelState.rbkls, labelState.rbklt, labelState.rbklu, global::ElvaRo.RenderingDefinitions.Alignment.Center, (global::ElvaRo.RenderingDefinitions.Alignment)axis.m_enumLabelsPos, axis.m_dLabelsAngle, ref labelState.rbklv));
                                     }
                                 }
                             }
@@ -456,7 +456,7 @@ namespace ElvaRo.WPF.Charting
                 if (state.rbkli & isLogarithmic && minorTickPoints != null && minorTickPoints.Length != 0 && labels.Count <= axis.m_iEndPointMajorTickThreshold && axis.m_bEndPointLabelsVisible)
                 {
                     labelState.rbkls.Y = state.rbklm;
-                    rbjwq(state.rbklk, labelState.rbkls, labelState.rbklt, labelState.rbklu, labelState.rbklv, 2, majorTickPoints, minorTickPoints, logMinorValues, labels, axis, axis.m_title, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, (global::ElvaRo.RenderingDefinitions.Alignment)axis.m_enumLabelsPos);
+                    rbjwq(state.rbklk, labelState.rbkls, labelState.rbklt, labelState.rbklu, labelState.rbklv, 2, majorTickPoints, minorTickPoints, logMinorValues, labels, axis, axis.m_title, global::ElvaRo.RenderingDefinitions.Alignment.Center, (global::ElvaRo.RenderingDefinitions.Alignment)axis.m_enumLabelsPos);
                 }
 
                 int majorPointCount = majorTickPoints.Length;
@@ -636,13 +636,13 @@ namespace ElvaRo.WPF.Charting
                             // in rbqii.
                             if (axis.HasScaleBreaksInRange(layer))
                             {
-                                global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref axis.rbqig);
+                                global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref axis.m_ddMinorGrid0);
                             }
                             if (hardware)
                             {
-                                if (axis.rbqig == null)
+                                if (axis.m_ddMinorGrid0 == null)
                                 {
-                                    m_rd.MakeLineDrawData(global::ElvaRo.RenderingDefinitions.LineDrawDataType.Undefined, ref axis.rbqig, rbjzj(minorGridPoints.ToRenderingType(), true, axis.m_minorGrid), true, 1f, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePatternDense(axis.m_minorGrid.m_enumPattern), axis.m_minorGrid.m_iPatternScale, global::ElvaRo.RenderingDefinitions.LineAntialias.None, axis.m_minorGrid.m_color.ToArgb(), global::ElvaRo.RenderingDefinitions.LineJointMitering.Rounded, true, false, true);
+                                    m_rd.MakeLineDrawData(global::ElvaRo.RenderingDefinitions.LineDrawDataType.Undefined, ref axis.m_ddMinorGrid0, rbjzj(minorGridPoints.ToRenderingType(), true, axis.m_minorGrid), true, 1f, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePatternDense(axis.m_minorGrid.m_enumPattern), axis.m_minorGrid.m_iPatternScale, global::ElvaRo.RenderingDefinitions.LineAntialias.None, axis.m_minorGrid.m_color.ToArgb(), global::ElvaRo.RenderingDefinitions.LineJointMitering.Rounded, true, false, true);
                                 }
                                 // The segment clip pushed here stays active through drawing and is
                                 // popped at 580-590.
@@ -652,7 +652,7 @@ namespace ElvaRo.WPF.Charting
                                     m_rd.DrawDataAsStencil(clip);
                                     global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref clip);
                                 }
-                                m_rd.DrawWithDrawData(axis.rbqig);
+                                m_rd.DrawWithDrawData(axis.m_ddMinorGrid0);
                             }
                             else
                             {
@@ -672,11 +672,11 @@ namespace ElvaRo.WPF.Charting
                         {
                             if (hardware)
                             {
-                                if (axis.rbqii == null)
+                                if (axis.m_ddMinorGrid1 == null)
                                 {
-                                    m_rd.MakeLineDrawData(global::ElvaRo.RenderingDefinitions.LineDrawDataType.Undefined, ref axis.rbqii, rbjzj(minorGridPoints.ToRenderingType(), true, axis.m_minorGrid), true, 1f, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePatternDense(axis.m_minorGrid.m_enumPattern), axis.m_minorGrid.m_iPatternScale, global::ElvaRo.RenderingDefinitions.LineAntialias.None, axis.m_minorGrid.m_color.ToArgb(), global::ElvaRo.RenderingDefinitions.LineJointMitering.Rounded, true, false, true);
+                                    m_rd.MakeLineDrawData(global::ElvaRo.RenderingDefinitions.LineDrawDataType.Undefined, ref axis.m_ddMinorGrid1, rbjzj(minorGridPoints.ToRenderingType(), true, axis.m_minorGrid), true, 1f, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePatternDense(axis.m_minorGrid.m_enumPattern), axis.m_minorGrid.m_iPatternScale, global::ElvaRo.RenderingDefinitions.LineAntialias.None, axis.m_minorGrid.m_color.ToArgb(), global::ElvaRo.RenderingDefinitions.LineJointMitering.Rounded, true, false, true);
                                 }
-                                m_rd.DrawWithDrawData(axis.rbqii);
+                                m_rd.DrawWithDrawData(axis.m_ddMinorGrid1);
                             }
                             else
                             {
@@ -706,7 +706,7 @@ namespace ElvaRo.WPF.Charting
                         {
                             if (hardware)
                             {
-                                if (axis.rbqih == null)
+                                if (axis.m_ddMajorGrid0 == null)
                                 {
                                     // Custom ticks get per-line colours from rbqmn, so the single
                                     // colour argument is 0.
@@ -721,11 +721,11 @@ namespace ElvaRo.WPF.Charting
                                         {
                                             gridColors = axis.rbqmn(majorGridPoints, customTickColors, customTickFlags, rbixc, rbixd, axis.m_majorGrid);
                                         }
-                                        m_rd.MakeLineDrawData(global::ElvaRo.RenderingDefinitions.LineDrawDataType.Undefined, ref axis.rbqih, rbjzj(majorGridPoints.ToRenderingType(), true, axis.m_majorGrid), true, 1f, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePatternDense(axis.m_majorGrid.m_enumPattern), axis.m_majorGrid.m_iPatternScale, global::ElvaRo.RenderingDefinitions.LineAntialias.None, 0, global::ElvaRo.RenderingDefinitions.LineJointMitering.Rounded, true, false, gridColors, true);
+                                        m_rd.MakeLineDrawData(global::ElvaRo.RenderingDefinitions.LineDrawDataType.Undefined, ref axis.m_ddMajorGrid0, rbjzj(majorGridPoints.ToRenderingType(), true, axis.m_majorGrid), true, 1f, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePatternDense(axis.m_majorGrid.m_enumPattern), axis.m_majorGrid.m_iPatternScale, global::ElvaRo.RenderingDefinitions.LineAntialias.None, 0, global::ElvaRo.RenderingDefinitions.LineJointMitering.Rounded, true, false, gridColors, true);
                                     }
                                     else
                                     {
-                                        m_rd.MakeLineDrawData(global::ElvaRo.RenderingDefinitions.LineDrawDataType.Undefined, ref axis.rbqih, rbjzj(majorGridPoints.ToRenderingType(), true, axis.m_majorGrid), true, 1f, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePatternDense(axis.m_majorGrid.m_enumPattern), axis.m_majorGrid.m_iPatternScale, global::ElvaRo.RenderingDefinitions.LineAntialias.None, axis.m_majorGrid.m_color.ToArgb(), global::ElvaRo.RenderingDefinitions.LineJointMitering.Rounded, true, false, true);
+                                        m_rd.MakeLineDrawData(global::ElvaRo.RenderingDefinitions.LineDrawDataType.Undefined, ref axis.m_ddMajorGrid0, rbjzj(majorGridPoints.ToRenderingType(), true, axis.m_majorGrid), true, 1f, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePatternDense(axis.m_majorGrid.m_enumPattern), axis.m_majorGrid.m_iPatternScale, global::ElvaRo.RenderingDefinitions.LineAntialias.None, axis.m_majorGrid.m_color.ToArgb(), global::ElvaRo.RenderingDefinitions.LineJointMitering.Rounded, true, false, true);
                                     }
                                 }
                                 if (segment != null)
@@ -734,7 +734,7 @@ namespace ElvaRo.WPF.Charting
                                     m_rd.DrawDataAsStencil(clip);
                                     global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref clip);
                                 }
-                                m_rd.DrawWithDrawData(axis.rbqih);
+                                m_rd.DrawWithDrawData(axis.m_ddMajorGrid0);
                                 if (segment != null)
                                 {
                                     m_rd.DisableStencil();
@@ -780,9 +780,9 @@ namespace ElvaRo.WPF.Charting
                         {
                             if (hardware)
                             {
-                                if (axis.rbqij == null)
+                                if (axis.m_ddMajorGrid1 == null)
                                 {
-                                    m_rd.MakeLineDrawData(global::ElvaRo.RenderingDefinitions.LineDrawDataType.Undefined, ref axis.rbqij, rbjzj(majorGridPoints.ToRenderingType(), true, axis.m_majorGrid), true, 1f, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePatternDense(axis.m_majorGrid.m_enumPattern), axis.m_majorGrid.m_iPatternScale, global::ElvaRo.RenderingDefinitions.LineAntialias.None, axis.m_majorGrid.m_color.ToArgb(), global::ElvaRo.RenderingDefinitions.LineJointMitering.Rounded, true, false, true);
+                                    m_rd.MakeLineDrawData(global::ElvaRo.RenderingDefinitions.LineDrawDataType.Undefined, ref axis.m_ddMajorGrid1, rbjzj(majorGridPoints.ToRenderingType(), true, axis.m_majorGrid), true, 1f, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePatternDense(axis.m_majorGrid.m_enumPattern), axis.m_majorGrid.m_iPatternScale, global::ElvaRo.RenderingDefinitions.LineAntialias.None, axis.m_majorGrid.m_color.ToArgb(), global::ElvaRo.RenderingDefinitions.LineJointMitering.Rounded, true, false, true);
                                 }
                                 if (segment != null)
                                 {
@@ -790,7 +790,7 @@ namespace ElvaRo.WPF.Charting
                                     m_rd.DrawDataAsStencil(clip);
                                     global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref clip);
                                 }
-                                m_rd.DrawWithDrawData(axis.rbqij);
+                                m_rd.DrawWithDrawData(axis.m_ddMajorGrid1);
                                 if (segment != null)
                                 {
                                     m_rd.DisableStencil();
@@ -858,11 +858,11 @@ namespace ElvaRo.WPF.Charting
                 axis.rbqfg = axisRect;
                 if (hardware)
                 {
-                    m_rd.DrawRect(axisRect, axis.rbqbp);
+                    m_rd.DrawRect(axisRect, axis.m_axisColor);
                 }
                 else
                 {
-                    rbjfx.rbhmw(axisRect, axis.rbqbp);
+                    rbjfx.rbhmw(axisRect, axis.m_axisColor);
                 }
                 // The bar is highlighted only while the axis is hovered, mouse scrolling is
                 // allowed and highlighting is enabled. The highlight is an inner rectangle inset
@@ -873,7 +873,7 @@ namespace ElvaRo.WPF.Charting
                     {
                         if (hardware)
                         {
-                            m_rd.DrawRect(new RectangleRD(axisRect.X + 1f, axisRect.Y + 1f, axisRect.Width - 2f, axisRect.Height - 2f), axis.rbqbp.rbhbi(ColorRD.White, 50d));
+                            m_rd.DrawRect(new RectangleRD(axisRect.X + 1f, axisRect.Y + 1f, axisRect.Width - 2f, axisRect.Height - 2f), axis.m_axisColor.rbhbi(ColorRD.White, 50d));
                         }
                     }
                     else if (axis.m_mouseHighlight == Highlight.Blink)
@@ -881,7 +881,7 @@ namespace ElvaRo.WPF.Charting
                         if (hardware)
                         {
                             rbixa++;
-                            m_rd.DrawRect(new RectangleRD(axisRect.X + 1f, axisRect.Y + 1f, axisRect.Width - 2f, axisRect.Height - 2f), axis.rbqbp.rbhbi(rbiwi, 50d));
+                            m_rd.DrawRect(new RectangleRD(axisRect.X + 1f, axisRect.Y + 1f, axisRect.Width - 2f, axisRect.Height - 2f), axis.m_axisColor.rbhbi(rbiwi, 50d));
                         }
                     }
                 }
@@ -1003,22 +1003,22 @@ namespace ElvaRo.WPF.Charting
                     {
                         if (atMaximum)
                         {
-                            axis.rbqfi = leftNib;
+                            axis.m_rectScaleNibMax = leftNib;
                         }
                         if (atMinimum)
                         {
-                            axis.rbqfh = rightNib;
+                            axis.m_rectScaleNibMin = rightNib;
                         }
                     }
                     else
                     {
                         if (atMaximum)
                         {
-                            axis.rbqfi = rightNib;
+                            axis.m_rectScaleNibMax = rightNib;
                         }
                         if (atMinimum)
                         {
-                            axis.rbqfh = leftNib;
+                            axis.m_rectScaleNibMin = leftNib;
                         }
                     }
                     // By default the inner part of a nib is the nib colour blended 50 % toward
@@ -1029,11 +1029,11 @@ namespace ElvaRo.WPF.Charting
                     {
                         if (hardware)
                         {
-                            m_rd.DrawRect(axis.rbqfi, axis.m_scaleNib.m_color);
+                            m_rd.DrawRect(axis.m_rectScaleNibMax, axis.m_scaleNib.m_color);
                         }
                         else
                         {
-                            rbjfx.rbhmw(axis.rbqfi, axis.m_scaleNib.m_color);
+                            rbjfx.rbhmw(axis.m_rectScaleNibMax, axis.m_scaleNib.m_color);
                         }
                         if (axis.m_enumMouseActionState == AxisXYBase.AxisAction.DraggingMaxNib || axis.m_eOverlapState == AxisXYBase.OverlapState.NibMax)
                         {
@@ -1049,22 +1049,22 @@ namespace ElvaRo.WPF.Charting
                         }
                         if (hardware)
                         {
-                            m_rd.DrawRect(new RectangleRD(axis.rbqfi.X + 1f, axis.rbqfi.Y + 1f, axis.rbqfi.Width - 2f, axis.rbqfi.Height - 2f), nibInnerColor);
+                            m_rd.DrawRect(new RectangleRD(axis.m_rectScaleNibMax.X + 1f, axis.m_rectScaleNibMax.Y + 1f, axis.m_rectScaleNibMax.Width - 2f, axis.m_rectScaleNibMax.Height - 2f), nibInnerColor);
                         }
                         else
                         {
-                            rbjfx.rbhmw(new RectangleRD(axis.rbqfi.X + 1f, axis.rbqfi.Y + 1f, axis.rbqfi.Width - 2f, axis.rbqfi.Height - 2f), nibInnerColor);
+                            rbjfx.rbhmw(new RectangleRD(axis.m_rectScaleNibMax.X + 1f, axis.m_rectScaleNibMax.Y + 1f, axis.m_rectScaleNibMax.Width - 2f, axis.m_rectScaleNibMax.Height - 2f), nibInnerColor);
                         }
                     }
                     if (atMinimum)
                     {
                         if (hardware)
                         {
-                            m_rd.DrawRect(axis.rbqfh, axis.m_scaleNib.m_color);
+                            m_rd.DrawRect(axis.m_rectScaleNibMin, axis.m_scaleNib.m_color);
                         }
                         else
                         {
-                            rbjfx.rbhmw(axis.rbqfh, axis.m_scaleNib.m_color);
+                            rbjfx.rbhmw(axis.m_rectScaleNibMin, axis.m_scaleNib.m_color);
                         }
                         if (axis.m_enumMouseActionState == AxisXYBase.AxisAction.DraggingMinNib || axis.m_eOverlapState == AxisXYBase.OverlapState.NibMin)
                         {
@@ -1080,11 +1080,11 @@ namespace ElvaRo.WPF.Charting
                         }
                         if (hardware)
                         {
-                            m_rd.DrawRect(new RectangleRD(axis.rbqfh.X + 1f, axis.rbqfh.Y + 1f, axis.rbqfh.Width - 2f, axis.rbqfh.Height - 2f), nibInnerColor);
+                            m_rd.DrawRect(new RectangleRD(axis.m_rectScaleNibMin.X + 1f, axis.m_rectScaleNibMin.Y + 1f, axis.m_rectScaleNibMin.Width - 2f, axis.m_rectScaleNibMin.Height - 2f), nibInnerColor);
                         }
                         else
                         {
-                            rbjfx.rbhmw(new RectangleRD(axis.rbqfh.X + 1f, axis.rbqfh.Y + 1f, axis.rbqfh.Width - 2f, axis.rbqfh.Height - 2f), nibInnerColor);
+                            rbjfx.rbhmw(new RectangleRD(axis.m_rectScaleNibMin.X + 1f, axis.m_rectScaleNibMin.Y + 1f, axis.m_rectScaleNibMin.Width - 2f, axis.m_rectScaleNibMin.Height - 2f), nibInnerColor);
                         }
                     }
                 }
@@ -1172,7 +1172,7 @@ namespace ElvaRo.WPF.Charting
                         renderedTitles.Add(titleLabel);
                     }
                     axis.m_title.m_iDistanceFromAxis = savedDistance;
-                    if (m_viewXY.rblol.rbgkq == (object)axis.m_title && axis.m_title.m_mouseHighlight != Highlight.None)
+                    if (m_viewXY.mibMouseOn.Item == (object)axis.m_title && axis.m_title.m_mouseHighlight != Highlight.None)
                     {
                         titleLabel.m_color = rbjwa(axis.m_title);
                     }
@@ -1183,11 +1183,11 @@ namespace ElvaRo.WPF.Charting
                     axis.m_title.rbnbe = new RectangleRD((float)(int)titleRect.Left, (float)(int)titleRect.Top, (float)(int)titleRect.Width, (float)(int)titleRect.Height);
                     if (hardware)
                     {
-                        rbjvw(titleRect, new PointFloat(0.5f, 0.5f), axis.m_title.m_fill, false, RectangleRD.Empty, axis.m_title.m_dAngle, axis.m_title.m_border.m_style, (float)axis.m_title.m_border.m_dWidth, axis.m_title.m_border.m_color1, axis.m_title.m_border.m_color2, false);
+                        FillShape(titleRect, new PointFloat(0.5f, 0.5f), axis.m_title.m_fill, false, RectangleRD.Empty, axis.m_title.m_dAngle, axis.m_title.m_border.m_style, (float)axis.m_title.m_border.m_dWidth, axis.m_title.m_border.m_color1, axis.m_title.m_border.m_color2, false);
                     }
                     else
                     {
-                        rbkbs(titleRect, new PointFloat(0.5f, 0.5f), axis.m_title.m_fill, false, RectangleRD.Empty, axis.m_title.m_dAngle, axis.m_title.m_border.m_style, (float)axis.m_title.m_border.m_dWidth, axis.m_title.m_border.m_color1, axis.m_title.m_border.m_color2);
+                        RenderBorderedFill(titleRect, new PointFloat(0.5f, 0.5f), axis.m_title.m_fill, false, RectangleRD.Empty, axis.m_title.m_dAngle, axis.m_title.m_border.m_style, (float)axis.m_title.m_border.m_dWidth, axis.m_title.m_border.m_color1, axis.m_title.m_border.m_color2);
                     }
                 }
                 if (axis.m_units != null && axis.m_units.m_bVisible)
@@ -1225,7 +1225,7 @@ namespace ElvaRo.WPF.Charting
                     }
                     axis.m_units.m_iDistanceFromAxis = savedDistance;
                     // Units highlighting is applied only in hardware mode, unlike the title.
-                    if (hardware && m_viewXY.rblol.rbgkq == (object)axis.m_units && axis.m_units.m_mouseHighlight != Highlight.None)
+                    if (hardware && m_viewXY.mibMouseOn.Item == (object)axis.m_units && axis.m_units.m_mouseHighlight != Highlight.None)
                     {
                         unitsLabel.m_color = rbjwa(axis.m_units);
                     }
@@ -1234,11 +1234,11 @@ namespace ElvaRo.WPF.Charting
                     axis.m_units.rbnbe = new RectangleRD((float)(int)unitsRect.Left, (float)(int)unitsRect.Top, (float)(int)unitsRect.Width, (float)(int)unitsRect.Height);
                     if (hardware)
                     {
-                        rbjvw(unitsRect, new PointFloat(0.5f, 0.5f), axis.m_units.m_fill, false, RectangleRD.Empty, axis.m_units.m_dAngle, axis.m_units.m_border.m_style, (float)axis.m_units.m_border.m_dWidth, axis.m_units.m_border.m_color1, axis.m_units.m_border.m_color2, false);
+                        FillShape(unitsRect, new PointFloat(0.5f, 0.5f), axis.m_units.m_fill, false, RectangleRD.Empty, axis.m_units.m_dAngle, axis.m_units.m_border.m_style, (float)axis.m_units.m_border.m_dWidth, axis.m_units.m_border.m_color1, axis.m_units.m_border.m_color2, false);
                     }
                     else
                     {
-                        rbkbs(unitsRect, new PointFloat(0.5f, 0.5f), axis.m_units.m_fill, false, RectangleRD.Empty, axis.m_units.m_dAngle, axis.m_units.m_border.m_style, (float)axis.m_units.m_border.m_dWidth, axis.m_units.m_border.m_color1, axis.m_units.m_border.m_color2);
+                        RenderBorderedFill(unitsRect, new PointFloat(0.5f, 0.5f), axis.m_units.m_fill, false, RectangleRD.Empty, axis.m_units.m_dAngle, axis.m_units.m_border.m_style, (float)axis.m_units.m_border.m_dWidth, axis.m_units.m_border.m_color1, axis.m_units.m_border.m_color2);
                     }
                 }
             }

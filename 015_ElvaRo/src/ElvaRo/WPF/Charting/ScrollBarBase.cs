@@ -980,8 +980,8 @@ namespace ElvaRo.WPF.Charting
             // the cached values and the properties agree.
             m_backgroundFill = new Fill(this);
             m_backgroundFill.m_enumStyle = RectFillStyle.ColorOnly;
-            ChartTools.mtufq(ref m_backgroundFill.mtsnw, global::jjkrh.mttis(DefaultColors.mtulb), ref m_backgroundFill.m_colorUI);
-            ChartTools.mtufq(ref m_backgroundFill.mtuot, global::jjkrh.mttis(DefaultColors.mtulc), ref m_backgroundFill.m_colorGradientUI);
+            ChartTools.SetColorAndUpdateColorWPF(ref m_backgroundFill.mtsnw, global::jjkrh.mttis(DefaultColors.mtulb), ref m_backgroundFill.m_colorUI);
+            ChartTools.SetColorAndUpdateColorWPF(ref m_backgroundFill.mtuot, global::jjkrh.mttis(DefaultColors.mtulc), ref m_backgroundFill.m_colorGradientUI);
             m_backgroundFill.m_dGradientDirection = 90;
             m_backgroundFill.SetCurrentValue(Fill.StyleProperty, m_backgroundFill.m_enumStyle);
             m_backgroundFill.SetCurrentValue(Fill.ColorProperty, global::jjkrh.mttmc(m_backgroundFill.mtsnw));
@@ -997,8 +997,8 @@ namespace ElvaRo.WPF.Charting
             if (m_border != null)
                 m_border.Dispose();
             m_border = new Border(this);
-            ChartTools.mtufq(ref m_border.mtubx, global::jjkrh.mttis(DefaultColors.mtuld), ref m_border.m_color1UI);
-            ChartTools.mtufq(ref m_border.mtuby, global::jjkrh.mttis(DefaultColors.mtule), ref m_border.m_color2UI);
+            ChartTools.SetColorAndUpdateColorWPF(ref m_border.mtubx, global::jjkrh.mttis(DefaultColors.mtuld), ref m_border.m_color1UI);
+            ChartTools.SetColorAndUpdateColorWPF(ref m_border.mtuby, global::jjkrh.mttis(DefaultColors.mtule), ref m_border.m_color2UI);
             m_border.m_dWidth = 2;
             m_border.m_style = BorderType.Outer;
             m_border.SetCurrentValue(Border.Color1Property, global::jjkrh.mttmc(m_border.mtubx));
@@ -1015,7 +1015,7 @@ namespace ElvaRo.WPF.Charting
             m_lineStyle = new LineStyle(this);
             m_lineStyle.m_dWidth = 1;
             m_lineStyle.m_iPatternScale = 1;
-            ChartTools.mtufq(ref m_lineStyle.mtsnw, ColorRD.Black, ref m_lineStyle.m_colorUI);
+            ChartTools.SetColorAndUpdateColorWPF(ref m_lineStyle.mtsnw, ColorRD.Black, ref m_lineStyle.m_colorUI);
             m_lineStyle.m_enumAntiAliasing = LineAntialias.None;
             m_lineStyle.mtwja = global::jjkna.mtski;
             m_lineStyle.m_enumPattern = LinePattern.Dot;
@@ -1074,12 +1074,12 @@ namespace ElvaRo.WPF.Charting
             if (m_buttonOptions != null)
                 m_buttonOptions.Dispose();
             m_buttonOptions = new ScrollButtonOptions(this);
-            ChartTools.mtufq(ref m_buttonOptions.m_buttonShape.mtwny, global::jjkrh.mttis(DefaultColors.mtulf), ref m_buttonOptions.m_buttonShape.m_colorBorderUI);
-            ChartTools.mtufq(ref m_buttonOptions.m_buttonShape.mtubx, global::jjkrh.mttis(DefaultColors.mtulg), ref m_buttonOptions.m_buttonShape.m_color1UI);
-            ChartTools.mtufq(ref m_buttonOptions.m_buttonShape.mtuby, global::jjkrh.mttis(DefaultColors.mtulh), ref m_buttonOptions.m_buttonShape.m_color2UI);
-            ChartTools.mtufq(ref m_buttonOptions.m_symbol.mtubx, global::jjkrh.mttis(DefaultColors.mtulj), ref m_buttonOptions.m_symbol.m_color1UI);
-            ChartTools.mtufq(ref m_buttonOptions.m_symbol.mtuby, global::jjkrh.mttis(DefaultColors.mtulk), ref m_buttonOptions.m_symbol.m_color2UI);
-            ChartTools.mtufq(ref m_buttonOptions.m_symbol.mtwny, global::jjkrh.mttis(DefaultColors.mtuli), ref m_buttonOptions.m_symbol.m_colorBorderUI);
+            ChartTools.SetColorAndUpdateColorWPF(ref m_buttonOptions.m_buttonShape.mtwny, global::jjkrh.mttis(DefaultColors.mtulf), ref m_buttonOptions.m_buttonShape.m_colorBorderUI);
+            ChartTools.SetColorAndUpdateColorWPF(ref m_buttonOptions.m_buttonShape.mtubx, global::jjkrh.mttis(DefaultColors.mtulg), ref m_buttonOptions.m_buttonShape.m_color1UI);
+            ChartTools.SetColorAndUpdateColorWPF(ref m_buttonOptions.m_buttonShape.mtuby, global::jjkrh.mttis(DefaultColors.mtulh), ref m_buttonOptions.m_buttonShape.m_color2UI);
+            ChartTools.SetColorAndUpdateColorWPF(ref m_buttonOptions.m_symbol.mtubx, global::jjkrh.mttis(DefaultColors.mtulj), ref m_buttonOptions.m_symbol.m_color1UI);
+            ChartTools.SetColorAndUpdateColorWPF(ref m_buttonOptions.m_symbol.mtuby, global::jjkrh.mttis(DefaultColors.mtulk), ref m_buttonOptions.m_symbol.m_color2UI);
+            ChartTools.SetColorAndUpdateColorWPF(ref m_buttonOptions.m_symbol.mtwny, global::jjkrh.mttis(DefaultColors.mtuli), ref m_buttonOptions.m_symbol.m_colorBorderUI);
             m_buttonOptions.m_symbol.m_dBorderWidth = 0;
             m_buttonOptions.m_buttonShape.SetCurrentValue(PointShapeStyleBase<Shape>.BorderColorProperty, global::jjkrh.mttmc(m_buttonOptions.m_buttonShape.mtwny));
             m_buttonOptions.m_buttonShape.SetCurrentValue(PointShapeStyleBase<Shape>.Color1Property, global::jjkrh.mttmc(m_buttonOptions.m_buttonShape.mtubx));
@@ -1097,9 +1097,9 @@ namespace ElvaRo.WPF.Charting
                 m_scrollThumbOptions.Dispose();
             m_scrollThumbOptions = new ScrollThumbOptions(this);
             m_scrollThumbOptions.m_style = ScrollButtonStyle.Rectangle;
-            ChartTools.mtufq(ref m_scrollThumbOptions.m_buttonShape.mtwny, global::jjkrh.mttis(DefaultColors.mtull), ref m_scrollThumbOptions.m_buttonShape.m_colorBorderUI);
-            ChartTools.mtufq(ref m_scrollThumbOptions.m_buttonShape.mtubx, global::jjkrh.mttis(DefaultColors.mtulm), ref m_scrollThumbOptions.m_buttonShape.m_color1UI);
-            ChartTools.mtufq(ref m_scrollThumbOptions.m_buttonShape.mtuby, global::jjkrh.mttis(DefaultColors.mtuln), ref m_scrollThumbOptions.m_buttonShape.m_color2UI);
+            ChartTools.SetColorAndUpdateColorWPF(ref m_scrollThumbOptions.m_buttonShape.mtwny, global::jjkrh.mttis(DefaultColors.mtull), ref m_scrollThumbOptions.m_buttonShape.m_colorBorderUI);
+            ChartTools.SetColorAndUpdateColorWPF(ref m_scrollThumbOptions.m_buttonShape.mtubx, global::jjkrh.mttis(DefaultColors.mtulm), ref m_scrollThumbOptions.m_buttonShape.m_color1UI);
+            ChartTools.SetColorAndUpdateColorWPF(ref m_scrollThumbOptions.m_buttonShape.mtuby, global::jjkrh.mttis(DefaultColors.mtuln), ref m_scrollThumbOptions.m_buttonShape.m_color2UI);
             m_scrollThumbOptions.SetCurrentValue(ScrollThumbOptions.StyleProperty, m_scrollThumbOptions.m_style);
             m_scrollThumbOptions.m_buttonShape.SetCurrentValue(PointShapeStyleBase<Shape>.BorderColorProperty, global::jjkrh.mttmc(m_scrollThumbOptions.m_buttonShape.mtwny));
             m_scrollThumbOptions.m_buttonShape.SetCurrentValue(PointShapeStyleBase<Shape>.Color1Property, global::jjkrh.mttmc(m_scrollThumbOptions.m_buttonShape.mtubx));
@@ -1220,12 +1220,12 @@ namespace ElvaRo.WPF.Charting
         /// </summary>
         internal void ReleaseRenderResources()
         {
-            global::ElvaRo.RenderingEngine.DrawData.mttrk(ref m_upButtonGeometry);
-            global::ElvaRo.RenderingEngine.DrawData.mttrk(ref m_downButtonGeometry);
-            global::ElvaRo.RenderingEngine.DrawData.mttrk(ref m_upArrowGeometry);
-            global::ElvaRo.RenderingEngine.DrawData.mttrk(ref m_downArrowGeometry);
-            global::ElvaRo.RenderingEngine.DrawData.mttrk(ref m_thumbGeometry);
-            global::ElvaRo.RenderingEngine.DrawData.mttrk(ref m_focusGeometry);
+            global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_upButtonGeometry);
+            global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_downButtonGeometry);
+            global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_upArrowGeometry);
+            global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_downArrowGeometry);
+            global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_thumbGeometry);
+            global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_focusGeometry);
             if (m_backgroundFill != null)
                 m_backgroundFill.mtuov();
         }

@@ -115,9 +115,9 @@ namespace ElvaRo.WPF.Charting
         internal override bool SetNewParent(IChartNodeInt owner)
         {
             bool flag = base.SetNewParent(owner);
-            m_scrollBar = rbiko as ScrollBarBase;
+            m_scrollBar = m_Parent as ScrollBarBase;
             bool flag2 = false;
-            if (rbiko is VerticalScrollBar)
+            if (m_Parent is VerticalScrollBar)
             {
                 flag2 = true;
             }

@@ -147,8 +147,8 @@ namespace ElvaRo.WPF.Charting {
 		private void SetTriggerLineSeries(int index) {
 			#region Owner-sync for TrigLineSeries
 
-			if( (rblgu != null) && (rblgu.rbiko != null) ) {
-				ViewXY view = (ViewXY)rblgu.rbiko;
+			if( (rblgu != null) && (rblgu.m_Parent != null) ) {
+				ViewXY view = (ViewXY)rblgu.m_Parent;
 				ILevelTriggable oldLineSeries = rblgx;
 
 				bool found = false;
@@ -383,18 +383,18 @@ namespace ElvaRo.WPF.Charting {
 			get {
 				// While a series is resolved, its live position in the view list wins over the
 				// stored index, so removing or reordering series is reflected here.
-				if( (rblgu != null) && (rblgu.rbiko != null) && (rblgx != null) ) {
+				if( (rblgu != null) && (rblgu.m_Parent != null) && (rblgx != null) ) {
 					switch( m_enumTriggerSeriesType ) {
 						case TriggeringSeriesType.PointLineSeries:
-							return ((ViewXY)rblgu.rbiko).m_listPointLineSeries.IndexOf((PointLineSeries)rblgx);
+							return ((ViewXY)rblgu.m_Parent).m_listPointLineSeries.IndexOf((PointLineSeries)rblgx);
 						case TriggeringSeriesType.SampleDataSeries:
-							return ((ViewXY)rblgu.rbiko).m_listSampleDataSeries.IndexOf((SampleDataSeries)rblgx);
+							return ((ViewXY)rblgu.m_Parent).m_listSampleDataSeries.IndexOf((SampleDataSeries)rblgx);
 						case TriggeringSeriesType.SampleDataBlockSeries:
-							return ((ViewXY)rblgu.rbiko).m_listSampleDataBlockSeries.IndexOf((SampleDataBlockSeries)rblgx);
+							return ((ViewXY)rblgu.m_Parent).m_listSampleDataBlockSeries.IndexOf((SampleDataBlockSeries)rblgx);
 						case TriggeringSeriesType.LiteLineSeries:
-							return ((ViewXY)rblgu.rbiko).m_listLiteLineSeries.IndexOf((LiteLineSeries)rblgx);
+							return ((ViewXY)rblgu.m_Parent).m_listLiteLineSeries.IndexOf((LiteLineSeries)rblgx);
 						case TriggeringSeriesType.DigitalLineSeries:
-							return ((ViewXY)rblgu.rbiko).m_listDigitalLineSeries.IndexOf((DigitalLineSeries)rblgx);
+							return ((ViewXY)rblgu.m_Parent).m_listDigitalLineSeries.IndexOf((DigitalLineSeries)rblgx);
 					}
 				}
 				return m_iTriggerLineSeriesIndex;

@@ -19,6 +19,7 @@ namespace ElvaRo.WPF.Charting
     {
         // Fields that this class reads and writes and that none of its files declared.
         internal bool m_bMovedByUser;
+        internal bool m_bSelected;
         internal global::ElvaRo.WPF.Charting.UserInteractiveObject.InteractionState m_eSavedInteractionState;
         internal global::ElvaRo.WPF.Charting.UserInteractiveDeviceEventArgs m_eviMouseEventArgs;
 

@@ -124,10 +124,10 @@ namespace ElvaRo.WPF.Charting {
 					// the limit mapped through the 3D view, otherwise the raw limit. The user's
 					// step list is never changed.
 					PointDouble3D pt = new PointDouble3D(0, ps.m_dMaxValue, 0 );
-					if( rbiko is SurfaceSeries3DBase ) {
-						SurfaceSeries3DBase surface = rbiko as SurfaceSeries3DBase;
-						if( surface.rbiko != null ) {
-							maxValue = (surface.rbiko as View3D).rbmtx( pt.X, pt.Y, pt.Z, surface).Y;
+					if( m_Parent is SurfaceSeries3DBase ) {
+						SurfaceSeries3DBase surface = m_Parent as SurfaceSeries3DBase;
+						if( surface.m_Parent != null ) {
+							maxValue = (surface.m_Parent as View3D).rbmtx( pt.X, pt.Y, pt.Z, surface).Y;
 						}
 					}
 					else {
@@ -141,13 +141,13 @@ namespace ElvaRo.WPF.Charting {
 				System.Comparison<PaletteStep> comparison = new System.Comparison<PaletteStep>(CompareByMaxValue);
 				newList.Sort(comparison);
 
-				if( rbiko is SurfaceSeries3DBase ) {
-					SurfaceSeries3DBase surface = rbiko as SurfaceSeries3DBase;
+				if( m_Parent is SurfaceSeries3DBase ) {
+					SurfaceSeries3DBase surface = m_Parent as SurfaceSeries3DBase;
 					// A reversed axis appends an extra step at MinValue. In bands mode every color
 					// then shifts up one slot, so each band takes the color of the step below it.
 					if( (surface.rbmov != null) && surface.rbmov.m_bReversed) {
 						PointDouble3D pt = new PointDouble3D( 0, this.m_dMinValue, 0);
-						maxValue = (surface.rbiko as View3D).rbmtx(pt.X, pt.Y, pt.Z, surface).Y;
+						maxValue = (surface.m_Parent as View3D).rbmtx(pt.X, pt.Y, pt.Z, surface).Y;
 						PaletteStep ps = new PaletteStep(this);
 						ps.m_dMaxValue = maxValue;
 						int iLast = newList.Count;
@@ -247,11 +247,11 @@ namespace ElvaRo.WPF.Charting {
 				return true;
 			}
 
-			if( rbiko is SurfaceSeries3DBase ) {
-				SurfaceSeries3DBase surface = (rbiko as SurfaceSeries3DBase);
+			if( m_Parent is SurfaceSeries3DBase ) {
+				SurfaceSeries3DBase surface = (m_Parent as SurfaceSeries3DBase);
 				// For surface owners, the value is mapped through the 3D view the same way the
 				// step limits were mapped in rblhk, so both sides are compared in the same space.
-				value = (surface.rbiko as View3D).rbmtx(0, value, 0, surface).Y;
+				value = (surface.m_Parent as View3D).rbmtx(0, value, 0, surface).Y;
 			}
 			if( m_type == PaletteType.Gradient ) {
 				for (int i=0; i<count; i++) {

@@ -47,8 +47,8 @@ namespace ElvaRo.WPF.Charting {
 		internal override void rbriy(ChartNode node) {
 			// The bar is removed from the chart's vertical scroll bar list only when rbfhb is set
 			// and the owner chain is complete.
-			if( rbfhb && (rbiko != null) && (rbiko.Chart != null) && (rbiko.Chart.m_listVerticalScrollBars != null) ) {
-				rbiko.Chart.m_listVerticalScrollBars.Remove( (VerticalScrollBar)node );
+			if( rbfhb && (m_Parent != null) && (m_Parent.Chart != null) && (m_Parent.Chart.m_listVerticalScrollBars != null) ) {
+				m_Parent.Chart.m_listVerticalScrollBars.Remove( (VerticalScrollBar)node );
 			}
 		}
 		

@@ -106,15 +106,15 @@ namespace ElvaRo.WPF.Charting
 			// Only the first owner type that matches is handled. Each branch rebuilds the owner's
 			// cached fonts from its font references and resets stored sizes to -1 or Empty, so
 			// they are measured again with the new font.
-			if (font.rbiko is Titles.TitleBase)
+			if (font.m_Parent is Titles.TitleBase)
 			{
-				Titles.TitleBase title = font.rbiko as Titles.TitleBase;
+				Titles.TitleBase title = font.m_Parent as Titles.TitleBase;
 				title.rbgjr = ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(title.m_fontRef);
 				title.rbnbf = new RenderingDefinitions.SizeFloat(-1f, -1f);
 				title.rbgwz = RenderingDefinitions.RectangleRD.Empty;
-				if (title.rbiko is SeriesXY.BarSeries)
+				if (title.m_Parent is SeriesXY.BarSeries)
 				{
-					SeriesXY.BarSeries barSeries = title.rbiko as SeriesXY.BarSeries;
+					SeriesXY.BarSeries barSeries = title.m_Parent as SeriesXY.BarSeries;
 					if (barSeries.m_aValues != null)
 					{
 						int count = barSeries.m_aValues.Length;
@@ -130,70 +130,70 @@ namespace ElvaRo.WPF.Charting
 						(chartTitle.rbiko as LightningChart).rbiyg = null;
 				}
 			}
-			else if (font.rbiko is Axes.AxisBase)
+			else if (font.m_Parent is Axes.AxisBase)
 			{
-				Axes.AxisBase axis = font.rbiko as Axes.AxisBase;
-				axis.rbqch = ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(axis.m_labelsFontRef);
+				Axes.AxisBase axis = font.m_Parent as Axes.AxisBase;
+				axis.m_labelsFont = ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(axis.m_labelsFontRef);
 				axis.rbqbs = -1f;
 			}
-			else if (font.rbiko is Axes.AxisPolarBase)
+			else if (font.m_Parent is Axes.AxisPolarBase)
 			{
-				Axes.AxisPolarBase polarAxis = font.rbiko as Axes.AxisPolarBase;
+				Axes.AxisPolarBase polarAxis = font.m_Parent as Axes.AxisPolarBase;
 				polarAxis.rbqch = ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(polarAxis.m_labelsFontRef);
-				if (polarAxis.rbiko is Views.ViewPolar.ViewPolar)
+				if (polarAxis.m_Parent is Views.ViewPolar.ViewPolar)
 				{
-					Views.ViewPolar.ViewPolar view = polarAxis.rbiko as Views.ViewPolar.ViewPolar;
+					Views.ViewPolar.ViewPolar view = polarAxis.m_Parent as Views.ViewPolar.ViewPolar;
 					view.rbjkh();
 					view.rbrjq();
 					view.rbjki(false);
 					view.rblyh(tawax.rbhwn);
 				}
 			}
-			else if (font.rbiko is Annotations.AnnotationTextStyle)
+			else if (font.m_Parent is Annotations.AnnotationTextStyle)
 			{
-				Annotations.AnnotationTextStyle textStyle = font.rbiko as Annotations.AnnotationTextStyle;
+				Annotations.AnnotationTextStyle textStyle = font.m_Parent as Annotations.AnnotationTextStyle;
 				textStyle.rbgjr = ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(textStyle.rbqux);
-				if (textStyle.rbiko is Annotations.AnnotationBase)
-					(textStyle.rbiko as Annotations.AnnotationBase).FreeDrawData(tawax.rbfla);
+				if (textStyle.m_Parent is Annotations.AnnotationBase)
+					(textStyle.m_Parent as Annotations.AnnotationBase).FreeDrawData(tawax.rbfla);
 			}
-			else if (font.rbiko is Views.LegendBoxBase)
+			else if (font.m_Parent is Views.LegendBoxBase)
 			{
-				Views.LegendBoxBase legend = font.rbiko as Views.LegendBoxBase;
+				Views.LegendBoxBase legend = font.m_Parent as Views.LegendBoxBase;
 				legend.rbljq = ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(legend.m_fontSeriesTitleRef);
 				legend.rbljs = ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(legend.m_fontUnitsTextRef);
 				legend.rbljr = ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(legend.m_fontValueTextRef);
-				if (font.rbiko is Views.ViewXY.LegendBoxXY)
+				if (font.m_Parent is Views.ViewXY.LegendBoxXY)
 				{
-					Views.ViewXY.LegendBoxXY legendXY = font.rbiko as Views.ViewXY.LegendBoxXY;
+					Views.ViewXY.LegendBoxXY legendXY = font.m_Parent as Views.ViewXY.LegendBoxXY;
 					legendXY.rblru = ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(legendXY.m_fontCategoryRef);
 				}
-				else if (font.rbiko is Views.View3D.LegendBox3D)
+				else if (font.m_Parent is Views.View3D.LegendBox3D)
 				{
-					Views.View3D.LegendBox3D legend3D = font.rbiko as Views.View3D.LegendBox3D;
+					Views.View3D.LegendBox3D legend3D = font.m_Parent as Views.View3D.LegendBox3D;
 					legend3D.rblru = ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(legend3D.m_fontCategoryRef);
 				}
-				else if (font.rbiko is Views.ViewPolar.LegendBoxPolar)
+				else if (font.m_Parent is Views.ViewPolar.LegendBoxPolar)
 				{
-					Views.ViewPolar.LegendBoxPolar legendPolar = font.rbiko as Views.ViewPolar.LegendBoxPolar;
+					Views.ViewPolar.LegendBoxPolar legendPolar = font.m_Parent as Views.ViewPolar.LegendBoxPolar;
 					legendPolar.rblru = ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(legendPolar.m_fontCategoryRef);
 				}
-				if (legend.rbiko is Views.ViewBase)
-					(legend.rbiko as Views.ViewBase).rbrjq();
+				if (legend.m_Parent is Views.ViewBase)
+					(legend.m_Parent as Views.ViewBase).rbrjq();
 			}
-			else if (font.rbiko is DataCursor.ResultTable)
+			else if (font.m_Parent is DataCursor.ResultTable)
 			{
-				DataCursor.ResultTable resultTable = font.rbiko as DataCursor.ResultTable;
+				DataCursor.ResultTable resultTable = font.m_Parent as DataCursor.ResultTable;
 				resultTable.rbpms = ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(resultTable.m_titleFont);
 				resultTable.rbpmt = ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(resultTable.m_dataRowFont);
 			}
-			else if (font.rbiko is DataCursor.DataCursor)
+			else if (font.m_Parent is DataCursor.DataCursor)
 			{
-				DataCursor.DataCursor dataCursor = font.rbiko as DataCursor.DataCursor;
+				DataCursor.DataCursor dataCursor = font.m_Parent as DataCursor.DataCursor;
 				dataCursor.rbpix = ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(dataCursor.m_labelFont);
 			}
-			else if (font.rbiko is CustomMessageOptions)
+			else if (font.m_Parent is CustomMessageOptions)
 			{
-				(font.rbiko as CustomMessageOptions).rbios = ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(font);
+				(font.m_Parent as CustomMessageOptions).rbios = ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(font);
 			}
 		}
 

@@ -7,6 +7,7 @@ using ElvaRo.WPF.BindableCharting;
 using ElvaRo.WPF.BindableCharting.Axes;
 using ElvaRo.WPF.BindableCharting.TypeConverters;
 using Vector2 = SharpDX.Vector2;
+using InternalEnums = ElvaRo.Common.InternalEnums;
 namespace ElvaRo.WPF.BindableCharting.Annotations
 {
 	public abstract partial class AnnotationBase : DraggableObject, IDDContainer

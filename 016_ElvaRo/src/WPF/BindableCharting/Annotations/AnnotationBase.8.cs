@@ -12,6 +12,7 @@ using System.Windows;
 using static ElvaRo.WPF.BindableCharting.Annotations.AnnotationBase;
 using LineStyle = ElvaRo.WPF.BindableCharting.ChartBase.StyleProperties.LineStyle;
 using RectangleRD = ElvaRo.RenderingDefinitions.RectangleRD;
+using InternalEnums = ElvaRo.Common.InternalEnums;
 
 namespace ElvaRo.WPF.BindableCharting.Annotations
 {

@@ -16,6 +16,7 @@ using System.Threading.Tasks;
 using System.Windows;
 using Rectangle = ElvaRo.RenderingDefinitions.RectangleRD;
 using ElvaRo.WPF.BindableCharting.Axes;
+using InternalEnums = ElvaRo.Common.InternalEnums;
 
 namespace ElvaRo.WPF.BindableCharting.Axes
 {

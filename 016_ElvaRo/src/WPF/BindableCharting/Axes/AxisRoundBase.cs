@@ -1054,7 +1054,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 		/// (10,0), angle π/2 gives (0,-10), straight above the center on screen. Passing a negated
 		/// angle undoes an earlier rotation.
 		/// </summary>
-		internal static void PointToOriginalRotation(PointFloat center, ref PointFloat point, double angle)
+		internal static void RotateAround(PointFloat center, ref PointFloat point, double angle)
 		{
 			float dx = point.X - center.X;
 			float dy = center.Y - point.Y;
@@ -1063,7 +1063,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 			point.X = center.X + rotX;
 			point.Y = center.Y - rotY;
 		}
-		internal static void PointToOriginalRotation(PointFloatRD center, ref PointFloatRD point, double angle)
+		internal static void RotateAround(PointFloatRD center, ref PointFloatRD point, double angle)
 		{
 			float dx = point.X - center.X;
 			float dy = center.Y - point.Y;
@@ -1075,7 +1075,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 		/// <summary>
 		/// Same rotation as the ref overloads, returning the rotated point.
 		/// </summary>
-		internal static PointFloatRD PointToOriginalRotation(PointFloatRD center, PointFloatRD point, double angle)
+		internal static PointFloatRD RotateAround(PointFloatRD center, PointFloatRD point, double angle)
 		{
 			float dx = point.X - center.X;
 			float dy = center.Y - point.Y;
@@ -1737,11 +1737,11 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 		{
 			double rotAngle = m_dAngleScaleNib;
 			PointFloatRD pointOrig = new PointFloatRD(nibMinNibMaxMaxArr.X, nibMinNibMaxMaxArr.Y);
-			PointToOriginalRotation(m_drawCenter, ref pointOrig, -rotAngle);
+			RotateAround(m_drawCenter, ref pointOrig, -rotAngle);
 			float x = m_iMouseX;
 			float y = m_iMouseY;
 			PointFloatRD pTemp = new PointFloatRD(x, y);
-			PointToOriginalRotation(m_drawCenter, ref pTemp, -rotAngle);
+			RotateAround(m_drawCenter, ref pTemp, -rotAngle);
 			x = pTemp.X;
 			y = pTemp.Y;
 
@@ -1765,14 +1765,14 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 			PointFloatRD pointOrig = new PointFloatRD(
 							m_rectAmplitudeAxis.X,
 							m_rectAmplitudeAxis.Y);
-			PointToOriginalRotation(
+			RotateAround(
 				m_drawCenter,
 				ref pointOrig,
 				-m_dAmplitudeAxisRenderedAngleRad);
 			float x_ = x;
 			float y_ = y;
 			PointFloatRD pTemp = new PointFloatRD(x_, y_);
-			PointToOriginalRotation(
+			RotateAround(
 				m_drawCenter,
 				ref pTemp,
 				-m_dAmplitudeAxisRenderedAngleRad);

@@ -542,11 +542,11 @@ namespace ElvaRo.WPF.BindableCharting.Axes
             // Both branches make the same call; the DIP choice has no effect here.
             if (useDip)
             {
-                bounds = m_chart.oapfv.Invoke(text, nvksc);
+                bounds = m_chart.m_measureString.Invoke(text, nvksc);
             }
             else
             {
-                bounds = m_chart.oapfv.Invoke(text, nvksc);
+                bounds = m_chart.m_measureString.Invoke(text, nvksc);
             }
             return (int)Math.Ceiling((double)tcxam.hqdak(bounds, m_dLabelsAngle, direction));
         }
@@ -611,7 +611,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
             {
                 // DIP coordinates are scaled to device pixels first, because all stored geometry
                 // is in pixels.
-                xCoord = (int)(xCoord * m_chart.oapfa);
+                xCoord = (int)(xCoord * m_chart.m_fDPIXCoeff);
             }
             int areaLeft = m_chart.m_viewXY.m_iMarginLeft;
             int areaRight = m_chart.m_iClientSizeW - m_chart.m_viewXY.m_iMarginRight;
@@ -878,11 +878,11 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                 return false;
             }
 
-            if (m_chart.oapfa != 1.0f && UseDIP)
+            if (m_chart.m_fDPIXCoeff != 1.0f && UseDIP)
             {
                 xCoords = (int[])xCoords.Clone();
                 int pCount = xCoords.Length;
-                var DIP = m_chart.oapfa;
+                var DIP = m_chart.m_fDPIXCoeff;
 
                 Parallel.For(0, pCount, new ParallelOptions { MaxDegreeOfParallelism = Environment.ProcessorCount }, i =>
                 {
@@ -1343,7 +1343,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                                 }
                                 else
                                 {
-                                    coords[i] /= m_chart.oapfa;
+                                    coords[i] /= m_chart.m_fDPIXCoeff;
                                     break;
                                 }
                             }
@@ -1374,7 +1374,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                         }
                         if (UseDIP)
                         {
-                            coords[j] /= m_chart.oapfa;
+                            coords[j] /= m_chart.m_fDPIXCoeff;
                         }
                     }
                 }
@@ -1399,7 +1399,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                                 }
                                 else
                                 {
-                                    coords[k] /= m_chart.oapfa;
+                                    coords[k] /= m_chart.m_fDPIXCoeff;
                                     break;
                                 }
                             }
@@ -1424,7 +1424,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                         }
                         if (UseDIP)
                         {
-                            coords[l] /= m_chart.oapfa;
+                            coords[l] /= m_chart.m_fDPIXCoeff;
                         }
                     }
                 }
@@ -2988,7 +2988,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                 m_measureInfo.vumtb.wpasc = m_strLabelsNumberFormat;
                 m_measureInfo.vumtb.wpasd = m_strLabelsTimeFormat;
                 area.MajorTicks = GetDivLabelValuesByDivSpacing(m_dMinimum, m_dMaximum, 0, (int)area.DrawRectangle.Width);
-                GetClientSize(m_chart.m_viewXY.m_axisLayout, m_chart.m_viewXY.m_listXAxes.IndexOf(this), area.Minimum, area.Maximum, m_chart.oapfv, (int)area.DrawRectangle.Width, true);
+                GetClientSize(m_chart.m_viewXY.m_axisLayout, m_chart.m_viewXY.m_listXAxes.IndexOf(this), area.Minimum, area.Maximum, m_chart.m_measureString, (int)area.DrawRectangle.Width, true);
                 // The pixel scale uses the width minus one pixel, like the value-to-coordinate
                 // conversions.
                 m_measureInfo.vumtb.wpasf = (width - 1 - marginLeft - marginRight) / range;
@@ -3006,7 +3006,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                     splitArea.MajorTicks = GetDivLabelValuesByDivSpacing(splitArea.Minimum, splitArea.Maximum, 1, (int)splitArea.DrawRectangle.Width);
                     m_clientSize = -1f;
                     m_fCachedExtent = -1f;
-                    GetClientSize(m_chart.m_viewXY.m_axisLayout, m_chart.m_viewXY.m_listXAxes.IndexOf(this), area.Minimum, area.Maximum, m_chart.oapfv, (int)area.DrawRectangle.Width, false);
+                    GetClientSize(m_chart.m_viewXY.m_axisLayout, m_chart.m_viewXY.m_listXAxes.IndexOf(this), area.Minimum, area.Maximum, m_chart.m_measureString, (int)area.DrawRectangle.Width, false);
                     m_measureInfo.vumtc.wpasc = m_measureInfo.vumtb.wpasc;
                     m_measureInfo.vumtc.wpasd = m_measureInfo.vumtb.wpasd;
                     m_measureInfo.vumtc.wpasf = m_measureInfo.vumtb.wpasf;
@@ -3103,7 +3103,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                     widestArea.MajorTicks = GetDivLabelValuesByDivSpacing(widestArea.Minimum, widestArea.Maximum, 0, (int)widestArea.DrawRectangle.Width);
                     m_clientSize = -1f;
                     m_fCachedExtent = -1f;
-                    GetClientSize(m_chart.m_viewXY.m_axisLayout, m_chart.m_viewXY.m_listXAxes.IndexOf(this), widestArea.Minimum, widestArea.Maximum, m_chart.oapfv, (int)widestArea.DrawRectangle.Width, true);
+                    GetClientSize(m_chart.m_viewXY.m_axisLayout, m_chart.m_viewXY.m_listXAxes.IndexOf(this), widestArea.Minimum, widestArea.Maximum, m_chart.m_measureString, (int)widestArea.DrawRectangle.Width, true);
                 }
                 foreach (AxisRange otherArea in m_measureInfo.vumsz)
                 {
@@ -3112,7 +3112,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                     {
                         m_clientSize = -1f;
                         m_fCachedExtent = -1f;
-                        GetClientSize(m_chart.m_viewXY.m_axisLayout, m_chart.m_viewXY.m_listXAxes.IndexOf(this), otherArea.Minimum, otherArea.Maximum, m_chart.oapfv, (int)otherArea.DrawRectangle.Width, false);
+                        GetClientSize(m_chart.m_viewXY.m_axisLayout, m_chart.m_viewXY.m_listXAxes.IndexOf(this), otherArea.Minimum, otherArea.Maximum, m_chart.m_measureString, (int)otherArea.DrawRectangle.Width, false);
                         if (!m_bCustomTicksEnabled)
                         {
                             otherArea.MajorTicks = GetDivLabelValuesByDivSpacing(otherArea.Minimum, otherArea.Maximum, 0, (int)otherArea.DrawRectangle.Width);
@@ -3146,7 +3146,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                 }
                 m_clientSize = -1f;
                 m_fCachedExtent = -1f;
-                GetClientSize(m_chart.m_viewXY.m_axisLayout, m_chart.m_viewXY.m_listXAxes.IndexOf(this), m_dMinimum, m_dMaximum, m_chart.oapfv, (int)singleArea.DrawRectangle.Width, true);
+                GetClientSize(m_chart.m_viewXY.m_axisLayout, m_chart.m_viewXY.m_listXAxes.IndexOf(this), m_dMinimum, m_dMaximum, m_chart.m_measureString, (int)singleArea.DrawRectangle.Width, true);
                 m_measureInfo.vumsz.Add(singleArea);
             }
             if (extraScaleBreaks != null)

@@ -12,6 +12,7 @@ using ElvaRo.WPF.BindableCharting.Axes;
 using ChartExtensions = ElvaRo.WPF.BindableCharting.Extensions.Extensions;
 using SeriesBaseSmith = ElvaRo.WPF.BindableCharting.SeriesSmith.SeriesBaseSmith;
 using PointLineSeriesSmith = ElvaRo.WPF.BindableCharting.SeriesSmith.PointLineSeriesSmith;
+using InternalEnums = ElvaRo.Common.InternalEnums;
 
 namespace ElvaRo.WPF.BindableCharting.DataCursor
 {

@@ -7,6 +7,8 @@ using System.Windows.Input;
 using ElvaRo.WPF.BindableCharting.Titles;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.RenderingEngine;
+using ElvaRo.Common.InternalExtensions;
+using InternalEnums = ElvaRo.Common.InternalEnums;
 namespace ElvaRo.WPF.BindableCharting.EventMarkers
 {
 	/// <summary>
@@ -21,7 +23,7 @@ namespace ElvaRo.WPF.BindableCharting.EventMarkers
         /// The VisualObjectParts data.
         /// </summary>
         [NonSerialized]
-        internal tawdz rbphu;
+        internal MarkerSymbolData m_symbolData;
         private int m_zIndex;
 
         /// <summary>
@@ -40,16 +42,16 @@ namespace ElvaRo.WPF.BindableCharting.EventMarkers
         internal SYMBOL m_symbol;
 
         /// <summary>
-        /// The bounding box of the symbol contents only.
+        /// The symbol hit rectangle on sweep page 0.
         /// </summary>
         [NonSerialized]
-        internal ElvaRo.RenderingDefinitions.RectangleRD rbphv;
+        internal ElvaRo.RenderingDefinitions.RectangleRD m_rectSymbolPage0;
 
         /// <summary>
-        /// The bounding box including also the label.
+        /// The symbol hit rectangle on sweep page 1.
         /// </summary>
         [NonSerialized]
-        internal ElvaRo.RenderingDefinitions.RectangleRD rbphw;
+        internal ElvaRo.RenderingDefinitions.RectangleRD m_rectSymbolPage1;
 
         /// <summary>
         /// The X-coordinate difference when some draggable object has been moved by mouse dragging.
@@ -67,22 +69,22 @@ namespace ElvaRo.WPF.BindableCharting.EventMarkers
         /// The graph X-coordinate of the marker position.
         /// </summary>
         [NonSerialized]
-        internal int rbphx;
+        internal int m_iX;
 
         /// <summary>
         /// The graph Y-coordinate of the marker position.
         /// </summary>
         [NonSerialized]
-        internal int rbphy;
+        internal int m_iY;
 
         /// <summary>
         /// The automatic binding data.
         /// </summary>
         [NonSerialized]
-        internal global::ElvaRo.RenderingEngine.DrawData rbfid;
+        internal global::ElvaRo.RenderingEngine.DrawData m_dd;
 
         [NonSerialized]
-        internal tavxn rbphz;
+        internal PointShapeData m_ddPSD;
 
         [NonSerialized]
         internal int rbpia;
@@ -128,22 +130,22 @@ namespace ElvaRo.WPF.BindableCharting.EventMarkers
         /// <summary>
         /// The base class returns null, and derived markers that have parts data override this.
         /// </summary>
-        internal virtual tawdz rbrpa { get { return null; } }
+        internal virtual MarkerSymbolData SymbolData { get { return null; } }
 
         /// <summary>
         /// Fallback for markers that do not override it: it reports a missing implementation as an
         /// information message and returns Bitmap.
         /// </summary>
-        internal virtual Shape rbrms()
+        internal virtual Shape GetBasicShape()
         {
-            m_chart.rbikp(MessageSeverity.Information, MessageType.MissingImplementation, this, tawgm.rbqwg(55745), new System.Diagnostics.StackTrace().ToString(), false);
+            m_chart.HandleChartMessage(MessageSeverity.Information, MessageType.MissingImplementation, this, StringTable.Get(55745), new System.Diagnostics.StackTrace().ToString(), false);
             return Shape.Bitmap;
         }
 
         /// <summary>
         /// Z index of event marker on mouse dragging or device scrolling.
         /// </summary>
-        internal virtual int rbrpb
+        internal virtual int SymbolTextureID
         {
             get { return m_zIndex; }
             set { m_zIndex = value; }
@@ -156,7 +158,7 @@ namespace ElvaRo.WPF.BindableCharting.EventMarkers
             if (m_label != null)
                 m_label.Dispose();
 
-            m_label = new EventMarkerTitle(this, tawcm.rbisi);
+            m_label = new EventMarkerTitle(this, FontUsage.Default);
             // Sets the UI colour and its rendering copy together, so the two stay in step.
             ChartTools.SetColorAndUpdateColorRD(ref m_label.m_colorUI, System.Windows.Media.Colors.White, ref m_label.m_color);
             m_label.m_enumHorizAlign = AlignmentHorizontal.Right;
@@ -214,22 +216,22 @@ namespace ElvaRo.WPF.BindableCharting.EventMarkers
 		/// </summary>
 		internal virtual void FreeDrawData(bool disposing = false)
 		{
-			rbphv = ElvaRo.RenderingDefinitions.RectangleRD.Empty;
-			rbphw = ElvaRo.RenderingDefinitions.RectangleRD.Empty;
+			m_rectSymbolPage0 = ElvaRo.RenderingDefinitions.RectangleRD.Empty;
+			m_rectSymbolPage1 = ElvaRo.RenderingDefinitions.RectangleRD.Empty;
 			if (disposing)
-				global::ElvaRo.RenderingEngine.DrawData.rbiae(ref rbfid);
+				global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_dd);
 			else
-				if (rbfid != null)
-				rbfid.rbrfh();
+				if (m_dd != null)
+				m_dd.MarkVertexDataDirty();
 			if (m_symbol is IDDContainer)
 				(m_symbol as IDDContainer).FreeDrawData();
 			// The z index is handed back only on final disposal and only when it is non-negative.
 			// A negative value means there is no symbol or no index was assigned.
-			if (disposing && 0<= rbrpb)
+			if (disposing && 0<= SymbolTextureID)
 			{
-				int zIndex = rbrpb;
-				 tawak.rbhtj(m_chart, ref zIndex);
-				rbrpb = zIndex;
+				int zIndex = SymbolTextureID;
+				 m_chart.DisposeTexture(ref zIndex);
+				SymbolTextureID = zIndex;
 			}
 			if (m_label != null)
 				m_label.FreeDrawData();
@@ -305,30 +307,30 @@ namespace ElvaRo.WPF.BindableCharting.EventMarkers
         [OnDeserialized]
         protected void OnDeserialized(StreamingContext context)
         {
-            rbphv = default(ElvaRo.RenderingDefinitions.RectangleRD);
-            rbphw = default(ElvaRo.RenderingDefinitions.RectangleRD);
-            m_label.m_color = tawak.ToColorRD(m_label.m_colorUI);
+            m_rectSymbolPage0 = default(ElvaRo.RenderingDefinitions.RectangleRD);
+            m_rectSymbolPage1 = default(ElvaRo.RenderingDefinitions.RectangleRD);
+            m_label.m_color = m_label.m_colorUI.ToColorRD();
         }
 
         /// <summary>
         /// True when the symbol is anchored like a flag. The base class reports that it is not
         /// implemented and returns false.
         /// </summary>
-        internal virtual bool rbrmt()
+        internal virtual bool IsSymbolFlag()
         {
-            m_chart.rbikp(MessageSeverity.Information, MessageType.MissingImplementation, this, tawgm.rbqwg(55706), new System.Diagnostics.StackTrace().ToString(), false);
+            m_chart.HandleChartMessage(MessageSeverity.Information, MessageType.MissingImplementation, this, StringTable.Get(55706), new System.Diagnostics.StackTrace().ToString(), false);
             return false;
         }
 
-        internal virtual float rbrmu()
+        internal virtual float SymbolWidth()
         {
-            m_chart.rbikp(MessageSeverity.Information, MessageType.MissingImplementation, this, tawgm.rbqwg(55347), new System.Diagnostics.StackTrace().ToString(), false);
+            m_chart.HandleChartMessage(MessageSeverity.Information, MessageType.MissingImplementation, this, StringTable.Get(55347), new System.Diagnostics.StackTrace().ToString(), false);
             return 0.0f;
         }
 
-        internal virtual float rbrmv()
+        internal virtual float SymbolHeight()
         {
-            m_chart.rbikp(MessageSeverity.Information, MessageType.MissingImplementation, this, tawgm.rbqwg(55246), new System.Diagnostics.StackTrace().ToString(), false);
+            m_chart.HandleChartMessage(MessageSeverity.Information, MessageType.MissingImplementation, this, StringTable.Get(55246), new System.Diagnostics.StackTrace().ToString(), false);
             return 0.0f;
         }
 
@@ -344,20 +346,20 @@ namespace ElvaRo.WPF.BindableCharting.EventMarkers
             base.IsPositionOver(x, y ,useDIP);
             // Converts DIP coordinates to pixels so they match the cached pixel rectangles.
             if (useDIP)
-                UserInteractiveObject.ConvertIntPairToPx(ref x, ref y);
+                UserInteractiveObject.ConvertDIPsToPixels(ref x, ref y);
             // The edges are inclusive, and a hit counts if the point is inside either the symbol
             // box or the full symbol-and-label box.
-            return rbphv.X <= x && x <= rbphv.Right && rbphv.Y <= y && y <= rbphv.Bottom
-                || rbphw.X <= x && x <= rbphw.Right && rbphw.Y <= y && y <= rbphw.Bottom;
+            return m_rectSymbolPage0.X <= x && x <= m_rectSymbolPage0.Right && m_rectSymbolPage0.Y <= y && y <= m_rectSymbolPage0.Bottom
+                || m_rectSymbolPage1.X <= x && x <= m_rectSymbolPage1.Right && m_rectSymbolPage1.Y <= y && y <= m_rectSymbolPage1.Bottom;
         }
 
-        internal override bool rbrjg(UserInteractiveDeviceEventArgs deviceArgs, UserInteractiveDeviceEventType eventType, tawar interactionKind, bool option1, bool option2, bool option3)
+        internal override bool InteractiveDeviceStateChanged(UserInteractiveDeviceEventArgs deviceArgs, UserInteractiveDeviceEventType eventType, InternalEnums.PositionOverStatus interactionKind, bool option1, bool option2, bool option3)
         {
             // Hidden or non-interactive markers ignore device events. Otherwise the interaction
-            // kind is always forced to rbhvq.
+            // kind is always forced to IsOver.
             if (!m_bVisible || !m_bUserInteraction)
                 return false;
-            return base.rbrjg(deviceArgs, eventType, tawar.rbhvq, option1, option2, option3);
+            return base.InteractiveDeviceStateChanged(deviceArgs, eventType, InternalEnums.PositionOverStatus.IsOver, option1, option2, option3);
         }
 
 
@@ -368,25 +370,25 @@ namespace ElvaRo.WPF.BindableCharting.EventMarkers
         {
             base.SetItemDragStartPosition();
             // Keeps the initial drag coordinates as the reference for later moves.
-            rbkpp = rbkpn;
-            rbkpq = rbkpo;
+            m_iDragStartItemPositionX = m_iMouseDownX;
+            m_iDragStartItemPositionY = m_iMouseDownY;
             // Flag-like symbols keep X at the anchor and shift Y by the full height. Other symbols
             // use the centre. Example: a 10×10 rectangle at (100,50) grabbed at (96,47) gives
             // (4+5, 3+5) = (9, 8).
-            if (rbrmt())
+            if (IsSymbolFlag())
             {
-                rbnat = rbphx - rbkpn;
-                rbnau = (int)(rbphy - rbkpo + rbrmv());
+                rbnat = m_iX - m_iMouseDownX;
+                rbnau = (int)(m_iY - m_iMouseDownY + SymbolHeight());
             }
             else
             {
-                rbnat = (int)(rbphx - rbkpn + rbrmu() / 2);
-                rbnau = (int)(rbphy - rbkpo + rbrmv() / 2);
+                rbnat = (int)(m_iX - m_iMouseDownX + SymbolWidth() / 2);
+                rbnau = (int)(m_iY - m_iMouseDownY + SymbolHeight() / 2);
             }
 
             //Sets binding collection invalid
-            if (rbfid != null)
-                rbfid.rbrfh();
+            if (m_dd != null)
+                m_dd.MarkVertexDataDirty();
         }
 
         /// <summary>
@@ -419,8 +421,8 @@ namespace ElvaRo.WPF.BindableCharting.EventMarkers
 		internal override void ChildPropertyChanged(object sender, object changedObject, uint changeFlags, string info)
 		{
 			// Any change makes the cached binding data invalid before the change is passed on.
-			if (rbfid != null)
-				rbfid.rbrfh();
+			if (m_dd != null)
+				m_dd.MarkVertexDataDirty();
 			base.ChildPropertyChanged(this,changedObject, changeFlags, info);
 		}
 
@@ -434,7 +436,7 @@ namespace ElvaRo.WPF.BindableCharting.EventMarkers
             set
             {
                 m_bVisible = value;
-				OnPropertyChanged(this, this, 0u, "");
+				ChildPropertyChanged(this, this, 0u, "");
             }
         }
 
@@ -448,7 +450,7 @@ namespace ElvaRo.WPF.BindableCharting.EventMarkers
             set
             {
                 rbpic(value);
-				OnPropertyChanged(this, this, 0u, "");
+				ChildPropertyChanged(this, this, 0u, "");
             }
         }
 
@@ -462,7 +464,7 @@ namespace ElvaRo.WPF.BindableCharting.EventMarkers
             set
             {
                 rbpid(value);
-				OnPropertyChanged(this, this, 0u, "");
+				ChildPropertyChanged(this, this, 0u, "");
             }
         }
 
@@ -476,7 +478,7 @@ namespace ElvaRo.WPF.BindableCharting.EventMarkers
             set
             {
                 rbktf(value);
-				OnPropertyChanged(this, this, 0u, "");
+				ChildPropertyChanged(this, this, 0u, "");
             }
         }
         
@@ -485,7 +487,7 @@ namespace ElvaRo.WPF.BindableCharting.EventMarkers
         {
             get { return m_bClipInsideGraph; }
             // Notifies only when the clipping value actually changes.
-            set { if (rbobx(value)) OnPropertyChanged(this, this, 0u, ""); }
+            set { if (rbobx(value)) ChildPropertyChanged(this, this, 0u, ""); }
         }
     }
 

@@ -14,6 +14,7 @@ using ElvaRo.WPF.BindableCharting.DataCursor;
 using ElvaRo.WPF.BindableCharting.TypeConverters;
 using ElvaRo.WPF.BindableCharting.Views;
 using ElvaRo.WPF.BindableCharting.Views.View3D;
+using InternalEnums = ElvaRo.Common.InternalEnums;
 
 namespace ElvaRo.WPF.BindableCharting.Series3D
 {

@@ -8,6 +8,7 @@ using System.Windows;
 using System.Windows.Media;
 
 using ElvaRo.RenderingDefinitions;
+using InternalEnums = ElvaRo.Common.InternalEnums;
 
 namespace ElvaRo.WPF.BindableCharting.SeriesXY {
     /// <summary>

@@ -8,7 +8,7 @@ using RInt=ElvaRo.RenderingEngine;
 using RenderItem = ElvaRo.RenderingEngine.DrawData;
 using RenderPath = ElvaRo.RenderingEngines.Gdi.DrawDataGdi;
 using RenderCache = ElvaRo.RenderingDefinitions.BatchTextDrawItem;
-using ConvertTools = gtawl;
+using ConvertTools = ElvaRo.WinForms.Charting.ChartExtensions;
 using GeometryTools = gtazh;
 using FreeReason = gtawy;
 using FontObject = ElvaRo.RenderingDefinitions.SharedFont;
@@ -33,6 +33,19 @@ namespace ElvaRo.WinForms.Charting.Annotations
         DraggableObject,
         IDDContainer
     {
+        /// <summary>
+        /// X and Y axes that an XY annotation is assigned to (AnnotationXY sets them from its axis
+        /// indices); null for the other annotations.
+        /// </summary>
+        [NonSerialized]
+        internal ElvaRo.WinForms.Charting.Axes.AxisX natkp;
+        [NonSerialized]
+        internal ElvaRo.WinForms.Charting.Axes.AxisY natkq;
+        // 018's names for the Y axis and for ExecPropertyChanged(this, this, flags, info), which the
+        // code joined from that flavour uses.
+        internal ElvaRo.WinForms.Charting.Axes.AxisY amzcq { get { return natkq; } set { natkq = value; } }
+        internal void amxoy(uint flags, string info) { ExecPropertyChanged(this, this, flags, info); }
+
         // Hooks that the subclasses override; the base does nothing.
         internal virtual RD.SizeFloat angpw() { return default; }
         internal virtual RD.SizeFloat getRenderSizeGeneric() { return default; }
@@ -614,7 +627,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
             this.m_arrowStyleBegin = ArrowStyle.Circle;
             this.m_arrowStyleEnd = ArrowStyle.Arrow;
             CreateShadow();
-            this.m_bAllowSecondaryDragging = jhqye.boydz;
+            this.m_bAllowSecondaryDragging = SecondaryDragging.AnyPosition;
             navfy = default(RD.PointFloat);
             // navfz starts at MinValue as a "not yet positioned" mark for the page-1 text
             // location.
@@ -712,8 +725,8 @@ namespace ElvaRo.WinForms.Charting.Annotations
                 m_fill.Dispose();
             }
             m_fill = new Fill(this);
-            ChartTools.AssignColorUI(ref this.m_fill.m_colorUI, ConvertTools.cwndq(RD.ColorRD.FromArgb(alpha, 255, 255, 192)), ref this.m_fill.m_color);
-            ChartTools.AssignColorUI(ref this.m_fill.m_colorGradientUI, ConvertTools.cwndq(RD.ColorRD.FromArgb(alpha, 255, 128, 0)), ref this.m_fill.m_colorGradient);
+            ChartTools.AssignColorUI(ref this.m_fill.m_colorUI, ConvertTools.ToColor(RD.ColorRD.FromArgb(alpha, 255, 255, 192)), ref this.m_fill.m_color);
+            ChartTools.AssignColorUI(ref this.m_fill.m_colorGradientUI, ConvertTools.ToColor(RD.ColorRD.FromArgb(alpha, 255, 128, 0)), ref this.m_fill.m_colorGradient);
             this.m_fill.m_enumGradientFillType = GradientFill.Linear;
         }
 
@@ -724,7 +737,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
                 m_lineStyleBorder.Dispose();
             }
             m_lineStyleBorder = new LineStyle(this);
-            ChartTools.AssignColor(ref m_lineStyleBorder.natja, ConvertTools.cwndp(DefaultColors.AnnotationBorder), ref m_lineStyleBorder.m_colorUI);
+            ChartTools.AssignColor(ref m_lineStyleBorder.natja, ConvertTools.ColorToRD(DefaultColors.AnnotationBorder), ref m_lineStyleBorder.m_colorUI);
             m_lineStyleBorder.m_dWidth = 2.0;
             m_lineStyleBorder.m_enumAntiAliasing = LineAntialias.Normal;
 
@@ -763,7 +776,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
                 m_lineStyleArrow.Dispose();
             }
             m_lineStyleArrow = new LineStyle(this);
-            ChartTools.AssignColor(ref m_lineStyleArrow.natja, ConvertTools.cwndp(DefaultColors.AnnotationArrow), ref m_lineStyleArrow.m_colorUI);
+            ChartTools.AssignColor(ref m_lineStyleArrow.natja, ConvertTools.ColorToRD(DefaultColors.AnnotationArrow), ref m_lineStyleArrow.m_colorUI);
             m_lineStyleArrow.m_dWidth = 3;
             m_lineStyleArrow.m_enumAntiAliasing = LineAntialias.Normal;
         }
@@ -1147,9 +1160,9 @@ namespace ElvaRo.WinForms.Charting.Annotations
 
         private void FreeArrowData()
         {
-            ConvertTools.cwnai(m_arrowBegin);
-            ConvertTools.cwnai(m_arrowEnd);
-            ConvertTools.cwnai(m_arrowLine);
+            ConvertTools.SafeDispose(m_arrowBegin);
+            ConvertTools.SafeDispose(m_arrowEnd);
+            ConvertTools.SafeDispose(m_arrowLine);
 
             m_arrowBegin = null;
             m_arrowEnd = null;
@@ -1169,16 +1182,16 @@ namespace ElvaRo.WinForms.Charting.Annotations
                 if (free)
                 {
                     RenderItem.Dispose(navet);
-                    ConvertTools.cwnai(naujr);
-                    ConvertTools.cwnai(naver);
-                    ConvertTools.cwnai(navej);
-                    ConvertTools.cwnai(navel);
-                    ConvertTools.cwnai(naven);
-                    ConvertTools.cwnai(naujt);
-                    ConvertTools.cwnai(navep);
-                    ConvertTools.cwnai(navev);
-                    ConvertTools.cwnai(navex);
-                    ConvertTools.cwnai(navez);
+                    ConvertTools.SafeDispose(naujr);
+                    ConvertTools.SafeDispose(naver);
+                    ConvertTools.SafeDispose(navej);
+                    ConvertTools.SafeDispose(navel);
+                    ConvertTools.SafeDispose(naven);
+                    ConvertTools.SafeDispose(naujt);
+                    ConvertTools.SafeDispose(navep);
+                    ConvertTools.SafeDispose(navev);
+                    ConvertTools.SafeDispose(navex);
+                    ConvertTools.SafeDispose(navez);
 
                     if (navfi != null)
                     {
@@ -1210,16 +1223,16 @@ namespace ElvaRo.WinForms.Charting.Annotations
                 if (free)
                 {
                     RenderItem.Dispose(naveu);
-                    ConvertTools.cwnai(naujs);
-                    ConvertTools.cwnai(naves);
-                    ConvertTools.cwnai(navek);
-                    ConvertTools.cwnai(navem);
-                    ConvertTools.cwnai(naveo);
-                    ConvertTools.cwnai(nauju);
-                    ConvertTools.cwnai(naveq);
-                    ConvertTools.cwnai(navew);
-                    ConvertTools.cwnai(navey);
-                    ConvertTools.cwnai(navfa);
+                    ConvertTools.SafeDispose(naujs);
+                    ConvertTools.SafeDispose(naves);
+                    ConvertTools.SafeDispose(navek);
+                    ConvertTools.SafeDispose(navem);
+                    ConvertTools.SafeDispose(naveo);
+                    ConvertTools.SafeDispose(nauju);
+                    ConvertTools.SafeDispose(naveq);
+                    ConvertTools.SafeDispose(navew);
+                    ConvertTools.SafeDispose(navey);
+                    ConvertTools.SafeDispose(navfa);
 
                     if (navfi != null)
                     {
@@ -1330,7 +1343,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
             return natiw != null
             && view != null
             && natiw == view
-            && ConvertTools.cwnah(m_Chart, false);
+            && ConvertTools.IsValid(m_Chart, false);
         }
 
         internal bool pablj()
@@ -1478,7 +1491,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
                     new RD.PointFloat(target.X, target.Y)
                     },
                     (float)m_lineStyleArrow.m_dWidth,
-                    ConvertTools.cwndv(m_lineStyleArrow.m_enumPattern),
+                    ConvertTools.ToLineDash(m_lineStyleArrow.m_enumPattern),
                     m_lineStyleArrow.m_iPatternScale,
                     (RenderAntialias)m_lineStyleArrow.m_enumAntiAliasing,
                     m_lineStyleArrow.natjn,
@@ -1635,14 +1648,14 @@ namespace ElvaRo.WinForms.Charting.Annotations
                 // reuses the same item through ref must not have it disposed.
                 if (naujt != borderItem)
                 {
-                    ConvertTools.cwnai(naujt);
+                    ConvertTools.SafeDispose(naujt);
                 }
                 naujt = borderItem;
                 navep = extraItem;
                 navge = navgg;
                 if (naver != shadowItem)
                 {
-                    ConvertTools.cwnai(naver);
+                    ConvertTools.SafeDispose(naver);
                 }
                 naver = shadowItem;
                 navfy = textLocation;
@@ -1653,23 +1666,23 @@ namespace ElvaRo.WinForms.Charting.Annotations
                 {
                     for (int i = 0; i < navet.Length; i++)
                     {
-                        ConvertTools.cwnai(navet[i]);
+                        ConvertTools.SafeDispose(navet[i]);
                     }
                 }
                 navet = resizeNibs;
                 if (navev != rotateNib)
                 {
-                    ConvertTools.cwnai(navev);
+                    ConvertTools.SafeDispose(navev);
                 }
                 navev = rotateNib;
                 if (navex != anchorNib)
                 {
-                    ConvertTools.cwnai(navex);
+                    ConvertTools.SafeDispose(navex);
                 }
                 navex = anchorNib;
                 if (navez != targetNib)
                 {
-                    ConvertTools.cwnai(navez);
+                    ConvertTools.SafeDispose(navez);
                 }
                 navez = targetNib;
                 // For page 0, the bounds rectangle is built from the unrotated extents and
@@ -1695,14 +1708,14 @@ namespace ElvaRo.WinForms.Charting.Annotations
                 naujs = fillItem;
                 if (nauju != borderItem)
                 {
-                    ConvertTools.cwnai(nauju);
+                    ConvertTools.SafeDispose(nauju);
                 }
                 nauju = borderItem;
                 naveq = extraItem;
                 navgf = navgg;
                 if (naves != shadowItem)
                 {
-                    ConvertTools.cwnai(naves);
+                    ConvertTools.SafeDispose(naves);
                 }
                 naves = shadowItem;
                 navfz = textLocation;
@@ -1711,23 +1724,23 @@ namespace ElvaRo.WinForms.Charting.Annotations
                 {
                     for (int i = 0; i < naveu.Length; i++)
                     {
-                        ConvertTools.cwnai(naveu[i]);
+                        ConvertTools.SafeDispose(naveu[i]);
                     }
                 }
                 naveu = resizeNibs;
                 if (navew != rotateNib)
                 {
-                    ConvertTools.cwnai(navew);
+                    ConvertTools.SafeDispose(navew);
                 }
                 navew = rotateNib;
                 if (navey != anchorNib)
                 {
-                    ConvertTools.cwnai(navey);
+                    ConvertTools.SafeDispose(navey);
                 }
                 navey = anchorNib;
                 if (navfa != targetNib)
                 {
-                    ConvertTools.cwnai(navfa);
+                    ConvertTools.SafeDispose(navfa);
                 }
                 navfa = targetNib;
                 navgt = new RD.RectangleRD(corners[0].X, corners[0].Y, corners[1].X - corners[0].X, corners[2].Y - corners[0].Y);
@@ -2000,7 +2013,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
                     borderPoints,
                     false,
                     (float)m_lineStyleBorder.m_dWidth,
-                    ConvertTools.cwndv(m_lineStyleBorder.m_enumPattern),
+                    ConvertTools.ToLineDash(m_lineStyleBorder.m_enumPattern),
                     m_lineStyleBorder.m_iPatternScale,
                     (RenderAntialias)m_lineStyleBorder.m_enumAntiAliasing,
                     m_lineStyleBorder.natja.ToArgb(),
@@ -2306,7 +2319,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
                     borderPoints,
                     false,
                     (float)m_lineStyleBorder.m_dWidth,
-                    ConvertTools.cwndv(m_lineStyleBorder.m_enumPattern),
+                    ConvertTools.ToLineDash(m_lineStyleBorder.m_enumPattern),
                     m_lineStyleBorder.m_iPatternScale,
                     (RenderAntialias)m_lineStyleBorder.m_enumAntiAliasing,
                     m_lineStyleBorder.natja.ToArgb(),
@@ -2366,7 +2379,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
                     array3,
                     false,
                     (float)m_lineStyleBorder.m_dWidth,
-                    ConvertTools.cwndv(m_lineStyleBorder.m_enumPattern),
+                    ConvertTools.ToLineDash(m_lineStyleBorder.m_enumPattern),
                     m_lineStyleBorder.m_iPatternScale,
                     (RenderAntialias)m_lineStyleBorder.m_enumAntiAliasing,
                     m_lineStyleBorder.natja.ToArgb(),
@@ -3002,7 +3015,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
                     borderPoints,
                     false,
                     (float)m_lineStyleBorder.m_dWidth,
-                    ConvertTools.cwndv(m_lineStyleBorder.m_enumPattern),
+                    ConvertTools.ToLineDash(m_lineStyleBorder.m_enumPattern),
                     m_lineStyleBorder.m_iPatternScale,
                     (RenderAntialias)m_lineStyleBorder.m_enumAntiAliasing,
                     m_lineStyleBorder.natja.ToArgb(),
@@ -4101,19 +4114,19 @@ namespace ElvaRo.WinForms.Charting.Annotations
                 bottomMiddle.X = (corners[2].X + corners[3].X) / 2f;
                 bottomMiddle.Y = (corners[2].Y + corners[3].Y) / 2f;
             }
-            RD.ColorRD nibColor = m_nibStyle.natja;
+            RD.ColorRD nibColor = m_nibStyle.m_color;
             // The shadow color is the nib color at half brightness, and the outline color is at
             // one tenth, both using the nib style alpha.
             RD.ColorRD nibShadowColor = new RD.ColorRD(
                 (byte)m_nibStyle.m_iAlpha,
-                (byte)(m_nibStyle.natja.R / 2),
-                (byte)(m_nibStyle.natja.G / 2),
-                (byte)(m_nibStyle.natja.B / 2));
+                (byte)(m_nibStyle.m_color.R / 2),
+                (byte)(m_nibStyle.m_color.G / 2),
+                (byte)(m_nibStyle.m_color.B / 2));
             RD.ColorRD nibLineColor = new RD.ColorRD(
                 (byte)m_nibStyle.m_iAlpha,
-                (byte)(m_nibStyle.natja.R / 10),
-                (byte)(m_nibStyle.natja.G / 10),
-                (byte)(m_nibStyle.natja.B / 10));
+                (byte)(m_nibStyle.m_color.R / 10),
+                (byte)(m_nibStyle.m_color.G / 10),
+                (byte)(m_nibStyle.m_color.B / 10));
 
             if (m_bAllowResizeByMouse)
             {
@@ -4277,10 +4290,10 @@ namespace ElvaRo.WinForms.Charting.Annotations
             bool buttonsPressed = args.weggq();
             // Any state that belongs to another button consumes the event without changing the
             // annotation.
-            if (natjo == UserInteractiveObject.InteractionState.OtherUserInteractiveDeviceButtonOpen
-            || natjo == UserInteractiveObject.InteractionState.OtherUserInteractiveDeviceButtonRelease
-            || natjo == UserInteractiveObject.InteractionState.OtherUserInteractiveDeviceButtonSelected
-            || natjo == UserInteractiveObject.InteractionState.OtherUserInteractiveDeviceButtonSelecting
+            if (m_eInteraction == UserInteractiveObject.InteractionState.OtherUserInteractiveDeviceButtonOpen
+            || m_eInteraction == UserInteractiveObject.InteractionState.OtherUserInteractiveDeviceButtonRelease
+            || m_eInteraction == UserInteractiveObject.InteractionState.OtherUserInteractiveDeviceButtonSelected
+            || m_eInteraction == UserInteractiveObject.InteractionState.OtherUserInteractiveDeviceButtonSelecting
             )
             {
                 return true;
@@ -4305,8 +4318,8 @@ namespace ElvaRo.WinForms.Charting.Annotations
             if (eventType == UserInteractiveDeviceEventType.ButtonClicked
             && !limited)
             {
-                if (natjo == UserInteractiveObject.InteractionState.Selected
-                || natjo == UserInteractiveObject.InteractionState.IdleOver
+                if (m_eInteraction == UserInteractiveObject.InteractionState.Selected
+                || m_eInteraction == UserInteractiveObject.InteractionState.IdleOver
                 )
                 {
                     if (m_bAllowResizeByMouse
@@ -4320,7 +4333,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
                         FreeDrawData(FreeReason.jhwrm);
                     }
                 }
-                if (natjo == UserInteractiveObject.InteractionState.ContextMenuSelecting)
+                if (m_eInteraction == UserInteractiveObject.InteractionState.ContextMenuSelecting)
                 {
                     natjs = false;
                     handled = true;
@@ -4330,7 +4343,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
                 return handled;
             }
             else
-            if (natjo == UserInteractiveObject.InteractionState.Selecting
+            if (m_eInteraction == UserInteractiveObject.InteractionState.Selecting
             && !limited)
             {
                 navfu.X = x;
@@ -4385,7 +4398,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
                     corners = navgr;
                 }
 
-                if (natjo == UserInteractiveObject.InteractionState.Selecting
+                if (m_eInteraction == UserInteractiveObject.InteractionState.Selecting
                 && !limited)
                 {
                     if (AnnotationBase.shtrr.ludnm == navfn)
@@ -4434,7 +4447,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
                         {
                             SetChartCursor(MouseCursors.Rotate);
                         }
-                        natjo = UserInteractiveObject.InteractionState.Rotate;
+                        m_eInteraction = UserInteractiveObject.InteractionState.Rotate;
                     }
                     else
                     if (AnnotationBase.shtrr.ludnp == navfn)
@@ -4690,13 +4703,13 @@ namespace ElvaRo.WinForms.Charting.Annotations
                         m_pnAnchor.m_dY = 1.0 - relativeY;
                         // While the anchor is being dragged, the location follows the pointer as
                         // well, but only in the secondary-dragging modes that allow it.
-                        if (m_bAllowSecondaryDragging == jhqye.boydx
-                        || m_bAllowSecondaryDragging == jhqye.boydz
+                        if (m_bAllowSecondaryDragging == SecondaryDragging.ForceToBounds
+                        || m_bAllowSecondaryDragging == SecondaryDragging.AnyPosition
                         )
                         {
                             if (this.m_locationCoordSystem == CoordinateSystem.AxisValues)
                             {
-                                MoveValueLocationByUser(x, y, ConvertTools.cwmxr(locationOnButtonDown));
+                                MoveValueLocationByUser(x, y, ConvertTools.PointRDToPoint(locationOnButtonDown));
                             }
                             else
                             if (m_locationCoordSystem == CoordinateSystem.ScreenAbsolute)
@@ -4722,7 +4735,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
                             anchorArgs.Annotation = this;
                             anchorArgs.CancelRendering = cancelRendering;
                             anchorArgs.NewAnchor = new PointFloat((float)m_pnAnchor.m_dX, (float)m_pnAnchor.m_dY);
-                            anchorArgs.OldAnchor = ConvertTools.cwmxr(navfv);
+                            anchorArgs.OldAnchor = ConvertTools.PointRDToPoint(navfv);
                             this.m_anchorAdjustedByUser(this, anchorArgs);
                             cancelRendering = anchorArgs.CancelRendering;
                         }
@@ -4757,8 +4770,8 @@ namespace ElvaRo.WinForms.Charting.Annotations
                 }
 
                 int wheelDelta = (int)args.Delta;
-                if (natjo == UserInteractiveObject.InteractionState.IdleOver
-                || natjo == UserInteractiveObject.InteractionState.Release
+                if (m_eInteraction == UserInteractiveObject.InteractionState.IdleOver
+                || m_eInteraction == UserInteractiveObject.InteractionState.Release
                 )
                 {
                     HandleWheelStateChanged(wheelDelta, eventType);
@@ -4778,7 +4791,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
                     return handled;
                 }
             }
-            if (natjo == UserInteractiveObject.InteractionState.Drag
+            if (m_eInteraction == UserInteractiveObject.InteractionState.Drag
             && !limited
             )
             {
@@ -4901,12 +4914,12 @@ namespace ElvaRo.WinForms.Charting.Annotations
         /// </summary>
         public override void SetProperCursor()
         {
-            if (natjo == UserInteractiveObject.InteractionState.Drag)
+            if (m_eInteraction == UserInteractiveObject.InteractionState.Drag)
             {
                 SetChartCursor(MouseCursors.Hand);
             }
             else
-            if ((natjo == UserInteractiveObject.InteractionState.Resize
+            if ((m_eInteraction == UserInteractiveObject.InteractionState.Resize
                 || navfj == AnnotationBase.shtrq.hkqps)
                 || ((m_bAllowResizeByMouse
                     && AnnotationBase.shtrr.ludnn == navfn)))
@@ -4914,7 +4927,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
                 SetChartCursor(MouseCursors.SizeAll);
             }
             else
-            if ((natjo == UserInteractiveObject.InteractionState.Rotate
+            if ((m_eInteraction == UserInteractiveObject.InteractionState.Rotate
                 || navfj == AnnotationBase.shtrq.hkqpt)
                 || ((m_bAllowRotateByMouse
                     && AnnotationBase.shtrr.ludno == navfn)))
@@ -4922,7 +4935,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
                 SetChartCursor(MouseCursors.Rotate);
             }
             else
-            if (natjo == UserInteractiveObject.InteractionState.Selected
+            if (m_eInteraction == UserInteractiveObject.InteractionState.Selected
                 && navfj == AnnotationBase.shtrq.hkqpr)
             {
                 SetChartCursor(MouseCursors.Hand);
@@ -4936,7 +4949,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
             }
             else
             if (natjs
-                && natjo != 0)
+                && m_eInteraction != 0)
             {
                 SetChartCursor(MouseCursors.Hand);
             }
@@ -4980,7 +4993,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
         protected virtual void HandleUserOverResizeNib()
         {
             navfj = AnnotationBase.shtrq.hkqps;
-            natjo = UserInteractiveObject.InteractionState.Resize;
+            m_eInteraction = UserInteractiveObject.InteractionState.Resize;
         }
 
         internal void pabmg()
@@ -4992,7 +5005,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
         protected virtual void HandleUserOverTargetNib()
         {
             navfj = AnnotationBase.shtrq.hkqpu;
-            natjo = UserInteractiveObject.InteractionState.Selecting;
+            m_eInteraction = UserInteractiveObject.InteractionState.Selecting;
         }
 
         /// <summary>
@@ -5201,8 +5214,8 @@ namespace ElvaRo.WinForms.Charting.Annotations
                         naveo
                     };
                 }
-                pnLoc = ConvertTools.cwmxr(navfy);
-                pnLocBeforeAngle = ConvertTools.cwmxr(navga);
+                pnLoc = ConvertTools.PointRDToPoint(navfy);
+                pnLocBeforeAngle = ConvertTools.PointRDToPoint(navga);
             }
             else
             {
@@ -5214,8 +5227,8 @@ namespace ElvaRo.WinForms.Charting.Annotations
                     navem,
                     naveo
                 };
-                pnLoc = ConvertTools.cwmxr(navfz);
-                pnLocBeforeAngle = ConvertTools.cwmxr(navgb);
+                pnLoc = ConvertTools.PointRDToPoint(navfz);
+                pnLocBeforeAngle = ConvertTools.PointRDToPoint(navgb);
             }
             for (int i = 0; i < items.Length; i++)
             {
@@ -5417,7 +5430,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
         {
             get
             {
-                return ConvertTools.cwmxv(navgc);
+                return ConvertTools.ToSizeFloat(navgc);
             }
         }
 
@@ -5688,7 +5701,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
                         if (value)
                         {
                             rejected = true;
-                            if (ConvertTools.cwnah(this.m_Chart, false))
+                            if (ConvertTools.IsValid(this.m_Chart, false))
                             {
                                 this.m_Chart.ibikr(
                                     MessageSeverity.Warning,
@@ -5736,7 +5749,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
                         if ((this as AnnotationXY).m_sizing == AnnotationXYSizing.AxisValuesBoundaries)
                         {
                             rejected = true;
-                            if (ConvertTools.cwnah(this.m_Chart, false))
+                            if (ConvertTools.IsValid(this.m_Chart, false))
                             {
                                 this.m_Chart.ibikr(
                                     MessageSeverity.Warning,
@@ -5754,27 +5767,27 @@ namespace ElvaRo.WinForms.Charting.Annotations
                         // Enabling the anchor adjustment also moves the secondary-dragging mode to
                         // the matching anchor-enabled value. Disabling it maps back the other way.
                         // AllowTargetMove does the same for the target flag.
-                        if (this.m_bAllowSecondaryDragging == jhqye.boydw)
+                        if (this.m_bAllowSecondaryDragging == SecondaryDragging.NotAllowed)
                         {
-                            this.m_bAllowSecondaryDragging = jhqye.boydx;
+                            this.m_bAllowSecondaryDragging = SecondaryDragging.ForceToBounds;
                         }
                         else
-                        if (this.m_bAllowSecondaryDragging == jhqye.boydy)
+                        if (this.m_bAllowSecondaryDragging == SecondaryDragging.AllowOutside)
                         {
-                            this.m_bAllowSecondaryDragging = jhqye.boydz;
+                            this.m_bAllowSecondaryDragging = SecondaryDragging.AnyPosition;
                         }
                     }
                 }
                 else
                 {
-                    if (this.m_bAllowSecondaryDragging == jhqye.boydx)
+                    if (this.m_bAllowSecondaryDragging == SecondaryDragging.ForceToBounds)
                     {
-                        this.m_bAllowSecondaryDragging = jhqye.boydw;
+                        this.m_bAllowSecondaryDragging = SecondaryDragging.NotAllowed;
                     }
                     else
-                    if (this.m_bAllowSecondaryDragging == jhqye.boydz)
+                    if (this.m_bAllowSecondaryDragging == SecondaryDragging.AnyPosition)
                     {
-                        this.m_bAllowSecondaryDragging = jhqye.boydy;
+                        this.m_bAllowSecondaryDragging = SecondaryDragging.AllowOutside;
                     }
                 }
                 if (!rejected)
@@ -5823,26 +5836,26 @@ namespace ElvaRo.WinForms.Charting.Annotations
                 m_bAllowTargetMoveByMouse = value;
                 if (value)
                 {
-                    if (m_bAllowSecondaryDragging == jhqye.boydw)
+                    if (m_bAllowSecondaryDragging == SecondaryDragging.NotAllowed)
                     {
-                        this.m_bAllowSecondaryDragging = jhqye.boydy;
+                        this.m_bAllowSecondaryDragging = SecondaryDragging.AllowOutside;
                     }
                     else
-                    if (m_bAllowSecondaryDragging == jhqye.boydx)
+                    if (m_bAllowSecondaryDragging == SecondaryDragging.ForceToBounds)
                     {
-                        this.m_bAllowSecondaryDragging = jhqye.boydz;
+                        this.m_bAllowSecondaryDragging = SecondaryDragging.AnyPosition;
                     }
                 }
                 else
                 {
-                    if (m_bAllowSecondaryDragging == jhqye.boydy)
+                    if (m_bAllowSecondaryDragging == SecondaryDragging.AllowOutside)
                     {
-                        this.m_bAllowSecondaryDragging = jhqye.boydw;
+                        this.m_bAllowSecondaryDragging = SecondaryDragging.NotAllowed;
                     }
                     else
-                    if (m_bAllowSecondaryDragging == jhqye.boydz)
+                    if (m_bAllowSecondaryDragging == SecondaryDragging.AnyPosition)
                     {
-                        this.m_bAllowSecondaryDragging = jhqye.boydx;
+                        this.m_bAllowSecondaryDragging = SecondaryDragging.ForceToBounds;
                     }
                 }
                 ExecPropertyChanged(this, this, 0u, "");
@@ -6000,7 +6013,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
                         if (value != 0.0)
                         {
                             rejected = true;
-                            if (ConvertTools.cwnah(this.m_Chart, false))
+                            if (ConvertTools.IsValid(this.m_Chart, false))
                             {
                                 this.m_Chart.ibikr(
                                     MessageSeverity.Information,

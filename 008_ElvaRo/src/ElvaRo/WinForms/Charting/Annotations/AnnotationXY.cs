@@ -273,6 +273,9 @@ namespace ElvaRo.WinForms.Charting.Annotations
         internal Lcal anfxi;
         internal int m_iAssignYAxisIndex;
         internal int m_iAssignXAxisIndex;
+        // The chart reads the assigned axes (natkp, natkq) as m_axisX and m_axisY too.
+        internal AxisX m_axisX { get { return natkp; } set { natkp = value; } }
+        internal AxisY m_axisY { get { return natkq; } set { natkq = value; } }
         internal PointDoubleXY m_locationAxisValues;
         internal BoundsDoubleXY m_boundsAxisValues;
         internal PointDoubleXY m_pnTargetAxisValues;
@@ -324,15 +327,15 @@ namespace ElvaRo.WinForms.Charting.Annotations
         }
         internal bool ancwt(int axisIndex)
         {
-            if (gtawl.amwhn(amtbt, false) == false)
+            if (ChartExtensions.IsValid(m_Chart, false) == false)
             {
                 amzcq = null;
                 m_iAssignYAxisIndex = axisIndex;
                 return false;
             }
             AxisY prevAxisYAssigned = amzcq;
-            int nYCount = amtbt.m_viewXY.m_listYAxes != null ? amtbt.m_viewXY.m_listYAxes.Count : 0;
-            if (axisIndex >= 0 && axisIndex < nYCount) amzcq = amtbt.m_viewXY.m_listYAxes[axisIndex];
+            int nYCount = m_Chart.m_viewXY.m_listYAxes != null ? m_Chart.m_viewXY.m_listYAxes.Count : 0;
+            if (axisIndex >= 0 && axisIndex < nYCount) amzcq = m_Chart.m_viewXY.m_listYAxes[axisIndex];
             else amzcq = null;
             m_iAssignYAxisIndex = axisIndex;
             if (amzcq != prevAxisYAssigned)
@@ -341,14 +344,14 @@ namespace ElvaRo.WinForms.Charting.Annotations
         }
         internal bool ancwu(int axisIndex)
         {
-            if (gtawl.amwhn(amtbt, false) == false)
+            if (ChartExtensions.IsValid(m_Chart, false) == false)
             {
                 m_iAssignXAxisIndex = axisIndex;
                 return false;
             }
             AxisX prev = natkp;
             if (axisIndex == -1) natkp = null;
-            else if (axisIndex >= 0 && axisIndex < (amtbt.m_viewXY.m_listXAxes != null ? amtbt.m_viewXY.m_listXAxes.Count : 0)) natkp = amtbt.m_viewXY.m_listXAxes[axisIndex];
+            else if (axisIndex >= 0 && axisIndex < (m_Chart.m_viewXY.m_listXAxes != null ? m_Chart.m_viewXY.m_listXAxes.Count : 0)) natkp = m_Chart.m_viewXY.m_listXAxes[axisIndex];
             else natkp = null;
             m_iAssignXAxisIndex = axisIndex;
             if (natkp != prev)
@@ -496,7 +499,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
                     e.Annotation = this;
                     e.CancelRendering = bCancelRendering;
                     e.NewSize = new SizeFloat(nSizeW, nSizeH);
-                    e.OldSize = gtawl.amwgf(oldSize);
+                    e.OldSize = ChartExtensions.ToSizeFloat(oldSize);
                     e.RadiusValueMax = upper;
                     e.RadiusValueMin = lower;
                     m_resizedByUser(this, e);
@@ -555,16 +558,16 @@ namespace ElvaRo.WinForms.Charting.Annotations
 
             // The centre bound is taken from the target in the RelativeCoordinatesToTarget branch,
             // so KeepVisible can later store the clamped position back as an offset from it.
-            PointFloat aCenterBound = gtawl.amubp(tmp);
+            PointFloat aCenterBound = ChartExtensions.PointRDToPoint(tmp);
             anfxe = false;
             if (m_sizing == AnnotationXYSizing.AxisValuesBoundaries)
             {
                 if (natkp != null && amzcq != null)
                 {
                     double d10 = natkp.anfif.vuomg;
-                    double d1 = amtbt.amwza;
-                    double d2 = amtbt.lmtkp;
-                    double d3 = amtbt.amwza - amtbt.lmtkr;
+                    double d1 = m_Chart.amwza;
+                    double d2 = m_Chart.lmtkp;
+                    double d3 = m_Chart.amwza - m_Chart.lmtkr;
                     double d4 = natkp.m_dLogMinimum;
                     double d5 = natkp.m_dLogMinimum;
                     // When the X axis has a display block, its pixel span and value span replace
@@ -577,8 +580,8 @@ namespace ElvaRo.WinForms.Charting.Annotations
                         d4 = natkp.navbu.amzoa;
                         d5 = natkp.navbu.amzob;
                     }
-                    float c0 = (float)natkp.xqrnf(minimum, d4, d5, m_boundsAxisValues.m_dXMin, d10, d1, d2, d3);
-                    float c1 = (float)natkp.xqrnf(minimum, d4, d5, m_boundsAxisValues.m_dXMax, d10, d1, d2, d3);
+                    float c0 = (float)natkp.LogClamp(minimum, d4, d5, m_boundsAxisValues.m_dXMin, d10, d1, d2, d3);
+                    float c1 = (float)natkp.LogClamp(minimum, d4, d5, m_boundsAxisValues.m_dXMax, d10, d1, d2, d3);
                     float c2 = (float)amzcq.anapc(m_boundsAxisValues.m_dYMax);
                     float c3 = (float)amzcq.anapc(m_boundsAxisValues.m_dYMin);
 
@@ -625,7 +628,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
             else if (m_locationCoordSystem == CoordinateSystem.RelativeCoordinatesToTarget)
             {
                 tmp = ywnjv(minimum, maximum, sweepPageIndex);
-                aCenterBound = gtawl.amubp(tmp);
+                aCenterBound = ChartExtensions.PointRDToPoint(tmp);
                 tmp.Y += (float)m_pnLocationRelativeOffset.Y;
                 tmp.X += (float)m_pnLocationRelativeOffset.X;
                 anfxe = true;
@@ -633,7 +636,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
 
             // KeepVisible pushes the rotated bounding box back inside the graph margins, with a 1
             // pixel gap from each margin.
-            if (m_bKeepVisible && gtawl.amwhn(amtbt, false) && amtbt.m_viewXY != null)
+            if (m_bKeepVisible && ChartExtensions.IsValid(m_Chart, false) && m_Chart.m_viewXY != null)
             {
                 SizeFloat size = svdgl(minimum, maximum, sweepPageIndex);
                 float x0 = -size.Width / 2, y0 = -size.Height / 2,
@@ -693,14 +696,14 @@ namespace ElvaRo.WinForms.Charting.Annotations
 
                 // The checks run right after left and bottom after top, so a box wider or taller
                 // than the graph ends up aligned to the right or bottom margin.
-                if (x00 < amtbt.m_viewXY.m_iMarginLeft)
-                    tmp.X = amtbt.m_viewXY.m_iMarginLeft + width / 2 + 1 + ax;
-                if (amtbt.amwza - amtbt.m_viewXY.m_iMarginRight < x11)
-                    tmp.X = amtbt.amwza - amtbt.m_viewXY.m_iMarginRight - width / 2 - 1 + ax;
-                if (y00 < amtbt.m_viewXY.m_iMarginTop)
-                    tmp.Y = amtbt.m_viewXY.m_iMarginTop + height / 2 + 1 + ay;
-                if (amtbt.amwyz - amtbt.m_viewXY.m_iMarginBottom < y11)
-                    tmp.Y = amtbt.amwyz - amtbt.m_viewXY.m_iMarginBottom - height / 2 - 1 + ay;
+                if (x00 < m_Chart.m_viewXY.m_iMarginLeft)
+                    tmp.X = m_Chart.m_viewXY.m_iMarginLeft + width / 2 + 1 + ax;
+                if (m_Chart.amwza - m_Chart.m_viewXY.m_iMarginRight < x11)
+                    tmp.X = m_Chart.amwza - m_Chart.m_viewXY.m_iMarginRight - width / 2 - 1 + ax;
+                if (y00 < m_Chart.m_viewXY.m_iMarginTop)
+                    tmp.Y = m_Chart.m_viewXY.m_iMarginTop + height / 2 + 1 + ay;
+                if (m_Chart.amwyz - m_Chart.m_viewXY.m_iMarginBottom < y11)
+                    tmp.Y = m_Chart.amwyz - m_Chart.m_viewXY.m_iMarginBottom - height / 2 - 1 + ay;
 
                 // In target-relative mode the clamped position is written back as a new offset, so
                 // the annotation stays where it was clamped on the next pass.
@@ -742,7 +745,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
                 // A value inside a block maps directly, but only when it is not in a scale break.
                 if (atSB == null && e.oqoio <= value && value <= e.oqoip)
                 {
-                    return (float)natkp.xqrnf(minimum, e.amzoa, e.amzob, value, range,
+                    return (float)natkp.LogClamp(minimum, e.amzoa, e.amzob, value, range,
                         e.oqoit.Width, e.oqoit.Left, e.oqoit.Right);
                 }
                 if (eAtMin == null)
@@ -764,7 +767,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
             {
                 if (atSB == null)
                 {
-                    return (float)natkp.xqrnf(eAtMin.oqoio, eAtMin.amzoa, eAtMin.amzob,
+                    return (float)natkp.LogClamp(eAtMin.oqoio, eAtMin.amzoa, eAtMin.amzob,
                         value, range, eAtMin.oqoit.Width, eAtMin.oqoit.Left, eAtMin.oqoit.Right);
                 }
                 else if (visibleAtSB)
@@ -780,7 +783,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
             {
                 if (atSB == null)
                 {
-                    return (float)natkp.xqrnf(eAtMax.oqoio, eAtMax.amzoa, eAtMax.amzob,
+                    return (float)natkp.LogClamp(eAtMax.oqoio, eAtMax.amzoa, eAtMax.amzob,
                         value, range, eAtMax.oqoit.Width, eAtMax.oqoit.Left, eAtMax.oqoit.Right);
                 }
                 else if (visibleAtSB)
@@ -823,7 +826,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
                 case AnnotationXYSizing.Automatic:
                     // The text is measured only once, when the bounds are still empty and a
                     // renderer exists.
-                    if (m_textStyle.m_bVisible && amvlr.IsEmpty && amtbt.m_rd != null)
+                    if (m_textStyle.m_bVisible && amvlr.IsEmpty && m_Chart.m_rd != null)
                     {
                         anfuj(false);
                     }
@@ -880,7 +883,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
             }
             else if (m_sizing == AnnotationXYSizing.Automatic)
             {
-                if (amvlr.IsEmpty && amtbt.lmtlq != null)
+                if (amvlr.IsEmpty && m_Chart.lmtlq != null)
                 {
                     anfuj(true);
                 }
@@ -914,17 +917,17 @@ namespace ElvaRo.WinForms.Charting.Annotations
         {
             if (anakm == null)
             {
-                if (amtbt != null) ChangeParentChartNode(amtbt.m_viewXY);
+                if (m_Chart != null) ChangeParentChartNode(m_Chart.m_viewXY);
                 else return false;
                 if (anakm == null)
-                    anakm = amtbt.m_viewXY;
+                    anakm = m_Chart.m_viewXY;
             }
             if (natkp == null)
-                ChangeParentChartNode(amtbt.ViewXY);
+                ChangeParentChartNode(m_Chart.ViewXY);
             if (anakm == null)
                 return false;
             float a = anakm.m_iMarginLeft, b = anakm.m_iMarginTop,
-                c = amtbt.amwza - anakm.m_iMarginRight, d = amtbt.amwyz - anakm.m_iMarginBottom;
+                c = m_Chart.amwza - anakm.m_iMarginRight, d = m_Chart.amwyz - anakm.m_iMarginBottom;
             if (clipMode == 2)
             {
                 if (natkp == null)
@@ -952,9 +955,9 @@ namespace ElvaRo.WinForms.Charting.Annotations
             {
                 if (!m_bClipWhenXAxisSweeping || clipMode < 2)
                 {
-                    a = 0; c = amtbt.amwza;
+                    a = 0; c = m_Chart.amwza;
                 }
-                b = 0; d = amtbt.amwyz;
+                b = 0; d = m_Chart.amwyz;
             }
             // Without an X axis both limits are negative infinity.
             double p = natkp != null ? natkp.m_dMinimum : double.NegativeInfinity,
@@ -1034,8 +1037,8 @@ namespace ElvaRo.WinForms.Charting.Annotations
             }
             else
             {
-                e.X = 0; e.Y = 0; e.Width = amtbt.amwza;
-                e.Height = amtbt.amwyz;
+                e.X = 0; e.Y = 0; e.Width = m_Chart.amwza;
+                e.Height = m_Chart.amwyz;
                 if (e.Contains(apn2))
                     return true;
                 avs[0].X = e.X; avs[0].Y = e.Y;
@@ -1180,9 +1183,9 @@ namespace ElvaRo.WinForms.Charting.Annotations
             {
                 AssignYAxisIndex = m_iAssignYAxisIndex;
             }
-            else if (gtawl.amwhn(amtbt, false) && amtbt.m_viewXY != null
-                && amtbt.m_viewXY.m_listYAxes != null
-                && amtbt.m_viewXY.m_listYAxes.IndexOf(amzcq) < 0)
+            else if (ChartExtensions.IsValid(m_Chart, false) && m_Chart.m_viewXY != null
+                && m_Chart.m_viewXY.m_listYAxes != null
+                && m_Chart.m_viewXY.m_listYAxes.IndexOf(amzcq) < 0)
                 AssignYAxisIndex = -1;
 
             if (natkp == null)
@@ -1190,13 +1193,13 @@ namespace ElvaRo.WinForms.Charting.Annotations
                 AssignXAxisIndex = m_iAssignXAxisIndex;
                 // The stored index is used without a range check, so it must be smaller than the
                 // number of X axes.
-                if (m_iAssignXAxisIndex >= 0 && natkp == null && gtawl.amwhn(amtbt, false) && amtbt.m_viewXY != null)
-                    if (amtbt.m_viewXY.m_listXAxes != null)
-                        natkp = amtbt.m_viewXY.m_listXAxes[m_iAssignXAxisIndex];
+                if (m_iAssignXAxisIndex >= 0 && natkp == null && ChartExtensions.IsValid(m_Chart, false) && m_Chart.m_viewXY != null)
+                    if (m_Chart.m_viewXY.m_listXAxes != null)
+                        natkp = m_Chart.m_viewXY.m_listXAxes[m_iAssignXAxisIndex];
             }
-            else if (gtawl.amwhn(amtbt, false) && amtbt.m_viewXY != null
-                && amtbt.m_viewXY.m_listXAxes != null
-                && amtbt.m_viewXY.m_listXAxes.IndexOf(natkp) < 0)
+            else if (ChartExtensions.IsValid(m_Chart, false) && m_Chart.m_viewXY != null
+                && m_Chart.m_viewXY.m_listXAxes != null
+                && m_Chart.m_viewXY.m_listXAxes.IndexOf(natkp) < 0)
                 AssignXAxisIndex = -1;
 
             return visiBle;
@@ -1247,10 +1250,10 @@ namespace ElvaRo.WinForms.Charting.Annotations
         {
             if (!useSecondaryRenderer)
             {
-                if (amtbt == null || amtbt.m_rd == null)
+                if (m_Chart == null || m_Chart.m_rd == null)
                     return;
             }
-            else if (amtbt == null || amtbt.lmtlq == null)
+            else if (m_Chart == null || m_Chart.lmtlq == null)
                 return;
 
             float yTop = amzcq.anapc(m_boundsAxisValues.m_dYMin);
@@ -1299,15 +1302,15 @@ namespace ElvaRo.WinForms.Charting.Annotations
             double range = natkp.anfif.vuomg;
             float xMin = 0;
             if (blockAtMin != null)
-                xMin = (float)natkp.xqrnf(blockAtMin.oqoio, blockAtMin.amzoa, blockAtMin.amzob, m_boundsAxisValues.m_dXMin, range,
+                xMin = (float)natkp.LogClamp(blockAtMin.oqoio, blockAtMin.amzoa, blockAtMin.amzob, m_boundsAxisValues.m_dXMin, range,
                     blockAtMin.oqoit.Width, blockAtMin.oqoit.Left, blockAtMin.oqoit.Right);
             else if (breakAtMin == null)
             {
                 if (blockAtMax != null)
-                    xMin = (float)natkp.xqrnf(blockAtMax.oqoio, blockAtMax.amzoa, blockAtMax.amzob, m_boundsAxisValues.m_dXMin, range,
+                    xMin = (float)natkp.LogClamp(blockAtMax.oqoio, blockAtMax.amzoa, blockAtMax.amzob, m_boundsAxisValues.m_dXMin, range,
                         blockAtMax.oqoit.Width, blockAtMax.oqoit.Left, blockAtMax.oqoit.Right);
                 else
-                    xMin = (float)natkp.xqrnf(block.oqoio, block.amzoa, block.amzob, m_boundsAxisValues.m_dXMin, range,
+                    xMin = (float)natkp.LogClamp(block.oqoio, block.amzoa, block.amzob, m_boundsAxisValues.m_dXMin, range,
                         block.oqoit.Width, block.oqoit.Left, block.oqoit.Right);
             }
             else
@@ -1315,15 +1318,15 @@ namespace ElvaRo.WinForms.Charting.Annotations
 
             float xMax = 0;
             if (blockAtMax != null)
-                xMax = (float)natkp.xqrnf(blockAtMax.oqoio, blockAtMax.amzoa, blockAtMax.amzob, m_boundsAxisValues.m_dXMax, range,
+                xMax = (float)natkp.LogClamp(blockAtMax.oqoio, blockAtMax.amzoa, blockAtMax.amzob, m_boundsAxisValues.m_dXMax, range,
                     blockAtMax.oqoit.Width, blockAtMax.oqoit.Left, blockAtMax.oqoit.Right);
             else if (breakAtMax == null)
             {
                 if (blockAtMin != null)
-                    xMax = (float)natkp.xqrnf(blockAtMin.oqoio, blockAtMin.amzoa, blockAtMin.amzob, m_boundsAxisValues.m_dXMax, range,
+                    xMax = (float)natkp.LogClamp(blockAtMin.oqoio, blockAtMin.amzoa, blockAtMin.amzob, m_boundsAxisValues.m_dXMax, range,
                         blockAtMin.oqoit.Width, blockAtMin.oqoit.Left, blockAtMin.oqoit.Right);
                 else
-                    xMax = (float)natkp.xqrnf(block.oqoio, block.amzoa, block.amzob, m_boundsAxisValues.m_dXMax, range,
+                    xMax = (float)natkp.LogClamp(block.oqoio, block.amzoa, block.amzob, m_boundsAxisValues.m_dXMax, range,
                         block.oqoit.Width, block.oqoit.Left, block.oqoit.Right);
             }
             else
@@ -1735,9 +1738,9 @@ namespace ElvaRo.WinForms.Charting.Annotations
         {
             AnnotationXY agf = (AnnotationXY)d;
             int whi = (int)value;
-            if (gtawl.amwhn(agf.amtbt, false) && agf.amtbt.m_viewXY != null && whi >= 0)
+            if (ChartExtensions.IsValid(agf.m_Chart, false) && agf.m_Chart.m_viewXY != null && whi >= 0)
             {
-                int max = agf.amtbt.m_viewXY.m_listXAxes != null ? agf.amtbt.m_viewXY.m_listXAxes.Count - 1 : -1;
+                int max = agf.m_Chart.m_viewXY.m_listXAxes != null ? agf.m_Chart.m_viewXY.m_listXAxes.Count - 1 : -1;
                 if (max < whi)
                     return max;
             }

@@ -955,7 +955,7 @@ namespace ElvaRo.WinForms.Charting.Axes
         {
             int divCount = 1;
             string value = FormatMaximumValue();
-            Rectangle labelRect = mtqcj.mtuvd(value, m_labelsFont);
+            Rectangle labelRect = m_Chart.mtuvd(value, m_labelsFont);
             double divSpacing = CalculateDivSpacing(start, end, out divCount, labelRect);
             if (double.IsNaN(divSpacing))
             {
@@ -977,13 +977,13 @@ namespace ElvaRo.WinForms.Charting.Axes
             int count;
             double spacing;
             float axisLength = (start - end).Length();
-            if (mtqcj.lmtcs < axisLength)
+            if (m_Chart.lmtcs < axisLength)
             {
-                axisLength = mtqcj.lmtcs;
+                axisLength = m_Chart.lmtcs;
             }
-            if (mtqcj.lmtct < axisLength)
+            if (m_Chart.lmtct < axisLength)
             {
-                axisLength = mtqcj.lmtct;
+                axisLength = m_Chart.lmtct;
             }
             float labelLength = jjkvf.bukpc(labelRect, m_dLabelsAngle, start - end);
             if (labelLength < labelRect.Width)
@@ -1041,15 +1041,15 @@ namespace ElvaRo.WinForms.Charting.Axes
             m_lastRay = ray;
             HitPart previousHitPart = m_hitPart;
             DragMode previousDragMode = m_dragMode;
-            UserInteractiveObject.InteractionState previousState = mtwlw;
+            UserInteractiveObject.InteractionState previousState = m_eInteraction;
             // The base handler runs first and can update the hit part and pointer fields that the
             // branches below read.
             base.ProcessUserInteraction(args, eventType, gtaws.apoit, true, false, false);
-            if (mtqcj.mtuqb == null)
+            if (m_Chart.mtuqb == null)
             {
                 return false;
             }
-            View3DBase view = mtqcj.mtuqb;
+            View3DBase view = m_Chart.mtuqb;
             bool primaryPressed = args.IsButtonPressed(UserInteractiveDeviceButton.Primary);
             bool secondaryPressed = args.IsButtonPressed(UserInteractiveDeviceButton.Secondary);
             bool buttonDownPrimary = eventType == UserInteractiveDeviceEventType.ButtonDown && primaryPressed;
@@ -1073,7 +1073,7 @@ namespace ElvaRo.WinForms.Charting.Axes
             double currentValue;
             if (m_dragMode == DragMode.ScaleMinimum)
             {
-                mtwlw = UserInteractiveObject.InteractionState.Drag;
+                m_eInteraction = UserInteractiveObject.InteractionState.Drag;
                 if (m_scaleType == AxisScaleType.Linear)
                 {
                     if (GetDragValues(ref ray, view, out startValue, out currentValue))
@@ -1126,7 +1126,7 @@ namespace ElvaRo.WinForms.Charting.Axes
             }
             else if (m_dragMode == DragMode.ScaleMaximum)
             {
-                mtwlw = UserInteractiveObject.InteractionState.Drag;
+                m_eInteraction = UserInteractiveObject.InteractionState.Drag;
                 if (m_scaleType == AxisScaleType.Linear)
                 {
                     if (GetDragValues(ref ray, view, out startValue, out currentValue))
@@ -1163,9 +1163,9 @@ namespace ElvaRo.WinForms.Charting.Axes
             // the IdleOver state even before any button is pressed.
             bool scaling = m_dragMode == DragMode.ScaleMinimum || m_dragMode == DragMode.ScaleMaximum
                 || m_hitPart == HitPart.MinimumNib || m_hitPart == HitPart.MaximumNib;
-            if (scaling && mtwlw != UserInteractiveObject.InteractionState.Drag)
+            if (scaling && m_eInteraction != UserInteractiveObject.InteractionState.Drag)
             {
-                mtwlw = UserInteractiveObject.InteractionState.IdleOver;
+                m_eInteraction = UserInteractiveObject.InteractionState.IdleOver;
             }
 
             // A scroll starts only from the axis line, and only when no nib is hit and no scale
@@ -1184,7 +1184,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 
             if (m_dragMode == DragMode.Scroll && eventType == UserInteractiveDeviceEventType.Moved)
             {
-                mtwlw = UserInteractiveObject.InteractionState.Drag;
+                m_eInteraction = UserInteractiveObject.InteractionState.Drag;
                 double oldMinimum = m_dMinimum;
                 double oldMaximum = m_dMaximum;
                 double newMinimum = oldMinimum;
@@ -1274,20 +1274,20 @@ namespace ElvaRo.WinForms.Charting.Axes
                 m_dragMode = DragMode.None;
                 if (m_hitPart != HitPart.None)
                 {
-                    mtwlw = UserInteractiveObject.InteractionState.IdleOver;
+                    m_eInteraction = UserInteractiveObject.InteractionState.IdleOver;
                 }
                 else
                 {
-                    mtwlw = UserInteractiveObject.InteractionState.Idle;
+                    m_eInteraction = UserInteractiveObject.InteractionState.Idle;
                 }
             }
 
             if (eventType == UserInteractiveDeviceEventType.ButtonUp)
             {
                 m_dragMode = DragMode.None;
-                if (mtwlw != UserInteractiveObject.InteractionState.Idle)
+                if (m_eInteraction != UserInteractiveObject.InteractionState.Idle)
                 {
-                    mtwlw = UserInteractiveObject.InteractionState.Release;
+                    m_eInteraction = UserInteractiveObject.InteractionState.Release;
                     m_bNeedsRedraw = true;
                 }
             }
@@ -1295,20 +1295,20 @@ namespace ElvaRo.WinForms.Charting.Axes
             {
                 if (m_hitPart != HitPart.None)
                 {
-                    mtwlw = UserInteractiveObject.InteractionState.Selected;
+                    m_eInteraction = UserInteractiveObject.InteractionState.Selected;
                 }
             }
             else if (eventType == UserInteractiveDeviceEventType.ButtonDoubleClicked && m_hitPart != HitPart.None)
             {
-                mtwlw = UserInteractiveObject.InteractionState.Open;
+                m_eInteraction = UserInteractiveObject.InteractionState.Open;
             }
 
             // The change flag is set only when the hit part, the drag mode or the interaction
             // state differs from the values at entry. That flag drives the redraw request, and the
             // return value also reports a state that differs from mtwlx.
-            mtwly = previousHitPart != m_hitPart || previousDragMode != m_dragMode || previousState != mtwlw;
+            mtwly = previousHitPart != m_hitPart || previousDragMode != m_dragMode || previousState != m_eInteraction;
             m_bNeedsRedraw = mtwly;
-            return mtwly || mtwlw != mtwlx;
+            return mtwly || m_eInteraction != mtwlx;
         }
 
         /// <summary>
@@ -1393,13 +1393,13 @@ namespace ElvaRo.WinForms.Charting.Axes
             {
                 startCoord = startPoint.X;
                 currentCoord = currentPoint.X;
-                size = mtqcj.m_view3D.m_dimensions.m_dWidth;
+                size = m_Chart.m_view3D.m_dimensions.m_dWidth;
             }
             else if (this is AxisY3D)
             {
                 startCoord = startPoint.Y;
                 currentCoord = currentPoint.Y;
-                size = mtqcj.m_view3D.m_dimensions.m_dHeight;
+                size = m_Chart.m_view3D.m_dimensions.m_dHeight;
             }
             else
             {
@@ -1409,7 +1409,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                 }
                 startCoord = startPoint.Z;
                 currentCoord = currentPoint.Z;
-                size = mtqcj.m_view3D.m_dimensions.m_dDepth;
+                size = m_Chart.m_view3D.m_dimensions.m_dDepth;
             }
             // Only the linear bounds are swapped here. The log bounds are not, so on a log scale
             // this uses the current log range.
@@ -1433,21 +1433,21 @@ namespace ElvaRo.WinForms.Charting.Axes
         {
             int savedDownX = natjz;
             int savedDownY = natka;
-            natjz = mtqcj.mtuqb.m_pnMouseDownCoord.X;
-            natka = mtqcj.mtuqb.m_pnMouseDownCoord.Y;
+            natjz = m_Chart.mtuqb.m_pnMouseDownCoord.X;
+            natka = m_Chart.mtuqb.m_pnMouseDownCoord.Y;
             m_iMouseX = mouseX;
             m_iMouseY = mouseY;
             m_dDragStartMinimum = startMinimum;
             m_dDragStartMaximum = startMaximum;
-            SharpDX.Ray ray = mtqcj.mtuqb.mtzip(new SharpDX.Vector2(mouseX, mouseY));
-            GetDragValues(ref ray, mtqcj.mtuqb, out startValue, out currentValue);
+            SharpDX.Ray ray = m_Chart.mtuqb.mtzip(new SharpDX.Vector2(mouseX, mouseY));
+            GetDragValues(ref ray, m_Chart.mtuqb, out startValue, out currentValue);
             natjz = savedDownX;
             natka = savedDownY;
         }
 
         public override void SetProperCursor()
         {
-            if (mtwlw == UserInteractiveObject.InteractionState.Selecting)
+            if (m_eInteraction == UserInteractiveObject.InteractionState.Selecting)
             {
                 if (m_bAllowMouseScaling && (m_dragMode == DragMode.ScaleMinimum || m_dragMode == DragMode.ScaleMaximum))
                 {
@@ -1462,7 +1462,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                     SetChartCursor(MouseCursors.Default);
                 }
             }
-            else if (mtwlw == UserInteractiveObject.InteractionState.IdleOver)
+            else if (m_eInteraction == UserInteractiveObject.InteractionState.IdleOver)
             {
                 if (m_bAllowMouseScaling && (m_hitPart == HitPart.MinimumNib || m_hitPart == HitPart.MaximumNib))
                 {
@@ -1477,7 +1477,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                     SetChartCursor(MouseCursors.Default);
                 }
             }
-            else if (mtwlw == UserInteractiveObject.InteractionState.Release || mtwlw == UserInteractiveObject.InteractionState.Drag || mtwlw == UserInteractiveObject.InteractionState.Selected)
+            else if (m_eInteraction == UserInteractiveObject.InteractionState.Release || m_eInteraction == UserInteractiveObject.InteractionState.Drag || m_eInteraction == UserInteractiveObject.InteractionState.Selected)
             {
                 SetChartCursor(MouseCursors.Scroll3D);
             }
@@ -1489,7 +1489,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 
         public override bool IsPositionOver(int x, int y, bool useDIP = false)
         {
-            if (mtqcj == null || mtqcj.m_rd == null)
+            if (m_Chart == null || m_Chart.m_rd == null)
             {
                 return false;
             }
@@ -1593,7 +1593,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                 array[m_iGridDivCount] = m_dMaximum;
                 return array;
             }
-            return nnmem();
+            return CalculateMajorTicksLog();
         }
 
         internal double RayToAxisValue(SharpDX.Ray ray)
@@ -1603,15 +1603,15 @@ namespace ElvaRo.WinForms.Charting.Axes
             {
                 if (m_dimension == AxisDimension3D.X)
                 {
-                    return CoordToAxisValue(hitPoint.X, mtqcj.mtuqb.m_dimensions.m_dWidth);
+                    return CoordToAxisValue(hitPoint.X, m_Chart.mtuqb.m_dimensions.m_dWidth);
                 }
                 if (m_dimension == AxisDimension3D.Y)
                 {
-                    return CoordToAxisValue(hitPoint.Y, mtqcj.mtuqb.m_dimensions.m_dHeight);
+                    return CoordToAxisValue(hitPoint.Y, m_Chart.mtuqb.m_dimensions.m_dHeight);
                 }
                 if (m_dimension == AxisDimension3D.Z)
                 {
-                    return CoordToAxisValue(hitPoint.Z, mtqcj.mtuqb.m_dimensions.m_dDepth);
+                    return CoordToAxisValue(hitPoint.Z, m_Chart.mtuqb.m_dimensions.m_dDepth);
                 }
             }
             return double.NaN;

@@ -49,9 +49,11 @@ namespace ElvaRo.WinForms.Charting.Axes
         /// </summary>
         [NonSerialized]
         internal int m_iLabelsDimensionsOnAxis = 10;
+        internal int nauxv { get { return m_iLabelsDimensionsOnAxis; } set { m_iLabelsDimensionsOnAxis = value; } }
 
         [NonSerialized]
         internal double[] m_aTickValuesMajor0;
+        internal double[] nauya { get { return m_aTickValuesMajor0; } set { m_aTickValuesMajor0 = value; } }
 
         [NonSerialized]
         internal double[] m_aTickValuesMajor1;
@@ -142,6 +144,7 @@ namespace ElvaRo.WinForms.Charting.Axes
         /// UpdateSortedCustomAxisTickList: one list for ticks and one for grids.
         /// </summary>
         internal CustomAxisTickCollection m_listSortedCustomTicks = new CustomAxisTickCollection();
+        internal CustomAxisTickCollection nauye { get { return m_listSortedCustomTicks; } set { m_listSortedCustomTicks = value; } }
 
         internal CustomAxisTickCollection m_listSortedCustomGrids = new CustomAxisTickCollection();
 
@@ -3180,6 +3183,10 @@ namespace ElvaRo.WinForms.Charting.Axes
         /// and clamp 1e-50, 0 gives -50. With clamping off, Math.Log gives negative infinity for 0
         /// and NaN for negative values.
         /// </summary>
+        // The axes and series read the clamped logarithm as nnmeo and GetLogValue too.
+        internal double nnmeo(double value) { return LogClamp(value); }
+        internal double GetLogValue(double value) { return LogClamp(value); }
+
         internal double LogClamp(double value)
         {
             if ((value < m_dZeroLogClamp) && m_bClampOnLogcalc)

@@ -202,11 +202,13 @@ namespace ElvaRo.WinForms.Charting.Axes
 		/// </summary>
 		[NonSerialized]
 		internal DrawData m_ddMinorTicks = null;
+		internal DrawData nauzo { get { return m_ddMinorTicks; } set { m_ddMinorTicks = value; } }
 		/// <summary>
 		/// MinorGrid - DrawData
 		/// </summary>
 		[NonSerialized]
 		internal List<DrawData> m_ddMinorGrid = null;
+		internal List<DrawData> natma { get { return m_ddMinorGrid; } set { m_ddMinorGrid = value; } }
 		/// <summary>
 		/// MajorGrid - DrawData
 		/// </summary>
@@ -217,6 +219,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 		/// </summary>
 		[NonSerialized]
 		internal DrawData m_ddMajorAxisTicks = null;
+		internal DrawData nauzp { get { return m_ddMajorAxisTicks; } set { m_ddMajorAxisTicks = value; } }
 		[NonSerialized]
 		private double m_dMinAmplitudeOnStart = 0;
 		[NonSerialized]
@@ -253,6 +256,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 		private double m_dAngleAxisStart = 0;
 		[NonSerialized]
 		internal List<BatchTextDrawItem> m_textList = new List<BatchTextDrawItem>();
+		internal List<BatchTextDrawItem> nauzq { get { return m_textList; } set { m_textList = value; } }
 		/// <summary>
 		/// Angle offset of the labels for drawing.
 		/// </summary>
@@ -1769,9 +1773,9 @@ namespace ElvaRo.WinForms.Charting.Axes
 			}
 
 			// The pointer is over an interactive part while no drag is active.
-			if (m_mouseOverState != MouseOverState.Free && m_interactionState == InteractionState.Idle)
+			if (m_mouseOverState != MouseOverState.Free && m_eInteraction == InteractionState.Idle)
 			{
-				m_interactionState = InteractionState.IdleOver;
+				m_eInteraction = InteractionState.IdleOver;
 			}
 
 			// Determine what to draw
@@ -1785,7 +1789,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 			float fCenterX = m_drawCenter.X;
 			float fCenterY = m_drawCenter.Y;
 
-			if (m_interactionState == InteractionState.Selecting)
+			if (m_eInteraction == InteractionState.Selecting)
 			{
 				if (eventType == UserInteractiveDeviceEventType.Down)
 				{
@@ -1842,7 +1846,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 						// A press on no interactive part leaves the axis idle.
 						default:
 							m_state = State.Idle;
-							m_interactionState = InteractionState.IdleOver;
+							m_eInteraction = InteractionState.IdleOver;
 							break;
 					}
 					m_bRefreshDraw = true;
@@ -1852,10 +1856,10 @@ namespace ElvaRo.WinForms.Charting.Axes
 				{
 					// The first move after a press switches to drag. The drag block below handles
 					// that same move in this call.
-					m_interactionState = InteractionState.Drag;
+					m_eInteraction = InteractionState.Drag;
 				}
 			}
-			if (m_interactionState == InteractionState.Drag)
+			if (m_eInteraction == InteractionState.Drag)
 			{
 				double fX = m_iMouseX - fCenterX;
 				double fY = fCenterY - m_iMouseY;
@@ -1932,12 +1936,12 @@ namespace ElvaRo.WinForms.Charting.Axes
 				m_bRefreshDraw = true;
 				return true;
 			}
-			if (m_interactionState == InteractionState.Release)
+			if (m_eInteraction == InteractionState.Release)
 			{
 				// After a release, the state stays until the pointer leaves every part.
 				if (m_mouseOverState == MouseOverState.Free)
 				{
-					m_interactionState = InteractionState.Idle;
+					m_eInteraction = InteractionState.Idle;
 				}
 			}
 			else
@@ -1946,12 +1950,12 @@ namespace ElvaRo.WinForms.Charting.Axes
 				m_state = State.Idle;
 				if (m_mouseOverState == MouseOverState.Free)
 				{
-					m_interactionState = InteractionState.Idle;
+					m_eInteraction = InteractionState.Idle;
 				}
 			}
 			#endregion
 
-			return m_interactionState != m_enumPrevState;
+			return m_eInteraction != m_enumPrevState;
 		}
 
 		#endregion

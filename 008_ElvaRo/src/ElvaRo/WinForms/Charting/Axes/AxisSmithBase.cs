@@ -267,7 +267,7 @@ namespace ElvaRo.WinForms.Charting.Axes
         {
             m_labelsFont = taspg.amwqd(taspf.amyvi);
             if (m_labelsFontRef != null) { m_labelsFontRef.Dispose(); }
-            m_labelsFontRef = gtawl.amtqa(m_labelsFont, this);
+            m_labelsFontRef = ChartExtensions.ToFont(m_labelsFont, this);
             SetCurrentValue(LabelsFontProperty, m_labelsFontRef);
         }
 
@@ -295,7 +295,7 @@ namespace ElvaRo.WinForms.Charting.Axes
             m_GridOptionsReal = new GridOptionsSmith(this);
             // The real grid uses the default axis colour at one third of its alpha.
             ColorRD colorGrid = ColorRD.FromArgb(DefaultColors.amyto.A / 3, (int)DefaultColors.amyto.R, (int)DefaultColors.amyto.G, (int)DefaultColors.amyto.B);
-            ChartTools.amypq(ref m_GridOptionsReal.natja, colorGrid, ref m_GridOptionsReal.m_colorUI);
+            ChartTools.amypq(ref m_GridOptionsReal.m_color, colorGrid, ref m_GridOptionsReal.m_colorUI);
         }
 
         protected virtual void CreateGridOptionsImg()
@@ -308,7 +308,7 @@ namespace ElvaRo.WinForms.Charting.Axes
             m_GridOptionsImg = new GridOptionsSmith(this);
             // The imaginary grid copies its colour from the real grid, so CreateGridOptionsReal
             // must run before this method. m_GridOptionsReal must not be null here.
-            ChartTools.amypq(ref m_GridOptionsImg.natja, m_GridOptionsReal.natja, ref m_GridOptionsImg.m_colorUI);
+            ChartTools.amypq(ref m_GridOptionsImg.m_color, m_GridOptionsReal.m_color, ref m_GridOptionsImg.m_colorUI);
         }
         
 
@@ -319,7 +319,7 @@ namespace ElvaRo.WinForms.Charting.Axes
         {
             base.CreateGridOptionsAngular();
             // The angular grid uses a quarter of its own alpha and starts hidden.
-            ChartTools.amypq(ref m_gridOptionsAngular.natja, ElvaRo.RenderingDefinitions.ColorRD.FromArgb(m_gridOptionsAngular.natja.A / 4, m_gridOptionsAngular.natja), ref m_gridOptionsAngular.m_colorUI);
+            ChartTools.amypq(ref m_gridOptionsAngular.m_color, ElvaRo.RenderingDefinitions.ColorRD.FromArgb(m_gridOptionsAngular.m_color.A / 4, m_gridOptionsAngular.m_color), ref m_gridOptionsAngular.m_colorUI);
             m_gridOptionsAngular.Visible = false;
         }
         
@@ -331,9 +331,9 @@ namespace ElvaRo.WinForms.Charting.Axes
 
             // Both grid geometry caches and the label caches are released, and anfdj and anfdk are
             // set so that everything is regenerated on the next draw.
-            gtawl.DisposeImage(anfgc);
+            ChartExtensions.SafeDispose(anfgc);
             anfgc = null;    
-            gtawl.DisposeImage(anfgd);
+            ChartExtensions.SafeDispose(anfgd);
             anfgd = null;
             ElvaRo.RenderingEngine.DrawData.Dispose(anfge);
             ElvaRo.RenderingEngine.DrawData.Dispose(anfgf);
@@ -353,7 +353,7 @@ namespace ElvaRo.WinForms.Charting.Axes
             if (changedObject == m_AngularTickStyle) 
             { 
                 anfdj = true; 
-                gtawl.DisposeImage(anfdn); 
+                ChartExtensions.SafeDispose(anfdn); 
                 anfdn = null; 
             } 
             if (sender == m_scaleNib) { anfdj = true; }
@@ -950,7 +950,7 @@ namespace ElvaRo.WinForms.Charting.Axes
         internal override ElvaRo.RenderingDefinitions.PointFloat GetTitlePosition(BorderedFilledTitle title)
         {
             // The title position is treated as a Smith value and converted in pixels, not DIPs.
-            return gtawl.amwgn(ValueToCoord(new PointSmith(title.natkn.X, title.natkn.Y), false));
+            return ChartExtensions.PointRDToPoint(ValueToCoord(new PointSmith(title.natkn.X, title.natkn.Y), false));
         }
         
         internal override AngularRenderSettings GetAngularRenderingSettings()

@@ -18,6 +18,8 @@ namespace ElvaRo.WinForms.Charting.Axes
 	[Description("Axis tick style class.")]
 	public class AxisTickStyle : ChartNode
 	{
+		// Draw state that the chart reads under 008's names; 016's copy of this class names it as in the comments.
+		[NonSerialized] internal ElvaRo.RenderingDefinitions.ColorRD natja; // m_color
 		/// <summary>
 		/// Default constructor.
 		/// </summary>
@@ -188,7 +190,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 			// those calls raise then finds an equal field and returns without calling amxoy.
 			m_iLineLength = 5;
 			m_enumAlignment = Alignment.Near;
-			SetColor(gtawl.amwjl(ElvaRo.RenderingDefinitions.ColorRD.White));
+			SetColor(ChartExtensions.ToColor(ElvaRo.RenderingDefinitions.ColorRD.White));
 			SetCurrentValue(LineLengthProperty, m_iLineLength);
 			SetCurrentValue(AlignmentProperty, m_enumAlignment);
 			SetCurrentValue(ColorProperty, m_colorUI);

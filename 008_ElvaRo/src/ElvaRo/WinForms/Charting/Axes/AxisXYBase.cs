@@ -207,6 +207,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 
         [NonSerialized]
         internal AxisAction m_enumMouseActionState = AxisAction.Idle;
+        internal AxisAction nauxu { get { return m_enumMouseActionState; } set { m_enumMouseActionState = value; } }
 
         [NonSerialized]
         internal OverlapState m_eOverlapState = OverlapState.NotOver;
@@ -243,6 +244,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 
         [NonSerialized]
         internal bool m_bScrollingNow;
+        internal bool navbp { get { return m_bScrollingNow; } set { m_bScrollingNow = value; } }
 
         /// <summary>
         /// Range that a zoom revert returns to.
@@ -279,18 +281,22 @@ namespace ElvaRo.WinForms.Charting.Axes
 
         [NonSerialized]
         internal RectangleRD m_rectAxisLine;
+        internal RectangleRD navah { get { return m_rectAxisLine; } set { m_rectAxisLine = value; } }
 
         [NonSerialized]
         internal RectangleRD m_rectScaleNibMin;
+        internal RectangleRD navai { get { return m_rectScaleNibMin; } set { m_rectScaleNibMin = value; } }
 
         [NonSerialized]
         internal RectangleRD m_rectScaleNibMax;
+        internal RectangleRD navaj { get { return m_rectScaleNibMax; } set { m_rectScaleNibMax = value; } }
 
         [NonSerialized]
         internal float m_fAxisHeight = -1;
 
         [NonSerialized]
         internal float m_fTitleHeight;
+        internal float navbx { get { return m_fTitleHeight; } set { m_fTitleHeight = value; } }
 
         [NonSerialized]
         internal float m_fUnitsHeight;

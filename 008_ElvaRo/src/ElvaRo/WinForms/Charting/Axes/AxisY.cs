@@ -20,6 +20,8 @@ namespace ElvaRo.WinForms.Charting.Axes
     [Description("Y-axis class.")]
     public class AxisY : AxisXYBase
     {
+        // Draw state that the chart reads under 008's names; 016's copy of this class names it as in the comments.
+        [NonSerialized] internal bool navdt; // m_bCachedTopAndHeight
         #region Public properties
 
         /// <summary>
@@ -274,7 +276,7 @@ namespace ElvaRo.WinForms.Charting.Axes
             // Units start hidden, unrotated and without shadow, aligned top-left.
             this.m_units.m_bVisible = false;
             this.m_units.m_dAngle = 0;
-            ChartTools.AssignColorUI(ref this.m_units.m_colorUI, DefaultColors.AxisUnits, ref this.m_units.natja);
+            ChartTools.AssignColorUI(ref this.m_units.m_colorUI, DefaultColors.AxisUnits, ref this.m_units.m_color);
             this.m_units.m_shadow.m_style = TextShadowStyle.Off;
             this.m_units.m_enumHorizAlign = YAxisTitleAlignmentHorizontal.Left;
             this.m_units.m_enumVertAlign = YAxisTitleAlignmentVertical.Top;
@@ -318,7 +320,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 
             // The units colour is rebuilt from its stored value, because it is not restored
             // directly.
-            m_units.m_colorUI = ChartExtensions.ToColor(m_units.natja);
+            m_units.m_colorUI = ChartExtensions.ToColor(m_units.m_color);
         }
 
         // -------------------------------------------
@@ -514,14 +516,14 @@ namespace ElvaRo.WinForms.Charting.Axes
                     while (v1 == v2 && iterations-- > 0)
                     {
                         majorStep /= 2;
-                        nnmeq(majorStep, ref formatString, ref step, double.NaN);
+                        CalculateAutolabelsFormat(majorStep, ref formatString, ref step, double.NaN);
                         v1 = FormatAxisValue(this.nauya[0], formatString, formatString, true);
                         v2 = FormatAxisValue(this.nauya[1], formatString, formatString, true);
                     }
                 }
                 else
                 {
-                    nnmeq(majorStep, ref formatString, ref step, double.NaN);
+                    CalculateAutolabelsFormat(majorStep, ref formatString, ref step, double.NaN);
                 }
                 this.strSelectedAutoFormat = formatString;
 
@@ -634,7 +636,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                     if (m_valueType == AxisValueType.Number)
                     {
                         bool needsFallback;
-                        labelText = nnmez(value, strTimeFormat, strNumberFormat, out needsFallback);
+                        labelText = DoFormatLabelValue(value, strTimeFormat, strNumberFormat, out needsFallback);
                     }
                     else if (m_valueType == AxisValueType.Time || m_valueType == AxisValueType.DateTime)
                     {
@@ -707,7 +709,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                     }
                     string newFormat = "";
                     double newStep = 0;
-                    nnmeq((m_dMaximum - m_dMinimum) / divCount, ref newFormat, ref newStep, double.NaN);
+                    CalculateAutolabelsFormat((m_dMaximum - m_dMinimum) / divCount, ref newFormat, ref newStep, double.NaN);
                     formatString = newFormat;
                     if (nnmeg())
                         this.navcr = newFormat;
@@ -739,7 +741,7 @@ namespace ElvaRo.WinForms.Charting.Axes
             if (stepCount > 0 && this.m_bAutoFormatLabels)
             {
                 double newStep = 0;
-                nnmeq((m_dMaximum - m_dMinimum) / stepCount, ref formatString, ref newStep, double.NaN);
+                CalculateAutolabelsFormat((m_dMaximum - m_dMinimum) / stepCount, ref formatString, ref newStep, double.NaN);
                 strSelectedAutoFormat = formatString;
 
                 RectangleRD maxBounds = measureString.Invoke(m_dMaximum.ToString(formatString, CultureInfo.InvariantCulture), nauzl);
@@ -764,7 +766,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                 else
                     stepCount = newStepCount;
 
-                nnmeq((m_dMaximum - m_dMinimum) / stepCount, ref formatString, ref newStep, double.NaN);
+                CalculateAutolabelsFormat((m_dMaximum - m_dMinimum) / stepCount, ref formatString, ref newStep, double.NaN);
                 strSelectedAutoFormat = formatString;
             }
 
@@ -1879,6 +1881,9 @@ namespace ElvaRo.WinForms.Charting.Axes
             return (float)Math.Floor(ValueToCoordPx(value) + 0.5);
         }
 
+        /// <summary>The chart reads the pixel coordinate of a value as faozf.</summary>
+        internal float faozf(double value) { return ValueToCoordPx(value); }
+
         ///<summary> This method returns coordinate position of a given axis value. </summary>
         internal float ValueToCoordPx(double value)
         {
@@ -2207,7 +2212,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                     // A negative cached width means the title has not been measured since the last
                     // reset.
                     if (titleText.natzw.Width < 0)
-                        titleText.natzw = AxisBase.nnmff(titleText.m_strTitleText, titleText.natjb, titleText.m_dAngle, measureString);
+                        titleText.natzw = AxisBase.CalculateSizeOfString(titleText.m_strTitleText, titleText.m_font, titleText.m_dAngle, measureString);
                     titleHeight = titleText.natzw.Width;
                     margin = titleText.m_iDistanceFromAxis;
                 }
@@ -2240,8 +2245,8 @@ namespace ElvaRo.WinForms.Charting.Axes
                     if (m_dMinimum <= value && value <= m_dMaximum)
                     {
                         bool needsFallback;
-                        string labelText = nnmez(value, timeFormat, numberFormat, out needsFallback);
-                        SizeFloat size = AxisBase.nnmff(labelText, textInfo, m_dLabelsAngle, measureString);
+                        string labelText = DoFormatLabelValue(value, timeFormat, numberFormat, out needsFallback);
+                        SizeFloat size = AxisBase.CalculateSizeOfString(labelText, textInfo, m_dLabelsAngle, measureString);
                         maxLabelWidth = Math.Max(maxLabelWidth, size.Width);
                         anyLabel = true;
                     }
@@ -2253,16 +2258,16 @@ namespace ElvaRo.WinForms.Charting.Axes
                 {
                     bool needsFallback;
                     string endFormat = nnmfb(m_dMinimum);
-                    string labelText = nnmez(m_dMinimum, timeFormat, endFormat, out needsFallback);
+                    string labelText = DoFormatLabelValue(m_dMinimum, timeFormat, endFormat, out needsFallback);
                     if (needsFallback)
                         labelText = nnmfg(m_dMinimum, timeFormat, endFormat);
-                    maxLabelWidth = Math.Max(maxLabelWidth, AxisBase.nnmff(labelText, textInfo, m_dLabelsAngle, measureString).Width);
+                    maxLabelWidth = Math.Max(maxLabelWidth, AxisBase.CalculateSizeOfString(labelText, textInfo, m_dLabelsAngle, measureString).Width);
 
                     endFormat = nnmfb(m_dMaximum);
-                    labelText = nnmez(m_dMaximum, timeFormat, endFormat, out needsFallback);
+                    labelText = DoFormatLabelValue(m_dMaximum, timeFormat, endFormat, out needsFallback);
                     if (needsFallback)
                         labelText = nnmfg(m_dMaximum, timeFormat, endFormat);
-                    maxLabelWidth = Math.Max(maxLabelWidth, AxisBase.nnmff(labelText, textInfo, m_dLabelsAngle, measureString).Width);
+                    maxLabelWidth = Math.Max(maxLabelWidth, AxisBase.CalculateSizeOfString(labelText, textInfo, m_dLabelsAngle, measureString).Width);
                     anyLabel = true;
                 }
 
@@ -2328,7 +2333,7 @@ namespace ElvaRo.WinForms.Charting.Axes
             {
                 if (logarithmic)
                 {
-                    values = nnmem();
+                    values = CalculateMajorTicksLog();
                     if (m_bAutoFormatLabels)
                     {
                         autoFormat = nnmet();
@@ -2340,7 +2345,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                 }
                 else
                 {
-                    values = nnmel(m_dMinimum, m_dMaximum, height);
+                    values = CalculateMajorTicks(m_dMinimum, m_dMaximum, height);
                     if (m_bAutoFormatLabels)
                     {
                         // With auto formatting, the format comes from the step between labels,
@@ -2352,7 +2357,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                         if (labelCount < 2)
                             labelCount = 2;
                         double step = 0;
-                        nnmeq((m_dMaximum - m_dMinimum) / (labelCount - 1), ref autoFormat, ref step, double.NaN);
+                        CalculateAutolabelsFormat((m_dMaximum - m_dMinimum) / (labelCount - 1), ref autoFormat, ref step, double.NaN);
                         if (m_valueType == AxisValueType.Time || m_valueType == AxisValueType.DateTime)
                             timeFormat = autoFormat;
                         else
@@ -2638,7 +2643,7 @@ namespace ElvaRo.WinForms.Charting.Axes
         {
             // Time and number formats start from the label formats, so the checks on the active
             // format see non-empty strings.
-            ChartTools.AssignColorUI(ref this.m_axisColorUI, DefaultColors.YAxis, ref this.nauyt);
+            ChartTools.AssignColorUI(ref this.m_axisColorUI, DefaultColors.YAxis, ref this.m_axisColor);
             this.m_valueType = AxisValueType.Number;
             this.nauzd = this.m_strLabelsTimeFormat;
             this.nauzc = this.m_strLabelsNumberFormat;

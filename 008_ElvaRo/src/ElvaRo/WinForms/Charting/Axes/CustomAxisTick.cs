@@ -13,6 +13,8 @@ namespace ElvaRo.WinForms.Charting.Axes
 	[System.ComponentModel.Description("Custom axis tick")]
 	public class CustomAxisTick : ChartNode
 	{
+		// Draw state that the chart reads under 008's names; 016's copy of this class names it as in the comments.
+		[NonSerialized] internal ElvaRo.RenderingDefinitions.ColorRD natja; // m_color
 		internal double m_dValue;
         internal CustomTickStyle m_style;
 		private Color m_colorUI;

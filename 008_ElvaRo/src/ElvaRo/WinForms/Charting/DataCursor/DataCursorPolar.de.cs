@@ -188,7 +188,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
             // axis && color
             if (seriesBasePolar != null)
             {
-                polarAxis = seriesBasePolar.natkr;
+                polarAxis = seriesBasePolar.m_axisPolar;
 
                 this.m_seriesColor = this.GetSeriesColor(seriesBasePolar);
 
@@ -196,7 +196,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
             else if (intensityGridSeriesPolar != null)
             {
 
-                polarAxis = intensityGridSeriesPolar.natkr;
+                polarAxis = intensityGridSeriesPolar.m_axisPolar;
 
                 this.m_seriesColor = this.GetSeriesColor(intensityGridSeriesPolar);
             }
@@ -646,7 +646,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
             if (seriesRoundItemsBase != null)
             {
                 // This cast assumes any round item passed here is a SeriesBasePolar.
-                return (series as SeriesBasePolar).m_title.natja;
+                return (series as SeriesBasePolar).m_title.m_color;
             }
 
             return this.m_Configure.m_AngleLabelBorderColor;

@@ -172,7 +172,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
                 font.Dispose();
             }
             font = value;
-            renderFont = global::gtawl.amwjm(font);
+            renderFont = ChartExtensions.ToFontInfo(font);
         }
 
 
@@ -422,9 +422,9 @@ namespace ElvaRo.WinForms.Charting.DataCursor
             ChartTools.amypq(ref m_border.amymf, ChartExtensions.ColorToRD(DefaultColors.amyry), ref m_border.m_color2UI);
             m_padding = new Thickness(2);
             m_titleFontRD = global::taspg.amwqd(global::taspf.amyxa);
-            m_titleFont = global::gtawl.amtqa(m_titleFontRD, this);
+            m_titleFont = ChartExtensions.ToFont(m_titleFontRD, this);
             m_dataRowFontRD = global::taspg.amwqd(global::taspf.amyxb);
-            m_dataRowFont = global::gtawl.amtqa(m_dataRowFontRD, this);
+            m_dataRowFont = ChartExtensions.ToFont(m_dataRowFontRD, this);
             m_entries = new List<SeriesEntry>();
             ChartTools.amypq(ref m_textColor, ChartExtensions.ColorToRD(DefaultColors.amyse), ref m_textColorUI);
             // Done last, because the change callbacks compare against the fields set above and
@@ -502,8 +502,8 @@ namespace ElvaRo.WinForms.Charting.DataCursor
         private void OnDeserialized(System.Runtime.Serialization.StreamingContext context)
         {
             m_entries = new List<SeriesEntry>();
-            m_titleFontRD = global::gtawl.amwjm(m_titleFont);
-            m_dataRowFontRD = global::gtawl.amwjm(m_dataRowFont);
+            m_titleFontRD = ChartExtensions.ToFontInfo(m_titleFont);
+            m_dataRowFontRD = ChartExtensions.ToFontInfo(m_dataRowFont);
             m_textColor = (ElvaRo.RenderingDefinitions.ColorRD)this.m_textColorUI.ToCurrentPlat();
             UpdateDependencyProperties();
         }

@@ -2,7 +2,8 @@
 // name, kept because DataCursorPolar names it so in the global namespace. Written from its
 // callers in DataCursorPolar.de.cs: dnoel is the series under the cursor (null when none), dnofa
 // its nearest point (angle in X, amplitude in Y, the value in Z, and the point's tag); sqkmk
-// releases both when the renderer goes away.
+// releases both when the renderer goes away. DataCursorSmith named the same class DataCursorData
+// (m_series, m_pointSmith, Release): pointed here.
 using ElvaRo.WinForms.Charting;
 
 internal class gtaze

@@ -263,7 +263,7 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
 
             // During a drag, m_DrawingPosition belongs to the mouse. Overwriting it here would
             // make the marker jump back to its old value position.
-            if (m_axis != null && m_interactionState != UserInteractiveObject.InteractionState.Drag)
+            if (m_axis != null && m_eInteraction != UserInteractiveObject.InteractionState.Drag)
             {
                 if (updatePosition || valueChanged)
                 {

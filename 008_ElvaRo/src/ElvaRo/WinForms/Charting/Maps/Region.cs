@@ -42,10 +42,13 @@ namespace ElvaRo.WinForms.Charting.Maps
         public int DrawMaxY = 0;
         [NonSerialized]
         internal DrawData[] m_ddDrawDataBorders = null;
+        internal DrawData[] naurj { get { return m_ddDrawDataBorders; } set { m_ddDrawDataBorders = value; } }
         [NonSerialized]
         internal DrawData[] m_ddDrawDataArea = null;
+        internal DrawData[] naurk { get { return m_ddDrawDataArea; } set { m_ddDrawDataArea = value; } }
         [NonSerialized]
         internal bool[] m_drawDataAreaIsHole = null;
+        internal bool[] naurl { get { return m_drawDataAreaIsHole; } set { m_drawDataAreaIsHole = value; } }
         [NonSerialized]
         internal DrawData m_ddDrawDataAreaCombined = null;
         [NonSerialized]

@@ -18,6 +18,8 @@ namespace ElvaRo.WinForms.Charting.Maps
     [Description("Stencil area used to mask in/out areas when drawing data.")]
     public class StencilArea : ChartNode
     {
+        // Draw state that the chart reads under 008's names; 016's copy of this class names it as in the comments.
+        [NonSerialized] internal System.Collections.Generic.List<ElvaRo.RenderingEngine.DrawData[]> naurp; // m_listaDDArea
         /// <summary>
         /// The WPF property for <see cref="IgnoreHoles"/>.
         /// </summary>

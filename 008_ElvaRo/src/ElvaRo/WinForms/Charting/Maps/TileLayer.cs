@@ -1445,11 +1445,11 @@ namespace ElvaRo.WinForms.Charting.Maps
         /// </summary>
         private void StopDrawTimer()
         {
-            if (this.m_map == null || this.m_map.Chart == null || this.m_drawTimer == null)
+            if (this.m_map == null || this.m_map.m_Chart == null || this.m_drawTimer == null)
                 return;
-            if (!this.m_map.Chart.Dispatcher.CheckAccess())
+            if (!this.m_map.m_Chart.Dispatcher.CheckAccess())
             {
-                this.m_map.Chart.Dispatcher.BeginInvoke(new Action(OnStopDrawTimer));
+                this.m_map.m_Chart.Dispatcher.BeginInvoke(new Action(OnStopDrawTimer));
             }
             else
             {
@@ -1478,9 +1478,9 @@ namespace ElvaRo.WinForms.Charting.Maps
             }
             if (this.m_map == null || this.m_map.OwnerView == null || this.m_map.OwnerView.Chart == null)
                 return;
-            if (!this.m_map.Chart.Dispatcher.CheckAccess())
+            if (!this.m_map.m_Chart.Dispatcher.CheckAccess())
             {
-                this.m_map.Chart.Dispatcher.BeginInvoke(new System.Windows.Forms.MethodInvoker(OnStartDrawTimer));
+                this.m_map.m_Chart.Dispatcher.BeginInvoke(new System.Windows.Forms.MethodInvoker(OnStartDrawTimer));
             }
             else
             {
@@ -1581,7 +1581,7 @@ namespace ElvaRo.WinForms.Charting.Maps
                 }
                 // The axis conversions and the render device calls need the chart's UI thread, so
                 // calls from any other thread draw nothing.
-                if (!m_map.Chart.Dispatcher.CheckAccess())
+                if (!m_map.m_Chart.Dispatcher.CheckAccess())
                 {
                     return;
                 }
@@ -2202,11 +2202,11 @@ namespace ElvaRo.WinForms.Charting.Maps
                     }
                 }
 
-                if (!m_map.Chart.Dispatcher.CheckAccess())
+                if (!m_map.m_Chart.Dispatcher.CheckAccess())
                 {
                     // The map is notified on the chart's UI thread. m_map is checked again inside
                     // the callback because Dispose may have cleared it before the callback runs.
-                    m_map.Chart.Dispatcher.BeginInvoke(new System.Action(() =>
+                    m_map.m_Chart.Dispatcher.BeginInvoke(new System.Action(() =>
                     {
                         if (m_map != null)
                         {

@@ -17,6 +17,8 @@ namespace ElvaRo.WinForms.Charting.Series3D
     [DescriptionAttribute("3D Bar series.")]
     public class BarSeries3D : SeriesBase3D, IDataCursor<PointDouble3D>
     {
+        // Draw state that the chart reads under 008's names; 016's copy of this class names it as in the comments.
+        [NonSerialized] internal int nauna; // m_iDrawIndex
         [NonSerialized]
         internal List<global::tasrn> andcf;
 
@@ -430,7 +432,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
 
         internal override ColorRD GetToneColor()
         {
-            return m_title.natja;
+            return m_title.m_color;
         }
 
         private void Initialize()
@@ -454,7 +456,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
             m_valueLabelStyle.m_bVisible = false;
             m_valueLabelStyle.m_strTitleText = "";
             m_valueLabelStyle.m_dAngle = 0.0;
-            ChartTools.amypq(ref m_valueLabelStyle.natja, ColorRD.Black, ref m_valueLabelStyle.m_colorUI);
+            ChartTools.amypq(ref m_valueLabelStyle.m_color, ColorRD.Black, ref m_valueLabelStyle.m_colorUI);
             m_valueLabelStyle.m_border.m_style = BorderType.Outer;
             m_valueLabelStyle.m_border.m_dWidth = 2.0;
             m_valueLabelStyle.m_fill.m_enumStyle = RectFillStyle.ColorOnly;
@@ -465,13 +467,13 @@ namespace ElvaRo.WinForms.Charting.Series3D
             m_valueLabelStyle.SetCurrentValue(TitleBase.VisibleProperty, m_valueLabelStyle.m_bVisible);
             m_valueLabelStyle.SetCurrentValue(TitleBase.TextProperty, m_valueLabelStyle.m_strTitleText);
             m_valueLabelStyle.SetCurrentValue(TitleBase.AngleProperty, m_valueLabelStyle.m_dAngle);
-            m_valueLabelStyle.SetCurrentValue(TitleBase.ColorProperty, global::gtawl.amwjl(m_valueLabelStyle.natja));
+            m_valueLabelStyle.SetCurrentValue(TitleBase.ColorProperty, ChartExtensions.ToColor(m_valueLabelStyle.m_color));
             m_valueLabelStyle.m_border.SetCurrentValue(Border.StyleProperty, m_valueLabelStyle.m_border.m_style);
             m_valueLabelStyle.m_border.SetCurrentValue(Border.WidthProperty, m_valueLabelStyle.m_border.m_dWidth);
             m_valueLabelStyle.m_fill.SetCurrentValue(Fill.StyleProperty, m_valueLabelStyle.m_fill.m_enumStyle);
             m_valueLabelStyle.m_fill.SetCurrentValue(Fill.GradientFillProperty, m_valueLabelStyle.m_fill.m_enumGradientFillType);
-            m_valueLabelStyle.m_fill.SetCurrentValue(Fill.ColorProperty, global::gtawl.amwjl(m_valueLabelStyle.m_fill.m_color));
-            m_valueLabelStyle.m_fill.SetCurrentValue(Fill.GradientColorProperty, global::gtawl.amwjl(m_valueLabelStyle.m_fill.m_colorGradient));
+            m_valueLabelStyle.m_fill.SetCurrentValue(Fill.ColorProperty, ChartExtensions.ToColor(m_valueLabelStyle.m_fill.m_color));
+            m_valueLabelStyle.m_fill.SetCurrentValue(Fill.GradientColorProperty, ChartExtensions.ToColor(m_valueLabelStyle.m_fill.m_colorGradient));
             m_valueLabelStyle.m_shadow.SetCurrentValue(TextShadow.StyleProperty, m_valueLabelStyle.m_shadow.m_style);
             SetCurrentValue(ValueLabelSettingsProperty, m_valueLabelStyle);
         }
@@ -484,16 +486,16 @@ namespace ElvaRo.WinForms.Charting.Series3D
             m_title = new SeriesTitle3DBar(this, global::taspf.amyvx);
             m_title.m_bVisible = false;
             m_title.m_dAngle = 0.0;
-            ChartTools.amypq(ref m_title.natja, ColorRD.Red, ref m_title.m_colorUI);
-            ChartTools.amypq(ref m_title.m_shadow.natja, ColorRD.FromArgb(200, ColorRD.Black), ref m_title.m_shadow.m_colorUI);
+            ChartTools.amypq(ref m_title.m_color, ColorRD.Red, ref m_title.m_colorUI);
+            ChartTools.amypq(ref m_title.m_shadow.m_color, ColorRD.FromArgb(200, ColorRD.Black), ref m_title.m_shadow.m_colorUI);
             m_title.m_shadow.m_offset.m_iX = 1;
             m_title.m_shadow.m_offset.m_iY = 1;
             m_title.m_shadow.m_style = TextShadowStyle.Off;
             m_title.m_strTitleText = "";
             m_title.SetCurrentValue(TitleBase.VisibleProperty, m_title.m_bVisible);
             m_title.SetCurrentValue(TitleBase.AngleProperty, m_title.m_dAngle);
-            m_title.SetCurrentValue(TitleBase.ColorProperty, global::gtawl.amwjl(m_title.natja));
-            m_title.m_shadow.SetCurrentValue(TextShadow.DropColorProperty, global::gtawl.amwjl(m_title.m_shadow.natja));
+            m_title.SetCurrentValue(TitleBase.ColorProperty, ChartExtensions.ToColor(m_title.m_color));
+            m_title.m_shadow.SetCurrentValue(TextShadow.DropColorProperty, ChartExtensions.ToColor(m_title.m_shadow.m_color));
             m_title.m_shadow.m_offset.SetCurrentValue(PointIntXY.XProperty, m_title.m_shadow.m_offset.m_iX);
             m_title.m_shadow.m_offset.SetCurrentValue(PointIntXY.YProperty, m_title.m_shadow.m_offset.m_iY);
             m_title.m_shadow.SetCurrentValue(TextShadow.StyleProperty, m_title.m_shadow.m_style);
@@ -596,9 +598,9 @@ namespace ElvaRo.WinForms.Charting.Series3D
                         }
                         catch (OutOfMemoryException ex)
                         {
-                            if (global::gtawl.amwhn(amtbt, false))
+                            if (ChartExtensions.IsValid(m_Chart, false))
                             {
-                                amtbt.amxpa(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, "Not enough memory for problem resolving. Change: MaxDataPointsX value.", ex.StackTrace, false, ex);
+                                m_Chart.amxpa(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, "Not enough memory for problem resolving. Change: MaxDataPointsX value.", ex.StackTrace, false, ex);
                             }
                             return m_iActualPointCount;
                         }
@@ -875,11 +877,11 @@ namespace ElvaRo.WinForms.Charting.Series3D
         /// </summary>
         internal void anbbk()
         {
-            if (amtbt == null || amtbt.m_rd == null)
+            if (m_Chart == null || m_Chart.m_rd == null)
             {
                 return;
             }
-            global::gtawl.DisposeImage(natwd as IDisposable);
+            ChartExtensions.SafeDispose(natwd as IDisposable);
             natwd = null;
             foreach (global::tasrn item2 in andcf)
             {
@@ -900,7 +902,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
             {
                 // For ellipsoids a shared unit sphere mesh is made at half the detail level per
                 // direction; each bar below also builds its own.
-                natwd = amtbt.m_rd.angcf(num / 2f, m_iDetailLevel / 2, m_iDetailLevel / 2);
+                natwd = m_Chart.m_rd.angcf(num / 2f, m_iDetailLevel / 2, m_iDetailLevel / 2);
             }
             double num2 = anbii.m_dMaximum - anbii.m_dMinimum;
             float num4 = (float)m_dBarWidth;
@@ -1021,13 +1023,13 @@ namespace ElvaRo.WinForms.Charting.Series3D
                             SharpDX.Vector3 vector7 = new SharpDX.Vector3(x1, num14, z1);
                             barDrawData3D.anbcx.Minimum = view3D.anboq(x, baseY, z, this) - new SharpDX.Vector3(num4 / 2f, 0f, num5 / 2f);
                             barDrawData3D.anbcx.Maximum = view3D.anboq(x, y + baseY, z, this) + new SharpDX.Vector3(num4 / 2f, 0f, num5 / 2f);
-                            barDrawData3D.naupl = amtbt.m_rd.angcf(num / 2f, m_iDetailLevel / 2, m_iDetailLevel / 2);
-                            amtbt.m_rd.xwzar(barDrawData3D.naupl, ChartExtensions.ColorToRD(m_material.DiffuseColor));
+                            barDrawData3D.naupl = m_Chart.m_rd.angcf(num / 2f, m_iDetailLevel / 2, m_iDetailLevel / 2);
+                            m_Chart.m_rd.xwzar(barDrawData3D.naupl, ChartExtensions.ColorToRD(m_material.DiffuseColor));
                             // The scale is applied to the mesh itself, and the stored scale matrix
                             // is then reset to identity so it is not applied a second time.
                             float num15 = (float)Math.Abs(num17 - num16);
                             barDrawData3D.anbcw = SharpDX.Matrix.Scaling(num4, num15, num5);
-                            amtbt.m_rd.amwdo(barDrawData3D.naupl, ref barDrawData3D.anbcw);
+                            m_Chart.m_rd.amwdo(barDrawData3D.naupl, ref barDrawData3D.anbcw);
                             barDrawData3D.anbcv = SharpDX.Matrix.Translation(vector7);
                             barDrawData3D.anbcw = SharpDX.Matrix.Identity;
                             break;
@@ -1084,7 +1086,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
             // Mesh height is the distance between the axis-mapped base and top, so bars below the
             // base level get a positive height too.
             float num3 = (float)Math.Abs(num2 - num);
-            return amtbt.m_rd.angbp(width, num3, depth, new SharpDX.Vector3(0f, 0f, 0f), m_material.natti.cwyhl);
+            return m_Chart.m_rd.angbp(width, num3, depth, new SharpDX.Vector3(0f, 0f, 0f), m_material.m_3DMaterial.cwyhl);
         }
 
         private ElvaRo.RenderingEngine.DrawData CreateBeveledBar(double yValue, double baseLevel, float width, float depth)
@@ -1095,7 +1097,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
             double num = anbij.cakwa(baseLevel, view3D.m_dimensions.m_dHeight);
             double num2 = anbij.cakwa(yValue + baseLevel, view3D.m_dimensions.m_dHeight);
             float num3 = (float)Math.Abs(num2 - num);
-            return amtbt.m_rd.angbt(width, num3, depth, bevel, new SharpDX.Vector3(0f, 0f, 0f), m_material.natti.cwyhl);
+            return m_Chart.m_rd.angbt(width, num3, depth, bevel, new SharpDX.Vector3(0f, 0f, 0f), m_material.m_3DMaterial.cwyhl);
         }
 
         private ElvaRo.RenderingEngine.DrawData CreateCylinderBar(double yValue, double baseLevel, float width, float depth, int detailLevel)
@@ -1105,7 +1107,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
             double num2 = anbij.cakwa(yValue + baseLevel, view3D.m_dimensions.m_dHeight);
             float num3 = (float)Math.Abs(num2 - num);
             // Round shapes use half the width as radius; the depth argument is not used for them.
-            return amtbt.m_rd.angbr(width / 2f, num3, detailLevel, new SharpDX.Vector3(0f, 0f, 0f), m_material.natti.cwyhl);
+            return m_Chart.m_rd.angbr(width / 2f, num3, detailLevel, new SharpDX.Vector3(0f, 0f, 0f), m_material.m_3DMaterial.cwyhl);
         }
 
         private ElvaRo.RenderingEngine.DrawData CreateConeBar(double yValue, double baseLevel, float width, float depth, int detailLevel, bool reversed = false)
@@ -1114,7 +1116,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
             double num = anbij.cakwa(baseLevel, view3D.m_dimensions.m_dHeight);
             double num2 = anbij.cakwa(yValue + baseLevel, view3D.m_dimensions.m_dHeight);
             float num3 = (float)Math.Abs(num2 - num);
-            return amtbt.m_rd.angbs(width / 2f, num3, detailLevel, new SharpDX.Vector3(0f, 0f, 0f), m_material.natti.cwyhl, reversed);
+            return m_Chart.m_rd.angbs(width / 2f, num3, detailLevel, new SharpDX.Vector3(0f, 0f, 0f), m_material.m_3DMaterial.cwyhl, reversed);
         }
 
         private ElvaRo.RenderingEngine.DrawData CreateRoundedCylinderBar(double yValue, double baseLevel, float width, float depth, int detailLevel, int cornerDetailLevel)
@@ -1124,7 +1126,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
             double num2 = anbij.cakwa(baseLevel, view3D.m_dimensions.m_dHeight);
             double num3 = anbij.cakwa(yValue + baseLevel, view3D.m_dimensions.m_dHeight);
             float num4 = (float)Math.Abs(num3 - num2);
-            return amtbt.m_rd.angbq(width / 2f, num4, num, detailLevel, cornerDetailLevel, new SharpDX.Vector3(0f, 0f, 0f), m_material.natti.cwyhl);
+            return m_Chart.m_rd.angbq(width / 2f, num4, num, detailLevel, cornerDetailLevel, new SharpDX.Vector3(0f, 0f, 0f), m_material.m_3DMaterial.cwyhl);
         }
 
         private ElvaRo.RenderingEngine.DrawData CreatePyramidBar(double yValue, double baseLevel, float width, float depth, bool reversed = false)
@@ -1133,7 +1135,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
             double num = anbij.cakwa(baseLevel, view3D.m_dimensions.m_dHeight);
             double num2 = anbij.cakwa(yValue + baseLevel, view3D.m_dimensions.m_dHeight);
             float num3 = (float)Math.Abs(num2 - num);
-            return amtbt.m_rd.angbu(width, num3, depth, new SharpDX.Vector3(0f, 0f, 0f), m_material.natti.cwyhl, reversed);
+            return m_Chart.m_rd.angbu(width, num3, depth, new SharpDX.Vector3(0f, 0f, 0f), m_material.m_3DMaterial.cwyhl, reversed);
         }
 
         /// <summary>
@@ -1188,7 +1190,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
             {
                 m_valueLabelStyle.FreeDrawData();
             }
-            global::gtawl.DisposeImage(natwd as IDisposable);
+            ChartExtensions.SafeDispose(natwd as IDisposable);
             natwd = null;
         }
 
@@ -1207,7 +1209,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
                     ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref item.naupl);
                 }
                 andcf.Clear();
-                global::gtawl.DisposeImage(natwd as IDisposable);
+                ChartExtensions.SafeDispose(natwd as IDisposable);
                 if (m_title != null)
                 {
                     m_title.Dispose();
@@ -1272,7 +1274,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
             {
                 return PointDouble3D.amzje;
             }
-            SharpDX.Ray ray = amtbt.lmtbs.anbty(new SharpDX.Vector2(location.X, location.Y));
+            SharpDX.Ray ray = m_Chart.lmtbs.anbty(new SharpDX.Vector2(location.X, location.Y));
             // Hit testing is forced on for the cursor search even when user interaction is off,
             // and the old setting is restored on both paths.
             bool userInteraction = m_bUserInteraction;

@@ -314,8 +314,8 @@ namespace ElvaRo.WinForms.Charting.Series3D
       m_title = new SeriesTitle3D(this, "PointLineSeries3D");
       m_title.m_bVisible = false;
       m_title.m_dAngle = 0.0;
-      ChartTools.AssignColor(ref m_title.natja, RenderingDefinitions.ColorRD.Red, ref m_title.m_colorUI);
-      ChartTools.AssignColor(ref m_title.m_shadow.natja, RenderingDefinitions.ColorRD.Yellow, ref m_title.m_shadow.m_colorUI);
+      ChartTools.AssignColor(ref m_title.m_color, RenderingDefinitions.ColorRD.Red, ref m_title.m_colorUI);
+      ChartTools.AssignColor(ref m_title.m_shadow.m_color, RenderingDefinitions.ColorRD.Yellow, ref m_title.m_shadow.m_colorUI);
       m_title.m_shadow.m_style = TextShadowStyle.DropShadow;
       m_title.m_shadow.m_offset.m_iX = 1;
       m_title.m_shadow.m_offset.m_iY = 1;
@@ -368,7 +368,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
     /// <returns></returns>
     internal override RenderingDefinitions.ColorRD GetToneColor()
     {
-      return m_title.natja;
+      return m_title.m_color;
     }
 
     #region Setting styles
@@ -1212,8 +1212,8 @@ namespace ElvaRo.WinForms.Charting.Series3D
       // leave the series with no graphics rather than stale ones.
       m_Chart.m_rd.DisposeIndexBuffer(ref m_lineGraphicsData);
 
-      global::ElvaRo.RenderingEngine.DrawData.cfdum(ref m_lineGraphics);
-      global::ElvaRo.RenderingEngine.DrawData.cfdum(ref m_pointGraphics);
+      global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_lineGraphics);
+      global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_pointGraphics);
 
       m_pointTransforms = null;
       m_lineTransforms = null;
@@ -1279,7 +1279,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
             else
             {
               // render engine call
-              m_pointGraphics = m_Chart.m_rd.MakePointDrawData3D(m_worldPositions, this.m_material.natti.cwyhl, iCountt);
+              m_pointGraphics = m_Chart.m_rd.MakePointDrawData3D(m_worldPositions, this.m_material.m_3DMaterial.cwyhl, iCountt);
             }
           }
           else
@@ -1357,12 +1357,12 @@ namespace ElvaRo.WinForms.Charting.Series3D
             PointShapeData pargs = ChartExtensions.ToShapeSettings3D(this.m_pointStyle);
             if (m_pointStyle.m_shapeType == ShapeType.Shape3D)
             {
-              pargs.wrnwx = this.m_material.natti.cwyhl.ToArgb();
+              pargs.color1 = this.m_material.m_3DMaterial.cwyhl.ToArgb();
             }
             else if (m_pointStyle.m_shape2D != null && m_pointStyle.m_shape2D.m_enumShape == Shape.Bitmap)
             {
-              pargs.wrnwt = m_Chart.m_rd.CreateTexture(m_pointStyle.m_shape2D.natiq, m_pointStyle.m_shape2D.m_iBitmapAlphaLevel);
-              m_pointStyle.m_shape2D.natip = pargs.wrnwt;
+              pargs.textureID = m_Chart.m_rd.CreateTexture(m_pointStyle.m_shape2D.natiq, m_pointStyle.m_shape2D.m_iBitmapAlphaLevel);
+              m_pointStyle.m_shape2D.natip = pargs.textureID;
             }
 
             m_Chart.m_rd.MakePointDrawData3D(ref this.m_pointGraphics, positions, colors, size2d, size3d, pargs, this.m_bUseGSForPixelRendering);
@@ -1481,7 +1481,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
           {
             verticesArray = new SharpDX.Vector3[iPointCount];
             m_renderColors = new RenderingDefinitions.ColorRD[iPointCount];
-            ColorRD lineC = m_material.natti.cwyhl;
+            ColorRD lineC = m_material.m_3DMaterial.cwyhl;
 
             for (int i = 0; i < iPointCount; ++i)
             {
@@ -1599,9 +1599,9 @@ namespace ElvaRo.WinForms.Charting.Series3D
     {
       base.whdfa();
 
-      global::ElvaRo.RenderingEngine.DrawData.cfdum(ref this.nattm);
-      global::ElvaRo.RenderingEngine.DrawData.cfdum(ref this.m_legendPointGraphics);
-      global::ElvaRo.RenderingEngine.DrawData.cfdum(ref this.m_legendLineGraphics);
+      global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref this.nattm);
+      global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref this.m_legendPointGraphics);
+      global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref this.m_legendLineGraphics);
     }
 
     /// <summary>
@@ -1615,9 +1615,9 @@ namespace ElvaRo.WinForms.Charting.Series3D
       ChartExtensions.SafeDispose(m_lineSegmentModel as IDisposable);
       m_lineSegmentModel = null;
 
-      global::ElvaRo.RenderingEngine.DrawData.cfdum(ref m_lineGraphics);
-      global::ElvaRo.RenderingEngine.DrawData.cfdum(ref m_pointGraphics);
-      global::ElvaRo.RenderingEngine.DrawData.cfdum(ref m_auxiliaryGraphics);
+      global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_lineGraphics);
+      global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_pointGraphics);
+      global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_auxiliaryGraphics);
 
       // A non-negative natip marks a 2D bitmap handle held by the engine. It is released here so
       // it can be recreated on the next build.
@@ -2073,8 +2073,8 @@ namespace ElvaRo.WinForms.Charting.Series3D
       SharpDX.Vector2 pos_screen_dip1, pos_screen_dip2;
 
       // Line segment end points on screen
-      pos_screen_dip1 = m_Chart.m_view3D.ysdat(start3d, useDIP);
-      pos_screen_dip2 = m_Chart.m_view3D.ysdat(end3d, useDIP);
+      pos_screen_dip1 = m_Chart.m_view3D.Convert3DWorldCoordToScreenCoord(start3d, useDIP);
+      pos_screen_dip2 = m_Chart.m_view3D.Convert3DWorldCoordToScreenCoord(end3d, useDIP);
 
       PointFloat p1 = new PointFloat(pos_screen_dip1.X, pos_screen_dip1.Y);
       PointFloat p2 = new PointFloat(pos_screen_dip2.X, pos_screen_dip2.Y);
@@ -2220,7 +2220,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
     /// <param name="view"></param>
     internal void SortByCameraDistance(View3D view)
     {
-      this.m_cameraPosition = view.m_camera.natug;
+      this.m_cameraPosition = view.m_camera.relativeViewPos;
 
       if (this.m_sortedPoints == null)
       {
@@ -2350,7 +2350,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
           }
           if (this.m_pointStyle.m_shapeType == ShapeType.Shape2D)
           {
-            return this.m_pointStyle.m_shape2D.natir;
+            return this.m_pointStyle.m_shape2D.m_color1;
           }
           else
           {
@@ -2359,7 +2359,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
         case PointsType3D.CompactPoints:
           if (m_pointStyle.m_shapeType == ShapeType.Shape2D)
           {
-            return m_pointStyle.m_shape2D.natir;
+            return m_pointStyle.m_shape2D.m_color1;
           }
           else
           {
@@ -2374,7 +2374,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
           {
             if (m_pointStyle.m_shapeType == ShapeType.Shape2D)
             {
-              return m_pointStyle.m_shape2D.natir;
+              return m_pointStyle.m_shape2D.m_color1;
             }
             else
             {
@@ -2414,7 +2414,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
           return RenderingDefinitions.ColorRD.FromArgb(m_pointsCompactColored[index].Color);
         case PointsType3D.CompactPoints:
         default:
-          return m_material.natti.cwyhl;
+          return m_material.m_3DMaterial.cwyhl;
       }
     }
 
@@ -3209,7 +3209,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
             width,
             height,
             (gtarq)this.m_pointStyle.m_shape,
-            this.m_material.natti.cwyhl);
+            this.m_material.m_3DMaterial.cwyhl);
         }
 
         // Border
@@ -3229,7 +3229,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
       {
         if (m_legendLineGraphics == null || forceRecalculate == true)
         {
-          global::ElvaRo.RenderingEngine.DrawData.cfdum(ref m_legendLineGraphics);
+          global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_legendLineGraphics);
 
           m_legendLineGraphics = renderingEngine.MakeLegendIconLineDrawData(width, new PointFloat[] { new PointFloat(x, y), 
           new PointFloat(x + width, y) },

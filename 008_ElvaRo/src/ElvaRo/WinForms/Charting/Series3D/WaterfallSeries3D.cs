@@ -407,7 +407,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
         /// <returns>
         /// The new instance.
         /// </returns>
-        protected Freezable CreateInstanceCore()
+        protected override Freezable CreateInstanceCore()
         {
             return new WaterfallSeries3D();
         }

@@ -25,6 +25,11 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
     [Description("Sector class.")]
     public class Sector : DraggableObject, IDDContainer, ILegendBoxObjectContainer, IVisible, ILegendBoxItem
     {
+        // Draw state that the chart reads under 008's names; 016's copy of this class names it as in the comments.
+        [NonSerialized] internal bool natsc; // m_bIsDrawDataDirty
+        [NonSerialized] internal ElvaRo.RenderingEngine.DrawData naumt; // m_ddSector
+        [NonSerialized] internal ElvaRo.RenderingDefinitions.RectangleRD naumq; // m_drawArea
+        [NonSerialized] internal ElvaRo.RenderingEngine.DrawData naumu; // m_ddSectorBorderLine
         #region | ** Enums ** |
 
         /// <summary>

@@ -617,9 +617,9 @@ namespace ElvaRo.WinForms.Charting.SeriesRound
 		/// </summary>
 		internal override bool ProcessUserInteraction(UserInteractiveDeviceEventArgs mea, UserInteractiveDeviceEventType eventType, gtaws context, bool test, bool isDesigner, bool isEditing)
 		{
-			if (!m_bUserInteraction || this.Chart == null || this.Chart.m_rd == null || ClipInsideGraph & isDesigner)
+			if (!m_bUserInteraction || this.m_Chart == null || this.m_Chart.m_rd == null || ClipInsideGraph & isDesigner)
 			{
-				m_interactionState = InteractionState.Idle;
+				m_eInteraction = InteractionState.Idle;
 				return false;
 			}
 
@@ -627,22 +627,22 @@ namespace ElvaRo.WinForms.Charting.SeriesRound
 
 			// A click, double click or button-up ends a drag. Tooltips and crosshair stay paused
 			// for that event, and true is returned so the caller redraws.
-			if (m_interactionState == InteractionState.Drag && !m_bOwnObjectDestroyed)
+			if (m_eInteraction == InteractionState.Drag && !m_bOwnObjectDestroyed)
 			{
 				if (eventType == UserInteractiveDeviceEventType.ButtonClicked || eventType == UserInteractiveDeviceEventType.ButtonDoubleClicked || eventType == UserInteractiveDeviceEventType.ButtonUp)
 				{
-					m_interactionState = InteractionState.Idle;
+					m_eInteraction = InteractionState.Idle;
 					m_bTooltipOrCrosshairPause = true;
 					return true;
 				}
 			}
 
-			if (m_interactionState == InteractionState.Drag)
+			if (m_eInteraction == InteractionState.Drag)
 				m_bTooltipOrCrosshairPause = true;
 
 			// Returns true when the interaction state changed, or on every event while dragging,
 			// so the dragged position keeps refreshing.
-			return ((m_interactionState != m_previousInteractionState) || (m_interactionState == InteractionState.Drag));
+			return ((m_eInteraction != m_previousInteractionState) || (m_eInteraction == InteractionState.Drag));
 		}
 
 		/// <summary>
@@ -690,7 +690,7 @@ namespace ElvaRo.WinForms.Charting.SeriesRound
 
 		public override bool IsPositionOver(int x, int y, bool useDIP = false)
 		{
-			if (this.Chart == null || this.Chart.m_rd == null)
+			if (this.m_Chart == null || this.m_Chart.m_rd == null)
 				return false;
 
 			if (useDIP)
@@ -715,12 +715,12 @@ namespace ElvaRo.WinForms.Charting.SeriesRound
 
 			// Hit-testing goes in the order points, then line, then area, and each is checked only
 			// if that layer is drawn.
-			if (m_bPointsVisible && this.Chart.m_rd.HitTest(m_pointsData, x, y))
+			if (m_bPointsVisible && this.m_Chart.m_rd.HitTest(m_pointsData, x, y))
 				return true;
 
-			if (m_bLineVisible && this.Chart.m_rd.HitTest(m_lineData, x, y))
+			if (m_bLineVisible && this.m_Chart.m_rd.HitTest(m_lineData, x, y))
 				return true;
-			if (this is AreaSeriesPolar && this.Chart.m_rd.HitTest(m_areaData, x, y))
+			if (this is AreaSeriesPolar && this.m_Chart.m_rd.HitTest(m_areaData, x, y))
 				return true;
 
 			return false;

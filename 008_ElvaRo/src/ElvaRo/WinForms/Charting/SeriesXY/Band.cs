@@ -19,6 +19,10 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         : SeriesBaseXY
         , ILegendBoxItem
     {
+        // Draw state that the chart reads under 008's names; 016's copy of this class names it as in the comments.
+        [NonSerialized] internal bool nauag; // m_bFirstRender
+        [NonSerialized] internal System.Collections.Generic.List<ElvaRo.RenderingDefinitions.RectangleRD> natzy; // m_rectBorderPage0
+        [NonSerialized] internal System.Collections.Generic.List<ElvaRo.RenderingDefinitions.RectangleRD> natzz; // m_rectBorderPage1
         #region Constructors
 
         /// <summary>
@@ -374,7 +378,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 return;
             }
 
-            if (m_bAllowMoveByUser && m_interactionState == UserInteractiveObject.InteractionState.Drag)
+            if (m_bAllowMoveByUser && m_eInteraction == UserInteractiveObject.InteractionState.Drag)
             {
                 #region dragging
                 if (m_enumBinding == AxisBinding.XAxis)
@@ -387,7 +391,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 }
                 #endregion
             }
-            else if (m_bAllowResizeByUser && m_interactionState == UserInteractiveObject.InteractionState.Resize)
+            else if (m_bAllowResizeByUser && m_eInteraction == UserInteractiveObject.InteractionState.Resize)
             {
                 #region resizing
                 if (m_enumBinding == AxisBinding.XAxis)
@@ -400,7 +404,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 }
                 #endregion
             }
-            else if (m_interactionState == UserInteractiveObject.InteractionState.Selecting || m_interactionState == UserInteractiveObject.InteractionState.Selected)
+            else if (m_eInteraction == UserInteractiveObject.InteractionState.Selecting || m_eInteraction == UserInteractiveObject.InteractionState.Selected)
             {
                 #region Selected
                 if (m_bAllowResizeByUser && m_bIsOverBorder)
@@ -431,7 +435,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 }
                 #endregion
             }
-            else if (m_interactionState == UserInteractiveObject.InteractionState.IdleOver)
+            else if (m_eInteraction == UserInteractiveObject.InteractionState.IdleOver)
             {
                 bool bResult, bResult2;
                 bResult = false;
@@ -559,7 +563,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             // it is not left stuck in Drag or Resize when it is hidden in the middle of a gesture.
             if (m_bVisible == false || m_bUserInteraction == false)
             {
-                m_interactionState = UserInteractiveObject.InteractionState.Idle;
+                m_eInteraction = UserInteractiveObject.InteractionState.Idle;
                 m_bIsMouseOver = false;
                 m_bIsOverBorder = false;
                 m_bIsOverEnd = false;
@@ -570,7 +574,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             bool ret = base.ProcessUserInteraction(e, EventType, e2D, bCallFromParentObj, bIsPick, bLess);
             // Returns false when the base class handled the event but left the band idle, so the
             // band does not claim the event.
-            if (ret && m_interactionState == UserInteractiveObject.InteractionState.Idle)
+            if (ret && m_eInteraction == UserInteractiveObject.InteractionState.Idle)
             {
                 return false;
             }
@@ -583,22 +587,22 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             // It is the border width but at least 5. Example: a 3 px move plus a 3 px move gives
             // 6, which exceeds 5, so dragging starts.
             int iMinDist = m_dBorderWidth > 5.0 ? (int)m_dBorderWidth : 5;
-            if (m_bAllowMoveByUser && m_interactionState == UserInteractiveObject.InteractionState.Selecting && EventType == UserInteractiveDeviceEventType.Moved && iMinDist < Math.Abs(m_iStartX - m_iCurrentX) + Math.Abs(m_iStartY - m_iCurrentY))
+            if (m_bAllowMoveByUser && m_eInteraction == UserInteractiveObject.InteractionState.Selecting && EventType == UserInteractiveDeviceEventType.Moved && iMinDist < Math.Abs(m_iStartX - m_iCurrentX) + Math.Abs(m_iStartY - m_iCurrentY))
             {
-                m_interactionState = UserInteractiveObject.InteractionState.Drag;
+                m_eInteraction = UserInteractiveObject.InteractionState.Drag;
                 SetItemDragStartPosition();
             }
 
             // Resize wins over drag when the press started on a border. It runs after the drag
             // check, so the same event can move the state from Drag to Resize.
-            if (m_bAllowResizeByUser && this.IsOverBorder(m_iStartX, m_iStartY) != OverBorderStatus.None && m_interactionState == UserInteractiveObject.InteractionState.Selecting && iMinDist < Math.Abs(m_iStartX - m_iCurrentX) + Math.Abs(m_iStartY - m_iCurrentY))
+            if (m_bAllowResizeByUser && this.IsOverBorder(m_iStartX, m_iStartY) != OverBorderStatus.None && m_eInteraction == UserInteractiveObject.InteractionState.Selecting && iMinDist < Math.Abs(m_iStartX - m_iCurrentX) + Math.Abs(m_iStartY - m_iCurrentY))
             {
                 SetItemDragStartPosition();
-                m_interactionState = UserInteractiveObject.InteractionState.Resize;
+                m_eInteraction = UserInteractiveObject.InteractionState.Resize;
             }
 
             #region border touch check
-            if (m_interactionState == UserInteractiveObject.InteractionState.Resize)
+            if (m_eInteraction == UserInteractiveObject.InteractionState.Resize)
             {
                 this.CheckBorderHit(m_iStartX, m_iStartY, ref bResult, ref bResult2);
                 m_bIsOverBorder = bResult | bResult2;
@@ -613,19 +617,19 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             #region idle over check
             // Border flags are refreshed from the current pointer only in states other than idle,
             // selecting, drag and resize.
-            if (m_interactionState != UserInteractiveObject.InteractionState.Idle && m_interactionState != UserInteractiveObject.InteractionState.Selecting && m_interactionState != UserInteractiveObject.InteractionState.Drag && m_interactionState != UserInteractiveObject.InteractionState.Resize)
+            if (m_eInteraction != UserInteractiveObject.InteractionState.Idle && m_eInteraction != UserInteractiveObject.InteractionState.Selecting && m_eInteraction != UserInteractiveObject.InteractionState.Drag && m_eInteraction != UserInteractiveObject.InteractionState.Resize)
             {
                 this.CheckBorderHit(m_iCurrentX, m_iCurrentY, ref bResult, ref bResult2);
             }
             #endregion
 
             // Resizing and dragging operations
-            if (m_interactionState == UserInteractiveObject.InteractionState.Resize || m_interactionState == UserInteractiveObject.InteractionState.Drag)
+            if (m_eInteraction == UserInteractiveObject.InteractionState.Resize || m_eInteraction == UserInteractiveObject.InteractionState.Drag)
             {
                 // Runs only on the first event after entering Drag or Resize. The values at the
                 // press are stored here, and every later offset is applied to these stored values,
                 // not to the current ones, so moves never build up rounding error.
-                if (m_prevInteractionState != m_interactionState)
+                if (m_prevInteractionState != m_eInteraction)
                 {
                     ret = true;
 
@@ -636,18 +640,18 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                     {
                         m_bIsOverBegin = bResult;
                         m_bIsOverEnd = bResult2;
-                        m_interactionState = UserInteractiveObject.InteractionState.Resize;
+                        m_eInteraction = UserInteractiveObject.InteractionState.Resize;
                     }
                     else if (m_bAllowMoveByUser)
                     {
-                        m_interactionState = UserInteractiveObject.InteractionState.Drag;
+                        m_eInteraction = UserInteractiveObject.InteractionState.Drag;
                     }
                 }
             }
 
             // On release the grabbed-edge flags are cleared, so the next gesture starts without a
             // resize edge.
-            if (m_interactionState == UserInteractiveObject.InteractionState.Release)
+            if (m_eInteraction == UserInteractiveObject.InteractionState.Release)
             {
                 ret = true;
                 #region release
@@ -662,7 +666,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 #endregion
             }
 
-            if (m_interactionState == UserInteractiveObject.InteractionState.Drag)
+            if (m_eInteraction == UserInteractiveObject.InteractionState.Drag)
             {
                 #region drag
                 ret = true;
@@ -945,7 +949,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 this.SetValues(valueB, valueE);
                 #endregion
             }
-            else if (m_interactionState == UserInteractiveObject.InteractionState.Resize)
+            else if (m_eInteraction == UserInteractiveObject.InteractionState.Resize)
             {
                 #region resize
                 ret = true;
@@ -1050,7 +1054,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
             // Records that the state changed during this event; the flag is set here and never
             // cleared in this method.
-            if (m_prevInteractionState != m_interactionState)
+            if (m_prevInteractionState != m_eInteraction)
             {
                 m_bStateChanged = true;
             }
@@ -1199,11 +1203,11 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             bool retVal = base.InvokeInteractionEvents();
             if (retVal == false)
             {
-                if (m_interactionState == UserInteractiveObject.InteractionState.Drag)
+                if (m_eInteraction == UserInteractiveObject.InteractionState.Drag)
                 {
                     retVal = this.InvokeDraggedByUserEvent();
                 }
-                else if (m_interactionState == UserInteractiveObject.InteractionState.Selecting)
+                else if (m_eInteraction == UserInteractiveObject.InteractionState.Selecting)
                 {
                     #region begin check
                     // A press that enters Selecting or Resize straight from hover, with no
@@ -1215,7 +1219,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                     }
                     #endregion
                 }
-                else if (m_interactionState == UserInteractiveObject.InteractionState.Resize)
+                else if (m_eInteraction == UserInteractiveObject.InteractionState.Resize)
                 {
                     #region begin check
                     if (m_prevInteractionState == UserInteractiveObject.InteractionState.IdleOver && m_eventModifier == UserInteractiveDeviceEventModifier.None)

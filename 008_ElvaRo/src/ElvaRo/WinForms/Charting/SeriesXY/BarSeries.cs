@@ -1279,13 +1279,13 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 // then restored to the saved rectangle.
                 if (renderingEngine != null)
                 {
-                    rectTemp = renderingEngine.GetClipRectangle();
-                    renderingEngine.SetClipRectangle(rectLegendPlot);
+                    rectTemp = renderingEngine.GetClipRect();
+                    renderingEngine.SetClipRect(rectLegendPlot);
                 }
                 else if (dxCustomLegendBox != null)
                 {
-                    rectTemp = dxCustomLegendBox.GetClipRectangle();
-                    dxCustomLegendBox.SetClipRectangle(rectLegendPlot);
+                    rectTemp = dxCustomLegendBox.GetClipRect();
+                    dxCustomLegendBox.SetClipRect(rectLegendPlot);
                 }
 
                 RectangleRD rectLine = RectangleRD.Empty;
@@ -1306,12 +1306,12 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 if (renderingEngine != null)
                 {
                     renderingEngine.FillRectangle(rectLine, clr);
-                    renderingEngine.SetClipRectangle(rectTemp);
+                    renderingEngine.SetClipRect(rectTemp);
                 }
                 else if (dxCustomLegendBox != null)
                 {
                     dxCustomLegendBox.FillRectangle(rectLine, clr);
-                    dxCustomLegendBox.SetClipRectangle(rectTemp);
+                    dxCustomLegendBox.SetClipRect(rectTemp);
                 }
             }
         }

@@ -1364,13 +1364,13 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             if (nauch)
             {
                 bins[seriesIndex] = naubk;
-                renderData.npywh[seriesIndex] = false;
+                renderData.IsSingleFloat[seriesIndex] = false;
                 renderData.PointCount[seriesIndex] = naubo * 2;
                 renderData.npywi[seriesIndex] = false;
                 renderData.AllStartIndex[seriesIndex] = naubj;
-                renderData.npywe[seriesIndex] = naubj;
+                renderData.NewStartIndex[seriesIndex] = naubj;
                 renderData.NewEndIndex[seriesIndex] = naubn;
-                renderData.npyvx[seriesIndex, 0] = ((naubk != null) ? naubk[naubj, 0] : minX);
+                renderData.AxisMin[seriesIndex, 0] = ((naubk != null) ? naubk[naubj, 0] : minX);
                 renderData.npywm[seriesIndex] = 0;
                 renderData.RenderCount[seriesIndex] = renderData.PointCount[seriesIndex];
                 renderData.npywn = true;
@@ -1378,13 +1378,13 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             else
             {
                 bins[seriesIndex] = null;
-                renderData.npywh[seriesIndex] = (this is SampleDataBlockSeries);
+                renderData.IsSingleFloat[seriesIndex] = (this is SampleDataBlockSeries);
                 renderData.PointCount[seriesIndex] = natwq;
                 renderData.npywi[seriesIndex] = grabVisible;
                 renderData.AllStartIndex[seriesIndex] = nauaw;
-                renderData.npywe[seriesIndex] = nauau;
+                renderData.NewStartIndex[seriesIndex] = nauau;
                 renderData.NewEndIndex[seriesIndex] = nauav;
-                renderData.npyvx[seriesIndex, 0] = minX;
+                renderData.AxisMin[seriesIndex, 0] = minX;
                 renderData.npywm[seriesIndex] = nauax;
                 renderData.RenderCount[seriesIndex] = nauaz;
                 renderData.npywn = naucg;
@@ -1396,28 +1396,28 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 nauco = false;
                 naubc = true;
             }
-            renderData.npyvx[seriesIndex, 1] = natkq.m_dMinimum;
+            renderData.AxisMin[seriesIndex, 1] = natkq.m_dMinimum;
             renderData.AxisFactor[seriesIndex, 0] = nauce;
             renderData.AxisFactor[seriesIndex, 1] = naucf;
             // With clamping, the limits are the Y axis range; in raw sample mode they stay in axis
             // units, otherwise they are scaled to pixels relative to the offset.
             if (m_eLimitYToSegment == LimitYToSegment.ClampToSegment)
             {
-                if (renderData.npywh[seriesIndex])
+                if (renderData.IsSingleFloat[seriesIndex])
                 {
-                    renderData.npyvw[seriesIndex, 0] = natkq.m_dMinimum;
-                    renderData.npyvw[seriesIndex, 1] = natkq.m_dMaximum;
+                    renderData.YAxisMinMax[seriesIndex, 0] = natkq.m_dMinimum;
+                    renderData.YAxisMinMax[seriesIndex, 1] = natkq.m_dMaximum;
                     return;
                 }
-                renderData.npyvw[seriesIndex, 0] = -m_dOffset * naucf;
-                renderData.npyvw[seriesIndex, 1] = (natkq.m_dMaximum - natkq.m_dMinimum) * naucf;
+                renderData.YAxisMinMax[seriesIndex, 0] = -m_dOffset * naucf;
+                renderData.YAxisMinMax[seriesIndex, 1] = (natkq.m_dMaximum - natkq.m_dMinimum) * naucf;
                 return;
             }
             else
             {
                 // Without clamping the limits are the full double range so nothing is cut.
-                renderData.npyvw[seriesIndex, 0] = Double.MinValue;
-                renderData.npyvw[seriesIndex, 1] = Double.MaxValue;
+                renderData.YAxisMinMax[seriesIndex, 0] = Double.MinValue;
+                renderData.YAxisMinMax[seriesIndex, 1] = Double.MaxValue;
             }
         }
         /// <summary>
@@ -1789,7 +1789,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             }
             else
             {
-                return m_title.natja;
+                return m_title.m_color;
             }
         }
 
@@ -2038,12 +2038,12 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             {
                 if (naucl == null || rebuild)
                 {
-                    DrawData.cfdum(ref naucl);
+                    DrawData.DisposeAndNull(ref naucl);
                     naucl = engine.MakeLegendIconLineDrawData(width, new PointFloat[2]
                     {
                         new PointFloat(x, y),
                         new PointFloat(x + width, y)
-                    }, false, (float)m_dLineWidth, LinePattern.Solid, LineAntialias.bvrat, natja.ToArgb(), gtasd.nkutr, true, false);
+                    }, false, (float)m_dLineWidth, LinePattern.Solid, LineAntialias.Normal, natja.ToArgb(), gtasd.nkutr, true, false);
                 }
                 RectangleRD clientRD = LightningChart.ibiqr(legendBox, false);
                 if (0 < clientRD.Width && 0 < clientRD.Height)

@@ -14,6 +14,8 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 	[Description("Digital line series. Uses arrays of uints as input data: uint[], where each value corresponds to 32 bit of data. Can be only used with Linear axis and DirectX11 engine.")]
 	public class DigitalLineSeries : BlockSeriesBase<uint[]>, ILevelTriggable, ISingleLineSeriesSolveResultReturningSeries, IDataReader, IRealtimeShiftable, ITrackable, ElvaRo.WinForms.Charting.DataCursor.IDataCursor<PointDouble2D>, ILegendBoxItem
 	{
+		// Draw state that the chart reads under 008's names; 016's copy of this class names it as in the comments.
+		[NonSerialized] internal ElvaRo.RenderingDefinitions.ColorRD thaxx; // m_colorSimpleHighlight
 		internal const int RECT_LEFT = 0;
 		internal const int RECT_TOP = 1;
 		internal const int RECT_RIGHT = 2;

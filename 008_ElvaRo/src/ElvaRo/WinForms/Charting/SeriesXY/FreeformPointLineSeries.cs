@@ -21,6 +21,10 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 	[Description("Freeform point-line series.")]
 	public class FreeformPointLineSeries : PointLineSeriesBase, IPerPointColoredSeries, IDataCursor<PointDouble2D>
 	{
+		// Draw state that the chart reads under 008's names; 016's copy of this class names it as in the comments.
+		[NonSerialized] internal System.Collections.Generic.List<ElvaRo.RenderingEngine.DrawData> naudm; // m_ddErrorBarsX0
+		[NonSerialized] internal System.Collections.Generic.List<ElvaRo.RenderingEngine.DrawData> naudn; // m_ddErrorBarsX1
+		[NonSerialized] internal System.Collections.Generic.List<ElvaRo.RenderingEngine.DrawData> naudo; // m_ddErrorBarsY0
 		#region Public properties
 		/// <summary>
 		/// Series points.
@@ -231,7 +235,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 			{
 				this.m_iPointCount = this.m_iErrorPointCount;
 			}
-			else if (eType == PointsType.NormalPoints)
+			else if (eType == PointsType.Points)
 			{
 				this.m_iPointCount = this.m_iNormalPointCount;
 			}
@@ -340,7 +344,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             double fXMin = double.MaxValue;
             double fXMax = double.MinValue;
             double value;
-            if (m_pointsType == PointsType.NormalPoints)
+            if (m_pointsType == PointsType.Points)
             {
                 for (int i = 0; i < m_iPointCount; i++)
                 {
@@ -383,7 +387,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 if (bLimitPointCount)
                 {
                     int iCountOfPoints = 0;
-                    if (this.m_pointsType == PointsType.NormalPoints) { iCountOfPoints = this.m_aPoints.Length; }
+                    if (this.m_pointsType == PointsType.Points) { iCountOfPoints = this.m_aPoints.Length; }
                     else { iCountOfPoints = this.m_aPointsWithErrors.Length; }
 				
                     // Shrinking to the limit keeps only the newest points and always lays them out
@@ -395,7 +399,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                         try
                         {
 						
-                            if (this.m_pointsType == PointsType.NormalPoints) { aNewPointArray = new SeriesPoint [this.m_iPointCountLimit]; }
+                            if (this.m_pointsType == PointsType.Points) { aNewPointArray = new SeriesPoint [this.m_iPointCountLimit]; }
                             else { aNewErrorPointArray = new SeriesErrorPoint [this.m_iPointCountLimit]; }
                         }
                         catch(System.OutOfMemoryException)
@@ -403,7 +407,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                             System.GC.Collect();
                             try
                             {
-                                if (this.m_pointsType == PointsType.NormalPoints) { aNewPointArray = new SeriesPoint [this.m_iPointCountLimit]; }
+                                if (this.m_pointsType == PointsType.Points) { aNewPointArray = new SeriesPoint [this.m_iPointCountLimit]; }
                                 else {  aNewErrorPointArray = new SeriesErrorPoint [this.m_iPointCountLimit]; }
                             }
                             catch(System.OutOfMemoryException ex)
@@ -422,7 +426,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                         if (!this.m_bPointCountLimitEnabled) // if limit is set but not yet enabled
                         {
                             // use the newest points from the array
-                            if (this.m_pointsType == PointsType.NormalPoints)
+                            if (this.m_pointsType == PointsType.Points)
                             {
                                 Array.Copy(this.m_aPoints, (iCountOfPoints - this.m_iPointCountLimit), aNewPointArray, 0, this.m_iPointCountLimit);
                             }
@@ -431,7 +435,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                         else if (m_iIndexOfFirstPointInArray == 0 && m_iPointCount < iCountOfPoints)
                         {
                             // when array contains blank slots at the end
-                            if (this.m_pointsType == PointsType.NormalPoints)
+                            if (this.m_pointsType == PointsType.Points)
                             {
                                 if (m_iPointCount > 0)
                                 {
@@ -468,7 +472,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
                             // copy newest points
 
-                            if (this.m_pointsType == PointsType.NormalPoints)
+                            if (this.m_pointsType == PointsType.Points)
                             {
                                 Array.Copy(this.m_aPoints, (m_iIndexOfFirstPointInArray - iOldestPointSegmentLength), aNewPointArray, (this.m_iPointCountLimit - iOldestPointSegmentLength), iOldestPointSegmentLength);
                             }
@@ -481,7 +485,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                             if (iOldestPointSegmentLength < this.m_iPointCountLimit)
                             {
                                 int iNumberOfOldestPointsToCopy = this.m_iPointCountLimit - iOldestPointSegmentLength;
-                                if (this.m_pointsType == PointsType.NormalPoints)
+                                if (this.m_pointsType == PointsType.Points)
                                 {
                                     Array.Copy(this.m_aPoints, (this.m_iPointCount - iNumberOfOldestPointsToCopy), aNewPointArray, 0, iNumberOfOldestPointsToCopy);
                                 }
@@ -511,7 +515,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                         if (m_iIndexOfFirstPointInArray == 0 && m_iPointCount < iCountOfPoints)
                         {
                             // array contains blank slots at the end
-                            if (this.m_pointsType == PointsType.NormalPoints)
+                            if (this.m_pointsType == PointsType.Points)
                             {
                                 Array.Resize(ref this.m_aPoints, this.m_iPointCountLimit);
                                 p_CreatePriceBandDataPoints();
@@ -530,7 +534,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                             SeriesErrorPoint [] aNewErrorPointArray = null;
                             try
                             {
-                                if (this.m_pointsType == PointsType.NormalPoints) { aNewPointArray = new SeriesPoint [this.m_iPointCountLimit]; }
+                                if (this.m_pointsType == PointsType.Points) { aNewPointArray = new SeriesPoint [this.m_iPointCountLimit]; }
                                 else { aNewErrorPointArray = new SeriesErrorPoint [this.m_iPointCountLimit]; }
                             }
                             catch(System.OutOfMemoryException)
@@ -538,7 +542,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                                 System.GC.Collect();
                                 try
                                 {
-                                    if (this.m_pointsType == PointsType.NormalPoints) { aNewPointArray = new SeriesPoint [this.m_iPointCountLimit]; }
+                                    if (this.m_pointsType == PointsType.Points) { aNewPointArray = new SeriesPoint [this.m_iPointCountLimit]; }
                                     else {  aNewErrorPointArray = new SeriesErrorPoint [this.m_iPointCountLimit]; }
                                 }
                                 catch(System.OutOfMemoryException ex)
@@ -555,7 +559,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                             // slots 0..1 and indices 0..3 follow in slots 2..5.
                             int iNumberOfOldestPoints = m_iPointCount - m_iIndexOfFirstPointInArray;
                             // copy the oldest points to the end
-                            if (this.m_pointsType == PointsType.NormalPoints)
+                            if (this.m_pointsType == PointsType.Points)
                             {
                                 Array.Copy(this.m_aPoints, m_iIndexOfFirstPointInArray, aNewPointArray, 0, iNumberOfOldestPoints);
                                 Array.Copy(this.m_aPoints, 0, aNewPointArray, iNumberOfOldestPoints, m_iPointCount - iNumberOfOldestPoints);
@@ -584,7 +588,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
                     try
                     {
-                        if (this.m_pointsType == PointsType.NormalPoints) { aNewPointArray = new SeriesPoint [this.m_aPoints.Length * 6/4]; }
+                        if (this.m_pointsType == PointsType.Points) { aNewPointArray = new SeriesPoint [this.m_aPoints.Length * 6/4]; }
                         else { aNewErrorPointArray = new SeriesErrorPoint [this.m_aPointsWithErrors.Length * 6/4]; }
                     }
                     catch(System.OutOfMemoryException)
@@ -592,7 +596,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                         System.GC.Collect();
                         try
                         {
-                            if (this.m_pointsType == PointsType.NormalPoints) { aNewPointArray = new SeriesPoint [this.m_aPoints.Length * 6/4]; }
+                            if (this.m_pointsType == PointsType.Points) { aNewPointArray = new SeriesPoint [this.m_aPoints.Length * 6/4]; }
                             else { aNewErrorPointArray = new SeriesErrorPoint [this.m_aPointsWithErrors.Length * 6/4]; }
                         }
                         catch(System.OutOfMemoryException ex)
@@ -608,7 +612,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                     // need to move the oldest points to the end of the m_aPoints array and create a new array
                     int iNumberOfOldestPoints = m_iPointCount - m_iIndexOfFirstPointInArray;
                     // copy the oldest points to the end
-                    if (this.m_pointsType == PointsType.NormalPoints)
+                    if (this.m_pointsType == PointsType.Points)
                     {
                         Array.Copy(this.m_aPoints, m_iIndexOfFirstPointInArray, aNewPointArray, 0, iNumberOfOldestPoints);
                         Array.Copy(this.m_aPoints, 0, aNewPointArray, iNumberOfOldestPoints, m_iPointCount - iNumberOfOldestPoints);
@@ -630,7 +634,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         #region Point data
         public int AddPoints(double[] xValues, double[] yValues, bool invalidateChart)
         {
-            if (this.m_pointsType != PointsType.NormalPoints)
+            if (this.m_pointsType != PointsType.Points)
             {
                 if (this.m_Chart != null)
                 {
@@ -846,7 +850,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
         public int AddPoints(SeriesPoint [] points, bool invalidateChart)
         {
-            if (this.m_pointsType != PointsType.NormalPoints)
+            if (this.m_pointsType != PointsType.Points)
             {
                 if (this.m_Chart != null)
                 {
@@ -1003,7 +1007,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
             if(m_iPointCount > 0)
             {
-                if (this.m_pointsType == PointsType.NormalPoints)
+                if (this.m_pointsType == PointsType.Points)
                 {
                     SeriesPoint sp;
                     double minY = double.MaxValue;
@@ -1137,13 +1141,13 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 // appends can copy into it without resizing.
                 if (this.m_bPointCountLimitEnabled) 
                 { 
-                    if(this.m_pointsType == PointsType.NormalPoints) { this.m_aPoints = new SeriesPoint[this.m_iPointCountLimit]; }
+                    if(this.m_pointsType == PointsType.Points) { this.m_aPoints = new SeriesPoint[this.m_iPointCountLimit]; }
                     else { this.m_aPointsWithErrors = new SeriesErrorPoint[this.m_iPointCountLimit]; }
                     m_iIndexOfFirstPointInArray = 0; 
                 }
                 else
                 {
-                    if(this.m_pointsType == PointsType.NormalPoints) { this.m_aPoints = new SeriesPoint[0]; }
+                    if(this.m_pointsType == PointsType.Points) { this.m_aPoints = new SeriesPoint[0]; }
                     else { this.m_aPointsWithErrors = new SeriesErrorPoint[0]; }
                 }
                 this.m_iPointCount = 0;
@@ -1258,7 +1262,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                     {
                         double fFirstPointX, fSecondPointX;
 
-                        if (currentType == PointsType.NormalPoints)
+                        if (currentType == PointsType.Points)
                         {
                             fFirstPointX = aPoints[i].X;
                             fSecondPointX = aPoints[i + 1].X;
@@ -1280,7 +1284,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                         {
                             double fFirstPointY;
                             double fSecondPointY;
-                            if (currentType == PointsType.NormalPoints)
+                            if (currentType == PointsType.Points)
                             {
                                 fFirstPointY= aPoints[i].Y;
                                 fSecondPointY = aPoints[i + 1].Y;
@@ -1396,7 +1400,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                     double scaleY = segmentHeight / (this.m_axisY.m_dMaximum - this.m_axisY.m_dMinimum);
                     for (int i = 0; i < pointCount; i++)
                     {
-                        if (currentType == PointsType.NormalPoints)
+                        if (currentType == PointsType.Points)
                         {
                             tmp = (aPoints[i].X - xValue) * scaleX;
                             y = (aPoints[i].Y - yValue) * scaleY;
@@ -1427,7 +1431,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 float coordCurrPointY = 0;
                 for(int i = 0; i < pointCount; i++)
                 {
-                    if (currentType == PointsType.NormalPoints)
+                    if (currentType == PointsType.Points)
                     {
                         coordCurrPointX = this.m_axisX.ValueToCoord(aPoints[i].X,true);
                         coordCurrPointY = this.m_axisY.ValueToCoordL(aPoints[i].Y);
@@ -1448,7 +1452,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             }
             if (nearestIndex >= 0)
             {
-                if (currentType == PointsType.NormalPoints)
+                if (currentType == PointsType.Points)
                 {
                     nearestPointXValue = aPoints[nearestIndex].X;
                     nearestPointYValue = aPoints[nearestIndex].Y;
@@ -1600,7 +1604,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
             double pixelx = this.m_axisX.ValueToCoord(x, false);
 
-            if (((this.m_pointsType == PointsType.NormalPoints) ? this.m_aPoints.Length : this.m_aPointsWithErrors.Length) < 1)
+            if (((this.m_pointsType == PointsType.Points) ? this.m_aPoints.Length : this.m_aPointsWithErrors.Length) < 1)
             {
                 return rlist;
             }
@@ -1662,7 +1666,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
         private Double2 p_getPointAsDouble2(int index)
         {
-            if (this.m_pointsType == PointsType.NormalPoints)
+            if (this.m_pointsType == PointsType.Points)
             {
                 SeriesPoint tmp = m_aPoints[index];
                 return new ElvaRo.RenderingDefinitions.Double2(tmp.X, tmp.Y);
@@ -1963,7 +1967,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             double prevPointX = 0;
             double prevPointY = 0;
             int arrayLen = 0;
-            if (this.m_pointsType == PointsType.NormalPoints)
+            if (this.m_pointsType == PointsType.Points)
             {
                 arrayLen = m_aPoints.Length;
             }
@@ -1981,7 +1985,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
                 if (iPointIndex < arrayLen)
                 {
-                    if (this.m_pointsType == PointsType.NormalPoints)
+                    if (this.m_pointsType == PointsType.Points)
                     {
                         pointX = m_aPoints[iPointIndex].X;
                         pointY = m_aPoints[iPointIndex].Y;
@@ -2398,7 +2402,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                     {
                         int arrayIndex = (index + startIndex) % m_iPointCount;
                         double valueX, valueY;
-                        if (m_pointsType == PointsType.NormalPoints)
+                        if (m_pointsType == PointsType.Points)
                         {
                             valueX = m_aPoints[arrayIndex].X;
                             valueY = m_aPoints[arrayIndex].Y;
@@ -2467,7 +2471,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                     {
                         int arrayIndex = (i + startIndex) % m_iPointCount;
                         double valueX, valueY;
-                        if (m_pointsType == PointsType.NormalPoints)
+                        if (m_pointsType == PointsType.Points)
                         {
                             valueX = m_aPoints[arrayIndex].X;
                             valueY = m_aPoints[arrayIndex].Y;
@@ -2787,7 +2791,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
         internal override PointDouble2D GetPoint(int iIndex)
         {
-            if (this.m_pointsType == PointsType.NormalPoints)
+            if (this.m_pointsType == PointsType.Points)
             {
                 // Out-of-range indices fall back to the base implementation.
                 if (this.m_aPoints != null && 0 <= iIndex && iIndex < this.m_aPoints.Length)
@@ -2936,7 +2940,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 ChartTools.converSeparatorCSV(separator, out oSeparator, out oDecimalSeparator);
 
 
-                if (this.m_pointsType == PointsType.NormalPoints)
+                if (this.m_pointsType == PointsType.Points)
                 {
                     List<SeriesPoint> pointList = new List<SeriesPoint>();
 
@@ -3015,7 +3019,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
             using (System.IO.StreamWriter write = System.IO.File.CreateText(file))
             {
-                if (m_aPoints != null && this.m_pointsType == PointsType.NormalPoints)
+                if (m_aPoints != null && this.m_pointsType == PointsType.Points)
                 {
                     SeriesPoint points;
 
@@ -3085,7 +3089,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             double max = double.MinValue;
             double pointX;
             double pointY;
-            if (this.m_pointsType == PointsType.NormalPoints)
+            if (this.m_pointsType == PointsType.Points)
             {
                 if (this.m_aPoints == null) {
                     yMin = min;
@@ -3142,7 +3146,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             double max = double.MinValue;
             double pointX;
             double pointY;
-            if (this.m_pointsType == PointsType.NormalPoints)
+            if (this.m_pointsType == PointsType.Points)
             {
                 if (this.m_aPoints == null) {
                     yMin = min;

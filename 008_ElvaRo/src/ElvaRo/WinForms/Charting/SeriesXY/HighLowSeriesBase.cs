@@ -20,6 +20,22 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 	[TypeConverterAttribute(typeof(System.ComponentModel.ExpandableObjectConverter))]
 	public class HighLowSeriesBase : PointLineSeriesBase, ITrackable, IRealtimeShiftable, IPerPointColoredSeries, IDataReader, ISingleLineSeriesSolveResultReturningSeries, ElvaRo.WinForms.Charting.DataCursor.IDataCursor<PointDouble2D>, ILegendBoxItem
 	{
+        // Draw state that the chart reads under 008's names; 016's copy of this class names it as in the comments.
+        [NonSerialized] internal float naues; // m_fDeceedCoordinate
+        [NonSerialized] internal float nauer; // m_fExceedCoordinate
+        [NonSerialized] internal bool nauex; // m_bUseStencilFill
+        [NonSerialized] internal bool nauey; // m_bLimitExceeded
+        [NonSerialized] internal bool nauet; // m_bShiftOldData
+        [NonSerialized] internal float naueu; // m_fScrollModeOldShiftX
+        [NonSerialized] internal object naueh; // m_vbPageLowLine0
+        [NonSerialized] internal object nauei; // m_vbPageHighLine0
+        [NonSerialized] internal float nauev; // m_fScrollModeOldShiftXPoint
+        [NonSerialized] internal System.Collections.Generic.List<ElvaRo.RenderingEngine.DrawData> nauee; // m_ddAreaList1
+        [NonSerialized] internal System.Collections.Generic.List<ElvaRo.RenderingEngine.DrawData> naueg; // m_ddAreaList1Reversed
+        [NonSerialized] internal System.Collections.Generic.List<ElvaRo.RenderingEngine.DrawData> nauec; // m_ddLineListHigh1
+        [NonSerialized] internal System.Collections.Generic.List<ElvaRo.RenderingEngine.DrawData> nauea; // m_ddLineListLow1
+        [NonSerialized] internal System.Collections.Generic.List<ElvaRo.RenderingEngine.DrawData> nauem; // m_ddPointsListLow1
+        [NonSerialized] internal System.Collections.Generic.List<ElvaRo.RenderingEngine.DrawData> naueo; // m_ddPointsListHigh1
         // Hooks that the subclasses override; the base does nothing.
         internal virtual void UpdateDrawData() { }
 
@@ -78,14 +94,28 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         internal ColorRD m_colorSimpleHighlight = ColorRD.FromArgb(128, ColorRD.White);
         [NonSerialized]
         internal ColorRD m_colorExceed = ColorRD.Red;
+        internal ColorRD naudv { get { return m_colorExceed; } set { m_colorExceed = value; } }
         [NonSerialized]
         internal ColorRD m_colorDeceed = ColorRD.Green;
+        internal ColorRD naudw { get { return m_colorDeceed; } set { m_colorDeceed = value; } }
         [NonSerialized]
         internal List<CoordinateBlock<CoordinateEntry>> m_Drawarr_coordNearestValue = new List<CoordinateBlock<CoordinateEntry>>();
         [NonSerialized]
         internal List<CoordinateBlock<CoordinateEntry>> m_Drawarr2_coordNearestValue = new List<CoordinateBlock<CoordinateEntry>>();
         [NonSerialized]
         internal List<SegmentPathGroup> m_lowLineSegments = new List<SegmentPathGroup>();
+        // Two more groups of paths (and their clipped paths) that FreeDrawData, the rebuild and the
+        // deserialization handle like the ones above; declared nowhere.
+        [NonSerialized]
+        internal List<SegmentPathGroup> m_auxSegments1 = new List<SegmentPathGroup>();
+        [NonSerialized]
+        internal List<DrawData> m_auxSegments1Clipped = new List<DrawData>();
+        [NonSerialized]
+        internal List<SegmentPathGroup> m_auxSegments2 = new List<SegmentPathGroup>();
+        [NonSerialized]
+        internal List<DrawData> m_auxSegments2Clipped = new List<DrawData>();
+        /// <summary>The chart whose engine draws and hit-tests the paths (m_Chart).</summary>
+        internal LightningChart m_ptrRefToOldOrOwnerGraphics { get { return m_Chart; } }
         [NonSerialized]
         internal List<DrawData> m_lowLineSegmentsClipped = new List<DrawData>();
         [NonSerialized]
@@ -467,10 +497,10 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 m_fillLegendIcon.FreeDrawData();
             }
 
-            DrawData.cfdum(ref D2DPath_highLineSegm_AlignedForLegend);
-            DrawData.cfdum(ref D2DPath_lowLineSegm_AlignedForLegend);
-            DrawData.cfdum(ref D2DBitmap_highend);
-            DrawData.cfdum(ref D2DBitmap_lowend);
+            DrawData.DisposeAndNull(ref D2DPath_highLineSegm_AlignedForLegend);
+            DrawData.DisposeAndNull(ref D2DPath_lowLineSegm_AlignedForLegend);
+            DrawData.DisposeAndNull(ref D2DBitmap_highend);
+            DrawData.DisposeAndNull(ref D2DBitmap_lowend);
             DrawData.Dispose(m_legendFillPath);
             DrawData.Dispose(D2DBitmap_highend_reverse);
             DrawData.Dispose(D2DBitmap_lowend_reverse);
@@ -595,8 +625,8 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         internal override void ReleaseD2dObjectMembersSpecificToThisClass()
         {
             base.ReleaseD2dObjectMembersSpecificToThisClass();
-            DrawData.cfdum(ref D2DPath_lowLineSegm_AlignedForLegend);
-            DrawData.cfdum(ref D2DBitmap_lowend);
+            DrawData.DisposeAndNull(ref D2DPath_lowLineSegm_AlignedForLegend);
+            DrawData.DisposeAndNull(ref D2DBitmap_lowend);
         }
 
         public override bool GetXMinMax(out double xMin, out double xMax)
@@ -2376,7 +2406,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 					// 100 at the top. The weight blends the fill color with the back color.
 					// Example: height 16 with the vertex 4 px above the bottom gives 25.
 					double weight = 100f * ((yBottom - drawPoints[i].Y) / height);
-					colors[i] = m_fill.m_color.ivhfx(m_fill.m_backColorRD, weight);
+					colors[i] = m_fill.m_color.CalculateGradient(m_fill.m_backColorRD, weight);
 				}
 				
 				// The renderer's antialias and clip states are changed for the icon and restored

@@ -335,7 +335,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             int                         iSizeY)
         {
             // Nothing is written while the series has no owner.
-            if (amtbt == null)
+            if (m_Chart == null)
             {
                 return;
             }
@@ -510,7 +510,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         
         private void UpdateDataArea(float fSizeX, float fSizeY, double minX, double maxX, int viewi)
         {
-            if (amtbt == null || amtbt.m_viewXY == null)
+            if (m_Chart == null || m_Chart.m_viewXY == null)
             {
                 return;
             }
@@ -519,8 +519,8 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 return;
 
             // Calculate min and max X
-            PointFloat                  ptStart = amtbt.m_viewXY.anapc(m_dXMin, m_dYMin, fSizeX, fSizeY, natkp, amzcq);
-            PointFloat                  ptEnd   = amtbt.m_viewXY.anapc(m_dXMax, m_dYMax, fSizeX, fSizeY, natkp, amzcq);
+            PointFloat                  ptStart = m_Chart.m_viewXY.anapc(m_dXMin, m_dYMin, fSizeX, fSizeY, natkp, amzcq);
+            PointFloat                  ptEnd   = m_Chart.m_viewXY.anapc(m_dXMax, m_dYMax, fSizeX, fSizeY, natkp, amzcq);
             float minTempX = ptStart.X;
             if (ptEnd.X < minTempX) minTempX = ptEnd.X;
             float maxTempX = ptStart.X;
@@ -798,7 +798,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 // the same way before mapping the cursor to a cell.
                 if (iViewIndex == 1)
                 {
-                    float               shift = amtbt.amyfo;
+                    float               shift = m_Chart.amyfo;
                     if (revX)
                     {
                         left += shift;
@@ -1265,7 +1265,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
         #region --- Freezable implementation ---
 
-        protected Freezable CreateInstanceCore()
+        protected override Freezable CreateInstanceCore()
         {
             // Required by Freezable so WPF can create clones of this series type.
             return new IntensityGridSeries();

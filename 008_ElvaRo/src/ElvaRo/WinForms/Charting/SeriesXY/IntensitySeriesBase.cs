@@ -15,6 +15,14 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
     [Description("Base class of the intensity series.")]
     public abstract class IntensitySeriesBase : SeriesBaseXY
     {
+        // Draw state that the chart reads under 008's names; 016's copy of this class names it as in the comments.
+        [NonSerialized] internal bool[] naucn; // m_aHasPointsChangedSinceLastDrawdataUpdate
+        [NonSerialized] internal ElvaRo.RenderingEngine.DrawData nauge; // m_ddWireframe1
+        [NonSerialized] internal System.Collections.Generic.List<ElvaRo.RenderingDefinitions.BatchTextDrawItem> naugz; // m_aDDContourLabels0
+        [NonSerialized] internal System.Collections.Generic.List<ElvaRo.RenderingEngine.DrawData> naugg; // m_aDDContourLines1
+        [NonSerialized] internal System.Collections.Generic.List<ElvaRo.RenderingDefinitions.BatchTextDrawItem> nauha; // m_aDDContourLabels1
+        [NonSerialized] internal ElvaRo.RenderingEngine.DrawData naugi; // m_ddNodes1
+        [NonSerialized] internal int naugr; // m_iVertexStrideSize
         /// <summary>
         /// Series title.
         /// </summary>

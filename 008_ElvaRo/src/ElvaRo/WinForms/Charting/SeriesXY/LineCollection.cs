@@ -701,7 +701,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
         public override bool IsPositionOver(int x, int y, bool useDIP = false)
         {
-            if (mtqcj == null)
+            if (m_Chart == null)
             {
                 return false;
             }
@@ -719,14 +719,14 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             // Detect if pointer is over line segments.
             foreach (VariableBufferGroup value in muafu)
             {
-                if (value.jdtsp(x, y, mtqcj.m_rd))
+                if (value.jdtsp(x, y, m_Chart.m_rd))
                 {
                     return true;
                 }
             }
 
             // Detect if pointer is over marker (only center annotation point).
-            if (mtqcj.m_rd.PositionOverRect(m_bsMarkerData, x, y))
+            if (m_Chart.m_rd.PositionOverRect(m_bsMarkerData, x, y))
             {
                 return true;
             }
@@ -845,7 +845,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         /// </summary>
         internal void mtyqa(double minX, double maxX, int yAxisIndex)
         {
-            if (mtqcj == null || mtqcj.m_rd == null || mtwmv == null || mtwmw == null)
+            if (m_Chart == null || m_Chart.m_rd == null || mtwmv == null || mtwmw == null)
             {
                 return;
             }
@@ -987,7 +987,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                     // Only the first group reuses the buffer kept in muafv. Other groups always
                     // get a fresh buffer.
                     VariableBuffer first = (index == 0) ? muafv : null;
-                    mtqcj.m_rd.mudwc(ref first, aPointsCoords, angele,
+                    m_Chart.m_rd.mudwc(ref first, aPointsCoords, angele,
                       (float)(m_lineStyle.m_dWidth + dx),
                       (Pattern)m_lineStyle.m_enumPattern,
                       m_lineStyle.m_iPatternScale,
@@ -1006,7 +1006,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                     {
                         m_bsMarkerData = null;
                     }
-                    mtqcj.m_rd.mudwc(ref m_bsMarkerData, aPointsCoords, angele,
+                    m_Chart.m_rd.mudwc(ref m_bsMarkerData, aPointsCoords, angele,
                       (float)(m_lineStyle.m_dWidth + dx),
                       (Pattern)m_lineStyle.m_enumPattern,
                       m_lineStyle.m_iPatternScale,
@@ -1023,7 +1023,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                         muafv = null;
                     }
                     VariableBuffer first = (index == 0) ? muafv : null;
-                    mtqcj.m_rd.mudwc(ref first, aPointsCoords, angele,
+                    m_Chart.m_rd.mudwc(ref first, aPointsCoords, angele,
                       (float)m_lineStyle.m_dWidth,
                       (Pattern)m_lineStyle.m_enumPattern,
                       m_lineStyle.m_iPatternScale,
@@ -1042,7 +1042,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                     {
                         m_bsMarkerData = null;
                     }
-                    mtqcj.m_rd.mudwc(ref m_bsMarkerData, aPointsCoords, angele,
+                    m_Chart.m_rd.mudwc(ref m_bsMarkerData, aPointsCoords, angele,
                       (float)m_lineStyle.m_dWidth,
                       (Pattern)m_lineStyle.m_enumPattern,
                       m_lineStyle.m_iPatternScale,
@@ -1248,7 +1248,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         internal void muagh(double minX, double maxX, int yAxisIndex)
         {
             mtuov(yAxisIndex, true);
-            if (mtqcj == null || mtqcj.m_rd == null)
+            if (m_Chart == null || m_Chart.m_rd == null)
             {
                 return;
             }
@@ -1285,7 +1285,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
                 if (m_mouseHighlight == Highlight.Blink)
                 {
-                    c = mtqcj.lmtby;
+                    c = m_Chart.lmtby;
                     extraThickness = 2;
                 }
                 else if (m_mouseHighlight == Highlight.Simple)
@@ -1309,12 +1309,12 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
                 if (yAxisIndex == 0)
                 {
-                    muafx = mtqcj.lmtlq.mttdo(
+                    muafx = m_Chart.lmtlq.mttdo(
                       aPointsCoords, true, highlight, true);
                 }
                 else
                 {
-                    muafy = mtqcj.lmtlq.mttdo(
+                    muafy = m_Chart.lmtlq.mttdo(
                       aPointsCoords, true, highlight, true);
                 }
                 // The temporary style is owned here and disposed once the markers are built.
@@ -1324,12 +1324,12 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             {
                 if (yAxisIndex == 0)
                 {
-                    muafx = mtqcj.lmtlq.mttdo(
+                    muafx = m_Chart.lmtlq.mttdo(
                       aPointsCoords, true, m_lineStyle, true);
                 }
                 else
                 {
-                    muafy = mtqcj.lmtlq.mttdo(
+                    muafy = m_Chart.lmtlq.mttdo(
                       aPointsCoords, true, m_lineStyle, true);
                 }
             }
@@ -1403,7 +1403,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             mtuov(1, disposing);
             if (m_title != null)
             {
-                m_title.natzv = RectangleRD.Empty;
+                m_title.m_rectDraw = RectangleRD.Empty;
                 m_title.mtsnr = RectangleRD.Empty;
             }
         }

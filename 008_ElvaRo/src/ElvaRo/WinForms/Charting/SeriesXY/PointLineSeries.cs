@@ -15,6 +15,12 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 {
 	public class PointLineSeries : ProgressiveSingleLineSeriesBase, ITrackable, ILevelTriggable, IRealtimeShiftable, IPerPointColoredSeries, IDataReader
 	{
+        // Draw state that the chart reads under 008's names; 016's copy of this class names it as in the comments.
+        [NonSerialized] internal System.Collections.Generic.List<ElvaRo.RenderingEngine.DrawData> naudm; // m_ddErrorBarsX0
+        [NonSerialized] internal System.Collections.Generic.List<ElvaRo.RenderingEngine.DrawData> naudn; // m_ddErrorBarsX1
+        [NonSerialized] internal System.Collections.Generic.List<ElvaRo.RenderingEngine.DrawData> naudo; // m_ddErrorBarsY0
+        [NonSerialized] internal double nauhs; // m_dEBPreviousUpdateLastPointX
+        [NonSerialized] internal double nauhu; // m_dEBXAxisMaxPreviousRound
         #region Variables
 
         /// <summary>
@@ -43,6 +49,10 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         internal int m_iRegressionOldestPoint;
         internal int m_iVisibleRangeStartIndex;
         internal int m_iVisibleRangeStartIndexSecond;
+        internal ElvaRo.WinForms.Charting.PointFloat m_pendingFirstPoint;
+        /// <summary>Lock under which the points array and its used count are swapped; declared in no copy.</summary>
+        [NonSerialized]
+        internal object m_lockAxisTransformValues = new object();
         [NonSerialized]
         private double[] m_aFactors;
         [NonSerialized]

@@ -24,6 +24,9 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 	[Description("Base class for point line series.")]
 	public class PointLineSeriesBase : SeriesBaseXY, IDataReader, IDataCursor<PointDouble2D>, ILegendBoxItem
 	{
+		// Draw state that the chart reads under 008's names; 016's copy of this class names it as in the comments.
+		[NonSerialized] internal bool nauco; // m_bPointsAddedSinceCursorResolverFullUpdate
+		[NonSerialized] internal bool naujo; // m_bAddedNaNPoints
 		// Hooks that the subclasses override; the base does nothing.
 		internal virtual void ReleaseD2dObjectMembersSpecificToThisClass() { }
 
@@ -1066,7 +1069,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
 		public override void SetProperCursor()
 		{
-			if (m_interactionState == UserInteractiveObject.InteractionState.Selecting)
+			if (m_eInteraction == UserInteractiveObject.InteractionState.Selecting)
 			{
 				if (m_bDisableDragging)
 					SetChartCursor(MouseCursors.Default);
@@ -1075,7 +1078,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 				return;
 			}
 
-			if (m_interactionState == UserInteractiveObject.InteractionState.Drag)
+			if (m_eInteraction == UserInteractiveObject.InteractionState.Drag)
 			{
 				if (System.Windows.Forms.Cursor.Current != MouseCursors.DragDrop)
 					SetChartCursor(MouseCursors.No);

@@ -418,7 +418,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
 		internal override ColorRD GetToneColor()
 		{
-			return m_title.natja;
+			return m_title.m_color;
 		}
 
 		#endregion
@@ -594,7 +594,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
 					// The highlighted border color is a 50 percent blend of the normal color
 					// toward the highlight color.
-					if (m_mouseHighlight != Highlight.Off && natjo != 0)
+					if (m_mouseHighlight != Highlight.Off && m_eInteraction != 0)
 					{
 						// change color on highlight
 						if (m_mouseHighlight == Highlight.Simple)
@@ -661,13 +661,13 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 						Math.Abs(polyPointsF[1].X - polyPointsF[0].X), Math.Abs(polyPointsF[1].Y - polyPointsF[0].Y));
 					// The box is limited to the graph area so that points outside the margins do
 					// not count as hits.
-					rc.cqfdg(graphMarginsRectF);
+					rc.Intersect(graphMarginsRectF);
 					naujx[idrc] = rc;
 				}
 				else
 				{ naujy = new RectangleRD(Math.Min(polyPointsF[0].X, polyPointsF[1].X), Math.Min(polyPointsF[0].Y, polyPointsF[1].Y),
 						Math.Abs(polyPointsF[1].X - polyPointsF[0].X), Math.Abs(polyPointsF[1].Y - polyPointsF[0].Y));
-					naujy.cqfdg(graphMarginsRectF);
+					naujy.Intersect(graphMarginsRectF);
 				}
 
 				//---
@@ -722,11 +722,11 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 					else
 					{
 						if (naujs != null)
-						{ global::ElvaRo.RenderingEngine.DrawData.cfdum(ref naujs); }
+						{ global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref naujs); }
 						if (nauju != null)
-						{ global::ElvaRo.RenderingEngine.DrawData.cfdum(ref nauju); }
+						{ global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref nauju); }
 						if (naujw != null)
-						{ global::ElvaRo.RenderingEngine.DrawData.cfdum(ref naujw); }
+						{ global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref naujw); }
 					}
 				}
 
@@ -816,9 +816,9 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 			}
 			else
 			{
-				global::ElvaRo.RenderingEngine.DrawData.cfdum(ref nauju);
-				global::ElvaRo.RenderingEngine.DrawData.cfdum(ref naujw);
-				global::ElvaRo.RenderingEngine.DrawData.cfdum(ref naujs);
+				global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref nauju);
+				global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref naujw);
+				global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref naujs);
 				naujy = RectangleRD.Empty;
 			}
 
@@ -841,7 +841,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 		}
 
 		internal override void whdfa()
-		{ base.whdfa(); global::ElvaRo.RenderingEngine.DrawData.cfdum(ref naudc); global::ElvaRo.RenderingEngine.DrawData.cfdum(ref nauhk); }
+		{ base.whdfa(); global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref naudc); global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref nauhk); }
 
 		/// <summary>
 		/// Generate new render item for bitmap style fill pattern.
@@ -912,7 +912,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 			bool bRet = base.ProcessUserInteraction(e, userEventType, getClosest, mouseIsOverSeries, optimiseDimming, onlyIfDrawing);
 			// Cached draw data depends on the highlight state, so it is rebuilt when that state
 			// changes.
-			if (natjq != natjo) { FreeDrawData(false); }
+			if (natjq != m_eInteraction) { FreeDrawData(false); }
 			return bRet;
 		}
 

@@ -2,13 +2,14 @@
 // (segment) of its X axis, declared in no part. Written from its readers in HighLowSeriesBase.cs:
 // it is made for the axis's current area, tells whether it belongs to an area, and tests the
 // pointer against its paths through the engine (fills and end points as triangles with a
-// tolerance, lines as lines).
+// tolerance, lines as lines). Disposing it frees the paths (the series' FreeDrawData disposes the groups).
+using System;
 using System.Collections.Generic;
 using ElvaRo.RenderingEngine;
 
 namespace ElvaRo.WinForms.Charting.SeriesXY
 {
-	internal class SegmentPathGroup
+	internal class SegmentPathGroup : IDisposable
 	{
 		private readonly Lcal m_segment;
 
@@ -38,6 +39,11 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 					return true;
 			}
 			return false;
+		}
+
+		public void Dispose()
+		{
+			Paths.DisposeAllAndClear();
 		}
 
 		/// <summary>Tests the point against the lines of each path.</summary>

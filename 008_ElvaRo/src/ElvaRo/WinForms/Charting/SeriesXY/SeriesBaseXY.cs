@@ -62,6 +62,23 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         internal AxisY m_axisY { get { return yAxis; } set { yAxis = value; } }
         internal AxisY axisYRef { get { return yAxis; } set { yAxis = value; } }
         internal AxisY m_yAxis { get { return yAxis; } set { yAxis = value; } }
+        internal AxisY amzcq { get { return yAxis; } set { yAxis = value; } }
+        internal AxisY nvjga { get { return yAxis; } set { yAxis = value; } }
+
+        // This class reads members of its bases under other names: the chart (m_Chart), the owning
+        // view (the parent), the pointer and press positions, the state at the last exit, and
+        // whether interaction events are fired.
+        internal LightningChart chart { get { return m_Chart; } }
+        internal ViewBase ownerViewBase { get { return m_Parent as ViewBase; } }
+        internal int mouseX { get { return m_iMouseX; } }
+        internal int mouseY { get { return m_iMouseY; } }
+        internal int mouseStartX { get { return m_iMouseXClick; } }
+        internal int mouseStartY { get { return m_iMouseYClick; } }
+        internal InteractionState interactStateExit { get { return m_eInteractionPrev; } set { m_eInteractionPrev = value; } }
+        internal bool m_bSendInteractionEvents { get { return m_bFireUserInteractiveEvent; } }
+
+        /// <summary>018's name (in the series joined from it) for ExecPropertyChanged(this, this, flags, info).</summary>
+        internal void amxoy(uint flags, string info) { ExecPropertyChanged(this, this, flags, info); }
 
         /// <summary>
         /// AxisY Index to assign view's y-axes to series.
@@ -639,7 +656,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
         UserInteractiveObject.InteractionState ILegendBoxItem.InteractionState
         {
-            get { return interactState; }
+            get { return m_eInteraction; }
         }
 
         bool ILegendBoxItem.HasWireframeEnabled
@@ -949,6 +966,25 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             {
                 return GetPoint((int)i);
             }
+        }
+
+        /// <summary>
+        /// Gets the data point coordinate in screen coordinate scale. (From 015's copy of this class;
+        /// PointLineSeriesBase calls it and the sample series override it.)
+        /// </summary>
+        /// <summary>Lock around changes of the points (from 015's copy of this class; the sample series take it).</summary>
+        [NonSerialized]
+        internal object m_lockPointsChanged = new object();
+
+        internal virtual ElvaRo.WinForms.Charting.PointDouble2D GetDataPoint(int index)
+        {
+            return new ElvaRo.WinForms.Charting.PointDouble2D(double.NaN, double.NaN);
+        }
+
+        /// <summary>Y value of point index; NaN in the base. (From 015's copy of this class.)</summary>
+        internal virtual double GetYValue(int index)
+        {
+            return double.NaN;
         }
 
         /// <summary>
@@ -1391,7 +1427,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             {
                 if (!m_bUserInteraction)
                 {
-                    interactState = InteractionState.Idle;
+                    m_eInteraction = InteractionState.Idle;
                 }
                 return false;
             }
@@ -1400,11 +1436,11 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
             // A press becomes a drag only after the pointer has moved more than 5 pixels in
             // Manhattan distance from the press point, and only if dragging is enabled.
-            if (!this.m_bDisableDragging && this.interactState == InteractionState.Selecting && type == UserInteractiveDeviceEventType.Moved)
+            if (!this.m_bDisableDragging && this.m_eInteraction == InteractionState.Selecting && type == UserInteractiveDeviceEventType.Moved)
             {
                 if (5 < Math.Abs(mouseX - mouseStartX) + Math.Abs(mouseY - mouseStartY))
                 {
-                    this.interactState = InteractionState.Drag;
+                    this.m_eInteraction = InteractionState.Drag;
                     SetItemDragStartPosition();
                     triggered = true;
                 }
@@ -1426,11 +1462,11 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                     {
                         if (m_bSendInteractionEvents && Math.Abs(mouseX - mouseStartX) + Math.Abs(mouseY - mouseStartY) <= 5)
                         {
-                            this.interactState = type == UserInteractiveDeviceEventType.ButtonClicked ? InteractionState.ClickSelect : InteractionState.DoubleClickSelect;
+                            this.m_eInteraction = type == UserInteractiveDeviceEventType.ButtonClicked ? InteractionState.ClickSelect : InteractionState.DoubleClickSelect;
                         }
                         else if (!m_bSendInteractionEvents)
                         {
-                            this.interactState = InteractionState.Idle;
+                            this.m_eInteraction = InteractionState.Idle;
                         }
                         triggered = true;
                     }
@@ -1439,9 +1475,9 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 case UserInteractiveDeviceEventType.ButtonUp:
                     // Ending a drag always produces Release, so handlers see the drop even when
                     // events are not sent.
-                    if (this.interactState == InteractionState.Drag)
+                    if (this.m_eInteraction == InteractionState.Drag)
                     {
-                        this.interactState = InteractionState.Release;
+                        this.m_eInteraction = InteractionState.Release;
                         triggered = true;
                     }
 
@@ -1449,11 +1485,11 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                     {
                         if (m_bSendInteractionEvents && Math.Abs(mouseX - mouseStartX) + Math.Abs(mouseY - mouseStartY) <= 5)
                         {
-                            this.interactState = InteractionState.Release;
+                            this.m_eInteraction = InteractionState.Release;
                         }
                         else if (!m_bSendInteractionEvents)
                         {
-                            this.interactState = InteractionState.Idle;
+                            this.m_eInteraction = InteractionState.Idle;
                         }
                         triggered = true;
                     }
@@ -1462,7 +1498,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
             // The change flag is set only here and is never cleared in this method, so the
             // consumer must reset it.
-            if (this.interactState != this.interactStateExit)
+            if (this.m_eInteraction != this.interactStateExit)
             {
                 this.interactStateChange = true;
             }
@@ -1803,7 +1839,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 // For example, i = 0 and j = 9 give ind = 4. Integer division rounds toward i, so
                 // once j - i is 1, ind equals i and the neighbour comparison below runs.
                 int ind = (i + j) / 2;
-                double val = listProxy.GetPointX(ind);
+                double val = listProxy.ycjiy(ind);
 
                 // A NaN at the midpoint cannot be compared with x, so the bracket is scanned from
                 // the left for the first real value and then from the right, moving the kept
@@ -1816,7 +1852,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
                     while (looksAtNaN && i < ind)
                     {
-                        val = listProxy.GetPointX(++i);
+                        val = listProxy.ycjiy(++i);
                         looksAtNaN = ChartTools.Any_NaN(val);
                         if (looksAtNaN == false)
                         {
@@ -1845,7 +1881,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
                     while (looksAtNaN && i < j)
                     {
-                        val = listProxy.GetPointX(--j);
+                        val = listProxy.ycjiy(--j);
                         looksAtNaN = ChartTools.Any_NaN(val);
                         if (looksAtNaN == false)
                         {
@@ -1866,7 +1902,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                         // Only NaN values were found between the bracket ends. If the scan from
                         // the left never moved and the saved right bound holds a real value, that
                         // bound is the best answer; otherwise -1 means no usable point.
-                        if (i == saveIndi && ChartTools.Any_NaN(listProxy.GetPointX(orig_j)) == false)
+                        if (i == saveIndi && ChartTools.Any_NaN(listProxy.ycjiy(orig_j)) == false)
                         {
                             return orig_j;
                         }
@@ -1886,7 +1922,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                         i = orig_i;
                         j = orig_j;
                         ind = i;
-                        val = listProxy.GetPointX(ind);
+                        val = listProxy.ycjiy(ind);
                     }
                     else
                     {
@@ -1925,19 +1961,19 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                     bool isNaN = ChartTools.Any_NaN(comparisionDelta);
                     if (isNaN)
                     {
-                        while (ChartTools.Any_NaN(listProxy.GetPointX(i)) && 0 <= i)
+                        while (ChartTools.Any_NaN(listProxy.ycjiy(i)) && 0 <= i)
                         {
                             i--;
                         }
 
-                        while (ChartTools.Any_NaN(listProxy.GetPointX(j)) && j < n)
+                        while (ChartTools.Any_NaN(listProxy.ycjiy(j)) && j < n)
                         {
                             ++j;
                         }
                     }
 
-                    before = listProxy.GetPointX(i);
-                    after = listProxy.GetPointX(j);
+                    before = listProxy.ycjiy(i);
+                    after = listProxy.ycjiy(j);
 
                     if (isNaN)
                     {

@@ -31,7 +31,7 @@ namespace ElvaRo.WinForms.Charting.Titles
         /// </summary>
         private void Initialize()
         {
-            ChartTools.AssignColor(ref natja, ColorRD.White, ref m_colorUI);
+            ChartTools.AssignColor(ref m_color, ColorRD.White, ref m_colorUI);
             m_dAngle = 90.0;
             CreateOffset();
         }
@@ -68,8 +68,8 @@ namespace ElvaRo.WinForms.Charting.Titles
             {
                 this.m_fontRef.Dispose();
             }
-            natjb = global::gtaxq.uwaha(gtaxp.mytni);
-            this.m_fontRef = ChartExtensions.ToFont(natjb, this);
+            m_font = global::gtaxq.uwaha(gtaxp.mytni);
+            this.m_fontRef = ChartExtensions.ToFont(m_font, this);
         }
 
         protected override void CreateShadow()

@@ -29,8 +29,8 @@ namespace ElvaRo.WinForms.Charting.Titles
         protected void OnDeserialized(StreamingContext context)
         {
             natzo = new global::gtaya(double.NaN, double.NaN);
-            m_border.natir = ChartExtensions.ColorToRD(m_border.m_color1UI);
-            m_border.natis = ChartExtensions.ColorToRD(m_border.m_color2UI);
+            m_border.m_color1 = ChartExtensions.ColorToRD(m_border.m_color1UI);
+            m_border.m_color2 = ChartExtensions.ColorToRD(m_border.m_color2UI);
             m_fill.m_color = ChartExtensions.ColorToRD(m_fill.m_colorUI);
             m_fill.m_colorGradient = ChartExtensions.ColorToRD(m_fill.m_colorGradientUI);
         }
@@ -102,8 +102,8 @@ namespace ElvaRo.WinForms.Charting.Titles
             this.m_border = new Border(this);
             this.m_border.m_style = BorderType.None;
             this.m_border.m_dWidth = 3.0;
-            ChartTools.AssignColor(ref this.m_border.natir, ColorRD.FromArgb(180, ColorRD.Silver), ref this.m_border.m_color1UI);
-            ChartTools.AssignColor(ref this.m_border.natis, ColorRD.FromArgb(180, ColorRD.Black), ref this.m_border.m_color2UI);
+            ChartTools.AssignColor(ref this.m_border.m_color1, ColorRD.FromArgb(180, ColorRD.Silver), ref this.m_border.m_color1UI);
+            ChartTools.AssignColor(ref this.m_border.m_color2, ColorRD.FromArgb(180, ColorRD.Black), ref this.m_border.m_color2UI);
         }
 
         /// <summary>
@@ -169,8 +169,8 @@ namespace ElvaRo.WinForms.Charting.Titles
             base.SetItemDragStartPosition();
             natkb = natjz;
             natkc = natka;
-            natzm = (int)(natzv.X + (natzv.Width / 2f)) - natjz;
-            natzn = (int)(natzv.Y + (natzv.Height / 2f)) - natka;
+            natzm = (int)(m_rectDraw.X + (m_rectDraw.Width / 2f)) - natjz;
+            natzn = (int)(m_rectDraw.Y + (m_rectDraw.Height / 2f)) - natka;
         }
 
         /// <summary>

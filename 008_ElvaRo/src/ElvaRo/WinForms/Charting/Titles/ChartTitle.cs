@@ -24,7 +24,7 @@ namespace ElvaRo.WinForms.Charting.Titles
 
         private void Initialize()
         {
-            ChartTools.AssignColor(ref natja, ChartExtensions.ColorToRD(DefaultColors.Title), ref m_colorUI);
+            ChartTools.AssignColor(ref m_color, ChartExtensions.ColorToRD(DefaultColors.Title), ref m_colorUI);
             // Horizontal text, unlike the axis and bar titles, which default to 90 degrees.
             m_dAngle = 0.0;
             CreateOffset();
@@ -55,14 +55,14 @@ namespace ElvaRo.WinForms.Charting.Titles
             {
                 this.m_fontRef.Dispose();
             }
-            natjb = global::gtaxq.uwaha(gtaxp.mytmm);
-            this.m_fontRef = ChartExtensions.ToFont(natjb, this);
+            m_font = global::gtaxq.uwaha(gtaxp.mytmm);
+            this.m_fontRef = ChartExtensions.ToFont(m_font, this);
         }
 
         protected override void CreateShadow()
         {
             base.CreateShadow();
-            ChartTools.AssignColor(ref this.m_shadow.natja, ChartExtensions.ColorToRD(DefaultColors.TitleShadow), ref this.m_shadow.m_colorUI);
+            ChartTools.AssignColor(ref this.m_shadow.m_color, ChartExtensions.ColorToRD(DefaultColors.TitleShadow), ref this.m_shadow.m_colorUI);
             this.m_shadow.m_style = TextShadowStyle.DropShadow;
             this.m_shadow.m_offset.m_iX = 1;
             this.m_shadow.m_offset.m_iY = 1;

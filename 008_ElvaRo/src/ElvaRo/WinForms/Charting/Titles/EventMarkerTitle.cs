@@ -26,9 +26,9 @@ namespace ElvaRo.WinForms.Charting.Titles
         internal EventMarkerTitle(IChartNode owner, global::gtaxp fontPreset) : base(owner, fontPreset)
         {
             // Builds the font from the natjb that the base constructor set up.
-            m_fontRef = ChartExtensions.ToFont(natjb, this);
+            m_fontRef = ChartExtensions.ToFont(m_font, this);
             // The text colour is derived from the base default colour through cwmxn.
-            ChartTools.AssignColor(ref natja, ChartExtensions.ToColorRD(natja), ref m_colorUI);
+            ChartTools.AssignColor(ref m_color, ChartExtensions.ToColorRD(m_color), ref m_colorUI);
         }
 
         protected override void CreateShadow()
@@ -47,8 +47,8 @@ namespace ElvaRo.WinForms.Charting.Titles
             this.m_strTitleText = text;
             this.m_enumVertAlign = vertAlign;
             this.m_enumHorizAlign = horizAlign;
-            this.natjb = ChartExtensions.ToFontInfo(font);
-            this.m_fontRef = ChartExtensions.ToFont(this.natjb, this);
+            this.m_font = ChartExtensions.ToFontInfo(font);
+            this.m_fontRef = ChartExtensions.ToFont(this.m_font, this);
             this.m_dAngle = angle;
             if ((this.m_shadow != null) && !ReferenceEquals(this.m_shadow, shadow))
             {
@@ -56,7 +56,7 @@ namespace ElvaRo.WinForms.Charting.Titles
             }
             this.m_shadow = shadow;
             this.m_iDistance = distance;
-            ChartTools.AssignColor(ref this.natja, ChartExtensions.ColorToRD(color), ref this.m_colorUI);
+            ChartTools.AssignColor(ref this.m_color, ChartExtensions.ColorToRD(color), ref this.m_colorUI);
         }
 
         [Description("Vertical alignment.")]

@@ -106,7 +106,7 @@ namespace ElvaRo.WinForms.Charting.Views
                 // Title hover uses the holder's current mouse coordinate as the press point, so
                 // both points given to the rectangle test are the live position.
                 if (legendBox.m_bHighlightSeriesWhenMouseOverTitle
-                    && IsMouseInsideRectangle(iX, iY, new PointInt((int)view.m_Holder.m_pnMouseCoord.X, (int)view.m_Holder.m_pnMouseCoord.Y), m_rectTitle))
+                    && IsMouseInsideRectangle(iX, iY, new PointInt((int)view.m_Chart.m_pnMouseCoord.X, (int)view.m_Chart.m_pnMouseCoord.Y), m_rectTitle))
                 {
                     // Found.
                     view.m_mouseInteraction.ActiveLegendBox = legendBox;

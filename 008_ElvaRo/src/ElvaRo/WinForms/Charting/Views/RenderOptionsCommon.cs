@@ -84,7 +84,7 @@ namespace ElvaRo.WinForms.Charting.Views
             uint uiOldLevel = this.m_uiAntiAliasLevel;
             // Levels 0 and 1 both mean no anti-aliasing, so 0 is stored as 1.
             if (uiAALevel <= 0) uiAALevel = 1;
-            if (this.m_Holder == null || this.m_Holder.m_viewXY == null || this.m_Holder.m_rd == null)
+            if (this.m_Chart == null || this.m_Chart.m_viewXY == null || this.m_Chart.m_rd == null)
             {
                 this.m_uiAntiAliasLevel = uiAALevel;
                 this.m_bRenderOptionsAlreadySetToDevice = false;
@@ -96,12 +96,12 @@ namespace ElvaRo.WinForms.Charting.Views
 				// Changing the AA level needs a full chart reset with rendering paused around it.
 				// The renderer gets the field by ref, so it can write back the level it actually
 				// used.
-				if (uiOldLevel != this.m_uiAntiAliasLevel && this.m_Holder.IsOperational(false) && this.m_Holder.m_rd != null)
+				if (uiOldLevel != this.m_uiAntiAliasLevel && this.m_Chart.IsOperational(false) && this.m_Chart.m_rd != null)
 				{
-					this.m_Holder.PauseRendering(true);
-					this.m_Holder.ResetChart(ChartResetType.Full);
-					this.m_Holder.m_rd.SetAALevel(ref this.m_uiAntiAliasLevel);
-					this.m_Holder.ResumeRendering();
+					this.m_Chart.PauseRendering(true);
+					this.m_Chart.ResetChart(ChartResetType.Full);
+					this.m_Chart.m_rd.SetAALevel(ref this.m_uiAntiAliasLevel);
+					this.m_Chart.ResumeRendering();
 				}
             }
         }
@@ -111,18 +111,18 @@ namespace ElvaRo.WinForms.Charting.Views
             if (this.m_LineAAType2D != lineAAType || bForce)
             {
                 this.m_LineAAType2D = lineAAType;
-                if (this.m_Holder == null || this.m_Holder.m_rd == null)
+                if (this.m_Chart == null || this.m_Chart.m_rd == null)
                 {
                     this.m_bRenderOptionsAlreadySetToDevice = false;
                     return;
                 }
                 // QLAA is only pushed to a version 11 device, and only when the active view is 2D;
                 // a 3D view uses the 3D setting instead.
-                if (this.m_Holder.m_activeView is View2D && this.m_Holder.m_rd != null && this.m_Holder.m_rd.GetDeviceVersion() == 11)
+                if (this.m_Chart.m_activeView is View2D && this.m_Chart.m_rd != null && this.m_Chart.m_rd.GetDeviceVersion() == 11)
                 {
-                    (this.m_Holder.m_rd as RendererDX11).QLAA = this.m_LineAAType2D == LineAntiAliasingType.QLAA;
+                    (this.m_Chart.m_rd as RendererDX11).QLAA = this.m_LineAAType2D == LineAntiAliasingType.QLAA;
                     // ResumeRendering is called here with no matching pause in this method.
-                    this.m_Holder.ResumeRendering();
+                    this.m_Chart.ResumeRendering();
                 }
             }
         }
@@ -132,15 +132,15 @@ namespace ElvaRo.WinForms.Charting.Views
             if (this.m_LineAAType3D != lineAAType || bForce)
             {
                 this.m_LineAAType3D = lineAAType;
-                if (this.m_Holder == null || this.m_Holder.m_rd == null)
+                if (this.m_Chart == null || this.m_Chart.m_rd == null)
                 {
                     this.m_bRenderOptionsAlreadySetToDevice = false;
                     return;
                 }
-                if (!(this.m_Holder.m_activeView is View2D) && this.m_Holder.m_rd != null && this.m_Holder.m_rd.GetDeviceVersion() == 11)
+                if (!(this.m_Chart.m_activeView is View2D) && this.m_Chart.m_rd != null && this.m_Chart.m_rd.GetDeviceVersion() == 11)
                 {
-                    (this.m_Holder.m_rd as RendererDX11).QLAA = this.m_LineAAType3D == LineAntiAliasingType.QLAA;
-                    this.m_Holder.ResumeRendering();
+                    (this.m_Chart.m_rd as RendererDX11).QLAA = this.m_LineAAType3D == LineAntiAliasingType.QLAA;
+                    this.m_Chart.ResumeRendering();
                 }
             }
         }
@@ -150,15 +150,15 @@ namespace ElvaRo.WinForms.Charting.Views
             if (this.m_LineOffset != lineOffset || bForce)
             {
                 this.m_LineOffset = lineOffset;
-                if (this.m_Holder == null || this.m_Holder.m_rd == null)
+                if (this.m_Chart == null || this.m_Chart.m_rd == null)
                 {
                     this.m_bRenderOptionsAlreadySetToDevice = false;
                     return;
                 }
-                if (this.m_Holder.m_rd is RendererDX11)
+                if (this.m_Chart.m_rd is RendererDX11)
                 {
-                    (this.m_Holder.m_rd as RendererDX11).LineOffset = this.m_LineOffset.ToPointFloatRD();
-                    this.m_Holder.ResumeRendering();
+                    (this.m_Chart.m_rd as RendererDX11).LineOffset = this.m_LineOffset.ToPointFloatRD();
+                    this.m_Chart.ResumeRendering();
                 }
             }
         }
@@ -171,16 +171,16 @@ namespace ElvaRo.WinForms.Charting.Views
         {
             bool bOldVSync = this.m_bVSync;
             this.m_bVSync = bVSync;
-            if (this.m_Holder == null || this.m_Holder.m_viewXY == null || this.m_Holder.m_rd == null)
+            if (this.m_Chart == null || this.m_Chart.m_viewXY == null || this.m_Chart.m_rd == null)
             {
                 this.m_bRenderOptionsAlreadySetToDevice = false;
                 return;
             }
             if (bOldVSync != this.m_bVSync)
             {
-                this.m_Holder.SuspendRendering();
-                this.m_Holder.m_rd.SetVSync(this.m_bVSync);
-                this.m_Holder.ResumeRendering();
+                this.m_Chart.SuspendRendering();
+                this.m_Chart.m_rd.SetVSync(this.m_bVSync);
+                this.m_Chart.ResumeRendering();
             }
         }
 
@@ -188,7 +188,7 @@ namespace ElvaRo.WinForms.Charting.Views
         {
             FontsRenderingQuality oldQuality = this.m_fontsQuality;
             this.m_fontsQuality = fontsQuality;
-            if (this.m_Holder == null || this.m_Holder.m_viewXY == null || this.m_Holder.m_rd == null)
+            if (this.m_Chart == null || this.m_Chart.m_viewXY == null || this.m_Chart.m_rd == null)
             {
                 this.m_bRenderOptionsAlreadySetToDevice = false;
                 return;
@@ -198,13 +198,13 @@ namespace ElvaRo.WinForms.Charting.Views
                 // A font quality change is followed by a full repaint. The reflection walk below
                 // is used for its side effect of emptying cached title rectangles, so titles are
                 // measured again; the collected list is then thrown away.
-                this.m_Holder.HighqualityFontConflictCheck();
-                this.m_Holder.m_rd.SetFontRenderQuality((FontsRenderQualityRD)this.m_fontsQuality);
+                this.m_Chart.HighqualityFontConflictCheck();
+                this.m_Chart.m_rd.SetFontRenderQuality((FontsRenderQualityRD)this.m_fontsQuality);
                 // Initial capacity of 100000 entries, reserved before the node tree is walked.
                 List<object> container = new List<object>(100000);
-                GetDisposableObjects(this.m_Holder, container);
+                GetDisposableObjects(this.m_Chart, container);
                 container.Clear();
-                this.m_Holder.FullRepaint();
+                this.m_Chart.FullRepaint();
             }
         }
 
@@ -224,7 +224,7 @@ namespace ElvaRo.WinForms.Charting.Views
         {
             bool bOldValue = this.m_bForceDeviceCreateOnResize;
             this.m_bForceDeviceCreateOnResize = bForceDeviceCreate;
-            if (this.m_Holder == null || this.m_Holder.m_viewXY == null || this.m_Holder.m_rd == null)
+            if (this.m_Chart == null || this.m_Chart.m_viewXY == null || this.m_Chart.m_rd == null)
             {
                 this.m_bRenderOptionsAlreadySetToDevice = false;
                 return;
@@ -232,13 +232,13 @@ namespace ElvaRo.WinForms.Charting.Views
             bool bUpdate = false;
             // A device reset is flagged when the value differs from the renderer's current state
             // or from the previous value.
-            if (this.m_bForceDeviceCreateOnResize != this.m_Holder.m_rd.IsResizeByRecreateEnabled() || bOldValue != this.m_bForceDeviceCreateOnResize)
+            if (this.m_bForceDeviceCreateOnResize != this.m_Chart.m_rd.IsResizeByRecreateEnabled() || bOldValue != this.m_bForceDeviceCreateOnResize)
             {
-                this.m_Holder.m_bDeviceResetRequired = true;
+                this.m_Chart.m_bDeviceResetRequired = true;
                 bUpdate = true;
             }
             if (bUpdate)
-                this.m_Holder.ResumeRendering();
+                this.m_Chart.ResumeRendering();
             // Unlike the other setters, this marks the options as applied even when no update was
             // needed.
             this.m_bRenderOptionsAlreadySetToDevice = true;
@@ -359,7 +359,7 @@ namespace ElvaRo.WinForms.Charting.Views
             // Asks for a device to be created only when headless mode is requested, a holder
             // exists and the device type is not None; evaluation stops at the first false
             // condition.
-            return m_bHeadlessMode && m_Holder != null && m_deviceType != RendererDeviceType.None && m_Holder.InitializeRenderingDevice(false);
+            return m_bHeadlessMode && m_Chart != null && m_deviceType != RendererDeviceType.None && m_Chart.InitializeRenderingDevice(false);
         }
         #endregion
 
@@ -381,28 +381,28 @@ namespace ElvaRo.WinForms.Charting.Views
 
             if (this.m_bRenderOptionsAlreadySetToDevice == false)
             {
-                if (m_Holder != null && m_Holder.m_rd != null)
+                if (m_Chart != null && m_Chart.m_rd != null)
                 {
                     bool deviceResetRequired = false;
 
                     #region Important: Set only values that are different.
                     // Changing or rechecking some of these makes the device to be reset, which is slow.
-                    bool forceDeviceCreateOnResize = m_Holder.m_rd.IsResizeByRecreateEnabled();
+                    bool forceDeviceCreateOnResize = m_Chart.m_rd.IsResizeByRecreateEnabled();
 
                     // Checks are ordered so the first mismatch is enough; any of them means the
                     // device has to be reset, which then applies all of them together.
-                    if (!m_deviceType.IsSameDeviceGeneration(m_Holder.m_deviceType))
+                    if (!m_deviceType.IsSameDeviceGeneration(m_Chart.m_deviceType))
                         deviceResetRequired = true;
-                    else if (m_Holder.m_rd.GetAALevel() != m_uiAntiAliasLevel)
+                    else if (m_Chart.m_rd.GetAALevel() != m_uiAntiAliasLevel)
                         deviceResetRequired = true;
-                    else if ((int)m_Holder.m_rd.GetFontRenderQuality() != (int)m_fontsQuality)
+                    else if ((int)m_Chart.m_rd.GetFontRenderQuality() != (int)m_fontsQuality)
                         deviceResetRequired = true;
                     else if (this.m_bForceDeviceCreateOnResize != forceDeviceCreateOnResize)
                         deviceResetRequired = true;
 
                     if (deviceResetRequired)
                     {
-                        m_Holder.m_bDeviceResetRequired = true;
+                        m_Chart.m_bDeviceResetRequired = true;
                         bNewFields = true;
                     }
                     else
@@ -410,9 +410,9 @@ namespace ElvaRo.WinForms.Charting.Views
                         // V-sync and line settings can change without a reset, so they are only
                         // renewed when no reset is pending. bForce applies them even when the
                         // stored value seems unchanged.
-                        if (m_Holder.m_rd.GetVSync() != m_bVSync)
+                        if (m_Chart.m_rd.GetVSync() != m_bVSync)
                         {
-                            m_Holder.m_rd.SetVSync(m_bVSync);
+                            m_Chart.m_rd.SetVSync(m_bVSync);
                             if (!deviceResetRequired)
                                 bNewFields = true;
                         }
@@ -429,7 +429,7 @@ namespace ElvaRo.WinForms.Charting.Views
                     // stored values.
                     this.m_bRenderOptionsAlreadySetToDevice = true;
                 }
-                else if (m_Holder != null)
+                else if (m_Chart != null)
                     EnableHeadlessMode();
             }
             return bNewFields;
@@ -572,7 +572,7 @@ namespace ElvaRo.WinForms.Charting.Views
             set
             {
                 this.m_bHeadlessMode = value;
-                this.m_Holder?.SetHeadlessMode(value);
+                this.m_Chart?.SetHeadlessMode(value);
                 EnableHeadlessMode();
                 OnPropertyChanged(this, this, 0u, "");
             }
@@ -589,10 +589,10 @@ namespace ElvaRo.WinForms.Charting.Views
                 if (m_deviceType != value)
                 {
                     m_deviceType = value;
-                    if (m_Holder != null)
+                    if (m_Chart != null)
                     {
-                        m_Holder.m_bDeviceResetRequired = true;
-                        m_Holder.FullRepaint();
+                        m_Chart.m_bDeviceResetRequired = true;
+                        m_Chart.FullRepaint();
                     }
                 }
             }
@@ -617,10 +617,10 @@ namespace ElvaRo.WinForms.Charting.Views
 				if (this.m_gpuPreference != value)
 				{
 					this.m_gpuPreference = value;
-					if (this.m_Holder != null)
+					if (this.m_Chart != null)
 					{
-						this.m_Holder.m_bDeviceResetRequired = true;
-						this.m_Holder.FullRepaint();
+						this.m_Chart.m_bDeviceResetRequired = true;
+						this.m_Chart.FullRepaint();
 					}
 				}
             }

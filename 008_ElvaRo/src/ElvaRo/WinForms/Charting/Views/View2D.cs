@@ -216,16 +216,16 @@ namespace ElvaRo.WinForms.Charting.Views
 			{
 				// Without a usable amtbt only the origin is known, so the rectangle keeps zero
 				// size.
-				if ( gtawl.amwhn( amtbt, false ) )
+				if ( gtawl.amwhn( m_Chart, false ) )
 				{
 					// Margins are divided by the scale factors for DIPs, e.g. a left margin of 60
 					// with factor 1.5 gives X = 40. Values are truncated to whole units.
-					rect.X = (int)( m_iMarginLeft / amtbt.amxbu );
-					rect.Y = (int)( m_iMarginTop / amtbt.dpi_y );
+					rect.X = (int)( m_iMarginLeft / m_Chart.amxbu );
+					rect.Y = (int)( m_iMarginTop / m_Chart.dpi_y );
                     // Size is the client extent minus both margins, clamped at zero when the
                     // margins exceed it.
-                    rect.Height =  Math.Max( (int)((amtbt.amwzc - m_iMarginTop - m_iMarginBottom) / amtbt.dpi_y), 0 );
-					rect.Width =  Math.Max( (int)((amtbt.amwzb - m_iMarginLeft - m_iMarginRight) / amtbt.amxbu), 0 );                    
+                    rect.Height =  Math.Max( (int)((m_Chart.amwzc - m_iMarginTop - m_iMarginBottom) / m_Chart.dpi_y), 0 );
+					rect.Width =  Math.Max( (int)((m_Chart.amwzb - m_iMarginLeft - m_iMarginRight) / m_Chart.amxbu), 0 );                    
 				}
 				else
 				{
@@ -237,10 +237,10 @@ namespace ElvaRo.WinForms.Charting.Views
 			{
 				rect.X = m_iMarginLeft;
 				rect.Y = m_iMarginTop;
-				if ( gtawl.amwhn( amtbt, false ) )
+				if ( gtawl.amwhn( m_Chart, false ) )
 				{
-                    rect.Height =  Math.Max( amtbt.amwzc - m_iMarginTop - m_iMarginBottom, 0 );
-					rect.Width =  Math.Max( amtbt.amwzb - m_iMarginLeft - m_iMarginRight, 0 );                    
+                    rect.Height =  Math.Max( m_Chart.amwzc - m_iMarginTop - m_iMarginBottom, 0 );
+					rect.Width =  Math.Max( m_Chart.amwzb - m_iMarginLeft - m_iMarginRight, 0 );                    
 				}
 			}
 			return rect;
@@ -255,10 +255,10 @@ namespace ElvaRo.WinForms.Charting.Views
 
 			rc.X = m_iMarginLeft;
 			rc.Y = m_iMarginTop;
-			if ( gtawl.amwhn( amtbt, false ) )
+			if ( gtawl.amwhn( m_Chart, false ) )
 			{
-                rc.Height =  Math.Max( amtbt.amwzc - m_iMarginTop - m_iMarginBottom, 0 );
-				rc.Width =  Math.Max( amtbt.amwzb - m_iMarginLeft - m_iMarginRight, 0 );                
+                rc.Height =  Math.Max( m_Chart.amwzc - m_iMarginTop - m_iMarginBottom, 0 );
+				rc.Width =  Math.Max( m_Chart.amwzb - m_iMarginLeft - m_iMarginRight, 0 );                
 			}
 
 			return rc;

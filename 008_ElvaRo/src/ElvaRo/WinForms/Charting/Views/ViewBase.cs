@@ -1471,7 +1471,7 @@ namespace ElvaRo.WinForms.Charting.Views
 
             if (!bHandled)
             {
-                legendBox.HandleDeviceEvent(eventArguments, eventType, InteractionSource.View, true, bIsOutsideGraphArea, false);
+                legendBox.ProcessUserInteraction(eventArguments, eventType, gtaws.apoit, true, bIsOutsideGraphArea, false);
                 if (legendBox.m_enumCurInteraction != UserInteractiveObject.InteractionState.Idle)
                 {
                     this.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.Item = legendBox;
@@ -1655,7 +1655,7 @@ namespace ElvaRo.WinForms.Charting.Views
 
                     if (hscrollBar.m_bUserInteraction)
                     {
-                        hscrollBar.HandleDeviceEvent(eventArguments, eventType, InteractionSource.View, true, bIsOutsideGraphArea, false);
+                        hscrollBar.ProcessUserInteraction(eventArguments, eventType, gtaws.apoit, true, bIsOutsideGraphArea, false);
                         if (hscrollBar.m_enumCurInteraction != UserInteractiveObject.InteractionState.Idle)
                         {
                             this.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.Item = hscrollBar;
@@ -1675,7 +1675,7 @@ namespace ElvaRo.WinForms.Charting.Views
             bool bHandled = false;
             if (legendBox.m_horizontalScrollBar != null && legendBox.m_horizontalScrollBar.m_bUserInteraction)
             {
-                legendBox.m_horizontalScrollBar.HandleDeviceEvent(eventArguments, eventType, InteractionSource.View, true, bIsOutsideGraphArea, false);
+                legendBox.m_horizontalScrollBar.ProcessUserInteraction(eventArguments, eventType, gtaws.apoit, true, bIsOutsideGraphArea, false);
                 if (legendBox.m_horizontalScrollBar.m_enumCurInteraction != UserInteractiveObject.InteractionState.Idle)
                 {
                     this.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.Item = legendBox.m_horizontalScrollBar;
@@ -1694,7 +1694,7 @@ namespace ElvaRo.WinForms.Charting.Views
             {
                 if (legendBox.m_verticalScrollBar.m_bUserInteraction)
                 {
-                    legendBox.m_verticalScrollBar.HandleDeviceEvent(eventArguments, eventType, InteractionSource.View, true, bIsOutsideGraphArea, false);
+                    legendBox.m_verticalScrollBar.ProcessUserInteraction(eventArguments, eventType, gtaws.apoit, true, bIsOutsideGraphArea, false);
                     if (legendBox.m_verticalScrollBar.m_enumCurInteraction != UserInteractiveObject.InteractionState.Idle)
                     {
                         this.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.Item = legendBox.m_verticalScrollBar;
@@ -1732,7 +1732,7 @@ namespace ElvaRo.WinForms.Charting.Views
 
                     if (vscrollBar.m_bUserInteraction)
                     {
-                        vscrollBar.HandleDeviceEvent(eventArguments, eventType, InteractionSource.View, true, bIsOutsideGraphArea, false);
+                        vscrollBar.ProcessUserInteraction(eventArguments, eventType, gtaws.apoit, true, bIsOutsideGraphArea, false);
                         if (vscrollBar.m_enumCurInteraction != UserInteractiveObject.InteractionState.Idle)
                         {
                             this.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.Item = vscrollBar;
@@ -1775,7 +1775,7 @@ namespace ElvaRo.WinForms.Charting.Views
                 bIsOutsideGraphArea = false;
             }
 
-            item.HandleDeviceEvent(eventArguments, UserInteractiveDeviceEventType.Moved, InteractionSource.View, true, bIsOutsideGraphArea, false);
+            item.ProcessUserInteraction(eventArguments, UserInteractiveDeviceEventType.Moved, gtaws.apoit, true, bIsOutsideGraphArea, false);
 
             if (item.m_enumCurInteraction == UserInteractiveObject.InteractionState.IdleOver ||
                 item.m_enumCurInteraction == UserInteractiveObject.InteractionState.Drag ||
@@ -1831,7 +1831,7 @@ namespace ElvaRo.WinForms.Charting.Views
                 bIsOutsideGraphArea = false;
             }
 
-            item.HandleDeviceEvent(eventArguments, UserInteractiveDeviceEventType.ButtonDown, InteractionSource.View, true, bIsOutsideGraphArea, false);
+            item.ProcessUserInteraction(eventArguments, UserInteractiveDeviceEventType.ButtonDown, gtaws.apoit, true, bIsOutsideGraphArea, false);
 
             if (item.m_enumCurInteraction != UserInteractiveObject.InteractionState.Idle)
             {
@@ -1953,7 +1953,7 @@ namespace ElvaRo.WinForms.Charting.Views
                 // The exit flag is set when this item is the captured object, even if it does not
                 // handle the event.
                 bExit = bExit | this.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.Item == (object)item;
-                if (item.HandleDeviceEvent(eventArguments, eventType, InteractionSource.View, false, bIsOutsideGraphArea, false))
+                if (item.ProcessUserInteraction(eventArguments, eventType, gtaws.apoit, false, bIsOutsideGraphArea, false))
                 {
                     if (!interactedObjectFirst)
                         SetInteractiveObjectToIdle(item);

@@ -136,9 +136,9 @@ namespace ElvaRo.WPF.Charting.Annotations
         {
 
             // Automatically remove from owner?
-            if (this.m_bActive && this.m_owner != null && this.m_owner.Chart != null && this.m_owner.Chart.m_view3D.m_listAnnotations != null)
+            if (this.m_bActive && this.m_Parent != null && this.m_Parent.Chart != null && this.m_Parent.Chart.m_view3D.m_listAnnotations != null)
             {
-                this.m_owner.Chart.m_view3D.m_listAnnotations.Remove((Annotation3D)sender);
+                this.m_Parent.Chart.m_view3D.m_listAnnotations.Remove((Annotation3D)sender);
             }
         }
 
@@ -149,10 +149,10 @@ namespace ElvaRo.WPF.Charting.Annotations
         /// </summary>
         protected virtual void UpdateAxesFromOwner()
         {
-            if (this.m_owner == null)
+            if (this.m_Parent == null)
                 return;
 
-            View3D view = this.m_owner as View3D;
+            View3D view = this.m_Parent as View3D;
 
             if (m_xAxisBinding == Axis3DBinding.Primary)
                 xAxis = view.m_XAxisPrimary3D;
@@ -177,7 +177,7 @@ namespace ElvaRo.WPF.Charting.Annotations
         {
             get
             {
-                return this.m_owner as View3D;
+                return this.m_Parent as View3D;
             }
         }
 
@@ -185,11 +185,11 @@ namespace ElvaRo.WPF.Charting.Annotations
         /// In axis-value mode the target moves on a camera-facing plane through its current
         /// position. In screen mode it takes the mouse position directly.
         /// </summary>
-        protected override void MoveTargetLocationByUser(float x, float y, PointFloat vDownLocationFromTargetRenderCenter)
+        protected override void MoveTargetLocationByUser(float x, float y, ElvaRo.WPF.Charting.PointFloat vDownLocationFromTargetRenderCenter)
         {
             if (m_targetCoordSystem == AnnotationTargetCoordinates.AxisValues)
             {
-                View3D view = this.m_owner as View3D;
+                View3D view = this.m_Parent as View3D;
                 if (CheckIfInvalidRefAndComplain(view))
                     return;
 
@@ -277,7 +277,7 @@ namespace ElvaRo.WPF.Charting.Annotations
 
             // The direction normalized above is replaced a few lines below, so only the direction
             // of the current ray affects the move.
-            View3D view = this.m_owner as View3D;
+            View3D view = this.m_Parent as View3D;
             if (CheckIfInvalidRefAndComplain(view))
                 return;
 
@@ -330,7 +330,7 @@ namespace ElvaRo.WPF.Charting.Annotations
         /// </summary>
         internal override void UpdateLinkLineData()
         {
-            View3D view = this.m_owner as View3D;
+            View3D view = this.m_Parent as View3D;
 
             // Get prev 3d screen coords of target
             float prevX = (float)xAxis.ValueToPixel(m_pnTargetAxisValues.m_dX, view.m_dimensions.m_dWidth);
@@ -375,10 +375,10 @@ namespace ElvaRo.WPF.Charting.Annotations
 
             if (m_targetCoordSystem == AnnotationTargetCoordinates.AxisValues)
             {
-                if (this.m_owner == null)
+                if (this.m_Parent == null)
                     return new PointFloat(0, 0);
 
-                View3D view = this.m_owner as View3D;
+                View3D view = this.m_Parent as View3D;
 
                 // Get prev 3d screen coords of target
                 float prevX = (float)xAxis.ValueToPixel(m_pnTargetAxisValues.m_dX, view.m_dimensions.m_dWidth);
@@ -405,7 +405,7 @@ namespace ElvaRo.WPF.Charting.Annotations
             pntLocationScreenCoord.X = 0;
             pntLocationScreenCoord.Y = 0;
 
-            if (this.m_owner == null)
+            if (this.m_Parent == null)
             {
                 PointFloat pntFail = new PointFloat();
                 return pntFail;
@@ -414,9 +414,9 @@ namespace ElvaRo.WPF.Charting.Annotations
             // Convert from axis values to screen pixels
             if (this.m_locationCoordSystem == CoordinateSystem.AxisValues)
             {
-                if (this.m_owner is View3DBase)
+                if (this.m_Parent is View3DBase)
                 {
-                    View3DBase view = this.m_owner as View3DBase;
+                    View3DBase view = this.m_Parent as View3DBase;
 
                     float x1 = (float)xAxis.ValueToPixel(this.m_locationAxisValues.X, view.m_dimensions.m_dWidth);
                     float y1 = (float)yAxis.ValueToPixel(this.m_locationAxisValues.Y, view.m_dimensions.m_dHeight);
@@ -553,7 +553,7 @@ namespace ElvaRo.WPF.Charting.Annotations
 
                 // Without an owner only the binding is stored. The axis is resolved later, when
                 // SetOwner runs.
-                View3D view = this.m_owner as View3D;
+                View3D view = this.m_Parent as View3D;
                 if (view != null)
                 {
                     if (m_xAxisBinding == Axis3DBinding.Primary)
@@ -578,7 +578,7 @@ namespace ElvaRo.WPF.Charting.Annotations
             {
                 this.m_yAxisBinding = value;
 
-                View3D view = this.m_owner as View3D;
+                View3D view = this.m_Parent as View3D;
                 if (view != null)
                 {
                     if (m_yAxisBinding == Axis3DBinding.Primary)
@@ -604,7 +604,7 @@ namespace ElvaRo.WPF.Charting.Annotations
             {
                 this.m_zAxisBinding = value;
 
-                View3D view = this.m_owner as View3D;
+                View3D view = this.m_Parent as View3D;
                 if (view != null)
                 {
                     if (m_zAxisBinding == Axis3DBinding.Primary)

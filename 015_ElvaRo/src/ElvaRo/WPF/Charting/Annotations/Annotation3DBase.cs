@@ -377,7 +377,7 @@ namespace ElvaRo.WPF.Charting.Annotations
 
         internal void UpdateRenderData()
         {
-            if (null == m_owner)
+            if (null == m_Parent)
                 return;
 
             // The -1 arguments mean no explicit X/Y value is supplied; the crosshair is built
@@ -604,7 +604,7 @@ namespace ElvaRo.WPF.Charting.Annotations
                 arg.AngleValueMin = dAngleSelectedObjectMin;
                 arg.Annotation = this;
                 arg.CancelRendering = cancel;
-                arg.NewSize = new SizeFloat(fNewWidth, fNewHeight);
+                arg.NewSize = new ElvaRo.WPF.Charting.SizeFloat(fNewWidth, fNewHeight);
                 arg.OldSize = SizeTools.FromSizeFloat( sizeSelectedObject);
                 arg.RadiusValueMax = dRadiusSelectedObjectMax;
                 arg.RadiusValueMin = dRadiusSelectedObjectMin;
@@ -650,7 +650,7 @@ namespace ElvaRo.WPF.Charting.Annotations
             m_pnOldTargetAxisValues.m_dZ = m_pnTargetAxisValues.m_dZ;
         }
 
-        protected override void MoveValueLocationByUser(float x, float y, PointFloat pnRenderLocationCoordOnMouseDown)
+        protected override void MoveValueLocationByUser(float x, float y, ElvaRo.WPF.Charting.PointFloat pnRenderLocationCoordOnMouseDown)
         {
             double dAxisRange = 1;
 
@@ -682,9 +682,9 @@ namespace ElvaRo.WPF.Charting.Annotations
 
             // Only the first owner is stored here; a later SetOwner call does not replace an
             // existing m_owner.
-            if (null == m_owner)
+            if (null == m_Parent)
             {
-                m_owner = iOwner as View3DBase;
+                m_Parent = iOwner as View3DBase;
                 bDirty = true;
             }
 

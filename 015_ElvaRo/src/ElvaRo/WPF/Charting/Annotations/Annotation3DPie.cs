@@ -138,7 +138,7 @@ namespace ElvaRo.WPF.Charting.Annotations
                 false, false, true);
         }
 
-        protected override void MoveTargetLocationByUser(float x, float y, PointFloat vButtonDownFromTargetRenderCenter)
+        protected override void MoveTargetLocationByUser(float x, float y, ElvaRo.WPF.Charting.PointFloat vButtonDownFromTargetRenderCenter)
         {
             if (m_targetCoordSystem == AnnotationTargetCoordinates.AxisValues)
             {

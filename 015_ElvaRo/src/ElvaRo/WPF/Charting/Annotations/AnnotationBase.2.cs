@@ -25,6 +25,7 @@ namespace ElvaRo.WPF.Charting.Annotations
     // The engine-side point and size types, as the 016 pieces were written against them.
     using PointFloat = ElvaRo.RenderingDefinitions.PointFloat;
     using SizeFloat = ElvaRo.RenderingDefinitions.SizeFloat;
+    using ArrowStyle = ElvaRo.RenderingDefinitions.ArrowStyle;
 	/// <summary>
 	/// Annotation base class.
 	/// </summary>
@@ -405,7 +406,7 @@ namespace ElvaRo.WPF.Charting.Annotations
 				m_iRowCount = distinctDrawCount = m_sRowStrings.Length;
 			}
 			
-			m_fRowHeight = LegendBoxRenderingSpecsBase.TextHeight(font, m_Chart.m_measureString);
+			m_fRowHeight = LegendBoxRenderingSpecsBase.TextHeight(font, m_Chart.rbjbe);
 			if (distinctDrawCount == 1)
 			{
 				m_fRowWidths = new float[] { m_rectTextMeasured.Width };
@@ -427,7 +428,7 @@ namespace ElvaRo.WPF.Charting.Annotations
 						}
 						else
 						{
-							RectangleRD rectObtToStr = m_Chart.m_measureString(row, font);
+							RectangleRD rectObtToStr = m_Chart.rbjbe(row, font);
 							m_fRowWidths[rowIdx] = rectObtToStr.Width;
 							m_rectTextMeasured.Width = Math.Max(m_rectTextMeasured.Width, rectObtToStr.Width);
 						}
@@ -478,7 +479,7 @@ namespace ElvaRo.WPF.Charting.Annotations
 				    (LinePattern)m_lineStyleArrow.m_enumPattern,
 				    m_lineStyleArrow.m_iPatternScale,
 				    (LineAntialias)m_lineStyleArrow.m_enumAntiAliasing,
-				    m_lineStyleArrow.m_enumJointMitering,
+				    m_lineStyleArrow.m_dashStyle,
 				    m_lineStyleArrow.m_color.ToArgb(),
 				    (ArrowStyle)m_arrowStyleBegin,
 				    (ArrowStyle)m_arrowStyleEnd,

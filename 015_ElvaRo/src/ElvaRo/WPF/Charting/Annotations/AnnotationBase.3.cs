@@ -133,9 +133,9 @@ namespace ElvaRo.WPF.Charting.Annotations
                         if (bArrow1 || bArrow2 || bArrow3 || bArrow4)
                         {
                             //make 'mouth'
-                            PointFloat pn25 = ChartTools.SolvePointBetweenPoints(pnArrow1Cross, pnArrow2Cross, 0.25f);
-                            PointFloat pn50 = ChartTools.SolvePointBetweenPoints(pnArrow1Cross, pnArrow2Cross, 0.5f);
-                            PointFloat pn75 = ChartTools.SolvePointBetweenPoints(pnArrow1Cross, pnArrow2Cross, 0.75f);
+                            PointFloat pn25 = ChartTools.SolvePointBetweenPointsSimple(pnArrow1Cross, pnArrow2Cross, 0.25f);
+                            PointFloat pn50 = ChartTools.SolvePointBetweenPointsSimple(pnArrow1Cross, pnArrow2Cross, 0.5f);
+                            PointFloat pn75 = ChartTools.SolvePointBetweenPointsSimple(pnArrow1Cross, pnArrow2Cross, 0.75f);
 
                             //calc distances from target coord.
                             float f25 = (pnRenderTargetCoord.X - pn25.X) * (pnRenderTargetCoord.X - pn25.X) + (pnRenderTargetCoord.Y - pn25.Y) * (pnRenderTargetCoord.Y - pn25.Y);
@@ -275,7 +275,7 @@ namespace ElvaRo.WPF.Charting.Annotations
                             m_lineStyleBorder.m_iPatternScale,
                             (LineAntialias)m_lineStyleBorder.m_enumAntiAliasing,
                             m_lineStyleBorder.m_color.ToArgb(),
-                            m_lineStyleBorder.m_enumJointMitering,
+                            m_lineStyleBorder.m_dashStyle,
                             true,
                             false);
 
@@ -385,7 +385,7 @@ namespace ElvaRo.WPF.Charting.Annotations
                     m_lineStyleBorder.m_iPatternScale,
                     (LineAntialias)m_lineStyleBorder.m_enumAntiAliasing,
                     m_lineStyleBorder.m_color.ToArgb(),
-                    m_lineStyleBorder.m_enumJointMitering,
+                    m_lineStyleBorder.m_dashStyle,
                     true,
                     false);
 
@@ -440,7 +440,7 @@ namespace ElvaRo.WPF.Charting.Annotations
                 aOLine[jLine].X = trianglePoints[0].X;
                 aOLine[jLine++].Y = trianglePoints[0].Y;
 
-                ddBorder = m_Chart.m_rd.MakeLineDrawData(aOLine, false, (float)m_lineStyleBorder.m_dWidth, (LinePattern)m_lineStyleBorder.m_enumPattern, m_lineStyleBorder.m_iPatternScale, (LineAntialias)m_lineStyleBorder.m_enumAntiAliasing, m_lineStyleBorder.m_color.ToArgb(), m_lineStyleBorder.m_enumJointMitering, true, false);
+                ddBorder = m_Chart.m_rd.MakeLineDrawData(aOLine, false, (float)m_lineStyleBorder.m_dWidth, (LinePattern)m_lineStyleBorder.m_enumPattern, m_lineStyleBorder.m_iPatternScale, (LineAntialias)m_lineStyleBorder.m_enumAntiAliasing, m_lineStyleBorder.m_color.ToArgb(), m_lineStyleBorder.m_dashStyle, true, false);
 
                 MakeBorderFillRectangle(aOLine);
             }

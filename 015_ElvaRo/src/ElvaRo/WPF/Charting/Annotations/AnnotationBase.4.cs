@@ -326,9 +326,9 @@ namespace ElvaRo.WPF.Charting.Annotations
             // squared, so no square root is needed.
             if (bTipInside2 || bTipInside3 || bTipInside0 || bTipInside1)
             {
-                PointFloat pn_bubble_TIP0First = ChartTools.SolvePointBetweenPoints(pn_bubble_TIP0, pn_bubble_TIP1, 0.25f);
-                PointFloat pn_bubble_TIP0Middle = ChartTools.SolvePointBetweenPoints(pn_bubble_TIP0, pn_bubble_TIP1, 0.5f);
-                PointFloat pn_bubble_TIP0Bot = ChartTools.SolvePointBetweenPoints(pn_bubble_TIP0, pn_bubble_TIP1, 0.75f);
+                PointFloat pn_bubble_TIP0First = ChartTools.SolvePointBetweenPointsSimple(pn_bubble_TIP0, pn_bubble_TIP1, 0.25f);
+                PointFloat pn_bubble_TIP0Middle = ChartTools.SolvePointBetweenPointsSimple(pn_bubble_TIP0, pn_bubble_TIP1, 0.5f);
+                PointFloat pn_bubble_TIP0Bot = ChartTools.SolvePointBetweenPointsSimple(pn_bubble_TIP0, pn_bubble_TIP1, 0.75f);
 
                 float X0Dist = (pnRenderTargetCoord.X - pn_bubble_TIP0First.X) * (pnRenderTargetCoord.X - pn_bubble_TIP0First.X)
                      + (pnRenderTargetCoord.Y - pn_bubble_TIP0First.Y) * (pnRenderTargetCoord.Y - pn_bubble_TIP0First.Y);
@@ -785,7 +785,7 @@ namespace ElvaRo.WPF.Charting.Annotations
                 ddBorder = m_Chart.m_rd.MakeLineDrawData(_arrOutline, false, (float)(m_lineStyleBorder.m_dWidth),
                    (LinePattern)m_lineStyleBorder.m_enumPattern, m_lineStyleBorder.m_iPatternScale,
                    (LineAntialias)m_lineStyleBorder.m_enumAntiAliasing, m_lineStyleBorder.m_color.ToArgb(),
-                   m_lineStyleBorder.m_enumJointMitering, true, false);
+                   m_lineStyleBorder.m_dashStyle, true, false);
 
                 MakeBorderFillRectangle(_arrOutline);
             }
@@ -865,7 +865,7 @@ namespace ElvaRo.WPF.Charting.Annotations
             if (m_locationCoordSystem == CoordinateSystem.AxisCoordinate && m_axisX != null && m_axisY != null)
             {
                 pnLocationCoord.X = m_axisX.ValueToCoordNonDPI(m_pnLocationAsAxisValueForGDI.X, xAxisMin, xAxisMax);
-                pnLocationCoord.Y = m_axisY.ValueToCoordPx(m_pnLocationAsAxisValueForGDI.Y);
+                pnLocationCoord.Y = m_axisY.ValueToCoordNonDPI(m_pnLocationAsAxisValueForGDI.Y);
                 pnLocationValue.X = m_pnLocationAsAxisValueForGDI.X;
                 pnLocationValue.Y = m_pnLocationAsAxisValueForGDI.Y;
             }

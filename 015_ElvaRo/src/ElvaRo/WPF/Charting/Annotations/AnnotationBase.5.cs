@@ -473,9 +473,9 @@ namespace ElvaRo.WPF.Charting.Annotations
                 // the target. Squared distances are enough for this comparison.
                 if(bIntersectsBottom | bIntersectsLeft | bIntersectsTop | bIntersectsRight){
 
-                        PointFloat pnI = ChartTools.SolvePointBetweenPoints(pnA, pnB, 0.25f);
-                        PointFloat pnII = ChartTools.SolvePointBetweenPoints(pnA, pnB, 0.5f);
-                        PointFloat pnIII = ChartTools.SolvePointBetweenPoints(pnA, pnB, 0.75f);
+                        PointFloat pnI = ChartTools.SolvePointBetweenPointsSimple(pnA, pnB, 0.25f);
+                        PointFloat pnII = ChartTools.SolvePointBetweenPointsSimple(pnA, pnB, 0.5f);
+                        PointFloat pnIII = ChartTools.SolvePointBetweenPointsSimple(pnA, pnB, 0.75f);
 
                         float fPnI2B = (m_pnRenderTargetCoord0.X - pnI.X)*(m_pnRenderTargetCoord0.X - pnI.X) + (m_pnRenderTargetCoord0.Y - pnI.Y)*(m_pnRenderTargetCoord0.Y - pnI.Y);
                         float fPnIII2B = (m_pnRenderTargetCoord0.X - pnIII.X) * (m_pnRenderTargetCoord0.X - pnIII.X) + (m_pnRenderTargetCoord0.Y - pnIII.Y) * (m_pnRenderTargetCoord0.Y - pnIII.Y);

@@ -251,9 +251,9 @@ namespace ElvaRo.WPF.Charting.Annotations
             // half is used.
             if (bCalloutUpperSide || bCalloutLeftSide || bCalloutLowerSide || bCalloutRightSide)
             {
-                var pnP1 = ChartTools.SolvePointBetweenPoints(pnCalloutEdgeP0, pnCalloutEdgeP1, 0.25f);
-                var pnP2 = ChartTools.SolvePointBetweenPoints(pnCalloutEdgeP0, pnCalloutEdgeP1, 0.5f);
-                var pnP3 = ChartTools.SolvePointBetweenPoints(pnCalloutEdgeP0, pnCalloutEdgeP1, 0.75f);
+                var pnP1 = ChartTools.SolvePointBetweenPointsSimple(pnCalloutEdgeP0, pnCalloutEdgeP1, 0.25f);
+                var pnP2 = ChartTools.SolvePointBetweenPointsSimple(pnCalloutEdgeP0, pnCalloutEdgeP1, 0.5f);
+                var pnP3 = ChartTools.SolvePointBetweenPointsSimple(pnCalloutEdgeP0, pnCalloutEdgeP1, 0.75f);
                 var fDistanceToP1 = (m_pnRenderTargetCoord0.X - pnP1.X)*(m_pnRenderTargetCoord0.X - pnP1.X) + (m_pnRenderTargetCoord0.Y - pnP1.Y)*(m_pnRenderTargetCoord0.Y - pnP1.Y);
                 var fDistanceToP3 = (m_pnRenderTargetCoord0.X - pnP3.X)*(m_pnRenderTargetCoord0.X - pnP3.X) + (m_pnRenderTargetCoord0.Y - pnP3.Y)*(m_pnRenderTargetCoord0.Y - pnP3.Y);
                 if (fDistanceToP1 < fDistanceToP3)

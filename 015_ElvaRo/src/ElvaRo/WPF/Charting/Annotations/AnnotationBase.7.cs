@@ -71,25 +71,25 @@ namespace ElvaRo.WPF.Charting.Annotations
 				float fWidth = (float) (7*m_nibStyle.m_dSizeFactor);
 				float fHeight = (float) (7*m_nibStyle.m_dSizeFactor);
 
-				PointShapeData psd = new PointShapeData(Shape.Rectangle, fWidth, fHeight, crdB.ToArgb(), crdC.ToArgb(),
+				PointShapeData psd = new PointShapeData(Shape.Rectangle.ToRenderingType(), fWidth, fHeight, crdB.ToArgb(), crdC.ToArgb(),
 					ColorRD.Transparent.ToArgb(), crdA.ToArgb(), 1, (float) m_dAngle + 45, 1);
 
 				for (int i = 0; i < 4; i++)
 				{
 					rd.MakeShapeListDrawData(ref selectedStateResizeNibsDD[i], new[] {pnCorners[i]}, psd, false, false, null,
-						PointColoringTarget.Off);
+						PointColoringTarget.Off.ToRenderingType());
 				}
 
-				psd = new PointShapeData(Shape.Rectangle, fWidth, fHeight, crdB.ToArgb(), crdC.ToArgb(),
+				psd = new PointShapeData(Shape.Rectangle.ToRenderingType(), fWidth, fHeight, crdB.ToArgb(), crdC.ToArgb(),
 					ColorRD.Transparent.ToArgb(), crdA.ToArgb(), 1, (float) m_dAngle, 1);
 				rd.MakeShapeListDrawData(ref selectedStateResizeNibsDD[4], new[] {pnEdgeYC}, psd, false, false, null,
-					PointColoringTarget.Off);
+					PointColoringTarget.Off.ToRenderingType());
 				rd.MakeShapeListDrawData(ref selectedStateResizeNibsDD[5], new[] {pnEdgeRightYC}, psd, false, false, null,
-					PointColoringTarget.Off);
+					PointColoringTarget.Off.ToRenderingType());
 				rd.MakeShapeListDrawData(ref selectedStateResizeNibsDD[6], new[] {pnEdgeBottomXC}, psd, false, false, null,
-					PointColoringTarget.Off);
+					PointColoringTarget.Off.ToRenderingType());
 				rd.MakeShapeListDrawData(ref selectedStateResizeNibsDD[7], new[] {pnEdgeXC}, psd, false, false, null,
-					PointColoringTarget.Off);
+					PointColoringTarget.Off.ToRenderingType());
 			}
 
 			if (m_bAllowRotateByMouse)
@@ -97,11 +97,11 @@ namespace ElvaRo.WPF.Charting.Annotations
 				float fWidth = (float) (12*m_nibStyle.m_dSizeFactor);
 				float fHeight = (float) (14*m_nibStyle.m_dSizeFactor);
 
-				PointShapeData psd = new PointShapeData(Shape.Flag, fWidth, fHeight, crdB.ToArgb(), crdC.ToArgb(),
+				PointShapeData psd = new PointShapeData(Shape.Flag.ToRenderingType(), fWidth, fHeight, crdB.ToArgb(), crdC.ToArgb(),
 					crdC.ToArgb(), crdC.ToArgb(), 1, (float) m_dAngle, 1);
 
 				rd.MakeShapeListDrawData(ref selectedStateRotationNib, new[] {pnEdgeYC}, psd, false, false, null,
-					PointColoringTarget.Off);
+					PointColoringTarget.Off.ToRenderingType());
 			}
 
 			if (m_bAllowAnchorAdjustByMouse)
@@ -109,21 +109,21 @@ namespace ElvaRo.WPF.Charting.Annotations
 				float fWidth = (float) (13*m_nibStyle.m_dSizeFactor);
 				float fHeight = (float) (13*m_nibStyle.m_dSizeFactor);
 
-				PointShapeData psd = new PointShapeData(Shape.Circle, fWidth, fHeight, crdB.ToArgb(), crdC.ToArgb(),
+				PointShapeData psd = new PointShapeData(Shape.Circle.ToRenderingType(), fWidth, fHeight, crdB.ToArgb(), crdC.ToArgb(),
 					ColorRD.Transparent.ToArgb(), crdA.ToArgb(), 1, (float) m_dAngle, 1);
 
 				rd.MakeShapeListDrawData(ref selectedStateAnchorNib, new[] {new RenderingDefinitions.PointFloat(pnRenderLocationCoord.X, pnRenderLocationCoord.Y)},
-					psd, false, false, null, PointColoringTarget.Off);
+					psd, false, false, null, PointColoringTarget.Off.ToRenderingType());
 			}
 
 			if (m_bAllowTargetMoveByMouse)
 			{
 				float fWidth = (float) (11*m_nibStyle.m_dSizeFactor);
 				float fHeight = (float) (11*m_nibStyle.m_dSizeFactor);
-				PointShapeData p = new PointShapeData(Shape.Cross, fWidth, fHeight,
+				PointShapeData p = new PointShapeData(Shape.Cross.ToRenderingType(), fWidth, fHeight,
 					crdB.ToArgb(), crdC.ToArgb(), ColorRD.Transparent.ToArgb(), crdA.ToArgb(), 1, 0, 3);
 				rd.MakeShapeListDrawData(ref selectedStateTargetNib, new[] {new RenderingDefinitions.PointFloat(pnRenderTargetCoord.X, pnRenderTargetCoord.Y)},
-					p, false, false, null, PointColoringTarget.Off);
+					p, false, false, null, PointColoringTarget.Off.ToRenderingType());
 			}
 			#endregion Create Draw Data
 		}
@@ -678,7 +678,7 @@ namespace ElvaRo.WPF.Charting.Annotations
 							AnchorAdjustedByUserEventArgs args = new AnchorAdjustedByUserEventArgs();
 							args.Annotation = this;
 							args.CancelRendering = bCanceled;
-							args.NewAnchor = new PointFloat((float) m_pnAnchor.m_dX, (float) m_pnAnchor.m_dY);
+							args.NewAnchor = new ElvaRo.WPF.Charting.PointFloat((float) m_pnAnchor.m_dX, (float) m_pnAnchor.m_dY);
 							args.OldAnchor = m_pnAnchorOnMouseDown.ToPointFloat();
 							AnchorAdjustedByUser(this, args);
 							bCanceled = args.CancelRendering;
@@ -698,7 +698,7 @@ namespace ElvaRo.WPF.Charting.Annotations
 						ptMouseDown.X = m_pnMouseDownCoord.X - pnTargetCoordOnMouseDown.X;
 						ptMouseDown.Y = m_pnMouseDownCoord.Y - pnTargetCoordOnMouseDown.Y;
 
-						MoveTargetLocationByUser(fMouseX, fMouseY, ptMouseDown);
+						MoveTargetLocationByUser(fMouseX, fMouseY, ptMouseDown.ToChartType());
 
 						bool bCanceled = false;
 						uint iPropId = 0;

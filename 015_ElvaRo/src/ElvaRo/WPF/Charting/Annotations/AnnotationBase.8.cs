@@ -20,6 +20,7 @@ namespace ElvaRo.WPF.Charting.Annotations
     // The engine-side point and size types, as the 016 pieces were written against them.
     using PointFloat = ElvaRo.RenderingDefinitions.PointFloat;
     using SizeFloat = ElvaRo.RenderingDefinitions.SizeFloat;
+    using ArrowStyle = ElvaRo.RenderingDefinitions.ArrowStyle;
     using InternalEnums = ElvaRo.Common.InternalEnums;
     /// <summary>
     /// An abstract base class for annotations in the context of data visualization.
@@ -105,7 +106,7 @@ namespace ElvaRo.WPF.Charting.Annotations
         /// <param name="x"></param>
         /// <param name="y"></param>
         /// <param name="buttonDownFromTargetRenderCenter"></param>
-        protected virtual void MoveTargetLocationByUser(float x, float y, PointFloat buttonDownFromTargetRenderCenter) { }
+        protected virtual void MoveTargetLocationByUser(float x, float y, ElvaRo.WPF.Charting.PointFloat buttonDownFromTargetRenderCenter) { }
 
         /// <summary>
         /// Moves the <see cref="AnnotationBase.Anchor"/> by user in OnMouseMove event handler.
@@ -113,7 +114,7 @@ namespace ElvaRo.WPF.Charting.Annotations
         /// <param name="x"></param>
         /// <param name="y"></param>
         /// <param name="pnRenderLocationCoordOnButtonDown"></param>
-        protected virtual void MoveValueLocationByUser(float x, float y, PointFloat pnRenderLocationCoordOnButtonDown) { }
+        protected virtual void MoveValueLocationByUser(float x, float y, ElvaRo.WPF.Charting.PointFloat pnRenderLocationCoordOnButtonDown) { }
 
         /// <summary>
         /// Handles the situation when the user is over a resize nib.
@@ -447,14 +448,14 @@ namespace ElvaRo.WPF.Charting.Annotations
                 {
                     aDD = new DrawData[] { m_ddFillStencil1, m_ddBorder1, m_ddArrowLineDrawData1, m_ddArrowBeginTip1, m_ddArrowEndTip1 };
                 }
-                pnBodyCenter = m_pnTextLocation0.ToPointFloat();
-                pnBodyAnchor = m_pnTextAnchor0.ToPointFloat();
+                pnBodyCenter = m_pnTextLocation0.ToPointFloat().ToRenderingType();
+                pnBodyAnchor = m_pnTextAnchor0.ToPointFloat().ToRenderingType();
             }
             else
             {
                 aDD = new DrawData[] { m_ddFillStencil1, m_ddBorder1, m_ddArrowLineDrawData1, m_ddArrowBeginTip1, m_ddArrowEndTip1 };
-                pnBodyCenter = m_pnTextLocation1.ToPointFloat();
-                pnBodyAnchor = m_pnTextAnchor1.ToPointFloat();
+                pnBodyCenter = m_pnTextLocation1.ToPointFloat().ToRenderingType();
+                pnBodyAnchor = m_pnTextAnchor1.ToPointFloat().ToRenderingType();
             }
             for (int i = 0; i < aDD.Length; i++)
             {
@@ -463,7 +464,7 @@ namespace ElvaRo.WPF.Charting.Annotations
             }
 
             //Text
-            if (m_textStyle.m_bVisible && this is AnnotationXY && Tools2D.CheckIfPointIsInsideRotatedRect(new PointFloat((float)x, (float)y), pnBodyCenter, pnBodyAnchor, new SizeFloat(m_rectTextMeasured.Width, m_rectTextMeasured.Height), m_dAngle))
+            if (m_textStyle.m_bVisible && this is AnnotationXY && Tools2D.CheckIfPointIsInsideRotatedRect(new ElvaRo.WPF.Charting.PointFloat((float)x, (float)y), pnBodyCenter.ToChartType(), pnBodyAnchor.ToChartType(), new ElvaRo.WPF.Charting.SizeFloat(m_rectTextMeasured.Width, m_rectTextMeasured.Height), m_dAngle))
                 return (true);
 
             //Nothing
@@ -555,7 +556,7 @@ namespace ElvaRo.WPF.Charting.Annotations
             // rowHeight ends as the last row's height.
             for (int i = 0; i < rowCount; i++)
             {
-                RectangleRD rectMeasureRow = m_Chart.m_measureString(m_sRowStrings[i], m_textStyle.m_font);
+                RectangleRD rectMeasureRow = m_Chart.rbjbe(m_sRowStrings[i], m_textStyle.m_font);
                 rowHeight = rectMeasureRow.Height;
                 if (m_textStyle.MultiLineTextHorizontalAlign != AlignmentHorizontal.Center)
                 {
@@ -624,7 +625,7 @@ namespace ElvaRo.WPF.Charting.Annotations
                 return;
 
             annotation.m_bVisible = bVal;
-            annotation.InvalidateChart();
+            annotation.SetProperty(0u);
         }
 
         internal static void StyleChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -636,7 +637,7 @@ namespace ElvaRo.WPF.Charting.Annotations
                 return;
 
             annotation.m_style = val;
-            annotation.InvalidateChart();
+            annotation.SetProperty(0u);
         }
 
         internal static void OnNibStyleChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -650,7 +651,7 @@ namespace ElvaRo.WPF.Charting.Annotations
             // Composite values go through their Set* methods rather than a direct field
             // assignment.
             annotation.SetNibStyle(val);
-            annotation.InvalidateChart();
+            annotation.SetProperty(0u);
         }
 
         
@@ -664,7 +665,7 @@ namespace ElvaRo.WPF.Charting.Annotations
                 return;
 
             annotation.SetAnchor(val);
-            annotation.InvalidateChart();
+            annotation.SetProperty(0u);
         }
 
         internal static void OnSelectedChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -676,7 +677,7 @@ namespace ElvaRo.WPF.Charting.Annotations
                 return;
 
             annotation.m_bSelected = bVal;
-            annotation.InvalidateChart();
+            annotation.SetProperty(0u);
         }
 
         internal static void OnLocationScreenCoordsChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -687,7 +688,7 @@ namespace ElvaRo.WPF.Charting.Annotations
                 return;
 
             annotation.SetLocationScreenCoords(val);
-            annotation.InvalidateChart();
+            annotation.SetProperty(0u);
         }
 
         internal static void OnLocationCoordinateSystemChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -699,7 +700,7 @@ namespace ElvaRo.WPF.Charting.Annotations
                 return;
 
             annotation.m_locationCoordSystem = val;
-            annotation.InvalidateChart();
+            annotation.SetProperty(0u);
         }
 
         internal static void OnTargetCoordinateSystemChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -711,7 +712,7 @@ namespace ElvaRo.WPF.Charting.Annotations
                 return;
 
             annotation.m_targetCoordSystem = val;
-            annotation.InvalidateChart();
+            annotation.SetProperty(0u);
         }
 
         internal static void OnTargetScreenCoordsChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -722,7 +723,7 @@ namespace ElvaRo.WPF.Charting.Annotations
                 return;
 
             annotation.SetTargetScreenCoord(val);
-            annotation.InvalidateChart();
+            annotation.SetProperty(0u);
         }
 
         internal static void OnLocationRelativeOffsetChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -733,7 +734,7 @@ namespace ElvaRo.WPF.Charting.Annotations
                 return;
 
             annotation.SetLocationRelativeOffset(val);
-            annotation.InvalidateChart();
+            annotation.SetProperty(0u);
         }
 
         internal static void OnTextStyleChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -745,7 +746,7 @@ namespace ElvaRo.WPF.Charting.Annotations
                 return;
 
             annotation.SetTextStyle(val);
-            annotation.InvalidateChart();
+            annotation.SetProperty(0u);
         }
 
         internal static void OnSizeScreenCoordsChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -757,7 +758,7 @@ namespace ElvaRo.WPF.Charting.Annotations
                 return;
 
             annotation.SetSizeScreenCoords(val);
-            annotation.InvalidateChart();
+            annotation.SetProperty(0u);
         }
 
         internal static void OnArrowStyleBeginChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -769,7 +770,7 @@ namespace ElvaRo.WPF.Charting.Annotations
                 return;
 
             annotation.m_arrowStyleBegin = val;
-            annotation.InvalidateChart();
+            annotation.SetProperty(0u);
         }
 
         internal static void OnArrowStyleEndChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -781,7 +782,7 @@ namespace ElvaRo.WPF.Charting.Annotations
                 return;
 
             annotation.m_arrowStyleEnd = val;
-            annotation.InvalidateChart();
+            annotation.SetProperty(0u);
         }
 
         internal static void OnArrowEndAspectRatioChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -796,7 +797,7 @@ namespace ElvaRo.WPF.Charting.Annotations
             // The square root is kept in step with the ratio here. Validation keeps the ratio at
             // or above 0.000001, so it is never zero or negative.
             annotation.m_dArrowEndAspectRatioSquareRooted = Math.Sqrt(annotation.m_dArrowEndAspectRatio);
-            annotation.InvalidateChart();
+            annotation.SetProperty(0u);
         }
 
         internal static void OnAllowRotateChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -808,7 +809,7 @@ namespace ElvaRo.WPF.Charting.Annotations
                 return;
 
             annotation.m_bAllowRotateByMouse = bVal;
-            annotation.InvalidateChart();
+            annotation.SetProperty(0u);
         }
 
         internal static void OnAnchorAdjustByMouseChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -838,7 +839,7 @@ namespace ElvaRo.WPF.Charting.Annotations
                     annotation.m_bAllowSecondaryDragging = MultipleMouseMoveObjects.Target;
             }
 
-            annotation.InvalidateChart();
+            annotation.SetProperty(0u);
         }
 
         internal static void OnResizeByMouseChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -851,7 +852,7 @@ namespace ElvaRo.WPF.Charting.Annotations
 
             annotation.m_bAllowResizeByMouse = bVal;
 
-            annotation.InvalidateChart();
+            annotation.SetProperty(0u);
         }
 
         internal static void OnTargetMoveByMouseChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -881,7 +882,7 @@ namespace ElvaRo.WPF.Charting.Annotations
                     annotation.m_bAllowSecondaryDragging = MultipleMouseMoveObjects.Anchor;
             }
 
-            annotation.InvalidateChart();
+            annotation.SetProperty(0u);
         }
 
         internal static void OnFillChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -893,7 +894,7 @@ namespace ElvaRo.WPF.Charting.Annotations
                 return;
 
             annotation.SetFill(val);
-            annotation.InvalidateChart();
+            annotation.SetProperty(0u);
         }
 
         internal static void OnShadowChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -905,7 +906,7 @@ namespace ElvaRo.WPF.Charting.Annotations
                 return;
 
             annotation.SetShadow(val);
-            annotation.InvalidateChart();
+            annotation.SetProperty(0u);
         }
 
         internal static void OnBorderLineStyleChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -916,7 +917,7 @@ namespace ElvaRo.WPF.Charting.Annotations
                 return;
 
             annotation.SetBorderLineStyle(val);
-            annotation.InvalidateChart();
+            annotation.SetProperty(0u);
         }
 
         internal static void OnBorderVisibleChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -927,7 +928,7 @@ namespace ElvaRo.WPF.Charting.Annotations
                 return;
 
             annotation.m_bBorderVisible = bVal;
-            annotation.InvalidateChart();
+            annotation.SetProperty(0u);
         }
 
         internal static void OnArrowLineStyleChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -939,7 +940,7 @@ namespace ElvaRo.WPF.Charting.Annotations
                 return;
 
             annotation.SetArrowLineStyle(val);
-            annotation.InvalidateChart();
+            annotation.SetProperty(0u);
         }
 
         internal static void OnTextChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -951,7 +952,7 @@ namespace ElvaRo.WPF.Charting.Annotations
                 return;
 
             annotation.SetAnnotationText(val);
-            annotation.InvalidateChart();
+            annotation.SetProperty(0u);
         }
 
         internal static void AutoSizePaddingChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -963,7 +964,7 @@ namespace ElvaRo.WPF.Charting.Annotations
                 return;
 
             annotation.m_iAutoSizePadding = val;
-            annotation.InvalidateChart();
+            annotation.SetProperty(0u);
         }
 
         internal static void RotateAngleChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -975,7 +976,7 @@ namespace ElvaRo.WPF.Charting.Annotations
                 return;
 
             annotation.m_dAngle = val;
-            annotation.InvalidateChart();
+            annotation.SetProperty(0u);
         }
 
         internal static void CornerRoundRadiusChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -987,7 +988,7 @@ namespace ElvaRo.WPF.Charting.Annotations
                 return;
 
             annotation.m_iCornerRoundRadius = val;
-            annotation.InvalidateChart();
+            annotation.SetProperty(0u);
         }
 
         internal static void LayerGroupingChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -999,7 +1000,7 @@ namespace ElvaRo.WPF.Charting.Annotations
                 return;
 
             annotation.m_bLayerGrouping = bVal;
-            annotation.InvalidateChart();
+            annotation.SetProperty(0u);
         }
         #endregion
 

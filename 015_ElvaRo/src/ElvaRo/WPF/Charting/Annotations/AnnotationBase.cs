@@ -6,6 +6,7 @@ namespace ElvaRo.WPF.Charting.Annotations
     // The engine-side point and size types, as the 016 pieces were written against them.
     using PointFloat = ElvaRo.RenderingDefinitions.PointFloat;
     using SizeFloat = ElvaRo.RenderingDefinitions.SizeFloat;
+    using ViewBase = ElvaRo.WPF.Charting.Views.ViewBase;
     using System;
     using System.Collections.Generic;
     using System.ComponentModel;
@@ -456,7 +457,7 @@ namespace ElvaRo.WPF.Charting.Annotations
 
             ChartTools.SetColorRD(ref m_lineStyleBorder.m_color, DefaultColors.AnnotationBorder.ToColorRD(), ref m_lineStyleBorder.m_colorUI);
             m_lineStyleBorder.m_dWidth = 2.0;
-            m_lineStyleBorder.m_enumAntiAliasing = LineAntialias.Normal;
+            m_lineStyleBorder.m_enumAntiAliasing = LineAntialias.Normal.ToChartType();
             m_lineStyleBorder.SetCurrentValue(LineStyle.ColorProperty, m_lineStyleBorder.m_colorUI);
             m_lineStyleBorder.SetCurrentValue(LineStyle.WidthProperty, m_lineStyleBorder.m_dWidth);
             m_lineStyleBorder.SetCurrentValue(LineStyle.AntiAliasingProperty, m_lineStyleBorder.m_enumAntiAliasing);
@@ -505,7 +506,7 @@ namespace ElvaRo.WPF.Charting.Annotations
 
             ChartTools.SetColorRD(ref m_lineStyleArrow.m_color, DefaultColors.AnnotationArrow.ToColorRD(), ref m_lineStyleArrow.m_colorUI);
             m_lineStyleArrow.m_dWidth = 3.0;
-            m_lineStyleArrow.m_enumAntiAliasing = LineAntialias.Normal;
+            m_lineStyleArrow.m_enumAntiAliasing = LineAntialias.Normal.ToChartType();
             m_lineStyleArrow.SetCurrentValue(LineStyle.ColorProperty, m_lineStyleArrow.m_colorUI);
             m_lineStyleArrow.SetCurrentValue(LineStyle.WidthProperty, m_lineStyleArrow.m_dWidth);
 

@@ -31,6 +31,7 @@ namespace ElvaRo.WPF.Charting.Annotations
         /// deserialization, when only the index is left. -1 means no axis.
         /// </summary>
         internal int m_iAssignPolarAxisIndex;
+        internal AxisPolar m_axis;
 
         /// <summary>
         /// The delegate to use for handlers that receive the TargetChangedByUser event.
@@ -253,7 +254,7 @@ namespace ElvaRo.WPF.Charting.Annotations
             }
         }
 
-        protected override void SetLocationFromAxisValues(PointFloat Coords)
+        protected override void SetLocationFromAxisValues(ElvaRo.WPF.Charting.PointFloat Coords)
         {
             // Half the axis's rendering center radius is used as the outer radius for the
             // screen-to-polar conversion; the same halving is used in every user move below.
@@ -303,7 +304,7 @@ namespace ElvaRo.WPF.Charting.Annotations
         /// <param name="x"></param>
         /// <param name="y"></param>
         /// <param name="pnRenderLocationCoordOnButtonDown"></param>
-        protected override void MoveValueLocationByUser(float x, float y, PointFloat pnRenderLocationCoordOnButtonDown)
+        protected override void MoveValueLocationByUser(float x, float y, ElvaRo.WPF.Charting.PointFloat pnRenderLocationCoordOnButtonDown)
         {
             if (m_axis != null)
             {
@@ -340,7 +341,7 @@ namespace ElvaRo.WPF.Charting.Annotations
             }
         }
 
-        protected override void MoveTargetLocationByUser(float x, float y, PointFloat vButtonDownFromTargetRenderCenter)
+        protected override void MoveTargetLocationByUser(float x, float y, ElvaRo.WPF.Charting.PointFloat vButtonDownFromTargetRenderCenter)
         {
             if (m_targetCoordSystem == AnnotationTargetCoordinates.AxisValues)
             {

@@ -40,7 +40,7 @@ namespace ElvaRo.WPF.Charting.Annotations
         [Description("Annotation has been resized by user.")]
         public event ResizedByUserEventHandler ResizedByUser;
 
-        protected abstract void SetLocationFromAxisValues(PointFloat Coords);
+        protected abstract void SetLocationFromAxisValues(ElvaRo.WPF.Charting.PointFloat Coords);
 
         #region constructors
         public AnnotationRound(ElvaRo.WPF.Charting.Views.ViewRound.ViewRoundBase owner):base(owner)
@@ -232,7 +232,7 @@ namespace ElvaRo.WPF.Charting.Annotations
                 vArgs.AngleValueMin = angleMin;
                 vArgs.Annotation = this;
                 vArgs.CancelRendering = bCancel;
-                vArgs.NewSize = new SizeFloat((float)w, (float)h);
+                vArgs.NewSize = new ElvaRo.WPF.Charting.SizeFloat((float)w, (float)h);
                 vArgs.OldSize = sizeAxisValues.ToSize();
                 vArgs.RadiusValueMax = radiusMax;
                 vArgs.RadiusValueMin = radiusMin;

@@ -174,7 +174,7 @@ namespace ElvaRo.WPF.Charting.Annotations
             }
         }
 
-        protected override void SetLocationFromAxisValues(PointFloat Coords)
+        protected override void SetLocationFromAxisValues(ElvaRo.WPF.Charting.PointFloat Coords)
         {
             double realValue;
             double imgValue;
@@ -184,7 +184,7 @@ namespace ElvaRo.WPF.Charting.Annotations
             this.m_locationAxisValues.SetValues(realValue, imgValue);
         }
 
-        protected override void MoveValueLocationByUser(float x, float y, PointFloat pnRenderLocationCoordOnButtonDown)
+        protected override void MoveValueLocationByUser(float x, float y, ElvaRo.WPF.Charting.PointFloat pnRenderLocationCoordOnButtonDown)
         {
             if (this.m_axisScreenCoordSys != null)
             {
@@ -213,7 +213,7 @@ namespace ElvaRo.WPF.Charting.Annotations
             }
         }
 
-        protected override void MoveTargetLocationByUser(float x, float y, PointFloat vButtonDownFromTargetRenderCenter)
+        protected override void MoveTargetLocationByUser(float x, float y, ElvaRo.WPF.Charting.PointFloat vButtonDownFromTargetRenderCenter)
         {
             if (this.m_targetCoordSystem == AnnotationTargetCoordinates.AxisValues)
             {

@@ -93,7 +93,7 @@ namespace ElvaRo.WPF.Charting.Annotations
 		{
 			get
 			{
-				if (tawak.rbhtb(m_Chart, checkDisposed: false) && m_axisY != null)
+				if (ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false) && m_axisY != null)
 				{
 					return m_Chart.m_viewXY.m_listYAxes.IndexOf(m_axisY);
 				}
@@ -114,7 +114,7 @@ namespace ElvaRo.WPF.Charting.Annotations
 		{
 			get
 			{
-				if (tawak.rbhtb(m_Chart, checkDisposed: false) && m_axisX != null)
+				if (ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false) && m_axisX != null)
 				{
 					return m_Chart.m_viewXY.m_listXAxes.IndexOf(m_axisX);
 				}
@@ -187,7 +187,7 @@ namespace ElvaRo.WPF.Charting.Annotations
 				{
 					m_dAngle = 0.0;
 					m_bAllowRotateByMouse = false;
-					if (tawak.rbhtb(m_Chart, checkDisposed: false))
+					if (ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false))
 					{
 						m_Chart.OnChartMessage(MessageSeverity.Warning, MessageType.InvalidPropertySetting, this, tawgm.rbqwg(76033), "", useDispatcher: false);
 					}
@@ -452,7 +452,7 @@ namespace ElvaRo.WPF.Charting.Annotations
 		/// </summary>
 		internal bool rbnxr(int index)
 		{
-			if (tawak.rbhtb(m_Chart, checkDisposed: false))
+			if (ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false))
 			{
 				AxisY axisY = m_axisY;
 				int axisCount = ((m_Chart.m_viewXY.m_listYAxes != null) ? m_Chart.m_viewXY.m_listYAxes.Count : 0);
@@ -478,15 +478,15 @@ namespace ElvaRo.WPF.Charting.Annotations
 
 		internal override void rbriy(ChartNode node)
 		{
-			if (rbfhb && rbiko != null && rbiko.Chart != null && rbiko.Chart.m_viewXY.m_listAnnotations != null)
+			if (rbfhb && m_Parent != null && m_Parent.Chart != null && m_Parent.Chart.m_viewXY.m_listAnnotations != null)
 			{
-				rbiko.Chart.m_viewXY.m_listAnnotations.Remove((AnnotationXY)node);
+				m_Parent.Chart.m_viewXY.m_listAnnotations.Remove((AnnotationXY)node);
 			}
 		}
 
 		internal bool rbnxs(int index)
 		{
-			if (tawak.rbhtb(m_Chart, checkDisposed: false))
+			if (ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false))
 			{
 				AxisX axisX = m_axisX;
 				if (index == -1)
@@ -644,11 +644,11 @@ namespace ElvaRo.WPF.Charting.Annotations
 				{
 					m_boundsAxisValues.m_dXMax = xMax;
 				}
-				if (deltaTop != 0f && m_axisY.CoordToValueInternal(top, out var yMax))
+				if (deltaTop != 0f && m_axisY.CoordToValueNonDPI(top, out var yMax))
 				{
 					m_boundsAxisValues.m_dYMax = yMax;
 				}
-				if (deltaBottom != 0f && m_axisY.CoordToValueInternal(bottom, out var yMin))
+				if (deltaBottom != 0f && m_axisY.CoordToValueNonDPI(bottom, out var yMin))
 				{
 					m_boundsAxisValues.m_dYMin = yMin;
 				}
@@ -664,7 +664,7 @@ namespace ElvaRo.WPF.Charting.Annotations
 				annotationResizedByUserXYEventArgs.AngleValueMin = angleMin;
 				annotationResizedByUserXYEventArgs.Annotation = this;
 				annotationResizedByUserXYEventArgs.CancelRendering = cancelRendering;
-				annotationResizedByUserXYEventArgs.NewSize = new SizeFloat(newWidth, newHeight);
+				annotationResizedByUserXYEventArgs.NewSize = new ElvaRo.WPF.Charting.SizeFloat(newWidth, newHeight);
 				annotationResizedByUserXYEventArgs.OldSize = tawak.rbhru(oldSize);
 				annotationResizedByUserXYEventArgs.RadiusValueMax = radiusMax;
 				annotationResizedByUserXYEventArgs.RadiusValueMin = radiusMin;
@@ -688,7 +688,7 @@ namespace ElvaRo.WPF.Charting.Annotations
 					return result;
 				}
 				result.X = GetSegmentedXCoord(minimum, maximum, m_pnTargetAxisValues.m_dX, sweepPageIndex);
-				result.Y = m_axisY.ValueToCoordPx(m_pnTargetAxisValues.m_dY);
+				result.Y = m_axisY.ValueToCoordNonDPI(m_pnTargetAxisValues.m_dY);
 			}
 			else
 			{
@@ -733,8 +733,8 @@ namespace ElvaRo.WPF.Charting.Annotations
 					}
 					float xMinCoord = (float)m_axisX.ValueToCoordInSegment(minimum, rangeStart, rangeEnd, m_boundsAxisValues.m_dXMin, scale, width, left, right);
 					float xMaxCoord = (float)m_axisX.ValueToCoordInSegment(minimum, rangeStart, rangeEnd, m_boundsAxisValues.m_dXMax, scale, width, left, right);
-					float yMaxCoord = (float)m_axisY.ValueToCoordPx(m_boundsAxisValues.m_dYMax);
-					float yMinCoord = (float)m_axisY.ValueToCoordPx(m_boundsAxisValues.m_dYMin);
+					float yMaxCoord = (float)m_axisY.ValueToCoordNonDPI(m_boundsAxisValues.m_dYMax);
+					float yMinCoord = (float)m_axisY.ValueToCoordNonDPI(m_boundsAxisValues.m_dYMin);
 					// An edge counts as visible only when its X value lies within the range passed
 					// in.
 					if (minimum <= m_boundsAxisValues.m_dXMin && m_boundsAxisValues.m_dXMin <= maximum)
@@ -749,8 +749,8 @@ namespace ElvaRo.WPF.Charting.Annotations
 					}
 					if (m_axisY.m_bReversed)
 					{
-						yMaxCoord = m_axisY.ValueToCoordPx(m_boundsAxisValues.m_dYMin);
-						yMinCoord = m_axisY.ValueToCoordPx(m_boundsAxisValues.m_dYMax);
+						yMaxCoord = m_axisY.ValueToCoordNonDPI(m_boundsAxisValues.m_dYMin);
+						yMinCoord = m_axisY.ValueToCoordNonDPI(m_boundsAxisValues.m_dYMax);
 					}
 					// The location is the box centre. The anchor is not applied for value-bound
 					// sizing.
@@ -763,7 +763,7 @@ namespace ElvaRo.WPF.Charting.Annotations
 				if (m_axisX != null && m_axisY != null && m_axisX.m_activePageSettings != null)
 				{
 					location.X = GetSegmentedXCoord(minimum, maximum, m_locationAxisValues.m_dX, sweepPageIndex);
-					location.Y = m_axisY.ValueToCoordPx(m_locationAxisValues.m_dY);
+					location.Y = m_axisY.ValueToCoordNonDPI(m_locationAxisValues.m_dY);
 					// A location outside the given X range is flagged not visible, while screen
 					// and relative placements are always flagged visible.
 					rbquy = minimum <= m_locationAxisValues.m_dX && m_locationAxisValues.m_dX <= maximum;
@@ -785,7 +785,7 @@ namespace ElvaRo.WPF.Charting.Annotations
 				location.X += (float)m_pnLocationRelativeOffset.X;
 				rbquy = true;
 			}
-			if (m_bKeepVisible && tawak.rbhtb(m_Chart, checkDisposed: false) && m_Chart.m_viewXY != null)
+			if (m_bKeepVisible && ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false) && m_Chart.m_viewXY != null)
 			{
 				SizeFloat size = GetSizeInScreenCoordinates(minimum, maximum, sweepPageIndex);
 				float left = (0f - size.Width) / 2f;
@@ -975,7 +975,7 @@ namespace ElvaRo.WPF.Charting.Annotations
 				{
 					result.Width = 0f - result.Width;
 				}
-				result.Height = m_axisY.ValueToCoordPx(m_boundsAxisValues.m_dYMax) - m_axisY.ValueToCoordPx(m_boundsAxisValues.m_dYMin);
+				result.Height = m_axisY.ValueToCoordNonDPI(m_boundsAxisValues.m_dYMax) - m_axisY.ValueToCoordNonDPI(m_boundsAxisValues.m_dYMin);
 				if (result.Height < 0f)
 				{
 					result.Height = 0f - result.Height;
@@ -1306,7 +1306,7 @@ namespace ElvaRo.WPF.Charting.Annotations
 			rbqpl.Y = m_pnTargetAxisValues.m_dY;
 		}
 
-		protected override void MoveValueLocationByUser(float x, float y, PointFloat pnRenderLocationCoordOnButtonDown)
+		protected override void MoveValueLocationByUser(float x, float y, ElvaRo.WPF.Charting.PointFloat pnRenderLocationCoordOnButtonDown)
 		{
 			if (m_bAllowSecondaryDragging != 0)
 			{
@@ -1327,12 +1327,12 @@ namespace ElvaRo.WPF.Charting.Annotations
 				{
 					// The position is the render location at button down plus the mouse movement
 					// since then, so the grab point inside the box does not jump to the cursor.
-					m_axisY.CoordToValueInternal(pnRenderLocationCoordOnButtonDown.Y + (y - rbqrb.Y), out m_locationAxisValues.m_dY);
+					m_axisY.CoordToValueNonDPI(pnRenderLocationCoordOnButtonDown.Y + (y - rbqrb.Y), out m_locationAxisValues.m_dY);
 				}
 			}
 		}
 
-		protected override void MoveTargetLocationByUser(float x, float y, PointFloat vButtonDownFromTargetRenderCenter)
+		protected override void MoveTargetLocationByUser(float x, float y, ElvaRo.WPF.Charting.PointFloat vButtonDownFromTargetRenderCenter)
 		{
 			if (!m_bAllowTargetMoveByMouse)
 			{
@@ -1346,7 +1346,7 @@ namespace ElvaRo.WPF.Charting.Annotations
 				{
 					m_pnTargetAxisValues.m_dX = value;
 				}
-				if (m_axisY != null && m_axisY.CoordToValueInternal(y - vButtonDownFromTargetRenderCenter.Y, out var value2))
+				if (m_axisY != null && m_axisY.CoordToValueNonDPI(y - vButtonDownFromTargetRenderCenter.Y, out var value2))
 				{
 					m_pnTargetAxisValues.m_dY = value2;
 				}
@@ -1377,7 +1377,7 @@ namespace ElvaRo.WPF.Charting.Annotations
 			{
 				m_locationAxisValues.m_dX = value;
 			}
-			if (m_axisY.CoordToValueInternal(rbkps + offset.Y, out var value2))
+			if (m_axisY.CoordToValueNonDPI(rbkps + offset.Y, out var value2))
 			{
 				m_locationAxisValues.m_dY = value2;
 			}
@@ -1428,7 +1428,7 @@ namespace ElvaRo.WPF.Charting.Annotations
 			{
 				AssignYAxisIndex = m_iAssignYAxisIndex;
 			}
-			else if (tawak.rbhtb(m_Chart, checkDisposed: false) && m_Chart.m_viewXY != null && m_Chart.m_viewXY.m_listYAxes != null && m_Chart.m_viewXY.m_listYAxes.IndexOf(m_axisY) < 0)
+			else if (ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false) && m_Chart.m_viewXY != null && m_Chart.m_viewXY.m_listYAxes != null && m_Chart.m_viewXY.m_listYAxes.IndexOf(m_axisY) < 0)
 			{
 				AssignYAxisIndex = -1;
 			}
@@ -1437,12 +1437,12 @@ namespace ElvaRo.WPF.Charting.Annotations
 				AssignXAxisIndex = m_iAssignXAxisIndex;
 				// The index setter only resolves when the chart is live. This fallback reads the
 				// list directly, and it requires the index to be within the list.
-				if (m_iAssignXAxisIndex >= 0 && m_axisX == null && tawak.rbhtb(m_Chart, checkDisposed: false) && m_Chart.m_viewXY != null && m_Chart.m_viewXY.m_listXAxes != null)
+				if (m_iAssignXAxisIndex >= 0 && m_axisX == null && ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false) && m_Chart.m_viewXY != null && m_Chart.m_viewXY.m_listXAxes != null)
 				{
 					m_axisX = m_Chart.m_viewXY.m_listXAxes[m_iAssignXAxisIndex];
 				}
 			}
-			else if (tawak.rbhtb(m_Chart, checkDisposed: false) && m_Chart.m_viewXY != null && m_Chart.m_viewXY.m_listXAxes != null && m_Chart.m_viewXY.m_listXAxes.IndexOf(m_axisX) < 0)
+			else if (ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false) && m_Chart.m_viewXY != null && m_Chart.m_viewXY.m_listXAxes != null && m_Chart.m_viewXY.m_listXAxes.IndexOf(m_axisX) < 0)
 			{
 				AssignXAxisIndex = -1;
 			}
@@ -1508,8 +1508,8 @@ namespace ElvaRo.WPF.Charting.Annotations
 			SizeFloat size = default(SizeFloat);
 			// Y screen coordinates are ordered so that the size stays positive regardless of axis
 			// direction.
-			float yMinCoord = m_axisY.ValueToCoordPx(m_boundsAxisValues.m_dYMin);
-			float yMaxCoord = m_axisY.ValueToCoordPx(m_boundsAxisValues.m_dYMax);
+			float yMinCoord = m_axisY.ValueToCoordNonDPI(m_boundsAxisValues.m_dYMin);
+			float yMaxCoord = m_axisY.ValueToCoordNonDPI(m_boundsAxisValues.m_dYMax);
 			if (yMaxCoord < yMinCoord)
 			{
 				float swap = yMaxCoord;
@@ -1729,7 +1729,7 @@ namespace ElvaRo.WPF.Charting.Annotations
 				if (m_locationCoordSystem == CoordinateSystem.ScreenCoordinates)
 				{
 					m_axisX.CoordToValuePx((int)location.X, out var value);
-					m_axisY.CoordToValueInternal(location.Y, out var value2);
+					m_axisY.CoordToValueNonDPI(location.Y, out var value2);
 					rbqsj.X = value;
 					rbqsj.Y = value2;
 				}
@@ -1737,7 +1737,7 @@ namespace ElvaRo.WPF.Charting.Annotations
 				{
 					m_axisX.CoordToValuePx((int)target.X, out var value3);
 					rbqsk.X = value3;
-					m_axisY.CoordToValueInternal(target.Y, out var value4);
+					m_axisY.CoordToValueNonDPI(target.Y, out var value4);
 					rbqsk.Y = value4;
 				}
 				return;
@@ -1745,19 +1745,19 @@ namespace ElvaRo.WPF.Charting.Annotations
 			if (m_locationCoordSystem == CoordinateSystem.ScreenCoordinates)
 			{
 				location.X = m_axisX.ValueToCoordPx(rbqsj.X);
-				location.Y = m_axisY.ValueToCoordPx(rbqsj.Y);
+				location.Y = m_axisY.ValueToCoordNonDPI(rbqsj.Y);
 			}
 			else if (m_locationCoordSystem == CoordinateSystem.RelativeCoordinatesToTarget)
 			{
 				m_axisX.CoordToValuePx((int)target.X, out var value5);
 				rbqsk.X = value5;
-				m_axisY.CoordToValueInternal(target.Y, out var value6);
+				m_axisY.CoordToValueNonDPI(target.Y, out var value6);
 				rbqsk.Y = value6;
 			}
 			if (m_targetCoordSystem == AnnotationTargetCoordinates.ScreenCoordinates)
 			{
 				target.X = m_axisX.ValueToCoordPx(rbqsk.X);
-				target.Y = m_axisY.ValueToCoordPx(rbqsk.Y);
+				target.Y = m_axisY.ValueToCoordNonDPI(rbqsk.Y);
 			}
 		}
 	}

@@ -541,7 +541,7 @@ namespace ElvaRo.WPF.Charting.Axes
         {
             get
             {
-                return this.rbiko as View3DBase;
+                return this.m_Parent as View3DBase;
             }
         }
 
@@ -781,12 +781,12 @@ namespace ElvaRo.WPF.Charting.Axes
         public double World3DCoordToValue(float coord)
         {
             // NaN means the axis is not in a 3D view or the view has no dimensions yet.
-            if (this.rbiko == null || !(this.rbiko is View3D))
+            if (this.m_Parent == null || !(this.m_Parent is View3D))
             {
                 return double.NaN;
             }
 
-            View3D view = this.rbiko as View3D;
+            View3D view = this.m_Parent as View3D;
             if (view.m_dimensions == null)
             {
                 return double.NaN;
@@ -814,12 +814,12 @@ namespace ElvaRo.WPF.Charting.Axes
         /// <returns></returns>
         public float ValueTo3DWorldCoord(double value)
         {
-            if (this.rbiko == null || !(this.rbiko is View3D))
+            if (this.m_Parent == null || !(this.m_Parent is View3D))
             {
                 return float.NaN;
             }
 
-            View3D view = this.rbiko as View3D;
+            View3D view = this.m_Parent as View3D;
             if (view.m_dimensions == null)
             {
                 return float.NaN;
@@ -1261,13 +1261,13 @@ namespace ElvaRo.WPF.Charting.Axes
         /// <returns></returns>
         public List<WallBase> GetGridWalls()
         {
-            if (this.rbiko == null)
+            if (this.m_Parent == null)
             {
                 return null;
             }
 
             List<WallBase> gridWalls = new List<WallBase>();
-            foreach (WallBase w in (this.rbiko as View3D).rbmrb)
+            foreach (WallBase w in (this.m_Parent as View3D).rbmrb)
             {
                 if (w.rbmzn() == this)
                 {

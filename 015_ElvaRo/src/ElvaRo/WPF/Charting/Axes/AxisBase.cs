@@ -122,6 +122,15 @@ namespace ElvaRo.WPF.Charting.Axes
         [NonSerialized]
         internal double m_dBeforePanMin;
 
+        /// <summary>
+        /// The scale nib rectangles at the minimum and maximum ends, stored when the axis is drawn
+        /// (the X and Y axes and the polar axes alike).
+        /// </summary>
+        [NonSerialized]
+        internal RectangleRD m_rectScaleNibMin;
+        [NonSerialized]
+        internal RectangleRD m_rectScaleNibMax;
+
         [NonSerialized]
         internal double m_dBeforePanMax;
 
@@ -1816,7 +1825,7 @@ namespace ElvaRo.WPF.Charting.Axes
             axis.m_labelsFont = axis.m_labelsFontRef.ToSharedFont();
             // Label extent is measured only while a chart with a measuring delegate exists. AxisY
             // uses its largest label height; other axes use the height of the test string.
-            if (axis.m_Chart.IsValidRef() && axis.m_Chart.m_measureString != null && axis.m_labelsFontRef != null)
+            if (axis.m_Chart.IsValidRef() && axis.m_Chart.rbjbe != null && axis.m_labelsFontRef != null)
             {
                 if (axis is AxisY)
                 {
@@ -1824,7 +1833,7 @@ namespace ElvaRo.WPF.Charting.Axes
                 }
                 else
                 {
-                    axis.m_iLabelsDimensionsOnAxis = (int)axis.m_Chart.m_measureString(csLabelsTestString, axis.m_labelsFont).Height;
+                    axis.m_iLabelsDimensionsOnAxis = (int)axis.m_Chart.rbjbe(csLabelsTestString, axis.m_labelsFont).Height;
                 }
             }
 
@@ -4274,7 +4283,7 @@ namespace ElvaRo.WPF.Charting.Axes
             else if (this is AxisY)
             {
                 AxisY y = (this as AxisY);
-                int coord = (int)y.ValueToCoordPx(value);
+                int coord = (int)y.ValueToCoordNonDPI(value);
                 float[] coordArray = new float[2] { coord, coord + 1 };
                 y.CoordsToValues(coordArray, out result);
             }

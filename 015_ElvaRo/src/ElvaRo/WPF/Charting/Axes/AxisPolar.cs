@@ -52,9 +52,9 @@ namespace ElvaRo.WPF.Charting.Axes
 
         internal override void rbriy(ChartNode avwyh) 
         {
-            if (rbfhb && rbiko != null && rbiko.Chart != null && rbiko.Chart.m_viewPolar.m_listAxesPolar != null) 
+            if (rbfhb && m_Parent != null && m_Parent.Chart != null && m_Parent.Chart.m_viewPolar.m_listAxesPolar != null) 
             {
-                rbiko.Chart.m_viewPolar.m_listAxesPolar.Remove((AxisPolar)avwyh);
+                m_Parent.Chart.m_viewPolar.m_listAxesPolar.Remove((AxisPolar)avwyh);
             }
         }
 
@@ -195,7 +195,7 @@ namespace ElvaRo.WPF.Charting.Axes
             double axisAngleRad = m_dAmplitudeAxisRenderedAngleRad;
 
             PointFloat axisLocation = new PointFloat(rbqfg.X, rbqfg.Y);
-            AxisRoundBase.rbqfm(rbqfj, ref axisLocation, axisAngleRad);
+            AxisRoundBase.RotatePoint(rbqfj, ref axisLocation, axisAngleRad);
             rbqfg.Location = axisLocation.ToRenderingType();
             
             float buttonWidth = (float)m_scaleNib.m_size.m_dWidth;
@@ -203,10 +203,10 @@ namespace ElvaRo.WPF.Charting.Axes
 
             // need to adjust location by some pixels, so nib would be positioned further away from the start
             PointFloat startPoint = new PointFloat(pointsAmplitude[0].X + buttonWidth / 2, pointsAmplitude[0].Y + buttonHeight / 2 - 2);
-            AxisRoundBase.rbqfm(rbqfj, ref startPoint, axisAngleRad);
+            AxisRoundBase.RotatePoint(rbqfj, ref startPoint, axisAngleRad);
             RectangleRD nibBoundsStart = new RectangleRD(startPoint.X, startPoint.Y, buttonWidth, buttonHeight);
             PointFloat endPoint = new PointFloat(pointsAmplitude[1].X - buttonWidth / 2, pointsAmplitude[1].Y + buttonHeight / 2 - 2);
-            AxisRoundBase.rbqfm(rbqfj, ref endPoint, axisAngleRad);
+            AxisRoundBase.RotatePoint(rbqfj, ref endPoint, axisAngleRad);
             RectangleRD nibBoundsEnd = new RectangleRD(endPoint.X, endPoint.Y, buttonWidth, buttonHeight);
 
             // With a reversed amplitude the maximum lies at the inner end, so the two nib bounds
@@ -220,8 +220,8 @@ namespace ElvaRo.WPF.Charting.Axes
             else
                 rbqfh = nibBoundsStart;
             
-            AxisRoundBase.rbqfm(rbqfj, ref pointsAmplitude[0], axisAngleRad);
-            AxisRoundBase.rbqfm(rbqfj, ref pointsAmplitude[1], axisAngleRad);
+            AxisRoundBase.RotatePoint(rbqfj, ref pointsAmplitude[0], axisAngleRad);
+            AxisRoundBase.RotatePoint(rbqfj, ref pointsAmplitude[1], axisAngleRad);
             m_dAngleScaleNib = MathRoutines.RadiansAsDegrees(axisAngleRad);
 
             int index = 0;
@@ -293,8 +293,8 @@ namespace ElvaRo.WPF.Charting.Axes
                         pointsGrid[index * 2 + 1] = new PointFloat(axisPointX, axisPointY + (float)szAm);
 
                         //rotate around axis center
-                        AxisRoundBase.rbqfm(rbqfj, ref pointsGrid[index * 2], axisAngleRad);     
-                        AxisRoundBase.rbqfm(rbqfj, ref pointsGrid[index * 2 + 1], axisAngleRad);
+                        AxisRoundBase.RotatePoint(rbqfj, ref pointsGrid[index * 2], axisAngleRad);     
+                        AxisRoundBase.RotatePoint(rbqfj, ref pointsGrid[index * 2 + 1], axisAngleRad);
                     }
 
                     // draw minor ticks
@@ -311,8 +311,8 @@ namespace ElvaRo.WPF.Charting.Axes
                             pointsMinor[count * 2] = new PointFloat(minorPointX, minorPointY);
                             pointsMinor[count * 2 + 1] = new PointFloat(minorPointX, minorPointY + m_minorTickStyle.m_iLineLength);
 
-                            AxisRoundBase.rbqfm(rbqfj, ref pointsMinor[count * 2], axisAngleRad);
-                            AxisRoundBase.rbqfm(rbqfj, ref pointsMinor[count * 2 + 1], axisAngleRad);
+                            AxisRoundBase.RotatePoint(rbqfj, ref pointsMinor[count * 2], axisAngleRad);
+                            AxisRoundBase.RotatePoint(rbqfj, ref pointsMinor[count * 2 + 1], axisAngleRad);
 
                             if (m_bAmplitudeReversed) minorPointX -= axisGap; else minorPointX += axisGap;
                             count++;
@@ -345,12 +345,12 @@ namespace ElvaRo.WPF.Charting.Axes
                         // the side of the axis away from the ticks, separated from them by
                         // m_dLabelTickGap.
                         PointFloat labelPoint = new PointFloat(axisPointX, (float)(axisPointY + (double)szAm / 2 + (m_dLabelTickGap + labelBounds.Height / 2 + (double)szAm / 2) * dir));
-                        AxisRoundBase.rbqfm(rbqfj, ref labelPoint, axisAngleRad);
+                        AxisRoundBase.RotatePoint(rbqfj, ref labelPoint, axisAngleRad);
 
                         labelBounds = tawak.rbhsb(labelBounds, labelPoint);
 
                         double angle = ElvaRo.WPF.Charting.Extensions.Extensions.RadToDeg(axisAngleRad) + m_dAmplitudeLabelsAngle;
-                        labelBounds = m_Chart.m_rd.CalcRotatedRectBoundsRect(labelBounds.Size, angle, new PointFloat(0.5f, 0.5f), labelPoint);
+                        labelBounds = m_Chart.m_rd.CalcRotatedRectBoundsRect(labelBounds.Size, angle, new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f), labelPoint.ToRenderingType());
 
                         //keep the label inside the content area
                         if (!contentBounds.Contains(labelBounds))
@@ -375,7 +375,7 @@ namespace ElvaRo.WPF.Charting.Axes
                         // Labels take their color from the major grid, so m_majorGrid must be
                         // non-null whenever labels are visible.
                         ColorRD labelColor = this.m_majorGrid.rbivk;
-                        var axLab = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(m_majorTickStyle, null, str, labelPoint.ToRenderingType(), ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDSharedFont(labelFont), labelColor, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, angle, ref labelBounds);
+                        var axLab = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(m_majorTickStyle, null, str, labelPoint.ToRenderingType(), ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDSharedFont(labelFont), labelColor, global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Center, angle, ref labelBounds);
                         rbqee.Add(axLab);
                     }
                 }

@@ -275,9 +275,9 @@ namespace ElvaRo.WPF.Charting.Axes
 
     internal override void FreeDrawData()
     {
-      global::ElvaRo.RenderingEngine.DrawData.DisposeAndClearNull(ref m_minorDivRingApproxTransform);
-      global::ElvaRo.RenderingEngine.DrawData.DisposeAndClearNull(ref m_minorDivRadiiApproxTransform);
-      global::ElvaRo.RenderingEngine.DrawData.DisposeAndClearNull(ref m_majorDivRingApproxTransform);
+      global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_minorDivRingApproxTransform);
+      global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_minorDivRadiiApproxTransform);
+      global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_majorDivRingApproxTransform);
       global::ElvaRo.RenderingEngine.DrawData.DisposeAndClearList(m_majorGriRingDa);
       global::ElvaRo.RenderingEngine.DrawData.DisposeAndClearList(m_minorGriRingDa);
       mrenderedAngularAxisChanged = true;
@@ -289,7 +289,7 @@ namespace ElvaRo.WPF.Charting.Axes
       // A fresh list replaces the cleared one so later drawing can add to it.
       m_asApproxTransformsU = new List<ApproximationTransform>();
 
-      global::ElvaRo.RenderingEngine.DrawData.DisposeAndClearNull(ref m_renderedMouseOverFillerRect);
+      global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_renderedMouseOverFillerRect);
 
       base.FreeDrawData();
     }
@@ -1156,27 +1156,27 @@ namespace ElvaRo.WPF.Charting.Axes
     public event SupplyCustomAmplitudeStringEventHandler SupplyCustomAmplitudeString;
 
     [Description("Inner margin between this and the next axis.")]
-    public int MarginInner { get { return m_iMarginInner; } set { if (SetMarginOuter(value)) { SetAxisPropertiesChanged(this, this, 1024, null); } } }
+    public int MarginInner { get { return m_iMarginInner; } set { if (SetMarginOuter(value)) { OnPropertyChanged(this, this, 1024, null); } } }
 
     [Description("Allow axis scrolling by user.")]
     public bool AllowScrolling
     {
       get { return m_bAllowMouseScrolling; }
-      set { m_bAllowMouseScrolling = value; SetAxisPropertiesChanged(this, this, 0, ""); }
+      set { m_bAllowMouseScrolling = value; OnPropertyChanged(this, this, 0, ""); }
     }
 
     [Description("Angular axis is reversed.")]
     public bool AngularReversed
     {
       get { return m_bReversed; }
-      set { m_bReversed = value; SetAxisPropertiesChanged(this, this, 1024, null); }
+      set { m_bReversed = value; OnPropertyChanged(this, this, 1024, null); }
     }
 
     [Description("Amplitude axis is reversed.")]
     public bool AmplitudeReversed
     {
       get { return m_bAmplitudeReversed; }
-      set { m_bAmplitudeReversed = value; SetAxisPropertiesChanged(this, this, 1024, null); }
+      set { m_bAmplitudeReversed = value; OnPropertyChanged(this, this, 1024, null); }
     }
 
     [Description("Minimum axis value.")]
@@ -1218,7 +1218,7 @@ namespace ElvaRo.WPF.Charting.Axes
             retFlag2 |= 0x00008000;
           }
           ScaleChanged();
-          SetAxisPropertiesChanged(this, this, retFlag2, "");
+          OnPropertyChanged(this, this, retFlag2, "");
         }
       }
     }
@@ -1237,7 +1237,7 @@ namespace ElvaRo.WPF.Charting.Axes
         m_innerCircleRadiusPercentage = tmp;
 
         ScaleChanged();
-        SetAxisPropertiesChanged(this, this, 1024, "");
+        OnPropertyChanged(this, this, 1024, "");
       }
     }
 
@@ -1276,7 +1276,7 @@ namespace ElvaRo.WPF.Charting.Axes
             retFlag2 |= 0x00008000;
           }
           ScaleChanged();
-          SetAxisPropertiesChanged(this, this, retFlag2, "");
+          OnPropertyChanged(this, this, retFlag2, "");
         }
       }
     }
@@ -1288,7 +1288,7 @@ namespace ElvaRo.WPF.Charting.Axes
       set
       {
         SetMajorDivTickStyle(value);
-        SetAxisPropertiesChanged(this, this, 1024, "");
+        OnPropertyChanged(this, this, 1024, "");
       }
     }
 
@@ -1299,7 +1299,7 @@ namespace ElvaRo.WPF.Charting.Axes
       set
       {
         SetMinorDivTickStyle(value);
-        SetAxisPropertiesChanged(this, this, 1024, "");
+        OnPropertyChanged(this, this, 1024, "");
       }
     }
 
@@ -1313,7 +1313,7 @@ namespace ElvaRo.WPF.Charting.Axes
         if (value > 0)
         {
           m_iMinorDivCount = value;
-          SetAxisPropertiesChanged(this, this, 1024, "");
+          OnPropertyChanged(this, this, 1024, "");
         }
       }
     }
@@ -1347,7 +1347,7 @@ namespace ElvaRo.WPF.Charting.Axes
         else
         {
           m_iGridDivCount = (int)((m_dMaxAmplitude - m_dMinAmplitude) / m_dMajorDivMagnitude);
-          SetAxisPropertiesChanged(this, this, 1024, "");
+          OnPropertyChanged(this, this, 1024, "");
         }
 
       }
@@ -1365,7 +1365,7 @@ namespace ElvaRo.WPF.Charting.Axes
         {
           m_iGridDivCount = value;
           m_dMajorDivMagnitude = (m_dMaxAmplitude - m_dMinAmplitude) / value;
-          SetAxisPropertiesChanged(this, this, 1024, "");
+          OnPropertyChanged(this, this, 1024, "");
         }
       }
     }
@@ -1390,7 +1390,7 @@ namespace ElvaRo.WPF.Charting.Axes
 
         ScaleChanged();
         recomputeRenderedAngles();
-        SetAxisPropertiesChanged(this, this, 1024, null);
+        OnPropertyChanged(this, this, 1024, null);
       }
     }
 
@@ -1413,7 +1413,7 @@ namespace ElvaRo.WPF.Charting.Axes
 
         ScaleChanged();
         recomputeRenderedAngles();
-        SetAxisPropertiesChanged(this, this, 1024, null);
+        OnPropertyChanged(this, this, 1024, null);
       }
     }
 
@@ -1426,18 +1426,18 @@ namespace ElvaRo.WPF.Charting.Axes
         m_eAmplitudeAxisAngleType = value;
 
         recomputeRenderedAngles();
-        SetAxisPropertiesChanged(this, this, 1024, null);
+        OnPropertyChanged(this, this, 1024, null);
       }
     }
 
     [Description("Grid at major divisions.")]
-    public GridOptionsRound MajorGrid { get { return m_majorGrid; } set { SetMajorGrid(value); SetAxisPropertiesChanged(this, this, 1024, ""); } }
+    public GridOptionsRound MajorGrid { get { return m_majorGrid; } set { SetMajorGrid(value); OnPropertyChanged(this, this, 1024, ""); } }
 
     [Description("Grid at minor divisions.")]
-    public GridOptionsRound MinorGrid { get { return m_minorGrid; } set { SetMinorGrid(value); SetAxisPropertiesChanged(this, this, 1024, ""); } }
+    public GridOptionsRound MinorGrid { get { return m_minorGrid; } set { SetMinorGrid(value); OnPropertyChanged(this, this, 1024, ""); } }
 
     [Description("Show amplitude axis.")]
-    public bool AmplitudeAxisLineVisible { get { return m_bDiamAxisLineVisible; } set { m_bDiamAxisLineVisible = value; SetAxisPropertiesChanged(this, this, 0, ""); } }
+    public bool AmplitudeAxisLineVisible { get { return m_bDiamAxisLineVisible; } set { m_bDiamAxisLineVisible = value; OnPropertyChanged(this, this, 0, ""); } }
 
     [Description("Amplitude labels visible.")]
     public bool AmplitudeLabelsVisible
@@ -1446,7 +1446,7 @@ namespace ElvaRo.WPF.Charting.Axes
       set
       {
         m_bAmplitudeLabelsVisible = value;
-        SetAxisPropertiesChanged(this, this, 1024, "");
+        OnPropertyChanged(this, this, 1024, "");
       }
     }
 
@@ -1463,7 +1463,7 @@ namespace ElvaRo.WPF.Charting.Axes
         {
           KeepDivCountOnRangeChange = false;
         }
-        SetAxisPropertiesChanged(this, this, 0, "");
+        OnPropertyChanged(this, this, 0, "");
       }
     }
 
@@ -1480,7 +1480,7 @@ namespace ElvaRo.WPF.Charting.Axes
           DragSnapToDiv = false;
         }
 
-        SetAxisPropertiesChanged(this, this, 1024, "");
+        OnPropertyChanged(this, this, 1024, "");
       }
     }
 
@@ -1488,14 +1488,14 @@ namespace ElvaRo.WPF.Charting.Axes
     public bool UsePreviousAxisDiameter
     {
       get { return m_bUsePrevAxisDiam; }
-      set { if (SetUsePreviousAxisDiameter(value)) { SetAxisPropertiesChanged(this, this, 1024, ""); } }
+      set { if (SetUsePreviousAxisDiameter(value)) { OnPropertyChanged(this, this, 1024, ""); } }
     }
 
     [Description("Defines if the angular axis ticks are shown or not.")]
     public bool AngularTicksVisible
     {
       get { return m_bAngularTicksVisible; }
-      set { if (SetAngularTicksVisible(value)) { SetAxisPropertiesChanged(this, this, 0, ""); } }
+      set { if (SetAngularTicksVisible(value)) { OnPropertyChanged(this, this, 0, ""); } }
     }
 
     [Description("Offset of the axis labels angle.")]
@@ -1506,7 +1506,7 @@ namespace ElvaRo.WPF.Charting.Axes
       {
         if (SetAmplitudeLabelsAngle(value))
         {
-          SetAxisPropertiesChanged(this, this, 0, "");
+          OnPropertyChanged(this, this, 0, "");
         }
       }
     }

@@ -844,7 +844,7 @@ namespace ElvaRo.WPF.Charting.Axes
 
                 // The label height is remeasured only when both rbiko and a measuring function are
                 // available.
-                if (this.rbiko != null &&
+                if (this.m_Parent != null &&
                     this.m_Chart.rbjbe != null)
                     m_iLabelsHeight = (int)this.m_Chart.rbjbe(tawgm.rbqwg(53376), m_labelsFont).Height;
 
@@ -1556,7 +1556,7 @@ namespace ElvaRo.WPF.Charting.Axes
 
                         RectangleRD textsize = m_Chart.rbjbe(strNewLabel, font);
                         SizeFloat szMeasure = textsize.Size.ToChartType();
-                        RectangleRD axLabelTitleRect = m_Chart.m_rd.CalcRotatedRectBoundsRect(szMeasure, angle, new PointFloatRD(.5f, .5f), curPoint);
+                        RectangleRD axLabelTitleRect = m_Chart.m_rd.CalcRotatedRectBoundsRect(szMeasure.ToRenderingType(), angle, new PointFloatRD(.5f, .5f), curPoint);
                         drawLabel = true;
                         double offset = radiusInner;
                         if (customAngle)
@@ -1603,7 +1603,7 @@ namespace ElvaRo.WPF.Charting.Axes
 
                         if (drawLabel == true)
                         {
-                            global::ElvaRo.RenderingDefinitions.BatchTextDrawItem tempLabel = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(this, null, strNewLabel, curPoint, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDSharedFont(font), lineColor, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, angle, ref textsize);
+                            global::ElvaRo.RenderingDefinitions.BatchTextDrawItem tempLabel = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(this, null, strNewLabel, curPoint, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDSharedFont(font), lineColor, global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Center, angle, ref textsize);
                             m_angularLabels.Add(tempLabel);
                         }
                     }

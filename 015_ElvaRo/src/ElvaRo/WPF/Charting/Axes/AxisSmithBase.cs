@@ -302,7 +302,7 @@ namespace ElvaRo.WPF.Charting.Axes
             m_GridOptionsReal = new GridOptionsSmith(this);
             // The real grid uses the default axis colour at one third of its alpha.
             ColorRD colorGrid = ColorRD.FromArgb(DefaultColors.amyto.A / 3, (int)DefaultColors.amyto.R, (int)DefaultColors.amyto.G, (int)DefaultColors.amyto.B);
-            ChartTools.amypq(ref m_GridOptionsReal.amvlw, colorGrid, ref m_GridOptionsReal.m_colorUI);
+            ChartTools.SetColorAndUpdateColorWPF(ref m_GridOptionsReal.amvlw, colorGrid, ref m_GridOptionsReal.m_colorUI);
         }
 
         protected virtual void CreateGridOptionsImg()
@@ -315,7 +315,7 @@ namespace ElvaRo.WPF.Charting.Axes
             m_GridOptionsImg = new GridOptionsSmith(this);
             // The imaginary grid copies its colour from the real grid, so CreateGridOptionsReal
             // must run before this method. m_GridOptionsReal must not be null here.
-            ChartTools.amypq(ref m_GridOptionsImg.amvlw, m_GridOptionsReal.amvlw, ref m_GridOptionsImg.m_colorUI);
+            ChartTools.SetColorAndUpdateColorWPF(ref m_GridOptionsImg.amvlw, m_GridOptionsReal.amvlw, ref m_GridOptionsImg.m_colorUI);
         }
         
 
@@ -326,7 +326,7 @@ namespace ElvaRo.WPF.Charting.Axes
         {
             base.CreateGridOptionsAngular();
             // The angular grid uses a quarter of its own alpha and starts hidden.
-            ChartTools.amypq(ref m_gridOptionsAngular.amvlw, ElvaRo.RenderingDefinitions.ColorRD.FromArgb(m_gridOptionsAngular.amvlw.A / 4, m_gridOptionsAngular.amvlw), ref m_gridOptionsAngular.m_colorUI);
+            ChartTools.SetColorAndUpdateColorWPF(ref m_gridOptionsAngular.amvlw, ElvaRo.RenderingDefinitions.ColorRD.FromArgb(m_gridOptionsAngular.amvlw.A / 4, m_gridOptionsAngular.amvlw), ref m_gridOptionsAngular.m_colorUI);
             m_gridOptionsAngular.Visible = false;
         }
         

@@ -222,7 +222,7 @@ namespace ElvaRo.WPF.Charting.Axes
 		/// Color.
 		/// </summary>
 		[NonSerialized]
-		internal ElvaRo.RenderingDefinitions.ColorRD m_colorRD = ElvaRo.RenderingDefinitions.ColorRD.White;
+		internal ElvaRo.RenderingDefinitions.ColorRD m_color = ElvaRo.RenderingDefinitions.ColorRD.White;
 
 		internal Color m_colorUI;
 		/// <summary>
@@ -232,7 +232,7 @@ namespace ElvaRo.WPF.Charting.Axes
 		private void SetColor(Color color)
 		{
 			m_colorUI = color;
-			m_colorRD = tasnc.amwga(m_colorUI);
+			m_color = tasnc.amwga(m_colorUI);
 		}
 		#endregion
 
@@ -260,7 +260,7 @@ namespace ElvaRo.WPF.Charting.Axes
 				return;
 
 			tickStyle.m_iLineLength = newValue;
-			tickStyle.amxoy(0, null);
+			tickStyle.SetProperty(0, null);
 		}
 
 		internal static void OnVisibleChanged(DependencyObject obj, DependencyPropertyChangedEventArgs args)
@@ -271,7 +271,7 @@ namespace ElvaRo.WPF.Charting.Axes
 				return;
 
 			tickStyle.m_bVisible = newValue;
-			tickStyle.amxoy(0, null);
+			tickStyle.SetProperty(0, null);
 		}
 
 		internal static void OnAlignmentChanged(DependencyObject obj, DependencyPropertyChangedEventArgs args)
@@ -282,7 +282,7 @@ namespace ElvaRo.WPF.Charting.Axes
 				return;
 
 			tickStyle.m_enumAlignment = newValue;
-			tickStyle.amxoy(0, null);
+			tickStyle.SetProperty(0, null);
 		}
 
 		internal static void OnColorChanged(DependencyObject obj, DependencyPropertyChangedEventArgs args)
@@ -293,7 +293,7 @@ namespace ElvaRo.WPF.Charting.Axes
 				return;
 
 			tickStyle.SetColor(newValue);
-			tickStyle.amxoy(0, null);
+			tickStyle.SetProperty(0, null);
 		}
 
 		private static Boolean ValidateLineLength(Object value)

@@ -92,7 +92,7 @@ namespace ElvaRo.WPF.Charting.Axes
 
 			tickStyle.m_iTickMarkWidth = newValue;
 			// Passes 1024 where the base-class handlers pass 0.
-			tickStyle.amxoy(1024, null);
+			tickStyle.SetProperty(1024, null);
 		}
 
 		internal static Object CoerceTickMarkWidth(DependencyObject obj, Object value)

@@ -20,7 +20,6 @@ namespace ElvaRo.WPF.Charting.Axes
     public class AxisX : AxisXYBase
     {
         // Fields that this class reads and writes and that none of its files declared.
-        internal global::ElvaRo.RenderingDefinitions.RectangleRD rbqfh;
         internal int rbqio;
         internal int rbqip;
         internal bool rbqiq;
@@ -58,9 +57,9 @@ namespace ElvaRo.WPF.Charting.Axes
         [NonSerialized()]
         internal global::ElvaRo.RenderingEngine.DrawData m_drawData4;
         [NonSerialized()]
-        internal global::tawdf m_barGroupLeft;
+        internal global::BarGroup m_barGroupLeft;
         [NonSerialized()]
-        internal global::tawdf m_barGroupRight;
+        internal global::BarGroup m_barGroupRight;
         /// <summary>
         /// Screen rectangle of the first range. CoordToValue and GetRangeIndexAt test it before the
         /// secondary range, so a coordinate on a shared edge resolves to range 0.
@@ -202,13 +201,13 @@ namespace ElvaRo.WPF.Charting.Axes
         {
             if (rbfhb == true)
             {
-                if (rbiko != null)
+                if (m_Parent != null)
                 {
-                    if (rbiko.Chart != null)
+                    if (m_Parent.Chart != null)
                     {
-                        if (rbiko.Chart.m_viewXY.m_listXAxes != null)
+                        if (m_Parent.Chart.m_viewXY.m_listXAxes != null)
                         {
-                            rbiko.Chart.m_viewXY.m_listXAxes.Remove((AxisX)n);
+                            m_Parent.Chart.m_viewXY.m_listXAxes.Remove((AxisX)n);
                         }
                     }
                 }
@@ -496,7 +495,7 @@ namespace ElvaRo.WPF.Charting.Axes
                 maxDigits++;
             }
             int digits = Math.Max(rbqar, maxDigits);
-            rbqar = (int)AxisBase.rbqdv(new string('0', digits + 3), rbqch, m_dLabelsAngle, m_Chart.rbjbe).Width + 8;
+            rbqar = (int)AxisBase.rbqdv(new string('0', digits + 3), m_labelsFont, m_dLabelsAngle, m_Chart.rbjbe).Width + 8;
             // m_dAutoDivSpacePercent widens each label slot. For example, a 400 px graph with 40
             // px labels and 25 percent extra space gives 400 / 50 = 8 divisions.
             int divCount = (int)(graphWidth / (rbqar * (100.0 + m_dAutoDivSpacePercent) / 100.0));
@@ -521,7 +520,7 @@ namespace ElvaRo.WPF.Charting.Axes
                 {
                     spacingDigits++;
                 }
-                rbqar = (int)AxisBase.rbqdv(new string('0', spacingDigits + 3), rbqch, m_dLabelsAngle, m_Chart.rbjbe).Width + 8;
+                rbqar = (int)AxisBase.rbqdv(new string('0', spacingDigits + 3), m_labelsFont, m_dLabelsAngle, m_Chart.rbjbe).Width + 8;
                 divCount = (int)(graphWidth / (rbqar * (100.0 + m_dAutoDivSpacePercent) / 100.0));
                 if (divCount <= 1)
                 {
@@ -556,7 +555,7 @@ namespace ElvaRo.WPF.Charting.Axes
                 minLength = (maxLength = 20);
                 minLabel = (maxLabel = new string('0', minLength));
             }
-            float labelWidth = AxisBase.rbqdv((minLength < maxLength) ? maxLabel : minLabel, rbqch, m_dLabelsAngle, m_Chart.rbjbe).Width;
+            float labelWidth = AxisBase.rbqdv((minLength < maxLength) ? maxLabel : minLabel, m_labelsFont, m_dLabelsAngle, m_Chart.rbjbe).Width;
             int divCount = (int)(graphWidth / (labelWidth * (100.0 + m_dAutoDivSpacePercent) / 100.0));
             double maxSpacing = 1e+12;
             double spacing;
@@ -615,8 +614,8 @@ namespace ElvaRo.WPF.Charting.Axes
             }
             minLength = minLabel.Length;
             maxLength = maxLabel.Length;
-            labelWidth = (float)(AxisBase.rbqdv(minLabel, rbqch, m_dLabelsAngle, m_Chart.rbjbe).Width * (100.0 + m_dAutoDivSpacePercent) / 100.0);
-            float maxLabelWidth = (float)(AxisBase.rbqdv(maxLabel, rbqch, m_dLabelsAngle, m_Chart.rbjbe).Width * (100.0 + m_dAutoDivSpacePercent) / 100.0);
+            labelWidth = (float)(AxisBase.rbqdv(minLabel, m_labelsFont, m_dLabelsAngle, m_Chart.rbjbe).Width * (100.0 + m_dAutoDivSpacePercent) / 100.0);
+            float maxLabelWidth = (float)(AxisBase.rbqdv(maxLabel, m_labelsFont, m_dLabelsAngle, m_Chart.rbjbe).Width * (100.0 + m_dAutoDivSpacePercent) / 100.0);
             labelWidth = Math.Max(labelWidth, maxLabelWidth);
             float widthChange = Math.Abs(m_iLastGraphWidth - graphWidth);
             float labelWidthChange = Math.Abs(m_fLastLabelMaxWidth - labelWidth);
@@ -739,7 +738,7 @@ namespace ElvaRo.WPF.Charting.Axes
 
             if (!String.IsNullOrEmpty(formatLabel))
             {
-                RectangleRD rr = m_Chart.rbjbe.Invoke(formatLabel, rbqch);
+                RectangleRD rr = m_Chart.rbjbe.Invoke(formatLabel, m_labelsFont);
                 // The width and height come from the rotated bounds, projected onto the x and y
                 // unit vectors.
                 float w = global::tawei.rblgs(rr, m_dLabelsAngle, new SharpDX.Vector2(1f, 0f));
@@ -1857,32 +1856,32 @@ namespace ElvaRo.WPF.Charting.Axes
                             }
                             if (hasVisibleBars)
                             {
-                                if (axisY.rbqik != null)
+                                if (axisY.m_barGroupDataFirst != null)
                                 {
                                     int groupWidth = 0;
                                     if (barViewOptions.m_enumStacking == BarsStacking.None)
                                     {
-                                        groupWidth = axisY.rbqik.rbkvk + (axisY.rbqik.rbkvg.Count - 1) * barViewOptions.m_iBarSpacing;
+                                        groupWidth = axisY.m_barGroupDataFirst.rbkvk + (axisY.m_barGroupDataFirst.rbkvg.Count - 1) * barViewOptions.m_iBarSpacing;
                                     }
                                     else
                                     {
-                                        groupWidth = axisY.rbqik.rbkvk;
+                                        groupWidth = axisY.m_barGroupDataFirst.rbkvk;
                                     }
                                     if (groupWidth > leftExtent)
                                     {
                                         leftExtent = groupWidth;
                                     }
                                 }
-                                if (axisY.rbqil != null)
+                                if (axisY.m_barGroupDataLast != null)
                                 {
                                     int groupWidth2 = 0;
                                     if (barViewOptions.m_enumStacking == BarsStacking.None)
                                     {
-                                        groupWidth2 = axisY.rbqil.rbkvk + (axisY.rbqil.rbkvg.Count - 1) * barViewOptions.m_iBarSpacing;
+                                        groupWidth2 = axisY.m_barGroupDataLast.rbkvk + (axisY.m_barGroupDataLast.rbkvg.Count - 1) * barViewOptions.m_iBarSpacing;
                                     }
                                     else
                                     {
-                                        groupWidth2 = axisY.rbqil.rbkvk;
+                                        groupWidth2 = axisY.m_barGroupDataLast.rbkvk;
                                     }
                                     if (groupWidth2 > rightExtent)
                                     {
@@ -2150,7 +2149,7 @@ namespace ElvaRo.WPF.Charting.Axes
                     if (series is PointLineSeries)
                     {
                         PointLineSeries pointLineSeries = series as PointLineSeries;
-                        if (pointLineSeries.rbflq > 0)
+                        if (pointLineSeries.m_iPointCount > 0)
                         {
                             if (pointLineSeries.m_pointsType == ESeriesPointsType.Points)
                             {
@@ -2189,7 +2188,7 @@ namespace ElvaRo.WPF.Charting.Axes
                     else if (series is HighLowSeriesBase)
                     {
                         HighLowSeriesBase highLowSeriesBase = series as HighLowSeriesBase;
-                        if (highLowSeriesBase.rbflq > 0 && highLowSeriesBase.m_points[0].X < m_dMinimum - (m_dMaximum - m_dMinimum) * (highLowSeriesBase.m_iScrollModePointsKeepLevel / 10.0))
+                        if (highLowSeriesBase.m_iPointCount > 0 && highLowSeriesBase.m_points[0].X < m_dMinimum - (m_dMaximum - m_dMinimum) * (highLowSeriesBase.m_iScrollModePointsKeepLevel / 10.0))
                         {
                             flag = true;
                             flag2 = true;
@@ -2261,7 +2260,7 @@ namespace ElvaRo.WPF.Charting.Axes
                 if (series is PointLineSeries)
                 {
                     PointLineSeries pointLineSeries2 = series as PointLineSeries;
-                    if (pointLineSeries2.rbflq > 0)
+                    if (pointLineSeries2.m_iPointCount > 0)
                     {
                         if (pointLineSeries2.m_pointsType == ESeriesPointsType.Points)
                         {
@@ -2293,7 +2292,7 @@ namespace ElvaRo.WPF.Charting.Axes
                 else if (series is HighLowSeriesBase)
                 {
                     HighLowSeriesBase highLowSeriesBase2 = series as HighLowSeriesBase;
-                    if (highLowSeriesBase2.rbflq > 0 && highLowSeriesBase2.m_points[0].X < m_dMinimum - (m_dMaximum - m_dMinimum) * 3.0)
+                    if (highLowSeriesBase2.m_iPointCount > 0 && highLowSeriesBase2.m_points[0].X < m_dMinimum - (m_dMaximum - m_dMinimum) * 3.0)
                     {
                         flag = true;
                     }
@@ -2444,11 +2443,11 @@ namespace ElvaRo.WPF.Charting.Axes
                     return m_fCachedAxisSize;
                 }
             }
-            if (m_labelsFontRef.rbiko == null)
+            if (m_labelsFontRef.m_Parent == null)
             {
                 m_labelsFontRef.SetNewParent(this);
             }
-            global::ElvaRo.RenderingDefinitions.SharedFont labelsFont = rbqch;
+            global::ElvaRo.RenderingDefinitions.SharedFont labelsFont = m_labelsFont;
             float labelsHeight = 0f;
             if (m_bLabelsVisible)
             {
@@ -2796,7 +2795,7 @@ namespace ElvaRo.WPF.Charting.Axes
         {
             if (m_bZoomingEnabled)
             {
-                ElvaRo.WPF.Charting.Views.ViewXY.ViewXY view = rbiko as ElvaRo.WPF.Charting.Views.ViewXY.ViewXY;
+                ElvaRo.WPF.Charting.Views.ViewXY.ViewXY view = m_Parent as ElvaRo.WPF.Charting.Views.ViewXY.ViewXY;
                 double startRange;
                 if (m_scaleType == ScaleType.Linear)
                 {
@@ -3672,7 +3671,7 @@ namespace ElvaRo.WPF.Charting.Axes
                             }
                             return segment;
                         }
-                        if (segment.DrawRectangle.rbgwp((float)x, (float)y))
+                        if (segment.DrawRectangle.Contains((float)x, (float)y))
                         {
                             return segment;
                         }
@@ -4285,7 +4284,7 @@ namespace ElvaRo.WPF.Charting.Axes
                         {
                             if (rbqba[j].AxisValue == values[i])
                             {
-                                m_listLabelWidths.Add(m_Chart.rbjbe.Invoke(rbqba[j].m_strText, rbqch).Width);
+                                m_listLabelWidths.Add(m_Chart.rbjbe.Invoke(rbqba[j].m_strText, m_labelsFont).Width);
                                 break;
                             }
                         }
@@ -4296,7 +4295,7 @@ namespace ElvaRo.WPF.Charting.Axes
                 {
                     bool simpleFormat;
                     string label = rbqdp(values[k], formatInfo.TimeFormat, formatInfo.TickTextFormat, out simpleFormat);
-                    m_listLabelWidths.Add(m_Chart.rbjbe.Invoke(label, rbqch).Width);
+                    m_listLabelWidths.Add(m_Chart.rbjbe.Invoke(label, m_labelsFont).Width);
                 }
             }
         }

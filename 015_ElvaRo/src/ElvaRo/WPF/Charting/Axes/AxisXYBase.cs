@@ -2,6 +2,7 @@
 // holds the members that the views reach through it, joined from 016's AxisXYBase where the callers use them.
 namespace ElvaRo.WPF.Charting.Axes
 {
+    using RectangleRD = ElvaRo.RenderingDefinitions.RectangleRD;
     /// <summary>
     /// Base class of the XY view's X and Y axes.
     /// </summary>
@@ -78,6 +79,11 @@ namespace ElvaRo.WPF.Charting.Axes
         /// </summary>
         internal bool m_bAllowSeriesDragDrop;
 
+        /// <summary>
+        /// Set for the axes that the view creates for itself, cleared when the user takes them over.
+        /// </summary>
+        internal bool m_bCreatedInternally;
+
         internal AxisAction m_enumMouseActionState = AxisAction.Idle;
         internal OverlapState m_eOverlapState = OverlapState.NotOver;
         internal ScalingContinuationEnum m_scalingContinuation = ScalingContinuationEnum.None;
@@ -100,6 +106,27 @@ namespace ElvaRo.WPF.Charting.Axes
         internal double m_dRangeRevertMaximum;
 
         /// <summary>
+        /// Range when a touch zoom started, and the values under the two touch points.
+        /// </summary>
+        internal double m_dStoredMin;
+        internal double m_dStoredMax;
+        internal double m_dTouchV1;
+        internal double m_dTouchV2;
+        internal bool m_bReverseTouchMinMax;
+
+        /// <summary>
+        /// The rectangle of the axis with its ticks and labels, stored when the axis is laid out.
+        /// </summary>
+        [System.NonSerialized]
+        internal RectangleRD m_rectAxisActiveArea;
+
+        /// <summary>
+        /// Grid lines of the two sweep pages.
+        /// </summary>
+        [System.NonSerialized]
+        internal ElvaRo.RenderingEngine.DrawData m_ddMajorGrid0, m_ddMajorGrid1, m_ddMinorGrid0, m_ddMinorGrid1;
+
+        /// <summary>
         /// The axis range (scale-break segment) that the chart is drawing now, set by the chart.
         /// </summary>
         [System.NonSerialized]
@@ -115,6 +142,11 @@ namespace ElvaRo.WPF.Charting.Axes
 
         protected AxisXYBase(IChartNode owner) : base(owner) { }
 
+        protected AxisXYBase(IChartNode owner, bool createdInternally) : base(owner)
+        {
+            m_bCreatedInternally = createdInternally;
+        }
+
         internal AxisDragNib m_scaleNib;
 
         protected override void Construct()
@@ -129,6 +161,15 @@ namespace ElvaRo.WPF.Charting.Axes
         protected virtual void CreateScaleNib()
         {
             m_scaleNib = new AxisDragNib(this);
+        }
+
+        /// <summary>
+        /// Stores the range when a touch zoom starts; the zoom is measured from it.
+        /// </summary>
+        internal void TouchZoomStart()
+        {
+            m_dStoredMin = m_dMinimum;
+            m_dStoredMax = m_dMaximum;
         }
 
         /// <summary>

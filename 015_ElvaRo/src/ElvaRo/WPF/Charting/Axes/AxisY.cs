@@ -1,4173 +1,2622 @@
-// AxisY: joined from 018_ElvaRoWPFChartingMVVM/src/Axes/AxisY.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 015 and 023 hold none.
+// AxisY: joined from 016_ElvaRo/src/WPF/BindableCharting/Axes/AxisY.cs (the 016 flavour's copy; its base AxisBase is joined
+// from 016 too); 015 and 023 hold none.
+using ElvaRo.Common.InternalExtensions;
+using ElvaRo.RenderingDefinitions;
+using ElvaRo.WPF.Charting;
+using ElvaRo.WPF.Charting.Extensions;
+using ElvaRo.WPF.Charting.SeriesXY;
+using ElvaRo.WPF.Charting.TypeConverters;
+using ElvaRo.WPF.Charting.Views.ViewXY;
+using ElvaRo.WPF.Charting.Titles;
+using System;
+using System.Collections.Generic;
+using System.Runtime.CompilerServices;
+using System.Runtime.Serialization;
+using System.Windows;
+using ElvaRo.RenderingEngine;
+using System.ComponentModel;
+
 namespace ElvaRo.WPF.Charting.Axes
 {
-	/// <summary>
-	/// Y-axis class.
-	/// </summary>
-	[global::System.ComponentModel.TypeConverter(
-		typeof(
-			global::ElvaRo.WPF.Charting.TypeConverters.GeneralTypeConverter))]
-	[global::System.ComponentModel.Description(
-		""
-			+ "Y-axis class.")]
-	[global::System.Serializable]
-	public class AxisY
-		: AxisXYBase
-	{
-		// Fields that this class reads and writes and that none of its files declared.
-		internal bool anfdy;
-		internal float m_fGraphSegTop;
-		internal int m_iDeltaY;
-		internal string m_strFormatLabels;
-		internal string m_strFormatLabelsNumber;
-		internal string m_strFormatLabelsTime;
-		internal bool rbqnm;
-		internal global::ElvaRo.WPF.Charting.Views.ViewXY.YAxisSegment rjwhf;
-		internal float rjwhi;
-		internal bool rjwhu;
-
-		// Fields that this class reads and writes and that none of its files declared.
-		internal int anexj;
-		internal double anexz;
-		internal double aneya;
-		internal bool anflu;
-
-		#region Dependency Property base references
-		/// <summary>  
-		/// The AllowAutoYFit dependency property register.<br></br>
-		/// Type: <see cref="bool"/><br></br>
-		/// Default: <see langword="true"/>
-		/// </summary> 
-		public static readonly global::System.Windows.DependencyProperty AllowAutoYFitProperty = global::System.Windows.DependencyProperty.Register(
-			""
-				+ "AllowAutoYFit",
-			typeof(global::System.Boolean),
-			typeof(global::ElvaRo.WPF.Charting.Axes.AxisY),
-			new global::System.Windows.PropertyMetadata((global::System.Boolean)(true),
-				new global::System.Windows.PropertyChangedCallback(
-					global::ElvaRo.WPF.Charting.Axes.AxisY.
-					OnAllowAutoYFitChanged)));
-
-		
-		/// <summary>  
-		/// The Position dependency property register.<br></br>
-		/// Type: <see cref="double"/><br></br>
-		/// Default: <see langword="0d"/>
-		/// </summary> 
-		public static readonly global::System.Windows.DependencyProperty PositionProperty = global::System.Windows.DependencyProperty.Register(
-			""
-				+ "Position",
-			typeof(global::System.Double),
-			typeof(global::ElvaRo.WPF.Charting.Axes.AxisY),
-			new global::System.Windows.PropertyMetadata((global::System.Double)(0d),
-				new global::System.Windows.PropertyChangedCallback(
-					global::ElvaRo.WPF.Charting.Axes.AxisY.
-					OnPositionChanged)));
-
-		
-		/// <summary>  
-		/// The PositionOffset dependency property register.<br></br>
-		/// Type: <see cref="int"/><br></br>
-		/// Default: <see langword="0"/>
-		/// </summary> 
-		public static readonly global::System.Windows.DependencyProperty PositionOffsetProperty = global::System.Windows.DependencyProperty.Register(
-			""
-				+ "PositionOffset",
-			typeof(global::System.Int32),
-			typeof(global::ElvaRo.WPF.Charting.Axes.AxisY),
-			new global::System.Windows.PropertyMetadata((global::System.Int32)(0),
-				new global::System.Windows.PropertyChangedCallback(
-					global::ElvaRo.WPF.Charting.Axes.AxisY.
-					OnPositionOffsetChanged)));
-
-		
-		/// <summary>  
-		/// The Alignment dependency property register.<br></br>
-		/// Type: <see cref="global::ElvaRo.WPF.Charting.AlignmentHorizontal"/><br></br>
-		/// Default: <see cref="global::ElvaRo.WPF.Charting.AlignmentHorizontal.Left"/>
-		/// </summary> 
-		public static readonly global::System.Windows.DependencyProperty AlignmentProperty = global::System.Windows.DependencyProperty.Register(
-			""
-				+ "Alignment",
-			typeof(global::ElvaRo.WPF.Charting.AlignmentHorizontal),
-			typeof(global::ElvaRo.WPF.Charting.Axes.AxisY),
-			new global::System.Windows.PropertyMetadata((global::ElvaRo.WPF.Charting.AlignmentHorizontal)(global::ElvaRo.WPF.Charting.AlignmentHorizontal.Left),
-				new global::System.Windows.PropertyChangedCallback(
-					global::ElvaRo.WPF.Charting.Axes.AxisY.
-					OnAlignmentChanged)));
-
-		
-		/// <summary>  
-		/// The MiniScale dependency property register.<br></br>
-		/// Type: <see cref="global::ElvaRo.WPF.Charting.Views.ViewXY.MiniScale"/><br></br>
-		/// Default: <see langword="null"/>
-		/// </summary> 
-		public static readonly global::System.Windows.DependencyProperty MiniScaleProperty = global::System.Windows.DependencyProperty.Register(
-			""
-				+ "MiniScale",
-			typeof(global::ElvaRo.WPF.Charting.Views.ViewXY.MiniScale),
-			typeof(global::ElvaRo.WPF.Charting.Axes.AxisY),
-			new global::System.Windows.PropertyMetadata((global::System.Object)(global::System.Object)(null),
-				new global::System.Windows.PropertyChangedCallback(
-					global::ElvaRo.WPF.Charting.Axes.AxisY.
-					OnMiniScaleChanged)));
-
-		
-		/// <summary>  
-		/// The PaletteSeries dependency property register.<br></br>
-		/// Type: <see cref="global::ElvaRo.WPF.Charting.SeriesXY.PointLineSeriesBase"/><br></br>
-		/// Default: <see langword="null"/>
-		/// </summary> 
-		public static readonly global::System.Windows.DependencyProperty PaletteSeriesProperty = global::System.Windows.DependencyProperty.Register(
-			""
-				+ "PaletteSeries",
-			typeof(global::ElvaRo.WPF.Charting.SeriesXY.PointLineSeriesBase),
-			typeof(global::ElvaRo.WPF.Charting.Axes.AxisY),
-			new global::System.Windows.PropertyMetadata((global::System.Object)(global::System.Object)(null),
-				new global::System.Windows.PropertyChangedCallback(
-					global::ElvaRo.WPF.Charting.Axes.AxisY.
-					OnPaletteSeriesChanged)));
-
-		
-		/// <summary>  
-		/// The UsePalette dependency property register.<br></br>
-		/// Type: <see cref="bool"/><br></br>
-		/// Default: <see langword="true"/>
-		/// </summary> 
-		public static readonly global::System.Windows.DependencyProperty UsePaletteProperty = global::System.Windows.DependencyProperty.Register(
-			""
-				+ "UsePalette",
-			typeof(global::System.Boolean),
-			typeof(global::ElvaRo.WPF.Charting.Axes.AxisY),
-			new global::System.Windows.PropertyMetadata((global::System.Boolean)(true),
-				new global::System.Windows.PropertyChangedCallback(
-					global::ElvaRo.WPF.Charting.Axes.AxisY.
-					OnUsePaletteChanged)));
-
-		
-		/// <summary>  
-		/// The Title dependency property register.<br></br>
-		/// Type: <see cref="global::ElvaRo.WPF.Charting.Titles.AxisYTitle"/><br></br>
-		/// Default: <see langword="null"/>
-		/// </summary> 
-		public static readonly global::System.Windows.DependencyProperty TitleProperty = global::System.Windows.DependencyProperty.Register(
-			""
-				+ "Title",
-			typeof(global::ElvaRo.WPF.Charting.Titles.AxisYTitle),
-			typeof(global::ElvaRo.WPF.Charting.Axes.AxisY),
-			new global::System.Windows.PropertyMetadata((global::System.Object)(global::System.Object)(null),
-				new global::System.Windows.PropertyChangedCallback(
-					global::ElvaRo.WPF.Charting.Axes.AxisY.
-					OnTitleChanged)));
-
-		
-		/// <summary>  
-		/// The Units dependency property register.<br></br>
-		/// Type: <see cref="global::ElvaRo.WPF.Charting.Titles.AxisYTitle"/><br></br>
-		/// Default: <see langword="null"/>
-		/// </summary> 
-		public static readonly global::System.Windows.DependencyProperty UnitsProperty = global::System.Windows.DependencyProperty.Register(
-			""
-				+ "Units",
-			typeof(global::ElvaRo.WPF.Charting.Titles.AxisYTitle),
-			typeof(global::ElvaRo.WPF.Charting.Axes.AxisY),
-			new global::System.Windows.PropertyMetadata((global::System.Object)(global::System.Object)(null),
-				new global::System.Windows.PropertyChangedCallback(
-					global::ElvaRo.WPF.Charting.Axes.AxisY.
-					OnUnitsChanged)));
-
-		
-		/// <summary>  
-		/// The SegmentIndex dependency property register.<br></br>
-		/// Type: <see cref="int"/><br></br>
-		/// Default: <see langword="0"/>
-		/// </summary> 
-		public static readonly global::System.Windows.DependencyProperty SegmentIndexProperty = global::System.Windows.DependencyProperty.Register(
-			""
-				+ "SegmentIndex",
-			typeof(global::System.Int32),
-			typeof(global::ElvaRo.WPF.Charting.Axes.AxisY),
-			new global::System.Windows.PropertyMetadata((global::System.Int32)(0),
-				new global::System.Windows.PropertyChangedCallback(
-					global::ElvaRo.WPF.Charting.Axes.AxisY.
-					OnSegmentIndexChanged)));
-
-		
-		/// <summary>  
-		/// The ExplicitAutoPlacementSide dependency property register.<br></br>
-		/// Type: <see cref="global::ElvaRo.WPF.Charting.Axes.YAxisExplicitAutoPlacementSide"/><br></br>
-		/// Default: <see cref="global::ElvaRo.WPF.Charting.Axes.YAxisExplicitAutoPlacementSide.Left"/>
-		/// </summary> 
-		public static readonly global::System.Windows.DependencyProperty YAxisExplicitAutoPlacementSideProperty = global::System.Windows.DependencyProperty.Register(
-			""
-				+ "ExplicitAutoPlacementSide",
-			typeof(global::ElvaRo.WPF.Charting.YAxisExplicitAutoPlacementSide),
-			typeof(global::ElvaRo.WPF.Charting.Axes.AxisY),
-			new global::System.Windows.PropertyMetadata((global::ElvaRo.WPF.Charting.YAxisExplicitAutoPlacementSide)(global::ElvaRo.WPF.Charting.YAxisExplicitAutoPlacementSide.Left),
-				new global::System.Windows.PropertyChangedCallback(
-					global::ElvaRo.WPF.Charting.Axes.AxisY.
-					OnExplicitAutoPlacementSideChanged)));
-
-		#endregion
-		
-		#region Fields
-
-		internal double m_dPositionInPercents = 0;
-		internal int m_iPositionOffset = 0;
-		internal bool m_bAllowAutoYFit = true;
-		internal global::ElvaRo.WPF.Charting.AlignmentHorizontal m_enumAlignment = global::ElvaRo.WPF.Charting.AlignmentHorizontal.Left;
-		internal global::ElvaRo.WPF.Charting.Views.ViewXY.MiniScale m_miniScale = null;
-		[global::System.NonSerialized]
-		internal global::ElvaRo.WPF.Charting.SeriesXY.PointLineSeriesBase m_paletteSeries = null;
-		internal bool m_bUsePalette = true;
-		internal global::ElvaRo.WPF.Charting.Titles.AxisYTitle m_title = null;
-		internal global::ElvaRo.WPF.Charting.Titles.AxisYTitle m_units = null;
-		internal int m_iSegmentIndex = 0;
-		internal global::ElvaRo.WPF.Charting.YAxisExplicitAutoPlacementSide m_eExplicitAutoPlacementSide;
-		[global::System.NonSerialized]
-		internal global::ElvaRo.WPF.Charting.Views.ViewXY.ViewXY m_ownerView = null;
-		[global::System.NonSerialized]
-		internal global::ElvaRo.WPF.Charting.Views.ViewXY.YAxisSegment m_segment = null;
-		[global::System.NonSerialized]
-		internal global::ElvaRo.RenderingEngine.DrawData m_drawResource1;
-		[global::System.NonSerialized]
-		internal global::ElvaRo.RenderingEngine.DrawData m_drawResource2;
-		[global::System.NonSerialized]
-		internal global::ElvaRo.RenderingEngine.DrawData m_drawResource3;
-		[global::System.NonSerialized]
-		internal global::ElvaRo.RenderingEngine.DrawData m_drawResource4;
-		[global::System.NonSerialized]
-		internal global::taspz m_minEdgeBarGroup = null;
-		[global::System.NonSerialized]
-		internal global::taspz m_maxEdgeBarGroup = null;
-		[global::System.NonSerialized]
-		internal global::System.Collections.Generic.List<global::taspz> m_stackGroups = null;
-		[global::System.NonSerialized]
-		private global::tastb m_savedPlacement;
-		[global::System.NonSerialized]
-		internal float m_fArrangedSegmentTop = -1f;
-		[global::System.NonSerialized]
-		private bool m_bCanSavePlacement = true;
-		[global::System.NonSerialized]
-		private int m_iCachedLabelsWidth = -1;
-		[global::System.NonSerialized]
-		private string m_strCachedFontName = null;
-		[global::System.NonSerialized]
-		private float m_fCachedFontSize = -1f;
-		[global::System.NonSerialized]
-		private int m_iCachedFontStyle = -1;
-		[global::System.NonSerialized]
-		private global::taski m_cachedFontWeight;
-		/// <summary>
-		/// DateTime and double.MaxValue are start values that make the first cache comparison in
-		/// GetMaxLabelsWidth fail.
-		/// </summary>
-		[global::System.NonSerialized]
-		private global::ElvaRo.WPF.Charting.Axes.AxisValueType m_cachedValueType = global::ElvaRo.WPF.Charting.Axes.AxisValueType.DateTime;
-		[global::System.NonSerialized]
-		private double m_dCachedLabelsAngle = double.MaxValue;
-		[global::System.NonSerialized]
-		internal float m_fTitleWidth = 0;
-		[global::System.NonSerialized]
-		internal float m_fUnitsWidth = 0;
-		[global::System.NonSerialized]
-		internal float m_fLayoutValue = 0;
-		[global::System.NonSerialized]
-		internal bool m_bSegmentCacheValid = false;
-		[global::System.NonSerialized]
-		internal float m_fCachedSegmentHeight = 0;
-		[global::System.NonSerialized]
-		internal float m_fCachedSegmentTop = 0;
-		[global::System.NonSerialized]
-		internal double[] m_cachedTickValues = null;
-		[global::System.NonSerialized]
-		internal string m_strCachedDivFormat = null;
-		[global::System.NonSerialized]
-		internal string m_strCachedNumberFormat = null;
-		[global::System.NonSerialized]
-		internal string m_strCachedTimeFormat = null;
-		[global::System.NonSerialized]
-		internal global::ElvaRo.RenderingDefinitions.PointFloat[] m_tickPoints = null;
-
-		#endregion
-
-		#region Previous Init Code
-
-		public AxisY()
-		{
-			Construct();
-		} // AxisY
-
-		/// <summary>
-		/// Constructs Y axis.
-		/// </summary>
-		/// <param name="owner">Owner view.</param>
-		public AxisY(global::ElvaRo.WPF.Charting.Views.ViewXY.ViewXY owner)
-			: base(owner)
-		{
-			// Adding an axis clears anfdy on every axis already in the view. This constructor
-			// accepts a null owner.
-			if (owner != null && owner.m_listYAxes != null)
-			{
-				global::System.Collections.Generic.IList<global::ElvaRo.WPF.Charting.Axes.AxisY> tmp12 = owner.m_listYAxes;
-				foreach (global::ElvaRo.WPF.Charting.Axes.AxisY axisY in tmp12 ?? global::tasph<global::ElvaRo.WPF.Charting.Axes.AxisY>.amsyy)
-				{
-					axisY.anfdy = false;
-				}
-			}
-			m_ownerView = owner;
-			Construct();
-		} // AxisY
-
-		public AxisY(
-			global::ElvaRo.WPF.Charting.Views.ViewXY.ViewXY owner, bool attachToView)
-			: base(owner)
-		{
-			// Deactivate last added axis' auto attached state.
-			m_ownerView = owner;
-			// Unlike the single-argument constructor, this one dereferences owner without a null
-			// check.
-			if (owner.m_listYAxes != null)
-			{
-				global::System.Collections.Generic.IList<global::ElvaRo.WPF.Charting.Axes.AxisY> tmp13 = owner.m_listYAxes;
-				foreach (global::ElvaRo.WPF.Charting.Axes.AxisY axisY in tmp13 ?? global::tasph<global::ElvaRo.WPF.Charting.Axes.AxisY>.amsyy)
-				{
-					axisY.anfdy = false;
-				}
-			}
-			Construct();
-			// The axis is added to the list only after Construct, so a fully built axis is
-			// attached.
-			if (attachToView)
-			{
-				m_ownerView.m_listYAxes.Add(this);
-			}
-		} // AxisY
-
-		protected override void Dispose(bool disposing)
-		{
-			// Child objects are disposed only on explicit disposal, but references are dropped in
-			// both cases.
-			if (disposing)
-			{
-				FreeDrawData();
-				if (m_miniScale != null)
-				{
-					m_miniScale.Dispose();
-				}
-				if (m_title != null)
-				{
-					m_title.Dispose();
-				}
-				if (m_units != null)
-				{
-					m_units.Dispose();
-				}
-			}
-			#region set to null
-
-			m_paletteSeries = null;
-			m_title = null;
-			m_units = null;
-			m_ownerView = null;
-			m_miniScale = null;
-			m_strCachedFontName = null;
-
-			#endregion
-
-			base.Dispose(disposing);
-		} // Dispose
-
-		protected virtual void CreateTitle()
-		{
-			if (m_title != null)
-			{
-				m_title.Dispose();
-			}
-			m_title = new global::ElvaRo.WPF.Charting.Titles.AxisYTitle(
-				this, global::taspf.amyvl);
-			// The field is assigned before SetCurrentValue. OnTitleChanged therefore sees the same
-			// instance and only re-attaches it instead of disposing it.
-			SetCurrentValue(TitleProperty, m_title);
-		} // CreateTitle
-
-		protected virtual void CreateUnits()
-		{
-			if (m_units != null)
-			{
-				m_units.Dispose();
-			}
-			m_units = new global::ElvaRo.WPF.Charting.Titles.AxisYTitle(
-				this, global::taspf.amyvm);
-			m_units.m_bVisible = false;
-			m_units.m_dAngle = 0;
-			// The units title is configured through its fields first, then each value is mirrored
-			// into its dependency property so both agree.
-			ChartTools.amypp(ref m_units.m_colorUI, DefaultColors.amysr, ref m_units.amvlw);
-			m_units.m_shadow.m_style = global::ElvaRo.WPF.Charting.TextShadowStyle.Off;
-			m_units.m_enumHorizAlign = global::ElvaRo.WPF.Charting.YAxisTitleAlignmentHorizontal.Left;
-			m_units.m_enumVertAlign = global::ElvaRo.WPF.Charting.YAxisTitleAlignmentVertical.Top;
-			m_units.m_strTitleText = global::tastd.anfys(95626);
-
-			m_units.SetCurrentValue(global::ElvaRo.WPF.Charting.Titles.TitleBase.VisibleProperty,
-				m_units.m_bVisible);
-			m_units.SetCurrentValue(global::ElvaRo.WPF.Charting.Titles.TitleBase.AngleProperty,
-				m_units.m_dAngle);
-			m_units.SetCurrentValue(global::ElvaRo.WPF.Charting.Titles.TitleBase.ColorProperty,
-				m_units.m_colorUI);
-			m_units.m_shadow.SetCurrentValue(global::ElvaRo.WPF.Charting.TextShadow.StyleProperty,
-				m_units.m_shadow.m_style);
-			m_units.SetCurrentValue(global::ElvaRo.WPF.Charting.Titles.AxisYTitle.HorizontalAlignProperty,
-				m_units.m_enumHorizAlign);
-			m_units.SetCurrentValue(global::ElvaRo.WPF.Charting.Titles.AxisYTitle.VerticalAlignProperty,
-				m_units.m_enumVertAlign);
-			m_units.SetCurrentValue(global::ElvaRo.WPF.Charting.Titles.TitleBase.TextProperty,
-				m_units.m_strTitleText);
-
-			// The field already holds the new instance, so OnUnitsChanged takes its same-instance
-			// path.
-			SetCurrentValue(UnitsProperty, m_units);
-		} // CreateUnits
-
-		protected override void CreateScaleNib()
-		{
-			base.CreateScaleNib();
-			m_scaleNib.m_size.m_dHeight = 8;
-			m_scaleNib.m_size.m_dWidth = 3;
-			// The width of 3 set here is the overshoot CalculateRequiredWidth reserves for the
-			// nib.
-			m_scaleNib.m_size.amymx();
-		} // CreateScaleNib
-
-		private void CreateMiniScale()
-		{
-			if (m_miniScale != null)
-			{
-				m_miniScale.Dispose();
-			}
-			m_miniScale = new global::ElvaRo.WPF.Charting.Views.ViewXY.MiniScale(
-				this);
-			m_miniScale.m_bVisible = false;
-			m_miniScale.SetCurrentValue(
-				global::ElvaRo.WPF.Charting.Views.ViewXY.MiniScale.VisibleProperty,
-				m_miniScale.m_bVisible);
-
-			// The field is set first, so OnMiniScaleChanged sees no change and returns.
-			SetCurrentValue(MiniScaleProperty, m_miniScale);
-		} // CreateMiniScale
-
-		[global::System.Runtime.Serialization.OnDeserialized]
-		protected void OnDeserialized(global::System.Runtime.Serialization.StreamingContext context)
-		{
-			// Binary deserialization leaves non-serialized fields at 0, null or false and skips
-			// their initializers. The sentinels are restored so the first GetMaxLabelsWidth call
-			// misses its cache. m_units must be non-null here.
-			m_fArrangedSegmentTop = -1f;
-			m_bCanSavePlacement = true;
-			m_iCachedLabelsWidth = -1;
-			m_fCachedFontSize = -1f;
-			m_iCachedFontStyle = -1;
-			m_cachedFontWeight = global::taski.amsyx;
-
-			m_cachedValueType = global::ElvaRo.WPF.Charting.Axes.AxisValueType.DateTime;
-			m_dCachedLabelsAngle = double.MaxValue;
-
-			m_units.m_colorUI = global::tasnc.amwjl(m_units.amvlw);
-		} // OnDeserialized
-
-		#endregion
-
-		#region Main Code
-
-		#region Changed by IChartNode implementation
-
-		internal override bool SetNewParent(global::ElvaRo.WPF.Charting.IChartNodeInt parent)
-		{
-			bool retVal = base.SetNewParent(parent);
-			// A parent that is not a ViewXY leaves the axis without an owner view. The results of
-			// the children are OR-ed into the return value.
-			m_ownerView = parent as global::ElvaRo.WPF.Charting.Views.ViewXY.ViewXY;
-			if (m_title != null)
-			{
-				retVal |= m_title.SetNewParent(this);
-			}
-			if (m_units != null)
-			{
-				retVal |= m_units.SetNewParent(this);
-			}
-			if (m_miniScale != null)
-			{
-				retVal |= m_miniScale.SetNewParent(this);
-			}
-			return retVal;
-		}
-
-		internal override void angla(object source, object newValue, uint changeFlags, string info)
-		{
-			// Any change notification drops the cached tick formats before the base class handles
-			// it, so the next measure rebuilds the ticks.
-			ClearTickFormatCache();
-			base.OnPropertyChanged(source, newValue, changeFlags, info);
-		}
-
-		#endregion
-
-		private void SetMiniScale(global::ElvaRo.WPF.Charting.Views.ViewXY.MiniScale miniScale)
-		{
-			// The previous instance is disposed only when it is replaced by a different one.
-			// Re-assigning the same object keeps it alive.
-			if (m_miniScale != null && m_miniScale != miniScale)
-			{
-				m_miniScale.Dispose();
-			}
-			m_miniScale = miniScale;
-			if (m_miniScale != null)
-			{
-				m_miniScale.SetNewParent(this);
-			}
-		}
-
-		private void SetTitle(global::ElvaRo.WPF.Charting.Titles.AxisYTitle title)
-		{
-			if (m_title != null && m_title != title)
-			{
-				m_title.Dispose();
-			}
-			m_title = title;
-			if (m_title != null)
-			{
-				m_title.SetNewParent(this);
-			}
-		}
-
-		private void SetUnits(global::ElvaRo.WPF.Charting.Titles.AxisYTitle units)
-		{
-			if (m_units != null && m_units != units)
-			{
-				m_units.Dispose();
-			}
-			m_units = units;
-			if (m_units != null)
-			{
-				m_units.SetNewParent(this);
-			}
-		}
-
-		private void SetSegmentIndex(int segmentIndex)
-		{
-			m_iSegmentIndex = segmentIndex;
-
-			// update reference
-			if (m_ownerView != null
-				&& m_ownerView.m_axisLayout != null
-				&& m_ownerView.m_axisLayout.m_listYAxisSegments != null)
-			{
-				// An index outside the segment list clears m_segment. Without a layout, m_segment
-				// keeps its previous value.
-				if (0 <= m_iSegmentIndex
-					&& m_iSegmentIndex < m_ownerView.m_axisLayout.m_listYAxisSegments.Count)
-				{
-					m_segment = m_ownerView.m_axisLayout.m_listYAxisSegments[m_iSegmentIndex];
-				}
-				else
-				{
-					m_segment = null;
-				}
-			}
-		}
-
-		/// <summary>
-		/// Composes tick iterator value array.
-		/// </summary>
-		/// <param name="labelsBreadth">
-		/// <para>labelsBreadth is used to calculate maximum and minimum axis division count.</para>
-		/// </param>
-		/// <param name="divFormat">Resulting division value format.</param>
-		/// <param name="measureTextRect">Delegate for axis configuration to substitute.</param>
-		/// <returns>Array of division values.</returns>
-		internal double[] GetAutoDivisionValues(
-			float labelsBreadth, out string divFormat, global::ElvaRo.WPF.Charting.LightningChart.MeasureTextHandler measureTextRect)
-		{
-			int DivCount = 1;
-			// Get div value and div count
-			double divValue = GetDivisionValue(labelsBreadth, out DivCount, measureTextRect);
-			// Calculate div values
-			return CalculateTicksFromMinStep(divValue, m_dMinimum, m_dMaximum, out divFormat);
-		} // GetAutoDivisionValues
-
-		/// <summary>
-		/// Get maximum width of labels in the axis.
-		/// </summary>
-		/// <param name="force">Calculate even when no render target is present.</param>
-		/// <returns>Max width of labels in the axis.</returns>
-		internal int GetMaxLabelsWidth(bool force)
-		{
-			// if properties that affect label width calculation haven't changed
-			if (m_strCachedFontName == m_labelsFont.amvqn && m_iCachedFontStyle == m_labelsFont.amutt
-				&& m_fCachedFontSize == m_labelsFont.amswc && m_cachedFontWeight == m_labelsFont.amvqo
-				&& m_cachedValueType == m_valueType && m_dCachedLabelsAngle == m_dLabelsAngle
-				&& 0 < m_fValueLabelMaxSize)
-			{
-				return m_iCachedLabelsWidth;
-			}
-			
-			// Can't calculate right now if this axis is not currently used.
-			if (m_Chart == null) { return 20; }
-			if (m_Chart.m_rd == null) { return 20; }
-			if (!force && m_Chart.amxhg == null) { return 20; }
-			// Get str arr
-			string strFormatLower = "";
-			string strFormatUpper = "";
-			float totalBreadth, totalBreadthDummy;
-			GetGraphSegmentTopAndHeight(out totalBreadthDummy, out totalBreadth);
-			string strLabelsNumberFormat = global::tastd.anfys(95664);
-			string strLabelsTimeFormat = this.m_strLabelsTimeFormat;
-			string strLabelsCSharpFormat = this.m_strLabelsNumberFormat;
-			if (m_fValueLabelMaxSize < 0)
-			{
-				CalculateTickLabelsWidth(ref m_fValueLabelMaxSize, totalBreadth, m_Chart.amxcp);
-			}
-			double[] labelsWidthStrArr = GetTickValues(totalBreadth,
-				ref strLabelsNumberFormat, ref strLabelsTimeFormat, ref strLabelsCSharpFormat, m_Chart.amxcp);
-			if (labelsWidthStrArr != null && 0 < labelsWidthStrArr.Length)
-			{
-				double valueStart = labelsWidthStrArr[0];
-				double valueEnd = labelsWidthStrArr[labelsWidthStrArr.Length - 1];
-				if (m_valueType == global::ElvaRo.WPF.Charting.Axes.AxisValueType.Number)
-				{
-					if (m_bAutoFormatLabels)
-					{
-						strFormatUpper =
-							FormatAxisValue(valueEnd, strLabelsTimeFormat, strLabelsCSharpFormat, true);
-						strFormatLower =
-							FormatAxisValue(valueStart, strLabelsTimeFormat, strLabelsCSharpFormat, true);
-					}
-					else
-					{
-						strFormatUpper =
-							FormatAxisValue(valueEnd, strLabelsTimeFormat, strLabelsNumberFormat, true);
-						strFormatLower =
-							FormatAxisValue(valueStart, strLabelsTimeFormat, strLabelsNumberFormat, true);
-					}
-				}
-				else if (m_valueType == global::ElvaRo.WPF.Charting.Axes.AxisValueType.Time
-					|| m_valueType == global::ElvaRo.WPF.Charting.Axes.AxisValueType.DateTime)
-				{
-					// For time labels only the first and last tick are measured. Values are
-					// seconds. A negative value is formatted from its absolute value with a
-					// prefix, and a conversion that overflows DateTime falls back to
-					// DateTime.MaxValue.
-					System.DateTime dtValueEnd = System.DateTime.MaxValue;
-					System.DateTime dtValueStart = System.DateTime.MaxValue;
-
-					if (valueEnd >= 0)
-					{
-						try
-						{
-							System.TimeSpan ts = System.TimeSpan.FromSeconds(valueEnd);
-							dtValueEnd = new System.DateTime(ts.Ticks);
-						}
-						catch { }
-						strFormatUpper = dtValueEnd.ToString(strLabelsTimeFormat);
-					}
-					else
-					{
-						try
-						{
-							System.TimeSpan ts = System.TimeSpan.FromSeconds(-valueEnd);
-							dtValueEnd = new System.DateTime(ts.Ticks);
-						}
-						catch { }
-						strFormatUpper = global::tastd.anfys(95666) + dtValueEnd.ToString(strLabelsTimeFormat);
-					}
-
-					if (0 <= valueStart)
-					{
-						try
-						{
-							System.TimeSpan ts = System.TimeSpan.FromSeconds(valueStart);
-							dtValueStart = new System.DateTime(ts.Ticks);
-						}
-						catch { }
-						strFormatLower = dtValueStart.ToString(strLabelsTimeFormat);
-					}
-					else
-					{
-						try
-						{
-							System.TimeSpan ts = System.TimeSpan.FromSeconds(-valueStart);
-							dtValueStart = new System.DateTime(ts.Ticks);
-						}
-						catch { }
-						strFormatLower = global::tastd.anfys(95666) + dtValueStart.ToString(strLabelsTimeFormat);
-					}
-				}
-				else
-				{
-					if (m_bAutoFormatLabels)
-					{
-						strFormatUpper =
-							FormatAxisValue(valueEnd, strLabelsTimeFormat, strLabelsCSharpFormat, true);
-						strFormatLower =
-							FormatAxisValue(valueStart, strLabelsTimeFormat, strLabelsCSharpFormat, true);
-					}
-					else
-					{
-						strFormatUpper =
-							FormatAxisValue(valueEnd, strLabelsTimeFormat, strLabelsNumberFormat, true);
-						strFormatLower =
-							FormatAxisValue(valueStart, strLabelsTimeFormat, strLabelsNumberFormat, true);
-					}
-				}
-			}
-			if (!string.IsNullOrEmpty(strFormatUpper))
-			{
-				SharpDX.Vector2 direction = new SharpDX.Vector2(0, 1);
-
-				// Only the longer of the two end labels is measured. Its extent is rotated by the
-				// label angle, projected on (0, 1) and rounded up.
-				string sampleString = strFormatUpper;
-				if (sampleString.Length < strFormatLower.Length)
-				{
-					sampleString = strFormatLower;
-				}
-				float tmp = global::tasrb.amzsk(
-					m_Chart.amxcp(sampleString, m_labelsFont), m_dLabelsAngle, direction);
-				m_iCachedLabelsWidth = (int)System.Math.Ceiling((double)tmp);
-			}
-			else
-			{
-				m_iCachedLabelsWidth = 0;
-			}
-
-			m_strCachedFontName = m_labelsFont.amvqn;
-			m_cachedFontWeight = m_labelsFont.amvqo;
-			m_fCachedFontSize = m_labelsFont.amswc;
-			m_iCachedFontStyle = (int)m_labelsFont.amutt;
-			// The value type is part of the cache key because number and date formatting give
-			// different label lengths.
-			m_cachedValueType = m_valueType; // affects date label widths
-			m_dCachedLabelsAngle = m_dLabelsAngle;
-
-			return m_iCachedLabelsWidth;
-		} // GetMaxLabelsWidth
-
-		/// <summary>
-		/// This method deternmines axis division value.
-		/// </summary>
-		/// <param name="labelsBreadth"></param>
-		/// <param name="totalDivCount"></param>
-		/// <param name="measureTextRect">Delegate for axis configuration to substitute.</param>
-		/// <returns>Axis division value.</returns>
-		internal double GetDivisionValue(
-			float labelsBreadth, out int totalDivCount,
-			global::ElvaRo.WPF.Charting.LightningChart.MeasureTextHandler measureTextRect)
-		{
-			int divCount;
-			double divValue;
-
-			// Calculate max amount of divisions that we can fit into total breadth
-			if (anexj <= 0)
-			{
-				string strLabelsNumber = "";
-				double valueLabelsNumber = 0;
-				CalculateAutolabelsFormat((m_dMaximum - m_dMinimum) / m_iGridDivCount,
-					ref strLabelsNumber, ref valueLabelsNumber, double.NaN);
-				global::ElvaRo.RenderingDefinitions.RectangleRD rectMax =
-					measureTextRect(m_dMaximum.ToString(m_strLabelsNumberFormat), m_labelsFont);
-				global::ElvaRo.RenderingDefinitions.RectangleRD rectMin =
-					measureTextRect(m_dMinimum.ToString(m_strLabelsNumberFormat), m_labelsFont);
-				float tmp = (float)0;
-				if (rectMin.Height < rectMax.Height)
-				{
-					tmp = global::tasrb.amzsk(rectMax, m_dLabelsAngle, new SharpDX.Vector2(0.0f, 1.0f));
-					anexj = (int)System.Math.Ceiling((double)tmp);
-				}
-				else
-				{
-					tmp = global::tasrb.amzsk(rectMin, m_dLabelsAngle, new SharpDX.Vector2(0.0f, 1.0f));
-				}
-				anexj = (int)System.Math.Ceiling((double)tmp);
-			}
-			// Each division needs one label height plus m_dAutoDivSpacePercent of it. Breadth 400,
-			// label height 16 and 25 percent give 400 / 20 = 20 divisions, so range 0..100 yields
-			// a division value of 5.
-			divCount = (int)(labelsBreadth / (anexj * (100 + m_dAutoDivSpacePercent) / 100));
-
-			// One division or fewer uses the whole range as a single step.
-			if (divCount <= 1)
-			{
-				divValue = (m_dMaximum - m_dMinimum);
-			}
-			else
-			{
-				divValue = (m_dMaximum - m_dMinimum) / (double)divCount;
-			}
-
-			// If value is too small, it causes division by zero, add cdDIT
-			divValue = System.Math.Max(System.Math.Abs(divValue), m_cdDIT);
-
-			totalDivCount = divCount;
-			// One more division is counted when the maximum is, within m_cdDIT, a whole multiple
-			// of the step, so the top end also gets a tick.
-			if ((m_dMaximum % divValue) <= m_cdDIT)
-			{
-				totalDivCount += 1;
-			}
-
-			return divValue;
-		} // GetDivisionValue
-
-		public bool CoordToValue(float coordY, out double value, bool useDIP = true)
-		{
-			return CoordToValueInternal(
-				useDIP ? global::ElvaRo.WPF.Charting.Extensions.Extensions.DipToPx(coordY, false) : coordY,
-				out value);
-		}
-
-		/// <summary>
-		/// Converts coordinate value on Y axis to value on axis.<br></br>
-		/// Internal version.
-		/// </summary>
-		/// <param name="coordY">Coordinate value.</param>
-		/// <param name="value">Value along axis.</param>
-		/// <returns>Operation success indicator.</returns>
-		internal bool CoordToValueInternal(float coordY, out double value)
-		{
-			// some error occured
-			if (m_ownerView == null || m_Chart == null)
-			{
-				value = default;
-				return false;
-			}
-			float segmentTop, segmentHeight;
-			GetGraphSegmentTopAndHeight(out segmentTop, out segmentHeight);
-			value = CoordToValueInSegment(
-				coordY, segmentTop, segmentHeight);
-			return true;
-		} // CoordToValueInternal
-
-		/// <summary>
-		/// Converts coordinate values on Y axis to value on axis.
-		/// </summary>
-		/// <param name="coordsY">Coordinate values.</param>
-		/// <param name="values">Values along axis.</param>
-		/// <returns>Operation success indicator.</returns>
-		public bool CoordsToValues(float[] coordsY, out double[] values, bool useDIP = true)
-		{
-			float segmentTop, segmentHeight;
-			GetGraphSegmentTopAndHeight(out segmentTop, out segmentHeight);
-			values = CoordsToValuesInternal(
-				coordsY, segmentTop, segmentHeight, useDIP);
-			return true;
-		} // CoordsToValues
-
-		/// <summary>
-		/// Converts coordinate value on Y axis to axis value.<br></br>
-		/// Internal version.
-		/// </summary>
-		/// <param name="coordY">Y-coordinate value.</param>
-		/// <param name="topY">Y from where value points are measured.</param>
-		/// <param name="workingHeight">Height of working area of axis.</param>
-		/// <returns>Axis value.</returns>
-		internal double CoordToValueInternal(float coordY, float topY, float workingHeight)
-		{
-			return CoordToValueInSegment(
-				coordY, topY, workingHeight);
-		} // CoordToValueInternal
-
-		/// <summary>
-		/// Converts value along axis to coordinate value.<br></br>
-		/// Internal version.
-		/// </summary>
-		/// <param name="value">Value along axis.</param>
-		/// <param name="topY">Y from where value points are measured.</param>
-		/// <param name="workingHeight">Height of working area of axis.</param>
-		/// <returns>Coordinate value.</returns>
-		internal float ValueToCoordInternal(double value, float topY, float workingHeight)
-		{
-			double k = 0;
-
-			if (m_scaleType == global::ElvaRo.WPF.Charting.ScaleType.Linear)
-			{
-				if ((m_dMaximum - m_dMinimum) != 0)
-				{
-					// The scale gives k pixels per unit so that the minimum lands on the last
-					// pixel row (topY + workingHeight - 1) and the maximum on topY. Top 10, height
-					// 101, range 0..100 gives k = 1, so value 25 maps to 10 + 100 - 25 = 85. A
-					// zero range leaves k at 0 and puts every value on the minimum's row.
-					k = (workingHeight - 1) / (m_dMaximum - m_dMinimum);
-				}
-
-				if (m_bReversed)
-				{
-					// Reversed: the minimum sits on topY and values grow downward.
-					return topY - (float)((value - m_dMinimum) * -k);
-				}
-				else
-				{
-					return topY + workingHeight - 1 - (float)((value - m_dMinimum) * k);
-				}
-			}
-			else
-			{
-				if (m_bReversed)
-				{
-					// In the log branch, anezd(value) is placed linearly between anexn and anexm.
-					// CoordToValueInSegment inverts this with Pow(m_dLogBase, exponent), so anexn
-					// and anexm act as exponents in that base.
-					return topY
-						+ (float)(
-							((anezd(value) - m_dLogMinimum) * (workingHeight - 1))
-							/ (m_dLogMaximum - m_dLogMinimum));
-				}
-				else
-				{
-					return topY + workingHeight - 1
-						- (float)(
-							((anezd(value) - m_dLogMinimum) * (workingHeight - 1))
-							/ (m_dLogMaximum - m_dLogMinimum));
-				}
-			}
-		} // ValueToCoordInternal
-
-		/// <summary>
-		/// Converts value along axis to coordinate value.<br></br>
-		/// Internal array version. Caller ensures initialization of returned array.
-		/// </summary>
-		/// <param name="values">Values along axis.</param>        
-		/// <param name="topY">Y from where value points are measured.</param>
-		/// <param name="workingHeight">Height of working area of axis.</param>
-		/// <param name="useDIP">Return device independent coordinates.</param>
-		/// <returns>Coordinate values.</returns>
-		internal float[] ValuesToCoordsInternal(double[] values, float topY, float workingHeight, bool useDIP = false)
-		{
-			if (values == null)
-			{
-				return null;
-			}
-			int size = values.Length;
-			float[] result = new float[size];
-
-			double k = 0;
-			// When DIP coordinates are requested, pixel results are divided by
-			// global::ElvaRo.WPF.BindableCharting.DpiHelper.DpiXFactor. The reverse conversion in CoordsToValuesInternal multiplies by
-			// amtbt.amxbv instead.
-			float useDpi = useDIP ? global::ElvaRo.WPF.BindableCharting.DpiHelper.DpiXFactor : 1;
-			if (m_scaleType == global::ElvaRo.WPF.Charting.ScaleType.Linear)
-			{
-				if ((m_dMaximum - m_dMinimum) != 0)
-				{
-					k = (workingHeight - 1) / (m_dMaximum - m_dMinimum);
-				}
-
-				if (m_bReversed)
-				{
-					for (int i = 0; i < size; i++)
-					{
-						result[i] = (topY
-							- (float)((values[i] - m_dMinimum) * -k)) / useDpi;
-					}
-				}
-				else
-				{
-					for (int i = 0; i < size; i++)
-					{
-						result[i] = (topY + workingHeight - 1
-							- (float)((values[i] - m_dMinimum) * k)) / useDpi;
-					}
-				}
-			}
-			else
-			{
-				if (m_bReversed)
-				{
-					for (int i = 0; i < size; i++)
-					{
-						result[i] = (topY
-							+ (float)(
-								((anezd(values[i]) - m_dLogMinimum) * (workingHeight - 1))
-								/ (m_dLogMaximum - m_dLogMinimum))) / useDpi;
-					}
-				}
-				else
-				{
-					for (int i = 0; i < size; i++)
-					{
-						result[i] = (topY + workingHeight - 1
-							- (float)(
-								((anezd(values[i]) - m_dLogMinimum) * (workingHeight - 1))
-								/ (m_dLogMaximum - m_dLogMinimum))) / useDpi;
-					}
-				}
-			}
-
-			return result;
-		} // ValuesToCoordsInternal
-
-		public bool GetGraphSegmentTopAndHeight(out float segmentTop, out float segmentHeight)
-		{
-			// A cached height of 0 is treated as not yet arranged and is recomputed, even when the
-			// cache flag is set.
-			if (m_bSegmentCacheValid && m_fCachedSegmentHeight != 0) // ignore obsolete results
-			{
-				#region get from cache
-
-				segmentTop = m_fCachedSegmentTop;
-				segmentHeight = m_fCachedSegmentHeight;
-				return true;
-
-				#endregion
-			}
-
-			segmentTop = 0;
-			segmentHeight = 0;
-			if (m_ownerView != null)
-			{
-				int segmentCount = m_ownerView.m_axisLayout != null ?
-					m_ownerView.m_axisLayout.m_listYAxisSegments.Count : 0;
-				if (m_ownerView.m_axisLayout != null
-					&& m_ownerView.m_axisLayout.m_YAxesLayout == global::ElvaRo.WPF.Charting.YAxesLayout.Segmented
-					&& 0 < segmentCount)
-				{
-					int iSegmentIndex = m_iSegmentIndex;
-					// limit range
-					if (iSegmentIndex < 0 || segmentCount <= iSegmentIndex)
-					{
-						iSegmentIndex = segmentCount - 1;
-					}
-					// get parameters
-					segmentTop = m_fCachedSegmentTop = m_ownerView.m_axisLayout.m_listYAxisSegments[iSegmentIndex].amzvk;
-					segmentHeight = m_fCachedSegmentHeight = m_ownerView.m_axisLayout.m_listYAxisSegments[iSegmentIndex].anatb;
-					// cache check
-					m_bSegmentCacheValid = iSegmentIndex == this.m_iSegmentIndex;
-					return true;
-				}
-
-				// if not segmented get segment bounds info from the arrangement
-				global::ElvaRo.WPF.Charting.GraphSegmentInfo info = m_ownerView.analv;
-				if (info == null) { return false; }
-				int index = 0;
-				if (m_ownerView.m_axisLayout != null
-					&& m_ownerView.m_axisLayout.m_YAxesLayout == global::ElvaRo.WPF.Charting.YAxesLayout.Stacked)
-				{
-					// In stacked layout the axis's position in m_listYAxes selects its slice. An
-					// axis not in the list gets -1 and the call fails. Any other layout uses index
-					// 0.
-					index = m_ownerView.m_listYAxes != null ?
-						m_ownerView.m_listYAxes.IndexOf(this) : -1;
-				}
-				if (0 <= index)
-				{
-					// get default
-					segmentTop = info.FirstSegmentTop;
-					segmentHeight = info.GraphHeight;
-					// get in case of stacked
-					if (1 < info.SegmentCount && index < info.SegmentCount)
-					{
-						segmentTop = info.SegmentTops[index];
-						segmentHeight = info.SegmentBottoms[index] - segmentTop;
-					}
-					// cache values and set cache check
-					m_fCachedSegmentTop = segmentTop;
-					m_fCachedSegmentHeight = segmentHeight;
-					m_bSegmentCacheValid = true;
-					return true;
-				}
-				return false;
-			}
-			return false;
-		}
-
-		/// <summary>
-		/// Fits Y axis into current series range with percentage value of margin.
-		/// </summary>
-		/// <param name="marginPercents">Percentage value of margin.</param>
-		/// <param name="scaleChanged">
-		/// <para>Outputted scale changed indicator.</para>
-		/// <para>Indicates that axis minimum or maximum is changed due to application of margin, 
-		/// log scale and minimum difference.</para>
-		/// </param>
-		/// <param name="thorough">
-		/// <para>Extends value points with maximum valid ranges of segments, rather than visible ranges.</para>
-		/// <para>This impacts calculated values of series which have fit values, stored.</para>
-		/// </param>
-		/// <param name="ignoreLogZeros">Use 1 as minimum values when logarithmic values contain zeros.</param>
-		public void Fit(double marginPercents, out bool scaleChanged, bool thorough, bool ignoreLogZeros)
-		{
-			#region
-
-			scaleChanged = false;
-
-			if (global::tasnc.amwhn(m_Chart, false))
-			{
-				m_Chart.amwht();
-			}
-
-			// The fit is bracketed by amwht and amwhu(true) only when amtbt passes the amwhn
-			// check.
-			this.FitInternal(false,
-				marginPercents, 0,
-				out scaleChanged,
-				thorough, ignoreLogZeros, false, 0, 0);
-
-			if (global::tasnc.amwhn(m_Chart, false))
-			{
-				m_Chart.amwhu(true);
-			}
-
-			#endregion
-		} // Fit
-
-		/// <summary>
-		/// Fits Y axis into current series range with percentage value of margin.
-		/// </summary>
-		/// <param name="marginPercents">Percentage value of margin.</param>
-		/// <param name="scaleChanged">
-		/// <para>Outputted scale changed indicator.</para>
-		/// <para>Indicates that axis minimum or maximum is changed due to application of margin, 
-		/// log scale and minimum difference.</para>
-		/// </param>
-		/// <param name="thorough">
-		/// <para>Extends value points with maximum valid ranges of segments, rather than visible ranges.</para>
-		/// <para>This impacts calculated values of series which have fit values, stored.</para>
-		/// </param>
-		/// <param name="ignoreLogZeros">Use 1 as minimum values when logarithmic values contain zeros.</param>
-		/// <param name="limitMinimum">Minimum value of the series allowed in range calculations.</param>
-		/// <param name="limitMaximum">Maximum value of the series allowed in range calculations.</param>
-		public void Fit(double marginPercents, out bool scaleChanged, bool thorough, bool ignoreLogZeros,
-			double limitMinimum, double limitMaximum)
-		{
-			#region
-
-			scaleChanged = false;
-
-			if (global::tasnc.amwhn(m_Chart, false))
-			{
-				m_Chart.amwht();
-			}
-
-			this.FitInternal(false,
-				marginPercents, 0,
-				out scaleChanged,
-				thorough, ignoreLogZeros, true, limitMinimum, limitMaximum);
-
-			if (global::tasnc.amwhn(m_Chart, false))
-			{
-				m_Chart.amwhu(true);
-			}
-
-			#endregion
-		} // Fit
-
-		/// <summary>
-		/// Fits Y axis into current series range with fixed amount of added pixels to the bottom and top.
-		/// </summary>
-		/// <param name="marginPixels">Margin value in pixels.</param>
-		/// <param name="scaleChanged">
-		/// <para>Outputted scale changed indicator.</para>
-		/// <para>Indicates that axis minimum or maximum is changed due to application of margin, 
-		/// log scale and minimum difference.</para>
-		/// </param>
-		/// <param name="thorough">
-		/// <para>Extends value points with maximum valid ranges of segments, rather than visible ranges.</para>
-		/// <para>This impacts calculated values of series which have fit values, stored.</para>
-		/// </param>
-		/// <param name="ignoreLogZeros">Use 1 as minimum values when logarithmic values contain zeros.</param>
-		public void Fit(int marginPixels, out bool scaleChanged, bool thorough, bool ignoreLogZeros)
-		{
-			#region
-
-			scaleChanged = false;
-
-			// A pixel margin needs the view's geometry, so without amtbt nothing is fitted and
-			// scaleChanged stays false.
-			if (m_Chart == null) { return; }
-
-			m_Chart.amwht();
-
-			this.FitInternal(true,
-				0, marginPixels,
-				out scaleChanged,
-				thorough, ignoreLogZeros, false, 0, 0);
-
-			m_Chart.amwhu(true);
-
-			#endregion
-		} // Fit
-
-		/// <summary>
-		/// Fits Y axis into current series range with fixed amount of added pixels to the bottom and top.
-		/// </summary>
-		/// <param name="marginPixels">Margin value in pixels.</param>
-		/// <param name="scaleChanged">
-		/// <para>Outputted scale changed indicator.</para>
-		/// <para>Indicates that axis minimum or maximum is changed due to application of margin, 
-		/// log scale and minimum difference.</para>
-		/// </param>
-		/// <param name="thorough">
-		/// <para>Extends value points with maximum valid ranges of segments, rather than visible ranges.</para>
-		/// <para>This impacts calculated values of series which have fit values, stored.</para>
-		/// </param>
-		/// <param name="ignoreLogZeros">Use 1 as minimum values when logarithmic values contain zeros.</param>
-		/// <param name="limitMinimum">Minimum value of the series allowed in range calculations.</param>
-		/// <param name="limitMaximum">Maximum value of the series allowed in range calculations.</param>
-		public void Fit(int marginPixels, out bool scaleChanged, bool thorough, bool ignoreLogZeros,
-			double limitMinimum, double limitMaximum)
-		{
-			#region
-
-			scaleChanged = false;
-
-			if (m_Chart == null) { return; }
-
-			m_Chart.amwht();
-
-			this.FitInternal(true,
-				0, marginPixels,
-				out scaleChanged,
-				thorough, ignoreLogZeros, true, limitMinimum, limitMaximum);
-
-			m_Chart.amwhu(true);
-
-			#endregion
-		} // Fit
-
-		/// <summary>
-		/// Returns minimum and maximum Y values of series having this Y axis assigned.
-		/// </summary>
-		/// <param name="minimum">Min output value.</param>
-		/// <param name="maximum">Max output value.</param>
-		/// <returns>Any valid value found.</returns>
-		public bool GetSeriesMinMax(out double minimum, out double maximum)
-		{
-			#region
-
-			// The public query includes hidden series and those excluded from auto fit.
-			// FitInternal passes filterHidden true.
-			return GetSeriesMinMaxInternal(out minimum, out maximum,
-				true, false, false, 0, 0, false);
-
-			#endregion
-		} // GetSeriesMinMax
-
-		internal bool GetSeriesMinMaxInternal(
-			out double minimum, out double maximum,
-			bool thorough, bool ignoreLogZeros, bool useLimits, double limitMinimum, double limitMaximum,
-			bool filterHidden)
-		{
-			#region
-			SeriesRangeCollector collector = new SeriesRangeCollector();
-			collector.FilterHidden = filterHidden;
-			collector.Thorough = thorough;
-			bool anyBarSeries;
-			bool fitvalid;
-			#endregion
-
-			// Init output value ranges.
-			minimum = 0;
-			maximum = 0;
-
-			collector.IgnoreZeros = false;
-
-			// When log zeros are ignored, every series is scanned from its data rather than taken
-			// from stored statistics. The caller's thorough flag is overridden so the zero filter
-			// is actually applied.
-			if (m_scaleType == global::ElvaRo.WPF.Charting.ScaleType.Logarithmic && ignoreLogZeros)
-			{
-				collector.IgnoreZeros = true;
-				collector.Thorough = true;
-			}
-
-			if (m_ownerView == null)
-			{
-				return false;
-			}
-
-			double dMin, dMax;
-
-			dMax = double.MinValue;
-			dMin = double.MaxValue;
-
-			#region
-
-			// This axis' series to drawable series
-
-			collector.Series = m_ownerView.GetSeriesOfAxisY(this);
-
-			int seriesCount = collector.Series.Count;
-
-			collector.Ranges = new SeriesRange[seriesCount];
-
-			#endregion
-
-			anyBarSeries = false;
-
-			#region for 1 to seriesCount
-
-			// Ranges must already be sized to seriesCount before this runs. Each iteration writes
-			// only its own Ranges slot, so the parallel loop needs no locking.
-			System.Threading.Tasks.Parallel.For(0, seriesCount, global::tasei.amsvv,
-				new System.Action<int>(collector.CollectRange));
-
-			#endregion
-
-			#region Get min and max of bar series
-
-			if (m_ownerView.m_listBarSeries != null
-				&& m_ownerView.m_listBarSeries.Count > 0)
-			{
-				if (m_ownerView.m_barViewOptions.m_orientation == BarsOrientation.Vertical)
-				{
-					if (GetBarsMinMaxOfThisYAxis(out dMin, out dMax, collector.IgnoreZeros))
-					{
-						anyBarSeries = true;
-					}
-				}
-				else // orientation==Horizontal
-				{
-
-					// With horizontal bars this Y axis carries bar locations, not bar values. The
-					// flag is therefore set before checking whether any bar is visible.
-					anyBarSeries = true;
-
-					if (m_Chart.m_viewXY.m_listBarSeries != null)
-					{
-						global::System.Collections.Generic.IList<global::ElvaRo.WPF.Charting.SeriesXY.BarSeries> tmp26 = m_Chart.m_viewXY.m_listBarSeries;
-						foreach (global::ElvaRo.WPF.Charting.SeriesXY.BarSeries barSeries in tmp26 ?? global::tasph<global::ElvaRo.WPF.Charting.SeriesXY.BarSeries>.amsyy)
-						{
-							if (barSeries.m_bVisible)
-							{
-								foreach (global::ElvaRo.WPF.Charting.SeriesXY.BarSeriesValue a in barSeries.m_aValues)
-								{
-									if (a.Location < dMin)
-									{
-										dMin = a.Location;
-									}
-									if (dMax < a.Location)
-									{
-										dMax = a.Location;
-									}
-								}
-							}
-						}
-					}
-
-					int totalMinMargin = 0;
-					int totalMaxMargin = 0;
-
-					if (m_Chart.m_viewXY.m_listXAxes != null)
-					{
-						// iterate through x-axes and calculate total margin
-
-						global::ElvaRo.WPF.Charting.Views.ViewXY.BarViewOptions bvo =
-							m_Chart.m_viewXY.m_barViewOptions;
-
-						using (global::System.Collections.Generic.IEnumerator<
-							global::ElvaRo.WPF.Charting.Axes.AxisX> enumerator
-							= m_Chart.m_viewXY.m_listXAxes.GetEnumerator())
-						{
-							while ((enumerator.MoveNext() == true))
-							{
-								global::ElvaRo.WPF.Charting.Axes.AxisX
-									axisX = enumerator.Current;
-
-								// skip x-axes not having attached bar series.
-								bool found = false;
-								foreach (global::ElvaRo.WPF.Charting.SeriesXY.SeriesBaseXY sb in
-									m_Chart.m_viewXY.GetSeriesOfAxisX(axisX))
-								{
-									if (sb is global::ElvaRo.WPF.Charting.SeriesXY.BarSeries
-										&& sb.m_bVisible)
-									{
-										found = true;
-										break;
-									}
-								}
-								if (!found)
-								{
-									continue;
-								}
-
-								// calculate axis specific margin
-								if (axisX.anfhv != null)
-								{
-									// Concentric stacking adds one bar spacing per extra bar in
-									// the edge group on top of the group's own extent.
-									int curMinConcentMargin = 0;
-									if (bvo.m_enumStacking == BarsStacking.Concentric)
-									{
-										curMinConcentMargin = axisX.anfhv.amzjy
-											+ (axisX.anfhv.amzju.Count - 1) * bvo.m_iBarSpacing;
-									}
-									else
-									{
-										curMinConcentMargin = axisX.anfhv.amzjy;
-									}
-									if (curMinConcentMargin > totalMinMargin)
-									{
-										totalMinMargin = curMinConcentMargin;
-									}
-								}
-								if (axisX.anfhw != null)
-								{
-									int curMaxConcentMargin = 0;
-									if (bvo.m_enumStacking == BarsStacking.Concentric)
-									{
-										curMaxConcentMargin = axisX.anfhw.amzjy
-											+ (axisX.anfhw.amzju.Count - 1) * bvo.m_iBarSpacing;
-									}
-									else
-									{
-										curMaxConcentMargin = axisX.anfhw.amzjy;
-									}
-									if (curMaxConcentMargin > totalMaxMargin)
-									{
-										totalMaxMargin = curMaxConcentMargin;
-									}
-								}
-
-								// use temporary y-axis to calculate built in margin,
-								// it uses fit values of y-axis that user declared.
-
-								AxisY axisY = new AxisY(null);
-								axisY.SetNewParent(m_ownerView);
-
-								axisY.m_dMinimum = dMin;
-								axisY.m_dMaximum = dMax;
-
-								dMin -= m_Chart.m_viewXY.anapi(axisY,
-									0, totalMinMargin, -1, -1);
-								dMax += m_Chart.m_viewXY.anapi(axisY,
-									0, totalMaxMargin, -1, -1);
-
-								axisY.Dispose();
-							}
-						}
-
-					} // finished calculating total margin
-				} // end of horizontal bars
-			} // end of if bar series exist
-
-			#endregion
-
-			// Stores info of valid found values.
-			double dCalcTotalMaximum = double.MaxValue;
-			// dCalcTotalMaximum starts at double.MaxValue and dCalcTotalMinimum at
-			// double.MinValue. Despite their names, the first collects the lowest value found and
-			// the second the highest. The swap is undone when they are written to minimum and
-			// maximum.
-			double dCalcTotalMinimum = double.MinValue;
-			fitvalid = false;
-
-			// Find total minimum and maximum. fitvalid only means that at least one series was valid.
-
-			for (int i = 0; i < seriesCount; i++)
-			{
-				if (collector.Ranges[i].Valid)
-				{
-					if (collector.Ranges[i].Maximum > dCalcTotalMinimum)
-					{
-						dCalcTotalMinimum = collector.Ranges[i].Maximum;
-					}
-					if (collector.Ranges[i].Minimum < dCalcTotalMaximum)
-					{
-						dCalcTotalMaximum = collector.Ranges[i].Minimum;
-					}
-					fitvalid = true;
-				}
-			}
-
-			// drag the min max of bar series in.
-
-			if (anyBarSeries)
-			{
-				if (dMax > dCalcTotalMinimum)
-				{
-					dCalcTotalMinimum = dMax;
-				}
-
-				if (dMin < dCalcTotalMaximum)
-				{
-					dCalcTotalMaximum = dMin;
-				}
-			}
-
-			// Return output values
-			if (anyBarSeries || fitvalid) // any data found?
-			{
-				// A single distinct value would give a zero-width range, so it is widened. Linear:
-				// 5 becomes 4..6. Logarithmic with base 10: 100 becomes 10..1000. A log value
-				// below m_cdDIT is replaced by m_cdDIT / base .. m_cdDIT * base so the range stays
-				// positive.
-				if (dCalcTotalMaximum == dCalcTotalMinimum) // one value only
-				{
-					if (m_scaleType == global::ElvaRo.WPF.Charting.ScaleType.Linear)
-					{
-						dCalcTotalMaximum -= 1;
-						dCalcTotalMinimum += 1;
-					}
-					else
-					{
-						if (dCalcTotalMaximum < m_cdDIT) // logarithmic
-						{
-							dCalcTotalMaximum = m_cdDIT / m_dLogBase;
-							dCalcTotalMinimum = m_cdDIT * m_dLogBase;
-						}
-						else
-						{
-							dCalcTotalMaximum /= m_dLogBase;
-							dCalcTotalMinimum *= m_dLogBase;
-						}
-					}
-				}
-				// Both running values still hold their sentinels, so bars were flagged but
-				// contributed nothing and no series was valid.
-				if (dCalcTotalMinimum == double.MinValue
-					&& dCalcTotalMaximum == double.MaxValue)
-				{
-					return false; // no data found
-				}
-				minimum = dCalcTotalMaximum;
-				maximum = dCalcTotalMinimum;
-				return true;
-			}
-			else
-			{
-				return false; // no data found
-			}
-		} // GetSeriesMinMaxInternal
-
-		internal void FitInternal(
-			bool marginAsPixels, double marginPercents, int marginPixels, out bool scaleChanged,
-			bool thorough, bool ignoreLogZeros, bool useLimits, double limitMinimum, double limitMaximum)
-		{
-			#region
-
-			scaleChanged = false;
-			double origMax = m_dMaximum;
-			double origMin = m_dMinimum;
-
-			#endregion
-
-			double dMinimum, dMaximum;
-			if (GetSeriesMinMaxInternal(out dMinimum, out dMaximum,
-				thorough, ignoreLogZeros, useLimits, limitMinimum, limitMaximum, true))
-			{
-				#region
-
-				if (marginAsPixels) // fit margin as pixels
-				{
-					#region
-
-					// GetSeriesMinMaxInternal returned dMinimum as the low end and dMaximum as the
-					// high end. Here the names swap: minimum holds the high end and maximum the
-					// low end, and SetRange(maximum, minimum) passes them back as (low, high).
-					double minimum = dMaximum;
-					double maximum = dMinimum;
-
-					#region
-
-					if (useLimits)
-					{
-						if (minimum > limitMaximum) { minimum = limitMaximum; }
-						if (maximum < limitMinimum) { maximum = limitMinimum; }
-					} // bounded by potential range limits
-
-					if (double.MaxValue == maximum)
-					{
-						maximum = m_dMinimum;
-					}
-
-					if (double.MinValue == minimum)
-					{
-						minimum = m_dMaximum;
-					}
-
-					#endregion
-
-					SetRange(maximum, minimum);
-
-					float segmentTop, segmentHeight;
-					GetGraphSegmentTopAndHeight(out segmentTop, out segmentHeight);
-
-					// The pixel margin is applied only when both margins fit inside the segment.
-					// It is done by zooming out around the segment centre. Height 400 with margin
-					// 20 gives a rate of (400 - 40) / 400 = 0.9.
-					if (marginPixels != 0 && 2 * marginPixels < segmentHeight)
-					{
-						#region
-
-						PointInt fitPoint = new PointInt(
-							(m_ownerView.analx.Left + m_ownerView.analx.Left + m_ownerView.analx.Width) / 2,
-							(float)MathRoutines.RoundToInt(segmentTop + segmentHeight / 2));
-
-						#endregion
-
-						double fitScaleRate = (segmentHeight - 2 * marginPixels) / segmentHeight;
-
-						m_ownerView.rjsid(fitPoint, fitScaleRate, false, true, true, false);
-
-						m_ownerView.angme();
-					}
-
-					#endregion
-				}
-				else // fit margin as percents
-				{
-					#region
-
-					// The margin is a share of the data span. Data 0..200 with 10 percent gives a
-					// margin of 20 and a range of -20..220. The high end is then capped at
-					// limitMaximum and the low end raised to limitMinimum when limits are used.
-					double margin = marginPercents * (dMaximum - dMinimum) / 100;
-
-					#region
-
-					double minimum = dMaximum + margin;
-					double maximum = dMinimum - margin;
-
-					#region
-
-					if (useLimits)
-					{
-						if (minimum > limitMaximum) { minimum = limitMaximum; }
-						if (maximum < limitMinimum) { maximum = limitMinimum; }
-					} // bounded by potential range limits
-
-					if (double.MaxValue == maximum)
-					{
-						maximum = m_dMinimum;
-					}
-
-					if (double.MaxValue == minimum)
-					{
-						minimum = m_dMaximum;
-					}
-
-					#endregion
-
-					SetRange(maximum, minimum);
-
-					#endregion
-
-					#endregion
-				}
-
-				// A move smaller than m_cdDIT at either end does not count as a scale change.
-				scaleChanged =
-					(m_cdDIT < System.Math.Abs(origMax - m_dMaximum)
-						|| m_cdDIT < System.Math.Abs(origMin - m_dMinimum));
-
-				#endregion
-			}
-		} // FitInternal
-
-		/// <summary>
-		/// Determines the data minimum and maximum in this Y axis.
-		/// </summary>
-		/// <param name="totalMin">Resulting minimum in Y axis.</param>
-		/// <param name="totalMax">Resulting maximum in Y axis.</param>
-		/// <param name="ignoreZeros">Ignore zeros in finding minimums and maximums.</param>
-		/// <returns>Whether there are any valid bar series.</returns>
-		public bool GetBarsMinMaxOfThisYAxis(out double totalMin, out double totalMax, bool ignoreZeros)
-		{
-			totalMax = double.MinValue;
-			totalMin = double.MaxValue;
-			// Without an owner or visible bar series the outputs stay at their sentinels and false
-			// is returned.
-			if (m_ownerView == null) { return false; }
-			System.Collections.Generic.IList<
-				global::ElvaRo.WPF.Charting.SeriesXY.SeriesBaseXY>
-					list = m_ownerView.GetSeriesOfAxisY(this);
-			bool anyVisibleBarSeries = false;
-
-			// find out whether any valid bar series has been attached
-			int maxValues = 0;
-			int valuesLength = 0;
-			using (global::System.Collections.Generic.IEnumerator<
-				global::ElvaRo.WPF.Charting.SeriesXY.SeriesBaseXY> enumerator
-				= list.GetEnumerator())
-			{
-				while ((enumerator.MoveNext() == true))
-				{
-					global::ElvaRo.WPF.Charting.SeriesXY.SeriesBaseXY series =
-						enumerator.Current;
-					if (series is global::ElvaRo.WPF.Charting.SeriesXY.BarSeries
-						&& series.m_bVisible)
-					{
-						anyVisibleBarSeries = true;
-						valuesLength = ((global::ElvaRo.WPF.Charting.SeriesXY.BarSeries)series).m_aValues.Length;
-						if (valuesLength > maxValues)
-						{
-							maxValues = valuesLength;
-						}
-					}
-				}
-			}
-
-			if (!anyVisibleBarSeries)
-			{
-				return false;
-			}
-
-			// calculate bar series maximum and minimum considering stacking
-
-			bool groupByLocation =
-				m_ownerView.m_barViewOptions.m_enumGrouping ==
-				BarsGrouping.ByLocation;
-
-			// Stretch-to-sum stacking always spans 0 to the configured stack sum, whatever the
-			// data.
-			if (m_ownerView.m_barViewOptions.m_enumStacking == BarsStacking.StackStretchToSum)
-			{
-				totalMin = 0;
-				totalMax = m_ownerView.m_barViewOptions.m_dStackSum;
-			} // end of StackStretchToSum
-			else if (m_ownerView.m_barViewOptions.m_enumStacking == BarsStacking.Concentric)
-			{
-				using (global::System.Collections.Generic.IEnumerator<
-					global::ElvaRo.WPF.Charting.SeriesXY.SeriesBaseXY>
-						enumerator
-					= list.GetEnumerator())
-				{
-					while ((enumerator.MoveNext() == true))
-					{
-						global::ElvaRo.WPF.Charting.SeriesXY.SeriesBaseXY series =
-							enumerator.Current;
-						if (series is global::ElvaRo.WPF.Charting.SeriesXY.BarSeries
-							&& series.m_bVisible)
-						{
-							global::ElvaRo.WPF.Charting.SeriesXY.BarSeries
-								barSeries =
-								series as global::ElvaRo.WPF.Charting.SeriesXY.BarSeries;
-							int iPointCount = barSeries.m_aValues.Length;
-
-							for (int i = 0; i < iPointCount; i++)
-							{
-								if (!ignoreZeros || barSeries.m_aValues[i].Value != 0)
-								{
-									// With location grouping, only bars strictly inside their X
-									// axis range count. Bars on the end values are excluded.
-									if (!groupByLocation
-										|| (barSeries.m_aValues[i].Location
-											> (barSeries.amzcp.m_dMinimum)
-											&& barSeries.m_aValues[i].Location
-											< (barSeries.amzcp.m_dMaximum)))
-									{
-										if (barSeries.m_dBaseLevel + barSeries.m_aValues[i].Value >
-											totalMax)
-										{
-											totalMax =
-												barSeries.m_dBaseLevel + barSeries.m_aValues[i].Value;
-										}
-										if (barSeries.m_dBaseLevel + barSeries.m_aValues[i].Value <
-											totalMin)
-										{
-											totalMin =
-												barSeries.m_dBaseLevel + barSeries.m_aValues[i].Value;
-										}
-										// The base level is always included in the low end, so
-										// bars growing up from it stay in view.
-										if (barSeries.m_dBaseLevel < totalMin)
-										{
-											totalMin = barSeries.m_dBaseLevel;
-										}
-									}
-								}
-							}
-						}
-					}
-				}
-			} // end of stacking Concentric
-			else if (m_ownerView.m_barViewOptions.m_enumStacking
-				== BarsStacking.Stack)
-			{
-				#region
-
-				double[] totalSum = null;
-				double[] totalSumNeg = null;
-				// Location-grouped stacks reuse m_stackGroups. Positive and negative values are
-				// summed separately, taken as they are, not relative to the base level.
-				if (m_stackGroups != null & groupByLocation)
-				{
-					maxValues = m_stackGroups.Count;
-					totalSum = new double[maxValues];
-					totalSumNeg = new double[maxValues];
-					for (int i = 0; i < maxValues; i++)
-					{
-						global::taspz stackGroup = m_stackGroups[i];
-						int sSize = stackGroup.amzju.Count;
-						double totalPositiveSum = 0;
-						double totalNegativeSum = 0;
-						for (int j = 0; j < sSize; ++j)
-						{
-							double val = stackGroup.amzju[j].Value;
-							if (0 <= val)
-							{
-								totalPositiveSum += val;
-							}
-							else
-							{
-								totalNegativeSum += val;
-							}
-						}
-						totalSum[i] = totalPositiveSum;
-						totalSumNeg[i] = totalNegativeSum;
-					}
-				}
-				else
-				{
-					System.Collections.Generic.List<double> totalValNorm = new System.Collections.Generic.List<double>();
-					System.Collections.Generic.List<double> totalValInv = new System.Collections.Generic.List<double>();
-
-					using (global::System.Collections.Generic.IEnumerator
-						<global::ElvaRo.WPF.Charting.SeriesXY.SeriesBaseXY>
-							enumerator = list.GetEnumerator())
-					{
-						while ((enumerator.MoveNext() == true))
-						{
-							global::ElvaRo.WPF.Charting.SeriesXY.SeriesBaseXY series =
-								enumerator.Current;
-							if (series is
-								global::ElvaRo.WPF.Charting.SeriesXY.BarSeries
-								&& series.m_bVisible)
-							{
-								global::ElvaRo.WPF.Charting.SeriesXY.BarSeries
-									barSeries =
-									series as
-										global::ElvaRo.WPF.Charting.SeriesXY.BarSeries;
-								int iPointCountSr = barSeries.m_aValues.Length;
-
-								while (totalValNorm.Count < iPointCountSr)
-								{
-									totalValNorm.Add(0);
-									totalValInv.Add(0);
-								}
-
-								// Stacks are summed per value index across all visible bar series,
-								// relative to each series' base level. Values 3, -2 and 4 with
-								// base 0 give 7 and -2. Zero goes into the negative list.
-								for (int i = 0; i < iPointCountSr; i++)
-								{
-									double value =
-										barSeries.m_aValues[i].Value - barSeries.m_dBaseLevel;
-									if (0 < value)
-									{
-										totalValNorm[i] += value;
-									}
-									else
-									{
-										totalValInv[i] += value;
-									}
-								}
-							}
-						}
-					}
-					maxValues = totalValNorm.Count;
-					totalSum = totalValNorm.ToArray();
-					totalSumNeg = totalValInv.ToArray();
-				}
-
-				#endregion
-
-				#region
-
-				// Every sum starts at 0, so a stacked range always includes 0.
-				for (int i = 0; i < maxValues; i++)
-				{
-					if (totalSum[i] > totalMax)
-					{
-						totalMax = totalSum[i];
-					}
-					if (totalSumNeg[i] < totalMin)
-					{
-						totalMin = totalSumNeg[i];
-					}
-				}
-
-				#endregion
-			} // end of stack type Stack
-			return anyVisibleBarSeries;
-		} // GetBarsMinMaxOfThisYAxis
-
-		internal override void FreeDrawData()
-		{
-			#region
-
-			// The tick format cache, segment cache and measured label width are all reset so the
-			// next layout remeasures.
-			ClearTickFormatCache();
-			m_bSegmentCacheValid = false;
-			m_fValueLabelMaxSize = -1;
-
-			base.FreeDrawData();
-
-			global::tasnc.amwho(m_drawResource4);
-			global::tasnc.amwho(m_drawResource2);
-			global::tasnc.amwho(m_drawResource3);
-			global::tasnc.amwho(m_drawResource1);
-
-			if (m_title != null)
-			{
-				m_title.FreeDrawData();
-			}
-
-			if (m_units != null)
-			{
-				m_units.FreeDrawData();
-			}
-
-			#region
-
-			m_drawResource4 = null;
-			m_drawResource2 = null;
-			m_drawResource3 = null;
-			m_drawResource1 = null;
-
-			#endregion
-
-			#endregion
-		} // FreeDrawData
-
-		/// <summary>
-		/// Converts value on axis to coordinate value on Y axis.
-		/// </summary>
-		/// <param name="value">Value along axis.</param>
-		/// <returns>Y-coordinate value.</returns>
-		public float ValueToCoord(double value, bool useDIP = true)
-		{
-			float px = ValueToCoordPx(value);
-			return useDIP ? global::ElvaRo.WPF.Charting.Extensions.Extensions.PxToDip(px, true) : px;
-		} // ValueToCoord
-
-		/// <summary>
-		/// Converts value on axis to rounded cordinate value on Y axis.<br></br>
-		/// Internal version.
-		/// </summary>
-		/// <param name="value">Value along axis.</param>
-		/// <returns>Y-coordinate value.</returns>
-		[global::System.Runtime.CompilerServices.MethodImpl(
-			global::System.Runtime.CompilerServices.MethodImplOptions.AggressiveInlining)]
-		internal float ValueToCoordRounded(double value)
-		{
-			// Floor(x + 0.5) rounds halves upward: 2.5 gives 3 and -2.5 gives -2, unlike
-			// Math.Round's default half-to-even.
-			return (float)(global::System.Math.Floor(ValueToCoordPx(value) + 0.5));
-		} // ValueToCoordRounded
-
-		/// <summary>
-		/// Converts value on axis to cordinate value on Y axis.<br></br>
-		/// Internal version.
-		/// </summary>
-		/// <param name="value">Value along axis.</param>
-		/// <returns>Y-coordinate value.</returns>
-		internal float ValueToCoordPx(double value)
-		{
-			//some error occured
-			if (m_ownerView == null || m_ownerView.analv == null)
-			{
-				return 0;
-			}
-
-			float segmentTop, segmentHeight;
-			GetGraphSegmentTopAndHeight(out segmentTop, out segmentHeight);
-			return ValueToCoordInternal(value, segmentTop, segmentHeight);
-		} // ValueToCoordPx
-
-		/// <summary>
-		/// Converts value array on axis to Y-coordinate value array.
-		/// </summary>
-		/// <param name="values">Values along axis.</param>
-		/// <returns>Y-coordinate values.</returns>
-		public float[] ValuesToCoords(double[] values, bool useDIP = true)
-		{
-			if (m_ownerView == null || m_Chart == null)
-			{
-				return null;
-			}
-
-			float segmentTop, segmentHeight;
-			GetGraphSegmentTopAndHeight(out segmentTop, out segmentHeight);
-			float[] coords = ValuesToCoordsInternal(values, segmentTop, segmentHeight, useDIP);
-
-			return coords;
-		} // ValuesToCoords
-
-		/// <summary>
-		/// Converts coordinate value on Y axis to axis value.<br></br>
-		/// Internal version.
-		/// </summary>
-		/// <param name="coordY">Y-coordinate value.</param>
-		/// <param name="topY">Y from where value points are measured.</param>
-		/// <param name="workingHeight">Height of working area of axis.</param>
-		/// <returns>Axis value.</returns>
-		internal double CoordToValueInSegment(float coordY, float topY, float workingHeight)
-		{
-			if (m_scaleType == global::ElvaRo.WPF.Charting.ScaleType.Linear)
-			{
-				// Value of one pixel along axis.
-				double linLabelValue;
-				linLabelValue = 0;
-				// A one-pixel segment leaves the per-pixel value at 0, so every coordinate maps to
-				// the minimum (or to the maximum when reversed).
-				if ((workingHeight - 1) != 0)
-				{
-					linLabelValue = (m_dMaximum - m_dMinimum) / (workingHeight - 1);
-				}
-
-				if (!m_bReversed)
-				{
-					return (m_dMinimum + (topY + workingHeight - 1 - coordY) * linLabelValue);
-				}
-				else
-				{
-					// Reversed: the bottom row maps to m_dMaximum and the value falls toward topY.
-					return (m_dMaximum + (topY + workingHeight - 1 - coordY) * -linLabelValue);
-				}
-			}
-			else
-			{
-				double dCNUO = m_dLogMinimum;
-				double dCNUP = m_dLogMaximum;
-				double exponent = 1;
-				if (!m_bReversed)
-				{
-					exponent = dCNUO
-						+ (dCNUP - dCNUO)
-							* (topY + workingHeight - 1 - coordY) / (workingHeight - 1);
-				}
-				else
-				{
-					exponent =
-						(coordY - topY) * (dCNUP - dCNUO) / (workingHeight - 1d)
-						+ dCNUO;
-				}
-				return System.Math.Pow(m_dLogBase, exponent);
-			}
-		} // CoordToValueInSegment
-
-		/// <summary>
-		/// Converts Y-coordinate value array to value array.<br></br>
-		/// Internal version.
-		/// </summary>
-		/// <param name="coordsY">Y-coordinate values.</param>
-		/// <param name="topY">Y from where value points are measured.</param>
-		/// <param name="workingHeight">Height of working area of axis along which value points are measured.</param>
-		/// <param name="useDIP">Coordinates are device independent.</param>
-		/// <returns>Axis values.</returns>
-		internal double[] CoordsToValuesInternal(
-			float[] coordsY, float topY, float workingHeight, bool useDIP = false)
-		{
-			if (coordsY == null)
-			{
-				return null;
-			}
-			int size = coordsY.Length;
-			double[] result = new double[size];
-			// amtbt is dereferenced only when useDIP is set. Coordinates are scaled into pixels
-			// before the mapping.
-			float pixelRate = useDIP ? m_Chart.amxbv : 1;
-
-			if (m_scaleType == global::ElvaRo.WPF.Charting.ScaleType.Linear)
-			{
-				// Value of one pixel along axis.
-				double labelValueForOnePixel = 0;
-				if ((workingHeight - 1) != 0)
-				{
-					labelValueForOnePixel = (m_dMaximum - m_dMinimum) / (workingHeight - 1);
-				}
-
-				if (!m_bReversed)
-				{
-					for (int i = 0; i < size; i++)
-					{
-						result[i] = (m_dMinimum +
-							(topY + workingHeight - 1 - coordsY[i] * pixelRate) * labelValueForOnePixel);
-					}
-				}
-				else
-				{
-					for (int i = 0; i < size; i++)
-					{
-						result[i] = (m_dMaximum +
-							(topY + workingHeight - 1 - coordsY[i] * pixelRate) * -labelValueForOnePixel);
-					}
-				}
-			}
-			else
-			{
-				double dCNUO = m_dLogMinimum;
-				double dCNUP = m_dLogMaximum;
-				double exponent = 1;
-				if (!m_bReversed)
-				{
-					for (int i = 0; i < size; i++)
-					{
-						exponent = dCNUO
-							+ (dCNUP - dCNUO)
-								* (topY + workingHeight - 1
-									- coordsY[i] * pixelRate) / (workingHeight - 1);
-
-						result[i] = System.Math.Pow(m_dLogBase, exponent);
-					}
-				}
-				else
-				{
-					for (int i = 0; i < size; i++)
-					{
-						exponent =
-							(coordsY[i] * pixelRate - topY) * (dCNUP - dCNUO) / (workingHeight - 1d)
-							+ dCNUO;
-
-						result[i] = System.Math.Pow(m_dLogBase, exponent);
-					}
-				}
-			}
-
-			return result;
-		} // CoordsToValuesInternal
-
-		/// <summary>
-		/// Calculates space needs for this axis control.<br></br>
-		/// Internal version.
-		/// </summary>
-		/// <param name="axisLayout">Axis layout of the view.</param>
-		/// <param name="measureTextRect">Delegate for axis configuration to substitute.</param>
-		/// <param name="anchorRatio">Share of the required width that lies before the axis line.</param>
-		/// <returns>Required width of this control.</returns>
-		internal float CalculateRequiredWidth(
-			global::ElvaRo.WPF.Charting.Views.ViewXY.AxisLayout axisLayout, global::ElvaRo.WPF.Charting.LightningChart.MeasureTextHandler measureTextRect, out double anchorRatio)
-		{
-			#region
-
-			global::ElvaRo.WPF.Charting.Alignment horT0 = global::ElvaRo.WPF.Charting.Alignment.Bottom;
-			global::ElvaRo.WPF.Charting.Alignment horT1 = global::ElvaRo.WPF.Charting.Alignment.Bottom;
-			global::ElvaRo.WPF.Charting.Alignment horV0 = global::ElvaRo.WPF.Charting.Alignment.Bottom;
-			global::ElvaRo.WPF.Charting.Alignment horV1 = global::ElvaRo.WPF.Charting.Alignment.Bottom;
-
-			double size_AxisTitle = 0;
-			double size_AxisUnits = 0;
-
-			#endregion
-
-			#region get graph height
-
-			float segmentTop, segmentHeight;
-			GetGraphSegmentTopAndHeight(out segmentTop, out segmentHeight);
-			// Without a usable segment height the axis takes no width and anchors at its centre.
-			if (segmentHeight <= 0)
-			{
-				// some invalid axis segments
-				anchorRatio = 0.5;
-				return 0;
-			}
-
-			#endregion
-
-			#region
-
-			int divCount;
-			// Called only for its side effect of measuring anexy. The division count is not used
-			// here.
-			this.GetDivisionValue(segmentHeight, out divCount, measureTextRect);
-
-			#endregion
-
-			#region Labels width
-
-			float maxLabelsWidth = 0; // Label bearing by height of Y-axis.
-			if (m_bLabelsVisible)
-			{
-				// anexy at 0 or below means the label width has not been measured since the last
-				// FreeDrawData.
-				if (m_fValueLabelMaxSize <= 0)
-				{
-					// Calculate max label width for currently used format
-					CalculateTickLabelsWidth(ref m_fValueLabelMaxSize, segmentHeight, measureTextRect);
-				}
-				maxLabelsWidth = m_fValueLabelMaxSize;
-			}
-
-			#endregion
-
-			#region Tick bearing.
-
-			float tickBearingUpper = 0;
-			float tickBearingLower = 0;
-
-			if (m_majorTickStyle != null)
-			{
-				horV0 = m_majorTickStyle.m_enumAlignment;
-				if (m_majorTickStyle.m_bVisible)
-				{
-					tickBearingUpper = m_majorTickStyle.m_iLineLength;
-				}
-
-			}
-
-			// When labels are shown with custom ticks, the custom tick length replaces the major
-			// tick length and minor ticks are ignored.
-			if (0 < maxLabelsWidth && m_bCustomTicksEnabled)
-			{
-				tickBearingUpper = anezr();
-				tickBearingLower = 0;
-			}
-			else if (m_minorTickStyle != null)
-			{
-				horV1 = m_minorTickStyle.m_enumAlignment;
-				if (m_minorTickStyle.m_bVisible)
-				{
-					tickBearingLower = m_minorTickStyle.m_iLineLength;
-				}
-			}
-
-			#endregion
-
-			#region Nib overshoot. Will be zero, if Lined axis
-
-			float nibOvershootSize = 0;
-
-			if (m_scaleNib != null)
-			{
-				// Nib overshoot uses the scale nib's width, which CreateScaleNib sets to 3.
-				nibOvershootSize = (float)m_scaleNib.m_size.m_dWidth;
-			}
-
-			#endregion
-
-			#region region Title/device bearing.
-
-			m_fTitleWidth = 0;
-			if (m_title != null && m_title.m_bVisible)
-			{
-				#region
-
-				// Calculate title's rotated rectangle size along Y-axis
-
-				if (m_title.anbzh < 0)
-				{
-					m_title.anbzh =
-						AxisBase.anezs(
-							m_title.m_strTitleText, m_title.amuxw, m_title.m_dAngle, measureTextRect).Width;
-				}
-
-				#endregion
-
-				size_AxisTitle = m_title.m_iDistanceFromAxis;
-				m_fTitleWidth = m_title.anbzh;
-
-				horT0 = global::tasnc.amwhy(m_title.m_enumHorizAlign);
-			}
-
-			m_fUnitsWidth = 0;
-			if (m_units != null && m_units.m_bVisible)
-			{
-				#region
-
-				// Calculate units' rotated rectangle size along Y-axis
-
-				if (m_units.anbzh < 0)
-				{
-					// Units get 9 extra pixels on top of their measured text width.
-					m_units.anbzh =
-						AxisBase.anezs(
-							m_units.m_strTitleText, m_units.amuxw, m_units.m_dAngle, measureTextRect).Width
-						+ 9;
-				}
-
-				#endregion
-
-				size_AxisUnits = m_units.m_iDistanceFromAxis;
-				m_fUnitsWidth = m_units.anbzh;
-
-				horT1 = global::tasnc.amwhy(m_units.m_enumHorizAlign);
-			}
-			#endregion
-
-			bool automaticTitlePositioningEnabled = false;
-			if (axisLayout != null)
-			{
-				automaticTitlePositioningEnabled = axisLayout.m_bYAxisTitleAutoplacement;
-			}
-
-			#region
-
-			double horT0Value = global::tasnc.amwhx(horT0);
-			double horT1Value = global::tasnc.amwhx(horT1);
-			double horV0Value = global::tasnc.amwhx(horV0);
-			double horV1Value = global::tasnc.amwhx(horV1);
-			double alignValue = global::tasnc.amwhx(this.m_enumAlignment);
-			// Alignment factors split every part between the side before the axis line (bearing0)
-			// and the side after it (bearing1). A factor of 0.5 splits a 4-pixel axis into 2 and
-			// 2.
-			double alignValue1minusValue = m_dAxisThickness * alignValue;
-			double alignValueMinusValue1Value = m_dAxisThickness * (1d - alignValue);
-
-			double tickBearingMax = System.Math.Max(tickBearingUpper, tickBearingLower);
-			double tickLabelDistBearing0;
-			double tickLabelDistBearing1;
-			// Non-centred ticks place the labels on the tick side, past the longer tick plus
-			// m_dLabelTickGap. With auto placement, the title and units sit just beyond the
-			// labels.
-			if (horV0 != global::ElvaRo.WPF.Charting.Alignment.Center)
-			{
-				tickLabelDistBearing0 =
-					System.Math.Max(
-						tickBearingUpper * horV0Value,
-						tickBearingLower * horV1Value) +
-					(m_dLabelTickGap + maxLabelsWidth) * horV0Value;
-				tickLabelDistBearing1 =
-					System.Math.Max(
-						tickBearingUpper * (1d - horV0Value),
-						tickBearingLower * (1d - horV1Value)) +
-					(m_dLabelTickGap + maxLabelsWidth) * (1d - horV0Value);
-
-				if (automaticTitlePositioningEnabled)
-				{
-					size_AxisTitle = size_AxisUnits =
-						horT0Value * tickLabelDistBearing0
-						+ (1d - horT0Value) * tickLabelDistBearing1;
-				}
-			}
-			else
-			{
-				// Centred ticks reserve the larger of tick length and label width, plus the gap,
-				// on both sides. Auto-placed titles then get no extra distance.
-				tickLabelDistBearing0 = tickLabelDistBearing1 =
-					System.Math.Max(tickBearingMax, (double)maxLabelsWidth) + m_dLabelTickGap;
-
-				if (automaticTitlePositioningEnabled)
-				{
-					size_AxisTitle = size_AxisUnits = 0;
-				}
-			}
-
-			double unitBearingSize;
-			double unitBearing0;
-			double unitBearing1;
-			// A factor of exactly 0.5 is treated as centred. The units then add half their width
-			// to each side and ignore their distance from the axis.
-			if (horT1Value != 0.5)
-			{
-				unitBearingSize = m_fUnitsWidth + size_AxisUnits;
-				unitBearing0 = alignValue1minusValue + unitBearingSize * horT1Value;
-				unitBearing1 = alignValueMinusValue1Value
-					+ unitBearingSize * (1d - horT1Value);
-			}
-			else
-			{
-				unitBearingSize = unitBearing0 = unitBearing1 =
-					m_fUnitsWidth * horT1Value;
-			}
-
-			double titleBearingSize;
-			double titleBearing0;
-			double titleBearing1;
-			if (horT0Value != 0.5)
-			{
-				titleBearingSize = m_fTitleWidth + size_AxisTitle;
-				titleBearing0 = alignValue1minusValue + titleBearingSize * horT0Value;
-				titleBearing1 = alignValueMinusValue1Value
-					+ titleBearingSize * (1d - horT0Value);
-			}
-			else
-			{
-				titleBearingSize = titleBearing0 = titleBearing1 =
-					m_fTitleWidth * horT0Value;
-			}
-
-			double scaleNibBearing0 = nibOvershootSize * alignValue;
-			double scaleNibBearing1 = nibOvershootSize * (1d - alignValue);
-
-			double bearing0 = System.Math.Max(
-				System.Math.Max(
-					System.Math.Max(
-						System.Math.Max(alignValue1minusValue, tickLabelDistBearing0),
-						unitBearing0),
-					titleBearing0),
-				scaleNibBearing0);
-			double bearing1 = System.Math.Max(
-				System.Math.Max(
-					System.Math.Max(
-						System.Math.Max(alignValueMinusValue1Value, tickLabelDistBearing1),
-						unitBearing1),
-					titleBearing1),
-				scaleNibBearing1);
-
-			// The axis needs the widest demand on each side. anchorRatio gives the share lying
-			// before the axis line; for example, 30 before and 10 after gives a width of 40 and a
-			// ratio of 0.75.
-			double requiredWidth = bearing0 + bearing1;
-			anchorRatio = bearing0 / requiredWidth;
-			return (float)requiredWidth;
-
-			#endregion
-		} // CalculateRequiredWidth
-
-		/// <summary>
-		/// Calculates maximum width of labels that get ticks.
-		/// </summary>
-		/// <param name="ticksWidth">Resulting maximum label width.</param>
-		/// <param name="height">Height available for the axis.</param>
-		/// <param name="measureTextRect">Delegate for axis configuration to substitute.</param>
-		private void CalculateTickLabelsWidth(ref float ticksWidth, float height, global::ElvaRo.WPF.Charting.LightningChart.MeasureTextHandler measureTextRect)
-		{
-			#region
-
-			if (m_labelsFontRef.amynb == null)
-			{
-				m_labelsFontRef.SetNewParent(this);
-			}
-			global::ElvaRo.RenderingDefinitions.SharedFont fontIncludingAppliedStyle = m_labelsFont;
-
-			string strFormat = m_strLabelsNumberFormat;
-			string strTimeFormat = m_strLabelsTimeFormat;
-			string strCSharpFormat = global::tastd.anfys(95715);
-
-			#endregion
-
-			double[] ticks = GetTickValues(
-				height, ref strFormat, ref strTimeFormat, ref strCSharpFormat, measureTextRect);
-			if (ticks != null && 0 < ticks.Length)
-			{
-				#region
-
-				System.Collections.Generic.List<string> tickStrings =
-					new System.Collections.Generic.List<string>();
-				int maxLabelHeight = 0;
-				for (int i = 0, size = ticks.Length; i < size; ++i)
-				{
-					#region
-
-					double tick = ticks[i];
-					// A custom label text from anezn takes precedence. Formatting is used only
-					// when it is empty.
-					string str = DoFormatLabelValue(tick);
-
-					#endregion
-
-					if (str == null || str.Length == 0)
-					{
-						#region
-
-						str = FormatAxisValue(tick, strTimeFormat, strFormat, true);
-
-						#endregion
-					}
-
-					tickStrings.Insert(i, str);
-
-					#region
-
-					SizeFloat labelSize = AxisBase.CalculateSizeOfString(str, fontIncludingAppliedStyle, m_dLabelsAngle, measureTextRect);
-
-					#endregion
-
-					// ticksWidth only grows, so the caller's starting value acts as a floor.
-					// Callers pass anexy while it is still unmeasured.
-					ticksWidth = System.Math.Max(ticksWidth, labelSize.Width);
-					maxLabelHeight = System.Math.Max(maxLabelHeight, (int)labelSize.Height);
-				}
-
-				#region
-
-				if (m_bEndPointLabelsVisible)
-				{
-					string strTmp = global::System.String.Empty;
-
-					// Minimum endpoint label 
-
-					bool allowed = false;
-					if (tickStrings.Count > 0)
-					{
-						float firstTickY = ValueToCoordPx(ticks[0]);
-						// allowed is true when the first tick lies within one label height of the
-						// minimum's pixel row. Only otherwise, and only when nearby major ticks
-						// are not preferred, is the minimum's own label measured.
-						allowed = this.ValueToCoordPx(m_dMinimum) - maxLabelHeight <= firstTickY;
-					}
-
-					// if labels should be positioned over major ticks then use the colliding labels
-					// instead of end point labels
-					if (!allowed
-						&& !m_bPreferEndPointLabelsOverNearbyMajorTick)
-					{
-						// Find label for custom tick
-						strTmp = DoFormatLabelValue(m_dMinimum);
-						if (string.IsNullOrEmpty(strTmp))
-						{
-							string strFormatTmp = GetAxisEndPointLabelFormat(m_dMinimum);
-							strTmp = FormatAxisValue(m_dMinimum, strTimeFormat, strFormatTmp, true);
-						}
-
-						ticksWidth = System.Math.Max(
-							ticksWidth,
-							AxisBase.CalculateSizeOfString(strTmp, fontIncludingAppliedStyle, m_dLabelsAngle, measureTextRect).Width);
-					}
-
-					// Maximum endpoint label 
-
-					allowed = false;
-					if (tickStrings.Count > 0)
-					{
-						float lastTickY = ValueToCoordPx(ticks[ticks.Length - 1]);
-						// allowed is true when the last tick lies within one label height of the
-						// maximum's pixel row. Only otherwise, and only when nearby major ticks
-						// are not preferred, is the maximum's own label measured.
-						allowed = this.ValueToCoordPx(m_dMaximum) + maxLabelHeight >= lastTickY;
-					}
-
-					// if labels should be positioned over major ticks then use the colliding labels
-					// instead of end point labels
-					if (!allowed
-						&& !m_bPreferEndPointLabelsOverNearbyMajorTick)
-					{
-						// Find label for custom tick
-						strTmp = DoFormatLabelValue(m_dMaximum);
-						if (string.IsNullOrEmpty(strTmp))
-						{
-							string strFormatTmp = GetAxisEndPointLabelFormat(m_dMaximum);
-							strTmp = FormatAxisValue(m_dMaximum, strTimeFormat, strFormatTmp, true);
-						}
-
-						ticksWidth = System.Math.Max(
-							ticksWidth,
-							AxisBase.CalculateSizeOfString(strTmp, fontIncludingAppliedStyle, m_dLabelsAngle, measureTextRect).Width);
-					}
-				}
-
-				#endregion
-
-				#endregion
-			}
-			else
-			{
-				ticksWidth = 0;
-			}
-		} // CalculateTickLabelsWidth
-
-		/// <summary>
-		/// Composes tick value array for the axis.
-		/// </summary>
-		/// <param name="labelsBreadth">Available length along the axis.</param>
-		/// <param name="strFormat">Number format.</param>
-		/// <param name="strTimeFormat">DateTime format.</param>
-		/// <param name="strCSharpFormat">Division value format.</param>
-		/// <param name="measureTextRect">Delegate for axis configuration to substitute.</param>
-		/// <returns>Array of division values.</returns>
-		internal double[] GetTickValues(float labelsBreadth,
-			ref string strFormat, ref string strTimeFormat, ref string strCSharpFormat,
-			global::ElvaRo.WPF.Charting.LightningChart.MeasureTextHandler measureTextRect)
-		{
-			#region
-
-			// Ticks are reused while both the array and the division format are cached.
-			// ClearTickFormatCache nulls only the format strings, and that alone forces a rebuild
-			// here.
-			if (m_cachedTickValues != null && m_strCachedDivFormat != null)
-			{
-				strFormat = m_strCachedNumberFormat;
-				strTimeFormat = m_strCachedTimeFormat;
-				strCSharpFormat = m_strCachedDivFormat;
-				return m_cachedTickValues;
-			}
-
-			double[] result = null;
-
-			bool autoFormatLogIssue =
-				m_scaleType == global::ElvaRo.WPF.Charting.ScaleType.Logarithmic;
-
-			#endregion
-
-			// Automatic division spacing is used only for linear scales without custom ticks.
-			// Logarithmic scales take their ticks from anezb instead.
-			if (m_bAutoDivSpacing && !autoFormatLogIssue
-				&& !m_bCustomTicksEnabled)
-			{
-				#region
-
-				result = GetAutoDivisionValues(labelsBreadth, out strCSharpFormat, measureTextRect);
-				if (m_bAutoFormatLabels)
-				{
-					if (m_valueType == global::ElvaRo.WPF.Charting.Axes.AxisValueType.Time
-						|| m_valueType == global::ElvaRo.WPF.Charting.Axes.AxisValueType.DateTime)
-					{
-						strTimeFormat = strCSharpFormat;
-					}
-					else
-					{
-						strFormat = strCSharpFormat;
-					}
-				}
-
-				#endregion
-			}
-			else if (m_bCustomTicksEnabled)
-			{
-				#region Custom ticks or custom tick styles
-
-				global::ElvaRo.WPF.Charting.Axes.CustomAxisTickCollection customTicks =
-					this.m_listSortedCustomTicks;
-				int max = customTicks.Count;
-				double[] values = new double[max];
-				double dValue;
-				int pos = 0;
-				for (int i = 0; i < max; i++)
-				{
-					dValue = customTicks[i].m_dValue;
-					// Custom ticks outside minimum..maximum are dropped. Survivors keep their
-					// sorted order, and the array is shrunk to the kept count.
-					if (m_dMinimum <= dValue && dValue <= m_dMaximum)
-					{
-						values[pos++] = dValue;
-					}
-				}
-				if (pos != max)
-				{
-					System.Array.Resize(ref values, pos);
-				}
-				result = values;
-
-				#endregion
-			}
-			else if (m_majorGrid != null && m_majorTickStyle != null)
-			{
-				#region Normally along major ticks.
-
-				if (autoFormatLogIssue)
-				{
-					result = CalculateMajorTicksLog();
-					if (m_bAutoFormatLabels)
-					{
-						strCSharpFormat = CalculateAutolabelsFormatForLogAxis();
-						if (m_valueType == global::ElvaRo.WPF.Charting.Axes.AxisValueType.Time
-							|| m_valueType == global::ElvaRo.WPF.Charting.Axes.AxisValueType.DateTime)
-						{
-							strTimeFormat = strCSharpFormat;
-						}
-						else
-						{
-							strFormat = strCSharpFormat;
-						}
-					}
-				}
-				else
-				{
-					result = CalculateMajorTicks(m_dMinimum, m_dMaximum, labelsBreadth);
-					if (m_bAutoFormatLabels)
-					{
-						// With n ticks there are n - 1 steps, and at least two ticks are assumed.
-						// For 0..100 with 6 ticks, the format is chosen for a step of 20.
-						int divCount = 2;
-						if (result != null)
-						{
-							divCount = result.Length;
-						}
-						if (divCount < 2)
-						{
-							divCount = 2;
-						}
-						double valueLabelsNumber = 0;
-						CalculateAutolabelsFormat(
-							(m_dMaximum - m_dMinimum) / (divCount - 1),
-										 ref strCSharpFormat, ref valueLabelsNumber, double.NaN);
-						if (m_valueType == global::ElvaRo.WPF.Charting.Axes.AxisValueType.Time
-							|| m_valueType == global::ElvaRo.WPF.Charting.Axes.AxisValueType.DateTime)
-						{
-							strTimeFormat = strCSharpFormat;
-						}
-						else
-						{
-							strFormat = strCSharpFormat;
-						}
-					}
-				}
-
-				#endregion
-			}
-
-			// The result is cached even when null, so a layout without major grid or tick style
-			// does not retry until the cache is cleared.
-			m_cachedTickValues = result;
-			m_strCachedNumberFormat = strFormat;
-			m_strCachedTimeFormat = strTimeFormat;
-			m_strCachedDivFormat = strCSharpFormat;
-			return result;
-		} // GetTickValues
-
-		internal void BeginZoom(
-			global::ElvaRo.RenderingDefinitions.PointFloat start,
-			global::ElvaRo.RenderingDefinitions.PointFloat end)
-		{
-			if (m_bZoomingEnabled)
-			{
-				#region get start values
-
-				this.anfmg();
-
-				float dCalcAxisCoord1 =
-					ValueToCoordPx(anflr);
-
-				#endregion
-
-				#region measure bias
-
-				// anflu is true when the drag end lies closer than the start to the pixel of
-				// anflr.
-				anflu =
-					System.Math.Abs(dCalcAxisCoord1 - end.Y)
-					< System.Math.Abs(dCalcAxisCoord1 - start.Y);
-				// The values under the start and end points are captured for UpdateZoom to keep
-				// under the pointer.
-				CoordToValueInternal(start.Y, out anflv);
-				CoordToValueInternal(end.Y, out anflw);
-
-				#endregion
-			}
-		} // BeginZoom
-
-		internal void UpdateZoom(
-			global::ElvaRo.RenderingDefinitions.PointFloat rangeStart,
-			global::ElvaRo.RenderingDefinitions.PointFloat rangeEnd,
-			global::ElvaRo.RenderingDefinitions.PointFloat dragStart,
-			global::ElvaRo.RenderingDefinitions.PointFloat dragEnd)
-		{
-			if (m_bZoomingEnabled)
-			{
-				double oldRange;
-				if (m_scaleType == global::ElvaRo.WPF.Charting.ScaleType.Linear)
-				{
-					// The old span is measured in values for linear scales and in exponents for
-					// log scales.
-					oldRange = (anfls - anflr);
-				}
-				else
-				{
-					oldRange =
-						System.Math.Log(anfls, m_dLogBase)
-						- System.Math.Log(anflr, m_dLogBase);
-				}
-				double dCalcZoomHeightUnit =
-					System.Math.Abs(rangeStart.Y - rangeEnd.Y);
-				double dCalcMousePosition =
-					System.Math.Abs(dragStart.Y - dragEnd.Y);
-
-				// Both pixel spans are clamped to at least 1, so a click without a drag cannot
-				// divide by zero.
-				if (dCalcZoomHeightUnit < 1)
-				{
-					dCalcZoomHeightUnit = 1;
-				}
-				if (dCalcMousePosition < 1)
-				{
-					dCalcMousePosition = 1;
-				}
-
-				// The new span is the old span scaled by range height over drag height. Span 100
-				// with a 200-pixel range and a 50-pixel drag gives 400.
-				double dValueMultiply =
-					oldRange * (dCalcZoomHeightUnit / dCalcMousePosition);
-
-				double workingAreaHeight = anflf.Height;
-				float segmentTop = 0;
-				// When the stored area has no height, or its top or bottom edge is 0, the segment
-				// geometry is used instead.
-				if (workingAreaHeight == 0)
-				{
-					float segmentHeight = 0;
-					this.GetGraphSegmentTopAndHeight(out segmentTop, out segmentHeight);
-					workingAreaHeight = segmentHeight;
-				}
-
-				if (m_scaleType == global::ElvaRo.WPF.Charting.ScaleType.Linear)
-				{
-					double dDynamicVisualTicks =
-						workingAreaHeight / dValueMultiply;
-
-					if (m_bReversed)
-					{
-						double minY = anflf.Top;
-						if (minY == 0) { minY = segmentTop; }
-						// anflu picks which remembered value, the one under the drag end (anflw)
-						// or under the start (anflv), is kept under the pointer.
-						if (anflu) // choose lower
-						{
-							anexz =
-								(minY + dDynamicVisualTicks * anflw
-									- dragEnd.Y) / dDynamicVisualTicks;
-						}
-						else // choose upper
-						{
-							anexz =
-								(minY + dDynamicVisualTicks * anflv
-									- dragStart.Y) / dDynamicVisualTicks;
-						}
-					}
-					else
-					{
-						double maxY = anflf.Bottom;
-						if (maxY == 0) { maxY = segmentTop + workingAreaHeight; }
-						if (anflu) // choose lower
-						{
-							anexz =
-								(dragEnd.Y - maxY + dDynamicVisualTicks * anflw)
-								/ dDynamicVisualTicks;
-						}
-						else // choose upper
-						{
-							anexz =
-								(dragStart.Y - maxY + dDynamicVisualTicks * anflv)
-								/ dDynamicVisualTicks;
-						}
-					}
-
-					aneya = anexz + dValueMultiply;
-				}
-				else // log
-				{
-					double dynamicVisualTicks;
-
-					if (m_bReversed)
-					{
-						double minY = anflf.Top;
-						if (minY == 0) { minY = segmentTop; }
-						if (anflu) // choose lower
-						{
-							dynamicVisualTicks = dValueMultiply *
-								((dragEnd.Y - minY - workingAreaHeight *
-								System.Math.Log(anflw, m_dLogBase) / dValueMultiply) / -workingAreaHeight);
-						}
-						else // choose upper
-						{
-							dynamicVisualTicks = dValueMultiply *
-								((dragStart.Y - minY - workingAreaHeight *
-								System.Math.Log(anflv, m_dLogBase) / dValueMultiply) / -workingAreaHeight);
-						}
-					}
-					else
-					{
-						double maxY = anflf.Bottom;
-						if (maxY == 0) { maxY = segmentTop + workingAreaHeight; }
-						if (anflu) // choose lower
-						{
-							dynamicVisualTicks =
-								(dValueMultiply * (dragEnd.Y - maxY
-								+ workingAreaHeight * System.Math.Log(anflw, m_dLogBase) / dValueMultiply))
-									/ workingAreaHeight;
-						}
-						else // choose upper
-						{
-							dynamicVisualTicks =
-								(dValueMultiply * (dragStart.Y - maxY
-								+ workingAreaHeight * System.Math.Log(anflv, m_dLogBase) / dValueMultiply))
-									/ workingAreaHeight;
-						}
-					}
-
-					anexz = System.Math.Pow(m_dLogBase, dynamicVisualTicks);
-					aneya = System.Math.Pow(m_dLogBase, m_dLogMinimum + dValueMultiply);
-				}
-
-				// The new maximum must exceed the new minimum. If adding cdMinRange is lost to
-				// floating precision at large magnitudes, the two stay equal and aneyl separates
-				// them.
-				if (aneya <= anexz)
-				{
-					aneya = anexz + cdMinRange;
-				}
-
-				if (aneya == anexz)
-				{
-					AxisBase.FixMinMaxValues(ref anexz, ref aneya, true);
-				}
-			}
-		} // UpdateZoom
-
-		internal void ClearTickFormatCache()
-		{
-			m_strCachedDivFormat =
-			m_strCachedNumberFormat =
-			m_strCachedTimeFormat = null;
-		}
-
-		#endregion
-
-		public override string ToString()
-		{
-			return global::tastd.anfys(95522);
-		}
-
-		#region pool
-
-		internal double[] GetCustomTickValues(
-			ref bool[] visible, ref double[] lengths, ref int[] colors,
-			bool reserved, bool ticks, ref double maxLength)
-		{
-			#region
-
-			double[] result = null;
-
-			#endregion
-
-			if (m_bCustomTicksEnabled)
-			{
-				int pos = 0;
-
-				if (ticks)
-				{
-					#region CASE ticks
-
-					System.Collections.Generic.IList<global::ElvaRo.WPF.Charting.Axes.CustomAxisTick> customTicks = this.anexs;
-					int max = customTicks.Count;
-					double[] values = new double[max];
-					lengths = new double[max];
-
-					int count = 0;
-					visible = new bool[max];
-					colors = new int[max * 2];
-
-					double dValue;
-
-					for (int i = 0; i < max; i++)
-					{
-						visible[i] = customTicks[i].m_bVisible;
-						if (visible[i])
-						{
-							if (customTicks[i].m_style == global::ElvaRo.WPF.Charting.CustomTickStyle.Both
-								|| customTicks[i].m_style == global::ElvaRo.WPF.Charting.CustomTickStyle.Tick)
-							{
-								// lengths is written at the kept-count position before the range
-								// test, so an out-of-range tick's entry is overwritten by the next
-								// one. maxLength still counts it.
-								lengths[count] = customTicks[i].m_iLength;
-								maxLength = System.Math.Max(lengths[count], maxLength);
-
-								dValue = customTicks[i].m_dValue;
-								if (m_dMinimum <= dValue && dValue <= m_dMaximum)
-								{
-									values[count++] = dValue;
-									// Each kept tick takes two color entries, the same color
-									// twice.
-									colors[pos] = customTicks[i].amvlw.amvqd();
-									colors[pos + 1] = colors[pos];
-									pos += 2;
-								}
-							}
-						}
-					}
-					// values, lengths and colors are shrunk to the kept count, but visible stays
-					// indexed by the source tick.
-					if (count != max)
-					{
-						System.Array.Resize(ref values, count);
-						System.Array.Resize(ref lengths, count);
-						System.Array.Resize(ref colors, count * 2);
-					}
-					result = values;
-
-					#endregion
-				}
-				else
-				{
-					#region CASE gridlines
-
-					global::ElvaRo.WPF.Charting.Axes.CustomAxisTickCollection customTicks =
-						this.m_listSortedCustomGrids;
-					int max = customTicks.Count;
-					double[] values = new double[max];
-					lengths = new double[max];
-
-					int count = 0;
-					visible = new bool[max];
-					colors = new int[max];
-
-					double dValue;
-
-					for (int i = 0; i < max; i++)
-					{
-						#region
-
-						visible[i] = customTicks[i].m_bVisible;
-
-						dValue = customTicks[i].m_dValue;
-
-						// Gridline values include in-range ticks that are hidden or tick-only.
-						// Their color stays 0.
-						if (m_dMinimum <= dValue && dValue <= m_dMaximum)
-						{
-							if (visible[i])
-							{
-								if (customTicks[i].m_style == global::ElvaRo.WPF.Charting.CustomTickStyle.Both
-									|| customTicks[i].m_style == global::ElvaRo.WPF.Charting.CustomTickStyle.Grid)
-								{
-									colors[count] = customTicks[i].amvlw.amvqd();
-								}
-							}
-							values[count++] = customTicks[i].m_dValue;
-						}
-
-						#endregion
-					}
-					if (count != max)
-					{
-						System.Array.Resize(ref values, count);
-						System.Array.Resize(ref colors, count);
-					}
-					result = values;
-
-					#endregion
-				}
-			}
-			return result;
-		}
-
-		internal int[] GetGridLineColors(
-			global::ElvaRo.RenderingDefinitions.PointFloat[]
-				points, int[] lineColors, bool[] visible,
-			global::ElvaRo.WPF.Charting.Views.ViewXY.ViewXY
-				view,
-			int height, int width,
-			global::ElvaRo.WPF.Charting.GridOptions gridOptions)
-		{
-			// points holds two entries per line, so its length must be twice that of lineColors.
-			if (points == null || lineColors == null
-				|| width <= 0 || height <= 0
-				|| points.Length / 2 != lineColors.Length)
-			{
-				return null;
-			}
-			#region
-
-			int[] result = null;
-
-			int size = points.Length; // twice as long as returned length.
-
-			int pos = 0;
-			float x0 = 0; float x1 = 0;
-
-			#region
-
-			x0 = view.m_iMarginLeft;
-			x1 = width - view.m_iMarginRight;
-
-			#endregion
-
-			#region
-
-			int intervalsLength = 1; // intervals.Length/2
-			int patternLength = 5; // pattern length, pixels
-			int patternCount = 1; // pattern count
-
-			if (gridOptions.m_enumPattern == global::ElvaRo.WPF.Charting.LinePattern.Dash)
-			{
-				intervalsLength = 1;
-				patternLength *= gridOptions.m_iPatternScale;
-				// The pattern repeats across the plot width. Dash at scale 1 is 5 pixels, so a
-				// 100-pixel plot needs 20 repeats.
-				patternCount =
-					(int)System.Math.Ceiling(
-						(x1 - x0) / patternLength);
-
-				float[] intervals2 = new float[intervalsLength * 2];
-				intervals2[0] = 0;
-				intervals2[1] = 0.5f * patternLength;
-			} // end of LinePattern.Dash
-			else if (gridOptions.m_enumPattern == global::ElvaRo.WPF.Charting.LinePattern.Dot)
-			{
-				intervalsLength = 1;
-				patternLength = 4;
-				patternLength *= gridOptions.m_iPatternScale;
-				patternCount =
-					(int)System.Math.Ceiling(
-						(x1 - x0) / patternLength);
-
-				float[] intervals2 = new float[intervalsLength * 2];
-				intervals2[0] = 0;
-				intervals2[1] = 0.2f * patternLength;
-			} // end of LinePattern.Dot
-			else if (gridOptions.m_enumPattern == global::ElvaRo.WPF.Charting.LinePattern.DashDot)
-			{
-				intervalsLength = 2;
-				patternLength *= gridOptions.m_iPatternScale;
-				patternCount =
-					(int)System.Math.Ceiling(
-						(x1 - x0) / patternLength);
-
-				float[] intervals2 = new float[intervalsLength * 2];
-				intervals2[0] = 0;
-				intervals2[1] = 0.4f * patternLength;
-
-				intervals2[2] = 0.65f * patternLength;
-				intervals2[3] = 0.75f * patternLength;
-			} // end of LinePattern.DashDot
-			else if (gridOptions.m_enumPattern == global::ElvaRo.WPF.Charting.LinePattern.SmallDot)
-			{
-				intervalsLength = 1;
-				patternLength = 2;
-				patternLength *= gridOptions.m_iPatternScale;
-				patternCount =
-					(int)System.Math.Ceiling(
-						(x1 - x0) / patternLength);
-
-				float[] intervals2 = new float[intervalsLength * 2];
-				intervals2[0] = 0;
-				intervals2[1] = 0.5f * patternLength;
-			} // end of LinePattern.SmallDot
-			else
-			{
-				intervalsLength = 1;
-				patternCount = 1;
-
-				float[] intervals2 = new float[intervalsLength * 2];
-				intervals2[0] = 0;
-				intervals2[1] = (x1 - x0);
-			} // end of all lines.
-
-			int patternSize = patternCount * intervalsLength;
-
-			#endregion
-
-			int actualSize = size / 2;
-			if (actualSize != 0 && actualSize * patternSize * 2 > 0)
-			{
-				// Each line's color is repeated twice per pattern interval. Solid lines get 2
-				// entries, and the 20-repeat dash example gets 40.
-				result = new int[actualSize * patternSize * 2];
-				int y = 0;
-				for (int i = 0; i < actualSize; i++)
-				{
-					#region
-
-					y = lineColors[i];
-
-					#endregion
-
-					for (int j = 0; j < patternSize * 2; j++)
-					{
-						result[pos++] = y;
-					}
-				}
-			}
-			return result;
-			#endregion
-		} // GetGridLineColors
-
-		private global::tastb CapturePlacement()
-		{
-			return new global::tastb
-			{
-				anfor = m_title != null ?
-				m_title.m_enumHorizAlign : YAxisTitleAlignmentHorizontal.Left,
-				anfos = m_units != null ?
-				m_units.m_enumHorizAlign : YAxisTitleAlignmentHorizontal.Left,
-				anfot = this.m_enumAlignment,
-				anfou = this.m_majorTickStyle.m_enumAlignment,
-				anfov = this.m_minorTickStyle.m_enumAlignment,
-				anfow = this.m_dPositionInPercents
-			};
-		} // CapturePlacement
-
-		internal void SavePlacement()
-		{
-			// Only the first save after a restore is kept. Repeated saves do not overwrite the
-			// snapshot until RestorePlacement re-enables saving.
-			if (m_bCanSavePlacement)
-			{
-				m_savedPlacement = CapturePlacement();
-			}
-			m_bCanSavePlacement = false;
-		}
-
-		internal void RestorePlacement()
-		{
-			ApplyPlacement(m_savedPlacement);
-			m_bCanSavePlacement = true;
-		}
-
-		private void ApplyPlacement(global::tastb placement)
-		{
-			if (m_title != null)
-			{
-				m_title.m_enumHorizAlign = placement.anfor;
-			}
-			if (m_units != null)
-			{
-				m_units.m_enumHorizAlign = placement.anfos;
-			}
-			if (m_majorTickStyle != null)
-			{
-				m_majorTickStyle.m_enumAlignment = placement.anfou;
-			}
-			if (m_minorTickStyle != null)
-			{
-				m_minorTickStyle.m_enumAlignment = placement.anfov;
-			}
-			m_dPositionInPercents = placement.anfow;
-			this.m_enumAlignment = placement.anfot;
-		} // ApplyPlacement
-
-		#endregion
-
-
-		private void InitializeDefaults()
-		{
-			ChartTools.amypp(ref m_axisColorUI, DefaultColors.amyso, ref m_axisColor);
-
-			// The value type becomes Number although the label cache starts at DateTime, so the
-			// first width query is always measured.
-			m_valueType = global::ElvaRo.WPF.Charting.Axes.AxisValueType.Number;
-
-			CreateMiniScale();
-
-			CreateTitle();
-			CreateUnits();
-		} // InitializeDefaults
-
-		#region Revised framework methods
-
-		internal AxisY(
-			global::ElvaRo.WPF.Charting.Views.ViewXY.ViewXY owner,
-			bool flag, bool reserved)
-			: base(owner, flag)
-		{
-			m_ownerView = owner;
-			Construct();
-		} // AxisY
-
-		#region settter methods
-
-		internal static void OnAllowAutoYFitChanged(
-			global::System.Windows.DependencyObject d,
-			global::System.Windows.DependencyPropertyChangedEventArgs e)
-		{
-			((global::ElvaRo.WPF.Charting.Axes.AxisY)d).m_bAllowAutoYFit =
-				(global::System.Boolean)e.NewValue;
-		} // OnAllowAutoYFitChanged
-
-		internal static void OnPositionChanged(
-			global::System.Windows.DependencyObject d,
-			global::System.Windows.DependencyPropertyChangedEventArgs e)
-		{
-			global::ElvaRo.WPF.Charting.Axes.AxisY axis =
-				(global::ElvaRo.WPF.Charting.Axes.AxisY)d;
-			double dPosition =
-				(global::System.Double)e.NewValue;
-			if (axis.m_dPositionInPercents == dPosition)
-			{
-				return;
-			}
-			axis.m_dPositionInPercents = dPosition;
-			axis.amxoy(0, null);
-		} // OnPositionChanged
-
-		internal static void OnPositionOffsetChanged(
-			global::System.Windows.DependencyObject d,
-			global::System.Windows.DependencyPropertyChangedEventArgs e)
-		{
-			global::ElvaRo.WPF.Charting.Axes.AxisY axis =
-				(global::ElvaRo.WPF.Charting.Axes.AxisY)d;
-			int iPositionOffset =
-				(global::System.Int32)e.NewValue;
-			if (axis.m_iPositionOffset == iPositionOffset)
-			{
-				return;
-			}
-			axis.m_iPositionOffset = iPositionOffset;
-			axis.amxoy(0, null);
-		} // OnPositionOffsetChanged
-
-		internal static void OnAlignmentChanged(
-			global::System.Windows.DependencyObject d,
-			global::System.Windows.DependencyPropertyChangedEventArgs e)
-		{
-			global::ElvaRo.WPF.Charting.Axes.AxisY axis =
-				(global::ElvaRo.WPF.Charting.Axes.AxisY)d;
-			global::ElvaRo.WPF.Charting.AlignmentHorizontal enumAlignment =
-				(global::ElvaRo.WPF.Charting.AlignmentHorizontal)e.NewValue;
-			if (axis.m_enumAlignment == enumAlignment)
-			{
-				return;
-			}
-			axis.m_enumAlignment = enumAlignment;
-			axis.amxoy(0, null);
-		} // OnAlignmentChanged
-
-		internal static void OnMiniScaleChanged(
-			global::System.Windows.DependencyObject d,
-			global::System.Windows.DependencyPropertyChangedEventArgs e)
-		{
-			global::ElvaRo.WPF.Charting.Axes.AxisY axis =
-				(global::ElvaRo.WPF.Charting.Axes.AxisY)d;
-			global::ElvaRo.WPF.Charting.Views.ViewXY.MiniScale newValue =
-				(global::ElvaRo.WPF.Charting.Views.ViewXY.MiniScale)e.NewValue;
-			if (axis.m_miniScale == newValue)
-			{
-				return;
-			}
-			axis.SetMiniScale(newValue);
-			axis.amxoy(0, null);
-		} // OnMiniScaleChanged
-
-		internal static void OnPaletteSeriesChanged(
-			global::System.Windows.DependencyObject d,
-			global::System.Windows.DependencyPropertyChangedEventArgs e)
-		{
-			global::ElvaRo.WPF.Charting.Axes.AxisY axis =
-				(global::ElvaRo.WPF.Charting.Axes.AxisY)d;
-			global::ElvaRo.WPF.Charting.SeriesXY.PointLineSeriesBase newValue =
-				(global::ElvaRo.WPF.Charting.SeriesXY.PointLineSeriesBase)e.NewValue;
-			if (axis.m_paletteSeries == newValue)
-			{
-				return;
-			}
-			axis.m_paletteSeries = newValue;
-			axis.amxoy(0, null);
-		} // OnPaletteSeriesChanged
-
-		internal static void OnUsePaletteChanged(
-			global::System.Windows.DependencyObject d,
-			global::System.Windows.DependencyPropertyChangedEventArgs e)
-		{
-			global::ElvaRo.WPF.Charting.Axes.AxisY axis =
-				(global::ElvaRo.WPF.Charting.Axes.AxisY)d;
-			bool bUsePalette =
-				(global::System.Boolean)e.NewValue;
-			if (axis.m_bUsePalette == bUsePalette)
-			{
-				return;
-			}
-			axis.m_bUsePalette = bUsePalette;
-			axis.amxoy(0, null);
-		} // OnUsePaletteChanged
-
-		internal static void OnTitleChanged(
-			global::System.Windows.DependencyObject d,
-			global::System.Windows.DependencyPropertyChangedEventArgs e)
-		{
-			global::ElvaRo.WPF.Charting.Axes.AxisY axis =
-				(global::ElvaRo.WPF.Charting.Axes.AxisY)d;
-			global::ElvaRo.WPF.Charting.Titles.AxisYTitle newValue =
-				(global::ElvaRo.WPF.Charting.Titles.AxisYTitle)e.NewValue;
-			if (axis.m_title == newValue && newValue != null)
-			{
-				axis.m_title.SetNewParent(axis.m_title);
-				return;
-			}
-			axis.SetTitle(newValue);
-			axis.amxoy(0, null);
-		} // OnTitleChanged
-
-		internal static void OnUnitsChanged(
-			global::System.Windows.DependencyObject d,
-			global::System.Windows.DependencyPropertyChangedEventArgs e)
-		{
-			global::ElvaRo.WPF.Charting.Axes.AxisY axis =
-				(global::ElvaRo.WPF.Charting.Axes.AxisY)d;
-			global::ElvaRo.WPF.Charting.Titles.AxisYTitle newValue =
-				(global::ElvaRo.WPF.Charting.Titles.AxisYTitle)e.NewValue;
-			if (axis.m_units == newValue && newValue != null)
-			{
-				axis.m_units.SetNewParent(axis.m_units);
-				return;
-			}
-			axis.SetUnits(newValue);
-			axis.amxoy(0, null);
-		} // OnUnitsChanged
-
-		internal static void OnSegmentIndexChanged(
-			global::System.Windows.DependencyObject d,
-			global::System.Windows.DependencyPropertyChangedEventArgs e)
-		{
-			global::ElvaRo.WPF.Charting.Axes.AxisY axis =
-				(global::ElvaRo.WPF.Charting.Axes.AxisY)d;
-			int iSegmentIndex =
-				(global::System.Int32)e.NewValue;
-			if (axis.m_iSegmentIndex == iSegmentIndex)
-			{
-				return;
-			}
-			axis.SetSegmentIndex(iSegmentIndex);
-			// Segment index and placement side changes notify with flags other than the 0 used
-			// elsewhere.
-			axis.amxoy(1u, null);
-		} // OnSegmentIndexChanged
-
-		internal static void OnExplicitAutoPlacementSideChanged(
-			global::System.Windows.DependencyObject d,
-			global::System.Windows.DependencyPropertyChangedEventArgs e)
-		{
-			global::ElvaRo.WPF.Charting.Axes.AxisY axis =
-				(global::ElvaRo.WPF.Charting.Axes.AxisY)d;
-			global::ElvaRo.WPF.Charting.YAxisExplicitAutoPlacementSide eExplicitAutoPlacementSide =
-				(global::ElvaRo.WPF.Charting.YAxisExplicitAutoPlacementSide)e.NewValue;
-			if (axis.m_eExplicitAutoPlacementSide == eExplicitAutoPlacementSide)
-			{
-				return;
-			}
-			axis.m_eExplicitAutoPlacementSide = eExplicitAutoPlacementSide;
-			axis.amxoy(1024, null);
-		} // OnExplicitAutoPlacementSideChanged
-
-		#endregion
-
-		protected override void Construct()
-		{
-			#region
-
-			base.Construct();
-			InitializeDefaults();
-
-			#endregion
-
-			SetCurrentValue(AxisColorProperty, m_axisColorUI);
-			// Construct pushes the defaults set in code into the dependency properties so their
-			// values match the fields.
-			SetCurrentValue(ValueTypeProperty, m_valueType);
-		} // Construct
-
-		#endregion
-
-		#region Dependency Properties
-
-		/// <summary>
-		///  Gets or sets if automatic Y fitting is allowed. This is a dependency property.
-		/// </summary>
-		[global::System.ComponentModel.DefaultValue(true)]
-		[global::System.ComponentModel.Description(
-			"Gets or sets if automatic Y fitting is allowed. This is a dependency property.")]
-		public bool AllowAutoYFit
-		{
-			get
-			{
-				return (global::System.Boolean)GetValue(AllowAutoYFitProperty);
-			}
-			set
-			{
-				SetValue(AllowAutoYFitProperty, value);
-			} // set
-		} // AllowAutoYFit
-
-		/// <summary>
-		/// Gets or sets axis placement as percents of the graph width. This is a dependency property.
-		/// </summary>
-		[global::System.ComponentModel.DefaultValue(typeof(double), "100")]
-		[global::System.ComponentModel.Description(
-			"Gets or sets axis placement as percents of the graph width. This is a dependency property.")]
-		public double Position
-		{
-			get
-			{
-				return (global::System.Double)GetValue(PositionProperty);
-			}
-			set
-			{
-				SetValue(PositionProperty, value);
-			} // set
-		} // Position
-
-		/// <summary>
-		/// Gets or sets position offset, which shifts the axis by pixel count set. This is a dependency property.
-		/// </summary>
-		[global::System.ComponentModel.DefaultValue(0)]
-		[global::System.ComponentModel.Description(
-			"Gets or sets position offset, which shifts the axis by pixel count set. This is a dependency property.")]
-		public int PositionOffset
-		{
-			get
-			{
-				return (global::System.Int32)GetValue(PositionOffsetProperty);
-			}
-			set
-			{
-				SetValue(PositionOffsetProperty, value);
-			} // set
-		} // PositionOffset
-
-		/// <summary>
-		/// Gets or sets axis alignment from its calculated position. This is a dependency property.
-		/// </summary>
-		[global::System.ComponentModel.DefaultValue(global::ElvaRo.WPF.Charting.AlignmentHorizontal.Left)]
-		[global::System.ComponentModel.Description(
-			"Gets or sets axis alignment from its calculated position. This is a dependency property.")]
-		public global::ElvaRo.WPF.Charting.AlignmentHorizontal Alignment
-		{
-			get
-			{
-				return (global::ElvaRo.WPF.Charting.AlignmentHorizontal)GetValue(AlignmentProperty);
-			}
-			set
-			{
-				SetValue(AlignmentProperty, value);
-			} // set
-		} // Alignment
-
-		/// <summary>
-		/// Gets or sets miniatyre scale symbol. This is a dependency property.
-		/// </summary>
-		[global::System.ComponentModel.Description(
-			"Gets or sets miniatyre scale symbol. This is a dependency property.")]
-		public global::ElvaRo.WPF.Charting.Views.ViewXY.MiniScale MiniScale
-		{
-			get
-			{
-				return (global::ElvaRo.WPF.Charting.Views.ViewXY.MiniScale)GetValue(MiniScaleProperty);
-			}
-			set
-			{
-				SetValue(MiniScaleProperty, value);
-			} // set
-		} // MiniScale
-
-		/// <summary>
-		/// Gets or sets series from which palette is retrieved for Y value range. This is a dependency property.
-		/// </summary>
-		[global::System.ComponentModel.Description(
-			"Gets or sets series from which palette is retrieved for Y value range. This is a dependency property.")]
-		public global::ElvaRo.WPF.Charting.SeriesXY.PointLineSeriesBase PaletteSeries
-		{
-			get
-			{
-				return (global::ElvaRo.WPF.Charting.SeriesXY.PointLineSeriesBase)GetValue(PaletteSeriesProperty);
-			}
-			set
-			{
-				SetValue(PaletteSeriesProperty, value);
-			} // set
-		} // PaletteSeries
-
-		/// <summary>
-		/// Gets or sets if uses palette from referenced series for y-axis coloring. This is a dependency property.
-		/// </summary>
-		[global::System.ComponentModel.Description(
-			"Gets or sets if uses palette from referenced series for y-axis coloring. This is a dependency property.")]
-		public bool UsePalette
-		{
-			get
-			{
-				return (global::System.Boolean)GetValue(UsePaletteProperty);
-			}
-			set
-			{
-				SetValue(UsePaletteProperty, value);
-			} // set
-		} // UsePalette
-
-		/// <summary>
-		/// Gets or sets axis title. This is a dependency property.
-		/// </summary>
-		[global::System.ComponentModel.Description(
-			"Gets or sets axis title. This is a dependency property.")]
-		public global::ElvaRo.WPF.Charting.Titles.AxisYTitle Title
-		{
-			get
-			{
-				return (global::ElvaRo.WPF.Charting.Titles.AxisYTitle)GetValue(TitleProperty);
-			}
-			set
-			{
-				SetValue(TitleProperty, value);
-			} // set
-		} // Title
-
-		/// <summary>
-		/// Gets or sets axis units. This is a dependency property.
-		/// </summary>
-		[global::System.ComponentModel.Description(
-			"Gets or sets axis units. This is a dependency property.")]
-		public global::ElvaRo.WPF.Charting.Titles.AxisYTitle Units
-		{
-			get
-			{
-				return (global::ElvaRo.WPF.Charting.Titles.AxisYTitle)GetValue(UnitsProperty);
-			}
-			set
-			{
-				SetValue(UnitsProperty, value);
-			} // set
-		} // Units
-
-		/// <summary>
-		/// Gets or sets axis segment index. Used only with YAxesLayout Segmented. This is a dependency property.
-		/// </summary>
-		[global::System.ComponentModel.DefaultValue(0)]
-		[global::System.ComponentModel.Description(
-			"Gets or sets axis segment index. Used only with YAxesLayout Segmented. This is a dependency property.")]
-		public int SegmentIndex
-		{
-			get
-			{
-				return (global::System.Int32)GetValue(SegmentIndexProperty);
-			}
-			set
-			{
-				SetValue(SegmentIndexProperty, value);
-			} // set
-		} // SegmentIndex
-
-		/// <summary>
-		/// Axis automatic location, when YAxisAutoPlacement is Explicit. This is a dependency property.
-		/// </summary>
-		[global::System.ComponentModel.DefaultValue(global::ElvaRo.WPF.Charting.YAxisExplicitAutoPlacementSide.Left)]
-		[global::System.ComponentModel.Description(
-			"Axis automatic location, when YAxisAutoPlacement is Explicit. This is a dependency property.")]
-		public global::ElvaRo.WPF.Charting.YAxisExplicitAutoPlacementSide ExplicitAutoPlacementSide
-		{
-			get
-			{
-				return (global::ElvaRo.WPF.Charting.YAxisExplicitAutoPlacementSide)GetValue(YAxisExplicitAutoPlacementSideProperty);
-			}
-			set
-			{
-				SetValue(YAxisExplicitAutoPlacementSideProperty, value);
-			} // set
-		} // ExplicitAutoPlacementSide
-
-		#endregion
-
-		#region Revised framework methods
-		protected override global::System.Windows.Freezable CreateInstanceCore()
-		{
-			// Freezable cloning needs the parameterless constructor.
-			return new global::ElvaRo.WPF.Charting.Axes.AxisY();
-		} // CreateInstanceCore
-		#endregion
-
-		#region
-
-		internal struct SeriesRange
-		{
-			internal double Minimum;
-			internal double Maximum;
-			internal bool Valid;
-		} // SeriesRange
-
-		private sealed class SeriesRangeCollector
-		{
-			#region
-
-			public SeriesRangeCollector()
-			{
-			} // SeriesRangeCollector
-
-			#endregion
-
-			/// <summary>
-			/// Runs concurrently for different indices. It writes only Ranges[index] and, for block
-			/// series, that series' own statistics. Early returns leave the slot invalid.
-			/// </summary>
-			internal void CollectRange(int index)
-			{
-				global::ElvaRo.WPF.Charting.SeriesXY.SeriesBaseXY series = Series[index];
-
-				// Filter out series to make the function less error prone
-				if (FilterHidden && !series.m_bVisible)
-				{
-					return;
-				}
-
-				// Filter out series to make the function less error prone
-				if (FilterHidden && !series.m_bIncludeInAutoFit)
-				{
-					return;
-				}
-
-				// A series without both axis references cannot be ranged and is skipped.
-				if (series.amzcp == null || series.amzcq == null)
-					// a cheap way to filter out incompletely constructed series
-				{
-					return;
-				}
-
-				#region if SeriesXY is HighLowSeriesBase
-
-				if (series
-					is global::ElvaRo.WPF.Charting.SeriesXY.HighLowSeriesBase)
-				{
-					#region
-
-					global::ElvaRo.WPF.Charting.SeriesXY.HighLowSeriesBase highLowSeries =
-						series as
-							global::ElvaRo.WPF.Charting.SeriesXY.HighLowSeriesBase;
-
-					#endregion
-
-					#region CASE thorough || !highLowSeries.m_statistics.m_statDataValid
-
-					// Stored statistics are used only when they are valid and a thorough scan was
-					// not requested. Otherwise the data is scanned over the X axis range.
-					if (Thorough || !highLowSeries.m_stat.StatDataValid)
-					{
-						#region
-
-						double minimum;
-						double maximum;
-						double dXMax = highLowSeries.amzcp.m_dMaximum;
-
-						#endregion
-
-						if (highLowSeries.GetMinMaxFromXRange(out minimum, out maximum,
-							highLowSeries.amzcp.m_dMinimum, dXMax, IgnoreZeros))
-						{
-							Ranges[index].Maximum =
-								maximum;
-							Ranges[index].Minimum =
-								minimum;
-							Ranges[index].Valid = true;
-						}
-
-						#region IF highLowSeries IS AreaSeries
-
-						// An area series always reaches down (or up) to its base value. The
-						// override applies only if the scan succeeded, since otherwise Valid stays
-						// false.
-						if (highLowSeries
-							is
-							global::ElvaRo.WPF.Charting.SeriesXY.AreaSeries)
-						{
-							Ranges[index].Minimum =
-								(highLowSeries as
-									global::ElvaRo.WPF.Charting.SeriesXY.AreaSeries).
-										m_dBaseValue;
-						}
-
-						return;
-
-						#endregion
-					}
-
-					#endregion
-
-					#region CASE highLowSeries.m_statistics.m_statDataValid
-
-					else if (highLowSeries.m_stat.StatDataValid)
-					{
-						Ranges[index].Maximum =
-							highLowSeries.m_stat.VisibleYMax;
-						Ranges[index].Minimum =
-							highLowSeries.m_stat.VisibleYMin;
-						Ranges[index].Valid = true;
-						return;
-					}
-
-					#endregion
-				}
-
-				#endregion
-
-				#region if SeriesXY is PointLineSeriesBase
-
-				else if (series
-					is global::ElvaRo.WPF.Charting.SeriesXY.PointLineSeriesBase)
-				{
-					#region
-
-					global::ElvaRo.WPF.Charting.SeriesXY.PointLineSeriesBase
-						pointLineSeries =
-						series as
-							global::ElvaRo.WPF.Charting.SeriesXY.
-							PointLineSeriesBase;
-
-					#endregion
-
-					#region CASE thorough || !pointLineSeries.m_statistics.m_statDataValid
-
-					if (Thorough || !pointLineSeries.m_stat.StatDataValid)
-					{
-						#region
-
-						double minimum, maximum;
-						double dRangeMax = pointLineSeries.amzcp.m_dMaximum;
-
-						// In sweeping X mode the scan end is extended by one full X range. X 0..10
-						// scans 0..20.
-						if (pointLineSeries.amzcp.m_enumScrollMode == global::ElvaRo.WPF.Charting.XAxisScrollMode.Sweeping)
-						{
-							dRangeMax +=
-								(pointLineSeries.amzcp.m_dMaximum
-									- pointLineSeries.amzcp.m_dMinimum);
-						}
-
-						#endregion
-
-						// With data breaking, the break value is excluded instead of zeros.
-						if (pointLineSeries.DataBreaking.Enabled)
-						{
-							if (pointLineSeries.GetMinMaxFromXRangeIgnoreValue(out minimum, out maximum,
-								pointLineSeries.amzcp.m_dMinimum, dRangeMax,
-								pointLineSeries.DataBreaking.m_dValue))
-							{
-								Ranges[index].Maximum = maximum;
-								Ranges[index].Minimum = minimum;
-								Ranges[index].Valid = true;
-								return;
-							}
-						}
-						else
-						{
-							if (pointLineSeries.GetMinMaxFromXRange(out minimum, out maximum,
-								pointLineSeries.amzcp.m_dMinimum, dRangeMax, IgnoreZeros))
-							{
-								Ranges[index].Maximum =
-									maximum;
-								Ranges[index].Minimum =
-									minimum;
-								Ranges[index].Valid = true;
-								return;
-							}
-						}
-					}
-
-					#endregion
-
-					#region CASE pointLineSeries.m_statistics.m_statDataValid
-
-					else if (pointLineSeries.m_stat.StatDataValid)
-					{
-						Ranges[index].Maximum =
-							pointLineSeries.m_stat.VisibleYMax;
-						Ranges[index].Minimum =
-							pointLineSeries.m_stat.VisibleYMin;
-						Ranges[index].Valid = true;
-						return;
-					}
-
-					#endregion
-				}
-
-				#endregion
-
-				#region if SeriesXY is BlockSeriesBase
-
-				else if (series
-					is global::ElvaRo.WPF.Charting.SeriesXY.BlockSeriesBase)
-				{
-					#region
-
-					global::ElvaRo.WPF.Charting.SeriesXY.BlockSeriesBase blockSeries =
-						series as
-							global::ElvaRo.WPF.Charting.SeriesXY.BlockSeriesBase;
-
-					#endregion
-
-					#region
-
-					double dRangeMax = blockSeries.amzcp.m_dMaximum;
-
-					if (blockSeries.amzcp.m_enumScrollMode == global::ElvaRo.WPF.Charting.XAxisScrollMode.Sweeping)
-					{
-						dRangeMax +=
-							(blockSeries.amzcp.m_dMaximum - blockSeries.amzcp.m_dMinimum);
-					}
-
-					#endregion
-
-					#region CASE thorough || !blockSeries.m_statistics.m_statDataValid ||
-					// blockSeries.m_statistics.m_statDataValid.m_min/MaxX != m_min/Max
-
-					if (Thorough
-						|| !blockSeries.ancdd.StatDataValid
-						|| blockSeries.ancdd.VisibleXMin != blockSeries.amzcp.m_dMinimum
-						|| blockSeries.ancdd.VisibleXMax != dRangeMax)
-					{
-						#region
-
-						double minimum, maximum;
-
-						if (blockSeries.GetMinMaxFromXRange(out minimum, out maximum,
-							blockSeries.amzcp.m_dMinimum, dRangeMax, IgnoreZeros))
-						{
-							#region
-
-							// The block offset shifts the scanned values. The shifted range is
-							// stored back so later non-thorough calls can reuse it.
-							minimum += blockSeries.m_dOffset;
-							maximum += blockSeries.m_dOffset;
-
-							#endregion
-
-							Ranges[index].Maximum =
-								maximum;
-							Ranges[index].Minimum =
-								minimum;
-							Ranges[index].Valid = true;
-
-							#region
-
-							blockSeries.ancdd.VisibleYMax =
-								maximum;
-							blockSeries.ancdd.VisibleYMin =
-								minimum;
-							blockSeries.ancdd.VisibleXMin =
-								blockSeries.amzcp.m_dMinimum;
-							blockSeries.ancdd.VisibleXMax =
-								dRangeMax;
-							blockSeries.ancdd.StatDataValid =
-								true;
-
-							#endregion
-
-							return;
-						}
-
-						#endregion
-					}
-
-					#endregion
-
-					#region CASE blockSeries.m_statistics.m_statDataValid
-
-					else if (blockSeries.ancdd.StatDataValid)
-					{
-						Ranges[index].Maximum =
-							blockSeries.ancdd.VisibleYMax;
-						Ranges[index].Minimum =
-							blockSeries.ancdd.VisibleYMin;
-						Ranges[index].Valid = true;
-						return;
-					}
-
-					#endregion
-				}
-
-				#endregion
-
-				#region if SeriesXY is IntensityGridSeries
-
-				else if (series is global::ElvaRo.WPF.Charting.SeriesXY.IntensityGridSeries)
-				{
-					#region
-
-					global::ElvaRo.WPF.Charting.SeriesXY.IntensityGridSeries intensityGridSeries =
-						(global::ElvaRo.WPF.Charting.SeriesXY.IntensityGridSeries)series;
-
-					#endregion
-
-					#region
-
-					if (!IgnoreZeros || intensityGridSeries.m_dYMax != 0)
-					{
-						Ranges[index].Maximum =
-							intensityGridSeries.m_dYMax;
-					}
-
-					if (!IgnoreZeros || intensityGridSeries.m_dYMin != 0)
-					{
-						Ranges[index].Minimum =
-							intensityGridSeries.m_dYMin;
-					}
-
-					Ranges[index].Valid = true;
-					return;
-
-					#endregion
-				}
-
-				#endregion
-
-				#region if SeriesXY is IntensityMeshSeries
-
-				else if (series is global::ElvaRo.WPF.Charting.SeriesXY.IntensityMeshSeries)
-				{
-					double minX, maxX, minY, maxY, minI, maxI;
-					if (((global::ElvaRo.WPF.Charting.SeriesXY.IntensityMeshSeries)series).GetMinimumsAndMaximums(out minX, out maxX, out minY, out maxY, out minI, out maxI))
-					{
-						if (!IgnoreZeros || minY != 0)
-						{
-							Ranges[index].Minimum =
-								minY;
-						}
-
-						if (!IgnoreZeros || maxY != 0)
-						{
-							Ranges[index].Maximum =
-								maxY;
-						}
-
-						Ranges[index].Valid = true;
-						return;
-					}
-				}
-				#endregion
-
-				#region if SeriesXY is StockSeries
-
-				else if (series is global::ElvaRo.WPF.Charting.SeriesXY.StockSeries)
-				{
-					#region
-
-					global::ElvaRo.WPF.Charting.SeriesXY.StockSeries stockSeries =
-						series as global::ElvaRo.WPF.Charting.SeriesXY.StockSeries;
-
-					#endregion
-
-					#region CASE thorough || !stockSeries.m_statistics.m_statDataValid
-					if (Thorough || !stockSeries.m_stat.StatDataValid)
-					{
-						#region
-
-						double minimum;
-						double maximum;
-						double dRangeMax = stockSeries.amzcp.m_dMaximum;
-
-						#endregion
-
-						if (stockSeries.GetMinMaxFromXRange(out minimum, out maximum,
-							stockSeries.amzcp.m_dMinimum, dRangeMax, IgnoreZeros))
-						{
-							Ranges[index].Maximum =
-								maximum;
-							Ranges[index].Minimum =
-								minimum;
-							Ranges[index].Valid = true;
-							return;
-						}
-					}
-					#endregion
-
-					#region CASE stockSeries.m_statistics.m_statDataValid
-					else if (stockSeries.m_stat.StatDataValid)
-					{
-						Ranges[index].Maximum = stockSeries.m_stat.VisibleYMax;
-						Ranges[index].Minimum = stockSeries.m_stat.VisibleYMin;
-						Ranges[index].Valid = true;
-						return;
-					}
-					#endregion
-				}
-
-				#endregion
-
-				#region if SeriesXY is PolygonSeries
-
-				else if (series
-					is global::ElvaRo.WPF.Charting.SeriesXY.PolygonSeries)
-				{
-					#region
-
-					global::ElvaRo.WPF.Charting.SeriesXY.PolygonSeries polygonSeries =
-						series as global::ElvaRo.WPF.Charting.SeriesXY.PolygonSeries;
-
-					#endregion
-
-					#region CASE thorough || !polygonSeries.m_statistics.m_statDataValid
-					if (Thorough || !polygonSeries.ancdd.StatDataValid)
-					{
-						#region
-
-						double minimum;
-						double maximum;
-
-						#endregion
-
-						if (polygonSeries.ancqq(out minimum, out maximum,
-							series.amzcp.m_dMinimum, series.amzcp.m_dMaximum, IgnoreZeros))
-						{
-							Ranges[index].Maximum =
-								maximum;
-							Ranges[index].Minimum =
-								minimum;
-							Ranges[index].Valid = true;
-							return;
-						}
-					}
-					#endregion
-
-					#region CASE polygonSeries.m_statistics.m_statDataValid
-					else if (polygonSeries.ancdd.StatDataValid)
-					{
-						Ranges[index].Maximum = polygonSeries.ancdd.VisibleYMax;
-						Ranges[index].Minimum = polygonSeries.ancdd.VisibleYMin;
-						Ranges[index].Valid = true;
-						return;
-					}
-					#endregion
-				}
-
-				#endregion
-
-				#region if SeriesXY is LineCollection
-
-				else if (series is global::ElvaRo.WPF.Charting.SeriesXY.LineCollection)
-				{
-					#region
-
-					global::ElvaRo.WPF.Charting.SeriesXY.LineCollection polygonSeries =
-						series as global::ElvaRo.WPF.Charting.SeriesXY.LineCollection;
-
-					#endregion
-
-					#region CASE thorough || !polygonSeries.m_statistics.m_statDataValid
-					if (Thorough || !polygonSeries.m_stat.StatDataValid)
-					{
-						#region
-
-						double minimum;
-						double maximum;
-
-						#endregion
-
-						if (polygonSeries.ancqq(out minimum, out maximum,
-							series.amzcp.m_dMinimum, series.amzcp.m_dMaximum, IgnoreZeros))
-						{
-							Ranges[index].Maximum =
-								maximum;
-							Ranges[index].Minimum =
-								minimum;
-							Ranges[index].Valid = true;
-							return;
-						}
-					}
-					#endregion
-
-					#region CASE polygonSeries.m_statistics.m_statDataValid
-					else if (polygonSeries.m_stat.StatDataValid)
-					{
-						Ranges[index].Maximum = polygonSeries.m_stat.VisibleYMax;
-						Ranges[index].Minimum = polygonSeries.m_stat.VisibleYMin;
-						Ranges[index].Valid = true;
-						return;
-					}
-					#endregion
-				}
-
-				#endregion
-
-				#region if SeriesXY is ConstantLine
-
-				else if (series is global::ElvaRo.WPF.Charting.SeriesXY.ConstantLine)
-				{
-					#region
-
-					double minimum = ((global::ElvaRo.WPF.Charting.SeriesXY.ConstantLine)series).m_dValue;
-
-					#endregion
-
-					// A constant line gives a one-value range. With IgnoreZeros, a line at 0 is
-					// left invalid.
-					if (!IgnoreZeros || minimum != 0)
-					{
-						Ranges[index].Maximum = minimum;
-						Ranges[index].Minimum = minimum;
-						Ranges[index].Valid = true;
-					}
-				}
-
-				#endregion
-			} // CollectRange
-
-			public global::System.Collections.Generic.IList<global::ElvaRo.WPF.Charting.SeriesXY.SeriesBaseXY>
-				Series;
-
-			public bool FilterHidden;
-
-			public bool Thorough;
-
-			public bool IgnoreZeros;
-
-			public AxisY.SeriesRange[] Ranges;
-
-		} // SeriesRangeCollector
-		#endregion
-	} // AxisY
+    /// <summary>
+    /// Y-axis class.
+    /// </summary>
+    [TypeConverter(typeof(GeneralTypeConverter))]
+    [Description("Y-axis class.")]
+    [Serializable]
+    public class AxisY : AxisXYBase
+    {
+        #region Autogenerated FrameworkElement wrappers.
+
+        #region DependencyProperty wrappers.
+
+        /// <summary>Gets or sets if automatic Y fitting is allowed. This is a dependency property.</summary>
+        [Description("Gets or sets if automatic Y fitting is allowed. This is a dependency property.")]
+        public bool AllowAutoYFit
+        {
+            get { return (bool)GetValue(AllowAutoYFitProperty); }
+            set { SetValue(AllowAutoYFitProperty, value); }
+        }
+        /// <summary>Gets or sets axis placement as percents of the graph width. This is a dependency property.</summary>
+        [Description("Gets or sets axis placement as percents of the graph width. This is a dependency property.")]
+        public double Position
+        {
+            get { return (double)GetValue(PositionProperty); }
+            set { SetValue(PositionProperty, value); }
+        }
+        /// <summary>Gets or sets position offset, which shifts the axis by pixel count set. This is a dependency property.</summary>
+        [Description("Gets or sets position offset, which shifts the axis by pixel count set. This is a dependency property.")]
+        public int PositionOffset
+        {
+            get { return (int)GetValue(PositionOffsetProperty); }
+            set { SetValue(PositionOffsetProperty, value); }
+        }
+        /// <summary>Gets or sets axis alignment from its calculated position. This is a dependency property.</summary>
+        [Description("Gets or sets axis alignment from its calculated position. This is a dependency property.")]
+        public AlignmentHorizontal Alignment
+        {
+            get { return (AlignmentHorizontal)GetValue(AlignmentProperty); }
+            set { SetValue(AlignmentProperty, value); }
+        }
+        /// <summary>Gets or sets miniatyre scale symbol. This is a dependency property.</summary>
+        [Description("Gets or sets miniatyre scale symbol. This is a dependency property.")]
+        public MiniScale MiniScale
+        {
+            get { return (MiniScale)GetValue(MiniScaleProperty); }
+            set { SetValue(MiniScaleProperty, value); }
+        }
+        /// <summary>Gets or sets series from which palette is retrieved for Y value range. This is a dependency property.</summary>
+        [Description("Gets or sets series from which palette is retrieved for Y value range. This is a dependency property.")]
+        public PointLineSeriesBase PaletteSeries
+        {
+            get { return (PointLineSeriesBase)GetValue(PaletteSeriesProperty); }
+            set { SetValue(PaletteSeriesProperty, value); }
+        }
+        /// <summary>Gets or sets if uses palette from referenced series for y-axis coloring. This is a dependency property.</summary>
+        [Description("Gets or sets if uses palette from referenced series for y-axis coloring. This is a dependency property.")]
+        public bool UsePalette
+        {
+            get { return (bool)GetValue(UsePaletteProperty); }
+            set { SetValue(UsePaletteProperty, value); }
+        }
+        /// <summary>Gets or sets axis title. This is a dependency property.</summary>
+        [Description("Gets or sets axis title. This is a dependency property.")]
+        public AxisYTitle Title
+        {
+            get { return (AxisYTitle)GetValue(TitleProperty); }
+            set { SetValue(TitleProperty, value); }
+        }
+        /// <summary>Gets or sets axis units. This is a dependency property.</summary>
+        [Description("Gets or sets axis units. This is a dependency property.")]
+        public AxisYTitle Units
+        {
+            get { return (AxisYTitle)GetValue(UnitsProperty); }
+            set { SetValue(UnitsProperty, value); }
+        }
+        /// <summary>Gets or sets axis segment index. Used only with YAxesLayout Segmented. This is a dependency property.</summary>
+        [Description("Gets or sets axis segment index. Used only with YAxesLayout Segmented. This is a dependency property.")]
+        public int SegmentIndex
+        {
+            get { return (int)GetValue(SegmentIndexProperty); }
+            set { SetValue(SegmentIndexProperty, value); }
+        }
+        /// <summary>Axis automatic location, when YAxisAutoPlacement is Explicit. This is a dependency property.</summary>
+        [Description("Axis automatic location, when YAxisAutoPlacement is Explicit. This is a dependency property.")]
+        public YAxisExplicitAutoPlacementSide ExplicitAutoPlacementSide
+        {
+            get { return (YAxisExplicitAutoPlacementSide)GetValue(YAxisExplicitAutoPlacementSideProperty); }
+            set { SetValue(YAxisExplicitAutoPlacementSideProperty, value); }
+        }
+
+        #endregion
+
+        #region DependencyProperties
+
+        /// <summary>Identifies the AllowAutoYFit dependency property.</summary>
+        public static readonly DependencyProperty AllowAutoYFitProperty = DependencyProperty.Register("AllowAutoYFit", typeof(bool), typeof(AxisY), new PropertyMetadata(true, new PropertyChangedCallback(AllowAutoYFitChanged)));
+        /// <summary>Identifies the Position dependency property.</summary>
+        public static readonly DependencyProperty PositionProperty = DependencyProperty.Register("Position", typeof(double), typeof(AxisY), new PropertyMetadata(0.0, new PropertyChangedCallback(PositionChanged)));
+        /// <summary>Identifies the PositionOffset dependency property.</summary>
+        public static readonly DependencyProperty PositionOffsetProperty = DependencyProperty.Register("PositionOffset", typeof(int), typeof(AxisY), new PropertyMetadata(0, new PropertyChangedCallback(PositionOffsetChanged)));
+        /// <summary>Identifies the Alignment dependency property.</summary>
+        public static readonly DependencyProperty AlignmentProperty = DependencyProperty.Register("Alignment", typeof(AlignmentHorizontal), typeof(AxisY), new PropertyMetadata(AlignmentHorizontal.Left, new PropertyChangedCallback(AlignmentChanged)));
+        /// <summary>Identifies the MiniScale dependency property.</summary>
+        public static readonly DependencyProperty MiniScaleProperty = DependencyProperty.Register("MiniScale", typeof(MiniScale), typeof(AxisY), new PropertyMetadata(null, new PropertyChangedCallback(MiniScaleChanged)));
+        /// <summary>Identifies the PaletteSeries dependency property.</summary>
+        public static readonly DependencyProperty PaletteSeriesProperty = DependencyProperty.Register("PaletteSeries", typeof(PointLineSeriesBase), typeof(AxisY), new PropertyMetadata(null, new PropertyChangedCallback(PaletteSeriesChanged)));
+        /// <summary>Identifies the UsePalette dependency property.</summary>
+        public static readonly DependencyProperty UsePaletteProperty = DependencyProperty.Register("UsePalette", typeof(bool), typeof(AxisY), new PropertyMetadata(true, new PropertyChangedCallback(UsePaletteChanged)));
+        /// <summary>Identifies the Title dependency property.</summary>
+        public static readonly DependencyProperty TitleProperty = DependencyProperty.Register("Title", typeof(AxisYTitle), typeof(AxisY), new PropertyMetadata(null, new PropertyChangedCallback(TitleChanged)));
+        /// <summary>Identifies the Units dependency property.</summary>
+        public static readonly DependencyProperty UnitsProperty = DependencyProperty.Register("Units", typeof(AxisYTitle), typeof(AxisY), new PropertyMetadata(null, new PropertyChangedCallback(UnitsChanged)));
+        /// <summary>Identifies the SegmentIndex dependency property.</summary>
+        public static readonly DependencyProperty SegmentIndexProperty = DependencyProperty.Register("SegmentIndex", typeof(int), typeof(AxisY), new PropertyMetadata(0, new PropertyChangedCallback(SegmentIndexChanged)));
+        /// <summary>Identifies the YAxisExplicitAutoPlacementSide dependency property.</summary>
+        public static readonly DependencyProperty YAxisExplicitAutoPlacementSideProperty = DependencyProperty.Register("YAxisExplicitAutoPlacementSide", typeof(YAxisExplicitAutoPlacementSide), typeof(AxisY), new PropertyMetadata(YAxisExplicitAutoPlacementSide.Left, new PropertyChangedCallback(YAxisExplicitAutoPlacementSideChanged)));
+
+        #endregion
+
+        #endregion Autogenerated FrameworkElement wrappers.
+
+        internal bool m_bAllowAutoYFit = true;
+        internal double m_dPositionInPercents = 0;
+        internal int m_iPositionOffset = 0;
+        internal AlignmentHorizontal m_enumAlignment = AlignmentHorizontal.Left;
+        internal MiniScale m_miniScale = null;
+        [NonSerialized]
+        internal PointLineSeriesBase m_series = null;
+        internal bool m_bUsePalette = true;
+        // Titles
+        internal AxisYTitle m_title = null;
+        internal AxisYTitle m_units = null;
+        // Segments
+        internal int m_iSegmentIndex = 0;
+        internal YAxisExplicitAutoPlacementSide m_eExplicitAutoPlacementSide = YAxisExplicitAutoPlacementSide.Left;
+
+        [NonSerialized]
+        internal Views.ViewXY.ViewXY m_viewXY = null;
+        [NonSerialized]
+        internal Views.ViewXY.YAxisSegment m_segment = null;
+
+        // Drawing data
+        [NonSerialized]
+        internal RenderingEngine.DrawData m_ddMinorGrid = null;
+        [NonSerialized]
+        internal RenderingEngine.DrawData m_ddMajorGrid = null;
+        [NonSerialized]
+        internal RenderingEngine.DrawData m_ddMinorTicks = null;
+        [NonSerialized]
+        internal RenderingEngine.DrawData m_ddMajorTicks = null;
+        [NonSerialized]
+        internal BarGroupData m_barGroupDataFirst = null;
+        [NonSerialized]
+        internal BarGroupData m_barGroupDataLast = null;
+        [NonSerialized]
+        internal List<BarGroupData> m_listBarGroupData = null;
+
+        [NonSerialized]
+        private AxisPositioningSettings m_sStoredPositioningSettings;
+        [NonSerialized]
+        bool m_bRestoredAfterStore = true;
+        [NonSerialized]
+        private int m_iLastMaxLabelHeight = -1;
+        [NonSerialized]
+        private float m_fLastMaxLabelHeightSize = -1;
+        [NonSerialized]
+        private int m_iLastMaxLabelHeightHeight = -1;
+        [NonSerialized]
+        string m_ffLastMaxLabelHeighFontFamily = null;
+        [NonSerialized]
+        SharedFontStyle m_fsLastMaxLabelHeightStyle = SharedFontStyle.Normal;
+        [NonSerialized]
+        AxisValueType m_avtLastMaxLabelHeightValue = AxisValueType.DateTime;
+        [NonSerialized]
+        double m_dLastLabelAngle = double.MaxValue;
+
+        [NonSerialized]
+        internal float m_fAxisWidth = -1;
+        [NonSerialized]
+        internal float m_fTitleWidth;
+        [NonSerialized]
+        internal float m_fUnitsWidth;
+        [NonSerialized]
+        internal float m_fNibTickGap;
+        [NonSerialized]
+        internal bool m_bCachedTopAndHeight;
+        [NonSerialized]
+        internal float m_fCachedHeight;
+        [NonSerialized]
+        internal float m_fCachedTop;
+        [NonSerialized]
+        internal double[] m_aCreatedMajorGrid;
+        [NonSerialized]
+        internal string m_strCreatedLabelFormat;
+        [NonSerialized]
+        internal string m_strCreatedTickTextFormat;
+        [NonSerialized]
+        internal string m_strCreatedTimeFormat;
+        [NonSerialized]
+        internal PointFloat[] m_aMinorTickPoints;
+
+        /// <summary>
+        /// Default constructor.
+        /// </summary>
+        public AxisY() : base()
+        {
+            Construct();
+        }
+        /// <summary>
+        /// General constructor.
+        /// </summary>
+        public AxisY(Views.ViewXY.ViewXY owner) : base(owner)
+        {
+            // Creating another axis clears m_bCreatedInternally on the axes already in the view.
+            if (null != owner && null != owner.m_listYAxes)
+                foreach (AxisY axis in owner.m_listYAxes)
+                    axis.m_bCreatedInternally = false;
+            m_viewXY = owner;
+            Construct();
+        }
+        /// <summary>
+        /// General constructor, optionally NOT automatically adding the object to the View.
+        /// This is useful, for example, if it is later desired to give "Index" and/or "insertionIndex" explicitly.
+        /// </summary>
+        /// <param name="owner">View which will contain the object.</param>
+        /// <param name="attachToView">Whether to attach this object to the View automatically or not.
+        /// If true, the object is simply added last.
+        /// If false, the object may be attached to the View e.g. by a call to method "RepositionInCollection()".
+        /// Note: if false, the object is NOT created internally by Chart.</param>
+        public AxisY(Views.ViewXY.ViewXY owner, bool attachToView) : base(owner)
+        {
+            m_viewXY = owner;
+            if (null != owner.m_listYAxes)
+                foreach (AxisY axis in owner.m_listYAxes)
+                    axis.m_bCreatedInternally = false;
+            Construct();
+            if (attachToView)
+                m_viewXY.m_listYAxes.Add(this);
+        }
+
+        /// <summary>
+        /// Called from Dispose(). Useful for disposing resources that implement IDisposable.
+        /// Also any objects passed to constructor of this object and are expected to be owned by this object (such as colors, fonts, etc) should be disposed in this method.
+        /// </summary>
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                FreeDrawData();
+                if (null != m_miniScale)
+                    m_miniScale.Dispose();
+                if (null != m_title)
+                    m_title.Dispose();
+                if (null != m_units)
+                    m_units.Dispose();
+            }
+            m_series = null;
+            m_title = null;
+            m_units = null;
+            m_viewXY = null;
+            m_miniScale = null;
+            m_ffLastMaxLabelHeighFontFamily = null;
+            base.Dispose(disposing);
+        }
+
+        /// <summary>
+        /// Creates the axis title, disposing a previous one.
+        /// Ensures owner graph is established correctly.
+        /// </summary>
+        protected virtual void CreateTitle()
+        {
+            if (null != m_title) m_title.Dispose();
+            m_title = new AxisYTitle(this, FontUsage.AxisYTitle);
+            SetCurrentValue(TitleProperty, m_title);
+        }
+        /// <summary>
+        /// Creates the axis units, disposing previous ones.
+        /// Ensures owner graph is established correctly.
+        /// </summary>
+        protected virtual void CreateUnits()
+        {
+            if (null != m_units) m_units.Dispose();
+            m_units = new AxisYTitle(this, FontUsage.AxisYUnits);
+            m_units.m_bVisible = false;
+            m_units.m_dAngle = 0;
+            ChartTools.SetColor(ref m_units.m_colorUI, DefaultColors.AxisUnits, ref m_units.m_color);
+            m_units.m_shadow.m_style = TextShadowStyle.Off;
+            m_units.m_enumHorizAlign = YAxisTitleAlignmentHorizontal.Left;
+            m_units.m_enumVertAlign = YAxisTitleAlignmentVertical.Top;
+            m_units.m_strTitleText = "Units";
+
+            // trigger dependency properties
+            m_units.SetCurrentValue(AxisYTitle.VisibleProperty, m_units.m_bVisible);
+            m_units.SetCurrentValue(AxisYTitle.AngleProperty, m_units.m_dAngle);
+            m_units.SetCurrentValue(AxisYTitle.ColorProperty, m_units.m_colorUI);
+            m_units.m_shadow.SetCurrentValue(TextShadow.StyleProperty, m_units.m_shadow.m_style);
+            m_units.SetCurrentValue(AxisYTitle.HorizontalAlignProperty, m_units.m_enumHorizAlign);
+            m_units.SetCurrentValue(AxisYTitle.VerticalAlignProperty, m_units.m_enumVertAlign);
+            m_units.SetCurrentValue(AxisYTitle.TextProperty, m_units.m_strTitleText);
+            SetCurrentValue(UnitsProperty, m_units);
+        }
+
+        /// <summary>
+        /// Creates the scale nib with Y-axis specific size.
+        /// </summary>
+        protected override void CreateScaleNib()
+        {
+            base.CreateScaleNib();
+            // Y-axis nibs are 3 wide and 8 tall. The width feeds into the axis width calculation.
+            m_scaleNib.m_size.m_dHeight = 8;
+            m_scaleNib.m_size.m_dWidth = 3;
+            m_scaleNib.m_size.UpdateDPValues();
+        }
+
+        /// <summary>
+        /// Common topmost Construct
+        /// </summary>
+        private void CommonConstruct()
+        {
+            ChartTools.SetColor(ref m_axisColorUI, DefaultColors.YAxis, ref m_axisColor);
+            m_valueType = AxisValueType.Number;
+            CreateMiniScale();
+            CreateTitle();
+            CreateUnits();
+        }
+
+        /// <summary>
+        /// Constructor for the default YAxis of a ViewXY.
+        /// </summary>
+        internal AxisY(Views.ViewXY.ViewXY owner, bool createdInternally, bool dummy)
+            : base(owner, createdInternally)
+        {
+            m_viewXY = owner;
+            Construct();
+        }
+
+        #region PropertyChanged handlers
+        /// <summary>
+        /// Called, when "AllowAutoYFit" property is about to be changed.
+        /// This method checks and does the real change.
+        /// Chart's invalidation occurs afterwards.
+        /// </summary>
+        internal static void AllowAutoYFitChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            ((AxisY)d).m_bAllowAutoYFit = (bool)e.NewValue;
+        }
+        /// <summary>
+        /// Called, when "Position" property is about to be changed.
+        /// This method checks and does the real change.
+        /// Chart's invalidation occurs afterwards.
+        /// </summary>
+        internal static void PositionChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            AxisY axis = (AxisY)d;
+            double newValue = (double)e.NewValue;
+            if (axis.m_dPositionInPercents == newValue)
+                return;
+            axis.m_dPositionInPercents = newValue;
+            axis.SetProperty(0u);
+        }
+        /// <summary>
+        /// Called, when "PositionOffset" property is about to be changed.
+        /// This method checks and does the real change.
+        /// Chart's invalidation occurs afterwards.
+        /// </summary>
+        internal static void PositionOffsetChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            AxisY axis = (AxisY)d;
+            int newValue = (int)e.NewValue;
+            if (axis.m_iPositionOffset == newValue)
+                return;
+            axis.m_iPositionOffset = newValue;
+            axis.SetProperty(0u);
+        }
+        /// <summary>
+        /// Called, when "Alignment" property is about to be changed.
+        /// This method checks and does the real change.
+        /// Chart's invalidation occurs afterwards.
+        /// </summary>
+        internal static void AlignmentChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            AxisY axis = (AxisY)d;
+            AlignmentHorizontal newValue = (AlignmentHorizontal)e.NewValue;
+            if (axis.m_enumAlignment == newValue)
+                return;
+            axis.m_enumAlignment = newValue;
+            axis.SetProperty(0u);
+        }
+        /// <summary>
+        /// Called, when "MiniScale" property is about to be changed.
+        /// This method checks and does the real change.
+        /// Chart's invalidation occurs afterwards.
+        /// </summary>
+        internal static void MiniScaleChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            AxisY axis = (AxisY)d;
+            MiniScale newValue = (MiniScale)e.NewValue;
+            if (axis.m_miniScale == newValue)
+                return;
+            axis.SetMiniScale(newValue);
+            axis.SetProperty(0u);
+        }
+        /// <summary>
+        /// Called, when "PaletteSeries" property is about to be changed.
+        /// This method checks and does the real change.
+        /// Chart's invalidation occurs afterwards.
+        /// </summary>
+        internal static void PaletteSeriesChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            AxisY axis = (AxisY)d;
+            PointLineSeriesBase newValue = (PointLineSeriesBase)e.NewValue;
+            if (axis.m_series == newValue)
+                return;
+            axis.m_series = newValue;
+            axis.SetProperty(0u);
+        }
+        /// <summary>
+        /// Called, when "UsePalette" property is about to be changed.
+        /// This method checks and does the real change.
+        /// Chart's invalidation occurs afterwards.
+        /// </summary>
+        internal static void UsePaletteChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            AxisY axis = (AxisY)d;
+            bool newValue = (bool)e.NewValue;
+            if (axis.m_bUsePalette == newValue)
+                return;
+            axis.m_bUsePalette = newValue;
+            axis.SetProperty(0u);
+        }
+        /// <summary>
+        /// Called, when "Title" property is about to be changed.
+        /// This method checks and does the real change.
+        /// Chart's invalidation occurs afterwards.
+        /// </summary>
+        internal static void TitleChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            AxisY axis = (AxisY)d;
+            AxisYTitle newValue = (AxisYTitle)e.NewValue;
+            // A different instance or a null replaces the title, disposing the old one. The same
+            // instance is only re-parented.
+            if (axis.m_title != newValue || null == newValue)
+            {
+                axis.SetTitle(newValue);
+                axis.SetProperty(0u);
+            }
+            else
+            {
+                axis.m_title.SetNewParent(axis.m_title);
+            }
+        }
+        /// <summary>
+        /// Called, when "Units" property is about to be changed.
+        /// This method checks and does the real change.
+        /// Chart's invalidation occurs afterwards.
+        /// </summary>
+        internal static void UnitsChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            AxisY axis = (AxisY)d;
+            AxisYTitle newValue = (AxisYTitle)e.NewValue;
+            if (axis.m_units != newValue || null == newValue)
+            {
+                axis.SetUnits(newValue);
+                axis.SetProperty(0u);
+            }
+            else
+            {
+                axis.m_units.SetNewParent(axis.m_units);
+            }
+        }
+        /// <summary>
+        /// Called, when "SegmentIndex" property is about to be changed.
+        /// This method checks and does the real change.
+        /// Chart's invalidation occurs afterwards.
+        /// </summary>
+        internal static void SegmentIndexChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            AxisY axis = (AxisY)d;
+            int newValue = (int)e.NewValue;
+            if (axis.m_iSegmentIndex == newValue)
+                return;
+            axis.SetSegmentIndex(newValue);
+            axis.SetProperty(1u);
+        }
+        /// <summary>
+        /// Called, when "YAxisExplicitAutoPlacementSide" property is about to be changed.
+        /// This method checks and does the real change.
+        /// Chart's invalidation occurs afterwards.
+        /// </summary>
+        internal static void YAxisExplicitAutoPlacementSideChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            AxisY axis = (AxisY)d;
+            YAxisExplicitAutoPlacementSide newValue = (YAxisExplicitAutoPlacementSide)e.NewValue;
+            if (axis.m_eExplicitAutoPlacementSide == newValue)
+                return;
+            axis.m_eExplicitAutoPlacementSide = newValue;
+            axis.SetProperty(1024u);
+        }
+
+        #endregion PropertyChanged handlers
+
+        #region Serialization
+
+        /// <summary>
+        /// Constructs this object. Should be called by specializing objects, if they wish to have default inherited behavior from this clss.
+        /// </summary>
+        protected override void Construct()
+        {
+            // Calls inherited construct
+            base.Construct();
+            // Calls perform version-specific constructions.
+            CommonConstruct();
+
+            SetCurrentValue(AxisColorProperty, m_axisColorUI);
+            SetCurrentValue(ValueTypeProperty, m_valueType);
+        }
+
+        /// <summary>
+        /// Creates MiniScale, overwriting with ctor defaults.
+        /// </summary>
+        private void CreateMiniScale()
+        {
+            if (null != m_miniScale)
+                m_miniScale.Dispose();
+            m_miniScale = new MiniScale(this);
+            m_miniScale.m_bVisible = false;
+            m_miniScale.SetCurrentValue(MiniScale.VisibleProperty, m_miniScale.m_bVisible);
+            SetCurrentValue(MiniScaleProperty, m_miniScale);
+        }
+
+        /// <summary>
+        /// Called after deserialization
+        /// </summary>
+        [OnDeserialized]
+        protected void OnDeserialized(StreamingContext context)
+        {
+            // Caches are not serialized, so they are reset to their not-yet-measured states.
+            m_fAxisWidth = -1;
+            m_bRestoredAfterStore = true;
+            m_iLastMaxLabelHeight = -1;
+            m_fLastMaxLabelHeightSize = -1;
+            m_iLastMaxLabelHeightHeight = -1;
+            m_fsLastMaxLabelHeightStyle = SharedFontStyle.Normal;
+            m_avtLastMaxLabelHeightValue = AxisValueType.DateTime;
+            m_dLastLabelAngle = double.MaxValue;
+            // The platform UI colour of the units is rebuilt from the stored colour.
+            m_units.m_colorUI = m_units.m_color.ToPlatColor();
+        }
+        #endregion Serialization
+
+        /// <summary>
+        /// Called after loading a View.
+        /// </summary>
+        internal override bool SetNewParent(IChartNodeInt ownerNode)
+        {
+            bool bRet = base.SetNewParent(ownerNode);
+            m_viewXY = ownerNode as Views.ViewXY.ViewXY;
+            if (null != m_title)
+                bRet = m_title.SetNewParent(this) || bRet;
+            if (null != m_units)
+                bRet = m_units.SetNewParent(this) || bRet;
+            if (null != m_miniScale)
+                bRet = m_miniScale.SetNewParent(this) || bRet;
+            return bRet;
+        }
+        internal override void ChildPropertyChanged(object relayer, object source, uint flags, string param)
+        {
+            // Any child change may affect label formatting, so the format cache is cleared first.
+            ClearMajorGridAndLabelFormat();
+            base.ChildPropertyChanged(relayer, source, flags, param);
+        }
+        #region Setters / getters
+        private void SetMiniScale(MiniScale value)
+        {
+            // The old instance is disposed only when it is being replaced by a different one.
+            if (null != m_miniScale && m_miniScale != value)
+                m_miniScale.Dispose();
+            m_miniScale = value;
+            if (null != m_miniScale)
+                m_miniScale.SetNewParent(this);
+        }
+        private void SetTitle(AxisYTitle value)
+        {
+            if (null != m_title && m_title != value)
+                m_title.Dispose();
+            m_title = value;
+            if (null != m_title)
+                m_title.SetNewParent(this);
+        }
+        private void SetUnits(AxisYTitle value)
+        {
+            if (null != m_units && m_units != value)
+                m_units.Dispose();
+            m_units = value;
+            if (null != m_units)
+                m_units.SetNewParent(this);
+        }
+        private void SetSegmentIndex(int index)
+        {
+            m_iSegmentIndex = index;
+            if (null != m_viewXY && null != m_viewXY.m_axisLayout && null != m_viewXY.m_axisLayout.m_listYAxisSegments)
+            {
+                // An index with no matching segment leaves m_segment null. Nothing changes here
+                // when the view has no segment list.
+                if (0 <= m_iSegmentIndex && m_iSegmentIndex < m_viewXY.m_axisLayout.m_listYAxisSegments.Count)
+                    m_segment = m_viewXY.m_axisLayout.m_listYAxisSegments[m_iSegmentIndex];
+                else
+                    m_segment = null;
+            }
+        }
+        #endregion setters / getters
+        #region Private methods
+
+        /// <summary>
+        /// Calculates AutoTicks. Returns array of ticks and autoLabelsFormat. 
+        /// </summary>
+        internal double[] CalculateAutoMajorTicks(float graphSegmentHeight, out string autoLabelsFormat, LightningChart.MeasureTextHandler measureString)
+        {
+            int dummy = 1; // Legacy dummy
+            double dInterval = CalculateAutoTickInterval(graphSegmentHeight, out dummy, measureString);
+            return CalculateTicksFromMinStep(dInterval, m_dMinimum, m_dMaximum, out autoLabelsFormat);
+        }
+
+        /// <summary>
+        /// Calculates label height for positioning TickMajor font.
+        /// Logic copied from ViewXY.CalculateAxisWidth()
+        /// </summary>
+        internal int CalculateMaxLabelHeight(bool renderDirectX)
+        {
+            // The cached height is reused only while the label font family, height, size and
+            // style, the value type and the label angle are all unchanged, and only while
+            // m_fValueLabelMaxSize is positive. FreeDrawData sets that size to -1, so freeing draw
+            // data always forces a fresh measurement here.
+            if (m_ffLastMaxLabelHeighFontFamily == m_labelsFont.Family &&
+                m_iLastMaxLabelHeightHeight == m_labelsFont.Height &&
+                m_fLastMaxLabelHeightSize == m_labelsFont.Size &&
+                m_fsLastMaxLabelHeightStyle == m_labelsFont.Style &&
+                m_avtLastMaxLabelHeightValue == m_valueType &&
+                m_dLastLabelAngle == m_dLabelsAngle &&
+                0 < m_fValueLabelMaxSize)
+                return m_iLastMaxLabelHeight;
+            // Without a chart or a renderer nothing can be measured, so a fixed fallback height of
+            // 20 is returned and the cache fields are left untouched.
+            if (null == m_Chart)
+                return 20;
+            if (null == m_Chart.m_rd)
+                return 20;
+            if (!renderDirectX && null == m_Chart.m_rdGDI)
+                return 20;
+            string strMax = "";
+            string strMin = "";
+            float height = 0;
+            float top = 0;
+            LightningChart.MeasureTextHandler measureString = m_Chart.rbjbe;
+            GetGraphSegmentTopAndHeight(out top, out height);
+
+            string strTickTextFormat = "0";
+            string strTimeFormat = m_strLabelsTimeFormat;
+            string strAutoLabelsFormat = m_strLabelsNumberFormat;
+            // A negative size means the label width is unknown. It must be filled in before the
+            // major values are read, because that update also fills the major grid cache used on
+            // the next line.
+            if (m_fValueLabelMaxSize < 0)
+                UpdateValueLabelMaxSize(ref m_fValueLabelMaxSize, height, measureString);
+
+            double[] aMajors = CalculateLabelTextFormatAndMajorGridValues(height, ref strTickTextFormat, ref strTimeFormat, ref strAutoLabelsFormat, measureString);
+            if (null != aMajors && 0 != aMajors.Length)
+            {
+                double minMajor = aMajors[0];
+                double maxMajor = aMajors[aMajors.Length - 1];
+                //
+                if (AxisValueType.Number == m_valueType)
+                {
+                    if (m_bAutoFormatLabels)
+                    {
+                        strMax = FormatAxisValue(maxMajor, strTimeFormat, strAutoLabelsFormat, true);
+                        strMin = FormatAxisValue(minMajor, strTimeFormat, strAutoLabelsFormat, true);
+                    }
+                    else
+                    {
+                        strMax = FormatAxisValue(maxMajor, strTimeFormat, strTickTextFormat, true);
+                        strMin = FormatAxisValue(minMajor, strTimeFormat, strTickTextFormat, true);
+                    }
+                }
+                else if (AxisValueType.Time == m_valueType || AxisValueType.DateTime == m_valueType)
+                {
+                    // Time values are seconds. A negative value is formatted from its absolute
+                    // value with a leading "-" added, because a DateTime cannot hold a negative
+                    // tick count.
+                    if (0 <= maxMajor)
+                    {
+                        DateTime dtMax = DateTime.MaxValue;
+                        // If the seconds cannot be turned into a DateTime, the label keeps
+                        // DateTime.MaxValue. That value still gives a string of the format's full
+                        // width to measure.
+                        try
+                        {
+                            TimeSpan span = TimeSpan.FromSeconds(maxMajor);
+                            dtMax = new DateTime(span.Ticks);
+                        }
+                        catch
+                        {
+                        }
+                        strMax = dtMax.ToString(strTimeFormat);
+                    }
+                    else
+                    {
+                        DateTime dtMax = DateTime.MaxValue;
+                        try
+                        {
+                            TimeSpan span = TimeSpan.FromSeconds(-maxMajor);
+                            dtMax = new DateTime(span.Ticks);
+                        }
+                        catch
+                        {
+                        }
+                        strMax = "-" + dtMax.ToString(strTimeFormat);
+                    }
+                    if (0 <= minMajor)
+                    {
+                        DateTime dtMax = DateTime.MaxValue;
+                        try
+                        {
+                            TimeSpan span = TimeSpan.FromSeconds(minMajor);
+                            dtMax = new DateTime(span.Ticks);
+                        }
+                        catch
+                        {
+                        }
+                        strMin = dtMax.ToString(strTimeFormat);
+                    }
+                    else
+                    {
+                        DateTime dtMax = DateTime.MaxValue;
+                        try
+                        {
+                            dtMax = new DateTime(TimeSpan.FromSeconds(-minMajor).Ticks);
+                        }
+                        catch
+                        {
+                        }
+                        strMin = "-" + dtMax.ToString(strTimeFormat);
+                    }
+                }
+                else
+                {
+                    if (m_bAutoFormatLabels)
+                    {
+                        strMax = FormatAxisValue(maxMajor, strTimeFormat, strAutoLabelsFormat, true);
+                        strMin = FormatAxisValue(minMajor, strTimeFormat, strAutoLabelsFormat, true);
+                    }
+                    else
+                    {
+                        strMax = FormatAxisValue(maxMajor, strTimeFormat, strTickTextFormat, true);
+                        strMin = FormatAxisValue(minMajor, strTimeFormat, strTickTextFormat, true);
+                    }
+                }
+            }
+
+            if (string.IsNullOrEmpty(strMax))
+            {
+                m_iLastMaxLabelHeight = 0;
+            }
+            else
+            {
+                SharpDX.Vector2 v2Normal = new SharpDX.Vector2(0, 1);
+                string useMax = strMax;
+                // The string with more characters is measured, since either end of the range may
+                // hold the longer label.
+                if (strMin.Length > useMax.Length) useMax = strMin;
+
+                // The label rectangle is projected onto the vertical unit vector, so a rotated
+                // label is measured by its vertical extent. At angle 0 this is simply the text
+                // height.
+                float heightMax = Tools3D.CalculateRectProjectionOnVector(m_Chart.rbjbe(useMax, m_labelsFont), m_dLabelsAngle, v2Normal);
+                m_iLastMaxLabelHeight = (int)Math.Ceiling(heightMax);
+                
+            }
+            // The inputs are recorded only after a real measurement, so the early fallback returns
+            // never fill the cache.
+            m_ffLastMaxLabelHeighFontFamily = m_labelsFont.Family;
+            m_fsLastMaxLabelHeightStyle = m_labelsFont.Style;
+            m_fLastMaxLabelHeightSize = m_labelsFont.Size;
+            m_iLastMaxLabelHeightHeight = (int)m_labelsFont.Height;
+            m_avtLastMaxLabelHeightValue = m_valueType;
+            m_dLastLabelAngle = m_dLabelsAngle;
+            return m_iLastMaxLabelHeight;
+        }
+
+        /// <summary>
+        /// Calculates good interval. Code taken from ViewXY.CalculateAxisWidth.
+        /// </summary>
+        internal double CalculateAutoTickInterval(float graphSegmentHeight, out int tickCount, LightningChart.MeasureTextHandler measureString)
+        {
+            // The label extent along the axis is measured only once, while it is still unset (zero
+            // or less), and is then reused for every interval calculation.
+            if (0 >= m_iLabelsDimensionsOnAxis)
+            {
+                string cfmt = "";
+                double FmtDiv = 0;
+                CalculateAutolabelsFormat((m_dMaximum - m_dMinimum) / m_iGridDivCount, ref cfmt, ref FmtDiv);
+                RectangleRD boundMax = measureString(m_dMaximum.ToString(m_strLabelsNumberFormat), m_labelsFont);
+                RectangleRD boundMin = measureString(m_dMinimum.ToString(m_strLabelsNumberFormat), m_labelsFont);
+                float height;
+                if (boundMin.Height < boundMax.Height)
+                {
+                    height = Tools3D.CalculateRectProjectionOnVector(boundMax, m_dLabelsAngle, new SharpDX.Vector2(0, 1));
+                    m_iLabelsDimensionsOnAxis = (int)Math.Ceiling(height);
+                }
+                else
+                {
+                    height = Tools3D.CalculateRectProjectionOnVector(boundMin, m_dLabelsAngle, new SharpDX.Vector2(0, 1));
+                }
+                m_iLabelsDimensionsOnAxis = (int)Math.Ceiling(height);
+            }
+
+            // This is how many labels fit, each padded by the spacing percent. Example: height
+            // 400, label extent 20, spacing 50 gives 400 / (20 * 1.5) = 13 ticks. A count of 0 or
+            // 1 makes the interval the whole range.
+            tickCount = (int)(graphSegmentHeight / (m_iLabelsDimensionsOnAxis * (100.0 + m_dAutoDivSpacePercent) / 100.0));
+            double interval;
+            if (tickCount <= 1)
+                interval = m_dMaximum - m_dMinimum;
+            else
+                interval = (m_dMaximum - m_dMinimum) / tickCount;
+
+            // The interval is never below m_cdDIT. This keeps a zero or reversed range from giving
+            // a zero or negative step.
+            interval = Math.Max(Math.Abs(interval), m_cdDIT);
+
+            // When the maximum falls on a whole number of intervals, it gets its own tick, so the
+            // count grows by one.
+            if (m_dMaximum % interval <= m_cdDIT)
+                tickCount++;
+
+            return interval;
+        }
+
+        #endregion
+        #region Public functions & procedures
+
+        /// <summary>
+        /// Converts input y coordinates to values
+        /// </summary>
+        public bool CoordToValue(float coordY, out double value,bool useDIP = true)
+        {
+            // DIP input is converted to device pixels first, because all segment geometry is kept
+            // in pixels.
+            return CoordToValueNonDPI(useDIP ? coordY.DipToPx(false) : coordY, out value);
+        }
+        internal bool CoordToValueNonDPI(float coordY, out double value)
+        {
+            // Returns false with value 0 when the axis is not attached to a view and a chart.
+            if (null != m_viewXY && null != m_Chart)
+            {
+                float segmentTop;
+                float segmentHeight;
+
+                GetGraphSegmentTopAndHeight(out segmentTop, out segmentHeight);
+
+                value = CoordToValue(coordY, segmentTop, segmentHeight);
+                return true;
+            }
+            value = 0;
+            return false;
+        }
+
+        public bool CoordsToValues(float[] coordsY, out double[] values, bool useDIP = true)
+        {
+            float segmentTop;
+            float segmentHeight;
+            GetGraphSegmentTopAndHeight(out segmentTop, out segmentHeight);
+
+            values = CoordsToValues(coordsY, segmentTop, segmentHeight, useDIP);
+
+            return true;
+        }
+
+        /// <summary>
+        /// Converts input y coordinates to values
+        /// </summary>
+        internal double CoordToValueNonDPI(float coordY, float graphSegmentTop, float graphSegmentHeight)
+        {
+            return CoordToValue(coordY, graphSegmentTop, graphSegmentHeight);
+        }
+
+        /// <summary>
+        /// Linear mapping uses height - 1 pixels so that the minimum lands on the last pixel row
+        /// and the maximum on the top row. Example: top 10, height 101, range 0..100 gives k = 1,
+        /// so 0 maps to 110 and 100 maps to 10. A zero range leaves k = 0, and every value then
+        /// maps to the minimum's row.
+        /// </summary>
+        internal float ValueToCoord(double yValue, float graphSegmentTop, float graphSegmentHeight)
+        {
+            double k = 0;
+            if (ScaleType.Linear == m_scaleType)
+            {
+                if (m_dMaximum - m_dMinimum != 0)
+                    k = ((graphSegmentHeight - 1) / (m_dMaximum - m_dMinimum));
+                if (!m_bReversed)
+                    return (graphSegmentTop + (float)graphSegmentHeight - 1) - (float)((yValue - m_dMinimum) * k);
+                else
+                    return graphSegmentTop + (float)((yValue - m_dMinimum) * k);
+            }
+            else
+            {
+                // On a logarithmic scale the value goes through LogClamp first and is placed by
+                // its position between m_dLogMinimum and m_dLogMaximum.
+                if (!m_bReversed)
+                    return (float)(graphSegmentTop + graphSegmentHeight - 1 - (LogClamp(yValue) - m_dLogMinimum) * (graphSegmentHeight - 1) / (m_dLogMaximum - m_dLogMinimum));
+                else
+                    return (float)(graphSegmentTop + (LogClamp(yValue) - m_dLogMinimum) * (graphSegmentHeight - 1) / (m_dLogMaximum - m_dLogMinimum));
+            }
+        }
+
+        internal float[] ValuesToCoords(double[] yValues, float graphSegmentTop, float graphSegmentHeight, bool UseDIP=false)
+        {
+            if (null == yValues)
+                return null;
+            int iCoords = yValues.Length;
+            float[] coords = new float[iCoords];
+            double k = 0;
+            // With UseDIP the pixel results are divided by the DPI factor. The same formulas as
+            // the single-value ValueToCoord are used, repeated inline for the loop.
+            float divide = UseDIP?DpiHelper.DpiXFactor:1;
+            if (ScaleType.Linear == m_scaleType)
+            {
+                if (m_dMaximum - m_dMinimum != 0)
+                    k = ((graphSegmentHeight - 1) / (m_dMaximum - m_dMinimum));
+                if (!m_bReversed)
+                {
+                    for (int i = 0; i < iCoords; i++)
+                    {
+                        coords[i] = ((graphSegmentTop + (float)graphSegmentHeight - 1) - (float)((yValues[i] - m_dMinimum) * k))/divide;
+                    }
+                }
+                else
+                {
+                    for (int i = 0; i < iCoords; i++)
+                    {
+                        coords[i] = (graphSegmentTop + (float)((yValues[i] - m_dMinimum) * k))/divide;
+                    }
+                }
+            }
+            else
+            {
+                if (!m_bReversed)
+                {
+                    for (int i = 0; i < iCoords; i++)
+                    {
+                        coords[i] = ((float)(graphSegmentTop + graphSegmentHeight - 1 - (LogClamp(yValues[i]) - m_dLogMinimum) * (graphSegmentHeight - 1) / (m_dLogMaximum - m_dLogMinimum)))/divide;
+                    }
+                }
+                else
+                {
+                    for (int i = 0; i < iCoords; i++)
+                    {
+                        coords[i] = ((float)(graphSegmentTop + (LogClamp(yValues[i]) - m_dLogMinimum) * (graphSegmentHeight - 1) / (m_dLogMaximum - m_dLogMinimum)))/divide;
+                    }
+                }
+            }
+            return coords;
+        }
+
+        /// <summary>
+        /// Gets the top and the height of the graph segment this axis is placed in.
+        /// </summary>
+        public bool GetGraphSegmentTopAndHeight(out float segmentTop, out float segmentHeight)
+        {
+            // The cached segment is used only when its height is nonzero, so a zero-height result
+            // is always computed again.
+            if (m_bCachedTopAndHeight && 0 != m_fCachedHeight)
+            {
+                segmentTop = m_fCachedTop;
+                segmentHeight = m_fCachedHeight;
+                return true;
+            }
+
+            segmentTop = 0;
+            segmentHeight = 0;
+            if (null != m_viewXY)
+            {
+                int segCount = null != m_viewXY.m_axisLayout ? m_viewXY.m_axisLayout.m_listYAxisSegments.Count : 0;
+                if (null != m_viewXY.m_axisLayout && YAxesLayout.Segmented == m_viewXY.m_axisLayout.m_YAxesLayout && 0 < segCount)
+                {
+                    int index = m_iSegmentIndex;
+                    // An out-of-range segment index falls back to the last segment. The cache is
+                    // then left unmarked, so the lookup is repeated until the index becomes valid.
+                    if (index < 0 || segCount <= index)
+                        index = segCount - 1;
+                    segmentTop = m_fCachedTop = m_viewXY.m_axisLayout.m_listYAxisSegments[index].m_iTop;
+                    segmentHeight = m_fCachedHeight = m_viewXY.m_axisLayout.m_listYAxisSegments[index].m_iPixelHeight;
+                    m_bCachedTopAndHeight = index == m_iSegmentIndex;
+                    return true;
+                }
+
+                GraphSegmentInfo gsdi = m_viewXY.m_drawRoundGsdi;
+                if (null == gsdi)
+                    return false;
+                int index2 = 0;
+                // In the Stacked layout the segment is chosen by this axis's position in the
+                // view's Y axis list. An axis missing from that list gets -1 and the method
+                // returns false.
+                if (null != m_viewXY.m_axisLayout && YAxesLayout.Stacked == m_viewXY.m_axisLayout.m_YAxesLayout)
+                    index2 = null != m_viewXY.m_listYAxes ? m_viewXY.m_listYAxes.IndexOf(this) : -1;
+                if (0 <= index2)
+                {
+                    segmentTop = gsdi.FirstSegmentTop;
+                    segmentHeight = gsdi.GraphHeight;
+                    // Per-segment bounds apply only when there is more than one segment and the
+                    // index has a segment. Otherwise the whole graph height is used.
+                    if (1 < gsdi.SegmentCount && index2 < gsdi.SegmentCount)
+                    {
+                        segmentTop = gsdi.SegmentTops[index2];
+                        segmentHeight = gsdi.SegmentBottoms[index2] - segmentTop;
+                    }
+                    m_fCachedTop = segmentTop;
+                    m_fCachedHeight = segmentHeight;
+                    m_bCachedTopAndHeight = true;
+                    return true;
+                }
+                return false;
+            }
+            return false;
+        }
+        /// <summary>
+        /// Fits this axis' range to currently shown data.
+        /// Margin is percents of the total range.
+        /// </summary>
+        public void Fit(double marginPercents, out bool scaleChanged, bool thorough, bool ignoreLogZeros)
+        {
+            scaleChanged = false;
+            // The fit runs inside a begin/end update pair, so the range change causes a single
+            // refresh rather than one per property.
+            if (m_Chart.IsValidRef(false))
+                m_Chart.BeginUpdateInternal();
+            DoFit(false, marginPercents, 0, out scaleChanged, thorough, ignoreLogZeros, false, 0, 0);
+            if (m_Chart.IsValidRef(false))
+                m_Chart.EndUpdateInternal(true);
+        }
+        /// <summary>
+        /// Fits this axis' range to currently shown data.
+        /// Margin is percents of the total range.
+        /// </summary>
+        public void Fit(double marginPercents, out bool scaleChanged, bool thorough, bool ignoreLogZeros, double limitMinimum, double limitMaximum)
+        {
+            scaleChanged = false;
+            if (m_Chart.IsValidRef(false))
+                m_Chart.BeginUpdateInternal();
+            DoFit(false, marginPercents, 0, out scaleChanged, thorough, ignoreLogZeros, true, limitMinimum, limitMaximum);
+            if (m_Chart.IsValidRef(false))
+                m_Chart.EndUpdateInternal(true);
+        }
+        /// <summary>
+        /// Fits this axis' range to currently shown data.
+        /// Margin is given as amount of pixels above and below the series.
+        /// Safe to call anytime, including from within Chart.ViewportChanged event handler.
+        /// </summary>
+        public void Fit(int marginPixels, out bool scaleChanged, bool thorough, bool ignoreLogZeros)
+        {
+            scaleChanged = false;
+            // The pixel-margin overloads need the chart for zooming, so they do nothing without
+            // it.
+            if (null == m_Chart)
+                return;
+            m_Chart.BeginUpdateInternal();
+            DoFit(true, 0, marginPixels, out scaleChanged, thorough, ignoreLogZeros, false, 0, 0);
+            m_Chart.EndUpdateInternal(true);
+        }
+        /// <summary>
+        /// Fits this axis' range to currently shown data.
+        /// Margin is given as amount of pixels above and below the series.
+        /// Safe to call anytime, including from within Chart.ViewportChanged event handler.
+        /// </summary>
+        public void Fit(int marginPixels, out bool scaleChanged, bool thorough, bool ignoreLogZeros, double limitMinimum, double limitMaximum)
+        {
+            scaleChanged = false;
+            if (null == m_Chart)
+                return;
+            m_Chart.BeginUpdateInternal();
+            DoFit(true, 0, marginPixels,  out scaleChanged, thorough, ignoreLogZeros, true, limitMinimum, limitMaximum);
+            m_Chart.EndUpdateInternal(true);
+        }
+
+        /// <summary>
+        /// Calculates the minimum and maximum y values of the visible data.
+        /// Fitting function.
+        /// If thorough==false, then intermediate result data is used where applicable. 
+        /// Series that don't support intermediate results are calculated the same way in both cases.
+        /// If ignoreLogZeros==true, then zero and negative values are ignored when ScaleType==Logarithmic.
+        /// If ignoreLogZeros==false, then zero and negative values are included.
+        /// Returns false if no visible data.
+        /// </summary>
+        public bool GetSeriesMinMax(out double minimum, out double maximum)
+        {
+            // Hidden series and series excluded from auto fit still count here, because
+            // fitOperation is false. Only DoFit filters them out.
+            return DoGetSeriesMinMax(out minimum, out maximum, true, false, false, 0, 0, false);
+        }
+
+        internal struct MinMaxStat {
+            internal double min;
+            internal double max;
+            internal bool isSet;
+        }
+
+        /// <summary>
+        /// Calculates the minimum and maximum y values of the visible data.
+        /// Fitting function.
+        /// If thorough==false, then intermediate result data is used where applicable. 
+        /// Series that don't support intermediate results are calculated the same way in both cases.
+        /// If ignoreLogZeros==true, then zero and negative values are ignored when ScaleType==Logarithmic.
+        /// If ignoreLogZeros==false, then zero and negative values are included.
+        /// Returns false if no visible data.
+        /// </summary>
+        internal bool DoGetSeriesMinMax(out double minimum, out double maximum, bool thorough, bool ignoreLogZeros, bool useLimits, double limitMinimum, double limitMaximum, bool fitOperation)
+        {
+            minimum = 0;
+            maximum = 0;
+            // Skipping log zeros needs each series' own scan, so cached statistics are bypassed.
+            // On a linear scale the flag is always cleared.
+            if (ScaleType.Logarithmic == m_scaleType && ignoreLogZeros)
+            {
+                ignoreLogZeros = true;
+                thorough = true;
+            }
+            else
+                ignoreLogZeros = false;
+
+            if (null == m_viewXY)
+                return false;
+
+            IList<SeriesBaseXY> Series = m_viewXY.GetSeriesOfAxisY(this);
+            int nSeriesCount = Series.Count;
+            // Pre-allocating results is thread safe implementation.
+            MinMaxStat[] aMinMax = new MinMaxStat[nSeriesCount];
+            bool hasBars = false;
+            for (int i = 0; i < nSeriesCount; i++)
+            {
+                SeriesBaseXY series = Series[i];
+                if (fitOperation && !series.m_bVisible)
+                    continue;
+                if (fitOperation && !series.m_bIncludeInAutoFit)
+                    continue;
+                if (series.m_axisX == null || series.m_axisY == null)
+                    continue;
+                #region HighLowSeriesBase
+                if (series is HighLowSeriesBase)
+                {
+                    HighLowSeriesBase S = series as HighLowSeriesBase;
+                    if (thorough || !S.m_stat.StatDataValid)
+                    {
+                        double newMin;
+                        double newMax;
+
+                        double XMaximum = S.m_axisX.m_dMaximum;
+                        if (S.GetMinMaxFromXRange(out newMin, out newMax, S.m_axisX.m_dMinimum, XMaximum, ignoreLogZeros))
+                        {
+                            aMinMax[i].max = newMax;
+                            aMinMax[i].min = newMin;
+                            aMinMax[i].isSet = true;
+                        }
+                        // For an area series the lower bound becomes its base value, so the filled
+                        // area down to the base stays in view.
+                        if (S is AreaSeries)
+                        {
+                            aMinMax[i].min = (S as AreaSeries).m_dBaseValue;
+                        }
+                    }
+                    else if (S.m_stat.StatDataValid)
+                    {
+                        aMinMax[i].max = S.m_stat.VisibleYMax;
+                        aMinMax[i].min = S.m_stat.VisibleYMin;
+                        aMinMax[i].isSet = true;
+                    }
+                }
+                #endregion HighLowSeriesBase
+                #region SmoothLineSeries
+                else if (series is PointLineSeriesBase)
+                {
+                    PointLineSeriesBase S = series as PointLineSeriesBase;
+                    if (thorough || !S.m_stat.StatDataValid)
+                    {
+                        double newMin;
+                        double newMax;
+                        double XMaximum = S.m_axisX.m_dMaximum;
+                        // In sweeping scroll mode the searched X range is widened by one full
+                        // range width beyond the X maximum.
+                        if (XAxisScrollMode.Sweeping == S.m_axisX.m_enumScrollMode)
+                        {
+                            XMaximum += S.m_axisX.m_dMaximum - S.m_axisX.m_dMinimum;
+                        }
+
+                        if (S.DataBreaking.Enabled)
+                        {
+                            if (S.GetMinMaxFromXRangeIgnoreValue(out newMin, out newMax, S.m_axisX.m_dMinimum, XMaximum, S.DataBreaking.m_dValue))
+                            {
+                                aMinMax[i].max = newMax;
+                                aMinMax[i].min = newMin;
+                                aMinMax[i].isSet = true;
+                            }
+                        }
+                        else if (S.GetMinMaxFromXRange(out newMin, out newMax, S.m_axisX.m_dMinimum, XMaximum, ignoreLogZeros))
+                        {
+                            aMinMax[i].max = newMax;
+                            aMinMax[i].min = newMin;
+                            aMinMax[i].isSet = true;
+                        }
+                    }
+                    else if (S.m_stat.StatDataValid)
+                    {
+                        aMinMax[i].max = S.m_stat.VisibleYMax;
+                        aMinMax[i].min = S.m_stat.VisibleYMin;
+                        aMinMax[i].isSet = true;
+                    }
+                }
+                #endregion SmoothLineSeries
+                #region BlockSeriesBase
+                else if (series is BlockSeriesBase)
+                {
+                    BlockSeriesBase S = series as BlockSeriesBase;
+                    double XMaximum = S.m_axisX.m_dMaximum;
+                    if (XAxisScrollMode.Sweeping == S.m_axisX.m_enumScrollMode)
+                    {
+                        XMaximum += S.m_axisX.m_dMaximum - S.m_axisX.m_dMinimum;
+                    }
+
+                    // Cached block statistics are reused only while they were taken over exactly
+                    // the current visible X range. A fresh scan writes its result back into m_stat
+                    // for later calls.
+                    if (thorough || !S.m_stat.StatDataValid ||
+                        S.m_stat.VisibleXMin != S.m_axisX.m_dMinimum ||
+                        S.m_stat.VisibleXMax != XMaximum)
+                    {
+                        double newMin;
+                        double newMax;
+                        if (S.GetMinMaxFromXRange(out newMin, out newMax, S.m_axisX.m_dMinimum, XMaximum, ignoreLogZeros))
+                        {
+                            // The series offset shifts the whole Y range before it is stored.
+                            newMin += S.m_dOffset;
+                            newMax += S.m_dOffset;
+                            aMinMax[i].max = newMax;
+                            aMinMax[i].min = newMin;
+                            aMinMax[i].isSet = true;
+
+                            S.m_stat.VisibleYMax = newMax;
+                            S.m_stat.VisibleYMin = newMin;
+                            S.m_stat.VisibleXMin = S.m_axisX.m_dMinimum;
+                            S.m_stat.VisibleXMax = XMaximum;
+                            S.m_stat.StatDataValid = true;
+                        }
+                    }
+                    else if (S.m_stat.StatDataValid)
+                    {
+                        aMinMax[i].max = S.m_stat.VisibleYMax;
+                        aMinMax[i].min = S.m_stat.VisibleYMin;
+                        aMinMax[i].isSet = true;
+                    }
+                }
+                #endregion BlockSeriesBase
+                #region IntensityGridSeries
+                else if (series is IntensityGridSeries)
+                {
+                    IntensityGridSeries S = (IntensityGridSeries)series;
+                    // When log zeros are ignored, a zero grid bound is not copied.
+                    if (!ignoreLogZeros || 0 != S.m_dYMax)
+                        aMinMax[i].max = S.m_dYMax;
+                    if (!ignoreLogZeros || 0 != S.m_dYMin)
+                        aMinMax[i].min = S.m_dYMin;
+                    aMinMax[i].isSet = true;
+                }
+                #endregion IntensityGridSeries
+                #region IntensityMeshSeries
+                else if (series is IntensityMeshSeries)
+                {
+                    IntensityMeshSeries S = (IntensityMeshSeries)series;
+                    double XMin, XMax, YMin, YMax, Bufmin, Bufmax;
+                    if (S.GetMinimumsAndMaximums(out XMin, out XMax, out YMin, out YMax, out Bufmin, out Bufmax))
+                    {
+                        if (!ignoreLogZeros || 0 != YMin)
+                            aMinMax[i].min = YMin;
+                        if (!ignoreLogZeros || 0 != YMax)
+                            aMinMax[i].max = YMax;
+                        aMinMax[i].isSet = true;
+                    }
+                }
+                #endregion IntensityMeshSeries
+                #region StockSeries
+                else if (series is StockSeries)
+                {
+                    StockSeries S = series as StockSeries;
+                    if (thorough || !S.m_stat.StatDataValid)
+                    {
+                        double newMin;
+                        double newMax;
+                        double XMaximum = S.m_axisX.m_dMaximum;
+                        if (S.GetMinMaxFromXRange(out newMin, out newMax, S.m_axisX.m_dMinimum, XMaximum, ignoreLogZeros))
+                        {
+                            aMinMax[i].max = newMax;
+                            aMinMax[i].min = newMin;
+                            aMinMax[i].isSet = true;
+                        }
+                    }
+                    else if (S.m_stat.StatDataValid)
+                    {
+                        aMinMax[i].max = S.m_stat.VisibleYMax;
+                        aMinMax[i].min = S.m_stat.VisibleYMin;
+                        aMinMax[i].isSet = true;
+                    }
+                }
+                #endregion StockSeries
+                #region PolygonSeries
+                else if (series is PolygonSeries)
+                {
+                    PolygonSeries S = series as PolygonSeries;
+                    if (thorough || !S.m_stat.StatDataValid)
+                    {
+                        double newMin;
+                        double newMax;
+                        if (S.GetMinMaxFromXRange(out newMin, out newMax, S.m_axisX.m_dMinimum, S.m_axisX.m_dMaximum, ignoreLogZeros))
+                        {
+                            aMinMax[i].max = newMax;
+                            aMinMax[i].min = newMin;
+                            aMinMax[i].isSet = true;
+                        }
+                    }
+                    else if (S.m_stat.StatDataValid)
+                    {
+                        aMinMax[i].max = S.m_stat.VisibleYMax;
+                        aMinMax[i].min = S.m_stat.VisibleYMin;
+                        aMinMax[i].isSet = true;
+                    }
+                }
+                #endregion PolygonSeries
+                #region LineCollection
+                else if (series is LineCollection)
+                {
+                    LineCollection S = series as LineCollection;
+                    if (thorough || !S.m_stat.StatDataValid)
+                    {
+                        double newMin;
+                        double newMax;
+                        if (S.GetMinMaxFromXRange(out newMin, out newMax, S.m_axisX.m_dMinimum, S.m_axisX.m_dMaximum, ignoreLogZeros))
+                        {
+                            aMinMax[i].max = newMax;
+                            aMinMax[i].min = newMin;
+                            aMinMax[i].isSet = true;
+                        }
+                    }
+                    else if (S.m_stat.StatDataValid)
+                    {
+                        aMinMax[i].max = S.m_stat.VisibleYMax;
+                        aMinMax[i].min = S.m_stat.VisibleYMin;
+                        aMinMax[i].isSet = true;
+                    }
+                }
+                #endregion LineCollection
+                #region ConstantLine
+                else if (series is ConstantLine)
+                {
+                    // A constant line contributes a single value. It is skipped entirely when it
+                    // is zero and log zeros are ignored.
+                    double dValue = (series as ConstantLine).m_dValue;
+                    if (!ignoreLogZeros || 0 != dValue)
+                    {
+                        aMinMax[i].max = dValue;
+                        aMinMax[i].min = dValue;
+                        aMinMax[i].isSet = true;
+                    }
+                }
+                #endregion ConstantLine
+                #region ImageLayer
+                else if (series is ImageLayer)
+                {
+                    double xMin;
+                    double xMax;
+                    double yMin;
+                    double yMax;
+                    (series as ImageLayer).GetMinMaxValues(out xMin, out xMax, out yMin, out yMax);
+                    aMinMax[i].max = yMax;
+                    aMinMax[i].min = yMin;
+                    aMinMax[i].isSet = true;
+                }
+                #endregion ImageLayer
+            }
+
+            // These start at inverted sentinels, so any real bar value replaces them. The sentinel
+            // test near the end relies on this.
+            double totalMinGraph = double.MaxValue;
+            double totalMaxGraph = double.MinValue;
+            //Bar series y-fit calculation, independent from y-axis.
+
+            if (null != m_viewXY.m_listBarSeries && 0 < m_viewXY.m_listBarSeries.Count)
+            {
+                // Vertical bars take their extent from values on this Y axis. Horizontal bars take
+                // it from bar locations, widened by the pixel thickness of the first and last
+                // groups.
+                if (BarsOrientation.Vertical == m_viewXY.m_barViewOptions.m_orientation)
+                {
+                    if (GetBarsMinMaxOfThisYAxis(out totalMinGraph, out totalMaxGraph, ignoreLogZeros))
+                    {
+                        hasBars = true;
+                    }
+                }
+                else
+                {
+                    //First count max pixel thickness in both ends
+                    hasBars = true;
+                    if (null != m_Chart.m_viewXY.m_listBarSeries)
+                    {
+                        foreach (BarSeries barSeries in m_Chart.m_viewXY.m_listBarSeries)
+                        {
+                            if (barSeries.m_bVisible)
+                            {
+                                foreach (BarSeriesValue barValue in barSeries.m_aValues)
+                                {
+                                    if (barValue.Location < totalMinGraph)
+                                        totalMinGraph = barValue.Location;
+                                    if (totalMaxGraph < barValue.Location)
+                                        totalMaxGraph = barValue.Location;
+                                }
+                            }
+                        }
+                    }
+
+                    int totalThicknessMin = 0;
+                    int totalThicknessMax = 0;
+
+                    BarViewOptions barViewOptions = m_Chart.m_viewXY.m_barViewOptions;
+
+                    if (null != m_Chart.m_viewXY.m_listXAxes)
+                    {
+                        foreach (AxisX axisX in m_Chart.m_viewXY.m_listXAxes)
+                        {
+                            bool axisXHasBars = false;
+                            foreach (SeriesBaseXY series in m_Chart.m_viewXY.GetSeriesOfAxisX(axisX))
+                            {
+                                if (series is BarSeries && series.m_bVisible)
+                                {
+                                    axisXHasBars = true;
+                                    break;
+                                }
+                            }
+                            if (axisXHasBars)
+                            {
+                                if (null != axisX.m_barGroupDataFirst)
+                                {
+                                    int thickness = 0;
+                                    if (BarsStacking.None == barViewOptions.m_enumStacking)
+                                    {
+                                        // Without stacking, the bars in a group sit side by side
+                                        // with spacing between them. Example: thickness sum 30, 3
+                                        // values, spacing 5 gives 30 + 2 * 5 = 40 pixels.
+                                        thickness = axisX.m_barGroupDataFirst.m_iBarsThicknessSum + (axisX.m_barGroupDataFirst.m_listValues.Count - 1) * barViewOptions.m_iBarSpacing;
+                                    }
+                                    else
+                                    {
+                                        thickness = axisX.m_barGroupDataFirst.m_iBarsThicknessSum;
+                                    }
+                                    if (thickness > totalThicknessMin)
+                                        totalThicknessMin = thickness;
+                                }
+                                if (null != axisX.m_barGroupDataLast)
+                                {
+                                    int thickness = 0;
+                                    if (BarsStacking.None == barViewOptions.m_enumStacking)
+                                    {
+                                        thickness = axisX.m_barGroupDataLast.m_iBarsThicknessSum + (axisX.m_barGroupDataLast.m_listValues.Count - 1) * barViewOptions.m_iBarSpacing;
+                                    }
+                                    else
+                                    {
+                                        thickness = axisX.m_barGroupDataLast.m_iBarsThicknessSum;
+                                    }
+                                    if (thickness > totalThicknessMax)
+                                        totalThicknessMax = thickness;
+                                }
+
+                                //Then calculate the range
+                                AxisY dummyAxis = new AxisY(null);
+                                dummyAxis.SetNewParent(m_viewXY);
+                                dummyAxis.m_dMinimum = totalMinGraph;
+                                dummyAxis.m_dMaximum = totalMaxGraph;
+                                totalMinGraph = totalMinGraph - m_Chart.m_viewXY.PixelRangeToValueRange(dummyAxis, 0, totalThicknessMin);
+                                totalMaxGraph = totalMaxGraph + m_Chart.m_viewXY.PixelRangeToValueRange(dummyAxis, 0, totalThicknessMax);
+                                dummyAxis.Dispose();
+                            }
+                        }
+                    }
+                }
+            }
+
+            double totalMin = double.MaxValue;
+            double totalMax = double.MinValue;
+            bool isDataSet = false;
+            for (int i = 0; i < nSeriesCount; i++)
+            {
+                if (aMinMax[i].isSet)
+                {
+                    if (totalMax < aMinMax[i].max)
+                        totalMax = aMinMax[i].max;
+                    if (totalMin > aMinMax[i].min)
+                        totalMin = aMinMax[i].min;
+                    isDataSet = true;
+                }
+            }
+            if (hasBars)
+            {
+                if (totalMax < totalMaxGraph)
+                    totalMax = totalMaxGraph;
+                if (totalMin > totalMinGraph)
+                    totalMin = totalMinGraph;
+            }
+            if (hasBars || isDataSet)
+            {
+                // A zero-width range is opened up. On a linear scale it becomes ±1, so 5 gives
+                // 4..6. On a log scale the range is divided and multiplied by the base, so 5 with
+                // base 10 gives 0.5..50. Values below m_cdDIT use m_cdDIT as the centre instead.
+                if (totalMin == totalMax)
+                {
+                    if (ScaleType.Linear == m_scaleType)
+                    {
+                        totalMin -= 1;
+                        totalMax += 1;
+                    }
+                    else
+                    {
+                        if (totalMin < m_cdDIT)
+                        {
+                            totalMin = m_cdDIT / m_dLogBase;
+                            totalMax = m_cdDIT * m_dLogBase;
+                        }
+                        else
+                        {
+                            totalMin /= m_dLogBase;
+                            totalMax *= m_dLogBase;
+                        }
+                    }
+                }
+                // Both sentinels still in place means nothing was found, and false is returned.
+                if (totalMax == double.MinValue && totalMin == double.MaxValue)// No data.
+                    return false;
+                minimum = totalMin;
+                maximum = totalMax;
+                return true;
+            }
+            return false;
+        }
+
+        internal void DoFit(bool usePixels, double marginPercents, int marginPixels, out bool scaleChanged, bool thorough, bool ignoreLogZeros, bool useLimits, double limitMinimum, double limitMaximum)
+        {
+            scaleChanged = false;
+            double OldMaximum = m_dMaximum;
+            double OldMinimum = m_dMinimum;
+
+            double Minimum = 0;
+            double Maximum = 0;
+            if (DoGetSeriesMinMax(out Minimum, out Maximum, thorough, ignoreLogZeros, useLimits, limitMinimum, limitMaximum, true))
+            {
+                if (usePixels)
+                {
+                    double max = Maximum; double min = Minimum;
+                    if (useLimits)
+                    {
+                        if (max > limitMaximum) max = limitMaximum;
+                        if (min < limitMinimum) min = limitMinimum;
+                    }
+                    // Sentinel bounds are replaced by the current range, so a missing side keeps
+                    // its present value.
+                    if (double.MaxValue == min)
+                        min = m_dMinimum;
+                    if (double.MinValue == max)
+                        max = m_dMaximum;
+                    SetRange(min, max);
+                    float segmentTop;
+                    float segmentHeight;
+                    GetGraphSegmentTopAndHeight(out segmentTop, out segmentHeight);
+                    // The pixel margin is applied by zooming out about the segment centre. It is
+                    // skipped when both margins would not fit. Example: height 400, margin 20
+                    // gives a factor of 360 / 400 = 0.9.
+                    if (0 != marginPixels && 2 * marginPixels < segmentHeight)
+                    {
+                        PointInt ptZoomCenter = new PointInt((m_viewXY.m_drawRoundGraphRect.Left + m_viewXY.m_drawRoundGraphRect.Left + m_viewXY.m_drawRoundGraphRect.Width) / 2f, (float)MathRoutines.RoundToInt(segmentTop + segmentHeight / 2));
+
+                        double dFactor = (segmentHeight - 2 * marginPixels) / segmentHeight;
+                        m_viewXY.DoZoomByFactor(ptZoomCenter, dFactor, false, true, true,false);
+                        m_viewXY.ResetInteractedObjectState();
+                    }
+                }
+                else
+                {
+                    // The margin is a percent of the data range, added on both sides. Example:
+                    // data 0..200 with 10 percent gives -20..220.
+                    double Margin = marginPercents * (Maximum - Minimum) / 100.0;
+                    double max = Maximum + Margin;
+                    double min = Minimum - Margin;
+                    if (useLimits)
+                    {
+                        if (max > limitMaximum) max = limitMaximum;
+                        if (min < limitMinimum) min = limitMinimum;
+                    }
+                    if (double.MaxValue == min)
+                        min = m_dMinimum;
+                    if (double.MaxValue == max)
+                        max = m_dMaximum;
+                    SetRange(min, max);
+                }
+                // The scale counts as changed only when an end moves by more than m_cdDIT.
+                if (m_cdDIT < Math.Abs(OldMaximum - m_dMaximum) || m_cdDIT < Math.Abs(OldMinimum - m_dMinimum))
+                    scaleChanged = true;
+            }
+        }
+
+        public bool GetBarsMinMaxOfThisYAxis(out double totalMin, out double totalMax, bool ignoreZeros)
+        {
+            totalMax = double.MinValue;
+            totalMin = double.MaxValue;
+            if (null == m_viewXY)
+                return false;
+            IList<SeriesBaseXY> Series = m_viewXY.GetSeriesOfAxisY(this);
+            bool hasBars = false;
+            int maxBarSeriesValues = 0;
+            int tmp = 0;
+            foreach (SeriesBaseXY series in Series)
+            {
+                if (series is BarSeries && series.m_bVisible)
+                {
+                    hasBars = true;
+                    tmp = (series as BarSeries).m_aValues.Count;
+                    if (tmp > maxBarSeriesValues)
+                        maxBarSeriesValues = tmp;
+                }
+            }
+            if (!hasBars)
+                return false;
+
+
+            // With grouping by location, bars at or beyond the X axis edges are left out of the
+            // fit.
+            bool groupByLocation = BarsGrouping.ByLocation == m_viewXY.m_barViewOptions.m_enumGrouping;
+
+            //BEGIN TRANSFORMATIONS BY BARS METHODS------------
+            if (BarsStacking.StackStretchToSum == m_viewXY.m_barViewOptions.m_enumStacking)
+            {
+                // Stretch-to-sum stacks always span 0 up to the stack sum, whatever the data.
+                totalMin = 0;
+                totalMax = m_viewXY.m_barViewOptions.m_dStackSum;
+                return true;
+            }
+            if (BarsStacking.None == m_viewXY.m_barViewOptions.m_enumStacking)
+            {
+                foreach (SeriesBaseXY series in Series)
+                {
+                    if (series is BarSeries && series.m_bVisible)
+                    {
+                        BarSeries barSeries = series as BarSeries;
+                        int valuesCount = barSeries.m_aValues.Count;
+                        for (int i = 0; i < valuesCount; i++)
+                        {
+                            if (!ignoreZeros || 0 != barSeries.m_aValues[i].Value)
+                            {
+                                if (groupByLocation)
+                                {
+                                    if (barSeries.m_aValues[i].Location <= barSeries.m_axisX.m_dMinimum || barSeries.m_aValues[i].Location >= barSeries.m_axisX.m_dMaximum)
+                                        continue;
+                                }
+                                if (barSeries.m_dBaseLevel + barSeries.m_aValues[i].Value > totalMax)
+                                    totalMax = barSeries.m_dBaseLevel + barSeries.m_aValues[i].Value;
+                                if (barSeries.m_dBaseLevel + barSeries.m_aValues[i].Value < totalMin)
+                                    totalMin = barSeries.m_dBaseLevel + barSeries.m_aValues[i].Value;
+                                // The base level is always included, so bars rising from it stay
+                                // fully visible.
+                                if (barSeries.m_dBaseLevel < totalMin)
+                                    totalMin = barSeries.m_dBaseLevel;
+                            }
+                        }
+                    }
+                }
+                return true;
+            }
+            else if (BarsStacking.Stack == m_viewXY.m_barViewOptions.m_enumStacking)
+            {
+                double[] bMaxs = null;
+                double[] bMins = null;
+                // Positive and negative values are summed into separate stacks. Example: 3, -2 and
+                // 4 in one group give a top of 7 and a bottom of -2.
+                if (null != m_listBarGroupData && groupByLocation)
+                {
+                    maxBarSeriesValues = m_listBarGroupData.Count;
+                    bMaxs = new double[maxBarSeriesValues];
+                    bMins = new double[maxBarSeriesValues];
+                    for (int k = 0; k < maxBarSeriesValues; k++)
+                    {
+                        BarGroupData bgd = m_listBarGroupData[k];
+                        int tmpcount = bgd.m_listValues.Count;
+                        double tmpmax = 0;
+                        double tmpmin = 0;
+                        for (int j = 0; j < tmpcount; j++)
+                        {
+                            double value = bgd.m_listValues[j].Value;
+                            if (0 <= value)
+                                tmpmax += value;
+                            else
+                                tmpmin += value;
+                        }
+                        bMaxs[k] = tmpmax;
+                        bMins[k] = tmpmin;
+                    }
+                }
+                else
+                {
+                    #region first pass for stack part
+                    List<double> aMax = new List<double>();
+                    List<double> aMin = new List<double>();
+                    foreach (SeriesBaseXY series in Series)
+                    {
+                        if (series is BarSeries && series.m_bVisible)
+                        {
+                            BarSeries barSeries = series as BarSeries;
+                            int seriesValuesCount = barSeries.m_aValues.Count;
+                            while (aMax.Count < seriesValuesCount)
+                            {
+                                aMax.Add(0);
+                                aMin.Add(0);
+                            }
+                            for (int i = 0; i < seriesValuesCount; i++)
+                            {
+                                // Here the values are stacked as distances from each series' base
+                                // level. Index i stands for the i-th value of every series.
+                                double value = barSeries.m_aValues[i].Value - barSeries.m_dBaseLevel;
+                                if (0 < value)
+                                {
+                                    aMax[i] += value;
+                                }
+                                else
+                                {
+                                    aMin[i] += value;
+                                }
+                            }
+                        }
+                    }
+                    maxBarSeriesValues = aMax.Count;
+                    bMaxs = aMax.ToArray();
+                    bMins = aMin.ToArray();
+                    #endregion first pass for Stack
+                }
+                for (int i = 0; i < maxBarSeriesValues; i++)
+                {
+                    if (bMaxs[i] > totalMax)
+                        totalMax = bMaxs[i];
+                    if (bMins[i] < totalMin)
+                        totalMin = bMins[i];
+                }
+                return true;
+            }
+            return hasBars;
+        }
+
+        /// <summary>
+        /// free gdi resources associated with this object (without disposing it)
+        /// </summary>
+        internal override void FreeDrawData()
+        {
+            // Clearing the format cache and the segment cache, and setting the label size to -1,
+            // forces the height and width calculations to measure again on the next pass.
+            ClearMajorGridAndLabelFormat();
+            m_bCachedTopAndHeight = false;
+            m_fValueLabelMaxSize = -1;
+            base.FreeDrawData();
+            m_ddMajorTicks.NullSafeDispose();
+            m_ddMajorGrid.NullSafeDispose();
+            m_ddMinorTicks.NullSafeDispose();
+            m_ddMinorGrid.NullSafeDispose();
+            if (null != m_title)
+                m_title.FreeDrawData();
+            if (null != m_units)
+                m_units.FreeDrawData();
+            m_ddMajorTicks = null;
+            m_ddMajorGrid = null;
+            m_ddMinorTicks = null;
+            m_ddMinorGrid = null;
+        }
+
+        /// <summary>
+        /// Converts input y-value to a y-coordinate.
+        /// </summary>
+        public float ValueToCoord(double value, bool useDIP = true)
+        {
+            float res = ValueToCoordNonDPI(value);
+            return useDIP ? res.PxToDip(true) : res;
+        }
+
+        /// <summary>
+        /// Converts input y-value to a y-coordinate, rounded to the nearest pixel.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.AggressiveInlining)]
+        internal float ValueToCoordNonDPIRounded(double value)
+        {
+            // Adding 0.5 before the floor rounds to the nearest pixel.
+            return (float)Math.Floor(ValueToCoordNonDPI(value) + 0.5);
+        }
+
+        internal float ValueToCoordNonDPI(double value)
+        {
+            // Returns 0 until the view has graph segment info for the current draw round.
+            if (null == m_viewXY || null == m_viewXY.m_drawRoundGsdi)
+                return 0;
+            float segmentTop;
+            float segmentHeight;
+            GetGraphSegmentTopAndHeight(out segmentTop, out segmentHeight);
+            return ValueToCoord(value, segmentTop, segmentHeight);
+        }
+
+        public float[] ValuesToCoords(double[] values, bool useDIP = true)
+        {
+            if (null == m_viewXY || null == m_Chart)
+                return null;
+            float segmentTop;
+            float segmentHeight;
+            GetGraphSegmentTopAndHeight(out segmentTop, out segmentHeight);
+
+            return ValuesToCoords(values, segmentTop, segmentHeight, useDIP);
+        }
+
+        /// <summary>
+        /// Converts a Y coordinate to a Y value.
+        /// graphSegmentTop and graphSegmentHeight params to avoid unnecessary cache costs when calling this in a loop
+        /// </summary>
+        internal double CoordToValue(float coordY, float segmentTop, float segmentHeight)
+        {
+            // This is the inverse of ValueToCoord. It uses the same height - 1 span, so a round
+            // trip returns the starting value. A single-pixel segment leaves k = 0 and returns the
+            // minimum, or the maximum when reversed.
+            if (ScaleType.Linear == m_scaleType)
+            {
+                double k = 0;
+                if (segmentHeight - 1 != 0)
+                    k = (m_dMaximum - m_dMinimum) / (segmentHeight - 1);
+                if (!m_bReversed)
+                    return m_dMinimum + ((segmentTop + segmentHeight - 1 - coordY) * k);
+                else
+                    return m_dMaximum + ((segmentTop + segmentHeight - 1 - coordY) * -k);
+            }
+            else
+            {
+                double logMin = m_dLogMinimum;
+                double logMax = m_dLogMaximum;
+                double a = 1;
+                if (!m_bReversed)
+                    a = logMin + (logMax - logMin) * (segmentTop + segmentHeight - 1 - coordY) / (segmentHeight - 1);
+                else
+                    a = (coordY - segmentTop) * (logMax - logMin) / (segmentHeight - 1) + logMin;
+                return Math.Pow(m_dLogBase, a);
+            }
+        }
+
+        internal double[] CoordsToValues(float[] coordsY, float segmentTop, float segmentHeight, bool useDPI=false)
+        {
+            if (null == coordsY)
+                return null;
+            int arrLeng = coordsY.Length;
+            double[] values = new double[arrLeng];
+            // DPI input is multiplied by the chart's Y DPI coefficient to get pixels.
+            float mult = useDPI ? m_Chart.m_fDPIYCoeff : 1;
+            if (ScaleType.Linear == m_scaleType)
+            {
+                double k = 0;
+                if (segmentHeight - 1 != 0)
+                    k = (m_dMaximum - m_dMinimum) / (segmentHeight - 1);
+                if (!m_bReversed)
+                {
+                    for (int i = 0; i < arrLeng; i++)
+                    {
+                        values[i] = (m_dMinimum + ((segmentTop + segmentHeight - 1 - coordsY[i] * mult) * k));
+                    }
+                }
+                else
+                {
+                    for (int i = 0; i < arrLeng; i++)
+                    {
+                        values[i] = (m_dMaximum + ((segmentTop + segmentHeight - 1 - coordsY[i] * mult) * -k));
+                    }
+                }
+            }
+            else
+            {
+                double logMin = m_dLogMinimum;
+                double logMax = m_dLogMaximum;
+                double a = 1;
+                if (!m_bReversed)
+                {
+                    for (int i = 0; i < arrLeng; i++)
+                    {
+                        a = logMin + (logMax - logMin) * (segmentTop + segmentHeight - 1 - coordsY[i] * mult) / (segmentHeight - 1);
+                        values[i] = (Math.Pow(m_dLogBase, a));
+                    }
+                }
+                else
+                {
+                    for (int i = 0; i < arrLeng; i++)
+                    {
+                        a = (coordsY[i] * mult - segmentTop) * (logMax - logMin) / (segmentHeight - 1) + logMin;
+                        values[i] = (Math.Pow(m_dLogBase, a));
+                    }
+                }
+            }
+            return values;
+        }
+
+        /// <summary>
+        /// Calculates axis width without actually updating it.
+        /// </summary>
+        internal float CalculateAxisWidth(Views.ViewXY.AxisLayout axisLayout, LightningChart.MeasureTextHandler measureString, out double Division)
+        {
+            Alignment titleAlign= Alignment.Center;
+            Alignment unitsAlign = Alignment.Center;
+            Alignment majorTickAlign = Alignment.Center;
+            Alignment minorTickAlign = Alignment.Center;
+            double titleOffset = 0;
+            double unitsOffset = 0;
+            double lllMax = 0;
+            double lllMin = 0;
+
+            float segmentTop;
+            float segmentHeight;
+            GetGraphSegmentTopAndHeight(out segmentTop, out segmentHeight);
+            // An empty segment gets zero width, and the division is split evenly.
+            if (segmentHeight <= 0)
+            {
+                Division = 0.5;
+                return 0;
+            }
+            int dummy = 0;
+            // This is called for its side effect of filling the label extent along the axis, which
+            // the interval calculation caches.
+            CalculateAutoTickInterval(segmentHeight, out dummy, measureString);
+
+            float valueLabelMaxSize = 0f;
+            if(m_bLabelsVisible)
+            {
+                if (m_fValueLabelMaxSize <= 0)
+                {
+                    UpdateValueLabelMaxSize(ref m_fValueLabelMaxSize, segmentHeight, measureString);
+                }
+                valueLabelMaxSize = m_fValueLabelMaxSize;
+            }
+
+            float majorTickLen = 0;
+            float minorTickLen = 0;
+
+            if (null != m_majorTickStyle)
+            {
+                majorTickAlign = m_majorTickStyle.m_enumAlignment;
+                if (m_majorTickStyle.m_bVisible == true)
+                    majorTickLen = m_majorTickStyle.m_iLineLength;
+            }
+            // With custom ticks enabled and labels present, the longest custom tick sets the tick
+            // length and minor ticks take no space.
+            if (0 < valueLabelMaxSize && m_bCustomTicksEnabled)
+            {
+                majorTickLen = GetCustomAxisMaxTickLength();
+                minorTickLen = 0;
+            }
+            else if (null != m_minorTickStyle)
+            {
+                minorTickAlign = m_minorTickStyle.m_enumAlignment;
+                if (m_minorTickStyle.m_bVisible == true)
+                    minorTickLen = m_minorTickStyle.m_iLineLength;
+            }
+
+
+            float nibSize = 0;
+            if (null != m_scaleNib)
+                nibSize = (float)m_scaleNib.m_size.m_dWidth;
+
+            m_fTitleWidth = 0;
+            if (null != m_title && m_title.m_bVisible == true)
+            {
+                if (m_title.m_fAxisTitleSize < 0)
+                    m_title.m_fAxisTitleSize = CalculateSizeOfString(m_title.m_strTitleText, m_title.m_font, m_title.m_dAngle, measureString).Width;
+                titleOffset = m_title.m_iDistanceFromAxis;
+                m_fTitleWidth = m_title.m_fAxisTitleSize;
+                titleAlign = m_title.m_enumHorizAlign.ToAlign();
+            }
+
+            m_fUnitsWidth = 0;
+            if (null != m_units && m_units.m_bVisible == true)
+            {
+                if (m_units.m_fAxisTitleSize < 0)
+                    m_units.m_fAxisTitleSize = CalculateSizeOfString(m_units.m_strTitleText, m_units.m_font, m_units.m_dAngle, measureString).Width+9;// the units text does not center in proper position if visible
+                unitsOffset = m_units.m_iDistanceFromAxis;
+                m_fUnitsWidth = m_units.m_fAxisTitleSize;
+                unitsAlign = m_units.m_enumHorizAlign.ToAlign();
+            }
+
+
+            // Prohibit yTitle movement inside activeArea
+            bool yAxisTitleAutoplacement = false;
+            if (null != axisLayout)
+                yAxisTitleAutoplacement = axisLayout.m_bYAxisTitleAutoplacement;
+
+            double div_titleAlign = titleAlign.ToDiv();
+            double div_unitsAlign = unitsAlign.ToDiv();
+            double div_majorTickAlign = majorTickAlign.ToDiv();
+            double div_minorTickAlign = minorTickAlign.ToDiv();
+            double div_alignment = m_enumAlignment.ToDiv(); // Left = 0, Center = .5, Right = 1;
+            double axisThicknessLeft = m_dAxisThickness * div_alignment;
+            double axisThicknessRight = m_dAxisThickness * (1 - div_alignment);
+            double maxTickLen = Math.Max(majorTickLen, minorTickLen);
+
+            // For side-aligned ticks, the alignment fraction splits ticks, gap and labels between
+            // the two sides. With automatic title placement, the title and units are pushed past
+            // the labels on their own side.
+            if (majorTickAlign != Alignment.Center)
+            {
+                lllMax = Math.Max((majorTickLen * div_majorTickAlign), (minorTickLen * div_minorTickAlign))
+                                       + (m_dLabelTickGap + valueLabelMaxSize) * div_majorTickAlign;
+                lllMin = Math.Max((majorTickLen * (1 - div_majorTickAlign)), (minorTickLen * (1 - div_minorTickAlign)))
+                                       + (m_dLabelTickGap + valueLabelMaxSize) * (1 - div_majorTickAlign);
+                if (yAxisTitleAutoplacement)
+                {
+                    titleOffset = unitsOffset = div_titleAlign * lllMax + (1 - div_titleAlign) * lllMin;
+                }
+            }
+            else
+            {
+                // Centre-aligned ticks extend equally to both sides, so each side reserves the
+                // longer of tick and label plus the gap.
+                lllMax = lllMin = Math.Max(maxTickLen, valueLabelMaxSize) +
+                        m_dLabelTickGap;
+                if (yAxisTitleAutoplacement)
+                {
+                    titleOffset = unitsOffset = 0;
+                }
+            }
+
+            double Unitsum;
+            double UnitsMax;
+            if (unitsAlign != Alignment.Center)
+            {
+                Unitsum = axisThicknessLeft + (m_fUnitsWidth + unitsOffset) * div_unitsAlign;
+                UnitsMax = axisThicknessRight + (m_fUnitsWidth + unitsOffset) * (1 - div_unitsAlign);
+            }
+            else
+            {
+                Unitsum = UnitsMax = m_fUnitsWidth * div_unitsAlign;
+            }
+
+            double Titlesum;
+            double TitleMax;
+            if (titleAlign != Alignment.Center)
+            {
+                Titlesum = axisThicknessLeft + (m_fTitleWidth + titleOffset) * div_titleAlign;
+                TitleMax = axisThicknessRight + (m_fTitleWidth + titleOffset) * (1 - div_titleAlign);
+            }
+            else
+            {
+                Titlesum = TitleMax = m_fTitleWidth * div_titleAlign;
+            }
+            double nibLeft = nibSize * div_alignment;
+            double nibRight = nibSize * (1 - div_alignment);
+
+
+
+            // Each side is as wide as its widest part. Division is the left share of the total.
+            // Example: left 30, right 10 gives a width of 40 and a division of 0.75.
+            double tAxisLeft = Math.Max(Math.Max(Math.Max(Math.Max(axisThicknessLeft, lllMax), Unitsum), Titlesum), nibLeft);
+            double tAxisRight = Math.Max(Math.Max(Math.Max(Math.Max(axisThicknessRight, lllMin), UnitsMax), TitleMax), nibRight);
+
+            double widthSum = tAxisLeft + tAxisRight;
+            Division = tAxisLeft / widthSum;
+            return (float)widthSum;
+        }
+
+        /// <summary>
+        /// Updates valueLabelMaxSize value
+        /// </summary>
+        private void UpdateValueLabelMaxSize(ref float valueLabelMaxSize, float graphSegmentHeight, LightningChart.MeasureTextHandler measureString)
+        {
+            // The labels font must have an owner before it is measured.
+            if (null == m_labelsFontRef.m_owner)
+                m_labelsFontRef.SetNewParent(this);
+            SharedFont FntLabelsMajor = m_labelsFont;
+            string strTickTextFormat = this.m_strLabelsNumberFormat;
+            string strTimeFormat = this.m_strLabelsTimeFormat;
+            string strAutoLabelsFormat = "0";
+            double[] aMajors = CalculateLabelTextFormatAndMajorGridValues(graphSegmentHeight, ref strTickTextFormat, ref strTimeFormat, ref strAutoLabelsFormat, measureString);
+            if (null != aMajors && 0 != aMajors.Length)
+            {
+                List<string> labels = new List<string>();
+                int maxLabelHeight = 0;
+                int count = aMajors.Length;
+                for (int i = 0; i < count; i++)
+                {
+                    double tAxisValue = aMajors[i];
+                    string strActual = DoFormatLabelValue(tAxisValue);
+                    if (strActual == null || strActual.Length == 0)
+                        strActual = FormatAxisValue(tAxisValue, strTimeFormat, strTickTextFormat, true);
+                    labels.Add(strActual);
+                    SizeFloat sizef = CalculateSizeOfString(strActual, FntLabelsMajor, m_dLabelsAngle, measureString);
+                    valueLabelMaxSize = Math.Max(valueLabelMaxSize, sizef.Width);
+                    maxLabelHeight = Math.Max(maxLabelHeight, (int)sizef.Height);
+                }
+
+                // End point labels are measured only when they are not too close to the first or
+                // last major label, in pixels, and nearby major ticks are not preferred.
+                if (m_bEndPointLabelsVisible)
+                {
+                    string strActualEndPointLabel = "";
+                    bool bAdd = false;
+                    if (labels.Count > 0)
+                    {
+                        float firstMajorY = ValueToCoordNonDPI(aMajors[0]);
+                        bAdd = ValueToCoordNonDPI(m_dMinimum) - maxLabelHeight > firstMajorY ? false : true;
+                    }
+
+                    if (!bAdd && !m_bPreferEndPointLabelsOverNearbyMajorTick)
+                    {
+                        strActualEndPointLabel = DoFormatLabelValue(m_dMinimum);
+                        if (string.IsNullOrEmpty(strActualEndPointLabel))
+                        {
+                            string labelFormat=GetAxisEndPointLabelFormat(m_dMinimum);
+                            strActualEndPointLabel = FormatAxisValue(m_dMinimum, strTimeFormat, labelFormat, true);
+                        }
+                        valueLabelMaxSize = Math.Max(valueLabelMaxSize, CalculateSizeOfString(strActualEndPointLabel, FntLabelsMajor, m_dLabelsAngle, measureString).Width);
+                    }
+                    bAdd = false;
+                    if (labels.Count > 0)
+                    {
+                        float lastMajorY = ValueToCoordNonDPI(aMajors[aMajors.Length - 1]);
+                        bAdd = ValueToCoordNonDPI(m_dMaximum) + maxLabelHeight < lastMajorY ? false : true;
+                    }
+
+                    if (!bAdd && !m_bPreferEndPointLabelsOverNearbyMajorTick)
+                    {
+                        strActualEndPointLabel = DoFormatLabelValue(m_dMaximum);
+                        if (string.IsNullOrEmpty(strActualEndPointLabel))
+                        {
+                            string labelFormat = GetAxisEndPointLabelFormat(m_dMaximum);
+
+                            strActualEndPointLabel = FormatAxisValue(m_dMaximum, strTimeFormat, labelFormat, true);
+                        }
+                        valueLabelMaxSize = Math.Max(valueLabelMaxSize, CalculateSizeOfString(strActualEndPointLabel, FntLabelsMajor, m_dLabelsAngle, measureString).Width);
+                    }
+                }
+            }
+            else
+                valueLabelMaxSize = 0;
+        }
+        /// <summary>
+        /// Calculates the major grid values and the label formats, caching the result.
+        /// </summary>
+        internal double[] CalculateLabelTextFormatAndMajorGridValues(float segmentHeight, ref string strTickTextFormat, ref string strTimeFormat, ref string strAutoLabelsFormat, LightningChart.MeasureTextHandler measureString)
+        {
+            // The cache counts as valid only while both the grid and the label format are present.
+            // ClearMajorGridAndLabelFormat nulls the formats, which forces the next call to
+            // recompute everything.
+            if (null != m_aCreatedMajorGrid && null != m_strCreatedLabelFormat)
+            {
+                strTickTextFormat = m_strCreatedTickTextFormat;
+                strTimeFormat = m_strCreatedTimeFormat;
+                strAutoLabelsFormat = m_strCreatedLabelFormat;
+                return m_aCreatedMajorGrid;
+            }
+
+            double[] aMajors = null;
+            var isLogarythmic = m_scaleType == ScaleType.Logarithmic;
+            // Auto spacing is used only on linear axes without custom ticks. Its format goes to
+            // the time format or the number format, depending on the value type.
+            if (m_bAutoDivSpacing && !isLogarythmic && !m_bCustomTicksEnabled)
+            {
+                aMajors = CalculateAutoMajorTicks(segmentHeight, out strAutoLabelsFormat, measureString);
+                if (m_bAutoFormatLabels)
+                {
+                    if (m_valueType == AxisValueType.Time || m_valueType == AxisValueType.DateTime)
+                    {
+                        strTimeFormat = strAutoLabelsFormat;
+                    }
+                    else
+                    {
+                        strTickTextFormat = strAutoLabelsFormat;
+                    }
+                }
+            }
+            else if (m_bCustomTicksEnabled)
+            {
+                var tickLines = m_listSortedCustomTicks;
+                int count = tickLines.Count;
+                double[] tmparr = new double[count];
+                double value;
+                int n = 0;
+                for (int i = 0; i < count; i++)
+                {
+                    value = tickLines[i].m_dValue;
+                    // Custom ticks outside the current range are dropped, and the array is trimmed
+                    // to the ones kept.
+                    if (m_dMinimum <= value && value <= m_dMaximum)
+                        tmparr[n++] = value;
+                }
+                if (n != count)
+                    Array.Resize<double>(ref tmparr, n);
+                aMajors = tmparr;
+            }
+            else if (null != m_majorGrid && null != m_majorTickStyle)
+            {
+                if (isLogarythmic)
+                {
+                    aMajors = CalculateMajorTicksLog();
+                    if (m_bAutoFormatLabels)
+                    {
+                        strAutoLabelsFormat = CalculateAutolabelsFormatForLogAxis();
+                        if (m_valueType == AxisValueType.Time || m_valueType == AxisValueType.DateTime)
+                        {
+                            strTimeFormat = strAutoLabelsFormat;
+                        }
+                        else
+                        {
+                            strTickTextFormat = strAutoLabelsFormat;
+                        }
+                    }
+                }
+                else
+                {
+                    aMajors = CalculateMajorTicks(m_dMinimum, m_dMaximum, segmentHeight);
+                    if (m_bAutoFormatLabels)
+                    {
+                        // At least two major values are assumed, so the interval divisor (count -
+                        // 1) is never zero.
+                        int intervalCount = 2;
+                        if (null != aMajors)
+                            intervalCount = aMajors.Length;
+                        if (intervalCount < 2)
+                            intervalCount = 2;
+                        double FmtDiv = 0;
+                        CalculateAutolabelsFormat((m_dMaximum - m_dMinimum) / (intervalCount - 1), ref strAutoLabelsFormat, ref FmtDiv);
+                        if (m_valueType == AxisValueType.Time || m_valueType == AxisValueType.DateTime)
+                        {
+                            strTimeFormat = strAutoLabelsFormat;
+                        }
+                        else
+                        {
+                            strTickTextFormat = strAutoLabelsFormat;
+                        }
+                    }
+                }
+
+            }
+            m_aCreatedMajorGrid = aMajors;
+            m_strCreatedTickTextFormat = strTickTextFormat;
+            m_strCreatedTimeFormat = strTimeFormat;
+            m_strCreatedLabelFormat = strAutoLabelsFormat;
+            return aMajors;
+
+        }
+
+        internal void TouchZoomInitialize(PointFloat point1, PointFloat point2)
+        {
+            if (m_bZoomingEnabled)
+            {
+                TouchZoomStart();
+                float coordStored = ValueToCoordNonDPI(m_dStoredMin);
+                // The finger that started nearer to the stored minimum's coordinate becomes the
+                // anchor for the new minimum.
+                m_bReverseTouchMinMax = Math.Abs(coordStored - point2.Y) < Math.Abs(coordStored - point1.Y);
+                CoordToValueNonDPI(point1.Y, out m_dTouchV1);
+                CoordToValueNonDPI(point2.Y, out m_dTouchV2);
+            }
+        }
+
+        // Added for Multitouch ,calculates scaling between two points                           
+        internal void TouchZoom(PointFloat pointStart1, PointFloat pointStart2, PointFloat pointEnd1, PointFloat pointEnd2)
+        {
+            if (m_bZoomingEnabled)
+            {
+                double log_1;
+
+                if (ScaleType.Linear == m_scaleType)
+                {
+                    log_1 = m_dStoredMax - m_dStoredMin;
+                }
+                else
+                {
+                    log_1 = Math.Log(m_dStoredMax, m_dLogBase) - Math.Log(m_dStoredMin, m_dLogBase);
+                }
+
+                double diff1_XVal = Math.Abs(pointStart1.Y - pointStart2.Y);// for calculation better to Difference in view coordinates rather values  
+                double diff2_XVal = Math.Abs(pointEnd1.Y - pointEnd2.Y);
+                // The finger distances are kept at least one pixel apart, since their ratio
+                // divides the range.
+                if (diff1_XVal < 1) // can not be less then one and something dividing by it
+                    diff1_XVal = 1;
+                if (diff2_XVal < 1)
+                    diff2_XVal = 1;
+
+                // The new span scales by the start distance over the end distance. Example: span
+                // 100, fingers moving from 50 to 100 pixels apart gives a span of 50.
+                double log_X = log_1 * (diff1_XVal / diff2_XVal);    // scale 
+
+                double ty;
+                float segmentTop = 0;
+                // An active area height of zero falls back to the graph segment height.
+                double divHeight = m_rectAxisActiveArea.Height;
+                if (divHeight == 0)
+                {
+                    float segmentHeight = 0;
+                    GetGraphSegmentTopAndHeight(out segmentTop, out segmentHeight);
+                    divHeight = segmentHeight;
+                }
+                if (ScaleType.Linear == m_scaleType)
+                {
+                    double tmpledge = divHeight / log_X;
+                    
+                    if (m_bReversed)
+                    {
+                        double top = m_rectAxisActiveArea.Top;
+                        if (0 == top)// no dock based division, defaults in these cases
+                            top = segmentTop;
+                        ty = m_bReverseTouchMinMax ?
+                            ((top + tmpledge * m_dTouchV2 - pointEnd2.Y) / tmpledge)
+                            :
+                            ((top + tmpledge * m_dTouchV1 - pointEnd1.Y) / tmpledge);
+                    }
+                    else
+                    {
+                        double bottom = m_rectAxisActiveArea.Bottom;
+                        if (0 == bottom)// no dock based division, defaults in these cases
+                            bottom = segmentTop + divHeight;
+                        ty = m_bReverseTouchMinMax ?
+                            ((pointEnd2.Y - bottom + tmpledge * m_dTouchV2) / tmpledge)
+                            :
+                            ((pointEnd1.Y - bottom + tmpledge * m_dTouchV1) / tmpledge);
+                    }
+                    m_dBeforeZoomMin = ty;
+                    m_dBeforeZoomMax = ty + log_X;
+                }
+                else
+                {
+                    double min2;
+                    if (m_bReversed)
+                    {
+                        double top = m_rectAxisActiveArea.Top;
+                        if (0 == top)// no dock based division, defaults in these cases
+                            top = segmentTop;
+                        min2 = m_bReverseTouchMinMax ?
+                            log_X * (pointEnd2.Y - top - divHeight * Math.Log(m_dTouchV2, m_dLogBase) / log_X) / -divHeight
+                            :
+                            log_X * (pointEnd1.Y - top - divHeight * Math.Log(m_dTouchV1, m_dLogBase) / log_X) / -divHeight;
+                    }
+                    else
+                    {
+                        double bottom = m_rectAxisActiveArea.Bottom;
+                        if (0 == bottom)// no dock based division, defaults in these cases
+                            bottom = segmentTop + divHeight;
+                        min2 = m_bReverseTouchMinMax ?
+                            log_X * (pointEnd2.Y - bottom + divHeight * Math.Log(m_dTouchV2, m_dLogBase) / log_X) / divHeight
+                            :
+                            log_X * (pointEnd1.Y - bottom + divHeight * Math.Log(m_dTouchV1, m_dLogBase) / log_X) / divHeight;
+                    }
+                    m_dBeforeZoomMin = (Math.Pow(m_dLogBase, min2));
+                    m_dBeforeZoomMax = (Math.Pow(m_dLogBase, m_dLogMinimum + log_X));
+                }
+                // The new maximum is kept above the minimum, by at least cdMinRange.
+                if (m_dBeforeZoomMax <= m_dBeforeZoomMin)
+                    m_dBeforeZoomMax = m_dBeforeZoomMin + cdMinRange;
+                if (m_dBeforeZoomMax == m_dBeforeZoomMin)
+                    AxisBase.FixMinMaxValues(ref m_dBeforeZoomMin, ref m_dBeforeZoomMax, true);
+            }
+        }
+
+        internal void ClearMajorGridAndLabelFormat()
+        {
+            m_strCreatedLabelFormat = null;
+            m_strCreatedTickTextFormat = null;
+            m_strCreatedTimeFormat = null;
+        }
+
+        #endregion private functions & procedures
+        #region Methods overrides ToString
+
+        /// <summary>
+        /// Returns a short description of this object.
+        /// </summary>
+        public override string ToString()
+        {
+            return "Y axis properties";
+        }
+
+        #endregion
+        #region CalcGrid-2005Sept23
+
+        internal double[] CalculateTickMajor(ref bool[] aVisible, ref double[] aCustomTickLen, ref int[] aCustomTickColor, bool drawGrid, bool drawTicks, ref double iMaxTickLen)
+        {
+            double [] ret = null;
+            // Ticks store two colours per value, one for each end of the tick line. Values outside
+            // the range are dropped and all arrays are trimmed to the kept count.
+            if (m_bCustomTicksEnabled)
+            {
+                int iCountColor = 0;
+                if (drawTicks)
+                {
+                    var tickLines = m_listSortedCustomAxisTicks;
+                    int count = tickLines.Count;
+                    double[] ret2 = new double[count];
+                    aCustomTickLen = new double[count];
+                    int n = 0;
+                    aVisible = new bool[count];
+                    aCustomTickColor = new int[count * 2];
+                    for (int i = 0; i < count; i++)
+                    {
+                        aVisible[i] = tickLines[i].m_bVisible;
+                        if (aVisible[i])
+                        {
+                            if (tickLines[i].m_style == CustomTickStyle.Tick ||
+                                tickLines[i].m_style == CustomTickStyle.Both)
+                            {
+                                aCustomTickLen[n] = tickLines[i].m_iLength;
+                                iMaxTickLen = Math.Max(aCustomTickLen[n], iMaxTickLen);
+                                double value = tickLines[i].m_dValue;
+                                if (m_dMinimum <= value && value <= m_dMaximum)
+                                {
+                                    ret2[n++] = value;
+                                    aCustomTickColor[iCountColor] = tickLines[i].m_color.ToArgb();
+                                    aCustomTickColor[iCountColor + 1] = aCustomTickColor[iCountColor];
+                                    iCountColor += 2;
+                                }
+                            }
+                        }
+                    }
+                    if (n != count)
+                    {
+                        Array.Resize<double>(ref ret2, n);
+                        Array.Resize<double>(ref aCustomTickLen, n);
+                        Array.Resize<int>(ref aCustomTickColor, n * 2);
+                    }
+                    ret = ret2;
+                }
+                else
+                {
+                    // Grids store one colour per kept value. A hidden grid, or one not of Grid or
+                    // Both style, keeps colour 0.
+                    CustomAxisTickCollection custGrids = m_listSortedCustomGrids;
+                    int count = custGrids.Count;
+                    double[] ret2 = new double[count];
+                    aCustomTickLen = new double[count];
+                    int n = 0;
+                    aVisible = new bool[count];
+                    aCustomTickColor = new int[count];
+                    for (int i = 0; i < count; i++)
+                    {
+                        aVisible[i] = custGrids[i].m_bVisible;
+                        double value = custGrids[i].m_dValue;
+                        if (m_dMinimum <= value && value <= m_dMaximum)
+                        {
+                            if (aVisible[i])
+                            {
+                                if (custGrids[i].m_style == CustomTickStyle.Grid ||
+                                    custGrids[i].m_style == CustomTickStyle.Both)
+                                    aCustomTickColor[iCountColor] = custGrids[i].m_color.ToArgb();
+                            }
+
+                            ret2[n++] = custGrids[i].m_dValue;
+                        }
+                    }
+                    if (n != count)
+                    {
+                        Array.Resize<double>(ref ret2, n);
+                        Array.Resize<int>(ref aCustomTickColor, n);
+                    }
+                    ret = ret2;
+                }
+            }
+            return ret;
+        }
+
+        internal int[] CalculateGridColors(PointFloat[] tickPoints, int[] aCustomTickColor, bool[] aVisible, Views.ViewXY.ViewXY viewXY, int iClientSizeH, int iClientSizeW, GridOptions gridOptions)
+        {
+            int[] gridPixelsColorInts = null;
+            // Colours are produced only when there is one colour per point pair and the client
+            // area is not empty.
+            if (null != tickPoints && null != aCustomTickColor && 0 < iClientSizeW && 0 < iClientSizeH && tickPoints.Length / 2 == aCustomTickColor.Length)
+            {
+                int n = tickPoints.Length;
+                int ncolor = 0;
+
+                float Cleft = 0;
+                float Cright = 0;
+                Cleft = viewXY.m_iMarginLeft;
+                Cright = iClientSizeW - viewXY.m_iMarginRight;
+                int Puls = 1;
+                int Nplus = 5;
+                int loop = 1;
+                if (gridOptions.m_enumPattern == LinePattern.Dash)
+                {
+                    Puls = 1;
+                    Nplus *= gridOptions.m_iPatternScale;
+                    // The line is cut into pattern cells, and each cell needs its own colour pair.
+                    // Example: a 500-pixel width with a dash scale of 1 gives cells of 5 and a
+                    // loop of 100.
+                    loop = (int)Math.Ceiling((Cright - Cleft) / Nplus);
+                }
+                else if (gridOptions.m_enumPattern == LinePattern.Dot)
+                {
+                    Puls = 1;
+                    Nplus = 4;
+                    Nplus *= gridOptions.m_iPatternScale;
+                    loop = (int)Math.Ceiling((Cright - Cleft) / Nplus);
+                }
+                else if (gridOptions.m_enumPattern == LinePattern.DashDot)
+                {
+                    Puls = 2;
+                    Nplus *= gridOptions.m_iPatternScale;
+                    loop = (int)Math.Ceiling((Cright - Cleft) / Nplus);
+                }
+                else if (gridOptions.m_enumPattern == LinePattern.SmallDot)
+                {
+                    Puls = 1;
+                    Nplus = 2;
+                    Nplus *= gridOptions.m_iPatternScale;
+                    loop = (int)Math.Ceiling((Cright - Cleft) / Nplus);
+                }
+                else
+                {
+                    loop = 1;
+                    Puls = 1;
+                }
+
+                // Each grid line repeats its colour for every pattern piece, two entries per
+                // piece. Example: a loop of 100 with Puls 1 gives 200 entries per line.
+                int iNumColors = loop * Puls;
+                int RealPointCount = n / 2;
+                if (0 < RealPointCount && 0 < (RealPointCount * iNumColors * 2))
+                {
+                    gridPixelsColorInts = new int[RealPointCount * iNumColors * 2];
+                    int CLR = 0;
+                    for (int i = 0; i < RealPointCount; i++)
+                    {
+                        CLR = aCustomTickColor[i];
+                        for (int j = 0; j < iNumColors * 2; j++)
+                        {
+                            gridPixelsColorInts[ncolor++] = CLR;
+                        }
+                    }
+                }
+            }
+            return gridPixelsColorInts;
+        }
+        #endregion CalcGrid-2005Sept23
+
+        private AxisPositioningSettings GetAxisPositioningSettings()
+        {
+            return new AxisPositioningSettings
+            {
+                TitleHAlign = m_title != null ? m_title.m_enumHorizAlign : YAxisTitleAlignmentHorizontal.Right,
+                UnitsHAlign = m_units != null ? m_units.m_enumHorizAlign : YAxisTitleAlignmentHorizontal.Right,
+                AxisHAlign = m_enumAlignment,
+                MajorTickAlign = m_majorTickStyle.m_enumAlignment,
+                MinorTickAlign = m_minorTickStyle.m_enumAlignment,
+                position = m_dPositionInPercents
+            };
+        }
+
+        internal void StorePositioningSettings()
+        {
+            // A hotfix for save-reload bug, allows more than 1 save and gets the same result every time
+            // still used original settings if a third save is made
+            if (m_bRestoredAfterStore)
+            {
+                m_sStoredPositioningSettings = GetAxisPositioningSettings();
+            }
+            m_bRestoredAfterStore = false;
+        }
+
+        internal void RestoreStoredPositioningSettings()
+        {
+            ApplyAxisPositioningSettings(m_sStoredPositioningSettings);
+            m_bRestoredAfterStore = true;
+        }
+
+        private void ApplyAxisPositioningSettings(AxisPositioningSettings settings)
+        {
+            if (m_title != null)
+            {
+                m_title.m_enumHorizAlign = settings.TitleHAlign;
+            }
+            if (m_units != null)
+            {
+                m_units.m_enumHorizAlign = settings.UnitsHAlign;
+            }
+
+            if (m_majorTickStyle != null)
+                m_majorTickStyle.m_enumAlignment = settings.MajorTickAlign;
+            if (m_minorTickStyle != null)
+                m_minorTickStyle.m_enumAlignment = settings.MinorTickAlign;
+            m_dPositionInPercents = settings.position;
+            m_enumAlignment = settings.AxisHAlign;
+        }
+
+        protected override System.Windows.Freezable CreateInstanceCore()
+        {
+            return new AxisY();
+        }
+    }
 }

@@ -9,19 +9,19 @@ namespace ElvaRo.WPF.Charting.Axes
     /// </summary>
     internal class tawaa
     {
-        internal tawau rbhkf;
+        internal ElvaRo.Common.InternalEnums.Destination rbhkf;
 
         internal LightningChart rbemg;
 
         internal string rbhkg;
 
-        public tawaa(LightningChart chart, tawau source)
+        public tawaa(LightningChart chart, ElvaRo.Common.InternalEnums.Destination source)
         {
             this.rbhkf = source;
             this.rbemg = chart;
         }
 
-        public tawaa(LightningChart chart, tawau source, string text)
+        public tawaa(LightningChart chart, ElvaRo.Common.InternalEnums.Destination source, string text)
         {
             this.rbhkf = source;
             this.rbemg = chart;

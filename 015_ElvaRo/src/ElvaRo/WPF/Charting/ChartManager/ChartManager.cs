@@ -608,7 +608,7 @@ namespace ElvaRo.WPF.Charting.ChartManager
 
                     // Intensity series get a different follow-up call after moving than area,
                     // high-low and polygon series.
-                    shHiLoS.rbobv();
+                    shHiLoS.FreeDrawData();
 
                     return true;
                 }

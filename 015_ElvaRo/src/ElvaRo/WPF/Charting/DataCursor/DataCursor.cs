@@ -11,6 +11,7 @@ using System.Windows.Media.Imaging;
 
 namespace ElvaRo.WPF.Charting.DataCursor
 {
+	using PointFloat = ElvaRo.RenderingDefinitions.PointFloat;
 	[Description("DataCursor shows information about the closest data value to the mouse cursor."),Serializable()]
 	public class DataCursor : ChartNode
 	{
@@ -243,7 +244,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
 			}
 
 			var pointStyle = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(m_trackingPointStyle);
-			engine.MakeShapeListDrawData(ref m_trackingPointDrawData, new PointFloat[] { point.ToChartType() }, pointStyle, false, false, null, PointColoringTarget.Off);
+			engine.MakeShapeListDrawData(ref m_trackingPointDrawData, (new PointFloat[] { point.ToChartType() }).ToRenderingType(), pointStyle, false, false, null, PointColoringTarget.Off);
 		}
 
 
@@ -321,25 +322,25 @@ namespace ElvaRo.WPF.Charting.DataCursor
 			// Candidate 0 is the table as placed, rotated about p0 (the table's lower-left
 			// corner). Candidates 1 to 3 shift it by one table height and/or width, so p0 ends up
 			// at another corner of it.
-			m_aRotatingCornerCandidates[0][0] = Axes.AxisRoundBase.rbqfm(p0, rect.Location, angle);
-			m_aRotatingCornerCandidates[0][1] = Axes.AxisRoundBase.rbqfm(p0, tawak.rbhrw(rect), angle);
-			m_aRotatingCornerCandidates[0][2] = Axes.AxisRoundBase.rbqfm(p0, tawak.rbhrx(rect), angle);
-			m_aRotatingCornerCandidates[0][3] = Axes.AxisRoundBase.rbqfm(p0, tawak.rbhry(rect), angle);
+			m_aRotatingCornerCandidates[0][0] = Axes.AxisRoundBase.RotatePoint(p0, rect.Location, angle);
+			m_aRotatingCornerCandidates[0][1] = Axes.AxisRoundBase.RotatePoint(p0, tawak.rbhrw(rect), angle);
+			m_aRotatingCornerCandidates[0][2] = Axes.AxisRoundBase.RotatePoint(p0, tawak.rbhrx(rect), angle);
+			m_aRotatingCornerCandidates[0][3] = Axes.AxisRoundBase.RotatePoint(p0, tawak.rbhry(rect), angle);
 
-			m_aRotatingCornerCandidates[1][0] = Axes.AxisRoundBase.rbqfm(p0, rect.Location + new ElvaRo.RenderingDefinitions.PointFloat(0, rect.Height), angle);
-			m_aRotatingCornerCandidates[1][1] = Axes.AxisRoundBase.rbqfm(p0, tawak.rbhrw(rect) + new ElvaRo.RenderingDefinitions.PointFloat(0, rect.Height), angle);
-			m_aRotatingCornerCandidates[1][2] = Axes.AxisRoundBase.rbqfm(p0, tawak.rbhrx(rect) + new ElvaRo.RenderingDefinitions.PointFloat(0, rect.Height), angle);
-			m_aRotatingCornerCandidates[1][3] = Axes.AxisRoundBase.rbqfm(p0, tawak.rbhry(rect) + new ElvaRo.RenderingDefinitions.PointFloat(0, rect.Height), angle);
+			m_aRotatingCornerCandidates[1][0] = Axes.AxisRoundBase.RotatePoint(p0, rect.Location + new ElvaRo.RenderingDefinitions.PointFloat(0, rect.Height), angle);
+			m_aRotatingCornerCandidates[1][1] = Axes.AxisRoundBase.RotatePoint(p0, tawak.rbhrw(rect) + new ElvaRo.RenderingDefinitions.PointFloat(0, rect.Height), angle);
+			m_aRotatingCornerCandidates[1][2] = Axes.AxisRoundBase.RotatePoint(p0, tawak.rbhrx(rect) + new ElvaRo.RenderingDefinitions.PointFloat(0, rect.Height), angle);
+			m_aRotatingCornerCandidates[1][3] = Axes.AxisRoundBase.RotatePoint(p0, tawak.rbhry(rect) + new ElvaRo.RenderingDefinitions.PointFloat(0, rect.Height), angle);
 
-			m_aRotatingCornerCandidates[2][0] = Axes.AxisRoundBase.rbqfm(p0, rect.Location + new ElvaRo.RenderingDefinitions.PointFloat(-rect.Width, rect.Height), angle);
-			m_aRotatingCornerCandidates[2][1] = Axes.AxisRoundBase.rbqfm(p0, tawak.rbhrw(rect) + new ElvaRo.RenderingDefinitions.PointFloat(-rect.Width, rect.Height), angle);
-			m_aRotatingCornerCandidates[2][2] = Axes.AxisRoundBase.rbqfm(p0, tawak.rbhrx(rect) + new ElvaRo.RenderingDefinitions.PointFloat(-rect.Width, rect.Height), angle);
-			m_aRotatingCornerCandidates[2][3] = Axes.AxisRoundBase.rbqfm(p0, tawak.rbhry(rect) + new ElvaRo.RenderingDefinitions.PointFloat(-rect.Width, rect.Height), angle);
+			m_aRotatingCornerCandidates[2][0] = Axes.AxisRoundBase.RotatePoint(p0, rect.Location + new ElvaRo.RenderingDefinitions.PointFloat(-rect.Width, rect.Height), angle);
+			m_aRotatingCornerCandidates[2][1] = Axes.AxisRoundBase.RotatePoint(p0, tawak.rbhrw(rect) + new ElvaRo.RenderingDefinitions.PointFloat(-rect.Width, rect.Height), angle);
+			m_aRotatingCornerCandidates[2][2] = Axes.AxisRoundBase.RotatePoint(p0, tawak.rbhrx(rect) + new ElvaRo.RenderingDefinitions.PointFloat(-rect.Width, rect.Height), angle);
+			m_aRotatingCornerCandidates[2][3] = Axes.AxisRoundBase.RotatePoint(p0, tawak.rbhry(rect) + new ElvaRo.RenderingDefinitions.PointFloat(-rect.Width, rect.Height), angle);
 
-			m_aRotatingCornerCandidates[3][0] = Axes.AxisRoundBase.rbqfm(p0, rect.Location + new ElvaRo.RenderingDefinitions.PointFloat(-rect.Width, 0), angle);
-			m_aRotatingCornerCandidates[3][1] = Axes.AxisRoundBase.rbqfm(p0, tawak.rbhrw(rect) + new ElvaRo.RenderingDefinitions.PointFloat(-rect.Width, 0), angle);
-			m_aRotatingCornerCandidates[3][2] = Axes.AxisRoundBase.rbqfm(p0, tawak.rbhrx(rect) + new ElvaRo.RenderingDefinitions.PointFloat(-rect.Width, 0), angle);
-			m_aRotatingCornerCandidates[3][3] = Axes.AxisRoundBase.rbqfm(p0, tawak.rbhry(rect) + new ElvaRo.RenderingDefinitions.PointFloat(-rect.Width, 0), angle);
+			m_aRotatingCornerCandidates[3][0] = Axes.AxisRoundBase.RotatePoint(p0, rect.Location + new ElvaRo.RenderingDefinitions.PointFloat(-rect.Width, 0), angle);
+			m_aRotatingCornerCandidates[3][1] = Axes.AxisRoundBase.RotatePoint(p0, tawak.rbhrw(rect) + new ElvaRo.RenderingDefinitions.PointFloat(-rect.Width, 0), angle);
+			m_aRotatingCornerCandidates[3][2] = Axes.AxisRoundBase.RotatePoint(p0, tawak.rbhrx(rect) + new ElvaRo.RenderingDefinitions.PointFloat(-rect.Width, 0), angle);
+			m_aRotatingCornerCandidates[3][3] = Axes.AxisRoundBase.RotatePoint(p0, tawak.rbhry(rect) + new ElvaRo.RenderingDefinitions.PointFloat(-rect.Width, 0), angle);
 
 			// First pass: take the first candidate, in order 0 to 3, whose four rotated corners
 			// all lie in the chart area, with one pixel of slack on the left and top. The inner
@@ -401,15 +402,15 @@ namespace ElvaRo.WPF.Charting.DataCursor
 				var corners = m_aRotatingCornerCandidates[candidateIndex];
 				// Corners 0 and 2 are un-rotated back about p0 to get an axis-aligned box, which
 				// is then walked pixel by pixel and rotated forward again.
-				var left = (int)Axes.AxisRoundBase.rbqfm(p0, corners[0], -angle).X;
-				var top = (int)Axes.AxisRoundBase.rbqfm(p0, corners[0], -angle).Y;
-				var right = (int)Axes.AxisRoundBase.rbqfm(p0, corners[2], -angle).X;
-				var bottom = (int)Axes.AxisRoundBase.rbqfm(p0, corners[2], -angle).Y;
+				var left = (int)Axes.AxisRoundBase.RotatePoint(p0, corners[0], -angle).X;
+				var top = (int)Axes.AxisRoundBase.RotatePoint(p0, corners[0], -angle).Y;
+				var right = (int)Axes.AxisRoundBase.RotatePoint(p0, corners[2], -angle).X;
+				var bottom = (int)Axes.AxisRoundBase.RotatePoint(p0, corners[2], -angle).Y;
 				var visibleCount = 0;
 				for (int x = left; x <= right; x++)
 					for (int y = top; y <= bottom; y++)
 					{
-						var realPoint = Axes.AxisRoundBase.rbqfm(p0, new ElvaRo.RenderingDefinitions.PointFloat(x, y), angle);
+						var realPoint = Axes.AxisRoundBase.RotatePoint(p0, new ElvaRo.RenderingDefinitions.PointFloat(x, y), angle);
 						if (realPoint.X >= m_Chart.rbjex && realPoint.X <= iCornerOffsetX && realPoint.Y >= m_Chart.rbjey && realPoint.Y <= iCornerOffsetY)
 							visibleCount++;
 					}
@@ -507,7 +508,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
 				backgroundUnadjustedPosition.Y += backgroundUnadjustedPosition.Height / 2;
 				backgroundUnadjustedPosition.Location += resultPos;
 				if (engine is tawag) m_Chart.rbkbs(backgroundUnadjustedPosition, loc0, m_results.m_backGround, false, ElvaRo.RenderingDefinitions.RectangleRD.Empty, combinedAngle, m_results.m_border.m_style, brdThick, m_results.m_border.m_color1, m_results.m_border.m_color2);
-				else m_Chart.rbjvw(backgroundUnadjustedPosition, loc0, m_results.m_backGround, false, ElvaRo.RenderingDefinitions.RectangleRD.Empty, combinedAngle, m_results.m_border.m_style, brdThick, m_results.m_border.m_color1, m_results.m_border.m_color2, false);
+				else m_Chart.FillShape(backgroundUnadjustedPosition, loc0.ToChartType(), m_results.m_backGround, false, ElvaRo.RenderingDefinitions.RectangleRD.Empty, combinedAngle, m_results.m_border.m_style, brdThick, m_results.m_border.m_color1, m_results.m_border.m_color2, false);
 
                 // Text starts at the anchored corner plus padding. For example, anchor (0,1) with
                 // height 60 and top padding 5 gives start = loc.Location + (0, 5).
@@ -548,10 +549,10 @@ namespace ElvaRo.WPF.Charting.DataCursor
 								// Every text and indicator position is rotated about the same
 								// center by the table angle, then shifted by the placement margin,
 								// so the whole table turns as one piece.
-								Axes.AxisRoundBase.rbqfm(offset, ref colPos, combinedAngleRad);
+								Axes.AxisRoundBase.RotatePoint(offset, ref colPos, combinedAngleRad);
 								colPos += resultPos;
                                 ElvaRo.RenderingDefinitions.ColorRD colorIndicatorColor = GetColorIndicatorColor(clickedNode);
-								engine.DrawRotatedRectBordered(origin, colPos, csSize, colorIndicatorColor, colorIndicatorColor, ElvaRo.RenderingDefinitions.Direction.None, combinedAngle, ElvaRo.RenderingDefinitions.BorderType.None, 0, colorIndicatorColor, colorIndicatorColor);
+								engine.DrawRotatedRectBordered(origin, colPos, csSize.ToRenderingType(), colorIndicatorColor, colorIndicatorColor, ElvaRo.RenderingDefinitions.Direction.None, combinedAngle, ElvaRo.RenderingDefinitions.BorderType.None, 0, colorIndicatorColor, colorIndicatorColor);
 								start.Y += csSize.Height;
 							}
 							if (m_results.m_bUseSeriesTitleColor)
@@ -566,14 +567,14 @@ namespace ElvaRo.WPF.Charting.DataCursor
 								{
 									var size = engine.MeasureString(rb, m_results.rbpmt);
 									pos = start + new ElvaRo.RenderingDefinitions.PointFloat(size.Width / 2, singleHeight / 2);
-									Axes.AxisRoundBase.rbqfm(offset, ref pos, combinedAngleRad);
+									Axes.AxisRoundBase.RotatePoint(offset, ref pos, combinedAngleRad);
 									pos += resultPos;
 									ElvaRo.RenderingDefinitions.RectangleRD rcBB = new ElvaRo.RenderingDefinitions.RectangleRD();
                                     using (var dd = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(this, null, rb, pos,
 										m_results.rbpmt,
 										fontColor,
-										global::ElvaRo.RenderingDefinitions.Alignment.rbgsk,
-                                        global::ElvaRo.RenderingDefinitions.Alignment.rbgsk,
+										global::ElvaRo.RenderingDefinitions.Alignment.Center,
+                                        global::ElvaRo.RenderingDefinitions.Alignment.Center,
                                         combinedAngle,
 										ref rcBB))
                                     {
@@ -602,26 +603,26 @@ namespace ElvaRo.WPF.Charting.DataCursor
 					else
 						columnFontColor = m_results.rbpmr;
 					pos = colLoc.Location + new ElvaRo.RenderingDefinitions.PointFloat(colLoc.Width / 2, colLoc.Height / 2);
-					Axes.AxisRoundBase.rbqfm(offset, ref pos, combinedAngleRad);
+					Axes.AxisRoundBase.RotatePoint(offset, ref pos, combinedAngleRad);
 					pos += resultPos;
 					var indicatorSize = new SizeFloat(loc.Width, colLoc.Height / 4);
 					if (m_bShowColorIndicator)
 					{
 						ElvaRo.RenderingDefinitions.PointFloat colPos = new ElvaRo.RenderingDefinitions.PointFloat(start.X + loc.Width / 2 - (float)m_results.m_padding.Left, start.Y - (float)m_results.m_padding.Top);
-						Axes.AxisRoundBase.rbqfm(offset, ref colPos, combinedAngleRad);
+						Axes.AxisRoundBase.RotatePoint(offset, ref colPos, combinedAngleRad);
 						colPos += resultPos;
 						ElvaRo.RenderingDefinitions.ColorRD colorIndicatorColor = GetColorIndicatorColor(column.rbhwi);
-						engine.DrawRotatedRectBordered(origin, colPos, indicatorSize, colorIndicatorColor, colorIndicatorColor, ElvaRo.RenderingDefinitions.Direction.None, combinedAngle, ElvaRo.RenderingDefinitions.BorderType.None, 0, colorIndicatorColor, colorIndicatorColor);
+						engine.DrawRotatedRectBordered(origin, colPos, indicatorSize.ToRenderingType(), colorIndicatorColor, colorIndicatorColor, ElvaRo.RenderingDefinitions.Direction.None, combinedAngle, ElvaRo.RenderingDefinitions.BorderType.None, 0, colorIndicatorColor, colorIndicatorColor);
 						start.Y += 2;
 					}
 					start.X = columnX;
 					pos = start + new ElvaRo.RenderingDefinitions.PointFloat(colLoc.Width / 2, colLoc.Height / 2);
-					Axes.AxisRoundBase.rbqfm(offset, ref pos, combinedAngleRad);
+					Axes.AxisRoundBase.RotatePoint(offset, ref pos, combinedAngleRad);
 					pos += resultPos;
 					float titleHeight = colLoc.Height;
 					// The title bounding box is cleared after creation. The height is restored
 					// afterwards so the next row starts below the title's measured height.
-					var textData = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(this, null, column.rbhgm, pos, m_results.rbpms, columnFontColor, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, combinedAngle, ref colLoc);
+					var textData = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(this, null, column.rbhgm, pos, m_results.rbpms, columnFontColor, global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Center, combinedAngle, ref colLoc);
 					textData.m_rectFTextMeasured = ElvaRo.RenderingDefinitions.RectangleRD.Empty;
 					engine.DrawRotatedString(textData);
 					colLoc.Height = titleHeight;
@@ -641,9 +642,9 @@ namespace ElvaRo.WPF.Charting.DataCursor
 							start.X = localOffset + 4;
 							var size = engine.MeasureString(record.rbope, m_results.rbpmt);
 							pos = start + new ElvaRo.RenderingDefinitions.PointFloat(size.Width / 2, size.Height / 2);
-							Axes.AxisRoundBase.rbqfm(offset, ref pos, combinedAngleRad);
+							Axes.AxisRoundBase.RotatePoint(offset, ref pos, combinedAngleRad);
 							pos += resultPos;
-							textData = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(this, null, record.rbope, pos, m_results.rbpmt, columnFontColor, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, combinedAngle, ref size);
+							textData = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(this, null, record.rbope, pos, m_results.rbpmt, columnFontColor, global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Center, combinedAngle, ref size);
 							engine.DrawRotatedString(textData);
 							// Values start after the widest label in the column plus
 							// ResultTable.ValueOffset and 4 px, so values line up across rows.
@@ -653,9 +654,9 @@ namespace ElvaRo.WPF.Charting.DataCursor
 								size = engine.MeasureString(record.Values[valueIndex], m_results.rbpmt);
 								start.X += ResultTable.ValueOffset + 4;
 								pos = start + new ElvaRo.RenderingDefinitions.PointFloat(size.Width / 2, size.Height / 2);
-								Axes.AxisRoundBase.rbqfm(offset, ref pos, combinedAngleRad);
+								Axes.AxisRoundBase.RotatePoint(offset, ref pos, combinedAngleRad);
 								pos += resultPos;
-								textData = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(this, null, record.Values[valueIndex], pos, m_results.rbpmt, columnFontColor, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, combinedAngle, ref size);
+								textData = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(this, null, record.Values[valueIndex], pos, m_results.rbpmt, columnFontColor, global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Center, combinedAngle, ref size);
 								engine.DrawRotatedString(textData);
 							}
 							start.Y += record.rbpnd;
@@ -665,8 +666,8 @@ namespace ElvaRo.WPF.Charting.DataCursor
 						localOffset += maxVal + ResultTable.ValueOffset;
 						var lineStart = new ElvaRo.RenderingDefinitions.PointFloat(localOffset, titleBottom);
 						var lineEnd = new ElvaRo.RenderingDefinitions.PointFloat(localOffset, start.Y);
-						Axes.AxisRoundBase.rbqfm(offset, ref lineStart, combinedAngleRad);
-						Axes.AxisRoundBase.rbqfm(offset, ref lineEnd, combinedAngleRad);
+						Axes.AxisRoundBase.RotatePoint(offset, ref lineStart, combinedAngleRad);
+						Axes.AxisRoundBase.RotatePoint(offset, ref lineEnd, combinedAngleRad);
 						lineStart += resultPos;
 						lineEnd += resultPos;
 						engine.DrawPolyLine(new ElvaRo.RenderingDefinitions.PointFloat[] { lineStart, lineEnd }, (float)(brdThick / 2d), ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, ElvaRo.RenderingDefinitions.LineAntialias.None, m_results.m_border.m_color1.Color, ElvaRo.RenderingDefinitions.LineJointMitering.Mitered);
@@ -675,8 +676,8 @@ namespace ElvaRo.WPF.Charting.DataCursor
 						{
 							lineStart = new ElvaRo.RenderingDefinitions.PointFloat(colLoc.X, start.Y);
 							lineEnd = new ElvaRo.RenderingDefinitions.PointFloat(colLoc.Right, start.Y);
-							Axes.AxisRoundBase.rbqfm(offset, ref lineStart, combinedAngleRad);
-							Axes.AxisRoundBase.rbqfm(offset, ref lineEnd, combinedAngleRad);
+							Axes.AxisRoundBase.RotatePoint(offset, ref lineStart, combinedAngleRad);
+							Axes.AxisRoundBase.RotatePoint(offset, ref lineEnd, combinedAngleRad);
 							lineStart += resultPos;
 							lineEnd += resultPos;
 							engine.DrawPolyLine(new ElvaRo.RenderingDefinitions.PointFloat[] { lineStart, lineEnd }, (float)(brdThick / 2d), ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, ElvaRo.RenderingDefinitions.LineAntialias.None, m_results.m_border.m_color1.Color, ElvaRo.RenderingDefinitions.LineJointMitering.Mitered);

@@ -37,7 +37,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
 		{
 			bool changed = base.SetNewParent(owner);
 
-			if (rbiko is View3D) this.m_view = (rbiko as View3D);
+			if (m_Parent is View3D) this.m_view = (m_Parent as View3D);
 			if (this.m_results != null) changed |= this.m_results.SetNewParent(this);
 			if (this.m_trackingPointStyle != null) changed |= this.m_trackingPointStyle.SetNewParent(this);
 			if (this.rbpjq != null) changed |= this.rbpjq.SetNewParent(this);
@@ -270,7 +270,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
 		/// The disposing flag only controls whether rbpjl is released. The reference is always
 		/// cleared.
 		/// </summary>
-		internal override void rbrmx(bool disposing)
+		internal override void UpdateVisibility(bool disposing)
 		{
 			if (disposing && this.rbpjl != null)
 			{
@@ -284,7 +284,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
 			base.FreeDrawData(level);
 			if (level == tawax.rbhwk)
 			{
-				this.rbrmx(true);
+				this.UpdateVisibility(true);
 			}
 		}
 
@@ -292,7 +292,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
 		/// This is the marker color of a node. Meshes use the first material's color, or the
 		/// wireframe color. When neither applies, or for other node types, the color is white.
 		/// </summary>
-		internal override ColorRD rbrmy(ChartNode node)
+		internal override ColorRD GetColorIndicatorColor(ChartNode node)
 		{
 			ColorRD color = ColorRD.White;
 			SeriesBase3D series = node as SeriesBase3D;
@@ -326,7 +326,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
 			return color;
 		}
 
-		internal override ColorRD rbrmz(ChartNode node)
+		internal override ColorRD GetSeriesTitleColor(ChartNode node)
 		{
 			ColorRD color = ColorRD.Black;
 			SeriesBase3D series = node as SeriesBase3D;
@@ -343,7 +343,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
 				}
 				else
 				{
-					color = base.rbrmz(node);
+					color = base.GetSeriesTitleColor(node);
 				}
 			}
 			return color;
@@ -353,7 +353,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
 		/// This draws the tracking point at the winning value, projected through the axes of the
 		/// winning node. The data buffer is rbpiz.
 		/// </summary>
-		internal override void rbrnc(IRenderingEngine engine, PointFloat point)
+		internal override void PrepareTrackingPoint(IRenderingEngine engine, PointFloat point)
 		{
 			// If the tracking point is not shown, don't render anything.
 			if (!this.m_bShowTrackingPoint) return;
@@ -529,7 +529,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
 		/// With the shader engine (id 9), the effect must be bound before the point buffer is drawn
 		/// and ended afterwards. Otherwise the buffer draws with no effect parameters.
 		/// </summary>
-		internal override void rbrnf(IRenderingEngine engine)
+		internal override void DrawTrackingPoint(IRenderingEngine engine)
 		{
 			// Set up rendering params.
 			this.rbpju(engine, true);
@@ -715,9 +715,9 @@ namespace ElvaRo.WPF.Charting.DataCursor
 			if (!float.IsNaN(bestMatch.X))
 			{
 				if (this.m_bShowHaircross)
-					this.rbrnb(engine, bestMatch);
+					this.PrepareLabels(engine, bestMatch);
 				if (this.m_bShowTrackingPoint)
-					this.rbrnc(engine, bestMatch);
+					this.PrepareTrackingPoint(engine, bestMatch);
 				this.rbrnd(engine, bestMatch);
 			}
 
@@ -731,7 +731,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
 		/// adds two segments, four indices in all. Index 0 is the cursor, the middle index is its
 		/// projection on a wall, and the last is the point on the axis edge.
 		/// </summary>
-		internal override void rbrnb(IRenderingEngine engine, PointFloat point)
+		internal override void PrepareLabels(IRenderingEngine engine, PointFloat point)
 		{
 			// If haircross is not shown, don't render anything.
 			if (!this.m_bShowHaircross && !this.m_configure.m_bXAxisLineVisible && !this.m_configure.m_bYAxisLineVisible && !this.m_configure.m_bZAxisLineVisible)
@@ -1211,19 +1211,19 @@ namespace ElvaRo.WPF.Charting.DataCursor
 
 			ColorRD colorX;
 			if (m_configure.m_bXAxisArrowUseSeriesColor)
-				colorX = rbrmy(node);
+				colorX = GetColorIndicatorColor(node);
 			else
 				colorX = m_configure.m_XAxisArrowBackground;
 
 			ColorRD colorY;
 			if (m_configure.m_bYAxisArrowUseSeriesColor)
-				colorY = rbrmy(node);
+				colorY = GetColorIndicatorColor(node);
 			else
 				colorY = m_configure.m_YAxisArrowBackground;
 
 			ColorRD colorZ;
 			if (m_configure.m_bZAxisArrowUseSeriesColor)
-				colorZ = rbrmy(node);
+				colorZ = GetColorIndicatorColor(node);
 			else
 				colorZ = m_configure.m_ZAxisArrowBackground;
 
@@ -1236,7 +1236,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
 		/// This draws only the axis triangles whose arrows are visible. They are drawn flat,
 		/// without object color or lighting.
 		/// </summary>
-		internal override void rbrna(IRenderingEngine engine)
+		internal override void DrawLabels(IRenderingEngine engine)
 		{
 			if (!m_configure.m_bXAxisArrowVisible && !m_configure.m_bYAxisArrowVisible && !m_configure.m_bZAxisArrowVisible)
 				return;
@@ -1255,7 +1255,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
 		/// <summary>
 		/// The guide line buffer is built in rbrnb. Here it is only drawn.
 		/// </summary>
-		internal override void rbrne(IRenderingEngine engine)
+		internal override void DrawHaircross(IRenderingEngine engine)
 		{
 			rbpju(engine, false);
 			if (m_configure.m_bXAxisLineVisible || m_configure.m_bYAxisLineVisible || m_configure.m_bZAxisLineVisible)
@@ -1427,7 +1427,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
 			/// </summary>
 			public AxisLinePoints(IChartNode owner) : base(owner)
 			{
-				this.m_view = (((DataCursor3D)rbiko).rbiko as View3D);
+				this.m_view = (((DataCursor3D)m_Parent).rbiko as View3D);
 				int length = IndexMaxXMinY + 1;
 				m_points = new SharpDX.Vector3[length];
 				m_calculated = new bool[length];
@@ -1437,7 +1437,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
 			internal override bool SetNewParent(IChartNodeInt owner)
 			{
 				bool changed = base.SetNewParent(owner);
-				this.SetView(((DataCursor3D)rbiko).rbiko as View3D);
+				this.SetView(((DataCursor3D)m_Parent).rbiko as View3D);
 				return changed;
 			}
 
@@ -1467,7 +1467,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
 				{
 					// The line needs to be calculated.
 
-					DataCursor3D cursor = ((DataCursor3D)this.rbiko);
+					DataCursor3D cursor = ((DataCursor3D)this.m_Parent);
 					bool isPositiveIndicator = true;
 					if (arrowMode == 0)
 					{
@@ -1529,10 +1529,10 @@ namespace ElvaRo.WPF.Charting.DataCursor
 			/// </summary>
 			void SetPoint(int index, double x, double y, double z, double offsetX = 0, double offsetY = 0, double offsetZ = 0)
 			{
-				DataCursor3D cursor = ((DataCursor3D)this.rbiko);
+				DataCursor3D cursor = ((DataCursor3D)this.m_Parent);
 				if (null == m_view)
 				{
-					m_view = this.rbemg.View3D;
+					m_view = this.m_Chart.View3D;
 				}
 
 				AxisX3D axisX;

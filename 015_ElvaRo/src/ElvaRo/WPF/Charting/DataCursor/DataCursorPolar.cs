@@ -177,7 +177,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
         }
 
         /// <inheritdoc cref="ChartNode.OnDispose(bool)"/>
-        internal override void rbrmx(bool disposing)
+        internal override void UpdateVisibility(bool disposing)
         {
             if (disposing)
             {
@@ -303,7 +303,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
 
             // Between 90 and 270 degrees the text is turned by 180 so it does not read upside
             // down. For example, 120 becomes -60. The label box keeps the unflipped rotation.
-            m_AngleText = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(this, null, angleText, m_angleLabelPosition, CreateLabelFont(), m_Configure.m_bAngleLabelUseSeriesColor ? m_seriesColor : m_Configure.m_AngleLabelForeground, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, (m_angleLabelRotation <= 270.0 && m_angleLabelRotation % 360.0 >= 90.0) ? (m_angleLabelRotation - 180.0) : m_angleLabelRotation, ref angleTextBounds);
+            m_AngleText = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(this, null, angleText, m_angleLabelPosition, CreateLabelFont(), m_Configure.m_bAngleLabelUseSeriesColor ? m_seriesColor : m_Configure.m_AngleLabelForeground, global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Center, (m_angleLabelRotation <= 270.0 && m_angleLabelRotation % 360.0 >= 90.0) ? (m_angleLabelRotation - 180.0) : m_angleLabelRotation, ref angleTextBounds);
             // Padding is added after the text object is built, so the text uses the bare measured
             // size and only the background box grows. It grows 10 px in width and 4 px in height.
             m_angleLabelSize.Width += 10f;
@@ -320,7 +320,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
             // -45 becomes 315, which flips the amplitude text by 180.
             double amplitudeAxisAngle = (axis.AmplitudeAxisRenderedAngle < 0.0) ? (axis.AmplitudeAxisRenderedAngle + 360.0) : axis.AmplitudeAxisRenderedAngle;
 
-            m_AmplitudeText = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(this, null, amplitudeText, m_amplitudeLabelPosition, CreateLabelFont(), m_Configure.m_bAmplitudeLabelUseSeriesColor ? m_seriesColor : m_Configure.m_AmplitudeLabelForeground, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, (amplitudeAxisAngle <= 360.0 && amplitudeAxisAngle >= 180.0) ? (m_amplitudeLabelRotation - 180.0) : m_amplitudeLabelRotation, ref amplitudeTextBounds);
+            m_AmplitudeText = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(this, null, amplitudeText, m_amplitudeLabelPosition, CreateLabelFont(), m_Configure.m_bAmplitudeLabelUseSeriesColor ? m_seriesColor : m_Configure.m_AmplitudeLabelForeground, global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Center, (amplitudeAxisAngle <= 360.0 && amplitudeAxisAngle >= 180.0) ? (m_amplitudeLabelRotation - 180.0) : m_amplitudeLabelRotation, ref amplitudeTextBounds);
             m_amplitudeLabelSize.Width += 10f;
             m_amplitudeLabelSize.Height += 4f;
 
@@ -598,7 +598,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
             return array;
         }
 
-        internal override ColorRD rbrmy(ChartNode series)
+        internal override ColorRD GetColorIndicatorColor(ChartNode series)
         {
             if (series is SeriesBasePolar)
 			{
@@ -608,7 +608,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
 			return m_Configure.m_AmplitudeLabelBorderColor;
         }
 
-        internal override ColorRD rbrmz(ChartNode series)
+        internal override ColorRD GetSeriesTitleColor(ChartNode series)
         {
             if (series is RoundItemBase roundItem)
             {
@@ -618,9 +618,9 @@ namespace ElvaRo.WPF.Charting.DataCursor
             return m_Configure.m_AngleLabelBorderColor;
         }
 
-        internal override void rbngi(IRenderingEngine engine)
+        internal override void Render(IRenderingEngine engine)
         {
-            base.rbngi(engine);
+            base.Render(engine);
 
             // Nothing beyond the base drawing is done without a hit. The label fields would
             // otherwise hold values from an earlier hit.
@@ -668,7 +668,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
                 if (m_Configure.m_bAngleLabelVisible)
                 {
                     var alignment = new PointFloat(0.5f, 0.5f);
-					engine.DrawRotatedRectBordered(alignment, m_angleLabelPosition, m_angleLabelSize,
+					engine.DrawRotatedRectBordered(alignment, m_angleLabelPosition, m_angleLabelSize.ToRenderingType(),
                         angleLabelBackground, angleLabelBackground,
                         ElvaRo.RenderingDefinitions.Direction.Horizontal, m_angleLabelRotation,
                         ElvaRo.RenderingDefinitions.BorderType.Outer, 2f,
@@ -685,7 +685,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
 				if (m_Configure.m_bAmplitudeLabelVisible)
                 {
 					var alignment = new PointFloat(0.5f, 0.5f);
-					engine.DrawRotatedRectBordered(alignment, m_amplitudeLabelPosition, m_amplitudeLabelSize, amplitudeLabelBackground, amplitudeLabelBackground, ElvaRo.RenderingDefinitions.Direction.Horizontal, m_amplitudeLabelRotation, ElvaRo.RenderingDefinitions.BorderType.Outer, 2f, m_Configure.m_AmplitudeLabelBorderColor, m_Configure.m_AmplitudeLabelBorderColor);
+					engine.DrawRotatedRectBordered(alignment, m_amplitudeLabelPosition, m_amplitudeLabelSize.ToRenderingType(), amplitudeLabelBackground, amplitudeLabelBackground, ElvaRo.RenderingDefinitions.Direction.Horizontal, m_amplitudeLabelRotation, ElvaRo.RenderingDefinitions.BorderType.Outer, 2f, m_Configure.m_AmplitudeLabelBorderColor, m_Configure.m_AmplitudeLabelBorderColor);
 					engine.DrawRotatedString(m_AmplitudeText);
 				}
             }

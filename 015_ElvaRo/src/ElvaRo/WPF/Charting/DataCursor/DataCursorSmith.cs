@@ -147,7 +147,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
         /// Releases the nearest-point holder and the configuration on disposal. UpdateResult
         /// creates a new holder if it is needed again.
         /// </summary>
-        internal override void ReleaseContent(bool disposing)
+        internal override void UpdateVisibility(bool disposing)
         {
             if (disposing)
             {
@@ -187,7 +187,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
         /// <summary>
         /// Builds the Smith axis indicator for the last nearest point: the guide circle, the
         /// rotated real and imaginary labels, and the wedge joining the imaginary label to the
-        /// chart. Drawing happens later in _DrawResultToFrame.
+        /// chart. Drawing happens later in Render.
         /// </summary>
         internal void DrawBasicsLines(IRenderingEngine renderingEngine, PointFloat cursorPoint)
         {
@@ -221,7 +221,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
             }
             else if ((m_lastNearestDataPoint.m_Series as SeriesBaseSmith).ColorStyle == PolarColorStyle.Solid)
             {
-                m_ImgHaircrossLineColor = GetSeriesSmithColor(s);
+                m_ImgHaircrossLineColor = GetSeriesTitleColor(s);
             }
             else if ((m_lastNearestDataPoint.m_Series as SeriesBaseSmith).ColorStyle == PolarColorStyle.PalettedByAngle)
             {
@@ -625,7 +625,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
         /// </summary>
         /// <param name="pointLineSeriesSmith">The owner series.</param>
         /// <returns>Title color of the series</returns>
-        internal override ColorRD GetSeriesRealColor(ChartNode pointLineSeriesSmith)
+        internal override ColorRD GetColorIndicatorColor(ChartNode pointLineSeriesSmith)
         {
             return (pointLineSeriesSmith as PointLineSeriesSmith).m_title.m_color;
         }
@@ -633,7 +633,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
         /// The line colour is mixed 50% with the chart background and given alpha 200, which
         /// softens the guide lines against the plot.
         /// </summary>
-        internal override ColorRD GetSeriesSmithColor(ChartNode pointLineSeriesSmith)
+        internal override ColorRD GetSeriesTitleColor(ChartNode pointLineSeriesSmith)
         {
             ColorRD color = (pointLineSeriesSmith as PointLineSeriesSmith).m_lineStyle.m_color;
             color = color.MixWith(m_zr.m_fillBackground.m_color, 50.0);
@@ -645,9 +645,9 @@ namespace ElvaRo.WPF.Charting.DataCursor
         /// Draws the indicator prepared in DrawBasicsLines. It only applies patterns and labels
         /// that were already built, and it skips everything when there is no nearest series.
         /// </summary>
-        internal override void _DrawResultToFrame(IRenderingEngine renderingEngine)
+        internal override void Render(IRenderingEngine renderingEngine)
         {
-            base._DrawResultToFrame(renderingEngine);
+            base.Render(renderingEngine);
             if (this.m_bShowSmithAxisIndicator && m_lastNearestDataPoint.m_Series != null)
             {
                 ColorRD realBackgroundColor;

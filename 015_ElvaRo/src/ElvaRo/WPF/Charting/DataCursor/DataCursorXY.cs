@@ -150,7 +150,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
         /// With everything false, the implementation is only dropped, not disposed. TrackPoint
         /// recreates it lazily.
         /// </summary>
-        internal override void FreeFrameMemory(bool everything)
+        internal override void UpdateVisibility(bool everything)
         {
             if (everything && pdb != null) {
                 pdb.Dispose();
@@ -163,7 +163,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
             base.FreeDrawData(drawData);
         }
 
-        internal override ColorRD GetTrackingPointColor(ChartNode activeSeries)
+        internal override ColorRD GetColorIndicatorColor(ChartNode activeSeries)
         {
             ColorRD color = ColorRD.White;
             SeriesBaseXY series = activeSeries as SeriesBaseXY;
@@ -176,7 +176,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
             return color;
         }
 
-        internal override ColorRD GetTextBackgroundColor(ChartNode activeSeries)
+        internal override ColorRD GetSeriesTitleColor(ChartNode activeSeries)
         {
             ColorRD color = ColorRD.White;
             SeriesBaseXY series = activeSeries as SeriesBaseXY;
@@ -190,7 +190,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
         /// Draws four segments, from each plot margin to the edge of the tracking point. The lines
         /// stop half the point size short of the centre so they do not cover the marker.
         /// </summary>
-        internal override void DrawDCHairCross(IRenderingEngine engine, PointFloat cursorPoint)
+        internal override void PrepareLabels(IRenderingEngine engine, PointFloat cursorPoint)
         {
             ViewBase view = m_parentView as ViewBase;
 
@@ -343,7 +343,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
             // and labels are drawn only when a point exists.
             if (!float.IsNaN(bestViewCoords.X)) {
                 if (m_bShowHaircross) {
-                    DrawDCHairCross(engine, bestViewCoords);
+                    PrepareLabels(engine, bestViewCoords);
                 }
                 if (m_bShowTrackingPoint) {
                     DrawTrackingPoint(engine, bestViewCoords);
@@ -580,7 +580,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
                 m_viewXY.m_xLabelMaximumHeight = 0;
             }
 
-            ColorRD fillColor = GetTrackingPointColor(cursorSeries);
+            ColorRD fillColor = GetColorIndicatorColor(cursorSeries);
             engine.CreateCache(ref pdb.xLabelFillCache, pdb.xFill, fillColor.Color);
 
             // y label
@@ -593,7 +593,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
             bool axisLeft = axisRectY.X < half_viewWidth;
             pdb.m_yLabelRect.X = axisLeft ? axisRectY.Right - pdb.m_yLabelRect.Width - pdb.m_yLabelRect.Height : axisRectY.X + pdb.m_yLabelRect.Height;
 
-            pdb.m_yLabelColor = GetTextBackgroundColor(cursorSeries);
+            pdb.m_yLabelColor = GetSeriesTitleColor(cursorSeries);
 
             p = new PointFloat(axisLeft ? axisRectY.Right : axisRectY.X, cursorPoint.Y);
 
@@ -668,7 +668,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
         /// Only the hair cross comes from the shared cache. The labels are drawn in
         /// WriteSavedPrimitivesOntoView.
         /// </summary>
-        internal override void DrawCachedPrimitivesToEngine(IRenderingEngine engine)
+        internal override void DrawHaircross(IRenderingEngine engine)
         {
             engine.DrawWithDrawData(m_haircrossCache);
         }
@@ -678,7 +678,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
         /// stays on top. Labels of hidden axes are skipped. With no attached series, both axes
         /// count as visible.
         /// </summary>
-        internal override void WriteSavedPrimitivesOntoView(IRenderingEngine engine)
+        internal override void DrawLabels(IRenderingEngine engine)
         {
             SeriesBaseXY attachedSpline = pdb.m_refAttachedSeries as SeriesBaseXY;
             bool axisXVisible = true, axisYVisible = true;

@@ -112,7 +112,7 @@ namespace ElvaRo.WPF.Charting.EventMarkers
                 // When rbhtb passes and an axis object is held, the index is recomputed from the
                 // current axis list, so axis reordering is reflected. Otherwise the stored index
                 // is returned.
-                if (tawak.rbhtb(this.m_Chart, false))
+                if (ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(this.m_Chart, false))
                 {
                     if (this.m_axisX != null)
                     {
@@ -124,7 +124,7 @@ namespace ElvaRo.WPF.Charting.EventMarkers
 
             set
             {
-                if (tawak.rbhtb(this.m_Chart, false))
+                if (ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(this.m_Chart, false))
                 {
                     AxisX axisX = this.m_axisX;
                     // -1 clears the axis, and other values outside 0..Count-1 throw. OnPropertyChanged is only
@@ -188,7 +188,7 @@ namespace ElvaRo.WPF.Charting.EventMarkers
                 {
                     m_dXValue = value;
                     // PositionChanged fires before OnPropertyChanged, and only when rbhtb passes.
-                    if (tawak.rbhtb(m_Chart, false) && PositionChanged != null)
+                    if (ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false) && PositionChanged != null)
                     {
                         PositionChangedChartEventMarkerEventArgs positionChangedChartEventMarkerEventArgs = new PositionChangedChartEventMarkerEventArgs();
                         positionChangedChartEventMarkerEventArgs.X = m_dXValue;
@@ -290,9 +290,9 @@ namespace ElvaRo.WPF.Charting.EventMarkers
         {
             // Removal happens only when rbfhb is set and every link down to the marker list is
             // non-null.
-            if (this.rbfhb && this.rbiko != null && this.rbiko.Chart != null && this.rbiko.Chart.m_viewXY.m_listChartEventMarkers != null)
+            if (this.rbfhb && this.m_Parent != null && this.m_Parent.Chart != null && this.m_Parent.Chart.m_viewXY.m_listChartEventMarkers != null)
             {
-                this.rbiko.Chart.ViewXY.m_listChartEventMarkers.Remove((ChartEventMarker)avwyh);
+                this.m_Parent.Chart.ViewXY.m_listChartEventMarkers.Remove((ChartEventMarker)avwyh);
             }
         }
 
@@ -314,7 +314,7 @@ namespace ElvaRo.WPF.Charting.EventMarkers
 
         protected override void SetItemDragPosition(int x, int y, bool FinalPosition)
         {
-            if (tawak.rbhtb(this.m_Chart, false) && this.m_Chart.m_viewXY != null)
+            if (ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(this.m_Chart, false) && this.m_Chart.m_viewXY != null)
             {
                 AxisX axisX = this.m_axisX;
                 AxisY axisY = this.m_axisY;
@@ -348,7 +348,7 @@ namespace ElvaRo.WPF.Charting.EventMarkers
                             num = this.m_Chart.rbixc - this.m_Chart.m_viewXY.m_iMarginBottom;
                         }
                     }
-                    axisY.CoordToValueInternal(num, out double y2);
+                    axisY.CoordToValueNonDPI(num, out double y2);
                     this.rbkqc = new PointDouble2D(x2, y2);
                 }
             }
@@ -403,7 +403,7 @@ namespace ElvaRo.WPF.Charting.EventMarkers
             bool result = base.SetNewParent(avwyh);
             // After base handling, the stored index becomes an axis only when bound to X, no axis
             // is held, and the index is in range.
-            if (this.m_axisX == null && this.m_bBindToXAxis && tawak.rbhtb(this.m_Chart, false) && this.m_Chart.m_viewXY != null && this.m_Chart.m_viewXY.m_listXAxes != null && this.m_iAssignXAxisIndex >= 0 && this.m_iAssignXAxisIndex < this.m_Chart.m_viewXY.m_listXAxes.Count)
+            if (this.m_axisX == null && this.m_bBindToXAxis && ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(this.m_Chart, false) && this.m_Chart.m_viewXY != null && this.m_Chart.m_viewXY.m_listXAxes != null && this.m_iAssignXAxisIndex >= 0 && this.m_iAssignXAxisIndex < this.m_Chart.m_viewXY.m_listXAxes.Count)
             {
                 this.m_axisX = this.m_Chart.m_viewXY.m_listXAxes[this.m_iAssignXAxisIndex];
             }

@@ -83,7 +83,7 @@ namespace ElvaRo.WPF.Charting.EventMarkers
             if (source == null)
                 return null;
 
-            var copy = new EventMarkerFill(source.rbiko as IChartNode);
+            var copy = new EventMarkerFill(source.m_Parent as IChartNode);
 
             if (source.m_bitmapFill != null)
             {

@@ -83,14 +83,14 @@ namespace ElvaRo.WPF.Charting.EventMarkers
         {
             // Removes the node from the owning polar view's marker list, but only when rbfhb is
             // set and the whole owner chain exists.
-            if (rbfhb && rbiko != null && rbiko.Chart != null && rbiko.Chart.m_viewPolar.m_listEventMarkers != null)
-                rbiko.Chart.m_viewPolar.m_listEventMarkers.Remove((PolarEventMarker)node);
+            if (rbfhb && m_Parent != null && m_Parent.Chart != null && m_Parent.Chart.m_viewPolar.m_listEventMarkers != null)
+                m_Parent.Chart.m_viewPolar.m_listEventMarkers.Remove((PolarEventMarker)node);
         }
 
         internal override bool SetNewParent(IChartNodeInt owner)
         {
             bool changed = base.SetNewParent(owner);
-            if (tawak.rbhtb(m_Chart, false) && 0<m_Chart.m_viewPolar.m_listAxesPolar.Count)
+            if (ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false) && 0<m_Chart.m_viewPolar.m_listAxesPolar.Count)
             {
                 // An index that is out of range falls back to the first axis. A negative stored
                 // index (such as -1) is not caught by this check.
@@ -209,11 +209,11 @@ namespace ElvaRo.WPF.Charting.EventMarkers
         {
             get
             {
-                if (rbiko != null)
+                if (m_Parent != null)
                 {
                     // Assumes the owner is a ViewPolar. A different owner type throws an
                     // InvalidCastException here.
-                    ViewPolar myViewPolar = (ViewPolar)rbiko;
+                    ViewPolar myViewPolar = (ViewPolar)m_Parent;
                     if (rbkqg != null && myViewPolar != null)
                         return myViewPolar.m_listAxesPolar.IndexOf(rbkqg);
                 }
@@ -221,7 +221,7 @@ namespace ElvaRo.WPF.Charting.EventMarkers
             }
             set
             {
-                ViewPolar viewPolar = (ViewPolar)rbiko;
+                ViewPolar viewPolar = (ViewPolar)m_Parent;
                 if (viewPolar != null)
                 {
                     AxisPolar axisOld = rbkqg;

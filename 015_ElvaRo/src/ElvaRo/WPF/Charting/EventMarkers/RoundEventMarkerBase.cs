@@ -166,7 +166,7 @@ namespace ElvaRo.WPF.Charting.EventMarkers
             set
             {
                 //assign only if the series belongs to the same chart instance with the marker
-                if (value.OwnerView == rbiko)
+                if (value.OwnerView == m_Parent)
                     m_snapeSeries.Target = value;
             }
         }

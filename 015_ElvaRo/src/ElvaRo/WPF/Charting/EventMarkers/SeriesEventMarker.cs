@@ -153,15 +153,15 @@ namespace ElvaRo.WPF.Charting.EventMarkers
 		{
 			// Removal happens only for draggable markers whose owner is attached to a chart. Only
 			// point-line and block series keep marker lists.
-			if (this.m_enableDragMarker == true && this.m_owner != null && this.m_owner.Chart != null)
+			if (this.m_enableDragMarker == true && this.m_Parent != null && this.m_Parent.Chart != null)
 			{
-				if (this.m_owner is PointLineSeriesBase && ((PointLineSeriesBase)this.m_owner).m_listSeriesEventMarkers != null)
+				if (this.m_Parent is PointLineSeriesBase && ((PointLineSeriesBase)this.m_Parent).m_listSeriesEventMarkers != null)
 				{
-					((PointLineSeriesBase)this.m_owner).m_listSeriesEventMarkers.Remove((SeriesEventMarker)sender);
+					((PointLineSeriesBase)this.m_Parent).m_listSeriesEventMarkers.Remove((SeriesEventMarker)sender);
 				}
-				else if (this.m_owner is BlockSeriesBase && ((BlockSeriesBase)this.m_owner).m_listSeriesEventMarkers != null)
+				else if (this.m_Parent is BlockSeriesBase && ((BlockSeriesBase)this.m_Parent).m_listSeriesEventMarkers != null)
 				{
-					((BlockSeriesBase)this.m_owner).m_listSeriesEventMarkers.Remove((SeriesEventMarker)sender);
+					((BlockSeriesBase)this.m_Parent).m_listSeriesEventMarkers.Remove((SeriesEventMarker)sender);
 				}
 			}
 		}
@@ -446,13 +446,13 @@ namespace ElvaRo.WPF.Charting.EventMarkers
 			_oldMarkerXValue = m_dXValue;
 			_oldMarkerYValue = m_dYValue;
 
-			if (this.m_owner == null)
+			if (this.m_Parent == null)
 			{
 				return false;
 			}
 			bool executed = base.HandleUserInteraction(sourceEventArgs, UIEventType, viewPortOfMarker, prohibitMouseMove, prohibitMouseLeftButtonDown, prohibitMouseLeftButtonUp);
 
-			SeriesBaseXY __owner = (SeriesBaseXY)this.m_owner;
+			SeriesBaseXY __owner = (SeriesBaseXY)this.m_Parent;
 			if (__owner.m_axisX == null || __owner.m_axisY == null)
 			{
 				return false;
@@ -484,7 +484,7 @@ namespace ElvaRo.WPF.Charting.EventMarkers
 				double interactionX;
 				m_axisX.CoordToValuePx(markerX, out interactionX, m_bClipInsideGraph);
 				double interactionY;
-				m_axisY.CoordToValueInternal((float)markerY, out interactionY);
+				m_axisY.CoordToValueNonDPI((float)markerY, out interactionY);
 				
 				m_markerLastDragCoordinates.m_X = interactionX;
 				m_markerLastDragCoordinates.m_Y = interactionY;
@@ -583,9 +583,9 @@ namespace ElvaRo.WPF.Charting.EventMarkers
 			if (this.m_enumHorizPosition == SeriesEventMarkerHorizontalPosition.TrackSeries ||
 				this.m_enumVertPosition == SeriesEventMarkerVerticalPosition.TrackSeries)
 			{
-				if(this.m_owner is FreeformPointLineSeries)
+				if(this.m_Parent is FreeformPointLineSeries)
 				{
-					FreeformPointLineSeries owner = this.m_owner as FreeformPointLineSeries;
+					FreeformPointLineSeries owner = this.m_Parent as FreeformPointLineSeries;
 					LineSeriesCoordinateSolveResult findResults = SolvePointIndexOfFreeformLine(
 						axisXMin,
 						axisXMax, 
@@ -618,9 +618,9 @@ namespace ElvaRo.WPF.Charting.EventMarkers
 						}
 					}
 				}
-				else if (this.m_owner is LiteFreeformLineSeries)
+				else if (this.m_Parent is LiteFreeformLineSeries)
 				{
-					LiteFreeformLineSeries owner = this.m_owner as LiteFreeformLineSeries;
+					LiteFreeformLineSeries owner = this.m_Parent as LiteFreeformLineSeries;
 					LineSeriesCoordinateSolveResult findResults = SolvePointIndexOfLiteFreeformLine(
 						axisXMin,
 						axisXMax,
@@ -639,13 +639,13 @@ namespace ElvaRo.WPF.Charting.EventMarkers
 						}
 					}
 				}
-				else if (this.m_owner is IDataReader)
+				else if (this.m_Parent is IDataReader)
 				{
 					int minIndex = -1;
-					var load = this.m_owner as IDataReader;
-					if (this.m_owner is SampleDataSeries)
+					var load = this.m_Parent as IDataReader;
+					if (this.m_Parent is SampleDataSeries)
 					{
-						SampleDataSeries sampleDataSeries = this.m_owner as SampleDataSeries;
+						SampleDataSeries sampleDataSeries = this.m_Parent as SampleDataSeries;
 						minIndex = sampleDataSeries.GetSampleIndex(m_markerLastDragCoordinates.m_X);
 						// GetSampleIndex is rounded to the nearer of the two neighbouring samples.
 						// For example, samples at 0 and 1 with a drag X of 0.7 give index 1. The
@@ -788,7 +788,7 @@ namespace ElvaRo.WPF.Charting.EventMarkers
 			else
 			{
 				x = (int)this.m_axisX.ValueToCoordInternal(m_dXValue, false, null);
-				y = (int)this.m_axisY.ValueToCoordInternal(m_dYValue);
+				y = (int)this.m_axisY.ValueToCoord(m_dYValue);
 			}
 		}
 
@@ -809,9 +809,9 @@ namespace ElvaRo.WPF.Charting.EventMarkers
 				// the drag coordinates keep their previous value.
 				if (m_axisX == null || m_axisY == null)
 				{
-					if (this.m_owner is SeriesBaseXY)
+					if (this.m_Parent is SeriesBaseXY)
 					{
-						SeriesBaseXY series = this.m_owner as SeriesBaseXY;
+						SeriesBaseXY series = this.m_Parent as SeriesBaseXY;
 						axisX = m_axisX = series.m_axisX;
 						axisY = m_axisY = series.m_axisY;
 						if (axisX == null)
@@ -844,7 +844,7 @@ namespace ElvaRo.WPF.Charting.EventMarkers
 							markerPositionY = (int)((float)m_view.DrawingHeight - m_view.m_viewXY.m_iMarginBottom);
 						}
 					}
-					axisY.CoordToValueInternal((float)markerPositionY, out valueY);
+					axisY.CoordToValueNonDPI((float)markerPositionY, out valueY);
 					m_markerLastDragCoordinates = new PointDouble2D(valueX, valueY);
 				}
 			}
@@ -856,7 +856,7 @@ namespace ElvaRo.WPF.Charting.EventMarkers
 		/// <returns></returns>
 		public SeriesBaseXY GetOwnerSeries()
 		{
-			return (SeriesBaseXY)this.m_owner;
+			return (SeriesBaseXY)this.m_Parent;
 		}
 
 		internal bool Solve(LightningChart.FindSolveResultDelegate findSolveResultHandler,
@@ -908,21 +908,21 @@ namespace ElvaRo.WPF.Charting.EventMarkers
 			if (this.m_enumHorizPosition == SeriesEventMarkerHorizontalPosition.TrackSeries)
 			{
 				double series2Value = 0;
-				if(this.m_owner is FreeformPointLineSeries)
+				if(this.m_Parent is FreeformPointLineSeries)
 				{
-					findSolveResult = SolvePointIndexOfFreeformLine(aAxisXMin, aAxisXMax, this.m_owner as FreeformPointLineSeries, false);
+					findSolveResult = SolvePointIndexOfFreeformLine(aAxisXMin, aAxisXMax, this.m_Parent as FreeformPointLineSeries, false);
 				}
-				else if (this.m_owner is LiteFreeformLineSeries)
+				else if (this.m_Parent is LiteFreeformLineSeries)
 				{
-					findSolveResult = SolvePointIndexOfLiteFreeformLine(aAxisXMin, aAxisXMax, this.m_owner as LiteFreeformLineSeries, false);
+					findSolveResult = SolvePointIndexOfLiteFreeformLine(aAxisXMin, aAxisXMax, this.m_Parent as LiteFreeformLineSeries, false);
 				}
 				else
 				{
 					int series2Index = 0;
 					findSolveResult = new LineSeriesCoordinateSolveResult();
-					if (this.m_owner is IDataReader)
+					if (this.m_Parent is IDataReader)
 					{
-						var pointLineSeries = this.m_owner as IDataReader;
+						var pointLineSeries = this.m_Parent as IDataReader;
 						if(pointLineSeries is SampleDataSeries)
 						{
 							var sampleDataSeries = pointLineSeries as SampleDataSeries;
@@ -944,7 +944,7 @@ namespace ElvaRo.WPF.Charting.EventMarkers
 						if (0 <= series2Index)
 						{
 							series2Value = pointLineSeries.Series2Data(series2Index);
-							findSolveResult.CoordTop = findSolveResult.CoordBottom = this.m_axisY.ValueToCoordInternal(pointLineSeries.Series3Data(series2Index));
+							findSolveResult.CoordTop = findSolveResult.CoordBottom = this.m_axisY.ValueToCoord(pointLineSeries.Series3Data(series2Index));
 						}
 						else
 						{
@@ -981,9 +981,9 @@ namespace ElvaRo.WPF.Charting.EventMarkers
 						// cannot drift off the series between frames.
 						if (this.m_bDragMarker)
 						{
-							if (this.m_owner is FreeformPointLineSeries)
+							if (this.m_Parent is FreeformPointLineSeries)
 							{
-								var freeformLine = this.m_owner as FreeformPointLineSeries;
+								var freeformLine = this.m_Parent as FreeformPointLineSeries;
 								if (freeformLine.m_pointsType == PointsType.XYValues)
 								{
 									m_markerLastDragCoordinates.m_X = freeformLine.m_aPoints[findSolveResult.MinIndex].X;
@@ -1134,10 +1134,10 @@ namespace ElvaRo.WPF.Charting.EventMarkers
 					}
 					break;
 				case SeriesEventMarkerVerticalPosition.AtYValue:
-					aCoordTop = this.m_axisY.ValueToCoordInternal(m_dYValue);
+					aCoordTop = this.m_axisY.ValueToCoord(m_dYValue);
 					break;
 				case SeriesEventMarkerVerticalPosition.ZeroLevel:
-					aCoordTop = this.m_axisY.ValueToCoordInternal(0);
+					aCoordTop = this.m_axisY.ValueToCoord(0);
 					break;
 				case SeriesEventMarkerVerticalPosition.YAxisTop:
 					aCoordTop = als2Top;
@@ -1161,7 +1161,7 @@ namespace ElvaRo.WPF.Charting.EventMarkers
 				// coordinates rather than from the tracked point.
 				if (((isTrackable == false && !(load is FreeformPointLineSeries)) || this.m_enumVertPosition == SeriesEventMarkerVerticalPosition.AtYValue))
 				{
-					aCoordTop = this.m_axisY.ValueToCoordInternal(m_markerLastDragCoordinates.m_Y);
+					aCoordTop = this.m_axisY.ValueToCoord(m_markerLastDragCoordinates.m_Y);
 				}
 			}
 			else
@@ -1171,7 +1171,7 @@ namespace ElvaRo.WPF.Charting.EventMarkers
 				double _x;
 				axisX.CoordToValuePx((int)aXCoord, out _x, m_bClipInsideGraph);
 				double _y;
-				this.m_axisY.CoordToValueInternal(aCoordTop, out _y);
+				this.m_axisY.CoordToValueNonDPI(aCoordTop, out _y);
 				m_markerLastDragCoordinates = new PointDouble2D(_x, _y);
 			}
 
@@ -1218,7 +1218,7 @@ namespace ElvaRo.WPF.Charting.EventMarkers
 				// TrackSeries is rejected for owners that are neither trackable nor freeform, and
 				// an information error is reported. Without a view the value is silently not
 				// applied.
-				if (m_owner != null && !(this.m_owner is ITrackable) && !(this.m_owner is FreeformPointLineSeries) && value == SeriesEventMarkerVerticalPosition.TrackSeries)
+				if (m_Parent != null && !(this.m_Parent is ITrackable) && !(this.m_Parent is FreeformPointLineSeries) && value == SeriesEventMarkerVerticalPosition.TrackSeries)
 				{
 					if (this.m_view != null)
 					{

@@ -21,6 +21,9 @@ namespace ElvaRo.WPF.Charting.EventMarkers
     [Description("Polar axis event marker class.")]
     public class SmithEventMarker : RoundEventMarkerBase
     {
+        // The Smith axis that the marker is placed on; the constructor and the view switch set it.
+        internal ElvaRo.WPF.Charting.Axes.AxisSmith m_axis;
+
         #region Cosntructors, Destructor, Dispose
         /// <summary>
         /// Constructor.
@@ -93,8 +96,8 @@ namespace ElvaRo.WPF.Charting.EventMarkers
         {
             // The marker is only removed from the Smith view's list after it has been flagged as
             // discarded, and only when the owner, the chart and the list all exist.
-            if (m_bDiscarded && m_owner != null && m_owner.Chart != null && m_owner.Chart.m_viewSmith.m_listEventMarkers != null)
-                m_owner.Chart.m_viewSmith.m_listEventMarkers.Remove((SmithEventMarker)node);
+            if (m_bDiscarded && m_Parent != null && m_Parent.Chart != null && m_Parent.Chart.m_viewSmith.m_listEventMarkers != null)
+                m_Parent.Chart.m_viewSmith.m_listEventMarkers.Remove((SmithEventMarker)node);
         }
         #endregion
 

@@ -11,13 +11,13 @@ namespace ElvaRo.WPF.Charting.Maps
 		/// <summary>
 		/// Line style.
 		/// </summary>
-		internal ElvaRo.WPF.Charting.Maps.LineStyle m_lineStyle;
+		internal ElvaRo.WPF.Charting.LineStyle m_lineStyle;
 
 		/// <summary>
 		/// Line style.
 		/// </summary>
 		[System.ComponentModel.Description("Line style.")]
-		public ElvaRo.WPF.Charting.Maps.LineStyle LineStyle
+		public ElvaRo.WPF.Charting.LineStyle LineStyle
 		{
 			get
 			{
@@ -112,7 +112,7 @@ namespace ElvaRo.WPF.Charting.Maps
 			this.rboll = true;
 		}
 
-		private void SetLineStyle(ElvaRo.WPF.Charting.Maps.LineStyle lineStyle)
+		private void SetLineStyle(ElvaRo.WPF.Charting.LineStyle lineStyle)
 		{
 			this.m_lineStyle = lineStyle;
 			// Assigning null does not clear the style: a new default style is created instead.
@@ -128,7 +128,7 @@ namespace ElvaRo.WPF.Charting.Maps
 
 		private void CreateLineStyle()
 		{
-			this.m_lineStyle = new ElvaRo.WPF.Charting.Maps.LineStyle((ElvaRo.WPF.Charting.Maps.IChartNode) this);
+			this.m_lineStyle = new ElvaRo.WPF.Charting.LineStyle((ElvaRo.WPF.Charting.Maps.IChartNode) this);
 		}
 
 		internal unsafe void rbolm(System.IO.BinaryReader reader)
@@ -271,7 +271,7 @@ namespace ElvaRo.WPF.Charting.Maps
 			// before the owner is set.
 			if (this.m_lineStyle == null)
 			{
-				this.m_lineStyle = new ElvaRo.WPF.Charting.Maps.LineStyle((ElvaRo.WPF.Charting.Maps.IChartNode) this);
+				this.m_lineStyle = new ElvaRo.WPF.Charting.LineStyle((ElvaRo.WPF.Charting.Maps.IChartNode) this);
 			}
 
 			bChanged = bChanged | this.m_lineStyle.SetNewParent(this);

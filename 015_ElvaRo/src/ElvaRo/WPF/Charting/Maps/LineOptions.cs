@@ -11,7 +11,7 @@ namespace ElvaRo.WPF.Charting.Maps
 		/// <summary>
 		/// Line style.
 		/// </summary>
-		internal ElvaRo.WPF.Charting.Maps.LineStyle m_lineStyle;
+		internal ElvaRo.WPF.Charting.LineStyle m_lineStyle;
 
 		/// <summary>
 		/// Label style.
@@ -22,7 +22,7 @@ namespace ElvaRo.WPF.Charting.Maps
 		/// Line style.
 		/// </summary>
 		[System.ComponentModel.Description("Line style.")]
-		public ElvaRo.WPF.Charting.Maps.LineStyle LineStyle
+		public ElvaRo.WPF.Charting.LineStyle LineStyle
 		{
 			get
 			{
@@ -109,7 +109,7 @@ namespace ElvaRo.WPF.Charting.Maps
 			this.CreateLabelStyle();
 		}
 
-		private void SetLineStyle(ElvaRo.WPF.Charting.Maps.LineStyle lineStyle)
+		private void SetLineStyle(ElvaRo.WPF.Charting.LineStyle lineStyle)
 		{
 			this.m_lineStyle = lineStyle;
 			if (this.m_lineStyle != null)
@@ -137,7 +137,7 @@ namespace ElvaRo.WPF.Charting.Maps
 
 		private void CreateLineStyle()
 		{
-			this.m_lineStyle = new ElvaRo.WPF.Charting.Maps.LineStyle((ElvaRo.WPF.Charting.Maps.IChartNode) this);
+			this.m_lineStyle = new ElvaRo.WPF.Charting.LineStyle((ElvaRo.WPF.Charting.Maps.IChartNode) this);
 		}
 
 		private void CreateLabelStyle()
@@ -159,7 +159,7 @@ namespace ElvaRo.WPF.Charting.Maps
 			bool bChg = base.SetNewParent(owner);
 			if (this.m_lineStyle == null)
 			{
-				this.m_lineStyle = new ElvaRo.WPF.Charting.Maps.LineStyle((ElvaRo.WPF.Charting.Maps.IChartNode) this);
+				this.m_lineStyle = new ElvaRo.WPF.Charting.LineStyle((ElvaRo.WPF.Charting.Maps.IChartNode) this);
 			}
 
 			if (this.m_itemNameTextStyle == null)

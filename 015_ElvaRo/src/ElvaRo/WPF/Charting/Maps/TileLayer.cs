@@ -741,7 +741,7 @@ namespace ElvaRo.WPF.Charting.Maps
                         {
                             // Textures can only be freed while m_map is still set; m_map is
                             // cleared after this block.
-                            InternalChartTools.FreeTexture(m_map.OwnerView.Chart, ref i);
+                            InternalChartTools.FreeTexture(m_map.m_ownerView.Chart, ref i);
                         }
                         m_texturesToFree.RemoveAt(0);
                     }
@@ -859,7 +859,7 @@ namespace ElvaRo.WPF.Charting.Maps
                 int i = m_texturesToFree[0];
                 if (0 <= i)
                 {
-                    InternalChartTools.FreeTexture(m_map.OwnerView.Chart, ref i);
+                    InternalChartTools.FreeTexture(m_map.m_ownerView.Chart, ref i);
                 }
                 m_texturesToFree.RemoveAt(0);
             }
@@ -1446,11 +1446,11 @@ namespace ElvaRo.WPF.Charting.Maps
         /// </summary>
         private void StopDrawTimer()
         {
-            if (this.m_map == null || this.m_map.Chart == null || this.m_drawTimer == null)
+            if (this.m_map == null || this.m_map.m_Chart == null || this.m_drawTimer == null)
                 return;
-            if (!this.m_map.Chart.Dispatcher.CheckAccess())
+            if (!this.m_map.m_Chart.Dispatcher.CheckAccess())
             {
-                this.m_map.Chart.Dispatcher.BeginInvoke(new Action(OnStopDrawTimer));
+                this.m_map.m_Chart.Dispatcher.BeginInvoke(new Action(OnStopDrawTimer));
             }
             else
             {
@@ -1477,11 +1477,11 @@ namespace ElvaRo.WPF.Charting.Maps
                     this.m_drawTimer.Interval = new System.TimeSpan(0, 0, 0, 0, requestTimerPeriod);
                 }
             }
-            if (this.m_map == null || this.m_map.OwnerView == null || this.m_map.OwnerView.Chart == null)
+            if (this.m_map == null || this.m_map.m_ownerView == null || this.m_map.m_ownerView.Chart == null)
                 return;
-            if (!this.m_map.Chart.Dispatcher.CheckAccess())
+            if (!this.m_map.m_Chart.Dispatcher.CheckAccess())
             {
-                this.m_map.Chart.Dispatcher.BeginInvoke(new System.Windows.Forms.MethodInvoker(OnStartDrawTimer));
+                this.m_map.m_Chart.Dispatcher.BeginInvoke(new System.Windows.Forms.MethodInvoker(OnStartDrawTimer));
             }
             else
             {
@@ -1569,7 +1569,7 @@ namespace ElvaRo.WPF.Charting.Maps
 
                 // A Cancelled state is consumed here and turned back to Idle, so only one draw is
                 // skipped.
-                if (!m_bVisible || m_map == null || m_map.OwnerView == null || m_map.OwnerView.Chart == null || m_iTilesX <= 0 || m_iTilesY <= 0 || m_fetchState == FetchState.Cancelled)
+                if (!m_bVisible || m_map == null || m_map.m_ownerView == null || m_map.m_ownerView.Chart == null || m_iTilesX <= 0 || m_iTilesY <= 0 || m_fetchState == FetchState.Cancelled)
                 {
                     lock (m_stateLock)
                     {
@@ -1582,13 +1582,13 @@ namespace ElvaRo.WPF.Charting.Maps
                 }
                 // The axis conversions and the render device calls need the chart's UI thread, so
                 // calls from any other thread draw nothing.
-                if (!m_map.Chart.Dispatcher.CheckAccess())
+                if (!m_map.m_Chart.Dispatcher.CheckAccess())
                 {
                     return;
                 }
 
                 RectangleRD rd = new RectangleRD();
-                LightningChart chart = m_map.OwnerView.Chart;
+                LightningChart chart = m_map.m_ownerView.Chart;
                 int tileZoomLevel = m_iZoomLevel;
                 LayerType layerType = m_layerType;
 
@@ -2189,11 +2189,11 @@ namespace ElvaRo.WPF.Charting.Maps
 
             this.m_iActiveFetcherCount = this.m_iFetcherCount;
 
-            if (m_map != null && m_map.OwnerNode != null && InternalChartTools.IsChartAlive(m_map.OwnerView.Chart, false))
+            if (m_map != null && m_map.OwnerNode != null && InternalChartTools.IsChartAlive(m_map.m_ownerView.Chart, false))
             {
-                lock (m_map.OwnerView.Chart.StateLock)
+                lock (m_map.m_ownerView.Chart.StateLock)
                 {
-                    if (m_map.OwnerView.Chart.State == LightningChart.ChartState.Disposing)
+                    if (m_map.m_ownerView.Chart.State == LightningChart.ChartState.Disposing)
                     {
                         lock (this.m_oIsInCPC)
                         {
@@ -2203,11 +2203,11 @@ namespace ElvaRo.WPF.Charting.Maps
                     }
                 }
 
-                if (!m_map.Chart.Dispatcher.CheckAccess())
+                if (!m_map.m_Chart.Dispatcher.CheckAccess())
                 {
                     // The map is notified on the chart's UI thread. m_map is checked again inside
                     // the callback because Dispose may have cleared it before the callback runs.
-                    m_map.Chart.Dispatcher.BeginInvoke(new System.Action(() =>
+                    m_map.m_Chart.Dispatcher.BeginInvoke(new System.Action(() =>
                     {
                         if (m_map != null)
                         {

@@ -204,7 +204,7 @@ namespace ElvaRo.WPF.Charting.Nags
             // receives the shared font already on the text style.
             _label.m_textStyle.m_fontRef = _label.m_textStyle.m_font.ToPlatFont();
 
-            RectangleRD measBounds = chart.m_measureString.Invoke(_label.m_strText, _label.m_textStyle.m_font);
+            RectangleRD measBounds = chart.rbjbe.Invoke(_label.m_strText, _label.m_textStyle.m_font);
             // The measured size is assigned through the Size property instead of m_size directly.
             _label.Size = new SizeDoubleXY((double)measBounds.Width, (double)measBounds.Height);
             

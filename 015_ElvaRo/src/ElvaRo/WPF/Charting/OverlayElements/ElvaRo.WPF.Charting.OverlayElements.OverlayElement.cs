@@ -55,7 +55,7 @@ namespace ElvaRo.WPF.Charting.OverlayElements
 			m_fill = new Fill(this);
 			m_fill.m_enumStyle = RectFillStyle.ColorOnly;
 			ChartTools.SetColorAndUpdateColorWPF(ref m_fill.m_color, ElvaRo.RenderingDefinitions.ColorRD.FromArgb(150, ElvaRo.RenderingDefinitions.ColorRD.White), ref m_fill.m_colorUI);
-			ChartTools.SetColorAndUpdateColorWPF(ref m_fill.rbive, ElvaRo.RenderingDefinitions.ColorRD.FromArgb(150, ElvaRo.RenderingDefinitions.ColorRD.Orange), ref m_fill.m_colorGradientUI);
+			ChartTools.SetColorAndUpdateColorWPF(ref m_fill.m_colorGradient, ElvaRo.RenderingDefinitions.ColorRD.FromArgb(150, ElvaRo.RenderingDefinitions.ColorRD.Orange), ref m_fill.m_colorGradientUI);
 			m_fill.m_dGradientDirection = 270.0;
 			if (m_border != null)
 			{
@@ -335,7 +335,7 @@ namespace ElvaRo.WPF.Charting.OverlayElements
 				this.m_fill.rbivg();
 				if (this.m_fill.m_bitmapFill != null)
 				{
-					this.m_fill.m_bitmapFill.rbhtj();
+					this.m_fill.m_bitmapFill.DisposeTexture();
 				}
 			}
 		}

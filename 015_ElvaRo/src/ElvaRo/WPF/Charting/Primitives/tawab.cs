@@ -35,7 +35,7 @@ namespace ElvaRo.WPF.Charting.Primitives
         /// Point and colour lists are copied into fresh lists, and the pen, brush and image are
         /// cloned, so disposing the clone leaves this shape's GDI+ objects untouched.
         /// </summary>
-        public override global::ElvaRo.RenderingEngine.DrawData rbfnn()
+        public override global::ElvaRo.RenderingEngine.DrawData Copy()
         {
             var cloneShape = new tawab(this.rbhkk);
             cloneShape.rbhkh.AddRange(this.rbhkh);

@@ -51,7 +51,7 @@ namespace ElvaRo.WPF.Charting.Series3D
 		#endregion
 
 		#region Protected
-		internal override ColorRD GetSeriesColor()
+		internal override ColorRD GetDefaultColor()
 		{
 			return m_title.m_color;
 		}
@@ -335,7 +335,7 @@ namespace ElvaRo.WPF.Charting.Series3D
 			// Invalidating happens outside the lock.
 			if (invalidateChart)
 			{
-				Invalidate(this, this, 0, "");
+				OnPropertyChanged(this, this, 0, "");
 			}
 			return m_iActualPointCount;
 		}
@@ -938,7 +938,7 @@ namespace ElvaRo.WPF.Charting.Series3D
                 m_dTotal = 0;
                 m_bMinMaxCalculated = false;
             }
-            Invalidate(this, this, 0, "");
+            OnPropertyChanged(this, this, 0, "");
         }
         #endregion
 
@@ -1047,7 +1047,7 @@ namespace ElvaRo.WPF.Charting.Series3D
 		/// Gets series title.
 		/// </summary>
 		/// <returns></returns>
-		internal override string GetSeriesTitle()
+		internal override string GetDescriptionText()
 		{
 			if (m_title == null)
 			{
@@ -1061,7 +1061,7 @@ namespace ElvaRo.WPF.Charting.Series3D
 		/// Gets series color.
 		/// </summary>
 		/// <returns></returns>
-		internal override ColorRD GetSeriesColorUI()
+		internal override ColorRD GetHighlightColor()
 		{
 			// No color while the data cursor has no bar under it.
 			if (0 > m_iDataCursorBarIndex)
@@ -1297,7 +1297,7 @@ namespace ElvaRo.WPF.Charting.Series3D
                 // nulls.
                 this.m_iActualPointCount = (value != null) ? value.Length : 0;
                 this.FreeDrawData();
-                this.Invalidate(this, this, 0, "");
+                this.OnPropertyChanged(this, this, 0, "");
             }
         }
 
@@ -1326,7 +1326,7 @@ namespace ElvaRo.WPF.Charting.Series3D
 			set
 			{
 				this.SetValueLabelStyle(value);
-				this.Invalidate(this, this, 0, "");
+				this.OnPropertyChanged(this, this, 0, "");
 			}
 		}
 
@@ -1343,7 +1343,7 @@ namespace ElvaRo.WPF.Charting.Series3D
 			set
 			{
 				this.SetTitle(value);
-				this.Invalidate(this, this, 0, "");
+				this.OnPropertyChanged(this, this, 0, "");
 			}
 		}
 
@@ -1361,7 +1361,7 @@ namespace ElvaRo.WPF.Charting.Series3D
 			{
 				this.m_dBaseLevel = value;
 				this.FreeDrawData();
-				this.Invalidate(this, this, 0, "");
+				this.OnPropertyChanged(this, this, 0, "");
 			}
 		}
 
@@ -1379,7 +1379,7 @@ namespace ElvaRo.WPF.Charting.Series3D
 			{
 				this.m_shape = value;
 				this.FreeDrawData();
-				this.Invalidate(this, this, 0, "");
+				this.OnPropertyChanged(this, this, 0, "");
 			}
 		}
 
@@ -1398,7 +1398,7 @@ namespace ElvaRo.WPF.Charting.Series3D
 				// Zero or negative widths become 1.
 				m_dBarWidth = (value > 0) ? value : 1;
 				this.FreeDrawData();
-				this.Invalidate(this, this, 0, "");
+				this.OnPropertyChanged(this, this, 0, "");
 			}
 		}
 
@@ -1416,7 +1416,7 @@ namespace ElvaRo.WPF.Charting.Series3D
 			{
 				this.m_dBarDepth = (value > 0) ? value : 1;
 				this.FreeDrawData();
-				this.Invalidate(this, this, 0, "");
+				this.OnPropertyChanged(this, this, 0, "");
 			}
 		}
 
@@ -1447,7 +1447,7 @@ namespace ElvaRo.WPF.Charting.Series3D
 				}
 
 				FreeDrawData();
-				this.Invalidate(this, this, 0, "");
+				this.OnPropertyChanged(this, this, 0, "");
 			}
 		}
 
@@ -1467,7 +1467,7 @@ namespace ElvaRo.WPF.Charting.Series3D
 				m_iDetailLevel = (value > 4) ? value : 4;
 
 				FreeDrawData();
-				this.Invalidate(this, this, 0, "");
+				this.OnPropertyChanged(this, this, 0, "");
 			}
 		}
 		#endregion

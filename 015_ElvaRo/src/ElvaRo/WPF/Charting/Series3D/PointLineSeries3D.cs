@@ -511,7 +511,7 @@ namespace ElvaRo.WPF.Charting.Series3D
             }
         }
 
-        internal override ColorRD GetTitleColor()
+        internal override ColorRD GetDefaultColor()
         {
             return m_title.m_color;
         }
@@ -863,17 +863,17 @@ namespace ElvaRo.WPF.Charting.Series3D
 
         internal PointDouble3D GetPointByIdx(ref int index)
         {
-            PointDouble3D p = GetPointByIndex(index);
+            PointDouble3D p = GetPoint(index);
             if (DataBreakingIsActive())
             {
                 // Skips every point that marks a break: a NaN coordinate, or any coordinate equal
                 // to the break value, depending on m_bUseNaNstead. The caller's index is advanced
-                // past them, so it can end at GetPointCount(). At that index GetPointByIndex
+                // past them, so it can end at GetPointCount(). At that index GetPoint
                 // returns a NaN point.
                 while (index < GetPointCount() && ((m_dataBreaking.m_bUseNaNstead && (double.IsNaN(p.X) || double.IsNaN(p.Y) || double.IsNaN(p.Z))) ||
                     (m_dataBreaking.m_bUseNaNstead == false && (p.X == m_dataBreaking.m_dValue || p.Y == m_dataBreaking.m_dValue || p.Z == m_dataBreaking.m_dValue))))
                 {
-                    p = GetPointByIndex(++index);
+                    p = GetPoint(++index);
                 }
             }
             return p;
@@ -885,7 +885,7 @@ namespace ElvaRo.WPF.Charting.Series3D
             {
                 return;
             }
-            if (m_x_axis == null || m_y_axis == null || m_z_axis == null)
+            if (m_axisX == null || m_axisY == null || m_axisZ == null)
             {
                 PrepareAxisInternal();
             }
@@ -1097,7 +1097,7 @@ namespace ElvaRo.WPF.Charting.Series3D
                         lineVertices = new Vector3[pointsBufferLength * 2];
                         int vertexCounter = 0;
                         m_ptsColorForLineDrawing = new ColorRD[pointsBufferLength * 2];
-                        ColorRD matColor = ChartHelpers.ToColorRD(m_material.DiffuseColor);
+                        ColorRD matColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(m_material.DiffuseColor);
                         for (int bufferIndex = 0; bufferIndex < pointsBufferLength-1; ++bufferIndex)
                         {
                             // A segment is kept only between consecutive data indexes, or from the
@@ -1112,7 +1112,7 @@ namespace ElvaRo.WPF.Charting.Series3D
                                 lineVertices[vertexCounter].Z = m_closePointBufferForGetClosest[bufferIndex].Z;
                                 if (m_pointsType == PointsType3D.Points)
                                 {
-                                    m_ptsColorForLineDrawing[vertexCounter] = ChartHelpers.ToColorRD(m_points[m_closePointBufferForGetClosest[bufferIndex].Index].Color);
+                                    m_ptsColorForLineDrawing[vertexCounter] = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(m_points[m_closePointBufferForGetClosest[bufferIndex].Index].Color);
                                 }
                                 else
                                 {
@@ -1125,7 +1125,7 @@ namespace ElvaRo.WPF.Charting.Series3D
                                 lineVertices[vertexCounter].Z = m_closePointBufferForGetClosest[bufferIndex + 1].Z;
                                 if (m_pointsType == PointsType3D.Points)
                                 {
-                                    m_ptsColorForLineDrawing[vertexCounter] = ChartHelpers.ToColorRD(m_points[m_closePointBufferForGetClosest[bufferIndex + 1].Index].Color);
+                                    m_ptsColorForLineDrawing[vertexCounter] = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(m_points[m_closePointBufferForGetClosest[bufferIndex + 1].Index].Color);
                                 }
                                 else
                                 {
@@ -1156,7 +1156,7 @@ namespace ElvaRo.WPF.Charting.Series3D
                             lineVertices[bufferIndex].Z = m_closePointBufferForGetClosest[bufferIndex].Z;
                             if (m_pointsType == PointsType3D.Points)
                             {
-                                m_ptsColorForLineDrawing[bufferIndex] = ChartHelpers.ToColorRD(m_points[m_closePointBufferForGetClosest[bufferIndex].Index].Color);
+                                m_ptsColorForLineDrawing[bufferIndex] = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(m_points[m_closePointBufferForGetClosest[bufferIndex].Index].Color);
                             }
                             else
                             {
@@ -1396,7 +1396,7 @@ namespace ElvaRo.WPF.Charting.Series3D
             }
 
 
-            if (m_x_axis == null || m_y_axis == null || m_z_axis == null)
+            if (m_axisX == null || m_axisY == null || m_axisZ == null)
             {
                 PrepareAxisInternal();
             }
@@ -1742,7 +1742,7 @@ namespace ElvaRo.WPF.Charting.Series3D
 				// A point is skipped only when all three coordinates are double.MinValue.
 				if (pt.X != double.MinValue || pt.Y != double.MinValue || pt.Z != double.MinValue)
 				{
-					arr.Add(new Vector3(m_x_axis.ValueTo3DWorldCoord(pt.X), m_y_axis.ValueTo3DWorldCoord(pt.Y), m_z_axis.ValueTo3DWorldCoord(pt.Z)));
+					arr.Add(new Vector3(m_axisX.ValueTo3DWorldCoord(pt.X), m_axisY.ValueTo3DWorldCoord(pt.Y), m_axisZ.ValueTo3DWorldCoord(pt.Z)));
 				}
 				// GetPointByIdx may already have moved i past break points, so this increment
 				// steps beyond the point just returned.
@@ -1859,7 +1859,7 @@ namespace ElvaRo.WPF.Charting.Series3D
 			return 1;
 		}
 
-		internal override string GetTitleText()
+		internal override string GetDescriptionText()
 		{
 			if (m_title == null)
 			{
@@ -1868,7 +1868,7 @@ namespace ElvaRo.WPF.Charting.Series3D
 			return m_title.m_strTitleText;
 		}
 
-		internal override ColorRD GetDataCursorColor()
+		internal override ColorRD GetHighlightColor()
 		{
 			// While the cursor follows the line, or points are hidden, the cursor takes the line
 			// colour. Otherwise it takes the colour of the tracked point.
@@ -1889,13 +1889,13 @@ namespace ElvaRo.WPF.Charting.Series3D
 				default:
 					if (m_bIndividualPointColors && m_points != null && 0 <= m_trackedPointIndex)
 					{
-						return ChartHelpers.ToColorRD(m_points[m_trackedPointIndex].Color);
+						return ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(m_points[m_trackedPointIndex].Color);
 					}
 					break;
 			}
 			if (m_pointStyle.m_shapeType != ShapeType.Shape2D)
 			{
-				return ChartHelpers.ToColorRD(m_material.m_diffuseColorUI);
+				return ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(m_material.m_diffuseColorUI);
 			}
 			return m_pointStyle.m_shape2D.m_color1;
 		}
@@ -1933,7 +1933,7 @@ namespace ElvaRo.WPF.Charting.Series3D
 				if (0 <= nearestDataIndex)
 				{
 					m_trackedPointIndex = nearestDataIndex;
-					result = GetPointByIndex(m_trackedPointIndex);
+					result = GetPoint(m_trackedPointIndex);
 				}
 				m_isCursorOverLine = false;
 				return result;
@@ -1999,7 +1999,7 @@ namespace ElvaRo.WPF.Charting.Series3D
 							if (distance == 0f && !isOnLine)
 							{
 								m_trackedPointIndex++;
-								return GetPointByIndex(next.Index);
+								return GetPoint(next.Index);
 							}
 						}
 					}
@@ -2020,7 +2020,7 @@ namespace ElvaRo.WPF.Charting.Series3D
 									m_trackedPointIndex = previousIndex;
 									if (!isOnLine)
 									{
-										return GetPointByIndex(current.Index);
+										return GetPoint(current.Index);
 									}
 								}
 							}
@@ -2092,7 +2092,7 @@ namespace ElvaRo.WPF.Charting.Series3D
 
 				if (distance < float.MaxValue && 0 <= nearestIndex)
 				{
-					PointDouble3D nearestPoint = GetPointByIndex(nearestIndex);
+					PointDouble3D nearestPoint = GetPoint(nearestIndex);
 					m_isCursorOverLine = isOnLine;
 					if (!isOnLine)
 					{
@@ -2105,7 +2105,7 @@ namespace ElvaRo.WPF.Charting.Series3D
 					}
 					// cursor is on the line: solve the exact point between the segment end points
 					nearestIndex++;
-					PointDouble3D nextPoint = GetPointByIndex(nearestIndex);
+					PointDouble3D nextPoint = GetPoint(nearestIndex);
 					SeriesPoint3D[] segmentPoints = new SeriesPoint3D[] { new SeriesPoint3D(nearestPoint.X, nearestPoint.Y, nearestPoint.Z), new SeriesPoint3D(nextPoint.X, nextPoint.Y, nextPoint.Z) };
 					CoordXYZ[] worldCoords = view.ConvertSeriesPointsTo3DWorldCoords(this, segmentPoints);
 					PointFloat3D hitPoint;
@@ -2158,7 +2158,7 @@ namespace ElvaRo.WPF.Charting.Series3D
                             // A colour that cannot be parsed throws. The catch below turns that
                             // into a failed load.
                             int colorARGB = Int32.Parse(str[3]);
-                            pt.Color = ChartHelpers.ToColor(ColorRD.FromArgb(colorARGB));
+                            pt.Color = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(ColorRD.FromArgb(colorARGB));
                         }
                         if (typeLength > 4)
                         {

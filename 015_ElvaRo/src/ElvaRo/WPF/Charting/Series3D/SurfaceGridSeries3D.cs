@@ -783,7 +783,7 @@ namespace ElvaRo.WPF.Charting.Series3D
 
 
 		#endregion
-		internal override string GetTitle()
+		internal override string GetDescriptionText()
 		{
 			if (m_title == null)
 				return "";

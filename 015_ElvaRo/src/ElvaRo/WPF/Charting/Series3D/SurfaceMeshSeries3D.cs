@@ -285,7 +285,7 @@ namespace ElvaRo.WPF.Charting.Series3D
 		#endregion
 		#region Overridden
 
-        internal override string GetTitle()
+        internal override string GetDescriptionText()
         {
             if (m_title == null)
                 return "";

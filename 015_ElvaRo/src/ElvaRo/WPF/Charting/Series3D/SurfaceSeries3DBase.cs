@@ -267,14 +267,6 @@ namespace ElvaRo.WPF.Charting.Series3D
         internal virtual bool usesPaletteForContourLinesNonFast() { return false; }
 
         /// <summary>
-        /// Title text.
-        /// </summary>
-        internal virtual string GetTitle()
-        {
-            return m_title == null ? "" : m_title.m_strTitleText;
-        }
-
-        /// <summary>
         /// Coordinates and values of the four corners of the cell at (column, row); each surface
         /// type supplies its own.
         /// </summary>

@@ -107,13 +107,13 @@ namespace ElvaRo.WPF.Charting.Series3D
 
         internal override void rbriy(ChartNode node)
         {
-            if (this.rbfhb && this.rbiko != null && this.rbiko.Chart != null)
+            if (this.rbfhb && this.m_Parent != null && this.m_Parent.Chart != null)
             {
-                if (this.rbiko.Chart.m_view3D.m_listWaterfallSeries3D != null)
+                if (this.m_Parent.Chart.m_view3D.m_listWaterfallSeries3D != null)
                 {
                     // Unregisters this series from the view's waterfall list when the series is
                     // detached.
-                    this.rbiko.Chart.m_view3D.m_listWaterfallSeries3D.Remove((WaterfallSeries3D)node);
+                    this.m_Parent.Chart.m_view3D.m_listWaterfallSeries3D.Remove((WaterfallSeries3D)node);
                 }
             }
         }
@@ -143,7 +143,7 @@ namespace ElvaRo.WPF.Charting.Series3D
             // an earlier data set.
             this.DisposeStaticBuffers(true, true, true);
 
-            if (rbemg == null)
+            if (m_Chart == null)
                 return;
 
             // The base helpers are rebuilt from the owning view only when one of the three is
@@ -174,7 +174,7 @@ namespace ElvaRo.WPF.Charting.Series3D
 
             // The owner is cast with "as"; if it is not a View3D, me is null and the next call
             // throws.
-            Views.View3D.View3D me = this.rbiko as Views.View3D.View3D;
+            Views.View3D.View3D me = this.m_Parent as Views.View3D.View3D;
 
             // Points are converted with their real Y, keeping the colour values the renderer
             // needs.
@@ -234,7 +234,7 @@ namespace ElvaRo.WPF.Charting.Series3D
         /// <summary>
         /// Returns title object text content.
         /// </summary>
-        internal override string GetTitle()
+        internal override string GetDescriptionText()
         {
             if (this.m_title == null)
             {

@@ -1,5 +1,4 @@
 using ElvaRo.RenderingDefinitions;
-using ElvaRo.Common.InternalExtensions;
 using ElvaRo.WPF.Charting.Axes;
 using ElvaRo.WPF.Charting.Views.ViewPolar;
 using System;
@@ -36,7 +35,7 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
 			base.Construct();
 			// Feeds the default render color back through SetFillColor, so that both color fields
 			// agree from construction onward.
-			SetFillColor(m_fillColor.ToPlatColor());
+			SetFillColor(ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_fillColor));
 		}
 		/// <summary>
 		/// Keep m_fillColorUI and m_fillColor in step. Every color change goes through this method.
@@ -59,7 +58,7 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
 		}
 		internal override void rbriy(ChartNode node)
 		{
-			if (rbfhb && m_Parent != null && m_Parent.Chart != null && m_Parent.Chart.m_viewPolar.m_listAreaSeriesPolar != null)
+			if (IsDisposed && m_Parent != null && m_Parent.Chart != null && m_Parent.Chart.m_viewPolar.m_listAreaSeriesPolar != null)
 			{
 				m_Parent.Chart.m_viewPolar.m_listAreaSeriesPolar.Remove((AreaSeriesPolar)node);
 			}

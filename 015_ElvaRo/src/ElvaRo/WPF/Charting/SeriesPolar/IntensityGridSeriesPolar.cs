@@ -102,7 +102,7 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
 		}
 		internal override void rbriy(ChartNode node)
 		{
-			if (rbfhb && m_Parent != null && m_Parent.Chart != null && m_Parent.Chart.m_viewPolar.m_listIntensityGridSeries != null)
+			if (IsDisposed && m_Parent != null && m_Parent.Chart != null && m_Parent.Chart.m_viewPolar.m_listIntensityGridSeries != null)
 			{
 				m_Parent.Chart.m_viewPolar.m_listIntensityGridSeries.Remove((IntensityGridSeriesPolar)node);
 			}
@@ -200,7 +200,7 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
 		[Description("Set subnode owners.")]
 		internal override bool SetNewParent(IChartNodeInt owner)
 		{
-			if (rbfhb)
+			if (IsDisposed)
 			{
 				return false;
 			}

@@ -125,7 +125,7 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
 		}
 		internal override void rbriy(ChartNode node)
 		{
-			if (rbfhb && m_Parent != null && m_Parent.Chart != null && m_Parent.Chart.m_viewPolar.m_listPolarLineSeries != null)
+			if (IsDisposed && m_Parent != null && m_Parent.Chart != null && m_Parent.Chart.m_viewPolar.m_listPolarLineSeries != null)
 			{
 				m_Parent.Chart.m_viewPolar.m_listPolarLineSeries.Remove((PointLineSeriesPolar)node);
 			}

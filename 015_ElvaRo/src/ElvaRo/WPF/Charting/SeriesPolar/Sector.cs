@@ -165,11 +165,11 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
 			m_pointTitle = default(PointFloat);
 			m_legendBoxObject = new LegendBoxObject(this);
 
-			m_title.m_color = RenderingConverter.ToColorRD(m_title.m_colorUI);
-			m_title.m_shadow.m_color = RenderingConverter.ToColorRD(m_title.m_shadow.m_colorUI);
+			m_title.m_color = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(m_title.m_colorUI);
+			m_title.m_shadow.m_color = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(m_title.m_shadow.m_colorUI);
 
-            m_fill.m_color = RenderingConverter.ToColorRD(m_fill.m_colorUI);
-            m_fill.m_colorGradient = RenderingConverter.ToColorRD(m_fill.m_colorGradientUI);
+            m_fill.m_color = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(m_fill.m_colorUI);
+            m_fill.m_colorGradient = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(m_fill.m_colorGradientUI);
 		}
 
 
@@ -240,8 +240,8 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
 		/// </summary>
 		internal override void rbriy(ChartNode node)
 		{
-			if (m_bIsConstructionComplete && m_view != null && m_view.Chart != null && m_view.Chart.m_viewPolar.m_listSectors != null)
-				m_view.Chart.m_viewPolar.m_listSectors.Remove((Sector)node);
+			if (m_bIsConstructionComplete && m_Parent != null && m_Parent.Chart != null && m_Parent.Chart.m_viewPolar.m_listSectors != null)
+				m_Parent.Chart.m_viewPolar.m_listSectors.Remove((Sector)node);
 		}
 
 		/// <summary>
@@ -340,14 +340,14 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
 
 			m_fill = new Fill(this);
 
-            ChartTools.SetColorAndUpdateColorRD(ref m_fill.m_colorUI, RenderingConverter.ToColor(ColorRD.FromArgb(200, 253, 178, 76)), ref m_fill.m_color);
-            ChartTools.SetColorAndUpdateColorRD(ref m_fill.m_colorGradientUI, RenderingConverter.ToColor(ColorRD.FromArgb(150, ColorRD.Gray)), ref m_fill.m_colorGradient);
+            ChartTools.SetColorAndUpdateColorRD(ref m_fill.m_colorUI, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(ColorRD.FromArgb(200, 253, 178, 76)), ref m_fill.m_color);
+            ChartTools.SetColorAndUpdateColorRD(ref m_fill.m_colorGradientUI, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(ColorRD.FromArgb(150, ColorRD.Gray)), ref m_fill.m_colorGradient);
 
 			m_fill.m_enumGradientFillType = GradientFill.Solid;
 		}
 		internal override void OnPropertyChanged(object node, object source, uint eventmask, string strdescription)
 		{
-			if (m_view != null)
+			if (m_Parent != null)
 			{
 				if ((source is PointShapeStyle)||(source is LineStyle)||(source is Fill)||(source is RoundAxisTitle))
 				{
@@ -390,7 +390,7 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
 		[Description("Owner view.")]
 		public ViewPolarBase OwnerView
 		{
-			get { return m_view as ViewPolarBase; }
+			get { return m_Parent as ViewPolarBase; }
 		}
 
 		internal override bool ProcessUserInput(UserInteractiveDeviceEventArgs args,
@@ -684,7 +684,7 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
 			{
 				if (this.m_mouseHighlight == Highlight.Simple)
 				{
-                    colSelectFill = RenderingConverter.ToColorRD(DefaultColors.SelectionGreen);
+                    colSelectFill = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.SelectionGreen);
 				}
 				else if (this.m_mouseHighlight == Highlight.Blink)
 				{
@@ -787,7 +787,7 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
 			// axis actually changes.
 			set
 			{
-				if (m_view != null)
+				if (m_Parent != null)
 				{
 					AxisPolar oldAxis = m_axisPolar;
 					if (value == -1)

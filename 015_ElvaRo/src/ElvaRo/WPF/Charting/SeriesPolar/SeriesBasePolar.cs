@@ -38,7 +38,7 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
 
         /// <summary>
         /// Helper array for pre-calculated PointFloats on the screen corresponding to m_aPoints.
-        /// Created in Method MakeChart and used also by the DataCursor.
+        /// Created in Method UpdateValue and used also by the DataCursor.
         /// </summary>
         internal RenderingDefinitions.PointFloat[] m_PreCalculatedPF = new RenderingDefinitions.PointFloat[0];
 
@@ -140,7 +140,7 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
 
         /// <summary>
         /// This is the hook for per-point line styling. A null return means no custom styling, and
-        /// MakeChart then draws a uniform line.
+        /// UpdateValue then draws a uniform line.
         /// </summary>
         internal virtual int[] MakeCustomLinePointColorAndShaping(ref RenderingDefinitions.PointFloat[] linePoints, bool includeLines, bool includePoints, ref int[] LinePointCustomStyleShape)
         {
@@ -151,7 +151,7 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
         /// Converts the points to screen coordinates and rebuilds the area, line and point
         /// graphics. It also fills m_PreCalculatedPF, which the data cursor reads.
         /// </summary>
-        internal override void MakeChart(double zoomLevel)
+        internal override void UpdateValue(double zoomLevel)
         {
             // Without an axis or styles nothing can be drawn. In that case the previous graphics
             // and m_PreCalculatedPF are left untouched.
@@ -269,11 +269,11 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
 
                 // colorMappingInfo is non-null only in the paletted styles, which matches the
                 // allocation above.
-                if(colorStyle == ElvaRo.WPF.Charting.SeriesPolar.PolarColorStyle.PalettedByAmplitude)
+                if(colorStyle == PolarColorStyle.PalettedByAmplitude)
                     colorMappingInfo[i] = (float)currentPoint.Amplitude;
-                else if(colorStyle == ElvaRo.WPF.Charting.SeriesPolar.PolarColorStyle.PalettedByAngle)
+                else if(colorStyle == PolarColorStyle.PalettedByAngle)
                     colorMappingInfo[i] = (float)currentPoint.Angle;
-                else if(colorStyle == ElvaRo.WPF.Charting.SeriesPolar.PolarColorStyle.PalettedByValue)
+                else if(colorStyle == PolarColorStyle.PalettedByValue)
                     colorMappingInfo[i] = (float)currentPoint.Value;
 
                 i++;
@@ -317,7 +317,7 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
             }
 
 
-            if(colorStyle == ElvaRo.WPF.Charting.SeriesPolar.PolarColorStyle.LineStyle)
+            if(colorStyle == PolarColorStyle.LineStyle)
             {
                 bool overridePointColorFromTheLinePointsColors = true;
                 bool overridePointShapeFromTheLinePointsShapes = true;
@@ -560,7 +560,7 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
         /// <summary>
         /// Gets the title text and returns whether the series is shown in the legend box.
         /// </summary>
-        internal override bool GetNearestLeftDataPointIndex(out string titleText)
+        internal override bool TryGetMessage(out string titleText)
         {
             titleText = null;
 
@@ -799,7 +799,7 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
 
                     for(int i = 0; i < m_iPointCount; i++)
                     {
-                        // m_PreCalculatedPF must come from a MakeChart call made with the current
+                        // m_PreCalculatedPF must come from an UpdateValue call made with the current
                         // point count, or this index can run past its end.
                         RenderingDefinitions.PointFloat p = m_PreCalculatedPF[i];
                         if(((int)p.X - ((m_pointStyle.m_dWidth / 2.0) + (m_pointStyle.m_dBorderWidth / 2.0) + incrementAfterHighlight)) < ptScreenLocationParam.X && ((int)p.X + ((m_pointStyle.m_dWidth / 2.0) + (m_pointStyle.m_dBorderWidth / 2.0) + incrementAfterHighlight)) > ptScreenLocationParam.X &&

@@ -333,7 +333,7 @@ namespace ElvaRo.WPF.Charting.SeriesRound
             rbobv();
         }
 
-        internal override void rbobv()
+        internal virtual void rbobv()
         {
 
             // rbhtc is called on these fields before they are set to null, so at that point they
@@ -585,7 +585,7 @@ namespace ElvaRo.WPF.Charting.SeriesRound
         [Browsable(false), Description("Owner view.")]
         public ElvaRo.WPF.Charting.Views.ViewRound.ViewRoundBase OwnerView
         {
-            get { return this.rbiko as ViewRoundBase; }
+            get { return this.m_Parent as ViewRoundBase; }
         }
         #endregion
 

@@ -20,7 +20,7 @@ namespace ElvaRo.WPF.Charting.SeriesSmith
         /// </summary>
         internal override void rbriy(ChartNode node)
         {
-            if (rbfhb && m_Parent != null && m_Parent.Chart != null)
+            if (IsDisposed && m_Parent != null && m_Parent.Chart != null)
             {
                 if (m_Parent.Chart.m_viewSmith.m_listSmithLineSeries != null)
                     m_Parent.Chart.m_viewSmith.m_listSmithLineSeries.Remove((PointLineSeriesSmith)node);

@@ -153,7 +153,7 @@ namespace ElvaRo.WPF.Charting.SeriesSmith
             if (m_bLineVisible)
                 rboas = m_Chart.m_rd.MakeLineDrawData(points, false, (float)m_lineStyle.m_dWidth + fGridWidth,
                     m_lineStyle.m_enumPattern.ToRDLinePattern(), m_lineStyle.m_iPatternScale,
-                    (ElvaRo.RenderingDefinitions.LineAntialias)m_lineStyle.m_enumAntiAliasing, m_lineStyle.m_color.ToArgb(), m_lineStyle.rbkpg, true, false, false);
+                    (ElvaRo.RenderingDefinitions.LineAntialias)m_lineStyle.m_enumAntiAliasing, m_lineStyle.m_color.ToArgb(), m_lineStyle.m_dashStyle, true, false, false);
 
 
             //Create points
@@ -186,11 +186,11 @@ namespace ElvaRo.WPF.Charting.SeriesSmith
                     pointStyle.rbhar = (tavvv)m_pointStyle.m_enumGradientFill;
                     pointStyle.rbhas = (ElvaRo.RenderingDefinitions.Direction)m_pointStyle.m_enumLinearGradientDirection;
                     pointStyle.rbhao = m_pointStyle.rbfbk;
-                    pointStyle.rbhav = m_pointStyle.rbkqz.CalculateGradient(highlightColor, 50).rbhbh();
+                    pointStyle.rbhav = m_pointStyle.rbkqz.CalculateGradient(highlightColor, 50).ToArgb();
                     m_Chart.m_rd.MakeShapeListDrawData(ref rboat, points, pointStyle, !this.m_bUserInteraction, false, null, PointColoringTarget.Off);
                 }
                 else
-                    m_Chart.m_rd.MakeShapeListDrawData(ref rboat, points, m_pointStyle.ToPointShapeData(), !this.m_bUserInteraction, false, null, PointColoringTarget.Off);
+                    m_Chart.m_rd.MakeShapeListDrawData(ref rboat, points, m_pointStyle.ToPointShapeData(), !this.m_bUserInteraction, false, null, PointColoringTarget.Off.ToRenderingType());
             }
             // Marks the drawing as up to date until points or styles change again.
             rbmdm = false;
@@ -347,7 +347,7 @@ namespace ElvaRo.WPF.Charting.SeriesSmith
                 double rho, real, img;
                 // The index that comes back is stored in rboaw and later used to read the point's
                 // Tag.
-                rboaw = viewIn.rbrkb(new PointFloat((float)xCoordinate, (float)yCoordinate), this, out rho, out real, out img);
+                rboaw = viewIn.GetNearestDataPointIdxCoord(new PointFloat((float)xCoordinate, (float)yCoordinate), this, out rho, out real, out img);
                 nearestRealComponent = real;
                 nearestImaginaryComponent = img;
 

@@ -26,7 +26,6 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		// Fields that this class reads and writes and that none of its files declared.
 		internal bool m_bMouseActivated;
 		internal bool m_bMouseWasOverDraggable;
-		internal global::ElvaRo.WPF.Charting.UserInteractiveObject.InteractionState m_enumUserInteractionState;
 
 		/// <summary>
 		///  User interactive device over border status.
@@ -167,8 +166,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		{
 			// This removes the band from the view's list only when it belongs to a ViewXY and the
 			// whole chain is present. Otherwise it does nothing.
-			if (m_bIsPartOfViewXY && m_ownerNode != null && m_ownerNode.Chart != null && m_ownerNode.Chart.m_viewXY.m_listBands != null)
-				m_ownerNode.Chart.m_viewXY.m_listBands.Remove((Band)node);
+			if (m_bIsPartOfViewXY && m_Parent != null && m_Parent.Chart != null && m_Parent.Chart.m_viewXY.m_listBands != null)
+				m_Parent.Chart.m_viewXY.m_listBands.Remove((Band)node);
 		}
 
 		protected override void Construct()
@@ -180,7 +179,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			CreateTitle();
 
 			// The border colour goes through the UI colour, so the two stored forms always match.
-			SetBorderColor(ChartUtils.ToColor(m_color_BorderRD));
+			SetBorderColor(ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_color_BorderRD));
 		}
 
 		private void ConstructFill()
@@ -216,7 +215,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		/// Without a title, the band is never listed in the legend, whatever m_bShowInLegendBox
 		/// says.
 		/// </summary>
-		internal override bool GetLegendStringAndCheckIfShouldBeIncluded(out string str)
+		internal override bool GetXAxisUnitScaleExtension(out string str)
 		{
 			if (m_title != null)
 			{
@@ -227,7 +226,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			return false;
 		}
 
-		internal override ColorRD GetLegendColor()
+		internal override ColorRD GetLegendBoxColor()
 		{
 			if (m_title != null)
 				return m_title.m_color;
@@ -304,7 +303,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		private void SetBorderColor(Color color)
 		{
 			m_colorBorderUI = color;
-			m_color_BorderRD = ChartUtils.ToColorRD(m_colorBorderUI);
+			m_color_BorderRD = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(m_colorBorderUI);
 		}
 
 		/// <summary>
@@ -347,9 +346,9 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			// Only the UI colours are serialized. The render colours are derived from them again
 			// here.
 			SetBorderColor(m_colorBorderUI);
-			m_title.m_color = ChartUtils.ToColorRD(m_title.m_colorUI);
-			m_fill.m_color = ChartUtils.ToColorRD(m_fill.m_colorUI);
-			m_fill.m_colorGradient = ChartUtils.ToColorRD(m_fill.m_colorGradientUI);
+			m_title.m_color = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(m_title.m_colorUI);
+			m_fill.m_color = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(m_fill.m_colorUI);
+			m_fill.m_colorGradient = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(m_fill.m_colorGradientUI);
 		}
 
 		#endregion deserialization
@@ -464,22 +463,22 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		{
 			if (!m_bUserInteraction || (!m_bAllowResizeByUser && !m_bAllowMoveByUser))
 				return;
-			if (m_bAllowMoveByUser && m_enumUserInteractionState == UserInteractiveObject.InteractionState.Drag)
+			if (m_bAllowMoveByUser && m_interactionState == UserInteractiveObject.InteractionState.Drag)
 			{
 				if (m_enumBinding == AxisBinding.XAxis)
 					SetChartCursor(MouseCursors.SizeWE);
 				else
 					SetChartCursor(MouseCursors.SizeNS);
 			}
-			else if (m_bAllowResizeByUser && m_enumUserInteractionState == UserInteractiveObject.InteractionState.Resize)
+			else if (m_bAllowResizeByUser && m_interactionState == UserInteractiveObject.InteractionState.Resize)
 			{
 				if (m_enumBinding == AxisBinding.XAxis)
 					SetChartCursor(MouseCursors.VSplit);
 				else
 					SetChartCursor(MouseCursors.HSplit);
 			}
-			else if (m_enumUserInteractionState == UserInteractiveObject.InteractionState.Selecting ||
-					 m_enumUserInteractionState == UserInteractiveObject.InteractionState.Selected)
+			else if (m_interactionState == UserInteractiveObject.InteractionState.Selecting ||
+					 m_interactionState == UserInteractiveObject.InteractionState.Selected)
 			{
 				if (m_bAllowResizeByUser && m_bMouseOverHorizEnd)
 				{
@@ -498,7 +497,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 				else
 					SetChartCursor(MouseCursors.Default);
 			}
-			else if (m_enumUserInteractionState == UserInteractiveObject.InteractionState.IdleOver)
+			else if (m_interactionState == UserInteractiveObject.InteractionState.IdleOver)
 			{
 				bool bBegin = false, bEnd = false;
 				// Without a current device the check uses (-10, -10), a point off the chart, so no
@@ -585,7 +584,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			// stops it from resuming a half-done drag or resize when it is shown again.
 			if (!m_bVisible || !m_bUserInteraction)
 			{
-                m_enumUserInteractionState = UserInteractiveObject.InteractionState.Idle;
+                m_interactionState = UserInteractiveObject.InteractionState.Idle;
                 m_bMouseActivated = false;
 				m_bMouseOverHorizEnd = false;
 				m_bResizedOnAxis = false;
@@ -596,7 +595,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 
 			// Events the base class handled while staying Idle are not this band's business, so
 			// they are reported as not consumed.
-			if (ret1 && m_enumUserInteractionState == UserInteractiveObject.InteractionState.Idle)
+			if (ret1 && m_interactionState == UserInteractiveObject.InteractionState.Idle)
 				return false;
 
 			bool margin1 = false, margin2 = false;
@@ -605,10 +604,10 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			// wider. For example, a border width of 8 gives 8, so the mouse must travel more than
 			// 8 pixels, counted as |dx| + |dy|, before Selecting turns into Drag.
 			int hysteresis = (m_iMouseDragDistanceTolerance < m_dBorderWidth ? ((int)m_dBorderWidth) : m_iMouseDragDistanceTolerance);
-			if (m_bAllowMoveByUser && (m_enumUserInteractionState == UserInteractiveObject.InteractionState.Selecting &&
-				udet == UserInteractiveDeviceEventType.Moved && hysteresis < Math.Abs(m_iMouseStartX - m_iMouseX) + Math.Abs(m_iMouseStartY - m_iMouseY)))
+			if (m_bAllowMoveByUser && (m_interactionState == UserInteractiveObject.InteractionState.Selecting &&
+				udet == UserInteractiveDeviceEventType.Moved && hysteresis < Math.Abs(m_iSelectingMouseX - m_iMouseX) + Math.Abs(m_iSelectingMouseY - m_iMouseY)))
 			{
-				m_enumUserInteractionState = UserInteractiveObject.InteractionState.Drag;
+				m_interactionState = UserInteractiveObject.InteractionState.Drag;
 				SetItemDragStartPosition();
 			}
 
@@ -616,18 +615,18 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			// same distance test applies, so a click on an edge without moving never resizes. This
 			// check runs after the drag check, so it wins over Drag when both pass on the same
 			// event.
-			if (m_bAllowResizeByUser && (IsOverBorder(m_iMouseStartX, m_iMouseStartY) != OverBorderStatus.None && m_enumUserInteractionState == UserInteractiveObject.InteractionState.Selecting &&
-				hysteresis < Math.Abs(m_iMouseStartX - m_iMouseX) + Math.Abs(m_iMouseStartY - m_iMouseY)))
+			if (m_bAllowResizeByUser && (IsOverBorder(m_iSelectingMouseX, m_iSelectingMouseY) != OverBorderStatus.None && m_interactionState == UserInteractiveObject.InteractionState.Selecting &&
+				hysteresis < Math.Abs(m_iSelectingMouseX - m_iMouseX) + Math.Abs(m_iSelectingMouseY - m_iMouseY)))
 			{
 				SetItemDragStartPosition();
-				m_enumUserInteractionState = UserInteractiveObject.InteractionState.Resize;
+				m_interactionState = UserInteractiveObject.InteractionState.Resize;
 			}
-			if (m_enumUserInteractionState == UserInteractiveObject.InteractionState.Resize)
+			if (m_interactionState == UserInteractiveObject.InteractionState.Resize)
 			{
 				// The border under the press point is tested again on every Resize event. This
 				// keeps the resized edge fixed even when the mouse has since left the edge's hit
 				// zone.
-				CheckOverBorderRect(m_iMouseStartX, m_iMouseStartY, ref margin1, ref margin2);
+				CheckOverBorderRect(m_iSelectingMouseX, m_iSelectingMouseY, ref margin1, ref margin2);
 				m_bMouseOverHorizEnd = (margin1 | margin2);
 				if (m_bMouseOverHorizEnd)
 				{
@@ -641,19 +640,19 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			// The margins are refreshed from the current mouse position only in states other than
 			// Idle, Selecting, Drag and Resize. For those four states, the values from the press
 			// point above are kept.
-			if (m_enumUserInteractionState != UserInteractiveObject.InteractionState.Idle &&
-				m_enumUserInteractionState != UserInteractiveObject.InteractionState.Selecting &&
-				m_enumUserInteractionState != UserInteractiveObject.InteractionState.Drag &&
-				m_enumUserInteractionState != UserInteractiveObject.InteractionState.Resize)
+			if (m_interactionState != UserInteractiveObject.InteractionState.Idle &&
+				m_interactionState != UserInteractiveObject.InteractionState.Selecting &&
+				m_interactionState != UserInteractiveObject.InteractionState.Drag &&
+				m_interactionState != UserInteractiveObject.InteractionState.Resize)
 				CheckOverBorderRect(m_iMouseX, m_iMouseY, ref margin1, ref margin2);
 
-			if (m_enumUserInteractionState == UserInteractiveObject.InteractionState.Resize || m_enumUserInteractionState == UserInteractiveObject.InteractionState.Drag)
+			if (m_interactionState == UserInteractiveObject.InteractionState.Resize || m_interactionState == UserInteractiveObject.InteractionState.Drag)
 			{
 				// This runs only on the event where Drag or Resize was entered. It takes a
 				// snapshot of both values, and every later move is applied as an offset from this
 				// snapshot rather than added up step by step. That keeps rounding from drifting
 				// the band.
-				if (m_enum_prevUserInteractionState != m_enumUserInteractionState)
+				if (m_enumPrevState != m_interactionState)
 				{
 					ret1 = true;
 					m_dTempValueBegin = m_dValueBegin;
@@ -665,15 +664,15 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 					{
 						m_bResizedVertAxis = margin1;
 						m_bResizedOnAxis = margin2;
-                        m_enumUserInteractionState = UserInteractiveObject.InteractionState.Resize;
+                        m_interactionState = UserInteractiveObject.InteractionState.Resize;
                     }
 					else if (m_bAllowMoveByUser)
-                        m_enumUserInteractionState = UserInteractiveObject.InteractionState.Drag;
+                        m_interactionState = UserInteractiveObject.InteractionState.Drag;
 				}
 			}
 			
 			// Release clears the resized edge, so the next interaction has to pick its edge again.
-			if (m_enumUserInteractionState == UserInteractiveObject.InteractionState.Release)
+			if (m_interactionState == UserInteractiveObject.InteractionState.Release)
 			{
 				ret1 = true;
 				if (!objectMouseOver)
@@ -681,7 +680,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 				m_bResizedVertAxis = false;
 				m_bResizedOnAxis = false;
 			}
-			if (m_enumUserInteractionState == UserInteractiveObject.InteractionState.Drag)
+			if (m_interactionState == UserInteractiveObject.InteractionState.Drag)
 			{
 				ret1 = true;
 				// Both values start at Double.MinValue. If no branch assigns them, for instance
@@ -700,9 +699,9 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 							// offset. So the value delta is the difference between the values at
 							// the two mouse positions.
 							if (m_axisX.m_listScaleBreaks != null && 0 < m_axisX.m_listScaleBreaks.Count)
-								delta_x = m_axisX.CoordToValueWithBreaks(m_iMouseX) - m_axisX.CoordToValueWithBreaks(m_iMouseStartX);
+								delta_x = m_axisX.CoordToValueWithBreaks(m_iMouseX) - m_axisX.CoordToValueWithBreaks(m_iSelectingMouseX);
 							else
-								delta_x = Chart.m_viewXY.GetScaledValue(m_axisX, m_iMouseX - m_iMouseStartX, 0, -1, -1d);
+								delta_x = m_Chart.m_viewXY.GetScaledValue(m_axisX, m_iMouseX - m_iSelectingMouseX, 0, -1, -1d);
 							// The length comes from the current values, not the snapshot. When a
 							// limit clamps one side, the other side is placed length away, so the
 							// band keeps its width. For example, begin 2, end 5, MinLimit 0 and a
@@ -745,7 +744,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 							// On a non-linear axis, a value offset does not map to a fixed pixel
 							// offset. Both edges are moved in pixels and then converted back to
 							// values. Values change only when both conversions succeed.
-							int diffInCurMousePosFromBegMousePos = m_iMouseX - m_iMouseStartX;
+							int diffInCurMousePosFromBegMousePos = m_iMouseX - m_iSelectingMouseX;
 							float oldCoordBegin = m_axisX.ValueToCoord(m_dTempValueBegin, false);
 							float oldCoordEnd = m_axisX.ValueToCoord(m_dTempValueEnd, false);
 							double newCoordBegin = 0, newCoordEnd = 0;
@@ -829,7 +828,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 							// Screen Y grows downward while the value grows upward. For this
 							// reason the Y delta is subtracted, unlike the X delta, which is
 							// added.
-							double delta_y = Chart.m_viewXY.GetScaledValue(m_axisY, 0, m_iMouseY - m_iMouseStartY, -1, -1d);
+							double delta_y = m_Chart.m_viewXY.GetScaledValue(m_axisY, 0, m_iMouseY - m_iSelectingMouseY, -1, -1d);
 							double actualLength = m_dValueEnd - m_dValueBegin;
 							if (m_bUseLimits)
 							{
@@ -866,9 +865,9 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                             m_axisY.GetGraphSegmentTopAndHeight(out top, out height);
                             // These are positions relative to the axis segment given by top and
                             // height. The mouse pixel offset is added to them directly.
-                            float oldCoordBegin = Chart.m_viewXY.AxisValueToRelative(0, m_dTempValueBegin, top, height, m_axisX, m_axisY).Y;
-                            float oldCoordEnd = Chart.m_viewXY.AxisValueToRelative(0, m_dTempValueEnd, top, height, m_axisX, m_axisY).Y;
-                            int diffInCurMousePosFromBegMousePos = m_iMouseY - m_iMouseStartY;
+                            float oldCoordBegin = m_Chart.m_viewXY.AxisValueToRelative(0, m_dTempValueBegin, top, height, m_axisX, m_axisY).Y;
+                            float oldCoordEnd = m_Chart.m_viewXY.AxisValueToRelative(0, m_dTempValueEnd, top, height, m_axisX, m_axisY).Y;
+                            int diffInCurMousePosFromBegMousePos = m_iMouseY - m_iSelectingMouseY;
 							if (m_bUseLimits)
 							{
 								float originalLength = oldCoordEnd - oldCoordBegin;
@@ -879,13 +878,13 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 									if (newCoordBegin < m_dMinLimit)
 									{
 										newBegin = m_dMinLimit;
-										float coordBegin = Chart.m_viewXY.AxisValueToRelative(0, m_dMinLimit, top, height, m_axisX, m_axisY).Y + originalLength;
+										float coordBegin = m_Chart.m_viewXY.AxisValueToRelative(0, m_dMinLimit, top, height, m_axisX, m_axisY).Y + originalLength;
 										newEnd = m_axisY.GetValueAtCoord(coordBegin, top, height);
 									}
 									else if (newCoordEnd > m_dMaxLimit)
 									{
 										newEnd = m_dMaxLimit;
-										float coordEnd = Chart.m_viewXY.AxisValueToRelative(0, m_dMaxLimit, top, height, m_axisX, m_axisY).Y - originalLength;
+										float coordEnd = m_Chart.m_viewXY.AxisValueToRelative(0, m_dMaxLimit, top, height, m_axisX, m_axisY).Y - originalLength;
 										newBegin = m_axisY.GetValueAtCoord(coordEnd, top, height);
 									}
 									else
@@ -899,13 +898,13 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 									if (newCoordBegin > m_dMaxLimit)
 									{
 										newBegin = m_dMaxLimit;
-										float coordBegin = Chart.m_viewXY.AxisValueToRelative(0, m_dMaxLimit, top, height, m_axisX, m_axisY).Y + originalLength;
+										float coordBegin = m_Chart.m_viewXY.AxisValueToRelative(0, m_dMaxLimit, top, height, m_axisX, m_axisY).Y + originalLength;
 										newEnd = m_axisY.GetValueAtCoord(coordBegin, top, height);
 									}
 									else if (newCoordEnd < m_dMinLimit)
 									{
 										newEnd = m_dMinLimit;
-										float coordEnd = Chart.m_viewXY.AxisValueToRelative(0, m_dMinLimit, top, height, m_axisX, m_axisY).Y - originalLength;
+										float coordEnd = m_Chart.m_viewXY.AxisValueToRelative(0, m_dMinLimit, top, height, m_axisX, m_axisY).Y - originalLength;
 										newBegin = m_axisY.GetValueAtCoord(coordEnd, top, height);
 									}
 									else
@@ -927,7 +926,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 				// for the pair. Resize sets one property, which raises its own event.
 				SetValues(newBegin, newEnd);
 			}
-			else if (m_enumUserInteractionState == UserInteractiveObject.InteractionState.Resize)
+			else if (m_interactionState == UserInteractiveObject.InteractionState.Resize)
 			{
 				ret1 = true;
 				if (m_enumBinding != AxisBinding.YAxis)
@@ -952,7 +951,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 								// Note the operand order: start minus current. The result is then
 								// subtracted from the snapshot, so moving the mouse right
 								// increases the value on a normal axis.
-								double delta_x = Chart.m_viewXY.GetScaledValue(m_axisX, m_iMouseStartX - m_iMouseX, 0, -1, -1d);
+								double delta_x = m_Chart.m_viewXY.GetScaledValue(m_axisX, m_iSelectingMouseX - m_iMouseX, 0, -1, -1d);
 								if (m_bResizedVertAxis)
 									ValueBegin = (m_dTempValueBegin - delta_x);
 								else if (m_bResizedOnAxis)
@@ -982,7 +981,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 					{
 						if (m_axisY.m_scaleType == AxisScaleType.Linear)
 						{
-							double delta_y = Chart.m_viewXY.GetScaledValue(m_axisY, 0, m_iMouseY - m_iMouseStartY, -1, -1d);
+							double delta_y = m_Chart.m_viewXY.GetScaledValue(m_axisY, 0, m_iMouseY - m_iSelectingMouseY, -1, -1d);
 							if (m_bResizedVertAxis)
 								ValueBegin = (m_dTempValueBegin - delta_y);
 							else if (m_bResizedOnAxis)
@@ -1005,7 +1004,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 				SetProperCursor();
 
 			// The flag is raised on any change of state, not only when entering Drag.
-			if (m_enum_prevUserInteractionState != m_enumUserInteractionState)
+			if (m_enumPrevState != m_interactionState)
                 m_bMouseWasOverDraggable = true;
 
 			return ret1;
@@ -1121,18 +1120,18 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			bool ret = base.ReportMouseActivityEvents();
 			if (!ret)
 			{
-				if (m_enumUserInteractionState == UserInteractiveObject.InteractionState.Drag)
+				if (m_interactionState == UserInteractiveObject.InteractionState.Drag)
 					ret = InvokeDraggedByUserEvent();
-				else if (m_enumUserInteractionState == UserInteractiveObject.InteractionState.Selecting)
+				else if (m_interactionState == UserInteractiveObject.InteractionState.Selecting)
 				{
 					// Entering Selecting or Resize straight from IdleOver on a press counts as a
 					// button-down. Only later Resize events report a resize.
-					if (m_enum_prevUserInteractionState == UserInteractiveObject.InteractionState.IdleOver && m_userInteractiveDeviceEventType == UserInteractiveDeviceEventType.Down)
+					if (m_enumPrevState == UserInteractiveObject.InteractionState.IdleOver && m_userInteractiveDeviceEventType == UserInteractiveDeviceEventType.Down)
 						ret = InvokeButtonDownEvent();
 				}
-				else if (m_enumUserInteractionState == UserInteractiveObject.InteractionState.Resize)
+				else if (m_interactionState == UserInteractiveObject.InteractionState.Resize)
 				{
-                    if (m_enum_prevUserInteractionState == UserInteractiveObject.InteractionState.IdleOver && m_userInteractiveDeviceEventType == UserInteractiveDeviceEventType.Down)
+                    if (m_enumPrevState == UserInteractiveObject.InteractionState.IdleOver && m_userInteractiveDeviceEventType == UserInteractiveDeviceEventType.Down)
 						ret = InvokeButtonDownEvent();
                     else
                         ret = InvokeResizedByUserEvent();
@@ -1144,7 +1143,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 
 		protected virtual bool InvokeDraggedByUserEvent()
 		{
-			return ChartUtils.IsEventInvokeAllowed(Chart, false) && Chart.InvokeEvent(DraggedByUser, new object[] { this, m_udiCurrent.udargs });
+			return ChartUtils.IsEventInvokeAllowed(m_Chart, false) && m_Chart.InvokeEvent(DraggedByUser, new object[] { this, m_udiCurrent.udargs });
 		}
 
 		private double m_dTempSavedValueBegin = double.NaN;
@@ -1162,7 +1161,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			{
 				// When invoking is not allowed, the saved pair is not updated. The change is then
 				// reported at the next chance.
-				if (!ChartUtils.IsEventInvokeAllowed(Chart, false))
+				if (!ChartUtils.IsEventInvokeAllowed(m_Chart, false))
 					return false;
 				m_dTempSavedValueBegin = m_dValueBegin;
 				m_dTempSavedValueEnd = m_dValueEnd;
@@ -1171,7 +1170,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 				args.ValueBegin = m_dValueBegin;
 				args.ValueEnd = m_dValueEnd;
 				args.CancelRendering = false;
-				return Chart.InvokeEvent(ResizedByUser, new object[] { this, args });
+				return m_Chart.InvokeEvent(ResizedByUser, new object[] { this, args });
 			}
 			return true;
 		}

@@ -581,24 +581,24 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 
         #region  ---Interface implementation---
 
-        internal override bool GetLegendBoxItemInfo(out string text)
+        internal override bool GetXAxisUnitScaleExtension(out string text)
 		{
 			text = m_title.m_strTitleText;
 			return m_bShowInLegendBox;
         }
         
-        internal override ColorRD GetLegendBoxIconColorRD()
+        internal override ColorRD GetLegendBoxColor()
         {
 			return m_title.m_color;
         }
         
-        internal override string GetLegendBoxText()
+        internal override string GetTitleTextParameters()
         {
 			if (m_title == null) return "";
 			return m_title.m_strTitleText;
         }
 
-        internal override SeriesTitle GetRefLegendBoxText()
+        internal override SeriesTitle GetLegendBoxText()
         {
 			return m_title;
         }
@@ -1245,7 +1245,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 
         #region Properties
 
-        internal override ColorRD GetLegendBoxIconFillColorRD()
+        internal override ColorRD GetTitleColor()
         {
             return m_fill.m_color;
         }

@@ -107,7 +107,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         {
             get
             {
-                if (dwjyf)
+                if (IsDisposed)
                 {
                     throw new ObjectDisposedException(tawgm.rbqwg(12447), tawgm.rbqwg(12516));
                 }
@@ -115,7 +115,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             }
             set
             {
-                if (dwjyf)
+                if (IsDisposed)
                 {
                     throw new ObjectDisposedException(tawgm.rbqwg(12490), (tawgm.rbqwg(12346)));
                 }
@@ -131,7 +131,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         {
             get
             {
-                if (dwjyf)
+                if (IsDisposed)
                 {
                     throw new ObjectDisposedException(tawgm.rbqwg(12312), tawgm.rbqwg(12402));
                 }
@@ -139,7 +139,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             }
             set
             {
-                if (dwjyf)
+                if (IsDisposed)
                 {
                     throw new ObjectDisposedException(tawgm.rbqwg(12383), tawgm.rbqwg(13216));
                 }
@@ -175,7 +175,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         {
             get
             {
-                if (dwjyf)
+                if (IsDisposed)
                 {
                     throw new ObjectDisposedException(tawgm.rbqwg(13303), tawgm.rbqwg(13248));
                 }
@@ -183,7 +183,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             }
             set
             {
-                if (dwjyf)
+                if (IsDisposed)
                 {
                     throw new ObjectDisposedException(tawgm.rbqwg(13076), tawgm.rbqwg(13060));
                 }
@@ -210,7 +210,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         }
         public override void InvalidateData()
         {
-            if (dwjyf)
+            if (IsDisposed)
             {
                 throw new ObjectDisposedException(tawgm.rbqwg(10736), tawgm.rbqwg(10718));
             }
@@ -225,7 +225,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         internal virtual LineSeriesCoordinateSolveResult inhwv(float x,
             int segmentIndex = -1, bool useDIP = false)
         {
-            if (dwjyf)
+            if (IsDisposed)
             {
                 throw new ObjectDisposedException(tawgm.rbqwg(10539), tawgm.rbqwg(10502));
             }
@@ -330,7 +330,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         /// </summary>
         public override bool IsPositionOver(int x, int y, bool useDIP = true)
         {
-            if (dwjyf)
+            if (IsDisposed)
             {
                 throw new ObjectDisposedException(tawgm.rbqwg(10294), tawgm.rbqwg(10278));
             }
@@ -339,7 +339,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 y = (int)global::ElvaRo.WPF.BindableCharting.DpiHelper.DipToPx((float)y, false);
             }
             double dVal;
-            if (natiy != null && m_axisX != null && m_axisY != null && 0 < m_iPointCount)
+            if (m_Chart != null && m_axisX != null && m_axisY != null && 0 < m_iPointCount)
             {
                 if (m_axisX.CoordToValue(x, out dVal, false, useDIP))
                 {
@@ -365,7 +365,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                         return false;
                     }
                     nextmin = naucj[min];
-                    float dWidth = (float)natiy.ibitf();
+                    float dWidth = (float)m_Chart.ibitf();
                     uwnvv(m_axisX.m_dMinimum, m_axisX.m_dMaximum, dWidth);
                     float dDistance = (float)(m_dLineWidth / 2 + 2);
                     if (useDIP)
@@ -605,7 +605,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         {
             get
             {
-                if (dwjyf)
+                if (IsDisposed)
                 {
                     throw new ObjectDisposedException(tawgm.rbqwg(11479), tawgm.rbqwg(11467));
                 }
@@ -613,7 +613,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             }
             set
             {
-                if (dwjyf)
+                if (IsDisposed)
                 {
                     throw new ObjectDisposedException(tawgm.rbqwg(11307), (tawgm.rbqwg(11291)));
                 }
@@ -637,7 +637,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         {
             get
             {
-                if (dwjyf)
+                if (IsDisposed)
                 {
                     throw new ObjectDisposedException(tawgm.rbqwg(11387), tawgm.rbqwg(12278));
                 }
@@ -645,7 +645,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             }
             set
             {
-                if (dwjyf)
+                if (IsDisposed)
                 {
                     throw new ObjectDisposedException(tawgm.rbqwg(12246), tawgm.rbqwg(12230));
                 }
@@ -662,7 +662,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         {
             get
             {
-                if (dwjyf)
+                if (IsDisposed)
                 {
                     throw new ObjectDisposedException(tawgm.rbqwg(12070), tawgm.rbqwg(12041));
                 }
@@ -670,7 +670,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             }
             set
             {
-                if (dwjyf)
+                if (IsDisposed)
                 {
                     throw new ObjectDisposedException(tawgm.rbqwg(12137), tawgm.rbqwg(12479));
                 }
@@ -1114,10 +1114,10 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                     bool bReversedX = m_axisX.m_bReversed;
                     if (refreshLevel == 0)
                     {
-                        naubu = natiy.m_viewXY.m_iMarginLeft;
+                        naubu = m_Chart.m_viewXY.m_iMarginLeft;
                         if (bReversedX)
                         {
-                            naubu = natiy.lmtct - natiy.m_viewXY.m_iMarginRight;
+                            naubu = m_Chart.lmtct - m_Chart.m_viewXY.m_iMarginRight;
                         }
                     }
                     uwnwb(n);
@@ -1310,7 +1310,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             int graphWidth, bool reversedY, gtatg renderData, bool forceUpdate, int seriesIndex, bool grabVisible)
         {
             naubc = false;
-            if (natiy == null || natiy.m_viewXY == null || m_axisX == null || m_axisY == null)
+            if (m_Chart == null || m_Chart.m_viewXY == null || m_axisX == null || m_axisY == null)
             {
                 transforms[seriesIndex] = new float[4];
                 return;
@@ -1337,8 +1337,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 {
                     if (m_mouseHighlight == Highlight.Blink)
                     {
-                        natiy.lmtcq++;
-                        colors[seriesIndex] = natiy.lmtby;
+                        m_Chart.lmtcq++;
+                        colors[seriesIndex] = m_Chart.lmtby;
                     }
                     else
                     {
@@ -1613,7 +1613,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 
         public bool SolveNearestSampleByCoord(int xCoordinate, int yCoordinate, out double nearestSampleXValue, out double nearestSampleYValue, out int nearestIndex)
         {
-            if (dwjyf)
+            if (IsDisposed)
             {
                 throw new ObjectDisposedException(tawgm.rbqwg(11732), tawgm.rbqwg(11536));
             }
@@ -1638,7 +1638,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 
         public override void Clear()
         {
-            if (dwjyf)
+            if (IsDisposed)
             {
                 throw new ObjectDisposedException(tawgm.rbqwg(11626), tawgm.rbqwg(11612));
             }
@@ -1704,7 +1704,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             {
                 heightCoord = 1;
             }
-            scaleY = 2 / natiy.lmtcs;
+            scaleY = 2 / m_Chart.lmtcs;
             float dBottomStay = coordinateMin;
             if (m_axisY.m_bReversed)
             {
@@ -1714,7 +1714,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             {
                 dBottomStay += heightCoord;
             }
-            offsetY = 1 - (dBottomStay) / natiy.lmtcs * 2 + (float)(m_dOffset * naucf * scaleY);
+            offsetY = 1 - (dBottomStay) / m_Chart.lmtcs * 2 + (float)(m_dOffset * naucf * scaleY);
         }
 
         /// <summary>
@@ -1725,10 +1725,10 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             bool grabVisible, out float offsetX, out float scaleX)
         {
             offsetX = 0;
-            float widthRatio = (float)natiy.ibitf() / (float)natiy.lmtct;
+            float widthRatio = (float)m_Chart.ibitf() / (float)m_Chart.lmtct;
             if (!nauch)
             {
-                scaleX = uwnvn(widthRatio, maxX - minX, natiy.lmtct);
+                scaleX = uwnvn(widthRatio, maxX - minX, m_Chart.lmtct);
                 double val = minX, val2 = maxX;
                 if (grabVisible)
                 {
@@ -1751,20 +1751,20 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 if (0 < nauaz)
                 {
                     double firstX = uwnwb(min);
-                    float yReference = natiy.lmtkp;
+                    float yReference = m_Chart.lmtkp;
                     if (reversedY)
                     {
-                        yReference = natiy.lmtct - natiy.lmtkr;
+                        yReference = m_Chart.lmtct - m_Chart.lmtkr;
                         scaleX = -scaleX;
                         widthRatio = -widthRatio;
                     }
-                    offsetX = uwnvo(natiy.lmtct, widthRatio, yReference, firstX, minX, maxX - minX, scaleX);
+                    offsetX = uwnvo(m_Chart.lmtct, widthRatio, yReference, firstX, minX, maxX - minX, scaleX);
                     return;
                 }
             }
             else
             {
-                scaleX = inhxh(natiy.lmtct);
+                scaleX = inhxh(m_Chart.lmtct);
                 if (!naubc) inhwk(minX);
                 if (naubo <= 0) return;
                 double firstBinX = naubk[naubj, 0];
@@ -1776,22 +1776,22 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                     nauaz *= 2;
                 }
                 double xRange = maxX - minX;
-                float yReference2 = natiy.lmtkp;
+                float yReference2 = m_Chart.lmtkp;
                 if (reversedY)
                 {
-                    yReference2 = natiy.lmtct - natiy.lmtkr;
+                    yReference2 = m_Chart.lmtct - m_Chart.lmtkr;
                     scaleX = -scaleX;
                     widthRatio = -widthRatio;
                 }
-                offsetX = inhxi(natiy.lmtct, widthRatio, yReference2, firstBinX, minX, xRange);
+                offsetX = inhxi(m_Chart.lmtct, widthRatio, yReference2, firstBinX, minX, xRange);
             }
         }
         #region --- Internal ---
-        internal override ColorRD whdfd()
+        internal override ColorRD GetLegendBoxColor()
         {
             if (m_title == null)
             {
-                return base.whdfd();
+                return base.GetLegendBoxColor();
             }
             else
             {
@@ -1799,7 +1799,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             }
         }
 
-        public override String GetTitleText()
+        internal override String GetTitleTextParameters()
         {
             if (m_title == null)
             {
@@ -1811,7 +1811,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             }
         }
 
-        internal override ColorRD ycqvl()
+        internal override ColorRD GetTitleColor()
         {
             return natja;
         }
@@ -1891,7 +1891,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             if (0 <= bestCA)
             {
                 m_axisX.CoordToValuePx((int)pointFloat.X, out double nn, false);
-                m_axisY.CoordToValueInternal(pointFloat.Y, out double nn2);
+                m_axisY.CoordToValueNonDPI(pointFloat.Y, out double nn2);
                 value = new PointDouble2D(nn, nn2);
                 return pointFloat;
             }

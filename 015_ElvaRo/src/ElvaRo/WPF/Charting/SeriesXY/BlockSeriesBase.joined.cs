@@ -26,6 +26,24 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         [NonSerialized]
         internal BLOCKDATATYPE[] m_blocks;
 
+        // Fields that this class reads and writes and that none of its files declared: the circular
+        // block list's bookkeeping (length, used count, first and end block, each block's first
+        // point index) and the drawing state.
+        [NonSerialized]
+        internal int m_iBlocksLength;
+        [NonSerialized]
+        internal int m_iBlockCount;
+        [NonSerialized]
+        internal int m_iStartBlock;
+        [NonSerialized]
+        internal int m_iEndBlock;
+        [NonSerialized]
+        internal int[] m_blockIndices;
+        [NonSerialized]
+        internal int m_iBufferOffsetStart;
+        [NonSerialized]
+        internal bool m_bRenderingActive;
+
         #region Constructors
 
         /// <summary>
@@ -280,7 +298,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         internal int AddDataBlock(BLOCKDATATYPE block, bool updateAxisRange)
         {
             // Adding is not allowed when disposed.
-            if (m_bDisposed)
+            if (IsDisposed)
             {
                 // Adding is refused after disposal rather than writing into released arrays.
                 throw new ObjectDisposedException("BlockSeriesBase", "Tried to add new points after disposal.");
@@ -501,7 +519,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 return;
             }
 
-            if (m_bDisposed)
+            if (IsDisposed)
             {
                 throw new ObjectDisposedException("BlockSeriesBase", "Tried to remove points after removal.");
             }
@@ -596,7 +614,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         /// <returns>Number of points in all blocks.</returns>
         public int ActualPointCount()
         {
-            if (m_bDisposed)
+            if (IsDisposed)
             {
                 throw new ObjectDisposedException("BlockSeriesBase", "Tried to access disposed object BlockSeriesBase.");
             }
@@ -816,7 +834,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         /// Gets legend text and whether the series is shown in the legend.
         /// </summary>
         /// <returns></returns>
-        internal override bool GetSeriesLegendData(out string text)
+        internal override bool GetXAxisUnitScaleExtension(out string text)
         {
             text = m_title.m_strTitleText;
             return m_bShowInLegendBox;
@@ -826,7 +844,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         /// Gets primary color used in legend.
         /// </summary>
         /// <returns>ColorRD</returns>
-        internal override RD.ColorRD GetLegendMarkerColor()
+        internal override RD.ColorRD GetLegendBoxColor()
         {
             return m_title.m_colorRD;
         }
@@ -1046,7 +1064,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             base.SetItemDragStartPosition();
             // Stores how far the line was from the grab point, so the line keeps that offset while
             // dragging instead of jumping to the cursor.
-            m_iOffset = (int)(m_rect.Y - m_iMouseStartY);
+            m_iOffset = (int)(m_rect.Y - m_iSelectingMouseY);
         }
 
         /// <summary>
@@ -1081,7 +1099,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             {
                 // A drag starts only after the mouse moves more than 5 units from the press point,
                 // measured as the sum of the X and Y distances. Smaller moves stay as selection.
-                if (enumEvent == UserInteractiveDeviceEventType.Moved && (Math.Abs(m_iMouseStartX - m_iMouseX) + Math.Abs(m_iMouseStartY - m_iMouseY) > 5))
+                if (enumEvent == UserInteractiveDeviceEventType.Moved && (Math.Abs(m_iSelectingMouseX - m_iMouseX) + Math.Abs(m_iSelectingMouseY - m_iMouseY) > 5))
                 {   // Drag it up !!!
                     m_enumInteractionState = UserInteractiveObject.InteractionState.Drag;
                     SetItemDragStartPosition();

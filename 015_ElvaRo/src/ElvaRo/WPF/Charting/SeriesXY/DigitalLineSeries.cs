@@ -1,6 +1,7 @@
 namespace ElvaRo.WPF.Charting.SeriesXY
 {  
     using PointFloat = ElvaRo.RenderingDefinitions.PointFloat;
+    using PointDouble2D = ElvaRo.WPF.Charting.PointDouble2D;
     using System;
     using System.Collections.Generic;
     using System.ComponentModel;
@@ -97,9 +98,9 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         }
         internal override void rbriy(ChartNode node)
         {
-            if (!this.rbfhb || this.rbiko == null || (object)this.rbiko.Chart == (object)null || this.rbiko.Chart.m_viewXY.m_listDigitalLineSeries == null)
+            if (!this.rbfhb || this.m_Parent == null || (object)this.m_Parent.Chart == (object)null || this.m_Parent.Chart.m_viewXY.m_listDigitalLineSeries == null)
                 return;
-            this.rbiko.Chart.m_viewXY.m_listDigitalLineSeries.Remove((DigitalLineSeries)node);
+            this.m_Parent.Chart.m_viewXY.m_listDigitalLineSeries.Remove((DigitalLineSeries)node);
         }
         /// <summary>Constructs and adds a new DigitalLineSeries.</summary>		
         public DigitalLineSeries(ViewXY owner, AxisX axisX, AxisY axisY):base(owner,axisX,axisY)
@@ -204,8 +205,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             TriggeringEdge edge
             )
         {
-            if (rbfhb) throw new ObjectDisposedException("Series is disposed.", c_szSeriesDisposedErrorMessage);
-            lock (rbnxl)
+            if (IsDisposed) throw new ObjectDisposedException("Series is disposed.", c_szSeriesDisposedErrorMessage);
+            lock (m_lockPointsChanged)
             {
                 if (rbndx)
                 {
@@ -420,7 +421,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 
 		/// <summary>Don't use</summary>
 		[MethodImpl(MethodImplOptions.AggressiveInlining)]
-		override internal int rbrlr(UInt32[] data)
+		override internal int GetBlockDataPointCount(UInt32[] data)
         {
             if (data is null)
             {
@@ -623,7 +624,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         /// <summary>Calculates from current data Y-axis min and Y-axis max within given X range.</summary>
 		public override bool GetMinMaxFromXRange(out double yMin, out double yMax, double xRangeMin, double xRangeMax, bool ignoreZeros)
         {
-            if (rbfhb)
+            if (IsDisposed)
             {
                 throw new ObjectDisposedException("Series is disposed.", c_szSeriesDisposedErrorMessage);
             }
@@ -1395,7 +1396,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         /// <returns></returns>
         public override bool IsPositionOver(int x, int y, bool useDIP = true)
         {
-            if (rbfhb)
+            if (IsDisposed)
             {
                 throw new ObjectDisposedException("Series is disposed.", c_szSeriesDisposedErrorMessage);
             }
@@ -1549,7 +1550,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         /// </summary>
 		internal DigitalLineSeriesCoordinateSolveResult rbnss(float x, bool useDIP = false)
         {
-            if (rbfhb)
+            if (IsDisposed)
                 throw new ObjectDisposedException("Series is disposed.", c_szSeriesDisposedErrorMessage);
 
             //Exit conditions
@@ -1560,7 +1561,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             if (useDIP) {
                 x = global::ElvaRo.WPF.BindableCharting.DpiHelper.DipToPx(x, true);
             }
-            lock (rbnxl) {
+            lock (m_lockPointsChanged) {
                 // Search matching X from all stacks, because all might contain points near mouse
                 List<AxisRange> stacks = m_axisX.m_segments.ListVisibleRangePage1;
                 AxisRange usedStack = null;
@@ -1623,7 +1624,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 }
                 else {
                     float nearestX = m_axisX.ValueToCoordPx(xy.X, false, (AxisRange)null);
-                    float coordY = m_axisY.ValueToCoordPx(xy.Y + m_dOffset);
+                    float coordY = m_axisY.ValueToCoordNonDPI(xy.Y + m_dOffset);
                     return new DigitalLineSeriesCoordinateSolveResult() {
                         SolveStatus = LineSeriesSolveStatus.OK,
                         CoordBottom = coordY,
@@ -1719,7 +1720,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         /// <returns></returns>
         public DigitalLineSeriesValueSolveResult SolveYValueAtXValue(double x)
         {
-            if (rbfhb) throw new ObjectDisposedException("Series is disposed.", c_szSeriesDisposedErrorMessage);
+            if (IsDisposed) throw new ObjectDisposedException("Series is disposed.", c_szSeriesDisposedErrorMessage);
             
             var result = new DigitalLineSeriesValueSolveResult()
             {
@@ -1731,7 +1732,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             {
                 return result;
             }
-            lock (rbnxl)
+            lock (m_lockPointsChanged)
             {
                 if (rbndx)
                 {
@@ -1925,7 +1926,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                             // the order swapped for a reversed axis.
                             if (reversedHorizontal ? rightCoord <= mx && mx <= leftCoord : leftCoord <= mx && mx <= rightCoord)
                             {
-                                var pixelPointLeft = new PointFloat(leftCoord, m_axisY.ValueToCoordPx(dataPointLeft));
+                                var pixelPointLeft = new PointFloat(leftCoord, m_axisY.ValueToCoordNonDPI(dataPointLeft));
                                 var pixelPointRight = new PointFloat(rightCoord, pixelPointLeft.Y);
                                 coord = rbnfe(pixelPointLeft, pixelPointRight, stack, axisRect, axisSegmentNdx, sampleIndex - 1, sampleIndex,
                                     mouse, ref closest, out closestV);
@@ -1982,7 +1983,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                     }
                 }
                 // Solve Y coordinate from found y value:
-                closestC.Y = m_axisY.ValueToCoordPx(closestV.Y);
+                closestC.Y = m_axisY.ValueToCoordNonDPI(closestV.Y);
             }
             coord = closestC;
             return closestV;       
@@ -1997,12 +1998,12 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         {
             get
             {
-                if (rbfhb) throw new ObjectDisposedException("Series is disposed.", c_szSeriesDisposedErrorMessage);
+                if (IsDisposed) throw new ObjectDisposedException("Series is disposed.", c_szSeriesDisposedErrorMessage);
                 return m_dSamplingFrequency;
             }
             set
             {
-                if (rbfhb) throw new ObjectDisposedException("Series is disposed.", c_szSeriesDisposedErrorMessage);
+                if (IsDisposed) throw new ObjectDisposedException("Series is disposed.", c_szSeriesDisposedErrorMessage);
                 m_dSamplingFrequency = value;
                 // The X maximum follows from the first stamp, the count and the frequency. For
                 // example, 0 + (100-1)/50 gives 1.98.
@@ -2017,12 +2018,12 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         {
             get
             {
-                if (rbfhb) throw new ObjectDisposedException("Series is disposed.", c_szSeriesDisposedErrorMessage);
+                if (IsDisposed) throw new ObjectDisposedException("Series is disposed.", c_szSeriesDisposedErrorMessage);
                 return m_dFirstSampleTimeStamp;
             }
             set
             {
-                if (rbfhb) throw new ObjectDisposedException("Series is disposed.", c_szSeriesDisposedErrorMessage);
+                if (IsDisposed) throw new ObjectDisposedException("Series is disposed.", c_szSeriesDisposedErrorMessage);
                 m_dFirstSampleTimeStamp = value;
                 rbnej.XMax = m_dFirstSampleTimeStamp + (m_iPointCount - 1) / m_dSamplingFrequency;
                 OnPropertyChanged(this, this, 32u, "");
@@ -2035,12 +2036,12 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         {
             get
             {
-                if (rbfhb) throw new ObjectDisposedException("Series is disposed.", c_szSeriesDisposedErrorMessage);
+                if (IsDisposed) throw new ObjectDisposedException("Series is disposed.", c_szSeriesDisposedErrorMessage);
                 return m_dDigitalLow;
             }
             set
             {
-                if (rbfhb) throw new ObjectDisposedException("Series is disposed.", c_szSeriesDisposedErrorMessage);
+                if (IsDisposed) throw new ObjectDisposedException("Series is disposed.", c_szSeriesDisposedErrorMessage);
                 if (value != m_dDigitalLow)
                 {
                     m_dDigitalLow = value;
@@ -2055,12 +2056,12 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         {
             get
             {
-                if (rbfhb) throw new ObjectDisposedException("Series is disposed.", c_szSeriesDisposedErrorMessage);
+                if (IsDisposed) throw new ObjectDisposedException("Series is disposed.", c_szSeriesDisposedErrorMessage);
                 return m_dDigitalHigh;
             }
             set
             {
-                if (rbfhb) throw new ObjectDisposedException("Series is disposed.", c_szSeriesDisposedErrorMessage);
+                if (IsDisposed) throw new ObjectDisposedException("Series is disposed.", c_szSeriesDisposedErrorMessage);
                 if (value != m_dDigitalHigh)
                 {
                     m_dDigitalHigh = value;
@@ -2076,7 +2077,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         {
             set
             {
-                if (rbfhb) throw new ObjectDisposedException("Series is disposed.", c_szSeriesDisposedErrorMessage);
+                if (IsDisposed) throw new ObjectDisposedException("Series is disposed.", c_szSeriesDisposedErrorMessage);
                 SetBlockArray(value, false);
                 OnPropertyChanged(this, this, 32u, "");
             }
@@ -2088,7 +2089,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         {
             get
             {
-                if (rbfhb) throw new ObjectDisposedException("Series is disposed.", c_szSeriesDisposedErrorMessage);
+                if (IsDisposed) throw new ObjectDisposedException("Series is disposed.", c_szSeriesDisposedErrorMessage);
                 return m_nMMCount;
             }
         }

@@ -26,15 +26,10 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         internal float rbnnw;
 
         // Fields that this class reads and writes and that none of its files declared.
-        internal double rbnno;
-        internal global::ElvaRo.RenderingDefinitions.ColorRD rbnnp;
-        internal int rbnnq;
-        internal int rbnnr;
-        internal float rbnns;
-        internal float rbnnt;
-        internal bool rbnnu;
+        internal float m_fCursoredCellWidth;
+        internal float m_fCursoredCellHeight;
         internal bool rbnoz;
-        internal int rbnpa;
+        internal int m_iLastTexture;
         internal bool rbnpb;
 
         [NonSerialized]
@@ -48,9 +43,9 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         [NonSerialized]
         internal tawab rbnlx;
         [NonSerialized]
-        internal float rbnly;
+        internal float m_fPixelMapMinValue;
         [NonSerialized]
-        internal float rbnlz;
+        internal float m_fPixelMapMaxValue;
         [NonSerialized]
         private byte[] m_aPixels;
         [NonSerialized]
@@ -85,7 +80,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 
         internal override void FreeDrawData(bool freeAll = false)
         {
-            // Releases both draw slots and resets rbnpa so the next pixel draw builds a new
+            // Releases both draw slots and resets m_iLastTexture so the next pixel draw builds a new
             // texture.
             if (freeAll)
             {
@@ -97,14 +92,14 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                     rbnlw.Dispose();
                 if (rbnlx != null)
                     rbnlx.Dispose();
-                rbnpa = -1;
+                m_iLastTexture = -1;
             }
             base.FreeDrawData(freeAll);
         }
 
         internal override void rbriy(ChartNode node)
         {
-            if (rbfhb && m_Parent != null && m_Parent.Chart != null && m_Parent.Chart.m_viewXY.m_listIntensityGridSeries != null)
+            if (IsDisposed && m_Parent != null && m_Parent.Chart != null && m_Parent.Chart.m_viewXY.m_listIntensityGridSeries != null)
                 m_Parent.Chart.m_viewXY.m_listIntensityGridSeries.Remove((IntensityGridSeries)node);
         }
 
@@ -185,7 +180,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 // Interpolated drawing drops this slot's cached data and the pixel texture id, so
                 // switching back to pixel rendering rebuilds the texture. Coordinates are refilled
                 // when rbnlt was set by the PixelRendering setter.
-                rbnpa = -1;
+                m_iLastTexture = -1;
                 if (drawIndex == 0)
                     global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref rbnlu);
                 else
@@ -202,7 +197,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         protected override void Dispose(bool disposing)
         {
             // The slots are released only when disposing, but the references are cleared on both
-            // paths, and rbnpa is reset so any texture id is treated as gone.
+            // paths, and m_iLastTexture is reset so any texture id is treated as gone.
             if (disposing)
             {
                 global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref rbnlu);
@@ -210,19 +205,19 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             }
             rbnlu = null;
             rbnlv = null;
-            rbnpa = -1;
+            m_iLastTexture = -1;
             base.Dispose(disposing);
         }
 
         internal unsafe void rbnmd(double positionX, double positionY, int drawIndex, float offsetX, float offsetY)
         {
-            if (m_data == null && rbnnl == null && rbnnm == null || m_data != null && m_data.Length == 0 || (rbnnl != null && rbnnl.Length == 0 || rbnnm != null && rbnnm.Length == 0) || (rbemg == null || rbemg.m_rd == null || rbemg.m_viewXY == null))
+            if (m_data == null && rbnnl == null && rbnnm == null || m_data != null && m_data.Length == 0 || (rbnnl != null && rbnnl.Length == 0 || rbnnm != null && rbnnm.Length == 0) || (m_Chart == null || m_Chart.m_rd == null || m_Chart.m_viewXY == null))
                 return;
-            int textureId = rbnpa;
+            int textureId = m_iLastTexture;
             bool swapDimensions = rbnpb;
             int existingTextureId = textureId;
             // The texture is rebuilt only when rbnoz is set or no texture id is cached yet.
-            // FreeDrawData, Dispose and interpolated drawing all reset rbnpa to -1 to force a
+            // FreeDrawData, Dispose and interpolated drawing all reset m_iLastTexture to -1 to force a
             // rebuild.
             if (rbnoz || textureId < 0)
             {
@@ -284,10 +279,10 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                     // The paletted range runs from the first palette step's m_dMaxValue to the
                     // last one's. Values are scaled into 0..maxColorValue. With steps at 0 and
                     // 100, a value of 50 gives 50 x 167772.15, truncated to 8388607.
-                    rbnly = (float)m_palette.rblhf[0].m_dMaxValue;
-                    rbnlz = (float)m_palette.rblhf[m_palette.rblhf.Count - 1].m_dMaxValue;
+                    m_fPixelMapMinValue = (float)m_palette.rblhf[0].m_dMaxValue;
+                    m_fPixelMapMaxValue = (float)m_palette.rblhf[m_palette.rblhf.Count - 1].m_dMaxValue;
                     float maxColorValue = 16777215f;
-                    FillPalettedPixels(m_aPixels, rbnly, rbnlz, maxColorValue, sizeX, sizeY);
+                    FillPalettedPixels(m_aPixels, m_fPixelMapMinValue, m_fPixelMapMaxValue, maxColorValue, sizeX, sizeY);
                 }
                 else if (m_fillStyle == IntensityFillStyle.Toned)
                 {
@@ -301,28 +296,28 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 if (drawIndex == 0)
                 {
                     if (swapDimensions)
-                        rbemg.m_rd.rbrdi(rbnlu, out existingTextureId, sizeY, sizeX);
+                        m_Chart.m_rd.rbrdi(rbnlu, out existingTextureId, sizeY, sizeX);
                     else
-                        rbemg.m_rd.rbrdi(rbnlu, out existingTextureId, sizeX, sizeY);
+                        m_Chart.m_rd.rbrdi(rbnlu, out existingTextureId, sizeX, sizeY);
                 }
                 else if (swapDimensions)
-                    rbemg.m_rd.rbrdi(rbnlv, out existingTextureId, sizeY, sizeX);
+                    m_Chart.m_rd.rbrdi(rbnlv, out existingTextureId, sizeY, sizeX);
                 else
-                    rbemg.m_rd.rbrdi(rbnlv, out existingTextureId, sizeX, sizeY);
+                    m_Chart.m_rd.rbrdi(rbnlv, out existingTextureId, sizeX, sizeY);
                 // A non-negative id from rbrdi means an existing texture is refilled in place.
-                // Otherwise a new texture is created and its id cached in rbnpa together with the
+                // Otherwise a new texture is created and its id cached in m_iLastTexture together with the
                 // orientation.
                 if (0 <= existingTextureId)
                 {
                     if (swapDimensions)
-                        rbemg.m_rd.rbeuv(existingTextureId, m_aPixels, sizeY, sizeX);
+                        m_Chart.m_rd.rbeuv(existingTextureId, m_aPixels, sizeY, sizeX);
                     else
-                        rbemg.m_rd.rbeuv(existingTextureId, m_aPixels, sizeX, sizeY);
+                        m_Chart.m_rd.rbeuv(existingTextureId, m_aPixels, sizeX, sizeY);
                     textureId = existingTextureId;
                 }
                 else
-                    textureId = swapDimensions ? rbemg.m_rd.rbesd(m_aPixels, sizeY, sizeX) : rbemg.m_rd.rbesd(m_aPixels, sizeX, sizeY);
-                rbnpa = textureId;
+                    textureId = swapDimensions ? m_Chart.m_rd.rbesd(m_aPixels, sizeY, sizeX) : m_Chart.m_rd.rbesd(m_aPixels, sizeX, sizeY);
+                m_iLastTexture = textureId;
                 rbnpb = swapDimensions;
             }
             if (m_axisX != null && m_axisY != null && (m_axisX.m_activePageSettings != null && m_axisX.m_activeAxisRange != null))
@@ -332,8 +327,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 // or to the left or top edge when that axis is reversed.
                 float left = (float)Math.Floor(m_axisX.ValueToCoordInSegment(positionX, m_axisX.m_activeAxisRange.LogMinimum, m_axisX.m_activeAxisRange.LogMaximum, m_dXMin, m_axisX.m_activePageSettings.XFactor, m_axisX.m_activeAxisRange.DrawRectangle.Width, m_axisX.m_activeAxisRange.DrawRectangle.Left, m_axisX.m_activeAxisRange.DrawRectangle.Right) + 0.5);
                 float right = (float)Math.Floor(m_axisX.ValueToCoordInSegment(positionX, m_axisX.m_activeAxisRange.LogMinimum, m_axisX.m_activeAxisRange.LogMaximum, m_dXMax, m_axisX.m_activePageSettings.XFactor, m_axisX.m_activeAxisRange.DrawRectangle.Width, m_axisX.m_activeAxisRange.DrawRectangle.Left, m_axisX.m_activeAxisRange.DrawRectangle.Right) + 0.5);
-                float bottom = (float)Math.Floor(m_axisY.ValueToCoordPx(m_dYMin) + 0.5f);
-                float top = (float)Math.Floor(m_axisY.ValueToCoordPx(m_dYMax) + 0.5f);
+                float bottom = (float)Math.Floor(m_axisY.ValueToCoordNonDPI(m_dYMin) + 0.5f);
+                float top = (float)Math.Floor(m_axisY.ValueToCoordNonDPI(m_dYMax) + 0.5f);
                 if (m_axisX.m_bReversed)
                     left += LightningChart.rbjao;
                 else
@@ -343,9 +338,9 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 else
                     bottom += LightningChart.rbjao;
                 if (drawIndex == 0)
-                    rbemg.m_rd.rbqyo(ref rbnlu, textureId, left, right, bottom, top, m_axisX.m_bReversed, m_axisY.m_bReversed, swapDimensions);
+                    m_Chart.m_rd.rbqyo(ref rbnlu, textureId, left, right, bottom, top, m_axisX.m_bReversed, m_axisY.m_bReversed, swapDimensions);
                 else
-                    rbemg.m_rd.rbqyo(ref rbnlv, textureId, left, right, bottom, top, m_axisX.m_bReversed, m_axisY.m_bReversed, swapDimensions);
+                    m_Chart.m_rd.rbqyo(ref rbnlv, textureId, left, right, bottom, top, m_axisX.m_bReversed, m_axisY.m_bReversed, swapDimensions);
             }
             // Only a texture created during this call is passed to rbhtj. When the cached id was
             // reused, existingTextureId is non-negative and this is skipped.
@@ -357,7 +352,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 
         private unsafe void FillPalettedPixels(byte[] pixels, float minValue, float maxValue, float maxColorValue, int sizeX, int sizeY)
         {
-            if (rbemg == null)
+            if (m_Chart == null)
                 return;
             // maxColor below equals maxColorValue apart from float rounding and is capped to it.
             // Values at or above maxValue map to maxColor, values at or below minValue map to 0,
@@ -484,10 +479,10 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         /// </summary>
         private void UpdateBounds(float offsetX, float offsetY, double positionX, double positionY, int drawIndex)
         {
-            if (rbemg == null || rbemg.m_viewXY == null || (m_axisX == null || m_axisY == null))
+            if (m_Chart == null || m_Chart.m_viewXY == null || (m_axisX == null || m_axisY == null))
                 return;
-            PointFloat minPoint = rbemg.m_viewXY.rblxx(m_dXMin, m_dYMin, offsetX, offsetY, m_axisX, m_axisY);
-            PointFloat maxPoint = rbemg.m_viewXY.rblxx(m_dXMax, m_dYMax, offsetX, offsetY, m_axisX, m_axisY);
+            PointFloat minPoint = m_Chart.m_viewXY.rblxx(m_dXMin, m_dYMin, offsetX, offsetY, m_axisX, m_axisY);
+            PointFloat maxPoint = m_Chart.m_viewXY.rblxx(m_dXMax, m_dYMax, offsetX, offsetY, m_axisX, m_axisY);
             float left = minPoint.X;
             if (maxPoint.X < left)
                 left = maxPoint.X;
@@ -520,18 +515,18 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         {
             // Negative indices mean no cell has been picked yet, and the previous cursor value is
             // kept.
-            if (rbnnq < 0 || rbnnr < 0)
+            if (m_iCursoredCol < 0 || m_iCursoredRow < 0)
                 return;
             if (m_bPixelRendering)
             {
-                int firstIndex = rbnnq;
-                int secondIndex = rbnnr;
+                int firstIndex = m_iCursoredCol;
+                int secondIndex = m_iCursoredRow;
                 // In RowsColumns order the jagged arrays are indexed by row first, so the cursor's
                 // column and row indices swap.
                 if (rbnow == IntensityGridValuesDataOrder.RowsColumns)
                 {
-                    firstIndex = rbnnr;
-                    secondIndex = rbnnq;
+                    firstIndex = m_iCursoredRow;
+                    secondIndex = m_iCursoredCol;
                 }
                 if (rbnnl != null)
                 {
@@ -540,23 +535,23 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                     if (m_fillStyle == IntensityFillStyle.FromSurfacePoints)
                     {
                         if (rbnnm != null)
-                            rbnnp = (ColorRD)rbnnm[firstIndex][secondIndex];
+                            m_colorCursored = (ColorRD)rbnnm[firstIndex][secondIndex];
                     }
                     else
-                        rbnno = rbnnl[firstIndex][secondIndex];
+                        m_dCursoredValue = rbnnl[firstIndex][secondIndex];
                 }
                 else
                 {
                     if (m_data != null)
                     {
-                        rbnno = m_data[firstIndex, secondIndex].Value;
-                        rbnnp = (ColorRD)m_data[firstIndex, secondIndex].Color;
+                        m_dCursoredValue = m_data[firstIndex, secondIndex].Value;
+                        m_colorCursored = (ColorRD)m_data[firstIndex, secondIndex].Color;
                     }
                     else
                     {
                         if (rbnnm == null)
                             return;
-                        rbnnp = (ColorRD)rbnnm[firstIndex][secondIndex];
+                        m_colorCursored = (ColorRD)rbnnm[firstIndex][secondIndex];
                         return;
                     }
                 }
@@ -566,25 +561,25 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 // The interpolated value is a weighted sum of three grid points returned by
                 // ChartTools.rbinh. Corner indices swap on reversed axes and are clamped to the
                 // last column and row, so cells on the edge reuse the edge nodes.
-                int x1 = rbnnq;
-                int y1 = rbnnr + 1;
-                int x2 = rbnnq + 1;
-                int y2 = rbnnr;
-                float cellWidth = rbnns;
-                float cellHeight = rbnnt;
-                float offsetX = rbnns * rbnnv;
-                float offsetY = rbnnt * rbnnw;
+                int x1 = m_iCursoredCol;
+                int y1 = m_iCursoredRow + 1;
+                int x2 = m_iCursoredCol + 1;
+                int y2 = m_iCursoredRow;
+                float cellWidth = m_fCursoredCellWidth;
+                float cellHeight = m_fCursoredCellHeight;
+                float offsetX = m_fCursoredCellWidth * rbnnv;
+                float offsetY = m_fCursoredCellHeight * rbnnw;
                 if (m_axisX.m_bReversed)
                 {
-                    x1 = rbnnq + 1;
-                    x2 = rbnnq;
-                    offsetX = rbnns * (1f - rbnnv);
+                    x1 = m_iCursoredCol + 1;
+                    x2 = m_iCursoredCol;
+                    offsetX = m_fCursoredCellWidth * (1f - rbnnv);
                 }
                 if (m_axisY.m_bReversed)
                 {
-                    y1 = rbnnr;
-                    y2 = rbnnr + 1;
-                    offsetY = rbnnt * (1f - rbnnw);
+                    y1 = m_iCursoredRow;
+                    y2 = m_iCursoredRow + 1;
+                    offsetY = m_fCursoredCellHeight * (1f - rbnnw);
                 }
                 if (m_iSizeX <= x1)
                     x1 = m_iSizeX - 1;
@@ -607,11 +602,11 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 // A negative first index reports NaN and leaves the colour as it was.
                 if (0 <= ix1)
                 {
-                    rbnno = weight1 * m_data[ix1, iy1].Value + weight2 * m_data[ix2, iy2].Value + weight3 * m_data[ix3, iy3].Value;
-                    rbnnp = weight1 * global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(m_data[ix1, iy1].Color) + weight2 * global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(m_data[ix2, iy2].Color) + weight3 * global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(m_data[ix3, iy3].Color);
+                    m_dCursoredValue = weight1 * m_data[ix1, iy1].Value + weight2 * m_data[ix2, iy2].Value + weight3 * m_data[ix3, iy3].Value;
+                    m_colorCursored = weight1 * global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(m_data[ix1, iy1].Color) + weight2 * global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(m_data[ix2, iy2].Color) + weight3 * global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(m_data[ix3, iy3].Color);
                 }
                 else
-                    rbnno = double.NaN;
+                    m_dCursoredValue = double.NaN;
             }
         }
 
@@ -640,21 +635,21 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             int sizeY = m_iSizeY;
             bool reversedX = m_axisX.m_bReversed;
             bool reversedY = m_axisY.m_bReversed;
-            // rbnnu records whether the cursor is free (true) or snapped to a data point (false).
-            rbnnu = !cursor.m_bSnapToNearestDataPoint;
+            // m_bColorInterpolation records whether the cursor is free (true) or snapped to a data point (false).
+            m_bColorInterpolation = !cursor.m_bSnapToNearestDataPoint;
             if (m_bPixelRendering)
             {
                 float xMinCoord = m_axisX.ValueToCoordPx(m_dXMin, false, segment);
                 float xMaxCoord = m_axisX.ValueToCoordPx(m_dXMax, false, segment);
-                float yMinCoord = m_axisY.ValueToCoordPx(m_dYMin);
-                float yMaxCoord = m_axisY.ValueToCoordPx(m_dYMax);
+                float yMinCoord = m_axisY.ValueToCoordNonDPI(m_dYMin);
+                float yMaxCoord = m_axisY.ValueToCoordNonDPI(m_dYMax);
                 if (xMinCoord <= bounds.X && xMaxCoord <= bounds.X || bounds.Right <= xMinCoord && bounds.Right <= xMaxCoord || (bounds.Bottom <= yMinCoord && bounds.Bottom <= yMaxCoord || yMinCoord <= bounds.Y && yMaxCoord <= bounds.Y))
                     return pointDouble2D;
                 // On segment index 1 both X coordinates shift by rbemg.rbkeb: added when X is
                 // reversed, subtracted otherwise.
                 if (segmentIndex == 1)
                 {
-                    float shift = rbemg.rbkeb;
+                    float shift = m_Chart.rbkeb;
                     if (reversedX)
                     {
                         xMinCoord += shift;
@@ -672,54 +667,54 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 // cursor centre 50 px from the minimum.
                 if (reversedX)
                 {
-                    rbnns = (xMinCoord - xMaxCoord) / m_iSizeX;
-                    rbnnq = (int)((xMinCoord - mouse.X) * sizeX / (xMinCoord - xMaxCoord));
-                    if (sizeX <= rbnnq)
-                        rbnnq = sizeX - 1;
-                    if (rbnnq < 0)
-                        rbnnq = 0;
-                    cursorPoint.X = xMinCoord - rbnns * rbnnq + rbnns / 2f;
+                    m_fCursoredCellWidth = (xMinCoord - xMaxCoord) / m_iSizeX;
+                    m_iCursoredCol = (int)((xMinCoord - mouse.X) * sizeX / (xMinCoord - xMaxCoord));
+                    if (sizeX <= m_iCursoredCol)
+                        m_iCursoredCol = sizeX - 1;
+                    if (m_iCursoredCol < 0)
+                        m_iCursoredCol = 0;
+                    cursorPoint.X = xMinCoord - m_fCursoredCellWidth * m_iCursoredCol + m_fCursoredCellWidth / 2f;
                 }
                 else
                 {
-                    rbnns = (xMaxCoord - xMinCoord) / m_iSizeX;
-                    rbnnq = (int)((mouse.X - xMinCoord) * sizeX / (xMaxCoord - xMinCoord));
-                    if (sizeX <= rbnnq)
-                        rbnnq = sizeX - 1;
-                    if (rbnnq < 0)
-                        rbnnq = 0;
-                    cursorPoint.X = xMinCoord + rbnns * rbnnq + rbnns / 2f;
+                    m_fCursoredCellWidth = (xMaxCoord - xMinCoord) / m_iSizeX;
+                    m_iCursoredCol = (int)((mouse.X - xMinCoord) * sizeX / (xMaxCoord - xMinCoord));
+                    if (sizeX <= m_iCursoredCol)
+                        m_iCursoredCol = sizeX - 1;
+                    if (m_iCursoredCol < 0)
+                        m_iCursoredCol = 0;
+                    cursorPoint.X = xMinCoord + m_fCursoredCellWidth * m_iCursoredCol + m_fCursoredCellWidth / 2f;
                 }
                 if (reversedY)
                 {
-                    rbnnt = (yMaxCoord - yMinCoord) / m_iSizeY;
-                    rbnnr = (int)((mouse.Y - yMinCoord) * sizeY / (yMaxCoord - yMinCoord));
-                    if (sizeY <= rbnnr)
-                        rbnnr = sizeY - 1;
-                    if (rbnnr < 0)
-                        rbnnr = 0;
-                    cursorPoint.Y = yMinCoord + rbnnt * rbnnr + rbnnt / 2f;
+                    m_fCursoredCellHeight = (yMaxCoord - yMinCoord) / m_iSizeY;
+                    m_iCursoredRow = (int)((mouse.Y - yMinCoord) * sizeY / (yMaxCoord - yMinCoord));
+                    if (sizeY <= m_iCursoredRow)
+                        m_iCursoredRow = sizeY - 1;
+                    if (m_iCursoredRow < 0)
+                        m_iCursoredRow = 0;
+                    cursorPoint.Y = yMinCoord + m_fCursoredCellHeight * m_iCursoredRow + m_fCursoredCellHeight / 2f;
                 }
                 else
                 {
-                    rbnnt = (yMinCoord - yMaxCoord) / m_iSizeY;
-                    rbnnr = (int)((yMinCoord - mouse.Y) * sizeY / (yMinCoord - yMaxCoord));
-                    if (sizeY <= rbnnr)
-                        rbnnr = sizeY - 1;
-                    if (rbnnr < 0)
-                        rbnnr = 0;
-                    cursorPoint.Y = yMinCoord - rbnnt * rbnnr - rbnnt / 2f;
+                    m_fCursoredCellHeight = (yMinCoord - yMaxCoord) / m_iSizeY;
+                    m_iCursoredRow = (int)((yMinCoord - mouse.Y) * sizeY / (yMinCoord - yMaxCoord));
+                    if (sizeY <= m_iCursoredRow)
+                        m_iCursoredRow = sizeY - 1;
+                    if (m_iCursoredRow < 0)
+                        m_iCursoredRow = 0;
+                    cursorPoint.Y = yMinCoord - m_fCursoredCellHeight * m_iCursoredRow - m_fCursoredCellHeight / 2f;
                 }
-                if (rbnnq == sizeX)
-                    cursorPoint.X -= rbnns;
-                if (rbnnr == sizeY)
-                    cursorPoint.Y += rbnnt;
+                if (m_iCursoredCol == sizeX)
+                    cursorPoint.X -= m_fCursoredCellWidth;
+                if (m_iCursoredRow == sizeY)
+                    cursorPoint.Y += m_fCursoredCellHeight;
                 if (cursor.m_bSnapToNearestDataPoint)
                 {
                     double value;
                     m_axisX.CoordToValuePx((int)cursorPoint.X, out value, false);
                     pointDouble2D.X = value;
-                    m_axisY.CoordToValueInternal(cursorPoint.Y, out value);
+                    m_axisY.CoordToValueNonDPI(cursorPoint.Y, out value);
                     pointDouble2D.Y = value;
                 }
                 else
@@ -727,7 +722,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                     double value;
                     m_axisX.CoordToValuePx((int)cursorPoint.X, out value, false);
                     pointDouble2D.X = value;
-                    m_axisY.CoordToValueInternal(cursorPoint.Y, out value);
+                    m_axisY.CoordToValueNonDPI(cursorPoint.Y, out value);
                     pointDouble2D.Y = value;
                 }
             }
@@ -745,38 +740,38 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 // Nodes sit on cell edges, so the span holds sizeX-1 intervals, unlike sizeX in
                 // pixel mode. With a span of 200 px and 11 nodes, each interval is 20 px and a
                 // mouse 45 px in selects node 2.
-                rbnnq = reversedX ? (int)((right - mouse.X) * (sizeX - 1) / (right - left)) : (int)((mouse.X - left) * (sizeX - 1) / (right - left));
-                rbnnr = reversedY ? (int)((mouse.Y - top) * (sizeY - 1) / (bottom - top)) : (int)((bottom - mouse.Y) * (sizeY - 1) / (bottom - top));
-                if (rbnnq < 0)
-                    rbnnq = 0;
-                if (rbnnr < 0)
-                    rbnnr = 0;
-                if (sizeX <= rbnnq)
-                    rbnnq = sizeX - 1;
-                if (sizeY <= rbnnr)
-                    rbnnr = sizeY - 1;
-                rbnns = (right - left) / (m_iSizeX - 1);
-                rbnnt = (bottom - top) / (m_iSizeY - 1);
+                m_iCursoredCol = reversedX ? (int)((right - mouse.X) * (sizeX - 1) / (right - left)) : (int)((mouse.X - left) * (sizeX - 1) / (right - left));
+                m_iCursoredRow = reversedY ? (int)((mouse.Y - top) * (sizeY - 1) / (bottom - top)) : (int)((bottom - mouse.Y) * (sizeY - 1) / (bottom - top));
+                if (m_iCursoredCol < 0)
+                    m_iCursoredCol = 0;
+                if (m_iCursoredRow < 0)
+                    m_iCursoredRow = 0;
+                if (sizeX <= m_iCursoredCol)
+                    m_iCursoredCol = sizeX - 1;
+                if (sizeY <= m_iCursoredRow)
+                    m_iCursoredRow = sizeY - 1;
+                m_fCursoredCellWidth = (right - left) / (m_iSizeX - 1);
+                m_fCursoredCellHeight = (bottom - top) / (m_iSizeY - 1);
                 double cellX;
                 if (reversedX)
-                    m_axisX.CoordToValuePx((int)(right - rbnnq * rbnns), out cellX, false);
+                    m_axisX.CoordToValuePx((int)(right - m_iCursoredCol * m_fCursoredCellWidth), out cellX, false);
                 else
-                    m_axisX.CoordToValuePx((int)(rbnnq * rbnns + left), out cellX, false);
+                    m_axisX.CoordToValuePx((int)(m_iCursoredCol * m_fCursoredCellWidth + left), out cellX, false);
                 double cellY;
                 if (reversedY)
-                    m_axisY.CoordToValueInternal(top + rbnnr * rbnnt, out cellY);
+                    m_axisY.CoordToValueNonDPI(top + m_iCursoredRow * m_fCursoredCellHeight, out cellY);
                 else
-                    m_axisY.CoordToValueInternal(bottom - rbnnr * rbnnt, out cellY);
+                    m_axisY.CoordToValueNonDPI(bottom - m_iCursoredRow * m_fCursoredCellHeight, out cellY);
                 // The node's axis value is converted back to screen coordinates, so the snapped
                 // cursor lands on that node's screen position.
                 cursorPoint.X = m_axisX.ValueToCoordPx(cellX, false, (AxisRange)null);
-                cursorPoint.Y = m_axisY.ValueToCoordPx(cellY);
+                cursorPoint.Y = m_axisY.ValueToCoordNonDPI(cellY);
                 if (cursor.m_bSnapToNearestDataPoint)
                 {
                     double value;
                     m_axisX.CoordToValuePx((int)cursorPoint.X, out value, false);
                     pointDouble2D.X = value;
-                    m_axisY.CoordToValueInternal(cursorPoint.Y, out value);
+                    m_axisY.CoordToValueNonDPI(cursorPoint.Y, out value);
                     pointDouble2D.Y = value;
                 }
                 else
@@ -785,13 +780,13 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                     // up to 1. A mouse 50 px past the left edge with 20 px cells gives 10 / 20 =
                     // 0.5. UpdateCursorValue turns this back into pixel offsets.
                     if (reversedX)
-                        rbnnv = (right - mouse.X) % rbnns / rbnns;
+                        rbnnv = (right - mouse.X) % m_fCursoredCellWidth / m_fCursoredCellWidth;
                     else
-                        rbnnv = (mouse.X - left) % rbnns / rbnns;
+                        rbnnv = (mouse.X - left) % m_fCursoredCellWidth / m_fCursoredCellWidth;
                     if (reversedY)
-                        rbnnw = (mouse.Y - top) % rbnnt / rbnnt;
+                        rbnnw = (mouse.Y - top) % m_fCursoredCellHeight / m_fCursoredCellHeight;
                     else
-                        rbnnw = (bottom - mouse.Y) % rbnnt / rbnnt;
+                        rbnnw = (bottom - mouse.Y) % m_fCursoredCellHeight / m_fCursoredCellHeight;
                     // Without snapping, the cursor stays at the mouse but is clamped onto the grid
                     // rectangle.
                     float clampedX = mouse.X;
@@ -809,7 +804,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                     double value;
                     m_axisX.CoordToValuePx((int)cursorPoint.X, out value, false);
                     pointDouble2D.X = value;
-                    m_axisY.CoordToValueInternal(cursorPoint.Y, out value);
+                    m_axisY.CoordToValueNonDPI(cursorPoint.Y, out value);
                     pointDouble2D.Y = value;
                 }
             }

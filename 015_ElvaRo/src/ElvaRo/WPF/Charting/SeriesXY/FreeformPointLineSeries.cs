@@ -2,6 +2,8 @@
 namespace ElvaRo.WPF.Charting.SeriesXY
 {
     using PointFloat = ElvaRo.RenderingDefinitions.PointFloat;
+    using PointDouble2D = ElvaRo.WPF.Charting.PointDouble2D;
+    using PointInt = ElvaRo.WPF.Charting.PointInt;
 	using System;
 	using System.Collections.Generic;
 	using System.ComponentModel;
@@ -276,7 +278,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		private void SetPointsInternal(SeriesPoint[] points)
 		{
 			int count = points != null ? points.Length : 0;
-			lock (muano)
+			lock (m_lockPointsChanged)
 			{
 				m_aPoints = points;
 				mtrbu = count;
@@ -311,7 +313,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		private void SetPointsWithErrorsInternal(SeriesErrorPoint[] points)
 		{
 			int count = points != null ? points.Length : 0;
-			lock (muano)
+			lock (m_lockPointsChanged)
 			{
 				m_aPointsWithErrors = points;
 				mtrbu = count;
@@ -526,7 +528,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		/// </summary>
 		private void LimitPointCount(bool bLimitPointCount)
 		{
-			lock (muano)
+			lock (m_lockPointsChanged)
 			{
 				if (bLimitPointCount)
 				{
@@ -860,7 +862,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			}
 			if (points == null || points.Length == 0)
 				return mtrbu;
-			lock (muano)
+			lock (m_lockPointsChanged)
 			{
 				if (m_bPointCountLimitEnabled)
 				{
@@ -1002,7 +1004,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 					m_Chart.OnChartMessage(MessageSeverity.Warning, MessageType.DataPointTypeMismatch, this, "Function AddPoints for a FreeformPointLineSeries should be called with parameter data of type ElvaRo.WPF.Charting.PointsType.Points.", "", false, null);
 				return mtrbu;
 			}
-			lock (muano)
+			lock (m_lockPointsChanged)
 			{
 				if (m_bPointCountLimitEnabled)
 				{
@@ -1193,7 +1195,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 
 		public double[] GetXValues()
 		{
-			lock (muano)
+			lock (m_lockPointsChanged)
 			{
 				double[] xValues = new double[mtrbu];
 				for (int i = 0; i < mtrbu; i++)
@@ -1206,7 +1208,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 
 		public double[] GetYValues()
 		{
-			lock (muano)
+			lock (m_lockPointsChanged)
 			{
 				double[] yValues = new double[mtrbu];
 				for (int i = 0; i < mtrbu; i++)
@@ -1221,7 +1223,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		{
 			if (index < mtrbu && index >= 0)
 			{
-				lock (muano)
+				lock (m_lockPointsChanged)
 				{
 					m_aPoints[index].X = xValue;
 				}
@@ -1232,7 +1234,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		{
 			if (index < mtrbu && index >= 0)
 			{
-				lock (muano)
+				lock (m_lockPointsChanged)
 				{
 					m_aPoints[index].Y = yValue;
 				}
@@ -1247,7 +1249,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		public override void Clear()
 		{
 			base.Clear();
-			lock (muano)
+			lock (m_lockPointsChanged)
 			{
 				if (m_bPointCountLimitEnabled)
 				{
@@ -1356,7 +1358,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 							x1 = ErrorPoints[i].X;
 							x2 = ErrorPoints[i + 1].X;
 						}
-						if (ChartTools.mtuev(x1) || ChartTools.mtuev(x2))
+						if (ChartTools.IsNaN(x1) || ChartTools.IsNaN(x2))
 							continue;
 						// A segment is a candidate when xValue lies between its ends in either
 						// direction. Freeform X values need not be sorted, so segments may run
@@ -1374,7 +1376,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 								y1 = ErrorPoints[i].Y;
 								y2 = ErrorPoints[i + 1].Y;
 							}
-							if (ChartTools.mtuev(y1) || ChartTools.mtuev(y2)) continue;
+							if (ChartTools.IsNaN(y1) || ChartTools.IsNaN(y2)) continue;
 							double dy = 0;
 							double y = y1;
 							if (y2 != y1)
@@ -1637,8 +1639,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 						}
 						datapoint_to_the_left = m_aPoints[i - 1].X < currentx && currentx < m_aPoints[i].X;
 						datapoint_to_the_right = m_aPoints[i - 1].X > currentx && currentx > m_aPoints[i].X;
-						left_hand_point_is_breakingpoint = ChartTools.mtuev(m_aPoints[i - 1].X) || ChartTools.mtuev(m_aPoints[i - 1].Y);
-						right_hand_point_is_breakingpoint = ChartTools.mtuev(m_aPoints[i].X) || ChartTools.mtuev(m_aPoints[i].Y);
+						left_hand_point_is_breakingpoint = ChartTools.IsNaN(m_aPoints[i - 1].X) || ChartTools.IsNaN(m_aPoints[i - 1].Y);
+						right_hand_point_is_breakingpoint = ChartTools.IsNaN(m_aPoints[i].X) || ChartTools.IsNaN(m_aPoints[i].Y);
 						left_hand_point_calc = m_aPoints[i - 1].X == iBreakingValue || m_aPoints[i - 1].Y == iBreakingValue;
 						right_hand_point_calc = m_aPoints[i].X == iBreakingValue || m_aPoints[i].Y == iBreakingValue;
 						left_recursion = m_aPoints[i - 1].X < iBreakingValue && iBreakingValue < m_aPoints[i].X;
@@ -1660,8 +1662,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 						}
 						datapoint_to_the_left = m_aPointsWithErrors[i - 1].X < currentx && currentx < m_aPointsWithErrors[i].X;
 						datapoint_to_the_right = m_aPointsWithErrors[i - 1].X > currentx && currentx > m_aPointsWithErrors[i].X;
-						left_hand_point_is_breakingpoint = ChartTools.mtuev(m_aPointsWithErrors[i - 1].X) || ChartTools.mtuev(m_aPointsWithErrors[i - 1].Y);
-						right_hand_point_is_breakingpoint = ChartTools.mtuev(m_aPointsWithErrors[i].X) || ChartTools.mtuev(m_aPointsWithErrors[i].Y);
+						left_hand_point_is_breakingpoint = ChartTools.IsNaN(m_aPointsWithErrors[i - 1].X) || ChartTools.IsNaN(m_aPointsWithErrors[i - 1].Y);
+						right_hand_point_is_breakingpoint = ChartTools.IsNaN(m_aPointsWithErrors[i].X) || ChartTools.IsNaN(m_aPointsWithErrors[i].Y);
 						left_hand_point_calc = m_aPointsWithErrors[i - 1].X == iBreakingValue || m_aPointsWithErrors[i - 1].Y == iBreakingValue;
 						right_hand_point_calc = m_aPointsWithErrors[i].X == iBreakingValue || m_aPointsWithErrors[i].Y == iBreakingValue;
 						left_recursion = m_aPointsWithErrors[i - 1].X < iBreakingValue && iBreakingValue < m_aPointsWithErrors[i].X;
@@ -1676,8 +1678,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 				double currentorigy = 0;
 				recursionspointfound = false;
 				m_axisX.CoordToValue((int)x, out currentorigy, true, false);
-				left_hand_point_is_breakingpoint = ChartTools.mtuev((double)previoususedpoint.X);
-				right_hand_point_is_breakingpoint = ChartTools.mtuev((double)PointFloats[i].X);
+				left_hand_point_is_breakingpoint = ChartTools.IsNaN((double)previoususedpoint.X);
+				right_hand_point_is_breakingpoint = ChartTools.IsNaN((double)PointFloats[i].X);
 
 				// When exactly one end is an invalid point, the segment can still count if the X
 				// position lies between the valid end and the other end and the X axis has scale
@@ -1836,7 +1838,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			LineSeriesValueSolveResult result = new LineSeriesValueSolveResult();
 			result.SolveStatus = LineSeriesSolveStatus.NoPointsFound;
 			// NaN or infinite X values are rejected before any lookup.
-			if (ChartTools.mtuev(x))
+			if (ChartTools.IsNaN(x))
 			{
 				m_Chart.OnChartMessage(MessageSeverity.Warning, MessageType.RequirementsNotMet, this, "Value of x cannot be an invalid value (such as NaN or Infinity).", "", false, null);
 				return NormalsPointIndexes;
@@ -1867,7 +1869,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 				bool bToggle = true;
 				if (iBreak != null)
 					bToggle = iBreak.m_dBegin < m_dataBreaking.m_dValue && m_dataBreaking.m_dValue < iBreak.m_dEnd;
-				if ((iBreak != null && bToggle == false) || ChartTools.mtuev(x))
+				if ((iBreak != null && bToggle == false) || ChartTools.IsNaN(x))
 				{
 					if (m_bContinuousOverScaleBreak == false)
 						return NormalsPointIndexes;
@@ -1934,8 +1936,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 					}
 					datapoint_to_the_left = origx1 < x && x < origx2;
 					datapoint_to_the_right = origx1 > x && x > origx2;
-					left_hand_point_is_breakingpoint = ChartTools.mtuev(origx1) || ChartTools.mtuev(origy1);
-					right_hand_point_is_breakingpoint = ChartTools.mtuev(origx2) || ChartTools.mtuev(origy2);
+					left_hand_point_is_breakingpoint = ChartTools.IsNaN(origx1) || ChartTools.IsNaN(origy1);
+					right_hand_point_is_breakingpoint = ChartTools.IsNaN(origx2) || ChartTools.IsNaN(origy2);
 					left_hand_point_calc = origx1 == iBreakingValue || origy1 == iBreakingValue;
 					right_hand_point_calc = origx2 == iBreakingValue || origy2 == iBreakingValue;
 					left_recursion = origx1 < iBreakingValue && iBreakingValue < origx2;
@@ -2261,7 +2263,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 					bool triggersBreakingValue = false;
 					if (m_dataBreaking.mtuir) // NaN
 					{
-						if (ChartTools.mtuev(xValueActual) || ChartTools.mtuev(yValueActual)) triggersBreakingValue = true;
+						if (ChartTools.IsNaN(xValueActual) || ChartTools.IsNaN(yValueActual)) triggersBreakingValue = true;
 					}
 					else
 					{
@@ -2505,7 +2507,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 				return null;
 			int[] colors = pointColors;
 
-			lock (muano)
+			lock (m_lockPointsChanged)
 			{
 				float top;
 				float baseHeight;
@@ -2694,7 +2696,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 						// Break line
 						if (m_dataBreaking.mtuir) // NaN
 						{
-							if (ChartTools.mtuev(xValueActual) || ChartTools.mtuev(yValueActual)) continue;
+							if (ChartTools.IsNaN(xValueActual) || ChartTools.IsNaN(yValueActual)) continue;
 						}
 						else if (xValueActual == m_dataBreaking.m_dValue || yValueActual == m_dataBreaking.m_dValue)
 							continue;

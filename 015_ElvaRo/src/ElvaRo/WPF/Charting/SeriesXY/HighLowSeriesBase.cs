@@ -526,13 +526,13 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			ChartTools.SetColorAndUpdateColorWPF(ref m_title.m_color, ColorRD.Black, ref m_title.m_colorUI);
 		}
 
-		internal override bool rbrjy(out string title)
+		internal override bool GetXAxisUnitScaleExtension(out string title)
 		{
 			title = m_title.m_strTitleText;
 			return m_bShowInLegendBox;
 		}
 
-		internal override ColorRD rbrkp()
+		internal override ColorRD GetLegendBoxColor()
 		{
 			return m_title.m_color;
 		}
@@ -595,12 +595,12 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 					{
 						rbnld(previousIndex, out var xValue1, out var lowValue1, out var highValue1);
 						x1 = m_axisX.ValueToCoordPx(xValue1, false, segment);
-						float low1 = m_axisY.ValueToCoordPx(lowValue1);
-						float high1 = m_axisY.ValueToCoordPx(highValue1);
+						float low1 = m_axisY.ValueToCoordNonDPI(lowValue1);
+						float high1 = m_axisY.ValueToCoordNonDPI(highValue1);
 						rbnld(previousIndex + 1, out var xValue2, out var lowValue2, out var highValue2);
 						x2 = m_axisX.ValueToCoordPx(xValue2, false, segment);
-						float low2 = m_axisY.ValueToCoordPx(lowValue2);
-						float high2 = m_axisY.ValueToCoordPx(highValue2);
+						float low2 = m_axisY.ValueToCoordNonDPI(lowValue2);
+						float high2 = m_axisY.ValueToCoordNonDPI(highValue2);
 						float dx = x2 - x1;
 						float dy = low2 - low1;
 						coordLow = low1 + (coordX - x1) / dx * dy;
@@ -618,12 +618,12 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 				{
 					rbnld(minIndex, out var xValue3, out var lowValue3, out var highValue3);
 					x1 = m_axisX.ValueToCoordPx(xValue3, false, segment);
-					float low3 = m_axisY.ValueToCoordPx(lowValue3);
-					float high3 = m_axisY.ValueToCoordPx(highValue3);
+					float low3 = m_axisY.ValueToCoordNonDPI(lowValue3);
+					float high3 = m_axisY.ValueToCoordNonDPI(highValue3);
 					rbnld(minIndex + 1, out var xValue4, out var lowValue4, out var highValue4);
 					x2 = m_axisX.ValueToCoordPx(xValue4, false, segment);
-					float low4 = m_axisY.ValueToCoordPx(lowValue4);
-					float high4 = m_axisY.ValueToCoordPx(highValue4);
+					float low4 = m_axisY.ValueToCoordNonDPI(lowValue4);
+					float high4 = m_axisY.ValueToCoordNonDPI(highValue4);
 					float dx2 = x2 - x1;
 					float dy2 = low4 - low3;
 					coordLow = low3 + (coordX - x1) / dx2 * dy2;
@@ -776,7 +776,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			global::ElvaRo.RenderingEngine.DrawData.Dispose(rbnko);
 			// Renderer-held objects are released only while the chart and renderer exist.
 			// Otherwise any resource still held is reported.
-			if (tawak.rbhtb(m_Chart, false) && m_Chart.m_rd != null)
+			if (ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false) && m_Chart.m_rd != null)
 			{
 				m_Chart.m_rd.rbesq(ref rbnkg);
 				m_Chart.m_rd.rbesq(ref rbnkh);
@@ -868,9 +868,9 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			}
 		}
 
-		internal override void rbobv()
+		internal override void FreeDrawData()
 		{
-			base.rbobv();
+			base.FreeDrawData();
 			global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref rbnki);
 			global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref rbnkj);
 		}
@@ -991,7 +991,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			var startIndex = -1;
 			PointFloat[] highPoints = null;
 			var useColors = rbnky != default(PointColoringTarget);
-			lock (rbnxl)
+			lock (m_lockPointsChanged)
 			{
 				// Nothing is drawn when the newest point lies before both the view start and the
 				// caller's minimum X.
@@ -1959,7 +1959,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			var low = 0;
 			var high = m_iPointCount - 1;
 			double middleX = 0.0;
-			lock (rbnxl)
+			lock (m_lockPointsChanged)
 			{
 				while (true)
 				{
@@ -2151,7 +2151,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 
 		internal override bool SetNewParent(IChartNodeInt owner)
 		{
-			if (rbfhb)
+			if (IsDisposed)
 			{
 				return false;
 			}
@@ -2215,7 +2215,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			{
 				return false;
 			}
-			if (m_Parent is ViewXY view && tawak.rbhtb(m_Chart, false) && (y < view.m_iMarginTop || m_Chart.rbixc - view.m_iMarginBottom < y || x < view.m_iMarginLeft || m_Chart.rbixd - view.m_iMarginRight < x))
+			if (m_Parent is ViewXY view && ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false) && (y < view.m_iMarginTop || m_Chart.rbixc - view.m_iMarginBottom < y || x < view.m_iMarginLeft || m_Chart.rbixd - view.m_iMarginRight < x))
 			{
 				return false;
 			}
@@ -2336,7 +2336,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 
 		public void DeletePointsBeforeX(double xValue)
 		{
-			lock (rbnxl)
+			lock (m_lockPointsChanged)
 			{
 				if (m_iPointCount < 1 || m_points == null || xValue <= m_points[0].X)
 				{
@@ -2384,7 +2384,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 					}
 					catch (OutOfMemoryException ex)
 					{
-						if (tawak.rbhtb(m_Chart, false))
+						if (ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false))
 						{
 							m_Chart.OnChartMessage(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, tawgm.rbqwg(46986), ex.StackTrace, false, ex);
 						}
@@ -2642,7 +2642,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		/// Uses the low line colour only when the cursor last snapped to the low edge and a low
 		/// line style exists.
 		/// </summary>
-		internal override ColorRD rbrks()
+		internal override ColorRD GetTitleColor()
 		{
 			if (m_trackedLine != TrackedLine.Low || m_lineStyleLow == null)
 			{
@@ -2710,7 +2710,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 					return result;
 				}
 				m_axisX.CoordToValuePx((int)snappedPosition.X, out var xValue, false);
-				m_axisY.CoordToValueInternal(snappedPosition.Y, out var yValue);
+				m_axisY.CoordToValueNonDPI(snappedPosition.Y, out var yValue);
 				result.X = xValue;
 				result.Y = yValue;
 			}
@@ -2724,7 +2724,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		public override void Clear()
 		{
 			base.Clear();
-			lock (rbnxl)
+			lock (m_lockPointsChanged)
 			{
 				m_points = new HighLowSeriesPoint[0];
 				m_iPointCount = 0;

@@ -3,7 +3,6 @@ using System;
 using System.ComponentModel;
 using System.Windows;
 using System.Windows.Media;
-using ElvaRo.Common.InternalExtensions;
 using ElvaRo.WPF;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.WPF.Charting.Views;

@@ -137,9 +137,9 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         {
             // A disposed series removes itself from the owning view's list of line collections, so
             // the view no longer draws it.
-            if (m_bDisposed && m_viewXY != null && m_viewXY.Chart != null && m_viewXY.Chart.m_viewXY.m_listLineCollections != null)
+            if (IsDisposed && m_Parent != null && m_Parent.Chart != null && m_Parent.Chart.m_viewXY.m_listLineCollections != null)
             {
-                m_viewXY.Chart.m_viewXY.m_listLineCollections.Remove((LineCollection)node);
+                m_Parent.Chart.m_viewXY.m_listLineCollections.Remove((LineCollection)node);
             }
         }
         #endregion
@@ -194,13 +194,13 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         #endregion
 
         #region Methods implementation : ILegend
-        internal override bool ILegend_SuggestItem(out string strLegendText)
+        internal override bool GetXAxisUnitScaleExtension(out string strLegendText)
         {
             strLegendText = m_title.m_strTitleText;
             return m_bShowInLegendBox;
         }
 
-        internal override ColorRD ILegend_GetTitleColor()
+        internal override ColorRD GetLegendBoxColor()
         {
             return m_title.m_color;
         }
@@ -327,7 +327,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         {
             // Hit testing needs graphics and the base bounds check. Device-pixel coordinates are
             // then tested against the normal stroke caches first and the highlight stroke second.
-            if (m_graphics == null)
+            if (m_Chart == null)
             {
                 return false;
             }
@@ -345,13 +345,13 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             //Check standard
             foreach (var cache in m_listPointsCacheHighlightOff)
             {
-                if (cache.IsPointOverPolyLine(x, y, m_graphics.m_rd))
+                if (cache.IsPointOverPolyLine(x, y, m_Chart.m_rd))
                 {
                     return true;
                 }
             }
             //Check highlight
-            if (m_graphics.m_rd.IsPointOverStroke(m_bufContextStrokeHighlightOn, x, y))
+            if (m_Chart.m_rd.IsPointOverStroke(m_bufContextStrokeHighlightOn, x, y))
             {
                 return true;
             }
@@ -366,7 +366,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         {
             // Without a renderer or both axes, the existing buffers and invalidated flags are left
             // as they are.
-            if (m_graphics == null || m_graphics.m_rd == null || m_axisX == null || m_axisY == null)
+            if (m_Chart == null || m_Chart.m_rd == null || m_axisX == null || m_axisY == null)
             {
                 return;
             }
@@ -442,7 +442,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 Array.Resize(ref aPointsDouble, i);
             }
 
-            ViewXY viewxyu = (ViewXY)m_viewXY;
+            ViewXY viewxyu = (ViewXY)m_Parent;
             float fPixelYGraphTop = 0;
             float fPixelYGraphHeight = 0;
             m_axisY.GetGraphSegmentTopAndHeight(out fPixelYGraphTop, out fPixelYGraphHeight);
@@ -480,7 +480,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 float fWidth = 0;
                 if (m_mouseHighlight == Highlight.Blink)
                 {
-                    colorHighlight = m_graphics.BackgroundColor;
+                    colorHighlight = m_Chart.BackgroundColor;
                     fWidth = 2;
                 }
                 else
@@ -503,7 +503,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                     // then owns.
                     BufferContext tempBufferContext = iSegmentsCache == 0 ? m_bufContextStrokeHighlightOff : null;
 
-                    m_graphics.m_rd.PointStroke(
+                    m_Chart.m_rd.PointStroke(
                         ref tempBufferContext,
                         aPointsFloat,
                         aAngle,
@@ -527,7 +527,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                         m_bufContextStrokeHighlightOn = null;
                     }
 
-                    m_graphics.m_rd.PointStroke(
+                    m_Chart.m_rd.PointStroke(
                         ref m_bufContextStrokeHighlightOn,
                         aPointsFloat,
                         aAngle,
@@ -549,7 +549,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 
                     BufferContext tempBufferContext = iSegmentsCache == 0 ? m_bufContextStrokeHighlightOff : null;
 
-                    m_graphics.m_rd.PointStroke(
+                    m_Chart.m_rd.PointStroke(
                         ref tempBufferContext,
                         aPointsFloat,
                         aAngle,
@@ -573,7 +573,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                         m_bufContextStrokeHighlightOn = null;
                     }
 
-                    m_graphics.m_rd.PointStroke(
+                    m_Chart.m_rd.PointStroke(
                         ref m_bufContextStrokeHighlightOn,
                         aPointsFloat,
                         aAngle,
@@ -615,7 +615,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 return null;
             }
 
-            ViewXY viewDone = m_viewXY as ViewXY;
+            ViewXY viewDone = m_Parent as ViewXY;
             if (viewDone == null)
             {
                 return null;
@@ -812,7 +812,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         {
             FreeDataLineStroke(iLayer, true);
 
-            if (m_graphics == null || m_graphics.m_rd == null)
+            if (m_Chart == null || m_Chart.m_rd == null)
             {
                 return;
             }
@@ -833,7 +833,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 aPointDouble[i++].Y = m_aLineSegments[j].BY;
             }
 
-            ViewXY viewxy = (ViewXY)m_viewXY;
+            ViewXY viewxy = (ViewXY)m_Parent;
             float fPixelYGraphTop = 0;
             float fPixelYGraphHeight = 0;
             m_axisY.GetGraphSegmentTopAndHeight(out fPixelYGraphTop, out fPixelYGraphHeight);
@@ -847,7 +847,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 float fWidth = 0;
                 if (m_mouseHighlight == Highlight.Blink)
                 {
-                    colorOuterHighlight = m_graphics.BackgroundColor;
+                    colorOuterHighlight = m_Chart.BackgroundColor;
                     fWidth = 2;
                 }
                 else if (m_mouseHighlight == Highlight.Simple)
@@ -875,11 +875,11 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 
                 if (iLayer == 0)
                 {
-                    m_polyLineHighlightOff = m_graphics.m_polyLineRenderer.RenderPolyLine(aPointsFloat, true, lineStyleHighlight, true);
+                    m_polyLineHighlightOff = m_Chart.m_polyLineRenderer.RenderPolyLine(aPointsFloat, true, lineStyleHighlight, true);
                 }
                 else
                 {
-                    m_polyLineHighlightOn = m_graphics.m_polyLineRenderer.RenderPolyLine(aPointsFloat, true, lineStyleHighlight, true);
+                    m_polyLineHighlightOn = m_Chart.m_polyLineRenderer.RenderPolyLine(aPointsFloat, true, lineStyleHighlight, true);
                 }
                 lineStyleHighlight.Dispose();
             }
@@ -887,11 +887,11 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             {
                 if (iLayer == 0)
                 {
-                    m_polyLineHighlightOff = m_graphics.m_polyLineRenderer.RenderPolyLine(aPointsFloat, true, m_lineStyle, true);
+                    m_polyLineHighlightOff = m_Chart.m_polyLineRenderer.RenderPolyLine(aPointsFloat, true, m_lineStyle, true);
                 }
                 else
                 {
-                    m_polyLineHighlightOn = m_graphics.m_polyLineRenderer.RenderPolyLine(aPointsFloat, true, m_lineStyle, true);
+                    m_polyLineHighlightOn = m_Chart.m_polyLineRenderer.RenderPolyLine(aPointsFloat, true, m_lineStyle, true);
                 }
             }
         }
@@ -1204,7 +1204,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             }
             // Search area: the X-axis cache strip, clipped vertically to the graph segment between
             // its top location and its bottom offset.
-            var poolBounds = new RectangleRD(xAxisCache.Rectangle.Left, (float)m_graphics.m_iYGraphSegmentTopLocation, xAxisCache.Rectangle.Width, (float)(m_graphics.m_iSeriesGraphHeight - m_graphics.m_iYGraphSegmentTopLocation - m_graphics.m_iYGraphSegmentBottomOffset));
+            var poolBounds = new RectangleRD(xAxisCache.Rectangle.Left, (float)m_Chart.m_iYGraphSegmentTopLocation, xAxisCache.Rectangle.Width, (float)(m_Chart.m_iSeriesGraphHeight - m_Chart.m_iYGraphSegmentTopLocation - m_Chart.m_iYGraphSegmentBottomOffset));
 
             //init tracking results
             float fTrackingSnappedDistanceMin = float.MaxValue;
@@ -1283,7 +1283,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         #endregion
 
         #region Accessors - Legend related
-        internal override string ILegend_GetTitle()
+        internal override string GetTitleTextParameters()
         {
             if (m_title == null)
             {
@@ -1292,7 +1292,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             return m_title.m_strTitleText;
         }
 
-        internal override ColorRD ILegend_GetColor()
+        internal override ColorRD GetTitleColor()
         {
             return m_lineStyle.m_color;
         }

@@ -58,8 +58,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 
     internal override void rbriy(ChartNode chartNode)
     {
-      if (this.m_bDisposed && this.m_owner != null && this.m_owner.Chart != null && this.m_owner.Chart.m_viewXY.m_listLiteFreeformLineSeries != null)
-        this.m_owner.Chart.m_viewXY.m_listLiteFreeformLineSeries.Remove((LiteFreeformLineSeries) chartNode);
+      if (this.IsDisposed && this.m_Parent != null && this.m_Parent.Chart != null && this.m_Parent.Chart.m_viewXY.m_listLiteFreeformLineSeries != null)
+        this.m_Parent.Chart.m_viewXY.m_listLiteFreeformLineSeries.Remove((LiteFreeformLineSeries) chartNode);
     }
 
     public PointDouble2D GetPointAtIndex(int index)
@@ -111,7 +111,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
     }
 
     [MethodImpl(MethodImplOptions.AggressiveInlining)]
-    internal override int GetBlockLength(double[,] block)
+    internal override int GetBlockDataPointCount(double[,] block)
     {
       if (block == null)
         return 0;
@@ -150,7 +150,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 
     public override bool GetMinMaxFromXRange(out double yMin, out double yMax, double xRangeMin, double xRangeMax, bool ignoreZeros)
     {
-      if (this.m_bDisposed)
+      if (this.IsDisposed)
         throw new ObjectDisposedException("LiteFreeformLineSeries", "GetMinMaxFromXRange method");
       // If no point falls in the range, this still returns true with yMin = MaxValue and yMax =
       // MinValue.
@@ -325,7 +325,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 
     public IList<LineSeriesCoordinateSolveResult> SolveYCoordsAtXCoord(float x, bool useDIP = false)
     {
-      if (this.m_bDisposed)
+      if (this.IsDisposed)
         throw new ObjectDisposedException("LiteFreeformLineSeries", "SolveYCoordsAtXCoord method");
       IList<LineSeriesCoordinateSolveResult> solveResultList = (IList<LineSeriesCoordinateSolveResult>) new List<LineSeriesCoordinateSolveResult>();
       if (useDIP)
@@ -384,7 +384,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 
     public IList<LineSeriesValueSolveResult> SolveYValuesAtXValue(double x)
     {
-      if (this.m_bDisposed)
+      if (this.IsDisposed)
         throw new ObjectDisposedException("LiteFreeformLineSeries", "SolveYValuesAtXValue method");
       IList<LineSeriesValueSolveResult> solveResultList = (IList<LineSeriesValueSolveResult>) new List<LineSeriesValueSolveResult>();
       if (!this.IsCoordinateWithinLimits(0.0f, this.m_iPointCount, (double[]) null, true))
@@ -476,7 +476,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 
     public override bool IsPositionOver(int x, int y, bool useDIP = true)
     {
-      if (this.m_bDisposed)
+      if (this.IsDisposed)
         throw new ObjectDisposedException("Base Series", "IsPositionOver method");
       if (useDIP)
         y = (int) global::ElvaRo.WPF.BindableCharting.DpiHelper.DipToPx((float) y, false);
@@ -611,7 +611,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
       float graphHeight;
       this.m_axisY.GetGraphSegmentTopAndHeight(out graphTop, out graphHeight);
       bool limitY = this.m_eLimitYToSegment != LimitYToSegment.None || this.m_bLimitYToStackSegment;
-      ViewXY view = this.m_owner as ViewXY;
+      ViewXY view = this.m_Parent as ViewXY;
       float nearest = float.MaxValue;
       PointDouble2D nearestPoint = new PointDouble2D(double.NaN, double.NaN);
       PointFloat nearestScreenPoint = new PointFloat(float.NaN, float.NaN);
@@ -709,7 +709,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
     {
       set
       {
-        if (this.m_bDisposed)
+        if (this.IsDisposed)
           throw new ObjectDisposedException("LiteFreeformLineSeries", "Points property");
         // Setting this posts the blocks and repaints, but does not trim to the point limit.
         this.PostNewData(value, false);
@@ -722,7 +722,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
     {
       get
       {
-        if (this.m_bDisposed)
+        if (this.IsDisposed)
           throw new ObjectDisposedException("LiteFreeformLineSeries", "PointCount property");
         return this.m_iPointCount;
       }
@@ -744,13 +744,13 @@ namespace ElvaRo.WPF.Charting.SeriesXY
     {
       get
       {
-        if (this.m_bDisposed)
+        if (this.IsDisposed)
           throw new ObjectDisposedException("LiteFreeformLineSeries", "PointCountLimit property");
         return this.m_iPointCountLimit;
       }
       set
       {
-        if (this.m_bDisposed)
+        if (this.IsDisposed)
           throw new ObjectDisposedException("LiteFreeformLineSeries", "PointCountLimit property");
         if (value == this.m_iPointCountLimit)
           return;
@@ -768,13 +768,13 @@ namespace ElvaRo.WPF.Charting.SeriesXY
     {
       get
       {
-        if (this.m_bDisposed)
+        if (this.IsDisposed)
           throw new ObjectDisposedException("LiteFreeformLineSeries", "PointCountLimitEnabled property");
         return this.m_bPointCountLimitEnabled;
       }
       set
       {
-        if (this.m_bDisposed)
+        if (this.IsDisposed)
           throw new ObjectDisposedException("LiteFreeformLineSeries", "PointCountLimitEnabled property");
         this.m_bPointCountLimitEnabled = value;
         if (!this.m_bPointCountLimitEnabled)
@@ -789,13 +789,13 @@ namespace ElvaRo.WPF.Charting.SeriesXY
     {
       get
       {
-        if (this.m_bDisposed)
+        if (this.IsDisposed)
           throw new ObjectDisposedException("LiteFreeformLineSeries", "LimitYToStackSegment property");
         return this.m_eLimitYToSegment;
       }
       set
       {
-        if (this.m_bDisposed)
+        if (this.IsDisposed)
           throw new ObjectDisposedException("LiteFreeformLineSeries", "LimitYToStackSegment property");
         if (value == this.m_eLimitYToSegment)
           return;

@@ -70,7 +70,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		{
 			// The series is only unregistered from the view's lite line list once it has been
 			// disposed.
-			if (m_bDisposed && this.m_chartRD != null && this.m_chartRD.Chart != null)
+			if (IsDisposed && this.m_chartRD != null && this.m_chartRD.Chart != null)
 			{
 				if (this.m_chartRD.Chart.m_viewXY.m_listLiteLineSeries != null)
 				{
@@ -134,7 +134,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		/// <returns>True, if a trigger position was found.</returns>
 		public bool SeekTriggerPos(out double trigPosX, double trigLevel, double seekStartX, double seekEndX, TriggeringEdge edge)
 		{
-			if (m_bDisposed)
+			if (IsDisposed)
 			{
 				throw new System.ObjectDisposedException(this.GetType().Name.ToString(), "SeekTriggerPos failed since series was disposed.");
 			}
@@ -271,7 +271,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		}
 
 		[MethodImpl(MethodImplOptions.AggressiveInlining)]
-		internal override int __GetBlockLength(double[,] oldestData)
+		internal override int GetBlockDataPointCount(double[,] oldestData)
 		{
 			if (oldestData != null)
 			{
@@ -441,7 +441,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 
 		public override bool GetMinMaxFromXRange(out double yMin, out double yMax, double xRangeMin, double xRangeMax, bool ignoreZeros)
 		{
-			if (this.m_bDisposed)
+			if (this.IsDisposed)
 			{
 				throw new System.ObjectDisposedException(this.GetType().Name.ToString(), "GetMinMaxFromXRange failed.");
 			}
@@ -781,7 +781,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		/// <returns>Solve result.</returns>
 		public override LineSeriesValueSolveResult SolveYValueAtXValue(double x)
 		{
-			if (m_bDisposed)
+			if (IsDisposed)
 			{
 				throw new System.ObjectDisposedException(this.GetType().Name.ToString(), "SolveYValueAtXValue failed.");
 			}
@@ -901,7 +901,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		{
 			set
 			{
-				if (this.m_bDisposed)
+				if (this.IsDisposed)
 				{
 					throw new System.ObjectDisposedException(this.GetType().Name.ToString(), "Set Points method failed.");
 				}
@@ -923,7 +923,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		{
 			get
 			{
-				if (this.m_bDisposed)
+				if (this.IsDisposed)
 				{
 					throw new System.ObjectDisposedException(this.GetType().Name.ToString(), "PointCount method failed.");
 				}
@@ -942,7 +942,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		{
 			get
 			{
-				if (this.m_bDisposed)
+				if (this.IsDisposed)
 				{
 					throw new System.ObjectDisposedException(this.GetType().Name.ToString(), "Get LimitYToSegment method failed.");
 				}
@@ -953,7 +953,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			}
 			set
 			{
-				if (this.m_bDisposed)
+				if (this.IsDisposed)
 				{
 					throw new System.ObjectDisposedException(this.GetType().Name.ToString(), "Set LimitYToSegment method failed.");
 				}

@@ -508,12 +508,12 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 
 			int alpha = 255;
 			m_palette.ClearSteps();
-			m_palette.m_listSteps.Add(new PaletteStep(m_palette, ChartUtils.ToColor(ColorRD.FromArgb(alpha, ColorRD.Blue)), 0));
-			m_palette.m_listSteps.Add(new PaletteStep(m_palette, ChartUtils.ToColor(ColorRD.FromArgb(alpha, ColorRD.Teal)), 10));
-			m_palette.m_listSteps.Add(new PaletteStep(m_palette, ChartUtils.ToColor(ColorRD.FromArgb(alpha, ColorRD.Green)), 20));
-			m_palette.m_listSteps.Add(new PaletteStep(m_palette, ChartUtils.ToColor(ColorRD.FromArgb(alpha, ColorRD.Gold)), 30));
-			m_palette.m_listSteps.Add(new PaletteStep(m_palette, ChartUtils.ToColor(ColorRD.FromArgb(alpha, ColorRD.Red)), 50));
-			m_palette.m_listSteps.Add(new PaletteStep(m_palette, ChartUtils.ToColor(ColorRD.FromArgb(alpha, ColorRD.White)), 100));
+			m_palette.m_listSteps.Add(new PaletteStep(m_palette, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(ColorRD.FromArgb(alpha, ColorRD.Blue)), 0));
+			m_palette.m_listSteps.Add(new PaletteStep(m_palette, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(ColorRD.FromArgb(alpha, ColorRD.Teal)), 10));
+			m_palette.m_listSteps.Add(new PaletteStep(m_palette, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(ColorRD.FromArgb(alpha, ColorRD.Green)), 20));
+			m_palette.m_listSteps.Add(new PaletteStep(m_palette, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(ColorRD.FromArgb(alpha, ColorRD.Gold)), 30));
+			m_palette.m_listSteps.Add(new PaletteStep(m_palette, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(ColorRD.FromArgb(alpha, ColorRD.Red)), 50));
+			m_palette.m_listSteps.Add(new PaletteStep(m_palette, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(ColorRD.FromArgb(alpha, ColorRD.White)), 100));
 			m_palette.m_type = PaletteType.Gradient;
 		}
 
@@ -585,7 +585,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		#endregion
 
 		///<inheritdoc/>
-		internal override bool GetLegendTitle(out string title)
+		internal override bool GetXAxisUnitScaleExtension(out string title)
 		{
 			if (m_title == null)
 			{
@@ -598,7 +598,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		}
 
 		///<inheritdoc/>
-		internal override ColorRD GetTitleColor()
+		internal override ColorRD GetLegendBoxColor()
 		{
 			return m_title.m_color;
 		}
@@ -1499,7 +1499,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			return clickedPoint;
 		}
 
-		internal override string GetTitleText()
+		internal override string GetTitleTextParameters()
 		{
 			if (m_title == null)
 				return "";
@@ -1512,13 +1512,13 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		/// to the highlighted point, and a highlighted point blends toward the next color by its
 		/// fraction. The line color is the final fallback.
 		/// </summary>
-		internal override ColorRD GetCursorColor()
+		internal override ColorRD GetTitleColor()
 		{
 			if (m_bUsePalette && m_palette != null)
 			{
 				Color color;
 				m_palette.GetColorByValue(m_dLastCursorY, out color);
-				return ChartUtils.ToColorRD(color);
+				return ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(color);
 			}
 			if (IsCustomColoringActive() && m_aCustomColorIndices != null)
 			{

@@ -182,7 +182,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
     /// <param name="node"></param>
     internal override void rbriy(ChartNode node)
     {
-      if (rbfhb && m_Parent != null && m_Parent.Chart != null && m_Parent.Chart.m_viewXY.m_listPolygonSeries != null)
+      if (IsDisposed && m_Parent != null && m_Parent.Chart != null && m_Parent.Chart.m_viewXY.m_listPolygonSeries != null)
       {
         m_Parent.Chart.m_viewXY.m_listPolygonSeries.Remove((PolygonSeries)node);
       }
@@ -348,7 +348,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 	/// Get series title color
 	/// </summary>
 	/// <returns>Series title color</returns>
-	internal override ColorRD rbrkp()
+	internal override ColorRD GetLegendBoxColor()
 	{
 		return m_title.m_color;
 	}
@@ -425,7 +425,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 
 		// The points, their count and the statistics are swapped under the same lock as the shape
 		// build, so rbmkd never sees a new array together with an old count.
-		lock (rbnxl)
+		lock (m_lockPointsChanged)
 		{
 			m_aPoints = points;
 			m_bPointsChanged = true;
@@ -454,7 +454,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		double yAxisMin = m_axisY.m_dMinimum;
 		double yAxisMax = m_axisY.m_dMaximum;
 		#endregion
-		lock (rbnxl)
+		lock (m_lockPointsChanged)
 		{
 			rbnej.StatDataValid = false;
 			double pxvalX, pxvalY;
@@ -546,7 +546,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 						// Advanced highlight counts each highlighted series in the owner before
 						// blending with its highlight color.
 						m_Chart.rbixa++;
-						iDrawColor = this.m_lineStyle.m_color.CalculateGradient(m_Chart.rbiwi, 50).rbhbh();
+						iDrawColor = this.m_lineStyle.m_color.CalculateGradient(m_Chart.rbiwi, 50).ToArgb();
 					}
 				}
 
@@ -561,7 +561,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 						this.m_lineStyle.m_iPatternScale,
 						(ElvaRo.RenderingDefinitions.LineAntialias)this.m_lineStyle.m_enumAntiAliasing,
 						iDrawColor,
-						this.m_lineStyle.rbkpg, true, false, false);
+						this.m_lineStyle.m_dashStyle, true, false, false);
 					this.rbnwk[iWhichRect].AddDrawData(strip);
 
 					// highlight strip: same shape as the border, 1 px wide
@@ -571,7 +571,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 						this.m_lineStyle.m_iPatternScale,
 						(ElvaRo.RenderingDefinitions.LineAntialias)this.m_lineStyle.m_enumAntiAliasing,
 						iDrawColor,
-						this.m_lineStyle.rbkpg, true, false, false);
+						this.m_lineStyle.m_dashStyle, true, false, false);
 					this.rbnwm[iWhichRect].AddDrawData(strip);
 					#endregion
 				}
@@ -584,14 +584,14 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 						this.m_lineStyle.m_iPatternScale,
 						(ElvaRo.RenderingDefinitions.LineAntialias)this.m_lineStyle.m_enumAntiAliasing,
 						iDrawColor,
-						this.m_lineStyle.rbkpg, true, false, false);
+						this.m_lineStyle.m_dashStyle, true, false, false);
 					this.rbnwn = m_Chart.m_rd.MakeLineDrawData(this.rbnwt, false,
 						1f,
 						ElvaRo.RenderingDefinitions.LinePattern.Solid,
 						this.m_lineStyle.m_iPatternScale,
 						(ElvaRo.RenderingDefinitions.LineAntialias)this.m_lineStyle.m_enumAntiAliasing,
 						iDrawColor,
-						this.m_lineStyle.rbkpg, true, false, false);
+						this.m_lineStyle.m_dashStyle, true, false, false);
 					#endregion
 				}
 				#endregion
@@ -761,9 +761,9 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		}
 	}
 
-	internal override void rbobv()
+	internal override void FreeDrawData()
 	{
-		base.rbobv();
+		base.FreeDrawData();
 
 		global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref this.rbnga);
 		global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref this.rbnqw);
@@ -1493,7 +1493,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 	/// Get series fill color
 	/// </summary>
 	/// <returns>Fill color</returns>
-	internal override ColorRD rbrks()
+	internal override ColorRD GetTitleColor()
 	{
 		return m_fill.m_color;
 	}
@@ -1576,11 +1576,11 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 				{
 					yCoord = segmentRect.Bottom;
 				}
-				m_axisY.CoordToValueInternal(yCoord, out yValue);
+				m_axisY.CoordToValueNonDPI(yCoord, out yValue);
 			}
 			else
 			{
-				m_axisY.CoordToValueInternal(position.Y, out yValue);
+				m_axisY.CoordToValueNonDPI(position.Y, out yValue);
 			}
 			value.X = xValue;
 			value.Y = yValue;
@@ -1631,7 +1631,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			else
 			{
 				m_axisX.CoordToValuePx((int)nearest.X, out xValue, false);
-				m_axisY.CoordToValueInternal(nearest.Y, out yValue);
+				m_axisY.CoordToValueNonDPI(nearest.Y, out yValue);
 			}
 			value.X = xValue;
 			value.Y = yValue;

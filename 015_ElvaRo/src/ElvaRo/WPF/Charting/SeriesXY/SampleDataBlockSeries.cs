@@ -325,7 +325,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         }
 
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
-        internal override int GetBlockLength(float[] data)
+        internal override int GetBlockDataPointCount(float[] data)
         {
             // A null block counts as zero samples, so adding null is harmless for length
             // accounting.
@@ -1188,7 +1188,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             else   // CHANGE CALCULATION areas for logarithmic scaling
             {
                 float xValueInCoords = m_axisX.ValueToCoord(xValue, true);
-                float yValueInCoords = m_axisY.ValueToCoordPx(yValue);
+                float yValueInCoords = m_axisY.ValueToCoordNonDPI(yValue);
                 float dist;
 
                 float x;
@@ -1198,7 +1198,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 {
                     x = m_axisX.ValueToCoord(this.m_dFirstSampleTimeStamp + ((double)i / m_dSamplingFrequency), true);
                     y = GetSampleAtIndex(i);
-                    y = m_axisY.ValueToCoordPx(y);
+                    y = m_axisY.ValueToCoordNonDPI(y);
                     distanceX = x - xValueInCoords;
                     distanceY = y - yValueInCoords;
                     dist = distanceX * distanceX + distanceY * distanceY;

@@ -16,7 +16,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
     /// </summary>
     [Serializable]
     [Description("Sample data series. Y samples at a fixed sampling frequency.")]
-    public class SampleDataSeries : ProgressiveSingleLineSeriesBase, ILevelTriggable
+    public class SampleDataSeries : ProgressiveSingleLineSeriesBase, ILevelTriggable, ITrackable, IRealtimeShiftable
     {
         #region Variables
 

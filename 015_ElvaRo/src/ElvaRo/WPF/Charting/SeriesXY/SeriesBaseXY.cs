@@ -768,8 +768,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 
 			if ( x2 < x1 )
 			{
-				Global.Swap< float >( ref x1, ref x2 );
-				Global.Swap< float >( ref y1, ref y2 );
+				ElvaRo.RenderingEngine.Tools.Swap< float >( ref x1, ref x2 );
+				ElvaRo.RenderingEngine.Tools.Swap< float >( ref y1, ref y2 );
 			}
 
 			dX = x2 - x1;
@@ -786,8 +786,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 
 			if ( x2 < x1 )
 			{
-				Global.Swap< float >( ref x1, ref x2 );
-				Global.Swap< float >( ref y1, ref y2 );
+				ElvaRo.RenderingEngine.Tools.Swap< float >( ref x1, ref x2 );
+				ElvaRo.RenderingEngine.Tools.Swap< float >( ref y1, ref y2 );
 			}
 
 			dX = x2 - x1;
@@ -833,7 +833,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 
 						if ( dbEndP < dbBeginP )
 						{
-							Global.Swap< double >( ref dbBeginP, ref dbEndP );
+							ElvaRo.RenderingEngine.Tools.Swap< double >( ref dbBeginP, ref dbEndP );
 						}
 						
 						for ( int q = p + 1; q < listClips.Count; q++ )
@@ -874,12 +874,12 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			// "normalize" input clips
 			if ( area1.m_End < area1.m_Begin )
 			{
-				Global.Swap< double >( ref area1.m_End, ref area1.m_Begin );
+				ElvaRo.RenderingEngine.Tools.Swap< double >( ref area1.m_End, ref area1.m_Begin );
 			}
 
 			if ( area2.m_End < area2.m_Begin )
 			{
-				Global.Swap< double >( ref area2.m_End, ref area2.m_Begin );
+				ElvaRo.RenderingEngine.Tools.Swap< double >( ref area2.m_End, ref area2.m_Begin );
 			}
 
 			if ( area1.m_ClipDirection == area2.m_ClipDirection )
@@ -904,12 +904,12 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			// "normalize" input clips
 			if ( area1.m_End < area1.m_Begin )
 			{
-				Global.Swap< double >( ref area1.m_End, ref area1.m_Begin );
+				ElvaRo.RenderingEngine.Tools.Swap< double >( ref area1.m_End, ref area1.m_Begin );
 			}
 
 			if ( area2.m_End < area2.m_Begin )
 			{
-				Global.Swap< double >( ref area2.m_End, ref area2.m_Begin );
+				ElvaRo.RenderingEngine.Tools.Swap< double >( ref area2.m_End, ref area2.m_Begin );
 			}
 
 			if ( area1.m_Begin < area2.m_Begin )
@@ -937,7 +937,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			{
 				if ( !m_bUserInteraction )
 				{
-					m_eInteractionState = InteractionState.Idle;
+					m_interactionState = InteractionState.Idle;
 				}
 
 				return	false;
@@ -947,10 +947,10 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 				inGestureMode, mouseLeaveAfterGestures, zoomPaning );
 
             // update interaction state
-            if ( !m_bDisableDragging && m_eInteractionState == InteractionState.Selecting && deviceEventType == UserInteractiveDeviceEventType.Moved && ( 5 
-                < Math.Abs( m_iMouseDownX - m_iMouseX ) + Math.Abs( m_iMouseDownY - m_iMouseY ) ) )
+            if ( !m_bDisableDragging && m_interactionState == InteractionState.Selecting && deviceEventType == UserInteractiveDeviceEventType.Moved && ( 5 
+                < Math.Abs( m_iSelectingMouseX - m_iMouseX ) + Math.Abs( m_iSelectingMouseY - m_iMouseY ) ) )
             {
-                this.m_eInteractionState = InteractionState.Drag;
+                this.m_interactionState = InteractionState.Drag;
                 this.SetItemDragStartPosition();
                 repeatRendering = true;
             }
@@ -960,17 +960,17 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 
 			if ( deviceEventType == UserInteractiveDeviceEventType.ButtonClicked || deviceEventType == UserInteractiveDeviceEventType.ButtonDoubleClicked )
 			{
-				if ( m_eIteractionStatePrevious != InteractionState.Idle )
+				if ( m_enumPrevState != InteractionState.Idle )
 				{
 					// A click selects only when the press moved at most 5 pixels while over the
 					// series.
-					if ( bOverThis && ( Math.Abs( m_iMouseDownX - m_iMouseX ) + Math.Abs( m_iMouseDownY - m_iMouseY ) ) <= 5 )
+					if ( bOverThis && ( Math.Abs( m_iSelectingMouseX - m_iMouseX ) + Math.Abs( m_iSelectingMouseY - m_iMouseY ) ) <= 5 )
 					{
-						this.m_eInteractionState = ( deviceEventType == UserInteractiveDeviceEventType.ButtonClicked ? InteractionState.Sel_Clicked : InteractionState.Sel_DoubleClicked );
+						this.m_interactionState = ( deviceEventType == UserInteractiveDeviceEventType.ButtonClicked ? InteractionState.Sel_Clicked : InteractionState.Sel_DoubleClicked );
 					}
 					else if ( !bOverThis )
 					{
-						this.m_eInteractionState = InteractionState.Idle;
+						this.m_interactionState = InteractionState.Idle;
 					}
 
 					repeatRendering = true;
@@ -979,21 +979,21 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			else
 			if ( deviceEventType == UserInteractiveDeviceEventType.ButtonUp )
 			{
-				if ( m_eInteractionState == InteractionState.Drag )
+				if ( m_interactionState == InteractionState.Drag )
 				{
-					this.m_eInteractionState = InteractionState.Release;
+					this.m_interactionState = InteractionState.Release;
 					repeatRendering = true;
 				}
 
-				if ( m_eIteractionStatePrevious != InteractionState.Idle )
+				if ( m_enumPrevState != InteractionState.Idle )
 				{
-					if ( bOverThis && ( Math.Abs( m_iMouseDownX - m_iMouseX ) + Math.Abs( m_iMouseDownY - m_iMouseY ) ) <= 5 )
+					if ( bOverThis && ( Math.Abs( m_iSelectingMouseX - m_iMouseX ) + Math.Abs( m_iSelectingMouseY - m_iMouseY ) ) <= 5 )
 					{
-						this.m_eInteractionState = InteractionState.Release;
+						this.m_interactionState = InteractionState.Release;
 					}
 					else if ( !bOverThis )
 					{
-						this.m_eInteractionState = InteractionState.Idle;
+						this.m_interactionState = InteractionState.Idle;
 					}
 
 					repeatRendering = true;
@@ -1001,7 +1001,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			}
 
 			// Consumers read this flag to see that the state moved since the previous event.
-			if ( m_eInteractionState != m_eIteractionStatePrevious )
+			if ( m_interactionState != m_enumPrevState )
 			{
 				m_bInteractionStateChanged = true; 
 			}
@@ -1289,8 +1289,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 
 					if ( x2 < x1 )
 					{
-						Global.Swap< float >( ref x1, ref x2 );
-						Global.Swap< float >( ref y1, ref y2 );
+						ElvaRo.RenderingEngine.Tools.Swap< float >( ref x1, ref x2 );
+						ElvaRo.RenderingEngine.Tools.Swap< float >( ref y1, ref y2 );
 					}
 
 					float	mouseX = mousePoint.X;

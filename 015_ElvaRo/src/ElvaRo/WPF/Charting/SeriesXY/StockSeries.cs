@@ -164,15 +164,13 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 				m_fillUp.Dispose();
 			}
 			m_fillUp = new Fill(this);
-			m_fillUp.m_color = ColorRD.White;
-			m_fillUp.m_colorUI = System.Drawing.Color.White;
+			ChartTools.SetColorAndUpdateColorWPF(ref m_fillUp.m_color, ColorRD.White, ref m_fillUp.m_colorUI);
 			if (m_fillDown != null)
 			{
 				m_fillDown.Dispose();
 			}
 			m_fillDown = new Fill(this);
-			m_fillDown.m_color = ColorRD.Black;
-			m_fillDown.m_colorUI = System.Drawing.Color.Black;
+			ChartTools.SetColorAndUpdateColorWPF(ref m_fillDown.m_color, ColorRD.Black, ref m_fillDown.m_colorUI);
 			if (m_border != null)
 			{
 				m_border.Dispose();
@@ -466,6 +464,39 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 				bFound = true;
 			}
 			return bFound;
+		}
+
+		/// <summary>
+		/// Gets the item under the last position of the user interactive device (the mouse): the
+		/// item whose stick spans that position from low to high, within half the item width of
+		/// the item's date on the X axis.
+		/// </summary>
+		/// <param name="item">The item found, or an empty item.</param>
+		/// <returns>True when an item is under the position.</returns>
+		public bool GetItemOnUserInteractiveDeviceLocation(out StockSeriesData item)
+		{
+			item = new StockSeriesData();
+			if (m_axisX == null || m_axisY == null)
+			{
+				return false;
+			}
+			float halfWidth = Math.Max(m_iItemWidth, m_iStickWidth) / 2f;
+			for (int i = 0; i < m_iDataCount; i++)
+			{
+				float x = m_axisX.ValueToCoord(m_axisX.DateTimeToAxisValue(m_aDataPoints[i].Date), false);
+				if (Math.Abs(x - m_iMouseX) > halfWidth)
+				{
+					continue;
+				}
+				float yHigh = m_axisY.ValueToCoord(m_aDataPoints[i].High, false);
+				float yLow = m_axisY.ValueToCoord(m_aDataPoints[i].Low, false);
+				if (Math.Min(yHigh, yLow) <= m_iMouseY && m_iMouseY <= Math.Max(yHigh, yLow))
+				{
+					item = m_aDataPoints[i];
+					return true;
+				}
+			}
+			return false;
 		}
 
 		/// <summary>

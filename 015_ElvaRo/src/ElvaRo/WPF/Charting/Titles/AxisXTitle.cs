@@ -63,8 +63,8 @@ namespace ElvaRo.WPF.Charting.Titles
 				m_fontRef.Dispose();
 			}
 
-			amuxw = taspg.amwqd(taspf.amyvj);
-			m_fontRef = tasnc.amtqa(amuxw, this);
+			m_font = taspg.amwqd(taspf.amyvj);
+			m_fontRef = tasnc.amtqa(m_font, this);
 
 			// The shadow colour is derived from black with alpha 200 through amvqe and amwjl.
 			// amypp stores it in both m_shadow.m_colorUI and m_shadow.amvlw.
@@ -112,7 +112,7 @@ namespace ElvaRo.WPF.Charting.Titles
 
 			it.m_enumVertAlign = newValue;
 
-			it.amxoy();
+			it.SetProperty(0);
 		}
 		internal static void OnHorizontalAlignChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
 		{
@@ -125,7 +125,7 @@ namespace ElvaRo.WPF.Charting.Titles
 
 			it.m_enumHorizAlign = newValue;
 
-			it.amxoy();
+			it.SetProperty(0);
 		}
 
 		/// <summary>

@@ -59,8 +59,8 @@ namespace ElvaRo.WPF.Charting.Titles
 				m_fontRef.Dispose();
 			}
 
-			amuxw = taspg.amwqd(taspf.amyvl);
-			m_fontRef = tasnc.amtqa(amuxw, this);
+			m_font = taspg.amwqd(taspf.amyvl);
+			m_fontRef = tasnc.amtqa(m_font, this);
 
 			// This is the same shadow colour derivation as the X title: black with alpha 200,
 			// passed through amvqe with 90.
@@ -103,7 +103,7 @@ namespace ElvaRo.WPF.Charting.Titles
 
 			it.m_enumVertAlign = newValue;
 
-			it.amxoy();
+			it.SetProperty(0);
 		}
 		internal static void OnHorizontalAlignChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
 		{
@@ -116,7 +116,7 @@ namespace ElvaRo.WPF.Charting.Titles
 
 			it.m_enumHorizAlign = newValue;
 
-			it.amxoy();
+			it.SetProperty(0);
 		}
 
 		/// <summary>

@@ -46,7 +46,7 @@ namespace ElvaRo.WPF.Charting.Titles
 		private void InitializeDefaults()
 		{
 			// amypq fills amvlw and m_colorUI; the colour property below is pushed from amvlw.
-			ChartTools.amypq(ref m_color, ColorRD.White, ref m_colorUI);
+			ChartTools.SetColorAndUpdateColorWPF(ref m_color, ColorRD.White, ref m_colorUI);
 
 			// The default angle is 90, the same as the Y-axis title.
 			m_dAngle = 90;
@@ -101,8 +101,8 @@ namespace ElvaRo.WPF.Charting.Titles
 				m_fontRef.Dispose();
 			}
 
-			amuxw = taspg.amwqd(taspf.amyvn);
-			m_fontRef = tasnc.amtqa(amuxw, this);
+			m_font = taspg.amwqd(taspf.amyvn);
+			m_fontRef = tasnc.amtqa(m_font, this);
 
 			base.SetCurrentValue(TitleBase.FontProperty, m_fontRef);
 		}
@@ -180,7 +180,7 @@ namespace ElvaRo.WPF.Charting.Titles
 
 			it.m_enumVertAlign = newValue;
 
-			it.amxoy();
+			it.SetProperty(0);
 		}
 		internal static void OnHorizAlignChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
 		{
@@ -193,7 +193,7 @@ namespace ElvaRo.WPF.Charting.Titles
 
 			it.m_enumHorizAlign = newValue;
 
-			it.amxoy();
+			it.SetProperty(0);
 		}
 		internal static void OnOutsideChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
 		{
@@ -206,7 +206,7 @@ namespace ElvaRo.WPF.Charting.Titles
 
 			it.m_bOutside = newValue;
 
-			it.amxoy();
+			it.SetProperty(0);
 		}
 		internal static void OnOffsetChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
 		{
@@ -223,7 +223,7 @@ namespace ElvaRo.WPF.Charting.Titles
 			// after this call.
 			it.SetOffset(newValue);
 
-			it.amxoy();
+			it.SetProperty(0);
 		}
 		internal static void OnDistanceChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
 		{
@@ -236,7 +236,7 @@ namespace ElvaRo.WPF.Charting.Titles
 
 			it.m_iDistance = newValue;
 
-			it.amxoy();
+			it.SetProperty(0);
 		}
 
 		/// <summary>

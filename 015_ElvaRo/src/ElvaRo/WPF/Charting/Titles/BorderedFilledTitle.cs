@@ -247,8 +247,8 @@ namespace ElvaRo.WPF.Charting.Titles
 
             // This is the offset from the pointer to the item center, truncated to int. Example: X
             // = 100, Width = 51 and pointer at 110 give 125 - 110 = 15.
-            m_iMouseFromItemCenterX = (int)(m_itemDrawPos.X + m_itemDrawPos.Width / 2) - m_iMouseX;
-            m_iMouseFromItemCenterY = (int)(m_itemDrawPos.Y + m_itemDrawPos.Height / 2) - m_iMouseY;
+            m_iMouseFromItemCenterX = (int)(m_rectDraw.X + m_rectDraw.Width / 2) - m_iMouseX;
+            m_iMouseFromItemCenterY = (int)(m_rectDraw.Y + m_rectDraw.Height / 2) - m_iMouseY;
         }
 
         //Query changes

@@ -173,7 +173,7 @@ namespace ElvaRo.WPF.Charting.Titles
                 return;
 
             g.SetOffset(nextValue);
-            g.amxoy(0, null);
+            g.SetProperty(0, null);
         }
 
         internal static void OnRadialOffsetPercentageChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -185,7 +185,7 @@ namespace ElvaRo.WPF.Charting.Titles
                 return;
 
             g.m_iRadialOffsetPercentage = nextValue;
-            g.amxoy(0, null);
+            g.SetProperty(0, null);
         }
         #endregion
 

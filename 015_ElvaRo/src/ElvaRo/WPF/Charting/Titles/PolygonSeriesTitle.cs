@@ -125,7 +125,7 @@ namespace ElvaRo.WPF.Charting.Titles
         protected void OnDeserialized(StreamingContext context)
         {
             m_color = tasnc.amwga(m_colorUI);
-            amuxw = tasnc.amwjm(m_fontRef);
+            m_font = tasnc.amwjm(m_fontRef);
         }
         #endregion --- [Serialization] ---
         /// <summary>
@@ -138,7 +138,7 @@ namespace ElvaRo.WPF.Charting.Titles
             m_bVisible = false;
             m_strTitleText = tastd.anfys(57239);
             m_dAngle = 0;
-            ChartTools.amypq(ref m_color, ColorRD.Red, ref m_colorUI);
+            ChartTools.SetColorAndUpdateColorWPF(ref m_color, ColorRD.Red, ref m_colorUI);
             CreateOfList();
 
             // Set DP values after the base has been created
@@ -180,8 +180,8 @@ namespace ElvaRo.WPF.Charting.Titles
         {
             if (m_fontRef != null)
                 m_fontRef.Dispose();
-            amuxw = taspg.amwqd(taspf.amyvy);
-            m_fontRef = tasnc.amtqa(amuxw, this);
+            m_font = taspg.amwqd(taspf.amyvy);
+            m_fontRef = tasnc.amtqa(m_font, this);
             SetCurrentValue(TitleBase.FontProperty, m_fontRef);
         }
 
@@ -190,7 +190,7 @@ namespace ElvaRo.WPF.Charting.Titles
             base.CreateShadow();
             // The shadow color is black at alpha 200 out of 255, about 78 percent opaque. The
             // offset is set to 1 on both X and Y.
-            ChartTools.amypq(ref m_shadow.m_color, ColorRD.FromArgb(200, ColorRD.Black), ref m_shadow.m_colorUI);
+            ChartTools.SetColorAndUpdateColorWPF(ref m_shadow.m_color, ColorRD.FromArgb(200, ColorRD.Black), ref m_shadow.m_colorUI);
             m_shadow.m_style = TextShadowStyle.DropShadow;
             m_shadow.m_offset.m_iX = 1;
             m_shadow.m_offset.m_iY = 1;
@@ -382,7 +382,7 @@ namespace ElvaRo.WPF.Charting.Titles
                 return;
 
             g.m_enumVertAlign = nextValue;
-            g.amxoy(0, null);
+            g.SetProperty(0, null);
         }
 
         internal static void OnHorizontalAlignChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -393,7 +393,7 @@ namespace ElvaRo.WPF.Charting.Titles
                 return;
 
             g.m_enumHorizAlign = nextValue;
-            g.amxoy(0, null);
+            g.SetProperty(0, null);
         }
 
         internal static void OnOffsetChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -404,7 +404,7 @@ namespace ElvaRo.WPF.Charting.Titles
                 return;
 
             g.SetOffset(nextValue);
-            g.amxoy(0, null);
+            g.SetProperty(0, null);
         }
 
         internal static void OnLimitInsideGraphMarginsChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -415,7 +415,7 @@ namespace ElvaRo.WPF.Charting.Titles
                 return;
 
             g.m_bLimitInsideGraphMargins = nextValue;
-            g.amxoy(0, null);
+            g.SetProperty(0, null);
         }
         internal static void OnAutoPlacementChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
@@ -426,7 +426,7 @@ namespace ElvaRo.WPF.Charting.Titles
 
             g.m_bAutoPlacement = nextValue;
             // This handler passes 1 to amxoy, where every other handler in this class passes 0.
-            g.amxoy(1, null);
+            g.SetProperty(1, null);
         }
 
         internal static void OnLockAutoPositionChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -438,7 +438,7 @@ namespace ElvaRo.WPF.Charting.Titles
 
             // The position state is updated before amxoy, so the following call sees it.
             g.SetLockAutoPosition(nextValue);
-            g.amxoy(0, null);
+            g.SetProperty(0, null);
         }
         #endregion
 

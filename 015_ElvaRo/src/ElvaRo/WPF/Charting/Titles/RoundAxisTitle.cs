@@ -210,7 +210,7 @@ namespace ElvaRo.WPF.Charting.Titles
                 return;
 
             g.m_enumVertAlign = nextValue;
-            g.amxoy(0, null);
+            g.SetProperty(0, null);
         }
 
         internal static void OnDistanceToAxisChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -221,7 +221,7 @@ namespace ElvaRo.WPF.Charting.Titles
                 return;
 
             g.m_iDistanceFromAxis = nextValue;
-            g.amxoy(0, null);
+            g.SetProperty(0, null);
         }
 
         internal static void OnRadialOffsetPercentageChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -232,7 +232,7 @@ namespace ElvaRo.WPF.Charting.Titles
                 return;
 
             g.m_iRadialOffsetPercentage = nextValue;
-            g.amxoy(0, null);
+            g.SetProperty(0, null);
         }
 
         internal static void OnRadialOffsetPixelsChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -245,7 +245,7 @@ namespace ElvaRo.WPF.Charting.Titles
                 return;
 
             g.m_iRadialOffsetPixels = nextValue;
-            g.amxoy(0, null);
+            g.SetProperty(0, null);
         }
         #endregion
 

@@ -135,7 +135,7 @@ namespace ElvaRo.WPF.Charting.Titles
                 return;
 
             g.SetOffset(nextValue);
-            g.amxoy(0, null);
+            g.SetProperty(0, null);
         }
         #endregion
 

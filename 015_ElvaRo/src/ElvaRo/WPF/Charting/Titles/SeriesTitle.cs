@@ -71,7 +71,7 @@ namespace ElvaRo.WPF.Charting.Titles
             m_strTitleText = "New Title";
             m_dAngle = 0;
             // amvlw and m_colorUI are both set here by reference from the same red color.
-            ChartTools.amypq(ref m_color, ColorRD.Red, ref m_colorUI);
+            ChartTools.SetColorAndUpdateColorWPF(ref m_color, ColorRD.Red, ref m_colorUI);
             m_enumHorizAlign = AlignmentHorizontal.Left;
             m_enumVertAlign = AlignmentVertical.Center;
             CreateOffset();
@@ -116,7 +116,7 @@ namespace ElvaRo.WPF.Charting.Titles
         {
             base.CreateShadow();
             // The shadow is semi-transparent black, with alpha 200 out of 255.
-            ChartTools.amypq(
+            ChartTools.SetColorAndUpdateColorWPF(
                 ref m_shadow.m_color,
                 ColorRD.FromArgb(200, ColorRD.Black),
                 ref m_shadow.m_colorUI);
@@ -186,9 +186,9 @@ namespace ElvaRo.WPF.Charting.Titles
                         // The series' own X axis is used first. Without one, the first X axis of
                         // the view is used, but only when amtbt.amwhn(false) holds and the view
                         // has at least one X axis. If neither applies, x2 stays 0.
-                        if (series.amzcp != null)
+                        if (series.m_axisX != null)
                         {
-                            series.amzcp.CoordToValue(amzbv, out x2, false, false);
+                            series.m_axisX.CoordToValue(amzbv, out x2, false, false);
                         }
                         else if (m_Chart.amwhn(false) && m_Chart.m_viewXY != null && m_Chart.m_viewXY.m_listXAxes != null && m_Chart.m_viewXY.m_listXAxes.Count > 0)
                         {
@@ -196,9 +196,9 @@ namespace ElvaRo.WPF.Charting.Titles
                         }
                         // The same fallback applies to Y: the series axis first, then the view's
                         // first Y axis, otherwise 0.
-                        if (series.amzcq != null)
+                        if (series.m_axisY != null)
                         {
-                            series.amzcq.CoordToValue(amzbw, out y2, false);
+                            series.m_axisY.CoordToValue(amzbw, out y2, false);
                         }
                         else if (m_Chart.amwhn(false) && m_Chart.m_viewXY != null && m_Chart.m_viewXY.m_listYAxes != null && m_Chart.m_viewXY.m_listYAxes.Count > 0)
                         {
@@ -229,20 +229,20 @@ namespace ElvaRo.WPF.Charting.Titles
                 SeriesBaseXY series = amynb as SeriesBaseXY;
                 double x2 = 0;
                 double y2 = 0;
-                if (series.amzcp != null)
+                if (series.m_axisX != null)
                 {
                     // The screen position passed in, not the base's result, is converted to axis
                     // values using the same axis fallback as SetLockAutoPosition. An axis that
                     // cannot be found leaves its value at 0.
-                    series.amzcp.CoordToValue(x, out x2, false, false);
+                    series.m_axisX.CoordToValue(x, out x2, false, false);
                 }
                 else if (m_Chart.amwhn(false) && m_Chart.m_viewXY != null && m_Chart.m_viewXY.m_listXAxes != null && m_Chart.m_viewXY.m_listXAxes.Count > 0)
                 {
                     m_Chart.m_viewXY.m_listXAxes[0].CoordToValue(x, out x2, false, false);
                 }
-                if (series.amzcq != null)
+                if (series.m_axisY != null)
                 {
-                    series.amzcq.CoordToValue(y, out y2, false);
+                    series.m_axisY.CoordToValue(y, out y2, false);
                 }
                 else if (m_Chart.amwhn(false) && m_Chart.m_viewXY != null && m_Chart.m_viewXY.m_listYAxes != null && m_Chart.m_viewXY.m_listYAxes.Count > 0)
                 {
@@ -321,7 +321,7 @@ namespace ElvaRo.WPF.Charting.Titles
             {
                 o.m_enumVertAlign = NewValue;
                 // The display is refreshed only after the field has changed.
-                o.amxoy(0, null);
+                o.SetProperty(0, null);
             }
         }
         internal static void OnHorizontalAlignChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -331,7 +331,7 @@ namespace ElvaRo.WPF.Charting.Titles
             if (o.m_enumHorizAlign != NewValue)
             {
                 o.m_enumHorizAlign = NewValue;
-                o.amxoy(0, null);
+                o.SetProperty(0, null);
             }
         }
         internal static void OnOffsetChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -344,7 +344,7 @@ namespace ElvaRo.WPF.Charting.Titles
             if (o.m_offset != NewValue)
             {
                 o.SetOffset(NewValue);
-                o.amxoy(0, null);
+                o.SetProperty(0, null);
             }
         }
         internal static void OnLimitInsideGraphMarginsChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -354,7 +354,7 @@ namespace ElvaRo.WPF.Charting.Titles
             if (o.m_bLimitInsideGraphMargins != NewValue)
             {
                 o.m_bLimitInsideGraphMargins = NewValue;
-                o.amxoy(0, null);
+                o.SetProperty(0, null);
             }
         }
         internal static void OnAutoPlacementChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -364,7 +364,7 @@ namespace ElvaRo.WPF.Charting.Titles
             if (o.m_bAutoPlacement != NewValue)
             {
                 o.m_bAutoPlacement = NewValue;
-                o.amxoy(1, null);
+                o.SetProperty(1, null);
             }
         }
         internal static void OnLockAutoPositionChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -376,7 +376,7 @@ namespace ElvaRo.WPF.Charting.Titles
                 // The lock state is captured or cleared before the refresh, so the refresh sees
                 // the updated anbyp.
                 o.SetLockAutoPosition(NewValue);
-                o.amxoy(0, null);
+                o.SetProperty(0, null);
             }
         }
         #endregion
@@ -594,7 +594,7 @@ namespace ElvaRo.WPF.Charting.Titles
             if (o.m_worldOffset != NewValue)
             {
                 o.SetWorldOffset(NewValue);
-                o.amxoy(0, null);
+                o.SetProperty(0, null);
             }
         }
         #endregion
@@ -731,7 +731,7 @@ namespace ElvaRo.WPF.Charting.Titles
             if (o.m_worldOffset != NewValue)
             {
                 o.SetWorldOffset(NewValue);
-                o.amxoy(0, null);
+                o.SetProperty(0, null);
             }
         }
         #endregion

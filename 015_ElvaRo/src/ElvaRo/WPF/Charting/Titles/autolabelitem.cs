@@ -138,10 +138,10 @@ namespace ElvaRo.WPF.Charting.Titles
             // X is converted with the flag set to true while Y uses the non-DPI variant; both
             // rectangles are built the same way so they can be compared with each other.
             thisCenterN.X = m_axisX.ValueToCoord(m_locationCenterAsValue.X, true);
-            thisCenterN.Y = m_axisY.ValueToCoordPx(m_locationCenterAsValue.Y);
+            thisCenterN.Y = m_axisY.ValueToCoordNonDPI(m_locationCenterAsValue.Y);
 
             autoLabelCenterN.X = autoLabelItem.m_axisX.ValueToCoord(autoLabelItem.m_locationCenterAsValue.X, true);
-            autoLabelCenterN.Y = autoLabelItem.m_axisY.ValueToCoordPx(autoLabelItem.m_locationCenterAsValue.Y);
+            autoLabelCenterN.Y = autoLabelItem.m_axisY.ValueToCoordNonDPI(autoLabelItem.m_locationCenterAsValue.Y);
 
             // Each rectangle is centred on the label point and truncated to whole pixels; a 41 x
             // 15 title centred at (100.7, 50.2) gives left (int)80.2 = 80 and top (int)42.7 = 42.
@@ -186,7 +186,7 @@ namespace ElvaRo.WPF.Charting.Titles
         internal PointFloat GetCenterAsDisplayCoords()
         {
             return new PointFloat(m_axisX.ValueToCoord(m_locationCenterAsValue.X, true),
-                    m_axisY.ValueToCoordPx(m_locationCenterAsValue.Y));
+                    m_axisY.ValueToCoordNonDPI(m_locationCenterAsValue.Y));
         }
 
         /// <summary>
@@ -201,7 +201,7 @@ namespace ElvaRo.WPF.Charting.Titles
             if (m_aAvailableLocationsAsValues == null)
                 return new PointFloat(float.MaxValue, float.MaxValue);
             return new PointFloat(m_axisX.ValueToCoord(m_aAvailableLocationsAsValues[index].X, true),
-            m_axisY.ValueToCoordPx(m_aAvailableLocationsAsValues[index].Y));
+            m_axisY.ValueToCoordNonDPI(m_aAvailableLocationsAsValues[index].Y));
         }
     } 
 }

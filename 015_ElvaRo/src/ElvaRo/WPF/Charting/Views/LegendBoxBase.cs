@@ -643,7 +643,7 @@ public class LegendBoxBase : DraggableObject
 
     m_fill= new Fill(this);
     ChartTools.SetColorAndUpdateColorRD(ref m_fill.m_colorUI, DefaultColors.rbiqg, ref m_fill.m_color);
-    ChartTools.SetColorAndUpdateColorRD(ref m_fill.m_colorGradientUI, DefaultColors.rbiqh, ref m_fill.rbive);
+    ChartTools.SetColorAndUpdateColorRD(ref m_fill.m_colorGradientUI, DefaultColors.rbiqh, ref m_fill.m_colorGradient);
     }
   #endregion
 
@@ -929,7 +929,7 @@ public class LegendBoxBase : DraggableObject
     m_horizontalScrollBar.m_buttonOptions.m_symbol.m_dWidth= 6;
     m_horizontalScrollBar.m_buttonOptions.m_symbol.m_dHeight= 6;
     m_horizontalScrollBar.m_buttonOptions.m_symbol.m_enumGradientFill= GradientFillPoint.Solid;
-    ChartTools.SetColorAndUpdateColorWPF(ref m_horizontalScrollBar.m_buttonOptions.m_symbol.m_color1, m_fill.rbive, ref m_horizontalScrollBar.m_buttonOptions.m_symbol.m_color1UI);
+    ChartTools.SetColorAndUpdateColorWPF(ref m_horizontalScrollBar.m_buttonOptions.m_symbol.m_color1, m_fill.m_colorGradient, ref m_horizontalScrollBar.m_buttonOptions.m_symbol.m_color1UI);
     m_horizontalScrollBar.m_scrollThumbOptions.m_bAutoSize= false;
     m_horizontalScrollBar.m_scrollThumbOptions.m_buttonShape.m_dBorderWidth= 0;
     m_horizontalScrollBar.m_scrollThumbOptions.m_buttonShape.m_enumGradientFill= GradientFillPoint.Solid;
@@ -954,7 +954,7 @@ public class LegendBoxBase : DraggableObject
     m_verticalScrollBar.m_buttonOptions.m_symbol.m_dWidth= 6;
     m_verticalScrollBar.m_buttonOptions.m_symbol.m_dHeight= 6;
     m_verticalScrollBar.m_buttonOptions.m_symbol.m_enumGradientFill= GradientFillPoint.Solid;
-    ChartTools.SetColorAndUpdateColorWPF(ref m_verticalScrollBar.m_buttonOptions.m_symbol.m_color1, m_fill.rbive, ref m_verticalScrollBar.m_buttonOptions.m_symbol.m_color1UI);
+    ChartTools.SetColorAndUpdateColorWPF(ref m_verticalScrollBar.m_buttonOptions.m_symbol.m_color1, m_fill.m_colorGradient, ref m_verticalScrollBar.m_buttonOptions.m_symbol.m_color1UI);
     m_verticalScrollBar.m_scrollThumbOptions.m_bAutoSize= false;
     m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.m_dBorderWidth= 0;
     m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.m_enumGradientFill= GradientFillPoint.Solid;
@@ -974,7 +974,7 @@ public class LegendBoxBase : DraggableObject
       ChartTools.SetColorAndUpdateColorWPF(ref m_horizontalScrollBar.m_border.m_color1, m_colorBorder, ref m_horizontalScrollBar.m_border.m_color1UI);
       ChartTools.SetColorAndUpdateColorWPF(ref m_horizontalScrollBar.m_border.m_color2, m_colorBorder, ref m_horizontalScrollBar.m_border.m_color2UI);
       ChartTools.SetColorAndUpdateColorWPF(ref m_horizontalScrollBar.m_buttonOptions.m_buttonShape.m_color1, m_colorBorder, ref m_horizontalScrollBar.m_buttonOptions.m_buttonShape.m_color1UI);
-      ChartTools.SetColorAndUpdateColorWPF(ref m_horizontalScrollBar.m_buttonOptions.m_symbol.m_color1, m_fill.rbive, ref m_horizontalScrollBar.m_buttonOptions.m_symbol.m_color1UI);
+      ChartTools.SetColorAndUpdateColorWPF(ref m_horizontalScrollBar.m_buttonOptions.m_symbol.m_color1, m_fill.m_colorGradient, ref m_horizontalScrollBar.m_buttonOptions.m_symbol.m_color1UI);
       ChartTools.SetColorAndUpdateColorWPF(ref m_horizontalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color1, m_colorBorder, ref m_horizontalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color1UI);
       }
     if (m_verticalScrollBar != null)
@@ -982,7 +982,7 @@ public class LegendBoxBase : DraggableObject
       ChartTools.SetColorAndUpdateColorWPF(ref m_verticalScrollBar.m_border.m_color1, m_colorBorder, ref m_verticalScrollBar.m_border.m_color1UI);
       ChartTools.SetColorAndUpdateColorWPF(ref m_verticalScrollBar.m_border.m_color2, m_colorBorder, ref m_verticalScrollBar.m_border.m_color2UI);
       ChartTools.SetColorAndUpdateColorWPF(ref m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_color1, m_colorBorder, ref m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_color1UI);
-      ChartTools.SetColorAndUpdateColorWPF(ref m_verticalScrollBar.m_buttonOptions.m_symbol.m_color1, m_fill.rbive, ref m_verticalScrollBar.m_buttonOptions.m_symbol.m_color1UI);
+      ChartTools.SetColorAndUpdateColorWPF(ref m_verticalScrollBar.m_buttonOptions.m_symbol.m_color1, m_fill.m_colorGradient, ref m_verticalScrollBar.m_buttonOptions.m_symbol.m_color1UI);
       ChartTools.SetColorAndUpdateColorWPF(ref m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color1, m_colorBorder, ref m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color1UI);
       }
     }
@@ -1141,7 +1141,7 @@ protected override void Dispose(bool disposing)
 	{
    		// Parked routed handlers are handed back to the chart before the store is disposed, but
    		// only when a chart is attached.
-   		if (global::tawak.rbhtb(m_Chart, false))
+   		if (global::ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false))
    		{
      		m_routedEventStore.rbkrv(m_Chart);
    		}
@@ -1166,8 +1166,8 @@ protected override void Dispose(bool disposing)
 
   #region RequestViewUpdate
 internal void RequestViewUpdate() {
-	if (rbiko is ViewBase)
-		(rbiko as ViewBase).rbrjq();
+	if (m_Parent is ViewBase)
+		(m_Parent as ViewBase).rbrjq();
 }
 
   #endregion
@@ -1437,7 +1437,7 @@ internal bool RaiseSeriesTitleEvent(UserInteractiveDeviceEventType eventType, Us
     // Marks a drag in progress; OnPropertyChanged then copies the offset into the stored position.
     rbkqd= true;
 
-    if (global::tawak.rbhtb(m_Chart, false))
+    if (global::ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false))
       {
       var   axX= m_axisX;
       var   axY= m_axisY;
@@ -1456,7 +1456,7 @@ internal bool RaiseSeriesTitleEvent(UserInteractiveDeviceEventType eventType, Us
         }
       else if (m_Chart.m_chartType == ActiveView.ViewPolar)
         {
-        var axPolar= rbkqg;
+        var axPolar= m_axisPolar;
 
         if (axPolar == null)
           axPolar= m_Chart.m_viewPolar.m_listAxesPolar[0];
@@ -1575,13 +1575,13 @@ private void OnLegendBoxDeserialized(System.Runtime.Serialization.StreamingConte
 
     // Without an owner there is nothing to notify, so the scroll bar color sync and position copy
     // are skipped.
-    if (rbiko != null)
+    if (m_Parent != null)
       {
 				// Scroll bars exist only when AutoSize is off; their colors are resynced only when
 				// the fill gradient or border color no longer matches.
 				if (!m_bAutoSize)
 				{
-					if (m_fill.rbive != m_horizontalScrollBar.m_buttonOptions.m_symbol.m_color1
+					if (m_fill.m_colorGradient != m_horizontalScrollBar.m_buttonOptions.m_symbol.m_color1
 					  || m_colorBorder != m_horizontalScrollBar.m_border.m_color1)
 						UpdateScrollBarColors();
 				}
@@ -2040,7 +2040,7 @@ internal bool IsOverHorizontalScrollBar(int x, int y) {
     var   rotationOrigin= new PointFloat(.5f, .5f);
     var   rect = new RectangleRD(x, y, width, height);
 
-    m_Chart.rbjvw(rect, rotationOrigin, hsb.m_backgroundFill, false,
+    m_Chart.FillShape(rect, rotationOrigin, hsb.m_backgroundFill, false,
         RectangleRD.Empty, 0, hsb.m_border.m_style, (float)hsb.m_border.m_dWidth, hsb.m_border.m_color1, hsb.m_border.m_color2, false);
 
     bool ovalButtons = false;
@@ -2192,7 +2192,7 @@ internal bool IsOverHorizontalScrollBar(int x, int y) {
         m_verticalScrollBar.m_lineStyle.m_iPatternScale,
         (global::ElvaRo.RenderingDefinitions.LineAntialias)m_verticalScrollBar.m_lineStyle.m_enumAntiAliasing,
         m_verticalScrollBar.m_lineStyle.m_color.ToArgb(),
-        m_verticalScrollBar.m_lineStyle.rbkpg);
+        m_verticalScrollBar.m_lineStyle.m_dashStyle);
       }
 
     // start, end value buttons
@@ -2318,7 +2318,7 @@ internal bool IsOverHorizontalScrollBar(int x, int y) {
     var rotationOrigin= new PointFloat(.5f, .5f);
     var rect = new RectangleRD(x, y, width, height);
 
-    m_Chart.rbjvw(rect, rotationOrigin, m_verticalScrollBar.m_backgroundFill, false,
+    m_Chart.FillShape(rect, rotationOrigin, m_verticalScrollBar.m_backgroundFill, false,
         RectangleRD.Empty, 0, m_verticalScrollBar.m_border.m_style,
         (float)m_verticalScrollBar.m_border.m_dWidth, m_verticalScrollBar.m_border.m_color1,
         m_verticalScrollBar.m_border.m_color2, false);

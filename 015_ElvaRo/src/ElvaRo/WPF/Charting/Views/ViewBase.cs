@@ -105,7 +105,7 @@ namespace ElvaRo.WPF.Charting.Views
         protected bool m_bUserInteractiveDeviceIsOverGraph;
 
         [NonSerialized]
-        internal List<GraphSurface> m_listGraphSurfaces = new List<GraphSurface>(50);
+        internal List<BatchTextDrawItem> m_listGraphSurfaces = new List<BatchTextDrawItem>(50);
 
         [Category("Chart")]
         [Description("Margins changed.")]
@@ -303,7 +303,7 @@ namespace ElvaRo.WPF.Charting.Views
         private void mtdOnDeserialized(StreamingContext Context)
         {
             mibMouseOn = new UserInteractiveObjectInt();
-            m_listGraphSurfaces = new List<GraphSurface>(50);
+            m_listGraphSurfaces = new List<BatchTextDrawItem>(50);
             h_iSizeOfViewArea = new PointFloat(0, 0);
             graphArea = new RectangleRD();
             m_rectangleFullView = new RectangleRD();
@@ -1626,7 +1626,7 @@ namespace ElvaRo.WPF.Charting.Views
             {
                 m_listGraphSurfaces.DisposeAllAndClear();
             }
-            m_listGraphSurfaces = new List<GraphSurface>(50);
+            m_listGraphSurfaces = new List<BatchTextDrawItem>(50);
         }
 
         /// <summary>
@@ -1723,54 +1723,54 @@ namespace ElvaRo.WPF.Charting.Views
             {
                 switch (lb.m_position)
                 {
-                    case Legends.LegendBoxPosition.TopLeft:
+                    case LegendBoxPosition.TopLeft:
                         m_iMarginLeft = newMarginVal;
                         m_iMarginTop = oldMarginVal;
                         break;
-                    case Legends.LegendBoxPosition.TopCenter:
+                    case LegendBoxPosition.TopCenter:
                         m_iMarginTop = oldMarginVal;
                         break;
-                    case Legends.LegendBoxPosition.TopRight:
+                    case LegendBoxPosition.TopRight:
                         m_iMarginRight = newMarginVal;
                         m_iMarginTop = oldMarginVal;
                         break;
-                    case Legends.LegendBoxPosition.BottomLeft:
+                    case LegendBoxPosition.BottomLeft:
                         m_iMarginLeft = newMarginVal;
                         m_iMarginBottom = oldMarginVal;
                         break;
-                    case Legends.LegendBoxPosition.BottomCenter:
+                    case LegendBoxPosition.BottomCenter:
                         m_iMarginBottom = oldMarginVal;
                         break;
-                    case Legends.LegendBoxPosition.BottomRight:
+                    case LegendBoxPosition.BottomRight:
                         m_iMarginRight = newMarginVal;
                         m_iMarginBottom = oldMarginVal;
                         break;
-                    case Legends.LegendBoxPosition.LeftCenter:
+                    case LegendBoxPosition.LeftCenter:
                         m_iMarginLeft = newMarginVal;
                         break;
-                    case Legends.LegendBoxPosition.RightCenter:
+                    case LegendBoxPosition.RightCenter:
 
                         m_iMarginRight = newMarginVal;
                         break;
 
-                    case Legends.LegendBoxPosition.GraphTopLeft:
-                    case Legends.LegendBoxPosition.GraphTopCenter:
-                    case Legends.LegendBoxPosition.GraphTopRight:
+                    case LegendBoxPosition.GraphTopLeft:
+                    case LegendBoxPosition.GraphTopCenter:
+                    case LegendBoxPosition.GraphTopRight:
 
                         m_iMarginTop = oldMarginVal;
                         break;
-                    case Legends.LegendBoxPosition.GraphBottomLeft:
-                    case Legends.LegendBoxPosition.GraphBottomCenter:
-                    case Legends.LegendBoxPosition.GraphBottomRight:
+                    case LegendBoxPosition.GraphBottomLeft:
+                    case LegendBoxPosition.GraphBottomCenter:
+                    case LegendBoxPosition.GraphBottomRight:
                         m_iMarginBottom = oldMarginVal;
 
                         break;
-                    case Legends.LegendBoxPosition.GraphLeftMarginCenter:
+                    case LegendBoxPosition.GraphLeftMarginCenter:
 
                         m_iMarginLeft = newMarginVal;
 
                         break;
-                    case Legends.LegendBoxPosition.GraphRightMarginCenter:
+                    case LegendBoxPosition.GraphRightMarginCenter:
 
                         m_iMarginRight = newMarginVal;
 

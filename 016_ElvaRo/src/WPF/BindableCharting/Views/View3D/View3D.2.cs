@@ -11,6 +11,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Windows;
 using System.Windows.Controls;
+using InternalEnums = ElvaRo.Common.InternalEnums;
 
 namespace ElvaRo.WPF.BindableCharting.Views.View3D
 {

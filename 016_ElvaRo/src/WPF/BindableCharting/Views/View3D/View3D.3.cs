@@ -8,6 +8,7 @@ using ElvaRo.Common;
 
 using ElvaRo.WPF.BindableCharting.Axes;
 using WBB = ElvaRo.WPF.BindableCharting;
+using InternalEnums = ElvaRo.Common.InternalEnums;
 
 namespace ElvaRo.WPF.BindableCharting.Views.View3D
 {

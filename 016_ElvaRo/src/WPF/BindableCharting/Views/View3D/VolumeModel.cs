@@ -14,6 +14,7 @@ using ElvaRo.Common.InternalExtensions;
 using ElvaRo.WPF.BindableCharting.Axes;
 using ElvaRo.WPF.BindableCharting.TypeConverters;
 using ElvaRo.RenderingEngine;
+using InternalEnums = ElvaRo.Common.InternalEnums;
 
 
 

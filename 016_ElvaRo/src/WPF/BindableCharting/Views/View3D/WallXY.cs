@@ -1,4 +1,5 @@
 using System.Windows;
+using InternalEnums = ElvaRo.Common.InternalEnums;
 
 namespace ElvaRo.WPF.BindableCharting.Views.View3D
 {

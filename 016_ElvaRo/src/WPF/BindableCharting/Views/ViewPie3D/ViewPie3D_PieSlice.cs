@@ -12,6 +12,7 @@ using LCI = ElvaRo.Common.InternalEnums;
 using LC = ElvaRo.Common.InternalEnums.CommonEnums;
 using ElvaRo.WPF.BindableCharting.Titles;
 using ElvaRo.WPF.BindableCharting.TypeConverters;
+using InternalEnums = ElvaRo.Common.InternalEnums;
 
 namespace ElvaRo.WPF.BindableCharting.Views.ViewPie3D
 {

@@ -1,4 +1,5 @@
 using ElvaRo.RenderingDefinitions;
+using InternalEnums = ElvaRo.Common.InternalEnums;
 namespace ElvaRo.WPF.BindableCharting.Views.ViewRound {
 	using System;
 	using System.Collections;

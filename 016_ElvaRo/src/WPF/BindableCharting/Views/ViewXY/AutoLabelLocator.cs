@@ -15,6 +15,7 @@ using ElvaRo.WPF.BindableCharting.SeriesXY;
 using ElvaRo.WPF.BindableCharting.Titles;
 using ElvaRo.WPF.BindableCharting.TypeConverters;
 using ElvaRo.Common.InternalExtensions;
+using InternalEnums = ElvaRo.Common.InternalEnums;
 #endregion
 
 namespace ElvaRo.WPF.BindableCharting.Views.ViewXY

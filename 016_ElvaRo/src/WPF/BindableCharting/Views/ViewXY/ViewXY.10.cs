@@ -18,6 +18,7 @@ using ElvaRo.RenderingDefinitions;
 using ElvaRo.Common;
 using System.Runtime.InteropServices;
 using System.Security;
+using InternalEnums = ElvaRo.Common.InternalEnums;
 
 namespace ElvaRo.WPF.BindableCharting.Views.ViewXY
 {

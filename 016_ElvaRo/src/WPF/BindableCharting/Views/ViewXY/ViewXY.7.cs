@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Windows;
 using ElvaRo.WPF.BindableCharting.Axes;
 using ElvaRo.Common.InternalExtensions;
+using InternalEnums = ElvaRo.Common.InternalEnums;
 
 namespace ElvaRo.WPF.BindableCharting.Views.ViewXY
 {

@@ -13,6 +13,7 @@ using ElvaRo.RenderingDefinitions;
 using ElvaRo.Common;
 using ElvaRo.Common.InternalExtensions;
 using ElvaRo.WPF.BindableCharting.TypeConverters;
+using InternalEnums = ElvaRo.Common.InternalEnums;
 
 namespace ElvaRo.WPF.BindableCharting.Views.ViewXY
 {

@@ -86,7 +86,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                     nibWidth, nibHeight, nibColor.mtssf(), darkColor.mtssf(), global::ElvaRo.RenderingDefinitions.ColorRD.Transparent.mtssf(), halfColor.mtssf(), 1.0f, (float)m_dAngle + 45.0f, 1.0f);
                 for (int i = 0; i < 4; i++)
                 {
-                    engine.mttdy(ref resizeNibs[i],
+                    engine.MakeShapeListDrawData(ref resizeNibs[i],
                         new global::ElvaRo.RenderingDefinitions.PointFloat[] { cornerPoints[i] },
                         cornerStyle, false, false, null, PointColoringTarget.Off);
                 }
@@ -94,16 +94,16 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 global::jjkok sideStyle = new global::jjkok(global::jjkmt.mtsjl,
                     nibWidth, nibHeight, nibColor.mtssf(), darkColor.mtssf(), global::ElvaRo.RenderingDefinitions.ColorRD.Transparent.mtssf(), halfColor.mtssf(), 1.0f, (float)m_dAngle, 1.0f);
 
-                engine.mttdy(ref resizeNibs[4],
+                engine.MakeShapeListDrawData(ref resizeNibs[4],
                     new global::ElvaRo.RenderingDefinitions.PointFloat[] { topCenter },
                     sideStyle, false, false, null, PointColoringTarget.Off);
-                engine.mttdy(ref resizeNibs[5],
+                engine.MakeShapeListDrawData(ref resizeNibs[5],
                     new global::ElvaRo.RenderingDefinitions.PointFloat[] { rightCenter },
                     sideStyle, false, false, null, PointColoringTarget.Off);
-                engine.mttdy(ref resizeNibs[6],
+                engine.MakeShapeListDrawData(ref resizeNibs[6],
                     new global::ElvaRo.RenderingDefinitions.PointFloat[] { bottomCenter },
                     sideStyle, false, false, null, PointColoringTarget.Off);
-                engine.mttdy(ref resizeNibs[7],
+                engine.MakeShapeListDrawData(ref resizeNibs[7],
                     new global::ElvaRo.RenderingDefinitions.PointFloat[] { leftCenter },
                     sideStyle, false, false, null, PointColoringTarget.Off);
             }
@@ -115,7 +115,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
 
                 global::jjkok rotateStyle = new global::jjkok(global::jjkmt.mtsjn,
                     width, height, nibColor.mtssf(), darkColor.mtssf(), darkColor.mtssf(), darkColor.mtssf(), 1.0f, (float)m_dAngle, 1.0f);
-                engine.mttdy(ref rotateNib,
+                engine.MakeShapeListDrawData(ref rotateNib,
                     new global::ElvaRo.RenderingDefinitions.PointFloat[] { topCenter },
                     rotateStyle, false, false, null, PointColoringTarget.Off);
             }
@@ -127,7 +127,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
 
                 global::jjkok anchorStyle = new global::jjkok(global::jjkmt.mtshn,
                     width, height, nibColor.mtssf(), darkColor.mtssf(), global::ElvaRo.RenderingDefinitions.ColorRD.Transparent.mtssf(), halfColor.mtssf(), 1.0f, (float)m_dAngle, 1.0f);
-                engine.mttdy(ref anchorNib,
+                engine.MakeShapeListDrawData(ref anchorNib,
                     new global::ElvaRo.RenderingDefinitions.PointFloat[] { new global::ElvaRo.RenderingDefinitions.PointFloat(anchorPoint.X, anchorPoint.Y) },
                     anchorStyle, false, false, null, PointColoringTarget.Off);
             }
@@ -141,7 +141,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 // turn with the annotation.
                 global::jjkok targetStyle = new global::jjkok(global::jjkmt.mtsjp,
                     width, height, nibColor.mtssf(), darkColor.mtssf(), global::ElvaRo.RenderingDefinitions.ColorRD.Transparent.mtssf(), halfColor.mtssf(), 1.0f, 0.0f, 3.0f);
-                engine.mttdy(ref targetNib,
+                engine.MakeShapeListDrawData(ref targetNib,
                     new global::ElvaRo.RenderingDefinitions.PointFloat[] { new global::ElvaRo.RenderingDefinitions.PointFloat(targetPoint.X, targetPoint.Y) },
                     targetStyle, false, false, null, PointColoringTarget.Off);
             }

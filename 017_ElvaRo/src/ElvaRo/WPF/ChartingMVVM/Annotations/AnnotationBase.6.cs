@@ -21,37 +21,37 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
 		/// already reported a change. Null children are skipped, and any change drops the cached
 		/// arrow drawing.
 		/// </summary>
-		internal override bool hasChangesForTick(IChartNodeInt nodeWaitFor)
+		internal override bool anglb(IChartNodeInt nodeWaitFor)
 		{
-			bool b = base.hasChangesForTick(nodeWaitFor);
+			bool b = base.anglb(nodeWaitFor);
 			if(this.m_sizeScreenCoords != null)
-				b |= this.m_sizeScreenCoords.hasChangesForTick(this);
+				b |= this.m_sizeScreenCoords.anglb(this);
 			if(this.m_pnLocationScreenCoords != null)
-				b |= this.m_pnLocationScreenCoords.hasChangesForTick(this);
+				b |= this.m_pnLocationScreenCoords.anglb(this);
 			if(this.m_pnAnchor != null)
-				b |= this.m_pnAnchor.hasChangesForTick(this);
+				b |= this.m_pnAnchor.anglb(this);
 			if(this.m_fill != null)
-				b |= this.m_fill.hasChangesForTick(this);
+				b |= this.m_fill.anglb(this);
 			if(this.m_lineStyleBorder != null)
-				b |= this.m_lineStyleBorder.hasChangesForTick(this);
+				b |= this.m_lineStyleBorder.anglb(this);
 			if(this.m_lineStyleArrow != null)
-				b |= this.m_lineStyleArrow.hasChangesForTick(this);
+				b |= this.m_lineStyleArrow.anglb(this);
 			if(this.m_shadow != null)
-				b |= this.m_shadow.hasChangesForTick(this);
+				b |= this.m_shadow.anglb(this);
 			if(this.m_textStyle != null)
-				b |= this.m_textStyle.hasChangesForTick(this);
+				b |= this.m_textStyle.anglb(this);
 			if(this.m_pnLocationRelativeOffset != null)
-				b |= this.m_pnLocationRelativeOffset.hasChangesForTick(this);
+				b |= this.m_pnLocationRelativeOffset.anglb(this);
 			if(this.m_nibStyle != null)
-				b |= this.m_nibStyle.hasChangesForTick(this);
+				b |= this.m_nibStyle.anglb(this);
 			if(this.m_targetScreenCoord != null)
-				b |= this.m_targetScreenCoord.hasChangesForTick(this);
+				b |= this.m_targetScreenCoord.anglb(this);
 			if(b)
 				FreeDrawData(FreeDrawFlags.Arrows);
 			return b;
 		}
 
-		internal override void onChartObjectParamChanged(object obj, object attr, uint level, string name)
+		internal override void angla(object obj, object attr, uint level, string name)
 		{
 			if(obj == this.m_textStyle)
 			{
@@ -63,7 +63,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
 			}
 			// The annotation itself, not the child that raised the change, is passed on as the
 			// source, so the base treats every child change as a change of this annotation.
-			base.onChartObjectParamChanged(this, attr, level, name);
+			base.angla(this, attr, level, name);
 		}
 
 		//  Called by Annotation Reset methods and SetByUser ...

@@ -1987,7 +1987,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 
 			for (int j = 0; j < num; j++)
 			{
-				seriesList[j].muejq();
+				seriesList[j].UpdateDPValuesOfData();
 			}
 		}
 
@@ -2210,7 +2210,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				else if (series is LiteLineSeries)
 				{
 					LiteLineSeries liteLineSeries = series as LiteLineSeries;
-					double num4 = liteLineSeries.muahk(0);
+					double num4 = liteLineSeries.GetSeriesXFromIndex(0);
 					liteLineSeries.DeletePointsBeforeX(minimum, false);
 					liteLineSeries.mtzpp(num4, minimum);
 				}

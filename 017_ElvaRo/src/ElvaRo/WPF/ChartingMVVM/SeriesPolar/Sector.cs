@@ -285,7 +285,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
                 }
                 if (mtyio != null)
                     mtyio.Dispose();
-                muatd();
+                FreeLegendBoxIconData();
             }
 
             m_fill = null;
@@ -319,7 +319,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
         /// <summary>
         /// Releases legend draw data and empties the legend box rectangles.
         /// </summary>
-        internal void muatd()
+        internal void FreeLegendBoxIconData()
         {
             global::ElvaRo.RenderingEngine.DrawData.Dispose(mtypq);
             global::ElvaRo.RenderingEngine.DrawData.Dispose(muarq);

@@ -283,18 +283,18 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
         #region Other methods
 
-        internal override bool muehn(out string title)
+        internal override bool IsTitleShownInLegendBox(out string title)
         {
             title = m_title.m_strTitleText;
             return m_bShowInLegendBox;
         }
 
-        internal override ColorRD mueie()
+        internal override ColorRD GetTitleTextColor()
         {
             return m_title.mtsnw;
         }
 
-        internal override SeriesTitle mueif()
+        internal override SeriesTitle GetTitle()
         {
             return m_title;
         }
@@ -454,9 +454,9 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 m_fill.mtuov();
         }
 
-        internal override void muatd()
+        internal override void FreeLegendBoxIconData()
         {
-            base.muatd();
+            base.FreeLegendBoxIconData();
 
             global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref mtypq);
             
@@ -1011,14 +1011,14 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
         #region Implementation of Interface ISeriesXY
 
-        internal override string mueig()
+        internal override string GetTitleText()
         {
             if (null == m_title)
                 return "";
             return m_title.m_strTitleText;
         }
 
-        internal override ColorRD mueih()
+        internal override ColorRD GetDataCursorLabelColor()
         {
             return m_fill.mtsnw;
         }

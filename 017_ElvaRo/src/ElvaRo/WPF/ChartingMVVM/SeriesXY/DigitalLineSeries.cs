@@ -267,7 +267,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         /// <param name="sampleIndex">Sample position.</param>
         /// <returns>Timestamp of sample.</returns>
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
-        internal double muahk(Int64 sampleIndex)
+        internal double GetSeriesXFromIndex(Int64 sampleIndex)
         {
             return m_dFirstSampleTimeStamp + (sampleIndex / m_dSamplingFrequency);
         }
@@ -288,7 +288,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             Int64 totalBitsIfBufIndex = mtzro[startBufIndex] * 32L;
             for (Int64 i = startIndex + 1; i < muagt; i++)
             {
-                double xPos = muahk(i);
+                double xPos = GetSeriesXFromIndex(i);
                 if (xPos < leftX)
                     continue;
                 if (rightX < xPos)
@@ -449,7 +449,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             // Only the global bit index modulo 32 selects the bit inside the addressed word. The
             // long shift keeps bit 31 from becoming a sign bit.
             bool bitVal = (mtzsp[arrayIndex][sampleIndex] & (1L << (int)(globalBitIndex % 32))) != 0;
-            return new PointDouble2D(muahk(globalBitIndex), bitVal ? m_dDigitalHigh : m_dDigitalLow);
+            return new PointDouble2D(GetSeriesXFromIndex(globalBitIndex), bitVal ? m_dDigitalHigh : m_dDigitalLow);
         }
 
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
@@ -458,9 +458,9 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             return arr == null ? 0 : arr.Length;
         }
 
-        internal override void muejb()
+        internal override void CreateBlockStorage()
         {
-            base.muejb();
+            base.CreateBlockStorage();
             mtzsp = new uint[mtzpv][];
         }
 
@@ -471,12 +471,12 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
         internal override double mueip()
         {
-            return muein(muagt - 1).m_X;
+            return GetSeriesDataPointFromIndex(muagt - 1).m_X;
         }
 
-        internal override double muahk(int index)
+        internal override double GetSeriesXFromIndex(int index)
         {
-            return muein(index).m_X;
+            return GetSeriesDataPointFromIndex(index).m_X;
         }
 
         internal override void PrepareForRendering(double isMinX, double isMaxX, int segIndex)
@@ -502,7 +502,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 return 0;
 
             Int64 totalBits = mtzro[dataArrayIndex] * 32L;
-            double dataArrayFirstX = muahk(totalBits);
+            double dataArrayFirstX = GetSeriesXFromIndex(totalBits);
 
             if (xValue < dataArrayFirstX)
             {
@@ -512,7 +512,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             uint[] tmpData = mtzsp[dataArrayIndex];
 
             Int64 arrayLastIndex = totalBits + (tmpData.Length * 32L) - 1;
-            double arrayLastX = muahk(arrayLastIndex);
+            double arrayLastX = GetSeriesXFromIndex(arrayLastIndex);
             if (arrayLastX <= xValue)
             {
                 return ((totalBits + tmpData.Length * 32) - 1);
@@ -538,7 +538,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
             // muahk(muagt) is the X one sample past the last bit, so any X up to it is searched
             // normally.
-            double fullAreaXMaxValue = muahk(muagt);
+            double fullAreaXMaxValue = GetSeriesXFromIndex(muagt);
             // xValue after last data sample
             if (fullAreaXMaxValue < xValue)
             {
@@ -1379,7 +1379,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 // read is not blocked by the data-changed state.
                 bool oldValDataChanged = mtzrd;
                 mtzrd = false;
-                PointDouble2D lastPoint = muein(muagt - 1);
+                PointDouble2D lastPoint = GetSeriesDataPointFromIndex(muagt - 1);
                 mtzrp.XMax = lastPoint.m_X;
                 mtzrd = oldValDataChanged;
             }
@@ -1521,17 +1521,17 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             return new PointDouble2D(x, data == 0 ? m_dDigitalLow : m_dDigitalHigh);
         }
 
-        internal override PointDouble2D muein(Int64 index)
+        internal override PointDouble2D GetSeriesDataPointFromIndex(Int64 index)
         {
             int dataArrayIndex = mtzpw;
             int precedingSamples = mtzro[dataArrayIndex];
             PointDouble2D point;
             if (TryGetPoint(index, ref dataArrayIndex, ref precedingSamples, out point, false, false))
                 return point;
-            return base.muein(index);
+            return base.GetSeriesDataPointFromIndex(index);
         }
 
-        internal override Int64 mueje()
+        internal override Int64 GetPointCountLong()
         {
             return muagt;
         }
@@ -1738,7 +1738,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                     return solveResult;
 
                 mtzsc();
-                if (muahk(muagt) < x)
+                if (GetSeriesXFromIndex(muagt) < x)
                     return solveResult;
 
                 bool clampYtoAxis = m_eLimitYToSegment == LimitYToSegment.Clip ? true : false || m_bLimitYToStackSegment;

@@ -2042,7 +2042,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 		/// pass for the same pass index ended, so only new points are converted. Returns null when
 		/// there are fewer than 2 points or an axis or chart link is missing.
 		/// </summary>
-		internal override List<PointFloat[]> muejo(double xRangeMin, double xRangeMax, int width, int graphXRegionMin, int graphXRegionMax, int passIndex, double minY, int height, double xOffset, out int[] triggerInfo, bool bHasToExportData, out List<int[]> dataPoints, bool bOptimizePointLinesBetweenValueLimits = true)
+		internal override List<PointFloat[]> GetLineCoordinates(double xRangeMin, double xRangeMax, int width, int graphXRegionMin, int graphXRegionMax, int passIndex, double minY, int height, double xOffset, out int[] triggerInfo, bool bHasToExportData, out List<int[]> dataPoints, bool bOptimizePointLinesBetweenValueLimits = true)
 		{
 			triggerInfo = new int[0]; dataPoints = null;
 			if (mtwmw == null || mtwmv == null || mtqcj == null || mtrbu < 2)
@@ -2475,7 +2475,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 		/// colors. Points equal to the breaking value are skipped when line breaking is active.
 		/// Returns null when the series is empty or there is nothing new to convert.
 		/// </summary>
-		internal override PointFloat[] mtzzr(double xRangeMin, double xRangeMax, int width, int graphXRegionMin, int graphXRegionMax, int passIndex, double minY, int height, double xOffset, out int[] pointColors)
+		internal override PointFloat[] GetPointCoordinates(double xRangeMin, double xRangeMax, int width, int graphXRegionMin, int graphXRegionMax, int passIndex, double minY, int height, double xOffset, out int[] pointColors)
 		{
 			pointColors = new int[0];
 			if (mtwmw == null || mtwmv == null || mtqcj == null || mtrbu == 0)
@@ -2980,7 +2980,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			return error;
 		}
 
-		internal override PointDouble2D muein(int param1)
+		internal override PointDouble2D GetSeriesDataPointFromIndex(int param1)
 		{
 			if (m_pointsType == PointsType.Points)
 			{
@@ -2996,10 +2996,10 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 					return new PointDouble2D(m_aPointsWithErrors[param1].X, m_aPointsWithErrors[param1].Y, m_aPointsWithErrors[param1].Tag);
 				}
 			}
-			return base.muein(param1);
+			return base.GetSeriesDataPointFromIndex(param1);
 		}
 
-		internal override int mtzzm(ref float xCoord, bool fRoundedCoord, LineSeriesCoordinateSolveResult iResult, DigitalLineSeriesCoordinateSolveResult iResultDigital, bool bCalledForDataCursor, double firstPtX, double ptLimRight, global::tasqq yArea = null)
+		internal override int CalculateYCoordinate(ref float xCoord, bool fRoundedCoord, LineSeriesCoordinateSolveResult iResult, DigitalLineSeriesCoordinateSolveResult iResultDigital, bool bCalledForDataCursor, double firstPtX, double ptLimRight, global::tasqq yArea = null)
 		{
 			if (yArea != null)
 			{
@@ -3007,7 +3007,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 				ptLimRight = yArea.mtshb;
 			}
 
-			int pointCount = mueim();
+			int pointCount = GetPointCount();
 			int yCoordinate = 0;
 			if (bCalledForDataCursor)
 			{
@@ -3032,8 +3032,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 					}
 					else
 					{
-						sep1 = muein(iResult.MinIndex - 1);
-						sep2 = muein(iResult.MinIndex);
+						sep1 = GetSeriesDataPointFromIndex(iResult.MinIndex - 1);
+						sep2 = GetSeriesDataPointFromIndex(iResult.MinIndex);
 						muanw(sep1, sep2, m_bContinuousOverScaleBreak, out xSpan, out ySpan, out coordX1, out coordX2, out coordY1, out coordY2, yArea);
 						// For a segment under one pixel wide, the slope would be huge. The middle
 						// of the two Y values is used instead.
@@ -3059,8 +3059,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 					int i = iResult.MinIndex + iResult.PointCount - 1;
 					if (i < pointCount - 1)
 					{
-						sep1 = muein(i);
-						sep2 = muein(i + 1);
+						sep1 = GetSeriesDataPointFromIndex(i);
+						sep2 = GetSeriesDataPointFromIndex(i + 1);
 						muanw(sep1, sep2, m_bContinuousOverScaleBreak, out xSpan, out ySpan, out coordX1, out coordX2, out coordY1, out coordY2, yArea);
 						if (-1f < xSpan && xSpan < 1f)
 						{
@@ -3074,7 +3074,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 					else
 					{
 						xCoord = iResult.NearestX;
-						PointDouble2D sep = muein(iResult.MinIndex + iResult.PointCount - 1);
+						PointDouble2D sep = GetSeriesDataPointFromIndex(iResult.MinIndex + iResult.PointCount - 1);
 						yCoordinate = (int)mtwmw.mtyav(sep.m_Y);
 					}
 				}
@@ -3351,7 +3351,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 		/// Finds the stored point whose pixel position is nearest to the given pixel. Returns NaN
 		/// values when nothing qualifies.
 		/// </summary>
-		internal override PointDouble2D muehy(int sX, int sY, out PointFloat coord)
+		internal override PointDouble2D GetNearestDataPoint(int sX, int sY, out PointFloat coord)
 		{
 			PointFloat curPosInDip = new PointFloat(sX, sY);
 
@@ -3367,7 +3367,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			for (int pointIndex = 0; pointIndex < mtrbu; pointIndex++)
 			{
 				// - Data samples
-				PointDouble2D sep = muein(pointIndex);
+				PointDouble2D sep = GetSeriesDataPointFromIndex(pointIndex);
 
 				// When Y is limited to the stack segment, points outside the Y axis range cannot
 				// be picked.
@@ -3391,7 +3391,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			return minDistClosestPoint;
 		}
 
-		PointDouble2D IDataCursor<PointDouble2D>.muehy(PointFloat coord, ElvaRo.WPF.ChartingMVVM.DataCursor.DataCursor owner, out PointFloat pxPositionNearestShape, out float distance)
+		PointDouble2D IDataCursor<PointDouble2D>.GetNearestDataPoint(PointFloat coord, ElvaRo.WPF.ChartingMVVM.DataCursor.DataCursor owner, out PointFloat pxPositionNearestShape, out float distance)
 		{
 			distance = float.MaxValue;
 			// Tracking disabled, a hidden series or an empty series gives NaN results and a
@@ -3405,7 +3405,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			// In snap mode, or when no line is drawn, only the data points themselves are
 			// candidates.
 			if (owner.m_bSnapToNearestDataPoint || m_bLineVisible == false)
-				return muehy((int)coord.X, (int)coord.Y, out pxPositionNearestShape);
+				return GetNearestDataPoint((int)coord.X, (int)coord.Y, out pxPositionNearestShape);
 
 			int horizontalSegment = mtwmv.muddq(coord.X);
 			global::tasqq verticalSegment = mtwmv.mudej((int)coord.X, (int)coord.Y, horizontalSegment, false);
@@ -3415,7 +3415,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 				return new PointDouble2D(double.NaN, double.NaN);
 			}
 
-			PointDouble2D firstStackValue = muein(0);
+			PointDouble2D firstStackValue = GetSeriesDataPointFromIndex(0);
 			double x1 = firstStackValue.m_X;
 			double y1 = firstStackValue.m_Y;
 
@@ -3438,7 +3438,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			for (int pointIndex = 1; pointIndex < mtrbu; pointIndex++)
 			{
 				// - Data samples
-				PointDouble2D sep = muein(pointIndex);
+				PointDouble2D sep = GetSeriesDataPointFromIndex(pointIndex);
 				double x2 = sep.m_X;
 				double y2 = sep.m_Y;
 				if (m_bLimitYToStackSegment == true)

@@ -145,13 +145,13 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             SetCurrentValue(PointLineSeriesBase.TitleProperty, m_title);
         }
 
-        internal override bool muehn(out string text)
+        internal override bool IsTitleShownInLegendBox(out string text)
         {
             text = m_title.m_strTitleText;
             return m_bShowInLegendBox;
         }
 
-        internal override ElvaRo.RenderingDefinitions.ColorRD mueie()
+        internal override ElvaRo.RenderingDefinitions.ColorRD GetTitleTextColor()
         {
             return m_title.mtsnw;
         }
@@ -174,7 +174,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         /// Otherwise, and wherever no neighbour exists, x is snapped to the nearest point and that
         /// point's coordinates are used.
         /// </summary>
-        internal void mtzzm(ref float x, LineSeriesCoordinateSolveResult solveResult, bool interpolate, ref float lowCoord, ref float highCoord, double viewportMin, double viewportMax)
+        internal void CalculateYCoordinate(ref float x, LineSeriesCoordinateSolveResult solveResult, bool interpolate, ref float lowCoord, ref float highCoord, double viewportMin, double viewportMax)
         {
             int pointCount = mtrbu;
             if (interpolate)
@@ -570,9 +570,9 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             }
         }
 
-        internal override void muatd()
+        internal override void FreeLegendBoxIconData()
         {
-            base.muatd();
+            base.FreeLegendBoxIconData();
             global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref mtzyq);
             global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref mtzyr);
         }
@@ -2633,7 +2633,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             return low;
         }
 
-        internal override ElvaRo.RenderingDefinitions.ColorRD mueih()
+        internal override ElvaRo.RenderingDefinitions.ColorRD GetDataCursorLabelColor()
         {
             // m_cursorTrackedLine starts as Low, so the low line colour is reported before any
             // cursor pick whenever m_lineStyleLow exists.
@@ -2695,7 +2695,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 float lowCoord = 0f;
                 float highCoord = 0f;
 
-                mtzzm(ref cursorX, solveResult, !cursor.m_bSnapToNearestDataPoint, ref lowCoord, ref highCoord, viewport.mtsha, viewport.mtshb);
+                CalculateYCoordinate(ref cursorX, solveResult, !cursor.m_bSnapToNearestDataPoint, ref lowCoord, ref highCoord, viewport.mtsha, viewport.mtshb);
                 snappedPosition.X = cursorX;
 
                 // A tie goes to the high line. The choice is stored so mueih reports the colour of
@@ -2715,7 +2715,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
                 double valueX, valueY;
                 ClipArea clipArea;
-                if (muejx(snappedPosition, out clipArea))
+                if (IsClipAreaOverlapping(snappedPosition, out clipArea))
                 {
                     return value;
                 }

@@ -666,13 +666,13 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
     #region Implementation of SeriesBaseXY
 
-    internal override bool CheckIfLegendBoxingNeeded(out string getcaption)
+    internal override bool IsTitleShownInLegendBox(out string getcaption)
     {
-      getcaption = GetCaptionText();
+      getcaption = GetTitleText();
       return this.m_bShowInLegendBox;
     }
 
-    internal override string GetCaptionText()
+    internal override string GetTitleText()
     {
       if (m_title == null)
       {

@@ -420,7 +420,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         /// The matching series title will be set as output. 
         /// </summary>
         /// <returns>True if the series is showing in the legend box, false otherwise.</returns>
-        internal override bool muehn(out string strTitle)
+        internal override bool IsTitleShownInLegendBox(out string strTitle)
         {
             strTitle = m_title.m_strTitleText;
             return m_bShowInLegendBox;
@@ -430,12 +430,12 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         /// Gets legend box series title color.
         /// </summary>
         /// <returns>Color used for drawing the series title.</returns>
-        internal override ColorRD mueie()
+        internal override ColorRD GetTitleTextColor()
         {
             return m_title.mtsnw;
         }
 
-        internal override SeriesTitle mueif()
+        internal override SeriesTitle GetTitle()
         {
             return m_title;
         }
@@ -444,7 +444,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         /// Gets the series title text.
         /// </summary>
         /// <returns>Title text, or empty string if there is no title.</returns>
-        internal override string mueig()
+        internal override string GetTitleText()
         {
             if (m_title == null)
             {
@@ -457,7 +457,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         /// Gets the series line color.
         /// </summary>
         /// <returns>Line color.</returns>
-        internal override ColorRD mueih()
+        internal override ColorRD GetDataCursorLabelColor()
         {
             return m_lineStyle.mtsnw;
         }
@@ -1423,11 +1423,11 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             }
         }
 
-        internal override void muatd()
+        internal override void FreeLegendBoxIconData()
         {
             VariableBuffer.mttrk(ref mtztl);
             VariableBuffer.mttrk(ref muafz);
-            base.muatd();
+            base.FreeLegendBoxIconData();
         }
 
         public override String ToString()

@@ -271,7 +271,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
         if (index + 1 < this.mtrbu)
         {
-          var nextPoint = this.muein(index + 1);
+          var nextPoint = this.GetSeriesDataPointFromIndex(index + 1);
           // A NaN x in the next sample marks a break in the line, so the current sample's y is
           // returned instead of interpolating across it.
           if (double.IsNaN(nextPoint.m_X))
@@ -403,9 +403,9 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
       return pointsPerPixel;
     }
 
-    internal override Double muahk(Int32 index)
+    internal override Double GetSeriesXFromIndex(Int32 index)
     {
-      return this.muein(index).m_X;
+      return this.GetSeriesDataPointFromIndex(index).m_X;
     }
 
     internal override Double muejh(Int32 blockIndex)
@@ -512,7 +512,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
       {
         blockIndex = high;
         indexInBlock = lastIndex;
-        return this.mueim() - 1;
+        return this.GetPointCount() - 1;
       }
 
       // The ring has wrapped, so the live blocks run from mtzpw to the end and then from 0 to
@@ -605,9 +605,9 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
       return count;
     }
 
-    internal override void muejb()
+    internal override void CreateBlockStorage()
     {
-      base.muejb();
+      base.CreateBlockStorage();
       // The block array is rebuilt empty with mtzpv slots, so every earlier block reference is
       // dropped.
       this.mtzsp = new double[this.mtzpv][,];
@@ -652,7 +652,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         // yet, so the first sample opens one.
         if (double.IsNaN(this.mtzqn))
         {
-          pixelStartX = this.muahk(index);
+          pixelStartX = this.GetSeriesXFromIndex(index);
           this.mtzqn = pixelStartX + xPerPixel;
         }
         else
@@ -666,7 +666,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         }
         else
         {
-          yMinX = this.muahk(yMinIndex);
+          yMinX = this.GetSeriesXFromIndex(yMinIndex);
         }
 
         if (yMaxIndex == index)
@@ -675,7 +675,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         }
         else
         {
-          yMaxX = this.muahk(yMaxIndex);
+          yMaxX = this.GetSeriesXFromIndex(yMaxIndex);
         }
 
         this.m_segmentStartX = pixelStartX;

@@ -2412,7 +2412,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         /// it records so the next call can continue from there. callId 1 uses the second index set.
         /// Only callId 0 uses scale-break segments.
         /// </summary>
-        internal override PointFloat[] GetDrawData(double beginView, double endView, int totalWidth, int marginLeft,
+        internal override PointFloat[] GetPointCoordinates(double beginView, double endView, int totalWidth, int marginLeft,
             int marginRight, int callId, double drawFromX, int pointsBefore, double xOffset, out int[] pointColors)
         {
             pointColors = new int[0];
@@ -3068,7 +3068,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             return aResult;
         }
 
-        internal override PointDouble2D SolveNearestDataPointForCursor(int clientX, int clientY, out PointFloat coordinates)
+        internal override PointDouble2D GetNearestDataPoint(int clientX, int clientY, out PointFloat coordinates)
         {
             double dX;
             double dY;
@@ -3079,7 +3079,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 coordinates.Y = m_axisY.ValueToCoord(dY);
                 return new PointDouble2D(dX, dY);
             }
-            return base.SolveNearestDataPointForCursor(clientX, clientY, out coordinates);
+            return base.GetNearestDataPoint(clientX, clientY, out coordinates);
         }
         #endregion
 

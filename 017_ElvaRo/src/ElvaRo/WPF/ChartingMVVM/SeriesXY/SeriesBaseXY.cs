@@ -231,28 +231,28 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			m_clipAreaComparison = CompareClipAreas;
 		}
 
-		internal virtual bool muehn(out string text)
+		internal virtual bool IsTitleShownInLegendBox(out string text)
 		{
 			text = "";
 			return false;
 		}
 
-		internal virtual ColorRD mueie()
+		internal virtual ColorRD GetTitleTextColor()
 		{
 			return ColorRD.Gray;
 		}
 
-		internal virtual SeriesTitle mueif()
+		internal virtual SeriesTitle GetTitle()
 		{
 			return null;
 		}
 
-		internal virtual ColorRD mueih()
+		internal virtual ColorRD GetDataCursorLabelColor()
 		{
-			return mueie();
+			return GetTitleTextColor();
 		}
 
-		internal virtual string mueig()
+		internal virtual string GetTitleText()
 		{
 			return "";
 		}
@@ -2479,7 +2479,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			return dCoordX;
 		}
 
-		internal virtual bool muejx(PointFloat point, out ClipArea clipArea)
+		internal virtual bool IsClipAreaOverlapping(PointFloat point, out ClipArea clipArea)
 		{
 			double val;
 			mtwmv.muddw((int)point.X, out val, false);
@@ -2607,10 +2607,10 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 		/// <param name="freeMemory">Free points memory. If false, just marks that rebuild must be done and object must be regenerated if it is drawing done. </param>
 		internal virtual void FreeDrawData(bool freeMemory = false)
 		{
-			muatd();
+			FreeLegendBoxIconData();
 		}
 
-		internal virtual void muatd()
+		internal virtual void FreeLegendBoxIconData()
 		{
 			if (mtyio != null)
 			{
@@ -2622,7 +2622,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 		/// <summary>
 		/// Get point count.
 		/// </summary>
-		internal virtual int mueim()
+		internal virtual int GetPointCount()
 		{
 			return 0;
 		}
@@ -2630,7 +2630,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 		/// <summary>
 		/// Get point count.
 		/// </summary>
-		internal virtual long mueje()
+		internal virtual long GetPointCountLong()
 		{
 			return 0;
 		}
@@ -2639,7 +2639,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 		/// Get point on point coordinates by-reference.
 		/// </summary>
 		/// <param name="index">Index of the point.</param>
-		internal virtual PointDouble2D muein(int index)
+		internal virtual PointDouble2D GetSeriesDataPointFromIndex(int index)
 		{
 			return new PointDouble2D(double.NaN, double.NaN);
 		}
@@ -2648,18 +2648,18 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 		/// Get point on point coordinates by-reference.
 		/// </summary>
 		/// <param name="index">Index of the point.</param>
-		internal virtual PointDouble2D muein(long index)
+		internal virtual PointDouble2D GetSeriesDataPointFromIndex(long index)
 		{
 			if (this is DigitalLineSeries)
 			{
 				return new PointDouble2D(double.NaN, double.NaN);
 			}
 
-			return muein((int)index);
+			return GetSeriesDataPointFromIndex((int)index);
 		}
 
 		[System.Runtime.CompilerServices.MethodImpl(MethodImplOptions.AggressiveInlining)]
-		internal virtual double muahk(int index)
+		internal virtual double GetSeriesXFromIndex(int index)
 		{
 			return double.NaN;
 		}
@@ -2676,7 +2676,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 		/// <param name="maxX">Range maximum.</param>
 		/// <param name="dataRange">Data range; solved from X when null.</param>
 		/// <returns>Y coordinate at the given position.</returns>
-		internal virtual int mtzzm(ref float x, bool digital, LineSeriesCoordinateSolveResult lineResult, DigitalLineSeriesCoordinateSolveResult digitalResult, bool mouseOver, double minX, double maxX, global::tasqq dataRange = null)
+		internal virtual int CalculateYCoordinate(ref float x, bool digital, LineSeriesCoordinateSolveResult lineResult, DigitalLineSeriesCoordinateSolveResult digitalResult, bool mouseOver, double minX, double maxX, global::tasqq dataRange = null)
 		{
 			// Fills in the data range from the cursor X when the caller gave none.
 			if (dataRange == null)
@@ -2691,7 +2691,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 				maxX = dataRange.mtshb;
 			}
 
-			long count = digital ? mueje() : mueim();
+			long count = digital ? GetPointCountLong() : GetPointCount();
 			var block = this as BlockSeriesBase;
 
 			// for slope calculation
@@ -2730,7 +2730,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
 					if (digital)
 					{
-						p1 = muein(digitalResult.MinIndex);
+						p1 = GetSeriesDataPointFromIndex(digitalResult.MinIndex);
 						iDataPointIndex = (int)mtwmw.mtyav(p1.m_Y + block.m_dOffset);
 					}
 					else
@@ -2747,7 +2747,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 					{
 						// min idx is 0 and no point left of point with this idx: 
 						x = nearestX;
-						PointDouble2D p = digital ? muein(digitalResult.MinIndex) : muein(lineResult.MinIndex);
+						PointDouble2D p = digital ? GetSeriesDataPointFromIndex(digitalResult.MinIndex) : GetSeriesDataPointFromIndex(lineResult.MinIndex);
 						if (block != null)
 						{
 							p.m_Y += block.m_dOffset;
@@ -2756,8 +2756,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 					}
 					else if (iNearestIdxMin1 < count - 1)
 					{
-						p1 = muein(iNearestIdxMin1);
-						p2 = muein(iNearestIdxMin1 + 1);
+						p1 = GetSeriesDataPointFromIndex(iNearestIdxMin1);
+						p2 = GetSeriesDataPointFromIndex(iNearestIdxMin1 + 1);
 						if (digital)
 						{
 							// Digital data steps: the value of the sample nearer in X is used, not
@@ -2798,7 +2798,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 					{
 						x = nearestX;
 						// Past the last segment, the cursor snaps to the last point.
-						PointDouble2D p = digital ? muein(count - 1) : muein((int)count - 1);
+						PointDouble2D p = digital ? GetSeriesDataPointFromIndex(count - 1) : GetSeriesDataPointFromIndex((int)count - 1);
 						if (block != null)
 						{
 							p.m_Y += block.m_dOffset;
@@ -2812,8 +2812,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 					long iNearestIdxPlus1 = digital ? digitalResult.MinIndex + digitalResult.PointCount - 1 : lineResult.MinIndex + lineResult.PointCount - 1;
 					if (iNearestIdxPlus1 < count - 1)
 					{
-						p1 = muein(iNearestIdxPlus1);
-						p2 = muein(iNearestIdxPlus1 + 1);
+						p1 = GetSeriesDataPointFromIndex(iNearestIdxPlus1);
+						p2 = GetSeriesDataPointFromIndex(iNearestIdxPlus1 + 1);
 						if (digital)
 						{
 							if (p1.m_X <= temp)
@@ -2846,7 +2846,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 					else
 					{
 						x = nearestX;
-						PointDouble2D p = digital ? muein(count - 1) : muein((int)count - 1);
+						PointDouble2D p = digital ? GetSeriesDataPointFromIndex(count - 1) : GetSeriesDataPointFromIndex((int)count - 1);
 						if (block != null)
 						{
 							p.m_Y += block.m_dOffset;
@@ -2899,7 +2899,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			slopeY = endY - startY;
 		}
 
-		internal virtual void muejq()
+		internal virtual void UpdateDPValuesOfData()
 		{
 		}
 	}

@@ -1927,7 +1927,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                     scrollBar.m_buttonOptions.m_buttonShape.mtuby = tmpColor_buttonColor;
                 }
 
-                engine.mttdy(ref scrollBar.mtwpy, new PointFloat[] { new PointFloat(xpos + buttonLength / 2f, buttonY + buttonHeight / 2f) }, jjkrh.mttlf(scrollBar.m_buttonOptions.m_buttonShape), false, false, null, PointColoringTarget.Off);
+                engine.MakeShapeListDrawData(ref scrollBar.mtwpy, new PointFloat[] { new PointFloat(xpos + buttonLength / 2f, buttonY + buttonHeight / 2f) }, jjkrh.mttlf(scrollBar.m_buttonOptions.m_buttonShape), false, false, null, PointColoringTarget.Off);
 
                 scrollBar.m_buttonOptions.m_buttonShape.mtubx = tmpColor_buttonColor;
                 scrollBar.m_buttonOptions.m_buttonShape.mtuby = tmpColor_mouseOverColor;
@@ -1938,7 +1938,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                     scrollBar.m_buttonOptions.m_buttonShape.mtuby = tmpColor_buttonColor;
                 }
 
-                engine.mttdy(ref scrollBar.mtwpz, new PointFloat[] { new PointFloat((float)xpos + (float)barWidth - buttonLength / 2f, buttonY + buttonHeight / 2f) }, jjkrh.mttlf(scrollBar.m_buttonOptions.m_buttonShape), false, false, null, PointColoringTarget.Off);
+                engine.MakeShapeListDrawData(ref scrollBar.mtwpz, new PointFloat[] { new PointFloat((float)xpos + (float)barWidth - buttonLength / 2f, buttonY + buttonHeight / 2f) }, jjkrh.mttlf(scrollBar.m_buttonOptions.m_buttonShape), false, false, null, PointColoringTarget.Off);
 
                 scrollBar.m_buttonOptions.m_buttonShape.mtubx = tmpColor_buttonColor;
                 scrollBar.m_buttonOptions.m_buttonShape.mtuby = tmpColor_mouseOverColor;
@@ -1973,7 +1973,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                     }
                 }
 
-                engine.mttdy(ref scrollBar.mtwqa, new PointFloat[] { new PointFloat(xpos + buttonLength / 2f + shiftX, buttonY + buttonHeight / 2f + shiftY) }, jjkrh.mttlf(scrollBar.m_buttonOptions.m_symbol), false, false, null, PointColoringTarget.Off);
+                engine.MakeShapeListDrawData(ref scrollBar.mtwqa, new PointFloat[] { new PointFloat(xpos + buttonLength / 2f + shiftX, buttonY + buttonHeight / 2f + shiftY) }, jjkrh.mttlf(scrollBar.m_buttonOptions.m_symbol), false, false, null, PointColoringTarget.Off);
 
                 // The first arrow is drawn rotated by 180 degrees. The stored angle is restored
                 // before the second arrow, so the options are never left rotated.
@@ -1986,7 +1986,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                     shiftX = 1; shiftY = 1;
                 }
 
-                engine.mttdy(ref scrollBar.mtwqb, new PointFloat[] { new PointFloat((float)xpos + (float)barWidth - buttonLength / 2f + shiftX, buttonY + buttonHeight / 2f + shiftY) }, jjkrh.mttlf(scrollBar.m_buttonOptions.m_symbol), false, false, null, PointColoringTarget.Off);
+                engine.MakeShapeListDrawData(ref scrollBar.mtwqb, new PointFloat[] { new PointFloat((float)xpos + (float)barWidth - buttonLength / 2f + shiftX, buttonY + buttonHeight / 2f + shiftY) }, jjkrh.mttlf(scrollBar.m_buttonOptions.m_symbol), false, false, null, PointColoringTarget.Off);
             }
             // "thumb" -button refreshing
             if (scrollBar.mtwqc == null)
@@ -2005,7 +2005,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
 
                 // The thumb centre uses integer halves of its length and height, so odd sizes
                 // round down.
-                engine.mttdy(ref scrollBar.mtwqc, new PointFloat[] { new PointFloat(thumbX + thumbLength / 2, thumbY + thumbHeight / 2) }, jjkrh.mttlf(scrollBar.m_scrollThumbOptions.m_buttonShape), false, false, null, PointColoringTarget.Off);
+                engine.MakeShapeListDrawData(ref scrollBar.mtwqc, new PointFloat[] { new PointFloat(thumbX + thumbLength / 2, thumbY + thumbHeight / 2) }, jjkrh.mttlf(scrollBar.m_scrollThumbOptions.m_buttonShape), false, false, null, PointColoringTarget.Off);
 
                 if (tmpBoolean_isMouseOver)
                 {
@@ -2032,28 +2032,28 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                 // mtten(true) is set before the buttons only when they are oval, and before the
                 // arrows always. It is reset to false before the thumb, which sets it again only
                 // for the oval style, so each draw starts with it off.
-                engine.mtten(true);
+                engine.EnableAntiAlias(true);
             }
-            engine.mttde(scrollBar.mtwpy);
-            engine.mttde(scrollBar.mtwpz);
+            engine.DrawWithDrawData(scrollBar.mtwpy);
+            engine.DrawWithDrawData(scrollBar.mtwpz);
 
             if (!ovalButtons)
             {
-                engine.mtten(true);
+                engine.EnableAntiAlias(true);
             }
-            engine.mttde(scrollBar.mtwqa);
-            engine.mttde(scrollBar.mtwqb);
-            engine.mtten(false);
+            engine.DrawWithDrawData(scrollBar.mtwqa);
+            engine.DrawWithDrawData(scrollBar.mtwqb);
+            engine.EnableAntiAlias(false);
             if (thumbVisible)
             {
                 if (scrollBar.m_scrollThumbOptions.m_style == ScrollButtonStyle.Oval)
                 {
-                    engine.mtten(true);
+                    engine.EnableAntiAlias(true);
                 }
-                engine.mttde(scrollBar.mtwqc);
+                engine.DrawWithDrawData(scrollBar.mtwqc);
                 if (scrollBar.m_scrollThumbOptions.m_style == ScrollButtonStyle.Oval)
                 {
-                    engine.mtten(false);
+                    engine.EnableAntiAlias(false);
                 }
             }
 
@@ -2202,7 +2202,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                     m_verticalScrollBar.m_buttonOptions.m_buttonShape.mtuby = tmpColor_buttonColor;
                 }
 
-                engine.mttdy(ref m_verticalScrollBar.mtwpy, new PointFloat[] { new PointFloat(xpos + dWidth / 2f, topButtonPosY + buttonHeight / 2f) }, jjkrh.mttlf(m_verticalScrollBar.m_buttonOptions.m_buttonShape), false, false, null, PointColoringTarget.Off);
+                engine.MakeShapeListDrawData(ref m_verticalScrollBar.mtwpy, new PointFloat[] { new PointFloat(xpos + dWidth / 2f, topButtonPosY + buttonHeight / 2f) }, jjkrh.mttlf(m_verticalScrollBar.m_buttonOptions.m_buttonShape), false, false, null, PointColoringTarget.Off);
 
                 m_verticalScrollBar.m_buttonOptions.m_buttonShape.mtubx = tmpColor_buttonColor;
                 m_verticalScrollBar.m_buttonOptions.m_buttonShape.mtuby = tmpColor_mouseOverColor;
@@ -2213,7 +2213,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                     m_verticalScrollBar.m_buttonOptions.m_buttonShape.mtuby = tmpColor_buttonColor;
                 }
 
-                engine.mttdy(ref m_verticalScrollBar.mtwpz, new PointFloat[] { new PointFloat(xpos + dWidth / 2f, bottombuttonPosY + buttonHeight / 2f) }, jjkrh.mttlf(m_verticalScrollBar.m_buttonOptions.m_buttonShape), false, false, null, PointColoringTarget.Off);
+                engine.MakeShapeListDrawData(ref m_verticalScrollBar.mtwpz, new PointFloat[] { new PointFloat(xpos + dWidth / 2f, bottombuttonPosY + buttonHeight / 2f) }, jjkrh.mttlf(m_verticalScrollBar.m_buttonOptions.m_buttonShape), false, false, null, PointColoringTarget.Off);
 
                 m_verticalScrollBar.m_buttonOptions.m_buttonShape.mtubx = tmpColor_buttonColor;
                 m_verticalScrollBar.m_buttonOptions.m_buttonShape.mtuby = tmpColor_mouseOverColor;
@@ -2244,7 +2244,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                     }
                 }
 
-                engine.mttdy(ref m_verticalScrollBar.mtwqa, new PointFloat[] { new PointFloat(xpos + dWidth / 2f + shiftX, topButtonPosY + buttonHeight / 2f + shiftY) }, jjkrh.mttlf(m_verticalScrollBar.m_buttonOptions.m_symbol), false, false, null, PointColoringTarget.Off);
+                engine.MakeShapeListDrawData(ref m_verticalScrollBar.mtwqa, new PointFloat[] { new PointFloat(xpos + dWidth / 2f + shiftX, topButtonPosY + buttonHeight / 2f + shiftY) }, jjkrh.mttlf(m_verticalScrollBar.m_buttonOptions.m_symbol), false, false, null, PointColoringTarget.Off);
 
                 // The stored angle is restored after the rotated first arrow, as in the horizontal
                 // bar.
@@ -2257,7 +2257,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                     shiftX = 1; shiftY = 1;
                 }
 
-                engine.mttdy(ref m_verticalScrollBar.mtwqb, new PointFloat[] { new PointFloat(xpos + dWidth / 2f + shiftX, bottombuttonPosY + buttonHeight / 2f + shiftY) }, jjkrh.mttlf(m_verticalScrollBar.m_buttonOptions.m_symbol), false, false, null, PointColoringTarget.Off);
+                engine.MakeShapeListDrawData(ref m_verticalScrollBar.mtwqb, new PointFloat[] { new PointFloat(xpos + dWidth / 2f + shiftX, bottombuttonPosY + buttonHeight / 2f + shiftY) }, jjkrh.mttlf(m_verticalScrollBar.m_buttonOptions.m_symbol), false, false, null, PointColoringTarget.Off);
             }
             // "thumb" -button refreshing
             if (m_verticalScrollBar.mtwqc == null)
@@ -2272,7 +2272,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                     m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.mtuby = tmpColor_buttonColor;
                 }
 
-                engine.mttdy(ref m_verticalScrollBar.mtwqc, new PointFloat[] { new PointFloat(thumbX + dWidth / 2f, thumbY + thumbHeight / 2) }, jjkrh.mttlf(m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape), false, false, null, PointColoringTarget.Off);
+                engine.MakeShapeListDrawData(ref m_verticalScrollBar.mtwqc, new PointFloat[] { new PointFloat(thumbX + dWidth / 2f, thumbY + thumbHeight / 2) }, jjkrh.mttlf(m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape), false, false, null, PointColoringTarget.Off);
 
                 if (tmpBoolean_isMouseOver)
                 {
@@ -2283,7 +2283,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
 
             if (m_verticalScrollBar.mtwpv)
             {
-                engine.mttde(m_verticalScrollBar.mtwqd);
+                engine.DrawWithDrawData(m_verticalScrollBar.mtwqd);
             }
 
             // The background rectangle is positioned with a center point
@@ -2300,28 +2300,28 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
             // Render buttons and arrows
             if (ovalButtons)
             {
-                engine.mtten(true);
+                engine.EnableAntiAlias(true);
             }
-            engine.mttde(m_verticalScrollBar.mtwpy);
-            engine.mttde(m_verticalScrollBar.mtwpz);
+            engine.DrawWithDrawData(m_verticalScrollBar.mtwpy);
+            engine.DrawWithDrawData(m_verticalScrollBar.mtwpz);
 
             if (!ovalButtons)
             {
-                engine.mtten(true);
+                engine.EnableAntiAlias(true);
             }
-            engine.mttde(m_verticalScrollBar.mtwqa);
-            engine.mttde(m_verticalScrollBar.mtwqb);
-            engine.mtten(false);
+            engine.DrawWithDrawData(m_verticalScrollBar.mtwqa);
+            engine.DrawWithDrawData(m_verticalScrollBar.mtwqb);
+            engine.EnableAntiAlias(false);
             if (thumbVisible)
             {
                 if (m_verticalScrollBar.m_scrollThumbOptions.m_style == ScrollButtonStyle.Oval)
                 {
-                    engine.mtten(true);
+                    engine.EnableAntiAlias(true);
                 }
-                engine.mttde(m_verticalScrollBar.mtwqc);
+                engine.DrawWithDrawData(m_verticalScrollBar.mtwqc);
                 if (m_verticalScrollBar.m_scrollThumbOptions.m_style == ScrollButtonStyle.Oval)
                 {
-                    engine.mtten(false);
+                    engine.EnableAntiAlias(false);
                 }
             }
 

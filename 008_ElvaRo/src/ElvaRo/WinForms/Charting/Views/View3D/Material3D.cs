@@ -77,16 +77,16 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 			#region Backup in Device Dependent Format
 			// m_3DMaterial is assigned field by field here; it is not serialized and is built
 			// again in This_OnDeserialized.
-			this.m_3DMaterial.Ambient = ElvaRo.RenderingDefinitions.ColorRD.Black;
-			this.m_ambientColorUI = ChartUtils.ToColor(this.m_3DMaterial.Ambient);
-			this.m_3DMaterial.Diffuse = ElvaRo.RenderingDefinitions.ColorRD.LightGray;
-			this.m_diffuseColorUI = ChartUtils.ToColor(this.m_3DMaterial.Diffuse);
-			this.m_3DMaterial.Emissive = ElvaRo.RenderingDefinitions.ColorRD.Black;
-			this.m_emissiveColorUI = ChartUtils.ToColor(this.m_3DMaterial.Emissive);
-			this.m_3DMaterial.Specular = ElvaRo.RenderingDefinitions.ColorRD.Gray;
-			this.m_specularColorUI = ChartUtils.ToColor(this.m_3DMaterial.Specular);
-			this.m_3DMaterial.Power = 5.0f;
-			this.m_dSpecularPowerUI = m_3DMaterial.Power;
+			this.m_3DMaterial.m_ambientColor = ElvaRo.RenderingDefinitions.ColorRD.Black;
+			this.m_ambientColorUI = ChartUtils.ToColor(this.m_3DMaterial.m_ambientColor);
+			this.m_3DMaterial.m_diffuseColor = ElvaRo.RenderingDefinitions.ColorRD.LightGray;
+			this.m_diffuseColorUI = ChartUtils.ToColor(this.m_3DMaterial.m_diffuseColor);
+			this.m_3DMaterial.m_emissiveColor = ElvaRo.RenderingDefinitions.ColorRD.Black;
+			this.m_emissiveColorUI = ChartUtils.ToColor(this.m_3DMaterial.m_emissiveColor);
+			this.m_3DMaterial.m_specularColor = ElvaRo.RenderingDefinitions.ColorRD.Gray;
+			this.m_specularColorUI = ChartUtils.ToColor(this.m_3DMaterial.m_specularColor);
+			this.m_3DMaterial.m_fSpecularPower = 5.0f;
+			this.m_dSpecularPowerUI = m_3DMaterial.m_fSpecularPower;
 			#endregion
 		}
 
@@ -174,7 +174,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 				this.m_dSpecularPowerUI = value;
 				// Stored as a double but passed to the renderer as a float, so extra precision is
 				// lost there.
-				this.m_3DMaterial.Power = (float)this.m_dSpecularPowerUI;
+				this.m_3DMaterial.m_fSpecularPower = (float)this.m_dSpecularPowerUI;
                 this.NotifyParent(this, this, 0, ""); 
 			}
 		}
@@ -191,28 +191,28 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 			// The Silent setters update the UI value and the rendering value without calling
 			// NotifyParent.
 			this.m_dSpecularPowerUI = dValueNew;
-			this.m_3DMaterial.Power = (float)this.m_dSpecularPowerUI;
+			this.m_3DMaterial.m_fSpecularPower = (float)this.m_dSpecularPowerUI;
 		}
 
 		/// <param name="cValueNew"></param>
 		internal void SetEmissiveColorSilent(Color cValueNew)
 		{
 			this.m_emissiveColorUI = cValueNew;
-			m_3DMaterial.Emissive = ChartUtils.ToColorRD(cValueNew);			
+			m_3DMaterial.m_emissiveColor = ChartUtils.ToColorRD(cValueNew);			
 		}
 
 		/// <param name="cValueNew"></param>
 		internal void SetDiffuseColorSilent(Color cValueNew)
 		{
 			this.m_diffuseColorUI = cValueNew;
-			m_3DMaterial.Diffuse = ChartUtils.ToColorRD(cValueNew);			
+			m_3DMaterial.m_diffuseColor = ChartUtils.ToColorRD(cValueNew);			
 		}
 
 		/// <param name="cValueNew"></param>
 		internal void SetSpecularColorSilent(Color cValueNew)
 		{
 			this.m_specularColorUI = cValueNew;
-			m_3DMaterial.Specular = ChartUtils.ToColorRD(cValueNew);
+			m_3DMaterial.m_specularColor = ChartUtils.ToColorRD(cValueNew);
 		}
 
 		#endregion
@@ -224,7 +224,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 		private void SetAmbientColor(Color objIn)
 		{
 			this.m_ambientColorUI = objIn;
-			m_3DMaterial.Ambient = ChartUtils.ToColorRD(this.m_ambientColorUI);
+			m_3DMaterial.m_ambientColor = ChartUtils.ToColorRD(this.m_ambientColorUI);
             this.NotifyParent(this, this, 0, "");
         }
 
@@ -232,7 +232,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         private void SetDiffuseColor(Color objIn)
         {
             this.m_diffuseColorUI = objIn;
-            m_3DMaterial.Diffuse = ChartUtils.ToColorRD(this.m_diffuseColorUI);
+            m_3DMaterial.m_diffuseColor = ChartUtils.ToColorRD(this.m_diffuseColorUI);
             this.NotifyParent(this, this, 0, "");
         }
 
@@ -240,7 +240,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         private void SetEmissiveColor(Color objIn)
         {
             this.m_emissiveColorUI = objIn;
-            m_3DMaterial.Emissive = ChartUtils.ToColorRD(this.m_emissiveColorUI);
+            m_3DMaterial.m_emissiveColor = ChartUtils.ToColorRD(this.m_emissiveColorUI);
             this.NotifyParent(this, this, 0, "");
         }
 
@@ -248,7 +248,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         private void SetSpecularColor(Color objIn)
         {
             this.m_specularColorUI = objIn;
-            m_3DMaterial.Specular = ChartUtils.ToColorRD(this.m_specularColorUI);
+            m_3DMaterial.m_specularColor = ChartUtils.ToColorRD(this.m_specularColorUI);
             this.NotifyParent(this, this, 0, "");
         }
 
@@ -263,11 +263,11 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 			// The rendering material is not serialized, so it is rebuilt in full from the
 			// serialized UI values.
 			m_3DMaterial = new RenderingEngineBase.Material();
-			this.m_3DMaterial.Ambient = ChartUtils.ToColorRD(this.m_ambientColorUI);
-			this.m_3DMaterial.Diffuse = ChartUtils.ToColorRD(this.m_diffuseColorUI);
-			this.m_3DMaterial.Emissive = ChartUtils.ToColorRD(this.m_emissiveColorUI);
-			this.m_3DMaterial.Specular = ChartUtils.ToColorRD(this.m_specularColorUI);
-			this.m_3DMaterial.Power = (float)m_dSpecularPowerUI;
+			this.m_3DMaterial.m_ambientColor = ChartUtils.ToColorRD(this.m_ambientColorUI);
+			this.m_3DMaterial.m_diffuseColor = ChartUtils.ToColorRD(this.m_diffuseColorUI);
+			this.m_3DMaterial.m_emissiveColor = ChartUtils.ToColorRD(this.m_emissiveColorUI);
+			this.m_3DMaterial.m_specularColor = ChartUtils.ToColorRD(this.m_specularColorUI);
+			this.m_3DMaterial.m_fSpecularPower = (float)m_dSpecularPowerUI;
 		}
 
         /// <summary>

@@ -1569,7 +1569,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             // call.
             if (eventType == UserInteractiveDeviceEventType.Moved && m_bUserInteraction && m_bMouseOver)
             {
-                if (m_interactionState == InteractionState.IdleOver || m_interactionState == InteractionState.Selected)
+                if (m_eInteraction == InteractionState.IdleOver || m_eInteraction == InteractionState.Selected)
                 {
                     if (m_bTrackMouseTriangle && TriangleTraced != null && m_Chart.IsValidRef(false))
                     {

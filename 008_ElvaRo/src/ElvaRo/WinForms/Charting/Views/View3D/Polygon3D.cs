@@ -355,7 +355,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         internal void mtyqa()
         {
             View3D view = mtucu as View3D;
-            if (view == null || view.mtqcj == null || view.mtqcj.m_rd == null)
+            if (view == null || view.m_Chart == null || view.m_Chart.m_rd == null)
             {
                 return;
             }
@@ -574,17 +574,17 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
             if (m_ownerView != null && m_ownerView.m_camera != null)
             {
-                m_cameraVector = m_ownerView.m_camera.natug;
+                m_cameraVector = m_ownerView.m_camera.relativeViewPos;
             }
 
-            int colorArgb = m_material.natti.cwyhl.ToArgb();
+            int colorArgb = m_material.m_3DMaterial.cwyhl.ToArgb();
             RenderingEngineBase.xwbyz materialParams = new RenderingEngineBase.xwbyz();
-            materialParams.mtsqk = m_material.natti.mtsqk;
-            materialParams.cwyhl = m_material.natti.cwyhl;
-            materialParams.cwyhm = m_material.natti.cwyhm;
-            materialParams.cwyho = m_material.natti.cwyho;
+            materialParams.mtsqk = m_material.m_3DMaterial.mtsqk;
+            materialParams.cwyhl = m_material.m_3DMaterial.cwyhl;
+            materialParams.cwyhm = m_material.m_3DMaterial.cwyhm;
+            materialParams.cwyho = m_material.m_3DMaterial.cwyho;
             materialParams.cwyhn = (float)m_material.SpecularPower;
-            mtqyh = mtqcj.m_rd.mudwx(vertices, colorArgb, materialParams, out mtyzm);
+            mtqyh = m_Chart.m_rd.mudwx(vertices, colorArgb, materialParams, out mtyzm);
             mtzaj = m_transparencyRenderMode == TransparencyRenderMode.OrderingTriangles;
             mtyin = false;
         }
@@ -751,12 +751,12 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         }
         internal void mtyzz()
         {
-            if (mtqyh == null || mtqcj == null || mtqcj.m_rd == null)
+            if (mtqyh == null || m_Chart == null || m_Chart.m_rd == null)
             {
                 return;
             }
 
-            mtqcj.m_rd.mttgz(mtqyh, ref natwi, ref m_hitTestPositions, ref m_hitTestNormals);
+            m_Chart.m_rd.mttgz(mtqyh, ref natwi, ref m_hitTestPositions, ref m_hitTestNormals);
         }
         /// <summary>
         /// Material values are read into the render call when the mesh is built, so a change
@@ -799,18 +799,18 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         /// <returns><b>True</b> if the position is over the polygon.</returns>
         public override bool IsPositionOver(int x, int y, bool useDIP = false)
         {
-            if (mtqcj == null)
+            if (m_Chart == null)
                 return false;
             if (!m_bUserInteraction)
                 return false;
-            if (mtqcj.mtuqb == null)
+            if (m_Chart.mtuqb == null)
                 return false;
             // The conversion must happen before the ray is built, because the ray uses the
             // converted x and y.
             if (useDIP)
                 UserInteractiveObject.mtwmo(ref x, ref y);
 
-            Ray ray = mtqcj.mtuqb.mtzip(new Vector2(x, y));
+            Ray ray = m_Chart.mtuqb.mtzip(new Vector2(x, y));
             float distance = 0f;
             Vector3 hitPoint;
             bool isOver = mtyxx(x, y, ray, out distance, out hitPoint);
@@ -832,9 +832,9 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             {
                 return false;
             }
-            if (jjkrh.mttkf(mtqcj, false))
+            if (jjkrh.mttkf(m_Chart, false))
             {
-                if (mtqcj.m_rd != null && mtqcj.m_rd.mueaz(mtqyh, x, y, ray, m_hitTestPositions, m_hitTestNormals, out distance, out hitPoint, false))
+                if (m_Chart.m_rd != null && m_Chart.m_rd.mueaz(mtqyh, x, y, ray, m_hitTestPositions, m_hitTestNormals, out distance, out hitPoint, false))
                 {
                     return true;
                 }
@@ -854,7 +854,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             }
 
             View3D owner = mtucu as View3D;
-            Ray ray = mtqcj.mtuqb.mtzip(jjkrh.mtrcv(position));
+            Ray ray = m_Chart.mtuqb.mtzip(jjkrh.mtrcv(position));
             float distance;
             Vector3 hitPoint;
             if (mtyxx((int)position.X, (int)position.Y, ray, out distance, out hitPoint))
@@ -868,22 +868,22 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             }
             return new PointDouble3D(double.NaN, double.NaN, double.NaN);
         }
-        internal virtual bool HandleDeviceButtonUp(UserInteractiveDeviceEventArgs args, UserInteractiveDeviceEventType eventType, Ray ray, jjkro overState)
+        internal virtual bool HandleDeviceButtonUp(UserInteractiveDeviceEventArgs args, UserInteractiveDeviceEventType eventType, Ray ray, gtaws overState)
         {
             if (!m_bUserInteraction)
             {
-                mtwlw = InteractionState.Idle;
+                m_eInteraction = InteractionState.Idle;
                 return false;
             }
 
-            if (mtucu == null || mtqcj == null || mtqcj.m_rd == null)
+            if (mtucu == null || m_Chart == null || m_Chart.m_rd == null)
             {
                 return false;
             }
 
             mtwma = args;
             m_userInteractiveDeviceEventType = eventType;
-            ElvaRo.RenderingDefinitions.Double2 mousePosition = mtqcj.mtutn;
+            ElvaRo.RenderingDefinitions.Double2 mousePosition = m_Chart.mtutn;
             int mouseX = (int)mousePosition.X;
             int mouseY = (int)mousePosition.Y;
             mtwly = false;
@@ -901,17 +901,17 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             }
             m_iMouseX = mouseX;
             m_iMouseY = mouseY;
-            mtwlx = mtwlw;
-            // Only jjkro.mttmw runs a hit test; the other two states set the over flag directly.
-            if (overState == jjkro.mttmu)
+            mtwlx = m_eInteraction;
+            // Only gtaws.apoit runs a hit test; the other two states set the over flag directly.
+            if (overState == default(gtaws))
             {
                 mtwmm = true;
             }
-            if (overState == jjkro.Empty)
+            if (overState == gtaws.apois)
             {
                 mtwmm = false;
             }
-            if (overState == jjkro.mttmw)
+            if (overState == gtaws.apoit)
             {
                 float distance = 0f;
                 Vector3 hitPoint;
@@ -927,8 +927,8 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             }
             // The return value and mtwly report whether HandleOver or HandleNotOver changed the
             // interaction state.
-            mtwly |= !(mtwlx == mtwlw);
-            return !(mtwlx == mtwlw);
+            mtwly |= !(mtwlx == m_eInteraction);
+            return !(mtwlx == m_eInteraction);
         }
         /// <summary>
         /// Returns string representation of the item.

@@ -577,7 +577,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             // the item was hovered before.
             if (!m_bUserInteraction)
             {
-                m_interactionState = InteractionState.Idle;
+                m_eInteraction = InteractionState.Idle;
                 return false;
             }
 
@@ -606,7 +606,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             }
             m_nLastXPos = x;
             m_nLastYPos = y;
-            m_interactionStateOld = m_interactionState;
+            m_interactionStateOld = m_eInteraction;
 
             if (mouseOverStatus == global::MouseOverChange.NowOver)
                 m_bIsMouseOver = true;
@@ -625,10 +625,10 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             else
                 HandleNotOver();
 
-            m_bMouseOverMovement |= m_interactionStateOld != m_interactionState;
+            m_bMouseOverMovement |= m_interactionStateOld != m_eInteraction;
             // True only when HandleOver or HandleNotOver changed the interaction state during this
             // event.
-            return m_interactionStateOld != m_interactionState;
+            return m_interactionStateOld != m_eInteraction;
         }
 
         #endregion HIT_TEST        

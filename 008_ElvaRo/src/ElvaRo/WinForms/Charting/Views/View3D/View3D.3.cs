@@ -116,7 +116,7 @@ using SCG = System.Collections.Generic;
       float height = r.Height;
       var vectorTransformed = Vector3.TransformCoordinate(new Vector3(series.natwa.cakwa(x, this.m_dimensions.m_dWidth),
                                         series.natwb.cakwa(y, this.m_dimensions.m_dHeight), series.natwc.cakwa(z, this.m_dimensions.m_dDepth)),
-        this.m_camera.natuo);
+        this.m_camera.matViewProjection);
       // Maps normalized device coordinates in -1..1 to pixels. Y is flipped because screen Y grows
       // downward. For example, with width 800 and left margin 20, X = 0 gives 420 and X = 1 gives
       // 820. This offsets by the margins, while dgndv offsets by the rectangle's Left and Top.
@@ -156,7 +156,7 @@ using SCG = System.Collections.Generic;
       float left = r.Left;
       float top = r.Top;
       var vectorTransformed = Vector3.TransformCoordinate(new Vector3(axisX.cakwa(x, this.m_dimensions.m_dWidth), 
-        axisY.cakwa(y, this.m_dimensions.m_dHeight), axisZ.cakwa(z, this.m_dimensions.m_dDepth)), this.m_camera.natuo);
+        axisY.cakwa(y, this.m_dimensions.m_dHeight), axisZ.cakwa(z, this.m_dimensions.m_dDepth)), this.m_camera.matViewProjection);
       // The same mapping as ConvertSeriesValueToScreenCoord, but offset by the model rectangle's
       // Left and Top instead of the margins.
       return new PointInt(MathRoutines.RoundToInt(width / 2 * vectorTransformed.X + width / 2 + left),
@@ -266,7 +266,7 @@ using SCG = System.Collections.Generic;
 
       }
 
-      b.tibxi = this.m_camera.natuo;
+      b.tibxi = this.m_camera.matViewProjection;
       // Every per-point input is copied into b before the loop starts. Each iteration writes only
       // its own index of tibwq, so iterations do not share writable state.
       Parallel.For(0, pointCount, global::SM.DefaultParallelOptions, b.kheak);
@@ -342,7 +342,7 @@ using SCG = System.Collections.Generic;
       c.fkfpt = b3dModelRectangle.Height;
       c.fkfpr = b3dModelRectangle.Left;
       c.fkfpu = b3dModelRectangle.Top;
-      c.fkfpp = this.m_camera.natuo;
+      c.fkfpp = this.m_camera.matViewProjection;
       Parallel.For(0, coordsCount, global::SM.DefaultParallelOptions, c.cdfic);
 
       return c.fkfps;
@@ -371,7 +371,7 @@ using SCG = System.Collections.Generic;
       b.hyyuo = b3dModelRectangle.Height;
       b.hyyum = b3dModelRectangle.Left;
       b.hyyup = b3dModelRectangle.Top;
-      b.hyyuk = this.m_camera.natuo;
+      b.hyyuk = this.m_camera.matViewProjection;
       Parallel.For(0, pointCount, global::SM.DefaultParallelOptions,
       b.imqoz);
       return b.hyyun;
@@ -565,10 +565,10 @@ using SCG = System.Collections.Generic;
         Vector3 start = new Vector3(startX, startY, startZ);
         PointInt iniScreenPoint = this.dgndv(axisBinding, startPoint.X, startPoint.Y, startPoint.Z);
         this.natxu = this.ysdax(new Vector2(iniScreenPoint.X, iniScreenPoint.Y));
-        this.natxv = Vector3.Distance(start, this.m_camera.natug);
+        this.natxv = Vector3.Distance(start, this.m_camera.relativeViewPos);
         // The plane passes through the start point with its normal along the camera-to-point line,
         // so it faces the camera. This is the plane used for single-axis and all-axis moves.
-        Vector3 normal = start - (this.m_camera.natug);
+        Vector3 normal = start - (this.m_camera.relativeViewPos);
         this.natxt = new Plane(start, normal);
         // natxs keeps the axis values of the point under the cursor, not of the start point. Later
         // moves add only the difference from natxs, so the offset between cursor and point stays
@@ -619,8 +619,8 @@ using SCG = System.Collections.Generic;
         // camera equals natxv, the distance of the start point. For example, with natxv 10 and a
         // hit 8 away, the point moves 2 units further from the camera.
         if (dimension.HasFlag(MovementDimension.X) && dimension.HasFlag(MovementDimension.Y) && dimension.HasFlag(MovementDimension.Z)) {
-          float length = Vector3.Distance(newCoordinates, this.m_camera.natug);
-          Vector3 dir = newCoordinates - (this.m_camera.natug);
+          float length = Vector3.Distance(newCoordinates, this.m_camera.relativeViewPos);
+          Vector3 dir = newCoordinates - (this.m_camera.relativeViewPos);
           dir.Normalize();
           newCoordinates += dir * (this.natxv - length);
         }
@@ -703,7 +703,7 @@ using SCG = System.Collections.Generic;
         this.dgneh();
         // kpbty is set again on camera and dimension changes below, so all three cases mark the
         // view for redraw.
-        this.kpbty = true;
+        this.m_bSortingDirty = true;
       }
 
       if (changedProperty is SeriesTitle3D || changedProperty is LegendBox3D)
@@ -796,7 +796,7 @@ using SCG = System.Collections.Generic;
         // natyd is cleared after the cache work above. The natub handler receives camera, view and
         // natiw, and is invoked through natiy only when a handler is set.
         this.natyd = null;
-        this.kpbty = true;
+        this.m_bSortingDirty = true;
         if (this.natub != null)
         {
           this.m_Chart.ibiic(this.natub, new object[] {this.m_camera, this, this.natiw});
@@ -806,7 +806,7 @@ using SCG = System.Collections.Generic;
       if (changedProperty == this.m_dimensions)
       {
         this.natyd = null;
-        this.kpbty = true;
+        this.m_bSortingDirty = true;
         if (this.natuc != null)
         {
           // The natuc handler receives width, height and depth followed by the view and natiw.
@@ -935,12 +935,12 @@ using SCG = System.Collections.Generic;
           if (m != null)
           {
             // Items not yet bound to axes are bound first so the comparison can match.
-            if (m.natwa == null || m.natwb == null || m.natwc == null)
+            if (m.m_xAxis == null || m.m_yAxis == null || m.m_zAxis == null)
             {
               m.ChangeParentChartNode(this);
             }
 
-            if (m.natwa == axis || m.natwb == axis || m.natwc == axis)
+            if (m.m_xAxis == axis || m.m_yAxis == axis || m.m_zAxis == axis)
             {
               m.rydhk();
             }

@@ -24,7 +24,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 axis.HandleDeviceEvent(eventArguments, UserInteractiveDeviceEventType.ButtonDown, _userInteractiveDeviceRayClick, ClickedIn3DTarget.Feature);
                 // The first object to leave Idle claims the button-down. Once an owner exists,
                 // later objects in the same gesture do not replace it.
-                if (axis.m_interactionState != UserInteractiveObject.InteractionState.Idle && m_interactionControllerChart.m_objectGotButtonDown == null)
+                if (axis.m_eInteraction != UserInteractiveObject.InteractionState.Idle && m_interactionControllerChart.m_objectGotButtonDown == null)
                 {
                     m_interactionControllerChart.m_objectGotButtonDown = axis;
                     // The previous hover target is set to idle so that only the pressed object
@@ -46,7 +46,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             if (item is Rectangle3D rectangle3D)
             {
                 rectangle3D.HandleDeviceEvent(eventArguments, UserInteractiveDeviceEventType.ButtonDown, _userInteractiveDeviceRayClick, ClickedIn3DTarget.Feature);
-                if (rectangle3D.m_interactionState != UserInteractiveObject.InteractionState.Idle && m_interactionControllerChart.m_objectGotButtonDown == null)
+                if (rectangle3D.m_eInteraction != UserInteractiveObject.InteractionState.Idle && m_interactionControllerChart.m_objectGotButtonDown == null)
                 {
                     m_interactionControllerChart.m_objectGotButtonDown = rectangle3D;
                     if (m_objectGotHover != item)
@@ -65,7 +65,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             if (item is Polygon3D polygon3D)
             {
                 polygon3D.HandleDeviceEvent(eventArguments, UserInteractiveDeviceEventType.ButtonDown, _userInteractiveDeviceRayClick, ClickedIn3DTarget.Feature);
-                if (polygon3D.m_interactionState != UserInteractiveObject.InteractionState.Idle && m_interactionControllerChart.m_objectGotButtonDown == null)
+                if (polygon3D.m_eInteraction != UserInteractiveObject.InteractionState.Idle && m_interactionControllerChart.m_objectGotButtonDown == null)
                 {
                     m_interactionControllerChart.m_objectGotButtonDown = polygon3D;
                     if (m_objectGotHover != item)
@@ -322,7 +322,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 // Only an object in an active state (not Idle, IdleOver or Release) is treated as
                 // being dragged. It gets the move before anything else, whatever is under the
                 // pointer.
-                if (interactiveObject.m_interactionState != UserInteractiveObject.InteractionState.IdleOver && interactiveObject.m_interactionState != UserInteractiveObject.InteractionState.Idle && interactiveObject.m_interactionState != UserInteractiveObject.InteractionState.Release)
+                if (interactiveObject.m_eInteraction != UserInteractiveObject.InteractionState.IdleOver && interactiveObject.m_eInteraction != UserInteractiveObject.InteractionState.Idle && interactiveObject.m_eInteraction != UserInteractiveObject.InteractionState.Release)
                 {
                     draggedObject = interactiveObject;
                     bool bHandled = false;
@@ -361,7 +361,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                     // Release keeps ownership.
                     m_interactionControllerChart.m_objectGotButtonDown = null;
                 }
-                else if (interactiveObject.m_interactionState == UserInteractiveObject.InteractionState.Idle)
+                else if (interactiveObject.m_eInteraction == UserInteractiveObject.InteractionState.Idle)
                 {
                     // An object that went back to Idle also gives up ownership. IdleOver and
                     // Release leave ownership unchanged.
@@ -789,8 +789,8 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 // The hovered object takes the wheel only while it is active, or for an annotation
                 // that is attaching. Otherwise the base view handles it.
                 bool bBlah =
-                    pInteractiveObject.m_interactionState != UserInteractiveObject.InteractionState.IdleOver &&
-                    pInteractiveObject.m_interactionState != UserInteractiveObject.InteractionState.Idle;
+                    pInteractiveObject.m_eInteraction != UserInteractiveObject.InteractionState.IdleOver &&
+                    pInteractiveObject.m_eInteraction != UserInteractiveObject.InteractionState.Idle;
 
                 if (pInteractiveObject is Annotations.Annotation3D annotation)
                 {
@@ -803,7 +803,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
                     // An object that stays active after the wheel claims the button-down, unless
                     // another object already holds it.
-                    if (pInteractiveObject.m_interactionState != UserInteractiveObject.InteractionState.Idle)
+                    if (pInteractiveObject.m_eInteraction != UserInteractiveObject.InteractionState.Idle)
                     {
                         if (m_interactionControllerChart.m_objectGotButtonDown == null)
                         {

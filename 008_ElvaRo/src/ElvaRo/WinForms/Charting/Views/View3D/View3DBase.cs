@@ -216,13 +216,13 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         private void Init()
         {
             m_materialSpecular = new RenderingEngineBase.Material();
-            m_materialSpecular.Ambient = ColorRD.FromArgb(0);
-            m_materialSpecular.Emissive = ColorRD.FromArgb(0);
-            m_materialSpecular.Diffuse = ColorRD.FromArgb(255, 255, 255, 255);
-            m_materialSpecular.Specular = ColorRD.FromArgb(255, 255, 255, 255);
-            m_materialSpecular.Power = 1f;
+            m_materialSpecular.m_ambientColor = ColorRD.FromArgb(0);
+            m_materialSpecular.m_emissiveColor = ColorRD.FromArgb(0);
+            m_materialSpecular.m_diffuseColor = ColorRD.FromArgb(255, 255, 255, 255);
+            m_materialSpecular.m_specularColor = ColorRD.FromArgb(255, 255, 255, 255);
+            m_materialSpecular.m_fSpecularPower = 1f;
 
-            m_materialDiffuse.Diffuse = ColorRD.White;
+            m_materialDiffuse.m_diffuseColor = ColorRD.White;
 
             //Default settings
             Margins = new Thickness(0, 0, 0, 0);
@@ -2048,13 +2048,13 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             m_userInteractiveDeviceAction = UserInteractiveDeviceButtonAction3D.None;
             m_materialDefault = new RenderingEngineBase.Material();
             m_materialSpecular = new RenderingEngineBase.Material();
-            m_materialSpecular.Ambient = ColorRD.FromArgb(0);
-            m_materialSpecular.Emissive = ColorRD.FromArgb(0);
-            m_materialSpecular.Diffuse = ColorRD.FromArgb(255, 255, 255, 255);
-            m_materialSpecular.Specular = ColorRD.FromArgb(255, 255, 255, 255);
-            m_materialSpecular.Power = 1f;
+            m_materialSpecular.m_ambientColor = ColorRD.FromArgb(0);
+            m_materialSpecular.m_emissiveColor = ColorRD.FromArgb(0);
+            m_materialSpecular.m_diffuseColor = ColorRD.FromArgb(255, 255, 255, 255);
+            m_materialSpecular.m_specularColor = ColorRD.FromArgb(255, 255, 255, 255);
+            m_materialSpecular.m_fSpecularPower = 1f;
             m_materialDiffuse = new RenderingEngineBase.Material();
-            m_materialDiffuse.Diffuse = ColorRD.White;
+            m_materialDiffuse.m_diffuseColor = ColorRD.White;
         }
 
         #endregion

@@ -378,7 +378,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
 			}
 		}
 		UserInteractiveObject.InteractionState ILegendBoxItem.InteractionState
-		{ get { return m_interactionState; } }
+		{ get { return m_eInteraction; } }
 		bool ILegendBoxItem.HasWireframeEnabled
 		{
 			get

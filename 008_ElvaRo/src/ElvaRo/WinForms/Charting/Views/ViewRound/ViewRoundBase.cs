@@ -224,18 +224,18 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
             {
                 throw new Exception(NonLocalizableStringsClass.GetString(5038));
             }
-            if (m_ocParent != null)
+            if (m_Chart != null)
             {
-                m_ocParent.RenderingEngineChanged += OnRenderingEngineChanged;
+                m_Chart.RenderingEngineChanged += OnRenderingEngineChanged;
             }
             m_pucZoomCenter = new PointUnitCircle(0.0, 0.0, this);
             Margins = new Padding(10, 30, 10, 10);
             CreateGraphFill();
             CreateLegendBox();
             CreateZoomPanOptions();
-            if (m_ocParent != null)
+            if (m_Chart != null)
             {
-                SetControlSize(m_ocParent.m_iPixelSizeX, m_ocParent.m_iPixelSizeY);
+                SetControlSize(m_Chart.m_iPixelSizeX, m_Chart.m_iPixelSizeY);
             }
             else
             {
@@ -300,9 +300,9 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
             if (disposing)
             {
                 FreeDrawData();
-                if (ChartExtensions.IsNotNull(m_ocParent, false))
+                if (ChartExtensions.IsNotNull(m_Chart, false))
                 {
-                    m_ocParent.RenderingEngineChanged -= OnRenderingEngineChanged;
+                    m_Chart.RenderingEngineChanged -= OnRenderingEngineChanged;
                 }
                 foreach (AnnotationRound annotation in GetAnnotations(false))
                 {
@@ -424,18 +424,18 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
         {
             // Records the first attachment before the base call changes m_ocParent. Only the first
             // attachment pulls the parent's pixel size.
-            bool bFirstParent = newParent != null && m_ocParent == null;
-            if (ChartExtensions.IsNotNull(m_ocParent, false))
+            bool bFirstParent = newParent != null && m_Chart == null;
+            if (ChartExtensions.IsNotNull(m_Chart, false))
             {
-                m_ocParent.RenderingEngineChanged -= OnRenderingEngineChanged;
+                m_Chart.RenderingEngineChanged -= OnRenderingEngineChanged;
             }
             bool bReturn = base.ChangeParentChartNode(newParent);
-            if (ChartExtensions.IsNotNull(m_ocParent, false))
+            if (ChartExtensions.IsNotNull(m_Chart, false))
             {
-                m_ocParent.RenderingEngineChanged += OnRenderingEngineChanged;
+                m_Chart.RenderingEngineChanged += OnRenderingEngineChanged;
                 if (bFirstParent)
                 {
-                    SetControlSize(m_ocParent.m_iPixelSizeX, m_ocParent.m_iPixelSizeY);
+                    SetControlSize(m_Chart.m_iPixelSizeX, m_Chart.m_iPixelSizeY);
                 }
             }
             IEnumerator<RoundEventMarkerBase> enumMarkers = GetEventMarkers(false);
@@ -631,20 +631,20 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
         /// </summary>
         internal void ZoomSuspended(int startX, int startY, int stopX, int stopY)
         {
-            lock (m_ocParent.m_syncLock)
+            lock (m_Chart.m_syncLock)
             {
-                m_ocParent.m_iSuspendCount++;
+                m_Chart.m_iSuspendCount++;
             }
             Zoom(startX, startY, stopX, stopY);
-            lock (m_ocParent.m_syncLock)
+            lock (m_Chart.m_syncLock)
             {
-                m_ocParent.m_iSuspendCount--;
+                m_Chart.m_iSuspendCount--;
             }
         }
 
         internal void HandleWheelZoom(PointInt zoomCenterCoord, double zoomFactor)
         {
-            if (m_ocParent == null)
+            if (m_Chart == null)
             {
                 return;
             }
@@ -680,9 +680,9 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
             // ended up dirty.
             if (m_pucZoomCenter != zoomCenter || zoomFactor != m_dZoomScale)
             {
-                lock (m_ocParent.m_syncLock)
+                lock (m_Chart.m_syncLock)
                 {
-                    m_ocParent.m_iSuspendCount++;
+                    m_Chart.m_iSuspendCount++;
                 }
                 // A non-short-circuit | makes both SetZoomCenter and SetZoom run even when the
                 // first returns true. With || the scale change would be skipped whenever the
@@ -691,22 +691,22 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
                 {
                     HandleViewChanged();
                 }
-                lock (m_ocParent.m_syncLock)
+                lock (m_Chart.m_syncLock)
                 {
-                    m_ocParent.m_iSuspendCount--;
+                    m_Chart.m_iSuspendCount--;
                 }
             }
             // A redraw is requested only when no outer caller still holds a suspend. Nested calls
             // therefore defer to the outermost one.
-            if (m_ocParent.m_iSuspendCount == 0 && m_bViewDirty)
+            if (m_Chart.m_iSuspendCount == 0 && m_bViewDirty)
             {
-                m_ocParent.RequestRedraw();
+                m_Chart.RequestRedraw();
             }
         }
 
         internal void HandleZoomToScale(PointInt zoomCenterCoord, double zoomScale)
         {
-            if (m_ocParent == null)
+            if (m_Chart == null)
             {
                 return;
             }
@@ -729,9 +729,9 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
         {
             if (m_pucZoomCenter != zoomCenter || zoomScale != m_dZoomScale)
             {
-                lock (m_ocParent.m_syncLock)
+                lock (m_Chart.m_syncLock)
                 {
-                    m_ocParent.m_iSuspendCount++;
+                    m_Chart.m_iSuspendCount++;
                 }
                 // Absolute scale, in contrast to ApplyZoomFactor. A non-short-circuit | keeps both
                 // setters running.
@@ -739,14 +739,14 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
                 {
                     HandleViewChanged();
                 }
-                lock (m_ocParent.m_syncLock)
+                lock (m_Chart.m_syncLock)
                 {
-                    m_ocParent.m_iSuspendCount--;
+                    m_Chart.m_iSuspendCount--;
                 }
             }
-            if (m_ocParent.m_iSuspendCount == 0 && m_bViewDirty)
+            if (m_Chart.m_iSuspendCount == 0 && m_bViewDirty)
             {
-                m_ocParent.RequestRedraw();
+                m_Chart.RequestRedraw();
             }
         }
 
@@ -762,19 +762,19 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
             RDPointFloat centerCoord = ChartExtensions.GetTopLeft(zoomRectangle) + ChartExtensions.GetTopLeft(m_irdBackground) / graphSize * rectSize + ChartExtensions.GetSize(m_irdBackground) / graphSize * rectSize / 2f;
             PointUnitCircle zoomCenter = CoordsToUCValueInternal(centerCoord, false);
             // BeginUpdate/EndUpdate batch the two property changes into one update of the chart.
-            m_ocParent.BeginUpdate();
+            m_Chart.BeginUpdate();
             // New scale = graph width · current scale / rectangle width. Example: an 800 px graph
             // at scale 1 zoomed to a 200 px wide rectangle gives scale 4. Only the width is used,
             // because FixAspectRatio has already matched the height to the graph aspect.
             bool bChanged = SetZoomCenter(zoomCenter) | SetZoom((float)Math.Abs(graphSize.X * m_dZoomScale / zoomRectangle.Width));
-            m_ocParent.EndUpdate(true);
+            m_Chart.EndUpdate(true);
             if (bChanged)
             {
                 HandleViewChanged();
             }
-            if (m_ocParent.m_iSuspendCount == 0 && m_bViewDirty)
+            if (m_Chart.m_iSuspendCount == 0 && m_bViewDirty)
             {
-                m_ocParent.RequestRedraw();
+                m_Chart.RequestRedraw();
             }
         }
 
@@ -792,7 +792,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
             diameter = 0;
             centerX = 0;
             centerY = 0;
-            if (m_ocParent == null)
+            if (m_Chart == null)
             {
                 return false;
             }
@@ -829,7 +829,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
                 return;
             }
             ZoomPanOptionsRound tmpZPO = GetZoomPanOptionsView();
-            if (m_ocParent == null || tmpZPO == null || tmpZPO.m_rectangleZoomingThreshold == null)
+            if (m_Chart == null || tmpZPO == null || tmpZPO.m_rectangleZoomingThreshold == null)
             {
                 return;
             }
@@ -876,9 +876,9 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
                         }
                         if (popNext)
                         {
-                            lock (m_ocParent.m_syncLock)
+                            lock (m_Chart.m_syncLock)
                             {
-                                m_ocParent.m_iSuspendCount++;
+                                m_Chart.m_iSuspendCount++;
                             }
                             // Restoring from history suppresses panning events, but SetZoom still
                             // fires zoom events.
@@ -886,9 +886,9 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
                             {
                                 HandleViewChanged();
                             }
-                            lock (m_ocParent.m_syncLock)
+                            lock (m_Chart.m_syncLock)
                             {
-                                m_ocParent.m_iSuspendCount--;
+                                m_Chart.m_iSuspendCount--;
                             }
                         }
                     }
@@ -1109,7 +1109,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
         /// </summary>
         private bool InitializeZoom(bool suppressEvents = false)
         {
-            if (m_ocParent == null)
+            if (m_Chart == null)
             {
                 return false;
             }
@@ -1156,7 +1156,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
 		/// <param name="useDip">Whether device pixels are converted to device independent pixels.</param>
 		public void CoordsToUCValue(ref PointFloat screenCoords, bool useDip = true)
         {
-            if (m_ocParent == null)
+            if (m_Chart == null)
             {
                 throw new ArgumentException(NonLocalizableStringsClass.GetString(5079));
             }
@@ -1165,20 +1165,20 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
             // Device pixels are converted to DIPs first. Then the center is subtracted and the
             // result divided by the scale, with Y negated so that unit-circle Y grows upward.
             // Example: center (400,300), scale 100 and point (500,250) give (1.0, 0.5).
-            screenCoords.X = (float)((screenCoords.X * (useDip ? m_ocParent.DeviceToDipX : 1.0) - t1.X) / t2);
-            screenCoords.Y = (float)((screenCoords.Y * (useDip ? m_ocParent.DeviceToDipY : 1.0) - t1.Y) / (0.0 - t2));
+            screenCoords.X = (float)((screenCoords.X * (useDip ? m_Chart.DeviceToDipX : 1.0) - t1.X) / t2);
+            screenCoords.Y = (float)((screenCoords.Y * (useDip ? m_Chart.DeviceToDipY : 1.0) - t1.Y) / (0.0 - t2));
         }
 
         internal void CoordsToUCValueInternal(ref RDPointFloat screenCoords, bool useDip = true)
         {
-            if (m_ocParent == null)
+            if (m_Chart == null)
             {
                 throw new ArgumentException(NonLocalizableStringsClass.GetString(4882));
             }
             RDPointFloat t1 = CenterPoint;
             double t2 = m_fScreenToUnitCircle;
-            screenCoords.X = (float)((screenCoords.X * (useDip ? m_ocParent.DeviceToDipX : 1.0) - t1.X) / t2);
-            screenCoords.Y = (float)((screenCoords.Y * (useDip ? m_ocParent.DeviceToDipY : 1.0) - t1.Y) / (0.0 - t2));
+            screenCoords.X = (float)((screenCoords.X * (useDip ? m_Chart.DeviceToDipX : 1.0) - t1.X) / t2);
+            screenCoords.Y = (float)((screenCoords.Y * (useDip ? m_Chart.DeviceToDipY : 1.0) - t1.Y) / (0.0 - t2));
         }
 
 		/// <summary>
@@ -1208,16 +1208,16 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
             RDPointFloat t1 = CenterPoint;
             double t2 = m_fScreenToUnitCircle;
             // Inverse of CoordsToUCValue. The DIP factor divides here to return device pixels.
-            coords.X = (float)(coords.X * t2 / (useDip ? m_ocParent.DeviceToDipX : 1.0) + t1.X);
-            coords.Y = (float)(-coords.Y * t2 / (useDip ? m_ocParent.DeviceToDipY : 1.0) + t1.Y);
+            coords.X = (float)(coords.X * t2 / (useDip ? m_Chart.DeviceToDipX : 1.0) + t1.X);
+            coords.Y = (float)(-coords.Y * t2 / (useDip ? m_Chart.DeviceToDipY : 1.0) + t1.Y);
         }
 
         internal void UCValueToCoordInternal(ref RDPointFloat coords, bool useDip = true)
         {
             RDPointFloat t1 = CenterPoint;
             double t2 = m_fScreenToUnitCircle;
-            coords.X = (float)(coords.X * t2 / (useDip ? m_ocParent.DeviceToDipX : 1.0) + t1.X);
-            coords.Y = (float)(-coords.Y * t2 / (useDip ? m_ocParent.DeviceToDipY : 1.0) + t1.Y);
+            coords.X = (float)(coords.X * t2 / (useDip ? m_Chart.DeviceToDipX : 1.0) + t1.X);
+            coords.Y = (float)(-coords.Y * t2 / (useDip ? m_Chart.DeviceToDipY : 1.0) + t1.Y);
         }
 
 		/// <summary>
@@ -1388,7 +1388,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
 
         protected override bool DeviceButtonDown(UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, LightningChart chart)
         {
-            if (m_ocParent == null)
+            if (m_Chart == null)
             {
                 return false;
             }
@@ -1398,7 +1398,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
             // Hit-test order is topmost first: chart title, scroll bars, legend, annotations,
             // titles, element items, markers, then axes, front sectors, series and back sectors.
             // The first handler that claims the press ends the search.
-            if (m_ocParent.m_title != null && m_ocParent.m_title.m_bVisible && m_ocParent.m_title.m_bUserInteraction && HandleDeviceButtonDownAction(eventArguments, bIsOutsideGraphArea, m_ocParent.m_title))
+            if (m_Chart.m_title != null && m_Chart.m_title.m_bVisible && m_Chart.m_title.m_bUserInteraction && HandleDeviceButtonDownAction(eventArguments, bIsOutsideGraphArea, m_Chart.m_title))
             {
                 return true;
             }
@@ -1410,7 +1410,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
             {
                 return true;
             }
-            Double2 mouseCoord = m_ocParent.m_d2MousePosition;
+            Double2 mouseCoord = m_Chart.m_d2MousePosition;
             int coordX = (int)mouseCoord.X;
             int coordY = (int)mouseCoord.Y;
             if (m_legendBox != null)
@@ -1496,11 +1496,11 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
                 bool bStartZoom = true;
                 // The active annotation gets one chance to claim the press. Its interaction flags
                 // are forced on for that test only, then reset so it stays unselected either way.
-                if (m_ocParent.m_activeAnnotation != null)
+                if (m_Chart.m_activeAnnotation != null)
                 {
-                    AnnotationXY ann2 = m_ocParent.m_activeAnnotation;
+                    AnnotationXY ann2 = m_Chart.m_activeAnnotation;
                     ann2.m_bUserInteraction = true;
-                    if (HandleDeviceButtonDownAction(eventArguments, bIsOutsideGraphArea, m_ocParent.m_activeAnnotation))
+                    if (HandleDeviceButtonDownAction(eventArguments, bIsOutsideGraphArea, m_Chart.m_activeAnnotation))
                     {
                         bStartZoom = false;
                     }
@@ -1525,7 +1525,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
                 m_pfPanMouseDown = new RDPointFloat(coordX, coordY);
                 // With the debug zoom modifier held, the previous pan anchor is kept, so the drag
                 // continues from the earlier center.
-                if (m_ocParent.GetModifierKeys() != LightningChart.m_KeyDebugZoom)
+                if (m_Chart.GetModifierKeys() != LightningChart.m_KeyDebugZoom)
                 {
                     m_pfPanMCenterDown = m_pfCenter;
                 }
@@ -1552,13 +1552,13 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
             bool bExit = false;
             // Unlike press, every candidate gets its release. The ref flags record whether one was
             // already under the mouse, so only the first stays active.
-            if (m_ocParent.m_title.m_bVisible && m_ocParent.m_title.m_bUserInteraction)
+            if (m_Chart.m_title.m_bVisible && m_Chart.m_title.m_bUserInteraction)
             {
-                HandleDeviceButtonUpAction(eventArguments, eventType, bIsOutsideGraphArea, ref bMousedObjectFirst, ref bExit, m_ocParent.m_title);
+                HandleDeviceButtonUpAction(eventArguments, eventType, bIsOutsideGraphArea, ref bMousedObjectFirst, ref bExit, m_Chart.m_title);
             }
             HandleHorizontalScrollBarsDeviceButtonUp(eventArguments, eventType, bIsOutsideGraphArea, ref bMousedObjectFirst, ref bExit);
             HandleVerticalScrollBarsDeviceButtonUp(eventArguments, eventType, bIsOutsideGraphArea, ref bMousedObjectFirst, ref bExit);
-            Double2 mouseCoord = m_ocParent.m_d2MousePosition;
+            Double2 mouseCoord = m_Chart.m_d2MousePosition;
             int coordX = (int)mouseCoord.X;
             int coordY = (int)mouseCoord.Y;
             if (m_legendBox != null && HandleLegendBoxDeviceButtonUp(coordX, coordY, m_legendBox, ChartExtensions.ToObjectList(enumSeries()), eventArguments, eventType, bIsOutsideGraphArea, ref bMousedObjectFirst, ref bExit))
@@ -1629,12 +1629,12 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
         public override bool WheelScrolled(UserInteractiveDeviceEventArgs eventArguments, LightningChart chart)
         {
             ZoomPanOptionsRound tmpZPO = GetZoomPanOptionsView();
-            if (m_ocParent == null || tmpZPO == null)
+            if (m_Chart == null || tmpZPO == null)
             {
                 return false;
             }
             base.WheelScrolled(eventArguments, chart);
-            if (tmpZPO.m_mouseWheelZooming && m_ocParent.m_mouseCaptureObject == null && eventArguments.Delta != 0.0)
+            if (tmpZPO.m_mouseWheelZooming && m_Chart.m_mouseCaptureObject == null && eventArguments.Delta != 0.0)
             {
                 PointInt p = ChartExtensions.ToPointInt(new Double2(eventArguments.Position.X, eventArguments.Position.Y), RoundingMode.Nearest);
                 if (eventArguments.Delta > 0.0)
@@ -1652,7 +1652,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
                     // Polar series cache data that depends on zoom. Each must drop that cache
                     // after any wheel zoom, because the scale changed outside SetZoom's normal
                     // redraw path.
-                    foreach (RoundItemBase item in m_ocParent.m_viewPolar.GetAllSeries())
+                    foreach (RoundItemBase item in m_Chart.m_viewPolar.GetAllSeries())
                     {
                         SeriesBasePolar polarSeries = item as SeriesBasePolar;
                         if (polarSeries != null)
@@ -1674,7 +1674,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
                     }
                     HandleWheelZoom(p, ff4);
                     m_zoomPanState = View2D.ZoomPanState.Idle;
-                    foreach (RoundItemBase item in m_ocParent.m_viewPolar.GetAllSeries())
+                    foreach (RoundItemBase item in m_Chart.m_viewPolar.GetAllSeries())
                     {
                         SeriesBasePolar polarSeries = item as SeriesBasePolar;
                         if (polarSeries != null)
@@ -1733,21 +1733,21 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
             // The hook runs even before the parent check, so derived views can reset per-check
             // state on every click.
             UserDeviceCheckStarting();
-            if (m_ocParent == null)
+            if (m_Chart == null)
             {
                 return false;
             }
             base.DeviceButtonClicked(eventArguments, eventType, chart);
             bool bIsOutsideGraphArea = !m_bUserInteractiveDeviceIsOverGraph;
-            Double2 mouseCoord = m_ocParent.m_d2MousePosition;
+            Double2 mouseCoord = m_Chart.m_d2MousePosition;
             int coordX = (int)mouseCoord.X;
             int coordY = (int)mouseCoord.Y;
-            if (m_ocParent.m_title != null && m_ocParent.m_title.m_bVisible && m_ocParent.m_title.m_bUserInteraction)
+            if (m_Chart.m_title != null && m_Chart.m_title.m_bVisible && m_Chart.m_title.m_bUserInteraction)
             {
-                m_ocParent.m_title.HandleMouseMove(eventArguments, eventType, DeviceCheckMode.Test, true, bIsOutsideGraphArea, false);
-                if (m_ocParent.m_title.m_interactionState != UserInteractiveObject.InteractionState.Idle)
+                m_Chart.m_title.HandleMouseMove(eventArguments, eventType, DeviceCheckMode.Test, true, bIsOutsideGraphArea, false);
+                if (m_Chart.m_title.m_interactionState != UserInteractiveObject.InteractionState.Idle)
                 {
-                    m_interaction.ActiveObject = m_ocParent.m_title;
+                    m_interaction.ActiveObject = m_Chart.m_title;
                     return true;
                 }
             }
@@ -1766,7 +1766,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
             foreach (AnnotationRound ann in GetAnnotations(excludeTitleAndAxes: true))
             {
                 ann.HandleMouseMove(eventArguments, eventType, DeviceCheckMode.Test, false, bIsOutsideGraphArea, false);
-                if (ann.m_interactionState != UserInteractiveObject.InteractionState.Idle)
+                if (ann.m_eInteraction != UserInteractiveObject.InteractionState.Idle)
                 {
                     m_interaction.ActiveObject = ann;
                     // Selecting one annotation deselects all others. A layout notification is sent
@@ -1800,7 +1800,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
                     {
                         TitleBase tb = m_vecTitleItems[i].m_owner as TitleBase;
                         tb.HandleMouseMove(eventArguments, eventType, DeviceCheckMode.Test, false, bIsOutsideGraphArea, false);
-                        if (tb.m_interactionState != UserInteractiveObject.InteractionState.Idle)
+                        if (tb.m_eInteraction != UserInteractiveObject.InteractionState.Idle)
                         {
                             m_interaction.ActiveObject = tb;
                             return true;
@@ -1817,7 +1817,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
                     {
                         TitleBase tb2 = m_vecElementItems[i].m_interactiveElement as TitleBase;
                         tb2.HandleMouseMove(eventArguments, eventType, DeviceCheckMode.Test, false, bIsOutsideGraphArea, false);
-                        if (tb2.m_interactionState != UserInteractiveObject.InteractionState.Idle)
+                        if (tb2.m_eInteraction != UserInteractiveObject.InteractionState.Idle)
                         {
                             m_interaction.ActiveObject = tb2;
                             return true;
@@ -1829,7 +1829,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
             while (enumMarkers.MoveNext())
             {
                 enumMarkers.Current.HandleMouseMove(eventArguments, eventType, DeviceCheckMode.Test, false, bIsOutsideGraphArea, false);
-                if (enumMarkers.Current.m_interactionState != UserInteractiveObject.InteractionState.Idle)
+                if (enumMarkers.Current.m_eInteraction != UserInteractiveObject.InteractionState.Idle)
                 {
                     m_interaction.ActiveObject = enumMarkers.Current;
                     return true;
@@ -1872,7 +1872,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
             }
             base.UserInteractiveDeviceMoved(eventArguments, eventType, chart);
             bool bIsOutsideGraphArea = !m_bUserInteractiveDeviceIsOverGraph;
-            Double2 mouseCoord = m_ocParent.m_d2MousePosition;
+            Double2 mouseCoord = m_Chart.m_d2MousePosition;
             int coordX = (int)mouseCoord.X;
             int coordY = (int)mouseCoord.Y;
             // A move event with unchanged coordinates does nothing, which avoids repeated hit
@@ -1892,7 +1892,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
                     // An object in an active state (dragging, resizing) keeps receiving moves
                     // directly. Once it stops claiming them, or has returned to Idle, it is
                     // released as the active object.
-                    if (item.m_interactionState != UserInteractiveObject.InteractionState.IdleOver && item.m_interactionState != UserInteractiveObject.InteractionState.Idle && item.m_interactionState != UserInteractiveObject.InteractionState.Release)
+                    if (item.m_eInteraction != UserInteractiveObject.InteractionState.IdleOver && item.m_eInteraction != UserInteractiveObject.InteractionState.Idle && item.m_eInteraction != UserInteractiveObject.InteractionState.Release)
                     {
                         mibMouse = item;
                         if (HandleDeviceMoveAction(eventArguments, bIsOutsideGraphArea, item))
@@ -1901,12 +1901,12 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
                         }
                         m_interaction.ActiveObject = null;
                     }
-                    else if (item.m_interactionState == UserInteractiveObject.InteractionState.Idle)
+                    else if (item.m_eInteraction == UserInteractiveObject.InteractionState.Idle)
                     {
                         m_interaction.ActiveObject = null;
                     }
                 }
-                if (m_ocParent.m_title.m_bVisible && m_ocParent.m_title.m_bUserInteraction && !ReferenceEquals(m_ocParent.m_title, mibMouse) && HandleDeviceMoveAction(eventArguments, bIsOutsideGraphArea, m_ocParent.m_title))
+                if (m_Chart.m_title.m_bVisible && m_Chart.m_title.m_bUserInteraction && !ReferenceEquals(m_Chart.m_title, mibMouse) && HandleDeviceMoveAction(eventArguments, bIsOutsideGraphArea, m_Chart.m_title))
                 {
                     return true;
                 }
@@ -2022,8 +2022,8 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
                     // Clears the primitives just created above by the earlier FreeZoomDrawData
                     // before new ones replace them.
                     FreeZoomDrawData();
-                    m_zoomOutCrossPrimitive = m_ocParent.m_rd.CreateLineStrip(gr1, true, (float)zpo.m_zoomOutRectLine.m_dWidth, ChartExtensions.ToRenderPattern(zpo.m_zoomOutRectLine.m_enumPattern), zpo.m_zoomOutRectLine.m_iPatternScale, (RenderLineAntiAliasing)zpo.m_zoomOutRectLine.m_enumAntiAliasing, zpo.m_zoomOutRectLine.m_colorCache.ToColorRD(), zpo.m_zoomOutRectLine.m_lineCaps, true, false, true);
-                    m_zoomRectPrimitive = m_ocParent.m_rd.CreateLineStrip(gr2, false, (float)zpo.m_zoomOutRectLine.m_dWidth, ChartExtensions.ToRenderPattern(zpo.m_zoomOutRectLine.m_enumPattern), zpo.m_zoomOutRectLine.m_iPatternScale, (RenderLineAntiAliasing)zpo.m_zoomOutRectLine.m_enumAntiAliasing, zpo.m_zoomOutRectLine.m_colorCache.ToColorRD(), zpo.m_zoomOutRectLine.m_lineCaps, true, false, true);
+                    m_zoomOutCrossPrimitive = m_Chart.m_rd.CreateLineStrip(gr1, true, (float)zpo.m_zoomOutRectLine.m_dWidth, ChartExtensions.ToRenderPattern(zpo.m_zoomOutRectLine.m_enumPattern), zpo.m_zoomOutRectLine.m_iPatternScale, (RenderLineAntiAliasing)zpo.m_zoomOutRectLine.m_enumAntiAliasing, zpo.m_zoomOutRectLine.m_colorCache.ToColorRD(), zpo.m_zoomOutRectLine.m_lineCaps, true, false, true);
+                    m_zoomRectPrimitive = m_Chart.m_rd.CreateLineStrip(gr2, false, (float)zpo.m_zoomOutRectLine.m_dWidth, ChartExtensions.ToRenderPattern(zpo.m_zoomOutRectLine.m_enumPattern), zpo.m_zoomOutRectLine.m_iPatternScale, (RenderLineAntiAliasing)zpo.m_zoomOutRectLine.m_enumAntiAliasing, zpo.m_zoomOutRectLine.m_colorCache.ToColorRD(), zpo.m_zoomOutRectLine.m_lineCaps, true, false, true);
                     m_zoomRect = RectangleRD.Empty;
                     // Kept in normalized form for hit tests and rendering, whatever the drag
                     // direction.
@@ -2034,9 +2034,9 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
                     RenderPrimitive.SafeDispose(m_zoomRectPrimitive);
                     m_zoomRect = new RectangleRD(tmpLeft, tmpTop, tmpRight - tmpLeft, tmpBottom - tmpTop);
                     m_zoomOutRect = RectangleRD.Empty;
-                    m_zoomRectPrimitive = m_ocParent.m_rd.CreateRectangle(m_zoomRect, false, (float)zpo.m_zoomRectLine.m_dWidth, ChartExtensions.ToRenderPattern(zpo.m_zoomRectLine.m_enumPattern), zpo.m_zoomRectLine.m_iPatternScale, (RenderLineAntiAliasing)zpo.m_zoomRectLine.m_enumAntiAliasing, zpo.m_zoomRectLine.m_colorCache.ToColorRD(), zpo.m_zoomRectLine.m_lineCaps);
+                    m_zoomRectPrimitive = m_Chart.m_rd.CreateRectangle(m_zoomRect, false, (float)zpo.m_zoomRectLine.m_dWidth, ChartExtensions.ToRenderPattern(zpo.m_zoomRectLine.m_enumPattern), zpo.m_zoomRectLine.m_iPatternScale, (RenderLineAntiAliasing)zpo.m_zoomRectLine.m_enumAntiAliasing, zpo.m_zoomRectLine.m_colorCache.ToColorRD(), zpo.m_zoomRectLine.m_lineCaps);
                 }
-                ((IChartNodeInt)m_ocParent).ExecPropertyChanged(this, this, 0u, "");
+                ((IChartNodeInt)m_Chart).ExecPropertyChanged(this, this, 0u, "");
                 return true;
             }
             if (m_zoomPanState == View2D.ZoomPanState.Panning)
@@ -2295,7 +2295,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
             }
             // ss is passed by reference so that the engine can reuse or replace the previous
             // primitive instead of leaking it.
-            m_ocParent.m_rd.CreateCircle(m_pfCenter, 0.0, Math.PI * 2.0, 0.0, 0.0, mg, ColorRD.White, ColorRD.White, ng2, ref gr, ref nr, ref ss);
+            m_Chart.m_rd.CreateCircle(m_pfCenter, 0.0, Math.PI * 2.0, 0.0, 0.0, mg, ColorRD.White, ColorRD.White, ng2, ref gr, ref nr, ref ss);
             m_circlePrimitive = ss;
             m_bCircleDirty = false;
             return m_circlePrimitive;
@@ -2307,11 +2307,11 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
         /// </summary>
         internal RectangleRD SetClipToGraph()
         {
-            if (m_ocParent == null || m_ocParent.m_rd == null)
+            if (m_Chart == null || m_Chart.m_rd == null)
             {
                 return RectangleRD.Empty;
             }
-            IRenderingEngine rd = m_ocParent.m_rd;
+            IRenderingEngine rd = m_Chart.m_rd;
             RectangleRD tmp = rd.GetClipRect();
             RectangleRD va = m_irdBackground;
             rd.SetClipRect(va);
@@ -2320,11 +2320,11 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
 
         internal void RestoreClip(RectangleRD value)
         {
-            if (m_ocParent == null || m_ocParent.m_rd == null)
+            if (m_Chart == null || m_Chart.m_rd == null)
             {
                 return;
             }
-            m_ocParent.m_rd.SetClipRect(value);
+            m_Chart.m_rd.SetClipRect(value);
         }
 
         public override string ToString()

@@ -264,24 +264,24 @@ public class AxisLayout: ChartNode, IChartNodeInt, IChartNode
 	/// </summary>
 	private void SetAutoAdjustMarginsAndPaddings( bool value )
 	{
-		if( ChartTools.IsOnline( Chart, false ) )
+		if( ChartTools.IsOnline( m_Chart, false ) )
 		{ // This removes the current margins plus paddings.
 			if( m_bAutoAdjustMargins != value )
 			{
-				Chart.LicenseOk( false );
+				m_Chart.LicenseOk( false );
 				if( value )
 				{
-					Chart.m_viewXY.m_iPaddingLeft = Chart.m_viewXY.m_Padding.Left; // Less paddings.
-					Chart.m_viewXY.m_iPaddingRight = Chart.m_viewXY.m_Padding.Right; // Less paddings.
-					Chart.m_viewXY.m_iPaddingTop = Chart.m_viewXY.m_Padding.Top; // Less paddings.
-					Chart.m_viewXY.m_iPaddingBottom = Chart.m_viewXY.m_Padding.Bottom; // Less paddings.
+					m_Chart.m_viewXY.m_iPaddingLeft = m_Chart.m_viewXY.m_Padding.Left; // Less paddings.
+					m_Chart.m_viewXY.m_iPaddingRight = m_Chart.m_viewXY.m_Padding.Right; // Less paddings.
+					m_Chart.m_viewXY.m_iPaddingTop = m_Chart.m_viewXY.m_Padding.Top; // Less paddings.
+					m_Chart.m_viewXY.m_iPaddingBottom = m_Chart.m_viewXY.m_Padding.Bottom; // Less paddings.
 				}
 				else
 				{
-					Chart.m_viewXY.m_iPaddingLeft = 0; // More paddings - reset.
-					Chart.m_viewXY.m_iPaddingRight = 0; // More paddings - reset.
-					Chart.m_viewXY.m_iPaddingTop = 0; // More paddings - reset.
-					Chart.m_viewXY.m_iPaddingBottom = 0; // More paddings - reset.
+					m_Chart.m_viewXY.m_iPaddingLeft = 0; // More paddings - reset.
+					m_Chart.m_viewXY.m_iPaddingRight = 0; // More paddings - reset.
+					m_Chart.m_viewXY.m_iPaddingTop = 0; // More paddings - reset.
+					m_Chart.m_viewXY.m_iPaddingBottom = 0; // More paddings - reset.
 				}
 			}
 		}
@@ -329,11 +329,11 @@ public class AxisLayout: ChartNode, IChartNodeInt, IChartNode
 		{
 			return false;
 		}
-		if (Chart == null)
+		if (m_Chart == null)
 		{
 			Init( v );
 		}
-		if ( Chart == null )
+		if ( m_Chart == null )
 		{
 			return false;
 		}
@@ -357,14 +357,14 @@ public class AxisLayout: ChartNode, IChartNodeInt, IChartNode
 			}
 		}
 		// Calculate amount of pixel remaining for segments - a free area.
-		double iPlotAreaHeightForSegments = Chart.a_iMaxY - v.m_iMarginTop - v.m_iMarginBottom - (iSegmentDenominatorSum - 1) * m_iSegmentsGap;
+		double iPlotAreaHeightForSegments = m_Chart.a_iMaxY - v.m_iMarginTop - v.m_iMarginBottom - (iSegmentDenominatorSum - 1) * m_iSegmentsGap;
 		// Omit extra axis parts (AutoSizeMargins).
-		if ((v.m_bAutoSizeMargins) && (Chart.a_autoSizeMargins.m_aAutoSize != null))
+		if ((v.m_bAutoSizeMargins) && (m_Chart.a_autoSizeMargins.m_aAutoSize != null))
 		{
 			for (int i = 0; i <= iMaxIdx; i++)
 			{
-				iPlotAreaHeightForSegments -= Chart.a_autoSizeMargins.m_aAutoSize[ i ];
-				iPlotAreaHeightForSegments -= Chart.a_autoSizeMargins.m_aAutoSize2[ i ];
+				iPlotAreaHeightForSegments -= m_Chart.a_autoSizeMargins.m_aAutoSize[ i ];
+				iPlotAreaHeightForSegments -= m_Chart.a_autoSizeMargins.m_aAutoSize2[ i ];
 			}
 		}
 		// special cases
@@ -375,8 +375,8 @@ public class AxisLayout: ChartNode, IChartNodeInt, IChartNode
 		if (iPlotAreaHeightForSegments <= iMaxIdx)
 		{ // Too much segment gaps for the free pixel amount.
 			iGapForRecalculate = 0;
-			iPlotAreaHeightForSegments = Chart.a_iMaxY - v.m_iMarginTop - v.m_iMarginBottom;
-			Chart.f_AddMessage( MessageSeverity.Information, MessageType.InvalidPropertySetting, this, language.LOCCHART_MSG_TOOMUCH_YAXES_GAP, null, false, null );
+			iPlotAreaHeightForSegments = m_Chart.a_iMaxY - v.m_iMarginTop - v.m_iMarginBottom;
+			m_Chart.f_AddMessage( MessageSeverity.Information, MessageType.InvalidPropertySetting, this, language.LOCCHART_MSG_TOOMUCH_YAXES_GAP, null, false, null );
 		}
 		// Init.
 		int y = v.m_iMarginTop;
@@ -385,9 +385,9 @@ public class AxisLayout: ChartNode, IChartNodeInt, IChartNode
 		for (int t = 0; t < iMaxIdx; t++)
 		{
 			// Segment position top margin.
-			if ((v.m_bAutoSizeMargins) && (Chart.a_autoSizeMargins.m_aAutoSize != null))
+			if ((v.m_bAutoSizeMargins) && (m_Chart.a_autoSizeMargins.m_aAutoSize != null))
 			{ // AutoSizeMargins.
-				y += (int)Chart.a_autoSizeMargins.m_aAutoSize[ t ];
+				y += (int)m_Chart.a_autoSizeMargins.m_aAutoSize[ t ];
 			}
 			bAnyChanges |= (m_listYAxisSegments[ t ].t_iSegmentTop != y);
 			m_listYAxisSegments[ t ].t_iSegmentTop = y;
@@ -410,24 +410,24 @@ public class AxisLayout: ChartNode, IChartNodeInt, IChartNode
 				y += iGapForRecalculate;
 			}
 			// Segment position bottom margin.
-			if ((v.m_bAutoSizeMargins) && (Chart.a_autoSizeMargins.m_aAutoSize2 != null))
+			if ((v.m_bAutoSizeMargins) && (m_Chart.a_autoSizeMargins.m_aAutoSize2 != null))
 			{ // AutoSizeMargins.
-				y += (int)Chart.a_autoSizeMargins.m_aAutoSize2[ t ];
+				y += (int)m_Chart.a_autoSizeMargins.m_aAutoSize2[ t ];
 			}
 		}
 		// Last segment.
 		// Position.
-		if ((v.m_bAutoSizeMargins) && (Chart.a_autoSizeMargins.m_aAutoSize != null))
+		if ((v.m_bAutoSizeMargins) && (m_Chart.a_autoSizeMargins.m_aAutoSize != null))
 		{
-			y += (int)Chart.a_autoSizeMargins.m_aAutoSize[ iMaxIdx ];
+			y += (int)m_Chart.a_autoSizeMargins.m_aAutoSize[ iMaxIdx ];
 		}
 		bAnyChanges |= (m_listYAxisSegments[ iMaxIdx ].t_iSegmentTop != y);
 		m_listYAxisSegments[ iMaxIdx ].t_iSegmentTop = y;
 		// Size.
-		int height2 = m_listYAxisSegments[ iMaxIdx ].Height > 0 ? Chart.a_iMaxY - v.m_iMarginBottom - y : 0;
-		if ((v.m_bAutoSizeMargins) && (Chart.a_autoSizeMargins.m_aAutoSize2 != null))
+		int height2 = m_listYAxisSegments[ iMaxIdx ].Height > 0 ? m_Chart.a_iMaxY - v.m_iMarginBottom - y : 0;
+		if ((v.m_bAutoSizeMargins) && (m_Chart.a_autoSizeMargins.m_aAutoSize2 != null))
 		{
-			height2 -= (int)Chart.a_autoSizeMargins.m_aAutoSize2[ iMaxIdx ];
+			height2 -= (int)m_Chart.a_autoSizeMargins.m_aAutoSize2[ iMaxIdx ];
 		}
 		bAnyChanges |= (m_listYAxisSegments[ iMaxIdx ].t_iSegmentHeight != height2);
 		m_listYAxisSegments[ iMaxIdx ].t_iSegmentHeight = height2;
@@ -568,20 +568,20 @@ public YAxesLayout YAxesLayout
 		// a warning is logged and the layout falls back to Layered without notifying changes.
 		if ((m_YAxesLayout == YAxesLayout.Stacked) || (m_YAxesLayout == YAxesLayout.Segmented))
 		{
-			if (ChartTools.IsOnline( Chart, false ) && (Chart.m_viewXY != null))
+			if (ChartTools.IsOnline( m_Chart, false ) && (m_Chart.m_viewXY != null))
 			{
-				if (Chart.m_viewXY.m_zoomPanOptions != null && Chart.m_viewXY.m_zoomPanOptions.m_aspectRatio != null && Chart.m_viewXY.m_zoomPanOptions.m_aspectRatio.m_aspectRatio != RectangleAspectRatioMode.Free)
+				if (m_Chart.m_viewXY.m_zoomPanOptions != null && m_Chart.m_viewXY.m_zoomPanOptions.m_aspectRatio != null && m_Chart.m_viewXY.m_zoomPanOptions.m_aspectRatio.m_aspectRatio != RectangleAspectRatioMode.Free)
 				{
-					Chart.f_AddMessage( MessageSeverity.Warning, MessageType.InvalidPropertySetting, this, language.LOCCHART_MSG_AXISLAYOUT_NEED_FREE_ASPECT_RATIO + Chart.m_viewXY.m_zoomPanOptions.m_aspectRatio.m_aspectRatio.ToString() + language.LOCCHART_MSG_AXISLAYOUT_NEED_FREE_ASPECT_RATIO2, "", false, null );
+					m_Chart.f_AddMessage( MessageSeverity.Warning, MessageType.InvalidPropertySetting, this, language.LOCCHART_MSG_AXISLAYOUT_NEED_FREE_ASPECT_RATIO + m_Chart.m_viewXY.m_zoomPanOptions.m_aspectRatio.m_aspectRatio.ToString() + language.LOCCHART_MSG_AXISLAYOUT_NEED_FREE_ASPECT_RATIO2, "", false, null );
 					m_YAxesLayout = YAxesLayout.Layered;
 					return;
 				}
 			}
 		}
-		if ((ChartTools.IsOnline( Chart, false )) && (Chart.m_viewXY != null))
+		if ((ChartTools.IsOnline( m_Chart, false )) && (m_Chart.m_viewXY != null))
 		{
-			Chart.m_viewXY.f_SetStackBarMaxSize();
-			Chart.m_viewXY.AdjustXAxisScroll( false );
+			m_Chart.m_viewXY.f_SetStackBarMaxSize();
+			m_Chart.m_viewXY.AdjustXAxisScroll( false );
 		}
 		NotifyChanges( this, this, StdChanges.Version, "" );
 	}
@@ -608,10 +608,10 @@ public int SegmentsGap
 		{
 			m_iSegmentsGap = 200;
 		}
-		if ((ChartTools.IsOnline( Chart, false )) && (Chart.m_viewXY != null))
+		if ((ChartTools.IsOnline( m_Chart, false )) && (m_Chart.m_viewXY != null))
 		{
-			Chart.m_viewXY.AdjustXAxisScroll( false );
-			Chart.m_viewXY.f_SetStackBarMaxSize();
+			m_Chart.m_viewXY.AdjustXAxisScroll( false );
+			m_Chart.m_viewXY.f_SetStackBarMaxSize();
 		}
 		NotifyChanges( this, this, StdChanges.Version, "" );
 	}
@@ -659,9 +659,9 @@ public int YGridStripAxisIndexLayered
 	set
 	{
 		m_iYGridAxisIndex = value;
-		if( ChartTools.IsOnline( Chart, false ) && (Chart.m_viewXY != null))
+		if( ChartTools.IsOnline( m_Chart, false ) && (m_Chart.m_viewXY != null))
 		{
-			Chart.m_viewXY.f_SetStackBarMaxSize();
+			m_Chart.m_viewXY.f_SetStackBarMaxSize();
 		}
 		NotifyChanges( this, this, StdChanges.Version, "" );
 	}
@@ -680,9 +680,9 @@ public int XGridStripAxisIndex
 	set
 	{
 		m_iXGridAxisIndex = value;
-		if( ChartTools.IsOnline( Chart, false ) && (Chart.m_viewXY != null))
+		if( ChartTools.IsOnline( m_Chart, false ) && (m_Chart.m_viewXY != null))
 		{
-			Chart.m_viewXY.f_SetStackBarMaxSize();
+			m_Chart.m_viewXY.f_SetStackBarMaxSize();
 		}
 		NotifyChanges( this, this, StdChanges.Version, "" );
 	}
@@ -700,9 +700,9 @@ public XYAxisGridStrips AxisGridStrips
 	set
 	{
 		m_axisGridStrips = value;
-		if( ChartTools.IsOnline( Chart, false ) && (Chart.m_viewXY != null))
+		if( ChartTools.IsOnline( m_Chart, false ) && (m_Chart.m_viewXY != null))
 		{
-			Chart.m_viewXY.f_SetStackBarMaxSize();
+			m_Chart.m_viewXY.f_SetStackBarMaxSize();
 		}
 		NotifyChanges( this, this, StdChanges.Version, "" );
 	}

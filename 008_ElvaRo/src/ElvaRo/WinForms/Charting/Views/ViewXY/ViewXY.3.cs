@@ -172,7 +172,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                 UserInteractiveObject shortcutInteractionObject = m_shortcut.Target as UserInteractiveObject;
                 if (shortcutInteractionObject != null)
                 {
-                    shortcutInteractionObject.HandleEvent(eventArguments, eventType, TranslationState.TranslatedEvents, false, bOverGraph, false);
+                    shortcutInteractionObject.ProcessUserInteraction(eventArguments, eventType, gtaws.apoit, false, bOverGraph, false);
                     if (shortcutInteractionObject.InteractionStatus != UserInteractiveObject.InteractionState.Idle)
                     {
                         return true;

@@ -378,7 +378,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 
                     // A symmetrical band that is no longer Idle after its hit test ends the scan,
                     // so series later in the list are not hit-tested at all.
-                    if(currentSelectedSeriesBand == null && seriesItem is ElvaRo.WinForms.Charting.SeriesXY.Band && (seriesItem as ElvaRo.WinForms.Charting.SeriesXY.Band).m_bSymmetricalProperties && seriesItem.m_interactionState != UserInteractiveObject.InteractionState.Idle)
+                    if(currentSelectedSeriesBand == null && seriesItem is ElvaRo.WinForms.Charting.SeriesXY.Band && (seriesItem as ElvaRo.WinForms.Charting.SeriesXY.Band).m_bSymmetricalProperties && seriesItem.m_eInteraction != UserInteractiveObject.InteractionState.Idle)
                     {
                         //Series band was hit first at both subseries (UpperSeries, LowerSeries), then take band sub-series as hit object
                         currentSelectedSeriesBand = seriesItem as ElvaRo.WinForms.Charting.SeriesXY.Band;
@@ -392,7 +392,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 
                     // Synchronization starts for every hit series in the Selecting state,
                     // including one that the pass below sets back to Idle.
-                    if (seriesItem.m_interactionState == UserInteractiveObject.InteractionState.Selecting && m_Chart.m_chartManager != null)
+                    if (seriesItem.m_eInteraction == UserInteractiveObject.InteractionState.Selecting && m_Chart.m_chartManager != null)
                     {
                         m_Chart.m_chartManager.OnSelectedObjectStartSynchronization(m_Chart, this, seriesItem);
                     }

@@ -50,9 +50,9 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                     // Any state other than IdleOver, Idle or Release means the object is
                     // mid-interaction. It gets first claim on the move, whatever lies on top of
                     // it.
-                    if (userObject.m_interactionState != UserInteractiveObject.InteractionState.IdleOver &&
-                        userObject.m_interactionState != UserInteractiveObject.InteractionState.Idle &&
-                        userObject.m_interactionState != UserInteractiveObject.InteractionState.Release)
+                    if (userObject.m_eInteraction != UserInteractiveObject.InteractionState.IdleOver &&
+                        userObject.m_eInteraction != UserInteractiveObject.InteractionState.Idle &&
+                        userObject.m_eInteraction != UserInteractiveObject.InteractionState.Release)
                     {
                         objectToDiscard = userObject;
 
@@ -63,7 +63,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                                 ElvaRo.WinForms.Charting.SeriesXY.SeriesBaseXY series = m_interaction.m_mouseOverSource as ElvaRo.WinForms.Charting.SeriesXY.SeriesBaseXY;
                                 // natqa refers to the series only while it is in the Drag state
                                 // and is cleared otherwise.
-                                if (series.m_interactionState == UserInteractiveObject.InteractionState.Drag)
+                                if (series.m_eInteraction == UserInteractiveObject.InteractionState.Drag)
                                 {
                                     natqa = series;
                                 }
@@ -132,7 +132,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                             m_interaction.m_mouseOverSource = null;
                         }
                     }
-                    else if (userObject.m_interactionState == UserInteractiveObject.InteractionState.Idle)
+                    else if (userObject.m_eInteraction == UserInteractiveObject.InteractionState.Idle)
                     {
                         // Only Idle releases the mouse-over source. IdleOver and Release keep it.
                         m_interaction.m_mouseOverSource = null;
@@ -205,7 +205,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 
                     extraAnno.m_bUserInteraction = false;
                     extraAnno.m_bShowUserInteractivePointer = false;
-                    extraAnno.m_interactionState = UserInteractiveObject.InteractionState.Idle;
+                    extraAnno.m_eInteraction = UserInteractiveObject.InteractionState.Idle;
                 }
 
                 // Y axes are added before X axes, so a Y axis wins where the two overlap. The
@@ -793,7 +793,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                             {
                                 // The close-by list holds every other hit series that is not Idle.
                                 // These are reset afterwards.
-                                if (series.m_interactionState != UserInteractiveObject.InteractionState.Idle)
+                                if (series.m_eInteraction != UserInteractiveObject.InteractionState.Idle)
                                 {
                                     listSeriesCloseBy.Add(series);
                                 }
@@ -832,7 +832,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 
                 if ((object)hitSeries != (object)m_interaction.m_mouseOverSource)
                 {
-                    hitSeries.m_interactionState = UserInteractiveObject.InteractionState.Idle;
+                    hitSeries.m_eInteraction = UserInteractiveObject.InteractionState.Idle;
                 }
 
                 return true;

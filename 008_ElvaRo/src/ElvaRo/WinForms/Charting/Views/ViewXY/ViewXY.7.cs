@@ -860,7 +860,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 		/// </summary>
 		private void ActivateBandInteraction(List<SeriesBaseXY> dragReceivers, Band band, SeriesBaseXY dataPoinSel, UserInteractiveObject.InteractionState seriesSelState)
 		{
-			if (natom.asmbq == null || band.natjo == UserInteractiveObject.InteractionState.Resize || band.nauab)
+			if (natom.asmbq == null || band.m_eInteraction == UserInteractiveObject.InteractionState.Resize || band.nauab)
 			{
 				if (natom.asmbq != band && natom.asmbq is SeriesBaseXY && !dragReceivers.Contains(natom.asmbq as SeriesBaseXY))
 				{
@@ -910,13 +910,13 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 				foreach (AxisY listYAxis in m_listYAxes)
 				{
 					// An axis is skipped only when it is naton and idle.
-					if (naton != (object)listYAxis || listYAxis.natjo != UserInteractiveObject.InteractionState.Idle)
+					if (naton != (object)listYAxis || listYAxis.m_eInteraction != UserInteractiveObject.InteractionState.Idle)
 					{
 						listYAxis.ProcessUserInteraction(deviceState, eventType, gtaws.apoit, true, tracking, false);
 						if (natom.asmbq is SeriesBaseXY)
 						{
 							SeriesBaseXY seriesBaseXY = natom.asmbq as SeriesBaseXY;
-							if (seriesBaseXY.natjo == UserInteractiveObject.InteractionState.Drag)
+							if (seriesBaseXY.m_eInteraction == UserInteractiveObject.InteractionState.Drag)
 							{
 								if (listYAxis.m_bAllowSeriesDragDrop && listYAxis.navcg == Axes.AxisXYBase.OverlapState.RectLine && listYAxis != seriesBaseXY.natkq)
 								{
@@ -928,13 +928,13 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 								}
 							}
 						}
-						if (listYAxis.natjo != UserInteractiveObject.InteractionState.Idle)
+						if (listYAxis.m_eInteraction != UserInteractiveObject.InteractionState.Idle)
 						{
 							// With several active axes, the last one in the list ends up in
 							// natom.asmbq.
 							natom.asmbq = listYAxis;
 							flag = true;
-							if (listYAxis.nauxu != 0 || listYAxis.natjo == UserInteractiveObject.InteractionState.Drag)
+							if (listYAxis.nauxu != 0 || listYAxis.m_eInteraction == UserInteractiveObject.InteractionState.Drag)
 							{
 								if (m_map != null)
 								{
@@ -976,7 +976,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 					UserInteractiveObject userInteractiveObject = natom.asmbq as UserInteractiveObject;
 					// The No cursor is set only during a drag and only when it is not already
 					// shown; a series gets it only if its dragging is disabled.
-					if (userInteractiveObject.natjo == UserInteractiveObject.InteractionState.Drag && m_Chart.Cursor != MouseCursors.No)
+					if (userInteractiveObject.m_eInteraction == UserInteractiveObject.InteractionState.Drag && m_Chart.Cursor != MouseCursors.No)
 					{
 						if (userInteractiveObject is SeriesBaseXY)
 						{

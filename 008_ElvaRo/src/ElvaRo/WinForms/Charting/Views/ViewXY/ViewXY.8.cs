@@ -31,13 +31,13 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                 foreach (AxisX axis in m_listXAxes)
                 {
                     // The naton axis is skipped unless it is already out of the Normal state.
-                    if ((axis != naton)||(axis.natjo != UserInteractiveObject.InteractionState.Normal))
+                    if ((axis != naton)||(axis.m_eInteraction != UserInteractiveObject.InteractionState.Normal))
                     {
                         axis.ProcessUserInteraction(eventArgs, eventType, global::gtaws.apoit, true, flag, false);
                         if (natom.asmbq is SeriesBaseXY)
                         {
                             SeriesBaseXY series = (SeriesBaseXY)natom.asmbq;
-                            if (series.natjo == UserInteractiveObject.InteractionState.Drag)
+                            if (series.m_eInteraction == UserInteractiveObject.InteractionState.Drag)
                             {
                                 // A drop is allowed on an axis that permits series drag-drop, has
                                 // navcg equal to RectLine and is not the series' own natkp axis. One
@@ -48,13 +48,13 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                                     dropDenied = true;
                             }
                         }
-                        if (axis.natjo != UserInteractiveObject.InteractionState.Normal)
+                        if (axis.m_eInteraction != UserInteractiveObject.InteractionState.Normal)
                         {
                             // Storing the axis here replaces the dragged series in natom.asmbq, so
                             // axes later in this loop no longer take part in the drop test.
                             natom.asmbq = axis;
                             handled = true;
-                            if ((axis.nauxu != 0) || (axis.natjo == UserInteractiveObject.InteractionState.Drag))
+                            if ((axis.nauxu != 0) || (axis.m_eInteraction == UserInteractiveObject.InteractionState.Drag))
                             {
                                 if (m_map != null)
                                     m_map.naupz = true;
@@ -92,7 +92,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                 else
                 {
                     UserInteractiveObject draggedObject = natom.asmbq as UserInteractiveObject;
-                    if ((draggedObject != null) && (draggedObject.natjo == UserInteractiveObject.InteractionState.Drag))
+                    if ((draggedObject != null) && (draggedObject.m_eInteraction == UserInteractiveObject.InteractionState.Drag))
                     {
                         // A dragged series shows the No cursor only when its own dragging is
                         // disabled; any other dragged object always does.
@@ -699,7 +699,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                                                 if ((rect.Left <= fx) && (fx <= rect.Right) &&
                                                     (rect.Top <= fy) && (fy <= rect.Bottom))
                                                 {
-                                                    if ((m_Chart.m_rd.IsMouseOverDrawData(region.naurm, fx, fy)) && (m_map.naupq[layer] != null))
+                                                    if ((m_Chart.m_rd.IsMouseOverDrawData(region.m_ddDrawDataAreaCombined, fx, fy)) && (m_map.naupq[layer] != null))
                                                     {
                                                         m_map.nauqh = region;
                                                         m_map.m_iMouseOverMapItemLayer = layer;

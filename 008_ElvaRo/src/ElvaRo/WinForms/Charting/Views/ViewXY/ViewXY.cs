@@ -501,7 +501,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             // SampleData series still come before all PointLine series, which come before all
             // Freeform series. Example: a PointLine with ZIndex 0 is still listed after a
             // SampleData with ZIndex 5.
-            if (this.Chart != null && this.Chart.ViewXY.m_bApplyZIndex)
+            if (this.m_Chart != null && this.m_Chart.ViewXY.m_bApplyZIndex)
             {
                 // Unlike the else branch, this branch does not check the lists for null. A null
                 // list would make OrderBy throw.
@@ -553,7 +553,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             // Same ordering rule as GetAllLineSeries: the series are sorted within each kind, and
             // the kinds stay in this order: SampleData, PointLine, SampleDataBlock, LiteLine.
             // Freeform series are not included here.
-            if (this.Chart != null && this.Chart.ViewXY.m_bApplyZIndex)
+            if (this.m_Chart != null && this.m_Chart.ViewXY.m_bApplyZIndex)
             {
                 if (m_listSampleDataSeries != null)
                 {
@@ -627,7 +627,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             // Because this method has a single series kind, the whole result is sorted by ZIndex.
             // This check reads the chart's m_viewXY field directly rather than the ViewXY
             // property.
-            if (this.Chart != null && this.Chart.m_viewXY.m_bApplyZIndex)
+            if (this.m_Chart != null && this.m_Chart.m_viewXY.m_bApplyZIndex)
                 return list.OrderBy(x => x.ZIndex).ToList();
             else
                 return list;
@@ -672,7 +672,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
         {
             List<IntensitySeriesBase> list = new List<IntensitySeriesBase>();
 
-            if (this.Chart != null && this.Chart.ViewXY.m_bApplyZIndex)
+            if (this.m_Chart != null && this.m_Chart.ViewXY.m_bApplyZIndex)
             {
                 foreach (IntensityGridSeries series in m_listIntensityGridSeries.OrderBy(x => x.ZIndex))
                 {

@@ -449,9 +449,9 @@ namespace ElvaRo.WPF.Charting.Views.View3D
         {
             // Runs after the serialized fields are restored. Without it, the NonSerialized ColorRD
             // fields would not reflect the saved colours.
-            m_ARGBamb = ChartTools.SetColorAndUpdateColorWPF(m_ambientColorUI);
-            m_ARGBdiff = ChartTools.SetColorAndUpdateColorWPF(m_diffuseColorUI);
-            m_ARGBspec = ChartTools.SetColorAndUpdateColorWPF(m_specularColorUI);
+            m_ARGBamb = ChartTools.mtufq(m_ambientColorUI);
+            m_ARGBdiff = ChartTools.mtufq(m_diffuseColorUI);
+            m_ARGBspec = ChartTools.mtufq(m_specularColorUI);
         }
 
 

@@ -246,7 +246,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             bool b = (bool)e.NewValue;
             if (m.m_bVisible == b) return;
             m.m_bVisible = b;
-            m.SetProperty();
+            m.SetProperty(0);
         }
 
         internal static void FillChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -255,7 +255,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             bool b = (bool)e.NewValue;
             if (m.m_bRenderFill == b) return;
             m.m_bRenderFill = b;
-            m.SetProperty();
+            m.SetProperty(0);
         }
 
         internal static void WireframeChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -264,7 +264,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             bool b = (bool)e.NewValue;
             if (m.m_bRenderWireframe == b) return;
             m.m_bRenderWireframe = b;
-            m.SetProperty();
+            m.SetProperty(0);
         }
 
         internal static void WireframeLineColorChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -278,7 +278,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             m.m_bWireframeRequiresUpdate = true;
             m.m_wireframeColoring = WireframeColoring.Single;
             m.UpdateWireframeWithSingleColor();
-            m.SetProperty();
+            m.SetProperty(0);
         }
 
         internal static void CullChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -287,7 +287,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             Cull c = (Cull)e.NewValue;
             if (m.m_cull == c) return;
             m.m_cull = c;
-            m.SetProperty();
+            m.SetProperty(0);
         }
 
         /// <summary>
@@ -315,7 +315,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             ShadeMode s = (ShadeMode)e.NewValue;
             if (m.m_shadeMode == s) return;
             m.m_shadeMode = s;
-            m.SetProperty();
+            m.SetProperty(0);
         }
 
         /// <summary>

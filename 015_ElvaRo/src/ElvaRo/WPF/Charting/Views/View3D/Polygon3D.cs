@@ -84,7 +84,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 			set
 			{
 				m_bEnableCursorTracking = value;
-				UpdateChainAfterPropertyChange(this, this, (uint)0, "");
+				OnPropertyChanged(this, this, (uint)0, "");
 			}
 		}
 
@@ -98,7 +98,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 			set
 			{
 				m_bVisible = value;
-				UpdateChainAfterPropertyChange(this, this, (uint)0, "");
+				OnPropertyChanged(this, this, (uint)0, "");
 			}
 		}
 
@@ -204,7 +204,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 			set
 			{
 				InternalSetRotation(value);
-				UpdateChainAfterPropertyChange(this, this, (uint)0, "");
+				OnPropertyChanged(this, this, (uint)0, "");
 			}
 		}
 
@@ -238,7 +238,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 			set
 			{
 				InternalSetXAxisBinding(value);
-				UpdateChainAfterPropertyChange(this, this, (uint)96, "");
+				OnPropertyChanged(this, this, (uint)96, "");
 			}
 		}
 
@@ -272,7 +272,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 			set
 			{
 				InternalSetYAxisBinding(value);
-				UpdateChainAfterPropertyChange(this, this, (uint)4192, "");
+				OnPropertyChanged(this, this, (uint)4192, "");
 			}
 		}
 
@@ -316,7 +316,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 			set
 			{
 				InternalSetZAxisBinding(value);
-				UpdateChainAfterPropertyChange(this, this, (uint)96, "");
+				OnPropertyChanged(this, this, (uint)96, "");
 			}
 		}
 
@@ -348,7 +348,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 			set
 			{
 				InternalSetMaterial(value);
-				UpdateChainAfterPropertyChange(this, this, (uint)0, "");
+				OnPropertyChanged(this, this, (uint)0, "");
 			}
 		}
 
@@ -380,7 +380,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 			set
 			{
 				InternalSetDataPolygon(value);
-				UpdateChainAfterPropertyChange(this, this, (uint)32, "");
+				OnPropertyChanged(this, this, (uint)32, "");
 			}
 		}
 
@@ -395,7 +395,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 			{
 				m_dYMin = value;
 				InvalidateDrawableObject();
-				UpdateChainAfterPropertyChange(this, this, (uint)0, "");
+				OnPropertyChanged(this, this, (uint)0, "");
 			}
 		}
 
@@ -410,7 +410,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 			{
 				m_dYMax = value;
 				InvalidateDrawableObject();
-				UpdateChainAfterPropertyChange(this, this, (uint)0, "");
+				OnPropertyChanged(this, this, (uint)0, "");
 			}
 		}
 

@@ -589,7 +589,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 			set
 			{
 				SetCenter(value);
-				BaseObject_PropertyChanged(this, this, 0, "");
+				OnPropertyChanged(this, this, 0, "");
 			}
 			get
 			{
@@ -603,7 +603,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 			set
 			{
 				SetRotation(value);
-				BaseObject_PropertyChanged(this, this, 0, "");
+				OnPropertyChanged(this, this, 0, "");
 			}
 			get
 			{
@@ -617,7 +617,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 			set
 			{
 				CreateFill(value);
-				BaseObject_PropertyChanged(this, this, 0, "");
+				OnPropertyChanged(this, this, 0, "");
 			}
 			get
 			{
@@ -631,7 +631,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 			set
 			{
 				CreateSize(value);
-				BaseObject_PropertyChanged(this, this, 0, "");
+				OnPropertyChanged(this, this, 0, "");
 			}
 			get
 			{
@@ -646,7 +646,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 			{
 				SetXAxisBinding(value);
 				// Flag bits passed to the owner; the Y binding setter adds bit 12 on top of these.
-				BaseObject_PropertyChanged(this, this, (1 << 5) | (1 << 6), "");
+				OnPropertyChanged(this, this, (1 << 5) | (1 << 6), "");
 			}
 			get
 			{
@@ -660,7 +660,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 			set
 			{
 				SetYAxisBinding(value);
-				BaseObject_PropertyChanged(this, this, (1 << 5) | (1 << 6) | (1 << 12), "");
+				OnPropertyChanged(this, this, (1 << 5) | (1 << 6) | (1 << 12), "");
 			}
 			get
 			{
@@ -674,7 +674,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 			set
 			{
 				SetZAxisBinding(value);
-				BaseObject_PropertyChanged(this, this, (1 << 5) | (1 << 6), "");
+				OnPropertyChanged(this, this, (1 << 5) | (1 << 6), "");
 			}
 			get
 			{
@@ -688,7 +688,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 			set
 			{
 				m_bVisible = value;
-				BaseObject_PropertyChanged(this, this, 0, "");
+				OnPropertyChanged(this, this, 0, "");
 			}
 			get
 			{

@@ -133,7 +133,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 					InternalChartTools.DestroyImage(m_Chart, ref m_imageId);
 				}
 				shouldUpdate = true;
-				BaseObject_PropertyChanged(this, this, 0, "");
+				OnPropertyChanged(this, this, 0, "");
 			}
 		}
 		
@@ -168,7 +168,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 			set
 			{
 				SetMaterial(value);
-				BaseObject_PropertyChanged(this, this, 0, "");
+				OnPropertyChanged(this, this, 0, "");
 			}
 			get
 			{
@@ -184,7 +184,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 			{
 				SetImage(value);
 				NotifyPropertyChanged(0, null);
-				BaseObject_PropertyChanged(this, this, 0, "");
+				OnPropertyChanged(this, this, 0, "");
 			}
 			get
 			{
@@ -212,7 +212,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 			{
 				m_enumLayout = value;
 				shouldUpdate = true;
-				BaseObject_PropertyChanged(this, this, 0, "");
+				OnPropertyChanged(this, this, 0, "");
 			}
 			get
 			{
@@ -227,7 +227,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 			{
 				m_iTileCountHeight = value;
 				shouldUpdate = true;
-				BaseObject_PropertyChanged(this, this, 0, "");
+				OnPropertyChanged(this, this, 0, "");
 			}
 			get
 			{
@@ -242,7 +242,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 			{
 				m_iTileCountWidth = value;
 				shouldUpdate = true;
-				BaseObject_PropertyChanged(this, this, 0, "");
+				OnPropertyChanged(this, this, 0, "");
 			}
 			get
 			{
@@ -257,7 +257,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 			{
 				m_bUseImage = value;
 				shouldUpdate = true;
-				BaseObject_PropertyChanged(this, this, 0, "");
+				OnPropertyChanged(this, this, 0, "");
 			}
 			get
 			{

@@ -73,11 +73,11 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 					{
 						if (m_transparencyRenderMode == TransparencyRenderMode.OrderingTriangles || oldTransparencyMode == TransparencyRenderMode.OrderingTriangles)
 						{
-							BaseObject_PropertyChanged(this, this, 1, "");
+							OnPropertyChanged(this, this, 1, "");
 							return;
 						}
 					}
-					BaseObject_PropertyChanged(this, this, 0, "");
+					OnPropertyChanged(this, this, 0, "");
 				}
 			}
 			get

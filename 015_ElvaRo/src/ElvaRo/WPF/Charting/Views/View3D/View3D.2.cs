@@ -15,7 +15,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
     {
         // Fields that this class reads and writes and that none of its files declared.
         internal bool m_bNoLegendInteraction;
-        internal global::SharpDX.Plane rbmrv;
+        internal global::SharpDX.Plane m_planeOnMovePointLast;
 
         // Fields that this class reads and writes and that none of its files declared.
         internal bool m_bDrawDataNeedUpdate;
@@ -39,17 +39,17 @@ namespace ElvaRo.WPF.Charting.Views.View3D
         internal int rbmrk;
         internal global::SharpDX.Vector3 rbmro;
         internal global::SharpDX.Vector3 rbmrp;
-        internal global::SharpDX.Ray rbmrq;
-        internal global::ElvaRo.WPF.Charting.UserInteractiveDeviceButtonAction3D rbmrs;
+        internal global::SharpDX.Ray m_rayMouseDown;
+        internal global::ElvaRo.WPF.Charting.UserInteractiveDeviceButtonAction3D m_zoomPlaneForSingleAxis;
         internal global::ElvaRo.RenderingDefinitions.PointDouble3D rbmrt;
         internal int rbmxk;
         internal bool rbmym;
 
-        internal override List<Vector3> GetPoints()
+        internal override List<Vector3> GetZoomToFitPoints()
         {
             // The list from the base class is extended in place and returned, so the base points
             // come first.
-            List<Vector3> pointsBase = base.GetPoints();
+            List<Vector3> pointsBase = base.GetZoomToFitPoints();
 
             foreach (Axis3DBase axis in GetAxes())
             {
@@ -413,7 +413,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             }
         }
 
-        internal override void FreeDrawData(bool bOnlyMemory = false)
+        internal override void FreeAllSeriesDrawData(bool bOnlyMemory = false)
         {
             foreach (SeriesBase3D series in GetAll3DSeries())
             {

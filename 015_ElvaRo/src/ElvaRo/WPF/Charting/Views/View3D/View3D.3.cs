@@ -543,21 +543,21 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 
 				PointInt cntr = Convert3DWorldCoordToScreenCoords(axisBinding, startPoint.X, startPoint.Y, startPoint.Z);
 				//Get ray
-				this.rbmrw = ScreenPointToRay(new SharpDX.Vector2(cntr.X, cntr.Y));
+				this.m_rayOnMovePoint = ScreenPointToRay(new SharpDX.Vector2(cntr.X, cntr.Y));
 
-				rbmrx = SharpDX.Vector3.Distance(MoveOr, m_camera.m_position);
+				m_fDistanceMovePoint = SharpDX.Vector3.Distance(MoveOr, m_camera.m_position);
 
 				SharpDX.Vector3 Direction = MoveOr - m_camera.m_position;
 				// The plane normal points from the camera to the start point, so the drag plane
 				// faces the viewer.
-				this.rbmrv = new SharpDX.Plane(MoveOr, Direction);
+				this.m_planeOnMovePointLast = new SharpDX.Plane(MoveOr, Direction);
 
-				if (this.rbmrv.Intersects(ref this.rbmrw, out this.rbmry))
+				if (this.m_planeOnMovePointLast.Intersects(ref this.m_rayOnMovePoint, out this.m_pointIntersectStartW))
 				{
 					//Convert back
-					rbmru.X = XAxis.GetAxisValue(this.rbmry.X, m_dimensions.m_dWidth);
-					rbmru.Y = YAxis.GetAxisValue(this.rbmry.Y, m_dimensions.m_dHeight);
-					rbmru.Z = ZAxis.GetAxisValue(this.rbmry.Z, m_dimensions.m_dDepth);
+					m_movePointStart.X = XAxis.GetAxisValue(this.m_pointIntersectStartW.X, m_dimensions.m_dWidth);
+					m_movePointStart.Y = YAxis.GetAxisValue(this.m_pointIntersectStartW.Y, m_dimensions.m_dHeight);
+					m_movePointStart.Z = ZAxis.GetAxisValue(this.m_pointIntersectStartW.Z, m_dimensions.m_dDepth);
 
 					rbmrt.X = startPoint.X;
 					rbmrt.Y = startPoint.Y;
@@ -581,21 +581,21 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 			PointDouble3D destination = new PointDouble3D(double.NaN, double.NaN, double.NaN);
 
 			//Find plane to intersect
-			SharpDX.Plane usedPlane = this.rbmrv;
+			SharpDX.Plane usedPlane = this.m_planeOnMovePointLast;
 			if (dimension.HasFlag(MovementDimension.X) && dimension.HasFlag(MovementDimension.Y) && !dimension.HasFlag(MovementDimension.Z))
 			{
 				// For an X and Y move, the plane holds Z constant through the first hit point.
-				usedPlane = new SharpDX.Plane(this.rbmry, new SharpDX.Vector3(0, 0, 1));
+				usedPlane = new SharpDX.Plane(this.m_pointIntersectStartW, new SharpDX.Vector3(0, 0, 1));
 			}
 			else if (dimension.HasFlag(MovementDimension.X) && !dimension.HasFlag(MovementDimension.Y) && dimension.HasFlag(MovementDimension.Z))
 			{
 				// For an X and Z move, the plane holds Y constant through the first hit point.
-				usedPlane = new SharpDX.Plane(this.rbmry, new SharpDX.Vector3(0, 1, 0));
+				usedPlane = new SharpDX.Plane(this.m_pointIntersectStartW, new SharpDX.Vector3(0, 1, 0));
 			}
 			else if (!dimension.HasFlag(MovementDimension.X) && dimension.HasFlag(MovementDimension.Y) && dimension.HasFlag(MovementDimension.Z))
 			{
 				// For a Y and Z move, the plane holds X constant through the first hit point.
-				usedPlane = new SharpDX.Plane(this.rbmry, new SharpDX.Vector3(1, 0, 0));
+				usedPlane = new SharpDX.Plane(this.m_pointIntersectStartW, new SharpDX.Vector3(1, 0, 0));
 			}
 
 			SharpDX.Vector3 collisionPoint;
@@ -611,7 +611,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 					// its camera distance equals the distance of the cached start point. The point
 					// then follows the cursor at constant depth instead of sliding along the
 					// plane.
-					collisionPoint += movement * (this.rbmrx - newdistanceToStartPoint);
+					collisionPoint += movement * (this.m_fDistanceMovePoint - newdistanceToStartPoint);
 				}
 
 				// The result is the start point plus the value change of the plane hit since the
@@ -623,19 +623,19 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 				if (dimension.HasFlag(MovementDimension.X))
 				{
 					//Convert back
-					destination.X += XAxis.GetAxisValue(collisionPoint.X, m_dimensions.m_dWidth) - rbmru.X;
+					destination.X += XAxis.GetAxisValue(collisionPoint.X, m_dimensions.m_dWidth) - m_movePointStart.X;
 				}
 
 				if (dimension.HasFlag(MovementDimension.Y))
 				{
 					//Convert back
-					destination.Y += YAxis.GetAxisValue(collisionPoint.Y, m_dimensions.m_dHeight) - rbmru.Y;
+					destination.Y += YAxis.GetAxisValue(collisionPoint.Y, m_dimensions.m_dHeight) - m_movePointStart.Y;
 				}
 
 				if (dimension.HasFlag(MovementDimension.Z))
 				{
 					//Convert back
-					destination.Z += ZAxis.GetAxisValue(collisionPoint.Z, m_dimensions.m_dDepth) - rbmru.Z;
+					destination.Z += ZAxis.GetAxisValue(collisionPoint.Z, m_dimensions.m_dDepth) - m_movePointStart.Z;
 				}
 
 				// Sometimes the camera angle is so small that rounding errors occur and distance becomes NaN
@@ -851,15 +851,15 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 			{
 				rbmrz.FreeDrawData();
 			}
-			if (rbmrl != null)
+			if (m_ddZoomBox != null)
 			{
-				rbmrl.Dispose();
-				rbmrl = null;
+				m_ddZoomBox.Dispose();
+				m_ddZoomBox = null;
 			}
-			if (rbmrm != null)
+			if (m_ddZoomBoxEdge != null)
 			{
-				rbmrm.Dispose();
-				rbmrm = null;
+				m_ddZoomBoxEdge.Dispose();
+				m_ddZoomBoxEdge = null;
 			}
 
 			if (m_dataCursor != null)

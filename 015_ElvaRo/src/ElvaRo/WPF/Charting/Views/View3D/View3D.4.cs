@@ -15,9 +15,9 @@ namespace ElvaRo.WPF.Charting.Views.View3D
     public partial class View3D : View3DBase
     {
         /// <summary>
-        /// For ZoomX, ZoomY and ZoomZ the single-axis actions, rbmrs is set to the plane that was
+        /// For ZoomX, ZoomY and ZoomZ the single-axis actions, m_zoomPlaneForSingleAxis is set to the plane that was
         /// actually hit (XY, XZ or YZ), or to None if no plane was hit. A plane only counts when
-        /// the projected point rbmrr lies inside the chart's half-extents. For example, with a
+        /// the projected point m_zoomPointIntersectStartW lies inside the chart's half-extents. For example, with a
         /// width of 200 and a height of 100, an X value of 100 passes (the bounds are inclusive)
         /// and a Y value of 51 fails.
         /// </summary>
@@ -25,11 +25,11 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 		{
 			if (action == UserInteractiveDeviceButtonAction3D.ZoomXY || action == UserInteractiveDeviceButtonAction3D.PanPrimaryXY)
 			{
-				if (rbmuw(ref rbmrq, out rbmrr))
+				if (GetXYPlaneIntersectPoint(ref m_rayMouseDown, out m_zoomPointIntersectStartW))
 				{
 					float halfWidth = (float)(base.m_dimensions.m_dWidth / 2.0);
 					float halfHeight = (float)(base.m_dimensions.m_dHeight / 2.0);
-					if (-halfWidth <= rbmrr.X && rbmrr.X <= halfWidth && -halfHeight <= rbmrr.Y && rbmrr.Y <= halfHeight)
+					if (-halfWidth <= m_zoomPointIntersectStartW.X && m_zoomPointIntersectStartW.X <= halfWidth && -halfHeight <= m_zoomPointIntersectStartW.Y && m_zoomPointIntersectStartW.Y <= halfHeight)
 					{
 						return true;
 					}
@@ -37,11 +37,11 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 			}
 			else if (action == UserInteractiveDeviceButtonAction3D.ZoomXZ || action == UserInteractiveDeviceButtonAction3D.PanPrimaryXZ)
 			{
-				if (rbmux(ref rbmrq, out rbmrr))
+				if (GetXZPlaneIntersectPoint(ref m_rayMouseDown, out m_zoomPointIntersectStartW))
 				{
 					float halfWidth = (float)(base.m_dimensions.m_dWidth / 2.0);
 					float halfDepth = (float)(base.m_dimensions.m_dDepth / 2.0);
-					if (-halfWidth <= rbmrr.X && rbmrr.X <= halfWidth && -halfDepth <= rbmrr.Z && rbmrr.Z <= halfDepth)
+					if (-halfWidth <= m_zoomPointIntersectStartW.X && m_zoomPointIntersectStartW.X <= halfWidth && -halfDepth <= m_zoomPointIntersectStartW.Z && m_zoomPointIntersectStartW.Z <= halfDepth)
 					{
 						return true;
 					}
@@ -49,11 +49,11 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 			}
 			else if (action == UserInteractiveDeviceButtonAction3D.ZoomYZ || action == UserInteractiveDeviceButtonAction3D.PanPrimaryYZ)
 			{
-				if (rbmuy(ref rbmrq, out rbmrr))
+				if (GetYZPlaneIntersectPoint(ref m_rayMouseDown, out m_zoomPointIntersectStartW))
 				{
 					float halfHeight = (float)(base.m_dimensions.m_dHeight / 2.0);
 					float halfDepth = (float)(base.m_dimensions.m_dDepth / 2.0);
-					if (-halfHeight <= rbmrr.Y && rbmrr.Y <= halfHeight && -halfDepth <= rbmrr.Z && rbmrr.Z <= halfDepth)
+					if (-halfHeight <= m_zoomPointIntersectStartW.Y && m_zoomPointIntersectStartW.Y <= halfHeight && -halfDepth <= m_zoomPointIntersectStartW.Z && m_zoomPointIntersectStartW.Z <= halfDepth)
 					{
 						return true;
 					}
@@ -62,34 +62,34 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 			else if (action == UserInteractiveDeviceButtonAction3D.ZoomX)
 			{
 				// The XZ plane is tried first and the XY plane second. If the ray meets XZ outside
-				// its bounds, rbmrs stays ZoomXZ, rbmrr is overwritten by the XY test, and the
-				// method can still return false with rbmrs pointing at the last plane tried.
-				rbmrs = UserInteractiveDeviceButtonAction3D.None;
-				if (rbmux(ref rbmrq, out rbmrr))
+				// its bounds, m_zoomPlaneForSingleAxis stays ZoomXZ, m_zoomPointIntersectStartW is overwritten by the XY test, and the
+				// method can still return false with m_zoomPlaneForSingleAxis pointing at the last plane tried.
+				m_zoomPlaneForSingleAxis = UserInteractiveDeviceButtonAction3D.None;
+				if (GetXZPlaneIntersectPoint(ref m_rayMouseDown, out m_zoomPointIntersectStartW))
 				{
-					rbmrs = UserInteractiveDeviceButtonAction3D.ZoomXZ;
+					m_zoomPlaneForSingleAxis = UserInteractiveDeviceButtonAction3D.ZoomXZ;
 					float halfWidth = (float)(base.m_dimensions.m_dWidth / 2.0);
 					float halfDepth = (float)(base.m_dimensions.m_dDepth / 2.0);
-					if (-halfWidth <= rbmrr.X && rbmrr.X <= halfWidth && -halfDepth <= rbmrr.Z && rbmrr.Z <= halfDepth)
+					if (-halfWidth <= m_zoomPointIntersectStartW.X && m_zoomPointIntersectStartW.X <= halfWidth && -halfDepth <= m_zoomPointIntersectStartW.Z && m_zoomPointIntersectStartW.Z <= halfDepth)
 					{
 						return true;
 					}
-					if (rbmuw(ref rbmrq, out rbmrr))
+					if (GetXYPlaneIntersectPoint(ref m_rayMouseDown, out m_zoomPointIntersectStartW))
 					{
-						rbmrs = UserInteractiveDeviceButtonAction3D.ZoomXY;
+						m_zoomPlaneForSingleAxis = UserInteractiveDeviceButtonAction3D.ZoomXY;
 						float halfHeight = (float)(base.m_dimensions.m_dHeight / 2.0);
-						if (-halfWidth <= rbmrr.X && rbmrr.X <= halfWidth && -halfHeight <= rbmrr.Y && rbmrr.Y <= halfHeight)
+						if (-halfWidth <= m_zoomPointIntersectStartW.X && m_zoomPointIntersectStartW.X <= halfWidth && -halfHeight <= m_zoomPointIntersectStartW.Y && m_zoomPointIntersectStartW.Y <= halfHeight)
 						{
 							return true;
 						}
 					}
 				}
-				else if (rbmuw(ref rbmrq, out rbmrr))
+				else if (GetXYPlaneIntersectPoint(ref m_rayMouseDown, out m_zoomPointIntersectStartW))
 				{
-					rbmrs = UserInteractiveDeviceButtonAction3D.ZoomXY;
+					m_zoomPlaneForSingleAxis = UserInteractiveDeviceButtonAction3D.ZoomXY;
 					float halfWidth = (float)(base.m_dimensions.m_dWidth / 2.0);
 					float halfHeight = (float)(base.m_dimensions.m_dHeight / 2.0);
-					if (-halfWidth <= rbmrr.X && rbmrr.X <= halfWidth && -halfHeight <= rbmrr.Y && rbmrr.Y <= halfHeight)
+					if (-halfWidth <= m_zoomPointIntersectStartW.X && m_zoomPointIntersectStartW.X <= halfWidth && -halfHeight <= m_zoomPointIntersectStartW.Y && m_zoomPointIntersectStartW.Y <= halfHeight)
 					{
 						return true;
 					}
@@ -99,32 +99,32 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 			{
 				// Same fallback pattern as ZoomX: the XY plane first, then the YZ plane. The YZ
 				// bounds check uses Z against the depth and Y against the height.
-				rbmrs = UserInteractiveDeviceButtonAction3D.None;
-				if (rbmuw(ref rbmrq, out rbmrr))
+				m_zoomPlaneForSingleAxis = UserInteractiveDeviceButtonAction3D.None;
+				if (GetXYPlaneIntersectPoint(ref m_rayMouseDown, out m_zoomPointIntersectStartW))
 				{
-					rbmrs = UserInteractiveDeviceButtonAction3D.ZoomXY;
+					m_zoomPlaneForSingleAxis = UserInteractiveDeviceButtonAction3D.ZoomXY;
 					float halfWidth = (float)(base.m_dimensions.m_dWidth / 2.0);
 					float halfHeight = (float)(base.m_dimensions.m_dHeight / 2.0);
-					if (-halfWidth <= rbmrr.X && rbmrr.X <= halfWidth && -halfHeight <= rbmrr.Y && rbmrr.Y <= halfHeight)
+					if (-halfWidth <= m_zoomPointIntersectStartW.X && m_zoomPointIntersectStartW.X <= halfWidth && -halfHeight <= m_zoomPointIntersectStartW.Y && m_zoomPointIntersectStartW.Y <= halfHeight)
 					{
 						return true;
 					}
-					if (rbmuy(ref rbmrq, out rbmrr))
+					if (GetYZPlaneIntersectPoint(ref m_rayMouseDown, out m_zoomPointIntersectStartW))
 					{
-						rbmrs = UserInteractiveDeviceButtonAction3D.ZoomYZ;
+						m_zoomPlaneForSingleAxis = UserInteractiveDeviceButtonAction3D.ZoomYZ;
 						float halfDepth = (float)(base.m_dimensions.m_dDepth / 2.0);
-						if (-halfDepth <= rbmrr.Z && rbmrr.Z <= halfDepth && -halfHeight <= rbmrr.Y && rbmrr.Y <= halfHeight)
+						if (-halfDepth <= m_zoomPointIntersectStartW.Z && m_zoomPointIntersectStartW.Z <= halfDepth && -halfHeight <= m_zoomPointIntersectStartW.Y && m_zoomPointIntersectStartW.Y <= halfHeight)
 						{
 							return true;
 						}
 					}
 				}
-				else if (rbmuy(ref rbmrq, out rbmrr))
+				else if (GetYZPlaneIntersectPoint(ref m_rayMouseDown, out m_zoomPointIntersectStartW))
 				{
-					rbmrs = UserInteractiveDeviceButtonAction3D.ZoomYZ;
+					m_zoomPlaneForSingleAxis = UserInteractiveDeviceButtonAction3D.ZoomYZ;
 					float halfHeight = (float)(base.m_dimensions.m_dHeight / 2.0);
 					float halfDepth = (float)(base.m_dimensions.m_dDepth / 2.0);
-					if (-halfDepth <= rbmrr.Z && rbmrr.Z <= halfDepth && -halfHeight <= rbmrr.Y && rbmrr.Y <= halfHeight)
+					if (-halfDepth <= m_zoomPointIntersectStartW.Z && m_zoomPointIntersectStartW.Z <= halfDepth && -halfHeight <= m_zoomPointIntersectStartW.Y && m_zoomPointIntersectStartW.Y <= halfHeight)
 					{
 						return true;
 					}
@@ -134,32 +134,32 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 			{
 				// Same fallback pattern: the XZ plane first, then the YZ plane. Both candidates
 				// share the Z axis, so either plane can drive a Z zoom.
-				rbmrs = UserInteractiveDeviceButtonAction3D.None;
-				if (rbmux(ref rbmrq, out rbmrr))
+				m_zoomPlaneForSingleAxis = UserInteractiveDeviceButtonAction3D.None;
+				if (GetXZPlaneIntersectPoint(ref m_rayMouseDown, out m_zoomPointIntersectStartW))
 				{
-					rbmrs = UserInteractiveDeviceButtonAction3D.ZoomXZ;
+					m_zoomPlaneForSingleAxis = UserInteractiveDeviceButtonAction3D.ZoomXZ;
 					float halfWidth = (float)(base.m_dimensions.m_dWidth / 2.0);
 					float halfDepth = (float)(base.m_dimensions.m_dDepth / 2.0);
-					if (-halfWidth <= rbmrr.X && rbmrr.X <= halfWidth && -halfDepth <= rbmrr.Z && rbmrr.Z <= halfDepth)
+					if (-halfWidth <= m_zoomPointIntersectStartW.X && m_zoomPointIntersectStartW.X <= halfWidth && -halfDepth <= m_zoomPointIntersectStartW.Z && m_zoomPointIntersectStartW.Z <= halfDepth)
 					{
 						return true;
 					}
-					if (rbmuy(ref rbmrq, out rbmrr))
+					if (GetYZPlaneIntersectPoint(ref m_rayMouseDown, out m_zoomPointIntersectStartW))
 					{
-						rbmrs = UserInteractiveDeviceButtonAction3D.ZoomYZ;
+						m_zoomPlaneForSingleAxis = UserInteractiveDeviceButtonAction3D.ZoomYZ;
 						float halfHeight = (float)(base.m_dimensions.m_dHeight / 2.0);
-						if (-halfDepth <= rbmrr.Z && rbmrr.Z <= halfDepth && -halfHeight <= rbmrr.Y && rbmrr.Y <= halfHeight)
+						if (-halfDepth <= m_zoomPointIntersectStartW.Z && m_zoomPointIntersectStartW.Z <= halfDepth && -halfHeight <= m_zoomPointIntersectStartW.Y && m_zoomPointIntersectStartW.Y <= halfHeight)
 						{
 							return true;
 						}
 					}
 				}
-				else if (rbmuy(ref rbmrq, out rbmrr))
+				else if (GetYZPlaneIntersectPoint(ref m_rayMouseDown, out m_zoomPointIntersectStartW))
 				{
-					rbmrs = UserInteractiveDeviceButtonAction3D.ZoomYZ;
+					m_zoomPlaneForSingleAxis = UserInteractiveDeviceButtonAction3D.ZoomYZ;
 					float halfHeight = (float)(base.m_dimensions.m_dHeight / 2.0);
 					float halfDepth = (float)(base.m_dimensions.m_dDepth / 2.0);
-					if (-halfDepth <= rbmrr.Z && rbmrr.Z <= halfDepth && -halfHeight <= rbmrr.Y && rbmrr.Y <= halfHeight)
+					if (-halfDepth <= m_zoomPointIntersectStartW.Z && m_zoomPointIntersectStartW.Z <= halfDepth && -halfHeight <= m_zoomPointIntersectStartW.Y && m_zoomPointIntersectStartW.Y <= halfHeight)
 					{
 						return true;
 					}
@@ -383,7 +383,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 		/// </summary>
 		protected override bool UserInteractiveDeviceMoved(UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, LightningChart chart)
         {
-			if ((chart == null) || (rbiko == null))
+			if ((chart == null) || (m_Parent == null))
 				return false;
 
 			bool bIsOutsideGraphArea = m_bUserInteractiveDeviceIsOverGraph == false;

@@ -132,7 +132,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 
         /// <summary>
         /// Rebuilds the fields that are not serialized. rbmrt starts at Double.MinValue in all
-        /// three components, while rbmsa and rbmsb start at zero.
+        /// three components, while m_valueZoomStart and m_valueZoomEnd start at zero.
         /// </summary>
         [OnDeserialized]
         protected void OnDeserialized(StreamingContext context)
@@ -141,13 +141,13 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             rbmrb = new List<WallBase>();
             rbmrc = new List<WallBase>();
 
-            rbmrn = global::ElvaRo.RenderingDefinitions.ZoomBoxStyle.None;
+            m_eZoomBoxStyle = global::ElvaRo.RenderingDefinitions.ZoomBoxStyle.None;
             rbmro = new Vector3();
             rbmrp = new Vector3();
-            rbmrs = UserInteractiveDeviceButtonAction3D.None;
+            m_zoomPlaneForSingleAxis = UserInteractiveDeviceButtonAction3D.None;
             rbmrt = new ElvaRo.RenderingDefinitions.PointDouble3D( Double.MinValue, Double.MinValue, Double.MinValue );
-            rbmsa = new PointDouble3D();
-            rbmsb = new PointDouble3D();
+            m_valueZoomStart = new PointDouble3D();
+            m_valueZoomEnd = new PointDouble3D();
 
             rbmrz = new tawev( this, m_frameBoxInt );
 
@@ -438,7 +438,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 
         internal override void PanCamera( Vector3 delta, int x, int y )
         {
-            rbmrn = global::ElvaRo.RenderingDefinitions.ZoomBoxStyle.None;
+            m_eZoomBoxStyle = global::ElvaRo.RenderingDefinitions.ZoomBoxStyle.None;
 
             switch( rbmxn )
             {
@@ -454,13 +454,13 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                     // If the ray misses the plane, this move leaves both ranges unchanged.
                     if (IntersectXZPlane(ref rbmot, out rSP_XZ))
                     {
-                        // The range shifts by the value at the drag start point rbmrr minus the
+                        // The range shifts by the value at the drag start point m_zoomPointIntersectStartW minus the
                         // value at the current hit point, so the content follows the pointer.
                         // Example: start point value 40, current value 50 and start range 0..100
                         // give -10..90.
                         if (m_XAxisPrimary3D.m_scaleType == AxisScale.Linear)
                         {
-                            double dZPX = m_XAxisPrimary3D.ValueAtPosition(rbmrr.X, m_dimensions.m_dWidth);
+                            double dZPX = m_XAxisPrimary3D.ValueAtPosition(m_zoomPointIntersectStartW.X, m_dimensions.m_dWidth);
                             double dZP = m_XAxisPrimary3D.ValueAtPosition(rSP_XZ.X, m_dimensions.m_dWidth);
                             double dRangePX = (dZPX - dZP);
                             m_XAxisPrimary3D.SetRange(m_rangePanOrZoomStartAMin + dRangePX,
@@ -493,7 +493,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                         // Same scheme as for X, along the depth, using the B values and delta.Z.
                         if (m_ZAxisPrimary3D.m_scaleType == AxisScale.Linear)
                         {
-                            double dZPZ = m_ZAxisPrimary3D.ValueAtPosition(rbmrr.Z, m_dimensions.m_dDepth);
+                            double dZPZ = m_ZAxisPrimary3D.ValueAtPosition(m_zoomPointIntersectStartW.Z, m_dimensions.m_dDepth);
                             double dZPTemp2 = m_ZAxisPrimary3D.ValueAtPosition(rSP_XZ.Z, m_dimensions.m_dDepth);
                             double dRangePZ = (dZPZ - dZPTemp2);
                             m_ZAxisPrimary3D.SetRange(m_rangePanOrZoomStartBMin + dRangePZ,
@@ -525,7 +525,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                     {
                         if (m_XAxisPrimary3D.m_scaleType == AxisScale.Linear)
                         {
-                            double dZPX = m_XAxisPrimary3D.ValueAtPosition(rbmrr.X, m_dimensions.m_dWidth);
+                            double dZPX = m_XAxisPrimary3D.ValueAtPosition(m_zoomPointIntersectStartW.X, m_dimensions.m_dWidth);
                             double dZP = m_XAxisPrimary3D.ValueAtPosition(rSP_XY.X, m_dimensions.m_dWidth);
                             double dRangePX = (dZPX - dZP);
 
@@ -554,7 +554,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                         // Same scheme as for X, along the height, using the B values and delta.Y.
                         if (m_YAxisPrimary3D.m_scaleType == AxisScale.Linear)
                         {
-                            double dZPY = m_YAxisPrimary3D.ValueAtPosition(rbmrr.Y, m_dimensions.m_dHeight);
+                            double dZPY = m_YAxisPrimary3D.ValueAtPosition(m_zoomPointIntersectStartW.Y, m_dimensions.m_dHeight);
                             double dZPTemp2 = m_YAxisPrimary3D.ValueAtPosition(rSP_XY.Y, m_dimensions.m_dHeight);
                             double dRangePY = (dZPY - dZPTemp2);
 
@@ -589,7 +589,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                         // In YZ pans the A values hold Y and the B values hold Z, matching rbrkl.
                         if (m_YAxisPrimary3D.m_scaleType == AxisScale.Linear)
                         {
-                            double dZPY = m_YAxisPrimary3D.ValueAtPosition(rbmrr.Y, m_dimensions.m_dHeight);
+                            double dZPY = m_YAxisPrimary3D.ValueAtPosition(m_zoomPointIntersectStartW.Y, m_dimensions.m_dHeight);
                             double dZP = m_YAxisPrimary3D.ValueAtPosition(rSP_YZ.Y, m_dimensions.m_dHeight);
                             double dRangePY = (dZPY - dZP);
 
@@ -617,7 +617,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 
                         if (m_ZAxisPrimary3D.m_scaleType == AxisScale.Linear)
                         {
-                            double dZPZ = m_ZAxisPrimary3D.ValueAtPosition(rbmrr.Z, m_dimensions.m_dDepth);
+                            double dZPZ = m_ZAxisPrimary3D.ValueAtPosition(m_zoomPointIntersectStartW.Z, m_dimensions.m_dDepth);
                             double dZP = m_ZAxisPrimary3D.ValueAtPosition(rSP_YZ.Z, m_dimensions.m_dDepth);
                             double dRangePZ = (dZPZ - dZP);
 
@@ -650,11 +650,11 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 
         /// <summary>
         /// Builds the zoom box corners rbmro and rbmrp for the current drag and draws the box.
-        /// rbmrn is reset first, so every early return leaves it at rbfla.
+        /// m_eZoomBoxStyle is reset first, so every early return leaves it at rbfla.
         /// </summary>
-        internal override void rbrkn( int x, int y )
+        internal override void ZoomCamera( int x, int y )
         {
-            rbmrn = global::ElvaRo.RenderingDefinitions.ZoomBoxStyle.None;
+            m_eZoomBoxStyle = global::ElvaRo.RenderingDefinitions.ZoomBoxStyle.None;
 
             // A leftward drag draws nothing when right-to-left zooming is off.
             if( x < m_pnMouseDownCoord.X && m_zoomPanOptions.m_rightToLeftZoomAction == RightToLeftZoomAction3D.Off )
@@ -678,7 +678,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                     return;
             }
 
-            // In the two-axis modes the hit point and the start point rbmrr bound the box on the
+            // In the two-axis modes the hit point and the start point m_zoomPointIntersectStartW bound the box on the
             // plane's two axes. The remaining axis always spans the whole box, from one half
             // extent to the other.
             if( rbmxn == UserInteractiveDeviceButtonAction3D.ZoomXY )
@@ -700,10 +700,10 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                         if (pYHalf < rSP.Y) rSP.Y = pYHalf;
                     }
 
-                    if( rbmrr.X < rSP.X )
+                    if( m_zoomPointIntersectStartW.X < rSP.X )
                     {
-                        rbmro.X = rbmrr.X;
-                        rbmro.Y = rbmrr.Y;
+                        rbmro.X = m_zoomPointIntersectStartW.X;
+                        rbmro.Y = m_zoomPointIntersectStartW.Y;
                         rbmrp.X = rSP.X;
                         rbmrp.Y = rSP.Y;
                     }
@@ -711,8 +711,8 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                     {
                         rbmro.X = rSP.X;
                         rbmro.Y = rSP.Y;
-                        rbmrp.X = rbmrr.X;
-                        rbmrp.Y = rbmrr.Y;
+                        rbmrp.X = m_zoomPointIntersectStartW.X;
+                        rbmrp.Y = m_zoomPointIntersectStartW.Y;
                     }
                 }
                 else
@@ -737,10 +737,10 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                     rbmro.Y = pYHalf;
                     rbmrp.Y = -pYHalf;
 
-                    if( rbmrr.X < rSP.X )
+                    if( m_zoomPointIntersectStartW.X < rSP.X )
                     {
-                        rbmro.X = rbmrr.X;
-                        rbmro.Z = rbmrr.Z;
+                        rbmro.X = m_zoomPointIntersectStartW.X;
+                        rbmro.Z = m_zoomPointIntersectStartW.Z;
                         rbmrp.X = rSP.X;
                         rbmrp.Z = rSP.Z;
                     }
@@ -748,8 +748,8 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                     {
                         rbmro.X = rSP.X;
                         rbmro.Z = rSP.Z;
-                        rbmrp.X = rbmrr.X;
-                        rbmrp.Z = rbmrr.Z;
+                        rbmrp.X = m_zoomPointIntersectStartW.X;
+                        rbmrp.Z = m_zoomPointIntersectStartW.Z;
                     }
                 }
                 else
@@ -774,17 +774,17 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                     rbmro.X = -pXHalf;
                     rbmrp.X = pXHalf;
 
-                    if( rbmrr.Y < rSP.Y )
+                    if( m_zoomPointIntersectStartW.Y < rSP.Y )
                     {
                         rbmro.Y = rSP.Y;
                         rbmro.Z = rSP.Z;
-                        rbmrp.Y = rbmrr.Y;
-                        rbmrp.Z = rbmrr.Z;
+                        rbmrp.Y = m_zoomPointIntersectStartW.Y;
+                        rbmrp.Z = m_zoomPointIntersectStartW.Z;
                     }
                     else
                     {
-                        rbmro.Y = rbmrr.Y;
-                        rbmro.Z = rbmrr.Z;
+                        rbmro.Y = m_zoomPointIntersectStartW.Y;
+                        rbmro.Z = m_zoomPointIntersectStartW.Z;
                         rbmrp.Y = rSP.Y;
                         rbmrp.Z = rSP.Z;
                     }
@@ -794,14 +794,14 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             }
             else if( rbmxn == UserInteractiveDeviceButtonAction3D.ZoomX )
             {
-                // Single-axis zooms use the plane named by rbmrs. If rbmrs names no plane
+                // Single-axis zooms use the plane named by m_zoomPlaneForSingleAxis. If m_zoomPlaneForSingleAxis names no plane
                 // containing this axis, or the ray misses that plane, nothing is drawn. pZP
                 // follows the plane that was used.
                 Vector3 rSP;
 
-                if( rbmrs == UserInteractiveDeviceButtonAction3D.ZoomXZ && IntersectXZPlane( ref rbmot, out rSP ) )
+                if( m_zoomPlaneForSingleAxis == UserInteractiveDeviceButtonAction3D.ZoomXZ && IntersectXZPlane( ref rbmot, out rSP ) )
                     pZP = ElvaRo.RenderingDefinitions.Plane3D.rbguj;
-                else if( rbmrs == UserInteractiveDeviceButtonAction3D.ZoomXY && IntersectXYPlane( ref rbmot, out rSP ) )
+                else if( m_zoomPlaneForSingleAxis == UserInteractiveDeviceButtonAction3D.ZoomXY && IntersectXYPlane( ref rbmot, out rSP ) )
                     pZP = ElvaRo.RenderingDefinitions.Plane3D.rbgui;
                 else
                     return;
@@ -812,15 +812,15 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                     if (pXHalf < rSP.X) rSP.X = pXHalf;
                 }
 
-                if( rbmrr.X < rSP.X )
+                if( m_zoomPointIntersectStartW.X < rSP.X )
                 {
-                    rbmro.X = rbmrr.X;
+                    rbmro.X = m_zoomPointIntersectStartW.X;
                     rbmrp.X = rSP.X;
                 }
                 else
                 {
                     rbmro.X = rSP.X;
-                    rbmrp.X = rbmrr.X;
+                    rbmrp.X = m_zoomPointIntersectStartW.X;
                 }
 
                 // The other two axes span the whole box.
@@ -833,9 +833,9 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             {
                 Vector3 rSP;
 
-                if( rbmrs == UserInteractiveDeviceButtonAction3D.ZoomXY && IntersectXYPlane( ref rbmot, out rSP ) )
+                if( m_zoomPlaneForSingleAxis == UserInteractiveDeviceButtonAction3D.ZoomXY && IntersectXYPlane( ref rbmot, out rSP ) )
                     pZP = ElvaRo.RenderingDefinitions.Plane3D.rbgui;
-                else if( rbmrs == UserInteractiveDeviceButtonAction3D.ZoomYZ && IntersectYZPlane( ref rbmot, out rSP ) )
+                else if( m_zoomPlaneForSingleAxis == UserInteractiveDeviceButtonAction3D.ZoomYZ && IntersectYZPlane( ref rbmot, out rSP ) )
                     pZP = ElvaRo.RenderingDefinitions.Plane3D.rbguk;
                 else
                     return;
@@ -846,15 +846,15 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                     if (pYHalf < rSP.Y) rSP.Y = pYHalf;
                 }
 
-                if( rbmrr.Y < rSP.Y )
+                if( m_zoomPointIntersectStartW.Y < rSP.Y )
                 {
-                    rbmro.Y = rbmrr.Y;
+                    rbmro.Y = m_zoomPointIntersectStartW.Y;
                     rbmrp.Y = rSP.Y;
                 }
                 else
                 {
                     rbmro.Y = rSP.Y;
-                    rbmrp.Y = rbmrr.Y;
+                    rbmrp.Y = m_zoomPointIntersectStartW.Y;
                 }
 
                 rbmro.X = -pXHalf;
@@ -866,9 +866,9 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             {
                 Vector3 rSP;
 
-                if( rbmrs == UserInteractiveDeviceButtonAction3D.ZoomXZ && IntersectXZPlane( ref rbmot, out rSP ) )
+                if( m_zoomPlaneForSingleAxis == UserInteractiveDeviceButtonAction3D.ZoomXZ && IntersectXZPlane( ref rbmot, out rSP ) )
                     pZP = ElvaRo.RenderingDefinitions.Plane3D.rbguj;
-                else if( rbmrs == UserInteractiveDeviceButtonAction3D.ZoomYZ && IntersectYZPlane( ref rbmot, out rSP ) )
+                else if( m_zoomPlaneForSingleAxis == UserInteractiveDeviceButtonAction3D.ZoomYZ && IntersectYZPlane( ref rbmot, out rSP ) )
                     pZP = ElvaRo.RenderingDefinitions.Plane3D.rbguk;
                 else
                     return;
@@ -879,15 +879,15 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                     if (pZHalf < rSP.Z) rSP.Z = pZHalf;
                 }
 
-                if( rbmrr.Z < rSP.Z )
+                if( m_zoomPointIntersectStartW.Z < rSP.Z )
                 {
-                    rbmro.Z = rbmrr.Z;
+                    rbmro.Z = m_zoomPointIntersectStartW.Z;
                     rbmrp.Z = rSP.Z;
                 }
                 else
                 {
                     rbmro.Z = rSP.Z;
-                    rbmrp.Z = rbmrr.Z;
+                    rbmrp.Z = m_zoomPointIntersectStartW.Z;
                 }
 
                 rbmro.X = -pXHalf;
@@ -898,13 +898,13 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             // A leftward drag counts as zoom out only when the option is ZoomOut. Every other drag
             // is drawn as zoom in, with the zoom-in edge line style.
             if (x < m_pnMouseDownCoord.X && m_zoomPanOptions.m_rightToLeftZoomAction == RightToLeftZoomAction3D.ZoomOut)
-                rbmrn = ElvaRo.RenderingDefinitions.ZoomBoxStyle.Out;
+                m_eZoomBoxStyle = ElvaRo.RenderingDefinitions.ZoomBoxStyle.Out;
             else
-                rbmrn = ElvaRo.RenderingDefinitions.ZoomBoxStyle.In;
+                m_eZoomBoxStyle = ElvaRo.RenderingDefinitions.ZoomBoxStyle.In;
             // DRAW THE RECTANGLE
-            if ( rbmrn == ElvaRo.RenderingDefinitions.ZoomBoxStyle.In )
+            if ( m_eZoomBoxStyle == ElvaRo.RenderingDefinitions.ZoomBoxStyle.In )
             {
-                m_Chart.m_rd.Create3DBoxTube(ref rbmrl, ref rbmrm, rbmrn,
+                m_Chart.m_rd.Create3DBoxTube(ref m_ddZoomBox, ref m_ddZoomBoxEdge, m_eZoomBoxStyle,
                                  m_zoomPanOptions.m_bDrawFrontCrossWhenZoomingOut,
                                  rbmro, rbmrp,
                                  (m_zoomPanOptions.rbnac.rbhbh()), (ElvaRo.RenderingDefinitions.LinePattern)m_zoomPanOptions.m_lineStyleEdgeZoomIn.m_enumPattern, m_zoomPanOptions.m_lineStyleEdgeZoomIn.m_iPatternScale,
@@ -913,7 +913,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             }
             else
             {
-                m_Chart.m_rd.Create3DBoxTube( ref rbmrl, ref rbmrm, rbmrn,
+                m_Chart.m_rd.Create3DBoxTube( ref m_ddZoomBox, ref m_ddZoomBoxEdge, m_eZoomBoxStyle,
                                  m_zoomPanOptions.m_bDrawFrontCrossWhenZoomingOut,
                                  rbmro, rbmrp,
                                  (m_zoomPanOptions.rbnac.rbhbh()), (ElvaRo.RenderingDefinitions.LinePattern)m_zoomPanOptions.m_lineStyleEdgeZoomOut.m_enumPattern, m_zoomPanOptions.m_lineStyleEdgeZoomOut.m_iPatternScale,
@@ -924,15 +924,15 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 
         /// <summary>
         /// Intersects the ray with whichever XY face of the box the view looks at. The face at z =
-        /// -depth/2 is tried first. If the angle between the reversed rbmrq direction and its
+        /// -depth/2 is tried first. If the angle between the reversed m_rayMouseDown direction and its
         /// normal exceeds 90 degrees, compared in radians, the face at +depth/2 is used instead,
-        /// and exactly 90 keeps the first face. The face is chosen from rbmrq, while the hit test
+        /// and exactly 90 keeps the first face. The face is chosen from m_rayMouseDown, while the hit test
         /// uses the ray argument. Returns false when the ray does not meet the plane.
         /// </summary>
         bool IntersectXYPlane( ref Ray ray, out Vector3 intersection )
         {
             Plane zp = new Plane( new Vector3( 0, 0, (float)( -m_dimensions.m_dDepth / 2.0 ) ), new Vector3( 0, 0, -1 ) );
-            double pfResult = tawei.rbiel( -rbmrq.Direction, zp.Normal );
+            double pfResult = tawei.rbiel( -m_rayMouseDown.Direction, zp.Normal );
 
             if( ( 90.0 * Math.PI / 180.0 ) < pfResult )
                 zp = new Plane( new Vector3( 0, 0, (float)( m_dimensions.m_dDepth / 2.0 ) ), new Vector3( 0, 0, 1 ) );
@@ -945,7 +945,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
         bool IntersectXZPlane( ref Ray ray, out Vector3 intersection )
         {
             Plane zp = new Plane( new Vector3( 0, (float)( m_dimensions.m_dHeight / 2.0 ), 0 ), new Vector3( 0, 1, 0 ) );
-            double pfResult = tawei.rbiel( -rbmrq.Direction, zp.Normal );
+            double pfResult = tawei.rbiel( -m_rayMouseDown.Direction, zp.Normal );
 
             if( ( 90.0 * Math.PI / 180.0 ) < pfResult )
                 zp = new Plane( new Vector3( 0, (float)( -m_dimensions.m_dHeight / 2.0 ), 0 ), new Vector3( 0, -1, 0 ) );
@@ -957,7 +957,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             // For a plane with an X normal only the point's X coordinate matters, so its Z value
             // has no effect.
             Plane zp = new Plane( new Vector3( (float)( -m_dimensions.m_dWidth / 2.0 ), 0, (float)( -m_dimensions.m_dDepth / 2.0 ) ), new Vector3( -1, 0, 0 ) );
-            double pfResult = tawei.rbiel( -rbmrq.Direction, zp.Normal );
+            double pfResult = tawei.rbiel( -m_rayMouseDown.Direction, zp.Normal );
 
             if( ( 90.0 * Math.PI / 180.0 ) < pfResult )
                 zp = new Plane( new Vector3( (float)( m_dimensions.m_dWidth / 2.0 ), 0, (float)( -m_dimensions.m_dDepth / 2.0 ) ), new Vector3( 1, 0, 0 ) );

@@ -37,7 +37,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                 if (axis != null && axis.m_title != null && axis.m_title.m_fill != null)
                 {
                     if (axis.m_title.m_fill.m_bitmapFill != null)
-                        axis.m_title.m_fill.m_bitmapFill.rbhtj();
+                        axis.m_title.m_fill.m_bitmapFill.DisposeTexture();
 
                     // rbivg runs even when a fill has no bitmap fill. Annotation fills are handled
                     // the same way.
@@ -53,7 +53,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                     if (annotation.m_fill != null)
                     {
                         if (annotation.m_fill.m_bitmapFill != null)
-                            annotation.m_fill.m_bitmapFill.rbhtj();
+                            annotation.m_fill.m_bitmapFill.DisposeTexture();
 
                         annotation.m_fill.rbivg();
                     }
@@ -95,7 +95,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             }
 
             // The mesh models are touched only when tawak.rbhtb returns true for rbemg.
-            if (tawak.rbhtb(m_Chart, false) && m_listMeshModels != null)
+            if (ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false) && m_listMeshModels != null)
             {
                 foreach (MeshModel mesh in m_listMeshModels)
                 {
@@ -160,9 +160,9 @@ namespace ElvaRo.WPF.Charting.Views.View3D
         /// On resize the base handles the new size first. The rebuild steps that follow run in a
         /// fixed order.
         /// </summary>
-        internal override void rblhq(int width, int height)
+        internal override void SetViewSize(int width, int height)
         {
-            base.rblhq(width, height);
+            base.SetViewSize(width, height);
 
             rblpu();
             rbjki(false);
@@ -261,7 +261,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
         /// </summary>
         internal tawdq CalculateLegendBoxLayout(float percent, global::ElvaRo.WPF.Charting.LightningChart.MeasureTextHandler context)
         {
-            LightningChart chart = rbiko as LightningChart;
+            LightningChart chart = m_Parent as LightningChart;
 
             if (chart == null)
             {
@@ -338,7 +338,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             {
                 // Surface series that are hidden from the legend, or that have a null rbmov, add
                 // nothing to the scale layout.
-                if (!surfaceSeries.m_bShowInLegendBox || surfaceSeries.rbmov == null)
+                if (!surfaceSeries.m_bShowInLegendBox || surfaceSeries.m_axisY == null)
                 {
                     continue;
                 }
@@ -352,9 +352,9 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                 {
                     title = surfaceSeries3D.m_title;
                     palette = surfaceSeries3D.m_palette;
-                    if (surfaceSeries3D.rbmov.m_units != null)
+                    if (surfaceSeries3D.m_axisY.m_units != null)
                     {
-                        suffix = surfaceSeries3D.rbmov.m_units.m_strTitleText;
+                        suffix = surfaceSeries3D.m_axisY.m_units.m_strTitleText;
                     }
                 }
 
@@ -699,7 +699,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             // This runs even when no 3D series exists, using the defaults set in the layout
             // constructor.
             taweo.rblmb(
-                rbiko as LightningChart,
+                m_Parent as LightningChart,
                 legendBox,
                 legendBoxLayoutInfo.rbkwu,
                 legendBoxLayoutInfo.rbkwv,

@@ -62,7 +62,7 @@ Vector3 _mouseDownPointWorld = new Vector3();
 
         internal DataCursor3D m_dataCursor;
 
-        internal override void rbrjo()
+        internal override void CreateDataCursor()
         {
             m_dataCursor = new Charting.DataCursor.DataCursor3D(this);
         }
@@ -92,7 +92,7 @@ Vector3 _mouseDownPointWorld = new Vector3();
         private void NotifyDataCursorDisposing(bool disposing)
         {
             if( m_dataCursor != null ) {
-                m_dataCursor.rbrmx(disposing);
+                m_dataCursor.UpdateVisibility(disposing);
             }
         }
 
@@ -181,7 +181,7 @@ Vector3 _mouseDownPointWorld = new Vector3();
             this.CreateZoomPanOptions();
             this.CreateFrameBox();
             // The data cursor is created last, once axes, walls and options exist.
-            this.rbrjo();
+            this.CreateDataCursor();
         }
 
         /// <summary>
@@ -276,7 +276,7 @@ Vector3 _mouseDownPointWorld = new Vector3();
         private void CreateXAxisPrimary()
         {
             if( m_XAxisPrimary3D != null ) {
-                m_XAxisPrimary3D.rbiko = this;
+                m_XAxisPrimary3D.m_Parent = this;
                 return;
             }
 
@@ -299,7 +299,7 @@ Vector3 _mouseDownPointWorld = new Vector3();
 		/// </summary>
 		internal override void rbriy(ChartNode node)
 		{
-			if( node.rbiko == null ) {
+			if( node.m_Parent == null ) {
 				return;
 			}
 
@@ -351,7 +351,7 @@ Vector3 _mouseDownPointWorld = new Vector3();
         private void CreateXAxisSecondary()
         {
             if( m_XAxisSecondary3D != null ) {
-                m_XAxisSecondary3D.rbiko = this;
+                m_XAxisSecondary3D.m_Parent = this;
                 return;
             }
 
@@ -368,7 +368,7 @@ Vector3 _mouseDownPointWorld = new Vector3();
         private void CreateYAxisPrimary()
         {
             if( m_YAxisPrimary3D != null ) {
-                m_YAxisPrimary3D.rbiko = this;
+                m_YAxisPrimary3D.m_Parent = this;
                 return;
             }
 
@@ -385,7 +385,7 @@ Vector3 _mouseDownPointWorld = new Vector3();
         private void CreateYAxisSecondary()
         {
             if( m_YAxisSecondary3D != null ) {
-                m_YAxisSecondary3D.rbiko = this;
+                m_YAxisSecondary3D.m_Parent = this;
                 return;
             }
 
@@ -402,7 +402,7 @@ Vector3 _mouseDownPointWorld = new Vector3();
         private void CreateZAxisPrimary()
         {
             if( m_ZAxisPrimary3D != null ) {
-                m_ZAxisPrimary3D.rbiko = this;
+                m_ZAxisPrimary3D.m_Parent = this;
                 return;
             }
 
@@ -421,7 +421,7 @@ Vector3 _mouseDownPointWorld = new Vector3();
         private void CreateZAxisSecondary()
         {
             if( m_ZAxisSecondary3D != null ) {
-                m_ZAxisSecondary3D.rbiko = this;
+                m_ZAxisSecondary3D.m_Parent = this;
                 return;
             }
 
@@ -438,7 +438,7 @@ Vector3 _mouseDownPointWorld = new Vector3();
         private void CreateBarViewOptions()
         {
             if( m_barViewOptions != null ) {
-                m_barViewOptions.rbiko = this;
+                m_barViewOptions.m_Parent = this;
                 return;
             }
 
@@ -448,7 +448,7 @@ Vector3 _mouseDownPointWorld = new Vector3();
         private void CreateOrientationArrowsOptions()
         {
             if( m_orientationArrowsOptions != null ) {
-                m_orientationArrowsOptions.rbiko = this;
+                m_orientationArrowsOptions.m_Parent = this;
                 return;
             }
 
@@ -458,7 +458,7 @@ Vector3 _mouseDownPointWorld = new Vector3();
         private void CreateWallBottom()
         {
             if( m_wallBottom != null ) {
-                m_wallBottom.rbiko = this;
+                m_wallBottom.m_Parent = this;
                 return;
             }
 
@@ -471,7 +471,7 @@ Vector3 _mouseDownPointWorld = new Vector3();
         private void CreateWallTop()
         {
             if( m_wallTop != null ) {
-                m_wallTop.rbiko = this;
+                m_wallTop.m_Parent = this;
                 return;
             }
 
@@ -484,7 +484,7 @@ Vector3 _mouseDownPointWorld = new Vector3();
         private void CreateWallLeft()
         {
             if( m_wallLeft != null ) {
-                m_wallLeft.rbiko = this;
+                m_wallLeft.m_Parent = this;
                 return;
             }
 
@@ -497,7 +497,7 @@ Vector3 _mouseDownPointWorld = new Vector3();
         private void CreateWallRight()
         {
             if( m_wallRight != null ) {
-                m_wallRight.rbiko = this;
+                m_wallRight.m_Parent = this;
                 return;
             }
 
@@ -510,7 +510,7 @@ Vector3 _mouseDownPointWorld = new Vector3();
         private void CreateWallBack()
         {
             if( m_wallBack != null ) {
-                m_wallBack.rbiko = this;
+                m_wallBack.m_Parent = this;
                 return;
             }
 
@@ -529,7 +529,7 @@ Vector3 _mouseDownPointWorld = new Vector3();
         private void CreateWallFront()
         {
             if( m_wallFront != null ) {
-                m_wallFront.rbiko = this;
+                m_wallFront.m_Parent = this;
                 return;
             }
 
@@ -551,7 +551,7 @@ Vector3 _mouseDownPointWorld = new Vector3();
         private void CreateLegendBox()
         {
             if( m_legendBox3D != null ) {
-                m_legendBox3D.rbiko = this;
+                m_legendBox3D.m_Parent = this;
                 return;
             }
 
@@ -564,7 +564,7 @@ Vector3 _mouseDownPointWorld = new Vector3();
         private void CreateZoomPanOptions()
         {
             if( m_zoomPanOptions != null ) {
-                m_zoomPanOptions.rbiko = this;
+                m_zoomPanOptions.m_Parent = this;
                 return;
             }
 

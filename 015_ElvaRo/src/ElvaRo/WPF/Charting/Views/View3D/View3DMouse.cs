@@ -254,13 +254,13 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             bool bToolTipOn = !m_bUserInteractiveDeviceIsOverGraph;
             bool bStatesIdle = true;
             bool bHandled = false;
-            DeviceButtonActionMode3D deviceButtonActionModeOrigin = rbmrn;
-            // A drag action left over from button down or move (rbmrn) takes priority on release.
+            DeviceButtonActionMode3D deviceButtonActionModeOrigin = m_eZoomBoxStyle;
+            // A drag action left over from button down or move (m_eZoomBoxStyle) takes priority on release.
             // It is applied, then cleared, and none of the object hit testing below runs for this
             // release.
-            if (rbmrn != DeviceButtonActionMode3D.None)
+            if (m_eZoomBoxStyle != DeviceButtonActionMode3D.None)
             {
-                switch (rbmrn)
+                switch (m_eZoomBoxStyle)
                 {
                     case DeviceButtonActionMode3D.ZoomToSelectedArea:
                         {
@@ -269,16 +269,16 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                             // the same whichever way the user dragged. Each end is converted from
                             // graph-linear position to axis values using the matching frame
                             // dimension.
-                            rbmsa.X = m_XAxisPrimary3D.HandleGetScaledPositionFromGraphLinearPosition((float)Math.Min(rbmro.X, rbmrp.X), m_dimensions.m_dWidth);
-                            rbmsa.Y = m_YAxisPrimary3D.HandleGetScaledPositionFromGraphLinearPosition((float)Math.Min(rbmro.Y, rbmrp.Y), m_dimensions.m_dHeight);
-                            rbmsa.Z = m_ZAxisPrimary3D.HandleGetScaledPositionFromGraphLinearPosition((float)Math.Min(rbmro.Z, rbmrp.Z), m_dimensions.m_dDepth);
-                            rbmsb.X = m_XAxisPrimary3D.HandleGetScaledPositionFromGraphLinearPosition((float)Math.Max(rbmro.X, rbmrp.X), m_dimensions.m_dWidth);
-                            rbmsb.Y = m_YAxisPrimary3D.HandleGetScaledPositionFromGraphLinearPosition((float)Math.Max(rbmro.Y, rbmrp.Y), m_dimensions.m_dHeight);
-                            rbmsb.Z = m_ZAxisPrimary3D.HandleGetScaledPositionFromGraphLinearPosition((float)Math.Max(rbmro.Z, rbmrp.Z), m_dimensions.m_dDepth);
+                            m_valueZoomStart.X = m_XAxisPrimary3D.HandleGetScaledPositionFromGraphLinearPosition((float)Math.Min(rbmro.X, rbmrp.X), m_dimensions.m_dWidth);
+                            m_valueZoomStart.Y = m_YAxisPrimary3D.HandleGetScaledPositionFromGraphLinearPosition((float)Math.Min(rbmro.Y, rbmrp.Y), m_dimensions.m_dHeight);
+                            m_valueZoomStart.Z = m_ZAxisPrimary3D.HandleGetScaledPositionFromGraphLinearPosition((float)Math.Min(rbmro.Z, rbmrp.Z), m_dimensions.m_dDepth);
+                            m_valueZoomEnd.X = m_XAxisPrimary3D.HandleGetScaledPositionFromGraphLinearPosition((float)Math.Max(rbmro.X, rbmrp.X), m_dimensions.m_dWidth);
+                            m_valueZoomEnd.Y = m_YAxisPrimary3D.HandleGetScaledPositionFromGraphLinearPosition((float)Math.Max(rbmro.Y, rbmrp.Y), m_dimensions.m_dHeight);
+                            m_valueZoomEnd.Z = m_ZAxisPrimary3D.HandleGetScaledPositionFromGraphLinearPosition((float)Math.Max(rbmro.Z, rbmrp.Z), m_dimensions.m_dDepth);
 
-                            m_XAxisPrimary3D.SetRange(rbmsa.X, rbmsb.X);
-                            m_YAxisPrimary3D.SetRange(rbmsa.Y, rbmsb.Y);
-                            m_ZAxisPrimary3D.SetRange(rbmsa.Z, rbmsb.Z);
+                            m_XAxisPrimary3D.SetRange(m_valueZoomStart.X, m_valueZoomEnd.X);
+                            m_YAxisPrimary3D.SetRange(m_valueZoomStart.Y, m_valueZoomEnd.Y);
+                            m_ZAxisPrimary3D.SetRange(m_valueZoomStart.Z, m_valueZoomEnd.Z);
 
                             // Secondary axes get the same box, converted through their own scales,
                             // so their values stay aligned with the primary axes.
@@ -343,10 +343,10 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                         }
                         break;
                 }
-                rbmrn = DeviceButtonActionMode3D.None;
-                // rbmrn has just been set to None, so this returns true whenever a mode other than
+                m_eZoomBoxStyle = DeviceButtonActionMode3D.None;
+                // m_eZoomBoxStyle has just been set to None, so this returns true whenever a mode other than
                 // None was active.
-                return deviceButtonActionModeOrigin != rbmrn;
+                return deviceButtonActionModeOrigin != m_eZoomBoxStyle;
             }
 
             #region Title.
@@ -520,10 +520,10 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 
             #endregion
 
-            // Even when nothing handled the release, a change of rbmrn still counts as handled.
+            // Even when nothing handled the release, a change of m_eZoomBoxStyle still counts as handled.
             if (!bHandled)
             {
-                return deviceButtonActionModeOrigin != rbmrn;
+                return deviceButtonActionModeOrigin != m_eZoomBoxStyle;
             }
 
             return true;
@@ -633,7 +633,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             base.DeviceButtonDown(eventArguments, eventType, chart);
 
             // The ray at the press position is kept for later drag handling.
-            rbmrq = CreatePickRay(new Vector2(m_pnMouseDownCoord.X, m_pnMouseDownCoord.Y));
+            m_rayMouseDown = CreatePickRay(new Vector2(m_pnMouseDownCoord.X, m_pnMouseDownCoord.Y));
             bool bToolTipOn = !m_bUserInteractiveDeviceIsOverGraph;
             Double2 pntPointer = m_Chart.m_pntMouseCoord;
             int wx = (int)pntPointer.X;
@@ -753,7 +753,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             #region Series, etc.
 
             // This ray uses the chart's mouse coordinate. That can differ from the press
-            // coordinate used for rbmrq above.
+            // coordinate used for m_rayMouseDown above.
             Ray ray = GetRayFromScreenCoord(Coord.ToVector2(pntMouseDown));
             m_rayPointer = ray;
             UserInteractiveObject uioNearest = HandleGetNearestUserInteractiveObject(eventArguments, ray) as UserInteractiveObject;

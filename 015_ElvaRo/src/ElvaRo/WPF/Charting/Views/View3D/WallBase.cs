@@ -1916,7 +1916,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 			this.m_colorWallGridDim1UI = color;
 			this.m_colorWallGridDim1 = this.m_colorWallGridDim1UI.ToColorRD();
 			this.m_bRebuildMeshNeeded = true;
-			OnRelayInvalidate( this, this, 0, "" );
+			OnPropertyChanged( this, this, 0, "" );
 		}
 		/// <summary>
 		/// Added method for external access
@@ -1926,7 +1926,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 			this.m_colorWallGridDim2UI = color;
 			this.m_colorWallGridDim2 = this.m_colorWallGridDim2UI.ToColorRD();
 			this.m_bRebuildMeshNeeded = true;
-			OnRelayInvalidate( this, this, 0, "" );
+			OnPropertyChanged( this, this, 0, "" );
 		}
 		#endregion
 
@@ -1945,7 +1945,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 			set
 			{
 				this.m_bVisible = value;
-				OnRelayInvalidate( this, this, 0, "" );
+				OnPropertyChanged( this, this, 0, "" );
 			}
 		}
 
@@ -1962,7 +1962,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 			set
 			{
 				this.m_bAutoHide = value;
-				OnRelayInvalidate( this, this, 0, "" );
+				OnPropertyChanged( this, this, 0, "" );
 			}
 		}
 
@@ -1985,7 +1985,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 				}
 				m_bRebuildMeshNeeded = true;
 				m_dThickness = value;
-				OnRelayInvalidate( this, this, 0, "" );
+				OnPropertyChanged( this, this, 0, "" );
 
 			}
 		}
@@ -2004,7 +2004,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 			{
 				m_bRebuildMeshNeeded = true;
 				m_bFullTransparent = value;
-				OnRelayInvalidate( this, this, 0, "" );
+				OnPropertyChanged( this, this, 0, "" );
 
 			}
 		}
@@ -2022,7 +2022,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 			set
 			{
 				this.SetMaterial( value );
-				OnRelayInvalidate( this, this, 0, "" );
+				OnPropertyChanged( this, this, 0, "" );
 			}
 		}
 		#endregion

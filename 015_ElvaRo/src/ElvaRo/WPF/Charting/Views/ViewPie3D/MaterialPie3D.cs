@@ -128,7 +128,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPie3D
             {
                 SetAmbientColorI(ColorTools.ToColorRD(value));
                 // ViewReset is raised so the view rebuilds with the new material.
-                PropertyChanged(this, this, (uint)GlobalFlags.ViewReset, "");
+                OnPropertyChanged(this, this, (uint)GlobalFlags.ViewReset, "");
             }
         }
 
@@ -146,7 +146,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPie3D
             set
             {
                 SetEmissiveColorI(ColorTools.ToColorRD(value));
-                PropertyChanged(this, this, (uint)GlobalFlags.ViewReset, "");
+                OnPropertyChanged(this, this, (uint)GlobalFlags.ViewReset, "");
             }
         }
 
@@ -164,7 +164,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPie3D
             set
             {
                 SetSpecularColorI(ColorTools.ToColorRD(value));
-                PropertyChanged(this, this, (uint)GlobalFlags.ViewReset, "");
+                OnPropertyChanged(this, this, (uint)GlobalFlags.ViewReset, "");
             }
         }
 
@@ -185,7 +185,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPie3D
                 // Mirror update must accompany the field write, or the renderer keeps the old
                 // power.
                 m_materialRD.m_specularPower = (float)m_power;
-                PropertyChanged(this, this, (uint)GlobalFlags.ViewReset, "");
+                OnPropertyChanged(this, this, (uint)GlobalFlags.ViewReset, "");
             }
         }
 

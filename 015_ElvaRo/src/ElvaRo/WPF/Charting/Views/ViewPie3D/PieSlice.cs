@@ -506,7 +506,7 @@ public class PieSlice : HighlightingItemBase, ILegendBoxObjectContainer
         set
         {
             SetTitleI(value);
-            PropertyChanged(this, this, (uint)GlobalFlags.DataReset, "");
+            OnPropertyChanged(this, this, (uint)GlobalFlags.DataReset, "");
         }
     }
 
@@ -524,7 +524,7 @@ public class PieSlice : HighlightingItemBase, ILegendBoxObjectContainer
         set
         {
             m_titleAlign = value;
-            PropertyChanged(this, this, (uint)GlobalFlags.DataReset, "");
+            OnPropertyChanged(this, this, (uint)GlobalFlags.DataReset, "");
         }
     }
 
@@ -542,7 +542,7 @@ public class PieSlice : HighlightingItemBase, ILegendBoxObjectContainer
         set
         {
             ChartTools.SetColorAndUpdateColorRD(ref m_colorPieUI, value, ref m_color);
-            PropertyChanged(this, this, (uint)GlobalFlags.DataReset, "");
+            OnPropertyChanged(this, this, (uint)GlobalFlags.DataReset, "");
         }
     }
 
@@ -560,7 +560,7 @@ public class PieSlice : HighlightingItemBase, ILegendBoxObjectContainer
         set
         {
             SetValue(value);
-            PropertyChanged(this, this, (uint)GlobalFlags.DataReset, "");
+            OnPropertyChanged(this, this, (uint)GlobalFlags.DataReset, "");
         }
     }
 
@@ -578,7 +578,7 @@ public class PieSlice : HighlightingItemBase, ILegendBoxObjectContainer
         set
         {
             m_bExplode = value;
-            PropertyChanged(this, this, (uint)GlobalFlags.DataReset, "");
+            OnPropertyChanged(this, this, (uint)GlobalFlags.DataReset, "");
         }
     }
 
@@ -600,7 +600,7 @@ public class PieSlice : HighlightingItemBase, ILegendBoxObjectContainer
         {
             // Set value.
             this.m_bBlinkOnMouseOver = value;
-            PropertyChanged(this, this, (uint)GlobalFlags.ViewUpdate, "");
+            OnPropertyChanged(this, this, (uint)GlobalFlags.ViewUpdate, "");
         }
     }
 
@@ -620,7 +620,7 @@ public class PieSlice : HighlightingItemBase, ILegendBoxObjectContainer
 		{
 			m_bShowInLegendBox = value;
 			// Only the legend box needs updating; the slice mesh is unaffected.
-			PropertyChanged(this, this, (uint)GlobalFlags.LegendBoxUpdate, "");
+			OnPropertyChanged(this, this, (uint)GlobalFlags.LegendBoxUpdate, "");
 		}
     }
 }

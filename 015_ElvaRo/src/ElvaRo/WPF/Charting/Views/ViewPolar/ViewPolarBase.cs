@@ -18,6 +18,7 @@ using ElvaRo.WPF.Charting.SeriesRound;
 
 namespace ElvaRo.WPF.Charting.Views.ViewPolar
 {
+    using PointFloat = ElvaRo.RenderingDefinitions.PointFloat;
     [Serializable()]
     [Description("Polar chart view's base class.")]
     public abstract class ViewPolarBase : ViewRoundBase
@@ -181,7 +182,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
             if (eventGenerator is AxisRoundBase && ((dwMsgCode & (uint)ChartMessageCode.Axis_PlacedChanged) == (uint)ChartMessageCode.Axis_PlacedChanged))
                 if (m_listSectors != null)
                     foreach (Sector s in m_listSectors)
-                        if (s.rbkqg == eventGenerator)
+                        if (s.m_axisPolar == eventGenerator)
                             s.rbivg();
             if (((dwMsgCode & (uint)ChartMessageCode.Axis_AmpTicksChanged) == (uint)ChartMessageCode.Axis_AmpTicksChanged) ||
                 ((dwMsgCode & (uint)ChartMessageCode.Axis_AmpRangeWillChange) == (uint)ChartMessageCode.Axis_AmpRangeWillChange))
@@ -463,11 +464,11 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
         {
             List<RoundItemBase> list = new List<RoundItemBase>();
             foreach (RoundItemBase series in m_listPolarLineSeries)
-                if (series.rbkqg == (object)_axPolar) list.Add(series);
+                if (series.m_axis == (object)_axPolar) list.Add(series);
             foreach (RoundItemBase rbSerie in m_listAreaSeriesPolar)
-                if (rbSerie.rbkqg == (object)_axPolar) list.Add(rbSerie);
+                if (rbSerie.m_axis == (object)_axPolar) list.Add(rbSerie);
             foreach (RoundItemBase rbSerie in m_listIntensityGridSeries)
-                if (rbSerie.rbkqg == (object)_axPolar) list.Add(rbSerie);
+                if (rbSerie.m_axis == (object)_axPolar) list.Add(rbSerie);
             return list;
         }
 
@@ -503,7 +504,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
                     for (int j = 0; j < numberOfPointsInSeries; ++j)
                     {
                         serie = series.Points[j];
-                        pf = series.rbkqg.ValueToCoord(serie, false);
+                        pf = series.m_axis.ValueToCoord(serie, false).ToRenderingType();
                         // A clipped point is skipped before it can set min and max, so only points
                         // inside the graph drive auto-fit.
                         if (series.ClipInsideGraph && pf.DistanceSquared(pfCenter) > dCoeffSquared) continue;
@@ -548,7 +549,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
 
             for (int i = 0; i < count; i++)
             {
-                pfCoordTemp = sbp.m_PreCalculatedPF[i].ToChartType();
+                pfCoordTemp = sbp.m_PreCalculatedPF[i];
                 // Points at or beyond rbmdt from the center are ignored when the series clips
                 // inside the graph. The compare uses squared values.
                 if (clip && pfCenter.DistanceSquared(pfCoordTemp) >= dCoeffSquared) continue;
@@ -576,7 +577,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
 
             // The loop runs to rbflq and not Points.Length. It reads the precomputed coordinates,
             // so both arrays must hold at least that many entries.
-            int count = sbp.rbflq;
+            int count = sbp.m_iPointCount;
             PointFloat pfCenter = rbmfa;
             bool clip = series.ClipInsideGraph;
             int iOut = -1;
@@ -584,7 +585,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
             double dCoeffSquared = Math.Pow(rbmdt, 2);
             for (int i = 0; i < count; i++)
             {
-                PointFloat pf = sbp.m_PreCalculatedPF[i].ToChartType();
+                PointFloat pf = sbp.m_PreCalculatedPF[i];
                 if (clip && pfCenter.DistanceSquared(pf) >= dCoeffSquared) continue;
                 dTemp = from.DistanceSquared(pf);
                 if (dTemp < dMin)

@@ -179,7 +179,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 			this.CreateZoomPanOptions();
 			if (this.m_Chart!=null)
 			{
-				this.mtwrs(this.m_Chart.mturc, this.m_Chart.mturb);
+				this.mtwrs(this.m_Chart.m_iClientSizeW, this.m_Chart.m_iClientSizeH);
 			}
 			else
 			{
@@ -241,7 +241,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 			}
 			this.m_fillGraph=new Fill((IChartNode)this);
 			ChartTools.mtufp(ref this.m_fillGraph.m_colorUI, DefaultColors.mtukk, ref this.m_fillGraph.m_color);
-			ChartTools.mtufp(ref this.m_fillGraph.m_colorGradientUI, DefaultColors.mtukl, ref this.m_fillGraph.mtuot);
+			ChartTools.mtufp(ref this.m_fillGraph.m_colorGradientUI, DefaultColors.mtukl, ref this.m_fillGraph.m_colorGradient);
 			this.m_fillGraph.m_enumGradientFillType=GradientFill.Radial;
 			this.m_fillGraph.SetCurrentValue(Fill.ColorProperty, this.m_fillGraph.m_colorUI);
 			this.m_fillGraph.SetCurrentValue(Fill.GradientColorProperty, this.m_fillGraph.m_colorGradientUI);
@@ -260,7 +260,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 			if (disposing)
 			{
 				this.FreeDrawData();
-				if (jjkrh.mttkf(this.m_Chart, false))
+				if (global::ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(this.m_Chart, false))
 				{
 					this.m_Chart.RenderingEngineChanged-=new LightningChart.RenderingEngineChangedHandler(this.OnRenderingEngineChanged);
 				}
@@ -405,17 +405,17 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 			// This is true only when moving from no chart to a chart. Only then are the size and
 			// zoom reset, so reparenting between charts keeps the current zoom.
 			bool firstAttach=(parent==null ? false : this.m_Chart==null);
-			if (jjkrh.mttkf(this.m_Chart, false))
+			if (global::ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(this.m_Chart, false))
 			{
 				this.m_Chart.RenderingEngineChanged-=new LightningChart.RenderingEngineChangedHandler(this.OnRenderingEngineChanged);
 			}
 			bool changed=base.SetNewParent(parent);
-			if (jjkrh.mttkf(this.m_Chart, false))
+			if (global::ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(this.m_Chart, false))
 			{
 				this.m_Chart.RenderingEngineChanged+=new LightningChart.RenderingEngineChangedHandler(this.OnRenderingEngineChanged);
 				if (firstAttach)
 				{
-					this.mtwrs(this.m_Chart.mturc, this.m_Chart.mturb);
+					this.mtwrs(this.m_Chart.m_iClientSizeW, this.m_Chart.m_iClientSizeH);
 					this.ResetZoom(true);
 				}
 			}
@@ -941,7 +941,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 					(sender as AxisRoundBase).FreeDrawData();
 					foreach (ElvaRo.WPF.Charting.Annotations.AnnotationRound annotationRound in this.GetAnnotations(false))
 					{
-						if (annotationRound.mtwmx!=sender && annotationRound.mtwmy!=sender)
+						if (annotationRound.m_axisPolar!=sender && annotationRound.mtwmy!=sender)
 						{
 							continue;
 						}
@@ -1514,7 +1514,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 				{
 					return true;
 				}
-				this.m_legendBox.muegv(eventArguments, eventType, jjkro.mttmw, false, !this.m_bUserInteractiveDeviceIsOverGraph, false);
+				this.m_legendBox.InteractiveDeviceStateChanged(eventArguments, eventType, jjkro.mttmw, false, !this.m_bUserInteractiveDeviceIsOverGraph, false);
 				if (this.m_legendBox.m_interactionState!=0)
 				{
 					this.mibMouseOn.Item=this.m_legendBox;
@@ -1523,7 +1523,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 			}
 			foreach (ElvaRo.WPF.Charting.Annotations.AnnotationRound annotationRound in this.GetAnnotations(true))
 			{
-				annotationRound.muegv(eventArguments, eventType, jjkro.mttmw, false, outsideGraph, false);
+				annotationRound.InteractiveDeviceStateChanged(eventArguments, eventType, jjkro.mttmw, false, outsideGraph, false);
 				if (annotationRound.m_interactionState!=0)
 				{
 					this.mibMouseOn.Item=annotationRound;
@@ -1560,7 +1560,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 						continue;
 					}
 					ElvaRo.WPF.Charting.Titles.TitleBase titleBase=this.mtyjg[i].mtsob as ElvaRo.WPF.Charting.Titles.TitleBase;
-					titleBase.muegv(eventArguments, eventType, jjkro.mttmw, false, outsideGraph, false);
+					titleBase.InteractiveDeviceStateChanged(eventArguments, eventType, jjkro.mttmw, false, outsideGraph, false);
 					if (titleBase.m_interactionState==0)
 					{
 						continue;
@@ -1579,7 +1579,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 						continue;
 					}
 					ElvaRo.WPF.Charting.Titles.TitleBase titleBase1=this.mtyjh[j].mtsoc as ElvaRo.WPF.Charting.Titles.TitleBase;
-					titleBase1.muegv(eventArguments, eventType, jjkro.mttmw, false, outsideGraph, false);
+					titleBase1.InteractiveDeviceStateChanged(eventArguments, eventType, jjkro.mttmw, false, outsideGraph, false);
 					if (titleBase1.m_interactionState==0)
 					{
 						continue;
@@ -1591,7 +1591,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 			IEnumerator<ElvaRo.WPF.Charting.EventMarkers.RoundEventMarkerBase> markers=this.GetEventMarkerEnumerator(true);
 			while (markers.MoveNext())
 			{
-				markers.Current.muegv(eventArguments, eventType, jjkro.mttmw, false, outsideGraph, false);
+				markers.Current.InteractiveDeviceStateChanged(eventArguments, eventType, jjkro.mttmw, false, outsideGraph, false);
 				if (markers.Current.m_interactionState==0)
 				{
 					continue;

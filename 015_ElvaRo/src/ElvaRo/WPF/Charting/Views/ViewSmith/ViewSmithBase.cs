@@ -446,7 +446,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewSmith
           this.m_listSmithLineSeries = new PointLineSeriesSmithList();
 
 
-        PropChanged(this, this, 0, "");
+        OnPropertyChanged(this, this, 0, "");
       }
     }
 
@@ -479,7 +479,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewSmith
 
         // Marker order affects drawing, so the draw order is rebuilt.
         this.SetDrawOrderDirty(false);
-        PropChanged(this, this, 0, "");
+        OnPropertyChanged(this, this, 0, "");
       }
     }
 
@@ -510,7 +510,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewSmith
         else
           this.m_listAnnotations = new AnnotationSmithList();
 
-        PropChanged(this, this, 0, "");
+        OnPropertyChanged(this, this, 0, "");
       }
     }
 
@@ -526,7 +526,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewSmith
       set
       {
         this.SetLegendBox(value);
-        PropChanged(this, this, 0, "");
+        OnPropertyChanged(this, this, 0, "");
       }
 
     }

@@ -1424,10 +1424,10 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                     for (int i = indexMin; i <= indexMax; i++)
                     {
                         locations[iter].X = series.m_axisX.ValueToPixelPosition(series.m_aStepValues[i, 0], false, (AxisConversionContext)null);
-                        locations[iter].Y = series.m_axisY.ValueToPixelPosition(series.m_aStepValues[i, 1]);
+                        locations[iter].Y = series.m_axisY.ValueToCoordNonDPI(series.m_aStepValues[i, 1]);
                         iter++;
                         locations[iter].X = series.m_axisX.ValueToPixelPosition(series.m_aStepValues[i, 2], false, (AxisConversionContext)null);
-                        locations[iter].Y = series.m_axisY.ValueToPixelPosition(series.m_aStepValues[i, 3]);
+                        locations[iter].Y = series.m_axisY.ValueToCoordNonDPI(series.m_aStepValues[i, 3]);
                         iter++;
                     }
                     return locations;
@@ -1464,7 +1464,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                         // past that point keep default values, because the array is not shortened.
                         break;
                     }
-                    locations[iter].Y = series.m_axisY.ValueToPixelPosition(value);
+                    locations[iter].Y = series.m_axisY.ValueToCoordNonDPI(value);
                     iter++;
                 }
                 return locations;
@@ -2263,11 +2263,11 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                             // form positions are used, then from the drag position, then from the
                             // locked offset.
                             if (m_bUseSeriesTitleLocationsFromForm && !Double.IsNaN(lli.m_ptLocation.m_X) && !Double.IsNaN(lli.m_ptLocation.m_Y))
-                                activecoords = new PointFloat(usedAxisX.ValueToCoord(lli.m_ptLocation.m_X, true), usedAxisY.ValueToPixelPosition(lli.m_ptLocation.m_Y));
+                                activecoords = new PointFloat(usedAxisX.ValueToCoord(lli.m_ptLocation.m_X, true), usedAxisY.ValueToCoordNonDPI(lli.m_ptLocation.m_Y));
                             else if (title.IsMouseInside)
-                                activecoords = new PointFloat(usedAxisX.ValueToCoord(title.m_ptMousePositionAxisValues.m_X, true), usedAxisY.ValueToPixelPosition(title.m_ptMousePositionAxisValues.m_Y));
+                                activecoords = new PointFloat(usedAxisX.ValueToCoord(title.m_ptMousePositionAxisValues.m_X, true), usedAxisY.ValueToCoordNonDPI(title.m_ptMousePositionAxisValues.m_Y));
                             else if (lockedTitleBase)
-                                activecoords = new PointFloat(usedAxisX.ValueToCoord(offset.X, true), usedAxisY.ValueToPixelPosition(offset.Y));
+                                activecoords = new PointFloat(usedAxisX.ValueToCoord(offset.X, true), usedAxisY.ValueToCoordNonDPI(offset.Y));
                         }
                         if (IsMouseInsideBounds(activecoords))
                         {

@@ -203,9 +203,9 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 {
                     this.m_axisX = null;
                 }
-                else if (0 <= value && value < (m_Parent.m_viewXY.m_listXAxes != null ? m_Parent.m_viewXY.m_listXAxes.Count : 0))
+                else if (0 <= value && value < (m_Chart.m_viewXY.m_listXAxes != null ? m_Chart.m_viewXY.m_listXAxes.Count : 0))
                 {
-                    this.m_axisX = m_Parent.m_viewXY.m_listXAxes[value];
+                    this.m_axisX = m_Chart.m_viewXY.m_listXAxes[value];
                 }
                 else
                 {
@@ -358,9 +358,9 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             }
 
             // Check that the point is on the view and that the axis of this cursor exists in the view.
-            if (ec.OwnerIsDefined(m_Parent, false) && this.m_Parent.m_viewXY != null)
+            if (ec.OwnerIsDefined(m_Parent, false) && this.m_Chart.m_viewXY != null)
             {
-                ViewXY viewXY = this.m_Parent.m_viewXY;
+                ViewXY viewXY = this.m_Chart.m_viewXY;
                 // When no axis is bound, the stored index is resolved against the view's current
                 // axis list. An index beyond the list leaves the axis null, with no exception
                 // here.
@@ -425,7 +425,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
         {
             // A hidden or non-interactive cursor, or one without a view, does not take mouse
             // events and lets them pass on.
-            if ((m_Parent == null) || (m_Parent.m_viewXY == null) || (!m_bUserInteraction) || (!m_bVisible))
+            if ((m_Parent == null) || (m_Chart.m_viewXY == null) || (!m_bUserInteraction) || (!m_bVisible))
             {
                 return false;
             }
@@ -471,8 +471,8 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 
                         // High-low series are appended here so that they are searched in the same
                         // loop as the line series.
-                        IList<ElvaRo.WPF.Charting.SeriesXY.PointLineSeriesBase> allLineSeries = m_Parent.m_viewXY.GetAllLineSeries();
-                        foreach (ElvaRo.WPF.Charting.SeriesXY.HighLowSeriesBase series in m_Parent.m_viewXY.GetAllHighLowSeries())
+                        IList<ElvaRo.WPF.Charting.SeriesXY.PointLineSeriesBase> allLineSeries = m_Chart.m_viewXY.GetAllLineSeries();
+                        foreach (ElvaRo.WPF.Charting.SeriesXY.HighLowSeriesBase series in m_Chart.m_viewXY.GetAllHighLowSeries())
                         {
                             allLineSeries.Add(series);
                         }
@@ -518,9 +518,9 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                         }
 
 
-                        if (m_Parent.m_viewXY.m_listSampleDataBlockSeries != null && 0 < m_Parent.m_viewXY.m_listSampleDataBlockSeries.Count)
+                        if (m_Chart.m_viewXY.m_listSampleDataBlockSeries != null && 0 < m_Chart.m_viewXY.m_listSampleDataBlockSeries.Count)
                         {
-                            foreach (ElvaRo.WPF.Charting.SeriesXY.SampleDataBlockSeries series in m_Parent.m_viewXY.m_listSampleDataBlockSeries)
+                            foreach (ElvaRo.WPF.Charting.SeriesXY.SampleDataBlockSeries series in m_Chart.m_viewXY.m_listSampleDataBlockSeries)
                             {
                                 if (series.m_bEnableCursorTracking && series.m_axisX == m_axisX)
                                 {
@@ -551,9 +551,9 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                             }
                         }
 
-                        if (m_Parent.m_viewXY.m_listLiteLineSeries != null && 0 < m_Parent.m_viewXY.m_listLiteLineSeries.Count)
+                        if (m_Chart.m_viewXY.m_listLiteLineSeries != null && 0 < m_Chart.m_viewXY.m_listLiteLineSeries.Count)
                         {
-                            foreach (ElvaRo.WPF.Charting.SeriesXY.LiteLineSeries series in m_Parent.m_viewXY.m_listLiteLineSeries)
+                            foreach (ElvaRo.WPF.Charting.SeriesXY.LiteLineSeries series in m_Chart.m_viewXY.m_listLiteLineSeries)
                             {
                                 if (series.m_bEnableCursorTracking && series.m_axisX == m_axisX)
                                 {
@@ -588,9 +588,9 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                         // and is not used.
                         DigitalLineSeriesCoordinateSolveResult digialSeriesSolveResult = default(DigitalLineSeriesCoordinateSolveResult);
                         digialSeriesSolveResult.MinIndex = -1; // CS0165
-                        if (m_Parent.m_viewXY.m_listDigitalLineSeries != null && 0 < m_Parent.m_viewXY.m_listDigitalLineSeries.Count)
+                        if (m_Chart.m_viewXY.m_listDigitalLineSeries != null && 0 < m_Chart.m_viewXY.m_listDigitalLineSeries.Count)
                         {
-                            foreach (ElvaRo.WPF.Charting.SeriesXY.DigitalLineSeries series in m_Parent.m_viewXY.m_listDigitalLineSeries)
+                            foreach (ElvaRo.WPF.Charting.SeriesXY.DigitalLineSeries series in m_Chart.m_viewXY.m_listDigitalLineSeries)
                             {
                                 if (series.m_bEnableCursorTracking && series.m_axisX == m_axisX)
                                 {

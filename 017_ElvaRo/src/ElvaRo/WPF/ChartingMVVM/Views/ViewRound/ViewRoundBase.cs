@@ -367,7 +367,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 			base.muehg();
 			foreach (RoundItemBase b in this.mueht())
 			{
-				b.muatd();
+				b.FreeLegendBoxIconData();
 			}
 		}
 
@@ -989,7 +989,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 			{
 				foreach (RoundItemBase roundItemBase1 in this.mueht())
 				{
-					roundItemBase1.muatd();
+					roundItemBase1.FreeLegendBoxIconData();
 				}
 			}
 			if (this.mtzeg())
@@ -2155,9 +2155,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 				return RD_DX::RectangleRD.Empty;
 			}
 			ElvaRo.RenderingEngine.IRenderingEngine renderingEngine = this.mtqcj.m_rd;
-			RD_DX::RectangleRD previousClip = renderingEngine.mttdu();
+			RD_DX::RectangleRD previousClip = renderingEngine.GetClipRect();
 			RD_DX::RectangleRD rectangleRD = this.mtxnc;
-			renderingEngine.mttdv(rectangleRD);
+			renderingEngine.SetClipRect(rectangleRD);
 			return previousClip;
 		}
 

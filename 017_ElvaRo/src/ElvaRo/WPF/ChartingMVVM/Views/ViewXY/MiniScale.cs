@@ -265,7 +265,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 			this.m_cachedYText = "";
 			this.m_cachedXTextSize = double.NaN;
 			this.m_cachedYTextSize = double.NaN;
-			this.m_colorRD = ColorConversions.ToColorRD(this.m_colorUI);
+			this.m_colorRD = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(this.m_colorUI);
 		}
 
 		private void SetOffset(PointIntXY offset)

@@ -1,0 +1,17 @@
+// tastd: joined from 018_ElvaRoWPFChartingMVVM/src/tastd.cs (the MVVM flavour's copy); 008 holds none.
+// Stand-in for the hidden-string lookup tastd that the 018 files call: it decodes nothing and
+// returns a token made from the id, unique per id.
+
+/// <summary>
+/// Lookup of the hidden strings by id.
+/// </summary>
+internal static class tastd
+{
+    /// <summary>
+    /// Returns the token "[id]" in place of the hidden string.
+    /// </summary>
+    internal static string anfys(int id)
+    {
+        return "[" + id + "]";
+    }
+}

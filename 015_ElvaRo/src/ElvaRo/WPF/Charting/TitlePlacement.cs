@@ -1,0 +1,15 @@
+namespace ElvaRo.WPF.Charting
+{
+	/// <summary>
+	/// How a series or axis title is placed in the XY view: the chart's title layout chooses it
+	/// (written from those callers; 017's chart code names the same members).
+	/// </summary>
+	internal enum TitlePlacement
+	{
+		Undefined,
+		UserPositioned,
+		Aligned,
+		AutoLocked,
+		Auto
+	}
+}
